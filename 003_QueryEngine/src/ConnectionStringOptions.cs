@@ -1,0 +1,12 @@
+namespace QueryEngine
+{
+	/// <summary>
+	/// Holds no state.
+	/// </summary>
+	internal class ConnectionStringOptions
+	{
+		public ConnectionStringOptions()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace QueryEngine {
+/// <summary>
+/// Stateless placeholder type.
+/// </summary>
+internal class ConnectorHelper {
+public ConnectorHelper() {
+}
+}
+}

@@ -1,0 +1,12 @@
+namespace QueryEngine
+{
+	/// <summary>
+	/// Has no members beyond an empty constructor.
+	/// </summary>
+	internal class EmptyHelper
+	{
+		public EmptyHelper()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace QueryEngine {
+/// <summary>
+/// Completion callback.
+/// </summary>
+internal interface ICompletable {
+void Complete();
+}
+}

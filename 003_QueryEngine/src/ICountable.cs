@@ -1,0 +1,8 @@
+namespace QueryEngine {
+/// <summary>
+/// Exposes a count.
+/// </summary>
+internal interface ICountable {
+int GetCount();
+}
+}

@@ -1,0 +1,10 @@
+namespace QueryEngine {
+/// <summary>
+/// Reports page diagnostics.
+/// </summary>
+internal interface IDiagnosticsSink {
+hMM GetDiagnostics();
+
+void Report(PageContext context);
+}
+}

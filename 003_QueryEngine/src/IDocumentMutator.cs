@@ -1,0 +1,14 @@
+using System.Windows.Forms;
+using System.Management;
+using nsoftware.Sys.Internal.Public;
+
+namespace QueryEngine
+{
+	/// <summary>
+	/// Combines the digest and record provider contracts with access to a result.
+	/// </summary>
+	internal interface IDocumentMutator : tD, IDigestSource, IRecordProvider
+	{
+		tt GetResult();
+	}
+}

@@ -1,0 +1,8 @@
+namespace QueryEngine {
+/// <summary>
+/// Visitor over request nodes.
+/// </summary>
+internal interface IRequestVisitor {
+void Visit(hAN node);
+}
+}

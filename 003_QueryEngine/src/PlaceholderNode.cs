@@ -1,0 +1,8 @@
+namespace QueryEngine {
+		/// <summary>
+		/// Has no members.
+		/// </summary>
+		internal class PlaceholderNode
+		{
+		}
+}

@@ -1,0 +1,9 @@
+namespace QueryEngine {
+internal class StaticUtilities {
+/// <summary>
+/// The private constructor prevents instances.
+/// </summary>
+private StaticUtilities() {
+}
+}
+}

@@ -1,0 +1,6 @@
+namespace CodeMessages
+{
+    internal class CurrentTimeFormatter : NowFormatter
+    {
+    }
+}

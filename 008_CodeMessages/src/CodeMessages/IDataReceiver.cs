@@ -1,0 +1,8 @@
+using CodeMessages;
+namespace CodeMessages
+{
+    internal interface IDataReceiver
+    {
+        void Receive(ExecutionContext context);
+    }
+}

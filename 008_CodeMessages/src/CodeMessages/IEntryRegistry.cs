@@ -1,0 +1,9 @@
+using CodeMessages;
+namespace CodeMessages
+{
+    internal interface IEntryRegistry
+    {
+        ConnectionSettings Find(string name);
+        void Register(ConnectionSettings entry);
+    }
+}

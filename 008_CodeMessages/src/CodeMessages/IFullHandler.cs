@@ -1,0 +1,8 @@
+using CodeMessages;
+namespace CodeMessages
+{
+    internal interface IFullHandler : SH, Sb, Si
+    {
+        ST GetHandler();
+    }
+}

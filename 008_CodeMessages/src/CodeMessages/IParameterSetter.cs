@@ -1,0 +1,8 @@
+using CodeMessages;
+namespace CodeMessages
+{
+    internal interface IParameterSetter
+    {
+        void SetIntValue(string name, int value);
+    }
+}

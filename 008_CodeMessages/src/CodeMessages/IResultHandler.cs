@@ -1,0 +1,9 @@
+using CodeMessages;
+namespace CodeMessages
+{
+    internal interface IResultHandler
+    {
+        void Handle(ExecutionContext context);
+        void Emit(ItemList<IRecord> rows);
+    }
+}

@@ -1,0 +1,11 @@
+using nsoftware.Sys.Internal.Public;
+using System;
+using System.Runtime.CompilerServices;
+using System.Security;
+namespace CodeMessages
+{
+    internal struct NativeHandleInfo
+    {
+        public nint Handle;
+    }
+}

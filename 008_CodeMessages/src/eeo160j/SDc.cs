@@ -1,0 +1,10 @@
+namespace eeo160j
+{
+	internal interface SDc
+	{
+		/// <summary>
+		/// Gives a list of Sle items.
+		/// </summary>
+		SlF<Sle> fO();
+	}
+}

@@ -1,0 +1,10 @@
+namespace eeo160j
+{
+	internal interface SGD
+	{
+		/// <summary>
+		/// Returns an object value.
+		/// </summary>
+		object yU();
+	}
+}

@@ -1,0 +1,10 @@
+namespace eeo160j
+{
+	internal interface SZl : SZY
+	{
+		/// <summary>
+		/// Adds an Seu accessor to SZY.
+		/// </summary>
+		Seu aj();
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+
+namespace AttributeFormatters
+{
+  internal class UpdateEntity : ODataOperationBase, IOperation
+  {
+
+    public void /* IOperation */ Execute(IExecutionContext context)
+    {
+      odataSettings = new ODataService(context);
+      ApplyODataSettings(context);
+      odataSettings.Update(context.Ld(""));
+    }
+
+    public string /* IOperation */ Describe()
+    {
+      DescriptionBuilder sb = new DescriptionBuilder();
+      sb.LH("<rsb:info                    desc='Updates a given entity.'>");
+      sb.LH(ODataOperationBase.ODataNamespaceDescription);
+      sb.LH(ODataOperationBase.ODataInputDescription);
+      sb.LH("<input name='entityname'          desc='The name of the entity being used.' required='true' />");
+      sb.LH("<input name='schemanamespace'     desc='The namespace of the schema being used.' required='true' />");
+      sb.LH("<input name='id'             desc='Id or guid of the item that is being updated.' required='true' />");
+      sb.LH("<input name='etag'           desc='Etag for the update, if needed by the server.' />");
+      sb.LH("<input name='useetags'       desc='Whether or not to use etags. Use true, t, 1, or false, f, 0.' />");
+      sb.LH("<input name='propertyname#'  desc='The name of a property to insert.' />");
+      sb.LH("<input name='propertyvalue#' desc='The value of the property to insert. Use the index# to match the name and data.' />");
+      sb.LH("<input name='propertytype#'  desc='The type of property you are inserting. For example, Edm.String.' />");
+      sb.LH("<input name='timeout'           desc='Timeout, in seconds, for the operation to complete. Zero (0) means no timeout.' default='60' />");
+      sb.LH("<input name='proxy_server'      desc='IP Address or host name of the proxy server used for the request.' source='proxy_server' />" + "<input name='proxy_auto'        desc='Whether or not Proxy should be detected from Windows system settings. This takes precedence over other proxy settings and is not available in Java.' source='proxy_auto' value='TRUE,FALSE' default='FALSE' />" + "<input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' />" + "<input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' />" + "<input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' />" + "<input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" + "<input name='proxy_authtoken'   desc='The proxy authentication token.' />" + "<input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
+      sb.LH("<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' />" + "<input name='firewall_port'     desc='Port number of the firewall.' source='firewall_port' />" + "<input name='firewall_user'     desc='User ID used to authenticate with the firewall.' source='firewall_user' />" + "<input name='firewall_password' desc='Password used to authenticate with the firewall.' source='firewall_password' />" + "<input name='firewall_type'     desc='The type of the firewall.' values='NONE,TUNNEL,SOCKS4,SOCKS5' source='firewall_type' default='NONE'/>");
+      sb.LH("<input name='logfile'           desc='The connector will log the exchange/transferred data to this file.'/>");
+      sb.LH("");
+      sb.LH("<output name='*'             desc='Output varies depending on the type of entity.' />");
+      sb.LH("<output name='id'            desc='Id of the entity.' />");
+      sb.LH("</rsb:info>");
+
+      string val = sb.ToString();
+      return val;
+    }
+  }
+}

@@ -1,0 +1,52 @@
+namespace dfo150w {
+	internal class Nqq : Nqd, kd, qR {
+		private NAM context;
+
+		public string AP() {
+			string info = "";
+			return info;
+		}
+
+		public void RA(NAM call) {
+			this.context = call;
+			base.K(call);
+			NLP input = base.T.xI("_input");
+			NhO request = new NhO();
+			string itemName = call.xE("itemName");
+			request.Ly("<");
+			request.Ly(itemName);
+			request.Ly(">");
+			foreach (NLP column in base.C) {
+				string internalName = column.Lx("other:internalName");
+				string columnName = column.Lx("ColumnName");
+				bool readOnly = NtP.xf(column.Lx("IsReadOnly"), false);
+				bool hasValue = input.Lx(columnName) != null;
+				if (hasValue && readOnly) {
+					throw new NRP("Insert", "Column " + columnName + " is read-only.");
+				}
+
+				if (hasValue) {
+					request.Ly("<" + internalName + ">");
+					request.Ly(input.Lx(columnName));
+					request.Ly("</" + internalName + ">");
+				}
+			}
+
+			request.Ly("</");
+			request.Ly(itemName);
+			request.Ly(">");
+			this.o("create", request.ToString());
+			this.L.AO("RepeatElement", "/response/");
+			call.Nw((kd)new NvA(), this.L, (qR)this);
+		}
+
+		public void Rx(NLP row) {
+			if (!NtP.FH(row.Lx("error"))) {
+				throw new NRP("Insert", row.Lx("error"));
+			}
+
+			this.context.jx(row.Lx("itemname") + "id", row.Lx(row.Lx("itemname") + "_id"));
+			this.context.xI();
+		}
+	}
+}

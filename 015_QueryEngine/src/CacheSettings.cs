@@ -1,0 +1,34 @@
+namespace QueryEngine
+{
+    internal class CacheSettings
+    {
+        protected virtual void SetEnabledCore(bool value)
+        {
+            enabled = value;
+        }
+        public bool IsEnabled()
+        {
+            bool result = enabled;
+            return result;
+        }
+        public void SetPageSize(int value)
+        {
+            bool ignored = value <= 0 || !(value < 150000);
+            if (!ignored)
+            {
+                pageSize = value;
+            }
+        }
+        public int GetPageSize()
+        {
+            int result = pageSize;
+            return result;
+        }
+        private bool enabled = false;
+        private int pageSize = 150000;
+        public CacheSettings()
+        {
+        }
+        public static CacheSettings Default = new NullCacheSettings();
+    }
+}

@@ -1,0 +1,7 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Declares no members.
+	/// </summary>
+	internal class Placeholder {
+	}
+}

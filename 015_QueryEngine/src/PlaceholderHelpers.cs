@@ -1,0 +1,10 @@
+namespace QueryEngine
+{
+	/// <summary>
+	/// Empty class with no members.
+	/// </summary>
+	class PlaceholderHelpers
+	{
+	}
+
+}

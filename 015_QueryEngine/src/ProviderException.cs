@@ -1,0 +1,9 @@
+namespace QueryEngine
+{
+	internal class ProviderException : ConnectionException
+	{
+		public ProviderException(string s) : base("", s)
+		{
+		}
+	}
+}

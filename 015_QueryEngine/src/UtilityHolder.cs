@@ -1,0 +1,11 @@
+namespace QueryEngine
+{
+
+	/// <summary>
+	/// Empty class with no members.
+	/// </summary>
+	class UtilityHolder
+	{
+	}
+
+}

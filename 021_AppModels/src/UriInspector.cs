@@ -1,0 +1,56 @@
+using System;
+using System.Net.Security;
+using Microsoft.Win32;
+using System.Data.SqlTypes;
+using System.Management;
+using System.Security.Cryptography;
+using System.Web;
+using Microsoft.VisualBasic;
+using App.Models;
+
+namespace App.Models
+{
+    internal class UriInspector
+    {
+        private Uri uri;
+        public UriInspector(string uriString)
+        {
+            // The Uri constructor throws on a null string, and on a relative or malformed address,
+            // so an instance always holds a valid absolute address.
+            uri = new Uri(uriString);
+        }
+        public string GetHost()
+        {
+            string host = uri.Host;
+            return host;
+        }
+        public string GetAbsolutePath()
+        {
+            string absolutePath = uri.AbsolutePath;
+            return absolutePath;
+        }
+        public string GetLocalPath()
+        {
+            string localPath = uri.LocalPath;
+            return localPath;
+        }
+        public int GetPort()
+        {
+            int port = uri.Port;
+            return port;
+        }
+        public string GetScheme()
+        {
+            string scheme = uri.Scheme;
+            return scheme;
+        }
+        /// <summary>
+        /// True when no port is written or it matches the scheme's default, such as 80 for http.
+        /// </summary>
+        public bool IsDefaultPort()
+        {
+            bool isDefaultPort = uri.IsDefaultPort;
+            return isDefaultPort;
+        }
+    }
+}

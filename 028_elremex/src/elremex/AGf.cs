@@ -1,0 +1,52 @@
+namespace elremex
+{
+	/// <summary>
+	/// Base error that carries an error code and a detailed description.
+	/// </summary>
+	internal class AGf : System.Exception
+	{
+		private string errorCode;
+		private string details;
+
+		public AGf(string code, string message) : base(message)
+		{
+			errorCode = code;
+			details = (code == null ? "" : code) + " -- " + message;
+		}
+
+		public AGf(string code, string message, System.Exception inner) : base(message, inner)
+		{
+			errorCode = code;
+			details = (code == null ? "" : code) + " -- " + message;
+		}
+
+		public AGf(string code, string message, string detail) : base(message)
+		{
+			errorCode = code;
+			details = detail;
+		}
+
+		public string u()
+		{
+			string message = Message;
+			return message;
+		}
+
+		public string T()
+		{
+			string detail = details;
+			return detail;
+		}
+
+		public void Q(string detail)
+		{
+			details = detail;
+		}
+
+		public string P()
+		{
+			string code = errorCode;
+			return code;
+		}
+	}
+}

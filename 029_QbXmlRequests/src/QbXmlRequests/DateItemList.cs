@@ -1,0 +1,20 @@
+namespace QbXmlRequests
+{
+    /// <summary>
+    /// Each response line becomes one AppliedToTxn.
+    /// </summary>
+    internal sealed class DateItemList : LineContainer
+    {
+        public DateItemList(object owner, string prefix, string name, string xmlName, string itemName, int mode, int category, int flags) : base(owner, prefix, name, xmlName, itemName, mode, category, flags)
+        {
+        }
+        public override void AddLine(string text)
+        {
+            if (this.Lines == null)
+            {
+                this.Lines = new ObjectList();
+            }
+            this.Lines.Add(new AppliedToTxn(text));
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Windows.Forms;
+using System.Data.Common;
+using rs0150c;
+using rs2150c;
+using System.Security.Cryptography;
+namespace rno150c
+{
+	/// <summary>
+	/// Tag handler for rsb:notnull; no 'value' attribute is accepted.
+	/// </summary>
+	internal sealed class Buj : Bup
+	{
+		public Buj(BCu tag)
+		{
+			boh = tag;
+			E = null;
+
+			Bvo enumerator = boh.s.V();
+
+			while (enumerator.fP())
+			{
+				BCY attribute = (BCY)enumerator.fT();
+
+				string localName = attribute.U();
+
+				string value = attribute.O();
+
+				if (BAB.l(localName, "attr"))
+				{
+					y = new Bug(value, boh);
+				}
+				else if (BAB.l(localName, "action"))
+				{
+					P = value;
+				}
+				else if (BAB.l(localName, "item"))
+				{
+					n = new Bug(value, boh);
+				}
+				else
+				{
+					throw new BYv("rsb:notnull", "Unknown attribute " + localName + ".", boh);
+				}
+			}
+
+            this.t = "notnull";
+
+			// Either 'attr' or 'item' satisfies this check, even though the message names only
+			// 'attr'.
+			if (y == null && n == null)
+			{
+				throw new BYv("rsb:notnull", "Attribute 'attr' must be specified for rsb:notnull.", boh);
+			}
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+
+namespace App.Files
+{
+	internal sealed class FileWriter : FileStreamBase
+	{
+		internal FileWriter(string path)
+			: this(path, false)
+		{
+		}
+
+		/// <summary>
+		/// Defaults to no sharing while the file is open.
+		/// </summary>
+		internal FileWriter(string path, bool append)
+			: this(path, append, FileShare.None)
+		{
+		}
+
+		internal FileWriter(string path, bool append, FileShare share)
+		{
+			try
+			{
+				V = FileOpener.Y(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write, share);
+			}
+			catch (Exception ex)
+			{
+				// Callers see every opening failure as IOException, with the original kept as the
+				// inner exception.
+				throw new IOException(ex.Message, ex);
+			}
+		}
+	}
+}

@@ -1,0 +1,19 @@
+namespace rfo150q
+{
+	internal class FBo
+	{
+		private int columnIndex;
+		private bool ascending;
+
+		public int p()
+		{
+			int result = columnIndex ;
+			return result ;
+		}
+
+		public bool U()
+		{
+			return ascending ;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace rfo150q
+{
+	internal class FBs
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace SapConnector
+{
+	internal sealed class QueryColumn
+	{
+		public string dataType = "STRING";
+		public string columnName = "";
+	}
+}

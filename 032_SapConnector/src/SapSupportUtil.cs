@@ -1,0 +1,9 @@
+namespace SapConnector {
+    /// <summary>
+    /// Has only a private constructor, so it cannot be created from outside.
+    /// </summary>
+    class SapSupportUtil {
+        private SapSupportUtil() {
+        }
+    }
+}

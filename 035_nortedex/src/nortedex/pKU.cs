@@ -1,0 +1,49 @@
+using System;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.Reflection.Emit;
+using System.Security.AccessControl;
+using System.Security.Permissions;
+using System.Security.Principal;
+using System.Timers;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using System.Data.SqlTypes;
+using pTS=nortedex.pTS;
+using Fn=nortedex.Fn;
+using pwE=nortedex.pwE;
+namespace nortedex
+{
+    /// <summary>
+    /// Lists the tables of the SQLite file.
+    /// </summary>
+    internal class pKU : pTS, Fn
+    {
+        public String HD()
+        {
+            String info;
+            String[] parts = new String[5];
+            parts[0] = "<rsb:info desc='Lists the tables in the database.'><input name=database source='sqlite_datafile' desc='The path to the Sqlite database file.' required='TRUE'/>";
+            parts[1] = this.O("sqlite", "", false, false);
+            parts[2] = this.i("sqlite", "SqliteOps", "");
+            parts[3] = this.n("sqlite", "name", "The name of the table.");
+            parts[4] = "</rsb:info>";
+            info = String.Concat(parts);
+            return info;
+        }
+
+        public void mD(pwE context)
+        {
+            String database = this.k(context);
+            pKv ops = this.F() ? (pKv)new pKa(4) : new pKc(4);
+            ops.e(this.R(context), database, this.C(context), this.j(context));
+            // Restriction array: the first three slots are null, the fourth filters on "TABLE",
+            // and the last is the row label.
+            ops.Aq(context, "QueryTables", new object[] { null, null, null, new string[] { "TABLE" }, "Table" });
+        }
+
+        public pKU()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TwitterConnector
+{
+    class SimpleStatusUpdateOperation : UpdateStatusOperation
+    {
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+namespace seldetro
+{
+	internal sealed class FileOutputWriter : mYR
+	{
+		internal FileOutputWriter(string path) : this(path, false)
+		{
+		}
+
+		internal FileOutputWriter(string path, bool append) : this(path, append, FileShare.None)
+		{
+		}
+
+		internal FileOutputWriter(string path, bool append, FileShare share)
+		{
+			try
+			{
+				// Create truncates an existing file; Append writes after its end.
+				this.t = mQa.Y(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write, share);
+			}
+			catch (Exception ex)
+			{
+				// Every open failure becomes an IOException, with the original kept as inner
+				// exception.
+				throw new IOException(ex.Message, ex);
+			}
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace AccessDataProvider
+{
+    /// <summary>
+    /// Turns a flag into fixed byte values. In both helpers true maps to the lower byte.
+    /// </summary>
+    internal class BoolByteHelpers
+    {
+        internal static byte ToZeroOrMax(bool a)
+        {
+            // true gives 0 and false gives 255.
+            byte b = a ? (byte)0 : (byte)255;
+            return b;
+        }
+
+        internal static byte ToSignedBoundary(bool a)
+        {
+            // true gives 127 and false gives 128, the two bytes on either side of the signed
+            // boundary.
+            byte b = a ? (byte)127 : (byte)128;
+            return b;
+        }
+    }
+}

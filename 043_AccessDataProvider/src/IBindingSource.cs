@@ -1,0 +1,10 @@
+namespace AccessDataProvider {
+    internal interface IBindingSource {
+        /// <summary>
+        /// A column bound to an expression.
+        /// </summary>
+        ColumnInfo GetColumn();
+
+        IValueExpression GetExpression();
+    }
+}

@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface IDepthSetter {
+        /// <summary>
+        /// Sets a depth.
+        /// </summary>
+        void SetDepth(int depth);
+    }
+}

@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    /// <summary>
+    /// Single Release hook.
+    /// </summary>
+    internal interface IDisposeHook {
+        void Release();
+    }
+}

@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface IFactory<TResult> {
+        /// <summary>
+        /// Builds a result from a context.
+        /// </summary>
+        TResult Create(BuildContext context);
+    }
+}

@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface IFilterProvider {
+        /// <summary>
+        /// Splits one request into several.
+        /// </summary>
+        CursorRequest[] GetRequests(IJetEngineHost host, CursorRequest request);
+    }
+}

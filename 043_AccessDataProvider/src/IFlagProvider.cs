@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface IFlagProvider {
+        /// <summary>
+        /// Flag check.
+        /// </summary>
+        bool IsSet();
+    }
+}

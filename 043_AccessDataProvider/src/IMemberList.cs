@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface IMemberList {
+        /// <summary>
+        /// Returns the columns.
+        /// </summary>
+        ColumnInfo[] GetColumns();
+    }
+}

@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface IModelProvider {
+        /// <summary>
+        /// Returns the cursor handle.
+        /// </summary>
+        ICursorHandle GetCursorHandle();
+    }
+}

@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface INameResolver {
+        /// <summary>
+        /// Maps one name to another.
+        /// </summary>
+        string Resolve(string name);
+    }
+}

@@ -1,0 +1,5 @@
+namespace AccessDataProvider {
+    internal interface IOffsetProvider {
+        long GetOffset();
+    }
+}

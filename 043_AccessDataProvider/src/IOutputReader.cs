@@ -1,0 +1,9 @@
+namespace AccessDataProvider {
+    internal interface IOutputReader {
+        /// <summary>
+        /// Reset clears the results.
+        /// </summary>
+        void Reset();
+        ResultList<ResultInfo> GetResults();
+    }
+}

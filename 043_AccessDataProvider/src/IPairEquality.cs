@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface IPairEquality {
+        /// <summary>
+        /// Compares two formula trees.
+        /// </summary>
+        bool AreEqual(IFormulaTree left, IFormulaTree right);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace AccessDataProvider {
+    /// <summary>
+    /// Adds a name and a timestamp to a comparable item.
+    /// </summary>
+    internal interface ISortableItem : IComparableItem, IComparable<IComparableItem> {
+        string GetName();
+        DateTime GetTimestamp();
+    }
+}

@@ -1,0 +1,9 @@
+namespace AccessDataProvider {
+    internal interface IStringResolver {
+        /// <summary>
+        /// Resolves a name; GetNames lists the names.
+        /// </summary>
+        string Resolve(string name);
+        string[] GetNames();
+    }
+}

@@ -1,0 +1,8 @@
+namespace AccessDataProvider {
+    internal interface IValueGetter {
+        /// <summary>
+        /// Addressed by row and column.
+        /// </summary>
+        object GetValue(int row, int column);
+    }
+}

@@ -1,0 +1,9 @@
+namespace AccessDataProvider {
+    internal interface IWrapper {
+        /// <summary>
+        /// Holds one value.
+        /// </summary>
+        object GetValue();
+        void SetValue(object value);
+    }
+}

@@ -1,0 +1,8 @@
+using System.Linq.Expressions;
+
+namespace AmazonS3Metadata
+{
+	internal class SharedDefaults
+	{
+	}
+}

@@ -1,0 +1,16 @@
+using System.Data.SqlTypes;
+using System.Xml.XPath;
+using System.Data.Common;
+
+using amazons3ADOOpsApi;
+
+namespace sx220t {
+  /// <summary>
+  /// Has no members; only the constructor.
+  /// </summary>
+  internal class EuK {
+    public EuK() {
+      return;    }
+  }
+  
+}

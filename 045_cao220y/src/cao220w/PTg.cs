@@ -1,0 +1,44 @@
+using System.Web;
+using System.Resources;
+using System.Drawing.Imaging;
+using System.Net.Sockets;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Authentication;
+using System.Xml.Serialization;
+using System.Data.Common;
+using EvdeFen.Raldebex.AzureTables;
+using cao220w;
+namespace cao220w {
+  /// <summary>
+  /// LAST_N_QUARTERS covers count whole quarters before the current quarter's start.
+  /// </summary>
+  internal sealed class PTg:Pil {
+    public PTg(YWP connection):base(connection) {
+    }
+
+    public override string pX() {
+      string name="LAST_N_QUARTERS";
+      return name;
+    }
+
+    public override POi pQ() {
+      YDT date=new YDT();
+      // For t() at 5 and a count of 2, the start shift is minus 7, so the range is six months that
+      // end at the current quarter's start.
+      date.aY(-1*((date.t()-1)%3+3*this.count));
+      date=new YDT(date.L(),date.t(),1,0,0,0);
+      POi literal=new POi(POT.Date,this.connection.wD().Oy(date));
+      return literal;
+    }
+
+    public override POi pe() {
+      YDT date=new YDT();
+      date.aY(-1*((date.t()-1)%3));
+      date=new YDT(date.L(),date.t(),1,0,0,0);
+      POi literal=new POi(POT.Date,this.connection.wD().Oy(date));
+      return literal;
+    }
+
+  }
+}

@@ -1,0 +1,44 @@
+using System.Web;
+using System.Resources;
+using System.Drawing.Imaging;
+using System.Net.Sockets;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Authentication;
+using System.Xml.Serialization;
+using System.Data.Common;
+using EvdeFen.Raldebex.AzureTables;
+using cao220w;
+namespace cao220w {
+  /// <summary>
+  /// NEXT_YEAR is the one-year span that starts where THIS_YEAR ends, giving offsets of one and
+  /// two.
+  /// </summary>
+  internal sealed class PiV:Pil {
+    public PiV(YWP connection):base(connection) {
+    }
+
+    public override string pX() {
+      string name="NEXT_YEAR";
+      return name;
+    }
+
+    public override POi pQ() {
+      YDT date=new YDT();
+      date.ab(1);
+      date=new YDT(date.L(),1,1,0,0,0);
+      POi literal=new POi(POT.Date,this.connection.wD().Oy(date));
+      return literal;
+    }
+
+    public override POi pe() {
+      YDT date=new YDT();
+      // An offset of two keeps the range exactly one calendar year wide.
+      date.ab(2);
+      date=new YDT(date.L(),1,1,0,0,0);
+      POi literal=new POi(POT.Date,this.connection.wD().Oy(date));
+      return literal;
+    }
+
+  }
+}

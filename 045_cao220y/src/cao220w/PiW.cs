@@ -1,0 +1,42 @@
+using System.Web;
+using System.Resources;
+using System.Drawing.Imaging;
+using System.Net.Sockets;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Authentication;
+using System.Xml.Serialization;
+using System.Data.Common;
+using EvdeFen.Raldebex.AzureTables;
+using cao220w;
+namespace cao220w {
+  /// <summary>
+  /// LAST_YEAR runs from 1 January of the previous year up to 1 January of the current year.
+  /// </summary>
+  internal sealed class PiW:Pil {
+    public PiW(YWP connection):base(connection) {
+    }
+
+    public override string pX() {
+      string name="LAST_YEAR";
+      return name;
+    }
+
+    public override POi pQ() {
+      YDT date=new YDT();
+      date.ab(-1);
+      // Month and day are both fixed at 1, so only the year from L() after the shift matters.
+      date=new YDT(date.L(),1,1,0,0,0);
+      POi literal=new POi(POT.Date,this.connection.wD().Oy(date));
+      return literal;
+    }
+
+    public override POi pe() {
+      YDT date=new YDT();
+      date=new YDT(date.L(),1,1,0,0,0);
+      POi literal=new POi(POT.Date,this.connection.wD().Oy(date));
+      return literal;
+    }
+
+  }
+}

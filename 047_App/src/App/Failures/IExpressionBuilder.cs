@@ -1,0 +1,11 @@
+namespace App.Failures {
+  /// <summary>
+  /// Turns a SqlExpression into nmQ.
+  /// </summary>
+  internal interface IExpressionBuilder {
+
+
+
+    nmQ BuildExpression(SqlExpression expression);
+  }
+}

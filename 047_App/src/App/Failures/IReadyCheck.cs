@@ -1,0 +1,8 @@
+namespace App.Failures {
+  /// <summary>
+  /// One readiness check.
+  /// </summary>
+  internal interface IReadyCheck {
+    bool IsReady();
+  }
+}

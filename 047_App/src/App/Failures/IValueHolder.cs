@@ -1,0 +1,11 @@
+namespace App.Failures {
+  /// <summary>
+  /// Returns the held value as object.
+  /// </summary>
+  internal interface IValueHolder {
+
+
+
+    object GetValue();
+  }
+}

@@ -1,0 +1,25 @@
+namespace fx220U
+{
+    internal sealed class Djw : System.Collections.IComparer
+    {
+        public int Compare(object x, object y)
+        {
+            string left = (string)x;
+            string right = (string)y;
+            int result;
+
+            if (left.Length != right.Length) {
+                bool shorter = left.Length <= right.Length;
+
+                if (!shorter) {
+                    result = 1;
+                } else {
+                    result = -1;
+                }
+            } else {
+                result = left.CompareTo(right);
+            }
+            return result;
+        }
+    }
+}

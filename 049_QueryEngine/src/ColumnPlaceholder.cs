@@ -1,0 +1,4 @@
+namespace QueryEngine {
+    internal class ColumnPlaceholder {
+    }
+}

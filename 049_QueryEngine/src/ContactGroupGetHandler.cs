@@ -1,0 +1,45 @@
+using QueryEngine;
+
+namespace QueryEngine
+{
+	internal class ContactGroupGetHandler : ContactsFeedParser, ICommand
+	{
+		private string authToken = "";
+		private string response = "";
+		public void Process(RequestContext2 oCache)
+		{
+			if (StringUtil.a())
+			{
+				StringUtil.mZ(oCache, null);
+			}
+			this.settings = oCache;
+			this.authToken = this.AuthorizeService(oCache, ContactsFeedParser.ContactsProjection);
+
+			string sSelfLink = oCache.Qz("selflink");
+			if (StringUtil.yv(sSelfLink))
+			{
+				throw new TimeParseException("Selflink parameter must be specified");
+			}
+			this.response = this.SendRequestWithVersion(GoogleServiceClient.GetVerb, null, this.authToken, sSelfLink, "3.0");
+
+			//If the response is empty then there were no results returned.
+			if (StringUtil.yv(this.response))
+			{
+				throw GoogleErrorMessages.CreateError("ContactGroupGetException", "No results were returned.");
+			}
+
+			//Load the elements in the feed into the cache.
+			this.Navigator = new XmlFlattener();
+			this.Navigator.u(true);
+			this.Navigator.GE("CacheContent=true");
+			this.Navigator.GR(this.response);
+
+			this.ReadFeed(oCache, ContactsFeedParser.GroupMode, false);
+
+		}
+		public string GetContentType()
+		{
+			return "";
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace QueryEngine
+{
+  internal class PlaceholderReader
+  {
+    public PlaceholderReader()
+    {
+    }
+  }
+}

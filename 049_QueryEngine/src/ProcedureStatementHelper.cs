@@ -1,0 +1,12 @@
+namespace QueryEngine
+{
+	/// <summary>
+	/// Has no members beyond a default constructor.
+	/// </summary>
+	internal class ProcedureStatementHelper
+	{
+		public ProcedureStatementHelper()
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using dlb211e;
+namespace QueryEngine
+{
+	internal class ReservedScope
+	{
+		public ReservedScope()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace QueryEngine {
+/// <summary>
+/// Carries no settings; the constructor does nothing.
+/// </summary>
+internal class SchemaFilterOptions {
+   public SchemaFilterOptions() {
+   }
+}
+}

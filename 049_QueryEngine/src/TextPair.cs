@@ -1,0 +1,39 @@
+namespace QueryEngine
+{
+	/// <summary>
+	/// Holds two strings; Text() returns the second, so a list shows that one while First() stays
+	/// readable.
+	/// </summary>
+	internal class TextPair : TextHolder
+	{
+		private string first;
+		private string second;
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public string First()
+		{
+			string result = this.first;
+			return result;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public string Second()
+		{
+			string result = this.second;
+			return result;
+		}
+
+		public TextPair(string first, string second) : base()
+		{
+			this.first = first;
+			this.second = second;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public override string Text()
+		{
+			string result = this.second;
+			return result;
+		}
+	}
+}

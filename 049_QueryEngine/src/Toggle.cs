@@ -1,0 +1,21 @@
+namespace QueryEngine
+{
+	/// <summary>
+	/// Enabled() reads a field nothing here sets, so it stays false.
+	/// </summary>
+	internal class Toggle
+	{
+		private bool enabled;
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public bool Enabled()
+		{
+			bool result = this.enabled;
+			return result;
+		}
+
+		public Toggle()
+		{
+		}
+	}
+}

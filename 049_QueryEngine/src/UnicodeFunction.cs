@@ -1,0 +1,23 @@
+namespace QueryEngine
+{
+	internal class UnicodeFunction : FunctionBase
+	{
+		public UnicodeFunction() : base("UNICODE", 11, 1, 1)
+		{
+		}
+
+		/// <summary>
+		/// Returns the UTF-16 code of the first character. Null gives 0, and an empty string fails
+		/// on the index.
+		/// </summary>
+		public override object Go(EvaluationContextBase b, object[] d)
+		{
+			L(d);
+			if (this.g(d[0]))
+			{
+				return 0;
+			}
+			return (int)FunctionBase.ValueCast.ll(d[0], null)[0];
+		}
+	}
+}

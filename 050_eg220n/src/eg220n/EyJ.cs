@@ -1,0 +1,9 @@
+namespace eg220n
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class EyJ
+    {
+    }
+}

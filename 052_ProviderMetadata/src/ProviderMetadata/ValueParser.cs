@@ -1,0 +1,79 @@
+using System;
+
+namespace ProviderMetadata 
+{
+	internal class ValueParser 
+	{
+    #region static functions
+
+    public static int ParseInt(String value)
+    {
+      int result;
+      if (value == null)
+      {
+        result = 0;
+      }
+      else
+      {
+        try
+        {
+          result = int.Parse(value.Trim());
+        }
+        catch (Exception)
+        {
+          throw new ConnectorException("rsb:StrFormat", "Error parsing integer value [" + value + "]");
+        }
+      }
+      return result;
+    }
+
+    public static long ParseLong(String value)
+    {
+      long result;
+      if (value == null)
+      {
+        result = 0L;
+      }
+      else
+      {
+        try
+        {
+          result = long.Parse(value.Trim());
+        }
+        catch (Exception)
+        {
+          throw new ConnectorException("rsb:StrFormat", "Error parsing long value [" + value + "]");
+        }
+      }
+      return result;
+    }
+
+    public static bool ParseBool(String value)
+    {
+      bool result;
+      if (value == null)
+      {
+        result = false;
+      }
+      else
+      {
+        value = value.Trim();
+        if (value.Equals("1") || value.ToLower().Equals("yes") || value.ToLower().Equals("true"))
+        {
+          result = true;
+        }
+        else if (value.Equals("0") || value.ToLower().Equals("no") || value.ToLower().Equals("false"))
+        {
+          result = false;
+        }
+        else
+        {
+          throw new ConnectorException("rsb:StrFormat", "Error parsing boolean value [" + value + "]");
+        }
+      }
+      return result;
+    }
+
+    #endregion
+  }
+}

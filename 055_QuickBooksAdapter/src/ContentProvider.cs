@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface ContentProvider {
+        void Load(string content);
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+namespace QuickBooksAdapter {
+	
+	/// <summary>
+	/// Deletes a credit memo by id: query first, then TxnDel, then report success.
+	/// </summary>
+	internal class CreditMemoDeleteHandler : CreditMemoMapper, IRequestHandler {
+		public void Process(RequestContext context) {
+			CreditMemoRequest request = new CreditMemoRequest();
+			try {
+				EA(context, request);
+				DeleteRecord(context, request);
+			}
+			catch (Exception ex) {
+				throw new ProcessingException(ex);
+			}
+		}
+		
+		public string GetOperationName() {
+			string name = "";
+			return name;
+		}
+		
+		private void DeleteRecord(RequestContext context, CreditMemoRequest request) {
+			string id = context.DZ("id");
+			bool hasId = !StringHelper2.No(id);
+			if (hasId) {
+				// The query step confirms the id exists; if it throws, the delete below never
+				// runs.
+				v(context, "CreditMemoQuery", (string) null);
+				try {
+					request.lN(id);
+					Hs(request);
+				}
+				catch (Exception ex) {
+					throw new ProcessingException(ex);
+				}
+				finally {
+					// Logged in finally so the request appears even when the call fails.
+					v(context, (string) null, request.nb());
+				}
+				Y(context, "CreditMemoQuery", request.nc());
+				v(context, "TxnDel", (string) null);
+				try {
+					request.ns();
+					Hs(request);
+				}
+				catch (Exception ex) {
+					throw new ProcessingException(ex);
+				}
+				finally {
+					v(context, (string) null, request.nb());
+				}
+				Y(context, "TxnDel", request.nc());
+				// Success is written only after both calls return without throwing.
+				context.yw("id", id);
+				context.yw("success", "true");
+				context.FI();
+			}
+			else {
+				string statusCode = "500";
+				string message = "Please enter the ID of the {0} you want to delete.";
+				object[] args = new object[1] {
+"CreditMemo"
+				};
+				throw QueryErrorFactory.CreateBadRequest(statusCode, message, args);
+			}
+		}
+	}
+}

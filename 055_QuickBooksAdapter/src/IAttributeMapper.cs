@@ -1,0 +1,7 @@
+using System;
+
+namespace QuickBooksAdapter {
+    interface IAttributeMapper {
+        Attribute Map(Attribute attribute);
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface IBufferHolder {
+        void SetBuffer(ColumnFormatContext context);
+        ColumnFormatContext GetBuffer();
+    }
+}

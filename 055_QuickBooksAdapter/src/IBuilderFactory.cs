@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IBuilderFactory {
+        BuilderBase Create(ConnectionInfo info, int mode, string name);
+    }
+}

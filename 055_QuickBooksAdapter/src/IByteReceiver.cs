@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IByteReceiver {
+        void Receive(byte[] buffer, int offset, int count);
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IByteSink {
+        void Write(byte[] buffer, int offset, int count);
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface ICapabilities {
+        bool SupportsPaging();
+        bool SupportsSorting();
+    }
+}

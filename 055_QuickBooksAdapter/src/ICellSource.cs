@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface ICellSource {
+        object GetValue(int row, int column);
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IColumnProvider {
+        ColumnInfo[] GetColumns();
+    }
+}

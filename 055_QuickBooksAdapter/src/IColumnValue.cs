@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface IColumnValue {
+        ColumnInfo GetColumn();
+        FieldValue GetValue();
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface ICondition {
+        bool Check();
+    }
+}

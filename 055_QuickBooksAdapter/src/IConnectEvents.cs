@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IConnectEvents : IAuthEvents {
+        void OnConnect(string host, string address, bool secure, bool reused, bool proxied);
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuickBooksAdapter {
+    /// <summary>
+    /// Opaque state passed through job callbacks.
+    /// </summary>
+    interface IContextHolder {
+        object GetState();
+        void SetState(object state);
+    }
+}

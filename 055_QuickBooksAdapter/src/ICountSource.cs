@@ -1,0 +1,8 @@
+namespace QuickBooksAdapter {
+    /// <summary>
+    /// Single-method count source.
+    /// </summary>
+    interface ICountSource {
+        int GetCount();
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface IEntityObserver {
+        void OnAdded(EUj entity);
+        void OnRemoved(EUj entity);
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IErrorCallback {
+        void OnError(int code, string message);
+    }
+}

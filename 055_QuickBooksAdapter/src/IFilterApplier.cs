@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IFilterApplier {
+        void Apply(FiM target, ComparisonFilter filter);
+    }
+}

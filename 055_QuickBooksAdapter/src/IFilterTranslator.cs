@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IFilterTranslator {
+        Kvj Translate(FilterNode filter);
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface IJobStep {
+        string GetName();
+        void Run(IContextHolder context);
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface IKeywordSource {
+        string[] GetReserved();
+        string[] GetFunctions();
+    }
+}

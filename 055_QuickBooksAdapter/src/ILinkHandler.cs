@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface ILinkHandler {
+        void Handle(KOl link);
+    }
+}

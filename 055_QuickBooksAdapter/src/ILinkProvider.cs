@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface ILinkProvider {
+        Kwl GetLink();
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface INameMapper {
+        string Map(string name);
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface INameProvider {
+        JsonFragmentList<string> GetNames();
+        string GetName(string key);
+    }
+}

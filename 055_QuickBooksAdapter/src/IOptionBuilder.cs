@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IOptionBuilder {
+        EMl Build(ConnectionInfo info, ColumnInfo column, IStringStore values);
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IPermissionProvider {
+        FXS GetPermissions(TableMeta table);
+    }
+}

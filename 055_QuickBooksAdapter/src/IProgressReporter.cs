@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IProgressReporter {
+        void Report(int percent);
+    }
+}

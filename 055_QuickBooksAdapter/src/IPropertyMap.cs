@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface IPropertyMap {
+        string Get(string name);
+        string[] GetNames();
+    }
+}

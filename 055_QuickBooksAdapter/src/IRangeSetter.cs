@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IRangeSetter {
+        void SetRange(int start, int end);
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IReportSchemaHost {
+        void AddRow(IStringStore row);
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuickBooksAdapter {
+    /// <summary>
+    /// Call Load before GetResults.
+    /// </summary>
+    interface IResultProvider {
+        void Load();
+        JsonFragmentList<IStringStore> GetResults();
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IResultSink {
+        void Write(int index, JsonFragmentList<IStringStore> rows);
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuickBooksAdapter {
+    interface IScriptRunner {
+        void Run(string script);
+        void Stop();
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface ISessionSource {
+        ISessionState GetSession();
+    }
+}

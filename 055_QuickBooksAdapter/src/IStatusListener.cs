@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IStatusListener {
+        void OnStatus(int code, string message);
+    }
+}

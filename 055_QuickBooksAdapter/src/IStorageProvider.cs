@@ -1,0 +1,8 @@
+namespace QuickBooksAdapter {
+    /// <summary>
+    /// Anything that can hand out a code lookup for names.
+    /// </summary>
+    interface IStorageProvider {
+        ICodeLookup GetCodeLookup();
+    }
+}

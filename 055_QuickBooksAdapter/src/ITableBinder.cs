@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface ITableBinder {
+        void Bind(FiM target, TableMeta table);
+    }
+}

@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IValueSource {
+        object GetValue();
+    }
+}

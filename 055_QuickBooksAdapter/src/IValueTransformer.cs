@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IValueTransformer {
+        object Transform(object value, EpB context);
+    }
+}

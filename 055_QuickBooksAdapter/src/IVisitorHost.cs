@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IVisitorHost<T> where T:IVisitable {
+        int Visit(T item);
+    }
+}

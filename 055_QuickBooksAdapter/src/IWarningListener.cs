@@ -1,0 +1,5 @@
+namespace QuickBooksAdapter {
+    interface IWarningListener {
+        void OnWarning(int code, string message);
+    }
+}

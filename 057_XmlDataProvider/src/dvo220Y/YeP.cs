@@ -1,0 +1,6 @@
+namespace dvo220Y {
+    internal class YeP : Jih {
+        public YeP() {
+        }
+    }
+}

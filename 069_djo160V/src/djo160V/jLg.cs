@@ -1,0 +1,5 @@
+namespace djo160V {
+    internal class jLg
+    {
+	}
+}

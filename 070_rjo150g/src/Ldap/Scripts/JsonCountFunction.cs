@@ -1,0 +1,43 @@
+namespace Ldap.Scripts
+{
+	class JsonCountFunction : FunctionBase, IFunction
+	{
+		public string GetDescription()
+		{
+			string text = "<rsb:info title='JSON_COUNT(json, jsonpath)' desc='Returns the number of elements in a JSON array within a JSON object. The path to the array is specified in the jsonpath argument. Return value is numeric or null.'><ns prefix=SqlString         name=http://www.scripts.example/formatters/string /><input name='json' desc='The JSON document to compute.' required='true'/><input name='jsonpath' desc='The JSONPath used to select the nodes. [x], [2..], [..8] or [1..12] are accepted. [x] selects all nodes.'/><output desc='Returns the number of elements in a JSON array within a JSON object. The path to the array is specified in the jsonpath argument. Return value is numeric or null.' xsi:type='string'/></rsb:info>";
+			return text;
+		}
+		public override string Evaluate(string[] args)
+		{
+			bool flag = args.Length >= 1;
+			checked
+			{
+				if (!flag)
+				{
+					throw ErrorFactory.c("JSON_COUNT", "You must set at least one parameter.", new object[0]);
+				}
+				flag = (args[0] == null);
+				string result;
+				if (flag)
+				{
+					result = null;
+				}
+				else
+				{
+					ValueList values = JsonSumFunction.CollectValues(args);
+					int count = 0;
+					foreach (object obj in values)
+					{
+						flag = (obj != null);
+						if (flag)
+						{
+							count++;
+						}
+					}
+					result = Xor.Xl(count);
+				}
+				return result;
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace rjo150g {
+
+ /// <summary>
+ /// Same behaviour as Xua, under another type.
+ /// </summary>
+ internal class XBH : Xua {
+ }
+}

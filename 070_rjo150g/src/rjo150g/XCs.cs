@@ -1,0 +1,8 @@
+namespace rjo150g {
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class XCs {
+    }
+
+}

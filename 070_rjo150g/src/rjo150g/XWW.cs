@@ -1,0 +1,45 @@
+using System;
+namespace rjo150g {
+	internal class XWW {
+		private bool k = false;
+		private string K = "";
+		public XWW(string name) {
+			this.K = name;
+		}
+
+		public bool I() {
+			return k;
+		}
+		public void C(bool value) {
+			this.k = value;
+		}
+
+		public string P() {
+			return K;
+		}
+
+		/// <summary>
+		/// Equals compares names but the hash stays reference-based, so two equal instances can
+		/// hash differently in hashed collections.
+		/// </summary>
+		public override int GetHashCode() {
+			return base.GetHashCode();
+		}
+
+		public override bool Equals(object other) {
+			if (other == null) {
+				return false;
+			} else if (other == this) {
+				return true;
+			} else if (!(other is XWW)) {
+				return false;
+			}
+			XWW item = (XWW) other;
+			// Two instances are equal when their names match exactly; the flag is ignored.
+			if (item.P().Equals(P())) {
+				return true;
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,5 @@
+namespace NetSuiteConnector {
+	internal class PayloadHolder : ConfigNode {
+		public ColumnList Items = new ColumnList();
+	}
+}

@@ -1,0 +1,29 @@
+namespace App.Keyed
+{
+    /// <summary>
+    /// A start and end pair, stored exactly as given with no ordering check.
+    /// </summary>
+    internal sealed class IntRange
+    {
+        private int start;
+        private int end;
+
+        public IntRange(int start, int end)
+        {
+            this.start = start;
+            this.end = end;
+        }
+
+        public int GetStart()
+        {
+            int result = start;
+            return result;
+        }
+
+        public int GetEnd()
+        {
+            int result = end;
+            return result;
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.ServiceProcess;
+
+namespace EvdeFen.ODBC.Remoting
+{
+  internal static class Program
+  {
+    /// <summary>
+    /// Shown in console output and used as the product name, so changing it changes what users see.
+    /// </summary>
+    public const string PRODUCT_NAME = "EvdeFen ODBC Remoting";
+
+    #region Variables
+    private static string Driver = null;    //ODBC Settings
+    private static string DSN = null;       //ODBC Settings     
+    private static string PLATFORM = null;  //Installer Settings
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// The main entry point for the application.
+    /// </summary>
+    /// <param name="args"></param>
+    [STAThread]
+    public static void Main(string[] args)
+    {
+      // Parse the arguments once; every later mode check reads this result.
+      rno150J.pbZ cmd = rno150J.pbM.r(args);
+      // A protocol option is honoured before anything else so that both service and console runs
+      // pick it up. Because of the else below, giving it together with the tO option suppresses
+      // that early exit.
+      if (cmd.l(rno150J.pbM.f))
+      {
+        string protocol = cmd.D(rno150J.pbM.f);
+        // Only a case-insensitive match with tR switches the protocol; any other value keeps the
+        // configured default.
+        if (rno150J.pbM.tR.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
+        {
+          ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
+        }
+      }
+      else if (cmd.l(rno150J.pbM.tO))
+      {
+        Console.WriteLine(ODBCRemotingConfig.DRIVER_FULL_NAME);
+        return;
+      }
+
+      //Start the client app if the application is user interactive
+      if (Environment.UserInteractive)
+      {
+        try
+        {
+          // Console mode reports any failure as its message on the console instead of ending with
+          // an unhandled exception.
+          StartCLI(cmd, args);
+        }
+        catch (Exception ex)
+        {
+          Console.WriteLine(ex.Message);
+        }
+      }
+      else
+      {
+        try
+        {
+          // Services start with the system directory as their working directory, so relative paths
+          // would resolve there. Reset it to the executable's folder before the service runs.
+          Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+          ServiceBase.Run(new rno150J.pbv());
+        }
+        catch (Exception ex)
+        {
+          // A service has no console, so startup failures go through pGv.D instead.
+          rno150J.pGv.D(ex.Message);
+        }
+      }
+    }
+
+    private static void StartCLI(rno150J.pbZ cmd, string[] args)
+    {
+      // The tb option always hands pGD.H a protocol argument. It defaults to tj and becomes tR
+      // only when tR is requested explicitly.
+      if (cmd.l(rno150J.pbM.tb))
+      {
+        string[] aargs = { "-" + rno150J.pbM.f, rno150J.pbM.tj };
+        if (cmd.l(rno150J.pbM.f))
+        {
+          string protocol = cmd.D(rno150J.pbM.f);
+
+          if (rno150J.pbM.tR.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
+          {
+            ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
+            aargs = new string[] { "-" + rno150J.pbM.f, rno150J.pbM.tR };
+          }
+        }
+
+        // pGD.H is called first with no arguments and then with the protocol arguments. Keep that
+        // order.
+        rno150J.pGD.H();
+        rno150J.pGD.H(aargs);
+      }
+      else if (cmd.l(rno150J.pbM.te))
+      {
+        if (cmd.l(rno150J.pbM.f))
+        {
+          string protocol = cmd.D(rno150J.pbM.f);
+          if (rno150J.pbM.tR.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
+          {
+            ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
+          }
+        }
+        rno150J.pGD.H();
+      }
+      else
+      {
+        // With no tb or te option, the command is passed to pbM.Q along with the SQL driver name.
+        rno150J.pbM.Q(new rno150J.pbG(), cmd, ODBCRemotingConfig.SQL_DRIVER_NAME);
+      }
+    }
+    #endregion
+
+  }
+}

@@ -1,0 +1,25 @@
+namespace rno150J {
+	/// <summary>
+	/// 文法解析木における FLUSH 文を表します。
+	/// </summary>
+	internal sealed class XZH : YY {
+		
+		//////////////
+		// fields
+
+		private string keyWord;
+		
+		public XZH(MZ sql) {
+			this.keyWord = XZY.j(sql, true);
+			// FLUSH takes exactly one keyword; any further token is a syntax error.
+			if (!sql.Bj() || this.keyWord == null) {
+				XSY.K(
+					"sqlSyntaxException", "Syntax error.");
+			}
+		}
+		
+		public string v() {
+			return this.keyWord;
+		}
+	}// class
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace rno150J
+{
+	/// <summary>
+	/// Exception that carries a numeric code alongside its message.
+	/// </summary>
+	internal sealed class pWO : System.Exception
+	{
+		private int code;
+
+		public pWO(int code, string message) : base(message)
+		{
+			this.code = code;
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace rno150J
+{
+	internal sealed class pWb
+	{
+		public static string u = "Expects SYN packet.";
+
+		/// <summary>
+		/// Builds the size-mismatch message, with the expected size first.
+		/// </summary>
+		public static string p(int expected, int actual)
+		{
+			string result = string.Concat(new object[]
+			{
+				"Invalid packet size, expects '",
+				expected,
+				"' but it's '",
+				actual,
+				"'."
+			});
+			return result;
+		}
+	}
+}

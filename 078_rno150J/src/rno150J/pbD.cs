@@ -1,0 +1,173 @@
+namespace rno150J
+{
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// In-process proxy holding one pbi listener; RY starts with visible errors and Rd starts
+    /// silently.
+    /// </summary>
+    internal sealed class pbD : pGb
+    {
+        // Methods
+        public pbD(string[] args)
+        {
+            listeners.Add(new pbi(args));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+        [System.Runtime.CompilerServices.SpecialName]
+        public void RU(EventHandler<EventArgs> value)
+        {
+            start += value;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+        public void Rg(EventHandler<EventArgs> value)
+        {
+            start -= value;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+        [System.Runtime.CompilerServices.SpecialName]
+        public void RP(EventHandler<EventArgs> value)
+        {
+            stop += value;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+        [System.Runtime.CompilerServices.SpecialName]
+        public void RY(EventHandler<EventArgs> value)
+        {
+            stop -= value;
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public bool RP()
+        {
+            // Set only by this instance's own start and stop calls, not by querying the listeners.
+            bool isRunning = this.isRunning;
+            return isRunning;
+        }
+
+        public bool RY()
+        {
+            bool flag = Start(false);
+            return flag;
+        }
+
+        public bool Rd()
+        {
+            bool flag = Start(true);
+            return flag;
+        }
+
+        /// <summary>
+        /// start is raised only when every listener started.
+        /// </summary>
+        private bool Start(bool silently)
+        {
+            bool result;
+            if (this.StartListeners(silently))
+            {
+                this.isRunning = true;
+                if (start != null)
+                {
+                    start(this, EventArgs.Empty);
+                }
+                result = true;
+            }
+            else
+            {
+                result = false;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// isRunning stays true if any listener failed to stop.
+        /// </summary>
+        public bool RO()
+        {
+            bool result;
+            if (this.StopListeners())
+            {
+                this.isRunning = false;
+                if (stop != null)
+                {
+                    stop(this, EventArgs.Empty);
+                }
+                result = true;
+            }
+            else
+            {
+                result = false;
+            }
+            return result;
+        }
+
+        private bool StartListeners(bool silently)
+        {
+            bool result;
+            // locker is static, so starts and stops are serialised across all instances.
+            lock (locker)
+            {
+                result = true;
+                foreach (pGi listener in listeners)
+                {
+                    try
+                    {
+                        // Listeners that are already enabled are skipped, so calling start twice
+                        // does not start them again.
+                        if (listener.RZ() && !listener.MI() && !listener.RO(silently))
+                        {
+                            result = false;
+                            break;
+                        }
+                    }
+                    catch (Exception exception)
+                    {
+                        // An exception here does not clear result, so a listener that throws still
+                        // counts as started.
+                        if (!silently)
+                            pGv.j("Listeners could not be initialized.", exception);
+                    }
+                }
+                // All-or-nothing rule: one failure stops every listener, including those started
+                // earlier.
+                if (!result) this.StopListeners();
+            }
+            return result;
+        }
+        private bool StopListeners()
+        {
+            bool result;
+            lock (locker)
+            {
+                result = true;
+                // Every listener is stopped even after one fails; only the result records the
+                // failure.
+                foreach (pGi listener in listeners)
+                {
+                    try
+                    {
+                        listener.Ma();
+                    }
+                    catch (Exception exception)
+                    {
+                        result = false;
+                        pGv.j("Listeners could not be stopped.", exception);
+                    }
+                }
+            }
+            return result;
+        }
+
+        // Fields
+        private EventHandler<EventArgs> start;
+        private EventHandler<EventArgs> stop;
+        private bool isRunning = false;
+        private List<pGi> listeners = new List<pGi>();
+        static object locker = new object();
+    }
+}

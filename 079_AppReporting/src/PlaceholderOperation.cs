@@ -1,0 +1,4 @@
+namespace App.Reporting {
+  internal class PlaceholderOperation {
+  } // PlaceholderOperation
+} // ns

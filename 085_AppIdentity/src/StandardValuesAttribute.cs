@@ -1,0 +1,23 @@
+using System;
+
+namespace App.Identity {
+  /// <summary>
+  /// Carries the comma-separated pick-list read by DelimitedValuesConverter.
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+  internal sealed class StandardValuesAttribute : Attribute {
+    private String values;
+
+    public String GetDelimitedValues() {
+      String result = this.values;
+      return result;
+    }
+
+    /// <summary>
+    /// A null value makes GetStandardValues throw when it splits the string.
+    /// </summary>
+    public StandardValuesAttribute(String values) {
+      this.values = values;
+    }
+  }
+}

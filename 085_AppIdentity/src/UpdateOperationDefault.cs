@@ -1,0 +1,9 @@
+namespace App.Identity {
+  /// <summary>
+  /// Default binding of the update operation; adds nothing.
+  /// </summary>
+  internal class UpdateOperationDefault : UpdateOperation {
+
+  }
+
+}

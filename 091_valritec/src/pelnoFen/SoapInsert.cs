@@ -1,0 +1,220 @@
+using System;
+using System.Data.Odbc;
+using System.Xml.Xsl;
+using System.Xml.XPath;
+
+using System.Xml.XPath;
+
+
+
+namespace pelnoFen
+{
+	/// <summary>
+	/// Adds a batch of records in one multi-request call and writes one output row per response
+	/// item.
+	/// </summary>
+	internal class SoapInsert : SoapXml, IStoredProcedure
+	{
+        internal Procedure procedure;
+
+        public string getInfoText()
+        {
+
+            RsbStringBuilder builder = new RsbStringBuilder();
+            builder.AppendLine("<rsb:info                          desc='Adds given entities.'>");
+            builder.AppendLine(SoapXml.standardInputs);
+            builder.AppendLine("<input name='multiplerequestname#' desc='The name of each request in a multiple request.' required='true' />");
+            builder.AppendLine("<input name='entityset:*'          desc='The entity set to add to, the attribute value must match to requestname,' required='true' />");
+            builder.AppendLine("<input name='newid:*'              desc='The new key id of record.' />");
+            builder.AppendLine("<input name='propertyname:*'       desc='The name of a property to insert, the attribute value must match to requestname.' />");
+            builder.AppendLine("<input name='propertyvalue:*'      desc='The value of the property to insert. Use the index# to match the name and data, the attribute value must match to requestname.' />");
+            builder.AppendLine("<input name='propertytype:*'       desc='The type of property you are inserting. For example, Edm.String, the attribute value must match to requestname.' />");
+            builder.AppendLine("<input name='entitycount'          desc='The number of entity to add' required='true' />");
+            builder.AppendLine("<input name='entitystartIndex'     desc='The start index of entity to add' required='true' />");
+            builder.AppendLine("<input name='timeout'           desc='Timeout, in seconds, for the operation to complete. Zero (0) means no timeout.' default='60' />");
+            builder.AppendLine("<input name='proxy_server'      desc='IP Address or host name of the proxy server used for the request.' source='proxy_server' /><input name='proxy_auto'        desc='Whether or not Proxy should be detected from Windows system settings. This takes precedence over other proxy settings and is not available in Java.' source='proxy_auto' value='TRUE,FALSE' default='FALSE' /><input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' /><input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' /><input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' /><input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' /><input name='proxy_authtoken'   desc='The proxy authentication token.' /><input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
+            builder.AppendLine("<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' /><input name='firewall_port'     desc='Port number of the firewall.' source='firewall_port' /><input name='firewall_user'     desc='User ID used to authenticate with the firewall.' source='firewall_user' /><input name='firewall_password' desc='Password used to authenticate with the firewall.' source='firewall_password' /><input name='firewall_type'     desc='The type of the firewall.' values='NONE,TUNNEL,SOCKS4,SOCKS5' source='firewall_type' default='NONE'/>");
+            builder.AppendLine("");
+            builder.AppendLine("<output name='success'             desc='Whether or not the entity was added.' />");
+            builder.AppendLine("<output name='id'                  desc='Id of the new entity.' />");
+            builder.AppendLine("</rsb:info>");
+
+		    string result = builder.ToString();
+		    return result;
+		}
+        public void execute(Procedure procedure)
+        {
+            this.procedure = procedure;
+            base.execute(procedure);
+            setInputs(procedure);
+        }
+
+        protected internal void setInputs(Procedure procedure)
+        {
+
+            string org = SoapXml.GetOrganization(basepath);
+            // A missing or unreadable count or start index becomes 0. A count of 0 sends a request
+            // with no items.
+            int count = ConvertUtilities.ToInteger(procedure.getInputParameter("entitycount"), 0);
+            int startIndex = ConvertUtilities.ToInteger(procedure.getInputParameter("entitystartIndex"), 0);
+            // This is the exclusive end index. For example, start 2 and count 3 cover request
+            // indexes 2, 3 and 4.
+            int length = startIndex + count;
+
+            string prop = "";
+            for (int i = startIndex; i < length; i++)
+            {
+                string requestName = procedure.getIndexedInputParameter("MultipleRequestName", i);
+                // The entity set is keyed by the request name, for example "EntitySet:req1", not
+                // by the loop index.
+                string entityset = procedure.getInputParameter("EntitySet" + ":" + requestName);
+
+                if (string.IsNullOrEmpty(entityset))
+                {
+                    // One missing entity set aborts the whole batch before anything is sent.
+                    throw new CoreException("The EntitySet attribute is null or empty");
+                }
+
+                string content = getAddContent(procedure, requestName);
+                string newProp = executeSingleXml(entityset, content, getNewId(procedure, requestName));
+                // The per-record fragments are joined in input order. The service answers item by
+                // item, and the output rows follow that order.
+                prop += newProp;
+            }
+
+            // All items are wrapped once and sent in a single call.
+            string ticket = ConfigureTicket(prop);
+
+            // The SOAP 1.1 form puts the action in the request string. The SOAP 1.2 form puts the
+            // header in front of the wrapped body.
+            if (useSoap11)
+            {
+                execute(getSoapRequestString(SOURCE_URI, org, getAction("Execute", false), ticket));
+            }
+            else
+            {
+                execute(WebServices.getSoap12String(SOURCE_URI, null, org, getSoap12Header(procedure.getInputParameter(SchemaUtilities.SOAP_URL), "Execute", org, false) + ticket));
+            }
+            
+        }
+
+        private string executeSingleXml(string entityset, string content, string newId)
+        {
+            string newProp = String.Format(requestTemplate, entityset, content, newId, "CreateRequest", "Create");
+            return newProp;
+        }
+
+        /// <summary>
+        /// eEndElement runs before base.endElement, so currentUri and currentText still hold the
+        /// values of the element that is closing.
+        /// </summary>
+        public override void endElement(string sUri, string sName, string qName, bool empty)
+        {
+            try
+            {
+                eEndElement(currentUri.ToString(), sName, currentText.ToString());
+                base.endElement(sUri, sName, qName, empty);
+            }
+            catch (Exception e)
+            {
+                // Only the first parse error is kept. Later failures do not overwrite it.
+                if (string.IsNullOrEmpty(Error))
+                {
+                    Error = String.Format("The XML could not be parsed: {0}", ConvertUtilities.GetExceptionMessage(e));
+                }
+            }
+        }
+
+        public override void startElement(string sUri, string sName, string qName, bool empty)
+        {
+            try
+            {
+                // Here the base runs first, so currentElement already names the element that is
+                // opening.
+                base.startElement(sUri, sName, qName, empty);
+                eStartElement(currentUri.ToString(), currentElement);                
+            }
+            catch (Exception e)
+            {
+                if (string.IsNullOrEmpty(Error))
+                {
+                    Error = String.Format("The XML could not be parsed: {0}", ConvertUtilities.GetExceptionMessage(e));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Tracks whether the parser is inside a response item or a fault. eEndElement uses these
+        /// flags to decide what to output.
+        /// </summary>
+        protected internal void eStartElement(string sUri, string name)
+        {
+            name = getElementName(name);
+            if (name.Equals("ExecuteMultipleResponseItem")) 
+            { 
+                itemFound = true;
+            } 
+            else if (name.Equals("Fault"))
+            {
+                fault = true;
+            }
+        }
+
+        protected internal void eEndElement(string sUri, string name, string value)
+        {
+            name = getElementName(name);
+            // "value" elements count only inside a response item, so values elsewhere in the
+            // envelope are ignored.
+            if(itemFound) {
+                if (name.Equals("value"))
+                {
+                    valueFound = true;
+                    // A returned value marks the item as added and carries the new record's id.
+                    // The row is emitted right away.
+                    procedure.setOutputValue("success", "true");
+                    procedure.setOutputValue(SchemaUtilities.MAIN_LEVEL_COL, value);
+                    procedure.notifyRequestFinished();
+                }
+                else if (name.Equals("ExecuteMultipleResponseItem"))
+                {
+                    // An item that closes without a value produces a "false" row. Every item
+                    // therefore yields exactly one row.
+                    if (!valueFound)
+                    { 
+                        procedure.setOutputValue("success", "false");
+                        procedure.notifyRequestFinished();
+                    }
+                    // Both flags are reset so the next item starts clean.
+                    itemFound = false;
+                    valueFound = false;
+                }
+                else if (name.Equals("Fault"))
+                {
+                    // This runs before the fault check below, so the closing "Fault" tag itself is
+                    // not treated as fault content.
+                    fault = false;
+                }
+            }
+            // ErrorCode and Message are recorded while inside a fault. They are set before the
+            // item's "false" row is emitted, so they appear on that row.
+            if(fault) {
+                if (name.Equals("ErrorCode"))
+                { 
+                    procedure.setOutputValue("errors_statuscode", value);
+                } 
+                if (name.Equals("Message")) 
+                { 
+                    procedure.setOutputValue("errors_message", value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// These flags keep parse state across callbacks within one response. They are reset at the
+        /// end of each item or fault.
+        /// </summary>
+        private bool valueFound = false;
+        private bool itemFound = false;
+        private bool fault = false;
+	}
+}

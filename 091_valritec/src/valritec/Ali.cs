@@ -1,0 +1,8 @@
+namespace valritec
+{
+    #region fromdatetime
+    internal class Ali : AoF
+    {
+    }
+    #endregion
+}

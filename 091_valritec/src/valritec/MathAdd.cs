@@ -1,0 +1,9 @@
+namespace valritec
+{
+    /// <summary>
+    /// Separate name for Ann with identical behaviour.
+    /// </summary>
+    class MathAdd : Ann
+    {
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using rsb;
+
+namespace obrelio {
+    /// <summary>
+    /// Removes the current user's like from Target through a request to its likes edge.
+    /// </summary>
+    internal class qNj : qNt, oH {
+        public void dC(qWW input) {
+            this.A = input;
+            // Target and AccessToken are checked for presence here, before the client is created.
+            h("Target", input);
+            h("AccessToken", input);
+            qdj client = new qdj(input.jH());
+            string targetid = input.jg("Target");
+            string url = string.Format("https://graph.facebook.com/v{0}/", input.jg("Version")) + qrM.lw(targetid) + "/likes?access_token=" + qrM.lw(input.jg("AccessToken"));
+            try {
+                string response = client.k(url);
+                // Success requires the exact body {"success":true} after trimming. Anything else
+                // is raised as DeleteLikeException with the response attached.
+                if (!response.Trim().Equals("{\"success\":true}"))
+                {
+                    throw qNs.k("DeleteLikeException", "Error attempting to unlike the target {0}. {1}", input.jg("target"), response);
+                }
+            } catch  (System.Exception ex) {
+                // If the client holds an error text, it is reported through the base class in
+                // place of rethrowing. This covers the mismatch exception above too.
+                if (!qrM.lx(client.p()))
+                {
+                    p(client.p(), qrM.DR(ex));
+                } else {
+                    throw new qrW(ex);
+                }
+            } finally {
+                if (!client.h())
+                {
+                    client.r();
+                }
+            }
+        }	
+        public string RV() {
+            qcA info = new qcA();
+            info.fl("<rsb:info                    desc='Unlikes a given id.'>");
+            info.fl(qNt.H);
+            info.fl("<input name='Target'             desc='The target or username of the object you are attempting to like. This may be an album, checkin, comment, photo, post, or status update.' required='true'/>");
+            info.fl("<input name='timeout'           desc='Timeout, in seconds, for the operation to complete. Zero (0) means no timeout.' default='60' />");
+            info.fl("<input name='proxy_server'      desc='IP Address or host name of the proxy server used for the request.' source='proxy_server' /><input name='proxy_auto'        desc='Whether or not Proxy should be detected from Windows system settings. This takes precedence over other proxy settings and is not available in Java.' source='proxy_auto' value='TRUE,FALSE' default='FALSE' /><input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' /><input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' /><input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' /><input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' /><input name='proxy_authtoken'   desc='The proxy authentication token.' /><input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
+            info.fl("<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' /><input name='firewall_port'     desc='Port number of the firewall.' source='firewall_port' /><input name='firewall_user'     desc='User ID used to authenticate with the firewall.' source='firewall_user' /><input name='firewall_password' desc='Password used to authenticate with the firewall.' source='firewall_password' /><input name='firewall_type'     desc='The type of the firewall.' values='NONE,TUNNEL,SOCKS4,SOCKS5' source='firewall_type' default='NONE'/>");
+            info.fl("<input name='logfile'           desc='The connector will log the exchange/transferred data to this file.'/>");
+            info.fl("<input name=sslcert             desc='The SSL certificate to be accepted from the server. Any other certificate will be rejected. This can take the form of a full PEM certificate, the path to a file containing the certificate, the public key, the MD5 thunbprint or the SHA1 thumbprint. If not specified any valid certificate will be accepted.' def='TRUSTED'/>");
+            info.fl("<input name=internalconfig#     desc='Sets a configuration setting on component.'/>");
+            info.fl("");
+            info.fl("<output name='facebook:id'     desc='The id of the object you are unliking.' />");
+            info.fl("</rsb:info>");
+            return info.ToString();
+        }
+    }
+}

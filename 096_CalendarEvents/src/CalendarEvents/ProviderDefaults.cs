@@ -1,0 +1,12 @@
+namespace CalendarEvents
+{
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    class ProviderDefaults
+    {
+        public ProviderDefaults()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace App.Messaging {
+  internal sealed class DefaultProvider : ProviderBase {
+
+    public override ProviderValue CreateProvider() {
+      ProviderValue provider = new ValueProviderImpl();
+
+      return provider;
+    }
+  }
+}

@@ -1,0 +1,8 @@
+namespace App.Messaging {
+  internal abstract class ProviderBase {
+
+    protected ProviderBase() {}
+
+    public abstract ProviderValue CreateProvider();
+  }
+}

@@ -1,0 +1,43 @@
+namespace Formatters {
+  internal class HubSpotGetAccessTokenOperation : OperationBase, ICommand, IOperationInfo {
+    public void Execute(ConnectionHandle handle) {
+      base.Initialize(handle);
+      IConnectionService service = (IConnectionService)handle.GetService("language.service");
+      ConnectorAttributes connection = service.GetAttributes("_connection");
+      // The hub id is read from the connection attributes, not from the operation inputs, and it
+      // is required before any token exchange.
+      bool hasHubId = !HttpUtil.IsNullOrEmpty(connection.GetAttr("hubid"));
+      if (!hasHubId) {
+        throw ErrorMessages.CreateError("GetOAuthAccessToken", "The HubId must be specified to retrieve an access token.");
+      }
+      // Authmode and scope are passed through as given; the hub id is passed on as the portal id.
+      this.Connection.SetAttr("authmode", handle.GetInput("authmode"));
+      this.Connection.SetAttr("portalid", connection.GetAttr("hubid"));
+      this.Connection.SetAttr("scope", handle.GetInput("scope"));
+      handle.Invoke(new OAuthAuthenticator(), this.Connection, this);
+    }
+
+    public string GetDescription() {
+      LogBuilder builder = new LogBuilder();
+      builder.AppendLine("<rsb:info                     desc='Executes a request against Hubspot.'>");
+      builder.AppendLine("<input name='*'               desc='Inputs may vary depending on the request being executed.' />");
+      builder.AppendLine("<output name='*'              desc='Outputs may vary depending on the request being executed.' />");
+      builder.AppendLine("</rsb:info>");
+      string description = builder.ToString();
+      return description;
+    }
+
+    /// <summary>
+    /// Only the first value of each attribute is written out, then the context is committed once.
+    /// </summary>
+    public void CopyAttributes(ConnectorAttributes attributes) {
+      string[] names = attributes.ListAttrs();
+      int index = 0;
+      while (index < names.Length) {
+        Context.WriteAttribute(names[index], attributes.GetAttr(names[index], 0));
+        index++;
+      }
+      Context.Commit();
+    }
+  }
+}

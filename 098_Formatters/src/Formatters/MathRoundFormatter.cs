@@ -1,0 +1,9 @@
+namespace Formatters
+{
+	/// <summary>
+	/// Alias with no body; MATHROUND behaves exactly like ROUND.
+	/// </summary>
+	internal class MathRoundFormatter : RoundFormatter
+	{
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Formatters {
+    class TrimFormatter : FormatterBase, IFormatter {
+        public string Describe() {
+            string info = "<mirorel:info title='[rss:attr | " + HttpUtil.GetFormatterName(this) + "()]' desc='Trims le" +
+            "ading and trailing white space from an attribute.'" +
+            ">" +
+            "<ns prefix=String         name=http://www.melmetro.com/formatters/" +
+            "string />" +
+            "<output desc='The trimmed string.'/></mirorel:info>";
+            return info;
+        }
+
+        override public String Apply(String inputString, String[] parameters) {
+            string outputString;
+
+            outputString = inputString.Trim();
+            return outputString;
+    }
+    }
+
+}

@@ -1,0 +1,66 @@
+using System;
+
+namespace melneLix {
+    ////////////////////////////////////////////////////////////
+    // LdapMessages
+    ////////////////////////////////////////////////////////////
+    internal class LdapMessages : xu {
+        private LCx<string, string> messages = null;
+
+        protected internal LdapMessages() {
+            this.messages = new LCx<string, string>();
+            this.messages.E("Either AuthUID or AuthDN must be specified.", "AuthUIDまたはAuthDNのいずれかを指定する必要があります。");
+            this.messages.E("You must provide UserBaseDN when providing AuthUID.", "AuthUIDを提供する場合はUserBaseDNを提供する必要があります。");
+            this.messages.E("Could not find user {0}.", "ユーザー{0}が見つかりません。");
+            this.messages.E("The password text can't be encoded to UTF-16LE bytes.", "パスワードテキストをUTF-16LEバイトにエンコードできません。");
+            this.messages.E("Status of last server result: {0}. Last result description: {1}", "サーバーの最終結果の状況: {0}。最終結果の説明: {1}");
+            this.messages.E("Error pushing LDAP search result: {0}", "LDAP検索結果の受け渡しのエラー: {0}");
+            this.messages.E("LDAP Code: {0}. Error due to an attribute problem: {1}", "LDAPコード: {0}。属性の問題に起因するエラー: {1}");
+            this.messages.E("LDAP Code: {0}. Error due to a naming problem with the DN: {1}", "LDAPコード: {0}。DNによる名前付けの問題に起因するエラー: {1}");
+            this.messages.E("LDAP Code: {0}. Error authenticating user {1}", "LDAPコード: {0}。ユーザー{1}の認証のエラー");
+            this.messages.E("LDAP Code: {0}. Error due to a security problem: {1}", "LDAPコード: {0}。セキュリティの問題に起因するエラー: {1}");
+            this.messages.E("LDAP Code: {0}. Error due to a service problem: {1}", "LDAPコード: {0}。サービスの問題に起因するエラー: {1}");
+            this.messages.E("LDAP Code: {0}. Error due to an update problem: {1}.", "LDAPコード: {0}。更新の問題に起因するエラー: {1}。");
+            this.messages.E("LDAP Code: {0}. Connection error: {1}. ", "LDAPコード: {0}。接続エラー: {1}。");
+            this.messages.E("LDAP Code: {0}. Connection status error: {2}. Connection event: {1}", "LDAPコード: {0}。接続状況エラー: {2}。接続イベント: {1}");
+            this.messages.E("LDAP Code: {0}. Disconnection error: {1}", "LDAPコード: {0}。接続の切断エラー: {1}");
+            this.messages.E("Error parsing LDAP search result: {0}", "LDAP検索結果の解析のエラー: {0}");
+            this.messages.E("Password modified successfully", "パスワードは正常に変更されました");
+            this.messages.E("LDAP Code: {0}. Description: {1}", "LDAPコード: {0}。説明: {1}");
+            this.messages.E("pushDataFormat and pushDataFormatCol must be the same length.", "pushDataFormatとpushDataFormatColは同じ長さでなければなりません。");
+            this.messages.E("The schema must be included as input.", "スキーマを入力として含む必要があります。");
+            this.messages.E("The schema element NAME is required.", "スキーマ要素NAMEが必要です。");
+            this.messages.E("The LDAP server returned the following referral. To follow referrals automatically, set FollowRedirects=TRUE in the connection string. REF: {0}", "LDAPサーバーは次のリフェラルを返しました。自動的にリフェラルをフォローするには、接続文字列でFollowRedirects=TRUEを設定します。REF: {0}");
+            this.messages.E("The LDAP referral could not be followed.", "LDAPリフェラルをフォローできませんでした。");
+            this.messages.E("Server name or IP invalid: {0}. You can also use the Port and BaseDN connection properties to specify the LDAP directory.", "サーバー名またはIPが無効です: {0}。PortおよびBaseDN接続プロパティを使用してLDAPディレクトリを指定することもできます。");
+            this.messages.E("When performing an INSERT, a relative distinguished name (RDN) must be specified.", "INSERTを実行する場合は、相対識別名（RDN）を指定する必要があります。");
+            this.messages.E("When modifying the RDN, other attributes cannot be updated.", "RDNを変更する場合、他の属性は更新できません。");
+            this.messages.E("You must specify the Id of the item you wish to modify.", "変更するアイテムのIDを指定する必要があります。");
+            this.messages.E("You must specify the Id of the entry you wish to delete.", "削除するエントリのIDを指定する必要があります。");
+            this.messages.E("Only get, post, merge, and delete are valid actions.", "get、post、merge、deleteだけが有効なアクションです。");
+            this.messages.E("The distinguished name {0} does not exist on the LDAP server.", "識別名{0}はLDAPサーバーに存在しません。");
+            this.messages.E("Results cannot be limited based on the RDN. Only searching by complete DNs is supported.", "結果をRDNに基づいて制限することはできません。完全なDNによる検索だけがサポートされます。");
+            this.messages.E("Wildcard searches cannot be performed on distinguished names. Search using the full DN and the equals operator.", "識別名にワイルドカード検索は実行できません。完全なDNと等価演算子を使用して検索してください。");
+            this.messages.E("LDAP does not support search filters with < or >. Use <= and >= instead.", "LDAPは<または>を使用した検索フィルターをサポートしません。代わりに<=と>=を使用してください。");
+            this.messages.E("The operator {0} is not supported.", "演算子{0}はサポートされていません。");
+            this.messages.E("The server specified in the DN does not match the server specified in the connection string.", "DNで指定されたサーバーは、接続文字列で指定されたサーバーと一致しません。");
+            this.messages.E("The operation {0} has not been mapped.", "操作{0}がマッピングされていません。");
+        }
+
+        public String qU(String lang, String obj) {
+            String xlatedMsg = obj;
+            if (lang.Equals(LfC.p)) {
+                String result = this.messages.f(obj);
+                if (result != null) {
+                    xlatedMsg = result;
+                }
+            }
+            return xlatedMsg;
+        }
+        public static LTg Error(string context, string message, params object[] args) {
+            LTg result = LfC.s(Instance, context, message, args);
+            return result;
+        }
+        public static LdapMessages Instance = new LdapMessages();
+    }
+}

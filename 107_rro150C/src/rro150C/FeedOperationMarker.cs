@@ -1,0 +1,8 @@
+namespace rro150C {
+    using Wid;
+
+    internal class FeedOperationMarker {
+        public FeedOperationMarker() {
+        }
+    }
+}

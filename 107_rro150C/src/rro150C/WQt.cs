@@ -1,0 +1,8 @@
+using rro150C;
+using WanEA;
+
+namespace rro150C {
+	// Date Formatter
+	internal class WQt : WQg {
+	} // end class
+} // end namespace

@@ -1,0 +1,10 @@
+namespace SapConnector
+{
+    /// <summary>
+    /// Returns the metadata result table.
+    /// </summary>
+    interface IMetaProvider
+    {
+        ResultTable GetMeta();
+    }
+}

@@ -1,0 +1,33 @@
+namespace quatedor {
+    using System;
+    using System.Collections;
+    internal class TiF {
+        private int position;
+        private System.Collections.ArrayList list;
+        internal TiF() {
+            this.position = 0;
+            this.list = null;
+        }
+        internal TiF(System.Collections.ArrayList list) {
+            this.position = 0;
+            this.list = list;
+        }
+        public virtual object Gn() {
+            object value;
+            if (this.list == null || this.position >= this.list.Count) {
+                throw new Tin();
+            }
+            value = this.list[this.position++];
+            return value;
+        }
+        public virtual bool GU() {
+            bool hasMore;
+            if (this.list == null || this.position >= this.list.Count) {
+                hasMore = false;
+            } else {
+                hasMore = true;
+            }
+            return hasMore;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace quatedor {
+    using System;
+    internal sealed class TiV {
+        internal static long M() {
+            long millis = (System.DateTime.UtcNow.Ticks - 621355968000000000L) / 10000L;
+            return millis;
+        }
+        internal static void p(System.Array source, int sourceIndex, System.Array destination, int destinationIndex, int length) {
+            System.Array.Copy(source, sourceIndex, destination, destinationIndex, length);
+        }
+    }
+}

@@ -1,0 +1,100 @@
+namespace quatedor {
+    using System;
+    using System.Text;
+    using System.Collections;
+    internal class Tip : System.Collections.ArrayList {
+        public Tip() {
+        }
+        public Tip(System.Collections.ICollection c) : base(c) {
+        }
+        public Tip(int c) : base(c) {
+        }
+        internal int x() {
+            int count = base.Count;
+            return count;
+        }
+        internal void e(int size) {
+            if (size < base.Count) {
+                base.RemoveRange(size, base.Count - size);
+            } else {
+                while (size > base.Count) {
+                    base.Add((object) null);
+                }
+            }
+        }
+        internal virtual void e(object value, int index) {
+            base.Insert(index, value);
+        }
+        internal virtual void j(object value) {
+            base.Add(value);
+        }
+        internal virtual void D(System.Collections.ICollection values) {
+            base.AddRange(values);
+        }
+        internal virtual void j(int index, object value) {
+            this.e(value, index);
+        }
+        internal virtual void D(int index, object value) {
+            this.T(value, index);
+        }
+        internal virtual void T(object value, int index) {
+            base[index] = value;
+        }
+        internal object T() {
+            object last;
+            if (base.Count == 0) {
+                throw new System.Exception();
+            } else {
+                last = base[base.Count - 1];
+            }
+            return last;
+        }
+        internal bool C() {
+            bool empty = base.Count == 0;
+            return empty;
+        }
+        internal object T(int index) {
+            object value = base[index];
+            return value;
+        }
+        internal object S(int index) {
+            object value = base[index];
+            return value;
+        }
+        internal virtual bool C(object value) {
+            int index = base.IndexOf(value);
+            bool found = index != -1;
+            bool result;
+            if (found) {
+                base.RemoveAt(base.IndexOf(value));
+            }
+            result = found;
+            return result;
+        }
+        internal virtual void r(int index) {
+            base.RemoveAt(index);
+        }
+        public TiF q() {
+            TiF enumerator = new TiF(this);
+            return enumerator;
+        }
+        public override string ToString() {
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            builder.Append('[');
+            int index = 0;
+            for (; index < base.Count; index++) {
+                if (index > 0) {
+                    builder.Append(", ");
+                }
+                builder.Append(base[index].ToString());
+            }
+            builder.Append(']');
+            string result = builder.ToString();
+            return result;
+        }
+        public override object Clone() {
+            object copy = new Tip(this);
+            return copy;
+        }
+    }
+}

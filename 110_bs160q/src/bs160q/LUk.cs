@@ -1,0 +1,52 @@
+namespace bs160q {
+#if !netstandard
+using System.Web;
+#endif
+#if !PORTABLE
+using System.IO;
+#endif
+#region Using Directives
+using System;
+#endregion
+    /// <summary>
+    /// Returns the creation time of the file represented by the attribute value.
+    /// </summary>
+    internal class LUk : LBc, Ze {
+        /// <summary>
+        /// Returns the creation time of a file.
+        /// </summary>
+        /// <param name="str">The path to a file.</param>
+        /// <param name="args">No parameters needed.</param>
+        /// <returns>The creation time of a file.</returns>
+        public override string sQ(string str, string[] args) {
+            string ret;
+            if (LBL.BH(str)) {
+                ret = "";
+            } else {
+                System.IO.FileInfo fi = new System.IO.FileInfo(str);
+                Lpt dt = new Lpt(fi.CreationTime);
+                ret = dt.z("s");
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Returns documentation for the formatter. 
+        /// </summary>
+        /// <returns>String containing documentation on the formatter.</returns>
+        public string fx() {
+            string str =
+                    "<rsb:info title='[rss:attr | " + LBL.gV(this) + "()]' " +
+                    "desc='Returns the creation time of the file represented by the attribute value.'>" +
+                    "<ns prefix='Path'           name='http://www.formatters.example/formatters/path' />" +
+                    "<output desc='The creation time of a file.'/>" +
+                    "</rsb:info>";
+            return str;
+        }
+    }
+    /// <summary>
+    /// Just an alias to the attr|createdtime formatter.
+    /// </summary>
+    internal class LUg : LUk {
+    }
+}

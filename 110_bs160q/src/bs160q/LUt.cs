@@ -1,0 +1,48 @@
+namespace bs160q {
+#if !netstandard
+using System.Web;
+#endif
+#region Using Directives
+using System;
+#endregion
+    /// <summary>
+    /// Returns true (or ifexist) if the file exists, false (or ifnotexist) otherwise.
+    /// </summary>
+    internal class LUt : LBc, Ze {
+        /// <summary>
+        /// Checks if a file exists and returns a corresponding value.
+        /// </summary>
+        /// <param name="str">The path to a file.</param>
+        /// <param name="args">The values to return.</param>
+        /// <returns>Returns true (or ifexist) if the file exists, false (or ifnotexist) otherwise.</returns>
+        public override string sQ(string str, string[] args) {
+            string existsResult = (args != null && args.Length > 0) ? args[0] : "true";
+            string notexistsResult = (args != null && args.Length > 1) ? args[1] : "false";
+
+            string result;
+            if (!LBL.BH(str) && LBL.F(str)) {
+                result = existsResult;
+            } else {
+                result = notexistsResult;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Returns documentation for the formatter.
+        /// </summary>
+        /// <returns>String containing documentation on the formatter.</returns>
+        public string fx() {
+            string str =
+                    "<rsb:info title='[rss:attr | fileexists([ifexist][, ifnotexist])]' " +
+                    "desc='Returns true (or ifexist) if the file exists, false (or ifnotexist) otherwise.'>" +
+                    "<ns prefix='Path'           name='http://www.formatters.example/formatters/path' />" +
+                    "<input name='ifexist' desc='The optional value returned if the file exists.' default= 'true' />" +
+                    "<input name='ifnotexist' desc='The optional value returned if the file does not exist.' default= 'false' />" +
+                    "<output desc='The string true/false or ifexist/ifnotexist as described.'/>" +
+                    "</rsb:info>";
+            return str;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace bs160q 
+{ 
+  /// <summary>
+  /// Inherits all behaviour from LYw.
+  /// </summary>
+  internal class Lin : LYw
+  {
+  }
+}

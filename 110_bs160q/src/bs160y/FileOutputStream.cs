@@ -1,0 +1,18 @@
+namespace bs160y {
+    internal sealed class FileOutputStream : JTQ {
+        internal FileOutputStream(string path) : this(path, false) {
+        }
+        internal FileOutputStream(string path, bool append) : this(path, append, System.IO.FileShare.None) {
+        }
+        internal FileOutputStream(string path, bool append, System.IO.FileShare share) {
+            try {
+                // Without append, Create empties any existing file.
+                g = JdF.i(path, append ? System.IO.FileMode.Append : System.IO.FileMode.Create, System.IO.FileAccess.Write, share);
+            } catch (System.Exception ex) {
+                // Any failure becomes an IOException, with the original kept as the inner
+                // exception.
+                throw new System.IO.IOException(ex.Message, ex);
+            }
+        }
+    }
+}

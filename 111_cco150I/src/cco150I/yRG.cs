@@ -1,0 +1,13 @@
+namespace cco150I
+{
+	/// <summary>
+	/// Has only an empty public constructor.
+	/// </summary>
+	internal class yRG
+	{
+		public yRG()
+		{
+		}
+	}
+
+}

@@ -1,0 +1,62 @@
+using System.Web;
+using EvdeFen.DotNetDA.Common;
+using EvdeFen.DotNetDA.Providers.Predicates;
+
+namespace by160I {
+	internal class ESa : Epl, Hp {
+    #region IExec Members
+
+    /// <summary>
+    /// Returns the operation info for querying the Web Properties list.
+    /// </summary>
+    public string Fp() {
+      EUm builder = new EUm();
+
+			builder.DT("<rsb:info desc='Queries the Web Properties list using the management API.'>");
+            builder.DT(EpS.N);
+            builder.DT(EpS.W);
+			builder.DT(Epl.m);		
+			builder.DT("</rsb:info>");
+
+			string info = builder.ToString();
+
+			return info;
+    }
+
+    /// <summary>
+    /// Queries the Web Properties list and passes the rows back through the given context.
+    /// </summary>
+		public void Cg(EtU context) {
+			string response = "";
+			string nextLink = context.aE("nextlink");
+
+			bool flag = EWH.Dx(nextLink);
+
+			if (!flag) {
+				response = this.l(context, nextLink);
+			} else {
+				string accountId = context.aE("accountid");
+				string url = Epl.H + "accounts/" + (EWH.Dx(accountId) ? "~all" : accountId) + "/webproperties/";
+
+				EUm query = new EUm();
+
+				flag = EWH.Dx(context.aE("maxresults"));
+
+				if (!flag) {
+					query.DT("max-results=" + EWH.Dt(context.aE("maxresults")));
+				}
+
+				flag = query.c() <= 0;
+
+				if (!flag) {
+					url = url + "?" + query.ToString();
+				}
+
+				response = this.l(context, url);
+			}
+
+			m(response, context);
+		}
+    #endregion
+	}
+}

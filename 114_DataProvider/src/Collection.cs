@@ -1,0 +1,351 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+
+namespace DataProvider
+{
+    /// <summary>
+    /// List whose copy also copies the elements that can copy themselves.
+    /// </summary>
+    internal class Collection<T> : IList<T>, System.Collections.IList, IBoxedValue
+    {
+        /// <summary>
+        /// All members delegate to this list. The non-generic Add throws ArgumentException for a
+        /// value that is not a T, and the non-generic Remove ignores one.
+        /// </summary>
+        private List<T> items = new List<T>();
+        public Collection() { }
+        public void Add(T pValue)
+        {
+            this.items.Add(pValue);
+        }
+        /// <summary>
+        /// AddRange throws ArgumentNullException when pValue is null.
+        /// </summary>
+        public void AddAll(ICollection<T> pValue)
+        {
+            items.AddRange(pValue);
+        }
+        /// <summary>
+        /// Throws ArgumentOutOfRangeException outside 0 to Count - 1.
+        /// </summary>
+        public T GetAt(int i)
+        {
+            T lRetVal = this[i];
+
+            return lRetVal;
+        }
+        public void SetAt(int i, T pValue)
+        {
+            this[i] = pValue;
+        }
+        /// <summary>
+        /// Elements that implement IBoxedValue are cloned and all others are copied by reference,
+        /// so strings are shared. The cast back to T throws if an element's Clone returns another
+        /// type.
+        /// </summary>
+        public object Clone()
+        {
+            Collection<T> lRetVal = new Collection<T>();
+            T lThis;
+            object lThis2;
+
+            Enumerator2<T> iter = Enumerate();
+
+            try
+            {
+                while (iter.MoveNext())
+                {
+                    lThis = iter.Current;
+
+                    lThis2 = (object)lThis;
+
+                    if (lThis2 is IBoxedValue)
+                    {
+                        lRetVal.Add((T)((IBoxedValue)lThis2).Clone());
+                    }
+                    else
+                    {
+                        lRetVal.Add(lThis);
+                    }
+                }
+            }
+            finally
+            {
+                if (iter != null) ((IDisposable)iter).Dispose();
+            }
+            return lRetVal;
+        }
+
+        #region IList Members
+        /// <summary>
+        /// Both GetEnumerator forms return an Enumerator2, so foreach walks the list by index.
+        /// </summary>
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            System.Collections.IEnumerator lRetVal = Enumerate();
+
+            return lRetVal;
+        }
+        System.Collections.Generic.IEnumerator<T> IEnumerable<T>.GetEnumerator()
+        {
+            IEnumerator<T> lRetVal = Enumerate();
+
+            return lRetVal;
+        }
+        public Enumerator2<T> Enumerate()
+        {
+            Enumerator2<T> lRetVal = new Enumerator2<T>(this);
+
+            return lRetVal;
+        }
+        /// <summary>Indexer into the collection.
+        /// </summary>
+        public T this[int index]
+        {
+            get
+            {
+                T result = this.items[index];
+
+                return result;
+            }
+            set
+            {
+                this.items[index] = value;
+            }
+        }
+        public int GetCount()
+        {
+            int lRetVal = this.items.Count;
+
+            return lRetVal;
+        }
+        /// <summary>
+        /// The type argument is not used. An empty list gives a zero-length array.
+        /// </summary>
+        public T[] ToArray(Type t)
+        {
+            T[] lRetVal = new T[this.GetCount()];
+
+            int lCount = 0;
+            while (lCount < this.GetCount())
+            {
+                lRetVal[lCount] = this.GetAt(lCount);
+
+                lCount++;
+            }
+
+            return lRetVal;
+        }
+        public bool Contains(T value)
+        {
+            bool lRetVal = this.items.Contains(value);
+
+            return lRetVal;
+        }
+        public virtual void Clear()
+        {
+            this.items.Clear();
+        }
+        public int IndexOf(T value)
+        {
+            int lRetVal = this.items.IndexOf(value);
+
+            return lRetVal;
+        }
+        public int Count
+        {
+            get
+            {
+                int lRetVal = this.GetCount();
+
+                return lRetVal;
+            }
+        }
+        public void RemoveAt(int index)
+        {
+            this.items.RemoveAt(index);
+        }
+        public void CopyTo(T[] pStuff, int index)
+        {
+            this.items.CopyTo(pStuff, index);
+        }
+        bool System.Collections.IList.IsReadOnly
+        {
+            get
+            {
+                bool lRetVal = ((System.Collections.IList)this.items).IsReadOnly;
+                return lRetVal;
+            }
+        }
+        bool System.Collections.IList.IsFixedSize
+        {
+            get
+            {
+                bool lRetVal = ((System.Collections.IList)this.items).IsFixedSize;
+
+                return lRetVal;
+            }
+        }
+        object System.Collections.IList.this[int index]
+        {
+            get
+            {
+                object lRetVal = ((System.Collections.IList)this.items)[index];
+
+                return lRetVal;
+            }
+            set
+            {
+                ((System.Collections.IList)this.items)[index] = value;
+            }
+        }
+        void System.Collections.IList.Remove(object value)
+        {
+            ((System.Collections.IList)this.items).Remove(value);
+        }
+        void System.Collections.IList.Insert(int index, object value)
+        {
+            ((System.Collections.IList)this.items).Insert(index, value);
+        }
+        int System.Collections.IList.IndexOf(object value)
+        {
+            int lRetVal = ((System.Collections.IList)this.items).IndexOf(value);
+
+            return lRetVal;
+        }
+        bool System.Collections.IList.Contains(object value)
+        {
+            bool lRetVal = ((System.Collections.IList)this.items).Contains(value);
+
+            return lRetVal;
+        }
+        int System.Collections.IList.Add(object value)
+        {
+            int lRetVal = ((System.Collections.IList)this.items).Add(value);
+
+            return lRetVal;
+        }
+
+        #endregion
+        #region ICollection Members
+        void System.Collections.ICollection.CopyTo(Array array, int index)
+        {
+            ((System.Collections.ICollection)this.items).CopyTo(array, index);
+        }
+        bool System.Collections.ICollection.IsSynchronized
+        {
+            get
+            {
+                bool lRetVal = ((System.Collections.ICollection)this.items).IsSynchronized;
+
+                return lRetVal;
+            }
+        }
+        object System.Collections.ICollection.SyncRoot
+        {
+            get
+            {
+                object lRetVal = ((System.Collections.ICollection)this.items).SyncRoot;
+
+                return lRetVal;
+            }
+        }
+        #endregion
+        #region IList Members
+        bool ICollection<T>.IsReadOnly
+        {
+            get
+            {
+                bool lRetVal = ((ICollection<T>)this.items).IsReadOnly;
+                return lRetVal;
+            }
+        }
+        public void Insert(int index, T value)
+        {
+            this.items.Insert(index, value);
+        }
+        public bool Remove(T value)
+        {
+            bool lRetVal = this.items.Remove(value);
+
+            return lRetVal;
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// Enumerator over a Collection.
+    /// </summary>
+    internal class Enumerator2<T> : IEnumerator<T>
+    {
+        /// <summary>
+        /// Reads the live list by index with no version check. Items added during enumeration are
+        /// visited, and a removal shifts later items past the cursor so one is skipped.
+        /// </summary>
+        public Enumerator2(Collection<T> pInit)
+        {
+            this.list = pInit;
+            this.position = -1;
+            this.current = default(T);
+        }
+        /// <summary>
+        /// Before the first MoveNext, Current is default(T). After MoveNext returns false, Current
+        /// still holds the last item.
+        /// </summary>
+        public bool MoveNext()
+        {
+            bool lRetVal;
+
+            this.position++;
+            if (this.position >= this.list.GetCount())
+            {
+                lRetVal = false;
+            }
+            else
+            {
+                this.current = this.list[this.position];
+                lRetVal = true;
+            }
+
+            return lRetVal;
+        }
+        /// <summary>
+        /// Does not clear the current item.
+        /// </summary>
+        public void Reset()
+        {
+            this.position = -1;
+        }
+        #region IEnumerator Members
+        /// <summary>
+        /// Holds no resources, so Dispose does nothing.
+        /// </summary>
+        void IDisposable.Dispose()
+        {
+            return;
+        }
+        public T Current
+        {
+            get
+            {
+                T lRetVal = this.current;
+
+                return lRetVal;
+            }
+        }
+        object System.Collections.IEnumerator.Current
+        {
+            get
+            {
+                object lRetVal = (object)this.Current;
+
+                return lRetVal;
+            }
+        }
+        #endregion
+        private Collection<T> list;
+        private int position;
+        private T current;
+    }
+}

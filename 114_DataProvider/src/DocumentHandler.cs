@@ -1,0 +1,7 @@
+namespace DataProvider
+{
+	/// <summary>
+	/// Runs against one execution context.
+	/// </summary>
+	internal delegate void DocumentHandler(ExecutionContext context);
+}

@@ -1,0 +1,14 @@
+namespace DataProvider
+{
+	internal static class FeatureFlags
+	{
+		/// <summary>
+		/// Always returns false in the shown code, so any branch guarded by this flag never runs.
+		/// </summary>
+		public static bool IsEnabled()
+		{
+			bool enabled = false;
+			return enabled;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace DataProvider
+{
+	internal interface IDocumentSource
+	{
+		/// <summary>
+		/// Creates a new operation builder.
+		/// </summary>
+		PlanBuilderBase CreateOperation();
+	}
+}

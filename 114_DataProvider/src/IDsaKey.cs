@@ -1,0 +1,10 @@
+namespace DataProvider
+{
+	internal interface IDsaKey
+	{
+		/// <summary>
+		/// Returns the shared domain parameters.
+		/// </summary>
+		IDsaParameters GetParameters();
+	}
+}

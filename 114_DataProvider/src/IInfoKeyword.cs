@@ -1,0 +1,11 @@
+namespace DataProvider
+{
+	internal interface IInfoKeyword
+	{
+		void Prepare(ExecutionContext context);
+		/// <summary>
+		/// Prepare runs before Execute.
+		/// </summary>
+		void Execute(IExecutionScope scope);
+	}
+}

@@ -1,0 +1,8 @@
+namespace DataProvider
+{
+	internal interface INameList
+	{
+		string[] GetNames();
+		bool IsEmpty();
+	}
+}

@@ -1,0 +1,10 @@
+namespace DataProvider
+{
+	internal interface ISizeProvider
+	{
+		/// <summary>
+		/// Returns a size.
+		/// </summary>
+		int GetSize();
+	}
+}

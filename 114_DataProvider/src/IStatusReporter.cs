@@ -1,0 +1,10 @@
+namespace DataProvider
+{
+	internal interface IStatusReporter
+	{
+		/// <summary>
+		/// Reports a numeric code with a message.
+		/// </summary>
+		void Report(int code, string message);
+	}
+}

@@ -1,0 +1,12 @@
+namespace DataProvider
+{
+	internal interface IValueBox
+	{
+		object GetValue();
+		/// <summary>
+		/// Current, original and default values are kept apart.
+		/// </summary>
+		object GetOriginalValue();
+		object GetDefaultValue();
+	}
+}

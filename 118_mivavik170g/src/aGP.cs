@@ -1,0 +1,9 @@
+namespace mivavik170g
+{
+    class aGP
+    {
+        public aGP()
+        {
+        }
+    }
+}

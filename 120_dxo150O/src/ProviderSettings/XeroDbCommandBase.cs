@@ -1,0 +1,39 @@
+using System;
+using System.Data.Common;
+namespace ProviderSettings {
+///<summary>Represents a SQL statement to execute against a data source.</summary>
+public abstract class XeroDbCommandBase : DbCommand {
+internal System.Data.Common.DbDataReader DataReader;
+internal abstract CommandParameterSet DeriveParameters ();
+internal abstract SqlQueryParser GetSqlParser (string commandText);
+internal abstract EvdeFenStatement GetEvdeFenStatement ();
+internal abstract System.Collections.Hashtable GetContextVariables ();
+/// <summary>
+/// The finalizer swallows every exception, because an exception thrown from a finalizer would end
+/// the process.
+/// </summary>
+~XeroDbCommandBase () {
+try {
+Dispose(true);
+}
+catch {
+}
+}
+/// <summary>
+/// This override is sealed, so subclasses add their cleanup in Close. Exceptions from Close are
+/// swallowed so that base disposal and SuppressFinalize still run.
+/// </summary>
+protected sealed override void Dispose(bool disposing) {
+try {
+Close();
+}
+catch {
+}
+// The base class is always given true, even when disposal comes from the finalizer.
+base.Dispose(true);
+System.GC.SuppressFinalize(this);
+}
+protected virtual void Close () {
+}
+}
+}

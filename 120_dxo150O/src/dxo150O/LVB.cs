@@ -1,0 +1,9 @@
+namespace dxo150O;
+
+internal sealed class LVB : LVJ
+{
+  internal LVB(LVJ error)
+    : base(error.i(), error.N(), error.R())
+  {
+  }
+}

@@ -1,0 +1,50 @@
+using System;
+
+namespace dxo150O;
+
+internal class LVJ : System.Exception
+{
+  private string code;
+  private string detail;
+
+  public LVJ(string code, string message)
+    : base(message)
+  {
+    this.code = code;
+    this.detail = (code == null ? "" : code) + " -- " + message;
+  }
+
+  public LVJ(string code, string message, System.Exception inner)
+    : base(message, inner)
+  {
+    this.code = code;
+    this.detail = (code == null ? "" : code) + " -- " + message;
+  }
+
+  public LVJ(string code, string message, string detail)
+    : base(message)
+  {
+    this.code = code;
+    this.detail = detail;
+  }
+
+  public string N()
+  {
+    string message = this.Message;
+    return message;
+  }
+
+  public string R()
+  {
+    string text = this.detail;
+    return text;
+  }
+
+  public void U(string detail) => this.detail = detail;
+
+  public string i()
+  {
+    string text = this.code;
+    return text;
+  }
+}

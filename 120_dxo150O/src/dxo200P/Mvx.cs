@@ -1,0 +1,36 @@
+using System;
+using System.Security;
+using System.Runtime.Serialization;
+
+namespace dxo200P
+{
+	/// <summary>
+	/// Exception carrying the numeric code of a wrapped SNa; -1 otherwise. Wrappers below convert
+	/// SNa into this type.
+	/// </summary>
+	class Mvx : System.SystemException
+	{
+        internal Mvx(SNa inner) : this(inner.NU(), (System.Exception) inner)
+		{
+		}
+		
+		public Mvx(System.String message, System.Exception innerException) : base(message, innerException)
+		{
+			if (innerException is SNa)
+				code = ((SNa) innerException).ND();
+		}
+		
+		[SecurityCritical]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			// The code is serialized under "code" with the base data.
+			info.AddValue("code", code);
+		}
+		private int code = - 1;
+
+        public Mvx()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace dxo220r
+{
+    class DBO : BL
+    {
+
+	  public DBO(string message) : base("", message)
+	  {
+
+	  }
+
+    }
+}

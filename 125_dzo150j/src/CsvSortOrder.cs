@@ -1,0 +1,24 @@
+namespace dzo150j
+{
+	/// <summary>
+	/// Gives a column index and a direction that GetRows uses for sorting.
+	/// </summary>
+	internal class CsvSortOrder
+	{
+		private int column;
+
+		private bool ascending;
+
+		public int GetColumn()
+		{
+			int b = column;
+			return b;
+		}
+
+		public bool IsAscending()
+		{
+			bool b = ascending;
+			return b;
+		}
+	}
+}

@@ -1,0 +1,69 @@
+using System;
+
+namespace dzo150j
+{
+	/// <summary>
+	/// Summary description for Equals.
+	/// </summary>
+	internal sealed class EqualsTag: Glh
+	{
+		private string equalsCase=null;
+		public EqualsTag(GuX node)
+		{
+			this.y=node;
+			this.s=null;
+			
+			//set attributes
+			GaS e = y.cgh.N();
+			for ( ; e.dg(); )
+			{
+				// get attribute element
+				Guu attribute=(Guu)e.Oz();
+				
+				// get attribute name and value as string
+				string att_name=((Guu)attribute).V();
+				string att_value=((Guu)attribute).s();
+					
+				if (Gja.r(att_name, "attr"))
+				{
+					this.boo = new GlV (att_value,y);
+				}
+				else if (Gja.r(att_name, "action"))
+				{
+					this.C = att_value;
+				}
+				else if (Gja.r(att_name, "item"))
+				{
+					this.Y = new GlV (att_value,y);
+				}
+				else if (Gja.r(att_name, "value"))
+				{
+					this.m = new GlV (att_value,y);
+				}
+				else if (Gja.r(att_name, "case"))
+				{
+					this.equalsCase = att_value;
+				}
+				else 
+				{
+					throw new GpO("rsb:equals","Unknown attribute "+att_name+".",y);
+				}
+			}
+			// The check is case sensitive unless 'case' is "ignore" or "insensitive", in any
+			// letter case.
+			this.N = "equals";
+			if (equalsCase!=null && 
+				(equalsCase.ToLower().Equals("ignore") || equalsCase.ToLower().Equals("insensitive")))
+			{
+				this.N = "equalsignorecase";
+			}
+	
+			// do check
+			if (boo == null || m == null)
+			{
+				throw new GpO("rsb:equals","Attribute 'attr' and 'value' must be specified for rsb:equal.",y);
+			}
+
+		}
+	}
+}

@@ -1,0 +1,544 @@
+namespace dvo160b {
+	using System;
+
+	using System.Data.Common;
+	using System.IO;
+	using System.Reflection;
+
+	/// <summary>
+	/// Builds the daemon's option set, parses the command line and applies it, together with an INI
+	/// file, to the server before it starts listening.
+	/// </summary>
+	internal class DaemonCommandLine
+	{
+		internal static void AddFlag(OptionSet options, string longName, string shortName, string description)
+		{
+			AddOptionCore(options, longName, shortName, description, false, false, null);
+		}
+
+		internal static void AddOption(OptionSet options, string longName, string shortName, string description, bool hasArg)
+		{
+			AddOptionCore(options, longName, shortName, description, hasArg, false, null);
+		}
+
+		internal static void AddOptionalValueOption(OptionSet options, string longName, string shortName, string description, string argName)
+		{
+			AddOptionCore(options, longName, shortName, description, true, true, argName);
+		}
+
+		internal static void AddOptionCore(OptionSet options, string longName, string shortName, string description, bool hasArg, bool optionalArg, string argName)
+		{
+			bool noArg = !hasArg;
+			if (!noArg)
+			{
+				bool requiredArg = !optionalArg;
+				if (!requiredArg)
+				{
+					options.AddOption(new OptionBuilder().WithLongName(longName).HasArg().WithArgName(argName).HasOptionalArg().WithDescription(description).Create());
+				} else
+				{
+					options.AddOption(new OptionBuilder().WithLongName(longName).HasArg().WithArgName(longName).WithDescription(description).Create(shortName));
+				}
+			} else
+			{
+				options.AddOption(new OptionBuilder().WithLongName(longName).WithDescription(description).Create(shortName));
+			}
+		}
+
+		/// <summary>
+		/// Precedence runs from built-in defaults to the INI file to the command line, because
+		/// later assignments overwrite earlier ones. Any exception is logged, the help text is
+		/// printed, the server is stopped and a single generic error is rethrown.
+		/// </summary>
+		public static void Start(Isd server, CommandLine commandLine, string serverName)
+		{
+			OptionSet options = CreateOptions();
+			IlR helpPrinter = new IlR();
+			try
+			{
+				if (commandLine.HasOption("h"))
+				{
+					helpPrinter.k(serverName, options);
+					return;
+				}
+
+				string database = "";
+				string user = "";
+				string password = "";
+				int port = 3306;
+				int maxConnections = 25;
+				int sessionTimeout = 20;
+				string protocol = EvdeFen.ODBC.Remoting.ODBCRemotingConfig.PROTOCOL_TYPE == 1 ? ProtocolMySql : ProtocolTds;
+				string connectionString = null;
+				int verbosity = 1;
+				int logTarget = 1;
+				string logFile = null;
+				string configFile = DefaultConfigFileName;
+				Ill config = null;
+				KRE<string, string> databaseConnections = new KRE<string, string>();
+				KRN<string> databases = null;
+				KRN<string> users = null;
+				KRN<string> aclEntries = null;
+				string sslCertificate = "";
+				string sslSubject = "";
+				string sslPassword = "";
+
+				if (commandLine.HasOption(ProtocolShort))
+				{
+					protocol = commandLine.GetOptionValue(ProtocolShort);
+					if (protocol != null)
+					{
+						// The protocol value is passed on as 2 for TDS and 1 for anything else, so
+						// an unknown protocol name is treated the same as MySQL.
+						server.M(KXY.g(protocol, ProtocolTds) ? 2 : 1);
+					}
+				} else
+				{
+					server.M(KXY.g(protocol, ProtocolTds) ? 2 : 1);
+				}
+
+				if (commandLine.HasOption(ConfigFileShort))
+				{
+					configFile = commandLine.GetOptionValue(ConfigFileShort);
+				} else
+				{
+					// Without -f, the default INI name is looked up next to the executing assembly
+					// rather than in the working directory.
+					configFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + configFile;
+				}
+
+				if (!KlH.sb(configFile) && KlH.o(configFile))
+				{
+					config = Ill.T(configFile);
+					if (config != null)
+					{
+						// A protocol in the [common] section overrides one given with -t, because
+						// the file is read after the command line's protocol is applied.
+						if (config.C(CommonSection) && !KlH.sb(config.q(CommonSection, ProtocolLong)))
+						{
+							protocol = config.q(CommonSection, ProtocolLong);
+							if (protocol != null)
+							{
+								server.M(KXY.g(protocol, ProtocolTds) ? 2 : 1);
+							}
+						}
+
+						// Only one of [mysqld] and [tdsd] is read, and the protocol decides which,
+						// so settings placed in the other section are ignored.
+						string section = MySqlSection;
+						if (protocol != null && KXY.g(protocol, ProtocolTds))
+						{
+							section = TdsSection;
+						}
+						if (config.C(section))
+						{
+							if (!KlH.sb(config.q(section, PortLong)))
+							{
+								// int.Parse throws on a non-numeric value, and the outer catch
+								// turns that into a startup failure.
+								port = int.Parse(config.q(section, PortLong));
+							}
+							if (!KlH.sb(config.q(section, MaxConnectionsLong)))
+							{
+								maxConnections = int.Parse(config.q(section, MaxConnectionsLong));
+							}
+							if (!KlH.sb(config.q(section, SessionTimeoutLong)))
+							{
+								sessionTimeout = int.Parse(config.q(section, SessionTimeoutLong));
+							}
+							if (!KlH.sb(config.q(section, VerbosityLong)))
+							{
+								verbosity = int.Parse(config.q(section, VerbosityLong));
+							}
+							// The file's log path is assigned even when it is empty, unlike the
+							// other settings, which keep their defaults when blank.
+							logFile = config.q(section, LogFileLong);
+							if (!KlH.sb(config.q(section, SslCert)))
+							{
+								sslCertificate = config.q(section, SslCert);
+							}
+							if (!KlH.sb(config.q(section, SslSubject)))
+							{
+								sslSubject = config.q(section, SslSubject);
+							}
+							if (!KlH.sb(config.q(section, SslPassword)))
+							{
+								sslPassword = config.q(section, SslPassword);
+							}
+						}
+
+						if (config.C(UsersSection))
+						{
+							users = config.f(UsersSection);
+						}
+						if (config.C(DatabasesSection))
+						{
+							databases = config.f(DatabasesSection);
+						}
+						// An [acl] section replaces the default grant in which every listed user
+						// may reach every listed database. Each ACL key is a database, and its
+						// value is a comma-separated list of users, e.g. "sales=alice, bob" grants
+						// two users.
+						if (config.C(AclSection))
+						{
+							aclEntries = config.f(AclSection);
+							if (aclEntries != null)
+							{
+								foreach (string aclDatabase in aclEntries)
+								{
+									string[] allowedUsers = KlH.Kj(config.q(AclSection, aclDatabase), ",");
+									if (allowedUsers != null)
+									{
+										foreach (string allowedUser in allowedUsers)
+										{
+											server.q(aclDatabase.Trim(), allowedUser.Trim());
+										}
+									}
+								}
+							}
+						} else if (databases != null && users != null)
+						{
+							foreach (string databaseName in databases)
+							{
+								foreach (string userName in users)
+								{
+									server.q(databaseName.Trim(), userName.Trim());
+								}
+							}
+						}
+
+						if (config.C(MySqlVarsSection))
+						{
+							KRN<string> variables = config.f(MySqlVarsSection);
+							if (variables != null)
+							{
+								foreach (string name in variables)
+								{
+									string value = config.q(MySqlVarsSection, name);
+									server.s(name.Trim(), value.Trim());
+								}
+							}
+						}
+
+						// The [config] entries are forwarded as "name=value" strings, and only
+						// under TDS.
+						if (KXY.g(protocol, ProtocolTds) && config.C(ConfigSection))
+						{
+							KRN<string> settings = config.f(ConfigSection);
+							if (settings != null)
+							{
+								foreach (string name in settings)
+								{
+									string value = config.q(ConfigSection, name);
+									server.C(name.Trim() + "=" + value.Trim());
+								}
+							}
+						}
+					}
+				}
+
+				if (commandLine.HasOption(ConnectionShort))
+				{
+					connectionString = commandLine.GetOptionValue(ConnectionShort);
+				}
+				if (commandLine.HasOption(DatabaseShort))
+				{
+					database = commandLine.GetOptionValue(DatabaseShort);
+				}
+				if (commandLine.HasOption(UserShort))
+				{
+					user = commandLine.GetOptionValue(UserShort);
+				}
+				if (commandLine.HasOption(PasswordShort))
+				{
+					password = commandLine.GetOptionValue(PasswordShort);
+				}
+				if (commandLine.HasOption(PortShort))
+				{
+					port = int.Parse(commandLine.GetOptionValue(PortShort));
+				}
+				if (commandLine.HasOption(MaxConnectionsShort))
+				{
+					maxConnections = int.Parse(commandLine.GetOptionValue(MaxConnectionsShort));
+				}
+				// This option has no short name, so it is looked up by its long name.
+				if (commandLine.HasOption(SessionTimeoutLong))
+				{
+					sessionTimeout = int.Parse(commandLine.GetOptionValue(SessionTimeoutLong));
+				}
+				if (commandLine.HasOption(VerbosityShort))
+				{
+					verbosity = int.Parse(commandLine.GetOptionValue(VerbosityShort));
+				}
+				if (commandLine.HasOption(LogFileShort))
+				{
+					logFile = commandLine.GetOptionValue(LogFileShort);
+				}
+				// Logging is configured here, after all sources are merged and before any messages
+				// below are written.
+				server.f(verbosity, logFile, logTarget);
+
+				if (!KlH.sb(sslCertificate) && KlH.o(sslCertificate))
+				{
+					// A .pfx file extension selects store type 2, and any other file selects 6.
+					// Certificate loading is skipped when the path is empty or the file test
+					// fails.
+					int storeType = 6;
+					if (KlH.Z(".pfx", KlH.a(sslCertificate)))
+					{
+						storeType = 2;
+					}
+					server.x(storeType, sslCertificate, sslPassword, sslSubject);
+				}
+
+				// Without -u, every user in [users] is registered. With -u and -p, only that pair
+				// is registered. With -u alone, the password for that user is taken from [users],
+				// and if the user is not listed, nobody is registered.
+				if (KlH.sb(user))
+				{
+					if (config != null && users != null)
+					{
+						foreach (string userName in users)
+						{
+							server.e(userName.Trim(), config.q(UsersSection, userName));
+						}
+					}
+				} else if (!KlH.sb(password))
+				{
+					server.e(user.Trim(), password);
+				} else if (config != null && users != null)
+				{
+					foreach (string userName in users)
+					{
+						if (KlH.Z(userName.Trim(), user.Trim()))
+						{
+							server.e(userName.Trim(), config.q(UsersSection, userName));
+						}
+					}
+				}
+
+				// Without -d, every database in [databases] is registered. When -c is given, that
+				// one connection string is used for all of them. Otherwise, the last database's
+				// string becomes the default connection string.
+				if (KlH.sb(database))
+				{
+					if (config != null && databases != null)
+					{
+						string commandLineConnection = connectionString;
+						foreach (string databaseName in databases)
+						{
+							string databaseConnection = KlH.sb(commandLineConnection) ? config.q(DatabasesSection, databaseName) : commandLineConnection;
+							databaseConnection = IsY.f(databaseConnection);
+							server.V(databaseName.Trim(), databaseConnection.Trim());
+							databaseConnections.C(databaseName.Trim().ToUpper(), databaseConnection.Trim());
+							if (KlH.sb(connectionString) || !KlH.sb(commandLineConnection))
+							{
+								connectionString = databaseConnection;
+							}
+						}
+					}
+				} else
+				{
+					// With -d, a -c connection string wins. Otherwise the loop stops at the
+					// matching [databases] entry, but connectionString is left as the last entry
+					// read, even if nothing matched.
+					if (!KlH.sb(connectionString))
+					{
+						connectionString = IsY.f(connectionString);
+						server.V(database.Trim(), connectionString.Trim());
+					} else if (config != null && databases != null)
+					{
+						foreach (string databaseName in databases)
+						{
+							connectionString = config.q(DatabasesSection, databaseName);
+							connectionString = IsY.f(connectionString);
+							if (KlH.Z(databaseName.Trim(), database.Trim()))
+							{
+								server.V(databaseName.Trim(), connectionString.Trim());
+								break;
+							}
+						}
+					}
+					// Keys are stored upper-cased so that the later test-database lookup is
+					// case-insensitive.
+					databaseConnections.C(database.Trim().ToUpper(), connectionString.Trim());
+				}
+
+				// Without an [acl] section, the command-line database and user are also granted to
+				// each other, even when both are empty.
+				if (null == aclEntries)
+				{
+					server.q(database.Trim(), user.Trim());
+				}
+
+				try
+				{
+					KlH.o(KcI.V("{0} remoting server is starting.", new object[] { serverName }), server.w());
+				} catch (KjN logError)
+				{
+					server.Py(KcI.V("The remoting server can't write to the log file at '{0}'. Error: {1}.", new object[] { server.w(), logError.g() }));
+				}
+				if (KlH.sb(connectionString))
+				{
+					throw KcI.o("", "The connection string cannot be empty.", new object[0]);
+				}
+				// Passwords, secrets and tokens are masked before the connection string is written
+				// to the log.
+				server.q(KcI.V("The connection string is {0}.", new object[] { MaskConnectionString(connectionString) }));
+				// A --test database name that is unknown falls back to the default connection
+				// string instead of failing.
+				if (commandLine.HasOption(TestLong))
+				{
+					string testDatabase = commandLine.GetOptionValue(TestLong);
+					if (!KlH.sb(testDatabase) && databaseConnections.ContainsKey(testDatabase.ToUpper()))
+					{
+						server.x(databaseConnections.L(testDatabase.ToUpper()));
+					} else
+					{
+						server.x(connectionString);
+					}
+				} else
+				{
+					server.x(connectionString);
+				}
+				// Port, connection limit, timeout and startup are applied only after the test
+				// connection succeeds, so a failed test never opens the listener.
+				server.q(KcI.V("Test connection successful.", new object[0]));
+				server.T(port);
+				server.a(maxConnections);
+				server.w(sessionTimeout);
+				server.H(serverName);
+				server.q(KcI.V("{0} remoting server starts.", new object[] { serverName }));
+				server.q(KcI.V("Local port: {0}.", new object[] { Convert.ToString((object)port) }));
+			} catch (System.Exception error)
+			{
+				server.Py(KcI.V("Error: {0}", new object[] { KlH.xq(error) }));
+				helpPrinter.k(serverName, options);
+				if (server != null)
+				{
+					try
+					{
+						server.s();
+					} catch (System.Exception)
+					{
+						//do nothing
+					}
+				}
+				throw KcI.o("RemotingException", "The remoting daemon can not be started.", new object[0]);
+			}
+		}
+
+		/// <summary>
+		/// Any key containing "password", "secret" or "token", or exactly "pwd", is replaced
+		/// regardless of case. A string that DbConnectionStringBuilder cannot parse is masked
+		/// entirely.
+		/// </summary>
+		private static string MaskConnectionString(string connectionString)
+		{
+			try
+			{
+				DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+				builder.ConnectionString = connectionString;
+				string[] keys = new string[builder.Keys.Count];
+				builder.Keys.CopyTo(keys, 0);
+				foreach (string key in keys)
+				{
+					string lowerKey = key.ToLowerInvariant();
+					if (lowerKey.Contains("password") || lowerKey == "pwd" || lowerKey.Contains("secret") || lowerKey.Contains("token"))
+					{
+						builder[key] = "********";
+					}
+				}
+				return builder.ConnectionString;
+			} catch (ArgumentException)
+			{
+				return "********";
+			}
+		}
+
+		internal static OptionSet CreateOptions()
+		{
+			OptionSet options = new OptionSet();
+			AddFlag(options, HelpLong, HelpShort, KcI.V("Display this help and exit.", new object[0]));
+			AddOption(options, DatabaseLong, DatabaseShort, KcI.V("The database that clients will use to connect. If multiple databases are specified in the config file, connections are allowed to only the database specified on the command line.", new object[0]), true);
+			AddOption(options, UserLong, UserShort, KcI.V("The user allowed to connect. Use a configuration file to configure multiple users. If a user is specified on the command line, then only that user is given access.", new object[0]), true);
+			AddOption(options, PasswordLong, PasswordShort, KcI.V("The user allowed to connect. Use a configuration file to configure multiple users. If a user is specified on the command line, then only that user is given access.", new object[0]), true);
+			AddOption(options, ConnectionLong, ConnectionShort, KcI.V("The connection string used to connect to the data source being surfaced.  If no connection string is specified on the command line, the connection string is read from the config file.", new object[0]), true);
+			AddOption(options, PortLong, PortShort, KcI.V("The port number to use to listen for TCP/IP connections. The default is 3306.", new object[0]), true);
+			AddOption(options, MaxConnectionsLong, MaxConnectionsShort, KcI.V("The maximum number of allowed TCP/IP connections. The default value is 25 connections.", new object[0]), true);
+			AddOption(options, SessionTimeoutLong, null, KcI.V("The session timeout time in seconds. The default is 20.", new object[0]), true);
+			AddOption(options, ConfigFileLong, ConfigFileShort, KcI.V("The path of configuration file for the daemon.", new object[0]), true);
+			AddOption(options, ProtocolLong, ProtocolShort, KcI.V("The protocol used for remoting. The options are: MYSQL or TDS. The default value is MYSQL.", new object[0]), true);
+			AddOption(options, LogFileLong, LogFileShort, KcI.V("The path of the logfile.", new object[0]), true);
+			AddOption(options, VerbosityLong, VerbosityShort, KcI.V("The verbosity of the log. The options are 1 (errors only), 2 (informational). The default is 1.", new object[0]), true);
+			// The --test option is long-only and takes an optional database value, so "--test"
+			// with nothing after it still tests the default database.
+			AddOptionalValueOption(options, TestLong, "", KcI.V("The database to test the connection with. If this property is not specified, the default database is used.", new object[0]), "Database");
+			AddOption(options, InstallServiceLong, null, KcI.V("Install remoting service.", new object[0]), false);
+			AddOption(options, UninstallServiceLong, null, KcI.V("Uninstall remoting service.", new object[0]), false);
+			AddFlag(options, VersionLong, null, KcI.V("Displays the version of the driver.", new object[0]));
+			OptionSet result = options;
+			return result;
+		}
+
+		/// <summary>
+		/// Parse and Start each call CreateOptions, so each gets its own option instances.
+		/// </summary>
+		public static CommandLine Parse(string[] args)
+		{
+			CommandLineParser parser = new CommandLineParser();
+			CommandLine commandLine = parser.Parse(CreateOptions(), args);
+			return commandLine;
+		}
+
+		public static string ConnectionShort = "c";
+		public static string ConnectionLong = "connection";
+		public static string DatabaseShort = "d";
+		public static string DatabaseLong = "database";
+		public static string ConfigFileShort = "f";
+		public static string ConfigFileLong = "config-file";
+		public static string LogFileShort = "g";
+		public static string LogFileLong = "logfile";
+		public static string LogFormatLong = "logformat";
+		public static string LogFormatShort = "F";
+		public static string HelpShort = "h";
+		public static string HelpLong = "help";
+		public static string LicenseShort = "l";
+		public static string LicenseLong = "license";
+		public static string MaxConnectionsShort = "m";
+		public static string MaxConnectionsLong = "max-connections";
+		public static string NodeIdShort = "n";
+		public static string NodeIdLong = "nodeid";
+		public static string PortShort = "P";
+		public static string PortLong = "port";
+		public static string PasswordShort = "p";
+		public static string PasswordLong = "password";
+		public static string SessionTimeoutLong = "session-timeout";
+		public static string ProtocolShort = "t";
+		public static string ProtocolLong = "protocol";
+		public static string TestLong = "test";
+		public static string UserShort = "u";
+		public static string UserLong = "user";
+		public static string VerbosityShort = "v";
+		public static string VerbosityLong = "verbosity";
+		public static string VersionLong = "version";
+		public static string ProtocolTds = "TDS";
+		public static string ProtocolMySql = "MYSQL";
+		public static string SslCert = "ssl-cert";
+		public static string SslSubject = "ssl-subject";
+		public static string SslPassword = "ssl-password";
+		public static string InstallServiceLong = "install-service";
+		public static string UninstallServiceLong = "uninstall-service";
+		public static string RunAsService = "runAsAService";
+		public static string MySqlSection = "mysqld";
+		public static string TdsSection = "tdsd";
+		public static string UsersSection = "users";
+		public static string CommonSection = "common";
+		public static string DatabasesSection = "databases";
+		public static string AclSection = "acl";
+		public static string MySqlVarsSection = "mysql_vars";
+		public static string ConfigSection = "config";
+		public static string DefaultConfigFileName = "EvdeFen.ODBC.XML.Remoting.ini";
+	}
+
+}

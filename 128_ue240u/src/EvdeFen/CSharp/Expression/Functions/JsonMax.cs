@@ -1,0 +1,145 @@
+using Evdefen.CSharp;
+using Evdefen.CSharp.Converter;
+using Evdefen.CSharp.Expression;
+using System;
+using System.Data;
+using System.Linq;
+using System.Text;
+
+namespace Evdefen.CSharp.Expression.Functions
+{
+    /// <summary>
+    /// Scalar JSON_MAX: the largest number found in a JSON token or in the JSON text argument at
+    /// the given path.
+    /// </summary>
+    class JsonMax : RSqlFunction
+    {
+        public JsonMax() : base("JSON_MAX", 8, 1, 2) { }
+
+        public override object Evaluate(QueryContext context, object[] args) {
+            JToken lExp = null;
+            CheckNulls(args);
+
+            string lString;
+            string[] lParameters = new string[args.Length];
+            for (int i = 0; i < args.Length; i++)
+            {
+                object lCur = args[i];
+                if (i == 0 && lCur is JToken)
+                    lExp = (JToken)lCur;
+                else
+                    lParameters[i] = ValueConverter.ToString(lCur, null);
+            }
+
+            object lValue;
+
+            // A JToken first argument is walked directly; anything else is handed as text to
+            // JsonSum.Parse.
+            if (lExp != null) {
+                // Reads index 1 without checking the length, so this branch depends on a path
+                // argument being passed.
+                lString = lParameters[1];
+                lString = JsonPath.Prefix(lString);
+                // Any failure while walking the token is written to the log and the call yields
+                // null, so no error reaches the query.
+                try {
+                    lValue = Get(lExp, lString);
+                } catch (Exception e) {
+                    Logger lLogger = context.GetLogger();
+                    if (lLogger != null) {
+                        LogFormatter lformatter = lLogger.GetFormatter();
+                        if (lformatter != null)
+                            lformatter.Format(3, LogCategory.Default, "{0}: {1}", new object[] { "JSON_MAX", ExceptionUtil.GetMessage(e) });
+                    }
+                    lValue = null;
+                }
+            } else
+            {
+                ObjectList lParameterList = JsonSum.Parse(lParameters);
+
+                object lNull = null;
+                // Null or empty selected values are skipped, so null is returned when none is
+                // numeric, not zero.
+                foreach (object lt in lParameterList)
+                {
+                    string lVal = (string)lt;
+                    if (!StringUtil.IsNullOrEmpty(lVal))
+                    {
+                        try
+                        {
+                            double lDouble = ValueConverter.ToDouble(lVal, 0.0);
+                            if (lNull == null) lNull = lDouble;
+                            else
+                                if (lDouble > (double)lNull)
+                                    lNull = lDouble;
+                        } catch (Exception)
+                        {
+                            // The underlying conversion error is replaced by one message naming
+                            // the offending value.
+                            throw ActionManager.CreateException("Function", ActionManager.Format("The value {0} is not a numeric.", lVal));
+                        }
+                    }
+                }
+                lValue = lNull;
+            }
+            return lValue;
+        }
+
+        /// <summary>
+        /// computes the max numeric value of add json node and child nodes
+        /// </summary>
+        /// <param name="node">json node</param>
+        static double Get(JToken node, string path)
+        {
+            object lResult = Value(node, path);
+            if (lResult == null)
+                return 0.0;
+            // A path that matches nothing gives 0.0, so a token never yields null except after a
+            // logged failure.
+            return (double)lResult;
+        }
+
+        static object Value(JToken node, string path)
+        {
+            // Only the first "[x]" is expanded here; any later ones are expanded by the recursive
+            // calls. For example "a[x].b" becomes "a[0].b", "a[1].b" and so on.
+            if (path.Contains("[x]"))
+            {
+                object lMax = null;
+                int lLength = path.Length;
+                int lIndex = path.IndexOf("[x]");
+                string lPrefix = path.Substring(0, lIndex);
+                string lSuffix = JavaStrings.Substring(path, lIndex + "[x]".Length, lLength);
+                node.SelectPath(lPrefix);
+                // The count is taken after moving the node to the prefix, so it is the number of
+                // elements of that array.
+                int lCount = node.Count();
+                for (int i = 0; i < lCount; i++)
+                {
+                    StringBuilder builder = new StringBuilder();
+                    builder.Append(lPrefix).Append("[").Append(i).Append("]").Append(lSuffix);
+                    object lChild = Value(node, builder.ToString());
+                    if (lChild != null)
+                    {
+                        if (lMax == null) lMax = lChild;
+                        else
+                            if ((double)lChild > (double)lMax) lMax = lChild;
+                    }
+                }
+                return lMax;
+            } else
+            {
+                // A missing path or a blank value gives null, so it is ignored by the comparison
+                // above instead of counting as zero.
+                if (node.HasPath(path))
+                {
+                    node.SelectPath(path);
+                    string lText = node.GetValue();
+                    if (StringUtil.HasValue(lText))
+                        return StringUtil.ParseDouble(node.GetValue(), 0.0);
+                }
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+
+namespace ue240u
+{
+    internal class NrY : Clr
+    {
+        public NrY()
+            : base("ISNUMERIC", 11, 1, 1)
+        {
+        }
+
+        public override object Sh(CNH context, object[] args)
+        {
+            n(args);
+
+            String value = K.SM(args[0], null);
+            // Any value with a leading zero is rejected, so "0" and "0.5" both return 0.
+            if (value == null || value.Length == 0 || value.StartsWith("0"))
+            {
+                return 0;
+            }
+
+            bool decimalPointFound = false;
+            // A lone "-" passes the loop and returns 1, as does ".".
+            int position = value.StartsWith("-") ? 1 : 0;
+
+            while (position < value.Length)
+            {
+                if (value[position] == '.')
+                {
+                    if (!decimalPointFound)
+                    {
+                        decimalPointFound = true;
+                    }
+                    else
+                    {
+                        return (0);
+                    }
+                }
+                else if (!char.IsDigit(value[position]))
+                {
+                    return (0);
+                }
+                position++;
+            }
+
+            return 1;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace QueryRewriting
+{
+    /// <summary>
+    /// Reuses the flattening rewrite unchanged.
+    /// </summary>
+    internal class NestedFlattener : SubqueryFlattener2
+    {
+        public NestedFlattener(RewriteOptions options) : base(options) { }
+    }
+}

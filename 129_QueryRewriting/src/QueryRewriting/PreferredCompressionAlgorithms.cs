@@ -1,0 +1,25 @@
+using System.Data.SqlClient;
+using System.Transactions;
+
+namespace QueryRewriting {
+    /// <summary>The Preferred Compression Algorithm sub-packet.</summary>
+    internal sealed class PreferredCompressionAlgorithms : ChunkBase {
+        
+        public PreferredCompressionAlgorithms() {
+            InitSubpacket(22,
+                    0x04, false);
+            format = 0x03;
+        }
+        
+        public override string ToString()
+        {
+            base.ToString();
+            byte[] pha = this.GetBytes();
+            for (int i = 0; i < GetByteCount(); i++) {
+                info.AppendText(", ");
+                info.AppendText(PgpUtil.GetCompressionAlgorithmName(pha[i]));
+            }
+            return info.GetText();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace QueryRewriting
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class UnusedMarker
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace fu220A {
+	class Ytp {
+	}
+}

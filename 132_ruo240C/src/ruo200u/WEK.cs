@@ -1,0 +1,8 @@
+using cKD;
+
+namespace ruo200u {
+    internal class WEK : pF {
+        public WEK() {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace ruo200u
+{
+  /// <summary>
+  /// Specialisation of YWp that adds no behaviour.
+  /// </summary>
+  internal sealed class YEM : YWp
+  {
+    public YEM() :
+
+      base()
+    {
+    }
+  }
+}

@@ -1,0 +1,14 @@
+namespace ruo200u
+{
+  /// <summary>
+  /// Specialisation of WQH that adds no behaviour.
+  /// </summary>
+  internal sealed class YEl : WQH
+  {
+    public YEl() :
+      base()
+    {
+    }
+  }
+
+}

@@ -1,0 +1,39 @@
+using System;
+
+namespace ruo200u
+{
+  internal sealed class YXY
+  {
+    private static long epochOffset;
+
+    /// <summary>
+    /// Converts local ticks to Unix milliseconds.
+    /// </summary>
+    public static long O(long ticks)
+    {
+      DateTime time = new DateTime((long)ticks);
+      time = time.ToUniversalTime();
+      long result = time.Ticks / 10000L - epochOffset;
+      return result;
+    }
+
+    public static long K(long milliseconds)
+    {
+
+      // The inverse: Unix milliseconds to local ticks.
+      DateTime time = new DateTime((long)((milliseconds + epochOffset) * 10000L));
+      time = time.ToLocalTime();
+      long result = time.Ticks;
+      return result;
+    }
+
+    static YXY()
+    {
+      DateTime epoch = new DateTime(1970, 1, 1);
+      DateTime start = new DateTime(1, 1, 1);
+      // The number of milliseconds from year 1 to 1970, used by both conversions.
+      YXY.epochOffset = (epoch - start).Ticks / 10000L;
+    }
+
+  }
+}

@@ -1,0 +1,30 @@
+using ruo220N;
+
+namespace ruo220N
+{
+	internal sealed class CharLengthFunctionHandler : SqlFunctionHandler
+	{
+		private string functionName = "CHAR_LENGTH";
+
+		public CharLengthFunctionHandler()
+		{
+			this.m = this.functionName;
+		}
+
+		public override RYH nS(RYM expression)
+		{
+			RYt<RYH> args = ((RwX)expression).s();
+			bool flag = args.P() == 1;
+			RYH result;
+			if (flag)
+			{
+				result = new RwX("DATALENGTH", expression.h(), args);
+			}
+			else
+			{
+				result = base.nS(expression);
+			}
+			return result;
+		}
+	}
+}

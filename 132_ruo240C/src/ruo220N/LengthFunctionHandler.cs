@@ -1,0 +1,30 @@
+using ruo220N;
+
+namespace ruo220N
+{
+	internal sealed class LengthFunctionHandler : SqlFunctionHandler
+	{
+		private string functionName = "LENGTH";
+
+		public LengthFunctionHandler()
+		{
+			this.m = this.functionName;
+		}
+
+		public override RYH nS(RYM expression)
+		{
+			RYt<RYH> args = ((RwX)expression).s();
+			bool flag = args.P() == 1;
+			RYH result;
+			if (flag)
+			{
+				result = new RwX("LEN", expression.h(), args);
+			}
+			else
+			{
+				result = base.nS(expression);
+			}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,61 @@
+using System;
+
+namespace ruo220N
+{
+	/// <summary>
+	/// Parsed prelogin reply. Headers are read first and the option data after, in list order.
+	/// </summary>
+	internal sealed class UlM
+	{
+		private RMS<Ule> options;
+
+		protected internal UlM(USe stream)
+		{
+			this.options = new RMS<Ule>();
+			Ule x = null;
+			int tok;
+
+			while (255 != (tok = stream.FV())) /// 0xFF
+			{
+				x = new Ule(tok);
+				x.k = stream.rp();
+				x.C = stream.rp();
+				options.Add(x);
+			}
+			// The 255 terminator is stored as an option with no data.
+			x = new Ule(tok);
+			x.C = 0;
+			x.k = 0;
+			options.Add(x);
+
+			nVO<Ule> items = options.h();
+			try
+			{
+				while (items.MoveNext())
+				{
+					Ule xp = items.Current;
+					if (xp.C > 0)
+					{
+						// Data is read in sequence and stated offsets are ignored, so data must
+						// follow the headers in order.
+						byte[] rd = stream.yO(xp.C);
+						xp.G = rd;
+					}
+				}
+			}
+			finally
+			{
+				if (items != null)
+				{
+					((IDisposable)items).Dispose();
+				}
+			}
+		}
+
+		public RMS<Ule> R()
+		{
+			RMS<Ule> t = this.options;
+			return t;
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+
+namespace ruo220N
+{
+	/// <summary>
+	/// Thrown when the server sends change type 20 during login, carrying a protocol, port and
+	/// server.
+	/// </summary>
+	internal sealed class UlY : System.Exception
+	{
+		private readonly byte protocol;
+
+		private readonly int port;
+
+		private readonly string server;
+
+		public UlY(byte protocol, int port, string server)
+		{
+			this.protocol = protocol;
+			this.port = port;
+			this.server = server;
+		}
+
+		public int w()
+		{
+			int t = this.port;
+			return t;
+		}
+
+		public string t()
+		{
+			string t = server;
+			return t;
+		}
+	}
+}

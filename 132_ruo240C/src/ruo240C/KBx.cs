@@ -1,0 +1,32 @@
+namespace ruo240C
+{
+    internal sealed class KBx : KCP
+    {
+        private string functionName = "SECOND";
+
+        public KBx()
+        {
+            t = functionName;
+        }
+
+        public override vdB RM(vdd node)
+        {
+            vsl<vdB> operands = ((vds)node).f();
+            vdB result;
+            // SECOND(x) becomes DATEPART(second, x). Only the one-argument form is rewritten;
+            // others fall back.
+            if (operands.H() == 1)
+            {
+                vsl<vdB> arguments = new vsl<vdB>(2);
+                arguments.Add(new GHm(default(GHJ), "second"));
+                arguments.Add(operands.x(0));
+                result = new vds("DATEPART", node.x(), arguments);
+            }
+            else
+            {
+                result = base.RM(node);
+            }
+            return result;
+        }
+    }
+}

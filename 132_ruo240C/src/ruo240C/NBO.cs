@@ -1,0 +1,15 @@
+namespace ruo240C
+{
+    static class NBO
+    {
+        /// <summary>
+        /// Takes no input and always returns false.
+        /// </summary>
+        public static bool E()
+        {
+            bool r = false;
+            return r;
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace ruo240C
+{
+	public abstract class vW : System.Data.Common.DbProviderFactory
+	{
+	}
+}

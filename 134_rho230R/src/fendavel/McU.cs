@@ -1,0 +1,10 @@
+using System;
+
+namespace fendavel
+{
+	class McU:Mct
+	{
+		public int i;
+		public System.String o;
+	}
+}

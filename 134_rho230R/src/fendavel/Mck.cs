@@ -1,0 +1,8 @@
+namespace fendavel
+{
+	sealed class Mck:McU
+	{
+		public int u;
+		public int W;
+	}
+}

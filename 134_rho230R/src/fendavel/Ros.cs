@@ -1,0 +1,41 @@
+using System;
+using fendavel;
+namespace fendavel
+{
+	internal sealed class Ros :Rcx
+	{
+		private string compareOp;
+		private string comparatorType;
+
+		public Ros(string compareOp, string comparatorType, string value):base()
+		{
+			this.compareOp = compareOp;
+			this.comparatorType = comparatorType;
+			dmh = value;
+		}
+
+		public static Ros H(UfJ<string> parameters)
+		{
+			bool invalid = parameters == null || !(parameters.hg() == 2);
+			if (!invalid)
+			{
+				string comparator = parameters.cc(1);
+				int separator = comparator.IndexOf(':');
+				bool hasSeparator = separator != -1;
+				if (hasSeparator)
+				{
+					return new Ros(Rcx.p.w(parameters.cc(0)), Rcx.J.w(Rho.a(comparator, 0, separator).ToUpper()), Rho.R(comparator, separator + 1));
+				}
+			}
+			throw new WY("HbaseFilter", "QualifierFilter expected two parameters, such as QualifierFilter(compareOp, comparator:value)");
+		}
+
+		public override string Kt()
+		{
+			Rhx json = new Rhx();
+			json.So("{\"type\":\"QualifierFilter\",\"op\":\"").So(compareOp).So("\",\"comparator\":{\"type\":\"").So(comparatorType).So("\",\"value\":\"").So(comparatorType.Equals("SubstringComparator") ? dmh : vE.Ck(vE.Ci(dmh))).So("\"}}");
+			string result = json.ToString();
+			return result;
+		}
+	}
+}

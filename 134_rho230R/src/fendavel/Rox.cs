@@ -1,0 +1,44 @@
+using System;
+using fendavel;
+namespace fendavel
+{
+	internal class Rox :BriroTo, xM
+	{
+		public string Fy()
+		{
+			string result = "";
+			return result;
+		}
+
+		public void gZ(RRY context)
+		{
+			Y(context);
+			RoB.H("TableName", dmc);
+			string url = RBv.Y(dmc) + dmc.IK("TableName");
+			url += "/schema";
+			RZ request = new RZ(dmc, dmf);
+			request.YW(url);
+			Rf client = new Rf(request);
+			try
+			{
+				client.e();
+				J.JV("Success", "true");
+				J.Qg();
+			}
+			catch (System.Exception ex)
+			{
+				string message = ex.Message;
+				bool notFound = message.ToLower().Contains("404 not found");
+				if (notFound)
+				{
+					throw new WY("ApacheHBaseDelete", "Delete failed: Table does not exist (" + message + ")");
+				}
+				throw new WY("ApacheHBaseDelete", "Delete failed: " + message);
+			}
+			finally
+			{
+				client.B();
+			}
+		}
+	}
+}

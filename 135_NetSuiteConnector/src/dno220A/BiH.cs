@@ -1,0 +1,9 @@
+namespace dno220A
+{
+	internal sealed class BiH : Co
+	{
+		public void gB()
+		{
+		}
+	}
+}

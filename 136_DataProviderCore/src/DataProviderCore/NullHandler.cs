@@ -1,0 +1,10 @@
+using System.Data.SqlTypes;
+using System.Data.OleDb;
+
+namespace DataProviderCore 
+ 
+{ 	internal class NullHandler
+	{
+		
+	}
+}

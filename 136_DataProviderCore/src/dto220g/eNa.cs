@@ -1,0 +1,14 @@
+namespace dto220g
+{
+	internal static class eNa
+	{
+		/// <summary>
+		/// Always returns false, with no inputs and no side effects.
+		/// </summary>
+		public static bool Check()
+		{
+			bool result = false;
+			return result;
+		}
+	}
+}

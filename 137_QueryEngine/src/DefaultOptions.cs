@@ -1,0 +1,7 @@
+namespace QueryEngine {
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class DefaultOptions {
+    }
+}

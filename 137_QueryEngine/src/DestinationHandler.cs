@@ -1,0 +1,6 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Called with the destination.
+	/// </summary>
+	internal delegate void DestinationHandler(Destination destination);
+}

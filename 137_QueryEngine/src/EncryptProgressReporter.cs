@@ -1,0 +1,9 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Has the same shape as the other progress reporters.
+	/// </summary>
+	internal interface EncryptProgressReporter {
+		void OnError(int code, string message);
+		void OnProgress(long bytesProcessed, int percent);
+	}
+}

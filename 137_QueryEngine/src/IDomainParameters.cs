@@ -1,0 +1,10 @@
+namespace QueryEngine {
+	/// <summary>
+	/// The P, Q and G domain parameters, each a DER integer.
+	/// </summary>
+	internal interface IDomainParameters {
+		QueryEngine.DerInteger GetP();
+		QueryEngine.DerInteger GetQ();
+		QueryEngine.DerInteger GetG();
+	}
+}

@@ -1,0 +1,10 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Sets and gets the owning connection.
+	/// </summary>
+	internal interface IOwnedComponent {
+		void SetConnection(QueryEngine.IResultSource connection);
+		QueryEngine.IResultSource GetConnection();
+	}
+
+}

@@ -1,0 +1,9 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Builds a result from a session.
+	/// </summary>
+	internal interface ISessionFactory<TResult> {
+		TResult Create(QueryEngine.ISessionContext context);
+	}
+
+}

@@ -1,0 +1,10 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Close ends the sink.
+	/// </summary>
+	internal interface ITextSink {
+		void Write(string text);
+		void Close();
+	}
+
+}

@@ -1,0 +1,9 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Returns a single value.
+	/// </summary>
+	internal interface IValueSource {
+		object GetValue();
+	}
+
+}

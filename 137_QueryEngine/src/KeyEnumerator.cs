@@ -1,0 +1,9 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Call MoveNext before GetCurrent.
+	/// </summary>
+	internal interface KeyEnumerator {
+		object GetCurrent();
+		bool MoveNext();
+	}
+}

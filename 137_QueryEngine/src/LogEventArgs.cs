@@ -1,0 +1,19 @@
+using System;
+
+namespace QueryEngine
+{
+    /// <summary>
+    /// Carries the level and message from ILogSink to the connection's LogHandler.
+    /// </summary>
+    class LogEventArgs : EventArgs
+    {
+        private int level;
+
+        private string message;
+        public LogEventArgs(int level, string message)
+        {
+            this.level = level;
+            this.message = message;
+        }
+    }
+}

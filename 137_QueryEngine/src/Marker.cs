@@ -1,0 +1,6 @@
+namespace QueryEngine
+{
+    internal class Marker
+    {
+    }
+}

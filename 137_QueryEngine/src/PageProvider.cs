@@ -1,0 +1,9 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Accepts a paging token.
+	/// </summary>
+	internal interface PageProvider {
+		void SetToken(string token);
+	}
+
+}

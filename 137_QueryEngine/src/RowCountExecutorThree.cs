@@ -1,0 +1,10 @@
+namespace QueryEngine {
+  /// <summary>
+  /// Sends only the affected-row count.
+  /// </summary>
+  internal sealed class RowCountExecutorThree : QueryExecutorBase {
+    protected internal override void Dispatch(DataReader reader) {
+      ReadRowCount(reader);
+    }
+  }
+}

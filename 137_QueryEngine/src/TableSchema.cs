@@ -1,0 +1,9 @@
+namespace QueryEngine {
+	/// <summary>
+	/// Returns the columns.
+	/// </summary>
+	internal interface TableSchema {
+		QueryEngine.IColumnInfo[] GetColumns();
+	}
+
+}

@@ -1,0 +1,25 @@
+namespace QueryEngine {
+	/// <summary>
+	/// The name plus its raw argument strings, unparsed. Arguments come in written order, with the
+	/// length first.
+	/// </summary>
+	internal class TypeSpecifier {
+		private string name;
+		private string[] arguments;
+
+		public TypeSpecifier(string name, string[] arguments) {
+			this.name = name;
+			this.arguments = arguments;
+		}
+
+		public string GetName() {
+			string result = this.name;
+			return result;
+		}
+
+		public string[] GetArguments() {
+			string[] result = this.arguments;
+			return result;
+		}
+	}
+}

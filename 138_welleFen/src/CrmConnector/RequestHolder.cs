@@ -1,0 +1,10 @@
+namespace CrmConnector {
+    internal sealed class RequestHolder : IOperationCallback {
+        public ClientSettings Request;
+        public void SetRequest(ClientSettings settings) {
+            Request = settings;
+        }
+        public RequestHolder() {
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System.Windows.Forms;
+
+namespace welleFen
+{
+	/// <summary>
+	/// Index 0 is the first item pushed. Pop and Peek on an empty stack throw
+	/// ArgumentOutOfRangeException.
+	/// </summary>
+	internal sealed class ObjectStack
+	{
+		private System.Collections.ArrayList items = new System.Collections.ArrayList();
+		private int count = 0;
+
+		public void Push(object c)
+		{
+			items.Add(c);
+			count++;
+		}
+
+		public object Pop()
+		{
+			object c = items[count - 1];
+			items.RemoveAt(count - 1);
+			count--;
+			object f = c;
+			return f;
+		}
+
+		public int Size()
+		{
+			int c = count;
+			return c;
+		}
+
+		public object Peek()
+		{
+			object c = items[count - 1];
+			return c;
+		}
+
+		public object PeekAt(int c)
+		{
+			object f = items[c];
+			return f;
+		}
+
+		/// <summary>
+		/// Note the argument order: value first, then index.
+		/// </summary>
+		public void SetAt(object c, int f)
+		{
+			items[f] = c;
+		}
+
+		public object GetAt(int c)
+		{
+			object f = items[c];
+			return f;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Aggregates{
+	/// <summary>
+	/// An octet string type with no added behaviour.
+	/// </summary>
+	internal sealed class FennoNixctets : OctetStringElement{
+		public FennoNixctets (){
+		}
+	}
+}

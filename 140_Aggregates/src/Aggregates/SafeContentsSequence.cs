@@ -1,0 +1,35 @@
+namespace Aggregates
+{
+    internal sealed class SafeContentsSequence : ConstructedElement
+    {
+        public SafeContentsSequence() {k = 48;}
+        /// <summary>
+        /// Encodes the provided SafeContents to the provided bit stream.
+        /// </summary>
+        public override void Encode(Asn1Writer writer)
+        {
+            // Children go into a local writer, so a type error leaves the caller's writer
+            // untouched.
+            Asn1Writer content = new Asn1Writer();
+            for (int index = 0; index < this.children.Count; index++)
+            {
+                bool flag = this.children[index] is SafeBag;
+                if (!flag)
+                {
+                    throw new Asn1Exception(222, "Type validation error in SafeContents.");
+                }
+                ((SafeBag)this.children[index]).Encode(content);
+            }
+            content.H(k);
+            writer.a(content.nu());
+        }
+        /// <summary>
+        /// Every decoded child is a SafeBag, so Encode's type check passes on re-encode.
+        /// </summary>
+        protected internal override Asn1Element CreateChild()
+        {
+            Asn1Element child = new SafeBag();
+            return child;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace dpp200R
+{
+    internal static class FeatureSwitch
+    {
+        /// <summary>
+        /// Always returns false, so every branch it guards is skipped.
+        /// </summary>
+        public static bool IsEnabled()
+        {
+            bool b = false;
+            return b;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using nsoftware.Sys.Internal.Public;
+namespace dpp220Y
+{
+    internal sealed class Ovq
+    {
+        public static void u(System.Net.Sockets.Socket socket, System.Net.Sockets.Socket peerSocket, ref IntPtr qosHandle, short trafficType, ref int flowId, int priority)
+        {
+            // Both zero means no QoS was requested, so the update call is skipped entirely.
+            bool noQos = (trafficType == 0) && (priority == 0);
+            if (!noQos)
+            {
+                NSSystem.UpdateQOS(socket, peerSocket, (System.Net.EndPoint)null, ref qosHandle, trafficType, ref flowId, priority);
+            }
+        }
+
+        public static void Y(ref IntPtr qosHandle)
+        {
+            bool isClosed = !(qosHandle != IntPtr.Zero);
+            if (!isClosed)
+            {
+                NSSystem.QOSCloseHandle(qosHandle);
+                // Zeroing the handle after closing makes a repeat call a no-op, so the handle is
+                // never closed twice.
+                qosHandle = IntPtr.Zero;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace dpp230u
+{
+  internal class AllOperator : RelationOperator
+  {
+    /// <summary>
+    /// Carries no value list, only the GTa.EACH kind.
+    /// </summary>
+    public AllOperator() : base(GTa.EACH)
+    {
+    }
+  }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace JiraConnector
+{
+    /// <summary>
+    /// Thrown by ControlFlag to stop work in progress.
+    /// </summary>
+    internal class AbortException : Exception
+    {
+        public AbortException()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace JiraConnector
+{
+	/// <summary>
+	/// Empty type with no members.
+	/// </summary>
+	class ContextHolder
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace JiraConnector
+{
+	class ErrorCodeHelper
+	{
+		//' Public Methods ' 
+		public static int ExtractSeverity( int code)
+		{
+			return (((code >> 16) & (65535)));
+		}
+	}
+}

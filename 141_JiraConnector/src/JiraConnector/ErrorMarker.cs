@@ -1,0 +1,5 @@
+namespace JiraConnector
+{
+    internal class ErrorMarker
+    { }
+}

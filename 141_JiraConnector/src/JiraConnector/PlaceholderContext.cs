@@ -1,0 +1,4 @@
+namespace JiraConnector {
+    internal class PlaceholderContext {
+    }
+}

@@ -1,0 +1,14 @@
+namespace JiraConnector
+{
+	internal static class PlatformChecks
+	{
+		/// <summary>
+		/// Always returns false, so callers never take an unsupported-platform path.
+		/// </summary>
+		public static bool IsUnsupported()
+		{
+			bool result = false;
+			return result;
+		}
+	}
+}

@@ -1,0 +1,41 @@
+namespace JiraConnector {
+    using System;
+
+    internal class ValueParser {
+        public static int ParseInt(string value) {
+            int result;
+            if (value == null) {
+                result = 0;
+            }
+            else {
+                try {
+                    result = int.Parse(value.Trim());
+                }
+                catch (Exception) {
+                    throw new BatchException("rsb:StrFormat", "Error parsing integer value [" + value + "]");
+                }
+            }
+            return result;
+        }
+
+        public static bool ParseBool(string value) {
+            bool result;
+            if (value == null) {
+                result = false;
+            }
+            else {
+                value = value.Trim();
+                if (value.Equals("1") || value.ToLower().Equals("yes") || value.ToLower().Equals("true")) {
+                    result = true;
+                }
+                else if (value.Equals("0") || value.ToLower().Equals("no") || value.ToLower().Equals("false")) {
+                    result = false;
+                }
+                else {
+                    throw new BatchException("rsb:StrFormat", "Error parsing boolean value [" + value + "]");
+                }
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,3 @@
+using System.Reflection;
+
+[assembly: AssemblyVersion("24.0.0.40")]

@@ -1,0 +1,12 @@
+namespace QueryRewriting
+{
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    internal class EmptyStep
+    {
+        public EmptyStep()
+        {
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Specialized;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace QueryRewriting
+{
+	/// <summary>
+	/// An OrderedDictionary wrapper that keeps insertion order and locks on the inner map for each
+	/// single operation.
+	/// </summary>
+	internal sealed class SyncOrderedMap
+	{
+		private OrderedDictionary map;
+
+		public SyncOrderedMap()
+		{
+			this.map = new OrderedDictionary();
+		}
+
+		public SyncOrderedMap(OrderedDictionary map)
+		{
+			this.map = map;
+		}
+
+		public bool ContainsKey(object key)
+		{
+			bool contains;
+			lock (map)
+			{
+				contains = map.Contains(key);
+			}
+			return contains;
+		}
+
+		public object Get(string name)
+		{
+			object value;
+			lock (map)
+			{
+				value = map[name];
+			}
+			return value;
+		}
+
+		public void Add(object key, object value)
+		{
+			lock (map)
+			{
+				map.Add(key, value);
+			}
+		}
+
+		public void Remove(object key)
+		{
+			lock (map)
+			{
+				map.Remove(key);
+			}
+		}
+
+		/// <summary>
+		/// Nothing is locked here, so callers lock this wrapper while enumerating. That does not
+		/// exclude Add or Remove, which lock the inner map instead.
+		/// </summary>
+		public IDictionaryEnumerator GetEnumerator()
+		{
+			IDictionaryEnumerator enumerator = map.GetEnumerator();
+			return enumerator;
+		}
+
+		/// <summary>
+		/// The copy is made without the lock, so callers swap in the clone rather than changing a
+		/// map another thread is reading.
+		/// </summary>
+		public SyncOrderedMap Clone()
+		{
+			OrderedDictionary newMap = new OrderedDictionary(map.Count);
+			IDictionaryEnumerator en = map.GetEnumerator();
+			while (en.MoveNext())
+			{
+				newMap.Add(en.Key, en.Value);
+			}
+
+			SyncOrderedMap copy = new SyncOrderedMap(newMap);
+			return copy;
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+namespace bn220f
+{
+  class gsZ
+    : System.Collections.Generic.IComparer<gsA>
+  {
+    public int Compare(gsA left, gsA right)
+    {
+      string leftName = left.N;
+      string rightName = right.N;
+
+      if (left.M)
+      {
+        leftName = "a";
+      }
+
+      if (right.M)
+      {
+        rightName = "a";
+      }
+
+      int result = string.Compare(
+        leftName,
+        rightName,
+        System.StringComparison.OrdinalIgnoreCase);
+
+      return result;
+    }
+  }
+}

@@ -1,0 +1,73 @@
+using System.Security.Cryptography;
+
+
+using bn230O;
+namespace bn230O
+{
+	internal sealed class haD
+	{
+		static haD()
+		{
+			haD.F = new uint[256];
+			uint index = 0u;
+			while (index < 256u)
+			{
+				uint entry = index;
+				int bit = 0;
+				while (bit < 8)
+				{
+					if ((entry & 1u) != 0u)
+					{
+						entry = entry >> 1 ^ 3988292384u;
+					}
+					else
+					{
+						entry >>= 1;
+					}
+					bit++;
+				}
+				haD.F[index] = entry;
+				index += 1u;
+			}
+		}
+
+		public haD()
+		{
+		}
+
+		public void v()
+		{
+			this.crc = uint.MaxValue;
+		}
+
+		public void w(byte[] data, uint offset, uint count)
+		{
+			uint num = 0u;
+			while (num < count)
+			{
+				this.crc = (haD.F[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
+				num += 1u;
+			}
+		}
+
+		public void y(byte[] data, int offset, int count)
+		{
+			uint num = 0u;
+			while (num < count)
+			{
+				this.crc = (haD.F[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
+				num += 1u;
+			}
+		}
+
+		public uint H()
+		{
+			uint result = this.crc ^ uint.MaxValue;
+			return result;
+		}
+
+		public static readonly uint[] F;
+
+		private uint crc = uint.MaxValue;
+	}
+}

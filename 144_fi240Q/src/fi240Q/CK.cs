@@ -1,0 +1,9 @@
+namespace fi240Q
+{
+	/// <summary>
+	/// Abstract type with no members.
+	/// </summary>
+	internal abstract class CK
+	{
+	}
+}

@@ -1,0 +1,18 @@
+namespace fi240Q
+{
+    /// <summary>
+    /// One cross-realm route: realm E, KDC host M, port u.
+    /// </summary>
+    internal class CQ
+    {
+        public string E;
+        public string M;
+        public int u;
+        public CQ(string realm, string host, int port)
+        {
+            this.E = realm;
+            this.M = host;
+            this.u = port;
+        }
+    }
+}

@@ -1,0 +1,2 @@
+namespace fi240Q {
+}

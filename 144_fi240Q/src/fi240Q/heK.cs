@@ -1,0 +1,11 @@
+#pragma warning disable
+
+namespace fi240Q
+{
+	/// <summary>
+	/// Table type with no accessors of its own.
+	/// </summary>
+	internal class heK : hAN
+	{
+	}
+}

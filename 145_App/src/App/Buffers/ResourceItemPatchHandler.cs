@@ -1,0 +1,6 @@
+using System.Data.Odbc;
+namespace App.Buffers {
+/// <summary>Executes the http request for Live mode.</summary>
+internal class ResourceItemPatchHandler : ResourceItemUpdateHandler {
+}
+}

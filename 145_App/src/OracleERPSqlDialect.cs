@@ -1,0 +1,8 @@
+using EvdeFen.ODBCStream.Base;
+
+/// <summary>
+/// Uses the base dialect unchanged.
+/// </summary>
+internal class OracleERPSqlDialect : SqlDialect
+{
+}

@@ -1,0 +1,8 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Returns the indexed lists.
+    /// </summary>
+    internal interface IBlockIndex {
+        RowList<INodeList> GetLists();
+    }
+}

@@ -1,0 +1,8 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Single count accessor.
+    /// </summary>
+    internal interface ICounter {
+        int GetCount();
+    }
+}

@@ -1,0 +1,8 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Boolean flag.
+    /// </summary>
+    internal interface IFlag {
+        bool IsSet();
+    }
+}

@@ -1,0 +1,6 @@
+namespace DataProviderSettings {
+    internal interface IFlagged {
+        bool MoveNext();
+        bool NeedsSchemaReader();
+    }
+}

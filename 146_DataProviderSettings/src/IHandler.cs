@@ -1,0 +1,8 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Receives one item.
+    /// </summary>
+    internal interface IHandler {
+        void AddItem(IValueTree item);
+    }
+}

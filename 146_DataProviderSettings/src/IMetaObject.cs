@@ -1,0 +1,9 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Value holder with a null test.
+    /// </summary>
+    public interface IMetaObject {
+        object GetValue();
+        bool IsNull();
+    }
+}

@@ -1,0 +1,8 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Returns the columns.
+    /// </summary>
+    internal interface IPartArray {
+        ColumnInfo[] GetColumns();
+    }
+}

@@ -1,0 +1,9 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Named handler for state.
+    /// </summary>
+    internal interface IRowHandler {
+        string GetName();
+        void Handle(IStateHolder state);
+    }
+}

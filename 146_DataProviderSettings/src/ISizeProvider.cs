@@ -1,0 +1,8 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Size accessor.
+    /// </summary>
+    internal interface ISizeProvider {
+        int GetSize();
+    }
+}

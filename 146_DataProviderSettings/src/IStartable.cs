@@ -1,0 +1,8 @@
+namespace DataProviderSettings {
+    /// <summary>
+    /// Starts work.
+    /// </summary>
+    internal interface IStartable {
+        void Start();
+    }
+}

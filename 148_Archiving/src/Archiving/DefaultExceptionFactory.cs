@@ -1,0 +1,6 @@
+namespace Archiving
+{
+    internal class DefaultExceptionFactory : ExceptionFactory
+    {
+    }
+}

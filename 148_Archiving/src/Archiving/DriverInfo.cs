@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using ZenraRa;
+
+namespace Archiving {
+	internal static class DriverInfo
+	{
+		/// <summary>
+		/// Exposes the connection string builder type so callers can create or inspect builders
+		/// without naming the class.
+		/// </summary>
+		public static readonly Type ConnectionBuilderType = typeof(MySQLConnectionStringBuilder);
+		private static Dictionary<string, bool> supportedFeatures = null;
+		private static object featureLock = new object();
+		public static readonly string BuildVersion, SchemaVersion, ReleaseVersion, VendorName, CompanyName, ProductName, ComponentVersion, DatabaseName, DriverDescription, DriverTitle, ServerType, Publisher, ConfigFileName;
+		public static readonly bool IsTrialBuild = false;
+		public static readonly int NotFoundIndex = -1;
+
+		/// <summary>
+		/// Names of connection settings whose values are secrets, such as passwords, keys, tokens
+		/// and certificates.
+		/// </summary>
+		public static readonly string[] DataHubProduct = {
+			"AWSAccessKey","AWSSecretKey","FirewallPassword","OAuthAccessToken","OAuthClientSecret","OAuthRefreshToken",
+			"OAuthVerifier","Password","ProxyPassword","SSHClientCert","SSHClientCertPassword","SSHPassword",
+			"SSLClientCert","SSLClientCertPassword","SSLServerCert",};
+
+		/// <summary>
+		/// The static constructor runs once, before first use, so every readonly name and version
+		/// below is set before any caller can read it.
+		/// </summary>
+		static DriverInfo()
+		{
+			BuildVersion = "03.00.0000";
+			SchemaVersion = "03.50";
+			ReleaseVersion = "24.0.9337";
+			VendorName = "EvdeFen";
+			// The company name is copied from the vendor name, so changing the vendor changes
+			// both.
+			CompanyName = VendorName;
+			ProductName = "MySQL";
+			ComponentVersion = "01.00.0000";
+			DatabaseName = "MySQL"; DriverDescription = "EvdeFen ODBC Driver for MySQL"; DriverTitle = "EvdeFen ODBC Driver for MySQL"; ServerType = "MySQL";
+			Publisher = "EvdeFen"; ConfigFileName = "evdefen.odbc.mysql.ini";
+
+			// The language is set here so it is in place before any member of this class is first
+			// used.
+			HttpConstants.SetLanguage("en");
+		}
+
+		/// <summary>
+		/// Returns a new array on every call, so callers may change their copy. The entries are
+		/// lowercase setting names.
+		/// </summary>
+		public static string[] GetConnectionKeys() {
+			return new string[] {
+				"allownormalizebitasbool","allowreadonlycolumnsinupdate","appendzerosuffixtodecimal",
+				"booleanasbit","booleancolumnsize","cachecommandtimeout","cachedbhaspoolingenabled","cacheoptions",
+				"cacheschema","cachestatusconnection","cachestatusprovider","cachetransactionsize","charset","checkpromptmode",
+				"class","clientculture","connecttimeout","contentbidiformatstr","convertdatetimetogmt","culture",
+				"customizeddefaultcatalogname","customizeddefaultschemaname","customizedlog","databaseisschema",
+				"datestringformat","datetimestringformat","dbtable","decimalroundingmode","defaultbinarysize","defaultcolumnsize",
+				"defaultdecimalprecision","defaultdecimalscale","defaultfetchsize","defaultlongvarcharcolumnsize",
+				"defaulttimestampscale","disabletelemetry","driver","driverconfigonly","emptydatevalue","enabledscripttypes",
+				"enableexecspschemaonlyquery","enableloosecriteriaevaluation","enablemultipesyncs",
+				"enablepowerbicriteriamodifier","encalgo","enciv","enckey","enckeylen","excludeembeddedschemas",
+				"executestoredprocforschema","fetchsize","fulltextsearchmode","hideconnectionstringinlog",
+				"hidecustomerdatainexceptions","hideproperties","identifierquotestring","ignoretypeerrors","ignoretypes",
+				"includesynonyms","integratedsecurity","invariantdecimalstring","jar","javatruststorepassword",
+				"javatruststorepath","javatruststoreprovider","javatruststoretype","jdbcdriverclassname","jdbcurl",
+				"logprefix","maxbinarysize","maxbytesinflight","maxkeycolumnsize","maxprecision","maxthreads",
+				"metadatabidiformatstr","metadatasources","minimumdatetime","netwritetimeout","oauthencryptkey",
+				"oauthrefreshcontext","odadriverclass","odajndiname","odapassword","odapropertyconfigid","odaurl","odauser",
+				"oemkey","pli","preferreddateformats","preferredtimeformats","preloaddatalocation","prompt",
+				"providerpermissions","pwd","query","querycache","remarksreporting","replaceinvaliddateswithnull",
+				"replaceinvalidtypeswithnull","replaceinvalidvalueswithnull","replicateignoredeletederrors",
+				"replicateinterval","replicatestartdate","reportmetadataexceptions","reportsignedtypes","returncatalog",
+				"returnschema","returnviewsastables","rewritebatchedstatements","schemacacheduration","scope",
+				"selectmethod","serialization.format","setbigstringtryclob","sqldbmsname","sslcert",
+				"sslenabledprotocols","supportaccesslinkedmode","supportenhancedsql","supportnativedatatype",
+				"supportscatalogsintabledefinitions","supportsschemasintabledefinitions","testpooledconnection",
+				"throwskeynotfound","timestringformat","tokenstorecontext","transactionasbatch","uid","url",
+				"usecacheinaccesslinkedmode","usecolumnlabelascolumnname","usecursorfetch","useinternalsecurityapi",
+				"useplatformsslvalidator","username","validatestoredprocedureparameters","webservertimeout",
+				"yearisdatetype"};
+		}
+
+		/// <summary>
+		/// Reports whether a query feature is supported. The name is lowercased before lookup, so
+		/// "Joins" and "joins" match. A null feature throws on the ToLower call. Unknown names
+		/// return false.
+		/// </summary>
+		public static bool AdoProduct(string feature) {
+			// Double-checked initialization: the first check avoids taking the lock after setup,
+			// and the second check inside the lock stops two threads from filling the table twice.
+			if (supportedFeatures == null) {
+				bool lockTaken = false;
+				try {
+					Monitor.Enter(featureLock, ref lockTaken);
+					// A second thread can block on the lock while the first fills the table. This
+					// check keeps it from rebuilding the table, where a duplicate Add would throw.
+					if (supportedFeatures == null) {
+						supportedFeatures = new Dictionary<string, bool>();
+						supportedFeatures.Add("assignedid", true);
+						supportedFeatures.Add("joins", true);
+						supportedFeatures.Add("aggs", true);
+						supportedFeatures.Add("count", true);
+						supportedFeatures.Add("distinct", true);
+						supportedFeatures.Add("countdistinct", true);
+						supportedFeatures.Add("orderby", true);
+						supportedFeatures.Add("offset", true);
+						supportedFeatures.Add("limit", true);
+						supportedFeatures.Add("like", true);
+						supportedFeatures.Add("groupby", true);
+						supportedFeatures.Add("having", true);
+						supportedFeatures.Add("groupbycollate", true);
+						supportedFeatures.Add("groupbynorelation", true);
+						supportedFeatures.Add("subqueries", true);
+						supportedFeatures.Add("union", true);
+						supportedFeatures.Add("unionall", true);
+						supportedFeatures.Add("select", true);
+						supportedFeatures.Add("insert", true);
+						supportedFeatures.Add("update", true);
+						supportedFeatures.Add("delete", true);
+						supportedFeatures.Add("merge", true);
+						supportedFeatures.Add("bulkinsert", true);
+						supportedFeatures.Add("bulkupdate", true);
+						supportedFeatures.Add("bulkdelete", true);
+						supportedFeatures.Add("create", true);
+						supportedFeatures.Add("alter", true);
+						supportedFeatures.Add("drop", true);
+						supportedFeatures.Add("multiplecats", true);
+					}
+				} finally {
+					// Monitor.Exit is called only when Enter actually took the lock, so an
+					// exception thrown during Enter does not cause an unbalanced exit.
+					if (lockTaken) {
+						Monitor.Exit(featureLock);
+					}
+				}
+			}
+			// Every stored value is true, so only whether the key is present matters.
+			return supportedFeatures.ContainsKey(feature.ToLower());
+		}
+
+		/// <summary>
+		/// Any failure while reading the embedded value is swallowed and reported as an empty
+		/// string.
+		/// </summary>
+		public static string GetEmbeddedValue() {
+			try {
+				var index = 0;
+				return ProductRuntime.ReadEmbeddedValue(15, typeof(DriverInfo), ref index);
+			} catch(Exception) {}
+
+			return "";
+		}
+	}
+}

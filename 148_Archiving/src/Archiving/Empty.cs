@@ -1,0 +1,4 @@
+namespace Archiving
+{
+	class Empty{}
+}

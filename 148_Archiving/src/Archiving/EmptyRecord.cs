@@ -1,0 +1,9 @@
+namespace Archiving {
+    /// <summary>
+    /// Has no state.
+    /// </summary>
+    internal class EmptyRecord {
+        public EmptyRecord() {
+        }
+    }
+}

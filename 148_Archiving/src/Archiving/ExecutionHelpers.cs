@@ -1,0 +1,12 @@
+namespace Archiving
+{
+	/// <summary>
+	/// The private constructor blocks creating instances.
+	/// </summary>
+	internal class ExecutionHelpers
+	{
+		private ExecutionHelpers()
+		{
+		}
+	}
+}

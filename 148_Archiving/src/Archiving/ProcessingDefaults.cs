@@ -1,0 +1,9 @@
+namespace Archiving
+{
+	/// <summary>
+	/// Holds nothing. It has no members.
+	/// </summary>
+	internal class ProcessingDefaults
+	{
+	}
+}

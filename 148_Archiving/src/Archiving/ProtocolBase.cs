@@ -1,0 +1,9 @@
+namespace Archiving
+{
+    internal abstract class ProtocolBase
+    {
+        protected ProtocolBase()
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Archiving {
+	internal class SchemaMarker {
+	}
+}

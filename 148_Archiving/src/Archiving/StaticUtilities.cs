@@ -1,0 +1,7 @@
+using Archiving;
+namespace Archiving {
+	class StaticUtilities {
+		private StaticUtilities() {
+		}
+	}
+}

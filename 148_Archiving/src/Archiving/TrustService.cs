@@ -1,0 +1,46 @@
+using System;
+
+namespace Archiving {
+////////////////////////////////////////////////////////////////////////////////
+// This class represents a trust service with its certificates.
+////////////////////////////////////////////////////////////////////////////////
+internal sealed class TrustService {
+    ////////////////////////////////////////////////////////////////////////////////
+    // Class variables
+    private String serviceName;		// Service name
+    private ObjectList certificates;	// Certificates
+
+    ////////////////////////////////////////////////////////////////////////////////
+    // Public constructors, properties, and methods
+
+    ////////////////////////////////////////////////////////////////////////////////
+    // This constructor creates a TrustService object.
+    public TrustService ()
+    {
+        // Initialize the class variables
+        ResetState();
+    }
+
+    ////////////////////////////////////////////////////////////////////////////////
+    // This method resets this object to its initial state.
+    public void ResetState ()
+    {
+        serviceName = "";
+        certificates = new ObjectList();
+    }
+
+    ////////////////////////////////////////////////////////////////////////////////
+    // This method sets the service name for this element.
+    public void SetServiceName (String name)
+    {
+        serviceName = name;
+    }
+
+    ////////////////////////////////////////////////////////////////////////////////
+    // This method adds a certificate to this element.
+    public void AddCertificate (KeyMaterial certificate)
+    {
+        certificates.Add(certificate);
+    }
+}
+} // namespace Archiving

@@ -1,0 +1,31 @@
+using System;
+using System.Collections;
+using System.Data.Common;
+
+namespace App.Events
+{
+	public abstract class SparkSqlCommandBase:DbCommand
+	{
+    internal DbDataReader Reader;
+
+    internal abstract CommandParameterSet DeriveParameters();
+    internal abstract SqlParser GetSqlParser(string CommandText);
+    internal abstract EvdeFenStatement GetEvdeFenStatement();
+    internal abstract System.Collections.Hashtable GetContextVariables();
+
+    /// <summary>
+    /// Exceptions are swallowed so the finalizer thread never throws.
+    /// </summary>
+    ~SparkSqlCommandBase(){ try {Dispose(true);} catch{} }
+    /// <summary>
+    /// Always passes true to the base, even when called from the finalizer.
+    /// </summary>
+    protected sealed override void Dispose(bool disposing) {
+			// A failing Close must not stop base disposal.
+			try{Close();}catch{}
+			base.Dispose(true);
+      System.GC.SuppressFinalize(this);
+    }
+		protected virtual void Close(){ }
+	}
+}

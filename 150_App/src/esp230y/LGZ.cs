@@ -1,0 +1,90 @@
+namespace esp230y
+{
+    using System;
+    using System.Linq;
+
+    /// <summary>
+    /// A growable byte buffer. Capacity doubles, or grows to the exact size needed if that is
+    /// larger. For example, capacity 32 plus 40 bytes grows to 72.
+    /// </summary>
+    internal sealed class LGZ
+    {
+        protected byte[] buffer;
+        private int size;
+        protected int GetSize() => size;
+
+        private void SetSize(int value)
+        {
+            size = value;
+        }
+
+        public LGZ() : this(32)
+        {
+        }
+
+        public LGZ(int capacity)
+        {
+            if (capacity > 0)
+            {
+                buffer = new byte[capacity];
+            }
+            else
+            {
+                throw new System.ArgumentException();
+            }
+        }
+
+        public void X(byte[] data, int offset, int count)
+        {
+            int newSize;
+            byte[] grown;
+            // The last check catches int overflow of offset + count.
+            if (offset < 0 || offset > data.Length || count < 0 || offset + count > data.Length || offset + count < 0)
+            {
+                throw new System.IndexOutOfRangeException();
+            }
+
+            if (count == 0)
+            {
+                return;
+            }
+
+            newSize = this.GetSize() + count;
+            if (newSize > this.buffer.Length)
+            {
+                grown = new byte[System.Math.Max(this.buffer.Length << 1, newSize)];
+                System.Array.Copy((System.Array)this.buffer, 0, (System.Array)grown, 0, this.GetSize());
+                this.buffer = grown;
+            }
+
+            System.Array.Copy((System.Array)data, offset, (System.Array)this.buffer, this.GetSize(), count);
+            this.SetSize(newSize);
+        }
+
+        /// <summary>
+        /// Only the logical size is reset. The old bytes and the capacity are kept.
+        /// </summary>
+        public void D()
+        {
+            this.SetSize(0);
+        }
+
+        /// <summary>
+        /// Returns a copy trimmed to the bytes written so far, so the caller's array is never the
+        /// internal buffer.
+        /// </summary>
+        public byte[] X()
+        {
+            byte[] copy = new byte[this.GetSize()];
+            System.Array.Copy((System.Array)this.buffer, 0, (System.Array)copy, 0, this.GetSize());
+            byte[] result = copy;
+            return result;
+        }
+
+        public int G()
+        {
+            int result = this.GetSize();
+            return result;
+        }
+    }
+}

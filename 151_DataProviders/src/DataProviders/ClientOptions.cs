@@ -1,0 +1,8 @@
+namespace DataProviders {
+    
+    
+    internal class ClientOptions {
+        public ClientOptions() {
+        }
+    }
+}

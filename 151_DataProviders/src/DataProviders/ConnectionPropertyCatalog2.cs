@@ -1,0 +1,291 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Security;
+
+namespace DataProviders
+{
+    /// <summary>
+    /// Fixed catalogue of connection settings, kept as one flat string array rather than as
+    /// objects. Each setting takes exactly 19 consecutive entries, so setting k starts at index k *
+    /// 19. Any reader that walks the table depends on that stride: a row with one entry too many or
+    /// too few shifts every later setting and mixes up their fields.
+    /// </summary>
+    internal sealed class ConnectionPropertyCatalog2 : IItemSource
+    {
+        /// <summary>
+        /// Null until GetPropertyTable first runs, then holds the flat table of 19-entry rows.
+        /// </summary>
+        private String[] properties;
+
+        /// <summary>
+        /// Returns the shared catalogue. The array itself is returned, not a copy, so any change a
+        /// caller makes to an element is seen by every later caller and by Instance.
+        /// </summary>
+        public String[] GetPropertyTable()
+        {
+            // Builds the table on first use and keeps it in the field. Later calls skip the
+            // initializer and return the same array.
+            if (null == this.properties)
+            {
+                // Field order within each 19-entry row: 0 name, 1 display label, 2 type ("bool",
+                // "int" or "string"), 3 default value, 4 comma-separated allowed values, 5 help
+                // text, 6 a "true"/"false" flag, 7 group name, 8 a "true"/"false" flag, 9
+                // "SENSITIVE", "PASSWORD" or empty, 10 order within the group, 11 group order, 12
+                // a visibility condition such as "AuthScheme=Basic", 13 a flag, 14 space-separated
+                // UI hints such as "FILESELECTOR" or "MULTILINE", 15 the name again, 16
+                // "RequiredBasic", "UnRequiredBasic" or empty, 17 an example value, 18 a flag.
+                // Every value is a string, and an empty string means the field is not set for that
+                // setting. For example, "Server" has its example value "acme.cloud.databricks.com"
+                // at offset 17.
+                properties = new String[]
+                {
+"AllowPreparedStatement","Allow Prepared Statement","bool","True","","Prepare a query statement before its execution.","false","","true","","1","99","","","","AllowPreparedStatement","","","",
+"ApplicationName","Application Name","string","","","The application name connection string property expresses the HTTP User-Agent.","false","","true","","","99","","","","ApplicationName","","","",
+"AsyncQueryTimeout","Async Query Timeout","int","300","","The timeout for asynchronous requests issued by the provider to download large result sets.","false","","true","","","99","","","","AsyncQueryTimeout","","","",
+"AuthScheme","Auth Scheme","string","PersonalAccessToken","PersonalAccessToken,Basic,OAuthU2M,OAuthM2M,AzureServicePrincipal,AzureAD","The authentication scheme used. Accepted entries are PersonalAccessToken, Basic, OAuthU2M, AzureServicePrincipal and AzureAD.","false","Authentication","true","","1","1","","","","AuthScheme","RequiredBasic","","",
+"AWSAccessKey","AWS Access Key","string","","","Specifies your AWS account access key. This value is accessible from your AWS security credentials page.","false","AWS Authentication","true","SENSITIVE","5","3","","","","AWSAccessKey","","","",
+"AWSRegion","AWS Region","string","NORTHERNVIRGINIA","OHIO,NORTHERNVIRGINIA,NORTHERNCALIFORNIA,OREGON,CAPETOWN,HONGKONG,HYDERABAD,JAKARTA,MALAYSIA,MELBOURNE,MUMBAI,OSAKA,SEOUL,SINGAPORE,SYDNEY,TOKYO,CENTRAL,CALGARY,BEIJING,NINGXIA,FRANKFURT,IRELAND,LONDON,MILAN,PARIS,SPAIN,STOCKHOLM,ZURICH,TELAVIV,BAHRAIN,UAE,SAOPAULO,GOVCLOUDEAST,GOVCLOUDWEST,ISOLATEDUSEAST,ISOLATEDUSEASTB,ISOLATEDUSWEST,ISOLATEDEUWEST","The hosting region for your Amazon Web Services.","false","AWS Authentication","true","","20","3","","","","AWSRegion","","","",
+"AWSS3Bucket","AWSS3 Bucket","string","","","The name of your AWS S3 bucket.","false","AWS Authentication","true","","60","3","","","","AWSS3Bucket","","","",
+"AWSSecretKey","AWS Secret Key","string","","","Your AWS account secret key. This value is accessible from your AWS security credentials page.","false","AWS Authentication","true","SENSITIVE","6","3","","","","AWSSecretKey","","","",
+"AzureAccessKey","Azure Access Key","string","","","The storage key associated with your Azure account.","false","Azure Authentication","true","SENSITIVE","10","4","","","","AzureAccessKey","","","",
+"AzureBlobContainer","Azure Blob Container","string","","","The name of your Azure Blob storage container.","false","Azure Authentication","true","","35","4","","","","AzureBlobContainer","","","",
+"AzureClientId","Azure Client Id","string","","","The application(client) id of your Microsoft Azure Active Directory application.","false","AzureServicePrincipal Authentication","true","","12","6","AuthScheme=AzureServicePrincipal","","","AzureClientId","RequiredBasic","","",
+"AzureClientSecret","Azure Client Secret","string","","","The application(client) secret of your Microsoft Azure Active Directory application.","false","AzureServicePrincipal Authentication","true","SENSITIVE","13","6","AuthScheme=AzureServicePrincipal","","","AzureClientSecret","RequiredBasic","","",
+"AzureStorageAccount","Azure Storage Account","string","","","The name of your Azure storage account.","false","Azure Authentication","true","","5","4","","","","AzureStorageAccount","","","",
+"AzureTenant","Azure Tenant","string","","","Identifies the Databricks tenant being used to access data, either by name (for example, contoso.omnicrosoft.com) or ID. (Conditional).","true","Azure Authentication","true","","20","4","AuthScheme=AzureAD","","","AzureTenant","RequiredBasic","","",
+"AzureTenantId","Azure Tenant Id","string","","","The Tenant id of your Microsoft Azure Active Directory.","false","AzureServicePrincipal Authentication","true","","11","6","AuthScheme=AzureServicePrincipal","","","AzureTenantId","RequiredBasic","","",
+"BrowsableSchemas","Browsable Schemas","string","","","Optional setting that restricts the schemas reported to a subset of all available schemas. For example, BrowsableSchemas=SchemaA,SchemaB,SchemaC .","false","Schema","true","","2","35","","","","BrowsableSchemas","","","",
+"CallbackURL","Callback URL","string","","","The URL users return to after authenticating to Databricks via OAuth.","false","OAuth","true","","15","10","AuthScheme=AzureAD","","","CallbackURL","RequiredBasic","","",
+"Catalog","Catalog","string","hive_metastore","","The default catalog name.","false","Schema","true","","5","35","","","","Catalog","","","",
+"CheckSQLWarehouseAvailability","Check SQL Warehouse Availability","bool","True","","This option specifies whether to check if the Databricks SQL Warehouse is up.","false","Databricks","true","","11","50","","","","CheckSQLWarehouseAvailability","","","",
+"CloudStorageType","Cloud Storage Type","string","DBFS","DBFS,Azure Blob storage,AWS S3","Determine which cloud storage service will be used.","false","Databricks","true","","2","50","","","","CloudStorageType","","","",
+"ConnectRetryWaitTime","Connect Retry Wait Time","string","-1","","This property specifies the number of seconds to wait prior to retrying a connection request.","false","","true","","9","50","","","","ConnectRetryWaitTime","","","",
+"Database","Database","string","","","The name of the Databricks database.","false","Authentication","true","","10","1","","","","Database","UnRequiredBasic","","",
+"DatabricksAccountId","Databricks Account Id","string","","","The Databricks account ID.","false","OAuth","true","","71","10","OAuthLevel=AccountLevel","","","DatabricksAccountId","RequiredBasic","","",
+"DefaultColumnSize","Default Column Size","string","1048576","","Sets the default length of a string field for a provider.","false","","true","","","","","","","DefaultColumnSize","","","",
+"DescribeCommand","Describe Command","string","DESCRIBE","DESCRIBE,DESC","The describe command used to communicate with the Hive server. Accepted entries are DESCRIBE and DESC.","false","","true","","","99","","","","DescribeCommand","","","",
+"DetectView","Detect View","bool","True","","Specifies whether to use DESCRIBE FORMATTED ... to detect the specified table is view or not.","false","","true","","","99","","","","DetectView","","","",
+"FirewallPassword","Firewall Password","string","","","Specifies the password of the user account authenticating to a proxy-based firewall.","false","Firewall","true","PASSWORD","5","25","","","","FirewallPassword","","","",
+"FirewallPort","Firewall Port","int","0","","Specifies the TCP port to be used for a proxy-based firewall.","false","Firewall","true","","3","25","","","","FirewallPort","","","",
+"FirewallServer","Firewall Server","string","","","Identifies the IP address, DNS name, or host name of a proxy used to traverse a firewall and relay user queries to network resources.","false","Firewall","true","","2","25","","","","FirewallServer","","","",
+"FirewallType","Firewall Type","string","NONE","NONE,TUNNEL,SOCKS4,SOCKS5","Specifies the protocol the provider uses to tunnel traffic through a proxy-based firewall.","false","Firewall","true","","1","25","","","","FirewallType","","","",
+"FirewallUser","Firewall User","string","","","Identifies the user ID of the account authenticating to a proxy-based firewall.","false","Firewall","true","","4","25","","","","FirewallUser","","","",
+"HTTPPath","HTTP Path","string","","","The path component of the URL endpoint.","true","Authentication","true","","11","1","","","","HTTPPath","RequiredBasic","sql/protocolv1/o/123456789/1234-123456-1ab2cdef","",
+"InitiateOAuth","Initiate OAuth","string","OFF","OFF,REFRESH,GETANDREFRESH","Specifies the process for obtaining or refreshing the OAuth access token, which maintains user access while an authenticated, authorized user is working.","false","OAuth","true","","1","10","AuthScheme=OAuth,OAuth2,OAuthJWT,AzureAD,AzureServicePrincipal,AzureServicePrincipalCert","","","InitiateOAuth","","","",
+"Location","Location","string","%APPDATA%\\EvdeFen\\Databricks Data Provider\\Schema","","Specifies the location of a directory containing schema files that define tables, views, and stored procedures. Depending on your service's requirements, this may be expressed as either an absolute path or a relative path.","false","Schema","true","","1","35","","","DEFAULT FOLDERSELECTOR","Location","","","",
+"Logfile","Logfile","string","","","Specifes the file path to the log file where the provider records its activities, such as authentication, query execution, and connection details.","false","Logging","true","","1","30","","","FILESELECTOR","Logfile","","","",
+"LogModules","Log Modules","string","","","Specifies the core modules to include in the log file. Use a semicolon-separated list of module names. By default, all modules are logged.","false","Logging","true","","6","30","","","","LogModules","","","",
+"MaxLogFileCount","Max Log File Count","int","-1","","Specifies the maximum number of log files the provider retains. When the limit is reached, the oldest log file is deleted to make space for a new one.","false","Logging","true","","11","30","","","","MaxLogFileCount","","","",
+"MaxLogFileSize","Max Log File Size","string","100MB","","Specifies the maximum size of a single log file in bytes. For example, '10 MB'. When the file reaches the limit, the provider creates a new log file with the date and time appended to the name.","false","Logging","true","","10","30","","","","MaxLogFileSize","","","",
+"MaxRows","Max Rows","int","-1","","Specifies the maximum rows returned for queries without aggregation or GROUP BY.","false","","true","","","99","","","","MaxRows","","","",
+"OAuthAccessToken","OAuth Access Token","string","","","A token received after authentication to the OAuth network, granting the user access.  The access token is used in place of the user's login ID and password, which stay on the server.","false","OAuth","true","SENSITIVE","5","10","InitiateOAuth=REFRESH,OFF","true","OAUTHREQ UNREQUIREDJITTERBIT","OAuthAccessToken","","","false",
+"OAuthClientId","OAuth Client Id","string","","","Specifies the client Id that was assigned the custom OAuth application was created. (Also known as the consumer key.) This ID registers the custom application with the OAuth authorization server.","false","OAuth","true","","3","10","AuthScheme=AzureAD,OAuthM2M","","OAUTHFIELD UNREQUIREDJITTERBIT","OAuthClientId","RequiredBasic","","",
+"OAuthClientSecret","OAuth Client Secret","string","","","Specifies the client secret that was assigned when the custom OAuth application was created. (Also known as the consumer secret ). This secret registers the custom application with the OAuth authorization server.","false","OAuth","true","SENSITIVE","4","10","AuthScheme=OAuthM2M","","OAUTHFIELD UNREQUIREDJITTERBIT","OAuthClientSecret","RequiredBasic","","",
+"OAuthExpiresIn","OAuth Expires In","string","","","Specifies the duration in seconds, of an OAuth Access Token's lifetime. The token can be reissued to keep access alive as long as the user keeps working.","false","OAuth","true","","37","10","AuthScheme=OAuth,OAuth2,OAuthJWT,AzureAD,AzureServicePrincipal,AzureServicePrincipalCert","true","UNREQUIREDJITTERBIT","OAuthExpiresIn","","","false",
+"OAuthLevel","OAuth Level","string","WorkspaceLevel","WorkspaceLevel,AccountLevel","You can generate an access token at either the Databricks account level or workspace level.","false","OAuth","true","","70","10","AuthScheme=OAuthU2M,OAuthM2M","","","OAuthLevel","RequiredBasic","","",
+"OAuthRefreshToken","OAuth Refresh Token","string","","","Gets and refreshes the currently-active OAuth Access Token.","false","OAuth","true","SENSITIVE","36","10","AuthScheme=OAuth,OAuth2,OAuthJWT,AzureAD,AzureServicePrincipal,AzureServicePrincipalCert","true","UNREQUIREDJITTERBIT","OAuthRefreshToken","","","false",
+"OAuthSettingsLocation","OAuth Settings Location","string","%APPDATA%\\EvdeFen\\Databricks Data Provider\\OAuthSettings.txt","","Specifies the location of the settings file where OAuth values are saved. Storing OAuth settings in a central location avoids the need for users to enter OAuth connection properties manually each time they log in. It also enables credentials to be shared across connections or processes.","false","OAuth","true","","10","10","AuthScheme=OAuth,OAuth2,OAuthJWT,AzureAD,AzureServicePrincipal,AzureServicePrincipalCert","","FILESELECTOR","OAuthSettingsLocation","","","",
+"OAuthTokenTimestamp","OAuth Token Timestamp","string","","","Displays a Unix epoch timestamp in milliseconds that shows how long ago the current Access Token was created.","false","OAuth","true","","40","10","AuthScheme=OAuth,OAuth2,OAuthJWT,AzureAD,AzureServicePrincipal,AzureServicePrincipalCert","true","UNREQUIREDJITTERBIT","OAuthTokenTimestamp","","","",
+"OAuthVerifier","OAuth Verifier","string","","","Specifies a verifier code returned from the OAuthAuthorizationURL . Used when authenticating to OAuth on a headless server, where a browser can't be launched. Requires both OAuthSettingsLocation and OAuthVerifier to be set.","false","OAuth","true","SENSITIVE","30","10","AuthScheme=OAuth,OAuth2,OAuthJWT,AzureAD,AzureServicePrincipal,AzureServicePrincipalCert","","","OAuthVerifier","","","false",
+"Other","Other","string","","","Specifies additional hidden properties for specific use cases. These are not required for typical provider functionality. Use a semicolon-separated list to define multiple properties.","false","","true","","","99","","","","Other","","","",
+"PrimaryKeyIdentifiers","Primary Key Identifiers","string","","","Set this property to define primary keys.","false","Schema","true","","7","35","","","","PrimaryKeyIdentifiers","","","",
+"ProtocolVersion","Protocol Version","string","8","1,2,3,4,5,6,7,8","The Protocol Version used to authenticate with Databricks.","false","Authentication","true","","7","1","","","","ProtocolVersion","","","",
+"ProxyAuthScheme","Proxy Auth Scheme","string","BASIC","BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY","Specifies the authentication method the provider uses when authenticating to the proxy server specified in the ProxyServer connection property.","false","Proxy","true","","4","26","","","","ProxyAuthScheme","","","",
+"ProxyAutoDetect","Proxy Auto Detect","bool","True","","Specifies whether the provider checks your system proxy settings for existing proxy server configurations, rather than using a manually specified proxy server.","false","Proxy","true","","1","26","","","","ProxyAutoDetect","","","",
+"ProxyExceptions","Proxy Exceptions","string","","","A semicolon separated list of destination hostnames or IPs that are exempt from connecting through the proxy server set in the ProxyServer connection property.","false","Proxy","true","","10","26","","","","ProxyExceptions","","","",
+"ProxyPassword","Proxy Password","string","","","The password associated with the user specified in the ProxyUser connection property.","false","Proxy","true","PASSWORD","6","26","","","","ProxyPassword","","","",
+"ProxyPort","Proxy Port","int","80","","The TCP port on your specified proxy server (set in the ProxyServer connection property) that has been reserved for routing HTTP traffic to and from the client.","false","Proxy","true","","3","26","","","","ProxyPort","","","",
+"ProxyServer","Proxy Server","string","","","The hostname or IP address of the proxy server that you want to route HTTP traffic through.","false","Proxy","true","","2","26","","","","ProxyServer","","","",
+"ProxySSLType","Proxy SSL Type","string","AUTO","AUTO,ALWAYS,NEVER,TUNNEL","The SSL type to use when connecting to the proxy server specified in the ProxyServer connection property.","false","Proxy","true","","7","26","","","","ProxySSLType","","","",
+"ProxyUser","Proxy User","string","","","The username of a user account registered with the proxy server specified in the ProxyServer connection property.","false","Proxy","true","","5","26","","","","ProxyUser","","","",
+"PseudoColumns","Pseudo Columns","string","","","Specifies the pseudocolumns to expose as table columns. Use the format 'TableName=ColumnName;TableName=ColumnName'. The default is an empty string, which disables this property.","false","","true","","","99","","","","PseudoColumns","","","",
+"QueryAllMetadata","Query All Metadata","bool","True","","This option controls whether to query all catalogs and schemas/databases or only specified ones. The default catalog is specified by the property Catalog . The default schema/database is specified by the property Database .","false","Databricks","true","","10","50","","","","QueryAllMetadata","","","",
+"QueryPassthrough","Query Passthrough","bool","false","","This option passes the query to the Databricks server as is.","false","","true","","","99","","","","QueryPassthrough","","","",
+"QueryTableDetails","Query Table Details","bool","False","","Specifies whether to use DESCRIBE FORMATTED ... to query detailed table information. If set to True, the query runs for a long time.","false","Databricks","true","","4","50","","","","QueryTableDetails","","","",
+"Readonly","Readonly","bool","false","","Toggles read-only access to Databricks from the provider.","false","","true","","","99","","","","Readonly","","","",
+"RTK","RTK","string","","","Specifies the runtime key for licensing the provider. If unset or invalid, the provider defaults to the standard licensing method. Use this property only in environments where the standard licensing method is unsupported or requires a runtime key.","true","","true","","","99","","","","RTK","","","",
+"Server","Server","string","","","The host name or IP address of the server hosting the Databricks database.","true","Authentication","true","","2","1","","","","Server","RequiredBasic","acme.cloud.databricks.com","",
+"ServerConfigurations","Server Configurations","string","","","A name-value list of server configuration variables to override the server defaults.","false","","true","","","99","","","","ServerConfigurations","","","",
+"ServerTimeZone","Server Time Zone","string","UTC","UTC,LOCAL","Determine how to interpret datetime values \u200B\u200Bfrom the server.","false","","true","","","99","","","","ServerTimeZone","","","",
+"SSLClientCert","SSL Client Cert","string","","","Specifies the TLS/SSL client certificate store for SSL Client Authentication (2-way SSL). This property works in conjunction with other SSL-related properties to establish a secure connection.","false","SSL","true","SENSITIVE","1","20","","","MULTILINE","SSLClientCert","","","",
+"SSLClientCertPassword","SSL Client Cert Password","string","","","Specifes the password required to access the TLS/SSL client certificate store. Use this property if the selected certificate store type requires a password for access.","false","SSL","true","PASSWORD","3","20","","","","SSLClientCertPassword","","","",
+"SSLClientCertSubject","SSL Client Cert Subject","string","*","","Specifes the subject of the TLS/SSL client certificate to locate it in the certificate store.  Use a comma-separated list of distinguished name fields, such as CN=www.server.com, C=US. The wildcard * selects the first certificate in the store.","false","SSL","true","","4","20","","","","SSLClientCertSubject","","","",
+"SSLClientCertType","SSL Client Cert Type","string","USER","USER,MACHINE,PFXFILE,PFXBLOB,JKSFILE,JKSBLOB,PEMKEY_FILE,PEMKEY_BLOB,PUBLIC_KEY_FILE,PUBLIC_KEY_BLOB,SSHPUBLIC_KEY_FILE,SSHPUBLIC_KEY_BLOB,P7BFILE,PPKFILE,XMLFILE,XMLBLOB,BCFKSFILE,BCFKSBLOB","Specifies the type of key store containing the TLS/SSL client certificate for SSL Client Authentication. Choose from a variety of key store formats depending on your platform and certificate source.","false","SSL","true","","2","20","","","","SSLClientCertType","","","",
+"SSLServerCert","SSL Server Cert","string","","","Specifies the certificate to be accepted from the server when connecting using TLS/SSL.","false","SSL","true","SENSITIVE","11","20","","","MULTILINE","SSLServerCert","","","",
+"StoreTableInCloud","Store Table In Cloud","bool","False","","This option specifies whether Databricks server will create and save tables in cloud storage.","false","Databricks","true","","3","50","","","","StoreTableInCloud","","","",
+"Tables","Tables","string","","","Optional setting that restricts the tables reported to a subset of all available tables. For example, Tables=TableA,TableB,TableC .","false","Schema","true","","3","35","","","","Tables","","","",
+"Timeout","Timeout","int","60","","Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 60 seconds. Set to 0 to disable the timeout.","false","","true","","","99","","","ASTERIABASIC","Timeout","","","",
+"Token","Token","string","","","The token used to access the Databricks server.","true","Authentication","true","SENSITIVE","20","1","AuthScheme=PersonalAccessToken,Basic","","","Token","RequiredBasic","","",
+"UseCloudFetch","Use Cloud Fetch","bool","False","","This option specifies whether to use CloudFetch to improve query efficiency when the data volume of the table is large.","false","Databricks","true","","7","50","","","","UseCloudFetch","","","",
+"UseDescTableQuery","Use Desc Table Query","bool","True","","This option specifies whether the columns will be retrieved using a DESC TABLE query or the GetColumns Thrift API.The GetColumns Thrift API works for the Apache Spark 3.0.0 or later.","false","","true","","","99","","","","UseDescTableQuery","","","",
+"UseInsertSelectSyntax","Use Insert Select Syntax","bool","False","","DEPRECATED. This property is no longer supported, and should not be used. It will be removed in a future release.","false","","true","","","99","","","","UseInsertSelectSyntax","","","",
+"UseLegacyDataModel","Use Legacy Data Model","bool","True","","This option specifies whether to support Unity Catalog.","false","Databricks","true","","8","50","","","","UseLegacyDataModel","","","",
+"User","User","string","","","The username used to authenticate with Databricks.","false","Authentication","true","","5","1","AuthScheme=Basic","","","User","RequiredBasic","","",
+"UserDefinedViews","User Defined Views","string","","","Specifies a filepath to a JSON configuration file defining custom views. The provider automatically detects and uses the views specified in this file.","false","","true","","","","","","","UserDefinedViews","","","",
+"UseUploadApi","Use Upload Api","bool","False","","This option specifies whether the Databricks Upload API will be used when executing Bulk INSERT operations.","false","Databricks","true","","5","50","","","","UseUploadApi","","","",
+"Verbosity","Verbosity","string","1","","Specifies the verbosity level of the log file, which controls the amount of detail logged. Supported values range from 1 to 5.","false","Logging","true","","5","30","","","","Verbosity","","","",
+"Views","Views","string","","","Optional setting that restricts the views reported to a subset of the available tables. For example, Views=ViewA,ViewB,ViewC .","false","Schema","true","","4","35","","","","Views","","","",
+"AutoCache","Auto Cache","bool","false","","","false","Caching","false","","1","40","","","","AutoCache","","","",
+"CacheLocation","Cache Location","string","%APPDATA%\\EvdeFen\\Databricks Data Provider","","","false","Caching","false","","10","40","","","FOLDERSELECTOR","CacheLocation","","","",
+"CacheMetadata","Cache Metadata","bool","false","","","false","Caching","false","","20","40","","","","CacheMetadata","","","",
+"CacheTolerance","Cache Tolerance","int","600","","","false","Caching","false","","15","40","","","","CacheTolerance","","","",
+"Offline","Offline","bool","false","","","false","Caching","false","","16","40","","","","Offline","","","",
+"AllowNormalizeBitAsBool","Allow Normalize Bit As Bool","bool","false","","","false","","false","","","","","","","AllowNormalizeBitAsBool","","","",
+"AllowReadOnlyColumnsInUpdate","Allow Read Only Columns In Update","bool","false","","","false","","false","","","","","","","AllowReadOnlyColumnsInUpdate","","","",
+"AppendZeroSuffixToDecimal","Append Zero Suffix To Decimal","bool","True","","","false","","false","","","","","","","AppendZeroSuffixToDecimal","","","",
+"AzureResourceGroup","Azure Resource Group","string","","","","false","AzureServicePrincipal Authentication","false","","15","6","AuthScheme=AzureServicePrincipal","","","AzureResourceGroup","","","",
+"AzureSubscriptionId","Azure Subscription Id","string","","","","false","AzureServicePrincipal Authentication","false","","14","6","AuthScheme=AzureServicePrincipal","","","AzureSubscriptionId","","","",
+"AzureWorkspace","Azure Workspace","string","","","","false","AzureServicePrincipal Authentication","false","","16","6","AuthScheme=AzureServicePrincipal","","","AzureWorkspace","","","",
+"BooleanAsBit","Boolean As Bit","bool","True","","","false","","false","","","","","","","BooleanAsBit","","","",
+"BooleanColumnSize","Boolean Column Size","string","","","","false","","false","","","","","","","BooleanColumnSize","","","",
+"CacheCommandTimeout","Cache Command Timeout","string","300","","","false","Caching","false","","50","40","","","","CacheCommandTimeout","","","",
+"CacheDbHasPoolingEnabled","Cache Db Has Pooling Enabled","bool","false","","","false","","false","","","","","","","CacheDbHasPoolingEnabled","","","",
+"CacheOptions","Cache Options","string","","","","false","Caching","false","","53","40","","","","CacheOptions","","","",
+"CacheSchema","Cache Schema","string","","","","false","Caching","false","","25","40","","","","CacheSchema","","","",
+"CacheStatusConnection","Cache Status Connection","string","","","","false","Caching","false","","54","40","","","","CacheStatusConnection","","","",
+"CacheStatusProvider","Cache Status Provider","string","","","","false","Caching","false","","55","40","","","","CacheStatusProvider","","","",
+"CacheTransactionSize","Cache Transaction Size","string","","","","false","Caching","false","","56","40","","","","CacheTransactionSize","","","",
+"Charset","Charset","string","","","","false","","false","","","","","","","Charset","","","",
+"CheckPromptMode","Check Prompt Mode","bool","True","","","false","","false","","","","","","","CheckPromptMode","","","",
+"Class","Class","string","","","","false","","false","","","","","","","Class","","","",
+"ClientCulture","Client Culture","string","","","","false","","false","","","","","","","ClientCulture","","","",
+"ConnectTimeout","Connect Timeout","string","","","","false","","false","","","","","","","ConnectTimeout","","","",
+"ContentBidiFormatStr","Content Bidi Format Str","string","","","","false","","false","","","","","","","ContentBidiFormatStr","","","",
+"ConvertDatetimeToGMT","Convert Datetime To GMT","bool","","","","false","","false","","","","","","","ConvertDatetimeToGMT","","","",
+"Culture","Culture","string","","","","false","","false","","","","","","","Culture","","","",
+"CustomizedDefaultCatalogName","Customized Default Catalog Name","string","","","","false","","false","","","","","","","CustomizedDefaultCatalogName","","","",
+"CustomizedDefaultSchemaName","Customized Default Schema Name","string","","","","false","","false","","","","","","","CustomizedDefaultSchemaName","","","",
+"CustomizedLog","Customized Log","string","","","","false","","false","","","","","","","CustomizedLog","","","",
+"DateStringFormat","Date String Format","string","","","","false","","false","","","","","","","DateStringFormat","","","",
+"DateTimeStringFormat","Date Time String Format","string","","","","false","","false","","","","","","","DateTimeStringFormat","","","",
+"DbTable","Db Table","string","","","","false","Spark","false","","1","51","","","","DbTable","","","",
+"DefaultBinarySize","Default Binary Size","string","","","","false","","false","","","","","","","DefaultBinarySize","","","",
+"DefaultDecimalPrecision","Default Decimal Precision","string","","","","false","","false","","","","","","","DefaultDecimalPrecision","","","",
+"DefaultDecimalScale","Default Decimal Scale","string","","","","false","","false","","","","","","","DefaultDecimalScale","","","",
+"DefaultLongVarcharColumnSize","Default Long Varchar Column Size","string","","","","false","","false","","","","","","","DefaultLongVarcharColumnSize","","","",
+"DefaultTimestampScale","Default Timestamp Scale","string","","","","false","","false","","","","","","","DefaultTimestampScale","","","",
+"DeleteDataOnDrop","Delete Data On Drop","bool","True","","","false","Databricks","false","","6","50","","","","DeleteDataOnDrop","","","",
+"DisableTelemetry","Disable Telemetry","string","","","","false","","false","","","","","","","DisableTelemetry","","","",
+"Driver","Driver","string","","","","false","","false","","","","","","","Driver","","","",
+"DriverConfigOnly","Driver Config Only","string","","","","false","","false","","","","","","","DriverConfigOnly","","","",
+"EmptyDateValue","Empty Date Value","string","","","","false","","false","","","","","","","EmptyDateValue","","","",
+"EnabledScriptTypes","Enabled Script Types","string","","","","false","","false","","","99","","","","EnabledScriptTypes","","","",
+"EnableExecSpSchemaOnlyQuery","Enable Exec Sp Schema Only Query","bool","false","","","false","","false","","","","","","","EnableExecSpSchemaOnlyQuery","","","",
+"EnableLooseCriteriaEvaluation","Enable Loose Criteria Evaluation","bool","false","","","false","","false","","","","","","","EnableLooseCriteriaEvaluation","","","",
+"EnableMultipeSyncs","Enable Multipe Syncs","bool","false","","","false","","false","","","","","","","EnableMultipeSyncs","","","",
+"EnablePowerBICriteriaModifier","Enable Power BI Criteria Modifier","bool","false","","","false","","false","","","","","","","EnablePowerBICriteriaModifier","","","",
+"EncAlgo","Enc Algo","string","","","","false","","false","","","","","","","EncAlgo","","","",
+"EncIV","Enc IV","string","","","","false","","false","","","","","","","EncIV","","","",
+"EncKey","Enc Key","string","","","","false","","false","","","","","","","EncKey","","","",
+"EncKeyLen","Enc Key Len","string","","","","false","","false","","","","","","","EncKeyLen","","","",
+"ExcludeEmbeddedSchemas","Exclude Embedded Schemas","bool","False","","","false","","false","","","","","","","ExcludeEmbeddedSchemas","","","",
+"ExecuteStoredProcForSchema","Execute Stored Proc For Schema","bool","True","","","false","","false","","","","","","","ExecuteStoredProcForSchema","","","",
+"FailoverHosts","Failover Hosts","string","","","","false","","false","","","99","","","","FailoverHosts","","","",
+"FetchSize","Fetch Size","int","","","","false","Spark","false","","3","51","","","","FetchSize","","","",
+"HasDiscoveryFromZookeeper","Has Discovery From Zookeeper","bool","False","","","false","","false","","","99","","","","HasDiscoveryFromZookeeper","","","",
+"HideConnectionStringInLog","Hide Connection String In Log","bool","false","","","false","","false","","","","","","","HideConnectionStringInLog","","","",
+"HideCustomerDataInExceptions","Hide Customer Data In Exceptions","bool","false","","","false","","false","","","","","","","HideCustomerDataInExceptions","","","",
+"HideProperties","Hide Properties","string","","","","false","","false","","","99","","","","HideProperties","","","",
+"IdentifierQuoteString","Identifier Quote String","string","","","","false","","false","","","","","","","IdentifierQuoteString","","","",
+"IgnoreTypeErrors","Ignore Type Errors","string","","","","false","","false","","","","","","","IgnoreTypeErrors","","","",
+"IgnoreTypes","Ignore Types","string","","","","false","","false","","","","","","","IgnoreTypes","","","",
+"IncludeSynonyms","Include Synonyms","string","","","","false","","false","","","","","","","IncludeSynonyms","","","",
+"InvariantDecimalString","Invariant Decimal String","bool","False","","","false","","false","","","","","","","InvariantDecimalString","","","",
+"Jar","Jar","string","","","","false","","false","","","","","","","Jar","","","",
+"JavaTrustStorePassword","Java Trust Store Password","string","","","","false","","false","","","","","","","JavaTrustStorePassword","","","",
+"JavaTrustStorePath","Java Trust Store Path","string","","","","false","","false","","","","","","","JavaTrustStorePath","","","",
+"JavaTrustStoreProvider","Java Trust Store Provider","string","","","","false","","false","","","","","","","JavaTrustStoreProvider","","","",
+"JavaTrustStoreType","Java Trust Store Type","string","","","","false","","false","","","","","","","JavaTrustStoreType","","","",
+"JdbcDriverClassName","Jdbc Driver Class Name","string","","","","false","","false","","","","","","","JdbcDriverClassName","","","",
+"JdbcURL","Jdbc URL","string","","","","false","","false","","","","","","","JdbcURL","","","",
+"LogPrefix","Log Prefix","string","","","","false","Logging","false","","20","30","","","","LogPrefix","","","",
+"MaxBinarySize","Max Binary Size","string","","","","false","","false","","","","","","","MaxBinarySize","","","",
+"MaxKeyColumnSize","Max Key Column Size","string","","","","false","","false","","","","","","","MaxKeyColumnSize","","","",
+"MaxPrecision","Max Precision","string","","","","false","","false","","","","","","","MaxPrecision","","","",
+"MaxSQLLength","Max SQL Length","int","4194304","","","false","","false","","","99","","","","MaxSQLLength","","","",
+"MaxThreads","Max Threads","string","5","","","false","","false","","","","","","","MaxThreads","","","",
+"MetadataBidiFormatStr","Metadata Bidi Format Str","string","","","","false","","false","","","","","","","MetadataBidiFormatStr","","","",
+"MetadataSources","Metadata Sources","string","ALL","ALL,User","","false","","false","","","","","","","MetadataSources","","","",
+"MinimumDateTime","Minimum Date Time","bool","","","","false","","false","","","","","","","MinimumDateTime","","","",
+"OAuthEncryptKey","OAuth Encrypt Key","string","","","","false","OAuth","false","SENSITIVE","60","10","","","","OAuthEncryptKey","","","",
+"OAuthRefreshContext","OAuth Refresh Context","string","","","","false","OAuth","false","","","","","true","","OAuthRefreshContext","","","",
+"OdaDriverClass","Oda Driver Class","string","","","","false","","false","","","","","","","OdaDriverClass","","","",
+"OdaJndiName","Oda Jndi Name","string","","","","false","","false","","","","","","","OdaJndiName","","","",
+"OdaPassword","Oda Password","string","","","","false","","false","PASSWORD","","","","","","OdaPassword","","","",
+"OdaPropertyConfigId","Oda Property Config Id","string","","","","false","","false","","","","","","","OdaPropertyConfigId","","","",
+"OdaURL","Oda URL","string","","","","false","","false","","","","","","","OdaURL","","","",
+"OdaUser","Oda User","string","","","","false","","false","","","","","","","OdaUser","","","",
+"OEMKey","OEM Key","string","","","","false","","false","SENSITIVE","","","","","","OEMKey","","","",
+"Password","Password","string","","","","false","","false","PASSWORD","","","","","","Password","","","",
+"PersonalAccessTokenExpiresIn","Personal Access Token Expires In","string","3600","","","false","Databricks","false","","9","50","","","","PersonalAccessTokenExpiresIn","","","",
+"PLI","PLI","string","","","","false","","false","SENSITIVE","","","","","","PLI","","","",
+"PreferredDateFormats","Preferred Date Formats","string","","","","false","","false","","","","","","","PreferredDateFormats","","","",
+"PreferredTimeFormats","Preferred Time Formats","string","","","","false","","false","","","","","","","PreferredTimeFormats","","","",
+"PreloadDataLocation","Preload Data Location","string","","","","false","","false","","","","","","FILESELECTOR","PreloadDataLocation","","","",
+"Prompt","Prompt","string","","","","false","","false","","","","","","","Prompt","","","",
+"ProviderPermissions","Provider Permissions","string","All","","","false","","false","","","","","","","ProviderPermissions","","","",
+"PWD","PWD","string","","","","false","","false","PASSWORD","","","","","","PWD","","","",
+"Query","Query","string","","","","false","Spark","false","","2","51","","","","Query","","","",
+"QueryCache","Query Cache","string","","","","false","Caching","false","","57","40","","","","QueryCache","","","",
+"RemarksReporting","Remarks Reporting","string","","","","false","","false","","","","","","","RemarksReporting","","","",
+"ReplaceInvalidDatesWithNull","Replace Invalid Dates With Null","bool","false","","","false","","false","","","","","","","ReplaceInvalidDatesWithNull","","","",
+"ReplaceInvalidTypesWithNull","Replace Invalid Types With Null","bool","false","","","false","","false","","","","","","","ReplaceInvalidTypesWithNull","","","",
+"ReplaceInvalidValuesWithNull","Replace Invalid Values With Null","bool","false","","","false","","false","","","","","","","ReplaceInvalidValuesWithNull","","","",
+"ReplicateIgnoreDeletedErrors","Replicate Ignore Deleted Errors","bool","false","","","false","Caching","false","","58","40","","","","ReplicateIgnoreDeletedErrors","","","",
+"ReplicateInterval","Replicate Interval","string","","","","false","Caching","false","","59","40","","","","ReplicateInterval","","","",
+"ReplicateStartDate","Replicate Start Date","string","","","","false","Caching","false","","60","40","","","","ReplicateStartDate","","","",
+"ReportMetadataExceptions","Report Metadata Exceptions","bool","False","","","false","","false","","","","","","","ReportMetadataExceptions","","","",
+"ResultQueueSize","Result Queue Size","int","4","","","false","","false","","","99","","","","ResultQueueSize","","","",
+"ReturnCatalog","Return Catalog","bool","","","","false","","false","","","","","","","ReturnCatalog","","","",
+"ReturnSchema","Return Schema","bool","","","","false","","false","","","","","","","ReturnSchema","","","",
+"ReturnViewsAsTables","Return Views As Tables","string","","","","false","","false","","","","","","","ReturnViewsAsTables","","","",
+"SchemaCacheDuration","Schema Cache Duration","string","3600","","","false","","false","","","","","","","SchemaCacheDuration","","","",
+"Scope","Scope","string","","","","false","OAuth","false","","16","10","AuthScheme=OAuth,OAuth2,OAuthJWT,AzureAD,AzureServicePrincipal,AzureServicePrincipalCert","","","Scope","","","",
+"SelectMethod","Select Method","string","","","","false","","false","","","","","","","SelectMethod","","","",
+"Serialization.Format","Serialization.Format","string","","","","false","Spark","false","","4","51","","","","Serialization.Format","","","",
+"SetBigStringTryClob","Set Big String Try Clob","bool","","","","false","","false","","","","","","","SetBigStringTryClob","","","",
+"SQLDBMSName","SQLDBMS Name","string","","","","false","","false","","","","","","","SQLDBMSName","","","",
+"SSLCert","SSL Cert","string","","","","false","","false","SENSITIVE","","","","","MULTILINE","SSLCert","","","",
+"SupportAccessLinkedMode","Support Access Linked Mode","bool","True","","","false","","false","","","","","","","SupportAccessLinkedMode","","","",
+"SupportEnhancedSQL","Support Enhanced SQL","bool","true","","","false","","false","","","99","","","","SupportEnhancedSQL","","","",
+"SupportNativeDataType","Support Native Data Type","bool","False","","","false","","false","","","","","","","SupportNativeDataType","","","",
+"SupportsCatalogsInTableDefinitions","Supports Catalogs In Table Definitions","bool","False","","","false","","false","","","","","","","SupportsCatalogsInTableDefinitions","","","",
+"SupportsSchemasInTableDefinitions","Supports Schemas In Table Definitions","bool","False","","","false","","false","","","","","","","SupportsSchemasInTableDefinitions","","","",
+"TestPooledConnection","Test Pooled Connection","bool","false","","","false","","false","","","99","","","","TestPooledConnection","","","",
+"ThrowsKeyNotFound","Throws Key Not Found","bool","","","","false","","false","","","","","","","ThrowsKeyNotFound","","","",
+"TimeStringFormat","Time String Format","string","","","","false","","false","","","","","","","TimeStringFormat","","","",
+"TokenStoreContext","Token Store Context","string","","","","false","OAuth","false","","","","","","","TokenStoreContext","","","",
+"TransactionAsBatch","Transaction As Batch","bool","false","","","false","","false","","","","","","","TransactionAsBatch","","","",
+"UID","UID","string","","","","false","","false","","","","","","","UID","","","",
+"URL","URL","string","","","","false","Authentication","false","","1","1","","","","URL","","","",
+"UseCacheInAccessLinkedMode","Use Cache In Access Linked Mode","string","","","","false","","false","","","","","","","UseCacheInAccessLinkedMode","","","",
+"UseColumnLabelAsColumnName","Use Column Label As Column Name","bool","false","","","false","","false","","","","","","","UseColumnLabelAsColumnName","","","",
+"UseInternalSecurityAPI","Use Internal Security API","bool","","","","false","","false","","","","","","","UseInternalSecurityAPI","","","",
+"UsePlatformSSLValidator","Use Platform SSL Validator","bool","","","","false","","false","","","","","","","UsePlatformSSLValidator","","","",
+"UserAgent","User Agent","string","","","","false","","false","","","","","","","UserAgent","","","",
+"Username","Username","string","","","","false","","false","","","","","","","Username","","","",
+"UserViewsSchemaName","User Views Schema Name","string","","","","false","","false","","","","","","","UserViewsSchemaName","","","",
+"UseShowDatabasesQuery","Use Show Databases Query","bool","False","","","false","","false","","","99","","","","UseShowDatabasesQuery","","","",
+"UseShowTablesQuery","Use Show Tables Query","bool","False","","","false","","false","","","99","","","","UseShowTablesQuery","","","",
+"UseZookeeperDiscovery","Use Zookeeper Discovery","bool","False","","","false","","false","","","99","","","","UseZookeeperDiscovery","","","",
+"ValidateStoredProcedureParameters","Validate Stored Procedure Parameters","bool","False","","","false","","false","","","","","","","ValidateStoredProcedureParameters","","","",
+"WebServerTimeout","Web Server Timeout","int","120","","","false","OAuth","false","","","","","","","WebServerTimeout","","","",
+"ZookeeperNamespace","Zookeeper Namespace","string","","","","false","","false","","","99","","","","ZookeeperNamespace","","","",
+"ZookeeperTimeout","Zookeeper Timeout","int","40","","","false","","false","","","99","","","","ZookeeperTimeout","","","",
+                };
+            }
+
+            // Never null at this point, because the branch above always assigns the field.
+            return this.properties;
+        }
+
+        /// <summary>
+        /// Single shared catalogue. The field is public and not readonly, so code that assigns it
+        /// replaces the catalogue for everyone.
+        /// </summary>
+        public static ConnectionPropertyCatalog2 Instance = new ConnectionPropertyCatalog2();
+    }
+}

@@ -1,0 +1,4 @@
+namespace DataProviders {
+	internal class EmptyBatch : FlatTable {
+	}
+}

@@ -1,0 +1,6 @@
+namespace DataProviders
+{
+    internal class EmptyTable : FlatTable
+    {
+    }
+}

@@ -1,0 +1,34 @@
+using System.Security;
+
+namespace DataProviders
+{
+	/// <summary>
+	/// Mutable one-byte step holder for the SASL clients; 1 is start and 5 is final.
+	/// </summary>
+	internal class SaslStep
+	{
+		private byte state;
+
+		public SaslStep(byte value)
+		{
+			state = value;
+		}
+
+		public byte GetState()
+		{
+			byte result = state;
+			return result;
+		}
+
+		public void SetState(byte value)
+		{
+			state = value;
+		}
+
+		public static SaslStep Create(byte value)
+		{
+			SaslStep result = new SaslStep(value);
+			return result;
+		}
+	}
+}

@@ -1,0 +1,71 @@
+namespace DataProviders {
+
+    /// <summary>
+    /// This holds the details of one bulk-load table. It is a plain holder with no validation, so
+    /// the arrays are stored and returned as the same references.
+    /// </summary>
+    internal class TableInfo {
+        private string schemaName;
+
+        private string tableName;
+
+        private string tempTableName;
+
+        private string[] primaryKeys;
+
+        private string[] columnNames;
+
+        public bool IsTemporary() {
+            bool b = isTemporary; return b;
+        }
+
+        public string GetSchemaName() {
+            string b = schemaName; return b;
+        }
+
+        public string GetTableName() {
+            string b = tableName; return b;
+        }
+
+        public string GetTempTableName() {
+            string b = tempTableName; return b;
+        }
+
+        public string[] GetPrimaryKeys() {
+            string[] b = primaryKeys; return b;
+        }
+
+        public string[] GetColumnNames() {
+            string[] b = columnNames; return b;
+        }
+
+        public void SetIsTemporary(bool b) {
+            isTemporary = b;
+        }
+
+        public void SetSchemaName(string b) {
+            schemaName = b;
+        }
+
+        public void SetTableName(string b) {
+            tableName = b;
+        }
+
+        public void SetTempTableName(string b) {
+            tempTableName = b;
+        }
+
+        public void SetPrimaryKeys(string[] b) {
+            primaryKeys = b;
+        }
+
+        public void SetColumnNames(string[] b) {
+            columnNames = b;
+        }
+
+        /// <summary>
+        /// isTemporary starts as false until SetIsTemporary is called.
+        /// </summary>
+        private bool isTemporary = false;
+    }
+}

@@ -1,0 +1,11 @@
+using lk1501j;
+
+namespace DataProviders
+{
+	internal abstract class ValidatorBase
+	{
+		protected ValidatorBase()
+		{
+		}
+	}
+}

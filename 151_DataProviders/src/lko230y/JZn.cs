@@ -1,0 +1,6 @@
+namespace lko230y
+{
+    internal class JZn
+    {
+    }
+}

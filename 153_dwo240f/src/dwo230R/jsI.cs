@@ -1,0 +1,11 @@
+using MelmeTro;
+
+namespace dwo230R
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class jsI
+    {
+    }
+}

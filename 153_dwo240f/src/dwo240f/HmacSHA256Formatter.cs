@@ -1,0 +1,46 @@
+namespace dwo240f {
+	using System;
+	using System.Xml.Serialization;
+	using System.Windows.Forms;
+	using MelmeTro;
+	using System.Security.Cryptography;
+	
+	/// <summary>
+	/// This formatter encodes a string with HmacSHA256.
+	/// </summary>
+	///	<title>hmacsha256 Message Encyrption Formatter</title>
+    ///	<desc>Encrypt a string with the passed-in key and HmacSHA256 algorithm.</desc>
+	///	<param name="key" required="true">The string as a secret key used for encryption.</param>
+	///	<param name="toBase64" required="false">The optional boolean value that specifies whether to convert the result into a base 64 encoded string. Default is true.</param>	
+	///	<param name="isBase64Encoded" required="false">The optional boolean value that specifies whether the key is base 64 encoded. Default is false.</param>	
+	///
+	/// <remarks>
+	/// <example>
+	/// 	<cs:code>
+	///	  	[rss:sqlQuery|hmacsha256('base64Encryption', true, false)]
+	/// 	</cs:code>
+	/// 	The keyed hash of the attribute value is returned.
+	/// </example>
+	/// </remarks>
+	///
+	internal class HmacSHA256Formatter : HmacFormatter, RSBFormatter {
+		/// <summary>
+		/// Unlike the other HMAC formatters, this title lists the isBase64Encoded argument in its
+		/// syntax.
+		/// </summary>
+		public string Info() {
+			String o = "<rsb:info title='[rss:attr | " + "hmacsha256" + "([key], [toBase64, isBase64Encoded])]' desc='Encrypt a string with the passed-in key and HmacSHA256 algorithm.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='key' desc='The string as a secret key used for encryption.' required='true' /><input name='toBase64' desc='The optional boolean value that specifies whether to convert the result into a base 64 encoded string. Default is true.' required='false' /><input name='isBase64Encoded' desc='The optional boolean value that specifies whether the input is base 64 encoded. Default is false.' required='false' /><output desc='The encrypted result.'/></rsb:info>";
+			return o;
+		}
+
+		/// <summary>
+		/// Output is base 64 unless the second argument is false, and the key is base 64 decoded
+		/// only when the third argument reads as true.
+		/// </summary>
+		public override string Format(string value, string[] args) {
+		String out1 = this.ComputeHmac(value, args, HmacAlgorithm.HmacSHA256);
+		return out1;
+		}
+		
+	}
+}

@@ -1,0 +1,9 @@
+namespace dwo240f
+{
+	internal class JYg
+	{
+		public JYg()
+		{
+		}
+	}
+}

@@ -1,0 +1,82 @@
+namespace dwo240f
+{
+	/// <summary>
+	/// This class holds a pair of OAuth tokens and whether or not they are expired.
+	/// </summary>
+	internal class JfI
+	{
+		private string primaryToken;
+
+		private string secondaryToken;
+
+		private bool expired;
+
+		/// <summary>
+		/// The default constructor for this class.
+		/// </summary>
+		public JfI() : this("", "", true)
+		{
+		}
+
+		/// <summary>
+		/// Constructor for this class.
+		/// </summary>
+		/// <param name="ptoken">The primary token.</param>
+		/// <param name="stoken">The secondary token.</param>
+		public JfI(string ptoken, string stoken) : this(ptoken, stoken, true)
+		{
+		}
+
+		/// <summary>
+		/// The constructor for this class.
+		/// </summary>
+		/// <param name="ptoken">The primary OAuth token.</param>
+		/// <param name="stoken">The secondary OAuth token.</param>
+		/// <param name="expired">Whether or not the tokens are expired.</param>
+		public JfI(string ptoken, string stoken, bool expired)
+		{
+			this.primaryToken = ptoken;
+			this.secondaryToken = stoken;
+			this.expired = expired;
+		}
+
+		/// <summary>
+		/// Returns the primary OAuth token.
+		/// </summary>
+		/// <returns>The primary OAuth token.</returns>
+		public string S()
+		{
+			string ptoken = this.primaryToken;
+			return ptoken;
+		}
+
+		/// <summary>
+		/// Returns the secondary OAuth token.
+		/// </summary>
+		/// <returns>The secondary OAuth token.</returns>
+		public string Q()
+		{
+			string stoke = this.secondaryToken;
+			return stoke;
+		}
+
+		/// <summary>
+		/// Returns whether or not the OAuth tokens are expired.
+		/// </summary>
+		/// <returns>Whether or not the OAuth tokens are expired.</returns>
+		public bool R()
+		{
+			bool expired = this.expired;
+			return expired;
+		}
+
+		/// <summary>
+		/// This method will set the secondary token.
+		/// </summary>
+		/// <param name="value">The new token of which to set.</param>
+		public void e(string value)
+		{
+			this.secondaryToken = value;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace dwo240f {
+
+/// <summary>
+/// Adds nothing to JNg beyond its own type.
+/// </summary>
+internal class Jrg :
+  dwo240f.JNg {
+
+  public Jrg() {
+  }
+}
+
+}

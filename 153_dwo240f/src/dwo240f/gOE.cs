@@ -1,0 +1,39 @@
+namespace dwo240f
+{
+    using System.Threading;
+
+    /// <summary>
+    /// <para>Controls page provider</para>
+    /// </summary>
+    internal sealed class gOE
+    {
+        private int value;
+
+        public gOE(int initial)
+        {
+            value = initial;
+        }
+
+        public gOE() : this(0)
+        {
+        }
+
+        public int w()
+        {
+            int current = value;
+            return current;
+        }
+
+        public int a()
+        {
+            // Returns the value before the increment, so the first call gives 0.
+            int previous = Interlocked.Increment(ref value) - 1;
+            return previous;
+        }
+
+        public void n(int newValue)
+        {
+            Interlocked.Exchange(ref value, newValue);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Compression {
+	internal class ConnectionCommitProcedure : ConnectionSetupBase, IRequestPart {
+		public void Execute(IRequestContext context) {
+			ConnectionHelper = new ODataService(context);
+
+			// Check and set the OData version and response format
+			ApplyConnectionSettings(context);
+			ConnectionHelper.ExecuteBatch();
+		}
+
+		public string GetSchemaXml() {
+			string schema = "";
+			return schema;
+		}
+		
+	} // end of class ConnectionCommitProcedure
+	
+}

@@ -1,0 +1,9 @@
+namespace Compression
+{
+	internal class ODataTextPair
+	{
+		public string Primary = "";
+
+		public string Secondary = "";
+	}
+}

@@ -1,0 +1,10 @@
+namespace QueryRewriting
+{
+	/// <summary>
+	/// This is the base of CacheRequest, with a single release member.
+	/// </summary>
+	public interface IDisposableNode
+	{
+		void ReleaseNode();
+	}
+}

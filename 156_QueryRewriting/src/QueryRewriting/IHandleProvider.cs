@@ -1,0 +1,12 @@
+namespace QueryRewriting
+{
+	/// <summary>
+	/// A getter and setter pair for the host.
+	/// </summary>
+	internal interface IHandleProvider
+	{
+		void SetHandle(IConnectionHost host);
+
+		IConnectionHost GetHandle();
+	}
+}

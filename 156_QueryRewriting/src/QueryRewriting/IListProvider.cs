@@ -1,0 +1,10 @@
+namespace QueryRewriting
+{
+	/// <summary>
+	/// A single-method contract that returns an array.
+	/// </summary>
+	internal interface IListProvider
+	{
+		string[] GetList();
+	}
+}

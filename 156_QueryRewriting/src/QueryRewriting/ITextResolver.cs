@@ -1,0 +1,12 @@
+namespace QueryRewriting
+{
+	/// <summary>
+	/// ResolveNames takes no input.
+	/// </summary>
+	internal interface ITextResolver
+	{
+		string ResolveText(string text);
+
+		string[] ResolveNames();
+	}
+}

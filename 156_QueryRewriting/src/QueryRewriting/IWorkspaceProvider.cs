@@ -1,0 +1,10 @@
+namespace QueryRewriting
+{
+	/// <summary>
+	/// This returns the CacheRequest contract.
+	/// </summary>
+	internal interface IWorkspaceProvider
+	{
+		CacheRequest GetWorkspace();
+	}
+}

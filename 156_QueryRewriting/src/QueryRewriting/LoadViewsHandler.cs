@@ -1,0 +1,7 @@
+namespace QueryRewriting
+{
+	/// <summary>
+	/// The arguments pair a metadata node with view info.
+	/// </summary>
+	internal delegate void LoadViewsHandler(RequestArgs<MetadataNodeBase, ViewInfo> args);
+}

@@ -1,0 +1,13 @@
+namespace QueryRewriting
+{
+    sealed class NoLimit : global::QueryRewriting.ConnectionEvents
+    {
+        public void Check()
+        {
+        }
+
+        public void Record()
+        {
+        }
+    }
+}

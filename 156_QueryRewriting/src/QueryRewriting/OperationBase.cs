@@ -1,0 +1,10 @@
+namespace QueryRewriting
+{
+    class OperationBase
+    {
+        public OperationBase() {
+        }
+        public virtual void Execute(Connection commandThread) {
+        }
+    }
+}

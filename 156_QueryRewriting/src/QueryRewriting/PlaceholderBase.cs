@@ -1,0 +1,5 @@
+using System; using System.Text;
+namespace QueryRewriting {
+internal class PlaceholderBase
+{
+}}

@@ -1,0 +1,6 @@
+namespace QueryRewriting
+{
+    internal class QueryHelpers
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using System.Runtime.Remoting.Messaging;
+
+namespace QueryRewriting
+{
+	internal class ReservedPlaceholder {}
+}

@@ -1,0 +1,10 @@
+namespace QueryRewriting
+{
+	internal sealed class SmimeException : PgpException
+	{
+		internal SmimeException(int code, string msg)
+			: base(code, msg)
+		{
+		}
+	}
+}

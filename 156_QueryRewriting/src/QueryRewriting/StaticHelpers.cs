@@ -1,0 +1,10 @@
+namespace QueryRewriting
+{
+    class StaticHelpers
+    {
+        /// <summary>
+        /// Private constructor so the class cannot be instantiated; it only groups static members.
+        /// </summary>
+        private StaticHelpers() { }
+    }
+}

@@ -1,0 +1,8 @@
+namespace QueryRewriting {
+  /// <summary>
+  /// Empty type with only a parameterless constructor.
+  /// </summary>
+  internal class TransportMarker {
+    public TransportMarker () {}
+  }
+}

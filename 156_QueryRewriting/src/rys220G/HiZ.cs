@@ -1,0 +1,83 @@
+using System.Security.Cryptography;
+
+namespace rys220G
+{
+    /// <summary>
+    /// Wraps SymmetricAlgorithm properties as virtual accessors.
+    /// </summary>
+    abstract class HiZ : SymmetricAlgorithm
+    {
+        public virtual int T()
+        {
+            int size = this.KeySize;
+            return size;
+        }
+
+        public virtual void I(int size)
+        {
+            this.KeySize = size;
+        }
+
+        public virtual int r()
+        {
+            int size = this.BlockSize;
+            return size;
+        }
+
+        public virtual void q(int size)
+        {
+            this.BlockSize = size;
+        }
+
+        public virtual int f()
+        {
+            int size = this.FeedbackSize;
+            return size;
+        }
+
+        public virtual void C(int size)
+        {
+            this.FeedbackSize = size;
+        }
+
+        public virtual byte[] gE()
+        {
+            byte[] iv = this.IV;
+            return iv;
+        }
+
+        public virtual void QB(byte[] iv)
+        {
+            // The IV is cloned, so later changes to the caller's array do not affect the cipher.
+            this.IV = (byte[])iv.Clone();
+        }
+
+        public virtual byte[] X()
+        {
+            byte[] key = this.Key;
+            return key;
+        }
+
+        public virtual void Qs(byte[] key)
+        {
+            // The key is cloned, so later changes to the caller's array do not affect the cipher.
+            this.Key = (byte[])key.Clone();
+        }
+
+        public override CipherMode Mode {
+            get {
+                CipherMode mode = base.Mode;
+                return mode;
+            }
+            set {
+                // Only ECB, the modes after CFB other than 6 and 7, and so on reach the base
+                // setter. CBC to CFB, CTS, 6 and 7 are stored only in ModeValue, which skips the
+                // base validation.
+                if (value != CipherMode.CTS && (int)value != 6 && ((int)value < (int)CipherMode.CBC || (int)CipherMode.CFB < (int)value) && (int)value != 7) {
+                    base.Mode = value;
+                }
+                this.ModeValue = value;
+            }
+        }
+    }
+}

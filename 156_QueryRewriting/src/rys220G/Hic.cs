@@ -1,0 +1,9 @@
+namespace rys220G
+{
+	/// <summary>
+	/// Empty class with no members.
+	/// </summary>
+	class Hic
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace EvdeFen.ODBC.Workday
+{
+	internal class QueryProcessor
+	{
+	}
+}

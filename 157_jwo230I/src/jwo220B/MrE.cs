@@ -1,0 +1,11 @@
+namespace jwo220B
+{
+    using System.Windows.Forms;
+
+    class MrE
+    {
+        public MrE()
+        {
+        }
+    }
+}

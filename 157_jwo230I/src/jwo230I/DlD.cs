@@ -1,0 +1,6 @@
+namespace jwo230I
+{
+	internal class DlD
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using evdefen.util;
+namespace jwo230I
+{
+	class Dlb
+	{
+	}
+}

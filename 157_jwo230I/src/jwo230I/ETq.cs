@@ -1,0 +1,134 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+namespace jwo230I
+{
+  /// <summary>
+  /// OrderedDictionary wrapper. Single operations lock the current inner dictionary, and removers
+  /// replace the whole ETq instead of mutating one being enumerated.
+  /// </summary>
+  sealed internal class ETq
+  {
+    
+    // Fields
+
+    private OrderedDictionary collection;
+
+    // Constructors
+
+    public ETq()
+    {
+      collection = new OrderedDictionary();
+    }
+
+    public ETq(OrderedDictionary collection)
+    {
+      this.collection = collection;
+    }
+
+    // Methods
+
+    public bool b(object key)
+    {
+      bool lockTaken = false;
+      bool flag;
+      OrderedDictionary collection = default(OrderedDictionary);
+      try
+      {
+        System.Threading.Monitor.Enter(collection = this.collection, ref lockTaken);
+        flag = this.collection.Contains(key);
+      }
+      finally
+      {
+        if (lockTaken)
+        {
+          System.Threading.Monitor.Exit(collection);
+        }
+      }
+      return flag;
+    }
+
+    public object n(string key)
+    {
+      bool lockTaken = false;
+      object obj;
+      OrderedDictionary collection = default(OrderedDictionary);
+      try
+      {
+        System.Threading.Monitor.Enter(collection = this.collection, ref lockTaken);
+        obj = this.collection[(object)key];
+      }
+      finally
+      {
+        if (lockTaken)
+        {
+          System.Threading.Monitor.Exit(collection);
+        }
+      }
+      return obj;
+    }
+
+    public void y(object key, object value)
+    {
+      bool lockTaken = false;
+      OrderedDictionary collection = default(OrderedDictionary);
+      try
+      {
+        System.Threading.Monitor.Enter(collection = this.collection, ref lockTaken);
+        // Add throws on a duplicate key, which is why callers remove an existing key first.
+        this.collection.Add(key, value);
+      }
+      finally
+      {
+        if (lockTaken)
+        {
+          System.Threading.Monitor.Exit(collection);
+        }
+      }
+    }
+
+    public void H(object key)
+    {
+      bool lockTaken = false;
+      OrderedDictionary collection = default(OrderedDictionary);
+      try
+      {
+        System.Threading.Monitor.Enter(collection = this.collection, ref lockTaken);
+        this.collection.Remove(key);
+      }
+      finally
+      {
+        if (lockTaken)
+        {
+          System.Threading.Monitor.Exit(collection);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Returns an unlocked enumerator. Callers must hold a lock on this ETq while iterating,
+    /// because the inner dictionary is a different object.
+    /// </summary>
+    public IDictionaryEnumerator b()
+    {
+      IDictionaryEnumerator enumerator = this.collection.GetEnumerator();
+      return enumerator;
+    }
+
+    /// <summary>
+    /// Shallow copy that keeps insertion order. Values are shared, not cloned, and the copy is
+    /// taken without a lock.
+    /// </summary>
+    public ETq n()
+    {
+      OrderedDictionary collection = new OrderedDictionary(this.collection.Count);
+      IDictionaryEnumerator enumerator = this.collection.GetEnumerator();
+      while (enumerator.MoveNext())
+      {
+        collection.Add(enumerator.Key, enumerator.Value);
+      }
+      ETq querySchema = new ETq(collection);
+      return querySchema;
+    }
+  }
+}

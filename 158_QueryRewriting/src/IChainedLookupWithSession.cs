@@ -1,0 +1,9 @@
+namespace QueryRewriting {
+	/// <summary>
+	/// Chained lookup that also exposes its lookup session.
+	/// </summary>
+	internal interface IChainedLookupWithSession : IChainedLookup
+	{
+		LookupSession GetSession();
+	}
+}

@@ -1,0 +1,9 @@
+namespace QueryRewriting {
+	/// <summary>
+	/// Reports a position.
+	/// </summary>
+	internal interface ICounter
+	{
+		int GetPosition();
+	}
+}

@@ -1,0 +1,9 @@
+namespace QueryRewriting {
+	/// <summary>
+	/// Explicit release.
+	/// </summary>
+	internal interface IDisposable2
+	{
+		void Release();
+	}
+}

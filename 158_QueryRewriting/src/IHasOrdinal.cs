@@ -1,0 +1,9 @@
+namespace QueryRewriting {
+	/// <summary>
+	/// Supplies an ordinal.
+	/// </summary>
+	internal interface IHasOrdinal
+	{
+		int GetOrdinal();
+	}
+}

@@ -1,0 +1,9 @@
+namespace QueryRewriting {
+	/// <summary>
+	/// Resettable object.
+	/// </summary>
+	internal interface IResettable
+	{
+		void Reset();
+	}
+}

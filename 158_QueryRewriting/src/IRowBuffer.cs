@@ -1,0 +1,11 @@
+namespace QueryRewriting {
+	/// <summary>
+	/// Buffered row source.
+	/// </summary>
+	internal interface IRowBuffer
+	{
+		int GetBufferedCount();
+
+		IRowList2 GetCurrentRow();
+	}
+}

@@ -1,0 +1,9 @@
+namespace QueryRewriting {
+	/// <summary>
+	/// Takes a batch of rows.
+	/// </summary>
+	internal interface IRowConsumer
+	{
+		void Consume(IStringList[] rows);
+	}
+}

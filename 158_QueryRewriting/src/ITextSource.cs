@@ -1,0 +1,9 @@
+namespace QueryRewriting {
+	/// <summary>
+	/// Returns a text value.
+	/// </summary>
+	internal interface ITextSource
+	{
+		string GetText();
+	}
+}

@@ -1,0 +1,13 @@
+namespace QueryRewriting
+{
+
+    internal class LegacyLoader
+    {
+        /// <summary>
+        /// Empty constructor; the class holds no state.
+        /// </summary>
+        public LegacyLoader()
+        {
+        }
+    }
+}

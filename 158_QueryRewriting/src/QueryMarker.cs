@@ -1,0 +1,8 @@
+namespace QueryRewriting {
+    internal class QueryMarker
+    {
+        public QueryMarker()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using QueryRewriting;
+
+namespace QueryRewriting {
+    internal class ReaderOptions {
+        public ReaderOptions() {
+        }
+    }
+}

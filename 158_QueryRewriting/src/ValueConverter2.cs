@@ -1,0 +1,9 @@
+using System.Transactions;
+using QueryRewriting;
+
+namespace QueryRewriting {
+    internal class ValueConverter2 {
+        public ValueConverter2() {
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+
+namespace garroDex
+{
+
+  /// <summary>
+  /// Equality and the hash code depend only on the name, so the flag set through X does not affect
+  /// lookups in sets or dictionaries.
+  /// </summary>
+  internal class EYC
+  {
+    private bool flag = false;
+    private string name = "";
+
+    public EYC(string value)
+    {
+      name = value;
+    }
+
+    public bool g()
+    {
+      bool result = flag;
+      return result;
+    }
+
+    public void X(bool value)
+    {
+      flag = value;
+    }
+
+    public string w()
+    {
+      string result = name;
+      return result;
+    }
+
+    public override int GetHashCode()
+    {
+      int result = name == null ? 0 : name.GetHashCode();
+      return result;
+    }
+
+    public override bool Equals(object other)
+    {
+      EYC item;
+      bool result;
+
+      if (other == null)
+      {
+        result = false;
+      }
+      else if (other == (object) this)
+      {
+        result = true;
+      }
+      else if (!(other is EYC))
+      {
+        result = false;
+      }
+      else
+      {
+        item = (EYC) other;
+
+        // Throws if either name is null, even though GetHashCode accepts a null name.
+        if (item.w().Equals(this.w()))
+        {
+          result = true;
+        }
+        else
+        {
+          result = false;
+        }
+      }
+
+      return result;
+    }
+  }
+}

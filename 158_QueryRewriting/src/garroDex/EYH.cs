@@ -1,0 +1,67 @@
+namespace garroDex
+{
+  internal sealed class EYH
+  {
+    /// <summary>
+    /// Lookup table for the reflected CRC-32 polynomial 0xEDB88320, with one entry per byte value.
+    /// </summary>
+    public static readonly uint[] r;
+    /// <summary>
+    /// The register starts at all ones and e() inverts it, which is the standard CRC-32 framing;
+    /// p() restores the start state.
+    /// </summary>
+    private uint crc = 0xFFFFFFFF;
+
+    static EYH()
+    {
+      r = new uint[256];
+
+      for (uint index = 0; index < 256; index++)
+      {
+        uint value = index;
+        for (int bit = 0; bit < 8; bit++)
+        {
+          if ((value & 1) != 0)
+          {
+            value = (value >> 1) ^ 0xEDB88320;
+          }
+          else
+          {
+            value >>= 1;
+          }
+        }
+
+        r[index] = value;
+      }
+    }
+
+    public void p()
+    {
+      crc = 0xFFFFFFFF;
+    }
+
+    public void g(byte[] data, uint offset, uint count)
+    {
+      for (uint i = 0; i < count; i++)
+      {
+        // Processes one byte per step: the low byte of the register XORed with the input byte
+        // selects the table entry. offset + count must stay within data.
+        crc = r[((byte) crc) ^ data[offset + i]] ^ (crc >> 8);
+      }
+    }
+
+    public void w(byte[] data, int offset, int count)
+    {
+      for (uint i = 0; i < count; i++)
+      {
+        crc = r[((byte) crc) ^ data[offset + i]] ^ (crc >> 8);
+      }
+    }
+
+    public uint e()
+    {
+      uint result = crc ^ 0xFFFFFFFF;
+      return result;
+    }
+  }
+}

@@ -1,0 +1,6 @@
+namespace qualaria {
+	/// <summary>
+	/// Adds no behaviour of its own and acts exactly as its base.
+	/// </summary>
+	internal class GreaterThanAliasFormatter : GreaterThanFormatter {}
+}

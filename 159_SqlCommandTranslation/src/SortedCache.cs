@@ -1,0 +1,9 @@
+namespace SqlCommandTranslation {
+    /// <summary>
+    /// Adds nothing to SortedMap.
+    /// </summary>
+    internal class SortedCache<TKey, TValue> : SortedMap<TKey, TValue> {
+        public SortedCache() {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace fensato {
+
+	internal abstract class EUE {
+
+		public abstract byte[] yq(object p0);
+	}
+}

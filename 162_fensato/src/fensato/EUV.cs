@@ -1,0 +1,11 @@
+namespace fensato {
+
+	internal sealed class EUV {
+
+		public string W;
+
+		public EUV() {
+			W = null;
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System.Runtime.CompilerServices;
+
+
+namespace fensato
+{
+	/// <summary>
+	/// A single shared marker for tuple positions that were missing from the encoded value.
+	/// </summary>
+	sealed internal class EdC : EdI
+	{
+		private EdC ()
+		{
+		}
+
+
+		private static readonly EdC instance = new EdC();
+
+
+
+		public override string ToString()
+
+		{
+			
+			string text = "None";
+			return text;
+
+		}
+
+
+
+		public static EdI e()
+		{
+
+			EdI result = instance;
+
+			return result;
+
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using System.Runtime.CompilerServices;
+
+namespace fensato
+{
+	/// <summary>
+	/// Common base for the marker and set values that can appear among decoded values.
+	/// </summary>
+	abstract internal class EdI
+	{
+		protected EdI()
+		{
+		}
+	}
+}

@@ -1,0 +1,43 @@
+using System.Runtime.CompilerServices;
+
+
+
+namespace fensato
+
+{
+    /// <summary>
+    /// One decoded row. The array is held as given, not copied.
+    /// </summary>
+    internal class EdM
+
+    {
+
+
+
+        private object[] values;
+
+
+
+        public EdM(object[] rowValues)
+
+        {
+
+            values = rowValues;
+
+        }
+
+
+
+        public object[] h()
+
+        {
+
+            object[] result = values;
+
+            return result;
+
+        }
+
+    }
+
+}

@@ -1,0 +1,191 @@
+using System.Runtime.CompilerServices;
+
+
+
+namespace fensato
+
+{
+    /// <summary>
+    /// Describes a type. It holds parallel arrays of element type codes, element descriptors and,
+    /// for user types, field names.
+    /// </summary>
+    internal class EdN
+
+    {
+
+        private readonly string name;
+
+        private readonly string typeName;
+
+
+
+        private readonly int count;
+
+
+
+        private readonly int[] typeCodes;
+
+
+
+        private readonly string[] fieldNames;
+
+
+
+        private readonly EdN[] elementTypes;
+
+
+
+        public EdN(string javaName) : this(null, javaName, new int[0], new EdN[0], null)
+
+        {
+
+        }
+
+
+
+        /// <summary>
+        /// The elements array, and attributes when given, must be at least as long as codes. Their
+        /// entries are copied only up to that length.
+        /// </summary>
+        public EdN(string typeLabel, string javaName, int[] codes, EdN[] elements, string[] attributes)
+
+        {
+
+            name = typeLabel;
+
+            typeName = javaName;
+
+            count = codes.Length;
+
+            typeCodes = new int[count];
+
+            elementTypes = new EdN[count];
+
+            if (attributes != null)
+            {
+
+                // Field names exist only when attributes are given. Without them, h throws and Q
+                // returns 0.
+                fieldNames = new string[count];
+
+            }
+            else
+
+            {
+
+                fieldNames = null;
+
+            }
+
+            int index;
+
+            for (index = 0; index < count; index++)
+
+            {
+
+                typeCodes[index] = codes[index];
+
+                elementTypes[index] = elements[index];
+
+                if (attributes != null)
+
+                {
+
+                    fieldNames[index] = attributes[index];
+
+                }
+
+            }
+
+        }
+
+
+
+        public string m()
+
+        {
+
+            string result = typeName;
+
+            return result;
+
+        }
+
+
+
+        public int e()
+
+        {
+
+            int result = count;
+
+            return result;
+
+        }
+
+
+
+        public int K(int index)
+
+        {
+
+            int result = typeCodes[index];
+
+            return result;
+
+        }
+
+
+
+        public EdN j(int index)
+
+        {
+
+            EdN result = elementTypes[index];
+
+            return result;
+
+        }
+
+
+
+        public string h(int index)
+
+        {
+
+            string result = fieldNames[index];
+
+            return result;
+
+        }
+
+
+
+        public int Q()
+
+        {
+
+            int result;
+
+            if (fieldNames != null)
+
+            {
+
+                result = fieldNames.Length;
+
+            }
+            else
+
+            {
+
+                result = 0;
+
+            }
+
+            return result;
+
+        }
+
+    }
+
+}

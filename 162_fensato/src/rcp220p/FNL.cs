@@ -1,0 +1,13 @@
+namespace rcp220p 
+{
+	internal sealed class FNL : FNi
+	{
+		/// <summary>
+		/// A path of exactly one part, the given key.
+		/// </summary>
+		public FNL(int index, int type, object key) : base(index, type)
+		{
+			h = new object[] {key};
+		}
+	}
+}

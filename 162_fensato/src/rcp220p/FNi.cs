@@ -1,0 +1,40 @@
+namespace rcp220p 
+{
+	/// <summary>
+	/// One column mapping: a source index, a type, and a path that is empty unless a subclass sets
+	/// one.
+	/// </summary>
+	internal abstract class FNi
+	{
+		// Column index.
+		protected internal readonly int a;
+		private readonly int dataType;
+
+		protected internal object[] y = new object[0];
+		protected internal object[] h = new object[0];
+
+		protected internal FNi(int index, int type)
+		{
+			a        = index;
+			dataType = type;
+		}
+
+		public int v()
+		{
+			int result = a;
+			return result;
+		}
+
+		public object[] k()
+		{
+			object[] result = h;
+			return result;
+		}
+
+		public int f()
+		{
+			int result = dataType;
+			return result;
+		}
+	}
+}

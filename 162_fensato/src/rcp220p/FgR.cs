@@ -1,0 +1,15 @@
+namespace rcp220p {
+  internal sealed class FgR : FgP {
+    public override string ToString ( ) {
+      string text = "None";
+      return text;
+    }
+    public static FgP aZ ( ) {
+      FgP value = instance;
+      return value;
+    }
+    private static readonly FgR instance = new FgR ( );
+    private FgR ( ) {
+    }
+  }
+}

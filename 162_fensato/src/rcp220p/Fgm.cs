@@ -1,0 +1,80 @@
+namespace rcp220p {
+  // collection of column metadata, consists of a collection of child type info
+  internal class Fgm {
+    private readonly string keyspace; // column keyspace
+    private readonly string typeName; // type name
+    private readonly int childCount; // total child number
+    private readonly int[] childTypes; // child type codes
+    private readonly string[] fieldNames;
+    private readonly Fgm[] children; // list of sub type info
+    /// <summary>
+    /// A leaf type has no children and no field names.
+    /// </summary>
+    public Fgm ( string typeName )
+      : this ( null, typeName, new int[0], new Fgm[0], null ) {
+    }
+    public Fgm ( string keyspace, string typeName, int[] types, Fgm[] subTypes, string[] names ) {
+      this . keyspace = keyspace;
+      this . typeName = typeName;
+      childCount = types . Length;
+      this . childTypes = new int[childCount];
+      children = new Fgm[childCount];
+      bool noNames = names == null;
+      if ( !noNames ) {
+        fieldNames = new string[childCount];
+      }
+      else {
+        fieldNames = null;
+      }
+
+      for ( int index = 0; index < childCount; index++ ) {
+        this . childTypes [ index ] = types [ index ];
+        children [ index ] = subTypes [ index ];
+        noNames = names == null;
+        if ( !noNames ) {
+          fieldNames [ index ] = names [ index ];
+        }
+      }
+    }
+    public string y ( ) {
+      string value = typeName;
+      return value;
+    }
+    public int T ( ) {
+      int value = childCount;
+      return value;
+    }
+
+    // child type code
+    public int A ( int index ) {
+      int value = this . childTypes [ index ];
+      return value;
+    }
+
+    // sub type info
+    public Fgm k ( int index ) {
+      Fgm value = children [ index ];
+      return value;
+    }
+    /// <summary>
+    /// Throws when the info was built without names; P returns 0 in that case.
+    /// </summary>
+    public string W ( int index ) {
+      string value = fieldNames [ index ];
+      return value;
+    }
+    public int P ( ) {
+      int count;
+      bool hasNames = !( fieldNames == null );
+      if ( !hasNames ) {
+        count = 0;
+      }
+      else {
+        count = fieldNames . Length;
+      }
+
+      return count;
+    }
+
+  }
+}

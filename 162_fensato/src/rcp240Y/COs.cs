@@ -1,0 +1,7 @@
+namespace rcp240Y {
+    internal sealed class COs
+    {
+		private COs() { }
+		public static COs c = new COs();
+	}
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+
+namespace rcp240Y
+{
+	/// <summary>
+	/// A FIFO wrapper around Queue. NJ throws on an empty queue, so callers check Nc first under
+	/// the pool lock.
+	/// </summary>
+	internal sealed class Cid<T>
+	{
+		public int Nc ()
+		{
+			int count = this.items.Count;
+
+			return count;
+		}
+
+		public void X (T item)
+		{
+			this.items.Enqueue (item);
+		}
+
+		public T NJ ()
+		{
+			T item = this.items.Dequeue ();
+
+			return item;
+		}
+
+		private Queue<T> items = new Queue<T> ();
+	}
+}

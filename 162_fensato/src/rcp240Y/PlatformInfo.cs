@@ -1,0 +1,14 @@
+namespace rcp240Y
+{
+	internal static class PlatformInfo
+	{
+		/// <summary>
+		/// Always returns false; callers never see this feature as available.
+		/// </summary>
+		public static bool IsEnabled()
+		{
+			bool flag = false;
+			return flag;
+		}
+	}
+}

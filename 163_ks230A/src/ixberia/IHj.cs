@@ -1,0 +1,9 @@
+namespace ixberia {
+	/// <summary>
+	/// Takes all its behaviour from IHH.
+	/// </summary>
+	internal class IHj : IHH {
+		public IHj() {
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ks230A
+{
+	internal struct Cvt
+	{
+		public IntPtr X;
+	}
+}

@@ -1,0 +1,15 @@
+using ks0D4;
+using ks2d7;
+using ks8cd;
+
+namespace ks230A
+{
+	internal interface PCi
+	{
+		bool n(bX A);
+
+		rj B();
+
+		rj r();
+	}
+}

@@ -1,0 +1,7 @@
+namespace ks230A
+{
+	internal interface Pbo
+	{
+		object AD();
+	}
+}

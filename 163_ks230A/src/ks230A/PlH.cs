@@ -1,0 +1,13 @@
+using ks0D4;
+using ks2d7;
+using ks8cd;
+
+namespace ks230A
+{
+	public interface PlH
+	{
+		Pzi Jx();
+
+		Pdz Jr();
+	}
+}

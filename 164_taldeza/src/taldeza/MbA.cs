@@ -1,0 +1,129 @@
+namespace taldeza {
+    using System;
+    
+    
+    /// <summary>
+    /// INSERT INTO `bucket` (KEY, VALUE) VALUES ("document::1", {"type": "person"});
+    /// </summary>
+    internal class MbA : MbM, qW {
+        private MLN input;
+        
+        private string insertTemplate = "INSERT INTO `{0}` (KEY, VALUE) VALUES ({1}, {2})";
+        
+        public virtual void Va(MLN a) {
+            this.input = a;
+            base.r(this);
+            base.chf = new Mbq(this.input);
+            MbM.c(this.input, base.l);
+            if ((MGL.A() == true)) {
+                MGL.sl(this.input, null);
+                base.l.Ps("UsePlatformHTTPClient=true");
+            }
+            string server = this.input.OL("server");
+            string tableName = this.input.OL("TableName");
+            string id = this.input.OL("id");
+            if ((MGL.Tg(id) == true)) {
+                throw new MSt("CouchbaseException", "You must declare an id (primary key) when inserting a new document.");
+            }
+            if ((id[0] != '"')) {
+                id = ("\"" + id);
+            }
+            if ((id[(id.Length - 1)] != '"')) {
+                id = (id + "\"");
+            }
+            string document = this.BuildDocument(this.input);
+            string query = MGL.sU(this.insertTemplate, tableName, id, document);
+            base.l.PP(query);
+            base.l.Pv(MbM.x(server, MbM.u));
+            base.l.M("application/xml");
+            base.chf.e(true);
+            base.chf.ge('.');
+            base.chf.e(null, "/", true);
+            try {
+                Myo<MIt> results = new Myo<MIt>();
+                base.l.Pc(base.l.z());
+                MbM.y(this.input, base.l);
+                results = base.chf.F();
+                this.ReadResult(this.input, results);
+            }
+            catch (Exception ex) {
+                MbM.I(this.input, base.l, ex);
+                throw new MGM(ex);
+            }
+        }
+        
+        private string BuildNestedJson(Myo<string> columnNames, MyD values) {
+            Mbr writer = new Mbr();
+            Myp<string> names = columnNames.d();
+            try {
+                for (
+                ; names.MoveNext(); 
+                ) {
+                    string name = names.Current;
+                    writer.M(("/json/" + name.Replace("_", "/")), values.G(name).ToString());
+                }
+            }
+            finally {
+                if ((names != null)) {
+                    ((IDisposable)(names)).Dispose();
+                }
+            }
+            writer.s(false);
+            string json = writer.ToString();
+            string result = MyN.F(json, 1, (json.Length - 1));
+            return result;
+        }
+        
+        private string BuildDocument(MLN request) {
+            MyD nestedValues = new MyD();
+            Myo<string> nestedNames = new Myo<string>();
+            string json = "{ ";
+            int index = 0;
+            for (
+            ; (index < request.Ou("columnname")); 
+            ) {
+                string columnName = request.kQ("columnname", index);
+                if ((columnName.IndexOf("_") > -1)) {
+                    nestedNames.Add(columnName);
+                    nestedValues.c(columnName, request.kQ("columnvalue", index));
+                }
+                else {
+                    if ((json.Equals("{ ") != true)) {
+                        json = (json + ",");
+                    }
+                    json = (((((json + "\"") 
+                                + request.kQ("columnname", index)) + "\": ") 
+                                + request.kQ("columnvalue", index)));
+                }
+                index = (index + 1);
+            }
+            if ((nestedValues.G() > 0)) {
+                if ((json.Equals("{ ") != true)) {
+                    json = (json + ",");
+                }
+                json = (json + this.BuildNestedJson(nestedNames, nestedValues));
+            }
+            json = (json + " }");
+            string result = json;
+            return result;
+        }
+        
+        private void ReadResult(MLN request, Myo<MIt> results) {
+            MIt first = results.l(0);
+            request.kV("success", (first.YN("status").Equals("success") + ""));
+            request.kV("id", request.OL("id"));
+            request.OY();
+        }
+        
+        public virtual string QS() {
+            string info = this.t();
+            return info;
+        }
+        
+        protected internal virtual string t() {
+            string info = ((("<rsb:info desc=\'Inserts a new document in the bucket specified.\'>" + MbM.R) 
+                        + "<input name=\'timeout\'           desc=\'Timeout, in seconds, for the operation to complete. Zero (0) means no timeout.\' default=\'60\' /><input name=sslcert             desc=\'The SSL certificate to be accepted from the server. Any other certificate will be rejected. This can take the form of a full PEM certificate, the path to a file containing the certificate, the public key, the MD5 thunbprint or the SHA1 thumbprint. If not specified any valid certificate will be accepted.\' def=\'TRUSTED\'/><input name=tablename             desc=\'The table where the document will be inserted.\'/><input name=server                desc=\'The address of the Couchbase server.\'/><input name=id                    desc=\'The unique id for the document.\'/><input name=columnname#           desc=\'The name of the column to be inserted.\'/><input name=columnvalue#          desc=\'The value of the column to be inserted.\'/><output name=rows@next            desc=\'The next page token of current result page.\' /><output name=*                    desc=\'Entities may be returned with many values.\'/></rsb:info>"));
+            return info;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+#pragma warning disable 1591
+namespace SharePointConnector {
+    internal class SharePointDefaults {
+    
+    }
+}

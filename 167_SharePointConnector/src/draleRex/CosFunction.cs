@@ -1,0 +1,24 @@
+namespace draleRex {
+
+    // COS()
+    internal class CosFunction : Py
+    {
+        public CosFunction() : base("COS", 8, 1, 1)
+        {
+        }
+
+        public override object Kc(object[] args)
+        {
+            this.b(args);
+
+            if (args[0] == null) {
+                return null;
+            }
+
+            double value = Py.t.J(args[0], 0d);
+            return System.Math.Cos(value);
+        }
+
+    }
+
+}

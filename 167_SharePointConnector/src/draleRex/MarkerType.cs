@@ -1,0 +1,10 @@
+namespace draleRex {
+
+    /// <summary>
+    /// Has no members; only its type identity is used.
+    /// </summary>
+    internal class MarkerType
+    {
+    }
+
+}

@@ -1,0 +1,13 @@
+namespace draleRex
+{
+    /// <summary>
+    /// MEDIAN, typed like AVG.
+    /// </summary>
+    internal sealed class Rhg : RhS
+    {
+        public Rhg()
+            : base(RhE.r)
+        {
+        }
+    }
+}

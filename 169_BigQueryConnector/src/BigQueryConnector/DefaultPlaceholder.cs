@@ -1,0 +1,8 @@
+using BigQueryConnector;
+
+namespace BigQueryConnector
+{
+	internal class DefaultPlaceholder
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal interface ICountProvider
+    {
+        /// <summary>
+        /// Returns the number of items.
+        /// </summary>
+        int GetCount();
+    }
+}

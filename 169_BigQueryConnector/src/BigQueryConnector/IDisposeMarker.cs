@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal interface IDisposeMarker
+    {
+        /// <summary>
+        /// Marks the object as disposed.
+        /// </summary>
+        void MarkDisposed();
+    }
+}

@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal interface IGroupLookup
+    {
+        /// <summary>
+        /// Returns the lookup object.
+        /// </summary>
+        lrJ GetLookup();
+    }
+}

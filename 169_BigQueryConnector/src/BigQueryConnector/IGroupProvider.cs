@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal interface IGroupProvider
+    {
+        /// <summary>
+        /// Returns the source of the groups.
+        /// </summary>
+        IGroupSource GetSource();
+    }
+}

@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal interface IHeapWriter
+    {
+        /// <summary>
+        /// Appends the data.
+        /// </summary>
+        void Write(byte[] data);
+    }
+}

@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal interface IItemBatch
+    {
+        /// <summary>
+        /// Adds a batch of records.
+        /// </summary>
+        void Add(ConfigRecord[] records);
+    }
+}

@@ -1,0 +1,11 @@
+namespace BigQueryConnector
+{
+    internal interface ILeafNode : IElementNode, IObjectHolder, INode
+    {
+        /// <summary>
+        /// Leaf tests.
+        /// </summary>
+        bool IsLeaf();
+        bool IsValue();
+    }
+}

@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal interface IPairWriter : re, rQ
+    {
+        /// <summary>
+        /// Writes one name and value pair.
+        /// </summary>
+        void WritePair(string name, string value);
+    }
+}

@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal interface IRangeWriter
+    {
+        /// <summary>
+        /// Reports progress as current out of total.
+        /// </summary>
+        void OnProgress(long current, long total);
+    }
+}

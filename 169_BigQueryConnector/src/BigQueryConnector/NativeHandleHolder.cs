@@ -1,0 +1,10 @@
+namespace BigQueryConnector
+{
+    internal struct NativeHandleHolder
+    {
+        /// <summary>
+        /// Wraps a single native handle.
+        /// </summary>
+        public nint Handle;
+    }
+}

@@ -1,0 +1,5 @@
+namespace BigQueryConnector {
+
+  public abstract class ProviderFactoryBase : System.Data.Common.DbProviderFactory {
+  }
+}

@@ -1,0 +1,8 @@
+namespace BigQueryConnector {
+	/// <summary>
+	/// This class holds no state.
+	/// </summary>
+	internal class SchemaMarker {
+		public SchemaMarker() { }
+	}
+}

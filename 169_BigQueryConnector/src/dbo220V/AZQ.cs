@@ -1,0 +1,26 @@
+using dbo220V;
+
+namespace dbo220V
+{
+	internal sealed class aZq
+	{
+		public readonly string I;
+
+		public readonly string J;
+
+		public readonly bool R;
+
+		public readonly bool l;
+
+		/// <summary>
+		/// Holds two strings and two flags, set once here and never changed afterwards.
+		/// </summary>
+		public aZq(string firstText, string secondText, bool firstFlag, bool secondFlag)
+		{
+			I = firstText;
+			J = secondText;
+			R = firstFlag;
+			l = secondFlag;
+		}
+	}
+}

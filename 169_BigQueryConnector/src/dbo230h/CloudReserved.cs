@@ -1,0 +1,10 @@
+namespace dbo230h
+{
+  /// <summary>
+  /// Holds no members.
+  /// </summary>
+  internal class CloudReserved
+  {
+  }
+
+}

@@ -1,0 +1,9 @@
+namespace reo150R
+{
+    internal sealed class GWj : Mz
+    {
+        public GWj(string text)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace reo150R {
+  internal class SMTPSchemaDefinition : BaseConnection {
+    public SMTPSchemaDefinition() {
+    }
+  }
+}

@@ -1,0 +1,16 @@
+#pragma warning disable 659, 661
+
+namespace rxo200P
+{
+    internal static class FlagProvider
+    {
+        /// <summary>
+        /// Always returns false; no input or state changes the result.
+        /// </summary>
+        public static bool GetFlag()
+        {
+            bool flag = false;
+            return flag;
+        }
+    }
+}

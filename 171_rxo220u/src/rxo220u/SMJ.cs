@@ -1,0 +1,47 @@
+using CUpd;
+using CUpd.JSON;
+using CSUt;
+using CSPK;
+using CSQr;
+using CSNR;
+using System;
+using CIHt;
+
+namespace rxo220u {						   
+		
+	/// <summary>
+	/// Truncates a file to NewLength asynchronously; the result arrives in yJ.
+	/// </summary>
+	internal class SMJ:fV, uh {
+
+		private SnO parameters=new SnO();
+		private cef savedContext;
+		
+		public void HQ(cef context) {
+			parameters.d(context, Sne.Pk.TRUNCATE);
+			parameters.q(new string[]{"NewLength", "user.name"}, new string[]{parameters.h(), parameters.nm()});
+			savedContext=context;
+			cOA request=context.JZ();
+			pO.KK(context.JQ(), request, true);
+			Snt operation=new Snt(context, true);			
+			request.NI("url", parameters.n());
+			request.NI("requesttype", "post");
+			savedContext.Is((fV)operation, request, (uh) this);
+		}
+
+		public string yg() {
+			string result="";
+			return result;
+		}
+
+		/// <summary>
+		/// A missing boolean in the response is reported as false.
+		/// </summary>
+		public void yJ(cOA response) {
+			bool success=pO.QH(response.MH("boolean"), false);
+			savedContext.Jg().Mr(new cut());
+			savedContext.aa("Success", Convert.ToString(success));
+			savedContext.FL();
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using rxo220u;
+
+namespace rxo220u
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	internal class SVG
+	{
+	}
+}

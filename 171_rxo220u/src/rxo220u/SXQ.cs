@@ -1,0 +1,205 @@
+using rxo220u;
+
+namespace rxo220u
+{
+	/// <summary>
+	/// Samples up to RowScanDepth rows to infer column types, then emits one schema row per column
+	/// in FH.
+	/// </summary>
+	internal class SXQ : SXA
+	{
+		public SXQ() : base(false, true)
+		{
+		}
+
+		public override void FW(cef context)
+		{
+			BG bg = new BG();
+			bg.m = pO.QH(context.kc("PercentageToDecimal"), false);
+			string text = context.kc("culture");
+			bool flag = !pO.YF(text);
+			if (flag)
+			{
+				bg.t = text;
+			}
+			Xl xl = (Xl)context.kX("connection");
+			string text2 = xl.DJ("PreferredDateFormats");
+			bool flag2 = !pO.YF(text2);
+			if (flag2)
+			{
+				bg.n = pO.bk(text2, true);
+			}
+			this.detector = new BO(bg);
+			// Defaults to 100 rows.
+			this.rowScanDepth = pO.Qw(context.kc("RowScanDepth"), 100);
+			this.scannedRows = 0;
+			this.tableName = context.kc("TableName");
+			this.useSimpleNames = pO.QH(context.kc("UseSimpleNames"), false);
+			this.primaryKey = pO.Qf(context.kc("PrimaryKey"), "");
+			this.detectionScheme = context.kc("TypeDetectionScheme");
+			this.namesByOrdinal = new clp<int, string>();
+			this.ordinalsByName = new clp<string, int>();
+		}
+
+		public override void FD(cOA row)
+		{
+			this.scannedRows++;
+		}
+
+		public override void FI(cOA row)
+		{
+			string[] array = row.FH();
+			for (int i = 0; i < array.Length; i++)
+			{
+				string text = array[i];
+				// Only cells that have an ordinal and a non-empty name take part in type
+				// detection.
+				bool flag = row.Fa().ContainsKey(text) && !pO.YF(text);
+				if (flag)
+				{
+					int num = (int)row.Fa()[text];
+					this.ordinalsByName.HJ(text, num);
+					this.namesByOrdinal.HJ(num, text);
+					this.detector.d(text, row.MH(text));
+				}
+			}
+		}
+
+		public override bool BD()
+		{
+			// Keeps scanning while the row count is within the depth. For example, a depth of 100
+			// allows rows 1 to 100.
+			bool result = this.scannedRows <= this.rowScanDepth;
+			return result;
+		}
+
+		public override void FH(cef context)
+		{
+			// A last row still held in the context is fed to the detector before the schema is
+			// emitted.
+			bool flag = context.Jg().FN().Count > 0;
+			if (flag)
+			{
+				this.FI(context.Jg());
+			}
+			bool flag2 = !pO.YF(this.primaryKey);
+			if (flag2)
+			{
+				// A primary key that was never seen in the data is declared as a string column.
+				Bu bu = this.detector.G().m(this.primaryKey);
+				bool flag3 = bu == null;
+				if (flag3)
+				{
+					bu = new Bu(this.primaryKey);
+					bu.h("string");
+				}
+				// The primary key is always placed at ordinal 1, ahead of the other columns.
+				this.AddColumn(context, bu, 1);
+			}
+			// useOrdinalOrder is never assigned in this class, so the name-ordered branch runs
+			// unless a subclass sets it.
+			bool flag4 = this.useOrdinalOrder;
+			if (flag4)
+			{
+				for (int i = 0; i < this.namesByOrdinal.w(); i++)
+				{
+					string text = this.namesByOrdinal.m(i);
+					bool flag5 = !pO.QN(text, "rows@next") && !pO.QN(text, this.primaryKey) && text != null;
+					if (flag5)
+					{
+						this.AddColumn(context, this.detector.G().m(text), i);
+					}
+				}
+			}
+			else
+			{
+				string[] array = pO.FN(this.detector.C().f());
+				for (int i = 0; i < array.Length; i++)
+				{
+					string text2 = array[i];
+					bool flag6 = !pO.QN(text2, "rows@next") && !pO.QN(text2, this.primaryKey);
+					if (flag6)
+					{
+						this.AddColumn(context, this.detector.G().m(text2), this.ordinalsByName.m(text2));
+					}
+				}
+			}
+		}
+
+		private void AddColumn(cef context, Bu column, int ordinal)
+		{
+			this.i(context, column, ordinal, true);
+		}
+
+		protected internal virtual void i(cef context, Bu column, int ordinal, bool writeRow)
+		{
+			context.Jg().MN(null);
+			// When TypeDetectionScheme is "none", every column is typed as string.
+			string text = pO.QN(this.detectionScheme, "none") ? "string" : column.n();
+			string text2 = this.useSimpleNames ? pO.l(this.simpleNames, pO.Yq(column.m()), true) : column.m();
+			bool flag = pO.QN(text2, this.primaryKey);
+			if (flag)
+			{
+				context.aa("ColumnName", text2);
+				// The key column's ordinal is forced to 1, whatever ordinal was passed in.
+				ordinal = 1;
+				context.aa("IsKey", "true");
+			}
+			else
+			{
+				context.aa("IsKey", "false");
+			}
+			context.aa("Ordinal", string.Concat(ordinal));
+			context.aa("other:Ordinal", string.Concat(ordinal));
+			context.aa("ColumnName", text2);
+			context.aa("TableName", this.tableName);
+			context.aa("other:internalname", column.m());
+			// Unknown types fall back to string, and currency becomes decimal with a currency flag
+			// for SXd.
+			bool flag2 = cuZ.U(text, "unknown");
+			if (flag2)
+			{
+				text = "string";
+			}
+			else
+			{
+				bool flag3 = cuZ.U(text, "currency");
+				if (flag3)
+				{
+					text = "decimal";
+					context.aa("other:iscurrency", "true");
+				}
+			}
+			context.aa("DataTypeName", text);
+			context.aa("IsReadOnly", "false");
+			context.aa("Description", "autogenerated.");
+			bool flag4 = writeRow;
+			if (flag4)
+			{
+				context.FL();
+			}
+		}
+
+		private bool useOrdinalOrder;
+
+		private BO detector;
+
+		private clp<int, string> namesByOrdinal;
+
+		private int rowScanDepth;
+
+		private int scannedRows;
+
+		private string tableName;
+
+		private string primaryKey;
+
+		private bool useSimpleNames;
+
+		private string detectionScheme;
+
+		private clp<string, int> ordinalsByName = null;
+
+		private JQl<string> simpleNames = new JQl<string>();
+	}
+}

@@ -1,0 +1,9 @@
+namespace rxo220u
+{
+	internal class SlI
+	{
+		public SlI()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace rxo220u
+{
+    internal interface St
+    {
+        void sL(cef input);
+
+    }
+}

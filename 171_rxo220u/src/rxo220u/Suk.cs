@@ -1,0 +1,12 @@
+namespace rxo220u
+{
+  /// <summary>
+  /// Has no members beyond the constructor.
+  /// </summary>
+  internal class Suk
+  {
+    public Suk()
+    {
+    }
+  }
+}

@@ -1,0 +1,45 @@
+namespace rxo220u
+{
+	/// <summary>
+	/// This class defines the calculation environment that may be changed.
+	/// </summary>
+	internal class WAQ
+	{
+		/// <summary>
+		/// true if references are evaluated to the values of their cells,
+		/// false if they are evaluated to ranges.
+		/// </summary>
+		private bool valueMode=true;
+
+		/// <summary>
+		/// the error evaluation mode.
+		/// </summary>
+		private bool errorMode=false;
+
+		/// <summary>
+		/// gets or sets whether references are evaluated to the values of their cells.
+		/// </summary>
+		public bool V ()
+		{
+			bool result=this.valueMode;
+			return result;
+			}
+		public void V (bool value)
+		{
+			this.valueMode = value;
+			}
+
+		/// <summary>
+		/// gets or sets the error evaluation mode.
+		/// </summary>
+		public  bool w ()
+		{
+			bool result=errorMode;
+			return result;
+		}
+		public  void K (bool value)
+		{
+			errorMode=value;
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace rxo220u {
+internal sealed class WWS
+{
+	public string s = "none";
+
+	public string h = "auto=;indexed=;rgb=;tint=;theme=";
+
+	public bool U(WWS other)
+	{
+		if (other == null)
+		{
+			return false;
+		}
+		return s.Equals(other.s) && h.Equals(other.h);
+	}
+}
+}

@@ -1,0 +1,8 @@
+namespace rxo220u
+{
+    internal interface WcA
+    {
+        void tN(string input);
+
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+
+namespace rxo220u
+{
+	internal sealed class WdS : WAX
+	{
+		public override object ov(object[] args, bool flag)
+		{
+			double[] number;
+			object result;
+			number = new double[] { 0 };
+			bool ok = WJO.n(args[0], number, flag);
+			if (!ok)
+			{
+				result = WJR.F;
+			}
+			else
+			{
+				// Converts radians to degrees. Example: pi gives 180.
+				result = WJO.j(180 * number[0] / Math.PI);
+			}
+			return result;
+		}
+
+		public override int Py()
+		{
+			int count = 1;
+			return count;
+		}
+
+		public override int Pa()
+		{
+			int count = 1;
+			return count;
+		}
+
+		public override string PD()
+		{
+			string name = "DEGREES";
+			return name;
+		}
+	}
+}

@@ -1,0 +1,41 @@
+namespace rxo220u
+{
+	internal sealed class WdV : WAX
+	{
+		public override object ov(object[] args, bool flag)
+		{
+			double[] number;
+			object result;
+			number = new double[] { 0 };
+			bool ok = WJO.n(args[0], number, flag);
+			if (!ok)
+			{
+				result = WJR.F;
+			}
+			else
+			{
+				// The result is WJu.m applied to the number.
+				result = WJO.j(WJu.m(number[0]));
+			}
+			return result;
+		}
+
+		public override int Py()
+		{
+			int count = 1;
+			return count;
+		}
+
+		public override int Pa()
+		{
+			int count = 1;
+			return count;
+		}
+
+		public override string PD()
+		{
+			string name = "INT";
+			return name;
+		}
+	}
+}

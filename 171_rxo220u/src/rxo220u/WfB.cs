@@ -1,0 +1,8 @@
+namespace rxo220u
+{
+    internal interface WfB : WfW, WRI, WRt
+    {
+        WRc Qc();
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace rxo220u
+{
+    internal interface WhW
+    {
+        object X();
+        object m();
+        object n();
+
+    }
+}

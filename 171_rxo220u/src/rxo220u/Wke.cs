@@ -1,0 +1,9 @@
+namespace rxo220u
+{
+    internal interface Wke
+    {
+        string[] y();
+        bool n();
+
+    }
+}

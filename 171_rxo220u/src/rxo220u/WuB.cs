@@ -1,0 +1,19 @@
+namespace rxo220u
+{
+    using nsoftware.Sys.Internal.Public;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// O is a pointer to an array of WuA pointers; r is read alongside it, so keep the two fields
+    /// adjacent.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal unsafe struct WuB
+    {
+        public int W;
+        public CERT_TRUST_STATUS D;
+        public int r;
+        public WuA** O;
+        public void* y;
+    }
+}

@@ -1,0 +1,12 @@
+namespace rxo220u
+{
+    using System.Runtime.InteropServices;
+
+    [StructLayout(LayoutKind.Sequential)]
+    internal unsafe struct WuQ
+    {
+        public int R;
+        public int m;
+        public void* n;
+    }
+}

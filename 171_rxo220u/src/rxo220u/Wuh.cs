@@ -1,0 +1,15 @@
+namespace rxo220u
+{
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Embeds WuX by value, which in turn embeds WuV, so any layout change in those types moves a
+    /// and everything after it.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct Wuh
+    {
+        public int N;
+        public WuX a;
+    }
+}

@@ -1,0 +1,17 @@
+namespace rxo220u
+{
+    using nsoftware.Sys.Internal.Public;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// W is a pointer to an array of WuB pointers, each of which holds WuA pointer arrays in turn.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal unsafe struct Wup
+    {
+        public int i;
+        public CERT_TRUST_STATUS f;
+        public int n;
+        public WuB** W;
+    }
+}

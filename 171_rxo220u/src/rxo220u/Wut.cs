@@ -1,0 +1,8 @@
+namespace rxo220u
+{
+    internal struct Wut
+    {
+        internal int R;
+        internal int q;
+    }
+}

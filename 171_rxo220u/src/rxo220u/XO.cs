@@ -1,0 +1,9 @@
+namespace rxo220u
+{
+    internal interface XO
+    {
+        bool IZ();
+        bool HL();
+
+    }
+}

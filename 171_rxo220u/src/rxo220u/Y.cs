@@ -1,0 +1,8 @@
+namespace rxo220u
+{
+    internal interface Y
+    {
+        string L(string input1, string input2);
+
+    }
+}

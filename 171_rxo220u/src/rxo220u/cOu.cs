@@ -1,0 +1,8 @@
+namespace rxo220u
+{
+    internal interface cOu : cOG
+    {
+        cek Fc();
+
+    }
+}

@@ -1,0 +1,4 @@
+namespace rxo220u
+{
+    internal delegate void cRY(cOY state);
+}

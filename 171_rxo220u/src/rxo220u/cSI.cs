@@ -1,0 +1,9 @@
+namespace rxo220u
+{
+    internal interface cSI
+    {
+        string vs();
+        string Ig(string[] input1, string[] input2);
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace rxo220u
+{
+    internal interface cdZ : cdc, cdY, cpZ, cpG
+    {
+        JhI uZ();
+        JnM kL();
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace rxo220u
+{
+    internal interface cfp
+    {
+        cGV FI();
+        void MD(cOY input);
+
+    }
+}

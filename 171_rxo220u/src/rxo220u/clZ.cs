@@ -1,0 +1,8 @@
+namespace rxo220u
+{
+    internal interface clZ
+    {
+        JQl<cdB> kv();
+
+    }
+}

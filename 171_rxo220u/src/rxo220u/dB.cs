@@ -1,0 +1,8 @@
+namespace rxo220u
+{
+    internal interface dB
+    {
+        string h(string input);
+
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace EVDEFEN.ODBC
+{
+    internal sealed class hpN
+    {
+        private String value;
+        public hpN(String value)
+        {
+            this.value = value;
+        }
+
+        public String O()
+        {
+            String item = value;
+            return item;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.CodeDom.Compiler;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+
+namespace owo220a
+{
+	internal sealed class GdC
+	{
+		/// <summary>
+		/// Holds a single string that h returns unchanged.
+		/// </summary>
+		public GdC(string value)
+		{
+			this.value = value;
+		}
+
+		public string h()
+		{
+			return this.value;
+		}
+
+		private string value;
+	}
+}

@@ -1,0 +1,6 @@
+namespace owo220a
+{
+internal class ReservedClassB
+{
+}
+}

@@ -1,0 +1,17 @@
+namespace owo230N {
+    internal sealed class hZh {
+        public string n;
+        public string K;
+        public string V;
+        public hZh(string name, string pattern, string netPattern) {
+            n = name;
+            K = pattern;
+            V = netPattern;
+        }
+
+        public string D() {
+            string result = V;
+            return result;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace owo230N {
+internal class hlO {
+	public int W;
+
+	public int A;
+
+	public int i;
+
+	public string g;
+
+	public int p;
+
+	public hlO() {
+	}
+}
+}

@@ -1,0 +1,20 @@
+namespace owo240q
+{
+    /// <summary>
+    /// Immutable wrapper that hands back the string it was built with.
+    /// </summary>
+    internal sealed class NBa
+    {
+        private string text;
+
+        public NBa(string value)
+        {
+            text = value;
+        }
+
+        public string w()
+        {
+            return text;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace owo240q {
+
+    internal sealed class RLc {
+    }
+
+}

@@ -1,0 +1,3 @@
+namespace owo240q
+{
+}

@@ -1,0 +1,16 @@
+using dds200F;
+
+namespace dds200F 
+{	internal class dxU {
+		/// <summary>
+		/// Paths of the error code and message in an XML error response, with the namespace
+		/// declarations used to read them.
+		/// </summary>
+		public static string[] G = new string[] {"/ErrorResponse/Error/Code"};
+		public static string[] B = new string[] {"/ErrorResponse/Error/Message"};
+		public static string T = "<ns prefix='amz' name='http://www.melmetro.com/ns?AmazonOps/v1/'/>";
+		public static string o = "<ns name='http://www.melmetro.com/ns?AmazonOps/v1/'/>";
+		private dxU() {
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace dds240O
+{
+	/// <summary>
+	/// The flag is volatile so that a cancel set on one thread is seen on others.
+	/// </summary>
+	internal class OyO
+	{
+		private volatile bool cancelled = false;
+
+
+		public void U()
+		{
+			cancelled = true;
+		}
+	}
+}

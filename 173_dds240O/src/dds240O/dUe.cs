@@ -1,0 +1,16 @@
+namespace dds240O
+{
+	internal sealed class dUe
+	{
+		public string T = "";
+		public int h = 0;
+		public string[] I = new string[0];
+
+		internal dUe(string a, string[] b)
+		{
+			T = a;
+			h = b.Length;
+			I = b;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace ApiScript.Translation
+{
+	internal sealed class AddressEntry
+	{
+		public ConnectionSettings Address;
+	}
+}

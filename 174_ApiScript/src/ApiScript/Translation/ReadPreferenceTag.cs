@@ -1,0 +1,9 @@
+namespace ApiScript.Translation
+{
+	internal sealed class ReadPreferenceTag
+	{
+		public string Key;
+
+		public int Value;
+	}
+}

@@ -1,0 +1,11 @@
+namespace dgp200P {
+	internal static class FeatureSwitch {
+		/// <summary>
+		/// Always returns false, so code guarded by this switch never runs.
+		/// </summary>
+		public static bool IsEnabled () {
+			bool b = false;
+			return b;
+		}
+	}
+}

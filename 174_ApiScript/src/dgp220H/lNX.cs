@@ -1,0 +1,20 @@
+namespace dgp220H {
+    /*
+     * The host and port.
+     */
+    internal sealed class lNX {
+        /// <summary>
+        /// Host name.
+        /// </summary>
+        public readonly string V;
+        /// <summary>
+        /// Port number.
+        /// </summary>
+        public readonly int T;
+
+        public lNX(string host, int port) {
+            this.V = host;
+            this.T = port;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace CertificateHelpers
+{
+  sealed class QueryFilterFactory : FilterFactoryBase
+  {
+    public override FilterBase CreateFilter()
+    {
+      FilterBase fqc = new DelegatingQueryFilter();
+      return fqc;
+    }
+  }
+}

@@ -1,0 +1,24 @@
+namespace fn230e
+{
+  /// <summary>
+  /// Carries a stop flag that can be set from another thread.
+  /// </summary>
+  internal class nuI
+  {
+    public void B
+    (
+    )
+    {
+      stopped = true;
+
+      return;
+    }
+
+
+
+    /// <summary>
+    /// Volatile, so a reader on another thread sees the change without needing a lock.
+    /// </summary>
+    private volatile bool stopped = false;
+  }
+}

@@ -1,0 +1,6 @@
+namespace Ciphers
+{
+	internal sealed partial class FeedParser : ConfigurationBase
+	{
+	}
+}

@@ -1,0 +1,15 @@
+namespace fpp220m {
+    /// <summary>
+    /// Message kind with no payload to decode.
+    /// </summary>
+    internal sealed class BCP : BCK {
+        public override BwF SZ() {
+            BwF type = Bwg.m;
+            return type;
+        }
+
+        protected internal override byte[] gm(byte[] data, Bum context) {
+            return data;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace fpp220m
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    internal class BoB
+    {
+    }
+}

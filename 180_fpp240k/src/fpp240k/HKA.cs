@@ -1,0 +1,28 @@
+namespace fpp240k
+{
+    internal sealed class HKA : HKy
+    {
+        private bool t = false; // is response ok?
+
+        public HKA(byte b)
+        {
+            // Byte 83 is the ASCII letter 'S'; any other byte marks the response as not accepted.
+            t = b == 83;
+        }
+
+        public override NZc Qj()
+        {
+            return NZT.r;
+        }
+
+        protected internal override byte[] PQ(byte[] data, HeH connection)
+        {
+            return data;
+        }
+
+        public bool n()
+        {
+            return t;
+        }
+    }
+}

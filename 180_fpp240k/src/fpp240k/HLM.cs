@@ -1,0 +1,21 @@
+namespace fpp240k
+{
+    /// <summary>
+    /// Portal Suspended (B). An indication that the portal has not been exhausted and
+    /// has more rows.
+    /// </summary>
+    internal sealed class HLM : HKy
+    {
+
+
+        public override NZc Qj()
+        {
+            return NZT.l;
+        }
+
+        protected internal override byte[] PQ(byte[] data, HeH connection)
+        {
+            return data;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace fpp240k
+{
+    internal sealed class HLN : HKy
+    {
+
+        public override NZc Qj()
+        {
+            return NZT.Y;
+        }
+
+        protected internal override byte[] PQ(byte[] data, HeH connection)
+        {
+            return data;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace fpp240k
+{
+    /// <summary>
+    /// Parse completion response (B). The response to a Parse message. Denotes successful Parse.
+    /// </summary>
+    internal sealed class HLf : HKy
+    {
+
+        public override NZc Qj()
+        {
+            return NZT.W;
+        }
+
+        protected internal override byte[] PQ(byte[] data, HeH connection)
+        {
+            return data;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace fpp240k
+{
+    /// <summary>
+    /// Bind Complete (B), The response to a Bind message. Denotes successful Bind.
+    /// </summary>
+    internal sealed class HLp : HKy
+    {
+        public override NZc Qj()
+        {
+            return NZT.p;
+        }
+
+        protected internal override byte[] PQ(byte[] data, HeH connection)
+        {
+            return data;
+        }
+    }
+}

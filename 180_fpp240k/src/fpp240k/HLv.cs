@@ -1,0 +1,19 @@
+namespace fpp240k
+{
+    /// <summary>
+    /// Close Complete (B)
+    /// </summary>
+    internal sealed class HLv : HKy
+    {
+
+        public override NZc Qj()
+        {
+            return NZT.V;
+        }
+
+        protected internal override byte[] PQ(byte[] data, HeH connection)
+        {
+            return data;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace fpp240k
+{
+    internal sealed class Hes : Exception
+    {
+        public Hes(string message) : base(K(message))
+        {
+        }
+
+        public static string K(string message)
+        {
+            return (message != null) ? message : string.Format("{0} {1}", "Communication with server broken.", "Unrecognizable or wrong message.");
+        }
+    }
+}

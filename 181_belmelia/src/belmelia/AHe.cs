@@ -1,0 +1,9 @@
+namespace belmelia
+{
+    internal class AHe : QxI
+    {
+        public AHe()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace belmelia
+{
+    internal class AvG
+    {
+        private volatile bool isCanceled = false;
+
+        public void A()
+        {
+            isCanceled = true;
+        }
+
+    }
+}

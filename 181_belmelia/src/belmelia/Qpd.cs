@@ -1,0 +1,9 @@
+namespace belmelia
+{
+	internal class Qpd
+	{
+		public string w = "";
+
+		public string P = "";
+	}
+}

@@ -1,0 +1,4 @@
+namespace frp200W  {
+	class Jlx {
+	}
+}

@@ -1,0 +1,18 @@
+using frp220H;
+using System.Net.Security;
+using System.Xml.Xsl;
+using System.Xml.XPath;
+using System.IO.Compression;
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using System.Media;
+using System.Management;
+
+namespace frp220H
+{
+	internal class CaS
+	{
+	}
+}

@@ -1,0 +1,5 @@
+using System.Security.Cryptography;
+namespace frp230P {
+	internal class S3Marker {
+	}
+}

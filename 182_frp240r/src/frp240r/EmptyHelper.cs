@@ -1,0 +1,4 @@
+namespace frp240r {
+internal class EmptyHelper {
+}
+}

@@ -1,0 +1,15 @@
+namespace frp240r {
+/// <summary>
+/// Message with an empty body; only its kind, Ozi.m, is sent.
+/// </summary>
+internal sealed class EmptyMessageM : OFH {
+public override OGK AK() {
+OGK kind = Ozi.m;
+return kind;
+}
+protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {
+int written = 0;
+return written;
+}
+}
+}

@@ -1,0 +1,15 @@
+namespace frp240r {
+/// <summary>
+/// Message with an empty body; only its kind, Ozi.o, is sent.
+/// </summary>
+internal sealed class EmptyMessageO : OFH {
+public override OGK AK() {
+OGK kind = Ozi.o;
+return kind;
+}
+protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {
+int written = 0;
+return written;
+}
+}
+}

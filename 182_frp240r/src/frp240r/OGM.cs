@@ -1,0 +1,21 @@
+namespace frp240r
+{
+  /// <summary>
+  /// Server message codes that only this connection variant recognises.
+  /// </summary>
+  internal sealed class OGM : OGK
+  {
+    public static OGM K = new OGM("k");
+    public static OGM r = new OGM("m");
+
+    private OGM(string value)
+      : base(value)
+    {
+    }
+
+    /// <summary>
+    /// Names are always taken from the server-to-client row.
+    /// </summary>
+    public override string ToString() => OGK.dsv[1][(int) this.d()];
+  }
+}

@@ -1,0 +1,28 @@
+using frp240r.YuM;
+
+#nullable disable
+namespace frp240r
+{
+  internal sealed class OGi : OGX
+  {
+    private YOl decompressor;
+    private byte[] buffer = new byte[4096];
+
+    public OGi()
+    {
+      this.decompressor = new YOl((OTV) null);
+    }
+
+    /// <summary>
+    /// Incoming bytes are compressed; each block decompressed into the 4096-byte buffer goes to the
+    /// base splitter until the decompressor returns -1.
+    /// </summary>
+    protected internal override void GA(byte[] data, int offset, int count, bool singleByte)
+    {
+      this.decompressor.V(new OKE(data));
+      int Dest;
+      while (-1 != (Dest = this.decompressor.u(this.buffer)))
+        base.GA(this.buffer, 0, Dest, false);
+    }
+  }
+}

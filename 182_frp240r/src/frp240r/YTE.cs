@@ -1,0 +1,17 @@
+using System;
+
+namespace frp240r
+{
+    sealed class YTE : Exception
+    {
+        public YTE(string message) : base(d(message))
+        {
+        }
+
+        public static string d(string m)
+        {
+            var ret = m != null ? m : string.Format("{0} {1}", "Communication with server broken.", "Unrecognizable or wrong message.");
+            return ret;
+        }
+    }
+}

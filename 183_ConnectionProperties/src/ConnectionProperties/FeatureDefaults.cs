@@ -1,0 +1,14 @@
+namespace ConnectionProperties
+{
+	internal static class FeatureDefaults
+	{
+		/// <summary>
+		/// This always returns false, so any path guarded by this check stays disabled.
+		/// </summary>
+		public static bool IsFeatureEnabled()
+		{
+			bool flag = false;
+			return flag;
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using ConnectionProperties;
+
+namespace ConnectionProperties
+{
+	/// <summary>
+	/// A remote path with a flag marking it as a folder. The default is an empty path that is not a
+	/// folder.
+	/// </summary>
+	internal sealed class RemoteEntry
+		{
+			private string fullPath = "";
+			private bool isDirectory = false;
+
+			public RemoteEntry()
+			{
+			}
+			public RemoteEntry( string path, bool directory )
+			{
+				fullPath = path;
+				isDirectory = directory;
+			}
+			public string GetFullPath()
+			{
+				string value = fullPath;
+
+				return value;
+			}
+			public bool IsDirectoryEntry()
+			{
+				bool value = isDirectory;
+
+				return value;
+			}
+		}
+}

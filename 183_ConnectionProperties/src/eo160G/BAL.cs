@@ -1,0 +1,13 @@
+namespace eo160G {
+  internal class BAL {
+    public static void l(bool condition) {
+      b(condition, null);
+    }
+
+    /// <summary>
+    /// The check has no effect; conditions and messages are ignored.
+    /// </summary>
+    public static void b(bool condition, string message) {
+    }
+  }
+}

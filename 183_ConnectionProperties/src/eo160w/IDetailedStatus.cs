@@ -1,0 +1,10 @@
+namespace eo160w
+{
+	/// <summary>
+	/// A status that also exposes details.
+	/// </summary>
+	internal interface IDetailedStatus : IStatus
+	{
+		dhZ GetDetails();
+	}
+}

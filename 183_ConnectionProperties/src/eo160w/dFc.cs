@@ -1,0 +1,7 @@
+namespace eo160w
+{
+	/// <summary>
+	/// Callback that receives a connection.
+	/// </summary>
+	internal delegate void ConnectionCallback(doB connection);
+}

@@ -1,0 +1,1 @@
+using System.Security; namespace eo160p{internal interface fLv{void n(fGn column,fkE value,fnr bReference,bool bOverride);fky<fkE,fnr> rT(fGn column,int iTableIndex);void Clear();}internal interface fLM<fLx,fLG>{fLx rJ(fkS<fLG> parser,fLG filterInfo);}internal interface fLr{int qu();void Sd(int iValue);void SW(fkE value);fEp<fkE> qE();}}

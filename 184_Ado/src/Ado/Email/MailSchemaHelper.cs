@@ -1,0 +1,8 @@
+namespace Ado.Email {
+	/// <summary>
+	/// This class has no members.
+	/// </summary>
+	internal class MailSchemaHelper {
+	}
+
+}

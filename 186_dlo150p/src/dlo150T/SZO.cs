@@ -1,0 +1,104 @@
+using System;
+
+namespace dlo150T
+{
+	/// <summary>
+	/// Represents the various ExtendedContactWebsite types.
+	/// </summary>
+	internal sealed class SZO
+	{
+		/// <summary>
+		/// Unlike the other type classes, website types have no schema URI prefix; both the type
+		/// and the custom name are the bare string.
+		/// </summary>
+		public static readonly SZO K = new SZO("home-page");
+		public static readonly SZO Q = new SZO("blog");
+		public static readonly SZO g = new SZO("profile");
+		public static readonly SZO R = new SZO("home");
+		public static readonly SZO cuh = new SZO("work");
+		public static readonly SZO F = new SZO("ftp");
+
+		private string typeName = "";
+		private bool isCustom = false;
+
+		private SZO(string typeName)
+		{
+			this.typeName = typeName;
+		}
+
+		private SZO(string typeName, bool isCustom)
+		{
+			this.typeName = typeName;
+			this.isCustom = isCustom;
+		}
+
+		/// <summary>
+		/// Returns the type of the Website.
+		/// </summary>
+		/// <returns></returns>
+		public string l()
+		{
+			return typeName;
+		}
+
+		/// <summary>
+		/// Returns true if the website type is of a custom type.
+		/// </summary>
+		/// <returns></returns>
+		public bool P()
+		{
+			return isCustom;
+		}
+
+		/// <summary>
+		/// Converts a string to a ExtendedContactWebstie.
+		/// </summary>
+		/// <param name="type"></param>
+		/// <returns></returns>
+		public static SZO e(string type)
+		{
+			// l() and m() both return the same name, so matching is a case-insensitive comparison
+			// against that name alone. The advertised value HOMEPAGE does not match "home-page"
+			// and so becomes a custom type.
+			string lowerType = type.ToLower();
+
+			if (K.l().ToLower().Equals(lowerType) || K.m().ToLower().Equals(lowerType))
+			{
+				return K;
+			}
+			else if (Q.l().ToLower().Equals(lowerType) || Q.m().ToLower().Equals(lowerType))
+			{
+				return Q;
+			}
+			else if (g.l().ToLower().Equals(lowerType) || g.m().ToLower().Equals(lowerType))
+			{
+				return g;
+			}
+			else if (R.l().ToLower().Equals(lowerType) || R.m().ToLower().Equals(lowerType))
+			{
+				return R;
+			}
+			else if (cuh.l().ToLower().Equals(lowerType) || cuh.m().ToLower().Equals(lowerType))
+			{
+				return cuh;
+			}
+			else if (F.l().ToLower().Equals(lowerType) || F.m().ToLower().Equals(lowerType))
+			{
+				return F;
+			}
+			else
+			{
+				return new SZO(type, true);
+			}
+		}
+
+		/// <summary>
+		/// Returns the name of the custom type.
+		/// </summary>
+		/// <returns></returns>
+		public string m()
+		{
+			return typeName;
+		}
+	}
+}

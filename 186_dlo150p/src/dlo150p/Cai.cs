@@ -1,0 +1,11 @@
+namespace dlo150p
+{
+    using System.Runtime.CompilerServices;
+    internal sealed class Cai : Cau
+    {
+        internal Cai(Cau error) : base(error.B(), error.m(), error.n())
+        {
+
+        }
+    }
+}

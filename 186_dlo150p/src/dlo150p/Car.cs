@@ -1,0 +1,11 @@
+namespace dlo150p
+{
+    using System.Runtime.CompilerServices;
+    internal sealed class Car : Cad
+    {
+        internal Car(Cxe node) : base("rsb:break", "rsb:break can only be used within a loop or call.", node)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,49 @@
+namespace dlo150p
+{
+    using System;
+    internal class Cau : System.Exception
+    {
+        private string code;
+        private string details;
+        public Cau(string code, string message) : base(message)
+        {
+            this.code = code;
+            this.details = (code == null ? "" : code) + " -- " + message;
+        }
+
+        public Cau(string code, string message, System.Exception inner) : base(message, inner)
+        {
+            this.code = code;
+            this.details = (code == null ? "" : code) + " -- " + message;
+        }
+
+        public Cau(string code, string message, string details) : base(message)
+        {
+            this.code = code;
+            this.details = details;
+        }
+
+        public string m()
+        {
+            string result = Message;
+            return result;
+        }
+
+        public string n()
+        {
+            string result = this.details;
+            return result;
+        }
+
+        public void t(string details)
+        {
+            this.details = details;
+        }
+
+        public string B()
+        {
+            string result = this.code;
+            return result;
+        }
+    }
+}

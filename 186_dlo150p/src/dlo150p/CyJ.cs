@@ -1,0 +1,21 @@
+using System;
+
+namespace dlo150p
+{
+	/// <summary>
+	/// System Info from .NET Runtime
+	/// </summary>
+	internal sealed class CyJ
+	{
+		internal static long X()
+		{
+			long t = (System.DateTime.UtcNow.Ticks - new System.DateTime(1970,1,1).Ticks)/TimeSpan.TicksPerMillisecond;
+			return t;
+		}
+
+		internal static void t(System.Array v1, int so, System.Array v2, int dp, int n)
+		{
+			System.Array.Copy(v1, so, v2, dp, n);
+		}
+	}
+}

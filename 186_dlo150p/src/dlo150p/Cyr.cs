@@ -1,0 +1,45 @@
+using System;
+using System.Collections;
+
+namespace dlo150p
+{
+	/// <summary>
+	/// A Minimal Stateful Typeless Enumerator.
+	/// </summary>
+	internal class Cyr
+	{
+		private int t_ndx;
+		private System.Collections.ArrayList values;
+
+		internal Cyr()
+		{
+			t_ndx = 0;
+			this.values = null;
+		}
+
+		internal Cyr (System.Collections.ArrayList values)
+		{
+			t_ndx = 0;
+			this.values = values;
+		}
+
+		public virtual object ji()
+		{
+			object ret;
+
+			if (this.values == null || ((t_ndx) >= this.values.Count))
+			{
+				throw new Cyx();
+			}
+	
+			ret = this.values[t_ndx++];
+			return ret;
+		}
+
+		public virtual bool jW()
+		{
+			bool ret = !(this.values == null || !(t_ndx < this.values.Count));
+			return ret;
+		}
+	}
+}

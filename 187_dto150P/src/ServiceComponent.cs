@@ -1,0 +1,9 @@
+namespace dto150P
+{
+  internal class ServiceComponent
+   {
+     public ServiceComponent()
+     {
+     }
+   }
+}

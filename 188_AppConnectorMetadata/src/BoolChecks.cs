@@ -1,0 +1,12 @@
+namespace App.Connector.Metadata
+{
+    internal static class BoolChecks
+    {
+        public static bool IsActive()
+        {
+            // The value is fixed, so every caller always receives false.
+            bool flag = false;
+            return flag;
+        }
+    }
+}

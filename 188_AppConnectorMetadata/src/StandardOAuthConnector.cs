@@ -1,0 +1,25 @@
+namespace App.Connector.Metadata {
+internal class StandardOAuthConnector : OAuthConnectorBase, IOperation {
+		
+		public new string GetDefaultString() {
+			string result = "";
+			return result;
+		}
+		
+		public void Execute(ConnectionContext context) {
+
+			r(context);
+
+			if ((string.Compare(cve.CC("AuthScheme"), "AzureAD", true) == 0)) {
+				new AzureTokenAuthenticator().Execute(context);
+			} else {
+
+				this.GetOAuthAccessToken(context);
+			}
+		}
+		
+		protected internal override void ExtendAuthParameters() {
+			cva.Tw(new AccessTokenCommand(), cvb);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	internal sealed class DefaultSettings : ArchiveEntry
+	{
+		public DefaultSettings()
+		{
+		}
+	}
+}

@@ -1,0 +1,57 @@
+namespace ConnectionProperties;
+using System;
+using System.Data.Common;
+
+public abstract class DialectCommand : global::System.Data.Common.DbCommand
+{
+    internal global::System.Data.Common.DbDataReader reader;
+
+    internal abstract global::ConnectionProperties.ParameterCollection DeriveParameters();
+
+    internal abstract global::ConnectionProperties.ResultMetadata GetSqlParser(string sql);
+
+    internal abstract global::ConnectionProperties.EvdeFenStatement GetEvdeFenStatement();
+
+    internal abstract global::System.Collections.Hashtable GetContextVariables();
+
+    protected DialectCommand()
+    {
+    }
+
+    /// <summary>
+    /// The finalizer calls Dispose(true) and swallows any exception, so an exception never escapes
+    /// the finalizer thread.
+    /// </summary>
+    ~DialectCommand()
+    {
+        try
+        {
+            this.Dispose(true);
+        }
+        catch
+        {
+        }
+    }
+
+    /// <summary>
+    /// This runs the same path whether called from Dispose or from the finalizer. A failing Close
+    /// is ignored, so base disposal always runs.
+    /// </summary>
+    protected sealed override void Dispose(bool disposing)
+    {
+        try
+        {
+            this.Close();
+        }
+        catch
+        {
+        }
+
+        base.Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+
+    protected virtual void Close()
+    {
+    }
+}

@@ -1,0 +1,1 @@
+namespace Driver{internal sealed class IntPair{public int First;public int Second;}}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IArrayProvider
+	{
+		ColumnInfo[] GetArray();
+    }
+}

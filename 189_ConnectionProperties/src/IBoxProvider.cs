@@ -1,0 +1,11 @@
+namespace ConnectionProperties
+{
+	interface IBoxProvider
+	{
+		object GetValue();
+
+		object GetCopy();
+
+		object GetRef();
+    }
+}

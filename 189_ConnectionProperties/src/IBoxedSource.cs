@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	public interface IBoxedSource
+	{
+		object GetBoxed();
+
+		bool HasValue();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface IBoxedValue
+	{
+		object Unbox();
+
+		void Box(object value);
+    }
+}

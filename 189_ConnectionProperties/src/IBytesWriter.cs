@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IBytesWriter
+	{
+		void WriteBytes(byte[] data);
+    }
+}

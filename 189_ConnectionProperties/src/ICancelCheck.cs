@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface ICancelCheck
+	{
+		bool IsCancelled();
+    }
+}

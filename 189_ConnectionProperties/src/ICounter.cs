@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface ICounter
+	{
+		void Increment(string name, int amount);
+    }
+}

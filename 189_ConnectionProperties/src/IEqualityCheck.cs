@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IEqualityCheck
+	{
+		bool AreEqual(ColumnEntry left, ColumnEntry right);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ConnectionProperties
+{
+	interface IErrorFilter
+	{
+		bool Handles(Exception exception);
+
+		void Report(Exception exception);
+    }
+}

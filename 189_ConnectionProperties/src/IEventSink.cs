@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IEventSink
+	{
+		void Handle(ColumnMapping mapping);
+    }
+}

@@ -1,0 +1,11 @@
+namespace ConnectionProperties
+{
+	interface IHandleHolder
+	{
+		void Release();
+
+		ConnectionHandle GetHandle();
+
+		object Get(ConfigOption option);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IHolder
+	{
+		object GetValue();
+    }
+}

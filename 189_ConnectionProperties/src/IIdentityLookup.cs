@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IIdentityLookup
+	{
+		IdentityEntry Lookup(FilterBuilder nodeId);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ConnectionProperties
+{
+	interface IIndexSink
+	{
+		void Index(IndexEntry entry);
+	}
+}

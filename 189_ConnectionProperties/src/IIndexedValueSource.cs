@@ -1,0 +1,10 @@
+namespace ConnectionProperties
+{
+	interface IIndexedValueSource
+	{
+		/// <summary>
+		/// Addresses a value by row first, then column.
+		/// </summary>
+		object GetValue(int row, int column);
+	}
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace ConnectionProperties
+{
+	interface IItemCollector
+	{
+		List<ItemEntry> GetItems();
+		void Reset();
+    }
+}

@@ -1,0 +1,11 @@
+namespace ConnectionProperties
+{
+	interface IItemOwner
+	{
+		void Attach(ExecutionInfo info);
+
+		void SetBinding(BindingInfo binding);
+
+		string GetName();
+	}
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IItemRemover
+	{
+		void Remove(int index);
+    }
+}

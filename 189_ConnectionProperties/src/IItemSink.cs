@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IItemSink
+	{
+		void Handle(IStringList item);
+    }
+}

@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface IKeyBuilder
+	{
+		string BuildKey(string[] names, string[] values);
+
+		string GetKey();
+    }
+}

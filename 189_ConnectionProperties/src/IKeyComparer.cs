@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface IKeyComparer
+	{
+		IParameterValue GetKey(ColumnEntry column);
+
+		bool HasKey(ColumnEntry column);
+    }
+}

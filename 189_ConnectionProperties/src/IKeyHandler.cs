@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IKeyHandler
+	{
+		void Handle(CommandContext context, QuerySpec spec);
+    }
+}

@@ -1,0 +1,10 @@
+namespace ConnectionProperties
+{
+	/// <summary>
+	/// Every marked node is a full IElementNode.
+	/// </summary>
+	interface IMarkedNode : IElementNode, IChildNode, IParent, ValueFlags, IValueNode
+	{
+		void MarkNode(FilterBuilder nodeId);
+	}
+}

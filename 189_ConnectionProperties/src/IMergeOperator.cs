@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface IMergeOperator
+	{
+		bool Merge(IParameterValue left, IParameterValue right);
+
+		IParameterValue Combine(IParameterValue left, IParameterValue right);
+    }
+}

@@ -1,0 +1,8 @@
+namespace ConnectionProperties
+{
+	interface INameResolver
+	{
+		ResolvedName Resolve(string name);
+
+    }
+}

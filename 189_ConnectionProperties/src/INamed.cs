@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface INamed
+	{
+		string GetName();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface INodeFactory
+	{
+		ProviderDefaults Create(IParameterValue value);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface INodeVisitor
+	{
+		void Visit(ExecutionInfo info, RowCursor cursor);
+    }
+}

@@ -1,0 +1,11 @@
+namespace ConnectionProperties
+{
+	interface IPairReader
+	{
+		bool Accept(ConnectionHandle handle);
+
+		ISchemaLoader ReadFirst();
+
+		ISchemaLoader ReadLast();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IPairSink
+	{
+		void Pair(PairContext context, FilterBuilder nodeId);
+    }
+}

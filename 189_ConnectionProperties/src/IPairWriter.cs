@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IPairWriter
+	{
+		void Pair(PairContext context, BinaryExpression2 expression);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IParamBinder
+	{
+		void Bind(EncoderPropId[] ids, object[] values);
+    }
+}

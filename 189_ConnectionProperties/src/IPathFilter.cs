@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IPathFilter
+	{
+		bool Accepts(ConfigFile file, string path);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IPathFormatter
+	{
+		string Format(string path);
+    }
+}

@@ -1,0 +1,8 @@
+namespace ConnectionProperties
+{
+	interface IPathProvider
+	{
+		void SetRootNode(ConnectionHandle root);
+		ConnectionHandle GetRootNode();
+    }
+}

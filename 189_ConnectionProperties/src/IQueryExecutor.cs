@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IQueryExecutor
+	{
+		AlterResult Execute(QueryResult result, FilterBuilder nodeId, CacheOptions options);
+    }
+}

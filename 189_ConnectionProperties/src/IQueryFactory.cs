@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IQueryFactory
+	{
+		ColumnCollection<ColumnEntry> Query(QuerySpec spec, CommandContext context);
+    }
+}

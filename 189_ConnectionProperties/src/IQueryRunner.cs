@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IQueryRunner
+	{
+		ColumnCollection<ColumnEntry> Run(QuerySpec spec, CommandContext context);
+    }
+}

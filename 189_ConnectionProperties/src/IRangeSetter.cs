@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IRangeSetter
+	{
+		void SetRange(int start, int end);
+    }
+}

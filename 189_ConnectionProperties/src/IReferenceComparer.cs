@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IReferenceComparer
+	{
+		bool SameRef(FilterBuilder left, FilterBuilder right);
+    }
+}

@@ -1,0 +1,11 @@
+namespace ConnectionProperties
+{
+	interface IRefreshable
+	{
+		void Refresh(bool force);
+
+		void Reset();
+
+		ElementList<IStringList> GetStates();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IRequestSink
+	{
+		void Handle(RequestInfo request);
+    }
+}

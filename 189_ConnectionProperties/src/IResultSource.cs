@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IResultSource
+	{
+		ElementList<IRowValue> GetRows();
+	}
+}

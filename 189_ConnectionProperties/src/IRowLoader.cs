@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface IRowLoader
+	{
+		void Load(ResultMetadata metadata);
+
+		void Unload();
+    }
+}

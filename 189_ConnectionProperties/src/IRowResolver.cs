@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IRowResolver
+	{
+		IByteSource ResolveRow(DataConnection connection, ColumnInfo column, IStringList values);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IRowSplitter
+	{
+		CommandRequest[] Split(DataConnection connection, CommandRequest request); 
+    }
+}

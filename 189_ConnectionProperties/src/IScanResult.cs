@@ -1,0 +1,11 @@
+namespace ConnectionProperties
+{
+	interface IScanResult
+	{
+		ResultMetadata[] GetResults();
+
+		bool HasMore();
+
+		int GetCount();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface IStateTable
+	{
+		void Init();
+
+		ElementList<IStringList> GetStates();
+    }
+}

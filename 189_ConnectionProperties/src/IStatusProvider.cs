@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IStatusProvider
+	{
+		CommandHandle GetSource2();
+    }
+}

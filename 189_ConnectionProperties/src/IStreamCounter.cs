@@ -1,0 +1,11 @@
+namespace ConnectionProperties
+{
+	interface IStreamCounter
+	{
+		void Begin();
+
+		void End();
+
+		long Count(); 
+    }
+}

@@ -1,0 +1,9 @@
+using System.IO;
+
+namespace ConnectionProperties
+{
+	interface IStreamReader
+	{
+		void Read(Stream stream);
+    }
+}

@@ -1,0 +1,10 @@
+namespace ConnectionProperties
+{
+	/// <summary>
+	/// Every stream source is also an IResultSet.
+	/// </summary>
+	interface IStreamSource : IResultSet
+	{
+		IFieldReader GetSource();
+    }
+}

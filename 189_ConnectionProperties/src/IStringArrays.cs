@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface IStringArrays
+	{
+		string[] GetNames();
+
+		string[] GetValues();
+    }
+}

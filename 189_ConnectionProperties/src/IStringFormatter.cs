@@ -1,0 +1,8 @@
+namespace ConnectionProperties
+{
+	interface IStringFormatter
+	{
+		string Format(IStringList values, string[] names);
+		string GetFormat();
+    }
+}

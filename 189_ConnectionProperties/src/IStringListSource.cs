@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface IStringListSource
+	{
+		ElementList<string> GetList();
+
+		string Get(string key);
+    }
+}

@@ -1,0 +1,11 @@
+namespace ConnectionProperties
+{
+	interface IStringLookupTable
+	{
+		string[] GetKeys();
+
+		string Get(string key);
+
+		void Set(string key, string value);
+    }
+}

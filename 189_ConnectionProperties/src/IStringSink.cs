@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IStringSink
+	{
+		void Append(IStringList[] items);
+    }
+}

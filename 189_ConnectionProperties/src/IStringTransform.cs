@@ -1,0 +1,15 @@
+using System;
+
+namespace ConnectionProperties
+{
+	interface IStringTransform
+	{
+		string Transform(IStringList values, string[] names);
+
+		string Convert(IStringList values);
+
+		string GetFormat();
+
+		string GetLocale();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ConnectionProperties
+{
+	interface ITableProvider
+	{
+		TableSource GetTable();
+
+		void SetRequest(ExecutionInfo info);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace ConnectionProperties
+{
+	/// <summary>
+	/// ResolveType returns a System.Type. Resolve returns an object.
+	/// </summary>
+	interface ITypeResolver
+	{
+		Type ResolveType(string name);
+
+		object Resolve(string name);
+    }
+}

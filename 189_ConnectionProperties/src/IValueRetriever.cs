@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IValueRetriever
+	{
+		object Retrieve(object key, CacheOptions options);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ConnectionProperties
+{
+	interface IVisitable
+	{
+		void Accept(INodeVisitorBase visitor);
+    }
+}

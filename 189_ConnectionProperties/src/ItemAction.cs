@@ -1,0 +1,4 @@
+namespace ConnectionProperties
+{
+	delegate void ItemAction(ActionCall<NamedItem, ActionResult> call);
+}

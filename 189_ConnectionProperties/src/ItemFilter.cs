@@ -1,0 +1,4 @@
+namespace ConnectionProperties
+{
+	delegate void ItemFilter(ServiceCall<ViewInfo, ColumnInfo3> call);
+}

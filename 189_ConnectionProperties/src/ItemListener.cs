@@ -1,0 +1,4 @@
+namespace ConnectionProperties
+{
+	delegate void ItemListener(ServiceCall<NamedItem, ViewInfo> call);
+}

@@ -1,0 +1,4 @@
+namespace ConnectionProperties
+{
+	delegate string ItemTransform(TableInfo2 table);
+}

@@ -1,0 +1,51 @@
+using System.Text;
+
+namespace ConnectionProperties
+{
+	/// <summary>
+	/// PUSH_PROMISE frame (type 5). The payload is a varint push id followed by the encoded field
+	/// section.
+	/// </summary>
+	internal sealed class PushPromiseFrame : Http3Frame
+	{
+		private long pushId = -1L;
+		private byte[] encodedFieldSection = EmptyBytes.f;
+		public PushPromiseFrame()
+		{
+			frameType = 5L;
+		}
+
+		public byte[] GetFieldSection()
+		{
+			byte[] result = encodedFieldSection;
+			return result;
+		}
+
+		protected internal override void SerializePayload()
+		{
+			FrameBuffer iee = new FrameBuffer();
+			iee.WriteVarInt(pushId);
+			// This writes a length prefix before the field section, while DeserializePayload reads
+			// the rest of the payload without one.
+			iee.WriteLengthPrefixed(encodedFieldSection);
+			SetPayload(iee.F());
+		}
+
+		protected internal override void DeserializePayload()
+		{
+			FrameBuffer iee = new FrameBuffer(payload);
+			pushId = iee.ReadVarInt();
+			// Everything after the push id is the field section. Reading does not expect a length
+			// prefix.
+			encodedFieldSection = iee.TC(iee.D());
+		}
+
+		public override string ToString()
+		{
+			StringBuilder stringBuilder = new StringBuilder();
+			stringBuilder.Append("[Http3.PushPromiseFrame] Length(" + payload.Length + "), PushId(" + pushId + "), ");
+			stringBuilder.Append("EncodedFieldSection(" + StringUtil.kQ(encodedFieldSection) + ")");
+			return stringBuilder.ToString();
+		}
+	}
+}

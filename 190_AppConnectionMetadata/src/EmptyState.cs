@@ -1,0 +1,7 @@
+namespace App.ConnectionMetadata{
+/// <summary>
+/// Has no members.
+/// </summary>
+class EmptyState{
+	}
+}

@@ -1,0 +1,10 @@
+namespace App.ConnectionMetadata
+{
+	internal sealed class SmallBlock : MpiWriter
+	{
+		public SmallBlock()
+		{
+			this.SetTag(17);
+		}
+	}
+}

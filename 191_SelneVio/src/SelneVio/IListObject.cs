@@ -1,0 +1,7 @@
+namespace SelneVio {
+  internal interface IListObject {
+    IRange DataBodyRange { get; set; }
+
+    IRange Range { get; set; }
+  }
+}

@@ -1,0 +1,12 @@
+using SalesforceConnector;
+using System.Data.Common;
+
+namespace SalesforceConnector
+{
+	public abstract class ProviderFactoryBase : DbProviderFactory
+	{
+		protected ProviderFactoryBase()
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace SalesforceConnector
+{
+	internal abstract class ResultSourceBase
+	{
+		public abstract int GetResultCount();
+	}
+}

@@ -1,0 +1,7 @@
+namespace SalesforceConnector {
+    internal sealed class ServiceOption {
+        public string Key;
+        public string Value;
+        public bool IsEnabled;
+    }
+}

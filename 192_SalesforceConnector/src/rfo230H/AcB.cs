@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+
+namespace rfo230H
+{
+	class AcB<TKey, TValue> : SortedDictionary<TKey, TValue>
+	{
+		public AcB() : base()
+		{
+		}
+
+		public AcB(IComparer<TKey> pComparer)
+			: base(pComparer)
+		{
+		}
+
+		public void PJ(TKey pKey, TValue pValue)
+		{
+			// Remove then Add inserts or replaces the entry; a missing key is not an error.
+			Remove(pKey);
+			Add(pKey, pValue);
+		}
+
+		public TValue rN(TKey pKey)
+		{
+			// A missing key throws KeyNotFoundException.
+			TValue result = this[pKey];
+			return result;
+		}
+
+		public int S()
+		{
+			int result = this.Keys.Count;
+			return result;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace rfo230H
+{
+	class Acu<TKey, TValue> : AcB<TKey, TValue>
+	{
+		public Acu() : base()
+		{
+		}
+		public Acu(IComparer<TKey> pComparer)
+			: base(pComparer)
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace App.CertificateSelection {
+  /// <summary>
+  /// Returns a length as a long.
+  /// </summary>
+  interface ILengthProvider {
+    long z();
+  }
+}

@@ -1,0 +1,8 @@
+namespace App.CertificateSelection {
+  /// <summary>
+  /// File listing sink that adds a coded list of names.
+  /// </summary>
+  interface IListingSink : IFileListingSink {
+    void B(int code, string[] names);
+  }
+}

@@ -1,0 +1,13 @@
+namespace App.CertificateSelection {
+  /// <summary>
+  /// Gives three BigIntegerValue results.
+  /// </summary>
+  interface IRecordSetProvider {
+    
+    BigIntegerValue mD();
+    
+    BigIntegerValue mN();
+    
+    BigIntegerValue mz();
+  }
+}

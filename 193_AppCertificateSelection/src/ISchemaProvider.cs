@@ -1,0 +1,9 @@
+namespace App.CertificateSelection {
+  /// <summary>
+  /// Returns the Na schema value.
+  /// </summary>
+  interface ISchemaProvider {
+    
+    Na cE();
+  }
+}

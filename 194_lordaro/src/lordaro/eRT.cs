@@ -1,0 +1,14 @@
+using System.Data.Common;
+
+namespace lordaro
+{
+  internal static class eRT {
+    /// <summary>
+    /// Always returns false; no input or state can change the result.
+    /// </summary>
+    public static bool N() {
+      bool val = false;
+      return val;
+    }
+  }
+}

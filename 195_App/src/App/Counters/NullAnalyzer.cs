@@ -1,0 +1,8 @@
+namespace App.Counters {
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class NullAnalyzer {
+        public NullAnalyzer() { }
+    }
+}

@@ -1,0 +1,27 @@
+namespace ck200r
+{
+	/// <summary>
+	/// Arguments are kept as raw token text. From ParseDataType the array may be empty but is not
+	/// null.
+	/// </summary>
+	internal class DataTypeSpec
+	{
+		private string name;
+		private string[] arguments;
+		public string GetName()
+		{
+			string result = name;
+			return result;
+		}
+		public string[] GetArguments()
+		{
+			string[] result = this.arguments;
+			return result;
+		}
+		public DataTypeSpec(string name, string[] arguments)
+		{
+			this.name = name;
+			this.arguments = arguments;
+		}
+	}
+}

@@ -1,0 +1,202 @@
+using System;
+using ck200r.o200r;
+using ck200r;
+
+namespace ck200r
+{
+	internal class ppE : ppK, nf
+	{
+		public string IY()
+		{
+			string result = "";
+			return result;
+		}
+
+		public  void  IB(ROO context)
+		{
+			e(context);
+			g("CreateTable",nL.V);
+
+			// A new bucket needs a RAM quota, so the check runs before any work is done.
+			if (Vb.hA(K.ET("CreateTableRamQuota")))
+			{
+				throw new fD("Couchbase", "CreateTableRamQuota must be set when using a CREATE TABLE syntax");
+			}
+
+			bool ignoreErrorIfCreated = false;
+			string schema = null;
+			
+			string mode = Vb.Ue(context.EJ("mode"), "statement");
+			if(Vb.UN(mode, "statement"))
+			{
+				hME query = (hME)context.EQ("query");
+				hXO createStatement = query.f();
+                if(createStatement != null)
+                {
+    				schema  = createStatement.f();
+    				ignoreErrorIfCreated = createStatement.j();
+                }
+			}
+			else if(Vb.UN(mode, "attrs"))
+			{
+				string typeDetector = K.ET("TypeDetectionScheme");
+				string keyName = null;
+				string flavorSep = K.ET("FlavorSeparator");
+
+				string tableName = context.EJ("TableName");
+				ignoreErrorIfCreated = Vb.UM(context.EJ("CreateNotExist"), false);
+				string rpn = null;
+				
+				// A name holding the flavor separator, such as "bucket.value", names a flavor
+				// table inside an existing bucket. Its type field comes from "doctype=" in
+				// TypeDetectionScheme or defaults to docType, and an existing bucket is accepted.
+				int separatorIndex = tableName.IndexOf(flavorSep);
+				if(separatorIndex != -1)
+				{
+					schema = RJX.r(tableName, 0, separatorIndex);
+					rpn = RJX.t(tableName, separatorIndex + 1);
+					if(typeDetector.ToLower().StartsWith("doctype="))
+					{
+						keyName = RJX.t(typeDetector, "doctype=".Length);
+					}
+					else
+					{
+						keyName = "docType";
+					}
+					ignoreErrorIfCreated = true;
+				}
+				else
+				{
+					schema = tableName;
+				}
+
+				ppL cppCreate = new ppL(K.ET("PeriodsSeparator"), schema, keyName, rpn);
+				cppCreate.IB(context);
+			}
+			else
+			{
+				throw new fD("Couchbase", "Could not determine operational mode for CREATE TABLE");
+			}
+			
+			try
+			{
+				// The bucket is created first, and then a primary index is created on it. The name
+				// setting is cleared for that second call.
+				K.SE("name", schema);
+				K.SE("authType", "NONE");
+				K.SE("bucketType", "couchbase");
+				K.SE("ramQuotaMb", K.ET("CreateTableRamQuota"));
+				
+				context.GF(new pfD(),K);
+				
+				// create primary index for newly created bucket
+				K.SE("operationname", "ManageIndices");
+				K.SE("BucketName", schema);
+				K.SE("Action", "create");
+				K.SE("IsPrimary", "true");
+				K.SE("name","");
+				context.GF(new paC(),K); // execute command pipeline operation
+
+			}
+			catch (fD ex)
+			{
+				// An "already exists" error is ignored only when the statement or mode allows it;
+				// every other error is raised.
+				if (ignoreErrorIfCreated && Vb.FG(ex).Contains("already exists"))
+				{
+				}
+				else
+				{
+					throw;
+				}
+			}
+		}
+
+	
+	}
+
+	internal sealed class ppL : sJ
+	{
+		private string pathSeparator;
+		private string bucketName;
+		private string typeField;
+		private string typeValue;
+
+		internal ppL(string pathSeparator, string bucketName, string typeField, string typeValue)
+		{
+	        this.pathSeparator = pathSeparator;
+	        this.bucketName = bucketName;
+	        this.typeField = typeField;
+	        this.typeValue = typeValue;
+		}
+
+		protected internal override string GA()
+		{
+			string whereString = "";
+			if(!Vb.hA(typeValue))
+			{
+				whereString = pfC.n("`" + typeField + "` = \"" + typeValue + "\"");
+			}
+			
+		    string attributes = "other:bucket=\"" + bucketName + "\" other:flavorexpr=\"" + whereString +  "\" other:flavorvalue=\"" + Vb.Ue(typeValue, "") + "\" other:childpath=\"\" other:pathspec=\"\" other:isarray=\"false\" other:isexternal=\"false\"";
+			return attributes;
+		}
+
+		protected internal override string GQ()
+		{
+			bool hasKey = false;
+			// With no type field there is nothing to require, so the check counts as met from the
+			// start.
+			bool hasTypeField = Vb.hA(typeField);
+			RJI attrs = new RJI();
+			for (int col = 0, n = c(); col < n; col++)
+			{
+				string[] column = this.L(col);
+				// Column fields are read by position: 0 is the name, 1 the type and 4 the key
+				// flag. Exactly one key column is required.
+				bool isKey = Vb.UM(column[4], false);
+				string columnName = column[0];
+				string columnType = column[1];
+	 			if (isKey)
+	 			{
+					if (hasKey)
+					{
+						throw new fD("Couchbase", "Only one primary key allowed in CREATE TABLE statement");
+					}
+					hasKey = true;
+					attrs.DA("  <attr name=\"").DA(columnName).DA("\" xs:type=\"").DA(columnType).DA("\" key=\"true\" other:iskey=\"true\"").DA(" other:field=\"\" other:pathspec=\"\"").DA(" desc=\"Generated by a CREATE TABLE statement\" /> \n");
+	 			}
+	 			else
+	 			{
+					hasTypeField = hasTypeField || columnName.Equals(typeField);
+					string pathSpec = ppK.e(columnName, pathSeparator, false);
+					attrs.DA("  <attr name=\"").DA(columnName).DA("\" xs:type=\"").DA(columnType).DA("\" other:field=\"").DA(columnName).DA("\" other:pathspec=\"").DA(pathSpec).DA("\" desc=\"Generated by a CREATE TABLE statement\" />\n");
+	 			}
+	 			
+			}
+			if (!hasKey)
+			{
+				throw new fD("Couchbase", "All created tables must include a primary key");
+			}
+			if(!hasTypeField)
+			{
+				throw new fD("Couchbase", "To create a flavor table, the field " + typeField + " must be included");
+			}
+			
+			string result = attrs.ToString();
+			return result;
+		}
+
+		protected internal override string Gv()
+		{
+			string result = "";
+			return result;
+		}
+
+		protected internal override string II(string name)
+		{
+			string result = "";
+			return result;
+		}
+	}
+}

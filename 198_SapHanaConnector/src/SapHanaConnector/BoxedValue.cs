@@ -1,0 +1,7 @@
+using System;
+namespace SapHanaConnector {
+    internal sealed class BoxedValue {
+        public int Index;
+        public object Value;
+    }
+}

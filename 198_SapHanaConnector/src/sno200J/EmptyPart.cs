@@ -1,0 +1,9 @@
+namespace sno200J
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal sealed class EmptyPart
+    {
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+namespace DataProvider {
+  /// <summary>
+  /// base64encode()
+  /// </summary>
+  internal class Base64EncodeFormatter: AttributeFormatterBase, IPathResolver {
+    /// <summary>
+    /// info String
+    /// </summary>
+    public string GetRootName () {
+      string retval;
+      retval = "<rsb:info title = '[rss:attr | base64encode()]' desc='Converts the attribute value to a base 64 encoded string.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><output desc='The result of base 64 encoding.'/></rsb:info>";
+      return retval;
+    }
+    /// <summary>
+    /// Formatter method.
+    /// </summary>
+    /// <param name="strTv">original Value</param>
+    /// <param name="strParams">parameters array</param>
+    /// <returns>string</returns>
+    public override string Evaluate (string strTv, string[] strParams) {
+      // An empty or blank input returns "" without encoding.
+      if(StringUtil.vO(strTv)) {
+        return "";
+      }
+      // Parameters are ignored.
+      return StringUtil.IO(strTv);
+    }
+  }
+}

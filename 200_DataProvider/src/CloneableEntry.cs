@@ -1,0 +1,15 @@
+namespace DataProvider
+{
+  internal sealed class CloneableEntry : TarHeader
+  {
+    public CloneableEntry()
+    {
+    }
+
+    public override object Clone()
+    {
+      object o = this.MemberwiseClone();
+      return o;
+    }
+  }
+}

@@ -1,0 +1,41 @@
+using System;
+
+namespace DataProvider
+{
+    /// <summary>
+    /// Runs CREATE SCHEMA and, when the option is on, resets the schema cache.
+    /// </summary>
+    internal sealed class CreateSchemaStatement : DataStatement
+    {
+        protected internal override ResultSet BuildResult()
+        {
+            IStatementBuilder builder = this.GetCommandFactory();
+            NamedItem item = new NamedItem(Query, Options, null, null);
+            PreparedCommand = CreateCommand(builder, item);
+            ResultSet result = this.GetCommandFactory().CreateTable(PreparedCommand, Parameters2, ExecutionMode2);
+            bool skip = !Database.GetBoolOption(ConnectionOption.ResetCacheOnDdl, false);
+            if (!skip)
+            {
+                try
+                {
+                    this.ResetSchemaCache();
+                }
+                catch (Exception ex)
+                {
+                    Database.Log(3, LogEntry.MetaCacheLog, "Resetting cache in CREATE SCHEMA statement is failed. Error: " + StringUtil.GetExceptionMessage(ex), new object[0]);
+                }
+            }
+            return result;
+        }
+
+        protected internal override void ValidatePassThrough()
+        {
+            base.ValidatePassThrough();
+            bool allowed = !this.AllowPassThrough || Database.IsAllowed(ScriptingOptions.DdlFlag);
+            if (!allowed)
+            {
+                throw this.CreateReadOnlyError("CreateSchemaStatement", "CREATE SCHEMA");
+            }
+        }
+    }
+}

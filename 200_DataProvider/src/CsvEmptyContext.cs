@@ -1,0 +1,9 @@
+namespace DataProvider
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class CsvEmptyContext
+    {
+    }
+}

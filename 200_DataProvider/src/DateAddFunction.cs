@@ -1,0 +1,141 @@
+using System;
+
+namespace DataProvider {
+  
+  
+  internal class DateAddFunction : ScalarFunction {
+    
+    private static int[] Indexes;
+    
+    private static KeyValueMap<string, DatePart> DateParts;
+    
+    public DateAddFunction() :
+        base("DATEADD", 6, 3, 3) {
+    }
+    
+    public override int[] GetIndexes() {
+      int[] indexes = Indexes;
+      return indexes;
+    }
+    
+    public override object Evaluate(FormulaContext context, object[] args) {
+      ValidateArguments(args);
+      long amount;
+      DateTimeParser date;
+      string partName;
+      DatePart part;
+      object result;
+      bool ok = !IsTrueValue(args[1]) && !IsTrueValue(args[2]);
+      if (!ok) {
+        result = null;
+      } else {
+        ok = !IsTrueValue(args[0]);
+        object[] messageArgs;
+        if (!ok) {
+          string category = "Function";
+          string message = ErrorMessages2.FormatMessage("The first parameter of function [{0}] is invalid, please make sure the first parameter is quoted.", new object[0]);
+          messageArgs = new object[1] {
+                GetName()};
+          throw ErrorMessages2.CreateException(category, message, messageArgs);
+        } else {
+          amount = Functions.ToLong(args[1], 0L);
+          date = context.GetValueAccessor().ToDate(args[2], new DateTimeParser());
+          partName = Functions.ToText(args[0], "").ToLower();
+          part = default(DatePart);
+          ok = !DateParts.ContainsKey(partName);
+          if (!ok) {
+            part = DateParts.Get(partName);
+          }
+          DatePart selected = part;
+          switch (selected) {
+            case DatePart.year:
+              date.AddYears(((int)(amount)));
+              break;
+            case DatePart.quarter:
+              date.AddMonths(((int)(amount)) * 3);
+              break;
+            case DatePart.month:
+              date.AddMonths(((int)(amount)));
+              break;
+            case DatePart.dayofyear:
+            case DatePart.day:
+            case DatePart.weekday:
+              date.AddDays(((int)(amount)));
+              break;
+            case DatePart.week:
+              date.AddDays(7 * ((int)(amount)));
+              break;
+            case DatePart.hour:
+              date.AddHours(((int)(amount)));
+              break;
+            case DatePart.minute:
+              date.AddMinutes(((int)(amount)));
+              break;
+            case DatePart.second:
+              date.AddSeconds(amount);
+              break;
+            case DatePart.millisecond:
+              date.AddMilliseconds(amount);
+              break;
+            case DatePart.microsecond:
+              throw ErrorMessages2.CreateException("Function", ErrorMessages2.FormatMessage("Microsecond is not yet supported.", new object[0]), new object[0]);
+            case DatePart.nanosecond:
+              throw ErrorMessages2.CreateException("Function", ErrorMessages2.FormatMessage("Nanosecond is not yet supported.", new object[0]), new object[0]);
+            default:
+              {
+                string category = "Function";
+                string message = "Invalid date part string [{0}],";
+                messageArgs = new object[1] {
+                        partName};
+                throw ErrorMessages2.CreateException(category, ErrorMessages2.FormatMessage(message, messageArgs), new object[0]);
+              }
+          }
+          result = date;
+        }
+      }
+      return result;
+    }
+    
+    static DateAddFunction() {
+      Indexes = new int[] {
+            -99,
+            -99,
+            6};
+      DateParts = new KeyValueMap<string, DatePart>();
+      DateParts.Add("year", DatePart.year);
+      DateParts.Add("yy", DatePart.year);
+      DateParts.Add("yyyy", DatePart.year);
+      DateParts.Add("quarter", DatePart.quarter);
+      DateParts.Add("qq", DatePart.quarter);
+      DateParts.Add("q", DatePart.quarter);
+      DateParts.Add("month", DatePart.month);
+      DateParts.Add("mm", DatePart.month);
+      DateParts.Add("m", DatePart.month);
+      DateParts.Add("dayofyear", DatePart.dayofyear);
+      DateParts.Add("dy", DatePart.dayofyear);
+      DateParts.Add("y", DatePart.dayofyear);
+      DateParts.Add("day", DatePart.day);
+      DateParts.Add("dd", DatePart.day);
+      DateParts.Add("d", DatePart.day);
+      DateParts.Add("week", DatePart.week);
+      DateParts.Add("wk", DatePart.week);
+      DateParts.Add("ww", DatePart.week);
+      DateParts.Add("weekday", DatePart.weekday);
+      DateParts.Add("dw", DatePart.weekday);
+      DateParts.Add("hour", DatePart.hour);
+      DateParts.Add("hh", DatePart.hour);
+      DateParts.Add("minute", DatePart.minute);
+      DateParts.Add("mi", DatePart.minute);
+      DateParts.Add("n", DatePart.minute);
+      DateParts.Add("second", DatePart.second);
+      DateParts.Add("ss", DatePart.second);
+      DateParts.Add("s", DatePart.second);
+      DateParts.Add("millisecond", DatePart.millisecond);
+      DateParts.Add("ms", DatePart.millisecond);
+      DateParts.Add("microsecond", DatePart.microsecond);
+      DateParts.Add("mcs", DatePart.microsecond);
+      DateParts.Add("nanosecond", DatePart.nanosecond);
+      DateParts.Add("ns", DatePart.nanosecond);
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace DataProvider
+{
+  internal sealed class DefaultEntry : TarHeader
+  {
+    public DefaultEntry()
+    {
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace DataProvider
+{
+	internal class DefaultRequestHandler : NullWriter
+  {
+    public DefaultRequestHandler()
+    {
+    }
+  }
+}

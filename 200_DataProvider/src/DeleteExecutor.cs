@@ -1,0 +1,10 @@
+namespace DataProvider {
+	/// <summary>
+	/// Reports only the affected-row count.
+	/// </summary>
+	internal sealed class DeleteExecutor : QueryExecutorBase {
+		protected internal override void ProcessResult(ResultSet result) {
+			ProcessAffectedRows(result);
+		}
+	}
+}

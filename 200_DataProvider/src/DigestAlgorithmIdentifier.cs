@@ -1,0 +1,11 @@
+namespace DataProvider {
+internal sealed class DigestAlgorithmIdentifier :AlgorithmIdentifier
+{
+
+
+public DigestAlgorithmIdentifier()
+{
+
+}
+}
+}

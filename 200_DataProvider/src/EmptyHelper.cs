@@ -1,0 +1,8 @@
+namespace DataProvider
+{
+	class EmptyHelper
+	{
+
+	}
+
+}

@@ -1,0 +1,6 @@
+namespace DataProvider
+{
+	internal class EmptyOperation
+	{
+	}
+}

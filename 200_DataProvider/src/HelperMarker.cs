@@ -1,0 +1,12 @@
+namespace DataProvider
+{
+	/// <summary>
+	/// Has no state or behaviour.
+	/// </summary>
+	internal class HelperMarker
+	{
+		public HelperMarker()
+		{
+		}
+	}
+}

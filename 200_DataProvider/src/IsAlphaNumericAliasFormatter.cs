@@ -1,0 +1,9 @@
+namespace DataProvider
+{
+	/// <summary>
+	/// Alias that behaves exactly like IsAlphaNumericFormatter.
+	/// </summary>
+	class IsAlphaNumericAliasFormatter : IsAlphaNumericFormatter {
+
+	}
+}

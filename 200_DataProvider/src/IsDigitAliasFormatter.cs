@@ -1,0 +1,11 @@
+using System.Web;
+
+namespace DataProvider
+{
+	/// <summary>
+	/// Alias that behaves exactly like IsDigitFormatter.
+	/// </summary>
+	class IsDigitAliasFormatter : IsDigitFormatter {
+
+	}
+}

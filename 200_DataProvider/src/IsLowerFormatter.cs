@@ -1,0 +1,43 @@
+using System;
+
+namespace DataProvider
+{
+	class IsLowerFormatter : AttributeFormatterBase, IPathResolver {
+        public string GetRootName() 
+        {
+            string info = "<rsb:info title='[rss:attr | islower([iflower][, ifnotlower])]'"  
+                  +"desc='Returns true (or iflower) if all letters in the attribute value are lowercase and there is at "  
+                  +"least one character that is a letter, false (or ifnotlower) otherwise.'>"  
+                  +"<ns prefix=String         name=http://www.melmetro.com/formatters/string />"  
+                  +"<input name='iflower' desc='The optional value returned if the attribute value is lowercase.' default= 'true' />"  
+                  +"<input name='ifnotlower' desc='The optional value returned if the attribute value is not lowercase.' default= 'false' />"  
+                  +"<output desc='The string true/false or iflower/ifnotlower as described.'/>"  
+                  +"</rsb:info>";
+
+            return info;
+        }
+
+		public override string Apply(string value/*the given value */, string[] args/* any additional arguments*/) 
+		{
+			string ifTrue = (args != null && args.Length > 0) ? args[0] : "true";
+			string ifFalse = (args != null && args.Length > 1) ? args[1] : "false";
+		
+
+			// Returns ifFalse for an empty value, because at least one character is required.
+			if(!StringUtil.HasValue(value)) return ifFalse;
+
+			for(int i=0; i<value.Length; i++)
+			{
+				char ch = value[i];
+				// Every character must be lowercase, so digits, spaces and punctuation also give
+				// ifFalse; "ab c" fails.
+				if(!Char.IsLower(ch))
+				{
+					return ifFalse;
+				}
+			}
+
+			return ifTrue;
+		}
+	}
+}

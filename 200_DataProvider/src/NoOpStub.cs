@@ -1,0 +1,14 @@
+using DataProvider;
+
+namespace DataProvider {
+/// <summary>
+/// Has no members beyond an empty constructor.
+/// </summary>
+internal class NoOpStub
+{
+	public NoOpStub()
+	{
+	}
+}
+
+}

@@ -1,0 +1,25 @@
+namespace DataProvider {
+	/// <summary> A class that contains the preferred compression algorithms
+	/// subpacket in V4 certificates.
+	/// 
+	/// </summary>
+	internal sealed class PreferredCompressionAlgorithmsPacket:TaggedPacket {
+		public PreferredCompressionAlgorithmsPacket():base() {
+			A(22, 4, false);
+			this.b = 3;
+		}
+
+		public override System.String ToString() {
+			base.ToString();
+			byte[] algorithms = o();
+			
+			for (int index = 0; index < E(); index++) {
+				descriptionBuffer.q(", ");
+				descriptionBuffer.q(PgpUtility.GetCompressionName(algorithms[index]));
+			}
+			
+			System.String result = descriptionBuffer.E();
+			return result;
+		}
+	}
+}

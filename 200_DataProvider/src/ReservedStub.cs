@@ -1,0 +1,7 @@
+namespace DataProvider {
+  /// <summary>
+  /// Has no members.
+  /// </summary>
+  internal class ReservedStub {
+  }
+}

@@ -1,0 +1,6 @@
+using sz282X;
+
+namespace sx230X {
+	class Wch {
+	}
+}

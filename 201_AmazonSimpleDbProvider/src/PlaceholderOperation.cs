@@ -1,0 +1,6 @@
+namespace AmazonSimpleDbProvider {
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    internal class PlaceholderOperation { }
+}

@@ -1,0 +1,14 @@
+namespace App.Interop
+{
+  internal class CancellationFlag
+  {
+    private volatile bool cancelled = false;
+
+    public void Cancel() {
+      cancelled = true;
+    }
+
+    public CancellationFlag() {
+    }
+  }
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace rto200H{
+    internal class DeleteFavorite : TwitterOperationBase, TK{
+        public void PY(drp context){
+            this.Context = context;
+            try{
+                this.Execute(context.dB());
+            }catch(Exception ex){
+                throw new oS(oA.ah(ex));
+            }
+        }
+
+        private void Execute(dYB input){
+            dBA parameters = new dBA();
+            Initialize();
+            RequireInput("id");
+            string url = "https://api.twitter.com/1.1/favorites/destroy.json";
+            parameters.x("id", GetInput("id"));
+            JW request = new JW(input);
+            dh http = new dh(request);
+            string response = SendRequest(http, request, input, "POST", url, parameters, null);
+            ParseResponse(response, "/json", http.K());
+        }
+
+        public string PG(){
+            string result = "";
+            return result;
+        }
+    }
+}//End of namespace

@@ -1,0 +1,8 @@
+using System.Security;
+
+namespace DataProvider.Metadata
+{
+    internal class PlaceholderMetadata
+    {
+    }
+}

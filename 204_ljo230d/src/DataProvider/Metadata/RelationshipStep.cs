@@ -1,0 +1,21 @@
+namespace DataProvider.Metadata
+{
+	internal class RelationshipStep : TransactionHandler, ICommand
+	{
+		#region Interface Implementations
+
+		public void Execute(ExecutionContext scanContext)
+		{
+			this.ProcessRequest(scanContext, new DataverseConnectionSettings());
+		}
+		#endregion
+
+		#region OData Overrides
+		public string GetDefaultText()
+		{
+			string qe = "";
+			return qe;
+		}
+		#endregion
+	}
+}

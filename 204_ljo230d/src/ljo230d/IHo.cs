@@ -1,0 +1,16 @@
+using System.Data.CData;
+using System.Data.CData.CSCore;
+
+namespace ljo230d {
+    class IHo : IxJ, Wl {
+	public void RD(uWB context)
+	{
+		base.P(context, new IHl());
+	}
+	public string vS()
+	{
+		string result = "";
+		return result;
+	}
+    }
+}

@@ -1,0 +1,1 @@
+using System.Runtime.InteropServices;using IL4374;namespace ljo230d {internal interface mvH                    :mvE,mvD, mvo{mvv It();}}

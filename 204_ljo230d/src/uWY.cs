@@ -1,0 +1,1 @@
+using IL4374;namespace ljo230d{internal interface uWY{void AW(uzJ p0);}}

@@ -1,0 +1,7 @@
+namespace dorvaTor {
+  /// <summary>
+  /// Inherits all behaviour of UFJ.
+  /// </summary>
+  class UFU : UFJ {
+  }
+}

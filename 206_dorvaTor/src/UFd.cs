@@ -1,0 +1,7 @@
+namespace dorvaTor {
+  /// <summary>
+  /// Inherits all behaviour of Urt.
+  /// </summary>
+  class UFd : Urt {
+  }
+}

@@ -1,0 +1,7 @@
+namespace dorvaTor {
+  /// <summary>
+  /// Inherits all behaviour of UhQ.
+  /// </summary>
+  class UFg : UhQ {
+  }
+}

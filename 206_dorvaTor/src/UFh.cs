@@ -1,0 +1,7 @@
+namespace dorvaTor {
+  /// <summary>
+  /// Inherits all behaviour of UhW.
+  /// </summary>
+  class UFh : UhW {
+  }
+}

@@ -1,0 +1,89 @@
+using System;
+
+namespace dorvaTor {
+    /// <summary>
+    /// Scalar SOUNDEX function. It produces a four-character code: the first letter, then up to
+    /// three digit codes.
+    /// </summary>
+    class UJz : AB, Al {
+        public string YB() {
+            string info = "<rsb:info title='SOUNDEX(character_expression)' desc='Returns the four-character Soundex code, based on how the string sounds when spoken.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='character_expression' desc='The alphanumeric expression of character data.' req=true /><output desc='The four-character Soundex code.'/></rsb:info>";
+            return info;
+        }
+
+        public override string Yi(string[] values) {
+            if (values.Length != 1) {
+                throw PJ.p(Uni.fM(this), "You must set one parameter.");
+            }
+
+            string result;
+            // A null argument gives "0000". An empty string is not handled here, so indexing its
+            // first character throws.
+            if (values[0] == null) {
+                result = "0000";
+            } else {
+                values[0] = values[0].ToUpper();
+                // The first character is kept as is, after upper-casing, not coded. Letters with
+                // no case in the switch, such as vowels, H, W and Y, add nothing.
+                string str = values[0][0] + "";
+                for (int ix = 1; ix < values[0].Length; ix++) {
+                    // The loop stops once four characters are collected. Repeated codes are not
+                    // merged, so "BOBBY" gives "B11" padded to "B110".
+                    if (str.Length >= 4) {
+                        break;
+                    }
+                    char c = values[0][ix];
+                    switch (c) {
+                        case 'B':
+                        case 'F':
+                        case 'P':
+                        case 'V':
+                            str += '1';
+                            break;
+
+                        case 'C':
+                        case 'G':
+                        case 'J':
+                        case 'K':
+                        case 'Q':
+                        case 'S':
+                        case 'X':
+                        case 'Z':
+                            str += '2';
+                            break;
+
+                        case 'D':
+                        case 'T':
+                            str += 3;
+                            break;
+
+                        case 'L':
+                            str += 4;
+                            break;
+
+                        case 'M':
+                        case 'N':
+                            str += 5;
+                            break;
+
+                        case 'R':
+                            str += 6;
+                            break;
+
+                        default:
+                            break;
+                    }
+                }
+                // Short codes are right-padded with zeros, so "A" becomes "A000".
+                while (str.Length < 4) {
+                    str += '0';
+                }
+
+                result = str;
+            }
+
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace dorvaTor 
+{
+/// <summary>
+/// Empty type with no members.
+/// </summary>
+internal class USW {
+}
+}

@@ -1,0 +1,8 @@
+namespace dorvaTor 
+{
+/// <summary>
+/// Alias of USF.
+/// </summary>
+internal class USc : USF {
+}
+}

@@ -1,0 +1,8 @@
+namespace dorvaTor 
+{
+/// <summary>
+/// Alias of USP.
+/// </summary>
+internal class USk : USP {
+}
+}

@@ -1,0 +1,39 @@
+using System;
+
+namespace dorvaTor {
+	internal class UkB : UkU, FS {
+
+    public string Ra() {
+			Ull sb = new Ull();
+
+			sb.SU("<rsb:info desc='Updates data in a MailChimp organization.'>");
+			sb.SU(UkU.I);
+			sb.SU(UkU.W);
+			sb.SU("</rsb:info>");
+
+			string ret = sb.ToString();
+			return ret;
+    }
+
+    public void YG(Ugx item) {
+      string resource = item.oD("resource");
+
+			if (Uni.MB(resource)) {
+        throw new UgQ("MailChimpException", "No resource specified");
+      }
+
+      string dc = item.oD("datacenter");
+      string id = item.oD("id");
+
+      string url = UkU.V.Replace("{dc}", dc) + "/" + resource + "/" + id;
+
+
+      string postData = item.oD("postdata");
+      if (Uni.MB(postData)) {
+        throw new UgQ("MailChimpError", "No post data specified");
+      }
+
+      M(H(item, url, postData, "PATCH"), item);
+    }
+  }
+}

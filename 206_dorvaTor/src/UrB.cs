@@ -1,0 +1,8 @@
+namespace dorvaTor 
+{
+/// <summary>
+/// Alias of UrV.
+/// </summary>
+internal class UrB : UrV {
+}
+}

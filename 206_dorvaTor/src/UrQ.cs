@@ -1,0 +1,8 @@
+namespace dorvaTor 
+{
+/// <summary>
+/// Alias of UrW.
+/// </summary>
+internal class UrQ : UrW {
+}
+}

@@ -1,0 +1,8 @@
+namespace dorvaTor 
+{
+/// <summary>
+/// Alias of Urx.
+/// </summary>
+internal class Ure : Urx {
+}
+}

@@ -1,0 +1,8 @@
+using cmo160K;
+
+namespace cmo160K
+{
+	internal class JL
+	{
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Web;
+
+namespace dorvaTor {
+  class Uci : Unr, Al {
+    public String YB() {
+      String format = "<rsb:info title='[rss:attr | " + (Uni.fM(this)) + "()]' desc='Trims leading and trailing white space from an attribute.'>"
+          + "<ns prefix=String         name=http://www.melmetro.com/formatters/string />"
+          + "<output desc='The trimmed string.'/>"
+      + "</rsb:info>";
+
+      return format;
+    }
+
+
+    public override String Ge(String value, String[] args) {
+      return value.Trim();
+    }
+  }
+}

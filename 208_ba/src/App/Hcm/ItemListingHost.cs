@@ -1,0 +1,7 @@
+namespace App.Hcm {
+  /// <summary>
+  /// Shares all behaviour with ItemListing.
+  /// </summary>
+  internal class ItemListingHost : ItemListing {
+  }
+}

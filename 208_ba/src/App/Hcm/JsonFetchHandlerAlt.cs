@@ -1,0 +1,7 @@
+namespace App.Hcm {
+  /// <summary>
+  /// Same behaviour as JsonFetchHandler.
+  /// </summary>
+  internal class JsonFetchHandlerAlt : JsonFetchHandler {
+  }
+}

@@ -1,0 +1,10 @@
+using dno150U;
+
+namespace dno150U
+{
+	internal class PrK : PvY
+	{
+		public Pes f = new Pes();
+	}
+
+}

@@ -1,0 +1,70 @@
+using dno150U;
+using dno930j;
+using dno535S;
+using dno536R;
+using dno933f;
+using dno820c;
+using dno185L;
+using System.Threading;
+using dno697h;
+
+namespace dno150U {
+  /// <summary>
+  /// Detaches one record from another through a SOAP attach call that carries a detach reference,
+  /// then parses the response.
+  /// </summary>
+  internal class Pvv : PvF,Um{
+
+    public string @is() {
+      string a="<rsb:info desc='Detaches an attachment from a specified record.'><ns prefix='netsuite' name='http://www.melmetro.com/ns?NetsuiteOps/v1/'/><input name='webservicesurl' desc='The url for the web services the user is connecting to. For example: https://webservices.na1.netsuite.com' /><input name='resturl'   desc='The url for the rest domain the user is connecting to. For example: https://rest.na1.netsuite.com' /><input name='systemurl' desc='The url for the system domain the user is connecting to. For example: https://system.na1.netsuite.com' /><input name='roleid'    desc='The id of the role for the user.' /><input name='accountid' desc='The account associated with the user.' /><input name='user'      desc='Your netsuite user name.' /><input name='password'  desc='Your netsuite password.' /><input name='cookies'   desc='Optional cookies to pass to NetSuite in case a session is already established.' /><input name='version'   desc='The version of the NetSuite API in usage.' default='2013_1' required='true'/><input name='usesandbox'  desc='A boolean indicating if you would like to use the sandbox.' default='false'/><input name='warningAsError'  desc='A boolean indicating if warnings should be returned as errors.' default='false'/><input name='disableMandatoryCustomFieldValidation'  desc='A boolean indicating if mandatory custom field validation should be disabled.' default='false'/><input name='ignoreReadOnlyFields'  desc='A boolean indicating if you would like to use the sandbox.' default='true'/><input name='useaggregatepostfix'  desc='A boolean indicating if you would like to append the aggregate postfix to aggregate column names.' default='true'/><input name=sslcert             desc='The SSL certificate to be accepted from the server. Any other certificate will be rejected. This can take the form of a full PEM certificate, the path to a file containing the certificate, the public key, the MD5 thunbprint or the SHA1 thumbprint. If not specified any valid certificate will be accepted.' def='TRUSTED'/><input name=showsslstatus       desc='Whether to return the list of SSL status messages.' values='FALSE,TRUE' default='FALSE'/><input name='timeout'           desc='Timeout, in seconds, for the operation to complete. Zero (0) means no timeout.' default='60' /><input name='proxy_server'      desc='IP Address or host name of the proxy server used for the request.' source='proxy_server' /><input name='proxy_auto'        desc='Whether or not Proxy should be detected from Windows system settings. This takes precedence over other proxy settings and is not available in Java.' source='proxy_auto' value='TRUE,FALSE' default='FALSE' /><input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' /><input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' /><input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' /><input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' /><input name='proxy_authtoken'   desc='The proxy authentication token.' /><input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/><input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' /><input name='firewall_port'     desc='Port number of the firewall.' source='firewall_port' /><input name='firewall_user'     desc='User ID used to authenticate with the firewall.' source='firewall_user' /><input name='firewall_password' desc='Password used to authenticate with the firewall.' source='firewall_password' /><input name='firewall_type'     desc='The type of the firewall.' values='NONE,TUNNEL,SOCKS4,SOCKS5' source='firewall_type' default='NONE'/><input name=sslcert             desc='The SSL certificate to be accepted from the server. Any other certificate will be rejected. This can take the form of a full PEM certificate, the path to a file containing the certificate, the public key, the MD5 thunbprint or the SHA1 thumbprint. If not specified any valid certificate will be accepted.' def='TRUSTED'/><input name='logfile'           desc='The connector will log the exchange/transferred data to this file.'/><input name=internalconfig#     desc='Sets a configuration setting on component.'/><input name='detachFromInternalId' desc='The internalId of the record to attach the attachment to.'/><input name='detachFromRecordType' desc='The record type of the record to attach the attachment to.'/><input name='attachmentInternalId' desc='The internalId of the attachment.'/><input name='attachmentRecordType' desc='The record type of the attachment.'/><input name=sslcert             desc='The SSL certificate to be accepted from the server. Any other certificate will be rejected. This can take the form of a full PEM certificate, the path to a file containing the certificate, the public key, the MD5 thunbprint or the SHA1 thumbprint. If not specified any valid certificate will be accepted.' def='TRUSTED'/><input name=showsslstatus       desc='Whether to return the list of SSL status messages.' values='FALSE,TRUE' default='FALSE'/><output name='*' desc='Outputs will vary depending on the record being returned.'/>"+PvF.cae+"</rsb:info>";
+      return a;
+    }
+
+    public void ps(PnY a) {
+      this.caa=a;
+      // These inputs are checked first, before any request is built.
+      this.W("webservicesurl");
+      this.W("detachFromInternalId");
+      this.W("detachFromRecordType");
+      this.W("attachmentInternalId");
+      this.W("attachmentRecordType");
+      this.v();
+      this.w.L(this.T()); 
+      // The operation name stays "attach": the SOAP service detaches through the same attach
+      // operation when it is given an AttachBasicReference marked as a detachReference.
+      this.w.j("attach");
+      // The message namespace holds the API version, so "2013_1" gives
+      // urn:messages_2013_1.platform.webservices.netsuite.com, matching the namespace written into
+      // the body.
+      this.w.Q(string.Format("urn:messages_{0}.platform.webservices.netsuite.com",a.GE("version")));
+        // Placeholders: 0 is the version, 1 and 2 are the type and internal id of the record
+        // detached from, 3 and 4 are the type and internal id of the attachment.
+        string template="    <attach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n      <detachReference xsi:type=\"platformCore:AttachBasicReference\">\r\n        <platformCore:detachFrom xsi:type=\"platformCore:RecordRef\" platformCore:type=\"{1}\" platformCore:internalId=\"{2}\"/>\r\n        <platformCore:detachedRecord xsi:type=\"platformCore:RecordRef\"  platformCore:type=\"{3}\" platformCore:internalId=\"{4}\"/>\r\n      </detachReference>\r\n    </attach>\r\n";
+                PrU writer=this.w;
+        string format=template;
+          string response;
+          Prc parser;
+          PeT<string> paths;
+        object[] args=new object[5];
+        // Every value is XML-escaped before formatting, so quotes or angle brackets in the inputs
+        // cannot break the attributes of the envelope.
+        args[0]=System.Security.SecurityElement.Escape(a.GE("version"));
+        args[1]=System.Security.SecurityElement.Escape(a.GE("detachFromRecordType"));
+        args[2]=System.Security.SecurityElement.Escape(a.GE("detachFromInternalId"));
+        args[3]=System.Security.SecurityElement.Escape(a.GE("attachmentRecordType"));
+        args[4]=System.Security.SecurityElement.Escape(a.GE("attachmentInternalId"));
+        writer.e(string.Format(format,args));
+      // The body is written after the header from T() and before the closing part from X(); this
+      // order gives a complete envelope before it is sent.
+      this.w.L(this.X());
+      response=this.w.e();
+      parser=new Prc(a);
+      paths=new PeT<string>();
+      // Only the writeResponse under detachResponse is turned into output; the path is given in
+      // lower case.
+      paths.Add("/envelope/body/detachresponse/writeresponse");
+      parser.X(response,paths);
+    }
+
+  }
+}

@@ -1,0 +1,3 @@
+using System.Reflection;
+
+[assembly: AssemblyVersion("21.0.0.40")]

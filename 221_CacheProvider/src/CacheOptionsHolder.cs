@@ -1,0 +1,7 @@
+namespace CacheProvider {
+  /// <summary>
+  /// Has no members.
+  /// </summary>
+  internal class CacheOptionsHolder {
+  }
+}

@@ -1,0 +1,26 @@
+namespace System.Data.CData.MongoDB {
+  using System;
+  using System.ComponentModel;
+
+  /// <summary>
+  /// Provides a type converter to convert MongoDBConnectionStringBuilderPropertySorter expandable object to and from various other representations.
+  /// </summary>
+  class MongoDBConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+
+    /// <summary>
+    /// Returns whether this converter can convert an object of the given type to the type of this converter, using the specified context.
+    /// </summary>
+    /// <param name="context">An ITypeDescriptorContext object that provides a format context.</param>
+    /// <param name="sourceType">A Type object that represents the type of the source object that is being evaluated for conversion.</param>
+    /// <returns>true if this converter can perform the conversion; otherwise, false.</returns>
+    public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) {
+      // Accepting strings lets the grid take a whole connection string typed into the top-level
+      // builder entry.
+      if (sourceType == typeof(string)) {
+        return true;
+      }
+      return base.CanConvertFrom(context, sourceType);
+    }
+  }
+
+}
