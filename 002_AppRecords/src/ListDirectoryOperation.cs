@@ -155,7 +155,7 @@ namespace App.Records
                         // The raw path input is split again here, so the earlier UTF-8 conversion
                         // does not apply to the parent path taken from it.
                         path = context.Pa(StringHelper.X(str3, 0, length));
-                        this.mask = StringHelper.X(str3, 0, str3.Length);
+                        this.mask = StringHelper.X(str3, length + 1, str3.Length);
                     }
                     else
                     {

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace App.Items
+{
+	internal static class AttributeHelper
+	{
+		/// <summary>
+		/// Splits a list at each separator, trimming the parts when asked; empty parts are dropped.
+		/// </summary>
+		public static string[] A(string list, bool trim, string separator)
+		{
+			List<string> parts = new List<string>();
+			foreach (string part in list.Split(new string[] { separator }, System.StringSplitOptions.None))
+			{
+				string s = trim ? part.Trim() : part;
+				if (s.Length > 0)
+					parts.Add(s);
+			}
+			return parts.ToArray();
+		}
+	}
+}

@@ -1,0 +1,73 @@
+using System;
+using System.ComponentModel;
+
+namespace TorreDex {
+    /// <summary>
+    /// Orders connection settings in a property grid by a fixed list, unless the grid is sorted
+    /// alphabetically.
+    /// </summary>
+    public class AuthorizeDotNetConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+        public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
+            return true;
+        }
+
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes) {
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(value, attributes);
+
+            // Handle rendering for PropertyGrid and preserve category-based sorting
+            System.Windows.Forms.Control c = context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
+            // Outside a property grid the fixed order is always used.
+            if (c != null && c.Parent is System.Windows.Forms.PropertyGrid) {
+                System.Windows.Forms.PropertyGrid pGrid = (System.Windows.Forms.PropertyGrid)c.Parent;
+                if (pGrid.PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
+                    return props;
+            }
+
+            // Sort the property descriptors in the given order
+            return props.Sort(new string[] {
+
+                "LoginID",
+                "TransactionKey",
+                "Url",
+                "AutoCache",
+                "CacheConnection",
+                "CacheLocation",
+                "CacheMetadata",
+                "CacheProvider",
+                "Offline",
+                "QueryCache",
+                "FirewallPassword",
+                "FirewallPort",
+                "FirewallServer",
+                "FirewallType",
+                "FirewallUser",
+                "Logfile",
+                "MaxLogFileSize",
+                "Verbosity",
+                "IncludeDualTable",
+                "LimitKeySize",
+                "MapToInt",
+                "MapToLongVarchar",
+                "MapToWVarchar",
+                "MaximumColumnSize",
+                "Other",
+                "PseudoColumns",
+                "Readonly",
+                "RTK",
+                "SSLServerCert",
+                "Timeout",
+                "UpperCaseIdentifiers",
+                "ProxyAuthScheme",
+                "ProxyAutoDetect",
+                "ProxyPassword",
+                "ProxyPort",
+                "ProxyServer",
+                "ProxySSLType",
+                "ProxyUser",
+                "Location",
+                "Tables"
+            });
+
+        }
+    }
+}
