@@ -5,7 +5,7 @@ public string GetDescription(){
   return description;
 }
 public void Execute(IExecutionContext context){
-  IXmlDocument document= HandleRegistry.F(context, context.Ys("handle"));
+  IXmlDocument document= XmlHandleRegistry.GetReaderHandle(context, context.Ys("handle"));
   SeenSet map= StringHelper.ad(context.Cg(), "map:*");
   if (map.T() == 0) {
     throw new ProviderException("DOMGet", "At least one entry for map:* required by DOMGet operation");
@@ -36,7 +36,7 @@ public void Execute(IExecutionContext context){
     while (keys.Zp()) {
       string name= (string)keys.ZQ();
       string relativePath= (string)map.H(name);
-      string value= HandleRegistry.K(document, basePath + relativePath);
+      string value= XmlHandleRegistry.ReadXPathValue(document, basePath + relativePath);
       if (itemMode) {
         if (value != null) {
           context.Jf(name, value);

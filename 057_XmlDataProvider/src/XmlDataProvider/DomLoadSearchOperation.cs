@@ -23,8 +23,8 @@ public void Execute(IExecutionContext context){
         tracker.RunLoad(context, previous, recurse, true);
         return ;
       }
-      handle= HandleRegistry.H(1, uri, context.Ys("schemafile"), context);
-      document= HandleRegistry.F(context, handle);
+      handle= XmlHandleRegistry.OpenHandle(1, uri, context.Ys("schemafile"), context);
+      document= XmlHandleRegistry.GetReaderHandle(context, handle);
     }
   } else {
     if (!(StringHelper.LJ(text))) {
@@ -34,8 +34,8 @@ public void Execute(IExecutionContext context){
           tracker.RunLoad(context, previous, recurse, false);
           return ;
         }
-        handle= HandleRegistry.H(3, text, context.Ys("schemafile"), context);
-        document= HandleRegistry.F(context, handle);
+        handle= XmlHandleRegistry.OpenHandle(3, text, context.Ys("schemafile"), context);
+        document= XmlHandleRegistry.GetReaderHandle(context, handle);
       }
     } else {
       if (document == null) {
@@ -66,7 +66,7 @@ public void Execute(IExecutionContext context){
     }
   } finally {
     if (handle != null) {
-      HandleRegistry.S(handle);
+      XmlHandleRegistry.CloseHandle(handle);
     }
   }
 

@@ -14,7 +14,7 @@ public void Execute(IExecutionContext context){
 
   string handle= context.Ys("handle");
   if (!(StringHelper.LJ(handle))) {
-    ObservableList<string> found= XmlPathQuery.c(HandleRegistry.F(context, handle), xpath, recurse);
+    ObservableList<string> found= XmlPathQuery.c(XmlHandleRegistry.GetReaderHandle(context, handle), xpath, recurse);
     for (int i= 0;(i < found.H());i += 1) {
       context.Jf("xpath", found.P(i));
       context.CJ();
@@ -27,14 +27,14 @@ public void Execute(IExecutionContext context){
   string text= context.Ys("text");
   if (!(StringHelper.LJ(uri))) {
     if (!((document != null) && document.MatchesUri(uri))) {
-      handle= HandleRegistry.H(1, uri, context.Ys("schemafile"), context);
-      document= HandleRegistry.F(context, handle);
+      handle= XmlHandleRegistry.OpenHandle(1, uri, context.Ys("schemafile"), context);
+      document= XmlHandleRegistry.GetReaderHandle(context, handle);
     }
   } else {
     if (!(StringHelper.LJ(text))) {
       if (!((document != null) && document.MatchesUri(text))) {
-        handle= HandleRegistry.H(3, text, context.Ys("schemafile"), context);
-        document= HandleRegistry.F(context, handle);
+        handle= XmlHandleRegistry.OpenHandle(3, text, context.Ys("schemafile"), context);
+        document= XmlHandleRegistry.GetReaderHandle(context, handle);
       }
     } else {
       if (document == null) {
@@ -65,7 +65,7 @@ public void Execute(IExecutionContext context){
     }
   } finally {
     if (handle != null) {
-      HandleRegistry.S(handle);
+      XmlHandleRegistry.CloseHandle(handle);
     }
   }
 }

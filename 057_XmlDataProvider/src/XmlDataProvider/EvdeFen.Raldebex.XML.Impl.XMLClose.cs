@@ -4,14 +4,14 @@ namespace XmlDataProvider {
 			string body = "";
 			return body;
 		}
-		public void Run(IExecutionContext context) {
+		public void Execute(IExecutionContext context) {
 			// The handle input is required; an empty or missing value throws before any close is
 			// attempted.
-			string handle = context.GetInput("handle");
-			if (StringHelper.IsEmpty(handle)) {
+			string handle = context.Ys("handle");
+			if (StringHelper.LJ(handle)) {
 				throw new ProviderException("Close", "Handle required by Close operation");
 			}
-			HandleRegistry.Close(handle);
+			XmlHandleRegistry.CloseHandle(handle);
 		}
 	}
 }

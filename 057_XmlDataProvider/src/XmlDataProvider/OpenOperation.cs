@@ -23,10 +23,10 @@ public void Execute(IExecutionContext context){
     } else {
       openMode= 2;
     }
-    handle= HandleRegistry.H(openMode, context.Ys("uri"), context.Ys("schemafile"), context);
+    handle= XmlHandleRegistry.OpenHandle(openMode, context.Ys("uri"), context.Ys("schemafile"), context);
   } else {
     if (!(StringHelper.LJ(text))) {
-      handle= HandleRegistry.H(3, text, context.Ys("schemafile"), context);
+      handle= XmlHandleRegistry.OpenHandle(3, text, context.Ys("schemafile"), context);
     }
   }
   context.Jf("handle", handle);

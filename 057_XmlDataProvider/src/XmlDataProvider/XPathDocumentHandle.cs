@@ -13,7 +13,7 @@ namespace XmlDataProvider
 			this.V("ResolveXPathOnSet=False");
 		}
 		
-		public string LookupValue(string key)
+		public string LookupMapping(string key)
 		{
 			if (!StringHelper.LJ(key))
 			{
@@ -29,7 +29,7 @@ namespace XmlDataProvider
 			return null;
 		}
 		
-		public bool MatchesName(string name)
+		public bool MatchesUri(string name)
 		{
 			return (this.name != null && this.name.Equals(name));
 		}

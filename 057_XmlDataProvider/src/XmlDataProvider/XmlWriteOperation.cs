@@ -5,7 +5,7 @@ public string GetDescription(){
   return description;
 }
 public void Execute(IExecutionContext context){
-  XmlWriterHandle writer= HandleRegistry.E(context, context.Ys("handle"));
+  XmlWriterHandle writer= XmlHandleRegistry.GetWriterHandle(context, context.Ys("handle"));
   try {
     string type= StringHelper.bt(context.Ys("type"), "ELEMENT").ToUpper();
     int nodeType= -1;
@@ -54,7 +54,7 @@ public void Execute(IExecutionContext context){
       namespaces.Add(context.Jb("namespace", i));
     }
 
-    HandleRegistry.j(writer, nodeType, names, values, namespaces);
+    XmlHandleRegistry.WriteNodes(writer, nodeType, names, values, namespaces);
   } finally {
     if ((writer != null) && StringHelper.LJ(context.Ys("handle"))) {
       writer.G();

@@ -9,8 +9,6 @@ using System.Web.UI.Design;
 using System.ComponentModel.Design;
 
 namespace ZenraRa {
-  [TypeConverter(typeof(XMLConnectionStringBuilderPropertySorter))]
-  [DefaultProperty("AuthScheme")]
   public partial class XMLConnectionStringBuilder : DbConnectionStringBuilder {
     /// <summary>
     /// Removes one named setting from the base collection. Only when that removal succeeds does it

@@ -3,6 +3,7 @@ using System.Data.Common;
 
 namespace ZenraRa {
 	public partial class XMLConnectionStringBuilder : DbConnectionStringBuilder {
+		private static System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"\s+");
 		/// <summary>
 		/// Returns rather than throws, so callers write "throw InvalidKeyword(key)".
 		/// </summary>

@@ -1,0 +1,21 @@
+using System;
+using System.Data.Common;
+using System.Text;
+
+namespace XmlDataProvider {
+  /// <summary>
+  /// Writes keyword/value pairs as one connection string, quoting values the way
+  /// DbConnectionStringBuilder reads them back.
+  /// </summary>
+  internal sealed class ConnectionStringComposer {
+    private readonly StringBuilder _builder = new StringBuilder();
+
+    public void Append(string key, string value) {
+      DbConnectionStringBuilder.AppendKeyValuePair(_builder, key, value);
+    }
+
+    public string GetConnectionString() {
+      return _builder.ToString();
+    }
+  }
+}

@@ -1,0 +1,27 @@
+namespace dvo160b {
+	using System.Collections;
+
+	/// <summary>
+	/// A typed list over ArrayList, used for option lists and option values.
+	/// </summary>
+	internal class KRN<T> : ArrayList
+	{
+		/// <summary>
+		/// Appends every element of the given collection.
+		/// </summary>
+		internal virtual void g(ICollection values)
+		{
+			AddRange(values);
+		}
+
+		/// <summary>
+		/// Returns whether the list holds no elements.
+		/// </summary>
+		internal bool k()
+		{
+			bool result = Count == 0;
+			return result;
+		}
+	}
+
+}

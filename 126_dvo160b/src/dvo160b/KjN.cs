@@ -1,0 +1,15 @@
+namespace dvo160b {
+	using System;
+
+	/// <summary>
+	/// Error raised by the command-line classes; the source names the class that raised it.
+	/// </summary>
+	internal class KjN : Exception
+	{
+		internal KjN(string source, string message) : base(message)
+		{
+			Source = source;
+		}
+	}
+
+}
