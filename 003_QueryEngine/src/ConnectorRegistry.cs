@@ -1,51 +1,31 @@
-using System;
+using System.Collections.Generic;
 
-namespace QueryEngine {
-internal class ConnectorRegistry {
-public static TypedHashtable<string,  System.Type> OperationTypes = null;
+namespace QueryEngine
+{
+	/// <summary>
+	/// The connector's registry: provider-wide settings that the connector registers when it
+	/// starts and that its parts, such as the connection-string builder, read.
+	/// </summary>
+	internal static class ConnectorRegistry
+	{
+		public static readonly ProviderSettingTable Settings = new ProviderSettingTable();
+	}
 
-public static TypedHashtable<string,  System.Type> ConnectionTypes = null;
+	internal enum SettingKey
+	{
+		/// <summary>Comma-separated names that the connection-string builder accepts besides its own.</summary>
+		ConnectionStringBuilderExtraUndocumentedProperties
+	}
 
-/// <summary>
-/// Query mode adds a ConnectionAdapter between the schema provider and the delegating source; any
-/// other mode skips it.
-/// </summary>
-public static IExecutionContext CreateReaderPipeline(EMi mode) {
-  IExecutionContext connection = default(IExecutionContext);
-  IExecutionContext pipeline = default(IExecutionContext);
-  if (mode == EMi.Query) {
-  connection = new SysConnection(null);
-  IExecutionContext schema = new RsdSchemaProvider(connection);
-  IExecutionContext adapter = new ConnectionAdapter(schema);
-  pipeline = new DelegatingSource(adapter);
-  } else {
-  connection = new SysConnection(null);
-  IExecutionContext schema = new RsdSchemaProvider(connection);
-  pipeline = new DelegatingSource(schema);
-  }
-  return pipeline;
-}
+	internal sealed class ProviderSettingTable
+	{
+		private readonly Dictionary<SettingKey, string> values = new Dictionary<SettingKey, string>();
 
-/// <summary>
-/// Registers the operation names the host uses to find command types, and the date format for
-/// parsing the service's timestamps.
-/// </summary>
-static ConnectorRegistry() {
-  OperationTypes = new TypedHashtable<string, System.Type>();
-  Settings = new EDD();
-  ConnectionTypes = null;
-  Settings.r(SettingKey.DateTimeKind, EtO.r);
-  Settings.r(SettingKey.CaseSensitive, false);
-  string[] dateFormats = new string[1];
-  dateFormats[0] = "yyyy-MM-dd'T'HH:mm:sszzzz";
-  Settings.r(SettingKey.DateTimeFormats, dateFormats);
-  OperationTypes.Set("MELMETRO.BINGADOOPS.SELECT", typeof(SelectCommand));
-  OperationTypes.Set("MELMETRO.BINGADOOPS.TESTCONNECTION", typeof(TestConnectionCommand));
-}
-
-public ConnectorRegistry() {
-}
-
-public static EDD Settings;
-}
+		/// <summary>The registered value, or null where none is registered.</summary>
+		public string GetSetting(SettingKey key)
+		{
+			string value;
+			return values.TryGetValue(key, out value) ? value : null;
+		}
+	}
 }
