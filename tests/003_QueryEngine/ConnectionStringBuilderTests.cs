@@ -1,0 +1,74 @@
+using System;
+using System.ComponentModel;
+using System.Data.Common;
+using System.Reflection;
+using Xunit;
+
+namespace Backend.Tests.QueryEngine003
+{
+    /// <summary>
+    /// The connection-string builders that came in with the files that compile as they are: each
+    /// builds a connection string from its properties and reads it back, keeps the defaults its
+    /// attributes declare, and refuses a key it doesn't know.
+    /// </summary>
+    public class ConnectionStringBuilderTests
+    {
+        public static TheoryData<Type, string, string> Builders = new TheoryData<Type, string, string>
+        {
+            // builder, a text setting (display name), a boolean setting (display name)
+            { typeof(SelneVio.Bing.BingConnectionStringBuilder), "Api Key", "Auto Cache" },
+            { typeof(SelneVio.Twitter.TwitterConnectionStringBuilder), "Account Id", "Auto Cache" },
+        };
+
+        static DbConnectionStringBuilder New(Type type, string text)
+        {
+            return (DbConnectionStringBuilder)Activator.CreateInstance(type, text);
+        }
+
+        [Theory, MemberData(nameof(Builders))]
+        public void BuildsConnectionStringFromPropertiesAndReadsItBack(Type type, string textKey, string boolKey)
+        {
+            var builder = New(type, "");
+            builder[textKey] = "a;b\"c'd";
+            builder[boolKey] = true;
+            builder["Firewall Port"] = "1080";
+
+            string text = (string)type.GetProperty("ConnectionString", typeof(string)).GetValue(builder);
+            Assert.Contains("firewall port=1080", text);
+
+            var read = New(type, text);
+            Assert.Equal("a;b\"c'd", read[textKey]);
+            Assert.Equal(true, read[boolKey]);
+            Assert.Equal("1080", read["FirewallPort"]);
+        }
+
+        [Theory, MemberData(nameof(Builders))]
+        public void KeepsTheDefaultsItsAttributesDeclare(Type type, string textKey, string boolKey)
+        {
+            var builder = New(type, "");
+            int checkedCount = 0;
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(type))
+            {
+                var declared = (DefaultValueAttribute)property.Attributes[typeof(DefaultValueAttribute)];
+                if (declared == null || property.ComponentType != type)
+                    continue;
+                Assert.True(Equals(declared.Value, property.GetValue(builder)), property.Name + ": " + declared.Value + " != " + property.GetValue(builder));
+                checkedCount++;
+            }
+            Assert.True(checkedCount > 20);
+        }
+
+        [Theory, MemberData(nameof(Builders))]
+        public void RefusesAKeyItDoesNotKnowAndBadSyntax(Type type, string textKey, string boolKey)
+        {
+            var builder = New(type, "");
+            Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
+            Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
+            var error = Assert.Throws<TargetInvocationException>(() => New(type, textKey + "=a;No Such Key=1"));
+            Assert.IsType<ArgumentException>(error.InnerException);
+            // The connector's own parser refuses a value that opens a quote it never closes.
+            error = Assert.Throws<TargetInvocationException>(() => New(type, textKey + "=\"abc"));
+            Assert.IsType<ArgumentException>(error.InnerException);
+        }
+    }
+}
