@@ -1,10 +1,10 @@
-using System.Collections.Generic;
+using System.Configuration;
 
 namespace QueryEngine
 {
 	/// <summary>
-	/// The connector's registry: provider-wide settings that the connector registers when it
-	/// starts and that its parts, such as the connection-string builder, read.
+	/// The connector's registry: provider-wide settings that its parts, such as the
+	/// connection-string builder, read.
 	/// </summary>
 	internal static class ConnectorRegistry
 	{
@@ -17,15 +17,13 @@ namespace QueryEngine
 		ConnectionStringBuilderExtraUndocumentedProperties
 	}
 
+	/// <summary>Provider settings, read from the host application's appSettings under the key's name.</summary>
 	internal sealed class ProviderSettingTable
 	{
-		private readonly Dictionary<SettingKey, string> values = new Dictionary<SettingKey, string>();
-
-		/// <summary>The registered value, or null where none is registered.</summary>
+		/// <summary>The configured value, or null where the host sets none.</summary>
 		public string GetSetting(SettingKey key)
 		{
-			string value;
-			return values.TryGetValue(key, out value) ? value : null;
+			return ConfigurationManager.AppSettings[key.ToString()];
 		}
 	}
 }

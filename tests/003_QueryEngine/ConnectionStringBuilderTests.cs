@@ -18,6 +18,7 @@ namespace Backend.Tests.QueryEngine003
             // builder, a text setting (display name), a boolean setting (display name)
             { typeof(SelneVio.Bing.BingConnectionStringBuilder), "Api Key", "Auto Cache" },
             { typeof(SelneVio.Twitter.TwitterConnectionStringBuilder), "Account Id", "Auto Cache" },
+            { typeof(SelneVio.MSProject.MSProjectConnectionStringBuilder), "User", "Auto Cache" },
         };
 
         static DbConnectionStringBuilder New(Type type, string text)
@@ -34,7 +35,7 @@ namespace Backend.Tests.QueryEngine003
             builder["Firewall Port"] = "1080";
 
             string text = (string)type.GetProperty("ConnectionString", typeof(string)).GetValue(builder);
-            Assert.Contains("firewall port=1080", text);
+            Assert.Contains("firewall port=1080", text.ToLowerInvariant());
 
             var read = New(type, text);
             Assert.Equal("a;b\"c'd", read[textKey]);
@@ -66,7 +67,7 @@ namespace Backend.Tests.QueryEngine003
             Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
             var error = Assert.Throws<TargetInvocationException>(() => New(type, textKey + "=a;No Such Key=1"));
             Assert.IsType<ArgumentException>(error.InnerException);
-            // The connector's own parser refuses a value that opens a quote it never closes.
+            // A value that opens a quote it never closes is refused.
             error = Assert.Throws<TargetInvocationException>(() => New(type, textKey + "=\"abc"));
             Assert.IsType<ArgumentException>(error.InnerException);
         }

@@ -1,5 +1,3 @@
-using System.Globalization;
-
 namespace TwitterConnector
 {
     internal static class ExceptionFactory
@@ -7,7 +5,7 @@ namespace TwitterConnector
         /// <summary>The message with its {0}-style places filled from args.</summary>
         public static string Format(string message, object[] args)
         {
-            return string.Format(CultureInfo.InvariantCulture, message, args);
+            return QueryEngine.ErrorFactory.Format(message, args);
         }
     }
 }
