@@ -1195,10 +1195,10 @@ namespace SelneVio.DynamicsNAV {
       get {
         if (_providerUndocumentedPropertyList == null) {
           _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList(); // properties that have been already handled in the connector
-          string undocumentedProperties = OperationRegistry.Options.O("UndocumentedProperties"); // undocumented property list
+          string undocumentedProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties"); // undocumented property list
           // An empty or missing registry value leaves only the default names.
           if (!string.IsNullOrEmpty(undocumentedProperties)) {
-            string[] values = DelimitedListParser.F(undocumentedProperties, true, ",");
+            string[] values = App.Items.AttributeHelper.A(undocumentedProperties, true, ",");
             for (int i = 0; i < values.Length; ++i) {
               string val = values[i];
               // Entries are stored lowercase with all whitespace removed, so "Max Log Size" is

@@ -92,7 +92,7 @@ namespace SelneVio.Elasticsearch {
     /// </summary>
     public string ConnectionString {
       get {
-        ConnectionStringWriter writer = new ConnectionStringWriter();
+        XmlDataProvider.ConnectionStringComposer writer = new XmlDataProvider.ConnectionStringComposer();
 
         // Keys yields the display names, so written keywords keep their spaces. "Auto Cache"
         // becomes "auto cache" and parses back through the whitespace stripping in TryGetValue.
@@ -105,12 +105,12 @@ namespace SelneVio.Elasticsearch {
           if (ShouldSerialize(lowerName) && TryGetValue(lowerName, out obj)) {
             // Bool options come back boxed from TryGetValue and are written as "True" or "False".
             // String options are written as they are stored.
-            writer.Set(lowerName, this[lowerName] == null ? null :
+            writer.Append(lowerName, this[lowerName] == null ? null :
               Convert.ToString(this[lowerName], System.Globalization.CultureInfo.InvariantCulture));
           }
         }
 
-        return writer.ToConnectionString();
+        return writer.GetConnectionString();
       }
       set {
         // Null or empty is passed straight to the base, which clears the builder without running
@@ -120,17 +120,17 @@ namespace SelneVio.Elasticsearch {
           return;
         }
         // Each parsed element is copied into a writer first, so the base setter receives one
-        // normalized string. If a name is repeated, the writer's Set decides which value remains.
-        var connectParser = new ConnectionStringParser(value);
-        var connectBuilder = new ConnectionStringWriter();
-        ConnectionStringElement connElem;
-        while ((connElem = connectParser.NextElement()) != null) {
-          connectBuilder.Set(connElem.Name, connElem.Value);
+        // normalized string. If a name is repeated, the reader keeps its last value.
+        var connectParser = new XmlDataProvider.ConnectionStringReader(value);
+        var connectBuilder = new XmlDataProvider.ConnectionStringComposer();
+        XmlDataProvider.ConnectionStringPair connElem;
+        while ((connElem = connectParser.GetNextPair()) != null) {
+          connectBuilder.Append(connElem.Left, connElem.Right);
         }
         // The base setter clears the builder (through the Clear override) and assigns each pair
         // through the indexer. That sends every pair through TrySetValue, so a keyword that is
         // neither documented nor in the provider list throws ArgumentException from here.
-        base.ConnectionString = connectBuilder.ToConnectionString();
+        base.ConnectionString = connectBuilder.GetConnectionString();
       }
     }
 
@@ -1089,7 +1089,7 @@ namespace SelneVio.Elasticsearch {
     /// caller, before any whitespace is stripped.
     /// </summary>
     private Exception InvalidKeyword(string keyword) {
-      return new ArgumentException(StringFormatter.Format("Keyword not supported: '{0}'", new object[] { keyword }));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
     }
 
     /// <summary>
@@ -1313,10 +1313,10 @@ namespace SelneVio.Elasticsearch {
         if (_providerUndocumentedPropertyList == null) {
           _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
           // An empty or missing option adds nothing, and only the built-in list applies.
-          string configVal = CommandCatalog.Options.GetString(OptionKey.UndocumentedProperties);
+          string configVal = App.Items.ProviderSettings.p.U("UndocumentedProperties");
           if (!string.IsNullOrEmpty(configVal))
           {
-            foreach (string item in StringUtil.Split(configVal, true, ","))
+            foreach (string item in App.Items.AttributeHelper.A(configVal, true, ","))
             {
               // Names are normalized the same way as incoming keys, without the case folding. For
               // example, " Cache Options " becomes "cacheoptions". A name given twice is simply

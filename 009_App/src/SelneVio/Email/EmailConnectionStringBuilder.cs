@@ -1019,7 +1019,7 @@ namespace SelneVio.Email {
   get {
    if (_providerUndocumentedPropertyList == null) {
     _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
-    var upList = App.Items.ProviderSettings.Instance.Read("UndocumentedProperties");
+    var upList = App.Items.ProviderSettings.p.U("UndocumentedProperties");
     if (!String.IsNullOrEmpty(upList)) {
      // Empty entries are dropped, so a trailing comma or ",," in the setting adds nothing.
      string[] upProps = upList.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);

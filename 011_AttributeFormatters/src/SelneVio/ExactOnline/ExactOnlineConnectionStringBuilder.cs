@@ -946,12 +946,12 @@ namespace SelneVio.ExactOnline {
               if (_providerUndocumentedPropertyList == null) {
                   _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
                   
-                  string AdditionalProperties = OperationRegistry.Settings.Get("UndocumentedProperties");
+                  string AdditionalProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
                   if (!String.IsNullOrEmpty(AdditionalProperties)) {
                       // Each extra name is lowercased and has its whitespace removed. An entry
                       // like "Foo Bar" is stored as "foobar", the same form the built-in list
                       // uses.
-                      foreach (string feature in ParseHelper.Split(AdditionalProperties, true, ",")) {
+                      foreach (string feature in App.Items.AttributeHelper.A(AdditionalProperties, true, ",")) {
                           string _propname = Regex.Replace(feature.ToLower(), @"\s+", String.Empty);
                           _providerUndocumentedPropertyList.Add(_propname);
                       }

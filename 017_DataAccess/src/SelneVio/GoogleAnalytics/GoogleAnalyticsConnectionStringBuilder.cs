@@ -988,7 +988,7 @@ public class GoogleAnalyticsConnectionStringBuilder : DbConnectionStringBuilder 
     }
 
     private Exception InvalidKeyword(string keyword) {
-      return new ArgumentException(DataAccess.LocalizedExceptions.T("Keyword not supported: '{0}'", new object[] { keyword }));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
     }
 
     /// <summary>
@@ -1195,9 +1195,9 @@ public class GoogleAnalyticsConnectionStringBuilder : DbConnectionStringBuilder 
           // Extra undocumented keyword names come from the operation registry's defaults and are
           // appended to the built-in list. Each entry is lowercased and stripped of whitespace so
           // it has the same form as the built-in names.
-          string str = DataAccess.OperationRegistry.DefaultOptions.W("UndocumentedProperties");
+          string str = App.Items.ProviderSettings.p.U("UndocumentedProperties");
           if (!(string.IsNullOrEmpty(str))) {
-            string[] strary = DataAccess.StringHelper2.L(str, true, ",");
+            string[] strary = App.Items.AttributeHelper.A(str, true, ",");
             foreach (string prop in strary) {
               string norm = Regex.Replace(prop.ToLower(), @"\s+", String.Empty);
               _providerUndocumentedPropertyList.Add(norm);

@@ -987,9 +987,9 @@ namespace SelneVio.Intacct {
             _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
 
             // A missing or empty setting leaves only the built-in names.
-            string undocumentedPropertiesString = OperationRegistry.ConnectorConfig.GetConfigurationValue("UndocumentedProperties");
+            string undocumentedPropertiesString = App.Items.ProviderSettings.p.U("UndocumentedProperties");
             if (!string.IsNullOrEmpty(undocumentedPropertiesString)) {
-              foreach (string prop in undocumentedPropertiesString.CsvSplit(true, ",")) {
+              foreach (string prop in App.Items.AttributeHelper.A(undocumentedPropertiesString, true, ",")) {
                 // Entries are lower-cased and stripped of whitespace, so a configured "Foo Bar" is
                 // stored as "foobar", matching the form of the built-in names.
                 string propString = System.Text.RegularExpressions.Regex.Replace(prop.ToLower(), @"\s+", string.Empty);

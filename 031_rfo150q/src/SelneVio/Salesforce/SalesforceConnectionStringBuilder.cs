@@ -1515,7 +1515,7 @@ namespace SelneVio.Salesforce {
       get {
         if (_providerUndocumentedPropertyList == null) {
           _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
-          string x = ProductInfo.Current.GetValue("UndocumentedProperties");
+          string x = App.Items.ProviderSettings.p.U("UndocumentedProperties");
           if (!string.IsNullOrEmpty(x)) {
             string[] x0 = x.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             for(int i0 = 0; i0 < x0.Length; i0++) {

@@ -1614,7 +1614,7 @@ public bool UseUnicodeRFC {
     /// InvalidKeyword(key)".
     /// </summary>
     private Exception InvalidKeyword(string keyword) {
-      return new ArgumentException(Localizer.M("Keyword not supported: '{0}'", new object[] { keyword }));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
     }
 
     /// <summary>
@@ -1874,10 +1874,10 @@ public bool UseUnicodeRFC {
         if (_providerUndocumentedPropertyList == null) {
           _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
 
-          String providerPassthroughProperties = OperationRegistry.SettingsReader.B("UndocumentedProperties");
+          String providerPassthroughProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
           // A missing or empty setting leaves only the built-in names.
           if (!string.IsNullOrEmpty(providerPassthroughProperties)) {
-            var propertyList = CommonHelpers.SplitByString(providerPassthroughProperties, true, ",");
+            var propertyList = App.Items.AttributeHelper.A(providerPassthroughProperties, true, ",");
             foreach (var property in propertyList) {
               // Configured names are stored lowercased with whitespace removed. For example, "
               // Cache Command Timeout " becomes "cachecommandtimeout", matching the form of the

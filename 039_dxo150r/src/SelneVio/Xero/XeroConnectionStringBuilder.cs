@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Linq;
 using System.Text.RegularExpressions;
-using dxo150r;
 using System.Security.Cryptography;
 using System.ComponentModel.Design;
 using System.Collections.ObjectModel;
@@ -1333,10 +1332,10 @@ public class XeroConnectionStringBuilder : DbConnectionStringBuilder {
                 if (_providerUndocumentedPropertyList == null) {
                     _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
 
-                    string undocumentedPropertiesString = dxo150r.Wci.U.k("UndocumentedProperties");
+                    string undocumentedPropertiesString = App.Items.ProviderSettings.p.U("UndocumentedProperties");
                     // A null or empty setting adds nothing, and only the built-in names apply.
                     if (!String.IsNullOrEmpty(undocumentedPropertiesString)) {
-                        string[] undocumentedProperties = dxo150r.WdW.m(undocumentedPropertiesString, true, ",");
+                        string[] undocumentedProperties = App.Items.AttributeHelper.A(undocumentedPropertiesString, true, ",");
                         for (int i = 0; i < undocumentedProperties.Length; i++) {
                             string undocumentedProperty = undocumentedProperties[i];
                             // Each extra name is lower-cased and stripped of whitespace, so " Max

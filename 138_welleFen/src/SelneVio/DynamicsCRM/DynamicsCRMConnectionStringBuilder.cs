@@ -1031,7 +1031,7 @@ namespace SelneVio.DynamicsCRM {
 
     private Exception InvalidKeyword(string keyword) {
       // The message matches the wording DbConnectionStringBuilder uses for unknown keys.
-      return new ArgumentException(Messages.Format("Keyword not supported: '{0}'", keyword));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
     }
 
     /// <summary>
@@ -1210,9 +1210,9 @@ namespace SelneVio.DynamicsCRM {
           _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
           // The setting is a comma-separated list added to the built-in names, not a replacement
           // for them.
-          string undocumentedProperties = ProviderSettings.Current.Get("UndocumentedProperties");
+          string undocumentedProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
           if (!string.IsNullOrEmpty(undocumentedProperties)) {
-            string[] propsList = StringUtil.Split(undocumentedProperties, true, ",");
+            string[] propsList = App.Items.AttributeHelper.A(undocumentedProperties, true, ",");
             for (int i = 0; i < propsList.Length; i++) {
               string prop = propsList[i];
               // Entries are lowercased and all whitespace is removed, so "Max Log Size" is stored

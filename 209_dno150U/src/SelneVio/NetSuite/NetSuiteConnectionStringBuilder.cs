@@ -1264,9 +1264,9 @@ namespace SelneVio.NetSuite {
       get {
         if (_providerUndocumentedPropertyList == null) {
           _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
-          string undocumentedProperties = AddInAttributes.Instance.Get("UndocumentedProperties");
+          string undocumentedProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
           if (!String.IsNullOrEmpty(undocumentedProperties)) {
-            string[] properties = StringUtil.Split(undocumentedProperties, true, ",");
+            string[] properties = App.Items.AttributeHelper.A(undocumentedProperties, true, ",");
             foreach (string property in properties) {
             // Entries are lowercased with whitespace removed so they match the whitespace-stripped
             // form of the key that TrySetValue tests. For example, " Max Precision " becomes

@@ -1,0 +1,67 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace SelneVio.Xero {
+  /// <summary>
+  /// Puts the settings of XeroConnectionStringBuilder into a fixed display order unless the grid is
+  /// set to alphabetical sorting: the default property first, then the settings category by
+  /// category (OAuth, Caching, Data, Firewall, Logging, Misc and uncategorised, Proxy, Schema),
+  /// by name within each.
+  /// </summary>
+  public class XeroConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+    public override Boolean GetPropertiesSupported(ITypeDescriptorContext context) {
+      return true;
+    }
+
+    public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, Object value, Attribute[] attributes) {
+      PropertyDescriptorCollection pdc = TypeDescriptor.GetProperties(value, attributes);
+      Control ctrl = context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as Control;
+      if (ctrl != null && ctrl.Parent is PropertyGrid && ((PropertyGrid)ctrl.Parent).PropertySort == PropertySort.Alphabetical) {
+        // The alphabetical grid sorts the collection itself.
+        return pdc;
+      }
+      // Listed names come first in this order; any others follow.
+      return pdc.Sort(new String[] {
+        "XeroAppAuthentication",
+        "CertificateStore",
+        "CertificateStorePassword",
+        "CertificateStoreType",
+        "CertificateSubject",
+        "OAuthAccessToken",
+        "OAuthAccessTokenSecret",
+        "OAuthClientId",
+        "OAuthClientSecret",
+        "AutoCache",
+        "CacheConnection",
+        "CacheLocation",
+        "CacheMetadata",
+        "Offline",
+        "QueryCache",
+        "SupportEnhancedSQL",
+        "FirewallPassword",
+        "FirewallPort",
+        "FirewallServer",
+        "FirewallType",
+        "FirewallUser",
+        "Logfile",
+        "MaxLogFileSize",
+        "Verbosity",
+        "IncludeArchived",
+        "Other",
+        "Readonly",
+        "SSLCert",
+        "Timeout",
+        "ProxyAuthScheme",
+        "ProxyAutoDetect",
+        "ProxyPassword",
+        "ProxyPort",
+        "ProxyServer",
+        "ProxySSLType",
+        "ProxyUser",
+        "Location",
+        "Tables"
+      });
+    }
+  }
+}
