@@ -109,7 +109,7 @@ namespace System.Data.CData.MongoDB {
         // The output is rebuilt from the typed properties rather than taken from the base
         // dictionary. As a result, only keywords that ShouldSerialize reports are written, in the
         // order given by Keys, followed by any undocumented values.
-        ConnectionStringSupport.ConnectionStringWriter normalizedConnectionString = new ConnectionStringSupport.ConnectionStringWriter();
+        XmlDataProvider.ConnectionStringComposer normalizedConnectionString = new XmlDataProvider.ConnectionStringComposer();
 
         foreach (String keyName in this.Keys) {
           // Keys are written in lower case, so "Auth Database" is emitted as "auth database". The
@@ -119,7 +119,7 @@ namespace System.Data.CData.MongoDB {
           if (ShouldSerialize(keyNameLower) && TryGetValue(keyNameLower, out value)) {
             // Boolean values are formatted with the invariant culture, so a false AutoCache is
             // written as "False" whatever the machine's locale.
-            normalizedConnectionString.Add(keyNameLower, this[keyNameLower] == null ? null : Convert.ToString(this[keyNameLower], System.Globalization.CultureInfo.InvariantCulture));
+            normalizedConnectionString.Append(keyNameLower, this[keyNameLower] == null ? null : Convert.ToString(this[keyNameLower], System.Globalization.CultureInfo.InvariantCulture));
           }
         }
 
@@ -130,10 +130,10 @@ namespace System.Data.CData.MongoDB {
           // The match is on the lower-case name. A value stored under a key with a different case
           // is not written back.
           if (UndocumentedProperties.ContainsKey(keyNameLower))
-            normalizedConnectionString.Add(keyNameLower, UndocumentedProperties[keyNameLower]);
+            normalizedConnectionString.Append(keyNameLower, UndocumentedProperties[keyNameLower]);
         }
 
-        String connectionString = normalizedConnectionString.ToConnectionString();
+        String connectionString = normalizedConnectionString.GetConnectionString();
         return connectionString;
       }
       set {
@@ -147,13 +147,13 @@ namespace System.Data.CData.MongoDB {
         // Each pair is copied through the writer into the base string. The typed fields are filled
         // by DbConnectionStringBuilder calling the overridden indexer, and an unknown keyword
         // makes that indexer throw.
-        ConnectionStringSupport.ConnectionStringReader reader = new ConnectionStringSupport.ConnectionStringReader(value);
-        ConnectionStringSupport.ConnectionStringWriter connectionStringBuilder = new ConnectionStringSupport.ConnectionStringWriter();
-        ConnectionStringSupport.KeyValueEntry keyValue;
-        while ((keyValue = reader.ReadNext()) != null) {
-          connectionStringBuilder.Add(keyValue.Key, keyValue.Value);
+        XmlDataProvider.ConnectionStringReader reader = new XmlDataProvider.ConnectionStringReader(value);
+        XmlDataProvider.ConnectionStringComposer connectionStringBuilder = new XmlDataProvider.ConnectionStringComposer();
+        XmlDataProvider.ConnectionStringPair keyValue;
+        while ((keyValue = reader.GetNextPair()) != null) {
+          connectionStringBuilder.Append(keyValue.Left, keyValue.Right);
         }
-        base.ConnectionString = connectionStringBuilder.ToConnectionString();
+        base.ConnectionString = connectionStringBuilder.GetConnectionString();
       }
     }
 
@@ -1434,7 +1434,7 @@ namespace System.Data.CData.MongoDB {
     }
 
     private Exception InvalidKeyword(String keyword) {
-      return new ArgumentException(ConnectionStringSupport.TextFormatter.Format("Keyword not supported: '{0}'", new Object[] { keyword }));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new Object[] { keyword }));
     }
     private void SetValue(String key, Object value) {
       // The base dictionary keeps every value as its string form. Convert.ToString uses the
