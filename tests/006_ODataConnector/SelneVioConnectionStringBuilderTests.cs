@@ -40,22 +40,20 @@ namespace Backend.Tests.SelneVioBuilders
         public void BuildsConnectionStringFromPropertiesAndReadsItBack(Type type)
         {
             var builder = (DbConnectionStringBuilder)Activator.CreateInstance(type);
-            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(type);
-            string main = ((DefaultPropertyAttribute)TypeDescriptor.GetAttributes(type)[typeof(DefaultPropertyAttribute)]).Name;
-            props[main].SetValue(builder, "x;y='z'");
-            props["Offline"].SetValue(builder, true);
-            builder["Firewall Type"] = "SOCKS5";
-
-            string text = ConnectionString(builder);
-            var read = (DbConnectionStringBuilder)Activator.CreateInstance(type, text);
-            Assert.Equal("x;y='z'", props[main].GetValue(read));
-            Assert.Equal(true, props["Offline"].GetValue(read));
-            Assert.Equal("SOCKS5", read["firewalltype"]);
-            // Every setting the string does not name keeps its default.
+            var expected = new Dictionary<string, object>();
             foreach (PropertyDescriptor property in Declared(type))
             {
-                if (property.Name != main && property.Name != "Offline" && property.Name != "FirewallType")
-                    Assert.Equal(Default(property), property.GetValue(read));
+                // Every setting gets a value other than its default; strings carry ; = and quotes.
+                object value = property.PropertyType == typeof(bool) ? (object)!(bool)Default(property) : property.Name + ";x='y'";
+                property.SetValue(builder, value);
+                expected[property.Name] = value;
+            }
+            var read = (DbConnectionStringBuilder)Activator.CreateInstance(type, ConnectionString(builder));
+            foreach (PropertyDescriptor property in Declared(type))
+            {
+                // Read back through the property and through the indexer under its spaced name.
+                Assert.True(Equals(expected[property.Name], property.GetValue(read)), property.Name + ": " + expected[property.Name] + " != " + property.GetValue(read));
+                Assert.True(Equals(expected[property.Name], read[property.DisplayName]), property.DisplayName + ": " + read[property.DisplayName]);
             }
         }
 
@@ -67,11 +65,16 @@ namespace Backend.Tests.SelneVioBuilders
             var emptied = (DbConnectionStringBuilder)Activator.CreateInstance(type);
             TypeDescriptor.GetProperties(type)["Offline"].SetValue(emptied, true);
             emptied.Clear();
+            // A string that names one setting leaves all the others at their defaults.
+            var parsed = (DbConnectionStringBuilder)Activator.CreateInstance(type, "Firewall Type=SOCKS5");
+            Assert.Equal("SOCKS5", parsed["firewalltype"]);
             int checkedCount = 0;
             foreach (PropertyDescriptor property in Declared(type))
             {
                 Assert.True(Equals(Default(property), property.GetValue(builder)), property.Name + ": " + Default(property) + " != " + property.GetValue(builder));
                 Assert.Equal(Default(property), property.GetValue(emptied));
+                if (property.Name != "FirewallType")
+                    Assert.Equal(Default(property), property.GetValue(parsed));
 
                 // A setting removed by its name goes back to its default.
                 string key = property.DisplayName;
