@@ -4,10 +4,10 @@ using System.Windows.Forms;
 
 namespace SelneVio.DynamicsNAV {
   /// <summary>
-  /// Puts the settings of DynamicsNAVConnectionStringBuilder into a fixed display order unless the grid is
-  /// set to alphabetical sorting: the default property first, then the settings category by
-  /// category (Authentication, Caching, Firewall, Logging, Misc and uncategorised, Proxy, Schema),
-  /// by name within each.
+  /// Puts the settings of DynamicsNAVConnectionStringBuilder into a fixed display order unless the
+  /// grid is set to alphabetical sorting: the default property first, then the settings category by
+  /// category (Authentication, Caching, Firewall, Logging, Misc and uncategorised, Proxy, Schema), by
+  /// name within each.
   /// </summary>
   public class DynamicsNAVConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
     public override Boolean GetPropertiesSupported(ITypeDescriptorContext context) {

@@ -5,9 +5,9 @@ using System.Windows.Forms;
 namespace SelneVio.Email {
   /// <summary>
   /// Puts the settings of EmailConnectionStringBuilder into a fixed display order unless the grid is
-  /// set to alphabetical sorting: the default property first, then the settings category by
-  /// category (Authentication, Caching, Firewall, Logging, Misc and uncategorised, Other, Proxy, Schema, SMTP Configuration),
-  /// by name within each.
+  /// set to alphabetical sorting: the default property first, then the settings category by category
+  /// (Authentication, Caching, Firewall, Logging, Misc and uncategorised, Other, Proxy, Schema, SMTP
+  /// Configuration), by name within each.
   /// </summary>
   public class EmailConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
     public override Boolean GetPropertiesSupported(ITypeDescriptorContext context) {

@@ -4,10 +4,10 @@ using System.Windows.Forms;
 
 namespace SelneVio.ExactOnline {
   /// <summary>
-  /// Puts the settings of ExactOnlineConnectionStringBuilder into a fixed display order unless the grid is
-  /// set to alphabetical sorting: the default property first, then the settings category by
-  /// category (Authentication, Caching, Firewall, Logging, Misc and uncategorised, OAuth, Proxy, Schema),
-  /// by name within each.
+  /// Puts the settings of ExactOnlineConnectionStringBuilder into a fixed display order unless the
+  /// grid is set to alphabetical sorting: the default property first, then the settings category by
+  /// category (Authentication, Caching, Firewall, Logging, Misc and uncategorised, OAuth, Proxy,
+  /// Schema), by name within each.
   /// </summary>
   public class ExactOnlineConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
     public override Boolean GetPropertiesSupported(ITypeDescriptorContext context) {

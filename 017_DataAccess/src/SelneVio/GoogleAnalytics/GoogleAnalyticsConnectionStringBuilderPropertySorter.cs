@@ -4,10 +4,10 @@ using System.Windows.Forms;
 
 namespace SelneVio.GoogleAnalytics {
   /// <summary>
-  /// Puts the settings of GoogleAnalyticsConnectionStringBuilder into a fixed display order unless the grid is
-  /// set to alphabetical sorting: the default property first, then the settings category by
-  /// category (OAuth, Authentication, Caching, Firewall, JWT OAuth, Logging, Misc and uncategorised, Proxy, Schema),
-  /// by name within each.
+  /// Puts the settings of GoogleAnalyticsConnectionStringBuilder into a fixed display order unless
+  /// the grid is set to alphabetical sorting: the default property first, then the settings category
+  /// by category (OAuth, Authentication, Caching, Firewall, JWT OAuth, Logging, Misc and
+  /// uncategorised, Proxy, Schema), by name within each.
   /// </summary>
   public class GoogleAnalyticsConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
     public override Boolean GetPropertiesSupported(ITypeDescriptorContext context) {

@@ -5,8 +5,8 @@ using System.Windows.Forms;
 namespace SelneVio.SAP {
   /// <summary>
   /// Puts the settings of SAPConnectionStringBuilder into a fixed display order unless the grid is
-  /// set to alphabetical sorting: the default property first, then the settings category by
-  /// category (Authentication, Caching, Firewall, Logging, Misc and uncategorised, Proxy, Schema, Security),
+  /// set to alphabetical sorting: the default property first, then the settings category by category
+  /// (Authentication, Caching, Firewall, Logging, Misc and uncategorised, Proxy, Schema, Security),
   /// by name within each.
   /// </summary>
   public class SAPConnectionStringBuilderPropertySorter : ExpandableObjectConverter {

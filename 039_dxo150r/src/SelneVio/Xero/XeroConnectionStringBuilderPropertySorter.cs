@@ -5,9 +5,9 @@ using System.Windows.Forms;
 namespace SelneVio.Xero {
   /// <summary>
   /// Puts the settings of XeroConnectionStringBuilder into a fixed display order unless the grid is
-  /// set to alphabetical sorting: the default property first, then the settings category by
-  /// category (OAuth, Caching, Data, Firewall, Logging, Misc and uncategorised, Proxy, Schema),
-  /// by name within each.
+  /// set to alphabetical sorting: the default property first, then the settings category by category
+  /// (OAuth, Caching, Data, Firewall, Logging, Misc and uncategorised, Proxy, Schema), by name within
+  /// each.
   /// </summary>
   public class XeroConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
     public override Boolean GetPropertiesSupported(ITypeDescriptorContext context) {

@@ -4,10 +4,10 @@ using System.Windows.Forms;
 
 namespace SelneVio.NetSuite {
   /// <summary>
-  /// Puts the settings of NetSuiteConnectionStringBuilder into a fixed display order unless the grid is
-  /// set to alphabetical sorting: the default property first, then the settings category by
-  /// category (Authentication, Caching, Firewall, Logging, Misc and uncategorised, Proxy, Schema),
-  /// by name within each.
+  /// Puts the settings of NetSuiteConnectionStringBuilder into a fixed display order unless the grid
+  /// is set to alphabetical sorting: the default property first, then the settings category by
+  /// category (Authentication, Caching, Firewall, Logging, Misc and uncategorised, Proxy, Schema), by
+  /// name within each.
   /// </summary>
   public class NetSuiteConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
     public override Boolean GetPropertiesSupported(ITypeDescriptorContext context) {
