@@ -1,5 +1,3 @@
-using System.Configuration;
-
 namespace QueryEngine
 {
 	/// <summary>
@@ -23,7 +21,7 @@ namespace QueryEngine
 		/// <summary>The configured value, or null where the host sets none.</summary>
 		public string GetSetting(SettingKey key)
 		{
-			return ConfigurationManager.AppSettings[key.ToString()];
+			return App.Items.ProviderSettings.p.U(key.ToString());
 		}
 	}
 }

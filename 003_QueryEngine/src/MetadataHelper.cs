@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace QueryEngine
 {
 	internal static class MetadataHelper
@@ -11,22 +8,10 @@ namespace QueryEngine
 			return key == null ? null : key.ToLowerInvariant();
 		}
 
-		/// <summary>
-		/// Splits text at any of the separator characters and trims each piece; with
-		/// removeEmpty, pieces left empty are dropped.
-		/// </summary>
-		public static string[] SplitAndRemoveWhiteSpaces(string text, bool removeEmpty, string separators)
+		/// <summary>The trimmed, non-empty pieces of text between separators.</summary>
+		public static string[] SplitAndRemoveWhiteSpaces(string text, bool trim, string separator)
 		{
-			List<string> pieces = new List<string>();
-			foreach (string piece in text.Split(separators.ToCharArray()))
-			{
-				string trimmed = piece.Trim();
-				if (!removeEmpty || trimmed.Length > 0)
-				{
-					pieces.Add(trimmed);
-				}
-			}
-			return pieces.ToArray();
+			return App.Items.AttributeHelper.A(text, trim, separator);
 		}
 	}
 }

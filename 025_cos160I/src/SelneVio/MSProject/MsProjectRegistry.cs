@@ -1,5 +1,3 @@
-using System.Configuration;
-
 namespace SelneVio.MSProject {
   /// <summary>
   /// The provider's registry of settings that its parts, such as the connection-string builder, read.
@@ -12,14 +10,14 @@ namespace SelneVio.MSProject {
   internal sealed class MsProjectSettingValues {
     /// <summary>The configured value, or null where the host sets none.</summary>
     public string GetValue(string name) {
-      return ConfigurationManager.AppSettings[name];
+      return App.Items.ProviderSettings.p.U(name);
     }
   }
 
   internal static class StringSplitter {
     /// <summary>The trimmed pieces of text between separators; with removeEmpty, empty pieces are dropped.</summary>
     public static string[] Split(string text, bool removeEmpty, string separators) {
-      return QueryEngine.MetadataHelper.SplitAndRemoveWhiteSpaces(text, removeEmpty, separators);
+      return App.Items.AttributeHelper.A(text, removeEmpty, separators);
     }
   }
 
