@@ -1,0 +1,19 @@
+using System;
+using System.Configuration;
+
+namespace reo150R {
+  /// <summary>
+  /// The provider's own settings (such as "UndocumentedProperties"), read from the appSettings of
+  /// the running program's configuration file.
+  /// </summary>
+  internal sealed class WMp {
+    public static readonly WMp p = new WMp();
+
+    /// <summary>
+    /// The setting's text, or null when it is not set.
+    /// </summary>
+    public string f(string name) {
+      return ConfigurationManager.AppSettings[name];
+    }
+  }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace reo150R {
+  /// <summary>
+  /// The comma-separated choices a connection setting offers in a property grid (read by sx).
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+  internal sealed class sI : Attribute {
+    private string value;
+
+    public sI(string value) {
+      this.value = value;
+    }
+
+    public string Value {
+      get { return value; }
+    }
+  }
+}

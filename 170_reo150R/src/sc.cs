@@ -1,0 +1,21 @@
+using System;
+using System.ComponentModel;
+using System.Drawing.Design;
+using System.Windows.Forms;
+
+namespace reo150R {
+  /// <summary>
+  /// Modal editor that fills a setting with a folder path chosen in a folder dialog.
+  /// </summary>
+  internal class sc : UITypeEditor {
+    public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) {
+      return UITypeEditorEditStyle.Modal;
+    }
+
+    public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
+      FolderBrowserDialog dialog = new FolderBrowserDialog();
+      // A cancelled dialog leaves the old value unchanged.
+      return dialog.ShowDialog() == DialogResult.OK ? dialog.SelectedPath : value;
+    }
+  }
+}

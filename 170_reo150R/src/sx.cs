@@ -1,0 +1,39 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+
+namespace reo150R {
+  /// <summary>
+  /// Type converter for connection settings that are plain strings, offering a drop-down of the
+  /// choices the property's sI names.
+  /// </summary>
+  internal class sx : TypeConverter {
+    public override bool CanConvertTo(ITypeDescriptorContext context, Type destType) {
+      return true;
+    }
+
+    public override bool CanConvertFrom(ITypeDescriptorContext context, Type srcType) {
+      return true;
+    }
+
+    public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destType) {
+      return value as String;
+    }
+
+    public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value) {
+      return value as String;
+    }
+
+    public override bool GetStandardValuesSupported(ITypeDescriptorContext context) {
+      return true;
+    }
+
+    public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context) {
+      sI attr = (sI)context.PropertyDescriptor.Attributes[typeof(sI)];
+      if (attr != null) {
+        return new StandardValuesCollection(attr.Value.Split(','));
+      }
+      return base.GetStandardValues(context);
+    }
+  }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace dto150P {
+  /// <summary>
+  /// The comma-separated choices a connection setting offers in a property grid (read by Bm).
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+  internal sealed class Bf : Attribute {
+    private string value;
+
+    public Bf(string value) {
+      this.value = value;
+    }
+
+    public string Value {
+      get { return value; }
+    }
+  }
+}
