@@ -1,17 +1,20 @@
 using System;
 using System.Configuration;
 
-namespace Azure.Storage {
-  /// <summary>
-  /// The provider's own settings (such as "UndocumentedProperties"), read from the appSettings of
-  /// the running program's configuration file.
-  /// </summary>
-  internal static class ConfigurationSettings {
-    /// <summary>
-    /// The setting's text, or null when it is not set.
-    /// </summary>
-    public static string i(string name) {
-      return ConfigurationManager.AppSettings[name];
-    }
-  }
+namespace Azure.Storage
+{
+	/// <summary>
+	/// The provider's own settings (such as "UndocumentedProperties"), read from the appSettings of
+	/// the running program's configuration file.
+	/// </summary>
+	internal static class ConfigurationSettings
+	{
+		/// <summary>
+		/// The setting's text, or null when it is not set.
+		/// </summary>
+		public static string i(string name)
+		{
+			return ConfigurationManager.AppSettings[name];
+		}
+	}
 }

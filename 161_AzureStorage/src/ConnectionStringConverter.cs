@@ -1,69 +1,74 @@
 using System;
 using System.ComponentModel;
 
-namespace Azure.Storage {
-  /// <summary>
-  /// Orders the connection settings in a property grid by category, as the builder's properties
-  /// declare them, unless the grid is sorted alphabetically.
-  /// </summary>
-  internal class ConnectionStringConverter : ExpandableObjectConverter {
-    public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
-      return true;
-    }
+namespace Azure.Storage
+{
+	/// <summary>
+	/// Orders the connection settings in a property grid by category, as the builder's properties
+	/// declare them, unless the grid is sorted alphabetically.
+	/// </summary>
+	internal class ConnectionStringConverter : ExpandableObjectConverter
+	{
+		public override bool GetPropertiesSupported(ITypeDescriptorContext context)
+		{
+			return true;
+		}
 
-    public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes) {
-      PropertyDescriptorCollection props = System.ComponentModel.TypeDescriptor.GetProperties(value, attributes);
+		public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
+		{
+			PropertyDescriptorCollection props = System.ComponentModel.TypeDescriptor.GetProperties(value, attributes);
 
-      // Outside a property grid the fixed order is always used.
-      System.Windows.Forms.Control c = context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
-      if (c != null && c.Parent is System.Windows.Forms.PropertyGrid) {
-        if (((System.Windows.Forms.PropertyGrid)c.Parent).PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
-          return props;
-      }
+			// Outside a property grid the fixed order is always used.
+			System.Windows.Forms.Control c = context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
+			if (c != null && c.Parent is System.Windows.Forms.PropertyGrid)
+			{
+				if (((System.Windows.Forms.PropertyGrid)c.Parent).PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
+					return props;
+			}
 
-      return props.Sort(new string[] {
-        "AccessKey",
-        "Account",
-        "AutoCache",
-        "CacheConnection",
-        "CacheLocation",
-        "CacheMetadata",
-        "Offline",
-        "QueryCache",
-        "FirewallPassword",
-        "FirewallPort",
-        "FirewallServer",
-        "FirewallType",
-        "FirewallUser",
-        "Logfile",
-        "MaxLogFileSize",
-        "Verbosity",
-        "DeletePropertyValue",
-        "IncludeDualTable",
-        "LimitKeySize",
-        "MapToInt",
-        "MapToLongVarchar",
-        "MapToWVarchar",
-        "MaximumColumnSize",
-        "Other",
-        "PseudoColumns",
-        "Readonly",
-        "RowScanDepth",
-        "RTK",
-        "SslCert",
-        "Timeout",
-        "TypeDetectionScheme",
-        "UpperCaseIdentifiers",
-        "ProxyAuthScheme",
-        "ProxyAutoDetect",
-        "ProxyPassword",
-        "ProxyPort",
-        "ProxyServer",
-        "ProxySslType",
-        "ProxyUser",
-        "Location",
-        "Tables"
-      });
-    }
-  }
+			return props.Sort(new string[] {
+				"AccessKey",
+				"Account",
+				"AutoCache",
+				"CacheConnection",
+				"CacheLocation",
+				"CacheMetadata",
+				"Offline",
+				"QueryCache",
+				"FirewallPassword",
+				"FirewallPort",
+				"FirewallServer",
+				"FirewallType",
+				"FirewallUser",
+				"Logfile",
+				"MaxLogFileSize",
+				"Verbosity",
+				"DeletePropertyValue",
+				"IncludeDualTable",
+				"LimitKeySize",
+				"MapToInt",
+				"MapToLongVarchar",
+				"MapToWVarchar",
+				"MaximumColumnSize",
+				"Other",
+				"PseudoColumns",
+				"Readonly",
+				"RowScanDepth",
+				"RTK",
+				"SslCert",
+				"Timeout",
+				"TypeDetectionScheme",
+				"UpperCaseIdentifiers",
+				"ProxyAuthScheme",
+				"ProxyAutoDetect",
+				"ProxyPassword",
+				"ProxyPort",
+				"ProxyServer",
+				"ProxySslType",
+				"ProxyUser",
+				"Location",
+				"Tables"
+			});
+		}
+	}
 }

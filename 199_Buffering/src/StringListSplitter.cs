@@ -1,13 +1,16 @@
 using System;
 
-namespace Buffering {
-  internal static class StringListSplitter {
-    /// <summary>
-    /// Splits text at each separator; with removeEmpty, empty pieces (from "a,,b" or a trailing
-    /// separator) are dropped.
-    /// </summary>
-    public static string[] K(string text, bool removeEmpty, string separator) {
-      return text.Split(new string[] { separator }, removeEmpty ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None);
+namespace Buffering
+{
+    internal static class StringListSplitter
+    {
+        /// <summary>
+        /// Splits text at each separator; with removeEmpty, empty pieces (from "a,,b" or a trailing
+        /// separator) are dropped.
+        /// </summary>
+        public static string[] K(string text, bool removeEmpty, string separator)
+        {
+            return text.Split(new string[] { separator }, removeEmpty ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None);
+        }
     }
-  }
 }
