@@ -2015,7 +2015,7 @@ private List<string> ProviderUndocumentedPropertyList
         {
             _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
             // A null or empty setting leaves just the built-in defaults.
-            string configuredProperties = ProviderSettings.Current.GetSetting("UndocumentedProperties");
+            string configuredProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
             if ((!string.IsNullOrEmpty(configuredProperties)))
             {
                 foreach (string undocumentedProperty in StringUtilities.SplitQualified(configuredProperties, true, ","))

@@ -1644,12 +1644,12 @@ namespace TorreDex
                     // Starts from the fixed default names and then appends the provider-supplied
                     // ones. Duplicate names are harmless because the list is only searched.
                     _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
-                    string providerProperties = ExcelServicesProperties.GetValue("UndocumentedProperties");
+                    string providerProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
                     if (!String.IsNullOrEmpty(providerProperties)) {
                         // Each comma-separated entry is lower-cased and stripped of whitespace,
                         // the same form the lookup in TrySetValue uses. For example, "Max
                         // Precision" is stored as "maxprecision".
-                        foreach (string prop in ExcelServicesStringUtil.Split(providerProperties, true, ",")) {
+                        foreach (string prop in StringUtilities.SplitQualified(providerProperties, true, ",")) {
                             string prpLower = Regex.Replace(prop.ToLower(), @"\s+", string.Empty);
                             _providerUndocumentedPropertyList.Add(prpLower);                
                         }

@@ -1,0 +1,10 @@
+using System;
+
+namespace TorreDex {
+    /// <summary>
+    /// Type converter of the ExcelServices builder's settings: plain strings, with a drop-down of the
+    /// choices a property's CandidateValueAttribute names. It does what AuthorizeDotNetConnectionStringBuilderConverter does.
+    /// </summary>
+    public class ExcelServicesConnectionStringBuilderConverter : AuthorizeDotNetConnectionStringBuilderConverter {
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data.Common;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using Xunit;
+
+namespace Backend.Tests.Builders134to158
+{
+    /// <summary>
+    /// The ZenraRa and TorreDex connection-string builders of parts 134 to 158, each through its
+    /// own properties, connection string and indexer.
+    /// </summary>
+    public class ConnectionStringBuildersTests
+    {
+        public static IEnumerable<object[]> Builders()
+        {
+            yield return new object[] { typeof(TorreDex.NetSuiteConnectionStringBuilder) };
+            yield return new object[] { typeof(TorreDex.ExcelServicesConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.GaltaLorConnectionStringBuilder) };
+        }
+
+        private static DbConnectionStringBuilder New(Type type, string text)
+        {
+            try
+            {
+                return (DbConnectionStringBuilder)Activator.CreateInstance(type, text);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
+        /// <summary>The builder's own settings: its properties that declare a default.</summary>
+        private static IEnumerable<PropertyDescriptor> Settings(Type type)
+        {
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(type))
+            {
+                if (property.ComponentType == type && !property.IsReadOnly && property.Attributes[typeof(DefaultValueAttribute)] != null)
+                    yield return property;
+            }
+        }
+
+        private static object Other(PropertyDescriptor property, object current)
+        {
+            if (property.PropertyType == typeof(bool)) return !(bool)current;
+            if (property.PropertyType == typeof(int)) return (int)current + 7;
+            return "v;'" + property.Name;
+        }
+
+        [Theory]
+        [MemberData(nameof(Builders))]
+        public void BuildsAConnectionStringFromItsPropertiesAndReadsItBack(Type type)
+        {
+            var builder = New(type, "");
+            var set = new Dictionary<string, object>();
+            foreach (PropertyDescriptor property in Settings(type))
+            {
+                object value = Other(property, property.GetValue(builder));
+                property.SetValue(builder, value);
+                set[property.Name] = value;
+            }
+            Assert.True(set.Count > 20);
+
+            string text = (string)type.GetProperty("ConnectionString", typeof(string)).GetValue(builder);
+            var read = New(type, text);
+            foreach (PropertyDescriptor property in Settings(type))
+                Assert.True(Equals(set[property.Name], property.GetValue(read)), property.Name + ": " + set[property.Name] + " != " + property.GetValue(read));
+        }
+
+        [Theory]
+        [MemberData(nameof(Builders))]
+        public void KeepsTheDefaultsItsAttributesDeclare(Type type)
+        {
+            var builder = New(type, "");
+            foreach (PropertyDescriptor property in Settings(type))
+            {
+                object declared = ((DefaultValueAttribute)property.Attributes[typeof(DefaultValueAttribute)]).Value;
+                Assert.True(Equals(declared, property.GetValue(builder)), property.Name + ": " + declared + " != " + property.GetValue(builder));
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Builders))]
+        public void RefusesAKeyItDoesNotKnow(Type type)
+        {
+            var builder = New(type, "");
+            Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
+            Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
+            Assert.Throws<ArgumentException>(() => New(type, "No Such Key=1"));
+        }
+    }
+}
