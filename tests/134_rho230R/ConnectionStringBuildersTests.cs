@@ -19,6 +19,15 @@ namespace Backend.Tests.Builders134to158
             yield return new object[] { typeof(TorreDex.NetSuiteConnectionStringBuilder) };
             yield return new object[] { typeof(TorreDex.ExcelServicesConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.GaltaLorConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.ApacheHBaseConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.DynamicsGPConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.JIRAConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.ApacheHiveConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.SparkSQLConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.DatabricksConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.RESTConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.AzureADConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.WorkdayConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder New(Type type, string text)

@@ -9,7 +9,6 @@ using System.Globalization;
 using System.Linq;
 using System.Drawing.Design;
 using System.ComponentModel.Design;
-using EvdeFen.ODBC.Core;
 using JiraConnector;
 namespace ZenraRa{
 /// <summary>

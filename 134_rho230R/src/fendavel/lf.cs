@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+
+namespace fendavel {
+    /// <summary>
+    /// Reads a connection string pair by pair, in the order written; k returns null at the end.
+    /// </summary>
+    internal sealed class lf {
+        private readonly List<lR> pairs = new List<lR>();
+        private int next;
+
+        public lf(string connectionString) {
+            // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
+            DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
+            parsed.ConnectionString = connectionString;
+            foreach (string key in parsed.Keys) {
+                pairs.Add(new lR(key, Convert.ToString(parsed[key])));
+            }
+        }
+
+        public lR k() {
+            return next < pairs.Count ? pairs[next++] : null;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Globalization;
+
+namespace fendavel {
+    /// <summary>
+    /// Builds the provider's message texts.
+    /// </summary>
+    internal static class ll {
+        /// <summary>
+        /// Fills the message's {0}, {1}... with args, with the invariant culture.
+        /// </summary>
+        public static string e(string message, params object[] args) {
+            return string.Format(CultureInfo.InvariantCulture, message, args);
+        }
+    }
+}

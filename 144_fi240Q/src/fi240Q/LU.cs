@@ -1,0 +1,14 @@
+namespace fi240Q {
+    /// <summary>
+    /// One keyword and its value, as read from a connection string.
+    /// </summary>
+    internal sealed class LU {
+        public readonly string t;
+        public readonly string W;
+
+        public LU(string key, string value) {
+            t = key;
+            W = value;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Data.Common;
+using System.Text;
+
+namespace fi240Q {
+    /// <summary>
+    /// Writes keyword/value pairs as one connection string, quoting values the way
+    /// DbConnectionStringBuilder reads them back.
+    /// </summary>
+    internal sealed class Le {
+        private readonly StringBuilder text = new StringBuilder();
+
+        public void WM(string key, string value) {
+            DbConnectionStringBuilder.AppendKeyValuePair(text, key, value);
+        }
+
+        public string D() {
+            return text.ToString();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace dwo240f {
+    /// <summary>
+    /// One keyword and its value, as read from a connection string.
+    /// </summary>
+    internal sealed class XT {
+        public readonly string B;
+        public readonly string S;
+
+        public XT(string key, string value) {
+            B = key;
+            S = value;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+
+namespace dwo240f {
+    /// <summary>
+    /// Reads a connection string pair by pair, in the order written; a returns null at the end.
+    /// </summary>
+    internal sealed class XZ {
+        private readonly List<XT> pairs = new List<XT>();
+        private int next;
+
+        public XZ(string connectionString) {
+            // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
+            DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
+            parsed.ConnectionString = connectionString;
+            foreach (string key in parsed.Keys) {
+                pairs.Add(new XT(key, Convert.ToString(parsed[key])));
+            }
+        }
+
+        public XT a() {
+            return next < pairs.Count ? pairs[next++] : null;
+        }
+    }
+}

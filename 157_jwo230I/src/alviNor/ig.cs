@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+
+namespace alviNor {
+    /// <summary>
+    /// Reads a connection string pair by pair, in the order written; e returns null at the end.
+    /// </summary>
+    internal sealed class ig {
+        private readonly List<iO> pairs = new List<iO>();
+        private int next;
+
+        public ig(string connectionString) {
+            // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
+            DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
+            parsed.ConnectionString = connectionString;
+            foreach (string key in parsed.Keys) {
+                pairs.Add(new iO(key, Convert.ToString(parsed[key])));
+            }
+        }
+
+        public iO e() {
+            return next < pairs.Count ? pairs[next++] : null;
+        }
+    }
+}
