@@ -3,7 +3,7 @@ namespace NetSuiteConnector {
   /// Maps each connection option name onto the property that holds its value, so one generic lookup
   /// can read any option of this connection.
   /// </summary>
-  internal sealed class ConnectionSettings : ConnectionSettingsBase {
+  internal sealed partial class ConnectionSettings : ConnectionSettingsBase {
     /// <summary>
     /// Returns true when name is one of the 107 option names below, even if that option's current
     /// value is null, and false only for names not listed. Callers must test the result rather than

@@ -4,7 +4,7 @@ namespace NetSuiteConnector {
 	/// <summary>
 	/// This class represents the connection properties.
 	/// </summary>
-	internal sealed class ConnectionSettings : ConnectionSettingsBase {
+	internal sealed partial class ConnectionSettings : ConnectionSettingsBase {
 
 		/// <summary>
 		/// Set the value of a property.

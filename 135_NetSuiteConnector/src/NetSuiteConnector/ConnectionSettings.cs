@@ -1,5 +1,5 @@
 namespace NetSuiteConnector {
-  internal sealed class ConnectionSettings : ConnectionSettingsBase {
+  internal sealed partial class ConnectionSettings : ConnectionSettingsBase {
     /// <summary>
     /// Reset overwrites every setting with a fixed default, so earlier values never carry over into
     /// the next configuration. It reads no current state, so calling it twice leaves the same

@@ -10,6 +10,7 @@ namespace NetSuiteConnector {
     /// Setting names are matched without regard to case.
     /// </summary>
     protected StringComparer NameComparer = StringComparer.OrdinalIgnoreCase;
+    protected StringComparer TextCompare { get { return NameComparer; } }
     
     protected internal string SettingText01;
     protected internal bool SettingFlag01;
