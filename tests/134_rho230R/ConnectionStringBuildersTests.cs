@@ -21,6 +21,7 @@ namespace Backend.Tests.Builders134to158
             yield return new object[] { typeof(ZenraRa.GaltaLorConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.NetSuiteConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.ServiceNowConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.ExcelServicesConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.ApacheHBaseConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.DynamicsGPConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.JIRAConnectionStringBuilder) };

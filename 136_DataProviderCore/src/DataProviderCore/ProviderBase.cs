@@ -1,6 +1,5 @@
 using System;
 using System.Data.Common;
-using System.Data.CData.ExcelServices;
 using System.Collections.Generic;
 
 namespace DataProviderCore {

@@ -1,0 +1,20 @@
+using System.Data.Common;
+using System.Text;
+
+namespace DataProviderCore {
+    /// <summary>
+    /// Writes keyword/value pairs as one connection string, quoting values the way
+    /// DbConnectionStringBuilder reads them back.
+    /// </summary>
+    internal sealed class ConnectionStringWriter {
+        private readonly StringBuilder text = new StringBuilder();
+
+        public void Set(string key, string value) {
+            DbConnectionStringBuilder.AppendKeyValuePair(text, key, value);
+        }
+
+        public string Build() {
+            return text.ToString();
+        }
+    }
+}

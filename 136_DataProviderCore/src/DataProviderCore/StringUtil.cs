@@ -1,0 +1,13 @@
+namespace DataProviderCore {
+    /// <summary>
+    /// String checks of the provider.
+    /// </summary>
+    internal static class StringUtil {
+        /// <summary>
+        /// True for null or "".
+        /// </summary>
+        public static bool IsNullOrEmpty(string value) {
+            return string.IsNullOrEmpty(value);
+        }
+    }
+}
