@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.Common;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using Xunit;
@@ -103,6 +104,64 @@ namespace Backend.Tests.Builders134to158
             Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
             Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
             Assert.Throws<ArgumentException>(() => New(type, "No Such Key=1"));
+        }
+
+        [Theory]
+        [MemberData(nameof(Builders))]
+        public void ConverterOffersTheCandidateValues(Type type)
+        {
+            int checkedCount = 0;
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(type))
+            {
+                Attribute candidates = property.Attributes[typeof(ZenraRa.CandidateValueAttribute)] ?? property.Attributes[typeof(TorreDex.CandidateValueAttribute)];
+                if (candidates == null || property.ComponentType != type || property.Converter.GetType().Name != type.Name + "Converter")
+                    continue;
+                string listed = (string)candidates.GetType().GetProperty("Value").GetValue(candidates);
+                var context = new Context(property);
+                Assert.True(property.Converter.GetStandardValuesSupported(context));
+                Assert.Equal(listed.Split(','), property.Converter.GetStandardValues(context).Cast<string>());
+                checkedCount++;
+            }
+            Assert.True(checkedCount > 0);
+        }
+
+        [Theory]
+        [MemberData(nameof(Builders))]
+        public void PropertySorterPutsTheDefaultPropertyThenTheBrowsableOnesFirst(Type type)
+        {
+            var builder = New(type, "");
+            TypeConverter sorter = TypeDescriptor.GetConverter(builder);
+            Assert.Equal(type.Name + "PropertySorter", sorter.GetType().Name);
+            Assert.True(sorter.GetPropertiesSupported(null));
+
+            PropertyDescriptorCollection props = sorter.GetProperties(new Context(null), builder, new Attribute[] { BrowsableAttribute.Yes });
+            var defaultProperty = (DefaultPropertyAttribute)TypeDescriptor.GetAttributes(type)[typeof(DefaultPropertyAttribute)];
+            Assert.Equal(defaultProperty.Name, props[0].Name);
+            var marked = props.Cast<PropertyDescriptor>().Skip(1)
+                .TakeWhile(p => p.Attributes[typeof(ZenraRa.MyBrowsableAttribute)] != null || p.Attributes[typeof(TorreDex.MyBrowsableAttribute)] != null).Count();
+            var all = props.Cast<PropertyDescriptor>().Count(p => p.Name != defaultProperty.Name && (p.Attributes[typeof(ZenraRa.MyBrowsableAttribute)] != null || p.Attributes[typeof(TorreDex.MyBrowsableAttribute)] != null));
+            Assert.True(all > 0);
+            Assert.Equal(all, marked);
+        }
+
+        /// <summary>
+        /// The descriptor context a property grid hands to converters, without the grid.
+        /// </summary>
+        private sealed class Context : ITypeDescriptorContext
+        {
+            private readonly PropertyDescriptor property;
+
+            public Context(PropertyDescriptor property)
+            {
+                this.property = property;
+            }
+
+            public IContainer Container { get { return null; } }
+            public object Instance { get { return null; } }
+            public PropertyDescriptor PropertyDescriptor { get { return property; } }
+            public object GetService(Type serviceType) { return null; }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
         }
     }
 }
