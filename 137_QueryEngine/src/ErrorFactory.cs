@@ -6,7 +6,7 @@ namespace QueryEngine {
 /// Maps numeric driver error codes to fixed English messages. Codes are grouped by hundreds for
 /// command, connection, results and offline/SQL errors.
 /// </summary>
-internal sealed class ErrorFactory {
+internal sealed partial class ErrorFactory {
 	/// <summary>
 	/// <para>Creates a generic native driver exception where the message is taken
 	/// from the provided error code.</para>

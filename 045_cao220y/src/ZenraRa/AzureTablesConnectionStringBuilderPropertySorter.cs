@@ -1,0 +1,77 @@
+using System;
+using System.ComponentModel;
+
+namespace ZenraRa {
+    /// <summary>
+    /// Orders the AzureTables builder's settings in a property grid in the order of its keyword list,
+    /// unless the grid is sorted alphabetically.
+    /// </summary>
+    public class AzureTablesConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+        public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
+            return true;
+        }
+
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes) {
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(value, attributes);
+
+            // Handle rendering for PropertyGrid and preserve category-based sorting
+            System.Windows.Forms.Control c = context == null ? null : context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
+            if (c != null && c.Parent is System.Windows.Forms.PropertyGrid) {
+                System.Windows.Forms.PropertyGrid pGrid = (System.Windows.Forms.PropertyGrid)c.Parent;
+                if (pGrid.PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
+                    return props;
+            }
+
+            // Sort the property descriptors in the given order
+            return props.Sort(new string[] {
+                "AccessKey",
+                "Account",
+                "AuthScheme",
+                "AutoCache",
+                "Backend",
+                "BrowsableSchemas",
+                "CacheConnection",
+                "CacheLocation",
+                "CacheMetadata",
+                "CacheProvider",
+                "CacheTolerance",
+                "FirewallPassword",
+                "FirewallPort",
+                "FirewallServer",
+                "FirewallType",
+                "FirewallUser",
+                "GenerateSchemaFiles",
+                "Location",
+                "Logfile",
+                "LogModules",
+                "MaximumColumnSize",
+                "MaxLogFileCount",
+                "MaxLogFileSize",
+                "MaxRows",
+                "Offline",
+                "Other",
+                "ProxyAuthScheme",
+                "ProxyAutoDetect",
+                "ProxyExceptions",
+                "ProxyPassword",
+                "ProxyPort",
+                "ProxyServer",
+                "ProxySSLType",
+                "ProxyUser",
+                "PseudoColumns",
+                "Readonly",
+                "RowScanDepth",
+                "RTK",
+                "SharedAccessSignature",
+                "SSLServerCert",
+                "Tables",
+                "Timeout",
+                "TypeDetectionScheme",
+                "UserDefinedViews",
+                "UseSSL",
+                "Verbosity",
+                "Views"
+            });
+        }
+    }
+}
