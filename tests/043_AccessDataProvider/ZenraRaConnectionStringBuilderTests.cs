@@ -21,6 +21,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(AzureTablesConnectionStringBuilder) };
             yield return new object[] { typeof(GmailConnectionStringBuilder) };
             yield return new object[] { typeof(ReckonConnectionStringBuilder) };
+            yield return new object[] { typeof(CSVConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

@@ -3,10 +3,6 @@ namespace ZenraRa {
 	using System.Data.Common;
 	using System.ComponentModel;
 
-	using EvdeFen.Core;
-	using EvdeFen.OdbcCore;
-	using EvdeFen.ODBCCore;
-	using EvdeFen.Raldebex.CSV;
 
 	public partial class CSVConnectionStringBuilder : DbConnectionStringBuilder {
 		/// <summary>

@@ -6,6 +6,7 @@ namespace ZenraRa
     public partial class CSVConnectionStringBuilder : DbConnectionStringBuilder
     {
 
+        private static System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"\s+");
         // Build an invalid condition exception  Non-existent  Key value
         private Exception InvalidKeyword(string keyword)
         {

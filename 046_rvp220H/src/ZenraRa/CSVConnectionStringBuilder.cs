@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data.Common;
 using ZenraRa;
-using EvdeFen.Raldebex.CSV;
 
 namespace ZenraRa
 {

@@ -448,7 +448,7 @@ namespace ZenraRa {
 			_CacheConnection = "";
 			// Paths keep the %APPDATA% token unexpanded; expanding it is left to whoever reads the
 			// value.
-			_CacheLocation = @"%APPDATA%\CData\CSV Data Provider";
+			_CacheLocation = @"%APPDATA%\EvdeFen\CSV Data Provider";
 			_CacheMetadata = false;
 			_CacheProvider = "";
 			_CacheTolerance = 600;
@@ -493,7 +493,7 @@ namespace ZenraRa {
 			_KerberosServiceRealm = "";
 			_KerberosSPN = "";
 			_KerberosTicketCache = "";
-			_Location = @"%APPDATA%\CData\CSV Data Provider\Schema";
+			_Location = @"%APPDATA%\EvdeFen\CSV Data Provider\Schema";
 			_Logfile = "";
 			_LogModules = "";
 			_MaxCellLength = -1;
