@@ -22,6 +22,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(GmailConnectionStringBuilder) };
             yield return new object[] { typeof(ReckonConnectionStringBuilder) };
             yield return new object[] { typeof(CSVConnectionStringBuilder) };
+            yield return new object[] { typeof(JSONConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

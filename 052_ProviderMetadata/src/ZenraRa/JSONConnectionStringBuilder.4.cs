@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 
-using EvdeFen.Raldebex.JSON;
 using System.ComponentModel;
 
 namespace ZenraRa {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data.Common;
 using System.IO;
-using ZenraRa.Properties;
 
 namespace ZenraRa {
   public partial class JSONConnectionStringBuilder : DbConnectionStringBuilder {

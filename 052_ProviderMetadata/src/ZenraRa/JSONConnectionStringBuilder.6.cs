@@ -5,6 +5,7 @@ using System;
 using System.Data.Common;
 namespace ZenraRa {
 	public partial class JSONConnectionStringBuilder : DbConnectionStringBuilder {
+		private static System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"\s+");
 			#region Exceptions
 		
 		/// <summary>

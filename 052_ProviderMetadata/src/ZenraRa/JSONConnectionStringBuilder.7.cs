@@ -1,7 +1,6 @@
 using System;
 using System.Web;
 using System.Data.Common;
-using EvdeFen.Globalization;
 
 namespace ZenraRa {
   public partial class JSONConnectionStringBuilder : DbConnectionStringBuilder {
