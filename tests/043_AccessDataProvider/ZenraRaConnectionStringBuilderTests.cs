@@ -23,6 +23,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(ReckonConnectionStringBuilder) };
             yield return new object[] { typeof(CSVConnectionStringBuilder) };
             yield return new object[] { typeof(JSONConnectionStringBuilder) };
+            yield return new object[] { typeof(ExcelConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

@@ -2,8 +2,6 @@ using System.ComponentModel;
 using System.Data.Common;
 
 namespace ZenraRa {
-  [DefaultProperty("AuthScheme")]
-  [TypeConverter(typeof(ExcelConnectionStringBuilderPropertySorter))]
   public partial class ExcelConnectionStringBuilder : DbConnectionStringBuilder
   {
     /// <summary>

@@ -6,10 +6,11 @@ namespace ZenraRa
 	using rxo220u;
 	 public partial class ExcelConnectionStringBuilder : System.Data.Common.DbConnectionStringBuilder
 	 {
+		private static System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"\s+");
 		 /// <summary>
 		 /// Returns the exception instead of throwing it, so callers decide where to throw.
 		 /// </summary>
-		 private System.Exception InvalidKeyword(string keyword) {
+		 private static System.Exception InvalidKeyword(string keyword) {
 			return new System.ArgumentException(GJ.i("Keyword not supported: '{0}'", new object[] { keyword }));
 		}
 		/// <summary>
