@@ -24,6 +24,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(CSVConnectionStringBuilder) };
             yield return new object[] { typeof(JSONConnectionStringBuilder) };
             yield return new object[] { typeof(ExcelConnectionStringBuilder) };
+            yield return new object[] { typeof(EpicorERPConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Diagnostics;
 using System.ComponentModel;
 using System.Data.SqlClient;
+using ue240u;
 
 namespace ZenraRa
 {
