@@ -25,6 +25,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(JSONConnectionStringBuilder) };
             yield return new object[] { typeof(ExcelConnectionStringBuilder) };
             yield return new object[] { typeof(EpicorERPConnectionStringBuilder) };
+            yield return new object[] { typeof(SplunkConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

@@ -1,0 +1,10 @@
+namespace QueryRewriting {
+  internal static class Compare {
+    /// <summary>
+    /// True for a null or empty text.
+    /// </summary>
+    public static bool IsNullOrEmpty(string value) {
+      return string.IsNullOrEmpty(value);
+    }
+  }
+}

@@ -1,0 +1,20 @@
+using System.Data.Common;
+using System.Text;
+
+namespace QueryRewriting {
+  /// <summary>
+  /// Writes keyword/value pairs as one connection string, quoting values the way
+  /// DbConnectionStringBuilder reads them back.
+  /// </summary>
+  internal sealed class ConnectionStringAssembler {
+    private readonly StringBuilder _builder = new StringBuilder();
+
+    public void Add(string key, string value) {
+      DbConnectionStringBuilder.AppendKeyValuePair(_builder, key, value);
+    }
+
+    public string Build() {
+      return _builder.ToString();
+    }
+  }
+}

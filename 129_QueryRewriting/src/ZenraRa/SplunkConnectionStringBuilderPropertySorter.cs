@@ -1,0 +1,91 @@
+using System;
+using System.ComponentModel;
+
+namespace ZenraRa {
+    /// <summary>
+    /// Orders the Splunk builder's settings in a property grid in the order of its keyword list,
+    /// unless the grid is sorted alphabetically.
+    /// </summary>
+    public class SplunkConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+        public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
+            return true;
+        }
+
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes) {
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(value, attributes);
+
+            // Handle rendering for PropertyGrid and preserve category-based sorting
+            System.Windows.Forms.Control c = context == null ? null : context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
+            if (c != null && c.Parent is System.Windows.Forms.PropertyGrid) {
+                System.Windows.Forms.PropertyGrid pGrid = (System.Windows.Forms.PropertyGrid)c.Parent;
+                if (pGrid.PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
+                    return props;
+            }
+
+            // Sort the property descriptors in the given order
+            return props.Sort(new string[] {
+                "AccessToken",
+                "AuthScheme",
+                "AutoCache",
+                "BatchSize",
+                "BrowsableSchemas",
+                "CacheConnection",
+                "CacheDriver",
+                "CacheLocation",
+                "CacheMetadata",
+                "CacheProvider",
+                "CacheTolerance",
+                "DefaultDomain",
+                "EnableForeignKeyDetection",
+                "FirewallPassword",
+                "FirewallPort",
+                "FirewallServer",
+                "FirewallType",
+                "FirewallUser",
+                "HTTPEventCollectorToken",
+                "IncludeDualTable",
+                "IncludeInternalFields",
+                "LimitKeySize",
+                "Location",
+                "Logfile",
+                "LogModules",
+                "MapBigintToVarchar",
+                "MapToInt",
+                "MapToLongVarchar",
+                "MapToWVarchar",
+                "MaximumColumnSize",
+                "MaxLogFileCount",
+                "MaxLogFileSize",
+                "MaxRows",
+                "MaxThreads",
+                "Offline",
+                "Other",
+                "Pagesize",
+                "Password",
+                "ProxyAuthScheme",
+                "ProxyAutoDetect",
+                "ProxyExceptions",
+                "ProxyPassword",
+                "ProxyPort",
+                "ProxyServer",
+                "ProxySSLType",
+                "ProxyUser",
+                "PseudoColumns",
+                "Readonly",
+                "RowScanDepth",
+                "RTK",
+                "SSLServerCert",
+                "Tables",
+                "Timeout",
+                "TypeDetectionScheme",
+                "UpperCaseIdentifiers",
+                "URL",
+                "UseJobs",
+                "User",
+                "UserDefinedViews",
+                "Verbosity",
+                "Views"
+            });
+        }
+    }
+}
