@@ -26,6 +26,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(ExcelConnectionStringBuilder) };
             yield return new object[] { typeof(EpicorERPConnectionStringBuilder) };
             yield return new object[] { typeof(SplunkConnectionStringBuilder) };
+            yield return new object[] { typeof(SQLConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

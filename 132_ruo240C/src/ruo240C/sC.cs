@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+
+namespace ruo240C {
+  /// <summary>
+  /// Reads a connection string pair by pair, in the order written; I returns null at the end.
+  /// </summary>
+  internal sealed class sC {
+    private readonly List<sE> _pairs = new List<sE>();
+    private int _next;
+
+    public sC(string connectionString) {
+      // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
+      DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
+      parsed.ConnectionString = connectionString;
+      foreach (string key in parsed.Keys) {
+        _pairs.Add(new sE(key, Convert.ToString(parsed[key])));
+      }
+    }
+
+    public sE I() {
+      return _next < _pairs.Count ? _pairs[_next++] : null;
+    }
+  }
+}

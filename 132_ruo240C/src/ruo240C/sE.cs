@@ -1,0 +1,14 @@
+namespace ruo240C {
+  /// <summary>
+  /// One keyword (s) and its value (P) read from a connection string.
+  /// </summary>
+  internal sealed class sE {
+    public readonly string s;
+    public readonly string P;
+
+    public sE(string key, string value) {
+      s = key;
+      P = value;
+    }
+  }
+}
