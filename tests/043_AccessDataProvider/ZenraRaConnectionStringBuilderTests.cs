@@ -27,6 +27,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(EpicorERPConnectionStringBuilder) };
             yield return new object[] { typeof(SplunkConnectionStringBuilder) };
             yield return new object[] { typeof(SQLConnectionStringBuilder) };
+            yield return new object[] { typeof(SalesforceConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

@@ -1,0 +1,12 @@
+using System.Globalization;
+
+namespace SalesforceConnector {
+  /// <summary>
+  /// Fills the numbered placeholders of a message with the given arguments.
+  /// </summary>
+  internal static class MessageFormatter {
+    public static string G(string format, params object[] args) {
+      return string.Format(CultureInfo.InvariantCulture, format, args);
+    }
+  }
+}
