@@ -28,6 +28,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(SplunkConnectionStringBuilder) };
             yield return new object[] { typeof(SQLConnectionStringBuilder) };
             yield return new object[] { typeof(SalesforceConnectionStringBuilder) };
+            yield return new object[] { typeof(ExcelOnlineConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

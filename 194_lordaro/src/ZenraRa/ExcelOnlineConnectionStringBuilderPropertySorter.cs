@@ -1,0 +1,117 @@
+using System;
+using System.ComponentModel;
+
+namespace ZenraRa {
+    /// <summary>
+    /// Orders the ExcelOnline builder's settings in a property grid in the order of its keyword list,
+    /// unless the grid is sorted alphabetically.
+    /// </summary>
+    public class ExcelOnlineConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+        public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
+            return true;
+        }
+
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes) {
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(value, attributes);
+
+            // Handle rendering for PropertyGrid and preserve category-based sorting
+            System.Windows.Forms.Control c = context == null ? null : context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
+            if (c != null && c.Parent is System.Windows.Forms.PropertyGrid) {
+                System.Windows.Forms.PropertyGrid pGrid = (System.Windows.Forms.PropertyGrid)c.Parent;
+                if (pGrid.PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
+                    return props;
+            }
+
+            // Sort the property descriptors in the given order
+            return props.Sort(new string[] {
+                "AllowFormula",
+                "AuthScheme",
+                "AutoCache",
+                "AzureEnvironment",
+                "AzureTenant",
+                "BatchSize",
+                "BrowsableSchemas",
+                "CacheConnection",
+                "CacheDriver",
+                "CacheLocation",
+                "CacheMetadata",
+                "CacheProvider",
+                "CacheTolerance",
+                "CallbackURL",
+                "DefaultDomain",
+                "DefineTables",
+                "Drive",
+                "EnableForeignKeyDetection",
+                "FirewallPassword",
+                "FirewallPort",
+                "FirewallServer",
+                "FirewallType",
+                "FirewallUser",
+                "Header",
+                "IncludeDualTable",
+                "IncludeSharePointSites",
+                "InitiateOAuth",
+                "LimitKeySize",
+                "Location",
+                "Logfile",
+                "LogModules",
+                "MapBigintToVarchar",
+                "MapToInt",
+                "MapToLongVarchar",
+                "MapToWVarchar",
+                "MaximumColumnSize",
+                "MaxLogFileCount",
+                "MaxLogFileSize",
+                "MaxRows",
+                "OAuthAccessToken",
+                "OAuthClientId",
+                "OAuthClientSecret",
+                "OAuthExpiresIn",
+                "OAuthGrantType",
+                "OAuthJWTCert",
+                "OAuthJWTCertPassword",
+                "OAuthJWTCertSubject",
+                "OAuthJWTCertType",
+                "OAuthJWTIssuer",
+                "OAuthJWTSubject",
+                "OAuthRefreshToken",
+                "OAuthSettingsLocation",
+                "OAuthTokenTimestamp",
+                "OAuthVerifier",
+                "Offline",
+                "Other",
+                "Pagesize",
+                "ProxyAuthScheme",
+                "ProxyAutoDetect",
+                "ProxyExceptions",
+                "ProxyPassword",
+                "ProxyPort",
+                "ProxyServer",
+                "ProxySSLType",
+                "ProxyUser",
+                "PseudoColumns",
+                "Readonly",
+                "RowScanDepth",
+                "RTK",
+                "SharepointURL",
+                "ShowSharedDocuments",
+                "SSLServerCert",
+                "State",
+                "Tables",
+                "Timeout",
+                "TypeDetectionScheme",
+                "UpperCaseIdentifiers",
+                "UsePagination",
+                "UserDefinedViews",
+                "UseSandbox",
+                "UseSearchAPI",
+                "UseSimpleNames",
+                "ValueInputOption",
+                "ValueRenderOption",
+                "Verbosity",
+                "Views",
+                "Workbook"
+            });
+        }
+    }
+}

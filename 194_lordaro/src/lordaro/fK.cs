@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+
+namespace lordaro {
+  /// <summary>
+  /// Reads a connection string pair by pair, in the order written; b returns null at the end.
+  /// </summary>
+  internal sealed class fK {
+    private readonly List<fO> _pairs = new List<fO>();
+    private int _next;
+
+    public fK(string connectionString) {
+      // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
+      DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
+      parsed.ConnectionString = connectionString;
+      foreach (string key in parsed.Keys) {
+        _pairs.Add(new fO(key, Convert.ToString(parsed[key])));
+      }
+    }
+
+    public fO b() {
+      return _next < _pairs.Count ? _pairs[_next++] : null;
+    }
+  }
+}

@@ -1,0 +1,14 @@
+namespace lordaro {
+  /// <summary>
+  /// One keyword (U) and its value (A) read from a connection string.
+  /// </summary>
+  internal sealed class fO {
+    public readonly string U;
+    public readonly string A;
+
+    public fO(string key, string value) {
+      U = key;
+      A = value;
+    }
+  }
+}

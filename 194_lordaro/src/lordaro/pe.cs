@@ -1,0 +1,12 @@
+using System.Globalization;
+
+namespace lordaro {
+  /// <summary>
+  /// Fills the numbered placeholders of a message with the given arguments.
+  /// </summary>
+  internal static class pe {
+    public static string h(string format, params object[] args) {
+      return string.Format(CultureInfo.InvariantCulture, format, args);
+    }
+  }
+}
