@@ -29,6 +29,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(SQLConnectionStringBuilder) };
             yield return new object[] { typeof(SalesforceConnectionStringBuilder) };
             yield return new object[] { typeof(ExcelOnlineConnectionStringBuilder) };
+            yield return new object[] { typeof(AmazonS3ConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace DataProvider {
+  /// <summary>
+  /// Records each value a connection-string builder stores through SetValue, under the compact
+  /// lower-case form of its keyword.
+  /// </summary>
+  internal class CookieJar {
+    private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+    public void U(string key, object value) {
+      values[key] = value;
+    }
+  }
+}

@@ -1,0 +1,8 @@
+namespace ZenraRa {
+    /// <summary>
+    /// Type converter for the AmazonS3 builder's string settings: the drop-down of fixed choices
+    /// that a property's CandidateValueAttribute names, as for the XML builder.
+    /// </summary>
+    public class AmazonS3ConnectionStringBuilderConverter : XMLConnectionStringBuilderConverter {
+    }
+}
