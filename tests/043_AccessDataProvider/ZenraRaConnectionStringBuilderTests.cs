@@ -89,6 +89,15 @@ namespace Backend.Tests.ZenraRaBuilders12
                 Assert.True(Equals(declared.Value, property.GetValue(builder)), property.Name + ": " + declared.Value + " != " + property.GetValue(builder));
             }
             Assert.Equal("", builder.ConnectionString);
+
+            // A setting removed by its keyword goes back to the declared default too.
+            foreach (var property in Settings(type))
+            {
+                var declared = (DefaultValueAttribute)property.Attributes[typeof(DefaultValueAttribute)];
+                property.SetValue(builder, OtherValue(property, property.GetValue(builder)));
+                Assert.True(builder.Remove(property.DisplayName), property.Name);
+                Assert.True(Equals(declared.Value, property.GetValue(builder)), property.Name + " after Remove: " + property.GetValue(builder));
+            }
         }
 
         [Theory]

@@ -128,7 +128,7 @@ namespace ZenraRa {
 		#region OAuthSettingsLocation
 		[Category("OAuth")]
 		[RefreshProperties(RefreshProperties.All)]
-		[DefaultValue(@"%APPDATA%\CData\CSV Data Provider\OAuthSettings.txt")]
+		[DefaultValue(@"%APPDATA%\EvdeFen\CSV Data Provider\OAuthSettings.txt")]
 		[Description(@"The location of the settings file where OAuth values are saved when InitiateOAuth is set to GETANDREFRESH or REFRESH. Alternatively, this can be held in memory by specifying a value starting with memory://.")]
 		[DisplayName("OAuth Settings Location")]
 		[Editor(typeof(FileSelector), typeof(System.Drawing.Design.UITypeEditor))]

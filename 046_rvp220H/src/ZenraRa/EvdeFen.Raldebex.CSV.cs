@@ -526,7 +526,7 @@ namespace ZenraRa {
 			_OAuthRefreshToken = "";
 			_OAuthRefreshTokenURL = "";
 			_OAuthRequestTokenURL = "";
-			_OAuthSettingsLocation = @"%APPDATA%\CData\CSV Data Provider\OAuthSettings.txt";
+			_OAuthSettingsLocation = @"%APPDATA%\EvdeFen\CSV Data Provider\OAuthSettings.txt";
 			_OAuthTokenTimestamp = "";
 			_OAuthVerifier = "";
 			_OAuthVersion = "Disabled";
