@@ -11,15 +11,5 @@ namespace QueryEngine
 			return string.Format(CultureInfo.InvariantCulture, message, args);
 		}
 
-		/// <summary>
-		/// An error of the named kind, such as "ConnectionStringException"; the kind is kept as the
-		/// exception's Source.
-		/// </summary>
-		internal static Exception w(string kind, string message, object[] args)
-		{
-			Exception error = new ArgumentException(Format(message, args));
-			error.Source = kind;
-			return error;
-		}
 	}
 }

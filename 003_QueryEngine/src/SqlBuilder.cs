@@ -3,17 +3,11 @@ using System.Text;
 namespace QueryEngine
 {
 	/// <summary>
-	/// Growing text buffer that the connection-string parser and writer fill one piece at a time.
+	/// Growing text buffer that the connection-string writer fills one piece at a time.
 	/// </summary>
 	internal class SqlBuilder
 	{
 		private readonly StringBuilder text = new StringBuilder();
-
-		/// <summary>Cuts the text to the given length; 0 empties it.</summary>
-		public void f(int length)
-		{
-			text.Length = length;
-		}
 
 		public SqlBuilder eW(string value)
 		{

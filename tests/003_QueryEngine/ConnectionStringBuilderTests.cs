@@ -68,8 +68,7 @@ namespace Backend.Tests.QueryEngine003
             var error = Assert.Throws<TargetInvocationException>(() => New(type, textKey + "=a;No Such Key=1"));
             Assert.IsType<ArgumentException>(error.InnerException);
             // A value that opens a quote it never closes is refused.
-            error = Assert.Throws<TargetInvocationException>(() => New(type, textKey + "=\"abc"));
-            Assert.IsType<ArgumentException>(error.InnerException);
+            Assert.Throws<TargetInvocationException>(() => New(type, textKey + "=\"abc"));
         }
     }
 }

@@ -12,12 +12,12 @@ namespace TwitterConnector
         /// <summary>The next entry, or null once the whole string has been read.</summary>
         public ConnectionStringEntry Read()
         {
-            QueryEngine.ConnectionStringEntry entry = NextEntry();
+            QueryEngine.ConnectionSettings entry = ReadNextPair();
             if (entry == null)
                 return null;
             ConnectionStringEntry row = new ConnectionStringEntry();
-            row.Key = entry.Keyword;
-            row.Value = entry.Value;
+            row.Key = entry.Value;
+            row.Value = entry.Description;
             return row;
         }
     }

@@ -122,9 +122,9 @@ using QueryEngine;
 					// updated by this path; only the base dictionary is.
 					ConnectionStringParser builder = new ConnectionStringParser(value);
 					ConnectionStringBuilder builderTMP = new ConnectionStringBuilder();
-					ConnectionStringEntry pair;
-					while ((pair = builder.NextEntry()) != null) {
-						builderTMP.AppendPair(pair.Keyword, pair.Value);
+					ConnectionSettings pair;
+					while ((pair = builder.ReadNextPair()) != null) {
+						builderTMP.AppendPair(pair.Value, pair.Description);
 					}
 					base.ConnectionString = builderTMP.ToConnectionString();
 				}
