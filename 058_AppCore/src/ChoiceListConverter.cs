@@ -1,0 +1,7 @@
+namespace App.Core {
+    /// <summary>
+    /// The drop-down of a setting's AllowedValues choices, as App's ValueListConverter gives it.
+    /// </summary>
+    internal class ChoiceListConverter : ValueListConverter {
+    }
+}

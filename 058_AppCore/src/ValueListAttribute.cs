@@ -1,0 +1,13 @@
+namespace App {
+    using System;
+
+    /// <summary>
+    /// The choices of a connection setting under the name some builders give them; read by
+    /// ValueListConverter like AllowedValues.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+    internal sealed class ValueListAttribute : AllowedValuesAttribute {
+        public ValueListAttribute(string values) : base(values) {
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data.Common;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using Xunit;
+
+namespace Backend.Tests.AppBuilders17
+{
+    /// <summary>
+    /// The connection-string builders of issues 17 and 18 that share one path: each is driven
+    /// only through its own keywords (Keys), properties and constructors.
+    /// </summary>
+    public class ConnectionStringBuildersTests
+    {
+        public static IEnumerable<object[]> Builders()
+        {
+            yield return new object[] { typeof(App.Core.ActiveDirectoryConnectionStringBuilder) };
+        }
+
+        private static DbConnectionStringBuilder Create(Type type, string text)
+        {
+            try
+            {
+                return (DbConnectionStringBuilder)Activator.CreateInstance(type, text);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
+        private static PropertyDescriptor PropertyOf(Type type, string keyword)
+        {
+            PropertyDescriptor found = TypeDescriptor.GetProperties(type).Cast<PropertyDescriptor>()
+                .FirstOrDefault(p => p.DisplayName == keyword && p.ComponentType == type);
+            Assert.True(found != null, type.Name + ": no property shows keyword " + keyword);
+            return found;
+        }
+
+        [Theory]
+        [MemberData(nameof(Builders))]
+        public void EveryKeywordReadsTheDefaultItsAttributeDeclares(Type type)
+        {
+            DbConnectionStringBuilder builder = Create(type, "");
+            int checkedCount = 0;
+            foreach (string keyword in builder.Keys)
+            {
+                var declared = (DefaultValueAttribute)PropertyOf(type, keyword).Attributes[typeof(DefaultValueAttribute)];
+                Assert.True(declared != null, keyword);
+                Assert.True(Equals(declared.Value, builder[keyword]), type.Name + " " + keyword + ": " + declared.Value + " != " + builder[keyword]);
+                checkedCount++;
+            }
+            Assert.True(checkedCount > 10);
+            Assert.Equal("Offline=False", builder.ConnectionString);
+        }
+
+        [Theory]
+        [MemberData(nameof(Builders))]
+        public void BuildsTheStringFromItsPropertiesAndReadsItBack(Type type)
+        {
+            DbConnectionStringBuilder builder = Create(type, "");
+            var expected = new Dictionary<string, object>();
+            foreach (string keyword in builder.Keys)
+            {
+                PropertyDescriptor property = PropertyOf(type, keyword);
+                object value;
+                if (property.PropertyType == typeof(bool))
+                    value = !(bool)property.GetValue(builder);
+                else if (property.PropertyType == typeof(string))
+                    value = keyword + "; 'x'=1";
+                else
+                    continue;
+                property.SetValue(builder, value);
+                expected[keyword] = value;
+            }
+            Assert.True(expected.Count > 10);
+
+            DbConnectionStringBuilder read = Create(type, builder.ConnectionString);
+            foreach (KeyValuePair<string, object> pair in expected)
+            {
+                Assert.Equal(pair.Value, PropertyOf(type, pair.Key).GetValue(read));
+                // Keywords are matched without regard to case or spaces.
+                Assert.Equal(pair.Value, read[pair.Key.Replace(" ", "").ToUpperInvariant()]);
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Builders))]
+        public void RefusesAKeywordItDoesNotKnow(Type type)
+        {
+            DbConnectionStringBuilder builder = Create(type, "");
+            Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
+            Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
+            Assert.Throws<ArgumentException>(() => Create(type, "Offline=true;No Such Key=1"));
+
+            // A name from the provider's undocumented list is taken, but kept out of the string.
+            DbConnectionStringBuilder read = Create(type, "Offline=true;Max Log Size=10");
+            Assert.DoesNotContain("Log", read.ConnectionString);
+        }
+    }
+}
