@@ -9,5 +9,13 @@ namespace App {
         public static string F(string format, params object[] args) {
             return string.Format(CultureInfo.CurrentCulture, format, args);
         }
+
+        public static string o(string format, object[] args) {
+            return F(format, args);
+        }
+
+        public static string t(string format, object[] args) {
+            return F(format, args);
+        }
     }
 }

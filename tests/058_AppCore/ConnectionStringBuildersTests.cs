@@ -18,6 +18,8 @@ namespace Backend.Tests.AppBuilders17
         public static IEnumerable<object[]> Builders()
         {
             yield return new object[] { typeof(App.Core.ActiveDirectoryConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Faults.DynamoDbConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Connector.Data.ProviderConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder Create(Type type, string text)
@@ -98,8 +100,8 @@ namespace Backend.Tests.AppBuilders17
             Assert.Throws<ArgumentException>(() => Create(type, "Offline=true;No Such Key=1"));
 
             // A name from the provider's undocumented list is taken, but kept out of the string.
-            DbConnectionStringBuilder read = Create(type, "Offline=true;Max Log Size=10");
-            Assert.DoesNotContain("Log", read.ConnectionString);
+            DbConnectionStringBuilder read = Create(type, "Offline=true;Culture=de-DE");
+            Assert.DoesNotContain("Culture", read.ConnectionString);
         }
     }
 }

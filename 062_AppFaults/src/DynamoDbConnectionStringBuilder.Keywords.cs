@@ -1,0 +1,59 @@
+namespace App.Faults {
+    using System;
+    using System.ComponentModel;
+    using System.Globalization;
+    using System.Text.RegularExpressions;
+
+    partial class DynamoDbConnectionStringBuilder {
+        /// <summary>
+        /// Reads a known keyword through its property, so a setting the string leaves out still
+        /// gives its default. Spaces and case in the keyword do not matter.
+        /// </summary>
+        public override bool TryGetValue(string keyword, out object value) {
+            PropertyDescriptor property = FindKeywordProperty(keyword);
+            value = property == null ? null : property.GetValue(this);
+            return property != null;
+        }
+
+        /// <summary>
+        /// Sets a known keyword through its property, which also stores it in the string. A name on
+        /// the undocumented list is kept aside in GetCustomProperties instead; any other name gives false.
+        /// </summary>
+        private bool TrySetValue(string keyword, object value) {
+            PropertyDescriptor property = FindKeywordProperty(keyword);
+            if (property != null) {
+                if (property.PropertyType == typeof(string)) {
+                    property.SetValue(this, Convert.ToString(value));
+                } else {
+                    property.SetValue(this, Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
+                }
+                return true;
+            }
+            // Undocumented names are lower-case with no spaces, e.g. "Max Log Size" is "maxlogsize".
+            string name = Regex.Replace(keyword.ToLower(), "\\s+", string.Empty);
+            if (GetUndocumentedProperties().Contains(name)) {
+                GetCustomProperties()[name] = Convert.ToString(value);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The property shown under the display name in Keys that matches the keyword once spaces
+        /// are dropped; null for any other keyword.
+        /// </summary>
+        private PropertyDescriptor FindKeywordProperty(string keyword) {
+            string key = Regex.Replace(keyword, "\\s+", string.Empty);
+            foreach (string name in Keys) {
+                if (keywordComparer.Compare(Regex.Replace(name, "\\s+", string.Empty), key) == 0) {
+                    foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(typeof(DynamoDbConnectionStringBuilder))) {
+                        if (property.DisplayName == name) {
+                            return property;
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace App.Faults
+{
+	/// <summary>
+	/// Marks a connection setting needed to reach the data source.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+	internal sealed class RequiredSettingAttribute : Attribute
+	{
+	}
+}
