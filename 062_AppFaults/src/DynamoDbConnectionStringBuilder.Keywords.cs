@@ -6,16 +6,6 @@ namespace App.Faults {
 
     partial class DynamoDbConnectionStringBuilder {
         /// <summary>
-        /// Reads a known keyword through its property, so a setting the string leaves out still
-        /// gives its default. Spaces and case in the keyword do not matter.
-        /// </summary>
-        public override bool TryGetValue(string keyword, out object value) {
-            PropertyDescriptor property = FindKeywordProperty(keyword);
-            value = property == null ? null : property.GetValue(this);
-            return property != null;
-        }
-
-        /// <summary>
         /// Sets a known keyword through its property, which also stores it in the string. A name on
         /// the undocumented list is kept aside in GetCustomProperties instead; any other name gives false.
         /// </summary>
@@ -39,13 +29,12 @@ namespace App.Faults {
         }
 
         /// <summary>
-        /// The property shown under the display name in Keys that matches the keyword once spaces
-        /// are dropped; null for any other keyword.
+        /// The property shown under the name in Keys that the keyword gives, in any case; null for
+        /// any other keyword.
         /// </summary>
         private PropertyDescriptor FindKeywordProperty(string keyword) {
-            string key = Regex.Replace(keyword, "\\s+", string.Empty);
             foreach (string name in Keys) {
-                if (keywordComparer.Compare(Regex.Replace(name, "\\s+", string.Empty), key) == 0) {
+                if (keywordComparer.Compare(name, keyword) == 0) {
                     foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(typeof(DynamoDbConnectionStringBuilder))) {
                         if (property.DisplayName == name) {
                             return property;

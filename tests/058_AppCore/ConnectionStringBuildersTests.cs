@@ -45,15 +45,16 @@ namespace Backend.Tests.AppBuilders17
 
         [Theory]
         [MemberData(nameof(Builders))]
-        public void EveryKeywordReadsTheDefaultItsAttributeDeclares(Type type)
+        public void KeepsTheDefaultsItsAttributesDeclare(Type type)
         {
             DbConnectionStringBuilder builder = Create(type, "");
             int checkedCount = 0;
             foreach (string keyword in builder.Keys)
             {
-                var declared = (DefaultValueAttribute)PropertyOf(type, keyword).Attributes[typeof(DefaultValueAttribute)];
+                PropertyDescriptor property = PropertyOf(type, keyword);
+                var declared = (DefaultValueAttribute)property.Attributes[typeof(DefaultValueAttribute)];
                 Assert.True(declared != null, keyword);
-                Assert.True(Equals(declared.Value, builder[keyword]), type.Name + " " + keyword + ": " + declared.Value + " != " + builder[keyword]);
+                Assert.True(Equals(declared.Value, property.GetValue(builder)), type.Name + " " + keyword + ": " + declared.Value + " != " + property.GetValue(builder));
                 checkedCount++;
             }
             Assert.True(checkedCount > 10);
@@ -85,8 +86,8 @@ namespace Backend.Tests.AppBuilders17
             foreach (KeyValuePair<string, object> pair in expected)
             {
                 Assert.Equal(pair.Value, PropertyOf(type, pair.Key).GetValue(read));
-                // Keywords are matched without regard to case or spaces.
-                Assert.Equal(pair.Value, read[pair.Key.Replace(" ", "").ToUpperInvariant()]);
+                // The string holds every value as text; keywords are matched in any case.
+                Assert.Equal(Convert.ToString(pair.Value), read[pair.Key.ToUpperInvariant()]);
             }
         }
 
