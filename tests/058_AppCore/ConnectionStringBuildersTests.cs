@@ -20,6 +20,10 @@ namespace Backend.Tests.AppBuilders17
             yield return new object[] { typeof(App.Core.ActiveDirectoryConnectionStringBuilder) };
             yield return new object[] { typeof(App.Faults.DynamoDbConnectionStringBuilder) };
             yield return new object[] { typeof(App.Connector.Data.ProviderConnectionStringBuilder) };
+            yield return new object[] { typeof(NetSuiteConnector.NetSuiteConnectionStringBuilder) };
+            yield return new object[] { typeof(Interop.SalesforceConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Records.SapConnectionStringBuilder) };
+            yield return new object[] { typeof(CertificateSelector.WsSqlConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder Create(Type type, string text)

@@ -1,0 +1,7 @@
+namespace NetSuiteConnector {
+    /// <summary>
+    /// Editor for settings that hold a file path (the file picker), as App's one.
+    /// </summary>
+    internal class FilePathEditor : App.FilePathEditor {
+    }
+}

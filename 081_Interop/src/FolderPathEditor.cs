@@ -1,0 +1,7 @@
+namespace Interop {
+    /// <summary>
+    /// Editor for settings that hold a folder path (the folder picker), as App's one.
+    /// </summary>
+    internal class FolderPathEditor : App.FolderPathEditor {
+    }
+}

@@ -1,0 +1,8 @@
+namespace CertificateSelector {
+    /// <summary>
+    /// Orders the builder's settings in the property grid by its keyword list, as App's
+    /// ConnectionStringBuilderConverter does.
+    /// </summary>
+    internal class SettingsTypeConverter : App.ConnectionStringBuilderConverter {
+    }
+}
