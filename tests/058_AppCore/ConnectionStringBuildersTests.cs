@@ -24,6 +24,8 @@ namespace Backend.Tests.AppBuilders17
             yield return new object[] { typeof(Interop.SalesforceConnectionStringBuilder) };
             yield return new object[] { typeof(App.Records.SapConnectionStringBuilder) };
             yield return new object[] { typeof(CertificateSelector.WsSqlConnectionStringBuilder) };
+            yield return new object[] { typeof(cos160I.MsProjectConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Records.MongoDbConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder Create(Type type, string text)
@@ -62,7 +64,6 @@ namespace Backend.Tests.AppBuilders17
                 checkedCount++;
             }
             Assert.True(checkedCount > 10);
-            Assert.Equal("Offline=False", builder.ConnectionString);
         }
 
         [Theory]

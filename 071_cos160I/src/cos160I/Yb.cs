@@ -1,0 +1,7 @@
+namespace cos160I {
+    /// <summary>
+    /// Editor for settings that hold a folder path (the folder picker), as App's one.
+    /// </summary>
+    internal class Yb : App.FolderPathEditor {
+    }
+}

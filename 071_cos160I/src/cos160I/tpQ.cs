@@ -1,0 +1,18 @@
+using System.Configuration;
+
+namespace cos160I {
+    /// <summary>
+    /// The provider's own settings (such as "UndocumentedProperties"), read from the appSettings
+    /// of the running program's configuration file.
+    /// </summary>
+    internal sealed class tpQ {
+        public static readonly tpQ W = new tpQ();
+
+        /// <summary>
+        /// The setting's text, or null when it is not set.
+        /// </summary>
+        public string o(string name) {
+            return ConfigurationManager.AppSettings[name];
+        }
+    }
+}

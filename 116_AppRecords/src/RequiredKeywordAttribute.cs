@@ -1,0 +1,10 @@
+using System;
+
+namespace App.Records {
+    /// <summary>
+    /// Marks a connection setting needed to reach the MongoDB server.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+    internal sealed class RequiredKeywordAttribute : Attribute {
+    }
+}
