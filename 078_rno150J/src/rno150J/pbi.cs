@@ -11,7 +11,7 @@ namespace rno150J
     internal sealed class pbi : pGi
     {
         // Fields
-        private pbp listenerHost = new pbG();
+        private dvo160b.Isd listenerHost = new dvo160b.Isd();
         private bool isEnable = false;
         private string[] commandlineargs = null;
 
@@ -44,14 +44,14 @@ namespace rno150J
             bool result;
             try
             {
-                var args = pbM.r(commandlineargs);
+                var args = dvo160b.DaemonCommandLine.Parse(commandlineargs);
                 // Ma sets the host to null after stopping, so a fresh host is built here to allow
                 // a restart.
                 if (listenerHost == null)
                 {
-                    listenerHost = new pbG();
+                    listenerHost = new dvo160b.Isd();
                 }
-                pbM.Q(listenerHost, args, EvdeFen.ODBC.Remoting.ODBCRemotingConfig.SQL_DRIVER_NAME);
+                dvo160b.DaemonCommandLine.Start(listenerHost, args, EvdeFen.ODBC.Remoting.ODBCRemotingConfig.SQL_DRIVER_NAME);
                 isEnable = true;
                 result = true;
             }
@@ -83,8 +83,8 @@ namespace rno150J
                 {
                     // Called before N on the same host; the listener is marked disabled only once
                     // both calls succeed.
-                    listenerHost.y(-1);
-                    listenerHost.N();
+                    listenerHost.w(-1);
+                    listenerHost.s();
                     isEnable = false;
                     listenerHost = null;
                 }

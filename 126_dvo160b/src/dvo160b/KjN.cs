@@ -10,6 +10,15 @@ namespace dvo160b {
 		{
 			Source = source;
 		}
+
+		/// <summary>
+		/// Returns the error's message.
+		/// </summary>
+		internal string g()
+		{
+			string result = Message;
+			return result;
+		}
 	}
 
 }

@@ -23,6 +23,69 @@ namespace dvo160b {
 			bool result = text == null || text.Length == 0;
 			return result;
 		}
+
+		/// <summary>
+		/// Returns whether a file exists at the path.
+		/// </summary>
+		internal static bool o(string path)
+		{
+			bool result = System.IO.File.Exists(path);
+			return result;
+		}
+
+		/// <summary>
+		/// Appends a line to the log file; nothing is written when no log file is set.
+		/// </summary>
+		internal static void o(string message, string logFile)
+		{
+			if (sb(logFile))
+			{
+				return;
+			}
+			try
+			{
+				System.IO.File.AppendAllText(logFile, message + Environment.NewLine);
+			} catch (Exception error)
+			{
+				throw new KjN("KlH", error.Message);
+			}
+		}
+
+		/// <summary>
+		/// Returns whether both texts are equal, case aside.
+		/// </summary>
+		internal static bool Z(string first, string second)
+		{
+			bool result = String.Equals(first, second, StringComparison.OrdinalIgnoreCase);
+			return result;
+		}
+
+		/// <summary>
+		/// Returns the extension of a file name, with its dot.
+		/// </summary>
+		internal static string a(string path)
+		{
+			string result = System.IO.Path.GetExtension(path);
+			return result;
+		}
+
+		/// <summary>
+		/// Splits a text at each separator.
+		/// </summary>
+		internal static string[] Kj(string text, string separator)
+		{
+			string[] result = text == null ? null : text.Split(new string[] { separator }, StringSplitOptions.None);
+			return result;
+		}
+
+		/// <summary>
+		/// Returns the message of an error.
+		/// </summary>
+		internal static string xq(Exception error)
+		{
+			string result = error.Message;
+			return result;
+		}
 	}
 
 }

@@ -27,21 +27,21 @@ namespace EvdeFen.ODBC.Remoting
     public static void Main(string[] args)
     {
       // Parse the arguments once; every later mode check reads this result.
-      rno150J.pbZ cmd = rno150J.pbM.r(args);
+      dvo160b.CommandLine cmd = dvo160b.DaemonCommandLine.Parse(args);
       // A protocol option is honoured before anything else so that both service and console runs
       // pick it up. Because of the else below, giving it together with the tO option suppresses
       // that early exit.
-      if (cmd.l(rno150J.pbM.f))
+      if (cmd.HasOption(dvo160b.DaemonCommandLine.ProtocolShort))
       {
-        string protocol = cmd.D(rno150J.pbM.f);
+        string protocol = cmd.GetOptionValue(dvo160b.DaemonCommandLine.ProtocolShort);
         // Only a case-insensitive match with tR switches the protocol; any other value keeps the
         // configured default.
-        if (rno150J.pbM.tR.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
+        if (dvo160b.DaemonCommandLine.ProtocolTds.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
         {
           ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
         }
       }
-      else if (cmd.l(rno150J.pbM.tO))
+      else if (cmd.HasOption(dvo160b.DaemonCommandLine.VersionLong))
       {
         Console.WriteLine(ODBCRemotingConfig.DRIVER_FULL_NAME);
         return;
@@ -78,21 +78,21 @@ namespace EvdeFen.ODBC.Remoting
       }
     }
 
-    private static void StartCLI(rno150J.pbZ cmd, string[] args)
+    private static void StartCLI(dvo160b.CommandLine cmd, string[] args)
     {
       // The tb option always hands pGD.H a protocol argument. It defaults to tj and becomes tR
       // only when tR is requested explicitly.
-      if (cmd.l(rno150J.pbM.tb))
+      if (cmd.HasOption(dvo160b.DaemonCommandLine.InstallServiceLong))
       {
-        string[] aargs = { "-" + rno150J.pbM.f, rno150J.pbM.tj };
-        if (cmd.l(rno150J.pbM.f))
+        string[] aargs = { "-" + dvo160b.DaemonCommandLine.ProtocolShort, dvo160b.DaemonCommandLine.ProtocolMySql };
+        if (cmd.HasOption(dvo160b.DaemonCommandLine.ProtocolShort))
         {
-          string protocol = cmd.D(rno150J.pbM.f);
+          string protocol = cmd.GetOptionValue(dvo160b.DaemonCommandLine.ProtocolShort);
 
-          if (rno150J.pbM.tR.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
+          if (dvo160b.DaemonCommandLine.ProtocolTds.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
           {
             ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
-            aargs = new string[] { "-" + rno150J.pbM.f, rno150J.pbM.tR };
+            aargs = new string[] { "-" + dvo160b.DaemonCommandLine.ProtocolShort, dvo160b.DaemonCommandLine.ProtocolTds };
           }
         }
 
@@ -101,12 +101,12 @@ namespace EvdeFen.ODBC.Remoting
         rno150J.pGD.H();
         rno150J.pGD.H(aargs);
       }
-      else if (cmd.l(rno150J.pbM.te))
+      else if (cmd.HasOption(dvo160b.DaemonCommandLine.UninstallServiceLong))
       {
-        if (cmd.l(rno150J.pbM.f))
+        if (cmd.HasOption(dvo160b.DaemonCommandLine.ProtocolShort))
         {
-          string protocol = cmd.D(rno150J.pbM.f);
-          if (rno150J.pbM.tR.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
+          string protocol = cmd.GetOptionValue(dvo160b.DaemonCommandLine.ProtocolShort);
+          if (dvo160b.DaemonCommandLine.ProtocolTds.Equals(protocol, StringComparison.InvariantCultureIgnoreCase))
           {
             ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
           }
@@ -116,7 +116,7 @@ namespace EvdeFen.ODBC.Remoting
       else
       {
         // With no tb or te option, the command is passed to pbM.Q along with the SQL driver name.
-        rno150J.pbM.Q(new rno150J.pbG(), cmd, ODBCRemotingConfig.SQL_DRIVER_NAME);
+        dvo160b.DaemonCommandLine.Start(new dvo160b.Isd(), cmd, ODBCRemotingConfig.SQL_DRIVER_NAME);
       }
     }
     #endregion

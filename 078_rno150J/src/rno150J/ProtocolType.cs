@@ -1,0 +1,10 @@
+namespace rno150J
+{
+    /// <summary>
+    /// Values of ODBCRemotingConfig.PROTOCOL_TYPE other than the MySQL default (1).
+    /// </summary>
+    internal static class pbj
+    {
+        public const int THRIFT_BINARY = 2;
+    }
+}

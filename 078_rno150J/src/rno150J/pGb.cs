@@ -1,0 +1,11 @@
+namespace rno150J
+{
+    /// <summary>
+    /// A host that starts and stops the remoting listeners (the service drives it).
+    /// </summary>
+    internal interface pGb
+    {
+        bool RY();
+        bool RO();
+    }
+}

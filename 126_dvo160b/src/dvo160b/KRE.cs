@@ -1,0 +1,27 @@
+namespace dvo160b {
+	using System.Collections.Generic;
+
+	/// <summary>
+	/// A typed map, used for the daemon's database connection strings.
+	/// </summary>
+	internal class KRE<TKey, TValue> : Dictionary<TKey, TValue>
+	{
+		/// <summary>
+		/// Sets the value of a key, replacing an earlier one.
+		/// </summary>
+		internal void C(TKey key, TValue value)
+		{
+			this[key] = value;
+		}
+
+		/// <summary>
+		/// Returns the value of a key.
+		/// </summary>
+		internal TValue L(TKey key)
+		{
+			TValue result = this[key];
+			return result;
+		}
+	}
+
+}

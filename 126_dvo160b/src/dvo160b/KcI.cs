@@ -1,0 +1,28 @@
+namespace dvo160b {
+	using System;
+
+	/// <summary>
+	/// Messages and errors of the remoting daemon.
+	/// </summary>
+	internal sealed class KcI
+	{
+		/// <summary>
+		/// Fills the {0}, {1}, ... placeholders of a message with the given values.
+		/// </summary>
+		internal static string V(string format, object[] values)
+		{
+			string result = String.Format(format, values);
+			return result;
+		}
+
+		/// <summary>
+		/// Builds the error to throw; the code names the kind of error.
+		/// </summary>
+		internal static Exception o(string code, string format, object[] values)
+		{
+			Exception result = new KjN(code, V(format, values));
+			return result;
+		}
+	}
+
+}
