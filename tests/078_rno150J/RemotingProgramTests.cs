@@ -15,8 +15,13 @@ namespace Backend.Tests.QuickBooksOnlineRemoting
     /// Runs the ODBC Remoting program's Main. Mono reports no interactive user, so Main takes its
     /// service branch; mono-service is the host that runs that branch's service.
     /// </summary>
-    public class RemotingProgramTests
+    public class RemotingProgramTests : IDisposable
     {
+        public void Dispose()
+        {
+            ODBCRemotingConfig.PROTOCOL_TYPE = 1;
+        }
+
         [Theory]
         [InlineData(new[] { "--version" }, true)]
         // The protocol option takes precedence: with it, the version is not printed.
@@ -32,16 +37,9 @@ namespace Backend.Tests.QuickBooksOnlineRemoting
         [InlineData("MYSQL", 1, "EvdeFen QuickBooks Online MySQL Remoting")]
         public void ProtocolOptionSwitchesToTdsOnlyForTds(string protocol, int type, string serviceName)
         {
-            try
-            {
-                RunMain("-t", protocol);
-                Assert.Equal(type, ODBCRemotingConfig.PROTOCOL_TYPE);
-                Assert.Equal(serviceName, ODBCRemotingConfig.REMOTING_SERVICE_NAME);
-            }
-            finally
-            {
-                ODBCRemotingConfig.PROTOCOL_TYPE = 1;
-            }
+            RunMain("-t", protocol);
+            Assert.Equal(type, ODBCRemotingConfig.PROTOCOL_TYPE);
+            Assert.Equal(serviceName, ODBCRemotingConfig.REMOTING_SERVICE_NAME);
         }
 
         [Fact]
@@ -133,7 +131,9 @@ namespace Backend.Tests.QuickBooksOnlineRemoting
                     }
                 }
             }
-            return File.ReadAllText(log);
+            string output = File.ReadAllText(log);
+            Directory.Delete(folder, true);
+            return output;
         }
 
         static bool Logged(string log)
