@@ -1218,7 +1218,7 @@ private Exception CreateKeywordNotSupportedException(String keyword) {
 string format = "Keyword not supported: '{0}'";
 object[] args = new object[1];
 args[0] = keyword;
-return new System.ArgumentException(ExceptionFactory2.E(format, args));
+return new System.ArgumentException(App.Items.MessageFormatter.n(format, args));
 }
 private void SetBaseValue(String keyword, object value) {
 base[keyword] = Convert.ToString(value);
@@ -1232,9 +1232,9 @@ return this.metadataCache;
 private List<string> GetUndocumentedProperties() {
 if (this.undocumentedProperties == null) {
 this.undocumentedProperties = GetDefaultUndocumentedProperties();
-string configured = ConnectorRegistry.ConnectionProperties.d("UndocumentedProperties");
+string configured = App.Items.ProviderSettings.p.U("UndocumentedProperties");
 if (!String.IsNullOrEmpty(configured)) {
-string[] names = PayloadUtil.B(configured, true, ",");
+string[] names = App.Items.AttributeHelper.A(configured, true, ",");
 foreach (string name in names) {
 string normalized = Regex.Replace(name.ToLower(), "\\s+", String.Empty);
 this.undocumentedProperties.Add(normalized);

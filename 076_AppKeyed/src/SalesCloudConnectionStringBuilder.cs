@@ -51,17 +51,17 @@ namespace App.Keyed {
                 base.ConnectionString = connectionString;
                 return;
         }
-        ConnectionStringReader strconnParser = new ConnectionStringReader(connectionString);
-        ConnectionStringWriter json = new ConnectionStringWriter();
-        ConnectionStringToken q;
+        XmlDataProvider.ConnectionStringReader strconnParser = new XmlDataProvider.ConnectionStringReader(connectionString);
+        XmlDataProvider.ConnectionStringComposer json = new XmlDataProvider.ConnectionStringComposer();
+        XmlDataProvider.ConnectionStringPair q;
         // Each token is fed to the writer in the order the reader yields it, and the writer's
         // result becomes the base connection string.
-        while ((q = strconnParser.A()) != null) {
-            json.I(q.j, q.P);
+        while ((q = strconnParser.GetNextPair()) != null) {
+            json.Append(q.Left, q.Right);
         }
         // Only the base store is assigned here; the typed fields are not set in this method
         // itself.
-        base.ConnectionString = json.W();
+        base.ConnectionString = json.GetConnectionString();
     }
 
       private bool autoCache;
@@ -1272,7 +1272,7 @@ namespace App.Keyed {
     /// placed into the message.
     /// </summary>
     private Exception UnsupportedKeyword(String keyword) {
-      return new ArgumentException(ResourceFormatter.m("Keyword not supported: '{0}'", new object[] { keyword }));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
     }
 
     /// <summary>
@@ -1301,9 +1301,9 @@ namespace App.Keyed {
     private List<String> GetAdditionalKeys() {
       if ((this.additionalKeys == null)) {
         this.additionalKeys = CreateDefaultAdditionalKeys();
-        String setting = ConnectorRegistry.Settings.b(SettingKey.AdditionalProperties);
+        String setting = App.Items.ProviderSettings.p.U("AdditionalProperties");
         if (!string.IsNullOrEmpty(setting)) {
-          string[] names = StringSplitter.i(setting, true, ",");
+          string[] names = App.Items.AttributeHelper.A(setting, true, ",");
           for (int index=0; (index < names.Length); index = (index + 1)) {
             String name = names[index];
             // Names are lowercased and all whitespace is removed to match the form of the built-in

@@ -93,12 +93,12 @@ namespace App.Identity
 			if (this.undocumentedProperties == null)
 			{
 				this.undocumentedProperties = ProviderConnectionStringBuilder.GetDefaultUndocumentedProperties();
-				string configured = ConnectorConfig.ConnectionSettings.u("UndocumentedProperties");
+				string configured = App.Items.ProviderSettings.p.U("UndocumentedProperties");
 
 				// A missing or empty setting leaves only the built-in names.
 				if (!string.IsNullOrEmpty(configured))
 				{
-					string[] names = StringUtil.Y(configured, true, ",");
+					string[] names = App.Items.AttributeHelper.A(configured, true, ",");
 					// Configured names are appended to the defaults without a duplicate check. A
 					// name already in the defaults will then appear twice.
 					foreach (string name in names)
@@ -1517,7 +1517,7 @@ namespace App.Identity
 
 		private Exception KeywordNotSupported(string keyword)
 		{
-			return new ArgumentException(ErrorFactory.A("Keyword not supported: '{0}'", new object[] { keyword }));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
 		}
 
 		private void StoreValue(string keyword, object value)

@@ -19,6 +19,7 @@ namespace Backend.Tests.QueryEngine003
             { typeof(SelneVio.Bing.BingConnectionStringBuilder), "Api Key", "Auto Cache" },
             { typeof(SelneVio.Twitter.TwitterConnectionStringBuilder), "Account Id", "Auto Cache" },
             { typeof(SelneVio.MSProject.MSProjectConnectionStringBuilder), "User", "Auto Cache" },
+            { typeof(SelneVio.OracleSalesCloud.OracleSalesCloudConnectionStringBuilder), "Host URL", "Auto Cache" },
         };
 
         static DbConnectionStringBuilder New(Type type, string text)

@@ -77,7 +77,7 @@ namespace SelneVio.OracleSalesCloud {
         public string ConnectionString {
           get {
             // Output follows the order of Keys, not the order in which values were set or parsed.
-            global::CacheProvider.ConnectionStringWriter connStringWriter = new global::CacheProvider.ConnectionStringWriter();
+            XmlDataProvider.ConnectionStringComposer connStringWriter = new XmlDataProvider.ConnectionStringComposer();
             // Only the documented keywords listed in Keys are written. Values stored in
             // UndocumentedProperties never appear in the string built here.
             foreach(string keyword in Keys) {
@@ -108,10 +108,10 @@ namespace SelneVio.OracleSalesCloud {
 
             // Each pair is read and written back out again, so the base class receives text in the
             // writer's form rather than the raw text the caller typed.
-            global::CacheProvider.ConnectionStringReader parser = new global::CacheProvider.ConnectionStringReader(value);
-            global::CacheProvider.ConnectionStringWriter connStringWriter = new global::CacheProvider.ConnectionStringWriter();
-            for(global::CacheProvider.ConnectionStringPair parameter = parser.GetNext(); parameter != null; parameter = parser.GetNext()) {
-              connStringWriter.Append(parameter.Name, parameter.Value);
+            XmlDataProvider.ConnectionStringReader parser = new XmlDataProvider.ConnectionStringReader(value);
+            XmlDataProvider.ConnectionStringComposer connStringWriter = new XmlDataProvider.ConnectionStringComposer();
+            for(XmlDataProvider.ConnectionStringPair parameter = parser.GetNextPair(); parameter != null; parameter = parser.GetNextPair()) {
+              connStringWriter.Append(parameter.Left, parameter.Right);
             }
 
             // The base setter feeds each pair through this class's indexer. An unknown keyword
@@ -877,7 +877,7 @@ namespace SelneVio.OracleSalesCloud {
           return false;
         }
         private Exception InvalidKeyword(string keyword) {
-          return new ArgumentException(global::CacheProvider.ExceptionFactory.FormatString("Keyword not supported: '{0}'", new object[] { keyword }));
+          return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
         }
 
         /// <summary>
@@ -1059,9 +1059,9 @@ namespace SelneVio.OracleSalesCloud {
               // Contains checks.
               _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
 
-              string properties = global::CacheProvider.ConnectorRegistry.ProviderSettings.GetValue(global::CacheProvider.SettingKey.UndocumentedProperties);
+              string properties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
               if(!String.IsNullOrEmpty(properties)) {
-                string[] undocumentedProperties = global::CacheProvider.StringUtil.Split(properties, true, ",");
+                string[] undocumentedProperties = App.Items.AttributeHelper.A(properties, true, ",");
                 for(int i = 0; i < undocumentedProperties.Length; i++) {
                   string undocumentedProperty = undocumentedProperties[i];
                   // Names are lowered and have their whitespace stripped. This puts them in the
