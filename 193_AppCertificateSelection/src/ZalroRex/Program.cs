@@ -48,7 +48,7 @@ namespace ZalroRex {
       string msg = "Exception";
       if (server != null) {
         if (server is ServerOptionsForm) {
-          bwo190x.xQa.U(msg + ": " + ex.Message);
+          bwo190x.Logger.Error(msg + ": " + ex.Message);
         }
       }
     }
@@ -100,7 +100,7 @@ namespace ZalroRex {
               // with the default handler.
               Process.Start(new ProcessStartInfo("explorer.exe", "\"" + GetURL(app) + "\""));
             } catch (Exception ex) {
-              bwo190x.xQa.U("Open browser falied! Error:"+ex.Message);
+              bwo190x.Logger.Error("Open browser falied! Error:"+ex.Message);
               //If start explorer fail, try again use defult browser.
               Process.Start(GetURL(app));
             }
@@ -110,12 +110,12 @@ namespace ZalroRex {
         InitializeLogs(false);
         //Windows Service [Entry point for the service]
         if (!userInfo.IsInRole(WindowsBuiltInRole.Administrator)) {
-            bwo190x.xQa.X("Error: Invalid permissions. An account with Administrative permissions is required to run this server.", new object[0]);
+            bwo190x.Logger.Error("Error: Invalid permissions. An account with Administrative permissions is required to run this server.");
         } else if (
           (osInfo.Version.Major < 5) ||
           (osInfo.Version.Major == 5 && osInfo.Version.Minor >= 1 && int.Parse(osInfo.ServicePack.Replace("Service Pack ", "")) < 2)
         ) {
-            bwo190x.xQa.X("Error: This version of Windows is not supported.", new object[0]);
+            bwo190x.Logger.Error("Error: This version of Windows is not supported.");
         } else {
             PrepareConsole();
             ServiceBase.Run(new MelmeTroAppServerService());
@@ -198,9 +198,9 @@ namespace ZalroRex {
 
     private static string GetURL(string urlpath) {
       XmlConfig config = new XmlConfig();
-      // Ports missing from the config fall back to defaults from a.f() and a.V().
-      string plainport = config.GetValue("plainport") == null ? "" + a.f() : config.GetValue("plainport");
-      string sslport = config.GetValue("sslport") == null ? "" + a.V() : config.GetValue("sslport");
+      // Ports missing from the config fall back to the defaults of DefaultPorts.
+      string plainport = config.GetValue("plainport") == null ? "" + DefaultPorts.GetPlainPort() : config.GetValue("plainport");
+      string sslport = config.GetValue("sslport") == null ? "" + DefaultPorts.GetSslPort() : config.GetValue("sslport");
       bool usessl = config.GetValue("usessl") != null && config.GetValue("usessl").ToLower().Equals("true");
 
       // When UsePlain is true, it overrides usessl.
@@ -274,7 +274,7 @@ namespace ZalroRex {
     ///<summary>Create new log for windows service</summary>
     public static void InitializeLogForService() {
       RemoveEventLogTraceListener();
-      bwo190x.xQa.M(System.Diagnostics.TraceLevel.Verbose);
+      bwo190x.Logger.SetLevel(System.Diagnostics.TraceLevel.Verbose);
 
       TraceListener elistener = new System.Diagnostics.EventLogTraceListener("EvdeFen APIServer");
       Trace.AutoFlush = true;
@@ -306,7 +306,7 @@ namespace ZalroRex {
         if (!string.IsNullOrEmpty(logMode)) {
           traceLevel = (TraceLevel)Enum.Parse(typeof(TraceLevel), logMode);
         }
-        bwo190x.xQa.M(traceLevel);
+        bwo190x.Logger.SetLevel(traceLevel);
 
         if (string.IsNullOrEmpty(file)) {
           file = "EvdeFen.APIServer.log";
@@ -332,7 +332,7 @@ namespace ZalroRex {
         }
 
       } catch (Exception ex) {
-        bwo190x.xQa.U("Create log listener failed! Please check the log file settings. Error: " + ex.Message);
+        bwo190x.Logger.Error("Create log listener failed! Please check the log file settings. Error: " + ex.Message);
       }
 
       if (traceLevel != TraceLevel.Off) {
@@ -350,7 +350,7 @@ namespace ZalroRex {
           try {
             tlistener = new DailyRollingTraceListener(defaultLogFile, pRotateLogDays, pDeleteLogDays);
           } catch (Exception ex2) {
-            bwo190x.xQa.U("Create default log listener failed! Error: " + ex2.Message);
+            bwo190x.Logger.Error("Create default log listener failed! Error: " + ex2.Message);
           }
 
         }
@@ -361,7 +361,7 @@ namespace ZalroRex {
         // The failure message is logged after the fallback listener is added, so it is written to
         // the file log.
         if (!string.IsNullOrEmpty(msg)) {
-          bwo190x.xQa.U(msg);
+          bwo190x.Logger.Error(msg);
         }
       }
     }

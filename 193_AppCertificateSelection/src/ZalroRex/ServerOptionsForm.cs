@@ -1643,7 +1643,7 @@ namespace ZalroRex
 		{
 			RemoveUITraceListener();
 
-			UILogListener uilog = new UILogListener();
+			dvo160b.QueuedTraceListener uilog = new dvo160b.QueuedTraceListener();
 			Trace.Listeners.Add(uilog);
 		}
 
@@ -1653,7 +1653,7 @@ namespace ZalroRex
 			// only place shown that adds one, and it always removes before adding.
 			for (int i = 0; i < Trace.Listeners.Count; i++)
 			{
-				if (Trace.Listeners[i] is UILogListener)
+				if (Trace.Listeners[i] is dvo160b.QueuedTraceListener)
 				{
 					Trace.Listeners[i].Close();
 					Trace.Listeners.RemoveAt(i);
@@ -1729,7 +1729,7 @@ namespace ZalroRex
 
 		void OnLogTimerTick(object sender, EventArgs e)
 		{
-			IList<String> lines = UILogListener.TakeLines();
+			IList<String> lines = dvo160b.QueuedTraceListener.DrainMessages();
 
 			foreach (String line in lines)
 			{
@@ -2400,7 +2400,7 @@ namespace ZalroRex
 			if (runAsService)
 			{
 				// Check to see if the existing service uses a different path
-				string prevExePath = ServiceInstaller.GetRegisteredServiceLocation();
+				string prevExePath = Utils.ServiceInstaller.GetRegisteredServiceLocation();
 				
 				// The registered service must run from this exe's directory, compared
 				// case-insensitively. If not, start and restart are refused until the service is
@@ -2898,7 +2898,7 @@ namespace ZalroRex
 			var wcfm = new WebConfigurationFileMap();
 			wcfm.VirtualDirectories.Add("/", vdm);
 
-			Configuration config = WebConfigurationManager.OpenMappedWebConfiguration(wcfm, "/");
+			System.Configuration.Configuration config = WebConfigurationManager.OpenMappedWebConfiguration(wcfm, "/");
 
 			var authenticationSection = (AuthenticationSection)config.GetSection("system.web/authentication");
 			// Any mode other than Windows is shown as Forms. The user list is then not loaded.
@@ -3091,7 +3091,7 @@ namespace ZalroRex
 		{
 			if (String.IsNullOrEmpty(str))
 				return str;
-			EscapeBuilder SB = new EscapeBuilder();
+			StringBuilder SB = new StringBuilder();
 			for (int i = 0; i < str.Length; i++)
 			{
 				foreach (char separator in separators)
@@ -3118,7 +3118,7 @@ namespace ZalroRex
 			var wcfm = new WebConfigurationFileMap();
 			wcfm.VirtualDirectories.Add("/", vdm);
 
-			Configuration config = WebConfigurationManager.OpenMappedWebConfiguration(wcfm, "/");
+			System.Configuration.Configuration config = WebConfigurationManager.OpenMappedWebConfiguration(wcfm, "/");
 
 			var authenticationSection = (AuthenticationSection)config.GetSection("system.web/authentication");
 
