@@ -25,17 +25,25 @@ namespace ZalroRex
 		/// <summary>The value of the setting, or null when it is not set.</summary>
 		public string GetValue(string name)
 		{
-			KeyValueConfigurationElement setting = _config.AppSettings.Settings[name];
+			KeyValueConfigurationElement setting = Find(name);
 			return setting == null ? null : setting.Value;
 		}
 
 		public void SetValue(string name, string value)
 		{
-			KeyValueConfigurationElement setting = _config.AppSettings.Settings[name];
+			KeyValueConfigurationElement setting = Find(name);
 			if (setting == null)
 				_config.AppSettings.Settings.Add(name, value);
 			else
 				setting.Value = value;
+		}
+
+		KeyValueConfigurationElement Find(string name)
+		{
+			foreach (string key in _config.AppSettings.Settings.AllKeys)
+				if (String.Equals(key, name, StringComparison.InvariantCultureIgnoreCase))
+					return _config.AppSettings.Settings[key];
+			return null;
 		}
 
 		public void SaveSettings()

@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using ZalroRex;
+
+namespace Backend.Tests.EvdeFenAPIServerProgram
+{
+    /// <summary>
+    /// The API server program and its window. Its settings file, EvdeFenAPIServer.exe.config
+    /// beside the program, is kept and put back after each test, as are the trace listeners the
+    /// program adds.
+    /// </summary>
+    public class EvdeFenAPIServerTests : IDisposable
+    {
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        static readonly string Folder = Path.GetDirectoryName(typeof(XmlConfig).Assembly.Location);
+        static readonly string ConfigFile = Path.Combine(Folder, "EvdeFenAPIServer.exe.config");
+
+        readonly string savedConfig = File.Exists(ConfigFile) ? File.ReadAllText(ConfigFile) : null;
+        readonly TraceListener[] savedListeners = Trace.Listeners.Cast<TraceListener>().ToArray();
+
+        public void Dispose()
+        {
+            foreach (TraceListener listener in Trace.Listeners.Cast<TraceListener>().Except(savedListeners).ToArray())
+            {
+                Trace.Listeners.Remove(listener);
+                listener.Close();
+            }
+            foreach (TraceListener listener in savedListeners.Except(Trace.Listeners.Cast<TraceListener>()).ToArray())
+                Trace.Listeners.Add(listener);
+            if (savedConfig == null) File.Delete(ConfigFile); else File.WriteAllText(ConfigFile, savedConfig);
+        }
+
+        static void Set(params string[] pairs)
+        {
+            var config = new XmlConfig();
+            for (int i = 0; i < pairs.Length; i += 2) config.SetValue(pairs[i], pairs[i + 1]);
+            config.SaveSettings();
+        }
+
+        static T Field<T>(object form, string name) => (T)typeof(ServerOptionsForm).GetField(name, Private).GetValue(form);
+
+        static object Call(Type type, object target, string name, params object[] args)
+        {
+            try { return type.GetMethod(name, Private).Invoke(target, args); }
+            catch (TargetInvocationException e) { throw e.InnerException; }
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>Runs the form's message loop until done says so, for at most ten seconds.</summary>
+        static void RunUntil(Form form, Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += delegate { if (done() || watch.Elapsed.TotalSeconds > 10) { timer.Stop(); form.Dispose(); } };
+            timer.Start();
+            Application.Run(form);
+            timer.Dispose();
+        }
+
+        // On opening, the window starts the server in this process on the saved plain port and
+        // shows it running; --omit-admin-console keeps it from opening a browser.
+        [Fact]
+        public void WindowOpensAndStartsTheServer()
+        {
+            int port = FreePort();
+            Set("PlainPort", port.ToString(), "RunAsService", "false");
+            var form = new ServerOptionsForm(new[] { "--omit-admin-console" });
+            try
+            {
+                RunUntil(form, () => Field<bool>(form, "_started"));
+                Assert.True(Field<bool>(form, "_started"));
+                Assert.IsType<LocalWorker>(Field<IConnectionStatus>(form, "_worker"));
+                using (var client = new TcpClient()) client.Connect(IPAddress.Loopback, port);
+            }
+            finally
+            {
+                Field<IConnectionStatus>(form, "_worker")?.Stop();
+            }
+        }
+
+        // What Save writes to the settings file, a new window reads back.
+        [Fact]
+        public void SettingsAreSavedAndReadBack()
+        {
+            var form = new ServerOptionsForm(new string[0]);
+            Field<NumericUpDown>(form, "numHTTPPlainPort").Value = 9191;
+            Field<CheckBox>(form, "cbRunAsService").Checked = true;
+            Field<TextBox>(form, "txtSSHHost").Text = "gateway.test";
+            Assert.True((bool)Call(typeof(ServerOptionsForm), form, "SaveSettings"));
+            form.Dispose();
+
+            Assert.Equal("9191", new XmlConfig().GetValue("PlainPort"));
+            Assert.True(new XmlConfig().GetRunAsService());
+            var again = new ServerOptionsForm(new string[0]);
+            Assert.Equal(9191, Field<NumericUpDown>(again, "numHTTPPlainPort").Value);
+            Assert.True(Field<CheckBox>(again, "cbRunAsService").Checked);
+            Assert.Equal("gateway.test", Field<TextBox>(again, "txtSSHHost").Text);
+            again.Dispose();
+        }
+
+        // A lone .2qb file given to the window (as the restart hands it on) is imported once the
+        // user agrees: the gateway is enabled with the file's SSH settings.
+        [Fact]
+        public void A2qbFileIsImportedIntoTheSettings()
+        {
+            Set("EnableSSHGatway", "false");
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".2qb");
+            File.WriteAllText(file, "<SSHSettings><Host>ssh.gateway.test</Host><Port>2222</Port><User>qb</User>"
+                + "<Userkey>" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("-----BEGIN KEY-----")) + "</Userkey>"
+                + "<ForwardingPort>9444</ForwardingPort></SSHSettings>");
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += delegate { AnswerMessageBox("Yes"); };
+            timer.Start();
+            ServerOptionsForm form;
+            try { form = new ServerOptionsForm(new[] { file }); }
+            finally { timer.Dispose(); File.Delete(file); }
+
+            var config = new XmlConfig();
+            Assert.True(config.GetEnableSSHGateway());
+            Assert.Equal("ssh.gateway.test", config.GetValue("SSHHost"));
+            Assert.Equal("2222", config.GetValue("SSHPort"));
+            Assert.Equal("Public Key", config.GetValue("SSHAuthMode"));
+            Assert.Equal("-----BEGIN KEY-----", config.GetValue("SSHClientCertStore"));
+            Assert.Equal("9444", config.GetValue("SSHRemotePort"));
+            Assert.True(Field<CheckBox>(form, "cbEnableSSHGateway").Checked);
+            Assert.Equal("ssh.gateway.test", Field<TextBox>(form, "txtSSHHost").Text);
+            form.Dispose();
+        }
+
+        static void AnswerMessageBox(string answer)
+        {
+            foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                foreach (Button button in open.Controls.OfType<Button>())
+                    if (button.Text.Replace("&", "") == answer) { button.PerformClick(); return; }
+        }
+
+        // --restart outside a service starts the window anew; on the way it frees the console
+        // through kernel32's FreeConsole, which has no host here, so the restart ends there.
+        [Fact]
+        public void RestartOutsideAServiceStartsTheWindowAgain()
+        {
+            Set("RunAsService", "false");
+            var e = Assert.Throws<EntryPointNotFoundException>(() => Call(typeof(Program), null, "RestartServer", (object)new[] { "--restart" }));
+            Assert.Contains("FreeConsole", e.Message);
+        }
+
+        // The admin console's URL for --app admin: http on the plain port, https on the SSL port
+        // when SSL is on, and http again when UsePlain is on as well. The window saves these
+        // settings under its own names (PlainPort, UseSSL, ...), which the URL reads back.
+        [Theory]
+        [InlineData("false", "false", "http://localhost:8101/admin/")]
+        [InlineData("true", "false", "https://localhost:8102/admin/")]
+        [InlineData("true", "true", "http://localhost:8101/admin/")]
+        public void AdminConsoleUrl(string useSsl, string usePlain, string url)
+        {
+            Set("PlainPort", "8101", "SSLPort", "8102", "UseSSL", useSsl, "UsePlain", usePlain);
+            Assert.Equal(url, Call(typeof(Program), null, "GetURL", "admin"));
+        }
+
+        // Started outside an interactive session (always so under Mono) by an account that is no
+        // administrator, the program refuses to run as the service and logs why.
+        [Fact]
+        public void ServiceRefusesAnAccountThatIsNoAdministrator()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                foreach (string name in new[] { "EvdeFenAPIServer.exe", "Backend.dll" })
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(folder, name));
+                string exe = Path.Combine(folder, "EvdeFenAPIServer.exe");
+                bool root = Environment.UserName == "root";
+                if (root) Process.Start("chmod", "-R 777 " + folder).WaitForExit();
+                var start = root
+                    ? new ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups mono " + exe)
+                    : new ProcessStartInfo("mono", exe);
+                start.UseShellExecute = false;
+                using (var process = Process.Start(start))
+                {
+                    Assert.True(process.WaitForExit(30000));
+                    Assert.Equal(0, process.ExitCode);
+                }
+                Assert.Contains("Error: Invalid permissions. An account with Administrative permissions is required to run this server.",
+                    File.ReadAllText(Path.Combine(folder, "EvdeFen.APIServer-service.log")));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
