@@ -126,7 +126,8 @@ namespace Backend.Tests.EvdeFenAPIServerProgram
                 + "<Userkey>" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("-----BEGIN KEY-----")) + "</Userkey>"
                 + "<ForwardingPort>9444</ForwardingPort></SSHSettings>");
             var timer = new Timer { Interval = 100 };
-            timer.Tick += delegate { AnswerMessageBox("Yes"); };
+            int ticks = 0;
+            timer.Tick += delegate { AnswerMessageBox(++ticks < 100 ? "Yes" : "No"); };
             timer.Start();
             ServerOptionsForm form;
             try { form = new ServerOptionsForm(new[] { file }); }
@@ -194,7 +195,9 @@ namespace Backend.Tests.EvdeFenAPIServerProgram
                 start.UseShellExecute = false;
                 using (var process = Process.Start(start))
                 {
-                    Assert.True(process.WaitForExit(30000));
+                    bool exited = process.WaitForExit(30000);
+                    if (!exited) process.Kill();
+                    Assert.True(exited);
                     Assert.Equal(0, process.ExitCode);
                 }
                 Assert.Contains("Error: Invalid permissions. An account with Administrative permissions is required to run this server.",
