@@ -41,7 +41,7 @@ namespace ZenraRa
 				// Keys are written in the order of the Keys list, and hidden options follow in the
 				// order of the hidden-option list. The output is therefore stable no matter what
 				// order the options were set in.
-				App.Connector.Metadata.StringBuilder newConnStr = new App.Connector.Metadata.StringBuilder();
+				XmlDataProvider.ConnectionStringComposer newConnStr = new XmlDataProvider.ConnectionStringComposer();
 
 				foreach (string key in Keys) {
 					// Keys holds spaced names such as "Auth Scheme", which go out lowercased as
@@ -54,7 +54,7 @@ namespace ZenraRa
 						// happens once its property setter has run. Values are formatted with the
 						// invariant culture so that numbers and booleans read back the same on any
 						// locale.
-						newConnStr.Add(mixedKey, (this[mixedKey] == null) ? null : Convert.ToString(this[mixedKey], System.Globalization.CultureInfo.InvariantCulture));
+						newConnStr.Append(mixedKey, (this[mixedKey] == null) ? null : Convert.ToString(this[mixedKey], System.Globalization.CultureInfo.InvariantCulture));
 					}
 				}
 				// Hidden options are written only when they hold a value, so listed names that
@@ -62,10 +62,10 @@ namespace ZenraRa
 				foreach (string mixedKey in ProviderUndocumentedPropertyList) {
 					string key = mixedKey.ToLowerInvariant();
 					if (UndocumentedProperties.ContainsKey(key)) {
-						newConnStr.Add(key, UndocumentedProperties[key]);
+						newConnStr.Append(key, UndocumentedProperties[key]);
 					}
 				}
-				return newConnStr.ToString();
+				return newConnStr.GetConnectionString();
 			  }
 			  set {
 				// A null or empty string goes straight to the base setter, which resets the
@@ -76,16 +76,16 @@ namespace ZenraRa
 				  // Each pair is parsed and re-emitted before the base class sees it. The base
 				  // setter then assigns every pair through the overridden indexer, so each key
 				  // lands in its typed field.
-				  App.Connector.Metadata.StringParser parser = new App.Connector.Metadata.StringParser(value);
-				  App.Connector.Metadata.StringBuilder sb = new App.Connector.Metadata.StringBuilder();
+				  XmlDataProvider.ConnectionStringReader parser = new XmlDataProvider.ConnectionStringReader(value);
+				  XmlDataProvider.ConnectionStringComposer sb = new XmlDataProvider.ConnectionStringComposer();
 
-					App.Connector.Metadata.PropertyNameValue current;
-					while ((current = parser.MoveNext()) != null) {
-						sb.Add(current.propertyName, current.propertyValue);
+					XmlDataProvider.ConnectionStringPair current;
+					while ((current = parser.GetNextPair()) != null) {
+						sb.Append(current.Left, current.Right);
 					}
 					// Any key that is neither a known option nor a listed hidden option makes the
 					// indexer throw an ArgumentException. In that case the whole assignment fails.
-					base.ConnectionString = sb.ToString();
+					base.ConnectionString = sb.GetConnectionString();
 				}
 			}
 		}
@@ -1450,7 +1450,7 @@ namespace ZenraRa
 			_AzureEnvironment = "GLOBAL";
 			_AzureTenant = "";
 			_CacheConnection = "";
-			_CacheLocation = @"%APPDATA%\CData\D365FinOp Data Provider";
+			_CacheLocation = @"%APPDATA%\EvdeFen\D365FinOp Data Provider";
 			_CacheMetadata = false;
 			_CacheProvider = "";
 			_CacheTolerance = 600;
@@ -1468,7 +1468,7 @@ namespace ZenraRa
 			_IncludeNavigationProperties = false;
 			_InitiateOAuth = "OFF";
 			_LimitKeySize = 255;
-			_Location = @"%APPDATA%\CData\D365FinOp Data Provider\Schema";
+			_Location = @"%APPDATA%\EvdeFen\D365FinOp Data Provider\Schema";
 			_Logfile = "";
 			_LogModules = "";
 			_MapToInt = false;
@@ -1484,7 +1484,7 @@ namespace ZenraRa
 			_OAuthExpiresIn = "";
 			_OAuthGrantType = "CODE";
 			_OAuthRefreshToken = "";
-			_OAuthSettingsLocation = @"%APPDATA%\CData\D365FinOp Data Provider\OAuthSettings.txt";
+			_OAuthSettingsLocation = @"%APPDATA%\EvdeFen\D365FinOp Data Provider\OAuthSettings.txt";
 			_OAuthTokenTimestamp = "";
 			_OAuthVerifier = "";
 			_Offline = false;
@@ -1629,7 +1629,7 @@ namespace ZenraRa
 			} else if (_comparer.Compare(key, "Cache Connection") == 0 && base.Remove(key)) {
 				_CacheConnection = "";
 			} else if (_comparer.Compare(key, "Cache Location") == 0 && base.Remove(key)) {
-				_CacheLocation = @"%APPDATA%\CData\D365FinOp Data Provider";
+				_CacheLocation = @"%APPDATA%\EvdeFen\D365FinOp Data Provider";
 			} else if (_comparer.Compare(key, "Cache Metadata") == 0 && base.Remove(key)) {
 				_CacheMetadata = false;
 			} else if (_comparer.Compare(key, "Cache Provider") == 0 && base.Remove(key)) {
@@ -1665,7 +1665,7 @@ namespace ZenraRa
 			} else if (_comparer.Compare(key, "Limit Key Size") == 0 && base.Remove(key)) {
 				_LimitKeySize = 255;
 			} else if (_comparer.Compare(key, "Location") == 0 && base.Remove(key)) {
-				_Location = @"%APPDATA%\CData\D365FinOp Data Provider\Schema";
+				_Location = @"%APPDATA%\EvdeFen\D365FinOp Data Provider\Schema";
 			} else if (_comparer.Compare(key, "Logfile") == 0 && base.Remove(key)) {
 				_Logfile = "";
 			} else if (_comparer.Compare(key, "Log Modules") == 0 && base.Remove(key)) {
@@ -1697,7 +1697,7 @@ namespace ZenraRa
 			} else if (_comparer.Compare(key, "OAuth Refresh Token") == 0 && base.Remove(key)) {
 				_OAuthRefreshToken = "";
 			} else if (_comparer.Compare(key, "OAuth Settings Location") == 0 && base.Remove(key)) {
-				_OAuthSettingsLocation = @"%APPDATA%\CData\D365FinOp Data Provider\OAuthSettings.txt";
+				_OAuthSettingsLocation = @"%APPDATA%\EvdeFen\D365FinOp Data Provider\OAuthSettings.txt";
 			} else if (_comparer.Compare(key, "OAuth Token Timestamp") == 0 && base.Remove(key)) {
 				_OAuthTokenTimestamp = "";
 			} else if (_comparer.Compare(key, "OAuth Verifier") == 0 && base.Remove(key)) {

@@ -84,7 +84,7 @@ namespace ZenraRa
                 // The output order is fixed: documented keys in the order of Keys, then hidden
                 // options in the order of the hidden-option list. It does not follow the order in
                 // which values were set.
-                ConnectionStringComposer composer = new ConnectionStringComposer();
+                XmlDataProvider.ConnectionStringComposer composer = new XmlDataProvider.ConnectionStringComposer();
                 foreach (string key in Keys)
                 {
                     // Keys are written lowercased with their spaces kept, e.g. "max log file
@@ -100,7 +100,7 @@ namespace ZenraRa
                         // The invariant culture keeps numbers and booleans free of
                         // culture-specific formatting. A null value is passed on as null rather
                         // than as an empty string.
-                        composer.Add(keyLwr, this[keyLwr] == null ? null : Convert.ToString(this[keyLwr], CultureInfo.InvariantCulture));
+                        composer.Append(keyLwr, this[keyLwr] == null ? null : Convert.ToString(this[keyLwr], CultureInfo.InvariantCulture));
                     }
                 }
                 // A hidden option is written only if it was given a value. A list entry that was
@@ -110,10 +110,10 @@ namespace ZenraRa
                     string keyLwr = key.ToLowerInvariant();
                     if (UndocumentedProperties.ContainsKey(keyLwr))
                     {
-                        composer.Add(keyLwr, UndocumentedProperties[keyLwr]);
+                        composer.Append(keyLwr, UndocumentedProperties[keyLwr]);
                     }
                 }
-                string returnStr = composer.Compose();
+                string returnStr = composer.GetConnectionString();
                 return returnStr;
             }
             set
@@ -127,14 +127,14 @@ namespace ZenraRa
                 }
                 // The incoming string is parsed and composed again before the base class sees it.
                 // Every pair then reaches the base parser in the composer's normalised form.
-                ConnectionStringReader parser = new ConnectionStringReader(value);
-                ConnectionStringComposer composer = new ConnectionStringComposer();
-                ConnectionStringPair property;
-                while ((property = parser.NextProperty()) != null)
+                XmlDataProvider.ConnectionStringReader parser = new XmlDataProvider.ConnectionStringReader(value);
+                XmlDataProvider.ConnectionStringComposer composer = new XmlDataProvider.ConnectionStringComposer();
+                XmlDataProvider.ConnectionStringPair property;
+                while ((property = parser.GetNextPair()) != null)
                 {
-                    composer.Add(property.Key, property.Value);
+                    composer.Append(property.Left, property.Right);
                 }
-                base.ConnectionString = composer.Compose();
+                base.ConnectionString = composer.GetConnectionString();
             }
         }
 
@@ -1674,7 +1674,7 @@ namespace ZenraRa
         /// </summary>
         private Exception InvalidKeyword(string keyword)
         {
-            return new ArgumentException(ErrorMessages.Format("Keyword not supported: '{0}'", new object[] { keyword }));
+            return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
         }
         /// <summary>
         /// Writes the string form into the base dictionary so that ShouldSerialize and the base

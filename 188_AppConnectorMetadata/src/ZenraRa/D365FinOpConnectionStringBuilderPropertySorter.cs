@@ -1,0 +1,45 @@
+using System;
+using System.ComponentModel;
+
+namespace ZenraRa {
+    /// <summary>
+    /// Orders the D365FinOpConnectionStringBuilder settings in a property grid as the builder's keyword
+    /// list does, unless the grid is sorted alphabetically. Names not in the list follow
+    /// alphabetically.
+    /// </summary>
+    public class D365FinOpConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+        private static readonly string[] orderedNames = {
+            "ADFSServer", "AuthScheme", "AutoCache", "AzureEnvironment", "AzureTenant", "CacheConnection",
+            "CacheLocation", "CacheMetadata", "CacheProvider", "CacheTolerance", "CallbackURL",
+            "CrossCompany", "DefaultDomain", "Edition", "EnableForeignKeyDetection", "FirewallPassword",
+            "FirewallPort", "FirewallServer", "FirewallType", "FirewallUser", "IncludeDualTable",
+            "IncludeNavigationProperties", "InitiateOAuth", "LimitKeySize", "Location", "Logfile",
+            "LogModules", "MapToInt", "MapToLongVarchar", "MapToWVarchar", "MaximumColumnSize",
+            "MaxLogFileCount", "MaxLogFileSize", "MaxRows", "OAuthAccessToken", "OAuthClientId",
+            "OAuthClientSecret", "OAuthExpiresIn", "OAuthGrantType", "OAuthRefreshToken",
+            "OAuthSettingsLocation", "OAuthTokenTimestamp", "OAuthVerifier", "Offline", "OrganizationURL",
+            "Other", "ProxyAuthScheme", "ProxyAutoDetect", "ProxyExceptions", "ProxyPassword", "ProxyPort",
+            "ProxyServer", "ProxySSLType", "ProxyUser", "PseudoColumns", "Readonly", "RTK", "SSLServerCert",
+            "SupportEnhancedSQL", "Tables", "Timeout", "UpperCaseIdentifiers", "UseClientSidePaging",
+            "UseDynamicStoredProcedures", "Verbosity", "Views"
+        };
+
+        public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
+            return true;
+        }
+
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes) {
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(value, attributes);
+
+            // Handle rendering for PropertyGrid and preserve category-based sorting
+            System.Windows.Forms.Control c = context == null ? null : context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
+            if (c != null && c.Parent is System.Windows.Forms.PropertyGrid) {
+                System.Windows.Forms.PropertyGrid pGrid = (System.Windows.Forms.PropertyGrid)c.Parent;
+                if (pGrid.PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
+                    return props;
+            }
+
+            return props.Sort(orderedNames);
+        }
+    }
+}

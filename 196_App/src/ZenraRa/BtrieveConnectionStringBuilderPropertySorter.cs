@@ -1,0 +1,40 @@
+using System;
+using System.ComponentModel;
+
+namespace ZenraRa {
+    /// <summary>
+    /// Orders the BtrieveConnectionStringBuilder settings in a property grid as the builder's keyword
+    /// list does, unless the grid is sorted alphabetically. Names not in the list follow
+    /// alphabetically.
+    /// </summary>
+    public class BtrieveConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+        private static readonly string[] orderedNames = {
+            "BatchSize", "BrowsableSchemas", "Database", "DatabaseLocation", "DefaultDomain",
+            "EnableForeignKeyDetection", "FirewallPassword", "FirewallPort", "FirewallServer",
+            "FirewallType", "FirewallUser", "IncludeDualTable", "LimitKeySize", "Location", "Logfile",
+            "LogModules", "MapBigintToVarchar", "MapToInt", "MapToLongVarchar", "MapToWVarchar",
+            "MaximumColumnSize", "MaxLogFileCount", "MaxLogFileSize", "MaxRows", "MetadataVersion", "Other",
+            "Password", "Readonly", "RTK", "Server", "SQLDBMSName", "SSLClientCert",
+            "SSLClientCertPassword", "SSLClientCertSubject", "SSLClientCertType", "SSLServerCert", "Tables",
+            "Timeout", "UpperCaseIdentifiers", "User", "Verbosity", "Views"
+        };
+
+        public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
+            return true;
+        }
+
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes) {
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(value, attributes);
+
+            // Handle rendering for PropertyGrid and preserve category-based sorting
+            System.Windows.Forms.Control c = context == null ? null : context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
+            if (c != null && c.Parent is System.Windows.Forms.PropertyGrid) {
+                System.Windows.Forms.PropertyGrid pGrid = (System.Windows.Forms.PropertyGrid)c.Parent;
+                if (pGrid.PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
+                    return props;
+            }
+
+            return props.Sort(orderedNames);
+        }
+    }
+}

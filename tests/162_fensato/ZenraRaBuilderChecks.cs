@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Data.Common;
+using System.Linq;
+using Xunit;
+
+namespace Backend.Tests.ZenraRaBuilders
+{
+    /// <summary>
+    /// The checks every ZenraRa connection-string builder of issues 14 and 15 goes through, run on
+    /// the builder's own declared properties.
+    /// </summary>
+    public static class ZenraRaBuilderChecks
+    {
+        static PropertyDescriptor[] Declared(Type type)
+        {
+            return TypeDescriptor.GetProperties(type).Cast<PropertyDescriptor>()
+                .Where(p => p.ComponentType == type && !p.IsReadOnly && p.Attributes[typeof(DefaultValueAttribute)] != null)
+                .ToArray();
+        }
+
+        static object OtherValue(PropertyDescriptor property, object current)
+        {
+            if (property.PropertyType == typeof(bool)) return !(bool)current;
+            if (property.PropertyType == typeof(int)) return 7;
+            return "v;" + property.Name + "=x";
+        }
+
+        public static void BuildsFromPropertiesAndReadsBack(Type type)
+        {
+            var builder = (DbConnectionStringBuilder)Activator.CreateInstance(type);
+            var properties = Declared(type);
+            foreach (var property in properties)
+                property.SetValue(builder, OtherValue(property, property.GetValue(builder)));
+
+            var read = (DbConnectionStringBuilder)Activator.CreateInstance(type, builder.ConnectionString);
+            foreach (var property in properties)
+                Assert.True(Equals(property.GetValue(builder), property.GetValue(read)), property.Name + ": " + property.GetValue(read));
+            Assert.True(properties.Length > 30);
+        }
+
+        public static void KeepsDeclaredDefaults(Type type)
+        {
+            var builder = Activator.CreateInstance(type);
+            foreach (var property in Declared(type))
+            {
+                var declared = (DefaultValueAttribute)property.Attributes[typeof(DefaultValueAttribute)];
+                Assert.True(Equals(declared.Value, property.GetValue(builder)), property.Name + ": " + declared.Value + " != " + property.GetValue(builder));
+            }
+        }
+
+        public static void RefusesUnknownKey(Type type)
+        {
+            var builder = (DbConnectionStringBuilder)Activator.CreateInstance(type);
+            Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
+            Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
+        }
+
+        public static void GridListsPropertiesInKeysOrder(Type type)
+        {
+            var builder = (DbConnectionStringBuilder)Activator.CreateInstance(type);
+            var names = TypeDescriptor.GetConverter(builder).GetProperties(null, builder, null)
+                .Cast<PropertyDescriptor>().Select(p => p.DisplayName).ToList();
+            var keys = builder.Keys.Cast<string>().Where(names.Contains).ToList();
+            Assert.True(keys.Count > 30);
+            Assert.Equal(keys, names.Where(keys.Contains).ToList());
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using Xunit;
+using ZenraRa;
+
+namespace Backend.Tests.ZenraRaBuilders
+{
+    public class ZenraRaBuildersIssue15Tests
+    {
+        public static TheoryData<Type> Builders = new TheoryData<Type>
+        {
+            typeof(D365FinOpConnectionStringBuilder),
+            typeof(BtrieveConnectionStringBuilder),
+        };
+
+        [Theory, MemberData(nameof(Builders))]
+        public void BuildsFromPropertiesAndReadsBack(Type type) { ZenraRaBuilderChecks.BuildsFromPropertiesAndReadsBack(type); }
+
+        [Theory, MemberData(nameof(Builders))]
+        public void KeepsDeclaredDefaults(Type type) { ZenraRaBuilderChecks.KeepsDeclaredDefaults(type); }
+
+        [Theory, MemberData(nameof(Builders))]
+        public void RefusesUnknownKey(Type type) { ZenraRaBuilderChecks.RefusesUnknownKey(type); }
+
+        [Theory, MemberData(nameof(Builders))]
+        public void GridListsPropertiesInKeysOrder(Type type) { ZenraRaBuilderChecks.GridListsPropertiesInKeysOrder(type); }
+    }
+}
