@@ -93,7 +93,7 @@ namespace ZenraRa {
     /// </summary>
     public new string ConnectionString {
       get {
-          ConnectionStringWriter connectionStringBuilder = new ConnectionStringWriter();
+          XmlDataProvider.ConnectionStringComposer connectionStringBuilder = new XmlDataProvider.ConnectionStringComposer();
             // Walks the manager's setting names. Each is lower-cased invariantly, and TryGetValue
             // also strips whitespace before looking it up.
             foreach (string propertyName in Keys) {
@@ -105,7 +105,7 @@ namespace ZenraRa {
                 // Invariant culture keeps numbers and booleans in one format whatever the
                 // machine's culture; for example, true is written as "True". A null value is
                 // passed on as null.
-                connectionStringBuilder.SetProperty(lowerPropertyName, this[lowerPropertyName] == null ? null : Convert.ToString(this[lowerPropertyName], System.Globalization.CultureInfo.InvariantCulture));
+                connectionStringBuilder.Append(lowerPropertyName, this[lowerPropertyName] == null ? null : Convert.ToString(this[lowerPropertyName], System.Globalization.CultureInfo.InvariantCulture));
               }
             }
           // Pass-through keys go after the documented ones, in list order, and only if one was
@@ -114,11 +114,11 @@ namespace ZenraRa {
           {
               string key = propertyName.ToLowerInvariant(); ;
               if (UndocumentedProperties.ContainsKey(key)) {
-                 connectionStringBuilder.SetProperty(key, UndocumentedProperties[key]);
+                 connectionStringBuilder.Append(key, UndocumentedProperties[key]);
               }
           }
             // The writer decides quoting and separators for the final string.
-            return connectionStringBuilder.ToConnectionString();
+            return connectionStringBuilder.GetConnectionString();
       }
       set {
         // Null or empty goes straight to the base and leaves the current manager, including one
@@ -129,16 +129,16 @@ namespace ZenraRa {
         // The manager is rebuilt from the platform named in the string before parsing, so the new
         // settings are tied to that platform.
         _platPropertyManager = ProviderSettingsBase.Create(GetPlatform(value));
-        ConnectionStringReader connectionStringReader = new ConnectionStringReader(value);
-        ConnectionStringWriter connectionStringBuilder = new ConnectionStringWriter();
+        XmlDataProvider.ConnectionStringReader connectionStringReader = new XmlDataProvider.ConnectionStringReader(value);
+        XmlDataProvider.ConnectionStringComposer connectionStringBuilder = new XmlDataProvider.ConnectionStringComposer();
         // Each parsed keyword and token pair is copied unchanged into the writer, which produces a
         // normalized string.
-        for (ConnectionStringPair tokenizer; (tokenizer = connectionStringReader.Next()) != null; ) {
-        connectionStringBuilder.SetProperty(tokenizer.Keyword, tokenizer.Token);
+        for (XmlDataProvider.ConnectionStringPair tokenizer; (tokenizer = connectionStringReader.GetNextPair()) != null; ) {
+        connectionStringBuilder.Append(tokenizer.Left, tokenizer.Right);
         }
         // Only the base dictionary receives the parsed pairs; this step does not set the typed
         // properties or the manager's values.
-        base.ConnectionString = connectionStringBuilder.ToConnectionString();
+        base.ConnectionString = connectionStringBuilder.GetConnectionString();
         }
       }
     }
@@ -390,7 +390,7 @@ namespace ZenraRa {
   /// <summary>
 /// Specifies the path to the cache when caching to a file.
 /// </summary>
-  [System.ComponentModel.DefaultValue(@"%APPDATA%\CData\OracleSalesCloud Data Provider")]
+  [System.ComponentModel.DefaultValue(@"%APPDATA%\EvdeFen\OracleSalesCloud Data Provider")]
 
     
   /// <summary>
@@ -1230,7 +1230,7 @@ namespace ZenraRa {
   /// <summary>
 /// Specifies the location of a directory containing schema files that define tables, views, and stored procedures. Depending on your service's requirements, this may be expressed as either an absolute path or a relative path.
 /// </summary>
-  [System.ComponentModel.DefaultValue(@"%APPDATA%\CData\OracleSalesCloud Data Provider\Schema")]
+  [System.ComponentModel.DefaultValue(@"%APPDATA%\EvdeFen\OracleSalesCloud Data Provider\Schema")]
 
     
   /// <summary>
@@ -2837,7 +2837,7 @@ namespace ZenraRa {
     /// indexer.
     /// </summary>
     private Exception InvalidKeyword(string keyword) {
-      return new ArgumentException(MessageFormatter.Format("Keyword not supported: '{0}'", keyword));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
     }
     private void SetValue(string key, object value) {
       // The base dictionary stores the value as text under the display name, for example "Max Log

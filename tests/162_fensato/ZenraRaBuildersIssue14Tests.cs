@@ -1,0 +1,31 @@
+using System;
+using Xunit;
+using ZenraRa;
+
+namespace Backend.Tests.ZenraRaBuilders
+{
+    public class ZenraRaBuildersIssue14Tests
+    {
+        public static TheoryData<Type> Builders = new TheoryData<Type>
+        {
+            typeof(OracleSalesCloudConnectionStringBuilder),
+        };
+
+        // OracleSalesCloud's sorter came with the first commit and keeps its own list.
+        public static TheoryData<Type> SortedByKeys = new TheoryData<Type>
+        {
+        };
+
+        [Theory, MemberData(nameof(Builders))]
+        public void BuildsFromPropertiesAndReadsBack(Type type) { ZenraRaBuilderChecks.BuildsFromPropertiesAndReadsBack(type); }
+
+        [Theory, MemberData(nameof(Builders))]
+        public void KeepsDeclaredDefaults(Type type) { ZenraRaBuilderChecks.KeepsDeclaredDefaults(type); }
+
+        [Theory, MemberData(nameof(Builders))]
+        public void RefusesUnknownKey(Type type) { ZenraRaBuilderChecks.RefusesUnknownKey(type); }
+
+        [Theory(Skip = "none yet"), MemberData(nameof(SortedByKeys))]
+        public void GridListsPropertiesInKeysOrder(Type type) { ZenraRaBuilderChecks.GridListsPropertiesInKeysOrder(type); }
+    }
+}
