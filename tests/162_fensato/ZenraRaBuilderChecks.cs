@@ -31,6 +31,9 @@ namespace Backend.Tests.ZenraRaBuilders
         {
             var builder = (DbConnectionStringBuilder)Activator.CreateInstance(type);
             var properties = Declared(type);
+            // Each setting is given twice: a builder takes a new value for a setting it holds.
+            foreach (var property in properties)
+                property.SetValue(builder, property.GetValue(builder));
             foreach (var property in properties)
                 property.SetValue(builder, OtherValue(property, property.GetValue(builder)));
 

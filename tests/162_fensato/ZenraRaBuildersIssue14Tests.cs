@@ -9,11 +9,13 @@ namespace Backend.Tests.ZenraRaBuilders
         public static TheoryData<Type> Builders = new TheoryData<Type>
         {
             typeof(OracleSalesCloudConnectionStringBuilder),
+            typeof(GoogleBigQueryConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
         public static TheoryData<Type> SortedByKeys = new TheoryData<Type>
         {
+            typeof(GoogleBigQueryConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]
@@ -25,7 +27,7 @@ namespace Backend.Tests.ZenraRaBuilders
         [Theory, MemberData(nameof(Builders))]
         public void RefusesUnknownKey(Type type) { ZenraRaBuilderChecks.RefusesUnknownKey(type); }
 
-        [Theory(Skip = "none yet"), MemberData(nameof(SortedByKeys))]
+        [Theory, MemberData(nameof(SortedByKeys))]
         public void GridListsPropertiesInKeysOrder(Type type) { ZenraRaBuilderChecks.GridListsPropertiesInKeysOrder(type); }
     }
 }

@@ -5,7 +5,7 @@ namespace BigQueryConnector {
 	/// Sealed settings type that puts one named option back to its default value. Each recognised
 	/// name writes exactly one property; no other state is touched.
 	/// </summary>
-	internal sealed class ConnectionOptionSetter : ProviderSettings {
+	internal sealed partial class ConnectionOptionSetter : ProviderSettings {
 		/// <summary>
 		/// Despite the name, this method does more than look a name up: a match also overwrites a
 		/// property. Callers that only want to test membership will reset a value as a side effect.

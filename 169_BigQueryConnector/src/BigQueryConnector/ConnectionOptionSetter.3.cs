@@ -7,7 +7,7 @@ namespace BigQueryConnector
     /// Sealed and internal, so this list is the only override of ListSettingNames for this class
     /// and is reachable only inside this assembly.
     /// </summary>
-    internal sealed class ConnectionOptionSetter : ProviderSettings
+    internal sealed partial class ConnectionOptionSetter : ProviderSettings
     {
         ///<summary>
         ///<para>Gets the names of all available settings.</para>

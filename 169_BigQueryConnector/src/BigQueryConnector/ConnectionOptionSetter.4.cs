@@ -6,7 +6,7 @@ namespace BigQueryConnector
     /// Answers the provider's question of which connection setting names are supported, by checking
     /// a fixed list against the comparison rules supplied by ProviderSettings through KeyComparer.
     /// </summary>
-    internal sealed class ConnectionOptionSetter : ProviderSettings
+    internal sealed partial class ConnectionOptionSetter : ProviderSettings
     {
         /// <summary>
         /// Reports whether the given name is one of the settings this driver recognizes, in either

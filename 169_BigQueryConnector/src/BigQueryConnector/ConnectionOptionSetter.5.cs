@@ -8,7 +8,7 @@ namespace BigQueryConnector
     /// properties of its own, so every property read below comes from ProviderSettings or its
     /// bases. The class is sealed, so this lookup cannot be overridden again further down.
     /// </summary>
-    internal sealed class ConnectionOptionSetter : ProviderSettings
+    internal sealed partial class ConnectionOptionSetter : ProviderSettings
     {
         /// <summary>
         /// Maps one setting name to the current value of one property. An unknown name is reported

@@ -6,7 +6,7 @@ namespace BigQueryConnector {
   /// order, the first match wins, and the method returns at once, so each call changes at most one
   /// property.
   /// </summary>
-  internal sealed class ConnectionOptionSetter : ProviderSettings {
+  internal sealed partial class ConnectionOptionSetter : ProviderSettings {
 
     /// <summary>
     /// Returns true only when a key matched and its value converted without throwing. Returns false

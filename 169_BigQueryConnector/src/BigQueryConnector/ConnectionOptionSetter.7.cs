@@ -4,7 +4,7 @@ namespace BigQueryConnector {
     /// GetSetting contract come from ProviderSettings, so the accepted spellings are whatever that
     /// comparer treats as equal.
     /// </summary>
-    internal sealed class ConnectionOptionSetter : ProviderSettings {
+    internal sealed partial class ConnectionOptionSetter : ProviderSettings {
         /// <summary>
         /// Each row is a pair: index 0 is the compact name and index 1 is the display name returned
         /// to callers. Rows are searched in order, so if two rows could match the same input, the

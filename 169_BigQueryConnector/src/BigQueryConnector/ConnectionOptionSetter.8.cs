@@ -310,7 +310,7 @@ namespace BigQueryConnector {
             }
             {
                 if (! c.ContainsKey(StringUtils.hy("ProxyAutoDetect")))
-                    c.h(StringUtils.ho("ProxyAutoDetect"), abs.ToString());
+                    c.h(StringUtils.ho("ProxyAutoDetect"), ProxyAutoDetect.ToString());
             }
             {
                 if (! c.ContainsKey(StringUtils.hy("ProxyExceptions")))

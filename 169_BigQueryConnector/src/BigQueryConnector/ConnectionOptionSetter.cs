@@ -1,5 +1,5 @@
 namespace BigQueryConnector {
-  internal sealed class ConnectionOptionSetter : ProviderSettings {
+  internal sealed partial class ConnectionOptionSetter : ProviderSettings {
 
     /// <summary>
     /// Sets every option to a fixed literal, so a reset never depends on the previous state and
@@ -87,7 +87,7 @@ namespace BigQueryConnector {
       JobPriority = "";
       JobLabel = "";
       JobPrefix = "BASIC";
-      UseStorageApi = true;
+      ProxyAutoDetect = true;
       ExportFormat = "";
       ExportPath = "";
       ExportChunkSize = 80;

@@ -39,6 +39,7 @@ namespace BigQueryConnector{
         protected internal string DefaultDataset;
         protected internal string ApiEndpoint;
         protected internal bool UseLegacySql;
+        protected internal bool ProxyAutoDetect;
         protected internal string TempTablePrefix;
         protected internal string StorageBucket;
         protected internal string CharsetName;

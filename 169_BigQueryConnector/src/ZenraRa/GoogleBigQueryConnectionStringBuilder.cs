@@ -21,7 +21,7 @@ namespace ZenraRa{
   {
     private ProviderSettings _platPropertyManager;
     private Dictionary<String, String> _undocumentedProperties;
-    private ConnectionProperties _userInputProperties;
+    private BigQueryConnector.ConnectionProperties _userInputProperties;
     private List<String> _providerUndocumentedPropertyList;
     #region Constructors
     public GoogleBigQueryConnectionStringBuilder()
@@ -72,7 +72,7 @@ namespace ZenraRa{
         // Rebuilds the string from the known keywords and then from the hidden-property list. A
         // value the user never set is left out where ShouldSerialize returns false, so defaults do
         // not fill the output.
-        ConnectionStringWriter sb = new ConnectionStringWriter();
+        XmlDataProvider.ConnectionStringComposer sb = new XmlDataProvider.ConnectionStringComposer();
         String p;
         foreach (var pName in Keys)
         {
@@ -85,7 +85,7 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
           {
             // Values are formatted with the invariant culture, so numbers and booleans read the
             // same on every machine locale.
-            sb.Add(key, (this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture)));
+            sb.Append(key, (this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture)));
           }
               }
         // Hidden properties come after all listed keywords and keep the fixed order of that list,
@@ -97,10 +97,10 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
         // an empty value.
         if (UndocumentedProperties.ContainsKey(key2))
           {
-            sb.Add(key2, UndocumentedProperties[key2]);
+            sb.Append(key2, UndocumentedProperties[key2]);
           }
         }
-        return sb.Build();
+        return sb.GetConnectionString();
         }
       }
       set
@@ -117,19 +117,19 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
           // The settings object is rebuilt for the platform named in the new string before the
           // pairs are copied. Settings kept from an earlier string are dropped here, not merged.
           _platPropertyManager = ProviderSettings.Create(GetPlatform(value));
-          ConnectionStringReader parms = new ConnectionStringReader(value);
-          ConnectionStringWriter sb = new ConnectionStringWriter();
-          ConnectionStringPair kvp;
+          XmlDataProvider.ConnectionStringReader parms = new XmlDataProvider.ConnectionStringReader(value);
+          XmlDataProvider.ConnectionStringComposer sb = new XmlDataProvider.ConnectionStringComposer();
+          XmlDataProvider.ConnectionStringPair kvp;
           // Each pair is read and written back once, so the base string ends up in the writer's
           // normal form and not as the caller's raw text.
-          while ((kvp = parms.Next()) != null)
+          while ((kvp = parms.GetNextPair()) != null)
           {
-            sb.Add(kvp.Key, kvp.Value);
+            sb.Append(kvp.Left, kvp.Right);
           }
           // Only the base store is filled here. Typed property setters are not called, so the
           // settings object does not see these values until it is read through TryGetValue or the
           // indexer.
-          base.ConnectionString = sb.Build();
+          base.ConnectionString = sb.GetConnectionString();
         }
         }
       }
@@ -1886,7 +1886,7 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
     {
       // The message is built from the keyword exactly as the caller passed it, before whitespace
       // is removed.
-      return new ArgumentException(MessageFormatter.Format("Keyword not supported: '{0}'", keyword));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
     }
 
     /// <summary>
@@ -1966,13 +1966,13 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
     /// Created on first use; it holds each value as set through a typed property, under its
     /// normalised key.
     /// </summary>
-    internal ConnectionProperties UserInputProperties
+    internal BigQueryConnector.ConnectionProperties UserInputProperties
     {
       get
                 {
                     if (_userInputProperties == null)
                     {
-                        _userInputProperties = new ConnectionProperties();
+                        _userInputProperties = new BigQueryConnector.ConnectionProperties();
                     }
                     return _userInputProperties;
                 }
