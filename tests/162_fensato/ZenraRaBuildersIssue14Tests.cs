@@ -10,12 +10,14 @@ namespace Backend.Tests.ZenraRaBuilders
         {
             typeof(OracleSalesCloudConnectionStringBuilder),
             typeof(GoogleBigQueryConnectionStringBuilder),
+            typeof(EmailConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
         public static TheoryData<Type> SortedByKeys = new TheoryData<Type>
         {
             typeof(GoogleBigQueryConnectionStringBuilder),
+            typeof(EmailConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

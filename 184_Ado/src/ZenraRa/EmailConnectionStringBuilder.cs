@@ -54,7 +54,7 @@ public string ConnectionString
                                     // Builds the string from the settings keys first and the
                                     // undocumented properties second. Each key is written in lower
                                     // case, and a key that appears in both places is added twice.
-                                    ConnectionStringComposer builder = new ConnectionStringComposer();
+                                    XmlDataProvider.ConnectionStringComposer builder = new XmlDataProvider.ConnectionStringComposer();
                         foreach(string key in this.Keys)
             {
                 var normalizedKey = key.ToLowerInvariant();
@@ -63,7 +63,7 @@ public string ConnectionString
                 // so that numbers and booleans round-trip the same way on any machine.
                 if (ShouldSerialize(normalizedKey) && this.TryGetValue(normalizedKey, out _))
                 {
-                    builder.Add(normalizedKey, this[normalizedKey] == null ? null : Convert.ToString(this[normalizedKey], CultureInfo.InvariantCulture));
+                    builder.Append(normalizedKey, this[normalizedKey] == null ? null : Convert.ToString(this[normalizedKey], CultureInfo.InvariantCulture));
                 }
             }
                         // Walks the fixed list rather than the dictionary, so any entry whose key
@@ -73,9 +73,9 @@ public string ConnectionString
             {
                 var normalizedKey = key.ToLowerInvariant();
                     if (this.UndocumentedProperties.ContainsKey(normalizedKey))
-                        builder.Add(normalizedKey, UndocumentedProperties[normalizedKey]);
+                        builder.Append(normalizedKey, UndocumentedProperties[normalizedKey]);
             }
-                        return builder.ToString();
+                        return builder.GetConnectionString();
             }
       set {
         
@@ -93,17 +93,17 @@ public string ConnectionString
             // unknown keyword therefore throws, and Clear also drops the undocumented and
             // user-input stores.
             _platPropertyManager=ConnectionSettingsBase.Create(GetPlatform(value));
-            var splist = new ConnectionStringReader(value);
-            var splistfinal = new ConnectionStringComposer();
-                        ConnectionStringPair pair;
+            var splist = new XmlDataProvider.ConnectionStringReader(value);
+            var splistfinal = new XmlDataProvider.ConnectionStringComposer();
+                        XmlDataProvider.ConnectionStringPair pair;
             // Reads the pairs one at a time and writes them back out through the composer. The
             // base setter then receives them in the composer's form rather than the caller's raw
             // text.
-            while ((pair = splist.ReadToNextKeyValuePair()) != null)
+            while ((pair = splist.GetNextPair()) != null)
             {
-              splistfinal.Add(pair.Key, pair.Value);
+              splistfinal.Append(pair.Left, pair.Right);
             }
-            base.ConnectionString = splistfinal.ToString(); 
+            base.ConnectionString = splistfinal.GetConnectionString(); 
           }  
       }
     }
@@ -199,7 +199,7 @@ public string ConnectionString
           [Description("Specifies the path to the cache when caching to a file.")]
           [Editor(typeof(FolderSelector), typeof(UITypeEditor))]
           [DisplayName("Cache Location")]
-          [DefaultValue(@"%APPDATA%\CData\Email Data Provider")]
+          [DefaultValue(@"%APPDATA%\EvdeFen\Email Data Provider")]
           [Category("Caching")]
           public String CacheLocation {
       get {
@@ -509,7 +509,7 @@ public string ConnectionString
           [Description("Specifies the location of a directory containing schema files that define tables, views, and stored procedures. Depending on your service's requirements, this may be expressed as either an absolute path or a relative path.")]
           [Editor(typeof(FolderSelector), typeof(UITypeEditor))]
           [RefreshProperties(RefreshProperties.All)]
-          [DefaultValue(@"%APPDATA%\CData\Email Data Provider\Schema")]
+          [DefaultValue(@"%APPDATA%\EvdeFen\Email Data Provider\Schema")]
           public String Location {
       get {
         return PropertyManagerInternal.Mailbox;
@@ -1329,7 +1329,7 @@ public string ConnectionString
     /// Returns the exception rather than throwing it, so callers write "throw InvalidKeyword(key)".
     /// </summary>
     private Exception InvalidKeyword(string keyword) {
-      return new ArgumentException(ErrorFactory2.Format(@"Keyword not supported: '{0}'", keyword));
+      return new ArgumentException(App.Items.MessageFormatter.n(@"Keyword not supported: '{0}'", keyword));
     }
     /// <summary>Sets the specified property to the specified value, overwriting the current value.</summary>
     /// <param name="key">The name of the property to set the new value for.</param>

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+namespace Ado.Email {
+  /// <summary>
+  /// Connection settings by name: the values a user gave a connection builder, and the settings a
+  /// provider writes out.
+  /// </summary>
+  internal class UserInputStore : Dictionary<string, object> {
+    /// <summary>
+    /// Sets the value under the name, replacing one already there: a builder records each value a
+    /// user gives a setting, and a setting may be given more than once.
+    /// </summary>
+    public new void Add(string name, object value) {
+      this[name] = value;
+    }
+
+    /// <summary>
+    /// Sets the text under the name, replacing one already there.
+    /// </summary>
+    public void w(string name, string value) {
+      this[name] = value;
+    }
+  }
+}
