@@ -11,6 +11,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(OracleSalesCloudConnectionStringBuilder),
             typeof(GoogleBigQueryConnectionStringBuilder),
             typeof(EmailConnectionStringBuilder),
+            typeof(CassandraConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
@@ -18,6 +19,7 @@ namespace Backend.Tests.ZenraRaBuilders
         {
             typeof(GoogleBigQueryConnectionStringBuilder),
             typeof(EmailConnectionStringBuilder),
+            typeof(CassandraConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

@@ -59,14 +59,14 @@ namespace ZenraRa {
         // Builds the output from two sources: first the documented keys that the property manager
         // reports as worth serializing, then any hidden options the user has actually set. Hidden
         // options that were never set are left out.
-        rcp240Y.yO connStringBuilder = new rcp240Y.yO();
+        XmlDataProvider.ConnectionStringComposer connStringBuilder = new XmlDataProvider.ConnectionStringComposer();
         foreach(string userKey in Keys)
         {
           string key = userKey.ToLowerInvariant();
           // Keys are lowercased so they match the manager's lookup. Values are formatted with the
           // invariant culture, so numbers and booleans do not depend on the current locale.
           if (ShouldSerialize(key) && TryGetValue(key, out object value))
-            connStringBuilder.C(key, (this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture)));
+            connStringBuilder.Append(key, (this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture)));
         }
 
         // Walks the fixed list rather than the dictionary, so output order follows the list.
@@ -75,9 +75,9 @@ namespace ZenraRa {
         {
           var key = keyName.ToLowerInvariant();
           if (UndocumentedProperties.ContainsKey(key))
-            connStringBuilder.C(key, UndocumentedProperties[key]);
+            connStringBuilder.Append(key, UndocumentedProperties[key]);
         }
-        return connStringBuilder.h();
+        return connStringBuilder.GetConnectionString();
       }
       set {
         // A null or empty string resets only the base dictionary. The property manager keeps
@@ -91,18 +91,18 @@ namespace ZenraRa {
         // values are applied. Values held by the previous manager are discarded, not merged.
         _platPropertyManager = rcp240Y.KX.g(GetPlatform(value));
 
-        rcp240Y.yq connectionStringBuilder = new rcp240Y.yq(value);
-        rcp240Y.yO toUpd = new rcp240Y.yO();
+        XmlDataProvider.ConnectionStringReader connectionStringBuilder = new XmlDataProvider.ConnectionStringReader(value);
+        XmlDataProvider.ConnectionStringComposer toUpd = new XmlDataProvider.ConnectionStringComposer();
 
         // Copies each pair the parser yields until it returns null, then hands the rebuilt string
         // to the base class in a single assignment.
         while (true) {
-          rcp240Y.yN nextKeyValuePair = connectionStringBuilder.M();
+          XmlDataProvider.ConnectionStringPair nextKeyValuePair = connectionStringBuilder.GetNextPair();
           if (nextKeyValuePair == null)
             break;
-          toUpd.C(nextKeyValuePair.K, nextKeyValuePair.H);
+          toUpd.Append(nextKeyValuePair.Left, nextKeyValuePair.Right);
         }
-        base.ConnectionString = toUpd.h();
+        base.ConnectionString = toUpd.GetConnectionString();
       }
     }
 
@@ -1234,7 +1234,7 @@ namespace ZenraRa {
 
     System.Exception InvalidKeyword(string keyword) {
       // The message is built through a formatting helper with the keyword as the only argument.
-      return new ArgumentException(rcp240Y.uH.n("Keyword not supported: '{0}'", keyword));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
     }
 
     /// <summary>
@@ -1477,7 +1477,7 @@ namespace ZenraRa {
         // The manager maps the normalized key back to its display name. When that check rejects
         // the name, the set fails even though the manager has already accepted the value.
         string formattedKey = PropertyManagerInternal.w(key);
-        if (rcp240Y.HG.WU(formattedKey)) {
+        if (string.IsNullOrEmpty(formattedKey)) {
           return false;
         }
         SetValue(formattedKey, value);
