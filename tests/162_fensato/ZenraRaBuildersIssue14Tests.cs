@@ -12,6 +12,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(GoogleBigQueryConnectionStringBuilder),
             typeof(EmailConnectionStringBuilder),
             typeof(CassandraConnectionStringBuilder),
+            typeof(AmazonDynamoDBConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
@@ -20,6 +21,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(GoogleBigQueryConnectionStringBuilder),
             typeof(EmailConnectionStringBuilder),
             typeof(CassandraConnectionStringBuilder),
+            typeof(AmazonDynamoDBConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

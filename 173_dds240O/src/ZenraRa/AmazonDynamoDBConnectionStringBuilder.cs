@@ -88,7 +88,7 @@ namespace ZenraRa
 			{
 				// The output is rebuilt from the typed store on every read rather than returned
 				// from the base string, so it reflects values set through the typed properties.
-				dds240O.yn connectionStringBuilder = new dds240O.yn();
+				XmlDataProvider.ConnectionStringComposer connectionStringBuilder = new XmlDataProvider.ConnectionStringComposer();
 				string key;
 				object value;
 				foreach(string keyword in Keys)
@@ -103,7 +103,7 @@ namespace ZenraRa
 						// Values are converted with the invariant culture so numbers and booleans
 						// serialize the same way on every locale. A null value is passed through
 						// as null instead of being turned into text.
-						connectionStringBuilder.Q(key, this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture));
+						connectionStringBuilder.Append(key, this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture));
 					}
 				}
 				// Undocumented keys are appended after the documented ones, in the fixed order of
@@ -113,12 +113,12 @@ namespace ZenraRa
 					key = keyword.ToLowerInvariant();
 					if (UndocumentedProperties.ContainsKey(key))
 					{
-						connectionStringBuilder.Q(key, UndocumentedProperties[key]);
+						connectionStringBuilder.Append(key, UndocumentedProperties[key]);
 					}
 				}
 				// The builder formats the final string, so quoting and separators come from it
 				// rather than from this loop.
-				return connectionStringBuilder.w();
+				return connectionStringBuilder.GetConnectionString();
 			}
 			set
 			{
@@ -137,18 +137,18 @@ namespace ZenraRa
 					_platPropertyManager = dds240O.Lq.G(GetPlatform(value));
 					// The parser yields one key/value pair per call and null when the input is
 					// exhausted.
-					dds240O.ys cp = new dds240O.ys(value);
-					dds240O.yR kp;
-					dds240O.yn connectionStringBuilder = new dds240O.yn();
+					XmlDataProvider.ConnectionStringReader cp = new XmlDataProvider.ConnectionStringReader(value);
+					XmlDataProvider.ConnectionStringPair kp;
+					XmlDataProvider.ConnectionStringComposer connectionStringBuilder = new XmlDataProvider.ConnectionStringComposer();
 					// Each pair is re-emitted through the builder so the base store receives a
 					// normalized string rather than the caller's exact text.
-					while((kp = cp.F()) != null)
+					while((kp = cp.GetNextPair()) != null)
 					{
-						connectionStringBuilder.Q(kp.M, kp.A);
+						connectionStringBuilder.Append(kp.Left, kp.Right);
 					}
 					// Only the base store is assigned here; the typed properties read from the new
 					// manager.
-					base.ConnectionString = connectionStringBuilder.w();
+					base.ConnectionString = connectionStringBuilder.GetConnectionString();
 				}
 			}
 		}
@@ -2811,7 +2811,7 @@ namespace ZenraRa
 		/// </summary>
 		private Exception InvalidKeyword(string keyword)
 		{
-			return new ArgumentException(dds240O.PH.h("Keyword not supported: '{0}'", keyword));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
 		}
 
 		private void SetValue(string key, object value)
@@ -2942,7 +2942,7 @@ namespace ZenraRa
 				string normalizedKey = PropertyManagerInternal.L(key);
 				// When this check holds for the normalized name, the set is rejected with false
 				// and the indexer throws, even though the manager already accepted it.
-				if(dds240O.jd.tP(normalizedKey))
+				if(string.IsNullOrEmpty(normalizedKey))
 				{
 					return false;
 				}
