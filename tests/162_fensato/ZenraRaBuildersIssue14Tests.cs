@@ -13,6 +13,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(EmailConnectionStringBuilder),
             typeof(CassandraConnectionStringBuilder),
             typeof(AmazonDynamoDBConnectionStringBuilder),
+            typeof(MongoDBConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
@@ -22,6 +23,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(EmailConnectionStringBuilder),
             typeof(CassandraConnectionStringBuilder),
             typeof(AmazonDynamoDBConnectionStringBuilder),
+            typeof(MongoDBConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

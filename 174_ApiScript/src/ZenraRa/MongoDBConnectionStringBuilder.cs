@@ -64,7 +64,7 @@ namespace ZenraRa
             // typed properties and the undocumented store.
             get
             {
-                ConnectionStringWriter ocsc = new ConnectionStringWriter();
+                XmlDataProvider.ConnectionStringComposer ocsc = new XmlDataProvider.ConnectionStringComposer();
 
                 foreach(string k in Keys)
                 {
@@ -75,7 +75,7 @@ namespace ZenraRa
                     // booleans round-trip the same on every machine.
                     if(ShouldSerialize(pn) && TryGetValue(pn, out _v))
                     {
-                        ocsc.b(pn, (this[pn] == null) ? null : Convert.ToString(this[pn], CultureInfo.InvariantCulture));
+                        ocsc.Append(pn, (this[pn] == null) ? null : Convert.ToString(this[pn], CultureInfo.InvariantCulture));
                     }
                 }
                 
@@ -87,11 +87,11 @@ namespace ZenraRa
                     string pn = key.ToLowerInvariant();
                     if (UndocumentedProperties.ContainsKey(pn))
                     {
-                        ocsc.b(pn, UndocumentedProperties[pn]);
+                        ocsc.Append(pn, UndocumentedProperties[pn]);
                     }
                 }
 
-                return ocsc.K();
+                return ocsc.GetConnectionString();
             }
 
             // Parsing replaces the property manager with one built for the platform named in the
@@ -107,23 +107,23 @@ namespace ZenraRa
                 }
 
                 _platPropertyManager = PropertyManager.K(GetPlatform(value));
-                ConnectionStringReader cso = new ConnectionStringReader(value);
+                XmlDataProvider.ConnectionStringReader cso = new XmlDataProvider.ConnectionStringReader(value);
 
-                ConnectionStringWriter ocsc = new ConnectionStringWriter();
+                XmlDataProvider.ConnectionStringComposer ocsc = new XmlDataProvider.ConnectionStringComposer();
                 // Every pair the reader yields is written back through the writer, so the base
                 // class receives a normalized string instead of the raw input. The reader returns
                 // null once the input is used up.
                 while (true)
                 {
-                    ConnectionStringPair k = cso.K();
+                    XmlDataProvider.ConnectionStringPair k = cso.GetNextPair();
                     if(k == null)
                     {
                         break;
                     }
-                    ocsc.b(k.L, k.A);
+                    ocsc.Append(k.Left, k.Right);
                 }
                 
-                base.ConnectionString = ocsc.K();
+                base.ConnectionString = ocsc.GetConnectionString();
             }
         }
 
@@ -2067,7 +2067,7 @@ namespace ZenraRa
 
         private Exception InvalidKeyword(string keyword)
         {
-            return new ArgumentException(CommandException.i("Keyword not supported: '{0}'", new object[]{
+            return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[]{
                 keyword
             }));
         }
@@ -2323,7 +2323,7 @@ namespace ZenraRa
             if (PropertyManagerInternal.k(key, value))
             {
                 string tmp = PropertyManagerInternal.I(key);
-                if (StringHelper.JJ(tmp) == false)
+                if (string.IsNullOrEmpty(tmp) == false)
                 {
                     SetValue(tmp, value);
                     return true;
