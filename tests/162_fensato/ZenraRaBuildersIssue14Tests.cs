@@ -14,6 +14,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(CassandraConnectionStringBuilder),
             typeof(AmazonDynamoDBConnectionStringBuilder),
             typeof(MongoDBConnectionStringBuilder),
+            typeof(SAPConcurConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
@@ -24,6 +25,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(CassandraConnectionStringBuilder),
             typeof(AmazonDynamoDBConnectionStringBuilder),
             typeof(MongoDBConnectionStringBuilder),
+            typeof(SAPConcurConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

@@ -78,7 +78,7 @@ namespace ZenraRa {
 
                 // Rebuilds the string from the property manager's known keys first, then appends
                 // the listed undocumented properties that have a value.
-                XR b = new XR();
+                XmlDataProvider.ConnectionStringComposer b = new XmlDataProvider.ConnectionStringComposer();
                 foreach (string keyword in this.Keys) {
                     // ShouldSerialize and the lookup both use the lower-case form, so keys are
                     // written in lower case whatever casing the caller used.
@@ -87,7 +87,7 @@ namespace ZenraRa {
                     if (this.ShouldSerialize(lowercaseKeyWord) && this.TryGetValue(lowercaseKeyWord, out keyValue)) { 
                         // Invariant culture keeps numbers and booleans in one textual form
                         // regardless of the machine's locale.
-                        b.J(lowercaseKeyWord, this[lowercaseKeyWord] == null ? null : Convert.ToString(this[lowercaseKeyWord], System.Globalization.CultureInfo.InvariantCulture));
+                        b.Append(lowercaseKeyWord, this[lowercaseKeyWord] == null ? null : Convert.ToString(this[lowercaseKeyWord], System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
                 // Walks the fixed list rather than the dictionary, so only listed keys are
@@ -96,11 +96,11 @@ namespace ZenraRa {
                 foreach (var property in this.ProviderUndocumentedPropertyList) {
                     string lowercaseKeyWord = property.ToLowerInvariant();
                     if (UndocumentedProperties.ContainsKey(lowercaseKeyWord)) { 
-                        b.J(lowercaseKeyWord, UndocumentedProperties[lowercaseKeyWord]);
+                        b.Append(lowercaseKeyWord, UndocumentedProperties[lowercaseKeyWord]);
                     }
                 }
 
-                return b.l();
+                return b.GetConnectionString();
             }
             set {
 
@@ -115,21 +115,21 @@ namespace ZenraRa {
                 // which keywords exist and how they are validated.
                 this._platPropertyManager = fn240G.iw.U(GetPlatform(value));
 
-                XO a = new XO(value);
+                XmlDataProvider.ConnectionStringReader a = new XmlDataProvider.ConnectionStringReader(value);
                 
-                Dz b;
+                XmlDataProvider.ConnectionStringPair b;
 
-                XR c = new XR();
+                XmlDataProvider.ConnectionStringComposer c = new XmlDataProvider.ConnectionStringComposer();
 
                 // Re-emits every parsed pair through the writer, so the base setter receives one
                 // normalized string.
-                while ((b = a.U()) != null) {
-                    c.J(b.m, b.G);
+                while ((b = a.GetNextPair()) != null) {
+                    c.Append(b.Left, b.Right);
                 } 
                 // The base setter clears the builder and assigns each pair through the indexer.
                 // That runs the overridden Clear and then TrySetValue, and an unknown keyword
                 // throws ArgumentException at this point.
-                base.ConnectionString = c.l();
+                base.ConnectionString = c.GetConnectionString();
 
             }
         }
@@ -1465,7 +1465,7 @@ namespace ZenraRa {
         }
 
         private Exception InvalidKeyword(string keyword) {
-            return new ArgumentException(XL.A("Keyword not supported: '{0}'", new object[] {
+            return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] {
                             keyword}));
         }
 
@@ -1696,7 +1696,7 @@ namespace ZenraRa {
                 
                 // Some keywords the manager accepts are still refused here. The value already
                 // passed to the manager is not rolled back.
-                if (Pi.hF(canonicalKeyName)) {
+                if (string.IsNullOrEmpty(canonicalKeyName)) {
                     return false;
                 }
                 SetValue(canonicalKeyName, value);
