@@ -15,6 +15,8 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(AmazonDynamoDBConnectionStringBuilder),
             typeof(MongoDBConnectionStringBuilder),
             typeof(SAPConcurConnectionStringBuilder),
+            typeof(PostgreSQLConnectionStringBuilder),
+            typeof(ExchangeConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
@@ -26,6 +28,8 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(AmazonDynamoDBConnectionStringBuilder),
             typeof(MongoDBConnectionStringBuilder),
             typeof(SAPConcurConnectionStringBuilder),
+            typeof(PostgreSQLConnectionStringBuilder),
+            typeof(ExchangeConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

@@ -83,7 +83,7 @@ namespace ZenraRa
 			// the invariant culture, so numbers come out the same on every machine locale.
 			get
 			{
-				var builder = new fpp240k.Gw();
+				var builder = new XmlDataProvider.ConnectionStringComposer();
 
 				object value;
 				string txtKey, key;
@@ -96,7 +96,7 @@ namespace ZenraRa
 					// way.
 					if (ShouldSerialize(key) && TryGetValue(key, out value))
 					{
-						builder.K(key, this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture));
+						builder.Append(key, this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture));
 					}
 				}
 				
@@ -107,11 +107,11 @@ namespace ZenraRa
 					key = i.ToLowerInvariant();
 					if (this.UndocumentedProperties.ContainsKey(key))
 					{
-						builder.K(key, this.UndocumentedProperties[key]);
+						builder.Append(key, this.UndocumentedProperties[key]);
 					}
 				}
 
-				var _retorno = builder.L();
+				var _retorno = builder.GetConnectionString();
 				
 				return _retorno;
 			}
@@ -130,20 +130,20 @@ namespace ZenraRa
 					// platform, not against one left over from an earlier string.
 					_platPropertyManager = fpp240k.LA.P(GetPlatform(value));
 
-					var item = new fpp240k.Gu(value);
-					fpp240k.Gv pair;
+					var item = new XmlDataProvider.ConnectionStringReader(value);
+					XmlDataProvider.ConnectionStringPair pair;
 
-					var builder = new fpp240k.Gw();
+					var builder = new XmlDataProvider.ConnectionStringComposer();
 
 					// Each pair from the fpp240k.Gu reader is copied into a fresh fpp240k.Gw
 					// builder. base then receives the text that builder produces, not the raw
 					// input.
-					while ((pair = item.m()) != null)
+					while ((pair = item.GetNextPair()) != null)
 					{
-						builder.K(pair.H, pair.X);
+						builder.Append(pair.Left, pair.Right);
 					}
 					
-					base.ConnectionString = builder.L();
+					base.ConnectionString = builder.GetConnectionString();
 				}
 				
 			}
@@ -2237,7 +2237,7 @@ namespace ZenraRa
 		/// </summary>
 		private Exception InvalidKeyword(string keyword)
 		{
-          return new ArgumentException(fpp240k.ZO.O("Keyword not supported: '{0}'", keyword));
+          return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
 		}
 
 		/// <summary>
@@ -2504,7 +2504,7 @@ namespace ZenraRa
 
 				// The key is refused if the resolved name fails fpp240k.vG.nv. In that case base
 				// and the user-input record are both left untouched.
-				if (fpp240k.vG.nv(propertyName))
+				if (string.IsNullOrEmpty(propertyName))
 				{
 					return false;
 				}

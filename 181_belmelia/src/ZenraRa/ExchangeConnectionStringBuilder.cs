@@ -94,7 +94,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 		{
 			// The output always lists valid keywords first, in Keys order, followed by
 			// undocumented keys in list order.
-			belmelia.px builder = new belmelia.px();
+			XmlDataProvider.ConnectionStringComposer builder = new XmlDataProvider.ConnectionStringComposer();
 			// Keys comes from the typed store, so any key held only in the base dictionary is
 			// never emitted here.
 			foreach (string keyName in this.Keys)
@@ -110,7 +110,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 					// Keeps a null value as null rather than turning it into an empty string.
 					// Other values are formatted with the invariant culture, so numbers and
 					// booleans do not depend on the current culture.
-					builder.s(normalizedKeyName, ((this[normalizedKeyName] == null) ? null : System.Convert.ToString(this[normalizedKeyName], System.Globalization.CultureInfo.InvariantCulture)));
+					builder.Append(normalizedKeyName, ((this[normalizedKeyName] == null) ? null : System.Convert.ToString(this[normalizedKeyName], System.Globalization.CultureInfo.InvariantCulture)));
 				}
 			}
 			// Only keys named in the fixed list are emitted. Other entries in
@@ -123,10 +123,10 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 				// values.
 				if (this.UndocumentedProperties.ContainsKey(normalizedKeyName))
 				{
-					builder.s(normalizedKeyName, this.UndocumentedProperties[normalizedKeyName]);
+					builder.Append(normalizedKeyName, this.UndocumentedProperties[normalizedKeyName]);
 				}
 			}
-			return (builder.h());
+			return (builder.GetConnectionString());
 		}
 		// The order matters. The platform is read from the raw string before parsing, because a
 		// new store must exist before later reads go through PropertyManagerInternal.
@@ -142,18 +142,18 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 			// Replacing the store discards every typed value set earlier on this instance. Values
 			// do not carry over between assignments.
 			this._platPropertyManager = belmelia.Hx.w(ExchangeConnectionStringBuilder.GetPlatform(value));
-			belmelia.pc parsedProperties = new belmelia.pc(value);
-			belmelia.px builder = new belmelia.px();
-			belmelia.pN parsedProperty;
+			XmlDataProvider.ConnectionStringReader parsedProperties = new XmlDataProvider.ConnectionStringReader(value);
+			XmlDataProvider.ConnectionStringComposer builder = new XmlDataProvider.ConnectionStringComposer();
+			XmlDataProvider.ConnectionStringPair parsedProperty;
 			// Each parsed pair is added in the order the parser returns it until k() returns null.
-			while ((parsedProperty = parsedProperties.k()) != null)
+			while ((parsedProperty = parsedProperties.GetNextPair()) != null)
 			{
-				builder.s(parsedProperty.t, parsedProperty.d);
+				builder.Append(parsedProperty.Left, parsedProperty.Right);
 			}
 			// The parsed pairs go into the base dictionary only. They are not routed through
 			// TrySetValue or SetValue, so UserInputProperties and UndocumentedProperties are not
 			// updated by this assignment.
-			base.ConnectionString = builder.h();
+			base.ConnectionString = builder.GetConnectionString();
 		}
 	}
 
@@ -2103,7 +2103,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 	/// </summary>
 	private System.Exception InvalidKeyword(string keyword)
 	{
-		return (new System.ArgumentException(belmelia.GT.q("Keyword not supported: \'{0}\'", new object[] {keyword})));
+		return (new System.ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: \'{0}\'", new object[] {keyword})));
 	}
 
 	/// <summary>
@@ -2224,7 +2224,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 			// The name from a(key) is what SetValue receives, so the base dictionary entry uses
 			// that spelling rather than the normalized key.
 			string normalKey = PropertyManagerInternal.a(key);
-			if (belmelia.rH.Le(normalKey))
+			if (string.IsNullOrEmpty(normalKey))
 			{
 				return (false);
 			}
