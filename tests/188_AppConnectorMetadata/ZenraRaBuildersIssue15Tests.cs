@@ -10,6 +10,9 @@ namespace Backend.Tests.ZenraRaBuilders
         {
             typeof(D365FinOpConnectionStringBuilder),
             typeof(BtrieveConnectionStringBuilder),
+            typeof(TeradataConnectionStringBuilder),
+            typeof(SAPGatewayConnectionStringBuilder),
+            typeof(CouchbaseConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

@@ -105,7 +105,7 @@ namespace ZenraRa
             // last assigned is not kept. Keys come out in lower case.
             get 
             {
-                ConnectionStringAssembler connStrBuilder = new ConnectionStringAssembler();
+                XmlDataProvider.ConnectionStringComposer connStrBuilder = new XmlDataProvider.ConnectionStringComposer();
                 // Documented keys come first, in the cached Keys order, and undocumented keys
                 // follow in the fixed list order. The output order is therefore stable for the
                 // same settings.
@@ -120,7 +120,7 @@ namespace ZenraRa
                         // Values are converted with the invariant culture so that numbers and
                         // booleans read the same whatever the machine culture is. SetValue, by
                         // contrast, stores the current-culture text in the base.
-                        connStrBuilder.AddValue(propKey, this[propKey] == null?null:Convert.ToString(this[propKey], CultureInfo.InvariantCulture));
+                        connStrBuilder.Append(propKey, this[propKey] == null?null:Convert.ToString(this[propKey], CultureInfo.InvariantCulture));
                     }
                 }
                 // The fixed list drives this loop, so a value stored under a key that is not on
@@ -130,7 +130,7 @@ namespace ZenraRa
                     string propKey = undocPropKey.ToLowerInvariant();
                     if (UndocumentedProperties.ContainsKey(propKey))
                     {
-                        connStrBuilder.AddValue(propKey, UndocumentedProperties[propKey]);
+                        connStrBuilder.Append(propKey, UndocumentedProperties[propKey]);
                     }
                 }
                 return connStrBuilder.GetConnectionString();
@@ -153,14 +153,14 @@ namespace ZenraRa
                     // The string is parsed into pairs and then reassembled in the assembler's
                     // format, so the base class always receives a normalised string and never the
                     // raw input.
-                    ConnectionStringParser connectionStringParser = new ConnectionStringParser(value);
-                    ConnectionStringAssembler connectionStringBuilder = new ConnectionStringAssembler();
-                    ConnectionStringPair parsedProperties = null;
+                    XmlDataProvider.ConnectionStringReader connectionStringParser = new XmlDataProvider.ConnectionStringReader(value);
+                    XmlDataProvider.ConnectionStringComposer connectionStringBuilder = new XmlDataProvider.ConnectionStringComposer();
+                    XmlDataProvider.ConnectionStringPair parsedProperties = null;
                     // GetProperty returns null once the input is used up, which ends the loop. A
                     // string with no pairs gives an empty assembled string.
-                    while ((parsedProperties = connectionStringParser.GetProperty()) != null)
+                    while ((parsedProperties = connectionStringParser.GetNextPair()) != null)
                     {
-                        connectionStringBuilder.AddValue(parsedProperties.Key, parsedProperties.Value);
+                        connectionStringBuilder.Append(parsedProperties.Left, parsedProperties.Right);
                     }
                     base.ConnectionString = connectionStringBuilder.GetConnectionString();
                 }
@@ -2907,7 +2907,7 @@ namespace ZenraRa
         private Exception InvalidKeyword(string keyword)
         {
             // The message names the keyword as the caller gave it, before normalisation.
-            Exception ex = new ArgumentException(Resources2.InvalidArgumentValue("Keyword not supported: '{0}'", new object[] { keyword }));
+            Exception ex = new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
             return ex;
         }
 
@@ -3193,7 +3193,7 @@ namespace ZenraRa
                 // The base entry is stored under the manager's full name, not under the caller's
                 // spelling. An empty full name means the typed setting is refused.
                 string keytemp = PropertyManagerInternal.GetFullName(keyword);
-                if (StringUtil2.IsNullOrEmpty(keytemp))
+                if (string.IsNullOrEmpty(keytemp))
                 {
                     return false;
                 }

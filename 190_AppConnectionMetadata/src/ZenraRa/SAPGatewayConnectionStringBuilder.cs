@@ -65,7 +65,7 @@ namespace ZenraRa {
 		/// </summary>
 		public string ConnectionString {
 			get {
-				ConnectionStringWriter pc = new ConnectionStringWriter();
+				XmlDataProvider.ConnectionStringComposer pc = new XmlDataProvider.ConnectionStringComposer();
 				string key;
 				foreach (string name in Keys)
 				{
@@ -78,7 +78,7 @@ namespace ZenraRa {
 					{
 						// Values are formatted with the invariant culture, so numbers and booleans
 						// read back the same on any machine.
-						pc.J(key, this[key] == null ? null : Convert.ToString(this[key], System.Globalization.CultureInfo.InvariantCulture));
+						pc.Append(key, this[key] == null ? null : Convert.ToString(this[key], System.Globalization.CultureInfo.InvariantCulture));
 					}
 				}
 				
@@ -89,10 +89,10 @@ namespace ZenraRa {
 					// hidden key that is listed but never set is left out of the output.
 					if (UndocumentedProperties.ContainsKey(key))
 					{
-						pc.J(key, UndocumentedProperties[key]);
+						pc.Append(key, UndocumentedProperties[key]);
 					}
 				}
-				return pc.J();
+				return pc.GetConnectionString();
 			}
 			// A null or empty value goes straight to the base store. It does not replace the
 			// current property manager, so its state is kept.
@@ -107,18 +107,18 @@ namespace ZenraRa {
 					// written into, and read by, the manager for the platform named in this string
 					// rather than the old one.
 					_platPropertyManager = PropertyManager.J(GetPlatform(value));
-					ConnectionStringReader _tmpProp = new ConnectionStringReader(value);
-					ConnectionStringWriter _newConnectionStringBuilder = new ConnectionStringWriter();
+					XmlDataProvider.ConnectionStringReader _tmpProp = new XmlDataProvider.ConnectionStringReader(value);
+					XmlDataProvider.ConnectionStringComposer _newConnectionStringBuilder = new XmlDataProvider.ConnectionStringComposer();
 
-					ConnectionStringPair _tmpEntry;
+					XmlDataProvider.ConnectionStringPair _tmpEntry;
 					// The reader returns null once no pairs are left. Each pair is copied into a
 					// fresh writer, so the base store ends up with the writer's form of the string
 					// rather than the caller's text.
-					while ((_tmpEntry = _tmpProp.v()) != null)
+					while ((_tmpEntry = _tmpProp.GetNextPair()) != null)
 					{
-						_newConnectionStringBuilder.J(_tmpEntry.k, _tmpEntry.s);
+						_newConnectionStringBuilder.Append(_tmpEntry.Left, _tmpEntry.Right);
 					}
-					base.ConnectionString = _newConnectionStringBuilder.J();
+					base.ConnectionString = _newConnectionStringBuilder.GetConnectionString();
 				}
 			}
 		}
@@ -1719,7 +1719,7 @@ namespace ZenraRa {
 		}
 		
 		private Exception InvalidKeyword(string keyword) {
-			return new ArgumentException(ExceptionFactory.J("Keyword not supported: \'{0}\'", keyword));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: \'{0}\'", keyword));
 		}
 
 		/// <summary>
@@ -1833,7 +1833,7 @@ namespace ZenraRa {
 				string normalKey = PropertyManagerInternal.E(key);
 				// When the validator flags this name, the call reports failure even though the
 				// manager has already accepted the value, and the indexer then throws.
-				if (KeywordValidator.Wv(normalKey))
+				if (string.IsNullOrEmpty(normalKey))
 				{
 					return false;
 				}

@@ -101,7 +101,7 @@ namespace ZenraRa {
         /// </summary>
         public string ConnectionString {
 			get {
-				ConnectionStringWriter writer = new ConnectionStringWriter();
+				XmlDataProvider.ConnectionStringComposer writer = new XmlDataProvider.ConnectionStringComposer();
 				// The keyword list comes from the property manager. Each key is lowercased so that
 				// both ShouldSerialize and the lookup see the same spelling.
 				foreach(string key in Keys) {
@@ -113,7 +113,7 @@ namespace ZenraRa {
 						// The indexer runs TryGetValue a second time. A null value is passed on as
 						// null. Other values are formatted with the invariant culture so numbers
 						// and booleans do not depend on the thread culture.
-						writer.L(valueKey, this[valueKey] == null? null: Convert.ToString(this[valueKey], CultureInfo.InvariantCulture));
+						writer.Append(valueKey, this[valueKey] == null? null: Convert.ToString(this[valueKey], CultureInfo.InvariantCulture));
 					}
                 }
                 // Hidden options are appended after the documented ones, in list order. Only those
@@ -121,10 +121,10 @@ namespace ZenraRa {
                 foreach(string i in this.ProviderUndocumentedPropertyList) {
                     string valueKey = i.ToLowerInvariant();
                     if (UndocumentedProperties.ContainsKey(valueKey)) {
-                        writer.L(valueKey, UndocumentedProperties[valueKey]);
+                        writer.Append(valueKey, UndocumentedProperties[valueKey]);
 					}
 				}
-				return writer.u();
+				return writer.GetConnectionString();
 			}
 			set {
 				// For null or empty input the current property manager and its platform stay in
@@ -140,14 +140,14 @@ namespace ZenraRa {
 
 					// Each pair is read and written again so the base parser receives the writer's
 					// normalized form rather than the raw input.
-					var reader = new ConnectionStringReader(value);
-					var builder = new ConnectionStringWriter();
-					ConnectionStringPair pair;
-					while ((pair = reader.F()) != null) {
-						builder.L(pair.U, pair.D);
+					var reader = new XmlDataProvider.ConnectionStringReader(value);
+					var builder = new XmlDataProvider.ConnectionStringComposer();
+					XmlDataProvider.ConnectionStringPair pair;
+					while ((pair = reader.GetNextPair()) != null) {
+						builder.Append(pair.Left, pair.Right);
 					}
 
-					base.ConnectionString = builder.u();
+					base.ConnectionString = builder.GetConnectionString();
 				}
 			}
 		}
@@ -2296,7 +2296,7 @@ namespace ZenraRa {
 		/// <param name="keyword">A keyword.</param>
 		/// <exception cref="ArgumentException">Keyword is not supported."</exception>
 		private Exception InvalidKeyword(string keyword) {
-			return new System.ArgumentException(ErrorFactory.u("Keyword not supported: '{0}'", keyword));
+			return new System.ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
 		}
 
 		/// <summary>
@@ -2319,7 +2319,7 @@ namespace ZenraRa {
 
 				// A name that KeywordValidator.ji flags is refused, so the indexer throws for it
 				// even though the manager accepted the key.
-				if (KeywordValidator.ji(sanitizedName)) {
+				if (string.IsNullOrEmpty(sanitizedName)) {
 					return false;
 				}
 				SetValue(sanitizedName, value);
