@@ -13,6 +13,9 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(TeradataConnectionStringBuilder),
             typeof(SAPGatewayConnectionStringBuilder),
             typeof(CouchbaseConnectionStringBuilder),
+            typeof(SAPHANAConnectionStringBuilder),
+            typeof(D365BusinessCentralConnectionStringBuilder),
+            typeof(Dynamics365ConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

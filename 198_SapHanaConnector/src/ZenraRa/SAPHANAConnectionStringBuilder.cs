@@ -69,7 +69,7 @@ namespace ZenraRa
 			// then the hidden pass-through settings. Keys are lowercased, so the output never
 			// preserves the caller's casing.
 			get {
-				SapHanaConnector.ConnectionStringWriter stringBuilder = new SapHanaConnector.ConnectionStringWriter();
+				XmlDataProvider.ConnectionStringComposer stringBuilder = new XmlDataProvider.ConnectionStringComposer();
 
 				foreach(var originalKeyWord in Keys) {
 					// Keys is built from PropertyManagerInternal.GetKeywords, so every entry here
@@ -95,7 +95,7 @@ namespace ZenraRa
 					}
 				}
 
-				return stringBuilder.Build();
+				return stringBuilder.GetConnectionString();
 			}
 			set {
 				// A null or empty string skips platform detection and parsing. The property
@@ -113,17 +113,17 @@ namespace ZenraRa
 				// The string is read pair by pair and rewritten by ConnectionStringWriter. What
 				// reaches the base class is therefore the writer's normalized form, not the raw
 				// input text.
-				SapHanaConnector.ConnectionStringReader regularStringBuilder = new SapHanaConnector.ConnectionStringReader(value);
-				SapHanaConnector.KeyValueEntry keyValuePair;
-				SapHanaConnector.ConnectionStringWriter csStringBuilder = new SapHanaConnector.ConnectionStringWriter();
+				XmlDataProvider.ConnectionStringReader regularStringBuilder = new XmlDataProvider.ConnectionStringReader(value);
+				XmlDataProvider.ConnectionStringPair keyValuePair;
+				XmlDataProvider.ConnectionStringComposer csStringBuilder = new XmlDataProvider.ConnectionStringComposer();
 
 				// ReadPair returns null once the input is exhausted. A string with no readable
 				// pairs produces an empty rebuilt string.
-				while((keyValuePair = regularStringBuilder.ReadPair()) != null) {
-					csStringBuilder.Append(keyValuePair.Key, keyValuePair.Value);
+				while((keyValuePair = regularStringBuilder.GetNextPair()) != null) {
+					csStringBuilder.Append(keyValuePair.Left, keyValuePair.Right);
 				}
 
-				base.ConnectionString = csStringBuilder.Build();
+				base.ConnectionString = csStringBuilder.GetConnectionString();
 			}
 		}
 
@@ -2029,7 +2029,7 @@ namespace ZenraRa
 		/// keeps the throw visible at the call site.
 		/// </summary>
 		private Exception InvalidKeyword(string keyword) {
-			return new ArgumentException(SapHanaConnector.TextFormatter.Format("Keyword not supported: '{0}'", keyword));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
 		}
 
 		/// <summary>
@@ -2279,7 +2279,7 @@ namespace ZenraRa
 				// base dictionary, matching what the typed property setters write.
 				string providerKey = PropertyManagerInternal.GetPropertyName(key);
 
-				if (SapHanaConnector.SettingMatcher.IsNullOrEmpty(providerKey))
+				if (string.IsNullOrEmpty(providerKey))
 				{
 					// When no display name is found the call reports failure, and the indexer
 					// throws. The value has already been handed to the manager at this point.

@@ -80,7 +80,7 @@ namespace ZenraRa
 		{
 			get
 			{
-				hi builder = new hi();
+				XmlDataProvider.ConnectionStringComposer builder = new XmlDataProvider.ConnectionStringComposer();
 				
 				// Only keywords reported by Keys are written, and each is written only when
 				// ShouldSerialize allows it. Keys are written in lower case.
@@ -92,7 +92,7 @@ namespace ZenraRa
 					{
 						// Values are turned into text with the invariant culture, so numbers do
 						// not pick up locale separators.
-						builder.k(curkey, this[curkey] == null ? null : Convert.ToString(this[curkey], System.Globalization.CultureInfo.InvariantCulture));
+						builder.Append(curkey, this[curkey] == null ? null : Convert.ToString(this[curkey], System.Globalization.CultureInfo.InvariantCulture));
 					}
 				}
 				// Hidden settings are written after all typed ones, in the order of the hidden
@@ -102,10 +102,10 @@ namespace ZenraRa
 					string curkey = cur_key.ToLowerInvariant();
 					if(UndocumentedProperties.ContainsKey(curkey))
 					{
-						builder.k(curkey, UndocumentedProperties[curkey]);
+						builder.Append(curkey, UndocumentedProperties[curkey]);
 					}
 				}
-				string connString = builder.k();
+				string connString = builder.GetConnectionString();
 				return connString;
 			}
 			set
@@ -122,16 +122,16 @@ namespace ZenraRa
 					// decides how the fresh settings object is set up. Any values set earlier on
 					// this instance are dropped with the old object.
 					_platPropertyManager = Ja.m(GetPlatform(value));
-					hr valueParser = new hr(value);
-					hi builder = new hi();
-					hX currVal;
-					while((currVal = valueParser.j()) != null)
+					XmlDataProvider.ConnectionStringReader valueParser = new XmlDataProvider.ConnectionStringReader(value);
+					XmlDataProvider.ConnectionStringComposer builder = new XmlDataProvider.ConnectionStringComposer();
+					XmlDataProvider.ConnectionStringPair currVal;
+					while((currVal = valueParser.GetNextPair()) != null)
 					{
-						builder.k(currVal.J, currVal.k);
+						builder.Append(currVal.Left, currVal.Right);
 					}
 					// The base string is replaced by the re-serialized form of the parsed pairs,
 					// not by the caller's original text.
-					base.ConnectionString = builder.k();
+					base.ConnectionString = builder.GetConnectionString();
 				}
 			}
 		}
@@ -1933,7 +1933,7 @@ namespace ZenraRa
 
 		private Exception InvalidKeyword(string keyword)
 		{
-			return new ArgumentException(zd.d("Keyword not supported: '{0}'", new object[] { keyword }));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
 		}
 
 		/// <summary>
@@ -2184,7 +2184,7 @@ namespace ZenraRa
 				// A canonical key that this check accepts is rejected here, even though the typed
 				// settings already took the value. The indexer then reports it as an unsupported
 				// keyword.
-				if(ConnectionStringParser.Dt(canonicalKey))
+				if(string.IsNullOrEmpty(canonicalKey))
 				{
 					return false;
 				}

@@ -72,7 +72,7 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
   /// </summary>
   public new string ConnectionString {
     get {
-      ConnectionStringAccumulator sb_ = new ConnectionStringAccumulator();
+      XmlDataProvider.ConnectionStringComposer sb_ = new XmlDataProvider.ConnectionStringComposer();
       // Walks every keyword the property manager knows about. Only keys the base dictionary holds
       // pass ShouldSerialize, so defaults that were never set are left out.
       foreach ( string key_ in Keys ) {
@@ -81,7 +81,7 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
         if ( ShouldSerialize(keyLower_) && TryGetValue(keyLower_, out value_) ) {
           // Uses invariant culture so that numbers and booleans are written the same way whatever
           // the current locale.
-          sb_.F(keyLower_, this[keyLower_] == null ? null : Convert.ToString(this[keyLower_], CultureInfo.InvariantCulture));
+          sb_.Append(keyLower_, this[keyLower_] == null ? null : Convert.ToString(this[keyLower_], CultureInfo.InvariantCulture));
         }
       }
       // Hidden keys are written in the fixed order of the provider list, and only when a value was
@@ -89,10 +89,10 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
       foreach ( string key_ in ProviderUndocumentedPropertyList) {
         string keyLower_ = key_.ToLowerInvariant();
         if ( UndocumentedProperties.ContainsKey(keyLower_) ) {
-          sb_.F(keyLower_, UndocumentedProperties[keyLower_]);
+          sb_.Append(keyLower_, UndocumentedProperties[keyLower_]);
         }
       }
-      string str = sb_.h();
+      string str = sb_.GetConnectionString();
       return str;
     }
     set {
@@ -102,13 +102,13 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
         _platPropertyManager = ConnectionPropertyManager.I(GetPlatform(value));
         // Re-accumulates the parsed pairs into one normalized string before handing it to the base
         // setter. The base setter then routes each pair through the overridden indexer.
-        ConnectionStringParser parser_ = new ConnectionStringParser(value);
-        ConnectionStringAccumulator sb_ = new ConnectionStringAccumulator();
-        ConnectionStringPair value_;
-        while ( null != ( value_ = parser_.c() ) ) {
-          sb_.F(value_.P, value_.f);
+        XmlDataProvider.ConnectionStringReader parser_ = new XmlDataProvider.ConnectionStringReader(value);
+        XmlDataProvider.ConnectionStringComposer sb_ = new XmlDataProvider.ConnectionStringComposer();
+        XmlDataProvider.ConnectionStringPair value_;
+        while ( null != ( value_ = parser_.GetNextPair() ) ) {
+          sb_.Append(value_.Left, value_.Right);
         }
-        base.ConnectionString = sb_.h();
+        base.ConnectionString = sb_.GetConnectionString();
       } else {
         base.ConnectionString = value;
       }
@@ -1116,7 +1116,7 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
     return platform;
   }
 
-  Exception InvalidKeyword(string keyword) { return new ArgumentException(ResourceFormatter.D("Keyword not supported: '{0}'", keyword)); }
+  Exception InvalidKeyword(string keyword) { return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword)); }
 
   /// <summary>
   /// The base dictionary stores the display-name key with its value converted to a string. The
@@ -1201,7 +1201,7 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
       var propname = PropertyManagerInternal.Y(key);
       // A display name that KeywordValidator.Xp flags is rejected, which makes the indexer throw.
       // This happens after the manager has already been given the value.
-      if ( KeywordValidator.Xp(propname)) {
+      if ( string.IsNullOrEmpty(propname)) {
         return false;
       }
       SetValue(propname, value);

@@ -1,0 +1,8 @@
+namespace ZenraRa {
+    /// <summary>
+    /// Type converter for the D365BusinessCentralConnectionStringBuilder settings: the same drop-down of
+    /// CandidateValueAttribute choices as the XML builder's converter.
+    /// </summary>
+    public class D365BusinessCentralConnectionStringBuilderConverter : XMLConnectionStringBuilderConverter {
+    }
+}
