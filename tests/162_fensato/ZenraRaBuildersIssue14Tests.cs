@@ -17,6 +17,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(SAPConcurConnectionStringBuilder),
             typeof(PostgreSQLConnectionStringBuilder),
             typeof(ExchangeConnectionStringBuilder),
+            typeof(SnowflakeConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
@@ -30,6 +31,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(SAPConcurConnectionStringBuilder),
             typeof(PostgreSQLConnectionStringBuilder),
             typeof(ExchangeConnectionStringBuilder),
+            typeof(SnowflakeConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

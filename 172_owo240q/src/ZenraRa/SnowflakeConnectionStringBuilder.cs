@@ -76,7 +76,7 @@ namespace ZenraRa
                 // The string is rebuilt from the property manager's view of the values, not from
                 // the base dictionary. The known keywords are written first, then the hidden
                 // pass-through settings.
-                LN b = new LN();
+                XmlDataProvider.ConnectionStringComposer b = new XmlDataProvider.ConnectionStringComposer();
                 foreach (string keyword in Keys)
                 {
                     // Keywords are lower-cased before lookup because TryGetValue also strips
@@ -88,7 +88,7 @@ namespace ZenraRa
                     // other values are converted with the invariant culture so numbers do not
                     // depend on the current locale.
                     if (ShouldSerialize(name) && TryGetValue(name, out prop))
-                        b.T(name, this[name] == null ? null : Convert.ToString(this[name], CultureInfo.InvariantCulture));
+                        b.Append(name, this[name] == null ? null : Convert.ToString(this[name], CultureInfo.InvariantCulture));
                 }
 
                 // Hidden settings are written only when a value was stored for them. Their order
@@ -97,10 +97,10 @@ namespace ZenraRa
                 {
                     string name = keyword.ToLowerInvariant();
                     if (UndocumentedProperties.ContainsKey(name))
-                        b.T(name, UndocumentedProperties[name]);
+                        b.Append(name, UndocumentedProperties[name]);
                 }
 
-                return b.T();
+                return b.GetConnectionString();
             }
             set
             {
@@ -116,16 +116,16 @@ namespace ZenraRa
                     // string before any key is parsed. This replaces every value the old manager
                     // held.
                     this._platPropertyManager = eD.f(GetPlatform(value));
-                    LG a = new LG(value);
-                    LN c = new LN();
-                    Yz b = null;
+                    XmlDataProvider.ConnectionStringReader a = new XmlDataProvider.ConnectionStringReader(value);
+                    XmlDataProvider.ConnectionStringComposer c = new XmlDataProvider.ConnectionStringComposer();
+                    XmlDataProvider.ConnectionStringPair b = null;
                     // Each parsed pair is written back through the writer in the order it appears.
                     // The base class then receives the rewritten string rather than the raw input.
-                    while ((b = a.T()) != null)
+                    while ((b = a.GetNextPair()) != null)
                     {
-                        c.T(b.l, b.m);
+                        c.Append(b.Left, b.Right);
                     }
-                    base.ConnectionString = c.T();
+                    base.ConnectionString = c.GetConnectionString();
                 }
             }
         }
@@ -2673,7 +2673,7 @@ namespace ZenraRa
         private Exception InvalidKeyword(string keyword)
         {
             // The message is built through Lv.u with the rejected keyword as its only argument.
-            return new ArgumentException(Lv.u("Keyword not supported: '{0}'", new object[1] { keyword }));
+            return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[1] { keyword }));
         }
 
         /// <summary>
@@ -2923,7 +2923,7 @@ namespace ZenraRa
                 // that name becomes the base key. If the name comes back empty according to JQ.Wx,
                 // the set is reported as failed even though the manager already took the value.
                 string foundProp = PropertyManagerInternal.d(key);
-                if (JQ.Wx(foundProp))
+                if (string.IsNullOrEmpty(foundProp))
                 {
                     return false;
                 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace owo240q
 {
-  internal sealed partial class ConnectionPropertyList : eD
+  internal sealed partial class eT : eD
   {
     /// <summary>
     /// Returns the display names of every connection setting, one entry per setting and none

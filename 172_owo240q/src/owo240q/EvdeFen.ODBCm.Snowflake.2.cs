@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
-using CSSSLib;
-using owoTn8;
 
 namespace owo240q
 {

@@ -13,7 +13,6 @@ using System.Security.Authentication;
 using System.Security.Cryptography;
 using System.Transactions;
 using System.Management;
-using x86_owoe40s;
 
 
 
