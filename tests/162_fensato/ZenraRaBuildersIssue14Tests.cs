@@ -18,6 +18,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(PostgreSQLConnectionStringBuilder),
             typeof(ExchangeConnectionStringBuilder),
             typeof(SnowflakeConnectionStringBuilder),
+            typeof(RedshiftConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
@@ -32,6 +33,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(PostgreSQLConnectionStringBuilder),
             typeof(ExchangeConnectionStringBuilder),
             typeof(SnowflakeConnectionStringBuilder),
+            typeof(RedshiftConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

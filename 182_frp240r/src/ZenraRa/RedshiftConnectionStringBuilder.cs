@@ -278,7 +278,7 @@ namespace ZenraRa
 
         // Keywords that PropertyUtil reports as provider properties are rejected here, even though
         // the property manager has already accepted the value.
-        if (PropertyUtil.IsProviderProperty(propName))
+        if (string.IsNullOrEmpty(propName))
         {
           return false;
         }
@@ -2267,7 +2267,7 @@ namespace ZenraRa
     /// </summary>
     private Exception InvalidKeyword(string keyword)
     {
-      return new ArgumentException(SR.Format("Keyword not supported: '{0}'", keyword));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
     }
 
 
@@ -2280,7 +2280,7 @@ namespace ZenraRa
     {
       get
       {
-        ConnectionStringWriter connectionString = new ConnectionStringWriter();
+        XmlDataProvider.ConnectionStringComposer connectionString = new XmlDataProvider.ConnectionStringComposer();
 
         foreach (string key in Keys)
         {
@@ -2306,7 +2306,7 @@ namespace ZenraRa
           }
         }
 
-        return connectionString.ToConnectionString();
+        return connectionString.GetConnectionString();
       }
       set
       {
@@ -2323,15 +2323,15 @@ namespace ZenraRa
 
           // Each parsed key/value pair is written again through ConnectionStringWriter, so the
           // base class stores the writer's normalised form rather than the raw input text.
-          ConnPropertyParser parser = new ConnPropertyParser(value);
-          ConnectionStringWriter connectionString = new ConnectionStringWriter();
-          ConnProperty property;
+          XmlDataProvider.ConnectionStringReader parser = new XmlDataProvider.ConnectionStringReader(value);
+          XmlDataProvider.ConnectionStringComposer connectionString = new XmlDataProvider.ConnectionStringComposer();
+          XmlDataProvider.ConnectionStringPair property;
 
-          while ((property = parser.parseNextProperty()) != null)
+          while ((property = parser.GetNextPair()) != null)
           {
-            connectionString.Append(property.Key, property.Value);
+            connectionString.Append(property.Left, property.Right);
           }
-          base.ConnectionString = connectionString.ToConnectionString();
+          base.ConnectionString = connectionString.GetConnectionString();
         }
       }
     }
