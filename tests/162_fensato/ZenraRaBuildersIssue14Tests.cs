@@ -19,6 +19,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(ExchangeConnectionStringBuilder),
             typeof(SnowflakeConnectionStringBuilder),
             typeof(RedshiftConnectionStringBuilder),
+            typeof(SharePointConnectionStringBuilder),
         };
 
         // OracleSalesCloud's sorter came with the first commit and keeps its own list.
@@ -34,6 +35,7 @@ namespace Backend.Tests.ZenraRaBuilders
             typeof(ExchangeConnectionStringBuilder),
             typeof(SnowflakeConnectionStringBuilder),
             typeof(RedshiftConnectionStringBuilder),
+            typeof(SharePointConnectionStringBuilder),
         };
 
         [Theory, MemberData(nameof(Builders))]

@@ -70,7 +70,7 @@ namespace ZenraRa {
     /// </summary>
     public new string ConnectionString {
       get {
-        SharePointConnector.ConnectionStringAccumulator str = new SharePointConnector.ConnectionStringAccumulator();
+        XmlDataProvider.ConnectionStringComposer str = new XmlDataProvider.ConnectionStringComposer();
         foreach (string key in this.Keys) {
           string lwrKey = key.ToLowerInvariant();
           object obj;
@@ -81,7 +81,7 @@ namespace ZenraRa {
             // Values are formatted with the invariant culture, so numbers and booleans read back
             // the same on any locale. A null value reaches the accumulator as null, not as an
             // empty string.
-            str.Add(lwrKey, this[lwrKey] == null ? null : Convert.ToString(this[lwrKey], System.Globalization.CultureInfo.InvariantCulture));
+            str.Append(lwrKey, this[lwrKey] == null ? null : Convert.ToString(this[lwrKey], System.Globalization.CultureInfo.InvariantCulture));
           }
         }
 
@@ -91,11 +91,11 @@ namespace ZenraRa {
         foreach (string key in ProviderUndocumentedPropertyList) {
           string lwrKey = key.ToLowerInvariant();
           if (UndocumentedProperties.ContainsKey(lwrKey)) {
-            str.Add(lwrKey, UndocumentedProperties[lwrKey]);
+            str.Append(lwrKey, UndocumentedProperties[lwrKey]);
           }
         }
 
-        return str.Build();
+        return str.GetConnectionString();
       }
       set {
         // Null or empty skips platform detection and keeps whatever store is current. The base
@@ -110,16 +110,16 @@ namespace ZenraRa {
         _platPropertyManager = SharePointConnector.OptionStore.Create(GetPlatform(value));
         // The connector's own reader splits the text and the accumulator re-emits it. The base
         // parser therefore receives the text in the accumulator's format, not exactly as typed.
-        SharePointConnector.ConnectionStringReader connectionString = new SharePointConnector.ConnectionStringReader(value);
-        SharePointConnector.ConnectionStringAccumulator prop = new SharePointConnector.ConnectionStringAccumulator();
-        SharePointConnector.ConnectionStringPair entry;
-        while ((entry = connectionString.Next()) != null)
-          prop.Add(entry.Key, entry.Value);
+        XmlDataProvider.ConnectionStringReader connectionString = new XmlDataProvider.ConnectionStringReader(value);
+        XmlDataProvider.ConnectionStringComposer prop = new XmlDataProvider.ConnectionStringComposer();
+        XmlDataProvider.ConnectionStringPair entry;
+        while ((entry = connectionString.GetNextPair()) != null)
+          prop.Append(entry.Left, entry.Right);
         // The base setter resets the builder through the overridden Clear. It then assigns each
         // parsed pair through this class's indexer, so every key lands either in the option store
         // or in the undocumented map. A key known to neither raises the "Keyword not supported"
         // ArgumentException from the indexer.
-        base.ConnectionString = prop.Build();
+        base.ConnectionString = prop.GetConnectionString();
       }
     }
 
@@ -2070,7 +2070,7 @@ namespace ZenraRa {
     /// the caller passed it, before normalization.
     /// </summary>
     Exception InvalidKeyword(string keyword) {
-      return new ArgumentException(SharePointConnector.MessageResources.Format("Keyword not supported: '{0}'", keyword));
+      return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
     }
 
     /// <summary>
@@ -2318,7 +2318,7 @@ namespace ZenraRa {
       key = regex.Replace(key, string.Empty).ToLowerInvariant();
       if (this.PropertyManagerInternal.TrySetOption(key, value)) {
         string lwrKeyword = this.PropertyManagerInternal.GetKeyName(key);
-        if (SharePointConnector.ODataHelper.IsNullOrEmpty(lwrKeyword))
+        if (string.IsNullOrEmpty(lwrKeyword))
           return false;
         SetValue(lwrKeyword, value);
         return true;

@@ -1,0 +1,53 @@
+using System;
+using System.ComponentModel;
+
+namespace ZenraRa {
+    /// <summary>
+    /// Orders the SharePointConnectionStringBuilder settings in a property grid as the builder's keyword
+    /// list does, unless the grid is sorted alphabetically. Names not in the list follow
+    /// alphabetically.
+    /// </summary>
+    public class SharePointConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
+        private static readonly string[] orderedNames = {
+            "AuthScheme", "AutoCache", "AzureEnvironment", "AzureTenant", "BatchSize", "BrowsableSchemas",
+            "CacheConnection", "CacheDriver", "CacheLocation", "CacheMetadata", "CacheProvider",
+            "CacheTolerance", "CalculatedDataType", "CallbackURL", "ContinueOnError", "CreateIDColumns",
+            "DefaultDomain", "DisableFilterLimit", "EnableForeignKeyDetection", "FirewallPassword",
+            "FirewallPort", "FirewallServer", "FirewallType", "FirewallUser", "FolderOption",
+            "GetColumnsMetadata", "IncludeDualTable", "IncludeLookupColumns",
+            "IncludeLookupDisplayValueColumns", "InitiateOAuth", "KerberosKDC", "KerberosKeytabFile",
+            "KerberosRealm", "KerberosServiceKDC", "KerberosServiceRealm", "KerberosSPN",
+            "KerberosTicketCache", "KerberosUser", "LimitKeySize", "Location", "Logfile", "LogModules",
+            "MapBigintToVarchar", "MapToInt", "MapToLongVarchar", "MapToWVarchar", "MaximumColumnSize",
+            "MaxLogFileCount", "MaxLogFileSize", "MaxRows", "OAuthAccessToken", "OAuthClientId",
+            "OAuthClientSecret", "OAuthExpiresIn", "OAuthGrantType", "OAuthJWTCert", "OAuthJWTCertPassword",
+            "OAuthJWTCertType", "OAuthJWTIssuer", "OAuthRefreshToken", "OAuthSettingsLocation",
+            "OAuthTokenTimestamp", "OAuthVerifier", "Offline", "Other", "Pagesize", "Password",
+            "ProxyAuthScheme", "ProxyAutoDetect", "ProxyExceptions", "ProxyPassword", "ProxyPort",
+            "ProxyServer", "ProxySSLType", "ProxyUser", "PseudoColumns", "Readonly", "RTK", "Schema",
+            "Scope", "SharePointEdition", "ShowHiddenColumns", "ShowPredefinedColumns", "ShowVersionViews",
+            "SSLClientCert", "SSLClientCertPassword", "SSLClientCertSubject", "SSLClientCertType",
+            "SSLServerCert", "SSODomain", "SSOLoginURL", "SSOProperties", "State", "STSURL", "Tables",
+            "Timeout", "UpperCaseIdentifiers", "URL", "UseDisplayNames", "UseEntityTypeName", "UseNTLMV1",
+            "User", "UserDefinedViews", "UseSimpleNames", "Verbosity", "Views"
+        };
+
+        public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
+            return true;
+        }
+
+        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes) {
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(value, attributes);
+
+            // Handle rendering for PropertyGrid and preserve category-based sorting
+            System.Windows.Forms.Control c = context == null ? null : context.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService)) as System.Windows.Forms.Control;
+            if (c != null && c.Parent is System.Windows.Forms.PropertyGrid) {
+                System.Windows.Forms.PropertyGrid pGrid = (System.Windows.Forms.PropertyGrid)c.Parent;
+                if (pGrid.PropertySort == System.Windows.Forms.PropertySort.Alphabetical)
+                    return props;
+            }
+
+            return props.Sort(orderedNames);
+        }
+    }
+}
