@@ -60,6 +60,38 @@ namespace Backend.Tests.ZenraRaBuilders
             Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
         }
 
+        sealed class GridContext : ITypeDescriptorContext
+        {
+            public GridContext(object instance, PropertyDescriptor property) { Instance = instance; PropertyDescriptor = property; }
+            public IContainer Container { get { return null; } }
+            public object Instance { get; private set; }
+            public PropertyDescriptor PropertyDescriptor { get; private set; }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+            public object GetService(Type serviceType) { return null; }
+        }
+
+        /// <summary>
+        /// A property grid offers each setting's CandidateValue choices through its converter.
+        /// </summary>
+        public static void ConverterOffersCandidateValues(Type type)
+        {
+            var builder = Activator.CreateInstance(type);
+            int offered = 0;
+            foreach (var property in Declared(type))
+            {
+                var candidates = property.Attributes.Cast<Attribute>().FirstOrDefault(a => a.GetType().Name == "CandidateValueAttribute");
+                if (candidates == null || !property.Converter.GetType().Name.StartsWith(type.Name))
+                    continue;
+                var context = new GridContext(builder, property);
+                Assert.True(property.Converter.GetStandardValuesSupported(context));
+                string value = (string)candidates.GetType().GetProperty("Value").GetValue(candidates);
+                Assert.Equal(value.Split(','), property.Converter.GetStandardValues(context).Cast<string>().ToArray());
+                offered++;
+            }
+            Assert.True(offered > 0);
+        }
+
         public static void GridListsPropertiesInKeysOrder(Type type)
         {
             var builder = (DbConnectionStringBuilder)Activator.CreateInstance(type);

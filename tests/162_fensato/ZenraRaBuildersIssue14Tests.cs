@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 using ZenraRa;
 
@@ -45,7 +46,19 @@ namespace Backend.Tests.ZenraRaBuilders
         public void KeepsDeclaredDefaults(Type type) { ZenraRaBuilderChecks.KeepsDeclaredDefaults(type); }
 
         [Theory, MemberData(nameof(Builders))]
+        public void ConverterOffersCandidateValues(Type type) { ZenraRaBuilderChecks.ConverterOffersCandidateValues(type); }
+
+        [Theory, MemberData(nameof(Builders))]
         public void RefusesUnknownKey(Type type) { ZenraRaBuilderChecks.RefusesUnknownKey(type); }
+
+        [Fact]
+        public void OracleSalesCloudGridFollowsItsSortersList()
+        {
+            var builder = new OracleSalesCloudConnectionStringBuilder();
+            var names = System.ComponentModel.TypeDescriptor.GetConverter(builder).GetProperties(null, builder, null)
+                .Cast<System.ComponentModel.PropertyDescriptor>().Select(p => p.Name).Take(6).ToArray();
+            Assert.Equal(new[] { "Username", "Password", "Location", "Views", "Tables", "HostURL" }, names);
+        }
 
         [Theory, MemberData(nameof(SortedByKeys))]
         public void GridListsPropertiesInKeysOrder(Type type) { ZenraRaBuilderChecks.GridListsPropertiesInKeysOrder(type); }

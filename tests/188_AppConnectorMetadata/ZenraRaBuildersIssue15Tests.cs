@@ -25,6 +25,9 @@ namespace Backend.Tests.ZenraRaBuilders
         public void KeepsDeclaredDefaults(Type type) { ZenraRaBuilderChecks.KeepsDeclaredDefaults(type); }
 
         [Theory, MemberData(nameof(Builders))]
+        public void ConverterOffersCandidateValues(Type type) { ZenraRaBuilderChecks.ConverterOffersCandidateValues(type); }
+
+        [Theory, MemberData(nameof(Builders))]
         public void RefusesUnknownKey(Type type) { ZenraRaBuilderChecks.RefusesUnknownKey(type); }
 
         [Theory, MemberData(nameof(Builders))]
