@@ -1,3 +1,7 @@
+// Stand-in for the remoting server engine (the MySQL/TDS server, which no part holds) that
+// 126's DaemonCommandLine configures and starts: it keeps the settings, checks the connection
+// string with the driver's builder and listens on loopback at the configured port, closing each
+// connection; it speaks no MySQL or TDS protocol.
 namespace dvo160b {
 	using System;
 	using System.Collections.Generic;
