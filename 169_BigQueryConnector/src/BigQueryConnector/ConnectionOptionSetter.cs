@@ -87,7 +87,7 @@ namespace BigQueryConnector {
       JobPriority = "";
       JobLabel = "";
       JobPrefix = "BASIC";
-      ProxyAutoDetect = true;
+      UseStorageApi = true;
       ExportFormat = "";
       ExportPath = "";
       ExportChunkSize = 80;

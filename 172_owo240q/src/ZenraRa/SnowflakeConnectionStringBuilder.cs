@@ -2672,7 +2672,7 @@ namespace ZenraRa
         }
         private Exception InvalidKeyword(string keyword)
         {
-            // The message is built through Lv.u with the rejected keyword as its only argument.
+            // The message is built through MessageFormatter.n with the rejected keyword as its only argument.
             return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[1] { keyword }));
         }
 
@@ -2920,7 +2920,7 @@ namespace ZenraRa
             if (PropertyManagerInternal.I(key, value))
             {
                 // The key the manager accepted is mapped back to its stored property name, and
-                // that name becomes the base key. If the name comes back empty according to JQ.Wx,
+                // that name becomes the base key. If the name comes back empty,
                 // the set is reported as failed even though the manager already took the value.
                 string foundProp = PropertyManagerInternal.d(key);
                 if (string.IsNullOrEmpty(foundProp))

@@ -1381,8 +1381,8 @@ namespace ZenraRa {
                 }
             }
             set {
-                // TrySetValue returns false both for unknown keys and for known keys that Pi.hF
-                // rejects. Both cases raise the same "Keyword not supported" error.
+                // TrySetValue returns false both for unknown keys and for known keys whose
+                // property name comes back empty. Both cases raise the same "Keyword not supported" error.
                 bool rc = TrySetValue(key, value);
                 if (rc == false) { 
                     throw InvalidKeyword(key);

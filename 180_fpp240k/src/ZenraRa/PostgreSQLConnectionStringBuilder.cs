@@ -135,8 +135,7 @@ namespace ZenraRa
 
 					var builder = new XmlDataProvider.ConnectionStringComposer();
 
-					// Each pair from the fpp240k.Gu reader is copied into a fresh fpp240k.Gw
-					// builder. base then receives the text that builder produces, not the raw
+					// Each pair from the reader is copied into a fresh composer. base then receives the text that builder produces, not the raw
 					// input.
 					while ((pair = item.GetNextPair()) != null)
 					{
@@ -2502,7 +2501,7 @@ namespace ZenraRa
 				// caller used.
 				var propertyName = this.PropertyManagerInternal.M(key);
 
-				// The key is refused if the resolved name fails fpp240k.vG.nv. In that case base
+				// The key is refused if the resolved name is empty. In that case base
 				// and the user-input record are both left untouched.
 				if (string.IsNullOrEmpty(propertyName))
 				{

@@ -1993,7 +1993,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 		set
 		{
 			// A false result from TrySetValue covers two cases. The key may be unknown, or the
-			// name may be rejected by belmelia.rH.Le.
+			// resolved name may be empty.
 			if (!TrySetValue(key, value))
 			{
 				throw InvalidKeyword(key);

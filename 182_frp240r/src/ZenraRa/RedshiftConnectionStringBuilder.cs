@@ -2321,7 +2321,7 @@ namespace ZenraRa
           // values held by the previous manager.
           _platPropertyManager = PlatformPropertyManager.Create(GetPlatform(value));
 
-          // Each parsed key/value pair is written again through ConnectionStringWriter, so the
+          // Each parsed key/value pair is written again through the composer, so the
           // base class stores the writer's normalised form rather than the raw input text.
           XmlDataProvider.ConnectionStringReader parser = new XmlDataProvider.ConnectionStringReader(value);
           XmlDataProvider.ConnectionStringComposer connectionString = new XmlDataProvider.ConnectionStringComposer();

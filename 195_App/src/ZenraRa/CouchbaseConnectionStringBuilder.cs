@@ -2317,7 +2317,7 @@ namespace ZenraRa {
 				// the base dictionary under that name.
 				var sanitizedName = PropertyManagerInternal.h(key);
 
-				// A name that KeywordValidator.ji flags is refused, so the indexer throws for it
+				// An empty name is refused, so the indexer throws for it
 				// even though the manager accepted the key.
 				if (string.IsNullOrEmpty(sanitizedName)) {
 					return false;

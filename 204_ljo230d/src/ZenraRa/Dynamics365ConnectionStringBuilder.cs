@@ -1199,7 +1199,7 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
     // properties use.
     if(PropertyManagerInternal.d(key, value)) {
       var propname = PropertyManagerInternal.Y(key);
-      // A display name that KeywordValidator.Xp flags is rejected, which makes the indexer throw.
+      // An empty display name is rejected, which makes the indexer throw.
       // This happens after the manager has already been given the value.
       if ( string.IsNullOrEmpty(propname)) {
         return false;
