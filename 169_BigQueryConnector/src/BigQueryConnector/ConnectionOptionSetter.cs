@@ -87,7 +87,7 @@ namespace BigQueryConnector {
       JobPriority = "";
       JobLabel = "";
       JobPrefix = "BASIC";
-      UseStorageApi = true;
+      ProxyAutoDetect = true;
       ExportFormat = "";
       ExportPath = "";
       ExportChunkSize = 80;

@@ -40,7 +40,6 @@ namespace BigQueryConnector{
         protected internal string ApiEndpoint;
         protected internal bool UseLegacySql;
         protected internal bool ProxyAutoDetect;
-        protected internal bool UseStorageApi;
         protected internal string TempTablePrefix;
         protected internal string StorageBucket;
         protected internal string CharsetName;
