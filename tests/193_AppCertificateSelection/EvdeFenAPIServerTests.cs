@@ -95,10 +95,12 @@ namespace Backend.Tests.EvdeFenAPIServerProgram
             }
         }
 
-        // What Save writes to the settings file, a new window reads back.
+        // What Save writes to the settings file, a new window reads back; the file's other
+        // elements (the runtime's dllmap) stay.
         [Fact]
         public void SettingsAreSavedAndReadBack()
         {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EvdeFenAPIServer.exe.config"), ConfigFile, true);
             var form = new ServerOptionsForm(new string[0]);
             Field<NumericUpDown>(form, "numHTTPPlainPort").Value = 9191;
             Field<CheckBox>(form, "cbRunAsService").Checked = true;
@@ -106,6 +108,7 @@ namespace Backend.Tests.EvdeFenAPIServerProgram
             Assert.True((bool)Call(typeof(ServerOptionsForm), form, "SaveSettings"));
             form.Dispose();
 
+            Assert.Contains("<dllmap dll=\"kernel32.dll\">", File.ReadAllText(ConfigFile));
             Assert.Equal("9191", new XmlConfig().GetValue("PlainPort"));
             Assert.True(new XmlConfig().GetRunAsService());
             var again = new ServerOptionsForm(new string[0]);
@@ -152,14 +155,30 @@ namespace Backend.Tests.EvdeFenAPIServerProgram
                     if (button.Text.Replace("&", "") == answer) { button.PerformClick(); return; }
         }
 
-        // --restart outside a service starts the window anew; on the way it frees the console
-        // through kernel32's FreeConsole, which has no host here, so the restart ends there.
+        // --restart outside a service starts the window anew (its console freed through the
+        // dllmap of FreeConsole), and the window starts its server.
         [Fact]
         public void RestartOutsideAServiceStartsTheWindowAgain()
         {
-            Set("RunAsService", "false");
-            var e = Assert.Throws<EntryPointNotFoundException>(() => Call(typeof(Program), null, "RestartServer", (object)new[] { "--restart" }));
-            Assert.Contains("FreeConsole", e.Message);
+            int port = FreePort();
+            Set("RunAsService", "false", "PlainPort", port.ToString(), "UsePlain", "true");
+            bool served = false;
+            var timer = new Timer { Interval = 100 };
+            var watch = Stopwatch.StartNew();
+            timer.Tick += delegate
+            {
+                var form = Application.OpenForms.OfType<ServerOptionsForm>().FirstOrDefault();
+                if (form == null) return;
+                served = Field<bool>(form, "_started");
+                if (!served && watch.Elapsed.TotalSeconds < 10) return;
+                timer.Stop();
+                Field<IConnectionStatus>(form, "_worker")?.Stop();
+                form.Dispose();
+            };
+            timer.Start();
+            try { Call(typeof(Program), null, "RestartServer", (object)new[] { "--restart", "--omit-admin-console" }); }
+            finally { timer.Dispose(); }
+            Assert.True(served);
         }
 
         // The admin console's URL for --app admin: http on the plain port, https on the SSL port
@@ -175,17 +194,72 @@ namespace Backend.Tests.EvdeFenAPIServerProgram
             Assert.Equal(url, Call(typeof(Program), null, "GetURL", "admin"));
         }
 
+        // Under mono-service, Main's service branch serves on the configured port while RunAsService
+        // is set, and SIGTERM stops it; without the setting it logs why and serves nothing (and
+        // waits, as mono-service's loop ends only on a signal).
+        [Theory]
+        [InlineData(true, "Win32 Service started.")]
+        [InlineData(false, "The server is not configured to run as a service.")]
+        public void ServiceRunsUnderMonoServiceWhenConfiguredTo(bool runAsService, string logged)
+        {
+            string folder = CopyProgram();
+            try
+            {
+                int port = FreePort();
+                string config = Path.Combine(folder, "EvdeFenAPIServer.exe.config");
+                File.WriteAllText(config, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EvdeFenAPIServer.exe.config")).Replace("</configuration>", "<appSettings><add key=\"PlainPort\" value=\""
+                    + port + "\" />" + (runAsService ? "<add key=\"RunAsService\" value=\"true\" />" : "") + "</appSettings></configuration>"));
+                string log = Path.Combine(folder, "EvdeFen.APIServer-service.log");
+                var start = new ProcessStartInfo("mono-service", "--no-daemon -l:" + folder + "/lock " + Path.Combine(folder, "EvdeFenAPIServer.exe"));
+                start.UseShellExecute = false;
+                start.WorkingDirectory = folder;
+                using (var process = Process.Start(start))
+                {
+                    var watch = Stopwatch.StartNew();
+                    while (watch.Elapsed.TotalSeconds < 20 && !process.HasExited && !(File.Exists(log) && ReadShared(log).Contains(logged)))
+                        System.Threading.Thread.Sleep(200);
+                    Assert.Contains(logged, ReadShared(log));
+                    using (var client = new TcpClient())
+                        if (runAsService) client.Connect(IPAddress.Loopback, port);
+                        else Assert.ThrowsAny<SocketException>(() => client.Connect(IPAddress.Loopback, port));
+                    Process.Start("kill", "-TERM " + process.Id).WaitForExit(5000);
+                    bool exited = process.WaitForExit(10000);
+                    if (!exited) process.Kill();
+                    Assert.True(exited);
+                }
+                if (runAsService) Assert.Contains("Web server stopped.", ReadShared(log));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        static string ReadShared(string file)
+        {
+            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var reader = new StreamReader(stream))
+                return reader.ReadToEnd();
+        }
+
+        /// <summary>A new folder holding the program and the library.</summary>
+        static string CopyProgram()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            foreach (string name in new[] { "EvdeFenAPIServer.exe", "Backend.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(folder, name));
+            return folder;
+        }
+
         // Started outside an interactive session (always so under Mono) by an account that is no
         // administrator, the program refuses to run as the service and logs why.
         [Fact]
         public void ServiceRefusesAnAccountThatIsNoAdministrator()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = CopyProgram();
             try
             {
-                foreach (string name in new[] { "EvdeFenAPIServer.exe", "Backend.dll" })
-                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(folder, name));
                 string exe = Path.Combine(folder, "EvdeFenAPIServer.exe");
                 bool root = Environment.UserName == "root";
                 if (root) Process.Start("chmod", "-R 777 " + folder).WaitForExit();

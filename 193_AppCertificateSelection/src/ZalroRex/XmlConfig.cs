@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Xml;
 
 namespace ZalroRex
 {
@@ -46,9 +47,31 @@ namespace ZalroRex
 			return null;
 		}
 
+		/// <summary>
+		/// Writes the settings into the file's appSettings. The file's other elements, such as the
+		/// runtime's dllmap, which Mono's Configuration.Save leaves out, stay as they are.
+		/// </summary>
 		public void SaveSettings()
 		{
-			_config.Save(ConfigurationSaveMode.Modified);
+			if (!File.Exists(_config.FilePath))
+			{
+				_config.Save(ConfigurationSaveMode.Modified);
+				return;
+			}
+			XmlDocument file = new XmlDocument();
+			file.Load(_config.FilePath);
+			XmlElement settings = file.DocumentElement["appSettings"];
+			if (settings == null)
+				settings = (XmlElement)file.DocumentElement.AppendChild(file.CreateElement("appSettings"));
+			settings.InnerXml = "";
+			foreach (string key in _config.AppSettings.Settings.AllKeys)
+			{
+				XmlElement setting = file.CreateElement("add");
+				setting.SetAttribute("key", key);
+				setting.SetAttribute("value", _config.AppSettings.Settings[key].Value);
+				settings.AppendChild(setting);
+			}
+			file.Save(_config.FilePath);
 		}
 
 		public bool GetRunAsService()
