@@ -1292,11 +1292,11 @@ namespace TorreDex
 
 		/// <summary>
 		/// The exception is returned rather than thrown, so the caller chooses where to throw it.
-		/// The message is passed through LocalizedText.Format.
+		/// The message is passed through Localization.Format.
 		/// </summary>
 		private Exception InvalidKeyword(string keyword)
 		{
-			return new ArgumentException(LocalizedText.Format("Keyword not supported: '{0}'", new object[] { keyword }));
+			return new ArgumentException(Localization.Format("Keyword not supported: '{0}'", new object[] { keyword }));
 		}
 
 		private void SetValue(string key, object value)
@@ -1586,12 +1586,12 @@ namespace TorreDex
 					_providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
 
 					// An empty or missing option leaves only the built-in names.
-					string undocProps = GoogleProviderRegistry.ProviderOptions.GetValue("UndocumentedProperties");
+					string undocProps = App.Items.ProviderSettings.p.U("UndocumentedProperties");
 					if (!string.IsNullOrEmpty(undocProps))
 					{
 						// The string is split on commas. Each name is then lowercased with spaces
 						// removed, so " Cache Command Timeout" is stored as "cachecommandtimeout".
-						string[] undocPropsList = StringUtil2.Split(undocProps, true, ",");
+						string[] undocPropsList = StringUtil.Split(undocProps, true, ",");
 						foreach(string undocProp in undocPropsList)
 						{
 							// change to lowercase and remove spaces:
