@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.Obrelio094
 {
     /// <summary>
-    /// Issues 16 and 22: the TorreDex builders in the build (Facebook, JSON, OData, GoogleApps), each through its own code.
+    /// Issues 16 and 22: the TorreDex builders in the build (Facebook, JSON, OData, GoogleApps, OFX), each through its own code.
     /// </summary>
     public class TorreDexConnectionStringBuildersTests
     {
@@ -18,6 +18,7 @@ namespace Backend.Tests.Obrelio094
             yield return new object[] { typeof(TorreDex.JSONConnectionStringBuilder) };
             yield return new object[] { typeof(TorreDex.ODataConnectionStringBuilder) };
             yield return new object[] { typeof(TorreDex.GoogleAppsConnectionStringBuilder) };
+            yield return new object[] { typeof(TorreDex.OFXConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder Create(Type type, string text)

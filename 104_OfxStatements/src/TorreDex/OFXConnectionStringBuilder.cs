@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data.Common;
 using System.Text.RegularExpressions;
-using OfxStatements;
 
 namespace TorreDex {
   [TypeConverter(typeof(OFXConnectionStringBuilderPropertySorter))]
@@ -667,7 +666,7 @@ namespace TorreDex {
       get {
         if(_providerUndocumentedPropertyList == null) {
           _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
-          string undocumentedPropertiesString = OfxAdoRegistration.services.GetSetting("UndocumentedProperties");
+          string undocumentedPropertiesString = App.Items.ProviderSettings.p.U("UndocumentedProperties");
           if(!string.IsNullOrEmpty(undocumentedPropertiesString)){
             // The setting is a comma-separated list, and empty entries are skipped.
             string[] undocumentedPropertyList = undocumentedPropertiesString.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
