@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.Obrelio094
 {
     /// <summary>
-    /// Issues 16 and 22: the TorreDex builders in the build (Facebook, JSON, OData, GoogleApps, OFX), each through its own code.
+    /// Issues 16 and 22: the TorreDex builders in the build (Facebook, JSON, OData, GoogleApps, OFX, Marketo), each through its own code.
     /// </summary>
     public class TorreDexConnectionStringBuildersTests
     {
@@ -19,6 +19,7 @@ namespace Backend.Tests.Obrelio094
             yield return new object[] { typeof(TorreDex.ODataConnectionStringBuilder) };
             yield return new object[] { typeof(TorreDex.GoogleAppsConnectionStringBuilder) };
             yield return new object[] { typeof(TorreDex.OFXConnectionStringBuilder) };
+            yield return new object[] { typeof(TorreDex.MarketoConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder Create(Type type, string text)

@@ -1324,9 +1324,9 @@ namespace TorreDex {
         if (_providerUndocumentedPropertyList == null) {
           this._providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
           
-          string undocumentedPropertyString = CertificateHelpers.MarketoSetup.Provider.GetProperty("UndocumentedProperties");
+          string undocumentedPropertyString = App.Items.ProviderSettings.p.U("UndocumentedProperties");
           if (!string.IsNullOrEmpty(undocumentedPropertyString)) {
-            string[] undocumentedPropertyArray = CertificateHelpers.Text2.Split(undocumentedPropertyString, true, ",");
+            string[] undocumentedPropertyArray = StringUtil.Split(undocumentedPropertyString, true, ",");
             for (int i = 0; i < undocumentedPropertyArray.Length; i++) {
               string upper = undocumentedPropertyArray[i];
               // Entries are lowercased and stripped of whitespace so they compare equal to the

@@ -1,0 +1,8 @@
+namespace TorreDex {
+    /// <summary>
+    /// Offers the comma-separated choices of a Marketo setting's CandidateValueAttribute as
+    /// standard values, as the AuthorizeDotNet converter of this namespace does.
+    /// </summary>
+    public class MarketoConnectionStringBuilderConverter : AuthorizeDotNetConnectionStringBuilderConverter {
+    }
+}
