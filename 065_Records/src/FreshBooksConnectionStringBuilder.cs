@@ -1147,9 +1147,9 @@ namespace Records
 		///Returns the exception in the situation of an unsupported parameter being used.
 		///</summary>		
 		private Exception NoKeyException(string keyword) {
-			// The message format is passed through ResourceFormatter.K with the keyword as its
+			// The message format is passed through the message formatter with the keyword as its
 			// only argument, for example "Keyword not supported: 'Foo'".
-			return new ArgumentException(ResourceFormatter.K("Keyword not supported: '{0}'", new object[]{keyword}));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[]{keyword}));
 		}
 		
 		///<summary>
@@ -1192,9 +1192,9 @@ namespace Records
 					// Extra names come from the comma-separated "UndocumentedProperties" setting
 					// and are added to the defaults, never in place of them. A null or empty value
 					// leaves only the defaults.
-					string undocumentedProperties = FreshBooksProcedureRegistry.connectionSettings.X("UndocumentedProperties");
+					string undocumentedProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
 					if (!string.IsNullOrEmpty(undocumentedProperties)) {
-						foreach (string property in StringSplitter.f(undocumentedProperties, true, ",")) {
+						foreach (string property in App.Items.AttributeHelper.A(undocumentedProperties, true, ",")) {
 							// This uses the same normalization as the default list, so " Cache
 							// Command Timeout " is stored as "cachecommandtimeout". Duplicates are
 							// not removed.

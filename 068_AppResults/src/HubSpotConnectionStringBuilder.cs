@@ -1268,7 +1268,7 @@ namespace App.Results
         {
             // The keyword is passed as a format argument into the message, as in "Keyword not
             // supported: 'Foo'".
-            Exception result = new ArgumentException(MessageResources.l("Keyword not supported: '{0}'", new object[]
+            Exception result = new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[]
             {
                 keyword
             }));
@@ -1303,11 +1303,11 @@ namespace App.Results
             {
                 // Starts from the built-in names, then appends any configured in the registry.
                 this.undocumentedProperties = HubSpotConnectionStringBuilder.GetDefaultUndocumentedProperties();
-                string text = HubSpotRegistry.connectionSettings.Kh("UndocumentedProperties");
+                string text = App.Items.ProviderSettings.p.U("UndocumentedProperties");
                 // An empty or missing setting leaves only the built-in names.
                 if (!string.IsNullOrEmpty(text))
                 {
-                    string[] array = StringUtil.Y(text, true, ",");
+                    string[] array = App.Items.AttributeHelper.A(text, true, ",");
                     int num = 0;
                     while (true)
                     {

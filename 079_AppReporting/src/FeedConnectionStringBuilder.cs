@@ -930,7 +930,7 @@ namespace App.Reporting  {
 		/// UnknownKeyword(...)" at the failing point.
 		/// </summary>
 		private Exception UnknownKeyword(string keyword) {
-			return new ArgumentException(ResourceFormatter.Format("Keyword not supported: '{0}'", new object[] { keyword }));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
 		}
 
 		/// <summary>
@@ -956,10 +956,10 @@ namespace App.Reporting  {
 		private List<string> GetUndocumentedProperties() {
 			if (_undocumentedProperties == null) {
 				_undocumentedProperties = BaseUndocumentedProperties;
-				string connectorUndocumentedProperties = OperationRegistry.Config.GetTrimmedResource ("UndocumentedProperties");
+				string connectorUndocumentedProperties = App.Items.ProviderSettings.p.U("UndocumentedProperties");
 				// With no configured resource, or an empty one, only the base names are used.
 				if (!string.IsNullOrEmpty(connectorUndocumentedProperties)) {
-					string [] connectorUndocumentedPropertiesArray = StringListSplitter.Split(connectorUndocumentedProperties, true, ",");
+					string [] connectorUndocumentedPropertiesArray = App.Items.AttributeHelper.A(connectorUndocumentedProperties, true, ",");
 					foreach (string s in connectorUndocumentedPropertiesArray) {
 						string _undocumentedPropertyName = System.Text.RegularExpressions.Regex.Replace(s.ToLower(), @"\s+", string.Empty);
 						_undocumentedProperties.Add(_undocumentedPropertyName);

@@ -1244,7 +1244,7 @@ return true;
 /// </summary>
 System.Exception KeywordNotSupported(string keyword){
 
-return new ArgumentException(MessageFormatter.A("Keyword not supported: '{0}'",keyword));
+return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'",keyword));
 }
 
 /// <summary>
@@ -1276,11 +1276,11 @@ if(undocumentedProperties==null){
 
 undocumentedProperties=GetDefaultUndocumentedProperties();
 // Configured names are added to the built-in defaults and do not replace them.
-var configured=PayPalSettings.OptionSet.T("UndocumentedProperties");
+var configured=App.Items.ProviderSettings.p.U("UndocumentedProperties");
 if(!string.IsNullOrEmpty(configured)){
 
 // The configured value is split on commas before each part is normalized.
-string[] parts=StringUtility.Q(configured,true,",");
+string[] parts=App.Items.AttributeHelper.A(configured,true,",");
 for(
 int index=0;index<parts.Length;index++){
 var part =parts[index];

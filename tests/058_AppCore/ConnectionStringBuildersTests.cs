@@ -26,6 +26,10 @@ namespace Backend.Tests.AppBuilders17
             yield return new object[] { typeof(CertificateSelector.WsSqlConnectionStringBuilder) };
             yield return new object[] { typeof(cos160I.MsProjectConnectionStringBuilder) };
             yield return new object[] { typeof(App.Records.MongoDbConnectionStringBuilder) };
+            yield return new object[] { typeof(Records.FreshBooksConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Results.HubSpotConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Reporting.FeedConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Web.ProviderConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder Create(Type type, string text)

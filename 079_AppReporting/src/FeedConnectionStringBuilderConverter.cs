@@ -1,0 +1,10 @@
+namespace App.Reporting
+{
+	/// <summary>
+	/// Orders the builder's settings in the property grid by its keyword list, as App's
+	/// ConnectionStringBuilderConverter does.
+	/// </summary>
+	internal class FeedConnectionStringBuilderConverter : ConnectionStringBuilderConverter
+	{
+	}
+}
