@@ -1173,7 +1173,7 @@ Exception CreateKeywordException(string keyword) {
   Exception error;
   object[] args = new object[1];
   args[0] = keyword;
-  error = new ArgumentException(MessageFormatter.Format(format, args));
+  error = new ArgumentException(MessageFormatter.u(format, args));
   return error;
 }
 
@@ -1208,10 +1208,10 @@ private List<string> GetUndocumentedProperties() {
   bool loaded = !(undocumentedProperties == null);
   if (!loaded) {
     undocumentedProperties = GetDefaultUndocumentedProperties();
-    string configured = ProcedureRegistry.ConfigurationReader.GetValue("UndocumentedProperties");
+    string configured = ConfigurationReader.o.f("UndocumentedProperties");
     bool empty = string.IsNullOrEmpty(configured);
     if (!empty) {
-      string[] names = ListSplitter.Split(configured, true, ",");
+      string[] names = StringUtil.G(configured, true, ",");
       foreach (string name in names) {
         // Configured names are lower-cased and all whitespace is removed, so they match the form
         // of the built-in list. For example, "Max Log Size" becomes "maxlogsize". Duplicates of

@@ -28,6 +28,7 @@ namespace Backend.Tests.AppBuilders17
             yield return new object[] { typeof(App.Records.MongoDbConnectionStringBuilder) };
             yield return new object[] { typeof(Records.FreshBooksConnectionStringBuilder) };
             yield return new object[] { typeof(App.Results.HubSpotConnectionStringBuilder) };
+            yield return new object[] { typeof(CertificateSelector.PowerShellConnectionStringBuilder) };
             yield return new object[] { typeof(App.Reporting.FeedConnectionStringBuilder) };
             yield return new object[] { typeof(App.Web.ProviderConnectionStringBuilder) };
         }
