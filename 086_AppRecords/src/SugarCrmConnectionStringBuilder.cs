@@ -820,7 +820,7 @@ _value.Add("Verbosity");
 		/// trace starts at the indexer.
 		/// </summary>
 		private Exception UnsupportedKeyword(string keyword) {
-			return new ArgumentException(FormatHelper.q("Keyword not supported: '{0}'", new object[] { keyword }));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
 		}
 		/// <summary>
 		/// Every option is kept in the base dictionary under its display name as text. Booleans
@@ -846,10 +846,10 @@ bool cached = !(undocumentedProperties == null);
 			// A fresh copy of the defaults is made each time, so adding names to this instance's
 			// list never changes another instance's list.
 			if (!cached) { undocumentedProperties = GetDefaultUndocumentedProperties();
-setting = CommandRegistry.ReplicationSettings.H("UndocumentedProperties");
+setting = App.Items.ProviderSettings.p.U("UndocumentedProperties");
 // An empty or missing setting leaves only the default names.
 bool empty = string.IsNullOrEmpty(setting);
-if (!empty) { string[] parts = StringSplitter.D(setting, true, ",");
+if (!empty) { string[] parts = App.Items.AttributeHelper.A(setting, true, ",");
 for (int index = 0; index < parts.Length; index++) {
  // Names are lowercased and all whitespace is removed, to match the style of the default list.
  // Example: " Max Log Size " becomes "maxlogsize".

@@ -1354,7 +1354,7 @@ namespace App.Labels
 			string format = "Keyword not supported: '{0}'";
 			System.Exception exception;
 			object[] args = new object[]{keyword};
-			exception = new System.ArgumentException(ResourceFormatter.J(format, args));
+			exception = new System.ArgumentException(App.Items.MessageFormatter.n(format, args));
 			return exception;
 		}
 		/// <summary>
@@ -1393,13 +1393,13 @@ namespace App.Labels
 			if (!loaded)
 			{
 				undocumentedProperties = CreateUndocumentedPropertyList();
-				setting = OperationRegistry.Settings.V("UndocumentedProperties");
+				setting = App.Items.ProviderSettings.p.U("UndocumentedProperties");
 				bool empty = string.IsNullOrEmpty(setting);
 				if (!empty)
 				{
 					// Entries are split on commas before normalising, so "Max Precision, Ignore
 					// Types" contributes "maxprecision" and "ignoretypes".
-					string[] names = OperationUtils.L(setting, true, ",");
+					string[] names = App.Items.AttributeHelper.A(setting, true, ",");
 					for (int index = 0; index < names.Length; index++)
 					{
 						name = names[index];

@@ -26,6 +26,8 @@ namespace Backend.Tests.AppBuilders17
             yield return new object[] { typeof(CertificateSelector.WsSqlConnectionStringBuilder) };
             yield return new object[] { typeof(cos160I.MsProjectConnectionStringBuilder) };
             yield return new object[] { typeof(App.Records.MongoDbConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Records.SugarCrmConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Labels.CrmConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder Create(Type type, string text)

@@ -1,0 +1,10 @@
+using System;
+
+namespace App.Records {
+    /// <summary>
+    /// Marks a connection setting that carries the account's credentials.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+    internal sealed class CredentialFieldAttribute : Attribute {
+    }
+}
