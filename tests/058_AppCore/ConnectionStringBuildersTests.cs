@@ -31,6 +31,8 @@ namespace Backend.Tests.AppBuilders17
             yield return new object[] { typeof(CertificateSelector.PowerShellConnectionStringBuilder) };
             yield return new object[] { typeof(App.Reporting.FeedConnectionStringBuilder) };
             yield return new object[] { typeof(App.Web.ProviderConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Records.SugarCrmConnectionStringBuilder) };
+            yield return new object[] { typeof(App.Labels.CrmConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder Create(Type type, string text)
