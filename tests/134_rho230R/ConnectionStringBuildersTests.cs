@@ -32,6 +32,7 @@ namespace Backend.Tests.Builders134to158
             yield return new object[] { typeof(ZenraRa.RESTConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.AzureADConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.WorkdayConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.MySQLConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder New(Type type, string text)

@@ -88,7 +88,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
         get
         {
             // Builds the connection string from the serializable keywords.
-            ConnectionStringBuilder iOutBuilder = new ConnectionStringBuilder();
+            XmlDataProvider.ConnectionStringComposer iOutBuilder = new XmlDataProvider.ConnectionStringComposer();
             
             foreach (string key in this.Keys)
             {
@@ -110,7 +110,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
                 }
             }
 
-            return iOutBuilder.Build();
+            return iOutBuilder.GetConnectionString();
         }
         set
         {
@@ -122,16 +122,16 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
             {
                 this._platPropertyManager = PropertyManager.p(GetPlatform(value));
 
-                ConnectionStringParser parser = new ConnectionStringParser(value);
-                ConnectionStringBuilder builder = new ConnectionStringBuilder();
+                QueryEngine.ConnectionStringParser parser = new QueryEngine.ConnectionStringParser(value);
+                XmlDataProvider.ConnectionStringComposer builder = new XmlDataProvider.ConnectionStringComposer();
 
-                PageTokens pair;
-                while ((pair = parser.ParseNext()) != null)
+                QueryEngine.ConnectionSettings pair;
+                while ((pair = parser.ReadNextPair()) != null)
                 {
-                    builder.Append(pair.PreviousToken, pair.NextToken);
+                    builder.Append(pair.Value, pair.Description);
                 }
 
-                base.ConnectionString = builder.Build(); // executes TrySetValue for each entry
+                base.ConnectionString = builder.GetConnectionString(); // executes TrySetValue for each entry
             }
         }
     }
@@ -2258,7 +2258,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
 
     private Exception InvalidKeyword(string keyword)
     {
-        return new ArgumentException(MessageFormatter2.gg("Keyword not supported: '{0}'", new object[] { keyword }));
+        return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", new object[] { keyword }));
     }
 
     private void SetValue(string key, object value)
@@ -2502,7 +2502,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
         if (this.PropertyManagerInternal.i(rKey, value))
         {
             string outputKey = this.PropertyManagerInternal.h(rKey);
-            if (StringUtil.lS(outputKey))
+            if (string.IsNullOrEmpty(outputKey))
             {
                 return false;
             }
