@@ -33,6 +33,7 @@ namespace Backend.Tests.Builders134to158
             yield return new object[] { typeof(ZenraRa.AzureADConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.WorkdayConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.MySQLConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.SAPERPConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder New(Type type, string text)

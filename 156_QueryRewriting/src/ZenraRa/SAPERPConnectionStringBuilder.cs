@@ -78,7 +78,7 @@ namespace ZenraRa
         public new string ConnectionString
         {
             get {
-                QueryRewriting.ConnectionStringBuilder sConn = new QueryRewriting.ConnectionStringBuilder();
+                QueryRewriting.ConnectionStringWriter sConn = new QueryRewriting.ConnectionStringWriter();
                 
                 foreach (string key in this.Keys)
                 {
@@ -134,12 +134,12 @@ namespace ZenraRa
                     // DbConnectionStringBuilder's quoting and escaping rules instead of the
                     // driver's. The base setter then routes each key through the overridden
                     // indexer.
-                    QueryRewriting.ConnectionStringParser tempKvps = new QueryRewriting.ConnectionStringParser(value);
-                    QueryRewriting.ConnectionStringBuilder revKVPs = new QueryRewriting.ConnectionStringBuilder();
-                    QueryRewriting.TokenHolder kvp;
-                    while ((kvp = tempKvps.ParseNext()) != null)
+                    QueryEngine.ConnectionStringParser tempKvps = new QueryEngine.ConnectionStringParser(value);
+                    QueryRewriting.ConnectionStringWriter revKVPs = new QueryRewriting.ConnectionStringWriter();
+                    QueryEngine.ConnectionSettings kvp;
+                    while ((kvp = tempKvps.ReadNextPair()) != null)
                     {
-                        revKVPs.Append(kvp.Description, kvp.RawValue);
+                        revKVPs.Append(kvp.Value, kvp.Description);
                     }
                     base.ConnectionString = revKVPs.Build();
                 }
@@ -1380,7 +1380,7 @@ namespace ZenraRa
         }
 
         private Exception InvalidKeyword(string keyword) {
-            return new ArgumentException(QueryRewriting.MessageFormatter2.I("Keyword not supported: '{0}'", new object[] { keyword }));
+            return new ArgumentException(QueryRewriting.MessageFormatter.Format("Keyword not supported: '{0}'", new object[] { keyword }));
         }
 
         /// <summary>
@@ -1634,7 +1634,7 @@ namespace ZenraRa
             if (this.PropertyManagerInternal.P(key, value))
             {
                 string connKeyword = this.PropertyManagerInternal.y(key);
-                if (QueryRewriting.StringUtil2.CZ(connKeyword))
+                if (string.IsNullOrEmpty(connKeyword))
                 {
                     return false;
                 } else
