@@ -34,6 +34,7 @@ namespace Backend.Tests.Builders134to158
             yield return new object[] { typeof(ZenraRa.WorkdayConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.MySQLConnectionStringBuilder) };
             yield return new object[] { typeof(ZenraRa.SAPERPConnectionStringBuilder) };
+            yield return new object[] { typeof(ZenraRa.ActiveDirectoryConnectionStringBuilder) };
         }
 
         private static DbConnectionStringBuilder New(Type type, string text)

@@ -90,15 +90,15 @@ namespace ZenraRa {
           // The option manager is rebuilt for the platform named in the new text before any pair
           // is parsed, so options already held in it are not carried over into the new settings.
           _platPropertyManager = QueryRewriting.ProviderOptionsBase.Create(GetPlatform(value));
-          QueryRewriting.ConnectionStringParser parser = new QueryRewriting.ConnectionStringParser(value);
+          QueryEngine.ConnectionStringParser parser = new QueryEngine.ConnectionStringParser(value);
           QueryRewriting.ConnectionStringWriter dummyProperties = new QueryRewriting.ConnectionStringWriter();
 
-          QueryRewriting.PagingToken keyVal;
+          QueryEngine.ConnectionSettings keyVal;
           // Each pair is copied through a writer and handed to the base class as one rebuilt
           // string, so the base class stores the parser's reading of keys and values rather than
           // the raw input.
-          while ((keyVal = parser.ReadPair()) != null) {
-            dummyProperties.Append(keyVal.token, keyVal.nextToken);
+          while ((keyVal = parser.ReadNextPair()) != null) {
+            dummyProperties.Append(keyVal.Value, keyVal.Description);
           }
           base.ConnectionString = dummyProperties.Build();
         }
@@ -230,7 +230,7 @@ namespace ZenraRa {
     Category("Caching"),
     Description(@"Specifies the path to the cache when caching to a file."),
     DisplayName("Cache Location"),
-    DefaultValue(@"%APPDATA%\CData\ActiveDirectory Data Provider"),
+    DefaultValue(@"%APPDATA%\EvdeFen\ActiveDirectory Data Provider"),
     Editor(typeof(FolderSelector), typeof(UITypeEditor)),
   RefreshProperties(RefreshProperties.All)]
     public String CacheLocation {
@@ -557,7 +557,7 @@ namespace ZenraRa {
     Category("Schema"),
     Description(@"Specifies the location of a directory containing schema files that define tables, views, and stored procedures. Depending on your service's requirements, this may be expressed as either an absolute path or a relative path."),
     DisplayName("Location"),
-    DefaultValue(@"%APPDATA%\CData\ActiveDirectory Data Provider\Schema"),
+    DefaultValue(@"%APPDATA%\EvdeFen\ActiveDirectory Data Provider\Schema"),
     Editor(typeof(FolderSelector), typeof(UITypeEditor)),
   RefreshProperties(RefreshProperties.All)]
     public String Location {
@@ -1394,7 +1394,7 @@ namespace ZenraRa {
         string propName = PropertyManagerInternal.GetOption(key);
         // An option the manager accepts but cannot name is reported as not set, even though the
         // manager may already hold the new value.
-        if (QueryRewriting.StringUtil.IsNullOrEmpty(propName)) {
+        if (string.IsNullOrEmpty(propName)) {
           return false;
         }
         SetValue(propName, value);
