@@ -30,6 +30,7 @@ namespace Backend.Tests.ZenraRaBuilders12
             yield return new object[] { typeof(SalesforceConnectionStringBuilder) };
             yield return new object[] { typeof(ExcelOnlineConnectionStringBuilder) };
             yield return new object[] { typeof(AmazonS3ConnectionStringBuilder) };
+            yield return new object[] { typeof(XeroConnectionStringBuilder) };
         }
 
         static DbConnectionStringBuilder Create(Type type, string text = null)

@@ -104,7 +104,7 @@ namespace TorreDex
             Clear();
             // When the provider reports dynamic properties, validation is switched off, so
             // TrySetValue accepts any unknown key and never rejects it.
-            if (ProviderSettings.p.w("HasDynamicProperty")) { validateConnectionProperties = false; }
+            if (App.Items.ProviderSettings.p.w("HasDynamicProperty")) { validateConnectionProperties = false; }
             // A null or empty string here still produces a usable builder, because the setter
             // falls back to GetDefaultConnectionString.
             ConnectionString = connString;
@@ -1510,7 +1510,7 @@ namespace TorreDex
                 {
                     _providerUndocumentedPropertyList = GetDefaultUndocumentedPropertyList();
                     // A null or empty setting leaves only the default names.
-                    string undocumentedPropertiesString = ProviderSettings.p.U("UndocumentedProperties");
+                    string undocumentedPropertiesString = App.Items.ProviderSettings.p.U("UndocumentedProperties");
                     if (!string.IsNullOrEmpty(undocumentedPropertiesString))
                     {
                         // The setting is split on commas. Each name is lowered and has whitespace

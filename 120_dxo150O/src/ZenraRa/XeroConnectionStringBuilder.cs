@@ -81,7 +81,7 @@ private StringComparer _comparer = StringComparer.OrdinalIgnoreCase;
 			{
 				get
 				{
-					var builder = new ProviderSettings.ConnectionStringWriter();
+					var builder = new XmlDataProvider.ConnectionStringComposer();
 					string lowercaseKey;
 object value;
 
@@ -99,7 +99,7 @@ object value;
 							// Values are converted with the invariant culture, so numbers do not
 							// pick up local separators. A null value is passed through as null
 							// rather than as an empty string.
-							builder.Add(lowercaseKey, this[lowercaseKey] == null ? null : Convert.ToString(this[lowercaseKey], System.Globalization.CultureInfo.InvariantCulture));
+							builder.Append(lowercaseKey, this[lowercaseKey] == null ? null : Convert.ToString(this[lowercaseKey], System.Globalization.CultureInfo.InvariantCulture));
 						}
 					}
 
@@ -111,12 +111,12 @@ object value;
 						lowercaseKey = key.ToLowerInvariant();
 						if (this.UndocumentedProperties.ContainsKey(lowercaseKey))
 						{
-							builder.Add(lowercaseKey, this.UndocumentedProperties[lowercaseKey]);
+							builder.Append(lowercaseKey, this.UndocumentedProperties[lowercaseKey]);
 						}
 					}
 					// The writer produces the final string, so quoting and escaping follow its
 					// rules rather than the base class.
-					return builder.Build();
+					return builder.GetConnectionString();
 		
 				}
 				set
@@ -133,21 +133,21 @@ object value;
 _platPropertyManager = ProviderSettings.SettingsBase.Create(GetPlatform(value));
 // The provider parser is used instead of the base parsing, so the name and value splitting follows
 // the provider's own rules.
-var parser = new ProviderSettings.ConnectionStringParser(value);
-var builder = new ProviderSettings.ConnectionStringWriter();
-ProviderSettings.ConnectionStringEntry parserItem;
+var parser = new QueryEngine.ConnectionStringParser(value);
+var builder = new XmlDataProvider.ConnectionStringComposer();
+QueryEngine.ConnectionSettings parserItem;
 
                     
 					// Next returns null once the input is used up. Each entry is copied into the
 					// writer under the name as parsed.
-					while ((parserItem = parser.Next()) != null)
+					while ((parserItem = parser.ReadNextPair()) != null)
 					{
-					    builder.Add(parserItem.Name, parserItem.Value);
+					    builder.Append(parserItem.Value, parserItem.Description);
 					}
 
 					// Only the base dictionary receives the parsed pairs here. The typed setters
 					// are not called on this path.
-					base.ConnectionString = builder.Build();
+					base.ConnectionString = builder.GetConnectionString();
 
 				}
 			}
@@ -1073,7 +1073,7 @@ ProviderSettings.ConnectionStringEntry parserItem;
 		/// </summary>
 		private Exception InvalidKeyword(string keyword)
 		{
-			return new ArgumentException(ProviderSettings.StringFormatter.Format("Keyword not supported: '{0}'", keyword));
+			return new ArgumentException(App.Items.MessageFormatter.n("Keyword not supported: '{0}'", keyword));
 		}
 
 		/// <summary>
@@ -1352,7 +1352,7 @@ ProviderSettings.ConnectionStringEntry parserItem;
 				var realPropertyName = PropertyManagerInternal.GetPropertyName(key);
                 // With no canonical name, the call reports failure even though the settings object
                 // has already taken the value.
-                if (ProviderSettings.NameEncoder.IsEmpty(realPropertyName))
+                if (string.IsNullOrEmpty(realPropertyName))
                     return false;
 
                 // Keeps the base dictionary and the user-input collection in step with a value set

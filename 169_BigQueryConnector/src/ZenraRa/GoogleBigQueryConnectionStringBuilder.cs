@@ -19,7 +19,7 @@ namespace ZenraRa{
   [DefaultProperty("AuthScheme")]
   public class GoogleBigQueryConnectionStringBuilder: DbConnectionStringBuilder
   {
-    private ProviderSettings _platPropertyManager;
+    private BigQueryConnector.ProviderSettings _platPropertyManager;
     private Dictionary<String, String> _undocumentedProperties;
     private BigQueryConnector.ConnectionProperties _userInputProperties;
     private List<String> _providerUndocumentedPropertyList;
@@ -49,7 +49,7 @@ namespace ZenraRa{
     #endregion
     #region Properties
     [Browsable(false)]
-        internal ProviderSettings PropertyManagerInternal
+        internal BigQueryConnector.ProviderSettings PropertyManagerInternal
     {
       // Created on first use with no platform, which gives the default settings for a builder that
       // has not yet parsed a connection string.
@@ -59,7 +59,7 @@ namespace ZenraRa{
                 {
                 // Passing null selects the default platform. Only the ConnectionString setter
                 // passes a platform name.
-                _platPropertyManager = ProviderSettings.Create(null);
+                _platPropertyManager = BigQueryConnector.ProviderSettings.Create(null);
                 }
                 return _platPropertyManager;
             }
@@ -116,7 +116,7 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
         {
           // The settings object is rebuilt for the platform named in the new string before the
           // pairs are copied. Settings kept from an earlier string are dropped here, not merged.
-          _platPropertyManager = ProviderSettings.Create(GetPlatform(value));
+          _platPropertyManager = BigQueryConnector.ProviderSettings.Create(GetPlatform(value));
           XmlDataProvider.ConnectionStringReader parms = new XmlDataProvider.ConnectionStringReader(value);
           XmlDataProvider.ConnectionStringComposer sb = new XmlDataProvider.ConnectionStringComposer();
           XmlDataProvider.ConnectionStringPair kvp;

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+
+namespace ProviderSettings
+{
+    /// <summary>
+    /// The values a user gave a connection builder's settings, by setting name.
+    /// </summary>
+    internal sealed class HeaderCollection : Dictionary<string, object>
+    {
+        /// <summary>
+        /// Sets the value under the name, replacing one already there: a setting may be given more
+        /// than once.
+        /// </summary>
+        public void Set(string name, object value)
+        {
+            this[name] = value;
+        }
+    }
+}
