@@ -84,12 +84,12 @@ namespace Annotations {
 				string tableNameValue = Convert.ToString (tableRow["TABLE_NAME"]);
 				string schemaNameValue = Convert.ToString (tableRow["TABLE_SCHEMA"]);
 				if (schemaName == null) {
-					if (!Ak.q (tableName, tableNameValue))
+					if (!CaseInsensitiveLookup.ContainsIgnoreCase (tableName, tableNameValue))
 						continue;
 				} else {
 					// The schema is compared again case-insensitively after the restricted
 					// GetSchema call.
-					if (!schemaName.Equals (schemaNameValue, StringComparison.OrdinalIgnoreCase) || !Ak.q (tableName, tableNameValue))
+					if (!schemaName.Equals (schemaNameValue, StringComparison.OrdinalIgnoreCase) || !CaseInsensitiveLookup.ContainsIgnoreCase (tableName, tableNameValue))
 						continue;
 				}
 				DatabaseTable tableModel = new DatabaseTable () {

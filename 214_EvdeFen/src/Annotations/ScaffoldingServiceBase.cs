@@ -6,7 +6,7 @@ namespace Annotations
   /// <summary>
   /// Base class for scaffolding services that log through the scaffolding logger.
   /// </summary>
-  public abstract class ScaffoldingServiceBase : LoggingServiceBase
+  public abstract class ScaffoldingServiceBase : RelationalDatabaseModelFactory
   {
     /// <summary>
     /// The constructor for a service without a logger.

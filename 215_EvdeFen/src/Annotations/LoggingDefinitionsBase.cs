@@ -10,6 +10,6 @@ namespace Annotations
     /// </summary>
     public class LoggingDefinitionsBase : RelationalLoggingDefinitions
     {
-        public EventDefinitionBase? Definition;
+        public EventDefinitionBase? H;
     }
 }

@@ -6,6 +6,6 @@ namespace Dto.TypeMappings {
 		/// <summary>
 		/// Holds one event definition in addition to the inherited relational ones.
 		/// </summary>
-		public EventDefinitionBase PrimaryEvent;
+		public EventDefinitionBase S;
 	}
 }

@@ -28,7 +28,7 @@ namespace EvdeFen.EntityFrameworkCore.ValueGeneration
     {
       // Only string keys generated on add get a temporary value; every other property goes to the
       // base relational selector.
-      if (ClrTypeMapper.y(property.ClrType) == typeof(string) && property.ValueGenerated == ValueGenerated.OnAdd)
+      if (NullableTypeExtensions.GetUnderlyingType(property.ClrType) == typeof(string) && property.ValueGenerated == ValueGenerated.OnAdd)
       {
         return new TemporaryStringValueGenerator();
       }
