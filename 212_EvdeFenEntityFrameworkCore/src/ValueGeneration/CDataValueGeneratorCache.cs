@@ -1,5 +1,4 @@
 using EvdeFen.EntityFrameworkCore.Query;
-using EvdeFen.EntityFrameworkCore.Storage.Internal;
 using Microsoft.EntityFrameworkCore.Internal;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Metadata.Internal;

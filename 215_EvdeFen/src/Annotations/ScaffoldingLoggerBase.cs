@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Diagnostics;
 using Microsoft.EntityFrameworkCore.Scaffolding;
 using Microsoft.EntityFrameworkCore.Metadata;
-using System.Data.CData.JSON;
 using System.Data.Common;
 using EvdeFen.EntityFrameworkCore.Design;
 
@@ -11,7 +10,7 @@ namespace Annotations
     /// <summary>
     /// The parameterless constructor passes a null scaffolding logger through to the base class.
     /// </summary>
-    public abstract class ScaffoldingLoggerBase : LoggerBase
+    public abstract class ScaffoldingLoggerBase : CustomDatabaseModelFactory
     {
         public ScaffoldingLoggerBase() : this((IDiagnosticsLogger<DbLoggerCategory.Scaffolding>)null) { }
 

@@ -8,8 +8,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using System.Data.Common;
 using Microsoft.EntityFrameworkCore.Infrastructure;
-using EvdeFen.EntityFrameworkCore.Update;
-using EvdeFen.EntityFrameworkCore.Update.Internal;
 
 namespace Dto.TypeMappings
 {

@@ -1,5 +1,3 @@
-using EvdeFen.EntityFrameworkCore.Storage.Internal;
-using EvdeFen.EntityFrameworkCore.SendGrid.Storage;
 using Microsoft.EntityFrameworkCore.Query;
 using Microsoft.EntityFrameworkCore.Query.SqlExpressions;
 using Microsoft.EntityFrameworkCore.Storage;

@@ -1,5 +1,4 @@
 using System.Data.Common;
-using System.Data.CData.ExcelServices;
 using System.Text;
 using Microsoft.EntityFrameworkCore.Storage;
 using Microsoft.Extensions.Logging;

@@ -1,5 +1,4 @@
 using System.Data.Common;
-using EvdeFen.Sql;
 using Annotations;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;

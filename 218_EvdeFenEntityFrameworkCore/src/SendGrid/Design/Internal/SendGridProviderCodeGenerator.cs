@@ -1,10 +1,8 @@
-using System.Data.CData.SendGrid;
 using Microsoft.EntityFrameworkCore.Design;
 using Microsoft.EntityFrameworkCore.Scaffolding;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 
 using EvdeFen.EntityFrameworkCore.SendGrid;
-using EvdeFen.EntityFrameworkCore.SendGrid.Scaffolding.Internal;
 using EvdeFen.EntityFrameworkCore.SendGrid.Design;
 
 namespace EvdeFen.EntityFrameworkCore.SendGrid.Design.Internal {

@@ -1,4 +1,3 @@
-using EvdeFen.EntityFrameworkCore.Update;
 using Microsoft.EntityFrameworkCore.Design;
 using Microsoft.EntityFrameworkCore.Scaffolding;
 using Microsoft.EntityFrameworkCore.Storage;
