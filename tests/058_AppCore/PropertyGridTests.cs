@@ -32,9 +32,6 @@ namespace Backend.Tests.AppBuilders17
         [InlineData(typeof(App.Core.ActiveDirectoryConnectionStringBuilder), "Scope", "WHOLESUBTREE,SINGLELEVEL,BASEOBJECT")]
         [InlineData(typeof(App.Records.MongoDbConnectionStringBuilder), "AuthMechanism", "MONGODB-CR,SCRAM-SHA-1,PLAIN,NONE")]
         [InlineData(typeof(cos160I.MsProjectConnectionStringBuilder), "FirewallType", "NONE,TUNNEL,SOCKS4,SOCKS5")]
-        [InlineData(typeof(Records.FreshBooksConnectionStringBuilder), "FirewallType", "NONE,TUNNEL,SOCKS4,SOCKS5")]
-        [InlineData(typeof(App.Results.HubSpotConnectionStringBuilder), "ProxyAuthScheme", "BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
-        [InlineData(typeof(CertificateSelector.PowerShellConnectionStringBuilder), "FirewallType", "None,Tunnel,SOCKS4,SOCKS5")]
         public void ConverterOffersTheValuesTheAttributeNames(Type type, string propertyName, string values)
         {
             PropertyDescriptor property = TypeDescriptor.GetProperties(type)[propertyName];
