@@ -35,8 +35,9 @@ namespace zenbeRia
 			Configure(operation);
             this.Bind();
             
-            // Index q is both the input suffix minus one and the attribute index used for the
-            // BASE64 calls.
+            // Index q is the input suffix minus one; attrIndex is the attribute index used for
+            // the BASE64 calls.
+            int attrIndex = 0;
             for( int q=0; true; q++ )
 		    {
         		String type = message.TU( "attrType#" + (q+1) );
@@ -49,7 +50,7 @@ namespace zenbeRia
 				// cannot itself contain a comma.
 				String [] values = message.TU("attrValue#" + (q+1)).Split( separators );
 		
-		        for( int r=0; r<values.Length; r++ )
+		        for( int r=0; r<values.Length; r++, attrIndex++ )
 				{
 					bool notFirst =  ! ( r == 0 );
 					if( !notFirst )
@@ -59,8 +60,8 @@ namespace zenbeRia
 	                    if( notFirst )
 	                    {
 	                    	ldap.I( type );
-	                        ldap.n( q, Lic.aW( (values[r].Trim()) ) );
-	                        ldap.u( q, 0 );
+	                        ldap.n( attrIndex, Lic.aW( (values[r].Trim()) ) );
+	                        ldap.u( attrIndex, 0 );
 	                    }
 	                    else
 	                    {
