@@ -31,9 +31,12 @@ namespace zenbeRia
 			
 			
 			
-			// When uid, dn and password are all empty, no check runs and the bind goes ahead with
-			// empty credentials.
+			// When uid, dn and password are all empty, the request is rejected.
 			bool check =  ! Lic.WY( uid ) || ! Lic.WY( dn ) || ! Lic.WY( message.TU( ("password") ) );
+			if( !check )
+			{
+				throw Lek.S( ("Authenticate Exception"), ("Either AuthUID or AuthDN must be specified."), new Object[]{} );
+			}
 			if( check )
 			{
 				check =  ! Lic.WY( uid ) || ! Lic.WY( dn );
