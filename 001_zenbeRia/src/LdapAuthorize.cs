@@ -77,17 +77,18 @@ namespace zenbeRia
 			if( failed )
 				return;
 			
-			// An empty groupDns means no match was found, yet succeeded is set to true here.
+			// An empty groupDns means no match was found.
 			failed =  this.groupDns.J() <= 0;
 			if( failed )
 			{
-				this.succeeded = true;//no more groups to check.
+				this.succeeded = false;//no more groups to check.
 			}
 			else
 			{
-				// groupDns is shared and keeps growing across the recursion, so the same group can
-				// be searched again.
-				for( int q=0; q<this.groupDns.J(); q++ )
+				this.succeeded = true;//a match holds the user.
+				// groupDns is shared and keeps growing across the recursion; the search stops once
+				// a match is found.
+				for( int q=0; q<this.groupDns.J() && !this.succeeded; q++ )
 				{
 					String groupDn = (String)this.groupDns.t( q );
 					this.CheckMembership( groupDn, userDn );//Search each group as a base.
