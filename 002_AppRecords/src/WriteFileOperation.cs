@@ -54,7 +54,7 @@ namespace App.Records
             bool append = str2.Equals("append");
             bool force = BoolParser.s(context.Pe("force"));
             string s = context.Pe("data");
-            string str3 = context.Pe("encoding").ToUpper();
+            string str3 = (context.Pe("encoding") ?? "UTF-8").ToUpper();
             // The stream mode is built from "w", plus "+" when appending and "f" when forcing
             // creation of missing directories. For example, append with force gives "w+f".
             string mode = "w";
