@@ -49,7 +49,7 @@ internal class AutoCacheOperation : CachedOperation {
 		base.ValidateParameters();
 		bool allowed = query.GetSelect() == null || query.GetSelect().GetJoins().GetCount() <= 0 || ConnectorRegistry.Settings.IsEnabled(SettingKey.SupportsJoins);
 		if (!allowed) {
-			ErrorMessages.CreateException(402);
+			throw ErrorMessages.CreateException(402);
 		}
 	}
 
