@@ -293,8 +293,7 @@ namespace QueryEngine
             }
             bool flag2 = row.IsAtEnd();
             // A new transaction is needed after a mid-stream commit so that later adapter inserts
-            // have one. That is the intent here, although the test checks flag2 rather than
-            // !flag2.
+            // have one. IsAtEnd advances and returns true while rows remain.
             if (flag2 && nullCheck)
             {
                 this.SetTransaction(null);
@@ -778,9 +777,10 @@ namespace QueryEngine
                     SqlBuilder sb2 = new SqlBuilder();
                     for (int j = 0; j < this.KeyIndexes.Length; j++)
                     {
-                        // The composite key is the key values joined with no separator. Ordinal j
-                        // here matches position j in the key list.
-                        sb2.eW(((System.Data.IDataRecord)this.reader)[j].ToString());
+                        // The composite key is the key values joined, each prefixed with its length.
+                        // Ordinal j here matches position j in the key list.
+                        string keyPart = ((System.Data.IDataRecord)this.reader)[j].ToString();
+                        sb2.eW(keyPart.Length + ":" + keyPart);
                     }
                     hashtablecachingHashtable.Set(sb2.ToString(), "");
                 }
@@ -824,7 +824,8 @@ namespace QueryEngine
                         // The staging read is in full column order, so key values are found by
                         // their column index. The key text is built the same way as for the target
                         // keys.
-                        sb3.eW(((System.Data.IDataRecord)this.reader)[this.KeyIndexes[k]]);
+                        string stagedKeyPart = ((System.Data.IDataRecord)this.reader)[this.KeyIndexes[k]].ToString();
+                        sb3.eW(stagedKeyPart.Length + ":" + stagedKeyPart);
                         array[k] = ((System.Data.IDataRecord)this.reader)[this.KeyIndexes[k]];
                     }
                     bool flag = !hashtablecachingHashtable.ContainsKey(sb3.ToString());
