@@ -410,6 +410,7 @@ namespace QueryEngine
 	this.pageIndex = (this.pageIndex + 1);
 	if(((this.history != null) 
 				&& (pageIndex < history.h()))) {
+		rowOffset = (rowOffset + Rows.h());
 		columnSlots = history.Ru(pageIndex).Columns;
 		Rows = history.Ru(pageIndex).Rows;
 		CurrentIndex = 0;
@@ -468,6 +469,7 @@ namespace QueryEngine
 			this.pageIndex = (this.pageIndex + 1);
 			if(((history != null) 
 						&& (pageIndex < history.h()))) {
+				rowOffset = (rowOffset + Rows.h());
 				columnSlots = history.Ru(pageIndex).Columns;
 				Rows = history.Ru(pageIndex).Rows;
 				CurrentIndex = 0;
