@@ -271,7 +271,7 @@ namespace QueryEngine {
           string schem = schems.GetColumnType(k);
           string cat = schems.GetKeyName(k);
           string tabl = schems.GetColumnName(k);
-          DescriptorCollection rset = middleware.GetPseudoColumns(tabl, cat, schem);
+          DescriptorCollection rset = middleware.GetPseudoColumns(cat, tabl, schem);
           LocalConnection.C(cat, tabl, schem, true, rset);
           k++;
         }
@@ -292,7 +292,7 @@ namespace QueryEngine {
 
     public void LoadConnectionString(bool b) {
       // Get the current connection key.
-      bool b1 = !b && MetadataHelper.Hs(connectionKey);
+      bool b1 = !b && !MetadataHelper.Hs(connectionKey);
       if (!b1) {
         connectionKey = middleware.GetConnectionString(true);
       }
@@ -688,6 +688,7 @@ namespace QueryEngine {
 
         // Try to open the file first. Avoid infinite loop if file is locked.
         bool b1 = false;
+        bool b2 = false; // True when the probe created the file.
         FileStream fs = null;
         lock (syncRoot) {
           try {
@@ -696,6 +697,7 @@ namespace QueryEngine {
             if (!asm.GlobalAssemblyCache) {
               // Put the file beside the dll/exe if it is writable.
               p = middleware.ResolveFilePath(p2, true);
+              b2 = !File.Exists(p);
               fs = File.Open(p, FileMode.OpenOrCreate, FileAccess.ReadWrite);
               b1 = true;
             }
@@ -706,10 +708,12 @@ namespace QueryEngine {
           finally {
             if (fs != null) {
               fs.Close();
-              try {
-                File.Delete(p);
+              if (b2) {
+                try {
+                  File.Delete(p);
+                }
+                catch { }
               }
-              catch { }
             }
           }
         }
