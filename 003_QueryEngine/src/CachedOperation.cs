@@ -160,7 +160,7 @@ internal abstract class CachedOperation : QueryStatement {
 	protected internal bool IsOfflineMode() {
 		bool offline = context.GetBoolSetting("offline", false);
 		CacheManager cacheManager = context.GetSchemaCache();
-		bool result = cacheManager.QueryCache != null && !offline && !ModeBits.IsBit2Set(flags) && !(query.GetSelect().GetJoins().GetCount() > 0);
+		bool result = cacheManager.QueryCache != null && !offline && !ModeBits.IsBit2Set(flags) && query.GetSelect() != null && !(query.GetSelect().GetJoins().GetCount() > 0);
 		return result;
 	}
 
