@@ -185,6 +185,7 @@ namespace QueryEngine {
             aTarget.metadata = this.metadata;
             aTarget.columns = this.columns;
             aTarget.schema = schema;
+            aTarget.ignoredColumns = this.ignoredColumns;
             // The converter is cloned rather than shared, so changing options on a copy does not
             // affect the original.
             if (this.converter != null) aTarget.converter = this.converter.Clone();
