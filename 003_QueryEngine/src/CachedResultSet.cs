@@ -102,7 +102,7 @@ namespace QueryEngine {
         public override CachedReaderBase Clone() {
             // The copy shares the same reader and connection, so moving either one moves both.
             CachedResultSet rs = new CachedResultSet();
-            base.CopyTo(rs);
+            this.CopyTo(rs);
             CachedReaderBase copy = rs;
             return copy;
         }
