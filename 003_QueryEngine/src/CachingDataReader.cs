@@ -45,7 +45,7 @@ namespace QueryEngine {
 		}
 
 		public override bool NextResult() {
-			if (IsClosed()) {
+			if (IsClosed) {
 				throw BingErrorMessages.CreateDbException(500, "Invalid attempt to call NextResult when reader is closed.", new object[0]);
 			}
 			if (this.rowSet is IHasMore) {
@@ -353,8 +353,8 @@ namespace QueryEngine {
 				throw BingErrorMessages.CreateDbException(302, null, null);
 			}
 		}
-		internal bool IsClosed() {
-			return this.rowSet == null;
+		public override bool IsClosed {
+			get { return this.rowSet == null; }
 		}
 
 		private void ThrowNullValue() {
