@@ -491,7 +491,7 @@ namespace QueryEngine
 
 				if ((pp1.Left() is FunctionCall2) || (pp1.Right() is FunctionCall2))
 				{
-					ErrorFactory.w("", "This query expression is not supported.");
+					throw ErrorFactory.w("", "This query expression is not supported.");
 				}
 
 				string value = null;
