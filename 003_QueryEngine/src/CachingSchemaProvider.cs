@@ -293,7 +293,8 @@ internal class CachingSchemaProvider : IExecutionContext, INode {
 		// upper-case setting takes priority when both are set.
 		if (contextProvider.GetBoolSetting("StoresUpperCaseIdentifiers",false)) {
 			path = path.ToUpper();
-			where = where.ToUpper();
+			int quote = where.IndexOf('\'');
+			where = quote < 0 ? where.ToUpper() : where.Substring(0, quote).ToUpper() + where.Substring(quote);
 		} else if (contextProvider.GetBoolSetting("StoresLowerCaseIdentifiers",false)) {
 			path = path.ToLower();
 			where = where.ToLower();
