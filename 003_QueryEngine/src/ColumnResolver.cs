@@ -256,6 +256,9 @@ namespace QueryEngine
             foreach (TableReference2 table in tables)
             {
 
+                rows.Clear();
+                rows.AddRange(primaryRows);
+
                 int position = 0;
 
                 foreach (INodeBase node in rows)
