@@ -56,7 +56,7 @@ namespace QueryEngine
                     bool flag7 = d != null && d.Length > 2 && d.Trim().StartsWith("{") && d.EndsWith("}");
                     if (flag7)
                     {
-                        string text = StringUtil2.q(d, 1, d.Length - 1).Trim();
+                        string text = StringUtil2.q(d.Trim(), 1, d.Trim().Length - 1).Trim();
                         left = CacheQuery.h(text);
                     }
                     else
