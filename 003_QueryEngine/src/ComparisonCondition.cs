@@ -131,14 +131,15 @@ namespace QueryEngine
 								if (flag)
 								{
 									bool boolValue = left.Evaluate().GetBool(false);
+									bool rightBool = right.Evaluate().GetBool(false);
 									flag = ToggleFlag.IsNot == op;
 									if (flag)
 									{
-										result = ((!boolValue) ? trueValue : falseValue);
+										result = ((boolValue != rightBool) ? trueValue : falseValue);
 									}
 									else
 									{
-										result = (boolValue ? trueValue : falseValue);
+										result = ((boolValue == rightBool) ? trueValue : falseValue);
 									}
 								}
 								else
