@@ -174,7 +174,7 @@ namespace QueryEngine
         }
 
         private static char EscapeChar = '\\';
-        private static Regex SpecialChars = new Regex("[\\{\\}\\(\\)\\[\\]\\.\\+\\*\\?\\^\\$\\|]");
+        private static Regex SpecialChars = new Regex("[\\\\\\{\\}\\(\\)\\[\\]\\.\\+\\*\\?\\^\\$\\|]");
 
         private abstract class OperatorStrategy
         {
