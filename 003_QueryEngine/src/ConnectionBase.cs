@@ -105,7 +105,7 @@ namespace QueryEngine
             {
                 schema = "Bing";
             }
-            if (this.IsUpperCaseIdentifiers())
+            if (this.IsUpperCaseIdentifiers() && schema != null)
             {
                 schema = schema.ToUpper();
             }
