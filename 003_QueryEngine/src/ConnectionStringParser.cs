@@ -240,7 +240,7 @@ namespace QueryEngine
 			case 5:
 				entry.Value = Extract(buffer, true);
 				// A bare value cannot end in a quote; it would mean a quote opened mid-value.
-				char last = entry.Value[entry.Value.Length - 1];
+				char last = entry.Value.Length > 0 ? entry.Value[entry.Value.Length - 1] : '\0';
 				if ('\'' == last || '"' == last)
 				{
 					throw ErrorFactory.w("ConnectionStringException", "Invalid connection string syntax at index [{0}]", new object[] { position });
@@ -288,7 +288,7 @@ namespace QueryEngine
 				{
 					start++;
 				}
-				while (0 < end && char.IsWhiteSpace(source.T(end - 1)))
+				while (start < end && char.IsWhiteSpace(source.T(end - 1)))
 				{
 					end--;
 				}
