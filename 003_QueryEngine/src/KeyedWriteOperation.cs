@@ -51,7 +51,7 @@ internal class KeyedWriteOperation : ReadOperation {
 		tableName = dialect.RenderTable(resolvedTable);
 		// Produces UPDATE table (keys, cols) (SELECT keys, cols FROM table#TEMP); the temp name
 		// must match the one UpdateViaTempTable creates.
-		builder.Append("UPDATE ").Append(tableName).Append(" (").Append(columnList).Append(") (SELECT ").Append(columnList).Append(" FROM ").Append(resolvedTable.GetQualifiedName() + "#TEMP").Append(")");
+		builder.Append("UPDATE ").Append(tableName).Append(" (").Append(columnList).Append(") (SELECT ").Append(columnList).Append(" FROM ").Append(resolvedTable.GetTableName() + "#TEMP").Append(")");
 		return builder.ToString();
 	}
 
