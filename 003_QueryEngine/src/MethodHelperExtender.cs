@@ -818,10 +818,14 @@ namespace QueryEngine {
       }else{
       flag = MetadataHelper.HX(groupByKey, method);
       if (flag) {
-        // The statement is cast to SelectQuery without a type check, unlike the Orderby branch, so
-        // Groupby on any other statement kind throws; the error surfaces wrapped in a
-        // MetadataException from GetProperty.
-        results = dialect.Wu(((SelectQuery) statement).GetExpressions());
+        // As with the Orderby branch, only a SelectQuery has grouping; any other statement kind
+        // resolves to an empty string.
+        flag = statement is SelectQuery;
+        if (flag) {
+          results = dialect.Wu(((SelectQuery) statement).GetExpressions());
+        }else{
+        results = "";
+        }
       }else{
       flag = MetadataHelper.HX(limitKey, method);
       if (flag) {
@@ -1249,6 +1253,10 @@ namespace QueryEngine {
         column.SetBinding(function);
       }
       funcParam = function.GetTable();
+      flag = funcParam == null;
+      if (flag) {
+        funcParam = new ColumnInfo(column.Name(), column.Alias());
+      }
       info = funcParam.Sj();
       flag = info == null;
       if (flag) {
