@@ -20,6 +20,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 	private string oauthSettingsPath;
 	private bool reportSettingsErrors;
 	private bool checkingOAuth;
+	private bool retryingAuth;
 
 	public override void SetConnection(ITableStore prop) {
 		// With no value set, OAuth defaults to "getandrefresh", so a fresh connection can both
@@ -38,9 +39,9 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 			// unchanged.
 			if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
 			// Setting expiresin to 1 second makes the cached token look expired, so the recursive
-			// call's CheckStateAndPersist renews it; the recursion has no depth limit and repeats
-			// for as long as the parent keeps rejecting.
-			Connection.SetSetting("expiresin", "1"); return IsReady(); //The cached access token was probably invalidated.
+			// call's CheckStateAndPersist renews it; the call is repeated once, and a second
+			// rejection goes to the caller.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { return IsReady(); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
 		}
 		return isconnected;
 	}
@@ -50,7 +51,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
         try {	if (ParentHandler != null) { ParentHandler.SetReady(closeChannel); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); SetReady(closeChannel); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { SetReady(closeChannel); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
 	}
 
@@ -59,7 +60,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 		try {	if (ParentHandler !=  null) { ParentHandler.Begin(); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); this.Begin(); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { this.Begin(); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
 	}
 
@@ -68,7 +69,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 		try {	if(ParentHandler != null) { ParentHandler.Commit(); }	}
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); this.Commit(); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { this.Commit(); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
 	}
 
@@ -77,18 +78,18 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 		try {	if (ParentHandler != null) { ParentHandler.Rollback(); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); Rollback(); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { Rollback(); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
     }
 
 	public override int GetRowCount() {
 		CheckStateAndPersist(LoadOptions.Read);
-		// This calls Rollback on the parent rather than asking for a row count, and the method
-		// returns -1 whenever the parent does not throw.
-		try { if (ParentHandler != null) { ParentHandler.Rollback(); } }
+		// This asks the parent for its row count, and the method returns -1 when there is no
+		// parent.
+		try { if (ParentHandler != null) { return ParentHandler.GetRowCount(); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); return GetRowCount(); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { return GetRowCount(); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
 		}
 		return -1;
 	}
@@ -98,7 +99,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 		try {	if (ParentHandler != null) { ParentHandler.SetRowCount(iBatchSize); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); SetRowCount(iBatchSize); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { SetRowCount(iBatchSize); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
     }
 
@@ -118,7 +119,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
         try {	if (ParentHandler != null) { return ParentHandler.GetTables(catalog, tableName); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); return GetTables(catalog, tableName); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { return GetTables(catalog, tableName); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
         return new SchemaObject[0];
     }
@@ -128,7 +129,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
         try {	if (ParentHandler != null) { return ParentHandler.GetViews(catalog, procName); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); return GetViews(catalog, procName); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { return GetViews(catalog, procName); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
         return new SchemaObject[0];
     }
@@ -139,7 +140,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
         try {   if (ParentHandler != null) { return ParentHandler.GetRows(databaseName, tableName, schemaName); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); return this.GetRows(databaseName, tableName, schemaName); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { return this.GetRows(databaseName, tableName, schemaName); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
         return new ColumnInfo[0];
     }
@@ -150,7 +151,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
         try {	if (ParentHandler != null) { return ParentHandler.GetProcedures(databaseName, tableName); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); return GetProcedures(databaseName, tableName); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { return GetProcedures(databaseName, tableName); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
         return new TableReference[0];
 	}
@@ -161,7 +162,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
         try {	if (ParentHandler != null) { return ParentHandler.GetParameters(catalog, tableName, schemaName); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); return GetParameters(catalog, tableName, schemaName); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { return GetParameters(catalog, tableName, schemaName); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
         return new ColumnSpec[0];
     }
@@ -181,7 +182,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 			}
         } catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); return CreateWriter(psql, parameters, iBatchSize); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { return CreateWriter(psql, parameters, iBatchSize); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
         return null;
 	}
@@ -191,7 +192,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 		try { if(ParentHandler != null) { ParentHandler.Open(); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); this.Open(); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { this.Open(); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
 	}
 
@@ -202,7 +203,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
         try {	if (ParentHandler != null) { ParentHandler.Close(); } }
         catch (NotAuthenticatedException ex) {
             if((GetInitiateOAuth() == 0)) {  throw; } //Only retry if we can refresh the token.
-			Connection.SetSetting("expiresin", "1"); this.Close(); //The cached access token was probably invalidated.
+			if (retryingAuth) { throw; } Connection.SetSetting("expiresin", "1"); retryingAuth = true; try { this.Close(); } finally { retryingAuth = false; } //The cached access token was probably invalidated.
         }
 	}
 	public override void Dispose2() {
@@ -335,6 +336,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 					// if the migration did occur, remove previous version of file
 					if(migration_did_just_occur) {
 						try {
+							PersistOAuthSettings();
 							fi.a();
 						} catch (Exception ignore) { }
 					}
@@ -363,8 +365,7 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
 
 			string nl = Environment.NewLine;
 
-			// Only non-empty values are written. The last three entries have no newline after
-			// them, so when more than one of them is present they run together on a single line.
+			// Only non-empty values are written, each on its own line.
 			if (!MetadataHelper.Hs(this.GetProperty("_persist_token_timestamp"))) {
 				sb.eW("_persist_token_timestamp").eW("=").eW(this.GetProperty("_persist_token_timestamp")).eW(nl);
 			}
@@ -386,15 +387,15 @@ internal class OAuthConnection : QueryHandlerBase, ICompletable {
             }
 
             if (!MetadataHelper.Hs(this.GetProperty("_persist_oauthserverurl"))) {
-                sb.eW("_persist_oauthserverurl").eW("=").eW(this.GetProperty("_persist_oauthserverurl"));
+                sb.eW("_persist_oauthserverurl").eW("=").eW(this.GetProperty("_persist_oauthserverurl")).eW(nl);
             }
 
             if (!MetadataHelper.Hs(this.GetProperty("_persist_companyid"))) {
-                sb.eW("_persist_companyid").eW("=").eW(this.GetProperty("_persist_companyid"));
+                sb.eW("_persist_companyid").eW("=").eW(this.GetProperty("_persist_companyid")).eW(nl);
             }
 
              if (!MetadataHelper.Hs(this.GetProperty("_persist_instance_url"))) {
-                sb.eW("_persist_instance_url").eW("=").eW(this.GetProperty("_persist_instance_url"));
+                sb.eW("_persist_instance_url").eW("=").eW(this.GetProperty("_persist_instance_url")).eW(nl);
             }
 			MetadataHelper.G(sb.ToString(), oauthSettingsPath);
 		} catch (Exception ex) {
