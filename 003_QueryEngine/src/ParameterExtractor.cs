@@ -70,7 +70,7 @@ namespace QueryEngine
             {
                 // Only unaliased literal comparisons are parameterised, and only while the
                 // rewriter is in the Extract phase.
-                bool flag2 = b is CommandType && !b.IsAliased();
+                bool flag2 = this.parameters != null && b is CommandType && !b.IsAliased();
                 if (flag2)
                 {
                     DataValue eyi = b.EvaluateValue();
