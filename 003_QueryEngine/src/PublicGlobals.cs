@@ -272,7 +272,15 @@ namespace QueryEngine
             // 1. Wait for exclusive right to write (other threads might currently write)
             WaitOrThrow(writerLock, timeout);
             // 2. Wait for readers to finish and disallow new readers
-            WaitOrThrow(readersDone, timeout);
+            try
+            {
+                WaitOrThrow(readersDone, timeout);
+            }
+            catch
+            {
+                writerLock.ReleaseMutex();
+                throw;
+            }
             // 3. We do not release the exclusive write lock, so other threads cannot write
         }
 
