@@ -1082,8 +1082,12 @@ namespace QueryEngine
                     if (rowOffset >= 0)
                     {
                         this.rowsLeft += rowOffset;
-                        skip = rowOffset;
                     }
+                }
+
+                if (rowOffset >= 0)
+                {
+                    skip = rowOffset;
                 }
             }
 
