@@ -198,8 +198,8 @@ namespace QueryEngine
             }
             else
             {
-                // Node kinds other than comparison, logical and NOT give null.
-                result = null;
+                // Node kinds other than comparison, logical and NOT give Unknown.
+                result = SqlCondition.Unknown;
             }
             return result;
         }
@@ -373,7 +373,7 @@ namespace QueryEngine
             // as " LIMIT 10 OFFSET 20".
             SqlCondition condition = whereClauses.ContainsKey(table) ? whereClauses.Get(table) : null;
 
-            String where = condition == null ? "" : condition.GetSql();
+            String where = condition == null || condition.GetSql() == null ? "" : condition.GetSql();
             if (where.Length > 0)
                 builder.eW("WHERE ").eW(where);
 
