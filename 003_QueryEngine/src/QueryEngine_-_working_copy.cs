@@ -110,6 +110,7 @@ internal class TableSchema
             }
 
             opened = false;
+            schemaReader = null;
             try
             {
                 // The connection is opened only when C() reports it is needed, and only a
@@ -168,6 +169,11 @@ internal class TableSchema
             {
                 try
                 {
+                    if (schemaReader != null)
+                    {
+                        schemaReader.Close();
+                    }
+
                     if (opened)
                     {
                         connection.G();
@@ -247,6 +253,7 @@ internal class TableSchema
             try
             {
                 LoadFromRowSet();
+                error = null;
             }
             catch (System.Exception ex)
             {
@@ -616,9 +623,8 @@ internal class TableSchema
     public static string GetColumnName(System.Data.IDataReader dataReader, int ordinal)
     {
         ordinal--;
-        // This takes the column names of the schema table itself, not the ColumnName values in its
-        // rows.
-        string name = dataReader.GetSchemaTable().Columns[ordinal].ColumnName;
+        // This takes the name of the reader's field at that position.
+        string name = dataReader.GetName(ordinal);
         return name;
     }
 
