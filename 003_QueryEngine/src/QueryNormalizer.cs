@@ -1525,7 +1525,7 @@ namespace QueryEngine
 				// old joined table, which carries no join, so nothing is lost there.
 				for (int i = chain.r() - 1; i >= 1; i--)
 				{
-					TableReference2 next = chain.T(i);
+					TableReference2 next = i == chain.r() - 1 ? chain.T(i) : result;
 					TableReference2 previous = chain.T(i - 1);
 					AliasRef previousJoin = previous.GetJoinClause();
 					previous = new TableReference2(previous.GetCatalog(), previous.GetSchema(), previous.GetTableName(), previous.GetAlias(), new AliasRef(previousJoin.l(), next, previousJoin.G(), previousJoin.B(), previousJoin.h()), previous.GetParent(), previous.GetSubquery(), previous.GetDetails());
@@ -1558,7 +1558,7 @@ namespace QueryEngine
 			Condition remaining = joinCondition[0];
 			Condition existing = conditions[0];
 			Condition moved = conditions[0];
-			if (current is LogicalCondition)
+			if (current is LogicalCondition && ((LogicalCondition)current).GetOperator() == LogicalOperator.And)
 			{
 				LogicalCondition logical = (LogicalCondition)joinCondition[0];
 				Condition left = (Condition)logical.Left();
@@ -1873,8 +1873,8 @@ namespace QueryEngine
 
 		/// <summary>
 		/// Simplifies an AND or OR tree by evaluating resolved operands. null in the result means
-		/// that the condition constrains nothing and can be dropped. A resolved comparison on its
-		/// own is also dropped.
+		/// that the condition constrains nothing and can be dropped. A resolved true comparison on
+		/// its own is also dropped.
 		/// </summary>
 		private static SqlExpression RemoveConstants(SqlExpression expression)
 		{
@@ -1898,9 +1898,9 @@ namespace QueryEngine
 						}
 						else
 						{
-							// A false side under AND gives null here, the same as a condition that
-							// is always true.
-							result = null;
+							// A false side under AND makes the whole condition false, so that side
+							// is kept.
+							result = left;
 						}
 					}
 					else if (right.IsResolved())
@@ -1912,7 +1912,7 @@ namespace QueryEngine
 						}
 						else
 						{
-							result = null;
+							result = right;
 						}
 					}
 					else
@@ -2020,7 +2020,7 @@ namespace QueryEngine
 			else if (expression is ComparisonCondition)
 			{
 				ComparisonCondition comparison = (ComparisonCondition)expression;
-				if (comparison.IsResolved())
+				if (comparison.IsResolved() && comparison.Evaluate().GetBool(false))
 				{
 					result = null;
 				}
@@ -2193,9 +2193,9 @@ namespace QueryEngine
 					result = new NotCondition(comparison);
 					break;
 				case ToggleFlag.Custom:
-					// A custom operator is rebuilt with the same custom operator; any operator not
-					// listed leaves the condition unnegated.
-					result = new ComparisonCondition(comparison.Left(), comparison.GetCustomOperator(), comparison.Right());
+					// A custom operator has no known complement, so it keeps an explicit NOT; any
+					// operator not listed leaves the condition unnegated.
+					result = new NotCondition(comparison);
 					break;
 				}
 			}
@@ -2469,7 +2469,7 @@ namespace QueryEngine
 					// right side of the join condition.
 					ComparisonCondition joinCondition = new ComparisonCondition((SqlExpression)RebindUnqualified(outerTables, (NamedExpression)comparison.Left()), comparison.GetOperator(), comparison.GetCustomOperator(), (SqlExpression)RebindUnqualified(innerTables, new CommandType(subquery.Qg().E(0).Name())));
 					AliasRef join = new AliasRef(CursorOptions.Inner, innerTable, (Condition)joinCondition);
-					table = new TableReference2(table.GetCatalog(), table.GetSchema(), table.GetTableName(), outerAlias, join, table.GetParent(), table.GetSubquery(), table.GetDetails());
+					table = AppendJoin(new TableReference2(table.GetCatalog(), table.GetSchema(), table.GetTableName(), outerAlias, table.GetJoinClause(), table.GetParent(), table.GetSubquery(), table.GetDetails()), innerTable, join.l(), join.G());
 					tables[0] = table;
 					// The subquery's WHERE replaces the whole outer condition at this position,
 					// bound to the inner alias; it is null when the subquery has none.
@@ -2487,8 +2487,7 @@ namespace QueryEngine
 				Condition[] rightParts = new Condition[] { (Condition)right };
 				RewriteCriteriaSubQuery(columns, tables, leftParts);
 				RewriteCriteriaSubQuery(columns, tables, rightParts);
-				// When both parts were rewritten to nothing, conditions[0] keeps its original
-				// value.
+				// When both parts were rewritten to nothing, conditions[0] becomes null.
 				if (leftParts[0] != null && rightParts[0] != null)
 				{
 					conditions[0] = new LogicalCondition(leftParts[0], logical.GetOperator(), rightParts[0]);
@@ -2500,6 +2499,10 @@ namespace QueryEngine
 				else if (rightParts[0] != null)
 				{
 					conditions[0] = rightParts[0];
+				}
+				else
+				{
+					conditions[0] = null;
 				}
 			}
 		}
@@ -3025,9 +3028,9 @@ namespace QueryEngine
 				}
 				else
 				{
-					// A plain joined table replaces the chain built so far, so earlier appended
-					// joins are not kept past it.
-					result = joined;
+					// A plain joined table is appended to the chain built so far without its own
+					// join, which the loop follows next.
+					result = AppendJoin(result, new TableReference2(joined.GetCatalog(), joined.GetSchema(), joined.GetTableName(), joined.GetAlias(), (AliasRef)null, joined.GetParent(), joined.GetSubquery(), joined.GetDetails()), join.l(), join.G());
 				}
 				join = joined.GetJoinClause();
 			}
@@ -3232,7 +3235,7 @@ namespace QueryEngine
 					{
 						right = ResolveColumn((NamedExpression)right, tables);
 					}
-					result = new ComparisonCondition(left, comparison.GetOperator(), comparison.GetCustomOperator(), right);
+					result = new ComparisonCondition(left, comparison.GetOperator(), comparison.GetCustomOperator(), right, comparison.Escape());
 				}
 			}
 			return result;
