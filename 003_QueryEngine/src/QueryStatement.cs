@@ -358,9 +358,8 @@ namespace QueryEngine {
                         sections = ((SelectQuery)query.B()).GetSources();
                     }
                 }
-                // Uses the query target even if it is null, while the joins and sources are only
-                // read when it is set.
-                columnMapCache = context.BuildTableMap(query.B().FirstSource(), sections, warehouses);
+                // The first source, joins and sources are only read when the query target is set.
+                columnMapCache = context.BuildTableMap(query.B() == null ? null : query.B().FirstSource(), sections, warehouses);
             }
             return columnMapCache;
         }
