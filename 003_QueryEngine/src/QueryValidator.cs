@@ -168,8 +168,8 @@ namespace QueryEngine
             if (a is SelectQuery)
             {
                 ExpressionList<TableReference2> eks = ((SelectQuery)a).GetSources();
-                // With more than one source and comma joins allowed, the query is still marked 1.
-                if (((eks != null) && (eks.r() > 1)) && this.allowCommaJoin)
+                // With more than one source and comma joins not allowed, the query is marked 1.
+                if (((eks != null) && (eks.r() > 1)) && !this.allowCommaJoin)
                 {
                     this.result.SetState((QueryMode)1);
                 }
