@@ -154,9 +154,9 @@ namespace QueryEngine
 			{
 				QueryHandlerBase.GenerateSchemaFilesFlag.Enter();
 			}
-			ConnectionMode mode = SchemaHelper.ResolveTableSource(Connection.GetLocation(), this.GetCollation(), table);
 			try
 			{
+				ConnectionMode mode = SchemaHelper.ResolveTableSource(Connection.GetLocation(), this.GetCollation(), table);
 				if (mode == ConnectionMode.SchemaFile)
 				{
 					ResultList<IRequestParameters> rows = this.FetchRows(table, true);
