@@ -103,11 +103,11 @@ namespace QueryEngine
 					sql.eW(", ");
 				}
 
-				sql.eW("[").eW(names[i]).eW("]");
+				sql.eW("[").eW(names[i].Replace("]", "]]")).eW("]");
 			}
 
-			// Names and the table are wrapped in brackets but not escaped, so a name containing
-			// "]" yields a broken statement.
+			// Names are wrapped in brackets with "]" doubled; the table is wrapped in brackets
+			// but not escaped, so a table name containing "]" yields a broken statement.
 			return CacheQuery.h("SELECT " + sql.ToString() + " FROM [" + table + "]");
 		}
 
@@ -446,6 +446,11 @@ namespace QueryEngine
 		private void AddJoinedTableColumn(int colnum, NamedExpression reqcol, TypedHashtable<string, DescriptorCollection> schemaTables)
 		{
 			string tname = reqcol.TableNameText();
+			if (MetadataHelper.Hs(tname))
+			{
+				tname = dbName;
+			}
+
 			// see if it's a table alias
 			TableReference2 tabAlias = query.Qp(tname);
 			if (tabAlias != null)
