@@ -98,10 +98,13 @@ namespace QueryEngine
 		public override void Accept(IVisitor visitor)
 		{
 			visitor.OnMetadataVisit(this);
-			// Columns are visited with no null check, so this fails when no column list was set.
-			foreach (NamedExpression item in columns)
+			// Columns are visited only when a column list was set.
+			if (columns != null)
 			{
-				item.Accept(visitor);
+				foreach (NamedExpression item in columns)
+				{
+					item.Accept(visitor);
+				}
 			}
 			foreach (TableReference2 item2 in sources)
 			{
