@@ -269,6 +269,7 @@ namespace QueryEngine
                     string tableName = column.GetPosition().GetTableName();
                     if (name.Equals("*"))
                     {
+                        int order = column.GetGroupIndex();
                         using (SortedDictionary<string, ColumnMap.ColumnEntry>.ValueCollection.Enumerator entries = source.Values.GetEnumerator())
                         {
                             while (entries.MoveNext())
@@ -278,7 +279,6 @@ namespace QueryEngine
                                 {
                                     ThrowDuplicateColumn(column.GetName(), column.GetPosition());
                                 }
-                                int order = column.GetGroupIndex();
                                 // RemoveEntry runs once for each source entry on the same star
                                 // column. Only the first call finds the star still in its entry,
                                 // so later calls depend on how the entries list handles removing
@@ -658,10 +658,9 @@ namespace QueryEngine
                 int index = -1;
                 if (column.JO())
                 {
-                    // Ordinals are read as written, with no offset and no range check, so ORDER BY
-                    // 1 looks up list index 1. An ordinal at or past the end of the list makes
-                    // columns.E fail.
-                    index = ParseOrdinal(column.GetAlias2());
+                    // Ordinals are one-based, with no range check, so ORDER BY 1 looks up list
+                    // index 0. An ordinal past the end of the list makes columns.E fail.
+                    index = ParseOrdinal(column.GetAlias2()) - 1;
                 }
                 if ((index < 0) && (column.JO() || column.JK() || column.IsFlagged()))
                 {
@@ -982,7 +981,7 @@ namespace QueryEngine
         protected override void ResetState(ResultList<IChainable<ITableStore>> chain)
         {
             base.ResetState(chain);
-            this.columnMap.Clear();
+            this.columnMap = new ColumnMap();
         }
 
         protected override void AssignColumnNumbers(int start, IExecutionState state)
