@@ -948,6 +948,7 @@ using QueryEngine;
 			this._Timeout = "60";
 			this._Verbosity = "1";
 			this._undocumentedProperties = null;
+			base.Clear();
 		}
 
 		/// <summary>
@@ -1395,10 +1396,10 @@ using QueryEngine;
 
 			// This fallback runs only when no documented keyword matched. The keyword is already
 			// free of whitespace but keeps its case, and the list holds lowercase names, so
-			// "CacheOptions" is not found while "cacheoptions" is. Dictionary.Add throws an
-			// ArgumentException when the same extra keyword is set twice before Clear.
+			// "CacheOptions" is not found while "cacheoptions" is. Setting the same extra
+			// keyword again before Clear replaces its earlier value.
 			if (ProviderUndocumentedPropertyList.Contains(keyword)) {
-				UndocumentedProperties.Add(keyword, Convert.ToString(value));
+				UndocumentedProperties[keyword] = Convert.ToString(value);
 				return true;
 			}
 
