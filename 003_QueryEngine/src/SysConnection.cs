@@ -666,13 +666,13 @@ namespace QueryEngine
 							schema = row.GetText("BaseSchemaName");
 						}
 					}
-					// A TableName or ColumnName value on the row overrides the upper-cased names
-					// set above, and a TableName also carries into later rows through tableName.
-					if (row.GetText("TableName") != null)
+					// A TableName or ColumnName value on the row fills in a name only when none
+					// was set above.
+					if (rowTable == null && row.GetText("TableName") != null)
 					{
-						tableName = row.GetText("TableName");
+						rowTable = row.GetText("TableName");
 					}
-					if (row.GetText("ColumnName") != null)
+					if (columnName == null && row.GetText("ColumnName") != null)
 					{
 						columnName = row.GetText("ColumnName");
 					}
@@ -684,7 +684,7 @@ namespace QueryEngine
 					string properties = row.GetText("PROPERTIES");
 					string references = row.GetText("REFERENCES");
 					ColumnOptions attributes = ToColumnOptions(row);
-					ColumnInfo item = SchemaHelper.CreateColumnDef(catalog, schema, tableName, columnName, columnSize, ordinal++, dataType, isKey, isReadOnly, isNullable, description, properties, scale, isGenerated, ownedByDb, isHidden, isAutoIncrement, references, attributes);
+					ColumnInfo item = SchemaHelper.CreateColumnDef(catalog, schema, rowTable, columnName, columnSize, ordinal++, dataType, isKey, isReadOnly, isNullable, description, properties, scale, isGenerated, ownedByDb, isHidden, isAutoIncrement, references, attributes);
 					columns.Add(item);
 				}
 			}
