@@ -274,12 +274,13 @@ namespace QueryEngine {
             // Check to see if the cache is now valid.
             if (!EnsureCache(statement, aMethod)) return null;
 
+            IDataReader results = null;
             try {
                 connection.M();
                 // The query is always rendered in the Sqlite dialect because the cache database is
                 // SQLite, whatever dialect the source uses.
                 string sqlText = IDialect.y("Sqlite").Wy(query.T());
-                IDataReader results = connection.r(sqlText, (CommandBehavior)statement.GetFlags(), statement.GetParameters());
+                results = connection.r(sqlText, (CommandBehavior)statement.GetFlags(), statement.GetParameters());
                 ResultList<IRequestParameters> cols = CacheManager.ReadReaderRows(results, cnxn);
                 ReaderSchemaBuilder cacheSchemaMgr = new ReaderSchemaBuilder(cnxn, connection, results, containsFrom);
                 // Walking the query with the schema builder binds every selected column to the
@@ -297,6 +298,7 @@ namespace QueryEngine {
             } finally {
                 // Guarded because RemoveEntry may have purged and cleared the connection in the
                 // catch above.
+                if (results != null) results.Dispose();
                 if (connection != null) connection.r();
             }
             return null;
@@ -409,7 +411,7 @@ namespace QueryEngine {
                 CacheEntry meta = cache.GetEntry(name);
                 // Uses the expiration stored at fill time, not the cache's current timeout, so
                 // SetTimeout does not change entries already stored.
-                if (meta.IsExpired()) cache.InvalidateTable(name);
+                if (meta != null && meta.IsExpired()) cache.InvalidateTable(name);
             }
         }
 
