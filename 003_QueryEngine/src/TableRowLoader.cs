@@ -38,7 +38,7 @@ namespace QueryEngine
 					IRequestParameters firstRow = cachedResults.Ru(0);
 					// Checking the first cached row only: one null selected column marks the whole
 					// result as incomplete.
-					if (obj != null && this.query.B().GetColumns().r() > 0)
+					if (obj != null)
 					{
 						ListEnumerator<NamedExpression> enumerator = this.query.B().GetColumns().T();
 						try
@@ -180,8 +180,8 @@ namespace QueryEngine
 		private static bool IsIntegerLiteral(string value)
 		{
 			long number;
-			// A null value counts as an integer literal here, so it is written bare.
-			return value == null || long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number);
+			// A null value does not count as an integer literal here, so it is quoted.
+			return value != null && long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number);
 		}
 
 		private static string EscapeLiteral(string value)
