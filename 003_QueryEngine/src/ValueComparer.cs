@@ -211,7 +211,7 @@ namespace QueryEngine
                             {
                                 DateTimeValue dateTime = converter.k(a, null);
                                 DateTimeValue dateTime2 = converter.k(b, null);
-                                flag = (dateTime2 == null);
+                                flag = (dateTime == null || dateTime2 == null);
                                 if (flag)
                                 {
                                     result = false;
@@ -300,7 +300,7 @@ namespace QueryEngine
                         {
                             DateTimeValue dateTime = converter.k(a, null);
                             DateTimeValue dateTime2 = converter.k(b, null);
-                            flag = (dateTime2 == null);
+                            flag = (dateTime == null || dateTime2 == null);
                             if (flag)
                             {
                                 result = false;
@@ -386,7 +386,7 @@ namespace QueryEngine
                         {
                             DateTimeValue dateTime = converter.k(a, null);
                             DateTimeValue dateTime2 = converter.k(b, null);
-                            flag = (dateTime2 == null);
+                            flag = (dateTime == null || dateTime2 == null);
                             if (flag)
                             {
                                 result = false;
