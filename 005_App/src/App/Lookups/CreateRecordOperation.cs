@@ -428,12 +428,11 @@ namespace App.Lookups
 		ResultWriter.Lj();
       }else{
         // A path equal to the closing name was one segment long and is cleared outright; otherwise
-        // the "_name" suffix is removed. Replace drops every "_name" occurrence, so a segment name
-        // repeated in one path removes more than the last segment.
+        // the trailing "_name" suffix is removed, leaving earlier segments untouched.
         if(fieldPath.Equals(p)){
           fieldPath = "";
-        }else{
-          fieldPath = fieldPath.Replace("_" + p,"");
+        }else if(fieldPath.EndsWith("_" + p, StringComparison.Ordinal)){
+          fieldPath = fieldPath.Substring(0, fieldPath.Length - p.Length - 1);
         }
       }
       // Depth drops after the record check so the check sees the depth the element was opened at.
