@@ -53,8 +53,8 @@ namespace App.Lookups
 					}
 				}
 				while (searching);
-				// An empty lineXml means no line element was found at all.
-				if (CodecHelper.pe(lineXml))
+				// A cleared searching flag means no line carried the requested LineSequenceNumber.
+				if (!searching)
 				{
 					throw new GpException("Id " + lineId + " does not exist for the table " + cch + ".");
 				}
