@@ -68,7 +68,7 @@ namespace App.Lookups
 				{
 					response = response.Replace("<a:Lines/>", "<a:Lines>" + lineRecord + "</a:Lines>");
 				}
-				ccf.FB("record", string.Format(RecordTemplate, (object)createObject, (object)response));
+				ccf.FB("record", string.Format(RecordTemplate, (object)(CodecHelper.pe(createObject) ? gpObject : createObject), (object)response));
 				((IDataConnection)context).Mg((IOperation)new GpUpdateRecordOperation(), ccf, (IResponseSink)this);
 			}
 		}
