@@ -142,6 +142,7 @@ namespace App.Lookups
 		private void AppendLines(string column, string linesResponse)
 		{
 			string linesTable = cch + "Lines";
+			linesXml = new TextBuilder();
 			rowElement = cch + "Line";
 			inLines = true;
 			ConnectionOptions[] lineColumns = QueryColumns(linesTable);
