@@ -209,6 +209,7 @@ namespace dpp150e
 					
 			// The rebuilt lines are wrapped in an element named S plus "Lines", with one Row
 			// element per line.
+			sLines = new gaf();
 			sLines.IP("<").IP(tableName + "Lines").IP(">");		
 
 			xmlDocument= new MW(this);
@@ -216,8 +217,7 @@ namespace dpp150e
 			xmlDocument.Lo(XmlDoc);
 
 			sLines.IP("</").IP(tableName + "Lines").IP(">");		
-			// The column gets the whole of sLines, so text left from an earlier lines value is
-			// kept as well.
+			// The column gets the whole of sLines, which holds only this lines value.
 			p.Vn(nodeName,sLines.ToString());
 		}
 
