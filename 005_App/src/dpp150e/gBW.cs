@@ -73,6 +73,8 @@ namespace dpp150e
 				}
 
 				// Now Create the New record
+				if(gta.AM(createObj))
+					createObj = gpObj;
 				base.f.CX("record", String.Format(createXml, createObj, getResult));
 				((gSI)criteria).Qr(new gBI(),base.f,this);
 
