@@ -167,6 +167,7 @@ namespace dpp150e
 				// XPath positions start at 1, so child i is addressed as [i+1].
 				xmlDoc.LC(xPath + "a:Lines/" + parentTableName + "[" + (i+1) + "]/a:Key/a:LineSequenceNumber/");
 				readValueOfLineID = xmlDoc.i();
+				xmlDoc.LC(xPath + "a:Lines/");
 				if (!gta.AM(readValueOfLineID) )
 				{
 					// The line contained a value we want
@@ -317,7 +318,7 @@ namespace dpp150e
                             }
                             else
                             {
-                                res.R(key, res.IndexOf(previous));
+                                res.R(key, res.IndexOf(previous) + 1);
                                 appenedOrder.W(repl);
                             }
                         }
