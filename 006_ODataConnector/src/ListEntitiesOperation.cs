@@ -9,13 +9,13 @@ namespace ODataConnector {
             context.WQ(new ResponseSchema(), Query, this);
             for (int index = 0; index < Records.I(); index++) {
                 EntityRecord record = (EntityRecord)Records.G(index);
-                string kind = record.re("kind");
+                string kind = record.re("kind") ?? "EntitySet";
                 // Only "EntitySet" and "Singleton" entries become output rows; other kinds, such
-                // as function imports, are dropped. A record without "kind" would fail on Equals.
+                // as function imports, are dropped. A record without "kind" is an entity set.
                 if (kind.Equals("EntitySet") || kind.Equals("Singleton")) {
                     context.uT("name", record.re("name"));
                     context.uT("href", record.re("href"));
-                    context.uT("kind", record.re("kind"));
+                    context.uT("kind", kind);
                     // Ve() is called once per accepted record, after its three fields are set, so
                     // each call emits one row with name, href and kind.
                     context.Ve();
