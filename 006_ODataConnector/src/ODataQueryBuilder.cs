@@ -71,7 +71,7 @@ namespace ODataConnector {
 			EntityRecord connection = service.VN ("_connection");
 			string columnSize = connection.re ("columnsize");
 			string defaultColumnSize = connection.re ("defaultcolumnsize");
-			bool useIdUrl = DelimitedListParser.z (connection.re ("useidurl"), false);
+			bool useIdUrl = DelimitedListParser.z (connection.re ("useidurl"), true);
 			bool useEtags = DelimitedListParser.z (connection.re ("useetags"), false);
 			if (Entries.I () > 0) {
 				// Using only the first response
@@ -399,9 +399,8 @@ namespace ODataConnector {
 			ServiceHost service = (ServiceHost)Host.rh ("language.service");
 			EntityRecord connection = service.VN ("_connection");
 			EntityRecord queryInfo = service.VN ("_query");
-			// Here useidurl defaults to true, unlike BuildColumns where it defaults to false. A
-			// connection that leaves it unset therefore gets Id columns in neither place and is
-			// still keyed by id here.
+			// Here useidurl defaults to true, as it does in BuildColumns, so a connection that
+			// leaves it unset gets an Id column and is keyed by id here.
 			bool useIdUrl = DelimitedListParser.z (connection.re ("useidurl"), true);
 			if (useIdUrl) {
 				key = row.P ("id");
@@ -530,10 +529,11 @@ namespace ODataConnector {
 
 		/// <summary>
 		/// Turns a raw key value into a URL literal for the given OData version. The type is
-		/// matched in lower case, so callers pass lower-cased names; any other case falls through
-		/// unchanged. Types not listed are returned as is.
+		/// matched in lower case, whatever case the caller passes. Types not listed are returned
+		/// as is.
 		/// </summary>
 		private static string FormatKeyValue (string type, string value, double odataVersion) {
+			type = type.ToLower ();
 			// Version 4 writes dates and times bare, while earlier versions wrap them in typed
 			// quotes. For example a version 3 Edm.Int64 value 5 becomes "5l", and a string
 			// "O'Neil" becomes "'O''Neil'" when yi doubles quotes.
@@ -551,6 +551,8 @@ namespace ODataConnector {
 					value = "binary'" + value + "'";
 				} else if (type.Equals ("edm.duration")) {
 					value = "duration'" + value + "'";
+				} else if (type.Equals ("edm.string")) {
+					value = "'" + DelimitedListParser.yi (value) + "'";
 				}
 			} else {
 				if (type.Equals ("edm.datetime")) {
