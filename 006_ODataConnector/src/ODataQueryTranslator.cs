@@ -160,7 +160,7 @@ namespace ODataConnector {
 				result = select;
 			} else if (StringHelper.L(name, ODataOrderBy)) {
 				TextBuilder orderBy = new TextBuilder();
-				if (options.Q.bed != null && options.Q.bed.x != null) {
+				if (options.Q != null && options.Q.bed != null && options.Q.bed.x != null) {
 					using (SequenceEnumerator<OrderByItem> items = options.Q.bed.x.v()) {
 						while (items.MoveNext()) {
 							OrderByItem item = items.Current;
@@ -214,8 +214,8 @@ namespace ODataConnector {
 				result = orderBy.ToString();
 			} else if (StringHelper.L(name, ODataFilter)) {
 				TextBuilder filterText = new TextBuilder();
-				if (options.Q != null && options.Q.J() != null && options.Q.J().bdr != null) {
-					AppendFilter(options.Q.J().bdr, filterText, options.G, options, options.Q.J().bdo, columnMaps.P(tableName.ToLower()), options.Q.J().bdp);
+				if (filter != null) {
+					AppendFilter(filter, filterText, options.G, options, options.Q != null && options.Q.J() != null ? options.Q.J().bdo : null, columnMaps.P(tableName.ToLower()), tableName);
 				}
 				result = filterText.ToString();
 			} else {
@@ -267,8 +267,8 @@ namespace ODataConnector {
 				}
 				result = table + ".";
 			}
-			using (SequenceEnumerator<PropertyNode> nodes = selectedNodes.v()) {
-				while (nodes.MoveNext()) {
+			using (SequenceEnumerator<PropertyNode> nodes = selectedNodes != null ? selectedNodes.v() : null) {
+				while (nodes != null && nodes.MoveNext()) {
 					PropertyNode node = nodes.Current;
 					// if valid we use the field name as required by NAV
 					if (node.G.Equals(field)) {
@@ -503,9 +503,6 @@ namespace ODataConnector {
 					if (isCollection) {
 						// Column references are not formatted, so they stay bare field names.
 						// Parameters are always formatted.
-						if (valueKind != OperandKind.bmt || valueOperand.d()) {
-							literal = FormatLiteral(literal, dataType, enumPrefix);
-						}
 						string quantifier = "all";
 						if (odataOp.ToUpper().Equals("LIKE")) {
 							odataOp = "eq";
@@ -515,6 +512,9 @@ namespace ODataConnector {
 								literal = StringHelper.n(literal, 0, literal.Length - 1);
 							}
 							quantifier = "any";
+						}
+						if (valueKind != OperandKind.bmt || valueOperand.d()) {
+							literal = FormatLiteral(literal, dataType, enumPrefix);
 						}
 						output.rQ("(");
 						output.rQ(path + "/" + quantifier + "(x: x");
