@@ -341,7 +341,7 @@ namespace ODataConnector
 				// above still run.
 				if(rowOffset > rowLimit && rowLimit > 0) continue;
 				this.emitRow("",currentResult,rowOffset);
-				Host.SetOutput("rows@next", nextLink);
+				Host.SetOutput("rows@next", this.UseRowOffsets && !DelimitedListParser.IsNullOrEmpty(nextLink) ? rowOffset + "|" + nextLink : nextLink);
 				Host.Emit();
 				UsedColumnNames.Clear();
 			}
