@@ -935,6 +935,7 @@ namespace SelneVio.DynamicsNAV {
     /// Clears and resets the connection string to its default values.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       
                 // These defaults must stay in step with the DefaultValue attributes and with the
                 // reset values in Remove.
@@ -1438,6 +1439,7 @@ namespace SelneVio.DynamicsNAV {
       }
       // Only reached when no documented keyword matched. The key is tested after whitespace
       // removal against entries that were stored lowercase and without whitespace.
+      key = key.ToLower();
       if (ProviderUndocumentedPropertyList.Contains(key)) { // property is one of the undocumented connection string properties names in the connector
         // A later write to the same key replaces the earlier value. These values are kept apart
         // from the base dictionary and so do not appear in ConnectionString.
