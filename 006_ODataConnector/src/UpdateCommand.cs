@@ -164,6 +164,9 @@ namespace ODataConnector
 					SessionSettings column = new SessionSettings();
 					column.Name = result.Get("columnname");
 					column.Description = result.Get("other:int_ColumnName");
+					if(DelimitedListParser.IsNullOrEmpty(column.Description)) {
+						column.Description = column.Name;
+					}
 
 					if(column.Description.StartsWith("MelmeTro."))
 					{
@@ -281,7 +284,7 @@ namespace ODataConnector
 
 				string createTempTable ="";
 				if(useIDURL){
-					createTempTable = "CREATE TABLE LastResultInfo#TEMP (Id VARCHAR(30), Success Boolean, ErrorStatusCode Integer, ErrorMessage VARCHAR(2000))";
+					createTempTable = "CREATE TABLE LastResultInfo#TEMP (Id VARCHAR(2000), Success Boolean, ErrorStatusCode Integer, ErrorMessage VARCHAR(2000))";
 				} else {
 					KeyEnumerator iter = inlineKeyRelationships.Keys();
 					string keyCols = "";
