@@ -98,11 +98,15 @@ namespace App.Errors {
 				XRetValParser.SetTransformFromRSS(false);
 				XRetValParser.Parse(sJSONResults);
 
-				// mColumns lives across pages and is never cleared, so columns seen on earlier
-				// pages are written again after each later page.
+				// mColumns lives across pages and is never cleared, so columns already written
+				// on earlier pages are skipped through mWrittenColumns.
 				ResultIterator columns = mColumns.GetValueIterator();
 				while (columns.MoveNext()) {
 					ColumnInfo column = (ColumnInfo)columns.GetCurrent();
+					if (mWrittenColumns.ContainsKey(column.xpath + "_" + column.columnType)) {
+						continue;
+					}
+					mWrittenColumns.Add(column.xpath + "_" + column.columnType, column);
 					oConfig.SetOutput("columnname", column.columnName);
 					oConfig.SetOutput("xpath", column.xpath);
 					oConfig.SetOutput("type", column.columnType);
@@ -264,6 +268,7 @@ namespace App.Errors {
 		public void OnNumberField(string name, int level, string value) {}
 
 		private ColumnDictionary mColumns = new ColumnDictionary();
+		private ColumnDictionary mWrittenColumns = new ColumnDictionary();
 		private TextBuffer sbCurrentPath = new TextBuffer();
 		private TextBuffer sbAWSDDPostJSONRespEXSK = new TextBuffer();
 		private string sCurrentValue = "";
