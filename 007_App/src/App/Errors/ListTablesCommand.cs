@@ -84,7 +84,8 @@ namespace App.Errors {
 			// only once the parse has finished.
 			if (lastError == null && mFlush) {
 				try { moContext.Flush(); } catch (PipelineException e) { lastError = e; }
-			} else if (lastError != null) {
+			}
+			if (lastError != null) {
 				throw new CommandException(JsonHelper.GetExceptionMessage(lastError));
 			}
 		}
