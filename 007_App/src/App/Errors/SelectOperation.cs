@@ -114,13 +114,17 @@ namespace App.Errors
             this.L.dE("SeparatorCharacter", SeparatorParser.o(this.M.xd("SeparatorCharacter")));
             this.L.dE("TableName", this.tableName);
             this.rows.Clear();
-            // remaining is set only when an offset exists, so on the first page a Query gets Limit
-            // -1.
+            // remaining is the limit less the rows already returned, or the whole limit on the
+            // first page.
             if (this.limit > 0)
             {
                 if (this.offset > 0)
                 {
                     this.remaining = this.limit - this.offset;
+                }
+                else
+                {
+                    this.remaining = this.limit;
                 }
                 // Scans are sent no Limit; the row cap is applied in WriteRows instead.
                 if (!(operation is ScanOperation))
