@@ -32,14 +32,13 @@ namespace dds150K {
       postString.pd("{\r\n");
       if(!iJM.IT(connection.nA("tablestartname")))
       {
-        postString.pd("  \"ExclusiveStartTableName\": " + iJM.ID(connection.nA("tablestartname")) + ",\r\n");
+        postString.pd("  \"ExclusiveStartTableName\": " + iJM.ID(connection.nA("tablestartname")) + (iJM.IT(connection.nA("limit")) ? "" : ",") + "\r\n");
       }
       // Limit is inserted without quotes, so it must be a number; when it is given it is the last
       // field and has no trailing comma.
       if(!iJM.IT(connection.nA("limit")))
       {
-      // If only tablestartname is given, its trailing comma comes right before "}", so the body is
-      // not valid JSON.
+      // If only tablestartname is given, it is the last field and has no trailing comma.
       postString.pd("  \"Limit\": " + connection.nA("limit") + "\r\n");
       }
       postString.pd("}");
