@@ -57,6 +57,9 @@ namespace dds150K {
       if(!iJM.IT(connection.nA("ExpressionAttributeNames"))) {
         postString.pd(connection.nA("ExpressionAttributeNames") + ",\r\n");
       }
+      if(!iJM.IT(connection.nA("ExpressionAttributeValues"))) {
+        postString.pd(connection.nA("ExpressionAttributeValues") + ",\r\n");
+      }
       if(!iJM.IT(connection.nA("ProjectionExpression")))
       {
         postString.pd(connection.nA("ProjectionExpression") + ",\r\n");
