@@ -689,6 +689,7 @@ namespace dds150K
 
             if (maxCount > 0)
             {
+                pageLimit = maxCount;
                 if (returnedSoFar > 0)
                 {
                     // With a row limit of 500 and 120 rows already returned, the next request asks
