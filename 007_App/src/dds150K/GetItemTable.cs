@@ -144,7 +144,7 @@ for(;i<connection.nj("key_name");) {
         try {
           this._connection.nQ();
         } catch(ivM ex2) {
-          _secondTimeExecuting = ex2;
+          throw new iJT(iJM.CC(ex2));
         }
       } else {
         if(_secondTimeExecuting != null) {
