@@ -299,9 +299,9 @@ namespace CodeMessages
                 else
                 {
                     System.DateTime parsedDate;
-                    // With no formats given, DateTime.TryParse uses the current thread culture,
-                    // not this.culture.
-                    if(System.DateTime.TryParse(value,out parsedDate))
+                    // With no formats given, DateTime.TryParse uses this.culture.
+                    CultureInfo dateCulture = ( !(StringUtil.SB(this.culture))) ? ( CultureInfo.GetCultureInfo (this.culture)) : ( CultureInfo.InvariantCulture);
+                    if(System.DateTime.TryParse(value,dateCulture,DateTimeStyles.None,out parsedDate))
                     {
                         if(!((parsedDate.Hour==0 && parsedDate.Minute==0 && parsedDate.Second==0)))
                         {
@@ -426,9 +426,8 @@ namespace CodeMessages
         ///
         public override int GetHashCode()
         {
-            // Uses the identity hash while Equals compares by column name, so two equal detectors
-            // can have different hash codes.
-            int result = base.GetHashCode();
+            // Uses the column name, as Equals does, so equal detectors share a hash code.
+            int result = (this.name==null)?(0):(this.name.GetHashCode());
             return result;
         }
         ///
