@@ -121,6 +121,7 @@ namespace CodeMessages
 				query.Append("SELECT * FROM ").Append(schemaTable).Append(" WHERE ").Append(this.connection.B().H(tableColumn)).Append(" = '").Append(tableName.Replace("'", "''")).Append("'");
 			}
 		    acquired = false;
+		    reader = null;
 		    try
 		    {
 		        // The connection is taken only when the dialect asks for it, and acquired records
@@ -176,6 +177,17 @@ namespace CodeMessages
 		    }
 		    finally
 		    {
+		        try
+		        {
+		            skip = reader == null;
+		            if (!skip)
+		            {
+		                reader.Dispose();
+		            }
+		        }
+		        catch (Exception)
+		        {
+		        }
 		        try
 		        {
 		            skip = !acquired;
@@ -275,6 +287,7 @@ namespace CodeMessages
 		    try
 		    {
 		        this.LoadColumnsFromResult();
+		        error = null;
 		    }
 		    catch (Exception ex)
 		    {
@@ -346,6 +359,10 @@ namespace CodeMessages
 		if (!skip)
 		{
 			columnOrder = new int[count];
+			for (position = 0; position < count; position++)
+			{
+				columnOrder[position] = -1;
+			}
 
 		    index = 0;
 			ItemEnumerator<ColumnInfo> enumerator = columns.U();
@@ -355,8 +372,8 @@ namespace CodeMessages
 				{
 					column = enumerator.Current;
 
-				    // Names match case-insensitively. A field with no matching column keeps 0 in
-				    // columnOrder and so reads into the first column.
+				    // Names match case-insensitively. A field with no matching column keeps -1 in
+				    // columnOrder and is skipped.
 				    for (position = 0; position < count; position++)
 				    {
 				        // GetColumnName takes a 1-based ordinal, hence position + 1.
@@ -384,6 +401,11 @@ namespace CodeMessages
 
 	    for (field = 0; field < columnOrder.Length; field++)
 	    {
+			skip = columnOrder[field] < 0;
+			if (skip)
+			{
+				continue;
+			}
 			current = columns.pr(columnOrder[field]);
 			dbType = current.GetDbType();
 
@@ -418,7 +440,7 @@ namespace CodeMessages
 		    fieldValue = result != null ? value : GetFieldValue(reader, field + 1);
 		    // DateTime values are rewritten by the dialect only when the wrapper's setting asks
 		    // for it.
-		    skip = !this.connection.M().YR() || fieldValue == null || !(fieldValue is DateTime);
+		    skip = this.connection == null || !this.connection.M().YR() || fieldValue == null || !(fieldValue is DateTime);
 			if (!skip)
 			{
 			    fieldValue = this.connection.B().CI().oL(fieldValue, dbType);
@@ -448,7 +470,7 @@ namespace CodeMessages
 						truncationWarnings.U(current.GetName(), dataLength);
 					}
 				}
-				else
+				else if (this.connection != null)
 				{
 				    ConnectionWrapper log = this.connection;
 				    log.X(
@@ -556,6 +578,11 @@ namespace CodeMessages
 				for (int i = 0; i < order.Length; i++)
 				{
 				    position = order[i];
+				    condition = position < 0;
+				    if (condition)
+				    {
+				        continue;
+				    }
 				    result[index++] = columns.pr(position).GetValue();
 				}
 			}
@@ -660,12 +687,12 @@ namespace CodeMessages
 		return value;
 	}
 	/// <summary>
-	/// Takes a 1-based ordinal. The name comes from the schema table's DataColumn at that index.
+	/// Takes a 1-based ordinal. The name comes from the reader's field at that index.
 	/// </summary>
 	public static string GetColumnName(IDataReader reader, int ordinal)
 	{
 		ordinal--;
-	    string name = reader.GetSchemaTable().Columns[ordinal].ColumnName;
+	    string name = reader.GetName(ordinal);
 		return name;
 	}
 	public static int GetFieldCount(IDataReader reader)
