@@ -207,9 +207,8 @@ namespace CodeMessages
                             }
                         }
 
-                        // Once countFunction is set, this function and every later function in the
-                        // list are left out of the aggregation list.
-                        if (countFunction == null)
+                        // The count function itself is left out of the aggregation list.
+                        if (function != countFunction)
                         {
                             functions.Add(function);
                         }
