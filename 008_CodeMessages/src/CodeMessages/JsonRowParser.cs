@@ -719,7 +719,7 @@ namespace CodeMessages
 				// Go back up the tree when a set of child objects ends
 				if (pathFilter.ContainsKey(pathBuilder.ToString()) || (this.aggregationMode && this.inMappedRecord && this.elementPath.Equals("/json/aggregations") && pathBuilder.ToString().EndsWith("buckets")))
 				{
-					if (this.aggregationMode && currentNode.ColumnNames.R(currentNode.ColumnNames.U() - 1).Equals("es:" + lastElement))
+					if (this.aggregationMode && currentNode.ColumnNames.U() > 0 && currentNode.ColumnNames.R(currentNode.ColumnNames.U() - 1).Equals("es:" + lastElement))
 					{
 						currentNode = currentNode.Parent;
 					}
