@@ -495,6 +495,7 @@ namespace CodeMessages
     /// </summary>
     public override string Format (string value, string[] args)
     {
+      dbType = 0;
       if (args != null && args.Length > 0) {
         if (args[0].ToLower().Equals("sqlite")) {
           dbType = 1;
