@@ -25,7 +25,7 @@ namespace CodeMessages
             {
                 throw new CacheException(StringUtil.GetName(this), "You must set one parameter.");
             }
-            return "<span style=" + parameters[0] + ">" + value + "</span>";
+            return "<span style=\"" + parameters[0] + "\">" + value + "</span>";
         }
     }
 }
