@@ -481,11 +481,11 @@ namespace CodeMessages
                 if (chunk.E() > 0)
                     chunk.Ic(",");
                 chunk.Ic(ReaderHelper.R(Connection.B(), others.pr(index).V()));
-                // Closes a group at each multiple of (max - keys), and at the last column. For
-                // example, with 2 keys the step is 124: columns 0..124 form the first group (125
+                // Closes a group after every (max - keys) columns, and at the last column. For
+                // example, with 2 keys the step is 124: columns 0..123 form the first group (124
                 // columns) and later groups hold 124 each.
-                int offset = index % (maxColumns - keyCount);
-                if (offset == 0 && index > 0 || index == others.a() - 1)
+                int offset = (index + 1) % (maxColumns - keyCount);
+                if (offset == 0 || index == others.a() - 1)
                 {
                     chunks.Add(chunk.ToString());
                     chunk.Y(0);
