@@ -166,13 +166,22 @@ namespace CodeMessages
                         {
                             // Matching ignores case, and the word becomes "1" or "0" as a numeric
                             // value.
+                            int start=position;
                             if(this.SkipString("true"))
                             {	
-                                return "1";
+                                if(position>=input.Length || !char.IsLetter(input[position]))
+                                {
+                                    return "1";
+                                }
+                                position=start;
                             }
                             if(this.SkipString("false"))
                             {
-                                return "0";
+                                if(position>=input.Length || !char.IsLetter(input[position]))
+                                {
+                                    return "0";
+                                }
+                                position=start;
                             }
                             token.Ic(ch);
                         }
