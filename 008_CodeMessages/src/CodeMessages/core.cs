@@ -623,14 +623,14 @@ internal class GoogleMeterFormatter : IFormatter {
     // Emits one img tag per value, in order. No values give an empty string.
     for(int i=0; i<values.Length; ++i){
       // The label defaults to each value followed by "%", and args[0] replaces it for every value.
-      // A value of 70 with no arguments gives chs=225x125&cht=gom&chd=t:70&chl=70%.
+      // A value of 70 with no arguments gives chs=225x125&cht=gom&chd=t:70&chl=70%25.
       label=values[i]+"%";
       flag=args.Length<=0;
       if(!flag){
         label=args[0];
       }
       html=html+"<img src='";
-      html=html+"http://chart.apis.google.com/chart?chs="+width+"x"+height+"&cht=gom&chd=t:"+values[i]+"&chl="+label;
+      html=html+"http://chart.apis.google.com/chart?chs="+width+"x"+height+"&cht=gom&chd=t:"+System.Uri.EscapeDataString(values[i] ?? "").Replace("'", "%27")+"&chl="+System.Uri.EscapeDataString(label ?? "").Replace("'", "%27");
       html=html+"'>";
     }
     return html; }
@@ -662,7 +662,7 @@ internal class GoogleQrCodeFormatter : IFormatter {
     // Emits one img tag per value, each carrying the same size and encoding.
     for(int i=0; i<values.Length; ++i){
       html=html+"<img src='";
-      html=html+"http://chart.apis.google.com/chart?chs="+width+"x"+height+"&cht=qr&chl="+values[i]+"&choe="+encoding;
+      html=html+"http://chart.apis.google.com/chart?chs="+width+"x"+height+"&cht=qr&chl="+System.Uri.EscapeDataString(values[i] ?? "").Replace("'", "%27")+"&choe="+encoding;
       html=html+"'>";
     }
     return html; }
