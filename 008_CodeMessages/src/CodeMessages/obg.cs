@@ -268,7 +268,7 @@ namespace CodeMessages
 
 			// The cursor's answer decides the flow: a new transaction is opened only after a
 			// commit and only if more rows follow, otherwise the batch is finished here.
-			bool continueBatch = surf.ke();
+			bool continueBatch = surf == null || surf.ke();
 			
 			if(continueBatch && didTransaction){
 				this.SetTransaction(null);
@@ -741,15 +741,14 @@ namespace CodeMessages
 				tmpC.Transaction = Transaction;
 				tmpC.CommandTimeout = commandTimeout;
 				this.reader = tmpC.ExecuteReader();
-				// Existing destination keys are stored as their values concatenated with no
-				// separator, so key tuples whose text joins to the same string count as the same
-				// row.
+				// Existing destination keys are stored as their values concatenated, each prefixed
+				// with its text length, so distinct key tuples give distinct strings.
 				while (reader.Read())
 				{
 					StringBuilder rowVals = new StringBuilder();
 					for (int i = 0; i < KeyOrdinals.Length; i++)
 					{
-						rowVals.Append(reader[i]);
+						AppendKeyPart(rowVals, reader[i]);
 					}
 					affectedRows.U(rowVals.ToString(), "");
 				}
@@ -792,7 +791,7 @@ namespace CodeMessages
 
 					for (int i = 0; i < KeyOrdinals.Length; i++)
 					{
-						tmpSB.Append(reader[KeyOrdinals[i]]);
+						AppendKeyPart(tmpSB, reader[KeyOrdinals[i]]);
 						this_primk[i] = reader[KeyOrdinals[i]];
 					}
 
@@ -830,6 +829,12 @@ namespace CodeMessages
 					surfConn.Close();
 				}
 			}
+		}
+
+		private static void AppendKeyPart(StringBuilder sb, object value)
+		{
+			string text = Convert.ToString(value);
+			sb.Append(text.Length).Append(':').Append(text);
 		}
 
 		public void SetTransaction(DbTransaction trans)
