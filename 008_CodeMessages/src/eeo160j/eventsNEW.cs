@@ -827,9 +827,9 @@ namespace eeo160j
                 schemas = aT.H(H.Lh("schemas"), true, ",");
             }
             var url = pTF.l(H.qh());
-            if (schemas != null && schemas.Length == 1)
+            if (schemas != null && schemas.Length > 0)
             {
-                url = url + schemas[0] + "/";
+                url = url + string.Join(",", schemas) + "/";
             }
             url += "_mapping";
             var engine = new Xm(H.qh(), pTF.k(H));
