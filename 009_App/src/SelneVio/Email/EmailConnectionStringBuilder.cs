@@ -683,6 +683,7 @@ namespace SelneVio.Email {
    _User = "";
    _Verbosity = "1";
    _undocumentedProperties = null;
+   base.Clear();
  }
 
  /// <summary>
@@ -1064,8 +1065,8 @@ namespace SelneVio.Email {
  }
  /// <summary>
  /// Whitespace is stripped but case is kept, so the named properties match in any case. The
- /// provider list below matches only lowercase keys, because List.Contains compares by exact
- /// string. For example, "maxlogsize" is accepted and "MaxLogSize" is not.
+ /// key is lowercased before the provider list lookup, so "maxlogsize" and "MaxLogSize" are both
+ /// accepted.
  /// </summary>
  bool TrySetValue(string key, object value) {
   key = Regex.Replace(key, @"\s+", string.Empty);
@@ -1187,8 +1188,8 @@ namespace SelneVio.Email {
   } else if (_comparer.Compare(key, "verbosity") == 0) {
    Verbosity = Convert.ToString(value);
    return true;
-  } else if (ProviderUndocumentedPropertyList.Contains(key)) {
-   UndocumentedProperties[key] = Convert.ToString(value);
+  } else if (ProviderUndocumentedPropertyList.Contains(key.ToLowerInvariant())) {
+   UndocumentedProperties[key.ToLowerInvariant()] = Convert.ToString(value);
    return true;
   } else {
    // Unknown keywords return false, and the indexer then turns that into ArgumentException.
