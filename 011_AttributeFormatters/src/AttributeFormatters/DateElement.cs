@@ -169,10 +169,9 @@ namespace AttributeFormatters
 					{
 						string currentFormat = formats[index];
 						value = CleanTimeZone(value);
-						// This compares the whole format string, not the current entry. "UNIX"
-						// takes effect only when it is the sole format given. When the value is
-						// not numeric, the loop runs on and no format is recorded.
-						if (format.Equals("UNIX"))
+						// This compares the current entry. When the value is not numeric, the
+						// loop runs on and no format is recorded.
+						if (currentFormat.Equals("UNIX"))
 						{
 							// The 0.5 default acts as a "not a number" marker, because a
 							// whole-second Unix value is never 0.5. A real fractional value of
@@ -723,63 +722,63 @@ namespace AttributeFormatters
 			value = value.Trim();
 			if (value.EndsWith(" UT", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" UT") + 1) + "+00:00";
+				value = value.Substring(0, value.LastIndexOf(" UT", StringComparison.OrdinalIgnoreCase) + 1) + "+00:00";
 			}
 			else if (value.EndsWith(" GMT", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" GMT") + 1) + "+00:00";
+				value = value.Substring(0, value.LastIndexOf(" GMT", StringComparison.OrdinalIgnoreCase) + 1) + "+00:00";
 			}
 			else if (value.EndsWith(" EST", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" EST") + 1) + "-05:00";
+				value = value.Substring(0, value.LastIndexOf(" EST", StringComparison.OrdinalIgnoreCase) + 1) + "-05:00";
 			}
 			else if (value.EndsWith(" EDT", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" EDT") + 1) + "-04:00";
+				value = value.Substring(0, value.LastIndexOf(" EDT", StringComparison.OrdinalIgnoreCase) + 1) + "-04:00";
 			}
 			else if (value.EndsWith(" CST", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" CST") + 1) + "-06:00";
+				value = value.Substring(0, value.LastIndexOf(" CST", StringComparison.OrdinalIgnoreCase) + 1) + "-06:00";
 			}
 			else if (value.EndsWith(" CDT", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" CDT") + 1) + "-05:00";
+				value = value.Substring(0, value.LastIndexOf(" CDT", StringComparison.OrdinalIgnoreCase) + 1) + "-05:00";
 			}
 			else if (value.EndsWith(" MST", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" MST") + 1) + "-07:00";
+				value = value.Substring(0, value.LastIndexOf(" MST", StringComparison.OrdinalIgnoreCase) + 1) + "-07:00";
 			}
 			else if (value.EndsWith(" MDT", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" MDT") + 1) + "-06:00";
+				value = value.Substring(0, value.LastIndexOf(" MDT", StringComparison.OrdinalIgnoreCase) + 1) + "-06:00";
 			}
 			else if (value.EndsWith(" PST", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" PST") + 1) + "-08:00";
+				value = value.Substring(0, value.LastIndexOf(" PST", StringComparison.OrdinalIgnoreCase) + 1) + "-08:00";
 			}
 			else if (value.EndsWith(" PDT", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" PDT") + 1) + "-07:00";
+				value = value.Substring(0, value.LastIndexOf(" PDT", StringComparison.OrdinalIgnoreCase) + 1) + "-07:00";
 			}
 			else if (value.EndsWith(" Z", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" Z") + 1) + "+00:00";
+				value = value.Substring(0, value.LastIndexOf(" Z", StringComparison.OrdinalIgnoreCase) + 1) + "+00:00";
 			}
 			else if (value.EndsWith(" A", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" A") + 1) + "-01:00";
+				value = value.Substring(0, value.LastIndexOf(" A", StringComparison.OrdinalIgnoreCase) + 1) + "-01:00";
 			}
 			else if (value.EndsWith(" M", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" M") + 1) + "-12:00";
+				value = value.Substring(0, value.LastIndexOf(" M", StringComparison.OrdinalIgnoreCase) + 1) + "-12:00";
 			}
 			else if (value.EndsWith(" N", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" N") + 1) + "+01:00";
+				value = value.Substring(0, value.LastIndexOf(" N", StringComparison.OrdinalIgnoreCase) + 1) + "+01:00";
 			}
 			else if (value.EndsWith(" Y", StringComparison.OrdinalIgnoreCase))
 			{
-				value = value.Substring(0, value.LastIndexOf(" Y") + 1) + "+12:00";
+				value = value.Substring(0, value.LastIndexOf(" Y", StringComparison.OrdinalIgnoreCase) + 1) + "+12:00";
 			}
 
 			return value;
@@ -828,6 +827,10 @@ namespace AttributeFormatters
 				if (offsetIndex < 0)
 				{
 					offsetIndex = content.LastIndexOf("-");
+					if (offsetIndex == 0)
+					{
+						offsetIndex = -1;
+					}
 				}
 				long ticks = 0;
 				if (offsetIndex > -1)
