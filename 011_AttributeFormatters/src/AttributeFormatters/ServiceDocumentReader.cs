@@ -63,6 +63,14 @@ namespace AttributeFormatters {
         WriteProperty("kind", ((WorkspaceItem)Workspaces.P(i)).Kind);
         EndRow();
       }
+      m = error == null;
+      if (!m) {
+        m = !(error is OperationException);
+        if (!m) {
+          throw (OperationException)error;
+        }
+        throw new OperationException("xml", ParseHelper.kg(error));
+      }
     }
 
     public void AppendChunk(byte[] d) {
