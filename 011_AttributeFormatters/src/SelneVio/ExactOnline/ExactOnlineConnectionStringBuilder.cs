@@ -578,13 +578,14 @@ namespace SelneVio.ExactOnline {
       }
 
       /// <summary>
-      /// This override resets the backing fields and the undocumented values but does not call
-      /// base.Clear, so entries already in the base dictionary stay. Each default here must match
+      /// This override clears the base dictionary and resets the backing fields and the
+      /// undocumented values. Each default here must match
       /// the DefaultValue attribute of its property and the value restored in Remove. Otherwise the
       /// property grid shows a changed value as non-default, or a removed key reverts to a
       /// different value.
       /// </summary>
       public override void Clear() {
+            base.Clear();
             _AutoCache = false;
             _CacheConnection = "";
             _CacheLocation = "";
