@@ -603,7 +603,7 @@ namespace dyo150R
                             fieldName = null;
                         }
                     }
-                    else if (L && k.ContainsKey(includePath))
+                    else if (L && k.ContainsKey(includePath + "@" + cjm.W(index)))
                     {
                         fieldName = (string)k.n(includePath + "@" + cjm.W(index));
                     }
