@@ -28,7 +28,7 @@ namespace dfo150w {
 
 				if (hasValue) {
 					request.Ly("<" + internalName + ">");
-					request.Ly(input.Lx(columnName));
+					request.Ly(System.Security.SecurityElement.Escape(input.Lx(columnName)));
 					request.Ly("</" + internalName + ">");
 				}
 			}
