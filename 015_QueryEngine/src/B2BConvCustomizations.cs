@@ -26,6 +26,7 @@ namespace QueryEngine
 			NodeList<OrderSpec> conditions = null;
 			OrderSpec extracted = null;
 			IQueryClause remainder = null;
+			IReferenceCondition remainderJoin = null;
 
 			while (table != null && table.GetJoin() != null)
 			{
@@ -90,6 +91,7 @@ namespace QueryEngine
 				if (!movable)
 				{
 					remainder = table;
+					remainderJoin = new IReferenceCondition(join.GetJoinKind(), remainder, condition);
 					break;
 				}
 				if (joins == null)
@@ -112,13 +114,13 @@ namespace QueryEngine
 			{
 				IQueryClause rebuilt = WithPredicate(joins.GetItem(index).GetTable(), chain);
 				OrderSpec joinCondition = conditions.GetAt(index);
-				chain = new IReferenceCondition(FeatureKind2.Inner, rebuilt, joinCondition);
+				chain = new IReferenceCondition(joins.GetItem(index).GetJoinKind(), rebuilt, joinCondition);
 			}
 
 			IQueryClause root = WithPredicate(query.GetFromClause(), chain);
-			// The remainder is inner-joined to the derived table with no condition of its own. Its
-			// original conditions stay inside its clause.
-			IReferenceCondition tail = remainder == null ? null : new IReferenceCondition(FeatureKind2.Inner, remainder, null);
+			// The remainder is joined to the derived table with the kind and condition of the join
+			// that ended the walk. Its further joins stay inside its clause.
+			IReferenceCondition tail = remainder == null ? null : remainderJoin;
 			string alias = StrategyBase.NextName("mj123456790");
 			IQueryClause derived = new IQueryClause(null, null, alias, alias, tail, root, null, null);
 			query.SetFromClause(derived);
