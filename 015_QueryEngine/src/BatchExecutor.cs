@@ -66,6 +66,7 @@ namespace QueryEngine
 			if (spec != null)
 			{
 				ColumnSpec specClone = null;
+				int removed = 0;
 				IReferenceList<INode> column = spec.vv();
 				int colSize = column.H();
 				for (int i = 0; i < colSize; i++)
@@ -101,8 +102,8 @@ namespace QueryEngine
 						tmp = literal.j() == LiteralKind.Null ? null : literal.S();
 					}
 
-					// The update mode is applied here even when the insert spec was chosen.
-					object objAfterMode = CallMode(tmp, tableUpdateParamMode);
+					// The mode matching the chosen spec is applied here.
+					object objAfterMode = CallMode(tmp, spec == bean.rN() ? tableUpdateParamMode : tableInsertParamMode);
 
 					// The spec is cloned lazily, only on the first changed value, so untouched
 					// rows keep sharing the original spec.
@@ -118,6 +119,7 @@ namespace QueryEngine
 						{
 							specClone.vR().Remove((ParameterMarker)c.vT());
 							specClone.vv().Remove(c);
+							removed++;
 						}
 						else
 						{
@@ -143,7 +145,7 @@ namespace QueryEngine
 									// value.
 									continue;
 								}
-								specClone.vv().e(i, new ColumnExpr(c.C(), c.S(), new ParameterMarker(nulParam)));
+								specClone.vv().e(i - removed, new ColumnExpr(c.C(), c.S(), new ParameterMarker(nulParam)));
 							}
 						}
 					}
