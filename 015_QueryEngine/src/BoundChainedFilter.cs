@@ -22,8 +22,8 @@ namespace QueryEngine
 
 		protected override ColumnDefinition BuildResultSet(ISchemaTable schema)
 		{
-			// Sized by link count, but one slot is filled per element of every link, so a link
-			// with more than one element overruns the array.
+			// Sized by link count at first; one slot is filled per element of every link, so the
+			// array grows when a link has more than one element.
 			IPairSource[] pairs = new IPairSource[GetFilters().Size()];
 			int index = 0;
 			ItemEnumerator<ChainLink> enumerator = GetFilters().GetItemEnumerator();
@@ -57,6 +57,10 @@ namespace QueryEngine
 							column = element.CreateColumnRef(-1, position);
 						}
 						position++;
+						if (index == pairs.Length)
+						{
+							Array.Resize(ref pairs, index + 1);
+						}
 						pairs[index++] = new PairHolder(column, columnSchema);
 					}
 				}
