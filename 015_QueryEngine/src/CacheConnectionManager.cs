@@ -227,8 +227,7 @@ namespace QueryEngine
             String path = "";
             String cacheLocation = connection.GetLocalLocation();
             String ODBCPath = StringHelper.EC(cacheLocation);
-            // This value is computed but its result is discarded below, so only the CacheLocation
-            // path can return early.
+            // This value is used only when the CacheLocation path is empty.
             String xmlPath = StringHelper.rm(connection.GetLocalLocation(), false);
 
             /* first check if the optional connection string, CacheLocation, is supplied. 
@@ -241,7 +240,7 @@ namespace QueryEngine
             }
             else if (!StringHelper.Ev(xmlPath))
             {
-                StringHelper.F((xmlPath), CacheFileName);
+                return StringHelper.F((xmlPath), CacheFileName);
             }
 
             /* cache file location is not found yet, so proceed with the following */
