@@ -270,9 +270,9 @@ namespace QueryEngine {
                 case 2:
                     this.names.Add(name);
                     // Closing an element at depth two records the element name as the view name
-                    // with the last captured query. With no query child this repeats the previous
-                    // view's query, or null for the first one.
+                    // with the last captured query. With no query child the query is null.
                     this.queries.Add(currentQuery);
+                    this.currentQuery = null;
                     break;
                 }
                 this.depth--;
