@@ -124,9 +124,9 @@ namespace QueryEngine {
                 command.SetQuery(request.GetQuery());
                 command.G(1);
                 command.cg();
-                // A rewritten query runs with a fresh, empty parameter list; the caller's
-                // parameters and flags are not passed on.
-                IResultSet result = command.Execute(new ParameterList());
+                // A rewritten query runs with the caller's parameters; the flags are not
+                // passed on.
+                IResultSet result = command.Execute(parameters);
                 return result;
             }
             return base.CreateCommandWith(request, parameters, flags);
