@@ -816,6 +816,7 @@ namespace QueryEngine
 			if (flag)
 			{
 				CachedResultSet.CachedPageState state = (CachedResultSet.CachedPageState)this.pageQueue.e(this.pageIndex);
+				this.pageOffset += (this.rows == null) ? 0 : this.rows.S();
 				this.columnMaps = state.maps;
 				this.rows = state.page;
 				this.pageRow = 0;
@@ -848,6 +849,10 @@ namespace QueryEngine
 					{
 						// Empty pages are skipped by recursing until rows arrive or the source
 						// runs out.
+						if (flag2)
+						{
+							this.pageOffset += num;
+						}
 						result = this.LoadNextPage();
 					}
 					else
