@@ -312,6 +312,10 @@ namespace QueryEngine
 			{
 				throw ErrorFactory.CreateException("ExecuteException", "The table [{0}] already exists.", new object[] { name.GetName() });
 			}
+			if (tables.ContainsEntry(name))
+			{
+				return;
+			}
 			TypedList<ColumnDefinition> columns = new TypedList<ColumnDefinition>();
 			int ordinal = 0;
 			IReferenceEnumerator<global::ColumnDefinition> enumerator = request.GetColumns().Enumerate();
