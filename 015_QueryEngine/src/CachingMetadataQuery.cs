@@ -877,7 +877,7 @@ namespace QueryEngine
 		{
 			if (nextQuery != null)
 			{
-				nextQuery.CreateCommand(request);
+				return nextQuery.CreateCommand(request);
 			}
 			return null;
 		}
@@ -886,7 +886,7 @@ namespace QueryEngine
 		{
 			if (nextQuery != null)
 			{
-				nextQuery.CreateCommandWith(request, parameters, count);
+				return nextQuery.CreateCommandWith(request, parameters, count);
 			}
 			return null;
 		}
