@@ -634,6 +634,7 @@ namespace QueryEngine
 			catch (ConnectionException ret)
 			{
 				PendingException = ret;
+				return true;
 			}
 			if (!_exceptionHandled)
 				PendingException = xeException;
@@ -649,6 +650,7 @@ namespace QueryEngine
 		protected internal void Initialize(ExecutionContext parseContext)
 		{
 			FirstExecuted = false;
+			CacheReplayed = false;
 			HasRecords = false;
 			PendingException = null;
 			RecordIndex = 0;
