@@ -91,12 +91,12 @@ namespace QueryEngine
             SubjectUniqueId.Rs(encoder);
 
             // Extensions are written only when p() reports that they are present, and they are
-            // retagged 0xA0 first.
+            // retagged 0xA3 first.
             if (((CAt)ExtensionList).p())
             {
-                // Tag 160 is 0xA0, the explicit context-specific tag number 0 placed around the
+                // Tag 163 is 0xA3, the explicit context-specific tag number 3 placed around the
                 // extension list.
-                ExtensionList.t(160);
+                ExtensionList.t(163);
                 ExtensionList.Rs(encoder);
             }
 
@@ -179,7 +179,7 @@ namespace QueryEngine
                 {
                     return S(data, offset);
                 }
-                // Only a following 0x30 byte marks the extensions as present; any other byte
+                // Only a following 0xA3 byte marks the extensions as present; any other byte
                 // leaves them absent and unread.
                 CheckExtensionTag(data, offset);
             }
@@ -194,9 +194,10 @@ namespace QueryEngine
 
         private void CheckExtensionTag(byte[] data, int offset)
         {
-            // 48 is the SEQUENCE tag byte, 0x30.
-            if (j(data, offset) == 48)
+            // 163 is the explicit context-specific tag byte number 3, 0xA3.
+            if (j(data, offset) == 163)
             {
+                ExtensionList.t(163);
                 ExtensionList.e(true);
             }
 
