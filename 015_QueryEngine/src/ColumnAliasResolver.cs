@@ -157,7 +157,7 @@ namespace QueryEngine {
             // The last character is dropped to make room for a numeric suffix, for example "Name"
             // with a limit of 4 tries "Nam0", "Nam1" and so on.
             string stem = TextUtil.t(alias, 0, alias.Length - 1);
-            int room = maxLength - stem.Length;
+            int room = maxLength > 0 ? maxLength - stem.Length : int.MaxValue;
             for (int suffix = 0; ; suffix++) {
                 // When the suffix no longer fits, the stem loses another character and the search
                 // restarts, so "Na" is followed by "N0".."N99"; an empty stem ends the search with
