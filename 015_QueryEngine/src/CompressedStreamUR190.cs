@@ -598,7 +598,7 @@ internal sealed class DeflateCompressor : CompressorBase {
 			this.U -= shift;
 			t -= shift;
 		}
-		int count = Math.Min( 65535 - this.U, C - base.b );
+		int count = Math.Min( 65535 - t, C - base.b );
 		Clock.p( eop, base.b, base.r, t, count );
 		t += count;
 		base.b += count;
