@@ -114,7 +114,7 @@ namespace QueryEngine {
             if (!isOpen && schema == null) {
                 schema = "Garoon";
             }
-            if (this.IsUpperCaseIdentifiers()) {
+            if (this.IsUpperCaseIdentifiers() && schema != null) {
                 schema = schema.ToUpper();
             }
             return schema;
@@ -915,11 +915,11 @@ namespace QueryEngine {
 
         /// <summary>
         /// Only the given table's column and index cache entries are invalidated. The schema falls
-        /// back to the default when the catalog is empty. A failing Begin ends the walk.
+        /// back to the default when it is empty. A failing Begin ends the walk.
         /// </summary>
         public void SetContextValue(string catalog, string schema, string table) {
             string catalogName = StringHelper.IsNullOrEmpty(catalog) ? GetConnectionName() : catalog;
-            string schemaName = StringHelper.IsNullOrEmpty(catalog) ? this.GetDatabaseName() : schema;
+            string schemaName = StringHelper.IsNullOrEmpty(schema) ? this.GetDatabaseName() : schema;
             ITransaction current = GetMetadataChain();
             while (current != null) {
                 if (current is CachingMetadataQuery) {
@@ -1415,6 +1415,7 @@ namespace QueryEngine {
             ConnectionProperties = new AliasMap<string, object>();
             isOpen = false;
             database = null;
+            metadataChain = null;
             primaryFormatter = null;
             secondaryFormatter = null;
             typeMap = null;
@@ -2780,8 +2781,8 @@ namespace QueryEngine {
         /// Builds the metadata chain once and caches it for the life of the connection. The layers
         /// wrap from the inside out: the database transaction, then an optional user-defined-view
         /// layer, then tracing, then an optional metadata-table cache, then an optional query
-        /// cache. The outermost layer added is the first one a call reaches. ResetConnection does
-        /// not clear this field, so the chain built here outlives a close and reopen.
+        /// cache. The outermost layer added is the first one a call reaches. ResetConnection
+        /// clears this field, so a reopen builds a new chain.
         /// </summary>
         private ITransaction GetMetadataChain() {
             if (metadataChain == null) {
