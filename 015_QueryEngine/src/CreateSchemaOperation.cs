@@ -19,7 +19,7 @@ namespace QueryEngine
 				"<rsb:info title=\"CreateSchema\" desc=\"Creates a schema file for the specified table.\">\r\n" +
 				"  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>\r\n" +
 				"  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate.\" required=\"True\"/>\r\n" +
-				"  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\">\r\n" +
+				"  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\"/>\r\n" +
 				"  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>\r\n" +
 				"  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>\r\n" +
 				"  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>\r\n" +
@@ -81,23 +81,29 @@ namespace QueryEngine
 			}
 
 
-			MetadataRecord db = ConnectionHelper.d(ipot, tableName, true);
-
-			// When FileName is given, the table name inside the schema becomes the file's name
-			// instead of TableName.
-			db = this.ApplyFileName(db, ipot.hI("FileName"));
-
-			ColumnDefinition[] ss = ConnectionHelper.t(ipum, tableName);
-
+			MetadataRecord db;
+			ColumnDefinition[] ss;
 			try
 			{
-				// Resets the flag set above. If either lookup before this throws, the reset is
-				// skipped and the flag stays "true".
-				ipum.SetDefault("_ignore_generateschemafiles","false");
+				db = ConnectionHelper.d(ipot, tableName, true);
+
+				// When FileName is given, the table name inside the schema becomes the file's name
+				// instead of TableName.
+				db = this.ApplyFileName(db, ipot.hI("FileName"));
+
+				ss = ConnectionHelper.t(ipum, tableName);
 			}
-			catch(System.Exception ex)
+			finally
 			{
-				e = ex;
+				try
+				{
+					// Resets the flag set above, also when either lookup before this throws.
+					ipum.SetDefault("_ignore_generateschemafiles","false");
+				}
+				catch(System.Exception ex)
+				{
+					e = ex;
+				}
 			}
 
 
