@@ -59,10 +59,10 @@ namespace QueryEngine
 					}
 					else
 					{
-						// A literal argument without a schema node leaves cmp null, and the next
-						// line then throws.
+						// A literal argument without a schema node leaves cmp null, and binds a
+						// null value.
 						ColumnSchema cmp = paramMD.vT() == null ? null : paramMD.vT().vR();
-						value = cmp.j() == LiteralKind.Null ? null : cmp.S();
+						value = cmp == null || cmp.j() == LiteralKind.Null ? null : cmp.S();
 					}
 
 					QueryParameter2 bean = new QueryParameter2(paramName, value);
