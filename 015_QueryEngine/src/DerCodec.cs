@@ -199,7 +199,7 @@ namespace QueryEngine
             // Starts from -1 when the first remaining byte has its top bit set so the result is
             // sign-extended, e.g. a single byte 0xFF gives -1.
             int value = (PeekByte() & 128) != 0 ? -1 : 0;
-            for (int i = 0; i < ContentLength; i++)
+            for (int i = 0; i < Math.Min(ContentLength, 4); i++)
             {
                 value = value << 8 | ReadByte();
             }
@@ -410,6 +410,7 @@ namespace QueryEngine
             }
             else
             {
+                IsIndefinite = false;
                 ContentLength = first;
             }
             if (ContentLength < 0)
