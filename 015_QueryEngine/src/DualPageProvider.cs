@@ -120,8 +120,8 @@ namespace QueryEngine
             // current rows have been fetched.
             if (refillPending)
             {
-                RequestPages(usePrimary ? primary : secondary);
                 refillPending = false;
+                RequestPages(usePrimary ? primary : secondary);
             }
             RemoveDuplicates(rows);
             return rows;
@@ -236,11 +236,11 @@ namespace QueryEngine
                         else if (node is ColumnExpr && StringHelper.mK(column, node.C()))
                         {
                             // With alias replacement on, the candidate is swapped for the node's
-                            // alias. The unaliased column name read before the swap is still what
-                            // gets added.
+                            // alias, and the alias is what gets added.
                             if (connection.M(SettingKey.ReplaceKeyColumnAliases))
                             {
                                 candidates.F(node.S(), n);
+                                column = node.S();
                             }
                             found = true;
                             break;
@@ -272,7 +272,12 @@ namespace QueryEngine
             AliasMap<string, string> seen = new AliasMap<string, string>();
             for (; index < rows.S() && index < duplicateCheckCount / 2; index++)
             {
+                int size = rows.S();
                 CheckDuplicate(rows, index, seen);
+                if (rows.S() < size)
+                {
+                    index--;
+                }
             }
             index = duplicateCheckCount / 2;
             // On a short page the tail loop would start past the end, so it starts at size minus
@@ -284,7 +289,12 @@ namespace QueryEngine
             }
             for (; index < rows.S(); index++)
             {
+                int size = rows.S();
                 CheckDuplicate(rows, index, seen);
+                if (rows.S() < size)
+                {
+                    index--;
+                }
             }
             // Keys seen on this page replace the previous set, so rows are compared only with the
             // page just before, never with older pages.
