@@ -206,7 +206,7 @@ namespace QueryEngine
                 logger.LogText(level, prefix, ErrorFormatter.Format(format, formatArgs));
               }
               reader = this.Provider.ExecuteQuery(request, parameters, 0);
-              result.RowsAffected += result.RowsAffected;
+              result.RowsAffected += reader.GetFieldCount();
             }
             catch (System.Exception ex)
             {
