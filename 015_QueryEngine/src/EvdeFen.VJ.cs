@@ -24,12 +24,13 @@ namespace QueryEngine
             validatedCommands = new AliasMap<string, string>();
 			try
 			{
-				// A failure here is swallowed, leaving store null, so every call below quietly
-				// does nothing or returns empty, zero or null results.
+				// A failure here is rethrown; if no value store is found, store stays null and every
+				// call below quietly does nothing or returns empty, zero or null results.
 				this.store = FindValueStore(a);
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			// The option defaults to true, so auto-commit is paused unless the connection turns it
 			// off.
