@@ -63,11 +63,14 @@ namespace QueryEngine
                 return offset;
             }
 
-            // Critical is required here, and a failed decode stops before the value is read.
-            offset = Critical.bI(data, offset);
-            if (!Critical.dyx)
+            // Critical is optional: it is read only when the next element is a BOOLEAN (tag 1).
+            if (j(data, offset) == 1)
             {
-                return offset;
+                offset = Critical.bI(data, offset);
+                if (!Critical.dyx)
+                {
+                    return offset;
+                }
             }
 
             offset = ExtensionValue.bI(data, offset);
