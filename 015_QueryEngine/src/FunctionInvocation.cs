@@ -246,8 +246,8 @@ namespace QueryEngine {
 				var comparison = (ComparisonNode) node;
 				var left = comparison.GetLeft ();
 				// Column and nested comparison operands are evaluated first and turned into
-				// literal markers, so the comparison node can evaluate with no row. The left side
-				// keeps the value's kind; the right side is always passed as a string.
+				// literal markers, so the comparison node can evaluate with no row. Both sides
+				// keep the value's kind.
 				if (left is INode || left is ComparisonNode) {
 					var leftValue = FunctionInvocation.EvaluateNode (invocation.arguments.Get (0), d, g);
 					if (leftValue == null) {
@@ -265,8 +265,12 @@ namespace QueryEngine {
 					var rightValue = FunctionInvocation.EvaluateNode (invocation.arguments.Get (1), d, g);
 					if (rightValue == null) {
 						right = new ParameterMarker (ColumnSchema.CreateNull ());
-					} else {
+					} else if (rightValue is string) {
 						right = new ParameterMarker (LiteralKind.String, rightValue.ToString ());
+					} else if (rightValue is bool) {
+						right = new ParameterMarker (LiteralKind.Boolean, rightValue.ToString ());
+					} else {
+						right = new ParameterMarker (LiteralKind.Number, rightValue.ToString ());
 					}
 				}
 				try {
