@@ -74,6 +74,9 @@ namespace QueryEngine
         throw ErrorFactory2.CreateError("500", "PageSize must be less than or equal to 1000.");
       }
     }
+    private static bool ListContains(string list, string item) {
+      return item.Length == 0 || ("," + list + ",").Contains("," + item + ",");
+    }
     public override void ApplyFilters(IReferenceList<INode> columns) {
       TextBuilder fields;
       int index;
@@ -92,7 +95,7 @@ namespace QueryEngine
             // The name comes from nameInProjection, then internalname. If neither is set, an empty
             // name is used.
             name = StringHelper.IsNullOrEmpty(projectionName) ? (StringHelper.IsNullOrEmpty(internalName) ? "" : internalName) : projectionName;
-            if (!fields.ToString().Contains(name)) {
+            if (!ListContains(fields.ToString(), name)) {
               if ((index != 0)) {
                 fields.Append(",");
               }
@@ -105,7 +108,7 @@ namespace QueryEngine
           required = Options.GetAttribute("other:requiredInProjection");
           // The required field is appended unless it is already listed. For example, columns
           // subject,start with required "id" give "subject,start,id".
-          if (!(StringHelper.IsNullOrEmpty(required) || fields.ToString().Contains(required))) {
+          if (!(StringHelper.IsNullOrEmpty(required) || ListContains(fields.ToString(), required))) {
             fields.Append(",").Append(required);
           }
           Parameters.Replace("fields", new QueryParameter("fields", fields.ToString(), ColumnCategory.Equal, new ColumnDefinition("fields", "fields")));
