@@ -51,9 +51,9 @@ namespace QueryEngine
                 Builder.SetRequest(source);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                PendingError = ex;
             }
 
             IRecordInfo t = base.ValidateQuery(source);
