@@ -144,7 +144,7 @@ namespace QueryEngine
         private static bool HasRightJoin(IQueryClause clause)
         {
             var found = false;
-            var skip = clause == null || !clause.OD();
+            var skip = clause == null || !(clause.OD() || clause.Ow());
             switch (skip)
             {
                 case false:
