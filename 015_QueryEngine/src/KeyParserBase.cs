@@ -451,7 +451,7 @@ namespace QueryEngine
 				}
 				// When no further element follows, the value just read is taken as the private
 				// value; otherwise it is the public value and the next integer is the private one.
-				if (!reader.CanReadNext())
+				if (reader.CanReadNext())
 				{
 					this.PublicValue = new BigNumber(1, content);
 					content = reader.ReadContentBytes();
