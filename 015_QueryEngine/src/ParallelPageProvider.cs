@@ -51,12 +51,14 @@ namespace QueryEngine {
             var o = Clock.F();
 
             while (true) {
+                // Completion is read before fetching so that pages stored by the last job are seen.
+                var h = Volatile.Read(ref this.completedJobs) == jobs.S();
                 this.ResultPages = buffer.FetchPage(o);
 
                 if (this.ResultPages == null) {
                     // When no page is ready and every job has reported completion, reading ends.
                     // Until then the reader polls every 20 ms.
-                    if (completedJobs == jobs.S()) {
+                    if (h) {
                         Resolver.LogErrorText("All the query job completed. Jobs count [" + jobs.S() + "]", 2);
                         a = true;
                         break;
