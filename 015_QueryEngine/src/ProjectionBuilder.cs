@@ -99,7 +99,7 @@ namespace QueryEngine {
 							} else {
 								expression = new IGroupTerm ("EXPR", expressionItems);
 							}
-							this.functions.Put (expression.GetLabel ().ToUpper (), FunctionInvocation.Create (this.context, c, expression, text, columnSet, text2));
+							ProjectionBuilder.CreateInvocation (FunctionInvocation.Create (this.context, c, expression, text, columnSet, text2), expression, this.functions);
 						} else {
 							throw ErrorFactory.Create ("Invalid column name '{0}'.", node.GetName (), new object[0]);
 						}
