@@ -45,11 +45,14 @@ namespace QueryEngine
         public string[] GetTableNames()
         {
             Off<String> result = new Off<string>();
-            IValueHolder iterator = _tables.q();
-            
-            while (iterator.YK())
+            lock (_syncRoot)
             {
-                result.Add((String)(iterator.Yg()));
+                IValueHolder iterator = _tables.q();
+            
+                while (iterator.YK())
+                {
+                    result.Add((String)(iterator.Yg()));
+                }
             }
             
             string[] retTables = result.a(typeof(String));
@@ -129,7 +132,7 @@ namespace QueryEngine
                             {
                                 // build a cache statement from the table name
                                 aSQL = "CACHE SELECT * FROM "
-                                + (!StringHelper.Ev(dbTable) ? "[" + EscapeName(dbTable) + "]" : "")
+                                + (!StringHelper.Ev(dbTable) ? "[" + EscapeName(dbTable) + "]." : "")
                                 + "[" + EscapeName(dbSchema)
                                 + "]";
                                 // A table-name-based cache statement is marked with query type 1,
@@ -369,7 +372,7 @@ namespace QueryEngine
             foreach (String tName in tables)
             {
                 QueryCacheEntry thisTimer = _cache.GetEntry(tName);
-                if (thisTimer.IsExpired())
+                if (thisTimer != null && thisTimer.IsExpired())
                 {
                     _cache.InvalidateTable(tName);
                     continue;
