@@ -404,7 +404,7 @@ namespace QueryEngine
             {
                 // Tables whose name starts with sys_ keep their names; others take the internal
                 // column name when the set defines one.
-                if (!text2.ToLower().StartsWith("sys_") && columns.x(column.T))
+                if (!text2.ToLower().StartsWith("sys_") && columns != null && columns.x(column.T))
                 {
                     string text3 = columns.Jf(column.T, "internalcolumnname");
                     if (!StringHelper.Ev(text3))
@@ -478,13 +478,14 @@ namespace QueryEngine
         private void BindJoinedColumn(int index, INode node, AliasMap<string, ColumnSet> tables)
         {
             string text = node.vl() is IQueryClause ? node.vl().p() : null;
+            if (StringHelper.Ev(text))
+                text = connectionName;
             IQueryClause table = this.source.vu(text);
             if (table is IQueryClause)
             {
                 text = table.n();
             }
-            // text can be null here when the node has no qualifier and vu finds nothing, and
-            // ToLower then throws.
+            // A column with no qualifier falls back to the connection name, as in VisitCommand.
             string text3 = text.ToLower();
             string text2 = null;
             IQueryClause clause = node.vl();
