@@ -27,7 +27,7 @@ namespace QueryEngine
 						{
 							try
 							{
-								RealDbWrapper wrapper = new RealDbWrapper(this.R, null);
+								RealDbWrapper wrapper = (RealDbWrapper)transaction;
 								IQueryClause clause = this.f.U().vK();
 								bool flag4 = clause != null;
 								if (flag4)
