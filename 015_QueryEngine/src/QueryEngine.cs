@@ -195,9 +195,9 @@ namespace QueryEngine
 			r3 = array == null;
 			if (r3 != false)
 			{
-				// inner is dereferenced here without a null check, unlike the pass-through
+				// With no inner transaction an empty array is returned, like the pass-through
 				// members.
-				array = inner.GetIndexList(c, d, e);
+				array = inner == null ? new MetadataRecord[0] : inner.GetIndexList(c, d, e);
 				StoreCache(cache, "sys_tables", mapper, array);
 			}
 			return array;
@@ -232,7 +232,7 @@ namespace QueryEngine
 			r3 = array == null;
 			if (r3 != false)
 			{
-				array = inner.GetKeyList(c, d, e);
+				array = inner == null ? new MetadataRecord[0] : inner.GetKeyList(c, d, e);
 				StoreCache(cache, "sys_views", mapper, array);
 			}
 			return array;
@@ -268,7 +268,7 @@ namespace QueryEngine
 			r3 = array == null;
 			if (r3 != false)
 			{
-				array = inner.GetColumnList(c, d, e);
+				array = inner == null ? new ColumnDefinition[0] : inner.GetColumnList(c, d, e);
 				StoreCache(cache, "sys_tablecolumns", mapper, array);
 			}
 			return array;
@@ -305,7 +305,7 @@ namespace QueryEngine
 			r3 = array == null;
 			if (r3 != false)
 			{
-				array = inner.GetPrivilegeList(c, d, e);
+				array = inner == null ? new ProcedureInfo[0] : inner.GetPrivilegeList(c, d, e);
 				StoreCache(cache, "sys_sps", mapper, array);
 			}
 			return array;
@@ -339,7 +339,7 @@ namespace QueryEngine
 			r3 = array == null;
 			if (r3 != false)
 			{
-				array = inner.GetSequenceList(c, d, e);
+				array = inner == null ? new ProcedureParameterInfo[0] : inner.GetSequenceList(c, d, e);
 				StoreCache(cache, "sys_spparams", mapper, array);
 			}
 			return array;
