@@ -922,6 +922,7 @@ namespace QueryEngine
 			this.Query = request;
 			this.textRequest = new ValidationResult(Mode.UNAFFECTED);
 			this.parseProblems = null;
+			this.textProblems = new AliasMap<Level, ValueList<object>>();
 			IRecordInfo result;
 			bool noException = !(request.GetKind() == 1);
 			if (!noException)
