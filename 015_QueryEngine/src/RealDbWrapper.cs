@@ -96,7 +96,7 @@ namespace QueryEngine {
 		/// GetIsolationLevel
 		/// </summary>
 		public override int GetIsolationLevel() {
-		  if (parent != null) parent.Resume();
+		  if (parent != null) return parent.GetIsolationLevel();
 		  return -1;
 		}	
 		
@@ -373,7 +373,7 @@ namespace QueryEngine {
 				    }
 
 				    // Hidden procedures contribute no parameters to the full listing.
-				    if (IsHidden(data)) continue;
+				    if (data != null && IsHidden(data)) continue;
 				    procDataCols = lookup.S(info);
 			        if (procDataCols != null) {
 			          foreach(CatalogItem schema in schemas) {
