@@ -223,7 +223,7 @@ namespace QueryEngine
         }
         public virtual bool IsSupportedKind(ColumnCategory kind)
         {
-            bool supported = (kind == ColumnCategory.IN || kind == ColumnCategory.NOT_IN);
+            bool supported = (kind == ColumnCategory.IN);
 
             return supported;
         }
