@@ -52,7 +52,7 @@ fileIndex++;
 }
 exists = ( new ConfigFile( path)).p();
 // Only the very first open must find its file; later rotations are allowed to fail.
-if ( fileIndex == 0 & !( exists))
+if ( fileIndex == ( rotating ? 1 : 0) & !( exists))
 {
 throw new CryptoException( 4, "File \"" + path + "\" does not exist.");
 }
@@ -64,7 +64,7 @@ catch ( System.IO.IOException)
 {
 // A failed open during rotation marks the end of the sequence. Rotation stops, the reader becomes
 // null, and the index is stepped back so it counts only the files that were opened.
-if ( fileIndex > 0)
+if ( fileIndex > ( rotating ? 1 : 0))
 {
 reader = null;
 rotating = false;
