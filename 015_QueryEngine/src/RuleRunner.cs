@@ -14,8 +14,7 @@ namespace QueryEngine
 		private readonly IList<Exception> errors;
 		private readonly IQueryResolver resolver;
 		/// <summary>
-		/// Never cleared, so calling Run twice on one instance adds the configured rules again and
-		/// applies them twice.
+		/// Replaced at the start of each Run, so every call applies the configured rules once.
 		/// </summary>
 		private ItemCollection<RuleBase> rules = new ItemCollection<RuleBase>();
 		public RuleRunner(ValidationContext context, IQueryResolver resolver, IList<Exception> errors)
@@ -29,6 +28,7 @@ namespace QueryEngine
 		{
 			// The rule list is built on every call, in the order ConfigureRules adds them; that
 			// order is the order rules run.
+			rules = new ItemCollection<RuleBase>();
 			ConfigureRules(context);
 			ItemEnumerator<RuleBase> enumerator = rules.Iterate();
 			try
