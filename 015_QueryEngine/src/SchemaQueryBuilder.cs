@@ -135,17 +135,17 @@ namespace QueryEngine {
                                                             builder.Ys("0 as IsInitiallyDeferred,");
                                                             builder.Ys("CASE WHEN c.IsKey THEN 'PRIMARY KEY' WHEN c.IsForeignkey THEN 'FOREIGN KEY' END AS ConstraintType");
                                                             builder.Ys(" FROM sys_keycolumns c INNER JOIN sys_tables t\n");
-                                                            builder.Ys("   ON c.TableName = t.Id AND t.TableType = 'VIEW'");
+                                                            builder.Ys("   ON c.TableName = t.TableName AND t.TableType = 'VIEW'");
                                                         } else {
                                                             if (StringHelper.mK("SELECT * FROM ASYS_VIEWFOREIGNKEYS", query)) {
                                                                 builder.Ys("SELECT ");
                                                                 builder.Ys("ForeignKeyName AS Id,");
                                                                 builder.Ys("_ROW_NUMBER_() AS Ordinal,");
                                                                 builder.Ys("ForeignKeyName AS ConstraintId,");
-                                                                // The From and To column ids are swapped compared
-                                                                // with ASYS_FOREIGNKEYS.
-                                                                builder.Ys(ConcatBracketed(new string[] { "CatalogName", "SchemaName", "TableName", "ColumnName" }, "ToColumnId")).Ys(",");
-                                                                builder.Ys(ConcatBracketed(new string[] { "ReferencedCatalogName", "ReferencedSchemaName", "ReferencedTableName", "ReferencedColumnName" }, "FromColumnId"));
+                                                                // The From and To column ids follow the same order
+                                                                // as ASYS_FOREIGNKEYS.
+                                                                builder.Ys(ConcatBracketed(new string[] { "CatalogName", "SchemaName", "TableName", "ColumnName" }, "FromColumnId")).Ys(",");
+                                                                builder.Ys(ConcatBracketed(new string[] { "ReferencedCatalogName", "ReferencedSchemaName", "ReferencedTableName", "ReferencedColumnName" }, "ToColumnId"));
                                                                 builder.Ys(" FROM sys_keycolumns WHERE IsForeignKey=true AND ConstraintType='FOREIGN KEY_2'");
                                                             }
                                                         }
