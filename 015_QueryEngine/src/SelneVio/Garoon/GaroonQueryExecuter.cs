@@ -586,8 +586,8 @@ namespace SelneVio.Garoon
         }
       }
      
-      // The batch manager is created once and kept across ClearBatch, so its target comes from the
-      // first query ever added.
+      // The batch manager is created on the first query added after ClearBatch, so its target
+      // comes from that query.
       if (_batchOperationMgr == null) {
         _batchOperationMgr = _connectionObj.DataConnection.CreateBatchManager(_batchQuery.GetTarget());
       }
@@ -598,6 +598,7 @@ namespace SelneVio.Garoon
     public void ClearBatch() {
       if (_batchOperationMgr != null) {
         _batchOperationMgr.Clear2();
+        _batchOperationMgr = null;
       }
 
       _batchQuery = null;
