@@ -328,8 +328,11 @@ namespace QueryEngine
 					ParameterList parameters = new ParameterList();
 					ColumnSpec statement = null;
 					OrderSpec condition = null;
-					yzD rtmp = (yzD)query.vg();
-					rtmp.d(new IReferenceList<ytz>());
+					yzD rtmp = (query != null) ? (yzD)query.vg() : null;
+					if (rtmp != null)
+					{
+						rtmp.d(new IReferenceList<ytz>());
+					}
 					string rid = null;
 					string queryDigest = null;
 					if (query != null)
