@@ -299,7 +299,7 @@ namespace QueryEngine
 
       if (parent != null)
       {
-        return parent.GetIndexList(catalog, schema, table);
+        return (parent is IQueryBuilder) ? ((IQueryBuilder)parent).BuildQuery(catalog, schema, table, tableTypes) : parent.GetIndexList(catalog, schema, table);
       }
       else
       {
@@ -386,7 +386,7 @@ namespace QueryEngine
             if (table == null)
             {
               string lastCatalog = null, lastSchema = null, lastTable = null;
-              foreach (ColumnDefinition column in columns)
+              foreach (ColumnDefinition column in (columns ?? new ColumnDefinition[0]))
               {
                 // Schema files are generated once per run of consecutive columns that share
                 // catalog, schema and table, so a table listed with five columns produces one
@@ -526,7 +526,7 @@ namespace QueryEngine
               }
               ordinals.j(indexName, ordinal);
               ConnectionParams properties = new ConnectionParams();
-              indexes.Add(new IndexSchemaRow(ResolveCatalog(catalogName), ResolveOwner(schemaName), table, indexName, columnName, isUnique, isKey, indexType, "A", ++ordinal, properties));
+              indexes.Add(new IndexSchemaRow(ResolveCatalog(catalogName), ResolveOwner(schemaName), table, indexName, columnName, isUnique, isKey, indexType, "A", ordinal, properties));
             }
           }
           finally
@@ -1045,9 +1045,7 @@ namespace QueryEngine
             }
             if (rowTableName != null)
             {
-                // Upper-casing applies only to these locals. The column name is read from the row
-                // again below, so the name stored in a definition keeps its original case whenever
-                // the row supplies one.
+                // The names read from the row again below are upper-cased in the same way.
                 rowTableName = rowTableName.ToUpper();
             }
           }
@@ -1068,12 +1066,12 @@ namespace QueryEngine
 
           if (row.hA("TableName") != null)
           {
-              tableName = row.hA("TableName");
+              tableName = upperCase ? row.hA("TableName").ToUpper() : row.hA("TableName");
           }
 
           if (row.hA("ColumnName") != null)
           {
-               columnName = row.hA("ColumnName");
+               columnName = upperCase ? row.hA("ColumnName").ToUpper() : row.hA("ColumnName");
           }
 
           int position;
