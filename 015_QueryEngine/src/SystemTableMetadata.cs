@@ -2128,18 +2128,19 @@ namespace QueryEngine
 				{
 					SystemTableMetadata.foreignKeysColumns = new Off<ColumnDefinition>();
 					ordinal = 0;
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "TableName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "ColumnName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "IsKey", "3", ordinal++, "boolean", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "IsForeignKey", "3", ordinal++, "boolean", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "PrimaryKeyName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "ForeignKeyName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "ReferencedCatalogName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "ReferencedSchemaName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "ReferencedTableName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
-					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_keycolumns", "ReferencedColumnName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "CatalogName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "SchemaName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "TableName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "ColumnName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "IsKey", "3", ordinal++, "boolean", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "IsForeignKey", "3", ordinal++, "boolean", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "PrimaryKeyName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "ForeignKeyName", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "ReferencedCatalogName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "ReferencedSchemaName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "ReferencedTableName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "ReferencedColumnName", "512", ordinal++, "string", false, true, null, "", "", "", false, null, false));
+					SystemTableMetadata.foreignKeysColumns.Add(SchemaUtil.P("EvdeFen", "Garoon", "sys_foreignkeys", "ForeignKeyType", "255", ordinal++, "string", false, true, null, "", "", "", false, null, false));
 				}
 			}
 			ColumnSet result = new ColumnSet(SystemTableMetadata.foreignKeysColumns.a(typeof(ColumnDefinition)));
@@ -2756,12 +2757,12 @@ namespace QueryEngine
 				}
 				try
 				{
-					// If Begin throws, transaction keeps its old value and the loop calls Begin on
-					// it again.
+					// If Begin throws, the walk ends at the current link.
 					transaction = transaction.Begin();
 				}
 				catch (System.Exception)
 				{
+					transaction = null;
 				}
 			}
 			bool result = supported;
