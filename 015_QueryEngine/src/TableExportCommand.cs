@@ -387,14 +387,10 @@ namespace QueryEngine
                     int valueIndex = 0;
                     while (valueIndex < values.Length)
                     {
-                        // Only parameter markers are formatted and kept. Literal values in a row
-                        // are skipped, so a row that mixes literals and markers loses its
-                        // alignment with the positions.
-                        if (values[valueIndex] is ParameterMarker)
-                        {
-                            string text = formatter.z(((ParameterMarker)values[valueIndex]).vR().S());
-                            formatted.Add(text);
-                        }
+                        // Every value, literal or parameter marker, is formatted and kept, so each
+                        // row stays aligned with the positions.
+                        string text = formatter.z(values[valueIndex].vR().S());
+                        formatted.Add(text);
 
                         valueIndex++;
                     }
