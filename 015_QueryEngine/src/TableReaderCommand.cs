@@ -1,5 +1,6 @@
 namespace QueryEngine {
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Answers a select from cached change entries when the first cached row lacks a column the select
@@ -74,7 +75,7 @@ internal sealed class TableReaderCommand : QueryCommand
 						L(ColumnCheck.n(fromBuilder.x()));
 					}
 				}
-				else
+				else if (null == cnn)
 				{
 					// Cached entries exist but the table's column metadata was not found, so the
 					// query cannot be checked against them.
@@ -165,8 +166,8 @@ internal sealed class TableReaderCommand : QueryCommand
 				string columnName = knownCols.H(i);
 				buf.Ys("[").Ys(columnName).Ys("] = ");
 				bool needsquote;
-				// The listed type codes are written without quotes; every other type is quoted and
-				// has single quotes doubled.
+				// The listed type codes are written without quotes when numeric or boolean; every other
+				// value is quoted and has single quotes doubled.
 				switch (knownCols.L(i))
 				{
 					case 2:
@@ -189,9 +190,17 @@ internal sealed class TableReaderCommand : QueryCommand
 				}
 				else
 				{
-					// An unquoted value is written as is, so a null value leaves the comparison
-					// with no right-hand side.
-					buf.Ys(filePart.hA(columnName));
+					// A numeric or boolean value is written as is and any other value is quoted; a
+					// null value leaves the comparison with no right-hand side.
+					string value = filePart.hA(columnName);
+					if (value == null || IsPlainLiteral(value))
+					{
+						buf.Ys(value);
+					}
+					else
+					{
+						buf.Ys("'").Ys(EscapeLiteral(value)).Ys("'");
+					}
 				}
 				firstTime = false;
 			}
@@ -200,6 +209,13 @@ internal sealed class TableReaderCommand : QueryCommand
 		ColumnCheck rt = ColumnCheck.n(buf.ToString());
 
 		return rt;
+	}
+
+	private static bool IsPlainLiteral(string value)
+	{
+		decimal parsed;
+		bool flag;
+		return decimal.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) || bool.TryParse(value, out flag);
 	}
 
 	private static string EscapeLiteral(string value)
