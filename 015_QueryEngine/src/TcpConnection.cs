@@ -789,6 +789,7 @@ internal class TcpConnection : CUy, IFieldAccessor
                     {
                         // A helper thread polls for writability and sets eid. Non-blocking callers
                         // get error 135 at once and are notified later through lO.
+                        this.eid = false;
                         var param = new WriteState(this.f, blocking);
                         ThreadPool.QueueUserWorkItem(this.mWriteWaitCallback, param);
                         if (!blocking)
