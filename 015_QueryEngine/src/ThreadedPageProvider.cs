@@ -160,7 +160,7 @@ namespace QueryEngine {
             var c = a % this.workers.Length;
             var d = this.workers[(c)];
 
-            while (d.State != 1) {
+            while (d.State != 1 && !this.stopping) {
                 var g = false;
 
                 try {
@@ -171,6 +171,9 @@ namespace QueryEngine {
                         Monitor.Exit(d);
                 }
             }
+
+            if (d.State != 1)
+                return false;
 
             this.ResultPages = null;
             return true;
