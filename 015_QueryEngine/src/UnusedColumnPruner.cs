@@ -120,7 +120,7 @@ namespace QueryEngine
             TableNameHelper.C(source.vv(), matched, matcher);
             // Requires at least one key column. A table without keys would otherwise match
             // vacuously with 0 == 0.
-            switch (matched.H() == keyColumns.S() && keyColumns.S() > 0)
+            switch (CountDistinctNames(matched) == keyColumns.S() && keyColumns.S() > 0)
             {
                 case true:
                     group.e(false);
@@ -256,7 +256,7 @@ namespace QueryEngine
             TableNameHelper.C(groupColumns, matched, matcher);
             // Grouping by all key columns makes every group one row, so the GROUP BY list is
             // emptied.
-            switch (matched.H() == keyColumns.S() && keyColumns.S() > 0)
+            switch (CountDistinctNames(matched) == keyColumns.S() && keyColumns.S() > 0)
             {
                 case true:
                     group.Pw().Clear();
@@ -266,6 +266,44 @@ namespace QueryEngine
 
         public void VisitCommand(INode node)
         {
+        }
+
+        private static int CountDistinctNames(IReferenceList<INode> nodes)
+        {
+            var names = new System.Collections.Generic.List<string>();
+            var enumerator = nodes.S();
+            try
+            {
+                while (enumerator.MoveNext())
+                {
+                    var name = enumerator.Current.C();
+                    var seen = false;
+                    foreach (var existing in names)
+                    {
+                        if (StringHelper.mK(existing, name))
+                        {
+                            seen = true;
+                            break;
+                        }
+                    }
+
+                    if (!seen)
+                    {
+                        names.Add(name);
+                    }
+                }
+            }
+            finally
+            {
+                switch (enumerator != null)
+                {
+                    case true:
+                        enumerator.Dispose();
+                        break;
+                }
+            }
+
+            return names.Count;
         }
 
         /// <summary>
