@@ -309,7 +309,7 @@ namespace QueryEngine
             Off<IEntry> rows = new Off<IEntry>();
             OrderSpec condition = spec.vP();
             // Only handles "keycol IN (...)" where the table has exactly one key column. Every
-            // list item is cast to ParameterMarker, so a literal in the list would throw.
+            // list item must be a ParameterMarker; otherwise the keys are queried instead.
             if (condition != null
                 && condition is ISpanTerm
                 && ((ISpanTerm)condition).G() is ColumnExpr
@@ -324,6 +324,11 @@ namespace QueryEngine
                     {
                         foreach (ITerm value in ((IArrayTerm)values).C())
                         {
+                            if (!(value is ParameterMarker))
+                            {
+                                rows.Clear();
+                                break;
+                            }
                             ParameterMarker marker = (ParameterMarker)value;
                             IEntry row = ConfigurationFactory.CreateSession();
                             row.sh(column.C(), marker.a());
