@@ -1078,7 +1078,7 @@ namespace QueryEngine
 			return this.innerOperation.GetResult().GetInfo();
 		}
 
-		private void EnsureLoaded(ExecutionContext context)
+		protected internal void EnsureLoaded(ExecutionContext context)
 		{
 			if (this.innerOperation is NamedOperation)
 			{
@@ -1128,6 +1128,7 @@ namespace QueryEngine
 
 		public override void ReadFeed(ExecutionContext context, bool useStreams)
 		{
+			this.EnsureLoaded(context);
 			context.Session.ScriptStack.Push(this.innerOperation.GetResult());
 			ResultRecord inputItem = context.GetItem("_input");
 			inputItem.Merge(this.inputs);
