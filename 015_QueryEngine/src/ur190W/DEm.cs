@@ -614,6 +614,7 @@ namespace ur190W
       if (pageCache != null && pageIndex < pageCache.Q())
       {
         vA page = (vA)pageCache.Q(pageIndex);
+        rowOffset += rows == null ? 0 : rows.r();
         columnMap = page.d;
         rows = page.b;
         i = 0;
@@ -636,6 +637,8 @@ namespace ur190W
       // per page.
       if (nextRows.r() == 0)
       {
+        rowOffset += previousCount;
+        rows = nextRows;
         return FetchNextPage();
       }
       // Example: after a 50-row page, rowOffset grows by 50, so the first new row is absolute row
