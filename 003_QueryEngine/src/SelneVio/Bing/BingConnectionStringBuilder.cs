@@ -1300,7 +1300,7 @@ using QueryEngine;
 		/// </summary>
 		private bool TrySetValue(string keyword, object value)
 		{
-			keyword = Regex.Replace(keyword, @"\s+", string.Empty);
+			keyword = Regex.Replace(keyword, @"\s+", string.Empty).ToLowerInvariant();
 
 			if (_comparer.Compare(keyword, "apikey") == 0) {
 				ApiKey = Convert.ToString(value);
@@ -1395,8 +1395,8 @@ using QueryEngine;
 			}
 
 			// This fallback runs only when no documented keyword matched. The keyword is already
-			// free of whitespace but keeps its case, and the list holds lowercase names, so
-			// "CacheOptions" is not found while "cacheoptions" is. Setting the same extra
+			// free of whitespace and lowercased, like the names in the list, so "CacheOptions" and
+			// "cacheoptions" are both found. Setting the same extra
 			// keyword again before Clear replaces its earlier value.
 			if (ProviderUndocumentedPropertyList.Contains(keyword)) {
 				UndocumentedProperties[keyword] = Convert.ToString(value);
