@@ -1351,7 +1351,7 @@ namespace SelneVio.Elasticsearch {
     {
       // The key is stripped of whitespace here as well, so callers may pass display names or
       // compact names.
-      key = Regex.Replace(key, @"\s+", String.Empty);
+      key = Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant();
       if (_comparer.Compare(key, "autocache") == 0)
       {
         // Convert.ToBoolean accepts bools and the strings "True" or "False" in any case. Other
@@ -1576,8 +1576,7 @@ namespace SelneVio.Elasticsearch {
         Verbosity = Convert.ToString(value);
         return true;
       }
-      // Contains compares case-sensitively against the list entries, which are lower-case. The key
-      // has its whitespace stripped but keeps its case.
+      // The key has its whitespace stripped and is lowercased, like the list entries.
       if (ProviderUndocumentedPropertyList.Contains(key))
       {
         // A repeated key overwrites the earlier value.
