@@ -972,9 +972,9 @@ namespace SelneVio.ExactOnline {
       }
 
       bool TrySetValue(string key, object value) {
-        // Whitespace is removed but case is kept. The documented checks ignore case, but the
-        // undocumented lookup further down uses the list's own case-sensitive Contains.
-        key = Regex.Replace(key, @"\s+", string.Empty);
+        // Whitespace is removed and the key lowercased, so the undocumented lookup further down
+        // matches in any case, as the documented checks do.
+        key = Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
         if(_comparer.Compare(key, "autocache") == 0) {
           // Convert.ToBoolean accepts a bool or the text "true"/"false" in any case, and it turns
           // null into false. Other text such as "yes" or "1" throws a FormatException, which
@@ -1109,8 +1109,8 @@ namespace SelneVio.ExactOnline {
           return true;
         }
             
-        // The list entries are lowercase, and Contains compares by case. "cachecommandtimeout" is
-        // accepted, but "CacheCommandTimeout" is not matched and the indexer throws for it.
+        // The list entries are lowercase, like the key, so "cachecommandtimeout" and
+        // "CacheCommandTimeout" are both accepted.
         if(ProviderUndocumentedPropertyList.Contains(key)) {
             // A repeated key overwrites the earlier value, and the last assignment wins.
             UndocumentedProperties[key] = Convert.ToString(value);
