@@ -720,6 +720,7 @@ public class GoogleAnalyticsConnectionStringBuilder : DbConnectionStringBuilder 
     /// a default.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _AutoCache = false;
       _CacheConnection = "";
       _CacheLocation = "";
@@ -1220,7 +1221,7 @@ public class GoogleAnalyticsConnectionStringBuilder : DbConnectionStringBuilder 
       // Same normalisation as TryGetValue, so a display name with spaces and a lowercase stored
       // keyword both reach the same setter. Undocumented keys added below are stored in this
       // space-stripped form, not as the caller wrote them.
-      key = Regex.Replace(key, @"\s+", String.Empty);
+      key = Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant();
       if (0 == comparer.Compare(key, "autocache")) {
         AutoCache = Convert.ToBoolean(value);
         return true;
@@ -1380,14 +1381,12 @@ public class GoogleAnalyticsConnectionStringBuilder : DbConnectionStringBuilder 
         Verbosity = Convert.ToString(value);
         return true;
       }
-      // Only reached when no documented keyword matched. The key here is already space-stripped
-      // but keeps its case, while the list holds lowercase entries and List.Contains compares
-      // exactly, so "InitiateOAuth" is rejected while "initiateoauth" is accepted.
+      // Only reached when no documented keyword matched. The key here is already space-stripped and
+      // lowercased, like the list entries, so "InitiateOAuth" and "initiateoauth" are both
+      // accepted.
       if (this.ProviderUndocumentedPropertyList.Contains(key)) {
-        // Dictionary.Add throws ArgumentException when the same undocumented key is set twice
-        // before Clear resets the dictionary. Keys differing only in case are stored as separate
-        // entries.
-        this.UndocumentedProperties.Add(key, Convert.ToString(value));
+        // Setting the same undocumented key again replaces its earlier value.
+        this.UndocumentedProperties[key] = Convert.ToString(value);
         return true;
       }
       return false;
