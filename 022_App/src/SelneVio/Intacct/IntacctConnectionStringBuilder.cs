@@ -608,6 +608,7 @@ namespace SelneVio.Intacct {
       /// property will show as changed in the grid.
       /// </summary>
       public override void Clear () {
+        base.Clear();
         _AutoCache = false;
         _CacheConnection = "";
         _CacheLocation = "";
@@ -1040,7 +1041,7 @@ namespace SelneVio.Intacct {
       /// such as "yes" or "1" throws a FormatException instead of returning false.
       /// </summary>
       private bool TrySetValue(string key, object value) {
-        key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty);
+        key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
 
         if (0 == _comparer.Compare(key, "autocache")) { 
           AutoCache = Convert.ToBoolean(value);
@@ -1148,11 +1149,11 @@ namespace SelneVio.Intacct {
           Verbosity = Convert.ToString(value);
           return true; 
         } else if (ProviderUndocumentedPropertyList.Contains(key)) {
-          // Dictionary.Add throws an ArgumentException when the same hidden option appears twice,
-          // whether in one connection string or across two writes. These values are kept only in
+          // The same hidden option given twice, in one connection string or across two writes,
+          // keeps the later value. These values are kept only in
           // this dictionary and are not written to the base store, so they do not appear in
           // ConnectionString.
-          UndocumentedProperties.Add(key, Convert.ToString(value));
+          UndocumentedProperties[key] = Convert.ToString(value);
           return true;
         } else { 
           // A false result makes the indexer throw "Keyword not supported".
