@@ -658,9 +658,9 @@ namespace SelneVio.MSProject {
     /// Clears the members and returns this to its default state.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       // These defaults must match each property's DefaultValue attribute and the values Remove
-      // assigns. Only the typed fields are reset here; pairs already in the base dictionary are
-      // not touched by this method.
+      // assigns. The pairs in the base dictionary are cleared as well.
       _AuthCookie = "";
       _AuthScheme = "SHAREPOINTONLINE";
       _AutoCache = false;
@@ -1137,9 +1137,9 @@ namespace SelneVio.MSProject {
     /// Sets the associated value for the given key.
     /// </summary>
     private bool TrySetValue(string key, object value) {
-      // Spaces are stripped as in TryGetValue, but case is kept. That matters only for the
-      // extra-option lookup at the end of this method.
-      key = Regex.Replace(key, @"\s+", String.Empty);
+      // Spaces are stripped as in TryGetValue and the key lowercased, for the extra-option lookup
+      // at the end of this method.
+      key = Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant();
       if (0 == _comparer.Compare("authcookie", key)) {
         AuthCookie = Convert.ToString(value);
         return true;
