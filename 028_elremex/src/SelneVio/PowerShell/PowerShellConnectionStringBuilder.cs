@@ -886,10 +886,11 @@ namespace SelneVio.PowerShell
 
     /// <summary>
     /// Resets every field to its default and drops the undocumented values. The base dictionary is
-    /// not cleared here, so its stored strings can differ from the fields until they are set again.
+    /// cleared as well.
     /// </summary>
     public override void Clear()
     {
+      base.Clear();
       _ASPNetImpersonation = false;
       _AutoCache = false;
       _CacheConnection = "";
@@ -1753,7 +1754,7 @@ namespace SelneVio.PowerShell
     {
       // Uses the same whitespace stripping as TryGetValue, so a name spelled with or without
       // spaces reaches the same property.
-      key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty);
+      key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
       bool result;
       bool flag1 = _comparer.Compare(key, "aspnetimpersonation") == 0;
       if (flag1)
@@ -2039,11 +2040,15 @@ namespace SelneVio.PowerShell
                                                                           }
                                                                           else
                                                                           {
-                                                                            // At this point the key has had its whitespace
-                                                                            // stripped but has not been lowercased.
-                                                                            // List.Contains compares exactly, so "ClientCulture"
-                                                                            // does not match the stored "clientculture", while
-                                                                            // "clientculture" does.
+                                                                            // At this point the key
+                                                                            // has had its
+                                                                            // whitespace stripped
+                                                                            // and has been
+                                                                            // lowercased, so
+                                                                            // "ClientCulture" and
+                                                                            // "clientculture" both
+                                                                            // match the stored
+                                                                            // "clientculture".
                                                                             bool flag36 = ProviderUndocumentedPropertyList.Contains(key);
                                                                             if (flag36)
                                                                             {
