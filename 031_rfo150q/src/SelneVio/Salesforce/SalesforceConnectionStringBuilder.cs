@@ -1005,6 +1005,7 @@ namespace SelneVio.Salesforce {
     /// is rebuilt empty when next read.
     /// </summary>
     public override void Clear() {
+		base.Clear();
 		_AllOrNone = default(bool);
 		_AutoCache = default(bool);
 		_CacheConnection = String.Empty;
@@ -1568,7 +1569,7 @@ namespace SelneVio.Salesforce {
     /// case) throws FormatException instead of returning false.
     /// </summary>
     private bool TrySetValue(string key, object value) {
-			key = Regex.Replace(key, @"\s+", string.Empty);
+			key = Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
         if (0 == _comparer.Compare(key, "allornone")) {
           AllOrNone = Convert.ToBoolean(value);
           return true;
