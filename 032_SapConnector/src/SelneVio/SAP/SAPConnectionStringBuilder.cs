@@ -1204,6 +1204,7 @@ public bool UseUnicodeRFC {
     /// true.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       this._AutoCache = false;
       this._CacheConnection = "";
       this._CacheLocation = "";
@@ -1929,7 +1930,7 @@ public bool UseUnicodeRFC {
     /// Other strings throw FormatException, which reaches the caller instead of a false return.
     /// </summary>
     private bool TrySetValue(string key, object value) {
-      key = Regex.Replace(key, @"\s+", string.Empty);
+      key = Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
       if (0 == _comparer.Compare(key, "autocache")) {
         AutoCache = Convert.ToBoolean(value);
         return true;
@@ -2142,11 +2143,11 @@ public bool UseUnicodeRFC {
         Verbosity = Convert.ToString(value);
         return true;
       }
-      // This is reached only when no named option matched. The key has its whitespace stripped but
-      // keeps its case, and it is compared with the list entries as an exact string.
+      // This is reached only when no named option matched. The key has its whitespace stripped and
+      // is lowercased, like the list entries.
       if (ProviderUndocumentedPropertyList.Contains(key)) {
         // These values go only to the side dictionary, not into the base connection string.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        UndocumentedProperties[key] = Convert.ToString(value);
         return true;
       }
       // False makes the indexer setter throw the "Keyword not supported" ArgumentException.
