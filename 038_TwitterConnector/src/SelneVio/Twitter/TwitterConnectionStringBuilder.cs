@@ -643,6 +643,7 @@ namespace SelneVio.Twitter {
 		/// attribute.
 		/// </summary>
 		public override void Clear() {
+		    base.Clear();
 		    
 		    _AccountId = "";
 		    _AutoCache = false;
@@ -905,7 +906,7 @@ namespace SelneVio.Twitter {
 		/// not as the stored text.
 		/// </summary>
 		public override bool TryGetValue(string key, out object value) {
-			key = Regex.Replace(key, @"\s+", String.Empty);
+			key = Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant();
 			value = null;
             if(0 == _comparer.Compare(key, "accountid")) {				
 				value = this.AccountId;
@@ -1141,7 +1142,7 @@ namespace SelneVio.Twitter {
         /// unknown name, which the indexer turns into ArgumentException.
         /// </summary>
         private bool TrySetValue(string key, object value) {
-            key = Regex.Replace(key, @"\s+", String.Empty);
+            key = Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant();
             if(0 == _comparer.Compare(key, "accountid")) {				
                 // Convert.ToString on a null object returns "", so assigning null to a text
                 // setting stores an empty string.
