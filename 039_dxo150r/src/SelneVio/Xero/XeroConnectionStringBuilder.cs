@@ -776,11 +776,13 @@ public class XeroConnectionStringBuilder : DbConnectionStringBuilder {
     }
     
     /// <summary>
-    /// Only the backing fields and the extra-option map are reset here, each to the same default
-    /// its DefaultValue attribute declares. The values restored here, in Remove and in the
+    /// The base dictionary is cleared and the backing fields and the extra-option map are reset
+    /// here, each field to the same default its DefaultValue attribute declares. The values
+    /// restored here, in Remove and in the
     /// attributes must stay identical, or the editor will show a reset option as changed.
     /// </summary>
     public override void Clear() {
+        base.Clear();
         _AutoCache = false;
         _CacheConnection = "";
         _CacheLocation = "";
@@ -1385,7 +1387,7 @@ public class XeroConnectionStringBuilder : DbConnectionStringBuilder {
             // Whitespace is removed before any match, so spaced and unspaced keys set the same
             // option. The documented options are checked first, so a name found both here and in
             // the extra list always sets the documented property.
-            key = Regex.Replace(key, "\\s+", String.Empty);
+            key = Regex.Replace(key, "\\s+", String.Empty).ToLowerInvariant();
 
           if (_comparer.Compare(key, "autocache") == 0) {
                 // Convert.ToBoolean accepts a bool or the text "True" or "False" in any case, and
@@ -1546,12 +1548,10 @@ public class XeroConnectionStringBuilder : DbConnectionStringBuilder {
                 return true;
           } 
 
-            // The check is an exact, case-sensitive List.Contains on the whitespace-stripped key.
+            // The check is a List.Contains on the whitespace-stripped, lowercased key.
             if (ProviderUndocumentedPropertyList.Contains(key)) {
-                // Dictionary.Add throws an ArgumentException if the same key is already in the
-                // map. Setting one extra option twice without a Clear in between therefore fails
-                // on the second set.
-                UndocumentedProperties.Add(key, Convert.ToString(value));
+                // Setting one extra option twice keeps the later value.
+                UndocumentedProperties[key] = Convert.ToString(value);
                 return true;
             }
 
