@@ -403,11 +403,11 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	}
 
 	/// <summary>
-	/// Only the typed fields and the hidden-settings dictionary are reset here; the base store is
-	/// not cleared.
+	/// The typed fields, the hidden-settings dictionary and the base store are all reset here.
 	/// </summary>
 	public override void Clear()
 	{
+		base.Clear();
 		this._BrowsableSchemas = "";
 
 		this._DataSource = "";
