@@ -1540,6 +1540,7 @@ namespace ZenraRa {
     /// written into the base dictionary here.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _AuthScheme = "Auto";
       _AutoCache = false;
       _AWSAccessKey = "";
