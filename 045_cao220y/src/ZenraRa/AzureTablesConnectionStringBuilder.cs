@@ -1271,6 +1271,7 @@ namespace ZenraRa
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			// Accepted parameters and their default (and initialization) value (and order)
 
 			// Initializing variables
