@@ -1660,6 +1660,7 @@ namespace ZenraRa {
         /// had been changed.
         /// </summary>
         public override void Clear() {
+            base.Clear();
             this._AllowFormula = true;
             this._AuthScheme = "AzureAD";
             this._AutoCache = false;
