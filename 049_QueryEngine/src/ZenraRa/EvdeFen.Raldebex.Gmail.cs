@@ -1417,6 +1417,7 @@ namespace ZenraRa {
     /// having been initialized.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _AuthScheme = "Auto";
       _AutoCache = false;
       _BrowsableSchemas = "";
