@@ -1201,6 +1201,7 @@ namespace ZenraRa
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             _ApplicationName = "EvdeFen Reckon Connector";
             _AutoCache = false;
             _BrowsableSchemas = "";
