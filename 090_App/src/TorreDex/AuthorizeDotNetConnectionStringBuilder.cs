@@ -917,13 +917,15 @@ namespace TorreDex
         }
 
         /// <summary>
-        /// Resets only the typed fields and the extra-settings dictionary. Each default here must
+        /// Resets the typed fields, the extra-settings dictionary and the base dictionary. Each
+        /// default here must
         /// equal both the property's DefaultValue attribute and the value Remove restores.
         /// Otherwise the property grid marks a reset value as changed, and Remove and Clear leave
         /// different states.
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             _AutoCache = false;
             _CacheConnection = "";
             _CacheLocation = "";
@@ -1546,7 +1548,7 @@ namespace TorreDex
         /// </summary>
         private bool TrySetValue(string key, object value)
         {
-            key = Regex.Replace(key, @"\s+", string.Empty);
+            key = Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
             if (_comparer.Compare(key, "autocache") == 0)
             {
                 AutoCache = Convert.ToBoolean(value);
@@ -1748,8 +1750,8 @@ namespace TorreDex
                 return true;
             }
             // This is checked only after every typed name fails. A key is stored as an extra
-            // setting if it appears in the list exactly, which is a case-sensitive comparison
-            // against lower-case names, or if validation is off. Otherwise false makes the indexer
+            // setting if it appears in the list exactly, after lowercasing, like the names in it,
+            // or if validation is off. Otherwise false makes the indexer
             // throw.
             if (ProviderUndocumentedPropertyList.Contains(key) || !validateConnectionProperties)
             {
