@@ -743,6 +743,7 @@ namespace TorreDex {
 		/// changing a default, update it here, in Remove, and in the attribute together.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			_AccessKey = "";
 			_AutoCache = false;
 			_CacheConnection = "";
@@ -1343,7 +1344,7 @@ namespace TorreDex {
 			// Removes every run of whitespace, including inner spaces. For example, "Max Log File
 			// Size" becomes "MaxLogFileSize", which then matches "maxlogfilesize" without regard
 			// to case.
-			key = Regex.Replace(key, @"\s+", string.Empty);
+			key = Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
 			if (_comparer.Compare(key,"accesskey") == 0) {
 				AccessKey = Convert.ToString(value);
 				return true;
