@@ -1010,10 +1010,10 @@ namespace TorreDex {
       /// <summary>
       /// Restores every typed field to the same value as its DefaultValue attribute and as the
       /// matching branch in Remove. When a default changes, it must change in all three places to
-      /// keep the designer, Clear and Remove consistent. Setting the fields does not touch the base
-      /// dictionary.
+      /// keep the designer, Clear and Remove consistent. The base dictionary is cleared as well.
       /// </summary>
       public override void Clear() {
+        base.Clear();
         _AggregateFormat = "JSON";
         _AuthenticateAsPage = "";
         _AutoCache = false;
@@ -1627,7 +1627,7 @@ namespace TorreDex {
       /// matches neither, and the indexer turns that into an ArgumentException.
       /// </summary>
       private bool TrySetValue(string key, object value) {
-        key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", String.Empty); // removing all white-space from given key
+        key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant(); // removing all white-space from given key
         if (0 == _comparer.Compare(key, "aggregateformat")) {
           // Convert.ToString turns a null value into an empty string, so string options never hold
           // null after a set by name.
@@ -1814,8 +1814,8 @@ namespace TorreDex {
           return true;
         }
         
-        // The stripped key is looked up as it stands, while every entry in the list is lower case
-        // with no whitespace. A match is stored only in UndocumentedProperties and never reaches
+        // The stripped key is lowercased, like every entry in the list, before it is looked up. A
+        // match is stored only in UndocumentedProperties and never reaches
         // base[key], so it does not appear in the rebuilt ConnectionString.
         if (ProviderUndocumentedPropertyList.Contains(key))
         {
