@@ -982,12 +982,13 @@ namespace TorreDex
 		}
 		
 		/// <summary>
-		/// This resets only the backing fields and the extra-key dictionary. The values match the
-		/// DefaultValue attributes and the Remove branches. The base keyword store is not emptied
-		/// here.
+		/// This resets the backing fields, the extra-key dictionary and the base keyword store. The
+		/// values match the
+		/// DefaultValue attributes and the Remove branches. 
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			_AutoCache = false;
 			_CacheConnection = "";
 			_CacheLocation = "";
@@ -1647,7 +1648,7 @@ namespace TorreDex
 		{
 			// Spaces are removed in the same way as in TryGetValue, so both spaced and unspaced
 			// spellings set the same property.
-			key = Regex.Replace(key, @"\s+", string.Empty);
+			key = Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
 			if(_comparer.Compare(key, "autocache") == 0)
 			{
 				// Bool options go through Convert.ToBoolean. It accepts "true" or "false" in any
@@ -1886,8 +1887,7 @@ namespace TorreDex
 				Verbosity = Convert.ToString(value);
 				return true;
 			}
-			// List.Contains uses exact, case-sensitive matching. Only the stripped key as given is
-			// looked up, so it matches only when it is already lowercase.
+			// The stripped key is lowercased, like the list entries, before it is looked up.
 			if(ProviderUndocumentedPropertyList.Contains(key))
 			{
 				// A repeated key overwrites the earlier value.
