@@ -1056,8 +1056,9 @@ namespace TorreDex
     /// </summary>
     public override void Clear()
     {
-      // Only the typed fields and the extra-option dictionary are reset here. The base dictionary
-      // entries are not touched in this method.
+      base.Clear();
+      // The typed fields, the extra-option dictionary and the base dictionary entries are all reset
+      // here.
       _AuthScheme = "NONE";
       _AutoCache = false;
       _CacheConnection = "";
@@ -1882,7 +1883,7 @@ namespace TorreDex
     private bool TrySetValue(string key, object value)
     {
       // remove white spaces.
-      key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty);
+      key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
       if (_comparer.Compare(key, "authscheme") == 0)
       {
         // Convert.ToString turns null into an empty string, so a null value clears a string option
@@ -2109,10 +2110,9 @@ namespace TorreDex
       }
       else if (ProviderUndocumentedPropertyList.Contains(key))
       {
-        // The lookup in the hidden list is case-sensitive. Only a key that is all lowercase after
-        // whitespace removal matches, so "maxprecision" is accepted but "MaxPrecision" returns
-        // false.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        // The key is lowercased before the lookup in the hidden list, so "maxprecision" and
+        // "MaxPrecision" are both accepted, and a repeated key keeps the later value.
+        UndocumentedProperties[key] = Convert.ToString(value);
         return true;
       }
       // A false result makes the indexer throw "Keyword not supported".
