@@ -958,12 +958,13 @@ namespace TorreDex {
 		}
 		
 		/// <summary>
-		/// This overrides the base reset and only restores the typed fields and drops the
-		/// undocumented values. The base constructor path relies on it to start from known
+		/// This restores the typed fields, drops the undocumented values and calls the base reset.
+		/// The base constructor path relies on it to start from known
 		/// defaults. Each value here must match the property's DefaultValue and the value Remove
 		/// assigns.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			_AuthScheme = "NONE";
 			_AutoCache = false;
 			_CacheConnection = "";
@@ -1568,7 +1569,7 @@ namespace TorreDex {
 		/// and never reach UndocumentedProperties.
 		/// </summary>
 		private bool TrySetValue(string key, object value) {
-			key = Regex.Replace(key, "\\s+", string.Empty);
+			key = Regex.Replace(key, "\\s+", string.Empty).ToLowerInvariant();
 			if ((_comparer.Compare(key, "authscheme") == 0)) {
 				AuthScheme = System.Convert.ToString(value);
 				return true;}
@@ -1745,9 +1746,8 @@ namespace TorreDex {
 			if ((_comparer.Compare(key, "verbosity") == 0)) {
 				Verbosity = System.Convert.ToString(value);
 				return true;}
-			// List.Contains compares with exact case, and the key is only stripped of whitespace
-			// here, not lowercased. A key must therefore match a stored lowercase name exactly:
-			// "maxprecision" is accepted, "MaxPrecision" is not.
+			// The key is stripped of whitespace and lowercased, so it matches a stored lowercase
+			// name in any case: "maxprecision" and "MaxPrecision" are both accepted.
 			if (ProviderUndocumentedPropertyList.Contains(key)) {
 				// The value goes only into the side dictionary, not into the base dictionary.
 				// Setting the same key again overwrites the earlier value.
