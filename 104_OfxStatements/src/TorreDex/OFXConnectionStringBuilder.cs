@@ -84,9 +84,10 @@ namespace TorreDex {
 
     /// <summary>
     /// This resets each backing field to the same value as its DefaultValue attribute and drops the
-    /// undocumented map. It does not call base.Clear.
+    /// undocumented map. It also calls base.Clear.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _AccountId = "";
       _AccountType = "CHECKING";
       _ApplicationId = "";
@@ -696,7 +697,7 @@ namespace TorreDex {
     /// once its spaces are removed. For example, "max log size" matches but "MaxLogSize" does not.
     /// </summary>
     private bool TrySetValue(string key, object value) {
-      key = Regex.Replace(key, @"\s+", String.Empty);
+      key = Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant();
       if(_comparer.Compare(key, "accountid") == 0) { 
         AccountId = Convert.ToString(value);
         return true;
