@@ -1061,10 +1061,11 @@ namespace TorreDex {
 		}
 		
 		/// <summary>
-		/// This resets the typed fields and drops the hidden options. It does not call base.Clear,
-		/// so entries already in the base dictionary stay until they are overwritten or removed.
+		/// This resets the typed fields and drops the hidden options. It also calls base.Clear, so
+		/// no entry stays in the base dictionary.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			_AutoCache = false;
 			_CacheConnection = "";
 			_CacheLocation = "";
@@ -1907,7 +1908,7 @@ namespace TorreDex {
 		/// </summary>
 		private bool TrySetValue(string key, object value) {
 			// Remove all whitespace from property names
-			key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty);
+			key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
 			if ((_comparer.Compare(key, "autocache") == 0)) {
 				// Convert.ToBoolean accepts a bool or the strings "True" and "False" in any case,
 				// and turns null into false. Any other text, such as "1" or "yes", throws
@@ -2161,9 +2162,8 @@ namespace TorreDex {
 				Verbosity = Convert.ToString(value);
 				return true;
 			}
-			// Contains compares exactly, and the list entries are all lower case. A hidden option
-			// therefore matches only when the key is already lower case once whitespace has been
-			// removed: "cache command timeout" matches, "CacheCommandTimeout" does not.
+			// The list entries are all lower case, like the key, so "cache command timeout" and
+			// "CacheCommandTimeout" both match.
 			if (ProviderUndocumentedPropertyList.Contains(key)) {
 				// The value is stored under the stripped key, and a second assignment to the same
 				// name overwrites the first.
