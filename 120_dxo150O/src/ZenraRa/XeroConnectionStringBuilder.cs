@@ -953,11 +953,12 @@ QueryEngine.ConnectionSettings parserItem;
 		}
 
 		/// <summary>
-		/// Resets the typed settings and drops both side stores. The base dictionary is not cleared
-		/// here, and the cached keyword list is kept.
+		/// Resets the typed settings and drops both side stores. The base dictionary is cleared
+		/// too, and the cached keyword list is kept.
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			PropertyManagerInternal.Reset();
 			_undocumentedProperties = null;
 			_userInputProperties = null;
