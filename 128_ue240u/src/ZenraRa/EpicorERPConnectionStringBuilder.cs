@@ -1752,6 +1752,7 @@ namespace ZenraRa
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             // The manager's values are reset. The two dictionaries are dropped and recreated empty
             // the next time they are read.
             PropertyManagerInternal.Reset();
