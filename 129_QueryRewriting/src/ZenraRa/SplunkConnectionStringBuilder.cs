@@ -1188,8 +1188,9 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
     /// </summary>
     public override void Clear()
     {
+      base.Clear();
       // Resets the manager's values and drops the hidden and user-input maps. The base dictionary
-      // and the cached key list are not touched here.
+      // is cleared too; the cached key list is kept.
       PropertyManagerInternal.Reset();
       _undocumentedProperties = null;
       _userInputProperties = null;
