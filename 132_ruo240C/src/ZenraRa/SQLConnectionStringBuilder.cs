@@ -1538,10 +1538,11 @@ namespace ZenraRa {
 
 		/// <summary>
 		/// Resets the property manager and discards the undocumented and user-input values, which
-		/// are recreated empty on next use. The base builder's own entries and the cached keyword
-		/// list are not cleared here.
+		/// are recreated empty on next use. The base builder's own entries are cleared too; the
+		/// cached keyword list is kept.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			PropertyManagerInternal.N();
 			this._undocumentedProperties = null;
 			this._userInputProperties = null;
