@@ -1442,9 +1442,10 @@ namespace ZenraRa {
 
 		/// <summary>
 		/// Resets the manager's values and drops the undocumented and user-input dictionaries. The
-		/// base dictionary is not cleared here.
+		/// base dictionary is cleared too.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			PropertyManagerInternal.o();
 			_undocumentedProperties = null;
 			_userInputProperties = null;
