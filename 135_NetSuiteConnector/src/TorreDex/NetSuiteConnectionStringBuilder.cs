@@ -1228,11 +1228,13 @@ public override object this[string key]
 #endregion
 #region Methods
 /// <summary>
-/// This resets only the typed fields and the undocumented dictionary. The defaults here must stay
+/// This resets the typed fields, the undocumented dictionary and the base dictionary. The defaults
+/// here must stay
 /// equal to each DefaultValue attribute and to the resets in Remove.
 /// </summary>
 public override void Clear()
 {
+	base.Clear();
 	_AccountId = "";
 	_AggregateColumnMode = "Ignore";
 	_AutoCache = false;
@@ -2067,7 +2069,7 @@ private bool TrySetValue(string key, object value)
 {
 	// All whitespace is removed first, so "Account Id", "AccountId" and "ACCOUNT ID" all reach the
 	// same branch. The comparison ignores case.
-	key = Regex.Replace(key, @"\s+", string.Empty);
+	key = Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
 	if(0 == _comparer.Compare(key, "accountid"))
 	{
 		// Convert.ToString turns null into an empty string, so a null value clears a text setting
@@ -2365,10 +2367,9 @@ private bool TrySetValue(string key, object value)
 	}
 	else if(ProviderUndocumentedPropertyList.Contains(key))
 	{
-		// Dictionary.Add throws on a key that is already present, so setting the same undocumented
-		// key twice on one instance fails until Clear resets the dictionary. These values are kept
+		// Setting the same undocumented key twice keeps the later value. These values are kept
 		// only here and never written to the base connection string.
-		UndocumentedProperties.Add(key, Convert.ToString(value));
+		UndocumentedProperties[key] = Convert.ToString(value);
 		return true;
 	}
 	else
