@@ -1891,11 +1891,12 @@ namespace ZenraRa
     }
 
     /// <summary>
-    /// Resets the property manager and drops both caches. The base dictionary and the cached
-    /// keyword list are not cleared here, and base.Clear is never called.
+    /// Resets the property manager and drops both caches. The base dictionary is cleared too; the
+    /// cached keyword list is kept.
     /// </summary>
     public override void Clear()
     {
+      base.Clear();
       PropertyManagerInternal.Reset();
       _undocumentedProperties = null;
       _userInputProperties = null;
