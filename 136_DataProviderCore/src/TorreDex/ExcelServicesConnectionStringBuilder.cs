@@ -1237,11 +1237,12 @@ namespace TorreDex
         }
 		
 		/// <summary>
-		/// Resets every field to its default and drops all undocumented properties. Entries already
-		/// in the base dictionary are not removed here.
+		/// Resets every field to its default and drops all undocumented properties. Entries in the
+		/// base dictionary are removed too.
 		/// </summary>
 		public override void Clear() 
 		{
+			base.Clear();
 			// These defaults must match the DefaultValue attribute of each property and the values
 			// assigned in Remove.
 			_AuthScheme = "NTLM";
@@ -1901,10 +1902,9 @@ namespace TorreDex
             // Checked only after every named setting has failed to match. For this reason
             // "timeout", which is in the default list, always goes to the Timeout property.
             if (ProviderUndocumentedPropertyList.Contains(key.ToLower())) {
-                // Dictionary.Add throws ArgumentException if the same stripped key, in the same
-                // case, is given twice. The key is kept in its original case, while the lookup
-                // above was made in lower case.
-                this.UndocumentedProperties.Add(key, Convert.ToString( value ));
+                // The key is kept in the lower case used for the lookup above, and a key given
+                // twice keeps the later value.
+                this.UndocumentedProperties[key.ToLower()] = Convert.ToString( value );
             	return true;
             }
 			return false;
