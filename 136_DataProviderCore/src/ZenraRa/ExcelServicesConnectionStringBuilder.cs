@@ -1279,9 +1279,11 @@ namespace ZenraRa {
 
     /// <summary>
     /// Resets the ProviderBase values and drops the hidden settings and the user input map. The
-    /// ProviderBase instance, the cached Keys and the base dictionary are left in place.
+    /// base dictionary is cleared too; the ProviderBase instance and the cached Keys are left in
+    /// place.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       PropertyManagerInternal.Reset();
       _undocumentedProperties = null;
       _userInputProperties = null;
