@@ -769,11 +769,12 @@ namespace SelneVio.DynamicsCRM {
     }
 
     /// <summary>
-    /// This resets only the typed fields and the undocumented-property map. It does not call
-    /// base.Clear. The cached provider list and keyword list survive, because neither depends on
+    /// This resets the typed fields and the undocumented-property map, and calls base.Clear. The
+    /// cached provider list and keyword list survive, because neither depends on
     /// the values.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _AuthScheme = "NTLM";
       _AutoCache = false;
       _CacheConnection = "";
@@ -1261,9 +1262,9 @@ namespace SelneVio.DynamicsCRM {
     }
 
     private bool TrySetValue(string key, object value) {
-      // Only whitespace is removed, not case. The named branches ignore case, but the undocumented
-      // lookup below matches only keys already in lowercase.
-      key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty);
+      // Whitespace is removed and the key lowercased, so the undocumented lookup below matches
+      // in any case, as the named branches do.
+      key = System.Text.RegularExpressions.Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
       if (_comparer.Compare(key, "authscheme") == 0) {
         AuthScheme = Convert.ToString(value);
         return true;
@@ -1403,9 +1404,9 @@ namespace SelneVio.DynamicsCRM {
         Verbosity = Convert.ToString(value);
         return true;
       } else if (ProviderUndocumentedPropertyList.Contains(key)) { 
-        // Dictionary.Add throws ArgumentException if the same key arrives twice, for example when
-        // a connection string names it twice. No value is written to the base store.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        // A key that arrives twice, for example when a connection string names it twice, keeps the
+        // later value. No value is written to the base store.
+        UndocumentedProperties[key] = Convert.ToString(value);
         return true;
       }
       // A false result makes the indexer throw "Keyword not supported". That covers
