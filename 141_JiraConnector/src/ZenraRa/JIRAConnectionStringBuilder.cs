@@ -1770,6 +1770,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 		/// on next access. The hidden keyword list and the Keys cache are left as they are.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			this.PropertyManagerInternal.Clear();
 			_undocumentedProperties = null;
 			_userInputProperties = null;
