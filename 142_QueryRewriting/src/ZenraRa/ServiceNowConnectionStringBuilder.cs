@@ -1403,6 +1403,7 @@ namespace ZenraRa {
 		/// they are used.
 		/// </summary>
 		public override  void Clear() {
+			base.Clear();
 			PropertyManagerInternal.Reset();
 			// Setting these to null rather than emptying them is enough, because
 			// UndocumentedProperties and UserInputProperties create a fresh instance whenever they
