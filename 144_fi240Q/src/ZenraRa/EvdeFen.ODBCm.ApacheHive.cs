@@ -1975,6 +1975,7 @@ namespace ZenraRa {
     /// record. The lazy getters re-create empty collections on next use.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       PropertyManagerInternal.b();
       _undocumentedProperties = null;
       _userInputProperties = null;
