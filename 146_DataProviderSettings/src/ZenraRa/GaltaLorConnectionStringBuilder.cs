@@ -934,6 +934,7 @@ namespace ZenraRa {
 		/// Clears the contents of the <see cref="GaltaLorConnectionStringBuilder"/> instance.
 		/// </summary>
 		public override void Clear(){
+			base.Clear();
 			// These defaults must match each property's DefaultValue attribute and the values
 			// restored in Remove. Otherwise a reset value and the default the designer shows will
 			// differ.
