@@ -2178,6 +2178,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
 
     public override void Clear()
     {
+        base.Clear();
         PropertyManagerInternal.N();
         _undocumentedProperties = null;
         _userInputProperties = null;
