@@ -1835,9 +1835,10 @@ namespace ZenraRa
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			// Clears the property manager and drops both the hidden values and the user-input
-			// store; they are recreated empty on next use. The base store and the cached keyword
-			// list are not reset.
+			// store; they are recreated empty on next use. The base store is cleared too; the
+			// cached keyword list is kept.
 			PropertyManagerInternal.Clear();
             _undocumentedProperties = null;
             _userInputProperties = null;
