@@ -1455,6 +1455,7 @@ namespace ZenraRa
     /// </summary>
     public override void Clear()
     {
+        base.Clear();
         // Resets the values held by the property manager and drops both dictionaries. They are
         // recreated empty on next access. The cached keyword list and the manager's platform are
         // kept.
