@@ -360,6 +360,7 @@ namespace ZenraRa {
 		/// object and the cached Keys list stay in place.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			PropertyManagerInternal.u(); 
 			_undocumentedProperties = null; 
 			_userInputProperties = null;
