@@ -1387,6 +1387,7 @@ namespace ZenraRa
 
 		public override void Clear()
 		{
+			base.Clear();
 			// The store is reset in place, while the two maps are dropped. Their lazy getters
 			// recreate them empty on next access. The base setter calls this method before it
 			// reassigns pairs.
