@@ -1295,12 +1295,13 @@ namespace ZenraRa
         }
 
         /// <summary>
-        /// The base dictionary is not cleared here, so base keys survive Clear. The property
+        /// The base dictionary is cleared too. The property
         /// manager is reset, and both lazy dictionaries are dropped so they are recreated empty on
         /// next use. _validKeyWords is kept.
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             PropertyManagerInternal.T();
             _undocumentedProperties = null;
             _userInputProperties = null;
