@@ -1968,6 +1968,7 @@ namespace ZenraRa
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			PropertyManagerInternal.c();
 			_undocumentedProperties = null;
 			_userInputProperties = null;
