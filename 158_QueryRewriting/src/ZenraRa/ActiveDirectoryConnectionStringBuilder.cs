@@ -1083,6 +1083,7 @@ namespace ZenraRa {
 
     /// <summary>Clears the contents of the ActiveDirectoryConnectionStringBuilder instance.</summary>
     public override void Clear() {
+      base.Clear();
       // Pass-through values and recorded user input are dropped here; the next access creates
       // empty stores again.
       PropertyManagerInternal.Reset();
