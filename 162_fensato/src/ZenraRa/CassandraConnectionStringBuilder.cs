@@ -1148,9 +1148,10 @@ namespace ZenraRa {
 
     /// <summary>
     /// Resets the manager and drops both lazily created stores; they are created again, empty, on
-    /// their next use. The cached keyword list and the base dictionary are not cleared here.
+    /// their next use. The base dictionary is cleared too; the cached keyword list is kept.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       PropertyManagerInternal.Q();
       _undocumentedProperties = null;
       _userInputProperties = null;
