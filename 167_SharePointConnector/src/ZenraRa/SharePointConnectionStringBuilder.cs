@@ -1977,6 +1977,7 @@ namespace ZenraRa {
     /// discards undocumented values from the previous one.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       this.PropertyManagerInternal.Clear();
       _undocumentedProperties = null;
       _userInputProperties = null;
