@@ -1781,6 +1781,7 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             PropertyManagerInternal.ResetSettings();
             _undocumentedProperties = null;
             _userInputProperties = null;
