@@ -2556,9 +2556,10 @@ namespace ZenraRa
         /// <preliminary/>
         public override void Clear()
         {
+            base.Clear();
             // Clear resets the manager's values and drops the hidden and user-input stores. The
-            // stores are recreated empty the next time they are used. The base dictionary is not
-            // cleared here.
+            // stores are recreated empty the next time they are used. The base dictionary is
+            // cleared too.
             PropertyManagerInternal.k();
             this._undocumentedProperties = null;
             _userInputProperties = null;
