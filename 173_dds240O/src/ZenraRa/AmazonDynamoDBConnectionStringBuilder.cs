@@ -2708,6 +2708,7 @@ namespace ZenraRa
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			// The manager is reset in place rather than replaced, so the platform chosen by the
 			// last ConnectionString assignment is kept.
 			PropertyManagerInternal.S();
