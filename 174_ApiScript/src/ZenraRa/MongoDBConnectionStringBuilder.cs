@@ -1961,11 +1961,12 @@ namespace ZenraRa
         }
 
         /// <summary>
-        /// The base dictionary is not cleared here. The typed values are reset through the property
+        /// The base dictionary is cleared too. The typed values are reset through the property
         /// manager and both lazy stores are dropped, so they are recreated empty on next use.
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             PropertyManagerInternal.R();
             _undocumentedProperties = null;
             _userInputProperties = null;
