@@ -808,6 +808,7 @@ namespace TorreDex {
       }
     }
     public override void Clear() {
+      base.Clear();
       // These defaults must agree with each property's DefaultValueAttribute and with the values
       // restored in Remove. The settings grid uses the attribute to decide what is shown as
       // non-default.
