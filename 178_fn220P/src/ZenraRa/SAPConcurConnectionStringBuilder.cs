@@ -1391,9 +1391,10 @@ namespace ZenraRa {
         }
 
         /// <summary>
-        /// Resets the manager's values and drops both side tables. It does not call base.Clear.
+        /// Resets the manager's values and drops both side tables. It also calls base.Clear.
         /// </summary>
         public override void Clear() {
+            base.Clear();
             this.PropertyManagerInternal.P();
             this._undocumentedProperties = null;
             this._userInputProperties = null;
