@@ -2128,6 +2128,7 @@ namespace ZenraRa
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			PropertyManagerInternal.k();
 			_undocumentedProperties = null;
 			_userInputProperties = null;
