@@ -2002,11 +2002,12 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 	}
 
 	/// <summary>
-	/// The base dictionary is not cleared here, only the typed store through P() and the two lazily
+	/// The base dictionary is cleared here, as are the typed store through P() and the two lazily
 	/// created collections. The Keys cache is also kept.
 	/// </summary>
 	public override void Clear()
 	{
+		base.Clear();
 		this.PropertyManagerInternal.P();
 		// Setting these to null rather than emptying them lets the lazy getters create fresh
 		// instances on next use.
