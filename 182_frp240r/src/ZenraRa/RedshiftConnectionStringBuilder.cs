@@ -2176,6 +2176,7 @@ namespace ZenraRa
     /// </summary>
     public override void Clear()
     {
+        base.Clear();
         PropertyManagerInternal.Clear();
         _undocumentedProperties = null;
         _userInputProperties = null;
