@@ -2769,6 +2769,7 @@ namespace ZenraRa {
     /// back empty on their next access.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       PropertyManagerInternal.Disconnect();
       _undocumentedProperties = null;
       _userInputProperties = null;
