@@ -1261,6 +1261,7 @@ public string ConnectionString
     }
     
     public override void Clear() {
+      base.Clear();
       // Resets the settings object in place and drops both lazily created stores. They are rebuilt
       // empty on next access.
       this.PropertyManagerInternal.Reset();
