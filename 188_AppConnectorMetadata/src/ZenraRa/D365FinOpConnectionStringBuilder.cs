@@ -1444,6 +1444,7 @@ namespace ZenraRa
 		/// here must stay in step with those in Remove, because both are used to restore an option.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			_ADFSServer = "";
 			_AuthScheme = "AzureAD";
 			_AutoCache = false;
