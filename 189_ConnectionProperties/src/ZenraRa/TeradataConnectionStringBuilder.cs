@@ -2780,6 +2780,7 @@ namespace ZenraRa
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             // Resets the typed values in the manager and drops the undocumented and user-input
             // records. The cached Keys list is kept.
             PropertyManagerInternal.ClearProperty();
