@@ -1634,10 +1634,10 @@ namespace ZenraRa {
 		
 		/// <summary>
 		/// Resets the manager state and drops both lazily built caches, so the next access
-		/// recreates them empty. The base key/value store is not cleared here, so entries already
-		/// written through SetValue stay in it.
+		/// recreates them empty. The base key/value store is cleared too.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			PropertyManagerInternal.K();
 			_undocumentedProperties = null;
 			_userInputProperties = null;
