@@ -2452,6 +2452,7 @@ namespace ZenraRa {
 		/// </summary>
 		public override void Clear()
 		{ 
+			base.Clear();
 			// The hidden-option and user-input stores are dropped rather than emptied. Their
 			// properties rebuild them lazily on the next access.
 			PropertyManagerInternal.h();
