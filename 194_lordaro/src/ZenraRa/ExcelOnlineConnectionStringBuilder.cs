@@ -2507,6 +2507,7 @@ namespace ZenraRa {
     /// </summary>
     public override void Clear()
     {
+      base.Clear();
       // Only this class's stores are reset. The manager is kept but reset in place, and the two
       // dictionaries are dropped so they are recreated empty on next access.
       PropertyManagerInternal.S();
