@@ -1112,6 +1112,7 @@ namespace ZenraRa
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             _BatchSize = 0;
             _BrowsableSchemas = "";
             _Database = "";
