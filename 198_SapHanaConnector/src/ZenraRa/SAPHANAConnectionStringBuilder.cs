@@ -1931,6 +1931,7 @@ namespace ZenraRa
 		///Clears the entire contents of the connection string builder.
 		///</summary>
 		public override void Clear() {
+			base.Clear();
 			// The manager is cleared in place rather than recreated, so the platform chosen by the
 			// last parsed string is kept. The two side collections are dropped and rebuilt empty
 			// on their next use.
