@@ -1995,11 +1995,12 @@ public  string Views {
   
   /// <summary>
   /// Resets the manager through its own method and drops the undocumented and user-input stores,
-  /// which are then recreated empty on next access. The cached keyword list and the base dictionary
-  /// are left as they are.
+  /// which are then recreated empty on next access. The base dictionary is cleared too; the cached
+  /// keyword list is left as it is.
   /// </summary>
   public override void Clear() 
   {
+    base.Clear();
     PropertyManagerInternal.G(); 
     _undocumentedProperties = null;
     _userInputProperties = null;        
