@@ -1845,6 +1845,7 @@ namespace ZenraRa
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			PropertyManagerInternal.A();
 			_undocumentedProperties = null;
 			_userInputProperties = null;
