@@ -804,6 +804,7 @@ public string Views { get { return _Views; } set { _Views = value; SetValue("Vie
       /// three lists are kept in step by hand.
       /// </summary>
       public override void Clear() {
+        base.Clear();
         _AccountId = "";
         _AuthKey = "";
         _AuthToken = "";
