@@ -1044,6 +1044,7 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
   /// Both dictionaries are rebuilt empty the next time they are accessed.
   /// </summary>
   public override void Clear() {
+    base.Clear();
     PropertyManagerInternal.L();
     _undocumentedProperties = null;
     _userInputProperties = null;
