@@ -867,6 +867,7 @@ namespace TorreDex {
 		/// in Remove for the same key.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			_AccessKey = "";
 			_Account = "";
 			_AutoCache = false;
@@ -1461,7 +1462,7 @@ namespace TorreDex {
 		private bool TrySetValue(string key, object value) {
 			// Key normalising here is the same as in TryGetValue. Removing spaces before any
 			// comparison is what makes the names below match.
-			key = Regex.Replace(key,@"\s+", String.Empty);
+			key = Regex.Replace(key,@"\s+", String.Empty).ToLowerInvariant();
 			bool _b_req = (_comparer.Compare(key, "accesskey") == 0);
 			if (_b_req) {
 				// String options go through Convert.ToString, so a null value is stored as "".
@@ -1671,8 +1672,8 @@ namespace TorreDex {
 				return true;
 			}
 			// Only reached when no listed option matched, so a listed option always wins over an
-			// extra option with the same name. The key here has its spaces removed but keeps its
-			// case, so for example "ClientCulture" does not match the stored "clientculture".
+			// extra option with the same name. The key here has its spaces removed and is
+			// lowercased, so for example "ClientCulture" matches the stored "clientculture".
 			_b_req = (ProviderUndocumentedPropertyList.Contains(key));
 			if (_b_req) {
 				// A repeated name overwrites the earlier value. Nothing is written to the base
