@@ -1318,7 +1318,7 @@ namespace SelneVio.NetSuite {
     /// provider's undocumented list.
     /// </summary>
     private bool TrySetValue(string key, object value) {
-      key = Regex.Replace(key, @"\s+", string.Empty);
+      key = Regex.Replace(key, @"\s+", string.Empty).ToLowerInvariant();
       if (_comparer.Compare(key, "accountid") == 0) {
         AccountId = Convert.ToString(value);
         return true;
@@ -1468,9 +1468,9 @@ namespace SelneVio.NetSuite {
         return true;
       }else if (ProviderUndocumentedPropertyList.Contains(key)) {
         // Undocumented values are kept only in this dictionary, never in the base dictionary, so
-        // they do not show up in ConnectionString. Dictionary.Add throws ArgumentException if the
-        // same undocumented key is set twice before Clear.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        // they do not show up in ConnectionString. Setting the same undocumented key again replaces
+        // its earlier value.
+        UndocumentedProperties[key] = Convert.ToString(value);
         return true;
       }
       return false;
