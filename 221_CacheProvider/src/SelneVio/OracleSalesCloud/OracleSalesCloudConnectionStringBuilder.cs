@@ -653,6 +653,7 @@ namespace SelneVio.OracleSalesCloud {
         /// Verbosity is "1".
         /// </summary>
         public override void Clear() {
+          base.Clear();
           _AutoCache = false;
           _CacheConnection = "";
           _CacheLocation = "";
@@ -1119,9 +1120,9 @@ namespace SelneVio.OracleSalesCloud {
         /// <param name="key">Keyword to set in the connection-string</param>
         /// <param name="value">Value to assign to the key, this can be <c>null</c></param>
         private bool TrySetValue(string key, object value) {
-          // Only whitespace is removed, not case. The undocumented check below therefore needs the
-          // caller's key to be lower case already; "CacheOptions" would not match "cacheoptions".
-          key = Regex.Replace(key, @"\s+", String.Empty);
+          // Whitespace is removed and the key lowercased, so the undocumented check below matches
+          // "CacheOptions" to "cacheoptions".
+          key = Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant();
           if(_comparer.Compare(key, "autocache") == 0) {
             // Convert.ToBoolean turns null into false. It accepts "true" or "false" in any case
             // and throws FormatException for other text, such as "1" or "yes".
