@@ -1123,6 +1123,7 @@ namespace System.Data.CData.MongoDB {
     /// Clears the contents of the MongoDBConnectionStringBuilder instance.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _AuthDatabase = "";
       _AuthMechanism = "NONE";
       _AutoCache = false;
@@ -1169,7 +1170,7 @@ namespace System.Data.CData.MongoDB {
       _UseSSL = false;
       _Verbosity = "1";
       _Views = "";
-      // Undocumented values are discarded here. Clear does not touch the base dictionary.
+      // Undocumented values are discarded here. The base dictionary is cleared too.
       _undocumentedProperties = null;
     }
 
@@ -1451,7 +1452,7 @@ namespace System.Data.CData.MongoDB {
     public override bool TryGetValue(String key, out Object value) {
       // Whitespace is removed first, so "Auth Database", "AuthDatabase" and "auth  database" all
       // match "authdatabase".
-      key = System.Text.RegularExpressions.Regex.Replace(key, "\\s+", String.Empty);
+      key = System.Text.RegularExpressions.Regex.Replace(key, "\\s+", String.Empty).ToLowerInvariant();
       value = null;
       if (_comparer.Compare(key, "authdatabase") == 0) {
         value = this.AuthDatabase;
@@ -1638,7 +1639,8 @@ namespace System.Data.CData.MongoDB {
         return true;
       }
       // An undocumented key that is listed but has no stored value still counts as found, with a
-      // null value. This match is exact and case-sensitive, unlike the documented keywords.
+      // null value. The key is lowercased, like the list entries, so this match ignores case as the
+      // documented keywords do.
       if (this.ProviderUndocumentedPropertyList.Contains(key)) {
         if (UndocumentedProperties.ContainsKey(key)) {
           value = UndocumentedProperties[key];
@@ -1738,7 +1740,7 @@ namespace System.Data.CData.MongoDB {
     /// false.
     /// </summary>
     private bool TrySetValue(String key, Object value) {
-      key = System.Text.RegularExpressions.Regex.Replace(key, "\\s+", String.Empty);
+      key = System.Text.RegularExpressions.Regex.Replace(key, "\\s+", String.Empty).ToLowerInvariant();
       if (_comparer.Compare(key, "authdatabase") == 0) {
         this.AuthDatabase = Convert.ToString(value);
         return true;
