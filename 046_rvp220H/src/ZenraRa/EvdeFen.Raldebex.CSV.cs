@@ -423,6 +423,7 @@ namespace ZenraRa {
 		/// property grid will disagree about the default.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			_AccessKey = "";
 			_AggregateFiles = false;
 			_ApiKey = "";
