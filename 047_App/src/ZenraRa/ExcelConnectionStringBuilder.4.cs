@@ -31,6 +31,7 @@ namespace ZenraRa {
     /// Reset the connection string to default values.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       // Every field here is assigned a default, so Clear leaves no value from earlier settings
       // behind; a field added to the class must also be reset here or it will survive a Clear.
       _AccessKey = "";
