@@ -119,6 +119,7 @@ namespace ZenraRa {
 		/// together.
 		/// </summary>
 		public override void Clear () {
+				base.Clear();
 				this._AccessKey = "";
 				this._ApiKey = "";
 				this._AuthKey = "";
