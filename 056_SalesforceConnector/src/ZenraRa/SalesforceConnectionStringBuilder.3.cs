@@ -12,11 +12,11 @@ namespace ZenraRa {
 	public partial class SalesforceConnectionStringBuilder : System.Data.Common.DbConnectionStringBuilder {	
 
 		/// <summary>
-		/// Resets every option field to its default without calling base.Clear(), so whatever the
-		/// base dictionary holds is left as it is; only the backing fields and the unlisted-key
-		/// store are touched.
+		/// Resets every option field to its default and calls base.Clear(), so the base dictionary,
+		/// the backing fields and the unlisted-key store are all reset.
 		/// </summary>
 		public override void Clear()  {
+			base.Clear();
 			this._AllOrNone = false;
 			this._APIVersion = "56.0";
 			this._ArchiveMode = false;
