@@ -168,6 +168,7 @@ namespace ZenraRa
     /// Resets the connection string builder to its initial state.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _AccessKey = "";
       _ApiKey = "";
       _AuthKey = "";
