@@ -168,6 +168,7 @@ namespace ZenraRa
     /// Clears the contents of the ExcelConnectionStringBuilder instance.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       // Clear restores every backing field to the default declared in its DefaultValue attribute,
       // so this list and those attributes must be kept in step when an option is added or a
       // default changes.
