@@ -2234,7 +2234,8 @@ namespace ZenraRa {
 		/// </summary>
 		public override void Clear() {
             // The manager resets its own values, and both side stores are dropped so they are
-            // lazily recreated empty. base.Clear is not called here.
+            // lazily recreated empty. base.Clear empties the base dictionary too.
+            base.Clear();
             this.PropertyManagerInternal.c();
             _undocumentedProperties = null;
 			_userInputProperties = null;
