@@ -54,7 +54,7 @@ namespace Records {
             bool write = (mode.Equals("append")) ? true : false;
             bool force = BoolParser.m(attr.qE("force"));
             string data = (string)attr.qE("data");
-            string encoding = ((string)attr.qE("encoding")).ToUpper();
+            string encoding = ((string)attr.qE("encoding") ?? "UTF-8").ToUpper();
             string mask = "w";
             if (write)
                 mask = mask + "+";
