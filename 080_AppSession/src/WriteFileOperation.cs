@@ -38,7 +38,7 @@ namespace App.Session
 			bool append = fmode.Equals("append");
 			bool force = ParseUtil.j(request.HJ("force"));
 			string fdata = request.HJ("data");
-			string fencoding = request.HJ("encoding").ToUpper();
+			string fencoding = (request.HJ("encoding") ?? "UTF-8").ToUpper();
 			string mode = "w";
 			if (append) { 
 				mode += "+";
