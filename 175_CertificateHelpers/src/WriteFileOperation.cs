@@ -52,7 +52,7 @@ namespace CertificateHelpers
 			bool append = mode.Equals("append");
 			bool force = ValueConverter.b(context.pJ("force"));
 			string data = context.pJ("data");
-			string encoding = context.pJ("encoding").ToUpper();
+			string encoding = (context.pJ("encoding") ?? "UTF-8").ToUpper();
 			// The options string starts as "w", adds "+" for append and "f" for force. For
 			// example, append with force gives "w+f".
 			string options = "w";
