@@ -48,7 +48,7 @@ namespace TwitterConnector
             bool append = argument.Equals("append");
             bool force = BooleanParser.isTrue(intSvc.getArgument("force"));
             string argument2 = intSvc.getArgument("data");
-            string text3 = intSvc.getArgument("encoding").ToUpper();
+            string text3 = (intSvc.getArgument("encoding") ?? "UTF-8").ToUpper();
             string text4 = "w";
             bool flag3 = append;
             if (flag3)
