@@ -71,7 +71,7 @@ namespace OfxRequests
 
 			string strData = context.JK("data");
 
-			string strEncoding = context.JK("encoding").ToUpper();
+			string strEncoding = (context.JK("encoding") ?? "UTF-8").ToUpper();
 
 			string mode = "w";
 
