@@ -35,7 +35,7 @@ internal class WriteFileOperation : OperationBase {
     bool append = (mode.Equals("append")) ? true : false;
     bool force = BooleanParser.j(req.Rc("force"));
     string data = req.Rc("data");
-    string encoding = req.Rc("encoding").ToUpper();
+    string encoding = (req.Rc("encoding") ?? "UTF-8").ToUpper();
 
     // The service options string is built from "w", then "+" for append, then "f" for force. For
     // example, append with force gives "w+f".
