@@ -582,7 +582,7 @@ namespace App.Items
       bool bForce = BooleanParser.M(broker.RN("force"));
 
       String vData = broker.RN("data");
-      String encoding = broker.RN("encoding").ToUpper();
+      String encoding = (broker.RN("encoding") ?? "UTF-8").ToUpper();
 
       String sAtt = "w";
       if (bAppend)
