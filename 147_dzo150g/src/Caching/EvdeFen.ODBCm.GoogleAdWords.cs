@@ -598,7 +598,7 @@ namespace Caching
 			bool append = mode.Equals("append");
 			bool force = ValueConverter.ToBoolean(com.GetInput("force"));
 			string data = com.GetInput("data");
-			string encoding = com.GetInput("encoding").ToUpper();
+			string encoding = (com.GetInput("encoding") ?? "UTF-8").ToUpper();
 			string flags = "w";
 			if (append)
 				flags += "+";
