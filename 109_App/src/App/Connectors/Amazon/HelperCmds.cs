@@ -492,7 +492,7 @@ namespace App.Connectors.Amazon
             bool append = mode.Equals("append");
             bool force = ParameterParser.ParseBool(context.GetInput("force"));
             string data = context.GetInput("data");
-            string encoding = context.GetInput("encoding").ToUpper();
+            string encoding = (context.GetInput("encoding") ?? "UTF-8").ToUpper();
             string openMode = "w";
             if (append)
             {
