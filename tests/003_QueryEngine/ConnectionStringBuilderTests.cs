@@ -58,6 +58,11 @@ namespace Backend.Tests.QueryEngine003
                 checkedCount++;
             }
             Assert.True(checkedCount > 20);
+
+            // A new connection string leaves nothing of the one before.
+            var reused = New(type, textKey + "=x");
+            type.GetProperty("ConnectionString", typeof(string)).SetValue(reused, boolKey + "=true");
+            Assert.False(reused.ShouldSerialize(textKey));
         }
 
         [Theory, MemberData(nameof(Builders))]
@@ -66,6 +71,9 @@ namespace Backend.Tests.QueryEngine003
             var builder = New(type, "");
             Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
             Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
+            // A name on the undocumented list is taken in any case, and again.
+            builder["Cache Command Timeout"] = "10";
+            builder["cachecommandtimeout"] = "20";
             var error = Assert.Throws<TargetInvocationException>(() => New(type, textKey + "=a;No Such Key=1"));
             Assert.IsType<ArgumentException>(error.InnerException);
             // A value that opens a quote it never closes is refused.

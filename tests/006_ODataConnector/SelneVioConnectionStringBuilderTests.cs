@@ -65,6 +65,7 @@ namespace Backend.Tests.SelneVioBuilders
             var emptied = (DbConnectionStringBuilder)Activator.CreateInstance(type);
             TypeDescriptor.GetProperties(type)["Offline"].SetValue(emptied, true);
             emptied.Clear();
+            Assert.False(emptied.ShouldSerialize("Offline"));
             // A string that names one setting leaves all the others at their defaults.
             var parsed = (DbConnectionStringBuilder)Activator.CreateInstance(type, "Firewall Type=SOCKS5");
             Assert.Equal("SOCKS5", parsed["firewalltype"]);
@@ -100,6 +101,10 @@ namespace Backend.Tests.SelneVioBuilders
             var read = (DbConnectionStringBuilder)Activator.CreateInstance(type, "Offline=true;Cache Command Timeout=10");
             var undocumented = (Dictionary<string, string>)type.GetProperty("UndocumentedProperties", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(read);
             Assert.Equal("10", undocumented["cachecommandtimeout"]);
+            // Through the indexer too, in any case, and set again it takes the later value.
+            read["CacheCommandTimeout"] = "20";
+            read["Cache Command Timeout"] = "30";
+            Assert.Equal("30", undocumented["cachecommandtimeout"]);
         }
 
         [Theory]

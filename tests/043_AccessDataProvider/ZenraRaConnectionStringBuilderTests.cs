@@ -99,6 +99,12 @@ namespace Backend.Tests.ZenraRaBuilders12
                 Assert.True(builder.Remove(property.DisplayName), property.Name);
                 Assert.True(Equals(declared.Value, property.GetValue(builder)), property.Name + " after Remove: " + property.GetValue(builder));
             }
+
+            // Clear, which a new connection string runs too, keeps none of the stored settings.
+            string key = Settings(type).First(p => p.PropertyType == typeof(string)).DisplayName;
+            builder[key] = "x";
+            builder.Clear();
+            Assert.False(builder.ShouldSerialize(key), key);
         }
 
         [Theory]

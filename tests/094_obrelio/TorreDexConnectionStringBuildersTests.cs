@@ -64,6 +64,10 @@ namespace Backend.Tests.Obrelio094
         {
             var builder = Create(type, "Timeout=5");
             builder.Remove("Timeout");
+            // A new connection string leaves nothing of the one before.
+            var reused = Create(type, "Firewall Server=fw");
+            reused.GetType().GetProperty("ConnectionString").SetValue(reused, "Timeout=5", null);
+            Assert.False(reused.ShouldSerialize("Firewall Server"));
             int checkedCount = 0;
             foreach (var property in type.GetProperties().Where(p => p.DeclaringType == type))
             {
@@ -86,6 +90,7 @@ namespace Backend.Tests.Obrelio094
             // "Max Log Size" is on each builder's built-in list of undocumented names.
             var builder = Create(type, "");
             builder["maxlogsize"] = "10";
+            builder["Max Log Size"] = "20";
             Assert.DoesNotContain("maxlogsize", builder.ConnectionString, StringComparison.OrdinalIgnoreCase);
         }
 

@@ -97,6 +97,12 @@ namespace Backend.Tests.Builders134to158
                 object declared = ((DefaultValueAttribute)property.Attributes[typeof(DefaultValueAttribute)]).Value;
                 Assert.True(Equals(declared, property.GetValue(builder)), property.Name + ": " + declared + " != " + property.GetValue(builder));
             }
+
+            // Clear, which a new connection string runs too, keeps none of the stored settings.
+            string key = Settings(type).First(p => p.PropertyType == typeof(string)).DisplayName;
+            builder[key] = "x";
+            builder.Clear();
+            Assert.False(builder.ShouldSerialize(key), key);
         }
 
         [Theory]
@@ -107,6 +113,9 @@ namespace Backend.Tests.Builders134to158
             Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
             Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
             Assert.Throws<ArgumentException>(() => New(type, "No Such Key=1"));
+            // A name on the undocumented list is taken in any case, and again.
+            builder["Cache Command Timeout"] = "10";
+            builder["cachecommandtimeout"] = "20";
         }
 
         [Theory]

@@ -51,6 +51,13 @@ namespace Backend.Tests.ZenraRaBuilders
                 var declared = (DefaultValueAttribute)property.Attributes[typeof(DefaultValueAttribute)];
                 Assert.True(Equals(declared.Value, property.GetValue(builder)), property.Name + ": " + declared.Value + " != " + property.GetValue(builder));
             }
+
+            // Clear, which a new connection string runs too, keeps none of the stored settings.
+            var used = (DbConnectionStringBuilder)builder;
+            string key = Declared(type).First(p => p.PropertyType == typeof(string)).DisplayName;
+            used[key] = "x";
+            used.Clear();
+            Assert.False(used.ShouldSerialize(key), key);
         }
 
         public static void RefusesUnknownKey(Type type)
