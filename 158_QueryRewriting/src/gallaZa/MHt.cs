@@ -30,6 +30,7 @@ namespace gallaZa
 			d(cen);
 			x();
 
+			int attrIndex = 0;
 			for (int index = 0; ; index++)
 			{
 				string attrType = context.yX("attrType#" + (index + 1));
@@ -38,7 +39,7 @@ namespace gallaZa
 				bool check = !(attrType == null);
 				if (!check) break;
 				string[] attrValue = context.yX("attrValue#" + (index + 1)).Split(",".ToCharArray());
-				for (int valueIndex = 0; valueIndex < attrValue.Length; valueIndex++)
+				for (int valueIndex = 0; valueIndex < attrValue.Length; valueIndex++, attrIndex++)
 				{
 					check = !(valueIndex == 0);
 					if (!check)
@@ -47,8 +48,8 @@ namespace gallaZa
 						if (!check)
 						{
 							S.G(attrType);
-							S.d(index, MaN.lt(attrValue[valueIndex].Trim()));
-							S.e(index, 0);
+							S.d(attrIndex, MaN.lt(attrValue[valueIndex].Trim()));
+							S.e(attrIndex, 0);
 						}
 						else
 						{
