@@ -31,6 +31,7 @@ namespace rjo150g
 			loadInputs(IN_Method);
 			LDAPBindAttempt();
 			int count = 0;
+			int attIndex = 0;
 			while (true)
 			{
 				String attName = pairs.getInput("attrType#"+(count + 1));
@@ -41,15 +42,15 @@ namespace rjo150g
 				}
 				String[] attListStr = pairs.getInput("attrValue#" + (count + 1)).Split(',');
 	
-				for (int j = 0; j < attListStr.Length; j++)
+				for (int j = 0; j < attListStr.Length; j++, attIndex++)
 				{
 					if (j == 0)
 					{
 						if(attEnc.Equals("BASE64"))
 						{
 							LDP.addAttribute(attName);
-							LDP.setAttributeValue(count,CUt.fromBase64(attListStr[j].Trim()));
-							LDP.setAttributeModOp(count,0);
+							LDP.setAttributeValue(attIndex,CUt.fromBase64(attListStr[j].Trim()));
+							LDP.setAttributeModOp(attIndex,0);
 						}
 						else
 						{
