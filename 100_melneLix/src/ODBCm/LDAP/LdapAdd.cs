@@ -21,6 +21,7 @@ namespace ODBCm.LDAP
             initialize(What);
             ldapBind();
 
+            int attrIndex = 0;
             for (int ii = 0; true; ii++)
             {
                 String attrType = gets.param("attrType#" + (ii + 1));
@@ -30,7 +31,7 @@ namespace ODBCm.LDAP
                     break;
                 }
                 String[] attrValue = gets.param("attrValue#" + (ii + 1)).Split(',');// "," lets multiple values per field
-                for (int mv = 0; mv < attrValue.Length; mv++)
+                for (int mv = 0; mv < attrValue.Length; mv++, attrIndex++)
                 {
                     if (mv == 0)
                     {
@@ -38,8 +39,8 @@ namespace ODBCm.LDAP
                         // attributes option to allow binary values
                         {
                             ldapObject.AddAttributeType(attrType);
-                            ldapObject.put_AttrValueB(ii, Util.fromBase64(attrValue[mv].Trim()));
-                            ldapObject.put_AttrModOp(ii, 0);
+                            ldapObject.put_AttrValueB(attrIndex, Util.fromBase64(attrValue[mv].Trim()));
+                            ldapObject.put_AttrModOp(attrIndex, 0);
                         }
                         else
                         {
