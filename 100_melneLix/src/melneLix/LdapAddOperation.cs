@@ -22,6 +22,7 @@ namespace melneLix
 			operationName = "add";
 			Configure(operationName);
 			Bind();
+			int attrIndex = 0;
 			for (int index = 0; ; index++)
 			{
 				string type = input.Ol("attrType#" + (index + 1));
@@ -36,18 +37,17 @@ namespace melneLix
 				// A comma-separated attrValue gives several values. The first carries the type and
 				// the rest are added with an empty type, which attaches them to that attribute.
 				string[] values = input.Ol("attrValue#" + (index + 1)).Split(',');
-				for (int i = 0; i < values.Length; i++)
+				for (int i = 0; i < values.Length; i++, attrIndex++)
 				{
 					if (i == 0)
 					{
 						if (encoding.Equals("BASE64"))
 						{
 							m.u(type);
-							// Base64 values are decoded to bytes and stored at position index.
-							// This assumes one attribute slot per type, so a multi-valued earlier
-							// attribute shifts the slots.
-							m.B(index, Lfg.YO(values[i].Trim()));
-							m.E(index, 0);
+							// Base64 values are decoded to bytes and stored at the slot of this
+							// value, counting every value added so far.
+							m.B(attrIndex, Lfg.YO(values[i].Trim()));
+							m.E(attrIndex, 0);
 						}
 						else
 						{
