@@ -28,6 +28,10 @@ namespace rjo150g
 			IN_Method = "authenticate";
 			String authDN = CUt.ifNull(pairs.getInput("authdn"), "");
 			String authUID = CUt.ifNull(pairs.getInput("authuid"), "");
+			if (CUt.isNUF(authUID) && CUt.isNUF(authDN) && CUt.isNUF(pairs.getInput("password")))
+			{
+				throw CExpt.create("Authenticate Exception", "Either AuthUID or AuthDN must be specified.");
+			}
 			if (!CUt.isNUF(authUID) || !CUt.isNUF(authDN) || !CUt.isNUF(pairs.getInput("password")))
 			{
 				if (!CUt.isNUF(authUID) && !CUt.isNUF(authDN)) 
