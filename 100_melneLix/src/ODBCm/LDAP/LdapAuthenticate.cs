@@ -20,6 +20,10 @@ namespace ODBCm.LDAP
             What = "authenticate";
             String authdn = Util.defaultString(gets.param("authdn"), "");
             String authuid = Util.defaultString(gets.param("authuid"), "");
+            if (Util.isEmpty(authuid) && Util.isEmpty(authdn) && Util.isEmpty(gets.param("password")))
+            {
+                throw CoreExceptions.create("Authenticate Exception", "Either AuthUID or AuthDN must be specified.", new object[0]);
+            }
             if (!(Util.isEmpty(authuid) && Util.isEmpty(authdn) && Util.isEmpty(gets.param("password"))))
             {
                 // if !authuid && !authdn
