@@ -23,8 +23,12 @@ namespace melneLix
 			operationName = "authenticate";
 			string authDn = Lfg.u(input.Ol("authdn"), "");
 			string authUid = Lfg.u(input.Ol("authuid"), "");
-			// The checks run only when something was supplied. Exactly one of authuid and authdn
+			// When nothing is supplied the request is rejected. Exactly one of authuid and authdn
 			// is allowed, and authuid also requires userbasedn.
+			if (Lfg.YB(authUid) && Lfg.YB(authDn) && Lfg.YB(input.Ol("password")))
+			{
+				throw Lxr.B("Authenticate Exception", "Either AuthUID or AuthDN must be specified.", new object[0]);
+			}
 			if (!Lfg.YB(authUid) || !Lfg.YB(authDn) || !Lfg.YB(input.Ol("password")))
 			{
 				if (Lfg.YB(authUid) && Lfg.YB(authDn))
