@@ -59,11 +59,12 @@ namespace gallaZa
 
 			if (ceo.Y() <= 0)
 			{
-				T = true;
+				T = false;
 			}
 			else
 			{
-				for (int i = 0; i < ceo.Y(); i++)
+				T = true;
+				for (int i = 0; i < ceo.Y() && !T; i++)
 				{
 					string tmp = (string)ceo.J(i);
 					CheckMembership(tmp, userdn);
