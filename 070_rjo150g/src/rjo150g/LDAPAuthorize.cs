@@ -59,10 +59,11 @@ namespace rjo150g
 			}
 			if(followedReferrals.size()<=0)
 			{
-				isBindSuccessful=true;
+				isBindSuccessful=false;
 				return;
 			}
-			for(int i = 0;i< followedReferrals.size();i++)
+			isBindSuccessful=true;
+			for(int i = 0;i< followedReferrals.size() && !isBindSuccessful;i++)
 			{
 				String groupInGroup = (String) followedReferrals.get(i);
 				lookForMember(groupInGroup,userdn);
