@@ -48,8 +48,7 @@ namespace melneLix
 
 		/// <summary>
 		/// Searches groupDn for a member value equal to userDn. Matches are collected into
-		/// foundGroups, so any hit counts as success, and with no hits the listed groups are
-		/// checked recursively.
+		/// foundGroups, so any hit counts as success, and no hit counts as failure.
 		/// </summary>
 		private void CheckMembership(string groupDn, string userDn)
 		{
@@ -62,15 +61,16 @@ namespace melneLix
 				return;
 			}
 
-			// This treats an empty result as a match and sets succeeded. The recursion below walks
-			// foundGroups, the same shared list the search appends to.
+			// An empty result means no match. The recursion below walks foundGroups, the same
+			// shared list the search appends to, so it stops once a match is found.
 			if (foundGroups.X() <= 0)
 			{
-				succeeded = true;
+				succeeded = false;
 				return;
 			}
 
-			for (int i = 0; i < foundGroups.X(); i++)
+			succeeded = true;
+			for (int i = 0; i < foundGroups.X() && !succeeded; i++)
 			{
 				string nestedGroupDn = (string)foundGroups.c(i);
 				CheckMembership(nestedGroupDn, userDn);
