@@ -329,11 +329,11 @@ namespace App.Lookups
 						{
 							elementPath = "";
 						}
-						else
+						else if (elementPath.EndsWith("_" + localName, System.StringComparison.Ordinal))
 						{
-							// Takes the closed element's name off the path when the path has more
-							// than one part.
-							elementPath = elementPath.Replace("_" + localName, "");
+							// Takes the closed element's name off the end of the path when the path
+							// has more than one part.
+							elementPath = elementPath.Substring(0, elementPath.Length - localName.Length - 1);
 						}
 					}
 				}
