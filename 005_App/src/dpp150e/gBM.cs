@@ -425,9 +425,9 @@ namespace dpp150e
 						{
 							iTableName = "";			
 						}
-						else
+						else if(iTableName.EndsWith("_" + localName, StringComparison.Ordinal))
 						{
-							iTableName = iTableName.Replace("_" + localName,"");
+							iTableName = iTableName.Substring(0, iTableName.Length - localName.Length - 1);
 						}
 					}
 				}
