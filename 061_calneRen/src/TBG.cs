@@ -83,11 +83,10 @@ namespace calneRen
          {
             this.currentPath = "";
          }
-         else
+         else if (this.currentPath.EndsWith("_" + name, StringComparison.Ordinal))
          {
-            // Removes every occurrence of "_" plus the name, not just the last; a path repeating
-            // that name loses more than one segment.
-            this.currentPath = this.currentPath.Replace("_" + name, "");
+            // Removes only the trailing "_" plus the name, leaving earlier segments untouched.
+            this.currentPath = this.currentPath.Substring(0, this.currentPath.Length - name.Length - 1);
          }
          this.depth--;
       }
