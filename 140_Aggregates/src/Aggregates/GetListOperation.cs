@@ -56,8 +56,8 @@ namespace Aggregates {
               this.Request.EmitRow();
           }else if (path.Equals(name)) {
               path = "";
-          }else {
-              path = path.Replace("_" + name, "");
+          }else if (path.EndsWith("_" + name, StringComparison.Ordinal)) {
+              path = path.Substring(0, path.Length - name.Length - 1);
           }
           depth--;
     }
