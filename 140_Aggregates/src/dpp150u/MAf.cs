@@ -172,8 +172,7 @@ namespace dpp150u {
 			Mii[] columns = GetColumns(linesTable);
 			MapColumns(columns, lineItemColumns, lineItemTypes);
 
-			// linesXml is never cleared, so a second Lines column in the same run would also
-			// include the earlier lines.
+			linesXml = new Mwv();
 			linesXml.Dn("<").Dn(linesTable).Dn(">");
 
 			reader = new hw(this);
@@ -336,12 +335,11 @@ namespace dpp150u {
 							}
 						}
 					} else {
-						// Removes the last path segment; Replace removes every "_name", so
-						// repeated names in one path would all be taken out.
+						// Removes the last path segment only.
 						if (elementPath.Equals(name))
 							elementPath = "";
-						else
-							elementPath = elementPath.Replace("_" + name, "");
+						else if (elementPath.EndsWith("_" + name, StringComparison.Ordinal))
+							elementPath = elementPath.Substring(0, elementPath.Length - name.Length - 1);
 					}
 				}
 			} catch (Exception exception) {
