@@ -183,6 +183,7 @@ namespace dpp150Q
             KjK[] columns = GetColumns(linesTable);
             MapColumns(columns, lineColumnNames, lineColumnTypes);
             // Output looks like <XLines><Row><Col>v</Col></Row></XLines> for table X.
+            linesXml = new Kgz();
             linesXml.SA("<").SA(linesTable).SA(">");
             parser = new la(this);
             parser.a(false);
@@ -394,11 +395,10 @@ namespace dpp150Q
                             // Closing the outermost nested element resets the path.
                             elementPath = "";
                         }
-                        else
+                        else if (elementPath.EndsWith("_" + localName, System.StringComparison.Ordinal))
                         {
-                            // Removes the last path part; this works only while element names do
-                            // not repeat inside one path.
-                            elementPath = elementPath.Replace("_" + localName, "");
+                            // Removes the last path part.
+                            elementPath = elementPath.Substring(0, elementPath.Length - localName.Length - 1);
                         }
                     }
                 }
