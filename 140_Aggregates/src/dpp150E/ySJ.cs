@@ -187,7 +187,7 @@ namespace dpp150E
             ycq[] rs = GetColumns(tblName);
             AppendColumns(rs, m_lineColNames, m_lineColTypes);
 
-            // sb is never cleared, so each call's output includes what earlier records wrote.
+            sb = new ygt();
             sb.IT("<").IT(tblName).IT(">");
             m_rdr = new Jx(this);    
             m_rdr.N(false);
@@ -378,8 +378,8 @@ namespace dpp150E
                         // Leaving a nested element removes its "_name" part from the path.
                         if( m_strTarget.Equals(localName) )
                             m_strTarget = "";
-                        else
-                            m_strTarget = m_strTarget.Replace("_" + localName, ""); 
+                        else if( m_strTarget.EndsWith("_" + localName, StringComparison.Ordinal) )
+                            m_strTarget = m_strTarget.Substring(0, m_strTarget.Length - localName.Length - 1); 
                     }
                 }
             }
