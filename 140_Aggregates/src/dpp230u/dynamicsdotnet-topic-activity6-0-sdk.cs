@@ -645,8 +645,8 @@ namespace dpp230u {
                 else if (this.columnPath.Equals(name)){
                     this.columnPath = "";
                 }
-                else {
-                    this.columnPath = this.columnPath.Replace("_" + name, "");
+                else if (this.columnPath.EndsWith("_" + name, System.StringComparison.Ordinal)) {
+                    this.columnPath = this.columnPath.Substring(0, this.columnPath.Length - name.Length - 1);
                 }
 
                 this.depth--;
