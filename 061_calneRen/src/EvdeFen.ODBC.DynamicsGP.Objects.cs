@@ -188,6 +188,9 @@ namespace calneRen {
                     nSOAP = nSOAP.Replace("<a:Lines/>", "<a:Lines>" + incLinesKeyValue + "</a:Lines>");
                 }
 
+                if (TSm.Pn(createobject)) {
+                    createobject = gpobject;
+                }
                 cia.FL("record", String.Format(xml, createobject, nSOAP));
 
                 ((TdO)r).GH(new TBB(), cia, this);
@@ -456,6 +459,7 @@ namespace calneRen {
             TyG[] lineCols = getGPColumns(linesTable);
             getGPColumnKeysNodes(lineCols, reqLineHdrs, reqLineTypes);
 
+            p_gLinesRecord = new TNG();
             p_gLinesRecord.Hi("<").Hi(linesTable).Hi(">");
             responseXch = new EK(this);
             responseXch.g(false);
@@ -609,10 +613,9 @@ namespace calneRen {
                     }else if (cnnType.Equals(tableName))
                     {
                         cnnType = "";
-                    }else{
-                        // Removes the closing element from the path. If the same name appears
-                        // earlier in the path, that occurrence is removed as well.
-                        cnnType = cnnType.Replace("_" + tableName, "");
+                    }else if (cnnType.EndsWith("_" + tableName, StringComparison.Ordinal)) {
+                        // Removes the closing element from the end of the path.
+                        cnnType = cnnType.Substring(0, cnnType.Length - tableName.Length - 1);
                     }
                 }
 
@@ -831,6 +834,7 @@ namespace calneRen {
                 xch.v(upDir + "a:Lines/" + cn + "[" + (i+1) + "]/a:Key/a:LineSequenceNumber/");
 
                 String lIndex = xch.Wk();
+                xch.v(upDir + "a:Lines/");
 
                 if (!TSm.Pn(lIndex))
                 {
@@ -974,8 +978,8 @@ namespace calneRen {
                                 srcTable.E(gToken);
                                 usedCols.E(ns);
                             }else{
-                                // The token goes before pushableElm's position.
-                                srcTable.B(gToken, srcTable.IndexOf(pushableElm));
+                                // The token goes just after pushableElm.
+                                srcTable.B(gToken, srcTable.IndexOf(pushableElm) + 1);
                                 usedCols.E(ns);
                             }
                         }
