@@ -65,8 +65,8 @@ namespace dpp150Q
                         searching = false;
                     }
                 } while (searching);
-                // line stays empty only when the response holds no line element at all.
-                if (KbK.lB(line))
+                // A cleared searching flag means no line carried the requested LineSequenceNumber.
+                if (!searching)
                 {
                     throw new KUm("Id " + lineId + " does not exist for the table " + m + ".");
                 }
