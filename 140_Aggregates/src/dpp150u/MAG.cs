@@ -62,6 +62,8 @@ namespace dpp150u {
 					document = document.Replace("<a:Lines/>", "<a:Lines>" + lineRecord + "</a:Lines>");
 				}
 
+				if (Mbi.IR(createObject))
+					createObject = gpObject;
 				cbv.SetAttr("record", string.Format(RecordFormat, createObject, document));
 
 				((MvE)command).TD(new MAE(), cbv, this);
