@@ -57,6 +57,10 @@ namespace dpp150Q
                 {
                     response = response.Replace("<a:Lines/>", "<a:Lines>" + lineRecord + "</a:Lines>");
                 }
+                if (KbK.lB(createObject))
+                {
+                    createObject = gpObject;
+                }
                 X.SetAttr("record", String.Format(recordTemplate, createObject, response));
                 context.BS(new KNH(), X, this);
             }
