@@ -235,6 +235,8 @@ namespace dpp150E
                 else
                     serverResponse = serverResponse.Replace("<a:Lines/>", "<a:Lines>" + strInsertLinesRecord + "</a:Lines>");
 
+                if( yUq.gq(strObject) )
+                    strObject = strGPObject;
                 v.SetAttr("record", String.Format(XML, strObject, serverResponse));
                 ((yvi)context).vI(new ySi(), v, this);
             }
