@@ -132,6 +132,7 @@ namespace App.Lookups
 				// The XPath index starts at 1, so the position stored is index + 1.
 				navigator.PF(resultPath + linesPath + lineElement + "[" + (object)(index + 1) + sequencePath);
 				string sequence = navigator.h();
+				navigator.PF(resultPath + linesPath);
 				if (!CodecHelper.pe(sequence) && TextUtil.E(sequence, lineId))
 				{
 					navigator.PF(resultPath + linesPath + lineElement + "[" + (object)(index + 1) + "]/");
@@ -263,7 +264,7 @@ namespace App.Lookups
 							}
 							else
 							{
-								elements.w(placeholder, elements.IndexOf((object)previous));
+								elements.w(placeholder, elements.IndexOf((object)previous) + 1);
 								values.l(value);
 							}
 						}
