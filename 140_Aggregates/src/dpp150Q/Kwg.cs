@@ -126,6 +126,7 @@ namespace dpp150Q {
             for (int i = 0; i < parser.M(); i++) {
                 parser.I(resultPath + "a:Lines/" + lineElement + "[" + (i + 1) + "]/a:Key/a:LineSequenceNumber/");
                 string sequence = parser.s();
+                parser.I(resultPath + "a:Lines/");
                 if (!KbK.lB(sequence) && Kgw.o(sequence, lineId)) {
                     string linePath = resultPath + "a:Lines/" + lineElement + "[" + (i + 1) + "]/";
                     parser.I(linePath);
@@ -240,7 +241,7 @@ namespace dpp150Q {
                                 values.L(value);
                             }
                             else {
-                                int position = elements.IndexOf((object)previous);
+                                int position = elements.IndexOf((object)previous) + 1;
                                 elements.I(placeholder, position);
                                 values.L(value);
                             }
