@@ -149,6 +149,7 @@ namespace dpp150E
                 // Lines are matched by LineSequenceNumber using 1-based XPath positions.
                 rdr.F(strRootFirst + "a:Lines/" + strRoot + "[" + (i+1) + "]/a:Key/a:LineSequenceNumber/");
                 string strPeak = rdr.i();
+                rdr.F(strRootFirst + "a:Lines/");
 
                 if( !yUq.gq(strPeak) && ygv.P(strPeak, strLookup) )
                 {
@@ -281,7 +282,7 @@ namespace dpp150E
                             }
                             else
                             {
-                                aRecords.N(strRuleKey, aRecords.IndexOf(after));
+                                aRecords.N(strRuleKey, aRecords.IndexOf(after) + 1);
                                 aValues.q(strRecord);
                             }
                         }
