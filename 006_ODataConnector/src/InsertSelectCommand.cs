@@ -174,6 +174,10 @@ namespace ODataConnector
                     SessionSettings column = new SessionSettings();
                     column.Name = row.P("columnname");
                     column.Description = row.P("other:int_ColumnName");
+                    if (DelimitedListParser.yA(column.Description))
+                    {
+                        column.Description = column.Name;
+                    }
                     if (column.Description.StartsWith("MelmeTro."))
                     {
                         continue;
