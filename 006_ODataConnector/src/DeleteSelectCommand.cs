@@ -104,6 +104,10 @@ namespace ODataConnector
                     SessionSettings column = new SessionSettings();
                     column.Name = row.P("columnname");
                     column.Description = row.P("other:int_ColumnName");
+                    if (DelimitedListParser.yA(column.Description))
+                    {
+                        column.Description = column.Name;
+                    }
                     // Columns whose internal name starts with "MelmeTro." are left out of the
                     // column map and key list, so they never appear in keys or results.
                     if (column.Description.StartsWith("MelmeTro."))
