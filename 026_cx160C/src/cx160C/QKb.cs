@@ -701,8 +701,9 @@ namespace cx160C
 
         /// <summary>
         /// Turns a raw key value into an OData URL literal. For v4 and above, only date, time,
-        /// binary and duration values change. Below v4, typed prefixes and suffixes apply: Int64 5
-        /// becomes "5l", Guid g becomes "guid'g'", and String O'Neil gets quotes with Pm applied.
+        /// binary, duration and string values change. Below v4, typed prefixes and suffixes apply:
+        /// Int64 5 becomes "5l", Guid g becomes "guid'g'", and String O'Neil gets quotes with Pm
+        /// applied.
         /// Unlisted types pass through unchanged.
         /// </summary>
         protected internal string FormatKeyValue(string typeName, string value, double odataVersion)
@@ -740,6 +741,10 @@ namespace cx160C
                 else if (typeName.Equals("edm.duration"))
                 {
                     value = "duration'" + value + "'";
+                }
+                else if (typeName.Equals("edm.string"))
+                {
+                    value = "'" + Qbb.Pm(value) + "'";
                 }
             }
             else
