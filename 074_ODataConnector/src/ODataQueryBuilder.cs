@@ -735,8 +735,8 @@ namespace ODataConnector {
     /// <returns>String value ready to be added to a query</returns>
     protected internal string FormatLiteral(string dataType, string value, double version)
     {
-      // The dataType comparisons are case-sensitive against lowercase names such as "edm.date".
-      // Callers that pass "Edm.X" fall through, and the value is returned unchanged.
+      // The dataType is matched in lower case, whatever case the caller passes.
+      dataType = dataType.ToLower();
       if (version >= 4)
       {
         if (dataType.Equals("edm.date"))
@@ -767,6 +767,10 @@ namespace ODataConnector {
         else if (dataType.Equals("edm.duration"))
         {
           value = "duration'" + value + "'";
+        }
+        else if (dataType.Equals("edm.string"))
+        {
+          value = "'" + PayloadUtil.IW(value) + "'";
         }
       }
       else
