@@ -79,7 +79,7 @@ namespace meltevik {
       XUz connection = languageService.qJ("_connection");
       String columnSize = connection.GetAttr("columnsize");
       String defaultColumnSize = connection.GetAttr("defaultcolumnsize");
-      Boolean useIdUrl = XDz.C(connection.GetAttr("useidurl"), false);
+      Boolean useIdUrl = XDz.C(connection.GetAttr("useidurl"), true);
       Boolean useEtags = XDz.C(connection.GetAttr("useetags"), false);
 
       // The navigation lists are joined into comma-separated strings so every column carries the
@@ -665,11 +665,13 @@ namespace meltevik {
 
     /// <summary>
     /// Formats a key value as a URL literal. From version 4, dates and times are only reformatted
-    /// and binary or duration get typed prefixes. Older versions wrap or suffix most types.
-    /// Unrecognised types pass through unchanged. Type names are compared exactly as given.
+    /// binary or duration get typed prefixes and strings are quoted. Older versions wrap or
+    /// suffix most types.
+    /// Unrecognised types pass through unchanged. Type names are compared in lower case.
     /// </summary>
     protected internal String w(String type, String value, Double version) {
       string result;
+      type = type.ToLower();
 
       if (version >= 4) {
         if (type.Equals("edm.date") == true) {
@@ -692,6 +694,9 @@ namespace meltevik {
         }
         else if (type.Equals("edm.duration") == true) {
           value = "duration'" + value + "'";
+        }
+        else if (type.Equals("edm.string") == true) {
+          value = "'" + XDz.Wr(value) + "'";
         }
       }
       else {
