@@ -406,8 +406,8 @@ namespace ODataConnector
 
 			if (StringHelper.F(name,ODataFilter)) {
 				TextBuffer filter = new TextBuffer();
-				if (context.y != null && context.y.C() != null && context.y.C().bit != null) {
-					BuildFilter(context.y.C().bit,filter,context.k,context,context.y.C().x,navigationMap.N(tableName.ToLower()),context.y.C().bis);
+				if (context.y != null && context.y.C() != null && whereClause != null) {
+					BuildFilter(whereClause,filter,context.k,context,context.y.C().x,navigationMap.N(tableName.ToLower()),context.y.C().bis);
 				}
 				// Version 3 has no filtered $expand, so the conditions of non-NATURAL joins are
 				// ANDed into the main $filter.
