@@ -11,6 +11,7 @@ namespace Records {
     /// Keyed by xpath + "_" + type, so one path seen with two types gives two entries.
     /// </summary>
     private ColumnMap columns = new ColumnMap();
+    private ColumnMap written = new ColumnMap();
     private SqlTextBuilder path = new SqlTextBuilder();
     private SqlTextBuilder lastKey = new SqlTextBuilder();
     private String currentValue = "";
@@ -121,6 +122,8 @@ namespace Records {
 				KeyEnumerator keys = columns.t();
 				while (keys.Sa()) {
 					ColumnInfo c = (ColumnInfo)keys.So();
+					if (written.ContainsKey(c.XPath + "_" + c.ColumnType)) continue;
+					written.O(c.XPath + "_" + c.ColumnType, c);
 					melmetroObject.@if("columnname", c.ColumnName);
 					melmetroObject.@if("xpath", c.XPath);
 					melmetroObject.@if("type", c.ColumnType);
