@@ -75,10 +75,12 @@ namespace dds150K {
         cons.SetStrict(false);
         cons.PopulateFromMemory(response);
 
-        // _schema is never cleared between pages, so rows found on earlier pages are written out
-        // again after each later page.
+        // _schema is never cleared between pages, so rows already written on earlier pages are
+        // skipped through _written.
         for(iEi x=_schema.J(); x.nk();) {
           TableSchemaRow rrow = (TableSchemaRow)x.no();
+          if(_written.ContainsKey(rrow.XPath + "_" + rrow.Type)) continue;
+          _written.f(rrow.XPath + "_" + rrow.Type, rrow);
           connection.Qv("columnname", rrow.ColumnName);
           connection.Qv("xpath", rrow.XPath);
           connection.Qv("type", rrow.Type);
@@ -247,6 +249,7 @@ namespace dds150K {
     public void EndElementParsed(string name, int level, string context) { }
 
     private iEl _schema = new iEl();
+    private iEl _written = new iEl();
 
     private iEu _currentPath = new iEu();
     private iEu _nexttoken = new iEu();
