@@ -72,6 +72,8 @@ namespace Records {
         
       if (!EncodingHelper.eV(melmetroObject.ST("ExpressionAttributeNames")))
         body.NQ(melmetroObject.ST("ExpressionAttributeNames") + ",\r\n");
+      if (!EncodingHelper.eV(melmetroObject.ST("ExpressionAttributeValues")))
+        body.NQ(melmetroObject.ST("ExpressionAttributeValues") + ",\r\n");
         
       if (!EncodingHelper.eV(melmetroObject.ST("ProjectionExpression")))
         body.NQ(melmetroObject.ST("ProjectionExpression") + ",\r\n");
