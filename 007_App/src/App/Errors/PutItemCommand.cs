@@ -75,6 +75,9 @@ namespace App.Errors {
 			if (!JsonHelper.IsNullOrEmpty(oConfig.GetConfigElement("ExpressionAttributeNames"))) {
 				sbDynamoJSON.Append(oConfig.GetConfigElement("ExpressionAttributeNames") + ",\r\n");
 			}
+			if (!JsonHelper.IsNullOrEmpty(oConfig.GetConfigElement("ExpressionAttributeValues"))) {
+				sbDynamoJSON.Append(oConfig.GetConfigElement("ExpressionAttributeValues") + ",\r\n");
+			}
 			if (!JsonHelper.IsNullOrEmpty(oConfig.GetConfigElement("ProjectionExpression"))) {
 				sbDynamoJSON.Append(oConfig.GetConfigElement("ProjectionExpression") + ",\r\n");
 			}
