@@ -105,6 +105,7 @@ namespace Records {
       // With a limit, the page asks only for the rows left after the offset; filter requests get
       // no Limit.
       if (limit > 0) {
+        remaining = limit;
         if (offset > 0) {
           // Example: limit 50 and offset 20 leave 30 rows to fetch.
           remaining = limit - offset;
