@@ -159,7 +159,8 @@ namespace Records {
 				} catch (CryptoException e) {
 					PendingException = e;
 				}
-			} else if (PendingException != null) {
+			}
+			if (PendingException != null) {
 				throw new ConfigurationException(EncodingHelper.jd(PendingException));
 			}
 		}
