@@ -166,7 +166,8 @@ namespace App.Errors {
 			// during parsing is thrown only at this point, after the whole response has been read.
 			if (pendingException == null && mFlush) {
 				try { moContext.Flush(); } catch (PipelineException e) { pendingException = e; }
-			} else if (pendingException != null) {
+			}
+			if (pendingException != null) {
 				throw new CommandException(JsonHelper.GetExceptionMessage(pendingException));
 			}
 		}
