@@ -70,7 +70,7 @@ namespace dds150K {
         try {
           this._connection.nQ();
         } catch(ivM ex2) {
-          _secondTimeExecuting = ex2;
+          throw new iJT(iJM.CC(ex2));
         }
       } else {
         if(_secondTimeExecuting != null) {
