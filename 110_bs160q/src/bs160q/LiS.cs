@@ -17,7 +17,7 @@ namespace bs160q
   }
 
     /// <summary>
-    /// Instance field that stays 1 once "sqlite" is seen, as nothing resets it to 0.
+    /// Instance field, set again from the first parameter on each call.
     /// </summary>
     private int connType = 0;
       private static char[] hex_value = {'0', '1', '2', '3', '4', '5',
@@ -25,9 +25,10 @@ namespace bs160q
                                      'C', 'D', 'E', 'F'};
     public override String sQ(String attr, String[] parms)
     {
+      connType = 0;
       if(parms != null && parms.Length > 0)
       {
-        // Any first parameter other than "sqlite" keeps the current dialect.
+        // Any first parameter other than "sqlite" gives SQL.
         if(parms[0].ToLower().Equals("sqlite"))
           connType = 1;
       }
