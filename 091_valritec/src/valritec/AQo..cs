@@ -956,7 +956,8 @@ internal class AVo : Ank, gU
     // b = the arguments to the formatter
     public override string Jh(string a, string[] b)
     {
-        // Any first argument other than "sqlite" leaves the dialect as it is.
+        // Any first argument other than "sqlite" gives SQL.
+        dbType = 0;
         if (b != null && b.Length > 0 && b[0].ToLower().Equals("sqlite"))
         {
             dbType = 1;
