@@ -63,6 +63,7 @@ namespace rjo150g
             
 
             // set variables from parms
+            sqlType = 0;
             if (parms != null && parms.Length>0)
             {
                 if (parms[0].ToLower().Equals("sqlite")) {
