@@ -16,8 +16,7 @@ namespace dorvaTor {
     }
 
     /// <summary>
-    /// This is an instance field that is set to SQLite but never reset, so once an instance has
-    /// seen "sqlite" it keeps that mode on later calls.
+    /// This is an instance field, set again from the first parameter on each call.
     /// </summary>
     private int dBMode = 0;
 
@@ -25,6 +24,7 @@ namespace dorvaTor {
             '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F' };
             
     public override string Ge(string input, string[] parameters) {
+    	dBMode = (int)DBMode.DB_MSSQL;
     	if ((parameters != null) && (parameters.Length > 0)) {
     		if ("sqlite".Equals(parameters[0].ToLower())) {
     			dBMode = (int)DBMode.DB_SQLITE;
