@@ -1165,8 +1165,7 @@ namespace DataProvider {
 		
 		/// <summary>
 		/// 0 selects SQL ("+" and CHAR(n)), 1 selects SQLite ("||" and x'hh'). This is instance
-		/// state set by Format, so once an instance sees "sqlite" later calls without that argument
-		/// still use SQLite.
+		/// state set by Format on each call.
 		/// </summary>
 		private int dbType = 0;
 		
@@ -1184,6 +1183,7 @@ namespace DataProvider {
 		      int   i;
 		      char ch;
 		      string   result;
+				dbType = 0;
 				if (args != null && args.Length > 0) {
 					if (args[0].ToLower().Equals("sqlite")) {
 						dbType = 1;
