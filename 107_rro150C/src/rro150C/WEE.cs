@@ -16,12 +16,12 @@ namespace rro150C {
     }
 
     /// <summary>
-    /// The field is kept on the instance and is set to 1 but never reset, so after one "sqlite"
-    /// call later calls stay SQLite.
+    /// The field is kept on the instance and set again from the first argument on each call.
     /// </summary>
     private int dbType = 0;
 
     public override String OB(String value, String[] args) {
+      dbType = 0;
       if (args != null && args.Length > 0) {
         if (args[0].ToLower().Equals("sqlite")) {
           dbType = 1;
