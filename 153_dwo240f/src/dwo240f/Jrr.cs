@@ -8,12 +8,12 @@ namespace dwo240f {
     /// </summary>
     internal class Jrr : JEP, RSBFormatter {
         /// <summary>
-        /// Stored on the instance and only ever set to 1, so once a call passes "sqlite" later
-        /// calls keep SQLite mode even without it.
+        /// Stored on the instance and set again from the first argument on each call.
         /// </summary>
         private int dbType = 0;
 
         public override string Format(string attrvalue, string[] args) {
+            dbType = 0;
             if (args != null && args.Length > 0) {
                 if (args[0].ToLower().Equals("sqlite")) {
                     dbType = 1;
