@@ -832,6 +832,7 @@ namespace Formatters
         public override string Evaluate(string value, string[] parameters)
         {
             bool quoted = true;
+            dbType = 0;
             if (parameters != null && parameters.Length > 0)
             {
                 if (parameters[0].ToLower().Equals("sqlite"))
