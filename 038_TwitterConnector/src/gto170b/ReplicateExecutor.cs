@@ -388,10 +388,10 @@ namespace gto170b
                     batch.cq(",");
                 }
                 batch.cq(bCR.U(this.cache.a(), dataColumns.wK(index).n()));
-                // With maxColumns 126 and 2 keys, batches close at index 124, 248 and so on, and
+                // With maxColumns 126 and 2 keys, batches close at index 123, 247 and so on, and
                 // the last column always closes the final batch.
-                int remainder = index % (maxColumns - keyCount);
-                if ((remainder == 0 && index != 0) || index == dataColumns.V() - 1)
+                int remainder = (index + 1) % (maxColumns - keyCount);
+                if (remainder == 0 || index == dataColumns.V() - 1)
                 {
                     batches.Add(batch.ToString());
                     batch.h(0);
