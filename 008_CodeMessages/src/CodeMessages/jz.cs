@@ -705,9 +705,9 @@ namespace CodeMessages
                 schemas = StringUtil.P(Request.Lk("schemas"), true, ",");
             }
             string url = BuildBaseUrl(Request.Ik());
-            if (schemas != null && schemas.Length == 1)
+            if (schemas != null && schemas.Length > 0)
             {
-                url = url + schemas[0] + "/";
+                url = url + string.Join(",", schemas) + "/";
             }
             url += "_mapping";
             ConnectionManager connection = new ConnectionManager(Request.Ik(), ConnectionIdFromRequest(Request));
