@@ -100,6 +100,14 @@ namespace ODataConnector
                 SetValue("kind", entry.Kind);
                 CommitRow();
             }
+            if (this.error != null)
+            {
+                if (this.error is PayloadException)
+                {
+                    throw (PayloadException)this.error;
+                }
+                throw new PayloadException("xml", DelimitedListParser.dq(this.error));
+            }
         }
         public void AppendChunk(byte[] chunk)
         {
