@@ -76,6 +76,14 @@ namespace ODataConnector
 
                 returnColumn();
             }
+            if (error != null) 
+            {
+                if (error is ScriptException) 
+                {
+                    throw (ScriptException)error;
+                }
+                throw new ScriptException("xml", PayloadUtil.Vk(error));
+            }
         }
 
         string StripNamespacePrefix(string name) 
