@@ -40,8 +40,8 @@ namespace dorvaTor
           label = b[0];
 
         res += "<img src='";
-        // Values and label are placed into the query string without URL encoding.
-        res += "http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + a[i] + "&chl=" + label;
+        // Values and label are URL-encoded into the query string.
+        res += "http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + System.Uri.EscapeDataString(a[i] ?? "").Replace("'", "%27") + "&chl=" + System.Uri.EscapeDataString(label ?? "").Replace("'", "%27");
         res += "'>";
       }
       return res;
