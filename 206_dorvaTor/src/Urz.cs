@@ -38,8 +38,8 @@ namespace dorvaTor
       for (int i = 0; i < a.Length; i++)
       {
         res += "<img src='";
-        // The value is placed into the chl query parameter without URL encoding.
-        res += "http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + a[i] + "&choe=" + charset;
+        // The value is URL-encoded into the chl query parameter.
+        res += "http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + System.Uri.EscapeDataString(a[i] ?? "").Replace("'", "%27") + "&choe=" + charset;
         res += "'>";
       }
       return res;
