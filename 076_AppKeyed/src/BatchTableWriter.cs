@@ -734,9 +734,10 @@ namespace App.Keyed {
 				while (reader.Read()) {
 					TextBuilder key = new TextBuilder();
 					for (int index = 0; index < KeyOrdinals.Length; index++) {
-						// Key parts are joined with no separator to form a lookup string, so the
-						// same string from two different key tuples counts as one key.
-						key.Append(reader[index].ToString());
+						// Key parts are joined, each prefixed with its length, to form a lookup
+						// string, so two different key tuples never give the same string.
+						string part = reader[index].ToString();
+						key.Append(part.Length + ":" + part);
 					}
 					existingKeys.Add(key.ToString(), "");
 				}
@@ -769,7 +770,8 @@ namespace App.Keyed {
 					TextBuilder key = new TextBuilder();
 					object[] keyValues = new object[KeyOrdinals.Length];
 					for (int index = 0; index < KeyOrdinals.Length; index++) {
-						key.Append(reader[KeyOrdinals[index]]);
+						string part = reader[KeyOrdinals[index]].ToString();
+						key.Append(part.Length + ":" + part);
 						keyValues[index] = reader[KeyOrdinals[index]];
 					}
 
