@@ -849,9 +849,10 @@ namespace DataProvider {
 
 					for (int i = 0; i < KeyIndexes.Length; i++)
 					{
-						// The key is the concatenation of the key values with no separator. It
-						// must be built the same way as in LoadTargetKeys to match.
-						key.tx(hSourceReader[KeyIndexes[i]]);
+						// The key is the concatenation of the key values, each prefixed with its
+						// length. It must be built the same way as in LoadTargetKeys to match.
+						string part = hSourceReader[KeyIndexes[i]].ToString();
+						key.tx(part.Length + ":" + part);
 						keyValues[i] = hSourceReader[KeyIndexes[i]];
 					} // for i
 
@@ -961,7 +962,8 @@ namespace DataProvider {
 					TextBuilder key = new TextBuilder();
 					for (i = 0; i < KeyIndexes.Length; i++)
 					{
-						key.tx(hSourceReader[i].ToString());
+						string part = hSourceReader[i].ToString();
+						key.tx(part.Length + ":" + part);
 					} // for i
 
 					// The key set is used, not the value. Replace makes duplicate keys harmless.
