@@ -519,11 +519,12 @@ namespace DbBatchProcessing {
 					YNM	key = new YNM();
 					object[]	keyValues = new object[KeyIndexes.Length];
 					for(int index = 0;index < KeyIndexes.Length;index++) {
-						key.UQ(reader[KeyIndexes[index]]);
+						string part = reader[KeyIndexes[index]].ToString();
+						key.UQ(part.Length + ":" + part);
 						keyValues[index] = reader[KeyIndexes[index]];
 					}
-					// Keys are matched by joining the key values' text with no separator, so
-					// different key tuples can produce the same string.
+					// Keys are matched by joining the key values' text, each prefixed with its
+					// length, so different key tuples give different strings.
 					bool	isNew = !existingKeys.ContainsKey(key.ToString());
 					if(!isNew && updateSql == null) {
 						continue;
@@ -580,7 +581,8 @@ namespace DbBatchProcessing {
 				while(reader.Read()) {
 					YNM key = new YNM();
 					for(int index = 0;index < KeyIndexes.Length;index++) {
-						key.UQ(reader[index].ToString());
+						string part = reader[index].ToString();
+						key.UQ(part.Length + ":" + part);
 					}
 					keys.M(key.ToString(),"");
 				}
