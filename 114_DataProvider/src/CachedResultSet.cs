@@ -687,6 +687,7 @@ namespace DataProvider
 			if (this.pageQueue != null && this.pageIndex < this.pageQueue.GetCount())
 			{
 				CachedResultSet.CachedPage page = (CachedResultSet.CachedPage)this.pageQueue.GetItemAt(this.pageIndex);
+				this.rowOffset += ((this.rows == null) ? 0 : this.rows.Size());
 				this.columns = page.Columns;
 				this.rows = page.Rows;
 				this.rowIndex = 0;
