@@ -789,6 +789,7 @@ namespace SapConnector {
 			string fileName = "cache.db";
 			bool writable = false;
 			FileStream probe = null;
+			bool fileCreated = false;
 			// When not installed in the GAC, try to place
 			// the cache file together with the assembly.
 			try {
@@ -796,6 +797,7 @@ namespace SapConnector {
 				fileName = assembly.GetName().Name + ".db";
 				if (!assembly.GlobalAssemblyCache) {
 					path = ResolvePath(fileName, true);
+					fileCreated = !File.Exists(path);
 					probe = System.IO.File.Open(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
 					writable = true;
 				}
@@ -805,7 +807,9 @@ namespace SapConnector {
 				if (probe != null) {
 					probe.Close();
 					try {
-						File.Delete(path);
+						if (fileCreated) {
+							File.Delete(path);
+						}
 					} catch {
 					}
 				}
