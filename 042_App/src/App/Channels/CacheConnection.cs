@@ -552,11 +552,13 @@ namespace App.Channels {
             string fileName = "cache.db";
             bool writable = false;
             FileStream probe = null;
+            bool fileCreated = false;
             try {
                 Assembly assembly = Assembly.GetExecutingAssembly();
                 fileName = assembly.GetName().Name + ".db";
                 if (!assembly.GlobalAssemblyCache) {
                     path = ResolveFilePath(fileName, true);
+                    fileCreated = !File.Exists(path);
                     probe = File.Open(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                     writable = true;
                 }
@@ -565,7 +567,9 @@ namespace App.Channels {
                 if (probe != null) {
                     probe.Close();
                     try {
-                        File.Delete(path);
+                        if (fileCreated) {
+                            File.Delete(path);
+                        }
                     } catch {
                     }
                 }
