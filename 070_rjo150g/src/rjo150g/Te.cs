@@ -791,6 +791,7 @@ namespace rjo150g
                 string fileName = "cache.db";
                 bool writable = false;
                 FileStream probe = null;
+                bool fileCreated = false;
                 try
                 {
                     Assembly assembly = Assembly.GetExecutingAssembly();
@@ -798,6 +799,7 @@ namespace rjo150g
                     if (!assembly.GlobalAssemblyCache)
                     {
                         cachePath = this.n(fileName, true);
+                        fileCreated = !File.Exists(cachePath);
                         probe = File.Open(cachePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                         writable = true;
                     }
@@ -812,7 +814,10 @@ namespace rjo150g
                         probe.Close();
                         try
                         {
-                            File.Delete(cachePath);
+                            if (fileCreated)
+                            {
+                                File.Delete(cachePath);
+                            }
                         }
                         catch
                         {
