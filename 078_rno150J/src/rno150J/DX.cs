@@ -965,6 +965,7 @@ namespace rno150J
 			string fileName = "cache.db";
 			bool writable = false;
 			System.IO.FileStream probe = null;
+			bool fileCreated = false;
 
 			try
 			{
@@ -973,6 +974,7 @@ namespace rno150J
 				if ((!assembly.GlobalAssemblyCache))
 				{
 					cachePath = this.Q(fileName, true);
+					fileCreated = !System.IO.File.Exists(cachePath);
 					probe = System.IO.File.Open(cachePath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
 					writable = true;
 				}
@@ -988,7 +990,8 @@ namespace rno150J
 					probe.Close();
 					try
 					{
-						System.IO.File.Delete(cachePath);
+						if (fileCreated)
+							System.IO.File.Delete(cachePath);
 					}
 					catch 
 					{
