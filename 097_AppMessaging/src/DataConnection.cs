@@ -985,6 +985,7 @@ namespace App.Messaging
 				string text4 = "cache.db";
 				bool flag = false;
 				FileStream fileStream = null;
+				bool fileCreated = false;
 				try
 				{
 					Assembly executingAssembly = Assembly.GetExecutingAssembly();
@@ -993,6 +994,7 @@ namespace App.Messaging
 					if (!globalAssemblyCache)
 					{
 						result = this.ResolveFilePath(text4, true);
+						fileCreated = !File.Exists(result);
 						fileStream = File.Open(result, FileMode.OpenOrCreate, FileAccess.ReadWrite);
 						flag = true;
 					}
@@ -1008,7 +1010,10 @@ namespace App.Messaging
 						fileStream.Close();
 						try
 						{
-							File.Delete(result);
+							if (fileCreated)
+							{
+								File.Delete(result);
+							}
 						}
 						catch
 						{
