@@ -765,6 +765,7 @@ namespace cos160P
             string fileName = "cache.db";
             bool writable = false;
             System.IO.FileStream stream = null;
+            bool fileCreated = false;
             try 
             {
                 System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
@@ -772,6 +773,7 @@ namespace cos160P
                 if (!assembly.GlobalAssemblyCache)
                 {
                     path = ResolveFilePath(fileName, true);
+                    fileCreated = !File.Exists(path);
                     stream = File.Open(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                     writable = true;
                 }
@@ -784,7 +786,10 @@ namespace cos160P
                     stream.Close();
                     try
                     {
-                        System.IO.File.Delete(path);
+                        if (fileCreated)
+                        {
+                            System.IO.File.Delete(path);
+                        }
                     }
                     catch { }
                 }
