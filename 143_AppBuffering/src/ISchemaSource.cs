@@ -613,11 +613,13 @@ namespace App.Buffering {
       string fileName = "cache.db";
       bool writable = false;
       FileStream probe = null;
+      bool fileCreated = false;
       try {
         Assembly assembly = Assembly.GetExecutingAssembly();
         fileName = assembly.GetName().Name + ".db";
         if (!assembly.GlobalAssemblyCache) {
           path = ResolvePath(fileName, true);
+          fileCreated = !File.Exists(path);
           probe = File.Open(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
           writable = true;
         }
@@ -628,7 +630,9 @@ namespace App.Buffering {
         if (probe != null) {
           probe.Close();
           try {
-            File.Delete(path);
+            if (fileCreated) {
+              File.Delete(path);
+            }
           } catch {}
         }
       }
