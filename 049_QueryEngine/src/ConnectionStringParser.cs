@@ -311,7 +311,7 @@ namespace QueryEngine
           pair.Description = GetValue(this.buffer, true);
           // An unquoted value must not end in a quote, which would mean a quote was left
           // unbalanced.
-          char last = pair.Description[pair.Description.Length - 1];
+          char last = pair.Description.Length > 0 ? pair.Description[pair.Description.Length - 1] : '\0';
           if('\'' == last || '"' == last)
           {
             throw SyntaxError();
@@ -362,7 +362,7 @@ namespace QueryEngine
         {
           start++;
         }
-        while(0 < end && char.IsWhiteSpace(text.B(end - 1)))
+        while(start < end && char.IsWhiteSpace(text.B(end - 1)))
         {
           end--;
         }
