@@ -354,7 +354,7 @@ namespace DataProvider {
                     }
                     ++iBegin;
                 }
-                while (0 < iEnd && char.IsWhiteSpace(sb.A(iEnd - 1))) {
+                while (iBegin < iEnd && char.IsWhiteSpace(sb.A(iEnd - 1))) {
                     --iEnd;
                 }
             }
