@@ -351,7 +351,7 @@ namespace QueryRewriting
 			if(trim) {
 				while((start < length) && char.IsWhiteSpace(text.c(start)))
 					start++;
-				while((0 < length) && char.IsWhiteSpace(text.c(length - 1)))
+				while((start < length) && char.IsWhiteSpace(text.c(length - 1)))
 					length--;
 			}
 			return StringHelper.t(text, start, length);
