@@ -42,6 +42,12 @@ namespace Backend.Tests.QueryEngine003
             Assert.Equal("a;b\"c'd", read[textKey]);
             Assert.Equal(true, read[boolKey]);
             Assert.Equal("1080", read["FirewallPort"]);
+
+            // A bare value of spaces alone reads as empty, before a ';' and at the end alike.
+            read = New(type, textKey + "=   ;" + boolKey + "=true");
+            Assert.Equal("", read[textKey]);
+            Assert.Equal(true, read[boolKey]);
+            New(type, boolKey + "=true;" + textKey + "=   ");
         }
 
         [Theory, MemberData(nameof(Builders))]
