@@ -266,7 +266,7 @@ namespace cos160P
 
                 if (pex.bdl != null || pex.S != null)
                 {
-                    ErrorFactory2.u("", "This query expression is not supported.", new object[0]);
+                    throw ErrorFactory2.u("", "This query expression is not supported.", new object[0]);
                 }
 
                 string val = null;
