@@ -390,7 +390,7 @@ namespace mivavik170S
 			// Or if the DBCache object is not set in Connection properties.
 			// Or we check if we have children already - so we don't go through this logic for replicate SELECT statements
 			//    which append information to the select statement.
-			bool result = ((iConnContext.y != null) && (!offline) && (!JP.L(B)) && !(alj.GetSelect().GetJoins().Size() > 0));
+			bool result = ((iConnContext.y != null) && (!offline) && (!JP.L(B)) && alj.GetSelect() != null && !(alj.GetSelect().GetJoins().Size() > 0));
 			
 			return result;
 	    	
