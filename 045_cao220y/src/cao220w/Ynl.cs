@@ -78,7 +78,7 @@ internal class Ynl : Yng
 			// Text in braces, such as "{call p(1)}", is parsed after the braces are stripped. Any
 			// other text is taken as a bare procedure name.
 			if (cmd != null && cmd.Length > 2 && cmd.Trim().StartsWith("{") && cmd.EndsWith("}")) {
-				String str = gZJ.j(cmd,1,cmd.Length - 1).Trim();
+				String str = gZJ.j(cmd.Trim(),1,cmd.Trim().Length - 1).Trim();
 				query = PAD.G(str,parseContext);
 			} else {
 				query = new PAD(cmd,null,POf.StoredProcedure);
