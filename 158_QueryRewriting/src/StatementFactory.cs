@@ -107,7 +107,7 @@ namespace QueryRewriting
 				// call. Any other text is kept as a raw call definition.
 				if (sql != null && sql.Length > 2 && sql.Trim().StartsWith("{") && sql.EndsWith("}"))
 				{
-					string inner = StringSlice.Slice(sql, 1, sql.Length - 1).Trim();
+					string inner = StringSlice.Slice(sql.Trim(), 1, sql.Trim().Length - 1).Trim();
 					statement = QueryDefinition.ParseCall(inner, dialect);
 				}
 				else
