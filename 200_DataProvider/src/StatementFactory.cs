@@ -87,7 +87,7 @@ namespace DataProvider {
                 // Text wrapped in braces, as in "{call p}", has the braces removed and is parsed;
                 // other text is kept verbatim as a stored procedure name.
                 if (commandText != null && commandText.Length > 2 && commandText.Trim().StartsWith("{") && commandText.EndsWith("}")) {
-                    string callText = StringSlicer.Slice(commandText, 1, commandText.Length - 1).Trim();
+                    string callText = StringSlicer.Slice(commandText.Trim(), 1, commandText.Trim().Length - 1).Trim();
                     parsed = ParsedStatement.ParseSingleWithEnvironment(callText, dialect);
                 }
                 else {
