@@ -2577,7 +2577,7 @@ namespace QueryEngine
 							right = RebindUnqualified(tables, column);
 						}
 					}
-					result = new ComparisonCondition(left, comparison.GetOperator(), comparison.GetCustomOperator(), right);
+					result = new ComparisonCondition(left, comparison.GetOperator(), comparison.GetCustomOperator(), right, comparison.Escape());
 				}
 			}
 			return result;
@@ -3284,7 +3284,7 @@ namespace QueryEngine
 					{
 						right = RebindColumn((NamedExpression)right, columns);
 					}
-					result = new ComparisonCondition(left, comparison.GetOperator(), comparison.GetCustomOperator(), right);
+					result = new ComparisonCondition(left, comparison.GetOperator(), comparison.GetCustomOperator(), right, comparison.Escape());
 				}
 			}
 			return result;
