@@ -111,7 +111,15 @@ namespace QueryEngine
                 // The writer mutex is held until ReleaseWrite, which blocks new readers; then wait
                 // for current readers to drain.
                 Wait(this.writerLock, timeout);
-                Wait(this.readersDone, timeout);
+                try
+                {
+                    Wait(this.readersDone, timeout);
+                }
+                catch
+                {
+                    this.writerLock.ReleaseMutex();
+                    throw;
+                }
             }
         }
 
