@@ -77,7 +77,12 @@ namespace AmazonS3Metadata {
 		public void EnterWrite(int timeout) {
 			if (initialized) {
 				WaitOrThrow(writerMutex, timeout);
-				WaitOrThrow(readersDoneEvent, timeout);
+				try {
+					WaitOrThrow(readersDoneEvent, timeout);
+				} catch {
+					writerMutex.ReleaseMutex();
+					throw;
+				}
 			}
 		}
 		public void ExitWrite() {
