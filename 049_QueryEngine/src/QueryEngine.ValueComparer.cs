@@ -164,9 +164,8 @@ namespace QueryEngine {
 				} else {
 					DateTimeValue first = converter.ToDateTimeValue(value, null);
 					DateTimeValue second = converter.ToDateTimeValue(target, null);
-					// Only the converted target is checked for null. The value is assumed to
-					// convert to a date when one operand is a date.
-					if (second == null) {
+					// Either converted date may be null, and then the values do not match.
+					if (first == null || second == null) {
 						result = false;
 					} else {
 						long firstTicks = first.GetTicks();
@@ -226,7 +225,7 @@ namespace QueryEngine {
 				// and relies on the conversion result instead.
 				DateTimeValue first = converter.ToDateTimeValue(value, null);
 				DateTimeValue second = converter.ToDateTimeValue(target, null);
-				if (second == null) {
+				if (first == null || second == null) {
 					result = false;
 				} else {
 					long firstTicks = first.GetTicks();
@@ -281,7 +280,7 @@ namespace QueryEngine {
 			} else if (type == 4) {
 				DateTimeValue first = converter.ToDateTimeValue(value, null);
 				DateTimeValue second = converter.ToDateTimeValue(target, null);
-				if (second == null) {
+				if (first == null || second == null) {
 					result = false;
 				} else {
 					long firstTicks = first.GetTicks();
