@@ -267,9 +267,8 @@ namespace QueryEngine
 			if (statement is JoinStatement)
 			{
 				tables = ((JoinStatement)statement).H();
-				// This flags a multi-table source list only when AllowCommaJoins is true. Keep the
-				// condition as written when changing nearby logic.
-				if (tables != null && tables.fv() > 1 && this.AllowCommaJoins)
+				// This flags a multi-table source list only when comma joins are not allowed.
+				if (tables != null && tables.fv() > 1 && !this.AllowCommaJoins)
 				{
 					result.SetState((EvaluationMode)1);
 					this.RecordError(tables, (IExecutionLevel)2);
