@@ -231,9 +231,8 @@ namespace QueryEngine
 					}
 				}
 			}
-			// More than one table source together with comma-join support counts as unsupported,
-			// so an implicit join is never pushed down.
-			if (c is QueryBlock && ((QueryBlock)c).GetFieldList() != null && ((QueryBlock)c).GetFieldList().C() > 1 && this.hasCommaJoins)
+			// More than one table source without comma-join support counts as unsupported.
+			if (c is QueryBlock && ((QueryBlock)c).GetFieldList() != null && ((QueryBlock)c).GetFieldList().C() > 1 && !this.hasCommaJoins)
 			{
 				this.state.Transition(CacheDecision.Unsupported);
 				this.RecordError(((QueryBlock)c).GetFieldList(), ExecutionLevel.Join);
