@@ -168,6 +168,9 @@ internal class SelectPlanBuilder : SelectBuilderBase<IQueryContext>
 				string table = column.GetKey().A();
 				if (name.Equals("*"))
 				{
+					// Expanded columns take consecutive order weights starting at the star's
+					// position, so they keep its place in the select list.
+					int order = column.GetWeight();
 					foreach (SelectPlanBuilder.ColumnMap.ColumnEntry entry in inner.Values)
 					{
 						// Expanding "*" over an entry with more than one non-leaf reference cannot
@@ -176,9 +179,6 @@ internal class SelectPlanBuilder : SelectBuilderBase<IQueryContext>
 						{
 							ThrowAmbiguousColumn(column.GetTag(), column.GetKey());
 						}
-						// Expanded columns take consecutive order weights starting at the star's
-						// position, so they keep its place in the select list.
-						int order = column.GetWeight();
 						// RemoveColumn runs once per inner entry for the same star; it must not
 						// fail on a reference already removed.
 						outer.RemoveColumn(column);
@@ -1348,7 +1348,7 @@ internal class SelectPlanBuilder : SelectBuilderBase<IQueryContext>
 	protected override void ResetState(ItemList<IHandlerSet<IQueryContext>> handlers)
 	{
 		base.ResetState(handlers);
-		columns.Clear();
+		columns = new SelectPlanBuilder.ColumnMap();
 	}
 
 	protected override void FinishResolution(int level, IDocumentModel model)
