@@ -88,6 +88,7 @@ namespace DataProvider
 				// the star's position and their inner order.
 				if (label.Equals("*"))
 				{
+					int rank = node.GetRank();
 					foreach (SelectResolver.ColumnMap.ColumnEntry entry in inner.Values)
 					{
 						// An inner name that holds more than one non-distinct node is ambiguous,
@@ -96,7 +97,6 @@ namespace DataProvider
 						{
 							ThrowDuplicateColumn(node.GetLabel(), node.GetDefinition());
 						}
-						int rank = node.GetRank();
 						outer.RemoveNode(node);
 						foreach (IColumnPredicate innerNode in entry.GetNodes().u())
 						{
@@ -517,12 +517,12 @@ namespace DataProvider
 			{
 				IColumnPredicate column = (IColumnPredicate)node;
 				int index = -1;
-				// In ORDER BY a numeric qualifier such as "2" is a 0-based position in the select
-				// list, so "2" picks the third item. Otherwise ORDER BY, GROUP BY and outer-joined
+				// In ORDER BY a numeric qualifier such as "2" is a 1-based position in the select
+				// list, so "2" picks the second item. Otherwise ORDER BY, GROUP BY and outer-joined
 				// columns may name a select item by its alias.
 				if (((INode)column).HasOrderBy())
 				{
-					index = ParseOrdinal(column.GetQualifier());
+					index = ParseOrdinal(column.GetQualifier()) - 1;
 				}
 				if (index < 0 && (((INode)column).HasOrderBy() || ((INode)column).IsGrouped() || ((INode)column).IsOuterJoined()))
 				{
@@ -918,7 +918,7 @@ namespace DataProvider
 		protected override void ClearChildren(ItemList<INode2<IDataSource>> children)
 		{
 			base.ClearChildren(children);
-			columnMap.Clear();
+			columnMap = new SelectResolver.ColumnMap();
 		}
 
 		protected override void ApplyLayer(int layer, ITreeContext context)
