@@ -369,7 +369,7 @@ namespace eo160m
 
             string tableName = act.KK(j);
             sb.da("UPDATE ").da(tableName).da(" (").da(tmp).da(") (SELECT ")
-                .da(tmp).da(" FROM ").da(j.m() + "#TEMP").da(")");
+                .da(tmp).da(" FROM ").da(j.x() + "#TEMP").da(")");
             return sb.ToString();
         }
 
