@@ -78,7 +78,7 @@ namespace QueryEngine {
 			if (StringUtil.IsNullOrEmpty(tableName)) tableName = currentNode.GetTableName();
 			if (!this.IsPseudoColumn(tableName, expression.GetColumnName())) return;
 			var binding = expression.GetBinding();
-			if (binding == null) {
+			if (binding == null || binding.GetMetadata() == null) {
 				binding = new ColumnBinding(new ExtendedDescriptor(-1, "", "", "", "", expression.GetColumnName(), expression.GetAlias(), -99, 0, 0, 0, 0, false, false, false, true, true, false, false, null, null, null));
 				expression.SetBinding(binding);
 			}
