@@ -171,10 +171,9 @@ namespace QueryEngine {
                 return StringUtil.H(directory, DefaultFileName);
             }
 
-            // The result of this call is discarded, so the fallback path never becomes the return
-            // value.
+            // The fallback path is used only when the directory is absent.
             if (!StringUtil.wF(fallback)) {
-                StringUtil.H(fallback, DefaultFileName);
+                return StringUtil.H(fallback, DefaultFileName);
             }
 
             string fileName = "cache.db";
