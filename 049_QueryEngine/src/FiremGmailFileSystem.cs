@@ -1531,10 +1531,11 @@ namespace QueryEngine
 				}
 
 				break;
-			// Closing a depth-2 element records one view named after the element, with the last
-			// query text read.
+			// Closing a depth-2 element records one view named after the element, with its query
+			// text, or null when it has no query child.
 			case 2:
 				AddView(name, query);
+				query = null;
 				break;
 			}
 
