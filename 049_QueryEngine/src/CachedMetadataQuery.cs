@@ -528,14 +528,14 @@ namespace QueryEngine {
 
 		public FunctionSignature CloseRequest(ConnectionHandle jrset) {
 			if (innerQuery != null) {
-				innerQuery.CloseRequest(jrset);
+				return innerQuery.CloseRequest(jrset);
 			}
 			return null;
 		}
 
 		public DbConnection2 ExecuteRequest(ConnectionHandle jrset, DataValueCollection r, int row) {
 			if (innerQuery != null) {
-				innerQuery.ExecuteRequest(jrset, r, row);
+				return innerQuery.ExecuteRequest(jrset, r, row);
 			}
 			return null;
 		}
