@@ -473,11 +473,10 @@ namespace dxo220r {
     /// Runs the command from a prepared query object
     /// </summary>
     /// <param name="c">The query to execute</param>
-    /// <returns>Always null</returns>
+    /// <returns>The result of the next layer, or null when there is none</returns>
     public Dqh ux(uA c) {
-      // The underlying result is discarded, and callers always receive null.
       if (next != null) {
-        next.ux(c);
+        return next.ux(c);
       }
 
       return null;
@@ -487,10 +486,10 @@ namespace dxo220r {
     /// Runs a prepared query
     /// </summary>
     /// <param name="c">The prepared query</param>
-    /// <returns>Always null</returns>
+    /// <returns>The result of the next layer, or null when there is none</returns>
     public TG fP(uA c, DqS d, int e) {
       if (next != null) {
-        next.fP(c, d, e);
+        return next.fP(c, d, e);
       }
 
       return null;
