@@ -617,26 +617,20 @@ namespace DataProviderSettings
             return null;
         }
 
-        /// <summary>
-        /// The result of the next query's call is discarded. Null is always returned.
-        /// </summary>
         public PreparedStatement CloseStatement(IDocumentContext tran)
         {
             if (this.nextQuery != null)
             {
-                this.nextQuery.CloseStatement(tran);
+                return this.nextQuery.CloseStatement(tran);
             }
             return null;
         }
 
-        /// <summary>
-        /// Always returns null, even when the next query produced a row set.
-        /// </summary>
         public IRowSet ExecuteStatement(IDocumentContext tran, ColumnBinder saveOp, int saveLevel)
         {
             if (this.nextQuery != null)
             {
-                this.nextQuery.ExecuteStatement(tran, saveOp, saveLevel);
+                return this.nextQuery.ExecuteStatement(tran, saveOp, saveLevel);
             }
             return null;
         }
