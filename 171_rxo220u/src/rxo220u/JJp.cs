@@ -563,7 +563,7 @@ namespace rxo220u
         {
             if (this.next != null)
             {
-                this.next.WL(statement);
+                return this.next.WL(statement);
             }
             return null;
         }
@@ -571,7 +571,7 @@ namespace rxo220u
         {
             if (this.next != null)
             {
-                this.next.sD(statement, parameters, count);
+                return this.next.sD(statement, parameters, count);
             }
             return null;
         }
