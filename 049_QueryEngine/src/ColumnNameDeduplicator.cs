@@ -174,7 +174,7 @@ namespace QueryEngine {
             // stem of 8 characters with a length of 9 allows 0 through 9, and once the number
             // needs more room the stem is shortened by one more character.
             var stem = StringUtil2.C(name, 0, name.Length - 1);
-            var room = length - stem.Length;
+            var room = length > 0 ? length - stem.Length : int.MaxValue;
             for (int number = 0; ; number++) {
                 if (string.Concat(number).Length > room) {
                     return FindFreeName(names, scope, stem, length);
