@@ -171,7 +171,7 @@ namespace QueryRewriting
         // room; "Nme" with length 3 tries "Nm0".."Nm9", then recurses on "N" with room for two
         // digits.
         stem=StringHelper.Substring(name,0,name.Length-1);
-        room=length-stem.Length;
+        room=length>0?length-stem.Length:int.MaxValue;
         suffix=0;
         while(true)
         {
