@@ -123,7 +123,7 @@ if (StringUtil.IsBlank(alias)) {
 return null;
 }
 string stem = StringHelper.Substring(alias, 0, alias.Length - 1);
-int room = maxLength - stem.Length;
+int room = maxLength > 0 ? maxLength - stem.Length : int.MaxValue;
 for (int suffix = 0; ; suffix++) {
 if (string.Concat(suffix).Length > room) {
 return FindFreeAlias(aliases, table, stem, maxLength);
