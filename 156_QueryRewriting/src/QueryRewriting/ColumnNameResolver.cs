@@ -107,7 +107,7 @@ namespace QueryRewriting {
                 return null;
             }
             string prefix = StringHelper.Substring(name, 0, name.Length - 1);
-            int room = maxLength - prefix.Length;
+            int room = maxLength > 0 ? maxLength - prefix.Length : int.MaxValue;
             for (int suffix = 0; ; suffix++) {
                 // Example: with room 1, suffixes 0 to 9 fit, and 10 forces recursion on the
                 // shorter prefix.
