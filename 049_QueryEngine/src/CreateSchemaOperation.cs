@@ -13,7 +13,7 @@ string z="<mirorel:info title=\"CreateSchema\" desc=\"Creates a schema file for 
 "  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>\r\n"+
 "  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate. If not set the FileData output is used instead.\" />\r\n"+
 "  <input name=\"FileStream\"      desc=\"OutputStream to write the created schema.\"  streamoutput=\"true\"  />\r\n"+
-"  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\">\r\n"+
+"  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\"/>\r\n"+
 "  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>\r\n"+
 "  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>\r\n"+
 "  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>\r\n"+
@@ -80,20 +80,28 @@ return z;
           catch (Exception)
           {
           }
-          CacheKey tbl = ColumnBinder.H(comm, catalog,
-                   schema, tablename, true, false);
-          tbl = this.ApplyFileNameOverride(tbl, qblock.Qz("FileName"));
-
-          // We need the x-ref information for masters/details, so grab it here.
-          ColumnMetadata[] xrefinfo = ColumnBinder.S(comm, (String) null,
-                                 schema, tablename);
+          CacheKey tbl;
+          ColumnMetadata[] xrefinfo;
           try
           {
-              comm.Ve("_ignore_generateschemafiles", "false");
+            tbl = ColumnBinder.H(comm, catalog,
+                     schema, tablename, true, false);
+            tbl = this.ApplyFileNameOverride(tbl, qblock.Qz("FileName"));
 
+            // We need the x-ref information for masters/details, so grab it here.
+            xrefinfo = ColumnBinder.S(comm, (String) null,
+                                   schema, tablename);
           }
-          catch (Exception)
+          finally
           {
+            try
+            {
+                comm.Ve("_ignore_generateschemafiles", "false");
+
+            }
+            catch (Exception)
+            {
+            }
           }
           ColumnSpec2 attributes = qblock.Nx();
 		  // Look for rsdattr: input names and pass them along.
