@@ -7,7 +7,7 @@ namespace QueryEngine {
     protected internal  ITableEntry Table;
     public string GetReport()
     {
-      string report="<rsb:info title=\"CreateSchema\" desc=\"Creates a schema file for the specified table.\">\r\n  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>\r\n  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate. If not set the FileData output is used instead.\" />\r\n  <input name=\"FileStream\"      desc=\"OutputStream to write the created schema.\"  streamoutput=\"true\"  />\r\n  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\">\r\n  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>\r\n  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>\r\n  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>\r\n  <input name=\"DeleteOp\"        desc=\"The name of the op used for executing a delete.\"/>\r\n  <input name=\"GetDeletedOp\"    desc=\"The name of the op used for executing a getdeleted.\"/>\r\n  <output name=\"Result\"         desc=\"Returns Success or Failure.\"/>\r\n  <output name=\"FileData\"       desc=\"The generated schema encoded in base64. Only returned if FileName is not set.\"/>\r\n</rsb:info>";
+      string report="<rsb:info title=\"CreateSchema\" desc=\"Creates a schema file for the specified table.\">\r\n  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>\r\n  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate. If not set the FileData output is used instead.\" />\r\n  <input name=\"FileStream\"      desc=\"OutputStream to write the created schema.\"  streamoutput=\"true\"  />\r\n  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\"/>\r\n  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>\r\n  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>\r\n  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>\r\n  <input name=\"DeleteOp\"        desc=\"The name of the op used for executing a delete.\"/>\r\n  <input name=\"GetDeletedOp\"    desc=\"The name of the op used for executing a getdeleted.\"/>\r\n  <output name=\"Result\"         desc=\"Returns Success or Failure.\"/>\r\n  <output name=\"FileData\"       desc=\"The generated schema encoded in base64. Only returned if FileName is not set.\"/>\r\n</rsb:info>";
       return report;
     }
     public virtual void WriteReport(IDocumentEditor a)
@@ -55,12 +55,16 @@ namespace QueryEngine {
         Connection.SetOption("_ignore_generateschemafiles","true");
       }catch (Exception) {
       }
-      Table=OpenTable(catalog,schemaName,tableName);
-      Table=WithFileName(Table,Context.vN("FileName"));
-      IColumnInfo[] columns=LoadColumns(catalog,schemaName,tableName);
+      IColumnInfo[] columns;
       try {
-        Connection.SetOption("_ignore_generateschemafiles","false");
-      }catch (Exception) {
+        Table=OpenTable(catalog,schemaName,tableName);
+        Table=WithFileName(Table,Context.vN("FileName"));
+        columns=LoadColumns(catalog,schemaName,tableName);
+      } finally {
+        try {
+          Connection.SetOption("_ignore_generateschemafiles","false");
+        }catch (Exception) {
+        }
       }
       IDocumentNode options=Context.Ny();
       foreach (string attrName in Context.Na().GJ("rsdattr:*")) {
