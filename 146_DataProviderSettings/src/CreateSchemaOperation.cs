@@ -12,7 +12,7 @@ namespace DataProviderSettings
 		public string GetDescription()
 		{
 			string description;
-			description = "<rsb:info title=\"CreateSchema\" desc=\"Creates a schema file for the specified table.\">\r\n  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>\r\n  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate.\" required=\"True\"/>\r\n  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\">\r\n  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>\r\n  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>\r\n  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>\r\n  <input name=\"DeleteOp\"        desc=\"The name of the op used for executing a delete.\"/>\r\n  <input name=\"GetDeletedOp\"    desc=\"The name of the op used for executing a getdeleted.\"/>\r\n  <output name=\"Result\"      desc=\"Returns Success or Failure.\"/>\r\n</rsb:info>";
+			description = "<rsb:info title=\"CreateSchema\" desc=\"Creates a schema file for the specified table.\">\r\n  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>\r\n  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate.\" required=\"True\"/>\r\n  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\"/>\r\n  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>\r\n  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>\r\n  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>\r\n  <input name=\"DeleteOp\"        desc=\"The name of the op used for executing a delete.\"/>\r\n  <input name=\"GetDeletedOp\"    desc=\"The name of the op used for executing a getdeleted.\"/>\r\n  <output name=\"Result\"      desc=\"Returns Success or Failure.\"/>\r\n</rsb:info>";
 			return description;
 		}
 
@@ -45,20 +45,27 @@ namespace DataProviderSettings
 			catch (Exception)
 			{
 			}
-			TableInfo tableInfo = ConnectionParser.GetTableInfo(connection, catalog, schema, table, true, false);
-			// The table name in the schema follows the target file name, not the TableName input.
-			tableInfo = ApplyNameOverride(tableInfo, entries.GetString("FileName"));
-			// Catalog is passed as null here, unlike the table lookup above, which uses the
-			// CatalogName input.
-			ColumnInfo[] columns = ConnectionParser.GetColumns(connection, (string)null, schema, table);
+			TableInfo tableInfo;
+			ColumnInfo[] columns;
 			try
 			{
-				// Restores generation once the reads are done. An exception from the reads skips
-				// this reset.
-				connection.SetProperty("_ignore_generateschemafiles", "false");
+				tableInfo = ConnectionParser.GetTableInfo(connection, catalog, schema, table, true, false);
+				// The table name in the schema follows the target file name, not the TableName input.
+				tableInfo = ApplyNameOverride(tableInfo, entries.GetString("FileName"));
+				// Catalog is passed as null here, unlike the table lookup above, which uses the
+				// CatalogName input.
+				columns = ConnectionParser.GetColumns(connection, (string)null, schema, table);
 			}
-			catch (Exception)
+			finally
 			{
+				try
+				{
+					// Restores generation once the reads are done, also when they throw.
+					connection.SetProperty("_ignore_generateschemafiles", "false");
+				}
+				catch (Exception)
+				{
+				}
 			}
 			IValueTree attributes = entries.CreateValueTree();
 			// Each input named "rsdattr:x" becomes a schema attribute "x" with that input's value.
