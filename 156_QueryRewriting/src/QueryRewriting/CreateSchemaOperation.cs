@@ -21,7 +21,7 @@ namespace QueryRewriting {
           "  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>" + "\r\n" +
           "  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate. If not set the FileData output is used instead.\" />" + "\r\n" +
           "  <input name=\"FileStream\"      desc=\"OutputStream to write the created schema.\"  streamoutput=\"true\"  />" + "\r\n" +
-          "  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\">" + "\r\n" +
+          "  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\"/>" + "\r\n" +
           "  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>" + "\r\n" +
           "  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>" + "\r\n" +
           "  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>" + "\r\n" +
@@ -100,13 +100,17 @@ namespace QueryRewriting {
       try {
         Connection.ApplyModifySetting("_ignore_generateschemafiles", "true");
       } catch (Exception e) { e0 = e; }
-      Table = GetTable(catalogName, schemaName, tableName);
-      Table = ApplyFileName(Table, Context.aa("FileName"));
+      ColumnInfo2[] columns;
+      try {
+        Table = GetTable(catalogName, schemaName, tableName);
+        Table = ApplyFileName(Table, Context.aa("FileName"));
 
-      ColumnInfo2[] columns = GetColumns(catalogName, schemaName, tableName);
-      try { 
-        Connection.ApplyModifySetting("_ignore_generateschemafiles", "false"); 
-      } catch (Exception e) { e0 = e; }
+        columns = GetColumns(catalogName, schemaName, tableName);
+      } finally {
+        try { 
+          Connection.ApplyModifySetting("_ignore_generateschemafiles", "false"); 
+        } catch (Exception e) { e0 = e; }
+      }
 
       
       sb.Md("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.evdefen.com/ns/rsbscript/2\" xmlns:other=\"http://apiscript.com/ns?v1\">" + "\r\n");
