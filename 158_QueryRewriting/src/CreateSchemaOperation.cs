@@ -124,19 +124,25 @@ namespace QueryRewriting
 			}
 			catch (Exception x) { ex = x; }
 
-			// get the table information for the info elements
-			this.Table = GetTable(catalogName, schemaName, tableName);
-			this.Table = RenameTable(this.Table, Context.Xa("FileName"));
-
-			// get the table column information for the attr elements
-			ColumnDescriptor[] columns = GetColumns(catalogName, schemaName, tableName);
-			
-			// put the setting back now that we are done with the get
+			ColumnDescriptor[] columns;
 			try
 			{
-				Connection.ReplaceConfigPrefix("_ignore_generateschemafiles", "false");
+				// get the table information for the info elements
+				this.Table = GetTable(catalogName, schemaName, tableName);
+				this.Table = RenameTable(this.Table, Context.Xa("FileName"));
+
+				// get the table column information for the attr elements
+				columns = GetColumns(catalogName, schemaName, tableName);
 			}
-			catch (Exception x) { ex = x; }
+			finally
+			{
+				// put the setting back now that we are done with the get, also when it throws
+				try
+				{
+					Connection.ReplaceConfigPrefix("_ignore_generateschemafiles", "false");
+				}
+				catch (Exception x) { ex = x; }
+			}
 			
 			// header of the schema file
 			results.ZT("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.schemas.example/ns/rsbscript/2\" xmlns:other=\"http://apiscript.com/ns?v1\">\r\n");
