@@ -50,17 +50,22 @@ namespace rvp220H {
                 throw PCr.H("", "Cannot create schema. {0}", new object[] {
                             ShP.YR(ex)});
             }
-            Ceb tableInfo = this.BuildTableInfo(tableName);
-            eld columns = this.GetColumns(connection, tableName);
-            // If building the table info or columns throws, this reset is skipped and the flags
-            // stay set on the connection.
+            Ceb tableInfo;
+            eld columns;
             try {
-                connection.fh("_ignore_generateschemafiles", "false");
-                connection.fh("_TableName", "");
+                tableInfo = this.BuildTableInfo(tableName);
+                columns = this.GetColumns(connection, tableName);
             }
-            catch (System.Exception ex) {
-                throw PCr.H("", "Cannot create schema. {0}", new object[] {
-                            ShP.YR(ex)});
+            finally {
+                // The flags are reset also when building the table info or columns throws.
+                try {
+                    connection.fh("_ignore_generateschemafiles", "false");
+                    connection.fh("_TableName", "");
+                }
+                catch (System.Exception ex) {
+                    throw PCr.H("", "Cannot create schema. {0}", new object[] {
+                                ShP.YR(ex)});
+                }
             }
             string getOperation;
             string addOperation;
