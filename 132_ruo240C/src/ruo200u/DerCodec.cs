@@ -230,7 +230,7 @@ namespace ruo200u {
 				}
 			}
 			int _return = (((PeekByte() & 128)!=0)?-1:0);
-			for(int i = 0;i < length;i++) {
+			for(int i = 0;i < Math.Min(length, 4);i++) {
 				_return = _return << 8 | ReadByte();
 			}
 			return _return;
@@ -409,6 +409,7 @@ namespace ruo200u {
 				}
 			}
 			else {
+				indefinite = false;
 				length = first;
 			}
 			if (length < 0) {
