@@ -389,6 +389,7 @@ namespace Ciphers
 			}
 			if ((lengthByte & 0x80) <= 0)
 			{
+				IsIndefinite = false;
 				ContentLength = lengthByte;
 			}
 			else
