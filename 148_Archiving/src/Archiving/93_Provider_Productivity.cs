@@ -923,8 +923,8 @@ namespace Archiving {
 			// A request that was put off because every reader thread was busy is sent once the
 			// rows have been read.
 			if (this.pendingRequest) {
-				this.RequestPages(this.log ? this.stream : this.cache);
 				this.pendingRequest = false;
+				this.RequestPages(this.log ? this.stream : this.cache);
 			}
 
 			this.RemoveDuplicates(pm);
@@ -1025,6 +1025,7 @@ namespace Archiving {
 							{
 								if (this.xProps.GetBoolSetting((ContextKey) 137)) {
 									wildCols.U(c.U(), i);
+									curWildCol = c.U();
 								}
 								typedColumnFound = true;
 								break;
@@ -1055,7 +1056,9 @@ namespace Archiving {
 			KeyedStore<string, string> seen = new KeyedStore<string, string>();
 			int max;
 			for (max=0;(max < pm.GetLength()) && (max < algo/2);++max) {
+				int length = pm.GetLength();
 				this.FilterRow(pm, max, seen);
+				if (pm.GetLength() < length) --max;
 			}
 
 			max = algo /2;
@@ -1063,7 +1066,9 @@ namespace Archiving {
 				max = pm.GetLength() - max;
 			}
 			for (;max < pm.GetLength();++max) {
+				int length = pm.GetLength();
 				this.FilterRow(pm, max, seen);
+				if (pm.GetLength() < length) --max;
 			}
 
 			seenKeys = seen;
@@ -1090,8 +1095,8 @@ namespace Archiving {
 			if (modified) {
 				string key = rowOrGrp.ToString();
 				if (seenKeys.ContainsKey(key)) {
-					// Rows removed here shift the later ones, so the index passed in by the caller
-					// may skip a row after a removal.
+					// The caller steps back after a removal, so the row shifted into this index is
+					// still checked.
 					pm.Remove(curRow);
 				} else {
 					newResultSetMetadata.e(key, key);
