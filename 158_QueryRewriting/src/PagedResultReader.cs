@@ -345,9 +345,9 @@ namespace QueryRewriting {
 							} else if(column is NamedExpression && StringUtil.EqualsIgnoreCase(name, column.GetName())) {
 								if(this.connection.GetBoolPropertyDefault(ConnectionFlag.UseColumnAliases)) {
 									// With column aliases on, the alias replaces the key name in
-									// names, but the original name is what gets added to
-									// keyColumns.
+									// names and is what gets added to keyColumns.
 									names.Set(column.GetAlias(), o);
+									name = column.GetAlias();
 								}
 								found = true;
 								break;
@@ -376,8 +376,9 @@ namespace QueryRewriting {
 			// Only the first and last halves of the check count are compared, e.g. a count of 100
 			// checks rows 0–49 and the last 50.
 			while(i < rows.Size() && i < (duplicateCheckCount / 2)) {
+				int size = rows.Size();
 				CheckDuplicate(rows, i, pageKeys);
-				i++;
+				if(rows.Size() == size) i++;
 			}
 			//pass 2 - check the last rows of the page
 			i = duplicateCheckCount / 2;
@@ -387,8 +388,9 @@ namespace QueryRewriting {
 				i = rows.Size() - i;
 			}
 			while(i < rows.Size()) {
+				int size = rows.Size();
 				CheckDuplicate(rows, i, pageKeys);
-				i++;
+				if(rows.Size() == size) i++;
 			}
 			// Only keys from this page are kept, so duplicates are detected only against the page
 			// just before.
@@ -413,8 +415,8 @@ namespace QueryRewriting {
 				if(hasKey) {
 					string keyText = key.ToString();
 					if(this.seenKeys.ContainsKey(keyText)) {
-						// Removing shifts later rows down by one, so the row after a removed one
-						// is not checked in that pass.
+						// Removing shifts later rows down by one; the caller then checks the
+						// same index again.
 						rows.Remove(row);
 					} else {
 						pageKeys.Put(keyText, keyText);
