@@ -174,8 +174,8 @@ namespace DataProvider
 			flag2 = refillPending;
 			if (flag2)
 			{
-				RequestPages(useCustomProvider ? customProvider : pageProvider);
 				refillPending = false;
+				RequestPages(useCustomProvider ? customProvider : pageProvider);
 			}
 			RemoveDuplicates(bef);
 			return bef;
@@ -314,6 +314,7 @@ namespace DataProvider
 									if (flag3)
 									{
 										keyNames.j(node.l(), j);
+										text2 = node.l();
 									}
 									flag4 = true;
 									break;
@@ -345,8 +346,12 @@ namespace DataProvider
 				// 0 to 49 and the last 50.
 				while (num < serv.Length() && num < duplicateCheckCount / 2)
 				{
+					int length = serv.Length();
 					this.CheckDuplicate(serv, num, keys);
-					num++;
+					if (serv.Length() == length)
+					{
+						num++;
+					}
 				}
 				int i = duplicateCheckCount / 2;
 				// On a page shorter than half the count the tail scan starts at that half and
@@ -358,8 +363,12 @@ namespace DataProvider
 				}
 				while (i < serv.Length())
 				{
+					int length = serv.Length();
 					this.CheckDuplicate(serv, i, keys);
-					i++;
+					if (serv.Length() == length)
+					{
+						i++;
+					}
 				}
 				// The keys collected from this page replace the earlier set, so a row is compared
 				// only with the page just before it.
@@ -395,8 +404,8 @@ namespace DataProvider
 					flag = seenKeys.ContainsKey(text);
 					if (flag)
 					{
-						// A removed row shifts later rows down one place, so the row that moves
-						// into this index is not checked in this pass.
+						// A removed row shifts later rows down one place; the caller then checks
+						// the same index again.
 						serv.Remove(record);
 					}
 					else
