@@ -113,8 +113,8 @@ namespace ConnectionProperties {
             }
             // Retries a refill that found no free slots on an earlier request.
             if (pendingRefill) {
-                RequestPages(usePrimary ? primaryReader : this.pageReader);
                 pendingRefill = false;
+                RequestPages(usePrimary ? primaryReader : this.pageReader);
             }
             this.RemoveDuplicates(rows);
             return rows;
@@ -210,6 +210,7 @@ namespace ConnectionProperties {
                             // rather than the base column name.
                             if (connection.GetBoolOption(ConfigOption.UseColumnAliases)) {
                                 keyNames.Set(entry.GetAlias(), q);
+                                keyName = entry.GetAlias();
                             }
                             found = true;
                             break;
@@ -236,8 +237,11 @@ namespace ConnectionProperties {
             // Only the page edges are checked, since repeats occur at page boundaries. With a
             // count of 100 and 250 rows, indexes 0–49 and 200–249 are checked.
             while (index < rows.Count() && index < duplicateCheckCount / 2) {
+                int count = rows.Count();
                 CheckDuplicate(rows, index, currentKeys);
-                index++;
+                if (rows.Count() == count) {
+                    index++;
+                }
             }
             index = duplicateCheckCount / 2;
             // When the page has fewer rows than half the count, the tail loop starts past the end
@@ -246,8 +250,11 @@ namespace ConnectionProperties {
                 index = rows.Count() - index;
             }
             while (index < rows.Count()) {
+                int count = rows.Count();
                 CheckDuplicate(rows, index, currentKeys);
-                index++;
+                if (rows.Count() == count) {
+                    index++;
+                }
             }
             // Only keys from the page just read are kept, so each page is compared with the one
             // before it alone.
