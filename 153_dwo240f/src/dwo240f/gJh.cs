@@ -117,8 +117,8 @@ internal sealed class gJh : gDf, gDZ, qM {
       // A page that could not be queued earlier, because the queue was full, is requested now that
       // a page has been taken.
       if (this.pagePending) {
-         this.RequestPages(this.useDirect ? this.directProvider : this.pagedProvider);
          this.pagePending = false;
+         this.RequestPages(this.useDirect ? this.directProvider : this.pagedProvider);
       }
 
       this.RemoveDuplicates(items);
@@ -215,6 +215,7 @@ internal sealed class gJh : gDf, gDZ, qM {
                      // own value.
                      if (this.connection.js((DDP)136)) {
                         keyNames.EM(field.K(), i);
+                        name = (string)keyNames.Pk(i);
                      }
 
                      found = true;
@@ -243,7 +244,9 @@ internal sealed class gJh : gDf, gDZ, qM {
          // Only the first and last half of the check count are compared, e.g. a count of 100 over
          // 500 rows checks rows 0–49 and 450–499.
          for (index = 0; index < items.Lq() && index < this.duplicateCheckCount / 2; ++index) {
+            int count = items.Lq();
             this.CheckDuplicate(items, index, currentKeys);
+            if (items.Lq() < count) --index;
          }
 
          // When the page is shorter than half the count, the second pass starts where the first
@@ -253,7 +256,9 @@ internal sealed class gJh : gDf, gDZ, qM {
          }
 
          for (; index < items.Lq(); ++index) {
+            int count = items.Lq();
             this.CheckDuplicate(items, index, currentKeys);
+            if (items.Lq() < count) --index;
          }
 
          // Only keys from this page are kept, so duplicates are found only between neighbouring
@@ -280,8 +285,8 @@ internal sealed class gJh : gDf, gDZ, qM {
 
          if (hasKey) {
             if (this.previousKeys.ContainsKey(value = keyBuilder.ToString())) {
-               // Removing the row shifts the following rows down one place, so the next row in
-               // order is not checked.
+               // Removing the row shifts the following rows down one place; the caller then
+               // checks the same index again.
                items.Remove(item);
             } else {
                currentKeys.e(value, value);
