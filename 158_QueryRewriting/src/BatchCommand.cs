@@ -42,6 +42,7 @@ internal class BatchCommand : BulkWriter
 		}
 		catch (System.Exception)
 		{
+			throw;
 		}
 		// A connection setting takes precedence over the property, and the default is true.
 		this.disableAutoCommit = this.connection.GetBoolSetting("DisableAutoCommitInBatch", this.connection.GetBoolProperty(ConnectionFlag.DisableAutoCommitInBatch, true));
