@@ -323,10 +323,22 @@ namespace eo160m
 								}
 								else
 								{
-									// The right operand is always made a string literal, whatever
-									// its runtime type; only the left operand keeps its number or
-									// boolean kind.
-									right = new Cmp(Cmd.String, value.ToString());
+									// The right operand keeps its kind, as the left one does.
+									if (value is string)
+									{
+										right = new Cmp(Cmd.String, value.ToString());
+									}
+									else
+									{
+										if (value is bool)
+										{
+											right = new Cmp(Cmd.Boolean, value.ToString());
+										}
+										else
+										{
+											right = new Cmp(Cmd.Number, value.ToString());
+										}
+									}
 								}
 							}
 							try
