@@ -400,9 +400,8 @@ namespace QueryEngine
 			{
 				BinaryOperands operands = (BinaryOperands)argument;
 				SqlExpression left = operands.k();
-				// Column and nested operands are evaluated first and then wrapped as literals. A
-				// left value is typed as string, bool or number, while a right value is always
-				// wrapped as a string.
+				// Column and nested operands are evaluated first and then wrapped as literals, each
+				// typed as string, bool or number.
 				if (left is NamedExpression || left is BinaryOperands)
 				{
 					object obj = FunctionCall.EvaluateArgument(operands.k(), call, row, columnMap);
@@ -439,7 +438,21 @@ namespace QueryEngine
 					}
 					else
 					{
-						right = new ColumnDefinition2(ParameterDirection2.String, obj.ToString());
+						if (obj is string)
+						{
+							right = new ColumnDefinition2(ParameterDirection2.String, obj.ToString());
+						}
+						else
+						{
+							if (obj is bool)
+							{
+								right = new ColumnDefinition2(ParameterDirection2.Boolean, obj.ToString());
+							}
+							else
+							{
+								right = new ColumnDefinition2(ParameterDirection2.Number, obj.ToString());
+							}
+						}
 					}
 				}
 				try
