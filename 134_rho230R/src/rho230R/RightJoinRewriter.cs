@@ -114,7 +114,7 @@ namespace rho230R
         private static bool HasRightJoin(LGB source)
         {
             bool found = false;
-            if (source != null && source.KG())
+            if (source != null && (source.KG() || source.KK()))
             {
                 if (source.KK())
                 {
