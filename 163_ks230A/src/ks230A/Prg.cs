@@ -423,7 +423,7 @@ namespace ks230A
 
             // A table with no join is never a right join. Nested tables are checked first, then
             // the join chain.
-            if (!(table == null || !table.Ab()))
+            if (!(table == null || !table.Ab() && !table.Ay()))
             {
                 if (table.Ay())
                     found = HasRightJoin(table.E());
