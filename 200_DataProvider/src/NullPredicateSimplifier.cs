@@ -101,7 +101,7 @@ namespace DataProvider {
 		private static bool HasRightJoin(QualifiedName table) {
 			bool found = false;
 
-			if (table != null && table.HasCondition()) {
+			if (table != null && (table.HasCondition() || table.HasParent())) {
 				if (table.HasParent()) {
 					found = HasRightJoin(table.GetParent());
 				}
