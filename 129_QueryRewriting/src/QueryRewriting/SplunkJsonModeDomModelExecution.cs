@@ -74,7 +74,7 @@ namespace QueryRewriting {
 			bool found = false;
 			// Both nested tables and join chains are searched recursively, so a right join deep in
 			// either is found.
-			if (table != null && table.SF()) {
+			if (table != null && (table.SF() || table.SV())) {
 				if (table.SV()) {
 					found = HasRightJoin(table.n());
 				}
