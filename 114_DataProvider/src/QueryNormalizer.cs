@@ -969,7 +969,7 @@ namespace DataProvider {
         /// </summary>
         private static bool HasRightJoin(TableRef table) {
             bool result = false;
-            if (table != null && table.HasJoin()) {
+            if (table != null && (table.HasJoin() || table.IsNested())) {
                 if (table.IsNested()) {
                     result = HasRightJoin(table.GetNested());
                 }
