@@ -78,7 +78,7 @@ namespace QueryEngine
 		private static bool HasRightJoin(TableInfo table)
 		{
 			var found = false;
-			if (table != null && table.ID())
+			if (table != null && (table.ID() || table.IV()))
 			{
 				if (table.IV()) found = HasRightJoin(table.H());
 				if (!found && table.ID())
