@@ -101,7 +101,7 @@ namespace QueryEngine
 		private static bool ContainsRightJoin(QueryField field)
 		{
 			bool result = false;
-			if (field != null && field.HasTableRef())
+			if (field != null && (field.HasTableRef() || field.HasParent()))
 			{
 				if (field.HasParent()) result = ContainsRightJoin(field.GetParentField());
 				if (!result && field.HasTableRef())
