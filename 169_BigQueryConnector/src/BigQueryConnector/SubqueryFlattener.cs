@@ -111,7 +111,7 @@ namespace BigQueryConnector
 		private static bool HasRightJoin(DatasetReference b)
 		{
 			bool c = false;
-			if (b != null && b.HasJoin())
+			if (b != null && (b.HasJoin() || b.IsNested()))
 			{
 				if (b.IsNested())
 				{
