@@ -39,13 +39,15 @@ namespace QueryRewriting
                 while (true) 
                 {
                     // Polls the buffer. A null means no page is ready yet, not that the reading
-                    // has finished.
+                    // has finished. Completion is read first, so pages stored by the last job
+                    // are still seen.
+                    bool done = reader.x() == W.lK();
                     bufferedRows = this.O.u(q);
                     if (bufferedRows == null) 
                     {
                         // The reading is finished only when the reader's count equals the number
                         // of enqueued jobs. Until then the loop keeps waiting.
-                        if (reader.x() == W.lK()) 
+                        if (done) 
                         {
                             base.connection.VJ(2, LogCategory.SqlTransaction, "All the query job completed. Jobs count [{0}]", new object[1] { W.lK() });
                             b = true;
