@@ -356,13 +356,12 @@ Logger.WriteLog(2, LogEntry.ExecPageLog, "[Read] prepare read page [{0}, {1}/{2}
 startTicks = Clock.r();
 while (true)
 {
+// Completion is read before the fetch, so pages stored by the last job are still read.
+// completedJobs is incremented with Interlocked from worker threads.
+completed = ((Volatile.Read(ref completedJobs) == jobs.Length()));
 CachedRows = pageCache.FetchPage(startTicks);
 if ((CachedRows == null))
 {
-// Completion is checked only after a fetch returns no page. This means pages already buffered are
-// still read after the last job ends. completedJobs is incremented with Interlocked from worker
-// threads.
-completed = ((completedJobs == jobs.Length()));
 if (completed)
 {
 Logger.WriteLog(2, LogEntry.SqlTranscriptLog, "All the query job completed. Jobs count [{0}]", new object[] { jobs.Length() });
