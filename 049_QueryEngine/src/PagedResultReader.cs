@@ -32,9 +32,11 @@ namespace QueryEngine
 			// When no page is ready, the loop ends the read only after every enqueued job has
 			// reported completion. Until then it waits on n in 20 ms steps and polls again.
 			while (true) {
+				// Completion is read before the poll, so pages stored by the last job are seen.
+				bool done = Volatile.Read(ref F) == c.CountItems();
 				ezh = g.B(num3);
 				if (ezh == null) {
-					if (F == c.CountItems())
+					if (done)
 					{
 						j.Tl("All the query job completed. Jobs count [" + c.CountItems() + "]", 2, "SQL ", "Transc");
 						d.Shutdown();
