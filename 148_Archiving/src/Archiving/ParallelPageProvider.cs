@@ -31,12 +31,14 @@ namespace Archiving {
             long num2 = Clock.j();
             while (true) {
                 // This polls the buffer until a page arrives or every job has completed. Between
-                // empty polls it waits 20 ms.
+                // empty polls it waits 20 ms. Completion is read before the poll, so pages stored
+                // by the last job are still seen.
+                bool done = Volatile.Read(ref this.C) == this.R.GetLength();
                 this.resultRows = this.u.f(num2);
                 if (this.resultRows == null) {
                     // The loop ends only when the completed count C equals the number of jobs, so
                     // a job that never reports completion keeps this loop spinning.
-                    if (this.C == this.R.GetLength()) {
+                    if (done) {
                         this.connection.WriteLog(2, LogEntry.SqlTransaction, "All the query job completed. Jobs count [{0}]", new object[]
                         {
                             this.R.GetLength()
