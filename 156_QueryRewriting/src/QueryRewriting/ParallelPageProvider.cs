@@ -52,12 +52,13 @@ namespace QueryRewriting
 				{
 					// A null page means none is ready yet. The loop then either ends because all
 					// jobs are done or waits briefly on X before polling again.
+					// completedJobs is raised by OnStop on worker threads; it is read before the
+					// poll, so pages stored by the last job are still seen.
+					bool done = Volatile.Read(ref completedJobs) == cursor.ra();
 					base.results = pageProvider.Lx(tid);
 					if (base.results == null)
 					{
-						// completedJobs is raised by OnStop on worker threads, so the count is
-						// compared again on every empty poll.
-						if (completedJobs == cursor.ra())
+						if (done)
 						{
 							logger.LogMessage(2, LogCategory.SqlTranscript, "All the query job completed. Jobs count [{0}]", new object[]
 							{
