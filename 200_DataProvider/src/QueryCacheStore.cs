@@ -28,13 +28,16 @@ namespace DataProvider
 
         public string[] GetKeys()
 		{
-            ConnectionStringEnumerator gq = entries.Y();
-            
             RecordList2<string> a = new RecordList2<string>();
 
-            while (gq.ie())
+            lock (syncRoot)
             {
-                a.Add((string)gq.ib());
+                ConnectionStringEnumerator gq = entries.Y();
+
+                while (gq.ie())
+                {
+                    a.Add((string)gq.ib());
+                }
             }
             
             string[] d = a.ToTypedArray(typeof(string));
@@ -109,7 +112,7 @@ namespace DataProvider
 						operation = ParsedStatement.ParseSingle("CACHE " + IdentifierFormatter.I().Ak(s.GetNode()));
 					} else {
 						string ov = "CACHE SELECT * FROM " +
-							((!StringUtil.vO(sName)) ? ("[" + sName + "]") : "") + "[" + tName + "]";
+							((!StringUtil.vO(sName)) ? ("[" + sName + "].") : "") + "[" + tName + "]";
 					
 						operation = ParsedStatement.ParseSingle(ov);
 						
