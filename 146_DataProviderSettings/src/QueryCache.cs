@@ -38,10 +38,13 @@ namespace DataProviderSettings
 		public string[] GetCachedTableNames()
 		{
 			RowList<string> a = new RowList<string>();
-			IMetaObject e = entries.GetKeys();
-			while (e.HasNext())
+			lock (syncRoot)
 			{
-				a.Add((string)e.Next());
+				IMetaObject e = entries.GetKeys();
+				while (e.HasNext())
+				{
+					a.Add((string)e.Next());
+				}
 			}
 
 			return a.ToArray(typeof(string));
@@ -115,7 +118,7 @@ namespace DataProviderSettings
 					{
 						// Brackets inside the schema and table names are doubled, so a name like
 						// "a]b" stays one quoted identifier, [a]]b].
-						aa = ParsedStatement.Parse("CACHE SELECT * FROM " + (!KeywordHelper.IsNullOrEmpty(p) ? "[" + p.Replace("]", "]]") + "]" : "") + "[" + m.Replace("]", "]]") + "]");
+						aa = ParsedStatement.Parse("CACHE SELECT * FROM " + (!KeywordHelper.IsNullOrEmpty(p) ? "[" + p.Replace("]", "]]") + "]." : "") + "[" + m.Replace("]", "]]") + "]");
 						ac = 1;
 					}
 
@@ -343,7 +346,8 @@ namespace DataProviderSettings
 			string[] a = cache.GetCachedTableNames();
 			foreach (string b in a)
 			{
-				if (cache.GetEntry(b).IsExpired())
+				CacheEntry entry = cache.GetEntry(b);
+				if (entry != null && entry.IsExpired())
 				{
 					cache.Invalidate(b);
 				}
