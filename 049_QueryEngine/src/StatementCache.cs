@@ -26,10 +26,13 @@ namespace QueryEngine
         public string[] GetKeys()
         {
             TypedList<string> keys = new TypedList<string>();
-            AttributeEnumerator enumerator = entries.GetKeyList();
-            while (enumerator.UK())
+            lock (syncRoot)
             {
-                keys.Add((string)enumerator.UH());
+                AttributeEnumerator enumerator = entries.GetKeyList();
+                while (enumerator.UK())
+                {
+                    keys.Add((string)enumerator.UH());
+                }
             }
             string[] result = keys.ToTypedArray(typeof(string));
             return result;
@@ -98,7 +101,7 @@ namespace QueryEngine
                     }
                     else
                     {
-                        query = SqlText.g("CACHE SELECT * FROM " + (!StringUtil.yv(schemaName) ? "[" + schemaName + "]" : "") + "[" + tableName + "]");
+                        query = SqlText.g("CACHE SELECT * FROM " + (!StringUtil.yv(schemaName) ? "[" + schemaName + "]." : "") + "[" + tableName + "]");
                         selectAll = 1;
                     }
                     CacheCommand command = new CacheCommand(false);
