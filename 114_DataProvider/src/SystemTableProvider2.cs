@@ -138,7 +138,7 @@ namespace DataProvider
 				}
 				if (array == null)
 				{
-					array = inner.GetTables(catalog, schema, table);
+					array = (inner == null) ? new TableInfo[0] : inner.GetTables(catalog, schema, table);
 					// Called while the query adapter is still open; the same adapter is reused to
 					// write.
 					StoreCache(adapter, "sys_tables", mapper, array);
@@ -173,7 +173,7 @@ namespace DataProvider
 				}
 				if (array == null)
 				{
-					array = inner.GetViews(catalog, schema, view);
+					array = (inner == null) ? new TableInfo[0] : inner.GetViews(catalog, schema, view);
 					StoreCache(adapter, "sys_views", mapper, array);
 				}
 			}
@@ -206,7 +206,7 @@ namespace DataProvider
 				}
 				if (array == null)
 				{
-					array = inner.GetColumns(catalog, schema, table);
+					array = (inner == null) ? new ColumnInfo[0] : inner.GetColumns(catalog, schema, table);
 					StoreCache(adapter, "sys_tablecolumns", mapper, array);
 				}
 			}
@@ -246,7 +246,7 @@ namespace DataProvider
 				}
 				if (array == null)
 				{
-					array = inner.GetProcedures(catalog, schema, procedure);
+					array = (inner == null) ? new ProcedureInfo[0] : inner.GetProcedures(catalog, schema, procedure);
 					StoreCache(adapter, "sys_sps", mapper, array);
 				}
 			}
@@ -278,7 +278,7 @@ namespace DataProvider
 				}
 				if (array == null)
 				{
-					array = inner.GetProcedureParameters(catalog, schema, procedure);
+					array = (inner == null) ? new ParameterInfo2[0] : inner.GetProcedureParameters(catalog, schema, procedure);
 					StoreCache(adapter, "sys_spparams", mapper, array);
 				}
 			}
