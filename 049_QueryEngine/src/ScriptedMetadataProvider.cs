@@ -453,7 +453,7 @@ namespace QueryEngine
                             procedureName = GetScriptName(fileName);
                         }
                         // Hidden procedures contribute no parameters to the full listing.
-                        if (IsHidden(operation))
+                        if (operation != null && IsHidden(operation))
                         {
                             continue;
                         }
