@@ -172,7 +172,7 @@ namespace eo160m
             }
             // The internal-name substitution is skipped for sys_ tables and when the option flag
             // is off, so system tables keep their published column names.
-            if ((this.conxImpl != null) && ((!WI.pm(tn) && EBQ.j.N(CAm.Ql)) && (!tn.ToLower().StartsWith("sys_") && (schema.S(cot.L) && !WI.pm((mappedToColumnName = schema.Cn(cot.L, "internalcolumnname")))))))
+            if ((this.conxImpl != null) && ((!WI.pm(tn) && EBQ.j.N(CAm.Ql)) && (!tn.ToLower().StartsWith("sys_") && (schema != null && schema.S(cot.L) && !WI.pm((mappedToColumnName = schema.Cn(cot.L, "internalcolumnname")))))))
             {
                 cot.L = mappedToColumnName;
             }
@@ -355,6 +355,10 @@ namespace eo160m
         private void BindPreloadedColumn(int position, Con column, ClW<string, ZW> preloadedTableSchema)
         {
             string name = column.K();
+            if (WI.pm(name))
+            {
+                name = this.serverHostName;
+            }
             CmI catalog = this.querySchema.pr(name);
             if (catalog != null)
             {
