@@ -263,7 +263,7 @@ namespace SapConnector
                 fileIndex++;
             }
             exists = new InputFile(path).Exists();
-            condition = fileIndex != 0 ? true : exists;
+            condition = fileIndex != (this.rollover ? 1 : 0) ? true : exists;
             if (!condition)
             {
                 throw new ConnectionException2(4, "File \"" + path + "\" does not exist.");
@@ -274,7 +274,7 @@ namespace SapConnector
             }
             catch (System.IO.IOException)
             {
-                condition = fileIndex <= 0;
+                condition = fileIndex <= (this.rollover ? 1 : 0);
                 if (!condition)
                 {
                     this.stream = null;
