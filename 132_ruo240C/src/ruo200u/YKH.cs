@@ -64,7 +64,7 @@ namespace ruo200u
             exists = new YXE(fileName).H();
             // Existence is enforced only when no numbered file has been opened yet; later files
             // are tried directly and their open failure marks the chain's end.
-            condition = ((fileIndex != 0 || exists) ? true : false);
+            condition = ((fileIndex != (numbered ? 1 : 0) || exists) ? true : false);
             if (!condition)
             {
                 throw new YKM(4, "File \"" + fileName + "\" does not exist.");
@@ -78,7 +78,7 @@ namespace ruo200u
                 // A failed open of the first file is an error, but a failed open later ends the
                 // chain: input becomes null, numbering stops and the index is stepped back so it
                 // counts only files actually opened.
-                condition = ((fileIndex <= 0) ? true : false);
+                condition = ((fileIndex <= (numbered ? 1 : 0)) ? true : false);
                 if (condition)
                 {
                     throw new YKM(4, "Cannot open file \"" + fileName + "\" for reading.");
