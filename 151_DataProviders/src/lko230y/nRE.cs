@@ -59,7 +59,7 @@ namespace lko230y
       bool exists = new spp(path).G();
       // Only a missing first file is an error; later missing parts are handled when the open
       // fails.
-      if (fileIndex == 0 && !exists)
+      if (fileIndex == (multiFile ? 1 : 0) && !exists)
       {
         throw new npx(4, "File \"" + path + "\" does not exist.");
       }
@@ -71,7 +71,7 @@ namespace lko230y
       {
         // Failing to open a later part ends the series: inner becomes null, numbering stops, and
         // fileIndex is stepped back to the count of parts actually opened.
-        if (fileIndex > 0)
+        if (fileIndex > (multiFile ? 1 : 0))
         {
           inner = null;
           multiFile = false;
