@@ -33,6 +33,7 @@ namespace AccessDataProvider
 		{
 			// The rule list is built here rather than in the constructor, so it reflects the
 			// options at the moment Normalize runs.
+			this.rules = new ResultList<NormalizationRule>();
 			this.ConfigureRules(this.options);
 			bool flag = Diagnostics.r;
 			if (flag)
