@@ -27,8 +27,8 @@ namespace ExcelOnline.Settings
         /// </summary>
         public void Normalize(IExpression expression)
         {
-            // Rules are appended to the field list, which is never cleared, so a second call on
-            // the same instance adds a second copy of every rule and runs the earlier ones again.
+            // The field list is replaced on every call, so each call runs every rule once.
+            rules = new IssueList<NormalizationRule>();
             ConfigureRules(classifier);
             NormalizationRule rule;
             // When tracing is on, the tree is printed once before any rule and again after each
