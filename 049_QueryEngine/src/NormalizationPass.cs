@@ -28,13 +28,13 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// Rules are added again on every call and the list is never cleared, so a second Run on
-        /// the same instance runs every configured rule twice.
+        /// The rule list is replaced on every call, so each Run applies every configured rule once.
         /// </summary>
         public void Run(IQueryNode node)
         {
             // Rules are built here rather than in the constructor, so settings are read when the
             // pass runs.
+            rules = new TypedList<RewriteRule>();
             AddConfiguredRules(configuration);
             RewriteRule rule;
             // Tracing prints the tree before any rule and again after each rule, so a trace shows
