@@ -26,11 +26,11 @@ namespace eg220n
 		}
 
 		/// <summary>
-		/// Rules are appended on every call and the list is never cleared, so calling this twice on
-		/// one instance runs each rule again, plus the first call's copies.
+		/// The rule list is built anew on every call, so each call runs each rule once.
 		/// </summary>
 		public void Normalize(EnZ statement)
 		{
+			rules = new EDh<NormalizationRule>();
 			AddRules(options);
 			if (EVf.esl)
 			{
