@@ -15,8 +15,7 @@ namespace QueryEngine
 		private readonly ColumnFilter2 mObjectModel;
 		private readonly IList<Exception> mExceptions;
 		/// <summary>
-		/// Not readonly and never cleared, so each call to Normalize appends a new copy of every
-		/// selected rule to the rules already held. A second call runs the whole list twice.
+		/// Replaced at the start of each Normalize, so every call applies the selected rules once.
 		/// </summary>
 		private ItemList<NormalizationRule> mSteps = new ItemList<NormalizationRule>();
 		private readonly IConnectionSource mCharacterTable;
@@ -36,6 +35,7 @@ namespace QueryEngine
 		public void Normalize(DbObject aTree)
 		{
 			// The rule list is built on every call rather than in the constructor.
+			mSteps = new ItemList<NormalizationRule>();
 			mSetUpSteps(mObjectModel);
 			
 			// Trace output goes to standard output only when this switch is on. The tree is
