@@ -14,10 +14,10 @@ internal sealed class Normalizer {
 	[System.ThreadStatic]
 	private static int normalizationCount = 0;
 	/// <summary>
-	/// Steps are registered on every call, so calling this twice on one instance runs each step
-	/// again.
+	/// Steps are registered on every call into a fresh list, so each call runs each step once.
 	/// </summary>
 	public void Normalize(SqlStatement2 a) {
+		this.steps = new ItemList2<ApplyRuleBase>();
 		this.RegisterRules(this.rules);
 		var c = 0;
 		var d = StringUtil.Wl();
