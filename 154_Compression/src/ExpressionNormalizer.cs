@@ -23,8 +23,7 @@ namespace Compression
 		private static int normalizationCounter;
 
 		/// <summary>
-		/// Rules run in the order they are added. The list is never cleared, so each call to
-		/// Normalize appends the enabled rules again.
+		/// Rules run in the order they are added. Each call to Normalize builds the list anew.
 		/// </summary>
 		private RowList<NormalizationRule> rules = new RowList<NormalizationRule>();
 
@@ -36,11 +35,12 @@ namespace Compression
 		}
 
 		/// <summary>
-		/// Calling this twice on one instance runs every enabled rule twice on the second call,
-		/// because AddEnabledRules adds to the existing list.
+		/// Each call runs every enabled rule once, because the list is replaced before
+		/// AddEnabledRules fills it.
 		/// </summary>
 		public void Normalize(IOperation tree)
 		{
+			rules = new RowList<NormalizationRule>();
 			AddEnabledRules(settings);
 			// Stays 0 when tracing is off; it is printed only inside the traced branches.
 			int normalization = 0;
