@@ -535,8 +535,8 @@ namespace QueryRewriting {
             this.dataSource = dataSource;
         }
         public void Normalize(QueryNode node) {
-            // Rules are added again on every call and the list is never cleared. Calling Normalize
-            // twice on one runner therefore runs each enabled rule twice on the second call.
+            // Rules are registered into a fresh list on every call, so each enabled rule runs once.
+            rules = new ResultList<ResultRewriter>();
             RegisterRules(factory);
             int count = 0;
             long threadId = StringUtil2.I();
