@@ -28,8 +28,9 @@ namespace jwo200r
 
         public void Go(Cvj root)
         {
-            // Builds the rule list from the settings on every call, so calling Go twice on one
-            // instance appends a second copy of every selected rule and runs each twice.
+            // Builds a fresh rule list from the settings on every call, so each Go runs each
+            // selected rule once.
+            this.rules = new CfL<NormalizationRule>();
             this.Add(options);
             if (Cwf.r)
             {
