@@ -639,7 +639,8 @@ namespace QueryRewriting {
             this.context = context;
         }
         public void Normalize(DbObject node) {
-            // Rules are registered on every call and appended to the same list instance.
+            // Rules are registered on every call into a fresh list.
+            rules = new ValueList<RewriteRule>();
             RegisterRules(settings);
             int number = 0;
             long threadId = StringUtil.GetThreadId();
