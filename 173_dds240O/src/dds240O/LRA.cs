@@ -8,8 +8,8 @@ namespace dds240O
     internal sealed class LRA
     {
         /// <summary>
-        /// Filled by RegisterSteps on every call to m and never cleared, so a second call on the
-        /// same instance appends the whole set again and each step runs twice.
+        /// Replaced and filled by RegisterSteps on every call to m, so each call runs each step
+        /// once.
         /// </summary>
         private LCd<LRy> steps = new LCd<LRy>();
 
@@ -43,6 +43,7 @@ namespace dds240O
         public void m(LAn statement) {
             // Steps are registered here rather than in the constructor, so the settings are read
             // at the moment of each normalization.
+            this.steps = new LCd<LRy>();
             RegisterSteps(this.options);
             int number = 0;
             long threadId = jd.F();
