@@ -35,8 +35,8 @@ namespace ConnectionProperties
         /// <param name="act">The node to normalize.</param>
         public void Run(ParameterSetSource act)
         {
-            // Phases are appended on every call and the list is never cleared, so calling Run
-            // twice on one instance runs each phase twice.
+            // The phase list is built anew on every call, so each Run runs each phase once.
+            this.rules = new ItemList2<NormalizationRule>();
             AddPhases(this.tree);
             int num = 0;
             // The thread value is read once so every debug line of this run carries the same
