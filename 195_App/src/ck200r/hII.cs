@@ -22,8 +22,8 @@ namespace ck200r
 		/// </summary>
 		public void c(hDO statement)
 		{
-			// Rules are appended to the existing list on each call, so a second call on this
-			// instance runs each rule again.
+			// The rule list is built anew on each call, so every call runs each rule once.
+			this.rules = new hab<hIu>();
 			this.AddRulesFor(this.dialect);
 			bool trace = hKh.E;
 			if (trace)
