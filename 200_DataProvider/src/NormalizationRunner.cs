@@ -21,7 +21,7 @@ namespace DataProvider
 
 		private readonly ILookupProvider lookupProvider;
 
-		private readonly RecordList2<NormalizationRule> rules = new RecordList2<NormalizationRule>();
+		private RecordList2<NormalizationRule> rules = new RecordList2<NormalizationRule>();
 
 		public NormalizationRunner(ColumnNames settings, ILookupProvider lookupProvider, RecordList2<Exception> errors)
 		{
@@ -32,8 +32,8 @@ namespace DataProvider
 
 		public void Normalize(ColumnSchemaRow node)
 		{
-			// Rules are appended on every call and the list is never cleared, so calling Normalize
-			// twice on one runner runs each rule twice the second time.
+			// The rule list is built anew on every call, so each Normalize runs each rule once.
+			this.rules = new RecordList2<NormalizationRule>();
 			this.AddRules(this.settings);
 			int num = 0;
 			long threadId = StringUtil.r();
