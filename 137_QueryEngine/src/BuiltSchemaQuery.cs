@@ -214,10 +214,9 @@ FROM sys_tablecolumns ");
 				buf.Append("ForeignKeyName AS Id,");
 				buf.Append("_ROW_NUMBER_() AS Ordinal,");
 				buf.Append("ForeignKeyName AS ConstraintId,");
-				// From and To are swapped compared with the foreign keys branch: the referenced
-				// column fills FromColumnId.
-				buf.Append(M(new string[] { "CatalogName", "SchemaName", "TableName", "ColumnName" }, "ToColumnId")).Append(",");
-				buf.Append(M(new string[] { "ReferencedCatalogName", "ReferencedSchemaName", "ReferencedTableName", "ReferencedColumnName" }, "FromColumnId"));
+				// From and To follow the foreign keys branch: the referenced column fills ToColumnId.
+				buf.Append(M(new string[] { "CatalogName", "SchemaName", "TableName", "ColumnName" }, "FromColumnId")).Append(",");
+				buf.Append(M(new string[] { "ReferencedCatalogName", "ReferencedSchemaName", "ReferencedTableName", "ReferencedColumnName" }, "ToColumnId"));
 				buf.Append(" FROM sys_foreignkeys WHERE ForeignKeyType='FOREIGNKEY_TYPE_IMPORT'");
 			}
 
