@@ -213,9 +213,9 @@ namespace fi240Q
 				sb.GM("ForeignKeyName AS Id,");
 				sb.GM("_ROW_NUMBER_() AS Ordinal,");
 				sb.GM("ForeignKeyName AS ConstraintId,");
-				// Compared with the table version, the From and To column ids are swapped here.
-				sb.GM(Name(new string[] { "CatalogName", "SchemaName", "TableName", "ColumnName" }, "ToColumnId")).GM(",");
-				sb.GM(Name(new string[] { "ReferencedCatalogName", "ReferencedSchemaName", "ReferencedTableName", "ReferencedColumnName" }, "FromColumnId"));
+				// The From and To column ids follow the same order as the table version.
+				sb.GM(Name(new string[] { "CatalogName", "SchemaName", "TableName", "ColumnName" }, "FromColumnId")).GM(",");
+				sb.GM(Name(new string[] { "ReferencedCatalogName", "ReferencedSchemaName", "ReferencedTableName", "ReferencedColumnName" }, "ToColumnId"));
 				sb.GM(" FROM sys_foreignkeys WHERE ForeignKeyType='FOREIGNKEY_TYPE_IMPORT'");
 			}
 			else
