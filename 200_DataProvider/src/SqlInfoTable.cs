@@ -377,6 +377,7 @@ namespace DataProvider
                 }
                 catch ( Exception )
                 {
+                    current = null;
 
                 }
             }
