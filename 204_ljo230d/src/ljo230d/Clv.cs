@@ -277,7 +277,7 @@ internal sealed class Clv  : CFB
 
     /// <summary>
     /// Walks the chain from ED through fZ and returns true if any link is a uEE. An exception from
-    /// fZ is swallowed and pg keeps its value.
+    /// fZ ends the walk at the current link.
     /// </summary>
     private static bool SupportsEnhancedSql(oC provider)
     {
@@ -294,6 +294,7 @@ internal sealed class Clv  : CFB
             }
             catch (System.Exception)
             {
+                pg = null;
             }
         }
 
