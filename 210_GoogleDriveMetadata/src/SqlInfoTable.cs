@@ -334,12 +334,12 @@ namespace GoogleDrive.Metadata
         }
         try
         {
-          // An exception from vy leaves current unchanged, so the loop only ends when vy returns
-          // null.
+          // An exception from vy ends the walk at the current link.
           current = current.vy();
         }
         catch (Exception)
         {
+          current = null;
         }
       }
       bool result = enhanced;
