@@ -399,11 +399,7 @@ namespace mivavik170g {
 						indexPositions.e(indexName, position);
 
 						CSr properties = new CSr();
-						// position is bumped again after it has been stored in indexPositions. The
-						// Pb receives one more than the stored value. Example: the first column of
-						// an index stores 1 but passes 2; the next column of that index stores 2
-						// and passes 3.
-						indexes.Add(new Pb(L(rowCatalog), this.v(rowSchema), table, indexName, columnName, isUnique, isKey, indexType, "A", position = position + 1, properties));
+						indexes.Add(new Pb(L(rowCatalog), this.v(rowSchema), table, indexName, columnName, isUnique, isKey, indexType, "A", position, properties));
 					}
 				}
 				return indexes.u(typeof(Pb));
@@ -809,17 +805,16 @@ namespace mivavik170g {
 					}
 				}
 
-				// These overwrite tableName and columnName with the raw row values. That undoes
-				// the upper-casing above whenever the row has them, and also changes the table
-				// name used for later rows.
+				// These overwrite tableName and columnName with the row values, upper-cased in the
+				// same way, and also change the table name used for later rows.
 				if (row.lc("TableName") != null)
 				{
-					tableName = row.lc("TableName");
+					tableName = l.ke() ? row.lc("TableName").ToUpper() : row.lc("TableName");
 				}
 
 				if (row.lc("ColumnName") != null)
 				{
-					columnName = row.lc("ColumnName");
+					columnName = l.ke() ? row.lc("ColumnName").ToUpper() : row.lc("ColumnName");
 				}
 
 				bool isKey = mivavik170g.XE.cm(row.lc("IsKey"), false);
