@@ -48,7 +48,7 @@ namespace QueryEngine {
                 ReplaceStatement(SqlText.Parse(printer.GetText()));
               }
             }
-            else {
+            else if (columns == null) {
               throw new SinkException("", ErrorFactory.Format("The table '{0}' was not found in the metadata database.", new object[] { tableName }));
             }
           }
