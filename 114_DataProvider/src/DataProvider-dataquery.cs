@@ -1060,7 +1060,7 @@ namespace DataProvider
                             SetRequest(CommandText.Parse(builder.GetStatement()));
                         }
                     }
-                    else
+                    else if (keyColumns == null)
                     {
                         throw new DataAccessException("", CacheErrors.Format("The table '{0}' was not found in the metadata database.", new object[] { tableName }));
                     }
