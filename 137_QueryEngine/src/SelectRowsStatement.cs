@@ -87,10 +87,9 @@ namespace QueryEngine
 								ReplaceQuery(CommandParameter.A(dialect.C()));
 							}
 						}
-						else
+						else if (metadata == null)
 						{
-							// Logged rows exist, but there is no metadata or the select lists no
-							// columns.
+							// Logged rows exist, but there is no metadata.
 							throw new CdcException("", ErrorFactory2.x("The table '{0}' was not found in the metadata database.", tableName));
 						}
 					}
