@@ -486,9 +486,8 @@ namespace fi240Q
 				if ((row0 != null) && (row0.fU() > 0))
 				{
 					hIA col_meta = row0.US(0);
-					// A missing key definition for the table, or an empty column list, is treated
-					// as the table being absent from the metadata database and aborts the
-					// statement.
+					// A missing key definition for the table is treated as the table being absent
+					// from the metadata database and aborts the statement.
 					if ((definedPkColumns != null) && (this.P.I().bX().B() > 0))
 					{
 						// Check if at least one INSERT/SELECT expression wasn't parsed for the specified column (ALIAS)
@@ -503,7 +502,7 @@ namespace fi240Q
 							}
 						}
 					}
-					else
+					else if (definedPkColumns == null)
 					{
 						String err = "The table '{0}' was not found in the metadata database.";
 						throw new tW("", xG.I(err, new Object[] { table }));
