@@ -42,9 +42,8 @@ namespace Archiving {
                     condition = rows == null || !(rows.GetLength() > 0);
                     if (!condition) {
                         firstRow = rows.GetItem(0);
-                        // A grouped insert with cached rows needs key metadata for its table and
-                        // at least one column. Without them it throws "table not found", even when
-                        // the real cause is an empty column list.
+                        // A grouped insert with cached rows needs key metadata for its table.
+                        // Without it, it throws "table not found".
                         condition = insertColumns == null || !(statement.AsQueryBlock().GetColumns().GetCount() > 0);
                         if (!condition) {
                             BufferEnumerator<Clause> columnEnum = statement.AsQueryBlock().GetColumns().GetIterator();
@@ -78,7 +77,7 @@ namespace Archiving {
                                 SetStatement(SqlStatement.Parse(builder.ToSql()));
                             }
                         }
-                        else {
+                        else if (insertColumns == null) {
                             throw ErrorFactory3.Create(ErrorCode.General, "The table '{0}' was not found in the metadata database.", new object[] {
                                     tableName
                                 });
