@@ -63,7 +63,7 @@ writer.SetWhere(keyQuery.GetPrimaryOperation().GetWhere());
 this.ReplaceQuery(QueryOperation.Parse(writer.ToSql()));
 }
 }
-else {
+else if (keyColumns==null) {
 // Reached when a positioned update finds no cached rows for the table.
 string message = "The table '{0}' was not found in the metadata database.";
 object[] args = new object[1];
