@@ -48,8 +48,7 @@ namespace QueryRewriting
                     if (((result != null) && (result.ra() > 0)))
                     {
                         ResultRow record = result.LB(0);
-                        // A missing cache entry or an empty select list raises "table not found",
-                        // even when the cause is only an empty select list.
+                        // A missing cache entry raises "table not found".
                         if (((columns != null) && (query.l().Th().l() > 0)))
                         {
                             using (ListEnumerator<Expression2> columnEnumerator = query.l().Th().c())
@@ -81,7 +80,7 @@ namespace QueryRewriting
                                 SetQueryAndBind(ICommandText.J(modifiedStatement.V()));
                             }
                         }
-                        else
+                        else if (columns == null)
                         {
                             throw SqlExceptionFactory.CreateExceptionForInstance((ErrorCode) 4, "The table '{0}' was not found in the metadata database.", new Object[] { tableName });
                         }
