@@ -67,10 +67,10 @@ namespace QueryRewriting
                             this.ReplaceQuery(QueryDefinition.i(codeContext.v()));
                         }
                     }
-                    else
+                    else if (keyColumns == null)
                     {
-                        // Reaching this means the key columns are missing from the metadata or no
-                        // columns were requested. Either way it counts as an unknown table.
+                        // Reaching this means the key columns are missing from the metadata, which
+                        // counts as an unknown table.
                         throw CacheErrorFactory.W(ErrorCode.GeneralError, "The table '{0}' was not found in the metadata database.", new object[]
                         {
                             tableName
