@@ -38,7 +38,7 @@ namespace dgp230B
 						vPy rule = rules.xg(0);
 
 						// If rules exist but the table has no metadata, an error is raised in the
-						// else branch; an empty column list raises it too.
+						// else branch.
 						if ((metadata != null) && (C.t().Al().m() > 0))
 						{
 							//Check the table metadata against the rules.  If any column is missing, then
@@ -80,7 +80,7 @@ namespace dgp230B
 								m(Pcu.L(p.J()));
 							}
 						}
-						else
+						else if (metadata == null)
 						{
 							throw new yR("", Zc.X("The table '{0}' was not found in the metadata database.", new object[] {
 										tName}));
