@@ -88,7 +88,7 @@ namespace Ado.Email
 								y(SqlParser.U(writer.F()));
 							}
 						}
-						else
+						else if ( table == null )
 						{
 							string mSTR_ExceptionKey = "";
 							string mSTR_Message = "The table '{0}' was not found in the metadata database.";
