@@ -86,10 +86,9 @@ namespace DataProvider
                                 this.UpdateQuery(ParsedStatement.ParseSingle(formatter.ToSql()));
                             }
                         }
-                        else
+                        else if (columnInfo == null)
                         {
-                            // Reached when the table has no column metadata or the select lists no
-                            // columns.
+                            // Reached when the table has no column metadata.
                             throw new DetailedException("", ErrorFactory5.Format("The table '{0}' was not found in the metadata database.", new object[1] { tableName }));
                         }
                     }
