@@ -1002,6 +1002,7 @@ namespace QueryEngine
 							var irp = new SocketProbe(byl, block);
 							// A pool thread polls for writability and raises the flag byn; this
 							// thread then waits on the monitor until that flag is set.
+							byn = false;
 							System.Threading.ThreadPool.QueueUserWorkItem(m_SelectWritable, irp);
 							// In non-blocking mode the probe is still queued, so writability is
 							// tracked, but the caller gets "would block" at once instead of
