@@ -270,7 +270,7 @@ namespace QueryEngine
 	{
 		protected internal override IRowSet Execute()
 		{
-			// The truncate runs only in offline mode; otherwise nothing happens and EmptyState is
+			// The truncate runs only when not offline; offline, nothing happens and EmptyState is
 			// returned.
 			bool h = !context.GetBoolSetting("offline", false);
 			if (!h)

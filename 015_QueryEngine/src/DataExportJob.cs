@@ -46,7 +46,7 @@ namespace QueryEngine
                 connectionString = parts[1];
             }
 
-            // When there is no scheme, the statement is rebuilt for the cache provider instead. No
+            // When there is a scheme, the statement is rebuilt for the cache provider instead. No
             // setting means the "Sqlite" dialect, a connection helper is passed through, and any
             // other value is cast to a dialect name string.
             if (!StringHelper.Ev(scheme))
