@@ -543,9 +543,9 @@ namespace ck150M {
             "<input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' />" +
             "<input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' />" +
             "<input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' />" +
-            "<input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
+            "<input name='proxy_authscheme'  desc='The proxy server&apos;s authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
             "<input name='proxy_authtoken'   desc='The proxy authentication token.' />" +
-            "<input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>" +
+            "<input name='proxy_ssltype'     desc='The proxy server&apos;s SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>" +
             "<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' />" +
             "<input name='firewall_port'     desc='Port number of the firewall.' source='firewall_port' />" +
             "<input name='firewall_user'     desc='User ID used to authenticate with the firewall.' source='firewall_user' />" +
@@ -774,7 +774,7 @@ nUH.o + nUH.r +
 "<input name=usevectoritems             desc='Specifies whether to use vector items instead of hash items.'  default='FALSE' values='TRUE, FALSE'/>" +
 "<input name=trimstartingparentindexes  desc='Specifies whether to trim starting parent indexes.  Only valid when indexparentnodes is TRUE.  Specifically value when working with multi-dimensional arrays that are the repeat element.'  default='FALSE' values='TRUE, FALSE'/>" +
 "<input name=pushemptyarrayobjects      desc='Specifies whether to push empty objects within multi-dimensional arrays.'  default='FALSE' values='TRUE, FALSE'/>" +
-"<input name=pushmissingarrayelements   desc='Specifies whether to push a null value for elements that don't exist in one object of an array but exist in others.'  default='FALSE' values='TRUE, FALSE'/>" +
+"<input name=pushmissingarrayelements   desc='Specifies whether to push a null value for elements that don&apos;t exist in one object of an array but exist in others.'  default='FALSE' values='TRUE, FALSE'/>" +
 "<output name='*'                     desc='Objects found.' />" +
 "</rsb:info>";
 
