@@ -14,7 +14,7 @@ namespace TwitterConnector {
 
       sb.Cn(TwitterOperationBase.ConnectionInputSchema);
 
-      sb.Cn("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application's access to their account.' />");
+      sb.Cn("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application&apos;s access to their account.' />");
       sb.Cn("<input name='oauth_client_id' desc='The consumer key for your twitter app.'/>");
       sb.Cn("<input name='oauth_client_secret' desc='The consumer secret key for your twitter app.'/>");
 

@@ -20,7 +20,7 @@ namespace gto170b
 
 			b.cq("<rsb:info desc='Generate user authorization url. Only available for OAUTH v1.0.'>");
 			b.cq(JRt.deu);
-			b.cq("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application's access to their account.' />");
+			b.cq("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application&apos;s access to their account.' />");
 			b.cq("<input name='oauth_client_id' desc='The consumer key for your twitter app.'/>");
 			b.cq("<input name='oauth_client_secret' desc='The consumer secret key for your twitter app.'/>");
 			b.cq("<output name='url' desc='The URL used to be user authorization.'/>");

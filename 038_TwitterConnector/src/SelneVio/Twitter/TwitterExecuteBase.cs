@@ -59,7 +59,7 @@ namespace SelneVio.Twitter {
                 @"<output name='" + b + @"id' desc='The id of the user.'/>" +
                 @"<output name='" + b + @"name' desc='The user name of the user.'/>" +
                 @"<output name='" + b + @"screen_name' desc='The screen name of the user.'/>" +
-                @"<output name='" + b + @"url' desc='A url to the user's website.'/>" +
+                @"<output name='" + b + @"url' desc='A url to the user&apos;s website.'/>" +
                 @"<output name='" + b + @"profile_url' desc='A url to the user page on twitter.'/>" +
                 @"<output name='" + b + @"protected' desc='The protection (privacy) flag of the user.'/>" +
                 @"<output name='" + b + @"contributors_enabled' desc='Whether or not the user has contributors enabled.'/>" +
@@ -108,7 +108,7 @@ namespace SelneVio.Twitter {
                 @"<output name='" + b + @"retweeted' desc='Boolean indicating if this Tweet has been retweeted by the authenticated user.'/>" +
                 @"<output name='" + b + @"truncated' desc='Boolean indicating whether the value of the text parameter was truncated, for example, as a result of a retweet exceeding the 140 character Tweet length. In general, this will be false for new tweets due to the fact that Twitter no longer truncates Tweets that are too long and instead rejects them.'/>" +
                 @"<output name='" + b + @"filter_level' desc='Indicates the maximum value of the filter_level parameter which may be used and still stream this Tweet.'/>" +
-                @"<output name='" + b + @"possibly_sensitive' desc='This field only surfaces when a tweet contains a link. The meaning of the field doesn't pertain to the tweet content itself, but instead it is an indicator that the URL contained in the tweet may contain content or media identified as sensitive content.'/>" +
+                @"<output name='" + b + @"possibly_sensitive' desc='This field only surfaces when a tweet contains a link. The meaning of the field doesn&apos;t pertain to the tweet content itself, but instead it is an indicator that the URL contained in the tweet may contain content or media identified as sensitive content.'/>" +
                 @"<output name='" + b + @"withheld_copyright' desc='When present and set to true, it indicates that this piece of content has been withheld due to a DMCA complaint.'/>" +
                 @"<output name='" + b + @"withheld_scope' desc='When present, indicates whether the content being withheld is the status or a user.'/>" +
                 @"<output name='" + b + @"withheld_in_countries' desc='A list of uppercase two-letter country codes this content is withheld from.'/>" +
