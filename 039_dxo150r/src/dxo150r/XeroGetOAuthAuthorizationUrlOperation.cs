@@ -14,7 +14,7 @@ namespace dxo150r
 			info.nV(XeroOperationBase.XmlNamespace);
 			info.nV("<input name='OAuthClientId'     required='true' desc='The client Id of the application.'/>");
 			info.nV("<input name='OAuthClientSecret' required='true' desc='The client secret of the application.'/>");
-			info.nV("<input name='CallbackURL'       desc='Determines where the response is sent after the user has approved the application's access.'/>");
+			info.nV("<input name='CallbackURL'       desc='Determines where the response is sent after the user has approved the application&apos;s access.'/>");
 			info.nV("<output name='url'          desc='The user authorization URL returned by the server.'/>");
 			info.nV("<output name='AuthToken'    desc='A token used as input for the GetOAuthAccessToken stored procedure to verify the request and get the OAuth Access Token.'/>");
 			info.nV("<output name='AuthKey'      desc='A key used as input for the GetOAuthAccessToken stored procedure to verify the request and get the OAuth Access Token.'/>");
