@@ -134,8 +134,8 @@ namespace rgo150m {
             info.SK("<output name=actorid               desc='The ID of the actor.'/>");
             info.SK("<output name=actordisplayname      desc='The name of this actor, suitable for display.'/>");
             info.SK("<output name=actorurl              desc='A link to the person resource for this actor.'/>");
-            info.SK("<output name=actorimageurl         desc='The URL of the actor's profile photo. To re-size the image and crop it to a square, append the query string ?sz=x, where x is the dimension in pixels of each side.'/>");
-            info.SK("<output name=verb                  desc='This comment's verb, indicating what action was performed.'/>");
+            info.SK("<output name=actorimageurl         desc='The URL of the actor&apos;s profile photo. To re-size the image and crop it to a square, append the query string ?sz=x, where x is the dimension in pixels of each side.'/>");
+            info.SK("<output name=verb                  desc='This comment&apos;s verb, indicating what action was performed.'/>");
             info.SK("<output name=objectobjecttype      desc='The object type of this comment.'/>");
             info.SK("<output name=objectcontent         desc='The content of this comment.'/>");
             info.SK("<output name=selflink              desc='Link to this comment resource.'/>");
