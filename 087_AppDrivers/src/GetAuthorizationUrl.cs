@@ -36,7 +36,7 @@ namespace App.Drivers
 			sb.qd("<rsb:info desc='Generate user authorization url. Only available for OAUTH v1.0.'>");
 			sb.qd(TwitterConnectorBase.ProxyAndFirewallInputs);
 			
-			sb.qd("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application's access to their account.' />");
+			sb.qd("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application&apos;s access to their account.' />");
 			sb.qd("<input name='oauth_client_id' desc='The consumer key for your twitter app.'/>");
 			sb.qd("<input name='oauth_client_secret' desc='The consumer secret key for your twitter app.'/>");
 			sb.qd("<output name='url' desc='The URL used to be user authorization.'/>");

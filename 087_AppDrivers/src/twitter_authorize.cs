@@ -118,9 +118,9 @@ protected internal static string ProxyAndFirewallInputs = "<input name='timeout'
 "<input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' />" +
 "<input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' />" +
 "<input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' />" +
-"<input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
+"<input name='proxy_authscheme'  desc='The proxy server&apos;s authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
 "<input name='proxy_authtoken'   desc='The proxy authentication token.' />" +
-"<input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>" +
+"<input name='proxy_ssltype'     desc='The proxy server&apos;s SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>" +
 "<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' />" +
 "<input name='firewall_port'     desc='Port number of the firewall.' source='firewall_port' />" +
 "<input name='firewall_user'     desc='User ID used to authenticate with the firewall.' source='firewall_user' />" +
@@ -144,7 +144,7 @@ st = "<output name='" + schema + "location' desc='The location of the user.'/>" 
 "<output name='" + schema + "id' desc='The id of the user.'/>" +
 "<output name='" + schema + "name' desc='The user name of the user.'/>" +
 "<output name='" + schema + "screen_name' desc='The screen name of the user.'/>" +
-"<output name='" + schema + "url' desc='A url to the user's website.'/>" +
+"<output name='" + schema + "url' desc='A url to the user&apos;s website.'/>" +
 "<output name='" + schema + "profile_url' desc='A url to the user page on twitter.'/>" +
 "<output name='" + schema + "protected' desc='The protection (privacy) flag of the user.'/>" +
 "<output name='" + schema + "contributors_enabled' desc='Whether or not the user has contributors enabled.'/>" +
@@ -197,7 +197,7 @@ s = "<output name='" + schema + "created_at' desc='The date the status message w
 "<output name='" + schema + "retweeted' desc='Boolean indicating if this Tweet has been retweeted by the authenticated user.'/>" +
 "<output name='" + schema + "truncated' desc='Boolean indicating whether the value of the text parameter was truncated, for example, as a result of a retweet exceeding the 140 character Tweet length. In general, this will be false for new tweets due to the fact that Twitter no longer truncates Tweets that are too long and instead rejects them.'/>" +
 "<output name='" + schema + "filter_level' desc='Indicates the maximum value of the filter_level parameter which may be used and still stream this Tweet.'/>" +
-"<output name='" + schema + "possibly_sensitive' desc='This field only surfaces when a tweet contains a link. The meaning of the field doesn't pertain to the tweet content itself, but instead it is an indicator that the URL contained in the tweet may contain content or media identified as sensitive content.'/>" +
+"<output name='" + schema + "possibly_sensitive' desc='This field only surfaces when a tweet contains a link. The meaning of the field doesn&apos;t pertain to the tweet content itself, but instead it is an indicator that the URL contained in the tweet may contain content or media identified as sensitive content.'/>" +
 "<output name='" + schema + "withheld_copyright' desc='When present and set to true, it indicates that this piece of content has been withheld due to a DMCA complaint.'/>" +
 "<output name='" + schema + "withheld_scope' desc='When present, indicates whether the content being withheld is the status or a user.'/>" +
 "<output name='" + schema + "withheld_in_countries' desc='A list of uppercase two-letter country codes this content is withheld from.'/>" +
