@@ -42,11 +42,11 @@ namespace CrmConnector {
 
             "<input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' />" +
 
-            "<input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
+            "<input name='proxy_authscheme'  desc='The proxy server&apos;s authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
 
             "<input name='proxy_authtoken'   desc='The proxy authentication token.' />" +
 
-            "<input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
+            "<input name='proxy_ssltype'     desc='The proxy server&apos;s SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
 
 
 
@@ -246,11 +246,11 @@ namespace CrmConnector {
 
             "<input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' />" +
 
-            "<input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
+            "<input name='proxy_authscheme'  desc='The proxy server&apos;s authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
 
             "<input name='proxy_authtoken'   desc='The proxy authentication token.' />" +
 
-            "<input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
+            "<input name='proxy_ssltype'     desc='The proxy server&apos;s SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
 
 
       info.OC("<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' />" +
@@ -935,11 +935,11 @@ namespace CrmConnector {
 
             "<input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' />" +
 
-            "<input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
+            "<input name='proxy_authscheme'  desc='The proxy server&apos;s authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
 
             "<input name='proxy_authtoken'   desc='The proxy authentication token.' />" +
 
-            "<input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
+            "<input name='proxy_ssltype'     desc='The proxy server&apos;s SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
 
 
       info.OC("<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' />" +
