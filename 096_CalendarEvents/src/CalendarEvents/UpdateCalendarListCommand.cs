@@ -137,7 +137,7 @@ namespace CalendarEvents
 
     public String GetDescription() { 
     	XmlBuilder info = new XmlBuilder ();
-        info.XG ("<rsb:info desc='Updates a calendar on the user's calendar list.'>");
+        info.XG ("<rsb:info desc='Updates a calendar on the user&apos;s calendar list.'>");
         info.XG(NamespaceXml); 
         info.XG(AuthTokenXml); 
         info.XG(EmailXml); 
