@@ -375,9 +375,9 @@ namespace rno150G
                 "<input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' />" +
 "<input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' />" +
 "<input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' />" +
-"<input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
+"<input name='proxy_authscheme'  desc='The proxy server&apos;s authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
 "<input name='proxy_authtoken'   desc='The proxy authentication token.' />" +
-"<input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
+"<input name='proxy_ssltype'     desc='The proxy server&apos;s SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
             modStringBuilder.kh("<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' />" +
                 "<input name='firewall_port'     desc='Port number of the firewall.' source='firewall_port' />" +
                 "<input name='firewall_user'     desc='User ID used to authenticate with the firewall.' source='firewall_user' />" +
@@ -420,16 +420,16 @@ namespace rno150G
                 "<input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' />" +
 "<input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' />" +
 "<input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' />" +
-"<input name='proxy_authscheme'  desc='The proxy server's authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
+"<input name='proxy_authscheme'  desc='The proxy server&apos;s authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' />" +
 "<input name='proxy_authtoken'   desc='The proxy authentication token.' />" +
-"<input name='proxy_ssltype'     desc='The proxy server's SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
+"<input name='proxy_ssltype'     desc='The proxy server&apos;s SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
             modStringBuilder.kh("<input name='firewall_server'   desc='IP Address or host name of the firewall.' source='firewall_host' />" +
                 "<input name='firewall_port'     desc='Port number of the firewall.' source='firewall_port' />" +
                 "<input name='firewall_user'     desc='User ID used to authenticate with the firewall.' source='firewall_user' />" +
                 "<input name='firewall_password' desc='Password used to authenticate with the firewall.' source='firewall_password' />" +
                 "<input name='firewall_type'     desc='The type of the firewall.' values='NONE,TUNNEL,SOCKS4,SOCKS5' source='firewall_type' default='NONE'/>");
             modStringBuilder.kh("<input name=sslcert             desc='The SSL certificate to be accepted from the server. Any other certificate will be rejected. This can take the form of a full PEM certificate, the path to a file containing the certificate, the public key, the MD5 thunbprint or the SHA1 thumbprint. If not specified any valid certificate will be accepted.' def='TRUSTED'/>");
-            modStringBuilder.kh("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application's access to their account.' />");
+            modStringBuilder.kh("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application&apos;s access to their account.' />");
             modStringBuilder.kh("<input name='oauth_client_id' desc='The consumer key for your twitter app.'/>");
             modStringBuilder.kh("<input name='oauth_client_secret' desc='The consumer secret key for your twitter app.'/>");
             modStringBuilder.kh("<output name='url' desc='The URL used to be user authorization.'/>");
