@@ -46,7 +46,7 @@ namespace App.Connectors.Amazon
 "<output name='lowcollprice'     desc='The lowest price for the item collectible.'/>" +
 "<output name='lowrefurbprice'   desc='The lowest price for the item refurbished.'/>" +
 "<output name='mediumimg'        desc='Url to the medium image of the product.'/>" +
-"<output name='mpn'              desc='Manufacturer's part number.'/>" +
+"<output name='mpn'              desc='Manufacturer&apos;s part number.'/>" +
 "<output name='numitems'         desc='Number of returned items.'/>" +
 "<output name='numpages'         desc='Number of returned pages.'/>" +
 "<output name='offercondition#'  desc='Condition of the item in this offer.'/>" +
