@@ -14,7 +14,7 @@ namespace dwo240f
                        "<input name=header:value#           desc='The value for each custom header to pass with the request.' />" +
                        "<input name=url                 desc='The destination URL for the post. It is required' />" +
                        "<input name=data                desc='' />" +
-                       "<input name=file:*              desc='Path to a file to be uploaded. It's required' />" +
+                       "<input name=file:*              desc='Path to a file to be uploaded. It&apos;s required' />" +
                        "<input name=form:*              desc='Form input variable data to include in the post' />" +
                        "<input name=name:*              desc='If set, the post will use this as name of form or file field' />" +
                        "</rsb:info>";
