@@ -29,7 +29,7 @@ namespace taldeza {
 				+ "<input name=repeatelement#           desc='The path to the element that you want to use as a row that is repeated in the document (for example, /json/channel/item).' default='/' />"				
 				+ "<input name=subrepeatelement         desc='XPath of sub-repeat element.'/>"
 			+ "<input name=indexparentnodes         desc='Multiple occurrences of the same element will be indexed if this is set to true.  If set to false, multiple occurrences will be combined into an array.' default='TRUE' values='TRUE, FALSE'/>"
-			+ "<input name=getallrepeatelementtags  desc='Gets all elements under repeatelement regardless of whether or not they're specified in the elementmap or elementarraymap.' default='TRUE' values='TRUE, FALSE'/>"
+			+ "<input name=getallrepeatelementtags  desc='Gets all elements under repeatelement regardless of whether or not they&apos;re specified in the elementmap or elementarraymap.' default='TRUE' values='TRUE, FALSE'/>"
 			+ "<input name=elementmappath#          desc='The XPath to the subelement that you want to specify as columns within your chosen row. This can be relative to the item (for example, title) or absolute (for example, /rss/@version).'  default='' />"				
 			+ "<input name=elementmapname#          desc='The name of the chosen elementmappath. The elementmapname input can be used to give a name to the XPath chosen in elementmappath.'  default='' />"
 			+ "<input name=elementarraymappath#     desc='The XPath to the element that you want to specify as an array.'/>"
