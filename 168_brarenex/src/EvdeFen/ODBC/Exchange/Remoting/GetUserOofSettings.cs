@@ -131,12 +131,12 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
           "<input name='timeout'           desc='Timeout, in seconds, for the operation to complete. Zero (0) means no timeout.' default='60' />" +
           "<input name=sslcert             desc='The SSL certificate to be accepted from the server. Any other certificate will be rejected. This can take the form of a full PEM certificate, the path to a file containing the certificate, the public key, the MD5 thunbprint or the SHA1 thumbprint. If not specified any valid certificate will be accepted.' def='TRUSTED'/>" +
           "<input  name=user              desc='The email address of the user whose OOF settings to retreive.' />" +
-          "<output name=OofState          desc='The user's Out of Office (OOF) state. (Disabled or Enabled or Scheduled)' />" +
+          "<output name=OofState          desc='The user&apos;s Out of Office (OOF) state. (Disabled or Enabled or Scheduled)' />" +
           "<output name=ExternalAudience  desc='The value that determines to whom external Out of Office (OOF) messages are sent. (None or Known or All)' />" +
           "<output name=StartTime         desc='Represents the start of the time span set with an OOF status.' />" +
           "<output name=EndTime           desc='Represents the end of the time span set with an OOF status.' />" +
-          "<output name=InternalReply     desc='The out of office (OOF) response sent to other users in the user's domain or trusted domains.' />" +
-          "<output name=ExternalReply     desc='The out of office (OOF) response that is sent to addresses outside the recipient's domain or trusted domains.' />" +
+          "<output name=InternalReply     desc='The out of office (OOF) response sent to other users in the user&apos;s domain or trusted domains.' />" +
+          "<output name=ExternalReply     desc='The out of office (OOF) response that is sent to addresses outside the recipient&apos;s domain or trusted domains.' />" +
           "</rsb:info>";
       return ret;
     }

@@ -140,7 +140,7 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
     }
 
     public string GetProtocolDescription() {
-      string ret = "<rsb:info desc='Get a list of a user's UserConfiguration instances.'>" +
+      string ret = "<rsb:info desc='Get a list of a user&apos;s UserConfiguration instances.'>" +
           EvdeFen.ODBC.Exchange.Remoting.ListFolders.string_BaseInput(EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.CONFIGDATA_EXCHANGE_VERSION_DEFAULT) +
           RemotingUtils.PER_CALL_INPUTS +
           "<input name=user          desc='The user whose UserConfiguration listing to retreive.' def='me' />" +
