@@ -329,7 +329,7 @@ namespace GmailConnector
 			sb.Dt("<input name=range       desc='The cell range you want to get (i.e. &apos;A1:C4&apos;, &apos;A1&apos). If the range is not specified, all cells will be returned.' />");
 			sb.Dt("<input name=minrow      desc='Specifies a minumum row number to return.'/>");
 			sb.Dt("<input name=maxrow      desc='Specifies a maximum row number to return.'/>");
-			sb.Dt("<input name=showformula desc='Whether to return the formula in a cell, or the cell's value.' ");
+			sb.Dt("<input name=showformula desc='Whether to return the formula in a cell, or the cell&apos;s value.' ");
 			sb.Dt(DocsConstants.csz);
 			sb.Dt("<output name=*          desc='Values of the cells within the specified range. Names of the output parameters will be the columns (i.e. a,b,c...aa,ab,ab...).' />");
 			sb.Dt("</rsb:info>");

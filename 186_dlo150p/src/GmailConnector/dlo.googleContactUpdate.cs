@@ -498,7 +498,7 @@ internal class ContactUpdateOperation : OperationBase, IOperation {
         snb.Dt("<input name=phonenumber#                 desc='The phone number of the contact.'  />");
         snb.Dt("<input name=addresstype#                 desc='The type of address for the contact. Common values: HOME, WORK'  def='HOME' />");
         snb.Dt("<input name=address#                     desc='The address of the contact.' />");
-        snb.Dt("<input name=relationtype#                desc='The person\'s relationship to the contact. Common values: ASSISTANT, BROTHER, CHILD, DOMESTIC-PARTNER, FATHER, FRIEND, MANAGER, MOTHER, PARENT, PARTNER, REFERRED-BY, RELATIVE, SISTER, SPOUSE'  def='SPOUSE' />");
+        snb.Dt("<input name=relationtype#                desc='The person&apos;s relationship to the contact. Common values: ASSISTANT, BROTHER, CHILD, DOMESTIC-PARTNER, FATHER, FRIEND, MANAGER, MOTHER, PARENT, PARTNER, REFERRED-BY, RELATIVE, SISTER, SPOUSE'  def='SPOUSE' />");
         snb.Dt("<input name=person#                      desc='The person who is related to the contact.' />");
         snb.Dt("<input name=websitetype#                 desc='The type of website for the contact. Common values: HOMEPAGE, BLOG, PROFILE, HOME, WORK, FTP'  def='HOMEPAGE'  />");
         snb.Dt("<input name=website#                     desc='The website of the contact.' />");

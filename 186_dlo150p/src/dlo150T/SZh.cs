@@ -302,7 +302,7 @@ namespace dlo150T
 			infoBuilder.Xp("<input name=addresstype#                 desc='The type of address for the contact. Common values: HOME, WORK'  def='HOME' />");
 			infoBuilder.Xp("<input name=address#                     desc='The address of the contact.' />");
 
-			infoBuilder.Xp("<input name=relationtype#                desc='The person's relationship to the contact. Common values: ASSISTANT, BROTHER, CHILD, DOMESTIC-PARTNER, FATHER, FRIEND, MANAGER, MOTHER, PARENT, PARTNER, REFERRED-BY, RELATIVE, SISTER, SPOUSE'  def='SPOUSE' />");
+			infoBuilder.Xp("<input name=relationtype#                desc='The person&apos;s relationship to the contact. Common values: ASSISTANT, BROTHER, CHILD, DOMESTIC-PARTNER, FATHER, FRIEND, MANAGER, MOTHER, PARENT, PARTNER, REFERRED-BY, RELATIVE, SISTER, SPOUSE'  def='SPOUSE' />");
 			infoBuilder.Xp("<input name=person#                      desc='The person who is related to the contact.' />");
 
 			infoBuilder.Xp("<input name=websitetype#                 desc='The type of website for the contact. Common values: HOMEPAGE, BLOG, PROFILE, HOME, WORK, FTP'  def='HOMEPAGE'  />");
