@@ -15,7 +15,7 @@ namespace rto150g
       EVB info = new EVB();
       info.xb("<rsb:info desc='Generate user authorization url. Only available for OAUTH v1.0.'>");
       info.xb(Eft.W);
-      info.xb("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application's access to their account.' />");
+      info.xb("<input name='callbackurl' desc='For OAuth 1.0a compliance, The value you specify here will be used as the URL a user is redirected to should they approve your application&apos;s access to their account.' />");
       info.xb("<input name='oauth_client_id' desc='The consumer key for your twitter app.'/>");
       info.xb("<input name='oauth_client_secret' desc='The consumer secret key for your twitter app.'/>");
       info.xb("<output name='url' desc='The URL used to be user authorization.'/>");

@@ -78,7 +78,7 @@ namespace rto150g
       info.xb(Eft.cfo);
       info.xb("<input name='member_id' desc='The ID of the user for whom to return results for.' />");
       info.xb("<input name='member_screen_name' desc='The screen name of the user for whom to return results for.' />");
-      info.xb("<input name='nextpagetoken' desc='A universal token representing the next page of results. In this instance we use cursor. This breaks the results into pages. A single page contains 20 lists. Provide a value of -1 to begin paging. Provide values as returned in the response body's next_cursor and previous_cursor attributes to page back and forth in the list.' />");
+      info.xb("<input name='nextpagetoken' desc='A universal token representing the next page of results. In this instance we use cursor. This breaks the results into pages. A single page contains 20 lists. Provide a value of -1 to begin paging. Provide values as returned in the response body&apos;s next_cursor and previous_cursor attributes to page back and forth in the list.' />");
       info.xb("<input name='filter_to_owned_lists' desc='When set to true, t or 1, will return just lists the authenticating user owns, and the user represented by user_id or screen_name is a member of.' />");
       info.xb(Eft.W);
       info.xb(Eft.s(""));
