@@ -956,6 +956,7 @@ namespace App.Core {
         /// in the settings editor.
         /// </summary>
         public override void Clear() {
+            base.Clear();
             this._AuthMechanism = "SIMPLE";
             this._AutoCache = false;
             this._BaseDN = "";
