@@ -834,6 +834,7 @@ namespace ralriRen
 		/// </summary>
 		public override void Clear()
 		{
+            base.Clear();
             this._AuthScheme = "NTLM";
             this._AutoCache = false;
             this._CacheConnection = "";
