@@ -968,6 +968,7 @@ namespace Configuration {
     /// property grid, Clear and Remove will disagree.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       this.aggregateFormat = "JSON";
       this.authenticateAsPage = "";
       this.autoCache = false;
