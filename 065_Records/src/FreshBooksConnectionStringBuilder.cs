@@ -883,6 +883,7 @@ namespace Records
         ///Clears the contents of the FreshBooks Driver connection string.
         ///</summary>
         public override void Clear() {
+			base.Clear();
 			// These literals must stay in step with each property's DefaultValueAttribute and with
 			// the resets in Remove. The property grid treats a value that matches the attribute as
 			// the default.
