@@ -661,11 +661,12 @@ private bool autoCache = false;
 
     /// <summary>
     /// These defaults mirror the field initializers and the DefaultValue attributes; a change to
-    /// one default has to be made in all three places and in Remove. Unlike Remove, this method
-    /// does not call base.Clear, so entries already held by the base dictionary stay in place.
+    /// one default has to be made in all three places and in Remove. base.Clear empties the base
+    /// dictionary too.
     /// </summary>
     public override void Clear()
     {
+        base.Clear();
         autoCache = false;
     cacheConnection = "";
     cacheLocation = "";
