@@ -932,12 +932,13 @@ namespace App.Results
         }
 
         /// <summary>
-        /// Only the typed backing fields and the custom-value map are reset here; entries already
-        /// held by the base dictionary are not removed by this override. The constructor calls this
+        /// The typed backing fields and the custom-value map are reset here, and base.Clear empties
+        /// the base dictionary. The constructor calls this
         /// before parsing so that every field starts at its documented default.
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             this.autoCache = false;
             this.cacheConnection = "";
             this.cacheLocation = "";
