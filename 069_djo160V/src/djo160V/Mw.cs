@@ -773,8 +773,7 @@ namespace djo160V {
 		
 		/// <summary>Clears the contents of the builder.</summary>
 		public override void Clear() {
-			// Clear resets only the typed fields to their defaults; it does not call base.Clear,
-			// so entries already in the base keyword table remain.
+			base.Clear();
 			authScheme = "NONE";
 			autoCache = false;
 			cacheConnection = "";
