@@ -40,8 +40,8 @@ namespace rjo150g
 		/// </summary>
 		public Bm(string connectionString)
 		{
-			// This override resets only the typed fields and drops the additional-properties
-			// dictionary.
+			// This override empties the base dictionary, resets the typed fields and drops the
+			// additional-properties dictionary.
 			Clear();
 			this.SetConnectionString(connectionString);
 		}
@@ -996,6 +996,7 @@ namespace rjo150g
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			authMechanism = "SIMPLE";
 			autoCache = false;
 			baseDN = "";
