@@ -225,6 +225,7 @@ namespace cos160I
     }
     public override void Clear ()
     {
+      base . Clear () ;
       authCookie = "" ;
       authScheme = "SHAREPOINTONLINE" ;
       autoCache = false ;
