@@ -1335,6 +1335,7 @@ namespace NetSuiteConnector
     /// </summary>
     public override void Clear()
     {
+	    base.Clear();
 	    m_AccountId = "";
 	    m_AggregateColumnMode = "Ignore";
 	    m_AutoCache = false;
