@@ -1135,6 +1135,7 @@ namespace mivaNix {
 
     /// <summary>Restores the default values for the connection string.</summary>
     public override void Clear() {
+      base.Clear();
       this.authScheme = "NONE";
       this.autoCache = false;
       this.cacheConnection = "";
