@@ -876,6 +876,7 @@ throw this.CreateKeywordNotSupportedException(keyword);
 }
 }
 public override void Clear() {
+base.Clear();
 this.authScheme = "NONE";
 this.autoCache = false;
 this.cacheConnection = "";
