@@ -978,6 +978,7 @@ namespace App.Keyed {
     /// Clears the contents of the builder.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       // These defaults mirror the DefaultValue attributes and the resets in Remove. For example,
       // Timeout returns to "60", Proxy Port to "80" and Map To WVarchar to true. Any default
       // changed here must also be changed in those two places.
