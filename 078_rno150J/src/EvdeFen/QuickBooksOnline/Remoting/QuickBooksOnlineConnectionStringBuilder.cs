@@ -850,9 +850,10 @@ namespace EvdeFen.QuickBooksOnline.Remoting {
     /// <summary>
     /// These literals are the single source of the runtime defaults. They must agree with each
     /// property's DefaultValue attribute, otherwise property grids show a value as changed when it
-    /// is not. Only the fields are reset here; the stored key/value pairs are left as they are.
+    /// is not. base.Clear drops the stored key/value pairs as well.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       autoCache = false;
       cacheConnection = "";
       cacheLocation = "";
