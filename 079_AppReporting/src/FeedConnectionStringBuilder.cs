@@ -767,10 +767,11 @@ namespace App.Reporting  {
 		/// These defaults must stay identical to the field initializers, the DefaultValue
 		/// attributes and the values Remove restores. Examples are "NONE" for Firewall Type, "255"
 		/// for Limit Key Size, "-1" for Map To Long Varchar, "16000" for Maximum Column Size, "60"
-		/// for Timeout and "1" for Verbosity. Only the typed fields and Capabilities are reset
-		/// here; the base dictionary is not touched.
+		/// for Timeout and "1" for Verbosity. The typed fields and Capabilities are reset here, and
+		/// base.Clear empties the base dictionary.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			_auth_token = "";
 			_auto_cache = false;
 			_cache_connection = "";
