@@ -897,6 +897,7 @@ namespace App.Session {
     /// both the DefaultValue attributes and the values Remove restores.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _authScheme = "BASIC";
       _autoCache = false;
       _cacheConnection = "";
