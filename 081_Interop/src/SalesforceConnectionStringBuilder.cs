@@ -904,6 +904,7 @@ namespace Interop {
     /// branch in Remove.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       _AllOrNone = false;
       _AutoCache = false;
       _CacheConnection = "";
