@@ -1601,11 +1601,12 @@ namespace App.Records
         /// Resets every backing field to the same value its DefaultValue attribute declares and
         /// that Remove restores. When a default changes, this method, the attribute and the
         /// matching branch in Remove all have to change together, or the property grid will show a
-        /// reset value as modified. Only the fields are touched here. Entries already held in the
-        /// base dictionary are not removed by this method.
+        /// reset value as modified. base.Clear also removes the entries held in the base
+        /// dictionary.
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             // Booleans start false except Map To WVarchar, Proxy Auto Detect and Use Unicode RFC,
             // which start true.
             this.autoCache = false;
