@@ -949,10 +949,10 @@ namespace SharePointProvider
     /// branch in Remove. Change all three places together, or the property grid, a reset and a
     /// single-key removal will disagree about the default. Numeric settings are kept as strings,
     /// such as "255", "16000", "-1", "1000" and "60", because the setters store everything as text.
-    /// This override only assigns fields. It does not call base.Clear, so the keyword store is not
-    /// emptied here.
+    /// base.Clear empties the keyword store as well.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       this.authCookie = "";
       this.authScheme = "NTLM";
       this.autoCache = false;
