@@ -1025,6 +1025,7 @@ namespace App.Identity
 
 		public override void Clear()
 		{
+			base.Clear();
 			// The values here must match each DefaultValue attribute and the resets in Remove.
 			// Changing a default means editing all three places.
 			this.autoCache = false;
