@@ -675,11 +675,11 @@ namespace App.Records {
 		/// Every value here must equal the property's DefaultValue attribute. The property grid
 		/// compares against that attribute to show a value as changed and to reset it. Remove must
 		/// also restore these same values. Example: limitKeySize "255", maximumColumnSize "16000",
-		/// timeout "60" and verbosity "1" match their attributes. Only the fields are reset here,
-		/// and StoreValue is not called. customOptions is set to null, so the next GetCustomOptions
-		/// call builds a new empty dictionary.
+		/// timeout "60" and verbosity "1" match their attributes. base.Clear empties the base
+		/// dictionary, and StoreValue is not called. customOptions is set to null, so the next
+		/// GetCustomOptions call builds a new empty dictionary.
 		/// </summary>
-		public override void Clear() { authSettingsLocation = ""; autoCache = false; cacheConnection = ""; cacheLocation = ""; cacheMetadata = false; firewallPassword = ""; firewallPort = ""; firewallServer = ""; this.firewallType = "NONE"; this.firewallUser = ""; includeDualTable = false; limitKeySize = "255"; location = ""; logfile = ""; mapToInt = false; mapToLongVarchar = "-1"; mapToWVarchar = true; maximumColumnSize = "16000"; maxLogFileSize = ""; oauthClientId = ""; oauthClientSecret = ""; offline = false; other = ""; this.password = ""; proxyAuthScheme = ""; proxyAutoDetect = true; proxyPassword = ""; proxyPort = ""; proxyServer = ""; proxySslType = ""; proxyUser = ""; pseudoColumns = ""; queryCache = ""; readonlyAccess = false; runtimeKey = ""; sslCert = ""; tables = ""; timeout = "60"; upperCaseIdentifiers = false; url = ""; user = ""; verbosity = "1"; customOptions = null;
+		public override void Clear() { base.Clear(); authSettingsLocation = ""; autoCache = false; cacheConnection = ""; cacheLocation = ""; cacheMetadata = false; firewallPassword = ""; firewallPort = ""; firewallServer = ""; this.firewallType = "NONE"; this.firewallUser = ""; includeDualTable = false; limitKeySize = "255"; location = ""; logfile = ""; mapToInt = false; mapToLongVarchar = "-1"; mapToWVarchar = true; maximumColumnSize = "16000"; maxLogFileSize = ""; oauthClientId = ""; oauthClientSecret = ""; offline = false; other = ""; this.password = ""; proxyAuthScheme = ""; proxyAutoDetect = true; proxyPassword = ""; proxyPort = ""; proxyServer = ""; proxySslType = ""; proxyUser = ""; pseudoColumns = ""; queryCache = ""; readonlyAccess = false; runtimeKey = ""; sslCert = ""; tables = ""; timeout = "60"; upperCaseIdentifiers = false; url = ""; user = ""; verbosity = "1"; customOptions = null;
  }
 		/// <summary>
 		/// The key list is built on the first read of Keys and then reused for the life of the
