@@ -770,9 +770,10 @@ namespace App.Drivers {
 		/// <summary>
 		/// Each value here must equal the DefaultValue attribute on its property and the value
 		/// restored in Remove. The property grid compares against the attribute to decide what
-		/// counts as changed and what Reset restores. Only the typed fields are reset here.
+		/// counts as changed and what Reset restores. base.Clear empties the base dictionary too.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			autoCache = false;
 			cacheConnection = "";
 			cacheLocation = "";
