@@ -606,6 +606,7 @@ namespace YouTubeAnalytics
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             // These values must match each property's DefaultValue attribute and the values
             // restored in Remove. A change to one default needs all three places updated.
             autoCache = false;
