@@ -856,6 +856,7 @@ namespace App.Labels
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			authToken = "";
 			autoCache = false;
 			cacheConnection = "";
