@@ -1029,6 +1029,7 @@ namespace DataProvider {
     /// Remove. Changing one default means changing all three places.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       this.authDatabase = "";
       this.authMechanism = "NONE";
       this.autoCache = false;
