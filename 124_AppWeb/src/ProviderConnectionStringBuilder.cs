@@ -930,6 +930,7 @@ throw KeywordNotSupported(keyword);
 /// missing, the defaults drift apart between construction and removal.
 /// </summary>
 public override void Clear(){
+base.Clear();
 
 autoCache=false;
 cacheConnection="";
