@@ -1225,6 +1225,7 @@ namespace dzo150j {
     /// stay in step with the resets in Remove.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       autoCache = false;
       cacheConnection = "";
       cacheLocation = "";
