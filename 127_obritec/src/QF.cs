@@ -827,6 +827,7 @@ namespace obritec {
     /// about what "default" means.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       autoCache = false;
       cacheConnection = "";
       cacheLocation = "";
