@@ -768,6 +768,7 @@ namespace MarketoConnector
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			this.autoCache = false;
 			this.cacheConnection = "";
 			this.cacheLocation = "";
