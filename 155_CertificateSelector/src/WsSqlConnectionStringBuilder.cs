@@ -1163,6 +1163,7 @@ namespace CertificateSelector
         //     Resets every setting to its default value.
         public override void Clear()
         {
+            base.Clear();
             // These defaults must match each property's DefaultValue attribute and the resets in
             // Remove; if they drift apart, the designer shows a value as changed when it is not.
             this.autoCache = false;
