@@ -615,13 +615,14 @@ namespace Azure.Storage
 		}
 
 		/// <summary>
-		/// Sets every backing field to its declared default. This does not touch the base
-		/// dictionary, so any keywords already stored there stay in place. extraProperties is set
+		/// Sets every backing field to its declared default, and base.Clear empties the base
+		/// dictionary. extraProperties is set
 		/// to null rather than emptied, so a dictionary handed out earlier by GetExtraProperties is
 		/// no longer the one this builder returns.
 		/// </summary>
 		public override void Clear()
 		{
+			base.Clear();
 			this.accessKey = "";
 			this.account = "";
 			this.autoCache = false;
