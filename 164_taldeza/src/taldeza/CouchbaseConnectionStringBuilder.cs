@@ -898,6 +898,7 @@ using System.Linq;
         /// Clears the contents of the <see cref="CouchbaseConnectionStringBuilder"/> instance.
         /// </summary>
         public override void Clear() {
+            base.Clear();
             this._AutoCache = false;
             this._CacheConnection = string.Empty;
             this._CacheLocation = string.Empty;
