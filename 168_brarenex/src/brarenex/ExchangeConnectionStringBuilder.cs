@@ -621,6 +621,7 @@ namespace brarenex {
 		/// together.
 		/// </summary>
 		public override void Clear() {
+			base.Clear();
 			authScheme = "BASIC";
 			autoCache = false;
 			cacheConnection = "";
