@@ -580,6 +580,7 @@ namespace dto150P {
     /// mismatch would show an untouched option as changed.
     /// </summary>
     public override void Clear() {
+      base.Clear();
       authScheme = "NTLM";
       autoCache = false;
       cacheConnection = "";
