@@ -620,6 +620,7 @@ namespace App.CertificateSelection
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             // These values must match the DefaultValue attribute on each property and the value
             // restored in Remove. A builder that is cleared and one whose key was removed then
             // report the same default.
