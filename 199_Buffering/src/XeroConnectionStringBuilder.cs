@@ -919,6 +919,7 @@ namespace Buffering
         /// </summary>
         public override void Clear()
         {
+            base.Clear();
             {
                 autoCache = false;
                 cacheConnection = @"";
