@@ -685,8 +685,7 @@ namespace beldatia
         /// </summary>
         public override void Clear()
         {
-            // Only the fields are reset here. The base keyword store is not touched by this
-            // method.
+            base.Clear();
             _autoCache = false;
             _cacheConnection = "";
             _cacheLocation = "";
