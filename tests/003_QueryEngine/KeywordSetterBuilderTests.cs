@@ -67,6 +67,11 @@ namespace Backend.Tests.QueryEngine003
                 checkedCount++;
             }
             Assert.True(checkedCount > 20);
+
+            // A new connection string leaves nothing of the one before.
+            var reused = New(type, textKey + "=x");
+            reused.ConnectionString = "Auto Cache=true";
+            Assert.False(reused.ShouldSerialize(textKey));
         }
 
         [Theory, MemberData(nameof(Builders))]

@@ -71,6 +71,12 @@ namespace Backend.Tests.AppBuilders17
                 checkedCount++;
             }
             Assert.True(checkedCount > 10);
+
+            // Clear, which a new connection string runs too, keeps none of the stored settings.
+            string key = builder.Keys.Cast<string>().First(k => PropertyOf(type, k).PropertyType == typeof(string));
+            builder[key] = "x";
+            builder.Clear();
+            Assert.False(builder.ShouldSerialize(key), key);
         }
 
         [Theory]

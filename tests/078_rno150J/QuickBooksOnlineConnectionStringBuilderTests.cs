@@ -48,6 +48,11 @@ namespace Backend.Tests.QuickBooksOnlineRemoting
             }
             Assert.Equal(builder.Keys.Count, checkedCount);
             Assert.Equal("Offline=False", builder.ConnectionString);
+
+            // A new connection string leaves nothing of the one before.
+            builder.ConnectionString = "Company Id=1";
+            builder.ConnectionString = "Use Sandbox=true";
+            Assert.False(builder.ShouldSerialize("Company Id"));
         }
 
         [Fact]

@@ -62,6 +62,10 @@ namespace Backend.Tests.AzureStorage161
         {
             var builder = Create(type, "Timeout=5");
             builder.Remove("Timeout");
+            // A new connection string leaves nothing of the one before.
+            var reused = Create(type, "Firewall Server=fw");
+            reused.GetType().GetProperty("ConnectionString").SetValue(reused, "Timeout=5", null);
+            Assert.False(reused.ShouldSerialize("Firewall Server"));
             int checkedCount = 0;
             foreach (var property in type.GetProperties().Where(p => p.DeclaringType == type))
             {
