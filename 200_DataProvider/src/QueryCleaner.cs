@@ -106,10 +106,10 @@ namespace DataProvider
             ItemList2<SqlNode> matches = new ItemList2<SqlNode>();
             SqlTypeMapper.CopyMatching<SqlNode>(node.GetColumns(), matches, comparer);
 
-            // DISTINCT is dropped only when as many selected columns match key columns as there
+            // DISTINCT is dropped only when as many distinct key columns are selected as there
             // are key columns. A table with no key columns never qualifies. Example: key (a, b)
             // with a and b both selected gives 2 == 2, so DISTINCT goes.
-            if (matches.GetCount() == keyColumns.Length() && keyColumns.Length() > 0)
+            if (CountDistinctNames(matches) == keyColumns.Length() && keyColumns.Length() > 0)
             {
                 table.SetDistinct(false);
             }
@@ -198,7 +198,7 @@ namespace DataProvider
 
             // GROUP BY is cleared only when it covers every key column and there is no HAVING
             // clause, because HAVING depends on the grouping.
-            if (matches.GetCount() == keyColumns.Length() && keyColumns.Length() > 0 && table.GetHaving() == null)
+            if (CountDistinctNames(matches) == keyColumns.Length() && keyColumns.Length() > 0 && table.GetHaving() == null)
             {
                 table.GetGroupBy().Clear();
             }
@@ -241,6 +241,21 @@ namespace DataProvider
             // Treats the reference as a nested query aliased by its name, so its definition is
             // cleaned the same way.
             VisitQuery(QualifiedName.BeginNestedQuery(reference.GetDataType()).WithAlias(reference.GetName()).Build());
+        }
+
+        private static int CountDistinctNames(ItemList2<SqlNode> nodes)
+        {
+            System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+
+            foreach (SqlNode node in nodes)
+            {
+                if (!names.Exists(name => StringUtil.EqualsIgnoreCase(name, node.GetColumnName())))
+                {
+                    names.Add(node.GetColumnName());
+                }
+            }
+
+            return names.Count;
         }
 
         /// <summary>
