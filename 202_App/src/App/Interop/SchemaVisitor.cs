@@ -85,9 +85,8 @@ namespace App.Interop
 			ItemCollection<ColumnEntry> found = new ItemCollection<ColumnEntry>();
 			TreeWalker.Collect<ColumnEntry>(statement.GetColumns(), found, matcher);
 			// The keys.GetCount() > 0 guard matters. Without it, a table with no known key would
-			// give 0 == 0 and DISTINCT would be dropped. Equal counts assume each key column is
-			// matched at most once.
-			if (found.GetCount() == keys.GetCount() && keys.GetCount() > 0)
+			// give 0 == 0 and DISTINCT would be dropped. A key column named twice counts once.
+			if (CountDistinctNames(found) == keys.GetCount() && keys.GetCount() > 0)
 				select.SetDistinct(false);
 
 			// DISTINCT is also redundant when every GROUP BY item appears in the select list,
@@ -155,7 +154,7 @@ namespace App.Interop
 			TreeWalker.Collect<ColumnEntry>(groupColumns, found, matcher);
 			// GROUP BY is cleared only when there is no HAVING clause. A HAVING clause still
 			// depends on the groups.
-			if (found.GetCount() == keys.GetCount() && keys.GetCount() > 0 && select.GetHaving() == null)
+			if (CountDistinctNames(found) == keys.GetCount() && keys.GetCount() > 0 && select.GetHaving() == null)
 				select.GetGroupBy().Clear();
 		}
 
@@ -193,6 +192,17 @@ namespace App.Interop
 		public void VisitCompound(CompoundNode compound)
 		{
 			VisitQuery(QueryNode.From(compound.GetSource()).Where(compound.GetCondition()).Build());
+		}
+
+		private static int CountDistinctNames(ItemCollection<ColumnEntry> entries)
+		{
+			System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+			foreach (ColumnEntry entry in entries)
+			{
+				if (!names.Exists(name => StringHelper.EqualsIgnoreCase(name, entry.GetName())))
+					names.Add(entry.GetName());
+			}
+			return names.Count;
 		}
 
 		/// <summary>
