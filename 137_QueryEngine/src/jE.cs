@@ -435,7 +435,7 @@ namespace QueryEngine {
 
 					// If the select list covers every key column of the single base table, its
 					// rows are already unique, so DISTINCT is redundant.
-					if ((matched.GetCount() == keys.CountItems()) && (keys.CountItems() > 0)) {
+					if ((CountDistinctNames(matched) == keys.CountItems()) && (keys.CountItems() > 0)) {
 						statement.SetDistinct(false);
 					}
 
@@ -503,7 +503,7 @@ namespace QueryEngine {
 					// A GROUP BY over all key columns produces one group per row, so it is
 					// cleared. This is done only when there is no HAVING, since HAVING needs the
 					// grouping.
-					if ((matched.GetCount() == keys.CountItems()) && (keys.CountItems() > 0) && (statement.GetHaving() == null)) {
+					if ((CountDistinctNames(matched) == keys.CountItems()) && (keys.CountItems() > 0) && (statement.GetHaving() == null)) {
 						statement.GetGroupBy().Clear();
 					}
 				}
@@ -536,6 +536,16 @@ namespace QueryEngine {
 
 		public void Traverse(ColumnSpan node) {
 			Traverse(new TableInfo(node.GetOwner(), node.GetName()));
+		}
+
+		private static int CountDistinctNames(NodeList<Expression> nodes) {
+			var names = new System.Collections.Generic.List<string>();
+			foreach (var node in nodes) {
+				if (!names.Exists(name => StringUtil.EqualsIgnoreCase(name, node.GetName()))) {
+					names.Add(node.GetName());
+				}
+			}
+			return names.Count;
 		}
 
 		#endregion
