@@ -677,7 +677,7 @@ namespace ks230A
             Pde.W<Por>(query.AN(), matched, matcher);
             // DISTINCT is dropped when the selected columns match as many key columns as the table
             // has. With a two-column key, both must appear.
-            if (matched.y() == keys.AT() && keys.AT() > 0)
+            if (CountDistinctNames(matched) == keys.AT() && keys.AT() > 0)
                 query.t(false);
 
             // When every grouped column also appears in the select list, grouping already makes
@@ -742,12 +742,23 @@ namespace ks230A
             matched.Clear();
             Pde.W<Por>(groupColumns, matched, matcher);
             // GROUP BY is cleared only when there is no HAVING, since HAVING depends on grouping.
-            if (matched.y() == keys.AT() && keys.AT() > 0 && query.s() == null)
+            if (CountDistinctNames(matched) == keys.AT() && keys.AT() > 0 && query.s() == null)
                 query.TA().Clear();
         }
 
         public void JZ(Por a)
         {
+        }
+
+        private static int CountDistinctNames(PoN<Por> columns)
+        {
+            List<string> names = new List<string>();
+            foreach (Por col in columns)
+            {
+                if (!names.Exists(name => SH.EH(name, col.X())))
+                    names.Add(col.X());
+            }
+            return names.Count;
         }
 
         public void JZ(PQl a)
