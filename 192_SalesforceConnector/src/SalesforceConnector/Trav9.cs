@@ -81,7 +81,7 @@ namespace SalesforceConnector
 			// Only when every key field of the table is matched among the selected columns. The
 			// matcher scores key fields alone, so with no key fields (no provider, or a schema
 			// lookup failure) this never fires.
-			if ( matches.L() == keyFields.NF() && keyFields.NF() > 0 ) 
+			if ( CountDistinctNames( matches ) == keyFields.NF() && keyFields.NF() > 0 ) 
 			{
 				entry.r( false );
 			}
@@ -171,7 +171,7 @@ namespace SalesforceConnector
 			NodeWalker.L<ColumnEntry>( ordered, matches, matcher );
 			// Grouping is cleared only when the grouped columns cover every key field and
 			// entry.r() is null. Otherwise the grouping list is kept as it is.
-			if ( matches.L() == keyFields.NF() && keyFields.NF() > 0 && entry.r() == null ) 
+			if ( CountDistinctNames( matches ) == keyFields.NF() && keyFields.NF() > 0 && entry.r() == null ) 
 			{
 				entry.MP().Clear();
 			}
@@ -210,6 +210,23 @@ namespace SalesforceConnector
 		public void VisitReference( KEo reference ) 
 		{
 			this.VisitStatement( EventEntity.B(reference.t()).O(reference.p()).y() );
+		}
+		
+		private static int CountDistinctNames( BatchList<ColumnEntry> nodes )
+		{
+			System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+			using (BatchEnumerator<ColumnEntry> iter=nodes.k())
+			{
+				while ( iter.MoveNext() ) 
+				{
+					ColumnEntry node;node=iter.Current;
+					if ( ! names.Exists( name => DataUtils.AM(name, node.n()) ) ) 
+					{
+						names.Add( node.n() );
+					}
+				}
+			}
+			return names.Count;
 		}
 		
 		internal sealed class ColumnMatcher<TNode> : INodeMatcher<TNode> where TNode : ColumnEntry
