@@ -454,7 +454,7 @@ namespace dgp230B {
 			PNy.b<PTG>( statement.Al(), matches, keyFilter );
 			// DISTINCT is dropped when the selected columns match every key column of the single
 			// base table. The key count must be greater than 0.
-			if ( matches.m() == keyColumns.Ar() && keyColumns.Ar() > 0 ) {
+			if ( CountDistinctNames( matches ) == keyColumns.Ar() && keyColumns.Ar() > 0 ) {
 				select.k( false );
 			}
 			if ( select.L() && select.sI().m() > 0 ) {
@@ -537,12 +537,30 @@ namespace dgp230B {
 			PNy.b<PTG>( groupColumns, matches, keyFilter );
 			// Grouping is cleared when the grouping columns cover every key and select.f() is
 			// null.
-			if ( matches.m() == keyColumns.Ar() && keyColumns.Ar() > 0 && select.f() == null ) {
+			if ( CountDistinctNames( matches ) == keyColumns.Ar() && keyColumns.Ar() > 0 && select.f() == null ) {
 				select.sI().Clear();
 			}
 		}
 
 		public void TH( PTG column ) {
+		}
+
+		private static int CountDistinctNames( PTk<PTG> columns ) {
+			List<string> names = new List<string>();
+			PTb<PTG> enumerator = columns.o();
+			try {
+				while ( enumerator.MoveNext() ) {
+					PTG column = enumerator.get_Current();
+					if ( !names.Exists( name => Ga.uQ( name, column.U() ) ) ) {
+						names.Add( column.U() );
+					}
+				}
+			} finally {
+				if ( enumerator != null ) {
+					( (IDisposable)enumerator ).Dispose();
+				}
+			}
+			return names.Count;
 		}
 
 		public void TH( PTM condition ) {
