@@ -431,9 +431,9 @@ namespace QueryEngine {
             IRanker<ColumnBase> j = new ReferenceVisitor.ColumnNameComparer<ColumnBase>(h);
             ColumnList<ColumnBase> k = new ColumnList<ColumnBase>();
             DataTypeMapper.L<ColumnBase>(b.GetTableSources(), k, j);
-            // When the select list, filtered by the comparer, yields as many entries as there are
-            // hidden columns, the flag is turned off through k(false).
-            if (k.C() == h.CountItems() && h.CountItems() > 0) {
+            // When the select list, filtered by the comparer, yields as many distinct names as
+            // there are hidden columns, the flag is turned off through k(false).
+            if (CountDistinctNames(k) == h.CountItems() && h.CountItems() > 0) {
                 c.k(false);
             }
             // The flag is also turned off when every join entry is either a non-column expression
@@ -497,11 +497,23 @@ namespace QueryEngine {
             k.Clear();
             DataTypeMapper.L<ColumnBase>(r, k, j);
             // When the join list covers exactly the hidden columns, it is cleared.
-            if (k.C() == h.CountItems() && h.CountItems() > 0) {
+            if (CountDistinctNames(k) == h.CountItems() && h.CountItems() > 0) {
                 c.GetJoinList().Clear();
             }
         }
         public void VisitRoute(ColumnBase b) {
+        }
+        private static int CountDistinctNames(ColumnList<ColumnBase> b) {
+            System.Collections.Generic.List<string> c = new System.Collections.Generic.List<string>();
+            using (ItemSequence<ColumnBase> d = b.n()) {
+                while (d.MoveNext()) {
+                    ColumnBase e = d.Current;
+                    if (!c.Exists(f => StringUtil.Qn(f, e.h()))) {
+                        c.Add(e.h());
+                    }
+                }
+            }
+            return c.Count;
         }
         public void VisitFault(Expression b) {
             ColumnSource c = null;
