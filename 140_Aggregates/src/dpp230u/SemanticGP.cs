@@ -436,7 +436,7 @@ namespace dpp230u {
             GXO.V<GOT>(statement.oS(), matched, matcher);
             // DISTINCT is redundant once every key column is selected, since each row is already
             // unique. A table with no key columns never drops it.
-            if (matched.B() == keyColumns.oP() && keyColumns.oP() > 0) {
+            if (CountDistinctNames(matched) == keyColumns.oP() && keyColumns.oP() > 0) {
                 select.V(false);
             }
             // DISTINCT is also dropped when every GROUP BY item is either a non-column expression
@@ -514,12 +514,30 @@ namespace dpp230u {
             GXO.V<GOT>(groupColumns, matched, matcher);
             // GROUP BY is cleared only when it covers every key column and there is no HAVING,
             // which would still need the groups.
-            if (matched.B() == keyColumns.oP() && keyColumns.oP() > 0 && select.X() == null) {
+            if (CountDistinctNames(matched) == keyColumns.oP() && keyColumns.oP() > 0 && select.X() == null) {
                 select.Po().Clear();
             }
         }
 
         public void yw(GOT column) {
+        }
+
+        private static int CountDistinctNames(GOn<GOT> columns) {
+            List<string> names = new List<string>();
+            GOE<GOT> enumerator = columns.T();
+            try {
+                while (enumerator.MoveNext()) {
+                    GOT column = enumerator.Current;
+                    if (!names.Exists(name => YW.QK(name, column.i()))) {
+                        names.Add(column.i());
+                    }
+                }
+            } finally {
+                if (enumerator != null) {
+                    ((System.IDisposable)enumerator).Dispose();
+                }
+            }
+            return names.Count;
         }
 
         public void yw(GOJ condition) {
