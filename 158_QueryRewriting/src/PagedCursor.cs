@@ -189,8 +189,8 @@ namespace QueryRewriting {
 			CursorBase bQB = (CursorBase)bno;
 			bool result;
 			if (this.buffer != null && pageIndex < this.buffer.GetRowTotal()) {
-				bQB.RestoreState(this.buffer.GetRow(pageIndex));
 				rowOffset += bQB.GetRowCount();
+				bQB.RestoreState(this.buffer.GetRow(pageIndex));
 				result = bno.MoveNext();
 			} else {
 				object obj = this.FetchNextPage();
