@@ -983,8 +983,8 @@ namespace QueryEngine
 			if (cache != null && pageNumber < cache.GetItemCount())
 			{
 				object state = cache.GetItem(pageNumber);
-				page.RestoreState(state);
 				rowOffset += page.RowCount();
+				page.RestoreState(state);
 				return Inner.MoveNext();
 			}
 			object next = ReadNextPage();
