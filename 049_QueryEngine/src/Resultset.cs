@@ -1163,10 +1163,10 @@ namespace QueryEngine
 			bool result;
 			if (cache != null && batchIndex < cache.GetCount())
 			{
-				resultSet.RestoreState(cache.GetItem(batchIndex));
 				// The offset grows by the row count of the batch being left, so GetPosition2 keeps
 				// numbering rows across batches.
 				rowOffset += resultSet.GetPosition();
+				resultSet.RestoreState(cache.GetItem(batchIndex));
 				result = inner.MoveNext();
 			}
 			else
