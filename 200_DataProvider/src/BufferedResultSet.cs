@@ -180,8 +180,8 @@ if ( buffer == null || bufferIndex >= buffer.GetItemCount () ) {
     }
 } else {
     object saved = buffer.GetItem ( bufferIndex );
-    current.RestoreState ( saved );
     rowOffset += current.GetDepth ();
+    current.RestoreState ( saved );
     return inner.HasPreviousRow ();
 }
 }
