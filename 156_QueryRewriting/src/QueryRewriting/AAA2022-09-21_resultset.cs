@@ -888,10 +888,8 @@ namespace QueryRewriting {
 				return this.LoadNextPage();
 			} else {
 				object cacheObject = this.pageBuffer.GetItem(this.pageIndex);
-				current.RestoreState(cacheObject);
 				this.rowBase += current.RowCount();
-				// On replay rowBase is advanced by the restored page's own size, which differs
-				// from the fetch path, where the outgoing page's size is used.
+				current.RestoreState(cacheObject);
 				return this.boe.IsReadOnly();
 			}
 		}
