@@ -838,6 +838,7 @@ namespace mivavik170S
 			if (pageCache != null && pageIndex < pageCache.K())
 			{
 				Ey jdbcCachedResultSet = (Ey)pageCache.o(pageIndex);
+				pageOffset += rows == null ? 0 : rows.L();
 				columnInfos = jdbcCachedResultSet.G;
 				rows = jdbcCachedResultSet.M;
 				d = 0;
