@@ -438,9 +438,8 @@ namespace rjo150g
 					dtext = args[0];
 				r += "<img src='";
 				// The whole URL, including "&" separators, is HTML-encoded so it can sit inside
-				// the single-quoted src attribute; the value and label themselves are not
-				// URL-encoded first.
-				r += System.Net.WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + values[i] + "&chl=" + dtext);
+				// the single-quoted src attribute; the value and label are URL-encoded first.
+				r += System.Net.WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + System.Uri.EscapeDataString(values[i] ?? "") + "&chl=" + System.Uri.EscapeDataString(dtext ?? ""));
 				r += "'>";
 			}
 			return r;
@@ -469,7 +468,7 @@ namespace rjo150g
 
 			for (i = 0; i < values.Length; i++) {
 				r += "<img src='";				
-				r += System.Net.WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + values[i] + "&choe=" + encoding);
+				r += System.Net.WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + System.Uri.EscapeDataString(values[i] ?? "") + "&choe=" + encoding);
 				r += "'>";
 			}
 			return r;
