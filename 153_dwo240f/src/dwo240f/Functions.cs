@@ -588,7 +588,7 @@ internal class GoogleMeterFormatter : MelmeTro.RSBFormatter	{
 	s += "<img src='";
 	// The whole link is HTML-encoded so the ampersands survive inside the single-quoted src
 	// attribute.
-	s += System.Net.WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + ss[i] + "&chl=" + dv);
+	s += System.Net.WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + System.Uri.EscapeDataString(ss[i] ?? "") + "&chl=" + System.Uri.EscapeDataString(dv ?? ""));
 	
 	s += "'>";
 	
@@ -622,8 +622,8 @@ internal class GoogleQrCodeFormatter : MelmeTro.RSBFormatter	{
 	
 	for(int i = 0; i < ss.Length; i++) {
 	s += "<img src='";
-	// The value is placed in the query without URL encoding before the link is HTML-encoded.
-	s += System.Net.WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + ss[i] + "&choe=" + encoding);
+	// The value is URL-encoded into the query before the link is HTML-encoded.
+	s += System.Net.WebUtility.HtmlEncode("http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + System.Uri.EscapeDataString(ss[i] ?? "") + "&choe=" + encoding);
 	s += "'>";
 	}
 return s;
