@@ -1410,7 +1410,7 @@ namespace ZenraRa
 
         /// <summary>
         /// Clear resets the property manager and discards the undocumented and user-input stores,
-        /// which are recreated empty the next time they are used. It also calls base.Clear, does
+        /// which are recreated empty the next time they are used. It also calls base.Clear; it does
         /// not reset the cached Keys list, and keeps the same manager instance.
         /// </summary>
         public override void Clear()
