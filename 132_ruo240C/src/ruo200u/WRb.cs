@@ -113,9 +113,8 @@ namespace ruo200u
 
         public void kt(string a, string c)
         {
-            // The append index is the name count, not this name's value count, so it lands past
-            // the end only when the list is shorter than that count.
-            Ct(a, c, this.lU(a));
+            // A negative index always appends, whatever the list's length.
+            Ct(a, c, -1);
         }
 
         /// <summary>
