@@ -91,9 +91,9 @@ namespace ruo200u
         case 7:
           entry = new WQH();
           break;
-        // An unlisted kind leaves entry null, so the next access throws.
+        // An unlisted kind is not decoded, so the starting offset is returned.
         default:
-          break;
+          return start;
       }
 
       this.ebw = tag | 128;
