@@ -831,6 +831,7 @@ namespace ruo200u {
 			// Raw bytes are copied only when no temp file or caller stream already took them.
 			// Without a local file they go into data; with one, R runs the empty-length check.
 			bool skip = ((decrypt 
+						&& this.D() 
 						&& this.Q.W() != 0) 
 						|| (this.fpf != null));
 			if (!skip) {
@@ -845,6 +846,7 @@ namespace ruo200u {
 			// The temp file is decrypted into the local file, or into data when there is no local
 			// file. It is then deleted and Q cleared, so the next download does not reuse it.
 			bool decryptTemp = (decrypt 
+						&& this.D() 
 						&& (this.Q.W()>0));
 			if (decryptTemp) {
 				this.M(this.Q.K(), false, data, null);
