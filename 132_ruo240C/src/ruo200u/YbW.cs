@@ -80,7 +80,12 @@ namespace ruo200u {
                         outputStream = new YRE(outputFile.K());
                     }
                     catch (System.IO.FileNotFoundException ex) {
+                        CloseStreams();
                         throw new YKM(306, "An I/O exception has occurred: " + YKM.K(ex));
+                    }
+                    catch (System.Exception) {
+                        CloseStreams();
+                        throw;
                     }
                 }
                 else {
@@ -325,7 +330,7 @@ namespace ruo200u {
             if ((this.state == 2 || this.state == 3) && this.state != (encrypt ? 2 : 3)) {
                 this.state = 0;
             }
-            else if (!encrypt && (this.state == 1)) {
+            else if (encrypt && (this.state == 1)) {
                 this.state = 0;
             }
             cipherBlockBytes = (K() / 8);
@@ -430,6 +435,7 @@ namespace ruo200u {
                 // also appended to the output only when IncludeAuthTag is set.
                 if (aead && encrypt) {
                     authTag.F();
+                    authTagHex.F();
                     byte[] tag = ((WnQ)transform).Jz();
                     if (includeAuthTag) {
                         outputBuffer.S(tag);
