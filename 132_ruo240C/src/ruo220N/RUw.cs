@@ -568,7 +568,7 @@ namespace ruo220N
 									Monitor.Exit(writeLock);
 								}
 							}
-							condition = (queryTypes != tableTypes);
+							condition = (queryTypes != tableTypes && tables != null);
 							if (condition)
 							{
 								tables = this.FilterByTableType(tables, tableTypes);
@@ -618,6 +618,11 @@ namespace ruo220N
 					{
 						writeLock = cache.QS("COLUMNS", catalogName, schemaName, tableName);
 						columns = this.LoadColumnsLocked(catalogName, schemaName, tableName);
+						condition = this.s("Columns");
+						if (condition)
+						{
+							columns = cache.py(catalogName, schemaName, tableName);
+						}
 					}
 					condition = columns != null;
 					if (condition)
