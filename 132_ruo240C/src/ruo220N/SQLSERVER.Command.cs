@@ -926,6 +926,7 @@ namespace ruo220N {
 			public int[] pp() {
 				this.updateCounts = new int[this.count];
 				this.errors = new System.Exception[this.count];
+				this.resultIndex = 0;
 				if ( ((this.preparedStatement != null) 
 							&& (this.preparedCommands != null)) ) {
 					nVO<Ula> enumerator = this.preparedCommands.h();
