@@ -95,7 +95,7 @@ namespace ruo220N
 			// them.
 			UHt[] pKeys = this.GetPrimaryKeys(qualifier, owner, tableName);
 			// Identity columns are found separately because neither column source reports identity
-			// directly; the loop below matches them by column name only.
+			// directly; the loop below matches them by schema, table and column name.
 			ROH stmtStr = ROH.K("SELECT\n           DB_NAME() as TABLE_CATALOG ,           s.name as TABLE_SCHEMA,           o.name as TABLE_NAME,            c.name AS COLUMN_NAME\nFROM\n           sys.all_columns c\n           INNER JOIN sys.objects o ON o.object_id = c.object_id\n           INNER JOIN sys.schemas s ON o.schema_id = s.schema_id\nWHERE\n           (s.name = @table_owner OR @table_owner IS NULL)\n           AND (o.name = @table_name OR @table_name IS NULL)\n           AND c.is_identity = 1");
 			Rbt columnParams = new Rbt()
 			{
@@ -168,9 +168,8 @@ namespace ruo220N
 					while (enumerator5.MoveNext())
 					{
 						UHQ idColumn = enumerator5.Current;
-						// Identity matching compares column names only, so a same-named identity
-						// column in another table of the result also marks this one.
-						if (Sc.Cf(idColumn.n, cName))
+						// Identity matching compares the schema, table and column names.
+						if (Sc.Cf(idColumn.n, cName) && Sc.Cf(idColumn.H, tOwner) && Sc.Cf(idColumn.O, tName))
 						{
 							cIsIdentity = true;
 							break;
@@ -575,10 +574,10 @@ namespace ruo220N
 						{
 							stmt.yl(",");
 						}
-						// Each type is wrapped in two single quotes, so that once the whole list
-						// is itself quoted as one N'...' argument, the procedure sees a list of
-						// quoted types such as 'TABLE','VIEW'.
-						stmt.yl("''").yl(tableTypes[i]).yl("''");
+						// Each type is wrapped in single quotes, so that once the whole list
+						// is itself quoted and escaped as one N'...' argument, the procedure sees
+						// a list of quoted types such as 'TABLE','VIEW'.
+						stmt.yl("'").yl(tableTypes[i]).yl("'");
 					}
 					type = stmt.ToString();
 				}
