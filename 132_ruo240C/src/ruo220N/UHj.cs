@@ -109,14 +109,14 @@ namespace ruo220N {
 						} while (this.state != UHj.HO.Done);
 						do {
 							this.rk();
-						} while (this.state == UHj.HO.Done);
+						} while (this.state == UHj.HO.Done && this.daf.Fe());
 						result = (this.state == UHj.HO.Rows);
 					} else {
 						flag = (this.state == UHj.HO.Done);
 						if (flag) {
 							do {
 								this.rk();
-							} while (this.state == UHj.HO.Done);
+							} while (this.state == UHj.HO.Done && this.daf.Fe());
 							result = (this.state == UHj.HO.Rows);
 						} else {
 							result = false;
