@@ -158,7 +158,7 @@ namespace ruo220N
 				return;
 			}
 
-			if (!this.daf.Fe())
+			if (this.daf.Fe())
 			{
 				this.rT();
 			}
