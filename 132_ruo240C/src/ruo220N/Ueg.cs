@@ -235,8 +235,8 @@ namespace ruo220N {
                 return target;
             }
             // The first allocation is sized by the column type code. For one group of codes the
-            // buffer is not allocated here, and for some codes it is skipped when C is 65535, so u
-            // may stay null before gX is called.
+            // buffer is not allocated by the switch, and for some codes it is skipped when C is
+            // 65535; those fall back to a buffer of the requested length before gX is called.
             if (holder.u == null) {
                 switch (holder.y.dfb) {
                 case 31:
@@ -288,6 +288,9 @@ namespace ruo220N {
                 default:
                     holder.u = new byte[length];
                     break;
+                }
+                if (holder.u == null) {
+                    holder.u = new byte[length];
                 }
                 target = holder.u;
             }
