@@ -299,7 +299,7 @@ namespace ruo220N {
                 
                 if (length == 6) {
                     int sign = (int)USF.j(data, 0, 2);
-                    int value = (int)USF.j(data, 1, 4);
+                    int value = (int)USF.j(data, 2, 4);
                     return new decimal(value, 0, 0, sign == 1, (byte)scale);
                 }
 
@@ -784,8 +784,13 @@ namespace ruo220N {
                         return null;
                     }
 
-                    int dataLength = this.FM();
-                    return yO(dataLength);
+                    USO chunks = new USO();
+                    long chunkLength;
+                    while ((chunkLength = o()) != 0L) {
+                        chunks.yr(yO((int)chunkLength));
+                    }
+
+                    return chunks.rI();
                 }
 
                 int length = this.Fc();
@@ -995,7 +1000,7 @@ namespace ruo220N {
                 if (propertyLength == 0) {
                     switch (baseType) {
                         case 36:
-                            return C(column, totalLength - 1);
+                            return C(column, totalLength - 1 - 1);
                         case 50:
                             return this.U(version);
                         case 48:
@@ -1039,7 +1044,7 @@ namespace ruo220N {
                                 if (column.Q - column.d == 4) {
                                     value = this.cb((byte[])value, column.d, version);
                                 } else {
-                                    value = cE((byte[])value, column.d, version);
+                                    value = this.Z((byte[])value, column.d);
                                 }
                             }
 
@@ -1071,7 +1076,7 @@ namespace ruo220N {
                         {
                             object value = Z(column, totalLength - 1 - 1 - 1, (short)scale);
                             if (value != null) {
-                                value = this.pA((byte[])value, column.d, column.y.J, USF.t((byte[])value, column.Q - 2));
+                                value = this.pA((byte[])value, column.d, (short)scale, USF.t((byte[])value, column.Q - 2));
                             }
 
                             return value;
@@ -1262,7 +1267,7 @@ namespace ruo220N {
                 ? ("0" + minutes + ":")
                 : (minutes + ":")) + ((seconds < 10L)
                 ? ("0" + seconds + ".")
-                : (seconds + ".")) + fraction;
+                : (seconds + ".")) + fraction.ToString("D7");
             return nVb.j(text, 0, text.Length - (7 - scale));
         }
 
