@@ -96,9 +96,9 @@ namespace ruo220N {
                 case 17:
                     result = "DATETIME";
                     break;
-                // Unlike the one-argument form, code 6 gives DATETIME here.
+                // As in the one-argument form, code 6 gives DATETIME2 here.
                 case 6:
-                    result = "DATETIME";
+                    result = "DATETIME2";
                     break;
                 case 1:
                     result = "VARBINARY(" + ((ngV)c.q()).r.Length + ")";
