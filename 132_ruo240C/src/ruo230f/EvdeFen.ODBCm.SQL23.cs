@@ -902,12 +902,12 @@ namespace ruo230f
 			{
 				throw new Xqa("BCP batch mode only supports INSERT statement.");
 			}
-			// The target table is switched whenever the statement names a different table, but the
-			// cached columns are kept, so rows for a second table reuse the first table's column
-			// list.
+			// The target table is switched whenever the statement names a different table, and the
+			// cached columns are cleared so they are loaded again for the new table.
 			if (table == null || !qr.cj(table.U(), statement.M().Ea().U()))
 			{
 				table = statement.M().Ea();
+				columns = null;
 			}
 			if (columns == null)
 			{
@@ -935,10 +935,14 @@ namespace ruo230f
 			{
 				throw new mF("TDSBatchOperationImpl", "mixed SQL mode not allow prepare param");
 			}
-			// A different prepared statement discards everything queued so far, including pending
-			// rows, without running it.
+			// A different prepared statement is rejected while queued rows have not been run;
+			// after the batch has run, it clears the previous batch and starts a new one.
 			if (preparedStatement != null && (object)preparedStatement != statement)
 			{
+				if (results == null)
+				{
+					throw new mF("TDSBatchOperationImpl", "prepare mode not allow mixed statement");
+				}
 				GK();
 			}
 			dXF[] row = new dXF[values.V()];
@@ -1121,6 +1125,10 @@ namespace ruo230f
 			}
 			if (preparedStatement != null && (object)preparedStatement != statement)
 			{
+				if (results == null)
+				{
+					throw new mF("TDSBatchOperationImpl", "prepare mode not allow mixed statement");
+				}
 				GK();
 			}
 			if (preparedOperations == null)
