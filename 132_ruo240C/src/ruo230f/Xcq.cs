@@ -37,7 +37,7 @@ namespace ruo230f {
             bool check, hasArgs;
             System.Text.StringBuilder text;
             bool hasWriter;
-            check=!NY(level, context);
+            check=NY(level, context);
             if(!check) {
                 return;
             }
