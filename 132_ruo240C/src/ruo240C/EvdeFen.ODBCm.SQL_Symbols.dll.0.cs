@@ -83,12 +83,11 @@ internal class KqK : Klm
     }
 
     /// <summary>
-    /// Appends, because id returns the name count, which is used as the index and falls into the
-    /// add branch whenever it is at or past the end of this name's list.
+    /// Appends, by passing -1 as the index, which wP always treats as an add.
     /// </summary>
     public void Rd(string name, string value)
     {
-        wP(name, value, id(name));
+        wP(name, value, -1);
     }
 
     /// <summary>
