@@ -37,8 +37,8 @@ internal class KqR : vdW
         {
             parser.y("Expected variable name.");
         }
-        // Case-sensitive: only an upper-case TABLE type triggers the column list parse.
-        if (u.Equals("TABLE"))
+        // Case-insensitive: a TABLE type written in any case triggers the column list parse.
+        if (u.Equals("TABLE", System.StringComparison.OrdinalIgnoreCase))
         {
             dll = new vsl<vsa>();
             GvJ.n(parser, dll, dialect);
