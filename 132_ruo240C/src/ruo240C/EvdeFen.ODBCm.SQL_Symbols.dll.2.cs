@@ -62,11 +62,11 @@ internal class Kql : JO
         {
             string s = token.H.ToUpper();
             // Only numbers in exponent form are rewritten; the result is formatted through
-            // string.Format, so output depends on the current culture.
+            // string.Format with the invariant culture.
             if (UK.KT(s, true) && !UK.KT(s, false) && s.IndexOf("E") > -1)
             {
                 double d = UK.PM(token.H, 0.0);
-                expression = new GHm(GHJ.kG, string.Format("{0}", d));
+                expression = new GHm(GHJ.kG, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", d));
                 parser.j();
             }
         }
@@ -176,7 +176,7 @@ internal class Kql : JO
         else if (UK.Xd(column.g, "AUTOINCREMENT") || UK.Xd(column.g, "AUTO_INCREMENT"))
         {
             KOO builder = new KOO();
-            builder.iJ(Pw(column.m, "[", "]"));
+            builder.iJ("[").iJ(Pw(column.m, "[", "]")).iJ("]");
             builder.iJ(" ").iJ(vBs.k(column.o, column.cbp, column.P));
             if (!column.V)
             {
@@ -268,8 +268,8 @@ internal class Kql : JO
         }
         else if (value.G() == GHJ.kA)
         {
-            // String text is wrapped in quotes without doubling any embedded quote characters.
-            result = "'" + value.y("") + "'";
+            // String text is wrapped in quotes, with embedded quote characters doubled.
+            result = "'" + value.y("").Replace("'", "''") + "'";
         }
         else if (value.G() == GHJ.kE)
         {
