@@ -415,7 +415,7 @@ namespace ruo240C
                     }
                 }
             }
-            // In explicit mode the commit is unguarded, and the mode stays explicit afterwards.
+            // In explicit mode the commit is unguarded, and the mode returns to implicit afterwards.
             if (transactionMode == ExplicitTransaction)
             {
                 command = new KxF(this.N, this.BN(), "COMMIT TRAN");
@@ -426,6 +426,7 @@ namespace ruo240C
                     while (result.Ta())
                     {
                     }
+                    transactionMode = ImplicitTransaction;
                 }
                 finally
                 {
@@ -469,6 +470,7 @@ namespace ruo240C
                     while (result.Ta())
                     {
                     }
+                    transactionMode = ImplicitTransaction;
                 }
                 finally
                 {
