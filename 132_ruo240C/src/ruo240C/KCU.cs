@@ -29,16 +29,7 @@ namespace ruo240C
         }
         public override void uo(bool b)
         {
-            // Turning the flag on for a connection whose id matches "__" closes the connection
-            // instead of marking it reusable; any other case just stores the flag.
-            if (b && UK.Xd("__", connection.E()))
-            {
-                connection.BV();
-            }
-            else
-            {
-                connection.uu(b);
-            }
+            connection.uu(b);
         }
         internal override KCO BY()
         {
