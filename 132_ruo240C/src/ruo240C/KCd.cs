@@ -10,8 +10,8 @@ namespace ruo240C
 		}
 
 		/// <summary>
-		/// CHAR_LENGTH maps to DATALENGTH, which counts bytes, so double-byte strings report twice
-		/// their character count.
+		/// CHAR_LENGTH maps to LEN of the text with each blank replaced, so trailing blanks count
+		/// and double-byte strings report their character count.
 		/// </summary>
 		public override vdB RM(vdd function)
 		{
@@ -19,7 +19,13 @@ namespace ruo240C
 			vdB result;
 			if (arguments.H() == 1)
 			{
-				result = new vds("DATALENGTH", function.x(), arguments);
+				vsl<vdB> replaceArguments = new vsl<vdB>(3);
+				replaceArguments.Add(arguments.x(0));
+				replaceArguments.Add(new GHm(GHJ.kA, " "));
+				replaceArguments.Add(new GHm(GHJ.kA, "_"));
+				vsl<vdB> lengthArguments = new vsl<vdB>(1);
+				lengthArguments.Add(new vds("REPLACE", replaceArguments));
+				result = new vds("LEN", function.x(), lengthArguments);
 			}
 			else
 			{
