@@ -89,37 +89,53 @@ namespace ruo240C
 
 		public bool PR()
 		{
-			return this.O().BF();
+			KWx connection = this.O();
+			bool value = connection.BF();
+			this.ReleaseUnstored(connection);
+			return value;
 		}
 
 		public void XK(bool value)
 		{
-			this.O().uJ(value);
+			KWx connection = this.O();
+			connection.uJ(value);
+			this.ReleaseUnstored(connection);
 		}
 
 		public void Po()
 		{
-			this.O().BJ();
+			KWx connection = this.O();
+			connection.BJ();
+			this.ReleaseUnstored(connection);
 		}
 
 		public void PJ()
 		{
-			this.O().Be();
+			KWx connection = this.O();
+			connection.Be();
+			this.ReleaseUnstored(connection);
 		}
 
 		public void Pi()
 		{
-			this.O().Bo();
+			KWx connection = this.O();
+			connection.Bo();
+			this.ReleaseUnstored(connection);
 		}
 
 		public int PV()
 		{
-			return this.O().Bc();
+			KWx connection = this.O();
+			int value = connection.Bc();
+			this.ReleaseUnstored(connection);
+			return value;
 		}
 
 		public void Xw(int value)
 		{
-			this.O().ui(value);
+			KWx connection = this.O();
+			connection.ui(value);
+			this.ReleaseUnstored(connection);
 		}
 
 		/// <summary>
@@ -150,11 +166,12 @@ namespace ruo240C
 				throw new Exception("No database selected");
 			}
 			KWt reader = null;
+			KWx connection = this.O();
 			try
 			{
 				// Any "]" in the name is doubled so the name stays inside the bracketed
 				// identifier; for example a]b becomes [a]]b].
-				KxF command = new KxF(this.O().Bu(), this.O().BN(), "USE [" + database.Replace("]", "]]") + "]");
+				KxF command = new KxF(connection.Bu(), connection.BN(), "USE [" + database.Replace("]", "]]") + "]");
 				reader = command.Bh();
 				this.GetConnectionSettings().T = database;
 			}
@@ -164,6 +181,7 @@ namespace ruo240C
 				{
 					reader.q();
 				}
+				this.ReleaseUnstored(connection);
 			}
 		}
 
@@ -188,6 +206,7 @@ namespace ruo240C
 			{
 				result = new GKl[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -208,6 +227,7 @@ namespace ruo240C
 			{
 				result = new GGY[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -233,6 +253,7 @@ namespace ruo240C
 					connection.BM().T
 				});
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -263,6 +284,7 @@ namespace ruo240C
 					new GKa(catalog, null, null)
 				};
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -283,6 +305,7 @@ namespace ruo240C
 			{
 				result = new GKP[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -304,6 +327,7 @@ namespace ruo240C
 			{
 				result = new GGH[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -324,6 +348,7 @@ namespace ruo240C
 			{
 				result = new GGB[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -345,6 +370,7 @@ namespace ruo240C
 			{
 				result = new GKm[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -365,6 +391,7 @@ namespace ruo240C
 			{
 				result = new GKJ[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -385,6 +412,7 @@ namespace ruo240C
 			{
 				result = new GKm[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -405,6 +433,7 @@ namespace ruo240C
 			{
 				result = new GKJ[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -817,6 +846,14 @@ namespace ruo240C
 				return this.dkl;
 			}
 			return this.OpenConnection(this.settings.ux());
+		}
+
+		private void ReleaseUnstored(KWx connection)
+		{
+			if (connection != null && connection != this.dkl)
+			{
+				connection.BV();
+			}
 		}
 
 		private KWx OpenConnection(string name)
