@@ -375,17 +375,22 @@ namespace ruo240C
 					case 45:
 					case 55:
 					case 63:
+						value.dlj = new byte[count];
 						break;
 					case 39:
 					case 47:
 					case 167:
 					case 173:
 					case 231:
-						// A declared length of 65535 gets no buffer here, so dlj stays null for
-						// those types.
+						// A declared length of 65535 gives no fixed size, so the buffer is sized
+						// by the read count for those types.
 						if (value.h.o != 65535L)
 						{
 							value.dlj = new byte[(int)value.h.o];
+						}
+						else
+						{
+							value.dlj = new byte[count];
 						}
 						break;
 					default:
