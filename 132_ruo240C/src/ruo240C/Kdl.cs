@@ -363,10 +363,10 @@ namespace ruo240C
                         sign = data[0];
                         return new decimal((int)KYY.j(data, 1, 4), 0, 0, sign == 1, (byte)scale);
                     case 6:
-                        // With 6 bytes the sign is a 2-byte field, but the 4-byte value is still
-                        // read from offset 1.
+                        // With 6 bytes the sign is a 2-byte field, so the 4-byte value is read
+                        // from offset 2.
                         sign = (int)KYY.j(data, 0, 2);
-                        return new decimal((int)KYY.j(data, 1, 4), 0, 0, sign == 1, (byte)scale);
+                        return new decimal((int)KYY.j(data, 2, 4), 0, 0, sign == 1, (byte)scale);
                 }
                 sign = data[0];
                 byte[] magnitude = new byte[length - 1];
@@ -907,8 +907,8 @@ namespace ruo240C
                     return decrypted;
                 }
                 // With the newer protocol and a maximum length of 65535, the value uses an 8-byte
-                // header of which all 0xFF means null; in that case only a 4-byte length is read
-                // as the chunk, without full chunk handling.
+                // header of which all 0xFF means null; otherwise the chunks are read up to the
+                // zero-length chunk that ends them.
                 if (version >= KqF.o && maxLength == 65535L)
                 {
                     byte[] header = wa(8, plpHeader, 0);
@@ -918,7 +918,13 @@ namespace ruo240C
                     {
                         return null;
                     }
-                    return uR(Tl());
+                    KYC builder = new KYC();
+                    long chunkLength;
+                    while ((chunkLength = L()) != 0L)
+                    {
+                        builder.uV(uR((int)chunkLength));
+                    }
+                    return builder.TT();
                 }
                 int length = TK();
                 // 65535 in the 2-byte length field means null, not a 65535-byte value.
@@ -1223,7 +1229,7 @@ namespace ruo240C
                             {
                                 return null;
                             }
-                            return I(raw, column.N, column.A, version);
+                            return uI(raw, column.N);
                     }
                 }
                 else if (propertyLength == 1)
