@@ -263,7 +263,13 @@ internal class KqE
             dayTicks = sinceBase.Subtract(value.TimeOfDay).Days * TicksPerDay;
             timeTicks = sinceBase.Ticks - dayTicks;
             days = (int)(dayTicks / TicksPerDay);
-            minutes = (long)(0.5d + timeTicks / (TicksPerMillisecond * 60L * 1000L));
+            minutes = (long)(0.5d + timeTicks / (double)(TicksPerMillisecond * 60L * 1000L));
+            // From 23:59:30 the rounding carries into the next day.
+            if (minutes == 1440L)
+            {
+                days++;
+                minutes = 0L;
+            }
             bytes[0] = (byte)(255 & days);
             bytes[1] = (byte)(255 & (days >> 8));
             bytes[2] = (byte)(255 & minutes);
