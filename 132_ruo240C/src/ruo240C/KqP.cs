@@ -47,6 +47,10 @@ internal sealed class KqP : Rl
 
     public Kqi[] k()
     {
+        if (entries == null)
+        {
+            return new Kqi[0];
+        }
         Kqi[] sized = new Kqi[entries.Rl()];
         Kqi[] result = entries.S(typeof(Kqi));
         return result;
