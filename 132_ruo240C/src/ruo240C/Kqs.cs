@@ -54,8 +54,8 @@ namespace ruo240C {
                 c.iQ(d.Length);
                 c.D(d);
             } else {
-                // Null writes a single zero byte, not the int-width prefix of the non-null branch.
-                c.ia(0);            
+                // Null writes a zero int-width prefix, the same width as the non-null branch.
+                c.iQ(0);            
             }
         }
 
@@ -141,9 +141,9 @@ namespace ruo240C {
                     throw new KqY(20, Kqt.v("DATETIM4"));
                 }
                 DateTime date = KqE.dF(d);
-                // Out-of-range dates are written as a single zero byte, the same as a null.
+                // Out-of-range dates cannot be written in the fixed width and are rejected.
                 if (KqE.dq(date)) {
-                    c.ia(0x00);
+                    throw new KqY(20, Kqt.m(d, "DATETIM4"));
                 } else {
                     byte[] l = KqE.q(date);
                     c.uV(l);
@@ -193,7 +193,7 @@ namespace ruo240C {
                 }
                 DateTime date = KqE.dF(d);
                 if (KqE.dj(date)) {
-                    c.ia(0x00);
+                    throw new KqY(20, Kqt.m(d, "DATETIME"));
                 } else {
                     byte[] l = KqE.O(date);
                     c.uV(l);
