@@ -646,7 +646,8 @@ namespace ruo240C
             try
             {
                 // When version is at least o and maxLength is 65535, the value starts with an
-                // 8-byte header. All bytes 0xFF mean null. Otherwise a 4-byte length follows.
+                // 8-byte header. All bytes 0xFF mean null. Otherwise chunks follow, each with a
+                // 4-byte length, up to a zero-length chunk.
                 bool partiallyLengthPrefixed = version >= KqF.o && maxLength == 65535;
                 int length;
                 if (partiallyLengthPrefixed)
@@ -664,8 +665,12 @@ namespace ruo240C
                     {
                         return null;
                     }
-                    length = reader.Tl();
-                    return reader.uR(length);
+                    KYC buffer = new KYC();
+                    while ((length = (int)A(reader)) != 0)
+                    {
+                        buffer.uV(reader.uR(length));
+                    }
+                    return buffer.TT();
                 }
                 length = reader.TK();
                 // For 2-byte lengths, 65535 marks null rather than a real size.
