@@ -196,7 +196,9 @@ namespace ruo240C {
       this.client.v();
     }
     public void aN() {
-      System.Threading.Monitor.PulseAll(this.client);
+      lock(this.client) {
+        System.Threading.Monitor.PulseAll(this.client);
+      }
     }
     public void TB(string host) {
       this.client.L(host);
@@ -466,7 +468,9 @@ namespace ruo240C {
       sshClient.C();
     }
     public void aN() {
-      System.Threading.Monitor.PulseAll(sshClient);
+      lock(sshClient) {
+        System.Threading.Monitor.PulseAll(sshClient);
+      }
     }
     ///<summary>Sets the remote host.
     ///</summary>
