@@ -108,13 +108,13 @@ namespace ruo240C
 				{
 					this.Ta();
 				}
-				while (this.state != KxJ.State.Done);
+				while (this.state != KxJ.State.Done && this.l.TP());
 				do
 				{
 					this.Ta();
 				}
-				while (this.state == KxJ.State.Done);
-				result = (this.state == KxJ.State.Metadata);
+				while (this.state == KxJ.State.Done && this.l.TP());
+				result = (this.state == KxJ.State.Metadata && this.l.TP());
 			}
 			else if (this.state == KxJ.State.Done)
 			{
