@@ -44,8 +44,12 @@ namespace ruo240C
 			switch (type)
 			{
 				case 16:
-					// A null text gives a length of 0.
-					return "NVARCHAR(" + (parameter.A() == null ? 0 : parameter.A().Length) + ")";
+				{
+					// A null or empty text gives a length of 1, and a text over 4000 characters gives
+					// max.
+					int length = parameter.A() == null ? 0 : parameter.A().Length;
+					return length > 4000 ? "NVARCHAR(max)" : "NVARCHAR(" + Math.Max(length, 1) + ")";
+				}
 				case 3:
 					return "BIT";
 				case 11:
@@ -67,6 +71,7 @@ namespace ruo240C
 				case 5:
 					return "DATE";
 				case 6:
+					return "DATETIME2";
 				case 17:
 					return "DATETIME";
 				case 1:
@@ -86,13 +91,18 @@ namespace ruo240C
 			int scale = 0;
 			if (value != null)
 			{
-				// A point at index 0 or no point at all gives (0, 0). For example, "123.45" gives
-				// precision 5 and scale 2, and a leading sign counts as a digit.
+				// A point at index 0 gives (0, 0), and no point gives the text length with scale 0.
+				// For example, "123.45" gives precision 5 and scale 2, and a leading sign counts as a
+				// digit.
 				int point = value.IndexOf(".");
 				if (point > 0)
 				{
 					precision = value.Length - 1;
 					scale = value.Length - point - 1;
+				}
+				else if (point < 0)
+				{
+					precision = value.Length;
 				}
 			}
 			return new int[] { precision, scale };
