@@ -20,6 +20,8 @@ namespace ruo240C
 			Kdl kdl = this.B.PB(this.buffer.Th(), 0, this.buffer.I(), 3);
 			// The buffer is reset after it is sent, so the same object can build the next request.
 			this.buffer.Bd();
+			KxN.H(this.h, this.buffer);
+			this.firstBatch = true;
 			return new KxJ(kdl, this.t);
 		}
 
@@ -27,6 +29,8 @@ namespace ruo240C
 		{
 			Kdl kdl = this.B.PB(KxN.v(this.buffer.Th(), this.t.Bw()), 0, this.buffer.I(), 3);
 			this.buffer.Bd();
+			KxN.H(this.h, this.buffer);
+			this.firstBatch = true;
 			return new KWO(kdl, this.t);
 		}
 
