@@ -1629,6 +1629,7 @@ namespace ruo240C
             }
             catch (System.Exception)
             {
+                success = false;
             }
 
             finally
