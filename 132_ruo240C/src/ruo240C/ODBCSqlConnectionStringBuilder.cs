@@ -284,10 +284,10 @@ namespace ruo240C {
 			// The cast returns null when the stored value is null. A value set through the
 			// ConnectionString setter is always a string, because the parser stores substrings.
 			get { return (string)base["ApplicationIntent"];}
-			// The base entry is written before the _keywords.Add call, so the new value is already
+			// The base entry is written before the _keywords entry, so the new value is already
 			// stored by the time the table is updated. The key is the spaced spelling and the
 			// value is the property name; every setter below follows this pattern.
-			set { base["ApplicationIntent"] = value; this._keywords.Add ("Application Intent", "ApplicationIntent"); }
+			set { base["ApplicationIntent"] = value; this._keywords["Application Intent"] = "ApplicationIntent"; }
 		}	
 		
 		/// <summary>
@@ -299,7 +299,7 @@ namespace ruo240C {
 		public string ApplicationName
 		{
 			get { return (string)base["ApplicationName"];}
-			set { base["ApplicationName"] = value; this._keywords.Add ("Application Name", "ApplicationName"); }
+			set { base["ApplicationName"] = value; this._keywords["Application Name"] = "ApplicationName"; }
 		}	
 		
 		/// <summary>
@@ -311,7 +311,7 @@ namespace ruo240C {
 		public string AuthScheme
 		{
 			get { return (string)base["AuthScheme"];}
-			set { base["AuthScheme"] = value; this._keywords.Add ("Auth Scheme", "AuthScheme"); }
+			set { base["AuthScheme"] = value; this._keywords["Auth Scheme"] = "AuthScheme"; }
 		}	
 		
 		/// <summary>
@@ -323,7 +323,7 @@ namespace ruo240C {
 		public string AutoCache
 		{
 			get { return (string)base["AutoCache"];}
-			set { base["AutoCache"] = value; this._keywords.Add ("Auto Cache", "AutoCache"); }
+			set { base["AutoCache"] = value; this._keywords["Auto Cache"] = "AutoCache"; }
 		}	
 		
 		/// <summary>
@@ -335,7 +335,7 @@ namespace ruo240C {
 		public string AzureEnvironment
 		{
 			get { return (string)base["AzureEnvironment"];}
-			set { base["AzureEnvironment"] = value; this._keywords.Add ("Azure Environment", "AzureEnvironment"); }
+			set { base["AzureEnvironment"] = value; this._keywords["Azure Environment"] = "AzureEnvironment"; }
 		}	
 		
 		/// <summary>
@@ -347,7 +347,7 @@ namespace ruo240C {
 		public string AzureTenant
 		{
 			get { return (string)base["AzureTenant"];}
-			set { base["AzureTenant"] = value; this._keywords.Add ("Azure Tenant", "AzureTenant"); }
+			set { base["AzureTenant"] = value; this._keywords["Azure Tenant"] = "AzureTenant"; }
 		}	
 		
 		/// <summary>
@@ -359,7 +359,7 @@ namespace ruo240C {
 		public string BatchMode
 		{
 			get { return (string)base["BatchMode"];}
-			set { base["BatchMode"] = value; this._keywords.Add ("Batch Mode", "BatchMode"); }
+			set { base["BatchMode"] = value; this._keywords["Batch Mode"] = "BatchMode"; }
 		}	
 		
 		/// <summary>
@@ -371,7 +371,7 @@ namespace ruo240C {
 		public string BatchSize
 		{
 			get { return (string)base["BatchSize"];}
-			set { base["BatchSize"] = value; this._keywords.Add ("Batch Size", "BatchSize"); }
+			set { base["BatchSize"] = value; this._keywords["Batch Size"] = "BatchSize"; }
 		}	
 		
 		/// <summary>
@@ -383,7 +383,7 @@ namespace ruo240C {
 		public string BrowsableSchemas
 		{
 			get { return (string)base["BrowsableSchemas"];}
-			set { base["BrowsableSchemas"] = value; this._keywords.Add ("Browsable Schemas", "BrowsableSchemas"); }
+			set { base["BrowsableSchemas"] = value; this._keywords["Browsable Schemas"] = "BrowsableSchemas"; }
 		}	
 		
 		/// <summary>
@@ -395,7 +395,7 @@ namespace ruo240C {
 		public string CacheConnection
 		{
 			get { return (string)base["CacheConnection"];}
-			set { base["CacheConnection"] = value; this._keywords.Add ("Cache Connection", "CacheConnection"); }
+			set { base["CacheConnection"] = value; this._keywords["Cache Connection"] = "CacheConnection"; }
 		}	
 		
 		/// <summary>
@@ -407,7 +407,7 @@ namespace ruo240C {
 		public string CacheDriver
 		{
 			get { return (string)base["CacheDriver"];}
-			set { base["CacheDriver"] = value; this._keywords.Add ("Cache Driver", "CacheDriver"); }
+			set { base["CacheDriver"] = value; this._keywords["Cache Driver"] = "CacheDriver"; }
 		}	
 		
 		/// <summary>
@@ -419,7 +419,7 @@ namespace ruo240C {
 		public string CacheLocation
 		{
 			get { return (string)base["CacheLocation"];}
-			set { base["CacheLocation"] = value; this._keywords.Add ("Cache Location", "CacheLocation"); }
+			set { base["CacheLocation"] = value; this._keywords["Cache Location"] = "CacheLocation"; }
 		}	
 		
 		/// <summary>
@@ -431,7 +431,7 @@ namespace ruo240C {
 		public string CacheMetadata
 		{
 			get { return (string)base["CacheMetadata"];}
-			set { base["CacheMetadata"] = value; this._keywords.Add ("Cache Metadata", "CacheMetadata"); }
+			set { base["CacheMetadata"] = value; this._keywords["Cache Metadata"] = "CacheMetadata"; }
 		}	
 		
 		/// <summary>
@@ -443,7 +443,7 @@ namespace ruo240C {
 		public string CacheProvider
 		{
 			get { return (string)base["CacheProvider"];}
-			set { base["CacheProvider"] = value; this._keywords.Add ("Cache Provider", "CacheProvider"); }
+			set { base["CacheProvider"] = value; this._keywords["Cache Provider"] = "CacheProvider"; }
 		}	
 		
 		/// <summary>
@@ -455,7 +455,7 @@ namespace ruo240C {
 		public string CacheTolerance
 		{
 			get { return (string)base["CacheTolerance"];}
-			set { base["CacheTolerance"] = value; this._keywords.Add ("Cache Tolerance", "CacheTolerance"); }
+			set { base["CacheTolerance"] = value; this._keywords["Cache Tolerance"] = "CacheTolerance"; }
 		}	
 		
 		/// <summary>
@@ -467,7 +467,7 @@ namespace ruo240C {
 		public string CallbackURL
 		{
 			get { return (string)base["CallbackURL"];}
-			set { base["CallbackURL"] = value; this._keywords.Add ("Callback URL", "CallbackURL"); }
+			set { base["CallbackURL"] = value; this._keywords["Callback URL"] = "CallbackURL"; }
 		}	
 		
 		/// <summary>
@@ -481,7 +481,7 @@ namespace ruo240C {
 			get { return (string)base["Database"];}
 			// The spaced and compact spellings are the same for single-word names, so the key and
 			// value here are identical.
-			set { base["Database"] = value; this._keywords.Add ("Database", "Database"); }
+			set { base["Database"] = value; this._keywords["Database"] = "Database"; }
 		}	
 		
 		/// <summary>
@@ -493,7 +493,7 @@ namespace ruo240C {
 		public string DefaultDomain
 		{
 			get { return (string)base["DefaultDomain"];}
-			set { base["DefaultDomain"] = value; this._keywords.Add ("Default Domain", "DefaultDomain"); }
+			set { base["DefaultDomain"] = value; this._keywords["Default Domain"] = "DefaultDomain"; }
 		}	
 		
 		/// <summary>
@@ -505,7 +505,7 @@ namespace ruo240C {
 		public string Domain
 		{
 			get { return (string)base["Domain"];}
-			set { base["Domain"] = value; this._keywords.Add ("Domain", "Domain"); }
+			set { base["Domain"] = value; this._keywords["Domain"] = "Domain"; }
 		}	
 		
 		/// <summary>
@@ -517,7 +517,7 @@ namespace ruo240C {
 		public string EnableForeignKeyDetection
 		{
 			get { return (string)base["EnableForeignKeyDetection"];}
-			set { base["EnableForeignKeyDetection"] = value; this._keywords.Add ("Enable Foreign Key Detection", "EnableForeignKeyDetection"); }
+			set { base["EnableForeignKeyDetection"] = value; this._keywords["Enable Foreign Key Detection"] = "EnableForeignKeyDetection"; }
 		}	
 		
 		/// <summary>
@@ -529,7 +529,7 @@ namespace ruo240C {
 		public string Encrypt
 		{
 			get { return (string)base["Encrypt"];}
-			set { base["Encrypt"] = value; this._keywords.Add ("Encrypt", "Encrypt"); }
+			set { base["Encrypt"] = value; this._keywords["Encrypt"] = "Encrypt"; }
 		}	
 		
 		/// <summary>
@@ -541,7 +541,7 @@ namespace ruo240C {
 		public string FirewallPassword
 		{
 			get { return (string)base["FirewallPassword"];}
-			set { base["FirewallPassword"] = value; this._keywords.Add ("Firewall Password", "FirewallPassword"); }
+			set { base["FirewallPassword"] = value; this._keywords["Firewall Password"] = "FirewallPassword"; }
 		}	
 		
 		/// <summary>
@@ -553,7 +553,7 @@ namespace ruo240C {
 		public string FirewallPort
 		{
 			get { return (string)base["FirewallPort"];}
-			set { base["FirewallPort"] = value; this._keywords.Add ("Firewall Port", "FirewallPort"); }
+			set { base["FirewallPort"] = value; this._keywords["Firewall Port"] = "FirewallPort"; }
 		}	
 		
 		/// <summary>
@@ -565,7 +565,7 @@ namespace ruo240C {
 		public string FirewallServer
 		{
 			get { return (string)base["FirewallServer"];}
-			set { base["FirewallServer"] = value; this._keywords.Add ("Firewall Server", "FirewallServer"); }
+			set { base["FirewallServer"] = value; this._keywords["Firewall Server"] = "FirewallServer"; }
 		}	
 		
 		/// <summary>
@@ -577,7 +577,7 @@ namespace ruo240C {
 		public string FirewallType
 		{
 			get { return (string)base["FirewallType"];}
-			set { base["FirewallType"] = value; this._keywords.Add ("Firewall Type", "FirewallType"); }
+			set { base["FirewallType"] = value; this._keywords["Firewall Type"] = "FirewallType"; }
 		}	
 		
 		/// <summary>
@@ -589,7 +589,7 @@ namespace ruo240C {
 		public string FirewallUser
 		{
 			get { return (string)base["FirewallUser"];}
-			set { base["FirewallUser"] = value; this._keywords.Add ("Firewall User", "FirewallUser"); }
+			set { base["FirewallUser"] = value; this._keywords["Firewall User"] = "FirewallUser"; }
 		}	
 		
 		/// <summary>
@@ -601,7 +601,7 @@ namespace ruo240C {
 		public string IncludeDualTable
 		{
 			get { return (string)base["IncludeDualTable"];}
-			set { base["IncludeDualTable"] = value; this._keywords.Add ("Include Dual Table", "IncludeDualTable"); }
+			set { base["IncludeDualTable"] = value; this._keywords["Include Dual Table"] = "IncludeDualTable"; }
 		}	
 		
 		/// <summary>
@@ -613,7 +613,7 @@ namespace ruo240C {
 		public string IncludeSystemSchemas
 		{
 			get { return (string)base["IncludeSystemSchemas"];}
-			set { base["IncludeSystemSchemas"] = value; this._keywords.Add ("Include System Schemas", "IncludeSystemSchemas"); }
+			set { base["IncludeSystemSchemas"] = value; this._keywords["Include System Schemas"] = "IncludeSystemSchemas"; }
 		}	
 		
 		/// <summary>
@@ -625,7 +625,7 @@ namespace ruo240C {
 		public string IncludeTableTypes
 		{
 			get { return (string)base["IncludeTableTypes"];}
-			set { base["IncludeTableTypes"] = value; this._keywords.Add ("Include Table Types", "IncludeTableTypes"); }
+			set { base["IncludeTableTypes"] = value; this._keywords["Include Table Types"] = "IncludeTableTypes"; }
 		}	
 		
 		/// <summary>
@@ -639,7 +639,7 @@ namespace ruo240C {
 		public string InitiateOAuth
 		{
 			get { return (string)base["InitiateOAuth"];}
-			set { base["InitiateOAuth"] = value; this._keywords.Add ("Initiate OAuth", "InitiateOAuth"); }
+			set { base["InitiateOAuth"] = value; this._keywords["Initiate OAuth"] = "InitiateOAuth"; }
 		}	
 		
 		/// <summary>
@@ -651,7 +651,7 @@ namespace ruo240C {
 		public string IntegratedSecurity
 		{
 			get { return (string)base["IntegratedSecurity"];}
-			set { base["IntegratedSecurity"] = value; this._keywords.Add ("Integrated Security", "IntegratedSecurity"); }
+			set { base["IntegratedSecurity"] = value; this._keywords["Integrated Security"] = "IntegratedSecurity"; }
 		}	
 		
 		/// <summary>
@@ -663,7 +663,7 @@ namespace ruo240C {
 		public string KerberosKDC
 		{
 			get { return (string)base["KerberosKDC"];}
-			set { base["KerberosKDC"] = value; this._keywords.Add ("Kerberos KDC", "KerberosKDC"); }
+			set { base["KerberosKDC"] = value; this._keywords["Kerberos KDC"] = "KerberosKDC"; }
 		}	
 		
 		/// <summary>
@@ -675,7 +675,7 @@ namespace ruo240C {
 		public string KerberosKeytabFile
 		{
 			get { return (string)base["KerberosKeytabFile"];}
-			set { base["KerberosKeytabFile"] = value; this._keywords.Add ("Kerberos Keytab File", "KerberosKeytabFile"); }
+			set { base["KerberosKeytabFile"] = value; this._keywords["Kerberos Keytab File"] = "KerberosKeytabFile"; }
 		}	
 		
 		/// <summary>
@@ -687,7 +687,7 @@ namespace ruo240C {
 		public string KerberosRealm
 		{
 			get { return (string)base["KerberosRealm"];}
-			set { base["KerberosRealm"] = value; this._keywords.Add ("Kerberos Realm", "KerberosRealm"); }
+			set { base["KerberosRealm"] = value; this._keywords["Kerberos Realm"] = "KerberosRealm"; }
 		}	
 		
 		/// <summary>
@@ -699,7 +699,7 @@ namespace ruo240C {
 		public string KerberosServiceKDC
 		{
 			get { return (string)base["KerberosServiceKDC"];}
-			set { base["KerberosServiceKDC"] = value; this._keywords.Add ("Kerberos Service KDC", "KerberosServiceKDC"); }
+			set { base["KerberosServiceKDC"] = value; this._keywords["Kerberos Service KDC"] = "KerberosServiceKDC"; }
 		}	
 		
 		/// <summary>
@@ -711,7 +711,7 @@ namespace ruo240C {
 		public string KerberosServiceRealm
 		{
 			get { return (string)base["KerberosServiceRealm"];}
-			set { base["KerberosServiceRealm"] = value; this._keywords.Add ("Kerberos Service Realm", "KerberosServiceRealm"); }
+			set { base["KerberosServiceRealm"] = value; this._keywords["Kerberos Service Realm"] = "KerberosServiceRealm"; }
 		}	
 		
 		/// <summary>
@@ -723,7 +723,7 @@ namespace ruo240C {
 		public string KerberosSPN
 		{
 			get { return (string)base["KerberosSPN"];}
-			set { base["KerberosSPN"] = value; this._keywords.Add ("Kerberos SPN", "KerberosSPN"); }
+			set { base["KerberosSPN"] = value; this._keywords["Kerberos SPN"] = "KerberosSPN"; }
 		}	
 		
 		/// <summary>
@@ -738,7 +738,7 @@ namespace ruo240C {
 		public string KerberosTicketCache
 		{
 			get { return (string)base["KerberosTicketCache"];}
-			set { base["KerberosTicketCache"] = value; this._keywords.Add ("Kerberos Ticket Cache", "KerberosTicketCache"); }
+			set { base["KerberosTicketCache"] = value; this._keywords["Kerberos Ticket Cache"] = "KerberosTicketCache"; }
 		}	
 		
 		/// <summary>
@@ -750,7 +750,7 @@ namespace ruo240C {
 		public string KerberosUser
 		{
 			get { return (string)base["KerberosUser"];}
-			set { base["KerberosUser"] = value; this._keywords.Add ("Kerberos User", "KerberosUser"); }
+			set { base["KerberosUser"] = value; this._keywords["Kerberos User"] = "KerberosUser"; }
 		}	
 		
 		/// <summary>
@@ -762,7 +762,7 @@ namespace ruo240C {
 		public string LimitKeySize
 		{
 			get { return (string)base["LimitKeySize"];}
-			set { base["LimitKeySize"] = value; this._keywords.Add ("Limit Key Size", "LimitKeySize"); }
+			set { base["LimitKeySize"] = value; this._keywords["Limit Key Size"] = "LimitKeySize"; }
 		}	
 		
 		/// <summary>
@@ -774,7 +774,7 @@ namespace ruo240C {
 		public string Location
 		{
 			get { return (string)base["Location"];}
-			set { base["Location"] = value; this._keywords.Add ("Location", "Location"); }
+			set { base["Location"] = value; this._keywords["Location"] = "Location"; }
 		}	
 		
 		/// <summary>
@@ -786,7 +786,7 @@ namespace ruo240C {
 		public string Logfile
 		{
 			get { return (string)base["Logfile"];}
-			set { base["Logfile"] = value; this._keywords.Add ("Logfile", "Logfile"); }
+			set { base["Logfile"] = value; this._keywords["Logfile"] = "Logfile"; }
 		}	
 		
 		/// <summary>
@@ -798,7 +798,7 @@ namespace ruo240C {
 		public string LogModules
 		{
 			get { return (string)base["LogModules"];}
-			set { base["LogModules"] = value; this._keywords.Add ("Log Modules", "LogModules"); }
+			set { base["LogModules"] = value; this._keywords["Log Modules"] = "LogModules"; }
 		}	
 		
 		/// <summary>
@@ -810,7 +810,7 @@ namespace ruo240C {
 		public string MapBigintToVarchar
 		{
 			get { return (string)base["MapBigintToVarchar"];}
-			set { base["MapBigintToVarchar"] = value; this._keywords.Add ("Map Bigint To Varchar", "MapBigintToVarchar"); }
+			set { base["MapBigintToVarchar"] = value; this._keywords["Map Bigint To Varchar"] = "MapBigintToVarchar"; }
 		}	
 		
 		/// <summary>
@@ -822,7 +822,7 @@ namespace ruo240C {
 		public string MapToInt
 		{
 			get { return (string)base["MapToInt"];}
-			set { base["MapToInt"] = value; this._keywords.Add ("Map To Int", "MapToInt"); }
+			set { base["MapToInt"] = value; this._keywords["Map To Int"] = "MapToInt"; }
 		}	
 		
 		/// <summary>
@@ -835,7 +835,7 @@ namespace ruo240C {
 		public string MapToLongVarchar
 		{
 			get { return (string)base["MapToLongVarchar"];}
-			set { base["MapToLongVarchar"] = value; this._keywords.Add ("Map To Long Varchar", "MapToLongVarchar"); }
+			set { base["MapToLongVarchar"] = value; this._keywords["Map To Long Varchar"] = "MapToLongVarchar"; }
 		}	
 		
 		/// <summary>
@@ -847,7 +847,7 @@ namespace ruo240C {
 		public string MapToWVarchar
 		{
 			get { return (string)base["MapToWVarchar"];}
-			set { base["MapToWVarchar"] = value; this._keywords.Add ("Map To WVarchar", "MapToWVarchar"); }
+			set { base["MapToWVarchar"] = value; this._keywords["Map To WVarchar"] = "MapToWVarchar"; }
 		}	
 		
 		/// <summary>
@@ -859,7 +859,7 @@ namespace ruo240C {
 		public string MaximumColumnSize
 		{
 			get { return (string)base["MaximumColumnSize"];}
-			set { base["MaximumColumnSize"] = value; this._keywords.Add ("Maximum Column Size", "MaximumColumnSize"); }
+			set { base["MaximumColumnSize"] = value; this._keywords["Maximum Column Size"] = "MaximumColumnSize"; }
 		}	
 		
 		/// <summary>
@@ -871,7 +871,7 @@ namespace ruo240C {
 		public string MaxLogFileCount
 		{
 			get { return (string)base["MaxLogFileCount"];}
-			set { base["MaxLogFileCount"] = value; this._keywords.Add ("Max Log File Count", "MaxLogFileCount"); }
+			set { base["MaxLogFileCount"] = value; this._keywords["Max Log File Count"] = "MaxLogFileCount"; }
 		}	
 		
 		/// <summary>
@@ -883,7 +883,7 @@ namespace ruo240C {
 		public string MaxLogFileSize
 		{
 			get { return (string)base["MaxLogFileSize"];}
-			set { base["MaxLogFileSize"] = value; this._keywords.Add ("Max Log File Size", "MaxLogFileSize"); }
+			set { base["MaxLogFileSize"] = value; this._keywords["Max Log File Size"] = "MaxLogFileSize"; }
 		}	
 		
 		/// <summary>
@@ -895,7 +895,7 @@ namespace ruo240C {
 		public string MaxRows
 		{
 			get { return (string)base["MaxRows"];}
-			set { base["MaxRows"] = value; this._keywords.Add ("Max Rows", "MaxRows"); }
+			set { base["MaxRows"] = value; this._keywords["Max Rows"] = "MaxRows"; }
 		}	
 		
 		/// <summary>
@@ -907,7 +907,7 @@ namespace ruo240C {
 		public string NTLMVersion
 		{
 			get { return (string)base["NTLMVersion"];}
-			set { base["NTLMVersion"] = value; this._keywords.Add ("NTLM Version", "NTLMVersion"); }
+			set { base["NTLMVersion"] = value; this._keywords["NTLM Version"] = "NTLMVersion"; }
 		}	
 		
 		/// <summary>
@@ -919,7 +919,7 @@ namespace ruo240C {
 		public string OAuthAccessToken
 		{
 			get { return (string)base["OAuthAccessToken"];}
-			set { base["OAuthAccessToken"] = value; this._keywords.Add ("OAuth Access Token", "OAuthAccessToken"); }
+			set { base["OAuthAccessToken"] = value; this._keywords["OAuth Access Token"] = "OAuthAccessToken"; }
 		}	
 		
 		/// <summary>
@@ -931,7 +931,7 @@ namespace ruo240C {
 		public string OAuthClientId
 		{
 			get { return (string)base["OAuthClientId"];}
-			set { base["OAuthClientId"] = value; this._keywords.Add ("OAuth Client Id", "OAuthClientId"); }
+			set { base["OAuthClientId"] = value; this._keywords["OAuth Client Id"] = "OAuthClientId"; }
 		}	
 		
 		/// <summary>
@@ -943,7 +943,7 @@ namespace ruo240C {
 		public string OAuthClientSecret
 		{
 			get { return (string)base["OAuthClientSecret"];}
-			set { base["OAuthClientSecret"] = value; this._keywords.Add ("OAuth Client Secret", "OAuthClientSecret"); }
+			set { base["OAuthClientSecret"] = value; this._keywords["OAuth Client Secret"] = "OAuthClientSecret"; }
 		}	
 		
 		/// <summary>
@@ -955,7 +955,7 @@ namespace ruo240C {
 		public string OAuthExpiresIn
 		{
 			get { return (string)base["OAuthExpiresIn"];}
-			set { base["OAuthExpiresIn"] = value; this._keywords.Add ("OAuth Expires In", "OAuthExpiresIn"); }
+			set { base["OAuthExpiresIn"] = value; this._keywords["OAuth Expires In"] = "OAuthExpiresIn"; }
 		}	
 		
 		/// <summary>
@@ -972,7 +972,7 @@ namespace ruo240C {
 		public string OAuthGrantType
 		{
 			get { return (string)base["OAuthGrantType"];}
-			set { base["OAuthGrantType"] = value; this._keywords.Add ("OAuth Grant Type", "OAuthGrantType"); }
+			set { base["OAuthGrantType"] = value; this._keywords["OAuth Grant Type"] = "OAuthGrantType"; }
 		}	
 		
 		/// <summary>
@@ -984,7 +984,7 @@ namespace ruo240C {
 		public string OAuthJWTCert
 		{
 			get { return (string)base["OAuthJWTCert"];}
-			set { base["OAuthJWTCert"] = value; this._keywords.Add ("OAuth JWT Cert", "OAuthJWTCert"); }
+			set { base["OAuthJWTCert"] = value; this._keywords["OAuth JWT Cert"] = "OAuthJWTCert"; }
 		}	
 		
 		/// <summary>
@@ -996,7 +996,7 @@ namespace ruo240C {
 		public string OAuthJWTCertPassword
 		{
 			get { return (string)base["OAuthJWTCertPassword"];}
-			set { base["OAuthJWTCertPassword"] = value; this._keywords.Add ("OAuth JWT Cert Password", "OAuthJWTCertPassword"); }
+			set { base["OAuthJWTCertPassword"] = value; this._keywords["OAuth JWT Cert Password"] = "OAuthJWTCertPassword"; }
 		}	
 		
 		/// <summary>
@@ -1008,7 +1008,7 @@ namespace ruo240C {
 		public string OAuthJWTCertSubject
 		{
 			get { return (string)base["OAuthJWTCertSubject"];}
-			set { base["OAuthJWTCertSubject"] = value; this._keywords.Add ("OAuth JWT Cert Subject", "OAuthJWTCertSubject"); }
+			set { base["OAuthJWTCertSubject"] = value; this._keywords["OAuth JWT Cert Subject"] = "OAuthJWTCertSubject"; }
 		}	
 		
 		/// <summary>
@@ -1020,7 +1020,7 @@ namespace ruo240C {
 		public string OAuthJWTCertType
 		{
 			get { return (string)base["OAuthJWTCertType"];}
-			set { base["OAuthJWTCertType"] = value; this._keywords.Add ("OAuth JWT Cert Type", "OAuthJWTCertType"); }
+			set { base["OAuthJWTCertType"] = value; this._keywords["OAuth JWT Cert Type"] = "OAuthJWTCertType"; }
 		}	
 		
 		/// <summary>
@@ -1032,7 +1032,7 @@ namespace ruo240C {
 		public string OAuthRefreshToken
 		{
 			get { return (string)base["OAuthRefreshToken"];}
-			set { base["OAuthRefreshToken"] = value; this._keywords.Add ("OAuth Refresh Token", "OAuthRefreshToken"); }
+			set { base["OAuthRefreshToken"] = value; this._keywords["OAuth Refresh Token"] = "OAuthRefreshToken"; }
 		}	
 		
 		/// <summary>
@@ -1044,7 +1044,7 @@ namespace ruo240C {
 		public string OAuthSettingsLocation
 		{
 			get { return (string)base["OAuthSettingsLocation"];}
-			set { base["OAuthSettingsLocation"] = value; this._keywords.Add ("OAuth Settings Location", "OAuthSettingsLocation"); }
+			set { base["OAuthSettingsLocation"] = value; this._keywords["OAuth Settings Location"] = "OAuthSettingsLocation"; }
 		}	
 		
 		/// <summary>
@@ -1056,7 +1056,7 @@ namespace ruo240C {
 		public string OAuthTokenTimestamp
 		{
 			get { return (string)base["OAuthTokenTimestamp"];}
-			set { base["OAuthTokenTimestamp"] = value; this._keywords.Add ("OAuth Token Timestamp", "OAuthTokenTimestamp"); }
+			set { base["OAuthTokenTimestamp"] = value; this._keywords["OAuth Token Timestamp"] = "OAuthTokenTimestamp"; }
 		}	
 		
 		/// <summary>
@@ -1068,7 +1068,7 @@ namespace ruo240C {
 		public string OAuthVerifier
 		{
 			get { return (string)base["OAuthVerifier"];}
-			set { base["OAuthVerifier"] = value; this._keywords.Add ("OAuth Verifier", "OAuthVerifier"); }
+			set { base["OAuthVerifier"] = value; this._keywords["OAuth Verifier"] = "OAuthVerifier"; }
 		}	
 		
 		/// <summary>
@@ -1080,7 +1080,7 @@ namespace ruo240C {
 		public string Offline
 		{
 			get { return (string)base["Offline"];}
-			set { base["Offline"] = value; this._keywords.Add ("Offline", "Offline"); }
+			set { base["Offline"] = value; this._keywords["Offline"] = "Offline"; }
 		}	
 		
 		/// <summary>
@@ -1092,7 +1092,7 @@ namespace ruo240C {
 		public string Other
 		{
 			get { return (string)base["Other"];}
-			set { base["Other"] = value; this._keywords.Add ("Other", "Other"); }
+			set { base["Other"] = value; this._keywords["Other"] = "Other"; }
 		}	
 		
 		/// <summary>
@@ -1104,7 +1104,7 @@ namespace ruo240C {
 		public string Password
 		{
 			get { return (string)base["Password"];}
-			set { base["Password"] = value; this._keywords.Add ("Password", "Password"); }
+			set { base["Password"] = value; this._keywords["Password"] = "Password"; }
 		}	
 		
 		/// <summary>
@@ -1116,7 +1116,7 @@ namespace ruo240C {
 		public string Port
 		{
 			get { return (string)base["Port"];}
-			set { base["Port"] = value; this._keywords.Add ("Port", "Port"); }
+			set { base["Port"] = value; this._keywords["Port"] = "Port"; }
 		}	
 		
 		/// <summary>
@@ -1128,7 +1128,7 @@ namespace ruo240C {
 		public string ProxyAuthScheme
 		{
 			get { return (string)base["ProxyAuthScheme"];}
-			set { base["ProxyAuthScheme"] = value; this._keywords.Add ("Proxy Auth Scheme", "ProxyAuthScheme"); }
+			set { base["ProxyAuthScheme"] = value; this._keywords["Proxy Auth Scheme"] = "ProxyAuthScheme"; }
 		}	
 		
 		/// <summary>
@@ -1140,7 +1140,7 @@ namespace ruo240C {
 		public string ProxyAutoDetect
 		{
 			get { return (string)base["ProxyAutoDetect"];}
-			set { base["ProxyAutoDetect"] = value; this._keywords.Add ("Proxy Auto Detect", "ProxyAutoDetect"); }
+			set { base["ProxyAutoDetect"] = value; this._keywords["Proxy Auto Detect"] = "ProxyAutoDetect"; }
 		}	
 		
 		/// <summary>
@@ -1152,7 +1152,7 @@ namespace ruo240C {
 		public string ProxyExceptions
 		{
 			get { return (string)base["ProxyExceptions"];}
-			set { base["ProxyExceptions"] = value; this._keywords.Add ("Proxy Exceptions", "ProxyExceptions"); }
+			set { base["ProxyExceptions"] = value; this._keywords["Proxy Exceptions"] = "ProxyExceptions"; }
 		}	
 		
 		/// <summary>
@@ -1164,7 +1164,7 @@ namespace ruo240C {
 		public string ProxyPassword
 		{
 			get { return (string)base["ProxyPassword"];}
-			set { base["ProxyPassword"] = value; this._keywords.Add ("Proxy Password", "ProxyPassword"); }
+			set { base["ProxyPassword"] = value; this._keywords["Proxy Password"] = "ProxyPassword"; }
 		}	
 		
 		/// <summary>
@@ -1176,7 +1176,7 @@ namespace ruo240C {
 		public string ProxyPort
 		{
 			get { return (string)base["ProxyPort"];}
-			set { base["ProxyPort"] = value; this._keywords.Add ("Proxy Port", "ProxyPort"); }
+			set { base["ProxyPort"] = value; this._keywords["Proxy Port"] = "ProxyPort"; }
 		}	
 		
 		/// <summary>
@@ -1188,7 +1188,7 @@ namespace ruo240C {
 		public string ProxyServer
 		{
 			get { return (string)base["ProxyServer"];}
-			set { base["ProxyServer"] = value; this._keywords.Add ("Proxy Server", "ProxyServer"); }
+			set { base["ProxyServer"] = value; this._keywords["Proxy Server"] = "ProxyServer"; }
 		}	
 		
 		/// <summary>
@@ -1200,7 +1200,7 @@ namespace ruo240C {
 		public string ProxySSLType
 		{
 			get { return (string)base["ProxySSLType"];}
-			set { base["ProxySSLType"] = value; this._keywords.Add ("Proxy SSL Type", "ProxySSLType"); }
+			set { base["ProxySSLType"] = value; this._keywords["Proxy SSL Type"] = "ProxySSLType"; }
 		}	
 		
 		/// <summary>
@@ -1212,7 +1212,7 @@ namespace ruo240C {
 		public string ProxyUser
 		{
 			get { return (string)base["ProxyUser"];}
-			set { base["ProxyUser"] = value; this._keywords.Add ("Proxy User", "ProxyUser"); }
+			set { base["ProxyUser"] = value; this._keywords["Proxy User"] = "ProxyUser"; }
 		}	
 		
 		/// <summary>
@@ -1224,7 +1224,7 @@ namespace ruo240C {
 		public string QueryPassthrough
 		{
 			get { return (string)base["QueryPassthrough"];}
-			set { base["QueryPassthrough"] = value; this._keywords.Add ("Query Passthrough", "QueryPassthrough"); }
+			set { base["QueryPassthrough"] = value; this._keywords["Query Passthrough"] = "QueryPassthrough"; }
 		}	
 		
 		/// <summary>
@@ -1236,7 +1236,7 @@ namespace ruo240C {
 		public string Readonly
 		{
 			get { return (string)base["Readonly"];}
-			set { base["Readonly"] = value; this._keywords.Add ("Readonly", "Readonly"); }
+			set { base["Readonly"] = value; this._keywords["Readonly"] = "Readonly"; }
 		}	
 		
 		/// <summary>
@@ -1249,7 +1249,7 @@ namespace ruo240C {
 		{
 			get { return (string)base["RTK"];}
 			// The key and value are identical because the name has no spaced form.
-			set { base["RTK"] = value; this._keywords.Add ("RTK", "RTK"); }
+			set { base["RTK"] = value; this._keywords["RTK"] = "RTK"; }
 		}	
 		
 		/// <summary>
@@ -1263,7 +1263,7 @@ namespace ruo240C {
 			get { return (string)base["Server"];}
 			// Like the other settings, this is stored as plain text, with no check on the format
 			// of the value.
-			set { base["Server"] = value; this._keywords.Add ("Server", "Server"); }
+			set { base["Server"] = value; this._keywords["Server"] = "Server"; }
 		}	
 		
 		/// <summary>
@@ -1275,7 +1275,7 @@ namespace ruo240C {
 		public string SSHAuthMode
 		{
 			get { return (string)base["SSHAuthMode"];}
-			set { base["SSHAuthMode"] = value; this._keywords.Add ("SSH Auth Mode", "SSHAuthMode"); }
+			set { base["SSHAuthMode"] = value; this._keywords["SSH Auth Mode"] = "SSHAuthMode"; }
 		}	
 		
 		/// <summary>
@@ -1287,7 +1287,7 @@ namespace ruo240C {
 		public string SSHClientCert
 		{
 			get { return (string)base["SSHClientCert"];}
-			set { base["SSHClientCert"] = value; this._keywords.Add ("SSH Client Cert", "SSHClientCert"); }
+			set { base["SSHClientCert"] = value; this._keywords["SSH Client Cert"] = "SSHClientCert"; }
 		}	
 		
 		/// <summary>
@@ -1299,7 +1299,7 @@ namespace ruo240C {
 		public string SSHClientCertPassword
 		{
 			get { return (string)base["SSHClientCertPassword"];}
-			set { base["SSHClientCertPassword"] = value; this._keywords.Add ("SSH Client Cert Password", "SSHClientCertPassword"); }
+			set { base["SSHClientCertPassword"] = value; this._keywords["SSH Client Cert Password"] = "SSHClientCertPassword"; }
 		}	
 		
 		/// <summary>
@@ -1311,7 +1311,7 @@ namespace ruo240C {
 		public string SSHClientCertSubject
 		{
 			get { return (string)base["SSHClientCertSubject"];}
-			set { base["SSHClientCertSubject"] = value; this._keywords.Add ("SSH Client Cert Subject", "SSHClientCertSubject"); }
+			set { base["SSHClientCertSubject"] = value; this._keywords["SSH Client Cert Subject"] = "SSHClientCertSubject"; }
 		}	
 		
 		/// <summary>
@@ -1323,7 +1323,7 @@ namespace ruo240C {
 		public string SSHClientCertType
 		{
 			get { return (string)base["SSHClientCertType"];}
-			set { base["SSHClientCertType"] = value; this._keywords.Add ("SSH Client Cert Type", "SSHClientCertType"); }
+			set { base["SSHClientCertType"] = value; this._keywords["SSH Client Cert Type"] = "SSHClientCertType"; }
 		}	
 		
 		/// <summary>
@@ -1335,7 +1335,7 @@ namespace ruo240C {
 		public string SSHPassword
 		{
 			get { return (string)base["SSHPassword"];}
-			set { base["SSHPassword"] = value; this._keywords.Add ("SSH Password", "SSHPassword"); }
+			set { base["SSHPassword"] = value; this._keywords["SSH Password"] = "SSHPassword"; }
 		}	
 		
 		/// <summary>
@@ -1347,7 +1347,7 @@ namespace ruo240C {
 		public string SSHPort
 		{
 			get { return (string)base["SSHPort"];}
-			set { base["SSHPort"] = value; this._keywords.Add ("SSH Port", "SSHPort"); }
+			set { base["SSHPort"] = value; this._keywords["SSH Port"] = "SSHPort"; }
 		}	
 		
 		/// <summary>
@@ -1359,7 +1359,7 @@ namespace ruo240C {
 		public string SSHServer
 		{
 			get { return (string)base["SSHServer"];}
-			set { base["SSHServer"] = value; this._keywords.Add ("SSH Server", "SSHServer"); }
+			set { base["SSHServer"] = value; this._keywords["SSH Server"] = "SSHServer"; }
 		}	
 		
 		/// <summary>
@@ -1371,7 +1371,7 @@ namespace ruo240C {
 		public string SSHServerFingerprint
 		{
 			get { return (string)base["SSHServerFingerprint"];}
-			set { base["SSHServerFingerprint"] = value; this._keywords.Add ("SSH Server Fingerprint", "SSHServerFingerprint"); }
+			set { base["SSHServerFingerprint"] = value; this._keywords["SSH Server Fingerprint"] = "SSHServerFingerprint"; }
 		}	
 		
 		/// <summary>
@@ -1383,7 +1383,7 @@ namespace ruo240C {
 		public string SSHUser
 		{
 			get { return (string)base["SSHUser"];}
-			set { base["SSHUser"] = value; this._keywords.Add ("SSH User", "SSHUser"); }
+			set { base["SSHUser"] = value; this._keywords["SSH User"] = "SSHUser"; }
 		}	
 		
 		/// <summary>
@@ -1395,7 +1395,7 @@ namespace ruo240C {
 		public string SSLClientCert
 		{
 			get { return (string)base["SSLClientCert"];}
-			set { base["SSLClientCert"] = value; this._keywords.Add ("SSL Client Cert", "SSLClientCert"); }
+			set { base["SSLClientCert"] = value; this._keywords["SSL Client Cert"] = "SSLClientCert"; }
 		}	
 		
 		/// <summary>
@@ -1407,7 +1407,7 @@ namespace ruo240C {
 		public string SSLClientCertPassword
 		{
 			get { return (string)base["SSLClientCertPassword"];}
-			set { base["SSLClientCertPassword"] = value; this._keywords.Add ("SSL Client Cert Password", "SSLClientCertPassword"); }
+			set { base["SSLClientCertPassword"] = value; this._keywords["SSL Client Cert Password"] = "SSLClientCertPassword"; }
 		}	
 		
 		/// <summary>
@@ -1419,7 +1419,7 @@ namespace ruo240C {
 		public string SSLClientCertSubject
 		{
 			get { return (string)base["SSLClientCertSubject"];}
-			set { base["SSLClientCertSubject"] = value; this._keywords.Add ("SSL Client Cert Subject", "SSLClientCertSubject"); }
+			set { base["SSLClientCertSubject"] = value; this._keywords["SSL Client Cert Subject"] = "SSLClientCertSubject"; }
 		}	
 		
 		/// <summary>
@@ -1431,7 +1431,7 @@ namespace ruo240C {
 		public string SSLClientCertType
 		{
 			get { return (string)base["SSLClientCertType"];}
-			set { base["SSLClientCertType"] = value; this._keywords.Add ("SSL Client Cert Type", "SSLClientCertType"); }
+			set { base["SSLClientCertType"] = value; this._keywords["SSL Client Cert Type"] = "SSLClientCertType"; }
 		}	
 		
 		/// <summary>
@@ -1443,7 +1443,7 @@ namespace ruo240C {
 		public string SSLServerCert
 		{
 			get { return (string)base["SSLServerCert"];}
-			set { base["SSLServerCert"] = value; this._keywords.Add ("SSL Server Cert", "SSLServerCert"); }
+			set { base["SSLServerCert"] = value; this._keywords["SSL Server Cert"] = "SSLServerCert"; }
 		}	
 		
 		/// <summary>
@@ -1455,7 +1455,7 @@ namespace ruo240C {
 		public string Tables
 		{
 			get { return (string)base["Tables"];}
-			set { base["Tables"] = value; this._keywords.Add ("Tables", "Tables"); }
+			set { base["Tables"] = value; this._keywords["Tables"] = "Tables"; }
 		}	
 		
 		/// <summary>
@@ -1467,7 +1467,7 @@ namespace ruo240C {
 		public string Timeout
 		{
 			get { return (string)base["Timeout"];}
-			set { base["Timeout"] = value; this._keywords.Add ("Timeout", "Timeout"); }
+			set { base["Timeout"] = value; this._keywords["Timeout"] = "Timeout"; }
 		}	
 		
 		/// <summary>
@@ -1479,7 +1479,7 @@ namespace ruo240C {
 		public string UpperCaseIdentifiers
 		{
 			get { return (string)base["UpperCaseIdentifiers"];}
-			set { base["UpperCaseIdentifiers"] = value; this._keywords.Add ("Upper Case Identifiers", "UpperCaseIdentifiers"); }
+			set { base["UpperCaseIdentifiers"] = value; this._keywords["Upper Case Identifiers"] = "UpperCaseIdentifiers"; }
 		}	
 		
 		/// <summary>
@@ -1491,7 +1491,7 @@ namespace ruo240C {
 		public string User
 		{
 			get { return (string)base["User"];}
-			set { base["User"] = value; this._keywords.Add ("User", "User"); }
+			set { base["User"] = value; this._keywords["User"] = "User"; }
 		}	
 		
 		/// <summary>
@@ -1503,7 +1503,7 @@ namespace ruo240C {
 		public string UseSSH
 		{
 			get { return (string)base["UseSSH"];}
-			set { base["UseSSH"] = value; this._keywords.Add ("Use SSH", "UseSSH"); }
+			set { base["UseSSH"] = value; this._keywords["Use SSH"] = "UseSSH"; }
 		}	
 		
 		/// <summary>
@@ -1515,7 +1515,7 @@ namespace ruo240C {
 		public string Verbosity
 		{
 			get { return (string)base["Verbosity"];}
-			set { base["Verbosity"] = value; this._keywords.Add ("Verbosity", "Verbosity"); }
+			set { base["Verbosity"] = value; this._keywords["Verbosity"] = "Verbosity"; }
 		}	
 		
 		/// <summary>
@@ -1527,7 +1527,7 @@ namespace ruo240C {
 		public string Views
 		{
 			get { return (string)base["Views"];}
-			set { base["Views"] = value; this._keywords.Add ("Views", "Views"); }
+			set { base["Views"] = value; this._keywords["Views"] = "Views"; }
 		}	
 		
 	}
