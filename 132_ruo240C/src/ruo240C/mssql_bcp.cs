@@ -56,12 +56,13 @@ namespace ruo240C {
          if ( statement.C() != GHP.Insert ) {
             throw new vls( "BCP batch mode only supports INSERT statement." );
          }
-         // The target table is re-read whenever the name changes, but targetColumns is filled only
-         // once and is never reset. This holds even in Ph.
+         // The target table is re-read whenever the name changes, and targetColumns is rebuilt
+         // whenever the table or the bound statement changes.
          if ( targetTable == null || !UK.Xd( targetTable.C(), statement.U().NY().C() ) ) {
             targetTable = statement.U().NY();
+            targetColumns = null;
          }
-         if ( targetColumns == null ) {
+         if ( targetColumns == null || object.ReferenceEquals( preparedStatement, statement ) == false ) {
             cy tableInfo = BH.dd( connection, targetTable.C() );
             vsl<vdd> columnList = statement.U().Ng();
             // With no column list, every column of the table is used. Otherwise the columns are
