@@ -298,7 +298,7 @@ namespace ruo240C {
                      maxLength = (int)typeInfo.o;
                      length++;
                   }
-                  else {
+                  else if ( temporalType.uS() != 1 ) {
                      scale = (byte)typeInfo.dne;
                      length++;
                   }
