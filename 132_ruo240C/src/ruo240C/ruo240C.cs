@@ -1124,6 +1124,10 @@ namespace ruo240C
 						break;
 					}
 					KsJ token = this.A(reader, this.c.dir);
+					if (token == null)
+					{
+						continue;
+					}
 					flag2 = (token.Y == 129);
 					flag4 = flag2;
 					if (flag4)
@@ -1629,10 +1633,9 @@ namespace ruo240C
 					if (flag)
 					{
 						KzO doneToken = (KzO)token;
-						// Here N is added to directly, without the -1 guard, so the first count is
-						// one lower than the number of rows the server reported. For example, 5
-						// rows give 4.
-						this.N += (long)doneToken.H;
+						// N starts at -1 to mean that no count has been reported yet, so the first
+						// done token moves it to 0 before adding.
+						this.N = ((this.N < 0L) ? 0L : this.N) + (long)doneToken.H;
 						// Bit 2 of the done token's status marks an error. rowCount is updated
 						// only for statements that succeeded.
 						flag = ((doneToken.V & 2) != 0);
@@ -1658,7 +1661,7 @@ namespace ruo240C
 					if (flag)
 					{
 						Kza doneInProcToken = (Kza)token;
-						this.N += (long)doneInProcToken.N;
+						this.N = ((this.N < 0L) ? 0L : this.N) + (long)doneInProcToken.N;
 						this.rowCount = (int)doneInProcToken.N;
 					}
 					else
@@ -1725,7 +1728,7 @@ namespace ruo240C
 					if (flag)
 					{
 						KzO doneToken = (KzO)token;
-						this.N += (long)doneToken.H;
+						this.N = ((this.N < 0L) ? 0L : this.N) + (long)doneToken.H;
 					}
 					else
 					{
