@@ -805,7 +805,7 @@ namespace fendavel
 				return;
 			}
 
-			char fourthChar = innerParser.uyV() == 0 || innerParser.uyV() == 7 ? ' ' : delimiters.k();
+			char fourthChar = innerParser != null && (innerParser.uyV() == 0 || innerParser.uyV() == 7) ? ' ' : delimiters.k();
 			char fifthChar = delimiters.a();
 			if (fifthChar == '\0')
 			{
