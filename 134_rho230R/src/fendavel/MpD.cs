@@ -242,6 +242,7 @@ namespace fendavel
 						{
 							child.state = 20;
 							child.element = new Mao();
+							child.element.f(b);
 						}
 					}
 					break;
@@ -346,7 +347,7 @@ namespace fendavel
 					break;
 
 				case 32:
-					parent.parent.segment.KH(element);
+					parent.segment.KH(element);
 					break;
 
 				case 29:
