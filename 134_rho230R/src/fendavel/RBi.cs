@@ -91,7 +91,7 @@ internal class RBi : RBv, xM {
 		}
 		flag=parseResponse;
 		if (!flag){
-			script.JV("responsedata",responseJson);
+			script.JV("responsedata",data == null ? responseJson : System.Text.Encoding.UTF8.GetString(data));
 			script.Qg();
 		}
 		else {
