@@ -420,6 +420,7 @@ internal sealed class RRt : Rks, RkZ, UGn
         }
         catch (System.Exception ex)
         {
+          failed = true;
           string operation = keyword.S.ch("_op", true);
           if (operation == null)
             operation = "";
@@ -743,6 +744,10 @@ internal sealed class RRt : Rks, RkZ, UGn
       cws = false;
       cwr = false;
       cwv = 0;
+      E = false;
+      cxh = false;
+      J = -1;
+      cxg = 1;
       c = false;
       cxk = false;
       cxl = false;
