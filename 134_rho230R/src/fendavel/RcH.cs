@@ -438,7 +438,7 @@ namespace fendavel
 								validColumnString.So(",");
 							}
 							// The values are recorded comma-joined and trimmed, for example "1,2".
-							validColumnString.So(valueString.Trim());
+							validColumnString.So((valueString == null) ? "" : valueString.Trim());
 						}
 						addToConditionColumns(resultValues,value,validColumnString.ToString());
 						if (ret1 != null)
