@@ -315,7 +315,7 @@ namespace rho220r {
                 else {
                   test = !"X448".Equals(value);
                   if (!test) {
-                    key.G.djh = 5;
+                    key.G.B("1.3.101.111");
                   }
                   else {
                     throw new RbQ(271, "Unsupported 'crv' value.");
