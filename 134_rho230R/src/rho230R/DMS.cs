@@ -37,8 +37,14 @@ namespace rho230R
 			privateKeyBlob.g = new Dtx();
 			privateKeyBlob.g.x(this.curveName);
 			privateKeyBlob.g.g = Dtx.H(this.a.T(), privateKeyBlob.g.L());
-			privateKeyBlob.g.b = Dtx.H(this.c.T(), privateKeyBlob.g.L());
-			privateKeyBlob.g.W = Dtx.H(this.F.T(), privateKeyBlob.g.L());
+			if (this.c != null)
+			{
+				privateKeyBlob.g.b = Dtx.H(this.c.T(), privateKeyBlob.g.L());
+			}
+			if (this.F != null)
+			{
+				privateKeyBlob.g.W = Dtx.H(this.F.T(), privateKeyBlob.g.L());
+			}
 			byte[] result = privateKeyBlob.M();
 			return result;
 		}
