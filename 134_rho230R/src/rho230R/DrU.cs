@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace rho230R
 {
@@ -96,9 +97,9 @@ namespace rho230R
 					else
 					{
 						other = (DrU)obj;
-						// object.Equals on arrays compares references, so two distinct seed arrays
-						// with equal bytes make curves unequal.
-						equal = (field.Equals(other.field) && firstCoefficient.Equals(other.firstCoefficient) && secondCoefficient.Equals(other.secondCoefficient) && object.Equals(seed, other.seed));
+						// Seeds are compared byte by byte, so two distinct seed arrays
+						// with equal bytes make curves equal.
+						equal = (field.Equals(other.field) && firstCoefficient.Equals(other.firstCoefficient) && secondCoefficient.Equals(other.secondCoefficient) && ((seed == null) ? (other.seed == null) : (other.seed != null && seed.SequenceEqual(other.seed))));
 					}
 				}
 			}
