@@ -336,7 +336,7 @@ namespace rho230R
             this.p = modulus;
             this.q = subgroupOrder;
             this.generator = new Dpi(1, parameters.G);
-            // Y and X are only overwritten when present. An import without X keeps any private key
+            // Y is only overwritten when present. An import without X clears any private key
             // already held.
             if (parameters.Y != null)
             {
@@ -346,6 +346,10 @@ namespace rho230R
             if (parameters.X != null)
             {
                 this.privateKey = new Dpi(1, parameters.X);
+            }
+            else
+            {
+                this.privateKey = null;
             }
         }
 
@@ -391,8 +395,10 @@ namespace rho230R
             {
                 throw new System.Security.Cryptography.CryptographicException("DSA parameters not set.");
             }
-            // A raw signature must be at least as long as the hash, or r cannot be cut from it.
-            if (rgbSignature.Length < rgbHash.Length)
+            // A raw signature must be at least as long as the byte width of q, or r cannot be cut
+            // from it.
+            int rWidth = this.q.o() / 8;
+            if (rgbSignature.Length < rWidth)
             {
                 return false;
             }
@@ -426,18 +432,18 @@ namespace rho230R
             }
             else
             {
-                // The raw form is split using the hash length as the width of r. A 20-byte hash
+                // The raw form is split using the byte width of q as the width of r. A 160-bit q
                 // with a 40-byte signature gives r = bytes 0..19 and s = bytes 20..39.
-                rBytes = new byte[rgbHash.Length];
-                System.Array.Copy(rgbSignature, 0, rBytes, 0, rgbHash.Length);
-                int sLength = rgbSignature.Length - rgbHash.Length;
+                rBytes = new byte[rWidth];
+                System.Array.Copy(rgbSignature, 0, rBytes, 0, rWidth);
+                int sLength = rgbSignature.Length - rWidth;
                 if (sLength <= 0)
                 {
                     return false;
                 }
 
                 sBytes = new byte[sLength];
-                System.Array.Copy(rgbSignature, rgbHash.Length, sBytes, 0, rgbSignature.Length - rgbHash.Length);
+                System.Array.Copy(rgbSignature, rWidth, sBytes, 0, sLength);
             }
 
             Dpi r = new Dpi(1, rBytes);
