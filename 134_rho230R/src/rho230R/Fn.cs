@@ -715,9 +715,9 @@ namespace rho230R
                 }
             }
             this.ccj = previous;
-            // The rebuilt function always drops its last component by passing null, and it is
-            // rebuilt even when no argument changed.
-            LBz result = new LBz(function.N(), ((LBt)function).K(), arguments, function.aG(), (LGW)null);
+            // The rebuilt function keeps its last component, and it is rebuilt even when no
+            // argument changed.
+            LBz result = new LBz(function.N(), ((LBt)function).K(), arguments, function.aG(), function.K());
             return result;
         }
         protected internal virtual LBt XU(LHE expression)
