@@ -334,14 +334,14 @@ namespace rho230R
 				check = !conditionMatches || !joinTypeMatches;
 				if(check)
 				{
-					result = true;
+					result = false;
 				}
 				else
 				{
-					result = false;
+					result = true;
 				}
 
-				check = !result;
+				check = result;
 				if(check)
 				{
 					// When this link matches, the verdict moves on to the right side.
