@@ -15,13 +15,14 @@ public class LHW : LOA {
     public LHW(OV options):base(options){
     }
     /// <summary>
-    /// Visits this node, each column, then the table. columns must be non-null here, or the foreach
-    /// throws.
+    /// Visits this node, each column if there is a column list, then the table.
     /// </summary>
     public override void Uq(Lij visitor) {
         visitor.UR(this);
-        foreach(LBt column in columns){
-            column.Uq(visitor);
+        if(columns!=null){
+            foreach(LBt column in columns){
+                column.Uq(visitor);
+            }
         }
         visitor.UR(byv);
     }
