@@ -150,9 +150,13 @@ namespace rho230R {
                         LNN.V(result, plainTarget, join.f(), join.e(), join.A(), join.P());
                 }
             } else {
-                // This branch reads source.V() without a null check, so it relies on the source
-                // having a join here.
+                // This branch reads source.V(). A source without a join is returned as rebuilt
+                // above.
                 LHr join = source.V();
+                if (object.Equals(null, join)) {
+                    return result;
+                }
+
                 LGB target = join.B();
                 // Only a nested target is unnested. A null or plain target is passed through to
                 // LNN.V as is.
