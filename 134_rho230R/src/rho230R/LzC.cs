@@ -33,10 +33,10 @@ namespace rho230R
 		}
 		string orSeparator;
 		/// <summary>
-		/// tq and tR share this cache under the same key, so whichever of them runs first fills the
-		/// entry for both.
+		/// tq fills this cache; tR keeps its keys separately in refKeyCache.
 		/// </summary>
 		tAG<string, LML> keyCache = new tAG<string, LML>();
+		tAG<string, LML> refKeyCache = new tAG<string, LML>();
 
 		public tCH[] tq(string catalog, string schema, string table)
 		{
@@ -82,7 +82,7 @@ namespace rho230R
 		{
 			string key = LVx.K(catalog, schema, table);
 
-			if(!keyCache.ContainsKey(key))
+			if(!refKeyCache.ContainsKey(key))
 			{
 				tCH[] keys = new tCH[0];
 				
@@ -111,10 +111,10 @@ namespace rho230R
 				{
 					return keys;
 				}
-				keyCache.e(key, new LML(keys));
+				refKeyCache.e(key, new LML(keys));
 			}
 
-			return keyCache.o(key).o();
+			return refKeyCache.o(key).o();
 		}
 
 		/// <summary>
@@ -158,6 +158,7 @@ namespace rho230R
 		public void c()
 		{
 			keyCache.Clear();
+			refKeyCache.Clear();
 			this.infoCache.Clear();
 			separator = null;
 			orSeparator = null;
