@@ -574,7 +574,7 @@ internal class Lzt {
 			char ch=wg();
 
 			// A CRLF pair is consumed as one line end; a lone CR or LF ends the comment too.
-			if ((ch=='\r')&&('\n'==CurrentChar())) {
+			if ((ch=='\r')&&!wU()&&('\n'==CurrentChar())) {
 				wg();
 				break;
 			}
