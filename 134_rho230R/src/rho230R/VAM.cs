@@ -63,7 +63,7 @@ namespace rho230R
 		}
 		public int N()
 		{
-			int value = this.records.c();
+			int value = this.records == null ? 0 : this.records.c();
 			return value;
 		}
 		public IntPtr s()
@@ -486,13 +486,13 @@ namespace rho230R
 		}
 		/// <summary>
 		/// Copies header fields and a clone of the records. boundStatement and state are not
-		/// copied, so the target keeps its own statement link and state. source.records must not be
-		/// null.
+		/// copied, so the target keeps its own statement link and state. A null source.records leaves
+		/// the target's records null.
 		/// </summary>
 		public void g(VAM source)
 		{
 			this.connection = source.connection;
-			this.records = (source.records.Clone() as VMt);
+			this.records = source.records == null ? null : (source.records.Clone() as VMt);
 			this.allocType = source.allocType;
 			this.arraySize = source.arraySize;
 			this.bindType = source.bindType;
