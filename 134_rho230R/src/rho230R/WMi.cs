@@ -121,7 +121,7 @@ namespace rho230R
 				}
 				else
 				{
-					bool b = AddColumns(N, O.KN().Wq(), cfTable, true);
+					bool b = AddColumns(N, O.KN() != null ? O.KN().Wq() : O.KK().Wq(), cfTable, true);
 					if (!columnsNonDeclared)
 					{
 						columnsNonDeclared = b;
@@ -390,7 +390,7 @@ namespace rho230R
 							{
 								jdbcDataType = 8;
 							}
-							else if (dt.Equals("double"))
+							else if (dt.Equals("string"))
 							{
 								jdbcDataType = 12;
 							}
