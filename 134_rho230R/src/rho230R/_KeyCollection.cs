@@ -369,15 +369,19 @@ namespace rho230R
       if (filter.x())
       {
         LOj<LBL> arguments = new LOj<LBL>();
-        for (int index = 0; index < columnArray.Length; ++index)
+        int column = 0;
+        for (int index = 0; index < columnTypes.Length; ++index)
         {
-          if (columnTypes[index] >= 0)
+          if (columnTypes[index] < 0)
+            continue;
+          if (columnTypes[index] == tyr.od.o.Q())
           {
             arguments.Clear();
-            arguments.Add(columnArray[index]);
+            arguments.Add(columnArray[column]);
             LBz call = new LBz(filter.H(), arguments);
-            columnArray[index] = (LBL) call;
+            columnArray[column] = (LBL) call;
           }
+          ++column;
         }
       }
       // A single column with a single value row becomes "col = v"; anything else becomes a tuple
