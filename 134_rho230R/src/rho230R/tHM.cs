@@ -390,7 +390,7 @@ namespace rho230R
 						return match;
 					}
 					ir secondMatch;
-					secondMatch = tHM.K(nested.y(), target);
+					secondMatch = tHM.K(nested.r(), target);
 					if (secondMatch != tHM.ir.clr)
 					{
 						return secondMatch;
