@@ -467,9 +467,11 @@ namespace rho230R
 					}
 					LBt expansion = CreateAliased(obF);
 					attrName = expansion.K();
-					// The return value is ignored, so an alias is still mapped even when S rejects
-					// the expansion.
-					S(pConf, expansion, true, nameTable, pFrom, sortFormulas, selectListElements, forceDirectMode, attrsToExpand);
+					// When S rejects the expansion, no alias is mapped and the formula stays as is.
+					if (!S(pConf, expansion, true, nameTable, pFrom, sortFormulas, selectListElements, forceDirectMode, attrsToExpand))
+					{
+						attrName = null;
+					}
 				}
 				else
 				{
