@@ -21,18 +21,18 @@ namespace NetSuiteConnector {
 			// The service URL is set first so the envelope is prepared against it; the port URL
 			// set after the body is the one sent to.
 			EnvelopeBuilder.SetUrl(GetServiceUrl());
-			EnvelopeBuilder.SetOperation("attach");
+			EnvelopeBuilder.SetOperation("detach");
 			EnvelopeBuilder.SetNamespace(string.Format("urn:messages_{0}.platform.webservices.netsuite.com", source.GetInput("nsversion")));
 
 
-			// Placeholders: {0} version, {1} and {2} the record being attached to, {3} and {4} the
-			// attached record. Each value is XML-escaped before formatting.
-			string template = @"    <attach xmlns=""urn:messages_{0}.platform.webservices.netsuite.com"">
+			// Placeholders: {0} version, {1} and {2} the record detached from, {3} and {4} the
+			// detached record. Each value is XML-escaped before formatting.
+			string template = @"    <detach xmlns=""urn:messages_{0}.platform.webservices.netsuite.com"">
       <detachReference xsi:type=""platformCore:AttachBasicReference"">
         <platformCore:detachFrom xsi:type=""platformCore:RecordRef"" platformCore:type=""{1}"" platformCore:internalId=""{2}""/>
         <platformCore:detachedRecord xsi:type=""platformCore:RecordRef""  platformCore:type=""{3}"" platformCore:internalId=""{4}""/>
       </detachReference>
-    </attach>
+    </detach>
 ";
 			// The inputs are read with different casing than the names checked by RequireField, so
 			// their lookup relies on GetInput matching names without regard to case.
@@ -44,13 +44,13 @@ namespace NetSuiteConnector {
 			SearchResultHandler handler = new SearchResultHandler(source);
 			ItemList2<string> statusPaths = new ItemList2<string>();
 
-			statusPaths.Add("/envelope/body/attachresponse/writeresponse/status/statusdetail");
+			statusPaths.Add("/envelope/body/detachresponse/writeresponse/status/statusdetail");
 
 			handler.SetStatusPaths(statusPaths);
 
 			ItemList2<string> resultPaths = new ItemList2<string>();
 
-			resultPaths.Add("/envelope/body/attachresponse/writeresponse");
+			resultPaths.Add("/envelope/body/detachresponse/writeresponse");
 			
 			handler.Start(response, resultPaths);
 
