@@ -171,6 +171,8 @@ namespace NetSuiteConnector
 
                 StatementMetadata copy = null;
 
+                int removed = 0;
+
                 ExpressionList<Formula> items = metadata.tt();
 
                 for (int i = 0; i < items.H(); i++)
@@ -247,9 +249,8 @@ namespace NetSuiteConnector
 
                     }
 
-                    // Values are always normalised with the keyed flags, even when the input
-                    // metadata was chosen.
-                    object normalized = this.NormalizeValue(value, this.keyedValueFlags);
+                    // Values are normalised with the flags of the kind of metadata chosen.
+                    object normalized = this.NormalizeValue(value, metadata == statement.KK() ? this.keyedValueFlags : this.inputValueFlags);
 
                     // Reference equality: an unchanged object means nothing needs rewriting.
                     if (normalized == value)
@@ -277,6 +278,8 @@ namespace NetSuiteConnector
                         copy.N().Remove((ReferenceValue)item.tP());
 
                         copy.tt().Remove(item);
+
+                        removed++;
 
                     }
 
@@ -327,7 +330,7 @@ namespace NetSuiteConnector
 
                             }
 
-                            copy.tt().y(i, new ColumnReference(item.A(), item.y(), (SearchFilter)new ReferenceValue(replacement)));
+                            copy.tt().y(i - removed, new ColumnReference(item.A(), item.y(), (SearchFilter)new ReferenceValue(replacement)));
 
                         }
 
