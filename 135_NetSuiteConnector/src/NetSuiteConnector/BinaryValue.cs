@@ -364,7 +364,7 @@ namespace NetSuiteConnector
 			bool mismatch = code != 84;
 			if (!mismatch)
 			{
-				result = (int)payload[0] & 255;
+				result = (sbyte)payload[0];
 			}
 			else
 			{
@@ -393,7 +393,7 @@ namespace NetSuiteConnector
 			bool mismatch = code != 85;
 			if (!mismatch)
 			{
-				result = payload[0] & 255;
+				result = (sbyte)payload[0];
 			}
 			else
 			{
@@ -1329,6 +1329,7 @@ namespace NetSuiteConnector
 					}
 					// The size check serializes the whole value so far, so the short or long list,
 					// map or array code depends on both child count and encoded size.
+					code = typeName.Equals("list") ? 192 : (typeName.Equals("map") ? 193 : 224);
 					bool small = ChildCount() < 255 && GetPayloadLength() < 255;
 					matches = typeName.Equals("list");
 					if (matches)
@@ -1362,11 +1363,11 @@ namespace NetSuiteConnector
 				if (matches)
 				{
 					code = 81;
-					// The byte value is masked to 7 bits, so negative input loses its sign, e.g.
-					// -1 is stored as 127.
+					// The byte value is masked to 8 bits, so negative input wraps, e.g.
+					// -1 is stored as 255.
 					payload = new byte[1]
 					{
-						(byte)(EdiText.kN(valueText) & 127)
+						(byte)(EdiText.kN(valueText) & 255)
 					};
 					return;
 				}
@@ -1381,9 +1382,9 @@ namespace NetSuiteConnector
 				if (matches)
 				{
 					code = 97;
-					// Masking with 32767 drops the sign bit, so a negative short is stored as a
-					// positive value.
-					payload = ToBytes(EdiText.kN(valueText) & 32767, 2);
+					// Masking with 65535 keeps all 16 bits, so a negative short keeps its
+					// sign bit.
+					payload = ToBytes(EdiText.kN(valueText) & 65535, 2);
 					return;
 				}
 				matches = "uint".Equals(typeName);
@@ -1990,45 +1991,32 @@ namespace NetSuiteConnector
 				ByteStream stream = new ByteStream();
 				ByteStream elements = new ByteStream();
 				// The first child's constructor stands for every element, so all children are
-				// expected to share its type, and an array with no children has no first element
-				// to read here.
-				BinaryValue first = (BinaryValue)children[0];
+				// expected to share its type, and an array with no children writes the null
+				// constructor instead.
+				BinaryValue first = (ChildCount() > 0) ? (BinaryValue)children[0] : new BinaryValue(64, null);
 				elements.e(first.SerializeConstructor());
-				for (int i = 0; i < children.Count; i++)
+				for (int i = 0; i < ChildCount(); i++)
 				{
 					byte[] array = ((BinaryValue)children[i]).SerializeValue();
-					// Elements with no body, such as null or the value-free booleans, would
-					// otherwise add nothing, so their type code is written in place of a body.
+					// Elements with no body, such as null or the value-free booleans, add
+					// nothing to the element bytes, since ReadArray reads no body for them.
 					bool noBody = (array == null);
-					if (noBody)
+					if (!noBody)
 					{
-						int elementCode = ((BinaryValue)children[i]).GetCode();
-						bool wide = (elementCode > 255);
-						if (!wide)
-						{
-							array = new byte[1]
-							{
-								(byte)(elementCode & 255)
-							};
-						}
-						else
-						{
-							array = ToBytes(elementCode, 2);
-						}
+						elements.e(array);
 					}
-					elements.e(array);
 				}
-				bool small = (elements.M() < 255 && children.Count <= 255);
+				bool small = (elements.M() < 255 && ChildCount() <= 255);
 				if (!small)
 				{
 					stream.Yi(elements.M() + 4);
-					stream.Yi(children.Count);
+					stream.Yi(ChildCount());
 					stream.e(elements.C());
 				}
 				else
 				{
 					stream.O(elements.M() + 1);
-					stream.O(children.Count);
+					stream.O(ChildCount());
 					stream.e(elements.C());
 				}
 				result = stream.C();
