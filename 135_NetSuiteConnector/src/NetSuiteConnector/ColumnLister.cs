@@ -1026,7 +1026,7 @@ internal class ColumnLister : NetSuiteRequest, IRecordHandler, IResultSink
                     {
                         applies = true;
                     }
-                    else if (this.recordTypeIndex > 0)
+                    else if (this.recordTypeIndex > -1)
                     {
                         if (customizationType.Equals("transactionBodyCustomField"))
                         {
@@ -1719,7 +1719,7 @@ internal class ColumnLister : NetSuiteRequest, IRecordHandler, IResultSink
                 if (column.Parent.IndexOf(',') == -1 && column.Parent.IndexOf("customFieldList") == -1 &&
                     (table.IndexOf('_') == -1 || column.Name.IndexOf('_') == -1))
                 {
-                    this.context.qY("other:childtable", (table.IndexOf('_') == -1 ? table + "_" : TextSlicer.l(table, 0, table.IndexOf('_'))) + column.Parent);
+                    this.context.qY("other:childtable", (table.IndexOf('_') == -1 ? table + "_" : TextSlicer.l(table, 0, table.IndexOf('_') + 1)) + column.Parent);
                 }
                 else
                 {
