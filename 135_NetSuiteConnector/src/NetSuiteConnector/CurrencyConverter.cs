@@ -251,13 +251,13 @@ namespace NetSuiteConnector
                       string periodId = row.Fa("period_internalid")      ;
                       if (!StringUtil.Ot(periodId) && !StringUtil.Ot(subsidiaryId))
                       {
-                          // The cache key is user_account_period_subsidiary. The target subsidiary
-                          // is not part of the key, so an entry cached for one target is reused
-                          // for a later, different target.
+                          // The pending key is user_account_period_subsidiary. The rate cache key
+                          // adds the target subsidiary, so an entry cached for one target is not
+                          // reused for a different target.
                           string key = keyPrefix + periodId + "_" + subsidiaryId    ;
                           // Rows already in the target subsidiary get no entry, so ApplyConversion
                           // leaves their amount unchanged.
-                          if (!targetSubsidiary.Equals(subsidiaryId) && !exchangeRates.ContainsKey(key) && !pending.ContainsKey(key))
+                          if (!targetSubsidiary.Equals(subsidiaryId) && !exchangeRates.ContainsKey(key + "_" + targetSubsidiary) && !pending.ContainsKey(key))
                           {
                               pending.J(key, new CurrencyConverter.RateEntry(periodId, subsidiaryId, targetSubsidiary))   ;
                           }
@@ -471,7 +471,7 @@ namespace NetSuiteConnector
                       }
                       // Entries are cached even when their currency stays unknown, so these pairs
                       // are not searched again.
-                      exchangeRates.J(keyPrefix + entry.PeriodId + "_" + entry.FromSubsidiary, entry);
+                      exchangeRates.J(keyPrefix + entry.PeriodId + "_" + entry.FromSubsidiary + "_" + entry.ToSubsidiary, entry);
                   }
               }
           }
@@ -490,7 +490,7 @@ namespace NetSuiteConnector
                   string subsidiaryId = row.Fa("subsidiary_internalid");
                   string periodId = row.Fa("period_internalid");
                   double amount = StringUtil.yy(row.Fa("amount"), 0.0);
-                  CurrencyConverter.RateEntry entry = exchangeRates.w(keyPrefix + periodId + "_" + subsidiaryId);
+                  CurrencyConverter.RateEntry entry = exchangeRates.w(keyPrefix + periodId + "_" + subsidiaryId + "_" + targetSubsidiary);
                   if (entry != null)
                   {
                       row.qB("originalamount", amount.ToString());
