@@ -677,7 +677,7 @@ namespace NetSuiteConnector {
                         while (num3 < num4) {
                             try {
                                 RecordMetadata tableInfo = (num3 < num) ? tables[num3] : views[num3 - num];
-                                IndexInfo[] found = context.kj(catalog, schema, table);
+                                IndexInfo[] found = context.kj(tableInfo.u(), tableInfo.C(), tableInfo.J());
                                 flag = found != null;
                                 if (flag) {
                                     keys.ja(found);
