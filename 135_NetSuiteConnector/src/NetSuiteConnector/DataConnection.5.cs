@@ -234,7 +234,7 @@ namespace NetSuiteConnector {
                     catalogs = (catalogName == null) ? DW() : new CatalogInfo[] { new CatalogInfo(catalogName, null) };
                     // When catalogs are hidden and none were found, one null catalog stands in so
                     // the schema listing below still runs once.
-                    if (!Options.returnCatalog && catalogs.Length == 0) {
+                    if (!Options.returnCatalog && catalogs != null && catalogs.Length == 0) {
                         catalogs = new CatalogInfo[] { new CatalogInfo(null, null) };
                     }
                     // catalogs can still be null here when DW() returns null.
@@ -708,9 +708,9 @@ namespace NetSuiteConnector {
                     DataConnection.ConnectionSettings settings = connection.GetSettings2();
 
                     bool renumber = DataConnection.IndexOf(connection.GetSettingValue(ConnectionFeature.aq) as string[], "Columns") > -1;
-                    // The rewrite is skipped only when names stay as returned and renumbering is
-                    // off. Renumbering is switched on by listing "Columns" in the aq setting.
-                    if (!(!settings.upperCaseIdentifiers && settings.returnCatalog && settings.returnSchema && !renumber)) {
+                    // The rewrite is skipped when there are no columns, or when names stay as returned
+                    // and renumbering is off. Renumbering is switched on by listing "Columns" in the aq setting.
+                    if (columns != null && !(!settings.upperCaseIdentifiers && settings.returnCatalog && settings.returnSchema && !renumber)) {
                         int ordinal = 0;
                         int index = 0;
                         for (; index < columns.Length; index++) {
