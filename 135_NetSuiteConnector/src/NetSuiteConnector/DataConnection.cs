@@ -1306,6 +1306,7 @@ namespace NetSuiteConnector{
         }
         catch (System.Exception ex) {
           Log(1, LogCategory.Connection, StringUtil.GetErrorMessage(ex), new object[0]);
+          throw;
         }
       }
 
