@@ -46,6 +46,7 @@ namespace NetSuiteConnector
         public static readonly Type ConnectionBuilderType = typeof(NetSuiteConnectionStringBuilder);
 
         private static Dictionary<string, bool> reservedKeywords;
+        private static volatile bool reservedKeywordsReady;
         private static object syncRoot = new object();
 
         /// <summary>
@@ -252,9 +253,9 @@ namespace NetSuiteConnector
         /// </summary>
         public static bool IsReservedKeyword(string name)
         {
-            // Fast path once the set exists. This unlocked read is only sound because the
-            // dictionary is never modified after the first call fills it.
-            if (DriverInfo.reservedKeywords != null) { return DriverInfo.reservedKeywords.ContainsKey(name.ToLower()); }
+            // Fast path once the set is filled. The ready flag is set only after the last Add,
+            // and the dictionary is never modified after that, so this unlocked read is sound.
+            if (DriverInfo.reservedKeywordsReady) { return DriverInfo.reservedKeywords.ContainsKey(name.ToLower()); }
             bool lockTaken = false;
             bool result;
             try
@@ -286,6 +287,7 @@ namespace NetSuiteConnector
                         DriverInfo.reservedKeywords.Add("upsert", true);
                         DriverInfo.reservedKeywords.Add("delete", true);
                         DriverInfo.reservedKeywords.Add("replicate", true);
+                        DriverInfo.reservedKeywordsReady = true;
                     }
                     result = DriverInfo.reservedKeywords.ContainsKey(name.ToLower());
                 }
