@@ -1188,7 +1188,11 @@ namespace NetSuiteConnector
 					}
 				}
 			}
-			catch(Exception){}
+			catch(Exception ex){
+				testState.TestSucceeded=false;
+				testState.ErrorMessage=ex.Message;
+				this.testDialog.DialogResult=System.Windows.Forms.DialogResult.OK;
+			}
 			finally{
 				// Runs on every exit path, including abort, so each test releases its own session.
 				// The session is created per test and never shared with the form's driverSession.
@@ -1943,7 +1947,7 @@ namespace NetSuiteConnector
 						skip=!DsnConfigForm.TryGetDisplayName(key,out string displayName);
 						if(!skip) {
 							configReader.d(this.dataSourceName,"ODBC",key,out string value);
-							skip=!DsnValidator.Q(key);
+							skip=!DsnValidator.Q(value);
 							if(!skip)
 								value=this.ResolveFileValue(value);
 							skip=string.IsNullOrEmpty(value);
@@ -2068,7 +2072,7 @@ namespace NetSuiteConnector
 				while(node!=null) {
 					bool useOwn=node.u==null||!values.ContainsKey(node.u.ToLower());
 					if(!useOwn)
-						builder.Add(values.C(node.u) as string,values.C(node.C));
+						builder.Add(node.u,values.C(node.u.ToLower()));
 					else
 						builder.Add(node.u,node.C);
 					node=navigator.O();
