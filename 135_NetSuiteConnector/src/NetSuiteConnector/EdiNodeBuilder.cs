@@ -336,7 +336,7 @@ namespace NetSuiteConnector {
                     parent.parent.element.s(Data);
                     break;
                 case 32:
-                    parent.parent.node.kC(element);
+                    parent.node.kC(element);
                     break;
                 case 29:
                     parent.element.dc();
