@@ -401,9 +401,9 @@ namespace NetSuiteConnector {
         {
             string name = segment.x();
             CompositeElement schema = segment.N();
-            // Closing names. An end of functional group resets all three pending flags, so a
-            // following group starts its arrays again. An end of transaction set resets only the
-            // segments flag.
+            // Closing names (G is the interchange trailer, b the functional group trailer). An end
+            // of interchange resets all three pending flags, so a following interchange starts its
+            // arrays again. An end of functional group resets only the segments flag.
             if (base.G(name) || b(name))
             {
                 if (b(name))
@@ -412,8 +412,8 @@ namespace NetSuiteConnector {
                     {
                         output.oG();
                     }
-                    // The first close ends the open segments array, unless an inline envelope
-                    // segment already ended it. This one closes the enclosing object.
+                    // The first close ends the open transaction sets array, unless an inline
+                    // envelope segment already ended it. This one closes the enclosing object.
                     output.ow();
                     segmentsArrayPending = true;
                 }
@@ -645,6 +645,7 @@ namespace NetSuiteConnector {
                 }
                 if (isComposite)
                 {
+                    value = null;
                     output.e(TypeTag, "Composite", 2);
                     int subCount = allElements ? component.y() : component.p();
                     for (int subIndex = 0; subIndex < subCount; subIndex++)
@@ -697,9 +698,8 @@ namespace NetSuiteConnector {
                         }
                     }
                 }
-                // Value is left over from the simple-component branch and is never reset for a
-                // complex component. A complex component can therefore repeat the last simple
-                // component's value.
+                // Value holds a simple component's value still to be written. It is reset for a
+                // complex component.
                 if (value != null)
                 {
                     output.e(ValueTag, value.ToString(), 2);
@@ -769,8 +769,8 @@ namespace NetSuiteConnector {
         }
         
         /// <summary>
-        /// Writes nothing when no delimiter set exists or V() reports it empty. innerHandler must
-        /// be set here, because it is dereferenced with no null check.
+        /// Writes nothing when no delimiter set exists or V() reports it empty. When no inner
+        /// handler is set, the writer's own kind is used.
         /// </summary>
         private void WriteDelimiters(IEdiOutput output) 
         {
@@ -779,7 +779,7 @@ namespace NetSuiteConnector {
             {
                 return;
             }
-            int kind = innerHandler.GetNodeKind();
+            int kind = innerHandler != null ? innerHandler.GetNodeKind() : GetNodeKind();
             // Kinds 0 and 7 write a space where the release character goes. An unset repetition
             // character also becomes a space, so the positions stay fixed.
             char releaseChar = kind == 0 || kind == 7 ? ' ' : delimiters.w();
