@@ -43,7 +43,7 @@ namespace NetSuiteConnector {
       PathTracker body = new PathTracker();
       body.FX(String.Format("    <getAsyncResult xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n", config.nn("nsversion")));
       body.FX(String.Format("      <jobId>{0}</jobId>\r\n", config.nn("jobid")));
-      body.FX(String.Format("      <pageindex>{0}</pageindex>\r\n", pageIndex));
+      body.FX(String.Format("      <pageIndex>{0}</pageIndex>\r\n", pageIndex));
       body.FX("    </getAsyncResult>\r\n");
       EnvelopeBuilder.J(body.ToString());
       EnvelopeBuilder.p(this.GetPortUrl());
