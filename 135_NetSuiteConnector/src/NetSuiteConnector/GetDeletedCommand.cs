@@ -266,12 +266,12 @@ private void ProcessRows(string listName, string pageIndex) {
                 pageInfo.Name = row.Fa("searchid");
                 pageInfo.Level = totalPages;
                 store.aP("pageobj", pageInfo);
-                if (page == 0) {
-                    page++;
-                }
-                if (totalPages > page) {
-                    pages.WS("" + (page + 1));
-                }
+            }
+            if (page == 0) {
+                page++;
+            }
+            if (pageInfo.Level > page) {
+                pages.WS("" + (page + 1));
             }
         }
         configSource.Pc();
