@@ -24,9 +24,9 @@ namespace NetSuiteConnector {
       // filters are optional.
       String filters = "";
       if (!StringUtil.Ot(config.nn("filters"))) {
-        // The element name written here is spelled "fitlers", and any change to it alters what the
+        // The element name written here is spelled "filters", and any change to it alters what the
         // service receives.
-        filters = "      <platformCore:fitlers>\r\n" + config.nn("filters") + "      </platformCore:fitlers>\r\n";
+        filters = "      <platformCore:filters>\r\n" + config.nn("filters") + "      </platformCore:filters>\r\n";
       }
 
       // This call is synchronous.
