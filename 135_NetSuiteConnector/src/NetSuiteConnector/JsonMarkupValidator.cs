@@ -15,17 +15,23 @@ namespace NetSuiteConnector {
 				throw ErrorMessages2.CreateException("Input {0} is required.", "url");
 			}
 			string response = null;
+			ConnectorException2 readError = null;
 			try {
-				// Connector errors while reading are swallowed so the content type check below can
-				// report a non-JSON reply instead.
+				// Connector errors while reading are held back so the content type check below can
+				// report a non-JSON reply first.
 				response = new JsonReader().ReadText(stream);
-			} catch (ConnectorException2) {} finally {
+			} catch (ConnectorException2 ex) {
+				readError = ex;
+			} finally {
 				stream.Close();
 			}
 			string contentType = stream.GetContentType();
 			// A missing content type passes; only a type that is present and not JSON is rejected.
 			if ((contentType != null) && (!(contentType.Contains("json")))) {
 				throw FaultFactory.Create("500", "Invalid JSON markup. Expected json, but instead found [{0}].", contentType);
+			}
+			if (readError != null) {
+				throw readError;
 			}
 			if (response != null) {
 				document.Parse(response, "/json/");
