@@ -380,7 +380,13 @@ namespace NetSuiteConnector {
             String query = state.ToString();
             // The values 100, 200 and 500 come from the row limit list, and its first item matches
             // the 100 given here.
-            int limit = StringUtil2.ParseInt(rowLimitSelection.Text, 100);
+            String limitText = null;
+            try {
+                limitText = (String)Invoke(new GetTextHandler(GetControlText), rowLimitSelection);
+            }
+            catch {
+            }
+            int limit = StringUtil2.ParseInt(limitText, 100);
             bool empty = StringUtil2.IsNullOrEmptyText(query) || queryExecutor == null;
             if (empty) {
                 return;
@@ -410,8 +416,13 @@ namespace NetSuiteConnector {
                 // returned; in that case no rows are shown.
                 empty = StringUtil2.IsNullOrEmptyText(request.GetError());
                 if (!empty) {
-                    lbQueryError.Text = String.Format(GetResourceManager().GetString(TableQueryDataLoadErrorKey),
-                                                                            request.GetError());
+                    try {
+                        Invoke(new SetTextHandler(SetControlText), lbQueryError,
+                               String.Format(GetResourceManager().GetString(TableQueryDataLoadErrorKey),
+                                                                            request.GetError()));
+                    }
+                    catch {
+                    }
                     try {
                         Invoke(new SetVisibleHandler(SetControlVisible), lbQueryError, true);
                     }
@@ -511,6 +522,14 @@ namespace NetSuiteConnector {
         /// </summary>
         private void SetControlVisible(Control control, bool newvisible) {
             control.Visible = newvisible;
+        }
+
+        private void SetControlText(Control control, String text) {
+            control.Text = text;
+        }
+
+        private String GetControlText(Control control) {
+            return control.Text;
         }
 
         /// <summary>
@@ -1849,6 +1868,10 @@ namespace NetSuiteConnector {
         #region Delegate
 
         private delegate void SetVisibleHandler(Control control, bool visible);
+
+        private delegate void SetTextHandler(Control control, String text);
+
+        private delegate String GetTextHandler(Control control);
 
         /// <summary>
         /// Control Flags
