@@ -626,12 +626,12 @@ namespace NetSuiteConnector {
         }
 
         private static void InsertDuplicate(ItemList<KeyBase> list, KeyBase item, int index, bool ignoreCase) {
-            // The suffix starts at 2, and rises by one for each following item before a match
-            // stops the scan. Example: "Name" beside one equal entry becomes "Name2".
+            // The suffix starts at 2, and rises by one for each following item that already
+            // carries that suffix. Example: "Name" beside one equal entry becomes "Name2".
             int counter = 2;
             string name = item.IB();
-            while (index < list.cc()) {
-                if (ignoreCase ? TextSlicer.cm(name, list.qP(index).IB()) : name.Equals(list.qP(index).IB()))
+            while (index + 1 < list.cc()) {
+                if (!(ignoreCase ? TextSlicer.cm(name + counter, list.qP(index + 1).IB()) : (name + counter).Equals(list.qP(index + 1).IB())))
                     break;
                 counter++;
                 index++;
