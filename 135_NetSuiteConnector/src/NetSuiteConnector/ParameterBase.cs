@@ -163,6 +163,7 @@ namespace NetSuiteConnector {
     public override void ResetDbType() {
       this.ValueObject = null;
       this.ValueDbType = DbType.Object;
+      this.TypeExplicitFlag = false;
       CachedSize = -1;
       // Sets through the public properties, so overrides in derived classes apply.
       this.ParameterName = null;
