@@ -174,9 +174,12 @@ namespace NetSuiteConnector
 							PendingRecords.Clear();
 							ExecuteSync(new GetListRequest(), config, Record, this);
 							// Only the first reply and the first remaining table are paired.
-							SearchRow row = PendingRecords.C(0);
-							TableSearch table = tables.C(0);
-							table.ScriptId = row.Fa("scriptid");
+							if (PendingRecords.N() > 0)
+							{
+								SearchRow row = PendingRecords.C(0);
+								TableSearch table = tables.C(0);
+								table.ScriptId = row.Fa("scriptid");
+							}
 						}
 					}
 				}
