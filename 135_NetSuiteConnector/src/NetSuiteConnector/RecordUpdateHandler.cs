@@ -332,7 +332,7 @@ namespace NetSuiteConnector
 			object entry = values.T(position);
 			if (!(entry is ElementCollection))
 			{
-				row.qB("valueid", null);
+				row.qB(column, null);
 			}
 			else
 			{
