@@ -84,12 +84,15 @@ namespace NetSuiteConnector {
       }
 
       /// <summary>
-      /// Reads the field, then moves back up by returnPath so the next sibling lookup starts from
-      /// the parent.
+      /// Reads the field, then, if it was found, moves back up by returnPath so the next sibling
+      /// lookup starts from the parent.
       /// </summary>
       protected internal void WriteFieldWithPath(Slot slot, String path, String returnPath, Boolean required) {
-        this.WriteField(slot, path, required);
-        this.RequireField(returnPath, true);
+        Boolean found = this.RequireField(path, required);
+        slot.Set(found ? this.GetCurrentValue() : "");
+        if (found) {
+          this.RequireField(returnPath, true);
+        }
       }
 
       /// <summary>
