@@ -393,6 +393,14 @@ namespace NetSuiteConnector
 						column.Field.e("string");
 					}
 				}
+				if (doublesAsDecimal && column.Field.T().Equals("double"))
+				{
+					dataType = 7;
+				}
+				else
+				{
+					dataType = DateTimeConstants.x(column.Field.T());
+				}
 				int[] sizes = DateTimeConstants.G(Connection, dataType, null, null, null, false);
 				if (forceString)
 				{
@@ -446,8 +454,12 @@ namespace NetSuiteConnector
 				object[] errorArgs = new object[] { StringUtil.kl(ex) };
 				throw ErrorMessages2.CreateException(errorCode, errorText, errorArgs);
 			}
-			catch (System.IO.IOException)
+			catch (System.IO.IOException ex)
 			{
+				string errorCode = "CreateSavedSearchSchema";
+				string errorText = "An error occurred when writing to the file: {0}";
+				object[] errorArgs = new object[] { ex.Message };
+				throw ErrorMessages2.CreateException(errorCode, errorText, errorArgs);
 			}
 		}
 
@@ -493,27 +505,27 @@ namespace NetSuiteConnector
 		private string MapCustomFieldType(string typeName)
 		{
 			string fieldType = "unknown";
-			if (!StringUtil.Ot(fieldType))
+			if (!StringUtil.Ot(typeName))
 			{
-				if (fieldType.Equals("BooleanCustomFieldRef"))
+				if (typeName.Equals("BooleanCustomFieldRef"))
 				{
 					fieldType = "boolean";
 				}
 				else
 				{
-					if (fieldType.Equals("DateCustomFieldRef"))
+					if (typeName.Equals("DateCustomFieldRef"))
 					{
 						fieldType = "datetime";
 					}
 					else
 					{
-						if (fieldType.Equals("DoubleCustomFieldRef"))
+						if (typeName.Equals("DoubleCustomFieldRef"))
 						{
 							fieldType = "double";
 						}
 						else
 						{
-							if (fieldType.Equals("LongCustomFieldRef"))
+							if (typeName.Equals("LongCustomFieldRef"))
 							{
 								fieldType = "integer";
 							}
