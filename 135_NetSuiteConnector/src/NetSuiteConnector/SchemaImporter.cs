@@ -314,7 +314,7 @@ namespace NetSuiteConnector
                             baseType = TextSlicer.cD(baseType, baseType.IndexOf(':') + 1);
                             // Built-in XML Schema bases get no link to another type, but the base
                             // name and prefix are still recorded.
-                            if (!baseNamespace.Equals("http://www.w3.org/2001/XMLSchema"))
+                            if (baseNamespace != null && !baseNamespace.Equals("http://www.w3.org/2001/XMLSchema"))
                             {
                                 complexType.Catalog = baseType;
                                 complexType.Table = basePrefix;
