@@ -44,8 +44,8 @@ namespace NetSuiteConnector
         private IntStack<ParseFrame> frames = new IntStack<ParseFrame>();
 
         /// <summary>
-        /// Shared across the whole reader and never reset. Every dependentRequired block writes
-        /// into this same table, and it is handed to the frame by reference.
+        /// Collects the entries of the current dependentRequired block. It is handed to the frame
+        /// by reference and replaced with a new table once the block ends.
         /// </summary>
         private LookupTable<string, ItemList2<string>> dependentRequired = new LookupTable<string, ItemList2<string>>();
 
@@ -163,8 +163,8 @@ namespace NetSuiteConnector
         }
 
         /// <summary>
-        /// Tokens outside a schema are dropped without calling the base handler, so previousToken
-        /// and lastTokenKind only advance while inSchema is set.
+        /// Tokens outside a schema only reach the base handler, so previousToken and lastTokenKind
+        /// only advance while inSchema is set.
         /// </summary>
         public override void OnEndToken(string token)
         {
@@ -174,6 +174,7 @@ namespace NetSuiteConnector
             bool check = inSchema;
             if (!check)
             {
+                base.OnEndToken(token);
             }
             else
             {
@@ -391,9 +392,10 @@ namespace NetSuiteConnector
                     check = !(currentKind == sectionKind);
                     if (!check)
                     {
-                        // The whole shared dependentRequired table is attached to the frame node,
-                        // including entries from earlier blocks.
+                        // The dependentRequired table of this block is attached to the frame node,
+                        // and a new table is started for the next block.
                         frames.Peek().SetCollectedItems(dependentRequired);
+                        dependentRequired = new LookupTable<string, ItemList2<string>>();
                         this.sectionName = frames.Peek().GetPath();
                         sectionKind = this.GetKeywordKind(this.sectionName);
                     }
