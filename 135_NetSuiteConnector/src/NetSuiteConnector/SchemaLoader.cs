@@ -198,9 +198,9 @@ namespace NetSuiteConnector
 
         private XmlNode GetRecordInfo(XmlNode e) 
         {
-             // The path spells "appInfo" here while GetNotes uses "appinfo"; XPath matching is
-             // case-sensitive, so rules and notes are looked up under different names.
-             XPathSelector schemaPath = new XPathSelector("annotation/appInfo/recordInfo","/");
+             // The path spells "appinfo" as GetNotes does, so rules and notes are looked up under
+             // the same names.
+             XPathSelector schemaPath = new XPathSelector("annotation/appinfo/recordInfo","/");
              XmlNode annotation = e.SelectSegment(schemaPath);
              return annotation;
         }
