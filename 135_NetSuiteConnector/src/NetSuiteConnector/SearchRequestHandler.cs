@@ -221,14 +221,14 @@ namespace NetSuiteConnector
         columns = metadataCache.Columns;
       }
 
-      // Starts empty so that ReadResults takes the join path only when join definitions were
-      // actually parsed in this call. A join query whose maps came from the cache leaves this
-      // empty.
+      // Starts empty so that ReadResults takes the join path only when the query has joins. A
+      // join query whose maps came from the cache reads the join definitions from the builder.
       joinDefinitions = new string[0];
       if (hasJoins)
       {
         if (metadataCache != null && metadataCache.ListEntries != null)
         {
+          joinDefinitions = builder.GetJoinColumns();
           joinTables = metadataCache.ListEntries;
           customFieldMaps = metadataCache.ListFields;
           fieldMaps = metadataCache.RecordFields;
@@ -267,7 +267,7 @@ namespace NetSuiteConnector
             if (metadataCache != null)
             {
               metadataCache.ListEntries = joinTables;
-              metadataCache.ListFields = fieldMaps;
+              metadataCache.ListFields = customFieldMaps;
             }
           }
 
