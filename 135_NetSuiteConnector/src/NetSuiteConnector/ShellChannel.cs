@@ -274,12 +274,19 @@ namespace NetSuiteConnector
 					{
 					case 0:
 					{
-						// When there is no command, step 0 does nothing and the loop only ends
-						// through the G check.
+						// When there is no command, step 0 does nothing; the loop ends through
+						// step 3 when G is false, or through the G check otherwise.
+						kbg = null;
+
 						ac = !EdiText.eU(base.GetCommand());
 
 						if (!ac)
 						{
+							if (!G)
+							{
+								X = 3;
+							}
+
 							break;
 						}
 
