@@ -287,8 +287,8 @@ namespace NetSuiteConnector {
                         if (this.azx == SqlDialect.SuiteQL && IsDateColumn(column))
                         {
                             ExpressionList<SearchFilter> arguments = new ExpressionList<SearchFilter>();
-                            string tableAlias = SourceRegistry.gm(formula.u()).O();
-                            arguments.Add(new ColumnReference(ColumnDescriptor.J(null, null, tableAlias).G(SourceRegistry.gm(formula.u()).b()).O(), text));
+                            string tableAlias = source != null ? source.O() : SourceRegistry.tg().O();
+                            arguments.Add(new ColumnReference(ColumnDescriptor.J(null, null, tableAlias).G(source != null ? source.b() : SourceRegistry.tg().b()).O(), text));
                             string str = (string) SuiteQlDateFormats.C(column.s());
                             if (!StringUtil.Ot(this.connectionProperties.w("SuiteQLDatetimeFormat")) && column.s() == 6)
                             {
@@ -322,11 +322,11 @@ namespace NetSuiteConnector {
                                 // Inside a function the alias would not be valid.
                                 if (this.azx == SqlDialect.SuiteQL && this.scopeStack.V() == 0)
                                 {
-                                    result2 = new ColumnReference(ColumnDescriptor.J(null, null, SourceRegistry.tg().O()).G(SourceRegistry.tg().b()).O(), text, formula.A());
+                                    result2 = new ColumnReference(ColumnDescriptor.J(null, null, source != null ? source.O() : SourceRegistry.tg().O()).G(source != null ? source.b() : SourceRegistry.tg().b()).O(), text, formula.A());
                                 }
                                 else
                                 {
-                                    result2 = new ColumnReference(ColumnDescriptor.J(null, null, SourceRegistry.tg().O()).G(SourceRegistry.tg().b()).O(), text);
+                                    result2 = new ColumnReference(ColumnDescriptor.J(null, null, source != null ? source.O() : SourceRegistry.tg().O()).G(source != null ? source.b() : SourceRegistry.tg().b()).O(), text);
                                 }
                             }
                         }
