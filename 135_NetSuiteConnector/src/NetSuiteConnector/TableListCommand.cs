@@ -13,11 +13,12 @@ public string GetPrefix() {
 public void Execute(ConfigSource source) {
     Initialize(source);
     RecordMetadata[] tables = null;
-    // If the table lookup fails, the exception is swallowed and no rows are returned.
+    // If the table lookup fails, the exception is passed on to the caller.
     try {
         tables = Connection.Wc(null, null, null);
     }
     catch (System.Exception) {
+        throw;
     }
     for (int i = 0; tables != null && i < tables.Length; i++) {
         Context.qY("catalogname", tables[i].u());
