@@ -96,7 +96,7 @@ namespace NetSuiteConnector {
 								QueryNode listType = list.Child;
 								if (listType is BranchNode) {
 									foreach(QueryNode subField in ((BranchNode)listType).Arguments) {
-										if (FindListElement(subField, 0) != null) {
+										if ((FindListElement(subField, 0) != null) && (StringUtil.IsNullOrEmptyText(tableName) || (TextSlicer.EqualsIgnoreCase(listName, field.Prefix) && TextSlicer.EqualsIgnoreCase(subListName, subField.Prefix)))) {
 											source.SetOutput("tablename", record.Prefix + "_" + field.Prefix + "_" + subField.Prefix);
 											source.SetOutput("namespaceuri", record.Source);
 											source.SetOutput("schemafile", record.Label);
@@ -260,7 +260,7 @@ namespace NetSuiteConnector {
 					        // schema under the "Column:Catalog" key.
 					        columns = (BranchNode)schema.Get(field.Column + ":" + field.Catalog);
 					    }
-					} else if (field.Prefix.Equals("criteria") && (searchRecord.Arguments.Get(i).Child != null)) {
+					} else if (field.Prefix.Equals("criteria")) {
 					    if (field.Child != null) {
 					        criteria = (BranchNode)field.Child;
 					    } else {
