@@ -89,19 +89,18 @@ namespace NetSuiteConnector {
           if ("targetNamespace".Equals(CurrentAttributes.N(i))) {
             targetNamespace = CurrentAttributes.J(i);
           }
-          // This nested check only runs while IsAtPath("/definitions") holds, which needs the
-          // exact path, so a deeper import path never reaches it.
-          if (IsAtPath("/definitions/types/schema/import")) {
-            AddSchemaImport("schemaLocation");
-          }
+        }
+        else if (IsAtPath("/definitions/types/schema/import")) {
+          // Import elements are matched at their own full path, beside the root check.
+          AddSchemaImport("schemaLocation");
         }
         else if (IsAtPath("/description")) {
           if ("targetNamespace".Equals(CurrentAttributes.N(i))) {
             targetNamespace = CurrentAttributes.J(i);
           }
-          if (IsAtPath("/description/types/schema/import")) {
-            AddSchemaImport("location");
-          }
+        }
+        else if (IsAtPath("/description/types/schema/import")) {
+          AddSchemaImport("location");
         }
       }
       if (IsAtPath("/definitions/message")) {
