@@ -391,7 +391,7 @@ namespace NetSuiteConnector
                                 // an unquoted value is kept as written.
                                 if ((quote == '"') || (quote == '\''))
                                 {
-                                    while (predicate[position] == quote)
+                                    while (position <= end && predicate[position] == quote)
                                     {
                                         position++;
                                     }
@@ -399,7 +399,7 @@ namespace NetSuiteConnector
                                 quote = predicate[end];
                                 if ((quote == '"') || (quote == '\''))
                                 {
-                                    while (predicate[end] == quote)
+                                    while (end >= position && predicate[end] == quote)
                                     {
                                         end--;
                                     }
@@ -593,6 +593,10 @@ namespace NetSuiteConnector
                 {
                     lastChild = node;
                 }
+                else
+                {
+                    following.previousSibling = node;
+                }
 
                 // The cached child list no longer matches the sibling chain, so it is dropped and
                 // rebuilt on the next GetChildren call.
@@ -712,6 +716,7 @@ namespace NetSuiteConnector
         public void InsertAt(XmlNode node, int index)
         {
             XmlNode previous = GetChildAt(index);
+            node.parent = this;
             InsertAfter(previous, node);
         }
         /// Inserts child node at specified position.
