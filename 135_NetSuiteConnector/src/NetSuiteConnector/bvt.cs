@@ -94,8 +94,8 @@ public dkH ReadSchema(ExecutionContext context) {
 							}
 						}
 					} else {
-						// A namespace URI on the record metadata drops support to Partial, so the
-						// driver finishes the query locally.
+						// A record without a namespace URI drops support to Partial, so the driver
+						// finishes the query locally.
 						if (StringUtil.Ot(metadata.go("other:namespaceuri"))) {
 							result.f(ktE.Partial);
 						} else if (statement.tv() != null && !StringUtil.Ot(metadata.go("other:searchname")) && ("GetAll".Equals(metadata.go("other:searchname")))) {
