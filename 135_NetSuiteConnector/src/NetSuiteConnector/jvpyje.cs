@@ -148,8 +148,8 @@ class RestletSchemaWriter: NetSuiteRequest, IRecordHandler, IResultSink //cerate
 		}
 		string filePath=Connection.DD("Location");//if file path must be written directly to the file system
 		StreamValue fileStream=(StreamValue) config.nB("stream:FileStream");//streamed file output
-		// Disk permission is checked only when the output goes to the folder and not to a stream.
-		if(!StringUtil.Ot(filePath) && fileStream==null)
+		// Disk permission is checked whenever the output goes to the folder.
+		if(!StringUtil.Ot(filePath))
 		{//output goes to the disk
 			Connection.J("diskio","CreateRestletSchema");//check that disk file output is permitted
 		}
@@ -251,8 +251,9 @@ class RestletSchemaWriter: NetSuiteRequest, IRecordHandler, IResultSink //cerate
 		{
 			throw ErrorMessages2.CreateException("CreateSavedSearchSchema","An error occurred when writing to the file: {0}",StringUtil.kl(e));
 		}
-		catch(IOException)
+		catch(IOException e)
 		{
+			throw ErrorMessages2.CreateException("CreateSavedSearchSchema","An error occurred when writing to the file: {0}",e.Message);
 		}
 	}//WriteSchema
 	
