@@ -200,6 +200,8 @@ namespace NetSuiteConnector
       if (lastMapId != ((ConnectionStringDictionary)rrow.Pn()).V())
       {
         ConnectionStringDictionary columnMap = (ConnectionStringDictionary)rrow.Pn();
+        percentColumns = new ItemList<int>();
+        blankColumns = new ItemList<int>();
         int i = -1;
         int j = 0;
         for (; j < columns.C(); j++)
