@@ -20,7 +20,7 @@ namespace NetSuiteConnector
             // Any key other than "OneDriveResourceIndex" goes to the base. For that key, J()
             // decides between storing b() as the new position, which returns an empty string, and
             // reporting the current one.
-            if (!source.d("OneDriveResourceIndex"))
+            if (source.d("OneDriveResourceIndex"))
                 if (!source.J())
                     result = string.Concat(resourceIndex);
                 else
