@@ -56,7 +56,7 @@ namespace System.Data.CData.NetSuite {
 		NetSuiteParameterCollection parameters = new NetSuiteParameterCollection();
 
 		public NetSuiteCommand(String commandText, NetSuiteConnection connection, NetSuiteTransaction transaction) {
-			_sqlParsers = new Dictionary<String, SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+			_sqlParsers = new Dictionary<String, SqlParser>(StringComparer.Ordinal);
 			this.Connection = connection;
 			this.CommandText = commandText;
 			this.Transaction = transaction;
@@ -422,8 +422,8 @@ namespace System.Data.CData.NetSuite {
 			if (_sqlParsers.TryGetValue(key, out sqlSqlParser)) {
 				return (sqlSqlParser);
 			}
-			// Parsers are cached by command text, with keys compared by current culture and
-			// ignoring case.
+			// Parsers are cached by command text, with keys compared ordinally and
+			// case-sensitively.
 			_sqlParsers.Add(key, SqlParser.Parse(commandText));
 			return (_sqlParsers[key]);
 		}
