@@ -2027,9 +2027,11 @@ namespace ZenraRa
           }
           return true;
         } else if (key.StartsWith("_persist_")) {
-          // Dictionary.Add throws when the key already exists, so a second lookup of the same
-          // "_persist_" key fails with ArgumentException.
-          UndocumentedProperties.Add(key, Convert.ToString(value));
+          // A "_persist_" key reports success and returns its stored value, or null when none
+          // was stored.
+          if (UndocumentedProperties.TryGetValue(key, out string stored)) {
+            value = stored;
+          }
           return true;
         } else {
           return false;
