@@ -231,9 +231,12 @@ namespace dno150L
 				{
 					// A session still holding its placeholder id never got cookies; removing it
 					// keeps the pool from filling with dead entries.
-					if (session.A.Equals(placeholderId))
+					lock (syncRoot)
 					{
-						sessions.Remove((object)session);
+						if (session.A.Equals(placeholderId))
+						{
+							sessions.Remove((object)session);
+						}
 					}
 				}
 			}
@@ -374,21 +377,24 @@ namespace dno150L
 				{
 					string existingCookies = response.GetAttr("cookies");
 					bool found = false;
-					for (int i = 0; i < sessions.qr(); i++)
+					lock (syncRoot)
 					{
-						if (!existingCookies.Equals(sessions.a(i).A))
+						for (int i = 0; i < sessions.qr(); i++)
 						{
-							continue;
-						}
+							if (!existingCookies.Equals(sessions.a(i).A))
+							{
+								continue;
+							}
 
-						found = true;
-						if (!sessions.a(i).d)
-						{
-							sessions.a(i).d = true;
-							result = sessions.a(i).A;
-						}
+							found = true;
+							if (!sessions.a(i).d)
+							{
+								sessions.a(i).d = true;
+								result = sessions.a(i).A;
+							}
 
-						break;
+							break;
+						}
 					}
 
 					if (!found)
