@@ -523,7 +523,7 @@ namespace dno150L
 				if (check == true)
 				{ 
 					emitted = true;
-					Dictionary<string, FieldInfo> fieldMap = customFields[tableName];
+					Dictionary<string, FieldInfo> fieldMap = searchFields[tableName];
 					Dictionary<string, FieldInfo> customFieldMap = customFields[tableName];
 					EmitRow(row, 0, null);
 					for (int nameIndex = 0; nameIndex <= (names.g() - 1); nameIndex++)
@@ -535,10 +535,10 @@ namespace dno150L
 							string value = row.i(name, 1);
 							// Removes the 9-character "netsuite:" prefix to get the column name.
 							name = name.Substring(9);
-							check = fieldMap.ContainsKey(name);
+							check = fieldMap.ContainsKey(name.ToLower());
 							if (check == true)
 							{
-								name = fieldMap[name].ColumnName;
+								name = fieldMap[name.ToLower()].ColumnName;
 							}
 							
 							cjq.tt(name, value);
