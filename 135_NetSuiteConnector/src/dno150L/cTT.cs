@@ -136,6 +136,7 @@ namespace dno150L
 								attr += "\r\n";
 							}
 							flag3 = !cert.a().Equals(attr);
+							flag = false;
 							if (!flag3)
 							{
 								flag = true;
