@@ -92,8 +92,8 @@ namespace dno150L
 				input.tt("Label", row.GetAttr("Label"));
 				input.tt("Description", row.GetAttr("description"));
 				input.tt("Help", row.GetAttr("Help"));
-				// The type is null for rows beyond the number of queued refs.
-				input.tt("CustomFieldType", i < fieldTypes.qr() ? fieldTypes.a(i) : null);
+				// Rows beyond the number of queued refs report the given type, or null when none was given.
+				input.tt("CustomFieldType", i < fieldTypes.qr() ? fieldTypes.a(i) : input.qy("customfieldtype"));
 				input.tt("AccessLevel", row.GetAttr("AccessLevel"));
 				input.tt("CheckSpelling", row.GetAttr("CheckSpelling"));
 				input.tt("DefaultChecked", row.GetAttr("DefaultChecked"));
