@@ -107,10 +107,9 @@ namespace dno150L
 				// criteria; otherwise the saved search id is sent as an attribute.
 				if (!cwv.cb(queryString))
 				{
-					search = "<search xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n  <searchRecord xmlns:platformSearch=\"{1}\" xsi:type=\"platformSearch:{2}\">\r\n" +
+					search = string.Format("<search xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n  <searchRecord xmlns:platformSearch=\"{1}\" xsi:type=\"platformSearch:{2}\">\r\n", version, namespaceUri, searchName) +
 						queryString +
 						"  </searchRecord>\r\n</search>";
-					search = string.Format(search, version, namespaceUri, searchName);
 				}
 				else {
 					this.g.SetAttr("searchid", input.qy("SavedSearchId"));
