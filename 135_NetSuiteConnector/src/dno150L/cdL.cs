@@ -517,10 +517,10 @@ namespace dno150L {
     private void WriteCustomFieldValue(cOi output, cdh field, string indent) {
       // Each id attribute and the name element are written only when non-empty. An entry with
       // nothing set becomes an empty value element.
-      string internalIdAttribute = !field.R.Equals("") ? "platformCore:internalId=\"" + field.R + "\" " : "";
-      string externalIdAttribute = !field.G.Equals("") ? "platformCore:externalId=\"" + field.G + "\" " : "";
-      string typeIdAttribute = !field.G.Equals("") ? "platformCore:typeId=\"" + field.M + "\" " : "";
-      string nameElement = !field.i.Equals("") ? "<platformCore:name>" + field.i + "</platformCore:name>" : "";
+      string internalIdAttribute = !field.R.Equals("") ? "platformCore:internalId=\"" + cwv.cN(field.R) + "\" " : "";
+      string externalIdAttribute = !field.G.Equals("") ? "platformCore:externalId=\"" + cwv.cN(field.G) + "\" " : "";
+      string typeIdAttribute = !field.M.Equals("") ? "platformCore:typeId=\"" + cwv.cN(field.M) + "\" " : "";
+      string nameElement = !field.i.Equals("") ? "<platformCore:name>" + cwv.cN(field.i) + "</platformCore:name>" : "";
 
       output.eG(String.Format(indent + "  <platformCore:value {0}{1}{2}>{3}</platformCore:value>\r\n", internalIdAttribute, externalIdAttribute, typeIdAttribute, nameElement));
     } // WriteCustomFieldValue
@@ -944,7 +944,7 @@ namespace dno150L {
           string externalIdAttribute = !field.G.Equals("") ? "platformCore:externalId=\"" + field.G + "\" " : "";
           // The reference is written as an element named after the field, carrying its internal
           // id, external id, type and name.
-          string typeAttribute = !field.G.Equals("") ? "platformCore:type=\"" + field.M + "\" " : "";
+          string typeAttribute = !field.M.Equals("") ? "platformCore:type=\"" + field.M + "\" " : "";
           string nameElement = !field.i.Equals("") ? "<platformCore:name>" + field.i + "</platformCore:name>" : "";
 
           fields.eG(string.Format("        <platformInsert:{0} {1}{2}{3}>{4}</platformInsert:{0}>\r\n", field.q, internalIdAttribute, externalIdAttribute, typeAttribute, nameElement));
@@ -1181,7 +1181,7 @@ namespace dno150L {
             elementName = ckz.c(elementName, 0, elementName.IndexOf('.'));
 
             if (path[i].IndexOf('#') > 0) {
-              elementName += path[i].IndexOf('#');
+              elementName += path[i].Substring(path[i].IndexOf('#'));
             }
           }
 
@@ -2164,6 +2164,7 @@ namespace dno150L {
           }
 
           pending = 0;
+          g.ClearAttrs("record");
         }
       }
 
@@ -2294,7 +2295,7 @@ namespace dno150L {
 
         // Only the first response is stored; one async submission gives one job id and status.
         cPv job = (cPv)cjp.T(0);
-        tables.R(tableName, infoColumns, new string[] { job.GetAttr("netsuite:jobid"), job.GetAttr("netsuite:status"), tableName });
+        tables.R("Info#TEMP", infoColumns, new string[] { job.GetAttr("netsuite:jobid"), job.GetAttr("netsuite:status"), tableName });
 
         cjp.Clear();
       }
