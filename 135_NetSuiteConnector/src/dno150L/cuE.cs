@@ -280,8 +280,8 @@ namespace dno150L {
                      }
                   }
                   // name is the qualified element name passed to the callback. AddMember files the
-                  // member as an element or an attribute by this name.
-                  this.AddMember( complexType,name,member ); 
+                  // member as an element or an attribute by its local name.
+                  this.AddMember( complexType,this.StripPrefix( name ),member ); 
                } else if ( this.path.ToString(  ).Equals( "/schema/complexType/complexContent/extension" ) ) { 
                   string baseType=this.GetAttribute( "base" ); 
                   string basePrefix=""; 
@@ -351,9 +351,9 @@ namespace dno150L {
       public void M(string uri,string localName,string name,bool isEmpty) { 
          if ( this.error == null ) { 
             this.path.K( this.path.ToString(  ).LastIndexOf( '/' ) ); 
-            // section and the current type are cleared only once the path no longer starts with
-            // "/schema", which means the root element has closed.
-            if ( !( this.section < 0 || this.path.ToString(  ).ToLower(  ).StartsWith( "/schema".ToLower(  ) ) ) ) { 
+            // section and the current type are cleared once the path no longer starts with
+            // "/schema/", which means a top-level block or the root element has closed.
+            if ( !( this.section < 0 || this.path.ToString(  ).ToLower(  ).StartsWith( "/schema/".ToLower(  ) ) ) ) { 
                this.section=-1; 
                this.currentTypeName=""; 
             }
@@ -526,13 +526,15 @@ namespace dno150L {
                   importer.Q( content,location ); 
                   // The file is parsed before it is written, so a schema that fails to parse is
                   // never saved to the cache.
-                  fileName=folder+fileName; 
-                  try { 
-                     cwv.E( content,fileName ); 
-                  } catch ( Exception writeError ) { 
-                     cTu.c( this.clj,"Encountered an error when attempting to write to file "+fileName+".",2 ); 
-                     if ( this.throwOnFileError ) { 
-                        throw new cwc( cwv.fx( writeError ) ); 
+                  if ( !cwv.cb( folder ) ) { 
+                     fileName=folder+fileName; 
+                     try { 
+                        cwv.E( content,fileName ); 
+                     } catch ( Exception writeError ) { 
+                        cTu.c( this.clj,"Encountered an error when attempting to write to file "+fileName+".",2 ); 
+                        if ( this.throwOnFileError ) { 
+                           throw new cwc( cwv.fx( writeError ) ); 
+                        }
                      }
                   }
                } else { 
