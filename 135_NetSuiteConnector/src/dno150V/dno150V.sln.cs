@@ -332,9 +332,11 @@ namespace dno150V {
                             node = rows.b();
                             node.s.Add(status);
                         } else if (name.Equals("code")) {
-                            status.R = "ErrorCode";
+                            pTC code = new pTC();
+                            code.R = "ErrorCode";
+                            code.U = pfz.LZ(elementText.ToString());
                             node = rows.b();
-                            node.s.Add(status);
+                            node.s.Add(code);
                         }
                     } else {
                         if (name.Equals("message") &&
@@ -702,7 +704,14 @@ namespace dno150V {
                 if (!pfz.Lp(node.U)) {
                     output.Es(pfz.LX(node.U));
                 }
-                output.Es("</" + C(rowName) + ">");
+                if (openTag) {
+                    if (prefix.IndexOf('_') != -1 || pfz.Lp(tablePrefix)) {
+                        output.Es("</" + C(rowName) + ">");
+                    }
+                    else {
+                        output.Es("</" + tablePrefix + "_" + C(rowName) + ">");
+                    }
+                }
             }
             else {
                 bool wrapRows = (rowName.Equals("Row") || aggregatePaths.Contains(prefix.ToLower())) && pfz.Lp(node.U);
@@ -714,7 +723,7 @@ namespace dno150V {
                     pTC child = node.s.ER(i);
                     // At the top, aggregate children are both pushed as their own column and
                     // written inline.
-                    if (top && aggregatePaths.Contains(prefix + "_" + child.R.ToLower())) {
+                    if (top && aggregatePaths.Contains(prefix.ToLower() + "_" + child.R.ToLower())) {
                         plw xml = new plw();
                         WriteAggregate(child, xml, "", prefix + "_", indexes, true);
                         int childIndex = (int)indexes.i(prefix + "_" + C(child.R));
