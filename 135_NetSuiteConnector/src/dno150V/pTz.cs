@@ -412,8 +412,10 @@ namespace dno150V {
     /// </summary>
     private void PushColumns(prq columns, String type, String ns, bool list, plM c1, plM c2, String reference, String basicprefix, String nonbasicprefix)
     {
+      bool parentList = list;
       for (int i = 0; i < columns.C(); i++)
       {
+        list = parentList;
         String bprefix = "";
         String nbprefix = "";
         String reference2 = "";
