@@ -320,7 +320,7 @@ namespace dno150W
 			if (qualifiedName.IndexOf (':') != -1) {
 				return CVK.m (qualifiedName , 0 , qualifiedName.IndexOf (':'));
 			}
-			return qualifiedName;
+			return "";
 		}
 
 		private CsT FindParent (string lowerParentPath, string parentPath)
@@ -421,7 +421,7 @@ namespace dno150W
 							}
 						}
 					}
-					if (listIndex > 0) {
+					if (listIndex >= 0) {
 						CsT list = record.j.j (listIndex);
 						for (int item = 0; item < list.j.F (); item++) {
 							EmitRow (record, listIndex, item);
@@ -611,7 +611,7 @@ namespace dno150W
 				string attributeName = (string)attributeNames.iX ();
 				string value = node.b.d (attributeName);
 				if (!CEu.rD (value)) {
-					xml.wh (indent + "<" + columnPrefix + "_" + YY (attributeName) + ">" + value + "</" + columnPrefix + "_" + YY (attributeName) + ">\r\n");
+					xml.wh (indent + "<" + columnPrefix + "_" + YY (attributeName) + ">" + CEu.rE (value) + "</" + columnPrefix + "_" + YY (attributeName) + ">\r\n");
 				}
 			}
 			// An element tag is written only for rows, aggregates, or elements with text. Plain
@@ -630,7 +630,9 @@ namespace dno150W
 				if (!CEu.rD (node.Y)) {
 					xml.wh (CEu.rE (node.Y));
 				}
-				xml.wh ("</" + YY (tagName) + ">");
+				if (open) {
+					xml.wh ("</" + YY (tagName) + ">");
+				}
 			} else {
 				bool nested = (tagName.Equals ("Row") || aggregatePaths.Contains (prefix.ToLower ())) && CEu.rD (node.Y);
 				for (int index = 0; index < count; index++) {
