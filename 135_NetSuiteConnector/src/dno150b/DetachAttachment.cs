@@ -89,12 +89,12 @@ internal class DetachAttachment : kWg, IConnectionMethod {
     // Inputs are placed into the XML as given, with no escaping. Argument order matters: {1} and
     // {2} are the record detached from, {3} and {4} the attachment.
     _oSOAPMgr.createMessage(System.String.Format(
-      "    <attach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n" +
+      "    <detach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n" +
       "      <detachReference xsi:type=\"platformCore:AttachBasicReference\">\r\n" +
       "        <platformCore:detachFrom xsi:type=\"platformCore:RecordRef\" platformCore:type=\"{1}\" platformCore:internalId=\"{2}\"/>\r\n"+
       "        <platformCore:detachedRecord xsi:type=\"platformCore:RecordRef\"  platformCore:type=\"{3}\" platformCore:internalId=\"{4}\"/>\r\n"+
       "      </detachReference>\r\n" +
-      "    </attach>\r\n",
+      "    </detach>\r\n",
       this.m_oParams.NA("version"),
       this.m_oParams.NA("detachFromRecordType"),
       this.m_oParams.NA("detachFromInternalId"),
