@@ -297,7 +297,7 @@ internal class ListNativeTables: kWg, IConnectionMethod {
             oSearchFields = (kWN)oSchemaFileRecords.M(oBasicField.b + ":" + oBasicField.A);
           }
         }
-        else if (oBasicField.c.Equals("criteria") && ((kWJ)oField.o.W(i)).w != null) {
+        else if (oBasicField.c.Equals("criteria")) {
           if (oBasicField.w != null) {
             oCriteriaFields = (kWN)oBasicField.w;
           }
@@ -398,6 +398,7 @@ internal class ListNativeTables: kWg, IConnectionMethod {
   /// </summary>
   private void addFields(kBd oParentTable, string sParamPrefix, string sParentPath, bool bOnList, kBc htSearchMap, kBc htSearchAdvancedMap,
     string sSearchColumn, string sCriteriaType, string sCriteriaColumnName) {
+    bool bParentOnList = bOnList;
 
     for (int j = 0; j < oParentTable.T(); j++) {
       string sSearchType = "";
@@ -433,8 +434,9 @@ internal class ListNativeTables: kWg, IConnectionMethod {
       }
 
 
-      // Once set, bOnList stays true for the remaining siblings of this call, since it is a
-      // parameter reused across the loop.
+      // bOnList starts from the parent's value for each sibling, so only a repeating field and
+      // its descendants are marked as on a list.
+      bOnList = bParentOnList;
       if (!(kJe.kx(oCurField.k) || oCurField.k.Equals("1") || !kJe.kx(this._sSublist) && (kTu.y(this._sSublist, oCurField.c) || sParentPath.EndsWith(_sSublist + ",")))) {
         bOnList = true;
       }
