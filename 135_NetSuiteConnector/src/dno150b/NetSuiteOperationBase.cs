@@ -619,7 +619,7 @@ namespace dno150b
 			// elements are escaped.
 			string internalId = ((!reference.h.Equals("") ? ("platformCore:internalId=\"" + SecurityElement.Escape(reference.h)) + "\" " : ""));
 			string externalId = ((!reference.I.Equals("") ? ("platformCore:externalId=\"" + SecurityElement.Escape(reference.I)) + "\" " : ""));
-			string typeId = ((!reference.I.Equals("") ? ("platformCore:typeId=\"" + SecurityElement.Escape(reference.r)) + "\" " : ""));
+			string typeId = ((!reference.r.Equals("") ? ("platformCore:typeId=\"" + SecurityElement.Escape(reference.r)) + "\" " : ""));
 			string name = ((!reference.e.Equals("") ? (("<platformCore:name>" + kJe.kZ(reference.e)) + "</platformCore:name>") : ""));
 
 			output.Kl(string.Format(indent + "  <platformCore:value {0}{1}{2}>{3}</platformCore:value>\r\n", internalId, externalId, typeId, name));
@@ -1142,7 +1142,7 @@ namespace dno150b
 					reference = (kHl)references.M(keys.Nr());
 					string internalId = (!reference.h.Equals("") ? "platformCore:internalId=\"" + SecurityElement.Escape(reference.h) + "\" " : "");
 					string externalId = (!reference.I.Equals("") ? "platformCore:externalId=\"" + SecurityElement.Escape(reference.I) + "\" " : "");
-					string type = (!reference.I.Equals("") ? "platformCore:type=\"" + SecurityElement.Escape(reference.r) + "\" " : "");
+					string type = (!reference.r.Equals("") ? "platformCore:type=\"" + SecurityElement.Escape(reference.r) + "\" " : "");
 					string name = (!reference.e.Equals("") ? "<platformCore:name>" + kJe.kZ(reference.e) + "</platformCore:name>" : "");
 					fields.Kl(string.Format("        <platformInsert:{0} {1}{2}{3}>{4}</platformInsert:{0}>\r\n", reference.A, internalId, externalId, type, name));
 				}
@@ -1203,7 +1203,7 @@ namespace dno150b
 				fieldName = kTu.S(path, 0, path.IndexOf('.'));
 				part = kTu.a(path, (path.IndexOf('.') + 1));
 			}
-			else
+			else if (path.IndexOf(',') > -1)
 			{
 				fieldName = kTu.S(fieldName, 0, fieldName.LastIndexOf(','));
 				part = kTu.a(path, (path.LastIndexOf(',') + 1));
@@ -2856,8 +2856,8 @@ namespace dno150b
 
 				pending++;
 
-				// A batch is sent each time batchSize records are pending. Records stay on
-				// RequestProps between batches. For example, 2500 records with a batch size of
+				// A batch is sent each time batchSize records are pending. Records are removed from
+				// RequestProps after each batch. For example, 2500 records with a batch size of
 				// 1000 give two batches of 1000 inside the loop and one of 500 after it.
 				if (pending == batchSize)
 				{
@@ -2869,6 +2869,7 @@ namespace dno150b
 						responses.Add(Results.W(j));
 					}
 
+					RequestProps.ClearAttrs("record");
 					pending = 0;
 				}
 			}
@@ -2876,7 +2877,7 @@ namespace dno150b
 			if (pending != 0)
 			{
 				Results.Clear();
-				((kli)Session).fK(serviceMethod, RequestProps, output);
+				Execute(serviceMethod, Session, RequestProps, output);
 
 				for (int j = 0; (j < Results.T()); j++)
 				{
