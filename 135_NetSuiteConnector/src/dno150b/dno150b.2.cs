@@ -904,9 +904,8 @@ namespace dno150b
 					        value = record.R(sourcePrefix + "customfieldlist_customfield_value_name", i);
 				        }
 
-				        // This lookup uses fieldId as read, not the lowercased key, and for an
-				        // entry with an empty id it is not the same lookup as the one above.
-				        ColumnMetadata valueColumn = customColumnMap.a(fieldId);
+				        // This lookup uses the lowercased key, the same lookup as the one above.
+				        ColumnMetadata valueColumn = customColumnMap.a(key);
 
                         if (!(!valueColumn.InternalType.Equals("_date") || kJe.kx(value)))
 				        {
