@@ -86,7 +86,7 @@ namespace dno150b
       request.Kl(string.Format("    <getAsyncResult xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n", input.NA("version")));
       // jobid and pageindex are inserted into the XML as given, with no conversion.
       request.Kl(string.Format("      <jobId>{0}</jobId>\r\n", input.NA("jobid")));
-      request.Kl(string.Format("      <pageindex>{0}</pageindex>\r\n", input.NA("pageindex")));
+      request.Kl(string.Format("      <pageIndex>{0}</pageIndex>\r\n", input.NA("pageindex")));
       request.Kl("    </getAsyncResult>\r\n");
 
       b.W(request.ToString());
