@@ -105,7 +105,7 @@ namespace dno150b {
         // When no server message could be extracted, only the transport error is thrown. Otherwise
         // both texts are joined using the "Inner Exception" template found in the message table.
         if(kJe.kx(message)) throw new kJN(kJe.TP(ex));
-        else throw kvB.q("{0}\r\n Inner Exception: {1}",kJe.TP(ex),message);
+        else throw kvB.q("Core","{0}\r\n Inner Exception: {1}",kJe.TP(ex),message);
       }finally {
         // The client is released on every path, including success and both kinds of throw.
         if (!client.q()) client.d();
