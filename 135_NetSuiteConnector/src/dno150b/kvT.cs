@@ -412,9 +412,11 @@ namespace dno150b
 							skip = !name.Equals("code");
 							if (!skip)
 							{
-								status.o = "ErrorCode";
+								kWi code = new kWi();
+								code.o = "ErrorCode";
+								code.k = kJe.Tl(this.textBuffer.ToString());
 								kWi record = this.records.U();
-								record.I.Add(status);
+								record.I.Add(code);
 							}
 						}
 					}
@@ -476,7 +478,7 @@ namespace dno150b
 			}
 			else
 			{
-				result = qualifiedName;
+				result = "";
 			}
 			return result;
 		}
@@ -976,7 +978,11 @@ namespace dno150b
 				{
 					xml.Kl(kJe.kZ(node.k));
 				}
-				xml.Kl("</" + this.H(elementName) + ">");
+				skip = (!elementName.Equals("Row") && !this.aggregatePaths.Contains(path.ToLower()) && kJe.kx(node.k));
+				if (!skip)
+				{
+					xml.Kl("</" + this.H(elementName) + ">");
+				}
 				return;
 			}
 			for (int i = 0; i < count; i++)
