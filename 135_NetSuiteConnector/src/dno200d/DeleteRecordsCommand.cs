@@ -294,10 +294,10 @@ namespace dno200d {
 
                         for (int fieldIndex = 0; fieldIndex < fieldNames.Length; fieldIndex++) {
                             if (columnsToClear.Contains(fieldNames[fieldIndex].ToLower())) {
-                                // The list id is treated as a one-based position. Subtracting i
-                                // accounts for entries of this record already handled, so with ids
-                                // 2 and 3 the slots cleared are 1 and 1.
-                                record.iP(fieldNames[fieldIndex], null, position - i - 1);
+                                // The list id is treated as a one-based position. Slots are nulled
+                                // rather than removed, so positions do not shift and with ids
+                                // 2 and 3 the slots cleared are 1 and 2.
+                                record.iP(fieldNames[fieldIndex], null, position - 1);
                             }
                         }
                     }
