@@ -72,10 +72,10 @@ if (this.columnCount == 0)
 throw evU.q("500", "Unable to read the Restlet response. Only restlets that return a paged search result are supported at this time.", new object[0]);
 }
 
-string fileName = tableName + ".rsd";
+string fileName = System.IO.Path.Combine(location, tableName + ".rsd");
 wyt script = new wyt();
 script.bd("<api:script xmlns:api=\"http://apiscript.com/ns?v1\">\r\n\r\n");
-script.bd("  <api:info title=\"" + tableName + "\" other:version=\"20\" description=\"" + description + "\">\r\n\r\n");
+script.bd("  <api:info title=\"" + Av.eD(tableName) + "\" other:version=\"20\" description=\"" + Av.eD(description) + "\">\r\n\r\n");
 script.bd(this.schemaAttributes);
 script.bd("  </api:info>\r\n\r\n");
 // The ids are escaped before they go into attribute values, so a quote in an id cannot end the
@@ -92,9 +92,9 @@ script.bd("</api:script>");
 
 Av.t(cmo, script.ToString(), fileName, false);
 cmo.MK("result", "success");
-cmo.MK("schemafile", location);
+cmo.MK("schemafile", fileName);
 cmo.MK("columns", "" + this.columnCount);
-cmo.MJ("Schema: " + tableName + ".rsd", "The schema " + location + " was created.");
+cmo.MJ("Schema: " + tableName + ".rsd", "The schema " + fileName + " was created.");
     }
     public string oJ() {
 string result = "";
