@@ -232,7 +232,7 @@ location += fileName;
 
 wyt script = new wyt();
 script.bd("<api:script xmlns:api=\"http://apiscript.com/ns?v1\">\r\n\r\n");
-script.bd("  <api:info title=\"" + tableName + "\" description=\"" + description + "\" other:version=\"20\">\r\n\r\n");
+script.bd("  <api:info title=\"" + tableName + "\" description=\"" + Av.eD(description) + "\" other:version=\"20\">\r\n\r\n");
 AppendColumns(script, sortedSavedColumns);
 AppendColumns(script, sortedCustomColumns);
 script.bd("  </api:info>\r\n\r\n\r\n\r\n");
@@ -318,15 +318,15 @@ cmn.Add(field);
 #region SavedQuery Methods
 
 /// <summary>
-/// The type argument is never read, so this always returns string, and the "unknown" branch at its
-/// call site is never reached.
+/// Maps a declared custom field type to a column type; an empty type gives "unknown".
 /// </summary>
 private string MapCustomFieldType(string type)
 {
 //
 string dataType = "unknown";
-if (!Av.ky(dataType))
+if (!Av.ky(type))
 {
+dataType = type;
 if (dataType.Equals("BooleanCustomFieldRef"))
 {
 dataType = "boolean";
