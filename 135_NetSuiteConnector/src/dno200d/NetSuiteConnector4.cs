@@ -332,7 +332,7 @@ namespace dno200d {
                 parentnode.MK("datatype", lvSchemaSrc[c].D() + "");
                 parentnode.MK("length", lvSchemaSrc[c].h() + "");
                 parentnode.MK("numericprecision", lvSchemaSrc[c].e() + "");
-                parentnode.MK("numericprecision", lvSchemaSrc[c].Y() + "");
+                parentnode.MK("numericscale", lvSchemaSrc[c].Y() + "");
                 parentnode.MK("isnullable", lvSchemaSrc[c].Ir() + "");
                 parentnode.MK("description", lvSchemaSrc[c].In());
                 parentnode.MK("ordinal", lvSchemaSrc[c].m() + "");
