@@ -106,9 +106,9 @@ namespace dno200d {
                     int index = enumerator.Current;
                     if (values.B() > index) {
                         object value = values.n(index);
-                        if (value is string) {
+                        if (value is string && ((string) value).Length > 0) {
                             // Drops the last character of percent values, e.g. "12.5%" becomes
-                            // "12.5". An empty string would make Substring throw.
+                            // "12.5". An empty string is left as it is.
                             values.T(index, ((string) value).Substring(0, ((string) value).Length - 1));
                         }
                     }
