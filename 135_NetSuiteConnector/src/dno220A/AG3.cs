@@ -65,8 +65,8 @@ namespace dno220A
     }
 
     /// <summary>
-    /// Copies every field except k into target, then sets this.k from the copied values, so the key
-    /// lands on this object, not on target.
+    /// Copies every field except k into target, then sets target.k from the copied values, so the key
+    /// lands on target.
     /// </summary>
     public void L(BRS target)
     {
@@ -97,16 +97,16 @@ namespace dno220A
       bool check = !target.c.Equals("_multipleSelect") && !target.c.Equals("_document") && !target.c.Equals("_image") && !target.c.Equals("_listRecord") && !target.p.EndsWith(",name") || !target.H.EndsWith("_name");
 
       if (!check)
-        k = name.ToLower().Substring(0, name.LastIndexOf('_'));
+        target.k = name.ToLower().Substring(0, name.LastIndexOf('_'));
       else
       {
         // Reads this rather than target; after the copy both hold the same values.
         check = (this.H.IndexOf('_') <= 0 || this.p.IndexOf('.') <= 0) && (!c.Equals("_multipleSelect") && !c.Equals("_document") && !c.Equals("_image") && !c.Equals("_listRecord") || !(this.H.IndexOf('_') > -1));
 
         if (!check)
-          k = name.ToLower().Substring(0, name.LastIndexOf('_'));
+          target.k = name.ToLower().Substring(0, name.LastIndexOf('_'));
         else
-          k = this.H.ToLower();
+          target.k = this.H.ToLower();
       }
     }
   }
