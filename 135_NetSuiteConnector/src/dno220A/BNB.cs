@@ -276,19 +276,23 @@ namespace dno220A {
 					} else if (columnInfo != null && this.IsDateType(columnInfo)) {
 						// The literal is parsed as a date, written with the .NET pattern, then
 						// wrapped in TO_DATE or TO_TIMESTAMP_TZ with the SQL pattern. For example,
-						// a date value becomes TO_DATE('2021-03-05', 'YYYY-MM-DD').
+						// a date value becomes TO_DATE('2021-03-05', 'YYYY-MM-DD'). With a custom
+						// datetime pattern the value is written as "yyyy-MM-dd HH:mm:ss", the layout
+						// that pattern has to describe.
 						var date = TN.q(value.L(""), false, true);
 						var parameters = new yRM<yRi>();
 
 						var format = sqlDateFormats.b(columnInfo.N()) as string;
+						var layout = netDateFormats.b(columnInfo.N()) as string;
 						if (ap.uW(this.properties.E("SuiteQLDatetimeFormat")) == false && columnInfo.N() == 6) {
 							format = this.properties.E("SuiteQLDatetimeFormat");
+							layout = "yyyy-MM-dd HH:mm:ss";
 						} else if (ap.uW(this.properties.E("SuiteQLDateFormat")) == false && columnInfo.N() == 5) {
 							format = this.properties.E("SuiteQLDateFormat");
 						}
 
 						parameters.Add(
-							new yNN(yNC.Im, date.lv(netDateFormats.b(columnInfo.N()) as string))
+							new yNN(yNC.Im, date.lv(layout))
 						);
 						parameters.Add(new yNN(yNC.Bl, format));
 
