@@ -176,8 +176,10 @@ namespace dno220A
                             basePrefix = UvU.C(baseType, 0, baseType.IndexOf(':'));
                             baseType = UvU.K(baseType, baseType.IndexOf(':') + 1);
                         }
-                        simpleType.G = basePrefix;
-                        simpleType.O = baseType;
+                        if (!ap.uW(GetAttribute("base"))) {
+                            simpleType.G = basePrefix;
+                            simpleType.O = baseType;
+                        }
                     }
                     else if (currentPath.Equals(schemaPath + "/simpleType/restriction/enumeration") || currentPath.Equals(schemaPath + "/element/simpleType/restriction/enumeration") || currentPath.Equals(schemaPath + "/simpleType/restriction/annotation/appinfo/enumeration") || currentPath.Equals(schemaPath + "/element/simpleType/annotation/appinfo/enumeration")) {
                         AddEnumerationValue(simpleType, GetAttribute("value"));
@@ -210,7 +212,7 @@ namespace dno220A
                                 baseType = UvU.K(baseType, baseType.IndexOf(':') + 1);
                                 // Bases in the XML Schema namespace are built-in types, so they
                                 // get no cross-reference (H, p, b, P). They still record G and O.
-                                if (!baseNamespace.Equals(XmlSchemaNamespace)) {
+                                if (baseNamespace != null && !baseNamespace.Equals(XmlSchemaNamespace)) {
                                     complexType.H = baseType;
                                     complexType.p = basePrefix;
                                     complexType.b = baseNamespace;
@@ -456,6 +458,7 @@ namespace dno220A
             if (dnx == null) {
                 // Drops the last path segment. For example, "/definitions/types/schema/element"
                 // becomes "/definitions/types/schema".
+                ReleasePrefixes();
                 path.P(path.ToString().LastIndexOf('/'));
                 // The section ends when the path is back at the schema node or empty. schemaPath
                 // may be unset when a document has no schema node.
@@ -463,7 +466,6 @@ namespace dno220A
                     section = NoSection;
                     currentTypeName = "";
                 }
-                ReleasePrefixes();
             }
             string name = LocalName(qualifiedName);
             // Leaving a wsdl or schema node drops every prefix declared in it, and the cached
@@ -751,7 +753,7 @@ namespace dno220A
         /// them.
         /// </summary>
         public static string x = "";
-        private static UEM<string, BND> Types = new UEM<string, BND>();
+        private UEM<string, BND> Types = new UEM<string, BND>();
         private static UEM<string, UGl<string>> ProcessedSchemas = new UEM<string, UGl<string>>();
         private static string ProcessedSchemasLock = "";
         private UEM<string, string> wsdlPrefixes = new UEM<string, string>();
