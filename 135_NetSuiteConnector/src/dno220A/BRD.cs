@@ -265,6 +265,9 @@ namespace dno220A
                     this.joinSearchInfo = tableCacheItem.a;
                     this.staticListMapCombined = tableCacheItem.dle;
                     perListMap = tableCacheItem.dld;
+                    validSearches = selectItem.G();
+
+                    l.tg("isjoin", "true");
                 }
                 else
                 {
