@@ -227,7 +227,7 @@ namespace dno220A {
             // A field without a resolved type is looked up in the schema by "prefix:type".
             columnsType = field.P == null ? ((BNE) schema.E(field.b + (":" + field.H))) : ((BNE) field.P);
           }
-          else if (field.L.Equals("criteria") && (searchType.R.K(fieldIndex).P != null)) {
+          else if (field.L.Equals("criteria")) {
             criteriaType = field.P == null ? ((BNE) schema.E(field.b + (":" + field.H))) : ((BNE) field.P);
           }
           fieldIndex += 1;
@@ -349,7 +349,7 @@ namespace dno220A {
           this.Y.ne(kind + "searchcolumn#", parentSearchColumn);
         }
 
-        // A column is on a list when its maxOccurs is repeating, or when it is the requested list
+        // A column is on a list when its maxOccurs is repeating, unless it is the requested list
         // or lies beneath it. Once set, onList stays true for the later columns at this level as
         // well.
         if (!(ap.uW(column.t) || column.t.Equals("1") || (!ap.uW(this.listName) && (UvU.T(this.listName, column.L) || prefix.EndsWith(this.listName + ","))))) {
