@@ -41,8 +41,6 @@ namespace dno220A {
        logoutBody = "    <logout/>";
        A.i(logoutBody);
        A.M(d());
-       A.i(logoutBody);
-       A.M(d());
        try
        {
          string response = A.b();
