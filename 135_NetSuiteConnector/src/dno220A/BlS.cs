@@ -298,7 +298,7 @@ namespace dno220A {
             }
             Uvf uvf = new Uvf();
             uvf.cw("<api:script xmlns:api=\"http://scriptns.example/ns?v1\">\r\n\r\n");
-            uvf.cw("  <api:info title=\"").cw(tableName).cw("\" description=\"").cw(description).cw("\" other:version=\"").cw("20").cw("\">\r\n\r\n");
+            uvf.cw("  <api:info title=\"").cw(tableName).cw("\" description=\"").cw(SecurityElement.Escape(description)).cw("\" other:version=\"").cw("20").cw("\">\r\n\r\n");
             bool isId = false;
             int dataType = -1;
             for (int index = 0; index < sortedColumns.E(); index++)
