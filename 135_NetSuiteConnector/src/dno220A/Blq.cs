@@ -249,7 +249,7 @@ namespace dno220A {
 					string subsidiaryId = row.JD("subsidiary_internalid");
 					string periodId = row.JD("period_internalid");
 					if (!ap.uW(periodId) && !ap.uW(subsidiaryId)) {
-						string key = username + "_" + periodId + "_" + subsidiaryId;
+						string key = username + "_" + periodId + "_" + subsidiaryId + "_" + toSubsidiary;
 						if (!toSubsidiary.Equals(subsidiaryId) && !exchangeRates.ContainsKey(key) && !pending.Contains(key)) {
 							pending.L(key, new ExchangeRate(periodId, subsidiaryId, toSubsidiary));
 						}
@@ -342,7 +342,7 @@ namespace dno220A {
 						UHE row = dhu.s(x);
 						periodId = row.JD("postingPeriod");
 						string fromSubsidiary = row.JD("fromsubsidiary");
-						string key = username + "_" + periodId + "_" + fromSubsidiary;
+						string key = username + "_" + periodId + "_" + fromSubsidiary + "_" + toSubsidiary;
 						if (pending.ContainsKey(key)) {
 							ExchangeRate rate = pending.E(key);
 							// The rate type matches "average" or "historical"; any other value,
@@ -425,9 +425,10 @@ namespace dno220A {
 						if (subsidiaryCurrencies.ContainsKey(username + "_" + rate.ToSubsidiary)) {
 							rate.ToCurrency = subsidiaryCurrencies.E(username + "_" + rate.ToSubsidiary);
 						}
-						// Cached even when no rate row came back; such an entry keeps its rate of
-						// 0.
-						exchangeRates.L(username + "_" + rate.Period + "_" + rate.FromSubsidiary, rate);
+						// Not cached when no rate row came back, so such rows keep their amount.
+						if (rate.Rate != 0) {
+							exchangeRates.L(username + "_" + rate.Period + "_" + rate.FromSubsidiary + "_" + rate.ToSubsidiary, rate);
+						}
 					}
 				}
 			}
@@ -445,7 +446,7 @@ namespace dno220A {
 				string subsidiaryId = row.JD("subsidiary_internalid");
 				string periodId = row.JD("period_internalid");
 				double amount = ap.IT(row.JD("amount"), 0);
-				ExchangeRate rate = exchangeRates.E(username + "_" + periodId + "_" + subsidiaryId);
+				ExchangeRate rate = exchangeRates.E(username + "_" + periodId + "_" + subsidiaryId + "_" + toSubsidiary);
 
 				if (rate != null) {
 					row.tg("originalamount", string.Empty + amount);
@@ -549,7 +550,7 @@ namespace dno220A {
 		}
 
 		/// <summary>
-		/// One cached rate per login, period and source subsidiary; Rate stays 0 until a search
+		/// One cached rate per login, period, source and target subsidiary; Rate stays 0 until a search
 		/// result sets it, and is 1 when source and target match.
 		/// </summary>
 		internal sealed class ExchangeRate {
