@@ -25,8 +25,8 @@ namespace dno220A {
       string response = this.A.b();
       Bif parser = new Bif(context);
       UGl<string> exceptionPaths = new UGl<string>();
-      // Status details under an attach response are treated as errors.
-      exceptionPaths.Add("/envelope/body/attachresponse/writeresponse/status/statusdetail");
+      // Status details under a detach response are treated as errors.
+      exceptionPaths.Add("/envelope/body/detachresponse/writeresponse/status/statusdetail");
       parser.W(exceptionPaths);
       UGl<string> entityPaths = new UGl<string>();
       // A write response under a detach response becomes the result row.
