@@ -25,7 +25,7 @@ namespace dno220A {
       string response = this.A.b();
       Bif parser = new Bif(context);
       UGl<string> exceptionPaths = new UGl<string>();
-      exceptionPaths.Add("/envelope/body/attachresponse/writeresponse/status/statusdetail");
+      exceptionPaths.Add("/envelope/body/detachresponse/writeresponse/status/statusdetail");
       parser.W(exceptionPaths);
       UGl<string> entityPaths = new UGl<string>();
       entityPaths.Add("/envelope/body/detachresponse/writeresponse");
