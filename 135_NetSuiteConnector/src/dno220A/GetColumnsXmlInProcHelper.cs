@@ -36,10 +36,9 @@ namespace dno220A
 					input.ne("length", string.Concat(columns[i].P()));
 
 				
-					// Both numeric values are written to "numericprecision", so the second
-					// overwrites the first.
+					// The numeric values are written to "numericprecision" and "numericscale".
 					input.ne("numericprecision", string.Concat(columns[i].C()));
-					input.ne("numericprecision", string.Concat(columns[i].G()));
+					input.ne("numericscale", string.Concat(columns[i].G()));
 					input.ne("isnullable", string.Concat(columns[i].iH()));
 					input.ne("description", columns[i].ib());
 					input.ne("ordinal", string.Concat(columns[i].i()));
