@@ -375,6 +375,10 @@ namespace dno220A
                 pageProvider.lu((currentPage + 1).ToString());
               }
             }
+            else if (pageObject.dls > currentPage)
+            {
+              pageProvider.lu((currentPage + 1).ToString());
+            }
           }
         }
         context.Fx();
