@@ -102,7 +102,7 @@ namespace dno220A {
             Uvf body = new Uvf();
             body.cw("    <getAsyncResult xmlns=\"urn:messages_" + ap.Vg(input.Jt("nsversion")) + ".platform.webservices.netsuite.com\">\r\n");
             body.cw("      <jobId>" + ap.Vg(input.Jt("jobid")) + "</jobId>\r\n");
-            body.cw("      <pageindex>" + ap.Vg(pageIndex) + "</pageindex>\r\n");
+            body.cw("      <pageIndex>" + ap.Vg(pageIndex) + "</pageIndex>\r\n");
             body.cw("    </getAsyncResult>\r\n");
             A.i(body.ToString());
             A.M(d());
