@@ -122,7 +122,7 @@ Amn match = this.FindMatch(test, chain);
 if (match != null) {
 AmD merged = null;
 if (match.k() == Acc.b) {
-merged = MergeEquals(test, match);
+merged = test.k() == Acc.E ? AppendToIn(match, test) : MergeEquals(test, match);
 } else if (match.k() == Acc.E) {
 if (test.k() == Acc.b) {
 merged = AppendToIn(test, match);
