@@ -363,7 +363,7 @@ namespace dno230Y
                                         // Built-in XML Schema types get no base-type link. Only
                                         // types from other namespaces are looked up in the cache
                                         // and linked through j.
-                                        if (!baseNamespace.Equals("http://www.w3.org/2001/XMLSchema"))
+                                        if (baseNamespace != null && !baseNamespace.Equals("http://www.w3.org/2001/XMLSchema"))
                                         {
                                             ((qLL)complexType).G = baseName;
                                             ((qLL)complexType).T = basePrefix;
@@ -771,7 +771,7 @@ namespace dno230Y
             {
                 return;
             }
-            if (location.StartsWith("../") && !wn.sT(baseLocation))
+            if ((location.StartsWith("../") || location.StartsWith("./") || (location.IndexOf('/') < 0 && location.IndexOf('\\') < 0 && location.IndexOf(':') < 0)) && !wn.sT(baseLocation))
             {
                 string resolved = baseLocation;
                 resolved = qqw.W(resolved, 0, resolved.LastIndexOf('/'));
@@ -782,7 +782,7 @@ namespace dno230Y
                     {
                         resolved = qqw.W(resolved, 0, resolved.LastIndexOf('/'));
                     }
-                    else
+                    else if (!parts[index].Equals("."))
                     {
                         resolved = resolved + "/" + parts[index];
                     }
