@@ -161,9 +161,12 @@ namespace dno230Y {
 							d((Vc)new qyq(), context, dhh, (Aey)this);
 							// Takes the first result for the first remaining table; only one table
 							// is expected to match the filter here.
-							qeR row = C.f(0);
-							qJP table = tables.f(0);
-							table.Q = row.jQ("scriptid");
+							flag = C.C() <= 0;
+							if (!flag) {
+								qeR row = C.f(0);
+								qJP table = tables.f(0);
+								table.Q = row.jQ("scriptid");
+							}
 						}
 					}
 				}
