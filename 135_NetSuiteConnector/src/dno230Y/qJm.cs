@@ -37,7 +37,7 @@ namespace dno230Y {
 					try {
 						recordcommandresult = yX.s((cq)this.currentConnection, (string)null, (string)null, br.Y(), true, true);
 						if(br.hR()) {
-							srp.u(br.hV().O(), yX.s((cq)this.currentConnection, (string)null, (string)null, br.Y(), true, true));
+							srp.u(br.hV().O().ToLower(), yX.s((cq)this.currentConnection, (string)null, (string)null, br.Y(), true, true));
 							srp.s(br.hV().O(), yX.M((cq)this.currentConnection, br.Y()));
 							foreach(AJD rf in br.Bc()) {
 								// The first joined table that matches this check sets state 2 and
