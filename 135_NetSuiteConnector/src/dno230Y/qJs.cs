@@ -114,16 +114,16 @@ namespace dno230Y {
 			string name = target.D;
 			bool keepWhole = !target.c.Equals("_multipleSelect") && !target.c.Equals("_document") && !target.c.Equals("_image") && !target.c.Equals("_listRecord") && !target.G.EndsWith(",name") || !target.D.EndsWith("_name");
 			if (!keepWhole) {
-				// The result is stored on this instance, not on target.
-				this.u = name.ToLower().Substring(0, name.LastIndexOf('_'));
+				// The result is stored on target.
+				target.u = name.ToLower().Substring(0, name.LastIndexOf('_'));
 			}
 			else {
 				keepWhole = (this.D.IndexOf('_') <= 0 || this.G.IndexOf('.') <= 0) && (!this.c.Equals("_multipleSelect") && !this.c.Equals("_document") && !this.c.Equals("_image") && !this.c.Equals("_listRecord") || !(this.D.IndexOf('_') > -1));
 				if (!keepWhole) {
-					this.u = name.ToLower().Substring(0, name.LastIndexOf('_'));
+					target.u = name.ToLower().Substring(0, name.LastIndexOf('_'));
 				}
 				else {
-					this.u = this.D.ToLower();
+					target.u = this.D.ToLower();
 				}
 			}
 		}
