@@ -83,12 +83,11 @@ namespace rno150J
 		}
 
 		/// <summary>
-		/// Index is the name count, so this replaces an existing value when that count falls inside
-		/// the list and appends otherwise.
+		/// Appends, by passing -1 as the index, which aU always treats as an add.
 		/// </summary>
 		public void ee(string name, string value)
 		{
-			this.aU(name, value, this.LY(name));
+			this.aU(name, value, -1);
 		}
 
 		/// <summary>
