@@ -64,8 +64,8 @@ namespace Aggregates{
 				return offset;
 			int start = offset;
 			Asn1Element element = null;
-			// Decoding handles choices 0, 1, 2, 6 and 7. For other tags element stays null and the
-			// next line throws.
+			// Decoding handles choices 0, 1, 2, 6 and 7. For other tags nothing is decoded and the
+			// starting offset is returned.
 			int tag = c (data, offset) & 0x0F;
 			Tag = tag;
 			switch (tag)
@@ -85,6 +85,8 @@ namespace Aggregates{
 					element = new OctetStringElement ();
 					break;
 				}
+				default:
+					return start;
 			}
 			// The tag stored here is rebuilt as context-specific primitive (0x80 | choice),
 			// whatever constructed bit the input had.
