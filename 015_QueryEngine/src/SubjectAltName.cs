@@ -107,8 +107,8 @@ namespace QueryEngine
                 int nameType = (j(data, offset) & 15);
                 AltNameType = nameType;
 
-                // Types other than 0, 1, 2, 6 and 7 leave element null and the call below throws a
-                // NullReferenceException.
+                // Types other than 0, 1, 2, 6 and 7 are not decoded, so the starting offset is
+                // returned.
                 switch (nameType)
                 {
                     case 0:
@@ -135,6 +135,10 @@ namespace QueryEngine
                         {
                             element = new CGC();
                             break;
+                        }
+                    default:
+                        {
+                            return result;
                         }
                 }
 
