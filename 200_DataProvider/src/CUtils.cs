@@ -784,6 +784,9 @@ namespace DataProvider {
             case 7:
                 node = new BerPrimitive();
                 break;
+            default:
+                // An unlisted form is not decoded, so the starting offset is returned.
+                return start;
             }
             Tag = nameType | 128;
             node.SetTag(PeekTag(data, offset));
