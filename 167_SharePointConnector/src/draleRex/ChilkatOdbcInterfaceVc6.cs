@@ -549,8 +549,8 @@ namespace draleRex {
 
       /// <summary>
       /// Decoding reads one general name from the low four bits of its tag: 0 is parsed as an
-      /// other-name structure, 1, 2 and 6 as strings, 7 as an octet string. Any other tag leaves
-      /// the choice null, so the call on it below throws instead of returning.
+      /// other-name structure, 1, 2 and 6 as strings, 7 as an octet string. Any other tag is not
+      /// decoded, so the starting offset is returned.
       /// </summary>
       public override int
       fE(
@@ -579,6 +579,8 @@ namespace draleRex {
           case 7:
             choice = new CCD();
             break;
+          default:
+            return start;
         }
         // The stored tag keeps only the low four bits and sets the context bit. A tag byte of 0x82
         // is stored as 2 | 128 = 130. The constructed flag of the input is not kept.
