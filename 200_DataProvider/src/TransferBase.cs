@@ -1479,7 +1479,7 @@ namespace DataProvider {
 
         protected internal void FinishEncryption(TextBuffer data, bool decrypt) {
 
-            bool check = (decrypt && (this.DownloadTempBuffer.x() != 0)) || (this.OutputStream != null);
+            bool check = (decrypt && this.HasEncryptionData() && (this.DownloadTempBuffer.x() != 0)) || (this.OutputStream != null);
 
             if (check == false) {
 
@@ -1495,6 +1495,7 @@ namespace DataProvider {
             }
 
             check = decrypt
+                        && this.HasEncryptionData()
                         && (this.DownloadTempBuffer.x() > 0);
 
             if (check == true) {
