@@ -1192,7 +1192,7 @@ namespace QueryEngine
 
 		protected internal void WriteOutput(BufferWriter Source, bool IsDbUpload)
 		{
-			if (!((IsDbUpload && DownloadTempFile.V() != 0) || OutputStream != null))
+			if (!((IsDbUpload && HasPendingData() && DownloadTempFile.V() != 0) || OutputStream != null))
 			{
 				if (LocalFile.Length() == 0)
 				{
@@ -1203,7 +1203,7 @@ namespace QueryEngine
 					DeleteLocalFile();
 				}
 			}
-			if (IsDbUpload && DownloadTempFile.V() > 0)
+			if (IsDbUpload && HasPendingData() && DownloadTempFile.V() > 0)
 			{
 				try
 				{
