@@ -864,7 +864,7 @@ namespace QueryEngine
 			// Plain in-memory download: the response body is copied into p. A file target is only
 			// checked for existence. An encrypted temp-file download is decrypted below instead,
 			// and the temp file is then deleted and its name cleared.
-			if (!(decrypt && DownloadTempFile.B() != 0) && DownloadStream == null)
+			if (!(decrypt && HasPendingData() && DownloadTempFile.B() != 0) && DownloadStream == null)
 			{
 				if (LocalFileName.Length() == 0)
 					WriteRequestBytes(p);
@@ -872,7 +872,7 @@ namespace QueryEngine
 					CheckFileExists();
 			}
 
-			if (decrypt && DownloadTempFile.B() > 0)
+			if (decrypt && HasPendingData() && DownloadTempFile.B() > 0)
 			{
 				EncryptData(DownloadTempFile.C(), false, p, null);
 				DeleteFile(DownloadTempFile.C());
