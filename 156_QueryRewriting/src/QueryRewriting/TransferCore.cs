@@ -1555,7 +1555,7 @@ namespace QueryRewriting
             ByteBuffer3 body,
             bool decrypt)
         {
-            bool flag = (decrypt || IsCompressionEnabled()) && DownloadTempFile.S() != 0 || DownloadStream != null;
+            bool flag = (decrypt && IsEncryptionEnabled() || IsCompressionEnabled()) && DownloadTempFile.S() != 0 || DownloadStream != null;
             if (!flag)
             {
                 flag = !(LocalPath.F() == 0);
@@ -1568,7 +1568,7 @@ namespace QueryRewriting
                     CreateLocalDirectory();
                 }
             }
-            flag = !decrypt && !IsCompressionEnabled() || !(DownloadTempFile.S() > 0);
+            flag = !(decrypt && IsEncryptionEnabled()) && !IsCompressionEnabled() || !(DownloadTempFile.S() > 0);
             if (!flag)
             {
                 try
