@@ -713,7 +713,12 @@ namespace DataProvider {
             outputStream = new FileWriteStream(outputFile.GetText());
           }
           catch (System.IO.FileNotFoundException ex) {
+            CloseStreams();
             throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.GetMessage(ex));
+          }
+          catch (System.Exception) {
+            CloseStreams();
+            throw;
           }
         }
         else {
@@ -954,7 +959,7 @@ namespace DataProvider {
       if ((state == 2 || state == 3) && state != (encrypt ? 2 : 3)) {
         state = 0;
       }
-      if (encrypt == false && state == 1) {
+      if (encrypt == true && state == 1) {
         state = 0;
       }
 
@@ -1082,6 +1087,7 @@ namespace DataProvider {
 
         if (aead == true && encrypt == true) {
           authTag.Clear();
+          authTagHex.Clear();
           byte[] tag = new byte[tagBytes];
           IoUtil.CopyRange(chunk, chunk.Length - tagBytes, tag, 0, tagBytes);
           if (algorithm == 11 && this.IsEncoded() == true) {
