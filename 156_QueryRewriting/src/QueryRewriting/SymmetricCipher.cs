@@ -563,7 +563,11 @@ namespace QueryRewriting {
                     try {
                         outputStream = new CertificateFileWriter(outputFilePath.b());
                     } catch (System.IO.FileNotFoundException ex) {
+                        CloseStreams();
                         throw new PgpException(306, "An I/O exception has occurred: " + PgpException.D(ex));
+                    } catch (System.Exception) {
+                        CloseStreams();
+                        throw;
                     }
                 } else {
                     outputStream = new CmsAttributeSet();
@@ -768,7 +772,7 @@ namespace QueryRewriting {
             if ((processingState == 2 || processingState == 3) && processingState != (encrypting ? 2 : 3)) {
                 processingState = 0;
             }
-            if (!encrypting && processingState == 1) {
+            if (encrypting && processingState == 1) {
                 processingState = 0;
             }
             chunkSize = this.GetBlockSize() / 8;
@@ -868,6 +872,7 @@ namespace QueryRewriting {
                 }
                 if (aead && encrypting) {
                     authTag.c();
+                    authTagText.c();
                     byte[] tag = new byte[tagSize];
                     ArrayUtil.U(processed, processed.Length - tagSize, tag, 0, tagSize);
                     if (algorithm == 11 && this.UsesEncodedData()) {
