@@ -603,7 +603,11 @@ namespace GoogleDrive.Metadata {
           try {
             this.outputStream = new ArchiveFileStream(this.outputFile.GetString());
           } catch (FileNotFoundException ex) {
+            this.CloseStreams();
             throw new CryptoException(306, "An I/O exception has occurred: " + CryptoException.GetMessage(ex));
+          } catch (Exception) {
+            this.CloseStreams();
+            throw;
           }
         } else
           this.outputStream = new MemoryDataSink();
@@ -866,6 +870,7 @@ namespace GoogleDrive.Metadata {
         this.ResetProcessingState();
         if (isAead && encrypt) {
           this.authTag.Clear();
+          this.authTagHex.Clear();
           byte[] tag = ((AeadTransform)this.transform).GetTag();
           if (this.includeAuthTag)
             this.resultBuffer.AppendBytes(tag);
