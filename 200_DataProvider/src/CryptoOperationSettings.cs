@@ -907,7 +907,15 @@ this.outputStream = new FileWriteStream(this.outputPath.E());
 }
 catch (FileNotFoundException ex) {
 {
+this.CloseStreams();
 throw new ArchiveException(306, "An I/O exception has occurred: " + ArchiveException.A((Exception) ex));
+}
+
+}
+catch (Exception) {
+{
+this.CloseStreams();
+throw;
 }
 
 }
