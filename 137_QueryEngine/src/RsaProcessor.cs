@@ -488,7 +488,13 @@ namespace QueryEngine
           }
           catch (FileNotFoundException e)
           {
+            CleanupState();
             throw new CertificateException(306, "An I/O exception has occurred: " + CertificateException.T(e));
+          }
+          catch (Exception)
+          {
+            CleanupState();
+            throw;
           }
         }
         else
