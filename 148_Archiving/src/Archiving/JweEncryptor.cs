@@ -424,7 +424,13 @@ namespace Archiving
 					}
 					catch (System.IO.FileNotFoundException ex)
 					{
+						CloseStreams();
 						throw new EdiException(306, "An I/O exception has occurred: " + EdiException.j(ex));
+					}
+					catch (System.Exception)
+					{
+						CloseStreams();
+						throw;
 					}
 				}
 				else
