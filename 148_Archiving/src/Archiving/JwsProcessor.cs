@@ -290,7 +290,13 @@ namespace Archiving
 					}
 					catch (FileNotFoundException fne)
 					{
+						CloseStreams();
 						throw new EdiException(306, "An I/O exception has occurred: " + EdiException.GetErrorText(fne));
+					}
+					catch (Exception)
+					{
+						CloseStreams();
+						throw;
 					}
 				}
 				else
