@@ -443,9 +443,8 @@ namespace evdefen.raldebex.common
                 }
             }
 
-            // Reached after a live fetch. If the source returned null and filtering is needed,
-            // FilterByType would be given a null array.
-            if (xTypes != types)
+            // Reached after a live fetch. A null result from the source is returned unfiltered.
+            if (xTypes != types && tables != null)
             {
                 tables = FilterByType(tables, types);
             }
