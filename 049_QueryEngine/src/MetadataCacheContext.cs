@@ -338,7 +338,7 @@ namespace QueryEngine
                     settings.Tl(LogFormat.k("Inserted table schema into MetaCache: Table: [{0}] TableType: [{1}] Success: {2} results", new object[] { table == null ? "<NULL>" : table, (cachedTypes == null) ? "<NULL>" : cachedTypes[0], result == null ? 0 : result.Length }), 2, "META", "Schema");
                 }
                 // Filtering runs after the cache write, so the cache keeps the unfiltered rows.
-                if (cachedTypes != tableTypes)
+                if (cachedTypes != tableTypes && result != null)
                 {
                     result = this.FilterByType(result, tableTypes);
                 }
@@ -369,6 +369,10 @@ namespace QueryEngine
                 {
                     writeLock = reader.ExecuteCommand("COLUMNS", catalog, schema, table);
                     result = this.LoadColumns(catalog, schema, table);
+                    if (this.ContainsOption("Columns"))
+                    {
+                        result = reader.GetRoutines(catalog, schema, table);
+                    }
                 }
                 if (result != null)
                 {
