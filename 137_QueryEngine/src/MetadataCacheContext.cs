@@ -301,7 +301,7 @@ namespace QueryEngine {
                 
                 // The server result was requested unfiltered, so it is narrowed here exactly as on
                 // the cache-hit paths.
-                if (requestedParentTables != types) {
+                if (requestedParentTables != types && tableSchema != null) {
                     tableSchema = this.FilterByTableType(tableSchema, types);    
                 }
                 
@@ -328,6 +328,9 @@ namespace QueryEngine {
                 }
                 catch (MetadataException e) {
                     columnSchema = this.FetchColumns(catalog, schema, table, column);
+                    if (this.ContainsRestriction("Columns")) {
+                        columnSchema = cache.GetProcedureList(catalog, schema, table);
+                    }
                 }
                 
                 if (columnSchema != null) {
