@@ -307,7 +307,7 @@ namespace CosmosDb.Metadata {
 
             // This runs on the live path too: the server was queried with typeFilter, which may be
             // null, so the result can include types the caller did not ask for.
-            if (typeFilter != tableTypes) {
+            if (typeFilter != tableTypes && result != null) {
                 result = FilterByTableTypes(result, tableTypes);
             }
 
@@ -332,6 +332,9 @@ namespace CosmosDb.Metadata {
                 } catch (CacheException) {
                     insertLock = store.hC("COLUMNS", catalog, schema, table);
                     result = LoadColumns(catalog, schema, table);
+                    if (HasObjectType("Columns")) {
+                        result = store.Qe(catalog, schema, table);
+                    }
                 }
 
                 if (result != null) {
