@@ -387,7 +387,7 @@ namespace Compression
             }
             // Results fetched with a widened type list are narrowed here, after the cache entry
             // has been stored unfiltered.
-            if (cachedTypes != tableTypes)
+            if (cachedTypes != tableTypes && items != null)
             {
                 items = this.FilterTables(items, tableTypes);
             }
@@ -416,6 +416,10 @@ namespace Compression
                 catch (MetaCacheMissException)
                 {
                     items = this.LoadColumns(catalog, schema, table, column);
+                    if (this.IsCachedType("Columns"))
+                    {
+                        items = cache.GetColumns(catalog, schema, table);
+                    }
                 }
                 if (items != null)
                 {
