@@ -548,7 +548,7 @@ namespace QueryRewriting
 			}
 			// Rows fetched live used the widened type list too, so they are filtered to the
 			// requested types before returning.
-			if (array != tableTypes)
+			if (array != tableTypes && array2 != null)
 			{
 				array2 = FilterByTableType(array2, tableTypes);
 			}
@@ -589,6 +589,10 @@ namespace QueryRewriting
 						throw;
 					}
 					array = LoadColumns(catalog, schema, table, filter);
+					if (IsBulkCollection("Columns"))
+					{
+						array = reader.GetIndexes(catalog, schema, table);
+					}
 				}
 				if (array != null)
 				{
