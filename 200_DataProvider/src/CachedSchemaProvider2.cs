@@ -545,7 +545,7 @@ namespace DataProvider
 					}
 					// A fresh live result is narrowed the same way as a cached one, so the caller
 					// always receives only the types it asked for.
-					flag = (array2 != columnTypes);
+					flag = (array2 != columnTypes && array3 != null);
 					if (flag)
 					{
 						array3 = this.FilterByType(array3, columnTypes);
@@ -582,6 +582,11 @@ namespace DataProvider
 					catch (CacheExpiredException)
 					{
 						array2 = this.LoadColumnsFromSource(catalogName, schemaName, tableName, columnName);
+						flag2 = this.HasSetting("Columns");
+						if (flag2)
+						{
+							array2 = store.GetIndexList(catalogName, schemaName, tableName);
+						}
 					}
 					flag2 = (array2 != null);
 					if (flag2)
