@@ -127,6 +127,7 @@ namespace ruo240C {
       public int[] PZ() {
          updateCounts = new int[count];
          errors = new Exception[count];
+         resultIndex = 0;
          if ( preparedStatement != null && bulkRequests != null ) {
             foreach ( BulkLoadRequest request in bulkRequests ) {
                ReadResults( (KWO)request.Bh() );
@@ -257,6 +258,7 @@ namespace ruo240C {
       public int[] PZ() {
          updateCounts = new int[count];
          errors = new Exception[count];
+         resultIndex = 0;
          if ( preparedStatement != null && requests != null ) {
             foreach ( Kxt request in requests ) {
                ReadResults( request.E() );
