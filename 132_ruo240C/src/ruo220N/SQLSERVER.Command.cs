@@ -880,10 +880,14 @@ namespace ruo220N {
 				if ( (this.sqlCommands != null) ) {
 					throw new tg("TDSBatchOperationImpl", "mixed SQL mode not allow prepare param");
 				}
-				// A different prepared statement resets the batch and drops everything queued so
-				// far. Only the same object is treated as the same statement.
+				// A different prepared statement is rejected while queued parameters have not been
+				// run; after the batch has run, it resets the batch. Only the same object is treated
+				// as the same statement.
 				if ( ((this.preparedStatement != null) 
 							&& (((object)(this.preparedStatement)) != ((object)(statement)))) ) {
+					if ( (this.updateCounts == null) ) {
+						throw new tg("TDSBatchOperationImpl", "prepare mode not allow mixed statement");
+					}
 					this.pQ();
 				}
 				if ( (this.preparedCommands == null) ) {
