@@ -56,6 +56,11 @@ namespace ruo240C {
          if ( statement.C() != GHP.Insert ) {
             throw new vls( "BCP batch mode only supports INSERT statement." );
          }
+         // Binding a different statement object is rejected while rows have not been executed,
+         // before the target table and columns are changed.
+         if ( preparedStatement != null && object.ReferenceEquals( preparedStatement, statement ) == false && updateCounts == null ) {
+            throw new tE( "TDSBatchOperationImpl", "prepare mode not allow mixed statement" );
+         }
          // The target table is re-read whenever the name changes, and targetColumns is rebuilt
          // whenever the table or the bound statement changes.
          if ( targetTable == null || !UK.Xd( targetTable.C(), statement.U().NY().C() ) ) {
@@ -83,8 +88,8 @@ namespace ruo240C {
          if ( sqlBatches != null ) {
             throw new tE( "TDSBatchOperationImpl", "mixed SQL mode not allow prepare param" );
          }
-         // Binding a different statement object first discards everything gathered so far,
-         // including any rows not yet executed.
+         // Once the batch has run, binding a different statement object first discards
+         // everything gathered so far.
          if ( preparedStatement != null && object.ReferenceEquals( preparedStatement, statement ) == false ) {
             Ph();
          }
@@ -221,6 +226,9 @@ namespace ruo240C {
             throw new tE( "TDSBatchOperationImpl", "mixed SQL mode not allow prepare param" );
          }
          if ( preparedStatement != null && object.ReferenceEquals( preparedStatement, statement ) == false ) {
+            if ( updateCounts == null ) {
+               throw new tE( "TDSBatchOperationImpl", "prepare mode not allow mixed statement" );
+            }
             Ph();
          }
          if ( requests == null ) {
