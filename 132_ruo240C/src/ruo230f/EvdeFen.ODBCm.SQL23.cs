@@ -991,6 +991,7 @@ namespace ruo230f
 		{
 			results = new int[count];
 			errors = new Exception[count];
+			position = 0;
 			if (preparedStatement != null && bulkOperations != null)
 			{
 				using (peG<pNN> enumerator = bulkOperations.O())
@@ -1170,6 +1171,7 @@ namespace ruo230f
 		{
 			results = new int[count];
 			errors = new Exception[count];
+			position = 0;
 			if (preparedStatement != null && preparedOperations != null)
 			{
 				using (peG<pir> enumerator = preparedOperations.O())
