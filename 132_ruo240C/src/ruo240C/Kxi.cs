@@ -76,8 +76,8 @@ namespace ruo240C {
 			}
 			KxY[] rgIds = this.GetPrimaryKeys(strCatalog, strOwner, strTable);
 
-			// Identity columns are collected up front and later matched by column name only. This
-			// query has no catalog filter and runs against the current database.
+			// Identity columns are collected up front and later matched by schema, table and column
+			// name. This query has no catalog filter and runs against the current database.
 			vzU strSQL = vzU.S("SELECT\n" +
 				"           DB_NAME() as TABLE_CATALOG " +
 				",           s.name as TABLE_SCHEMA," +
@@ -103,8 +103,10 @@ namespace ruo240C {
 
 			KWt oResult1 = cmd.Bh();
 			vaG<KxW> rgAutoInc = new vaG<KxW>();
+			vaG<string> rgAutoIncTables = new vaG<string>();
 			while (oResult1.Ta()) {
 				rgAutoInc.Add(KxW.H(oResult1));
+				rgAutoIncTables.Add((string) oResult1.C("TABLE_SCHEMA") + "." + (string) oResult1.C("TABLE_NAME"));
 			}
 			oResult1.q();
 
@@ -243,9 +245,11 @@ namespace ruo240C {
 				KtB meta = new KtB();
 				meta.O("SystemDataType", strDbType);
 				bool bIdentity = false;
+				int iAutoInc = -1;
 				using (Kts<KxW> en = rgAutoInc.v()) {
 					while (en.MoveNext()) {
-						if (UK.Xd(en.Current.o, strColumnName)) {
+						iAutoInc++;
+						if (UK.Xd(en.Current.o, strColumnName) && UK.Xd(rgAutoIncTables.Vc(iAutoInc), strSchemaName + "." + strTableName)) {
 							bIdentity = true;
 							break;
 						}
@@ -613,13 +617,12 @@ namespace ruo240C {
 				if(rgTableType == null || rgTableType.Length == 0) {
 					strTableTypes = null;
 				} else {
-					// Each type is wrapped in doubled quotes, for example ''TABLE'',''VIEW''. The
-					// outer N'...' quoting in f then turns this into the quoted list sp_tables
-					// expects. The buffer is cleared after use so the same one can hold the EXEC
-					// text.
+					// Each type is wrapped in single quotes, for example 'TABLE','VIEW'. The outer
+					// N'...' quoting and escaping in f then passes this quoted list to sp_tables.
+					// The buffer is cleared after use so the same one can hold the EXEC text.
 					for (int i = 0; i < rgTableType.Length; i++) {
 						if(i > 0) strSQL.iJ(",");
-						strSQL.iJ("''").iJ(rgTableType[i]).iJ("''");
+						strSQL.iJ("'").iJ(rgTableType[i]).iJ("'");
 					}
 					strTableTypes = strSQL.ToString();
 				}
