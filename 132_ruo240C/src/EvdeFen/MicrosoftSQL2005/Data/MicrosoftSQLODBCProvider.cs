@@ -133,9 +133,11 @@ ORDER BY TABLE_NAME";
 
             ODBCResult idColumnInfor = colCommand.ExecuteReader();
             List<IdentityColumnRow> identityRows = new List<IdentityColumnRow>();
+            List<string> identityTables = new List<string>();
             while (idColumnInfor.Next())
             {
                 identityRows.Add(IdentityColumnRow.GetIdentityColumnRow(idColumnInfor));
+                identityTables.Add((string)idColumnInfor.Get("TABLE_SCHEMA") + "." + (string)idColumnInfor.Get("TABLE_NAME"));
             }
             idColumnInfor.Close();
 
@@ -185,12 +187,12 @@ ORDER BY TABLE_NAME";
                 extendedProperties["SystemDataType"] = sqlServerTypeName;
 
                 bool isIdentity = false;
-                // Identity and key matching compares column names only. With several tables in the
-                // result, a column that shares a name with an identity or key column of another
-                // table is flagged as well.
-                foreach (IdentityColumnRow icrow in identityRows)
+                // Identity matching compares schema, table and column names. Key matching compares
+                // column names only, so with several tables in the result, a column that shares a
+                // name with a key column of another table is flagged as well.
+                for (int i = 0; i < identityRows.Count; i++)
                 {
-                    if (ODBCProviderUtils.SimpleCompare(icrow.Column_name, columnName))
+                    if (ODBCProviderUtils.SimpleCompare(identityRows[i].Column_name, columnName) && ODBCProviderUtils.SimpleCompare(identityTables[i], tableOwner + "." + tableNameWithOwner))
                     {
                         isIdentity = true;
                         break;
@@ -700,8 +702,7 @@ ORDER BY SPECIFIC_CATALOG , SPECIFIC_SCHEMA , SPECIFIC_NAME , PARAMETER_NAME";
             scmd.Parameters.Add("@table_owner", OdbcType.VarChar).Value = owner;
             scmd.Parameters.Add("@table_qualifier", OdbcType.VarChar).Value = catalog;
             // With no types given, null is passed so that sp_tables returns every type. Otherwise
-            // the types are joined with commas, each one wrapped in two single quotes on each
-            // side.
+            // the types are joined with commas, each one wrapped in single quotes.
             if (types == null || types.Length == 0)
             {
                 scmd.Parameters.Add("@table_type", OdbcType.VarChar).Value = null;
@@ -713,7 +714,7 @@ ORDER BY SPECIFIC_CATALOG , SPECIFIC_SCHEMA , SPECIFIC_NAME , PARAMETER_NAME";
                 {
                     if (i > 0)
                         typeParamBuilder.Append(",");
-                    typeParamBuilder.Append("''").Append(types[i]).Append("''");
+                    typeParamBuilder.Append("'").Append(types[i]).Append("'");
                 }
                 scmd.Parameters.Add("@table_type", OdbcType.VarChar).Value = typeParamBuilder.ToString();
             }
