@@ -422,7 +422,7 @@ internal sealed class pNc : pYr
 					while (state != pNc.ResultState.Done);
 					do
 						this.mG();
-					while (state == pNc.ResultState.Done);
+					while (state == pNc.ResultState.Done && dzv.iv());
 					result = state == pNc.ResultState.Rows;
 				}
 				else
@@ -431,7 +431,7 @@ internal sealed class pNc : pYr
 					{
 						do
 							this.mG();
-						while (state == pNc.ResultState.Done);
+						while (state == pNc.ResultState.Done && dzv.iv());
 						result = state == pNc.ResultState.Rows;
 					}
 					else
