@@ -122,7 +122,7 @@ namespace ruo240C
 				{
 					this.Ta();
 				}
-				while (this.state == KxJ.State.Done);
+				while (this.state == KxJ.State.Done && this.l.TP());
 				result = (this.state == KxJ.State.Metadata);
 			}
 			else
