@@ -697,8 +697,8 @@ namespace ruo200u
                 		&& (maxLength == 0xffffL))
                 {
                     // When the max length is 0xffff the value is sent in the chunked form. Eight
-                    // 0xff bytes in the header mean null; otherwise the code reads a 32 bit length
-                    // and that many bytes. The header reuses plpHeader, so the returned array is
+                    // 0xff bytes in the header mean null; otherwise the chunks are read up to the
+                    // zero-length terminator. The header reuses plpHeader, so the returned array is
                     // overwritten by the next call.
                     byte[] header = this.PP(8, this.plpHeader);
                     if ((((((((header[0] == 0xff) 
@@ -712,8 +712,13 @@ namespace ruo200u
                     {
                         return null;
                     }
-                    dataLen = this.tI();
-                    return this.XX(dataLen);
+                    WXR chunks = new WXR();
+                    long chunkLen;
+                    while ((chunkLen = this.D()) != 0L)
+                    {
+                        chunks.Xs(this.XX((int)chunkLen));
+                    }
+                    return chunks.tJ();
                 }
                 dataLen = this.oE();
                 // In the two-byte length form, 0xffff is the null marker, not a length.
@@ -971,14 +976,14 @@ namespace ruo200u
                                 if (value != null)
                                 {
                                     // A 4-byte result is decoded as the short datetime form, and
-                                    // any other length as the 8-byte form.
+                                    // any other length as the 3-byte date form.
                                     if (buffer.M - buffer.I == 4)
                                     {
                                         value = this.j((byte[])value, buffer.I, tdsVersion);
                                     }
                                     else
                                     {
-                                        value = this.K((byte[])value, buffer.I, tdsVersion);
+                                        value = this.bI((byte[])value, buffer.I);
                                     }
                                 }
                                 return value;
@@ -1009,7 +1014,7 @@ namespace ruo200u
                                 {
                                     // The offset in minutes sits in the last two bytes of the
                                     // value, and buffer.M - 2 points to it.
-                                    value = this.v((byte[])value, buffer.I, buffer.R.dnq, WXY.M((byte[])value, buffer.M - 2));
+                                    value = this.v((byte[])value, buffer.I, (short)scale, WXY.M((byte[])value, buffer.M - 2));
                                 }
                                 return value;
                         }
