@@ -1261,7 +1261,7 @@ namespace ruo240C
                             }
                             // The last 2 bytes of the value hold the offset in minutes, read from
                             // column.A - 2.
-                            return y(raw, column.N, column.h.dne, KYY.m(raw, column.A - 2));
+                            return y(raw, column.N, (short)scale, KYY.m(raw, column.A - 2));
                     }
                 }
                 else if (propertyLength == 2)
