@@ -258,7 +258,10 @@ namespace sybeLio
 
 		public void pE()
 		{
-			Monitor.PulseAll(socket);
+			lock (socket)
+			{
+				Monitor.PulseAll(socket);
+			}
 		}
 
 		public void gE(string host)
