@@ -1093,7 +1093,10 @@ namespace App.Counters
 
 		public void WakeWaiters()
 		{
-			Monitor.PulseAll(component);
+			lock (component)
+			{
+				Monitor.PulseAll(component);
+			}
 		}
 
 		public void SetHostName(string host)
