@@ -419,11 +419,11 @@ internal sealed class pNc : pYr
 				{
 					do
 						this.mG();
-					while (state != pNc.ResultState.Done);
+					while (state != pNc.ResultState.Done && dzv.iv());
 					do
 						this.mG();
 					while (state == pNc.ResultState.Done && dzv.iv());
-					result = state == pNc.ResultState.Rows;
+					result = state == pNc.ResultState.Rows && dzv.iv();
 				}
 				else
 				{
