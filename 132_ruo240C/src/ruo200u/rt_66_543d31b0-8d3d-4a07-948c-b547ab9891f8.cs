@@ -299,9 +299,9 @@ namespace ruo200u
                 do
                 {
                     XJ();
-                } while (f != NG.Done);
+                } while (f != NG.Done && dih.og());
                 XJ();
-                return f == NG.Rows;
+                return f == NG.Rows && dih.og();
             }
             else if (f == NG.Done)
             {
