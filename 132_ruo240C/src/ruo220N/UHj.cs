@@ -106,11 +106,11 @@ namespace ruo220N {
 					if (flag) {
 						do {
 							this.rk();
-						} while (this.state != UHj.HO.Done);
+						} while (this.state != UHj.HO.Done && this.daf.Fe());
 						do {
 							this.rk();
 						} while (this.state == UHj.HO.Done && this.daf.Fe());
-						result = (this.state == UHj.HO.Rows);
+						result = (this.state == UHj.HO.Rows && this.daf.Fe());
 					} else {
 						flag = (this.state == UHj.HO.Done);
 						if (flag) {
