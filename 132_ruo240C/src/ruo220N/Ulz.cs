@@ -55,14 +55,15 @@ namespace ruo220N {
         }
 
         /// <summary>
-        /// Sizes come from the actual value, so a 5-character string gives NVARCHAR(5) and an empty
-        /// or null one gives NVARCHAR(0).
+        /// Sizes come from the actual value, so a 5-character string gives NVARCHAR(5), an empty
+        /// or null one gives NVARCHAR(1) and one over 4000 characters gives NVARCHAR(max).
         /// </summary>
         public static string B(int type, RbX c) {
             string result;
             switch (type) {
                 case 16:
-                    result = "NVARCHAR(" + ((c.C() == null) ? 0 : c.C().Length) + ")";
+                    int length = (c.C() == null) ? 0 : c.C().Length;
+                    result = length > 4000 ? "NVARCHAR(max)" : "NVARCHAR(" + Math.Max(length, 1) + ")";
                     break;
                 case 3:
                     result = "BIT";
@@ -118,8 +119,8 @@ namespace ruo220N {
         }
 
         /// <summary>
-        /// Gets precision and scale from the decimal text, and both are 0 without a dot after the
-        /// first character; "12.345" gives {5, 3}.
+        /// Gets precision and scale from the decimal text; a dot at the first character gives
+        /// {0, 0} and no dot gives the text length with scale 0; "12.345" gives {5, 3}.
         /// </summary>
         public static int[] x(string val) {
             int[] result = new int[2];
@@ -133,6 +134,10 @@ namespace ruo220N {
 				{
 					number = val.Length - 1;
 					decimals = val.Length - decimalPosId - 1;
+				}
+				else if(decimalPosId < 0)
+				{
+					number = val.Length;
 				}
 			}
 			result[0] = number;
