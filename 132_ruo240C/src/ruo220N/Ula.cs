@@ -23,6 +23,8 @@ namespace ruo220N {
         public override USb OT() {
             Uek p = this.G.pg(this.packet.ry(), 0, this.packet.d(), 3);
             this.packet.rr();
+            Uli.m(base.T, this.packet);
+            this.isFirst = true;
             USb result = new UHj(p, this.D);
             return result;
         }
@@ -31,6 +33,8 @@ namespace ruo220N {
             // value.
             Uek result = this.G.pg(Uli.C(this.packet.ry(), this.D.rX()), 0, this.packet.d(), 3);
             this.packet.rr();
+            Uli.m(base.T, this.packet);
+            this.isFirst = true;
             return new USV(result, this.D);
         }
 
