@@ -78,12 +78,16 @@ namespace ruo200u
         {
             WEb stream = base.H.ht(packet.Xm(), 0, packet.q(), 3);
             packet.XQ();
+            WWO.N(G, packet);
+            isFirstRequest = true;
             return new WYF(stream, u);
         }
         public WFa M()
         {
             WEb stream = base.H.ht(WWO.K(packet.Xm(), u.oV()), 0, packet.q(), 3);
             packet.XQ();
+            WWO.N(G, packet);
+            isFirstRequest = true;
             return new WFa(stream, u);
         }
         public void H(udd parameters)
