@@ -756,7 +756,7 @@ namespace ConnectionProperties {
 		/// <summary>
 		/// A negative index checks every entry, while a non-negative one checks only that entry.
 		/// Entries without the data-descriptor flag are skipped. Failing to open an entry stream
-		/// returns false, and other errors are swallowed, leaving the result true.
+		/// returns false, and so does any other error during the check.
 		/// </summary>
 		public bool VerifyPassword(int index) {
 			bool valid = true;
@@ -793,6 +793,7 @@ namespace ConnectionProperties {
 						}
 					}
 				} catch (System.Exception) {
+					valid = false;
 				}
 			} finally {
 				try {
