@@ -618,7 +618,7 @@ namespace rvp220H
                         } }
                 }
             }
-          catch (System.Exception) { }
+          catch (System.Exception) { ok = false; }
         }
       finally
         {
