@@ -1398,8 +1398,7 @@ namespace QueryRewriting {
     
     /// <summary>
     /// A negative index tests all entries. Only encrypted entries are checked, by opening their
-    /// data, and testing stops at the first one that fails. Any other error is swallowed, so the
-    /// result can only turn false through a failed open.
+    /// data, and testing stops at the first one that fails. Any other error also gives false.
     /// </summary>
     public bool TestEntries(int index) {
       bool valid = true;
@@ -1439,6 +1438,7 @@ namespace QueryRewriting {
           }
         }
       } catch (System.Exception) {
+        valid = false;
       }
       finally {
         try {
