@@ -794,7 +794,7 @@ namespace belmelia
       }
       /// <summary>
       /// A negative a checks every entry; otherwise only entry a is checked. Only a failure to open
-      /// an encrypted entry gives false. Other errors are swallowed, so the result stays true.
+      /// an encrypted entry, or any other error during the check, gives false.
       /// </summary>
       public bool G(int a) {
          bool tValid = true;
@@ -832,6 +832,7 @@ namespace belmelia
                }
             }
             catch (Exception) {
+               tValid = false;
             }
          }
          finally {
