@@ -727,7 +727,7 @@ class ZipWriter : ZipComponent, IProgressSink {
 
 	/// <summary>
 	/// A negative index tests every entry. Otherwise only that entry is tested. An entry is valid
-	/// when its data stream opens; errors outside the open are swallowed and leave the result true.
+	/// when its data stream opens; an error outside the open also gives false.
 	/// </summary>
 	public bool TestEntry(int index) {
 		bool valid = true;
@@ -760,7 +760,9 @@ class ZipWriter : ZipComponent, IProgressSink {
 				}
 			}
 		}
-		catch (System.Exception) {}
+		catch (System.Exception) {
+			valid = false;
+		}
 		finally {
 			try {
 				Reader.U();
