@@ -18,7 +18,19 @@ namespace ruo220N
 			RYH result;
 			if (flag)
 			{
-				result = new RwX("DATALENGTH", expression.h(), args);
+				// LEN(REPLACE(s, SPACE(1), CHAR(95))) counts characters, trailing blanks included,
+				// where DATALENGTH counts bytes.
+				RYt<RYH> spaceArgs = new RYt<RYH>(1);
+				spaceArgs.Add(new RkM((Rke)4, "1"));
+				RYt<RYH> charArgs = new RYt<RYH>(1);
+				charArgs.Add(new RkM((Rke)4, "95"));
+				RYt<RYH> replaceArgs = new RYt<RYH>(3);
+				replaceArgs.Add(args.h(0));
+				replaceArgs.Add(new RwX("SPACE", spaceArgs));
+				replaceArgs.Add(new RwX("CHAR", charArgs));
+				RYt<RYH> lengthArgs = new RYt<RYH>(1);
+				lengthArgs.Add(new RwX("REPLACE", replaceArgs));
+				result = new RwX("LEN", expression.h(), lengthArgs);
 			}
 			else
 			{
