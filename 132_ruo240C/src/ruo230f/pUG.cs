@@ -17,7 +17,19 @@ namespace ruo230f
 			XUK result;
 			if (args.V() == 1)
 			{
-				result = new XtL("DATALENGTH", node.l(), args);
+				// LEN(REPLACE(s, SPACE(1), CHAR(95))) counts characters, trailing blanks included,
+				// where DATALENGTH counts bytes.
+				XUd<XUK> spaceArgs = new XUd<XUK>(1);
+				spaceArgs.Add(new XrG(Xrj.Number, "1"));
+				XUd<XUK> charArgs = new XUd<XUK>(1);
+				charArgs.Add(new XrG(Xrj.Number, "95"));
+				XUd<XUK> replaceArgs = new XUd<XUK>(3);
+				replaceArgs.Add(args.e(0));
+				replaceArgs.Add(new XtL("SPACE", spaceArgs));
+				replaceArgs.Add(new XtL("CHAR", charArgs));
+				XUd<XUK> lengthArgs = new XUd<XUK>(1);
+				lengthArgs.Add(new XtL("REPLACE", replaceArgs));
+				result = new XtL("LEN", node.l(), lengthArgs);
 			}
 			else
 			{
