@@ -84,7 +84,9 @@ namespace ruo230f
 			}
 			else
 			{
-				result = g().mi();
+				pim connection = g();
+				result = connection.mi();
+				this.ReleaseUnstored(connection);
 			}
 			return result;
 		}
@@ -95,7 +97,9 @@ namespace ruo230f
 			{
 				return;
 			}
-			g().qa(value);
+			pim connection = g();
+			connection.qa(value);
+			this.ReleaseUnstored(connection);
 		}
 
 		public void GH()
@@ -104,7 +108,9 @@ namespace ruo230f
 			{
 				return;
 			}
-			g().mY();
+			pim connection = g();
+			connection.mY();
+			this.ReleaseUnstored(connection);
 		}
 
 		public void Gv()
@@ -113,7 +119,9 @@ namespace ruo230f
 			{
 				return;
 			}
-			g().mj();
+			pim connection = g();
+			connection.mj();
+			this.ReleaseUnstored(connection);
 		}
 
 		public void GS()
@@ -122,7 +130,9 @@ namespace ruo230f
 			{
 				return;
 			}
-			g().mb();
+			pim connection = g();
+			connection.mb();
+			this.ReleaseUnstored(connection);
 		}
 
 		public int Gf()
@@ -134,7 +144,9 @@ namespace ruo230f
 			}
 			else
 			{
-				result = g().mm();
+				pim connection = g();
+				result = connection.mm();
+				this.ReleaseUnstored(connection);
 			}
 			return result;
 		}
@@ -145,7 +157,9 @@ namespace ruo230f
 			{
 				return;
 			}
-			g().qq(value);
+			pim connection = g();
+			connection.qq(value);
+			this.ReleaseUnstored(connection);
 		}
 
 		public void GW()
@@ -169,9 +183,10 @@ namespace ruo230f
 				throw new Exception("No database selected");
 			}
 			pYr reader = null;
+			pim connection = g();
 			try
 			{
-				pNX command = new pNX(g().mz(), g().mq(), "USE [" + database.Replace("]", "]]") + "]");
+				pNX command = new pNX(connection.mz(), connection.mq(), "USE [" + database.Replace("]", "]]") + "]");
 				reader = command.jT();
 				GetConnectionOptions().H = database;
 			}
@@ -181,6 +196,7 @@ namespace ruo230f
 				{
 					reader.l();
 				}
+				this.ReleaseUnstored(connection);
 			}
 		}
 
@@ -201,6 +217,7 @@ namespace ruo230f
 			{
 				result = new dXs[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -221,6 +238,7 @@ namespace ruo230f
 			{
 				result = new dcz[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -243,6 +261,7 @@ namespace ruo230f
 				array[0] = connection.ma().H;
 				result = dci.t(array);
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -266,6 +285,7 @@ namespace ruo230f
 				array[0] = new dXN(catalog, null, null);
 				result = array;
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -286,6 +306,7 @@ namespace ruo230f
 			{
 				result = new dXo[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -306,6 +327,7 @@ namespace ruo230f
 			{
 				result = new dcN[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -326,6 +348,7 @@ namespace ruo230f
 			{
 				result = new dXp[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -346,6 +369,7 @@ namespace ruo230f
 			{
 				result = new dXt[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -366,6 +390,7 @@ namespace ruo230f
 			{
 				result = new dXa[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -386,6 +411,7 @@ namespace ruo230f
 			{
 				result = new dXt[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -406,6 +432,7 @@ namespace ruo230f
 			{
 				result = new dXa[0];
 			}
+			this.ReleaseUnstored(connection);
 			return result;
 		}
 
@@ -780,6 +807,14 @@ namespace ruo230f
 				result = this.OpenConnection(this.properties.Sj());
 			}
 			return result;
+		}
+
+		private void ReleaseUnstored(pim connection)
+		{
+			if (connection != null && connection != this.eeg)
+			{
+				connection.mK();
+			}
 		}
 
 		private pim OpenConnection(string name)
