@@ -69,13 +69,17 @@ namespace ruo220N
 
 		public bool QT()
 		{
-			bool result = this.P().Ou();
+			Ull channel = this.P();
+			bool result = channel.Ou();
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
 		public void pQ(bool flag)
 		{
-			this.P().Fl(flag);
+			Ull channel = this.P();
+			channel.Fl(flag);
+			this.ReleaseUnstored(channel);
 		}
 
 		public void QV()
@@ -84,23 +88,31 @@ namespace ruo220N
 
 		public void Qc()
 		{
-			this.P().OW();
+			Ull channel = this.P();
+			channel.OW();
+			this.ReleaseUnstored(channel);
 		}
 
 		public void QX()
 		{
-			this.P().OD();
+			Ull channel = this.P();
+			channel.OD();
+			this.ReleaseUnstored(channel);
 		}
 
 		public int Qk()
 		{
-			int result = this.P().OA();
+			Ull channel = this.P();
+			int result = channel.OA();
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
 		public void pp(int i)
 		{
-			this.P().FQ(i);
+			Ull channel = this.P();
+			channel.FQ(i);
+			this.ReleaseUnstored(channel);
 		}
 
 		public void Qe()
@@ -125,9 +137,10 @@ namespace ruo220N
 				throw new System.Exception("No database selected");
 			}
 			USb reader = null;
+			Ull channel = this.P();
 			try
 			{
-				UHR command = new UHR(this.P().OS(), this.P().Og(), "USE [" + database.Replace("]", "]]") + "]");
+				UHR command = new UHR(channel.OS(), channel.Og(), "USE [" + database.Replace("]", "]]") + "]");
 				reader = command.OT();
 				this.GetSettings().L = database;
 			}
@@ -138,6 +151,7 @@ namespace ruo220N
 				{
 					reader.i();
 				}
+				this.ReleaseUnstored(channel);
 			}
 		}
 
@@ -155,6 +169,7 @@ namespace ruo220N
 			{
 				result = new RbU[0];
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -172,6 +187,7 @@ namespace ruo220N
 			{
 				result = new RaO[0];
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -191,6 +207,7 @@ namespace ruo220N
 				array[0] = channel.OJ().L;
 				result = RaQ.B(array);
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -210,6 +227,7 @@ namespace ruo220N
 				array[0] = new RbS(catalog, null, null);
 				result = array;
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -227,6 +245,7 @@ namespace ruo220N
 			{
 				result = new RbY[0];
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -244,6 +263,7 @@ namespace ruo220N
 			{
 				result = new RaS[0];
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -261,6 +281,7 @@ namespace ruo220N
 			{
 				result = new Rap[0];
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -278,6 +299,7 @@ namespace ruo220N
 			{
 				result = new RbH[0];
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -295,6 +317,7 @@ namespace ruo220N
 			{
 				result = new RbM[0];
 			}
+			this.ReleaseUnstored(channel);
 			return result;
 		}
 
@@ -682,6 +705,15 @@ namespace ruo220N
 				result = this.OpenConnection();
 			}
 			return result;
+		}
+
+		private void ReleaseUnstored(Ull channel)
+		{
+			bool flag = channel != null && channel != this.p;
+			if (flag)
+			{
+				channel.OQ();
+			}
 		}
 
 		private Ull OpenConnection()
