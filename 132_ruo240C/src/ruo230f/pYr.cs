@@ -50,6 +50,10 @@ namespace ruo230f
 						break;
 					}
 					prc token = this.h(b, this.p.d);
+					if (token == null)
+					{
+						continue;
+					}
 					if (129 == token.h)
 					{
 						metadata = (pha)token;
