@@ -50,6 +50,10 @@ namespace ruo220N
 						break;
 					}
 					UFi p = this.w(stream, this.y.k);
+					if (p == null)
+					{
+						continue;
+					}
 					if (p.m == 129)
 					{
 						metadata = (UwY)p;
