@@ -23,6 +23,10 @@ namespace ruo200u
 			do
 			{
 				WXp token = p(reader, dii.K);
+				if (token == null)
+				{
+					continue;
+				}
 				if (token.I == 129)
 				{
 					sqlColumns = (WbE)token;
