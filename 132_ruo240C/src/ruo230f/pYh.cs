@@ -58,7 +58,7 @@ namespace ruo230f
 				else if (253 == token.h)
 				{
 					phh done = (phh)token;
-					this.eab += done.egx;
+					this.eab = ((this.eab < 0L) ? 0L : this.eab) + done.egx;
 					if ((done.W & 2) != 0)
 					{
 						this.moreResults = true;
@@ -79,7 +79,7 @@ namespace ruo230f
 				else if (255 == token.h)
 				{
 					pho doneInProc = (pho)token;
-					this.eab += doneInProc.h;
+					this.eab = ((this.eab < 0L) ? 0L : this.eab) + doneInProc.h;
 					this.rowCount = (int)doneInProc.h;
 				}
 				else if (170 == token.h)
