@@ -35,7 +35,7 @@ namespace ruo230f
 					if (253 == token.h)
 					{
 						phh done = (phh)token;
-						this.eab += done.egx;
+						this.eab = ((this.eab < 0L) ? 0L : this.eab) + done.egx;
 					}
 					else if (170 == token.h)
 					{
