@@ -1466,8 +1466,10 @@ namespace ZenraRa {
 		}
 
 		public override bool Remove(string key) {
-			// Both removals must succeed for true to be returned. If base.Remove fails, the &&
-			// short-circuits and the manager is never asked.
+			// Both removals must succeed for true to be returned. The base dictionary holds the
+			// display name, so a normalized key such as "authscheme" is removed under that name.
+			string displayName = PropertyManagerInternal.X(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.N(key)) {
 				return true;
 			}
@@ -1561,8 +1563,12 @@ namespace ZenraRa {
 				return true;
 			}
 			else if (key.StartsWith("_persist_")) {
-				// Dictionary.Add throws if this key is already present.
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				// A "_persist_" key reports success and returns its stored value, or null when none
+				// was stored.
+				string stored;
+				if (UndocumentedProperties.TryGetValue(key, out stored)) {
+					value = stored;
+				}
 				return true;
 			}
 			else {
