@@ -914,7 +914,7 @@ namespace DataProvider
       
       DelimiterSet delimiters = base.GetDelimiters();
       if (!(delimiters == null || delimiters.IsUnset()))
-      { char release = (this.syntax.GetSyntaxVersion() == 0 || this.syntax.GetSyntaxVersion() == 7) ? ' ' : delimiters.GetReleaseCharacter();
+      { char release = (this.syntax != null && (this.syntax.GetSyntaxVersion() == 0 || this.syntax.GetSyntaxVersion() == 7)) ? ' ' : delimiters.GetReleaseCharacter();
         char repetition = delimiters.GetRepetitionSeparator();
         if (repetition == '\0')
         { repetition = ' '; }
