@@ -807,9 +807,8 @@ namespace DataProvider
             DelimiterSet delimiters = GetDelimiters();
             if (delimiters != null && !delimiters.IsUnset())
             {
-                // innerSyntax is dereferenced here, so this is only valid after CreateInnerNode
-                // has chosen a non-null inner syntax.
-                char release = innerSyntax.GetSyntaxVersion() == 0 || innerSyntax.GetSyntaxVersion() == 7 ? ' ' : delimiters.GetReleaseCharacter();
+                // With no inner syntax chosen yet, the release character is written as it is.
+                char release = innerSyntax != null && (innerSyntax.GetSyntaxVersion() == 0 || innerSyntax.GetSyntaxVersion() == 7) ? ' ' : delimiters.GetReleaseCharacter();
                 char repetition = delimiters.GetRepetitionSeparator();
                 if (repetition == '\0')
                 {
