@@ -724,7 +724,7 @@ namespace QueryRewriting
             }
             // For handler kinds 0 and 7 a space is written in the separator slot instead of the
             // stored character.
-            char separator = handler.GetHandlerKind() == 0 || handler.GetHandlerKind() == 7 ? ' ' : delimiters.L();
+            char separator = handler != null && (handler.GetHandlerKind() == 0 || handler.GetHandlerKind() == 7) ? ' ' : delimiters.L();
             char release = delimiters.m();
             // A release character that is not set becomes a space so every slot keeps its place in
             // the string.
