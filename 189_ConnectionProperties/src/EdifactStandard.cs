@@ -732,7 +732,7 @@ internal sealed class EdifactStandard : EdiDialect, IJsonEventHandler
 			// separator, then the optional terminator. X12-style dialects 0 and 7 have no release
 			// character, so a space fills its place. A missing repetition separator also becomes a
 			// space.
-			char SeDElimiter = (childDialect.GetDialectId() == 0 || childDialect.GetDialectId() == 7) ? ' ' : options.GetReleaseCharacter();
+			char SeDElimiter = (childDialect != null && (childDialect.GetDialectId() == 0 || childDialect.GetDialectId() == 7)) ? ' ' : options.GetReleaseCharacter();
 			char AermaDelimiter = options.GetRepetitionSeparator();
 			if (AermaDelimiter == '\0') 
 			{
