@@ -1251,7 +1251,7 @@ namespace Compression
 			{
 				char releaseChar;
 				// Syntax versions 0 and 7 write a space in place of the release character.
-				releaseChar = ((innerSyntax.GetSyntaxVersion() == 0 || innerSyntax.GetSyntaxVersion() == 7) ? ' ' : delimiters.o());
+				releaseChar = ((innerSyntax != null && (innerSyntax.GetSyntaxVersion() == 0 || innerSyntax.GetSyntaxVersion() == 7)) ? ' ' : delimiters.o());
 				char repetitionChar = delimiters.i();
 				skip = !(repetitionChar == (char)0);
 				if (!skip)
