@@ -248,6 +248,7 @@ namespace NetSuiteConnector {
                     {
                         next.state = 20;
                         next.element = new EdiElement();
+                        next.element.C(name);
                     }
                     break;
                 case 21:
