@@ -236,6 +236,7 @@ namespace DataProvider
                         {
                             child.kind = 20;
                             child.field = new RepeatingFieldState();
+                            child.field.SetName(name);
                         }
                     }
                     break;
@@ -335,7 +336,7 @@ namespace DataProvider
                     parent.parent.field.SetCurrentValue(Value);
                     break;
                 case 32:
-                    parent.parent.loop.AddSegment(field);
+                    parent.loop.AddSegment(field);
                     break;
                 case 29:
                     parent.field.AddRepetition();
