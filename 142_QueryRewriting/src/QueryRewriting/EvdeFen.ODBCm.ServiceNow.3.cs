@@ -1020,6 +1020,7 @@ namespace QueryRewriting
                     {
                         next.state = 20;
                         next.cursor = new FieldCursor();
+                        next.cursor.SetPrimaryValue(token);
                     }
                     break;
                 case 21:
@@ -1112,7 +1113,7 @@ namespace QueryRewriting
                     parent.parent.cursor.SetCurrentValue(Text);
                     break;
                 case 32:
-                    parent.parent.document.tD(cursor);
+                    parent.document.tD(cursor);
                     break;
                 case 29:
                     parent.cursor.AddRepetition();
