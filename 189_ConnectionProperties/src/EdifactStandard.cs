@@ -1006,6 +1006,7 @@ internal sealed class JsonParseState
 			{
 				ret.state = 20;
 				ret.element = new FieldRepetitions();
+				ret.element.SetElementName(name);
 			}
 			break;
 		case 21:
@@ -1136,7 +1137,7 @@ internal sealed class JsonParseState
 			parent.parent.element.SetCurrentValue(Text);
 			break;
 		case 32:
-			parent.parent.segment.AddElement(element);
+			parent.segment.AddElement(element);
 			break;
 		case 29:
 			parent.element.AddRepeat();
