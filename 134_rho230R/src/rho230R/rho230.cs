@@ -860,11 +860,11 @@ namespace rho230R
             }
             else
             {
-                // With parsing turned off, the ResponseJSON input is returned as it is instead of
-                // the fetched body.
+                // With parsing turned off, the fetched body is returned as it is; the ResponseJSON
+                // input stands in only when no body came back.
                 if (!parseResponse)
                 {
-                    operation.YX("responsedata", responseJson);
+                    operation.YX("responsedata", response == null ? responseJson : System.Text.Encoding.UTF8.GetString(response));
                     operation.qU();
                     return;
                 }
