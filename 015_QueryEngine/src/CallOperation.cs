@@ -658,6 +658,9 @@ namespace QueryEngine
 			PushInputs = false;
 			PushMeta = false;
 			FlushOnFinish = false;
+			IsPaged = false;
+			PageSize = -1;
+			PageNumber = 1;
 
 			// The operation is evaluated again on every run, so a dynamic op name may resolve to a
 			// different operation each time.
@@ -743,8 +746,8 @@ namespace QueryEngine
 			parseContext.S(Options);
 
 			// A numeric page attribute turns paging on. A page number of 0 or less still sets
-			// IsPaged but leaves PageSize as it was, which is -1 on the first run. With PageSize
-			// -1 the window check filters no record.
+			// IsPaged but leaves PageSize at the -1 that Initialize set. With PageSize -1 the
+			// window check filters no record.
 			if (PageExpression != null)
 			{
 				string _res = PageExpression.B(parseContext);
