@@ -781,6 +781,10 @@ namespace dlo150H
 			bnt = false;
 			y = false;
 			f = false;
+			q = false;
+			p = false;
+			bnr = -1;
+			bnq = 1;
 
 			// get the name string...
 			string operation = bnn.R(context);
