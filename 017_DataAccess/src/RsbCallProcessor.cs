@@ -561,6 +561,10 @@ internal class RsbCallProcessor:Directive, IChildCollector, IRsbScriptPart
     this.IsRendered = false;
     PendingError = null;
     this.RowIndex = 0;
+    this.FeedCommitted = false;
+    this.IsPaged = false;
+    this.PageSize = -1;
+    this.PageNumber = 1;
     //default ignore flags.
     this.OutputPushed=false;
     this.BodyPushed=false;
