@@ -809,6 +809,10 @@ namespace almera
             D = false;
             this.v = false;
             Y = false;
+            B = false;
+            bfa = false;
+            G = -1;
+            w = 1;
             //''' Lookup the operation to use by resolving the op attribute as an expression
             string operation = bex.A(context);
             try
