@@ -581,6 +581,10 @@ namespace rno150c
       this.C = false;
       bmk = false;
       L = false;
+      blx = false;
+      x = false;
+      bmi = -1;
+      U = 1;
 
       string operation = bmh.p(context);
       try {
