@@ -725,6 +725,10 @@ namespace SapConnector
 			HasMetaNode = false;
 			HasResultNode = false;
 			IsScopeOpen = false;
+			IsCached = false;
+			IsPaged = false;
+			PageSize = -1;
+			PageCount = 1;
 
 			// The operation expression is evaluated again further down for the HTTP settings, the
 			// cache URL and feed requests.
