@@ -699,6 +699,10 @@ namespace App.Channels
             this.HasInputScope = false;
             this.NeedsCleanup = false;
             this.IsOpen = false;
+            this.FeedStored = false;
+            this.IsPaged = false;
+            this.PageSizeLimit = -1;
+            this.PageCount = 1;
             // Operation is not null when op is given. With a call built only by the empty
             // constructor it is null, and this line throws.
             string text = this.Operation.u(context);
