@@ -584,6 +584,7 @@ namespace rxo220B
 				}
 				catch (Exception e)
 				{
+					skipFinally = true;
 					// Any other exception is wrapped, naming the operation when _op was set. For
 					// example op "getItems" reads "Operation getItems failed with the error: ...".
 					string opName = theClass.C.rV("_op", true);
@@ -960,6 +961,10 @@ namespace rxo220B
 			geh = false;
 			E = false;
 			K = false;
+			gdm = false;
+			P = false;
+			T = -1;
+			B = 1;
 
 			string service_name = gef.v(bsiContext);
 
