@@ -386,6 +386,10 @@ namespace dyo150f
 			this.L = false;
 			this.blk = false;
 			this.t = false;
+			this.D = false;
+			this.x = false;
+			this.blh = -1;
+			this.m = 1;
 			string text = this.ble.H(_spl);
 			try
 			{
