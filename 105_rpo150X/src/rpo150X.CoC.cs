@@ -871,6 +871,10 @@ namespace rpo150X
 			this.L = false;
 			this.b = false;
 			this.bqg = false;
+			this.bpn = false;
+			this.bqd = false;
+			this.n = -1;
+			this.bqc = 1;
 			string text = this.bpz.Q(p);
 			try
 			{
