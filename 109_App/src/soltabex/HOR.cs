@@ -666,6 +666,10 @@ namespace soltabex
 			inputPushed = false;
 			metaPushed = false;
 			callPushed = false;
+			replayingCache = false;
+			paging = false;
+			pageSize = -1;
+			pageNumber = 1;
 			System.String opstr = ble.Y(caller);
 			try
 			{
