@@ -637,6 +637,10 @@ namespace dxo150O
 			bhf = false;
 			Q = false;
 			bhe = false;
+			i = false;
+			bhc = false;
+			bhb = -1;
+			bha = 1;
 			string operation = n.d(context);
 			try
 			{
