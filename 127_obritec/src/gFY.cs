@@ -660,6 +660,10 @@ namespace obritec
             J = false;
             G = false;
             bna = false;
+            a = false;
+            y = false;
+            bmy = -1;
+            bmx = 1;
 
             String op = bmv.W(context);
             try
