@@ -416,6 +416,10 @@ namespace dto150U
 			bnw = null;
 			bng = 0;
 			b = H = p = bnx = false;
+			q = false;
+			X = false;
+			f = -1;
+			bnu = 1;
 
 			// Resolve operation name
 			string op = bnr.W(context);
