@@ -698,6 +698,10 @@ namespace App.Buffering
       this.UsesInputReferences = false;
       this.UsesInputData = false;
       this.MustPopContext = false;
+      this.CacheWritten = false;
+      this.IsPaged = false;
+      this.PageSize = -1;
+      this.PageNumber = 1;
       string operation = this.OperationExpression.k(context);
       try
       {
