@@ -241,6 +241,7 @@ namespace fpp240k {
                             throw rethrow[0];
                         }
                     } catch (Exception ex) {
+                        failed = true;
                         // Any non-JB failure is wrapped in an NeA that names the operation. With
                         // no operation name the message reads "Operation failed ...".
                         string operationName = h.magicAttributes.cN("_op", true);
@@ -501,6 +502,10 @@ namespace fpp240k {
             inputPushed = false;
             metaPushed = false;
             keywordPushed = false;
+            fromCache = false;
+            paged = false;
+            pageSize = -1;
+            page = 1;
             string operation = k.J(context);
             try {
                 magicAttributes.ct("_op", operation);
