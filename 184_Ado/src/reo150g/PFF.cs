@@ -650,6 +650,10 @@ namespace reo150g
 			bns = false;
 			m = false;
 			d = false;
+			C = false;
+			bnq = false;
+			bnp = -1;
+			bno = 1;
 			string operation = f.o(context);
 			try
 			{
