@@ -643,6 +643,10 @@ namespace dlo150p
       m = false;
       F = false;
       x = false;
+      D = false;
+      U = false;
+      bvl = -1;
+      bvk = 1;
 
       string operation = a.J(context);
       try
