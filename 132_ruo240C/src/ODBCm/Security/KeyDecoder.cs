@@ -148,7 +148,7 @@ namespace ODBCm.Security
 						}
 						else if ("X448".Equals(value))
 						{
-							key.l.H = 5;
+							key.l.G("1.3.101.111");
 						}
 						else
 						{
