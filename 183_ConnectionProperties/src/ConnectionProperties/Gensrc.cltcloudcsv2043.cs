@@ -302,14 +302,13 @@ namespace ConnectionProperties {
                             if(!w) {
                                 key.EddsaKey.CurveId = 4;
                             } else {
-                                // X25519 and X448 both map to CurveId 5.
                                 w = !"X25519".Equals(value);
                                 if(!w) {
                                     key.EddsaKey.CurveId = 5;
                                 } else {
                                     w = !"X448".Equals(value);
                                     if(!w) {
-                                        key.EddsaKey.CurveId = 5;
+                                        key.EddsaKey.SetCurveOid("1.3.101.111");
                                     } else {
                                         throw new PgpException  (271, "Unsupported 'crv' value.");
                                     }
