@@ -1357,8 +1357,14 @@ namespace QueryEngine
             b.v = new EcDomainWriter();
             b.v.u(this.curveName);
             b.v.afe = EcDomainWriter.o(this.PrivateValue.O(), b.v.f());
-            b.v.m = EcDomainWriter.o(this.PublicX.O(), b.v.f());
-            b.v.aff = EcDomainWriter.o(this.PublicY.O(), b.v.f());
+            if (this.PublicX != null)
+            {
+                b.v.m = EcDomainWriter.o(this.PublicX.O(), b.v.f());
+            }
+            if (this.PublicY != null)
+            {
+                b.v.aff = EcDomainWriter.o(this.PublicY.O(), b.v.f());
+            }
             byte[] d = b.q();
             byte[] e = d;
             return e;
