@@ -232,7 +232,7 @@ namespace fn240G {
             q = g;
             generator = new REc(1, f.G);
             if (f.Y != null) y = new REc(1, f.Y);
-            if (f.X != null) x = new REc(1, f.X);
+            if (f.X != null) x = new REc(1, f.X); else x = null;
         }
 
         /// <summary>
@@ -269,10 +269,10 @@ namespace fn240G {
             if (f == null) throw new System.ArgumentNullException("rgbHash");
             if (g == null) throw new System.ArgumentNullException("rgbSignature");
             if (generator == null) throw new System.Security.Cryptography.CryptographicException("DSA parameters not set.");
-            // A raw signature is split at the hash length. r takes the first hash-length bytes and
-            // s takes the rest, so this split only matches signatures whose halves are as long as
-            // the hash.
-            if (g.Length < f.Length) return false;
+            // A raw signature is split at the byte width of q. r takes the first q-width bytes and
+            // s takes the rest, as the signer writes them.
+            int k = this.q.A() / 8;
+            if (g.Length < k) return false;
             byte[] h = null;
             byte[] n = null;
             if (IsDerSequence(g)) {
@@ -289,13 +289,13 @@ namespace fn240G {
                 // length bytes. Any trailing or missing data therefore fails verification.
                 if (l != n.Length + h.Length + 4) return false;
             } else {
-                h = new byte[f.Length];
-                System.Array.Copy(g, 0, h, 0, f.Length);
+                h = new byte[k];
+                System.Array.Copy(g, 0, h, 0, k);
 
-                int m = g.Length - f.Length;
+                int m = g.Length - k;
                 if (m <= 0) return false;
                 n = new byte[m];
-                System.Array.Copy(g, f.Length, n, 0, g.Length - f.Length);
+                System.Array.Copy(g, k, n, 0, m);
             }
             // Convert to two REc.
             REc r = new REc(1, h);
