@@ -145,7 +145,7 @@ namespace EvdeFen.Raldebex
                 }
             }
             this.f = referenceStyle;
-            Idj a = new IGP(functionRef.F(), functionRef.E(), parameters, functionRef.sf(), (IRV)null);
+            Idj a = new IGP(functionRef.F(), functionRef.E(), parameters, functionRef.sf(), functionRef.d());
             Idj result = a;
             return result;
         }
