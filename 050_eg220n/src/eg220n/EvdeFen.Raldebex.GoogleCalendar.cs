@@ -718,9 +718,9 @@ namespace eg220n
                 if (items != null) ((System.IDisposable)items).Dispose();
             }
             position = previous;
-            // Functions are always rebuilt, and the last constructor argument is passed as null,
-            // so whatever the original held there is not carried over.
-            return new EoX(((EIJ)function).K(), function.V(), arguments, function.PT(), (ERh)null);
+            // Functions are always rebuilt, and the original's last component (its window
+            // clause) is carried over.
+            return new EoX(((EIJ)function).K(), function.V(), arguments, function.PT(), function.K());
         }
 
         protected internal virtual EIJ Rewrite(ERf expressionColumn)
