@@ -138,9 +138,13 @@ namespace QueryEngine
 			}
 			else
 			{
-				// When the join tree is not valid, only the direct binding is appended; this path
-				// needs a non-null binding on the target.
+				// When the join tree is not valid, only the direct binding is appended; a target
+				// without a binding is returned as rebuilt above.
 				Binding nexp = target.GetTableRef();
+				if (nexp == null)
+				{
+					return result;
+				}
 				result = TreeRewriter.AppendJoin(result, nexp.q(), nexp.J(), nexp.v(), nexp.n(), nexp.O());
 			}
 			
