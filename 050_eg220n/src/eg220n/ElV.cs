@@ -111,6 +111,10 @@ namespace eg220n
 			else
 			{
 				Eoo join = table.L();
+				if (join == null)
+				{
+					return result;
+				}
 				result = Ely.X(result, join.R(), join.g(), join.U(), join.x(), join.s());
 			}
 			return result;
