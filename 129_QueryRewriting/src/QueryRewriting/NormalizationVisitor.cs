@@ -85,8 +85,11 @@ namespace QueryRewriting {
 				}
 			} else {
 				// Otherwise only the first join is kept, with a nested target normalized on its
-				// own.
+				// own. A table without a join is returned as rebuilt above.
 				SqlJoin join = table.GetJoin();
+				if (join == null) {
+					return result;
+				}
 				SqlTable joined = join.GetTable();
 				if (joined != null && joined.IsNested()) {
 					joined = Normalize(joined);
