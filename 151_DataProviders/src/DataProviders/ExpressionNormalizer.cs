@@ -107,6 +107,10 @@ namespace DataProviders
             else
             {
                 JoinNode join = table.GetArguments();
+                if (join == null)
+                {
+                    return result;
+                }
                 Mid joinedTable = join.h();
                 // For a non-mergeable join, only the joined side is flattened, and only when it
                 // has a parent. The join itself is then applied once.
