@@ -102,9 +102,12 @@ namespace DataProvider {
         }
       }
       else {
-        // Otherwise only the first join is kept, and its table is flattened recursively. Assumes
-        // the name has a join condition here.
+        // Otherwise only the first join is kept, and its table is flattened recursively. A name
+        // without a join condition is returned as rebuilt above.
         Projection join = name.GetCondition();
+        if (join == null) {
+          return result;
+        }
         QualifiedName joined = join.GetTable();
         if ((joined != null) && joined.HasParent()) {
           joined = Flatten(joined);
