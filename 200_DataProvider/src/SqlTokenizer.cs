@@ -710,7 +710,7 @@ namespace DataProvider {
 
                 // A CR LF pair is consumed as one line break. A lone CR or LF also ends the
                 // comment and is consumed.
-                if ( cVal == '\r' && CurrentChar() == '\n' ) {
+                if ( cVal == '\r' && !IsAtEnd() && CurrentChar() == '\n' ) {
                     ReadChar();
                     break;
                 }
