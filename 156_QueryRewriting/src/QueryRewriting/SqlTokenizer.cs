@@ -774,7 +774,7 @@ namespace QueryRewriting
       {
         char current = GetChar();
         // CR LF is consumed as one line break; a lone CR or LF also ends the comment.
-        if (current == '\r' && CurrentChar() == '\n')
+        if (current == '\r' && !MoveNext() && CurrentChar() == '\n')
         {
           GetChar();
           break;
