@@ -530,7 +530,7 @@ namespace QueryRewriting {
       for (; !IsAtEnd(); ) {
         char ch = ReadChar();
         // A CRLF pair is consumed as a single line ending.
-        if (ch == '\r' && PeekChar() == '\n') {
+        if (ch == '\r' && !IsAtEnd() && PeekChar() == '\n') {
           this.ReadChar();
           break;
         }
