@@ -791,11 +791,10 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 			return true;
 		}
 
-		// Keys with this prefix are accepted on read. At this point value is still null, so the
-		// entry is recorded with an empty string.
+		// Keys with this prefix are accepted on read.
 		if (key.StartsWith("_persist_"))
 		{
-			UndocumentedProperties.Add(key, Convert.ToString(value));
+			value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 			return true;
 		}
 		return false;
