@@ -2208,7 +2208,7 @@ namespace ZenraRa {
           value = null;
         }
       } else if(key.StartsWith("_persist_")) {
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
       } else {
         return false;
       }
