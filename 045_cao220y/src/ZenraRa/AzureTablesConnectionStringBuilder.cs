@@ -2265,7 +2265,7 @@ namespace ZenraRa
 				// name list.
 				if (key.StartsWith("_persist_"))
 				{
-					UndocumentedProperties.Add(key, Convert.ToString(value));
+					value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 					return true;
 				}
 				return false;
