@@ -686,14 +686,12 @@ namespace ZenraRa {
                 }
                 return true;
                 }
-                // Keys with this prefix are not in any list. They are accepted by recording them
-                // in UndocumentedProperties under the normalized key and reporting true. The
-                // prefix test runs on the lowered key, so a caller's "_Persist_" prefix also
-                // matches.
+                // Keys with this prefix are not in any list. They are accepted, and a value stored under
+                // the normalized key is returned. The prefix test runs on the lowered key, so a caller's
+                // "_Persist_" prefix also matches.
                 if (key.StartsWith("_persist_")) {
-                    // At this point value is still the null assigned on entry, so the stored entry
-                    // is whatever Convert.ToString produces for it.
-                    UndocumentedProperties.Add(key, Convert.ToString(value));
+                    // A "_persist_" key returns its stored value, or null when none was stored.
+                    value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
                     return true;
                 }
             // Only names that match no documented option, no undocumented list entry and no
