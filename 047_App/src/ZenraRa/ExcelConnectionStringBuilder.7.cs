@@ -743,11 +743,8 @@ namespace ZenraRa
 			//persisting undocumented properties in the connectionstring
 			if (key.StartsWith("_persist_"))
 			{
-				// Nothing assigns value between its initial null and this call, so what is stored
-				// comes from converting null. The caller also receives null together with the true
-				// result. A lookup of a "_persist_" name therefore adds an entry to
-				// UndocumentedProperties as a side effect, instead of only reading it.
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				// A "_persist_" key returns its stored value, or null when none was stored.
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 
