@@ -14,7 +14,7 @@ namespace ZenraRa {
 		// Every comparison below sees only this normalized form: regex matches removed, then
 		// lowercased with the invariant culture so the result does not depend on the current
 		// culture. Each literal in the chain must therefore be lowercase and free of anything the
-		// regex strips. The reassigned key is also what gets stored by the "_persist_" branch.
+		// regex strips. The reassigned key is also what the "_persist_" branch looks up.
 		key = regex.Replace(key, string.Empty).ToLowerInvariant();
 		// Set before any branch so the out parameter is assigned on every path, and so a miss or a
 		// provider key with no stored entry returns null.
@@ -617,11 +617,8 @@ namespace ZenraRa {
             // property and the provider list, so a listed provider key is never recorded here even
             // if it carries this prefix.
             if (key.StartsWith("_persist_")) {
-                // At this point value is still the null set at the top, so the entry recorded for
-                // the key is Convert.ToString(null), which is an empty string, not a value
-                // supplied by the caller. This lookup therefore changes UndocumentedProperties as
-                // a side effect, and the caller gets true with value left null.
-                UndocumentedProperties.Add(key, Convert.ToString(value));
+                // A "_persist_" key returns its stored value, or null when none was stored.
+                value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
                 return true;
             }
             // Unknown keys return false with value null and leave UndocumentedProperties
