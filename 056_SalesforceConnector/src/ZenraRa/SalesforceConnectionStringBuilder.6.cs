@@ -493,13 +493,10 @@ namespace ZenraRa {
         return true;
       }
 
-      // Names with this prefix are recorded rather than read. At this point value is still null,
-      // so Convert.ToString stores an empty string, and the caller receives true with a null
-      // value.
+      // Names with this prefix are accepted on read.
       if (key.StartsWith("_persist_")) {
-        // Dictionary.Add throws ArgumentException on a duplicate key, so a second lookup of the
-        // same persisted name fails here instead of returning.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        // A "_persist_" key returns its stored value, or null when none was stored.
+        value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
         return true;
       }
 
@@ -510,7 +507,7 @@ namespace ZenraRa {
 
     /// <summary>
     /// This is created on first access, so readers never see null. It is shared by the hidden-name
-    /// lookup and the persisted-name recording above.
+    /// lookup and the persisted-name lookup above.
     /// </summary>
     internal System.Collections.Generic.Dictionary<string, string> UndocumentedProperties {
       get {
