@@ -631,12 +631,8 @@ namespace ZenraRa
 			// to match.
 			if (key.StartsWith("_persist_"))
 			{
-				// value is still the null set at the start of the method. Convert.ToString
-				// therefore stores an empty string under the key, and the caller gets true with
-				// value null. Only names not claimed by any fixed name or by
-				// ProviderUndocumentedPropertyList reach this point, because each of those
-				// branches returns first.
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				// A "_persist_" key returns its stored value, or null when none was stored.
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 			// Reached only when no fixed name, no listed undocumented name and no "_persist_"
