@@ -1132,7 +1132,7 @@ QueryEngine.ConnectionSettings parserItem;
 
 			if (key.StartsWith("_persist_"))
 			{
-			    this.UndocumentedProperties.Add(key, Convert.ToString(value));
+			    value = this.UndocumentedProperties.ContainsKey(key) ? this.UndocumentedProperties[key] : null;
                 return true;
 			}
 
