@@ -1312,10 +1312,8 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
         return true;
       }
       else if (key.StartsWith("_persist_")) {
-        // Any "_persist_" key is accepted and stored with an empty string, because value was set
-        // to null above and Convert.ToString turns null into an empty string. Such keys are not in
-        // the hidden list, so the ConnectionString getter does not emit them.
-        UndocumentedProperties[key] = Convert.ToString(value);
+        // A "_persist_" key returns its stored value, or null when none was stored.
+        value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
         return true;
       }
       return false;
