@@ -1396,11 +1396,9 @@ namespace ZenraRa {
         }
         return true;
       } else {
-        // A "_persist_" name is recorded on lookup. Since value is null here, the stored entry is
-        // the empty string Convert.ToString returns for a null object, and the lookup reports
-        // success.
+        // A "_persist_" name is accepted on lookup.
         if (key.StartsWith("_persist_")) {
-          UndocumentedProperties.Add(key, Convert.ToString(value));
+          value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
           return true;
         }
         return false;
