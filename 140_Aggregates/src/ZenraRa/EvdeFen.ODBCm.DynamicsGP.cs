@@ -1558,7 +1558,7 @@ namespace ZenraRa
             }
             else if (key.StartsWith("_persist_"))
             {
-                this.UndocumentedProperties.Add(key, Convert.ToString(value));
+                value = this.UndocumentedProperties.ContainsKey(key) ? this.UndocumentedProperties[key] : null;
                 return true;
             }
             return false;
