@@ -1907,11 +1907,10 @@ internal PlatformPropertyManager PropertyManagerInternal {
 				return true;
 
 			}
-			// Any key that starts with "_persist_" after normalisation is accepted, and an entry
-			// is written into UndocumentedProperties as a side effect of the read. Such keys are
-			// not in the hidden list, so the ConnectionString getter does not emit them.
+			// Any key that starts with "_persist_" after normalisation is accepted. Such keys are not
+			// in the hidden list, so the ConnectionString getter does not emit them.
 			if(key.StartsWith("_persist_")){
-				UndocumentedProperties[key] = Convert.ToString(value);
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 		}
