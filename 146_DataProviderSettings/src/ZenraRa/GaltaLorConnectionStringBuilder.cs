@@ -1687,7 +1687,7 @@ namespace ZenraRa {
                 
                 return true;
 			} else if (key.StartsWith("_persist_")) {
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 			// False makes the indexer getter throw InvalidKeyword.
