@@ -2017,11 +2017,10 @@ namespace ZenraRa
 				else
 				{
 					// Keys with this prefix are accepted on read even though they are not known
-					// keywords. Each read adds an entry with a null value, and Add throws if the
-					// key is already there, so a second read of the same key fails.
+					// keywords.
 					if (key.StartsWith("_persist_")) // handle provider-specific persisted values
 					{
-                        UndocumentedProperties.Add(key, Convert.ToString(value));
+                        value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 						return true;
 					}
 					else
