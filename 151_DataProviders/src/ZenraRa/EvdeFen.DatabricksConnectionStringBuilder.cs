@@ -1581,11 +1581,10 @@ namespace ZenraRa
         }
         return true;
       }
-      // Any key with the "_persist_" prefix is accepted on read. It is recorded with the string
-      // form of the null value, which is an empty string, and reported as present.
+      // Any key with the "_persist_" prefix is accepted on read and reported as present.
       if (key.StartsWith("_persist_"))
       {
-        UndocumentedProperties.Add(key, Convert.ToString(value)); 
+        value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
         return true;
       }
       return false;
