@@ -223,10 +223,10 @@ namespace ZenraRa {
 				}
 				return true;
 			}
-			// Any key with this prefix is accepted and recorded in UndocumentedProperties.
+			// Any key with this prefix is accepted.
 			if (key.StartsWith("_persist_"))
 			{
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 			return false;
