@@ -1426,10 +1426,8 @@ namespace ZenraRa
                 return true;
             } else if (key.StartsWith("_persist_"))
             {
-                // Here value is always null, because it was reset above. A "_persist_" key is
-                // therefore registered with a null entry. Add throws if the same key is read a
-                // second time, since the key is then already present.
-                UndocumentedProperties.Add(key, Convert.ToString(value));
+                // A "_persist_" key returns its stored value, or null when none was stored.
+                value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
                 return true;
             }
             
