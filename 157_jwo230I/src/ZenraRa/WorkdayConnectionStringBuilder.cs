@@ -2102,11 +2102,10 @@ namespace ZenraRa
 				return true;
 			}
 			// This branch runs only after the property manager and the hidden list have both
-			// declined the key. It records the key in UndocumentedProperties with the value that
-			// is current at this point.
+			// declined the key.
 			if (key.StartsWith("_persist_"))
 			{
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 			return false;
