@@ -1939,7 +1939,7 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
           }
           else if (key.StartsWith("_persist_"))
           {
-            UndocumentedProperties.Add(key, Convert.ToString(value));
+            value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
             return true;
           }
           else
