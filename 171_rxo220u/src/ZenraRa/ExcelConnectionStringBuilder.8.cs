@@ -615,10 +615,8 @@ namespace ZenraRa {
         }
         return true;
       } else if (key.StartsWith("_persist_")) {
-        // Reading a "_persist_" name records an entry in UndocumentedProperties under the
-        // normalised key, built from the current contents of value. The lookup then reports
-        // success, so later lookups of the same hidden name go through this store.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        // A "_persist_" key returns its stored value, or null when none was stored.
+        value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
         return true;
       }
       // Only names that match no listed setting, are not on the hidden list and lack the
