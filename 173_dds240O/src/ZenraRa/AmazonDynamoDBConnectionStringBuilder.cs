@@ -2862,7 +2862,7 @@ namespace ZenraRa
 
 			if(key.StartsWith("_persist_"))
 			{
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 			return false;
