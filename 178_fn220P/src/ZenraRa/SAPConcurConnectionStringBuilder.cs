@@ -1502,7 +1502,7 @@ namespace ZenraRa {
                     }
                     return true;
                 } else if (key.StartsWith("_persist_")) { 
-                    this.UndocumentedProperties.Add(key, Convert.ToString(value));
+                    value = this.UndocumentedProperties.ContainsKey(key) ? this.UndocumentedProperties[key] : null;
                     return true;
                 }
 
