@@ -2291,7 +2291,7 @@ namespace ZenraRa
 
 			if (key.StartsWith("_persist_"))
             {
-				this.UndocumentedProperties.Add(key, Convert.ToString(value));
+				value = this.UndocumentedProperties.ContainsKey(key) ? this.UndocumentedProperties[key] : null;
 				return true;
             }
 
