@@ -2150,11 +2150,10 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 			}
 			return (true);
 		}
-		// Here value is still null, so Convert.ToString stores an empty string. Reading a
-		// "_persist_" key therefore records it in UndocumentedProperties as a side effect.
+		// A "_persist_" key is accepted on read.
 		if (key.StartsWith("_persist_"))
 		{
-			this.UndocumentedProperties.Add(key, System.Convert.ToString(value));
+			value = this.UndocumentedProperties.ContainsKey(key) ? this.UndocumentedProperties[key] : null;
 			return (true);
 		}
 		return (false);
