@@ -1370,9 +1370,8 @@ public string ConnectionString
             }
             else if (key.StartsWith("_persist_"))
             {
-                // value is still null here, so Convert.ToString stores an empty string. The method
-                // reports success with a null value.
-                this.UndocumentedProperties.Add(key, Convert.ToString(value));
+                // A "_persist_" key returns its stored value, or null when none was stored.
+                value = this.UndocumentedProperties.ContainsKey(key) ? this.UndocumentedProperties[key] : null;
                 return true;
             }  
             return false;
