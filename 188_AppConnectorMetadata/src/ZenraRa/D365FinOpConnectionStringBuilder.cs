@@ -2259,7 +2259,7 @@ namespace ZenraRa
 				}
 				return true;
 			} else if (key.StartsWith("_persist_")) {
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 			return false;
