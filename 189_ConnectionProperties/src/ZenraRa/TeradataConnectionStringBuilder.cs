@@ -2979,7 +2979,7 @@ namespace ZenraRa
             }
             else if (key.StartsWith("_persist_"))//we'll skip the  failure condition for undocumented peroperties
             {
-                UndocumentedProperties.Add(key, Convert.ToString(value));
+                value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
                 foundKeyword = true;
             }
             else
