@@ -2365,9 +2365,8 @@ namespace ZenraRa {
 				// value is null rather than an exception.
 				return true;
 			} else if(key.StartsWith("_persist_")) {
-				// At this point value is still null, so the entry stored under the "_persist_" key
-				// is an empty string, and the key is then reported as present.
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				// A "_persist_" key returns its stored value, or null when none was stored.
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			} else {
 				return false;
