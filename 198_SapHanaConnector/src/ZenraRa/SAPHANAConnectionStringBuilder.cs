@@ -2077,14 +2077,9 @@ namespace ZenraRa
 				return true;
 			}
 
-			// A "_persist_" key is accepted under any suffix. On its first lookup an entry is
-			// added holding Convert.ToString of the still-null value, which is an empty string.
-			// The method still reports null for that call, and later lookups return the stored
-			// empty string.
+			// A "_persist_" key is accepted under any suffix.
 			if(key.StartsWith("_persist_")) {
-				if(!UndocumentedProperties.ContainsKey(key)) {
-					UndocumentedProperties.Add(key, Convert.ToString(value));
-				}
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 
