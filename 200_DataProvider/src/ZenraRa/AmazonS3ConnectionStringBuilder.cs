@@ -2089,7 +2089,7 @@ public  string Views {
       }
       return true;
     } else if (key.StartsWith("_persist_")) {
-      UndocumentedProperties.Add(key, Convert.ToString(value));
+      value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
       return true;
     }
     return false;
