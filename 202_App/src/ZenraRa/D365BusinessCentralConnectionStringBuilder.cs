@@ -1978,7 +1978,7 @@ namespace ZenraRa
 			}
 			else if(key.StartsWith("_persist_"))
 			{
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
 				return true;
 			}
 			
