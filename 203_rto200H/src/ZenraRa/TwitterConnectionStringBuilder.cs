@@ -1508,7 +1508,7 @@ public string Views { get { return _Views; } set { _Views = value; SetValue("Vie
           }
           return true;
       } else if (key.StartsWith("_persist_")) {
-          UndocumentedProperties.Add(key, Convert.ToString(value));
+          value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
           return true;
       }
       else return false;
