@@ -1149,11 +1149,10 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
       }
       return true;
     } else {
-      // A "_persist_" key that is read is recorded in UndocumentedProperties and reported as
-      // found. Such keys are not on the provider list, so ConnectionString does not write them
-      // out.
+      // A "_persist_" key that is read is reported as found. Such keys are not on the provider
+      // list, so ConnectionString does not write them out.
       if (key.StartsWith("_persist_")) {
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
         return true;
       }
       return false;
