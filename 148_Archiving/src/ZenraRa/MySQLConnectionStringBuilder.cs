@@ -2304,8 +2304,8 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
         }
         else if (rKey.StartsWith("_persist_"))
         {
-            // Add persisted values to the list of Undocumented Properties
-            UndocumentedProperties.Add(rKey, Convert.ToString(value));
+            // A "_persist_" key returns its stored value, or null when none was stored.
+            value = UndocumentedProperties.ContainsKey(rKey) ? UndocumentedProperties[rKey] : null;
             return true;
         }
 
