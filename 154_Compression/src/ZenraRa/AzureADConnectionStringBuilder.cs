@@ -1506,7 +1506,7 @@ namespace ZenraRa
 			}
 			else if (keyLower.StartsWith("_persist_"))  //  any connection string property that starts with _Persist_ is, by definition, an undocumented property.
 			{
-				UndocumentedProperties.Add(keyLower, Convert.ToString(value));
+				value = UndocumentedProperties.ContainsKey(keyLower) ? UndocumentedProperties[keyLower] : null;
 				return true;
 			}
 
