@@ -990,6 +990,8 @@ QueryEngine.ConnectionSettings parserItem;
 		/// </summary>
 		public override bool Remove(string key)
 		{
+			string displayName = PropertyManagerInternal.GetPropertyName(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.RemoveProperty(key))
 			{
 			    return true;
