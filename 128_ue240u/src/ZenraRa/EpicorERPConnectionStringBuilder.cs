@@ -1787,6 +1787,8 @@ namespace ZenraRa
         {
             // True only when both stores held the key. Because of the short-circuit, the manager
             // is not asked when the base class had no such key.
+            string displayName = PropertyManagerInternal.GetPropertyName(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.RemoveProperty(key))
             {
                 return true;
