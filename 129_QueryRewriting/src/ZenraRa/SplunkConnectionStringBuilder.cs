@@ -1223,6 +1223,8 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
     {
       // The manager is asked only when the base class removed the key, because && short-circuits.
       // A key present only in the manager is not removed from it.
+      string displayName = PropertyManagerInternal.GetDisplayName(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.Remove(key))
         return true;
       else
