@@ -1568,6 +1568,8 @@ namespace ZenraRa {
 		/// when the base had no such key.
 		/// </summary>
 		public override bool Remove(string key) {
+			string displayName = PropertyManagerInternal.w(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.X(key)) {
 				return true;
 			}
