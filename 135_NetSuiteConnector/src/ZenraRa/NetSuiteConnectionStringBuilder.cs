@@ -1925,6 +1925,8 @@ namespace ZenraRa
     {
       // The && short-circuits, so the manager is never consulted when the base dictionary lacked
       // the key.
+      string displayName = PropertyManagerInternal.GetSettingText(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.HasSetting(key))
       {
         return true;
