@@ -1305,8 +1305,10 @@ namespace ZenraRa {
 
     public override bool Remove(string key) {
       // Returns true only when the base builder removed the key and the ProviderBase recognises
-      // it. The base entry is removed even when the method then returns false. ProviderBase values
-      // are not cleared.
+      // it; IsKnown then puts that setting back to its default. The base entry is removed even
+      // when the method then returns false.
+      string displayName = PropertyManagerInternal.GetSetting(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.IsKnown(key)) {
         return true;
       }
