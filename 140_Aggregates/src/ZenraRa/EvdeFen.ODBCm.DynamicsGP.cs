@@ -1446,6 +1446,8 @@ namespace ZenraRa
         /// </summary>
         public override bool Remove(string key)
         {
+            string displayName = PropertyManagerInternal.GetMappingName(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if ((base.Remove(key)) && this.PropertyManagerInternal.RemoveProviderProperty(key))
             {
                 return true;
