@@ -1798,6 +1798,8 @@ internal PlatformPropertyManager PropertyManagerInternal {
 		/// held by the manager but missing from the base store is left in the manager.
 		/// </summary>
 		public override bool Remove(string key) {
+			string displayName = PropertyManagerInternal.GetPrimaryKeyword(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if(base.Remove(key) && this.PropertyManagerInternal.Remove(key)){
 				return true;
 			}
