@@ -1434,6 +1434,8 @@ namespace ZenraRa {
 		/// short-circuit, HasSetting is never called when the base removal fails.
 		/// </summary>
 		public override bool  Remove(string key) {
+			string displayName = PropertyManagerInternal.GetSettingValue(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.HasSetting(key)) {
 				return true;
 			} else {
