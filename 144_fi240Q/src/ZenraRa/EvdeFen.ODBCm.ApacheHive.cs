@@ -2002,6 +2002,8 @@ namespace ZenraRa {
     /// short-circuiting, the manager is not asked when the base has no entry for the key.
     /// </summary>
     public override bool Remove(string key) {
+      string displayName = PropertyManagerInternal.d(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.q(key)) {
         return true;
       }
