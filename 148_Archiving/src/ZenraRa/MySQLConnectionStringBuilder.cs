@@ -2200,6 +2200,8 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
 
     public override bool Remove(string key)
     {
+        string displayName = PropertyManagerInternal.h(regex.Replace(key, string.Empty).ToLowerInvariant());
+        key = string.IsNullOrEmpty(displayName) ? key : displayName;
         if (base.Remove(key) && this.PropertyManagerInternal.i(key))
         {
             return true;
