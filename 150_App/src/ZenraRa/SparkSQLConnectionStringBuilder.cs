@@ -1876,6 +1876,8 @@ namespace ZenraRa
 			// Returns true only when the key is removed from both the base store and the property
 			// manager. Because && short-circuits, the property manager is left untouched when the
 			// base store does not have the key. Hidden values are never removed here.
+			string displayName = PropertyManagerInternal.GetProperKeyword(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.RemoveValue(key))
 			{
 				result = true;
