@@ -1492,6 +1492,8 @@ namespace ZenraRa
             // Returns true only when both the base store and the property manager drop the key.
             // The base store is tried first, so a key absent there never reaches the manager.
             // Undocumented keywords are not touched here.
+            string displayName = PropertyManagerInternal.L(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.o(key)) return true;
 
             return false;
