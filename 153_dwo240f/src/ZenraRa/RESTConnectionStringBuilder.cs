@@ -370,6 +370,8 @@ namespace ZenraRa {
 			// Removes from the base class first. J is called only when that succeeds, and true is
 			// returned only when both steps succeed. If the base removal succeeds but J fails, the
 			// base entry is already gone even though the call returns false.
+			string displayName = PropertyManagerInternal.W(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.J(key))
 			{
 				return true;
