@@ -1415,6 +1415,8 @@ namespace ZenraRa
 		{
 			// Both removals must succeed for a true result. Because of short-circuit evaluation,
 			// the store is not asked when the base builder does not hold the key.
+			string displayName = PropertyManagerInternal.F(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.V(key))
 				return true;
 
