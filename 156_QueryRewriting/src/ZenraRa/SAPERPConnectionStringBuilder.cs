@@ -1329,6 +1329,8 @@ namespace ZenraRa
         /// removed by this method.
         /// </summary>
         public override bool Remove(string key) {
+            string displayName = PropertyManagerInternal.y(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.P(key)) {
             	return true;
             } else {
