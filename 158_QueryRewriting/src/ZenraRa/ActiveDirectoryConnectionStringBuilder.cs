@@ -1106,8 +1106,10 @@ namespace ZenraRa {
 
     /// <summary>Removes the entry with the specified key from the ActiveDirectoryConnectionStringBuilder instance.</summary>
     public override bool Remove(string key) {
-      // The result is true only when the base class removed the key and the manager still reports
-      // the option as set afterwards.
+      // The result is true only when the base class removed the key and the manager knows the
+      // option; IsOptionSet then puts it back to its default.
+      string displayName = PropertyManagerInternal.GetOption(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.IsOptionSet(key)) {
         return true;
       }
