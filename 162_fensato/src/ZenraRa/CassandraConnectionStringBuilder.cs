@@ -1179,6 +1179,8 @@ namespace ZenraRa {
     /// not touched.
     /// </summary>
     public override bool Remove(string key) {
+      string displayName = PropertyManagerInternal.w(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.r(key))
         return true;
 
