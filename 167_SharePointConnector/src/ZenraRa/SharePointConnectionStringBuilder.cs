@@ -2006,6 +2006,8 @@ namespace ZenraRa {
     /// Values in the undocumented map are not removed here.
     /// </summary>
     public override bool Remove(string key) {
+      string displayName = PropertyManagerInternal.GetKeyName(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && this.PropertyManagerInternal.RemoveOption(key)) {
         return true;
       } else {
