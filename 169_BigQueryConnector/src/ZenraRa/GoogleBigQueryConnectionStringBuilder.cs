@@ -1815,6 +1815,8 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
         {
             // True only when the base store held the key and the settings object also knows it. A
             // key removed from the base store alone still returns false, though it is gone.
+            string displayName = PropertyManagerInternal.GetSetting(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.ContainsSetting(key))
             {
                 return true;
