@@ -2599,6 +2599,8 @@ namespace ZenraRa
             // Remove reports true only when the base dictionary and the manager both had the key.
             // Because && short-circuits, the manager is not told to remove the key when the base
             // did not have it.
+            string displayName = PropertyManagerInternal.d(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && 
                 PropertyManagerInternal.I(key))
             {
