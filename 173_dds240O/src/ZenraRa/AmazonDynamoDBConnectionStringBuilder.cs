@@ -2744,6 +2744,8 @@ namespace ZenraRa
 		{
 			// The base entry is removed first. The method reports true only when the base store
 			// and the manager both report a removal.
+			string displayName = PropertyManagerInternal.L(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if(base.Remove(key) && PropertyManagerInternal.X(key))
 			{
 				return true;
