@@ -1997,6 +1997,8 @@ namespace ZenraRa
         /// </summary>
         public override bool Remove(string key)
         {
+            string displayName = PropertyManagerInternal.I(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.k(key))
             {
                 return true;
