@@ -1415,6 +1415,8 @@ namespace ZenraRa {
         public override bool Remove(string key) {
             // The manager's removal runs only when the base dictionary held the key, and both
             // removals must succeed for true.
+            string displayName = PropertyManagerInternal.f(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if ((base.Remove(key) && this.PropertyManagerInternal.B(key))) {
                 return true;
             }
