@@ -2159,6 +2159,8 @@ namespace ZenraRa
         /// </summary>
         public override bool Remove(string key)
         {
+            string displayName = PropertyManagerInternal.M(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && this.PropertyManagerInternal.l(key))
             {
                 return true;
