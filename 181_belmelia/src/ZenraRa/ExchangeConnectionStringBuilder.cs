@@ -2039,6 +2039,8 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 	/// </summary>
 	public override bool Remove(string key)
 	{
+		string displayName = PropertyManagerInternal.a(regex.Replace(key, string.Empty).ToLowerInvariant());
+		key = string.IsNullOrEmpty(displayName) ? key : displayName;
 		if (base.Remove(key) && PropertyManagerInternal.T(key))
 		{
 			return (true);
