@@ -2202,6 +2202,8 @@ namespace ZenraRa
 
     public override bool Remove(string key)
     {
+      string displayName = PropertyManagerInternal.GetPropertyName(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.Remove(key))
         return true;
       return false;
