@@ -2789,6 +2789,8 @@ namespace ZenraRa {
       }
     }
     public override bool Remove(string key) {
+      string displayName = PropertyManagerInternal.GetSetting(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.HasSetting(key)) { 
         return true;
       }
