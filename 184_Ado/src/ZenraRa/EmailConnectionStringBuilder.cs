@@ -1281,8 +1281,10 @@ public string ConnectionString
       }
     }
     public override bool Remove(string key) {
-      // Returns true only when the base dictionary removed the key and the settings object still
-      // reports a setting by that name.
+      // Returns true only when the base dictionary removed the key and the settings object has a
+      // setting by that name; HasSetting then puts it back to its default.
+      string displayName = PropertyManagerInternal.GetSetting(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key)) {
         if (this.PropertyManagerInternal.HasSetting(key)) { return true; }
       }
