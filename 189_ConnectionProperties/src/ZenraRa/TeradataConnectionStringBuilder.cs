@@ -2818,6 +2818,8 @@ namespace ZenraRa
             // && short-circuits, so the manager is only asked to remove the key when the base
             // actually held it. True needs both removals to succeed; the base entry stays removed
             // even when the result is false.
+            string displayName = PropertyManagerInternal.GetFullName(regex.Replace(key, string.Empty).ToLowerInvariant());
+            key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.RemoveProperty(key)) //base.Remove(key) returns false when there is nothing to remove
             {
                 return true;
