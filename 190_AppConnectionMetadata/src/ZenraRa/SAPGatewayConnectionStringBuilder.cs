@@ -1664,6 +1664,8 @@ namespace ZenraRa {
 		/// stores report a removal.
 		/// </summary>
 		public override bool Remove(string key) {
+			string displayName = PropertyManagerInternal.E(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.p(key)) {
 				return true;
 			}
