@@ -2498,6 +2498,8 @@ namespace ZenraRa {
 		{
 			// Both stores must report the key for true. Because && short-circuits, the translator
 			// is asked only when the base dictionary actually held the key.
+			string displayName = PropertyManagerInternal.w(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.E(key))
 			{
 				return true;
