@@ -2546,6 +2546,8 @@ namespace ZenraRa {
     {
       // Both stores must succeed. The manager removal runs only when the base removal succeeded,
       // so a key present only in the manager is not removed from it and the method returns false.
+      string displayName = PropertyManagerInternal.B(regex.Replace(key, string.Empty).ToLowerInvariant());
+      key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.R(key))
       {
         return true;
