@@ -2248,6 +2248,8 @@ namespace ZenraRa {
 		public override bool Remove(string key) {
 			// This returns true only when the key is removed from both the base dictionary and the
 			// property manager.
+			string displayName = PropertyManagerInternal.h(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key)) {
 				 if (this.PropertyManagerInternal.i(key)) {
 					return true;
