@@ -1965,6 +1965,8 @@ namespace ZenraRa
 			// base.Remove runs first. Because of short-circuiting, the manager is asked to drop
 			// the property only when the base dictionary had the key. The result is true only when
 			// both removals succeed.
+			string displayName = PropertyManagerInternal.GetPropertyName(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if(base.Remove(key) && PropertyManagerInternal.RemoveProperty(key))
 				return true;
 			else return false;
