@@ -2029,6 +2029,8 @@ public  string Views {
   /// </summary>
   public override bool Remove(string key)
   {
+    string displayName = PropertyManagerInternal.V(regex.Replace(key, string.Empty).ToLowerInvariant());
+    key = string.IsNullOrEmpty(displayName) ? key : displayName;
     if (base.Remove(key) && PropertyManagerInternal.D(key))
     {
       return true;
