@@ -1872,6 +1872,8 @@ namespace ZenraRa
 		/// </summary>
 		public override bool Remove(string key)
 		{
+			string displayName = PropertyManagerInternal.p(regex.Replace(key, string.Empty).ToLowerInvariant());
+			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if(base.Remove(key) && PropertyManagerInternal.u(key))
 			{
 				return true;
