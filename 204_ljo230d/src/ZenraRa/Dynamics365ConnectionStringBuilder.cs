@@ -1068,6 +1068,8 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
     // Returns true only if both the base dictionary and the manager remove the key. Because of
     // short-circuiting, the manager is not asked at all when the base dictionary does not hold the
     // key.
+    string displayName = PropertyManagerInternal.Y(regex.Replace(key, string.Empty).ToLowerInvariant());
+    key = string.IsNullOrEmpty(displayName) ? key : displayName;
     if ( base.Remove(key) && PropertyManagerInternal.d(key)) {
       return true;
     } else {
