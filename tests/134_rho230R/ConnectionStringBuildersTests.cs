@@ -103,6 +103,13 @@ namespace Backend.Tests.Builders134to158
             builder[key] = "x";
             builder.Clear();
             Assert.False(builder.ShouldSerialize(key), key);
+
+            // A builder with a property manager removes a name without spaces too.
+            if (type.GetProperty("PropertyManagerInternal", BindingFlags.Instance | BindingFlags.NonPublic) == null)
+                return;
+            builder[key] = "x";
+            Assert.True(builder.Remove(key.Replace(" ", "")), key);
+            Assert.False(builder.ShouldSerialize(key), key);
         }
 
         [Theory]
@@ -116,6 +123,9 @@ namespace Backend.Tests.Builders134to158
             // A name on the undocumented list is taken in any case, and again.
             builder["Cache Command Timeout"] = "10";
             builder["cachecommandtimeout"] = "20";
+            // A "_persist_" name reads as unset, and again, where the builder takes one.
+            if (type.Namespace == "ZenraRa")
+                Assert.Null(builder["_persist_x"] ?? builder["_persist_x"]);
         }
 
         [Theory]
