@@ -196,6 +196,16 @@ namespace rho230R
                         swapped = new LGB(newHead.N(), newHead.K(), newHead.r(), newHead.u(), link, newHead.A(), newHead.w(), newHead.D(), newHead.H(), newHead.Z());
                         source = swapped;
                     }
+                    else if (link.B().KK())
+                    {
+                        LGB joinedSide = link.B();
+                        LGB rewrittenSide = RewriteRightJoins(joinedSide);
+                        if ((object)joinedSide != (object)rewrittenSide)
+                        {
+                            link = new LHr(link.f(), rewrittenSide, link.P(), link.A(), link.e());
+                            source = new LGB(source.N(), source.K(), source.r(), source.u(), link, source.A(), source.w(), source.D(), source.H(), source.Z());
+                        }
+                    }
                 }
                 return source;
             }
