@@ -189,7 +189,8 @@ namespace QueryEngine
         /// <summary>
         /// For "L RIGHT JOIN R ON c", builds "R LEFT JOIN L ON c". The row set is the same, but the
         /// column order of any "*" follows the new order. Only the first link of the clause is
-        /// converted. A right side that is itself nested is converted first.
+        /// converted. A right side that is itself nested is converted first, and so is a nested
+        /// joined side of any other join.
         /// </summary>
         private static IQueryClause ConvertRightJoins(IQueryClause clause)
         {
@@ -277,6 +278,20 @@ namespace QueryEngine
                                     // The right table becomes the base of the clause and carries
                                     // the new left-join link.
                                     clause = new IQueryClause(rightTable.t(), rightTable.L(), rightTable.a(), rightTable.p(), condition, rightTable.i(), rightTable.r(), rightTable.e(), rightTable.M());
+                                    break;
+                                }
+                                default:
+                                {
+                                    var joined = condition.C();
+                                    var converted = joined.Ow() ? ConvertRightJoins(joined) : joined;
+                                    switch (joined == converted)
+                                    {
+                                        case false:
+                                            condition = new IReferenceCondition(condition.W(), converted, condition.q(), condition.G(), condition.j());
+                                            clause = new IQueryClause(clause.t(), clause.L(), clause.a(), clause.p(), condition, clause.i(), clause.r(), clause.e(), clause.M());
+                                            break;
+                                    }
+
                                     break;
                                 }
                             }
