@@ -921,7 +921,8 @@ namespace DataProvider {
         /// <summary>
         /// Converts A RIGHT JOIN B ON c into B LEFT JOIN A ON c. The condition, USING list and hint
         /// are kept. Only the join directly on this table is converted, after recursing into a
-        /// nested group. Joins further down the chain are not reached here.
+        /// nested group; a nested group joined by another kind of join is converted too. Joins
+        /// further down the chain are not reached here.
         /// </summary>
         private static TableRef ConvertRightJoins(TableRef table) {
             if (!(table != null && (table.HasJoin() || table.IsNested()))) {
@@ -958,6 +959,12 @@ namespace DataProvider {
                     }
                     join = new JoinClause(JoinKind.Left, joined, join.GetCondition(), join.GetUsing(), join.GetHint());
                     table = new TableRef(newLeft.GetCatalog(), newLeft.GetSchema(), newLeft.GetName(), newLeft.GetAlias(), join, newLeft.GetNested(), newLeft.GetQuery(), newLeft.GetFunction());
+                } else if (join.GetTable().IsNested()) {
+                    TableRef converted = ConvertRightJoins(join.GetTable());
+                    if (!ReferenceEquals(join.GetTable(), converted)) {
+                        join = new JoinClause(join.GetKind(), converted, join.GetCondition(), join.GetUsing(), join.GetHint());
+                        table = new TableRef(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join, table.GetNested(), table.GetQuery(), table.GetFunction());
+                    }
                 }
             }
             return table;
