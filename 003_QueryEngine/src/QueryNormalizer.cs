@@ -1291,12 +1291,12 @@ namespace QueryEngine
 		/// <summary>
 		/// Rewrites A RIGHT JOIN B ON c as B LEFT JOIN A ON c, recursing into parents and into the
 		/// joined side. Only the top join of each level is checked, so callers flatten the chain
-		/// first. Unjoined input is returned unchanged.
+		/// first. Input with neither a join nor a parent is returned unchanged.
 		/// </summary>
 		private static TableReference2 ConvertRightJoins(TableReference2 table)
 		{
 			TableReference2 result;
-			if (table == null || !table.HasJoinClause())
+			if (table == null || !(table.HasJoinClause() || table.HasParent()))
 			{
 				result = table;
 			}
@@ -1348,6 +1348,15 @@ namespace QueryEngine
 						join = new AliasRef(CursorOptions.Left, joined, join.G(), join.B(), join.h());
 						table = new TableReference2(newLeft.GetCatalog(), newLeft.GetSchema(), newLeft.GetTableName(), newLeft.GetAlias(), join, newLeft.GetParent(), newLeft.GetSubquery(), newLeft.GetDetails());
 					}
+					else if (join.v().HasParent())
+					{
+						TableReference2 converted = ConvertRightJoins(join.v());
+						if (join.v() != converted)
+						{
+							join = new AliasRef(join.l(), converted, join.G(), join.B(), join.h());
+							table = new TableReference2(table.GetCatalog(), table.GetSchema(), table.GetTableName(), table.GetAlias(), join, table.GetParent(), table.GetSubquery(), table.GetDetails());
+						}
+					}
 				}
 				result = table;
 			}
@@ -1356,13 +1365,12 @@ namespace QueryEngine
 
 		/// <summary>
 		/// True when a right join appears anywhere in the source, its parent group, or along its
-		/// join chain. A table with no join of its own is never searched further, even through a
-		/// parent.
+		/// join chain. A table with no join of its own is still searched through its parent.
 		/// </summary>
 		private static bool ContainsRightJoin(TableReference2 table)
 		{
 			bool result = false;
-			if (table != null && table.HasJoinClause())
+			if (table != null && (table.HasJoinClause() || table.HasParent()))
 			{
 				if (table.HasParent())
 				{
