@@ -54,10 +54,10 @@ namespace DataProviderSettings
 			this.fetchDirection = value;
 		}
 		/// <summary>
-		/// Throws if no record has yet been requested, because records is created lazily.
+		/// Zero if no record has yet been requested, because records is created lazily.
 		/// </summary>
 		public int GetRecordCount() { 
-			return this.records.GetCount();
+			return this.records == null ? 0 : this.records.GetCount();
 		}
 		public IntPtr GetDataPointer() { 
 			return this.dataPointer;
@@ -608,12 +608,12 @@ namespace DataProviderSettings
 		/// <summary>
 		/// The records are cloned, not shared, so later edits to either descriptor do not affect
 		/// the other; the pointer fields are copied as raw addresses. fetchDirection is not copied.
-		/// source.records must be non-null, or Clone throws.
+		/// A null source.records leaves the target's records null.
 		/// </summary>
 		public void CopyFrom(DescriptorHandle source)
 		{
 			this.parentConnection = source.parentConnection;
-			this.records = (source.records.Clone() as RecordCollection);
+			this.records = source.records == null ? null : (source.records.Clone() as RecordCollection);
 			this.maxRows = source.maxRows;
 			this.arraySize = source.arraySize;
 			this.rowsProcessed = source.rowsProcessed;
