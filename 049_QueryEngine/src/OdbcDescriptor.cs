@@ -85,7 +85,7 @@ namespace QueryEngine
         [SpecialName]
         public Int32 RecordCount()
         {
-            Int32 e = records.Length();
+            Int32 e = records == null ? 0 : records.Length();
 			return e;
         }
 
@@ -673,7 +673,7 @@ namespace QueryEngine
 		public void CopyFields(OdbcDescriptor e)
         {
 			connection = e.connection;
-            records = e.records.Clone() as ColumnCollection3;
+            records = e.records == null ? null : e.records.Clone() as ColumnCollection3;
 			allocType = e.allocType;
             arraySize = e.arraySize;
             bindType = e.bindType;
