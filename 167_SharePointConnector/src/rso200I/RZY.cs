@@ -73,13 +73,13 @@ namespace rso200I
 		}
 
 		/// <summary>
-		/// Dereferences the record list without creating it, so calling this before any record
-		/// access throws on a null list.
+		/// Reads the record list without creating it, so calling this before any record access
+		/// returns 0.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
 		public int R()
 		{
-			int result = records.R();
+			int result = records == null ? 0 : records.R();
 			return result;
 		}
 
