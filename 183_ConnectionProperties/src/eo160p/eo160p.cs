@@ -531,7 +531,7 @@ namespace eo160p
 
 		public int V()
 		{
-			return records.e();
+			return records == null ? 0 : records.e();
 		}
 
 		public nint H()
