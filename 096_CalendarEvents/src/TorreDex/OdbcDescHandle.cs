@@ -34,10 +34,10 @@ namespace TorreDex
 		public int ArraySize { get { return arraySize; } set { arraySize = value; } }
 		public int BindType { get { return bindType; } set { bindType = value; } }
 		/// <summary>
-		/// Reads records directly, so it fails if no record has been created yet; GetRecord or
-		/// Records must run first.
+		/// Reads records without creating them, so it is 0 until GetRecord or Records has created
+		/// the record list.
 		/// </summary>
-		public int Count { get { return records.Count; } } // low-level routines only!
+		public int Count { get { return records == null ? 0 : records.Count; } } // low-level routines only!
 		public IntPtr ArrayStatusPtr { get { return arrayStatusPtr; } set { arrayStatusPtr = value; } }
 		public IntPtr BindOffsetPtr { get { return bindOffsetPtr; } set { bindOffsetPtr = value; } }
 		public IntPtr RowsProcessedPtr { get { return rowsProcessedPtr; } set { rowsProcessedPtr = value; } }
