@@ -69,9 +69,9 @@ internal sealed class OdbcDescriptor : HDo
     [System.Runtime.CompilerServices.SpecialName]
     public int GetRecordCount()
     {
-        // Reads the record list without creating it, unlike GetRecords and GetRecord, so it relies
-        // on a record having been fetched or created first.
-        int value = this.records.I();
+        // Reads the record list without creating it, unlike GetRecords and GetRecord, so it is 0
+        // until a record has been fetched or created.
+        int value = this.records == null ? 0 : this.records.I();
         return value;
     }
     [System.Runtime.CompilerServices.SpecialName]
