@@ -89,9 +89,9 @@ namespace ue200O
 		{
 			get
 			{
-				// This dereferences the record list without creating it, so Count throws on a
-				// descriptor whose records were never touched.
-				int count = this.records.a();
+				// This reads the record list without creating it, so Count is 0 on a descriptor
+				// whose records were never touched.
+				int count = object.ReferenceEquals(this.records, null) ? 0 : this.records.a();
 				return count;
 			}
 		}
