@@ -118,7 +118,7 @@ namespace fendavel {
 						throw new WY ("", e.Message);
 					}
 				} else {
-					bool r = AddColumns(dmc, t.JC ().oJ (), metadata, true);
+					bool r = AddColumns(dmc, t.JC () != null ? t.JC ().oJ () : t.Je ().oJ (), metadata, true);
 					
 					if (!Success) {
 						Success = r;
@@ -365,13 +365,11 @@ namespace fendavel {
 						ColumnTypeDetector.B (columnName, value);
 						string detectedTypeName = ColumnTypeDetector.B (columnName);
 						
-						// Both "double" branches test the same name, so the 12 branch is never
-						// reached.
 						if (detectedTypeName.Equals ("datetime")) {
 							ColumnType = 6;
 						} else if (detectedTypeName.Equals ("double")) {
 							ColumnType = 8;
-						} else if (detectedTypeName.Equals ("double")) {
+						} else if (detectedTypeName.Equals ("string")) {
 							ColumnType = 12;
 						} else {
 							ColumnType = 16;
