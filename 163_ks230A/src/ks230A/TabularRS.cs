@@ -282,8 +282,8 @@ namespace ks230A {
 							string text = keyMap.a().ex(false).Xn(value.wL());
 							Pot literal = new PwF(new Pdz((PwP)2, text));
 							// The case function is applied to the literal only for string-kind
-							// columns; line 271 wraps the column in the same function so both
-							// sides match.
+							// columns; the column loop below wraps those columns in the same function
+							// so both sides match.
 							Pot expression = options.H() && columnKinds[i] == XMX.uV.S.a() ? options.g(literal) : literal;
 							rowExpressions.Add(expression);
 						}
@@ -297,12 +297,16 @@ namespace ks230A {
 				}
 				if (options.H()) {
 					PoN<Pot> arguments = new PoN<Pot>();
-					for (int i = 0; i < columns.Length; i++) {
-						if (columnKinds[i] >= 0) {
+					int column = 0;
+					for (int i = 0; i < columnKinds.Length; i++) {
+						if (columnKinds[i] < 0)
+							continue;
+						if (columnKinds[i] == XMX.uV.S.a()) {
 							arguments.Clear();
-							arguments.Add(columns[i]);
-							columns[i] = new PQw(options.n(), arguments);
+							arguments.Add(columns[column]);
+							columns[column] = new PQw(options.n(), arguments);
 						}
+						column++;
 					}
 				}
 				PQi condition;
