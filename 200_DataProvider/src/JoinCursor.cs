@@ -492,19 +492,24 @@ namespace DataProvider
                 if(a.HasFilter())
                 {
                     ItemList2<Expression> ap = new ItemList2<Expression>();
-                    for(int aq = 0; aq < ab.Length; aq++)
+                    int column = 0;
+                    for(int aq = 0; aq < i.Length; aq++)
                     {
                         if(i[aq] < 0)
                         {
                             continue;
                         }
-                        ap.Clear();
-                        ap.Add(ab[aq]);
-                        // When the filter function is set, every non-literal column is wrapped in
+                        // When the filter function is set, each string-typed column is wrapped in
                         // it, for example UPPER(col), to match the values that were transformed
                         // above.
-                        FunctionCall ar = new FunctionCall(a.Column(), ap);
-                        ab[aq]=ar;
+                        if(i[aq] == BoundFactory.DefaultSettings.StringType.GetCode())
+                        {
+                            ap.Clear();
+                            ap.Add(ab[column]);
+                            FunctionCall ar = new FunctionCall(a.Column(), ap);
+                            ab[column]=ar;
+                        }
+                        column++;
                     }
                 }
                 ComparePredicate at;
