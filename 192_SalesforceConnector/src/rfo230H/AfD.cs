@@ -464,23 +464,28 @@ namespace rfo230H
                 }
 
 
-                // Wraps each used condition column in the same function, so both sides of the
-                // comparison get the same treatment.
+                // Wraps each used condition column of that one column type in the same function,
+                // so both sides of the comparison get the same treatment.
                 if (fn.M())
                 {
                     IQB<IQE> subs = new IQB<IQE>();
 
-                    for (int i = 0; i < conditionKeys.Length; i++)
+                    int column = 0;
+                    for (int i = 0; i < ii.Length; i++)
                     {
                         if (ii[i] < 0)
                             continue;
 
-                        subs.Clear();
-                        subs.Add(conditionKeys[i]);
+                        if (ii[i] == AsP.cw.i.t())
+                        {
+                            subs.Clear();
+                            subs.Add(conditionKeys[column]);
 
-                        IWo sq = new IWo(fn.B(), subs);
+                            IWo sq = new IWo(fn.B(), subs);
 
-                        conditionKeys[i] = sq;
+                            conditionKeys[column] = sq;
+                        }
+                        column++;
                     }
                 }
 
