@@ -600,17 +600,23 @@ namespace QueryEngine
                     {
                         NodeList<Expr> arguments = new NodeList<Expr>();
                         int index = 0;
-                        while (index < columnArray.Length)
+                        int column = 0;
+                        while (index < kinds.Length)
                         {
                             bool isUsed = kinds[index] >= 0;
                             if (isUsed) 
                             {
-                                arguments.Clear();
-                                arguments.Add(columnArray[index]);
-                                // The column is wrapped in the same function, so both sides
-                                // compare in the same case.
-                                AggregateTerm call = new AggregateTerm(formatter.GetFormatText(), arguments);
-                                columnArray[index] = call;
+                                if (kinds[index] == Defaults.DefaultRegistry.Y.g())
+                                {
+                                    arguments.Clear();
+                                    arguments.Add(columnArray[column]);
+                                    // The column is wrapped in the same function, so both sides
+                                    // compare in the same case.
+                                    AggregateTerm call = new AggregateTerm(formatter.GetFormatText(), arguments);
+                                    columnArray[column] = call;
+                                }
+
+                                column++;
                             }
 
                             index++;
