@@ -503,18 +503,24 @@ namespace QueryRewriting
                 if (filter.HasFilter())
                 {
                     ExpressionList<Expression> arguments = new ExpressionList<Expression>();
-                    for (int k1 = 0; k1 < identifiers.Length; k1++)
+                    int column = 0;
+                    for (int k1 = 0; k1 < indexes.Length; k1++)
                     {
                         if (indexes[k1] < 0)
                         {
                             continue;
                         }
 
-                        arguments.Clear();
-                        arguments.Add(identifiers[k1]);
-                        AliasedColumn call = new AliasedColumn(filter.GetValueText(), arguments);
+                        if (indexes[k1] == NodeBase.OA.s.l())
+                        {
+                            arguments.Clear();
+                            arguments.Add(identifiers[column]);
+                            AliasedColumn call = new AliasedColumn(filter.GetValueText(), arguments);
 
-                        identifiers[k1] = call;
+                            identifiers[column] = call;
+                        }
+
+                        column++;
                     }
                 }
 
