@@ -429,8 +429,7 @@ namespace QueryEngine
                 else
                 {
                     TypedList<ExpressionBase> columns = new TypedList<ExpressionBase>();
-                    // Slots for constant boundaries stay 0 rather than negative, so the later "<
-                    // 0" checks do not skip them.
+                    // Slots for constant boundaries are -1, so the later "< 0" checks skip them.
                     int[] array = new int[this.sortKeys.CountItems()];
                     int num = 0;
                     using (Cursor2<SortKey> enumerator = this.sortKeys.CreateEnumerator())
@@ -439,6 +438,7 @@ namespace QueryEngine
                         {
                             SortKey sortKey = enumerator.Current;
                             Disjunction disjunction = this.table.GetValue(sortKey);
+                            array[num] = -1;
                             using (Cursor2<Conjunction> enumerator2 = ((TypedList<Conjunction>)disjunction).CreateEnumerator())
                             {
                                 while (enumerator2.MoveNext())
@@ -457,8 +457,7 @@ namespace QueryEngine
                                                 columns.Add(record.ToExpression());
                                                 // The slot is filled at the sort-key position, while
                                                 // the column list gains entries only for
-                                                // non-constant keys. The two line up only when the
-                                                // constant keys come last.
+                                                // non-constant keys.
                                                 array[num] = this.keyTypes[num];
                                             }
                                             break;
@@ -522,18 +521,23 @@ namespace QueryEngine
                     bool flag6 = formatter.HasMatcher();
                     if (flag6)
                     {
-                        // Each key column is wrapped in the case function by name, so both sides
-                        // of the IN comparison use the same case.
+                        // Each String-kind key column is wrapped in the case function by name, so
+                        // both sides of the IN comparison use the same case.
                         ColumnList<ExpressionBase> arguments = new ColumnList<ExpressionBase>();
-                        for (int k = 0; k < array2.Length; k++)
+                        int column = 0;
+                        for (int k = 0; k < array.Length; k++)
                         {
                             bool flag7 = array[k] < 0;
                             if (!flag7)
                             {
-                                arguments.Clear();
-                                arguments.Add(array2[k]);
-                                RoutineReference routine = new RoutineReference(formatter.GetMatcherName(), arguments);
-                                array2[k] = routine;
+                                if (array[k] == ValueBase.DataTypeKind.String.GetCode())
+                                {
+                                    arguments.Clear();
+                                    arguments.Add(array2[column]);
+                                    RoutineReference routine = new RoutineReference(formatter.GetMatcherName(), arguments);
+                                    array2[column] = routine;
+                                }
+                                column++;
                             }
                         }
                     }
