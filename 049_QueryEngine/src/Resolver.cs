@@ -361,7 +361,7 @@ namespace QueryEngine {
                     if ((match != Resolver.MatchResult.Item0)) {
                         return match;
                     }
-                    Resolver.MatchResult secondMatch = Resolver.CompareNodes(operation.GetLeft(), target);
+                    Resolver.MatchResult secondMatch = Resolver.CompareNodes(operation.GetRight(), target);
                     if ((secondMatch != Resolver.MatchResult.Item0)) {
                         return secondMatch;
                     }
