@@ -440,7 +440,7 @@ namespace eg220n
 				{
 					return match;
 				}
-				match = V(nested.x(), item);
+				match = V(nested.U(), item);
 				if (match != bIw.Ho.krP)
 				{
 					return match;
