@@ -408,8 +408,9 @@ namespace QueryEngine
 					{ hiddenColumn = CreateHiddenColumn(current);
 					name = hiddenColumn.n();
 					// The hidden column is passed in as hidden, so it gets an outer entry only
-					// when its aggregate is mapped.
-					TryMatchView(resolver, hiddenColumn, true, aggregateMap, source, outerColumns, innerColumns, hasWildcard, aggregates); } }
+					// when its aggregate is mapped. When it is rejected, no name is mapped.
+					if (! TryMatchView(resolver, hiddenColumn, true, aggregateMap, source, outerColumns, innerColumns, hasWildcard, aggregates))
+						{ name = null; } } }
 			else
 				{ name = match.n(); }
 			names[index] = name; }
