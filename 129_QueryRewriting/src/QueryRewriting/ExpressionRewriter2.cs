@@ -481,9 +481,9 @@ namespace QueryRewriting
                             ColumnReference2 clone = CloneWithGeneratedAlias(column);
                             aliases[count] = clone.GetAlias();
                             // skipOutput is true, so the hidden column goes into the inner select
-                            // without appearing in the user's output. The result is ignored, so an
-                            // unknown function still produces a map entry.
-                            TryAddColumn(options, clone, true, functionMap, table, outputColumns, candidateColumns, hasStar, aggregates);
+                            // without appearing in the user's output. When it is rejected, no map
+                            // entry is made.
+                            if (!TryAddColumn(options, clone, true, functionMap, table, outputColumns, candidateColumns, hasStar, aggregates)) aliases[count] = null;
                         }
                     }
                     else aliases[count] = match.GetAlias();
