@@ -569,8 +569,11 @@ namespace dpp230u
 							var freshProj = optimizedFreshMatching(curSel);
 							freshImage = freshProj.W();
 							// skipFlag true keeps the fresh projection out of hE unless a
-							// correlation rewrite applies.
-							emitCorrelation(pipeline, freshProj, true, corMatch, qOne, hE, all, starFlag, repl);
+							// correlation rewrite applies. When it is rejected, no image is mapped.
+							if (!emitCorrelation(pipeline, freshProj, true, corMatch, qOne, hE, all, starFlag, repl))
+							{
+								freshImage = null;
+							}
 						}
 					}
 					else
