@@ -654,7 +654,11 @@ namespace ks230A
 							alias = aliased.k();
 							// selectList is passed as the used list, so the clone is added to it,
 							// and later columns in this loop can match it.
-							XNH.T(query, aliased, true, functionMap, table, output, selectList, hasStar, replaced);
+							// When T rejects the clone, no alias is mapped.
+							if (!XNH.T(query, aliased, true, functionMap, table, output, selectList, hasStar, replaced))
+							{
+								alias = null;
+							}
 						}
 						else
 						{
