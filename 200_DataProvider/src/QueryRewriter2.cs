@@ -340,7 +340,10 @@ namespace DataProvider {
                         } else {
                             SqlNode clone = CloneWithGeneratedAlias(expression);
                             alias = clone.l();
-                            ProcessTableRef(context, clone, true, aggregateMap, table, columns, selectList, hasWildcard, filtered);
+                            // When ProcessTableRef rejects the clone, no alias is mapped.
+                            if (!ProcessTableRef(context, clone, true, aggregateMap, table, columns, selectList, hasWildcard, filtered)) {
+                                alias = null;
+                            }
                         }
                     } else {
                         alias = match.l();
