@@ -407,8 +407,10 @@ namespace QueryRewriting {
             Expression2 copy = CreateAliasedCopy(field);
             alias = copy.t();
             // The aliased copy is registered in the inner query with its output suppressed, so the
-            // map's alias exists without being shown twice.
-            TryRewriteTerm(state, planner, copy, true, functionMap, table, outputFields, innerFields, hasWildcard, handledFields);
+            // map's alias exists without being shown twice. When it is rejected, no alias is mapped.
+            if (!TryRewriteTerm(state, planner, copy, true, functionMap, table, outputFields, innerFields, hasWildcard, handledFields)) {
+              alias = null;
+            }
           }
         }
 
