@@ -30,16 +30,14 @@ namespace dno150U {
       this.W("attachmentRecordType");
       this.v();
       this.w.L(this.T()); 
-      // The operation name stays "attach": the SOAP service detaches through the same attach
-      // operation when it is given an AttachBasicReference marked as a detachReference.
-      this.w.j("attach");
+      this.w.j("detach");
       // The message namespace holds the API version, so "2013_1" gives
       // urn:messages_2013_1.platform.webservices.netsuite.com, matching the namespace written into
       // the body.
       this.w.Q(string.Format("urn:messages_{0}.platform.webservices.netsuite.com",a.GE("version")));
         // Placeholders: 0 is the version, 1 and 2 are the type and internal id of the record
         // detached from, 3 and 4 are the type and internal id of the attachment.
-        string template="    <attach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n      <detachReference xsi:type=\"platformCore:AttachBasicReference\">\r\n        <platformCore:detachFrom xsi:type=\"platformCore:RecordRef\" platformCore:type=\"{1}\" platformCore:internalId=\"{2}\"/>\r\n        <platformCore:detachedRecord xsi:type=\"platformCore:RecordRef\"  platformCore:type=\"{3}\" platformCore:internalId=\"{4}\"/>\r\n      </detachReference>\r\n    </attach>\r\n";
+        string template="    <detach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n      <detachReference xsi:type=\"platformCore:AttachBasicReference\">\r\n        <platformCore:detachFrom xsi:type=\"platformCore:RecordRef\" platformCore:type=\"{1}\" platformCore:internalId=\"{2}\"/>\r\n        <platformCore:detachedRecord xsi:type=\"platformCore:RecordRef\"  platformCore:type=\"{3}\" platformCore:internalId=\"{4}\"/>\r\n      </detachReference>\r\n    </detach>\r\n";
                 PrU writer=this.w;
         string format=template;
           string response;
