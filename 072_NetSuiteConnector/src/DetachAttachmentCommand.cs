@@ -29,19 +29,19 @@ namespace NetSuiteConnector {
         
         Soap.SetServiceEndpoint(GetServiceUrl());
         
-        Soap.SetOperationName("attach");
+        Soap.SetOperationName("detach");
         // The message namespace carries the API version, so the version input has to match the one
         // the service expects.
         Soap.SetNamespaceUri(String.Format("urn:messages_{0}.platform.webservices.netsuite.com", context.GetInput("version")));
         
         // Placeholder 0 is the version and 1 to 4 are the record types and internal ids; the order
         // here has to match the string.Format arguments below.
-        string bodyFormat = "    <attach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n" + 
+        string bodyFormat = "    <detach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n" + 
             "      <detachReference xsi:type=\"platformCore:AttachBasicReference\">\r\n" + 
             "        <platformCore:detachFrom xsi:type=\"platformCore:RecordRef\" platformCore:type=\"{1}\" platformCore:internalId=\"{2}\"/>\r\n" + 
             "        <platformCore:detachedRecord xsi:type=\"platformCore:RecordRef\"  platformCore:type=\"{3}\" platformCore:internalId=\"{4}\"/>\r\n" + 
             "      </detachReference>\r\n" + 
-            "    </attach>\r\n"; 
+            "    </detach>\r\n"; 
         // Each value is escaped because it goes into an XML attribute or namespace, so a quote,
         // ampersand or angle bracket in an id cannot break the body.
         Soap.SetBodyXml(string.Format(bodyFormat, SecurityElement.Escape(context.GetInput("version")), SecurityElement.Escape(context.GetInput("detachFromRecordType")), 
