@@ -14,11 +14,11 @@ namespace dno220A {
       this.s("AttachmentRecordType");
       this.K();
       this.A.M(this.P());
-      this.A.G("attach");
+      this.A.G("detach");
       // The message namespace must carry the configured version, or the service rejects the
       // envelope.
       this.A.P("urn:messages_" + context.Jt("nsversion") + ".platform.webservices.netsuite.com");
-      string requestTemplate = "    <attach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n      <detachReference xsi:type=\"platformCore:AttachBasicReference\">\r\n        <platformCore:detachFrom xsi:type=\"platformCore:RecordRef\" platformCore:type=\"{1}\" platformCore:internalId=\"{2}\"/>\r\n        <platformCore:detachedRecord xsi:type=\"platformCore:RecordRef\"  platformCore:type=\"{3}\" platformCore:internalId=\"{4}\"/>\r\n      </detachReference>\r\n    </attach>\r\n";
+      string requestTemplate = "    <detach xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n      <detachReference xsi:type=\"platformCore:AttachBasicReference\">\r\n        <platformCore:detachFrom xsi:type=\"platformCore:RecordRef\" platformCore:type=\"{1}\" platformCore:internalId=\"{2}\"/>\r\n        <platformCore:detachedRecord xsi:type=\"platformCore:RecordRef\"  platformCore:type=\"{3}\" platformCore:internalId=\"{4}\"/>\r\n      </detachReference>\r\n    </detach>\r\n";
       // Every value is passed through ap.Vg before it is placed in the XML attributes.
       this.A.i(string.Format(requestTemplate, context.Jt("nsversion"), ap.Vg(context.Jt("detachFromRecordType")), ap.Vg(context.Jt("detachFromInternalId")), ap.Vg(context.Jt("attachmentRecordType")), ap.Vg(context.Jt("attachmentInternalId"))));
       this.A.M(this.d());
