@@ -81,7 +81,7 @@ internal class DetachAttachment : kWg, IConnectionMethod {
 
     //create SOAP message
     _oSOAPMgr.createDocumentHeader(this.getDocumentHeader());
-    _oSOAPMgr.setPrefix("attach");
+    _oSOAPMgr.setPrefix("detach");
     // The message namespace carries the API version, e.g. version "2013_1" gives
     // "urn:messages_2013_1.platform.webservices.netsuite.com", and must match the version used in
     // the body.
