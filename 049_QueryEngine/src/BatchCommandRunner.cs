@@ -59,8 +59,8 @@ namespace QueryEngine {
     public void Enqueue(SqlText b, DataValueCollection c) {
 
       IQueryNode g = null;
-      // Update options win when a statement has both parts; the same update options are then used
-      // for insert handling below.
+      // Update options win when a statement has both parts; the options of the chosen part are
+      // then used below.
       if(this.updateOptions > 0&&b.co()!=null) {
         g = b.co();
       }
@@ -70,6 +70,7 @@ namespace QueryEngine {
 
       if(g!=null) {
         IQueryNode h = null;
+        int removed = 0;
 
         ColumnList<ColumnBase> j = g.bF();
         for(int k = 0; k < j.C(); k++) {
@@ -107,7 +108,7 @@ namespace QueryEngine {
 
           // Returns the same object when nothing changes, so the reference comparison below
           // detects rewrites.
-          object r = ApplyNullHandling(n, this.updateOptions);
+          object r = ApplyNullHandling(n, g==b.co() ? this.updateOptions : this.insertOptions);
 
           if(r!=n) {
             if(h==null) {
@@ -117,6 +118,7 @@ namespace QueryEngine {
             if(r==Skip) {
               h.f().Remove((ColumnRef)m.GetExpression());
               h.bF().Remove(m);
+              removed++;
             }
             else if(m.HasSubquery()) {
               p.SetValue(r); }
@@ -131,7 +133,7 @@ namespace QueryEngine {
               else
                 continue;
 
-              h.bF().J(k, new ResultColumn(m.h(), m.n(), new ColumnRef(q)));
+              h.bF().J(k - removed, new ResultColumn(m.h(), m.n(), new ColumnRef(q)));
             }
           }
         }
