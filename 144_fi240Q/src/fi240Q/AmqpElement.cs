@@ -372,10 +372,9 @@ namespace fi240Q
         {
             if (this.typeCode == ((0x54 & 0xFF)))
             {
-                // The small int form holds a signed byte, but the 0xFF mask reads it as 0..255, so
-                // byte 0xFF gives 255 rather than -1. The same holds for the small long form
-                // below.
-                return this.data[0] & 0xFF;
+                // The small int form holds a signed byte, so byte 0xFF gives -1. The same holds
+                // for the small long form below.
+                return (sbyte)this.data[0];
             }
             else if (this.typeCode == ((0x71 & 0xFF)))
             {
@@ -397,7 +396,7 @@ namespace fi240Q
         {
             if (this.typeCode == ((0x55 & 0xFF)))
             {
-                return this.data[0] & 0xFF;
+                return (sbyte)this.data[0];
             }
             else if (this.typeCode == ((0x81 & 0xFF)))
             {
@@ -1309,6 +1308,7 @@ namespace fi240Q
                     // Chooses the one-byte or four-byte size form from the parsed children. The
                     // items must be filled in before measuring, since GetEncodedLength encodes
                     // them.
+                    this.typeCode = typeName.Equals("list") ? (0xC0 & 0xFF) : (typeName.Equals("map") ? (0xC1 & 0xFF) : (0xE0 & 0xFF));
                     bool isSmall = this.ItemCount() < 255 && this.GetEncodedLength() < 255;
                     if (typeName.Equals("list"))
                     {
@@ -1338,9 +1338,9 @@ namespace fi240Q
                     else if ("byte".Equals(typeName))
                     {
                         this.typeCode = (0x51 & 0xFF);
-                        // Only the low seven bits are kept, so negative byte values lose their
-                        // sign here. The short case masks to 0x7FFF in the same way.
-                        this.data = new byte[] { unchecked((byte)(KWe.OC(text) & 0x7F)) }
+                        // The low eight bits are kept, so negative byte values wrap, e.g. -1 is
+                        // stored as 0xFF. The short case masks to 0xFFFF in the same way.
+                        this.data = new byte[] { unchecked((byte)(KWe.OC(text) & 0xFF)) }
                         ;
                     }
                     else if ("ushort".Equals(typeName))
@@ -1351,7 +1351,7 @@ namespace fi240Q
                     else if ("short".Equals(typeName))
                     {
                         this.typeCode = (0x61);
-                        this.data = AmqpElement.ToBytes(KWe.OC(text) & 0x7FFF, 2);
+                        this.data = AmqpElement.ToBytes(KWe.OC(text) & 0xFFFF, 2);
                     }
                     else if ("uint".Equals(typeName))
                     {
@@ -1932,39 +1932,29 @@ namespace fi240Q
             {
                 CxL buffer = new CxL();
                 CxL body = new CxL();
-                AmqpElement first = (AmqpElement)this.items[0];
+                // An array with no items writes the null constructor.
+                AmqpElement first = this.ItemCount() > 0 ? (AmqpElement)this.items[0] : new AmqpElement(0x40, null);
                 body.I(first.EncodeConstructor());
-                for (int index = 0; index < this.items.Count; ++index)
+                for (int index = 0; index < this.ItemCount(); ++index)
                 {
                     byte[] encoded = ((AmqpElement)this.items[index]).EncodeValue();
-                    // Items with no payload, such as null or true, write their format code in
-                    // place of a value.
-                    if (null == encoded)
+                    // Items with no payload, such as null or true, add nothing, since the array
+                    // reader reads no value for them.
+                    if (null != encoded)
                     {
-                        int code = ((AmqpElement)this.items[index]).GetTypeCode();
-                        if (code > 0xFF)
-                        {
-                            encoded = AmqpElement.ToBytes(code, 2);
-                        }
-                        else
-                        {
-
-                            encoded = new byte[] { unchecked((byte)(code & 0xFF)) }
-                            ;
-                        }
+                        body.I(encoded);
                     }
-                    body.I(encoded);
                 }
-                if (body.s() < 0xFF && this.items.Count <= 0xFF)
+                if (body.s() < 0xFF && this.ItemCount() <= 0xFF)
                 {
                     buffer.e(body.s() + 1);
-                    buffer.e(this.items.Count);
+                    buffer.e(this.ItemCount());
                     buffer.I(body.u());
                 }
                 else
                 {
                     buffer.tk(body.s() + 4);
-                    buffer.tk(this.items.Count);
+                    buffer.tk(this.ItemCount());
                     buffer.I(body.u());
                 }
                 return buffer.u();
