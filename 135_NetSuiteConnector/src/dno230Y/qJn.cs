@@ -1256,9 +1256,9 @@ namespace dno230Y
                         }
                         else
                         {
-                            // Only a searchIndex above zero selects the per-search flag. Index 0
-                            // and -1 both fall back to the record type name.
-                            flag = searchIndex <= 0;
+                            // Any found searchIndex, 0 included, selects the per-search flag.
+                            // Index -1 falls back to the record type name.
+                            flag = searchIndex <= -1;
                             if (!flag)
                             {
                                 flag = !customizationType.Equals("transactionBodyCustomField");
@@ -2045,7 +2045,7 @@ namespace dno230Y
                     flag = column.G.IndexOf(',') != -1 || column.G.IndexOf("customFieldList") != -1 || (table.IndexOf('_') != -1 && column.D.IndexOf('_') != -1);
                     if (!flag)
                     {
-                        resultContext.NB("other:childtable", (table.IndexOf('_') == -1 ? table + "_" : qqw.W(table, 0, table.IndexOf('_'))) + column.G);
+                        resultContext.NB("other:childtable", (table.IndexOf('_') == -1 ? table + "_" : qqw.W(table, 0, table.IndexOf('_') + 1)) + column.G);
                     }
                     else
                     {
