@@ -786,9 +786,9 @@ namespace dno150U
                 {
                     if (!Pcg.IY(flagPrefix))
                     {
-                        // Only a search type index above 0 reads the flag from the PrF tables. An
-                        // index of 0 or -1 uses the flag named after the record instead.
-                        if (searchTypeIndex > 0)
+                        // Any found search type index, 0 included, reads the flag from the PrF
+                        // tables. An index of -1 uses the flag named after the record instead.
+                        if (searchTypeIndex > -1)
                         {
                             if (customizationType.Equals("transactionBodyCustomField"))
                             {
