@@ -616,10 +616,10 @@ namespace dno150L {
                 bool applies = appliesToAll;
                 if (!applies) {
                     if (!cwv.cb(attributePrefix)) {
-                        // The search-type-specific flag is used only for index values above 0.
+                        // The search-type-specific flag is used for any found index, 0 included.
                         // Otherwise the flag is built from the record type name, for example
                         // "bodySalesOrder".
-                        if (searchTypeIndex > 0) {
+                        if (searchTypeIndex > -1) {
                             if (customizationType.Equals("transactionBodyCustomField")) {
                                 applies = cwv.T(field.GetAttr(attributePrefix + cuu.Y[searchTypeIndex]), false);
                             } else {
