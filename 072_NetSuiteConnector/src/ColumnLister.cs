@@ -1027,7 +1027,7 @@ namespace NetSuiteConnector
 					condition = !ValueHelper.sR(appliesToPrefix);
 					if (condition)
 					{
-						condition = (this.searchTypeIndex > 0);
+						condition = (this.searchTypeIndex > -1);
 						if (condition)
 						{
 							condition = customizationType.Equals("transactionBodyCustomField");
