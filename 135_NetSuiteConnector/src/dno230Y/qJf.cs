@@ -299,8 +299,9 @@ namespace dno230Y
         //retreives exchange rates based on subisidiary ids and period ids
         public void e(qhu<qeR> data, string rateType, string convertToSubsidiary)
         {
-            // Cache keys are "user_account_period_subsidiary", so the caches are shared across
-            // instances but kept apart per user and account.
+            // Pending keys are "user_account_period_subsidiary"; rate cache keys add the target
+            // subsidiary. The caches are shared across instances but kept apart per user and
+            // account.
             string sPrefix = base.N.oG("user") + "_" + base.N.oG(qyP.T);
 
             //criteria filtering should contain list of all consolidated exchange rates by combinations of subsidiaries and periods.
@@ -323,7 +324,7 @@ namespace dno230Y
 
                         //if sub to sub first leg then skip, it's the same. Sub to sub then second leg should proceed, sub to sub won't find anything.
                         //if the combination of sub and period already exists from a previous request in this session we don't need to calculate it it wills till be available. 
-                        if (!(convertToSubsidiary.Equals(subsidiary) || s_oExchangeRates.ContainsKey(sCombination) || to_combinations.Contains(sCombination)))
+                        if (!(convertToSubsidiary.Equals(subsidiary) || s_oExchangeRates.ContainsKey(sCombination + "_" + convertToSubsidiary) || to_combinations.Contains(sCombination)))
                         {
                             to_combinations.H(sCombination, new ExchangeRateEntry(period, subsidiary, convertToSubsidiary));
                         }
@@ -533,7 +534,7 @@ namespace dno230Y
                             aRow.ToCurrency = s_oSubsidiaryCurrencies.M(sPrefix + "_" + aRow.ToSubsidiary);
                         }
 
-                        s_oExchangeRates.H(sPrefix + "_" + aRow.Period + "_" + aRow.Subsidiary, aRow);
+                        s_oExchangeRates.H(sPrefix + "_" + aRow.Period + "_" + aRow.Subsidiary + "_" + aRow.ToSubsidiary, aRow);
                     }
                 }
             }
@@ -555,7 +556,7 @@ namespace dno230Y
                 // An amount that cannot be parsed is treated as 0.
                 double amount = wn.v(row.jQ("amount"), 0);
 
-                ExchangeRateEntry goodVals = s_oExchangeRates.M(sPrefix + "_" + period + "_" + subsidiary);
+                ExchangeRateEntry goodVals = s_oExchangeRates.M(sPrefix + "_" + period + "_" + subsidiary + "_" + i);
 
                 // A cached rate gives amount times Rate; for example 250 at rate 1.2 gives 300.
                 // Zero amounts stay "0".
