@@ -4372,7 +4372,7 @@ namespace QueryRewriting
             try
             {
               TableInfo info = index < tableCount ? tables[index] : views[index - tableCount];
-              FieldDescriptor[] found = source.GetFunctions(catalog, schema, table);
+              FieldDescriptor[] found = source.GetFunctions(info.GetCatalog(), info.GetSchema(), info.GetName());
               if (found != null)
               {
                 keys.AddRange(found);
