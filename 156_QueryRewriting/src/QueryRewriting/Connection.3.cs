@@ -975,7 +975,7 @@ for (be = 0, bm = ax + ay; be < bm; be++)
 try
 {
 bq = be < ax ? ap[be] : au[be - ax];
-bx = u.GetTriggers(e, j, o);
+bx = u.GetTriggers(bq.W(), bq.b(), bq.E());
 if (bx != null)
 {
 y.AddItems(bx);
