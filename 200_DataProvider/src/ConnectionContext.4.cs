@@ -306,7 +306,7 @@ namespace DataProvider {
                     ae = ac != null ? new ProviderEntry[1] { new ProviderEntry(ac, null) } : this.GetColumnDescriptors();
                     // When catalogs are hidden and none come back, a single null catalog keeps the
                     // schema listing below from producing nothing.
-                    if (!this.SchemaLoader.ReturnCatalog && ae.Length == 0) {
+                    if (!this.SchemaLoader.ReturnCatalog && ae != null && ae.Length == 0) {
                         ae = new ProviderEntry[1] { new ProviderEntry(null, null) };
                     }
                     if (ae != null && ae.Length > 0) {
