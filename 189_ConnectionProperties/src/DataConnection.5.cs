@@ -250,7 +250,7 @@ namespace ConnectionProperties {
           // When the server has no catalogs and none were found, a single null catalog is used, so
           // that the schema lookup still runs once.
           catalogs = (catalogName != null) ? new CatalogInfo[] { new CatalogInfo(catalogName, null) } : GetCatalogs();
-          if (!ConnectionInfo.SupportsCatalogs && catalogs.Length == 0) {
+          if (!ConnectionInfo.SupportsCatalogs && catalogs != null && catalogs.Length == 0) {
             catalogs = new CatalogInfo[] { new CatalogInfo(null, null) };
           }
 
