@@ -322,7 +322,7 @@ namespace ue240u
                     }
                     // With catalogs browsed but none returned, a single null catalog stands in so
                     // the schema loop below still runs once.
-                    if (!bio.f && catalogs.Length == 0)
+                    if (!bio.f && catalogs != null && catalogs.Length == 0)
                     {
                         catalogs = new NIj[] { new NIj(null, null) };
                     }
