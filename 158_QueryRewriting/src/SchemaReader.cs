@@ -165,13 +165,10 @@ internal sealed class SchemaReader : ForwardingProvider, IEntryLookup {
             // Ordinals are renumbered only when the raw ZeroBasedOrdinals property lists
             // "Columns"; otherwise driver ordinals pass through untouched.
             resetOrdinals = StringUtil.ns((string[]) connection.ReadRawProperty(ConnectionFlag.ZeroBasedOrdinals), "Columns") > -1;
-            if (instructions.upperCaseIdentifiers || !instructions.returnCatalog || !instructions.returnSchema || resetOrdinals) {
+            if (columns != null && (instructions.upperCaseIdentifiers || !instructions.returnCatalog || !instructions.returnSchema || resetOrdinals)) {
                 i = 0;
                 newOrdinal = 0;
 
-                // Unlike the other queries, this loop has no null check on the inner result, so a
-                // null column array from the inner source throws here whenever any rewrite setting
-                // is on.
                 while (i < columns.Length) {
                     column = columns[i];
                     catalog = column.GetColumnName();
