@@ -730,9 +730,8 @@ namespace DataProvider {
                     // When columns are filtered locally, ordinals are renumbered per table. This
                     // assumes rows for one table arrive contiguously.
                     bool ah = ConnectionContext.IndexOfName((string[])owner.GetSettingValue(ConnectionOption.LocallyFilteredMetadata), "Columns") > -1;
-                    if (af.UpperCaseIdentifiers || !af.ReturnCatalog || !af.ReturnSchema || ah) {
+                    if (ae != null && (af.UpperCaseIdentifiers || !af.ReturnCatalog || !af.ReturnSchema || ah)) {
                         int ar = 0;
-                        // ae is dereferenced without a null check here, unlike the logging below.
                         for (int at = 0; at < ae.Length; at++) {
                             ConnectionSettings5 ay = ae[at];
                             string bc = ay.GetHost();
