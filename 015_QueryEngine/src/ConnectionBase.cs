@@ -3240,7 +3240,7 @@ namespace QueryEngine {
                     bool returnCatalog = this.owner.Options.ReturnCatalog;
                     bool returnSchema = this.owner.Options.ReturnSchema;
                     bool renumber = ConnectionBase.IndexOfIgnoreCase((string[])this.owner.GetSetting(SettingKey.StaticMetadataKinds), "Columns") > -1;
-                    if (upperCase || !returnCatalog || !returnSchema || renumber) {
+                    if (columns != null && (upperCase || !returnCatalog || !returnSchema || renumber)) {
                         int ordinal = 0;
                         for (int i = 0; i < columns.Length; i++) {
                             ColumnDefinition column = columns[i];
