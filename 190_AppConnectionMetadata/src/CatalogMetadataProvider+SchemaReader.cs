@@ -17,10 +17,10 @@ namespace App.ConnectionMetadata {
 					ColumnInfo[] columns = this.MR().K(catalog, schema, table, column);
 					ProviderOptions opts = owner.AF();
 					bool resetOrdinals = CatalogMetadataProvider.IndexOfName((string[])owner.EG(ColumnType.OrdinalResetCollections), "Columns") > -1;
-					// The rewrite pass is skipped only when no case folding is on, catalogs and
-					// schemas are both kept, and ordinals are not reset. In that case the rows
-					// come back exactly as the session returned them.
-					if (!(!opts.bhd && opts.W && opts.bha && !resetOrdinals)) {
+					// The rewrite pass is skipped when there are no columns, or when no case
+					// folding is on, catalogs and schemas are both kept, and ordinals are not
+					// reset. In that case the rows come back exactly as the session returned them.
+					if (columns != null && !(!opts.bhd && opts.W && opts.bha && !resetOrdinals)) {
 						int ordinal = 0;
 						for (int i = 0; i < columns.Length; i++) {
 							ColumnInfo col = columns[i];
