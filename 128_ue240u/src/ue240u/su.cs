@@ -868,8 +868,8 @@ namespace ue240u
                     bool renumber = su.P((string[])owner.SY((NIH)104), "Columns") > -1;
                     // The rewrite loop runs only when some change can apply: case folding on,
                     // catalogs or schemas suppressed, or renumbering requested for "Columns".
-                    // Otherwise the provider rows are returned untouched.
-                    if (!(!settings.bkz && settings.f && settings.bku && !renumber))
+                    // Otherwise, or with no rows, the provider rows are returned untouched.
+                    if (columns != null && !(!settings.bkz && settings.f && settings.bku && !renumber))
                     {
                         int ordinal = 0;
                         for (int index = 0; index < columns.Length; index++)
