@@ -4786,10 +4786,9 @@ namespace QueryEngine
 					result = GetInnerLayer().GetProcedures(A_0, A_1, A_2, A_3);
 					ConnectionSettings current = owner.GetSettings();
 					bool restricted = IndexOf((string[])owner.GetRawSetting((ConnectionOption)95), "Columns") > -1;
-					if (current.UpperCaseIdentifiers || !current.ReturnCatalog || !current.ReturnSchema || restricted)
+					if (result != null && (current.UpperCaseIdentifiers || !current.ReturnCatalog || !current.ReturnSchema || restricted))
 					{
 						int ordinal = 0;
-						// The loop assumes the source never returns a null column array here.
 						for (int i = 0; i < result.Length; i++)
 						{
 							IColumnInfo column = result[i];
