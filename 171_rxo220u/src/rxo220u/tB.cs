@@ -4766,7 +4766,7 @@ namespace rxo220u
 					JOl[] columns = su().X(catalog, schema, table);
 					tB.Az settings = owner.Oj();
 					bool renumber = tB.IndexOf((string[])owner.Dc((JOt)92), "Columns") > -1;
-					if (settings.bdy || !settings.h || !settings.W || renumber)
+					if (columns != null && (settings.bdy || !settings.h || !settings.W || renumber))
 					{
 						int ordinal = 0;
 						for (int i = 0; i < columns.Length; i++)
