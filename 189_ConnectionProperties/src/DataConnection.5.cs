@@ -726,14 +726,12 @@ namespace ConnectionProperties {
           // option. In that mode, ordinals are worked out again in row order instead of being
           // taken from the reader.
           bool renumber = DataConnection.IndexOfName((string[])owner.GetOption(ConfigOption.FullMetadataCollections), "Columns") > -1;
-          if (settings.NormalizeNames ||
+          if (columns != null && (settings.NormalizeNames ||
                !settings.SupportsCatalogs ||
                !settings.SupportsSchemas ||
-               renumber) {
+               renumber)) {
             int ordinal = 0;
             int index = 0;
-            // columns is read through Length with no null check inside this block. When any of
-            // these conditions holds, the reader must return an array here, even if it is empty.
             for (; (index < columns.Length); ++index) {
               ColumnInfo columnInfo = columns[index];
               string catalogName = columnInfo.GetCatalog();
