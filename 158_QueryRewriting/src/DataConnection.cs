@@ -1225,6 +1225,7 @@ namespace QueryRewriting
         catch (Exception ex)
         {
           Log(1, LogCategory.InfoConnect, StringUtil.GetErrorMessage(ex));
+          throw;
         }
       }
       return dataSource;
