@@ -1228,8 +1228,8 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// Created lazily. A creation failure is only logged, so this returns null and the next
-		/// call tries again.
+		/// Created lazily. A creation failure is logged and rethrown, and the next call tries
+		/// again.
 		/// </summary>
 		public virtual IStatementBuilder GetHeaderInfo()
 		{
@@ -1242,6 +1242,7 @@ namespace DataProvider
 				catch (Exception ex)
 				{
 					this.WriteLog(1, LogEntry.InfoConnectionLog, StringUtil.xB(ex));
+					throw;
 				}
 			}
 			return activeConnection;
