@@ -662,8 +662,8 @@ namespace QueryEngine {
         }
 
         /// <summary>
-        /// The database is created lazily. A creation failure is only logged and returns null, and
-        /// the next call tries again.
+        /// The database is created lazily. A creation failure is logged and rethrown, and the next
+        /// call tries again.
         /// </summary>
         public virtual ITransaction BeginTransaction() {
             if (database == null) {
@@ -671,6 +671,7 @@ namespace QueryEngine {
                     database = this.CreateDatabase();
                 } catch (Exception ex) {
                     LogErrorText(StringHelper.DescribeException(ex), 1);
+                    throw;
                 }
             }
             return database;
