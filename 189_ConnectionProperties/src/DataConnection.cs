@@ -1264,8 +1264,8 @@ namespace ConnectionProperties
 
         public virtual ITokenReader GetTokenReader()
         {
-            // The reader is created once and cached. If creation throws, the error is only logged
-            // and null is returned; the next call tries again because ActiveSession stays null.
+            // The reader is created once and cached. If creation throws, the error is logged and
+            // rethrown; the next call tries again because ActiveSession stays null.
             if (ActiveSession == null)
             {
                 try
@@ -1275,6 +1275,7 @@ namespace ConnectionProperties
                 catch (Exception e)
                 {
                     Log(1, LogCategory.D, StringUtil2.IY(e));
+                    throw;
                 }
             }
             return ActiveSession;
