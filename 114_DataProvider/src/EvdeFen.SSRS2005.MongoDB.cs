@@ -1072,7 +1072,7 @@ namespace DataProvider {
 	}
 	
 	/// <summary>
-	/// Created once and reused. A creation failure is only logged, so callers can receive null.
+	/// Created once and reused. A creation failure is logged and rethrown.
 	/// </summary>
 	public virtual Database GetDriver() {
 		if (driver == null) {
@@ -1080,6 +1080,7 @@ namespace DataProvider {
 				driver = this.CreateDriver();
 			} catch (Exception ex) {
 				Log(NameUtil.GetMessage(ex), 1);
+				throw;
 			}
 		}
 		Database result = driver;
