@@ -1327,8 +1327,7 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// A failure creating the executor is logged and null is returned, so callers must handle
-		/// null.
+		/// A failure creating the executor is logged and rethrown.
 		/// </summary>
 		public virtual IExecutionSource GetExecutor()
 		{
@@ -1341,6 +1340,7 @@ namespace QueryEngine
 				catch (Exception ex)
 				{
 					WriteLog(StringUtil.jE(ex), 1, "INFO", "Connec");
+					throw;
 				}
 			}
 			return executor;
