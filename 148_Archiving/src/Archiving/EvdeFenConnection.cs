@@ -1269,9 +1269,7 @@ namespace Archiving
     }
     public virtual ConnectionCore GetStore()
     {
-      // Created lazily. If creation throws, the error is only logged and null is returned. The
-      // callers below then fail inside their own try blocks, so the failure still surfaces wrapped
-      // as a ConnectionError.
+      // Created lazily. If creation throws, the error is logged and rethrown.
       bool c = this.Connection == null;
       if (c)
       {
@@ -1282,6 +1280,7 @@ namespace Archiving
         catch (Exception b)
         {
           WriteLog(1, LogEntry.InfoConnection, StringUtil.GetExceptionMessage(b));
+          throw;
         }
       }
       ConnectionCore a = this.Connection;
