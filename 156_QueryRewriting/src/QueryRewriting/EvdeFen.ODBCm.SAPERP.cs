@@ -1706,8 +1706,8 @@ namespace QueryRewriting
         }
 
         /// <summary>
-        /// Created lazily. A failure is logged and null is returned. Handle stays null, so the next
-        /// call tries again.
+        /// Created lazily. A failure is logged and rethrown. Handle stays null, so the next call
+        /// tries again.
         /// </summary>
         public virtual IQuerySource GetConnectionHandle()
         {
@@ -1721,6 +1721,7 @@ namespace QueryRewriting
                 catch (System.Exception ex)
                 {
                     LogMessage(1, LogCategory.InfoConnect, StringUtil2.xq(ex));
+                    throw;
                 }
             }
 
