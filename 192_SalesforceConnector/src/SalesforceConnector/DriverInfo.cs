@@ -50,6 +50,7 @@ namespace SalesforceConnector
         /// featureLock.
         /// </summary>
         private static Dictionary<string, bool> supportedFeatures = null;
+        private static volatile bool supportedFeaturesReady;
         private static object featureLock = new object();
         /// <summary>
         /// These names are matched against connection settings, so each one must be spelled exactly
@@ -259,9 +260,9 @@ namespace SalesforceConnector
         /// <returns>True if the statement type is supported.</returns>
         public static bool IsReservedKeyword(string kind)
         {
-            // This is a lock-free fast path. Once the dictionary has been published it is only
-            // read, never changed.
-            if(supportedFeatures != null)
+            // This is a lock-free fast path, taken only once the dictionary is fully filled. It is
+            // then only read, never changed.
+            if(supportedFeaturesReady)
                 return supportedFeatures.ContainsKey(kind.ToLower());
 
             // The second check inside the lock stops two threads that both saw null from building
@@ -275,10 +276,10 @@ namespace SalesforceConnector
                 // returned when the dictionary is not null.
                 if(supportedFeatures == null)
                 {
-                    // The entries are added to the shared field while it is being filled. Only the
-                    // lock keeps other threads inside this block from seeing it half built. The
-                    // fast path above can still read it before filling finishes. Dictionary.Add
-                    // throws on a duplicate key, so every name must appear only once.
+                    // The entries are added to the shared field while it is being filled. The lock
+                    // keeps other threads inside this block from seeing it half built, and the fast
+                    // path above waits for the ready flag. Dictionary.Add throws on a duplicate key,
+                    // so every name must appear only once.
                     supportedFeatures = new Dictionary<string, bool>();
                     supportedFeatures.Add("oauth", true);
                     supportedFeatures.Add("limit", true);
@@ -315,6 +316,7 @@ namespace SalesforceConnector
                     supportedFeatures.Add("create", true);
                     supportedFeatures.Add("drop", true);
                     supportedFeatures.Add("alter", true);
+                    supportedFeaturesReady = true;
                 }
                 // A null kind throws NullReferenceException here and on both earlier paths.
                 // ToLower uses the current culture, so under a culture such as Turkish, "LIKE"
