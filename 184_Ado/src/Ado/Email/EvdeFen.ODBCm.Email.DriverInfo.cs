@@ -170,9 +170,9 @@ namespace Ado.Email
 			object obj = default(object);
 			bool result;
 			// Double-checked lazy initialization: the first read skips the lock, then the field is
-			// checked again under syncRoot so the table is built only once. Callers never add to
-			// it, so reads without the lock are not affected by writes after that.
-			if (reservedNames != null)
+			// checked again under syncRoot so the table is built only once. The read without the
+			// lock waits for the ready flag, set once the table is filled.
+			if (reservedNamesReady)
 			{
 				// Case-insensitive because the name is lowered; a null name throws.
 				result = reservedNames.ContainsKey(name.ToLower());
@@ -200,6 +200,7 @@ namespace Ado.Email
 						reservedNames.Add("update", true);
 						reservedNames.Add("delete", true);
 						reservedNames.Add("replicate", true);
+						reservedNamesReady = true;
 					}
 					result = reservedNames.ContainsKey(name.ToLower());
 				}
@@ -266,6 +267,7 @@ namespace Ado.Email
 		public static readonly Type ConnectionStringBuilderType = typeof(EmailConnectionStringBuilder);
 
 		private static Dictionary<string, bool> reservedNames;
+		private static volatile bool reservedNamesReady;
 
 		private static object syncRoot = new object();
 	}
