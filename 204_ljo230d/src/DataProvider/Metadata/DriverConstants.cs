@@ -33,6 +33,7 @@ namespace DataProvider.Metadata {
 		public static readonly System.Type ConnectionStringBuilderType = typeof(ZenraRa.Dynamics365ConnectionStringBuilder);
 
 		private static System.Collections.Generic.Dictionary<string, bool> reservedKeywords = null;
+		private static volatile bool reservedKeywordsReady;
 		private static object reservedKeywordsLock = new object();
 
 		/// <summary>
@@ -63,7 +64,7 @@ namespace DataProvider.Metadata {
 		/// thread fills it.
 		/// </summary>
 		public static bool IsReservedKeyword(string keyword) {
-			if (reservedKeywords == null) {
+			if (!reservedKeywordsReady) {
 				bool lockTaken = false;
 				try {
 					System.Threading.Monitor.Enter(reservedKeywordsLock, ref lockTaken);
@@ -85,6 +86,7 @@ namespace DataProvider.Metadata {
 						reservedKeywords.Add("bulkdelete", true);
 						reservedKeywords.Add("bulkupsert", true);
 						reservedKeywords.Add("replicate", true);
+						reservedKeywordsReady = true;
 					}
 					// Answers inside the lock on the first pass so the caller that built the set
 					// gets a result without a second lookup path.
