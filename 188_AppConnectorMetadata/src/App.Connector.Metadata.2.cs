@@ -1484,7 +1484,7 @@ namespace App.Connector.Metadata
                     {
                         // When the input string overrides a stored key, the pair is built from the
                         // input string's values.
-                        values.Add(parsed.Get(entry.Key) as string, parsed.Get(entry.Value));
+                        values.Add(entry.Key, parsed.Get(entry.Key.ToLower()));
                     }
                     else
                     {
