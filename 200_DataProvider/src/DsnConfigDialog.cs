@@ -2368,7 +2368,7 @@ namespace DataProvider
 					flag = (kvp.Value != null && values.ContainsKey(kvp.Value.ToLower()));
 					if (flag)
 					{
-						dbConnectionStringBuilder.Add(values.GetValue(kvp.Value) as string, values.GetValue(kvp.Label));
+						dbConnectionStringBuilder.Add(kvp.Value, values.GetValue(kvp.Value.ToLower()));
 					}
 					else
 					{
