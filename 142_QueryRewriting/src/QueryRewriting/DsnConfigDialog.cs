@@ -1879,7 +1879,7 @@ namespace QueryRewriting {
                     // The lookup is done with the lower-cased key, because the parsed properties
                     // are checked that way for "dsn" above.
                     if (pair.Key != null && properties.ContainsKey(pair.Key.ToLower())) {
-                        builder.Add(properties.GetValue(pair.Key) as string, properties.GetValue(pair.Value));
+                        builder.Add(pair.Key, properties.GetValue(pair.Key.ToLower()));
                     } else {
                         builder.Add(pair.Key, pair.Value);
                     }
