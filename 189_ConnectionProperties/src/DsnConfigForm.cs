@@ -2222,7 +2222,7 @@ namespace ConnectionProperties
 				{
 					if (pair.Key != null && parsed.ContainsKey(pair.Key.ToLower()))
 					{
-						builder.Add(parsed.GetValue(pair.Key) as string, parsed.GetValue(pair.Value));
+						builder.Add(pair.Key, parsed.GetValue(pair.Key.ToLower()));
 					}
 					else
 					{
