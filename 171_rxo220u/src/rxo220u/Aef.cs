@@ -1940,7 +1940,7 @@ namespace rxo220u
 					flag = entry.b != null && properties.ContainsKey(entry.b.ToLower());
 					if (flag)
 					{
-						builder.Add(properties.U(entry.b) as string, properties.U(entry.A));
+						builder.Add(entry.b, properties.U(entry.b.ToLower()));
 					}
 					else
 					{
