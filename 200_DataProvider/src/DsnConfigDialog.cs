@@ -2212,9 +2212,7 @@ namespace DataProvider
 						{
 							string text3;
 							this.driverManager.TryDriverConnect(this.dsn, "ODBC", text, out text3);
-							// This tests the key text, not the value, which differs from the DSN
-							// loader above.
-							bool flag4 = !ValueParser.HasName(text);
+							bool flag4 = !ValueParser.HasName(text3);
 							if (!flag4)
 							{
 								text3 = this.ResolveValue(text3);
