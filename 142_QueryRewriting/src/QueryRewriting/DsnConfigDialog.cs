@@ -1753,7 +1753,7 @@ namespace QueryRewriting {
                         string value;
                         this.configStore.ReadSectionValue(this.sODBCDSN, "ODBC", key, out value);
 
-                        if (ConnectionStringHelper.IsProtectedValue(key)) {
+                        if (ConnectionStringHelper.IsProtectedValue(value)) {
                             value = ResolveProtectedValue(value);
                         }
 
