@@ -2102,7 +2102,7 @@ namespace ConnectionProperties
 							continue;
 						}
 						settingsReader.ReadPresetSetting(dsnName, "ODBC", key, out var value);
-						if (ConnectionValueHelper.NeedsResolution(key))
+						if (ConnectionValueHelper.NeedsResolution(value))
 						{
 							value = ResolvePathValue(value);
 						}
