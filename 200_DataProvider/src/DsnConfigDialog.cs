@@ -1257,8 +1257,11 @@ namespace DataProvider
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				result.SetSuccess(false);
+				result.SetMessage(ex.Message);
+				this.testDialog.DialogResult = DialogResult.OK;
 			}
 			finally
 			{
