@@ -993,7 +993,10 @@ namespace QueryRewriting {
                         xlw.Cancel();
                     } catch { }
                 }
-            } catch (Exception) {
+            } catch (Exception ex) {
+                state.SetSucceeded(false);
+                state.SetErrorMessage(ex.Message);
+                fTestConnFm.DialogResult = DialogResult.OK;
             } finally {
                 if (xlw != null) {
                     xlw.Disconnect();
