@@ -1228,8 +1228,11 @@ namespace ConnectionProperties
 						}
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					result.SetSucceeded(false);
+					result.SetErrorText(ex.Message);
+					testDialog.DialogResult = DialogResult.OK;
 				}
 			}
 			finally
