@@ -670,6 +670,7 @@ namespace DataProvider
                 }
                 if (composite)
                 {
+                    value = null;
                     writer.T(TypeTag, "Composite", 2);
                 }
                 if (!composite)
