@@ -595,6 +595,7 @@ internal sealed class EdifactStandard : EdiDialect, IJsonEventHandler
 			}
 			if (has_ese2_code)
 			{
+				simpleAltValue = null;
 				xml.WriteValue(TypeKey, "Composite", 2);
 			}
 			else
