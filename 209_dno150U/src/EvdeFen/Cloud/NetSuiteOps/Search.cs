@@ -343,7 +343,7 @@ namespace EvdeFen.Cloud.NetSuiteOps {
       // jobid and pageindex are inserted as given. pageindex defaults to 1 in the input
       // description.
       getAsyncResults.Append(String.Format("      <jobId>{0}</jobId>\r\n", info.Get("jobid")));
-      getAsyncResults.Append(String.Format("      <pageindex>{0}</pageindex>\r\n", info.Get("pageindex")));
+      getAsyncResults.Append(String.Format("      <pageIndex>{0}</pageIndex>\r\n", info.Get("pageindex")));
       getAsyncResults.Append("    </getAsyncResult>\r\n");
       request.AddRawXml(getAsyncResults.ToString());
 
