@@ -45,7 +45,7 @@ namespace dno230Y
 			qqX searchAsync = new qqX();
 			searchAsync.yi(string.Format("    <getAsyncResult xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n",oQuery.wm("nsversion")));
 			searchAsync.yi(string.Format("      <jobId>{0}</jobId>\r\n",oQuery.wm("jobid")));
-			searchAsync.yi(string.Format("      <pageindex>{0}</pageindex>\r\n",pageindex));
+			searchAsync.yi(string.Format("      <pageIndex>{0}</pageIndex>\r\n",pageindex));
 			searchAsync.yi("    </getAsyncResult>\r\n");
 
 			dkp.g(searchAsync.ToString());
