@@ -498,7 +498,7 @@ namespace NetSuiteConnector {
 			// xmlns. The two must agree.
 			sbPassport.Gu(string.Format("    <getAsyncResult xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n", ValueHelper.si(md.oS("version"))));
 			sbPassport.Gu(string.Format("      <jobId>{0}</jobId>\r\n", ValueHelper.si(md.oS("jobid"))));
-			sbPassport.Gu(string.Format("      <pageindex>{0}</pageindex>\r\n", ValueHelper.si(md.oS("pageindex"))));
+			sbPassport.Gu(string.Format("      <pageIndex>{0}</pageIndex>\r\n", ValueHelper.si(md.oS("pageindex"))));
 			sbPassport.Gu("    </getAsyncResult>\r\n");
 			
 			Soap.f(sbPassport.ToString());
