@@ -281,6 +281,7 @@ namespace dno200d {
                     evL lvpageobject = (evL)lvStateStore.Xs("pageobj");
                     // For searches the page object is stored once, from the first row of the first
                     // page; page 0 counts as page 1, so with 3 total pages the next token is "2".
+                    // Later pages take the total from the stored page object.
                     if (lvpageobject == null) {
                         int totalpages = Av.VW(row.HL("totalpages"), 0);
                         lvpageobject = new evL();
@@ -291,6 +292,8 @@ namespace dno200d {
                         if (totalpages > curPage) {
                             lvpp.Xo((curPage + 1) + "");
                         }
+                    } else if (lvpageobject.m > curPage) {
+                        lvpp.Xo((curPage + 1) + "");
                     }
                 }
                 // Each row is emitted after its keys are set, so the id values above go with this
