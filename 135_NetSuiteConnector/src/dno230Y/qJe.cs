@@ -289,6 +289,10 @@ namespace dno230Y
             }
 
           }
+          else if(recIDToCheck.g > currPage)
+          {
+            pageProvider.ic(Convert.ToString(currPage+1));
+          }
         }
 
         p.yK();      
