@@ -13,11 +13,13 @@ namespace dno220A {
       }
 
       string response = null;
+      To readError = null;
       try {
-        // An HTTP error of type To is swallowed. The content-type check below then decides, and a
-        // null response pushes nothing.
+        // An HTTP error of type To is held back so the content-type check below can report a
+        // non-JSON reply first.
         response = new Up().P(connection);
-      } catch (To) {
+      } catch (To ex) {
+        readError = ex;
       } finally {
         connection.L();
       }
@@ -26,6 +28,9 @@ namespace dno220A {
       // A missing content type is accepted. Only a known non-JSON type fails.
       if ((contentType != null) && !contentType.Contains("json")) {
         throw KB.A("500", "Invalid JSON markup. Expected json, but instead found [{0}].", new object[]{(contentType)});
+      }
+      if (readError != null) {
+        throw readError;
       }
 
       if (response != null) {
