@@ -405,7 +405,15 @@ namespace QueryRewriting
 		private void ExecuteQuery(object obj)
 		{
 			string sql = obj.ToString();
-			int limit = ImportHelpers.Cq(this.comboLimit.Text, 100);
+			string limitText = null;
+			try
+			{
+				limitText = (string)this.Invoke(new GetControlTextHandler(GetControlText), new object[] { this.comboLimit });
+			}
+			catch
+			{
+			}
+			int limit = ImportHelpers.Cq(limitText, 100);
 
 			if (!ImportHelpers.dG(sql) && this.QueryRequested != null)
 			{
@@ -436,7 +444,14 @@ namespace QueryRewriting
 				// A non-empty error string takes priority, and the result grid stays empty.
 				if (!ImportHelpers.dG(queryArgs.e()))
 				{
-					this.lbQueryError.Text = string.Format(resources.GetString(TableQueryDataLoadErrorKey), queryArgs.e());
+					try
+					{
+						this.Invoke(new SetControlTextHandler(SetControlText),
+							new object[] { this.lbQueryError, string.Format(resources.GetString(TableQueryDataLoadErrorKey), queryArgs.e()) });
+					}
+					catch
+					{
+					}
 					try
 					{
 						this.Invoke(new SetControlVisibleHandler(AddControl),
@@ -554,6 +569,16 @@ namespace QueryRewriting
 		private void AddControl(Control control, bool visible)
 		{
 			control.Visible = visible;
+		}
+
+		private void SetControlText(Control control, string text)
+		{
+			control.Text = text;
+		}
+
+		private string GetControlText(Control control)
+		{
+			return control.Text;
 		}
 
 		private void OnShowTable(object sender, EventArgs args)
@@ -1783,6 +1808,10 @@ namespace QueryRewriting
 		#region
 
 		private delegate void SetControlVisibleHandler(System.Windows.Forms.Control control, bool visible);
+
+		private delegate void SetControlTextHandler(System.Windows.Forms.Control control, string text);
+
+		private delegate string GetControlTextHandler(System.Windows.Forms.Control control);
 
 		#endregion
 	}
