@@ -523,6 +523,16 @@ namespace ConnectionProperties
             control.Visible = visible;
         }
 
+        private void SetControlText(Control control, string text)
+        {
+            control.Text = text;
+        }
+
+        private string GetControlText(Control control)
+        {
+            return control.Text;
+        }
+
         /// <summary>
         /// 设置表参数的列表加载显示
         /// </summary>
@@ -1167,7 +1177,13 @@ namespace ConnectionProperties
             string sqlRequest = argument.ToString();
             // The row limit comes from rowStepPicker's text via ConvertUtil.KQ with 100 as the
             // fallback; the picker offers 100, 200 and 500.
-            int fetchtRows = ConvertUtil.KQ(this.rowStepPicker.Text, 100);
+            string fetchText = null;
+            try
+            {
+                fetchText = (string)Invoke(new TextGetter(GetControlText), rowStepPicker);
+            }
+            catch { }
+            int fetchtRows = ConvertUtil.KQ(fetchText, 100);
 
             QueryResult tableData;
             LoadRequest<QueryResult, QueryStatus> iMChangeProperty;
@@ -1195,7 +1211,11 @@ namespace ConnectionProperties
 
                 if (!(ConvertUtil.aE(iMChangeProperty.N())))
                 {
-                    labelQueryDataLoadFailed.Text = string.Format(GetResMngr().GetString(tableQueryDataLoadFailed), iMChangeProperty.N());
+                    try
+                    {
+                        Invoke(new TextSetter(SetControlText), labelQueryDataLoadFailed, string.Format(GetResMngr().GetString(tableQueryDataLoadFailed), iMChangeProperty.N()));
+                    }
+                    catch { }
                     try
                     {
                         Invoke(new VisibilitySetter(SetControlVisible), labelQueryDataLoadFailed, true);
@@ -1868,6 +1888,10 @@ namespace ConnectionProperties
         /// <param name="control">Control.</param>
         /// <param name="visible">Bool.</param>
         private delegate void VisibilitySetter(Control control, bool visible);
+
+        private delegate void TextSetter(Control control, string text);
+
+        private delegate string TextGetter(Control control);
         #endregion
 
         #region PrivateParam
