@@ -385,9 +385,14 @@ namespace Compression {
     }
     private void QueryWorker(object state) {
       var query = state.ToString();
-      // Reads the limit combo from the worker thread; 100 is the fallback, matching the first item
-      // in the list of 100, 200 and 500.
-      int limit = StringUtil.Hi(cbLimit.Text, 100);
+      // Reads the limit combo through Invoke on the UI thread; 100 is the fallback, matching the
+      // first item in the list of 100, 200 and 500.
+      string limitText = null;
+      try {
+        limitText = (string)Invoke(new ControlTextGetter(GetControlText), cbLimit);
+      } catch {
+      }
+      int limit = StringUtil.Hi(limitText, 100);
       QueryResult result;
       LoadRequest<QueryResult, QueryRows> request;
       if (!StringUtil.Ts(query) && queryExecutor != null) {
@@ -407,9 +412,11 @@ namespace Compression {
         }
         //process errors
         if (!StringUtil.Ts(request.f())) {
-          // The label text is set from the worker thread; only its visibility is changed through
-          // Invoke.
-          lbQueryDataLoadError.Text = string.Format(GetResources().GetString(tableQueryDataLoadErrorKey), request.f());
+          // The label text and its visibility are both changed through Invoke.
+          try {
+            Invoke(new ControlTextSetter(SetControlText), lbQueryDataLoadError, string.Format(GetResources().GetString(tableQueryDataLoadErrorKey), request.f()));
+          } catch {
+          }
           try {
             Invoke(new ControlVisibilityHandler(SetControlVisible), lbQueryDataLoadError, true);
           } catch {
@@ -485,6 +492,8 @@ namespace Compression {
 
     //RTE safe methods
     private void SetControlVisible(Control control, bool visible) { control.Visible = visible; }
+    private void SetControlText(Control control, string text) { control.Text = text; }
+    private string GetControlText(Control control) { return control.Text; }
 
     //tpMetadata
     private void ShowTableColumns(object sender, EventArgs e) {
@@ -926,6 +935,8 @@ namespace Compression {
 
     //tpDataView
     private delegate void ControlVisibilityHandler(Control control, bool visible);
+    private delegate void ControlTextSetter(Control control, string text);
+    private delegate string ControlTextGetter(Control control);
     private void ShowScript(object sender, EventArgs e) {
       lock (tbQuery) {
         tbQuery.Text = sender as string;
