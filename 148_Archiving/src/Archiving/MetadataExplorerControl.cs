@@ -264,6 +264,8 @@ namespace Archiving
 		private System.Windows.Forms.Label limitLabel;
 		private System.Windows.Forms.Button executeButton;
 		private delegate void SetVisibleHandler(System.Windows.Forms.Control control,bool visible);
+		private delegate void SetTextHandler(System.Windows.Forms.Control control,string text);
+		private delegate string GetTextHandler(System.Windows.Forms.Control control);
 		private System.Threading.Thread tablesThread;
 		private System.Threading.Thread columnsThread;
 		private System.Threading.Thread queryThread;
@@ -555,7 +557,11 @@ namespace Archiving
 		{
 			var sql = state.ToString();
 			// The combo box offers 100, 200 or 500, and 100 is passed alongside its text.
-			var limit = StringUtil.Nc(limitComboBox.Text, 100);
+			string limitText = null;
+			try {
+				limitText = (string)this.Invoke(new GetTextHandler(ReadText), new object[] { limitComboBox });
+			}catch {}
+			var limit = StringUtil.Nc(limitText, 100);
 			var test = StringUtil.lS(sql);
 			LoadRequest<QueryResult, QueryData> request;
 			if(!test && queryExecutor != null){
@@ -568,7 +574,9 @@ namespace Archiving
 				// queryErrorLabel; otherwise the rows are copied into the result and rendered.
 				test = StringUtil.lS(request.V());
 				if(!test){
-					queryErrorLabel.Text = string.Format(GetResources().GetString("tableQueryDataLoadError.text"), request.V());
+					try {
+						this.Invoke(new SetTextHandler(ApplyText), new object[] { queryErrorLabel, string.Format(GetResources().GetString("tableQueryDataLoadError.text"), request.V()) });
+					}catch {}
 					SetVisible(queryErrorLabel, true);
 				} else {
 					result.SF(request.t());
@@ -671,6 +679,16 @@ namespace Archiving
 		void ApplyVisible(System.Windows.Forms.Control control, bool visible)
 		{
 			control.Visible = visible;
+		}
+
+		void ApplyText(System.Windows.Forms.Control control, string text)
+		{
+			control.Text = text;
+		}
+
+		string ReadText(System.Windows.Forms.Control control)
+		{
+			return control.Text;
 		}
 
 		/// <summary>
