@@ -82,6 +82,10 @@ namespace QueryRewriting
         /// </summary>
         private delegate void ControlVisibilitySetter(Control ctrl, bool visible);
 
+        private delegate void ControlTextSetter(Control ctrl, string text);
+
+        private delegate string ControlTextGetter(Control ctrl);
+
         // Fields ------------------------------------------------------
         private readonly ExplorerCapabilities config = new ExplorerCapabilities();
 
@@ -461,7 +465,15 @@ namespace QueryRewriting
         private void ExecuteQuery(object obj)
         {
             string sql = obj.ToString();
-            int limit = StringUtil2.ParseInt(cmLimit.Text, 100);
+            string limitText = null;
+            try
+            {
+                limitText = (string)Invoke(new ControlTextGetter(GetText), new object[] { cmLimit });
+            }
+            catch
+            {
+            }
+            int limit = StringUtil2.ParseInt(limitText, 100);
 
             if (StringUtil2.IsNullOrBlank(sql) || RunQueryRequested == null)
                 return;
@@ -476,7 +488,13 @@ namespace QueryRewriting
             // empty.
             if (!StringUtil2.IsNullOrBlank(args.GetError()))
             {
-                lbFailedLoadData.Text = String.Format(GetResources().GetString("tableQueryDataLoadError.text"), args.GetError());
+                try
+                {
+                    Invoke(new ControlTextSetter(SetText), new object[] { lbFailedLoadData, String.Format(GetResources().GetString("tableQueryDataLoadError.text"), args.GetError()) });
+                }
+                catch
+                {
+                }
                 ShowHideMethod(lbFailedLoadData, true);
             }
             else
@@ -621,6 +639,16 @@ namespace QueryRewriting
         private void ShowHide(Control ctrl, bool visible)
         {
             ctrl.Visible = visible;
+        }
+
+        private void SetText(Control ctrl, string text)
+        {
+            ctrl.Text = text;
+        }
+
+        private string GetText(Control ctrl)
+        {
+            return ctrl.Text;
         }
 
         /// <summary>
