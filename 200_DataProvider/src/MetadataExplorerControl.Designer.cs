@@ -421,7 +421,15 @@ namespace DataProvider
         private void QueryWorker(object state)
         {
             string query=state.ToString();
-            int limit=StringUtil.tk(this.limitComboBox.Text,100);
+            string limitText=null;
+            try
+            {
+                limitText=(string)this.Invoke(new TextGetter(this.GetText),new object[]{this.limitComboBox});
+            }
+            catch
+            {
+            }
+            int limit=StringUtil.tk(limitText,100);
             TableDataRequest dataRequest;
             ValueRequest<TableDataRequest,TableDataRow> request;         
          bool skip=StringUtil.vO(query)||this.queryRequested==null;
@@ -447,7 +455,13 @@ namespace DataProvider
                 skip=StringUtil.vO(request.C());
                 if(!skip)
                 {
-                    this.queryFailedLabel.Text=string.Format(GetResources().GetString(QueryLoadErrorKey),request.C());
+                    try
+                    {
+                        this.Invoke(new TextSetter(this.SetText),new object[]{this.queryFailedLabel,string.Format(GetResources().GetString(QueryLoadErrorKey),request.C())});
+                    }
+                    catch
+                    {
+                    }
                     try
                     {
                         this.Invoke(new VisibilityHandler(this.SetVisible),new object[]{this.queryFailedLabel,true});
@@ -552,6 +566,16 @@ namespace DataProvider
         private void SetVisible(Control control,bool visible)
         {
             control.Visible=visible;
+        }
+        
+        private void SetText(Control control,string text)
+        {
+            control.Text=text;
+        }
+        
+        private string GetText(Control control)
+        {
+            return control.Text;
         }
         
         private void ShowTableColumns(object data,System.EventArgs e)
@@ -1175,6 +1199,8 @@ namespace DataProvider
         }
         
         private delegate void VisibilityHandler(Control control,bool visible);
+        private delegate void TextSetter(Control control,string text);
+        private delegate string TextGetter(Control control);
         
         private void InitializeComponent()
         {
