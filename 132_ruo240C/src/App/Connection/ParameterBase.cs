@@ -258,10 +258,12 @@ namespace App.Connection
     /// </summary>
     public override void ResetDbType()
     {
-      // Besides the type, this clears the value, cached size, name, source column, nullability,
-      // version and direction. It uses the overridden public setters for the last six.
+      // Besides the type and its explicit flag, this clears the value, cached size, name, source
+      // column, nullability, version and direction. It uses the overridden public setters for the
+      // last six.
       RawValue = null;
       this.ParamDbType = DbType.Object;
+      TypeSetExplicitly = false;
       CachedSize = -1;
       ParameterName = null;
       SourceColumn = null;
