@@ -108,6 +108,7 @@ namespace ConnectionProperties {
     public override void ResetDbType() {
       this.currentValue = null;
       dbType = System.Data.DbType.Object;
+      dbTypeExplicit = false;
       valueSize = -1;
       ParameterName = null;
       SourceColumn = null;
