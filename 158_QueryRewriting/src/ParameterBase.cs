@@ -133,6 +133,7 @@ namespace QueryRewriting
 		public override void ResetDbType() {
 			this.ParamValue = null;
 			this.ColumnDbType = System.Data.DbType.Object;
+			this.TypeExplicitlySet = false;
 			this.ExplicitSize = -1;
 			this.ParameterName = null;
 			this.SourceColumn = null;
