@@ -164,9 +164,11 @@ namespace DataProviderCore {
 
     public override void ResetDbType()
     {
-      // The explicit size and the explicit-type flag are not cleared here.
+      // The explicit size is not cleared here; the explicit-type flag is, so SetValue infers the
+      // type again.
       StoredValue = null;
       ParamDbType = DbType.Object;
+      ValueSetFlag = false;
       CachedSize = -1;
       ParameterName = null;
       SourceColumn = null;
