@@ -101,10 +101,11 @@ namespace QueryRewriting {
       return DbTypeExplicit;
     }
     public override void ResetDbType() {
-      // Resets more than the type: the value, name, source column, nullability, row version and
-      // direction are reset as well. DbTypeExplicit and SizeValue are left as they are.
+      // Resets more than the type: DbTypeExplicit, the value, name, source column, nullability,
+      // row version and direction are reset as well. SizeValue is left as it is.
       ValueObject = null;
       ParamDbType = System.Data.DbType.Object;
+      DbTypeExplicit = false;
       CachedSize = -1;
       ParameterName = null;
       SourceColumn = null;
