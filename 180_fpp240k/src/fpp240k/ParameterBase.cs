@@ -120,12 +120,12 @@ namespace fpp240k {
     }
 
     /// <summary>
-    /// hasDbType is left as it is, so a type set explicitly before the reset still blocks
-    /// inference.
+    /// hasDbType is cleared too, so the type is inferred again from the next value.
     /// </summary>
     public override void ResetDbType() {
       parameterValue = null;
       dbType = System.Data.DbType.Object;
+      hasDbType = false;
       actualSize = -1;
       ParameterName = null;
       SourceColumn = null;
