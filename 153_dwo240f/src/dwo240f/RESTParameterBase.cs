@@ -153,12 +153,13 @@ namespace dwo240f {
 	}
 	
 	/// <summary>
-	/// Besides the type, this clears the value, name and source column and restores the defaults.
-	/// The user-set flag and the size are left unchanged.
+	/// Besides the type and the user-set flag, this clears the value, name and source column and
+	/// restores the defaults. The size is left unchanged.
 	/// </summary>
 	public override void ResetDbType() {
       _value = null;
       _dbType = System.Data.DbType.Object;
+      _dbTypeSetByUser = false;
       _actualSize = -1;
       ParameterName = null;
       SourceColumn = null;
