@@ -153,6 +153,7 @@ namespace lordaro {
     public override void ResetDbType() {
       this._value = null;
       this._dbType = System.Data.DbType.Object;
+      this.VALUE_INFERRED = false;
       this._internalSizeMaxParameterSize = -1;
       this.ParameterName = null;
       this.SourceColumn = null;
