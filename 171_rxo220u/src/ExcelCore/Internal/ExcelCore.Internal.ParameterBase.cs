@@ -178,12 +178,13 @@ namespace ExcelCore.Internal
 
         /// <summary>
         /// Resets value, name, source column, nullability, version and direction as well as the
-        /// type. Size and the explicit-type flag keep their values.
+        /// type and the explicit-type flag. Size keeps its value.
         /// </summary>
         public override void ResetDbType()
         {
             currentValue = null;
             dbType = DbType.Object;
+            dbTypeExplicit = false;
             valueLength = -1;
             ParameterName = null;
             SourceColumn = null;
