@@ -443,10 +443,11 @@ namespace BigQueryConnector
 		/// </summary>
 		public override void ResetDbType()
 		{
-			// TypeExplicit and DeclaredSize are left unchanged, so an explicit type still blocks
-			// type inference afterwards.
+			// DeclaredSize is left unchanged. TypeExplicit is cleared, so the type is inferred
+			// again afterwards.
 			RawValue = null;
 			ParamDbType = System.Data.DbType.Object;
+			TypeExplicit = false;
 			this.CachedSize = -1;
 			ParameterName = null;
 			SourceColumn = null;
