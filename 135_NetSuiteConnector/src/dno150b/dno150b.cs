@@ -218,9 +218,12 @@ namespace dno150b
                             // Only the first result is applied, and only to the first remaining
                             // table. When several tables share the filtered name, the others keep
                             // the script id from the search.
-                            koe customization = (koe)bzw.W(0);
-                            dno150b.kHq table = (dno150b.kHq)this.tables.W(0);
-                            table.G = customization.GetAttr("scriptid");
+                            if (bzw.T() > 0)
+                            {
+                                koe customization = (koe)bzw.W(0);
+                                dno150b.kHq table = (dno150b.kHq)this.tables.W(0);
+                                table.G = customization.GetAttr("scriptid");
+                            }
                         }
                     }
                 }
