@@ -140,9 +140,11 @@ namespace dno150L {
 								this.h(new cuR(), context, g, this);
 								// Only the first row and the first remaining table are paired, so
 								// this relies on the filter leaving a single table at the front.
-								cPv row = (cPv)cjp.T(0);
-								cTM table = (cTM)tables.T(0);
-								table.w = row.GetAttr("scriptid");
+								if (cjp.g() > 0) {
+									cPv row = (cPv)cjp.T(0);
+									cTM table = (cTM)tables.T(0);
+									table.w = row.GetAttr("scriptid");
+								}
 							}
 						}
 					}
