@@ -128,11 +128,13 @@ namespace NetSuiteConnector {
 							if (RequestRecord.nF("internalid") > 0) {
 								base.QueryResults.Clear();
 								Execute((IConnectorCommand) new GetListCommand(), request, RequestRecord, (IRecordResultHandler) this);
-								// This assumes at least one result, and that the only remaining
-								// table is the requested one at position zero.
-								SearchRecord record = (SearchRecord) base.QueryResults.P(0);
-								TableEntry entry = (TableEntry) tables.P(0);
-								entry.ScriptId = record.nQ("scriptid");
+								// This assumes that the only remaining table is the requested one
+								// at position zero; with no result nothing is set.
+								if (base.QueryResults.I() > 0) {
+									SearchRecord record = (SearchRecord) base.QueryResults.P(0);
+									TableEntry entry = (TableEntry) tables.P(0);
+									entry.ScriptId = record.nQ("scriptid");
+								}
 							}
 						}
 					}
