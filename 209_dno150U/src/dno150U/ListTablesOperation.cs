@@ -145,11 +145,14 @@ namespace dno150U
                         {
                             this.i.Clear();
                             this.T(new PrO(), input, this.byu, this);
-                            // Assumes at least one table survived filtering and that the lookup
-                            // returned a row. Only the first entry gets a script id.
-                            PbT row = (PbT)this.i.W(0);
-                            TableEntry entry = (TableEntry)this.tables.W(0);
-                            entry.ScriptId = row.Gz("scriptid");
+                            // Assumes at least one table survived filtering; with no row from the
+                            // lookup nothing is set. Only the first entry gets a script id.
+                            if (this.i.e() > 0)
+                            {
+                                PbT row = (PbT)this.i.W(0);
+                                TableEntry entry = (TableEntry)this.tables.W(0);
+                                entry.ScriptId = row.Gz("scriptid");
+                            }
                         }
                     }
                 }
