@@ -306,8 +306,8 @@ namespace dno200d {
         }
 
         /// <summary>
-        /// Removes the index from a multi-valued field. A field that is not multi-valued has
-        /// "valueid" cleared instead, whichever field was asked for.
+        /// Removes the index from a multi-valued field. A field that is not multi-valued is
+        /// cleared as a whole.
         /// </summary>
         private void RemoveValueAt(whK record, string fieldName, int index)
         {
@@ -320,7 +320,7 @@ namespace dno200d {
             if (value is wPj) {
                 ((wPj) value).RemoveAt(index);
             } else {
-                record.XP("valueid", null);
+                record.XP(fieldName, null);
             }
         }
 
