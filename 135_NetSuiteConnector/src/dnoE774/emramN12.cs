@@ -343,7 +343,7 @@ namespace dno220A
 		}
 		/// <summary>
 		/// Removes one element from a multi-valued column. If the column holds a single value, the
-		/// "valueid" column is nulled instead.
+		/// column is nulled as a whole.
 		/// </summary>
 		private void RemoveEntry(UHE row,string column,int index)
 		{
@@ -357,7 +357,7 @@ namespace dno220A
 			}
 			else
 			{
-				row.tg("valueid",(string)null);
+				row.tg(column,(string)null);
 			}
 		}
 		private void WriteResults()
