@@ -278,7 +278,7 @@ namespace jwo220B {
                       bt = bt.Substring(bt.IndexOf(':') + 1);
 
                       // a user defined schema item
-                      if (!nn.Equals("http://www.w3.org/2001/XMLSchema")) {
+                      if (nn != null && !nn.Equals("http://www.w3.org/2001/XMLSchema")) {
                         ct2.q = bt;
                         ct2.m = ns;
                         ((MfC) ct2).d = nn;
