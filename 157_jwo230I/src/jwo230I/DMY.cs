@@ -307,15 +307,15 @@ namespace jwo230I
                 "/element/complexType/simpleContent/extension"))
             {
                 string baseType = GetAttribute("base");
-                // Only built-in schema bases skip the link; for a base such as "tns:Money" in a
-                // non-XSD namespace, g, m, b and N point at the base type looked up in the set. N
-                // may be absent if that type is not loaded yet.
+                // Built-in schema bases and prefixes with no known namespace skip the link; for a
+                // base such as "tns:Money" in a non-XSD namespace, g, m, b and N point at the base
+                // type looked up in the set. N may be absent if that type is not loaded yet.
                 if (!Hw.Fe(baseType) && baseType.IndexOf(':') > -1)
                 {
                     string basePrefix = DDE.M(baseType, 0, baseType.IndexOf(':'));
                     string baseNamespace = GetNamespace(basePrefix);
                     baseType = DDE.vj(baseType, baseType.IndexOf(':') + 1);
-                    if (!baseNamespace.Equals(XmlSchemaNamespace))
+                    if (baseNamespace != null && !baseNamespace.Equals(XmlSchemaNamespace))
                     {
                         complexType.g = baseType;
                         complexType.m = basePrefix;
