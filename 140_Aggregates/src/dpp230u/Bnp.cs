@@ -272,9 +272,9 @@ namespace dpp230u {
                           basePrefix = baseType.Substring(0, baseType.IndexOf(':'));
                           baseNamespace = this.NamespaceForPrefix(basePrefix);
                           baseType = baseType.Substring(baseType.IndexOf(':') + 1);
-                          // If the prefix is not declared in scope, baseNamespace is null and this
-                          // call throws. The exception is caught nowhere in this callback.
-                          match = baseNamespace.Equals("http://www.w3.org/2001/XMLSchema") == false;
+                          // If the prefix is not declared in scope, baseNamespace is null and the
+                          // base gets no link.
+                          match = baseNamespace != null && baseNamespace.Equals("http://www.w3.org/2001/XMLSchema") == false;
                           if (match) {
                             complexType.des = baseType;
                             ((BnG)complexType).G = basePrefix;
