@@ -69,6 +69,7 @@ namespace fi240Q {
 			tokenKind = GetKind(name);
 			UpdateDepth(tokenKind);
 			if (!inSchema) {
+				base.Mq(name);
 				return;
 			}
 			EndInSchema(name);
@@ -172,9 +173,10 @@ namespace fi240Q {
 				}
 			} else if (currentKeyKind == kindDependentRequired) {
 				if (tokenKind == currentKeyKind) {
-					// The whole dependentRequired map is stored at once on the top frame; the same
-					// map instance is reused across schemas.
+					// The whole dependentRequired map is stored at once on the top frame, and a
+					// new map is started for the next block.
 					schemaStack.e().RY(dependentRequired);
+					dependentRequired = new FMP<string, htN<string>>();
 					currentKey = schemaStack.e().n();
 					currentKeyKind = GetKind(currentKey);
 				} else if (currentPath.EndsWith(currentKey + "/" + name)) {
