@@ -138,8 +138,7 @@ namespace DataProvider
         }
 
         /// <summary>
-        /// End of a member or object. Events outside a schema are ignored, and the base class is
-        /// called only while collecting.
+        /// End of a member or object. Events outside a schema only reach the base class.
         /// </summary>
         public override void LogWarning(string c)
         {
@@ -157,6 +156,10 @@ namespace DataProvider
                 // lastValueKind is read from previousToken before that token is overwritten.
                 lastValueKind = GetValueKind();
                 previousToken = c;
+            }
+            else
+            {
+                base.LogWarning(c);
             }
         }
 
@@ -323,8 +326,9 @@ namespace DataProvider
                 if (currentKeyword == currentKeyKeyword)
                 {
                     // The map gathered for dependentRequired is handed to the owning node by
-                    // reference, so it is shared, not copied.
+                    // reference, and a new map is started for the next block.
                     frames.K().SetPropertyMap(dependentRequired);
+                    dependentRequired = new KeyValueMap<string, ItemList<string>>();
                     currentKey = frames.K().GetKey();
                     currentKeyKeyword = GetKeywordId(currentKey);
                 }
