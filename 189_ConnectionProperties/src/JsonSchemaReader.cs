@@ -171,10 +171,11 @@ namespace ConnectionProperties
             currentType = GetKeywordType(d);
             UpdateLevel(currentType);
 
-            // End events outside a schema return before the base call, so the base sees end events
-            // only while inside a schema.
+            // End events outside a schema only reach the base call, so the path unwinds as it does
+            // for start events.
             if (!inJsonSchemaObject)
             {
+                base.Yx(d);
                 return;
             }
 
@@ -338,11 +339,12 @@ namespace ConnectionProperties
             }
             else if (parentType == DependentRequired)
             {
-                // When dependentRequired closes, the whole collected map is set on the stack top,
-                // and each name inside stores its own array of values.
+                // When dependentRequired closes, the whole collected map is set on the stack top
+                // and a new map is started, and each name inside stores its own array of values.
                 if (currentType == parentType)
                 {
                     elementStack.V().SetDependentRequired(dependentRequired);
+                    dependentRequired = new ConfigMap<string, ValueList<string>>();
                     headParent = elementStack.V().GetParentName();
                     parentType = GetKeywordType(headParent);
                 }
