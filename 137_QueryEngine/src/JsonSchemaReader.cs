@@ -150,11 +150,12 @@ namespace QueryEngine
 			TrackDepth(kind);
 			if (!inSchema)
 			{
+				base.EndElement(name);
 				return;
 			}
 			HandleEnd(name);
-			// Outside a schema the method returns before base.EndElement, so the base class sees
-			// end events only within a schema.
+			// Outside a schema only base.EndElement runs, so the base class sees every end
+			// event.
 			base.EndElement(name);
 			lastElement = name;
 		}
@@ -266,8 +267,10 @@ namespace QueryEngine
 				if (kind == containerKind)
 				{
 					// At the end of dependentRequired the collected map is handed to the top
-					// frame's node, and the container returns to that frame's key.
+					// frame's node, a new map is started, and the container returns to that
+					// frame's key.
 					frames.x().SetValueMap(requiredMap);
+					requiredMap = new SyncHashtable<string, JsonColumnList<string>>();
 					containerKey = frames.x().GetKey();
 					containerKind = GetKind(containerKey);
 				}
