@@ -73,8 +73,10 @@ namespace Archiving
       this.currentPath = anf.ToString();
       tokenType = GetTokenType(key);
       UpdateDepth(tokenType);
-      if (!inSchema)
+      if (!inSchema) {
+        base.HandleEnd(key);
         return;
+      }
       ProcessEnd(key);
       base.HandleEnd(key);
       // Records whether the value that just closed was an object, an array or a scalar, judged by
@@ -205,6 +207,7 @@ namespace Archiving
         if (tokenType == containerType)
         {
           this.schemaStack.U().SetSchemaMap(dependentRequired);
+          dependentRequired = new KeyedStore<string, ValueList<string>>();
           currentContainer = this.schemaStack.U().GetName();
           containerType = GetTokenType(currentContainer);
         }
