@@ -138,6 +138,7 @@ namespace QueryRewriting
 			this.TrackDepth(this.tokenKind);
 			if (!this.inSchema)
 			{
+				base.WriteText(text);
 				return;
 			}
 			// HandleText runs before base.WriteText, so it sees currentValue as it was before the
@@ -304,9 +305,10 @@ namespace QueryRewriting
 				{
 					if (this.tokenKind == this.frameKind)
 					{
-						// Stores the whole dependentRequired map on the top frame's node. The same
-						// map instance is reused later and is never cleared.
+						// Stores the whole dependentRequired map on the top frame's node, and a new
+						// map is started for the next block.
 						this.frames.A().SetDefinitionRefs(this.dependentRequired);
+						this.dependentRequired = new PropertyDictionary<string, ColumnList<string>>();
 						this.frameKeyword = this.frames.A().GetName();
 						this.frameKind = this.GetKeywordKind(this.frameKeyword);
 						return;
