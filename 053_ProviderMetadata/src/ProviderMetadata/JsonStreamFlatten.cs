@@ -21,7 +21,7 @@ namespace ProviderMetadata
 		private ItemStack<SchemaStackEntry> LevelStack = new ItemStack<SchemaStackEntry>();
 		/// <summary>
 		/// Key-to-value-list pairs from a dependentRequired block, passed to the enclosing level
-		/// when that block ends.
+		/// when that block ends and then replaced with a new list.
 		/// </summary>
 		private KeyedList<string, ColumnMappingList<string>> References = new KeyedList<string, ColumnMappingList<string>>();
 		private string SchemaRoot = "";
@@ -109,10 +109,11 @@ namespace ProviderMetadata
 		{
 			CurrentPathText = base.CurrentPath.ToString();
 			NodeType = GetNodeType(characters);
-			// Events outside a schema skip the base handler too, so the path stack is not popped
-			// for them.
+			// Events outside a schema only reach the base handler, so the path stack is popped
+			// for them too.
 			if (InSchema == false)
 			{
+				base.HandleEndElement(characters);
 				return;
 			}
 
@@ -216,6 +217,7 @@ namespace ProviderMetadata
 				if ((NodeType == LevelType))
 				{ //The dependentRequired level ends, so hand its value lists to the current step level.
 					LevelStack.Peek().SetValueLists(References);
+					References = new KeyedList<string, ColumnMappingList<string>>();
 					CurrentLevel = LevelStack.Peek().GetName();
 					LevelType = GetNodeType(CurrentLevel);
 				}
