@@ -87,6 +87,7 @@ namespace AmazonS3Metadata
 			bool t = inSchema;
 			if (!t)
 			{
+				base.HandleEndElement(d);
 			}
 			else
 			{
@@ -200,6 +201,7 @@ namespace AmazonS3Metadata
 					if (w)
 					{
 						wrapperStack.e().SetKeywordValues(dependentRequired);
+						dependentRequired = new MessageDictionary<string, SchemaNodeList<string>>();
 						section = wrapperStack.e().GetName();
 						sectionKeyword = GetKeywordId(section);
 					}
