@@ -85,7 +85,7 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// End events outside a schema are dropped entirely, so the base class never sees them.
+		/// End events outside a schema only reach the base class.
 		/// </summary>
 		public override void HandleEnd(string name)
 		{
@@ -96,6 +96,10 @@ namespace QueryEngine
 				EndNode(name);
 				base.HandleEnd(name);
 				PreviousName = name;
+			}
+			else
+			{
+				base.HandleEnd(name);
 			}
 		}
 
@@ -167,6 +171,7 @@ namespace QueryEngine
 				if (KeywordKind == ParentKind)
 				{
 					FrameStack.a().SetArrayValues(DependentValues);
+					DependentValues = new SynchronizedTable<string, ValueList<string>>();
 					CurrentKeyword = FrameStack.a().GetKey();
 					ParentKind = GetKeywordKind(CurrentKeyword);
 				}
