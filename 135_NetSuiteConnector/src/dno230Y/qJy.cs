@@ -152,8 +152,9 @@ namespace dno230Y {
       joinSpecs=new string[0];
       if(isJoin) {
         // Join tables and their field maps are built once and then kept on selectState, so later
-        // pages reuse the same objects.
+        // pages reuse the same objects; the join specs are read again on every call.
         if(selectState!=null&&selectState.f!=null) {
+          joinSpecs=selection.u();
           joinTables=selectState.f;
           customFieldMaps=selectState.V;
           columnMaps=selectState.A;
