@@ -162,6 +162,8 @@ namespace Compression {
 					// prompt, state 2 moves straight to 3.
 					switch (base.State) {
 						case 0: {
+								// An error from an earlier command is dropped before the next one.
+								LastError = null;
 								if (ArrayUtilities.IsNullOrEmpty(base.GetCommand())) {
 									break;
 								}
