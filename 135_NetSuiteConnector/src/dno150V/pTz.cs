@@ -310,10 +310,8 @@ namespace dno150V {
             else
               scnonbasic = (pTi)t.i(currentscele.A + ":" + currentscele.i);
           }
-          else if (currentscele.t.Equals("criteria") && ((pTT)scnonbasicquery.D.f(counter)).y != null)
+          else if (currentscele.t.Equals("criteria"))
           {
-            // A criteria child only counts if its type is already resolved; the lookup in t below
-            // is only reached when y is null, which this condition excludes.
             if (currentscele.y != null)
               basicsc = (pTi)currentscele.y;
             else
