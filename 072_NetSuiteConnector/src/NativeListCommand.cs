@@ -189,7 +189,7 @@ namespace NetSuiteConnector {
             if(field.Qualifier.Equals("columns")) {
               if(field.Child != null) joinColumns = (ListConfigNode)field.Child;
               else joinColumns = (ListConfigNode)types.Get(field.Prefix + ":" + field.Key);
-            } else if(field.Qualifier.Equals("criteria") && ((ConfigNode)search.QueryMap.Get(n)).Child != null) {
+            } else if(field.Qualifier.Equals("criteria")) {
               if(field.Child != null) joinCriteria = (ListConfigNode)field.Child;
               else joinCriteria = (ListConfigNode)types.Get(field.Prefix + ":" + field.Key);
             }
