@@ -246,7 +246,7 @@ namespace dno150U {
         if (Pcg.IY(searchType)) {
           searchType=(searchName + searchSuffix);
         }
-        // The columns and criteria types of the advanced search list its joins; a "columns" field
+        // The columns and criteria types of the advanced search list its joins; a field
         // without a resolved base is looked up in the schemas by "prefix:type".
         PvK search=((PvK)searchRecords.H(searchType));
         for (int i=0; (i < search.F.e()); i++) {
@@ -259,8 +259,13 @@ namespace dno150U {
               columnsType=((PvK)schemas.H(field.u + (":" + field.A)));
             }
           }
-          else if (field.B.Equals("criteria") && (field.J != null)) {
-            criteriaType=((PvK)field.J);
+          else if (field.B.Equals("criteria")) {
+            if (field.J != null) {
+              criteriaType=((PvK)field.J);
+            }
+            else {
+              criteriaType=((PvK)schemas.H(field.u + (":" + field.A)));
+            }
           }
         }
 
