@@ -20,14 +20,14 @@ namespace dno220A
 			this.A(input);
 
 			ypq[] oSchemaList = null;
-			// Any failure while listing tables is swallowed, so the result is an empty list rather
-			// than an error.
+			// Any failure while listing tables is passed on to the caller.
 			try
 			{
 				oSchemaList = dhv.lS(null, null, null);  
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 
 
