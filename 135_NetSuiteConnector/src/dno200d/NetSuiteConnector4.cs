@@ -388,11 +388,11 @@ namespace dno200d {
         public void GetDocumentRows(wvy parentnode) {
             CopyConnection(parentnode);
             xLP[] lvSchemaSrc = null;
-            // Any failure while listing tables is swallowed and leaves the list null, so the loop
-            // below writes no rows.
+            // Any failure while listing tables is passed on to the caller.
             try {
                 lvSchemaSrc = c.Qc(null, null, null);
             } catch (Exception) {
+                throw;
             }
             for (int c = 0; lvSchemaSrc != null && c < lvSchemaSrc.Length; c++) {
                 cmo.MK("catalogname", lvSchemaSrc[c].V());
