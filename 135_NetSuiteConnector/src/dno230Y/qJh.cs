@@ -24,7 +24,7 @@ namespace dno230Y
       hem[] list=null;
       try {
       list = N.iP(null, null, null);
-      }catch(System.Exception){/*continue silently*/}
+      }catch(System.Exception){throw;}
       for(int i=0; list != null && i < list.Length; i++)
       {
         this.c.NB("catalogname", list[i].W());
