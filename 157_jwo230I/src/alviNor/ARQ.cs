@@ -129,30 +129,28 @@ namespace alviNor {
           // so it is read on every attribute of the root element.
           if ("targetNamespace".Equals(base.g.V(i)))
             this.targetNamespace = base.g.G(i);
-          // This check sits inside the root-only branch, so the path can never equal the longer
-          // import path here.
-          if (this.xpath.s("/definitions/types/schema/import") == 0 &&
-              this.xpath.Y() == "/definitions/types/schema/import".Length) {
-            string importNamespace = GetAttribute(base.g, "namespace");
-            string importLocation = GetAttribute(base.g, "schemaLocation");
+        }
+        else if (this.xpath.s("/definitions/types/schema/import") == 0 &&
+                 this.xpath.Y() == "/definitions/types/schema/import".Length) {
+          string importNamespace = GetAttribute(base.g, "namespace");
+          string importLocation = GetAttribute(base.g, "schemaLocation");
 
-            if (!sR.TV(importNamespace) && !sR.TV(importLocation)) {
-              this.schemaImports.j(importNamespace, importLocation);
-            }
+          if (!sR.TV(importNamespace) && !sR.TV(importLocation)) {
+            this.schemaImports.j(importNamespace, importLocation);
           }
         }
         else if (this.xpath.s("/description") == 0 &&
                  this.xpath.Y() == "/description".Length) {
           if ("targetNamespace".Equals(base.g.V(i)))
             this.targetNamespace = base.g.G(i);
-          if (this.xpath.s("/description/types/schema/import") == 0 &&
-              this.xpath.Y() == "/description/types/schema/import".Length) {
-            string importNamespace = GetAttribute(base.g, "namespace");
-            string importLocation = GetAttribute(base.g, "location");
+        }
+        else if (this.xpath.s("/description/types/schema/import") == 0 &&
+                 this.xpath.Y() == "/description/types/schema/import".Length) {
+          string importNamespace = GetAttribute(base.g, "namespace");
+          string importLocation = GetAttribute(base.g, "location");
 
-            if (!sR.TV(importNamespace) && !sR.TV(importLocation)) {
-              this.schemaImports.j(importNamespace, importLocation);
-            }
+          if (!sR.TV(importNamespace) && !sR.TV(importLocation)) {
+            this.schemaImports.j(importNamespace, importLocation);
           }
         }
       }
