@@ -102,28 +102,28 @@ namespace jwo230I {
 					if ("targetNamespace".Equals(k.W(index))) {
 						this.targetNamespace = k.p(index);
 					}
-					if (this.path.b("/definitions/types/schema/import") == 0 && this.path.b() == "/definitions/types/schema/import".Length) {
-						string importNamespace = ReadAttribute(k, "namespace");
-						// The two formats name the import location differently: "schemaLocation"
-						// here and "location" in the "description" branch.
-						string location = ReadAttribute(k, "schemaLocation");
-						// An import is kept only when both its namespace and location are
-						// non-empty; a repeated namespace goes through xK again.
-						if (!(Hw.Fe(importNamespace) || Hw.Fe(location))) {
-							this.schemaImports.xK(importNamespace, location);
-						}
+				}
+				else if (this.path.b("/definitions/types/schema/import") == 0 && this.path.b() == "/definitions/types/schema/import".Length) {
+					string importNamespace = ReadAttribute(k, "namespace");
+					// The two formats name the import location differently: "schemaLocation"
+					// here and "location" in the "description" branch.
+					string location = ReadAttribute(k, "schemaLocation");
+					// An import is kept only when both its namespace and location are
+					// non-empty; a repeated namespace goes through xK again.
+					if (!(Hw.Fe(importNamespace) || Hw.Fe(location))) {
+						this.schemaImports.xK(importNamespace, location);
 					}
 				}
 				else if (this.path.b("/description") == 0 && this.path.b() == "/description".Length) {
 					if ("targetNamespace".Equals(k.W(index))) {
 						this.targetNamespace = k.p(index);
 					}
-					if (this.path.b("/description/types/schema/import") == 0 && this.path.b() == "/description/types/schema/import".Length) {
-						string importNamespace = ReadAttribute(k, "namespace");
-						string location = ReadAttribute(k, "location");
-						if (!(Hw.Fe(importNamespace) || Hw.Fe(location))) {
-							this.schemaImports.xK(importNamespace, location);
-						}
+				}
+				else if (this.path.b("/description/types/schema/import") == 0 && this.path.b() == "/description/types/schema/import".Length) {
+					string importNamespace = ReadAttribute(k, "namespace");
+					string location = ReadAttribute(k, "location");
+					if (!(Hw.Fe(importNamespace) || Hw.Fe(location))) {
+						this.schemaImports.xK(importNamespace, location);
 					}
 				}
 			}
