@@ -647,7 +647,7 @@ namespace DataProviders
                             char quote = predicate[valueEnd];
                             if (quote == '"' || quote == '\'')
                             {
-                                while (predicate[valueStart] == quote)
+                                while (valueStart <= valueEnd && predicate[valueStart] == quote)
                                 {
                                     valueStart++;
                                 }
@@ -655,7 +655,7 @@ namespace DataProviders
                             quote = predicate[valueEnd];
                             if (quote == '"' || quote == '\'')
                             {
-                                while (predicate[valueEnd] == quote)
+                                while (valueEnd >= valueStart && predicate[valueEnd] == quote)
                                 {
                                     valueEnd--;
                                 }
