@@ -228,7 +228,7 @@ namespace cos160P
                             char delim = predicate[end];
                             if (delim == '"' || delim == '\'')
                             {
-                                while (predicate[position] == delim)
+                                while (position <= end && predicate[position] == delim)
                                 {
                                     position++;
                                 }
@@ -236,7 +236,7 @@ namespace cos160P
                             delim = predicate[end];
                             if (delim == '"' || delim == '\'')
                             {
-                                while (predicate[end] == delim)
+                                while (end >= position && predicate[end] == delim)
                                 {
                                     end--;
                                 }
