@@ -224,7 +224,7 @@ internal class PathNode:BaseComponent
             char quote=predicate[end];
             if(quote=='"' || quote=='\'')
             {
-              while(predicate[start]==quote)
+              while(start<=end && predicate[start]==quote)
               {
                 start++;
               }
@@ -232,7 +232,7 @@ internal class PathNode:BaseComponent
             quote=predicate[end];
             if(quote=='"' || quote=='\'')
             {
-              while(predicate[end]==quote)
+              while(end>=start && predicate[end]==quote)
               {
                 end--;
               }
