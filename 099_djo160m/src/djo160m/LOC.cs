@@ -23,7 +23,7 @@ EndsWith("/")){uri+="/";}nodeName=uri+LNw.y(nodeName,pos+1).Trim();}if(nodeName.
 null;}if(!matchSelf){result=firstChild;while(result!=null){if(result.t(nodeName)){pos--;}if(pos==0)break;result=result.next;}}else if(pos
 !=1){return null;}}else if(predicate.StartsWith("@")){string attrName="",attrValue="";if((pos=predicate.IndexOf(
 '=',1))>1){attrName=LNw.f(predicate,1,pos).Trim();pos++;end=predicate.Length-1;char quote=predicate[end];if(quote=='"'||quote==
-'\'')while(predicate[pos]==quote)pos++;quote=predicate[end];if(quote=='"'||quote=='\'')while(predicate[end]==quote)end--;attrValue=LNw.f(predicate,
+'\'')while(pos<=end&&predicate[pos]==quote)pos++;quote=predicate[end];if(quote=='"'||quote=='\'')while(end>=pos&&predicate[end]==quote)end--;attrValue=LNw.f(predicate,
 pos,end+1).Trim();}else{attrName=LNw.y(predicate,1).Trim();}if(!matchSelf){result=firstChild;while(result!=null){if(result.t(
 nodeName)&&result.U(attrName,attrValue))break;result=result.next;}}else if(!this.U(attrName,attrValue)){return null;}}else if(predicate.StartsWith(
 "last()")){end=0;if((pos=predicate.IndexOf('-'))>-1){string offset=LNw.y(predicate,pos+1).Trim();if(IsNumber(
