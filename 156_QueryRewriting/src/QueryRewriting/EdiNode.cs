@@ -313,7 +313,7 @@ namespace QueryRewriting
                             char q;
                             if ((q = predicate[end]) == '"' || q == '\'')
                             {
-                                while (predicate[bracket] == q)
+                                while (bracket <= end && predicate[bracket] == q)
                                 {
                                     bracket++;
                                 }
@@ -321,7 +321,7 @@ namespace QueryRewriting
 
                             if ((q = predicate[end]) == '"' || q == '\'')
                             {
-                                while (predicate[end] == q)
+                                while (end >= bracket && predicate[end] == q)
                                 {
                                     --end;
                                 }
