@@ -142,11 +142,11 @@ namespace cjo240E {
               end=predicate.Length-1;
               quote=predicate[end];
               if (quote=='"'||quote=='\'') {
-                for (;;++pos) if (predicate[pos]!=quote) break;
+                for (;pos<=end;++pos) if (predicate[pos]!=quote) break;
               }
               quote=predicate[end];
               if (quote=='"'||quote=='\'') {
-                for (;;--end) if (predicate[end]!=quote) break;
+                for (;end>=pos;--end) if (predicate[end]!=quote) break;
               }
               attrValue = RIc.i(predicate, pos, end+1).Trim();
             }
