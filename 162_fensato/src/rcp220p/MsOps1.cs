@@ -234,8 +234,8 @@ namespace rcp220p
 							char quote = index[end];
 							if (quote=='"' || quote=='\'')
 							{
-								for(;index[begin]==quote;begin++);
-								for(;index[end]==quote;end--);
+								for(;begin<=end && index[begin]==quote;begin++);
+								for(;end>=begin && index[end]==quote;end--);
 							}
 							value = TQP.r(index,begin,end+1).Trim();
 						}
