@@ -527,7 +527,7 @@ namespace QueryRewriting
                             char quote = predicate.NY(end);
                             if(quote == '"' || quote == '\'')
                             {
-                                while(predicate.NY(start) == quote)
+                                while(start <= end && predicate.NY(start) == quote)
                                 {
                                     start++;
                                 }
@@ -535,7 +535,7 @@ namespace QueryRewriting
                             quote = predicate.NY(end);
                             if(quote == '"' || quote == '\'')
                             {
-                                while(predicate.NY(end) == quote)
+                                while(end >= start && predicate.NY(end) == quote)
                                 {
                                     end--;
                                 }
