@@ -49,9 +49,9 @@ namespace NetSuiteConnector
 			}
 			string location = Connection.DD("Location");
 			StreamValue stream = (StreamValue) config.nB("stream:FileStream");
-			// Disk writes go through the "diskio" check only when a Location is set and no stream
-			// was given; writing to a stream skips it.
-			if (!StringUtil.Ot(location) && stream == null)
+			// Disk writes go through the "diskio" check whenever a Location is set, since a
+			// Location takes priority over a stream.
+			if (!StringUtil.Ot(location))
 			{
 				Connection.J("diskio", "CreateSavedSearchSchema");
 			}
