@@ -977,6 +977,8 @@ namespace dno220A
 			if(lastSchemaId!=((UGq)e.Fe()).P())
 			{
 				UGq columnMap=(UGq)e.Fe();
+				percentColumns=new yXR<int>();
+				blankColumns=new yXR<int>();
 				index=-1;
 				for(int i=0;i<columns.y();i++)
 				{
