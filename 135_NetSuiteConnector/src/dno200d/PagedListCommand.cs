@@ -67,6 +67,7 @@ namespace dno200d {
             // lowercased local path, with '/' turned into '.', are aliased to the column name.
             if (this.lastSchemaId != ((wym) b.bP()).V()) {
                 wym schema = (wym) b.bP();
+                percentColumns = new xix<int>();
                 int position = -1;
 
                 for (int i = 0; i < this.columns.G(); i++) {
