@@ -79,7 +79,7 @@ namespace System.Data.CData.SQL
 
 		public SQLCommand(string commandText, SQLConnection connection, SQLTransaction transaction)
 		{
-			_sqlParsers = new Dictionary<string, AdoParser>(StringComparer.CurrentCultureIgnoreCase);
+			_sqlParsers = new Dictionary<string, AdoParser>(StringComparer.Ordinal);
 			Connection = connection;
 			CommandText = commandText;
 			Transaction = transaction;
@@ -536,8 +536,8 @@ namespace System.Data.CData.SQL
 			String key = commandText;
 			AdoParser parser;
 
-			// Parsers are cached per command text and compared without regard to case, so texts
-			// differing only in case share one parser.
+			// Parsers are cached per command text and compared ordinally, so texts differing
+			// only in case get their own parser.
 			if (!_sqlParsers.TryGetValue(key, out parser))
 			{
 				_sqlParsers.Add(key, AdoParser.create(commandText));
