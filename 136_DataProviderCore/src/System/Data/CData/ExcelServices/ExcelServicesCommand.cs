@@ -85,7 +85,7 @@ private ContextVariableMap<string, string> _contextVariables = new ContextVariab
 public ExcelServicesCommand(string commandText, ExcelServicesConnection connection, 
 			ExcelServicesTransaction transaction)
 {
-	_sqlParsers = new Dictionary<string,SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+	_sqlParsers = new Dictionary<string,SqlParser>(StringComparer.Ordinal);
 	Connection  = connection;
 	CommandText = commandText;
 	Transaction = transaction;
@@ -509,7 +509,7 @@ public void ClearWarnings()
 }
 
 /// <summary>
-/// Parsers are cached per command text, case-insensitive under the current culture.
+/// Parsers are cached per command text, compared ordinally and case-sensitively.
 /// </summary>
 internal override SqlParser GetSqlParser(string commandText)
 {
