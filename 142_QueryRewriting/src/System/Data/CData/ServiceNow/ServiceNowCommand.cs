@@ -84,7 +84,7 @@ namespace System.Data.CData.ServiceNow {
     /// Initializes a new instance of the ServiceNowCommand class using the given commandText,connection,transaction.
     /// </summary>
     public ServiceNowCommand(string commandText, ServiceNowConnection connection, ServiceNowTransaction transaction) {
-      this._sqlParsers = new Dictionary<String, SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+      this._sqlParsers = new Dictionary<String, SqlParser>(StringComparer.Ordinal);
       this.Connection = connection;
       this.CommandText = commandText;
       this.Transaction = transaction;
@@ -532,8 +532,8 @@ namespace System.Data.CData.ServiceNow {
       }
     }
     /// <summary>
-    /// Parsers are cached per command text; keys compare case-insensitively under the current
-    /// culture, so text differing only in case shares one parser.
+    /// Parsers are cached per command text; keys compare ordinally, so text differing only in
+    /// case gets its own parser.
     /// </summary>
     internal override SqlParser GetSqlParser(string commandText) {
       String key = commandText;
