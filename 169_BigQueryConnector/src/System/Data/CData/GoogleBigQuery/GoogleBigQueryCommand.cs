@@ -90,7 +90,7 @@ namespace System.Data.CData.GoogleBigQuery {
     /// <param name="commandText"></param>
     /// <param name="connection"></param>
     public GoogleBigQueryCommand(string commandText, GoogleBigQueryConnection connection, GoogleBigQueryTransaction transaction) {
-      this._sqlParsers = new Dictionary<string, SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+      this._sqlParsers = new Dictionary<string, SqlParser>(StringComparer.Ordinal);
 
       this.Connection = connection;
       this.CommandText = commandText;
@@ -608,8 +608,8 @@ namespace System.Data.CData.GoogleBigQuery {
     private Dictionary<string, SqlParser> _sqlParsers;
 
     /// <summary>
-    /// Parsers are cached per command text, compared case-insensitively with the current culture,
-    /// so text differing only in case reuses one parser.
+    /// Parsers are cached per command text, compared ordinally, so text differing only in case
+    /// gets its own parser.
     /// </summary>
     internal override SqlParser GetSqlParser(string commandText) {
       string key = commandText;
