@@ -55,7 +55,7 @@ namespace System.Data.CData.OracleSalesCloud {
         private ParameterCache _parameterCache = new ParameterCache();
         private ContextVariables<string, string> _contextVariables = new ContextVariables<string, string>();
         public OracleSalesCloudCommand(string commandText, OracleSalesCloudConnection connection, OracleSalesCloudTransaction transaction) {
-            _sqlParsers = new Dictionary<string, SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+            _sqlParsers = new Dictionary<string, SqlParser>(StringComparer.Ordinal);
             Connection = connection;
             CommandText = commandText;
             Transaction = transaction;
@@ -347,8 +347,8 @@ namespace System.Data.CData.OracleSalesCloud {
             if (_sqlParsers.TryGetValue(key, out sqlParser))
                 return sqlParser;
             else {
-                // Parsers are cached per command text using culture-aware case-insensitive keys,
-                // so texts differing only in case share one parser.
+                // Parsers are cached per command text using ordinal keys, so texts differing
+                // only in case get their own parser.
                 _sqlParsers.Add(key, SqlParser.g(commandText));
                 return _sqlParsers[key];
             }
