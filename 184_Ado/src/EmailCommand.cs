@@ -71,9 +71,9 @@ using Ado.Email; namespace System.Data.CData.Email {
     }
     /// <include file='Doc/EmailCommand.xml.doc' path='//Class[@name="EmailCommand"]/ctor[@name="constructor_commandText_conn_trans"]/*' />
     public EmailCommand(String commandText, EmailConnection connection, EmailTransaction transaction) {
-      // Created before the properties are set. Lookups ignore case using the current culture, so
-      // texts that differ only in case share one parser.
-      _sqlParsers = new Dictionary<string, SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+      // Created before the properties are set. Lookups compare ordinally, so texts that differ
+      // only in case get their own parser.
+      _sqlParsers = new Dictionary<string, SqlParser>(StringComparer.Ordinal);
       this.Connection = connection;
       this.CommandText = commandText;
       this.Transaction = transaction;
