@@ -45,7 +45,7 @@ namespace System.Data.CData.ActiveDirectory
 
     private ReaderQueryEventHandler _readerQueryEvent;
 
-    private Dictionary<string, QueryDefinition> _sqlParsers = new Dictionary<string, QueryDefinition>(StringComparer.CurrentCultureIgnoreCase);
+    private Dictionary<string, QueryDefinition> _sqlParsers = new Dictionary<string, QueryDefinition>(StringComparer.Ordinal);
 
     private CommandParameters _parameterCache = new CommandParameters();
 
@@ -658,8 +658,8 @@ namespace System.Data.CData.ActiveDirectory
       string key = commandText;
 
       QueryDefinition value;
-      // Parsed definitions are cached per command text, ignoring case, so repeated runs of the
-      // same text are parsed only once.
+      // Parsed definitions are cached per command text, compared ordinally, so repeated runs of
+      // the same text are parsed only once.
       if (_sqlParsers.TryGetValue(key, out value))
       {
         return value;
