@@ -85,7 +85,7 @@ namespace System.Data.CData.Exchange {
     /// </param> 
     public ExchangeCommand(string commandText, ExchangeConnection connection, ExchangeTransaction transaction) {
       // The parser cache is created before Connection and CommandText are assigned.
-      _sqlParsers = new Dictionary<String, Hzr>(StringComparer.CurrentCultureIgnoreCase);
+      _sqlParsers = new Dictionary<String, Hzr>(StringComparer.Ordinal);
       this.Connection = connection;
       this.CommandText = commandText;
       this.Transaction = transaction;
@@ -560,8 +560,8 @@ namespace System.Data.CData.Exchange {
     #endregion
     #region Internal method for exposing ceo functionality
     internal override Hzr GetSqlParser(string commandText) {
-      // The cache key is the raw text, compared with current-culture case folding. Texts differing
-      // only in case share one parser.
+      // The cache key is the raw text, compared ordinally. Texts differing only in case get their
+      // own parser.
       string key = (commandText);
       Hzr parser;
       if (_sqlParsers.TryGetValue(key, out parser)) {
