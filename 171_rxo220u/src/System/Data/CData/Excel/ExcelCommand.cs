@@ -72,9 +72,9 @@ namespace System.Data.CData.Excel {
 
     /// <include file='GeneratedDocumentation.xml' path='docs/constructor[@name="ExcelCommand.ExcelCommand"]/*'/>
     public ExcelCommand(String commandText, ExcelConnection connection, ExcelTransaction transaction) {
-      // Parser keys ignore case, so command texts that differ only in letter case share one cached
-      // parser.
-      _sqlParsers = new Dictionary<String, JMV>(StringComparer.CurrentCultureIgnoreCase);
+      // Parser keys compare ordinally, so command texts that differ only in letter case get their
+      // own cached parser.
+      _sqlParsers = new Dictionary<String, JMV>(StringComparer.Ordinal);
       Connection = connection;
       CommandText = commandText;
       Transaction = transaction;
@@ -588,8 +588,8 @@ namespace System.Data.CData.Excel {
     internal override JMV GetSqlParser(string commandText) {
       var key = commandText;
       JMV sqlParser;
-      // Parsers are cached per command text, and the key comparison ignores case under the current
-      // culture. Close sets the dictionary to null, so calling this after Close throws.
+      // Parsers are cached per command text, and the key comparison is ordinal. Close sets the
+      // dictionary to null, so calling this after Close throws.
       if(_sqlParsers.TryGetValue(key, out sqlParser)) {
         return sqlParser;
       } else {
