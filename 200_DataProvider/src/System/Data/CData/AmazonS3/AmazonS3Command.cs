@@ -40,9 +40,9 @@ namespace System.Data.CData.AmazonS3 {
     }
 
     public AmazonS3Command(string commandText, AmazonS3Connection connection, AmazonS3Transaction transaction) {
-      // Cache keys compare case-insensitively under the current culture, so texts that differ only
-      // in case share one parsed statement.
-      _sqlParsers = new Dictionary<string, ParsedStatement>(StringComparer.CurrentCultureIgnoreCase);
+      // Cache keys compare ordinally, so texts that differ only in case get their own parsed
+      // statement.
+      _sqlParsers = new Dictionary<string, ParsedStatement>(StringComparer.Ordinal);
 
       Connection = connection;
       CommandText = commandText;
