@@ -66,7 +66,7 @@ namespace System.Data.CData.PostgreSQL {
         }
 
         public PostgreSQLCommand(string commandText, PostgreSQLConnection connection, PostgreSQLTransaction transaction) {
-            _sqlParsers = new Dictionary<string, fpp240k.eKJ>(StringComparer.CurrentCultureIgnoreCase);
+            _sqlParsers = new Dictionary<string, fpp240k.eKJ>(StringComparer.Ordinal);
             Connection = connection;
             CommandText = commandText;
             Transaction = transaction;
@@ -422,8 +422,7 @@ namespace System.Data.CData.PostgreSQL {
         internal override fpp240k.eKJ GetSqlParser(String commandText) {
             String commKey = commandText;
             fpp240k.eKJ p;
-            // Parsers are cached per command text, matched ignoring case under the current
-            // culture.
+            // Parsers are cached per command text, matched ordinally.
             if (_sqlParsers.TryGetValue(commKey, out p)) {
                 return p;
             }
