@@ -64,7 +64,7 @@ namespace System.Data.CData.REST
 		private EvdeFen.Data.gCI _adoStatement = null;
 		private EvdeFen.Data.DJu _parameterCache = new EvdeFen.Data.DJu();
 		private static EvdeFen.Data.fh DEFAULT_CONNECTION = new EvdeFen.Data.fh(EvdeFen.Data.gg.eh);
-		private Dictionary<string, EvdeFen.Data.gZr> _sqlParsers = new Dictionary<string, EvdeFen.Data.gZr>(StringComparer.CurrentCultureIgnoreCase);
+		private Dictionary<string, EvdeFen.Data.gZr> _sqlParsers = new Dictionary<string, EvdeFen.Data.gZr>(StringComparer.Ordinal);
 		private EvdeFen.Data.DPL<string, string> _contextVariables = new EvdeFen.Data.DPL<string, string>();
 		public RESTCommand(string commandText, RESTConnection connection, RESTTransaction transaction)
 		{
@@ -475,8 +475,8 @@ namespace System.Data.CData.REST
 		}
 		internal override EvdeFen.Data.gZr GetSqlParser(string commandText)
 		{
-			// Parsers are cached per command text, keyed case-insensitively, so texts differing
-			// only in case share one parser.
+			// Parsers are cached per command text, keyed ordinally, so texts differing only in
+			// case get their own parser.
 			string sqlKey = commandText;
 			EvdeFen.Data.gZr parser;
 			if (_sqlParsers.TryGetValue(sqlKey, out parser))
