@@ -70,7 +70,7 @@ namespace System.Data.CData.ExcelOnline
 
     public ExcelOnlineCommand(String commandText, ExcelOnlineConnection connection, ExcelOnlineTransaction transaction)
 		{
-      _sqlParsers = new Dictionary<String, lordaro.Uzg>(StringComparer.CurrentCultureIgnoreCase);
+      _sqlParsers = new Dictionary<String, lordaro.Uzg>(StringComparer.Ordinal);
 			Connection = connection;
 			CommandText = commandText;
 			Transaction = transaction;
@@ -565,8 +565,8 @@ namespace System.Data.CData.ExcelOnline
     {
       String key = commandText;
       lordaro.Uzg parser;
-      // Parsers are cached per command text. Keys compare case-insensitively under the current
-      // culture, so texts that differ only in case share one parser.
+      // Parsers are cached per command text. Keys compare ordinally, so texts that differ only
+      // in case get their own parser.
       if( _sqlParsers.TryGetValue(key, out parser) == true )
         return parser;
 
