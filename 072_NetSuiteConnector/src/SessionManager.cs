@@ -183,11 +183,12 @@ namespace NetSuiteConnector
                     throw ex;
                 } finally {
                     // If the entry still holds the marker, the login never succeeded. It is
-                    // dropped so no half-made entry stays in the pool. This removal happens
-                    // outside the pool lock.
-                    skip = !entry.Token.Equals(placeholder);
-                    if (!skip) {
-                        SessionManager.sessions.Remove(entry);
+                    // dropped so no half-made entry stays in the pool.
+                    lock(SessionManager.syncRoot) {
+                        skip = !entry.Token.Equals(placeholder);
+                        if (!skip) {
+                            SessionManager.sessions.Remove(entry);
+                        }
                     }
                 }
             }
@@ -306,22 +307,23 @@ namespace NetSuiteConnector
                     string cookies = result.nQ("cookies");
                     bool known = false;
                     int index = 0;
-                    // This scan of the pool is not under syncRoot here.
-                    while (index < SessionManager.sessions.a()) {
-                        SessionEntry entry = SessionManager.sessions.m(index);
-                        skip = !cookies.Equals(entry.Token);
-                        if (!skip) {
-                            known = true;
-                            skip = entry.InUse;
+                    lock(SessionManager.syncRoot) {
+                        while (index < SessionManager.sessions.a()) {
+                            SessionEntry entry = SessionManager.sessions.m(index);
+                            skip = !cookies.Equals(entry.Token);
                             if (!skip) {
-                                entry.InUse = true;
-                                token = entry.Token;
+                                known = true;
+                                skip = entry.InUse;
+                                if (!skip) {
+                                    entry.InUse = true;
+                                    token = entry.Token;
+                                }
+
+                                break;
                             }
 
-                            break;
+                            index++;
                         }
-
-                        index++;
                     }
 
                     // For cookies not found in the pool: wait 5 s, log them out, clear the cookies
