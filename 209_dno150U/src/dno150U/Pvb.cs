@@ -215,9 +215,11 @@ namespace dno150U
 				finally {
 					// An entry still carrying the connection hash never got a session and is
 					// dropped from the pool, whether login succeeded or not.
-					skip= !session.r.Equals(connectionId);
-					if (!skip) {
-						sessions.Remove(session);
+					lock (syncRoot) {
+						skip= !session.r.Equals(connectionId);
+						if (!skip) {
+							sessions.Remove(session);
+						}
 					}
 				}
 			}
@@ -351,19 +353,21 @@ namespace dno150U
 					string cookies= response.Gz("cookies");
 					bool found= false;
 					int index= 0;
-					while (index < sessions.T()) {
-						PvA session= sessions.C(index);
-						skip= !cookies.Equals(session.r);
-						if (!skip) {
-							found= true;
-							skip= session.N;
+					lock (syncRoot) {
+						while (index < sessions.T()) {
+							PvA session= sessions.C(index);
+							skip= !cookies.Equals(session.r);
 							if (!skip) {
-								session.N= true;
-								result= session.r;
+								found= true;
+								skip= session.N;
+								if (!skip) {
+									session.N= true;
+									result= session.r;
+								}
+								break;
 							}
-							break;
+							index++;
 						}
-						index++;
 					}
 					
 					// A match that is busy yields an empty result and no retry; only unknown
