@@ -425,7 +425,7 @@ namespace dno150U
                 if (listKeys.e() > 0)
                 {
                     found = true;
-                    PeZ<string, ColumnInfo> customFields = this.customFieldsByTable.Q(this.tableName);
+                    PeZ<string, ColumnInfo> columns = this.columnsByTable.Q(this.tableName);
                     PeZ<string, ColumnInfo> lineCustomFields = this.customFieldsByTable.Q(this.tableName);
                     this.WriteRow(row, 0, null);
 
@@ -441,9 +441,9 @@ namespace dno150U
                             // column name.
                             key = PHX.W(key, 9);
 
-                            if (customFields.ContainsKey(key))
+                            if (columns.ContainsKey(key.ToLower()))
                             {
-                                key = customFields.Q(key).ColumnName;
+                                key = columns.Q(key.ToLower()).ColumnName;
                             }
 
                             this.byt.ii(key, value);
