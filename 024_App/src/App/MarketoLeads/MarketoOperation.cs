@@ -378,6 +378,7 @@ internal class SslCertificateValidator {
                     pem += "\r\n";
                 }
 
+                accepted = false;
                 if (received.X().Equals(pem)) {
                     accepted = true;
                 }
