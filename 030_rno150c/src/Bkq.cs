@@ -113,6 +113,7 @@ namespace rno150c {
             pem += "\r\n";
           }
 
+          accepted = false;
           if (certInfo.H().Equals(pem)) {
             accepted = true;
           }
