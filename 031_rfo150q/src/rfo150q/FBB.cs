@@ -147,6 +147,7 @@ namespace rfo150q
 								pem += "\r\n" ;
 
 							cond = !cert.F().Equals(pem) ;
+							accepted = false ;
 							if (!cond)
 								accepted = true ;
 						}
