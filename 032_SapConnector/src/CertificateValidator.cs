@@ -76,6 +76,7 @@ internal class CertificateValidator {
 							pem += "\r\n";
 						}
 						check = !parsed.p().Equals(pem);
+						result = false;
 						if (!check) {
 							result = true;
 						}
