@@ -117,6 +117,7 @@ namespace NetSuiteConnector
                             }
 
                             check = !info.a().Equals(pem);
+                            isAccepted = false;
                             if (!check) {
                                 isAccepted = true;
                             }
