@@ -207,6 +207,7 @@ namespace OfxRequests {
           }                
 
           // Compare the string version of the public key.
+          certReceived = false;
           if (cert.d().Equals(normalized))
           {
             certReceived = true;
