@@ -93,6 +93,7 @@ namespace rno150J
                     {
                         pem += "\r\n";
                     }
+                    accepted = false;
                     if (cert.Q().Equals(pem))
                     {
                         accepted = true;
