@@ -65,6 +65,7 @@ namespace App.Session
 					if (!pem.EndsWith("\r\n")) {
 						pem += "\r\n";
 					}
+					accepted = false;
 					if (cert.j().Equals(pem)) {
 						accepted = true;
 					}
