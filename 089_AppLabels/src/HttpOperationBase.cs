@@ -93,6 +93,7 @@ namespace App.Labels
 								normalized += "\r\n";
 							}
 							check = !certInfo.V().Equals(normalized);
+							accepted = false;
 							if(!check)	{
 								accepted = true;
 							}
