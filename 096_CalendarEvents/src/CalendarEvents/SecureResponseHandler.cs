@@ -146,6 +146,7 @@ namespace CalendarEvents
 					{
 						pem += "\r\n";
 					}
+					result = false;
 					if (info.u().Equals(pem))
 					{
 						result = true;
