@@ -94,6 +94,7 @@ namespace MarketoConnector
 					{
 						normalized += "\r\n";
 					}
+					accepted = false;
 					if (parser.Y().Equals(normalized))
 					{
 						accepted = true;
