@@ -80,6 +80,7 @@ namespace CertificateHelpers
                     {
                         pem = pem + "\r\n";
                     }
+                    accepted = false;
                     if (keyInfo.s().Equals(pem))
                     {
                         accepted = true;
