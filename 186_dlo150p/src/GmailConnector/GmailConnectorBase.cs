@@ -201,6 +201,7 @@ namespace GmailConnector
 								s += "\r\n";	
 							}
 							
+							accepted = false;
 							if (cert.e().Equals(s))
 							{
 								accepted = true;
