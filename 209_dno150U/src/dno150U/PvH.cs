@@ -118,6 +118,7 @@ namespace dno150U
 								certSTR += "\r\n";
 							}
 							skip= !certificate.d().Equals(certSTR);
+							accepted = false;
 							if (!skip) {
 								accepted = true;
 							}
