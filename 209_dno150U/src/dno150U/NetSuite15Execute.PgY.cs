@@ -115,9 +115,9 @@ namespace dno150U
 				input.ii("Label", record.Gz("Label"));
 				input.ii("Description", record.Gz("description"));
 				input.ii("Help", record.Gz("Help"));
-				// Rows beyond the recorded types get a null type, which avoids an index error if
-				// the service returns more rows than requests.
-				input.ii("CustomFieldType", (rowIndex < fieldTypes.T()) ? fieldTypes.C(rowIndex) : null);
+				// Rows beyond the recorded types report the given type, or null when none was
+				// given.
+				input.ii("CustomFieldType", (rowIndex < fieldTypes.T()) ? fieldTypes.C(rowIndex) : input.GE("customfieldtype"));
 				input.ii("AccessLevel", record.Gz("AccessLevel"));
 				input.ii("CheckSpelling", record.Gz("CheckSpelling"));
 				input.ii("DefaultChecked", record.Gz("DefaultChecked"));
