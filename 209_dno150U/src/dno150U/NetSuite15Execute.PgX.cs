@@ -156,10 +156,9 @@ namespace dno150U
 				flag = (!Pcg.IY(queryString));
 				if (flag)
 				{
-					// The query string is concatenated before string.Format, so literal braces in
-					// it would break the format call.
-					searchXml = "<search xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n  <searchRecord xmlns:platformSearch=\"{1}\" xsi:type=\"platformSearch:{2}\">\r\n" + queryString + "  </searchRecord>\r\n</search>";
-					searchXml = string.Format(searchXml, apiVersion, namespaceUri, searchRecordType);
+					// The query string is appended after string.Format, so literal braces in it
+					// are kept as written.
+					searchXml = string.Format("<search xmlns=\"urn:messages_{0}.platform.webservices.netsuite.com\">\r\n  <searchRecord xmlns:platformSearch=\"{1}\" xsi:type=\"platformSearch:{2}\">\r\n", apiVersion, namespaceUri, searchRecordType) + queryString + "  </searchRecord>\r\n</search>";
 				}
 				else
 				{
