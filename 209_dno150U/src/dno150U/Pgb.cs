@@ -595,9 +595,8 @@ namespace dno150U
       // be null, because Equals("") is called on them.
       string internalIdValue = !cDstCFValue.w.Equals("") ? "platformCore:internalId=\"" + SecurityElement.Escape(cDstCFValue.w) + "\" " : "";
       string externalIdValue = !cDstCFValue.N.Equals("") ? "platformCore:externalId=\"" + SecurityElement.Escape(cDstCFValue.N) + "\" " : "";
-      // The typeId attribute is included when N, the external id, is set, not when L is set, and
-      // it takes its value from L.
-      string typeIdValue = !cDstCFValue.N.Equals("") ? "platformCore:typeId=\"" + SecurityElement.Escape(cDstCFValue.L) + "\" " : "";
+      // The typeId attribute is included when L is set, and it takes its value from L.
+      string typeIdValue = !cDstCFValue.L.Equals("") ? "platformCore:typeId=\"" + SecurityElement.Escape(cDstCFValue.L) + "\" " : "";
       string nameValue = !cDstCFValue.X.Equals("") ? "<platformCore:name>" + SecurityElement.Escape(cDstCFValue.X) + "</platformCore:name>" : "";
 
       output.ac("" + String.Format(indent + "  <platformCore:value {0}{1}{2}>{3}</platformCore:value>\r\n", internalIdValue, externalIdValue, typeIdValue, nameValue));
@@ -1102,8 +1101,8 @@ namespace dno150U
           string internalIdValue2 = !cDstCFValue.w.Equals("") ? "platformCore:internalId=\"" + SecurityElement.Escape(cDstCFValue.w) + "\" " : "";
           string externalIdValue = !cDstCFValue.N.Equals("") ? "platformCore:externalId=\"" + SecurityElement.Escape(cDstCFValue.N) + "\" " : "";
           // Unlike the custom field path, the attribute here is named platformCore:type. It is
-          // still controlled by N and takes its value from L.
-          string typeIdValue = !cDstCFValue.N.Equals("") ? "platformCore:type=\"" + SecurityElement.Escape(cDstCFValue.L) + "\" " : "";
+          // also controlled by L and takes its value from L.
+          string typeIdValue = !cDstCFValue.L.Equals("") ? "platformCore:type=\"" + SecurityElement.Escape(cDstCFValue.L) + "\" " : "";
           string nameValue = !cDstCFValue.X.Equals("") ? "<platformCore:name>" + SecurityElement.Escape(cDstCFValue.X) + "</platformCore:name>" : "";
 
           // Reference elements are written after the plain fields, named after the key without its
@@ -1412,9 +1411,9 @@ namespace dno150U
             lookForPath = PHX.e(lookForPath, 0, lookForPath.IndexOf('.'));
             if (pathArray[j].IndexOf('#') > 0)
             {
-              // This adds the index of '#', not the suffix text, so a lookup for a dotted "#n"
-              // name matches only when that number happens to equal the element name.
-              lookForPath = lookForPath + pathArray[j].IndexOf('#');
+              // The "#n" suffix text is added, so a lookup for a dotted "#n" name matches the
+              // element of that instance.
+              lookForPath = lookForPath + pathArray[j].Substring(pathArray[j].IndexOf('#'));
             }
           }
 
@@ -2581,8 +2580,8 @@ namespace dno150U
 
       for (int index = 0; index < records.e(); index++)
       {
-        // "record#" adds one more value to record, so byu builds up every record until the request
-        // is sent. record is never cleared between batches.
+        // "record#" adds one more value to record, so byu builds up the records of one batch until
+        // the request is sent. record is cleared after each batch.
         byu.@is("record#", (string)records.W(index));
         count++;
 
@@ -2598,6 +2597,7 @@ namespace dno150U
             results.Add(i.W(j));
           }
           count = 0;
+          byu.aD("record");
         }
       }
 
@@ -2765,7 +2765,7 @@ namespace dno150U
         values[1] = status.Gz("netsuite:status");
         values[2] = sExecMode;
 
-        query.n(sExecMode, columns, values);
+        query.n("Info#TEMP", columns, values);
 
         i.Clear();
       }
