@@ -331,10 +331,10 @@ namespace NetSuiteConnector {
         }
         private void AppendReferenceValue(XmlStringBuilder builder, ConfigNode2 reference, string indent) {
             // Kind, Prefix, Value and Description carry internalId, externalId, type and name.
-            // typeId is written only when an externalId is present.
+            // typeId is written only when a type is present.
             string internalId = !reference.Kind.Equals("") ? "platformCore:internalId=\"" + EscapeAttribute(reference.Kind) + "\" " : "";
             string externalId = !reference.Prefix.Equals("") ? "platformCore:externalId=\"" + EscapeAttribute(reference.Prefix) + "\" " : "";
-            string typeId = !reference.Prefix.Equals("") ? "platformCore:typeId=\"" + EscapeAttribute(reference.Value) + "\" " : "";
+            string typeId = !reference.Value.Equals("") ? "platformCore:typeId=\"" + EscapeAttribute(reference.Value) + "\" " : "";
             string name = !reference.Description.Equals("") ? "<platformCore:name>" + ValueHelper.si(reference.Description) + "</platformCore:name>" : "";
             builder.Gu(string.Format(indent + "  <platformCore:value {0}{1}{2}>{3}</platformCore:value>\r\n", internalId, externalId, typeId, name));
         }
@@ -628,7 +628,7 @@ namespace NetSuiteConnector {
                     ConfigNode2 reference = (ConfigNode2)references.e(keys.nc());
                     string internalIdAttribute = !reference.Kind.Equals("") ? "platformCore:internalId=\"" + EscapeAttribute(reference.Kind) + "\" " : "";
                     string externalIdAttribute = !reference.Prefix.Equals("") ? "platformCore:externalId=\"" + EscapeAttribute(reference.Prefix) + "\" " : "";
-                    string typeAttribute = !reference.Prefix.Equals("") ? "platformCore:type=\"" + EscapeAttribute(reference.Value) + "\" " : "";
+                    string typeAttribute = !reference.Value.Equals("") ? "platformCore:type=\"" + EscapeAttribute(reference.Value) + "\" " : "";
                     string nameElement = !reference.Description.Equals("") ? "<platformCore:name>" + ValueHelper.si(reference.Description) + "</platformCore:name>" : "";
                     fields.Gu(string.Format("        <platformInsert:{0} {1}{2}{3}>{4}</platformInsert:{0}>\r\n", reference.Name, internalIdAttribute, externalIdAttribute, typeAttribute, nameElement));
                 }
@@ -820,7 +820,7 @@ namespace NetSuiteConnector {
                     if (name.IndexOf('.') > 0) {
                         name = StringHelper.s(name, 0, name.IndexOf('.'));
                         if (path[index].IndexOf('#') > 0) {
-                            name += path[index].IndexOf('#');
+                            name += path[index].Substring(path[index].IndexOf('#'));
                         }
                     }
                     for (int child = 0; child < parent.QueryMap.I(); child++) {
@@ -1559,6 +1559,7 @@ namespace NetSuiteConnector {
                         responses.Add(QueryResults.P(response));
                     }
                     pending = 0;
+                    RequestRecord.nl("record");
                 }
             }
             // The leftover batch smaller than batchSize is sent here.
@@ -1668,7 +1669,7 @@ namespace NetSuiteConnector {
                 values[0] = job.nQ("netsuite:jobid");
                 values[1] = job.nQ("netsuite:status");
                 values[2] = tableName;
-                tempTables.H(tableName, columns, values);
+                tempTables.H("Info#TEMP", columns, values);
                 QueryResults.Clear();
             }
         }
