@@ -1488,7 +1488,7 @@ namespace dno150b
 
 						if (path[i].IndexOf('#') > 0)
 						{
-							fieldName += path[i].IndexOf('#');
+							fieldName += path[i].Substring(path[i].IndexOf('#'));
 						}
 					}
 
