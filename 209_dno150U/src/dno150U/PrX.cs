@@ -413,10 +413,9 @@ namespace dno150U {
                                                     member.J = (PvY)this.types.H(typePrefix + ":" + typeName);
                                                 }
                                             }
-                                            // Passes the raw qualified name as the kind. A
-                                            // prefixed name such as "xsd:element" matches neither
-                                            // kind in AddMember, so the member is not stored.
-                                            this.AddMember(complexType, qualifiedName, member);
+                                            // Passes the local name as the kind, so a prefixed
+                                            // name such as "xsd:element" is stored as an element.
+                                            this.AddMember(complexType, this.StripPrefix(qualifiedName), member);
                                         }
                                         else {
                                             flag = !elementPath.ToString().Equals("/schema/complexType/complexContent/extension");
@@ -520,13 +519,13 @@ namespace dno150U {
         }
         /// <summary>
         /// End-element callback. It removes the last path step and clears the section and current
-        /// type once the path is no longer under "/schema".
+        /// type once the path is no longer under "/schema/", that is when a top-level block closes.
         /// </summary>
         public void h(string namespaceUri, string localName, string qualifiedName, bool isEmpty) {
             bool flag = !(parseError != null);
             if (flag) {
                 elementPath.T(elementPath.ToString().LastIndexOf('/'));
-                flag = section < 0 || elementPath.ToString().ToLower().StartsWith("/schema".ToLower());
+                flag = section < 0 || elementPath.ToString().ToLower().StartsWith("/schema/".ToLower());
                 if (!flag) {
                     this.section = -1;
                     this.currentTypeName = "";
@@ -803,15 +802,18 @@ namespace dno150U {
                             // fails to parse is not saved to the cache.
                             PrX importer = new PrX(caa, this.version, this.useSandbox);
                             importer.H(schema, location);
-                            fileName = folder + fileName;
-                            try {
-                                Pcg.v(schema, fileName);
-                            }
-                            catch (System.Exception error) {
-                                PvF.C(caa, "Encountered an error when attempting to write to file " + fileName + ".", 2);
-                                flag = !this.exceptionOnFileWrite;
-                                if (!flag) {
-                                    throw new PcK(Pcg.lG(error));
+                            flag = Pcg.IY(folder);
+                            if (!flag) {
+                                fileName = folder + fileName;
+                                try {
+                                    Pcg.v(schema, fileName);
+                                }
+                                catch (System.Exception error) {
+                                    PvF.C(caa, "Encountered an error when attempting to write to file " + fileName + ".", 2);
+                                    flag = !this.exceptionOnFileWrite;
+                                    if (!flag) {
+                                        throw new PcK(Pcg.lG(error));
+                                    }
                                 }
                             }
                         }
