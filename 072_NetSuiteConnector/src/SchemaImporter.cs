@@ -396,7 +396,7 @@ namespace NetSuiteConnector{
 													member.Child = (ConfigNode)typeDefinitions.e(typePrefix + ":" + typeName);
 												}
 											}
-											AddMember(complexType, elementName, member);
+											AddMember(complexType, StripPrefix(elementName), member);
 										}else{
 											flag = !(currentPath.ToString().Equals("/schema/complexType/complexContent/extension"));
 											if(flag == false){
@@ -484,10 +484,10 @@ namespace NetSuiteConnector{
 		
 			bool flag = error == null;
 			if(flag == true){
-				// Pops the last path segment. Section and type name are reset only when the path
-				// leaves "/schema", which is when the schema element itself closes.
+				// Pops the last path segment. Section and type name are reset when the path leaves
+				// "/schema/", which is when a top-level block or the schema element closes.
 				currentPath.f(currentPath.ToString().LastIndexOf('/'));
-				flag = section < 0 || currentPath.ToString().ToLower().StartsWith("/schema".ToLower());
+				flag = section < 0 || currentPath.ToString().ToLower().StartsWith("/schema/".ToLower());
 				if(flag == false){
 					section = -1;
 					currentTypeName = "";
@@ -728,15 +728,18 @@ namespace NetSuiteConnector{
 							importer.ImportSchemaContent(content, location);
 							// The cached copy is written only after a successful parse, so a
 							// schema that fails to parse is not cached.
-							fileName = folder + fileName;
-							try{
-								ValueHelper.r(content, fileName);
-							}catch(System.Exception ex){
-								System.Exception cause = ex;
-								NetSuiteConnectorBase.WriteLog(this.i, "Encountered an error when attempting to write to file " + fileName + ".", 2);
-								flag = this.throwOnFileError == true;
-								if(flag == true){
-									throw new ConnectorException(ValueHelper.FU(cause));
+							flag = ValueHelper.sR(folder);
+							if(flag == false){
+								fileName = folder + fileName;
+								try{
+									ValueHelper.r(content, fileName);
+								}catch(System.Exception ex){
+									System.Exception cause = ex;
+									NetSuiteConnectorBase.WriteLog(this.i, "Encountered an error when attempting to write to file " + fileName + ".", 2);
+									flag = this.throwOnFileError == true;
+									if(flag == true){
+										throw new ConnectorException(ValueHelper.FU(cause));
+									}
 								}
 							}
 						}else{
