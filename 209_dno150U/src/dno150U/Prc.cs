@@ -332,9 +332,11 @@ namespace dno150U {
                             record.N.Add(message);
                         }
                         else if (name.Equals("code")) {
-                            message.p = "ErrorCode";
+                            PvU code = new PvU();
+                            code.p = "ErrorCode";
+                            code.U = Pcg.In(this.text.ToString());
                             PvU record = this.records.X();
-                            record.N.Add(message);
+                            record.N.Add(code);
                         }
                     }
                     else if ((name.Equals("message") 
