@@ -283,8 +283,10 @@ namespace dno150W
 						message.m = "ErrorMessage";
 						records.V ().j.Add (message);
 					} else if (name.Equals ("code")) {
-						message.m = "ErrorCode";
-						records.V ().j.Add (message);
+						CsT code = new CsT ();
+						code.m = "ErrorCode";
+						code.Y = CEu.rU (text.ToString ());
+						records.V ().j.Add (code);
 					}
 				} else if (name.Equals ("message") && (message.m.Equals ("ERROR") || warningsAsErrors && message.m.Equals ("WARN"))) {
 					error = new CEF (CEu.rU (message.Y));
