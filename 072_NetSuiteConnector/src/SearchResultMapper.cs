@@ -356,9 +356,11 @@ namespace NetSuiteConnector {
 						} else {
 							skip = !name.Equals("code");
 							if (!skip) {
-								node.Value = "ErrorCode";
+								ConfigTreeNode code = new ConfigTreeNode();
+								code.Value = "ErrorCode";
+								code.Title = ValueHelper.Normalize(text.ToString());
 								ConfigTreeNode record = records.GetLast();
-								record.Children.Add(node);
+								record.Children.Add(code);
 								}
 							}
 					} else {
