@@ -1095,7 +1095,7 @@ namespace dno220A
                         indent += "  ";
                     }
                     BRp child = node.f.K(i);
-                    if (extractAggregates && aggregateColumns.Contains(columnPath + "_" + child.K.ToLower()))
+                    if (extractAggregates && aggregateColumns.Contains(columnPath.ToLower() + "_" + child.K.ToLower()))
                     {
                         Uvf xml = new Uvf();
                         this.WriteAggregateXml(child, xml, "", columnPath + "_", indexes, true);
