@@ -771,7 +771,7 @@ namespace NetSuiteConnector {
 						indent = indent + "  ";
 						}
 					ConfigTreeNode child = node.Children.Get(index);
-					bool isAggregate = topLevel && aggregateColumns.Contains(prefix + "_" + child.Value.ToLower());
+					bool isAggregate = topLevel && aggregateColumns.Contains(prefix.ToLower() + "_" + child.Value.ToLower());
 					if (isAggregate) {
 						XmlStringBuilder xml = new XmlStringBuilder();
 						WriteXml(child, xml, "", prefix + "_", indexes, true);
