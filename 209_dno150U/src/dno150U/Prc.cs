@@ -778,7 +778,7 @@ namespace dno150U {
                     PvU child = node.N.C(position);
                     // This aggregate child is written twice: once into its own cell, and once
                     // inline in the surrounding XML.
-                    if ((allowAggregates && this.aggregateColumns.Contains((path + ("_" + child.p.ToLower()))))) {
+                    if ((allowAggregates && this.aggregateColumns.Contains((path.ToLower() + ("_" + child.p.ToLower()))))) {
                         PHU xml = new PHU();
                         this.WriteAggregateXml(child, xml, "", (path + "_"), indexes, true);
                         int childIndex = ((int)(indexes.H((path + ("_" + this.A(child.p))))));
