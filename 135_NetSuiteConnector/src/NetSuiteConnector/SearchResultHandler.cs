@@ -749,7 +749,7 @@ namespace NetSuiteConnector {
 						indent += "  ";
 					}
 					PathNode child = node.Children.C(i);
-					if (topLevel && this.ignoredElements.Contains(path + "_" + child.LocalName.ToLower())) {
+					if (topLevel && this.ignoredElements.Contains(path.ToLower() + "_" + child.LocalName.ToLower())) {
 						PathTracker aggregate = new PathTracker();
 						this.WriteAggregateXml(child, aggregate, "", path + "_", indexes, true);
 						int index = indexes.w(path + "_" + this.Capitalize(child.LocalName));
