@@ -747,9 +747,10 @@ namespace dno150U {
                                     + this.A(key) + ">\r\n"));
                 }
             }
-            if (((tagName.Equals("Row") 
+            bool openTag = ((tagName.Equals("Row") 
                         || this.aggregateColumns.Contains(path.ToLower())) 
-                        || !Pcg.IY(node.U))) {
+                        || !Pcg.IY(node.U));
+            if (openTag) {
                 // Only top-level tags, whose path contains no "_", get tablePrefix.
                 if (((path.IndexOf('_') == -1) && !Pcg.IY(this.tablePrefix))) {
                     output.ac((indent + "<" + this.tablePrefix + "_" + this.A(tagName) + ">"));
@@ -763,7 +764,14 @@ namespace dno150U {
                 if (!Pcg.IY(node.U)) {
                     output.ac(Pcg.IS(node.U));
                 }
-                output.ac("</" + (this.A(tagName) + ">"));
+                if (openTag) {
+                    if (((path.IndexOf('_') == -1) && !Pcg.IY(this.tablePrefix))) {
+                        output.ac("</" + this.tablePrefix + "_" + this.A(tagName) + ">");
+                    }
+                    else {
+                        output.ac("</" + (this.A(tagName) + ">"));
+                    }
+                }
             }
             else {
                 for (int position = 0; (position < count); position++) {
