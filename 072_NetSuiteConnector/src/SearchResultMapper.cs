@@ -742,7 +742,8 @@ namespace NetSuiteConnector {
 					output.Append(indent + "<" + columnPrefix + "_" + Capitalize(key) + ">" + value + "</" + columnPrefix + "_" + Capitalize(key) + ">\r\n");
 				}
 				}
-			bool skip = !tag.Equals("Row") && !aggregateColumns.Contains(prefix.ToLower()) && ValueHelper.IsNullOrEmpty(node.Title);
+			bool openTag = tag.Equals("Row") || aggregateColumns.Contains(prefix.ToLower()) || !ValueHelper.IsNullOrEmpty(node.Title);
+			bool skip = !openTag;
 			if (!skip) {
 			// tagPrefix is added only on the outermost tag, which is the one whose prefix has no
 			// '_'.
@@ -760,7 +761,13 @@ namespace NetSuiteConnector {
 				if (!skip) {
 					output.Append(ValueHelper.EscapeXml(node.Title));
 					}
-				output.Append("</" + Capitalize(tag) + ">");
+				if (openTag) {
+					if ((prefix.IndexOf('_') != -1) || ValueHelper.IsNullOrEmpty(tagPrefix)) {
+						output.Append("</" + Capitalize(tag) + ">");
+					} else {
+						output.Append("</" + tagPrefix + "_" + Capitalize(tag) + ">");
+					}
+				}
 			} else {
 				for (int index = 0; index < count; index++) {
 					// Indenting grows by two spaces for each wrapped child and shrinks after it,
