@@ -1083,7 +1083,14 @@ namespace dno220A
                     {
                         output.cw(ap.Vg(node.t));
                     }
-                    output.cw("</" + Capitalize(tagName) + ">");
+                    if (columnPath.IndexOf('_') != -1 || ap.uW(this.columnPrefix))
+                    {
+                        output.cw("</" + Capitalize(tagName) + ">");
+                    }
+                    else
+                    {
+                        output.cw("</" + this.columnPrefix + "_" + Capitalize(tagName) + ">");
+                    }
                 }
             }
             else
