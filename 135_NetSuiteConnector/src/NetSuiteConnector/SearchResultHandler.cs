@@ -740,7 +740,11 @@ namespace NetSuiteConnector {
 					if (!NetSuiteConnector.StringUtil.Ot(node.NamespacePrefix)) {
 						output.FX(NetSuiteConnector.StringUtil.Oi(node.NamespacePrefix));
 					}
-					output.FX("</" + this.Capitalize(elementName) + ">");
+					if (path.IndexOf('_') != -1 || NetSuiteConnector.StringUtil.Ot(this.elementPrefix)) {
+						output.FX("</" + this.Capitalize(elementName) + ">");
+					} else {
+						output.FX("</" + this.elementPrefix + "_" + this.Capitalize(elementName) + ">");
+					}
 				}
 			} else {
 				for (int i = 0; i < num; i++) {
