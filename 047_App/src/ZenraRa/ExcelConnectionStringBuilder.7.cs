@@ -736,7 +736,7 @@ namespace ZenraRa
 					value = null;
 				}
 				// Returning true here stops the prefix check below. A hidden option whose name
-				// also starts with "_persist_" is therefore read, not recorded.
+				// also starts with "_persist_" is therefore read as a hidden option.
 				return true;
 			}
 
