@@ -614,7 +614,7 @@ namespace ZenraRa {
 
             // The prefix test runs on the normalized key, so it sees the lowercased key with regex
             // matches already removed. Any key that reaches here has already failed every named
-            // property and the provider list, so a listed provider key is never recorded here even
+            // property and the provider list, so a listed provider key is never read here even
             // if it carries this prefix.
             if (key.StartsWith("_persist_")) {
                 // A "_persist_" key returns its stored value, or null when none was stored.
