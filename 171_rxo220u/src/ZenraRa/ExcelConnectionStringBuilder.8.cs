@@ -21,7 +21,7 @@ namespace ZenraRa {
       // the "_persist_" prefix test, because both use the normalised form.
       key = regex.Replace(key, String.Empty).ToLowerInvariant();
       // Set here so that every path, including the final false return, leaves the out parameter
-      // assigned. The "_persist_" branch below also reads it at this point.
+      // assigned.
       value = null;
       // Branches are tested in order and the first match returns. A new setting can go anywhere in
       // the chain as long as its literal is unique. A literal that repeats an earlier one would be
