@@ -114,8 +114,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 				}
 			}
 			// Only keys named in the fixed list are emitted. Other entries in
-			// UndocumentedProperties, such as "_persist_" keys added by TryGetValue, are not
-			// written out.
+			// UndocumentedProperties, such as "_persist_" keys, are not written out.
 			foreach (string keyName in this.ProviderUndocumentedPropertyList)
 			{
 				string normalizedKeyName = keyName.ToLowerInvariant();
