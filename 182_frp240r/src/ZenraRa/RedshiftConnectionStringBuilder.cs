@@ -329,7 +329,7 @@ namespace ZenraRa
       }
       else if (key.StartsWith("_persist_"))
       {
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        value = UndocumentedProperties.ContainsKey(key) ? UndocumentedProperties[key] : null;
         return true;
       }
       return false;
