@@ -115,6 +115,9 @@ namespace Backend.Tests.ZenraRaBuilders12
             Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
             Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
             Assert.Throws<ArgumentException>(() => Create(type, "Other=a;No Such Key=1"));
+            // A "_persist_" key reads as unset, and again.
+            Assert.Null(builder["_persist_x"]);
+            Assert.Null(builder["_persist_x"]);
         }
 
         [Theory]

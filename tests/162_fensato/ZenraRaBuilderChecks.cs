@@ -65,6 +65,9 @@ namespace Backend.Tests.ZenraRaBuilders
             var builder = (DbConnectionStringBuilder)Activator.CreateInstance(type);
             Assert.Throws<ArgumentException>(() => builder["No Such Key"] = "1");
             Assert.Throws<ArgumentException>(() => builder["No Such Key"]);
+            // A "_persist_" key reads as unset, and again.
+            Assert.Null(builder["_persist_x"]);
+            Assert.Null(builder["_persist_x"]);
         }
 
         sealed class GridContext : ITypeDescriptorContext
