@@ -347,7 +347,9 @@ namespace dno150U {
     /// elements, for example "addressbook,city".
     /// </summary>
     private void PushColumns(Pes fields, string kind, string prefix, bool onList, Pej criteriaFields, Pej searchColumns, string parentSearchColumn, string parentCriteriaType, string parentCriteriaColumn) {
+      bool parentOnList=onList;
       for (int i=0; (i < fields.e()); i++) {
+        onList=parentOnList;
         string criteriaType="";
         string criteriaColumn="";
         string searchColumn="";
@@ -377,8 +379,9 @@ namespace dno150U {
           this.caa.ii((kind + "searchcolumn#"), parentSearchColumn);
         }
 
-        // A field is marked as on a list when its maxOccurs is set and not "1", or when it is the
-        // requested list or sits under it; once set, the flag passes to every nested field.
+        // A field is marked as on a list when its maxOccurs is set and not "1", unless it is the
+        // requested list or sits under it; once set, the flag passes to every nested field but not
+        // to the field's later siblings.
         if (!(Pcg.IY(field.I) || field.I.Equals("1") || (!Pcg.IY(this.listName) && (PHX.d(this.listName, field.B) || prefix.EndsWith(this.listName + ","))))) {
           onList=true;
         }
