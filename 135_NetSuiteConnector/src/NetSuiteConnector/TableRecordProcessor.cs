@@ -344,7 +344,9 @@ namespace NetSuiteConnector {
 		/// without its own search match inherits its parent's criteria and search column.
 		/// </summary>
 		void WriteColumns(ItemList2<QueryNode> nodes, string kind, string path, bool onList, LookupTable<string, QueryNode> criteriaFields, LookupTable<string, QueryNode> columnFields, string parentSearchColumn, string parentCriteriaType, string parentCriteriaColumn) {
+		    bool parentOnList = onList;
 		    for (int i = 0; (i < nodes.Size()); i++) {
+		        onList = parentOnList;
 		        string criteriaType = "";
 		        string criteriaColumn = "";
 		        string searchColumn = "";
