@@ -319,7 +319,9 @@ namespace dno220A {
     /// A child with no search or criteria match inherits the parent's.
     /// </summary>
     private void PushColumns(UGl<BND> columns, string kind, string prefix, bool onList, UEM<string, BND> criteriaColumns, UEM<string, BND> searchColumns, string parentSearchColumn, string parentCriteriaType, string parentCriteriaColumn) {
+      bool inheritedOnList = onList;
       for (int columnIndex = 0; columnIndex < columns.E(); columnIndex += 1) {
+        onList = inheritedOnList;
         string criteriaType = "";
         string criteriaColumnName = "";
         string searchColumn = "";
@@ -350,8 +352,8 @@ namespace dno220A {
         }
 
         // A column is on a list when its maxOccurs is repeating, unless it is the requested list
-        // or lies beneath it. Once set, onList stays true for the later columns at this level as
-        // well.
+        // or lies beneath it. Once set, onList passes to the column's members but not to the later
+        // columns at this level.
         if (!(ap.uW(column.t) || column.t.Equals("1") || (!ap.uW(this.listName) && (UvU.T(this.listName, column.L) || prefix.EndsWith(this.listName + ","))))) {
           onList = true;
         }
