@@ -255,7 +255,9 @@ namespace NetSuiteConnector {
       /// </summary>
       private void PushColumns(ColumnList columns, string kind, string path, bool onList, ColumnMap criteriaFields, ColumnMap searchColumns, 
                     string defaultSearchColumn, string defaultCriteriaType, string defaultCriteriaColumnName) {
+        var parentOnList = onList;
         for(var n = 0; n < columns.Count(); n++) {
+          onList = parentOnList;
           var criteriaType = "";
           var criteriaColumnName = "";
           var searchColumnName = "";
