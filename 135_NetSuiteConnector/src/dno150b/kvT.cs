@@ -609,9 +609,9 @@ namespace dno150b
 								}
 							}
 						}
-						// A child is expanded only when it is found after index 0. Each of its
-						// items then becomes a separate row that repeats the other columns.
-						skip = (expandIndex <= 0);
+						// A child is expanded when it is found. Each of its items then becomes a
+						// separate row that repeats the other columns.
+						skip = (expandIndex < 0);
 						if (!skip)
 						{
 							kWi expanded = record.I.S(expandIndex);
@@ -937,7 +937,7 @@ namespace dno150b
 					parts[3] = "_";
 					parts[4] = this.H(attrName);
 					parts[5] = ">";
-					parts[6] = attrValue;
+					parts[6] = kJe.kZ(attrValue);
 					parts[7] = "</";
 					parts[8] = columnPrefix;
 					parts[9] = "_";
