@@ -381,8 +381,8 @@ namespace dno150U {
         }
         
         /// <summary>
-        /// Returns the text before the first colon. A name without a colon is returned whole, not
-        /// as an empty string.
+        /// Returns the text before the first colon. A name without a colon has no prefix, so an
+        /// empty string is returned.
         /// </summary>
         private string NamespacePrefix(string qualifiedName) {
             string result;
@@ -390,7 +390,7 @@ namespace dno150U {
                 result = PHX.e(qualifiedName, 0, qualifiedName.IndexOf(':'));
             }
             else {
-                result = qualifiedName;
+                result = "";
             }
             return result;
         }
@@ -488,9 +488,9 @@ namespace dno150U {
                                 }
                             }
                         }
-                        // Only a child found after position 0 is expanded. It produces one row per
-                        // item, so an expanded child with no items produces no row at all.
-                        if ((expandIndex > 0)) {
+                        // A child that is found is expanded. It produces one row per item, so an
+                        // expanded child with no items produces no row at all.
+                        if ((expandIndex >= 0)) {
                             PvU expanded = record.N.C(expandIndex);
                             for (int index = 0; (index < expanded.N.T()); index++) {
                                 this.EmitRow(record, expandIndex, index);
@@ -742,7 +742,7 @@ namespace dno150U {
                     output.ac((indent + "<" 
                                     + columnPrefix + "_" 
                                     + this.A(key) + ">" 
-                                    + value + "</" 
+                                    + Pcg.IS(value) + "</" 
                                     + columnPrefix + "_" 
                                     + this.A(key) + ">\r\n"));
                 }
