@@ -353,7 +353,7 @@ namespace NetSuiteConnector {
 			if (name.IndexOf(':') != -1) {
 				return TextSlicer.l(name, 0, name.IndexOf(':'));
 			}
-			return name;
+			return "";
 		}
 
 		private PathNode FindParentNode(string lowerPath, string path) {
@@ -449,7 +449,7 @@ namespace NetSuiteConnector {
 								}
 							}
 						}
-						if (num > 0) {
+						if (num >= 0) {
 							PathNode splitNode = record.Children.C(num);
 							if (this.currentField != null) {
 								this.currentField = NetSuiteRequest.FindChildField(this.currentField, splitNode.LocalName);
@@ -709,7 +709,7 @@ namespace NetSuiteConnector {
 						"_",
 						this.Capitalize(text),
 						">",
-						text2,
+						NetSuiteConnector.StringUtil.Oi(text2),
 						"</",
 						columnPrefix,
 						"_",
