@@ -614,7 +614,7 @@ namespace dno220A
             }
             else
             {
-                result = name;
+                result = "";
             }
             return result;
         }
@@ -755,7 +755,7 @@ namespace dno220A
                             }
                         }
 
-                        skip = listIndex <= 0;
+                        skip = listIndex < 0;
                         if (!skip)
                         {
                             BRp list = row.f.K(listIndex);
@@ -1056,7 +1056,7 @@ namespace dno220A
                 string attributeValue = node.O.E(attributeName);
                 if (!ap.uW(attributeValue))
                 {
-                    output.cw(indent + "<" + namePrefix + "_" + Capitalize(attributeName) + ">" + attributeValue + "</" + namePrefix + "_" + Capitalize(attributeName) + ">\r\n");
+                    output.cw(indent + "<" + namePrefix + "_" + Capitalize(attributeName) + ">" + ap.Vg(attributeValue) + "</" + namePrefix + "_" + Capitalize(attributeName) + ">\r\n");
                 }
             }
 
