@@ -411,7 +411,7 @@ namespace NetSuiteConnector {
 			if (!noPrefix) {
 				result = StringHelper.Substring(name, 0, name.IndexOf(':'));
 			} else {
-				result = name;
+				result = "";
 			}
 			return result;
 		}
@@ -517,7 +517,7 @@ namespace NetSuiteConnector {
 									}
 								}
 						}
-						skip = !(expandIndex > 0);
+						skip = !(expandIndex >= 0);
 						if (!skip) {
 							ConfigTreeNode expanded = record.Children.Get(expandIndex);
 							for (int index = 0; index < expanded.Children.Size(); index++) {
@@ -739,7 +739,7 @@ namespace NetSuiteConnector {
 				string value = node.CustomFieldParams.Get(key);
 				bool isEmpty = ValueHelper.IsNullOrEmpty(value);
 				if (!isEmpty) {
-					output.Append(indent + "<" + columnPrefix + "_" + Capitalize(key) + ">" + value + "</" + columnPrefix + "_" + Capitalize(key) + ">\r\n");
+					output.Append(indent + "<" + columnPrefix + "_" + Capitalize(key) + ">" + ValueHelper.EscapeXml(value) + "</" + columnPrefix + "_" + Capitalize(key) + ">\r\n");
 				}
 				}
 			bool openTag = tag.Equals("Row") || aggregateColumns.Contains(prefix.ToLower()) || !ValueHelper.IsNullOrEmpty(node.Title);
