@@ -389,9 +389,8 @@ namespace dno150V {
                 result = ple.r(name, 0, name.IndexOf(':'));
             }
             else {
-                // A name without a colon returns the whole name as its prefix, not an empty
-                // string.
-                result = name;
+                // A name without a colon has no prefix.
+                result = "";
             }
             return result;
         }
@@ -483,9 +482,9 @@ namespace dno150V {
                                 }
                             }
                         }
-                        // A sub-table at child position 0 is not expanded; only a match after the
-                        // first child produces one record per sub-table entry.
-                        if (subTable > 0) {
+                        // A matching sub-table, at any child position, produces one record per
+                        // sub-table entry.
+                        if (subTable >= 0) {
                             pTC table = row.s.ER(subTable);
                             for (int i = 0; i < table.s.N(); i++) {
                                 // Each sub-table entry is pushed as its own record repeating the
@@ -683,7 +682,7 @@ namespace dno150V {
                 string key = (string)keys.gp();
                 string value = node.b.d(key);
                 if (!pfz.Lp(value)) {
-                    output.Es(indent + "<" + tag + "_" + C(key) + ">" + value + "</" + tag + "_" + C(key) + ">\r\n");
+                    output.Es(indent + "<" + tag + "_" + C(key) + ">" + pfz.LX(value) + "</" + tag + "_" + C(key) + ">\r\n");
                 }
             }
             // A tag is opened for Row nodes, aggregate paths, or nodes with text; others only
