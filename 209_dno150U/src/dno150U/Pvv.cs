@@ -10,7 +10,7 @@ using dno697h;
 
 namespace dno150U {
   /// <summary>
-  /// Detaches one record from another through a SOAP attach call that carries a detach reference,
+  /// Detaches one record from another through a SOAP detach call that carries a detach reference,
   /// then parses the response.
   /// </summary>
   internal class Pvv : PvF,Um{
