@@ -1154,16 +1154,14 @@ namespace dno150U
       }
 
       string tKey = out_name;
-      string tValType;
+      string tValType = "";
       if (out_name.IndexOf('.') > -1)
       {
         tKey = PHX.e(out_name, 0, out_name.IndexOf('.'));
         tValType = PHX.W(out_name, out_name.IndexOf('.') + 1);
       }
-      else
+      else if (out_name.IndexOf(',') > -1)
       {
-        // With no ',' present, LastIndexOf returns -1. PHX.e/W are then called with -1 and 0, and
-        // what that yields depends on PHX.
         tKey = PHX.e(tKey, 0, tKey.LastIndexOf(','));
         tValType = PHX.W(out_name, out_name.LastIndexOf(',') + 1);
       }
@@ -2588,8 +2586,7 @@ namespace dno150U
         if (count == max)
         {
           i.Clear();
-          // Full batches go through the session retry. The last partial batch is sent with bG
-          // directly and is not retried.
+          // Full batches go through the session retry, and so does the last partial batch.
           this.T(action, byt, byu, transaction);
 
           for (int j = 0; j < i.e(); j++)
@@ -2604,7 +2601,7 @@ namespace dno150U
       if (count > 0)
       {
         i.Clear();
-        ((PnK)byt).bG(action, byu, transaction);
+        this.T(action, byt, byu, transaction);
 
         for (int j = 0; j < i.e(); j++)
         {
