@@ -666,7 +666,7 @@ namespace NetSuiteConnector {
             if (path.IndexOf('.') > -1) {
                 fieldName = StringHelper.s(path, 0, path.IndexOf('.'));
                 property = StringHelper.L(path, path.IndexOf('.') + 1);
-            } else {
+            } else if (path.IndexOf(',') > -1) {
                 fieldName = StringHelper.s(fieldName, 0, fieldName.LastIndexOf(','));
                 property = StringHelper.L(path, path.LastIndexOf(',') + 1);
             }
@@ -1546,8 +1546,8 @@ namespace NetSuiteConnector {
             ColumnList responses = new ColumnList();
             int pending = 0;
             RequestRecord.bu("pusherrors", "true");
-            // Record entries are cleared before the loop, and each record is appended as a new
-            // occurrence of "record".
+            // Record entries are cleared before the loop and after each batch, and each record is
+            // appended as a new occurrence of "record".
             RequestRecord.nl("record");
             for (int index = 0; index < records.I(); index++) {
                 RequestRecord.bu("record#", (string)records.P(index));
@@ -1565,7 +1565,7 @@ namespace NetSuiteConnector {
             // The leftover batch smaller than batchSize is sent here.
             if (pending != 0) {
                 QueryResults.Clear();
-                ((IRecordLoader)Session).un(command, RequestRecord, handler);
+                Execute(command, Session, RequestRecord, handler);
                 for (int response = 0; response < QueryResults.I(); response++) {
                     responses.Add(QueryResults.P(response));
                 }
