@@ -994,7 +994,7 @@ namespace dno150L {
       if (path.IndexOf('.') > -1) {
         fieldName = ckz.c(path, 0, path.IndexOf('.'));
         property = ckz.a(path, path.IndexOf('.') + 1);
-      } else {
+      } else if (path.IndexOf(',') > -1) {
         fieldName = ckz.c(fieldName, 0, fieldName.LastIndexOf(','));
         property = ckz.a(path, path.LastIndexOf(',') + 1);
       }
@@ -2156,7 +2156,7 @@ namespace dno150L {
         if (pending == batchSize) {
           // Insert the record(s).
           cjp.Clear();
-          // Full batches go through h, which adds the session cookie and the retry on timeout.
+          // Batches go through h, which adds the session cookie and the retry on timeout.
           this.h(provider, cjq, g, results);
 
           for (int j = 0; j < cjp.g(); j++) {
@@ -2171,7 +2171,7 @@ namespace dno150L {
       // Handle leftovers.
       if (pending != 0) {
         cjp.Clear();
-        ((cQA)cjq).ue(provider, g, results);
+        this.h(provider, cjq, g, results);
 
         for (int j = 0; j < cjp.g(); j++) {
           responses.Add(cjp.T(j));
