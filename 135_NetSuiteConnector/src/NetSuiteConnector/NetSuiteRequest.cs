@@ -1304,13 +1304,13 @@ namespace NetSuiteConnector
 				throw ErrorMessages2.CreateException("Core", "Error when reading information about the columns.", new object[0]);
 			}
 			string groupName = propName;
-			string partName;
+			string partName = "";
 			if (propName.IndexOf('.') > -1)
 			{
 				groupName = TextSlicer.l(propName, 0, propName.IndexOf('.'));
 				partName = TextSlicer.cD(propName, propName.IndexOf('.') + 1);
 			}
-			else
+			else if (propName.IndexOf(',') > -1)
 			{
 				groupName = TextSlicer.l(groupName, 0, groupName.LastIndexOf(','));
 				partName = TextSlicer.cD(propName, propName.LastIndexOf(',') + 1);
