@@ -749,9 +749,8 @@ namespace dno150U
                             value = row.e(sourcePrefix + "customfieldlist_customfield_value_name", index);
                         }
 
-                        // This looks up by the raw fieldId, while the lookup above used the
-                        // lowercased key. It relies on the id already being in the map's key form.
-                        ColumnInfo valueField = customFields.Q(fieldId);
+                        // This uses the lowercased key, the same lookup as the one above.
+                        ColumnInfo valueField = customFields.Q(fieldKey);
 
                         if (valueField.InternalType.Equals("_date") && !Pcg.IY(value))
                         {
