@@ -649,9 +649,8 @@ namespace NetSuiteConnector {
 								fieldValue = row.q((sourcePrefix + "customfieldlist_customfield_value_name"), position);
 							}
 						}
-						// Looked up by the raw value, which is empty on continuation rows, not by
-						// the lower-cased fieldId.
-						ColumnInfo valueColumn = columns.O(value);
+						// Looked up by the lower-cased fieldId, the same lookup as the one above.
+						ColumnInfo valueColumn = columns.O(fieldId);
 						flag = valueColumn.InternalType.Equals("_date") && ValueHelper.sR(fieldValue) == false;
 						if (flag) {
 							fieldValue = StringHelper.s(fieldValue, 0, 10);
