@@ -60,7 +60,7 @@ namespace NetSuiteConnector {
         if (StringUtil.Ot(ErrorDesc)) {
           throw (new ConnectorException(StringUtil.kl(ex)));
         } else {
-          throw (ErrorMessages2.CreateException("{0}\r\n Inner Exception: {1}", StringUtil.kl(ex), new object[] { ErrorDesc }));
+          throw (ErrorMessages2.CreateException("Core", "{0}\r\n Inner Exception: {1}", new object[] { StringUtil.kl(ex), ErrorDesc }));
         }
       }
 
