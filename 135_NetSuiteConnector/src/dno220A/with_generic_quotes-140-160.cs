@@ -519,7 +519,7 @@ namespace dno220A {
                     if (!hasMessage) {
                         throw new fG(ap.bd(ex));
                     }
-                    throw BiU.A("{0}\r\n Inner Exception: {1}", ap.bd(ex), errorMessage);
+                    throw BiU.A("Core", "{0}\r\n Inner Exception: {1}", ap.bd(ex), errorMessage);
                 }
             } finally {
                 // The connection is released whether the read succeeded or failed, before any rows
