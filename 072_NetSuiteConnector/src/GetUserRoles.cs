@@ -57,7 +57,7 @@ namespace NetSuiteConnector {
           if (ValueHelper.IsNullOrEmpty(errorMessage))
             throw new ConnectorException(ValueHelper.GetMessage(ex));
 
-          throw ErrorFactory.Create("{0}\r\n Inner Exception: {1}", ValueHelper.GetMessage(ex), errorMessage);
+          throw ErrorFactory.Create("Core", "{0}\r\n Inner Exception: {1}", ValueHelper.GetMessage(ex), errorMessage);
         }
       }
       finally {
