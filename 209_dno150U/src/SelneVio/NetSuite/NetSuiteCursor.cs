@@ -84,7 +84,7 @@ namespace SelneVio.NetSuite {
         if (String.IsNullOrEmpty(innerException)) {
           throw new EvdeFenException(ex.Message);
         }
-        throw EvdeFenException.Create("{0}\r\n Inner Exception: {1}", ex.Message, innerException);
+        throw EvdeFenException.Create("Core", "{0}\r\n Inner Exception: {1}", ex.Message, innerException);
       } finally {
         if (!connection.IsClosed()) {
           connection.Close();
