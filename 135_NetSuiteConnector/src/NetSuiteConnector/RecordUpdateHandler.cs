@@ -309,10 +309,9 @@ namespace NetSuiteConnector
 						{
 							if (columnNames.Contains(names[j].ToLower()))
 							{
-								// Each earlier removal in this list shifts the positions by one,
-								// so the 1-based position is reduced by the values already
-								// handled.
-								row.DW(names[j], null, position - i - 1);
+								// The slot is nulled, not removed, so positions do not shift and
+								// the 1-based position maps straight to its slot.
+								row.DW(names[j], null, position - 1);
 							}
 						}
 					}
