@@ -332,9 +332,9 @@ namespace dno220A
 						{
 							if(!columns.Contains(names[j].ToLower()))
 							{
-								// The slot written is the parsed id minus the loop position minus
-								// 1. For id "5" at i=1, that is index 3.
-								list.Bn(names[j],(string)null,index-i-1);
+								// The slot written is the parsed id minus 1. For id "5", that is
+								// index 4.
+								list.Bn(names[j],(string)null,index-1);
 							}
 						}
 					}
