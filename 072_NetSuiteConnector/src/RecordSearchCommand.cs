@@ -267,7 +267,7 @@ namespace NetSuiteConnector
             {
               if (listColumns.Contains(attributes[j].ToLower()))
               {
-                record.ui(attributes[j], null, index - i - 1);
+                record.ui(attributes[j], null, index - 1);
               }
             }
           }
