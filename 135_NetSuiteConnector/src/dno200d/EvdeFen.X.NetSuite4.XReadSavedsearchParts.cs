@@ -246,7 +246,7 @@ script.bd("  </api:call>\r\n");
 script.bd("\r\n</api:script>\r\n\r\n\r\n");
 script.bd("</api:script>");
 
-Av.t(cmo, script.ToString(), fileName, false);
+Av.t(cmo, script.ToString(), location, false);
 cmo.MK("result", "success");
 cmo.MK("schemafile", location);
 // The count covers only standard columns; custom columns are written out but not counted.
