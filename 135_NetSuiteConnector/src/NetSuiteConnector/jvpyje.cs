@@ -206,7 +206,7 @@ class RestletSchemaWriter: NetSuiteRequest, IRecordHandler, IResultSink //cerate
 		}
 		PathTracker script=new PathTracker();
 		script.FX("<api:script xmlns:api=\"http://apiscript.com/ns?v1\">\r\n\r\n");
-		script.FX("  <api:info title=\"").FX(tableName).FX("\" other:version=\"").FX("20").FX("\" description=\"").FX(description).FX("\">\r\n\r\n");
+		script.FX("  <api:info title=\"").FX(StringUtil.Oi(tableName)).FX("\" other:version=\"").FX("20").FX("\" description=\"").FX(StringUtil.Oi(description)).FX("\">\r\n\r\n");
 		script.FX(output);
 		script.FX("  </api:info>\r\n\r\n");//crate schema info node
 		// Ids are passed through the same conversion twice before they go into the schema.
