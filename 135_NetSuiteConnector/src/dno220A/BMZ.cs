@@ -87,7 +87,7 @@ namespace dno220A
             }
             Uvf uvf = new Uvf();
             uvf.cw("<api:script xmlns:api=\"http://scriptns.example/ns?v1\">\r\n\r\n");
-            uvf.cw("  <api:info title=\"").cw(tableName).cw("\" other:version=\"").cw("20").cw("\" description=\"").cw(description).cw("\">\r\n\r\n");
+            uvf.cw("  <api:info title=\"").cw(ap.Vg(tableName)).cw("\" other:version=\"").cw("20").cw("\" description=\"").cw(ap.Vg(description)).cw("\">\r\n\r\n");
             uvf.cw(this.attributes);
             uvf.cw("  </api:info>\r\n\r\n");
             uvf.cw("  <api:set attr=\"searchid\" value=\"").cw(ap.Vg(ap.Vg(searchId))).cw("\"/>\r\n");
