@@ -335,7 +335,7 @@ namespace NetSuiteConnector
 			}
 			PathTracker builder = new PathTracker();
 			builder.FX("<api:script xmlns:api=\"http://apiscript.com/ns?v1\">\r\n\r\n");
-			builder.FX("  <api:info title=\"").FX(tableName).FX("\" description=\"").FX(description).FX("\" other:version=\"").FX("20").FX("\">\r\n\r\n");
+			builder.FX("  <api:info title=\"").FX(tableName).FX("\" description=\"").FX(StringUtil.Oi(description)).FX("\" other:version=\"").FX("20").FX("\">\r\n\r\n");
 			bool forceString = false;
 			int dataType = -1;
 			for (int i = 0; i < sortedColumns.N(); i++)
