@@ -235,7 +235,7 @@ namespace dno150b {
       StringBuilder sb = new StringBuilder();
       sb.Append("");
       sb.Append("  <rsb:info title=\"" + usefilename + 
-        "\" description=\"" + sDescription + "\">" + "\r\n\r\n");
+        "\" description=\"" + kJe.kZ(sDescription) + "\">" + "\r\n\r\n");
 
       //output the columns
       for (int i = 0; i < sorteddict.H(); i++)
@@ -278,7 +278,7 @@ namespace dno150b {
       kJe.H(
         input,
         sb.ToString(),
-        sFilename,
+        sf,
         false);
 
       input.QQ("result", "success");
