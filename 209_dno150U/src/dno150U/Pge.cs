@@ -203,7 +203,7 @@ namespace dno150U
                 "  <rsb:info title=\"",
                 tableName,
                 "\" description=\"",
-                description,
+                Pcg.IS(description),
                 "\">\r\n\r\n"
             }));
             for (int index = 0; index < sortedColumns.T(); index++)
@@ -256,7 +256,7 @@ namespace dno150U
             schema.ac("  </rsb:call>\r\n");
             schema.ac("\r\n</rsb:script>\r\n\r\n\r\n");
             schema.ac("</rsb:script>");
-            Pcg.U(currentOperation, schema.ToString(), fileName, false);
+            Pcg.U(currentOperation, schema.ToString(), location, false);
             currentOperation.ii("result", "success");
             currentOperation.ii("schemafile", location);
             currentOperation.ii("columns", string.Concat((object)columns.W()));
