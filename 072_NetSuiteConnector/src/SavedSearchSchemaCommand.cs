@@ -236,7 +236,7 @@ namespace NetSuiteConnector
           schema.Gu("  </rsb:call>\r\n");
           schema.Gu("\r\n</rsb:script>\r\n\r\n\r\n");
           schema.Gu("</rsb:script>");
-          ValueHelper.L(this.context, schema.ToString(), fileName, false);
+          ValueHelper.L(this.context, schema.ToString(), location, false);
           this.context.MM("result", "success");
           this.context.MM("schemafile", location);
           this.context.MM("columns", string.Concat(this.columns.m()));
