@@ -38,7 +38,7 @@ namespace dno230Y
           p.NB("datatype", list[i].b()+"");
           p.NB("length", list[i].p()+"");
           p.NB("numericprecision", list[i].Y()+"");
-          p.NB("numericprecision", list[i].f()+"");
+          p.NB("numericscale", list[i].f()+"");
           p.NB("isnullable", list[i].Va()+"");
           p.NB("description", list[i].VO());
           p.NB("ordinal", list[i].a() + "");
