@@ -271,9 +271,12 @@ namespace NetSuiteConnector
                             baseType = TextSlicer.cD(baseType, baseType.IndexOf(':') + 1);
                         }
                         // The base prefix is stored raw, not resolved; an unprefixed base leaves
-                        // Owner empty.
-                        simpleType.Owner = basePrefix;
-                        simpleType.Alias = baseType;
+                        // Owner empty. An appinfo node has no base and leaves both as they are.
+                        if (!StringUtil.Ot(GetAttribute("base")))
+                        {
+                            simpleType.Owner = basePrefix;
+                            simpleType.Alias = baseType;
+                        }
                     }
                     else if (current.Equals(schemaPath + "/simpleType/restriction/enumeration") || current.Equals(schemaPath + "/element/simpleType/restriction/enumeration") || current.Equals(schemaPath + "/simpleType/restriction/annotation/appinfo/enumeration") || current.Equals(schemaPath + "/element/simpleType/annotation/appinfo/enumeration"))
                     {
