@@ -313,8 +313,11 @@ namespace dno230Y
                                     basePrefix = qqw.W(baseType, 0, baseType.IndexOf(':'));
                                     baseType = qqw.t(baseType, baseType.IndexOf(':') + 1);
                                 }
-                                simpleType.K = basePrefix;
-                                simpleType.s = baseType;
+                                if (!wn.sT(this.GetAttribute("base")))
+                                {
+                                    simpleType.K = basePrefix;
+                                    simpleType.s = baseType;
+                                }
                             }
                             else if (path.ToString().Equals(schemaPath + "/simpleType/restriction/enumeration") || path.ToString().Equals(schemaPath + "/element/simpleType/restriction/enumeration") || path.ToString().Equals(schemaPath + "/simpleType/restriction/annotation/appinfo/enumeration") || path.ToString().Equals(schemaPath + "/element/simpleType/annotation/appinfo/enumeration"))
                             {
