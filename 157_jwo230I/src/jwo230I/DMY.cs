@@ -268,8 +268,11 @@ namespace jwo230I
                     basePrefix = DDE.M(baseType, 0, baseType.IndexOf(':'));
                     baseType = DDE.vj(baseType, baseType.IndexOf(':') + 1);
                 }
-                simpleType.V = basePrefix;
-                simpleType.C = baseType;
+                if (!Hw.Fe(GetAttribute("base")))
+                {
+                    simpleType.V = basePrefix;
+                    simpleType.C = baseType;
+                }
             }
             else if (MatchesSchemaPath(path,
                 "/simpleType/restriction/enumeration",
