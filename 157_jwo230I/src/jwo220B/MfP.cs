@@ -234,8 +234,10 @@ namespace jwo220B {
                     b = b.Substring(b.IndexOf(':') + 1);
                   }
 
-                  st.L = ns;
-                  st.cxi = b;
+                  if (!tx.hB(GetAttribute("base"))) {
+                    st.L = ns;
+                    st.cxi = b;
+                  }
                 } else if (path.ToString().Equals(schemaPath + "/simpleType/restriction/enumeration") ||
                            path.ToString().Equals(schemaPath + "/element/simpleType/restriction/enumeration") ||
                            path.ToString().Equals(schemaPath + "/simpleType/restriction/annotation/appinfo/enumeration") ||
@@ -897,7 +899,7 @@ namespace jwo220B {
     private static string schemaNamesLock = "";
     private static JSY<string, JSY<string, MfC>> typesByConnection = new JSY<string, JSY<string, MfC>>();
     public static string f = "";
-    private static JSY<string, MfC> types = new JSY<string, MfC>();
+    private JSY<string, MfC> types = new JSY<string, MfC>();
     private static JSY<string, JhS<string>> loadedByConnection = new JSY<string, JhS<string>>();
     private static string loadedLock = "";
 
