@@ -221,8 +221,10 @@ namespace dpp230u {
                       typePrefix = typeName.Substring(0, typeName.IndexOf(':'));
                       typeName = typeName.Substring(typeName.IndexOf(':') + 1);
                     }
-                    simpleType.t = typePrefix;
-                    simpleType.J = typeName;
+                    if (YW.AW(Attribute("base")) == false) {
+                      simpleType.t = typePrefix;
+                      simpleType.J = typeName;
+                    }
                   } else {
                     match = path.ToString().Equals(schemaPath + "/simpleType/restriction/enumeration") || path.ToString().Equals(schemaPath + "/element/simpleType/restriction/enumeration") || path.ToString().Equals(schemaPath + "/simpleType/restriction/annotation/appinfo/enumeration") || path.ToString().Equals(schemaPath + "/element/simpleType/annotation/appinfo/enumeration");
                     if (match) {
