@@ -71,8 +71,8 @@ namespace NetSuiteConnector
         }
 
         /// <summary>
-        /// Copies every field into the target, then sets this object's TableName from the target's
-        /// name and type. The target's own TableName is left unchanged.
+        /// Copies every field into the target, then sets the target's TableName from the copied
+        /// name and type.
         /// </summary>
         public void CopyFrom(ColumnSettings target)
         {
@@ -103,11 +103,11 @@ namespace NetSuiteConnector
             // the copy they hold the same values.
             string name = target.Name;
             if ((target.FieldType.Equals("_multipleSelect") || target.FieldType.Equals("_document") || target.FieldType.Equals("_image") || target.FieldType.Equals("_listRecord") || target.Parent.EndsWith(",name")) && target.Name.EndsWith("_name"))
-                TableName = name.ToLower().Substring(0, name.LastIndexOf('_'));
+                target.TableName = name.ToLower().Substring(0, name.LastIndexOf('_'));
             else if ((Name.IndexOf('_') > 0 && Parent.IndexOf('.') > 0) || ((FieldType.Equals("_multipleSelect") || FieldType.Equals("_document") || FieldType.Equals("_image") || FieldType.Equals("_listRecord")) && Name.IndexOf('_') > -1))
-                TableName = name.ToLower().Substring(0, name.LastIndexOf('_'));
+                target.TableName = name.ToLower().Substring(0, name.LastIndexOf('_'));
             else
-                TableName = Name.ToLower();
+                target.TableName = Name.ToLower();
         }
     }
 }
