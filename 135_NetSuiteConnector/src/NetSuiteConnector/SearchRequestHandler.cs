@@ -232,6 +232,7 @@ namespace NetSuiteConnector
           joinTables = metadataCache.ListEntries;
           customFieldMaps = metadataCache.ListFields;
           fieldMaps = metadataCache.RecordFields;
+          Record.qB("isjoin", "true");
         }
         else
         {
