@@ -37,11 +37,7 @@ namespace dno150U
                 throw PrL.X("Logout", "An account must be specified in order to login to NetSuite.");
             }
 
-            // The body is set and the request passed to L twice in a row; the send below uses
-            // whatever state is left after the second call.
             String soap = "    <logout/>";
-            this.w.e(soap);
-            this.w.L(this.X());
             this.w.e(soap);
             this.w.L(this.X());
 
