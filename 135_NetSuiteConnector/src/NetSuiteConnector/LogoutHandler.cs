@@ -29,11 +29,6 @@ namespace NetSuiteConnector {
       string logoutBody = "    <logout/>";
       EnvelopeBuilder.J(logoutBody);
       EnvelopeBuilder.p(GetPortUrl());
-
-      // The body and port URL are set a second time here; only one request is sent, by the call
-      // inside the try.
-      EnvelopeBuilder.J(logoutBody);
-      EnvelopeBuilder.p(GetPortUrl());
       try {
         String response = EnvelopeBuilder.u();
         ItemList2<string> statusPaths = new ItemList2<string>();
