@@ -29,10 +29,6 @@ namespace dno230Y {
 			string localXML = "    <logout/>";
 			dkp.g(localXML);
 			dkp.J(this.I());
-
-			// The logout body and send step are repeated, so the logout call goes out twice.
-			dkp.g(localXML);
-			dkp.J(this.I());
 			
 			try {
 			  string lcEnvelope = dkp.J();
