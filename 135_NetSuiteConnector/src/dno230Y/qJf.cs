@@ -519,8 +519,8 @@ namespace dno230Y
                     //set the object currency's found in the previous request
 
                     keys = to_combinations.f();
-                    // Every queued combination is cached, even one the rate search did not return,
-                    // which keeps Rate at 0 and converts its amounts to 0.
+                    // A combination the rate search did not return keeps Rate at 0 and is not
+                    // cached, so its amounts stay unchanged.
                     while (keys.TG())
                     {
                         qJf.ExchangeRateEntry aRow = to_combinations.M((string)keys.TF());
@@ -534,7 +534,10 @@ namespace dno230Y
                             aRow.ToCurrency = s_oSubsidiaryCurrencies.M(sPrefix + "_" + aRow.ToSubsidiary);
                         }
 
-                        s_oExchangeRates.H(sPrefix + "_" + aRow.Period + "_" + aRow.Subsidiary + "_" + aRow.ToSubsidiary, aRow);
+                        if (aRow.Rate != 0)
+                        {
+                            s_oExchangeRates.H(sPrefix + "_" + aRow.Period + "_" + aRow.Subsidiary + "_" + aRow.ToSubsidiary, aRow);
+                        }
                     }
                 }
             }
@@ -691,8 +694,8 @@ namespace dno230Y
         }
 
         /// <summary>
-        /// One cache entry per subsidiary and period; Rate stays 0 until a rate is found, or is 1
-        /// when the subsidiary is its own target.
+        /// One cache entry per subsidiary, period and target; Rate stays 0 until a rate is found,
+        /// or is 1 when the subsidiary is its own target.
         /// </summary>
         internal sealed class ExchangeRateEntry
         {
