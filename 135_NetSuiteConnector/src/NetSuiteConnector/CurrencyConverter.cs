@@ -395,8 +395,6 @@ namespace NetSuiteConnector
                           }
                       }
                   }
-                  // Entries that still have rate 0.0 because the search returned no row for them
-                  // are cached too, and their amounts then convert to 0.
                   ItemList<string> missingSubsidiaries = new ItemList<string>();
                   ConnectionStringCursor currencyCursor = pending.J()      ;
                   while (currencyCursor.Ea())
@@ -470,8 +468,12 @@ namespace NetSuiteConnector
                           entry.ConvertedCurrency = subsidiaryCurrencies.w(keyPrefix + entry.ToSubsidiary);
                       }
                       // Entries are cached even when their currency stays unknown, so these pairs
-                      // are not searched again.
-                      exchangeRates.J(keyPrefix + entry.PeriodId + "_" + entry.FromSubsidiary + "_" + entry.ToSubsidiary, entry);
+                      // are not searched again. Entries still at rate 0.0, for which the search
+                      // returned no row, are not cached, so their amounts stay unchanged.
+                      if (entry.Rate != 0.0)
+                      {
+                          exchangeRates.J(keyPrefix + entry.PeriodId + "_" + entry.FromSubsidiary + "_" + entry.ToSubsidiary, entry);
+                      }
                   }
               }
           }
