@@ -733,7 +733,7 @@ namespace NetSuiteConnector
             {
                 return;
             }
-            if (location.StartsWith("../") && !StringUtil.Ot(baseLocation))
+            if ((location.StartsWith("../") || location.StartsWith("./") || (location.IndexOf('/') < 0 && location.IndexOf('\\') < 0 && location.IndexOf(':') < 0)) && !StringUtil.Ot(baseLocation))
             {
                 string resolved = baseLocation;
                 resolved = TextSlicer.l(resolved, 0, resolved.LastIndexOf('/'));
@@ -744,7 +744,7 @@ namespace NetSuiteConnector
                     {
                         resolved = TextSlicer.l(resolved, 0, resolved.LastIndexOf('/'));
                     }
-                    else
+                    else if (!segments[i].Equals("."))
                     {
                         resolved = resolved + "/" + segments[i];
                     }
