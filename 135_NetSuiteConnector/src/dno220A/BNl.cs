@@ -568,7 +568,7 @@ namespace dno220A
             if (ap.uW(location) || ap.uW(namespaceUri)) {
                 return;
             }
-            if (location.StartsWith("../") && !ap.uW(documentLocation)) {
+            if ((location.StartsWith("../") || location.StartsWith("./") || (location.IndexOf('/') < 0 && location.IndexOf('\\') < 0 && location.IndexOf(':') < 0)) && !ap.uW(documentLocation)) {
                 string resolved = documentLocation;
                 resolved = UvU.C(resolved, 0, resolved.LastIndexOf('/'));
                 string[] segments = UvU.y(location, "/");
@@ -576,7 +576,7 @@ namespace dno220A
                     if (segments[index].Equals("..")) {
                         resolved = UvU.C(resolved, 0, resolved.LastIndexOf('/'));
                     }
-                    else {
+                    else if (!segments[index].Equals(".")) {
                         resolved = resolved + "/" + segments[index];
                     }
                 }
