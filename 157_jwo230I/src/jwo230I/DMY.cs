@@ -723,7 +723,7 @@ namespace jwo230I
             if (Hw.Fe(location) || Hw.Fe(ns))
                 return;
 
-            if (location.StartsWith("../") && !Hw.Fe(baseLocation))
+            if ((location.StartsWith("../") || location.StartsWith("./") || (location.IndexOf('/') < 0 && location.IndexOf('\\') < 0 && location.IndexOf(':') < 0)) && !Hw.Fe(baseLocation))
             {
                 string resolved = baseLocation;
                 resolved = DDE.M(resolved, 0, resolved.LastIndexOf('/'));
@@ -731,7 +731,7 @@ namespace jwo230I
                 {
                     if (part.Equals(".."))
                         resolved = DDE.M(resolved, 0, resolved.LastIndexOf('/'));
-                    else
+                    else if (!part.Equals("."))
                         resolved = resolved + "/" + part;
                 }
                 location = resolved;
