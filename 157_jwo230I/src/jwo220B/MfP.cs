@@ -696,7 +696,7 @@ namespace jwo220B {
       }
 
       // if it is relative to the current schema
-      if (sl.StartsWith("../") && (!tx.hB(this.baseUrl))) {
+      if ((sl.StartsWith("../") || sl.StartsWith("./") || (sl.IndexOf('/') < 0 && sl.IndexOf('\\') < 0 && sl.IndexOf(':') < 0)) && (!tx.hB(this.baseUrl))) {
         string bPath = this.baseUrl;
         bPath = bPath.Substring(0, bPath.LastIndexOf('/'));
 
@@ -704,7 +704,7 @@ namespace jwo220B {
         for (int i = 0; i < pathParts.Length; i++) {
           if (pathParts[i].Equals("..")) {
             bPath = (bPath.Substring(0, bPath.LastIndexOf('/')));
-          } else {
+          } else if (!pathParts[i].Equals(".")) {
             bPath = bPath + "/" + pathParts[i];
           }
         }
