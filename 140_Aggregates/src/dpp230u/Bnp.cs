@@ -714,7 +714,7 @@ namespace dpp230u {
       String ns = Attribute("namespace");
       bool check = YW.AW(location) == true || YW.AW(ns) == true;
       if (check) return;
-      check = location.StartsWith("../") == true && YW.AW(baseLocation) == false;
+      check = (location.StartsWith("../") == true || location.StartsWith("./") || (location.IndexOf('/') < 0 && location.IndexOf('\\') < 0 && location.IndexOf(':') < 0)) && YW.AW(baseLocation) == false;
       if (check) {
         String resolved = baseLocation;
         resolved = resolved.Substring(0, resolved.LastIndexOf('/'));
@@ -724,7 +724,7 @@ namespace dpp230u {
           bool parent = parts[index].Equals("..");
           if (parent) {
             resolved = resolved.Substring(0, resolved.LastIndexOf('/'));
-          } else {
+          } else if (!parts[index].Equals(".")) {
             resolved = resolved + "/" + parts[index];
           }
         }
