@@ -197,10 +197,13 @@ namespace dno220A
 
                 // Only the first row and the first remaining record type are paired, which assumes
                 // the filter left exactly one.
-                UHE row = dhu.K(0);
-                BRU recordType = this.recordTypes.K(0);
+                if (dhu.E() > 0)
+                {
+                  UHE row = dhu.K(0);
+                  BRU recordType = this.recordTypes.K(0);
 
-                recordType.J = row.JD("scriptid");
+                  recordType.J = row.JD("scriptid");
+                }
               }
             }
           }
