@@ -3,7 +3,7 @@ using Xunit;
 namespace Backend.Tests.NetSuite135
 {
     /// <summary>
-    /// The field descriptor copy of part 135 derives the short name on the copy, not the source.
+    /// The field descriptor copies of part 135 derive the short name on the copy, not the source.
     /// </summary>
     public class FieldCopyTests
     {
@@ -15,6 +15,11 @@ namespace Backend.Tests.NetSuite135
             source.a(target);
             Assert.Equal("parent", target.u);
             Assert.Equal("", source.u);
+            var column = new global::NetSuiteConnector.ColumnSettings { Name = "Parent_name", FieldType = "_listRecord" };
+            var copy = new global::NetSuiteConnector.ColumnSettings { TableName = "stale" };
+            column.CopyFrom(copy);
+            Assert.Equal("parent", copy.TableName);
+            Assert.Equal("", column.TableName);
         }
     }
 }
