@@ -61,7 +61,7 @@ namespace cia160o
 					{
 						// For the views operation, only names found in the Fbq.G list are kept;
 						// for the tables operation, only names not in it. Any other operation
-						// keeps every name.
+						// keeps no name.
 						skip = (!operation.Equals(ViewsOperation) || u(Fbq.G, tableName, false) <= -1) && (!operation.Equals(TablesOperation) || !(u(Fbq.G, tableName, false) < 0));
 						if (!skip)
 						{

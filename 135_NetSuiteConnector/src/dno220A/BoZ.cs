@@ -86,9 +86,8 @@ namespace dno220A {
       headers.b(name);
       proceed = !(headers.b(name) is string);
        if (!proceed) {
-        // Only the first name=value segment of each header value is kept, so attributes such as
-        // path or expiry are dropped. Example: "JSESSIONID=x; Path=/" adds
-        // "Set-Cookie=JSESSIONID=x; ".
+        // Only the first segment without '=' of each header value is kept, giving one
+        // "name=segment; " entry per header name; attributes such as path or expiry are dropped.
         string[] parts = dno6C.ap.fX(headers.b(name) as string, true, ";");
         foreach (string part in parts) {
          proceed = !(part.IndexOf('=') == -1);
