@@ -633,7 +633,11 @@ namespace dno150W
 					xml.wh (CEu.rE (node.Y));
 				}
 				if (open) {
-					xml.wh ("</" + YY (tagName) + ">");
+					if (prefix.IndexOf ('_') == -1 && !CEu.rD (tablePrefix)) {
+						xml.wh ("</" + tablePrefix + "_" + YY (tagName) + ">");
+					} else {
+						xml.wh ("</" + YY (tagName) + ">");
+					}
 				}
 			} else {
 				bool nested = (tagName.Equals ("Row") || aggregatePaths.Contains (prefix.ToLower ())) && CEu.rD (node.Y);
