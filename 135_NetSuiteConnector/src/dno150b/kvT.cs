@@ -981,7 +981,15 @@ namespace dno150b
 				skip = (!elementName.Equals("Row") && !this.aggregatePaths.Contains(path.ToLower()) && kJe.kx(node.k));
 				if (!skip)
 				{
-					xml.Kl("</" + this.H(elementName) + ">");
+					skip = (path.IndexOf('_') != -1 || kJe.kx(this.tablePrefix));
+					if (!skip)
+					{
+						xml.Kl("</" + this.tablePrefix + "_" + this.H(elementName) + ">");
+					}
+					else
+					{
+						xml.Kl("</" + this.H(elementName) + ">");
+					}
 				}
 				return;
 			}
