@@ -551,7 +551,7 @@ internal class qLc : AqZ
 			flag = IsSupported(((AJK)expression).O());
 			if (flag)
 			{
-				IsSupported(((AJK)expression).d());
+				flag = IsSupported(((AJK)expression).d());
 			}
 		}
 		return flag;
