@@ -62,6 +62,7 @@ namespace dno230Y {
 					// 1000 and 2000, and the remaining 500 are written after the loop.
 					if ((i + 1) % 1000 == 0) {
 						WriteFields(fieldTypes);
+						fieldTypes.Clear();
 						
 						dhh.jK("basereftype");
 						dhh.jK("type");
