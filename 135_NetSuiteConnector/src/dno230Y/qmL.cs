@@ -76,6 +76,12 @@ namespace dno230Y {
 				}
 			} else {
 				filter.yi(criteria);	   
+				filter.yi("\r\n       </platformCore:consolidatedExchangeRateFilter>");
+				dhh.PP("consolidatedexchangeratefilter", filter.ToString());
+				C.Clear();
+				d(new quK(), request, dhh, this);
+				WriteRows();
+				return;
 			}
 
 			// {0} is filled with each period id in turn, so one exchange-rate request is made per
