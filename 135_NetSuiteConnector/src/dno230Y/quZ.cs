@@ -48,14 +48,14 @@ namespace dno230Y {
 		}
 
 		qhu<string> entityxpath = new qhu<string>();
-		entityxpath.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate");
+		entityxpath.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate");
 
     	qhu<string> exceptionxpath = new qhu<string>();
 		// Status details under each rate are read as exceptions, reported per rate.
-		exceptionxpath.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate/status/statusdetail");
+		exceptionxpath.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate/status/statusdetail");
 
     	qhu<string> listNames = new qhu<string>();
-		listNames.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate");
+		listNames.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate");
 
 		loResponse.f(listNames);
 		loResponse.n(exceptionxpath);
