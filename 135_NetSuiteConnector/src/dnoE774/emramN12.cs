@@ -402,7 +402,7 @@ namespace dno220A
 			if(!ap.uW(tableName))
 			{
 				ypq table=dno7b6d.CR.q((lM)e.JH("connection"),null,null,tableName,true,true);
-				if(!ap.Ic(table.pm("other:iscustomtable"),false))
+				if(ap.Ic(table.pm("other:iscustomtable"),false))
 				{
 					throw BiU.A("EnumerationValues","Enumeration values can only be retrieved from native tables in NetSuite. Enumeration information is not available for custom tables.");
 				}
