@@ -265,6 +265,7 @@ namespace DataProviderCore
 					PathCursor parameterLog = null;
 					int valueIndex = 0;
 					int keyCount = 0;
+					bool hasKeyValue = false;
 					columnIndex = 0;
 					flag = columnIndex < columnMap.Length;
 					while (flag)
@@ -478,7 +479,7 @@ namespace DataProviderCore
 							}
 							// Key parts are the column values joined with '\0' separators.
 							// DateTime values use Ticks, so the key does not depend on how the
-							// culture formats dates. Null and DBNull add nothing to the key but
+							// culture formats dates. Null and DBNull add a marker to the key and
 							// are still counted in keyCount.
 							flag = column.Cb();
 							if (flag)
@@ -503,7 +504,12 @@ namespace DataProviderCore
 											{
 												keyBuilder.ch(obj.ToString()).ch('\0');
 											}
+											hasKeyValue = true;
 										}
+									}
+									if (obj == null || obj == DBNull.Value)
+									{
+										keyBuilder.ch('\u0001');
 									}
 									keyCount++;
 								}
@@ -533,8 +539,12 @@ namespace DataProviderCore
 						columnIndex++;
 						flag = columnIndex < columnMap.Length;
 					}
-					// If every key part of a row was null, the key is empty and the row is always
+					// If every key part of a row was null, the key is cleared and the row is always
 					// inserted, never treated as a duplicate.
+					if (keyBuilder != null && !hasKeyValue)
+					{
+						keyBuilder.A(0);
+					}
 					flag = (keyBuilder != null) ? (keyBuilder.i() <= 0) : true;
 					if (!flag)
 					{
