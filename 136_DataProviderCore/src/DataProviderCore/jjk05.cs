@@ -199,6 +199,14 @@ namespace DataProviderCore {
 					}
 					EndRow();
 				}
+				if (error != null)
+				{
+					if (error is MetadataException)
+					{
+						throw (MetadataException)error;
+					}
+					throw new MetadataException("TablesReader", StringUtil.iH(error));
+				}
 			}
 		}
 
@@ -308,7 +316,7 @@ namespace DataProviderCore {
 						}
 						collections.Add(collection);
 						// Clears the feed entry so WriteCollections does not add a duplicate.
-						if (metadataMode && feedCollection != null && feedCollection.url.Equals(collection.url))
+						if (metadataMode && feedCollection != null && collection.url.Equals(r.EndsWith("/") ? StringSlicer.j(r, 0, r.Length - 1) : r))
 						{
 							feedCollection = null;
 						}
