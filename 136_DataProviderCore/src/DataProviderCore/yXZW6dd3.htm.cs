@@ -848,7 +848,7 @@ return y;
 }
 public string Annotations(bool y)
 {
-string r=OutcomeKind()==3?GetField(2).ToJson(y):"";
+string r=OutcomeKind()==3&&GetField(2)!=null?GetField(2).ToJson(y):"";
 return r;
 }
 public void SetInEventHandler(bool y)
