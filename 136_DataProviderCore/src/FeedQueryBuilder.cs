@@ -478,8 +478,9 @@ using DataProviderCore;namespace DataProviderCore {
 				arguments.ch(parameterNames.Jd(index)).ch("='").ch(parameterValues.Jd(index).Replace("'", "''")).ch("'");
 			}
 			SqlParser command = SqlParser.i("EXECUTE " + procedureName + " " + arguments.ToString());
+			RawResultReader reader = null;
 			try{
-				RawResultReader reader = dxr.vM().ap(new Xm(dxr, new nml(command, 1)), new ParameterSet(), 0);
+				reader = dxr.vM().ap(new Xm(dxr, new nml(command, 1)), new ParameterSet(), 0);
 				while(reader.MQ()){
 					for(int index = 0; index < parameterNames.lF(); index++){
 						dxm.bZ(parameterNames.Jd(index), parameterValues.Jd(index));
@@ -495,6 +496,11 @@ using DataProviderCore;namespace DataProviderCore {
 				// Any failure while running or reading the procedure is rethrown as a
 				// QueryException.
 				throw new QueryException(ex);
+			}
+			finally{
+				if(reader != null){
+					reader.MR();
+				}
 			}
 		}
 		
