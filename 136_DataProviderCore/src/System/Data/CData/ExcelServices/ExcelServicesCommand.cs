@@ -270,7 +270,7 @@ public int EndExecuteNonQuery(System.IAsyncResult asyncResult)
 public void SetContextVariable(string variableName, string variableValue)
 {
 	// Names are lower-cased so lookups ignore case.
-	_contextVariables.Add(variableName.ToLower(), variableValue);
+	_contextVariables[variableName.ToLower()] = variableValue;
 }
 
 override protected DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
