@@ -90,11 +90,11 @@ namespace dto150U
             {
                 metadata = ((MxU)(new_metadata.g(q)));
             }
+            string Count = null;
             for (int i = 0; (i < this.rows.I()); i++)
             {
                 MxU values = new MxU();
                 Mft clb1 = ((Mft)(this.rows.e(i)));
-                string Count = null;
                 for (int j = 0; (j < metadata.I()); j++)
                 {
                     if ((i == 0))
@@ -114,7 +114,10 @@ namespace dto150U
                 {
                     // The count column goes after the data columns, and only when the first row
                     // carries odata:count.
-                    keys.N("count", keys.c());
+                    if ((i == 0))
+                    {
+                        keys.N("count", keys.c());
+                    }
                     values.Add(Count);
                 }
                 // Only the last row carries the continuation token, so the caller resumes after
