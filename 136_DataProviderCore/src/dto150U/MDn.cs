@@ -88,8 +88,8 @@ namespace dto150U
                         if ((edition.Equals("sharepointonline") || edition.Equals("online")))
                         {
                             // A fresh sign-in happens only when there is no cached cookie. A
-                            // cached cookie keeps the existing id, which must already be set, or
-                            // the check below throws.
+                            // cached cookie keeps the existing id, or gets a new one if none is
+                            // set yet in this process.
                             string cookie = GetCachedCookie(context);
                             if (MUP.Ak(cookie))
                             {
@@ -102,6 +102,10 @@ namespace dto150U
                                 {
                                     throw nEQ.p("Connection", "The request to SharePoint Online could not be authenticated. {0}", MHQ.O(exp));
                                 }
+                            }
+                            else if (MUP.Ak(connectionId))
+                            {
+                                connectionId = NewConnectionId();
                             }
                             if (MUP.Ak(cookie))
                             {
