@@ -74,6 +74,14 @@ namespace dto150U
                 this.SetOutput("kind", ((Moo)(this.O.W(i))).e);
                 this.PushOutput();
             }
+            if ((this.error != null))
+            {
+                if ((this.error is MfP))
+                {
+                    throw ((MfP)(this.error));
+                }
+                throw new MfP("xml", MUP.bv(this.error));
+            }
         }
 
         /// <summary>
