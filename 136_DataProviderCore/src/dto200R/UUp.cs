@@ -614,6 +614,7 @@ namespace dto200R
 
                 // This flushes the result still held back by cJ, marked as final.
                 ProcessResult(pendingResult, true);
+                pendingResult = null;
                 if (keepPaging)
                 {
                     if (!(Bn.yM(nextPage) || nextPage.StartsWith("http")))
@@ -730,6 +731,7 @@ namespace dto200R
                 else
                 {
                     url = url.Substring(11);
+                    remainingPages = "";
                 }
             }
 
