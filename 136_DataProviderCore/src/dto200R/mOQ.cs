@@ -238,7 +238,7 @@ namespace dto200R {
             }
             else {
                 result = mBO.P(true).K(mBO.P(true).yg(currency),
-                                           this.bottomSelectColumns[index].H(), this.bottomSelectColumns[index].r());
+                                           this.topSelectColumns[index].H(), this.topSelectColumns[index].r());
             }
             return result;
         }
