@@ -278,7 +278,7 @@ namespace dto220g
 			BSa<string> names = new BSa<string>();
 			// Unknown requested types are skipped; any known type without the data makes the
 			// result null.
-			if (propValues == null)
+			if (propValues == null || (propValues.Length > 0 && propValues[0] == null))
 			{
 				bool lockTaken = false;
 				try
