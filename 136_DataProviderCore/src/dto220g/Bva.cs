@@ -64,13 +64,16 @@ namespace dto220g
 		public Bva copy()
 		{
 			// Shallow copy: values are shared, only the key set is new.
-			OrderedDictionary newEntries = new OrderedDictionary(entries.Count);
-			IDictionaryEnumerator iter = entries.GetEnumerator();
-			while (iter.MoveNext())
+			lock (entries)
 			{
-				newEntries.Add(iter.Key, iter.Value);
+				OrderedDictionary newEntries = new OrderedDictionary(entries.Count);
+				IDictionaryEnumerator iter = entries.GetEnumerator();
+				while (iter.MoveNext())
+				{
+					newEntries.Add(iter.Key, iter.Value);
+				}
+				return new Bva(newEntries);
 			}
-			return new Bva(newEntries);
 		}
 	}
 }
