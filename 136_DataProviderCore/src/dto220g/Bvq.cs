@@ -22,14 +22,18 @@ namespace dto220g
 		public void set(string name, object value)
 		{
 			string fullName = Baw.D(name);
-			if (this.tables.containsKey(fullName))
+			Bva omems = tables;
+			lock (omems)
 			{
-				tables.removeKey(fullName);
-				tables.put(fullName, value);
-			}
-			else
-			{
-				tables.put(fullName, value);
+				if (omems.containsKey(fullName))
+				{
+					omems.removeKey(fullName);
+					omems.put(fullName, value);
+				}
+				else
+				{
+					omems.put(fullName, value);
+				}
 			}
 		}
 
