@@ -437,11 +437,11 @@ namespace dto220g {
                 }
                 else
                 {
+                    string count = null;
                     for (int row = 0; row < this.rows.L(); row++)
                        {
                         MelmeTro.ajB values = new MelmeTro.ajB();
                         MelmeTro.afS entry = (MelmeTro.afS)this.rows.M(row);
-                        string count = null;
                         for (int col = 0; col < columnInfo.Length; col++)
                         {
                             MelmeTro.Bda column = columnInfo[col];
@@ -466,7 +466,7 @@ namespace dto220g {
                         // aggregate with an alias.
                         if (!LH.Xf(count) && !LH.Xf(GetCountAlias()))
                         {
-                            columns.BT(GetCountAlias(), columns.M());
+                            if (row == 0) columns.BT(GetCountAlias(), columns.M());
                             values.Add(count);
                         }
 
