@@ -612,7 +612,7 @@ namespace dto230v
 				int questionNodeType = json.n();
 				WSM answers = ReadList(json, "/json/Answer");
 				WSM additional = ReadList(json, "/json/Additional");
-				WSM authority = ReadList(json, "/json/authority");
+				WSM authority = ReadList(json, "/json/Authority");
 				line = "\t\tquestions = " + questions.z();
 				line = line + ", answers = " + answers.z();
 				line = line + ", authority records = " + authority.z();
