@@ -214,12 +214,14 @@ namespace QueryEngine
 
                 byte[] result;
                 // The decrypted array is returned only after all TagSize bytes have been compared.
+                int diff = 0;
                 for (int i = 0; i < context.TagSize; i++)
                 {
-                    if (array2[i] != context.Tag[i])
-                    {
-                        throw new CertificateException(2001, a2);
-                    }
+                    diff |= array2[i] ^ context.Tag[i];
+                }
+                if (diff != 0)
+                {
+                    throw new CertificateException(2001, a2);
                 }
                 result = array;
                 return result;
