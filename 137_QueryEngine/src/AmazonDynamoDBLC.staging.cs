@@ -38,13 +38,14 @@ namespace QueryEngine {
         private ConnectionOptions3 options = new ConnectionOptions3();
 
         /// <summary>
-        /// Only a source that is also an ISessionContext becomes the data connection here.
-        /// Otherwise dataConnection stays null until SetContext supplies one.
+        /// Only an ISessionContext source that is a DataConnection becomes the data connection
+        /// here; any ISessionContext source supplies the options. Otherwise dataConnection stays
+        /// null until SetContext supplies one.
         /// </summary>
         public SysTableConnection (IResultSource source) : base (source, null) {
             if (source is ISessionContext)
             {
-                dataConnection = (DataConnection) source;
+                dataConnection = source as DataConnection;
                 ApplyOptions ((ISessionContext) source);
             }
         }
