@@ -77,7 +77,7 @@ namespace QueryEngine
 					SqlBuilder builder = new SqlBuilder();
 					builder.Py("Executing general addbatch operation.");
 					builder.Py(" Query:");
-					builder.Py(statement.U().ToString());
+					builder.Py(Convert.ToString(statement.U()));
 					builder.Py(".");
 					connection.WriteInfoLog(builder.ToString(), 4);
 				}
@@ -103,7 +103,7 @@ namespace QueryEngine
 					SqlBuilder builder = new SqlBuilder();
 					builder.Py("Executing general addbatch operation.");
 					builder.Py(" Query:");
-					builder.Py(statement.U().ToString());
+					builder.Py(Convert.ToString(statement.U()));
 					builder.Py(".");
 					connection.WriteInfoLog(builder.ToString(), 4);
 				}
@@ -252,8 +252,9 @@ namespace QueryEngine
 					if (executor != null)
 					{
 						array = executor.ExecuteBatch();
-						// The transaction is begun only after the batch has run, while autocommit
-						// is still off.
+						// After the batch has run, while autocommit is still off,
+						// connection.BeginTransaction() calls the source's Close(); on failure the
+						// catch below calls EndTransaction (the source's Reset()) instead.
 						if (autoCommitChanged)
 						{
 							connection.BeginTransaction();
