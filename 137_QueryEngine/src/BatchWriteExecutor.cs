@@ -96,9 +96,9 @@ namespace QueryEngine {
                 }
 
                 request.SetJson(requestPath + "[" + i + "]/PutRequest/Item", item.ToString());
-                // Pending entries are keyed by the request text at this step and mapped to the row
+                // Pending entries are keyed by the item text and mapped to the row
                 // index; unprocessed items are matched back through this map.
-                pendingItems.Put(request.ToString(), i);
+                pendingItems.Put(item.ToString(), i);
             }
 
             // With every row rejected above, no request is sent.
