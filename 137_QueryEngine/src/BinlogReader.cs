@@ -67,9 +67,28 @@ internal class BinlogReader  {
 			source.PN();
 		}
 	}
+	private void FillBuffer(){
+		int remaining=bufferEnd-bufferPos+1;
+		ByteCopy.x(buffer, bufferPos, buffer, 0, remaining);
+		bufferEnd=remaining-1;
+		bufferPos=0;
+		int free=buffer.Length-remaining;
+		int read=source.R(buffer,remaining,free);
+		if (read<free){
+			sourceExhausted=true;
+		}
+		if (read>0){
+			bufferEnd+=read;
+		}
+	}
 	private void EnsureAvailable(int count){
 		int available=bufferEnd-bufferPos+1;
 		bool enough=available>=count;
+		if (!enough&&!sourceExhausted&&bufferPos>0){
+			FillBuffer();
+			available=bufferEnd-bufferPos+1;
+			enough=available>=count;
+		}
 		if (!enough){
 			throw new CdcException((string)null,"Insufficient incoming buffer to read.");
 		}
@@ -226,7 +245,7 @@ internal class BinlogReader  {
 		}
 		check=!integerPart;
 		if (!check){
-			bool started=(builder.C()>0);
+			bool started=(builder.C()>startLength);
 			int group;
 			for (group=0; group<fullGroups; group++){
 				int value=LittleEndianReader.k(bytes,leftoverBytes+group*4);
@@ -247,7 +266,8 @@ internal class BinlogReader  {
 			ByteCopy.x(buffer,bufferPos,integerData,0,integerBytes);
 			byte[] fractionData=new byte[fractionBytes];
 			ByteCopy.x(buffer,(bufferPos+integerBytes),fractionData,0,fractionBytes);
-			bool check=((integerData[0]&128)!=0);
+			byte[] signData=(integerBytes>0 ? integerData : fractionData);
+			bool check=((signData[0]&128)!=0);
 			if (!check){
 				negative=true;
 				int index;
@@ -258,7 +278,7 @@ internal class BinlogReader  {
 					fractionData[index]=(byte)(~fractionData[index]);
 				}
 			}
-			integerData[0]=(byte)(integerData[0]&127);
+			signData[0]=(byte)(signData[0]&127);
 			SqlBuilder text= new SqlBuilder((negative ? "-" : ""));
 			int integerDigits=AppendDecimalDigits(text,integerData,(precision-scale),true);
 			check=(integerDigits==0);
@@ -485,7 +505,9 @@ internal class BinlogReader  {
 				formatDescription=(FormatDescriptionEvent)evt;
 				bool skipAhead=(startPosition>4);
 				if (skipAhead){
-					filePosition=startPosition;
+					while (filePosition<startPosition){
+						Skip(Math.Min(startPosition-filePosition,buffer.Length));
+					}
 				}
 			}
 			else if ((eventType==16)){
@@ -817,6 +839,7 @@ internal class BinlogReader  {
 		case 17:
 		case 18:
 		case 19: return 1;
+		case 255: return 1;
 		case 13: return 0;
 		default: return 0;
 		}
@@ -924,31 +947,24 @@ internal class BinlogReader  {
 			int minute=0;
 			int second=0;
 			int fraction=0;
-			int length=ReadUInt8();
-			check=(length==0);
-			if (!check){
-				bool valid=(length==4 || length==7 || length==11);
-				if (!valid){
-					throw new Exception("Invalid binary length for type "+type);
-				}
-				year=ReadUInt16();
-				month=ReadUInt8();
-				day=ReadUInt8();
-				check=(length >= 7);
-				if (check){
-					hour=ReadUInt8();
-					minute=ReadUInt8();
-					second=ReadUInt8();
-				}
-				check=(length==11);
-				if (check){
-					fraction=ReadInt32();
-				}
-				return new DateTimeParts(year,month,day,hour,minute,second,fraction);
+			check=(type==7);
+			if (check){
+				return new TimestampParts(ReadInt32(),0);
 			}
-			else{
+			long packedValue=ReadInt64();
+			check=(packedValue==0);
+			if (check){
 				return DateTimeParts.Zero;
 			}
+			long datePart=packedValue/1000000;
+			long timePart=packedValue%1000000;
+			year=(int)(datePart/10000);
+			month=(int)((datePart%10000)/100);
+			day=(int)(datePart%100);
+			hour=(int)(timePart/10000);
+			minute=(int)((timePart%10000)/100);
+			second=(int)(timePart%100);
+			return new DateTimeParts(year,month,day,hour,minute,second,fraction);
 		}
 		case 18:
 		{
