@@ -152,11 +152,12 @@ namespace QueryEngine {
                 return new ResultSetReader(builder.ho(context.Table, false));
             }
 
-            IResultCursor cursor = QueryRows(table);
+            connection.WriteInfoLog("Query data from BulkRows table:" + table.g(), 3);
 
-            // GetConnection resolves the table a second time. For a "#CACHE" name this asks the
-            // owner for another cache connection.
-            IExecutionSource source = GetConnection(table);
+            IResultCursor cursor = context.Connection.oG(new DbRequest(CommandParameter.A("SELECT * FROM " + GetQuotedName(context)), 1));
+
+            // The cursor is read through the same source that produced it.
+            IExecutionSource source = context.Connection;
 
             DataReader reader = source.lu(cursor, null, 0);
 
@@ -525,7 +526,7 @@ namespace QueryEngine {
                         }
                     }
 
-                    return new ColumnSchemaResult(page, AppendResultColumns(null));
+                    return new ColumnSchemaResult(page, connection.GetTransactionHelper().GetResultInfoColumns().ToArrayOf(typeof(IColumnInfo)));
                 }
             } catch (Exception ex) {
                 throw new CdcException("", StringUtil.jE(ex), ex);
