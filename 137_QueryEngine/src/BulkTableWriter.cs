@@ -273,18 +273,18 @@ namespace QueryEngine
                         if (this.Logger != null) this.Logger.WriteEntry(DatabaseMetaDataBase.LogLevelVerbose, "[" + Connection.GetQueryId() + "|Q-Id]\t[SQL |Bulk  ] ", "Begin updating duplicate rows.", "SQL ", "Bulk  ");
                         ConnectionContext context = this.Connection.GetConnectionContext();
 
-                        // Use write mode 3 when updates are supported, otherwise write mode 5.
+                        // Use write mode 5 when updates are supported, otherwise write mode 3.
                         BulkWriterBase updater;
-                        // Mode 3 is used for the update pass unless OtherDmlHandling is 3 or the
+                        // Mode 5 is used for the update pass unless OtherDmlHandling is 3 or the
                         // connection context does not list UPDATE among its supported actions. In
-                        // those cases mode 5 is used instead.
+                        // those cases mode 3 is used instead.
                         if (options.OtherDmlHandling != 3 && StringUtil.ContainsIgnoreCase(context.SupportedActions, "UPDATE"))
                         {
-                            updater = this.CreateWriter(options, 3);
+                            updater = this.CreateWriter(options, 5);
                         }
                         else
                         {
-                            updater = this.CreateWriter(options, 5);
+                            updater = this.CreateWriter(options, 3);
                         }
 
                         updater.SetOwner(this);
@@ -301,8 +301,7 @@ namespace QueryEngine
                 // [finish] perform commit
                 if (options.UseTransaction)
                 {
-                    // A failed commit is only logged and does not undo the write. The result is
-                    // still returned.
+                    // A failed commit is logged and rethrown, so the backed up table is restored.
                     try
                     {
                         this.Connection.Commit();
@@ -310,6 +309,7 @@ namespace QueryEngine
                     catch (System.Exception ex)
                     {
                         if (this.Logger != null) this.Logger.WriteEntry(DatabaseMetaDataBase.LogLevelVerbose, "[" + Connection.GetQueryId() + "|Q-Id]\t[SQL |Bulk  ] ", "Commit the cleanup actions is failed. Error:" + StringUtil.GetErrorMessage(ex), "SQL ", "Bulk  ");
+                        throw;
                     }
                 }
             }
@@ -583,8 +583,16 @@ namespace QueryEngine
                 if (columns[i].GetDataType() == 16 || columns[i].GetDataType() == 23)
                 {
                     // Character columns (types 16 and 23) are widened by the size multiplier. For
-                    // example, a width of 50 with a multiplier of 4 becomes 200.
-                    definition.Size = "" + (columns[i].GetSize() * options.SizeMultiplier);
+                    // example, a width of 50 with a multiplier of 4 becomes 200. A width of -1 is
+                    // written as the largest int value.
+                    if (columns[i].GetSize() == -1)
+                    {
+                        definition.Size = "" + int.MaxValue;
+                    }
+                    else
+                    {
+                        definition.Size = "" + (columns[i].GetSize() * options.SizeMultiplier);
+                    }
                 }
                 // Map unsigned columns.
                 if (StringUtil.ToBoolean(column.GetProperty("isUnsigned"), false))
@@ -1121,10 +1129,10 @@ namespace QueryEngine
             if (integerTypes == null)
             {
                 integerTypes = new ItemList<int>();
-                // A 64-bit source against a 32-bit target comes later in this list, so it flags a
+                // A double source against a real target comes later in this list, so it flags a
                 // type change. The reverse order never does.
-                integerTypes.Add(15); // 64-bit integer
-                integerTypes.Add(8); // 32-bit integer
+                integerTypes.Add(15); // real (single precision)
+                integerTypes.Add(8); // double
             }
 
             // check whether the source type narrows into the destination type.
@@ -1466,8 +1474,8 @@ namespace QueryEngine
                         writer = new TempTableBulkInsert(this.Connection, this.Logger, this.BatchSize);
                         break;
                     case 5:
-                        // Mode 5 is the fallback for updating duplicates when UPDATE statements
-                        // cannot be used.
+                        // Mode 5 updates duplicates with UPDATE statements when the connection
+                        // supports them.
                         writer = new DuplicateRowUpdater(this.Connection, this.Logger, this.BatchSize);
                         break;
                     default:
@@ -1547,9 +1555,9 @@ namespace QueryEngine
                     int index = merged.IndexOf(target);
                     if (index > -1)
                     {
-                        // A rename keeps every property of the target column, so this replaces the
-                        // entry with an equal copy.
-                        merged.ReplaceAt(index, IColumnInfo.Create(target, target.GetSourceName(), target.GetCatalogName(), target.GetSchemaName(), target.GetTableName(), target.GetTableAlias(), target.GetName(), target.GetAlias(), target.GetDataType(), target.GetDataTypeName(), target.GetSize(), target.GetPrecision(), target.GetScale(), target.IsNullable(), target.IsReadOnly(), target.IsAutoIncrement(), target.IsUnique(), target.IsHidden(), target.IsKey(), target.IsLong(), target.IsRowVersion(), target.IsExpression()));
+                        // A rename keeps every property of the target column except its name, which
+                        // takes the source alias.
+                        merged.ReplaceAt(index, IColumnInfo.Create(target, target.GetSourceName(), target.GetCatalogName(), target.GetSchemaName(), target.GetTableName(), target.GetTableAlias(), mapping.Source.GetAlias(), mapping.Source.GetAlias(), target.GetDataType(), target.GetDataTypeName(), target.GetSize(), target.GetPrecision(), target.GetScale(), target.IsNullable(), target.IsReadOnly(), target.IsAutoIncrement(), target.IsUnique(), target.IsHidden(), target.IsKey(), target.IsLong(), target.IsRowVersion(), target.IsExpression()));
                     }
                 }
 
