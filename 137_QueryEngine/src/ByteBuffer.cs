@@ -116,15 +116,14 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Despite its name, end is passed as a count when the buffer is empty but as an end index
-		/// when appending; the two agree only for start 0.
+		/// end is an exclusive end index whether the buffer is empty or appended to.
 		/// </summary>
 		public ByteBuffer SetOrAppendRange(byte[] source, int start, int end)
 		{
 			ByteBuffer result;
 			if (length == 0)
 			{
-				result = this.SetContent(source, start, end);
+				result = this.SetContent(source, start, end - start);
 			}
 			else
 			{
