@@ -28,10 +28,10 @@ namespace QueryEngine {
 
             foreach (string key in keys) {
                 // An entry can be removed between taking the key snapshot and this lookup. In that
-                // case the lookup returns null and the check below would throw.
+                // case the lookup returns null and the entry is skipped.
                 TimeoutWatch entry = cache.GetEntry(key);
 
-                if (entry.IsTimedOut()) {
+                if (entry != null && entry.IsTimedOut()) {
                     cache.Remove(key);
                 }
             }
