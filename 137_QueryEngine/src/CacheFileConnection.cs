@@ -37,10 +37,10 @@ namespace QueryEngine {
                     file.Delete();
                 } catch (Exception ex) {
                     throw ErrorFactory2.g("CacheException", "The metadata used for additional design-time integration could not be loaded.", new object[] { ex.Message });
-                }
-
-                if (session != null) {
-                    session.os();
+                } finally {
+                    if (session != null) {
+                        session.os();
+                    }
                 }
             }
 
