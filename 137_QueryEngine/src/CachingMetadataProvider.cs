@@ -25,7 +25,10 @@ namespace QueryEngine
 
 		public override void LoadMetadata()
 		{
-			((SchemaReaderBase2)source).LoadMetadata();
+			if (source is SchemaReaderBase2)
+			{
+				((SchemaReaderBase2)source).LoadMetadata();
+			}
 		}
 
 		public override void LoadCatalogs()
