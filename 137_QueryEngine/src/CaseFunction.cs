@@ -94,9 +94,9 @@ namespace QueryEngine {
 				}
 				else {
 					if ((args[(index + 1)].GetSource() != null)) {
-						// A column source replaces the accumulated type outright instead of
-						// promoting it.
-						type = args[(index + 1)].GetSource().mm();
+						// A column source is promoted into the accumulated type like any other
+						// THEN value.
+						type = PromoteType(type, args[(index + 1)].GetSource().mm());
 					}
 				}
 			}
