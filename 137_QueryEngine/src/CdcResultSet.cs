@@ -377,8 +377,9 @@ internal class CdcResultSet : DataReader
                 // Ticks from 0001-01-01 to the Unix epoch, so adding seconds gives a .NET time.
                 var epochTicks = 621355968000000000L;
                 var ticksPerMillisecond = 10000L;
-                // Nanos is treated as milliseconds here, scaled by ticks per millisecond.
-                result = new TimeValueBox(epochTicks + stamp.Seconds * 1000L * ticksPerMillisecond + stamp.Nanos * ticksPerMillisecond);
+                // The fraction holds microseconds, the same value DATETIME keeps as Microsecond;
+                // each microsecond is 10 ticks.
+                result = new TimeValueBox(epochTicks + stamp.Seconds * 1000L * ticksPerMillisecond + stamp.Nanos * 10L);
                 break;
               }
               result = this.helpers.ty(value, null);
