@@ -604,13 +604,14 @@ namespace QueryEngine {
 			else
 			{
 				encoded = null;
-				// The unset-certificate path reads the value as an integer, not as text, unlike
-				// the certificate path above.
-				if (m.GetInt() != 0)
+				// The unset-certificate path reads the value as text, like the certificate path
+				// above, and encodes it through a temporary certificate.
+				if (!ByteStringHelper.IsEmpty(m.GetValue()))
 				{
-					encoder = new KeyUsageEncoder();
-					encoder.Data = ByteStringHelper.IntToBytes(m.GetInt(), 2);
-					encoded = encoder.Encode();
+					Certificate usageCert = new Certificate();
+					usageCert.SetCanEdit(true);
+					usageCert.SetKeyUsageFromText(m.GetValue());
+					encoded = usageCert.GetExtensionValue("2.5.29.15");
 				}
 				SetCustomExtension("2.5.29.15", encoded);
 			}
