@@ -498,7 +498,7 @@ namespace QueryEngine
 			bool result = false;
 			for (int i = 0; i < entries.Count; i++)
 			{
-				if (GetEntry(i).KeyMaterial != null && GetEntry(i).KeyMaterial.O())
+				if (GetEntry(i).KeyMaterial != null && !GetEntry(i).KeyMaterial.O())
 				{
 					KeyMaterial publicKey = GetEntry(i).KeyMaterial.z();
 					for (int j = 0; j < entries.Count; j++)
