@@ -228,8 +228,8 @@ namespace QueryEngine {
                     System.Security.Cryptography.DSAParameters dsaParameters = (System.Security.Cryptography.DSAParameters)GetDsaParameters(issuer);
                     byte[] rawSignature = QueryEngine.CryptoHelper.SignData(dsaParameters, certificate.TbsCertificate.Encode(), "SHA1");
                     DsaSignature dsaSignature = new DsaSignature();
-                    dsaSignature.RValue.Value = ByteStringHelper.SubArray(rawSignature, 0, 20);
-                    dsaSignature.SValue.Value = ByteStringHelper.SubArray(rawSignature, 20, 20);
+                    dsaSignature.RValue.Value = ByteStringHelper.SubArray(rawSignature, 0, rawSignature.Length / 2);
+                    dsaSignature.SValue.Value = ByteStringHelper.SubArray(rawSignature, rawSignature.Length / 2, rawSignature.Length / 2);
                     signature = dsaSignature.Encode();
                 }
                 else if (issuer.GetKeyAlgorithmCode() == KeyTypeEcdsa) {
@@ -294,7 +294,7 @@ namespace QueryEngine {
 
             if (issuer.GetKeyAlgorithmCode() == KeyTypeRsa) {
                 rsaParameters = (System.Security.Cryptography.RSAParameters)GetRsaParameters(issuer);
-                valid = QueryEngine.CryptoHelper.VerifyData(rsaParameters, signature, data, MapSignatureOidToHash(algorithmOid));
+                valid = QueryEngine.CryptoHelper.VerifyData(rsaParameters, ByteStringHelper.SubArray(signature, 1, signature.Length - 1), data, MapSignatureOidToHash(algorithmOid));
             }
             else if (issuer.GetKeyAlgorithmCode() == KeyTypeDsa) {
                 dsaParameters = (System.Security.Cryptography.DSAParameters)GetDsaParameters(issuer);
