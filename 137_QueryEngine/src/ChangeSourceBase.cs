@@ -673,8 +673,8 @@ namespace QueryEngine
 
 		/// <summary>
 		/// test_decoding rows are filtered by their "table name: " prefix. wal2json is restricted
-		/// server-side with add-tables. Including lsn equal to the start here brings back the last
-		/// row of the start xid again.
+		/// server-side with add-tables. The lsn bound is strict, so rows at the start lsn are
+		/// left out.
 		/// </summary>
 		protected internal override String BuildChangesQuery(String a, TableInfo b, String d, String e)
 		{
@@ -685,7 +685,7 @@ namespace QueryEngine
 				f = StringUtil.IsNullOrEmpty(e);
 				if (!f)
 				{
-					return StringUtil.Format("SET quote_all_identifiers TO ON; select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn >= '{1}' and data like '{2}%'", new string[]{QuoteLiteral(a), QuoteLiteral(e), QuoteLiteral(g)});
+					return StringUtil.Format("SET quote_all_identifiers TO ON; select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn > '{1}' and data like '{2}%'", new string[]{QuoteLiteral(a), QuoteLiteral(e), QuoteLiteral(g)});
 				}
 
 				return StringUtil.Format("SET quote_all_identifiers TO ON; select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where data like '{1}%'", new string[]{QuoteLiteral(a), QuoteLiteral(g)});
