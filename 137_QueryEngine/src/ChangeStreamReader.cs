@@ -76,6 +76,8 @@ namespace QueryEngine
       if (upstream == null)
         return false;
 
+      while (true)
+      {
       if (_pending == null || _pending.Count == 0)
       {
         if (upstream.HasRows())
@@ -88,11 +90,11 @@ namespace QueryEngine
             dataSourceIndex = sourceColumns.IndexOfColumnByName("data", null);
           }
           string line = (string)upstream.GetValue(dataSourceIndex);
-          // One upstream line may give several records, or none, in which case it recurses to the
+          // One upstream line may give several records, or none, in which case it moves on to the
           // next line.
           _pending = decoder.ParseLine(line);
           if (_pending.Count == 0)
-            return this.HasRows();
+            continue;
         }
       }
 
@@ -108,11 +110,11 @@ namespace QueryEngine
       // Without the deleted column only inserts (0), updates (1) and commits (4) are returned;
       // deletes (2) are skipped.
       if (!_hasDeletedColumn && record.Kind != 0 && record.Kind != 1 && record.Kind != 4)
-        return this.HasRows();
+        continue;
 
       // Kind 3 is never returned.
       if (record.Kind == 3)
-        return this.HasRows();
+        continue;
 
       // Commit records count toward RowCount only under the wal2json decoder.
       if (record.Kind != 4 || decoder is Wal2JsonDecoder)
@@ -120,6 +122,7 @@ namespace QueryEngine
 
       CurrentRecord = record;
       return true;
+      }
     }
 
     public bool IsNull(int ordinal)
