@@ -140,14 +140,14 @@ namespace QueryEngine
 				if (excludeSequence)
 				{
 					sourceColumns = source.GetColumns();
-					// Assumes exactly one column matches options.evh. With none, the last write
+					// Assumes the sequence column was found. Without it, the last write
 					// overruns the array.
 					reduced = new IColumnInfo[sourceColumns.Length - 1];
 					index = 0;
 					position = 0;
 					for (; index < sourceColumns.Length; index++)
 					{
-						if (StringUtil.Ay(sourceColumns[index].mf(), options.evh))
+						if (index == sequenceIndex)
 						{
 							continue;
 						}
@@ -191,6 +191,10 @@ namespace QueryEngine
 		public int FieldCount()
 		{
 			int result = source.FieldCount();
+			if (excludeSequence)
+			{
+				result--;
+			}
 			return result;
 		}
 
