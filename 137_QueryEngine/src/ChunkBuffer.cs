@@ -29,7 +29,7 @@ namespace QueryEngine
             bufferedLength -= readBuffer.Length();
             byte[] result;
             if (readBuffer.GetRawBuffer().Length == count)
-                result = readBuffer.GetRawBuffer();
+                result = readBuffer.ToArray();
             else
                 result = readBuffer.ToArray();
             return result;
