@@ -213,6 +213,7 @@ namespace QueryEngine {
 				}
 				if (matched == null && matchedIndex != -1) {
 					matched = (RecipientInfo) envelopedData.RecipientInfos.GetItem(matchedIndex);
+					certificateIndex = certificates.Count - 1;
 				}
 				if (matched == null) {
 					string detail = "This certificate cannot be used to decrypt this message. The message can be decrypted with one of the following certificates:" + unmatchedRecipients;
@@ -276,7 +277,7 @@ namespace QueryEngine {
 							IntPtr keyHandle = recipientCertificate.GetHandle();
 							NativeRsaDecryptor nativeDecryptor = new NativeRsaDecryptor();
 							nativeDecryptor.SetKeyHandle(keyHandle);
-							secretKey = nativeDecryptor.Decrypt(encryptedKey, useOaep, oaepLabel, hashName, hashName);
+							secretKey = nativeDecryptor.Decrypt(encryptedKey, useOaep, oaepLabel, hashName, maskHashName);
 						} else {
 							throw new CertificateException(10192, "Unable to decrypt data (No private keys)");
 						}
