@@ -19,8 +19,8 @@ namespace QueryEngine {
             if (!left.isPrimary && right.isPrimary) {
                 return 1;
             }
-            string leftName = left.GetColumnName().ToLower();
-            string rightName = right.GetColumnName().ToLower();
+            string leftName = (left.GetColumnName() ?? string.Empty).ToLower();
+            string rightName = (right.GetColumnName() ?? string.Empty).ToLower();
             return StringUtil.wt(leftName, rightName);
         }
         public string GetColumnName() {
