@@ -15,7 +15,7 @@ namespace QueryEngine
 				bool f = !left.IsRoot() && !right.IsRoot();
 				if (!f)
 				{
-					return -1;
+					return left.IsRoot() ? -1 : 1;
 				}
 
 				int result = IdentifierUtil.CompareCaseInsensitive(left.GetTag(), right.GetTag());
