@@ -9,6 +9,9 @@ namespace QueryEngine {
 		// Stored string builder for partial result calculation.
 		private SqlBuilder builder;
 
+		// True when the builder was emptied by a reset and no item has been written since.
+		private bool emptied;
+
 		/// <summary>
 		/// Initializes an instance of LIST function result.
 		/// </summary>
@@ -54,6 +57,9 @@ namespace QueryEngine {
 			if (builder == null) {
 				builder = new SqlBuilder();
 			}
+			else if (emptied) {
+				emptied = false;
+			}
 			else {
 
 				// Build the delimeter
@@ -86,6 +92,7 @@ namespace QueryEngine {
 				// either copy stay separate.
 				a.builder = new SqlBuilder();
 				a.builder.Py(builder.ToString());
+				a.emptied = emptied;
 			}
 
 			CounterValue b = a;
@@ -101,6 +108,7 @@ namespace QueryEngine {
 				// The builder is emptied but kept, so after a reset HasValue stays false and
 				// GetValue returns an empty string rather than null.
 				builder.W(0);
+				emptied = true;
 			}
 		}
 
