@@ -73,8 +73,8 @@ internal sealed partial class CongestionController {
             ackedBytes += packet.PacketSize;
 
             if (ackedBytes >= congestionWindow) {
+                ackedBytes -= congestionWindow;
                 congestionWindow += maxDatagramSize;
-                ackedBytes -= maxDatagramSize;
             }
         }
 
