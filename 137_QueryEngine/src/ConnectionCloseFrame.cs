@@ -63,7 +63,7 @@ namespace QueryEngine
         /// <param name="buffer">The output buffer.</param>
         public override void Write(QuicBuffer buffer)
         {
-            if (this.FrameType == 0) //Application
+            if (this.frameType != 28) //Application
             {
                 buffer.k(29);
                 buffer.WriteVarInt(this.ErrorCode);
