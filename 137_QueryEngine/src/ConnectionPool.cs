@@ -143,11 +143,11 @@ namespace QueryEngine
 				Destroy(connection);
 				return;
 			}
-			// When pooling is off, the connection is closed but not removed from the tracked set,
-			// so openCount stays as it is.
+			// When pooling is off, the connection is closed and removed from the tracked set,
+			// so openCount drops.
 			if (!settings.IsPooled)
 			{
-				connection.Close();
+				Destroy(connection);
 				return;
 			}
 			// The InUse state marks a connection as broken, as the validation failure in
@@ -187,15 +187,17 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// The semaphore count is not reduced here, so later waits can be signaled with the queue
-		/// empty.
+		/// Each destroyed connection also takes one semaphore permit, so the count stays matched
+		/// with the queue.
 		/// </summary>
 		public void DestroyIdleConnections()
 		{
 			lock (idleConnections)
 			{
-				foreach (PooledConnection item in idleConnections)
+				while (idleConnections.Count > 0 && available.WaitOne(0))
 				{
+					PooledConnection item = idleConnections.Dequeue();
+					Interlocked.Decrement(ref idleCount);
 					try
 					{
 						Destroy(item);
@@ -204,8 +206,6 @@ namespace QueryEngine
 					{
 					}
 				}
-				idleConnections.Clear();
-				Interlocked.Exchange(ref idleCount, 0);
 			}
 		}
 
@@ -393,8 +393,8 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Opens the replacement before destroying the old one, so an open failure leaves the old
-		/// connection tracked.
+		/// Opens the replacement before destroying the old one; an open failure closes the
+		/// replacement and destroys the old connection.
 		/// </summary>
 		private PooledConnection Replace(PooledConnection a)
 		{
@@ -405,11 +405,27 @@ namespace QueryEngine
 			connection.SetConnectionTag(connectionTag);
 			connection.ImportSettings(properties);
 			((DataConnection)connection).GetConnectionOptions().S(((DataConnection)a).GetConnectionOptions().R());
-			connection.Open();
+			try
+			{
+				connection.Open();
+			}
+			catch (Exception)
+			{
+				try
+				{
+					connection.Close();
+				}
+				catch (Exception)
+				{
+				}
+				Destroy(a);
+				throw;
+			}
 			lock (connections)
 			{
 				Destroy(a);
 				connections.Add((object)connection);
+				Interlocked.Increment(ref openCount);
 			}
 			return connection;
 		}
