@@ -222,8 +222,8 @@ internal class ConnectionPoolManager : IPoolManager {
 		ConnectionPool oCon = con.GetPoolEntry();
 		if (oCon != null) {
             // The cleanup timer starts on the first return to any pool and then ticks every 3000
-            // ms. It locks on pools, whereas the table swap locks syncRoot.
-            lock (pools) {
+            // ms. It locks on syncRoot, as the table swap does.
+            lock (syncRoot) {
                 if (timer == null) {
                     // start timing
                     timer = new System.Threading.Timer(CleanupIdlePools,
@@ -266,7 +266,7 @@ internal class ConnectionPoolManager : IPoolManager {
 		}
         // The pool is shut down before it is removed, so a caller still holding it sees IsShutdown
         // and retries. Idle connections are destroyed last.
-        lock (pools) {
+        lock (syncRoot) {
 		    if (pools.ContainsKey(key)) {
 			    ConnectionPool gPool = pools.Get(key);
 			    gPool.Shutdown();
@@ -281,7 +281,7 @@ internal class ConnectionPoolManager : IPoolManager {
 	/// which includes having no pools at all, stops and clears the timer.
 	/// </summary>
 	public static void CleanupIdlePools(object stateInfo) {
-        lock (pools) {
+        lock (syncRoot) {
 		    int uncontrolledConnections = 0;
 		    if (pools.Count == 0) {
 		    } else {
