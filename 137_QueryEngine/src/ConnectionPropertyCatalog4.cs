@@ -26,10 +26,10 @@ internal sealed class ConnectionPropertyCatalog4 : Connector {
         // Field 3 is the default value, always stored as text. An empty string means no default is
         // listed. Boolean defaults appear as both "true" and "True" ("false" and "False"
         // likewise), so readers must compare without regard to case.
-        metadata[3]="AwsRootkey";
+        metadata[3]="AwsRootKeys";
         // Field 4 lists the allowed values, separated by commas with no spaces. Empty means any
         // value is accepted. The default in field 3 is expected to be one of these entries; here
-        // it is the last entry.
+        // it is the third entry.
         metadata[4]="Auto,ADFS,AwsRootKeys,AwsIAMRoles,AwsEC2Roles,AwsMFA,AwsCredentialsFile,Okta,TemporaryCredentials,PingFederate,AwsCognitoBasic,AwsCognitoSrp,AwsRootkey";
         // Field 5 is the description shown to the user. Many records in the second half of the
         // table leave it empty.
