@@ -38,7 +38,7 @@ string[] _af = new string[3743];
 			// Field 3 is the default value as text. An empty string means no default is given.
 			// Boolean defaults appear as both "True" and "true" in this catalogue, so any
 			// comparison must ignore case.
-			_af[3] = "AwsRootkey";
+			_af[3] = "AwsRootKeys";
 			// Field 4 lists the allowed values, separated by commas with no spaces. An empty
 			// string means the setting is free-form. The default in field 3 appears in this list,
 			// so a picker built from the list can show the default as selected.
