@@ -27,11 +27,11 @@ namespace QueryEngine
             // The catalog is one flat list of strings with no row objects. Every setting takes
             // exactly 19 consecutive strings, so field f of the row that starts at position r is
             // element r + f. For example, the AuthScheme row fills elements 0 to 18, and its
-            // default "AwsRootkey" sits at index 3. The AutoCache row starts at 19, so its default
+            // default "AwsRootKeys" sits at index 3. The AutoCache row starts at 19, so its default
             // "false" is at 22, and its label "Auto Cache" is at 20.
             var properties = new System.Collections.Generic.List<string>()
             {
-                "AuthScheme", "Auth Scheme", "string", "AwsRootkey", "Auto,ADFS,AwsRootKeys,AwsIAMRoles,AwsEC2Roles,AwsMFA,AwsCredentialsFile,Okta,TemporaryCredentials,PingFederate,AwsCognitoBasic,AwsCognitoSrp,AwsRootkey", "The scheme used for authentication. Accepted entries are: Auto, , AwsRootKeys , AwsIAMRoles , AwsEC2Roles , AwsMFA , ADFS, Okta, PingFederate , AwsCredentialsFile , AwsCognitoBasic , AwsCognitoSrp.", "false", "AWS Authentication", "true", "", "1", "3", "", "", "", "AuthScheme", "RequiredBasic", "", "",
+                "AuthScheme", "Auth Scheme", "string", "AwsRootKeys", "Auto,ADFS,AwsRootKeys,AwsIAMRoles,AwsEC2Roles,AwsMFA,AwsCredentialsFile,Okta,TemporaryCredentials,PingFederate,AwsCognitoBasic,AwsCognitoSrp,AwsRootkey", "The scheme used for authentication. Accepted entries are: Auto, , AwsRootKeys , AwsIAMRoles , AwsEC2Roles , AwsMFA , ADFS, Okta, PingFederate , AwsCredentialsFile , AwsCognitoBasic , AwsCognitoSrp.", "false", "AWS Authentication", "true", "", "1", "3", "", "", "", "AuthScheme", "RequiredBasic", "", "",
                 "AutoCache", "Auto Cache", "bool", "false", "", "Automatically caches the results of SELECT queries into a cache database specified by either CacheLocation or both of CacheConnection and CacheProvider .", "false", "Caching", "true", "", "1", "40", "", "", "", "AutoCache", "", "", "",
                 "AutoDetectIndex", "Auto Detect Index", "bool", "True", "", "A boolean indicating if secondary indexes should be automatically detected based on the query used.", "false", "", "true", "", "", "", "", "", "", "AutoDetectIndex", "", "", "",
                 "AWSAccessKey", "AWS Access Key", "string", "", "", "Your AWS account access key. This value is accessible from your AWS security credentials page.", "true", "AWS Authentication", "true", "SENSITIVE", "5", "3", "AuthScheme=AwsRootKeys,AwsIAMRoles,TemporaryCredentials", "", "", "AWSAccessKey", "RequiredBasic", "", "",
