@@ -61,9 +61,9 @@ namespace QueryEngine
 				case 9:
 					return 18;
 				default:
-					// Unknown types share slot 0 with type 1, so their entries can overwrite each
-					// other.
-					return 0;
+					// Unknown types share slot 1, which no known type uses, so their entries can
+					// only overwrite each other.
+					return 1;
 			}
 		}
 
