@@ -127,8 +127,8 @@ namespace QueryEngine
 
         public override int GetHashCode()
         {
-            // The hash comes from the base, not from the fields Equals compares.
-            int x = base.GetHashCode();
+            // The hash comes from the fields Equals compares.
+            int x = unchecked(((name == null ? 0 : name.GetHashCode()) * 31 + (domain == null ? 0 : domain.GetHashCode())) * 31 + (path == null ? 0 : path.GetHashCode()));
             return x;
         }
 
