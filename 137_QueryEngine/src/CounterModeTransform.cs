@@ -10,6 +10,7 @@ namespace QueryEngine
     internal sealed class CounterModeTransform : ICryptoTransform, IDisposable
     {
         private long counter;
+        private long blockPosition;
         private bool encrypting;
         private uint[] keySchedule = new uint[64];
         private int roundCount = 10;
@@ -242,7 +243,7 @@ namespace QueryEngine
             {
                 Array.Copy(a, b, workBlock, 0, 16);
                 b += 16;
-                if (j % (rekeyInterval / 16) == 0 && j != 0)
+                if ((blockPosition + j) % (rekeyInterval / 16) == 0 && j != 0)
                 {
                     counter += 1L;
                     EncryptCounter();
@@ -265,11 +266,12 @@ namespace QueryEngine
             }
             // Checked again after the loop, so a refresh falling on the boundary applies before
             // the tail or the next call.
-            if (j % (rekeyInterval / 16) == 0 && j != 0)
+            if ((blockPosition + j) % (rekeyInterval / 16) == 0 && j != 0)
             {
                 counter += 1L;
                 EncryptCounter();
             }
+            blockPosition += j;
 
             if (num2 > 0)
             {
