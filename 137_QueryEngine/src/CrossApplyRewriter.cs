@@ -152,7 +152,8 @@ namespace QueryEngine
 				if (!table.HasCrossApply())
 				{
 					// Null means no cross apply anywhere in this branch.
-					result = joinRewritten ? new TableInfo(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join) : null;
+					result = joinRewritten ? new TableInfo(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join,
+							table.GetParent(), table.GetQuery(), table.GetOptions(), table.GetRoutine(), null) : null;
 				}
 				else
 				{
