@@ -77,7 +77,12 @@ namespace QueryEngine {
 			bool flag = !initialized;
 			if (!flag) {
 				Wait(writerMutex,timeout);
-				Wait(readersDone,timeout);
+				try {
+					Wait(readersDone,timeout);
+				} catch {
+					writerMutex.ReleaseMutex();
+					throw;
+				}
 			}
 		}
 		public void ReleaseWriteLock() {
