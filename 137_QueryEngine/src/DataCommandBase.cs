@@ -25,7 +25,7 @@ namespace QueryEngine
             // Exceptions are swallowed because one thrown from a finalizer would end the process.
             try
             {
-                this.Dispose(true);
+                this.Dispose(false);
             }
             catch
             {
@@ -33,19 +33,22 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// Whatever the disposing flag, managed cleanup runs and base disposal always gets true; a
+        /// Managed cleanup runs only when disposing, and base disposal gets the same flag; a
         /// failing ReleaseResources is ignored.
         /// </summary>
         protected sealed override void Dispose(bool disposing)
         {
-            try
+            if (disposing)
             {
-                ReleaseResources();
+                try
+                {
+                    ReleaseResources();
+                }
+                catch
+                {
+                }
             }
-            catch
-            {
-            }
-            base.Dispose(true);
+            base.Dispose(disposing);
             // Suppressing finalization here stops the finalizer from disposing a second time.
             GC.SuppressFinalize(this);
         }
