@@ -548,7 +548,7 @@ namespace QueryEngine {
             }
         }
         /// <summary>
-        /// Procedure parameters: the fallback status is read from the shared "Procedures" row or
+        /// Procedure parameters: the fallback status is read from the shared "SPParameters" row or
         /// from the per-procedure PROCEDUREPARAMETERS row.
         /// </summary>
         public override IProcedureParameter[] GetConstraintList(string catalog, string schema, string procedure) {
@@ -568,10 +568,10 @@ namespace QueryEngine {
                 if (!skip) {
                     return parameters;
                 }
-                skip = !DbUtilities.ContainsValue(connection, "Procedures");
+                skip = !DbUtilities.ContainsValue(connection, "SPParameters");
                 string status;
                 if (!skip) {
-                    status = ReadGlobalStatus(reader, "Procedures", null, null);
+                    status = ReadGlobalStatus(reader, "SPParameters", null, null);
                 } else {
                     status = ReadStatus(reader, catalog, schema, procedure, "PROCEDURE", "PROCEDUREPARAMETERS");
                 }
@@ -586,7 +586,7 @@ namespace QueryEngine {
         }
         /// <summary>
         /// Index lookup through the index table. The fallback status is per table
-        /// ("TABLE"/"INDEXES") unless shared.
+        /// ("TABLE"/"INDEX") unless shared.
         /// </summary>
         public override IIndexEntry[] GetViewList(string catalog, string schema, string table) {
             DbSession reader    = GetReadSession();
@@ -610,7 +610,7 @@ namespace QueryEngine {
                 if (!skip) {
                     status = ReadGlobalStatus(reader, "Indexes", null, null);
                 } else {
-                    status = ReadStatus(reader, catalog, schema, table, "TABLE", "INDEXES");
+                    status = ReadStatus(reader, catalog, schema, table, "TABLE", "INDEX");
                 }
                 skip = !StringUtil.Ay("E", status);
                 if (!skip) {
@@ -707,9 +707,9 @@ namespace QueryEngine {
                         }
                     }
                     ItemList<string> subTypes = new ItemList<string>();
-                    subTypes.Add("Catalogs");
+                    subTypes.Add("CATALOG");
                     // The old status row is removed before the new one is inserted, so there is at
-                    // most one status row for ROOT/Catalogs.
+                    // most one status row for ROOT/CATALOG.
                     command = statusTable.CreateRemoveCommand(null, null, null, "ROOT", subTypes);
                     try {
                         command.Execute(writer);
@@ -813,7 +813,7 @@ namespace QueryEngine {
                     string statusCatalog;
                     // When the connection keeps one shared schema status, the status row uses a
                     // null catalog, and so it matches every catalog on read.
-                    skip = !DbUtilities.ContainsValue(connection, "Schema");
+                    skip = !DbUtilities.ContainsValue(connection, "Schemas");
                     if (!skip) {
                         statusCatalog = null;
                     } else {
@@ -1798,7 +1798,7 @@ namespace QueryEngine {
         }
         /// <summary>
         /// Reads the shared status row, where catalog, schema and name are all NULL, for one kind.
-        /// Any unknown kind throws. "Indexes" is not in the list.
+        /// Any unknown kind throws.
         /// </summary>
         private string ReadGlobalStatus(DbSession reader, string kind, string tableType, string name) {
             DbMetadataStorage.CacheCommand command;
@@ -1826,7 +1826,12 @@ namespace QueryEngine {
                                 if (!skip) {
                                     command = statusTable.CreateSelectCommand(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
                                 } else {
-                                    throw new System.Exception("Unsupported.");
+                                    skip = !kind.Equals("Indexes");
+                                    if (!skip) {
+                                        command = statusTable.CreateSelectCommand(null, null, null, "TABLE", "INDEX");
+                                    } else {
+                                        throw new System.Exception("Unsupported.");
+                                    }
                                 }
                             }
                         }
