@@ -38,7 +38,15 @@ namespace QueryEngine
 
 		public bool IsNull(int index)
 		{
-			bool result = source.IsNull(index);
+			bool result;
+			if (index == source.FieldCount())
+			{
+				result = false;
+			}
+			else
+			{
+				result = source.IsNull(index);
+			}
 			return result;
 		}
 
