@@ -43,12 +43,17 @@ namespace QueryEngine {
                         tmp.Y("$json." + entry.e(), initialVal, typeOfVal);
                     } catch (CdcException ey) {
                         // Only the last failed entry is kept, and that entry is left out of the
-                        // document. The remaining entries are still written.
+                        // document. The remaining entries are still read, then the kept failure is thrown.
                         exc = ey;
                     }
                 }
             } finally {
                 entries?.Dispose();
+            }
+            if (exc != null) {
+                CdcException failed = exc;
+                exc = null;
+                throw failed;
             }
 
             init.Py(" VALUE ");
