@@ -89,11 +89,10 @@ namespace QueryEngine
                 }
 
                 Int32[] sourceIndexes = new Int32[parameterCols.Length];
-                // The loop runs over bindingParamIndexs, but the array is sized by parameterCols.
-                // This assumes the first array is no longer than the second. Columns are looked up
-                // in the reader by the parameter column's name, and -1 means the column was not
-                // found.
-                for (Int32 i = 0; i < bindingParamIndexs.Length; i++)
+                // The loop runs over every parameter column, matching the size of the array.
+                // Columns are looked up in the reader by the parameter column's name, and -1 means
+                // the column was not found.
+                for (Int32 i = 0; i < parameterCols.Length; i++)
                 {
                     sourceIndexes[i] = BackupSqlHelper.FindColumnIndex(conn.GetColumns(), parameterCols[i].mf(), serviceContext.F);
                 }
@@ -136,7 +135,7 @@ namespace QueryEngine
                                         value = conn.GetValue(sourceIndex);
                                     }
                                     parameter.B(value);
-                                    parameter.x(parameterCols[parameterBindings[i]].mm());
+                                    parameter.x(parameterCols[bindingParamIndexs[parameterBindings[i]]].mm());
 
                                     if (L != null)
                                     {
