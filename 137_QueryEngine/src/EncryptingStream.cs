@@ -66,6 +66,11 @@ namespace QueryEngine
 
 		public override void Close()
 		{
+			if (this.closed)
+			{
+				return;
+			}
+			this.closed = true;
 			this.FlushBuffer(true);
 			this.output.Close();
 			base.Close();
@@ -137,5 +142,7 @@ namespace QueryEngine
 		private byte[] buffer;
 
 		private int count;
+
+		private bool closed;
 	}
 }
