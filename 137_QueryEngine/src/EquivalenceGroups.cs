@@ -9,7 +9,7 @@ namespace QueryEngine {
     internal class EquivalenceGroups : ItemList<HashSet<uhO>> {
         /// <summary>
         /// Adds a to the set holding b, or unions the two sets when a already sits elsewhere; if b
-        /// is in no set, only a is placed in a new set, so b stays ungrouped.
+        /// is in no set, a and b are placed together in a new set.
         /// </summary>
         public void Merge(uhO a, uhO b) {
             HashSet<uhO> hashSet = null;
@@ -46,6 +46,7 @@ namespace QueryEngine {
             }
             HashSet<uhO> hashSet4 = new HashSet<uhO>();
             hashSet4.Add(a);
+            hashSet4.Add(b);
             base.Add(hashSet4);
         }
 
