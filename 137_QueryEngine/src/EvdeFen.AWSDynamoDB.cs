@@ -38,7 +38,7 @@ namespace QueryEngine {
       // The default sits at offset 3 and the allowed list at offset 4. A reader that offers a
       // drop-down should treat offset 4 as the choices and offset 3 as the preselected entry,
       // splitting the list on commas.
-      sB[3] = "AwsRootkey";
+      sB[3] = "AwsRootKeys";
       sB[4] = "ADFS,AwsRootKeys,AwsIAMRoles,Okta,PingFederate";
       // Help text sits at offset 5 and is free prose, so commas inside it must not be treated as
       // separators the way offset 4 is.
