@@ -135,14 +135,17 @@ namespace QueryEngine {
                                     }
                                     // The text is cut from the first inner brace or bracket after
                                     // index 0 up to the final character. The result is rewritten
-                                    // as a single-quoted JSON string constant.
-                                    docValue = LikeMatcher.R(docValue, nTagIndex, docValue.Length - 1);
-                                    ExpressionBuilder tag = new ExpressionBuilder();
-                                    tag.M(false);
-                                    tag.B('\'');
-                                    tag.V(true);
-                                    tag.O("/json", docValue);
-                                    cR = new BoolConstant(DataKind.String, tag.ToString());
+                                    // as a single-quoted JSON string constant. With no inner brace
+                                    // or bracket the value is left as it is.
+                                    if (nTagIndex > 0) {
+                                        docValue = LikeMatcher.R(docValue, nTagIndex, docValue.Length - 1);
+                                        ExpressionBuilder tag = new ExpressionBuilder();
+                                        tag.M(false);
+                                        tag.B('\'');
+                                        tag.V(true);
+                                        tag.O("/json", docValue);
+                                        cR = new BoolConstant(DataKind.String, tag.ToString());
+                                    }
                                 }
                             } catch (Exception) {
                             }
