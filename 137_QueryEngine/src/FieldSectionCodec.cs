@@ -195,6 +195,7 @@ namespace QueryEngine
                 {
                     bool sox = (sf & 0x40) == 0x40;
                     long scx = ReadPrefixedInteger(elni2, 6);
+                    if (!sox) scx = sdi - 1L - scx;
                     HeaderField fli = GetTableEntry(sox ? this.staticTable : this.decoderTable, scx, 512);
                     elhn = fli.GetName();
                     elh = fli.GetValue();
@@ -219,6 +220,7 @@ namespace QueryEngine
                         {
                             bool sox = (sf & 0x10) == 0x10;
                             long scx = ReadPrefixedInteger(elni2, 4);
+                            if (!sox) scx = sdi - 1L - scx;
                             elhn = GetTableEntry(sox ? this.staticTable : this.decoderTable, scx, 512).GetName();
                             elh = DecodeString(elni2, 7);
                             fhi |= !sox;
@@ -255,8 +257,8 @@ namespace QueryEngine
             }
 
             // The section is acknowledged only when the prefix claimed a nonzero Required Insert
-            // Count and no field line referenced the dynamic table.
-            if (!fhi && sai > 0L)
+            // Count.
+            if (sai > 0L)
             {
                 WritePrefixedInteger(elni, 0x80, el2, 7);
                 connection.Log(3, "[Decoder Instruction]: Section Acknowledgement", "Info");
@@ -311,6 +313,7 @@ namespace QueryEngine
                     {
                         bool sox = (f & 0x40) == 0x40;
                         long scx = ReadPrefixedInteger(elr, 6);
+                        if (!sox) scx = this.decoderTable.GetInsertCount() - 1L - scx;
                         string elhn = GetTableEntry(sox ? this.staticTable : this.decoderTable, scx, 513).GetName();
                         string elh = DecodeString(elr, 7);
                         InsertDecoderEntry(elhn, elh);
@@ -331,7 +334,7 @@ namespace QueryEngine
                             if ((f & 0xe0) == 0x00)
                             {
                                 long scx = ReadPrefixedInteger(elr, 5);
-                                HeaderField flo = GetTableEntry(this.decoderTable, scx, 513);
+                                HeaderField flo = GetTableEntry(this.decoderTable, this.decoderTable.GetInsertCount() - 1L - scx, 513);
                                 InsertDecoderEntry(flo.GetName(), flo.GetValue());
                                 this.connection.Log(3, "[Encoder Instruction]: Duplicate: " + flo.GetName() + ":" + flo.GetValue(), "Info");
                             }
