@@ -38,9 +38,9 @@ internal sealed class FlashbackCdcQuery : ChangeSourceBase2
 		{
 			builder.Append("versions_operation AS \"").Append("_cdatasync_operation").Append("\", ");
 		}
-		// The 'HH' format is a 12-hour clock without AM/PM, so afternoon times read as morning
-		// ones.
-		builder.Append("TO_UTC_TIMESTAMP_TZ(TO_CHAR(versions_starttime,'yyyy-mm-dd\"T\"HH:MI:SS')) AS \"")
+		// The 'HH24' format is a 24-hour clock, so afternoon times keep their
+		// hour.
+		builder.Append("TO_UTC_TIMESTAMP_TZ(TO_CHAR(versions_starttime,'yyyy-mm-dd\"T\"HH24:MI:SS')) AS \"")
 			.Append("_cdatasync_start")
 			.Append("\"");
 		builder.Append(" FROM ").Append(info.QualifiedName).Append(" VERSIONS BETWEEN SCN ");
