@@ -50,7 +50,7 @@ internal sealed class FlashbackCursor : DataReader
 
 	public bool IsNull(int index)
 	{
-		return reader.IsNull(index);
+		return index == EndIndex || reader.IsNull(columnMap[index]);
 	}
 
 	public void Close()
@@ -164,7 +164,7 @@ internal sealed class FlashbackCursor : DataReader
 
 	public object GetValue(int index)
 	{
-		return reader.GetValue(index);
+		return (index == EndIndex) ? null : reader.GetValue(columnMap[index]);
 	}
 
 	public object GetMappedValue(int index, int type)
