@@ -44,8 +44,8 @@ namespace QueryEngine
 			context = sessionContext;
 			if (parent != null)
 			{
-				localFunctions = parent.localFunctions;
-				userFunctions = parent.userFunctions;
+				localFunctions = parent.localFunctions ?? (parent.localFunctions = new SyncHashtable<string, FunctionResult>());
+				userFunctions = parent.userFunctions ?? (parent.userFunctions = new SyncHashtable<string, FunctionResult>());
 			}
 		}
 
@@ -482,7 +482,7 @@ namespace QueryEngine
 							if (projection.GetAt(j) is ProjectionItem)
 							{
 								ProjectionItem item = (ProjectionItem)projection.GetAt(j);
-								if (StringUtil.Ay(table.C(), item.U().C()))
+								if (table != null && StringUtil.Ay(table.C(), item.U().C()))
 								{
 									return true;
 								}
@@ -522,7 +522,7 @@ namespace QueryEngine
 				{
 					return new CountFunction(!noSourceTable);
 				}
-				if (LikeMatcher.M(name, "BIG_COUNT"))
+				if (LikeMatcher.M(name, "COUNT_BIG"))
 				{
 					return new CountBigFunction(!noSourceTable);
 				}
