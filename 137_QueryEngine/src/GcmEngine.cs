@@ -269,7 +269,7 @@ namespace QueryEngine
             byte[] array = new byte[16];
             Array.Copy(a, 0, array, array.Length - a.Length, a.Length);
             array[0] = (byte)(b.TagSize << 4);
-            array[15 - a.Length] = 1;
+            array[15 - a.Length] |= 1;
             // The low 6 bits of the last byte are cleared, because they select the shift instead.
             array[15] = (byte)(array[15] & 192);
             AesCore.r(array, b.ForwardKeys, b.RoundCount);
