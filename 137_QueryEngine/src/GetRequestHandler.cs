@@ -51,7 +51,7 @@ namespace QueryEngine {
           if (isGet) {
             bool invalid = RequestBuffer.Length() <= 5 || RequestBuffer.IndexOfFrom(" ", 5) < 0;
             if (!invalid) {
-              RequestBuffer.Slice(4, RequestBuffer.IndexOf(" "));
+              RequestBuffer.Slice(4, RequestBuffer.IndexOfFrom(" ", 5));
               ResponseWriter.Send(connectionId, RequestBuffer.GetText());
             } else {
               clear = false;
