@@ -292,6 +292,7 @@ namespace QueryEngine
         else
         {
           m_bUseSHA3Keccak = vProp.g();
+          m_iState = STATE_INIT;
         }
       }
       else if (vProp.A("CloseInputStreamAfterProcessing"))
@@ -483,9 +484,9 @@ namespace QueryEngine
           hashAlgorithm = "sha3_512";
           break;
         default:
-          // Setting the state to READY on an unknown id means later blocks will not rebuild and
-          // will hit a null algorithm. Only choosing a new id recovers from this.
-          m_iState = STATE_READY;
+          // An unknown id returns the state to INIT, so the next block rebuilds and reports the id
+          // as unsupported.
+          m_iState = STATE_INIT;
           throw new CertificateException(101, "Unsupported algorithm");
       }
 
