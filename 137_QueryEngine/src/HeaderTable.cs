@@ -181,7 +181,7 @@ namespace QueryEngine
             _entries.Add(new HeaderField("content-type", "image/jpeg"));
             _entries.Add(new HeaderField("content-type", "image/png"));
             _entries.Add(new HeaderField("content-type", "text/css"));
-            _entries.Add(new HeaderField("content-type", "text/html;charset=utf-8"));
+            _entries.Add(new HeaderField("content-type", "text/html; charset=utf-8"));
             _entries.Add(new HeaderField("content-type", "text/plain"));
             _entries.Add(new HeaderField("content-type", "text/plain;charset=utf-8"));
             _entries.Add(new HeaderField("range", "bytes=0-"));
@@ -191,7 +191,7 @@ namespace QueryEngine
             _entries.Add(new HeaderField("vary", "accept-encoding"));
             _entries.Add(new HeaderField("vary", "origin"));
             _entries.Add(new HeaderField("x-content-type-options", "nosniff"));
-            _entries.Add(new HeaderField("x-xss-protection", "1; mode-block"));
+            _entries.Add(new HeaderField("x-xss-protection", "1; mode=block"));
             _entries.Add(new HeaderField(":status", "100"));
             _entries.Add(new HeaderField(":status", "204"));
             _entries.Add(new HeaderField(":status", "206"));
