@@ -44,12 +44,14 @@ namespace QueryEngine
 			if (buf == null)
 			{
 				this.payload = SessionBase.EmptyBytes;
+				return;
 			}
 			this.payload = ByteStringHelper.L(buf);
 		}
 
 		public static Http3Frame DecodeFrame(QuicBuffer buf)
 		{
+			nextFrame:
 			// Fewer than two bytes cannot hold both varints.
 			if (((IBufferCursor)buf).C() < 2)
 			{
@@ -113,7 +115,7 @@ namespace QueryEngine
 				}
 				buf.C(0, ((IBufferCursor)buf).W());
 				buf.F();
-				return Http3Frame.DecodeFrame(buf);
+				goto nextFrame;
 			}
 			xD.ParseFrom(buf.Wv(num2));
 			// Consumed bytes are removed so the buffer holds only unread data.
