@@ -34,8 +34,9 @@ namespace QueryEngine {
             SendRequest("POST");
         }
         /// <summary>
-        /// A send failure is handled right away. lastError is handled again after cleanup, so
-        /// decoding errors that arose in callbacks still surface, or reach the handler.
+        /// A send failure is handled right away and ends the call. Otherwise lastError is handled
+        /// after cleanup, so decoding errors that arose in callbacks still surface, or reach the
+        /// handler.
         /// </summary>
         public void SendRequest(string method) {
             try {
@@ -43,6 +44,7 @@ namespace QueryEngine {
                     httpClient.x(method);
                 } catch (System.Exception error) {
                     HandleResult(error);
+                    return;
                 }
             } finally {
                 httpClient.T();
