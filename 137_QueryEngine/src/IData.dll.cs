@@ -1394,9 +1394,10 @@ using System.Threading;
                     break;
             }
             
-            // The forward walk starts from the far end reached by the backward walk. Anything
-            // already used is gone from the list, so no entry is added twice.
-            current=(CertificateInfo2)ordered[0];
+            // The forward walk starts from the first entry, which the backward walk left at the
+            // end of the list. Anything already used is gone from the list, so no entry is added
+            // twice.
+            current=(CertificateInfo2)ordered[ordered.Count-1];
 
             // find full chain.
             while(true)
