@@ -1194,7 +1194,7 @@ internal class InsertCommand: QueryCommandBase
 			;
 			
 			
-			// The result is 0 when the resolved mode is 0 or when BatchOption is still the default
+			// The result is 0 when the resolved mode is 0 and BatchOption is not the default insert
 			// option. Otherwise the text of BatchOption overrides the resolved mode. An empty or
 			// unrecognised value keeps the resolved mode.
 			skip = 
@@ -1722,7 +1722,7 @@ internal class InsertCommand: QueryCommandBase
 		PreEvaluate();
 		
 		ExecuteSql(
-		statement, parameters);
+		statement, parameters).Close();
 		
 		BulkRowsTable resultsTable;
 
@@ -1742,6 +1742,7 @@ internal class InsertCommand: QueryCommandBase
 		)
 		;
 		
+		try {
 		int affected = 
 		0;
 		
@@ -1795,6 +1796,9 @@ internal class InsertCommand: QueryCommandBase
 		).x(
 		affected
 		).R();
+		} finally {
+			reader.Release();
+		}
 		
 		return result;
 		
@@ -2500,7 +2504,7 @@ internal class InsertCommand: QueryCommandBase
 						  
 							if (!MetaHelper.C(typeCode) 
 								&& !MetaHelper.e(typeCode) 
-								|| 13 == typeCode)
+								&& 13 != typeCode)
 									throw ErrorFactory2.g(
 										"", "Can not insert or update the illegal value '{0}' to the column '{1}({2})'."
 										, new object[] {
