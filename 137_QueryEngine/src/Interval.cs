@@ -79,7 +79,7 @@ namespace QueryEngine
 
 		public override System.TimeSpan AsTimeSpan()
 		{
-			System.TimeSpan ts = System.TimeSpan.FromMilliseconds(seconds * 1000 + (this.nanos / 1000000));
+			System.TimeSpan ts = System.TimeSpan.FromMilliseconds(seconds * 1000L + (this.nanos / 1000000));
 			return ts;
 		}
 
