@@ -38,7 +38,7 @@ namespace QueryEngine {
 					if ((args[0].GetTarget() != null)) {
 						if (((args[0].GetTarget().U() == DataKind.Null) 
 									&& (args.Length > 1))) {
-							type = args[1].GetTarget().M();
+							type = ((args[1].GetSource() != null) ? args[1].GetSource().mm() : args[1].GetTarget().M());
 						}
 						else {
 							type = args[0].GetTarget().M();
