@@ -644,7 +644,7 @@ namespace QueryEngine
       }
     }
     private void AddOutputRow(IRow row,int number,bool grouped) {
-      row.Truncate(++number);
+      row.Truncate(number);
       GetChildren2().Add(row);
       DecrementRemaining(false,grouped);
     }
