@@ -249,7 +249,7 @@ namespace QueryEngine
         node.Gc(true);
         node.Gm(Writer.W());
         node.Gf(Writer.k());
-        // In mode 2 with no id prefix, a row whose id column is empty is held back as a candidate
+        // In mode 2 with an id prefix set, a row whose id column is empty is held back as a candidate
         // for the outer value instead of being emitted.
         if (mode != 2 || StringUtil.wF(idPrefix) || idColumnIndex >= 0 && !StringUtil.wF(node.Gq(idColumnIndex)))
         {
