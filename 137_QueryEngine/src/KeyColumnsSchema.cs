@@ -58,8 +58,8 @@ namespace QueryEngine {
 
             ItemList<IDocumentNode> rows = new ItemList<IDocumentNode>();
 
-            // A non-empty table name that fails this check returns no rows without calling the
-            // connection.
+            // A non-empty table name that matches the bind pattern (IdentifierValidator.M, as in
+            // StatementBuilder) returns no rows without calling the connection.
             if (!StringUtil.wF(table) && IdentifierValidator.M(table)) return rows;
             SysTable.NameParts columnName = this.ResolveName(columns, "ColumnName", context);
 
