@@ -10,6 +10,8 @@ namespace QueryEngine
         private int level;
 
         private string message;
+        public int Level { get { return level; } }
+        public string Message { get { return message; } }
         public LogEventArgs(int level, string message)
         {
             this.level = level;
