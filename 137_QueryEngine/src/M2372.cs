@@ -500,7 +500,7 @@ namespace QueryEngine {
             // frame waits for more input.
             flag = pending.Length() - 4 < frameLength;
             if (!flag) {
-                this.sourceInfo.u(pending.SliceFrom(4), host, port);
+                this.sourceInfo.u(pending.Slice(4, frameLength + 4), host, port);
                 pending.RemoveRange(0, frameLength + 4);
             }
         }
