@@ -110,6 +110,10 @@ namespace QueryEngine
 
 		public string ReplaceAll(string replacement)
 		{
+			if (!hasMatches)
+			{
+				return input;
+			}
 			PemWriter writer = new PemWriter();
 			AppendAllReplacements(writer, replacement);
 			string result = writer.e();
