@@ -563,6 +563,14 @@ namespace QueryEngine
 					else
 						lLoadError = true;
 				}
+				catch (ThreadAbortException)
+				{
+					// aborted by a newer selection
+				}
+				catch
+				{
+					lLoadError = true;
+				}
 				finally
 				{
 					try
@@ -1047,6 +1055,14 @@ namespace QueryEngine
 						uxUDV.SetEntries(uxEventArgs.GetItems());
 					else
 						lLoadError = true;
+				}
+				catch (ThreadAbortException)
+				{
+					// aborted by a newer selection
+				}
+				catch
+				{
+					lLoadError = true;
 				}
 				finally
 				{
