@@ -402,7 +402,7 @@ namespace QueryEngine {
                     theTableName = null;
                 }
                 
-                columnSchema = source.GetProcedures(theCatalog, theSchema, theTableName, column);
+                columnSchema = source.GetProcedures(theCatalog, theSchema, theTableName, asParams ? null : column);
                 
                 // A server answer filtered by column holds only part of the table's columns. It is
                 // returned without caching so that a later request without a column filter does
@@ -924,7 +924,7 @@ namespace QueryEngine {
                 }
 
                 lock (c.ReadProperty("ROOT", null, null, null)) {
-                    v = this.source.GetProcedures(catalog, schema, table, column);
+                    v = this.source.GetProcedures(catalog, schema, table, asParms ? null : column);
                     // A result filtered by column is not cached, for the same reason as in
                     // GetProcedures.
                     if (!asParms && !StringUtil.IsNullOrEmpty(column)) {
@@ -937,7 +937,7 @@ namespace QueryEngine {
                     }
 
                     // In bulk mode, v holds every table's columns. Only the column filter is
-                    // applied here; the rows are not narrowed to the requested table.
+                    // applied here; GetProcedures re-reads the requested table from the cache.
                     if (asParms && !StringUtil.IsNullOrEmpty(column)) {
                         v = this.FilterByColumn(v, column);
                     }
