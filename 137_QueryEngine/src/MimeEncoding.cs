@@ -208,6 +208,7 @@ namespace QueryEngine
 				{
 					break;
 				}
+				decoded += ByteStringHelper.k(result, end, start);
 				end = result.IndexOf("\u001B(B", start, StringComparison.Ordinal);
 				if (end == -1)
 				{
@@ -215,6 +216,7 @@ namespace QueryEngine
 				}
 				if (end == -1)
 				{
+					end = start;
 					break;
 				}
 				// Includes the 3-byte closing escape in the run passed to the decoder.
@@ -227,7 +229,7 @@ namespace QueryEngine
 				{
 				}
 			}
-			// Text before the first escape run is not copied; when no run is found end stays 0 and
+			// Text after the last escape run is copied; when no run is found end stays 0 and
 			// the whole result is kept.
 			if (end >= 0 && end < result.Length)
 			{
