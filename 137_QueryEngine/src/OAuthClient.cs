@@ -26,6 +26,7 @@ namespace QueryEngine
     private SamlDocument xmlParser;
     private String auxiliaryValue;
     private byte[] signature;
+    private byte[] generatedSignature;
     private String certificateStoreType;
     private String certificateStore;
     private String certificatePassword;
@@ -749,8 +750,8 @@ namespace QueryEngine
         else if (signatureMethod == 1)
         {
           // A stored RSA signature is reused, so a caller can supply one ready-made. Otherwise one
-          // is made from the certificate and kept for later calls.
-          if (GetSignature() == null)
+          // is made from the certificate for each request.
+          if (GetSignature() == null || GetSignature() == generatedSignature)
           {
             JwtSigner rSABase64Signer = new JwtSigner();
             rSABase64Signer.V(GetSignatureBaseString(pMethod, pTargetURL));
@@ -762,7 +763,8 @@ namespace QueryEngine
             // With no certificate subject set, "*" is used in its place.
             rSABase64Signer.e(StringUtil.AS(GetCertificateSubject(), "*"));
             rSABase64Signer.Y();          
-            SetSignature(rSABase64Signer.e());            
+            generatedSignature = rSABase64Signer.e();
+            SetSignature(generatedSignature);            
           }
           try
           {
@@ -1438,8 +1440,8 @@ namespace QueryEngine
     /// </summary>
     public void RequestPasswordToken(string requestTokenURL, string username, string password, string scope, ConnectionContext3 otherParams, bool BasicAuth)
     {
-      connectionProperties.DK("password", (String)null);
-      connectionProperties.DK("user", (String)null);
+      SetConnectionProperty("password", (String)null);
+      SetConnectionProperty("user", (String)null);
 
       HttpRequest httpConnection = CreateHttpRequest(connectionProperties, httpExecutor);
 
