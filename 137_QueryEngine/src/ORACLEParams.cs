@@ -174,7 +174,9 @@ namespace QueryEngine
               currentChar == '\n' ||
               currentChar == '\t')
           {
-            // walk past whitespace
+            // whitespace ends the current word; otherwise walk past it
+            if (sb.C() > 0)
+              break;
             position++;
           }
 					else if (currentChar == '=' ||
