@@ -459,9 +459,14 @@ namespace QueryEngine
         for (int i = 0; i < keyValues.CountItems(); i++)
         {
           object value = ConvertValueFor(keyValues.GetAt(i), keyTypes.GetAt(i));
-          // Key values are placed by key order, not by column name, so the Values slots line up
-          // only when the key columns come first in the schema.
-          record.Values[i] = value;
+          // Key values are placed by key column name, so the Values slots follow the Columns order.
+          string keyName = _keyNames.GetAt(i);
+          if (keyName != null && activeColumns.ContainsKey(keyName))
+          {
+            int target = activeColumns.Get(keyName);
+            if (target != -1)
+              record.Values[target] = value;
+          }
         }
       }
       else
