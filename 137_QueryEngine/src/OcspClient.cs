@@ -125,6 +125,7 @@ namespace QueryEngine
 				writer.BeginSequence();
 				writer.WriteEncoded(certificate.GetEncodedKeyInfo());
 				writer.EndSequence();
+				writer.EndContext();
 				writer.EndSequence();
 			}
 			catch (CertificateException ex)
@@ -372,7 +373,7 @@ namespace QueryEngine
 			{
 				Certificate signerCertificate = new Certificate(signer);
 				Certificate issuerCertificate = new Certificate(issuer);
-				if (ChainValidator.IsDnContained(signerCertificate.GetSubjectName(), issuerCertificate.GetSubjectName()))
+				if (ByteStringHelper.BytesEqual(signer, issuer))
 				{
 					return;
 				}
@@ -382,6 +383,10 @@ namespace QueryEngine
 					throw new CertificateException(280, "Untrusted certificate is used to sign the response");
 				}
 				if (!ChainValidator.IsDnContained(signerCertificate.GetSerialNumber(), issuerCertificate.GetSubjectName()))
+				{
+					throw new CertificateException(280, "Untrusted certificate is used to sign the response");
+				}
+				if (!ChainValidator.VerifySignature(signer, issuer))
 				{
 					throw new CertificateException(280, "Untrusted certificate is used to sign the response");
 				}
