@@ -158,13 +158,13 @@ namespace QueryEngine
 
 		public override int CompareTo2(TimeValue obj)
 		{
-			// local comparison.
+			// UTC comparison.
 			if (obj is OffsetTime)
 			{
-				// Compares the local clock seconds with the offsets added back, not the UTC
-				// instants; nanoseconds break ties.
-				int m1 = seconds + OffsetSeconds();
-				int m2 = ((OffsetTime)obj).seconds + ((OffsetTime)obj).OffsetSeconds();
+				// Compares the UTC seconds of the day, so equal instants at different offsets
+				// compare equal; nanoseconds break ties.
+				int m1 = seconds;
+				int m2 = ((OffsetTime)obj).seconds;
 				if (m1 > m2)
 				{
 					return 1;
@@ -248,12 +248,12 @@ namespace QueryEngine
 		private static long WrapDay(long s)
 		{
 			long r;
-			// Wraps only once in each direction, and the value 86400 itself is left as it is.
+			// Wraps only once in each direction.
 			if (s < 0)
 			{
 				s += OffsetTime.SecondsPerDay;
 			}
-			else if (s > OffsetTime.SecondsPerDay)
+			else if (s >= OffsetTime.SecondsPerDay)
 			{
 				s -= OffsetTime.SecondsPerDay;
 			}
