@@ -32,7 +32,9 @@ internal sealed class OneRttPacket : Packet {
         try {
             session.EnsureAppKeys();
         }
-        catch (System.Exception) {}
+        catch (System.Exception error) {
+            throw new CertificateException("Failed to compute app keys: " + CertificateException.T(error));
+        }
 
         WriteEncryptedPayload(buffer, start, session.GetClientAppKeys());
         PayloadEnd = ((IBufferCursor) buffer).W() - start;
