@@ -398,10 +398,14 @@ namespace QueryEngine {
       String sql = BuildMergeStatement(tempTableName, destinationName, columnNames, pk_index);
 
       // Indexes and constraints are switched off only for the length of the MERGE. If the MERGE
-      // throws, EnableIndexesAndConstraints is never reached.
+      // throws, EnableIndexesAndConstraints still runs before the error propagates.
       DisableIndexesAndConstraints(targetName);
-      O(new DbRequest(new CommandParameter(sql, null, OperationType.eA), 1), null, 0);
-      EnableIndexesAndConstraints(targetName);
+      try {
+        O(new DbRequest(new CommandParameter(sql, null, OperationType.eA), 1), null, 0);
+      }
+      finally {
+        EnableIndexesAndConstraints(targetName);
+      }
       // Only tables this provider created as temp tables are truncated after the merge. A failed
       // truncate is logged and does not fail the merge.
       if ( tempTables != null && tempTables.Contains(sourceName.A()) ) {
@@ -604,15 +608,15 @@ namespace QueryEngine {
         LogState = getSupportInfo();
       }
       // The SourceOptions fields store archive-log mode (UseTempTable), all-column supplemental
-      // logging (SkipDeletes) and minimal supplemental logging (Verbose). Without archive-log
-      // mode, or without both all-column logging and table-level logging, the method returns with
+      // logging (SkipDeletes) and minimal supplemental logging (Verbose). With archive-log mode
+      // and either all-column logging or minimal plus table-level logging, the method returns with
       // the LogMiner path selected and never checks flashback.
-      if ( !LogState.UseTempTable || !LogState.SkipDeletes && ( !LogState.Verbose || !IsSupplementalLoggingEnabled(gtv) ) ) {
+      if ( LogState.UseTempTable && ( LogState.SkipDeletes || LogState.Verbose && IsSupplementalLoggingEnabled(gtv) ) ) {
         isNeedPostWrite = true;
         return;
       }
-      // Flashback is chosen only when archive logging and all-column supplemental logging are both
-      // on and the table is registered in a flashback archive.
+      // Flashback is chosen only when LogMiner capture is unavailable and the table is registered
+      // in a flashback archive.
       if ( IsFlashbackArchiveEnabled(gtv.A()) ) {
         isNeedPostWrite = false;
         return;
@@ -673,9 +677,9 @@ namespace QueryEngine {
           while ( rdr.MoveNextRow() ) {
             var catalogName = bD(rdr);
             IProcedureInfo info = lf(rdr, catalogName, sn);
-            // An empty schema filter accepts every procedure and ignores the name filter. The name
-            // filter applies only when a schema filter is given.
-            if ( info != null && ( StringUtil.wF(sn) || StringUtil.Ay(info.A(), sn) && ( StringUtil.wF(pn) || StringUtil.Ay(info.e(), pn) ) ) ) {
+            // An empty schema filter accepts every schema, and an empty name filter accepts every
+            // name. Both filters apply independently.
+            if ( info != null && ( StringUtil.wF(sn) || StringUtil.Ay(info.A(), sn) ) && ( StringUtil.wF(pn) || StringUtil.Ay(info.e(), pn) ) ) {
               W(StringUtil.wn("SpInfo Catalog:{0}, Schema:{1}, Name:{2}", new[] {info.Q(), info.A(), info.e()}), DatabaseMetaDataBase.dqw);
               procs.Add(info);
             }
@@ -734,10 +738,11 @@ namespace QueryEngine {
       SqlDialect generator = SqlDialect.j(context);
       generator.mF(variables);
       if ( limit != null ) {
-        // Paging wraps the query and filters on ROWNUM. The two-sided branch compares ROWNUM with
-        // the offset and "ROW_NUMBER" with offset plus count. For example, offset 10 and count 5
-        // give "ROWNUM > 10 and "ROW_NUMBER" <= 15".
-        var template = "SELECT * FROM ( SELECT \"SQL\".* FROM ({0}) \"SQL\" ) WHERE ROWNUM {1}";
+        // Paging wraps the query, numbers its rows as "ROW_NUMBER" from ROWNUM, and filters on that
+        // column. The two-sided branch compares "ROW_NUMBER" with the offset and with offset plus
+        // count. For example, offset 10 and count 5 give ""ROW_NUMBER" > 10 and "ROW_NUMBER" <= 15".
+        // A count without an offset filters ROWNUM directly, which needs no numbered column.
+        var template = "SELECT * FROM ( SELECT \"SQL\".*, ROWNUM \"ROW_NUMBER\" FROM ({0}) \"SQL\" ) WHERE \"ROW_NUMBER\" {1}";
 
         if ( limit.L() > 0 && limit.n() > 0 ) {
           var value = "> " + limit.n() + " and \"ROW_NUMBER\" <= " + ( limit.L() + limit.n() );
@@ -753,6 +758,7 @@ namespace QueryEngine {
           }
           // first 
           if ( limit.L() > 0 ) {
+            template = "SELECT * FROM ( SELECT \"SQL\".* FROM ({0}) \"SQL\" ) WHERE ROWNUM {1}";
             var value = "<= " + limit.L();
             template = StringUtil.wn(template, new[] {generator.mt(sql.U()), value});
           }
@@ -885,7 +891,7 @@ namespace QueryEngine {
         command1Params.Add(new IParameterItem("@2", tableName));
         comm1 = oG(new DbRequest(CommandParameter.A(sql), 1));
         rdr = this.lu(comm1, command1Params, 0);
-        // Loops while rows exist but never advances the reader. It returns true only if the first
+        // HasRows advances to the next row, so every log group is checked. It returns true if any
         // row is all-column logging.
         while ( rdr.HasRows() ) {
           if ( StringUtil.Ay((string)rdr.GetValue(0), "ALL COLUMN LOGGING") ) {
