@@ -315,7 +315,7 @@ namespace QueryEngine
         protected internal void WriteProtectedPayload(QuicBuffer buffer, int start, PacketProtectionKeys ctx)
         {
             byte[] body = this.EncodeFrames();
-            int payloadLength = body.Length + this.GetPacketNumberLength() + 16;
+            int payloadLength = body.Length + this.GetEncodedPacketNumberLength(this.PacketNumber, ctx) + 16;
             buffer.WriteVarInt(payloadLength);
             try
             {
