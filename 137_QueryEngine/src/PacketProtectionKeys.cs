@@ -19,7 +19,7 @@ namespace QueryEngine
         // TrafficKey Method
         public byte[] TransformChaCha(byte[] sample)
         {
-            if (SessionBase.UseFipsCompliantApi) throw new CertificateException("ChaCha is not supported in FIPS compliance mode.");
+            if (SessionBase.UseFipsCompliantApi && cipherSuite.GetCode() == 4867) throw new CertificateException("ChaCha is not supported in FIPS compliance mode.");
             if (cipherSuite.GetCode() == 4867)
             {
                 long   counter = ByteStringHelper.ReadInteger(sample, 0, 4, true);
