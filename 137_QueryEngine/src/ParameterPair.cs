@@ -45,8 +45,8 @@ namespace QueryEngine
 				}
 				/// <summary>
 				/// Percent-decodes into bytes and then reads them with the given charset; "%C3%A9"
-				/// becomes two bytes before decoding. A '%' takes the next two bytes as hex without
-				/// checking that they exist.
+				/// becomes two bytes before decoding. A '%' takes the next two bytes as hex when
+				/// both exist, and is otherwise kept as a literal byte.
 				/// </summary>
 				private static string DecodeValue ( string text , string  charsetName , string  languageName )
 				{
@@ -57,7 +57,7 @@ namespace QueryEngine
 						while ( index < bytes.Length )
 						{
 								byte current = bytes[ index++ ];
-								if ( current == 37 )
+								if ( current == 37 && index + 1 < bytes.Length )
 								{
 										current = HttpRequestSender.n( bytes , index );
 										index += 2;
