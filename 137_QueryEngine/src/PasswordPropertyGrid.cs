@@ -38,10 +38,13 @@ namespace QueryEngine
         {
             base.OnSelectedObjectsChanged(e);
 
-            // A new selection clears the "required" filter and forgets the attribute, so later
-            // button clicks no longer filter until the grid is rebuilt.
+            // A new selection clears the "required" filter and sets the buttons back to Show All.
             this.RemoveBrowsableAttribute(browsableAttribute);
-            browsableAttribute = null;
+            if (this.showRequiredButton != null)
+            {
+                this.showRequiredButton.Checked = false;
+                this.showAllButton.Checked = true;
+            }
         }
 
         /// <summary>
@@ -112,6 +115,7 @@ namespace QueryEngine
                     });
                     this.contextMenu.Name = "y";
                     this.contextMenu.Size = new System.Drawing.Size(153, 48);
+                    this.ContextMenuStrip = this.contextMenu;
 
                     this.showPasswordMenuItem.Checked = false;
                     // The item toggles its own check, and the click handler reads that state after
