@@ -33,9 +33,12 @@ namespace QueryEngine
 			}
 		}
 		internal void Enqueue(string key, string value) {
-			this.state = 1;
-			this.keys.Add(key);
-			this.values.Add(value);
+			lock (this.syncRoot)
+			{
+				this.state = 1;
+				this.keys.Add(key);
+				this.values.Add(value);
+			}
 		}
 		internal bool IsIdle() {
 			return this.state == 0;
