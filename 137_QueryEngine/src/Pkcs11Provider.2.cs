@@ -52,6 +52,7 @@ namespace QueryEngine
 			public IntPtr TotalPublicMemory;
 			public IntPtr FreePublicMemory;
 			public IntPtr TotalPrivateMemory;
+			public IntPtr FreePrivateMemory;
 			public ProtocolVersion HardwareVersion;
 			public ProtocolVersion FirmwareVersion;
 			[MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
