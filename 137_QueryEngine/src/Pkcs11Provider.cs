@@ -486,6 +486,8 @@ namespace QueryEngine
             // session counts as success.
             if (rv != 0 && rv != 256)
             {
+                cCloseSession(hSession);
+                hSession = IntPtr.Zero;
                 CheckResult(rv, "C_Login");
             }
             loggedIn = true;
@@ -1067,7 +1069,7 @@ namespace QueryEngine
 
         private static byte[] CopyValue(AttributeTemplate attribute)
         {
-            byte[] data = new byte[attribute.Length];
+            byte[] data = new byte[Math.Max(attribute.Length, 0)];
             Marshal.Copy(attribute.Value, data, 0, data.Length);
             return data;
         }
@@ -1158,11 +1160,16 @@ namespace QueryEngine
                 IntPtr count = new IntPtr(template.Length);
                 buffer = MarshalTemplate(template);
                 int rv = cGetAttributeValue(hSession, objectHandle, buffer, count);
-                CheckResult(rv, "C_GetAttributeValue");
+                // 17 is CKR_ATTRIBUTE_SENSITIVE. The other attributes are still returned, and a
+                // sensitive one reports an unavailable (negative) length, read as empty.
+                if (rv != 17)
+                {
+                    CheckResult(rv, "C_GetAttributeValue");
+                }
                 AttributeTemplate[] sizes = ReadTemplate(buffer, template.Length);
                 for (int i = 0; i < template.Length; i++)
                 {
-                    template[i].Length = sizes[i].Length;
+                    template[i].Length = Math.Max(sizes[i].Length, 0);
                     template[i].Value = Marshal.AllocHGlobal(template[i].Length);
                 }
                 // The template block is rebuilt because the new value pointers exist only in the
@@ -1171,7 +1178,10 @@ namespace QueryEngine
                 buffer = IntPtr.Zero;
                 buffer = MarshalTemplate(template);
                 rv = cGetAttributeValue(hSession, objectHandle, buffer, count);
-                CheckResult(rv, "C_GetAttributeValue");
+                if (rv != 17)
+                {
+                    CheckResult(rv, "C_GetAttributeValue");
+                }
                 return ReadTemplate(buffer, template.Length);
             }
             finally
