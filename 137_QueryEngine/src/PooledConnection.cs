@@ -139,13 +139,14 @@ internal class PooledConnection : DataConnection, IPooledConnection {
 	/// </summary>
 	public void TryActivate() {
 		// Any state other than InUse closes the connection. Close sets the state to InUse, so the
-		// Idle check below sees the new state.
+		// Idle check below uses the state from before the close.
 		if (state != InUse) {
+			int previous = state;
 			// if the connection is still open, forcibly close it
 			Close();
 
 			// mark a pooled connection as returned
-			if (pool != null && state == Idle) {
+			if (pool != null && previous == Idle) {
 				state = Returned;
 			}
 		}
