@@ -319,6 +319,10 @@ namespace QueryEngine
 			if (this.username.Length == 0 || this.password.Length == 0)
 			{
 				this.authorization = "";
+				if (this.username.Length == 0)
+				{
+					return;
+				}
 			}
 			switch (this.authScheme)
 			{
