@@ -233,7 +233,8 @@ namespace QueryEngine {
 				// string literal.
 				ColumnMetadataCollection metadata = null;
 				if (((expression is ColumnExpression) 
-							&& !expression.fP())) {
+							&& !expression.fP() 
+							&& (this.parameters != null))) {
 					MarkerStyle value = expression.Q();
 					DataKind kind = value.U();
 					// Null literals stay inline, since they get no typed parameter.
