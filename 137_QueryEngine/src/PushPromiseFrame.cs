@@ -25,8 +25,11 @@ namespace QueryEngine
 		{
 			QuicBuffer kz = new QuicBuffer();
 			kz.WriteVarInt(this.pushId);
-			kz.WriteLengthPrefixedBytes(this.encodedFieldSection);
-			this.AssignPayload(kz.Q());
+			byte[] head = kz.Q();
+			byte[] all = new byte[head.Length + this.encodedFieldSection.Length];
+			System.Buffer.BlockCopy(head, 0, all, 0, head.Length);
+			System.Buffer.BlockCopy(this.encodedFieldSection, 0, all, head.Length, this.encodedFieldSection.Length);
+			this.AssignPayload(all);
 		}
 
 		protected internal override void ReadPayload()
