@@ -233,7 +233,7 @@ namespace QueryEngine
                     PrepareSession();
                     PrepareQuery();
                     DbRequest request = new DbRequest(CurrentQuery, Position, null, null);
-                    this.Statement = factory.oG(request);
+                    this.Statement = CreateStatement(factory, request);
                     // The parameters passed to SetRows are the ones current at prepare time; ones
                     // set later reach the cursor only through Execute.
                     this.Statement.SetRows(GetParameters());
@@ -927,11 +927,11 @@ namespace QueryEngine
                 if (CurrentQuery != null && CurrentQuery.U() != null && (!includeCatalog || !includeSchema))
                 {
                     CatalogSchemaFilter filter = new CatalogSchemaFilter(Session);
-                    if (!includeCatalog && StringUtil.AH(names, "catalog"))
+                    if (includeCatalog || !StringUtil.AH(names, "catalog"))
                     {
                         filter.SetCheckCatalog(false);
                     }
-                    if (!includeSchema && StringUtil.AH(names, "schema"))
+                    if (includeSchema || !StringUtil.AH(names, "schema"))
                     {
                         filter.SetCheckSchema(false);
                     }
@@ -1094,7 +1094,7 @@ namespace QueryEngine
             for (int i = 0; i < parameters.fv(); i++)
             {
                 IParameterItem parameter = parameters.A(i);
-                if (parameter == null)
+                if (parameter == null || parameter.Q() == null)
                 {
                     continue;
                 }
