@@ -85,10 +85,10 @@ namespace QueryEngine
     /// These are shared instances, and their raw text "NULL", "TRUE" or "FALSE" is what Format
     /// returns for them.
     /// </summary>
-    private static MarkerStyle NullValue = new MarkerStyle(DataKind.Null, (object)"NULL");
-    private static MarkerStyle EmptyValue = new MarkerStyle(DataKind.String, (object)"");
-    private static MarkerStyle TrueValue = new MarkerStyle(DataKind.Boolean, (object)"TRUE");
-    private static MarkerStyle FalseValue = new MarkerStyle(DataKind.Boolean, (object)"FALSE");
+    private static MarkerStyle NullValue = new MarkerStyle(DataKind.Null, "NULL");
+    private static MarkerStyle EmptyValue = new MarkerStyle(DataKind.String, "");
+    private static MarkerStyle TrueValue = new MarkerStyle(DataKind.Boolean, "TRUE");
+    private static MarkerStyle FalseValue = new MarkerStyle(DataKind.Boolean, "FALSE");
     private int dbType;
     private DataKind kind;
     private ValueContext context;
