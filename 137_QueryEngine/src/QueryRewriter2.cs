@@ -66,7 +66,7 @@ namespace QueryEngine
             // reported.
             if (this.detectOnly)
             {
-                this.wasChanged = this.changed;
+                this.wasChanged = this.wasChanged || this.changed;
                 return table;
             }
             return mapped;
@@ -101,6 +101,12 @@ namespace QueryEngine
                     // unresolved result leaves the expression to the base rewriter.
                     if (!object.ReferenceEquals(original, table) && table.IsResolved())
                     {
+                        if (this.detectOnly)
+                        {
+                            this.changed = true;
+                            this.wasChanged = true;
+                            return base.Rewrite(expression);
+                        }
                         if (expression is ProjectionClause)
                         {
                             // Projections keep no column details, only the new table name.
