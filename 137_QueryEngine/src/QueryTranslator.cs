@@ -10,6 +10,7 @@ namespace QueryEngine {
         protected internal ConnectionContext3 columnLookup = new ConnectionContext3();
         protected internal string tableAlias = "";
         protected internal ItemList<PendingItem> unsupportedItems = new ItemList<PendingItem>();
+        private readonly System.Collections.Generic.HashSet<string> filteredNames = new System.Collections.Generic.HashSet<string>();
         public QueryTranslator(DbObject statement, ColumnMetadataCollection metadata) {
             session = statement;
             metadataProvider = metadata;
@@ -21,6 +22,7 @@ namespace QueryEngine {
         public virtual void Translate() {
             if (session.fw() != null) {
                 ItemList<ColumnBinding> bindings = new ItemList<ColumnBinding>();
+                filteredNames.Clear();
                 TranslateFilter((Expr)session.fw(), bindings, false);
             }
             VisitColumns();
@@ -59,10 +61,9 @@ namespace QueryEngine {
                 while (columns.MoveNext()) {
                     Expression column = columns.Current;
                     PropertyBag value = new PropertyBag();
-                    // Stops at the first column without an operand; any later columns are not
-                    // loaded.
+                    // Skips a column without an operand; later columns are still loaded.
                     if (column.fG() == null) {
-                        return;
+                        continue;
                     }
                     DbUtilities.BindValueOperand((BoolConstant)column.fG(), (IConfigSource)value);
                     if (value.x != null) {
@@ -180,14 +181,15 @@ namespace QueryEngine {
         }
         public virtual bool TryAddColumnFilter(CompareOp comparisonOp, PropertyBag column, PropertyBag value, bool negated) {
             bool added = true;
-            // A filter is added only if the column metadata marks it filterable and lists the
-            // operator among its supported operators. A missing filterable value counts as false.
+            // A filter is added only if the condition is not negated and the column metadata marks
+            // it filterable and lists the operator among its supported operators. A missing
+            // filterable value counts as false.
             bool supported = StringUtil.Ax(column.Y.cD("other:filterable"), false) && DbUtilities.HasOperator(column.Y.cD("other:supportedoperators"), comparisonOp);
-            if (!supported) {
+            if (!supported || negated || !filteredNames.Add(column.Y.mf().ToLower())) {
                 added = false;
             } else {
-                // Keyed by lower-case column name, so a second condition on the same column takes
-                // the place of the first.
+                // Keyed by lower-case column name; a second condition on the same column is left
+                // for client evaluation.
                 filterColumns.R(column.Y.mf().ToLower(), new ColumnBinding(column.x, value.x, comparisonOp, column.Y));
             }
             return added;
@@ -235,6 +237,7 @@ namespace QueryEngine {
         /// </summary>
         public virtual bool TryTranslateFilter(Expr filter) {
             try {
+                filteredNames.Clear();
                 return TranslateFilter((Expr)session.fw(), new ItemList<ColumnBinding>(), false);
             } catch (CdcException) {
                 return false;
