@@ -521,8 +521,8 @@ namespace QueryEngine
 			if (node is InsertSelect)
 			{
 				NodeList<Expression> columns = node.GetColumns();
-				// VALUES rows are rewritten only when the insert has no explicit column list.
-				if (columns.GetCount() == 0 && RewriteValues((InsertSelect)node))
+				// VALUES rows are rewritten whether or not the insert has an explicit column list.
+				if (RewriteValues((InsertSelect)node))
 				{
 					flag = true;
 				}
