@@ -33,7 +33,7 @@ internal sealed class QueryTreeRewriter2 {
 
     /// <summary>
     /// Expands each wildcard projection inline using the columns the reader reports. For a union,
-    /// only the left branch is expanded and returned.
+    /// both branches are expanded and combined again.
     /// </summary>
     private static ColumnSet ExpandWildcards(ColumnSet source, DataReader reader) {
         if (source == null || !NeedsRewrite(source)) {
@@ -41,7 +41,12 @@ internal sealed class QueryTreeRewriter2 {
         }
         IAliasedSource union = source as IAliasedSource;
         if (union != null) {
-            return ExpandWildcards(union.I(), reader);
+            ColumnSet left = ExpandWildcards(union.I(), reader);
+            ColumnSet right = ExpandWildcards(union.U(), reader);
+            IAliasedSource combined = new IAliasedSource(left, union.C());
+            combined.g(union.A());
+            combined.e(right);
+            return combined;
         }
         JoinStatement select = (JoinStatement) source;
         NodeList<Expression> items = new NodeList<Expression>();
