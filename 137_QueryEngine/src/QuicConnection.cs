@@ -154,12 +154,15 @@ namespace QueryEngine
         }
         public void QueueStreamSend(long streamId, Byte[] data, int offset, int length, Boolean fin)
         {
-            CurrentStreamId = streamId;
-            PendingStreamData = data;
-            PendingStreamOffset = offset;
-            PendingStreamLength = length;
-            PendingStreamFin = fin;
-            PerformAction(2);
+            lock (SyncRoot)
+            {
+                CurrentStreamId = streamId;
+                PendingStreamData = data;
+                PendingStreamOffset = offset;
+                PendingStreamLength = length;
+                PendingStreamFin = fin;
+                PerformAction(2);
+            }
         }
         public void SendStreamDataSynchronously(long streamId, Byte[] data, int offset, int length, Boolean fin)
         {
@@ -418,6 +421,8 @@ namespace QueryEngine
                         }
                         if (!(IsEstablished()))
                         {
+                            StopSenderThread();
+                            d(false);
                             throw new CertificateException(201, "Connection timeout");
                         }
                         LogInfo("Connected to the remote server successfully");
@@ -825,6 +830,11 @@ namespace QueryEngine
                             maxStreamData = (MaxStreamDataFrame)frame;
                             QuicStream target;
                             target = Streams.GetStream(maxStreamData.StreamId);
+                            if (!(target != null))
+                            {
+                                LogVerbose("Received a MAX_STREAM_DATA for an unknow stream: " + maxStreamData.StreamId + ", ignore it");
+                                break;
+                            }
                             target.GetFlowController().UpdateSendWindow(maxStreamData.MaxStreamData);
                             break;
                         }
@@ -1798,8 +1808,15 @@ namespace QueryEngine
                             streamFrame = (StreamFrame)frame;
                             QuicStream stream;
                             stream = Streams.GetStream(streamFrame.StreamId);
-                            stream.RequeueFrame(streamFrame);
-                            ScheduleStream(stream);
+                            if (stream != null)
+                            {
+                                stream.RequeueFrame(streamFrame);
+                                ScheduleStream(stream);
+                            }
+                            else
+                            {
+                                LogVerbose("Discard lost frame: " + streamFrame.ToString());
+                            }
                         }
                         else
                         {
