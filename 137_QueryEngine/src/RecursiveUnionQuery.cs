@@ -319,7 +319,7 @@ namespace QueryEngine
 			}
 			// Converts the value only when the two branches declare different types for this
 			// ordinal.
-			return this.typeMap.V(this.typeMap.CG(value), this.bottomColumns[ordinal].mm(), this.bottomColumns[ordinal].mG());
+			return this.typeMap.V(this.typeMap.CG(value), this.topColumns[ordinal].mm(), this.topColumns[ordinal].mG());
 		}
 		private int ComputeRowHash(IRow row)
 		{
