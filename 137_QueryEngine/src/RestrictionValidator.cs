@@ -332,7 +332,7 @@ namespace QueryEngine
 			}
 			if (f is ColumnExpr)
 			{
-				return ((DataConnection)SchemaSource).GetOptionBool(ConnectionOption.SupportsNamedParameters, false);
+				return SchemaSource is DataConnection && ((DataConnection)SchemaSource).GetOptionBool(ConnectionOption.SupportsNamedParameters, false);
 			}
 			return false;
 		}
