@@ -30,8 +30,10 @@ namespace QueryEngine
             bool succeeded = false;
             bool flag;
             Messaging.Envelope2 envelope = (Messaging.Envelope2)holder.GetHeldValue();
-            // The attempt counter is an instance field, so retries already spent by an earlier
-            // call still count against this limit.
+            // The attempt counter is an instance field, so it and the last error are cleared here
+            // and each call starts with a full budget of retries.
+            attempt = 0;
+            this.lastError = null;
             while (attempt < maxRetries)
             {
                 FilterClause retryError = null;
@@ -69,6 +71,8 @@ namespace QueryEngine
                         // caller instead of being retried.
                         Dispatch(envelope);
                         this.authRetries++;
+                        succeeded = true;
+                        break;
                     }
                     else
                     {
