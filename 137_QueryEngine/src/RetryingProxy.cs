@@ -139,7 +139,7 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// Returns -1 when there is no inner source or after the inner call completes.
+        /// Returns -1 when there is no inner source.
         /// </summary>
         public int ReadNext()
         {
@@ -148,7 +148,7 @@ namespace QueryEngine
             {
                 if (this.r != null)
                 {
-                    this.r.Close();
+                    return this.r.ReadNext();
                 }
             }
             catch (CdcException exception)
