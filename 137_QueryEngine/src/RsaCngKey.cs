@@ -206,8 +206,8 @@ namespace QueryEngine {
 				}
 			}
 			offset += 4;
-			// The header holds five 4-byte fields after the magic; the prime lengths appear only
-			// in private blobs.
+			// The header holds five 4-byte fields after the magic; the prime lengths are read only
+			// from private blobs and are skipped otherwise.
 			int bitLength = (int)ByteStringHelper.qw (blob, offset, 0x4);
 			offset += 4;
 			int exponentLength = (int)ByteStringHelper.qw (blob, offset, 0x4);
@@ -221,6 +221,9 @@ namespace QueryEngine {
 				offset += 4;
 				prime2Length = (int)ByteStringHelper.qw (blob, offset, 0x4);
 				offset += 4;
+			}
+			else {
+				offset += 8;
 			}
 			result.Exponent = new byte[exponentLength];
 			Array.Copy (blob, offset, result.Exponent, 0, exponentLength);
