@@ -357,7 +357,7 @@ namespace QueryEngine
 
       if (bHasCert && RSAKeyParams.IsEmpty())
       {
-        rp = GetRSAParameters(m_SigningCert, false);
+        rp = GetRSAParameters(m_SigningCert, true);
       }
       else
       {
