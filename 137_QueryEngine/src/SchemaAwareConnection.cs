@@ -267,7 +267,7 @@ namespace QueryEngine {
               // run of consecutive columns that share catalog, schema and table. For example, A.x,
               // A.y, B.z, A.w gives three calls: A, B and A again. The repeated A call returns
               // early in GenerateFileSchema once the file exists.
-              foreach (IColumnInfo column in schemaColumns) {
+              foreach (IColumnInfo column in schemaColumns ?? new IColumnInfo[0]) {
                 if (!(StringUtil.AreEqual(lastTable, column.GetTableName()) && StringUtil.AreEqual(lastSchema, column.GetSchema()) && StringUtil.AreEqual(lastCatalog, column.GetCatalog()))) {
                   GenerateFileSchema(column.GetCatalog(), column.GetSchema(), column.GetTableName());
                   lastCatalog = column.GetCatalog();
