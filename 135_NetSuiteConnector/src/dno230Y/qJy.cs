@@ -478,7 +478,7 @@ namespace dno230Y {
           }
         }
         string recordId= GetInternalId(currentRow, response);
-        if(!lastRecordId.Equals(recordId)) {
+        if(!string.Equals(lastRecordId, recordId)) {
           lastRecordId=recordId;
           listItemIndex=1;
         }
