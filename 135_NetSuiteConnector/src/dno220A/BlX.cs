@@ -99,6 +99,7 @@ namespace dno220A {
           fieldTypes.Add(customization.JD("customFieldType"));
           if ((i + 1) % 1000 == 0) {
             WriteCustomFields(fieldTypes);
+            fieldTypes.Clear();
             this.l.Ja("basereftype");
             this.l.Ja("type");
             this.l.Ja("internalid");
