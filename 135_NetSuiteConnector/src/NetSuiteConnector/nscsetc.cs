@@ -668,6 +668,12 @@ namespace NetSuiteConnector
       else
       {
         filterXml.FX(text);
+        filterXml.FX("\r\n       </platformCore:consolidatedExchangeRateFilter>");
+        Record.qB("consolidatedexchangeratefilter", filterXml.ToString());
+        this.PendingRecords.Clear();
+        ExecuteSync(new GetConsolidatedExchangeRateRequest(), config, Record, this);
+        WriteResults();
+        return;
       }
       // The "{0}" placeholder is filled per period below; one exchange-rate request is made for
       // each collected period id.
