@@ -37,6 +37,12 @@ namespace dno220A {
       yXR<string> periodIds = new yXR<string>();
       if (!ap.uW(periodFilter) && !UvU.C(periodFilter, 0, 10).Equals("periodname")) {
         sb.cw(periodFilter);
+        sb.cw("\r\n       </platformCore:consolidatedExchangeRateFilter>");
+        this.l.tg("consolidatedexchangeratefilter", sb.ToString());
+        dhu.Clear();
+        X(new Bol(), context, this.l, this);
+        WriteRows();
+        return;
       } else {
         string version = BMq.ji(dhv);
         string searchXml = @"<search xmlns=""urn:messages_";
