@@ -53,15 +53,14 @@ namespace NetSuiteConnector {
       }
 
       ItemList2<String> recordPaths = new ItemList2<String>();
-      // The rate list here sits directly under the response element, with no result wrapper,
-      // unlike the consolidated-rate call.
-      recordPaths.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate");
+      // The rate list sits under the result element, as in the consolidated-rate call.
+      recordPaths.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate");
 
       ItemList2<String> statusPaths = new ItemList2<String>();
-      statusPaths.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate/status/statusdetail");
+      statusPaths.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate/status/statusdetail");
 
       ItemList2<String> pagingPaths = new ItemList2<String>();
-      pagingPaths.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate");
+      pagingPaths.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate");
 
       handler.SetPagingPaths(pagingPaths);
       handler.SetStatusPaths(statusPaths);
