@@ -249,11 +249,11 @@ namespace dno220A {
                 reader.U(pushErrors);
             }
             UGl<string> paths = new UGl<string>();
-            paths.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate");
+            paths.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate");
             UGl<string> statusPaths = new UGl<string>();
-            statusPaths.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate/status/statusdetail");
+            statusPaths.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate/status/statusdetail");
             UGl<string> responsePaths = new UGl<string>();
-            responsePaths.Add("/envelope/body/getcurrencyrateresponse/currencyratelist/currencyrate");
+            responsePaths.Add("/envelope/body/getcurrencyrateresponse/getcurrencyrateresult/currencyratelist/currencyrate");
             reader.A(responsePaths);
             reader.W(statusPaths);
             reader.E(response, paths);
