@@ -78,6 +78,7 @@ namespace QueryRewriting
             long nextTime, processTime, commitTime, totalNext, totalProcess, totalCommit, now, last;
             TextBuilder paramText;
             int param, keyCount;
+            bool hasKeyValue;
             ColumnDescriptor sourceColumn;
             object value;
             ColumnDescriptor targetColumn;
@@ -139,7 +140,7 @@ namespace QueryRewriting
                         if (transaction == null) { transaction = BeginTransaction(); if (logDebug) Logger.Log(RealDbDataAccess.LogDebugLevel, category, MessageFormatter.Format("Started transaction"), new object[0]); }
                         if (adapter.InsertCommand != null) adapter.InsertCommand.Transaction = transaction;
                     }
-                    paramText = null; param = 0; keyCount = 0;
+                    paramText = null; param = 0; keyCount = 0; hasKeyValue = false;
                     col = 0;
                     while (col < columnMap.Length)
                     {
@@ -190,7 +191,9 @@ namespace QueryRewriting
                             {
                                 if (value is System.DateTime) { System.DateTime dateValue = (System.DateTime)value; keyBuilder.Append(dateValue.Ticks).Append('\0'); }
                                 else { keyBuilder.Append("" + value).Append('\0'); }
+                                hasKeyValue = true;
                             }
+                            else keyBuilder.Append('\u0001');
                             keyCount++;
                         }
                         if (logDebug)
@@ -201,6 +204,7 @@ namespace QueryRewriting
                         values[param] = value; param++;
                         col++;
                     }
+                    if (keyBuilder != null && !hasKeyValue) keyBuilder.SetLength(0);
                     if (keyBuilder != null && keyBuilder.GetLength() > 0)
                     {
                         key = keyBuilder.ToString(); keyBuilder.SetLength(0);
