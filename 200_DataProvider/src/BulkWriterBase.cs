@@ -226,6 +226,7 @@ namespace DataProvider {
 						SqlBuilder parameterLog = null;
 						int valueIndex = 0;
 						int keyCount = 0;
+						bool hasKeyValue = false;
 						for(int index = 0; index < columnMatches.Length; index++) {
 							if(columnMatches[index] == -1) {
 								continue;
@@ -378,9 +379,12 @@ namespace DataProvider {
 									} else {
 										keyBuilder.Append(value.ToString()).Append('\0');
 									}
+									hasKeyValue = true;
+								} else {
+									keyBuilder.Append('\u0001');
 								}
-								// keyCount includes null key parts, even though they add nothing
-								// to the key string.
+								// keyCount includes null key parts, which add a marker to the key
+								// string.
 								keyCount = keyCount + 1;
 							}
 							if(LogWriter != null && LogLevel >= DataAccessBase.LogLevelVerbose) {
@@ -398,8 +402,11 @@ namespace DataProvider {
 							values[valueIndex] = value;
 							valueIndex = valueIndex + 1;
 						}
-						// When every key part is null the key is empty, so the row is never
+						// When every key part is null the key is cleared, so the row is never
 						// treated as a duplicate.
+						if(keyBuilder != null && !hasKeyValue) {
+							keyBuilder.SetLength(0);
+						}
 						if(keyBuilder != null && keyBuilder.Length() > 0) {
 							string key = keyBuilder.ToString();
 							keyBuilder.SetLength(0);
