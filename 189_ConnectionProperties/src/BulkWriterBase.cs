@@ -129,6 +129,7 @@ namespace ConnectionProperties {
 						SqlBuilder curTarget = null;
 						int ccount = 0;
 						int dcount = 0;
+						bool hasKeyValue = false;
 						for (int i = 0; i < curColumnIndexes.Length; i++) {
 							if (curColumnIndexes[i] == -1) {
 								continue;
@@ -233,6 +234,9 @@ namespace ConnectionProperties {
 									} else {
 										keyBuilder.Append(val.ToString()).Append('\0');
 									}
+									hasKeyValue = true;
+								} else {
+									keyBuilder.Append('\u0001');
 								}
 								dcount++;
 							}
@@ -248,6 +252,9 @@ namespace ConnectionProperties {
 							ccount++;
 						}
 
+						if (keyBuilder != null && !hasKeyValue) {
+							keyBuilder.SetLength(0);
+						}
 						if (keyBuilder != null &&
 							keyBuilder.GetLength() > 0) {
 							String pk = keyBuilder.ToString();
