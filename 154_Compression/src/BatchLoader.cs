@@ -121,6 +121,7 @@ namespace Compression {
 
                     DecimalBuilder paramLog = null;
                     int valueIndex = 0, keyCount = 0;
+                    bool hasKeyValue = false;
                     for (int col = 0; col < mapping.Length; col++) {
                         if (mapping[col] == -1) {
                             continue;
@@ -226,6 +227,9 @@ namespace Compression {
                                 } else {
                                     keyBuilder.dt(value + "").dt('\0');
                                 }
+                                hasKeyValue = true;
+                            } else {
+                                keyBuilder.dt('\u0001');
                             }
 
                             keyCount++;
@@ -246,6 +250,9 @@ namespace Compression {
                         valueIndex++;
                     }
 
+                    if (keyBuilder != null && !hasKeyValue) {
+                        keyBuilder.y(0);
+                    }
                     if (keyBuilder != null && keyBuilder.j() > 0) {
                         string key = keyBuilder + "";
                         keyBuilder.y(0);
