@@ -181,6 +181,7 @@ namespace QueryEngine
                     TextBuilder dLRecordSb = null;
                     int num2 = 0;
                     int num3 = 0;
+                    bool hasKeyValue = false;
                     for (int i = 0; i < correspondence.Length; ++i)
                     {
                         if (correspondence[i] == -1)
@@ -329,7 +330,7 @@ namespace QueryEngine
                         }
                         // Hidden columns form the row key. Each non-null part is followed by a
                         // '\0' separator, so the pairs ("a","bc") and ("ab","c") give different
-                        // keys. Null parts add nothing to the key.
+                        // keys. Null parts add a marker to the key.
                         if (rRecordColumn.IsHidden())
                         {
                             if (rowKeySbs != null)
@@ -338,6 +339,11 @@ namespace QueryEngine
                                 if (value != null && value != System.DBNull.Value)
                                 {
                                     rowKeySbs.NV(value.ToString()).NV('\0');
+                                    hasKeyValue = true;
+                                }
+                                else
+                                {
+                                    rowKeySbs.NV('\u0001');
                                 }
                                 ++num3;
                             }
@@ -356,8 +362,12 @@ namespace QueryEngine
                         }
                         objRecordColumns[num2++] = value;
                     }
-                    // A row with no non-null key part builds an empty key and is never treated as
+                    // A row with no non-null key part gets its key cleared and is never treated as
                     // a duplicate.
+                    if (rowKeySbs != null && !hasKeyValue)
+                    {
+                        rowKeySbs.f(0);
+                    }
                     if (rowKeySbs != null && rowKeySbs.k() > 0)
                     {
                         string rowKey = rowKeySbs.ToString();
