@@ -166,15 +166,8 @@ namespace DataProviderCore {
     {
       // The explicit size is not cleared here; the explicit-type flag is, so SetValue infers the
       // type again.
-      StoredValue = null;
       ParamDbType = DbType.Object;
       ValueSetFlag = false;
-      CachedSize = -1;
-      ParameterName = null;
-      SourceColumn = null;
-      IsNullable = true;
-      SourceVersion = DataRowVersion.Current;
-      Direction = ParameterDirection.Input;
     }
 
     internal static bool HasAtPrefix(string name)
@@ -249,6 +242,7 @@ namespace DataProviderCore {
         if (value is byte[])
         {
           StoredValue = new StreamValue(new MemoryStream((byte[]) value));
+          CachedSize = ((byte[]) value).Length;
         }
         else if (value is Stream)
         {
