@@ -157,6 +157,12 @@ namespace Compression {
         }
         EndRow();
       }
+      if (pendingException != null) {
+        if (pendingException is CodedException) {
+          throw (CodedException)pendingException;
+        }
+        throw new CodedException("TablesReader", StringUtil.GetMessage(pendingException));
+      }
     }
     public void AppendText(string value) {
       try {
@@ -232,7 +238,7 @@ namespace Compression {
           entries.Add(entry);
           // The service listing already names the feed's URL, so the separate feed entry is
           // dropped to avoid a duplicate row.
-          if (feedMode && currentEntry != null && currentEntry.Url.Equals(entry.Url)) {
+          if (feedMode && currentEntry != null && entry.Url.Equals(ServiceUrl.EndsWith("/") ? StringHelper2.Slice(ServiceUrl, 0, ServiceUrl.Length - 1) : ServiceUrl)) {
             currentEntry = null;
           }
         }
