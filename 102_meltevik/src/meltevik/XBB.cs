@@ -77,6 +77,16 @@ internal class XBB : XBL, QL, tc
             WriteValue("kind", ((XBc)entries.R(index)).S);
             EndRow();
         }
+        flag = error == null;
+        if(!flag)
+        {
+            flag = !(error is XHz);
+            if(!flag)
+            {
+                throw (XHz)error;
+            }
+            throw new XHz("xml", XDz.hy(error));
+        }
     }
 
     /// <summary>
