@@ -62,6 +62,15 @@ namespace dto150P
          WriteValue("kind", entry.Kind);
          EndRow();
        }
+
+       if (error != null)
+       {
+         if (error is yxV)
+         {
+           throw (yxV)error;
+         }
+         throw new yxV("xml", ytj.Wr(error));
+       }
      }
 
    public void rp(byte[] data)
