@@ -977,7 +977,7 @@ namespace QueryRewriting
 		public string ModifiedMessageAnnotations(bool pretty)
 		{
 			string result;
-			if (this.OutcomeKind() == 3)
+			if (this.OutcomeKind() == 3 && this.g(2) != null)
 			{
 				result = this.g(2).gO(pretty);
 			}
