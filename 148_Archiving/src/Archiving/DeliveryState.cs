@@ -205,7 +205,7 @@ namespace Archiving
 		// Returns the message-annotations property
 		public string GetModifiedMessageAnnotations(bool value_only)
 		{
-			return (GetOutcomeCode() == 3) ? dNF(2).dQz(value_only) : "";
+			return (GetOutcomeCode() == 3 && dNF(2) != null) ? dNF(2).dQz(value_only) : "";
 		}
         
 		// Sets whether the properties may be set from the event handler.
