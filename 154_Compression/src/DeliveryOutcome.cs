@@ -212,7 +212,7 @@ namespace Compression
 
 		public string GetAnnotationValue(bool value)
 		{
-			string result = (this.GetOutcomeCode() == 3) ? this.e(2).nX(value) : "";
+			string result = (this.GetOutcomeCode() == 3 && this.e(2) != null) ? this.e(2).nX(value) : "";
 			return result;
 		}
 
