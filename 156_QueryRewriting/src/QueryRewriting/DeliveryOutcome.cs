@@ -211,7 +211,7 @@ namespace QueryRewriting
         public string GetAnnotations(bool g)
         {
             string text = "";
-            if (this.OutcomeIndex() == 3)
+            if (this.OutcomeIndex() == 3 && base.k(2) != null)
             {
                 // The flag is passed on to kS, which picks the text form of the annotations.
                 text = base.k(2).kS(g);
