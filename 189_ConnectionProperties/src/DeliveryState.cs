@@ -208,7 +208,7 @@ namespace ConnectionProperties
 		}
 		public string GetModifiedMessageAnnotations(bool noYTerminator)
 		{
-			string result = (this.GetStateKind() == 3) ? base.GetField(2).ToJson(noYTerminator) : "";
+			string result = (this.GetStateKind() == 3 && base.GetField(2) != null) ? base.GetField(2).ToJson(noYTerminator) : "";
 			return result;
 		}
 		public void SetInMessageInHandler(bool set)
