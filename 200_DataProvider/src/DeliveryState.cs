@@ -182,7 +182,7 @@ namespace DataProvider
     /// empty string.
     /// </summary>
     public string ModifiedMessageAnnotations(bool value) {
-      string result = (DescriptorIndex() == 3) ? r(2).rN(value) : "";
+      string result = (DescriptorIndex() == 3 && r(2) != null) ? r(2).rN(value) : "";
       return(result);
     }
 
