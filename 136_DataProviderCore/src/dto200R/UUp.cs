@@ -788,10 +788,11 @@ namespace dto200R
 
             // Create an inner query
             AfA innerQuery = AfA.o("EXECUTE " + procedureName + " " + arguments.ToString());
+            Tp results = null;
             try
             {
                 // execute the query with this
-                Tp results = cnw.Uf().AU(new vS(cnw, new Avh(innerQuery, 1)), new Avc(), 0);
+                results = cnw.Uf().AU(new vS(cnw, new Avh(innerQuery, 1)), new Avc(), 0);
                 while (results.YU())
                 {
                     // first advance the result set, then set any param values
@@ -815,6 +816,13 @@ namespace dto200R
             {
                 // Every failure is rethrown wrapped in Bh.
                 throw new Bh(ex);
+            }
+            finally
+            {
+                if (results != null)
+                {
+                    results.YY();
+                }
             }
         }
 
