@@ -625,9 +625,10 @@ namespace Compression
 				runProc.dt(columns.pM(i)).dt("='").dt(vals.pM(i).Replace("'", "''")).dt("'");
 			}
 			QueryOperation stmt = QueryOperation.o("EXECUTE " + p_sTableName + " " + runProc.ToString());
+			IResultReader q = null;
 			try
 			{
-				IResultReader q = Connection.FI().qJ(new CommandRequest(Connection, new IStatementOptions(stmt, 1)), new SchemaContext(), 0);
+				q = Connection.FI().qJ(new CommandRequest(Connection, new IStatementOptions(stmt, 1)), new SchemaContext(), 0);
 				while ((q.IS()))
 				{
 					for (int i = 0; (i < columns.bC()); i++)
@@ -646,6 +647,13 @@ namespace Compression
 			catch (Exception ex)
 			{
 				throw new BatchException(ex);
+			}
+			finally
+			{
+				if (q != null)
+				{
+					q.Close();
+				}
 			}
 		}
 		/// <summary>
