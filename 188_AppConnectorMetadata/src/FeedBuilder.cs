@@ -527,8 +527,9 @@ namespace App.Connector.Metadata {
 				arguments.Gq(names.uS(i)).Gq("='").Gq(values.uS(i).Replace("'", "''")).Gq("'");
 			}
 			TableSource procedureQuery = TableSource.v("EXECUTE " + procedureName + " " + arguments.ToString());
+			IPlanResult result = null;
 			try {
-				IPlanResult result = cve.Ce().xC(new IY(cve, new SourceSpec(procedureQuery, 1)), new ParameterList(), 0);
+				result = cve.Ce().xC(new IY(cve, new SourceSpec(procedureQuery, 1)), new ParameterList(), 0);
 				while (result.HS()) {
 					// Input parameters are repeated on every row so the view shows the values it
 					// was filtered on.
@@ -543,6 +544,10 @@ namespace App.Connector.Metadata {
 				}
 			} catch (Exception ex) {
 				throw new DataException(ex);
+			} finally {
+				if (result != null) {
+					result.HT();
+				}
 			}
 		}
 
