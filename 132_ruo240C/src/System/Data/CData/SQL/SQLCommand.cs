@@ -231,9 +231,8 @@ namespace System.Data.CData.SQL
 
 		public void SetContextVariable(String variableName, String variableValue)
 		{
-			// Names are lowercased. Adding a name a second time relies on the hashtable's Add
-			// behaviour for duplicates.
-			_contextVariables.Add(variableName.ToLower(), variableValue);
+			// Names are lowercased. Setting a name a second time replaces its value.
+			_contextVariables[variableName.ToLower()] = variableValue;
 		}
 		#endregion
 
