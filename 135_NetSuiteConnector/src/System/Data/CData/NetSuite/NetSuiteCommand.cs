@@ -207,7 +207,7 @@ namespace System.Data.CData.NetSuite {
 
 		public void SetContextVariable(String variableName, String variableValue) {
 			// Variable names are stored in lower case.
-			_contextVariables.Add(variableName.ToLower(), variableValue);
+			_contextVariables[variableName.ToLower()] = variableValue;
 		}
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) {
