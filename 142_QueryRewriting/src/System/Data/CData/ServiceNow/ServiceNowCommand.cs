@@ -275,7 +275,7 @@ namespace System.Data.CData.ServiceNow {
     public void SetContextVariable(String variableName,String variableValue) {
       // Names are lowercased before storage, so variables that differ only in case map to the same
       // entry.
-      _contextVariables.Add((object)variableName.ToLower(), (object)variableValue);
+      _contextVariables[(object)variableName.ToLower()] = (object)variableValue;
     }
 
     /// <summary> 
