@@ -245,7 +245,7 @@ namespace System.Data.CData.REST
 		public void SetContextVariable(string variableName, string variableValue)
 		{
 			// Names are lowercased so lookups ignore case; the current culture applies to ToLower.
-			_contextVariables.Add(variableName.ToLower(), variableValue);
+			_contextVariables[variableName.ToLower()] = variableValue;
 		}
 		protected override System.Data.Common.DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
