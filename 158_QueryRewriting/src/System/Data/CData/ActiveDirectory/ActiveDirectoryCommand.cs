@@ -346,7 +346,7 @@ namespace System.Data.CData.ActiveDirectory
     {
       // Keys are lower-cased before storing, so names differing only in case map to one entry; a
       // null name throws before anything is stored.
-      _contextVariables.Add(variableName.ToLower(), variableValue);
+      _contextVariables[variableName.ToLower()] = variableValue;
     }
 
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
