@@ -336,7 +336,7 @@ namespace System.Data.CData.GoogleBigQuery {
     private NameMap<string, string> _contextVariables = new NameMap<string, string>();
     
     public void SetContextVariable(string variableName, string variableValue) {
-      this._contextVariables.Add(variableName.ToLower(), variableValue);
+      this._contextVariables[variableName.ToLower()] = variableValue;
     }
 
     /// <summary>Executes a provider query using the specified behavior.</summary>
