@@ -219,8 +219,8 @@ namespace System.Data.CData.PostgreSQL {
 
         public void SetContextVariable(String variableName, String variableValue) {
             // Names are stored in lower case, so names differing only in case map to the same key.
-            // Add may reject a duplicate.
-            _contextVariables.Add(variableName.ToLower(), variableValue);
+            // A repeated name replaces the earlier value.
+            _contextVariables[variableName.ToLower()] = variableValue;
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) {
