@@ -282,9 +282,9 @@ namespace System.Data.CData.Exchange {
 
     public void SetContextVariable(string variableName, string variableValue)
     {
-       // Keys are lower-cased, so names differing only in case collide. Add is used, so whether a
-       // repeated name throws or overwrites depends on vJd.
-       _contextVariables.Add(variableName.ToLower(), variableValue);
+       // Keys are lower-cased, so names differing only in case collide. A repeated name replaces
+       // the earlier value.
+       _contextVariables[variableName.ToLower()] = variableValue;
     }
     #endregion
 
