@@ -143,10 +143,10 @@ namespace System.Data.CData.OracleSalesCloud {
         }
 
         /// <summary>
-        /// Names are lower-cased, so variables are matched case-insensitively; adding a name twice
-        /// follows the collection's Add behaviour.
+        /// Names are lower-cased, so variables are matched case-insensitively; setting a name twice
+        /// replaces its value.
         /// </summary>
-        public void SetContextVariable(string variableName, string variableValue) { _contextVariables.Add(variableName.ToLower(), variableValue); }
+        public void SetContextVariable(string variableName, string variableValue) { _contextVariables[variableName.ToLower()] = variableValue; }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) { DbDataReader a = ExecuteDataReader(behavior); return a; }
 
