@@ -223,7 +223,7 @@ using Ado.Email; namespace System.Data.CData.Email {
     /// <include file='Doc/EmailCommand.xml.doc' path='//Method[@name="SetContextVariable"]/*' />
     public void SetContextVariable(String variableName, String variableValue) {
       // Names are lowercased before storing.
-      _contextVariables.Add(variableName.ToLower(), variableValue);
+      _contextVariables[variableName.ToLower()] = variableValue;
     }
     #endregion
 
