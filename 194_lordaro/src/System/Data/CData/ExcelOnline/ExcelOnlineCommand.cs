@@ -246,9 +246,9 @@ namespace System.Data.CData.ExcelOnline
 
     public void SetContextVariable(string variableName, string variableValue)
     {
-        // Names are lower-cased, so names that differ only in case collide. A repeated name goes
-        // through Add, and a null name throws on ToLower.
-        _contextVariables.Add(variableName.ToLower(), variableValue);
+        // Names are lower-cased, so names that differ only in case collide. A repeated name
+        // replaces the earlier value, and a null name throws on ToLower.
+        _contextVariables[variableName.ToLower()] = variableValue;
     }
 
     #endregion
