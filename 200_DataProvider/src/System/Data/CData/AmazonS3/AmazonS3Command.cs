@@ -207,9 +207,9 @@ namespace System.Data.CData.AmazonS3 {
       return _nonQueryEvent.EndInvoke(asyncResult);
     }
     public void SetContextVariable(string variableName, string variableValue) {
-      // Names are lowercased before storage; adding the same name twice, in any case, is left to
-      // the collection's Add behaviour.
-      _contextVariables.Add(variableName.ToLower(), variableValue);
+      // Names are lowercased before storage; setting the same name twice, in any case, replaces
+      // the earlier value.
+      _contextVariables[variableName.ToLower()] = variableValue;
     }
 
     public override void Prepare() {
