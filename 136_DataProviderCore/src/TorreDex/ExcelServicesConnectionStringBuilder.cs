@@ -18,7 +18,7 @@ namespace TorreDex
 		/// <summary>
 		/// Each setting is held twice: in a typed field here and as a string in the base dictionary
 		/// under its spaced display name. Every property setter writes both. Clear and Remove reset
-		/// only the fields, so a new setting must be added to the field list, TryGetValue,
+		/// the fields, so a new setting must be added to the field list, TryGetValue,
 		/// TrySetValue, Clear, Keys and Remove.
 		/// </summary>
 		string _AuthScheme;
