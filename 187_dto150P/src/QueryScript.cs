@@ -73,11 +73,11 @@ namespace dto150P
          columns = tables.s(table);
        }
 
+       string count = null;
        for (int pageIndex = 0; pageIndex < this.pages.q(); pageIndex++)
        {
          yrP values = new yrP();
          yxE page = (yxE) this.pages.q(pageIndex);
-         string count = null;
 
          for (int index = 0; index < columns.q(); index++)
          {
@@ -98,7 +98,10 @@ namespace dto150P
 
          if (!ytj.NX(count))
          {
-           columnIndexes.v("count", columnIndexes.v());
+           if (pageIndex == 0)
+           {
+             columnIndexes.v("count", columnIndexes.v());
+           }
            values.Add(count);
          }
 
