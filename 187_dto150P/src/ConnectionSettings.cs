@@ -88,6 +88,10 @@ namespace dto150P
                  throw wyP.K("Connection", "The request to SharePoint Online could not be authenticated. {0}", new object[] { yEI.W(ex) });
                }
              }
+             else if (ytj.NX(connectionId))
+             {
+               connectionId = NewConnectionId();
+             }
 
              if (ytj.NX(cookie))
              {
