@@ -258,18 +258,9 @@ namespace App.Connection
     /// </summary>
     public override void ResetDbType()
     {
-      // Besides the type and its explicit flag, this clears the value, cached size, name, source
-      // column, nullability, version and direction. It uses the overridden public setters for the
-      // last six.
-      RawValue = null;
+      // Only the type and its explicit flag are cleared.
       this.ParamDbType = DbType.Object;
       TypeSetExplicitly = false;
-      CachedSize = -1;
-      ParameterName = null;
-      SourceColumn = null;
-      IsNullable = true;
-      SourceVersion = DataRowVersion.Current;
-      Direction = ParameterDirection.Input;
     }
 
     /// <summary>
@@ -369,13 +360,14 @@ namespace App.Connection
       }
       else
       {
-        // Under an explicit Binary type, byte arrays and streams are wrapped the same way but no
-        // size is cached. Other explicit types keep the value exactly as assigned.
+        // Under an explicit Binary type, byte arrays and streams are wrapped the same way, and a
+        // byte array's size is cached. Other explicit types keep the value exactly as assigned.
         if (this.ParamDbType == System.Data.DbType.Binary)
         {
           if (value is byte[])
           {
             RawValue = new StreamBlob(new MemoryStream((byte[])value));
+            CachedSize = ((byte[])value).Length;
           }
           else if (value is Stream)
           {
