@@ -132,16 +132,10 @@ namespace Ado.Email {
 
     override
     public void ResetDbType() {
-      // Clears much more than the type, including the name, value and direction. dbTypeExplicit
-      // and declaredSize are left as they were.
-      rawValue = null;
+      // Clears only the type and dbTypeExplicit, so the type is inferred again; declaredSize is
+      // left as it was.
       dbType = System.Data.DbType.Object;
-      cachedSize = -1;
-      parameterName = null;
-      sourceColumn = null;
-      isNullable = true;
-      sourceVersion = System.Data.DataRowVersion.Current;
-      direction = System.Data.ParameterDirection.Input;
+      dbTypeExplicit = false;
     }
 
     internal static bool HasAtPrefix(string name) {
@@ -203,6 +197,7 @@ namespace Ado.Email {
       } else if (dbType == System.Data.DbType.Binary) {
         if (value is byte[]) {
           rawValue = new StreamValue((System.IO.Stream)new MemoryStream((byte[])value));
+          cachedSize = ((byte[])value).Length;
         } else if (value is System.IO.Stream) {
           rawValue = new StreamValue((System.IO.Stream)value);
         }
