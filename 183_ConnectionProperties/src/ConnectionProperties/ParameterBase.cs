@@ -102,19 +102,11 @@ namespace ConnectionProperties {
       return dbTypeExplicit;
     }
     /// <summary>
-    /// Resets more than the type: the value, name, source column, nullability, version and
-    /// direction all go back to their defaults.
+    /// Resets only the type and its explicit flag, so the type is inferred again.
     /// </summary>
     public override void ResetDbType() {
-      this.currentValue = null;
       dbType = System.Data.DbType.Object;
       dbTypeExplicit = false;
-      valueSize = -1;
-      ParameterName = null;
-      SourceColumn = null;
-      IsNullable = true;
-      SourceVersion = System.Data.DataRowVersion.Current;
-      Direction = System.Data.ParameterDirection.Input;
     }
     /// <summary>
     /// Null or empty names throw, so callers must check before asking whether a name has a prefix.
@@ -174,6 +166,7 @@ namespace ConnectionProperties {
       } else if (System.Data.DbType.Binary == dbType) {
         if (value is byte[]) {
           this.currentValue = new StreamValue(new MemoryStream((byte[])value));
+          valueSize = ((byte[])value).Length;
         } else if (value is Stream) {
           this.currentValue = new StreamValue((Stream)value);
         }
