@@ -161,16 +161,8 @@ namespace NetSuiteConnector {
     }
 
     public override void ResetDbType() {
-      this.ValueObject = null;
       this.ValueDbType = DbType.Object;
       this.TypeExplicitFlag = false;
-      CachedSize = -1;
-      // Sets through the public properties, so overrides in derived classes apply.
-      this.ParameterName = null;
-      this.SourceColumn = null;
-      this.IsNullable = true;
-      this.SourceVersion = DataRowVersion.Current;
-      this.Direction = ParameterDirection.Input;
     }
 
     internal static bool IsParamName(string name) {
@@ -232,9 +224,11 @@ namespace NetSuiteConnector {
         }
       }
       else if (this.ValueDbType == DbType.Binary) {
-        // With an explicit Binary type, values are wrapped the same way but no size is cached.
+        // With an explicit Binary type, values are wrapped the same way and a byte array's size
+        // is cached.
         if (value is byte[]) {
           this.ValueObject = new StreamValue(new MemoryStream((byte[])value));
+          this.CachedSize = ((byte[])value).Length;
         }
         else if (value is Stream) {
           this.ValueObject = new StreamValue((Stream)value);
