@@ -131,15 +131,8 @@ namespace QueryRewriting
 
 		/* from DbParameter */
 		public override void ResetDbType() {
-			this.ParamValue = null;
 			this.ColumnDbType = System.Data.DbType.Object;
 			this.TypeExplicitlySet = false;
-			this.ExplicitSize = -1;
-			this.ParameterName = null;
-			this.SourceColumn = null;
-			this.IsNullable = true;
-			this.SourceVersion = System.Data.DataRowVersion.Current;
-			this.Direction = System.Data.ParameterDirection.Input;
 		}
 
 		/// <summary>
@@ -219,6 +212,7 @@ namespace QueryRewriting
 				if (this.ColumnDbType == System.Data.DbType.Binary) {
 					if (value is System.Byte[]) {
 						this.ParamValue = new StreamWrapper((System.IO.Stream)new System.IO.MemoryStream((System.Byte[])value));
+						this.ExplicitSize = ((System.Byte[])value).Length;
 					} else if (value is System.IO.Stream) {
 						this.ParamValue = new StreamWrapper((System.IO.Stream)value);
 					}
