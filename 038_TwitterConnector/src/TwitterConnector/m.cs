@@ -23,17 +23,10 @@ namespace TwitterConnector {
 		}
 
 		/// <summary>
-		/// Resets name, source column, direction and value as well as the type, leaving the
-		/// parameter as freshly created: an untyped input parameter that accepts null.
+		/// Resets only the type; name, source column, direction and value are kept.
 		/// </summary>
 		public override void ResetDbType() {
-			this.value = null;
 			this.ParameterType = DbType.Object;
-			this.ParameterName = null;
-			this.SourceColumn = null;
-			this.IsNullable = true;
-			this.SourceVersion = DataRowVersion.Current;
-			this.Direction = ParameterDirection.Input;
 		}
 	}
 
