@@ -88,18 +88,11 @@ namespace CacheProvider
 	internal abstract class ParameterBase : DbParameter
 	{
 		/// <summary>
-		/// Returns every parameter setting to its default: no value, Object type, no name or source
-		/// column, nullable, Current row version, input direction.
+		/// Returns the type to Object; the other parameter settings are kept.
 		/// </summary>
 		public override void ResetDbType()
 		{
-			this.rawValue = null;
 			this.parameterDbType = DbType.Object;
-			this.ParameterName = null;
-			this.SourceColumn = null;
-			this.IsNullable = true;
-			this.SourceVersion = DataRowVersion.Current;
-			this.Direction = ParameterDirection.Input;
 		}
 
 		public ParameterBase()
