@@ -101,17 +101,9 @@ namespace QueryRewriting {
       return DbTypeExplicit;
     }
     public override void ResetDbType() {
-      // Resets more than the type: DbTypeExplicit, the value, name, source column, nullability,
-      // row version and direction are reset as well. SizeValue is left as it is.
-      ValueObject = null;
+      // Resets the type and DbTypeExplicit only. SizeValue is left as it is.
       ParamDbType = System.Data.DbType.Object;
       DbTypeExplicit = false;
-      CachedSize = -1;
-      ParameterName = null;
-      SourceColumn = null;
-      IsNullable = true;
-      SourceVersion = System.Data.DataRowVersion.Current;
-      Direction = System.Data.ParameterDirection.Input;
     }
     
     // Tests whether the supplied name starts with the parameter prefix character.
@@ -172,6 +164,7 @@ namespace QueryRewriting {
       } else if (ParamDbType == System.Data.DbType.Binary) {
         if (value is byte[]) {
           ValueObject = new BinaryStreamWrapper(new System.IO.MemoryStream((byte[])value));
+          this.CachedSize = ((byte[])value).Length;
         } else if (value is System.IO.Stream) {
           ValueObject = new BinaryStreamWrapper((System.IO.Stream) value);
         }
