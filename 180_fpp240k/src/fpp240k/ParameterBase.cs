@@ -123,15 +123,8 @@ namespace fpp240k {
     /// hasDbType is cleared too, so the type is inferred again from the next value.
     /// </summary>
     public override void ResetDbType() {
-      parameterValue = null;
       dbType = System.Data.DbType.Object;
       hasDbType = false;
-      actualSize = -1;
-      ParameterName = null;
-      SourceColumn = null;
-      IsNullable = true;
-      SourceVersion = DataRowVersion.Current;
-      Direction = ParameterDirection.Input;
     }
 
     internal static bool IsParameter(string name) {
@@ -180,6 +173,7 @@ namespace fpp240k {
       } else if (dbType == System.Data.DbType.Binary) {
         if (value is byte[]) {
           parameterValue = new Blob(new MemoryStream((byte[])value));
+          actualSize = ((byte[])value).Length;
         } else if (value is Stream) {
           parameterValue = new Blob((Stream)value);
         }
