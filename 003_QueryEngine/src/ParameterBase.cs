@@ -20,16 +20,10 @@ namespace QueryEngine {
       isInitialized = false;
     }
 
-    // Resets the value and type along with the name, source column,
-    // nullability, source version and direction.
+    // Resets only the type; the value, name, source column, nullability,
+    // source version and direction are kept.
     public override void ResetDbType() {
-      value = null;
       dbType = DbType.Object;
-      ParameterName = null;
-      SourceColumn = null;
-      IsNullable = true;
-      SourceVersion = DataRowVersion.Current;
-      Direction = ParameterDirection.Input;
     }
   }
 }
