@@ -153,19 +153,11 @@ namespace dwo240f {
 	}
 	
 	/// <summary>
-	/// Besides the type and the user-set flag, this clears the value, name and source column and
-	/// restores the defaults. The size is left unchanged.
+	/// Clears only the type and the user-set flag. The size is left unchanged.
 	/// </summary>
 	public override void ResetDbType() {
-      _value = null;
       _dbType = System.Data.DbType.Object;
       _dbTypeSetByUser = false;
-      _actualSize = -1;
-      ParameterName = null;
-      SourceColumn = null;
-      IsNullable = true;
-      SourceVersion = System.Data.DataRowVersion.Current;
-      Direction = System.Data.ParameterDirection.Input;
     }
 	
     /// <summary>
@@ -225,6 +217,7 @@ namespace dwo240f {
         if(_dbType == DbType.Binary) {
           if(value is byte[]) {
             _value = new dwo240f.JDW(new MemoryStream((byte[])value));
+            _actualSize = ((byte[])value).Length;
           } else if(value is Stream) {
             _value = new dwo240f.JDW((Stream)value);
           }
