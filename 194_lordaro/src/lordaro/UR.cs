@@ -151,15 +151,8 @@ namespace lordaro {
       return VALUE_INFERRED;
     }
     public override void ResetDbType() {
-      this._value = null;
       this._dbType = System.Data.DbType.Object;
       this.VALUE_INFERRED = false;
-      this._internalSizeMaxParameterSize = -1;
-      this.ParameterName = null;
-      this.SourceColumn = null;
-      this.IsNullable = true;
-      this.SourceVersion = System.Data.DataRowVersion.Current;
-      this.Direction = System.Data.ParameterDirection.Input;
     }
 
     /// <summary>
@@ -225,10 +218,11 @@ namespace lordaro {
           this._dbType      = Jf.N(value.GetType());
         }
       }else {
-        // With an explicit Binary type, byte arrays and streams are still wrapped; other values
-        // are stored unchanged.
+        // With an explicit Binary type, byte arrays and streams are still wrapped, and a byte
+        // array's size is kept; other values are stored unchanged.
         if ((this._dbType == System.Data.DbType.Binary) && (value is byte[])) {
           this._value = new VAW(new MemoryStream((byte[])value));
+          this._internalSizeMaxParameterSize = ((byte[])value).Length;
         } else if ((this._dbType == System.Data.DbType.Binary) && (value is Stream)) {
           this._value = new VAW((Stream)value);
         }
