@@ -1007,21 +1007,14 @@ namespace QueryEngine
         public ProviderParameter ()
         {
             dbTypeSet = false;
-            // A size of -1 means no size was set. ResetDbType restores this along with the other
-            // defaults.
+            // A size of -1 means no size was set.
             size = -1;
         }
 
         public override void ResetDbType()
         {
-            value = null;
             dbType = DbType.Object;
-            size = -1;
-            ParameterName = null;
-            SourceColumn = null;
-            IsNullable = true;
-            SourceVersion = DataRowVersion.Current;
-            Direction = ParameterDirection.Input;
+            dbTypeSet = false;
         }
     }
 
