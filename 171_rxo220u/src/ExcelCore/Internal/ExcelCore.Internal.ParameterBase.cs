@@ -177,20 +177,12 @@ namespace ExcelCore.Internal
         }
 
         /// <summary>
-        /// Resets value, name, source column, nullability, version and direction as well as the
-        /// type and the explicit-type flag. Size keeps its value.
+        /// Resets only the type and the explicit-type flag. Size keeps its value.
         /// </summary>
         public override void ResetDbType()
         {
-            currentValue = null;
             dbType = DbType.Object;
             dbTypeExplicit = false;
-            valueLength = -1;
-            ParameterName = null;
-            SourceColumn = null;
-            IsNullable = true;
-            SourceVersion = DataRowVersion.Current;
-            Direction = ParameterDirection.Input;
         }
 
         /// <summary>
@@ -261,6 +253,7 @@ namespace ExcelCore.Internal
                 if (value is byte[])
                 {
                     currentValue = new StreamValue(new MemoryStream((byte[])value));
+                    valueLength = ((byte[])value).Length;
                 }
                 else if (value is Stream)
                 {
