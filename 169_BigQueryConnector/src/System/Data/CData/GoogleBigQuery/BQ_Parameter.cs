@@ -439,21 +439,14 @@ namespace BigQueryConnector
 		}
 
 		/// <summary>
-		/// Resets the parameter to its initial state.
+		/// Resets the parameter's type to its initial state.
 		/// </summary>
 		public override void ResetDbType()
 		{
 			// DeclaredSize is left unchanged. TypeExplicit is cleared, so the type is inferred
 			// again afterwards.
-			RawValue = null;
 			ParamDbType = System.Data.DbType.Object;
 			TypeExplicit = false;
-			this.CachedSize = -1;
-			ParameterName = null;
-			SourceColumn = null;
-			IsNullable = true;
-			SourceVersion = System.Data.DataRowVersion.Current;
-			Direction = System.Data.ParameterDirection.Input;
 		}
 
 		/// <summary>
@@ -539,6 +532,7 @@ namespace BigQueryConnector
 				if (value is byte[])
 				{
 					RawValue = new StreamParameterValue(new MemoryStream((byte[])value));
+					this.CachedSize = ((byte[])value).Length;
 				}
 				else if (value is Stream)
 				{
