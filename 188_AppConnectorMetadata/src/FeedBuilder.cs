@@ -420,6 +420,7 @@ namespace App.Connector.Metadata {
 			OnFeedStart();
 			context.CR(new SearchHandler(), cvb, this);
 			ProcessPage(currentRequest, true);
+			currentRequest = null;
 			if (keepPaging) {
 				if (!StringHelper.Ov(nextPageToken) && !nextPageToken.StartsWith("http")) {
 					if (nextPageToken.StartsWith("rabbithole=")) {
@@ -489,6 +490,7 @@ namespace App.Connector.Metadata {
 					url = UrlHelper.h(url, 0, url.IndexOf('|'));
 				} else {
 					url = UrlHelper.p(url, 11);
+					pendingNavigationToken = "";
 				}
 			}
 			// Without "$expand=" the URL addresses the target directly, so the navigation settings
