@@ -447,6 +447,7 @@ namespace cao220y
                 // Pages are processed one step behind in bt, so this call flushes the last pending
                 // page as the final one.
                 ProcessPage(pendingPage, true);
+                pendingPage = null;
                 if (keepPaging)
                 {
                         if (!tEv.Un(nextLink) && !nextLink.StartsWith("http"))
@@ -593,6 +594,7 @@ namespace cao220y
                         else 
                         {
                                 url = Clm.F(url, 11);
+                                pendingNestedLink = "";
                         }
                 }
                 // A plain URL without $expand drops the navigation settings left over from an
