@@ -584,6 +584,7 @@ namespace ue230D
                 // true) then sends the last held row, marked as final.
                 request.ro((xb)new yKe(), dew, (MOu)this);
                 ProcessRow(previousRow, true);
+                previousRow = null;
                 // keepPaging comes from the first row: the service asked to be called again at
                 // nextPage instead of returning rows.
                 check = !keepPaging;
@@ -786,6 +787,7 @@ namespace ue230D
                 else
                 {
                     url = yys.Q(url, 11);
+                    this.pendingRabbitHole = "";
                 }
             }
             // A direct URL without $expand when Y is set is an ordinary URL, so the navigation
