@@ -591,7 +591,7 @@ namespace dxo220r
             }
             else
             {
-                converted = typeConverter.X(typeConverter.du(value), bottomColumns[index].tZ(), bottomColumns[index].eP());
+                converted = typeConverter.X(typeConverter.du(value), topColumns[index].tZ(), topColumns[index].eP());
             }
             return converted;
         }
