@@ -57,12 +57,14 @@ namespace cao220y{
 		public SyncedOrderedMap Clone(){
 			// The clone is shallow: the keys and values are shared and only the order and
 			// membership are copied.
-			OrderedDictionary newHashMap = new OrderedDictionary(hashMap.Count);
-			IDictionaryEnumerator me = hashMap.GetEnumerator();
-			while (me.MoveNext()){
-				newHashMap.Add(me.Key, me.Value);
+			lock(hashMap){
+				OrderedDictionary newHashMap = new OrderedDictionary(hashMap.Count);
+				IDictionaryEnumerator me = hashMap.GetEnumerator();
+				while (me.MoveNext()){
+					newHashMap.Add(me.Key, me.Value);
+				}
+				return new SyncedOrderedMap(newHashMap);
 			}
-			return new SyncedOrderedMap(newHashMap);
 		}
 
 	}
