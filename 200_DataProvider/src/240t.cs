@@ -1405,18 +1405,20 @@ namespace	DataProvider
 		}
 
 		/// <summary>
-		/// Copies entries without a lock; the copy-and-swap pattern relies on the copy being fresh,
-		/// not on atomicity.
+		/// Copies entries under the lock, so the copy-and-swap pattern gets a consistent copy.
 		/// </summary>
 		public SyncDictionary Clone()
 		{
-			OrderedDictionary c = new OrderedDictionary(this.entries.Count);
-			System.Collections.IDictionaryEnumerator f = this.entries.GetEnumerator();
+			lock (this.entries)
+			{
+				OrderedDictionary c = new OrderedDictionary(this.entries.Count);
+				System.Collections.IDictionaryEnumerator f = this.entries.GetEnumerator();
 
-			while (f.MoveNext())
-				c.Add(f.Key, f.Value);
+				while (f.MoveNext())
+					c.Add(f.Key, f.Value);
 
-			return new SyncDictionary(c);
+				return new SyncDictionary(c);
+			}
 		}
 	}
 }
