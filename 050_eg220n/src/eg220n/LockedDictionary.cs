@@ -46,18 +46,20 @@ internal sealed class LockedDictionary {
   return items.GetEnumerator();
  }
  /// <summary>
- /// The copy is made without taking the lock, so a concurrent Add or Remove can interfere with it.
+ /// The copy is made under the lock, so a concurrent Add or Remove cannot interfere with it.
  /// </summary>
  public LockedDictionary Clone()
  {
-  OrderedDictionary copy = new OrderedDictionary(items.Count);
-  IDictionaryEnumerator enumerator = items.GetEnumerator();
-  while (enumerator.MoveNext()) {
-   copy.Add(enumerator.Key, enumerator.Value);
+  lock (items) {
+   OrderedDictionary copy = new OrderedDictionary(items.Count);
+   IDictionaryEnumerator enumerator = items.GetEnumerator();
+   while (enumerator.MoveNext()) {
+    copy.Add(enumerator.Key, enumerator.Value);
+   }
+   // The clone keeps insertion order, since it is built from an OrderedDictionary enumerated in
+   // order.
+   return new LockedDictionary(copy);
   }
-  // The clone keeps insertion order, since it is built from an OrderedDictionary enumerated in
-  // order.
-  return new LockedDictionary(copy);
  }
 }
 }
