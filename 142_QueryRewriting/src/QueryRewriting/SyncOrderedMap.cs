@@ -70,20 +70,23 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// The copy is made without the lock, so callers swap in the clone rather than changing a
+		/// The copy is made under the lock, and callers swap in the clone rather than changing a
 		/// map another thread is reading.
 		/// </summary>
 		public SyncOrderedMap Clone()
 		{
-			OrderedDictionary newMap = new OrderedDictionary(map.Count);
-			IDictionaryEnumerator en = map.GetEnumerator();
-			while (en.MoveNext())
+			lock (map)
 			{
-				newMap.Add(en.Key, en.Value);
-			}
+				OrderedDictionary newMap = new OrderedDictionary(map.Count);
+				IDictionaryEnumerator en = map.GetEnumerator();
+				while (en.MoveNext())
+				{
+					newMap.Add(en.Key, en.Value);
+				}
 
-			SyncOrderedMap copy = new SyncOrderedMap(newMap);
-			return copy;
+				SyncOrderedMap copy = new SyncOrderedMap(newMap);
+				return copy;
+			}
 		}
 	}
 }
