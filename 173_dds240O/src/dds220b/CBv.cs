@@ -105,19 +105,22 @@ namespace dds220b
         }
 
         /// <summary>
-        /// The shallow copy is made without locking and is the basis of copy-on-write removal;
+        /// The shallow copy is made under the lock and is the basis of copy-on-write removal;
         /// values are shared with the original.
         /// </summary>
         public CBv D()
         {
-            OrderedDictionary copy = new OrderedDictionary(entries.Count);
-            IDictionaryEnumerator enumerator = entries.GetEnumerator();
-            while (enumerator.MoveNext())
+            lock (entries)
             {
-                copy.Add(enumerator.Key, enumerator.Value);
+                OrderedDictionary copy = new OrderedDictionary(entries.Count);
+                IDictionaryEnumerator enumerator = entries.GetEnumerator();
+                while (enumerator.MoveNext())
+                {
+                    copy.Add(enumerator.Key, enumerator.Value);
+                }
+                CBv result = new CBv(copy);
+                return result;
             }
-            CBv result = new CBv(copy);
-            return result;
         }
     }
 }
