@@ -117,18 +117,21 @@ namespace jwo230I
 
     /// <summary>
     /// Shallow copy that keeps insertion order. Values are shared, not cloned, and the copy is
-    /// taken without a lock.
+    /// taken under the lock.
     /// </summary>
     public ETq n()
     {
-      OrderedDictionary collection = new OrderedDictionary(this.collection.Count);
-      IDictionaryEnumerator enumerator = this.collection.GetEnumerator();
-      while (enumerator.MoveNext())
+      lock (this.collection)
       {
-        collection.Add(enumerator.Key, enumerator.Value);
+        OrderedDictionary collection = new OrderedDictionary(this.collection.Count);
+        IDictionaryEnumerator enumerator = this.collection.GetEnumerator();
+        while (enumerator.MoveNext())
+        {
+          collection.Add(enumerator.Key, enumerator.Value);
+        }
+        ETq querySchema = new ETq(collection);
+        return querySchema;
       }
-      ETq querySchema = new ETq(collection);
-      return querySchema;
     }
   }
 }
