@@ -28,14 +28,18 @@ namespace dds220b
         public void S(string name, object item)
         {
             string key = CBO.P(name);
-            if (items.y(key))
+            CBv locked = items;
+            lock (locked)
             {
-                items.i(key);
-                items.y(key, item);
-            }
-            else
-            {
-                items.y(key, item);
+                if (locked.y(key))
+                {
+                    locked.i(key);
+                    locked.y(key, item);
+                }
+                else
+                {
+                    locked.y(key, item);
+                }
             }
         }
 
