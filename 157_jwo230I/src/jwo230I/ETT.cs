@@ -30,15 +30,19 @@ namespace jwo230I
     public void U(string name, object value)
     {
       string key = ETf.M(name);
-      if (this.collection.b(key))
+      ETq querySchema = this.collection;
+      lock (querySchema)
       {
-        // Replacing an entry moves it to the end of the insertion order.
-        this.collection.H(key);
-        this.collection.y(key, value);
-      }
-      else
-      {
-        this.collection.y(key, value);
+        if (querySchema.b(key))
+        {
+          // Replacing an entry moves it to the end of the insertion order.
+          querySchema.H(key);
+          querySchema.y(key, value);
+        }
+        else
+        {
+          querySchema.y(key, value);
+        }
       }
     }
 
