@@ -24,14 +24,18 @@ namespace QueryRewriting
 		public void SetValue(string name, object Objects)
 		{
 			string key = AmZ.b(name);
-			if (this.values.ContainsKey(key))
+			SyncOrderedMap map = this.values;
+			lock (map)
 			{
-				this.values.Remove(key);
-				this.values.Add(key, Objects);
-			}
-			else
-			{
-				this.values.Add(key, Objects);
+				if (map.ContainsKey(key))
+				{
+					map.Remove(key);
+					map.Add(key, Objects);
+				}
+				else
+				{
+					map.Add(key, Objects);
+				}
 			}
 		}
 
