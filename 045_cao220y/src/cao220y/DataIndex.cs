@@ -498,16 +498,19 @@ namespace cao220y{
 		public void Add(string dbName, object inputObject){
 			string keyIndex = Dpx.W(dbName);
 
-			if (indexSegs.ContainsKey(keyIndex))
-			{
-				// A duplicate key is removed before the new value is added, because
-				// OrderedDictionary.Add throws on an existing key.
-				indexSegs.Remove(keyIndex);
-				indexSegs.Add(keyIndex, inputObject);
-			}
-			else
-			{
-				indexSegs.Add(keyIndex, inputObject);
+			SyncedOrderedMap segs = indexSegs;
+			lock(segs){
+				if (segs.ContainsKey(keyIndex))
+				{
+					// A duplicate key is removed before the new value is added, because
+					// OrderedDictionary.Add throws on an existing key.
+					segs.Remove(keyIndex);
+					segs.Add(keyIndex, inputObject);
+				}
+				else
+				{
+					segs.Add(keyIndex, inputObject);
+				}
 			}
 
 		}
