@@ -399,10 +399,13 @@ internal sealed class TableTypeEntry {
  public void Put(string table, object value)
  {
   string key = EPa.w(table);
-  if (tables.Contains(key)) {
-   tables.Remove(key);
+  LockedDictionary locked = tables;
+  lock (locked) {
+   if (locked.Contains(key)) {
+    locked.Remove(key);
+   }
+   locked.Add(key, value);
   }
-  tables.Add(key, value);
  }
  public EDh<object> Get(string table)
  {
