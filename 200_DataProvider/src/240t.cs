@@ -1211,17 +1211,21 @@ namespace DataProvider
 		public void AddNamedObject(string a,  object c)
 		{
 			string d = SchemaCache2.ToUpperKey(a);
+			SyncDictionary g = this.objects;
 			
-			bool f = (this.objects.ContainsKey(d) == false);
-			
-			if (f == false)
+			lock (g)
 			{
-			    this.objects.RemoveEntry(d);
-			    this.objects.AddEntry(d, c);
-			}
-			else
-			{
-			    this.objects.AddEntry(d, c);
+				bool f = (g.ContainsKey(d) == false);
+				
+				if (f == false)
+				{
+				    g.RemoveEntry(d);
+				    g.AddEntry(d, c);
+				}
+				else
+				{
+				    g.AddEntry(d, c);
+				}
 			}
 		}
 		
