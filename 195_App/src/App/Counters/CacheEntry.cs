@@ -25,14 +25,18 @@ namespace App.Counters
             // Stores a record, replacing any existing one with the same name. Remove comes first
             // because OrderedDictionary.Add throws on duplicates.
             string upperColumnName = NameUtil.Normalize(columnName);
-            if (this.records.ContainsKey(upperColumnName))
+            KeyedStore store = this.records;
+            lock (store)
             {
-                this.records.RemoveKey(upperColumnName);
-                this.records.AddEntry(upperColumnName, metaData);
-            }
-            else
-            {
-                this.records.AddEntry(upperColumnName, metaData);
+                if (store.ContainsKey(upperColumnName))
+                {
+                    store.RemoveKey(upperColumnName);
+                    store.AddEntry(upperColumnName, metaData);
+                }
+                else
+                {
+                    store.AddEntry(upperColumnName, metaData);
+                }
             }
         }
 
