@@ -570,11 +570,14 @@ namespace ljo230d {
         }
         public void B(string name,object value) {
             string key=CFC.c(name);
-            if(items.P(key)) {
-                items.e(key);
-                items.P(key,value);
-            } else {
-                items.P(key,value);
+            CFF locked=items;
+            lock(locked) {
+                if(locked.P(key)) {
+                    locked.e(key);
+                    locked.P(key,value);
+                } else {
+                    locked.P(key,value);
+                }
             }
         }
         public Car<object> P(string name) {
