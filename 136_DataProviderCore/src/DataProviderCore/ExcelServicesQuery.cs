@@ -367,11 +367,11 @@ namespace DataProviderCore
 				else
 				{
 					int k = 0;
+					string text = null;
 					while (k < this.rows.q())
 					{
 						DeferredActionQueue values = new DeferredActionQueue();
 						ResultRow row = (ResultRow)rows.e(k);
-						string text = null;
 						for (int i = 0; i < columns.Length; i++)
 						{
 							ColumnDescriptor column = columns[i];
@@ -391,7 +391,7 @@ namespace DataProviderCore
 						// has an alias for COUNT.
 						if (!ConnectionStringParser.xf(text) && !ConnectionStringParser.xf(this.GetCountAlias()))
 						{
-							dictionary.D(this.GetCountAlias(), dictionary.X());
+							if (k == 0) dictionary.D(this.GetCountAlias(), dictionary.X());
 							values.Add(text);
 						}
 						if (k == rows.q() - 1 && row.H("rows@next") != null)
