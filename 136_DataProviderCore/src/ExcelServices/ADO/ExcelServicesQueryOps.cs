@@ -313,11 +313,11 @@ internal class ExcelServicesQueryOps : QueryOperationsBase, IEntityReader, IData
           }
         }
       } else {
+        string count = null;
         for (int u = 0; u < records.Size(); u++)
         {
           ValueList reader = new ValueList();
           IRecord record = (IRecord)records.Get(u);
-          string count = null;
 
           for (int i = 0; i < columns.Length; i++)
           {
@@ -336,7 +336,7 @@ internal class ExcelServicesQueryOps : QueryOperationsBase, IEntityReader, IData
           }
           if (!StringUtilities.IsNullOrEmpty(count) && !StringUtilities.IsNullOrEmpty(getCountField()))
           {
-            columnMap.Put(getCountField(), columnMap.Size());
+            if (u == 0) columnMap.Put(getCountField(), columnMap.Size());
             reader.Add(count);
           }
           if(u == records.Size() - 1 && record.GetValue("rows@next") != null)
