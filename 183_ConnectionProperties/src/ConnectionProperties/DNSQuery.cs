@@ -619,7 +619,7 @@ namespace ConnectionProperties
                 int question_type = json.GetCurrentType();
                 JsonItem answers = _objInDC(json, "/json/Answer");
                 JsonItem additional = _objInDC(json, "/json/Additional");
-                JsonItem authority = _objInDC(json, "/json/authority");
+                JsonItem authority = _objInDC(json, "/json/Authority");
 
                 lenth = "\t\tquestions = " + questions.GetCount();
                 lenth += ", answers = " + answers.GetCount();
