@@ -542,7 +542,7 @@ namespace DataProvider {
         int questionKind = json.r();
         JsonNode2 answers = GetJsonArray(json, "/json/Answer");
         JsonNode2 additional = GetJsonArray(json, "/json/Additional");
-        JsonNode2 authority = GetJsonArray(json, "/json/authority");
+        JsonNode2 authority = GetJsonArray(json, "/json/Authority");
         text = "\t\tquestions = " + questions.ll();
         text = text + ", answers = " + answers.ll();
         text = text + ", authority records = " + authority.ll();
