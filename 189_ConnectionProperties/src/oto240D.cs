@@ -543,7 +543,7 @@ namespace ConnectionProperties
                 int bb = cl.l();
                 JsonNode i8 = r(cl, "/json/Answer");
                 JsonNode ia = r(cl, "/json/Additional");
-                JsonNode ib = r(cl, "/json/authority");
+                JsonNode ib = r(cl, "/json/Authority");
                 ld = "\t\tquestions = " + nc.m();
                 ld = ld + ", answers = " + i8.m();
                 ld = ld + ", authority records = " + ib.m();
