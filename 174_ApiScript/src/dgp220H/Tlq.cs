@@ -518,7 +518,7 @@ namespace dgp220H {
 				Tjj questions=GetJsonArray( json , "/json/Question" );
 				Tjj answers=GetJsonArray( json , "/json/Answer" );
 				Tjj additional=GetJsonArray( json , "/json/Additional" );
-				Tjj authority=GetJsonArray( json , "/json/authority" );
+				Tjj authority=GetJsonArray( json , "/json/Authority" );
 				Log( "\t\tquestions = " ).Log( ""+questions.m() );
 				Log( ", answers = " ).Log( ""+answers.m() );
 				Log( ", authority records = " ).Log( ""+authority.m() );
