@@ -169,16 +169,18 @@ namespace App.Ciphers
                 // compares only 12 bytes.
                 byte[] computedTag = new byte[kd.s.Length];
                 ModeEngine.j(Q, computedTag);
-                // The loop stops at the first differing byte and throws, so no plaintext is
-                // returned for a mismatched tag.
+                // Every byte is compared before a mismatch throws, so no plaintext is returned
+                // for a mismatched tag.
+                int diff = 0;
                 int i = 0;
                 while (i < kd.s.Length)
                 {
-                    if (computedTag[i] != kd.s[i])
-                    {
-                        throw new CryptoTagException(2001, "Failed to decrypt: invalid cipher/tag.");
-                    }
+                    diff |= computedTag[i] ^ kd.s[i];
                     i++;
+                }
+                if (diff != 0)
+                {
+                    throw new CryptoTagException(2001, "Failed to decrypt: invalid cipher/tag.");
                 }
 
                 return result;
