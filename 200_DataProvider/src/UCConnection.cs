@@ -79,7 +79,7 @@ namespace DataProvider
 		                SqlBuilder builder=new SqlBuilder();
 		                builder.NM("Executing general addbatch operation.");
 		                builder.NM(" Query:");
-		                builder.NM(query.GetNode().ToString());
+		                builder.NM(query.GetNode() == null ? query.GetText() : query.GetNode().ToString());
 		                builder.NM(".");
 		                    connection.GetEventLog().a(4, LogEntry.SqlBulkLog, builder.ToString());
                 }
