@@ -94,7 +94,7 @@ namespace DataProviderSettings
 					StringBuffer message = new StringBuffer();
 					message.PC("Executing general addbatch operation.");
 					message.PC(" Query:");
-					message.PC(statement.GetStatement().ToString());
+					message.PC(Convert.ToString(statement.GetStatement()));
 					message.PC(".");
 					this.connection.LogQuery(message.ToString(), 4);
 				}
