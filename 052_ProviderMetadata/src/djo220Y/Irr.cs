@@ -75,8 +75,8 @@ namespace djo220Y
 					message = new LLE();
 					message.UB("Executing general addbatch operation.");
 					message.UB(" Query:");
-					message.UB(query
-						.w().ToString());
+					message.UB(Convert.ToString(query
+						.w()));
 					message.UB(".");
 					this.connection.ex(message.ToString(), 4);
 				}
@@ -105,8 +105,8 @@ namespace djo220Y
 					message = new LLE();
 					message.UB("Executing general addbatch operation.");
 					message.UB(" Query:");
-					message.UB(query
-						.w().ToString());
+					message.UB(Convert.ToString(query
+						.w()));
 					message.UB(".");
 					this.connection.ex(message.ToString(), 4);
 				}
