@@ -80,7 +80,7 @@ namespace QueryEngine
                 TextBuilder text = new TextBuilder();
                 text.NV("Executing general addbatch operation.");
                 text.NV(" Query:");
-                text.NV(statement.B().ToString());
+                text.NV(Convert.ToString(statement.B()));
                 text.NV(".");
                 connection.VN(text.ToString(), 4);
             }
@@ -105,7 +105,7 @@ namespace QueryEngine
                 TextBuilder text = new TextBuilder();
                 text.NV("Executing general addbatch operation.");
                 text.NV(" Query:");
-                text.NV(statement.B().ToString());
+                text.NV(Convert.ToString(statement.B()));
                 text.NV(".");
                 connection.VN(text.ToString(), 4);
             }
