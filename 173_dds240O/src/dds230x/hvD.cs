@@ -95,9 +95,9 @@ namespace dds230x {
                 }
 
                 bwis.u(batchWriteItemRequests + "[" + j + "]/PutRequest/Item", bwir.ToString());
-                // Keyed by the JSON sent so far, so the unprocessed-item callback can map an item
-                // back to its row.
-                rows_affected.v(bwis.ToString(), j);
+                // Keyed by the item JSON, so the unprocessed-item callback can map an item back to
+                // its row.
+                rows_affected.v(bwir.ToString(), j);
             }
             // An empty batch is never sent.
             if (bwis.ToString().Length > 0) {
