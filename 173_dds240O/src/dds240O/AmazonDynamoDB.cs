@@ -114,9 +114,9 @@ namespace dds240O
 				string name = string.Concat(strArray);
 				string sString = item.ToString();
 				wa2.F(name, sString);
-				// pendingItems is keyed by the whole batch text at this point. pV looks rows up by
-				// the "itemAggregate" text of an unprocessed item.
-				this.pendingItems.T((object) batch.ToString(), (object) index1);
+				// pendingItems is keyed by the item text. pV looks rows up by the "itemAggregate"
+				// text of an unprocessed item.
+				this.pendingItems.T((object) sString, (object) index1);
 			}
 			if (batch.ToString().Length > 0)
 			{
