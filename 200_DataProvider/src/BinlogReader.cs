@@ -361,7 +361,7 @@ namespace DataProvider
                 }
                 if (integerPart == true)
                 {
-                    bool flag = builder.I() > 0;
+                    bool flag = builder.I() > num;
                     for (int j = 0; j < num2; j++)
                     {
                         int s4 = ByteReader.d(data, num4 + j * 4);
@@ -388,7 +388,8 @@ namespace DataProvider
                 Clock.U(this.buffer, this.bufferPosition, array, 0, num);
                 byte[] array2 = new byte[num2];
                 Clock.U(this.buffer, this.bufferPosition + num, array2, 0, num2);
-                bool flag2 = (array[0] & 128) == 0;
+                byte[] array3 = (num > 0 ? array : array2);
+                bool flag2 = (array3[0] & 128) == 0;
                 if (flag2 == true)
                 {
                     flag = true;
@@ -401,7 +402,7 @@ namespace DataProvider
                         array2[j] = (byte)(~array2[j]);
                     }
                 }
-                array[0] = (byte)(array[0] & 127);
+                array3[0] = (byte)(array3[0] & 127);
                 TextBuilder builder = new TextBuilder(flag ? "-" : "");
                 int num3 = this.AppendDecimalDigits(builder, array, precision - scale, true);
                 flag2 = (num3 == 0);
@@ -768,7 +769,10 @@ namespace DataProvider
                                                                                     flag = (this.startPosition > 4);
                                                                                     if (flag == true)
                                                                                     {
-                                                                                        this.filePosition = this.startPosition;
+                                                                                        while (this.filePosition < this.startPosition)
+                                                                                        {
+                                                                                            this.Skip(Math.Min(this.startPosition - this.filePosition, this.buffer.Length));
+                                                                                        }
                                                                                     }
                                                                                 }
                                                                                 else
@@ -1363,6 +1367,7 @@ namespace DataProvider
                 case 19:
                 case 245:
                 case 252:
+                case 255:
                     result = 1;
                     break;
                 default:
@@ -1489,32 +1494,25 @@ namespace DataProvider
                         int minute = 0;
                         int second = 0;
                         int microsecond = 0;
-                        int num3 = this.ReadByte();
-                        flag = (num3 == 0);
+                        flag = (type == 7);
+                        if (flag == true)
+                        {
+                            return new TimeStampValue(this.ReadInt32(), 0);
+                        }
+                        long packedValue = this.ReadInt64();
+                        flag = (packedValue == 0);
                         if (flag == true)
                         {
                             return DateTimeValue.Zero;
                         }
-                        flag = (num3 == 4 || num3 == 7 || num3 == 11);
-                        if (flag == false)
-                        {
-                            throw new Exception("Invalid binary length for type " + type);
-                        }
-                        year = (int)this.ReadInt16();
-                        month = (int)this.ReadByte();
-                        day = (int)this.ReadByte();
-                        flag = (num3 >= 7);
-                        if (flag == true)
-                        {
-                            hour = (int)this.ReadByte();
-                            minute = (int)this.ReadByte();
-                            second = (int)this.ReadByte();
-                        }
-                        flag = (num3 == 11);
-                        if (flag == true)
-                        {
-                            microsecond = (int)this.ReadInt32();
-                        }
+                        long datePart = packedValue / 1000000;
+                        long timePart = packedValue % 1000000;
+                        year = (int)(datePart / 10000);
+                        month = (int)((datePart % 10000) / 100);
+                        day = (int)(datePart % 100);
+                        hour = (int)(timePart / 10000);
+                        minute = (int)((timePart % 10000) / 100);
+                        second = (int)(timePart % 100);
                         return new DateTimeValue(year, month, day, hour, minute, second, microsecond);
                     }
                 case 18:
