@@ -359,7 +359,7 @@ namespace QueryRewriting {
             }
 
             if (isIntegerPart) {
-                bool started = builder.y() > 0 ? true : false;
+                bool started = builder.y() > startLength ? true : false;
                 for (i = 0; i < words; i++) {
                     value = LittleEndianDecoder.D(data, leftoverBytes + i * 4);
                     started = AppendDigits(builder, 9, value, started);
@@ -386,7 +386,8 @@ namespace QueryRewriting {
                 ArrayCopier.S(buffer, bufferOffset + integerSize, fractionBytes, 0, fractionSize);
 
                 // 小于0，读取时取反
-                if ((integerBytes[0] & 0x80) == 0) {
+                byte[] signBytes = integerSize > 0 ? integerBytes : fractionBytes;
+                if ((signBytes[0] & 0x80) == 0) {
                     negative = true;
                     for (int i = 0; i < integerBytes.Length; i++) {
                         integerBytes[i] = (byte)~integerBytes[i];
@@ -395,7 +396,7 @@ namespace QueryRewriting {
                         fractionBytes[i] = (byte)~fractionBytes[i];
                     }
                 }
-                integerBytes[0] = (byte)(integerBytes[0] & 0x7F);
+                signBytes[0] = (byte)(signBytes[0] & 0x7F);
 
                 CharBuffer text = new CharBuffer(negative ? "-" : "");
 
@@ -610,7 +611,9 @@ namespace QueryRewriting {
                         formatDescription = (FormatDescriptionEvent)result;
                         // 位置挪移
                         if (startPosition > 4) {
-                            this.position = startPosition;
+                            while (this.position < startPosition) {
+                                Skip(Math.Min(startPosition - this.position, buffer.Length));
+                            }
                         }
                     } else if (eventType == 16) {
                         result = SkipEvent();
@@ -988,6 +991,7 @@ namespace QueryRewriting {
                     length = 2;
                     break;
                 case 252: // MYSQL_TYPE_BLOB
+                case 255: // MYSQL_TYPE_GEOMETRY
                     length = 1;
                     break;
                 case 245: // MYSQL_TYPE_JSON
@@ -1116,26 +1120,22 @@ namespace QueryRewriting {
                     second = 0;
                     fraction = 0;
 
-                    length = ReadUInt8();
-                    if (length == 0) {
+                    // TIMESTAMP is a 4-byte epoch second count, DATETIME an 8-byte YYYYMMDDhhmmss.
+                    if (columnType == 7) {
+                        return new Timestamp2Value(this.ReadInt32(), 0);
+                    }
+                    long packedDateTime = this.ReadInt64();
+                    if (packedDateTime == 0) {
                         return DateTimeValue.beq;
                     }
-                    if (length != 4 && length != 7 && length != 11) {
-                        throw new Exception("Invalid binary length for type " + columnType);
-                    }
-
-                    year = this.ReadUInt16();
-                    month = this.ReadUInt8();
-                    day = this.ReadUInt8();
-                    if (length >= 7) {
-                        hour = this.ReadUInt8();
-                        minute = this.ReadUInt8();
-                        second = this.ReadUInt8();
-                    }
-
-                    if (length == 11) {
-                        fraction = this.ReadInt32();
-                    }
+                    long datePart = packedDateTime / 1000000;
+                    long timePart = packedDateTime % 1000000;
+                    year = (int)(datePart / 10000);
+                    month = (int)((datePart % 10000) / 100);
+                    day = (int)(datePart % 100);
+                    hour = (int)(timePart / 10000);
+                    minute = (int)((timePart % 10000) / 100);
+                    second = (int)(timePart % 100);
                     return new DateTimeValue(year, month, day, hour, minute, second, fraction);
                 case 18: // MYSQL_TYPE_DATETIME2
                     if (newTemporalFormat) {
