@@ -361,7 +361,7 @@ namespace Compression {
             if (integerPart) {
                 // started is true when a sign or leftover digits are already present. From that
                 // point, later groups pad to 9 digits so that inner zeros are kept.
-                bool started = builder.j() > 0;
+                bool started = builder.j() > start;
                 for (int i = 0; i < groups; i++) {
                     int group = ByteConverter.w(data, leftoverBytes + i * 4);
                     started = AppendDigits(builder, 9, group, started);
@@ -577,11 +577,12 @@ namespace Compression {
                         case 15:
                             evt = ReadFormatDescriptionEvent();
                             formatDescription = (FormatDescriptionEvent)evt;
-                            // After the format description, position is overwritten with
-                            // startPosition, but bufferOffset is not moved. Event ends for later
-                            // events are therefore counted from startPosition.
+                            // After the format description, the reader skips ahead to
+                            // startPosition, moving bufferOffset and position together.
                             if (startPosition > 4) {
-                                position = startPosition;
+                                while (position < startPosition) {
+                                    Skip(Math.Min(startPosition - position, buffer.Length));
+                                }
                             }
                             break;
                         case 19:
@@ -940,6 +941,7 @@ namespace Compression {
                 case 19:
                 case 245:
                 case 252:
+                case 255:
                     length = 1;
                     break;
                 default:
@@ -1042,25 +1044,20 @@ namespace Compression {
                 }
                 case 7:
                 case 12: {
-                    int length = ReadByte();
-                    if (length == 0) {
+                    // TIMESTAMP is a 4-byte epoch second count, DATETIME an 8-byte YYYYMMDDhhmmss.
+                    if (type == 7) {
+                        return new FractionalTimestamp(ReadInt32(), 0);
+                    }
+                    long packed = ReadInt64();
+                    if (packed == 0) {
                         return MySqlDateTime.bcq;
                     }
-                    if (length != 4 && length != 7 && length != 11) {
-                        throw new Exception("Invalid binary length for type " + type);
-                    }
-                    int year = ReadUInt16();
-                    int month = ReadByte();
-                    int day = ReadByte();
-                    int hour = 0, minute = 0, second = 0, fraction = 0;
-                    if (length >= 7) {
-                        hour = ReadByte();
-                        minute = ReadByte();
-                        second = ReadByte();
-                    }
-                    if (length == 11) {
-                        fraction = ReadInt32();
-                    }
+                    long datePart = packed / 1000000;
+                    long timePart = packed % 1000000;
+                    int year = (int)(datePart / 10000);
+                    int month = (int)((datePart % 10000) / 100);
+                    int day = (int)(datePart % 100);
+                    int hour = (int)(timePart / 10000), minute = (int)((timePart % 10000) / 100), second = (int)(timePart % 100), fraction = 0;
                     return new MySqlDateTime(year, month, day, hour, minute, second, fraction);
                 }
                 case 18: {
