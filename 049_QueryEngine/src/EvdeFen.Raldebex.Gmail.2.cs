@@ -95,12 +95,36 @@ namespace QueryEngine
 			}
 		}
 
+		private void FillBuffer()
+		{
+			int num = this.bufferEnd - this.position + 1;
+			Clock.Y(this.buffer, this.position, this.buffer, 0, num);
+			this.bufferEnd = num - 1;
+			this.position = 0;
+			int num2 = this.buffer.Length - num;
+			int num3 = this.reader.d(this.buffer, num, num2);
+			if (num3 < num2)
+			{
+				this.endOfFile = true;
+			}
+			if (num3 > 0)
+			{
+				this.bufferEnd += num3;
+			}
+		}
+
 		private void EnsureAvailable(int count)
 		{
 			// bufferEnd is inclusive, hence the +1. Example: position 10 and bufferEnd 13 leave 4
-			// bytes.
+			// bytes. When too few are left, the buffer is refilled from the file once.
 			int num = this.bufferEnd - this.position + 1;
 			bool flag = num >= count;
+			if (!flag && !this.endOfFile && this.position > 0)
+			{
+				this.FillBuffer();
+				num = this.bufferEnd - this.position + 1;
+				flag = num >= count;
+			}
 			if (!flag)
 			{
 				throw new SinkException(null, "Insufficient incoming buffer to read.");
@@ -337,7 +361,7 @@ namespace QueryEngine
 					// Leading zero groups of the integer part are suppressed until the first
 					// non-zero group has been written. After that every group is padded to 9
 					// digits.
-					bool flag2 = builder.k() > 0;
+					bool flag2 = builder.k() > start;
 					for (int i = 0; i < num; i++)
 					{
 						int value2 = BinaryReaderBase.GetInt32BigEndian(data, num3 + i * 4);
@@ -365,7 +389,8 @@ namespace QueryEngine
 				// A clear high bit in the first byte marks a negative value stored with every byte
 				// inverted. Undoing the inversion on both parts and then clearing the high bit
 				// leaves the plain magnitude.
-				bool flag2 = (array[0] & 128) == 0;
+				byte[] array3 = (num > 0 ? array : array2);
+				bool flag2 = (array3[0] & 128) == 0;
 				if (flag2)
 				{
 					flag = true;
@@ -378,7 +403,7 @@ namespace QueryEngine
 						array2[i] = (byte)~array2[i];
 					}
 				}
-				array[0] &= 127;
+				array3[0] &= 127;
 				TextBuilder builder = new TextBuilder(flag ? "-" : "");
 				int size = this.AppendDecimalPart(builder, array, precision - scale, true);
 				flag2 = size == 0;
@@ -716,13 +741,15 @@ namespace QueryEngine
 						{
 							q = this.ReadFormatDescriptionEvent();
 							this.formatDescription = (q as FormatDescriptionEvent);
-							// A start position past the 4 magic bytes only resets the file offset
-							// counter; buffer bytes are not skipped. Later nextPosition arithmetic
-							// then counts from that position.
+							// A start position past the 4 magic bytes is reached by skipping the
+							// bytes before it, so the buffer and the file offset stay together.
 							bool flag3 = this.startPosition > 4;
 							if (flag3)
 							{
-								this.filePosition = this.startPosition;
+								while (this.filePosition < this.startPosition)
+								{
+									this.Skip(Math.Min(this.startPosition - this.filePosition, this.buffer.Length));
+								}
 							}
 						}
 						else if (this.eventType == 16)
@@ -1169,6 +1196,7 @@ namespace QueryEngine
 					result = 2;
 					break;
 				case 252:
+				case 255:
 					result = 1;
 					break;
 				case 16:
@@ -1293,40 +1321,29 @@ namespace QueryEngine
 						int minute = 0;
 						int second = 0;
 						int millisecond3 = 0;
-						int num20 = this.ReadByte();
-						bool flag5 = num20 == 0;
+						// TIMESTAMP is a 4-byte epoch second count, DATETIME an 8-byte
+						// YYYYMMDDhhmmss value. Zero means the zero date.
+						if (type == 7)
+						{
+							result = new UnixTimestamp(this.ReadInt32(), 0);
+							break;
+						}
+						long packedValue = this.ReadInt64();
+						bool flag5 = packedValue == 0;
 						if (flag5)
 						{
 							result = DateTimeParts.Zero;
 						}
 						else
 						{
-							// Only 4, 7 or 11 bytes are valid: date, plus time, plus a 4-byte
-							// fraction. A length of 0 means the zero date.
-							switch (num20)
-							{
-								case 4:
-								case 7:
-								case 11:
-									break;
-								default:
-									throw new System.Exception("Invalid binary length for type " + type);
-							}
-							year = this.ReadInt16();
-							month = this.ReadByte();
-							day = this.ReadByte();
-							flag5 = (num20 >= 7);
-							if (flag5)
-							{
-								hour = this.ReadByte();
-								minute = this.ReadByte();
-								second = this.ReadByte();
-							}
-							flag5 = (num20 == 11);
-							if (flag5)
-							{
-								millisecond3 = this.ReadInt32();
-							}
+							long datePart = packedValue / 1000000;
+							long timePart = packedValue % 1000000;
+							year = (int)(datePart / 10000);
+							month = (int)((datePart % 10000) / 100);
+							day = (int)(datePart % 100);
+							hour = (int)(timePart / 10000);
+							minute = (int)((timePart % 10000) / 100);
+							second = (int)(timePart % 100);
 							result = new DateTimeParts(year, month, day, hour, minute, second, millisecond3);
 						}
 						break;
