@@ -371,8 +371,9 @@ namespace QueryEngine
             public void Acquire(IRow row)
             {
                 uOB bucket = ExtractKeys(row);
-                // Buckets are found by hash alone; values that hash the same share a bucket.
+                // Buckets are found by hash, then probed forward until the key values match.
                 int hash = bucket.GetHashCode();
+                while (ContainsKey(hash) && !SameKeys(Get(hash), bucket)) hash++;
                 bool exists = ContainsKey(hash);
                 if (!exists) 
                 {
@@ -400,6 +401,7 @@ namespace QueryEngine
 
                 bucket = ExtractBoundaries(row);
                 hash = bucket.GetHashCode();
+                while (ContainsKey(hash) && !SameKeys(Get(hash), bucket)) hash++;
                 bool missing = !ContainsKey(hash);
                 if (!missing) 
                 {
@@ -411,6 +413,17 @@ namespace QueryEngine
                     // No matching bucket means GetBuffer returns null for this row.
                     currentBucket = null;
                 }
+            }
+
+            private static bool SameKeys(uOB a, uOB b)
+            {
+                if (a.Count != b.Count) return false;
+                for (int i = 0; i < a.Count; i++)
+                {
+                    if (!object.Equals(a.GetAt(i).GetValue(), b.GetAt(i).GetValue())) return false;
+                }
+
+                return true;
             }
 
             public IRow GetBuffer()
