@@ -146,9 +146,12 @@ namespace DataProvider
 				r = new CursorDataReader(store.U(target.Table, false));
 			}
 			else {
-				EvdeFenStatement ds = this.QueryAllRows(table);
+				context.GetEventLog().a(3, LogEntry.SqlBulkLog, "Query data from BulkRows table:" + table.GetQualifiedName());
 
-				IStatementBuilder connection = this.GetConnection(table);
+				EvdeFenStatement ds = target.Connection.CreateTableHandle(new NamedItem(ParsedStatement.ParseSingle("SELECT * FROM " + FormatTableName(target)), 1));
+
+				// The result set is read through the same connection that produced it.
+				IStatementBuilder connection = target.Connection;
 
 				ResultSet idr = connection.CreateTable(ds, null, 0);
 				
