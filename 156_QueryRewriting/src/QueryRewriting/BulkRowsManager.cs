@@ -582,10 +582,11 @@ internal class BulkRowsManager {
             return new RowSetReader(reader.p(target.name, false));
         }
         else {
-            // The name is resolved again inside QueryTable and FindTable; the returned reader owns
-            // the request and the items and frees both in Close.
-            CacheRequest request = this.QueryTable(tableName);
-            IQuerySource source = this.FindTable(tableName);
+            // The request runs and is read through the one resolved target; the returned reader
+            // owns the request and the items and frees both in Close.
+            connection.GetClientIdentity().Log(3, LogCategory.SqlBulk, "Query data from BulkRows table:" + tableName.Render(), new object[0]);
+            CacheRequest request = target.table.GetItem(new ConnectionSource(ICommandText.J("SELECT * FROM " + BulkRowsManager.QuoteName(target)), 1));
+            IQuerySource source = target.table;
             IItemCollection items = source.GetItemOptions(request, null, 0);
 
             return new CursorReader(request, items);
