@@ -66,7 +66,7 @@ namespace dxo200P {
             return this.length == 0 ? this.Set(data) : this.Append(data);
         }
         internal ByteBuffer SetOrAppend(byte[] data, int start, int end) {
-            return this.length == 0 ? this.Set(data, start, end) : Append(data, start, end);
+            return this.length == 0 ? this.Set(data, start, end - start) : Append(data, start, end);
         }
         internal ByteBuffer AppendText(string text) {
             return this.Append(SNF.pv(text, this.encodingName));
