@@ -26,7 +26,7 @@ namespace rvp220H {
                 SoZ entry = this.cache.T(key);
                 // Entries whose lifetime has passed are removed; an entry with lifetime -1 never
                 // expires, so it survives every sweep.
-                if (entry.P())
+                if (entry != null && entry.P())
                 {
                     this.cache.r(key);
                 }
