@@ -33,7 +33,7 @@ namespace DataProvider
 				
                 CacheEntry entry = store.GetEntry(table);
 				
-				if (entry.K()) {
+				if (entry != null && entry.K()) {
 					store.Invalidate(table);
 				}
 			}
