@@ -385,9 +385,9 @@ namespace DataProvider {
 			{
 				string s = keys[index];
 				CacheTimestamp item = this.store.GetEntry(s);
-				// GetEntry returns null for a key that has already been dropped, and IsExpired
-				// would then fail on that null. The key snapshot can go stale between ticks.
-				if (item.IsExpired())
+				// GetEntry returns null for a key that has already been dropped; such a key is
+				// skipped. The key snapshot can go stale between ticks.
+				if (item != null && item.IsExpired())
 				{
 					this.store.DropEntry(s);
 				}
