@@ -537,7 +537,7 @@ namespace App.Records
                 ExpiryStamp expiry = this.cache.GetExpiry(tableName);
                 // This uses each stamp's own time to live, not the current fixed or provider value
                 // that EnsureCached applies.
-                if (expiry.IsExpired())
+                if (expiry != null && expiry.IsExpired())
                 {
                     this.cache.TryDropTable(tableName);
                 }
