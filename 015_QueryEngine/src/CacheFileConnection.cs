@@ -41,11 +41,13 @@ namespace QueryEngine
                 {
                     throw ErrorFactory.q("CacheException", "The metadata used for additional design-time integration could not be loaded.", new object[1] { ex.Message });  
                 }
-                
-                // Reopen the cache.
-                if (LOBConnection != null)
+                finally
                 {
-                    LOBConnection.Rollback();
+                    // Reopen the cache.
+                    if (LOBConnection != null)
+                    {
+                        LOBConnection.Rollback();
+                    }
                 }
             }
             // The file info is re-read because the file may have been deleted above, in which case
