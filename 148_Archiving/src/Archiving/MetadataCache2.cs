@@ -16,8 +16,8 @@ namespace Archiving {
 
     public void RefreshFile(CacheSession session, string path) {
       FileInfo fileInfo = new FileInfo(path);
-      // The session is released before the delete and reopened afterwards. If the delete fails, an
-      // error is thrown and the session stays released.
+      // The session is released before the delete and reopened afterwards, also when the delete
+      // fails and an error is thrown.
       if (fileInfo.Exists && DateTime.Now.Subtract(fileInfo.LastAccessTime).TotalMinutes > 30.0) {
         if (session != null) {
           session.Release();
@@ -28,9 +28,10 @@ namespace Archiving {
           object[] array = new object[1];
           array[0] = ex.Message;
           throw ErrorFactory3.CreateError(ErrorCode.InvalidOperation, "The metadata used for additional design-time integration could not be loaded.", array);
-        }
-        if (session != null) {
-          session.Reopen();
+        } finally {
+          if (session != null) {
+            session.Reopen();
+          }
         }
       }
       // A fresh FileInfo is needed because the earlier one still reflects the state before the
