@@ -30,9 +30,10 @@ namespace DataProvider
 					fInfo.Delete();
 				} catch (System.Exception ex) {
                     throw ErrorFactory5.d("CacheException", "The metadata used for additional design-time integration could not be loaded.", ex.Message);
-				}
-				if (conn != null) {
-					conn.Initialize();	
+				} finally {
+					if (conn != null) {
+						conn.Initialize();	
+					}
 				}
 			}
 
