@@ -635,15 +635,17 @@ namespace QueryRewriting {
                         session.nw();
                     }
                     // If Delete fails, the error is rethrown as a general driver error carrying
-                    // the original message, and the session's nx call is skipped.
+                    // the original message; the session's nx call still runs.
                     try {
                         file.Delete();
                     }
                     catch (System.Exception ex) {
                         throw SqlExceptionFactory.CreateExceptionForInstance(ErrorCode.General, "The metadata used for additional design-time integration could not be loaded.", new object[] { ex.Message });
                     }
-                    if (session != null) {
-                        session.nx();
+                    finally {
+                        if (session != null) {
+                            session.nx();
+                        }
                     }
                 }
             }
