@@ -29,7 +29,10 @@ namespace QueryRewriting
 
 		public override void LoadSettings()
 		{
-			((SchemaReaderBase)source).LoadSettings();
+			if (source is SchemaReaderBase)
+			{
+				((SchemaReaderBase)source).LoadSettings();
+			}
 		}
 
 		public override void Initialize()
