@@ -396,7 +396,10 @@ public CachingMetadataReader(IRecordCatalog source,IDatabaseEx database):base(da
 
 public override void LoadSettings()
 	{
-	((SchemaLoaderBase)source).LoadSettings();
+	if(source is SchemaLoaderBase)
+	  {
+	  ((SchemaLoaderBase)source).LoadSettings();
+	  }
 	}
 
 public override void Refresh()
