@@ -27,7 +27,10 @@ namespace ApiScript.Translation
 
         public override void Refresh()
         {
-            ((MetadataProvider)this.source).Refresh();
+            if (this.source is MetadataProvider)
+            {
+                ((MetadataProvider)this.source).Refresh();
+            }
         }
 
         /// <summary>
