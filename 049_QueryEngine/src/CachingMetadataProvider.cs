@@ -32,7 +32,10 @@ namespace QueryEngine
 
 		public override void Initialize()
 		{
-			((SchemaReaderBase)this.source).Initialize();
+			if (this.source is SchemaReaderBase)
+			{
+				((SchemaReaderBase)this.source).Initialize();
+			}
 		}
 
 		/// <summary>Clear the cached routines and the underlying cache</summary> 
