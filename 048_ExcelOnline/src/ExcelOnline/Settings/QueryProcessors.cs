@@ -969,7 +969,10 @@ namespace ExcelOnline.Settings
 
     public override void Open()
     {
-      ((SchemaProviderBase)inner).Open();
+      if (inner is SchemaProviderBase)
+      {
+        ((SchemaProviderBase)inner).Open();
+      }
     }
 
     /// <summary>
