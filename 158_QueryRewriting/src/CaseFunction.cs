@@ -65,8 +65,7 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// The result type combines the non-null literal THEN types; a THEN column replaces the
-		/// combined type outright instead of merging with it.
+		/// The result type combines the non-null literal THEN types and the THEN column types.
 		/// </summary>
 		public override ExpressionNode BindArguments(ExpressionNode[] args)
 		{
@@ -85,7 +84,7 @@ namespace QueryRewriting
 				}
 				else if (args[i + 1].lS() != null)
 				{
-					type = args[i + 1].lS().GetColumnSize();
+					type = CaseFunction.CombineTypes(type, args[i + 1].lS().GetColumnSize());
 				}
 				// With an ELSE, the last step advances by one so the ELSE value is typed as a
 				// result too.
