@@ -974,14 +974,14 @@ namespace DataProvider {
             int i = 1;
             while (i <= numPar) {
                 // Only THEN branches (i + 1) add to the result type. A null literal adds nothing,
-                // and an expression's type replaces the merged type rather than merging with it.
+                // and an expression's type is merged like a literal's.
                 if (oParams[i + 1].GetValueSource() != null) {
                     if (oParams[i + 1].GetValueSource().GetKind() != LiteralKind.Null) {
                         aT = CaseFunction.MergeTypes(aT, oParams[i + 1].GetValueSource().GetTypeCode());
                     }
                 } else {
                     if (oParams[i + 1].GetExpression() != null) {
-                        aT = oParams[i + 1].GetExpression().GetPort();
+                        aT = CaseFunction.MergeTypes(aT, oParams[i + 1].GetExpression().GetPort());
                     }
                 }
                 // On the last step with an ELSE, i moves by one so that the next pass lands where
