@@ -78,7 +78,7 @@ namespace QueryRewriting
         }
         /// <summary>
         /// Finds the result type by widening over the result arguments; null constants are skipped.
-        /// A column argument's type replaces the running type instead of widening it.
+        /// A column argument's type widens the running type as well.
         /// </summary>
         public override IResultInfo Simplify(IResultInfo[] cR)
         {
@@ -98,7 +98,7 @@ namespace QueryRewriting
                 }
                 else if ((cR[x + 1].GetRowInfo() != null))
                 {
-                    u = cR[x + 1].GetRowInfo().m();
+                    u = WiderType(u, cR[x + 1].GetRowInfo().m());
                 }
                 // At the last pair with an ELSE present, stepping by one moves x onto the ELSE
                 // slot so its value, cR[x + 1], is included. For example, with 6 arguments x goes
