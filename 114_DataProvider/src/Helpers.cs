@@ -1243,9 +1243,8 @@ namespace DataProvider {
             // Attribute might not belong to a table; e.g - column alias
             if (type != null)
             {
-              // The type of a column overwrites the running result instead of being combined with
-              // it, so a column's type replaces what earlier branches produced.
-              caseReturnType = type.td(attribute.A());
+              // The type of a column is combined with the running result, like a literal's.
+              caseReturnType = CombineTypes(caseReturnType, type.td(attribute.A()));
             }
             else
             {
