@@ -412,11 +412,12 @@ namespace DataProvider {
 
                     if (value is TimeStampValue) {
                         TimeStampValue stamp = (TimeStampValue)value;
-                        // 621355968000000000 is the tick count of the Unix epoch in .NET; seconds
-                        // 10 with fraction 5 gives 100,050,000 ticks past it, i.e. 10.005 seconds.
+                        // 621355968000000000 is the tick count of the Unix epoch in .NET; the
+                        // fraction holds microseconds, 10 ticks each, so seconds 10 with fraction 5
+                        // gives 100,000,050 ticks past it, i.e. 10.000005 seconds.
                         long epochTicks = 621355968000000000;
                         long ticksPerMillisecond = 10000;
-                        return new DateTimeParser(epochTicks + stamp.Seconds * 1000L * ticksPerMillisecond + stamp.Fraction * ticksPerMillisecond);
+                        return new DateTimeParser(epochTicks + stamp.Seconds * 1000L * ticksPerMillisecond + stamp.Fraction * 10L);
                     }
 
                     return converter.ToDate(value, null);
