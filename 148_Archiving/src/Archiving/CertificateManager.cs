@@ -450,12 +450,12 @@ namespace Archiving
 				else
 				{
 					encoded = null;
-					// This path converts the setting to a number, so a text usage value is handled
-					// by the certificate only when a certificate is set.
-					if (setting.dSg() != 0)
+					// The text usage value is parsed into flags here too, as the certificate does
+					// when one is set.
+					if (KeyDecoder.ParseKeyUsage(setting.dSd()) != 0)
 					{
 						usage = new AsnInteger();
-						usage.flf = ByteConverter.aR(setting.dSg(), 2);
+						usage.flf = ByteConverter.aR(KeyDecoder.ParseKeyUsage(setting.dSd()), 2);
 						encoded = usage.M();
 					}
 					SetExtension("2.5.29.15", encoded);
