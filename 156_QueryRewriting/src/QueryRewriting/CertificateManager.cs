@@ -583,12 +583,14 @@ namespace QueryRewriting
 				else
 				{
 					encoded = null;
-					// CertUsage text is read as an integer here; 0 removes the extension.
-					if (setting.GetInt() != 0)
+					// CertUsage text is read as text here too and encoded through a temporary
+					// certificate; an empty value removes the extension.
+					if (!string.IsNullOrEmpty(setting.GetText()))
 					{
-						bits = new Asn1BitString();
-						bits.Content = StringHelper2.ToBytes(setting.GetInt(), 2);
-						encoded = bits.GetEncoded();
+						Certificate usageCertificate = new Certificate();
+						usageCertificate.SetEditable(true);
+						usageCertificate.SetKeyUsage(setting.GetText());
+						encoded = usageCertificate.GetExtensionValue("2.5.29.15");
 					}
 					SetCustomExtension("2.5.29.15", encoded);
 				}
