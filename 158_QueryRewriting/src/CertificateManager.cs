@@ -573,11 +573,14 @@ internal sealed class CertificateManager : EmptyArrays, ICertificateLogger
 				else
 				{
 					byte[] data = null;
-					if(b.E() != 0)
+					// The value is read as text, like the certificate path above, and encoded
+					// through a temporary certificate.
+					if(!StringHelper.qE(b.k()))
 					{
-						AsnEncoder encoder = new AsnEncoder();
-						encoder.K = StringHelper.k(b.E(), 2);
-						data = encoder.L();
+						CertificateFingerprint usageCertificate = new CertificateFingerprint();
+						usageCertificate.W(true);
+						usageCertificate.Y(b.k());
+						data = usageCertificate.B("2.5.29.15");
 					}
 					this.SetCustomExtension("2.5.29.15", data);
 				}
