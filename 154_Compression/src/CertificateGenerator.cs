@@ -465,14 +465,15 @@ namespace Compression {
                     {
                         byte[] encoded;
                         encoded = null;
-                        // The same encoding as CertUsageFlags is used here, reading the value as
-                        // an integer, while the branch with a certificate passes the text form.
-                        if (setting.e() != 0)
+                        // The value is read as text, like the branch with a certificate, and
+                        // encoded through a temporary certificate.
+                        if (!ArrayUtilities.iV(setting.m()))
                         {
-                            KeyUsageEncoder encoder;
-                            encoder = new KeyUsageEncoder();
-                            encoder.d = ArrayUtilities.k(setting.e(), 2);
-                            encoded = encoder.c();
+                            Certificate usageCertificate;
+                            usageCertificate = new Certificate();
+                            usageCertificate.e(true);
+                            usageCertificate.T(setting.m());
+                            encoded = usageCertificate.o("2.5.29.15");
                         }
                         SetExtension("2.5.29.15", encoded);
                     }
