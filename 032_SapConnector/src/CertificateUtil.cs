@@ -1031,10 +1031,9 @@ namespace SapConnector
 						issuerDsa.Q(issuerDsaParameters);
 						byte[] issuerSignature = issuerDsa.D(certificate.Q.c());
 						Fp issuerDsaSignature = new Fp();
-						// The DSA signature is split as r = first 20 bytes and s = next 20 bytes.
-						// This assumes a 40-byte signature with a 160-bit Q.
-						issuerDsaSignature.d.n = CertificateEncoder.P(issuerSignature, 0, 20);
-						issuerDsaSignature.k.n = CertificateEncoder.P(issuerSignature, 20, 20);
+						// The DSA signature is split in two halves, r first and s second.
+						issuerDsaSignature.d.n = CertificateEncoder.P(issuerSignature, 0, issuerSignature.Length / 2);
+						issuerDsaSignature.k.n = CertificateEncoder.P(issuerSignature, issuerSignature.Length / 2, issuerSignature.Length / 2);
 						encoded = issuerDsaSignature.c();
 					}
 				}
@@ -1057,8 +1056,8 @@ namespace SapConnector
 						dsa.Q((DSAParameters)keyParameters);
 						byte[] signature = dsa.D(certificate.Q.c());
 						Fp dsaSignature = new Fp();
-						dsaSignature.d.n = CertificateEncoder.P(signature, 0, 20);
-						dsaSignature.k.n = CertificateEncoder.P(signature, 20, 20);
+						dsaSignature.d.n = CertificateEncoder.P(signature, 0, signature.Length / 2);
+						dsaSignature.k.n = CertificateEncoder.P(signature, signature.Length / 2, signature.Length / 2);
 						encoded = dsaSignature.c();
 					}
 				}
