@@ -167,10 +167,9 @@ internal sealed partial class AlgorithmFactory
         byte[] raw = signer.ႠႥ(document.Primary.ExtractResult());
 
         var value = new StreamReader();
-        // The raw DSA signature is taken as two 20-byte halves, so a 40-byte result is assumed;
-        // other lengths will not split correctly.
-        value.Upstream.outputBuffer = DataConverter.ReadRange(raw, 0, 20);
-        value.Downstream.outputBuffer = DataConverter.ReadRange(raw, 20, 20);
+        // The raw DSA signature is taken as two equal halves, r first and s second.
+        value.Upstream.outputBuffer = DataConverter.ReadRange(raw, 0, raw.Length / 2);
+        value.Downstream.outputBuffer = DataConverter.ReadRange(raw, raw.Length / 2, raw.Length / 2);
         encoded = value.ExtractResult();
       }
       else if (EqualityChecker.Ⴀ<string, string>(keyType, NumberHelper.Ⴅ(14, 2, 1108397636), 1016, 896)) {
@@ -202,8 +201,8 @@ internal sealed partial class AlgorithmFactory
       byte[] raw = signer.ႠႥ(document.Primary.ExtractResult());
 
       var value = new StreamReader();
-      value.Upstream.outputBuffer = DataConverter.ReadRange(raw, 0, 20);
-      value.Downstream.outputBuffer = DataConverter.ReadRange(raw, 20, 20);
+      value.Upstream.outputBuffer = DataConverter.ReadRange(raw, 0, raw.Length / 2);
+      value.Downstream.outputBuffer = DataConverter.ReadRange(raw, raw.Length / 2, raw.Length / 2);
       encoded = value.ExtractResult();
     }
     else if (p.ႥႭ() == 3) {
