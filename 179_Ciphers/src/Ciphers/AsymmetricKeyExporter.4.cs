@@ -142,10 +142,10 @@ namespace Ciphers {
 					signer.ImportParameters(dsaKey);
 					byte[] raw = signer.SignData(document.Primary.GetBytes());
 					ChunkEncoder pair = new ChunkEncoder();
-					// The raw DSA signature is r followed by s, 20 bytes each, so it must be 40
-					// bytes. The two halves are written as separate integers.
-					pair.HeaderState.Payload = ByteConverter.Slice(raw, 0, 20);
-					pair.BodyState.Payload = ByteConverter.Slice(raw, 20, 20);
+					// The raw DSA signature is r followed by s, in two equal halves. The two
+					// halves are written as separate integers.
+					pair.HeaderState.Payload = ByteConverter.Slice(raw, 0, raw.Length / 2);
+					pair.BodyState.Payload = ByteConverter.Slice(raw, raw.Length / 2, raw.Length / 2);
 					signature = pair.GetBytes();
 				} else if (issuer.ReadFlags() == 3) {
 					throw new TextCodecException(ContextHolder.DecodeString(110437396, 0, typeof(ScratchBuffers)));
@@ -161,8 +161,8 @@ namespace Ciphers {
 				signer.ImportParameters((DSAParameters)key);
 				byte[] raw = signer.SignData(document.Primary.GetBytes());
 				ChunkEncoder pair = new ChunkEncoder();
-				pair.HeaderState.Payload = ByteConverter.Slice(raw, 0, 20);
-				pair.BodyState.Payload = ByteConverter.Slice(raw, 20, 20);
+				pair.HeaderState.Payload = ByteConverter.Slice(raw, 0, raw.Length / 2);
+				pair.BodyState.Payload = ByteConverter.Slice(raw, raw.Length / 2, raw.Length / 2);
 				signature = pair.GetBytes();
 			} else if (PrimeSieve.StringEquals<string, string>(keyType, EncodedRecord.DecodeString(null, 2130590881, 1, serialNumber), 760, '˲')) {
 				document.Validator.Ⴈ.Ⴐ = hashName;
