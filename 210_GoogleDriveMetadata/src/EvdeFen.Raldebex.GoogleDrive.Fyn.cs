@@ -242,12 +242,12 @@ namespace GoogleDrive.Metadata
                 string changesQuery = null;
                 ChangeParserBase parser = null;
                 if (ConnectionStringUtil.cz(this.decodingPlugin, "test_decoding")) {
-                    // test_decoding uses lsn >= so rows at the start LSN are kept; wal2json below
-                    // uses >, which skips that row.
+                    // test_decoding uses lsn > like wal2json below, so rows at the start LSN,
+                    // already read, are skipped.
                     if (!ConnectionStringUtil.BU(startLsn)) {
                         // The prefix goes into LIKE with only quotes escaped, so any % or _ in a
                         // table name still acts as a wildcard.
-                        changesQuery = ConnectionStringUtil.rU("select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn >= '{1}' and data like '{2}%'", new string[] { EscapeLiteral(slotName), EscapeLiteral(startLsn), EscapeLiteral(tablePrefix) });
+                        changesQuery = ConnectionStringUtil.rU("select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn > '{1}' and data like '{2}%'", new string[] { EscapeLiteral(slotName), EscapeLiteral(startLsn), EscapeLiteral(tablePrefix) });
                     }
                     else {
                         changesQuery = ConnectionStringUtil.rU("select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where data like '{1}%'", new string[] { EscapeLiteral(slotName), EscapeLiteral(tablePrefix) });
