@@ -19,7 +19,7 @@ namespace QueryEngine
                     values[0] = EscapeLiteral(slotName);
                     values[1] = EscapeLiteral(startLsn);
                     values[2] = EscapeLiteral(prefix);
-                    query = StringUtil.mw("select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn >= '{1}' and data like '{2}%'", values);
+                    query = StringUtil.mw("select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn > '{1}' and data like '{2}%'", values);
                 }
                 else
                 {
