@@ -337,9 +337,9 @@ namespace rxo220u
 			{
 				if (!pO.YF(lastLsn))
 				{
-					// Here ">=" keeps the rows of the watermark transaction itself, unlike the ">"
+					// Here ">" leaves out the already read rows at the watermark lsn, like the ">"
 					// used for wal2json below.
-					format = "select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn >= '{1}' and data like '{2}%'";
+					format = "select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn > '{1}' and data like '{2}%'";
 					changesSql = pO.rr(format, EscapeLiteral(slotName), EscapeLiteral(lastLsn), EscapeLiteral(tablePrefix));
 				}
 				else
