@@ -134,6 +134,7 @@ namespace QueryEngine {
 		/// <returns>Success</returns>
 		public	bool Advance() {
 			bool b;
+			while (true) {
 			if (this.client == null) b = false;
 			else if (this.client.Advance() == true) {
 				// The xid and data column indexes are looked up once, on the first row read.
@@ -147,10 +148,10 @@ namespace QueryEngine {
 				this.decoder.SetRawText(c);
 				int y = this.decoder.ReadOperation();
 				// Without the delete column, only inserts and updates are returned. Type 3 is
-				// always skipped. Each skipped row recurses, so a long run of skipped rows deepens
-				// the stack.
-				if(this.includeDeleted == false && y != 0 && y != 1) b = Advance();
-				else if(y == 3) b = Advance();
+				// always skipped. Skipped rows are passed over in a loop, so a long run of them
+				// does not deepen the stack.
+				if(this.includeDeleted == false && y != 0 && y != 1) continue;
+				else if(y == 3) continue;
 				else {
 					this.isDelete = y == 2;
 					// One table is reused for all rows and cleared before each row.
@@ -158,7 +159,7 @@ namespace QueryEngine {
 					else this.values.Clear();
 					this.decoder.ParseColumns(this.values);
 					// A change with no decoded columns is skipped.
-					if(this.values.GetCount() == 0) b = Advance();
+					if(this.values.GetCount() == 0) continue;
 					else {
 						// rowCount counts only the rows handed out.
 						this.rowCount++;
@@ -168,6 +169,7 @@ namespace QueryEngine {
 			}
 			else b = false;
 			return b;
+			}
 		}
 
 		/// <summary>
