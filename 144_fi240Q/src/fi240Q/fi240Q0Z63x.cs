@@ -67,14 +67,14 @@ namespace fi240Q {
         }
         public FFt[] Wi() {
             if (columns == null) {
-                // The visible array is one shorter than the source array. This expects exactly one
-                // column whose name matches the key name.
+                // The visible array is one shorter than the source array. This expects the key
+                // column to have been found.
                 if (hideKeyColumn) {
                     FFt[] all = this.source.Wi();
                     FFt[] visible = new FFt[all.Length - 1];
                     int count = 0;
                     for (int index = 0; index < all.Length; index++) {
-                        if (!jF.on(all[index].D(), keyInfo.k)) {
+                        if (index != keyColumnIndex) {
                             visible[count++] = all[index];
                         }
                     }
@@ -100,6 +100,9 @@ namespace fi240Q {
             return this.source.JK(ordinal, dataType);
         }
         public int WN() {
+            if (hideKeyColumn) {
+                return this.source.WN() - 1;
+            }
             return this.source.WN();
         }
         public int WZ() {
