@@ -90,13 +90,13 @@ namespace DataProvider
                 if (hideCursorColumn)
                 {
                     ConnectionSettings5[] all = inner.GetColumns();
-                    // Assumes exactly one column matches Suffix; if none matches, the visible
-                    // array is one slot short and the copy overflows.
+                    // Assumes the marker column was found; if not, the visible array is one slot
+                    // short and the copy overflows.
                     ConnectionSettings5[] visible = new ConnectionSettings5[all.Length - 1];
                     int count = 0;
                     for (int i = 0; i < all.Length; i++)
                     {
-                        if (!StringUtil.EqualsIgnoreCase(all[i].GetPassword(), options.Suffix))
+                        if (i != cursorColumnIndex)
                         {
                             visible[count++] = all[i];
                         }
@@ -134,10 +134,14 @@ namespace DataProvider
         }
 
         /// <summary>
-        /// Returns the inner count, which still includes a hidden marker column.
+        /// Returns the inner count, less a hidden marker column.
         /// </summary>
         public int ColumnCount()
         {
+            if (hideCursorColumn)
+            {
+                return inner.ColumnCount() - 1;
+            }
             return inner.ColumnCount();
         }
 
