@@ -86,13 +86,13 @@ namespace QueryEngine
 				if (hideCheckColumn)
 				{
 					ColumnMetadata[] all = inner.GetColumns();
-					// The hidden column is assumed to be present exactly once; otherwise this
-					// array has the wrong size.
+					// The hidden column is assumed to have been found; otherwise this array has
+					// the wrong size.
 					ColumnMetadata[] visible = new ColumnMetadata[all.Length - 1];
 					int count = 0;
 					for (int i = 0; i < all.Length; i++)
 					{
-						if (!StringUtil.EqualsIgnoreCase(all[i].GetDisplayName(), this.options.CheckColumn))
+						if (i != checkColumnIndex)
 						{
 							visible[count++] = all[i];
 						}
@@ -129,6 +129,10 @@ namespace QueryEngine
 
 		public int GetColumnCount()
 		{
+			if (hideCheckColumn)
+			{
+				return inner.GetColumnCount() - 1;
+			}
 			return inner.GetColumnCount();
 		}
 
