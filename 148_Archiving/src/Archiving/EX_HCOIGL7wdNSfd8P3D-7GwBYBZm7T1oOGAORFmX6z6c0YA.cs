@@ -113,7 +113,7 @@ namespace Archiving
 
 		/// <summary>
 		/// The column list is computed once and then cached. When hiding, the array is one shorter
-		/// than the source, so exactly one source column is expected to match options.s.
+		/// than the source, so the tracked column is expected to have been found.
 		/// </summary>
 		public ColumnDefinition[] GetColumns()
 		{
@@ -127,7 +127,7 @@ namespace Archiving
 
 					while (num < source.Length)
 					{
-						if (StringUtil.ContainsItem(source[num].AliasName(), options.s))
+						if (num == trackedIndex)
 						{
 							num++;
 							continue;
@@ -182,6 +182,8 @@ namespace Archiving
 		public int GetFieldCount()
 		{
 			var result = inner.GetFieldCount();
+
+			if (hideTrackedColumn) result--;
 
 			return result;
 		}
