@@ -42,7 +42,7 @@ namespace reo230i
             byte[] result;
             if (buffer.d().Length == length)
             {
-                result = buffer.d();
+                result = buffer.J();
             }
             else
             {
