@@ -41,7 +41,7 @@ internal sealed class ByteQueue {
 
     // A short read returns only the bytes that were available.
     if (this.buffer.mpE().Length == count) {
-      return buffer.mpE();
+      return buffer.mpX();
     } else {
      return buffer.mpX();
     }
