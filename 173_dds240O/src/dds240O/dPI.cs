@@ -53,7 +53,7 @@ namespace dds240O {
             available = available - buffer.Y();
             byte[] result;
             if ((buffer.k().Length == count)) {
-                result = buffer.k();
+                result = buffer.i();
             }
             else {
                 result = buffer.i();
