@@ -563,6 +563,7 @@ namespace DataProvider
 				if (recipientInfo == null && rinfoMatchedIndex != -1)
 				{
 					recipientInfo = (SignedDataFields)encData.EncapsulatedContentField.l(rinfoMatchedIndex);
+					recipientMatchedIndex = m_recipientCollection.Count - 1;
 				}
 				if (recipientInfo == null)
 				{
@@ -663,7 +664,7 @@ namespace DataProvider
 							IntPtr hCryptProv = foundDigitalID.WW();
 							keyPair = new CryptoFacade();
 							keyPair.ImportRsaHandle(hCryptProv);
-							decryptedKey = keyPair.RsaDecryptWithParams(encryptedKey, useOaep, label, mgfAlgo, mgfAlgo);
+							decryptedKey = keyPair.RsaDecryptWithParams(encryptedKey, useOaep, label, mgfAlgo, hashAlgo);
 						}
 						else
 						{
