@@ -22,8 +22,8 @@ namespace Ado.Email {
 				if (left.isPreferred && !right.isPreferred) t = -1;
 				else if (!left.isPreferred && right.isPreferred) t = 1;
 				else {
-					string leftKey = left.GetSortKey().ToLower();
-					string rightKey = right.GetSortKey().ToLower();
+					string leftKey = (left.GetSortKey() ?? string.Empty).ToLower();
+					string rightKey = (right.GetSortKey() ?? string.Empty).ToLower();
 					t = StringUtil2.tg(leftKey, rightKey);
 				}
 			} else t = 0;
