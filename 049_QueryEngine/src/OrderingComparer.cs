@@ -26,8 +26,8 @@ namespace QueryEngine{
 				}
 				else
 				{
-					String i_A = o.GetSortKey().ToLower();
-					String i_B = u.GetSortKey().ToLower();
+					String i_A = (o.GetSortKey() ?? String.Empty).ToLower();
+					String i_B = (u.GetSortKey() ?? String.Empty).ToLower();
 					return StringUtil.An(i_A, i_B);
 				}
 			}
