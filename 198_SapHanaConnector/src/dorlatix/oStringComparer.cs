@@ -23,8 +23,8 @@ namespace dorlatix
           return -1;
         if ((!left.descending) && (right.descending))
           return 1;
-        string leftString = left.getSetting().ToLower();
-        string rightString = right.getSetting().ToLower();
+        string leftString = (left.getSetting() ?? string.Empty).ToLower();
+        string rightString = (right.getSetting() ?? string.Empty).ToLower();
         return Yq.oz(leftString, rightString);
       }
       else
