@@ -13,13 +13,13 @@ namespace DataProvider {
 		public sealed class KeyComparer : IComparer<ITypeNode>
 		{
 			/// <summary>
-			/// Literals never compare equal, so they cannot be found as keys. Other keys are
-			/// ordered by name, then by owner alias, ignoring case.
+			/// Literals sort first and never compare equal, so they cannot be found as keys. Other
+			/// keys are ordered by name, then by owner alias, ignoring case.
 			/// </summary>
 			public int Compare(ITypeNode left, ITypeNode right)
 			{
 				if (left.IsLiteral() || right.IsLiteral()) {
-					return -1;
+					return left.IsLiteral() ? -1 : 1;
 				}
 
 				int result = StringHelper2.CompareIgnoreCase(left.GetName(), right.GetName());
