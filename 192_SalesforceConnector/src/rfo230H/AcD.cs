@@ -14,11 +14,11 @@ namespace rfo230H
 		{
 			public Int32 Compare(AMJ pLeft, AMJ pRight)
 			{
-				// A key with a fixed value never compares equal, so such keys are never found, and
-				// the ordering among them is not consistent.
+				// A key with a fixed value sorts before the others and never compares equal, so
+				// such keys are never found, and the ordering among them is not consistent.
 				if (pLeft.rU() || pRight.rU())
 				{
-					return -1;
+					return pLeft.rU() ? -1 : 1;
 				}
 
 				// Keys are ordered by ol() first and then by the name from oH().a().
