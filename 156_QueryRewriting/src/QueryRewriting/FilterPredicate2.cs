@@ -898,10 +898,10 @@ namespace QueryRewriting {
         private static OrderedColumnMap.ColumnComparer DefaultComparer = new OrderedColumnMap.ColumnComparer();
         public sealed class ColumnComparer : IComparer<ColumnExpression2> {
             public int Compare(ColumnExpression2 x, ColumnExpression2 y) {
-                // Constant columns never compare equal, so they cannot be found as keys. Ordering
-                // is by name, then owner alias, ignoring case.
+                // Constant columns sort first and never compare equal, so they cannot be found as
+                // keys. Ordering is by name, then owner alias, ignoring case.
                 if (x.IsRoot() || y.IsRoot()) {
-                    return -1;
+                    return x.IsRoot() ? -1 : 1;
                 }
                 int result = StringUtil.CompareIgnoreCase(x.GetNodeText(), y.GetNodeText());
                 if (result != 0) {
