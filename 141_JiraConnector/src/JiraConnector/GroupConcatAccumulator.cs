@@ -7,6 +7,9 @@ namespace JiraConnector
     {
         private TextBuffer buffer;
 
+        // True when the buffer was emptied by a reset and no item has been appended since.
+        private bool emptied;
+
         public GroupConcatAccumulator() : base(null)
         {
         }
@@ -40,6 +43,10 @@ namespace JiraConnector
             {
                 buffer = new TextBuffer();
             }
+            else if (emptied)
+            {
+                emptied = false;
+            }
             else
             {
                 // The first extra argument is the separator. If it is missing or null, a comma is
@@ -69,6 +76,7 @@ namespace JiraConnector
             {
                 copy.buffer = new TextBuffer();
                 copy.buffer.Append(buffer.ToString());
+                copy.emptied = emptied;
             }
 
             return copy;
@@ -82,6 +90,7 @@ namespace JiraConnector
             if (buffer != null)
             {
                 buffer.SetLength(0);
+                emptied = true;
             }
         }
 
