@@ -297,6 +297,9 @@ namespace QueryRewriting {
     internal sealed class ConcatState : AggregateState {
         private TextBuilder builder;
 
+        // True when the builder was emptied by a reset and no item has been appended since.
+        private bool emptied;
+
         public ConcatState()
             : base(null) {
         }
@@ -323,6 +326,8 @@ namespace QueryRewriting {
             // when no separator is given or it is empty.
             if (this.builder == null) {
                 this.builder = new TextBuilder();
+            } else if (this.emptied) {
+                this.emptied = false;
             } else {
                 string separator = null;
                 if (separators != null && separators.Size() > 0) {
@@ -346,6 +351,7 @@ namespace QueryRewriting {
             if (this.builder != null) {
                 result.builder = new TextBuilder();
                 result.builder.Append(this.builder.ToString());
+                result.emptied = this.emptied;
             }
             return result;
         }
@@ -357,6 +363,7 @@ namespace QueryRewriting {
         protected override void ResetState() {
             if (this.builder != null) {
                 this.builder.SetLength(0);
+                this.emptied = true;
             }
         }
 
