@@ -57,8 +57,8 @@ namespace DataProvider {
                 state = "Congestion Avoidance";
                 bytesAcked += packet.Size;
                 if (bytesAcked >= congestionWindow) {
+                    bytesAcked -= congestionWindow;
                     congestionWindow += maxDatagramSize;
-                    bytesAcked -= maxDatagramSize;
                 }
             }
 
