@@ -92,8 +92,8 @@ namespace QueryRewriting
                 // carried remainder counts toward the next step.
                 if (m_congestionAvoidanceBytes >= m_congestionWindow)
                 {
+                    m_congestionAvoidanceBytes -= m_congestionWindow;
                     m_congestionWindow += m_maximumDatagramSize;
-                    m_congestionAvoidanceBytes -= m_maximumDatagramSize;
                 }
             }
 
