@@ -62,7 +62,7 @@ namespace QueryRewriting
     /// <param name="endianBitConverter"></param>
     public override void WritePayload(PacketBuffer endianBitConverter)
     {
-      if (this.FrameType != 0)
+      if (this.e == 0x1c)
       {
         ((FrameBuffer)endianBitConverter).t(0x1c);
         endianBitConverter.N(this.ErrorCode);
