@@ -43,7 +43,7 @@ namespace ConnectionProperties
 
         public override void WriteTo(FrameBuffer buffer)
         {
-            if (this.FrameType2 == 0)
+            if (this.FrameType != 0x1c)
             {
                 // Type
                 buffer.j(0x1d);
