@@ -1209,7 +1209,7 @@ namespace DataProvider
 
         public override void WriteTo(PacketBuffer3 buffer)
         {
-            if (TriggeringFrameType == 0)
+            if (FrameType != 28)
             {
                 buffer.WriteByteValue(29);
                 buffer.WriteVarInt(ErrorCode);
