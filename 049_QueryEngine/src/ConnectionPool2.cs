@@ -108,7 +108,8 @@ namespace QueryEngine
         destroy(poolCon);
       else
       {
-        // When this setting is off, returned connections are closed with oV instead of being kept.
+        // When this setting is off, returned connections are closed and dropped through destroy
+        // instead of being kept.
         if (pool.F)
         {
           if (poolCon.M() == DriverConstants.A)
@@ -138,7 +139,7 @@ namespace QueryEngine
           }
         }
         else
-          poolCon.oV();
+          destroy(poolCon);
       }
     }
 
@@ -160,11 +161,14 @@ namespace QueryEngine
     public void Clear()
     {
       // Destroys every idle connection, ignoring close errors; checked-out connections are
-      // untouched.
+      // untouched. Each one also takes its semaphore permit, so the count stays matched with the
+      // queue.
       lock (waitQueue)
       {
-        foreach (DriverConstants tmp in waitQueue)
+        while (waitQueue.Count > 0 && permits.WaitOne(0))
         {
+          DriverConstants tmp = waitQueue.Dequeue();
+          System.Threading.Interlocked.Decrement(ref available);
           try
           {
             destroy(tmp);
@@ -173,9 +177,6 @@ namespace QueryEngine
           {
           }
         }
-        waitQueue.Clear();
-        // The semaphore count is not lowered here, so it can exceed the queue length afterwards.
-        System.Threading.Interlocked.Exchange(ref available, 0);
       }
     }
 
@@ -346,7 +347,8 @@ namespace QueryEngine
 
     /// <summary>
     /// Opens a replacement with the same settings and swaps it for the original in the tracked set;
-    /// the total count stays the same because destroy decrements once and nothing increments.
+    /// the total count stays the same because destroy decrements once and the swap increments once.
+    /// If the open fails, the replacement is closed and the original destroyed.
     /// </summary>
     private DriverConstants renew(DriverConstants origCon)
     {
@@ -365,13 +367,28 @@ namespace QueryEngine
       newConnection.O(sourceData);
       newConnection.p(connectionProperties);
 
-      newConnection.oy();
+      try
+      {
+        newConnection.oy();
+      }
+      catch (Exception)
+      {
+        try
+        {
+          newConnection.oV();
+        }
+        catch (Exception)
+        { }
+        destroy(origCon);
+        throw;
+      }
 
       // Remove reference to old, closed connection and replace it with the new one
       lock (sync)
       {
         destroy(origCon);
         sync.Add(newConnection);    
+        System.Threading.Interlocked.Increment(ref this.totalAvailable);
       }
       return newConnection;
     }
