@@ -105,7 +105,7 @@ namespace DataProvider {
 				return;
 			}
 			if (!options.PoolingEnabled) {
-				session.Close();
+				DestroySession(session);
 				return;
 			}
 			// A session returned in the Ready state is destroyed rather than pooled.
@@ -142,15 +142,17 @@ namespace DataProvider {
 		}
 
 		public void Clear() {
+			// Each destroyed session also takes its semaphore permit, so the count stays matched
+			// with the queue.
 			lock (idleSessions) {
-				foreach (ConnectionSession session in idleSessions) {
+				while (idleSessions.Count > 0 && semaphore.WaitOne(0)) {
+					ConnectionSession session = idleSessions.Dequeue();
+					Interlocked.Decrement(ref idleCount);
 					try {
 						DestroySession(session);
 					} catch (Exception) {
 					}
 				}
-				idleSessions.Clear();
-				Interlocked.Exchange(ref idleCount, 0);
 			}
 		}
 
@@ -316,7 +318,17 @@ namespace DataProvider {
 			// The new session inherits the old session's settings flag.
 			session.GetSettings().B(oldSession.GetSettings().s());
 			session.SetTraceListener(listener);
-			((ConnectionContext)session).Open();
+			// If the open fails, the new session is closed and the old one destroyed.
+			try {
+				((ConnectionContext)session).Open();
+			} catch (Exception) {
+				try {
+					session.Close();
+				} catch (Exception) {
+				}
+				DestroySession(oldSession);
+				throw;
+			}
 			// DestroySession decrements totalCount and the increment here restores it, leaving the
 			// net count unchanged.
 			lock (sessions) {
