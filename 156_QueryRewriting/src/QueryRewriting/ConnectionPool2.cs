@@ -172,7 +172,7 @@ if (key == null) {
  return ;
 }
  else {
-lock (pools) {
+lock (syncRoot) {
 if (pools.ContainsKey(key)) {
 ConnectionPool3 pool = pools.Y(key);
 pool.Shutdown();
