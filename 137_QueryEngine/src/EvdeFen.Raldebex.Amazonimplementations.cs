@@ -21,7 +21,7 @@ namespace QueryEngine {
 			metadata[2] = "string";
 			// Slot 3 is the default as text. Booleans use both "True" and "true" in this table, so
 			// comparisons on it need to ignore case.
-			metadata[3] = "AwsRootkey";
+			metadata[3] = "AwsRootKeys";
 			// Slot 4 is a comma-separated list of allowed values. Empty means free text. Values
 			// that appear in conditions elsewhere (for example AwsRootKeys or AwsCognitoSrp) must
 			// keep this exact spelling.
