@@ -23,7 +23,7 @@ namespace QueryEngine
 "AuthScheme",
 "Auth Scheme",
 "string",
-"AwsRootkey",
+"AwsRootKeys",
 "Auto,ADFS,AwsRootKeys,AwsIAMRoles,AwsEC2Roles,AwsMFA,AwsCredentialsFile,Okta,TemporaryCredentials,PingFederate,AwsCognitoBasic,AwsCognitoSrp,AwsRootkey",
 "The scheme used for authentication. Accepted entries are: Auto, , AwsRootKeys , AwsIAMRoles , AwsEC2Roles , AwsMFA , ADFS, Okta, PingFederate , AwsCredentialsFile , AwsCognitoBasic , AwsCognitoSrp."
 ,
