@@ -61,9 +61,9 @@ namespace QueryEngine
 			case 9:
 				return 18;
 			default:
-				// Unknown types share slot 0 with type 1, so they can overwrite each other's
-				// converter.
-				return 0;
+				// Unknown types share slot 1, which no known type uses, so they can only
+				// overwrite each other's converter.
+				return 1;
 			}
 		}
 
