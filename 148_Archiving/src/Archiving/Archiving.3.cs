@@ -817,8 +817,8 @@ namespace Archiving {
     case -99:
      return 19;
    }
-   // Unknown types fall into slot 0 and share it with type 1.
-   return 0;
+   // Unknown types fall into slot 1, which no known type uses.
+   return 1;
   }
   IValueConverter[] converters;
   static readonly int SlotCount = 20;
