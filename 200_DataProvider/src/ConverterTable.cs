@@ -84,9 +84,9 @@ namespace DataProvider
                     case 9:
                         slot = 18;
                         break;
-                    // Unlisted types share slot 0 with type 1.
+                    // Unlisted types share slot 1, which no listed type uses.
                     default:
-                        slot = 0;
+                        slot = 1;
                         break;
                 }
             }
