@@ -85,7 +85,7 @@ namespace tordetor {
 		}
 
 		public override int GetHashCode() {
-			return base.GetHashCode();
+			return unchecked(((name == null ? 0 : name.GetHashCode()) * 31 + (domain == null ? 0 : domain.GetHashCode())) * 31 + (path == null ? 0 : path.GetHashCode()));
 		}
 
 		public override string ToString() {
