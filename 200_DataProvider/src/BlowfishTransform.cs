@@ -10,6 +10,7 @@ namespace DataProvider
 	internal sealed class BlowfishTransform : ICryptoTransform, IDisposable
 	{
 		private long counter;
+		private long blockPosition;
 		private bool encrypting;
 		private uint[] keySchedule = new uint[64];
 
@@ -175,7 +176,7 @@ namespace DataProvider
 				inputOffset += 16;
 				// Every ChunkSize/16 blocks the counter is advanced and the tweak is recomputed.
 				// For example, ChunkSize 512 gives a fresh tweak every 32 blocks.
-				if (i % (ChunkSize / 16) == 0 && i != 0)
+				if ((blockPosition + i) % (ChunkSize / 16) == 0 && i != 0)
 				{
 					counter++;
 					ComputeTweak();
@@ -202,11 +203,12 @@ namespace DataProvider
 			}
 			// Applies the same refresh when the loop stops exactly on a chunk boundary, so the
 			// stealing step uses the next chunk's tweak.
-			if (i % (ChunkSize / 16) == 0 && i != 0)
+			if ((blockPosition + i) % (ChunkSize / 16) == 0 && i != 0)
 			{
 				counter++;
 				ComputeTweak();
 			}
+			blockPosition += i;
 			if (num3 > 0)
 			{
 				byte[] array = new byte[16];
