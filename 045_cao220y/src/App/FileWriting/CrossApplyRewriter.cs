@@ -134,7 +134,8 @@ namespace App.FileWriting
                   join = new SqlJoin(join.GetKind(), target, join.GetCondition(), join.GetNext(), join.GetOptions());
                   if (!node.HasApplies())
                   {
-                     return new SqlQueryNode(node.GetCatalog(), node.GetSchema(), node.GetName(), node.GetAlias(), join);
+                     return new SqlQueryNode(node.GetCatalog(), node.GetSchema(), node.GetName(), node.GetAlias(), join,
+                           node.GetBaseNode(), node.GetSubquery(), node.GetHints(), node.GetApplies(), null);
                   }
                }
             }
