@@ -137,7 +137,8 @@ namespace cao220w
                         join = new TableJoin(join.GetJoinType(), p, join.GetCondition(), join.GetHints(), join.IsNatural());
                         if (!function.HasCrossApply())
                         {
-                            return new TableRef(function.GetCatalog(), function.GetSchema(), function.GetName(), function.GetAlias(), join);
+                            return new TableRef(function.GetCatalog(), function.GetSchema(), function.GetName(), function.GetAlias(), join,
+                                function.GetOuterTable(), function.GetSubQuery(), function.GetTableHints(), function.GetCrossApply(), null);
                         }
                     }
                 }
