@@ -128,7 +128,8 @@ namespace FileWriting {
                         join = new JoinClause(join.GetKind(), right, join.GetCondition(), join.GetUsing(), join.GetHints());
                         // Only the right side changed, so a copy with the new join is enough.
                         if (!block.HasTableFunctions()) {
-                            return new SelectBlock(block.GetCatalog(), block.GetSchema(), block.GetName(), block.GetAlias(), join);
+                            return new SelectBlock(block.GetCatalog(), block.GetSchema(), block.GetName(), block.GetAlias(), join,
+                                block.GetParentBlock(), block.GetPlan(), block.GetValueDescriptor(), block.GetTableFunctions(), (HintSet)null);
                         }
                     }
                 }
