@@ -80,7 +80,7 @@ namespace dxo220r
 						// nothing changed at any level, null is returned and the query is kept.
 						if (!table.DE())
 						{
-							return new DPf(table.h(), table.X(), table.i(), table.T(), join);
+							return new DPf(table.h(), table.X(), table.i(), table.T(), join, table.L(), table.W(), table.J(), table.DX(), null);
 						}
 					}
 				}
