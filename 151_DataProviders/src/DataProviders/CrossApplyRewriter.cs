@@ -129,7 +129,7 @@ namespace DataProviders {
                     if (present) {
                         join = new JoinNode(join.e(), expanded, join.j(), join.U(), join.i());
                         if (!item.HasWindow()) {
-                            return Mid.ForQualified(item.GetRawText(), item.GetAliasName(), item.GetTableName()).i(item.GetSchemaName()).N(join).i();
+                            return Mid.ForQualified(item.GetRawText(), item.GetAliasName(), item.GetTableName()).i(item.GetSchemaName()).N(join).B(item.GetParent()).K(item.GetSource()).Y(item.GetJoinSpec()).U(item.GetWindow()).i();
                         }
                     }
                 }
