@@ -151,7 +151,7 @@ namespace QueryRewriting
 						// query is rebuilt around the new source alone.
 						if (!query.HasModifiers())
 						{
-							return SelectQuery.StartQualified(query.GetCatalog(), query.GetSchema(), query.GetName()).N(query.GetAlias()).E(source).S();
+							return SelectQuery.StartQualified(query.GetCatalog(), query.GetSchema(), query.GetName()).N(query.GetAlias()).E(source).G(query.GetParent()).H(query.GetNestedSource()).m(query.GetSource()).W(query.GetModifiers()).S();
 						}
 					}
 				}
