@@ -121,7 +121,7 @@ namespace QueryRewriting {
                         // A source with no apply functions of its own is rebuilt only to carry the
                         // rewritten join.
                         if (!source.we()) {
-                            return MappingSpec.j(source.j(), source.L(), source.M()).B(source.v()).P(binding).v();
+                            return MappingSpec.j(source.j(), source.L(), source.M()).B(source.v()).P(binding).j(source.o()).u(source.k()).F(source.i()).o(source.s()).v();
                         }
                     }
                 }
