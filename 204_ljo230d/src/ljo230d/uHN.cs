@@ -143,7 +143,7 @@ namespace ljo230d
 						join = new Ctz(join.P(), joined, join.r(), join.d(), join.g());
 						if (!column.eX())
 						{
-							return new Col(column.e(), column.g(), column.U(), column.J(), join);
+							return new Col(column.e(), column.g(), column.U(), column.J(), join, column.N(), column.B(), column.i(), column.ek(), (CxK)null);
 						}
 					}
 				}
