@@ -140,9 +140,17 @@ namespace DataProvider
 				return ;
 		
 			WaitOne(writerLock, timeOut);
-			// The writer mutex is still held when this returns, and a timeout here throws while
-			// keeping it.
-			WaitOne(waitReaders, timeOut);
+			// The writer mutex is still held when this returns; a timeout here releases it
+			// before the exception is passed on.
+			try
+			{
+				WaitOne(waitReaders, timeOut);
+			}
+			catch
+			{
+				writerLock.ReleaseMutex();
+				throw;
+			}
 		}
 		
 		/// <summary> Releases the writer mutex.
