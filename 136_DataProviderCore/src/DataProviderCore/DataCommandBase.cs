@@ -16,7 +16,7 @@ namespace DataProviderCore
 		{
 			try
 			{
-				Dispose(true);
+				Dispose(false);
 			}
 			catch
 			{
@@ -24,19 +24,22 @@ namespace DataProviderCore
 		}
 
         /// <summary>
-        /// Sealed so every disposal path runs Close first; failures in Close are ignored so base
-        /// disposal and finalizer suppression still happen.
+        /// Sealed so every explicit disposal runs Close first; the finalizer skips it. Failures in
+        /// Close are ignored so base disposal and finalizer suppression still happen.
         /// </summary>
         protected sealed override void Dispose(bool b)
 		{
-			try
+			if (b)
 			{
-				Close();
+				try
+				{
+					Close();
+				}
+				catch
+				{
+				}
 			}
-			catch
-			{
-			}
-            base.Dispose(true);
+            base.Dispose(b);
             // Suppressing finalization after explicit disposal stops the finalizer from closing
             // the command a second time.
             System.GC.SuppressFinalize(this);
