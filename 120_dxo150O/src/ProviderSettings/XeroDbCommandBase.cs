@@ -14,7 +14,7 @@ internal abstract System.Collections.Hashtable GetContextVariables ();
 /// </summary>
 ~XeroDbCommandBase () {
 try {
-Dispose(true);
+Dispose(false);
 }
 catch {
 }
@@ -25,12 +25,12 @@ catch {
 /// </summary>
 protected sealed override void Dispose(bool disposing) {
 try {
-Close();
+if (disposing) Close();
 }
 catch {
 }
-// The base class is always given true, even when disposal comes from the finalizer.
-base.Dispose(true);
+// The base class is given the disposing flag, so the finalizer path skips managed cleanup.
+base.Dispose(disposing);
 System.GC.SuppressFinalize(this);
 }
 protected virtual void Close () {
