@@ -15,24 +15,24 @@ public abstract class Nw: System.Data.Common.DbCommand {
 	/// </summary>
 	~Nw() {
 	  try {
-		  this.Dispose(true);
+		  this.Dispose(false);
 	  } catch {
 	  }
 	}
 
   /// <summary>
-  /// Sealed so that cleanup always goes through Close. It releases the same way whether it is
-  /// called from Dispose or from the finalizer, and it suppresses finalization afterwards so this
+  /// Sealed so that cleanup always goes through Close. Close runs only when it is called
+  /// from Dispose, not from the finalizer, and it suppresses finalization afterwards so this
   /// runs at most once from the finalizer.
   /// </summary>
   protected sealed override void Dispose(bool disposing) {
     // Do resource clean-up here, like closing database connections.
     try {
       // Exceptions from an override are ignored so that base disposal still happens.
-      this.Close();
+      if (disposing) this.Close();
     }
     catch {}
-    base.Dispose(true);
+    base.Dispose(disposing);
     // In this situation, there is no need to call the finalizer since all resource 
     // clean up is in this function.
     GC.SuppressFinalize(this);
