@@ -29,7 +29,7 @@ namespace ruo240C
 		{
 			try
 			{
-				this.Dispose(true);
+				this.Dispose(false);
 			}
 			catch
 			{
@@ -44,12 +44,12 @@ namespace ruo240C
 		{
 			try
 			{
-				this.Close();
+				if (disposing) this.Close();
 			}
 			catch
 			{
 			}
-			base.Dispose(true);
+			base.Dispose(disposing);
 
 			GC.SuppressFinalize(this);
 		}
