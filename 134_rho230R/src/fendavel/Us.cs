@@ -24,12 +24,12 @@ namespace fendavel {
 		internal abstract System.Collections.Hashtable GetContextVariables();
 		
 		/// <summary>
-		/// Finalizer passes true, so Close and the base dispose also run on the finalizer thread.
+		/// Finalizer passes false, so Close is skipped on the finalizer thread.
 		/// Any exception is swallowed, because an exception escaping a finalizer ends the process.
 		/// </summary>
 		~Us() {
 			try {
-				Dispose(true);
+				Dispose(false);
 			}
 			catch {
 			}
@@ -41,11 +41,11 @@ namespace fendavel {
 		/// </summary>
 		protected sealed override void Dispose(bool disposing) {
 			try {
-				Close();
+				if (disposing) Close();
 			}
 			catch {
 			}
-			base.Dispose(true);
+			base.Dispose(disposing);
 			System.GC.SuppressFinalize(this);
 		}
 	
