@@ -110,7 +110,7 @@ namespace NetSuiteConnector {
 		{
 			try
 			{
-				Dispose(true);
+				Dispose(false);
 			}
 			catch
 			{
@@ -119,8 +119,8 @@ namespace NetSuiteConnector {
 		}
 
 		/// <summary>
-		/// Sealed, so subclasses hook cleanup through Close instead. The disposing flag is ignored:
-		/// the same path runs from the finalizer and from an explicit Dispose.
+		/// Sealed, so subclasses hook cleanup through Close instead. Close runs only on an explicit
+		/// Dispose; the finalizer passes false and skips it.
 		/// </summary>
 		protected sealed override void Dispose(bool a)
 		{
@@ -128,20 +128,20 @@ namespace NetSuiteConnector {
 			// happen.
 			try
 			{
-				Close();
+				if (a) Close();
 			}
 			catch
 			{
 			}
-			base.Dispose(true);
+			base.Dispose(a);
 			// Called after cleanup so the finalizer does not run Close a second time on an already
 			// disposed command.
 			System.GC.SuppressFinalize(this);
 		}
 
 		/// <summary>
-		/// Override point for releasing command resources. It may be reached from the finalizer
-		/// thread, so it should not rely on other managed objects still being alive.
+		/// Override point for releasing command resources. It runs only on an explicit Dispose,
+		/// never from the finalizer thread.
 		/// </summary>
 		protected virtual void Close()
 		{
