@@ -27,7 +27,7 @@ namespace Aggregates
 		{
 			try
 			{
-				Dispose(true);
+				Dispose(false);
 			}
 			catch
 			{
@@ -37,20 +37,20 @@ namespace Aggregates
 
 		/// <summary>
 		/// Sealed so that subclasses release their resources by overriding Close instead. Close
-		/// runs on every dispose, and exceptions it throws are ignored.
+		/// runs on every explicit dispose, and exceptions it throws are ignored.
 		/// </summary>
 		protected sealed override void Dispose(bool disposing)
 		{
 			try
 			{
-				Close();
+				if (disposing) Close();
 			}
 			catch
 			{
 				// ignore.
 			}
-			// This always passes true, even when called from the finalizer.
-			base.Dispose(true);
+			// This passes the disposing flag on, so the finalizer path skips managed cleanup.
+			base.Dispose(disposing);
 			// After an explicit dispose, this keeps the finalizer from running Close a second
 			// time.
 			GC.SuppressFinalize(this);
