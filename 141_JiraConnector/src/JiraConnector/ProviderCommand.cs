@@ -11,14 +11,14 @@ namespace JiraConnector
   public abstract class ProviderCommand : DbCommand
   {
     /// <summary>
-    /// Ignores the disposing flag and always runs Close, then disposes the base with true. Any
+    /// Runs Close only when disposing, then disposes the base with the same flag. Any
     /// exception thrown by Close is swallowed, so disposal never fails because of it.
     /// </summary>
     protected sealed override void Dispose(bool disposing){
       try{
-        Close();
+        if (disposing) Close();
       }catch{}
-      base.Dispose(true);
+      base.Dispose(disposing);
       GC.SuppressFinalize(this);
     }
 
@@ -39,14 +39,14 @@ namespace JiraConnector
     internal abstract Hashtable GetContextVariables();
 
     /// <summary>
-    /// The finalizer runs the same path as explicit disposal, so Close can be called from the
+    /// The finalizer calls Dispose(false), so Close is not called from the
     /// finalizer thread. Exceptions are swallowed so they do not escape the finalizer.
     /// </summary>
     ~ProviderCommand()
     {
       try
       {
-        Dispose(true);
+        Dispose(false);
       }
       catch
       {
