@@ -34,7 +34,7 @@ namespace QueryRewriting
     {
       try
       {
-        Dispose(true);
+        Dispose(false);
       }
       catch
       {
@@ -42,20 +42,20 @@ namespace QueryRewriting
     }
 
     /// <summary>
-    /// Sealed so that subclasses put their cleanup in Close instead. Close runs on both the dispose
-    /// and finalizer paths, and its exceptions are ignored so that base disposal still happens.
+    /// Sealed so that subclasses put their cleanup in Close instead. Close runs on the dispose path
+    /// only, and its exceptions are ignored so that base disposal still happens.
     /// </summary>
     protected sealed override void Dispose(bool disposing)
     {
       try
       {
-        Close();
+        if (disposing) Close();
       }
       catch
       {
       }
 
-      base.Dispose(true);
+      base.Dispose(disposing);
       // Stops the finalizer from running again after an explicit Dispose, so Close is not called a
       // second time by it.
       GC.SuppressFinalize(this);
