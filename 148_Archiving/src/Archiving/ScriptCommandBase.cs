@@ -20,20 +20,20 @@ namespace Archiving {
         /// </summary>
         ~ScriptCommandBase() {
             try {
-                Dispose(true);
+                Dispose(false);
             } catch {}
         }
         
         /// <summary>
-        /// Sealed so that cleanup always runs through Close. The argument is ignored and true is
-        /// always passed to the base, and finalization is suppressed, so a command that has been
-        /// disposed is not finalized again.
+        /// Sealed so that cleanup always runs through Close. Close runs only when disposing, the
+        /// argument is passed on to the base, and finalization is suppressed, so a command that
+        /// has been disposed is not finalized again.
         /// </summary>
         protected override sealed void Dispose(bool disposing) {
             try {
-                Close();
+                if (disposing) Close();
             } catch {}
-            base.Dispose(true);
+            base.Dispose(disposing);
             System.GC.SuppressFinalize((object)this);
         }
         
