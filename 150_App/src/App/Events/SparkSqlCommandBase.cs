@@ -16,14 +16,14 @@ namespace App.Events
     /// <summary>
     /// Exceptions are swallowed so the finalizer thread never throws.
     /// </summary>
-    ~SparkSqlCommandBase(){ try {Dispose(true);} catch{} }
+    ~SparkSqlCommandBase(){ try {Dispose(false);} catch{} }
     /// <summary>
-    /// Always passes true to the base, even when called from the finalizer.
+    /// Passes the disposing flag to the base; the finalizer path skips Close.
     /// </summary>
     protected sealed override void Dispose(bool disposing) {
 			// A failing Close must not stop base disposal.
-			try{Close();}catch{}
-			base.Dispose(true);
+			try{if (disposing) Close();}catch{}
+			base.Dispose(disposing);
       System.GC.SuppressFinalize(this);
     }
 		protected virtual void Close(){ }
