@@ -20,22 +20,22 @@ namespace DataProviders {
       /// </summary>
       ~DatabricksCommandBase() {
           try {
-              Dispose(true);
+              Dispose(false);
           } catch {
           }
       }
       
       /// <summary>
-      /// Sealed so every disposal path runs Close first. Errors from Close are ignored so the base
+      /// Sealed so every explicit disposal runs Close first. Errors from Close are ignored so the base
       /// disposal, including Site cleanup, always runs.
       /// </summary>
       protected sealed override void Dispose(bool disposing) {
       try {
-        this.Close();
+        if (disposing) this.Close();
       } catch {
         // ignored
       }
-      base.Dispose(true); // This handles IComponent.Site
+      base.Dispose(disposing); // This handles IComponent.Site
       // Prevents the finalizer from disposing this command a second time.
       System.GC.SuppressFinalize(this);
     }
