@@ -3,7 +3,7 @@ using System.Data.SqlTypes;
 using System.Data.Common;
 namespace CosmosDb.Metadata {
   /// <summary>
-  /// Base for the driver's commands; disposal and finalisation both go through Close.
+  /// Base for the driver's commands; explicit disposal goes through Close.
   /// </summary>
   public abstract class CosmosDbCommandBase : System.Data.Common.DbCommand {
     internal System.Data.Common.DbDataReader reader;
@@ -15,20 +15,20 @@ namespace CosmosDb.Metadata {
     /// </summary>
     ~CosmosDbCommandBase() {
       try {
-        Dispose(true);
+        Dispose(false);
       } catch (Exception) {
       }
     }
     /// <summary>
-    /// Calls Close for both explicit disposal and finalisation, ignoring any failure there so base
+    /// Calls Close for explicit disposal only, not finalisation, ignoring any failure there so base
     /// disposal and finaliser suppression still happen.
     /// </summary>
     protected sealed override void Dispose(bool disposing) {
       try {
-        Close();
+        if (disposing) Close();
       } catch (Exception) {
       }
-      base.Dispose(true);
+      base.Dispose(disposing);
       System.GC.SuppressFinalize(this);
     }
     protected virtual void Close() {
