@@ -47,7 +47,7 @@ namespace dwo240f
       // discarded.
       try
       {
-        Dispose(true);
+        Dispose(false);
       }
       catch
       {
@@ -59,14 +59,14 @@ namespace dwo240f
       try
       {
         // Errors from Close are swallowed so that the base class is still disposed.
-        Close();
+        if (disposing) Close();
       }
       catch
       {
       }
 
-      // Always passes true, whether the call comes from Dispose or from the finalizer.
-      base.Dispose(true);
+      // Passes the disposing flag on, so the finalizer path skips managed cleanup.
+      base.Dispose(disposing);
       // Stops the finalizer from running again after an explicit dispose.
       GC.SuppressFinalize(this);
     }
