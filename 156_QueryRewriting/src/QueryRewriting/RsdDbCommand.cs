@@ -27,7 +27,7 @@ namespace QueryRewriting
     {
       try
       {
-        this.Dispose(true);
+        this.Dispose(false);
       }
       catch
       {
@@ -42,13 +42,13 @@ namespace QueryRewriting
     {
       try
       {
-        this.Close();
+        if (disposing) this.Close();
       }
       catch
       {
       }
-      // Always passes true, whatever it was called with, including from the finalizer.
-      base.Dispose(true);
+      // Passes the flag it was called with, so the finalizer path skips managed cleanup.
+      base.Dispose(disposing);
       // Once disposal has run, the finalizer is not needed, so it is switched off.
       GC.SuppressFinalize((object) this);
     }
