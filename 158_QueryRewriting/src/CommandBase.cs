@@ -20,7 +20,7 @@ namespace QueryRewriting {
     ~CommandBase() {
       try {
         // Exceptions are swallowed because one escaping a finalizer ends the process.
-        Dispose(true);
+        Dispose(false);
       }
       catch {
       }
@@ -34,11 +34,11 @@ namespace QueryRewriting {
       try{
         // Swallowing a failure from Close makes sure base disposal and finalizer suppression still
         // run.
-        Close();
+        if (disposing) Close();
       }catch{
         // don't allow this call to fail
       }
-      base.Dispose(true);
+      base.Dispose(disposing);
       // Stops the finalizer from disposing a second time after an explicit dispose.
       GC.SuppressFinalize(this);
     }
