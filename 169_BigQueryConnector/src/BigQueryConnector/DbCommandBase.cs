@@ -19,26 +19,26 @@ namespace BigQueryConnector {
     internal abstract Hashtable GetContextVariables();
 
     /// <summary>
-    /// Runs the same cleanup as Dispose if the command is never disposed; exceptions are swallowed
+    /// Runs Dispose(false), which skips Close, if the command is never disposed; exceptions are swallowed
     /// because none may escape a finalizer.
     /// </summary>
     ~DbCommandBase() {
       try {
-        Dispose(true);
+        Dispose(false);
       } catch {
       }
     }
 
     /// <summary>
-    /// Sealed so every disposal path runs Close first; errors from Close are swallowed so base
+    /// Sealed so every explicit disposal runs Close first; errors from Close are swallowed so base
     /// disposal and finalizer suppression still happen.
     /// </summary>
     protected sealed override void Dispose(bool disposing) {
       try {
-        Close();
+        if (disposing) Close();
       } catch {
       }
-      base.Dispose(true);
+      base.Dispose(disposing);
       GC.SuppressFinalize(this);
     }
 
