@@ -14,7 +14,7 @@ public abstract class ef : System.Data.Common.DbCommand
 	~ef()
 	{
 		try {
-			Dispose(true);
+			Dispose(false);
 		} catch {}
 	}
 
@@ -26,12 +26,12 @@ public abstract class ef : System.Data.Common.DbCommand
     {
         try
         {
-            Close();
+            if (disposing) Close();
 		} 
 		catch {}
         finally
         {
-            base.Dispose(true);
+            base.Dispose(disposing);
             // Prevents the finalizer from disposing again after an explicit Dispose.
             GC.SuppressFinalize(this);
         }
