@@ -20,7 +20,7 @@ namespace dds240O
 		{
 			try
 			{
-				this.Dispose(true);
+				this.Dispose(false);
 			}
 			catch
 			{
@@ -28,19 +28,19 @@ namespace dds240O
 		}
 
 		/// <summary>
-		/// Close runs first and its failures are ignored, so the base class is still disposed.
-		/// Calling this again calls Close again.
+		/// When disposing, Close runs first and its failures are ignored, so the base class is still
+		/// disposed. Calling this again calls Close again.
 		/// </summary>
 		protected sealed override void Dispose(bool disposing)
 		{
 			try
 			{
-				this.Close();
+				if (disposing) this.Close();
 			}
 			catch
 			{
 			}
-			base.Dispose(true);
+			base.Dispose(disposing);
 			GC.SuppressFinalize(this);
 		}
 
