@@ -6,8 +6,8 @@ namespace ApiScript.Translation {
 	using System.Data.Common;
 
 	/// <summary>
-	/// Base for commands whose disposal, whether explicit or from the finalizer, always runs Close
-	/// first.
+	/// Base for commands whose explicit disposal always runs Close first; the finalizer skips
+	/// it.
 	/// </summary>
 	public abstract class DbCommandBase: DbCommand {
 		internal DbDataReader Reader;
@@ -16,15 +16,15 @@ namespace ApiScript.Translation {
 		internal abstract EvdeFenStatement GetEvdeFenStatement();
 		internal abstract Hashtable GetContextVariables();
 		/// <summary>
-		/// Errors are swallowed so a failing Close cannot throw on the finalizer thread.
+		/// Dispose(false) skips Close; errors are swallowed so nothing can throw on the finalizer thread.
 		/// </summary>
-		~DbCommandBase() { try { Dispose(true); } catch {} }
+		~DbCommandBase() { try { Dispose(false); } catch {} }
 		/// <summary>
-		/// Sealed so every path runs Close; subclasses add cleanup by overriding Close instead.
+		/// Sealed so every explicit Dispose runs Close; subclasses add cleanup by overriding Close instead.
 		/// </summary>
 		protected sealed override void Dispose( bool disposing ) {
-			try { Close(); } catch {}
-			base.Dispose( true );
+			try { if (disposing) Close(); } catch {}
+			base.Dispose( disposing );
 			// Stops a later finalizer run from closing the command a second time.
 			GC.SuppressFinalize( this );
 		}
