@@ -18,7 +18,7 @@ namespace fpp240k
 		{
 			try
 			{
-				this.Dispose(true);
+				this.Dispose(false);
 			}
 			catch (Exception)
 			{
@@ -32,12 +32,12 @@ namespace fpp240k
 		{
 			try
 			{
-				this.Close();
+				if (disposing) this.Close();
 			}
 			catch (Exception)
 			{
 			}
-			base.Dispose(true);
+			base.Dispose(disposing);
 			GC.SuppressFinalize(this);
 		}
 		protected virtual void Close()
