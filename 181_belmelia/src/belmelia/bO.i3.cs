@@ -152,7 +152,7 @@ namespace belmelia {
         /// </summary>
         ~HO() {
             try {
-                this.Dispose(true);
+                this.Dispose(false);
             } catch { }
         }
 
@@ -162,11 +162,10 @@ namespace belmelia {
         /// </summary>
         protected sealed override void Dispose(bool disposing) {
             try {
-                this.Close();
+                if (disposing) this.Close();
             } catch { }
-            // true is passed even on the finalizer path, so base cleanup runs the same way
-            // whichever path called it.
-            base.Dispose(true);
+            // The disposing flag is passed on, so the finalizer path skips managed cleanup.
+            base.Dispose(disposing);
             GC.SuppressFinalize(this);
         }
 
