@@ -168,23 +168,23 @@ namespace frp240r {
 		/// </summary>
 		~JY() {
 			try {
-				Dispose(true);
+				Dispose(false);
 			} catch {
 			}
 		}
 
 		/// <summary>
-		/// Always ends with base.Dispose(true) and GC.SuppressFinalize, whatever the caller passed,
-		/// so Dispose(false) from a finalizer path also runs Close and the full cleanup.
+		/// Always ends with base.Dispose and GC.SuppressFinalize; Close runs only when disposing,
+		/// so Dispose(false) from a finalizer path skips it and the managed cleanup.
 		/// </summary>
 		protected sealed override void Dispose(bool disposing) {
 			// Close is wrapped so a failing override still lets the base release its resources and
 			// finalization be suppressed.
 			try {
-				Close();
+				if (disposing) Close();
 			} catch {
 			}
-			base.Dispose(true);
+			base.Dispose(disposing);
 			GC.SuppressFinalize(this);
 		}
 		protected virtual void Close() {
