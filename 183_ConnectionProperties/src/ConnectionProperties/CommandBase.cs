@@ -19,18 +19,18 @@ namespace ConnectionProperties {
         /// the finalizer thread never escapes.
         /// </summary>
         ~CommandBase() {
-            try { Dispose(true); }
+            try { Dispose(false); }
             catch { }
         }
 
         protected sealed override void Dispose(bool disposing) {
             // Close is attempted first and its failures are ignored, so base.Dispose and
             // SuppressFinalize always run even when releasing the statement throws.
-            try { Close(); }
+            try { if (disposing) Close(); }
             catch { }
-            // Passes true whatever the caller passed, so the finalizer path also performs full
-            // disposal of the base component.
-            base.Dispose(true);
+            // Passes the caller's flag on, so the finalizer path skips managed disposal of the
+            // base component.
+            base.Dispose(disposing);
             GC.SuppressFinalize(this);
         }
 
