@@ -19,14 +19,14 @@ public abstract class DialectCommand : global::System.Data.Common.DbCommand
     }
 
     /// <summary>
-    /// The finalizer calls Dispose(true) and swallows any exception, so an exception never escapes
+    /// The finalizer calls Dispose(false) and swallows any exception, so an exception never escapes
     /// the finalizer thread.
     /// </summary>
     ~DialectCommand()
     {
         try
         {
-            this.Dispose(true);
+            this.Dispose(false);
         }
         catch
         {
@@ -34,20 +34,20 @@ public abstract class DialectCommand : global::System.Data.Common.DbCommand
     }
 
     /// <summary>
-    /// This runs the same path whether called from Dispose or from the finalizer. A failing Close
+    /// Close runs only when called from Dispose, not from the finalizer. A failing Close
     /// is ignored, so base disposal always runs.
     /// </summary>
     protected sealed override void Dispose(bool disposing)
     {
         try
         {
-            this.Close();
+            if (disposing) this.Close();
         }
         catch
         {
         }
 
-        base.Dispose(true);
+        base.Dispose(disposing);
         GC.SuppressFinalize(this);
     }
 
