@@ -25,21 +25,21 @@ namespace App.ConnectionMetadata
 		/// </summary>
 		~SapGatewayCommandBase() {
 			try {
-				Dispose(true);
+				Dispose(false);
 			} catch {
 			}
 		}
 
 		/// <summary>
-		/// The finalizer also calls this with true, so Close may run on the finalizer thread. A
+		/// The finalizer calls this with false, so Close does not run on the finalizer thread. A
 		/// failure in Close is ignored so the base still gets disposed.
 		/// </summary>
 		protected sealed override void Dispose(bool disposing) {
 			try {
-				Close();
+				if (disposing) Close();
 			} catch {
 			}
-			base.Dispose(true);
+			base.Dispose(disposing);
 			// Stops the finalizer from running Dispose a second time after an explicit dispose.
 			System.GC.SuppressFinalize(this);
 		}
