@@ -17,12 +17,12 @@ namespace lordaro {
     internal abstract UCH GetEvdeFenStatement();
     internal abstract System.Collections.Hashtable GetContextVariables();
     /// <summary>
-    /// The finalizer runs the same cleanup path as an explicit dispose. Its exceptions are
+    /// The finalizer runs Dispose(false), which skips Close. Its exceptions are
     /// swallowed so they cannot escape the finalizer thread.
     /// </summary>
     ~Ue() {
       try {
-        this.Dispose(true);
+        this.Dispose(false);
       } catch {
       }
     }
@@ -33,12 +33,11 @@ namespace lordaro {
     protected sealed override void Dispose(bool disposing) {
       // A failing Close must not stop base disposal, so its exceptions are ignored.
       try {
-        this.Close();
+        if (disposing) this.Close();
       } catch {
       }
-      // Always passes true, even when called from the finalizer, so base cleanup is the same on
-      // either path.
-      base.Dispose(true);
+      // Passes the disposing flag on, so the finalizer path skips managed cleanup.
+      base.Dispose(disposing);
       // Once cleanup has run, the finalizer is not needed, so this avoids running it a second
       // time.
       GC.SuppressFinalize(this);
