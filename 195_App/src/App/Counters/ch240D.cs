@@ -193,18 +193,17 @@ namespace App.Counters
         internal abstract EvdeFenStatement GetEvdeFenStatement();
         internal abstract Hashtable GetContextVariables();
         /// <summary>
-        /// The finalizer routes through the sealed Dispose. It catches everything so that an
-        /// exception from a subclass's Close never escapes on the finalizer thread, where it would
+        /// The finalizer routes through the sealed Dispose with false, which skips Close. It catches
+        /// everything so that an exception never escapes on the finalizer thread, where it would
         /// end the process.
         /// </summary>
-        ~EvdeFenCommand() { try { Dispose(true); } catch { } }
+        ~EvdeFenCommand() { try { Dispose(false); } catch { } }
         /// <summary>
-        /// Close runs first, and any exception it throws is swallowed so base.Dispose and
-        /// SuppressFinalize still run. The base call always passes true, even when the finalizer
-        /// calls in. Overrides of Close must expect to run more than once, because an explicit
-        /// Dispose and the finalizer can both reach it.
+        /// Close runs first on an explicit Dispose, and any exception it throws is swallowed so
+        /// base.Dispose and SuppressFinalize still run. The finalizer passes false, so Close and
+        /// managed cleanup are skipped there.
         /// </summary>
-        protected sealed override void Dispose(bool disposing) { try { Close(); } catch { } base.Dispose(true); GC.SuppressFinalize(this); }
+        protected sealed override void Dispose(bool disposing) { try { if (disposing) Close(); } catch { } base.Dispose(disposing); GC.SuppressFinalize(this); }
         /// <summary>
         /// The cleanup hook for subclasses. It is called from Dispose, which swallows any exception
         /// it throws, so errors raised here are never seen.
