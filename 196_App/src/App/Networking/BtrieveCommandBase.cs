@@ -21,7 +21,7 @@ namespace App.Networking {
     ~BtrieveCommandBase() {
       // Exceptions are swallowed because an exception escaping a finalizer can end the process.
       try {
-        Dispose(true);
+        Dispose(false);
       }
       catch {}
     }
@@ -33,12 +33,12 @@ namespace App.Networking {
       try {
         // Close failures are ignored so the base disposal and finalizer suppression below still
         // run.
-        Close();
+        if (disposing) Close();
       }
       catch {}
 
-      // Always passes true, even when reached from the finalizer.
-      base.Dispose(true);
+      // Passes the disposing flag on, so the finalizer path skips managed cleanup.
+      base.Dispose(disposing);
       // Stops the finalizer from running Dispose a second time once disposal has happened.
       GC.SuppressFinalize(this);
     }
