@@ -13,24 +13,24 @@ namespace DataProvider {
     internal abstract Hashtable GetContextVariables();
 
     /// <summary>
-    /// The finalizer funnels into Dispose, which swallows Close failures so an exception never
-    /// escapes the finalizer thread.
+    /// The finalizer funnels into Dispose(false), which skips Close; any exception is swallowed
+    /// so it never escapes the finalizer thread.
     /// </summary>
     ~CommandBase() {
       try {
-        Dispose(true);
+        Dispose(false);
       } catch { }
     }
 
     /// <summary>
-    /// Sealed so every disposal path runs Close first, then suppresses finalization because the
+    /// Sealed so every explicit disposal runs Close first, then suppresses finalization because the
     /// object is already cleaned up.
     /// </summary>
     protected sealed override void Dispose(bool disposing) {
       try {
-        Close();
+        if (disposing) Close();
       } catch { }
-      base.Dispose(true);
+      base.Dispose(disposing);
       GC.SuppressFinalize(this);
     }
 
