@@ -11,7 +11,7 @@ namespace App.Hcm {
 		/// </summary>
 		~EvdeFenCommand() {
 			try {
-				Dispose(true);
+				Dispose(false);
 			} catch {
 			}
 		}
@@ -22,11 +22,11 @@ namespace App.Hcm {
 		/// </summary>
 		protected sealed override void Dispose(bool disposing) {
 			try {
-				Close();
+				if (disposing) Close();
 			} catch {
 			}
-			// Always passes true, whether called from Dispose or from the finalizer.
-			base.Dispose(true);
+			// Passes the disposing flag on, so the finalizer path skips managed cleanup.
+			base.Dispose(disposing);
 			GC.SuppressFinalize(this);
 		}
 		
