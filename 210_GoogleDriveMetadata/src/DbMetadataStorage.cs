@@ -452,7 +452,7 @@ namespace GoogleDrive.Metadata
         }
 
         /// <summary>
-        /// The unscoped check uses the "Procedures" key, while the save path checks "SPParameters".
+        /// The unscoped check uses the "SPParameters" key, as the save path does.
         /// </summary>
         public override ProcedureParameterInfo[] GetProcedureColumns(string catalog, string schema, string procedure)
         {
@@ -473,9 +473,9 @@ namespace GoogleDrive.Metadata
             else
             {
                 string status;
-                if (MetadataScope.IsUnscoped(this.Provider, "Procedures"))
+                if (MetadataScope.IsUnscoped(this.Provider, "SPParameters"))
                 {
-                    status = this.GetGlobalStatus("Procedures", null, null);
+                    status = this.GetGlobalStatus("SPParameters", null, null);
                 }
                 else
                 {
@@ -492,7 +492,7 @@ namespace GoogleDrive.Metadata
         }
 
         /// <summary>
-        /// An empty result is settled by the "TABLE"/"INDEXES" status.
+        /// An empty result is settled by the "TABLE"/"INDEX" status.
         /// </summary>
         public override IndexInfo[] GetIndexes(string catalog, string schema, string table)
         {
@@ -519,7 +519,7 @@ namespace GoogleDrive.Metadata
                 }
                 else
                 {
-                    status = this.GetStatus(catalog, schema, table, "TABLE", "INDEXES");
+                    status = this.GetStatus(catalog, schema, table, "TABLE", "INDEX");
                 }
 
                 if (ConnectionStringUtil.EqualsIgnoreCase("E", status))
@@ -628,9 +628,8 @@ namespace GoogleDrive.Metadata
                     // The old root status is deleted before the new one is inserted. The insert
                     // alone would leave two rows, and the lookup reads whichever comes first.
                     ChangeList<string> names = new ChangeList<string>();
-                    names.Add("Catalogs");
-                    // The delete filters on SubType "Catalogs", while the insert below writes
-                    // "CATALOG".
+                    names.Add("CATALOG");
+                    // The delete filters on SubType "CATALOG", as the insert below writes.
                     using (var current = this.statusTable.CreateStatusQuery(null, null, null, "ROOT", names))
                     {
                         current.Execute(writeDB);
@@ -762,8 +761,8 @@ namespace GoogleDrive.Metadata
 
 
                 string statusCatalog;
-                // The scope check here uses the key "Schema", while GetSchemas checks "Schemas".
-                if (MetadataScope.IsUnscoped(this.Provider, "Schema"))
+                // The scope check here uses the key "Schemas", as GetSchemas does.
+                if (MetadataScope.IsUnscoped(this.Provider, "Schemas"))
                 {
                     statusCatalog = null;
                 }
@@ -1749,6 +1748,10 @@ namespace GoogleDrive.Metadata
             {
                 statusRunner = this.statusTable.CreateStatusLookup(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
             }
+            else if (objectKind.Equals("Indexes"))
+            {
+                statusRunner = this.statusTable.CreateStatusLookup(null, null, null, "TABLE", "INDEX");
+            }
             else
             {
                 throw new Exception("Unsupported.");
@@ -2134,8 +2137,7 @@ namespace GoogleDrive.Metadata
 
             string statusCatalog = this.ResolveCatalog(catalog);
             string statusSchema = this.ResolveSchema(schema);
-            // This status delete and the insert below use SubType "INDEX", while GetIndexes looks
-            // up "INDEXES".
+            // This status delete and the insert below use SubType "INDEX", as GetIndexes looks up.
             using (StatementRunner statusRunner = this.statusTable.CreateStatusFilteredQuery(statusCatalog, statusSchema, table, "TABLE", new string[]
 			{
 				"INDEX"
