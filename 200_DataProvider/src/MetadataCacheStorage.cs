@@ -845,9 +845,9 @@ namespace DataProvider
 				}
 				else
 				{
-					if (ConnectionHelper.HasColumnNamed(services, "Procedures"))
+					if (ConnectionHelper.HasColumnNamed(services, "SPParameters"))
 					{
-						status = this.ReadCollectionStatus(connection, "Procedures", null, null);
+						status = this.ReadCollectionStatus(connection, "SPParameters", null, null);
 					}
 					else
 					{
@@ -953,7 +953,7 @@ namespace DataProvider
 					}
 					else
 					{
-						status = ReadStatus(connection, catalog, schema, table, "TABLE", "INDEXES");
+						status = ReadStatus(connection, catalog, schema, table, "TABLE", "INDEX");
 					}
 					if (StringUtil.tA("E", status))
 					{
@@ -1077,7 +1077,7 @@ namespace DataProvider
 						}
 					}
 					RecordList2<string> subTypes = new RecordList2<string>();
-					subTypes.Add("Catalogs");
+					subTypes.Add("CATALOG");
 					command = statusCollection.QueryWithSubTypeList(null, null, null, "ROOT", subTypes);
 					try
 					{
@@ -1215,7 +1215,7 @@ namespace DataProvider
 					string statusCatalog;
 					// A shared schema status is keyed with a null catalog; otherwise the status
 					// row belongs to the resolved catalog.
-					if (ConnectionHelper.HasColumnNamed(services, "Schema"))
+					if (ConnectionHelper.HasColumnNamed(services, "Schemas"))
 					{
 						statusCatalog = null;
 					}
@@ -2649,7 +2649,14 @@ namespace DataProvider
 								}
 								else
 								{
-									throw new Exception("Unsupported.");
+									if (collection.Equals("Indexes"))
+									{
+										command = statusCollection.BuildRestrictionQuery((string)null, (string)null, (string)null, "TABLE", "INDEX");
+									}
+									else
+									{
+										throw new Exception("Unsupported.");
+									}
 								}
 							}
 						}
