@@ -630,8 +630,8 @@ namespace ConnectionProperties {
                 }
                 ;
                 string status;
-                if (ConfigReader.u(bxe, (string) "Procedures")) {
-                    status = this.GetGlobalStatus(session, "Procedures", (string) null, (string) null);
+                if (ConfigReader.u(bxe, (string) "SPParameters")) {
+                    status = this.GetGlobalStatus(session, "SPParameters", (string) null, (string) null);
                 } else {
                     status = this.GetStatus(session, catalog, schema, procedure, "PROCEDURE", "PROCEDUREPARAMETERS");
                 }
@@ -705,7 +705,7 @@ namespace ConnectionProperties {
                 if (ConfigReader.u(bxe, (string) "Indexes")) {
                     status = this.GetGlobalStatus(session, "Indexes", (string) null, (string) null);
                 } else {
-                    status = this.GetStatus(session, catalog, schema, table, "TABLE", "INDEXES");
+                    status = this.GetStatus(session, catalog, schema, table, "TABLE", "INDEX");
                 }
                 if (StringUtil2.gM((string) "E", (string) status)) {
                     return new ColumnInfo2[]{};
@@ -799,7 +799,7 @@ namespace ConnectionProperties {
                     }
                     ;
                     ElementList<string> levels = new ElementList<string>();
-                    levels.Add("Catalogs");
+                    levels.Add("CATALOG");
                     statement = this.statusTable.V((string) null, (string) null, (string) null, "ROOT", levels);
                     try {
                         statement.y(session);
@@ -894,9 +894,9 @@ namespace ConnectionProperties {
                     }
                     ;
                     string statusCatalog;
-                    // With the "Schema" setting on, the status row is written with a null catalog,
+                    // With the "Schemas" setting on, the status row is written with a null catalog,
                     // so one row serves all catalogs.
-                    if (ConfigReader.u(bxe, (string) "Schema")) {
+                    if (ConfigReader.u(bxe, (string) "Schemas")) {
                         statusCatalog = null;
                     } else {
                         statusCatalog = this.N(catalog);
@@ -1958,6 +1958,8 @@ namespace ConnectionProperties {
                         } else {
                             if (scope.Equals("SPParameters")) {
                                 statement = this.statusTable.Q(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
+                            } else if (scope.Equals("Indexes")) {
+                                statement = this.statusTable.Q(null, null, null, "TABLE", "INDEX");
                             } else {
                                 throw new System.Exception((string) "Unsupported.");
                             }
