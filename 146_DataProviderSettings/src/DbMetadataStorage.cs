@@ -633,9 +633,9 @@ namespace DataProviderSettings
             }
 
             String status;
-            if (ConnectionParser.Li(I, "Procedures"))
+            if (ConnectionParser.Li(I, "SPParameters"))
             {
-                status = GetSharedStatus("Procedures", null, null);
+                status = GetSharedStatus("SPParameters", null, null);
             }
             else
             {
@@ -652,7 +652,7 @@ namespace DataProviderSettings
         }
 
         /// <summary>
-        /// Returns the cached indexes of one table. The status lookup here uses SubType "INDEXES".
+        /// Returns the cached indexes of one table. The status lookup here uses SubType "INDEX".
         /// </summary>
         public override IndexInfo[] CH(String catalog, String schema, String table)
         {
@@ -684,7 +684,7 @@ namespace DataProviderSettings
             }
             else
             {
-                status = GetStatus(catalog, schema, table, "TABLE", "INDEXES");
+                status = GetStatus(catalog, schema, table, "TABLE", "INDEX");
             }
 
             if (KeywordHelper.nF("E", status))
@@ -776,9 +776,8 @@ namespace DataProviderSettings
                 }
 
                 RowList<String> subTypes = new RowList<String>();
-                // This delete targets SubType "Catalogs", while the insert below writes SubType
-                // "CATALOG". The delete therefore matches rows by that exact text.
-                subTypes.Add("Catalogs");
+                // This delete targets SubType "CATALOG", the SubType the insert below writes.
+                subTypes.Add("CATALOG");
 
                 QueryExecutor statusExecutor = statusTable.CreateFilteredCommand(null, null, null, "ROOT", subTypes);
                 try
@@ -912,9 +911,9 @@ namespace DataProviderSettings
                 }
 
                 String statusCatalog;
-                // When the "Schema" setting applies, the status row carries a null catalog and
+                // When the "Schemas" setting applies, the status row carries a null catalog and
                 // covers all catalogs.
-                if (ConnectionParser.Li(I, "Schema"))
+                if (ConnectionParser.Li(I, "Schemas"))
                 {
                     statusCatalog = null;
                 }
@@ -1972,8 +1971,8 @@ namespace DataProviderSettings
 
         /// <summary>
         /// Looks up the status row that holds a shared result, where catalog, schema and name are
-        /// all null. Only "Catalogs", "Schemas", "Tables" and "Columns" are handled; any other kind
-        /// throws.
+        /// all null. Only "Catalogs", "Schemas", "Tables", "Columns", "SPParameters" and "Indexes"
+        /// are handled; any other kind throws.
         /// </summary>
         private String GetSharedStatus(String kind, String subType, String unused)
         {
@@ -1995,6 +1994,14 @@ namespace DataProviderSettings
             else if (kind.Equals("Columns"))
             {
                 executor = statusTable.CreateLookupCommand(null, null, null, "TABLE", "COLUMNS");
+            }
+            else if (kind.Equals("SPParameters"))
+            {
+                executor = statusTable.CreateLookupCommand(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
+            }
+            else if (kind.Equals("Indexes"))
+            {
+                executor = statusTable.CreateLookupCommand(null, null, null, "TABLE", "INDEX");
             }
             else
             {
