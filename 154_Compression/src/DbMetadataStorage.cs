@@ -759,9 +759,9 @@ namespace Compression
 				}
 
 				string status;
-				if (UriFormatter.IsUnscoped(source, "Procedures"))
+				if (UriFormatter.IsUnscoped(source, "SPParameters"))
 				{
-					status = this.QueryGlobalStatus(session, "Procedures", null, null);
+					status = this.QueryGlobalStatus(session, "SPParameters", null, null);
 				}
 				else
 				{
@@ -863,7 +863,7 @@ namespace Compression
 				}
 				else
 				{
-					status = QueryStatus(session, catalog, schema, table, "TABLE", "INDEXES");
+					status = QueryStatus(session, catalog, schema, table, "TABLE", "INDEX");
 				}
 
 				if (StringUtil.AreEqual("E", status))
@@ -1143,7 +1143,7 @@ namespace Compression
 					string statusCatalog;
 					// Must match the scoping used when reading, or GetSchemas will look up a
 					// different status row than the one written here.
-					if (UriFormatter.IsUnscoped(source, "Schema"))
+					if (UriFormatter.IsUnscoped(source, "Schemas"))
 					{
 						statusCatalog = null;
 					}
@@ -2613,7 +2613,7 @@ namespace Compression
 
 		/// <summary>
 		/// Maps an unscoped kind to its global status row, with null catalog, schema and name.
-		/// Kinds not listed throw, and the get methods pass "Functions" and "Indexes" here.
+		/// Kinds not listed throw, and the get methods pass "Functions" here.
 		/// </summary>
 		private string QueryGlobalStatus(DbSession session, string kind, string tableType, string table)
 		{
@@ -2641,6 +2641,10 @@ namespace Compression
 			else if (kind.Equals("SPParameters"))
 			{
 				command = this.statusTable.CreateStatusQuery(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
+			}
+			else if (kind.Equals("Indexes"))
+			{
+				command = this.statusTable.CreateStatusQuery(null, null, null, "TABLE", "INDEX");
 			}
 			else
 			{
