@@ -806,9 +806,9 @@ namespace Archiving
 				else
 				{
 					string checkResult;
-					if (ConnectionFactory3.HasSetting(fPrefs, "Procedures"))
+					if (ConnectionFactory3.HasSetting(fPrefs, "SPParameters"))
 					{
-						checkResult = QueryOneStatusFieldStatus(conn, "Procedures", null, null);
+						checkResult = QueryOneStatusFieldStatus(conn, "SPParameters", null, null);
 					}
 					else
 					{
@@ -914,7 +914,7 @@ namespace Archiving
 					}
 					else
 					{
-						checkResult = QueryStatusRulesFileStatus(conn, argsCatalog, argsSchema, argsTable, "TABLE", "INDEXES");
+						checkResult = QueryStatusRulesFileStatus(conn, argsCatalog, argsSchema, argsTable, "TABLE", "INDEX");
 					}
 					if (StringUtil.ContainsItem("E", checkResult))
 					{
@@ -1037,7 +1037,7 @@ namespace Archiving
 						}
 					}
 					var curObjDirs = new ItemList2<string>();
-					curObjDirs.Add("Catalogs");
+					curObjDirs.Add("CATALOG");
 					command = fStatusRulesQueryFile.CreateDeleteStatusCommand(null, null, null, "ROOT", curObjDirs);
 					try
 					{
@@ -1168,9 +1168,9 @@ namespace Archiving
 						}
 					}
 					string tableCat;
-					// With a "Schema" setting the status row is global (null catalog), so one
+					// With a "Schemas" setting the status row is global (null catalog), so one
 					// status covers the schemas of every catalog.
-					if (ConnectionFactory3.HasSetting(fPrefs, "Schema"))
+					if (ConnectionFactory3.HasSetting(fPrefs, "Schemas"))
 					{
 						tableCat = null;
 					}
@@ -2526,8 +2526,8 @@ namespace Archiving
 
 		/// <summary>
 		/// Reads a global status row (null catalog, schema and object) for a named setting.
-		/// Supported keys are "Catalogs", "Schemas", "Tables", "Columns", "Procedures" and
-		/// "SPParameters"; any other key throws. itemType is used only for "Tables", and obj is
+		/// Supported keys are "Catalogs", "Schemas", "Tables", "Columns", "Procedures",
+		/// "SPParameters" and "Indexes"; any other key throws. itemType is used only for "Tables", and obj is
 		/// never used.
 		/// </summary>
 		private string QueryOneStatusFieldStatus(CacheSession conn, string statusKey, string itemType, string obj)
@@ -2556,6 +2556,10 @@ namespace Archiving
 			else if (statusKey.Equals("SPParameters"))
 			{
 				command = fStatusRulesQueryFile.CreateSelectStatusCommand(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
+			}
+			else if (statusKey.Equals("Indexes"))
+			{
+				command = fStatusRulesQueryFile.CreateSelectStatusCommand(null, null, null, "TABLE", "INDEX");
 			}
 			else
 			{
