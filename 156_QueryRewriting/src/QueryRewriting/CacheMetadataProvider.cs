@@ -1072,11 +1072,11 @@ namespace QueryRewriting
                     }
                     else
                     {
-                        flag = !ColumnMapRewriter.MB(this.Connection, "Procedures");
+                        flag = !ColumnMapRewriter.MB(this.Connection, "SPParameters");
                         string status;
                         if (!flag)
                         {
-                            status = this.ReadGlobalStatus(target, "Procedures", null, null);
+                            status = this.ReadGlobalStatus(target, "SPParameters", null, null);
                         }
                         else
                         {
@@ -1183,7 +1183,7 @@ namespace QueryRewriting
         }
 
         /// <summary>
-        /// Returns cached rows from the indexes table. When no rows exist, "E" at TABLE/INDEXES (or
+        /// Returns cached rows from the indexes table. When no rows exist, "E" at TABLE/INDEX (or
         /// the global row) gives an empty array; otherwise null.
         /// </summary>
         public override ExtendedConnectionOptions[] GetForeignKeys(string catalog, string schema, string table)
@@ -1226,7 +1226,7 @@ namespace QueryRewriting
                         }
                         else
                         {
-                            status = this.ReadStatus(target, catalog, schema, table, "TABLE", "INDEXES");
+                            status = this.ReadStatus(target, catalog, schema, table, "TABLE", "INDEX");
                         }
                         flag = !StringUtil2.uQ("E", status);
                         if (!flag)
@@ -1371,7 +1371,7 @@ namespace QueryRewriting
                         // at most one ROOT/CATALOG row, which ReadStatus expects when it reads the
                         // first row.
                         ResultList<string> statusTypes = new ResultList<string>();
-                        statusTypes.Add("Catalogs");
+                        statusTypes.Add("CATALOG");
                         query = statusTable.U(null, null, null, "ROOT", statusTypes);
                         try
                         {
@@ -1525,9 +1525,9 @@ namespace QueryRewriting
                             }
                         }
                         // The status is stored under a null catalog when ColumnMapRewriter.MB
-                        // returns true for "Schema". GetTables instead tests "Schemas" when it
+                        // returns true for "Schemas", the same test GetTables uses when it
                         // chooses where to read.
-                        flag = !ColumnMapRewriter.MB(this.Connection, "Schema");
+                        flag = !ColumnMapRewriter.MB(this.Connection, "Schemas");
                         string resolvedCatalog;
                         if (!flag)
                         {
@@ -2309,8 +2309,8 @@ namespace QueryRewriting
                         string resolvedCatalog = base.ResolveSchema(catalog);
                         string resolvedSchema = base.ResolveTable(schema);
                         // This chooses whether the status row is keyed globally (all nulls) or per
-                        // procedure. GetColumnsInfo reads the global row by testing "Procedures",
-                        // not "SPParameters".
+                        // procedure. GetColumnsInfo reads the global row by testing "SPParameters"
+                        // too.
                         bool useGlobalStatus = ColumnMapRewriter.MB(this.Connection, "SPParameters");
                         if (useGlobalStatus)
                         {
@@ -3161,7 +3161,7 @@ namespace QueryRewriting
 
         /// <summary>
         /// Reads a global status row, keyed with null catalog, schema and table. Any kind not
-        /// listed, such as "Functions", "Indexes" or "FunctionParameters", throws "Unsupported."
+        /// listed, such as "Functions" or "FunctionParameters", throws "Unsupported."
         /// before any query runs.
         /// </summary>
         private string ReadGlobalStatus(IDatabaseSession session, string kind, string type, string name)
@@ -3211,7 +3211,15 @@ namespace QueryRewriting
                                 }
                                 else
                                 {
-                                    throw SqlExceptionFactory.CreateExceptionForInstance((ErrorCode)6, "Unsupported.");
+                                    flag = !kind.Equals("Indexes");
+                                    if (!flag)
+                                    {
+                                        query = statusTable.G(null, null, null, "TABLE", "INDEX");
+                                    }
+                                    else
+                                    {
+                                        throw SqlExceptionFactory.CreateExceptionForInstance((ErrorCode)6, "Unsupported.");
+                                    }
                                 }
                             }
                         }
