@@ -24,7 +24,15 @@ namespace QueryRewriting
 		}
 		public bool IsNull(int ordinal)
 		{
-			bool result = this.inner.IsNull(ordinal);
+			bool result;
+			if (ordinal == this.inner.GetFieldCount())
+			{
+				result = false;
+			}
+			else
+			{
+				result = this.inner.IsNull(ordinal);
+			}
 			return result;
 		}
 		public void Close()
