@@ -30,7 +30,16 @@ namespace DataProvider
 
         public bool IsNullAt(int ordinal)
         {
-            bool result = inner.IsNullAt(ordinal);
+            bool result;
+            bool isMarker = ordinal == inner.GetFieldCount();
+            if (isMarker)
+            {
+                result = false;
+            }
+            else
+            {
+                result = inner.IsNullAt(ordinal);
+            }
             return result;
         }
 
