@@ -55,7 +55,7 @@ namespace dds220b
 					catch (UP ex)
 					{
 						// A failing column is left out of the item; only the last such error is
-						// kept.
+						// kept, and it is thrown once all columns are read.
 						lastError = ex;
 					}
 				}
@@ -66,6 +66,12 @@ namespace dds220b
 				{
 					enumerator.Dispose();
 				}
+			}
+			if (lastError != null)
+			{
+				UP failed = lastError;
+				lastError = null;
+				throw failed;
 			}
 			sql.EG(" VALUE ");
 			sql.EG(Hq.DL(item.ToString(), false));
