@@ -44,6 +44,11 @@ namespace dds240O {
                     this.lastError = ex;
                 }
             }
+            if (this.lastError != null) {
+                kR failed = this.lastError;
+                this.lastError = null;
+                throw failed;
+            }
 
             sql.WW(" VALUE ");
             sql.WW(jd.Id(body.ToString(), false));
