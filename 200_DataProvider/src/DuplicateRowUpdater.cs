@@ -57,7 +57,7 @@ namespace DataProvider
                 // The source index is found by each target column's name. A -1 means that column
                 // is absent from the source, and it binds as null.
                 int[] sourceIndexes = new int[columns.Length];
-                for (int i = 0; i < ordinals.Length; i++)
+                for (int i = 0; i < columns.Length; i++)
                 {
                     sourceIndexes[i] = SchemaUtilities.FindColumnIndex(source.GetColumns(), columns[i].GetPassword(), options.Verbose);
                 }
@@ -94,7 +94,7 @@ namespace DataProvider
                                             cellValue = source.GetValue(sourceIndex);
                                         }
                                         parameter.SetValue(cellValue);
-                                        parameter.SetSize(columns[parameterOrdinals[i]].GetPort());
+                                        parameter.SetSize(columns[ordinals[parameterOrdinals[i]]].GetPort());
 
                                         // The trace text is built only when a logger exists. It
                                         // lists every parameter separated by commas.
