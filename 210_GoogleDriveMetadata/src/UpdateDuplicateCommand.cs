@@ -56,11 +56,9 @@ namespace GoogleDrive.Metadata
 					}
 				}
 				int[] sourceIndexes = new int[columns.Length];
-				for (int index = 0; index < columnIndexes.Length; index++)
+				for (int index = 0; index < columns.Length; index++)
 				{
-					// Source positions are found by column name. The loop runs over
-					// columnIndexes.Length but writes into an array of columns.Length, so
-					// columnIndexes must not be longer than columns.
+					// Source positions are found by column name, for every column of the array.
 					sourceIndexes[index] = SqlCommandHelper.FindColumnIndex(source.BO(), columns[index].j(), options.f);
 				}
 				SqlCommandRequest request = new SqlCommandRequest(query, 1);
@@ -96,7 +94,7 @@ namespace GoogleDrive.Metadata
 										value = source.Bn(sourceIndex);
 									}
 									parameter.x(value);
-									parameter.s(columns[parameterColumns[index]].R());
+									parameter.s(columns[columnIndexes[parameterColumns[index]]].R());
 									if (dgm != null)
 									{
 										if (parameterLog == null)
