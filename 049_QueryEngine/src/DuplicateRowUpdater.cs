@@ -60,9 +60,8 @@ namespace QueryEngine
 
 				int[] dest_cols = new int[columns.Length];
 
-				// This indexes columns by the map length, so columns must be at least as long as
-				// columnMap.
-				for (int i = 0; i < columnMap.Length; i++)
+				// Every column gets its source index, matching the size of the array.
+				for (int i = 0; i < columns.Length; i++)
 				{
 					dest_cols[i] = SqlStatements.FindColumnIndex(source.HK(), columns[i].GetDisplayName(), options.u);
 				}
@@ -103,7 +102,7 @@ namespace QueryEngine
 
 								}
 								tmpsp.SetValue(paraObj);
-								tmpsp.SetPrecision(columns[wideninsInsIds[i]].GetPrecision());
+								tmpsp.SetPrecision(columns[columnMap[wideninsInsIds[i]]].GetPrecision());
 
 								if (Log != null)
 								{
