@@ -284,6 +284,7 @@ namespace DataProvider {
 		private Stream target;
 		private byte[] buffer;
 		private int count;
+		private bool closed;
 		public EncryptingStream(Stream stream, byte[] key) {
 			this.target = stream;
 			this.cipher = new SslKeyProvider();
@@ -321,6 +322,8 @@ namespace DataProvider {
 			this.target.Flush();
 		}
 		public override void Close() {
+			if (closed) { return; }
+			closed = true;
 			FlushBuffer(true);
 			this.target.Close();
 			base.Close();
