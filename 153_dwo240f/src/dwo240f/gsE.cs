@@ -18,6 +18,7 @@ namespace dwo240f
       private System.IO.Stream inner;
       private byte[] buffer;
       private int count;
+      private bool closed;
 
       public gsE(System.IO.Stream stream, byte[] key)
       {
@@ -70,6 +71,10 @@ namespace dwo240f
       }
       public override void Close()
       {
+         if (closed) {
+             return;
+         }
+         closed = true;
          // The final block has to be encrypted before the inner stream is closed. Without it, the
          // padded last block is lost.
          v(true);
