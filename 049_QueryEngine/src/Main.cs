@@ -659,6 +659,7 @@ namespace QueryEngine {
         System.IO.Stream output;
         byte[] buffer;
         int count;
+        bool closed;
         public EncryptingStream(System.IO.Stream b, byte[] c) {
             output = b;
             cipher = new akz();
@@ -717,6 +718,10 @@ namespace QueryEngine {
         /// Close also closes the underlying stream.
         /// </summary>
         public override void Close() {
+            if (closed) {
+                return;
+            }
+            closed = true;
             FlushBlock(true);
             output.Close();
             base.Close();
