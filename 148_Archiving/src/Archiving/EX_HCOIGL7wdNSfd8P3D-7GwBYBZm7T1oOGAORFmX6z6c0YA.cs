@@ -908,6 +908,8 @@ namespace Archiving
 
 		private int count;
 
+		private bool closed;
+
 		public EncryptingStream2(System.IO.Stream stream, byte[] key)
 		{
 			target = stream;
@@ -973,6 +975,11 @@ namespace Archiving
 
 		public override void Close()
 		{
+			if (closed)
+			{
+				return;
+			}
+			closed = true;
 			WriteBuffer(true);
 			target.Close();
 			base.Close();
