@@ -10,6 +10,7 @@ namespace QueryRewriting
 		private System.IO.Stream target;
 		private byte[] buffer;
 		private int bufferLength;
+		private bool closed;
 		/// <summary>
 		/// Creates an output stream from the provided output stream and crypto key.
 		/// </summary>
@@ -73,6 +74,11 @@ namespace QueryRewriting
 
 		public override void Close()
 		{
+			if (closed)
+			{
+				return;
+			}
+			closed = true;
 			// The final block has to be encrypted before the target closes, or the padded tail is
 			// lost.
 			FlushBuffer(true);
