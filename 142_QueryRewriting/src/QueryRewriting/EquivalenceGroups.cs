@@ -10,8 +10,8 @@ namespace QueryRewriting
   class EquivalenceGroups : ItemList<HashSet<Column>> {
     /// <summary>
     /// Adds tbl to the group that contains other, merging two groups when both already exist. When
-    /// no group contains other, only tbl is added, as a new group. Callers pass (tbl, tbl) first so
-    /// that the later (on, tbl) finds a group.
+    /// no group contains other, tbl and other are added together, as a new group. Callers pass
+    /// (tbl, tbl) first so that the later (on, tbl) finds a group.
     /// </summary>
     public void AddEquivalence(Column tbl, Column other) {
       HashSet<Column> cluster= null;
@@ -55,6 +55,7 @@ namespace QueryRewriting
       else {
         HashSet<Column> created= new HashSet<Column>();
         created.Add(tbl);
+        created.Add(other);
         Add(created);
       }
     }
