@@ -25,8 +25,8 @@ namespace QueryRewriting
           break;
         }
       }
-      // Only an anchor already held by a set can pull the column in; otherwise the column starts a
-      // new set of its own, even when it already belongs to another set.
+      // Only an anchor already held by a set can pull the column in; otherwise the column and the
+      // anchor start a new set together, even when the column already belongs to another set.
       if (target != null)
       {
         HashSet<ColumnRef> source = null;
@@ -58,6 +58,7 @@ namespace QueryRewriting
       {
         HashSet<ColumnRef> created = new HashSet<ColumnRef>();
         created.Add(column);
+        created.Add(anchor);
         Add(created);
       }
     }
