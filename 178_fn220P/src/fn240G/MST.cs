@@ -11,8 +11,8 @@ namespace fn240G
     {
         /// <summary>
         /// Records that mso equals mso2. When mso2 already has a group, mso joins it, and mso's own
-        /// group, if it has one, is merged into it. Otherwise a new group holding only mso is made,
-        /// and mso2 is not added.
+        /// group, if it has one, is merged into it. Otherwise a new group holding mso and mso2 is
+        /// made.
         /// </summary>
         public void J(MSO mso, MSO mso2)
         {
@@ -90,6 +90,7 @@ namespace fn240G
             {
                 HashSet<MSO> hashSet4 = new HashSet<MSO>();
                 hashSet4.Add(mso);
+                hashSet4.Add(mso2);
                 Add(hashSet4);
             }
         }
