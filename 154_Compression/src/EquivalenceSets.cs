@@ -9,8 +9,8 @@ namespace Compression
 	internal class EquivalenceSets : ItemList<HashSet<PAX>>
 	{
 		/// <summary>
-		/// If target has no set, a new set holding only column is added, even when column already
-		/// sits in another set. When both sets exist, column's set is merged into target's set.
+		/// If target has no set, a new set holding column and target is added, even when column
+		/// already sits in another set. When both sets exist, column's set is merged into target's set.
 		/// </summary>
 		public void Equate(PAX column, PAX target)
 		{
@@ -54,7 +54,8 @@ namespace Compression
 			{
 				HashSet<PAX> item4 = new HashSet<PAX>
 				{
-					column
+					column,
+					target
 				};
 				Add(item4);
 			}
