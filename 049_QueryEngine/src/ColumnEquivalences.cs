@@ -10,8 +10,8 @@ namespace QueryEngine
 	internal class ColumnEquivalences : TypedList<HashSet<SortKey>>
 	{
 		/// <summary>
-		/// Adds key to the set containing existing. With no such set, key starts a new singleton
-		/// set, so AddEquivalence(k, k) registers k alone.
+		/// Adds key to the set containing existing. With no such set, key and existing start a new
+		/// set together, so AddEquivalence(k, k) registers k alone.
 		/// </summary>
 		public void AddEquivalence(SortKey key, SortKey existing)
 		{
@@ -31,6 +31,7 @@ namespace QueryEngine
 			{
 				HashSet<SortKey> hashSet2 = new HashSet<SortKey>();
 				hashSet2.Add(key);
+				hashSet2.Add(existing);
 				this.Add(hashSet2);
 				return;
 			}
