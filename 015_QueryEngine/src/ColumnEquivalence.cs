@@ -11,8 +11,8 @@ namespace QueryEngine
 	{
 		/// <summary>
 		/// Puts column into the set holding target, merging two sets when both exist. If target is
-		/// in no set, a new set is started with column alone, so MergeColumns(key, key) registers a
-		/// single column.
+		/// in no set, a new set is started with column and target, so MergeColumns(key, key)
+		/// registers a single column.
 		/// </summary>
 		public void MergeColumns(ColumnKey column, ColumnKey target)
 		{
@@ -82,6 +82,7 @@ namespace QueryEngine
 			{
 				System.Collections.Generic.HashSet<ColumnKey> newSet = new System.Collections.Generic.HashSet<ColumnKey>();
 				newSet.Add(column);
+				newSet.Add(target);
 				base.Add(newSet);
 			}
 		}
