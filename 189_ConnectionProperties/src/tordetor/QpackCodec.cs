@@ -129,6 +129,7 @@ namespace tordetor {
 				if ((first & 128) == 128) {
 					isStatic = (first & 64) == 64;
 					index = ReadInteger(input, 6);
+					if (!isStatic) index = baseIndex - 1L - index;
 					field = LookupEntry(isStatic ? staticTable : decoderTable, index, 512);
 					name = field.GetName();
 					value = field.GetValue();
@@ -144,6 +145,7 @@ namespace tordetor {
 				} else if ((first & 192) == 64) {
 					isStatic = (first & 16) == 16;
 					index = ReadInteger(input, 4);
+					if (!isStatic) index = baseIndex - 1L - index;
 					name = LookupEntry(isStatic ? staticTable : decoderTable, index, 512).GetName();
 					value = ReadString(input, 7);
 					if (!isStatic) {
@@ -165,7 +167,7 @@ namespace tordetor {
 				headers.Add(value);
 			}
 
-			if (!referencesDynamicTable && requiredInsertCount > 0L) {
+			if (requiredInsertCount > 0L) {
 				WriteInteger(decoderStream, 128, streamId, 7);
 				logger.N(3, "[Decoder Instruction]: Section Acknowledgement", "Info");
 			}
@@ -197,6 +199,7 @@ namespace tordetor {
 				} else if ((first & 128) == 128) {
 					bool isStatic = (first & 64) == 64;
 					long nameIndex = ReadInteger(encoderStream, 6);
+					if (!isStatic) nameIndex = decoderTable.GetInsertCount() - 1L - nameIndex;
 					string name = LookupEntry(isStatic ? staticTable : decoderTable, nameIndex, 513).GetName();
 					string value = ReadString(encoderStream, 7);
 					decoderTable.Insert(name, value);
@@ -208,7 +211,7 @@ namespace tordetor {
 					logger.N(3, "[Encoder Instruction]: Insert With Literal Name: " + name + ":" + value, "Info");
 				} else if ((first & 224) == 0) {
 					long index = ReadInteger(encoderStream, 5);
-					HeaderField field = LookupEntry(decoderTable, index, 513);
+					HeaderField field = LookupEntry(decoderTable, decoderTable.GetInsertCount() - 1L - index, 513);
 					decoderTable.Insert(field.GetName(), field.GetValue());
 					logger.N(3, "[Encoder Instruction]: Duplicate: " + field.GetName() + ":" + field.GetValue(), "Info");
 				} else {
