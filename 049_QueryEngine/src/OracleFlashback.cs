@@ -344,9 +344,8 @@ namespace QueryEngine {
 			// Deletes map to 0 and all other operations to 1, so a destination can close off rows
 			// that are gone.
 			sql.Append("CASE versions_operation when 'D' THEN 0 ELSE 1 END AS \"").Append("_cdatasync_active").Append("\", ");
-			// The start time is formatted without AM/PM using HH:MI, so a 12-hour clock value is
-			// converted to UTC.
-			sql.Append("TO_UTC_TIMESTAMP_TZ(TO_CHAR(versions_starttime,'yyyy-mm-dd\"T\"HH:MI:SS')) AS \"").Append("_cdatasync_start")
+			// The start time is formatted with HH24, a 24-hour clock, before it is converted to UTC.
+			sql.Append("TO_UTC_TIMESTAMP_TZ(TO_CHAR(versions_starttime,'yyyy-mm-dd\"T\"HH24:MI:SS')) AS \"").Append("_cdatasync_start")
 				.Append("\"");
 			sql.Append(" FROM ").Append(state.TableName).Append(" VERSIONS BETWEEN SCN ");
 			sql.Append(state.MinScn).Append(" AND ").Append(state.MaxScn);
