@@ -906,7 +906,7 @@ namespace DataProvider
             }
 
             // The start time is rebuilt as a timestamp with its zone fixed to GMT.
-            backNameBuilder.NM(@"FROM_TZ(TO_TIMESTAMP(TO_CHAR(versions_starttime, 'yyyy-mm-dd""T""HH:MI:SS'), 'yyyy-mm-dd""T""HH24:MI:SS'), 'GMT') AS """)
+            backNameBuilder.NM(@"FROM_TZ(TO_TIMESTAMP(TO_CHAR(versions_starttime, 'yyyy-mm-dd""T""HH24:MI:SS'), 'yyyy-mm-dd""T""HH24:MI:SS'), 'GMT') AS """)
                        .NM("_cdatasync_start")
                        .NM("\"");
 
