@@ -63,7 +63,7 @@ namespace DataProvider {
             }
 
             sql.NM("SEQUENCE#, ");
-            sql.NM("FROM_TZ(TO_TIMESTAMP(TO_CHAR(COMMIT_TIMESTAMP, 'yyyy-mm-dd\"T\"HH:MI:SS'), 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'GMT') AS _cdatasync_start").NM(", ");
+            sql.NM("FROM_TZ(TO_TIMESTAMP(TO_CHAR(COMMIT_TIMESTAMP, 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'GMT') AS _cdatasync_start").NM(", ");
             for (int index = 0; index < columns.Length(); index++) {
                 string column = quoteNames ? Context.bC(columns.GetAt(index)) : columns.GetAt(index);
                 ConnectionSettings5 info = FindColumn(columnInfos, columns.GetAt(index));
