@@ -40,7 +40,7 @@ j = !includeOperation;
 if (!j){
 g.Append("CASE OPERATION WHEN 'DELETE' THEN 'D' WHEN 'INSERT' THEN 'I' WHEN 'UPDATE' THEN 'U' END AS ").Append("_cdatasync_operation").Append(", ");}
 g.Append("SEQUENCE#, ");
-g.Append("TO_UTC_TIMESTAMP_TZ(TO_CHAR(COMMIT_TIMESTAMP,'yyyy-mm-dd\"T\"HH:MI:SS')) AS _cdatasync_start").Append(", ");
+g.Append("TO_UTC_TIMESTAMP_TZ(TO_CHAR(COMMIT_TIMESTAMP,'yyyy-mm-dd\"T\"HH24:MI:SS')) AS _cdatasync_start").Append(", ");
 int k = 0;
 while (k<c.GetCount()){
 string l = c.GetAt(k).GetName();
