@@ -40,7 +40,7 @@ namespace QueryEngine
 			stringBuilder.NV(", CASE WHEN OPERATION = 'DELETE' THEN 0 ELSE 1 END AS ");
 			stringBuilder.NV("_cdatasync_active").NV(", ");
 			stringBuilder.NV("SEQUENCE#, ");
-			stringBuilder.NV("TO_UTC_TIMESTAMP_TZ(TO_CHAR(COMMIT_TIMESTAMP,'yyyy-mm-dd\"T\"HH:MI:SS')) AS _cdatasync_start").NV(", ");
+			stringBuilder.NV("TO_UTC_TIMESTAMP_TZ(TO_CHAR(COMMIT_TIMESTAMP,'yyyy-mm-dd\"T\"HH24:MI:SS')) AS _cdatasync_start").NV(", ");
 			for (int j = 0; j < forClauseField.C(); j++)
 			{
 				stringBuilder.NV("CASE WHEN OPERATION = 'DELETE' THEN DBMS_LOGMNR.MINE_VALUE(UNDO_VALUE, ");
