@@ -147,13 +147,16 @@ namespace dds220b
 											break;
 										}
 									}
-									text = OTz.i(text, start, text.Length - 1);
-									JH writer = new JH();
-									writer.h(false);
-									writer.U('\'');
-									writer.g(true);
-									writer.h("/json", text);
-									value2 = new CfG((Cfs)0, writer.ToString());
+									if (start > 0)
+									{
+										text = OTz.i(text, start, text.Length - 1);
+										JH writer = new JH();
+										writer.h(false);
+										writer.U('\'');
+										writer.g(true);
+										writer.h("/json", text);
+										value2 = new CfG((Cfs)0, writer.ToString());
+									}
 								}
 							}
 							catch (Exception)
