@@ -397,15 +397,19 @@ namespace dds240O
 											break;
 										}
 									}
-									text = OFI.g(text, start, text.Length - 1);
+									skip = start == 0;
+									if (!skip)
+									{
+										text = OFI.g(text, start, text.Length - 1);
 
-									writer = new WA();
-									writer.T(false);
-									writer.Y('\'');
-									writer.k(true);
-									writer.F("/json", text);
+										writer = new WA();
+										writer.T(false);
+										writer.Y('\'');
+										writer.k(true);
+										writer.F("/json", text);
 
-									return new OAA(path, new gtV(gtB.yI, writer.ToString()));
+										return new OAA(path, new gtV(gtB.yI, writer.ToString()));
+									}
 								}
 							}
 							catch (System.Exception)
