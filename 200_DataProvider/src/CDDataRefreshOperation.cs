@@ -164,7 +164,7 @@ namespace DataProvider
 
         public bool IsNullAt(int index)
         {
-            bool ret = _dummyPago.IsNullAt(index);
+            bool ret = index == endIndex || _dummyPago.IsNullAt(_columnMap[index]);
             return ret;
         }
 
@@ -346,7 +346,7 @@ namespace DataProvider
 
         public object GetColumnValue(int index)
         {
-            object ret = _dummyPago.GetColumnValue(index);
+            object ret = index == endIndex ? (null) : _dummyPago.GetColumnValue(_columnMap[index]);
             return ret;
         }
 
