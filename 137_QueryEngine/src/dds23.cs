@@ -476,7 +476,7 @@ namespace QueryEngine {
 		}
 
 		public bool IsNull(int index) {
-			bool result = inner.IsNull(index);
+			bool result = index == endIndex || inner.IsNull(columnMap[index]);
 			return result;
 		}
 
