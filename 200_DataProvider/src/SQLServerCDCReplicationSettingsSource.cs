@@ -529,7 +529,7 @@ namespace DataProvider
 
 		public bool IsNullAt(int index)
 		{
-			bool flag = inner.IsNullAt(index);
+			bool flag = index == endIndex || inner.IsNullAt(ordinals[index]);
 
 			return flag;
 		}
