@@ -45,9 +45,9 @@ namespace DataProvider {
         private bool globalLookup = true;
 
         /// <summary>
-        /// A child resolver shares the parent's local and global tables by reference, so functions
-        /// added through either one before a table exists are not shared, while adds to an existing
-        /// table are seen by both. Settings are not copied; Initialize must be called separately.
+        /// A child resolver shares the parent's local and global tables by reference, creating them
+        /// in the parent first, so adds through either one are seen by both. Settings are not
+        /// copied; Initialize must be called separately.
         /// </summary>
         public FunctionResolver(IDatabaseEx database, FunctionResolver parent)
         {
@@ -56,8 +56,8 @@ namespace DataProvider {
             isRoot = parent == null;
             if (!(isRoot))
             {
-                this.globalFunctions = parent.globalFunctions;
-                this.localFunctions = parent.localFunctions;
+                this.globalFunctions = parent.globalFunctions ?? (parent.globalFunctions = new ConnectionProperties<string, IDataNode>());
+                this.localFunctions = parent.localFunctions ?? (parent.localFunctions = new ConnectionProperties<string, IDataNode>());
             }
         }
 
@@ -625,7 +625,7 @@ namespace DataProvider {
         /// <summary>
         /// Used when function support is "Disable". Named aggregates are built here and told
         /// whether a real table exists; any other name goes to a mode-1 lookup, which can return
-        /// null. BIG_COUNT is matched here, whereas CreateBuiltinFunction matches COUNT_BIG.
+        /// null.
         /// </summary>
         private static IDataNode CreateAggregateFunction(INodeFactory factory, string name, bool noTable)
         {
@@ -646,7 +646,7 @@ namespace DataProvider {
             {
                 function = new CountFunction(!noTable);
             }
-            else if (StringSlicer.I(name, "BIG_COUNT"))
+            else if (StringSlicer.I(name, "COUNT_BIG"))
             {
                 function = new CountBigFunction(!noTable);
             }
