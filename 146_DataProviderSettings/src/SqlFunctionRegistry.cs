@@ -52,8 +52,8 @@ namespace DataProviderSettings
 			{
 				// A child registry shares, rather than copies, the parent's user and local
 				// function maps, so later registrations affect both.
-				this.userFunctions = parent.userFunctions;
-				this.localFunctions = parent.localFunctions;
+				this.userFunctions = parent.userFunctions ?? (parent.userFunctions = new KeyValueMap<string, IFormatProvider2>());
+				this.localFunctions = parent.localFunctions ?? (parent.localFunctions = new KeyValueMap<string, IFormatProvider2>());
 			}
 			this.precedenceMode = this.session.GetStringOptionOrDefault(CacheFeature.FunctionPrecedence, "WithoutPrecedence");
 		}
@@ -537,9 +537,7 @@ namespace DataProviderSettings
 							if (flag)
 							{
 								ColumnSpec2 spec = (ColumnSpec2)references.Nx(j);
-								// table is dereferenced here even when the column has no table
-								// part, which throws if a ColumnSpec2 reference is present.
-								flag = KeywordHelper.nF(table.b(), spec.h().b());
+								flag = table != null && KeywordHelper.nF(table.b(), spec.h().b());
 								if (flag)
 								{
 									bool result = true;
@@ -624,7 +622,7 @@ namespace DataProviderSettings
 						}
 						else
 						{
-							flag = StringHelper2.L(name, "BIG_COUNT");
+							flag = StringHelper2.L(name, "COUNT_BIG");
 							if (flag)
 							{
 								result = new CountBigFunction(!noTable);
