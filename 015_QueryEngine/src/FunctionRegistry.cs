@@ -528,7 +528,7 @@ namespace QueryEngine
 			{
 				result = new CountFunction(!isDummy);
 			}
-			else if(TextUtil.EqualsIgnoreCase(objname, "BIG_COUNT"))
+			else if(TextUtil.EqualsIgnoreCase(objname, "COUNT_BIG"))
 			{
 				result = new BigCountFunction(!isDummy);
 			}
