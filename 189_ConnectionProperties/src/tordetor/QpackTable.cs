@@ -124,7 +124,7 @@ namespace tordetor {
 			entries.Add(new HeaderField("content-type", "image/jpeg"));
 			entries.Add(new HeaderField("content-type", "image/png"));
 			entries.Add(new HeaderField("content-type", "text/css"));
-			entries.Add(new HeaderField("content-type", "text/html;charset=utf-8"));
+			entries.Add(new HeaderField("content-type", "text/html; charset=utf-8"));
 			entries.Add(new HeaderField("content-type", "text/plain"));
 			entries.Add(new HeaderField("content-type", "text/plain;charset=utf-8"));
 			entries.Add(new HeaderField("range", "bytes=0-"));
@@ -134,7 +134,7 @@ namespace tordetor {
 			entries.Add(new HeaderField("vary", "accept-encoding"));
 			entries.Add(new HeaderField("vary", "origin"));
 			entries.Add(new HeaderField("x-content-type-options", "nosniff"));
-			entries.Add(new HeaderField("x-xss-protection", "1; mode-block"));
+			entries.Add(new HeaderField("x-xss-protection", "1; mode=block"));
 			entries.Add(new HeaderField(":status", "100"));
 			entries.Add(new HeaderField(":status", "204"));
 			entries.Add(new HeaderField(":status", "206"));
