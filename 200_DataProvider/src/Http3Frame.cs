@@ -75,6 +75,7 @@ namespace DataProvider
             // to read anything from the last point of the stream.
             Http3Frame frm;
 
+            nextFrame:
             // Two bytes is the smallest possible frame: one-byte varint type and one-byte varint
             // length.
             if (stream.GetLength() < 2) // 1 byte for FrmType and 1 byte for Length?
@@ -138,7 +139,7 @@ namespace DataProvider
                     }
                     stream.RemoveRange(0, stream.GetPosition());
                     stream.Rewind();
-                    return ReadFrame(stream);
+                    goto nextFrame;
             }
 
             frm.LoadPayload(stream.ReadBytes((int)fos));
