@@ -46,6 +46,7 @@ namespace ConnectionProperties
 			if (a == null)
 			{
 				payload = EmptyBytes.f;
+				return;
 			}
 			payload = StringUtil.p(a);
 		}
