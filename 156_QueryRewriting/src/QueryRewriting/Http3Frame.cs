@@ -46,11 +46,11 @@ namespace QueryRewriting
 
         protected internal void SetPayload(byte[] b)
         {
-            // A null payload falls through to the copy below. The empty default assigned here is
-            // overwritten at once.
+            // A null payload becomes the empty default.
             if (b == null)
             {
                 this.PayloadBytes = CryptoSettings.a;
+                return;
             }
 
             this.PayloadBytes = StringHelper2.l(b);
@@ -63,6 +63,7 @@ namespace QueryRewriting
         /// </summary>
         public static Http3Frame ReadFrame(PacketWriter x)
         {
+            nextFrame:
             // Parameter validation
             if (x.U() < 2)
             {
@@ -150,7 +151,7 @@ namespace QueryRewriting
                         if (frameLength > 0)
                         {
                             // Unknown and reserved types, such as 2 and 6, are skipped whole. The
-                            // parser then recurses to read the next frame.
+                            // parser then goes on to read the next frame.
                             x.CO(frameLength);
                         }
 
@@ -158,7 +159,7 @@ namespace QueryRewriting
                         // rewinds to the new start.
                         x.t(0, x.c());
                         x.N();
-                        return ReadFrame(x);
+                        goto nextFrame;
                 }
 
                 frame.Decode(x.CO(frameLength));
