@@ -752,7 +752,7 @@ protected internal virtual void DecodeFields()
 protected internal void StorePayload(byte[] buffer)
 {
 if (buffer == null) payload = ConfigurableBase.EmptyBytes;
-payload = StringUtil.T(buffer);
+else payload = StringUtil.T(buffer);
 }
 
 public static Http3Frame ReadFrame(VarIntBuffer rs) {
