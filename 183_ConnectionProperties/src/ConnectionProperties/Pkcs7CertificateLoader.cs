@@ -143,9 +143,8 @@ namespace ConnectionProperties
 				current = issuer;
 				ordered.hp(current, 0);
 			}
-			// Then walk down from the new head. This walk finds nothing, because every entry
-			// before the old first one already has its subject listed.
-			current = (CertificateEntry)ordered[0];
+			// Then walk down from the first entry, which is now at the tail.
+			current = (CertificateEntry)ordered[ordered.Count - 1];
 			while (true)
 			{
 				CertificateEntry subject = FindAdjacent(current, entries, false);
