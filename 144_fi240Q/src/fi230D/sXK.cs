@@ -143,10 +143,10 @@ namespace fi230D
 					break;
 				}
 			}
-			// The downward walk restarts from the head of the list, which is the topmost issuer
-			// found. Certificates already placed have been removed from the candidates, so the
-			// walk cannot loop.
-			current = (sXw)ordered[0];
+			// The downward walk restarts from the tail of the list, which is the first certificate.
+			// Certificates already placed have been removed from the candidates, so the walk cannot
+			// loop.
+			current = (sXw)ordered[ordered.Count - 1];
 			while (true)
 			{
 				sXw issuedEntry = FindLinkedCert(current, certs, false);
