@@ -130,9 +130,9 @@ namespace dxo200P {
                     break;
                 }
             }
-            // The child walk starts from the chain head, the topmost issuer found. It therefore
-            // re-collects children only among the candidates still left.
-            current = (Sea) chain.E(0);
+            // The child walk starts from the chain tail, the seed, and collects children among
+            // the candidates still left.
+            current = (Sea) chain.E(chain.o() - 1);
             while (true) {
                 Sea child = FindLinked(current, entries, false);
                 flag = child == null;
