@@ -837,8 +837,8 @@ namespace renreVex
 				break;
 			}
 			
-			// take the first certificate and go in the other direction, adding certificates to the bottom of the list
-			current = (AEo)sorted.J(0);
+			// take the last certificate and go in the other direction, adding certificates to the bottom of the list
+			current = (AEo)sorted.J(sorted.T() - 1);
 			while (true)
 			{
 				AEo newCert = FindLinked(current, list, false);
