@@ -671,11 +671,12 @@ namespace DataProvider
 			// The results table is recreated before the statement runs, so the reader sees only
 			// rows from this execution.
 			this.GetHandle();
-			this.ExecuteSql(statement, parameters);
+			this.ExecuteSql(statement, parameters).Close();
 			BulkRowsTableManager manager;
 			manager = Database.GetSessionInfo();
 			DataReaderBase reader;
 			reader = manager.OpenReader(BulkRowsTableManager.ResultInfoTableName);
+			try {
 			int affected;
 			affected = 0;
 			int successOrdinal, affectedOrdinal, messageOrdinal, statusOrdinal;
@@ -715,6 +716,9 @@ namespace DataProvider
 			ResultSet result;
 			result = new QueryBuilder(Database, null).WithRecordsAffected(affected).Build();
 			return result;
+			} finally {
+				reader.Close();
+			}
 		}
 		
 		protected internal ColumnKey[] GetObjectsByType(ILookupProvider provider, string objectType)
@@ -1279,9 +1283,9 @@ namespace DataProvider
 									}
 									break;
 								case LiteralKind.Number:
-									// Numbers need an integer or decimal column, and type code 13
-									// is excluded even though the other literal kinds accept it.
-									if ((!DataTypeNames.IsInteger(typeCode) && !DataTypeNames.IsDecimal(typeCode)) || 13 == typeCode)
+									// Numbers need an integer or decimal column, or type code 13,
+									// which the other literal kinds accept as well.
+									if ((!DataTypeNames.IsInteger(typeCode) && !DataTypeNames.IsDecimal(typeCode)) && 13 != typeCode)
 									{
 										throw ErrorFactory5.Create("", "Can not insert or update the illegal value '{0}' to the column '{1}({2})'.", value.FormatOrDefault((string) null), candidate.GetPassword(), DataTypeNames.GetName(typeCode));
 									}
