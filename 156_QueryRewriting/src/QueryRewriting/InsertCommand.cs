@@ -402,9 +402,10 @@ namespace QueryRewriting {
         /// </summary>
         protected internal IItemCollection ExecuteNonQuery(ICommandText command, BindParameterList parameters) {
             ClearResultInfo();
-            ExecuteStatement(command, parameters);
+            ExecuteStatement(command, parameters).ClearItems();
             BulkRowsManager tables = dataSource.GetTableCache();
             ResultReaderBase reader = tables.OpenReader(BulkRowsManager.ResultsTableName);
+            try {
             int affected = 0;
             int successOrdinal = reader.GetOrdinal("Success");
             int affectedRowsOrdinal = reader.GetOrdinal("AffectedRows");
@@ -424,6 +425,9 @@ namespace QueryRewriting {
                 }
             }
             return new ResultSetBuilder(dataSource, null).CreateSizedResult(affected).GetResult();
+            } finally {
+                reader.Close();
+            }
         }
         /// <summary>
         /// Empty catalog or schema names fall back to the session defaults, with empty defaults
