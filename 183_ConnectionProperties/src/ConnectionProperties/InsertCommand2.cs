@@ -1054,7 +1054,7 @@ namespace ConnectionProperties {
               }
               break;
               case FilterOperator.Integer:
-              check = (DateOffset.IsInteger(dataType) || DateOffset.IsDecimal(dataType)) && !(13 == dataType);
+              check = (DateOffset.IsInteger(dataType) || DateOffset.IsDecimal(dataType)) || 13 == dataType;
               if (!check) {
                 throw MessageFormatter.CreateException("", "Can not insert or update the illegal value '{0}' to the column '{1}({2})'.", new object[] { operand.Format(null), column.GetName(), DateOffset.GetTypeName(dataType) });
               }
