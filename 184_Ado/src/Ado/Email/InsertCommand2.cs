@@ -1229,7 +1229,7 @@ namespace Ado.Email
                                         break;
                                     }
                                     case TypeCode.Ob: {
-                                        flag = (TimeConstants.q(sqlType) || TimeConstants.g(sqlType)) && 13 != sqlType;
+                                        flag = (TimeConstants.q(sqlType) || TimeConstants.g(sqlType)) || 13 == sqlType;
                                         if (!flag) {
                                             string category = "";
                                             string format = "Can not insert or update the illegal value '{0}' to the column '{1}({2})'.";
