@@ -1305,7 +1305,7 @@ namespace fi240Q
                                     }
                                     break;
                                 case (FBQ)4:
-                                    skip = (OIA.h(columnType) || OIA.D(columnType)) && !(13 == columnType);
+                                    skip = (OIA.h(columnType) || OIA.D(columnType)) || 13 == columnType;
                                     if (!skip) {
                                         string category = "";
                                         string message = "Can not insert or update the illegal value '{0}' to the column '{1}({2})'.";
