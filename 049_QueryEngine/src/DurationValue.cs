@@ -35,7 +35,7 @@ namespace QueryEngine {
 		/// Example: seconds 90 with nanos 500000000 gives 90500 milliseconds; sub-millisecond nanos
 		/// are dropped.
 		/// </summary>
-		public override System.TimeSpan ToTimeSpan() { return System.TimeSpan.FromMilliseconds((double) ((seconds * 1000) + (nanos / 1000000))); }
+		public override System.TimeSpan ToTimeSpan() { return System.TimeSpan.FromMilliseconds((double) ((seconds * 1000L) + (nanos / 1000000))); }
 
 		public override string FormatWith(FormatOptions options) {
 			TextBuilder builder = new TextBuilder(23);
