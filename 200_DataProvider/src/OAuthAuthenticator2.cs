@@ -1085,8 +1085,8 @@ namespace DataProvider {
 
         public override IBinding BuildAggregate(IBinding[] oParams) {
             // Defaults to type code 16 when nothing can be inferred. For a literal NULL first
-            // argument, the type comes from the second argument, which is assumed to be a literal
-            // since GetValueSource is used without a check.
+            // argument, the type comes from the second argument, from its expression when it has
+            // one and otherwise from its literal.
             int aT = 16;
             if (oParams.Length > 0) {
                 if (oParams[0].GetExpression() != null) {
@@ -1094,7 +1094,7 @@ namespace DataProvider {
                 } else {
                     if (oParams[0].GetValueSource() != null) {
                         if (oParams[0].GetValueSource().GetKind() == LiteralKind.Null && oParams.Length > 1) {
-                            aT = oParams[1].GetValueSource().GetTypeCode();
+                            aT = (oParams[1].GetExpression() != null) ? oParams[1].GetExpression().GetPort() : oParams[1].GetValueSource().GetTypeCode();
                         } else {
                             aT = oParams[0].GetValueSource().GetTypeCode();
                         }
