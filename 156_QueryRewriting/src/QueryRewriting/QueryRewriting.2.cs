@@ -738,7 +738,7 @@ namespace QueryRewriting
 				{
 					if (args[0].GetColumnInfo().GetValueKind() == ValueKind.Null && args.Length > 1)
 					{
-						dataType = args[1].GetColumnInfo().GetDataType();
+						dataType = (args[1].GetRowInfo() != null) ? args[1].GetRowInfo().GetDataType() : args[1].GetColumnInfo().GetDataType();
 					}
 					else
 					{
