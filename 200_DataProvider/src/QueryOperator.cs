@@ -615,7 +615,7 @@ namespace DataProvider {
       }
     }
     private void AddResultRow(IChildCollection row, int index, bool ordered) {
-      row.RemoveAt2(++index);
+      row.RemoveAt2(index);
       GetChildren().Add(row);
       this.ConsumeRow(false, ordered,
         true, ordered);
