@@ -957,7 +957,7 @@ namespace QueryRewriting
 		/// </summary>
 		private void EmitRow(IRowList2 row, int index, bool buffered)
 		{
-			row.SetCapacity(++index);
+			row.SetCapacity(index);
 			if (buffered && sortedRows != null && windowOperators == null)
 			{
 				AddSortedRow(row);
