@@ -295,12 +295,13 @@ namespace QueryEngine
 				catch (Exception)
 				{
 					completedNodes.Add(currentNode);
+					currentNode = null;
 					inSchema = false;
 				}
 			}
 			else if (kind == RefKind)
 			{
-				currentNode.c = ResolveRef();
+				SetProperty(name);
 			}
 			else
 			{
