@@ -354,12 +354,13 @@ namespace DataProvider
                 catch (Exception)
                 {
                     schemas.Add(currentNode);
+                    currentNode = null;
                     collecting = false;
                 }
             }
             else if (currentKeyword == KeywordReference)
             {
-                currentNode.B = ResolveReference();
+                SetAttribute(c);
             }
             else
             {
