@@ -367,12 +367,13 @@ namespace ConnectionProperties
                 catch (Exception)
                 {
                     this.completedElements.Add(currentElement);
+                    currentElement = null;
                     inJsonSchemaObject = false;
                 }
             }
             else if (currentType == Reference)
             {
-                currentElement.W = ResolveReferencePath();
+                ApplyKeywordValue(g);
             }
             else
             {
