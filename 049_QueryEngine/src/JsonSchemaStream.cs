@@ -193,12 +193,20 @@ namespace QueryEngine
 				catch (Exception)
 				{
 					Schemas.Add(CurrentNode);
+					CurrentNode = null;
 					InSchema = false;
 				}
 			}
 			else if (KeywordKind == KindRef)
 			{
-				CurrentNode.Title = CurrentValue.Replace("#", FrameStack.t() == 0 ? CurrentNode.Pattern : FrameStack.X(0).Node.Pattern);
+				if (CurrentNode != null)
+				{
+					CurrentNode.Title = CurrentValue.Replace("#", FrameStack.t() == 0 ? CurrentNode.Pattern : FrameStack.X(0).Node.Pattern);
+				}
+				else if (FrameStack.t() != 0)
+				{
+					FrameStack.a().Node.Title = CurrentValue.Replace("#", FrameStack.X(0).Node.Pattern);
+				}
 			}
 			else
 			{
