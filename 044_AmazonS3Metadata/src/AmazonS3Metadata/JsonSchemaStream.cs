@@ -230,6 +230,7 @@ namespace AmazonS3Metadata
 						catch (System.Exception)
 						{
 							schemaNodes.Add((object)currentNode);
+							currentNode = null;
 							inSchema = false;
 						}
 					}
@@ -238,7 +239,14 @@ namespace AmazonS3Metadata
 						w = keyword == refs;
 						if (w)
 						{
-							currentNode.Q = CurrentValue.Replace("#", wrapperStack.y() == 0 ? currentNode.P : wrapperStack.B(0).Node.P);
+							if (currentNode != null)
+							{
+								currentNode.Q = CurrentValue.Replace("#", wrapperStack.y() == 0 ? currentNode.P : wrapperStack.B(0).Node.P);
+							}
+							else if (wrapperStack.y() != 0)
+							{
+								wrapperStack.e().Node.Q = CurrentValue.Replace("#", wrapperStack.B(0).Node.P);
+							}
 						}
 						else
 						{
