@@ -428,6 +428,7 @@ namespace NetSuiteConnector
                         catch (System.Exception)
                         {
                             completedSchemas.Add(currentNode);
+                            currentNode = null;
                             inSchema = false;
                         }
                     }
@@ -436,7 +437,7 @@ namespace NetSuiteConnector
                         check = !(currentKind == KindRef);
                         if (!check)
                         {
-                            currentNode.Ref = this.ResolveRef();
+                            ApplyValue(token);
                         }
                         else
                         {
