@@ -157,8 +157,10 @@ namespace DataProvider {
 			}
 			frame.Append(data);
 			int frameLength = StringHelper.ya(frame.ToArray(), 0, 2);
-			if (frame.Length() >= frameLength) {
-                resolver.ForwardData(frame.SliceFrom(2), host, port);
+			if (frame.Length() - 2 >= frameLength) {
+				byte[] packet = new byte[frameLength];
+				Array.Copy(frame.ToArray(), 2, packet, 0, frameLength);
+                resolver.ForwardData(packet, host, port);
 				frame.RemoveRange(0, frameLength + 2);
 				try { yZ(false, false); } catch (ArchiveException) { }
 			}
