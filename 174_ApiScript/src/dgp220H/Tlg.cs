@@ -153,9 +153,11 @@ namespace dgp220H {  internal sealed class Tlg : XZ, Xu {
     buffer.D(data);
     if (socket != null) {
       int packetLength = TDD.K(buffer.Y(), 0, 2); // Expect a 2-byte length field.
-      if (buffer.U() >= packetLength) {
+      if (buffer.U() - 2 >= packetLength) {
         // Notify client of another packet.
-        settings.Od(buffer.K(2) /* skip length field */, host, port);
+        byte[] packet = new byte[packetLength];
+        Array.Copy(buffer.Y(), 2, packet, 0, packetLength); // skip length field
+        settings.Od(packet, host, port);
         // Remove the packet that was just notified, including its length field.
         buffer.a(0, packetLength + 2);
         try {
