@@ -109,9 +109,11 @@ namespace dds240O
 
 			int expected = IWz.n(buffer.i(), 0, 2);
 
-			if (buffer.Y() >= expected)
+			if (buffer.Y() - 2 >= expected)
 			{
-				settings.Dt(buffer.KC(2), host, port);
+				byte[] packet = new byte[expected];
+				Array.Copy(buffer.i(), 2, packet, 0, expected);
+				settings.Dt(packet, host, port);
 
 				buffer.U(0, expected + 2);
 
