@@ -503,6 +503,10 @@ namespace lanmeTia
     }
     public string p(string replacement)
     {
+      if (!hasMatch)
+      {
+        return input;
+      }
       Jqb builder = new Jqb();
       I(builder, replacement);
       string result = builder.C();
