@@ -154,6 +154,10 @@ internal sealed class MatchCursor
    */
   public string Replace (string replacement)
   {
+    if (!hasMatch)
+    {
+      return input;
+    }
     TextBuilder2 builder = new TextBuilder2();
     AppendAllReplacements(builder, replacement);
     string result = builder.d();
