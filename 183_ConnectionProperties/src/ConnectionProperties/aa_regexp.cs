@@ -195,6 +195,10 @@ namespace ConnectionProperties
 		/// <returns>the resulting text.</returns>
 		public String ReplaceAll(String rep)
 		{
+			if (!matches)
+			{
+				return exp;
+			}
 			TextBuilder result = new TextBuilder();
 			AppendAllReplacements(result, rep);
 			String ret = result.g();
