@@ -397,6 +397,14 @@ namespace ProviderMetadata
                         table.P(request.n());
                     }
                 }
+                catch (ThreadAbortException)
+                {
+                    // aborted by a newer selection
+                }
+                catch
+                {
+                    flag = true;
+                }
                 finally
                 {
                     try
@@ -908,6 +916,14 @@ namespace ProviderMetadata
                     {
                         view.e(request.n());
                     }
+                }
+                catch (ThreadAbortException)
+                {
+                    // aborted by a newer selection
+                }
+                catch
+                {
+                    flag = true;
                 }
                 finally
                 {
