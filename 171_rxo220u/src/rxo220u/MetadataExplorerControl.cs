@@ -372,6 +372,12 @@ namespace rxo220u
                         table.Y(arg.w());
                     }
                 }
+                catch (ThreadAbortException) {
+                    // aborted by a newer selection
+                }
+                catch {
+                    failed = true;
+                }
                 finally {
                     try {
                         this.Invoke(new SetVisibleDelegate(controlVisible), new object[]
@@ -803,6 +809,12 @@ namespace rxo220u
                     else {
                         view.x(arg.w());
                     }
+                }
+                catch (ThreadAbortException) {
+                    // aborted by a newer selection
+                }
+                catch {
+                    failed = true;
                 }
                 finally {
                     try {
