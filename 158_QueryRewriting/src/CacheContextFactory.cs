@@ -676,7 +676,7 @@ namespace QueryRewriting
 					querySchema = null;
 					queryTable = null;
 				}
-				array = source.GetViews(queryCatalog, querySchema, queryTable, filter);
+				array = source.GetViews(queryCatalog, querySchema, queryTable, flag ? null : filter);
 				// A type-filtered, non-bulk result is returned without being saved. Caching it
 				// would store a partial column list under the table's key.
 				if (!flag && !StringUtil.IsNullOrEmpty(filter))
@@ -1645,7 +1645,7 @@ namespace QueryRewriting
 				try
 				{
 					Monitor.Enter(syncRoot = obj2, ref lockTaken2);
-					ColumnDescriptor[] array2 = source.GetViews(catalog, schema, table, filter);
+					ColumnDescriptor[] array2 = source.GetViews(catalog, schema, table, flag ? null : filter);
 					// A filtered, non-bulk fetch is returned without being cached, for the same
 					// reason as in GetViews.
 					if (!flag && !StringUtil.IsNullOrEmpty(filter))
