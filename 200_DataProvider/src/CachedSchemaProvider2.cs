@@ -697,7 +697,7 @@ namespace DataProvider
 							text2 = null;
 							text3 = null;
 						}
-						array2 = this.source.GetColumns(text, text2, text3, columnName);
+						array2 = this.source.GetColumns(text, text2, text3, isColumnsUnsupported ? null : columnName);
 						// The live result is written back only when it is complete for its key.
 						// That holds when everything was fetched, or when no column name narrowed
 						// the request. A result narrowed to one column is returned without being
@@ -1931,7 +1931,7 @@ namespace DataProvider
 				try
 				{
 					Monitor.Enter(sync2, ref flag7);
-					ConnectionSettings5[] array3 = this.source.GetColumns(catalogName, schemaName, tableName, columnName);
+					ConnectionSettings5[] array3 = this.source.GetColumns(catalogName, schemaName, tableName, flag5 ? null : columnName);
 					// A result narrowed to one column, without fetch-all, is filtered and returned
 					// without being cached. This matches the rule in GetColumns.
 					bool flag8 = flag5 || StringUtil.vO(columnName);
