@@ -498,7 +498,7 @@ namespace Compression
                 {
                     liveCatalog = (liveSchema = (liveTable = null));
                 }
-                items = this.source.GetColumns(liveCatalog, liveSchema, liveTable, column);
+                items = this.source.GetColumns(liveCatalog, liveSchema, liveTable, fetchAll ? null : column);
                 // A result for one named column is not cached unless every column was fetched,
                 // since storing it would leave a partial column list under the table's key.
                 bool skipCache = !fetchAll && !StringUtil.IsNullOrEmpty(column);
@@ -1306,7 +1306,7 @@ namespace Compression
                 object rootLock = cache.GetReadLock("ROOT", null, null, null);
                 lock (rootLock)
                 {
-                    ColumnInfo[] items = this.source.GetColumns(catalog, schema, table, column);
+                    ColumnInfo[] items = this.source.GetColumns(catalog, schema, table, fetchAll ? null : column);
                     // A single-column result from a narrow fetch is returned filtered and never
                     // stored.
                     bool cacheResult = fetchAll || StringUtil.IsNullOrEmpty(column);
