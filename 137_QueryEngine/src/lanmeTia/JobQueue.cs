@@ -178,11 +178,15 @@ namespace lanmeTia
           start = decoded.IndexOf("\u001B$B", end, StringComparison.Ordinal);
         if (start == -1)
           break;
+        output += Job.S(decoded, end, start);
         end = decoded.IndexOf("\u001B(B", start, StringComparison.Ordinal);
         if (end == -1)
           end = decoded.IndexOf("\u001B(J", start, StringComparison.Ordinal);
         if (end == -1)
+        {
+          end = start;
           break;
+        }
         // The end index moves past the 3-character terminator so that the terminator is included
         // in the decoded slice.
         end += 3;
