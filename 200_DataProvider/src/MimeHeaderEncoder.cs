@@ -422,7 +422,7 @@ internal sealed class MimeHeaderEncoder : StringHelper
     result += text.Substring(pos);
 
     // Second pass: each run from ESC $@ or ESC $B up to ESC (B or ESC (J is decoded as
-    // ISO-2022-JP. The text in front of each run is not copied into the result.
+    // ISO-2022-JP. The text in front of each run is copied into the result as it is.
     text = "";
     int escapeEnd;
     for (escapeEnd = 0;;)
@@ -432,12 +432,16 @@ internal sealed class MimeHeaderEncoder : StringHelper
         pos = result.IndexOf("\x1b$B", escapeEnd, StringComparison.Ordinal);
       if (pos == -1)
         break;
+      text += result.Substring(escapeEnd, pos - escapeEnd);
       
       escapeEnd = result.IndexOf("\x1b(B", pos, StringComparison.Ordinal);
       if (escapeEnd == -1)
         escapeEnd = result.IndexOf("\x1b(J", pos, StringComparison.Ordinal);
       if (escapeEnd == -1)
+      {
+        escapeEnd = pos;
         break;
+      }
       escapeEnd += 3;
 
       try
