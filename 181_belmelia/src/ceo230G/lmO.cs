@@ -116,6 +116,7 @@ namespace ceo230G {
     /// Represents the RSA signature of the request (RSA-SHA1)
     /// </summary>
     private byte[] rsaSignature;
+    private byte[] generatedSignature;
 
     /// <summary>
     /// Represents the certificate store type used to sign the request
@@ -910,7 +911,7 @@ namespace ceo230G {
 
         } else if (signatureMethod == 1) {
           // Sign the signature base string using the RSA certificate
-          if (K() == null) {
+          if (K() == null || K() == generatedSignature) {
             Ptm signer = new Ptm();
             signer.n(u(m, url));
             signer.B(0);
@@ -920,9 +921,10 @@ namespace ceo230G {
             signer.A(yy());
             signer.f(qd.yq(yF(), "*"));
             signer.h();
-            // The computed signature is kept in the field, so later calls reuse it unless it is
-            // cleared.
-            l(signer.X());
+            // A computed signature is made again for each request; only one set from outside is
+            // reused.
+            generatedSignature = signer.X();
+            l(generatedSignature);
           }
 
           try {
@@ -1628,8 +1630,8 @@ namespace ceo230G {
     /// </summary>
     public void H(string url, string username, string password, string scope, llb headers, bool useBasicAuthorizationHeader) {
       // clear mapping for future passwords
-      mapping.gg("password", null);
-      mapping.gg("user", null);
+      y("password", null);
+      y("user", null);
 
       Yt client = GetConnection(mapping, connection);
       client.Fi(logger);
