@@ -24,6 +24,7 @@ namespace QueryEngine
         private XmlFlattener _XmlParser;
         private string _UserAgent;
         private byte[] _SignatureBytes;
+        private byte[] _GeneratedSignatureBytes;
         private string _HttpMethod;
         private string _Payload;
         private string _RequestPath;
@@ -711,10 +712,9 @@ namespace QueryEngine
                 }
                 else if (this._SignatureMethod == 1)
                 {
-                    // The RSA signature is computed only when no bytes were supplied through
-                    // SetSignatureBytes. After that the stored bytes are reused on every later
-                    // call, so clear them between requests if needed.
-                    if (this.GetSignatureBytes() == null)
+                    // Bytes supplied through SetSignatureBytes are reused. Otherwise the RSA
+                    // signature is computed again for each request.
+                    if (this.GetSignatureBytes() == null || this.GetSignatureBytes() == this._GeneratedSignatureBytes)
                     {
                         SignatureBaseBuilder rsaSigner = new SignatureBaseBuilder();
                         rsaSigner.t(this.GetSignatureBaseString(method, url2Secur));
@@ -725,7 +725,8 @@ namespace QueryEngine
                         rsaSigner.B(this.GetRequestPath());
                         rsaSigner.R(StringUtil.Qs(this.GetRequestParams(), "*"));
                         rsaSigner.M();
-                        this.SetSignatureBytes(rsaSigner.h());
+                        this._GeneratedSignatureBytes = rsaSigner.h();
+                        this.SetSignatureBytes(this._GeneratedSignatureBytes);
                     }
                     try
                     {
@@ -1381,8 +1382,8 @@ namespace QueryEngine
         /// </summary>
         public void RequestPasswordAccessToken(string accessTokenUrl, string username, string password, string scope, HeaderCollection parameters, bool isClientBasic)
         {
-            _Settings.HU("password", null);
-            _Settings.HU("user", null);
+            SetSetting("password", null);
+            SetSetting("user", null);
             HttpRequest conn = GetConnection(_Settings, _Connection);
             conn.aZ().Add("client_id");
             conn.aZ().Add("client_secret");
