@@ -33,6 +33,7 @@ namespace Archiving {
         InterchangeReader xmlReader;
         string scope;
         byte[] signatureBytes;
+        byte[] generatedSignatureBytes;
         string certificateFile;
         string certificatePassword;
         string certificateAlias;
@@ -543,9 +544,9 @@ namespace Archiving {
                     }
                 }
                 else if ((signatureMethod == 1)) {
-                    // An RSA signature, once computed, is cached in SignatureBytes and reused for
-                    // later requests until it is replaced.
-                    if ((this.SignatureBytes() == null)) {
+                    // An RSA signature set from outside is reused; one computed here is made again
+                    // for each request.
+                    if ((this.SignatureBytes() == null || this.SignatureBytes() == generatedSignatureBytes)) {
                         CryptoClient rsa = new CryptoClient();
                         rsa.SetNonceText(BuildSignatureBaseString(_method, URL));
                         rsa.SetHashAlgorithm(0);
@@ -555,7 +556,8 @@ namespace Archiving {
                         rsa.SetKeyAlias(this.CertificateAlias());
                         rsa.SetKeyCommonName((StringUtil.No(this.CertificateSubject(), "*")));
                         rsa.Close();
-                        SignatureBytes(rsa.GetDigest());
+                        generatedSignatureBytes = rsa.GetDigest();
+                        SignatureBytes(generatedSignatureBytes);
                     }
                     try {
                         AddParameter("oauth_signature", StringUtil.Sl(this.SignatureBytes()));
