@@ -149,7 +149,7 @@ namespace DataProvider {
             }
 
             // Move to the next token of the string
-            // Whitespace is skipped; '=', '(', ')' and '"' are tokens of their own
+            // Whitespace ends a pending word and is otherwise skipped; '=', '(', ')' and '"' are tokens of their own
             // Returns null if the end of the string has been reached
             public string NextToken() {
                 string result;
@@ -159,6 +159,9 @@ namespace DataProvider {
                     while (this.position < this.text.Length) {
                         char ch = this.text[this.position];
                         if (ch == ' ' || ch == '\r' || ch == '\n' || ch == '\t') {
+                            if (this.buffer.Length() > 0) {
+                                break;
+                            }
                             this.position++;
                         } else if (ch == '=' || ch == '(' || ch == ')' || ch == '"') {
                             // A delimiter ends a pending word without being consumed; on its own
