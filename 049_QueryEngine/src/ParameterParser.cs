@@ -221,7 +221,11 @@ namespace QueryEngine {
 							this.position++;
 						}
 					}
-					else this.position++;
+					else {
+						// Whitespace ends a pending word; otherwise it is skipped.
+						if(this.builder.GetLength() > 0) break;
+						this.position++;
+					}
 				}
 				string d = this.builder.ToString();
 				this.builder.SetLength(0);
