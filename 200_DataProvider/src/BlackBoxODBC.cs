@@ -1060,15 +1060,21 @@ namespace DataProvider {
                     }
                 }
             }
-            // Delete records are filled by key position, not by column name: the t-th key value
-            // goes to ordinal t.
+            // Delete records are filled by key column name, so the Values slots follow the
+            // Columns order.
             if (record.Kind == 2) {
                 if (keyValueList.Length() == 0) {
                     return null;
                 }
                 for (int t = 0; t < keyValueList.Length(); t++) {
                     converted = this.ConvertValue(keyValueList.GetAt(t), keyTypeList.GetAt(t));
-                    record.Values[t] = converted;
+                    string keyName = this.keyNames.GetAt(t);
+                    if (keyName != null && ordinals.ContainsKey(keyName)) {
+                        int target = ordinals.Get(keyName);
+                        if (target != -1) {
+                            record.Values[target] = converted;
+                        }
+                    }
                 }
             } else {
                 int ordinal = 0;
