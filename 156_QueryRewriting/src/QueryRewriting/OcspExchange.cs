@@ -229,6 +229,7 @@ namespace QueryRewriting
 				asnWriter.qa();
 				asnWriter.MR(signingCert.LW());
 				asnWriter.qh();
+				asnWriter.qD();
 				asnWriter.qh();
 			}
 			catch (PgpException e)
@@ -466,8 +467,8 @@ namespace QueryRewriting
 				Certificate cSigner = new Certificate(signerCert);
 				Certificate cCa = new Certificate(caCert);
 
-				// A signer whose name matches the issuer's is accepted directly.
-				if (KeyFormatter.DnContains(cSigner.jC(), cCa.jC()))
+				// A signer that is the issuer's own certificate is accepted directly.
+				if (KeyFormatter.AreKeyDataEqual(signerCert, caCert))
 				{
 					return;
 				}
@@ -482,6 +483,11 @@ namespace QueryRewriting
 				}
 
 				if (!KeyFormatter.DnContains(cSigner.js(), cCa.jC()))
+				{
+					throw new PgpException(280, "Untrusted certificate is used to sign the response");
+				}
+
+				if (!KeyFormatter.VerifyCertificate(signerCert, caCert))
 				{
 					throw new PgpException(280, "Untrusted certificate is used to sign the response");
 				}
