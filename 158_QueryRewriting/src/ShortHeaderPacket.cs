@@ -52,8 +52,9 @@ namespace QueryRewriting
       {
         ctx.xO();
       }
-      catch (System.Exception)
+      catch (System.Exception e)
       {
+        throw new As4Exception("Failed to compute app keys: " + As4Exception.t(e));
       }
       this.WriteProtectedPayload(eBitConverter, pos, ctx.W());
       this.EncodedLength = eBitConverter.G() - pos;
