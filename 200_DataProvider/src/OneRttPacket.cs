@@ -25,7 +25,8 @@ namespace DataProvider {
             try {
                 handshake.DeriveApplicationKeys();
             }
-            catch (Exception) {
+            catch (Exception e) {
+                throw new ArchiveException("Failed to compute app keys: " + ArchiveException.A(e));
             }
 
             WriteEncryptedPacket(buffer, start, handshake.GetClientAppKeys());
