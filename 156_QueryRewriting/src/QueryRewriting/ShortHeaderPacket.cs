@@ -22,10 +22,9 @@ namespace QueryRewriting {
             buffer.CX(HeaderFlags);
             buffer.b(ConnectionId);
             try {
-                // Key derivation errors are ignored here, so a failure shows up only when the keys
-                // are used.
                 session.DeriveApplicationKeys();
-            } catch (Exception) {
+            } catch (Exception ex) {
+                throw new PgpException("Failed to compute app keys: " + PgpException.D(ex));
             }
             EncryptAndWriteShort(buffer, start, session.GetClientApplicationKeys());
             PacketLength = buffer.c() - start;
