@@ -295,12 +295,14 @@ namespace QueryEngine
 			string ao = GetTableQualifiedName (RealDbConnectionBase.ShortenTableNameOf (c, tableNameMaxSize));
 			string aq = GetTableQualifiedName (RealDbConnectionBase.ShortenTableNameOf (b, tableNameMaxSize));
 			string ar = BuildMergeStatement (ao, aq, r, am);
-			// Indexes on the target are suspended before the merge and restored after it. If the
-			// merge throws, PrepareTable is not reached, and the indexes stay disabled until a
-			// later PrepareTable call for this table.
+			// Indexes on the target are suspended before the merge and restored after it, also
+			// when the merge throws.
 			FinishTable (c);
-			ExecuteAndRelease (new SessionContext (new SqlText (ar, null, CommandKind.Native), 1), null, 0);
-			PrepareTable (c);
+			try {
+				ExecuteAndRelease (new SessionContext (new SqlText (ar, null, CommandKind.Native), 1), null, 0);
+			} finally {
+				PrepareTable (c);
+			}
 
 			// Only temp tables this adapter created are truncated. A failed truncate is logged and
 			// not rethrown, so the merge still counts as done.
@@ -586,10 +588,9 @@ namespace QueryEngine
 						c = GetSpecificCatalog (b);
 						ModuleDescriptor ab = CreateProcedureInfo (b, c, m);
 
-						// A row is kept when no schema filter (m) is given, or when the schema
-						// matches and either no name filter (o) is given or the name matches. The
-						// && binds tighter than ||.
-						if (ab != null && (StringUtil.IsNullOrEmpty (m) || StringUtil.EqualsIgnoreCase (ab.GetTitle (), m) && (StringUtil.IsNullOrEmpty (o) || StringUtil.EqualsIgnoreCase (ab.GetCategory (), o)))) {
+						// A row is kept when the schema filter (m) is empty or matches, and the name
+						// filter (o) is empty or matches.
+						if (ab != null && (StringUtil.IsNullOrEmpty (m) || StringUtil.EqualsIgnoreCase (ab.GetTitle (), m)) && (StringUtil.IsNullOrEmpty (o) || StringUtil.EqualsIgnoreCase (ab.GetCategory (), o))) {
 							LogInfo (StringUtil.FormatMessage ("SpInfo Catalog:{0}, Schema:{1}, Name:{2}", ab.GetName (), ab.GetTitle (), ab.GetCategory ()), RealDbConnectionBase.InfoLogLevel);
 							r.Add (ab);
 						}
@@ -641,10 +642,11 @@ namespace QueryEngine
 			r.SetIdentifierCase (c);
 
 			if (o != null) {
-				// Wraps the query for row limits. The offset-and-limit form checks "ROW_NUMBER",
-				// which is not an alias the wrapper defines. Offset 10 with limit 5 gives "ROWNUM
-				// > 10 and \"ROW_NUMBER\" <= 15".
-				string ab = "SELECT * FROM ( SELECT \"SQL\".* FROM ({0}) \"SQL\" ) WHERE ROWNUM {1}";
+				// Wraps the query for row limits. With an offset, rows are numbered as
+				// "ROW_NUMBER" from ROWNUM and filtered on that column. Offset 10 with limit 5
+				// gives "\"ROW_NUMBER\" > 10 and \"ROW_NUMBER\" <= 15". A limit alone filters
+				// ROWNUM directly.
+				string ab = "SELECT * FROM ( SELECT \"SQL\".*, ROWNUM \"ROW_NUMBER\" FROM ({0}) \"SQL\" ) WHERE \"ROW_NUMBER\" {1}";
 
 				if (o.GetLimit () > 0 && o.GetOffset () > 0) {
 					string ad = "> " + o.GetOffset () + " and \"ROW_NUMBER\" <= " + (o.GetLimit () + o.GetOffset ());
@@ -663,6 +665,7 @@ namespace QueryEngine
 					}
 
 					if (o.GetLimit () > 0) {
+						ab = "SELECT * FROM ( SELECT \"SQL\".* FROM ({0}) \"SQL\" ) WHERE ROWNUM {1}";
 						string aj = "<= " + o.GetLimit ();
 						ab = StringUtil.FormatMessage (ab, r.Print (b.GetNode ()), aj);
 					}
