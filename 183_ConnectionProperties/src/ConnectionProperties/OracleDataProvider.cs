@@ -891,8 +891,8 @@ namespace ConnectionProperties
 					{
 						schema = ReadSchemaName(reader);
 						var ccn = ReadRoutineInfo(reader, schema, spName);
-						if (ccn != null && (PropertyNameValidator.IsNullOrEmpty(spName) || PropertyNameValidator.TextEquals(ccn.GetSchema(), spName)
-										&& (PropertyNameValidator.IsNullOrEmpty(procedureType) || PropertyNameValidator.TextEquals(ccn.GetName(), procedureType))))
+						if (ccn != null && (PropertyNameValidator.IsNullOrEmpty(spName) || PropertyNameValidator.TextEquals(ccn.GetSchema(), spName))
+										&& (PropertyNameValidator.IsNullOrEmpty(procedureType) || PropertyNameValidator.TextEquals(ccn.GetName(), procedureType)))
 						{
 							LogMessage(PropertyNameValidator.Format("SpInfo Catalog:{0}, Schema:{1}, Name:{2}", ccn.GetCatalog(), ccn.GetSchema(), ccn.GetName()), GenericDataAccess.LogVerbose);
 							holder.Add(ccn);
