@@ -712,9 +712,9 @@ namespace DataProvider{
 						catalog = GetCatalogName(reader);
 						SchemaEntry procedure = ReadProcedureInfo(reader, catalog, schemaPattern);
 
-						// Without a schema pattern every procedure is kept, and the name pattern
-						// is then not applied.
-						if(procedure != null && (StringUtil.IsNullOrEmpty(schemaPattern) || StringUtil.EqualsIgnoreCase(procedure.GetTableName(), schemaPattern) && (StringUtil.IsNullOrEmpty(namePattern) || StringUtil.EqualsIgnoreCase(procedure.GetSchemaName(), namePattern)))){
+						// An empty schema or name pattern accepts every schema or name; both
+						// patterns apply independently.
+						if(procedure != null && (StringUtil.IsNullOrEmpty(schemaPattern) || StringUtil.EqualsIgnoreCase(procedure.GetTableName(), schemaPattern)) && (StringUtil.IsNullOrEmpty(namePattern) || StringUtil.EqualsIgnoreCase(procedure.GetSchemaName(), namePattern))){
 							this.Log($"SpInfo Catalog:{procedure.GetKeyName()}, Schema:{procedure.GetTableName()}, Name:{procedure.GetSchemaName()}", LogDebug);
 							procedures.Add(procedure);
 						}
