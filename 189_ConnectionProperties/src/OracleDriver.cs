@@ -835,9 +835,9 @@ namespace ConnectionProperties
                     {
                         catalog = this.xP(rows);
                         ProcedureInfo procedure = this.Yv(rows, catalog, schema);
-                        // With no schema filter every procedure is kept; otherwise the schema must
-                        // match, and the name too when one is given.
-                        flag = (procedure != null && (StringUtil2.Ak(schema) || (StringUtil2.gM(procedure.Q(), schema) && (StringUtil2.Ak(name) || StringUtil2.gM(procedure.m(), name)))));
+                        // The schema must match when a schema filter is given, and the name must
+                        // match when a name filter is given.
+                        flag = (procedure != null && (StringUtil2.Ak(schema) || StringUtil2.gM(procedure.Q(), schema)) && (StringUtil2.Ak(name) || StringUtil2.gM(procedure.m(), name)));
                         if (flag)
                         {
                             this.e(StringUtil2.oY("SpInfo Catalog:{0}, Schema:{1}, Name:{2}", new string[]
