@@ -350,7 +350,7 @@ namespace QueryRewriting
     protected internal void WriteProtectedPacket(PacketBuffer eBitConverter, int pos, CryptoContext ctx)
     {
       byte[] payload = this.EncodeFrames();
-      int payloadLength = payload.Length + this.GetMinPacketNumberLength() + 0x10;
+      int payloadLength = payload.Length + this.GetPacketNumberLength(this.PacketNumber, ctx) + 0x10;
       eBitConverter.N(payloadLength);
       try
       {
