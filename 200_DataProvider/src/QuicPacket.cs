@@ -163,7 +163,7 @@ namespace DataProvider {
 
         protected internal void WriteProtectedPacket(PacketBuffer3 buffer, int headerStart, PacketKeys keys) {
             byte[] payload = SerializeFrames();
-            int length = payload.Length + GetPacketNumberSize() + 16;
+            int length = payload.Length + GetPacketNumberLength(PacketNumber, keys) + 16;
             buffer.WriteVarInt(length);
             try {
                 EncryptAndWrite(buffer, headerStart, payload, keys);
