@@ -179,7 +179,7 @@ namespace QueryRewriting {
         protected internal void EncryptAndWrite(PacketWriter buffer, int headerStart, PacketProtection keys) {
             byte[] payload = SerializeFrames();
             // The length field must count the packet number and 16-byte tag as well as the frames.
-            int length = payload.Length + GetEncodedPacketNumberLength() + 16;
+            int length = payload.Length + GetPacketNumberLength(PacketNumber, keys) + 16;
             buffer.c(length);
             try {
                 ProtectAndWrite(buffer, headerStart, payload, keys);
@@ -349,7 +349,7 @@ namespace QueryRewriting {
             return nonce;
         }
         /// <summary>
-        /// Sizes the length field from the packet number alone; values above 2^32-1 give -1.
+        /// Sizes the packet number from its value alone; values above 2^32-1 give -1.
         /// </summary>
         private int GetEncodedPacketNumberLength() {
             if (PacketNumber <= 255L) {
