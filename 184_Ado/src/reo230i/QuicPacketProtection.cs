@@ -17,7 +17,7 @@ namespace reo230i
 
         public byte[] HeaderMask(byte[] sample)
         {
-            if (KtI.ekm)
+            if (KtI.ekm && cipherSuite.my() == 4867)
                 throw new GQD("ChaCha is not supported in FIPS compliance mode.");
             if (cipherSuite.my() == 4867)
             {
