@@ -30,7 +30,7 @@ namespace fi240Q
         /// </summary>
         public byte[] B(byte[] sample)
         {
-            bool flag = CtB.J;
+            bool flag = CtB.J && this.mFactory.eP() == 4867;
             if (flag)
             {
                 throw new IUF("ChaCha is not supported in FIPS compliance mode.");
