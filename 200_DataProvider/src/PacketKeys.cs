@@ -44,8 +44,8 @@ namespace DataProvider
         /// <returns>encrypted data</returns>
         public byte[] ComputeHeaderMask(byte[] sample)
         {
-            // This check runs first, so the mask fails for every cipher while the flag is set.
-            bool fipsMode = ByteConstants.AllowLegacyHash;
+            // In FIPS compliance mode only ChaCha is refused; AES header protection is allowed.
+            bool fipsMode = ByteConstants.AllowLegacyHash && this.cipherSuite.rb() == 4867;
             if (fipsMode)
             {
                 throw new ArchiveException("ChaCha is not supported in FIPS compliance mode.");
