@@ -24,7 +24,7 @@ namespace owo230N
         
         public byte[] S(byte[] sample)
         {
-            if (wgO.M) throw new NTK("ChaCha is not supported in FIPS compliance mode.");
+            if (wgO.M && cipherSuite.SF() == 0x1303) throw new NTK("ChaCha is not supported in FIPS compliance mode.");
             // For ChaCha20 the sample supplies the counter (first 4 bytes) and nonce (next 12),
             // and the mask is the keystream over five zero bytes. AES encrypts the sample itself
             // with ECB.
