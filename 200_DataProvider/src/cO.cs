@@ -232,9 +232,9 @@ namespace DataProvider
             while (index < bytes.Length)
             {
                 byte current = bytes[index++];
-                // Each percent sign uses the next two bytes as an escape, and a sequence cut short
-                // at the end of the text is not checked for here.
-                if (current == '%')
+                // Each percent sign uses the next two bytes as an escape; a sequence cut short at
+                // the end of the text is kept as literal bytes.
+                if (current == '%' && index + 1 < bytes.Length)
                 {
                     current = StringUtil.Uw(bytes, index);
                     index += 2;
