@@ -249,7 +249,7 @@ namespace DataProvider
       for (;pos < bytes.Length;)
       {
         byte current = bytes[pos++];
-        if (current == '%')
+        if (current == '%' && pos + 1 < bytes.Length)
         {
           current = BerBuffer.W(bytes, pos);
           pos += 2;
