@@ -641,7 +641,7 @@ namespace Archiving {
             int index = 0;
             while (index < bytes.Length) {
                 byte current = bytes[index++];
-                bool plain = !(current == 37);
+                bool plain = !(current == 37 && index + 1 < bytes.Length);
                 if (!plain) {
                     current = StringUtil.lY(bytes, index);
                     index += 2;
