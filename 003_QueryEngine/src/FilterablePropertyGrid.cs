@@ -20,15 +20,17 @@ namespace QueryEngine {
 
 		ToolStripMenuItem showPasswordMenuItem;
 		/// <summary>
-		/// A newly selected object starts unfiltered, so the required filter is dropped and
-		/// forgotten. The Show Required button then has no effect until a check attribute is
-		/// registered again.
+		/// A newly selected object starts unfiltered, so the required filter is dropped and the
+		/// buttons are set back to Show All.
 		/// </summary>
 		protected override void OnSelectedObjectsChanged(EventArgs e) {
 			base.OnSelectedObjectsChanged(e);
 			//remove old attribute
 			removeBrowsableAttributes(checkBrowsableAttribute);
-			checkBrowsableAttribute = null;
+			if (this._toolStripButtonShowRequired != null) {
+				this._toolStripButtonShowRequired.Checked = false;
+				this._toolStripButtonShowAll.Checked = true;
+			}
 		}
 
 
@@ -80,6 +82,7 @@ namespace QueryEngine {
 					passwordContextMenu.Items.AddRange(new ToolStripItem[] { showPasswordMenuItem });
 					passwordContextMenu.Name = "M";
 					passwordContextMenu.Size = new System.Drawing.Size(153, 48);
+					this.ContextMenuStrip = passwordContextMenu;
 
 					showPasswordMenuItem.Checked = false;
 					showPasswordMenuItem.CheckOnClick = true;
