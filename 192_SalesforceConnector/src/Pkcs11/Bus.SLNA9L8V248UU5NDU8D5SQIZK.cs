@@ -1308,6 +1308,7 @@ namespace Pkcs11 {
       public IntPtr TotalPublicMemory;
       public IntPtr FreePublicMemory;
       public IntPtr TotalPrivateMemory;
+      public IntPtr FreePrivateMemory;
       public CkVersion HardwareVersion;
       public CkVersion FirmwareVersion;
       [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
