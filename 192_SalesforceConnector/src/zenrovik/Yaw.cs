@@ -1362,6 +1362,8 @@ namespace zenrovik {
 
       public IntPtr TotalPrivateMemory;
 
+      public IntPtr FreePrivateMemory;
+
       public CkVersion HardwareVersion;
 
       public CkVersion FirmwareVersion;
