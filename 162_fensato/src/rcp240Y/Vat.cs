@@ -2353,6 +2353,7 @@ namespace rcp240Y
             public IntPtr TotalPublicMemory;
             public IntPtr FreePublicMemory;
             public IntPtr TotalPrivateMemory;
+            public IntPtr FreePrivateMemory;
             public CkVersion HardwareVersion;
             public CkVersion FirmwareVersion;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
