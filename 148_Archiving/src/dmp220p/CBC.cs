@@ -68,6 +68,7 @@ namespace dmp220p
             public IntPtr TotalPublicMemory;
             public IntPtr FreePublicMemory;
             public IntPtr TotalPrivateMemory;
+            public IntPtr FreePrivateMemory;
             public CkVersion HardwareVersion;
             public CkVersion FirmwareVersion;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
