@@ -228,7 +228,11 @@ namespace Pkcs11 {
       // CKR_USER_ALREADY_LOGGED_IN (0x100) counts as success, because in PKCS#11 the login state
       // is shared by every session an application holds on a token.
       bool accepted = er == 0x00000000 || er == 0x00000100;
-      if (!accepted) CheckResult(er, "C_Login");
+      if (!accepted) {
+        closeSession(session);
+        session = IntPtr.Zero;
+        CheckResult(er, "C_Login");
+      }
       loggedIn = true;
       // The PIN is kept because EncodeCertificate uses it as the password for the encoded
       // certificate blob.
@@ -322,7 +326,7 @@ namespace Pkcs11 {
             Marshal.Copy(values[2].Value, id, 0, values[2].ValueLength);
             byte[] label = new byte[values[3].ValueLength];
             Marshal.Copy(values[3].Value, label, 0, values[3].ValueLength);
-            byte[] value = new byte[values[4].ValueLength];
+            byte[] value = new byte[Math.Max(values[4].ValueLength, 0)];
             Marshal.Copy(values[4].Value, value, 0, value.Length);
             FireKey(id, Util.GetAscii(label), value, "SecretKey", keyType, -1);
           } finally {
@@ -980,10 +984,12 @@ namespace Pkcs11 {
         IntPtr attrCount = new IntPtr(attrs.Length);
         nativePtr = ToNativeArray(attrs);
         int er = getAttributeValue(session, objectHandle, nativePtr, attrCount);
-        CheckResult(er, "C_GetAttributeValue");
+        // 17 is CKR_ATTRIBUTE_SENSITIVE: the other attributes are still returned, and a sensitive
+        // one reports an unavailable (negative) length, read as empty.
+        if (er != 17) CheckResult(er, "C_GetAttributeValue");
         CkAttribute[] sized = FromNativeArray(nativePtr, attrs.Length);
         for (int i = 0; i < attrs.Length; i++) {
-          attrs[i].ValueLength = sized[i].ValueLength;
+          attrs[i].ValueLength = Math.Max(sized[i].ValueLength, 0);
           // The buffers allocated here are owned by the returned array, which carries the same
           // pointers. Callers must pass it to FreeAttributes.
           attrs[i].Value = Marshal.AllocHGlobal(attrs[i].ValueLength);
@@ -994,7 +1000,7 @@ namespace Pkcs11 {
         nativePtr = IntPtr.Zero;
         nativePtr = ToNativeArray(attrs);
         er = getAttributeValue(session, objectHandle, nativePtr, attrCount);
-        CheckResult(er, "C_GetAttributeValue");
+        if (er != 17) CheckResult(er, "C_GetAttributeValue");
         return FromNativeArray(nativePtr, attrs.Length);
       } finally {
         if (nativePtr != IntPtr.Zero) {
