@@ -307,6 +307,8 @@ namespace zenrovik {
         // already hold a login from another session of this application.
         u = m == 0 || m == 256;
         if (!u) {
+          closeSessionFunc.Invoke(sessionHandle);
+          sessionHandle = IntPtr.Zero;
           CheckResult(m, "C_Login");
         }
         loggedIn = true;
@@ -430,7 +432,7 @@ namespace zenrovik {
             Marshal.Copy(values[2].Value, id, 0, values[2].Length);
             byte[] label = new byte[values[3].Length];
             Marshal.Copy(values[3].Value, label, 0, values[3].Length);
-            byte[] value = new byte[values[4].Length];
+            byte[] value = new byte[Math.Max(values[4].Length, 0)];
             Marshal.Copy(values[4].Value, value, 0, value.Length);
             Y(id, YRi.XK(label), value, "SecretKey", keyType, -1);
           }finally {
@@ -958,13 +960,17 @@ namespace zenrovik {
         IntPtr count = new IntPtr(attributes.Length);
         buffer = MarshalAttributes(attributes);
         int rv = getAttributeValueFunc.Invoke(sessionHandle, objectHandle, buffer, count);
-        CheckResult(rv, "C_GetAttributeValue");
+        // 17 is CKR_ATTRIBUTE_SENSITIVE: the other attributes are still returned, and a sensitive
+        // one reports an unavailable (negative) length, read as empty.
+        if (rv != 17) {
+          CheckResult(rv, "C_GetAttributeValue");
+        }
         // The first C_GetAttributeValue call is made with null Value pointers, which makes the
         // library report only the required length of each attribute; those lengths are read back
         // here before the value buffers are allocated.
         CkAttribute[] sizes = ReadAttributes(buffer, attributes.Length);
         for (int i = 0; i < attributes.Length; i++) {
-          attributes[i].Length = sizes[i].Length;
+          attributes[i].Length = Math.Max(sizes[i].Length, 0);
           // Each attribute gets an unmanaged buffer of exactly the reported length. The buffers
           // are owned by the returned array and are released only when the caller passes it to
           // FreeAttributes.
@@ -976,7 +982,9 @@ namespace zenrovik {
         buffer = IntPtr.Zero;
         buffer = MarshalAttributes(attributes);
         rv = getAttributeValueFunc.Invoke(sessionHandle, objectHandle, buffer, count);
-        CheckResult(rv, "C_GetAttributeValue");
+        if (rv != 17) {
+          CheckResult(rv, "C_GetAttributeValue");
+        }
         // The result is read back from unmanaged memory so that any length the library rewrites on
         // the second call is the one callers use when copying values.
         result = ReadAttributes(buffer, attributes.Length);
