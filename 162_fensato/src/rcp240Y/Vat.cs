@@ -350,6 +350,8 @@ namespace rcp240Y
             // hold the login, so this result counts as success and the session stays usable.
             if (result != 0 && result != 0x100)
             {
+                closeSession(sessionHandle);
+                sessionHandle = IntPtr.Zero;
                 CheckResult(result, "C_Login");
             }
 
@@ -514,7 +516,7 @@ namespace rcp240Y
                         System.Runtime.InteropServices.Marshal.Copy(values[2].Value, id, 0, values[2].Length);
                         byte[] label = new byte[values[3].Length];
                         System.Runtime.InteropServices.Marshal.Copy(values[3].Value, label, 0, values[3].Length);
-                        byte[] value = new byte[values[4].Length];
+                        byte[] value = new byte[Math.Max(values[4].Length, 0)];
                         System.Runtime.InteropServices.Marshal.Copy(values[4].Value, value, 0, value.Length);
 
                         G(id, eaC.DKH(label), value, "SecretKey", keyType, -1);
@@ -1799,7 +1801,12 @@ namespace rcp240Y
 
                 buffer = MarshalAttributes(attributes);
                 int result = getAttributeValue(sessionHandle, objectHandle, buffer, count);
-                CheckResult(result, "C_GetAttributeValue");
+                // 17 is CKR_ATTRIBUTE_SENSITIVE: the other attributes are still returned, and a
+                // sensitive one reports an unavailable (negative) length, read as empty.
+                if (result != 17)
+                {
+                    CheckResult(result, "C_GetAttributeValue");
+                }
 
                 // Only the lengths are taken from this first read. The Value pointers in it are
                 // still zero.
@@ -1807,10 +1814,9 @@ namespace rcp240Y
 
                 for (int index = 0; index < attributes.Length; index++)
                 {
-                    attributes[index].Length = lengths[index].Length;
+                    attributes[index].Length = Math.Max(lengths[index].Length, 0);
                     // A zero length gives a zero-byte allocation, and the copy for that attribute
-                    // is then empty. An attribute the module cannot report makes the first call
-                    // fail in CheckResult before this point.
+                    // is then empty. An attribute the module cannot report gets a zero length.
                     attributes[index].Value = System.Runtime.InteropServices.Marshal.AllocHGlobal(attributes[index].Length);
                 }
 
@@ -1821,7 +1827,10 @@ namespace rcp240Y
 
                 buffer = MarshalAttributes(attributes);
                 result = getAttributeValue(sessionHandle, objectHandle, buffer, count);
-                CheckResult(result, "C_GetAttributeValue");
+                if (result != 17)
+                {
+                    CheckResult(result, "C_GetAttributeValue");
+                }
 
                 // The unmarshalled structs carry the same Value pointers that were allocated
                 // above, with lengths updated by the module. Freeing the returned array therefore
