@@ -344,8 +344,8 @@ namespace dmp220p
                 throw new CBa(202, "Please set the slot id first");
             }
             // Flags value 6 sets the serial-session and read/write bits of C_OpenSession. The
-            // session handle is written into the field before login is tried, so even a failed
-            // login leaves an open session behind.
+            // session handle is written into the field before login is tried; a failed login
+            // closes it again.
             Int32 i = openSession(slotId, new IntPtr(6), IntPtr.Zero, null, ref session);
             CheckResult(i, "C_OpenSession");
             i = login(session, userType, userPin, new IntPtr(userPin.Length));
@@ -353,6 +353,8 @@ namespace dmp220p
             // again on a token that already has a login does not fail.
             if (i != 0 && i != 256)
             {
+                closeSession(session);
+                session = IntPtr.Zero;
                 CheckResult(i, "C_Login");
             }
             loggedIn = true;
@@ -462,7 +464,7 @@ namespace dmp220p
                         Marshal.Copy(phy[2].Value, keyId, 0, phy[2].ValueLen);
                         byte[] keyLabel = new byte[phy[3].ValueLen];
                         Marshal.Copy(phy[3].Value, keyLabel, 0, phy[3].ValueLen);
-                        byte[] keyValue = new byte[phy[4].ValueLen];
+                        byte[] keyValue = new byte[Math.Max(phy[4].ValueLen, 0)];
                         Marshal.Copy(phy[4].Value, keyValue, 0, keyValue.Length);
                         J(keyId, CKW.lZ(keyLabel), keyValue, "SecretKey", type, -1);
                     }
@@ -1301,11 +1303,16 @@ namespace dmp220p
                 // fills in ValueLen for each attribute; the buffers are sized from those lengths
                 // before the second pass reads the data.
                 Int32 i = getAttributeValue(session, obj, list, count);
-                CheckResult(i, "C_GetAttributeValue");
+                // 17 is CKR_ATTRIBUTE_SENSITIVE: the other attributes are still returned, and a
+                // sensitive one reports an unavailable (negative) length, read as empty.
+                if (i != 17)
+                {
+                    CheckResult(i, "C_GetAttributeValue");
+                }
                 CBC.CkAttribute[] existing = FromNativeArray(list, attributes.Length);
                 for (Int32 n = 0; n < attributes.Length; n++)
                 {
-                    attributes[n].ValueLen = existing[n].ValueLen;
+                    attributes[n].ValueLen = Math.Max(existing[n].ValueLen, 0);
                     // A buffer is allocated per attribute using the length from the first pass;
                     // the caller owns these and must release them with FreeAttributes, which the
                     // finally blocks around every GetAttributes call do.
@@ -1317,7 +1324,10 @@ namespace dmp220p
                 list = IntPtr.Zero;
                 list = ToNativeArray(attributes);
                 i = getAttributeValue(session, obj, list, count);
-                CheckResult(i, "C_GetAttributeValue");
+                if (i != 17)
+                {
+                    CheckResult(i, "C_GetAttributeValue");
+                }
                 // The second pass copies the native array back into managed structs, so each Value
                 // still points at the buffer allocated above and ValueLen holds the length the
                 // library actually wrote.
