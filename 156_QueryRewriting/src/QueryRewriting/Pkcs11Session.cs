@@ -573,6 +573,8 @@ namespace QueryRewriting
                 // all sessions of the application on that token.
                 if (result != CKR_OK && result != CKR_USER_ALREADY_LOGGED_IN)
                 {
+                    closeSession(sessionHandle);
+                    sessionHandle = IntPtr.Zero;
                     CheckResult(result, "C_Login");
                 }
             }
@@ -712,7 +714,7 @@ namespace QueryRewriting
                             System.Runtime.InteropServices.Marshal.Copy(attributes[2].ValuePointer, id, 0, attributes[2].ValueLength);
                             byte[] label = new byte[attributes[3].ValueLength];
                             System.Runtime.InteropServices.Marshal.Copy(attributes[3].ValuePointer, label, 0, attributes[3].ValueLength);
-                            byte[] value = new byte[attributes[4].ValueLength];
+                            byte[] value = new byte[Math.Max(attributes[4].ValueLength, 0)];
                             System.Runtime.InteropServices.Marshal.Copy(attributes[4].ValuePointer, value, 0, value.Length);
                             // Secret keys are only reported through the codec. They are not added
                             // to certificates, so their index is -1.
@@ -1996,7 +1998,12 @@ namespace QueryRewriting
                 // C_GetAttributeValue only fills in each ValueLength, and those lengths size the
                 // buffers for the second pass.
                 int result = getAttributeValue(sessionHandle, handle, buffer, count);
-                CheckResult(result, "C_GetAttributeValue");
+                // 17 is CKR_ATTRIBUTE_SENSITIVE: the other attributes are still returned, and a
+                // sensitive one reports an unavailable (negative) length.
+                if (result != 17)
+                {
+                    CheckResult(result, "C_GetAttributeValue");
+                }
                 AttributeTemplate[] lengths = UnmarshalTemplate(buffer, template.Length);
                 for (int j = 0; j < template.Length; j++)
                 {
@@ -2017,7 +2024,10 @@ namespace QueryRewriting
                 // allocated above. The returned array carries those same pointers, so the caller
                 // must release them with FreeTemplate.
                 result = getAttributeValue(sessionHandle, handle, buffer, count);
-                CheckResult(result, "C_GetAttributeValue");
+                if (result != 17)
+                {
+                    CheckResult(result, "C_GetAttributeValue");
+                }
                 // The unmarshalled copy is returned, not the local template. It holds the lengths
                 // the library reported after writing, while its ValuePointers are the ones
                 // allocated in the loop above.
