@@ -1508,6 +1508,10 @@ namespace ConnectionProperties
 			if (userName.Length == 0 || password.Length == 0)
 			{
 				authorizationHeader = "";
+				if (userName.Length == 0)
+				{
+					return;
+				}
 			}
 
 			switch (this.authMethod)
