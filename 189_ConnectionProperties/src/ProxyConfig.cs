@@ -325,13 +325,16 @@ namespace ConnectionProperties {
 		}
 
 		/// <summary>
-		/// Basic credentials are rebuilt on every change to the user name or password, even if one
-		/// of them is empty. For other methods the value is cleared only when a credential is
-		/// missing.
+		/// Basic credentials are rebuilt on every change to the user name or password. A missing
+		/// credential clears the value first; without a user name no Basic value is built, and a
+		/// user name with an empty password gives "user:".
 		/// </summary>
 		private void UpdateAuthorization() {
 			if (userName.Length == 0 || password.Length == 0) {
 				AuthorizationValue = "";
+				if (userName.Length == 0) {
+					return;
+				}
 			}
 
 			if (authMethod == 0) {
