@@ -454,10 +454,13 @@ namespace DataProvider {
         }
 
         private void UpdateAuthorization() {
-            // An empty user name or password clears the value. Basic is still built afterwards, so
-            // Basic always gets a header, even one with an empty credential part.
+            // An empty user name or password clears the value. Without a user name no header is
+            // built; a user name with an empty password still gives Basic "user:".
             if (userName.Length == 0 || password.Length == 0) {
                 this.authorizationValue = "";
+                if (userName.Length == 0) {
+                    return;
+                }
             }
             switch (authScheme) {
             case Basic:
