@@ -55,7 +55,7 @@ namespace QueryRewriting
 		{
 			if (currentStep == BindingContext.Assignment)
 			{
-				if (reference is NamedExpression && !reference.IsComputed())
+				if (reference is NamedExpression && !reference.IsComputed() && parameters != null)
 				{
 					LiteralValue value = reference.GetValueType();
 					LiteralKind kind = value.r();
