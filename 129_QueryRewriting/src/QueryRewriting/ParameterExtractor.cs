@@ -63,7 +63,7 @@ namespace QueryRewriting
         protected override ColumnReference2 RewriteTableSource(ColumnReference2 column)
         {
             // Only assigned values are turned into parameters; distinct references are skipped.
-            if (CurrentPhase == NodeKind.Assignment && column is ColumnReference && !column.IsDistinct())
+            if (CurrentPhase == NodeKind.Assignment && column is ColumnReference && !column.IsDistinct() && parameters != null)
             {
                 ConstantInfo constant = column.GetResultType();
                 LiteralKind kind = constant.GetKind();
