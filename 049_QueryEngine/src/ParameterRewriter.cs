@@ -36,7 +36,7 @@ namespace QueryEngine {
 		protected override ColumnBase Rewrite(ColumnBase expression) {
 			ColumnCollection2 columns = null;
 			if (currentPhase == ResolveMode.Parameterize) {
-				if (expression is ResultColumn && !expression.HasSubquery()) {
+				if (expression is ResultColumn && !expression.HasSubquery() && this.parameters != null) {
 					ColumnMeta meta = expression.GetMeta();
 					var kind = meta.GetValueKind();
 					// Null literals are left inline, since no parameter type can be derived from
