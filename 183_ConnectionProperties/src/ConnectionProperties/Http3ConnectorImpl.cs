@@ -1045,8 +1045,11 @@ protected internal override void EncodeFields()
 {
 VarIntBuffer output = new VarIntBuffer();
 output.D(this.pushId);
-output.M(this.encodedFieldSection);
-StorePayload(output.M());
+byte[] head = output.M();
+byte[] all = new byte[head.Length + this.encodedFieldSection.Length];
+System.Buffer.BlockCopy(head, 0, all, 0, head.Length);
+System.Buffer.BlockCopy(this.encodedFieldSection, 0, all, head.Length, this.encodedFieldSection.Length);
+StorePayload(all);
 }
 
 protected internal override void DecodeFields()
