@@ -25,10 +25,13 @@ namespace ConnectionProperties
 		{
 			FrameBuffer iee = new FrameBuffer();
 			iee.WriteVarInt(pushId);
-			// This writes a length prefix before the field section, while DeserializePayload reads
-			// the rest of the payload without one.
-			iee.WriteLengthPrefixed(encodedFieldSection);
-			SetPayload(iee.F());
+			// The field section follows the push id without a length prefix, as
+			// DeserializePayload reads it.
+			byte[] head = iee.F();
+			byte[] all = new byte[head.Length + encodedFieldSection.Length];
+			System.Buffer.BlockCopy(head, 0, all, 0, head.Length);
+			System.Buffer.BlockCopy(encodedFieldSection, 0, all, head.Length, encodedFieldSection.Length);
+			SetPayload(all);
 		}
 
 		protected internal override void DeserializePayload()
