@@ -357,7 +357,7 @@ namespace DataProvider
         {
             PacketBuffer3 stream = new PacketBuffer3();
             stream.WriteVarInt(this.pushId);
-            stream.WriteLengthPrefixed(this.encodedFieldSection);
+            stream.Append(this.encodedFieldSection);
 
             SetPayload(stream.ToArray());
         }
