@@ -894,8 +894,7 @@ namespace QueryRewriting
 
 		/// <summary>
 		/// In the RestrictionFilter, catalog and schema checks start switched on. Each one is
-		/// switched off only when it is not allowed and is listed among the restricted names. This
-		/// logic is kept exactly as written.
+		/// switched off when it is allowed or is not listed among the restricted names.
 		/// </summary>
 		protected internal void ApplySchemaRestrictions()
 		{
@@ -909,11 +908,11 @@ namespace QueryRewriting
 				if (CurrentQuery != null && CurrentQuery.j() != null && (!flag || !flag2))
 				{
 					RestrictionFilter p = new RestrictionFilter(Context);
-					if (!flag && StringUtil.nU(array, "catalog"))
+					if (flag || !StringUtil.nU(array, "catalog"))
 					{
 						p.SetCatalogRestricted(false);
 					}
-					if (!flag2 && StringUtil.nU(array, "schema"))
+					if (flag2 || !StringUtil.nU(array, "schema"))
 					{
 						p.SetSchemaRestricted(false);
 					}
@@ -1102,7 +1101,7 @@ namespace QueryRewriting
 			for (int i = 0; i < a.j(); i++)
 			{
 				DbParameter2 parameter = ((ColumnCollection<DbParameter2>)a).N(i);
-				if (parameter == null)
+				if (parameter == null || parameter.N() == null)
 				{
 					continue;
 				}
