@@ -1153,13 +1153,13 @@ namespace QueryRewriting
                             }
 
                             QueryExecutor2.SchemaNameFilter filter = new QueryExecutor2.SchemaNameFilter(session);
-                            bool skipCatalog = !catalogOption && StringUtil2.Contains(scope, "catalog");
+                            bool skipCatalog = catalogOption || !StringUtil2.Contains(scope, "catalog");
                             if (skipCatalog)
                             {
                                 filter.SetCheckCatalog(false);
                             }
 
-                            bool skipSchema = !schemaOption && StringUtil2.Contains(scope, "schema");
+                            bool skipSchema = schemaOption || !StringUtil2.Contains(scope, "schema");
                             if (skipSchema)
                             {
                                 filter.SetCheckSchema(false);
@@ -1395,7 +1395,7 @@ namespace QueryRewriting
             for (int index = 0; index < parameters.Count(); index++)
             {
                 BindParameter parameter = parameters.GetAt(index);
-                if (parameter == null)
+                if (parameter == null || parameter.GetName() == null)
                 {
                     continue;
                 }
