@@ -168,7 +168,7 @@ namespace rvp220H {
                     this.YR();
                     this.YQ();
                     CeX command = new CeX(this.k, this.E, null, null);
-                    this.M = provider.ch(command);
+                    this.M = this.tk(provider, command);
                     this.M.wG(this.l());
                     this.eff = provider.cw(this.M);
                 }
@@ -720,7 +720,7 @@ namespace rvp220H {
         private CSZ FindParameter(Cel parameters, string name) {
             for (int index = 0; index < parameters.J(); ++index) {
                 CSZ parameter = parameters.Gd(index);
-                if (parameter == null) {
+                if (parameter == null || parameter.u() == null) {
                     continue;
                 }
                 // A leading "@" is ignored on both sides, so "@id" matches "id".
