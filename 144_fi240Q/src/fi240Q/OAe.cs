@@ -912,7 +912,7 @@ namespace fi240Q
 			for (int index = 0; index < parameters.B(); index++)
 			{
 				FhW parameter = parameters.Q(index);
-				if (parameter == null)
+				if (parameter == null || parameter.Q() == null)
 				{
 					continue;
 				}
