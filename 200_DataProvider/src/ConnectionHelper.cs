@@ -798,7 +798,7 @@ namespace DataProvider {
         public static TypedValue FindParameterForColumn(TypedValueList parameters, String name) {
             for (int i = 0; i < parameters.E(); i++) {
                 TypedValue candidate = parameters.p(i);
-                if (candidate == null) {
+                if (candidate == null || candidate.GetText() == null) {
                     continue;
                 }
                 int nameOffset = name.StartsWith("@") ? 1 : 0;
