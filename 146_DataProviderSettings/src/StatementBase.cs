@@ -759,7 +759,7 @@ namespace DataProviderSettings
 			for (int e = 0; e < a.Count(); e++)
 			{
 				ColumnValue g = a.Get(e);
-				if (g == null)
+				if (g == null || g.GetName() == null)
 				{
 					continue;
 				}
