@@ -661,7 +661,7 @@ namespace dwo240f {
     public static DJM m(DJu parameters, string name) {
       for (int i = 0; i < parameters.v(); i++) {
         DJM parameter = parameters.e(i);
-        if (parameter != null) {
+        if (parameter != null && parameter.o() != null) {
           int nameStart = name.StartsWith("@") ? 1 : 0;
           string parameterName = parameter.o();
           int parameterStart = parameterName.StartsWith("@") ? 1 : 0;
