@@ -926,7 +926,7 @@ namespace QueryEngine
 			// Find the correct column.
 			for (Int32 paramIndex = 0; (paramIndex < parameters.GetCount()); paramIndex++) {
 				IParameterItem actualColumn = parameters.GetAt(paramIndex);
-				if (actualColumn == null) {
+				if (actualColumn == null || actualColumn.GetName() == null) {
 					continue;
 				}
 				Int32 testNameOffset = name.StartsWith("@") ? 1 : 0;
