@@ -1015,7 +1015,7 @@ namespace Archiving
             for (int h = 0; h < a.L(); h++)
             {
                 CommandParameter o = a.w(h);
-                if (o == null)
+                if (o == null || o.e() == null)
                 {
                     continue;
                 }
