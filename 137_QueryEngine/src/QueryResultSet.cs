@@ -509,6 +509,7 @@ namespace QueryEngine
 			rows = (ItemList<IDocumentNode>)state;
 			columnInfos = null;
 			BuildColumnInfos();
+			base.RestoreState(null);
 			MoveToRow(-1);
 		}
 
@@ -780,6 +781,7 @@ namespace QueryEngine
 		internal override void Rebind(object state)
 		{
 			batch = (IBatchInfo)state;
+			base.RestoreState(null);
 			MoveToRow(-1);
 		}
 	}
