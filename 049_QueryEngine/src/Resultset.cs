@@ -573,6 +573,7 @@ namespace QueryEngine
 			rows = (TypedList<ColumnSpec2>)source;
 			columnMaps = null;
 			BuildColumnMaps();
+			base.RestoreState(null);
 			SeekRow(-1);
 		}
 
@@ -849,6 +850,7 @@ namespace QueryEngine
 		internal override void SetSource(object source)
 		{
 			grid = (StringGrid)source;
+			base.RestoreState(null);
 			SeekRow(-1);
 		}
 	}
