@@ -696,6 +696,7 @@ namespace QueryRewriting {
 				this.records.Reset();
 			}
 			this.records = (IRecordSource)obj;
+			base.RestoreState(null);
 			base.Seek(-1);
 		}
 
@@ -1163,6 +1164,7 @@ namespace QueryRewriting {
 			this.BuildColumnInfos();
 			// Replacing the rows rebuilds the column positions from the new first row and moves
 			// back before the first row.
+			base.RestoreState(null);
 			this.Seek(-1);
 		}
 
