@@ -34,6 +34,7 @@ namespace QueryRewriting {
 			rows = (ValueList<IStringList>)cache;
 			mappings = null;
 			this.BuildColumnMappings();
+			base.RestoreState(null);
 			this.SetPosition(-1);
 		}
 
