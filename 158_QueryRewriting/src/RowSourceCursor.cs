@@ -42,6 +42,7 @@ namespace QueryRewriting {
 				this.source.yy();
 			}
 			this.source = (IObjectSource)cache;
+			base.RestoreState(null);
 			this.SetPosition(-1);
 		}
 	}
