@@ -33,6 +33,7 @@ internal sealed class SourceResultSet: ResultSetBase {
             rowSet.Close ();
         }
         rowSet = (IRowSet)obj;
+        base.RestoreState ( null );
         this.Seek ( -1 );
     }
 }
