@@ -45,6 +45,7 @@ internal sealed class SchemaResultSet: ResultSetBase {
         rows = (RecordList2<AttributeCollection2>) obj;
         columnMaps = null;
         this.BuildColumnMap ();
+        base.RestoreState ( null );
         this.Seek ( -1 );
     }
 
