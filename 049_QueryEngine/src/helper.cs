@@ -702,10 +702,9 @@ namespace QueryEngine {
                     this.rewritten = true;
                 }
                 // In detect-only mode the query tree is left unchanged and only the flag read by
-                // HasChanged is set; once any field has expanded in this call, the flag stays
-                // true.
+                // HasChanged is set; once any field has expanded, the flag stays true.
                 if (detectOnly) {
-                    this.hasNestedViews = this.rewritten;
+                    this.hasNestedViews = this.hasNestedViews || this.rewritten;
                     return field;
                 }
                 return current;
@@ -739,6 +738,11 @@ namespace QueryEngine {
                     // query; the new column then points at the table by its alias, so the expanded
                     // subquery must keep the alias the field had before.
                     if (original != table && table.HasNestedQuery()) {
+                        if (detectOnly) {
+                            this.rewritten = true;
+                            this.hasNestedViews = true;
+                            return base.Rewrite(column);
+                        }
                         if (column is ColumnProjection) {
                             return new ColumnProjection(new QueryField(table.GetAlias()));
                         }
