@@ -53,7 +53,7 @@ namespace Archiving {
         }
         // In detect-only mode the statement is left unchanged and only the finding is recorded.
         if (detectOnly) {
-          nestedViewFound = changed;
+          nestedViewFound = nestedViewFound || changed;
           return name;
         }
         return expanded;
@@ -79,6 +79,11 @@ namespace Archiving {
             table = item.ExpandNestedQuery(table, force);
           }
           if (original != table && table.IsNestedQuery()) {
+            if (detectOnly) {
+              changed = true;
+              nestedViewFound = true;
+              return base.RewriteSource(clause);
+            }
             string alias = table.GetAlias();
             ObjectName aliasName = ObjectName.FromName(alias).Build();
             if (clause is ArgumentPlaceholder) {
