@@ -56,7 +56,7 @@ namespace ljo230d
 				if (onlyCheck)
 				{
 					// In check mode the query is left unchanged and only the flag is recorded.
-					this.containsViews = this.replaced;
+					this.containsViews = this.containsViews || this.replaced;
 					result = column;
 					return result;
 				}
@@ -99,6 +99,12 @@ namespace ljo230d
 					bool expanded = !object.ReferenceEquals(original, column) && column.ey();
 					if (expanded)
 					{
+						if (this.checkOnly)
+						{
+							this.replaced = true;
+							this.containsViews = true;
+							return base.Ey(expression);
+						}
 						bool isCoW = expression is CoW;
 						if (isCoW)
 						{
