@@ -932,14 +932,16 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Resets the per-pass fields. errorsByCode and annotations are never cleared, so their
-		/// contents carry over between calls on the same instance.
+		/// Resets the per-pass fields. errorsByCode and annotations start empty for each call on
+		/// the same instance.
 		/// </summary>
 		private ITransactionState Validate(DbRequest request)
 		{
 			Request = request;
 			result = new ValidationResult((EvaluationMode)0);
 			flaggedItems = null;
+			errorsByCode = new SyncHashtable<IExecutionLevel, ItemList<object>>();
+			annotations = null;
 			// A request that is not of type 1, or a type-1 command with no statement, counts as
 			// fully supported (state 0). A command whose U() is null counts as unsupported.
 			if (request.W() == 1)
