@@ -98,8 +98,8 @@ namespace QueryEngine
 		private TypedList<object> deferred = null;
 
 		/// <summary>
-		/// Filled across calls and never cleared in Validate, so entries from an earlier query stay
-		/// for the next one on the same instance.
+		/// Started afresh in Validate, so entries from an earlier query do not stay for the next
+		/// one on the same instance.
 		/// </summary>
 		private SynchronizedTable<ExecutionLevel, TypedList<object>> errorsByLevel = new SynchronizedTable<ExecutionLevel, TypedList<object>>();
 
@@ -752,9 +752,11 @@ namespace QueryEngine
 		{
 			IMappingSource result;
 			this.request = c;
-			// Resets the per-run state. The error map and the annotations are not reset here.
+			// Resets the per-run state, including the error map and the annotations.
 			this.state = new ValidationState(CacheDecision.Supported);
 			this.deferred = null;
+			this.errorsByLevel = new SynchronizedTable<ExecutionLevel, TypedList<object>>();
+			this.annotations = null;
 			// Only contexts with id 1 are validated. Every other id is reported as fully
 			// supported.
 			if (c.GetId() != 1)
