@@ -766,6 +766,8 @@ namespace ExcelOnline.Settings
       Request = request;
       currentPlan = new PlanResult(PlanStatus.Supported);
       pendingItems = null;
+      issuesByKind = new ColumnIndexMap<IssueKind, IssueList<object>>();
+      formulas = null;
       if (request.GetStatementCount() == 1)
       {
         ExpressionWrapper expression = request.GetExpression();
