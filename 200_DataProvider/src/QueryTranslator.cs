@@ -928,6 +928,8 @@ namespace DataProvider
 			this.request = item;
 			this.result = new TranslationResult(PlanKind.Full);
 			this.unsupportedItems = null;
+			this.failures = new ConnectionProperties<ArgumentKind, RecordList2<object>>();
+			this.columnMappings = null;
 			if (item.GetIndex() == 1)
 			{
 				ParsedStatement statement = item.GetTarget();
