@@ -646,6 +646,8 @@ namespace ks230A {
       this.e = request;
       this.diagnostic = new PCF(XFv.Val);
       this.y = null;
+      this.bqm = new Xjj<Pzg, PjN<object>>();
+      this.formulaMessages = null;
 
       PNz query;
       Plz result;
