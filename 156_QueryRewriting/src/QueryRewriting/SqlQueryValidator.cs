@@ -694,10 +694,12 @@ namespace QueryRewriting
     private IKeyStoreSource ValidateRequest(ConnectionSource e)
     {
       this.CurrentRequest = e;
-      // State is reset on every run, but ErrorsByCode, Replacements and AggregateCalls are not
-      // reset here, so they carry over between calls on the same instance.
+      // State, ErrorsByCode and Replacements are reset on every run, but AggregateCalls is not
+      // reset here, so it carries over between calls on the same instance.
       this.ValidationState = new StateContext(ResultKind.Supported);
       this.UnsupportedNodes = null;
+      this.ErrorsByCode = new PropertyDictionary<ContextKey, ResultList<object>>();
+      this.Replacements = null;
       // Only requests of kind 1 are inspected; all others are reported Supported.
       if (e.W() == 1)
       {
