@@ -175,13 +175,16 @@ namespace QueryRewriting
 
 		public void QueueStreamWrite(long streamId, byte[] data, int offset, int length, bool fin)
 		{
-			pendingStreamId = streamId;
-			pendingData = data;
-			pendingOffset = offset;
-			pendingLength = length;
-			pendingFin = fin;
-			
-			RunAction(2);
+			lock (edu)
+			{
+				pendingStreamId = streamId;
+				pendingData = data;
+				pendingOffset = offset;
+				pendingLength = length;
+				pendingFin = fin;
+				
+				RunAction(2);
+			}
 		}
 
 		/// <summary>
@@ -557,6 +560,8 @@ namespace QueryRewriting
 							
 							if (!IsConnected())
 							{
+								StopSenderThread();
+								VOb(false);
 								throw new As4Exception(201, "Connection timeout");
 							}
 							
@@ -2265,9 +2270,16 @@ namespace QueryRewriting
 							
 							var stream = streamManager.B(streamFrame.gvz);
 							
-							stream.q(streamFrame);
-							
-							ScheduleStream(stream);
+							if (stream != null)
+							{
+								stream.q(streamFrame);
+								
+								ScheduleStream(stream);
+							}
+							else
+							{
+								LogVerbose("Discard lost frame: " + streamFrame.ToString());
+							}
 							
 							continue;
 						}
