@@ -144,12 +144,15 @@ namespace DataProvider
 
         public void QueueStreamWrite(long id, byte[] data, int offset, int length, bool fin)
         {
-            streamId = id;
-            streamPayload = data;
-            payloadOffset = offset;
-            payloadLength = length;
-            payloadFin = fin;
-            RunAction(2);
+            lock (P)
+            {
+                streamId = id;
+                streamPayload = data;
+                payloadOffset = offset;
+                payloadLength = length;
+                payloadFin = fin;
+                RunAction(2);
+            }
         }
 
         public void SendStreamDataDirect(long id, byte[] data, int offset, int length, bool fin)
@@ -391,6 +394,8 @@ namespace DataProvider
                         }
                         if (!IsEstablished())
                         {
+                            StopSenderThread();
+                            ZP(false);
                             throw new ArchiveException(201, "Connection timeout");
                         }
                         LogInfo("Connected to the remote server successfully");
