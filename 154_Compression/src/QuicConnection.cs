@@ -243,12 +243,15 @@ QueueStreamWrite(streamId, data, offset, length, false);
 
 public void QueueStreamWrite(long streamId, byte[] data, int offset, int length, bool fin)
 {
+lock(ekt)
+{
 pendingStreamId=streamId;
 pendingBuffer=data;
 pendingOffset=offset;
 pendingLength=length;
 pendingFin=fin;
 ExecuteAction(ActionSend);
+}
 }
 
 public void SendStreamDataInline(long streamId, byte[] data, int offset, int length, bool fin)
@@ -491,6 +494,8 @@ tI();
 }
 if(!IsConnected())
 {
+StopSenderThread();
+LZ(false);
 throw new PgpException(201, "Connection timeout");
 }
 LogInfo("Connected to the remote server successfully");
@@ -1719,8 +1724,15 @@ if(frame is StreamFrame)
 {
 StreamFrame streamFrame=(StreamFrame)frame;
 QuicStream stream=streams.P(streamFrame.w);
+if(stream!=null)
+{
 stream.l(streamFrame);
 ScheduleStream(stream);
+}
+else
+{
+LogVerbose("Discard lost frame: "+streamFrame.ToString());
+}
 }
 else
 {
