@@ -211,18 +211,21 @@ namespace QueryRewriting
         }
 
         /// <summary>
-        /// The arguments go through fields read by RunAction, so concurrent callers can overwrite
-        /// each other before the lock is taken.
+        /// The arguments go through fields read by RunAction; they are set under the same lock, so
+        /// concurrent callers cannot overwrite each other.
         /// </summary>
         public void QueueStreamWrite(long streamID, byte[] data, int offset, int len, bool fin)
         {
-            requestStreamId = streamID;
-            requestData = data;
-            requestOffset = offset;
-            requestLength = len;
-            requestFin = fin;
+            lock (base.x)
+            {
+                requestStreamId = streamID;
+                requestData = data;
+                requestOffset = offset;
+                requestLength = len;
+                requestFin = fin;
 
-            RunAction(ActionWrite);
+                RunAction(ActionWrite);
+            }
         }
 
         /// <summary>
@@ -574,6 +577,8 @@ namespace QueryRewriting
 
                         if (!IsConnected())
                         {
+                            StopSenderThread();
+                            doo(false);
                             throw new PgpException(201, "Connection timeout");
                         }
 
@@ -2086,10 +2091,16 @@ namespace QueryRewriting
                         {
                             StreamFrame streamFrame = (StreamFrame)frame;
                             QuicStream stream = streamManager.FindStream(streamFrame.hnb);
-                            // The stream is looked up without a null check, so its loss may arrive
-                            // only while it is still registered.
-                            stream.OnFrameLost(streamFrame);
-                            EnqueueStream(stream);
+                            // A lost frame for a stream that is no longer registered is dropped.
+                            if (stream != null)
+                            {
+                                stream.OnFrameLost(streamFrame);
+                                EnqueueStream(stream);
+                            }
+                            else
+                            {
+                                LogVerbose("Discard lost frame: " + streamFrame.ToString());
+                            }
                         }
                         else
                         {
