@@ -326,7 +326,7 @@ return rtn;
 }
 
 /* Return the same value for left and bottom column, if metadata type for both columns are the same.
- * Otherwise return the value of bottom column after passing it through the converter with the bottom column type. */
+ * Otherwise return the value of bottom column after passing it through the converter with the top column type. */
 
 private object ConvertBottomValue(int col, object bottomCol)
 {
@@ -337,9 +337,9 @@ rtn = bottomCol;
 }
 else
 {
-// Types differ, so the bottom value is formatted and then re-read with the bottom column's type
-// and store index. Rows from both sides still go out under the top column metadata.
-rtn = converter.ConvertValue(converter.FormatValue(bottomCol), rightColumns[col].GetPrecision(), rightColumns[col].GetStoreIndex());   
+// Types differ, so the bottom value is formatted and then re-read with the top column's type
+// and store index, matching the top column metadata that rows from both sides go out under.
+rtn = converter.ConvertValue(converter.FormatValue(bottomCol), leftColumns[col].GetPrecision(), leftColumns[col].GetStoreIndex());   
 }
 
 return rtn;
