@@ -409,7 +409,7 @@ namespace ks230A
 					{
 						if (a is PQS)
 						{
-							return ((du)bpt).SL(Pzj.Ioh, false);
+							return bpt is du && ((du)bpt).SL(Pzj.Ioh, false);
 						}
 						else
 						{
