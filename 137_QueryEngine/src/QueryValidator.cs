@@ -539,9 +539,9 @@ namespace QueryEngine
 			}
 			if (expression is ColumnExpr)
 			{
-				// Option 126 defaults to false when the connection does not set it. The cast
-				// throws if Context is not a DataConnection.
-				bool allowed = ((DataConnection)Context).GetOptionBool((ConnectionOption)126, false);
+				// Option 126 defaults to false when the connection does not set it, or when
+				// Context is not a DataConnection.
+				bool allowed = Context is DataConnection && ((DataConnection)Context).GetOptionBool((ConnectionOption)126, false);
 				return allowed;
 			}
 			if (expression is AliasExpr)
