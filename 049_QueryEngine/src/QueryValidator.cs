@@ -462,8 +462,8 @@ namespace QueryEngine
 				return (!(c is SchemaNode) ? false : false);
 			}
 			// Column references are pushed only when the connection setting allows it. The default
-			// is false.
-			return ((DataConnection)this.provider).Gy(SettingKey.AllowColumnReferences, false);
+			// is false, as it is when the provider is not a DataConnection.
+			return this.provider is DataConnection && ((DataConnection)this.provider).Gy(SettingKey.AllowColumnReferences, false);
 		}
 
 		/// <summary>Check if the table is supported</summary> 
