@@ -610,9 +610,8 @@ namespace DataProvider
 			}
 			if (node is ConstantWrapper)
 			{
-				// Casting here assumes the provider is a ConnectionContext whenever a constant
-				// column appears.
-				return ((ConnectionContext)this.schemaProvider).GetBoolSetting(ConnectionOption.AllowConstantColumns, false);
+				// A provider that is not a ConnectionContext does not allow constant columns.
+				return this.schemaProvider is ConnectionContext && ((ConnectionContext)this.schemaProvider).GetBoolSetting(ConnectionOption.AllowConstantColumns, false);
 			}
 			return false;
 		}
