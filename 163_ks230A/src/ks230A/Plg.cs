@@ -354,8 +354,8 @@ namespace ks230A {
       } else if (projection is PQt) {
         return true;
       } else if (projection is PQS) {
-        // Scalar projections assume the driver is a du; another driver type makes this cast throw.
-        return ((du)this.bqj).SL(Pzj.ScalarProjection, false);
+        // Scalar projections are allowed only when the driver is a du that enables them.
+        return this.bqj is du && ((du)this.bqj).SL(Pzj.ScalarProjection, false);
       } else if (projection is PNd) {
         return false;
       }
