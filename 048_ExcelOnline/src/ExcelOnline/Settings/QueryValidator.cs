@@ -328,7 +328,7 @@ namespace ExcelOnline.Settings
 			}
 			else if (entry is IFormulaExpression)
 			{
-				result = ((DataProvider2)this.Context).NK(ColumnKind.SupportsFormulas, false);
+				result = this.Context is DataProvider2 && ((DataProvider2)this.Context).NK(ColumnKind.SupportsFormulas, false);
 			}
 			else if (entry is IRawExpression)
 			{
