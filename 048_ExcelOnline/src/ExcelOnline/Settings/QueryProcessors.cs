@@ -412,9 +412,9 @@ namespace ExcelOnline.Settings
       }
       else if (column is IFormulaExpression)
       {
-        // The cast requires a DataProvider2. Formulas count as supported only when the provider
-        // enables them, and the default is false.
-        allowed = ((DataProvider2)Provider).GetBoolean(ColumnKind.SupportsFormulas, false);
+        // Formulas count as supported only when the provider is a DataProvider2 that enables
+        // them, and the default is false.
+        allowed = Provider is DataProvider2 && ((DataProvider2)Provider).GetBoolean(ColumnKind.SupportsFormulas, false);
       }
       else if (column is IRawExpression)
       {
