@@ -432,9 +432,8 @@ namespace QueryEngine
 			}
 			if (column is ColumnReference2)
 			{
-				// Casts Context without a type check, so this branch assumes the context is a
-				// DataConnection.
-				return ((DataConnection)(Context)).GetBoolean(SettingKey.SupportsColumnReferences, false);
+				// A context that is not a DataConnection does not support column references.
+				return Context is DataConnection && ((DataConnection)(Context)).GetBoolean(SettingKey.SupportsColumnReferences, false);
 			}
 			return false;
 		}
