@@ -32,6 +32,9 @@ namespace dwo240f
     {
       bool succeeded = false;
       gOY.cb call = (gOY.cb)request.EX();
+      // Each call starts with a full budget of retries and no error from an earlier call.
+      this.attempt = 0;
+      this.lastError = null;
       while (this.attempt < maxAttempts)
       {
         Er retryError = null;
@@ -64,6 +67,8 @@ namespace dwo240f
             // instead of being retried.
             this.Execute(call);
             authRetries++;
+            succeeded = true;
+            break;
           }
           else
           {
