@@ -1083,6 +1083,10 @@ namespace Archiving
 
 			iVq operation = (iVq) context.NS();
 
+			// Each call starts with a full budget of attempts and no error from an earlier call.
+			attempt = 0;
+			lastError = null;
+
 			while (attempt < maxAttempts)
 			{
 				LogException error = null;
@@ -1121,6 +1125,8 @@ namespace Archiving
 
 							RunOperation(operation);
 							authRetries++;
+							result = true;
+							break;
 						}
 						else
 						{
