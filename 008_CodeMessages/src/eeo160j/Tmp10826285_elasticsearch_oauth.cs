@@ -128,7 +128,7 @@ namespace eeo160j
             {
                 if (a != null)
                 {
-                    a.Dv();
+                    return a.DM();
                 }
             }
             catch (Fa)
