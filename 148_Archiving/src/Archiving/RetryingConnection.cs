@@ -133,7 +133,7 @@ namespace Archiving {
       Authenticate(AuthRequestMode.Default);
       try {
         if (inner != null) {
-          inner.Rollback();
+          return inner.ExecuteUpdate();
         }
       } catch (LogException ex) {
         if (ShouldRetry(ex)) {
