@@ -137,7 +137,7 @@ namespace QueryRewriting {
             AuthenticateWithMode(ActionKind.Metadata);
             try {
                 if (this.inner != null) {
-                    this.inner.Unlock();
+                    return this.inner.GetVersion();
                 }
             } catch (LogException error) {
                 if (ShouldRetry(error)) {
