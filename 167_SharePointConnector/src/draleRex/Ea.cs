@@ -125,7 +125,8 @@ namespace draleRex {
 			try {
 				bool hasConnection = this.avv != null;
 				if (hasConnection) {
-					this.avv.Ov();
+					result = this.avv.Oj();
+					return result;
 				}
 			} catch (Kt ex) {
 				bool canRetry = this.GetInitiateMode() != 0;
