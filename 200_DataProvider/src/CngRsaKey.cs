@@ -267,6 +267,9 @@ namespace DataProvider {
                 secondPrimeLength = (int)StringHelper.ToUInt32(array, offset, 4);
                 offset += 4;
             }
+            else {
+                offset += 8;
+            }
 
             parameters.Exponent = new byte[exponentLength];
             Array.Copy(array, offset, parameters.Exponent, 0, exponentLength);
