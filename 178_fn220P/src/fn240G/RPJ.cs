@@ -288,6 +288,10 @@ namespace fn240G
                 primeQLength = (int)ARH.lw(buf, offset, 4);
                 offset += 4;
             }
+            else
+            {
+                offset += 8;
+            }
             parameters.Exponent = new byte[exponentLength];
             System.Array.Copy(buf, offset, parameters.Exponent, 0, exponentLength);
             offset += exponentLength;
