@@ -370,9 +370,8 @@ namespace dwo240f
                         }
 
                         string lastCatalog = null, lastSchema = null, lastTable = null;
-                        // This loop reads columns without a null check, so it needs a non-null
-                        // column list whenever OnUse generation is enabled.
-                        foreach (DDW item in columns)
+                        // A null column list is read as empty, so no schema file is written for it.
+                        foreach (DDW item in columns ?? new DDW[0])
                         {
                             // Schema files are written once per run of rows sharing the same
                             // catalog, schema and table, so this only avoids duplicates when the
