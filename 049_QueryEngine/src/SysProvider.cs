@@ -241,8 +241,8 @@ namespace QueryEngine {
               string lastQualifier = null;
               string lastSchema = null;
               // columns can be null here when neither the script nor the fallback produced a
-              // result, and this loop does not test for it.
-              foreach (ColumnMetadata column in columns) {
+              // result; that is read as an empty list.
+              foreach (ColumnMetadata column in columns ?? new ColumnMetadata[0]) {
                 if (!(StringUtil.AreEqual(lastSchema, column.GetSchemaName()) && StringUtil.AreEqual(lastQualifier, column.GetQualifier()) && StringUtil.AreEqual(lastName, column.GetName()))) {
                   CreateSchemaFile(column.GetName(), column.GetQualifier(), column.GetSchemaName());
                   lastName = column.GetName();
