@@ -297,8 +297,8 @@ namespace App.Networking
                             v().a();
                             flag = true;
                         }
-                        // A null table means columns for every table. array must then be non-null,
-                        // or the loop throws.
+                        // A null table means columns for every table. A null array is read as
+                        // empty.
                         if (table == null)
                         {
                             string lastCatalog = null;
@@ -308,7 +308,7 @@ namespace App.Networking
                             // schema or catalog from the previous row creates a new file, so one
                             // file is made per run of rows. For example, rows for A, A, B, A
                             // create files for A, B, A.
-                            ColumnInfo[] array2 = array;
+                            ColumnInfo[] array2 = array ?? new ColumnInfo[0];
                             for (int i = 0; i < array2.Length; i++)
                             {
                                 ColumnInfo column = array2[i];
