@@ -69,9 +69,14 @@ namespace DataProvider
 			}
 			else if (statement is CompoundSource)
 			{
-				// For a compound query only the left branch is expanded, and the returned tree
-				// holds only that branch.
-				result = QueryRewriter.ExpandWildcards(((CompoundSource)statement).GetLeft(), resultSet);
+				// For a compound query both branches are expanded and combined again.
+				CompoundSource compound = (CompoundSource)statement;
+				SelectStatement left = QueryRewriter.ExpandWildcards(compound.GetLeft(), resultSet);
+				SelectStatement right = QueryRewriter.ExpandWildcards(compound.GetRight(), resultSet);
+				CompoundSource rewritten = new CompoundSource(left, ((ColumnSchemaRow)compound).d());
+				rewritten.SetTableRef(compound.GetTableRef());
+				rewritten.SetRight(right);
+				result = rewritten;
 			}
 			else
 			{
