@@ -32,9 +32,15 @@ private static JobHandle ApplySecurity(JobHandle query, Result policy) {
 if (query == null || !NeedsRewrite(query)) {
 return query;
 }
-// For a pair, only the first branch (n) is rewritten and its result alone is returned.
+// For a pair, both branches are rewritten and combined again with the pair's operator (I).
 if (query is ColumnPair) {
-return ApplySecurity(((ColumnPair)query).n(), policy);
+ColumnPair pair = (ColumnPair)query;
+JobHandle left = ApplySecurity(pair.n(), policy);
+JobHandle right = ApplySecurity(pair.k(), policy);
+ColumnPair rewrittenPair = new ColumnPair(left, pair.GetDialect());
+rewrittenPair.k(pair.I());
+rewrittenPair.H(right);
+return rewrittenPair;
 }
 
 Builder select = (Builder)query;
