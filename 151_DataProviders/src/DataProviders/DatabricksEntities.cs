@@ -349,11 +349,16 @@ namespace DataProviders
 			{
 				return query;
 			}
-			// For a compound query only the inner branch is expanded and returned; the outer
-			// branch is not part of the result.
+			// For a compound query both branches are expanded and combined again.
 			if (query is CompoundQuery)
 			{
-				return ExpandPseudoColumns(((CompoundQuery)query).GetInner(), reader);
+				CompoundQuery compound = (CompoundQuery)query;
+				QueryNode inner = ExpandPseudoColumns(compound.GetInner(), reader);
+				QueryNode outer = ExpandPseudoColumns(compound.GetOuter(), reader);
+				CompoundQuery expanded = new CompoundQuery(inner, compound.IsExpandable());
+				expanded.SetMode(compound.GetMode());
+				expanded.SetInner(outer);
+				return expanded;
 			}
 			QueryScope scope = (QueryScope)query;
 			ExprList<ExprNode> columns = new ExprList<ExprNode>();
