@@ -556,9 +556,8 @@ namespace DataProviders
             if (node is InsertNode)
             {
                 ExprList<ExprNode> sources = node.GetSources();
-                // Insert values are rewritten only when the statement has no source list, that is,
-                // for a VALUES-style insert.
-                if (sources.j() == 0 && RewriteInsertValues((InsertNode)node))
+                // Insert values are rewritten whether or not the statement has a source list.
+                if (RewriteInsertValues((InsertNode)node))
                 {
                     flag = true;
                 }
