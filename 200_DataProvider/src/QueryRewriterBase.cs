@@ -645,9 +645,9 @@ namespace DataProvider
             if (node is SqlLiteralValue)
             {
                 ItemList2<SqlNode> columns = node.Ga();
-                // Literal value rows are rewritten only when the statement has no select-list
+                // Literal value rows are rewritten whether or not the statement has select-list
                 // columns.
-                if (columns.GetCount() == 0 && RewriteInsertValues((SqlLiteralValue)node))
+                if (RewriteInsertValues((SqlLiteralValue)node))
                 {
                     changed = true;
                 }
