@@ -624,12 +624,12 @@ namespace QueryRewriting
 
             if (aNode is InsertStatement)
             {
-                // Insert values are only rewritten when the statement lists no columns.
+                // Insert values are rewritten whether or not the statement lists columns.
                 ItemList<ColumnReference2> dohReplacedTable = aNode.GetColumns();
-                if (dohReplacedTable.V() == 0 && RewriteInsertValues((InsertStatement)aNode))
+                if (RewriteInsertValues((InsertStatement)aNode))
                 {
                     aReturn = true;
-                } // if (dohReplacedTable.V() == 0...
+                } // if (RewriteInsertValues...
             } // if aNode is InsertStatement...
 
             if (RewriteOutputs(aNode))
