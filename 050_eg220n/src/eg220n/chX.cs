@@ -368,9 +368,8 @@ internal abstract class chX {
     }
     if (a is EoD) {
       var p = a.Xz();
-      // Value rows are rewritten only when the statement has no table list, that is, when M() is
-      // zero.
-      if (p.M() == 0 && B((EoD)a)) {
+      // Value rows are rewritten whether or not the statement has a table list.
+      if (B((EoD)a)) {
         changeFlag = true;
       }
     }
