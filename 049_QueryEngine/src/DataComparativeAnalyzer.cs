@@ -652,7 +652,7 @@ namespace QueryEngine
             if (b is InsertStatement)
             {
                 ColumnList<ColumnBase> tableSources = b.GetTableSources();
-                if (tableSources.C() == 0 && RewriteInsertValues((InsertStatement)b))
+                if (RewriteInsertValues((InsertStatement)b))
                 {
                     isModified = true;
                 }
