@@ -517,8 +517,8 @@ namespace QueryRewriting {
 				}
 				if (node is UpdateQuery) {
 					ExpressionList<Expression2> tables = node.GetAssignments();
-					// Value rows are rewritten only when the node has no assignments.
-					if (tables.l() == 0 && RewriteValueRows((UpdateQuery)node)) {
+					// Value rows are rewritten whether or not the node has assignments.
+					if (RewriteValueRows((UpdateQuery)node)) {
 						update = true;
 					}
 				}
