@@ -16,6 +16,7 @@ private bool includeEmptyValues = false;
 protected internal string Statement;
 protected internal KeyedList<string, FieldMapping> FieldMap = new KeyedList<string, FieldMapping>();
 protected internal ItemList<FilterTerm> UnsupportedFilters = new ItemList<FilterTerm>();
+private readonly System.Collections.Generic.HashSet<string> filteredNames = new System.Collections.Generic.HashSet<string>();
 
 
 protected internal string SortExpression;
@@ -50,6 +51,7 @@ public virtual void TranslateSelect()
 {
 if (Command.pv() != null)
 {
+filteredNames.Clear();
 VisitExpression(Command.pv(), new ItemList<FieldMapping>(), false);
 }
 Statement = this.BuildStatement();
@@ -59,6 +61,7 @@ public virtual void TranslateUpdate()
 ItemList<FieldMapping> mappings = new ItemList<FieldMapping>();
 if (Command.pv() != null)
 {
+filteredNames.Clear();
 VisitExpression(Command.pv(), mappings, false);
 }
 BuildFieldMap();
@@ -74,8 +77,8 @@ public virtual void BuildFieldMap()
 CollectFields(FieldMap);
 }
 /// <summary>
-/// Collection stops at the first column without a value expression, so any columns after it are
-/// dropped. Null values are skipped unless includeEmptyValues is set.
+/// A column without a value expression is skipped, and the columns after it are still collected.
+/// Null values are skipped unless includeEmptyValues is set.
 /// </summary>
 public virtual void CollectFields(KeyedList<string, FieldMapping> fields)
 {
@@ -87,7 +90,7 @@ var column = columns.get_Current();
 ColumnInfo info = new ColumnInfo();
 if (column.pk() == null)
 {
-return;
+continue;
 }
 ConnectorUtil.K(column.pk(), info);
 if (info.H != null || (this.includeEmptyValues))
@@ -123,6 +126,7 @@ VisitList(statement.IZ());
 if (statement.pv() != null)
 {
 ItemList<FieldMapping> mappings = new ItemList<FieldMapping>();
+filteredNames.Clear();
 VisitExpression(statement.pv(), mappings, false);
 }
 if (((Payload) statement).O() != null)
@@ -240,9 +244,10 @@ public virtual bool TryAddField(ColumnDataType operation,ColumnInfo column,Colum
 
 bool added = true;
 
-// A field is added only if its column is marked filterable and lists the operator as supported.
-// The flag defaults to not filterable.
-if (!(StringHelper.hV(column.T.uL("other:filterable"), false) && ConnectorUtil.iF(column.T.uL("other:supportedoperators"), operation))) {
+// A field is added only if the condition is not negated and its column is marked filterable and
+// lists the operator as supported. The flag defaults to not filterable. A second condition on the
+// same column is left for local evaluation.
+if (negated || !(StringHelper.hV(column.T.uL("other:filterable"), false) && ConnectorUtil.iF(column.T.uL("other:supportedoperators"), operation)) || !filteredNames.Add(column.T.R().ToLower())) {
 added = false;
 } else {
 this.FieldMap.A(column.T.R().ToLower(), new FieldMapping(column.H, value.H, operation, column.T));
