@@ -26,6 +26,7 @@ namespace QueryEngine
         /// </summary>
         private bool keepMissing = false;
         protected internal ValueList<PendingFilter> Failures = new ValueList<PendingFilter>();
+        private readonly System.Collections.Generic.HashSet<string> filteredNames = new System.Collections.Generic.HashSet<string>();
 
         /// <summary>
         /// Constructor to initialize all variable internals.
@@ -76,6 +77,7 @@ namespace QueryEngine
                 ValueList<QueryParameter> v = new ValueList<QueryParameter>();
                 // Conditions go into Parameters through TryAddParameter; the list passed here is
                 // not read afterwards.
+                filteredNames.Clear();
                 this.ApplyCondition(Request.GetWhere(), v, false);
             }
 
@@ -90,6 +92,7 @@ namespace QueryEngine
             if (Request.GetWhere() != null)
             {
                 ValueList<QueryParameter> v = new ValueList<QueryParameter>();
+                filteredNames.Clear();
                 ApplyCondition(Request.GetWhere(), v, false);
             }
 
@@ -136,10 +139,10 @@ namespace QueryEngine
 
                     state = new SchemaRequestState();
 
-                    // A column with no value ends the whole loop, so later columns are not loaded.
+                    // A column with no value is skipped; later columns are still loaded.
                     if (node.GetValue() == null)
                     {
-                        return;
+                        continue;
                     }
 
                     ConnectionHelper.ResolveValue((ParameterMarker)node.GetValue(), state);
@@ -211,6 +214,7 @@ namespace QueryEngine
             if (request.GetWhere() != null)
             {
                 ValueList<QueryParameter> v = new ValueList<QueryParameter>();
+                filteredNames.Clear();
                 ApplyCondition(request.GetWhere(), v, false);
             }
 
@@ -374,16 +378,16 @@ namespace QueryEngine
         {
             bool added = true;
 
-            // A filter is accepted only when the column is marked filterable and lists the
-            // operator among its supported ones; the negated flag is not used here.
-            if (!StringHelper.ToBoolean(lhs.Table.GetAttribute("other:filterable"), false) || !ConnectionHelper.SupportsOperator(lhs.Table.GetAttribute("other:supportedoperators"), category))
+            // A filter is accepted only when it is not negated and the column is marked filterable
+            // and lists the operator among its supported ones.
+            if (negated || !StringHelper.ToBoolean(lhs.Table.GetAttribute("other:filterable"), false) || !ConnectionHelper.SupportsOperator(lhs.Table.GetAttribute("other:supportedoperators"), category) || !filteredNames.Add(lhs.Table.GetName().ToLower()))
             {
                 added = false;
             }
             else
             {
-                // Parameters are keyed by lower-case column name, so a second condition on the
-                // same column replaces the first.
+                // Parameters are keyed by lower-case column name; a second condition on the same
+                // column is not added and is recorded in Failures instead.
                 Parameters.Put(lhs.Table.GetName().ToLower(), new QueryParameter(lhs.Text, rhs.Text, category, lhs.Table));
             }
 
