@@ -443,6 +443,7 @@ namespace ConnectionProperties
 	protected internal bool HasAggregate = false;
 	private bool o_nullWhenAbsentForAll = false;
 	protected internal ItemList2<FilterIssue> Rejections = new ItemList2<FilterIssue>();
+	private readonly System.Collections.Generic.HashSet<String> filteredNames = new System.Collections.Generic.HashSet<String>();
         #endregion  Declarations
 
     	
@@ -486,6 +487,7 @@ namespace ConnectionProperties
                 if (Source.uI() != null)
                 {
 		    	m_headerskey =  new ItemList2<OiB>();
+		    	filteredNames.Clear();
 		    	ProcessFilterExpression(Source.uI(),  m_headerskey, false);
 		}
 
@@ -500,6 +502,7 @@ namespace ConnectionProperties
 		if (Source.uI() != null)
                 {
 			m_headerskey =  new ItemList2<OiB>();
+			filteredNames.Clear();
 			ProcessFilterExpression(Source.uI(), m_headerskey, false);
 		}
 
@@ -536,9 +539,8 @@ namespace ConnectionProperties
 
 			// return if the all
 			if (current.uk() == null) {
-				// A column with no expression stops the entire scan, so columns after it are never
-				// collected.
-				return;
+				// A column with no expression is skipped; the columns after it are still collected.
+				continue;
 			}
 		
 			// ignore function expressions
@@ -599,6 +601,7 @@ namespace ConnectionProperties
 		if (fromClause.uI() != null)
                 {
 			m_headerskey =  new ItemList2<OiB>();
+			filteredNames.Clear();
 			ProcessFilterExpression(fromClause.uI(), m_headerskey, false);
 		}
 		
@@ -698,7 +701,7 @@ namespace ConnectionProperties
 		//pattern match NOT operation
 		else if (filterCriteria is fpa)
                 {
-			// A NOT operand is processed with errors suppressed.
+			// A NOT operand is processed as negated, so its conditions are not registered as filters.
 			result = ProcessFilterExpression(((fpa)filterCriteria).N(), filterKeys, true);
 		}
 		//pattern match comparison expression
@@ -756,8 +759,8 @@ namespace ConnectionProperties
 	}
 
 	/// <summary>
-	/// A filter is registered only when its column is marked filterable and supports the operator;
-	/// a later filter on the same column, in lower case, can replace an earlier one.
+	/// A filter is registered only when it is not negated and its column is marked filterable and
+	/// supports the operator; a later filter on the same column, in lower case, is not registered.
 	/// </summary>
 	public virtual bool RegisterFilter(ComparisonOperator m_qto, ExpressionBuilder columnName, ExpressionBuilder value, bool sign)
         {
@@ -765,7 +768,7 @@ namespace ConnectionProperties
 		bool result = true;
 
 		// check if the operator is supported
-		if (!PropertyNameValidator.Kp(columnName.K.hA("other:filterable"), false) || !TypeMapper.RF(columnName.K.hA("other:supportedoperators"), m_qto))
+		if (sign || !PropertyNameValidator.Kp(columnName.K.hA("other:filterable"), false) || !TypeMapper.RF(columnName.K.hA("other:supportedoperators"), m_qto) || !filteredNames.Add(columnName.K.s().ToLower()))
                 {
 			result = false;
 		}
