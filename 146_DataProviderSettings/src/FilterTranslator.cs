@@ -24,6 +24,7 @@ namespace DataProviderSettings
       protected internal bool IsComplete = false;
       private bool includeEmptyValues = false;
       protected internal RowList<UnsupportedExpression> Errors = new RowList<UnsupportedExpression>();
+      private readonly System.Collections.Generic.HashSet<string> filteredNames = new System.Collections.Generic.HashSet<string>();
       
       public FilterTranslator()
       {
@@ -74,6 +75,7 @@ namespace DataProviderSettings
          if (!b)
          {
             a = new RowList<FilterValue>();
+            filteredNames.Clear();
             TranslateNode((EntityLink) Root.sQ(), a, false);
          }
          Output = this.BuildOutputText();
@@ -86,6 +88,7 @@ namespace DataProviderSettings
          if (!b)
          {
             a = new RowList<FilterValue>();
+            filteredNames.Clear();
             TranslateNode((EntityLink) Root.sQ(), a, false);
          }
          LoadColumns();
@@ -109,8 +112,7 @@ namespace DataProviderSettings
          CommandOptions e;
          FilterValue g;
          ColumnInfo k;
-         // The enumerator is disposed in the finally block even when the loop exits early through
-         // the return.
+         // The enumerator is disposed in the finally block.
          RowValueEnumerator<CommandNode> l = Root.se().M();
          
          try
@@ -120,11 +122,10 @@ namespace DataProviderSettings
                b = l.Current;
                e = new CommandOptions();
                bool m = !(b.HI() == null);
-               // The first item with no value expression stops the whole scan, so later items are
-               // never read.
+               // An item with no value expression is skipped; later items are still read.
                if (!m)
                {
-                  return;
+                  continue;
                }
                nc.LN((ValueExpression) (object)b.HI(), (IDeclaration) e);
                // A null value is skipped unless includeEmptyValues is set, which this class never
@@ -183,6 +184,7 @@ namespace DataProviderSettings
          if (!g)
          {
             b = new RowList<FilterValue>();
+            filteredNames.Clear();
             TranslateNode((EntityLink) a.sQ(), b, false);
          }
          g = ((RestrictionBag) a).T() == null;
@@ -355,22 +357,22 @@ namespace DataProviderSettings
       }
       
       /// <summary>
-      /// A column is accepted only when it is marked filterable and lists this operator as
-      /// supported; the g flag is ignored here.
+      /// A column is accepted only when the condition is not negated (g) and the column is marked
+      /// filterable and lists this operator as supported; a second condition on the same column is
+      /// not accepted.
       /// </summary>
       public virtual bool AddFilterableColumn(ComparisonOperator a, CommandOptions b, CommandOptions e, bool g)
       {
          bool k = true;
          bool l;
-         bool m = ch.nT(b.Columns.sg("other:filterable"), false) && nc.Lv(b.Columns.sg("other:supportedoperators"), a);
+         bool m = !g && ch.nT(b.Columns.sg("other:filterable"), false) && nc.Lv(b.Columns.sg("other:supportedoperators"), a) && filteredNames.Add(b.Columns.X().ToLower());
          if (!m)
          {
             k = false;
          }
          else
          {
-            // Later filters on the same column replace earlier ones because the key is the
-            // lower-cased column name.
+            // The key is the lower-cased column name.
             Columns.L(b.Columns.X().ToLower(), new FilterValue(b.Location, e.Location, a, b.Columns));
          }
          l = k;
