@@ -24,6 +24,7 @@ namespace QueryEngine{
 		protected internal string Label = "";
 
         protected internal TypedList<RejectedFilter> Rejected = new TypedList<RejectedFilter>();
+		private readonly System.Collections.Generic.HashSet<string> filteredNames = new System.Collections.Generic.HashSet<string>();
 		
 		public FilterProcessor(IQueryNode v, ColumnCollection2 y)
 		{
@@ -36,6 +37,7 @@ namespace QueryEngine{
 			// off.
 			if(Root.bx() != null){
                 TypedList<FilterCondition> v_y = new TypedList<FilterCondition>();
+				filteredNames.Clear();
 				VisitFilter(Root.bx(), v_y, false);
 			}
 			// Projections are visited before the filter root, node and sort hooks;
@@ -89,10 +91,9 @@ namespace QueryEngine{
                     ColumnBase f = enumerator.get_Current();
                     
                     FOw i_AA = new FOw();
-                    // The first column with no expression ends the whole loop, so later columns
-                    // get no condition.
+                    // A column with no expression is skipped; later columns still get a condition.
                     if (f.bU() == null)
-                        return;
+                        continue;
                     ColumnBinder.xk((ColumnRef)f.bU(), i_AA);
                     // Columns whose binding yields no value are skipped and the loop goes on.
                     if (i_AA.x == null)
@@ -242,14 +243,14 @@ namespace QueryEngine{
 			return f;
 		}
 		/// <summary>
-		/// A condition is accepted only when the column's filterable facet parses as true (false
-		/// when absent) and its supportedoperators facet allows this operator. A repeated display
-		/// name goes to the same lower-cased key.
+		/// A condition is accepted only when it is not negated (v_FB), the column's filterable facet
+		/// parses as true (false when absent) and its supportedoperators facet allows this operator.
+		/// A second condition on the same lower-cased display name is not accepted.
 		/// </summary>
 		public virtual bool TryAddCondition(AtomKind j, FOw k, FOw v, bool v_FB)
 		{
 			bool g = true;
-			if(!StringUtil.QX(k.k.GetFacetValue("other:filterable"), false) || !ColumnBinder.xs(k.k.GetFacetValue("other:supportedoperators"), j))
+			if(v_FB || !StringUtil.QX(k.k.GetFacetValue("other:filterable"), false) || !ColumnBinder.xs(k.k.GetFacetValue("other:supportedoperators"), j) || !filteredNames.Add(k.k.GetDisplayName().ToLower()))
 			{
 				g = false;
 			}
@@ -315,6 +316,7 @@ namespace QueryEngine{
 		{
 			try
 			{
+				filteredNames.Clear();
                 return VisitFilter(Root.bx(), new TypedList<FilterCondition>(), false);
 			}
 			catch(SinkException)
