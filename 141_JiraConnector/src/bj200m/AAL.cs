@@ -17,6 +17,7 @@ namespace bj200m
     protected internal string cvc;
     protected internal int cvd;
     protected internal UgZ<string, AAh> p = new UgZ<string, AAh>();
+    private readonly System.Collections.Generic.HashSet<string> filteredNames = new System.Collections.Generic.HashSet<string>();
     protected internal bool cva = false;
     private bool allowNullValues = false;
     protected internal geB<Aem> cve = new geB<Aem>();
@@ -65,6 +66,7 @@ namespace bj200m
       if (!skip)
       {
         filters = new geB<AAh>();
+        filteredNames.Clear();
         yz(cux.fK(), filters, false);
       }
       J = sz();
@@ -76,6 +78,7 @@ namespace bj200m
       if (!skip)
       {
         filters = new geB<AAh>();
+        filteredNames.Clear();
         yz(cux.fK(), filters, false);
       }
       g();
@@ -103,11 +106,11 @@ namespace bj200m
         {
           column = columns.Current;
           valueInfo = new hQ();
-          // The whole scan stops at the first column with no value. Later columns are not read.
+          // A column with no value is skipped. Later columns are still read.
           skip = !(column.Uy() == null);
           if (!skip)
           {
-            return;
+            continue;
           }
           yf.D((gcQ) column.Uy(), valueInfo);
           skip = valueInfo.e == null && !allowNullValues;
@@ -146,6 +149,7 @@ namespace bj200m
       if (!skip)
       {
         filters = new geB<AAh>();
+        filteredNames.Clear();
         yz(statement.fK(), filters, false);
       }
       skip = ((gSZ) statement).W() == null;
@@ -282,9 +286,9 @@ namespace bj200m
     {
       bool handled = true;
       bool result;
-      // A filter is only sent when the column is filterable and lists this operator. The key is
-      // the lower-case column name, so a repeated column keeps the last value.
-      bool supported = tX.DG(left.N.fr("other:filterable"), false) && yf.Bp(left.N.fr("other:supportedoperators"), comparisonOperator);
+      // A filter is only sent when it is not negated and the column is filterable and lists this
+      // operator. The key is the lower-case column name; a repeated column is not sent again.
+      bool supported = !negated && tX.DG(left.N.fr("other:filterable"), false) && yf.Bp(left.N.fr("other:supportedoperators"), comparisonOperator) && filteredNames.Add(left.N.M().ToLower());
       if (!supported)
       {
         handled = false;
