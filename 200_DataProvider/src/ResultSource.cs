@@ -15,6 +15,7 @@ namespace DataProvider {
 		protected internal bool      IsComplete = false;
 		private            bool      includeAllColumns = false;
 		protected internal RecordList2<UnsupportedFilterNode> Errors = new RecordList2<UnsupportedFilterNode>();
+		private readonly System.Collections.Generic.HashSet<string> filteredNames = new System.Collections.Generic.HashSet<string>();
 
 		public ResultSource() {
 		}
@@ -36,6 +37,7 @@ namespace DataProvider {
 
 		public virtual void PrepareMetadata() {
 			if(Request.Gy() != null) {
+				filteredNames.Clear();
 				ProcessFilter((Expression)(Request.Gy()), new RecordList2<FilterCondition>(), false);
 			}
 			
@@ -44,6 +46,7 @@ namespace DataProvider {
 		
 		public virtual void PrepareWithFields() {
 			if(Request.Gy() != null) {
+				filteredNames.Clear();
 				ProcessFilter((Expression)(Request.Gy()), new RecordList2<FilterCondition>(), false);
 			} 
 			
@@ -67,7 +70,7 @@ namespace DataProvider {
 
 				// get this COLUMN
 				if(column.GL() == null)	{	//this is a constant
-					return;
+					continue;
 				}
 				ConnectionHelper.ApplyParameterMetadata(column.GL(), ws);
 				if((ws.Title != null) || includeAllColumns) {
@@ -97,6 +100,7 @@ namespace DataProvider {
 			// Columns
 			this.ProcessRows(dko.Ga());
 			if(dko.Gy() != null) { 
+				filteredNames.Clear();
 				ProcessFilter((Expression)(dko.Gy()), new RecordList2<FilterCondition>(), false);
 			} 
 			if(((SelectStatement)dko).E() != null){
@@ -198,8 +202,9 @@ ColumnInfoCollection columns, ComparisonKind kind, string nameKey, string argume
 
 		public virtual bool RegisterFilter(ComparisonKind kind, ExecutionState column, ExecutionState value, bool negated) {
 			bool registered = true;
-			if(!StringUtil.tX(column.Binding.ResolveName("other:filterable"), false) ||
-					!ConnectionHelper.ContainsOperator(column.Binding.ResolveName("other:supportedoperators"), kind)) {
+			if(negated || !StringUtil.tX(column.Binding.ResolveName("other:filterable"), false) ||
+					!ConnectionHelper.ContainsOperator(column.Binding.ResolveName("other:supportedoperators"), kind) ||
+					!filteredNames.Add(column.Binding.GetPassword().ToLower())) {
 				registered = false;
 			}
 			else {
