@@ -160,7 +160,8 @@ bool y=HasField(5);
 return y;
 }
 /// <summary>
-/// HasTarget tests field 9, while the Target setter writes field 6.
+/// HasTarget tests field 9, the field that InitialDeliveryCount reads and sets; the Target setter
+/// writes field 6.
 /// </summary>
 public bool HasTarget()
 {
