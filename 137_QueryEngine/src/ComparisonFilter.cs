@@ -239,8 +239,9 @@ namespace QueryEngine
 					j = !IdentifierUtil.NamesEqual(((ColumnReference2)left).GetKey().GetName(), table.GetName());
 					if (!j)
 					{
-						// With push-down unavailable the filter is marked as always true here and
-						// evaluated locally.
+						// With push-down requested and enabled the local filter is marked as always
+						// true here and the whole condition is pushed below; otherwise the value list
+						// is pushed as an IN clause.
 						j = !pushDown || !plan.IsPushDownEnabled();
 						if (!j)
 						{
