@@ -1,7 +1,9 @@
 namespace QueryEngine {
     /// <summary>
-    /// Each call to Encrypt uses a new random 32-byte session key and a 16-byte IV. The caller's
-    /// key is used only to run EncryptBlock over the session key, with an all-zero IV.
+    /// Each call to Encrypt uses a new random 32-byte session key and a 16-byte IV. Whatever the
+    /// parameter names say, Encrypt and Decrypt take the caller's key first, and EncryptBlock and
+    /// DecryptBlock take the cipher key first and the input last. The caller's key wraps the
+    /// session key with the random IV; the session key encrypts the data with an all-zero IV.
     /// </summary>
     internal class EncryptedPayloadCodec {
         public byte[] Encrypt(byte[] data, byte[] key) {
@@ -10,7 +12,8 @@ namespace QueryEngine {
             byte[] iv = RandomBytes(16);
             byte[] wrappedKey = EncryptBlock(sessionKey, zeroIv, key);
             byte[] payload = EncryptBlock(data, iv, sessionKey);
-            // Output layout is IV (16 bytes), then the payload, then the wrapped session key.
+            // Output layout is IV (16 bytes), then the wrapped session key (held in payload), then
+            // the encrypted data (held in wrappedKey).
             return Concat(iv, payload, wrappedKey);
         }
 
@@ -23,8 +26,8 @@ namespace QueryEngine {
             byte[] first = Slice(envelope, 0, 16);
             byte[] second = Slice(envelope, 16, 32);
             byte[] rest = Slice(envelope, 48, envelope.Length - 16 - 32);
-            // The data is processed with the first two slices as IV and key. The result is then
-            // processed again with the zero IV and the remaining slice.
+            // The second slice, the wrapped session key, is decrypted under data, the caller's key,
+            // with the first slice as IV. The session key then decrypts the rest with the zero IV.
             byte[] inner = DecryptBlock(data, first, second);
             return DecryptBlock(inner, zeroIv, rest);
         }
@@ -51,8 +54,8 @@ namespace QueryEngine {
         }
 
         private byte[] EncryptBlock(byte[] input, byte[] iv, byte[] key) {
-            // An empty or null key yields an empty array rather than an exception, so a missing
-            // key silently produces no output.
+            // The third argument is the cipher input. An empty or null input yields an empty
+            // array rather than an exception, so empty data produces no output.
             if (key == null || key.Length == 0) {
                 return new byte[0];
             }
