@@ -113,8 +113,9 @@ namespace QueryEngine
             bool nested = matchNested && PathState.e(Writer.n());
             if (ElementMap.ContainsKey(key))
             {
-              // A new capture starts only if none is active or the key is not inside the current
-              // one. A nested match replaces an enclosing capture that contains it.
+              // A new capture starts only if none is active or the current capture's path does not
+              // start with the key, so neither the same key nor one that encloses the current
+              // capture is pushed. A nested match replaces an enclosing capture that contains it.
               bool outside = stateStack.S() || !stateStack.C().StartsWith(key);
               if (outside || nested)
               {
