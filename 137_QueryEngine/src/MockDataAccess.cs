@@ -224,7 +224,7 @@ namespace QueryEngine
     /// <returns>The simulated output.</returns>
     public override TableAlterResult ReadAll(DataReader reader, TableInfo table, SyncOptions options)
     {
-      // loop, moving to the next resultset, while there are more resultsets
+      // loop, moving to the next row, while there are more rows, so the reader is drained
       while (reader.HasRows())
       {
       }
