@@ -76,8 +76,9 @@ namespace QueryEngine
 					visible.Add(current);
 				}
 				JoinKind kind = join.GetKind();
-				// INTERSECT and EXCEPT reset visibility, so only tables after the last such
-				// operator stay visible. Example: A INTERSECT B leaves just {B}.
+				// INTERSECT and EXCEPT drop every table seen before them. Later tables are still
+				// added after INTERSECT, so A INTERSECT B leaves just {B}, but not after EXCEPT, so
+				// A EXCEPT B leaves an empty set.
 				if (kind == JoinKind.Intersect)
 				{
 					visible.Clear();
