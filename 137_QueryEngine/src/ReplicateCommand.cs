@@ -1261,9 +1261,10 @@ namespace QueryEngine {
         return result;
       }
       /// <summary>
-      /// Incremental loading needs the Incremental option and a key column. A join of more than one
-      /// table is always incremental. A single table with no last record time is loaded in full
-      /// when it appears in the ReplicateFullTables list; the name is compared in lower case.
+      /// Incremental loading needs a key column and the Incremental option unset; a set Incremental
+      /// option turns it off. A join of more than one table is always incremental. A single table
+      /// with no last record time is loaded in full when it appears in the ReplicateFullTables
+      /// list; the name is compared in lower case.
       /// </summary>
       private bool SupportsIncremental(TimeValueBox lastRecordTime) {
         bool condition = !replicateOptions.Incremental;
