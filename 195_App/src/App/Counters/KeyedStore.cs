@@ -71,14 +71,17 @@ namespace App.Counters
         /// </summary>
         public KeyedStore Clone()
         {
-            System.Collections.Specialized.OrderedDictionary copy = new System.Collections.Specialized.OrderedDictionary(this.items.Count);
-            IDictionaryEnumerator enumerator = this.items.GetEnumerator();
-            while (enumerator.MoveNext())
+            lock (this.items)
             {
-                copy.Add(enumerator.Key, enumerator.Value);
+                System.Collections.Specialized.OrderedDictionary copy = new System.Collections.Specialized.OrderedDictionary(this.items.Count);
+                IDictionaryEnumerator enumerator = this.items.GetEnumerator();
+                while (enumerator.MoveNext())
+                {
+                    copy.Add(enumerator.Key, enumerator.Value);
+                }
+                KeyedStore copyNameSet = new KeyedStore(copy);
+                return copyNameSet;
             }
-            KeyedStore copyNameSet = new KeyedStore(copy);
-            return copyNameSet;
         }
     }
 }
