@@ -687,14 +687,16 @@ namespace ljo230d {
         /// original.
         /// </summary>
         public CFF K() {
-            System.Collections.Specialized.OrderedDictionary copy=
+            lock(entries) {
+                System.Collections.Specialized.OrderedDictionary copy=
 new System.Collections.Specialized.OrderedDictionary(entries.Count);
-            System.Collections.IDictionaryEnumerator enumerator=entries.GetEnumerator();
-            while(enumerator.MoveNext()) {
-                copy.Add(enumerator.Key,enumerator.Value);
+                System.Collections.IDictionaryEnumerator enumerator=entries.GetEnumerator();
+                while(enumerator.MoveNext()) {
+                    copy.Add(enumerator.Key,enumerator.Value);
+                }
+                CFF result=new CFF(copy);
+                return result;
             }
-            CFF result=new CFF(copy);
-            return result;
         }
     }
 
