@@ -60,6 +60,7 @@ namespace SalesforceConnector
 				catch (Exception ex)
 				{
 					CompleteRequest(ex);
+					return;
 				}
 			}
 			finally
