@@ -256,8 +256,7 @@ namespace QueryRewriting
                     }
                 }
 
-                // A failed commit is only logged and does not fail the call, because the rows are
-                // already written and the first writer's result is still returned.
+                // A failed commit is logged and rethrown, so the backed up table is restored.
                 if (rOption.a)
                 {
                     try
@@ -273,6 +272,7 @@ namespace QueryRewriting
                                 return "Commit the cleanup actions is failed. Error:" + StringUtil.hR(e);
                             }));
                         }
+                        throw;
                     }
                 }
 
