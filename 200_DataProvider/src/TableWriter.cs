@@ -221,6 +221,7 @@ namespace DataProvider
 						{
 							logger.Log(DataAccessBase.LogLevelInfo, LogEntry.SqlBulkLog.WithPrefix(SourceDb.GetLogPrefix()), "Commit the cleanup actions is failed. Error:" + StringUtil.GetErrorMessage(ex));
 						}
+						throw;
 					}
 				}
 			}
