@@ -576,7 +576,7 @@ namespace ConnectionProperties {
       // The result info table is rebuilt before execution so that only rows from this run are read
       // back.
       ResetResultInfo();
-      ExecuteWithParameters(request, parameters);
+      ExecuteWithParameters(request, parameters).Close();
       ConnectionHandle handle = Connection.GetHandle();
       BatchRequest reader = handle.OpenReader(ConnectionHandle.LastResultInfo);
       int affected = 0;
