@@ -610,7 +610,7 @@ namespace Ado.Email
         /// </summary>
         protected internal DataCursor ExecuteAndCount(SqlParser parser, ParameterCache parameters) {
             this.ResetState();
-            this.ExecuteWithParameters(parser, parameters);
+            this.ExecuteWithParameters(parser, parameters).CloseAll();
             ResponseBuffer buffer = this.D.cj();
             RowReader reader = buffer.C(ResponseBuffer.p);
             int affected = 0;
