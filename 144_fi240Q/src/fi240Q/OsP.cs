@@ -668,7 +668,7 @@ namespace fi240Q
             // Clears the result-info table first so only rows written by this execution are read
             // back.
             n();
-            this.B(query, parameters);
+            this.B(query, parameters).Wa();
             NM tempTables = E.dZ();
             NU reader = tempTables.x(NM.i);
             int affected = 0;
