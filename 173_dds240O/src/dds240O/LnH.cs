@@ -548,7 +548,7 @@ namespace dds240O {
 		/// </summary>
 		protected internal Xy Q(LzX query, gOC parameters) {
 			this.J();
-			this.s(query, parameters);
+			this.s(query, parameters).Oy();
 			sq store = G.LI();
 			sR reader = store.C(sq.bkt);
 			int affected = 0;
