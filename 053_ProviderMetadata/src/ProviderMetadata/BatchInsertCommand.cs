@@ -409,7 +409,7 @@ internal class BatchInsertCommand : ExecutionState
 	protected internal IResultReader ExecuteInsert(SqlQuery query, CommandInfo parameters)
 	{
 		EnsureTransaction();
-		ExecuteWithParameters(query, parameters);
+		ExecuteWithParameters(query, parameters).Fa();
 		OperationResult results = base.F.GZ().S(RecordOperator.dlf);
 		int total = 0;
 		int successIndex = results.QY("Success");
