@@ -452,7 +452,7 @@ namespace QueryEngine
             // The diagnostics result table is cleared first so the count below covers only this
             // statement's rows.
             this.ResetSuccessFlag();
-            ExecuteStatement(statement, parameters);
+            ExecuteStatement(statement, parameters).HH();
             Diagnostics2 diagnostics = j.Ks();
             ResultReader reader = diagnostics.E(Diagnostics2.y);
             int affectedRows = 0;
