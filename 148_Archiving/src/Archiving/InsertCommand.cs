@@ -405,7 +405,7 @@ state.CreateResultInfo();
 
   protected internal CacheReader ExecuteBatch(SqlStatement query, CommandParameterList values) {
 this.ClearResultInfo();
-this.ExecuteQuery(query, values);
+this.ExecuteQuery(query, values).Close();
 ConnectionState state = connection.GetSchemaReader();
 TableReader reader = state.Open(ConnectionState.LastResultInfo);
 int affected = 0;
