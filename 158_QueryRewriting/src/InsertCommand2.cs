@@ -732,9 +732,11 @@ internal class InsertCommand2 : QueryCommandBase
     {
         // The result table is cleared first, so only this execution's rows are read back below.
         this . ClearBatchResult ( ) ;
-        this . ExecuteParameterized ( a , b ) ;
+        this . ExecuteParameterized ( a , b ) . Close ( ) ;
         BulkRowsTable d = this . ActiveConnection . GetRowSetter ( ) ;
         RecordReaderBase m = d . OpenTableReader ( BulkRowsTable . ResultTableName ) ;
+        try
+        {
         int n = 0 ;
         int u = m . GetOrdinal ( "Success" ) ;
         int y = m . GetOrdinal ( "AffectedRows" ) ;
@@ -764,6 +766,11 @@ internal class InsertCommand2 : QueryCommandBase
         }
         ao = new ResultSetBuilder ( this . ActiveConnection , null ) . WithRowLimit ( n ) . GetCurrent ( ) ;
         return ao ;
+        }
+        finally
+        {
+            m . ClearRecords ( ) ;
+        }
     }
     protected internal TableInfo [ ] GetTableColumns ( QueryContext a , string b )
     {
