@@ -332,13 +332,15 @@ private int FlushTempTable(QueryDefinition insertSelect, BulkRowsTable table, Ma
 this.ClearBatchResult();
 try
 {
-this.ExecuteParameterized(insertSelect, null);
+this.ExecuteParameterized(insertSelect, null).pK();
 }finally
 {
 table.ClearRows(tempTable);
 }
 
-RecordReaderBase results=table.OpenTableReader(BulkRowsTable.ResultTableName);int affected=0;int successOrdinal=results.GetOrdinal("Success");int rowsOrdinal=results.GetOrdinal("AffectedRows");int messageOrdinal=results.GetOrdinal("ErrorMessage");int statusOrdinal=results.GetOrdinal("ErrorStatusCode");while(results.MoveNext())
+RecordReaderBase results=table.OpenTableReader(BulkRowsTable.ResultTableName);try
+{
+int affected=0;int successOrdinal=results.GetOrdinal("Success");int rowsOrdinal=results.GetOrdinal("AffectedRows");int messageOrdinal=results.GetOrdinal("ErrorMessage");int statusOrdinal=results.GetOrdinal("ErrorStatusCode");while(results.MoveNext())
 {
 int rows=StringUtil.nJ(results.GetString(rowsOrdinal), 1);bool success=StringUtil.nw(results.GetString(successOrdinal), false);if(success)
 {
@@ -353,6 +355,11 @@ string code=StringUtil.na(results.GetString(statusOrdinal), "BatchException");st
 
 table.ClearRows(BulkRowsTable.ResultTableName);int result=affected;
 return result;
+}finally
+{
+results.ClearRecords();
+}
+
 }
 
 private DataReaderWrapper ExecuteAsBatch(DataReaderWrapper source){
