@@ -209,6 +209,7 @@ namespace QueryEngine
 						{
 							Logger.LogDetail(RealDbConnectionBase.WarningLogLevel, "[" + Provider.GetUserConnectionId() + "|Q-Id]\t[SQL |Bulk  ] ", "Commit the cleanup actions is failed. Error:" + StringUtil.vb(ex), "SQL ", "Bulk  ");
 						}
+						throw;
 					}
 				}
 				return result;
