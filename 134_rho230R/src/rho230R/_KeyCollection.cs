@@ -126,8 +126,8 @@ namespace rho230R
     }
 
     /// <summary>
-    /// Maps key-value hash codes to buckets. Rows land in the same bucket only when their key
-    /// tuples hash equally, so two different tuples with the same hash share a bucket.
+    /// Maps key-value hash codes to buckets. A hash taken by another key tuple is probed forward
+    /// until the key values match, so only rows with equal key tuples share a bucket.
     /// </summary>
     private sealed class KeyIndex : tAG<int, tOz>, tGS
    {
@@ -259,6 +259,8 @@ namespace rho230R
     {
       tOz bucket = this.GetKeyValues(row);
       int hashCode = bucket.GetHashCode();
+      while (this.ContainsKey((object) hashCode) && !KeyIndex.SameKeys(this.o(hashCode), bucket))
+        ++hashCode;
       if (!this.ContainsKey((object) hashCode))
         this.e(hashCode, bucket);
       else
@@ -274,6 +276,8 @@ namespace rho230R
         return;
       tOz bucket = this.GetBoundaryValues(row);
       int hashCode = bucket.GetHashCode();
+      while (this.ContainsKey((object) hashCode) && !KeyIndex.SameKeys(this.o(hashCode), bucket))
+        ++hashCode;
       if (this.ContainsKey((object) hashCode))
       {
         this.activeBucket = this.o(hashCode);
@@ -281,6 +285,18 @@ namespace rho230R
       }
       else
         this.activeBucket = (tOz) null;
+    }
+
+    private static bool SameKeys(tOz left, tOz right)
+    {
+      if (left.Count != right.Count)
+        return false;
+      for (int index = 0; index < left.Count; ++index)
+      {
+        if (!object.Equals(left.UO(index).vF(), right.UO(index).vF()))
+          return false;
+      }
+      return true;
     }
 
     public tyH kk() => this.activeBucket == null ? (tyH) null : this.activeBucket.lk();
