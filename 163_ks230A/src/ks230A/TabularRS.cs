@@ -190,9 +190,10 @@ namespace ks230A {
 			}
 			public void eN(XMM row) {
 				Xod values = ReadKeyValues(row);
-				// Rows are grouped by the hash code of their key values alone, so two different
-				// key tuples with equal hashes land in the same group.
+				// Rows are grouped by the hash code of their key values, probed forward until the
+				// key values match, so only equal key tuples land in the same group.
 				int hash = values.GetHashCode();
+				while (ContainsKey(hash) && !SameKeys(s(hash), values)) hash++;
 				if (!ContainsKey(hash)) {
 					base.C(hash, values);
 				} else {
@@ -211,6 +212,7 @@ namespace ks230A {
 				// types, so their hash matches the hash stored by eN for the same logical key.
 				Xod values = ReadBoundaryValues(row);
 				int hash = values.GetHashCode();
+				while (ContainsKey(hash) && !SameKeys(s(hash), values)) hash++;
 				if (ContainsKey(hash)) {
 					current = s(hash);
 					// Rewinds the group's cursor to -1 so the next Df call returns its first row.
@@ -218,6 +220,17 @@ namespace ks230A {
 				} else {
 					current = null;
 				}
+			}
+			private static bool SameKeys(Xod a, Xod b) {
+				if (a.Count != b.Count) {
+					return false;
+				}
+				for (int i = 0; i < a.Count; i++) {
+					if (!object.Equals(a.Jw(i).wL(), b.Jw(i).wL())) {
+						return false;
+					}
+				}
+				return true;
 			}
 			public XMM ff() {
 				if (current == null) {
