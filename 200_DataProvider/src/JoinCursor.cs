@@ -133,7 +133,7 @@ namespace DataProvider
             {
                 int hashCode;
                 // The hash comes from the key values held by the base class. JoinIndex stores
-                // buckets under this hash alone.
+                // buckets under this hash, probed forward until the key values match.
                 hashCode=base.GetHashCode();
                 return hashCode;
             }
@@ -332,8 +332,9 @@ namespace DataProvider
                 int f;
                 c=BuildKey(a);
                 f=c.GetHashCode();
-                // The first row with a given hash creates the bucket. Later rows with the same
-                // hash join that bucket, and the key they built is thrown away.
+                while(base.ContainsKey(f) && !SameKeys(Get(f), c)) f++;
+                // The first row with given key values creates the bucket. Later rows with the same
+                // key values join that bucket, and the key they built is thrown away.
                 if(!base.ContainsKey(f))
                 {
                     base.Put(f, c);
@@ -359,6 +360,7 @@ namespace DataProvider
                 }
                 c=BuildBoundaryKey(a);
                 f=c.GetHashCode();
+                while(base.ContainsKey(f) && !SameKeys(Get(f), c)) f++;
                 if(base.ContainsKey(f))
                 {
                     current=Get(f);
@@ -370,6 +372,21 @@ namespace DataProvider
                     // yields no parents.
                     current=null;
                 }
+            }
+            static bool SameKeys(IHashedChildren a, IHashedChildren c)
+            {
+                if(a.Count != c.Count)
+                {
+                    return false;
+                }
+                for(int i = 0; i < a.Count; i++)
+                {
+                    if(!object.Equals(a.GetAt(i).GetValue(), c.GetAt(i).GetValue()))
+                    {
+                        return false;
+                    }
+                }
+                return true;
             }
             public IChildCollection GetParent()
             {
