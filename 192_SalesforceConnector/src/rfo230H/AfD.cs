@@ -329,9 +329,11 @@ namespace rfo230H
             {
                 AQH ck = TargetKeys(ks);
 
-                // Groups are keyed by hash alone, so two different keys with the same hash share a
-                // group.
+                // Groups are keyed by hash, probed forward until the key values match, so only
+                // equal keys share a group.
                 int key = ck.GetHashCode();
+                while (ContainsKey(key) && !SameKeys(W(key), ck))
+                    ++key;
 
                 if (!ContainsKey(key))
                     Pi(key, ck);
@@ -352,6 +354,8 @@ namespace rfo230H
 
                 AQH ek = BoundaryKeys(ks);
                 int key = ek.GetHashCode();
+                while (ContainsKey(key) && !SameKeys(W(key), ek))
+                    ++key;
 
                 if (ContainsKey(key))
                 {
@@ -360,6 +364,20 @@ namespace rfo230H
                 }
                 else
                     current = null;
+            }
+
+            static bool SameKeys(AQH a, AQH b)
+            {
+                if (a.Count != b.Count)
+                    return false;
+
+                for (int i = 0; i < a.Count; i++)
+                {
+                    if (!object.Equals(a.lZ(i).rf(), b.lZ(i).rf()))
+                        return false;
+                }
+
+                return true;
             }
 
             public AsZ wc()
