@@ -842,6 +842,8 @@ namespace QueryEngine
 			{
 				IRowBucket bucket = BuildKey(row);
 				int hash = bucket.GetHashCode();
+				while (ContainsKey(hash) && !SameKeys(Get(hash), bucket))
+					hash++;
 				if (!ContainsKey(hash))
 					Put(hash, bucket);
 				else
@@ -857,6 +859,8 @@ namespace QueryEngine
 					return;
 				IRowBucket probe = BuildProbeKey(row);
 				int hash = probe.GetHashCode();
+				while (ContainsKey(hash) && !SameKeys(Get(hash), probe))
+					hash++;
 				if (ContainsKey(hash))
 				{
 					current = Get(hash);
@@ -867,6 +871,18 @@ namespace QueryEngine
 					// No bucket for this hash means NextMatch returns null at once.
 					current = null;
 				}
+			}
+
+			private static bool SameKeys(IRowBucket a, IRowBucket b)
+			{
+				if (a.Count != b.Count)
+					return false;
+				for (int i = 0; i < a.Count; i++)
+				{
+					if (!object.Equals(a.GetAt(i).GetPayload(), b.GetAt(i).GetPayload()))
+						return false;
+				}
+				return true;
 			}
 
 			public ValueKey NextMatch()
