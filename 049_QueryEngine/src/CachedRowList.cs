@@ -186,8 +186,8 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// Maps the hash of a row's key values to its group of rows. Equal hashes share a group, so
-        /// rows whose keys only collide on the hash are mixed together.
+        /// Maps the hash of a row's key values to its group of rows. A hash taken by other key values
+        /// is probed forward until the key values match, so only rows with equal keys share a group.
         /// </summary>
         private sealed class KeyIndex : SynchronizedTable<int, IRowGroup>, IRowIndex
         {
@@ -327,10 +327,11 @@ namespace QueryEngine
             public void AddToIndex(IRowVisitor row)
             {
                 IRowGroup group = this.BuildKeyGroup(row);
-                // The group's hash code is the whole lookup key. Rows with equal key values must
-                // therefore hash alike, which depends on the type conversion done in
-                // BuildKeyGroup.
+                // The group's hash code is the start of the lookup, probed forward until the key
+                // values match. Rows with equal key values must therefore hash alike, which
+                // depends on the type conversion done in BuildKeyGroup.
                 int hashCode = group.GetHashCode();
+                while (this.ContainsKey(hashCode) && !SameKeys(base.GetItem(hashCode), group)) hashCode++;
                 bool flag = !this.ContainsKey(hashCode);
                 if (flag)
                 {
@@ -354,6 +355,7 @@ namespace QueryEngine
                 {
                     IRowGroup group = this.BuildBoundaryGroup(row);
                     int hashCode = group.GetHashCode();
+                    while (this.ContainsKey(hashCode) && !SameKeys(base.GetItem(hashCode), group)) hashCode++;
                     bool flag2 = this.ContainsKey(hashCode);
                     if (flag2)
                     {
@@ -367,6 +369,17 @@ namespace QueryEngine
                         this.currentGroup = null;
                     }
                 }
+            }
+
+            private static bool SameKeys(IRowGroup a, IRowGroup b)
+            {
+                if (a.Count != b.Count) return false;
+                for (int i = 0; i < a.Count; i++)
+                {
+                    if (!object.Equals(a.GetAt(i).GetValue(), b.GetAt(i).GetValue())) return false;
+                }
+
+                return true;
             }
 
             public IRowVisitor GetCurrentRow()
