@@ -324,10 +324,11 @@ namespace QueryRewriting
             /// <param name="content">The row.</param>
             public void AddRevision(IItemList content)
             {
-                // Rows are grouped only by hash code, so two key sets that collide share one
-                // group.
+                // Rows are grouped by hash code, probed forward until the key values match, so
+                // only equal key sets share one group.
                 IHeadedList group = CollectKeys(content);
                 int hashCode = group.GetHashCode();
+                while (this.ContainsKey(hashCode) && !SameKeys(Y(hashCode), group)) hashCode++;
                 if (!this.ContainsKey(hashCode))
                 {
                     base.W(hashCode, group);
@@ -355,6 +356,7 @@ namespace QueryRewriting
 
                 IHeadedList group = CollectBoundaries(content);
                 int hashCode = group.GetHashCode();
+                while (this.ContainsKey(hashCode) && !SameKeys(Y(hashCode), group)) hashCode++;
 
                 if (this.ContainsKey(hashCode))
                 {
@@ -365,6 +367,17 @@ namespace QueryRewriting
                 {
                     current = null;
                 }
+            }
+
+            private static bool SameKeys(IHeadedList a, IHeadedList b)
+            {
+                if (a.Count != b.Count) return false;
+                for (int index = 0; index < a.Count; index++)
+                {
+                    if (!object.Equals(a.GetItemAt(index).GetHeldObject(), b.GetItemAt(index).GetHeldObject())) return false;
+                }
+
+                return true;
             }
 
             /// <summary>
