@@ -798,7 +798,7 @@ namespace QueryEngine {
                         this.PutTrigger(key, group.ToArray());
                     }
 
-                    if (name == null && this.options.G ? catalog == null : this.options.J ? schema == null : true) this.options.f = LoadState.Complete;
+                    if ((name == null) && (this.options.G ? (catalog == null) : true) && (this.options.J ? (schema == null) : true)) this.options.f = LoadState.Complete;
                 }
                 else {
                     key = SchemaCache.BuildKey(this.ResolveCatalog(catalog, entries[0].F()), this.ResolveSchema(schema, entries[0].L()), name);
