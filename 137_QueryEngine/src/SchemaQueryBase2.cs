@@ -30,8 +30,8 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Returns null for a null or empty array; values are wrapped in single quotes without
-		/// escaping embedded quotes.
+		/// Returns null for a null or empty array; values are wrapped in single quotes with
+		/// embedded quotes doubled.
 		/// </summary>
 		protected internal static string JoinQuoted(string[] a)
 		{
@@ -51,7 +51,7 @@ namespace QueryEngine
 					{
 						b.Py(", ");
 					}
-					b.Py("'").Py(a[d]).Py("'");
+					b.Py("'").Py(a[d] == null ? a[d] : a[d].Replace("'", "''")).Py("'");
 				}
 				result = b.ToString();
 			}
