@@ -171,6 +171,11 @@ namespace QueryEngine {
 			// name.
 			if (uniqueNames.ContainsKey(name)) {
                 editor.SetValue("ColumnName", (String)uniqueNames.Get(name));
+				if (!nestedMode) {
+					nameMap.Put(name, (String)uniqueNames.Get(name));
+				} else	{
+					nameMap.Put(meta.Get("other:fullpath"), (String)uniqueNames.Get(name));
+				}
 			} else if (useSimpleNames) {
 				String simpleName = StringUtil.ToSimpleName(name);
                 editor.SetValue("ColumnName", simpleName);
