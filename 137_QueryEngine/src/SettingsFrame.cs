@@ -66,31 +66,43 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Only the first identifier/value pair is read; any later pairs in the payload leave the
-		/// other fields at their defaults.
+		/// Every identifier/value pair in the payload is read; settings that are absent keep
+		/// their defaults.
 		/// </summary>
 		protected internal override void ReadPayload()
 		{
 			QuicBuffer kz = new QuicBuffer(this.payload);
+			int pos = 0;
+			while (pos < this.payload.Length)
+			{
+			pos += this.VarIntLength(pos);
 			long num = kz.ReadVarInt();
+			pos += this.VarIntLength(pos);
+			long val = kz.ReadVarInt();
 			if (num == 6L)
 			{
-				this.maxFieldSectionSize = kz.ReadVarInt();
+				this.maxFieldSectionSize = val;
 			}
 			else
 			{
 				if (num == 1L)
 				{
-					this.qpackMaxTableCapacity = kz.ReadVarInt();
+					this.qpackMaxTableCapacity = val;
 				}
 				else
 				{
 					if (num == 7L)
 					{
-						this.qpackMaxBlockedStreams = kz.ReadVarInt();
+						this.qpackMaxBlockedStreams = val;
 					}
 				}
 			}
+			}
+		}
+
+		private int VarIntLength(int pos)
+		{
+			return 1 << (this.payload[pos] >> 6);
 		}
 
 		public override string ToString()
