@@ -35,8 +35,8 @@ namespace QueryEngine
 		protected override IDocumentModel TranslateSource(IHandlerSet<IQueryContext> handlers, IQueryContext context)
 		{
 			IDocumentModel model;
-			// The type test checks ISessionContext while the cast uses IQueryContext.
-			if (handlers is SelectBuilderBase<ISessionContext>)
+			// The type test and the cast both use IQueryContext.
+			if (handlers is SelectBuilderBase<IQueryContext>)
 			{
 				((SelectBuilderBase<IQueryContext>)handlers).SetModel(GetResult());
 			}
