@@ -74,13 +74,13 @@ namespace QueryEngine {
 
                 // ok, allow a stored procedure call to be in the format of
                 // {}
-                if (commandText != null && commandText.Length > 2
+                if (commandText != null && commandText.Trim().Length > 2
                             && commandText.Trim().StartsWith("{")
                         && commandText.EndsWith("}")) {
                     // Drops the first and last characters and trims the rest. The length test
                     // above (more than 2) means there is at least one character between the
                     // braces.
-                    string call = LikeMatcher.R(commandText, 1, commandText.Length-1).Trim();
+                    string call = LikeMatcher.R(commandText.Trim(), 1, commandText.Trim().Length-1).Trim();
                     statement = CommandParameter.C(call, dialect);
                 } else {
                     statement = new CommandParameter(commandText, null, OperationType.V);
