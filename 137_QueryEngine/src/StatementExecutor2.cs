@@ -81,14 +81,14 @@ namespace QueryEngine {
 		}
 
 		/// <summary>
-		/// Called once per response element; the counter is raised first, so responses are recorded
-		/// from index 1 while exception results use 0.
+		/// Called once per response element; the counter is raised after recording, so responses are
+		/// recorded from index 0, like exception results.
 		/// </summary>
 		public void ParseTableDescription(IDocumentEditor document) {
-			this.errorIndex++;
 			String message = document.GetCurrentNode().GetString("Error.Message");
 			String code = document.GetCurrentNode().GetString("Error.Code");			
 			this.AddResult(code, message, this.errorIndex);
+			this.errorIndex++;
 		}
 
 		private void AddResult(String code, String message, int index) {
@@ -201,10 +201,12 @@ namespace QueryEngine {
                         String value = (String) rows.GetAt(i).Get(fieldName);
 
                         delete.Append("\"").Append(field.GetName()).Append("\"").Append(" ");
-                        // Unlike insert and update, a null value here is not turned into the null
-                        // literal.
+                        // Unlike insert and update, a null value in a string column is not turned
+                        // into the null literal.
                         if(DbUtilities.MapTypeCode(field.GetDataType(), AttributeValueType.StringType) == AttributeValueType.StringType) {
 							value = QuoteLiteral(value);
+						} else if (value == null) {
+							value = "null";
 						}
                         delete.Append(" ").Append("=").Append(" ").Append(value).Append(" AND ");
                     }
