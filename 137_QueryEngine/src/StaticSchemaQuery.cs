@@ -116,7 +116,7 @@ namespace QueryEngine
 			{
 				return @"      SELECT ConstraintId, ColumnId
         FROM asys_constraintcolumns as cc LEFT JOIN asys_constraints as c
-        ON cc.Id = c.Id LEFT JOIN asys_tables as t ON c.TableName = t.Id WHERE t.TableType = 'TABLE'";
+        ON cc.ConstraintId = c.Id LEFT JOIN asys_tables as t ON c.TableName = t.Id WHERE t.TableType = 'TABLE'";
 			}
 			else if (StringUtil.Ay("SELECT * FROM ASYS_FOREIGNKEYCONSTRAINTS", restrictions))
 			{
@@ -140,7 +140,7 @@ namespace QueryEngine
 			{
 				return @"      SELECT cc.ConstraintId, cc.ColumnId
         FROM asys_constraintcolumns as cc LEFT JOIN asys_constraints as C
-        ON cc.Id = c.Id LEFT JOIN asys_tables as t ON c.TableName = t.Id WHERE t.TableType = 'VIEW'";
+        ON cc.ConstraintId = c.Id LEFT JOIN asys_tables as t ON c.TableName = t.Id WHERE t.TableType = 'VIEW'";
 			}
 			else if (StringUtil.Ay("SELECT * FROM ASYS_VIEWFOREIGNKEYS", restrictions))
 			{
