@@ -115,7 +115,7 @@ namespace QueryEngine
             this.StreamId = buffer.ReadVarInt();
             this.Offset = HasOffset() ? buffer.ReadVarInt() : 0;
             this.Length = GetEncodedLength() ? (int)buffer.ReadVarInt() : -1;
-            if (this.Length > 0)
+            if (this.Length >= 0)
             {
                 this.Data = buffer.Wv(this.Length);
             }
