@@ -2,6 +2,7 @@ namespace QueryEngine {
 internal sealed partial class StreamManager {
     private System.Collections.Hashtable streams;
     private long nextStreamIndex;
+    private long[] nextStreamIndices = new long[4];
     private ObjectList closedStreams;
     private long bidiStreamLimit;
     private long uniStreamLimit;
@@ -167,9 +168,10 @@ internal sealed partial class StreamManager {
 
     private long NextStreamId(bool bidirectional, bool clientInitiated) {
         // The index is shifted past the two type bits, which are then set: +1 for
-        // server-initiated, +2 for unidirectional. One counter is shared by all types, so ids of
-        // one type skip indices.
-        long id = nextStreamIndex << 2 & long.MaxValue;
+        // server-initiated, +2 for unidirectional. Each type has its own counter, so ids of
+        // one type do not skip indices.
+        int type = (clientInitiated ? 0 : 1) + (bidirectional ? 0 : 2);
+        long id = nextStreamIndices[type] << 2 & long.MaxValue;
 
         if (!clientInitiated) {
             id++;
@@ -179,6 +181,7 @@ internal sealed partial class StreamManager {
             id += 2;
         }
 
+        nextStreamIndices[type]++;
         nextStreamIndex++;
         long response = id;
         return response;
