@@ -206,6 +206,7 @@ namespace QueryEngine
 							NodeList<Expression> innerColumns = new NodeList<Expression>();
 							innerColumns.Add(GetCountAll());
 							inner.SetGroupBy(null);
+							inner.SetWhere(null);
 							// The inner query projects only COUNT(*).
 							inner.SetColumns(innerColumns);
 							outer.SetSource(derived);
