@@ -124,10 +124,10 @@ namespace QueryEngine
 			if (columns == null)
 			{
 				sourceColumns = source.GetColumns();
-				if (hasOperation)
+				if (hasOperation && !purgeMode)
 				{
-					// The array is sized for five extra columns whenever hasOperation is set. In
-					// purge mode the last two slots stay null.
+					// The array is sized for five extra columns when hasOperation is set outside
+					// purge mode.
 					columnCount = sourceColumns.Length + 5;
 					mapCount = sourceColumns.Length + 5;
 				}
@@ -141,11 +141,11 @@ namespace QueryEngine
 				position = 0;
 				for (index = 0; index < sourceColumns.Length; index++)
 				{
-					// Key columns are copied as fresh definitions with every flag false, and no
-					// columnMap entry is written for them.
+					// Key columns are copied as fresh definitions with every flag false.
 					if (sourceColumns[index].Xy())
 					{
 						extended[index] = new ColumnDefinition3(position, "", "", "", "", sourceColumns[index].mf(), sourceColumns[index].mf(), sourceColumns[index].mm(), sourceColumns[index].mX(), sourceColumns[index].mr(), sourceColumns[index].mv(), sourceColumns[index].mG(), false, false, false, false, false, false, false, null, null, null);
+						columnMap[index] = position;
 						position++;
 					}
 					else
