@@ -17,7 +17,8 @@ namespace QueryEngine
 
         public TValue Get(TKey key)
 		{
-			TValue value = (TValue)this[key];
+			object stored = this[key];
+			TValue value = stored == null ? default(TValue) : (TValue)stored;
 			return value;
 		}
 
