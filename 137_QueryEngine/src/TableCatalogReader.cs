@@ -74,10 +74,13 @@ namespace QueryEngine {
             int i = 0;
             while (StringUtil.wF(r.NE().Dw("TableNames", i)) == false) {
                 string name = r.NE().Dw("TableNames", i);
-                // The map is keyed by display name but checked with the raw name, so a duplicate
-                // raw name is skipped only while both names are equal.
-                if (!tableNameMap.ContainsKey(name)) {
-                    string evdefenName = simpleNames ? StringUtil.wc(name) : name;
+                // The map is keyed by display name; when another table already holds the display
+                // name, the raw name is used instead, and a raw name already listed is skipped.
+                string evdefenName = simpleNames ? StringUtil.wc(name) : name;
+                if (tableNameMap.ContainsKey(evdefenName) && !name.Equals((string) tableNameMap.U(evdefenName))) {
+                    evdefenName = name;
+                }
+                if (!tableNameMap.ContainsKey(evdefenName)) {
                     tableNameMap.R(evdefenName, name);
                     tableNames.Add(evdefenName);
                 }
