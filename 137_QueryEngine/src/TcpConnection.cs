@@ -117,9 +117,9 @@ namespace QueryEngine
 					byk.ResetSession();
 					System.Threading.ThreadPool.QueueUserWorkItem(m_ResolveHostNameRemote, m_oResolveRemoteHost);
 
-					// This loop waits only for an address and does not check LastError, unlike the
-					// local lookup, so it ends only once an address is set.
-					while (m_RemoteAddress == null)
+					// Like the local lookup, this loop also stops on LastError, so a failed lookup
+					// leaves m_RemoteAddress null.
+					while (m_RemoteAddress == null && byk.LastError == null)
 						byk.WaitRemaining();
 				}
 				finally
