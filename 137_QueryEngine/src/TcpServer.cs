@@ -158,13 +158,6 @@ namespace QueryEngine
 						}
 						try
 						{
-								// Waits until every connection has a pending removal recorded
-								// before closing anything; with no connections the loop is
-								// skipped.
-								while ( this.PendingRemovals.Count < SystemUtils.GetCount( this.Connections ) )
-								{
-										WaitRemaining();
-								}
 								// Iterates a clone because closing a connection removes it from
 								// Connections, which would break enumeration of the live table.
 								// Each key is looked up again under the lock, since an entry may
@@ -183,6 +176,13 @@ namespace QueryEngine
 										{
 												( ( Connection )entry ).P( false , false );
 										}
+								}
+								// Waits until every closed connection has a pending removal
+								// recorded or is already gone; with no connections the loop is
+								// skipped.
+								while ( this.PendingRemovals.Count < SystemUtils.GetCount( this.Connections ) )
+								{
+										WaitRemaining();
 								}
 								// Closing is asynchronous; this waits for ReleaseConnection to
 								// empty the table before the pending list is cleared.
@@ -800,12 +800,18 @@ namespace QueryEngine
 						{
 								if ( code == 0 )
 								{
-										this.PendingRemovals.Add( connectionId );
+										lock ( this.SyncRoot() )
+										{
+												this.PendingRemovals.Add( connectionId );
+										}
 								}
 								NotifyConnectionClosed( ( string )connectionId , code , description );
-								if ( code != 0 && this.Connections.ContainsKey( connectionId ) )
+								lock ( this.SyncRoot() )
 								{
-										this.Connections.Remove( connectionId );
+										if ( code != 0 && this.Connections.ContainsKey( connectionId ) )
+										{
+												this.Connections.Remove( connectionId );
+										}
 								}
 						}
 				}
