@@ -130,8 +130,8 @@ namespace QueryEngine {
                                 BackupSqlHelper.CommitBackupTransaction(g, false, options.G, L);
                             } catch (System.Exception insertError) {
                                 error = insertError;
-                                // This rolls back with true although the insert began with false.
-                                BackupSqlHelper.RollbackBackupTransaction(g, true, options.G, L);
+                                // This rolls back with false, the same flag used to begin the insert.
+                                BackupSqlHelper.RollbackBackupTransaction(g, false, options.G, L);
                                 throw;
                             }
                         } else {
@@ -183,7 +183,7 @@ namespace QueryEngine {
                                 BackupSqlHelper.CommitBackupTransaction(g, false, options.G, L);
                             } catch (System.Exception insertError) {
                                 error = insertError;
-                                BackupSqlHelper.RollbackBackupTransaction(g, true, options.G, L);
+                                BackupSqlHelper.RollbackBackupTransaction(g, false, options.G, L);
                                 throw;
                             }
                         }
@@ -205,7 +205,7 @@ namespace QueryEngine {
                             BackupSqlHelper.CommitBackupTransaction(g, false, options.G, L);
                         } catch (System.Exception mergeError) {
                             error = mergeError;
-                            // Unlike the other handlers, the merge rollback passes false, the same
+                            // The merge rollback passes false, the same
                             // flag used to begin it.
                             BackupSqlHelper.RollbackBackupTransaction(g, false, options.G, L);
                             throw;
