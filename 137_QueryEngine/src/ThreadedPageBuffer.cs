@@ -224,10 +224,14 @@ namespace QueryEngine
             i = readIndex;
             int page = i % slots.Length;
             ThreadedPageBuffer.BufferSlot resource = slots[page];
-            // Spins until the worker has started a request in the next slot. There is no timeout,
-            // so if no request is ever started this never returns.
+            // Spins until the worker has started a request in the next slot. There is no timeout;
+            // once closing is set (Close or a worker failure) it returns false.
             while (resource.state != 1)
             {
+                if (closing)
+                {
+                    return false;
+                }
                 lock (resource)
                 {
                     MonitorHelper.Wait(resource, 20);
