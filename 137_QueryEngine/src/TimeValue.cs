@@ -286,6 +286,10 @@ namespace QueryEngine
                             {
                                 mlt = 12;
                             }
+                            else if (hr == 12)
+                            {
+                                hr = 0;
+                            }
                         }
                         @ch = TimeValue.ReadSeparator(ts, res);
                         if (@ch == '+' || @ch == '-')
@@ -295,6 +299,10 @@ namespace QueryEngine
                         else if (@ch != '\0')
                         {
                             throw TimeValue.ParseError(ts);
+                        }
+                        else
+                        {
+                            res.State = 65536;
                         }
                         break;
                 }
