@@ -159,6 +159,8 @@ namespace QueryEngine {
 								if (flag) {
 									hasExponent = true;
 									hasDecimalPoint = true;
+									isInteger = false;
+									this.isLong = false;
 									continue;
 								} else {
 									isInteger = false;
@@ -317,9 +319,9 @@ namespace QueryEngine {
 					}
 					flag = !isInteger;
 					if (!flag) {
-						// Ten digits, or eleven when signed, sit at the int range edge, so only
+						// Ten digits, signed or not, sit at the int range edge, so only
 						// then is a real parse needed to catch overflow.
-						maxIntDigits = text[0]==minusSign ? 11 : 10;
+						maxIntDigits = 10;
 						flag = digitCount==maxIntDigits;
 						if (flag) {
 							isInteger = int.TryParse(text,NumberStyles.Any,culture.NumberFormat,out intValue);
