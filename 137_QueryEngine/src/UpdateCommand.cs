@@ -1072,7 +1072,7 @@ namespace QueryEngine {
       }
       else
       {
-        uniqueIdentityColumnFields = this.RemoveIdentityColumns(this.GetQuery().U().fJ(), nonIdentityColumns);
+        uniqueIdentityColumnFields = this.RemoveIdentityColumns(this.GetQuery().U().fJ(), nonIdentityColumns) ?? new NodeList<Expression>();
       }
       IColumnInfo[] uniqueColumns = this.OrderUniqueColumns(uniqueIdentityColumnFields, everyColumn);
       bulkTable.CreateTable(this.QualifiedName, uniqueColumns);
@@ -1271,7 +1271,7 @@ namespace QueryEngine {
       }
       else
       {
-        setPredicates = this.RemoveIdentityColumns(this.GetQuery().U().fJ(), nonIdentityColumns);
+        setPredicates = this.RemoveIdentityColumns(this.GetQuery().U().fJ(), nonIdentityColumns) ?? new NodeList<Expression>();
       }
 
       ColumnMetadataCollection bindColumns = new ColumnMetadataCollection(columns);
