@@ -12,7 +12,7 @@ namespace QueryEngine
         /// <summary>
         /// Supported version list.
         /// </summary>
-        private long[] supportedVersions = null;
+        private long[] supportedVersions = new long[0];
 
         /// <summary>
         /// Initializes packet.
