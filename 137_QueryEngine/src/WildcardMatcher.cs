@@ -91,7 +91,7 @@ namespace QueryEngine
 						{
 							// Inside a set, reaching ']' without a hit means no member matched, so
 							// the whole match fails.
-							if (wilde[wildeIndex] == ']' || wilde.Length == wildeIndex) 
+							if (wilde.Length == wildeIndex || wilde[wildeIndex] == ']') 
 							{
 								return false;
 							}
@@ -101,7 +101,7 @@ namespace QueryEngine
 							{
 								break;
 							}
-							if (wilde[wildeIndex + 1] == '-') 
+							if (wildeIndex + 1 < wilde.Length && wilde[wildeIndex + 1] == '-') 
 							{
 								if (wilde.Length <= wildeIndex + 2) 
 								{
@@ -125,7 +125,7 @@ namespace QueryEngine
 							wildeIndex++;
 						}
 						// Skips the rest of the set after a hit so the mask resumes after ']'.
-						while (wilde[wildeIndex] != ']') 
+						while (wilde.Length == wildeIndex || wilde[wildeIndex] != ']') 
 						{
 							if (wilde.Length == wildeIndex) 
 							{
