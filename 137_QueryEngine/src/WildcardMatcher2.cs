@@ -83,7 +83,7 @@ namespace QueryEngine
                     while (true)
                     {
                         // Reaching '>' without a hit means the character is not in the set.
-                        if (patt[p] == RangeEnd || patt.Length == p)
+                        if (patt.Length == p || patt[p] == RangeEnd)
                         {
                             return false;
                         }
@@ -94,7 +94,7 @@ namespace QueryEngine
                         }
 
                         // it's a range, check both sides.
-                        if (patt[p + 1] == '-')
+                        if (patt.Length > p + 1 && patt[p + 1] == '-')
                         {
                             if (patt.Length <= (p + 2))
                             {
@@ -121,7 +121,7 @@ namespace QueryEngine
                     }
 
                     // Find the end of the class.
-                    while (patt[p] != RangeEnd)
+                    while (patt.Length == p || patt[p] != RangeEnd)
                     {
                         if (patt.Length == p)
                         {
