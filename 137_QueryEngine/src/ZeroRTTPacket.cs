@@ -13,9 +13,8 @@ internal sealed class ZeroRttPacket : LongHeader {
     public override void WriteBody(QuicBuffer buffer, TlsHandshakeSession session) {
         int start = ((IBufferCursor) buffer).W();
         WriteHeader(buffer);
-        // Writing and reading use different key accessors; the two directions must not be swapped
-        // when changing this.
-        WriteProtectedPayload(buffer, start, session.GetInitialKeys());
+        // Writing and reading both use the early key accessor.
+        WriteProtectedPayload(buffer, start, session.GetEarlyKeys());
         PayloadEnd = ((IBufferCursor) buffer).W() - start;
     }
 
