@@ -72,6 +72,7 @@ namespace dds210p {
                     flag = inDoubleQuote;
                     if (!flag) {
                         inSingleQuote = !inSingleQuote;
+                        if (readingName) { if (name == null) name = new gyS(); } else if (value == null) { value = new gyS(); }
                     } else {
                         flag = inBrackets;
                         if (!flag) {
@@ -84,6 +85,7 @@ namespace dds210p {
                         flag = inSingleQuote;
                         if (!flag) {
                             inDoubleQuote = !inDoubleQuote;
+                            if (readingName) { if (name == null) name = new gyS(); } else if (value == null) { value = new gyS(); }
                         } else {
                             flag = inBrackets;
                             if (!flag) {
@@ -125,13 +127,13 @@ namespace dds210p {
                                     if (!flag) {
                                         string key = name.ToString();
                                         // A bare "(no-tuple-data)" token with no value and no type
-                                        // ends parsing. Any other pair must have a value here, or
-                                        // value.ToString() fails.
+                                        // ends parsing. Any other pair without a value gets an
+                                        // empty string.
                                         flag = value != null || hasType || !key.Equals("(no-tuple-data)");
                                         if (!flag) {
                                             break;
                                         }
-                                        string text = value.ToString();
+                                        string text = value == null ? "" : value.ToString();
                                         name = null;
                                         value = null;
                                         // Pairs inside an old-key section are dropped, so only new
