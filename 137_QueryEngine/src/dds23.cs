@@ -105,7 +105,7 @@ namespace QueryEngine {
 				TableInfo table = cursor.GetTable().C().S().fu();
 				CdcInfo info = GetCaptureInfo(table.I(), table.V(), table.A());
 
-				if(info.A()) {
+				if(info != null && info.A()) {
 					ItemList<string> columnNames = null;
 					NodeList<Expression> columns = cursor.GetTable().C().S().fJ();
 					if(columns != null && columns.fv() > 0) {
