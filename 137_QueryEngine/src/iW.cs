@@ -179,7 +179,7 @@ namespace QueryEngine
 			{
 				if (ecs is IBinaryColumnReader)
 				{
-					if (((IBinaryColumnReader)ecs).HasMappedValue(ix, type))
+					if (((IBinaryColumnReader)ecs).HasMappedValue(mappings[ix].Ordinal, type))
 					{
 						return true;
 					}
@@ -190,7 +190,7 @@ namespace QueryEngine
 
 		public bool GetBinaryContent(int ix, out byte[] bytes, out int offset, out int length, out System.Text.Encoding encoding)
 		{
-			return ((IBinaryColumnReader)ecs).GetBinaryContent(ix, out bytes, out offset, out length, out encoding);
+			return ((IBinaryColumnReader)ecs).GetBinaryContent(mappings[ix].Ordinal, out bytes, out offset, out length, out encoding);
 		}
 
 		private void BuildColumns(NodeList<Expression> expressions)
