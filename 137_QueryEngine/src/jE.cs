@@ -409,7 +409,7 @@ namespace QueryEngine {
 				}
 				var from = node.GetFrom();
 
-				if (from.IsTable()) {
+				if (from.IsTable() && !from.HasJoin()) {
 					// When no connection exists, or the column lookup throws, the key list stays
 					// empty. Because the checks below require at least one key, nothing is dropped
 					// in that case.
