@@ -1443,6 +1443,11 @@ namespace lanmeTia {
     private readonly oqM buffer = new oqM();
 
     /// <summary>
+    /// スレッドで発生した例外
+    /// </summary>
+    private volatile Exception failure = null;
+
+    /// <summary>
     /// コンストラクタ
     /// </summary>
     /// <param name="owner">クエリ解析情報を実行するOperation</param>
@@ -1478,14 +1483,20 @@ namespace lanmeTia {
       }
 
       // Polls every 100 ms until one buffered result exists per submitted job. A job that fails
-      // never adds to the buffer (uu does nothing), so the loop then never ends.
+      // never adds to the buffer, so uu records its exception, which ends the loop and is thrown.
       do {
         try {
           System.Threading.Thread.Sleep(100);
         } catch (Exception) {
           /* 無視 */
         }
-      } while (buffer.E() < cnt);
+      } while (buffer.E() < cnt && failure == null);
+
+      Exception error = failure;
+      if (error != null) {
+        buffer.Clear();
+        throw new JDI(STR.xm, JUa.on(error));
+      }
 
       /* 終わったらセット */
       RegisterRows();
@@ -1553,6 +1564,7 @@ namespace lanmeTia {
     /// スレッドで例外が発生した時に呼び出される。
     /// </summary>
     public void uu(kXl pool, Jlq job, Exception e) {
+      failure = e;
     }
   }
 }
