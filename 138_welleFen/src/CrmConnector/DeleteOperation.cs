@@ -142,12 +142,12 @@ namespace CrmConnector
 			}
 			// Records with no returned result are reported as failed, because a previous error
 			// stopped the batch.
-			if (primaryKeys.Length > Rows.u())
+			if (hashtable.u() > Rows.u())
 			{
-				for (int l = Rows.u(); l < primaryKeys.Length; l++)
+				for (int l = Rows.u(); l < hashtable.u(); l++)
 				{
-					// This reads hashtable at the record's index, so it depends on hashtable
-					// holding one id for each record.
+					// This reads hashtable at the position of each sent id, so rows with an
+					// empty id are not counted.
 					SetResultInfo(rstaParentObject, hashtable.O(l).ToString(), false, "0", ExceptionFactory.y("Dynamics CRM did not {0} this record due to a previous error.", "DELETE"), resultHeaders);
 				}
 			}
