@@ -314,19 +314,23 @@ public override void OnEndElement(string t, string ln, string qn, bool ha)
         }
 
         
-        // The name is normalised only here, so the checks above use the raw element name.
-        ln = S(ln);
-        int length = n.E() - (ln.Length +1);
-        n.Q(length);
       }
            catch(Exception e)
       {
         // Errors are recorded in H rather than thrown, so one malformed attribute does not stop
         // the parse.
         H.qD(StringUtil.bU(e));
+        if (ln.Equals("Attribute"))
+        {
+          this.Reset();
+        }
       }
       finally
       {
+        // The name is normalised only here, so the checks above use the raw element name.
+        ln = S(ln);
+        int length = n.E() - (ln.Length +1);
+        n.Q(length);
         cpo=new DescriptionBuilder();
       }
     }
