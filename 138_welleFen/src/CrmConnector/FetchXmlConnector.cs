@@ -104,7 +104,7 @@ namespace CrmConnector {
 			// Paging attributes are injected by text replacement. This requires the fetch to
 			// contain "<fetch " exactly, including the trailing space. An unmatched fetch is sent
 			// unpaged.
-			fetch=fetch.Replace("<fetch ", "<fetch paging-cookie=\"" + paging + "\" page=\"" + page + "\" count=\"" + count + "\" ");
+			fetch=fetch.Replace("<fetch ", "<fetch paging-cookie=\"" + System.Security.SecurityElement.Escape(paging) + "\" page=\"" + page + "\" count=\"" + count + "\" ");
 			// Only CRLF pairs are removed. Bare LF or CR characters remain.
 			fetch=fetch.Replace("\r\n", "");
 			fetch=StringUtil.NW(fetch);
