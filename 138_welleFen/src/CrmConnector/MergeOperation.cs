@@ -221,9 +221,9 @@ namespace CrmConnector
 					num2++;
 					flag3 = true;
 				}
-				// Columns listed in NullUpdates but not supplied are sent as explicit nulls. This
-				// is a substring match against the lowercased list.
-				if (!flag3 && text.IndexOf(text3) != -1)
+				// Columns listed in NullUpdates but not supplied are sent as explicit nulls. Each
+				// name in the lowercased list is matched whole.
+				if (!flag3 && IsListedColumn(text, text3))
 				{
 					requestParams.HM("propertytype", row.x("DataSourceDataType"), num2);
 					requestParams.HM("propertyname", row.x("OriginalName"), num2);
@@ -291,6 +291,18 @@ namespace CrmConnector
 		{
 			DataRow row = ((EntityAdapter)(object)rowl).c();
 			Results.Add(row);
+		}
+
+		private static bool IsListedColumn(string list, string name)
+		{
+			foreach (string part in list.Split(','))
+			{
+				if (part.Trim().Equals(name))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 	}
 }
