@@ -9,6 +9,7 @@ namespace welleFen
 	internal sealed class CEntityMetadataV4Handler : RsContentHandler
 	{
 		private String sValue = "";
+		private String sLabel = null;
 		private String Description = "";
 		private String DisplayName = "";
 		private String FilterColumn = "";
@@ -218,9 +219,9 @@ namespace welleFen
 							}
 						}
 						
-						// The option value is held in sValue until the label arrives, so each line
-						// comes out as "label<TAB>value" whatever order the two elements appear
-						// in.
+						// Whichever of the option value and label arrives first is held in sValue or
+						// sLabel until the other arrives, so each line comes out as "label<TAB>value"
+						// whatever order the two elements appear in.
 						if (xmlqname.ToString().Equals("/Attributes/Attribute/Options/" + optiontype + "/Label/UserLocLabel/Label"))
 						{
 							if(sbTargets.length() > 0)
@@ -230,14 +231,30 @@ namespace welleFen
 							
 							sbTargets.append(result.ToString());
 							
-							sb.append(result.ToString()).append("\t");
-							sb.append(sValue);
-							sValue = "";
+							if (CStrings.isNullOrEmpty(sValue))
+							{
+								sLabel = result.ToString();
+							}
+							else
+							{
+								sb.append(result.ToString()).append("\t");
+								sb.append(sValue);
+								sValue = "";
+							}
 						}
 						
 						if (xmlqname.ToString().Equals("/Attributes/Attribute/Options/" + optiontype + "/Value"))
 						{
-							sValue = result.ToString();
+							if (sLabel != null)
+							{
+								sb.append(sLabel).append("\t");
+								sb.append(result.ToString());
+								sLabel = null;
+							}
+							else
+							{
+								sValue = result.ToString();
+							}
 						}
 						
 						if (xmlqname.ToString().Equals("/Attributes/Attribute/Options/" + optiontype))
@@ -310,7 +327,7 @@ namespace welleFen
 								// For query entities, a returnedtypecode column is exposed as a
 								// string with a fixed length instead of its reported type.
 								if ((EntitySet.ToLower().Equals("userquery") || EntitySet.Equals("savedquery"))
-								&& (DisplayName.ToLower().Equals("returnedtypecode")))
+								&& (LogicalName.ToLower().Equals("returnedtypecode")))
 								{
 									AttributeType = "String";
 									Length = CConstants.C_RETURNEDSTRCODE_LENGTH;
