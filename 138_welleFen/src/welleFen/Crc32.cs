@@ -391,9 +391,8 @@ namespace welleFen
             long value = this.GetValue();
             byte[] bytes = new byte[4];
             int i = 0;
-            // The loop writes indexes 0 to 2 only. Index 3 keeps the zero that new byte[4] gives
-            // it.
-            while (i < 3)
+            // The loop writes indexes 0 to 3, most significant byte first.
+            while (i < 4)
             {
                 bytes[i] = (byte)((value >> 24 - 8 * i) & 255);
                 i++;
