@@ -83,7 +83,25 @@ namespace welleFen
 				ab = n >= b.Length;
 				if (!ab)
 				{
-					m.Add(SubstringFrom(b, n));
+					w = n;
+					y = h.Length;
+					ab = !e;
+					if (!ab)
+					{
+						while (w < y && char.IsWhiteSpace(h[w]))
+						{
+							w++;
+						}
+						while (w < y && char.IsWhiteSpace(h[y - 1]))
+						{
+							y--;
+						}
+					}
+					ab = w == y && !f;
+					if (!ab)
+					{
+						m.Add(SubstringRange(b, w, y));
+					}
 				}
 				z = (string[])m.ToArray(typeof(string));
 			}
