@@ -491,6 +491,9 @@ namespace welleFen
 			if (this.script == null)
 			{
 				this.script = context.x(this.scriptName);
+			}
+			if (this.path.Length > 0)
+			{
 				CUN.F(this.path + this.query, this.input, null);
 			}
 			this.W(this.script, context);
