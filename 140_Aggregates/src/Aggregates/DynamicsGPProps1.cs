@@ -442,17 +442,17 @@ namespace Aggregates
                     this.Complete = true;
                     return end;
                 }
-                // Primitive value with its whole body present: it is either streamed out in one
-                // write or copied as a slice.
+                // Primitive value with the rest of its body present: the bytes not yet streamed
+                // are written out in one write, or the value is copied as a slice.
                 if (this.Sink != null)
                 {
-                    this.Sink.Write(data, offset, this.Length);
+                    this.Sink.Write(data, offset, this.Length - BufferedCount);
                 }
                 else
                 {
                     this.RawValue = Asn1Utils.Slice(data, offset, this.Length);
                 }
-                offset += this.Length;
+                offset += this.Length - BufferedCount;
             }
             else if (this.HeaderParsed && this.Sink != null)
             {
@@ -727,12 +727,17 @@ namespace Aggregates
 
         protected internal override int DecodeBody(byte[] data, int offset)
         {
-            // Reads signer entries until the end of the buffer. The loop always adds the decoded
-            // object to Elements, even when that entry was not complete.
-            while (offset < data.Length)
+            // Reads signer entries until the end of the sequence. An entry that is not complete
+            // is not added, and the offset before it is returned so it is read again later.
+            int end = this.IndefiniteLength ? data.Length : offset + this.Length;
+            if (end > data.Length) return offset;
+            while (offset < end)
             {
+                if (this.IndefiniteLength && offset + 1 < data.Length && PeekTag(data, offset) == 0 && PeekTag(data, offset + 1) == 0) break;
                 SignerInfo2 info = new SignerInfo2();
-                offset = info.Decode(data, offset);
+                int next = info.Decode(data, offset);
+                if (!info.Complete) return offset;
+                offset = next;
                 Elements.Add(info);
             }
             offset = CompleteDecode(data, offset);
@@ -944,6 +949,7 @@ namespace Aggregates
         private bool firstChecked = false;
         private bool secondChecked = false;
         private bool thirdChecked = false;
+        private bool identifierStarted = false;
         public SignerInfoSet() : base()
         {
             Tag = 48;
@@ -978,9 +984,8 @@ namespace Aggregates
             DigestEncryption.Encode(writer);
             UnsignedAttributes.Encode(writer);
             SignatureValue.Encode(writer);
-            // The sequence tag is applied before the optional [1] to [3] fields are written, so
-            // those fields are placed after the closed sequence, not inside it.
-            writer.WrapInTag(Tag);
+            // The sequence tag is applied after the optional [1] to [3] fields are written, so
+            // those fields are placed inside the sequence.
             if (FirstOptional.IsPresent())
             {
                 FirstOptional.SetTag(161);
@@ -996,6 +1001,7 @@ namespace Aggregates
                 ThirdOptional.SetTag(163);
                 ThirdOptional.Encode(writer);
             }
+            writer.WrapInTag(Tag);
             output.Append(writer.ToArray());
         }
 
@@ -1008,9 +1014,11 @@ namespace Aggregates
             if (offset >= data.Length) return offset;
             // A leading [0] tag means the optional identifier is present. If it is not there, it
             // is marked absent unless it was already decoded on an earlier call.
-            if (PeekTag(data, offset) == 160)
+            if (identifierStarted || PeekTag(data, offset) == 160)
             {
+                identifierStarted = true;
                 offset = Identifier.Decode(data, offset);
+                if (!Identifier.Complete) return offset;
             }
             else if (!Identifier.Complete)
             {
