@@ -88,7 +88,7 @@ namespace Aggregates
         {
             try
             {
-                HashAlgorithm.TransformBlock(data, offset, count, data, 0);
+                HashAlgorithm.TransformBlock(data, offset, count, data, offset);
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
