@@ -353,6 +353,10 @@ namespace Aggregates
             public void SetFinal(bool A_0)
             {
                 m_final = A_0;
+                if (m_final)
+                {
+                    m_chainModeInfo.D &= ~FlagBuffered;
+                }
             }
             #endregion mdy128
 
