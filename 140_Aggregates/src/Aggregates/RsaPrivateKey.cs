@@ -53,10 +53,10 @@ namespace Aggregates{
 			this.Exponent1.Encode (inner);
 			this.Exponent2.Encode (inner);
 			this.Coefficient.Encode (inner);
-			// The other-prime list is written only when flagged, and it gets tag 160 rather than
+			// The other-prime list is written only when flagged, and it gets
 			// its own SEQUENCE tag 48.
 			if (((Asn1Element)this.OtherPrimeInfos).M ()) {
-				this.OtherPrimeInfos.F (160);
+				this.OtherPrimeInfos.F (48);
 				this.OtherPrimeInfos.Encode (inner);
 			}
 			inner.H (k);
