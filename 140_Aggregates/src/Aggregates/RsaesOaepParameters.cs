@@ -72,11 +72,15 @@ namespace Aggregates
                 field.H(161);
                 content.a(field.nu());
             }
-            // The source algorithm [2] is always written, even when it holds its default.
-            field = new Asn1Writer();
-            SourceAlgorithm.Encode(field);
-            field.H(162);
-            content.a(field.nu());
+            // The source algorithm [2] is written only when it has been set.
+            flag = string.IsNullOrEmpty(SourceAlgorithm.Algorithm.Identifier);
+            if (!flag)
+            {
+                field = new Asn1Writer();
+                SourceAlgorithm.Encode(field);
+                field.H(162);
+                content.a(field.nu());
+            }
             content.H(k);
             writer.a(content.nu());
         }
