@@ -28,6 +28,7 @@ namespace Aggregates{
 		
 		public SignedData () {
 			k = 48;
+			this.Version.g = CmsVersion.V1;
 			Certificates.k = 160;
 			Crls.D(false);
 		}
@@ -40,14 +41,14 @@ namespace Aggregates{
 		{
 			Content = new Asn1AnyValue(stream);
 			this.k = 48;
+			this.Version.g = CmsVersion.V1;
 			this.Certificates.k = 160;
 			this.Crls.D(false);
 		}
 
 		public override void Encode(Asn1Writer writer) {
 			Asn1Writer inner = new Asn1Writer ();
-			// Encoding always writes version 1, whatever value was decoded or set.
-			this.Version.g = CmsVersion.V1;
+			// Encoding writes the version as decoded or set; new instances start at version 1.
 			this.Version.Encode (inner);
 			this.Digests.Encode (inner);
 			this.Content.Encode(inner);
