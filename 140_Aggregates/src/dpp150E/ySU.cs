@@ -235,7 +235,7 @@ namespace dpp150E
                                 if (ygv.P(itemName, "SalesOrderId") || ygv.P(itemName, "SalesInvoiceId") || ygv.P(itemName, "PurchaseOrderId") || ygv.P(itemName, "PurchaseInvoiceId"))
                                 {
                                     found = true;
-                                    linesKey = item.v.a;
+                                    linesKey = ResolveParameter(item.v.a, context.b);
                                     break;
                                 }
                             }
@@ -266,7 +266,7 @@ namespace dpp150E
                     if ((statement != null) && (statement.kH() != null))
                     {
                         string[] keys = new string[] { "SalesOrderId", "SalesInvoiceId", "PurchaseInvoiceId", "PurchaseOrderId" };
-                        string linesKey = this.FindKeyValue(statement.kH().B, keys);
+                        string linesKey = ResolveParameter(this.FindKeyValue(statement.kH().B, keys), context.b);
                         if (!yUq.gq(linesKey))
                         {
                             return linesKey;
@@ -279,7 +279,7 @@ namespace dpp150E
                     if ((statement != null) && (statement.kH() != null))
                     {
                         string[] keys = new string[] { "Id" };
-                        string lineId = this.FindKeyValue(statement.kH().B, keys);
+                        string lineId = ResolveParameter(this.FindKeyValue(statement.kH().B, keys), context.b);
                         if (!yUq.gq(lineId))
                         {
                             return lineId;
@@ -299,7 +299,7 @@ namespace dpp150E
                     if ((statement != null) && (statement.P() != null))
                     {
                         string[] keys = new string[] { "SalesOrderId", "SalesInvoiceId", "PurchaseInvoiceId", "PurchaseOrderId" };
-                        string linesKey = this.FindKeyValue(statement.P().B, keys);
+                        string linesKey = ResolveParameter(this.FindKeyValue(statement.P().B, keys), context.b);
                         if (!yUq.gq(linesKey))
                         {
                             return linesKey;
@@ -312,7 +312,7 @@ namespace dpp150E
                     if ((statement != null) && (statement.P() != null))
                     {
                         string[] keys = new string[] { "Id" };
-                        string lineId = this.FindKeyValue(statement.P().B, keys);
+                        string lineId = ResolveParameter(this.FindKeyValue(statement.P().B, keys), context.b);
                         if (!yUq.gq(lineId))
                         {
                             return lineId;
@@ -629,7 +629,7 @@ namespace dpp150E
                             Dt other = items.t(k);
                             if (ygv.P(other.bbg, subKeyColumn))
                             {
-                                this.subId = other.v.a;
+                                this.subId = ResolveParameter(other.v.a, parameters);
                                 break;
                             }
                         }
@@ -778,8 +778,7 @@ namespace dpp150E
                     this.RemoveItems(items, baseName + "PeriodAmountCurrency");
                     this.RemoveItems(items, baseName + "PeriodAmount");
                     // The name and order entries are added before the type is checked. If
-                    // limitType is something other than the listed values, no value entry is added
-                    // and the parallel lists fall out of step.
+                    // limitType is something other than the listed values, an error is raised.
                     names.Add(baseName);
                     attributes.Add("");
                     order.Add(position);
@@ -817,6 +816,10 @@ namespace dpp150E
                             limit.IT("</a:PeriodAmount>");
                         }
                         values.Add(limit.ToString());
+                    }
+                    else
+                    {
+                        throw new yUc(baseName + "Type must be No Credit, Unlimited Credit or MoneyAmount.");
                     }
                 }
                 else if (gpType.Equals("MaximumWriteoff"))
@@ -1116,15 +1119,15 @@ namespace dpp150E
                         baseName = ygv.h(columnName, 0, columnName.Length - 8);
                     }
                     string currency = this.GetItemValue(items, baseName + "Currency", parameters);
+                    this.RemoveItems(items, baseName + "Currency");
                     if (!yUq.gq(currency))
                     {
-                        this.RemoveItems(items, baseName + "Currency");
                         money.IT("<b:Currency>" + currency + "</b:Currency>");
                     }
                     string amount = this.GetItemValue(items, baseName, parameters);
+                    this.RemoveItems(items, baseName);
                     if (!yUq.gq(amount))
                     {
-                        this.RemoveItems(items, baseName);
                         money.IT("<b:Value>" + amount + "</b:Value>");
                     }
                     names.Add(baseName);
@@ -1137,16 +1140,16 @@ namespace dpp150E
                 {
                     ygt batch = new ygt();
                     string batchId = this.GetItemValue(items, "BatchId", parameters);
+                    this.RemoveItems(items, "BatchId");
                     if (!yUq.gq(batchId))
                     {
                         batch.IT("<a:Id>" + batchId + "</a:Id>");
-                        this.RemoveItems(items, "BatchId");
                     }
                     string batchSource = this.GetItemValue(items, "BatchSource", parameters);
+                    this.RemoveItems(items, "BatchSource");
                     if (!yUq.gq(batchSource))
                     {
                         batch.IT("<a:Source>" + batchSource + "</a:Source>");
-                        this.RemoveItems(items, "BatchSource");
                     }
                     names.Add("BatchKey");
                     attributes.Add("");
@@ -1165,16 +1168,16 @@ namespace dpp150E
                 {
                     ygt documentType = new ygt();
                     string documentTypeId = this.GetItemValue(items, "DocumentTypeId", parameters);
+                    this.RemoveItems(items, "DocumentTypeId");
                     if (!yUq.gq(documentTypeId))
                     {
                         documentType.IT("<a:Id>" + documentTypeId + "</a:Id>");
-                        this.RemoveItems(items, "DocumentTypeId");
                     }
                     string documentTypeName = this.GetItemValue(items, "DocumentType", parameters);
+                    this.RemoveItems(items, "DocumentType");
                     if (!yUq.gq(documentTypeName))
                     {
                         documentType.IT("<a:Type>" + documentTypeName + "</a:Type>");
-                        this.RemoveItems(items, "DocumentType");
                     }
                     names.Add("DocumentTypeKey");
                     attributes.Add("");
@@ -1292,6 +1295,19 @@ namespace dpp150E
             // SecurityElement.Escape replaces the XML special characters &, <, >, " and '. Null
             // passes through unchanged.
             return (value == null) ? null : SecurityElement.Escape(value);
+        }
+
+        private static string ResolveParameter(string value, ytE<PH> parameters)
+        {
+            if (parameters != null)
+            {
+                PH parameter = WZ.u(parameters, value);
+                if (parameter != null)
+                {
+                    return parameter.Q.ToString();
+                }
+            }
+            return value;
         }
 
         private void RemoveItems(ytE<Dt> items, string name)
