@@ -45,6 +45,11 @@ namespace dpp230u
 					GXh literal = new GXh(GXC.BOOLEAN, "TRUE");
 					return new GFB(new GFG(operand, GEp.EQ, "PREDICT TRUE", (GOF)new GXs(literal)));
 				}
+				GOJ inner = Do((GOJ)operand);
+				if (inner != operand)
+				{
+					return new GFB(inner);
+				}
 			}
 			else
 			{
