@@ -203,15 +203,14 @@ namespace dpp230u {
 					GOn<GOT> leftColumns = ExpandColumns(pair.d(), columns, checker);
 					using (GOE<GOT> items = leftColumns.T()) {
 						while (items.MoveNext()) {
-							result.Add(items.Current);
+							result.Add(Gmz.q(items.Current, columns));
 						}
 					}
 					GOF right = pair.E();
 					GOn<GOT> rightColumns = ExpandColumns(right, columns, checker);
 					using (GOE<GOT> items = rightColumns.T()) {
 						while (items.MoveNext()) {
-							// Only right-hand and nested columns go through Gmz.q; left-hand
-							// columns from a pair are added exactly as they were expanded.
+							// Left-hand, right-hand and nested columns all go through Gmz.q.
 							result.Add(Gmz.q(items.Current, columns));
 						}
 					}
