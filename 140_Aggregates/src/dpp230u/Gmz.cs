@@ -33,7 +33,8 @@ namespace dpp230u
 				tracker.H();
 			}
 			GOU result = query;
-			// With no errors, lastError keeps the value from any earlier call.
+			// With no errors, lastError is cleared.
+			lastError = null;
 			if (errors.oP() > 0)
 			{
 				lastError = BuildError(errors);
