@@ -208,11 +208,11 @@ namespace dpp230u
 
 				if (colX.J() && colY.J())
 				{
-					// When only one side has a null R(), R().Equals is still evaluated on colX.
+					// When only one side has a null R(), the two references are not equal.
 					result = (colX.Y() == colY.Y())
 							 && BasicSQLUtils.equals(colX.F(), colY.F())
-							 && ((colX.R() == null && colY.R() == null)
-								|| colX.R().Equals(colY.R()));
+							 && (colX.R() == null ? colY.R() == null
+								: colX.R().Equals(colY.R()));
 				}
 				else
 				{
