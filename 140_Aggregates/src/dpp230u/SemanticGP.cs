@@ -294,7 +294,7 @@ namespace dpp230u {
                         error = GmC.s("Column Ambiguous Exception", "Unknown column '{0}'.", new object[] { column.i() });
                     }
                 }
-                if (error != null) {
+                if (matches.B() != 1) {
                     return expression;
                 }
                 return Qualify(column, matches.c(0));
