@@ -753,6 +753,8 @@ namespace dpp230u
             base.Df(e);
             GXG gxg = (GXG)e;
             this.schemaCache = gxg.schemaCache;
+            this.connectionSchemaCache = gxg.connectionSchemaCache;
+            this.target = gxg.target;
             this.maxConnections = gxg.maxConnections;
         }
 
