@@ -28,8 +28,8 @@ namespace dpp230u {
                 return null;
             }
             GOn<GXr> tableList = ((GXd)statement).J();
-            // tableList.c(0) needs at least one entry; an empty non-null list would fail here.
-            if (tableList == null || tableList.B() > 1 || tableList.c(0).Gq()) {
+            // tableList.c(0) needs at least one entry; an empty list is skipped.
+            if (tableList == null || tableList.B() == 0 || tableList.B() > 1 || tableList.c(0).Gq()) {
                 return null;
             }
             GXd inner = (GXd)statement.oN();
