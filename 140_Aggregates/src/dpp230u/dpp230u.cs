@@ -210,7 +210,7 @@ namespace dpp230u {
 		}
 
 		public override int xM() {
-			return inner.xM();
+			return inner.xM() + Math.Max(0, chunkLength - chunkPosition);
 		}
 
 		public override int xS() {
