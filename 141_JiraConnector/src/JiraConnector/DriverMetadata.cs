@@ -192,15 +192,16 @@ namespace JiraConnector {
         // Checked again under the lock so that two threads racing here do not build the set twice,
         // which would make Add throw on duplicate keys.
         if (keywords == null) {
-          keywords = new Dictionary<string, bool>();
-          keywords.Add("oauth", true);
-          keywords.Add("assignedid", true);
-          keywords.Add("select", true);
-          keywords.Add("insert", true);
-          keywords.Add("update", true);
-          keywords.Add("delete", true);
-          keywords.Add("orderby", true);
-          keywords.Add("bulkinsert", true);
+          Dictionary<string, bool> set = new Dictionary<string, bool>();
+          set.Add("oauth", true);
+          set.Add("assignedid", true);
+          set.Add("select", true);
+          set.Add("insert", true);
+          set.Add("update", true);
+          set.Add("delete", true);
+          set.Add("orderby", true);
+          set.Add("bulkinsert", true);
+          keywords = set;
         }
         return keywords.ContainsKey(keyword.ToLower());
       }
@@ -215,7 +216,7 @@ namespace JiraConnector {
       try { return ResourceLoader.b(13, typeof(DriverMetadata), ref position); } catch (Exception) { }
       return "";
     }    
-    private static Dictionary<string, bool> keywords = null;    
+    private static volatile Dictionary<string, bool> keywords = null;    
     private static object keywordsLock = new object();
     
     /// <summary>
