@@ -73,12 +73,12 @@ namespace JiraConnector
 			return StringHelper.C(first, second);
 		}
 		/// <summary>
-		/// The hash code comes from the base class and not from the name, so items that are equal
-		/// may hash apart in hashed collections.
+		/// The hash code comes from the name, ignoring case, so items that are equal hash alike
+		/// in hashed collections.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return (this.name == null) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.name);
 		}
 
 
