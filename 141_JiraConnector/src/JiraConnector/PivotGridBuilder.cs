@@ -404,7 +404,7 @@ namespace JiraConnector
             {
               if (!execute && pending.IN() > 0)
               {
-                ExecuteWindow(true, null, pending, pending, 0, pending.IN(), changes, null, context);
+                ExecuteWindow(true, null, pending, pending, 0, pending.IN(), SliceChanges(changes, index - pending.IN(), pending.IN()), null, context);
                 pending.Clear();
                 // Assumes the finished partition's size was the previous windowSize, so the offset
                 // moves to the next partition's start.
@@ -475,13 +475,27 @@ namespace JiraConnector
         else
         {
           // The last partition is still pending after the loop and is run here.
-          ExecuteWindow(true, null, pending, pending, 0, pending.IN(), changes, null, context);
+          ExecuteWindow(true, null, pending, pending, 0, pending.IN(), SliceChanges(changes, index - pending.IN(), pending.IN()), null, context);
         }
       }
 
       return result;
     }
 
+
+    /// <summary>
+    /// Copies the recorded change values of one partition, starting at the given index.
+    /// </summary>
+    private static BatchList<int> SliceChanges(BatchList<int> changes, int start, int count)
+    {
+      var slice = new BatchList<int>();
+      for (var i = 0; i < count; i++)
+      {
+        slice.Add(changes.Ik(start + i));
+      }
+
+      return slice;
+    }
 
     public bool IsReservedName()
     {
