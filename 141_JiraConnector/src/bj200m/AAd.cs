@@ -101,9 +101,9 @@ namespace bj200m
       skip = I == null;
       if (!skip)
       {
-        // This rebuilds the address from "url" and so replaces the OAuth 2.0 gateway address that
-        // dz set.
-        cuq = base.F.iU("url") + GetRestPath(base.D);
+        // This rebuilds the address from "url" only without OAuth 2.0, so the gateway address that
+        // dz set is kept.
+        cuq = cuu ? cuq : base.F.iU("url") + GetRestPath(base.D);
         cut = tX.DG(base.F.iU("IsCloudInstance"), false);
         ((Afm) I).y = cut;
         ((Afm) I).HA(tX.DG(base.F.iU("notifyUsers"), true));
