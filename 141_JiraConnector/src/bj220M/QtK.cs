@@ -66,9 +66,11 @@ namespace bj220M
     /// </summary>
     public override void To()
     {
-      // The key is taken before any query runs and is only given back in TH, so every call to To
-      // must be followed by a call to TH or the semaphore slot and tracker position stay held.
+      // The key is taken before any query runs and is given back in TH, or here if To fails, so every
+      // successful call to To must be followed by a call to TH or the semaphore slot and tracker position stay held.
       iteratorKey = AcquireKey((bK)W, timeout);
+      try
+      {
       aM query = null;
       JyJ fetchWindow = null;
       if(A is string)
@@ -106,6 +108,12 @@ namespace bj220M
         {
           page.Y((QFs)(object)listener);
         }
+      }
+      }
+      catch
+      {
+        ReleaseKey((bK)W, timeout, iteratorKey);
+        throw;
       }
     }
     
@@ -343,9 +351,9 @@ namespace bj220M
         for(keys = trackers.k();keys.Do();)
         {
           key = (string)keys.DD();
-          // Trackers are stored under the bare user connection name, so this prefix test only
-          // matches names that themselves begin with the connection name and a colon.
-          if(key.StartsWith(userConnection + ":"))
+          // Trackers are stored under the bare user connection name, so only that exact name
+          // matches.
+          if(key == userConnection)
           {
             tracker = trackers.P(key);
             tracker.h();
