@@ -81,14 +81,14 @@ namespace EvdeFen.ODBCm.Formatters.Function {
     public static double Truncate(int decimals, double number) {
       double retval;
       if (decimals == 0) {
-        // Floor goes toward negative infinity, so -1.5 becomes -2 rather than -1.
-        retval = Math.Floor(number);
+        // Truncate goes toward zero, so -1.5 becomes -1.
+        retval = Math.Truncate(number);
       } else if (decimals > 0) {
         double expDec = Math.Pow(10, decimals);
-        retval = Math.Floor(number * expDec) / expDec;
+        retval = Math.Truncate(number * expDec) / expDec;
       } else {
         double expDec = Math.Pow(10, Math.Abs(decimals));
-        retval = (Math.Floor(number / expDec) * expDec);
+        retval = (Math.Truncate(number / expDec) * expDec);
       }
       return retval;
     }
