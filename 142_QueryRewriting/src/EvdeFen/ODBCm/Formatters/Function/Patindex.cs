@@ -51,7 +51,7 @@ namespace EvdeFen.ODBCm.Formatters.Function {
       // Adjust pattern for regex
       if (startsWith && endsWith) {
         // Starts & Ends with %
-        pattern = pattern.Substring(1, pattern.Length - 2);
+        pattern = pattern.Length > 1 ? pattern.Substring(1, pattern.Length - 2) : "";
 
       } else if (startsWith || endsWith) {
         // A leading % anchors the rest to the end, and a trailing % anchors it to the start, for
