@@ -36,7 +36,10 @@ namespace EvdeFen.ODBCm.Formatters.Function {
 
       int orignalDecimalCount = 0;
       // The decimal count is taken from the raw text, so "1.250" counts 3 digits. This assumes '.'
-      // is the separator, and a null first argument throws here.
+      // is the separator. A null first argument yields a null result.
+      if (args[0] == null) {
+        return null;
+      }
       int decimalLocation = args[0].IndexOf('.');
       if (decimalLocation > -1) {
         orignalDecimalCount = args[0].Substring(decimalLocation + 1).Length;
