@@ -43,12 +43,14 @@ namespace EvdeFen.ODBCm.Formatters.Function {
       args[0] = args[0].ToUpper();
       // The first character is kept as is, even if it is not a letter.
       resultString = args[0][0] + "";
-      for (int i = 1; i < args[0].Length; i++) {
+      string prev = "";
+      for (int i = 0; i < args[0].Length; i++) {
         // Stops once a letter and three digits are collected.
         if (resultString.Length >= 4) {
           break;
         }
         char agent = args[0][i];
+        int len = resultString.Length;
         switch (agent) {
           case 'B':
           case 'F':
@@ -80,10 +82,17 @@ namespace EvdeFen.ODBCm.Formatters.Function {
           case 'R':
             resultString += "6";
             break;
-          // Vowels, H, W, Y and non-letters add nothing. Adjacent equal codes are not merged, so
-          // "BB" gives B1 then 1.
+          // Vowels, H, W, Y and non-letters add nothing. Adjacent equal codes are merged, and H and
+          // W do not separate them.
           default:
             break;
+        }
+        string code = resultString.Substring(len);
+        if (code.Length > 0 && (i == 0 || code == prev)) {
+          resultString = resultString.Substring(0, len);
+        }
+        if (agent != 'H' && agent != 'W') {
+          prev = code;
         }
       }
       // Check whether string is less than 4
