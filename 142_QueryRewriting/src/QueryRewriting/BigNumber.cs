@@ -295,8 +295,8 @@ namespace QueryRewriting
 			int words = count >> 5;
 			int bits = count & 31;
 
-			// Shifting by more words than the value holds leaves zero.
-			if (words > a.Length)
+			// Shifting by at least as many words as the value holds leaves zero.
+			if (words >= a.Length)
 			{
 				a.Length = 1;
 				a.Digits[0] = 0u;
