@@ -472,7 +472,7 @@ useHttps = previousUseHttps;
 }
 // A snapshot id turns the source into that snapshot, e.g. .../blob?snapshot=<id>.
 if (snapshot.K() > 0) {
-url.L("?snapshot=");
+url.L((url.rU('?') == -1) ? "?snapshot=" : "&snapshot=");
 url.fS(snapshot.L());
 }
 A("x-ms-copy-source", url.L());
