@@ -1051,13 +1051,19 @@ namespace QueryRewriting
 
 
                 // The flag is toggled only for this transfer so the deleted rows are written with
-                // the opposite mode, then restored. If Ex throws, the restore line is skipped and
-                // the toggled value stays in Settings.
+                // the opposite mode, then restored, also when Ex throws.
                 int iWriteOnly = Settings.C;
                 // XOR with 1 flips the lowest bit only; for example 0 becomes 1 and 3 becomes 2.
                 Settings.C ^= 1;
-                ChangeSummary cachedResult = hNI.Ex(result, cacheStatement.Vs(), this.Settings);
-                Settings.C = iWriteOnly;
+                ChangeSummary cachedResult;
+                try
+                {
+                    cachedResult = hNI.Ex(result, cacheStatement.Vs(), this.Settings);
+                }
+                finally
+                {
+                    Settings.C = iWriteOnly;
+                }
 
 
                 return CreateStatusResult(cachedResult, p, ((TrackedResultSet)result).L(), ((TrackedResultSet)result).m());
