@@ -12,7 +12,8 @@ namespace QueryRewriting
 
         public override void Start(ImportRequest request)
         {
-            // Uses tableName and currencyColumns as they stand; neither is assigned in this class.
+            // Uses tableName as it stands; it is not assigned in this class.
+            currencyColumns = new ItemList<string>();
             ProcedureInfo[] columns = DbTypeConverter.U(request, tableName);
             foreach (ProcedureInfo column in columns)
             {
