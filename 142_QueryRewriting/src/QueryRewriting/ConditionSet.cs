@@ -96,7 +96,7 @@ namespace QueryRewriting
     public ConditionSet Disjunction(ConditionSet other, Scope defaultDefaultFlags, EvaluationContext evalDc, ConnectionContext cc) {
       ConditionSet result;
       if (other==null) {
-        result= Simplify(defaultDefaultFlags, evalDc, cc);
+        result= null;
       }
       else {
         ConditionSet crs= null;
@@ -131,8 +131,11 @@ namespace QueryRewriting
               }
             }
           }
-          // Reached only when the other set is non-null; if both sets had no clauses, crs would
-          // still be null here.
+          // Reached only when the other set is non-null; if both sets had no clauses, the result
+          // is an empty set.
+          if (crs==null) {
+            crs= new ConditionSet(GetTable());
+          }
           Assert.IsTrue(crs!=null, "wrong disjunction");
           result= crs;
         }
@@ -165,8 +168,11 @@ namespace QueryRewriting
                 Clause rightRestricted= right.Restrict(defaultDefaultFlags);
                 Clause merged;
                 // A side that fails to restrict is treated as TRUE inside the AND, so the other
-                // side stands alone. If both fail, the pair contributes nothing.
+                // side stands alone. If both fail, the pair is TRUE and the whole result is null.
                 if (leftRestricted==null) {
+                  if (rightRestricted==null) {
+                    return null;
+                  }
                   merged= rightRestricted;
                 }
                 else {
@@ -251,10 +257,10 @@ namespace QueryRewriting
             break;
           }
           if (result==null) {
-            result= new ConditionSet(GetTable(), reduced);
+            result= new ConditionSet(GetTable(), crit);
           }
           else {
-            result.Add(reduced);
+            result.Add(crit);
           }
         }
       }
