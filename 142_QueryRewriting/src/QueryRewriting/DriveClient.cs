@@ -690,6 +690,7 @@ namespace QueryRewriting {
       TextBuffer headers = new TextBuffer();
       TextBuffer savedHeaders = new TextBuffer();
       TextBuffer range = new TextBuffer();
+      savedHeaders.U(Jd());
       try {
         BuildItemUrl("content", "", url);
         Kf(true);
@@ -697,7 +698,6 @@ namespace QueryRewriting {
         bool useRange = (base.B > 0 || base.M.K() > 0);
         if (useRange) {
           headers.U(Jd());
-          savedHeaders.U(Jd());
           bool needsBreak = (headers.K() > 0 && !headers.rK("\r\n"));
           if (needsBreak) {
             headers.L("\r\n");
@@ -723,13 +723,12 @@ namespace QueryRewriting {
       int count = GetPendingItemCount();
       for (int index = 0; index < count; index++) {
         ResourceRecord item = this.GetPendingItem(index);
-        // An id match takes precedence. A path match also counts, so an empty path can match an
-        // item with an empty path.
+        // An id match takes precedence. The path is compared only when no id is given.
         bool idMatches = (hasId && b(id, item.y()) == 0);
         if (idMatches) {
           return item;
         }
-        bool pathMatches = (b(path, item.ri()) == 0);
+        bool pathMatches = (!hasId && b(path, item.ri()) == 0);
         if (pathMatches) {
           return item;
         }
