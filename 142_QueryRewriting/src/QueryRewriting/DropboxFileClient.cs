@@ -836,9 +836,9 @@ namespace QueryRewriting
 				// A resume offset B > 0 adds a "Range: bytes=B-" header, with a CRLF inserted
 				// first if the existing headers lack one. For example, B = 1000 gives "Range:
 				// bytes=1000-". The original headers are restored in finally.
+				originalHeaders.U( Jd() );
 				if ( B > 0 ){
 					headers.U( Jd() );
-					originalHeaders.U( Jd() );
 					if ( headers.K() > 0 && !headers.rK( "\r\n" ) ) {
 						headers.L( "\r\n" );
 					}
