@@ -351,9 +351,9 @@ namespace QueryRewriting
 			}
 			do
 			{
-				// Draws (orderBytes + 3) >> 2 words of randomness. For a 32-byte order that is 8,
-				// then reduced below n.
-				DIV.Randomize(nonce, ( orderBytes + 3 ) >> 2);
+				// Draws ((orderBytes + 3) >> 2) + 2 words of randomness, 64 bits beyond the order.
+				// For a 32-byte order that is 10, then reduced below n.
+				DIV.Randomize(nonce, ( ( orderBytes + 3 ) >> 2 ) + 2);
 				DIV.Modulo(nonce, order, ref temp);
 				// A nonce of 0 mod n is bumped to 1, so k is never zero.
 				check = !DIV.IsZero(temp);
@@ -788,14 +788,14 @@ namespace QueryRewriting
 					DIV.ReadBytes(aData, 0, aData.Length, curveA);
 					DIV.ReadBytes(bData, 0, bData.Length, curveB);
 					// With useCofactor and fll above 1, the loop adds the original scalar once for
-					// each index from 2 up to fll - 1.
+					// each index from 2 up to fll.
 					check = !useCofactor || !( curve.fll > 1 );
 					if ( !check )
 					{
 						original = new DIV();
 						DIV.CopyFrom(ref original, multiplier);
 						index = 2;
-					    while ( index < curve.fll )
+					    while ( index <= curve.fll )
 					    {
 					        DIV.Add(multiplier, original, multiplier);
 					        index++;
@@ -824,8 +824,8 @@ namespace QueryRewriting
 					sharedBytes = PrimeFieldOps.ToFixedSizeBytes(pointX, byteCount);
 					fieldBytes = curve.zq();
 					fieldBytes = ( fieldBytes + 7 ) >> 3;
-					// A shorter x is returned unpadded, so the secret length can vary with leading
-					// zeros.
+					// A shorter x is left-padded with zeros, so the secret always has the field
+					// size.
 					check = sharedBytes.Length <= fieldBytes;
 					if ( !check )
 					{
@@ -835,7 +835,9 @@ namespace QueryRewriting
 					}
 					else
 					{
-						result = sharedBytes;
+						output = new byte[fieldBytes];
+						Array.Copy((Array)sharedBytes, 0, (Array)output, fieldBytes - sharedBytes.Length, sharedBytes.Length);
+						result = output;
 					}
 				}
 			}
