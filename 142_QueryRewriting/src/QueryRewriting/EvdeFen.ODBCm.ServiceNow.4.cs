@@ -974,10 +974,11 @@ namespace QueryRewriting {
 				EccKey ecKey = (EccKey)key;
 
 				// Keys where Wb() or Z() holds are stored through S(a) and get algorithm id 18 or
-				// 22, while the others store a curve id and an encoded point under id 19. In the
-				// first branch the curve id is not set here.
+				// 22, while the others store a curve id and an encoded point under id 19. Both
+				// branches store the curve id.
 				if (ecKey.Wb() || ecKey.Z())
 				{
+					this.SetCurveId(ecKey.fkw);
 					byte[] encQ = CryptoHelper2.S(ecKey.a);
 					this.SetEcPoint(encQ, encQ.Length);
 					this.SetAlgorithm(ecKey.Z() ? (byte)18 : (byte)22);
@@ -1101,11 +1102,10 @@ namespace QueryRewriting {
 			PacketBase.A(buf, this.version, 1);
 			PacketBase.T(buf, this.creationTime);
 
-			if (this.version == 3)
+			if (this.version == 2 || this.version == 3)
 			{
-				// Only version 3 writes the expire-days field. ReadBody reads it for versions 2
-				// and 3, so a version 2 packet that is read and then rewritten loses those 2
-				// bytes.
+				// Versions 2 and 3 write the expire-days field, matching what ReadBody reads
+				// for those versions.
 				PacketBase.A(buf, this.expireDays, 2);
 			}
 
