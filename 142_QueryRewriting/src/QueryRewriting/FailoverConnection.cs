@@ -287,6 +287,9 @@ namespace QueryRewriting
 				});
 				throw ex;
 			}
+			this.inTransaction = false;
+			this.cluster.v();
+			this.SyncTransactionState();
 		}
 		/// <summary>
 		/// Brings transaction state in line with the current host, retrying over further host
