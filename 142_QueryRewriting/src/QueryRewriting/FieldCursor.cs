@@ -462,7 +462,7 @@ namespace QueryRewriting
 			groups.Add(group);
 			values.Add("");
 			repeatCount++;
-			currentIndex++;
+			currentIndex=repeatCount-1;
 		}
 
 		/// <summary>
@@ -470,8 +470,8 @@ namespace QueryRewriting
 		/// </summary>
 		public void RemoveRepetition()
 		{
-			// Drops the last repetition and moves the current index back by one, whichever
-			// repetition was current. With a single repetition, repeatCount becomes 0 and
+			// Drops the last repetition and moves the current index back by one only when it
+			// pointed at the dropped repetition. With a single repetition, repeatCount becomes 0 and
 			// currentIndex becomes -1, so calls that go through CurrentIndex() will index outside
 			// the lists until a repetition is added.
 			if(repeatCount>0)
@@ -479,7 +479,8 @@ namespace QueryRewriting
 				groups.Jd(groups.Count-1);
 				values.RemoveAt(values.Count-1);
 				repeatCount--;
-				currentIndex--;
+				if(currentIndex>=repeatCount)
+					currentIndex=repeatCount-1;
 			}
 		}
 
@@ -690,9 +691,9 @@ namespace QueryRewriting
 			if(handler!=null)
 			{
 				EdiElementDef element;
-				// Components are checked only when the field is unconstrained or its first
-				// component is not empty. An empty, constrained field skips these checks.
-				if(this.IsUnconstrained()||(GetElementCount()>0 && GetElement(0).F()==false))
+				// Components are checked only when the field is constrained or its first
+				// component is not empty. An empty, unconstrained field skips these checks.
+				if(!this.IsUnconstrained()||(GetElementCount()>0 && GetElement(0).F()))
 				{
 					for(index=0;index<GetElementCount();index++)
 					{
