@@ -75,7 +75,7 @@ namespace QueryRewriting
 			if (haveColonDN)
 			{
 				matchingDN = StringHelper2.rF(_str, 0, colonPos);
-				matchingOrganization = StringHelper2.RT(_str, colonPos + 4);
+				matchingOrganization = (colonPos + 4 <= _str.Length) ? StringHelper2.RT(_str, colonPos + 4) : "";
 			}
 			else
 			{
