@@ -433,7 +433,8 @@ namespace QueryRewriting
 
 		public object Clone()
 		{
-			object copy = MemberwiseClone();
+			FileEntry copy = new FileEntry();
+			copy.CopyFrom(this);
 			return copy;
 		}
 
