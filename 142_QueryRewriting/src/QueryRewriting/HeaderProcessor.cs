@@ -74,9 +74,9 @@ namespace QueryRewriting
             }
             // When padMissingColumns is set, rows wider than the header get generated names for
             // the extra positions.
-            if (columnOrdinals.h() < row.BW().Count && this.padMissingColumns)
+            if (columnOrdinals.h() <= row.BW().Count && this.padMissingColumns)
             {
-                for (int index = columnOrdinals.h(); index < row.BW().Count; index++)
+                for (int index = columnOrdinals.h(); index <= row.BW().Count; index++)
                 {
                     AddColumn(GetMissingColumnName(index), index);
                 }
