@@ -107,13 +107,13 @@ namespace QueryRewriting
 		public string GetSetting(string arg0)
 		{
 			string result;
-			if (this.clusterEnabled && ImportHelpers.Cr(arg0, "Server"))
+			if (this.clusterEnabled && this.servers != null && ImportHelpers.Cr(arg0, "Server"))
 			{
 				result = this.servers.tk(this.hostIndex);
 			}
 			else
 			{
-				if (this.clusterEnabled && ImportHelpers.Cr(arg0, "Port"))
+				if (this.clusterEnabled && this.ports != null && ImportHelpers.Cr(arg0, "Port"))
 				{
 					result = this.ports.tk(this.hostIndex);
 				}
@@ -414,7 +414,7 @@ namespace QueryRewriting
 			int start = this.hostIndex;
 			int next = start + 1;
 			// Stops before reaching the start index again, so the current host is not retried.
-			while (next % this.servers.sC() != start % this.servers.sC())
+			while (this.servers != null && next % this.servers.sC() != start % this.servers.sC())
 			{
 				this.hostIndex = next % this.servers.sC();
 				next++;
@@ -430,7 +430,7 @@ namespace QueryRewriting
 				switched = true;
 				string server = this.servers.tk(this.hostIndex);
 				// Assumes a port at every server index; a shorter ports list would fail here.
-				string port = this.ports.tk(this.hostIndex);
+				string port = this.GetSetting("Port");
 				ILogger logger = this.inner.GetLogger();
 				if (logger != null)
 				{
