@@ -119,7 +119,7 @@ namespace QueryRewriting
             }
             else
             {
-                base.ParseSetting(option);
+                return base.ParseSetting(option);
             }
             result = "";
             return result;
@@ -160,7 +160,7 @@ namespace QueryRewriting
 
         /// <summary>
         /// When the deadline passes, framing returns to looking for a start block and the partial
-        /// block is dropped. An open file is not closed here.
+        /// block is dropped. An open file is closed here.
         /// </summary>
         internal override void OnTimeoutCheck(int ticks)
         {
@@ -169,6 +169,21 @@ namespace QueryRewriting
             {
                 OnEvent(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
                 state = 0;
+                timeoutTicks = -1L;
+                if (fileOutput != null)
+                {
+                    try
+                    {
+                        fileOutput.Eux();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    finally
+                    {
+                        fileOutput = null;
+                    }
+                }
             }
         }
 
