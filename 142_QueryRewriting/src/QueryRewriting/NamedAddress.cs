@@ -90,11 +90,11 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// Uses the base hash code and not the fields Equals compares.
+		/// Uses the fields Equals compares: address and rank.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int result = base.GetHashCode();
+			int result = this.address.GetHashCode() ^ this.rank;
 			return result;
 		}
 
