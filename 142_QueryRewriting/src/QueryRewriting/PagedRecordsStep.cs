@@ -36,6 +36,7 @@ namespace QueryRewriting
             }
             else
             {
+                rowCount = 0;
                 request.qG(CreateStep(), request.BM(), (IRecordProcessor) this, (ImportRecord) null);
                 // Covers results shorter than a page: rows still in the buffer are flushed once
                 // the inner step finishes.
