@@ -14,6 +14,7 @@ namespace QueryRewriting
         private int pageSize;
         internal bool hasMorePages = true;
         private int rowCount;
+        private bool isSingleRow;
 
         public PagingProcessor()
         {
@@ -25,15 +26,16 @@ namespace QueryRewriting
             urlParam = request.WG("UrlParam");
             rowCount = 0;
             pageSize = ImportHelpers.Cq(request.WG(pageSizeKey), -1);
-            hasMorePages = !ImportHelpers.CN(request.WG("isSingleRow"), false);
+            isSingleRow = ImportHelpers.CN(request.WG("isSingleRow"), false);
+            hasMorePages = !isSingleRow;
         }
 
         public override void ObserveRow(ImportRecord row)
         {
             rowCount++;
             // A page as large as the page size implies another may follow; with the default -1
-            // this is always true.
-            hasMorePages = rowCount >= pageSize;
+            // this is always true unless a single row was requested.
+            hasMorePages = !isSingleRow && rowCount >= pageSize;
         }
 
         public override void ProcessRow(ImportRecord row)
