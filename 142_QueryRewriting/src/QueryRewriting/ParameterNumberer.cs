@@ -25,6 +25,7 @@ namespace QueryRewriting
                         else
                         {
                             number = bcs.R().U() + 1;
+                            m_lastNumber = number;
                         }
                         string unqiueName = "@" + number;
                         Literal newParam = new Literal(unqiueName, parameter.Vk());
