@@ -480,6 +480,11 @@ namespace QueryRewriting
 					def_8.v();
 				}
 
+				if (def_14 == def_13 && def_6 == ')' && def_9 == 3)
+				{
+					def_14 = def_5;
+				}
+
 				if (def_10 == 0)
 					break;
 			}
