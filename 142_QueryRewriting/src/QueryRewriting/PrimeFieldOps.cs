@@ -1749,9 +1749,10 @@ namespace QueryRewriting {
         public static bool TryExponentiate(int parity, DIV pointX, DIV curveA, DIV curveB, DIV modulus, int primeCode, ref DIV resultY) {
             DIV temp = new DIV();
             if (EqualsModulo(pointX, modulus)) {
-                // x = 0: y comes from curveB raised to 1 << (degree-1). temp must still be zero
-                // here for the shift to give that power.
-                DIV.ShiftLeft(temp, DIV.BitLength(modulus) - 1);
+                // x = 0: y comes from curveB raised to 1 << (degree-1). temp is set to one here
+                // so the shift gives that power.
+                AssignOne(ref temp, modulus);
+                DIV.ShiftLeft(temp, DIV.BitLength(modulus) - 2);
                 PowerRaise(curveB, temp, modulus, primeCode, ref resultY);
                 return true;
             }
