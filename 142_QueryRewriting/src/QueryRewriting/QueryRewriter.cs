@@ -7,6 +7,8 @@ namespace QueryRewriting {
 
 		#region implementation
 
+		private ColumnSpec2 conditionSourceTable;
+
 		public override EvdeFenReader RewriteStatement(IStatement statement, BatchOptions options, int index)
 		{
 			StatementRequest request = statement.GetRequest();
@@ -171,6 +173,8 @@ namespace QueryRewriting {
 			QueryRewriter.RewriteKind kind;
 			int matched;
 			QueryRewriter.ViewReferenceRewriter rewriter;
+
+			conditionSourceTable = ColumnSpec2.Create(catalog, schema, tableName).WithAlias(alias).Build();
 
 			if (query.GetWhere() != null)
 			{
@@ -349,9 +353,9 @@ namespace QueryRewriting {
 					leftOperand = comparison.GetLeft();
 					rightOperand = comparison.GetRight();
 
-					// Columns are matched by name alone, ignoring case and the table qualifier.
-					// The first matching target column wins.
-					if ((leftOperand is ColumnRef) && ImportHelpers.EqualsIgnoreCase(((ColumnRef)leftOperand).GetColumnName(), column))
+					// Columns are matched by name, ignoring case, and a qualifier must name the
+					// table being rewritten. The first matching target column wins.
+					if (MatchesConditionColumn(leftOperand, column))
 					{
 						if ((rightOperand is Literal) || (rightOperand is ValueList))
 						{
@@ -361,7 +365,7 @@ namespace QueryRewriting {
 							break;
 						}
 					}
-					else if ((rightOperand is ColumnRef) && ImportHelpers.EqualsIgnoreCase(((ColumnRef)rightOperand).GetColumnName(), column))
+					else if (MatchesConditionColumn(rightOperand, column))
 					{
 						if ((leftOperand is Literal) || (leftOperand is ValueList))
 						{
@@ -379,6 +383,19 @@ namespace QueryRewriting {
 			}
 
 			return result;
+		}
+
+		private bool MatchesConditionColumn(Condition operand, string column)
+		{
+			ColumnSpec2 table;
+
+			if (!(operand is ColumnRef) || !ImportHelpers.EqualsIgnoreCase(((ColumnRef)operand).GetColumnName(), column))
+			{
+				return false;
+			}
+
+			table = ((ColumnRef)operand).GetTable();
+			return table == null || conditionSourceTable == null || MatchesTable(table, conditionSourceTable.GetCatalog(), conditionSourceTable.GetSchema(), conditionSourceTable.GetName(), conditionSourceTable.GetAlias());
 		}
 
 		/// <summary>
