@@ -951,7 +951,7 @@ namespace QueryRewriting
 			bool result;
 			if (this.OutcomeKind() == 3)
 			{
-				result = this.g(0).oX();
+				result = this.F(this.g(0), false);
 			}
 			else
 			{
@@ -965,7 +965,7 @@ namespace QueryRewriting
 			bool result;
 			if (this.OutcomeKind() == 3)
 			{
-				result = this.g(1).oX();
+				result = this.F(this.g(1), false);
 			}
 			else
 			{
