@@ -141,7 +141,7 @@ namespace QueryRewriting {
 	}
 
 	public object GetPrivateKey(string passphrase) {
-	    object keyMaterial = GetKeyMaterial();
+	    object keyMaterial = null;
 	    bool flag = false;
 	    EccKey eccKey = null;
 	    TextBuffer message = null;
@@ -153,6 +153,7 @@ namespace QueryRewriting {
 	    if (!flag) {
 		this.DecryptSecretKey(passphrase);
 	    }
+	    keyMaterial = GetKeyMaterial();
 	    this.CheckVersion(base.GetVersion());
 	    switch (base.GetAlgorithm()) {
 	    case 1: case 2: case 3:
