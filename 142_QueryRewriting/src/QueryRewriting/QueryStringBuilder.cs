@@ -135,8 +135,8 @@ namespace QueryRewriting
                     // Pairs without "=" are dropped rather than added with an empty value.
                     if (ImportHelpers.be(pair, "=", false))
                     {
-                        string[] keyValue = ImportHelpers.SN(pair, "=");
-                        AddParam(keyValue[0], keyValue[1]);
+                        int separator = pair.IndexOf('=');
+                        AddParam(pair.Substring(0, separator), pair.Substring(separator + 1));
                     }
                 }
                 result = path;
