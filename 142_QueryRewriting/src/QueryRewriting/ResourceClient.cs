@@ -652,12 +652,12 @@ namespace QueryRewriting {
       TextBuffer srcRanges = new TextBuffer();
 
       try {
+        srcRanges.U(this.Jd());
         Kf(downloadData);
         // When a download is resumed at a non-zero offset, a "Range: bytes=N-" header is appended,
         // with a CRLF first if the existing headers lack one.
         if (this.B > 0) {
           rangeHeader.U(this.Jd());
-          srcRanges.U(this.Jd());
 
           if (rangeHeader.K() > 0 && !rangeHeader.rK("\r\n"))
             rangeHeader.L("\r\n");
