@@ -69,12 +69,18 @@ namespace QueryRewriting
 			finally
 			{
 			}
-			this.SetRemotePath(path);
-			this.DownloadItem();
-			// Drive and remote ids are cleared after the download so later calls on this cursor
-			// fall back to path lookup.
-			this.SetDriveId("");
-			this.SetRemoteId("");
+			try
+			{
+				this.SetRemotePath(path);
+				this.DownloadItem();
+			}
+			finally
+			{
+				// Drive and remote ids are cleared after the download so later calls on this cursor
+				// fall back to path lookup.
+				this.SetDriveId("");
+				this.SetRemoteId("");
+			}
 		}
 
 		public bool TryLoad(string path)
