@@ -252,7 +252,7 @@ namespace QueryRewriting
           }
         }
         else {
-          device= results.Get(index);
+          device= results.Get(start+index);
         }
         if (device!=0) {
           if (partitionNode!=null) {
@@ -263,7 +263,7 @@ namespace QueryRewriting
             // partition are applied, and currentStart moves forward by that partition's size.
             if (head!=previousHead) {
               if (!apply&&pending.Size()>0) {
-                ProcessRows(true, null, pending, pending, 0, pending.Size(), results, null, cc);
+                ProcessRows(true, null, pending, pending, currentStart, pending.Size(), results, null, cc);
                 pending.Clear();
                 currentStart+= currentSize;
               }
@@ -313,7 +313,7 @@ namespace QueryRewriting
           Evaluate(groupFirst);
         }
         else {
-          ProcessRows(true, null, pending, pending, 0, pending.Size(), results, null, cc);
+          ProcessRows(true, null, pending, pending, currentStart, pending.Size(), results, null, cc);
         }
       }
       ItemList<Row> result= dest;
