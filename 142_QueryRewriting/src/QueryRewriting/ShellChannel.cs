@@ -191,13 +191,18 @@ namespace QueryRewriting
 				try
 				{
 					// State 0 sends the command, state 2 waits for the prompt or the close, and
-					// state 3 reports and returns to 0. An empty command leaves the state at 0.
+					// state 3 reports and returns to 0. An empty command leaves the state at 0, or
+					// in blocking mode passes through 3 so the call returns.
 					switch (base.ktb)
 					{
 					case 0:
 						flag = !StringHelper2.LL(this.GetCommand());
 						if (!flag)
 						{
+							if (!this.S)
+							{
+								base.ktb = 3;
+							}
 							break;
 						}
 						flag = this.S;
