@@ -304,6 +304,7 @@ namespace QueryRewriting {
 				try {
 					connection = connection.GetInnerConnection();
 				} catch (Exception) {
+					break;
 				}
 			}
 			return supported;
