@@ -147,6 +147,7 @@ namespace QueryRewriting
 			{
 				// Dropping the stream makes the next Start reopen standard output.
 				output = null;
+				current = null;
 			}
 		} //--- Reset
 		/// <summary>
