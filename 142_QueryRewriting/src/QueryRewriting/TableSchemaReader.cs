@@ -369,11 +369,10 @@ namespace QueryRewriting {
     private void PushColumn(ColumnDefinition _col) {
       ItemList<ColumnDefinition> _tempList;
 
-      // The lookup uses the name as given, but the store key is lower-cased. A mixed-case table
-      // name therefore starts a new list each time, and only the last column pushed survives under
-      // that key.
-      if (column_list.ContainsKey(_col.tableName)) {
-        _tempList = column_list.Get(_col.tableName);
+      // The lookup and the store key are both lower-cased, so every column of a table lands in
+      // one list.
+      if (column_list.ContainsKey(ImportHelpers.ToLower(_col.tableName))) {
+        _tempList = column_list.Get(ImportHelpers.ToLower(_col.tableName));
       } else {
         _tempList = new ItemList<ColumnDefinition>();
       }
@@ -550,7 +549,7 @@ namespace QueryRewriting {
         col.columnName = prefix + col.columnName;
       }
       col.internalName = prefix + col.internalName;
-      col.projection = prefix + col.projection;
+      col.projection = !ImportHelpers.IsNullOrEmpty(col.projection) ? prefix + col.projection : col.projection;
       col.displayValuePath = !ImportHelpers.IsNullOrEmpty(col.displayValuePath) ? prefix + col.displayValuePath : col.displayValuePath;
       // Columns of a view are never keys.
       col.isKey = false;
@@ -577,8 +576,8 @@ namespace QueryRewriting {
       // "Number(inc_number)", so the view's column names stay distinct.
       ItemList<ColumnDefinition> _tempcols = new ItemList<ColumnDefinition>();
 
-      // view_display_columns is never cleared, so in a full listing columns gathered for earlier
-      // views are emitted again under each later view.
+      // view_display_columns is emptied once read, so in a full listing each view emits only its
+      // own columns.
       KeyEnumerator _varCols = view_display_columns.GetKeys();
       while (_varCols.MoveNext()) {
         ItemList<ColumnDefinition> _clist = view_display_columns.Get((string)_varCols.CurrentKey());
@@ -591,6 +590,7 @@ namespace QueryRewriting {
           _tempcols.Add(_clist.ItemAt(0));
         }
       }
+      view_display_columns = new ContextVariableDictionary<string, ItemList<ColumnDefinition>>();
 
       // The true flag sorts any name containing "Sys ID" to the front as well.
       _tempcols.Sort(new ColumnNameComparer(true));
@@ -834,9 +834,8 @@ namespace QueryRewriting {
     public void ApplyColumnLabels(ColumnDefinition _col, ItemList<string> _tableNames) {
       foreach (string _table in _tableNames) {
         if (table_labels.ContainsKey(ImportHelpers.ToLower(_table))) {
-          // Containment is tested with the lower-cased name, but the fetch uses the name as
-          // passed.
-          ItemList<ColumnLabel> table_label = table_labels.Get(_table);
+          // Containment and the fetch both use the lower-cased name.
+          ItemList<ColumnLabel> table_label = table_labels.Get(ImportHelpers.ToLower(_table));
           foreach (ColumnLabel colVitalData in table_label) {
             // Display names match on the element with any "_display_value" or "_link" suffix
             // removed, and the label then gets " Display Value" or " Link" added.
