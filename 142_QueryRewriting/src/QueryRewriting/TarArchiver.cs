@@ -298,6 +298,7 @@ namespace QueryRewriting
 				InputStream = new ArchiveInputStream(file, "r");
 				if (s != 1 && savedTimestamp != file.O()) {
 					try {
+						InputStream.R();
 						ReadHeaders();
 					} catch (IOException) {
 						InputStream.R();
@@ -442,6 +443,7 @@ namespace QueryRewriting
 				source = new StdInFileReader(path);
 			}
 			int padding = 0;
+			long total = 0L;
 			while ((read = source.oE(buffer, 0, ArchiveComponent.q)) != -1 && !jyg) {
 				jyq = jyq + read;
 				if (!base.f) {
@@ -452,7 +454,8 @@ namespace QueryRewriting
 				if (output != null) {
 					output.oq(buffer, 0, read);
 				}
-				padding = 512 - (padding + read) % 512;
+				total += read;
+				padding = (int)(512L - total % 512L);
 				lo(0);
 			}
 			source.Eux();
