@@ -384,7 +384,10 @@ namespace QueryRewriting
 		/// </summary>
 		protected internal override void OnHandshake(object data)
 		{
-			this.step = 2;
+			if (this.step != 4 && this.step != 6)
+			{
+				this.step = 2;
+			}
 		}
 		/// <summary>
 		/// Gets the notification that a DI was connected.
