@@ -804,7 +804,7 @@ namespace QueryRewriting {
                 return;
             // XML and text writers (kinds 0 and 7) write a space in place of the delimiter
             // returned by L.
-            char separator = (innerWriter.GetWriterKind() == 0 || innerWriter.GetWriterKind() == 7)
+            char separator = (innerWriter != null && (innerWriter.GetWriterKind() == 0 || innerWriter.GetWriterKind() == 7))
                 ? ' ' : delimiters.L();
             char release = delimiters.m();
             // A NUL release character is written as a space so that the delimiter string keeps a
