@@ -14,6 +14,7 @@ internal int Position = 0;
 public void Reset()
 {
 PrevMask = 0;
+Position = 0;
 }
 
 public int Filter(byte[] data, int length, bool encoding)
