@@ -50,6 +50,26 @@ namespace QueryRewriting {
                 if (!flag) {
                     read = 0;
                     read = this.D(header, headerLength);
+                    // A streamed source may return fewer bytes than asked. The loop keeps reading
+                    // until two blocks are gathered or the source ends.
+                    flag = (read >= headerLength) || !this.m();
+                    if (!flag) {
+                        int total = read;
+                        byte[] chunk = new byte[headerLength];
+                        while ((total < headerLength) && this.m() && (read > 0)) {
+                            read = this.D(chunk, headerLength - total);
+                            flag = read > 0;
+                            if (!flag) {
+                                break;
+                            }
+
+                            CryptoHelper2.i(chunk, 0, header, total, read);
+                            total += read;
+                        }
+
+                        read = total;
+                    }
+
                     headerLength = CryptoHelper2.ri(headerLength, read);
                 }
                 else {
@@ -791,6 +811,7 @@ namespace QueryRewriting {
         }
 
         public byte GetSymmetricAlgorithm() {
+            this.U();
             byte result = this.symmetricAlgorithm;
             return result;
         }
