@@ -26,17 +26,19 @@ namespace System.Data.CData.ServiceNow
 			throw ServiceNowMessages.WrapException(new ArgumentNullException("command"));
 		}
 
-		// On these two exceptions an open connection is closed and the exception is not rethrown.
+		// On these two exceptions an open connection is closed and the exception is rethrown.
 		try {
 			command.FillDeriveParameters();
 		} catch (OutOfMemoryException) {
 			if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
 				command.Connection.Close ();
 			}
+			throw;
 		} catch (StackOverflowException) {
 			if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
 				command.Connection.Close ();
 			}
+			throw;
 		}
 	}
 
