@@ -20,17 +20,10 @@ namespace bn230O
             if ((!ClD.G(args[0], value))) {
                 ClD.i("ATN2", args[0]);
             }
-            // Negative coordinates are reported through ClD.U for both arguments.
-            if ((value[0] < 0)) {
-                ClD.U("ATN2", args[0]);
-            }
             // y is copied out before the same one-element buffer is reused to parse x.
             double y = value[0];
             if ((!ClD.G(args[1], value))) {
                 ClD.i("ATN2", args[1]);
-            }
-            if ((value[0] < 0)) {
-                ClD.U("ATN2", args[1]);
             }
             double x = value[0];
             return string.Concat(Math.Atan2(y, x));
