@@ -32,8 +32,8 @@ namespace bn230O {
 
 				// When a session cache exists, a table already loaded is reused without any new
 				// request.
-				if (storedValues.ContainsKey(tableName)) {
-					columnValues = storedValues.O(tableName);
+				if (storedValues.ContainsKey(this.tableName)) {
+					columnValues = storedValues.O(this.tableName);
 				}
 			}
 
