@@ -739,8 +739,8 @@ namespace ConnectionProperties
     
     /// <summary>
     /// Quotes each value and separates them with ", ". For example, {"a","b"} gives "'a', 'b'". A
-    /// null or empty array gives null rather than an empty string. Values are not escaped, so a
-    /// value containing a quote ends that literal early.
+    /// null or empty array gives null rather than an empty string. Embedded quotes are doubled, so a
+    /// value containing a quote stays inside its literal.
     /// </summary>
     protected internal static string JoinQuoted(string[] values) {
       if (values == null || values.Length == 0) {
@@ -751,7 +751,7 @@ namespace ConnectionProperties
         if (builder.k() > 0) {
           builder.Av(", ");
         }
-        builder.Av("'").Av(values[i]).Av("'");
+        builder.Av("'").Av(values[i] == null ? values[i] : values[i].Replace("'", "''")).Av("'");
       }
 
       return builder.ToString();
