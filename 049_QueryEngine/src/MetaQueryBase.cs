@@ -53,7 +53,7 @@ namespace QueryEngine
 
 		/// <summary>
 		/// Wraps each value in single quotes and joins them with ", ", for example {a, b} gives
-		/// 'a', 'b'. Values are not escaped. Returns null when the array is null or empty.
+		/// 'a', 'b'. Embedded quotes are doubled. Returns null when the array is null or empty.
 		/// </summary>
 		protected internal static string JoinQuoted(string[] values)
 		{
@@ -71,7 +71,7 @@ namespace QueryEngine
 					{
 						builder.NV(", ");
 					}
-					builder.NV("'").NV(values[i]).NV("'");
+					builder.NV("'").NV(values[i] == null ? values[i] : values[i].Replace("'", "''")).NV("'");
 				}
 				result = builder.ToString();
 			}
