@@ -171,6 +171,11 @@ namespace dds230x {
             // Names from the pseudo column list take priority over simple or raw names.
             if (pseduocolumnlist.ContainsKey(api_name)) {
                 metadata_bag.BP("ColumnName", (string)pseduocolumnlist.u(api_name));
+                if (use_dot_path) {
+                    column_names.v(api_name, (string)pseduocolumnlist.u(api_name));
+                } else {
+                    column_names.v(metadata_from_path_to_storage_system.u("other:fullpath"), (string)pseduocolumnlist.u(api_name));
+                }
             } else {
                 if (use_simple_names) {
                     string simpleColumnName = @if.Ac(api_name);
