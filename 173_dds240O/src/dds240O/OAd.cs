@@ -182,7 +182,13 @@ namespace dds240O
 			jsonData.Kz("TableName", table);
 			// Names found in the column sequence take priority over the simple-name option.
 			if (pathsToCol.ContainsKey(path))
+			{
 				jsonData.Kz("ColumnName", (string)pathsToCol.l(path));
+				if (returnPath)
+					remap.T(path, (string)pathsToCol.l(path));
+				else
+					remap.T(boxedResult.l("other:fullpath"), (string)pathsToCol.l(path));
+			}
 			else if (disableReservedSchemaColNames)
 			{
 				string it = jd.rF(path);
