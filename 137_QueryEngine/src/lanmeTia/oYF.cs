@@ -1171,6 +1171,11 @@ namespace lanmeTia {
       this.output.ga("TableName", tableName);
       if (mappedNames.ContainsKey(name)) {
         this.output.ga("ColumnName", (String)mappedNames.W(name));
+        if (isSchemaReport) {
+          pathToColumnName.l(name, (String)mappedNames.W(name));
+        } else {
+          pathToColumnName.l(columnInfo.W("other:fullpath"), (String)mappedNames.W(name));
+        }
       } else {
         if (useSimpleNames) {
           String keyname = JUa.kt(name);
