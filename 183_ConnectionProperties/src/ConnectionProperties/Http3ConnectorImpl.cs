@@ -994,20 +994,27 @@ StorePayload(output.M());
 protected internal override void DecodeFields()
 {
 VarIntBuffer inO = new VarIntBuffer(payload);
+int pos = 0;
+while (pos < payload.Length)
+{
+pos += 1 << (payload[pos] >> 6);
 long type = inO.R();
+pos += 1 << (payload[pos] >> 6);
+long value = inO.R();
 if (type == 0x06)
 {
-maxFieldSectionSize = inO.R();
+maxFieldSectionSize = value;
 }
 else if (type == 0x01)
 {
-qpackMaxTableCapacity = inO.R();
+qpackMaxTableCapacity = value;
 }
 else if (type == 0x07)
 {
-qpackMaxBlockedStreams = inO.R();
+qpackMaxBlockedStreams = value;
 }
 // Ignore the unknown type.
+}
 }
 
 public override String ToString()
