@@ -20,11 +20,11 @@ namespace DataProviders {
         }
         /// <summary>
         /// Always returns the same shared context. It is only prepared first when the source is a
-        /// TreeNode&lt;DataContext&gt;.
+        /// TreeNode&lt;ISession&gt;.
         /// </summary>
         protected override IDocumentContext CreateFromSource(IVisitorTarget<ISession> source, ISession session) {
             IDocumentContext result;
-            bool notNode = !(source is TreeNode<DataContext>);
+            bool notNode = !(source is TreeNode<ISession>);
             if (!notNode) {
                 ((TreeNode<ISession>)source).Prepare(Build());
             }
