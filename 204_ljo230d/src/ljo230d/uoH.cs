@@ -30,9 +30,8 @@ namespace ljo230d
 
 		protected override urW vX(uEJ<uQQ> node, uQQ context)
 		{
-			// The type check uses DJ while the cast uses uQQ, so the call runs only when that
-			// check passes.
-			bool skip = !((object)node is uoF<DJ>);
+			// The type check and the cast both use uQQ.
+			bool skip = !((object)node is uoF<uQQ>);
 			if (!skip)
 			{
 				((uoF<uQQ>)(object)node).m(OG());
