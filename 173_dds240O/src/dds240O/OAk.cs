@@ -100,11 +100,11 @@ namespace dds240O
 
 		public void pV(OOg rowData)
 		{
-			// Incremented first, so response results are stored under keys starting at 1.
-			subindex++;
+			// Incremented after recording, so response results are stored under keys starting at 0.
 			string message = rowData.eM().WH("Error.Message");
 			string error = rowData.eM().WH("Error.Code");
 			this.AddResult(error, message, subindex);
+			subindex++;
 		}
 
 
