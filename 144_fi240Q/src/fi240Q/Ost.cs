@@ -121,10 +121,10 @@ namespace fi240Q
                                             e = !jF.on("SELECT * FROM ASYS_CONSTRAINTCOLUMNS", a);
                                             if (!e)
                                             {
-                                                // The constraint join is on cc.Id rather than
-                                                // cc.ConstraintId. The WHERE test on t.TableType
+                                                // The constraint join is on cc.ConstraintId.
+                                                // The WHERE test on t.TableType
                                                 // drops rows that have no table of type 'TABLE'.
-                                                d = "      SELECT ConstraintId, ColumnId\n" + "        FROM asys_constraintcolumns as cc LEFT JOIN asys_constraints as c\n" + "        ON cc.Id = c.Id LEFT JOIN asys_tables as t ON c.TableName = t.Id WHERE t.TableType = 'TABLE'";
+                                                d = "      SELECT ConstraintId, ColumnId\n" + "        FROM asys_constraintcolumns as cc LEFT JOIN asys_constraints as c\n" + "        ON cc.ConstraintId = c.Id LEFT JOIN asys_tables as t ON c.TableName = t.Id WHERE t.TableType = 'TABLE'";
                                             }
                                             else
                                             {
@@ -159,7 +159,7 @@ namespace fi240Q
                                                             {
                                                                 // Same join as the table constraint columns, but
                                                                 // filtered to 'VIEW'.
-                                                                d = "      SELECT cc.ConstraintId, cc.ColumnId\n" + "        FROM asys_constraintcolumns as cc LEFT JOIN asys_constraints as C\n" + "        ON cc.Id = c.Id LEFT JOIN asys_tables as t ON c.TableName = t.Id WHERE t.TableType = 'VIEW'";
+                                                                d = "      SELECT cc.ConstraintId, cc.ColumnId\n" + "        FROM asys_constraintcolumns as cc LEFT JOIN asys_constraints as C\n" + "        ON cc.ConstraintId = c.Id LEFT JOIN asys_tables as t ON c.TableName = t.Id WHERE t.TableType = 'VIEW'";
                                                             }
                                                             else
                                                             {
