@@ -88,7 +88,7 @@ namespace ConnectionProperties
             this.Offset = this.HasOffset() ? buffer.ReadVarInt() : 0;
             this.DataLength = this.HasLength() ? (int)buffer.ReadVarInt() : -1;
 
-            if (this.DataLength > 0)
+            if (this.DataLength >= 0)
             {
                 this.Data = buffer.TC(this.DataLength);
             }
