@@ -8,6 +8,7 @@ namespace DataProvider
         private Hashtable streams;
 
         private long nextIndex;
+        private long[] nextIndices = new long[4];
 
         private ItemList retiredStreams;
 
@@ -239,7 +240,8 @@ namespace DataProvider
         private long NextStreamId(bool bidirectional, bool clientInitiated)
         {
             // The mask clears the sign bit if the shift overflows.
-            long streamId = this.nextIndex << 2 & 9223372036854775807L;
+            int type = (clientInitiated ? 0 : 1) + (bidirectional ? 0 : 2);
+            long streamId = this.nextIndices[type] << 2 & 9223372036854775807L;
             bool serverInitiated = !clientInitiated;
             if (serverInitiated)
             {
@@ -252,6 +254,7 @@ namespace DataProvider
                 streamId += 2L;
             }
 
+            this.nextIndices[type] += 1L;
             this.nextIndex += 1L;
             long result = streamId;
             return result;
