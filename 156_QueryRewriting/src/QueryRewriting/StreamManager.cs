@@ -168,19 +168,22 @@ namespace QueryRewriting
         }
         private long NextStreamId(bool bidirection, bool IsClientConnection)
         {
-            // The sequence is shifted left two bits to leave room for the type bits. One counter
-            // is shared by all types, so sequence 3 opening a server unidirectional stream gives
+            // The sequence is shifted left two bits to leave room for the type bits. Each type
+            // has its own counter, so sequence 3 of server unidirectional streams gives
             // 12 + 1 + 2 = 15. The mask clears the sign bit if the shift overflows.
-            long id = (m_streamSequence << 2) & Int64.MaxValue;
+            int type = (IsClientConnection ? 0 : 1) + (bidirection ? 0 : 2);
+            long id = (m_streamSequences[type] << 2) & Int64.MaxValue;
             if (!IsClientConnection) { id += 0x1; }
             if (!bidirection) { id += 0x2; }
 
+            ++m_streamSequences[type];
             ++m_streamSequence;
             return id;
         }
 
         private Hashtable m_streams = new Hashtable();
         private long m_streamSequence = 0;
+        private long[] m_streamSequences = new long[4];
 
         private QuicConnection m_connection = null;
         private ObjectList2 m_closedStreams = new ObjectList2();
