@@ -23,7 +23,8 @@ namespace QueryRewriting {
         /// <returns>The value stored for the key.</returns>
         /// <param name="key">The key to look up. Should not equal null.</param>
         public TValue GetValue(TKey key) {
-            TValue value = (TValue) this[key];
+            object stored = this[key];
+            TValue value = stored == null ? default(TValue) : (TValue) stored;
             return value;
         }
 
