@@ -19,7 +19,8 @@ namespace JiraConnector
 		//' Public Methods ' 
 		public TValue GetItem(TKey key)
 		{
-			return (TValue)this[key];
+			object i = (object)this[key];
+			return (i != null ? (TValue)i : default(TValue));
 		}
 		/// <summary>
 		/// Stores the value through the synchronized wrapper and returns the previous value.
