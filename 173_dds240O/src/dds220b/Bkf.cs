@@ -87,10 +87,13 @@ namespace dds220b
 			while (!Hq.gk(parser.Ez().uq("TableNames", i)))
 			{
 				string str = parser.Ez().uq("TableNames", i);
-				if (!tableNames.ContainsKey(str))
+				string str2 = useSimpleNames ? Hq.eh(str) : str;
+				if (tableNames.ContainsKey(str2) && !str.Equals((string)tableNames.D(str2)))
 				{
-					string str2 = useSimpleNames ? Hq.eh(str) : str;
-
+					str2 = str;
+				}
+				if (!tableNames.ContainsKey(str2))
+				{
 					tableNames.W(str2, str);
 					this.names.Add(str2);
 				}
