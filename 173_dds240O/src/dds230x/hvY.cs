@@ -73,10 +73,13 @@ namespace dds230x {
             while (@if.Fg(tables_query_result_mapping.YV().UB("TableNames", i)) == false) {
                 string tableName = tables_query_result_mapping.YV().UB("TableNames", i);
 
-                // The check uses the raw name while the map is keyed by the display name, so with
-                // simple names the two can differ.
-                if (table_api_names.ContainsKey(tableName) == false) {
-                    string properTableName = use_simple_names ? @if.Ac(tableName) : tableName;
+                // The map is keyed by the display name; when another table already holds it, the
+                // raw name is used instead, and a raw name already listed is skipped.
+                string properTableName = use_simple_names ? @if.Ac(tableName) : tableName;
+                if (table_api_names.ContainsKey(properTableName) && !tableName.Equals((string)table_api_names.u((object)properTableName))) {
+                    properTableName = tableName;
+                }
+                if (table_api_names.ContainsKey(properTableName) == false) {
                     table_api_names.v(properTableName, tableName);
                     table_names.Add(properTableName);
                 }
