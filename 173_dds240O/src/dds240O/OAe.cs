@@ -55,8 +55,11 @@ namespace dds240O {
             }
             while (!jd.tP(context.eM().ry("TableNames", index))) {
                 string rawName = context.eM().ry("TableNames", index);
-                if (!apiNames.ContainsKey(rawName)) {
-                    string name = useSimpleNames ? jd.rF(rawName) : rawName;
+                string name = useSimpleNames ? jd.rF(rawName) : rawName;
+                if (apiNames.ContainsKey(name) && !rawName.Equals((string) apiNames.l(name))) {
+                    name = rawName;
+                }
+                if (!apiNames.ContainsKey(name)) {
                     apiNames.T(name, rawName);
                     tableNames.Add(name);
                 }
