@@ -81,10 +81,9 @@ namespace App.Buffering {
           // thread take the same lock and set remoteAddress.
           ConnectionEvents.W();
           System.Threading.ThreadPool.QueueUserWorkItem(this.resolveRemoteCallback, remoteResolveToken);
-          // This loop ends only once remoteAddress is set. A failed lookup stores its error in
-          // ConnectionEvents.vo but leaves the address null, unlike the local loop, which also
-          // stops on vo.
-          while (remoteAddress == null) {
+          // Like the local loop, this loop ends once remoteAddress is set or a failed lookup
+          // stores its error in ConnectionEvents.vo.
+          while (remoteAddress == null && ConnectionEvents.vo == null) {
             ConnectionEvents.e();
           }
         }
