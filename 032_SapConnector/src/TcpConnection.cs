@@ -106,9 +106,9 @@ namespace SapConnector
 				{
 					owner.e();
 					ThreadPool.QueueUserWorkItem(resolveRemoteCallback, remoteResolveToken);
-					// This loop exits only when remoteAddress is set. A failed lookup sets
-					// owner.abb instead, and unlike the local-host loop it is not checked here.
-					while (remoteAddress == null)
+					// Like the local-host loop, this loop exits when remoteAddress is set or a
+					// failed lookup sets owner.abb.
+					while (remoteAddress == null && owner.abb == null)
 						owner.q();
 				}
 				finally
