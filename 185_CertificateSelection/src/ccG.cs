@@ -107,16 +107,16 @@ namespace CertificateSelection {
      
       try {
         
-        // This first waits until every tracked connection has a pending close. A snapshot is used
-        // because closing can remove entries from Connections during the loop.
-        while (PendingCloses.c() < Connections.Count) {          
-          VV();
-        }
-
+        // A snapshot is used because closing can remove entries from Connections during the loop.
         Hashtable snapshot = (Hashtable) Connections.Clone();
 
         foreach (Object key in snapshot.Keys) {
           if (Connections.ContainsKey(key)) GetConnection(key).p(false, false);
+        }
+
+        // This then waits until every closed connection has a pending close or is gone.
+        while (PendingCloses.c() < Connections.Count) {          
+          VV();
         }
 
         // Blocks until the close callbacks have emptied the table, so the method does not return
@@ -410,13 +410,17 @@ namespace CertificateSelection {
       if (Connections.ContainsKey(connectionId)) {
       
         if (code == 0) {
-          PendingCloses.Add(connectionId);
+          lock (aah) {
+            PendingCloses.Add(connectionId);
+          }
         }
 
         OnDisconnect((string) connectionId, code, description);
 
-        if (code != 0 && Connections.ContainsKey(connectionId)) {
-          Connections.Remove(connectionId);
+        lock (aah) {
+          if (code != 0 && Connections.ContainsKey(connectionId)) {
+            Connections.Remove(connectionId);
+          }
         }
       }
     }
