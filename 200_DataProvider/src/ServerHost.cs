@@ -152,13 +152,6 @@ namespace DataProvider
 			}
 			try
 			{
-				// Drain the pending-removal list until it has as many entries as the live table,
-				// so every live connection is already queued for removal before the shutdown pass
-				// below.
-				while (pendingRemovals.Count < SystemUtils.GetCount(this.connections))
-				{
-					this.fy();
-				}
 				// Iterate a clone, because closing a connection can remove it from the live table
 				// and would otherwise break enumeration of the original.
 				Hashtable snapshot = (Hashtable)(this.connections.Clone());
@@ -188,6 +181,11 @@ namespace DataProvider
 					{
 						((ChannelInfo)connection).yZ(false, false);
 					}
+				}
+				// Wait until every closed connection is queued for removal or already gone.
+				while (pendingRemovals.Count < SystemUtils.GetCount(this.connections))
+				{
+					this.fy();
 				}
 				// Keep pumping until the live table is empty, so DisconnectAll returns only after
 				// every connection has actually left the table.
@@ -816,9 +814,21 @@ namespace DataProvider
 				OnDisconnecting((string)(connectionId), code, description);
 				// ContainsKey is checked again because the disconnecting handler may already have
 				// removed the entry.
-				if (code != 0 && this.connections.ContainsKey(connectionId))
+				lockTaken = false;
+				try
 				{
-					this.connections.Remove(connectionId);
+					Monitor.Enter(((ByteConstants)this).P, ref lockTaken);
+					if (code != 0 && this.connections.ContainsKey(connectionId))
+					{
+						this.connections.Remove(connectionId);
+					}
+				}
+				finally
+				{
+					if (lockTaken)
+					{
+						Monitor.Exit(((ByteConstants)this).P);
+					}
 				}
 			}
 		}
