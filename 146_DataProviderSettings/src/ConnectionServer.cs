@@ -79,9 +79,6 @@ namespace DataProviderSettings
             bool sf = false; object bxah = null; try { Monitor.Enter(bxah = this.B, ref sf); if (isShuttingDown) return; isShuttingDown = true; try { SetActive(false); } catch (ServerException) { } } finally { if (sf) Monitor.Exit(bxah); }
             try
             {
-                // Waits until every connection counted in Connections is also listed in
-                // ClosingConnections.
-                while (ClosingConnections.M() < SocketHelper.y(Connections)) { this.GG(); }
                 // Iterates over a copy because closing a connection removes it from Connections.
                 Hashtable dpzm = (Hashtable)Connections.Clone();
                 IEnumerator cmt = SocketHelper.L(dpzm);
@@ -90,6 +87,8 @@ namespace DataProviderSettings
                     object qodr = cmt.Current;
                     if (Connections.ContainsKey(qodr)) GetConnection(qodr).f(false, false);
                 }
+                // Waits until every closed connection is listed in ClosingConnections or gone.
+                while (ClosingConnections.M() < SocketHelper.y(Connections)) { this.GG(); }
                 // Returns only after every connection has been removed.
                 while (SocketHelper.y(Connections) > 0) { this.GG(); }
                 ClosingConnections.Clear();
@@ -383,9 +382,10 @@ namespace DataProviderSettings
             {
                 // A code of 0 marks the connection as closing and keeps it registered; any other
                 // code removes it after the notification.
-                if (sf == 0) ClosingConnections.Add(sz);
+                bool lk = false; object lo = null;
+                if (sf == 0) try { Monitor.Enter(lo = this.B, ref lk); ClosingConnections.Add(sz); } finally { if (lk) Monitor.Exit(lo); }
                 NotifyConnectionClosed((string)sz, sf, m);
-                if (sf != 0 && Connections.ContainsKey(sz)) Connections.Remove(sz);
+                lk = false; try { Monitor.Enter(lo = this.B, ref lk); if (sf != 0 && Connections.ContainsKey(sz)) Connections.Remove(sz); } finally { if (lk) Monitor.Exit(lo); }
             }
         }
 
