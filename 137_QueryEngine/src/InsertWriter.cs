@@ -70,9 +70,9 @@ namespace QueryEngine {
                         }
                         BackupSqlHelper.CommitBackupTransaction(g, false, options.G, L);
                     } catch (System.Exception) {
-                        // The rollback passes true although the begin passed false; the exception
+                        // The rollback passes false, like the begin; the exception
                         // is rethrown after it.
-                        BackupSqlHelper.RollbackBackupTransaction(g, true, options.G, L);
+                        BackupSqlHelper.RollbackBackupTransaction(g, false, options.G, L);
                         throw;
                     }
                 } finally {
