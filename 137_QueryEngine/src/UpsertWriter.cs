@@ -46,9 +46,8 @@ namespace QueryEngine {
                         }
                         BackupSqlHelper.CommitBackupTransaction(g, false, options.G, L);
                     } catch (System.Exception) {
-                        // The rollback passes true although the begin passed false; the rollback
-                        // helper decides what that flag changes.
-                        BackupSqlHelper.RollbackBackupTransaction(g, true, options.G, L);
+                        // The rollback passes false, the same flag as the begin.
+                        BackupSqlHelper.RollbackBackupTransaction(g, false, options.G, L);
                         throw;
                     }
                 } finally {
