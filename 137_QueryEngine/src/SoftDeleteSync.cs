@@ -73,9 +73,8 @@ namespace QueryEngine
                     }
                     catch (Exception)
                     {
-                        // The transaction starts with false but is rolled back with true. The
-                        // value is passed through unchanged.
-                        BackupSqlHelper.RollbackBackupTransaction(g, true, serviceContext.G, L);
+                        // The transaction starts with false and is rolled back with false.
+                        BackupSqlHelper.RollbackBackupTransaction(g, false, serviceContext.G, L);
                         throw;
                     }
                 }
