@@ -146,9 +146,8 @@ namespace QueryEngine
                     }
                     catch (Exception)
                     {
-                        // The begin and commit calls here pass false while this rollback passes
-                        // true. The flag is passed unchanged to BackupSqlHelper.
-                        BackupSqlHelper.RollbackBackupTransaction(g, true, serviceContext.G, L);
+                        // The begin, commit and rollback calls here all pass false.
+                        BackupSqlHelper.RollbackBackupTransaction(g, false, serviceContext.G, L);
                         throw;
                     }
 
