@@ -168,8 +168,9 @@ namespace DataProvider {
         }
 
         /// <summary>
-        /// Returns false only when no token is queued and none is in flight. Otherwise it advances
-        /// to the next slot and spins until that worker has an issued request (state 1).
+        /// Returns false when no token is queued and none is in flight. Otherwise it advances to
+        /// the next slot and spins until that worker has an issued request (state 1), or returns
+        /// false once closing is set.
         /// </summary>
         public override bool WaitForNextRows() {
             if (serialMode) {
@@ -188,6 +189,9 @@ namespace DataProvider {
             int slot = index % workers.Length;
             PageWorker worker = workers[slot];
             while (worker.state != 1) {
+                if (closing) {
+                    return false;
+                }
                 lock (worker) {
                     ThreadHelper.U(worker, 20);
                 }
