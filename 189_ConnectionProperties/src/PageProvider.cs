@@ -184,6 +184,9 @@ namespace ConnectionProperties {
 			PageSlot slot = this.threads[index];
 
 			while (slot.State != 1) {
+				if (requestToStop) {
+					return false;
+				}
 				// Wait until the page of the slot is prepared
 				lock (slot) {
 					Monitors.G(slot, 20);
