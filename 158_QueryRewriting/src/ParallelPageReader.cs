@@ -267,6 +267,9 @@ namespace QueryRewriting {
 			ParallelPageReader.PageSlot slot = this.slots[index];
 			// Spins until the next slot has a request running; this never times out.
 			while(slot.state != 1) {
+				if(closing) {
+					return false;
+				}
 				lock(slot) {
 					MonitorUtil.Wait(slot, 20);
 				}
