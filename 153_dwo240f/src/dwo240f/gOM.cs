@@ -237,6 +237,11 @@ namespace dwo240f
 			object syncRoot = buffer;
 			while (buffer.State != 1)
 			{
+				if (this.closed)
+				{
+					result = false;
+					return result;
+				}
 				bool flag = false;
 				try
 				{
