@@ -521,6 +521,8 @@ namespace DataProvider
 						// even when it is not 'm'.
 						if ((ch == 'm' || ch == 'M') && (marker == 'p' || marker == 'P'))
 							hourOffset = 12;
+						else if ((ch == 'm' || ch == 'M') && hours == 12)
+							hours = 0;
 						ch = peek(input, pos);
 						if (ch == '+' || ch == '-')
 							pos.State = FieldZone;
