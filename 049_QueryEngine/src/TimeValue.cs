@@ -235,11 +235,15 @@ namespace QueryEngine
                     {
                         char marker = ch;
                         ch = ReadSeparator(text, cursor);
-                        // Only "pm" shifts hours by 12; "am" leaves them unchanged, and a missing
+                        // Only "pm" shifts hours by 12; "am" turns 12 into 0, and a missing
                         // 'm' still consumes the next character.
                         if (((ch == 'm') || (ch == 'M')) && ((marker == 'p') || (marker == 'P')))
                         {
                             hourShift = 12;
+                        }
+                        else if (((ch == 'm') || (ch == 'M')) && (hours == 12))
+                        {
+                            hours = 0;
                         }
                         ch = ReadSeparator(text, cursor);
                         if ((ch == '+') || (ch == '-'))
