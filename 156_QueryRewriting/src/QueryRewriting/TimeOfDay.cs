@@ -648,8 +648,8 @@ namespace QueryRewriting
                     }
                 case 64:
                     {
-                        // Only 'p' or 'P' followed by 'm' shifts the hour by 12. "AM", or a lone
-                        // 'a' or 'p' without 'm', leaves the hour unchanged.
+                        // Only 'p' or 'P' followed by 'm' shifts the hour by 12. "AM" turns 12 into 0; a lone
+                        // 'a' or 'p' without 'm' leaves the hour unchanged.
                         char lead = ch;
                         ch = ReadSeparator(value, parsingState);
                         if (ch == 'm' || ch == 'M')
@@ -657,6 +657,10 @@ namespace QueryRewriting
                             if (lead == 'p' || lead == 'P')
                             {
                                 meridiemShift = 12;
+                            }
+                            else if (hour == 12)
+                            {
+                                hour = 0;
                             }
                         }
                         ch = ReadSeparator(value, parsingState);
