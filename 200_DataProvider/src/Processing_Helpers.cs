@@ -155,6 +155,8 @@ namespace DataProvider
 								// An exponent makes the value non-integral, which the digit check
 								// at 286 uses like a decimal separator.
 								hasDecimal = true;
+								this.isInteger = false;
+								this.isLong = false;
 							}
 							else
 							{
@@ -321,7 +323,7 @@ namespace DataProvider
 					// Only a value with exactly the maximum digit count is parsed to test the
 					// range. Fewer digits always fit, and more digits are rejected without
 					// parsing.
-					int posOrNeg = value[0] == this.minusSign ? 11 : 10;
+					int posOrNeg = 10;
 					if (digitCount == posOrNeg)
 					{
 						this.isInteger = int.TryParse(value, NumberStyles.Any, this.culture.NumberFormat, out _);
