@@ -123,6 +123,8 @@ namespace AmazonS3Metadata {
 								if (hasMantissa && (ch == 'E' || ch == 'e') && !hasExponent) {
 									hasExponent = true;
 									hasDecimalPoint = true;
+									isInteger = false;
+									isLong = false;
 								} else {
 									isInteger = false;
 									isLong = false;
