@@ -9,7 +9,7 @@ namespace QueryRewriting
   /// </summary>
   internal sealed class VersionNegotiationPacket : LongHeaderPacket
   {
-    private long[] supportedVersions = null; // List of supported QUIC Versions
+    private long[] supportedVersions = new long[0]; // List of supported QUIC Versions
 
     /// <summary>
     /// Returns the list of supported QUIC Version in this packet
