@@ -2,7 +2,7 @@ using System.Text;
 
 namespace DataProvider {
     internal sealed class VersionNegotiationPacket : LongHeaderPacket {
-        private long[] supportedVersions = null;
+        private long[] supportedVersions = new long[0];
 
         public override void WriteBody(PacketBuffer3 buffer, TlsHandshake handshake) {
             WriteLongHeader(buffer);
