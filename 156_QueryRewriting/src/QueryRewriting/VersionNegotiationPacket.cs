@@ -4,7 +4,7 @@ namespace QueryRewriting {
     /// Holds the versions offered by the peer; this packet has no protection and no packet number.
     /// </summary>
     internal sealed class VersionNegotiationPacket : LongHeaderPacket {
-        private long[] supportedVersions = null;
+        private long[] supportedVersions = new long[0];
         public VersionNegotiationPacket() {
         }
         public new long[] GetFrames() {
