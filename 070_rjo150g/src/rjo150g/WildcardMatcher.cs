@@ -61,9 +61,9 @@ namespace rjo150g
 					patternIndex++;
 					while (true)
 					{
-						// The ']' test reads the pattern before the length test does, so an
-						// unclosed '[' at the end of the pattern reads past the array.
-						if (pattern[patternIndex] == ']' || pattern.Length == patternIndex)
+						// The length test runs before the ']' test, so an unclosed '[' at the
+						// end of the pattern fails instead of reading past the array.
+						if (pattern.Length == patternIndex || pattern[patternIndex] == ']')
 						{
 							return false;
 						}
@@ -73,7 +73,7 @@ namespace rjo150g
 						}
 						// "a-z" is a range, and either bound order is accepted, so "[z-a]" also
 						// matches 'm'.
-						if (pattern[patternIndex + 1] == '-')
+						if (patternIndex + 1 < pattern.Length && pattern[patternIndex + 1] == '-')
 						{
 							if (pattern.Length <= patternIndex + 2)
 							{
@@ -93,7 +93,7 @@ namespace rjo150g
 						patternIndex++;
 					}
 					// Skips the rest of the set up to its closing ']' once a member has matched.
-					while (pattern[patternIndex] != ']')
+					while (pattern.Length == patternIndex || pattern[patternIndex] != ']')
 					{
 						if (pattern.Length == patternIndex)
 						{
