@@ -84,7 +84,7 @@ namespace DataProvider
             patternIndex++;
             while (true)
             {
-              flag = pattern[patternIndex] != RangeEnd && !(pattern.Length == patternIndex);
+              flag = !(pattern.Length == patternIndex) && pattern[patternIndex] != RangeEnd;
               if (!flag)
               {
                 return false;
@@ -97,7 +97,7 @@ namespace DataProvider
                 break;
               }
 
-              flag = !(pattern[patternIndex + 1] == '-');
+              flag = !(patternIndex + 1 < pattern.Length && pattern[patternIndex + 1] == '-');
               if (!flag)
               {
                 flag = pattern.Length > patternIndex + 2;
@@ -127,7 +127,7 @@ namespace DataProvider
             }
 
             // After a match the rest of the set is skipped up to the closing bracket.
-            while (pattern[patternIndex] != RangeEnd)
+            while (pattern.Length == patternIndex || pattern[patternIndex] != RangeEnd)
             {
               flag = !(pattern.Length == patternIndex);
               if (!flag)
