@@ -616,7 +616,7 @@ t++;
 } else if (pattern[p] == RangeStartChar) {
 p++;
 while (true) {
-if (pattern[p] == RangeEndChar || pattern.Length == p) {
+if (pattern.Length == p || pattern[p] == RangeEndChar) {
 return false;
 }
 
@@ -624,7 +624,7 @@ if (pattern[p] == text[t]) {
 break;
 }
 
-if (pattern[p + 1] == '-') {
+if (p + 1 < pattern.Length && pattern[p + 1] == '-') {
 if (pattern.Length <= p + 2) {
 return false;
 }
@@ -646,7 +646,7 @@ p++;
 }
 
 // Skips the rest of the set after a match.
-while (pattern[p] != RangeEndChar) {
+while (pattern.Length == p || pattern[p] != RangeEndChar) {
 if (pattern.Length == p) {
 p--;
 break;
