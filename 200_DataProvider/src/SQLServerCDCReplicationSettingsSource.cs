@@ -108,7 +108,7 @@ namespace DataProvider
 			{
 				QualifiedName tableName = statement.ww().r().d().GX();
 				TableMapping mapping = GetCaptureInfo(tableName.GetCatalog(), tableName.GetSchema(), tableName.GetName());
-				if (mapping.GetIsActive())
+				if (mapping != null && mapping.GetIsActive())
 				{
 					string schema = null;
 					string table = null;
