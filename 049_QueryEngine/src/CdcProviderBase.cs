@@ -105,7 +105,7 @@ namespace QueryEngine
                 // The capture info is fetched before the change query is built, because it
                 // supplies the capture instance and the position range.
                 ProviderOptions scnRange = GetCdcInfo(table.GetSchemaName(), table.GetTableName(), table.GetColumnName());
-                if (scnRange.GetEnabled()) 
+                if (scnRange != null && scnRange.GetEnabled()) 
                 {
                     TypedList<string> pk_columns = GetCapturedColumns(scnRange.GetTableName());
                     TypedList<string> ordinal_fields = ((scnRange.GetColumnNames() == null) ? null : StringUtil.ToList(scnRange.GetColumnNames()));
