@@ -117,7 +117,7 @@ namespace rxo220u{
 		if (command != null && command.Hy() != null && command.Hy().G() != null && command.Hy().G().E() != null){
 			JMk tableName = command.Hy().G().E().og();
 			QX info = this.b(tableName.f(), tableName.A(), tableName.G());
-			if (info.w()){
+			if (info != null && info.w()){
 				JQl<string> columns = this.S(info.R());
 				JQl<string> indexColumns = (info.f() == null) ? null : pO.FU(info.f());
 				JhI where = command.Hy().G().E().oZ();
