@@ -142,7 +142,7 @@ internal sealed class WrapperResultSet:ColumnFilteringAccessor, ICountable,IChun
     public bool HasChunk ( int column, int chunk ) {
         if (bindings != null && bindings[column].ordinal > -1) {
             if (inner is IChunkReader) {
-                if (((IChunkReader)inner).HasChunk(column, chunk)) {
+                if (((IChunkReader)inner).HasChunk(bindings[column].ordinal, chunk)) {
                     return true;
                 }
             }
@@ -151,7 +151,7 @@ internal sealed class WrapperResultSet:ColumnFilteringAccessor, ICountable,IChun
     }
 
     public bool GetBytes ( int column, out byte[] buffer, out int offset, out int length, out Encoding encoding ) {
-        return ((IChunkReader)inner).GetBytes(column, out buffer, out offset, out  length, out  encoding);
+        return ((IChunkReader)inner).GetBytes(bindings[column].ordinal, out buffer, out offset, out  length, out  encoding);
     }
 
     /// <summary>
