@@ -320,7 +320,7 @@ namespace QueryEngine
 			{
 				if (inner is IBinaryResultSet)
 				{
-					if (((IBinaryResultSet) inner).IsStream(column, row))
+					if (((IBinaryResultSet) inner).IsStream(bindings[column].ordinal, row))
 					{
 						isStream = true;
 						return isStream;
@@ -345,7 +345,7 @@ namespace QueryEngine
 		{
 			// The cast throws an InvalidCastException when the inner set does not implement
 			// IBinaryResultSet.
-			bool success = ((IBinaryResultSet) inner).TryGetStream(column, out data, out offset, out length, out encoding);
+			bool success = ((IBinaryResultSet) inner).TryGetStream(bindings[column].ordinal, out data, out offset, out length, out encoding);
 			return success;
 		}
 
