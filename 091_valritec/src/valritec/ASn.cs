@@ -158,12 +158,11 @@ namespace valritec
                 string message = Any.kP(result.n("errors_message"), "");
                 this.A(request, id, success, statusCode, message, columns);
             }
-            // Rows with no returned outcome are reported as failed with status "0". This loop
-            // reads ids.c(index), which needs ids to hold at least as many entries as there are
-            // rows.
-            if ((int)rows.Length > this.results.Y())
+            // Sent ids with no returned outcome are reported as failed with status "0". This loop
+            // reads ids.c(index) for each sent id, so rows with an empty id are not counted.
+            if (ids.Y() > this.results.Y())
             {
-                for (index = this.results.Y(); index < (int)rows.Length; index++)
+                for (index = this.results.Y(); index < ids.Y(); index++)
                 {
                     Amj failedRequest = request;
                     string id = ids.c(index).ToString();
