@@ -136,13 +136,13 @@ namespace pelnoFen
         f(context, id, success, statusCode, message, outputs);
       }
       // Rows with no result get a failure row, so every source row is reported once.
-      if (rows.Length > results.D())
+      if (ids.D() > results.D())
       {
-        for (int i = results.D(); i < rows.Length; i++)
+        for (int i = results.D(); i < ids.D(); i++)
         {
           sUx target = context;
-          // This reads ids at the row index, which assumes that no row was skipped for an empty
-          // id.
+          // This reads ids at the position of each sent id, so rows with an empty id are not
+          // counted.
           string id = ids.X(i).ToString();
           bool success = false;
           string statusCode = "0";
