@@ -148,11 +148,11 @@ namespace dratenix
                 this.I(entity, rowId, bSuccess, strErrorCode, strErrorMessage, managedIdPatches);
             }
             // any rows that didn't make it to the gateway have been skipped
-            if (openTableRows.Length > results.e())
+            if (rowids.e() > results.e())
             {
-                // Rows with no result are reported as failed; rowids has one entry per row only
-                // when every row carried an id.
-                for (int i = results.e(); i < openTableRows.Length; i++)
+                // Sent ids with no result are reported as failed; rows with an empty id were not
+                // sent and are not counted.
+                for (int i = results.e(); i < rowids.e(); i++)
                 {
                     this.I(entity, rowids.A(i).ToString(), false, "0", HNW.A("Dynamics CRM did not {0} this record due to a previous error.", "DELETE"), managedIdPatches);
                 }
