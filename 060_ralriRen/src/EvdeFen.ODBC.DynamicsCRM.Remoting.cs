@@ -170,12 +170,11 @@ namespace ralriRen
                 
             }
             //cycle through retrieved entities and mark anything that wasnt processed [eg has errors]
-            if (rows.Length>results.g())
+            if (ids.g()>results.g())
             {
-                for (int index=results.g();index<rows.Length;index++) {
-                    // Ids are only collected for rows with a non-empty id. If a row was skipped
-                    // for having no id, ids may hold fewer entries than rows, and reading ids at
-                    // this index can then run past its end.
+                for (int index=results.g();index<ids.g();index++) {
+                    // Ids are only collected for rows with a non-empty id, so this reads ids at
+                    // the position of each sent id and rows with an empty id are not counted.
                     c(request, ""+ids.n(index), false, "0", Bni.v("Dynamics CRM did not {0} this record due to a previous error.", "DELETE"), mappings);
                 }
             }
