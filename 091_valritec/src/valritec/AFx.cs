@@ -265,17 +265,21 @@ internal sealed class AFx : AFy
                     }
                     ResetAttribute();
                 }
-                // Prefix removal uses the normalized name, matching what h pushed onto the path.
-                lName = j(lName);
-                int prefixIndex = L.I() - (lName.Length + 1);
-                L.G(prefixIndex);
             }
             catch (System.Exception ex)
             {
                 G.gE(Any.Qa(ex));
+                if (lName.Equals("Attribute"))
+                {
+                    ResetAttribute();
+                }
             }
             finally
             {
+                // Prefix removal uses the normalized name, matching what h pushed onto the path.
+                lName = j(lName);
+                int prefixIndex = L.I() - (lName.Length + 1);
+                L.G(prefixIndex);
                 v = new AUm();
             }
         }
