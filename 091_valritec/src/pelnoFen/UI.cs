@@ -381,13 +381,15 @@ namespace pelnoFen {
 						}
 						b();
 					}
-
+				} catch(System.Exception ex) {
+					D.As(sKn.Pt(ex));
+					if(elementName.Equals("Attribute")) {
+						b();
+					}
+				} finally {
 					elementName = a(elementName);
 					int length = O.a()-(elementName.Length+1);
 					O.I(length); 
-				} catch(System.Exception ex) {
-					D.As(sKn.Pt(ex));
-				} finally {
 					n = new sri();
 				}		
 			}
