@@ -232,14 +232,17 @@ namespace dratenix {
 						}
 						ResetAttribute();
 					}
+				} catch (Exception e) {
+				    this.f.td(HWT.PC(e));
+					if (cob.Equals("Attribute")) {
+						ResetAttribute();
+					}
+				} finally {
 					// The name is normalized before it is removed from the path so the length
 					// matches what U appended.
 					cob = n(cob);
 			        int end = ((HSV) this).N.R() - (cob.Length + 1);
     		    	((HSV) this).N.R(end);
-				} catch (Exception e) {
-				    this.f.td(HWT.PC(e));
-				} finally {
 					((HSV) this).t = new HQQ();
 				}
 			}
