@@ -276,19 +276,22 @@ namespace ralriRen {
 					this.Reset();
 				}
 
+			}
+			catch(Exception ex)
+			{
+				v.tD(BYn.On(ex));
+				if(name.Equals("Attribute"))
+				{
+					this.Reset();
+				}
+			}
+			finally
+			{
 				// The name is passed through y only here, after the checks above have used the raw
 				// name.
 				name=y(name);
 				int pathLength = ((BxB) this).q.g()-(name.Length+1 );
 				((BxB) this).q.H(pathLength);
-
-			}
-			catch(Exception ex)
-			{
-				v.tD(BYn.On(ex));
-			}
-			finally
-			{
 				this.B=new BEA();
 			}
 		}
