@@ -1518,26 +1518,30 @@ namespace CrmConnector {
 
           }
 
-
-
-          // The name is normalized only here, after the plain-name checks above have run, so the
-          // length cut matches the segment that was pushed in OnStartElement. The path then loses
-          // exactly "/name".
-          name = t(name);
-
-          int pathLength = H.b() - (name.Length + 1);
-
-          H.q(pathLength);
-
         } catch (Exception ex) {
 
           // A failure on one element is recorded rather than thrown, so the parse of the rest of
           // the entity continues.
           cfb.OC(AttributeHelper.hB(ex));
 
+          if (name.Equals("Attribute")) {
+
+            Reset();
+
+          }
+
         }
 
         finally {
+
+          // The name is normalized only here, after the plain-name checks above have run, so the
+          // length cut matches the segment that was pushed in OnStartElement. The path then loses
+          // exactly "/name", even when handling throws.
+          name = t(name);
+
+          int pathLength = H.b() - (name.Length + 1);
+
+          H.q(pathLength);
 
           // Text is cleared after every end element, even on failure, so a value is only ever read
           // from the element that just closed.
