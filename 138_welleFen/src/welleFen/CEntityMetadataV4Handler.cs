@@ -352,19 +352,22 @@ namespace welleFen
 							
 							resetValues();
 						}
-						
-						// clean runs only here, after the name checks above, so that the path pop
-						// removes the same cleaned name that startElement appended.
-						sName = clean(sName);
-						
-						int grp = xmlqname.length() - (sName.Length + 1);
-						xmlqname.setLength(grp);
 					} catch (Exception e)
 					{
 						exception.append(CStrings.exceptionToString(e));
+						if (sName.Equals("Attribute"))
+						{
+							resetValues();
+						}
 					}
 				} finally
 				{
+					// clean runs only here, after the name checks above, so that the path pop
+					// removes the same cleaned name that startElement appended.
+					sName = clean(sName);
+					
+					int grp = xmlqname.length() - (sName.Length + 1);
+					xmlqname.setLength(grp);
 					result = new CTCStringBuilder();
 				}
 			}
