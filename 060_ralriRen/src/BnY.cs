@@ -115,7 +115,7 @@ namespace ralriRen
    string fetchStart = "<fetch ";
    string[] parts = new string[7];
    parts[0] = "<fetch paging-cookie=\"";
-   parts[1] = cookie;
+   parts[1] = System.Security.SecurityElement.Escape(cookie);
    parts[2] = "\" page=\"";
    parts[3] = page;
    parts[4] = "\" count=\"";
