@@ -92,9 +92,9 @@ namespace ralriRen {
 
 
             // Only the first form "<fetch " followed by a space is rewritten, so a fetch element
-            // followed by a tab or newline gets no paging attributes. The cookie is inserted as it
-            // stands.
-            fetchXml = fetchXml.Replace("<fetch ", "<fetch paging-cookie=\"" + cookieString + "\" page=\"" + pageCount + "\" count=\"" + pageSize + "\" ");
+            // followed by a tab or newline gets no paging attributes. The cookie is escaped for the
+            // quoted attribute.
+            fetchXml = fetchXml.Replace("<fetch ", "<fetch paging-cookie=\"" + System.Security.SecurityElement.Escape(cookieString) + "\" page=\"" + pageCount + "\" count=\"" + pageSize + "\" ");
 
 
             // Only CRLF pairs are removed, before BYn.kt processes the text; a lone LF stays.
