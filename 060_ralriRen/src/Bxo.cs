@@ -144,7 +144,7 @@ namespace ralriRen
 			if (BYn.kj(fetch))
 				throw Bni.i("CoreException", "The fetchXML is null or empty.");
 
-			string fetchToUse = fetch.Replace("<fetch ", "<fetch paging-cookie=\"" + cookie + "\" page=\"" + page + "\" count=\"" + pageSize + "\" ");
+			string fetchToUse = fetch.Replace("<fetch ", "<fetch paging-cookie=\"" + System.Security.SecurityElement.Escape(cookie) + "\" page=\"" + page + "\" count=\"" + pageSize + "\" ");
 			fetchToUse = fetchToUse.Replace("\r\n", "");
 
 			fetchToUse = BYn.kt(fetchToUse);
