@@ -119,8 +119,8 @@ namespace CrmConnector {
             {
                 // Only the first space after the "<fetch" tag is matched, so a fetch element
                 // written with a line break or tab after "fetch" gets no paging attributes. The
-                // cookie is inserted without escaping, so it must already be attribute-safe.
-                _fetchXML = _fetchXML.Replace("<fetch ", "<fetch paging-cookie=\"" + pCookie + "\" page=\"" + pPage + "\" count=\"" + pCount + "\" ");
+                // cookie is escaped for the quoted attribute.
+                _fetchXML = _fetchXML.Replace("<fetch ", "<fetch paging-cookie=\"" + SecurityElement.Escape(pCookie) + "\" page=\"" + pPage + "\" count=\"" + pCount + "\" ");
                 // Only CRLF pairs are removed. A lone LF is kept.
                 _fetchXML = _fetchXML.Replace("\r\n", "");
                 _fetchXML = AttributeHelper.dT(_fetchXML);
