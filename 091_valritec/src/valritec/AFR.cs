@@ -100,7 +100,7 @@ namespace valritec
             }
             // Only the first "<fetch " with a trailing space is rewritten (and every later one); a
             // query written "<fetch>" gets no paging attributes.
-            text = text.Replace("<fetch ", "<fetch paging-cookie=\"" + cookie + "\" page=\"" + page + "\" count=\"" + pageSize + "\" ");
+            text = text.Replace("<fetch ", "<fetch paging-cookie=\"" + System.Security.SecurityElement.Escape(cookie) + "\" page=\"" + page + "\" count=\"" + pageSize + "\" ");
             // Only CRLF pairs are removed; lone LF or CR line breaks remain.
             text = text.Replace("\r\n", "");
             text = Any.Ru(text);
