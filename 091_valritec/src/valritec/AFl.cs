@@ -94,7 +94,7 @@ namespace valritec {
 				throw AWp.a("CoreException","The fetchXML is null or empty.");
 			}
 
-			st = st.Replace("<fetch ", "<fetch paging-cookie=\""+ cookie + "\" page=\""+ pageCount +"\" count=\"" + pageSize + "\" ");
+			st = st.Replace("<fetch ", "<fetch paging-cookie=\""+ System.Security.SecurityElement.Escape(cookie) + "\" page=\""+ pageCount +"\" count=\"" + pageSize + "\" ");
 			st = st.Replace("\r\n", "");
 			st = Any.Ru(st);
 			
