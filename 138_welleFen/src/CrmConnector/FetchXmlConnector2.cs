@@ -95,7 +95,7 @@ namespace CrmConnector
 				throw ExceptionFactory.Create("CoreException", "The fetchXML is null or empty.", new object[0]);
 			}
 
-			fetchXML=fetchXML.Replace("<fetch ", "<fetch paging-cookie=\"" + resultscookie + "\" page=\"" + pageCount + "\" count=\"" + resultsPerPage + "\" ");
+			fetchXML=fetchXML.Replace("<fetch ", "<fetch paging-cookie=\"" + System.Security.SecurityElement.Escape(resultscookie) + "\" page=\"" + pageCount + "\" count=\"" + resultsPerPage + "\" ");
 			fetchXML=fetchXML.Replace("\r\n","");
 			fetchXML=StringUtil.EscapeXml(fetchXML);
 
