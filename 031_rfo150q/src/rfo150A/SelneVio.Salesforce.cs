@@ -533,9 +533,9 @@ namespace rfo150A {
                             S.iC(("new:" + columnName), value);
                         }
                         else {
-                            // This is a substring match, so "name" also matches a NullUpdates
-                            // value such as "accountname".
-                            writable = (nullUpdates.IndexOf(columnName) > -1);
+                            // Each comma-separated name is matched whole, so "name" does not
+                            // match a NullUpdates value such as "accountname".
+                            writable = System.Array.Exists(nullUpdates.Split(','), n => n.Trim().Equals(columnName));
                             if ((writable == true)) {
                                 S.iC(("new:" + columnName), "");
                                 S.iC(("null:" + columnName), "true");
