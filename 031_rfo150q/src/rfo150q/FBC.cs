@@ -54,7 +54,7 @@ namespace rfo150q
                         string value = FormatValue(dataType, l.WO(columnName));
                         this.P.PS("new:" + columnName, value);
                     }
-                    else if (nullUpdates.IndexOf(columnName) != -1)
+                    else if (System.Array.Exists(nullUpdates.Split(','), n => n.Trim().Equals(columnName)))
                     {
                         this.P.PS("new:" + columnName, "");
                         this.P.PS("null:" + columnName, "true");
