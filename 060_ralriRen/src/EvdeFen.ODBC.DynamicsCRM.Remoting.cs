@@ -504,10 +504,9 @@ namespace ralriRen
                     
                     if (!found)
                     {
-                        // This is a substring test on the lowercased NullUpdates text. A column
-                        // whose name appears inside a longer listed name is also nulled. For
-                        // example, "name" matches a list that contains "fullname".
-                        if (nullUpdates.IndexOf(columnName)!= -1)
+                        // Each comma-separated name in the lowercased NullUpdates text is matched
+                        // whole, so "name" does not match a list that contains "fullname".
+                        if (System.Array.Exists(nullUpdates.Split(','), n => n.Trim().Equals(columnName)))
                         {
                             //NULL UPDATES
                             this.o.Wr("propertytype", column.f("DataSourceDataType"), propertyIndex);
