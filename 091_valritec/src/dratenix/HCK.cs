@@ -228,7 +228,7 @@ namespace dratenix
                     if (!found)
                     {
                         // if it is a null update then we need to add the column to the null tag as well
-                        if (nullUpdates.IndexOf(columnName) != -1)
+                        if (System.Array.Exists(nullUpdates.Split(','), n => n.Trim().Equals(columnName)))
                         {
                             r.SetAttr("propertytype", column.B("DataSourceDataType"), propertyIndex);
                             r.SetAttr("propertyname", column.B("OriginalName"), propertyIndex);
