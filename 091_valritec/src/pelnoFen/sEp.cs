@@ -218,9 +218,8 @@ namespace pelnoFen
               found = true;
             }
           }
-          // This is a substring test on the NullUpdates text, so a column whose name sits inside a
-          // longer listed name is also set to null.
-          if (!found && (0 <= nullUpdates.IndexOf(columnName)))
+          // Each comma-separated name in the NullUpdates text is matched whole.
+          if (!found && System.Array.Exists(nullUpdates.Split(','), n => n.Trim().Equals(columnName)))
           {
             q.SetAttr("propertytype", column.a("DataSourceDataType"), propertyCount);
             q.SetAttr("propertyname", column.a("OriginalName"), propertyCount);
