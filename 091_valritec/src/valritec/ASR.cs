@@ -268,7 +268,7 @@ namespace valritec
                     {
                         // Columns absent from the input but listed in NullUpdates are sent as
                         // empty values and flagged "null:<name>".
-                        if (nullUpdates.IndexOf(columnName) != -1)
+                        if (System.Array.Exists(nullUpdates.Split(','), n => n.Trim().Equals(columnName)))
                         {
                             this.o.SetAttr("propertytype", column.n("DataSourceDataType"), propertyIndex);
                             this.o.SetAttr("propertyname", column.n("OriginalName"), propertyIndex);
