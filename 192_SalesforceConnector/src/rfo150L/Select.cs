@@ -261,10 +261,9 @@ namespace rfo150L
 					else
 					{
                                             // A column with no input is sent as null only when its
-                                            // name appears in NullUpdates. This is a substring
-                                            // test, so a short name also matches inside a longer
-                                            // listed name.
-                                            if (nullUpdates.IndexOf(varName) != -1)
+                                            // name appears in NullUpdates. Each comma-separated
+                                            // name is matched whole.
+                                            if (System.Array.Exists(nullUpdates.Split(','), n => n.Trim().Equals(varName)))
                                             {
                                                 m.SetAttr("new:" + varName, "");
                                                 m.SetAttr("null:" + varName, "true");
