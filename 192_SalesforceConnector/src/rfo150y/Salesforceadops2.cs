@@ -247,9 +247,9 @@ namespace rfo150y {
 						request.SetAttr( "new:" + columnName , newVal );
 					} else {
 						// An absent value is sent as an explicit null only when the column name
-						// appears in NullUpdates. This is a substring test, so a column named
-						// "name" also matches when NullUpdates contains "accountname".
-						if ( nullUpdates.IndexOf( columnName ) != -1 ) {
+						// appears in NullUpdates. Each comma-separated name is matched whole, so a
+						// column named "name" does not match when NullUpdates contains "accountname".
+						if ( System.Array.Exists( nullUpdates.Split( ',' ) , n => n.Trim().Equals( columnName ) ) ) {
 							request.SetAttr( "new:" + columnName , "" );
 							request.SetAttr( "null:" + columnName , "true" );
 						}
