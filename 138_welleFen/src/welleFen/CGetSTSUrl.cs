@@ -38,9 +38,7 @@ namespace welleFen
 							"<input name='firewall_type'     desc='The type of the firewall.' values='NONE,TUNNEL,SOCKS4,SOCKS5' source='firewall_type' default='NONE'/>");
 			
 			xml.append("");
-			xml.append("<output name=stsurl'  desc='The address for security token service.' />");
-			
-			xml.append("<output name=stsurl'  desc='The address for security token service.' />");
+			xml.append("<output name='stsurl'  desc='The address for security token service.' />");
 			
 			xml.append("</rsb:info>");
 			
