@@ -65,9 +65,7 @@ namespace CrmConnector {
 
       // The output columns fo the operation
 
-      info.OC("<output name=stsurl'  desc='The address for security token service.' />");
-
-      info.OC("<output name=stsurl'  desc='The address for security token service.' />");
+      info.OC("<output name='stsurl'  desc='The address for security token service.' />");
 
       info.OC("</rsb:info>");
 
