@@ -31,7 +31,6 @@ namespace dratenix {
 				"<input name='firewall_type'     desc='The type of the firewall.' values='NONE,TUNNEL,SOCKS4,SOCKS5' source='firewall_type' default='NONE'/>");
 			sb.td("");
 			sb.td("<output name='stsurl'  desc='The address for security token service.' />");
-			sb.td("<output name='stsurl'  desc='The address for security token service.' />");
 			sb.td("</rsb:info>");
 			string rs = sb.ToString();
 			return rs;
