@@ -255,7 +255,7 @@ namespace ralriRen {
 					{
 						// returnedtypecode on saved or user queries is exposed as a string column
 						// of length BPd.W.
-						if((entityLogicalName.ToLower().Equals("userquery") || entityLogicalName.Equals("savedquery")) && displayName.ToLower().Equals("returnedtypecode"))
+						if((entityLogicalName.ToLower().Equals("userquery") || entityLogicalName.Equals("savedquery")) && logicalName.ToLower().Equals("returnedtypecode"))
 						{
 							this.attributeType="String";
 							maxLength=BPd.W;
