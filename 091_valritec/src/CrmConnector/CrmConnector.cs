@@ -1468,7 +1468,7 @@ namespace CrmConnector {
 
               // The returned type code of saved and user queries is exposed as a fixed-length
               // string column.
-              if ((entityLogicalName.ToLower().Equals("userquery") || entityLogicalName.Equals("savedquery")) && displayName.ToLower().Equals("returnedtypecode")) {
+              if ((entityLogicalName.ToLower().Equals("userquery") || entityLogicalName.Equals("savedquery")) && logicalName.ToLower().Equals("returnedtypecode")) {
 
                 attributeType = "String";
 
