@@ -217,7 +217,7 @@ namespace dratenix {
 						if (this.validForRead.Equals("true")) {
 							// Special case for the saved query tables: this column is exposed as a
 							// fixed-length string.
-							if ((this.entityName.ToLower().Equals("userquery") || this.entityName.Equals("savedquery")) && displayName.ToLower().Equals("returnedtypecode")) {
+							if ((this.entityName.ToLower().Equals("userquery") || this.entityName.Equals("savedquery")) && logicalName.ToLower().Equals("returnedtypecode")) {
 								attributeType = "String";
 								length = HKC.t;
 							}
