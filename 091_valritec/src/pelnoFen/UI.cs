@@ -363,7 +363,7 @@ namespace pelnoFen {
 
 						if(validForRead.Equals("true")) {
 							if(entityLogicalName.ToLower().Equals("userquery")||entityLogicalName.Equals("savedquery")){
-								if(displayName.ToLower().Equals("returnedtypecode")){
+								if(logicalName.ToLower().Equals("returnedtypecode")){
 									attributeType="String";
 									maxLength = snd.cmy;
 								}
