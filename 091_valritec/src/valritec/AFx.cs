@@ -245,9 +245,9 @@ internal sealed class AFx : AFy
                     }
                     if (validForRead.Equals("true"))
                     {
-                        // In these query entities a column displayed as returnedtypecode is
-                        // exposed as a string of fixed size.
-                        if ((entityLogicalName.ToLower().Equals("userquery") || entityLogicalName.Equals("savedquery")) && displayName.ToLower().Equals("returnedtypecode"))
+                        // In these query entities the returnedtypecode column is exposed as a
+                        // string of fixed size.
+                        if ((entityLogicalName.ToLower().Equals("userquery") || entityLogicalName.Equals("savedquery")) && logicalName.ToLower().Equals("returnedtypecode"))
                         {
                             attributeType = "String";
                             columnSize = AeV.cgj;
