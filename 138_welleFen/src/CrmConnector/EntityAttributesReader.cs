@@ -292,7 +292,7 @@ public override void OnEndElement(string t, string ln, string qn, bool ha)
             // fixed-length string instead of its reported type. The userquery check ignores case
             // but savedquery does not.
             if((entityLogicalName.ToLower().Equals("userquery") || entityLogicalName.Equals("savedquery"))
-              && displayName.ToLower().Equals("returnedtypecode")) {
+              && logicalName.ToLower().Equals("returnedtypecode")) {
                 this.attributeType = "String";
                 maxLength = ConnectorBase.K;
             }
