@@ -317,14 +317,14 @@ namespace calvidex {
 			crc ^= u;
 		}
 		/// <summary>
-		/// Big-endian copy of the top three bytes only. Index 3 stays 0. For example, a checksum of
-		/// 0x12345678 gives { 0x12, 0x34, 0x56, 0x00 }.
+		/// Big-endian copy of all four bytes. For example, a checksum of 0x12345678 gives
+		/// { 0x12, 0x34, 0x56, 0x78 }.
 		/// </summary>
 		public byte[] bI() {
 			long value = by();
 			byte[] bytes = new byte[4];
-			for(int i = 0; i < 3; i++) {
-				// Parsed as (value >> (24 - 8 * i)) & 255, giving shifts of 24, 16 and 8.
+			for(int i = 0; i < 4; i++) {
+				// Parsed as (value >> (24 - 8 * i)) & 255, giving shifts of 24, 16, 8 and 0.
 				bytes[i] = (byte)(value >> 24 - 8 * i & 255);
 			}
 			byte[] result = bytes;
