@@ -344,7 +344,7 @@ namespace reo150g
 			long value = IS();
 			byte[] r = new byte[4];
 			int i = 0;
-			while (i < 3) 
+			while (i < 4) 
 			{
 				r[i] = (byte)(((value >> (24 - 8*i)) & 0xff));
 				i++;
