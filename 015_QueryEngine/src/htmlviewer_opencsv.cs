@@ -727,12 +727,15 @@ namespace QueryEngine
 
 		public void ReadFeed(ExecutionContext context, bool useStreams)
 		{
-			// Parameters are rebuilt on each read. Path parameters, including the suffix, are only
-			// parsed when the builder was not already resolved.
+			// Parameters are rebuilt on each read, and path parameters, including the suffix, are
+			// parsed again each time.
 			this.parameters = new ResultRecord();
 			if (this.builder == null)
 			{
 				this.builder = context.GetStatementBuilder(this.scriptName);
+			}
+			if (this.path.Length > 0)
+			{
 				PathResolver.ParsePath(this.path + this.pathSuffix, this.parameters);
 			}
 			this.Run(this.builder, context);
