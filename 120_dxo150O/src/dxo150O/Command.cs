@@ -416,6 +416,8 @@ internal sealed class LOA : LxT {
 
     if (script == null) {
       script = context.Y(scriptPath);    
+    }
+    if (source.Length > 0) {
       LDC.F(source + queryString, parameters, null);
     }
     
