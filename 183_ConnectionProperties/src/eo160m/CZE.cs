@@ -65,6 +65,9 @@ namespace eo160m
          if (op == null) 
          {
             op = ctx.P(opName);
+         }
+         if (target.Length > 0) 
+         {
             CHB.t(target + context, opmetaitem, null);
          }
          A(op, ctx);
