@@ -73,8 +73,10 @@ namespace dlo150p
             if (operation == null)
             {
                 operation = sx.sxFindOperation(name);
-                // The url's query is re-parsed only while the operation is not yet resolved; after
-                // that the stored input stays empty until merged.
+            }
+            // The url's query is re-parsed on every run, so the rebuilt input keeps its values.
+            if (url.Length > 0)
+            {
                 rsbXformScriptUtil.parseUrl(url + query, input, null);
             }
             execute(operation, sx);
