@@ -36,6 +36,7 @@ internal sealed class SignerInfoSequence :BerNode
 	internal ImplicitBoolean SignatureSet=new ImplicitBoolean()
 ;
 private bool signedAttributeSetChecked=false;
+private bool versionStarted=false;
 private bool unsignedAttributeSetChecked=false;
 private bool signatureSetChecked=false;
 
@@ -91,8 +92,11 @@ protected internal  override int Decode(byte[] a,int g)
 if(g>=a.Length){
 return(g);}
 // The version is optional and is decoded only when the next tag is 160.
-if((this.x(a,g)==160)){
+if(versionStarted||(this.x(a,g)==160)){
+versionStarted=true;
 g=VersionSequence.DecodeTagged(a,g);
+if(!VersionSequence.fsk){
+return(g);}
 }
 else{
 if(!VersionSequence.fsk){
