@@ -909,22 +909,22 @@ namespace ProviderSettings {
         private void UpdateDigests(byte[] data, int offset, int count) {
             try {
                 if (md5Hash != null) {
-                    md5Hash.TransformBlock(data, offset, count, data, 0);
+                    md5Hash.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha1Hash != null) {
-                    sha1Hash.TransformBlock(data, offset, count, data, 0);
+                    sha1Hash.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha256Hash != null) {
-                    sha256Hash.TransformBlock(data, offset, count, data, 0);
+                    sha256Hash.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha384Hash != null) {
-                    sha384Hash.TransformBlock(data, offset, count, data, 0);
+                    sha384Hash.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha512Hash != null) {
-                    sha512Hash.TransformBlock(data, offset, count, data, 0);
+                    sha512Hash.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha224Hash != null) {
-                    sha224Hash.TransformBlock(data, offset, count, data, 0);
+                    sha224Hash.TransformBlock(data, offset, count, data, offset);
                 }
             } catch (Exception) {
                 throw new CmsException(10220, "Unable to calculate message digest.");
