@@ -1293,27 +1293,27 @@ namespace ConnectionProperties
             {
                 if (m_md5 != null)
                 {
-                    m_md5.TransformBlock(p_data, p_offset, p_count, p_data, 0);
+                    m_md5.TransformBlock(p_data, p_offset, p_count, p_data, p_offset);
                 }
                 if (m_sha1 != null)
                 {
-                    m_sha1.TransformBlock(p_data, p_offset, p_count, p_data, 0);
+                    m_sha1.TransformBlock(p_data, p_offset, p_count, p_data, p_offset);
                 }
                 if (m_sha256 != null)
                 {
-                    m_sha256.TransformBlock(p_data, p_offset, p_count, p_data, 0);
+                    m_sha256.TransformBlock(p_data, p_offset, p_count, p_data, p_offset);
                 }
                 if (m_sha384 != null)
                 {
-                    m_sha384.TransformBlock(p_data, p_offset, p_count, p_data, 0);
+                    m_sha384.TransformBlock(p_data, p_offset, p_count, p_data, p_offset);
                 }
                 if (m_sha512 != null)
                 {
-                    m_sha512.TransformBlock(p_data, p_offset, p_count, p_data, 0);
+                    m_sha512.TransformBlock(p_data, p_offset, p_count, p_data, p_offset);
                 }
                 if (m_sha224 != null)
                 {
-                    m_sha224.TransformBlock(p_data, p_offset, p_count, p_data, 0);
+                    m_sha224.TransformBlock(p_data, p_offset, p_count, p_data, p_offset);
                 }
             }
             catch (Exception)
