@@ -1242,27 +1242,27 @@ namespace DataProvider
             {
                 if (md5 != null)
                 {
-                    md5.TransformBlock(data, offset, count, data, 0);
+                    md5.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha1 != null)
                 {
-                    sha1.TransformBlock(data, offset, count, data, 0);
+                    sha1.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha256 != null)
                 {
-                    sha256.TransformBlock(data, offset, count, data, 0);
+                    sha256.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha384 != null)
                 {
-                    sha384.TransformBlock(data, offset, count, data, 0);
+                    sha384.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha512 != null)
                 {
-                    sha512.TransformBlock(data, offset, count, data, 0);
+                    sha512.TransformBlock(data, offset, count, data, offset);
                 }
                 if (sha224 != null)
                 {
-                    sha224.TransformBlock(data, offset, count, data, 0);
+                    sha224.TransformBlock(data, offset, count, data, offset);
                 }
             }
             catch (Exception)
