@@ -47,11 +47,11 @@ namespace rgo150m
 			this.Exponent1.ih(content);
 			this.Exponent2.ih(content);
 			this.Coefficient.ih(content);
-			// Other-prime info is written only when present, and it is retagged to 160 (0xA0).
+			// Other-prime info is written only when present, and it is retagged to 48 (SEQUENCE).
 			if (this.OtherPrimeInfos.o())
 			{
-				// On encode the tag is 160. The decoder, however, recognises this field by tag 48.
-				this.OtherPrimeInfos.F(160);
+				// On encode the tag is 48, the tag the decoder recognises this field by.
+				this.OtherPrimeInfos.F(48);
 				this.OtherPrimeInfos.ih(content);
 			}
 			content.j(this.P);
