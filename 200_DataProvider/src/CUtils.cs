@@ -1103,7 +1103,7 @@ namespace DataProvider {
             Exponent2.Encode(content);
             Coefficient.Encode(content);
             if (OtherPrimeInfos.IsPresent()) {
-                OtherPrimeInfos.SetTag(160);
+                OtherPrimeInfos.SetTag(48);
                 OtherPrimeInfos.Encode(content);
             }
             content.ApplyTag(Tag);
