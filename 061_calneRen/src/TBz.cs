@@ -258,7 +258,7 @@ namespace calneRen {
                                 if (TNN.B(column, "SalesOrderId") || TNN.B(column, "SalesInvoiceId") || TNN.B(column, "PurchaseOrderId") || TNN.B(column, "PurchaseInvoiceId"))
                                 {
                                     found = true;
-                                    linesKey = input.i.l;
+                                    linesKey = ResolveParameter(input.i.l, context.s);
                                     break;
                                 }
                             }
@@ -283,7 +283,7 @@ namespace calneRen {
                         if ((operation != null) && (operation.m() != null))
                         {
                             string[] keyColumns = new[] { "SalesOrderId", "SalesInvoiceId", "PurchaseInvoiceId", "PurchaseOrderId" };
-                            string linesKey = FindValueForColumns(operation.m().H, keyColumns);
+                            string linesKey = ResolveParameter(FindValueForColumns(operation.m().H, keyColumns), context.s);
                             if (TSm.Pn(linesKey))
                             {
                                 throw new TSG("LinesKey (SalesOrderId, SalesInvoiceId, PurchaseInvoiceId, PurchaseOrderId) must be specified to insert/update/delete line tables.");
@@ -296,7 +296,7 @@ namespace calneRen {
                         if ((operation != null) && (operation.m() != null))
                         {
                             string[] keyColumns = new[] { "Id" };
-                            string lineId = FindValueForColumns(operation.m().H, keyColumns);
+                            string lineId = ResolveParameter(FindValueForColumns(operation.m().H, keyColumns), context.s);
                             if (TSm.Pn(lineId))
                             {
                                 throw new TSG("Updating multiple line-items at the same time is not supported in the current version. Please use a separate update statement for each line.");
@@ -316,7 +316,7 @@ namespace calneRen {
                         if ((operation != null) && (operation.g() != null))
                         {
                             string[] keyColumns = new[] { "SalesOrderId", "SalesInvoiceId", "PurchaseInvoiceId", "PurchaseOrderId" };
-                            string linesKey = FindValueForColumns(operation.g().H, keyColumns);
+                            string linesKey = ResolveParameter(FindValueForColumns(operation.g().H, keyColumns), context.s);
                             if (TSm.Pn(linesKey))
                             {
                                 throw new TSG("The LinesKey (SalesOrderId, SalesInvoiceId, PurchaseInvoiceId, or PurchaseOrderId) must be specified to insert/update/delete line tables.");
@@ -329,7 +329,7 @@ namespace calneRen {
                         if ((operation != null) && (operation.g() != null))
                         {
                             string[] keyColumns = new[] { "Id" };
-                            string lineId = FindValueForColumns(operation.g().H, keyColumns);
+                            string lineId = ResolveParameter(FindValueForColumns(operation.g().H, keyColumns), context.s);
                             if (TSm.Pn(lineId))
                             {
                                 throw new TSG("The Id must be specified to insert/update/delete line tables.");
@@ -653,9 +653,9 @@ namespace calneRen {
                                 positions.Add(idIndex);
                                 if (hasSubKey)
                                 {
-                                    // On insert the sub-key value is read straight from the
-                                    // supplied values, before parameter substitution and escaping,
-                                    // and it must be present.
+                                    // On insert the sub-key value is read from the supplied
+                                    // values, with any parameter replaced by its value, and it
+                                    // must be present.
                                     subKeyValue = "";
                                     for (int g = 0; g < values.J(); g++)
                                     {
@@ -663,7 +663,7 @@ namespace calneRen {
                                         string otherName = other.w;
                                         if (TNN.B(otherName, subKeyColumn))
                                         {
-                                            subKeyValue = other.i.l;
+                                            subKeyValue = ResolveParameter(other.i.l, parameters);
                                             break;
                                         }
                                     }
@@ -824,9 +824,8 @@ namespace calneRen {
                                 namespaces.Add("");
                                 positions.Add(position);
                                 index -= 1;
-                                // A missing credit type throws. A type other than the special
-                                // values or MoneyAmount adds no contents entry, which leaves the
-                                // parallel lists with different lengths.
+                                // A missing credit type throws, and so does a type other than the
+                                // special values or MoneyAmount.
                                 if (!TSm.Pn(creditType))
                                 {
                                     if (creditType.Equals("No Credit") || creditType.Equals("Unlimited Credit"))
@@ -854,6 +853,10 @@ namespace calneRen {
                                             cltcustomer.Hi("</a:PeriodAmount>");
                                         }
                                         contents.Add(cltcustomer.ToString());
+                                    }
+                                    else
+                                    {
+                                        throw new TSG(column + "Type must be No Credit, Unlimited Credit or MoneyAmount.");
                                     }
                                 }
                                 else // Not Specified. Credit type must be specified.
@@ -1174,15 +1177,15 @@ namespace calneRen {
                                     column = TNN.U(columnName, 0, columnName.Length - 8);
                                 }
                                 string currency = GetColumnValue(values, column + "Currency", parameters);
+                                RemoveColumn(values, column + "Currency");
                                 if (!TSm.Pn(currency))
                                 {
-                                    RemoveColumn(values, column + "Currency");
                                     cur.Hi("<b:Currency>" + currency + "</b:Currency>");
                                 }
                                 string value = GetColumnValue(values, column, parameters);
+                                RemoveColumn(values, column);
                                 if (!TSm.Pn(value))
                                 {
-                                    RemoveColumn(values, column);
                                     cur.Hi("<b:Value>" + value + "</b:Value>");
                                 }
 
@@ -1196,16 +1199,16 @@ namespace calneRen {
                             {
                                 var buf = new TNG();
                                 string val = GetColumnValue(values, "BatchId", parameters);
+                                RemoveColumn(values, "BatchId");
                                 if (!TSm.Pn(val))
                                 {
                                     buf.Hi("<a:Id>" + val + "</a:Id>");
-                                    RemoveColumn(values, "BatchId");
                                 }
                                 string val2 = GetColumnValue(values, "BatchSource", parameters);
+                                RemoveColumn(values, "BatchSource");
                                 if (!TSm.Pn(val2))
                                 {
                                     buf.Hi("<a:Source>" + val2 + "</a:Source>");
-                                    RemoveColumn(values, "BatchSource");
                                 }
                                 elementNames.Add("BatchKey");
                                 namespaces.Add("");
@@ -1226,16 +1229,16 @@ namespace calneRen {
                                 //<a:DocumentTypeKey><a:Id>1</a:Id><a:Type>Invoice</a:Type></a:DocumentTypeKey>
                                 var idtype = new TNG();
                                 string val = GetColumnValue(values, "DocumentTypeId", parameters);
+                                RemoveColumn(values, "DocumentTypeId");
                                 if (!TSm.Pn(val))
                                 {
                                     idtype.Hi("<a:Id>" + val + "</a:Id>");
-                                    RemoveColumn(values, "DocumentTypeId");
                                 }
                                 string val2 = GetColumnValue(values, "DocumentType", parameters);
+                                RemoveColumn(values, "DocumentType");
                                 if (!TSm.Pn(val2))
                                 {
                                     idtype.Hi("<a:Type>" + val2 + "</a:Type>");
-                                    RemoveColumn(values, "DocumentType");
                                 }
                                 elementNames.Add("DocumentTypeKey");
                                 namespaces.Add("");
@@ -1661,6 +1664,19 @@ namespace calneRen {
                     return text;
                 }
                 return SecurityElement.Escape(text);
+            }
+
+            private static string ResolveParameter(string text, TNF<Wd> parameters)
+            {
+                if (parameters != null)
+                {
+                    Wd parameter = WJ.x(parameters, text);
+                    if (parameter != null)
+                    {
+                        return Convert.ToString(parameter.w);
+                    }
+                }
+                return text;
             }
 
 
