@@ -240,7 +240,7 @@ namespace dpp230u
     }
 
     /// <summary>
-    /// Virtual so subclasses can read the target differently. The name must pass YW.AW.
+    /// Virtual so subclasses can read the target differently. An empty name (YW.AW) throws.
     /// </summary>
     public virtual void ParseTableName(GXl u)
     {
