@@ -200,7 +200,8 @@ namespace rho230R
             }
             LOA result = statement;
             // The statement is returned even when errors were collected; callers read the combined
-            // error through x().
+            // error through x(). A clean run clears it.
+            error = null;
             if (errors.Wa() > 0) {
                 error = BuildError(errors);
             }
