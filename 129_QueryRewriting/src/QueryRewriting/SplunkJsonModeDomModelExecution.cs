@@ -156,8 +156,8 @@ namespace QueryRewriting {
 				metadata.ClearCache();
 			}
 			TableStatement normalized = statement;
-			// The last error is only overwritten when this run reported errors; a clean run leaves
-			// an earlier error in place.
+			// The last error is cleared first, so a clean run reports no error.
+			lastError = null;
 			if (errors.Yq() > 0) {
 				lastError = BuildError(errors);
 			}
