@@ -156,8 +156,8 @@ namespace eg220n
             EDh<System.Exception> errors = new EDh<System.Exception>();
             EmS normalizer = new EmS(source, options, errors);
             normalizer.j(query);
-            // lastError is only set, never cleared, so after a clean run GetError still returns
-            // the error of an earlier failed call on this instance.
+            // lastError is cleared first, so after a clean run GetError returns null.
+            lastError = null;
             if (errors.Xb() > 0)
             {
                 lastError = BuildError(errors);
