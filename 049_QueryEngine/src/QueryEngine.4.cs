@@ -248,8 +248,8 @@ namespace QueryEngine
             NormalizationPass pass = new NormalizationPass(configuration, context, errors);
             pass.Run(node);
             IQueryNode result = node;
-            // With no errors the stored error is left untouched, so a reused instance still
-            // returns the error from an earlier call.
+            // With no errors the stored error is cleared.
+            this.error = null;
             bool failed = errors.CountItems() > 0;
             if (failed == true)
             {
