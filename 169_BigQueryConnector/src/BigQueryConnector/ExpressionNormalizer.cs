@@ -58,8 +58,8 @@ namespace BigQueryConnector
 				g.ClearCaches();
 			}
 			CommandSource j = d;
-			// error is only assigned here. A run with no errors leaves the error of an earlier run
-			// in place.
+			// A run with no errors clears the error of an earlier run.
+			error = null;
 			if (f.Count() > 0)
 			{
 				error = BuildError(f);
