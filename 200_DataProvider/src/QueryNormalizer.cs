@@ -26,9 +26,9 @@ namespace DataProvider {
 
 			ColumnSchemaRow result = node;
 
+			// A clean run clears any error from an earlier call.
+			error = null;
 			if (errors.Length() > 0) {
-				// The error field is only set when errors occur, so a later clean run keeps any
-				// error from an earlier call.
 				error = BuildError(errors);
 			}
 
