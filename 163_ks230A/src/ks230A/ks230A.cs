@@ -234,8 +234,9 @@ namespace ks230A
             }
             // The statement is rewritten in place by ptl.E, so the same instance b is returned.
             PoS result = b;
-            // The error field is assigned only when at least one exception was collected. It is
-            // not cleared otherwise, so v() returns whatever an earlier call left there.
+            // The error field is cleared first and assigned only when at least one exception was
+            // collected.
+            this.error = null;
             if (pjN.AT() > 0)
             {
                 this.error = PgC.CreateError(pjN);
