@@ -217,7 +217,8 @@ namespace cao220w {
             normalizer.q(expression);
             PWx normalized = expression;
             // Normalization continues even when errors are collected. The expression is returned,
-            // and the error is only read through F().
+            // and the error is only read through F(). A clean run clears it.
+            this.normalizationError = null;
             if (errors.pS() > 0)
             {
                 this.normalizationError = CreateError(errors);
