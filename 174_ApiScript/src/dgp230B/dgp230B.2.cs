@@ -204,6 +204,7 @@ namespace dgp230B
                 handler.k();
             }
             PHR result = statement;
+            this.error = null;
             if (errors.Ar() > 0)
             {
                 this.error = PZW.CreateException(errors);
