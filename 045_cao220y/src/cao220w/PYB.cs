@@ -421,7 +421,7 @@ namespace cao220w
 							while (leftEnumerator.MoveNext())
 							{
 								Pei column = leftEnumerator.get_Current();
-								found.Add(column);
+								found.Add(PCY.F(column, columns));
 							}
 						}
 						finally
