@@ -269,9 +269,7 @@ namespace DataProvider {
                 // nothing.
                 if (expression.GetLeft() is ColumnDefinition) {
                     foreach (ColumnDefinition column in ExpandColumns(expression.GetLeft(), columns, provider, schema)) {
-                        // The left side of a nested expression is added as expanded, while every
-                        // other branch maps results through RewriteColumn again.
-                        result.Add(column);
+                        result.Add(RewriteColumn(column, columns));
                     }
                 }
                 if (expression.GetRight() is ColumnDefinition) {
