@@ -286,11 +286,10 @@ namespace QueryRewriting
             Join join = (Join) (object) expression;
             ItemList<ColumnReference2> leftTerms = ExpandTerms(join.V(), columns, queryOptions);
 
-            // Terms from the left side of a join are added as they are; only terms from the right
-            // side go through RewriteTerm.
+            // Terms from both sides of a join go through RewriteTerm.
             foreach (ColumnReference2 term in leftTerms)
             {
-               result.Add(term);
+               result.Add(QueryNormalizer.RewriteTerm(term, columns));
             }
             Expression right = join.A();
                ItemList<ColumnReference2> rightTerms = ExpandTerms(right, columns, queryOptions);
