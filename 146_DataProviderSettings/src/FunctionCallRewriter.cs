@@ -313,7 +313,7 @@ namespace DataProviderSettings
 						{
 							while (enumerator.MoveNext())
 							{
-								list.Add(enumerator.get_Current());
+								list.Add(QueryRewriter.L(enumerator.get_Current(), columns));
 							}
 						}
 						EntityLink right = binary.GetRight();
@@ -322,8 +322,8 @@ namespace DataProviderSettings
 						{
 							while (enumerator.MoveNext())
 							{
-								// Only right-hand columns pass through QueryRewriter.L against the
-								// select columns; left-hand columns are added as extracted.
+								// Left-hand and right-hand columns pass through QueryRewriter.L
+								// against the select columns.
 								list.Add(QueryRewriter.L(enumerator.get_Current(), columns));
 							}
 						}
