@@ -283,12 +283,11 @@ namespace dgp230B
             if (expression is Pcb)
             {
                 Pcb binary = (Pcb) expression;
-                // Columns from the left operand are added as returned; those from the right
-                // operand go through PZW.f with the table columns.
+                // Columns from both operands go through PZW.f with the table columns.
                 foreach (PTG current in Expand(binary.b(), columns, context).o())
                 {
                     PTG column = current;
-                    result.Add(column);
+                    result.Add(PZW.f(column, columns));
                 }
 
                 PTX right = binary.U();
