@@ -251,12 +251,11 @@ namespace DataProvider
             if (expression is BinaryExpression)
             {
                 BinaryExpression binary = (BinaryExpression) expression;
-                // Columns found on the left side are added as they are; only the right side's
-                // columns pass through ReplaceReferences.
+                // Columns from both sides pass through ReplaceReferences.
                 ItemList2<SqlNode> leftColumns = ExtractColumns(binary.GetLeft(), available, nodeFactory);
                 foreach (SqlNode column in leftColumns)
                 {
-                    result.Add(column);
+                    result.Add(QueryNormalizer.ReplaceReferences(column, available));
                 }
                 Expression right = binary.GetRight();
                 ItemList2<SqlNode> rightColumns = ExtractColumns(right, available, nodeFactory);
