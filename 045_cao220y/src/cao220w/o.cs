@@ -1063,11 +1063,16 @@ namespace cao220w {
                 PeO negation = (PeO)predicate;
                 PeD operand = negation.O();
                 // A NOT whose operand is not a predicate is compared against TRUE in the same way.
-                // Predicate operands are returned unchanged here.
+                // Predicate operands are rewritten like AND/OR operands.
                 if (operand is Peh == false)
                 {
                     POD literal = new POD(POT.boolean, "TRUE");
                     return new PeO(new PeV(operand, PhC.predict, "PREDICT TRUE", new POi(literal)));
+                }
+                Peh inner = bT((Peh)operand);
+                if (inner != operand)
+                {
+                    return new PeO(inner);
                 }
             }
             else
