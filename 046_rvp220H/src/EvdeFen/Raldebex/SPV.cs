@@ -47,8 +47,8 @@ namespace EvdeFen.Raldebex
             }
             else
             {
-                // For Idk, only a non-condition operand is wrapped, using an explicit TRUE
-                // constant. A condition operand is not recursed into.
+                // For Idk, a non-condition operand is wrapped, using an explicit TRUE constant. A
+                // condition operand is recursed into.
                 v = src is Idk;
                 if (v)
                 {
@@ -62,6 +62,12 @@ namespace EvdeFen.Raldebex
                         IdY indicator = new IdY(idjParameter, (ImG)8, "PREDICT TRUE", indicatorValue);
                         Idk notexist2 = new Idk(indicator);
                         a = notexist2;
+                        return a;
+                    }
+                    IdC inner = this.se((IdC)idjParameter);
+                    if ((object)inner != (object)idjParameter)
+                    {
+                        a = new Idk(inner);
                         return a;
                     }
                 }
