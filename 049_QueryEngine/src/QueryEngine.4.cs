@@ -1322,12 +1322,16 @@ namespace QueryEngine
                     wrapper = (ConditionWrapper) condition;
                     inner = wrapper.GetInner();
                     // A wrapped non-condition is compared with an explicit Boolean TRUE value
-                    // rather than ColumnMeta.d(). A wrapped condition is left untouched and is not
-                    // recursed into.
+                    // rather than ColumnMeta.d(). A wrapped condition is recursed into.
                     if ((inner is Expression) == false)
                     {
                         value = new ColumnMeta(ValueKind.Boolean, "TRUE");
                         return new ConditionWrapper(new LeafExpression(inner, AtomKind.Predicate, "PREDICT TRUE", (ExpressionBase) new ColumnRef(value)));
+                    }
+                    Expression transformed = this.Transform((Expression) inner);
+                    if ((object) transformed != (object) inner)
+                    {
+                        return new ConditionWrapper(transformed);
                     }
                     result = condition;
                 }
