@@ -813,11 +813,16 @@ namespace eg220n
                     EqD trueValue = new EqD(Eqn.Boolean, "TRUE");
                     return new EIy(new EIu(inner, Enc.Custom, "PREDICT TRUE", (EID)new EqJ(trueValue)));
                 }
+                EIq rewritten = Rewrite((EIq)inner);
+                if (rewritten != inner)
+                {
+                    return new EIy(rewritten);
+                }
             }
             else
             {
                 // Comparisons and other conditions use the base rewrite; NOT over an existing
-                // condition is left unchanged.
+                // condition has that condition rewritten.
                 return base.Rewrite(condition);
             }
             return condition;
