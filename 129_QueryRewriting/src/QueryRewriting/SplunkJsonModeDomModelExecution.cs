@@ -751,6 +751,10 @@ namespace QueryRewriting {
 						Condition guarded = new Unary(new Binary(operand, ComparisonOperator.Is, "PREDICT TRUE", (Expression)new Literal(trueValue)));
 						return guarded;
 					}
+					Condition inner = this.Transform((Condition)operand);
+					if (inner != operand) {
+						return new Unary(inner);
+					}
 				} else {
 					// Conditions other than Pair and Unary use the base rewrite.
 					Condition transformed = base.Transform(condition);
