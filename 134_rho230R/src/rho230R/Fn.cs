@@ -816,12 +816,17 @@ namespace rho230R
                 LBA negation = (LBA)predicate;
                 LBL operand = negation.J();
                 // NOT applied to a non-predicate is wrapped the same way; an operand that is
-                // already a predicate is left untouched and is not visited further.
+                // already a predicate is visited like the AND/OR operands.
                 if (!(operand is LBr))
                 {
                     LUD literal = new LUD(LUV.Boolean, "TRUE");
                     predicate = new LBA(new LBF(operand, Lii.N, "PREDICT TRUE", (LBL)new LUS(literal)));
                     return predicate;
+                }
+                LBr inner = XU((LBr)operand);
+                if (inner != operand)
+                {
+                    return new LBA(inner);
                 }
             }
             else
