@@ -36,6 +36,11 @@ namespace ixberia {
 						result = new GBj(new GBK(gFF3, GAF.Is, "PREDICT TRUE", new WsT(wsU)));
 						return result;
 					}
+					GBE inner = this.eI((GBE)gFF3);
+					if (inner != gFF3) {
+						result = new GBj(inner);
+						return result;
+					}
 				} else {
 					result = base.eI(gBE);
 					return result;
