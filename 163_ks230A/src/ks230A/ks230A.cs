@@ -974,12 +974,20 @@ namespace ks230A
             {
                 PQy pqy = (PQy)c;
                 Pot pot = pqy.W();
-                // A negation over a condition is left as it is and not searched further. Only a
-                // bare value is wrapped, and here an explicit BOOLEAN "TRUE" is used.
+                // A negation over a condition has that condition rewritten. A bare value is
+                // wrapped, and here an explicit BOOLEAN "TRUE" is used.
                 if (!(pot is PQl))
                 {
                     Pdz trueValue = new Pdz(PwP.BOOLEAN, "TRUE");
                     obj = new PQy(new PQi(pot, Pbk.EQUAL, "PREDICT TRUE", new PwF(trueValue)));
+                }
+                else
+                {
+                    PQl inner = this.IQ((PQl)pot);
+                    if (inner != pot)
+                    {
+                        obj = new PQy(inner);
+                    }
                 }
             }
             else
