@@ -42,11 +42,16 @@ namespace BigQueryConnector
 			{
 				NotExpr g = (NotExpr) b;
 				ConditionOperand j = g.GetOperand();
-				// A NOT over a condition is returned as it is and is not visited further.
+				// A NOT over a condition has that condition rewritten.
 				if (!(j is Condition))
 				{
 					LiteralData k = new LiteralData(LiteralKind.Boolean, "TRUE" );
 					return new NotExpr(new Comparison(j, ComparisonOp.Is, "PREDICT TRUE" , new Literal(k)));
+				}
+				Condition inner = this.Rewrite((Condition) j);
+				if (inner != j)
+				{
+					return new NotExpr(inner);
 				}
 			}
 			else
