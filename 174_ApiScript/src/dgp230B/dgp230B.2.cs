@@ -896,13 +896,17 @@ namespace dgp230B
                     PNu trueValue = new PNu(PNO.Boolean, "TRUE");
                     return new PTN(new PTL(operand, PMa.pM, "PREDICT TRUE", new PNe(trueValue)));
                 }
+                PTM inner = this.Tl((PTM)operand);
+                if (inner != operand)
+                {
+                    return new PTN(inner);
+                }
             }
             else
             {
                 return base.Tl(node);
             }
-            // A NOT whose operand is already a condition is returned as is, without recursing into
-            // it.
+            // A NOT whose operand is a condition that did not change is returned as is.
             return node;
         }
     }
