@@ -32,12 +32,17 @@ namespace DataProvider {
 				PredicateWrapper2 wrapper = (PredicateWrapper2)predicate;
 				Expression inner = wrapper.GetInner();
 
-				// A NOT whose operand is already a predicate is returned unchanged and not
-				// descended into.
+				// A NOT whose operand is already a predicate has that predicate visited.
 				if (!(inner is Predicate)) {
 					SqlValue trueValue = new SqlValue(LiteralKind.Boolean, "TRUE");
 
 					return new PredicateWrapper2(new ComparePredicate(inner, ComparisonKind.IsTrue, "PREDICT TRUE", new ValueExpression(trueValue)));
+				}
+
+				Predicate visited = VisitPredicate((Predicate)inner);
+
+				if (visited != inner) {
+					return new PredicateWrapper2(visited);
 				}
 			} else {
 				return base.VisitPredicate(predicate);
