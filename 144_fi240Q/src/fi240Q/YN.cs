@@ -103,9 +103,9 @@ namespace fi240Q {
 #region Cluster
       // While clustering is on, the Server and Port settings report the currently selected entry
       // rather than the full comma-separated list.
-      if (clusterEnabled && jF.on(name, "Server"))
+      if (clusterEnabled && servers != null && jF.on(name, "Server"))
         return servers.US(serverIndex);
-      else if (clusterEnabled && jF.on(name, "Port"))
+      else if (clusterEnabled && ports != null && jF.on(name, "Port"))
         return ports.US(serverIndex);
       else
 #endregion
@@ -327,7 +327,7 @@ namespace fi240Q {
       int loopCount = start + 1;
       // The current server is never retried. With a single server, the condition is false on the
       // first check and the method returns false.
-      while (loopCount % servers.fU() != start % servers.fU()) {
+      while (servers != null && loopCount % servers.fU() != start % servers.fU()) {
         serverIndex = loopCount % servers.fU();
         loopCount++;
 
@@ -338,7 +338,7 @@ namespace fi240Q {
 
         ret = true;
         string server = servers.US(serverIndex);
-        string port = ports.US(serverIndex);
+        string port = dJ("Port");
         tj log = ((RI) inner).dW();
         // Logs the endpoint now in use together with the original exception, not the probe's
         // failure.
