@@ -635,10 +635,10 @@ namespace DataProvider {
     public String GetConnectionOption(String p0) {
       // After a comma-separated list has been set, Server and Port come from the list entry at the
       // current index and not from the inner connection.
-      if (this.multiServer && StringUtil.EqualsIgnoreCase(p0, "Server")) {
+      if (this.multiServer && this.servers != null && StringUtil.EqualsIgnoreCase(p0, "Server")) {
         return this.servers.GetAt(this.serverIndex);
       }
-      else if (this.multiServer && StringUtil.EqualsIgnoreCase(p0, "Port")) {
+      else if (this.multiServer && this.ports != null && StringUtil.EqualsIgnoreCase(p0, "Port")) {
         return this.ports.GetAt(this.serverIndex);
       }
       else {
@@ -891,7 +891,7 @@ namespace DataProvider {
       bool switched = false;
 
       Int32 i = serverIndex;
-      for (Int32 j = (i + 1); (j % servers.Length()) != (i % servers.Length()); j++) {
+      for (Int32 j = (i + 1); servers != null && (j % servers.Length()) != (i % servers.Length()); j++) {
         // The index is moved before Open, so the connection reads this entry through
         // GetConnectionOption("Server"/"Port"); after a complete failure the index is left on the
         // last server tried.
@@ -909,7 +909,7 @@ namespace DataProvider {
         String s = servers.GetAt(serverIndex);
         // Ports are read with the same index as servers, so both lists need an entry for every
         // index used.
-        String p = ports.GetAt(serverIndex);
+        String p = GetConnectionOption("Port");
 
         Logger logger = inner.GetEventLog();
         if (logger != null) {
