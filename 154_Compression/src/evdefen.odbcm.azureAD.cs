@@ -847,11 +847,11 @@ namespace Compression
 			string result;
 			// In cluster mode, Server and Port are answered from the lists at the current index,
 			// so a reconnect after SwitchServer targets the newly chosen server.
-			if (clusterEnabled && StringUtil.HV(name, "Server"))
+			if (clusterEnabled && servers != null && StringUtil.HV(name, "Server"))
 			{
 				result = servers.pM(this.serverIndex);
 			}
-			else if (clusterEnabled && StringUtil.HV(name, "Port"))
+			else if (clusterEnabled && ports != null && StringUtil.HV(name, "Port"))
 			{
 				result = ports.pM(this.serverIndex);
 			}
@@ -1189,7 +1189,7 @@ namespace Compression
 			// Walks the server list round-robin, starting after the current index and stopping
 			// once it wraps back to it. With 3 servers and index 1, it tries 2, then 0, and stops
 			// before 1. The current server is never retried here.
-			for (int num = i + 1; num % this.servers.bC() != i % this.servers.bC(); num++)
+			for (int num = i + 1; this.servers != null && num % this.servers.bC() != i % this.servers.bC(); num++)
 			{
 				// The index is moved before the test, so TestConnection and
 				// GetSetting("Server"/"Port") see the candidate server. If every candidate fails,
@@ -1209,7 +1209,7 @@ namespace Compression
 				string serverName = this.servers.pM(this.serverIndex);
 				// Ports are read with the same index as servers, so the two lists are expected to
 				// line up position by position.
-				string portNumber = this.ports.pM(this.serverIndex);
+				string portNumber = this.GetSetting("Port");
 				ProviderLog log = this.source.GetLogSink();
 				if (log != null)
 				{
