@@ -109,11 +109,11 @@ namespace QueryEngine
 			string result;
 			// Server and Port both return the entry at the same serverIndex, so the two lists are
 			// read as parallel arrays indexed together.
-			if (clusterEnabled && StringUtil.Qn(b, "Server"))
+			if (clusterEnabled && servers != null && StringUtil.Qn(b, "Server"))
 			{
 				result = servers.GetAt(serverIndex);
 			}
-			else if (clusterEnabled && StringUtil.Qn(b, "Port"))
+			else if (clusterEnabled && ports != null && StringUtil.Qn(b, "Port"))
 			{
 				result = ports.GetAt(serverIndex);
 			}
@@ -433,7 +433,7 @@ namespace QueryEngine
 			// Candidates are tried in a circle starting after the current index. For example, with
 			// 3 servers and start 1, indexes 2 and then 0 are tried, and the loop stops before
 			// returning to 1.
-			for (int num = start + 1; num % servers.CountItems() != start % servers.CountItems(); num++)
+			for (int num = start + 1; servers != null && num % servers.CountItems() != start % servers.CountItems(); num++)
 			{
 				// serverIndex is changed before TestConnection, so the probe connects to the
 				// candidate. If every candidate fails, serverIndex is left on the last one tried.
@@ -449,7 +449,7 @@ namespace QueryEngine
 				flag = true;
 				TextBuilder builder = new TextBuilder();
 				string value = servers.GetAt(serverIndex);
-				string value2 = ports.GetAt(serverIndex);
+				string value2 = GetClusterSetting("Port");
 				builder.NV("Switch to Server [").NV(value).NV(":")
 					.NV(value2)
 					.NV("], caused by [")
