@@ -215,6 +215,21 @@ public MllpReceiver(object owner, object state)
       {
   		raiseFailure(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
   		this.state=0;
+  		this.deadline=-1L;
+  		if(this.fileSink!=null)
+  		{
+  		  try
+  		  {
+  		   this.fileSink.Yml();
+  		  }
+  		  catch(System.Exception)
+  		  {
+  		  }
+  		  finally
+  		  {
+  		   this.fileSink=null;
+  		  }
+  		}
       }
   }
   public override void receiveData(byte[] data, bool last)
