@@ -508,7 +508,7 @@ namespace DataProvider {
 				}
 				logLevel = entry.GetInt();
 			} else {
-				base.ReadSetting(entry);
+				return base.ReadSetting(entry);
 			}
 			return "";
 		}
@@ -550,6 +550,13 @@ namespace DataProvider {
 			if (GetTimeout() > 0 && IoUtil.UtcNowMillis() > GetTimeout()) {
 				OnError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
 				state = 0;
+				timeout = -1;
+				if (fileStream != null) {
+					try {
+						fileStream.CloseStream();
+					} catch (Exception ) {
+					} finally { fileStream = null; }
+				}
 			}
 		}
 		public override void OnDataReceived(byte[] data, bool flag) {
