@@ -185,7 +185,7 @@ namespace ConnectionProperties
                                     }
                                     else
                                     {
-                                        base.ApplySetting(setting);
+                                        return base.ApplySetting(setting);
                                     }
                                 }
                             }
@@ -243,6 +243,21 @@ namespace ConnectionProperties
             {
                 this.OnStatus(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
                 this.parseState = 0;
+                this.timeoutDeadline = -1L;
+                if (this.fileStream != null)
+                {
+                    try
+                    {
+                        this.fileStream.ZL();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    finally
+                    {
+                        this.fileStream = null;
+                    }
+                }
             }
         }
 
