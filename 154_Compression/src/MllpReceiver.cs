@@ -147,7 +147,7 @@ namespace Compression
             }
             else
             {
-                base.ReadSetting(setting);
+                return base.ReadSetting(setting);
             }
 
             return "";
@@ -196,6 +196,21 @@ namespace Compression
             {
                 NotifyMessage(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
                 state = 0;
+                receiveDeadline = -1L;
+                if (fileStream != null)
+                {
+                    try
+                    {
+                        fileStream.ZA();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    finally
+                    {
+                        fileStream = null;
+                    }
+                }
             }
         }
 
