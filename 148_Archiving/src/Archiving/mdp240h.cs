@@ -977,7 +977,7 @@ internal sealed class MllpClient : ChannelCore
                                 }
                                 else
                                 {
-                                    base.ApplySetting(item);
+                                    return base.ApplySetting(item);
                                 }
                             }
                         }
@@ -1123,9 +1123,24 @@ internal sealed class MllpClient : ChannelCore
         else
         {
             OnError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
-            // Resetting to state 0 drops the partial frame. The deadline stays set until a later
-            // receive ends in state 0.
+            // Resetting to state 0 drops the partial frame, clears the deadline and closes an
+            // open output file.
             state = 0;
+            receiveDeadline = -1;
+            if (outputWriter != null)
+            {
+                try
+                {
+                    outputWriter.Close();
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    outputWriter = null;
+                }
+            }
         }
     }
 
