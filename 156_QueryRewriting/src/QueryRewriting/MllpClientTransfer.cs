@@ -236,7 +236,7 @@ namespace QueryRewriting
                 logLevel = setting.l();
             }
             else
-                base.ApplyConfigSetting(setting);
+                return base.ApplyConfigSetting(setting);
 
             return "";
         }
@@ -406,6 +406,16 @@ namespace QueryRewriting
             "data received as part of the current incoming transfer may be " +
             "invalid and will be ignored.");
           state = 0;
+          receiveDeadline = -1L;
+          if (outputFile != null)
+          {
+              try
+              {
+                  outputFile.djr();
+              }
+              catch (Exception) { }
+              finally { outputFile = null; }
+          }
         }
       }
 
