@@ -647,7 +647,7 @@ namespace ConnectionProperties
 		}
 		public override int GetHashCode()
 		{
-			int hash = base.GetHashCode();
+			int hash = this.value.GetHashCode() ^ this.priority;
 			return hash;
 		}
 		
