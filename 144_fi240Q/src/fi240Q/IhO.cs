@@ -78,8 +78,8 @@ namespace fi240Q{
 
     public override int GetHashCode()
     {
-      // Uses reference hashing, so two equal contacts may still produce different hash codes.
-      return base.GetHashCode();
+      // Uses the fields Equals compares: email and index.
+      return email.GetHashCode() ^ index;
     }
 
 		public override object Clone() { return this.MemberwiseClone(); }
