@@ -71,8 +71,8 @@ namespace DataProvider{
 		
 		public override int GetHashCode()
 		{
-			// The hash comes from the base class, not from the fields that Equals compares.
-			return base.GetHashCode();
+			// The hash comes from the fields that Equals compares: address and gtw.
+			return addr.GetHashCode() ^ gtw;
 		}
 
 
