@@ -86,8 +86,8 @@ namespace ue230D
 	
 		public override int GetHashCode()
 		{
-			// This hash is inherited and does not follow the custom equality.
-			return base.GetHashCode();
+			// This hash follows the custom equality: DN and delete-old-RDN flag.
+			return dn.GetHashCode() ^ deleteOldRdn;
 		}
 		
 		public override object Clone()
