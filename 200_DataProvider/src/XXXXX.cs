@@ -826,6 +826,7 @@ namespace DataProvider {
 			} else {
 				// No paging: records stay buffered until the inner command ends, then schema and
 				// rows are written in one flush.
+				count = 0;
 				context.Execute(this.CreateInnerCommand(), context.GetInput(), this, (AttributeCollection2) null);
 				FlushPage();
 			}
