@@ -502,6 +502,7 @@ namespace QueryEngine
             {
                 // With no next link, only the first page's rows are buffered for type detection.
                 // The schema and the buffered rows are flushed after the query completes.
+                rowCount = 0;
                 node.DP(CreateQueryCommand(), node.hP(), this, null);
                 this.Flush();
             }
