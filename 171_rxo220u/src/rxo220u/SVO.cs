@@ -37,6 +37,7 @@ namespace rxo220u
 			}
 			else
 			{
+				this.rowCount = 0;
 				context.sZ(this.m(), context.JQ(), this, null);
 				// When rows@next is set, the rows buffered during sZ are flushed after it returns,
 				// so a short page still produces a schema and its rows.
