@@ -562,6 +562,7 @@ namespace DataProvider {
         string urlParameter;
         int pageSize;
         int rowIndex;
+        bool isSingleRow;
 
         private static string PageSizeSetting = "transform:pageSize";
 
@@ -575,7 +576,8 @@ namespace DataProvider {
             this.rowIndex = 0;
             this.pageSize = StringUtil.tk(config.La(PageSizeSetting), -1);
             // A single-row request starts with no further pages.
-            this.HasMorePages = !StringUtil.tX(config.La("isSingleRow"), false);
+            this.isSingleRow = StringUtil.tX(config.La("isSingleRow"), false);
+            this.HasMorePages = !this.isSingleRow;
         }
 
         /// <summary>
@@ -586,8 +588,8 @@ namespace DataProvider {
         public override void OnRecord(AttributeCollection2 rowData) {
             // This becomes true once the running row count reaches the page size. For example,
             // with a page size of 50 it is false for rows 1 to 49 and true from row 50 on. With
-            // the default of -1 it is true from the first row.
-            this.HasMorePages = (++this.rowIndex) >= this.pageSize;
+            // the default of -1 it is true from the first row, unless a single row was requested.
+            this.HasMorePages = (++this.rowIndex) >= this.pageSize && !this.isSingleRow;
         }
 
         /// <summary>
