@@ -1570,6 +1570,7 @@ namespace QueryEngine
         private string urlParam;
         private int pageSize;
         private int rowCount;
+        private bool isSingleRow;
         internal bool HasMorePages = true;
         public PagingProcessor()
         {
@@ -1583,15 +1584,16 @@ namespace QueryEngine
             // Falls back to -1 when the setting is absent, so every observed row satisfies the ">=
             // pageSize" test in ObserveRow.
             pageSize = StringHelper.S(node.hI(PageSizeKey), -1);
-            HasMorePages = !StringHelper.mg(node.hI("isSingleRow"), false);
+            isSingleRow = StringHelper.mg(node.hI("isSingleRow"), false);
+            HasMorePages = !isSingleRow;
         }
 
         public override void ObserveRow(IEntry row)
         {
             // HasMorePages stays true only while the count of rows seen reaches pageSize. With the
             // default pageSize of -1 it is true after every row, and with pageSize 100 it turns
-            // true at the hundredth row.
-            HasMorePages = (rowCount = rowCount + 1) >= pageSize;
+            // true at the hundredth row. A single-row request never asks for more.
+            HasMorePages = (rowCount = rowCount + 1) >= pageSize && !isSingleRow;
         }
 
         public override void ProcessRow(IEntry row)
