@@ -19,6 +19,11 @@ namespace dwo240f
 		internal bool u = true;
 		
 		///<summary>
+		/// Set when a single row was requested.
+		/// </summary>
+		private bool isSingleRow;
+		
+		///<summary>
 		/// Hold the key value.
 		/// </summary>
 		private string keyValue;
@@ -51,7 +56,8 @@ namespace dwo240f
 			urlParam = context.GetInput("UrlParam");
 			rowCount = 0;
 			pageSize = LA.LQ(context.GetInput(pageSizeInput), -1);
-			u = !LA.LS(context.GetInput("isSingleRow"), false);
+			isSingleRow = LA.LS(context.GetInput("isSingleRow"), false);
+			u = !isSingleRow;
 		}
 		
 		///<summary>
@@ -59,8 +65,9 @@ namespace dwo240f
 		/// </summary>
 		public override void TA(MelmeTro.RSBItem item) {
 			// The page counts as full once rowCount reaches pageSize; a short page ends paging.
-			// With the default pageSize of -1, every row sets more to true.
-			u = (++rowCount) >= pageSize;
+			// With the default pageSize of -1, every row sets more to true unless a single row was
+			// requested.
+			u = (++rowCount) >= pageSize && !isSingleRow;
 		}
 		
 		///<summary>
