@@ -16,13 +16,15 @@ namespace rxo220u
 			this.rowCount = 0;
 			// Defaults to -1, so after the first row C is always true.
 			this.pageSize = pO.Qw(context.kc(SXX.pageSizeKey), -1);
-			this.C = !pO.QH(context.kc("isSingleRow"), false);
+			this.isSingleRow = pO.QH(context.kc("isSingleRow"), false);
+			this.C = !this.isSingleRow;
 		}
 
 		public override void FD(cOA row)
 		{
-			// C is true once the number of rows seen reaches pageSize.
-			this.C = ((this.rowCount += 1) >= this.pageSize);
+			// C is true once the number of rows seen reaches pageSize, unless a single row was
+			// requested.
+			this.C = ((this.rowCount += 1) >= this.pageSize) && !this.isSingleRow;
 		}
 
 		public override void FI(cOA row)
@@ -70,6 +72,8 @@ namespace rxo220u
 		internal bool C = true;
 
 		private int rowCount;
+
+		private bool isSingleRow;
 
 		private static string pageSizeKey = "transform:pageSize";
 	}
