@@ -584,10 +584,10 @@ namespace DataProvider
                         {
                             // On the first unnamed literal, numbering continues after the
                             // parameters the current node already holds; for example, two existing
-                            // parameters make the new one "@3". After that, the field counter is
-                            // used only if it has been moved off -1, which this class never does,
-                            // so each new name is recomputed from the current count.
+                            // parameters make the new one "@3". After that, the field counter
+                            // continues from it.
                             index = currentNode.GetParameters().GetCount() + 1;
+                            parameterIndex = index;
                         }
 
                         string name = "@" + index;
