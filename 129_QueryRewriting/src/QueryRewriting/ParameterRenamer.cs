@@ -23,6 +23,7 @@ namespace QueryRewriting
                   else
                   {
                      index = CurrentNode.n().V() + 1;
+                     parameterIndex = index;
                   }
 
                   string name = "@" + index;
