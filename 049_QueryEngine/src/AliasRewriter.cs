@@ -27,7 +27,7 @@ namespace QueryEngine
                         if (this.parameterIndex != -1)
                             index = ++this.parameterIndex;
                         else
-                            index = (currentNode.f().C() + 1);
+                            index = this.parameterIndex = (currentNode.f().C() + 1);
 
                         string name = "@" + index;
 
