@@ -429,6 +429,10 @@ namespace ConnectionProperties
 					}
 					token.Reset();
 				}
+				if (state == stateProtected && current == 41 && level == 3)
+				{
+					state = stateNone;
+				}
 				if (depth == 0)
 				{
 					break;
