@@ -742,6 +742,9 @@ namespace QueryRewriting {
           keyString.G();
         }
 
+        if (state == PROTECTION && c == ')' && tokenDepth == 3)
+          state = TOKEN;
+
         if (depth == 0)  // Closing bracket
           break;  // Done
       }
