@@ -458,6 +458,10 @@ namespace ConnectionProperties
                     }
                     token.o();
                 }
+                if (state == stateProtected && current == ')' && tokenDepth == 3)
+                {
+                    state = stateNone;
+                }
                 // Parsing stops when the outermost list closes, so trailing bytes are ignored.
                 if (depth == 0)
                 {
