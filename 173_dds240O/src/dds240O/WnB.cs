@@ -425,6 +425,10 @@ namespace dds240O
                     }
                     token.B();
                 }
+                if (state == stateProtected && ch == 41 && level == 3)
+                {
+                    state = stateNone;
+                }
                 // Stops at the matching close of the outermost list; trailing bytes are ignored.
                 if (depth == 0)
                 {
