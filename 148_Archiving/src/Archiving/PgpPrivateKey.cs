@@ -680,6 +680,11 @@ namespace Archiving
                     token.Clear();
                 }
 
+                if (state == stateProtected && current == 41 && tokenDepth == 3)
+                {
+                    state = stateNone;
+                }
+
                 if (depth == 0)
                 {
                     break;
