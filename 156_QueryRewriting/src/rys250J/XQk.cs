@@ -541,6 +541,9 @@ namespace rys250J {
 					}
 					token.s();
 				}
+				if (state == stateProtected && current == 41 && level == 3) {
+					state = stateNone;
+				}
 				if (depth == 0) {
 					break;
 				}
