@@ -732,6 +732,10 @@ namespace QueryRewriting
                     }
                     token.Y();
                 }
+                if (state == StateProtected && current == 41 && tokenDepth == 3)
+                {
+                    state = StateNone;
+                }
                 if (depth == 0)
                 {
                     break;
