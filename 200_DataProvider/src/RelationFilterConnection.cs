@@ -145,6 +145,10 @@ namespace DataProvider
     /// </summary>
     private RecordList2<RelationFilterConnection.RelationDefinition> ResolveRelations(SelectStatement select, string catalog, string schema, string table, string alias)
     {
+      pushdownCatalog = catalog;
+      pushdownSchema = schema;
+      pushdownTable = table;
+      pushdownAlias = alias;
       if (select.GetWhere() != null)
       {
         CollectFilters(select.GetWhere(), table, alias);
@@ -300,8 +304,9 @@ namespace DataProvider
           Expression right = comparison.GetRight();
           // The column may be on either side of the comparison. The other side must be a literal
           // or a value group, so that column-to-column comparisons are never moved to another
-          // table. Operand order is kept for operators that are not symmetric.
-          if (left is ColumnExpression && StringUtil.EqualsIgnoreCase(((ColumnExpression)left).GetName(), column))
+          // table. A qualified column must name the table being rewritten. Operand order is kept
+          // for operators that are not symmetric.
+          if (MatchesPushdownColumn(left, column))
           {
             if (right is ValueExpression || right is ExpressionGroup)
             {
@@ -310,7 +315,7 @@ namespace DataProvider
               return new ComparePredicate(reference, comparison.GetOperator(), comparison.GetModifier(), right, comparison.GetEscape());
             }
           }
-          else if (right is ColumnExpression && StringUtil.EqualsIgnoreCase(((ColumnExpression)right).GetName(), column))
+          else if (MatchesPushdownColumn(right, column))
           {
             if (left is ValueExpression || left is ExpressionGroup)
             {
@@ -322,6 +327,18 @@ namespace DataProvider
         }
       }
       return null;
+    }
+
+    private string pushdownCatalog, pushdownSchema, pushdownTable, pushdownAlias;
+
+    private bool MatchesPushdownColumn(Expression operand, string column)
+    {
+      if (!(operand is ColumnExpression) || !StringUtil.EqualsIgnoreCase(((ColumnExpression)operand).GetName(), column))
+      {
+        return false;
+      }
+      QualifiedName table = ((ColumnExpression)operand).GetTable();
+      return table == null || pushdownTable == null || MatchesTable(table, pushdownCatalog, pushdownSchema, pushdownTable, pushdownAlias);
     }
 
     public virtual Predicate ExtractInCondition(Expression expression, RelationFilterConnection.RelationDefinition relation)
