@@ -140,6 +140,10 @@ namespace Compression
         }
         private ItemList<QueryRewriter.SourceInfo> ResolveSources(ExpressionNode statement, string catalog, string schema, string table, string alias)
         {
+            filterCatalog = catalog;
+            filterSchema = schema;
+            filterTable = table;
+            filterAlias = alias;
             // Equalities must be gathered before sources are looked up and limited, because both
             // the limit and the key match read ResolvedColumns.
             if (statement.np() != null)
@@ -314,7 +318,8 @@ namespace Compression
                     string column = columns[index];
                     ExpressionNode2 left = comparison.m();
                     ExpressionNode2 right = comparison.e();
-                    if (left is EntityTypeMarker && StringUtil.HV(((EntityTypeMarker)left).i(), column))
+                    // A qualified column must name the table being rewritten.
+                    if (MatchesSourceColumn(left, column))
                     {
                         // Only column-to-constant or column-to-literal-list comparisons are
                         // rebound; a comparison with another column or an expression yields null
@@ -334,7 +339,7 @@ namespace Compression
                     }
                     else
                     {
-                        if (right is EntityTypeMarker && StringUtil.HV(((EntityTypeMarker)right).i(), column))
+                        if (MatchesSourceColumn(right, column))
                         {
                             if (left is ConstantExpression || left is TypedLiteral)
                             {
@@ -352,6 +357,16 @@ namespace Compression
                 }
             }
             return null;
+        }
+        private string filterCatalog, filterSchema, filterTable, filterAlias;
+        private bool MatchesSourceColumn(ExpressionNode2 operand, string column)
+        {
+            if (!(operand is EntityTypeMarker) || !StringUtil.HV(((EntityTypeMarker)operand).i(), column))
+            {
+                return false;
+            }
+            ColumnRef table = ((EntityTypeMarker)operand).nY();
+            return table == null || filterTable == null || MatchesTable(table, filterCatalog, filterSchema, filterTable, filterAlias);
         }
         public virtual Direction RebindCorrelated(ExpressionNode2 expression, QueryRewriter.SourceInfo source)
         {
