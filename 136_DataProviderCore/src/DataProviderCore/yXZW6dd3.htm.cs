@@ -837,14 +837,13 @@ return r;
 }
 public bool DeliveryFailed()
 {
-// AsBoolean is called on field 0 or 1 without a null check, so a kind-3 outcome must carry both
-// fields.
-bool y=OutcomeKind()==3?GetField(0).AsBoolean():false;
+// A missing field 0 or 1 on a kind-3 outcome reads as false.
+bool y=OutcomeKind()==3?ReadBoolean(GetField(0),false):false;
 return y;
 }
 public bool UndeliverableHere()
 {
-bool y=OutcomeKind()==3?GetField(1).AsBoolean():false;
+bool y=OutcomeKind()==3?ReadBoolean(GetField(1),false):false;
 return y;
 }
 public string Annotations(bool y)
