@@ -168,12 +168,12 @@ namespace DataProvider
 
     public bool ModifiedDeliveryFailed() {
       // For any other outcome this returns false without reading a field.
-      bool result = (DescriptorIndex() == 3) ? r(0).d() : false;
+      bool result = (DescriptorIndex() == 3) ? r(r(0), false) : false;
       return(result);
     }
 
     public bool ModifiedUndeliverableHere() {
-      bool result = (DescriptorIndex() == 3) ? r(1).d() : false;
+      bool result = (DescriptorIndex() == 3) ? r(r(1), false) : false;
       return(result);
     }
 
