@@ -198,12 +198,12 @@ namespace ConnectionProperties
 		}
 		public bool ModifiedDeliveryFailed()
 		{
-			bool result = (this.GetStateKind() == 3) ? base.GetField(0).AsBool() : false;
+			bool result = (this.GetStateKind() == 3) ? ReadBool(base.GetField(0), false) : false;
 			return result;
 		}
 		public bool ModifiedUndeliverableHere()
 		{
-			bool result = (this.GetStateKind() == 3) ? base.GetField(1).AsBool() : false;
+			bool result = (this.GetStateKind() == 3) ? ReadBool(base.GetField(1), false) : false;
 			return result;
 		}
 		public string GetModifiedMessageAnnotations(bool noYTerminator)
