@@ -198,15 +198,14 @@ namespace Compression
 
 		public bool IsModifiedDeliveryFailed()
 		{
-			// On a modified outcome, reads positions 0 and 1 with no null check, so a missing
-			// field fails here.
-			bool result = (this.GetOutcomeCode() == 3) ? this.e(0).k() : false;
+			// On a modified outcome, a missing position 0 or 1 reads as false.
+			bool result = (this.GetOutcomeCode() == 3) ? this.o(this.e(0), false) : false;
 			return result;
 		}
 
 		public bool IsModifiedUndeliverableHere()
 		{
-			bool result = (this.GetOutcomeCode() == 3) ? this.e(1).k() : false;
+			bool result = (this.GetOutcomeCode() == 3) ? this.o(this.e(1), false) : false;
 			return result;
 		}
 
