@@ -193,13 +193,13 @@ namespace Archiving
 		public bool GetModifiedDeliveryFailed()
 		{
 			// Any state other than modified gives false or "".
-			return (GetOutcomeCode() == 3) ? dNF(0).s() : false;
+			return (GetOutcomeCode() == 3) ? this.b(dNF(0), false) : false;
 		}
 
 		// Returns the undeliverable-here property
 		public bool GetModifiedUndeliverableHere()
 		{
-			return (GetOutcomeCode() == 3) ? dNF(1).s() : false;
+			return (GetOutcomeCode() == 3) ? this.b(dNF(1), false) : false;
 		}
 
 		// Returns the message-annotations property
