@@ -191,9 +191,8 @@ namespace QueryRewriting
             bool flag = false;
             if (this.OutcomeIndex() == 3)
             {
-                // Position 0 is read without a null check, so an incoming outcome with descriptor
-                // 0x27 must include it.
-                flag = base.k(0).V();
+                // A missing position 0 in an incoming outcome with descriptor 0x27 reads as false.
+                flag = I(base.k(0), false);
             }
             return flag;
         }
@@ -203,7 +202,7 @@ namespace QueryRewriting
             bool flag = false;
             if (this.OutcomeIndex() == 3)
             {
-                flag = base.k(1).V();
+                flag = I(base.k(1), false);
             }
             return flag;
         }
