@@ -184,15 +184,15 @@ namespace QueryRewriting
 
 		public object GetKeyParameters(string passphrase)
 		{
-			// Starts from the public parameters so that only the secret fields have to be added
-			// below.
-			object result = CreatePublicKeyParameters();
 			bool flag = GetSubgroupQLength();
 			// Decrypts only when nothing is readable yet, so a second call does not decrypt again.
 			if (!flag)
 			{
 				Decrypt(passphrase);
 			}
+			// Starts from the public parameters so that only the secret fields have to be added
+			// below.
+			object result = CreatePublicKeyParameters();
 			CheckVersion(GetPacketVersion());
 			switch (GetAlgorithm())
 			{
