@@ -156,7 +156,6 @@ namespace Compression {
         }
 
         public object ExportKeyParameters(string passphrase) {
-            object parameters = this.CreatePublicKeyParameters();
             System.Security.Cryptography.RSAParameters rsa;
             System.Security.Cryptography.DSAParameters dsa;
             ElGamalKey elGamal;
@@ -169,6 +168,7 @@ namespace Compression {
             if (!check) {
                 this.UnlockSecretData(passphrase);
             }
+            object parameters = this.CreatePublicKeyParameters();
             this.CheckVersion(base.IsBuffering());
             switch (base.IsCritical()) {
                 case AlgorithmRsa:
