@@ -160,9 +160,6 @@ namespace QueryRewriting
         }
         public object DecryptSecretParameters(string passphrase)
         {
-            // The public parameters are fetched first and the secret fields are merged into that
-            // same structure.
-            object parameters = base.GetPublicKeyParameters();
             bool flag = this.GetPublicValueLength();
             if (!flag)
             {
@@ -170,6 +167,9 @@ namespace QueryRewriting
                 // held yet.
                 this.DecryptSecret(passphrase);
             }
+            // The public parameters are fetched first and the secret fields are merged into that
+            // same structure.
+            object parameters = base.GetPublicKeyParameters();
             this.CheckVersion(base.GetVersion());
             switch (this.IsReading())
             {
