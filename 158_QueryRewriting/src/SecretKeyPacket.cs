@@ -225,12 +225,12 @@ namespace QueryRewriting
 		/// </summary>
 		public object DecryptParameters(string password)
 		{
-			object parameters = this.GetKeyParameters();
 			bool flag = !this.HasSecretMaterial();
 			if (flag)
 			{
 				this.Unlock(password);
 			}
+			object parameters = this.GetKeyParameters();
 			this.CheckVersion(base.GetVersion());
 			// Ids 1 to 3 are RSA, 16 ElGamal, 17 DSA, and 18, 19, 22 and 25 to 28 elliptic-curve
 			// kinds, matching the switch cases below.
