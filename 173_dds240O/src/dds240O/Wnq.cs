@@ -161,12 +161,12 @@ namespace dds240O {
 		/// </summary>
 		public object Q(string passphrase)
 		{
-			object parameters = this.qi();
 			bool flag = this.yx();
 			if (!flag)
 			{
 				this.o(passphrase);
 			}
+			object parameters = this.qi();
 			this.CheckVersion(this.B());
 			switch (this.w())
 			{
