@@ -260,11 +260,11 @@ namespace ConnectionProperties {
 		/// </summary>
 		public object GetKeyParameters(string inPassword) {
 			
-			object C = ReadPublicKeyParameters();
 			if (!HasSecretMaterial()) {
 				Decrypt(inPassword);
 			}
 			
+			object C = ReadPublicKeyParameters();
 			CheckVersion(GetVersion());
 			switch (GetAlgorithm()) {
 			case 1: case 2: 
