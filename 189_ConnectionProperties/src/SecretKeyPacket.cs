@@ -278,11 +278,11 @@ namespace ConnectionProperties {
         /// </summary>
         public object ExtractPrivateParameters(string d)
         {
-            object obj = this.GetPublicKeyMaterial();
             if (!this.GetPublicExponentLength())
             {
                 this.DecryptSecretData(d);
             }
+            object obj = this.GetPublicKeyMaterial();
             this.CheckVersion(this.GetVersion());
             object result;
             switch (this.GetAlgorithm())
