@@ -154,7 +154,6 @@ namespace App.ConnectionMetadata
 		/// </summary>
 		public object GetKeyParameters(string passphrase)
 		{
-			object parameters = base.GetKeyParameters();
 			object result;
 			if (!this.HasSecretData())
 			{
@@ -162,6 +161,7 @@ namespace App.ConnectionMetadata
 				// the parsed fields.
 				this.EncryptWithPassphrase(passphrase);
 			}
+			object parameters = base.GetKeyParameters();
 			this.CheckVersion(this.GetVersion());
 			switch (this.GetAlgorithm())
 			{
