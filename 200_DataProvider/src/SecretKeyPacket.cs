@@ -260,9 +260,6 @@ namespace DataProvider
 		/// <returns>A object (boxed key parameters) which contains the deciphered key material.</returns>
 		public object ExportKeyParameters(string passPhrase)
 		{
-			// The public parameters are built first and then have the private fields filled in, so
-			// the returned object carries both halves.
-			object parameters = this.CreatePublicKeyParameters();
 			object result = null;
 			// If have not decipher the key material in this packet, decipher it firstly.
 			if (!this.IsReading())
@@ -272,6 +269,9 @@ namespace DataProvider
 				this.UnprotectSecretKey(passPhrase);
 			}
 			
+			// The public parameters are built first and then have the private fields filled in, so
+			// the returned object carries both halves.
+			object parameters = this.CreatePublicKeyParameters();
 			this.CheckVersion(this.GetVersion());		
 			switch(this.BuildBytes())
 			{
