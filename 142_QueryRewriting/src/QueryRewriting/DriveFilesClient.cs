@@ -590,6 +590,7 @@ internal class DriveFilesClient : ApiClientBase, INormalizeSink, IAuthProvider, 
 		rangeHeaders = new TextBuffer();
 		savedHeaders = new TextBuffer();
 		try {
+			savedHeaders.U(Jd());
 			path.U("/drive/v3/files");
 			path.S('/');
 			path.fS(resourceId);
@@ -602,7 +603,6 @@ internal class DriveFilesClient : ApiClientBase, INormalizeSink, IAuthProvider, 
 			}
 			if (B > 0) {
 				rangeHeaders.U(Jd());
-				savedHeaders.U(Jd());
 				if (rangeHeaders.K() > 0 && !rangeHeaders.rK("\r\n")) {
 					rangeHeaders.L("\r\n");
 				}
