@@ -998,12 +998,12 @@ namespace Archiving
 			TextBuffer headers = new TextBuffer();
 			TextBuffer savedHeaders = new TextBuffer();
 			try {
+				savedHeaders.dRo(vC());
 				jF(isContent);
 				if ( elc > 0L ) {
 					// A resumed download asks only for bytes from the offset already received
 					// onward. The previous headers are saved so they are restored afterwards.
 					headers.dRo(vC());
-					savedHeaders.dRo(vC());
 					if ( headers.j() > 0 && !headers.dTg("\r\n") ) {
 						headers.dRu("\r\n");
 					}
