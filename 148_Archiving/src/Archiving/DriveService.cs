@@ -1621,6 +1621,7 @@ namespace Archiving
 			TextBuffer ap = new TextBuffer();
 			try
 			{
+				ap.dRo(vC());
 				am.dRo("/drive/v3/files");
 				am.dRz('/');
 				am.dTp(ag);
@@ -1639,7 +1640,6 @@ namespace Archiving
 				if (!at)
 				{
 					ao.dRo(vC());
-					ap.dRo(vC());
 					at = ao.j() <= 0 || ao.dTg("\r\n");
 					if (!at)
 					{
