@@ -633,10 +633,10 @@ namespace Compression {
             TextBuilder headers = new TextBuilder();
             TextBuilder savedHeaders = new TextBuilder();
             try {
+                savedHeaders.o(LY());
                 tx(isContent);
                 if (esm > 0L) {
                     headers.o(LY());
-                    savedHeaders.o(LY());
                     // The custom header block must end in CRLF before a header is appended to it,
                     // or the two headers would run together.
                     if (headers.a() > 0 && !headers.f("\r\n")) {
