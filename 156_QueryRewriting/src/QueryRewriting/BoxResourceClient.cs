@@ -916,10 +916,10 @@ namespace QueryRewriting
 			TextBuilder2 headers = new TextBuilder2();
 			TextBuilder2 savedHeaders = new TextBuilder2();
 			try {
+				savedHeaders.V(Bx());
 				PrepareResume(isFile);
 				if (StartByte > 0L) {
 					headers.V(Bx());
-					savedHeaders.V(Bx());
 					// The Range header is appended to any existing headers, and a CRLF separator
 					// is added first if one is missing. The original headers are restored
 					// afterwards.
