@@ -689,6 +689,7 @@ namespace dds240O
 			WLk savedHeaders = new WLk();
 			try
 			{
+				savedHeaders.J(fM());
 				path.J("/drive/v3/files");
 				path.o('/');
 				path.To(resourceId);
@@ -703,7 +704,6 @@ namespace dds240O
 				if (efb > 0L)
 				{
 					headers.J(fM());
-					savedHeaders.J(fM());
 					if (headers.l() > 0 && !headers.TT("\r\n"))
 					{
 						headers.T("\r\n");
