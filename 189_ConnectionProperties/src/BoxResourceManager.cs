@@ -859,6 +859,7 @@ internal class BoxResourceManager : JsonPathNode, IBatchWriter, IValueWriter, IB
 
 		try
 		{
+			savedHeaders.B(cR());
 			Ra(isContent);
 
 			// When a resume offset is set, a Range header asks only for the remaining bytes, for
@@ -867,7 +868,6 @@ internal class BoxResourceManager : JsonPathNode, IBatchWriter, IValueWriter, IB
 			if (!skip)
 			{
 				headers.B(cR());
-				savedHeaders.B(cR());
 
 				// Adds a line break before the Range line when the existing headers lack one.
 				skip = headers.H() <= 0 || headers.GC("\r\n");
