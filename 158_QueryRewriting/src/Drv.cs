@@ -50,10 +50,13 @@ namespace QueryRewriting {
                 GetResourceList().Clear();
                 GetResourceList().Add(item);
             }
-            SetRemotePath(path);
-            DownloadFile();
-            SetDriveId("");
-            SetRemoteId("");
+            try {
+                SetRemotePath(path);
+                DownloadFile();
+            } finally {
+                SetDriveId("");
+                SetRemoteId("");
+            }
         }
 
         /// <summary>
