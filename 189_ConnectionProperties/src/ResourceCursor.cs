@@ -88,12 +88,18 @@ namespace ConnectionProperties
             finally
             {}
 
-            SetRemotePath(path);
-            DownloadItem();
-            // Drive and remote ids are cleared after the download so a later path-based call does
-            // not reuse them.
-            SetDriveId("");
-            base.SetRemoteId("");
+            try
+            {
+                SetRemotePath(path);
+                DownloadItem();
+            }
+            finally
+            {
+                // Drive and remote ids are cleared after the download so a later path-based call
+                // does not reuse them.
+                SetDriveId("");
+                base.SetRemoteId("");
+            }
         }
 
         public bool TestPath(string path)
