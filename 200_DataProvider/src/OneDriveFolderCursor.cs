@@ -60,12 +60,15 @@ namespace DataProvider {
             } finally {
             }
 
-            this.SetEncryptionKey(aa);
-            this.Download();
-            // Clearing the local file and remote id after the download keeps them from carrying
-            // into the next operation.
-            this.SetLocalFile("");
-            this.SetRemoteId("");
+            try {
+                this.SetEncryptionKey(aa);
+                this.Download();
+            } finally {
+                // Clearing the local file and remote id after the download keeps them from
+                // carrying into the next operation.
+                this.SetLocalFile("");
+                this.SetRemoteId("");
+            }
         }
 
         public bool SetSearchLink(string aa) {
