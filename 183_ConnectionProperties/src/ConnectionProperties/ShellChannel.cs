@@ -204,9 +204,14 @@ namespace ConnectionProperties
 					switch (G)
 					{
 						case 0:
-							// With an empty command nothing is sent and the state stays 0.
+							// With an empty command nothing is sent and the state stays 0, or
+							// when n is false it passes through 3 so the call returns.
 							if (StringUtil.qR(GetCommand()))
 							{
+								if (!n)
+								{
+									G = 3;
+								}
 								break;
 							}
 							if (n)
