@@ -171,10 +171,14 @@ namespace QueryRewriting
                     switch (ExitStatus)
                     {
                         case 0:
-                            // With no pending input, state 0 breaks out without sending or
-                            // changing state.
+                            // With no pending input, state 0 breaks out without sending; when
+                            // not Authenticated it passes through 3 so the call returns.
                             if (StringHelper.qE(base.GetFlushThreshold()))
                             {
+                                if (!Authenticated)
+                                {
+                                    ExitStatus = 3;
+                                }
                                 break;
                             }
                             if (Authenticated)
