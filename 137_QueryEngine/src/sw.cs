@@ -557,11 +557,11 @@ namespace QueryEngine {
                     supported = true;
                 }
                 try {
-                    // An exception from oa() is swallowed, so the loop ends only when oa() returns
-                    // null.
+                    // An exception from oa() ends the walk at the current executor.
                     executor = executor.oa();
                 }
                 catch (System.Exception ) {
+                    break;
                 }
             }
             bool result = supported;
