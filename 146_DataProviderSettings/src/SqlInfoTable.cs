@@ -84,10 +84,9 @@ internal sealed class SqlInfoTable : SystemTable { public SqlInfoTable():base("s
  return buffer.ToString(); } else { return "CURRENT_DATE,CURRENT_TIMESTAMP,MONTH,YEAR"; }; }
  /// <summary>
  /// Walks the chain of contexts from the active connection and reports true if any link is an
- /// ExecModel. An exception while stepping is swallowed, and the walk ends only when Vx returns
- /// null.
+ /// ExecModel. The walk ends when Vx returns null or throws.
  /// </summary>
- private static bool SupportsEnhancedSql(SageConnection connection) { bool enhanced = false; ProviderContext current = connection.GetActiveConnection(); while(!(current == null)) { if((current is ExecModel)) { enhanced = true; } try { current = current.Vx(); } catch (System.Exception) {}; }
+ private static bool SupportsEnhancedSql(SageConnection connection) { bool enhanced = false; ProviderContext current = connection.GetActiveConnection(); while(!(current == null)) { if((current is ExecModel)) { enhanced = true; } try { current = current.Vx(); } catch (System.Exception) { break; }; }
  return enhanced; }
  private static string GetSqlCapabilities() { string capabilities = AppSettings.E();
  return capabilities; }
