@@ -302,11 +302,10 @@ namespace App.Events {
           hasIntf = true;
         }
 
-        // Exceptions from dq() are swallowed. The loop ends only when dq() returns null, so a
-        // handle that keeps throwing repeats the same step.
+        // An exception from dq() ends the walk at the current handle.
         try {
           intf = intf.dq();
-        } catch (Exception) { }
+        } catch (Exception) { break; }
       }
 
       return hasIntf;
