@@ -408,7 +408,7 @@ namespace Compression
 
         /// <summary>
         /// Walks the chain of handles from FI() through KU() and reports true if any link is a
-        /// LogProvider. The walk ends only when KU() returns null.
+        /// LogProvider. The walk ends when KU() returns null or throws.
         /// </summary>
         private static bool SupportsEnhancedSql(DriverConnection connection)
         {
@@ -424,13 +424,12 @@ namespace Compression
 
                 try
                 {
-                    // An exception here is swallowed and leaves handle unchanged, so the loop only
-                    // ends if a later call returns null.
+                    // An exception here ends the walk at the current handle.
                     handle = handle.KU();
                 }
                 catch (Exception)
                 {
-
+                    break;
                 }
             }
 
