@@ -371,6 +371,7 @@ namespace QueryRewriting
 				}
 				catch (Exception)
 				{
+					break;
 				}
 			}
 			return result;
