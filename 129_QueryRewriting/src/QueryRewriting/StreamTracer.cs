@@ -145,8 +145,8 @@ namespace QueryRewriting
             return identifier;
         }
         /// <summary>
-        /// Only clears the stream; the next top-level StartOperation opens a new one. Write calls
-        /// made while an operation is still open would then find no stream.
+        /// Clears the stream and the open operation; the next StartOperation is top-level and
+        /// opens a new stream.
         /// </summary>
         public void Reset()
         {
@@ -155,6 +155,7 @@ namespace QueryRewriting
             try
             {
                 output = null;
+                current = null;
             }
             finally
             {
