@@ -1209,6 +1209,7 @@ namespace QueryRewriting
             lock (SyncRoot)
             {
                 output = null;
+                current = null;
             }
         }
 
@@ -1231,8 +1232,8 @@ namespace QueryRewriting
             {
                 if (current == null)
                 {
-                    // The stream opens lazily at the first root operation. After CloseOutput, it
-                    // reopens only when a new root operation starts.
+                    // The stream opens lazily at the first root operation. After CloseOutput, the
+                    // next operation is a root and reopens it.
                     if (output == null)
                     {
                         output = Console.OpenStandardOutput();
