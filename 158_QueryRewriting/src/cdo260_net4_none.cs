@@ -193,6 +193,7 @@ namespace QueryRewriting
 			lock (syncRoot)
 			{
 				output = null;
+				current = null;
 			}
 		}
 
@@ -236,7 +237,7 @@ namespace QueryRewriting
 		private void Write(string text)
 		{
 			// Write assumes output is set, which holds while a current node exists because
-			// BeginOperation opens it; a Clear while operations are open leaves output null.
+			// BeginOperation opens it; Clear drops both.
 			byte[] bytes = StringUtil.ToBytes(text);
 			output.Write(bytes, 0, bytes.Length);
 		}
