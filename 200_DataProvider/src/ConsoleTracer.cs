@@ -192,6 +192,7 @@ internal class ConsoleTracer : IDiagnosticsReporter
     lock (syncRoot)
     {
       output = null;
+      current = null;
     }//lock (syncRoot)//
   }//ClearReport()//
 
