@@ -542,9 +542,9 @@ namespace bn220f
     {
       qIg<gsA> columns;
 
-      if (columnsByTable.ContainsKey(column.B))
+      if (columnsByTable.ContainsKey(UO.wm(column.B)))
       {
-        columns = columnsByTable.d(column.B);
+        columns = columnsByTable.d(UO.wm(column.B));
       }
       else
       {
@@ -804,7 +804,7 @@ namespace bn220f
       string internalName)
     {
       column.N = prefix + column.N;
-      column.v = prefix + column.v;
+      column.v = !UO.Ow(column.v) ? prefix + column.v : column.v;
       column.M = false;
 
       var names = new qIg<string>();
@@ -1254,7 +1254,7 @@ namespace bn220f
               tableName)))
           {
             qIg<
-              gsd> labels = labelsByTable.d(tableName);
+              gsd> labels = labelsByTable.d(UO.wm(tableName));
 
             using (fAV<gsd> labelIt = labels.s())
             {
