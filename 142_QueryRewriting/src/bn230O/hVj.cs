@@ -403,9 +403,8 @@ namespace bn230O {
 		/// </summary>
 		/// <param name="column">An object of type hVE containing information about a column.</param>
 		private void AddColumn(hVE column) {
-			// The table name is lower-cased on write but not on read, so the lookup depends on
-			// column.D already being lower-case.
-			SEr<hVE> list = columnsByTable.ContainsKey(column.D) ? columnsByTable.O(column.D) : new SEr<hVE>();
+			// The table name is lower-cased on both read and write.
+			SEr<hVE> list = columnsByTable.ContainsKey(lk.fx(column.D)) ? columnsByTable.O(lk.fx(column.D)) : new SEr<hVE>();
 			list.Add(column);
 			columnsByTable.aK(lk.fx(column.D), list);
 		}
@@ -636,7 +635,7 @@ namespace bn230O {
 			// "a" turns "name" into "a_name".
 			column.h = prefix + column.h;
 
-			column.ehr = prefix + column.ehr;
+			column.ehr = !lk.fC(column.ehr) ? prefix + column.ehr : column.ehr;
 			column.Y = !lk.fC(column.Y) ? prefix + column.Y : column.Y;
 
 			//After the first instance of the column, there
@@ -936,11 +935,10 @@ namespace bn230O {
 		public void Q(hVE element, SEr<string> tables) {
 
 			foreach (string table in tables) {
-				// The table name is lower-cased for the key check but not for the lookup, so
-				// mixed-case table names rely on the map holding the same case. The first matching
-				// label wins.
+				// The table name is lower-cased for the key check and the lookup. The first
+				// matching label wins.
 				if (this.labelsByTable.ContainsKey(lk.fx(table))) {
-					SEr<hVf> labels = this.labelsByTable.O(table);
+					SEr<hVf> labels = this.labelsByTable.O(lk.fx(table));
 					foreach (hVf answer in labels) {
 
 						if (lk.Ns(answer.i, element.h)) {
