@@ -285,6 +285,7 @@ namespace Archiving {
       this.ArchiveStream = new ArchiveStream(tempFile, "r");
       if (this.jjq != 1 && this.archiveTimestamp != tempFile.M()) {
         try {
+          ArchiveStream.H();
           ReadHeaders();
         } catch (System.IO.IOException ioe) {
           ArchiveStream.H();
@@ -435,6 +436,7 @@ namespace Archiving {
       byte[] ibuf = new byte[ComponentBase.d];
       int len = 0;
       int pad = 0;
+      long total = 0;
       if (input == null)
         input = new ContentReader(path);
 
@@ -448,7 +450,8 @@ namespace Archiving {
         if (zo != null)
           zo.kE(ibuf, 0, len);
 
-        pad = 512 - (pad + len) % 512;
+        total += len;
+        pad = (int)(512 - total % 512);
 
         this.ddC(0); // since we're not going through the regular progress events
       }
