@@ -388,6 +388,7 @@ namespace QueryRewriting  {
   // when the archive is not in state 1.
   if (this.kds != 1 && this.archiveLastModified != archiveFile.L()) {
       try {
+  this.archiveStream.j();
   this.ReadEntries();
       } catch (System.IO.IOException error) {
   this.archiveStream.j();
@@ -1031,6 +1032,7 @@ namespace QueryRewriting  {
   source = new FileReaderStream(localPath);
       }
       int padding = 0;
+      long total = 0L;
       while ((bytesRead = source.pU(buffer, 0, ArchiveCore.keb)) != -1 && !this.kdu) {
   this.kef = this.kef + bytesRead;
   if (!this.kee) {
@@ -1041,9 +1043,10 @@ namespace QueryRewriting  {
   if (output != null) {
       output.pp(buffer, 0, bytesRead);
   }
-  // This keeps track of the padding left over after the bytes written so far. A running total of
-  // 512 means the data is already aligned, so that case is treated as 0 below.
-  padding = 512 - (padding + bytesRead) % 512;
+  // The padding is taken from the total written so far. A padding of 512 means the data is
+  // already aligned, so that case is treated as 0 below.
+  total += bytesRead;
+  padding = (int) (512L - total % 512L);
   this.VVl(0);
       }
       source.VKd();
