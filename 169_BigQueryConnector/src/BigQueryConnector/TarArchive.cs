@@ -251,6 +251,7 @@ namespace BigQueryConnector {
 				this.ArchiveStream = new ArchiveStream(file, "r");
 				if ((this.kpw != 1) && (this.archiveStamp != file.y())) {
 					try {
+						this.ArchiveStream.J();
 						this.ReadEntries();
 					} catch (IOException ex) {
 						this.ArchiveStream.J();
@@ -381,6 +382,7 @@ namespace BigQueryConnector {
 				source = new MemoryEntrySource(path);
 			}
 			int padding = 0;
+			long total = 0;
 			while ((read = source.Sx(buffer, 0, TarArchiveCore.kqb)) != -1 && !((TarArchiveCore) this).a) {
 				this.kqg += read;
 				if (!this.kqf) {
@@ -391,7 +393,8 @@ namespace BigQueryConnector {
 				if (output != null) {
 					output.SZ(buffer, 0, read);
 				}
-				padding = (512 - ((padding + read) % 512));
+				total += read;
+				padding = (int) (512 - (total % 512));
 				this.VY(0);
 			}
 			source.jja();
