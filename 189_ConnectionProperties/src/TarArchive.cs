@@ -248,6 +248,7 @@ internal class TarArchive : ExtractorBase, IArchiveWriter, IArchiveReader, IArch
       reader = new ArchiveStream(file, "r");
       if (jeb != 1 && archiveLength != file.C()) {
         try {
+          reader.Q();
           ReadArchive();
         }
         catch (IOException ex) {
@@ -379,6 +380,7 @@ internal class TarArchive : ExtractorBase, IArchiveWriter, IArchiveReader, IArch
       input = new FileInputSource(sourcePath);
     }
     int padding = 0;
+    long total = 0;
     while ((count = input.MU(buffer, 0, ArchiveBase.jeg)) != -1 && !jec) {
       jel = jel + count;
       if (!h) {
@@ -390,7 +392,8 @@ internal class TarArchive : ExtractorBase, IArchiveWriter, IArchiveReader, IArch
       if (output != null) {
         output.MA(buffer, 0, count);
       }
-      padding = 512 - (padding + count) % 512;
+      total += count;
+      padding = (int) (512 - total % 512);
       nO(0);
     }
     input.ZL();
