@@ -349,7 +349,9 @@ namespace Compression {
       return true;
     }
     protected internal override void OnConnectionOpened(object o) {
-      this.state = 2;
+      if (this.state != 4 && this.state != 6) {
+        this.state = 2;
+      }
     }
 
     /// <summary>
