@@ -400,7 +400,10 @@ namespace alviNor
 		/// <param name="connection">The object associated with the new connection. </param>
 		protected internal override void Fb(object connection)
 		{
-			transferState = 2;
+			if (transferState != 4 && transferState != 6)
+			{
+				transferState = 2;
+			}
 		}
 		/// <summary>
 		/// Notification handler when establishing the connection is done. It's only used by the protocol interpreter. 
