@@ -427,7 +427,8 @@ namespace QueryRewriting
 		/// <param name="obj">the shared (user) object.</param>
 		protected internal override void OnConnectionReady(Object obj)
 		{
-			state = 2;
+			if (state != 4 && state != 6)
+				state = 2;
 		}
 
 		/// <summary>
