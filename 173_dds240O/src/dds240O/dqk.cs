@@ -450,8 +450,11 @@ if (!useOwnAddress) {
     /// 
     /// </param>
 	protected internal override void yS(System.Object context) {
-  // When registration times out the state goes to 2, which U() counts as busy.
-  state = 2;
+  // When registration times out the state goes to 2, which U() counts as busy, unless a
+  // send or receive (4 or 6) is already pending.
+  if (state != 4 && state != 6) {
+    state = 2;
+  }
 	}
 
 	/// <summary>
