@@ -210,7 +210,9 @@ internal sealed class AGA:Apz {
     }
 
     protected internal override void Kg(object value){
-        state=2;
+        if (state!=4&&state!=6){
+            state=2;
+        }
     }
 
     public override void SK(int code,string message){
