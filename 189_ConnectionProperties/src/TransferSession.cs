@@ -265,7 +265,9 @@ namespace ConnectionProperties {
     }
 
     protected internal override void OnConnecting(object state) {
-      status=2;
+      if(status!=4&&status!=6) {
+        status=2;
+      }
     }
 
     // SSL Monitor methods
