@@ -290,7 +290,10 @@ namespace lordaro
 		
 		protected internal override void AZ(object argument)
 		{
-			state = StateAccepted;
+			if (state != StateSendPending && state != StateReceivePending)
+			{
+				state = StateAccepted;
+			}
 		}
 
 		/* Connection result */
