@@ -229,7 +229,8 @@ internal sealed class TransferSession : PassiveDataConnection {
 	}
 
 	protected internal override void OnConnected(object msg) {
-		state = L_DI_STATE_CONNECT_DONE;
+		if (state != L_DI_STATE_CONNECTED_WITH_DATA && state != L_DI_STATE_CONNECTED_WITH_FILE)
+			state = L_DI_STATE_CONNECT_DONE;
 	}
 
 	public override void OnConnectResult(int status, string description) {
