@@ -173,6 +173,7 @@ namespace DataProvider
         public void ResetState()
         {
             prevMask = 0;
+            position = 0;
         }
 
         public int Filter(byte[] data, int size, bool encoding)
