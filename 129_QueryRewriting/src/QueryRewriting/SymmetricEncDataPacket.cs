@@ -50,6 +50,22 @@ namespace QueryRewriting
                 {
                     int inOff = 0;
                     inOff = m(inData, inLen);
+                    if (inOff < inLen && t())
+                    {
+                        int offIn = inOff;
+                        byte[] remBuf = new byte[inLen];
+                        while (offIn < inLen && t() && inOff > 0)
+                        {
+                            inOff = m(remBuf, inLen - offIn);
+                            if (inOff <= 0)
+                            {
+                                break;
+                            }
+                            Len.G(remBuf, 0, inData, offIn, inOff);
+                            offIn += inOff;
+                        }
+                        inOff = offIn;
+                    }
                     inLen = Len.ga(inLen, inOff);
                 }
                 else
