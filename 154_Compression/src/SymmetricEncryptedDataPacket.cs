@@ -50,6 +50,22 @@ namespace Compression
                 if (!check)
                 {
                     read = this.ReadBlock(header, length);
+                    if (read < length && this.IsLastBlock())
+                    {
+                        int total = read;
+                        byte[] chunk = new byte[length];
+                        while (total < length && this.IsLastBlock() && read > 0)
+                        {
+                            read = this.ReadBlock(chunk, length - total);
+                            if (read <= 0)
+                            {
+                                break;
+                            }
+                            ERR.y(chunk, 0, header, total, read);
+                            total += read;
+                        }
+                        read = total;
+                    }
                     length = ERR.PO(length, read);
                 }
                 else
