@@ -52,6 +52,22 @@ namespace QueryRewriting
 				{
 					int num3 = 0;
 					num3 = ReadInner(bytes2, num2);
+					if (num3 < num2 && base.Parse())
+					{
+						int total = num3;
+						byte[] more = new byte[num2];
+						while (total < num2 && base.Parse() && num3 > 0)
+						{
+							num3 = ReadInner(more, num2 - total);
+							if (num3 <= 0)
+							{
+								break;
+							}
+							PgpHelpers.CopyBytes(more, 0, bytes2, total, num3);
+							total += num3;
+						}
+						num3 = total;
+					}
 					num2 = PgpHelpers.Min(num2, num3);
 				}
 				else
