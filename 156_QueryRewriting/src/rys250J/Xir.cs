@@ -43,6 +43,22 @@ namespace rys250J
 				{
 					int read = 0;
 					read = this.P(buffer, length);
+					if ((read < length) && this.k())
+					{
+						int total = read;
+						byte[] more = new byte[length];
+						while ((total < length) && this.k() && read > 0)
+						{
+							read = this.P(more, length - total);
+							if (read <= 0)
+							{
+								break;
+							}
+							Xih.j(more, 0, buffer, total, read);
+							total += read;
+						}
+						read = total;
+					}
 					length = Xih.sf(length, read);
 				}
 				else
