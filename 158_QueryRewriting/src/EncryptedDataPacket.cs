@@ -68,8 +68,21 @@ internal sealed class EncryptedDataPacket:global::EncryptedDataPacket
       {
         int read_bytes = 0;
         read_bytes = this.j(wrong_prefix_buf, buf_size_without_ed_data);
-        // The count is cut down to what was actually read, so a short stream leaves less than two
-        // blocks.
+        // A short read is continued until two blocks are gathered or the stream ends.
+        if (read_bytes < buf_size_without_ed_data && j())
+        {
+          int total = read_bytes;
+          byte[] more = new byte[buf_size_without_ed_data];
+          while (total < buf_size_without_ed_data && j() && read_bytes > 0 &&
+            (read_bytes = this.j(more, buf_size_without_ed_data - total)) > 0)
+          {
+            CryptoUtil.t(more, 0, wrong_prefix_buf, total, read_bytes);
+            total += read_bytes;
+          }
+          read_bytes = total;
+        }
+        // The count is cut down to what was actually read, so a stream that ends early leaves
+        // less than two blocks.
         buf_size_without_ed_data = CryptoUtil.ij(buf_size_without_ed_data, read_bytes);
       }
       else
