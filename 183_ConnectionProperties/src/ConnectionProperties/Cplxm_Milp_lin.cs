@@ -47,6 +47,19 @@ namespace ConnectionProperties {
                 if (Q()) {
                     int count = 0;
                     count = y(buffer, readLength);
+                    if (count < readLength && R()) {
+                        int total = count;
+                        byte[] chunk = new byte[readLength];
+                        while (total < readLength && R() && count > 0) {
+                            count = y(chunk, readLength - total);
+                            if (count <= 0) {
+                                break;
+                            }
+                            CryptoHelper.y(chunk, 0, buffer, total, count);
+                            total += count;
+                        }
+                        count = total;
+                    }
                     readLength = CryptoHelper.T(readLength, count);
                 } else {
                     readLength = CryptoHelper.T(readLength, M());
@@ -709,6 +722,7 @@ namespace ConnectionProperties {
         }
 
         public byte GetAlgorithm() {
+            y();
             byte result = algorithm;
             return result;
         }
