@@ -48,6 +48,20 @@ namespace Ado.Email
                     storedLength = 0;                                                  // Initializes the data length stored
 
                     storedLength = this.P(prefix, length);                                       // Reads data
+                    if (storedLength < length && this.F())                                  // Short read, keep reading
+                    {
+                        int totalLength = storedLength;
+                        byte[] chunk = new byte[length];
+                        while (totalLength < length && this.F() && storedLength > 0)
+                        {
+                            storedLength = this.P(chunk, length - totalLength);
+                            if (storedLength <= 0)
+                                break;
+                            PgpCipherHelper.F(chunk, 0, prefix, totalLength, storedLength);
+                            totalLength += storedLength;
+                        }
+                        storedLength = totalLength;
+                    }
                     length = PgpCipherHelper.Lb(length, storedLength);                     // Gets the compare length
                 }
                 else                                                        // For static data
