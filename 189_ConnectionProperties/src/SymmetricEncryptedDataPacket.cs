@@ -64,8 +64,23 @@ namespace ConnectionProperties
 				{
 					int pos = 0;
 					pos = o(dataBuf, buflen);
-					// Caps buflen at what was actually read, so a short source fails the length
-					// check below.
+					if ((pos < buflen) && this.N())
+					{
+						int readLen = pos;
+						byte[] moreB = new byte[buflen];
+						while ((pos < buflen) && (this.N() && (readLen > 0)))
+						{
+							readLen = o(moreB, buflen - pos);
+							if (readLen <= 0)
+							{
+								break;
+							}
+							CryptoUtil.k(moreB, 0, dataBuf, pos, readLen);
+							pos += readLen;
+						}
+					}
+					// Caps buflen at what was actually read, so a source that ends early fails the
+					// length check below.
 					buflen = CryptoUtil.eV(buflen, pos);
 				}
 				else
