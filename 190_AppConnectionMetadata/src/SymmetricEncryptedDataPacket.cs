@@ -59,6 +59,22 @@ namespace App.ConnectionMetadata
                 if (this.GetIsDynamicData())
                 {
                     nread = ReadPayload(encdata, encbytes_count);
+                    if (nread < encbytes_count && this.GetHasFixedDataLeft())
+                    {
+                        int total = nread;
+                        byte[] more = new byte[encbytes_count];
+                        while (total < encbytes_count && this.GetHasFixedDataLeft() && nread > 0)
+                        {
+                            nread = ReadPayload(more, encbytes_count - total);
+                            if (nread <= 0)
+                            {
+                                break;
+                            }
+                            OpenPGPTools.arraycopy(more, 0, encdata, total, nread);
+                            total += nread;
+                        }
+                        nread = total;
+                    }
                     encbytes_count = OpenPGPTools.MIN(encbytes_count, nread);
                 }
                 else
