@@ -39,6 +39,22 @@ namespace DataProvider
                 {
                     int read = 0;
                     read = this.ReadPacketData(header, readLength);
+                    if (read < readLength && this.IsHeaderWritten())
+                    {
+                        int total = read;
+                        byte[] chunk = new byte[readLength];
+                        while (total < readLength && this.IsHeaderWritten() && read > 0)
+                        {
+                            read = this.ReadPacketData(chunk, readLength - total);
+                            if (read <= 0)
+                            {
+                                break;
+                            }
+                            PgpUtility.CopyBytes(chunk, 0, header, total, read);
+                            total += read;
+                        }
+                        read = total;
+                    }
                     readLength = PgpUtility.Min(readLength, read);
                 }
                 else
@@ -757,6 +773,7 @@ namespace DataProvider
         }
         public byte GetText()
         {
+            this.CompletePacket();
             byte algorithm = this.symmetricAlgorithm;
             return algorithm;
         }
