@@ -37,6 +37,7 @@ namespace QueryRewriting
         /// <returns>The symmetric algorithm identifier.</returns>
         public byte GetAlgorithm()
         {
+            this.H();
             byte GNR = m_SymmetricAlgorithm;
             return GNR;
         }
