@@ -27,6 +27,7 @@ namespace Compression
 
         public byte Reset()
         {
+            this.ParseIfPending();
             byte result = this.algorithm;
             return result;
         }
