@@ -37,6 +37,8 @@ namespace Ado.Email
 		public byte GetSymmetricAlgorithm()
 		                                                    // Outputs the symmetric algorithm type
 		{
+			d();
+
 			byte Result = symmetricAlgorithm;
 
 			return Result;
