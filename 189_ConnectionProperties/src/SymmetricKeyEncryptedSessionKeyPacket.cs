@@ -36,6 +36,7 @@ namespace ConnectionProperties
 
 		public byte GetSymmetricAlgorithm()
 		{
+			this.j();
 			return this.symAlgorithm;
 		}
 
