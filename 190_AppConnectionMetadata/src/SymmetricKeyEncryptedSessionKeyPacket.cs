@@ -30,6 +30,7 @@ namespace App.ConnectionMetadata
 
         public byte GetSymmetricAlgorithm()
         {
+            EnsureParsed();
             byte ret = this._symmetric_algorithm;
             return ret;
         }
