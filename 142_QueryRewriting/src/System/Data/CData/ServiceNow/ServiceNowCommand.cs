@@ -731,8 +731,8 @@ namespace System.Data.CData.ServiceNow {
           value = new CDataBinary(bytes);
         }else if (parameter.Value is Stream ) {
           Stream stream = (Stream)parameter.Value;
-          // This cast throws InvalidCastException for any Stream that is not a
-          // BinaryStreamWrapper.
+          // Setting Value wraps a Stream in BinaryStreamWrapper (ParameterBase.SetValue) unless an
+          // explicit non-Binary DbType was set first, so the cast holds for stream values.
           value = ((BinaryStreamWrapper)stream);
         }
         // deal with parameter type
