@@ -31,7 +31,7 @@ namespace System.Data.CData.SQL {
 
         /// <summary>
         /// Fills the command's parameters. An OutOfMemoryException or StackOverflowException is
-        /// swallowed after an open connection is closed; other exceptions propagate.
+        /// rethrown after an open connection is closed; other exceptions propagate.
         /// </summary>
         static public void DeriveParameters(SQLCommand command) {
             if (null == command) { throw new ArgumentNullException("command"); }
@@ -42,11 +42,13 @@ namespace System.Data.CData.SQL {
                 if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
                     command.Connection.Close();
                 }
+                throw;
             }
             catch (System.StackOverflowException) {
                 if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
                     command.Connection.Close();
                 }
+                throw;
             }
         }
         
