@@ -44,15 +44,17 @@ namespace System.Data.CData.REST {
       catch (OutOfMemoryException)
       {
         // After an out-of-memory failure the connection is closed if it is open, and the exception
-        // is not rethrown, so the caller sees a normal return.
+        // is rethrown to the caller.
         if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open)
           command.Connection.Close();
+        throw;
       }
       catch (StackOverflowException)
       {
-        // The same close-and-swallow handling applies to StackOverflowException.
+        // The same close-and-rethrow handling applies to StackOverflowException.
         if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open)
           command.Connection.Close();
+        throw;
       }
     }     
 
