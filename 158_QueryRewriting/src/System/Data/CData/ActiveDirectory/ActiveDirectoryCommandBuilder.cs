@@ -28,15 +28,17 @@ namespace System.Data.CData.ActiveDirectory {
 			try {
 				command.FillDeriveParameters();
 			} catch (OutOfMemoryException) {
-				// Both catch blocks close an open connection and then swallow the exception, so
-				// the caller gets no error.
+				// Both catch blocks close an open connection and then rethrow the exception, so
+				// the caller gets the error.
 				if ((null != command) && (null != command.Connection) && (ConnectionState.Open == command.Connection.State)) {
 					command.Connection.Close();
 				}
+				throw;
 			} catch (StackOverflowException) {
 				if ((null != command) && (null != command.Connection) && (ConnectionState.Open == command.Connection.State)) {
 					command.Connection.Close();
 				}
+				throw;
 			}
 		}
 
