@@ -22,10 +22,12 @@ namespace System.Data.CData.Excel {
       catch (OutOfMemoryException) {
         if ((command != null) && (command.Connection != null) && command.Connection.State == ConnectionState.Open)
           command.Connection.Close();
+        throw;
       }
       catch (StackOverflowException) {
         if ((command != null) && (command.Connection != null) && command.Connection.State == ConnectionState.Open)
           command.Connection.Close();
+        throw;
       }
     }
 
