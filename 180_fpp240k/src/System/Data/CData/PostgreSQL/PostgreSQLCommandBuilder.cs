@@ -69,10 +69,12 @@ namespace System.Data.CData.PostgreSQL {
         if(command != null  && command.Connection != null &&
           command.Connection.State == ConnectionState.Open)
           command.Connection.Close();
+        throw;
       } catch (StackOverflowException){
         if(command != null  && command.Connection != null &&
           command.Connection.State == ConnectionState.Open)
           command.Connection.Close();
+        throw;
       }
     }
 
