@@ -32,11 +32,12 @@ public class OracleSalesCloudCommandBuilder : DbCommandBuilder {
         catch (OutOfMemoryException)
         {
             // A failed parameter read leaves the connection unusable, so an open connection is
-            // closed; the exception is not rethrown.
+            // closed; the exception is then rethrown.
             if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open)
             {
               command.Connection.Close();
             }
+            throw;
         }
         catch (StackOverflowException)
         {
@@ -44,6 +45,7 @@ public class OracleSalesCloudCommandBuilder : DbCommandBuilder {
             {
               command.Connection.Close();
             }
+            throw;
         }
     }
 
