@@ -18,7 +18,7 @@ namespace System.Data.CData.Email {
 
     /// <summary>
     /// Connection is closed only after out-of-memory or stack-overflow errors, and those errors are
-    /// then swallowed.
+    /// then rethrown.
     /// </summary>
     public static void DeriveParameters(EmailCommand command) {
       if (command == null) {
@@ -31,11 +31,13 @@ namespace System.Data.CData.Email {
         if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
           command.Connection.Close();
         }
+        throw;
       }
       catch (StackOverflowException) {
         if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
           command.Connection.Close();
         }
+        throw;
       }
     }
 
