@@ -22,15 +22,17 @@ namespace System.Data.CData.ExcelOnline {
       try {
         command.FillDeriveParameters();
       } catch (OutOfMemoryException) {
-        // The exception is not rethrown after the connection is closed, so the caller gets no
-        // parameters and no error.
+        // The exception is rethrown after the connection is closed, so the caller gets the
+        // error.
         if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
           command.Connection.Close();
         }
+        throw;
       } catch (StackOverflowException) {
         if (command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
           command.Connection.Close();
         }
+        throw;
       }
     }
 
