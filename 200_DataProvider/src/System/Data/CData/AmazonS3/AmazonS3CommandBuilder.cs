@@ -36,7 +36,7 @@ namespace System.Data.CData.AmazonS3 {
       }
 
       // Only out-of-memory and stack-overflow exceptions are caught; the open connection is closed
-      // and the exception is not rethrown. Any other exception propagates.
+      // and the exception is rethrown. Any other exception propagates.
       try {
         command.FillDeriveParameters();
       } catch (OutOfMemoryException) {
@@ -44,10 +44,12 @@ namespace System.Data.CData.AmazonS3 {
         if (command != null && command.Connection != null && command.Connection.State == System.Data.ConnectionState.Open) {
           command.Connection.Close();
         }
+        throw;
       } catch (StackOverflowException) {
         if (command != null && command.Connection != null && command.Connection.State == System.Data.ConnectionState.Open) {
           command.Connection.Close();
         }
+        throw;
       }
     }
 
