@@ -1430,8 +1430,9 @@ namespace ZenraRa {
 	
 		/// <summary>
 		/// Both the base dictionary and the settings object are consulted. The result is true only
-		/// when the base removal succeeds and the settings object reports the key. Because of the
-		/// short-circuit, HasSetting is never called when the base removal fails.
+		/// when the base removal succeeds and HasSetting, which puts the setting back to its
+		/// default, finds the key. Because of the short-circuit, HasSetting is never called when the
+		/// base removal fails.
 		/// </summary>
 		public override bool  Remove(string key) {
 			string displayName = PropertyManagerInternal.GetSettingValue(regex.Replace(key, string.Empty).ToLowerInvariant());
@@ -1444,8 +1445,8 @@ namespace ZenraRa {
 		}
 		
 		/// <summary>
-		/// The settings object is asked first, and the base dictionary is only checked when that
-		/// call returns false.
+		/// The settings object is asked first (RemoveSetting only tests that the name exists), and
+		/// the base dictionary is only checked when that call returns false.
 		/// </summary>
 		public override bool  ContainsKey(string keyword) {
 			if (PropertyManagerInternal.RemoveSetting(keyword)) {
