@@ -41,23 +41,11 @@ namespace dto200R
                 AzT.o("ATN2", parameters[0]);
             }
 
-            // Negative inputs are passed to AzT.P; if that returns, the negative value is still
-            // used.
-            if (val[0] < 0)
-            {
-                AzT.P("ATN2", parameters[0]);
-            }
-
             double param1 = val[0];
 
             if (!AzT.E(parameters[1], val))
             {
                 AzT.o("ATN2", parameters[1]);
-            }
-
-            if (val[0] < 0)
-            {
-                AzT.P("ATN2", parameters[1]);
             }
 
             double param2 = val[0];
