@@ -140,19 +140,11 @@ namespace App.Buffering {
             if (!NumberParser.k(parameters[0], v)) {
                 NumberParser.p("ATN2", parameters[0]); // FirstInput
             }
-            // Both coordinates are rejected when negative, so only results in 0 to pi/2 are
-            // reachable.
-            if (v[0] < 0) {
-                NumberParser.Q("ATN2", parameters[0]); // FirstInput
-            }
             // The first value is copied out before v is reused to parse the second argument.
             double m = v[0];
             
             if (!NumberParser.k(parameters[1], v)) {
                 NumberParser.p("ATN2", parameters[1]); // SecondInput
-            }
-            if (v[0] < 0) {
-                NumberParser.Q("ATN2", parameters[1]); // SecondInput
             }
             double n = v[0];
             String rez = "" + Math.Atan2(m, n);
