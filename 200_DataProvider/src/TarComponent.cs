@@ -497,6 +497,7 @@ internal class TarComponent : ArchiveOperation, IArchiveSink, ICleanable, IArchi
       if (!((u == 1)
               || (archiveSize == aa.W()))) {
         try {
+          Reader.j();
           this.ReadHeaders();          
         }
         catch (IOException ab) {
@@ -704,6 +705,7 @@ internal class TarComponent : ArchiveOperation, IArchiveSink, ICleanable, IArchi
           
 
           int at = 0;
+          long total = 0;
           while ((@as = ak.ReadInto(an, 0, ArchiveComponentCore.jhz)) != -1 && !jhu) {
             O = O + @as;
             if (!(X)) {
@@ -719,7 +721,8 @@ internal class TarComponent : ArchiveOperation, IArchiveSink, ICleanable, IArchi
               ab.WriteRange(an, 0, @as);
             }
 
-            at = 512 - ((at + @as) % 512);
+            total += @as;
+            at = (int) (512 - (total % 512));
             cO(0);
           }
 
