@@ -279,7 +279,7 @@ namespace QueryEngine {
                         e.Add(j);
                     }
                 }
-                // Only the first error is kept. On error the name is returned unchanged. Exactly
+                // Only the first error is kept. Without one owner the name is returned unchanged. Exactly
                 // one owning source is required, so two or more matches count as ambiguous and
                 // none counts as unknown.
                 if (e.C() > 1) {
@@ -292,7 +292,7 @@ namespace QueryEngine {
                     }
                 }
                 ExpressionBase l;
-                if (error != null) {
+                if (e.C() != 1) {
                     l = b;
                 } else {
                     l = Requalify(d, e.t(0));
