@@ -521,9 +521,8 @@ namespace QueryRewriting {
                     }
                 }
 
-                // Once any error is recorded, this and all later bare names come back unqualified
-                // rather than half-bound.
-                if (this.error != null) {
+                // A name without exactly one owner comes back unqualified.
+                if (owners.Size() != 1) {
                     return expression;
                 }
 
