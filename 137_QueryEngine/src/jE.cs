@@ -100,9 +100,9 @@ namespace QueryEngine {
 					}
 				}
 
-				// Only the first error is kept. After it, every later column is returned
-				// unchanged, so the rest of the statement stays partly qualified. The error is
-				// thrown only if the statement asks to be validated.
+				// Only the first error is kept. A column without exactly one owner is returned
+				// unchanged; later columns are still qualified. The error is thrown only if the
+				// statement asks to be validated.
 				if (owners.GetCount() > 1) {
 					if (error == null) {
 						error = ExceptionFactory3.Create("Column Ambiguous Exception", "Column '{0}' is ambiguous.", new object[] { column.GetName() });
@@ -113,7 +113,7 @@ namespace QueryEngine {
 					}
 				}
 
-				if (error != null) {
+				if (owners.GetCount() != 1) {
 					return node;
 				}
 				// Exactly one owner exists at this point, so Get(0) is that owner.
