@@ -323,7 +323,7 @@ internal sealed class SubqueryFlattener : RewriteRule {
 					}
 				}
 			}
-			p = this.error != null;
+			p = g.L() != 1;
 			if (!p) {
 				o = this.QualifyColumn(f, g.w(0));
 			} else {
