@@ -258,7 +258,7 @@ namespace QueryRewriting
 					}
 				}
 				// No matching source, or more than one, is an error. Only the first error is kept,
-				// and once any error exists every later reference is returned unchanged. Both
+				// and a reference without exactly one match is returned unchanged. Both
 				// messages carry the same exception.code value.
 				if (matches.l() > 1) {
 					if (this.exception == null) {
@@ -275,7 +275,7 @@ namespace QueryRewriting
 						}).WithProperty("exception.code", "Column Ambiguous Exception").Complete());
 					}
 				}
-				if (this.exception != null) {
+				if (matches.l() != 1) {
 					return expression;
 				}
 				// Exactly one source matched here, because any other count has already set the
