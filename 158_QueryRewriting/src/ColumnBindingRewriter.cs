@@ -304,7 +304,7 @@ namespace QueryRewriting
 						expression.GetName()
 					}).SetProperty("exception.code", "Column Ambiguous Exception").BuildWithSource());
 				}
-				if (this.error != null)
+				if (matches.j() != 1)
 				{
 					return node;
 				}
