@@ -463,9 +463,9 @@ namespace ks230A
                         error = PgP.b("Column Ambiguous Exception", "Unknown column '{0}'.", new object[] { f.X() });
                 }
 
-                // After any error the column is returned unchanged, so node.v(0) is reached only
-                // when exactly one match exists.
-                if (error != null)
+                // Without exactly one match the column is returned unchanged, so node.v(0) is
+                // reached only when exactly one match exists.
+                if (node.y() != 1)
                     return current;
 
                 return QualifyColumn(f, node.v(0));
