@@ -311,9 +311,8 @@ namespace dgp230B {
 						} );
 					}
 				}
-				// Once any error is recorded, this and every later column are returned
-				// unqualified.
-				if ( error != null ) {
+				// A column without exactly one owner is returned unqualified.
+				if ( owners.m() != 1 ) {
 					return expression;
 				}
 				return Qualify( column, owners.f( 0 ) );
