@@ -253,7 +253,7 @@ namespace DataProvider
 					if (owner != null)
 						matches.Add(owner);
 				}
-				// Only the first error is kept. After it is set, every later column is returned
+				// Only the first error is kept. A column without exactly one match is returned
 				// unchanged.
 				if (matches.GetCount() > 1)
 				{
@@ -265,7 +265,7 @@ namespace DataProvider
 					if (error == null)
 						error = ErrorFormatter.Create("Column Ambiguous Exception", "Unknown column '{0}'.", new object[] { column.GetName() });
 				}
-				if (error != null) return node;
+				if (matches.GetCount() != 1) return node;
 				return Qualify(column, matches.GetAt(0));
 			}
 
