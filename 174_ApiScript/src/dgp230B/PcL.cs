@@ -82,6 +82,8 @@ namespace dgp230B {
 			base.TA(source);
 			PcL other = (PcL)source;
 			schemaCache = other.schemaCache;
+			connectionSchemaCache = other.connectionSchemaCache;
+			cacheTarget = other.cacheTarget;
 			maxConnections = other.maxConnections;
 		}
 
