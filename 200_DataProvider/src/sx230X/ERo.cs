@@ -107,14 +107,15 @@ namespace sx230X
 		}
 
 		/// <summary>
-		/// Only schemaCache and maxConnections are carried over. connectionSchemaCache and target
-		/// keep their defaults.
+		/// All four options are carried over.
 		/// </summary>
 		protected override void Sy(EII other)
 		{
 			base.Sy(other);
 			ERo source = (ERo)other;
 			this.schemaCache = source.schemaCache;
+			this.connectionSchemaCache = source.connectionSchemaCache;
+			this.target = source.target;
 			this.maxConnections = source.maxConnections;
 		}
 
