@@ -115,8 +115,8 @@ namespace dpp230u
     }
 
     /// <summary>
-    /// Throws when the next token fails its i() check, or when it is WHERE, which means the table
-    /// name is missing.
+    /// Throws when the next token is empty (i(), the statement ended), or when it is WHERE, which
+    /// means the table name is missing.
     /// </summary>
     private void ParseTableName(GXl u)
     {
