@@ -277,9 +277,9 @@ public static Condition RewriteQuery(AggregateStep step, Condition condition, Ob
                 return null;
             }
             BufferList<ObjectName> tables = ((ColumnNode)(object)statement).D();
-            // A null list, more than one table, or a nested first table stops the rewrite. An
-            // empty list is not checked before w(0) is read.
-            if(tables == null || tables.L() > 1 || tables.w(0).nX()) {
+            // A null or empty list, more than one table, or a nested first table stops the
+            // rewrite.
+            if(tables == null || tables.L() == 0 || tables.L() > 1 || tables.w(0).nX()) {
                 return null;
             }
             // The outer query is cloned from the inner clone, so the two never share a node tree.
