@@ -59,7 +59,7 @@ namespace jwo230I {
 			}
 			obtainedValue1 = ((END) actualQ).b();
 			//Must be only 1 TABLE
-			if (obtainedValue1 == null || obtainedValue1.f() > 1 || obtainedValue1.l(0).Ae()) {
+			if (obtainedValue1 == null || obtainedValue1.f() == 0 || obtainedValue1.f() > 1 || obtainedValue1.l(0).Ae()) {
 				return null;
 			}
 			schemaPlusTableEND = (END) actualQ.cK();
