@@ -225,7 +225,7 @@ namespace EvdeFen.SQLEngine.MetaData
 				return null;
 
 			PoN<PdM> sources = ((Pdu)statement).R();
-			if (sources == null || sources.y() > 1 || sources.v(0).Ab())
+			if (sources == null || sources.y() == 0 || sources.y() > 1 || sources.v(0).Ab())
 				return null;
 
 			Pdu subquery = (Pdu)statement.AD();
