@@ -11,7 +11,7 @@ namespace CodeMessages {
     /// Filled on first use and never cleared; the lazy setup is not synchronized, so two first
     /// callers could both build it.
     /// </summary>
-    private static Dictionary < String, Boolean > _checkerMap = null;
+    private static volatile Dictionary < String, Boolean > _checkerMap = null;
     
     /// <summary>
     /// Case-insensitive check by lowering the input; entries must therefore be stored in lower
@@ -19,20 +19,21 @@ namespace CodeMessages {
     /// </summary>
     public static Boolean IsReservedKeyword(String propertyName) {
       if (_checkerMap == null) {
-        _checkerMap = new Dictionary< String, Boolean > ();
+        Dictionary< String, Boolean > set = new Dictionary< String, Boolean > ();
         
         // The Boolean values are never read; only key presence matters.
-        _checkerMap.Add("transactions", true);
-        _checkerMap.Add("assignedid", true);
-        _checkerMap.Add("distinct", true);
-        _checkerMap.Add("limit", true);
-        _checkerMap.Add("like", true);
-        _checkerMap.Add("aggs", true);
-        _checkerMap.Add("count", true);
-        _checkerMap.Add("countdistinct", true);
-        _checkerMap.Add("groupby", true);
-        _checkerMap.Add("orderby", true);
-        _checkerMap.Add("offset", true);
+        set.Add("transactions", true);
+        set.Add("assignedid", true);
+        set.Add("distinct", true);
+        set.Add("limit", true);
+        set.Add("like", true);
+        set.Add("aggs", true);
+        set.Add("count", true);
+        set.Add("countdistinct", true);
+        set.Add("groupby", true);
+        set.Add("orderby", true);
+        set.Add("offset", true);
+        _checkerMap = set;
       }
       // ToLower uses the current culture, so some cultures may lower letters unexpectedly.
       return _checkerMap.ContainsKey(propertyName.ToLower());
