@@ -530,7 +530,7 @@ namespace cos160I {
     
     private static string[]  D;
     
-    private static Dictionary<string, bool>  k;
+    private static volatile Dictionary<string, bool>  k;
     
     public static bool  IsFeatureSupported(string d) {
       bool e;
@@ -538,19 +538,20 @@ namespace cos160I {
       // Lazy creation is not synchronized. Two threads may each build the dictionary, but both
       // results are identical.
       if ((k == null)) {
-        k = new Dictionary<string, bool>();
-        k.Add("oauth", true);
-        k.Add("transactions", true);
-        k.Add("assignedid", true);
-        k.Add("bulkinsert", true);
-        k.Add("bulkupdate", true);
-        k.Add("bulkdelete", true);
-        k.Add("joins", true);
-        k.Add("innerjoins", true);
-        k.Add("outerjoins", true);
-        k.Add("orderby", true);
-        k.Add("limit", true);
-        k.Add("like", true);
+        Dictionary<string, bool> set = new Dictionary<string, bool>();
+        set.Add("oauth", true);
+        set.Add("transactions", true);
+        set.Add("assignedid", true);
+        set.Add("bulkinsert", true);
+        set.Add("bulkupdate", true);
+        set.Add("bulkdelete", true);
+        set.Add("joins", true);
+        set.Add("innerjoins", true);
+        set.Add("outerjoins", true);
+        set.Add("orderby", true);
+        set.Add("limit", true);
+        set.Add("like", true);
+        k = set;
       }
       
       // Only the presence of the key is tested, so the stored true values are never read. Throws
