@@ -10,7 +10,7 @@ namespace TwitterConnector
 internal sealed class ProviderMetadata
 {
 private static string[] operators;
-private static Dictionary<string, bool> reservedKeywords;
+private static volatile Dictionary<string, bool> reservedKeywords;
 public ProviderMetadata()
 {
 }
@@ -22,16 +22,17 @@ public static bool IsReservedKeyword(string connectionOption)
 // dictionary.
 if (reservedKeywords == null)
 {
-reservedKeywords = new Dictionary<string, bool>();
-reservedKeywords.Add("oauth", true);
-reservedKeywords.Add("transactions", true);
-reservedKeywords.Add("assignedid", true);
-reservedKeywords.Add("limit", true);
-reservedKeywords.Add("select", true);
-reservedKeywords.Add("insert", true);
-reservedKeywords.Add("update", true);
-reservedKeywords.Add("delete", true);
-reservedKeywords.Add("replicate", true);
+Dictionary<string, bool> set = new Dictionary<string, bool>();
+set.Add("oauth", true);
+set.Add("transactions", true);
+set.Add("assignedid", true);
+set.Add("limit", true);
+set.Add("select", true);
+set.Add("insert", true);
+set.Add("update", true);
+set.Add("delete", true);
+set.Add("replicate", true);
+reservedKeywords = set;
 }
 // Matching is case-insensitive because the option is lowered before lookup; a null option throws.
 bool result = reservedKeywords.ContainsKey(connectionOption.ToLower());
