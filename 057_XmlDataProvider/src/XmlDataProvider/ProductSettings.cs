@@ -23,7 +23,7 @@ namespace XmlDataProvider {
 		public static readonly int UnsetIndex = -1;
 		public static readonly System.Type ConnectionBuilderType = typeof(ZenraRa.XMLConnectionStringBuilder);
 
-		private static System.Collections.Generic.Dictionary<string, bool> encryptedKeywords;
+		private static volatile System.Collections.Generic.Dictionary<string, bool> encryptedKeywords;
 
 		// Sensitive properties
 		public static readonly string[] SensitiveProperties = {
@@ -200,14 +200,15 @@ namespace XmlDataProvider {
 		public static bool IsReservedKeyword(string a) {
 			// Initialize the keyword table only once
 			if (encryptedKeywords == null) {
-				encryptedKeywords = new Dictionary<string, bool>();
+				Dictionary<string, bool> set = new Dictionary<string, bool>();
 
-				encryptedKeywords.Add("oauth", true);
-				encryptedKeywords.Add("assignedid", true);
-				encryptedKeywords.Add("select", true);
-				encryptedKeywords.Add("insert", true);
-				encryptedKeywords.Add("update", true);
-				encryptedKeywords.Add("delete", true);
+				set.Add("oauth", true);
+				set.Add("assignedid", true);
+				set.Add("select", true);
+				set.Add("insert", true);
+				set.Add("update", true);
+				set.Add("delete", true);
+				encryptedKeywords = set;
 			}
 
 			return encryptedKeywords.ContainsKey(a.ToLower());
