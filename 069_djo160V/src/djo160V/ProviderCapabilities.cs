@@ -10,10 +10,11 @@ namespace djo160V {
 		/// </summary>
 		public static Boolean supportsFeature(string feature) {
 			if(m_support == null) {
-				m_support = new Dictionary<string, Boolean>();
-				m_support.Add("oauth", true);
-				m_support.Add("transactions", true);
-				m_support.Add("assignedid", true);
+				Dictionary<string, Boolean> set = new Dictionary<string, Boolean>();
+				set.Add("oauth", true);
+				set.Add("transactions", true);
+				set.Add("assignedid", true);
+				m_support = set;
 			}
 			return m_support.ContainsKey(feature.ToLower());
 		}
@@ -31,7 +32,7 @@ namespace djo160V {
 		
 		private static string[] m_arrayResults;
 		
-		private static Dictionary<string, Boolean> m_support;
+		private static volatile Dictionary<string, Boolean> m_support;
 				
 		public static Boolean Enabled = true;		
 	}
