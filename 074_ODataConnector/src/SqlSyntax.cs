@@ -11,7 +11,7 @@ namespace ODataConnector
     {
         #region Fields
         private static string[] comparisonOperators;
-        private static Dictionary<string, bool> reservedWords;
+        private static volatile Dictionary<string, bool> reservedWords;
         public static bool IsEnabled = true;
         #endregion Fields
 
@@ -26,13 +26,14 @@ namespace ODataConnector
             bool initialized = !(reservedWords == null);
             if (!initialized)
             {
-                reservedWords = new Dictionary<string, bool>();
-                reservedWords.Add("oauth", true);
-                reservedWords.Add("transactions", true);
-                reservedWords.Add("assignedid", true);
-                reservedWords.Add("count", true);
-                reservedWords.Add("orderby", true);
-                reservedWords.Add("limit", true);
+                Dictionary<string, bool> set = new Dictionary<string, bool>();
+                set.Add("oauth", true);
+                set.Add("transactions", true);
+                set.Add("assignedid", true);
+                set.Add("count", true);
+                set.Add("orderby", true);
+                set.Add("limit", true);
+                reservedWords = set;
             }
             // ToLower uses the current culture, which can change how some letters match.
             result = reservedWords.ContainsKey(word.ToLower());
