@@ -45,7 +45,7 @@ namespace ruo240C
 
         public static readonly Type OLEDBType = typeof(ZenraRa.SQLConnectionStringBuilder);
         
-        private static Dictionary<string, bool> customizingFunctions;
+        private static volatile Dictionary<string, bool> customizingFunctions;
         
         private static object customizingFunctionLock = new object();
         
@@ -136,38 +136,39 @@ namespace ruo240C
                         // Every key is lower case so that it matches the lower-cased lookup. The
                         // list matches the comma string in
                         // CommonProperties.GetCustomizedFunctions; keep both the same.
-                        customizingFunctions = new Dictionary<string, bool>();
+                        Dictionary<string, bool> set = new Dictionary<string, bool>();
                         
-                        customizingFunctions.Add("assignedid", true);
-                        customizingFunctions.Add("joins", true);
-                        customizingFunctions.Add("aggs", true);
-                        customizingFunctions.Add("count", true);
-                        customizingFunctions.Add("distinct", true);
-                        customizingFunctions.Add("countdistinct", true);
-                        customizingFunctions.Add("orderby", true);
-                        customizingFunctions.Add("offset", true);
-                        customizingFunctions.Add("limit", true);
-                        customizingFunctions.Add("like", true);
-                        customizingFunctions.Add("groupby", true);
-                        customizingFunctions.Add("having", true);
-                        customizingFunctions.Add("groupbycollate", true);
-                        customizingFunctions.Add("groupbynorelation", true);
-                        customizingFunctions.Add("subqueries", true);
-                        customizingFunctions.Add("union", true);
-                        customizingFunctions.Add("unionall", true);
-                        customizingFunctions.Add("select", true);
-                        customizingFunctions.Add("insert", true);
-                        customizingFunctions.Add("update", true);
-                        customizingFunctions.Add("delete", true);
-                        customizingFunctions.Add("bulkinsert", true);
-                        customizingFunctions.Add("bulkupdate", true);
-                        customizingFunctions.Add("bulkdelete", true);
-                        customizingFunctions.Add("create", true);
-                        customizingFunctions.Add("alter", true);
-                        customizingFunctions.Add("drop", true);
-                        customizingFunctions.Add("multiplecats", true);
-                        customizingFunctions.Add("multipleschemas", true);
-                        customizingFunctions.Add("merge", true);
+                        set.Add("assignedid", true);
+                        set.Add("joins", true);
+                        set.Add("aggs", true);
+                        set.Add("count", true);
+                        set.Add("distinct", true);
+                        set.Add("countdistinct", true);
+                        set.Add("orderby", true);
+                        set.Add("offset", true);
+                        set.Add("limit", true);
+                        set.Add("like", true);
+                        set.Add("groupby", true);
+                        set.Add("having", true);
+                        set.Add("groupbycollate", true);
+                        set.Add("groupbynorelation", true);
+                        set.Add("subqueries", true);
+                        set.Add("union", true);
+                        set.Add("unionall", true);
+                        set.Add("select", true);
+                        set.Add("insert", true);
+                        set.Add("update", true);
+                        set.Add("delete", true);
+                        set.Add("bulkinsert", true);
+                        set.Add("bulkupdate", true);
+                        set.Add("bulkdelete", true);
+                        set.Add("create", true);
+                        set.Add("alter", true);
+                        set.Add("drop", true);
+                        set.Add("multiplecats", true);
+                        set.Add("multipleschemas", true);
+                        set.Add("merge", true);
+                        customizingFunctions = set;
                     }
                     return customizingFunctions.ContainsKey(func.ToLower());
                 }
