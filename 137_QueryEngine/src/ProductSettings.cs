@@ -25,7 +25,7 @@ static internal string[] GetPropertyNames()
 string[] a = new string[128] {"accesskey", "allowloadlocalinfile", "allowlocalinfile", "allownormalizebitasbool", "allowreadonlycolumnsinupdate", "appendzerosuffixtodecimal", "booleanasbit", "booleancolumnsize", "cachecommandtimeout", "cachedbhaspoolingenabled", "cacheoptions", "cacheschema", "cachestatusconnection", "cachestatusprovider", "cachetransactionsize", "charset", "checkpromptmode", "class", "clientculture", "connectionlifetime", "connectonopen", "connecttimeout", "contentbidiformatstr", "convertdatetimetogmt", "culture", "customizeddefaultcatalogname", "customizeddefaultschemaname", "customizedlog", "database", "datestringformat", "datetimestringformat", "dbtable", "defaultcolumnsize", "defaultdecimalprecision", "defaultdecimalscale", "defaultlongvarcharcolumnsize", "defaulttimestampscale", "directquerylimit", "disabletelemetry", "driver", "driverconfigonly", "emptydatevalue", "enabledscripttypes", "enableexecspschemaonlyquery", "enableloosecriteriaevaluation", "enablemultipesyncs", "enablepowerbicriteriamodifier", "encalgo", "enciv", "enckey", "enckeylen", "excludeembeddedschemas", "executestoredprocforschema", "fetchsize", "hideconnectionstringinlog", "hidecustomerdatainexceptions", "hideproperties", "identifierquotestring", "ignoretypeerrors", "includesynonyms", "invariantdecimalstring", "jar", "jdbcdriverclassname", "jdbcurl", "logprefix", "maxkeycolumnsize", "maxprecision", "maxthreads", "metadatabidiformatstr", "minimumdatetime", "oauthencryptkey", "odadriverclass", "odajndiname", "odapassword", "odapropertyconfigid", "odaurl", "odauser", "oemkey", "pli", "poolidletimeout", "poolmaxsize", "poolminsize", "poolwaittime", "preferreddateformats", "preloaddatalocation", "prompt", "providerpermissions", "pwd", "query", "querycache", "region", "remarksreporting", "replaceinvaliddateswithnull", "replaceinvalidtypeswithnull", "replicateignoredeletederrors", "replicateinterval", "replicatestartdate", "reportmetadataexceptions", "returncatalog", "returnschema", "returnviewsastables", "rolearn", "schemacacheduration", "secretkey", "selectmethod", "setbigstringtryclob", "sqldbmsname", "sslcert", "supportaccesslinkedmode", "supportenhancedsql", "supportnativedatatype", "supportscatalogsintabledefinitions", "supportsschemasintabledefinitions", "testpooledconnection", "throwskeynotfound", "timestringformat", "transactionasbatch", "uid", "url", "usecacheinaccesslinkedmode", "usecolumnlabelascolumnname", "useconnectionpooling", "useec2roles", "useinternalsecurityapi", "useragent", "username", "userviewsschemaname", "validatestoredprocedureparameters"};
 return a;
 } // QueryEngine.ProductSettings.GetPropertyNames
-static private Dictionary<string, bool> reservedCommands;
+static private volatile Dictionary<string, bool> reservedCommands;
 static public readonly string[] SecretPropertyNames = new string[] {"FirewallPassword", "Password", "ProxyPassword"};
 static ProductSettings() {
 LocalizedMessages.SetLanguage("en");
@@ -33,19 +33,20 @@ LocalizedMessages.SetLanguage("en");
 static internal bool IsReservedCommand (string a)
 {
 if(reservedCommands == null) {
-reservedCommands = new Dictionary<string, bool>();
-reservedCommands.Add("assignedid", true);
-reservedCommands.Add("like", true);
-reservedCommands.Add("jsonextract", true);
-reservedCommands.Add("xmlextract", true);
-reservedCommands.Add("select", true);
-reservedCommands.Add("insert", true);
-reservedCommands.Add("update", true);
-reservedCommands.Add("delete", true);
-reservedCommands.Add("bulkinsert", true);
-reservedCommands.Add("bulkupdate", true);
-reservedCommands.Add("bulkdelete", true);
-reservedCommands.Add("count", true);
+Dictionary<string, bool> set = new Dictionary<string, bool>();
+set.Add("assignedid", true);
+set.Add("like", true);
+set.Add("jsonextract", true);
+set.Add("xmlextract", true);
+set.Add("select", true);
+set.Add("insert", true);
+set.Add("update", true);
+set.Add("delete", true);
+set.Add("bulkinsert", true);
+set.Add("bulkupdate", true);
+set.Add("bulkdelete", true);
+set.Add("count", true);
+reservedCommands = set;
 }
 return reservedCommands.ContainsKey(a.ToLower());
 } // QueryEngine.ProductSettings.IsReservedCommand
