@@ -11,7 +11,7 @@ namespace Archiving {
 		/// without naming the class.
 		/// </summary>
 		public static readonly Type ConnectionBuilderType = typeof(MySQLConnectionStringBuilder);
-		private static Dictionary<string, bool> supportedFeatures = null;
+		private static volatile Dictionary<string, bool> supportedFeatures = null;
 		private static object featureLock = new object();
 		public static readonly string BuildVersion, SchemaVersion, ReleaseVersion, VendorName, CompanyName, ProductName, ComponentVersion, DatabaseName, DriverDescription, DriverTitle, ServerType, Publisher, ConfigFileName;
 		public static readonly bool IsTrialBuild = false;
@@ -101,36 +101,37 @@ namespace Archiving {
 					// A second thread can block on the lock while the first fills the table. This
 					// check keeps it from rebuilding the table, where a duplicate Add would throw.
 					if (supportedFeatures == null) {
-						supportedFeatures = new Dictionary<string, bool>();
-						supportedFeatures.Add("assignedid", true);
-						supportedFeatures.Add("joins", true);
-						supportedFeatures.Add("aggs", true);
-						supportedFeatures.Add("count", true);
-						supportedFeatures.Add("distinct", true);
-						supportedFeatures.Add("countdistinct", true);
-						supportedFeatures.Add("orderby", true);
-						supportedFeatures.Add("offset", true);
-						supportedFeatures.Add("limit", true);
-						supportedFeatures.Add("like", true);
-						supportedFeatures.Add("groupby", true);
-						supportedFeatures.Add("having", true);
-						supportedFeatures.Add("groupbycollate", true);
-						supportedFeatures.Add("groupbynorelation", true);
-						supportedFeatures.Add("subqueries", true);
-						supportedFeatures.Add("union", true);
-						supportedFeatures.Add("unionall", true);
-						supportedFeatures.Add("select", true);
-						supportedFeatures.Add("insert", true);
-						supportedFeatures.Add("update", true);
-						supportedFeatures.Add("delete", true);
-						supportedFeatures.Add("merge", true);
-						supportedFeatures.Add("bulkinsert", true);
-						supportedFeatures.Add("bulkupdate", true);
-						supportedFeatures.Add("bulkdelete", true);
-						supportedFeatures.Add("create", true);
-						supportedFeatures.Add("alter", true);
-						supportedFeatures.Add("drop", true);
-						supportedFeatures.Add("multiplecats", true);
+						Dictionary<string, bool> set = new Dictionary<string, bool>();
+						set.Add("assignedid", true);
+						set.Add("joins", true);
+						set.Add("aggs", true);
+						set.Add("count", true);
+						set.Add("distinct", true);
+						set.Add("countdistinct", true);
+						set.Add("orderby", true);
+						set.Add("offset", true);
+						set.Add("limit", true);
+						set.Add("like", true);
+						set.Add("groupby", true);
+						set.Add("having", true);
+						set.Add("groupbycollate", true);
+						set.Add("groupbynorelation", true);
+						set.Add("subqueries", true);
+						set.Add("union", true);
+						set.Add("unionall", true);
+						set.Add("select", true);
+						set.Add("insert", true);
+						set.Add("update", true);
+						set.Add("delete", true);
+						set.Add("merge", true);
+						set.Add("bulkinsert", true);
+						set.Add("bulkupdate", true);
+						set.Add("bulkdelete", true);
+						set.Add("create", true);
+						set.Add("alter", true);
+						set.Add("drop", true);
+						set.Add("multiplecats", true);
+						supportedFeatures = set;
 					}
 				} finally {
 					// Monitor.Exit is called only when Enter actually took the lock, so an
