@@ -48,7 +48,7 @@ static class SharedProductMetadata
     return names;
   }
   
-  private static Dictionary<String, Boolean> reservedKeywords;
+  private static volatile Dictionary<String, Boolean> reservedKeywords;
   private static Object reservedKeywordsLock = new Object();
   
   /// <summary>
@@ -76,13 +76,14 @@ static class SharedProductMetadata
       // would throw on the duplicate key.
       if (reservedKeywords == null)
       {
-        reservedKeywords = new Dictionary<String, Boolean>();
-        reservedKeywords.Add("oauth", true);
-        reservedKeywords.Add("assignedid", true);
-        reservedKeywords.Add("select", true);
-        reservedKeywords.Add("insert", true);
-        reservedKeywords.Add("update", true);
-        reservedKeywords.Add("delete", true);
+        Dictionary<String, Boolean> set = new Dictionary<String, Boolean>();
+        set.Add("oauth", true);
+        set.Add("assignedid", true);
+        set.Add("select", true);
+        set.Add("insert", true);
+        set.Add("update", true);
+        set.Add("delete", true);
+        reservedKeywords = set;
       }
       
       return reservedKeywords.ContainsKey(name.ToLower());
