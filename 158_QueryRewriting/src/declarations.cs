@@ -48,7 +48,7 @@ namespace QueryRewriting {
         public static readonly bool EnableDiagnostics;
         public static readonly int NotFoundIndex;
         public static readonly System.Type ConnectionBuilderType;
-        private static System.Collections.Generic.Dictionary<string, bool> reservedKeywords;
+        private static volatile System.Collections.Generic.Dictionary<string, bool> reservedKeywords;
         private static object syncRoot;
         public static readonly string[] SensitiveKeys;
         /// <summary>
@@ -249,15 +249,16 @@ namespace QueryRewriting {
                     if (k) {
                         // This is a fresh, empty dictionary, so no key can be a duplicate. Add
                         // throws on a duplicate key, so this list must keep every word distinct.
-                        ProductInfo.reservedKeywords = new System.Collections.Generic.Dictionary<string, bool>();
-                        (ProductInfo.reservedKeywords).Add("assignedid", true);
-                        (ProductInfo.reservedKeywords).Add("orderby", true);
-                        (ProductInfo.reservedKeywords).Add("limit", true);
-                        (ProductInfo.reservedKeywords).Add("like", true);
-                        (ProductInfo.reservedKeywords).Add("select", true);
-                        (ProductInfo.reservedKeywords).Add("insert", true);
-                        (ProductInfo.reservedKeywords).Add("update", true);
-                        (ProductInfo.reservedKeywords).Add("delete", true);
+                        System.Collections.Generic.Dictionary<string, bool> set = new System.Collections.Generic.Dictionary<string, bool>();
+                        set.Add("assignedid", true);
+                        set.Add("orderby", true);
+                        set.Add("limit", true);
+                        set.Add("like", true);
+                        set.Add("select", true);
+                        set.Add("insert", true);
+                        set.Add("update", true);
+                        set.Add("delete", true);
+                        ProductInfo.reservedKeywords = set;
                     }
                     d = (ProductInfo.reservedKeywords).ContainsKey((a).ToLower());
                 } finally {
