@@ -203,20 +203,21 @@ namespace App.Interop
           {
             // Only the keys matter to the lookup; every value is true. The names repeat the comma
             // list in DriverMetadata.GetFeatureList, so both must change together.
-            keywordSupportMap = new Dictionary<string, bool>();
-            keywordSupportMap.Add("oauth", true);
-            keywordSupportMap.Add("assignedid", true);
-            keywordSupportMap.Add("like", true);
-            keywordSupportMap.Add("select", true);
-            keywordSupportMap.Add("insert", true);
-            keywordSupportMap.Add("update", true);
-            keywordSupportMap.Add("delete", true);
-            keywordSupportMap.Add("bulkinsert", true);
-            keywordSupportMap.Add("bulkupdate", true);
-            keywordSupportMap.Add("bulkdelete", true);
-            keywordSupportMap.Add("limit", true);
-            keywordSupportMap.Add("offset", true);
-            keywordSupportMap.Add("orderby", true);
+            Dictionary<string, bool> set = new Dictionary<string, bool>();
+            set.Add("oauth", true);
+            set.Add("assignedid", true);
+            set.Add("like", true);
+            set.Add("select", true);
+            set.Add("insert", true);
+            set.Add("update", true);
+            set.Add("delete", true);
+            set.Add("bulkinsert", true);
+            set.Add("bulkupdate", true);
+            set.Add("bulkdelete", true);
+            set.Add("limit", true);
+            set.Add("offset", true);
+            set.Add("orderby", true);
+            keywordSupportMap = set;
           }
         }
       }
@@ -245,7 +246,7 @@ namespace App.Interop
       }
     }
 
-    private static Dictionary<string, bool> keywordSupportMap;
+    private static volatile Dictionary<string, bool> keywordSupportMap;
     private static readonly object keywordSupportMapLock = new object();
   }
 }
