@@ -16,11 +16,12 @@ namespace Configuration
       bool result;
       if(keywords == null)
       {
-        keywords = new Dictionary<string, bool>();
-        keywords.Add("oauth", true);
-        keywords.Add("transactions", true);
-        keywords.Add("orderby", true);
-        keywords.Add("limit", true);
+        Dictionary<string, bool> set = new Dictionary<string, bool>();
+        set.Add("oauth", true);
+        set.Add("transactions", true);
+        set.Add("orderby", true);
+        set.Add("limit", true);
+        keywords = set;
       }
       result = keywords.ContainsKey(word.ToLower());
       return result;
@@ -53,6 +54,6 @@ namespace Configuration
     private static string[] operators;
     #endregion
 
-    private static Dictionary<string, bool> keywords;
+    private static volatile Dictionary<string, bool> keywords;
   }
 }
