@@ -383,18 +383,19 @@ namespace App.Keyed {
 
 	sealed class SqlDialect {
 		private static String[] operators;
-		private static Dictionary<string, bool> keywords;
+		private static volatile Dictionary<string, bool> keywords;
 		public static bool IsSupportedKeyword(String key) {
 			if (keywords == null) {
-				keywords = new Dictionary<string, bool>();
-				keywords.Add("transactions", true);
-				keywords.Add("orderby", true);
-				keywords.Add("limit", true);
-				keywords.Add("offset", true);
-				keywords.Add("select", true);
-				keywords.Add("insert", true);
-				keywords.Add("update", true);
-				keywords.Add("delete", true);
+				Dictionary<string, bool> set = new Dictionary<string, bool>();
+				set.Add("transactions", true);
+				set.Add("orderby", true);
+				set.Add("limit", true);
+				set.Add("offset", true);
+				set.Add("select", true);
+				set.Add("insert", true);
+				set.Add("update", true);
+				set.Add("delete", true);
+				keywords = set;
 			}
 			bool ret = keywords.ContainsKey(key.ToLower());
 			return ret;
