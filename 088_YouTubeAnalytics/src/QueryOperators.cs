@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace YouTubeAnalytics {
 	internal sealed class QueryOperators {
 		private static string[] operators;
-		private static Dictionary<string, bool> pushdownKeywords;
+		private static volatile Dictionary<string, bool> pushdownKeywords;
 
 		/// <summary>
 		/// Compares in lower case, so "OrderBy" and "ORDERBY" both match. A null argument throws.
@@ -14,11 +14,12 @@ namespace YouTubeAnalytics {
 			// Lazy initialisation is not synchronised; two threads arriving at once could both
 			// build the dictionary.
 			if (pushdownKeywords == null) {
-				pushdownKeywords = new Dictionary<string, bool>();
-				pushdownKeywords.Add("oauth", true);
-				pushdownKeywords.Add("transactions", true);
-				pushdownKeywords.Add("orderby", true);
-				pushdownKeywords.Add("limit", true);
+				Dictionary<string, bool> set = new Dictionary<string, bool>();
+				set.Add("oauth", true);
+				set.Add("transactions", true);
+				set.Add("orderby", true);
+				set.Add("limit", true);
+				pushdownKeywords = set;
 			}
 			return pushdownKeywords.ContainsKey(s.ToLower());
 		}
