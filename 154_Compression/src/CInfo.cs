@@ -481,7 +481,7 @@ namespace Compression {
 		public static readonly bool IsTrialBuild = false;
 		public static readonly int LicenseStatusCode = -1;
 		public static readonly System.Type ConnectionStringBuilderType = typeof (ZenraRa.AzureADConnectionStringBuilder);
-		private static System.Collections.Generic.Dictionary<string,bool> reservedKeywords = null;
+		private static volatile System.Collections.Generic.Dictionary<string,bool> reservedKeywords = null;
 		private static object reservedKeywordsLock = new object();
 		public static readonly string[] SecretPropertyNames = new string[9]{ "FirewallPassword", "OAuthAccessToken", "OAuthClientSecret", "OAuthJWTCert", "OAuthJWTCertPassword", "OAuthRefreshToken", "OAuthVerifier", "ProxyPassword", "SSLServerCert" };
 
@@ -499,15 +499,16 @@ namespace Compression {
 				lock (reservedKeywordsLock) {
 					if(reservedKeywords != null) {return reservedKeywords.ContainsKey(name.ToLower());}
 					if(reservedKeywords == null) {
-						reservedKeywords = new System.Collections.Generic.Dictionary<string,bool>();
-						reservedKeywords.Add("oauth",true);
-						reservedKeywords.Add("count",true);
-						reservedKeywords.Add("limit",true);
-						reservedKeywords.Add("like",true);
-						reservedKeywords.Add("select",true);
-						reservedKeywords.Add("insert",true);
-						reservedKeywords.Add("update",true);
-						reservedKeywords.Add("delete",true);
+						System.Collections.Generic.Dictionary<string,bool> set = new System.Collections.Generic.Dictionary<string,bool>();
+						set.Add("oauth",true);
+						set.Add("count",true);
+						set.Add("limit",true);
+						set.Add("like",true);
+						set.Add("select",true);
+						set.Add("insert",true);
+						set.Add("update",true);
+						set.Add("delete",true);
+						reservedKeywords = set;
 					}
 					return reservedKeywords.ContainsKey(name.ToLower());
 				}
