@@ -22,7 +22,7 @@ namespace ApiScript.Translation
 		public static readonly bool UseLegacyMode;
 		public static readonly int NoIndex;
 		public static readonly Type ConnectionBuilderType;
-		private static Dictionary<string, bool> supportedOperations;
+		private static volatile Dictionary<string, bool> supportedOperations;
 		private static object syncRoot;
 		public static readonly string[] SecureKeywords;
 		/// <summary>
@@ -236,31 +236,32 @@ namespace ApiScript.Translation
 				{
 					// Add throws on a duplicate key, so each operation name may appear only once
 					// in this list.
-					supportedOperations = new Dictionary<string, bool>();
-					supportedOperations.Add(@"bulkupdate", true);
-					supportedOperations.Add(@"bulkdelete", true);
-					supportedOperations.Add(@"bulkinsert", true);
-					supportedOperations.Add(@"bulkupsert", true);
-					supportedOperations.Add(@"innerjoins", true);
-					supportedOperations.Add(@"aggs", true);
-					supportedOperations.Add(@"count", true);
-					supportedOperations.Add(@"distinct", true);
-					supportedOperations.Add(@"countdistinct", true);
-					supportedOperations.Add(@"orderby", true);
-					supportedOperations.Add(@"offset", true);
-					supportedOperations.Add(@"limit", true);
-					supportedOperations.Add(@"like", true);
-					supportedOperations.Add(@"groupby", true);
-					supportedOperations.Add(@"having", true);
-					supportedOperations.Add(@"jsonextract", true);
-					supportedOperations.Add(@"xmlextract", true);
-					supportedOperations.Add(@"select", true);
-					supportedOperations.Add(@"insert", true);
-					supportedOperations.Add(@"update", true);
-					supportedOperations.Add(@"delete", true);
-					supportedOperations.Add(@"drop", true);
-					supportedOperations.Add(@"create", true);
-					supportedOperations.Add(@"multipleschemas", true);
+					Dictionary<string, bool> set = new Dictionary<string, bool>();
+					set.Add(@"bulkupdate", true);
+					set.Add(@"bulkdelete", true);
+					set.Add(@"bulkinsert", true);
+					set.Add(@"bulkupsert", true);
+					set.Add(@"innerjoins", true);
+					set.Add(@"aggs", true);
+					set.Add(@"count", true);
+					set.Add(@"distinct", true);
+					set.Add(@"countdistinct", true);
+					set.Add(@"orderby", true);
+					set.Add(@"offset", true);
+					set.Add(@"limit", true);
+					set.Add(@"like", true);
+					set.Add(@"groupby", true);
+					set.Add(@"having", true);
+					set.Add(@"jsonextract", true);
+					set.Add(@"xmlextract", true);
+					set.Add(@"select", true);
+					set.Add(@"insert", true);
+					set.Add(@"update", true);
+					set.Add(@"delete", true);
+					set.Add(@"drop", true);
+					set.Add(@"create", true);
+					set.Add(@"multipleschemas", true);
+					supportedOperations = set;
 				}
 				return supportedOperations.ContainsKey(operation.ToLower());
 			}
