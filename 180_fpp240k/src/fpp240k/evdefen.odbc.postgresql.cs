@@ -43,7 +43,7 @@ namespace fpp240k {
 
     public static readonly System.Type od = typeof(PostgreSQLConnectionStringBuilder);
 
-    private static System.Collections.Generic.Dictionary<string, bool> supportedFeatures = null;
+    private static volatile System.Collections.Generic.Dictionary<string, bool> supportedFeatures = null;
 
     private static object featuresLock = new object();
 
@@ -87,32 +87,33 @@ namespace fpp240k {
           // Keep this set identical to the comma-separated list in LK.r(), which describes the
           // same features.
           if (supportedFeatures == null) {
-            supportedFeatures = new System.Collections.Generic.Dictionary<string, bool>();
-            supportedFeatures.Add("oauth", true);
-            supportedFeatures.Add("joinsfull", true);
-            supportedFeatures.Add("aggs", true);
-            supportedFeatures.Add("count", true);
-            supportedFeatures.Add("orderby", true);
-            supportedFeatures.Add("limit", true);
-            supportedFeatures.Add("like", true);
-            supportedFeatures.Add("groupby", true);
-            supportedFeatures.Add("groupbynorelation", true);
-            supportedFeatures.Add("subqueriesfull", true);
-            supportedFeatures.Add("having", true);
-            supportedFeatures.Add("bulkinsert", true);
-            supportedFeatures.Add("bulkupdate", true);
-            supportedFeatures.Add("bulkdelete", true);
-            supportedFeatures.Add("select", true);
-            supportedFeatures.Add("insert", true);
-            supportedFeatures.Add("update", true);
-            supportedFeatures.Add("delete", true);
-            supportedFeatures.Add("merge", true);
-            supportedFeatures.Add("create", true);
-            supportedFeatures.Add("alter", true);
-            supportedFeatures.Add("drop", true);
-            supportedFeatures.Add("multistatements", true);
-            supportedFeatures.Add("multiplecats", true);
-            supportedFeatures.Add("multipleschemas", true);
+            System.Collections.Generic.Dictionary<string, bool> set = new System.Collections.Generic.Dictionary<string, bool>();
+            set.Add("oauth", true);
+            set.Add("joinsfull", true);
+            set.Add("aggs", true);
+            set.Add("count", true);
+            set.Add("orderby", true);
+            set.Add("limit", true);
+            set.Add("like", true);
+            set.Add("groupby", true);
+            set.Add("groupbynorelation", true);
+            set.Add("subqueriesfull", true);
+            set.Add("having", true);
+            set.Add("bulkinsert", true);
+            set.Add("bulkupdate", true);
+            set.Add("bulkdelete", true);
+            set.Add("select", true);
+            set.Add("insert", true);
+            set.Add("update", true);
+            set.Add("delete", true);
+            set.Add("merge", true);
+            set.Add("create", true);
+            set.Add("alter", true);
+            set.Add("drop", true);
+            set.Add("multistatements", true);
+            set.Add("multiplecats", true);
+            set.Add("multipleschemas", true);
+            supportedFeatures = set;
           }
 
           return supportedFeatures.ContainsKey(a.ToLower());
