@@ -24,7 +24,7 @@ namespace App.ConnectionMetadata {
     public static readonly bool IsDebugBuild = false;
     public static readonly int DefaultIndex = -1;
     public static readonly Type BuilderType = typeof(ZenraRa.SAPGatewayConnectionStringBuilder);
-    private static Dictionary<string, bool> commandKeywords;
+    private static volatile Dictionary<string, bool> commandKeywords;
     private static object syncRoot = new object();
 
     /// <summary>
@@ -194,18 +194,19 @@ namespace App.ConnectionMetadata {
           if (commandKeywords == null) {
             // Each keyword goes in once; a duplicate Add would throw ArgumentException and leave
             // the table half-filled.
-            commandKeywords = new Dictionary<string, bool>();
-            commandKeywords.Add("select", true);
-            commandKeywords.Add("insert", true);
-            commandKeywords.Add("update", true);
-            commandKeywords.Add("delete", true);
-            commandKeywords.Add("bulkinsert", true);
-            commandKeywords.Add("bulkupdate", true);
-            commandKeywords.Add("bulkdelete", true);
-            commandKeywords.Add("orderby", true);
-            commandKeywords.Add("count", true);
-            commandKeywords.Add("offset", true);
-            commandKeywords.Add("limit", true);
+            Dictionary<string, bool> set = new Dictionary<string, bool>();
+            set.Add("select", true);
+            set.Add("insert", true);
+            set.Add("update", true);
+            set.Add("delete", true);
+            set.Add("bulkinsert", true);
+            set.Add("bulkupdate", true);
+            set.Add("bulkdelete", true);
+            set.Add("orderby", true);
+            set.Add("count", true);
+            set.Add("offset", true);
+            set.Add("limit", true);
+            commandKeywords = set;
           }
           result = commandKeywords.ContainsKey(keyword.ToLower());
         } finally {
