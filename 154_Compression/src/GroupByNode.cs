@@ -292,7 +292,7 @@ namespace Compression
 							// are replayed first, and offset moves past that partition's count.
 							if (!emit && buffer.bC() > 0)
 							{
-								ProcessRows(true, null, buffer, buffer, 0, buffer.bC(), levels, null, state);
+								ProcessRows(true, null, buffer, buffer, 0, buffer.bC(), SliceLevels(levels, position - buffer.bC(), buffer.bC()), null, state);
 								buffer.Clear();
 								offset += groupCount;
 							}
@@ -346,10 +346,23 @@ namespace Compression
 				{
 					// Flushes the last buffered partition, which no partition change has
 					// triggered.
-					ProcessRows(true, null, buffer, buffer, 0, buffer.bC(), levels, null, state);
+					ProcessRows(true, null, buffer, buffer, 0, buffer.bC(), SliceLevels(levels, position - buffer.bC(), buffer.bC()), null, state);
 				}
 			}
 			return output;
+		}
+
+		/// <summary>
+		/// Copies the recorded levels of one partition, starting at the given index.
+		/// </summary>
+		private static ItemList<int> SliceLevels(ItemList<int> levels, int start, int count)
+		{
+			ItemList<int> slice = new ItemList<int>();
+			for (int i = 0; i < count; i++)
+			{
+				slice.Add(levels.pM(start + i));
+			}
+			return slice;
 		}
 
 		public bool IsSupportedName()
