@@ -310,7 +310,7 @@ namespace fn240G
 						{
 							if (!flag && mklf2.SC() > 0)
 							{
-								this.RankRows(true, null, mklf2, mklf2, 0, mklf2.SC(), ith1, null, mcb);
+								this.RankRows(true, null, mklf2, mklf2, 0, mklf2.SC(), MSq.SliceRanks(ith1, num1 - mklf2.SC(), mklf2.SC()), null, mcb);
 								mklf2.Clear();
 								// Moves the row offset past the partition just finished.
 								i1 = i1 + num;
@@ -366,10 +366,23 @@ namespace fn240G
 				}
 				else
 				{
-					this.RankRows(true, null, mklf2, mklf2, 0, mklf2.SC(), ith1, null, mcb);
+					this.RankRows(true, null, mklf2, mklf2, 0, mklf2.SC(), MSq.SliceRanks(ith1, num1 - mklf2.SC(), mklf2.SC()), null, mcb);
 				}
 			}
 			return ith;
+		}
+
+		/// <summary>
+		/// Copies the recorded comparison results of one partition, starting at the given index.
+		/// </summary>
+		private static iTH<int> SliceRanks(iTH<int> ith1, int start, int count)
+		{
+			iTH<int> slice = new iTH<int>();
+			for (int i = 0; i < count; i++)
+			{
+				slice.Add(ith1.IX(start + i));
+			}
+			return slice;
 		}
 
 		/// <summary>
