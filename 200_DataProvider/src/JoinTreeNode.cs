@@ -252,7 +252,7 @@ namespace DataProvider {
                         IChildCollection first = groupMap.Find(groupKey);
                         if (first != groupFirst) {
                             if (!write && buffer.Length() > 0) {
-                                WriteGroups(true, null, buffer, buffer, 0, buffer.Length(), comparisons, null, context);
+                                WriteGroups(true, null, buffer, buffer, 0, buffer.Length(), SliceComparisons(comparisons, index - buffer.Length(), buffer.Length()), null, context);
                                 buffer.Clear();
 
                                 // the records in the buffer belong to the preceding grouping and were counted too
@@ -300,9 +300,18 @@ namespace DataProvider {
 
             if (current != null) {
                 if (write) { Unwrap(current); }
-                else { WriteGroups(true, null, buffer, buffer, 0, buffer.Length(), comparisons, null, context); }
+                else { WriteGroups(true, null, buffer, buffer, 0, buffer.Length(), SliceComparisons(comparisons, comparisons.Length() - buffer.Length(), buffer.Length()), null, context); }
             }
             return output;
+        }
+
+        /// <summary>
+        /// Copies the recorded comparisons of one group, starting at the given index.
+        /// </summary>
+        private static RecordList2<int> SliceComparisons(RecordList2<int> comparisons, int start, int count) {
+            RecordList2<int> slice = new RecordList2<int>();
+            for (int i = 0; i < count; i++) { slice.Add(comparisons.GetAt(start + i)); }
+            return slice;
         }
 
         public bool HasMatch() {
