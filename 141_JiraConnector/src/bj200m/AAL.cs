@@ -216,12 +216,16 @@ namespace bj200m
         leftFilters = new geB<AAh>();
         leftHandled = false;
         rightHandled = false;
-        // Only AND is split. For any other logical operator both sides count as not handled.
+        // Only AND is split. Any other logical operator is recorded whole for local evaluation.
         skip = !(logicalOperator == gSe.And);
         if (!skip)
         {
           leftHandled = yz(binary.P(), leftFilters, negated);
           rightHandled = yz(binary.e(), filters, negated);
+        }
+        else
+        {
+          cve.Add(new Aem(expression, gLB.Unsupported));
         }
         result = !rightHandled ? false : leftHandled;
       }
