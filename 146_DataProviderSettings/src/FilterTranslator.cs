@@ -277,8 +277,8 @@ namespace DataProviderSettings
             g = (LogicalExpression) (object) a;
             k = g.i();
             l = new RowList<FilterValue>();
-            // Only AND is translated; any other logical operator leaves both flags false, so the
-            // node is reported as unsupported.
+            // Only AND is translated; any other logical operator leaves both flags false and the
+            // node is recorded as unsupported.
             m = false;
             o = false;
             ac = !(k == LogicalOperator.And);
@@ -288,6 +288,10 @@ namespace DataProviderSettings
                // caller's list.
                m = TranslateNode(g.T(), l, e);
                o = TranslateNode(g.y(), b, e);
+            }
+            else
+            {
+               Errors.Add(new UnsupportedExpression(a, ErrorCode.Unsupported));
             }
             ab = !o ? false : m;
          }
