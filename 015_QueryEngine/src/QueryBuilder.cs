@@ -301,8 +301,8 @@ namespace QueryEngine
         // Main loop to parse all conditions
         public virtual bool ApplyCondition(ITerm term, ValueList<QueryParameter> conditions, bool negated)
         {
-            // Only AND pairs are decomposed; any other operator returns false without adding a
-            // Failure entry.
+            // Only AND pairs are decomposed; any other operator is added whole as a Failure entry
+            // and returns false.
             if (term is IPairTerm)
             {
                 IPairTerm geq = (IPairTerm)term;
@@ -317,6 +317,10 @@ namespace QueryEngine
                     // succeed.
                     bLhs = ApplyCondition(geq.GetLeft(), leftList, negated);
                     bRhs = ApplyCondition(geq.GetRight(), conditions, negated);
+                }
+                else
+                {
+                    Failures.Add(new PendingFilter(term, global::QueryEngine.Level.KonotoriOdataDecompositionError));
                 }
                 return bRhs && bLhs;
             }
