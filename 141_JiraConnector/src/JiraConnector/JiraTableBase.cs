@@ -101,7 +101,7 @@ namespace JiraConnector
 			//setup relative Url of Tables
 			if (base.SearchBuilder != null)
 			{
-				base.BaseUrl = Settings.Get("url") + GetApiPath(TableName);
+				base.BaseUrl = UsesOAuth ? base.BaseUrl : Settings.Get("url") + GetApiPath(TableName);
 				IsCloudInstance = ConnectionStringParser.ToBool(Settings.Get("IsCloudInstance"), false);
 				((JqlSearchBuilder)base.SearchBuilder).UsesCursorPaging = IsCloudInstance;
 
