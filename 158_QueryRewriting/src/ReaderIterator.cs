@@ -270,9 +270,8 @@ namespace QueryRewriting
                 while (counterKeys.cb())
                 {
                     string entryKey = (String)counterKeys.cI();
-                    // Counters are keyed by connection alone, so this test looks for a key that
-                    // ends in a colon.
-                    if (entryKey.StartsWith(connection + ":"))
+                    // Counters are keyed by connection alone, so only that exact key matches.
+                    if (entryKey == connection)
                     {
                         ConnectionCounter counter = counters.t(entryKey);
                         counter.r();
