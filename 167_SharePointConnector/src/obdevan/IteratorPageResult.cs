@@ -47,6 +47,8 @@ namespace obdevan
 		{
 			// This can block for up to two minutes when the scope's readers are all in use.
 			slot = AcquireSlot(l, scopeKey);
+			try
+			{
 			KW query = null;
 			UJY queryInputs = null;
 			if (c is string)
@@ -82,6 +84,12 @@ namespace obdevan
 				{
 					reader.l((gOm)handler);
 				}
+			}
+			}
+			catch
+			{
+				ReleaseSlot(l, scopeKey, slot);
+				throw;
 			}
 		}
 
