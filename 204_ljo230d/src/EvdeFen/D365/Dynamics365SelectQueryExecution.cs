@@ -39,6 +39,7 @@ namespace EvdeFen.D365 {
       // Must run before the iterator is built, because the acquired page key is passed to it as
       // "iterator@key". This may block for up to two minutes.
       pageId = AcquirePage(ProviderConfig, cacheKey_);
+      try {
 
       EvdeFen.Cluster.QueryPlan queryPlan = null;
       EvdeFen.Collections.Map additionalProps = null;
@@ -68,6 +69,11 @@ namespace EvdeFen.D365 {
         if (execPlan is EvdeFen.Cluster.Processor) {
           it.Throttler((EvdeFen.Cluster.Processor)execPlan);
         }
+      }
+      }
+      catch {
+        ReleasePage(ProviderConfig, cacheKey_, pageId);
+        throw;
       }
     }
 
@@ -214,12 +220,11 @@ namespace EvdeFen.D365 {
         }
       }
       lock(userConnectionIterators_) {
-        // The storage table is keyed by the bare clientId, so this prefix test only matches keys
-        // that themselves contain "clientId:".
+        // The storage table is keyed by the bare clientId, so only that exact key matches.
         IEnumerator en = new ArrayList(userConnectionIterators_.Keys).GetEnumerator();
         while(en.MoveNext()) {
           string key = (string)en.Current;
-          if (key.StartsWith(clientId + ":")) {
+          if (key == clientId) {
             InternalIteratorStorage storage = (InternalIteratorStorage)userConnectionIterators_[key];
             storage.Clear();
           }
