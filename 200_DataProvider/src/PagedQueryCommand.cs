@@ -50,9 +50,10 @@ namespace DataProvider {
     /// </summary>
     public override void ExecuteWithRetry() {
 
-      // A slot is acquired here and released only in ExecuteQueryWithRetry, so each execute must
-      // be followed by one query call or the semaphore count is lost.
+      // A slot is acquired here and released in ExecuteQueryWithRetry, or here if this fails, so
+      // each successful execute must be followed by one query call or the semaphore count is lost.
       pageDataId = AcquirePage(logger, pageResult);
+      try {
 
       ScriptLocation collect = null;
 
@@ -85,6 +86,11 @@ namespace DataProvider {
         if (pageOpener is IIndexResetter) {
           nextQuery.H((IIndexResetter) pageOpener);
         }
+      }
+      }
+      catch {
+        ReleasePage(logger, pageResult, pageDataId);
+        throw;
       }
     }
 
@@ -279,7 +285,7 @@ namespace DataProvider {
         ConnectionStringEnumerator enumerator = Iterators.Y();
         while (enumerator.ie()) {
           string ownerIdentifier = (string)enumerator.ib();
-          if (ownerIdentifier.StartsWith(userConnection + ":")) {
+          if (ownerIdentifier == userConnection) {
             IteratorSlotTable bh = Iterators.j(ownerIdentifier);
             bh.Reset();
           }
