@@ -50,6 +50,8 @@ namespace QueryEngine
             // Acquire comes first because it can block for up to two minutes or throw; if it
             // throws, no slot is held and nothing needs releasing.
             this.itNb = AcquireIterator((IConnectionContext)this.context, this.key);
+            try
+            {
             ExtensionColumnRow request = null;
             ConnectionParams param = null;
             if (this.argument is string)
@@ -89,6 +91,12 @@ namespace QueryEngine
                 {
                     this.reader.Attach((IIndexSetter)this.visitor);
                 }
+            }
+            }
+            catch
+            {
+                ReleaseIterator((IConnectionContext)this.context, this.key, this.itNb);
+                throw;
             }
         }
 
@@ -279,7 +287,7 @@ namespace QueryEngine
                 while (node.MoveNext())
                 {
                     String key = (String)node.GetValue();
-                    if (key.StartsWith(connectionName + ":"))
+                    if (key == connectionName)
                     {
                         IteratorSlots iterators = connectionIterators.Get(key);
                         iterators.Reset();
