@@ -1099,10 +1099,12 @@ namespace DataProviderSettings
 		}
 		public override void Execute()
 		{
-			// The semaphore taken here is released only in the finally block of ReadRows. Every
-			// Execute must therefore be followed by exactly one ReadRows, or the slot and the
-			// permit stay held.
+			// The semaphore taken here is released in the finally block of ReadRows, or here if
+			// Execute fails. Every successful Execute must therefore be followed by exactly one
+			// ReadRows, or the slot and the permit stay held.
 			this.semaphoreIndex = PagedReader.AcquireIterator(this.logger, this.tableName);
+			try
+			{
 			DM document = null;
 			ConfigSection args = null;
 			if (this.source is string)
@@ -1138,6 +1140,12 @@ namespace DataProviderSettings
 				{
 					this.pageIterator.h((vov)this.pageOptions);
 				}
+			}
+			}
+			catch
+			{
+				PagedReader.ReleaseIterator(this.logger, this.tableName, this.semaphoreIndex);
+				throw;
 			}
 		}
 		public override RowList<IValueTree> ReadRows()
@@ -1307,7 +1315,7 @@ namespace DataProviderSettings
 				while (keys.wV())
 				{
 					string key = (string)keys.wj();
-					if (key.StartsWith(userConnection + ":"))
+					if (key == userConnection)
 					{
 						IteratorSlots slots = PagedReader.resourceMap.L(key);
 						slots.Reset();
