@@ -36,6 +36,8 @@ namespace QueryEngine
             // This can block for up to two minutes, and it happens before the source is resolved,
             // so a command that ends up with no iterator still holds a slot until GetResults runs.
             slot = AcquirePage((AdapterOptions)connection, sessionName);
+            try
+            {
             SourceLocation location = null;
             HeaderCollection headers = null;
             // A string source is treated as a file path; any other source only gets a location if
@@ -91,6 +93,12 @@ namespace QueryEngine
             if (!flag)
             {
                 iterator.SetStateListener((IDelayable)notifier);
+            }
+            }
+            catch
+            {
+                ReleasePage((AdapterOptions)connection, sessionName, slot);
+                throw;
             }
         }
 
@@ -375,7 +383,7 @@ namespace QueryEngine
                 while (keys2.UK())
                 {
                     var text2 = (string)keys2.UH();
-                    var flag6 = !text2.StartsWith(str + ":");
+                    var flag6 = text2 != str;
                     if (!flag6)
                     {
                         slotTable = slotTables.GetItem(text2);
