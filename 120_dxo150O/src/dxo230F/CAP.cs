@@ -129,26 +129,26 @@ internal class CAP {
 	}
 
 	///<summary>
-	///Rounds towards negative infinity, regardless of precision.
+	///Truncates towards zero, regardless of precision.
 	///</summary>
 	public static double D(int precision, double n) {
 		double d;
 		double result;
 		 bool flag = 0 == precision;
 		 if (flag) {
-			 result = Math.Floor(n);
+			 result = Math.Truncate(n);
 		 }
 		 else {
 			 flag = precision > 0;
 		 if (flag) {
 			 d = Math.Pow(10, precision);
-			 // Floor, not truncation. For example, D(1, -1.25) gives Floor(-12.5) / 10 = -1.3.
-			 result = Math.Floor(n * d) / d;
+			 // Truncation toward zero. For example, D(1, -1.25) gives Truncate(-12.5) / 10 = -1.2.
+			 result = Math.Truncate(n * d) / d;
 		 }
 		 else {
 			 d = Math.Pow(10, System.Math.Abs(precision));
-			 // For example, D(-1, 57) gives Floor(5.7) * 10 = 50.
-			 result = Math.Floor(n / d) * d;
+			 // For example, D(-1, 57) gives Truncate(5.7) * 10 = 50.
+			 result = Math.Truncate(n / d) * d;
 		 }
 		 }
 		 return result;
