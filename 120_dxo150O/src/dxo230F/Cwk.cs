@@ -69,8 +69,7 @@ internal class Cwk : dxo230F.CyP, dxo230F.CyF {
 		 rounded = dxo230F.CAP.O(decimals, val[0]);
 		 flag = !truncate;
 		 if (!flag) {
-			 // A nonzero function argument truncates by flooring, so negative values move away
-			 // from zero.
+			 // A nonzero function argument truncates toward zero.
 			 rounded = dxo230F.CAP.D(length[0], rounded);
 		 }
 		 else {
