@@ -310,21 +310,20 @@ internal class Util
     }
 
     /// <summary>
-    /// Truncates toward negative infinity rather than toward zero. With digits 1, -1.25 gives -1.3;
-    /// with digits -1, 57 gives 50.
+    /// Truncates toward zero. With digits 1, -1.25 gives -1.2; with digits -1, 57 gives 50.
     /// </summary>
     public static double Floor(int digits, double value)
     {
         double factor;
         double floored;
         if (digits == 0){
-            floored = Math.Floor(value);
+            floored = Math.Truncate(value);
         }else if (digits > 0){
             factor = Math.Pow(10, digits);
-            floored = Math.Floor(value * factor) / factor;
+            floored = Math.Truncate(value * factor) / factor;
         }else{
             factor = Math.Pow(10, Math.Abs(digits));
-            floored = Math.Floor(value / factor) * factor;
+            floored = Math.Truncate(value / factor) * factor;
         }
         return floored;
     }
@@ -948,8 +947,8 @@ internal class Round : SqlFormatter, RSBFormatter
         // Rounds first to the precision the input was written with, and only then to the requested
         // length. For "2.5" this step keeps 2.5.
         num = Util.Round(digits, theArgs[0]);
-        // Any nonzero third argument truncates toward negative infinity through Util.Floor instead
-        // of rounding half away from zero.
+        // Any nonzero third argument truncates toward zero through Util.Floor instead of rounding
+        // half away from zero.
         if (function){
             num = Util.Floor(ints[0], num);
         }else{
