@@ -280,21 +280,21 @@ namespace fn240G {
         }
 
         /// <summary>
-        /// Math.Floor goes toward negative infinity, not toward zero. For example, digits 1 and
-        /// -1.55 gives floor(-15.5) = -16, so the result is -1.6.
+        /// Math.Truncate goes toward zero. For example, digits 1 and -1.55 gives truncate(-15.5) =
+        /// -15, so the result is -1.5.
         /// </summary>
         public static double FloorTo(int digits, double value) {
             double truncated;
             if ((0 == digits)) {
-                truncated = Math.Floor(value);
+                truncated = Math.Truncate(value);
             } else {
                 double factor;
                 if ((0 < digits)) {
                     factor = Math.Pow(10D, ((double) digits));
-                    truncated = ( Math.Floor(( value * factor )) / factor );
+                    truncated = ( Math.Truncate(( value * factor )) / factor );
                 } else {
                     factor = Math.Pow(10D, ((double) Math.Abs(digits)));
-                    truncated = ( Math.Floor(( value / factor )) * factor );
+                    truncated = ( Math.Truncate(( value / factor )) * factor );
                 }
             }
             return truncated;
@@ -810,8 +810,7 @@ namespace fn240G {
             // The value is first rounded to the scale of its own text, then to the requested
             // length. This keeps binary noise from the parse out of the second step.
             double rounded = SqlMathHelper.RoundTo(decimals, value[0]);
-            // A non-zero third argument truncates instead of rounding, using floor toward negative
-            // infinity.
+            // A non-zero third argument truncates toward zero instead of rounding.
             if ((truncate)) {
                 rounded = SqlMathHelper.FloorTo(length[0], rounded);
             } else {
