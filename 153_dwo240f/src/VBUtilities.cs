@@ -487,7 +487,7 @@ internal class PatIndex : SqlFormatter, RSBFormatter
         // With '%' at both ends the two wildcards are dropped and the rest may match anywhere:
         // "%ab%" searches for "ab".
         if (startsWithWildCard  &&  endsWithWildCard){
-            pattern = pattern.Substring(1, pattern.Length - 2);
+            pattern = pattern.Length > 1 ? pattern.Substring(1, pattern.Length - 2) : "";
         }else if (! startsWithWildCard  &&  endsWithWildCard){
             pattern = StringHelpers.Right(pattern, 1) + "$";
         }else if (startsWithWildCard  &&  ! endsWithWildCard){
