@@ -42,7 +42,7 @@ namespace evdefen.client.odbcm.engine.local {
             // A leading % drops the start anchor and a trailing % drops the end anchor, so "%ab%"
             // searches anywhere, "%ab" becomes "ab$" and "ab%" becomes "^ab".
             if (ss && ee) {
-                e = e.Substring(1, e.Length - 2);
+                e = e.Length > 1 ? e.Substring(1, e.Length - 2) : "";
             }
             else if (ss && !ee) {
                 e = e.Substring(1) + "$";
