@@ -35,6 +35,9 @@ internal class Cwk : dxo230F.CyP, dxo230F.CyF {
 		 }
 		 // decimals counts the characters after '.' in the input text, so "2.500" gives 3. It sets
 		 // both the first rounding and the number of digits printed.
+		 if (args[0] == null) {
+			 return null;
+		 }
 		 dotIndex = args[0].IndexOf('.');
 		 decimals = 0;
 		 flag = dotIndex <= -1;
