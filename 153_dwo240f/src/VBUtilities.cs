@@ -921,6 +921,9 @@ internal class Round : SqlFormatter, RSBFormatter
         // Counts the characters after the first '.' in the raw text, so "2.345" gives 3. This
         // count sets both the pre-rounding precision and the number of decimals shown in the
         // result.
+        if (arg[0] == null){
+            return null;
+        }
         num2 = arg[0].IndexOf('.');
         digits = 0;
         if (num2 > -1){
