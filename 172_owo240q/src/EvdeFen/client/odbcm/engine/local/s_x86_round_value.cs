@@ -29,6 +29,9 @@ namespace evdefen.client.odbcm.engine.local {
 
             // Counts the digits after the '.' in the input text; these decide both pre-rounding
             // and how many decimals the output shows.
+            if (values[0] == null) {
+                return null;
+            }
             int decimalLocation = values[0].IndexOf('.');
             int decimals = 0;
             if (decimalLocation > -1) {
