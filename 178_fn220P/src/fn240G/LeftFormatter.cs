@@ -784,6 +784,9 @@ namespace fn240G {
             }
             // The number of digits after the point in the input text decides how many decimals the
             // output shows. For example, "2.345" gives decimals = 3.
+            if ((args[0] == null)) {
+                return null;
+            }
             int dotIndex = args[0].IndexOf('.');
             int decimals = 0;
             if ((dotIndex > (-1))) {
