@@ -26,15 +26,18 @@ namespace QueryEngine
 			string text = FunctionBase.ValueCast.ll(d[0], null);
 			text = text.ToUpper();
 			string value = text[0].ToString();
-			for (int i = 1; i < text.Length; i++)
+			string prev = "";
+			for (int i = 0; i < text.Length; i++)
 			{
 				// Stops after the first letter and three digits. Letters with no code (vowels, H,
-				// W, Y) add nothing, and repeated codes are not merged.
+				// W, Y) add nothing; adjacent equal codes are merged (H and W do not separate
+				// them), and the first letter's own code is dropped.
 				if (value.Length >= 4)
 				{
 					break;
 				}
 				char c = text[i];
+				int len = value.Length;
 				switch (c)
 				{
 				case 'B':
@@ -67,6 +70,15 @@ namespace QueryEngine
 				case 'R':
 					value += '6';
 					break;
+				}
+				string digit = value.Substring(len);
+				if (digit.Length > 0 && (i == 0 || digit == prev))
+				{
+					value = value.Substring(0, len);
+				}
+				if (c != 'H' && c != 'W')
+				{
+					prev = digit;
 				}
 			}
 			// Pads short codes, so "A" becomes "A000".
