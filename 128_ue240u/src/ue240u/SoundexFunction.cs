@@ -29,7 +29,8 @@ namespace ue240u
                 text = text.ToUpper();
                 // The first character is kept as it is after upper-casing and is never coded.
                 string text2 = string.Concat(text[0]);
-                for (int i = 1; i < text.Length; i++)
+                string prev = "";
+                for (int i = 0; i < text.Length; i++)
                 {
                     // The code stops once four characters are collected.
                     if (text2.Length >= 4)
@@ -38,8 +39,10 @@ namespace ue240u
                     }
 
                     char c = text[i];
-                    // Vowels, H, W, Y and other characters add no digit, and repeated digits are
-                    // not merged, so "BOBBY" gives "B11".
+                    int len = text2.Length;
+                    // Vowels, H, W, Y and other characters add no digit. Adjacent equal digits are
+                    // merged (H and W do not separate them), and the first letter's digit is
+                    // dropped, so "BOBBY" gives "B1".
                     switch (c)
                     {
                         case 'B':
@@ -72,6 +75,15 @@ namespace ue240u
                         case 'R':
                             text2 += '6';
                             break;
+                    }
+                    string digit = text2.Substring(len);
+                    if (digit.Length > 0 && (i == 0 || digit == prev))
+                    {
+                        text2 = text2.Substring(0, len);
+                    }
+                    if (c != 'H' && c != 'W')
+                    {
+                        prev = digit;
                     }
                 }
 
