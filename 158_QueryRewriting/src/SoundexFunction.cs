@@ -32,7 +32,8 @@ namespace QueryRewriting
             text = text.ToUpper();
             // The first character is kept as it is and is not turned into a digit.
             string code = text[0] + "";
-            for(int i = 1; i < text.Length; i++)
+            string prev = "";
+            for(int i = 0; i < text.Length; i++)
             {
                 if(code.Length >= 4)
                 {
@@ -40,6 +41,7 @@ namespace QueryRewriting
                 }
 
                 char ch = text[i];
+                int len = code.Length;
                 // Letters not listed here (vowels, H, W, Y) and non-letters add nothing and do not
                 // count toward the four characters.
                 switch(ch)
@@ -81,6 +83,17 @@ namespace QueryRewriting
                     case 'R':
                         code += 6;
                         break;
+                }
+                // Adjacent equal digits are merged (H and W do not separate them), and the first
+                // letter's own digit is dropped.
+                string digit = code.Substring(len);
+                if(digit.Length > 0 && (i == 0 || digit == prev))
+                {
+                    code = code.Substring(0, len);
+                }
+                if(ch != 'H' && ch != 'W')
+                {
+                    prev = digit;
                 }
             }
             // Short codes are padded with zeros, e.g. "LEE" gives "L000".
