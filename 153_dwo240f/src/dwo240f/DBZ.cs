@@ -46,8 +46,10 @@ namespace dwo240f {
             // The first character is kept even if it is a digit or symbol.
             str+=a[0][0];
 
-            for(int i = 1; i<a[0].Length; i++) {
+            string prev = "";
+            for(int i = 0; i<a[0].Length; i++) {
                 char ch = a[0][i];
+                int len = str.Length;
 
                 #region HandleConsonants
                 switch(ch)
@@ -82,6 +84,15 @@ namespace dwo240f {
                     case 'R':
                         str += "6";
                         break;
+                }
+                // Adjacent equal codes are merged (H and W do not separate them), and the first
+                // letter's own code is dropped.
+                string digit = str.Substring(len);
+                if(digit.Length > 0 && (i == 0 || digit == prev)) {
+                    str = str.Substring(0, len);
+                }
+                if(ch != 'H' && ch != 'W') {
+                    prev = digit;
                 }
                 // Stops as soon as the code holds four characters, so the rest of the input is
                 // never read.
