@@ -48,12 +48,13 @@ return new ValueNormalizer(year, month, day, hour, minute, 0).sT("yyyy-MM-dd HH:
 		public string GetInfo() { return "<rsb:info title='SOUNDEX(character_expression)' desc='Returns the four-character Soundex code, based on how the string sounds when spoken.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='character_expression' desc='The alphanumeric expression of character data.' req=true /><output desc='The four-character Soundex code.'/></rsb:info>"; }
 		/// <summary>
 		/// Keeps the first letter unchanged and maps only the later letters to digits. Vowels, H,
-		/// W, Y and other characters are skipped because no case matches them. Repeated digits are
-		/// not merged, so "BBB" gives "B11". Stops once four characters are built and pads with
+		/// W, Y and other characters are skipped because no case matches them. Adjacent equal digits
+		/// are merged (H and W do not separate them) and the first letter's own digit is dropped,
+		/// so "BBB" gives "B". Stops once four characters are built and pads with
 		/// zeros to four, so "A" gives "A000". A null input returns "0000". An empty string fails
 		/// when its first character is read.
 		/// </summary>
-		public override string Evaluate(string[] args) { if(!(args.Length == 1)){throw ErrorFactory.L((HttpUtil.pL(this)),"You must set one parameter.");} if(args[0]==null) return "0000"; args[0] = args[0].ToUpper(); string code = ""+args[0][0]; for(int i = 1;i<args[0].Length;i++) { if(code.Length>=4) break; switch(args[0][i]) {
+		public override string Evaluate(string[] args) { if(!(args.Length == 1)){throw ErrorFactory.L((HttpUtil.pL(this)),"You must set one parameter.");} if(args[0]==null) return "0000"; args[0] = args[0].ToUpper(); string code = ""+args[0][0]; string prev = ""; for(int i = 0;i<args[0].Length;i++) { if(code.Length>=4) break; int len = code.Length; switch(args[0][i]) {
 			case 'B':
 			case 'F':
 			case 'P':
@@ -78,7 +79,7 @@ return new ValueNormalizer(year, month, day, hour, minute, 0).sT("yyyy-MM-dd HH:
 			code = code + "5"; break;
 			case 'R':
 			code = code + "6"; break;
-			} } while(code.Length<4) code = code + "0"; 
+			} string digit = code.Substring(len); if(digit.Length>0 && (i==0 || digit==prev)) code = code.Substring(0, len); if(args[0][i]!='H' && args[0][i]!='W') prev = digit; } while(code.Length<4) code = code + "0"; 
 return code;
 		}
 	}
