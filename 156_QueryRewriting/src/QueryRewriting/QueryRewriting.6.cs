@@ -778,11 +778,14 @@ namespace QueryRewriting
             // The first character is kept as it is after upper-casing. It does not need to be a
             // letter and is never coded.
             string code = text[0].ToString();
-            for (int i = 1; i < text.Length && code.Length < 4; i++)
+            string prev = "";
+            for (int i = 0; i < text.Length && code.Length < 4; i++)
             {
                 // Characters outside these groups, such as vowels, H, W and Y, add nothing.
-                // Adjacent equal codes are not merged. For example, "Robert" gives R, 1, 6, 3,
-                // which is "R163".
+                // Adjacent equal codes are merged (H and W do not separate them), and the first
+                // letter's own code is dropped. For example, "Robert" gives R, 1, 6, 3, which is
+                // "R163".
+                int len = code.Length;
                 switch (text[i])
                 {
                     case 'B':
@@ -815,6 +818,15 @@ namespace QueryRewriting
                     case 'R':
                         code = code + '6';
                         break;
+                }
+                string digit = code.Substring(len);
+                if (digit.Length > 0 && (i == 0 || digit == prev))
+                {
+                    code = code.Substring(0, len);
+                }
+                if (text[i] != 'H' && text[i] != 'W')
+                {
+                    prev = digit;
                 }
             }
             // Short codes are padded with zeros, e.g. "Lee" gives "L000".
