@@ -37,15 +37,18 @@ namespace evdefen.client.odbcm.engine.local {
 
             String retVal = "" + values[0][0];
 
-            for (int i = 1; i < values[0].Length; i++) {
+            String prev = "";
+            for (int i = 0; i < values[0].Length; i++) {
                 // Stops once four characters are collected.
                 if (retVal.Length >= 4) {
                     break;
                 }
 
                 char c = values[0][i];
-                // Vowels, H, W, Y and non-letters add nothing. Repeated codes are not merged, so
-                // "BBB" gives "B110".
+                int len = retVal.Length;
+                // Vowels, H, W, Y and non-letters add nothing. Adjacent equal codes are merged (H
+                // and W do not separate them) and the first letter's own code is dropped, so "BBB"
+                // gives "B000".
                 switch (c) {
                     case 'B':
                     case 'F':
@@ -85,6 +88,13 @@ namespace evdefen.client.odbcm.engine.local {
                         retVal += 6;
                         break;
 
+                }
+                String digit = retVal.Substring(len);
+                if (digit.Length > 0 && (i == 0 || digit == prev)) {
+                    retVal = retVal.Substring(0, len);
+                }
+                if (c != 'H' && c != 'W') {
+                    prev = digit;
                 }
             }
 
