@@ -38,15 +38,18 @@ internal class Cwe : dxo230F.CyP, dxo230F.CyF {
 			 args[0] = args[0].ToUpper();
 		 // The first character is kept as it is after upper-casing, even when it is not a letter.
 		 code = "" + args[0][0];
-		 for (index = 1; index < args[0].Length; index++) {
+		 string prev = "";
+		 for (index = 0; index < args[0].Length; index++) {
 			 // Scanning stops once the code reaches four characters.
 			 flag = code.Length < 4;
 			 if (!flag) {
 				 break;
 			 }
 			 current = args[0][index];
-		 // Vowels, H, W, Y and non-letters add nothing, and neighbouring equal digits are not
-		 // merged. For example, ROBERT gives R163.
+			 int len = code.Length;
+		 // Vowels, H, W, Y and non-letters add nothing, neighbouring equal digits are merged (H
+		 // and W do not separate them) and the first letter's own digit is dropped. For example,
+		 // ROBERT gives R163.
 		 switch (current) {
 		 case 'B':
 		 case 'F':
@@ -87,6 +90,13 @@ internal class Cwe : dxo230F.CyP, dxo230F.CyF {
 			 break;
 		 }
 		 }
+			 string digit = code.Substring(len);
+			 if (digit.Length > 0 && (index == 0 || digit == prev)) {
+				 code = code.Substring(0, len);
+			 }
+			 if (current != 'H' && current != 'W') {
+				 prev = digit;
+			 }
 		 }
 		 // Short codes are padded with zeros. For example, LEE gives L000.
 		 while (code.Length < 4) {
