@@ -26,13 +26,16 @@ namespace dorvaTor {
                 // The first character is kept as is, after upper-casing, not coded. Letters with
                 // no case in the switch, such as vowels, H, W and Y, add nothing.
                 string str = values[0][0] + "";
-                for (int ix = 1; ix < values[0].Length; ix++) {
-                    // The loop stops once four characters are collected. Repeated codes are not
-                    // merged, so "BOBBY" gives "B11" padded to "B110".
+                string prev = "";
+                for (int ix = 0; ix < values[0].Length; ix++) {
+                    // The loop stops once four characters are collected. Adjacent equal codes are
+                    // merged (H and W do not separate them) and the first letter's own code is
+                    // dropped, so "BOBBY" gives "B1" padded to "B100".
                     if (str.Length >= 4) {
                         break;
                     }
                     char c = values[0][ix];
+                    int len = str.Length;
                     switch (c) {
                         case 'B':
                         case 'F':
@@ -72,6 +75,13 @@ namespace dorvaTor {
 
                         default:
                             break;
+                    }
+                    string digit = str.Substring(len);
+                    if (digit.Length > 0 && (ix == 0 || digit == prev)) {
+                        str = str.Substring(0, len);
+                    }
+                    if (c != 'H' && c != 'W') {
+                        prev = digit;
                     }
                 }
                 // Short codes are right-padded with zeros, so "A" becomes "A000".
