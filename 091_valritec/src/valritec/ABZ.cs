@@ -36,7 +36,8 @@ namespace valritec
 			args[0] = args[0].ToUpper();
 			// The first character is kept as it is and does not receive a digit.
 			string text = args[0][0].ToString();
-			for (int i = 1; i < args[0].Length; i++)
+			string prev = "";
+			for (int i = 0; i < args[0].Length; i++)
 			{
 				// The loop stops as soon as four characters are built, so the rest of the input is
 				// ignored.
@@ -44,8 +45,10 @@ namespace valritec
 				{
 					break;
 				}
-				// Vowels and unlisted characters add nothing. Repeated codes are not merged, so
-				// "BOB" gives "B100".
+				// Vowels and unlisted characters add nothing. Adjacent equal codes are merged (H and W
+				// do not separate them) and the first letter's own code is dropped, so "BOB" gives
+				// "B100" and "BBOB" gives "B100".
+				int len = text.Length;
 				switch (args[0][i])
 				{
 					case 'B':
@@ -78,6 +81,15 @@ namespace valritec
 					case 'R':
 						text += 6;
 						break;
+				}
+				string digit = text.Substring(len);
+				if (digit.Length > 0 && (i == 0 || digit == prev))
+				{
+					text = text.Substring(0, len);
+				}
+				if (args[0][i] != 'H' && args[0][i] != 'W')
+				{
+					prev = digit;
 				}
 			}
 			// Short results are padded with zeros up to four characters.
