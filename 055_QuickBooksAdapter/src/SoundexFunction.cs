@@ -34,15 +34,17 @@ internal class SoundexFunction : FunctionBase, IFunctionInfo {
         // caller's array, and the first character is kept as is, letter or not.
         args[0] = args[0].ToUpper();
         String sRetVal = "" + args[0][0];
-    	// Stops once four characters exist. Vowels, H, W, Y and non-letters add nothing, and each
-    	// consonant adds its digit even after the same digit, so "BOBBY" gives "B11", padded to
-    	// "B110".
-    	for (int i=1;i < args[0].Length;++i) {
+    	// Stops once four characters exist. Vowels, H, W, Y and non-letters add nothing; a digit
+    	// equal to the previous one (H and W do not separate them) and the first letter's own digit
+    	// are dropped, so "BOBBY" gives "B1", padded to "B100".
+    	String prev = "";
+    	for (int i=0;i < args[0].Length;++i) {
         	if (sRetVal.Length >= 4) {
                 break;
             }
 
         	c = args[0][i];
+        	int len = sRetVal.Length;
         	switch (c) {
             	case 'B' :
     			case 'F' :
@@ -74,6 +76,13 @@ internal class SoundexFunction : FunctionBase, IFunctionInfo {
     			case 'R' :
     				sRetVal += '6';
     				break;
+        	}
+        	String digit = sRetVal.Substring(len);
+        	if (digit.Length > 0 && (i == 0 || digit == prev)) {
+        		sRetVal = sRetVal.Substring(0, len);
+        	}
+        	if (c != 'H' && c != 'W') {
+        		prev = digit;
         	}
         }
 
