@@ -191,7 +191,7 @@ namespace Codec
 			wordShift = (bits >> 5);
 			bitShift = (bits & 31);
 			// A shift past every word leaves zero with a length of one.
-			if (wordShift > number.Length)
+			if (wordShift >= number.Length)
 			{
 				number.Length = 1;
 				number.Words[0] = 0;
