@@ -786,6 +786,7 @@ namespace QueryRewriting {
 
                 int checksum = ReadInt32();
             } else {
+                checksumEnabled = false;
                 description.s = ReadBytes(eventSize - description.y - 2 - 50 - 4 - 1);
             }
 
@@ -810,7 +811,7 @@ namespace QueryRewriting {
 
             query.j = this.ReadString(schemaLength);
             this.SkipByte();
-            query.T = this.ReadString(RemainingEventBytes() - 4);
+            query.T = this.ReadString(RemainingEventBytes() - (checksumEnabled ? 4 : 0));
 
             this.SkipToEventEnd();
 
