@@ -1127,6 +1127,7 @@ namespace DataProvider
             }
             else
             {
+                this.checksumEnabled = false;
                 formatEvent.PostHeaderLengths = this.ReadBytes(this.eventSize - formatEvent.HeaderLength - 2 - 50 - 4 - 1);
             }
             result = formatEvent;
@@ -1149,7 +1150,7 @@ namespace DataProvider
             this.Skip(num2);
             queryEvent.Schema = this.ReadString(num);
             this.SkipByte();
-            queryEvent.Sql = this.ReadString(this.GetRemaining() - 4);
+            queryEvent.Sql = this.ReadString(this.GetRemaining() - (this.checksumEnabled ? 4 : 0));
             this.SkipToEventEnd();
             BinlogEvent extw = queryEvent;
             return extw;
