@@ -749,6 +749,7 @@ namespace Compression {
                 }
                 ReadInt32();
             } else {
+                hasChecksum = false;
                 evt.i = ReadBytes(eventSize - evt.s - 2 - 50 - 4 - 1);
             }
             return evt;
@@ -767,7 +768,7 @@ namespace Compression {
             Skip(statusLength);
             evt.a = ReadString(databaseLength);
             SkipByte();
-            evt.c = ReadString(RemainingInEvent() - 4);
+            evt.c = ReadString(RemainingInEvent() - (hasChecksum ? 4 : 0));
             SkipToEventEnd();
             return evt;
         }
