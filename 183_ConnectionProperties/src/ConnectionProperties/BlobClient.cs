@@ -540,7 +540,7 @@ namespace ConnectionProperties {
             }
 
             if (snapshot.E() > 0) {
-               url.j("?snapshot=");
+               url.j((url.Df('?') == -1) ? "?snapshot=" : "&snapshot=");
                url.Dl(snapshot.a());
             }
 
