@@ -779,7 +779,7 @@ namespace QueryRewriting {
 
         // The snapshot value is escaped before it is added to the URL.
         if (snapshotTime.q() > 0) {
-          url.B("?snapshot=");
+          url.B((url.Ix('?') == -1) ? "?snapshot=" : "&snapshot=");
           url.Ju(snapshotTime.L());
         }
 
