@@ -664,7 +664,7 @@ namespace DataProvider
                 ai = this.snapshot.Length() <= 0;
                 if (!ai)
                 {
-                    ae.Append("?snapshot=");
+                    ae.Append((ae.IndexOf('?') == -1) ? "?snapshot=" : "&snapshot=");
                     ae.AppendEncoded(this.snapshot.GetText());
                 }
                 this.SetHeader("x-ms-copy-source", ae.GetText());
