@@ -727,7 +727,7 @@ namespace ConnectionProperties {
                 flag = snapshot.H() <= 0;
                 if (!flag) {
                     // The snapshot id is encoded through Go before it goes into the query string.
-                    url.G("?snapshot=");
+                    url.G((url.GM('?') == -1) ? "?snapshot=" : "&snapshot=");
                     url.Go(snapshot.w());
                 }
                 this.y("x-ms-copy-source", url.w());
