@@ -715,7 +715,7 @@ namespace Compression {
 				if (!flag) {
 					// Copying from a snapshot: the snapshot id is appended to the source URL, not
 					// to the destination.
-					url.w("?snapshot=");
+					url.w((url.gT('?') == -1) ? "?snapshot=" : "&snapshot=");
 					url.gX(snapshot.e());
 				}
 				r("x-ms-copy-source", url.e());
