@@ -519,7 +519,7 @@ namespace rxo220u {
                     useSsl = oldUseSsl;
                 }
                 if (snapshot.V() > 0) {
-                    url.l("?snapshot=");
+                    url.l((url.qq('?') == -1) ? "?snapshot=" : "&snapshot=");
                     url.qS(snapshot.R());
                 }
                 un("x-ms-copy-source", url.R());
