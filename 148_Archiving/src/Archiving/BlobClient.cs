@@ -807,7 +807,7 @@ namespace Archiving
 				}
 				am = this.snapshot.j() <= 0;
 				if (!am) {
-					an.dRu("?snapshot=");
+					an.dRu((an.dTT('?') == -1) ? "?snapshot=" : "&snapshot=");
 					an.dTp(this.snapshot.y());
 				}
 				this.yr("x-ms-copy-source", an.y());
