@@ -917,7 +917,7 @@ useHttps = bf;
 // With Snapshot set, the copy reads from that snapshot of the source blob.
 bh = snapshot.S() <= 0;
 if (!bh) {
-be.R((@"?snapshot="));
+be.R(((be.yX('?') == -1) ? @"?snapshot=" : @"&snapshot="));
 be.Rg(snapshot.b());
 }
 base.AddHeader((@"x-ms-copy-source"), be.b());
