@@ -608,8 +608,12 @@ namespace DataProvider
 					// Bit 0 of LoadFlags is flipped only for this synchronize and restored
 					// afterwards, so later runs see the original value.
 					Options2.LoadFlags ^= 1;
-					ResultBuffer buffer = planner.Synchronize(result, statement.GetTable(), Options2);
-					Options2.LoadFlags = loadFlags;
+					ResultBuffer buffer;
+					try {
+						buffer = planner.Synchronize(result, statement.GetTable(), Options2);
+					} finally {
+						Options2.LoadFlags = loadFlags;
+					}
 					return CreateResult(buffer, base.Database, (result as CachedRowReader).GetCachedValue(), (result as CachedRowReader).GetCacheKey());
 				} catch (Exception ex) {
 					if (Scope != null) {
