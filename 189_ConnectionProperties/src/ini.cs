@@ -606,8 +606,12 @@ namespace ConnectionProperties {
                 // back right after, because Options are shared with later executions.
                 int deleteFlags = Options.DeleteFlags;
                 Options.DeleteFlags ^= 1;
-                AlterResult alterResult = transfer.Execute(result, command.GetTableName(), Options);
-                Options.DeleteFlags = deleteFlags;
+                AlterResult alterResult;
+                try {
+                    alterResult = transfer.Execute(result, command.GetTableName(), Options);
+                } finally {
+                    Options.DeleteFlags = deleteFlags;
+                }
                 return CreateStatusResult(alterResult, Connection, caching.GetLastRecordTime(), caching.GetLastPrimaryKey());
             } catch (System.Exception ex) {
                 if (Logger != null) {
