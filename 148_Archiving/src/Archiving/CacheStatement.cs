@@ -846,10 +846,14 @@ namespace Archiving {
 				r = new KeyedRowReader(r, Options, changeDataCapture);
 				int writeMode = Options.WriteMode;
 				// Bit 1 of WriteMode is flipped only for this delete write and restored
-				// afterwards; if Write throws, the flip remains.
+				// afterwards, also when Write throws.
 				Options.WriteMode ^= 1;
-				BatchResult written = target.Write(r, cacheQuery.GetTableName(), Options);
-				Options.WriteMode = writeMode;
+				BatchResult written;
+				try {
+					written = target.Write(r, cacheQuery.GetTableName(), Options);
+				} finally {
+					Options.WriteMode = writeMode;
+				}
 				CacheReader rs = CreateResult(written, Connection, ((KeyedRowReader)(r)).GetMaxValue(), ((KeyedRowReader)(r)).GetKeyString());
 				return rs;
 			} catch (Exception e) {
