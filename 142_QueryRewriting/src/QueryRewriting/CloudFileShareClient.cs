@@ -710,8 +710,8 @@ namespace QueryRewriting {
     }
 
     /// <summary>
-    /// The content is spooled to a temporary file before sending when the length is unknown or erh
-    /// is set and base.D() allows it. The file is created only when B is 0, so a resumed upload
+    /// The content is spooled to a temporary file before sending only when base.D() is true and
+    /// either the stream has data (length above 0) or erh is set. The file is created only when B is 0, so a resumed upload
     /// does not recreate it. The spool file is always deleted and the response always cleared, even
     /// when the upload fails.
     /// </summary>
