@@ -138,7 +138,7 @@ namespace fn240G
             MSE mse2;
             if (flag)
             {
-                mse2 = ReduceConjuncts(msm, mcc, mcb);
+                mse2 = null;
             }
             else
             {
@@ -215,8 +215,11 @@ namespace fn240G
                     }
                 }
 
-                // Not null only when at least one branch is left. Two filters with no branches
-                // fail this check.
+                // Not null here: two filters with no branches give an empty filter.
+                if (mse3 == null)
+                {
+                    mse3 = new MSE(R());
+                }
                 Mwu.J(mse3 != null, "wrong disjunction");
                 mse2 = mse3;
             }
@@ -261,6 +264,10 @@ namespace fn240G
                                 MSb msb6;
                                 if (flag2)
                                 {
+                                    if (msb4 == null)
+                                    {
+                                        return null;
+                                    }
                                     MSb msb5 = msb4;
                                     msb6 = msb5;
                                 }
