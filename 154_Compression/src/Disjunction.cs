@@ -103,7 +103,7 @@ namespace Compression
 		{
 			if (other == null)
 			{
-				return Reduce(mode, context, state);
+				return null;
 			}
 			Disjunction disjunction = null;
 			foreach (PAP item in i())
@@ -138,8 +138,11 @@ namespace Compression
 					disjunction.Add(term2);
 				}
 			}
-			// At least one alternative always exists on a non-null path, provided this Disjunction
-			// is not empty.
+			// Two empty sides give an empty Disjunction.
+			if (disjunction == null)
+			{
+				disjunction = new Disjunction(GetKey());
+			}
 			Pfb.m(disjunction != null, "wrong disjunction");
 			return disjunction;
 		}
@@ -164,6 +167,10 @@ namespace Compression
 					PAP merged;
 					if (left == null)
 					{
+						if (right == null)
+						{
+							return null;
+						}
 						merged = right;
 					}
 					else if (right == null)
