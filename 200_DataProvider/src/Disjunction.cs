@@ -58,14 +58,14 @@ namespace DataProvider {
         }
 
         /// <summary>
-        /// Concatenates the filtered lists of both sides without resolving them. With no other side
-        /// it falls back to Simplify, so a null other still gets Merge resolution.
+        /// Concatenates the filtered lists of both sides without resolving them. A null (unrestricted)
+        /// other side gives null.
         /// </summary>
         public Disjunction Disjoin(Disjunction other,
                           BoundaryMode mode,
                           MetadataCache2 cache,
                           ICompilationContext context) {
-            if (other == null) {return this.Simplify(mode, cache, context);}
+            if (other == null) {return null;}
 
             Disjunction result = null;
             {
@@ -92,6 +92,7 @@ namespace DataProvider {
                     else { result.Add(filtered); }
                 }} finally { if (enumerator != null) ((System.IDisposable) enumerator).Dispose(); }
             }
+            if (result == null) { result = new Disjunction(GetColumn()); }
             Assertions.q(result != null, "wrong disjunction");
             return result;
         }
@@ -122,8 +123,9 @@ namespace DataProvider {
                         FragmentList rightFiltered = right.FilterBy(mode);
                         FragmentList merged;
                         // When one side filters to null, the other side alone stands for the pair
-                        // instead of failing the whole conjunction as Disjoin does.
-                        if (leftFiltered == null) { merged = rightFiltered; }
+                        // instead of failing the whole conjunction as Disjoin does; both null
+                        // leaves the pair unrestricted, so the result is null.
+                        if (leftFiltered == null) { if (rightFiltered == null) { return null; } merged = rightFiltered; }
                         else {
                             if (rightFiltered == null) { merged = leftFiltered; }
                             else {
