@@ -1124,8 +1124,8 @@ namespace dwo220T
         }
 
         /// <summary>
-        /// When c is null, this list is only restricted. Otherwise the groups of this list and of c
-        /// are gathered into one new list, with each group filtered to level d; any group that
+        /// When c is null (unrestricted), the result is null. Otherwise the groups of this list and
+        /// of c are gathered into one new list, with each group filtered to level d; any group that
         /// drops out entirely makes the result null.
         /// </summary>
         public Pdl b(Pdl c, Pdo d, PdQ e, PiE f)
@@ -1133,7 +1133,7 @@ namespace dwo220T
             Pdl result;
             if (c == null)
             {
-                result = Restrict(d, e, f);
+                result = null;
             }
             else
             {
@@ -1197,7 +1197,11 @@ namespace dwo220T
                         ((System.IDisposable)iterator).Dispose();
                     }
                 }
-                // At least one group must have been collected here.
+                // Two lists without groups give an empty list.
+                if (pdl == null)
+                {
+                    pdl = new Pdl(J());
+                }
                 Pov.D(pdl != null, "wrong disjunction");
                 result = pdl;
             }
@@ -1208,7 +1212,7 @@ namespace dwo220T
         /// When c is null, this list is only restricted. Otherwise every group here is paired with
         /// every group of c, giving up to n*m groups. Each pair's filtered conditions are pooled
         /// into one group, and at level GE that group is merged. A side that is null after
-        /// filtering contributes nothing to the pair.
+        /// filtering contributes nothing to the pair; if both are, the result is null.
         /// </summary>
         public Pdl W(Pdl c, Pdo d, PdQ e, PiE f)
         {
@@ -1237,6 +1241,10 @@ namespace dwo220T
                                 PdM pdM3;
                                 if (pdM == null)
                                 {
+                                    if (pdM2 == null)
+                                    {
+                                        return null;
+                                    }
                                     pdM3 = pdM2;
                                 }
                                 else
