@@ -1065,6 +1065,7 @@ namespace QueryRewriting {
             TextBuffer headers = new TextBuffer();
             TextBuffer savedHeaders = new TextBuffer();
             TextBuffer range = new TextBuffer();
+            savedHeaders.k(Zw());
 
             try {
                 BuildItemUrl("content", "", url);
@@ -1074,7 +1075,6 @@ namespace QueryRewriting {
                 // set. Saved headers are restored afterwards, even on failure.
                 if (ekp > 0L || ekn.q() > 0) {
                     headers.k(Zw());
-                    savedHeaders.k(Zw());
                     if (headers.q() > 0 && !headers.IA("\r\n")) {
                         headers.B("\r\n");
                     }
@@ -1145,7 +1145,7 @@ namespace QueryRewriting {
                     return item;
                 }
 
-                if (((EmptyArrays)this).C(path, item.gD()) == 0) {
+                if (!hasId && ((EmptyArrays)this).C(path, item.gD()) == 0) {
                     return item;
                 }
             }
