@@ -329,11 +329,12 @@ internal class DriveItemRequest : JsonElementWriter, IRecordLog, IBoxApiSession,
         TextBuilder ac=new TextBuilder();
         TextBuilder ae=new TextBuilder();
         TextBuilder ag=new TextBuilder();
+        ae.C(SP());
         try {
             // A Range header is added only when resuming from StartByte or when an explicit Range
             // was configured. A plain download sends the original headers unchanged.
             BuildItemUrl("content","",ab);PrepareResume(true);bool ai=(StartByte<=0&&base.RangeBuffer.x()<=0); if(!ai) {ac.C(SP());
-            ae.C(SP());ai=(ac.x()<=0||ac.Nl("\r\n")); if(!ai) {ac.q("\r\n");}BuildRangeHeader(ag);
+            ai=(ac.x()<=0||ac.Nl("\r\n")); if(!ai) {ac.q("\r\n");}BuildRangeHeader(ag);
             ac.q("Range: ");ac.p(ag.l());ac.q("\r\n");SD(ac.E());}
             StartDownloadFrom(true,aa);
             SendRequestWithBody(ab.E(),1,"",false);
@@ -348,10 +349,10 @@ internal class DriveItemRequest : JsonElementWriter, IRecordLog, IBoxApiSession,
     private DriveItem FindResourceItem(string aa,string ab) {bool ac=m(aa)>0;
         int ae=GetResourceCount();
         for(int ag=0;ag<ae;ag++) {DriveItem ah=GetResourceItem(ag);
-            // The id must match exactly before the path is tried. With an empty id, only the path
+            // An id match is used when an id is given. With an empty id, only the path
             // comparison is used.
             if(ac&&d(aa,ah.s())==0) {return ah;}
-            if(d(ab,ah.xj())==0) {return ah;}
+            if(!ac&&d(ab,ah.xj())==0) {return ah;}
         }
         return null;
     }
