@@ -759,6 +759,7 @@ namespace ConnectionProperties
 			TextBuilder headers = new TextBuilder();
 			TextBuilder savedHeaders = new TextBuilder();
 			TextBuilder range = new TextBuilder();
+			savedHeaders.B(cR());
 			try
 			{
 				BuildSelectedItemUrl("content", "", url);
@@ -766,7 +767,6 @@ namespace ConnectionProperties
 				if (base.A > 0L || eek.H() > 0)
 				{
 					headers.B(cR());
-					savedHeaders.B(cR());
 					if (headers.H() > 0 && !headers.GC("\r\n"))
 					{
 						headers.G("\r\n");
@@ -802,7 +802,7 @@ namespace ConnectionProperties
 				{
 					return item;
 				}
-				if (((EmptyBytes)this).y(path, item.ii()) == 0)
+				if (!byId && ((EmptyBytes)this).y(path, item.ii()) == 0)
 				{
 					return item;
 				}
