@@ -520,6 +520,9 @@ namespace DataProvider {
         LogMessage(5, "Failed to rollback transaction, error message: {0}", StringUtil.GetExceptionMessage(exc));
         throw exc;
       }
+      inTransaction = false;
+      clusterManager.OnCommitted();
+      ApplyChannelSwitch();
     }
 
     /// <summary>
