@@ -575,6 +575,9 @@ namespace Compression
 				WriteLog(5, "Failed to rollback transaction, error message: {0}", StringUtil.yF(e));
 				throw e;
 			}
+			inTransaction = false;
+			manager.T();
+			SwitchChannel();
 		}
 
 		private void SwitchChannel()
