@@ -184,6 +184,9 @@ namespace QueryEngine
 				Log(5, LogPrefix, StringUtil.mI("Failed to rollback transaction, error message: {0}", StringUtil.vb(ee)));
 				throw ee;
 			}
+			inTransaction = false;
+			clusterManager.SwitchAfterCommit();
+			SyncChannel();
 		}
 
 		private void SyncChannel()
