@@ -674,9 +674,9 @@ namespace ConnectionProperties {
             ByteBuffer2 savedHeaders = new ByteBuffer2();
             try {
                 tv(resumable);
+                savedHeaders.O(Be());
                 if (X > 0L) {
                     headers.O(Be());
-                    savedHeaders.O(Be());
                     // The Range line is appended after any existing headers, separated by CRLF.
                     // For example, X = 1024 adds "Range: bytes=1024-".
                     if (headers.E() > 0 && !headers.Z("\r\n")) {
