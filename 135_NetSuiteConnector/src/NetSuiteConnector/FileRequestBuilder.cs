@@ -861,10 +861,10 @@ namespace NetSuiteConnector
         // A non-zero offset resumes the download from that byte, using an HTTP Range header
         // appended to the existing headers. The original headers are restored in the finally
         // block.
+        originalHeaders.e(Um());
         if (eka > 0)
         {
           headers.e(Um());
-          originalHeaders.e(Um());
           if (headers.M() > 0 && !headers.uh("\r\n"))
           {
             headers.u("\r\n");
