@@ -976,9 +976,9 @@ namespace QueryRewriting {
                 this.sa(resumable);
                 // Resuming a download sends a Range header starting at the bytes already received
                 // (ekp). The original headers are restored in finally.
+                savedHeaders.k(Zw());
                 if (ekp > 0L) {
                     headers.k(Zw());
-                    savedHeaders.k(Zw());
                     if (headers.q() > 0 && !headers.IA("\r\n")) {
                         headers.B("\r\n");
                     }
