@@ -1027,10 +1027,10 @@ namespace frp240r
 				// Resuming a download adds a Range header starting at the byte offset eih, for
 				// example "Range: bytes=1024-". The original headers are kept and restored in
 				// finally, so the Range header never leaks into later requests.
+				savedHeaders.rlX(rKb());
 				if(eih > 0)
 				{
 				  	headers.rlX(rKb());
-				  	savedHeaders.rlX(rKb());
 				  	
 					if((headers.g() > 0) && !headers.rlw("\r\n"))
 					{
