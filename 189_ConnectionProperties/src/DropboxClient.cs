@@ -682,11 +682,11 @@ internal class DropboxClient : JsonPathNode, IRowWriter, IValueWriter, IBlockWri
 			// When A is positive the download resumes. For example, A=1000 adds "Range:
 			// bytes=1000-". The original headers are saved first and restored in the finally
 			// block.
+			ai.B(cR());
 			bool aj = base.A > 0L;
 			if(!aj) {
 			} else {
 				ag.B(cR());
-				ai.B(cR());
 				// A CRLF is added when existing headers don't already end with one, so the Range
 				// line isn't joined onto the last header.
 				aj = !(ag.H() > 0 && !ag.GC("\r\n"));
