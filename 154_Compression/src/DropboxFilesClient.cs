@@ -786,10 +786,10 @@ namespace Compression
 				// A nonzero esm resumes a download by asking for the bytes from that offset
 				// onward, for example "Range: bytes=1000-". The original headers are restored in
 				// finally.
+				savedHeaders.o(this.LY());
 				if (esm > 0L)
 				{
 					rangeHeaders.o(this.LY());
-					savedHeaders.o(this.LY());
 					if (rangeHeaders.a() > 0 && !rangeHeaders.f("\r\n"))
 					{
 						rangeHeaders.w("\r\n");
