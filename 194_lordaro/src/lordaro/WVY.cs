@@ -880,11 +880,11 @@ namespace lordaro
                 // When ems already counts bytes received, a Range header asks for the rest. The
                 // current headers are saved first and are always restored in the finally block, so
                 // the Range line never leaks into later requests.
+                savedHeaders.r(this.DB());
                 bool fromStart = this.ems <= 0L;
                 if (!fromStart) 
                 {
                     headers.r(this.DB());
-                    savedHeaders.r(this.DB());
                     // Custom headers that do not end in CRLF get one before the Range line, so the
                     // two headers do not join on one line.
                     fromStart = (headers.p() <= 0 || headers.sM("\r\n"));
