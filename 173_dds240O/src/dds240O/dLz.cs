@@ -936,10 +936,10 @@ namespace dds240O
 
 				// A non-zero efb resumes a partial download with a Range header from that byte,
 				// after a CRLF is added so the line is separate from existing headers.
+				savedHeaders.J(fM());
 				if (efb > 0L)
 				{
 					headers.J(fM());
-					savedHeaders.J(fM());
 					if (headers.l() > 0 && !headers.TT("\r\n"))
 					{
 						headers.T("\r\n");
