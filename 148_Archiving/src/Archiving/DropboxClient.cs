@@ -1282,10 +1282,10 @@ internal class DropboxClient : JsonXPathWriter, IClientEvents, IBlobRequestTarge
 		try
 		{
 			jF(ae);
+			aj.dRo(vC());
 			if (elc > 0L)
 			{
 				ag.dRo(vC());
-				aj.dRo(vC());
 				if (ag.j() > 0 && !(ag.dTg("\r\n")))
 				{
 					ag.dRu("\r\n");
