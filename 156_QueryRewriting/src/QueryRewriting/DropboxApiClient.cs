@@ -1432,12 +1432,12 @@ namespace QueryRewriting
 
                 // A resumed download asks only for the remaining bytes. StartByte 1000 gives
                 // "Range: bytes=1000-".
+                // The header text from before the Range line is kept and restored in the
+                // finally block.
+                be.V(Bx());
                 if (StartByte > 0)
                 {
                     aq.V(Bx());
-                    // The header text from before the Range line is kept and restored in the
-                    // finally block.
-                    be.V(Bx());
 
                     if (aq.S() > 0  && !aq.yc("\r\n"))
                         aq.R("\r\n");
