@@ -383,11 +383,11 @@ class BoxItem : ICloneable {
     }
     
     /// <summary>
-    /// MemberwiseClone shares the TextBuilder fields with the original. Use CopyFrom to copy text
-    /// values into this object's own builders.
+    /// Returns a new item filled through CopyFrom, so the clone has its own TextBuilder fields.
     /// </summary>
     public Object Clone() {
-        Object value = this.MemberwiseClone();
+        BoxItem value = new BoxItem();
+        value.CopyFrom(this);
         return value;
     }
     
