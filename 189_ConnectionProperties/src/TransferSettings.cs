@@ -411,12 +411,12 @@ namespace ConnectionProperties
 		}
 
 		/// <summary>
-		/// Shallow copy: the TextBuilder fields are shared with the original. Use CopyFrom to get
-		/// independent text values.
+		/// Returns a new instance filled through CopyFrom, so the clone has its own text values.
 		/// </summary>
 		public object Clone()
 		{
-			object value = MemberwiseClone();
+			TransferSettings value = new TransferSettings();
+			value.CopyFrom(this);
 			return value;
 		}
 
