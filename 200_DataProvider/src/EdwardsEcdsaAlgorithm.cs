@@ -314,7 +314,7 @@ internal sealed class EdwardsEcdsaAlgorithm : AsymmetricAlgorithm
 
     do
     {
-      BigNumber.q(nonce, orderLength + 3 >> 2);
+      BigNumber.q(nonce, (orderLength + 3 >> 2) + 2);
       BigNumber.p(nonce, order, ref remainder);
       check = BigNumber.r(remainder);
       if (check != false)
@@ -695,7 +695,7 @@ internal sealed class EdwardsEcdsaAlgorithm : AsymmetricAlgorithm
         {
           BigNumber baseScalar = new BigNumber();
           BigNumber.o(ref baseScalar, scalar);
-          for (int step = 2; step < domain.flj; step++)
+          for (int step = 2; step <= domain.flj; step++)
           {
             BigNumber.j(scalar, baseScalar, scalar);
           }
@@ -732,7 +732,9 @@ internal sealed class EdwardsEcdsaAlgorithm : AsymmetricAlgorithm
         }
         else
         {
-          result = encoded;
+          secret = new byte[keyLength];
+          System.Array.Copy(encoded, 0, secret, keyLength - encoded.Length, encoded.Length);
+          result = secret;
         }
       }
     }
