@@ -1066,7 +1066,7 @@ namespace App.CertificateSelection
 
             do
             {
-                FieldElement.i(nonce, (orderBytes + 3) >> 2);
+                FieldElement.i(nonce, ((orderBytes + 3) >> 2) + 2);
                 FieldElement.w(nonce, order, ref temp);
 
                 if (FieldElement.v(temp)) { FieldElement.p(temp, 1, nonce); }
@@ -1394,7 +1394,7 @@ namespace App.CertificateSelection
                 FieldElement baseScalar = new FieldElement();
                 FieldElement.f(ref baseScalar, scalar);
             
-                for (int i = 2; i < curveParams.hT; i++) { FieldElement.U(scalar, baseScalar, scalar); }
+                for (int i = 2; i <= curveParams.hT; i++) { FieldElement.U(scalar, baseScalar, scalar); }
             }
 
             if (fieldType == FieldTypePrime) { PointArithmetic.h(pubX, pubY, prime, coefA, scalar, fieldSize, ref resultX, ref resultY); }
@@ -1414,7 +1414,10 @@ namespace App.CertificateSelection
                 return trimmed;
             }
 
-            return xBytes;
+            byte[] padded = new byte[byteLength];
+            Utilities.CopyArray(xBytes, 0, padded, byteLength - xBytes.Length, xBytes.Length);
+
+            return padded;
         }
 
         private static HashAlgorithm CreateHashAlgorithm(int hashIndex)
