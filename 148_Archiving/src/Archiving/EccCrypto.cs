@@ -318,7 +318,7 @@ namespace Archiving
 			// signature.
 			do {
 				// Random K in [1, N-1]
-				FieldElement.f(bnK, (cbOrder + 3) >> 2);
+				FieldElement.f(bnK, ((cbOrder + 3) >> 2) + 2);
 				FieldElement.V(bnK, bnN, ref bnTmp);
 				flag = FieldElement.L(bnTmp);
 				if (flag) {
@@ -712,7 +712,9 @@ namespace Archiving
 						Array.Copy(rgbX, rgbX.Length - cbField, secret, 0, cbField);
 						result = secret;
 					} else {
-						result = rgbX;
+						secret = new byte[cbField];
+						Array.Copy(rgbX, 0, secret, cbField - rgbX.Length, rgbX.Length);
+						result = secret;
 					}
 				}
 			}
