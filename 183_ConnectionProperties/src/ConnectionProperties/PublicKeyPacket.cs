@@ -446,8 +446,8 @@ namespace ConnectionProperties {
         }
 
         /// <summary>
-        /// Writes the body in the field order of the algorithm. Expiry days are written only for
-        /// version 3, even though decoding also reads them for version 2.
+        /// Writes the body in the field order of the algorithm. Expiry days are written for
+        /// versions 2 and 3, as decoding reads them.
         /// </summary>
         protected internal override void EncodeContents(ByteBuffer2 os) {
             CheckVersion(this.version);
@@ -455,7 +455,7 @@ namespace ConnectionProperties {
             Packet.c(os, this.version, 1);
             Packet.U(os, this.creationTime);
 
-            if (this.version == 3) {
+            if ((this.version == 2) || (this.version == 3)) {
                 Packet.c(os, this.expireDays, 2);
             }
 
