@@ -694,7 +694,7 @@ namespace QueryRewriting
 			this.ValidateVersion(this.Version);
 			PublicKeyPacket.WriteInt(output, this.Version, 1);
 			PublicKeyPacket.WriteTime(output, this.creationTime);
-			bool flag = this.Version == 3;
+			bool flag = this.Version == 2 || this.Version == 3;
 			if (flag)
 			{
 				PublicKeyPacket.WriteInt(output, this.expireDays, 2);
