@@ -518,10 +518,9 @@ namespace DataProvider
 			CheckVersion(version);
             PacketBase.WriteNumber(a, version, 1);
 			WriteTime(a, creationTime);
-			if (version == 3)
+			if ((version == 2) || (version == 3))
 			{
-				// Only version 3 writes expiry days, though versions 2 and 3 both read them, so a
-				// version 2 packet is written without them.
+				// Versions 2 and 3 write expiry days, as they both read them.
 				PacketBase.WriteNumber(a, expirationDays, 2);
 			}
 			PacketBase.WriteNumber(a, Algorithm, 1);
