@@ -468,10 +468,9 @@ namespace App.ConnectionMetadata
 		{
 			EnsureVersion(m_version);
 			MpiWriter.J(pout, m_version, 1);
-			// Only v3 writes an expiry field, while ParseBody reads one for v2 and v3, so a v2 key
-			// does not round-trip.
+			// v2 and v3 write an expiry field, as ParseBody reads one for v2 and v3.
 			MpiWriter.N(pout, m_timeDate);
-			bool t = m_version == 3;
+			bool t = m_version == 2 || m_version == 3;
 			if (t)
 			{
 				MpiWriter.J(pout, expirationDays, 2);
