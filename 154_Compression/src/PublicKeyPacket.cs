@@ -693,11 +693,10 @@ namespace Compression
 			Packet.WriteTimestamp(d, creationTime);
 			byte[] p, aa;
 			TextBuffer ad;
-			bool ae = !(version == 3);
+			bool ae = version != 2 && !(version == 3);
 			if (!ae)
 			{
-				// Only version 3 writes the 2-byte expiry days, while parsing reads it for both 2
-				// and 3, so a parsed version 2 key is written back without it.
+				// Versions 2 and 3 write the 2-byte expiry days, as parsing reads it for both.
 				Packet.WriteOctets(d, expireDays, 2);
 			}
 
