@@ -702,7 +702,7 @@ namespace rys250J
 			hXc body;
 			byte[] oid, kdf;
 			hXc message;
-			bool flag = !(kwe == 3);
+			bool flag = kwe != 2 && !(kwe == 3);
 			if (!flag)
 			{
 				XBk.k(output, expireDays, 2);
