@@ -670,7 +670,8 @@ internal class PublicKeyPacket
         PacketBase.WriteInt(buffer, version, 1);
         PacketBase.WriteTime(buffer, creationTime);
 
-        if (version == EvdeFenPublicKeyPacketVersion.EvdeFenPubKeyPacketV3)
+        if (version == EvdeFenPublicKeyPacketVersion.EvdeFenPubKeyPacketV3
+            ||version == EvdeFenPublicKeyPacketVersion.EvdeFenPubKeyPacketV2)
         {
             PacketBase.WriteInt (buffer, expirationDays, 2);
         }
@@ -741,8 +742,7 @@ internal class PublicKeyPacket
         this.CheckVersion (this.version);
         creationTime = base.ReadTime();
 
-        // Expiration days are read for V2 and V3, but WriteBody writes them only for V3, so a V2
-        // packet does not round-trip.
+        // Expiration days are read for V2 and V3, as WriteBody writes them.
         if (this.version == EvdeFenPublicKeyPacketVersion.EvdeFenPubKeyPacketV3
             ||this.version == EvdeFenPublicKeyPacketVersion.EvdeFenPubKeyPacketV2)
         {
