@@ -407,12 +407,12 @@ namespace garroDex
             repetitions.Add(addedField);
             values.Add("");
             repetitionCount++;
-            currentRepetition++;
+            currentRepetition = repetitionCount - 1;
         }
 
         /// <summary>
-        /// Removes the last repetition and steps the current index back. This assumes the current
-        /// repetition was the last one; otherwise it can point past the end.
+        /// Removes the last repetition and steps the current index back only when it pointed at
+        /// the removed repetition.
         /// </summary>
         public void WqH()
         {
@@ -422,7 +422,8 @@ namespace garroDex
                 repetitions.HW(t);
                 values.RemoveAt(values.Count - 1);
                 repetitionCount--;
-                currentRepetition--;
+                if (currentRepetition >= repetitionCount)
+                    currentRepetition = repetitionCount - 1;
             }
         }
 
