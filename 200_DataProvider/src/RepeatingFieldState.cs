@@ -369,8 +369,7 @@ namespace DataProvider {
     }
 
     /// <summary>
-    /// The new repetition becomes current. This assumes current_ was on the last repetition, so
-    /// that current_ stays equal to repeatNum_ - 1.
+    /// The new repetition becomes current: current_ is set to repeatNum_ - 1.
     /// </summary>
     public void AddRepetition() {
       ComponentCollection sfield = new ComponentCollection();
@@ -379,12 +378,13 @@ namespace DataProvider {
       /* update count */
       repeatNum_++;
       /* update "current" */
-      current_++;
+      current_ = repeatNum_ - 1;
     }
 
     /// <summary>
-    /// Only the last repetition is removed, and current_ steps back with it. At count 1 this leaves
-    /// an empty list and a current_ of -1, and the constructor's rule of one entry no longer holds.
+    /// Only the last repetition is removed; current_ steps back only when it was on it. At count 1
+    /// this leaves an empty list and a current_ of -1, and the constructor's rule of one entry no
+    /// longer holds.
     /// </summary>
     public void RemoveRepetition() {
       if (repeatNum_ > 0) {
@@ -393,7 +393,8 @@ namespace DataProvider {
         /* update count */
         repeatNum_--;
         /* update "current" */
-        current_--;
+        if (current_ >= repeatNum_)
+          current_ = repeatNum_ - 1;
       }
     }
 
