@@ -407,7 +407,7 @@ namespace BigQueryConnector {
             groups.Add(l);
             repeatValues.Add("");
             repeatCount++;
-            repeatIndex++;
+            repeatIndex = repeatCount - 1;
         }
 
         /// <summary>
@@ -418,7 +418,8 @@ namespace BigQueryConnector {
                 groups.ZC(groups.Count - 1);
                 repeatValues.RemoveAt(repeatValues.Count - 1);
                 repeatCount--;
-                repeatIndex--;
+                if (repeatIndex >= repeatCount)
+                    repeatIndex = repeatCount - 1;
             }
         }
 
