@@ -358,19 +358,20 @@ namespace ConnectionProperties
             this.groups.Add(group);
             this.values.Add("");
             ++this.repeatCount;
-            ++this.repeatIndex;
+            this.repeatIndex = this.repeatCount - 1;
         }
 
         /// <summary>
-        /// Drops the last repetition and steps the index back by one. This assumes the current
-        /// repetition was the last one.
+        /// Drops the last repetition and steps the index back only when it pointed at the dropped
+        /// repetition.
         /// </summary>
         public void RemoveRepeat()
         {
             if (this.repeatCount <= 0)
                 return;
             --this.repeatCount;
-            --this.repeatIndex;
+            if (this.repeatIndex >= this.repeatCount)
+                this.repeatIndex = this.repeatCount - 1;
             this.groups.RemoveItemAt(this.groups.Count - 1);
             this.values.RemoveAt(this.values.Count - 1);
         }
