@@ -69,7 +69,7 @@ namespace ConnectionProperties
 			if(dnAttributes)
 			{
 				type = StringUtil.wt(attribute, 0, index);
-				rule = StringUtil.DB(attribute, index + 4);
+				rule = (index + 4 <= attribute.Length) ? StringUtil.DB(attribute, index + 4) : "";
 			}
 			else
 			{
