@@ -77,7 +77,7 @@ internal sealed class IFN
     if( ind >= 0 )
     {
       uri = KWe.OO(attr,0,ind);
-      attr2 = KWe.FV(attr,ind+4);
+      attr2 = (ind+4 <= attr.Length) ? KWe.FV(attr,ind+4) : "";
     }else
     {
       ind = attr.IndexOf(":", StringComparison.Ordinal);
