@@ -81,7 +81,7 @@ namespace DataProvider
 			if(dnAttr)
 			{
 				typ = StringHelper.yN(val, 0, sep);
-				desc = StringHelper.ss(val, sep+4);
+				desc = (sep+4 <= val.Length) ? StringHelper.ss(val, sep+4) : "";
 
 			} else
 			{
