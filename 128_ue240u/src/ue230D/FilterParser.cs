@@ -116,7 +116,7 @@ namespace ue230D
 			bool dnAttrs = f >= 0;
 			if (dnAttrs) {
 				attr = WMb.Rk(spec, 0, f);
-				aList = WMb.lx(spec, f + 4);
+				aList = (f + 4 <= spec.Length) ? WMb.lx(spec, f + 4) : "";
 			}
 			else {
 				// Without ":dn", the first ':' splits the attribute from the matching rule. With
