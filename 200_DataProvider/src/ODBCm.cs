@@ -84,8 +84,8 @@ namespace DataProvider {
 
 			// This runs only when FillMissingRows is set. Cells beyond the width of the first row
 			// get names from MissingValue and keep their own positions as indexes.
-			if ((columnIndexes.d() < rowData.Ok().Count) && this.FillMissingRows) {
-				for (int missing = columnIndexes.d(); missing < rowData.Ok().Count; missing++) {
+			if ((columnIndexes.d() <= rowData.Ok().Count) && this.FillMissingRows) {
+				for (int missing = columnIndexes.d(); missing <= rowData.Ok().Count; missing++) {
                     AddColumn(MissingValue(missing), missing);
 				}
 			}
