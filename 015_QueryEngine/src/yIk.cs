@@ -1108,11 +1108,11 @@ namespace QueryEngine
 
             // Padding is applied only when padRows is true. Initialize sets it to false, so only
             // subclasses that enable it add names for data cells past the header width.
-            if (columnMap.r() < row.hZ().Count && padRows)
+            if (columnMap.r() <= row.hZ().Count && padRows)
             {
                 int i = columnMap.r();
 
-                for (; i < row.hZ().Count; i++)
+                for (; i <= row.hZ().Count; i++)
                 {
                     this.AddColumn(this.GetPaddingName(i), i);
                 }
