@@ -107,9 +107,9 @@ namespace dwo240f {
 			}
 			// Only runs when s is set, and names rows wider than the header by ordinal. The
 			// default S returns null, which would fail in put on ToLower.
-			if(((keyIndex.Q() < item.GetValues().Count)&&(s)))
+			if(((keyIndex.Q() <= item.GetValues().Count)&&(s)))
 			{
-				for(int i = keyIndex.Q();i < item.GetValues().Count;i++)
+				for(int i = keyIndex.Q();i <= item.GetValues().Count;i++)
 				{
 					put(this.S(i), i);
 				}
