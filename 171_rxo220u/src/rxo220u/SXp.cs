@@ -69,10 +69,10 @@ namespace rxo220u
 				this.pushDummy = false;
 			}
 			// When s is set, cells beyond the header width get extra columns named by Y.
-			bool flag5 = this.columns.G() < row.FN().Count && this.s;
+			bool flag5 = this.columns.G() <= row.FN().Count && this.s;
 			if (flag5)
 			{
-				for (int i = this.columns.G(); i < row.FN().Count; i++)
+				for (int i = this.columns.G(); i <= row.FN().Count; i++)
 				{
 					this.AddColumn(this.Y(i), i);
 				}
