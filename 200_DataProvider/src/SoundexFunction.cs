@@ -37,7 +37,8 @@ namespace DataProvider {
                     text = text.ToUpper();
                     // The first character is kept as is, even if it is not a letter.
                     code = "" + text[0];
-                    for (index = 1; (index < text.Length); index = (index + 1)) {
+                    string prev = "";
+                    for (index = 0; (index < text.Length); index = (index + 1)) {
                         // Stops once four characters exist, so later letters are ignored.
                         check = (code.Length < 4);
                         if ((check == false)) {
@@ -45,8 +46,10 @@ namespace DataProvider {
                         }
                         ch = text[index];
                         char letter = ch;
-                        // Vowels and letters like H, W and Y are skipped. Repeated digits are not
-                        // merged, e.g. "BB" gives 1 twice.
+                        int len = code.Length;
+                        // Vowels and letters like H, W and Y are skipped. Adjacent equal digits are
+                        // merged (H and W do not separate them) and the first letter's own digit is
+                        // dropped, e.g. "BB" gives "B".
                         switch (letter) {
                         case 'B':
                         case 'F':
@@ -80,6 +83,13 @@ namespace DataProvider {
                         case 'R':
                             code = (code + 6);
                             break;
+                        }
+                        string digit = code.Substring(len);
+                        if (((digit.Length > 0) && ((index == 0) || (digit == prev)))) {
+                            code = code.Substring(0, len);
+                        }
+                        if (((letter != 'H') && (letter != 'W'))) {
+                            prev = digit;
                         }
                     }
                     // Short results are padded, e.g. "Lee" gives "L000".
