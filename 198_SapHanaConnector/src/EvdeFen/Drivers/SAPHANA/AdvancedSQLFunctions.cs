@@ -24,17 +24,20 @@ namespace EvdeFen.Drivers.SAPHANA {
             strInput = strInput.ToUpper();
 
             // The first letter is kept as it is. Only the letters after it are mapped to digits,
-            // and vowels and other unmapped characters are skipped.
+            // and vowels and other unmapped characters are skipped. Adjacent equal digits are
+            // merged (H and W do not separate them) and the first letter's own digit is dropped.
             string soundEX = "" + strInput[0];
 
             Char charCurrent;
-            for (int i = 1; i < strInput.Length; i++) {
+            string prev = "";
+            for (int i = 0; i < strInput.Length; i++) {
                 // The code is capped at four characters, so the rest of the input is ignored after
                 // that.
                 if (soundEX.Length >= 4) {
                     break;
                 }
                 charCurrent = strInput[i];
+                int len = soundEX.Length;
                 switch (charCurrent) {
                     case 'B':
                     case 'F':
@@ -62,6 +65,13 @@ namespace EvdeFen.Drivers.SAPHANA {
                         soundEX = soundEX + 5; break;
                     case 'R':
                         soundEX = soundEX + 6; break;
+                }
+                string digit = soundEX.Substring(len);
+                if (digit.Length > 0 && (i == 0 || digit == prev)) {
+                    soundEX = soundEX.Substring(0, len);
+                }
+                if (charCurrent != 'H' && charCurrent != 'W') {
+                    prev = digit;
                 }
             }
             // Short codes are padded with zeros to four characters. For example, "Lee" gives
