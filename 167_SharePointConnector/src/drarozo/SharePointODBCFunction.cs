@@ -470,8 +470,8 @@ internal class RadiansFunction : ud
 
     /// <summary>
     /// A simplified Soundex: the first letter is kept as it is, and each later coded letter adds a
-    /// digit. Adjacent letters with the same code are not merged, and uncoded letters are just
-    /// skipped. The result is padded with '0' to four characters, so "Lee" gives "L000".
+    /// digit. Adjacent letters with the same code (also across H and W) add one digit, the first
+    /// letter's own code is dropped, and uncoded letters are just skipped. The result is padded with '0' to four characters, so "Lee" gives "L000".
     /// </summary>
     internal class SoundexFunction : ud
     {
@@ -496,11 +496,13 @@ internal class RadiansFunction : ud
 			ps = ps.ToUpper();
 			char	cval;
 			string returnval = ps[0].ToString();
-			for( int i = 1; i < ps.Length; i++)
+			string prev = "";
+			for( int i = 0; i < ps.Length; i++)
 			{
 				if ( returnval.Length >= 4 )
 					break;
 				cval = ps[i];
+				int len = returnval.Length;
 				switch( cval )
 				{
 					case 'B' :
@@ -534,6 +536,11 @@ internal class RadiansFunction : ud
 						returnval = returnval + '6';
 						break;
 				}
+				string digit = returnval.Substring(len);
+				if ( digit.Length > 0 && ( i == 0 || digit == prev ) )
+					returnval = returnval.Substring(0, len);
+				if ( cval != 'H' && cval != 'W' )
+					prev = digit;
 			}
 
 			while ( returnval.Length < 4 )
