@@ -12,13 +12,13 @@ namespace App.Identity {
     internal sealed class OptionHelper {
         public static bool IsEnabled = true;
         private static String[] separators;
-        private static Dictionary<string, bool> knownOptions;
+        private static volatile Dictionary<string, bool> knownOptions;
 
         public static bool IsKnownOption(String option) {
             bool known;
             // Lazy creation is not synchronized, so concurrent first calls may each build the
             // table.
-            if (knownOptions == null) { knownOptions = new Dictionary<string, bool>(); knownOptions.Add("oauth", true); knownOptions.Add("transactions", true); knownOptions.Add("limit", true); }
+            if (knownOptions == null) { Dictionary<string, bool> set = new Dictionary<string, bool>(); set.Add("oauth", true); set.Add("transactions", true); set.Add("limit", true); knownOptions = set; }
             // Matching ignores case via ToLower; a null option throws.
             known = knownOptions.ContainsKey(option.ToLower());
             return known;
