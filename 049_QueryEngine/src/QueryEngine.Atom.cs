@@ -742,7 +742,7 @@ internal class Disjunction : QueryEngine.TypedList<QueryEngine.Conjunction>
   public QueryEngine.Disjunction Conjoin(QueryEngine.Disjunction b, QueryEngine.MergeMode c, QueryEngine.Assumption e, QueryEngine.ComparerSource f)
   {
     if (b == null)
-      return Reduce(c, e, f);
+      return null;
     QueryEngine.Disjunction result = null;
         using (Cursor2<QueryEngine.Conjunction> enumerator_t = base.CreateEnumerator()) while (enumerator_t.MoveNext())
         {
@@ -766,6 +766,8 @@ internal class Disjunction : QueryEngine.TypedList<QueryEngine.Conjunction>
             else
                 result.Add(otherSelected);
         }
+    if (result == null)
+      result = new QueryEngine.Disjunction(GetDomain());
     AssertHelper.Assert(result != null, "wrong disjunction");
     return result;
   }
@@ -792,6 +794,8 @@ internal class Disjunction : QueryEngine.TypedList<QueryEngine.Conjunction>
                 QueryEngine.Conjunction combined;
                 if (leftSelected == null)
                 {
+                    if (rightSelected == null)
+                        return null;
                     combined = rightSelected;
                 }
                 else
