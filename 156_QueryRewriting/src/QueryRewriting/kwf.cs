@@ -610,6 +610,10 @@ namespace QueryRewriting
             {
                 result.Simplify(resolver, cursor);
             }
+            if (result == null)
+            {
+                result = new Disjunction(GetExpression());
+            }
             bool check = !(result == null);
             Check.Assert(check, "wrong disjunction");
             return result;
@@ -634,6 +638,10 @@ namespace QueryRewriting
                     Conjunction combined;
                     if (left == null)
                     {
+                        if (right == null)
+                        {
+                            return null;
+                        }
                         combined = right;
                     }
                     else if (right == null)
