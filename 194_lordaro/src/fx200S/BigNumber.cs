@@ -271,8 +271,7 @@ namespace fx200S
         }
 
         /// <summary>
-        /// A shift past Length words yields zero. A shift of exactly Length words with offset 0
-        /// leaves Length 0, which IsZero still treats as zero.
+        /// A shift by Length words or more yields zero.
         /// </summary>
         public static void ShiftRight(BigNumber number, int bits)
         {
@@ -286,7 +285,7 @@ namespace fx200S
             }
             int words = bits >> 5;
             int offset = bits & 31;
-            if (words > number.Length)
+            if (words >= number.Length)
             {
                 number.Length = 1;
                 number.Data[0] = 0u;
