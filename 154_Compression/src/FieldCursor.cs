@@ -551,10 +551,9 @@ namespace Compression
 			ElementList x = new ElementList();
 			groups.Add(x);
 			labels.Add("");
-			// The new repeat becomes the current one. This relies on currentRepeat pointing at the
-			// last repeat beforehand, so the index matches groups.Count - 1.
+			// The new repeat becomes the current one, so the index matches groups.Count - 1.
 			repeatCount++;
-			currentRepeat++;
+			currentRepeat = repeatCount - 1;
 		}
 		
 		///<summary>
@@ -570,7 +569,8 @@ namespace Compression
 				groups.LS(groups.Count - 1);
 				labels.RemoveAt(labels.Count - 1);
 				repeatCount--;
-				currentRepeat--;
+				if (currentRepeat >= repeatCount)
+					currentRepeat = repeatCount - 1;
 			}
 		}
 		
