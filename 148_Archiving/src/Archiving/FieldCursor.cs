@@ -712,10 +712,9 @@ namespace Archiving
 			ItemList items = new ItemList();
 			this.repeats.Add(items);
 			this.values.Add("");
-			// The new repetition becomes current, because repeatIndex is stepped along with
-			// repeatCount; this assumes the last repetition was current before the call.
+			// The new repetition becomes current: repeatIndex is set to the last repetition.
 			this.repeatCount++;
-			this.repeatIndex++;
+			this.repeatIndex = this.repeatCount - 1;
 		}
 
 		/// <summary>
@@ -723,15 +722,16 @@ namespace Archiving
 		/// </summary>
 		public void RemoveRepeat()
 		{
-			// Removing also moves the current repetition back by one, so removing while the first
-			// repetition is current leaves the index at -1 until it is set again.
+			// Removing moves the current repetition back only when it pointed at the removed one;
+			// removing the only repetition leaves the index at -1 until it is set again.
 			bool flag = this.repeatCount <= 0;
 			if (!flag)
 			{
 				this.repeats.RemoveItemAt(this.repeats.Count - 1);
 				this.values.RemoveAt(this.values.Count - 1);
 				this.repeatCount--;
-				this.repeatIndex--;
+				if (this.repeatIndex >= this.repeatCount)
+					this.repeatIndex = this.repeatCount - 1;
 			}
 		}
 
