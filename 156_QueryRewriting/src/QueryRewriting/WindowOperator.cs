@@ -362,8 +362,9 @@ namespace QueryRewriting
                 else
                 {
                     // On the replay pass there are no keys, so the comparison recorded on the
-                    // first pass is reused by row index.
-                    compare = compareResults.LB(rowIndex);
+                    // first pass is reused by its index there: the partition's offset plus the row
+                    // index.
+                    compare = compareResults.LB(rowOffset + rowIndex);
                 }
                 if (compare != 0)
                 {
@@ -379,7 +380,7 @@ namespace QueryRewriting
                         {
                             if (!e && pendingRows.ra() > 0)
                             {
-                                ProcessRows(true, null, pendingRows, pendingRows, 0, pendingRows.ra(), compareResults, null, rg, int.MaxValue);
+                                ProcessRows(true, null, pendingRows, pendingRows, rowOffset, pendingRows.ra(), compareResults, null, rg, int.MaxValue);
                                 pendingRows.Clear();
                                 rowOffset += size;
                             }
@@ -418,7 +419,7 @@ namespace QueryRewriting
             else
             {
                 // This evaluates the rows buffered for the final partition.
-                ProcessRows(true, null, pendingRows, pendingRows, 0, pendingRows.ra(), compareResults, null, rg, int.MaxValue);
+                ProcessRows(true, null, pendingRows, pendingRows, rowOffset, pendingRows.ra(), compareResults, null, rg, int.MaxValue);
             }
             return output;
         }
