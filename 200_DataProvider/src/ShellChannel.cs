@@ -171,9 +171,13 @@ namespace DataProvider {
           // Process the channel as specified by current state
           switch (this.errorCount) {
             case 0:
-              // With no command pending, the state machine does nothing more in this pass.
+              // With no command pending, nothing is sent; when not connected the state passes
+              // through 3 so the call returns.
               ai = !StringHelper.yC(this.GetErrorCount());
               if (!ai) {
+                if (!this.connected) {
+                  this.errorCount = 3;
+                }
                 break;
               }
 
