@@ -171,9 +171,12 @@ namespace Archiving {
                     switch (this.state) {
                         case 0:
                             {
-                                // With no pending line state 0 stays put. In synchronous mode that
-                                // keeps the loop spinning until a line is set.
+                                // With no pending line nothing is sent. In synchronous mode the
+                                // state passes through 3 so the call returns.
                                 if (ByteConverter.IsNullOrEmpty(this.GetPendingLine())) {
+                                    if (!this.isAsync) {
+                                        this.state = 3;
+                                    }
                                     break;
                                 }
                                 if (this.isAsync) {
