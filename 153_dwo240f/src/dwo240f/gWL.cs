@@ -293,9 +293,8 @@ namespace dwo240f {
         }
 
         /// <summary>
-        /// Walks the chain from WA through DM and reports true if any node is a DTf. An exception
-        /// from DM is swallowed and leaves the node unchanged, so the loop ends only when DM
-        /// returns null.
+        /// Walks the chain from WA through DM and reports true if any node is a DTf. The walk ends
+        /// when DM returns null or throws.
         /// </summary>
         private static bool HasEnhancedSql(fk connection) {
             bool found = false;
@@ -307,6 +306,7 @@ namespace dwo240f {
                 try {
                     node = node.DM();
                 } catch (System.Exception) {
+                    break;
                 }
             }
             return found;
