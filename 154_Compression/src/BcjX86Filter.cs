@@ -14,6 +14,7 @@ namespace Compression
 		public void qUU()
 		{
 			this.prevMask = 0;
+			this.position = 0;
 		}
 
 		public int bL(byte[] buffer, int size, bool encode)
