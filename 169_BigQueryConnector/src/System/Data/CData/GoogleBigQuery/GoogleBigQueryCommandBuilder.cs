@@ -60,16 +60,18 @@ namespace System.Data.CData.GoogleBigQuery
 			catch(OutOfMemoryException)
 			{
 				// If the command fails with one of these two exceptions, an open connection is
-				// closed and the exception is not rethrown.
+				// closed and the exception is rethrown.
 				if(command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
 					command.Connection.Close();
 				}
+				throw;
 			}
 			catch(StackOverflowException)
 			{
 				if(command != null && command.Connection != null && command.Connection.State == ConnectionState.Open) {
 					command.Connection.Close();
 				}
+				throw;
 			}
 		}
 
