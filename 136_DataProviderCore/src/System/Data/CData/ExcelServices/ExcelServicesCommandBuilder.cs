@@ -61,8 +61,7 @@ namespace System.Data.CData.ExcelServices
       }
       try {
         // The out-of-memory and stack-overflow handlers close an open connection so it is not left
-        // in an unknown state. They do not rethrow, so the caller gets no exception and the
-        // parameters may be only partly filled. Every other exception passes through unchanged.
+        // in an unknown state, and then rethrow. Every other exception passes through unchanged.
         command.FillDeriveParameters();
       }
       catch(OutOfMemoryException e) {
@@ -71,11 +70,13 @@ namespace System.Data.CData.ExcelServices
         if (null != command && null != command.Connection && ConnectionState.Open == command.Connection.State) {
           command.Connection.Close();
         }
+        throw;
       }
       catch(StackOverflowException s) {
         if (null != command && null != command.Connection && ConnectionState.Open == command.Connection.State) {
           command.Connection.Close();
         }
+        throw;
       }
     }
 
