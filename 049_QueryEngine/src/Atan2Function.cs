@@ -3,7 +3,7 @@ namespace QueryEngine
 
     using System;
     /// <summary>
-    /// ATN2(y, x). Both coordinates must be non-negative, so the result lies in [0, pi/2].
+    /// ATN2(y, x). Either coordinate may be negative, so the result lies in [-pi, pi].
     /// </summary>
     internal class Atan2Function : SqlFunctionBase, IFunctionDescriptor
     {
@@ -22,17 +22,10 @@ namespace QueryEngine
             if (!NumericParser.TryParseDouble(args[0], value)) {
                 NumericParser.ThrowNotNumeric("ATN2", args[0]);
             }
-            // The negative check runs before y is saved, because value[0] is reused for x.
-            if (value[0] < 0.0) {
-                NumericParser.ThrowNegative("ATN2", args[0]);
-            }
             // value[0] is copied out here because the next parse overwrites it.
             double y = value[0];
             if (!NumericParser.TryParseDouble(args[1], value)) {
                 NumericParser.ThrowNotNumeric("ATN2", args[1]);
-            }
-            if (value[0] < 0.0) {
-                NumericParser.ThrowNegative("ATN2", args[1]);
             }
             return Math.Atan2(y, value[0]).ToString();
         }
