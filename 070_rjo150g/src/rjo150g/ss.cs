@@ -86,21 +86,11 @@ namespace rjo150g
 			{
 				Xke.K("ATN2", parameters[0]);
 			}
-			flag = !(array[0] < 0.0);
-			if (!flag)
-			{
-				Xke.b("ATN2", parameters[0]);
-			}
 			double y = array[0];
 			flag = Xke.j(parameters[1], array);
 			if (!flag)
 			{
 				Xke.K("ATN2", parameters[1]);
-			}
-			flag = !(array[0] < 0.0);
-			if (!flag)
-			{
-				Xke.b("ATN2", parameters[1]);
 			}
 			double x = array[0];
 			string text = string.Concat(Math.Atan2(y, x));
