@@ -21,18 +21,10 @@ namespace Formatters
 			{
 				NumericConverter.Y("ATN2", args[0]);
 			}
-			if (value[0] < 0.0)
-			{
-				NumericConverter.h("ATN2", args[0]);
-			}
 			double y = value[0];
 			if (!NumericConverter.U(args[1], value))
 			{
 				NumericConverter.Y("ATN2", args[1]);
-			}
-			if (value[0] < 0.0)
-			{
-				NumericConverter.h("ATN2", args[1]);
 			}
 			double x = value[0];
 			return Math.Atan2(y, x).ToString();
