@@ -34,19 +34,10 @@ namespace dwo240f
 				DBA.S("ATN2", cnt[0]);
 			}
 
-            if (midpoints[0] < 0.0D) {
-                DBA.p("ATN2", cnt[0]);
-            }
-
             var realLen1 = midpoints[0];
 
             if (!DBA.R(cnt[1], midpoints)) {
 				DBA.S("ATN2", cnt[1]);
-			}
-
-			
-			if (midpoints[0] < 0.0D) {
-				DBA.p("ATN2", cnt[1]);
 			}
 
 			var realLen2 = midpoints[0];
