@@ -275,17 +275,10 @@ namespace fn240G {
    if (!MHJ.Y(args[0], number)) {
     MHJ.c("ATN2", args[0]);
    }
-   // Negative coordinates are handed to MHJ.o before the value is used. The same one-element array
-   // is reused for x, so y is copied out first.
-   if (number[0]<0.0) {
-    MHJ.o("ATN2", args[0]);
-   }
+   // The same one-element array is reused for x, so y is copied out first.
    double y = number[0];
    if (!MHJ.Y(args[1], number)) {
     MHJ.c("ATN2", args[1]);
-   }
-   if (number[0]<0.0) {
-    MHJ.o("ATN2", args[1]);
    }
    double x = number[0];
    // Atan2 takes y first, so the first argument is the y-coordinate. For example, ATN2(1, 1) gives
