@@ -139,7 +139,7 @@ namespace QueryRewriting {
                                 SyncHelper.t(Context, false, options.a, this.Logger);
                             } catch (System.Exception ex) {
                                 error = ex;
-                                SyncHelper.k(Context, true, options.a, this.Logger, error);
+                                SyncHelper.k(Context, false, options.a, this.Logger, error);
                                 throw;
                             }
                         } finally {
