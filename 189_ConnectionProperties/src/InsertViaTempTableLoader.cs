@@ -104,7 +104,7 @@ namespace ConnectionProperties
 					}
 					catch (Exception ex)
 					{
-						TempTableHelper.R(Session, true, cacheOptions.x, Logger, ex);
+						TempTableHelper.R(Session, false, cacheOptions.x, Logger, ex);
 						throw;
 					}
 					finally
