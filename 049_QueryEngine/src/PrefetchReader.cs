@@ -192,6 +192,8 @@ namespace QueryEngine
             PageSlot task = this.slots[target % this.slots.Length];
             while (task.State != 1)
             {
+                if (this.stopping)
+                    return false;
                 lock(task)
                 {
                     ckQ.h(task, 20);
