@@ -238,6 +238,10 @@ namespace Archiving
             // reads that slot's results.
             while (slot.state != 1)
             {
+                if (this.stopped)
+                {
+                    return false;
+                }
                 lock (slot)
                 {
                     SyncUtil.Wait(slot, 20L);
