@@ -202,10 +202,13 @@ namespace QueryRewriting {
             i = readIndex;
             int index = i % this.slots.Length;
             ParallelPagingReader.PageSlot threadEntry = this.slots[index];
-            while (threadEntry.state != 1)
+            while (threadEntry.state != 1) {
+                if (this.stopping)
+                    return false;
                 lock (threadEntry) {
                     FbQ.U(threadEntry, 20);
                 }
+            }
             this.results = null;
             return true;
         }
