@@ -657,7 +657,7 @@ namespace Archiving {
             bool flag;
             // Reports DB null only for a column mapped to a source ordinal, and only when the
             // underlying reader supports byte access. Otherwise the answer is false.
-            if (ordinals == null || ordinals[column] <= -1 || (!((object)bmo is IByteColumnReader) || !((IByteColumnReader)(object)bmo).IsDbNullAt(column, type)))
+            if (ordinals == null || ordinals[column] <= -1 || (!((object)bmo is IByteColumnReader) || !((IByteColumnReader)(object)bmo).IsDbNullAt(ordinals[column], type)))
                 flag = false;
             else
                 flag = true;
@@ -666,7 +666,7 @@ namespace Archiving {
 
         public bool GetBytes(int column, out byte[] data, out int offset, out int length, out System.Text.Encoding encoding)
         {
-            return ((IByteColumnReader)(object)bmo).GetBytes(column, out data, out offset, out length, out encoding);
+            return ((IByteColumnReader)(object)bmo).GetBytes(ordinals[column], out data, out offset, out length, out encoding);
         }
 
         protected internal virtual ColumnDefinition CreateField(int index, string tableName, Clause clause, ColumnAccessor accessor)
