@@ -208,7 +208,7 @@ namespace QueryRewriting
 			bool result;
 			// A column with no inner ordinal never reports blob data, even when the inner reader
 			// has it.
-			if (this.columnOrdinals != null && this.columnOrdinals[ordinal] > -1 && (Reader is IBufferReader) && ((IBufferReader)Reader).HasBlobData(ordinal, offset))
+			if (this.columnOrdinals != null && this.columnOrdinals[ordinal] > -1 && (Reader is IBufferReader) && ((IBufferReader)Reader).HasBlobData(this.columnOrdinals[ordinal], offset))
 			{
 				result = true;
 			}
@@ -225,7 +225,7 @@ namespace QueryRewriting
 		/// </summary>
 		public bool TryReadBlob(int ordinal, out byte[] data, out int offset, out int length, out Encoding encoding)
 		{
-			bool result = ((IBufferReader)Reader).TryReadBlob(ordinal, out data, out offset, out length, out encoding);
+			bool result = ((IBufferReader)Reader).TryReadBlob(this.columnOrdinals[ordinal], out data, out offset, out length, out encoding);
 			return result;
 		}
 		
