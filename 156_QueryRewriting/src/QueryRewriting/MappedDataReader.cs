@@ -169,7 +169,7 @@ namespace QueryRewriting
 				// verify that implementation is byte reading enabled...
 				if(boe is IDecoder2) {
 					// column is found, we can access bytes directly.
-					if(((IDecoder2) boe).IsInRange(columnIndex, byteIndex)) {
+					if(((IDecoder2) boe).IsInRange(ordinals[columnIndex], byteIndex)) {
 						return true;
 					}
 				}
@@ -180,7 +180,7 @@ namespace QueryRewriting
 		public bool TryDecode(int columnIndex, out byte[] buffer, out int bufferIndex, out int dataIndex, out System.Text.Encoding outEncoding)
 		{
 			// Casts without checking, so a source that does not implement IDecoder2 throws here.
-			var result = ((IDecoder2) boe).TryDecode(columnIndex, out buffer, out bufferIndex, out dataIndex, out outEncoding);
+			var result = ((IDecoder2) boe).TryDecode(ordinals[columnIndex], out buffer, out bufferIndex, out dataIndex, out outEncoding);
 			return result;
 		}
 
