@@ -9,6 +9,7 @@ namespace QueryEngine {
 		 private readonly IResultWriter writer;
 		 private readonly RequestThreadPool pool;
 		 private readonly ConnectionContext3 results = new ConnectionContext3();
+		 private volatile Exception failure = null;
 
 		public BatchRunner(IResultWriter writer, int threadCount) {
 			this.writer = writer;
@@ -36,13 +37,19 @@ namespace QueryEngine {
                     ((System.IDisposable) items).Dispose();
             }
 
-			// Only successes add to results and OnRequestFailed records nothing, so a batch that
-			// fails without calling success keeps this wait going.
+			// Only successes add to results; OnRequestFailed records the error, which ends this
+			// wait and is then thrown.
 			do {
 				try {
 					System.Threading.Thread.Sleep(100);
 				} catch(Exception) {}
-			} while(results.GetCount() < count);
+			} while(results.GetCount() < count && failure == null);
+
+			Exception error = failure;
+			if (error != null) {
+				results.Clear();
+				throw new Exception(error.Message, error);
+			}
 
 			FlushResults();
 		}
@@ -77,6 +84,8 @@ namespace QueryEngine {
 			results.Put(reporter.GetTargetName(), ((IErrorSink) reporter).GetResults());
 		}
 
-		public void OnRequestFailed(IValueHolder holder, IErrorReporter reporter, Exception error) {}
+		public void OnRequestFailed(IValueHolder holder, IErrorReporter reporter, Exception error) {
+			failure = error;
+		}
 	}
 }
