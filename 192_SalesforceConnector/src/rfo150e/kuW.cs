@@ -42,7 +42,7 @@ class kuW : kyT, aT, yf
                     string value = FormatValue(dataType, E.Oa(columnName));
                     l.SetAttr("new:"+columnName, value);
                 }
-                else if( nullUpdates.IndexOf(columnName) != -1 ) {
+                else if( System.Array.Exists(nullUpdates.Split(','), n => n.Trim().Equals(columnName)) ) {
                     l.SetAttr("new:"+columnName, "");
                     l.SetAttr("null:"+columnName, "true");
                 }
