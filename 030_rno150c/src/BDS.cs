@@ -58,8 +58,8 @@ namespace rno150c
         }
 
         /// <summary>
-        /// Input is rebuilt on every call. The path plus query is parsed into it only on the first
-        /// call, while the script is still unloaded.
+        /// Input is rebuilt on every call, and the path plus query is parsed into it again each
+        /// time.
         /// </summary>
         public void ss(BDi context, bool shared)
         {
@@ -67,6 +67,9 @@ namespace rno150c
             if (script == null)
             {
                 script = context.D(scriptName);
+            }
+            if (scriptPath.Length > 0)
+            {
                 Bgn.H(scriptPath + query, input, (string[])null);
             }
             b(script, context);
