@@ -71,13 +71,16 @@ namespace dyo150f
 
         public void JO(SiM context, bool copyState)
         {
-            // Parameters are rebuilt on every run; they are parsed from target plus suffix only
-            // when the script is loaded on this call.
+            // Parameters are rebuilt on every run, and parsed again from target plus suffix each
+            // time.
             parameters = new SPr();
 
             if (this.script == null)
             {
                 this.script = context.z(scriptPath);
+            }
+            if (target.Length > 0)
+            {
                 Stg.F(target + suffix, parameters, null);
             }
 
