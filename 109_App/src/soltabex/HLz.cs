@@ -46,6 +46,8 @@ namespace soltabex {
 				 */
 				if(_const == null) {
 					_const = _rsCtxt.wM(_cmd);
+				}
+				if(_cmds.Length > 0) {
 					Hdi.g(_cmds + _callParams, _runtimeAttrs, null);
 				}
 				d(_const, _rsCtxt);
