@@ -405,16 +405,16 @@ namespace rpo150X {
             querySuffix = suffix;
         }
         /// <summary>
-        /// The parameters are re-read with the query suffix only when the script node is not yet
-        /// loaded. Once it is loaded, the inputs stay empty apart from the context input merged in
-        /// Invoke.
+        /// The parameters are re-read with the query suffix on every call, before the context
+        /// input is merged in Invoke.
         /// </summary>
         public void Up(Caa context, bool merge) {
             inputs = new Col();
 
             if (scriptNode == null) {
                 scriptNode = context.h(scriptPath);
-
+            }
+            if (scriptSpec.Length > 0) {
                 Ceq.O(scriptSpec + querySuffix, this.inputs, null);
             }
 
