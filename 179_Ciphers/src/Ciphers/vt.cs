@@ -11,6 +11,7 @@ namespace Ciphers {
         internal StreamFrameReader Header = new StreamFrameReader();
         internal StreamFrameReader Trailer = new StreamFrameReader();
         private BranchNode.DecoderState state = new BranchNode.DecoderState();
+        private bool channel2Started = false;
 
         public SessionHandler()
         {
@@ -79,9 +80,14 @@ namespace Ciphers {
                 return offset;
             }
             // Channel2 is optional and is recognised only by its leading tag byte 160. Any other
-            // byte marks it inactive, so Serialize will not write it back.
-            if (this.ReadByte(buffer, offset) == 160) {
+            // byte marks it inactive, so Serialize will not write it back. Once it has started, a
+            // resumed call goes on reading it until it is complete.
+            if (this.channel2Started || this.ReadByte(buffer, offset) == 160) {
+                this.channel2Started = true;
                 offset = this.Channel2.ReadFrame(buffer, offset);
+                if (!this.Channel2.Completed) {
+                    return offset;
+                }
             } else {
                 this.Channel2.SetActive(false);
             }
