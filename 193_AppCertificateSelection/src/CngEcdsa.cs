@@ -1733,7 +1733,7 @@ namespace App.CertificateSelection
             byte[] output = new byte[blocks * blockSize];
             int position = 0;
 
-            hmac.TransformBlock(input, inputOffset, output.Length, input, 0);
+            hmac.TransformBlock(input, inputOffset, output.Length, input, inputOffset);
 
             while (blocks > 0)
             {
