@@ -98,10 +98,10 @@ else{break;
 fsk=true;
 return(l);}
 if(this.OutputStream!=null){
-this.OutputStream.Qh(a,c,t);}
+this.OutputStream.Qh(a,c,t-this.bytesWritten);}
 else{
 fsj=StringHelper.yV(a,c,t);}
-c+=t;
+c+=t-this.bytesWritten;
 }
 else{
 // Partial primitive content is streamed to the sink only; without a sink it waits for the full
