@@ -1,6 +1,6 @@
 namespace DataProvider {
 /// <summary>
-/// Reads signer infos until the buffer ends and then closes the sequence.
+/// Reads signer infos until the sequence ends and then closes it.
 /// </summary>
 internal sealed class SignerInfoCollection :BerNode
 {
@@ -15,10 +15,19 @@ public SignerInfoCollection()
 
 }
 protected internal  override int Decode(byte[] a,int c){
-// Runs until the end of the input, so the buffer must hold only this collection's contents.
-while(c<a.Length){
+// Runs until the end of the sequence. An entry that is not complete is not added, and the offset
+// before it is returned so it is read again later.
+int l=s?a.Length:c+t;
+if(l>a.Length){
+return(c);}
+while(c<l){
+if(s&&c+1<a.Length&&x(a,c)==0&&x(a,c+1)==0){
+break;}
 SignerInfo2 g=new SignerInfo2();
-c=g.DecodeTagged(a,c);
+int n=g.DecodeTagged(a,c);
+if(!g.fsk){
+return(c);}
+c=n;
 Items.Add(g);
 }
 c=d(a,c);
