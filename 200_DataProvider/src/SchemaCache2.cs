@@ -753,7 +753,7 @@ namespace DataProvider {
 				}
 				// After a multi-table load, ProcedureState is set to All so that later misses are
 				// answered by pattern search rather than refetching.
-				if (table == null && context.CacheEnabled ? catalog == null : context.AutoRefresh ? schema == null : true)
+				if (table == null && (!context.CacheEnabled || catalog == null) && (!context.AutoRefresh || schema == null))
 					context.ProcedureState = CacheRefreshMode.All;
 			}
 			else
