@@ -768,7 +768,7 @@ namespace jwo230I
 					}
 					// Marks procedure parameters as completely loaded only when the call covered
 					// the whole scope that the connection can distinguish.
-					if ((table == null && settings.g) ? catalog == null : (!settings.m || schema == null))
+					if (table == null && (!settings.g || catalog == null) && (!settings.m || schema == null))
 					{
 						settings.B = ETE.Complete;
 					}
