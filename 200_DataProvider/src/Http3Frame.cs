@@ -305,20 +305,24 @@ namespace DataProvider
         protected internal override void ParsePayload()
         {
             PacketBuffer3 stream = new PacketBuffer3(this.payload);
-            // Only the first identifier and value pair is read. Fields for any later pairs keep
+            // Every identifier and value pair is read. Fields for settings that are absent keep
             // their defaults.
+            while (stream.RemainingCount() > 0)
+            {
             long first = stream.ReadVarInt();
+            long value = stream.ReadVarInt();
             if (first == 0x06)
             {
-                this.maxFieldSectionSize = stream.ReadVarInt();
+                this.maxFieldSectionSize = value;
             }
             else if (first == 0x01)
             {
-                this.qpackMaxTableCapacity = stream.ReadVarInt();
+                this.qpackMaxTableCapacity = value;
             }
             else if (first == 0x07)
             {
-                this.qpackBlockedStreams = stream.ReadVarInt();
+                this.qpackBlockedStreams = value;
+            }
             }
         }
 
