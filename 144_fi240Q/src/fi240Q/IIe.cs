@@ -12,6 +12,8 @@ namespace fi240Q
 
         private long mNextStreamIndex;
 
+        private long[] mNextStreamIndices = new long[4];
+
         private CLQ mClosed;
 
         private long mClientBidiId;
@@ -286,7 +288,8 @@ namespace fi240Q
         {
             // The shift leaves the low two type bits free, and the mask keeps the id non-negative.
             // For example, index 3, remote and unidirectional gives 12 + 1 + 2 = 15.
-            long num = (mNextStreamIndex << 2) & long.MaxValue;
+            int type = (local ? 0 : 1) + (isBiDi ? 0 : 2);
+            long num = (mNextStreamIndices[type] << 2) & long.MaxValue;
             bool flag = local;
             if (!flag)
             {
@@ -299,8 +302,9 @@ namespace fi240Q
                 num += 2;
             }
 
-            // One counter is shared by all four types, so the ids of any one type are not
+            // Each of the four types has its own counter, so the ids of any one type are
             // consecutive.
+            mNextStreamIndices[type]++;
             mNextStreamIndex++;
             long result = num;
             return result;
