@@ -20,7 +20,8 @@ namespace dwo220T
 	* @return value for name
 	*/
         public TValue H(TKey name){
-            TValue a0 = (TValue)this[name];
+            object r0 = this[name];
+            TValue a0 = r0 == null ? default(TValue) : (TValue)r0;
             return a0;
         }
         /** add value with given key.
