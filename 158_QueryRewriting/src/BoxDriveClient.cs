@@ -1137,10 +1137,10 @@ namespace QueryRewriting {
 			TextBuffer headers = new TextBuffer();
 			TextBuffer savedHeaders = new TextBuffer();
 			try {
+				savedHeaders.k(this.Zw());
 				this.sa(isContent);
 				if ((this.ekp > 0)) {
 					headers.k(this.Zw());
-					savedHeaders.k(this.Zw());
 					if (((headers.q() > 0) 
 								&& !headers.IA("\r\n"))) {
 						headers.B("\r\n");
