@@ -491,13 +491,13 @@ namespace dds240O
 			WLk savedHeaders = new WLk();
 			try
 			{
+				savedHeaders.J(fM());
 				Ps(content); // write the Method request
 				// A nonzero start offset resumes the download with an open-ended "Range: bytes=N-"
 				// header.
 				if (efb > 0L) // Process the "Range: bytes=" header value.
 				{
 					headers.J(fM());
-					savedHeaders.J(fM());
 					// Ensures the existing headers end in a line break before the Range line is
 					// added.
 					if ((headers.l() > 0) && headers.TT("\r\n") == false)
