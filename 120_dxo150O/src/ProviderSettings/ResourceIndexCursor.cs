@@ -69,12 +69,14 @@ SyncResult result = new SyncResult();
 					Mq().Add(result);
 				}
 			} finally{}
-			base.s(path);
-			Mz();
-
-			// Both values are cleared after Mz(), so they do not carry into the next call.
-			K("");
-			u("");
+			try {
+				base.s(path);
+				Mz();
+			} finally {
+				// Both values are cleared after Mz(), so they do not carry into the next call.
+				K("");
+				u("");
+			}
 		}
 		public bool TryWrite(string path)
 		{
