@@ -55,11 +55,17 @@ namespace NetSuiteConnector
                 kw().Clear();
                 kw().Add(item);
             }
-            base.y(name);
-            this.kN();
-            // Both values are emptied after the commit so the next commit does not reuse them.
-            this.H("");
-            this.u("");
+            try
+            {
+                base.y(name);
+                this.kN();
+            }
+            finally
+            {
+                // Both values are emptied after the commit so the next commit does not reuse them.
+                this.H("");
+                this.u("");
+            }
         }
         public bool TryValidate(string name)
         {
