@@ -571,12 +571,18 @@ namespace QueryRewriting
 				GetResourceEntries().Clear();
 				GetResourceEntries().Add(resource);
 			}
-			this.b(path);
-			RQ();
-			// The values set for the download are cleared afterwards so they do not carry into the
-			// next call.
-			W("");
-			D("");
+			try
+			{
+				this.b(path);
+				RQ();
+			}
+			finally
+			{
+				// The values set for the download are cleared afterwards so they do not carry into
+				// the next call.
+				W("");
+				D("");
+			}
 		}
 
 		public bool TryOpen(string path)
