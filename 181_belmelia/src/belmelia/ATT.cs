@@ -61,12 +61,14 @@ namespace belmelia
 	    } finally {
 	    }
 
-	    base.c(path);
-	    HL();
-
-	    // Both values are cleared after HL() runs.
-	    L("");
-	    s("");
+	    try {
+		base.c(path);
+		HL();
+	    } finally {
+		// Both values are cleared after HL() runs.
+		L("");
+		s("");
+	    }
 	}
 
 	public bool Y(string path)
