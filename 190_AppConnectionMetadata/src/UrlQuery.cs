@@ -130,9 +130,9 @@ namespace App.ConnectionMetadata
                     // Pairs without "=" (such as a bare flag) are skipped and lost from the
                     // rebuilt URL.
                     if (!keyPair.Contains("=")) continue;
-                    kPair = keyPair.Split('=');
-                    // Only the text between the first and second "=" is kept as the value, so
-                    // "a=b=c" stores "b"; repeated keys collect in one list.
+                    kPair = keyPair.Split(new char[] { '=' }, 2);
+                    // The value is everything after the first "=", so "a=b=c" stores "b=c";
+                    // repeated keys collect in one list.
                     AddParameter(kPair[0], kPair[1]);
                 }
                 return url;
