@@ -772,8 +772,7 @@ namespace QueryRewriting
                                 bytesSent += pendingLength;
                                 pendingFrame = null;
                             }
-                            // The frame uses the shared buffer, so it is sent before the next read
-                            // overwrites that buffer.
+                            // The frame copies its payload, so the next read can reuse the buffer.
                             pendingFrame = new WebSocketFrame(13, opcode, true, buffer, 0, read, -1);
                             // Only the first frame carries the message opcode. Later frames are
                             // continuations.
