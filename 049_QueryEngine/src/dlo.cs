@@ -779,7 +779,8 @@ namespace QueryEngine
 
         public TValue GetItem (TKey p_Key)
         {
-            TValue v = (TValue)base[p_Key];
+            object stored = base[p_Key];
+            TValue v = stored != null ? (TValue)stored : default (TValue);
             return v;
         }
 
