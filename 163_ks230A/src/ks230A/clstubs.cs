@@ -1034,9 +1034,9 @@ namespace ks230A
 
 		public TValue s(TKey key)
 		{
-			// A missing key yields null from the table, which this cast returns as default for
-			// reference types.
-			TValue result = (TValue) base[key];
+			// A missing key yields null from the table, which is returned as default.
+			object stored = base[key];
+			TValue result = stored != null ? (TValue) stored : default(TValue);
 			return result;
 		}
 
