@@ -26,12 +26,12 @@ namespace eg220n
 		}
 
 		/// <summary>
-		/// Only a node that is a boh of cnX gets the result handed to it; any other node just
+		/// Only a node that is a boh of bnc gets the result handed to it; any other node just
 		/// returns the current result.
 		/// </summary>
 		protected override bSZ CreateFromGeneric(bDG<bnc> node, bnc context)
 		{
-			bool flag = node is boh<cnX>;
+			bool flag = node is boh<bnc>;
 			if (flag)
 			{
 				((boh<bnc>)node).a(this.ET());
