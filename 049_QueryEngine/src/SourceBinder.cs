@@ -25,9 +25,9 @@ namespace QueryEngine
 
     protected override ExecutionContext BindSource(VisitorNode<ComparerSource> node, ComparerSource input)
     {
-      // Parameters are written only for nodes of that settings type; every other source node
+      // Parameters are written only for ExpressionBase2 nodes; every other source node
       // returns the context unchanged.
-      if (node is ExpressionBase2<IConnectionSettings>)
+      if (node is ExpressionBase2<ComparerSource>)
       {
         ((ExpressionBase2<ComparerSource>) node).WriteParameters(this.BuildResult());
         return this.BuildResult();
