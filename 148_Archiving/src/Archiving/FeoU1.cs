@@ -869,7 +869,7 @@ namespace Archiving
 
       protected override IResultTarget VisitDirect(INode<QueryContext> Node, QueryContext Args)
       {
-         if (Node is PlanNode<ConnectionBase2>)
+         if (Node is PlanNode<QueryContext>)
          {
             ((PlanNode<QueryContext>)Node).BindColumns(GetResult());
          }
