@@ -188,9 +188,9 @@ namespace App.Buffering
         {
           this.host.s();
           ThreadPool.QueueUserWorkItem(this.remoteResolveCallback, this.remoteResolveToken);
-          // Loops until OnRemoteResolved stores an address. Unlike SetLocalHost, this loop does
-          // not check for an error on the host.
-          while (this.remoteAddress == null) {
+          // Loops until OnRemoteResolved stores an address. Like SetLocalHost, this loop also
+          // stops when the resolver stored an error on the host.
+          while (this.remoteAddress == null && ((ConnectionContext)this.host).q == null) {
             this.host.oo();
           }
         }
