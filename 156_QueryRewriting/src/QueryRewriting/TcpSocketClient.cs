@@ -134,9 +134,9 @@ namespace QueryRewriting
                     }
                     (new System.Threading.Thread(resolver)).Start();
                     // The caller holds base.x while it waits; the resolver pulses base.x when
-                    // done. A failed resolution leaves remoteAddress null, and this loop relies on
-                    // igr.@as() to raise the stored error.
-                    while (this.remoteAddress == null)
+                    // done. A failed resolution leaves remoteAddress null and stores the error in
+                    // igr.Q, which also ends this loop.
+                    while ((this.remoteAddress == null) && (this.igr.Q == null))
                     {
                         this.igr.@as();
                     }
@@ -226,7 +226,7 @@ namespace QueryRewriting
                         resolver = new System.Threading.ThreadStart(this.ResolveLocalHostThread);
                     }
                     (new System.Threading.Thread(resolver)).Start();
-                    // Unlike the remote wait, this loop also ends when the resolver stores an
+                    // Like the remote wait, this loop also ends when the resolver stores an
                     // error in igr.Q.
                     while ((this.localAddress == null) && (this.igr.Q == null))
                     {
