@@ -56,7 +56,7 @@ namespace DataProviders
           }
           catch (Exception ex)
           {
-            TempTableWriter.G(azj, true, evdefenSyncExtendedProperty.Y, azk, ex);
+            TempTableWriter.G(azj, false, evdefenSyncExtendedProperty.Y, azk, ex);
             throw;
           }
           finally
