@@ -51,7 +51,7 @@ namespace Compression {
               }
               TempTableHelper.e(Provider, false, options.bfh, Tracer);
             } catch (System.Exception ex) {
-              TempTableHelper.m(Provider, true, options.bfh, Tracer, ex);
+              TempTableHelper.m(Provider, false, options.bfh, Tracer, ex);
               throw;
             } finally {
               TempTableHelper.l(Provider, release);
