@@ -41,9 +41,8 @@ namespace Compression {
               }
               TempTableHelper.e(Provider, false, options.bfh, Tracer);
             } catch (System.Exception ex) {
-              // Success uses false while the failure handler passes true, unlike the other
-              // writers.
-              TempTableHelper.m(Provider, true, options.bfh, Tracer, ex);
+              // Success and the failure handler both pass false, the flag the insert began with.
+              TempTableHelper.m(Provider, false, options.bfh, Tracer, ex);
               throw;
             } finally {
               TempTableHelper.l(Provider, release);
