@@ -48,7 +48,7 @@ namespace QueryRewriting {
                             }
                             SyncHelper.t(Context, false, options.a, this.Logger);
                         } catch (System.Exception ex) {
-                            SyncHelper.k(Context, true, options.a, this.Logger, ex);
+                            SyncHelper.k(Context, false, options.a, this.Logger, ex);
                             throw;
                         }
                     } finally {
