@@ -61,9 +61,8 @@ namespace QueryRewriting
                     }
                     catch (Exception ex)
                     {
-                        // The failure call passes true while the start call passes false, so the
-                        // failure path does not mirror the start path.
-                        SyncHelper.k(this.Context, true, options.a, this.Logger, ex);
+                        // The failure call passes false, the same flag as the start call.
+                        SyncHelper.k(this.Context, false, options.a, this.Logger, ex);
                         throw;
                     }
                     finally
