@@ -63,7 +63,7 @@ namespace dds240O
                     }
                     catch (Exception error)
                     {
-                        md.i(H, true, options.bdh, this.C, error);
+                        md.i(H, false, options.bdh, this.C, error);
                         throw;
                     }
                     finally
