@@ -57,9 +57,8 @@ namespace dds240O
 					}
 					catch (Exception e)
 					{
-						// The failure is reported with true even though the begin call used false.
-						// This differs from the staging strategy's data step.
-						md.i(this.H, true, options.bdh, this.C, e);
+						// The failure is reported with false, the same flag as the begin call.
+						md.i(this.H, false, options.bdh, this.C, e);
 						throw;
 					}
 					finally
