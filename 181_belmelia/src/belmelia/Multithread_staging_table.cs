@@ -619,7 +619,7 @@ namespace belmelia
                     }
                     catch (Exception ex)
                     {
-                        Sv.b(h, true, options.m, bbf, ex);
+                        Sv.b(h, false, options.m, bbf, ex);
                         throw;
                     }
                     finally
@@ -751,7 +751,7 @@ namespace belmelia
                     }
                     catch (Exception ex)
                     {
-                        Sv.b(h, true, options.m, bbf, ex);
+                        Sv.b(h, false, options.m, bbf, ex);
                         throw;
                     }
                     finally
