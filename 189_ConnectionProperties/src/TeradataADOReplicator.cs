@@ -55,7 +55,7 @@ namespace ConnectionProperties
 						}
 						catch (Exception ex)
 						{
-							TempTableHelper.FailInteraction(Session, true, options.SynchronizeSchema, Logger, ex);
+							TempTableHelper.FailInteraction(Session, false, options.SynchronizeSchema, Logger, ex);
 							throw;
 						}
 					}
