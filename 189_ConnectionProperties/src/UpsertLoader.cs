@@ -51,8 +51,8 @@ namespace ConnectionProperties
 					}
 					catch (Exception ex)
 					{
-						// Rollback is passed true even though the load began with false.
-						TempTableHelper.R(Session, true, cacheOptions.x, Logger, ex);
+						// Rollback is passed false, the same flag the load began with.
+						TempTableHelper.R(Session, false, cacheOptions.x, Logger, ex);
 						throw;
 					}
 					finally
