@@ -57,7 +57,7 @@ namespace DataProvider
                         }
                         catch (Exception ex)
                         {
-                            SchemaUtilities.RollbackTransaction(Connection, true, options.Enabled, LogWriter, ex);
+                            SchemaUtilities.RollbackTransaction(Connection, false, options.Enabled, LogWriter, ex);
                             throw;
                         }
                     }
