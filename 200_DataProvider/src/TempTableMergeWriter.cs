@@ -611,7 +611,7 @@ namespace DataProvider
 					{
 						Exception w1;
 						w1 = exception;
-						SchemaUtilities.RollbackTransaction(Connection, true, a.Enabled, LogWriter, w1);
+						SchemaUtilities.RollbackTransaction(Connection, false, a.Enabled, LogWriter, w1);
 						throw;
 					}
 					finally
@@ -733,7 +733,7 @@ namespace DataProvider
 					{
 						Exception w1;
 						w1 = exception;
-						SchemaUtilities.RollbackTransaction(Connection, true, a.Enabled, LogWriter, w1);
+						SchemaUtilities.RollbackTransaction(Connection, false, a.Enabled, LogWriter, w1);
 						throw;
 					}
 					finally
@@ -918,7 +918,7 @@ namespace DataProvider
 					{
 						Exception l5;
 						l5 = exception2;
-						SchemaUtilities.RollbackTransaction(Connection, true, a.Enabled, LogWriter, l5);
+						SchemaUtilities.RollbackTransaction(Connection, false, a.Enabled, LogWriter, l5);
 						throw;
 					}
 					finally
