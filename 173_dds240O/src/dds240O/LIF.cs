@@ -183,8 +183,11 @@ namespace dds240O {
             int slot = i % pages.Length;
             dQ page = pages[slot];
             // Waits until the fetcher has started a request into the next slot. This loop has no
-            // timeout.
+            // timeout; once stopped is set (Kz or a fetch failure) it returns false.
             while (page.G != 1) {
+                if (this.stopped) {
+                    return false;
+                }
                 lock (page) {
                     OCI.v((object)(page), 20);
                 }
