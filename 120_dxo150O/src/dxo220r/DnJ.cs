@@ -740,7 +740,7 @@ namespace dxo220r {
                 if (K.ul((DAu)7, false)) {
                     assignments = ((Wr)this).J().U().Cj();
                 } else {
-                    assignments = ExcludeKeyColumns(((Wr)this).J().U().Cj(), keyColumns);
+                    assignments = ExcludeKeyColumns(((Wr)this).J().U().Cj(), keyColumns) ?? new DkX<Dkn>();
                 }
                 DAO[] tempColumns = OrderTempColumns(assignments, tableColumns);
                 tempTables.Q(axr, tempColumns);
@@ -889,7 +889,7 @@ namespace dxo220r {
             if (K.ul((DAu)7, false)) {
                 assignments = ((Wr)this).S.U().Cj();
             } else {
-                assignments = ExcludeKeyColumns(((Wr)this).J().U().Cj(), keyColumns);
+                assignments = ExcludeKeyColumns(((Wr)this).J().U().Cj(), keyColumns) ?? new DkX<Dkn>();
             }
             JA allColumns = new JA(tableColumns);
             JA parameterColumns = new JA();
