@@ -326,15 +326,14 @@ c++;
 if(d[e] == '[') {
 e++;
 while(true) {
-// The length check comes after indexing, so a pattern ending inside an unclosed bracket can index
-// past the end.
-if(d[e] != ']' && d.Length != e) {
+// The length check comes before indexing, so an unclosed bracket with no hit fails the match.
+if(d.Length != e && d[e] != ']') {
 if(d[e] == b[c]) {
 break;
 }
 // A range "a-z" matches in either order of its ends; e advances by two extra to skip the dash and
 // the upper end.
-if(d[(e + 1)] == '-') {
+if((e + 1) < d.Length && d[(e + 1)] == '-') {
 if(d.Length <= (e + 2)) {
 return false;
 }
@@ -354,7 +353,7 @@ e++;
 }
 // After a match, skip to the closing bracket; if none exists, e is stepped back so the final
 // increment lands on the pattern end.
-while(d[e] != ']') {
+while(d.Length == e || d[e] != ']') {
 if(d.Length == e) {
 e--;
 break;
