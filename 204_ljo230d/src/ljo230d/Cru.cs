@@ -172,11 +172,11 @@ namespace ljo230d
         {
             // Returns false when the column is computed (SourceIndex -1) or the underlying result
             // has no CSx support.
-            return columnMap != null && columnMap[b].SourceIndex > - 1 && bqk is CSx && ((CSx)bqk).EO(b, c);
+            return columnMap != null && columnMap[b].SourceIndex > - 1 && bqk is CSx && ((CSx)bqk).EO(columnMap[b].SourceIndex, c);
         }
         public bool O(int b, out byte[] c, out int e, out int f, out Encoding h)
         {
-            bool i = ((CSx)bqk).O(b, out c, out e, out f, out h);
+            bool i = ((CSx)bqk).O(columnMap[b].SourceIndex, out c, out e, out f, out h);
             return i;
         }
         /// <summary>
