@@ -12,6 +12,7 @@ namespace dds240O
         private readonly OsP jsonParser;
         private readonly LCU pool;
         private readonly Oky mapRowID2RowData = new Oky();
+        private volatile Exception failure = null;
 
         public OAW(OsP jsonParser, int poolsize)
         {
@@ -45,7 +46,14 @@ namespace dds240O
                     Thread.Sleep(100);
                 }
                 catch (Exception) {}
-            } while (mapRowID2RowData.T() < id);//block if not done
+            } while (mapRowID2RowData.T() < id && failure == null);//block if not done
+
+            Exception error = failure;
+            if (error != null)
+            {
+                mapRowID2RowData.Clear();
+                throw new kR("", jd.wi(error));
+            }
 
             FlushResults();
 
@@ -90,7 +98,7 @@ namespace dds240O
 
         public void I(LOH sender, dO data, Exception error)
         {
-
+            failure = error;
         }
 
     }
