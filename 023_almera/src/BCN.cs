@@ -53,7 +53,7 @@ this.crcValue ^= c;
 public byte[] FU() {
 long b = Fx();
 byte[] d = new byte[4];
-for (int e = 0; e < 3; e++) {
+for (int e = 0; e < 4; e++) {
 d[e] = (byte) (b >> 24 - 8 * e & 255L);
 }
 return d;
