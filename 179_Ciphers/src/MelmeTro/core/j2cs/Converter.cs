@@ -190,10 +190,16 @@ public class Converter : Constant
                     }
                 }
 
-                // The text after the last separator is added without trimming, and only when it is
-                // not empty.
+                // The text after the last separator is trimmed and kept or dropped like the earlier
+                // pieces.
                 if (cb < ac.Length) {
-                    vector.Add(GetSubstring(str, cb));
+                    string last = GetSubstring(str, cb);
+                    if (trimWhiteSpaces) {
+                        last = last.Trim();
+                    }
+                    if (last.Length != 0 || returnEmptyTokens) {
+                        vector.Add(last);
+                    }
                 }
 
                 as1 = (String[])vector.ToArray(typeof(String));
