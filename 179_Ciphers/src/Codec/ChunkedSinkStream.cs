@@ -79,13 +79,13 @@ namespace Codec {
 				return c;
 			}
 
-			// Bit 32 clear marks primitive content, taken in one piece.
+			// Bit 32 clear marks primitive content; the part not yet streamed is taken in one piece.
 			if ((currentValue & 32) != 32) {
 				if (Sink == null)
 					outputBuffer = DataConverter.ReadRange(b, c, chunkLength);
 				else
-					Sink.WriteChunk(b, c, chunkLength);
-				c += chunkLength;
+					Sink.WriteChunk(b, c, chunkLength - Written);
+				c += chunkLength - Written;
 				return DecodeGroup(b, c);
 			}
 
