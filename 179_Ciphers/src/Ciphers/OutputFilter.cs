@@ -52,12 +52,12 @@ namespace Ciphers {
 
         if (c + ChunkLength <= b.Length) {
           if ((CurrentByte & 32) != 32) {
-            // Primitive value that is fully available.
+            // Primitive value with its rest present; bytes streamed earlier are not written again.
             if (Sink == null)
               Payload = ByteConverter.Slice(b, c, ChunkLength);
             else
-              Sink.WriteBlock(b, c, ChunkLength);
-            c += ChunkLength;
+              Sink.WriteBlock(b, c, ChunkLength - Consumed);
+            c += ChunkLength - Consumed;
             return c;
           }
 
