@@ -27,6 +27,7 @@ namespace QueryRewriting
 		private bool issuerUniqueIdChecked = false;
 		private bool subjectUniqueIdChecked = false;
 		private bool extensionsChecked = false;
+		private bool versionStarted = false;
 
 		#endregion
 
@@ -97,10 +98,16 @@ namespace QueryRewriting
 				return offset;
 			}
 
-			// The [0] version is optional; when another tag comes first it is marked absent.
-			if(t(data, offset) == 0xA0)
+			// The [0] version is optional; when another tag comes first it is marked absent. A
+			// version only partly present is resumed on the next call.
+			if(versionStarted || t(data, offset) == 0xA0)
 			{
+				versionStarted = true;
 				offset = this.Version.Decode(data, offset);
+				if(!this.Version.O)
+				{
+					return offset;
+				}
 			}
 			else
 			{
