@@ -26,15 +26,29 @@ namespace QueryRewriting
 		#region Protected Methods
 
 		/// <summary>
-		/// Certificates are decoded until the data ends; every decoded entry is added even when
-		/// incomplete.
+		/// Certificates are decoded until the sequence ends; an entry that is not complete is not
+		/// added, and the offset before it is returned so it is read again later.
 		/// </summary>
 		protected internal override int DecodeContent(byte[] data, int offset)
 		{
-			while(offset < data.Length)
+			int end = h ? data.Length : offset + s;
+			if(end > data.Length)
 			{
+				return offset;
+			}
+			while(offset < end)
+			{
+				if(h && offset + 1 < data.Length && t(data, offset) == 0 && t(data, offset + 1) == 0)
+				{
+					break;
+				}
 				X509Certificate certificate = new X509Certificate();
-				offset = certificate.Decode(data, offset);
+				int next = certificate.Decode(data, offset);
+				if(!certificate.O)
+				{
+					return offset;
+				}
+				offset = next;
 				Items.Add(certificate);
 			}
 
