@@ -40,8 +40,8 @@ namespace ruo200u
 
       if (this.M.O())
       {
-        // When present, the optional sequence is written under context tag 160.
-        this.M.M(160);
+        // When present, the optional sequence is written under its SEQUENCE tag 48.
+        this.M.M(48);
         this.M.JV(content);
       }
 
