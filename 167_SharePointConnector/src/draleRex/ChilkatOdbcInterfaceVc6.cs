@@ -755,10 +755,10 @@ namespace draleRex {
         content);
         this.w.UO(
         content);
-        // The extra-prime list is written only when present, under tag [0] (160), after all nine
-        // integers.
+        // The extra-prime list is written only when present, under its SEQUENCE tag 48, after all
+        // nine integers.
         if (J.b()) {
-          this.J.m(160);
+          this.J.m(48);
           J.UO(
           content);
         }
