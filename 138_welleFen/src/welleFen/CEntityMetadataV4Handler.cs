@@ -259,6 +259,13 @@ namespace welleFen
 						
 						if (xmlqname.ToString().Equals("/Attributes/Attribute/Options/" + optiontype))
 						{
+							// A label still held because its option had no value is written with an empty
+							// value, so it is not paired with the next option's value.
+							if (sLabel != null)
+							{
+								sb.append(sLabel).append("\t");
+								sLabel = null;
+							}
 							sb.append("\n");
 						}
 						
