@@ -9,6 +9,7 @@ namespace CrmConnector
 sealed class EntityAttributesReader : MetadataParserBase
 {
   private string optionValue = "";
+  private string optionLabel = null;
   private string primaryKey = "";
   private string description = "";
   private string displayName = "";
@@ -203,22 +204,47 @@ public override void OnEndElement(string t, string ln, string qn, bool ha)
           }
           this.optionNames.qD(cpo.ToString());
 
-          this.optionValues.qD(cpo.ToString());
-          this.optionValues.qD("\t");
-          // The option value is stored before its label and written after it, giving
-          // "label\tvalue"; it is cleared so it cannot reuse a previous option's value.
-          this.optionValues.qD(optionValue);
-          optionValue = "";
+          // Whichever of the option value and label arrives first is held until the other
+          // arrives, giving "label\tvalue"; the value is cleared so it cannot reuse a previous
+          // option's value.
+          if (StringUtil.Na(optionValue))
+          {
+            optionLabel = cpo.ToString();
+          }
+          else
+          {
+            this.optionValues.qD(cpo.ToString());
+            this.optionValues.qD("\t");
+            this.optionValues.qD(optionValue);
+            optionValue = "";
+          }
         }
 
         //value
         if (n.ToString().Equals("/Attributes/Attribute/Options/"+this.optionElement+"/Value"))
         {
-          optionValue = cpo.ToString();
+          if (optionLabel != null)
+          {
+            this.optionValues.qD(optionLabel);
+            this.optionValues.qD("\t");
+            this.optionValues.qD(cpo.ToString());
+            optionLabel = null;
+          }
+          else
+          {
+            optionValue = cpo.ToString();
+          }
         }
 
         if (n.ToString().Equals("/Attributes/Attribute/Options/"+this.optionElement))
         {
+          // A label still held because its option had no value is written with an empty value.
+          if (optionLabel != null)
+          {
+            this.optionValues.qD(optionLabel);
+            this.optionValues.qD("\t");
+            optionLabel = null;
+          }
           this.optionValues.qD("\n");
         }
 
