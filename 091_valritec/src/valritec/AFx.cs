@@ -170,19 +170,44 @@ internal sealed class AFx : AFy
                         optionLabels.gE(", ");
                     }
                     optionLabels.gE(v.ToString());
-                    optionValues.gE(v.ToString());
-                    optionValues.gE("\t");
-                    // The value element comes before the label, so it is held in optionValue and
-                    // appended when the label closes.
-                    optionValues.gE(optionValue);
-                    optionValue = "";
+                    // Whichever of the value and label elements comes first is held (in optionValue
+                    // or optionLabel) and written when the other closes, as label, tab, value.
+                    if (Any.Rx(optionValue))
+                    {
+                        optionLabel = v.ToString();
+                    }
+                    else
+                    {
+                        optionValues.gE(v.ToString());
+                        optionValues.gE("\t");
+                        optionValues.gE(optionValue);
+                        optionValue = "";
+                    }
                 }
                 if (L.ToString().Equals("/Attributes/Attribute/Options/" + optionElement + "/Value"))
                 {
-                    optionValue = v.ToString();
+                    if (optionLabel != null)
+                    {
+                        optionValues.gE(optionLabel);
+                        optionValues.gE("\t");
+                        optionValues.gE(v.ToString());
+                        optionLabel = null;
+                    }
+                    else
+                    {
+                        optionValue = v.ToString();
+                    }
                 }
                 if (L.ToString().Equals("/Attributes/Attribute/Options/" + optionElement))
                 {
+                    // A label still held because its option had no value is written with an empty
+                    // value.
+                    if (optionLabel != null)
+                    {
+                        optionValues.gE(optionLabel);
+                        optionValues.gE("\t");
+                        optionLabel = null;
+                    }
                     optionValues.gE("\n");
                 }
                 if (L.ToString().Equals("/Attributes/Attribute/Options/" + optionElement + "/State"))
@@ -287,6 +312,7 @@ internal sealed class AFx : AFy
 
 
     private string optionValue = "";
+    private string optionLabel = null;
     private string primaryKey = "";
     private string description = "";
     private string displayName = "";
