@@ -144,6 +144,7 @@ namespace pelnoFen {
 
 	internal sealed class swK : snw {	
 		private string optionValue = "";
+		private string optionLabel = null;
 
 		private string primaryKey = "";
 		private string description = "";
@@ -309,18 +310,38 @@ namespace pelnoFen {
 						}
 						valueList.As(n.ToString());
 						
-						values.As(n.ToString());
-						
-						values.As("\t");
-						values.As(optionValue);
-						optionValue="";
+						// Whichever of the value and label comes first is held until the other arrives, giving
+						// label, tab, value.
+						if(sKn.cV(optionValue)) {
+							optionLabel=n.ToString();
+						}
+						else {
+							values.As(n.ToString());
+							values.As("\t");
+							values.As(optionValue);
+							optionValue="";
+						}
 					}
 				
 					if(O.ToString().Equals("/Attributes/Attribute/Options/"+optionElement+"/Value")) {
-						optionValue=n.ToString();
+						if(optionLabel!=null) {
+							values.As(optionLabel);
+							values.As("\t");
+							values.As(n.ToString());
+							optionLabel=null;
+						}
+						else {
+							optionValue=n.ToString();
+						}
 					}
 			
 					if(O.ToString().Equals("/Attributes/Attribute/Options/"+optionElement)) {
+						// A label still held because its option had no value is written with an empty value.
+						if(optionLabel!=null) {
+							values.As(optionLabel);
+							values.As("\t");
+							optionLabel=null;
+						}
 						values.As("\n");
 					}
 
