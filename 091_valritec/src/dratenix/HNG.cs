@@ -8,6 +8,7 @@ namespace dratenix {
 	/// </summary>
 	internal sealed class HNG : HST {
 		private string pendingOptionValue = "";
+		private string pendingOptionLabel = null;
 		private string primaryKey = "";
 		private string description = "";
 		private string displayName = "";
@@ -160,17 +161,34 @@ namespace dratenix {
 							allowedValues.td(", ");
 						}
 						allowedValues.td(((HSV) this).t.ToString());
-						optionValues.td(((HSV) this).t.ToString());
-						optionValues.td("\t");
-						// The value element comes before the label, so the value is held back and
-						// written after the label, giving label, tab, value.
-						optionValues.td(this.pendingOptionValue);
-						pendingOptionValue = "";
+						// Whichever of the value and label elements comes first is held back and written
+						// when the other arrives, giving label, tab, value.
+						if (HWT.SK(this.pendingOptionValue)) {
+							pendingOptionLabel = ((HSV) this).t.ToString();
+						} else {
+							optionValues.td(((HSV) this).t.ToString());
+							optionValues.td("\t");
+							optionValues.td(this.pendingOptionValue);
+							pendingOptionValue = "";
+						}
 					}
 					if (((HSV) this).N.ToString().Equals("/Attributes/Attribute/Options/" + optionElement + "/Value")) {
-						pendingOptionValue = ((HSV) this).t.ToString();
+						if (pendingOptionLabel != null) {
+							optionValues.td(pendingOptionLabel);
+							optionValues.td("\t");
+							optionValues.td(((HSV) this).t.ToString());
+							pendingOptionLabel = null;
+						} else {
+							pendingOptionValue = ((HSV) this).t.ToString();
+						}
 					}
 					if (((HSV) this).N.ToString().Equals("/Attributes/Attribute/Options/" + optionElement)) {
+						// A label still held because its option had no value is written with an empty value.
+						if (pendingOptionLabel != null) {
+							optionValues.td(pendingOptionLabel);
+							optionValues.td("\t");
+							pendingOptionLabel = null;
+						}
 						optionValues.td("\n");
 					}
 					if (((HSV) this).N.ToString().Equals("/Attributes/Attribute/Options/" + optionElement + "/State")) {
