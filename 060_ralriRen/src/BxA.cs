@@ -176,20 +176,44 @@ namespace ralriRen {
 						optionList.tD(", ");
 					}
 					optionList.tD(B.ToString());
-					options.tD(B.ToString());
-					options.tD("\t");
-					// Value comes before Label in this format, so the value is held in optionValue
-					// and written after the label.
-					options.tD(optionValue);
-					optionValue="";
+					// Whichever of Value and Label comes first is held in optionValue or optionLabel
+					// and written when the other arrives, as label, tab, value.
+					if(BYn.kj(optionValue))
+					{
+						optionLabel=B.ToString();
+					}
+					else
+					{
+						options.tD(B.ToString());
+						options.tD("\t");
+						options.tD(optionValue);
+						optionValue="";
+					}
 				}
 
 				if(((BxB) this).q.ToString().Equals("/Attributes/Attribute/Options/"+optionElement+"/Value"))
 				{
-					optionValue=B.ToString();
+					if(optionLabel!=null)
+					{
+						options.tD(optionLabel);
+						options.tD("\t");
+						options.tD(B.ToString());
+						optionLabel=null;
+					}
+					else
+					{
+						optionValue=B.ToString();
+					}
 				}
 				if(((BxB) this).q.ToString().Equals("/Attributes/Attribute/Options/"+optionElement))
 				{
+					// A label still held because its option had no value is written with an empty value.
+					if(optionLabel!=null)
+					{
+						options.tD(optionLabel);
+						options.tD("\t");
+						optionLabel=null;
+					}
 					options.tD("\n");
 				}
 
@@ -298,6 +322,7 @@ namespace ralriRen {
 	}
 
 	 private string         optionValue="";
+	 private string         optionLabel=null;
 	 private string         primaryKey="";
 	 private string         description="";
 	 private string         displayName="";
