@@ -1021,6 +1021,7 @@ namespace CrmConnector {
     // The attributes of the attribute being read.
 
     private string optionValue = "";
+    private string optionLabel = null;
     private string primaryKey = "";
 
     private string description = "";
@@ -1344,21 +1345,26 @@ namespace CrmConnector {
 
 
 
-            options.OC(cfa.ToString());
+            // Whichever of the option value and label closes first is held in optionValue or
+            // optionLabel and written when the other closes. Each options line reads
+            // "label<TAB>value".
+            if (AttributeHelper.dG(optionValue)) {
 
+              optionLabel = cfa.ToString();
 
+            } else {
 
-            options.OC("\t");
+              options.OC(cfa.ToString());
 
-            // The option value closes before its label in this response shape, so it is held in
-            // optionValue and written after the label. Each options line reads "label<TAB>value".
-            options.OC(optionValue);
+              options.OC("\t");
 
+              options.OC(optionValue);
 
+              // Cleared so that a following option with no Value element does not repeat the
+              // previous number.
+              optionValue = "";
 
-            // Cleared so that a following option with no Value element does not repeat the
-            // previous number.
-            optionValue = "";
+            }
 
           }
 
@@ -1366,13 +1372,38 @@ namespace CrmConnector {
 
           if (H.ToString().Equals("/Attributes/Attribute/Options/" + optionElementName + "/Value")) {
 
-            optionValue = cfa.ToString();
+            if (optionLabel != null) {
+
+              options.OC(optionLabel);
+
+              options.OC("\t");
+
+              options.OC(cfa.ToString());
+
+              optionLabel = null;
+
+            } else {
+
+              optionValue = cfa.ToString();
+
+            }
 
           }
 
 
 
           if (H.ToString().Equals("/Attributes/Attribute/Options/" + optionElementName)) {
+
+            // A label still held because its option had no value is written with an empty value.
+            if (optionLabel != null) {
+
+              options.OC(optionLabel);
+
+              options.OC("\t");
+
+              optionLabel = null;
+
+            }
 
             options.OC("\n");
 
