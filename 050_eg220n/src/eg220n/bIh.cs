@@ -263,9 +263,8 @@ namespace eg220n
                         return false;
                     }
 
-                    // Both M() values null counts as equal. If only the left one is null, the
-                    // Equals call throws.
-                    return (leftLiteral.M() == null && rightLiteral.M() == null) || leftLiteral.M().Equals(rightLiteral.M());
+                    // Both M() values null counts as equal. If only one is null, they are not equal.
+                    return leftLiteral.M() == null ? rightLiteral.M() == null : leftLiteral.M().Equals(rightLiteral.M());
                 }
 
                 var leftValue = leftLiteral.Pl();
