@@ -77,12 +77,11 @@ namespace eg220n
         }
 
         /// <summary>
-        /// The base hash is identity-based, so two equal objects can have different hash codes.
-        /// Hash-keyed collections will not find equal entries.
+        /// The hash comes from the name, ignoring case, so equal objects hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            var hashCode = base.GetHashCode();
+            var hashCode = name == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(name);
             return hashCode;
         }
     }
