@@ -139,11 +139,11 @@ namespace Archiving
         }
 
         /// <summary>
-        /// The base hash is used, while Equals compares names alone.
+        /// The hash comes from the name, ignoring case, as Equals compares names alone.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return name == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(name);
         }
     }
 
