@@ -153,14 +153,14 @@ public  sealed  class ProviderEntry
     
     
     /// <summary>
-    /// Equals compares by name, but this hash is the object-identity hash, so equal entries can
-    /// hash differently.
+    /// Equals compares by name, and this hash comes from the name, ignoring case, so equal
+    /// entries hash alike.
     /// </summary>
     public override int GetHashCode(
                                     )
     {
         
-        int result = base.GetHashCode();
+        int result = (this.GetName() == null) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.GetName());
         
         
         
