@@ -526,12 +526,12 @@ namespace QueryRewriting
         }
 
         /// <summary>
-        /// Uses the identity hash from the base class, so two entries that are Equal can hash
-        /// differently in hash-based collections.
+        /// Uses the name, ignoring case, so two entries that are Equal hash alike in hash-based
+        /// collections.
         /// </summary>
         public override int GetHashCode()
         {
-            int result = base.GetHashCode();
+            int result = (this.name == null) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.name);
             return (result);
         }
     }
