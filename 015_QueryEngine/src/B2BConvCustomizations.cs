@@ -235,7 +235,7 @@ namespace QueryEngine
 
 			IReferenceList<IQueryClause> tables = ((IReferenceGroup)host).GetTables();
 			// Only queries over exactly one table are rewritten.
-			if (tables == null || tables.GetCount() > 1)
+			if (tables == null || tables.GetCount() != 1)
 				return null;
 
 			IReferenceGroup inner = (IReferenceGroup)host.Clone();
