@@ -832,7 +832,7 @@ namespace QueryEngine
 		fields = ((QueryBlock)node).GetFieldList();
 		// Only blocks whose single field has no table ref are handled; other shapes are left
 		// unchanged.
-		if (! (fields != null && fields.C() <= 1 && ! fields.t(0).HasTableRef()))
+		if (! (fields != null && fields.C() == 1 && ! fields.t(0).HasTableRef()))
 			{ return null; }
 		inner = (QueryBlock)node.bm();
 		// The outer block is cloned before the inner one is stripped, so the WHERE condition and
