@@ -45,7 +45,7 @@ namespace eg220n
             }
 
             var tables = ((ERm)statement).p();
-            if (!(tables != null && tables.M() <= 1 && !tables.w(0).VG()))
+            if (!(tables != null && tables.M() == 1 && !tables.w(0).VG()))
             {
                 return null;
             }
