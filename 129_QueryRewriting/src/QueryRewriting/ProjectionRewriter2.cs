@@ -104,9 +104,8 @@ using k6;
             }
 
             ItemList<SqlTable> tables = ((Builder)statement).d();
-            // tables.d(0) is read without a count check, so an empty non-null list is not handled
-            // at this point.
-            bool singleTable = tables != null && tables.V() <= 1 && !tables.d(0).SF();
+            // tables.d(0) is read after the count check, so an empty non-null list is skipped.
+            bool singleTable = tables != null && tables.V() == 1 && !tables.d(0).SF();
             if (!singleTable)
             {
                 return null;
