@@ -241,9 +241,8 @@ namespace DataProvider
          if(!(root is DerivedTable))
             return null;
          ItemList2<QualifiedName> tables=((DerivedTable)root).GetTables();
-         // tables.GetAt(0) is called after the count check, so the expression assumes a table list
-         // of at least one entry.
-         if(!(tables!=null && tables.GetCount()<=1 && !tables.GetAt(0).HasCondition()))
+         // tables.GetAt(0) is called after the count check, so an empty table list is skipped.
+         if(!(tables!=null && tables.GetCount()==1 && !tables.GetAt(0).HasCondition()))
             return null;
          var inner=(DerivedTable)root.Clone2();
          var outer=(DerivedTable)inner.Clone2();
