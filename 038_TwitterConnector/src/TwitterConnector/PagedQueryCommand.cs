@@ -23,8 +23,9 @@ namespace TwitterConnector {
 		/// </summary>
 		public override void Execute() {
 				// The slot is reserved before anything else, because AcquirePage writes it into
-				// Headers.
+				// Headers. If this fails, the slot is released here.
 				slot = AcquirePage(Logger, operationName, Headers);
+				try {
 				this.ResolveCached();
 				CommandTextInfo text = Query == null ? null : Query.E();
 				if ((Headers == null))
@@ -69,6 +70,10 @@ namespace TwitterConnector {
 					if ((handler is IResultCallback)) {
 						this.reader.h((IResultCallback) handler);
 					}
+				}
+				} catch {
+					ReleasePage(Logger, operationName, slot);
+					throw;
 				}
 		}
 
