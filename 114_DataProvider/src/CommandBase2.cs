@@ -265,8 +265,10 @@ namespace DataProvider
         this.httpHeaders = new ColumnConverter();
       }
       // The slot is acquired before anything else, which can block up to two minutes when all
-      // readers of this connection and request are busy.
+      // readers of this connection and request are busy. If this fails, the slot is released here.
       this.slot = GetPaqAlloc(this.context, this.requestId, this.httpHeaders);
+      try
+      {
       LoadCachedResult();
       CommandText query = this.queryInfo == null ? null : this.queryInfo.j();
 
@@ -325,6 +327,12 @@ namespace DataProvider
         {
           this.iterator.l((IIteratorOptions)this.handler);
         }
+      }
+      }
+      catch
+      {
+        FreePaq(this.context, this.requestId, this.slot);
+        throw;
       }
     }
 
