@@ -523,9 +523,9 @@ namespace App.Records {
 		}
 		
 		/// <summary>
-		/// The slot taken here is given back only in FetchResults' finally block, so every Execute
-		/// must be followed by FetchResults. This holds even when the method returns early after
-		/// logging an invalid object name.
+		/// The slot taken here is given back in FetchResults' finally block, or here if Execute
+		/// fails, so every successful Execute must be followed by FetchResults. This holds even when
+		/// the method returns early after logging an invalid object name.
 		/// </summary>
 		public override void Execute() {
 			
@@ -534,6 +534,7 @@ namespace App.Records {
 			
 			/* Capture a slot for this connection */
 			slot = AcquireSlot(connection, queryId, this.requestOptions);
+			try {
 				
 			/* Look up a cached definition */
 			this.LoadCachedObject();
@@ -617,6 +618,10 @@ namespace App.Records {
 				if (pageSource is IPagingHint) {
 					reader.ApplyHint((IPagingHint) pageSource);
 				}
+			}
+			} catch {
+				ReleaseSlot(connection, queryId, slot);
+				throw;
 			}
 		} // end method Execute()
 		
