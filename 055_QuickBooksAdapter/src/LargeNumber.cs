@@ -221,9 +221,8 @@ namespace QuickBooksAdapter
 				}
 				int num = shift >> 5;
 				int num2 = shift & 31;
-				// A word shift beyond the length leaves zero. A shift exactly equal to the length
-				// takes the normal path.
-				flag = (num > number.Length);
+				// A word shift of the length or more leaves zero.
+				flag = (num >= number.Length);
 				if (flag)
 				{
 					number.Length = 1;
