@@ -31,7 +31,7 @@ namespace rxo220u
 			}
 		}
 
-		private JQl<string> currencyColumns;
+		private JQl<string> currencyColumns = new JQl<string>();
 
 		private string tableName;
 
