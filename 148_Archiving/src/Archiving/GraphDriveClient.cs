@@ -1249,6 +1249,7 @@ internal class GraphDriveClient : JsonXPathWriter, IClientForwarder, IBlobReques
 		TextBuffer headers = new TextBuffer();
 		TextBuffer savedHeaders = new TextBuffer();
 		TextBuffer range = new TextBuffer();
+		savedHeaders.dRo(vC());
 		try
 		{
 			BuildSelectedItemPath("content", "", path);
@@ -1257,7 +1258,6 @@ internal class GraphDriveClient : JsonXPathWriter, IClientForwarder, IBlobReques
 			if (elc > 0L || ela.j() > 0)
 			{
 				headers.dRo(vC());
-				savedHeaders.dRo(vC());
 				if (headers.j() > 0 && !headers.dTg("\r\n"))
 				{
 					headers.dRu("\r\n");
@@ -1310,8 +1310,7 @@ internal class GraphDriveClient : JsonXPathWriter, IClientForwarder, IBlobReques
 	}
 
 	/// <summary>
-	/// Matches by id when one is given; otherwise, or when no id matches, the first item whose path
-	/// matches is returned.
+	/// Matches by id when one is given; otherwise the first item whose path matches is returned.
 	/// </summary>
 	private DriveItemRecord FindResource(string id, string path)
 	{
@@ -1324,7 +1323,7 @@ internal class GraphDriveClient : JsonXPathWriter, IClientForwarder, IBlobReques
 			{
 				return item;
 			}
-			if (((AuthenticatorBase)this).Ba(path, item.zY()) == 0)
+			if (!byId && ((AuthenticatorBase)this).Ba(path, item.zY()) == 0)
 			{
 				return item;
 			}
