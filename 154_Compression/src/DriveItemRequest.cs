@@ -1065,6 +1065,7 @@ namespace Compression
 			TextBuilder headers = new TextBuilder();
 			TextBuilder savedHeaders = new TextBuilder();
 			TextBuilder range = new TextBuilder();
+			savedHeaders.o(this.LY());
 			try
 			{
 				BuildSelectedUrl("content", "", url);
@@ -1073,7 +1074,6 @@ namespace Compression
 				if (!flag)
 				{
 					headers.o(this.LY());
-					savedHeaders.o(this.LY());
 					flag = headers.a() <= 0 || headers.f("\r\n");
 					if (!flag)
 					{
@@ -1096,9 +1096,8 @@ namespace Compression
 			P(transferBuffer, true);
 		}
 		/// <summary>
-		/// The id is compared first when one is given; otherwise, or when no id matches, the path
-		/// is compared. The first match in listing order wins and null is returned when nothing
-		/// matches.
+		/// The id is compared when one is given; otherwise the path is compared. The first match
+		/// in listing order wins and null is returned when nothing matches.
 		/// </summary>
 		private DriveItem FindChildItem(string id, string path)
 		{
@@ -1112,7 +1111,7 @@ namespace Compression
 				{
 					return item;
 				}
-				flag = !(this.j(path, item.PO()) == 0);
+				flag = hasId || !(this.j(path, item.PO()) == 0);
 				if (!flag)
 				{
 					return item;
