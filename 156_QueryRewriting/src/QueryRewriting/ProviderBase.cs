@@ -1321,6 +1321,7 @@ namespace QueryRewriting
 			TextBuilder2 headers = new TextBuilder2();
 			TextBuilder2 savedHeaders = new TextBuilder2();
 			TextBuilder2 range = new TextBuilder2();
+			savedHeaders.V(this.Bx());
 			try
 			{
 				this.BuildResourceUrl("content", "", url);
@@ -1330,7 +1331,6 @@ namespace QueryRewriting
 				if (this.StartByte > 0L || this.RangeHeader.S() > 0)
 				{
 					headers.V(this.Bx());
-					savedHeaders.V(this.Bx());
 					if (headers.S() > 0 && !headers.yc("\r\n"))
 					{
 						headers.R("\r\n");
@@ -1407,13 +1407,13 @@ namespace QueryRewriting
 			for (int i = 0; i < num; i++)
 			{
 				ResourceDescriptor resource = this.GetResource(i);
-				// A match by id or by path is accepted. The first entry that matches either one is
-				// returned.
+				// A match by id is used when an id is given, otherwise a match by path. The first
+				// entry that matches is returned.
 				if (hasId && this.D(id, resource.S()) == 0)
 				{
 					return resource;
 				}
-				if (this.D(path, resource.Cm()) == 0)
+				if (!hasId && this.D(path, resource.Cm()) == 0)
 				{
 					return resource;
 				}
