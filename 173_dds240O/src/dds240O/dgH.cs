@@ -1147,6 +1147,7 @@ namespace dds240O
     WLk headers = new WLk();
     WLk savedHeaders = new WLk();
     WLk range = new WLk();
+    savedHeaders.J(fM());
 
     try
     {
@@ -1160,7 +1161,6 @@ namespace dds240O
       if (!noRange)
       {
         headers.J(fM());
-        savedHeaders.J(fM());
 
         noRange = headers.l() <= 0 || headers.TT("\r\n");
         if (!noRange)
@@ -1193,7 +1193,7 @@ namespace dds240O
   }
 
   /// <summary>
-  /// Linear scan. For each item the id is tested first when one is given, then the path. Returns
+  /// Linear scan. For each item the id is tested when one is given, otherwise the path. Returns
   /// null when nothing matches.
   /// </summary>
   private dOO FindResource (string id, string path)
@@ -1211,7 +1211,7 @@ namespace dds240O
         return resource;
       }
 
-      skip = !(((Ozk) this).n(path, resource.m()) == 0);
+      skip = byId || !(((Ozk) this).n(path, resource.m()) == 0);
       if (!skip)
       {
         return resource;
