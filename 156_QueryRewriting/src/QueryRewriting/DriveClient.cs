@@ -1354,6 +1354,7 @@ internal class DriveClient : BoxClientBase, IAuditReader, IBoxRequestHandler, IS
 		TextBuilder2 be = new TextBuilder2();
 		TextBuilder2 bf = new TextBuilder2();
 		try {
+			bf.V(this.Bx());
 			aq.V("/drive/v3/files");
 			aq.t('/');
 			aq.Rg(z);
@@ -1368,7 +1369,6 @@ internal class DriveClient : BoxClientBase, IAuditReader, IBoxRequestHandler, IS
 			bh = this.StartByte <= 0L && !(this.RangeHeader.S() > 0);
 			if (!bh) {
 				be.V(this.Bx());
-				bf.V(this.Bx());
 				bh = be.S() <= 0 || be.yc("\r\n");
 				if (!bh) {
 					be.R("\r\n");
