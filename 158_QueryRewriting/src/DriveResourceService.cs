@@ -1558,6 +1558,7 @@ namespace QueryRewriting
 			TextBuffer xOriginalRequest = new TextBuffer();
 			try
 			{
+				xOriginalRequest.k(this.Zw());
 				xUrl.k("/drive/v3/files");
 				xUrl.D('/');
 				xUrl.Ju(Id);
@@ -1573,7 +1574,6 @@ namespace QueryRewriting
 				if (this.ekp > 0 || this.ekn.q() > 0)
 				{
 					xRequest.k(this.Zw());
-					xOriginalRequest.k(this.Zw());
 					if (xRequest.q() > 0 && xRequest.IA("\r\n") == false)
 					{
 						xRequest.B("\r\n");
