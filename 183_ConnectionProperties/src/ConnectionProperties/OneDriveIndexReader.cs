@@ -59,11 +59,15 @@ namespace ConnectionProperties {
                 this.w().Clear();
                 this.w().Add(aq);
             }
-            this.E(ah);
-            this.i();
-            // The values set by N and j are cleared again after i() runs.
-            this.N("");
-            this.j("");
+            try {
+                this.E(ah);
+                this.i();
+            }
+            finally {
+                // The values set by N and j are cleared again after i() runs.
+                this.N("");
+                this.j("");
+            }
         }
 
         public bool TryOpen(string ah) {
