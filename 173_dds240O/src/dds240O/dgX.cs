@@ -67,11 +67,16 @@ namespace dds240O
             } finally
             {
             }
-            U(path);
-            bn();
-            // Cleared after the call so later operations do not reuse this resource's values.
-            this.k("");
-            m("");
+            try
+            {
+                U(path);
+                bn();
+            } finally
+            {
+                // Cleared after the call so later operations do not reuse this resource's values.
+                this.k("");
+                m("");
+            }
         }
         public bool a(string path)
         {
