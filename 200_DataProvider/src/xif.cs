@@ -1007,13 +1007,19 @@ namespace DataProvider {
 			}
 		}
 		/// <summary>
-		/// This returns the parser to waiting for a start character. Any bytes still held in
-		/// pendingBytes are kept.
+		/// This returns the parser to waiting for a start character and closes an open file. Any
+		/// bytes still held in pendingBytes are kept.
 		/// </summary>
 		public void ResetState() {
 			timeout = -1;
 			bytesReceived = -1;
 			state = 0;
+			if (fileStream != null) {
+				try {
+					fileStream.CloseStream();
+				} catch (Exception ) {
+				} finally { fileStream = null; }
+			}
 		}
 		/// <summary>
 		/// Any file left open in the middle of a block is closed after the base reply is sent.
