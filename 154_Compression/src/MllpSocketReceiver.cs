@@ -257,13 +257,28 @@ namespace Compression
         }
 
         /// <summary>
-        /// Clears only the frame state and the timer. Targets and buffered header bytes are kept.
+        /// Clears only the frame state and the timer, and closes an open file. Targets and buffered
+        /// header bytes are kept.
         /// </summary>
         public void ResetState()
         {
             receiveDeadline = -1L;
             bytesReceived = -1L;
             state = 0;
+            if (fileStream != null)
+            {
+                try
+                {
+                    fileStream.ZA();
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    fileStream = null;
+                }
+            }
         }
 
         public override void OnDisconnected(int code, string description)
