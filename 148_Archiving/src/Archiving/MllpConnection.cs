@@ -360,13 +360,27 @@ namespace Archiving
 		}
 		/// <summary>
 		/// Called on a receive timeout; returns to looking for a start char while the partial data
-		/// stays where it was written.
+		/// stays where it was written. An open output file is closed.
 		/// </summary>
 		public void ResetState()
 		{
 			this.timeoutDeadline = -1L;
 			this.bytesReceived = -1L;
 			this.receiveState = 0;
+			if (this.outputFile != null)
+			{
+				try
+				{
+					this.outputFile.ddm();
+				}
+				catch (Exception)
+				{
+				}
+				finally
+				{
+					this.outputFile = null;
+				}
+			}
 		}
 		#endregion
 
