@@ -195,11 +195,11 @@ namespace dgp230B
 		/// </summary>
 		public object f(string passphrase)
 		{
-			object obj = this.Pc();
 			if (!this.U())
 			{
 				this.k(passphrase);
 			}
+			object obj = this.Pc();
 			this.CheckVersion(base.W());
 			switch (base.b())
 			{
