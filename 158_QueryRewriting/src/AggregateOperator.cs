@@ -317,8 +317,8 @@ namespace QueryRewriting {
           }
           else {
             // During a replay the comparisons come from the list filled by the first pass, indexed
-            // by position.
-            order = orders.RX(position);
+            // there by the partition's offset plus the position.
+            order = orders.RX(start + position);
           }
           if (order != 0) {
             if (partition != null) {
@@ -329,7 +329,7 @@ namespace QueryRewriting {
               // only when TryGet returns a different head.
               if ((object)group != (object)currentGroup) {
                 if (!direct && pending.mI() > 0) {
-                  ProcessRows(true, false, null, pending.mb(), pending, 0, pending.mI(), orders, null, context, int.MaxValue);
+                  ProcessRows(true, false, null, pending.mb(), pending, groupStartOffset, pending.mI(), orders, null, context, int.MaxValue);
                   pending.mJ();
                   // The next partition's first row sits after the previous partition's rows, so
                   // the offset moves on by that partition's length.
@@ -367,7 +367,7 @@ namespace QueryRewriting {
         else {
           // The last buffered partition is never followed by a partition change, so it is replayed
           // here.
-          ProcessRows(true, false, null, pending.mb(), pending, 0, pending.mI(), orders, null, context, int.MaxValue);
+          ProcessRows(true, false, null, pending.mb(), pending, groupStartOffset, pending.mI(), orders, null, context, int.MaxValue);
         }
       }
       finally {
