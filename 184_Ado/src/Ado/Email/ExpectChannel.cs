@@ -286,10 +286,15 @@ namespace Ado.Email
                     switch (this.kbm)
                     {
                         case 0:
-                            // Without a command, step 0 stays at 0.
+                            // Without a command, nothing is sent; without J the step passes
+                            // through 3 so the call returns.
                             ae = !ByteArrayUtil.hz(this.GetCommand());
                             if (!ae)
                             {
+                                if (!this.J)
+                                {
+                                    this.kbm = 3;
+                                }
                                 break;
                             }
                             ae = !this.J;
