@@ -240,9 +240,14 @@ namespace fi240Q
                     switch (base.K)
                     {
                     case 0: // Initial state
-                        // An empty command leaves the state at 0 and sends nothing.
+                        // An empty command sends nothing; when w is false the state passes
+                        // through 3 so the call returns.
                         if (KWe.Fe(base.h()))
                         {
+                            if (!w)
+                            {
+                                base.K = 3;
+                            }
                             break;
                         }
 
