@@ -175,9 +175,12 @@ namespace ConnectionProperties {
                 try {
                     switch (ExitStatus) {
                     case 0:
-                        // With no command pending, the state stays 0 and the loop ends without
-                        // sending anything.
+                        // With no command pending, nothing is sent; when IsOpen is false the
+                        // state passes through 3 so the loop ends.
                         if (StringUtil.IsNullOrEmpty(GetMaxPacketSize())) {
+                            if (!IsOpen) {
+                                ExitStatus = 3;
+                            }
                             break;
                         }
                         if (IsOpen) {
