@@ -156,9 +156,14 @@ namespace dds240O
                     switch (((Wyz)this).a)
                     {
                         case 0:
-                            // With no command, state 0 just loops again.
+                            // With no command, nothing is sent; in synchronous mode the state
+                            // passes through 3 so the call returns.
                             if (IWz.Dg(F()))
                             {
+                                if (!M)
+                                {
+                                    ((Wyz)this).a = 3;
+                                }
                                 break;
                             }
                             if (M)
