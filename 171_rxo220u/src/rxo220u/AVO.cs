@@ -273,8 +273,8 @@ namespace rxo220u
 					{
 						case 0:
 						{
-							// An empty command leaves the state at 0. When e is false, the
-							// do/while then repeats with nothing changing.
+							// An empty command sends nothing. When e is false, the state passes
+							// through 3 so the do/while ends.
 							if (!AMf.Tf(base.q()))
 							{
 								if (this.e)
@@ -284,6 +284,10 @@ namespace rxo220u
 								Byte [] command = AMf.TI(base.q());
 								this.x(command, 0, command.Length);
 								((AVB) this).q = 2;
+							}
+							else if (!this.e)
+							{
+								((AVB) this).q = 3;
 							}
 							break;
 						}
