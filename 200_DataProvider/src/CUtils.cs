@@ -370,6 +370,7 @@ namespace DataProvider {
 
         public SignedData() {
             Tag = 48;
+            Version.Value = 1;
             Certificates.Tag = 160;
             Crls.SetPresent(false);
         }
@@ -380,14 +381,14 @@ namespace DataProvider {
         public SignedData(OutputSink sink) {
             ContentInfo = new ContentInfoDecoder(sink);
             Tag = 48;
+            Version.Value = 1;
             Certificates.Tag = 160;
             Crls.SetPresent(false);
         }
 
         public override void Encode(BerWriter writer) {
             BerWriter content = new BerWriter();
-            // Encoding always writes version 1, overwriting whatever Version held.
-            Version.Value = 1;
+            // Encoding writes the version as decoded or set; new instances start at version 1.
             Version.Encode(content);
             DigestAlgorithms.Encode(content);
             ContentInfo.Encode(content);
