@@ -19,6 +19,7 @@ namespace ruo200u
       base()
     {
       this.ebw = 48;
+      S.S = 1;
       this.fdz.ebw = 160;
       this.fea.D(false);
     }
@@ -27,6 +28,7 @@ namespace ruo200u
     {
       this.fdy = new YYb(source);
       this.ebw = 48;
+      S.S = 1;
       this.fdz.ebw = 160;
       this.fea.D(false);
     }
@@ -35,8 +37,7 @@ namespace ruo200u
     {
       WQM content = new WQM();
 
-      // The version is forced to 1 on every encode, whatever value was set before.
-      S.S = 1;
+      // The version is written as decoded or set; new instances start at version 1.
       this.S.JV(content);
       this.fdx.JV(content);
       this.fdy.JV(content);
