@@ -29,6 +29,7 @@ namespace Ciphers
       this.decoderChecked = false;
       // 48 is the sequence tag written as this record's header by Serialize.
       this.Channel = 48;
+      this.Tables.Value = 1;
       this.Cipher.Channel = 160;
       // The 161 part starts inactive and is written only if a read finds its tag or a caller
       // activates it.
@@ -50,6 +51,7 @@ namespace Ciphers
       // default constructor.
       this.Encoder = new Compressor(writer);
       this.Channel = 48;
+      this.Tables.Value = 1;
       this.Cipher.Channel = 160;
       this.Decoder.SetActive(false);
     }
@@ -57,8 +59,7 @@ namespace Ciphers
     public override void Serialize(BerStream output)
     {
       BerStream stream = new BerStream();
-      // Tables always gets the value 1 before writing, whatever a read stored in it.
-      this.Tables.Value = 1;
+      // Tables is written as read or set; new instances start at value 1.
       this.Tables.Serialize(stream);
       this.Serializer.Serialize(stream);
       this.Encoder.Serialize(stream);
