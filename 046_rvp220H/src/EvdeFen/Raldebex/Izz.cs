@@ -8,7 +8,7 @@ namespace EvdeFen.Raldebex
         public static bool f;
         /// <summary>
         /// Runs the visitor over the tree, which is returned as is. Errors are only collected, and
-        /// C() reports them afterwards; a run with no errors leaves any earlier error in place.
+        /// C() reports them afterwards; a run with no errors clears any earlier error.
         /// </summary>
         public Iee W(IeL request, Iee idj, IPQ metadataMode)
         {
@@ -16,6 +16,7 @@ namespace EvdeFen.Raldebex
             IaS mainVisitor = new IaS(request, metadataMode, errors);
             mainVisitor.v(idj);
             Iee result = idj;
+            this.error = null;
             bool v = errors.fK() > 0;
             if (v)
             {
