@@ -26,8 +26,8 @@ namespace ixberia
 				gKU.G();
 			}
 			GFH result = gFH;
-			// The stored error is set only when something failed; otherwise it keeps its earlier
-			// value.
+			// The stored error is cleared, then set only when something failed.
+			this.normalizationError = null;
 			if (gqI.ek() > 0)
 			{
                 this.normalizationError = GNH.p(gqI);
