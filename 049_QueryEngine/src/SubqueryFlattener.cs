@@ -258,7 +258,7 @@ namespace QueryEngine
 						while (it.MoveNext())
 						{
 							ColumnBase fx = it.Current;
-							ret.Add(fx);
+							ret.Add(NormalizationPass2.NormalizeExpression(fx, outputs));
 						}
 					}
 				}
