@@ -273,9 +273,8 @@ namespace QueryRewriting
                 if (expression is AZc)
                 {
                     AZc pair = (AZc)expression;
-                    AddAll(result, CollectColumns(pair.i(), columns, parameters));
-                    // Only the second operand of a pair is resolved against the select-list
-                    // columns; the first is added as collected.
+                    // Both operands of a pair are resolved against the select-list columns.
+                    AddAllResolved(result, CollectColumns(pair.i(), columns, parameters), columns);
                     AddAllResolved(result, CollectColumns(pair.K(), columns, parameters), columns);
                 }
                 else if (expression is ColumnRef)
