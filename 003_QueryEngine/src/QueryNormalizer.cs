@@ -376,8 +376,8 @@ namespace QueryEngine
 			}
 			else if (expression is BinaryExpression)
 			{
-				// Left operand results are added without rebinding, right operand results with
-				// rebinding; both sides end up in the result in left-to-right order.
+				// Left and right operand results are both added with rebinding, in left-to-right
+				// order.
 				BinaryOperands operands = (BinaryOperands)((BinaryExpression)expression).Inner();
 				if (operands.k() is NamedExpression)
 				{
@@ -387,7 +387,7 @@ namespace QueryEngine
 					{
 						while (enumerator.MoveNext())
 						{
-							result.Add(enumerator.Current);
+							result.Add(RebindColumn(enumerator.Current, columns));
 						}
 					}
 					finally
