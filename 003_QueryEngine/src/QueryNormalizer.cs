@@ -12,8 +12,8 @@ namespace QueryEngine
 	internal sealed class QueryNormalizer
 	{
 		/// <summary>
-		/// Set only when Normalize collected at least one step failure; it is never cleared, so a
-		/// later successful call on the same instance still reports the earlier error.
+		/// Set when Normalize collected at least one step failure; each call clears it first, so a
+		/// later successful call on the same instance reports no error.
 		/// </summary>
 		private JoinErrorException error;
 
@@ -26,8 +26,9 @@ namespace QueryEngine
 		{
 			ResultList<Exception> errors = new ResultList<Exception>();
 			ISqlExpression result = NormalizeAll(options, statement, errors);
-			// Only a non-empty error list produces an error object, so GetError stays null when
+			// Only a non-empty error list produces an error object, so GetError is null when
 			// every step succeeded.
+			this.error = null;
 			if (errors.h() > 0)
 			{
 				this.error = new JoinErrorException("normalize", errors);
@@ -36,7 +37,7 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Returns null until some call to Normalize has had a failing step.
+		/// Returns null unless the last call to Normalize had a failing step.
 		/// </summary>
 		public Exception GetError()
 		{
