@@ -12,7 +12,8 @@ namespace DataProvider {
             ItemList<Exception> errors = new ItemList<Exception>();
             CacheScope result = ApplyRules(options, statement, errors);
             // A failed rule does not stop normalization. The statement is still returned, and the
-            // collected failures are reported separately through GetError.
+            // collected failures are reported separately through GetError; a clean run clears it.
+            error = null;
             if (errors.Size() > 0) {
                 error = new NormalizeException("normalize", errors);
             }
