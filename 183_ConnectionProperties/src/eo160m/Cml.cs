@@ -11,7 +11,8 @@ namespace eo160m {
             CGr<Exception> errors = new CGr<Exception>();
             CoC result = ApplySteps(settings, query, (IList<Exception>)errors);
 
-            // An error object is created only when at least one step failed.
+            // An error object is created only when at least one step failed; otherwise it is cleared.
+            this.error = null;
             if (errors.O() > 0) {
                 this.error = new CmF("normalize", errors);
             }
