@@ -256,7 +256,7 @@ namespace eo160m {
                     Cod<Con> leftColumns = l((Cov)(Con)expression.Eo(), projection);
 
                     for (int i = 0; i < leftColumns.e(); i++) {
-                        result.Add(leftColumns.j(i));
+                        result.Add(b(leftColumns.j(i), projection));
                     }
                 }
 
