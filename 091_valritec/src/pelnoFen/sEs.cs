@@ -135,7 +135,7 @@ namespace pelnoFen
         string message = sKn.dr(result.a("errors_message"), "");
         f(context, id, success, statusCode, message, outputs);
       }
-      // Rows with no result get a failure row, so every source row is reported once.
+      // Sent ids with no result get a failure row, so every sent id is reported once.
       if (ids.D() > results.D())
       {
         for (int i = results.D(); i < ids.D(); i++)
