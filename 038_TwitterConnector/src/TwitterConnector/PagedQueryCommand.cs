@@ -23,7 +23,7 @@ namespace TwitterConnector {
 		/// </summary>
 		public override void Execute() {
 				// The slot is reserved before anything else, because AcquirePage writes it into
-				// Headers. If this fails, the slot is released here.
+				// Headers. If a later step throws, the slot is released before rethrowing.
 				slot = AcquirePage(Logger, operationName, Headers);
 				try {
 				this.ResolveCached();
