@@ -265,7 +265,8 @@ namespace DataProvider
         this.httpHeaders = new ColumnConverter();
       }
       // The slot is acquired before anything else, which can block up to two minutes when all
-      // readers of this connection and request are busy. If this fails, the slot is released here.
+      // readers of this connection and request are busy. If a later step fails, the slot is
+      // released in the catch below.
       this.slot = GetPaqAlloc(this.context, this.requestId, this.httpHeaders);
       try
       {
