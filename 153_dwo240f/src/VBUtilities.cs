@@ -918,12 +918,12 @@ internal class Round : SqlFormatter, RSBFormatter
         }else if (arg.Length > 3){
             throw RSBUtils.Exception("ROUND", "You can set at most three parameters.");
         }
-        // Counts the characters after the first '.' in the raw text, so "2.345" gives 3. This
-        // count sets both the pre-rounding precision and the number of decimals shown in the
-        // result.
         if (arg[0] == null){
             return null;
         }
+        // Counts the characters after the first '.' in the raw text, so "2.345" gives 3. This
+        // count sets both the pre-rounding precision and the number of decimals shown in the
+        // result.
         num2 = arg[0].IndexOf('.');
         digits = 0;
         if (num2 > -1){
