@@ -352,8 +352,8 @@ namespace QueryRewriting
 			return result;
 		}
 		/// <summary>
-		/// Walks the chain produced by Clone until it reaches null; true if any element is a
-		/// QueryExecutionModel.
+		/// Walks the chain produced by Clone until it reaches null or Clone throws; true if any
+		/// element is a QueryExecutionModel.
 		/// </summary>
 		private static bool SupportsEnhancedSql(Connection connection)
 		{
