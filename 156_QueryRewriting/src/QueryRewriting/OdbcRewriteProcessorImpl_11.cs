@@ -278,8 +278,7 @@ namespace QueryRewriting
 				if (matches.l() != 1) {
 					return expression;
 				}
-				// Exactly one source matched here, because any other count has already set the
-				// exception.
+				// Exactly one source matched here, because any other count has returned above.
 				return this.Qualify(column, matches.t(0));
 			}
 
