@@ -1132,7 +1132,7 @@ namespace QueryRewriting {
 
         /// <summary>
         /// Finds a cached resource, matching the id first when one is given and otherwise the path.
-        /// An empty path can match an item whose path is empty.
+        /// With no id, an empty path can match an item whose path is empty.
         /// </summary>
         private ResourceItem FindResource(string id, string path) {
             bool hasId = (((EmptyArrays)this).A(id) > 0);
