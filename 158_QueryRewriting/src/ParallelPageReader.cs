@@ -265,7 +265,8 @@ namespace QueryRewriting {
 			current = readIndex;
 			int index = current % this.slots.Length;
 			ParallelPageReader.PageSlot slot = this.slots[index];
-			// Spins until the next slot has a request running; this never times out.
+			// Spins until the next slot has a request running; this never times out, but returns false
+			// once closing is set.
 			while(slot.state != 1) {
 				if(closing) {
 					return false;
