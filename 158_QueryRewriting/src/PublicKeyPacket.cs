@@ -686,7 +686,7 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// Field order must mirror ReadBody: version, time, expiry only for version 3, algorithm,
+		/// Field order must mirror ReadBody: version, time, expiry for versions 2 and 3, algorithm,
 		/// then the key material.
 		/// </summary>
 		protected internal override void WriteBody(TextBuffer output)
@@ -775,8 +775,7 @@ namespace QueryRewriting
 
 		protected internal override void ReadBody()
 		{
-			// ReadBody reads expiry for versions 2 and 3, while WriteBody writes it only for
-			// version 3.
+			// ReadBody reads expiry for versions 2 and 3, as WriteBody writes it.
 			this.Version = this.ReadInt(1);
 			this.ValidateVersion(this.Version);
 			this.creationTime = this.ReadTime();
