@@ -27,11 +27,11 @@ namespace evdefen.client.odbcm.engine.local {
                 throw CommonUtil.CreateInvalidFormulaException("ROUND", "You can set at most three parameters.");
             }
 
-            // Counts the digits after the '.' in the input text; these decide both pre-rounding
-            // and how many decimals the output shows.
             if (values[0] == null) {
                 return null;
             }
+            // Counts the digits after the '.' in the input text; these decide both pre-rounding
+            // and how many decimals the output shows.
             int decimalLocation = values[0].IndexOf('.');
             int decimals = 0;
             if (decimalLocation > -1) {
