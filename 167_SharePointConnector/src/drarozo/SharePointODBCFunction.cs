@@ -471,7 +471,8 @@ internal class RadiansFunction : ud
     /// <summary>
     /// A simplified Soundex: the first letter is kept as it is, and each later coded letter adds a
     /// digit. Adjacent letters with the same code (also across H and W) add one digit, the first
-    /// letter's own code is dropped, and uncoded letters are just skipped. The result is padded with '0' to four characters, so "Lee" gives "L000".
+    /// letter's own code is dropped, and uncoded letters are just skipped. The result is padded
+    /// with '0' to four characters, so "Lee" gives "L000".
     /// </summary>
     internal class SoundexFunction : ud
     {
