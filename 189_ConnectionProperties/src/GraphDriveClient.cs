@@ -788,7 +788,7 @@ namespace ConnectionProperties
 			j(content, true);
 		}
 		/// <summary>
-		/// Looks up by id when an id is given, otherwise by path. A path match is also accepted
+		/// Looks up by id when an id is given, otherwise by path. A path match is not accepted
 		/// while looking up by id.
 		/// </summary>
 		private DriveItem FindItem(string id, string path)
