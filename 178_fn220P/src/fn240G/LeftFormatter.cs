@@ -782,11 +782,11 @@ namespace fn240G {
             if ((args.Length > 3)) {
                 throw Mvc.J("ROUND", "You can set at most three parameters.");
             }
-            // The number of digits after the point in the input text decides how many decimals the
-            // output shows. For example, "2.345" gives decimals = 3.
             if ((args[0] == null)) {
                 return null;
             }
+            // The number of digits after the point in the input text decides how many decimals the
+            // output shows. For example, "2.345" gives decimals = 3.
             int dotIndex = args[0].IndexOf('.');
             int decimals = 0;
             if ((dotIndex > (-1))) {
