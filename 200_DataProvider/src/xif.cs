@@ -545,8 +545,8 @@ namespace DataProvider {
 		}
 		internal override void OnTimerTick(int tick) {
 			base.OnTimerTick(tick);
-			// A timeout only resets the parser to state 0. Bytes already written to a file or
-			// OutputData stay there.
+			// A timeout resets the parser to state 0 and closes an open file. Bytes already written
+			// to a file or OutputData stay there.
 			if (GetTimeout() > 0 && IoUtil.UtcNowMillis() > GetTimeout()) {
 				OnError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
 				state = 0;
