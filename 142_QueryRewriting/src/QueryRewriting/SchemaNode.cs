@@ -204,7 +204,7 @@ namespace QueryRewriting
 
     /// <summary>
     /// When keys is null, each row's comparison result with the previous key is read from results
-    /// by index, as recorded by the buffering pass. device != 0 marks the start of a new peer
+    /// at start plus the row's index, as recorded by the buffering pass. device != 0 marks the start of a new peer
     /// group.
     /// </summary>
     private ItemList<Row> ProcessRows(bool apply, ICollection<SortKey> keys, ICollection<Row> rows, ItemList<Row> dest, int start, int size, ItemList<int> results, IValueNode partitionNode, ConnectionContext cc) {
