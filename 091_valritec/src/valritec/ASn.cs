@@ -83,7 +83,7 @@ namespace valritec
                 {
                     this.o.SetAttr(string.Concat("entityid:request", i), id);
                     // ids is shared across all batches; outcomes are later matched to it by
-                    // position, so a skipped empty id shifts every later pairing.
+                    // position. An empty id is not sent, so it is not added either.
                     ids.Add(id);
                     count++;
                 }
