@@ -694,6 +694,7 @@ namespace App.Buffering
       this.HasRun = false;
       this.PendingError = null;
       this.ExecutionCount = 0;
+      this.CacheHit = false;
       this.UsesOutputData = false;
       this.UsesInputReferences = false;
       this.UsesInputData = false;
