@@ -95,7 +95,7 @@ namespace App.Buffering {
 		private bool allowIdenticalRedirect = false;
 		private bool negotiateComplete = false;
 		private string secureHeaderFields = "";
-		private PropertyInfo certCallbackProperty = null;
+		private static PropertyInfo certCallbackProperty = null;
 
         public HttpClient(object ac, object ag) : base(ac, ag) {
 			if (ac is NI) {
@@ -879,7 +879,7 @@ namespace App.Buffering {
 									if (transferredDataLimit > 0) {
 										// Limits what is stored once bytesTransferred, which
 										// already includes this read, nears transferredDataLimit.
-										rd = (int)Math.Min(rd, transferredDataLimit - bytesTransferred);
+										rd = (int)Math.Max(0, Math.Min(rd, transferredDataLimit - (bytesTransferred - rd)));
 									}
 									if (rd > 0) {
 										transferredData.f(dnStdBuf, 0, rd);
@@ -1628,7 +1628,7 @@ namespace App.Buffering {
 				}
 				// While a redirect is pending the body is skipped and the response ends once the
 				// declared length has been passed.
-				if (redirectLocation.Length > 0 && bytesTransferred + d >= remainingLength) {
+				if (redirectLocation.Length > 0 && bytesTransferred >= remainingLength) {
 					ResponseState = 3;
 				}
 				break;
