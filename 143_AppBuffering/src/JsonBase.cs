@@ -169,6 +169,7 @@ namespace App.Buffering {
                 this.completedRecords.Add(elementRecord);
             }
             FlushRecords();
+            this.completedRecords=new ItemCollection<SchemaRow>();
         }
         public void SetRepeatElements(bool value) {
             this.repeatElements = value;
