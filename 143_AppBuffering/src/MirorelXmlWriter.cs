@@ -369,7 +369,7 @@ namespace App.Buffering
 							column = null;
 						}
 					}
-					else if (this.PendingWrite && this.PathValues.ContainsKey(outputPath))
+					else if (this.PendingWrite && this.PathValues.ContainsKey(outputPath + "@" + this.Segments.Q(index)))
 					{
 						column = (string)this.PathValues.W(outputPath + "@" + this.Segments.Q(index));
 					}
