@@ -491,11 +491,15 @@ namespace App.Buffering
                   {
                     while (rows.Kc ())
                       {
-                        // A cancel stops the stream without the closing EOF. The flag is never
-                        // cleared here, so every later streamed set also stops at its first row.
+                        // A cancel stops the stream and still sends the closing EOF. The flag is
+                        // cleared here, so later streamed sets run in full.
                         if (cancelRequested)
                           {
-                            return;
+                            lock (this)
+                              {
+                                cancelRequested = false;
+                              }
+                            break;
                           }
                         stream.KJ (CreateRowPacket (sequence[0]++, rows, -1));
                       }
