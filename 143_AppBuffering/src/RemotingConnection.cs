@@ -122,12 +122,12 @@ namespace App.Buffering
 					{
 						string type = info.cn("DataType");
 						// The second arguments are defaults, so a missing size is taken as 2000
-						// and a missing flag as true.
+						// and a missing nullable flag as true.
 						int size = ValueHelper.h(info.cn("ColumnSize"), 2000);
 						bool nullable = ValueHelper.e(info.cn("IsNullable"), true);
-						// With a default of true, a column without an IsKey value is reported as a
-						// primary key.
-						bool key = ValueHelper.e(info.cn("IsKey"), true);
+						// With a default of false, a column without an IsKey value is not reported
+						// as a primary key.
+						bool key = ValueHelper.e(info.cn("IsKey"), false);
 
 						info.Oi("FIELD", column);
 						info.Oi("TYPE", TypeMapper.U(type, size, true));
@@ -175,10 +175,10 @@ namespace App.Buffering
 
 					if (!ValueHelper.tq(column))
 					{
-						bool key = ValueHelper.e(info.cn("IsKey"), true);
+						bool key = ValueHelper.e(info.cn("IsKey"), false);
 
 						// Only key columns produce index rows. Because a missing IsKey counts as
-						// true, such columns produce index rows too.
+						// false, such columns produce no index rows.
 						if (key)
 						{
 							bool unique = ValueHelper.e(info.cn("IsUnique"), true);
