@@ -69,7 +69,7 @@ namespace App.Buffering
 			{
 				// Local time minus UTC gives the zone offset. For example, in a zone at UTC+9 this
 				// is 09:00:00, and in a zone at UTC-5 it is -05:00:00.
-				TimeSpan diff = DateTime.Now - DateTime.UtcNow;
+				TimeSpan diff = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
 				// The hh format drops the sign of a negative span, so the minus is added here by
 				// hand.
 				string g = (diff < TimeSpan.Zero ? "-" : "") + diff.ToString("hh\\:mm\\:ss");
