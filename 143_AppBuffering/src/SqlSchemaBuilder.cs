@@ -450,7 +450,7 @@ namespace App.Buffering
 
     /// <summary>
     /// Lists foreign key columns of one table. The fk table name is required. Rows are filtered by
-    /// the pk table name only when a pk catalog is given.
+    /// the pk table name only when a pk table name is given.
     /// </summary>
     public static IQueryResult GetOutgoingForeignKeys(ISchemaSource source, RpcParameter[] parameters, RequestContext2 context)
     {
@@ -554,9 +554,8 @@ namespace App.Buffering
             row.Add(foreignKeyName);
             row.Add(3);
             string referencedTable = column.cn("ReferencedTableName");
-            // With no pk catalog given, every foreign key column of the table is returned and
-            // pkTableName is ignored, even when it is set.
-            if (ValueHelper.tq(pkCatalog))
+            // With no pk table name given, every foreign key column of the table is returned.
+            if (ValueHelper.tq(pkTableName))
             {
               rows.Add(row);
             }
@@ -927,8 +926,8 @@ namespace App.Buffering
     }
 
     /// <summary>
-    /// Column rows for all tables. The table name is read from ColumnNames.E here, whereas the
-    /// other methods read the table's name from ColumnNames.P.
+    /// Column rows for all tables. The table name is read from ColumnNames.P, as in the other
+    /// methods.
     /// </summary>
     public static IQueryResult GetAllTableColumns(ISchemaSource source, DataTypeResolver resolver, RpcParameter[] parameters, RequestContext2 context)
     {
@@ -967,7 +966,7 @@ namespace App.Buffering
         index = 0;
         while (index < tables.b())
         {
-          string tableName = tables.p(index).cn(ColumnNames.E);
+          string tableName = tables.p(index).cn(ColumnNames.P);
           // Rows are concatenated in table order, so the columns of each table stay together.
           rows.L(SqlSchemaBuilder.BuildColumnRows(tableName, context.C, source, resolver));
           index++;
