@@ -124,7 +124,7 @@ namespace App.Buffering
     {
       host.NotifyFlush(getConn());
       byte[] d = responseBuffer.ToArray();
-      ProcessResponse(d, 0, d.Length, true, true);
+      ProcessResponse(null, 0, 0, true, true);
     }
     public override void OnReceive(byte[] d, bool fromTls)
     {
@@ -157,6 +157,7 @@ namespace App.Buffering
             
             Trace(1, 10000, "Packet parsing error", null, null);
             SendError(16, TdsErrors.InvalidPacket);
+            return;
           }
         }
       }
@@ -427,6 +428,7 @@ namespace App.Buffering
       if(s.Header==null)
       {
         SendError(16, TdsErrors.InvalidPacket);
+        return;
       }
       
       packetId=s.Header.PacketId;
@@ -654,6 +656,7 @@ namespace App.Buffering
       catch(Exception exp)
       {
         Trace(1, 10001, ConnectionException.GetMessage(exp), null, null);
+        throw new TdsException(16, ConnectionException.GetMessage(exp));
       }
       int c = 0;
       for (int i = 0; i < b.Length; ++i)
