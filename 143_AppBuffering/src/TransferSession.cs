@@ -414,7 +414,7 @@ namespace App.Buffering
 			{
 				((IBaseSession)this).T();
 				this.responseText = null;
-				bool z = this.receiveBuffer.s() > 0;
+				bool z = this.receiveBuffer.s() == 0;
 				if (!z)
 				{
 					z = !this.TryReadResponse();
