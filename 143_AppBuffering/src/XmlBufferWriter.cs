@@ -16,6 +16,7 @@ namespace App.Buffering
 		private ItemList<string> paths;
 		private MessageMap<string, ItemList<string>> values;
 		private string encoding;
+		private string matchedPath;
 		public XmlBufferWriter()
 		{
 			this.PathBuilder = new TextBuilder();
@@ -45,6 +46,10 @@ namespace App.Buffering
 					if (!j)
 					{
 						this.SkipWrite = true;
+						if (this.matchedPath == null)
+						{
+							this.matchedPath = currentPath;
+						}
 						break;
 					}
 				}
@@ -63,7 +68,7 @@ namespace App.Buffering
 		public virtual void EndElement(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
 		{
 			localName = this.StripPrefix(localName);
-			bool j = !this.SkipWrite;
+			bool j = !(this.SkipWrite && this.PathBuilder.ToString() == this.matchedPath);
 			if (!j)
 			{
 				try
@@ -87,6 +92,7 @@ namespace App.Buffering
 					// starts empty.
 					this.SkipWrite = false;
 					this.ValueBuilder = new TextBuilder();
+					this.matchedPath = null;
 				}
 			}
 			// The path is cut by the prefix-free name plus its slash, which reverses the append in
