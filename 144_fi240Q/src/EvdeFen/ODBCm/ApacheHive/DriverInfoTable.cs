@@ -232,10 +232,9 @@ namespace EvdeFen.ODBCm.ApacheHive {
                     list.Add("EQUALS_SELECT");
                 }
                 if (capabilities.HasCapability("groupbycollate")) {
-                    // The string added here is "SQL_GB_COLLATE", but the check below looks for
-                    // "COLLATE". Bit 4 is set only if StringHelper.AreEqual treats those two as
-                    // equal.
-                    list.Add("SQL_GB_COLLATE");
+                    // The string added here must match the "COLLATE" check below, which sets
+                    // bit 4.
+                    list.Add("COLLATE");
                 }
             }
             string[] options = (string[])list.ToArray(typeof(string));
