@@ -7,9 +7,9 @@ namespace EvdeFen.ODBCm.ApacheHive.Interop {
 	internal class NativeStruct
 		: nsoftware.Sys.Internal.Public.StructBase {
 		/// <summary>
-		/// The parameterless constructor suppresses disposal by default.
+		/// The parameterless constructor allows disposal by default.
 		/// </summary>
-		internal NativeStruct() : this(true) {}
+		internal NativeStruct() : this(false) {}
 
 		protected bool suppressDispose = false;
 		internal NativeStruct( bool suppress) : base(false, true) { suppressDispose = suppress; }
