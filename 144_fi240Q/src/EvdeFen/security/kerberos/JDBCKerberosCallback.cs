@@ -245,34 +245,48 @@ namespace evdefen.security.kerberos
             TgsIterator kdcHosts = new TgsIterator(m_properties.getKerberosKDCHosts());
             TgsIterator intermediateKdcHosts = new TgsIterator(
                     m_properties.getKerberosIntermediateKDCHosts());
-            try
+            bool transportSwitched = false;
+            do
             {
-                tcpAuthentication(kdcHosts, intermediateKdcHosts);
-                success = true;
-            }
-            catch (Exception e)
-            {
-                if (!(e is BRk))
+                try
                 {
-                    throw e;
+                    tcpAuthentication(kdcHosts, intermediateKdcHosts);
+                    success = true;
                 }
-                String message = Fe.sL(e);
-                int errCode = ((BRk)e).x();
-                if (m_properties.isUseKerberosTcp() && errCode != 952)
+                catch (Exception e)
                 {
-                    m_client.R("USETCP=False");
+                    if (!(e is BRk))
+                    {
+                        throw e;
+                    }
+                    String message = Fe.sL(e);
+                    int errCode = ((BRk)e).x();
+                    if (m_properties.isUseKerberosTcp() && errCode != 952)
+                    {
+                        m_client.R("USETCP=False");
+                        if (!transportSwitched)
+                        {
+                            transportSwitched = true;
+                            kdcHosts = new TgsIterator(m_properties.getKerberosKDCHosts());
+                        }
+                    }
+                    else if (!m_properties.isUseKerberosTcp() &&
+                              (Fe.q(message, "KRB_ERR_REP_TOO_BIG", true) || Fe.q(message, "KRB_ERR_RESPONSE_TOO_BIG", true)))
+                    {
+                        m_client.R("USETCP=True");
+                        if (!transportSwitched)
+                        {
+                            transportSwitched = true;
+                            kdcHosts = new TgsIterator(m_properties.getKerberosKDCHosts());
+                        }
+                    }
+                    else if (!((errCode == 201 && message.StartsWith("Timeout"))
+                              || (errCode == 11001 && (message.StartsWith("System error") && message.EndsWith("No such host is known")))))
+                    {
+                        throw e;
+                    }
                 }
-                else if (!m_properties.isUseKerberosTcp() &&
-                          (Fe.q(message, "KRB_ERR_REP_TOO_BIG", true) || Fe.q(message, "KRB_ERR_RESPONSE_TOO_BIG", true)))
-                {
-                    m_client.R("USETCP=True");
-                }
-                else if (!((errCode == 201 && message.StartsWith("Timeout"))
-                          || (errCode == 11001 && (message.StartsWith("System error") && message.EndsWith("No such host is known")))))
-                {
-                    throw e;
-                }
-            }
+            } while (!success && kdcHosts.hasMore());
             if (!success)
             {
                 throw new jt("CoreException",
