@@ -27,7 +27,7 @@ namespace fi200n
 		{
 			string text = this.K.F(table.y());
 			// Names are cached, so each table gets its view name only once.
-			if (!Ec.Fr(text))
+			if (Ec.Fr(text))
 			{
 				try
 				{
