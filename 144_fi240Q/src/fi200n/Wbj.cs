@@ -228,10 +228,9 @@ namespace fi200n
         public bool NL(int row)
         {
             bool result;
-            // This guard checks the current cursor, not the requested row, and the row argument is
-            // assigned without a bounds check. Before the first row, or on the last row of the
-            // batch, the call always returns false.
-            if (this.V <= -1 || this.V >= this.E - 1)
+            // The requested row must lie within the current batch, otherwise the cursor stays
+            // where it is and the call returns false.
+            if (row <= -1 || row >= this.E)
             {
                 result = false;
             }
@@ -333,10 +332,10 @@ namespace fi200n
                         column = this.c[index];
                         label = column.G().ToLower();
                         // When several columns share a label, the first one wins. Its value is the
-                        // map's current size, so for labels a, b, a the map is {a:0, b:1}.
+                        // column's position, so for labels a, b, a the map is {a:0, b:1}.
                         if (!this.p.ContainsKey(label))
                         {
-                            this.p.j(label, this.p.I());
+                            this.p.j(label, index);
                         }
                         index++;
                     }
