@@ -40,8 +40,8 @@ namespace fi220i
                 if(currentBatch != null && batchRowIndex < currentBatch.I() - 1) { batchRowIndex++; return true; }
                 // Inline Arrow batches are decoded against a schema built from the table schema,
                 // not from a schema message in the data.
-                if(arrowBatches != null) { if(reader != null && reader.V()) { batch = ReadBatch(reader, arrowSchema); if(batch != null) { currentBatch = batch; batchRowIndex = 0; return true; } }
-                    if(arrowBatchIndex < arrowBatches.Sy() - 1) { arrowBatchIndex++; data = arrowBatches.Ly(arrowBatchIndex).j(); reader = new QFH(data, 0, data.Length); continue; } } else { if(resultLinks != null) { if(reader != null && reader.V()) { batch = ReadStreamBatch(reader); if(batch != null) { currentBatch = batch; batchRowIndex = 0; return true; } }
+                if(arrowBatches != null) { if(reader != null && reader.V()) { batch = ReadBatch(reader, arrowSchema); if(batch != null) { if(batch.I() == 0) { continue; } currentBatch = batch; batchRowIndex = 0; return true; } }
+                    if(arrowBatchIndex < arrowBatches.Sy() - 1) { arrowBatchIndex++; data = arrowBatches.Ly(arrowBatchIndex).j(); reader = new QFH(data, 0, data.Length); continue; } } else { if(resultLinks != null) { if(reader != null && reader.V()) { batch = ReadStreamBatch(reader); if(batch != null) { if(batch.I() == 0) { continue; } currentBatch = batch; batchRowIndex = 0; return true; } }
                         // Each download link is fetched over HTTP in full into memory before its
                         // stream is read.
                         if(resultLinkIndex < resultLinks.Sy() - 1) { resultLinkIndex++; TSparkArrowResultLink link = resultLinks.Ly(resultLinkIndex); httpClient.hF(link.h()); MF request = new MF(httpClient); MR response = new MR(); data = response.k(request, "get"); reader = new QFH(data, 0, data.Length); continue; } } }
