@@ -75,15 +75,13 @@ namespace fi220i
             }
         }
         /// <summary>
-        /// Moves the current row position to the given row when the current position lies within the buffered rows.
+        /// Moves the current row position to the given row when that row lies within the buffered rows.
         /// </summary>
         /// <param name="row">Row number</param>
         /// <returns>Returns true if the position was moved, otherwise returns false.</returns>
         public bool mm(int row) {
-            // The guard looks at the current position, not at the requested row, so an
-            // out-of-range row is accepted whenever the cursor sits inside the buffer; it also
-            // refuses to move while on the last buffered row.
-            bool moved; if(rowPosition <= -1 || rowPosition >= rowsFetched - 1) { return false; } rowPosition = row; moved = true; return moved;
+            // The guard checks the requested row against the buffered rows.
+            bool moved; if(row < 0 || row > rowsFetched - 1) { return false; } rowPosition = row; moved = true; return moved;
         }
         /// <summary>
         /// Clears the buffer and closes the operation on the server.
@@ -133,9 +131,8 @@ namespace fi220i
             // name, so lookups are case-insensitive.
             if(columnNameToIndex == null) { columnNameToIndex = new MkN(); index = 0; while(index < columns.Length) { column = columns[index];
                     // With duplicate names only the first column is kept; the value stored is the
-                    // table's current entry count, which equals the column index only while no
-                    // duplicate has been skipped.
-                    key = column.b().ToLower(); if(!columnNameToIndex.ContainsKey(key)) { columnNameToIndex.R(key, columnNameToIndex.U()); } index++; } }
+                    // column's index.
+                    key = column.b().ToLower(); if(!columnNameToIndex.ContainsKey(key)) { columnNameToIndex.R(key, index); } index++; } }
             if(columnNameToIndex.ContainsKey(columnName.ToLower())) { result = (int)columnNameToIndex.n(columnName.ToLower()); } else { result = -1; } return result;
         }
         #endregion
