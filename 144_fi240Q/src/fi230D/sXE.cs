@@ -80,7 +80,11 @@ namespace fi230D
 				text = HEB.dz(data);
 				// PEM text that has its BEGIN and END labels but no newlines goes through FENNEVEL.Qw
 				// before it is parsed.
-				if (text.Contains("----BEGIN ") && text.Contains("----END ") && !text.Contains("\n")) text = FENNEVEL.Qw(text);
+				if (text.Contains("----BEGIN ") && text.Contains("----END ") && !text.Contains("\n"))
+				{
+					text = FENNEVEL.Qw(text);
+					data = System.Text.Encoding.UTF8.GetBytes(text);
+				}
 			}
 
 			// add certificate to collection
