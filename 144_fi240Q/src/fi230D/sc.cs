@@ -662,6 +662,18 @@ namespace fi230D
             v = new VMB("");
             dlk = new VML("", VMP.STOP, 0);
             j = new byte[0x10];
+            j[(int) VMP.STOP] = 0;
+            j[(int) VMP.BOOL] = 1;
+            j[(int) VMP.BYTE] = 3;
+            j[(int) VMP.I16] = 4;
+            j[(int) VMP.I32] = 5;
+            j[(int) VMP.I64] = 6;
+            j[(int) VMP.DOUBLE] = 7;
+            j[(int) VMP.STRING] = 8;
+            j[(int) VMP.LIST] = 9;
+            j[(int) VMP.SET] = 10;
+            j[(int) VMP.MAP] = 11;
+            j[(int) VMP.STRUCT] = 12;
         }
     }
 
@@ -755,6 +767,7 @@ namespace fi230D
                 }
             }
 
+            W.yu();
             W = null;
             return this.cL();
         }
