@@ -256,12 +256,12 @@ namespace fi240Q
                 content = token;
                 fennoNixffset = 0x25;
             }
-            // The checksum is checked over a header that always names the no-seal algorithm,
-            // whatever the token declared, followed by the decrypted content.
+            // The checksum is checked over a header that names the seal algorithm the token
+            // declared, followed by the decrypted content.
             hAI received = new hAI();
             received.GG(WrapTokenId);
             received.GG(DesMacMd5SignAlg);
-            received.GG(NoSealAlg);
+            received.GG(new byte[] { token[0x11], token[0x12] });
             received.GG(Filler);
             received.dq(content, fennoNixffset, contentLength);
             byte[] receivedBytes = received.Kc();
