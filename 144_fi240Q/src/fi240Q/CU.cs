@@ -189,7 +189,7 @@ namespace fi240Q
                 {
                     string realmName = realms[index];
                     string host = hosts[index];
-                    int port = ports == null || ports[index] == null ? 88 : ports[index].oX(88);
+                    int port = ports == null || index >= ports.Length || ports[index] == null ? 88 : ports[index].oX(88);
                     routesByRealm.T(realmName.td(), new CQ(realmName, host, port));
                 }
             }
