@@ -155,12 +155,12 @@ namespace fi240Q {
         }
 
         /// <summary>
-        /// The range check is made on the current cursor, not on position, so any position is
-        /// accepted while the cursor is strictly inside the row set.
+        /// The range check is made on position, so only -1 (back before the first row, as callers
+        /// use it to restart) or a row index inside the current row set is accepted.
         /// </summary>
         public bool WN(int position) {
             bool moved;
-            bool inRange = this.dzw > -1 && this.dzw < this.dzx - 1;
+            bool inRange = position >= -1 && position < this.dzx;
             if (!inRange) {
                 moved = false;
             } else {
@@ -265,10 +265,8 @@ namespace fi240Q {
                         key = column.D().ToLower();
                         skip = this.J.ContainsKey(key);
                         if (!skip) {
-                            // The value is the count of entries already in the table at the time
-                            // of insertion, so it matches the column position only while no names
-                            // are duplicated.
-                            this.J.L(key, this.J.x());
+                            // The value is the column position in the metadata array.
+                            this.J.L(key, position);
                         }
 
                         position++;
