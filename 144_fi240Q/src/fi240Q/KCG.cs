@@ -201,11 +201,11 @@ namespace fi240Q
 		{
 			algorithm = algorithm.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 			encryptionAlgorithm = KWe.F(algorithm);
-			if (encryptionAlgorithm.Equals("RC2CBC40") || encryptionAlgorithm.Equals("1.2.840.113549.3.2"))
+			if (encryptionAlgorithm.Equals("RC2CBC40"))
 			{
 				keyLength = 40;
 			}
-			else if (encryptionAlgorithm.Equals("RC2CBC64") || encryptionAlgorithm.Equals("1.2.840.113549.3.2"))
+			else if (encryptionAlgorithm.Equals("RC2CBC64"))
 			{
 				keyLength = 64;
 			}
