@@ -293,7 +293,7 @@ namespace fi240Q
 		}
 
 		/// <summary>
-		/// Version 3 keeps the issuer in a fixed field. Version 4 looks for subpacket 16, unhashed
+		/// Version 3 keeps the issuer in a fixed field. Version 4 looks for subpacket 16, hashed
 		/// first, and returns CjA.c when none is found.
 		/// </summary>
 		public byte[] IP()
@@ -411,14 +411,15 @@ namespace fi240Q
 		}
 
 		/// <summary>
-		/// For version 3 the default is written and then the lookup still runs. When no subpacket
-		/// is found, the default is written a second time.
+		/// For version 3 only the default is written. When no subpacket is found, the default is
+		/// written.
 		/// </summary>
 		public void Q(IGF output)
 		{
 			if (this.I() == 3)
 			{
 				output.F(KhA.D());
+				return;
 			}
 			KFY symmetricPreferences = (KFY)this.FindSubpacket(11);
 			if (symmetricPreferences == null)
@@ -434,6 +435,7 @@ namespace fi240Q
 			if (this.I() == 3)
 			{
 				output.F(KhA.n());
+				return;
 			}
 			KFL hashPreferences = (KFL)this.FindSubpacket(21);
 			if (hashPreferences == null)
@@ -449,6 +451,7 @@ namespace fi240Q
 			if (this.I() == 3)
 			{
 				output.s(KOR.A, 4);
+				return;
 			}
 			KFx compressionPreferences = (KFx)this.FindSubpacket(22);
 			if (compressionPreferences == null)
@@ -472,12 +475,12 @@ namespace fi240Q
 		}
 
 		/// <summary>
-		/// Unhashed subpackets are searched before hashed ones. A duplicate type in the unhashed
-		/// area therefore takes priority over the hashed one.
+		/// Hashed subpackets are searched before unhashed ones. A duplicate type in the hashed
+		/// area therefore takes priority over the unhashed one.
 		/// </summary>
 		private KOV FindSubpacket(int type)
 		{
-			CLQ list = this.e();
+			CLQ list = this.y();
 			for (int i = 0; i < list.Count; i++)
 			{
 				KOV subpacket = (KOV)list[i];
@@ -487,7 +490,7 @@ namespace fi240Q
 					return result;
 				}
 			}
-			list = this.y();
+			list = this.e();
 			for (int i = 0; i < list.Count; i++)
 			{
 				KOV subpacket = (KOV)list[i];
