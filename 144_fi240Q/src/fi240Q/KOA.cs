@@ -157,6 +157,7 @@ namespace fi240Q
             {
                 IGF keyId = new IGF();
                 primaryKey.j(keyId);
+                bool anyVerified = false;
                 // Only signatures whose 8-byte issuer ID equals the primary key's ID are verified;
                 // others are skipped without failing.
                 if (keyId.p(bindingSignature.IP(), 8))
@@ -165,6 +166,7 @@ namespace fi240Q
                     {
                         throw new IUF(119, "Subkey signature is not valid.");
                     }
+                    anyVerified = true;
                 }
                 int i = 0;
                 for (; i < subkeySignatures.Count; ++i)
@@ -176,11 +178,17 @@ namespace fi240Q
                         {
                             throw new IUF(119, "Subkey signature is not valid.");
                         }
+                        anyVerified = true;
                     }
                 }
+                // With no matching issuer ID the binding signature itself must verify with this key.
+                if (!anyVerified && !bindingSignature.g(primaryKey, (KOV) key))
+                {
+                    throw new IUF(119, "Subkey signature is not valid.");
+                }
 
-                // State 2 is set only after every matching signature verified; any failure throws
-                // first and leaves state unchanged, so the check can be retried.
+                // State 2 is set only after some signature verified and no matching one failed; any
+                // failure throws first and leaves state unchanged, so the check can be retried.
                 state = 2;
             }
 
