@@ -1074,6 +1074,7 @@ internal sealed class PgpCompressedDataPacket:PgpStreamPacket
 
 		public  void SetAlgorithm(byte value)
 		{
+			EnsureParsed();
 			bool same = algorithm == value;
 			if (!same)
 			{
@@ -1098,6 +1099,7 @@ internal sealed class PgpCompressedDataPacket:PgpStreamPacket
 
 		public  void SetCompressedData(byte[] bytes, int length)
 		{
+			EnsureParsed();
 			compressedData.g(bytes, length);
 			MarkModified();
 		}
