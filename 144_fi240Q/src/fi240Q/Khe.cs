@@ -52,11 +52,11 @@ namespace fi240Q
 			int		offset,
 			int		count)
 		{
-			// The first byte is read separately so an exhausted source gives -1 before the
+			// The first byte is read separately so an exhausted source gives 0 before the
 			// caller's buffer is touched.
 			int c = B();
 			if (c == -1)
-				return c;
+				return 0;
 
 			buffer[offset] = (byte) c;
 			int readCount = 1;
