@@ -54,15 +54,15 @@ namespace fi240Q
                 }
                 else
                 {
-                    // These reads use 32-bit offsets, unlike GetObject, which reads 64-bit
-                    // offsets.
-                    int num = offsetBuffer.e(p);
-                    int end = offsetBuffer.e(p + 1);
+                    // These reads use 64-bit offsets, as GetObject does.
+                    // The start and length are narrowed to int.
+                    long num = offsetBuffer.n(p);
+                    long end = offsetBuffer.n(p + 1);
                     CheckOffsets(num, end, dataBuffer.p());
 
-                    bytes = offsetBuffer.l;
-                    start = dataBuffer.Q() + num;
-                    length = end - num;
+                    bytes = dataBuffer.l;
+                    start = (int)(dataBuffer.Q() + num);
+                    length = (int)(end - num);
                     encoding = jF.asi;
                     result = true;
                 }
