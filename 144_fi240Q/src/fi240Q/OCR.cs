@@ -66,7 +66,7 @@ namespace fi240Q
 			PY result;
 			// For this behavior an empty result is returned that still carries the column map, so
 			// the shape is known without fetching rows.
-			if (YF.r(behavior))
+			if (YF.r(behavior) || table == null)
 			{
 				Ote empty = new Ote(this.connection, select, new OGI<hIA>());
 				empty.Ub(tableColumns);
