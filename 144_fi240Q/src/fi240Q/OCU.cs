@@ -66,6 +66,10 @@ namespace fi240Q
 			// The table comes from the column's own reference, then the context table, then the
 			// schema default.
 			FBO table = (column.bR() != null) ? this.schema.Xq(column.bR().D()) : ((contextTable != null) ? this.schema.Xq(contextTable.D()) : this.defaultTable);
+			if (table == null)
+			{
+				return null;
+			}
 			string tableName = table.m();
 			string key = tableName.ToLower();
 			if (this.tableColumns.ContainsKey(key))
