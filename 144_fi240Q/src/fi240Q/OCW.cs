@@ -86,7 +86,7 @@ namespace fi240Q
 			string tableName = null;
 			for (int i = 0; i < schemaRows.fU(); i++)
 			{
-				if (tableName != null)
+				if (!jF.oI(tableName))
 				{
 					break;
 				}
