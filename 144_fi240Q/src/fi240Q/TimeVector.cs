@@ -41,13 +41,13 @@ namespace fi240Q
         }
 
         /// <summary>
-        /// Passes for units 0 and 2 and throws for others, which does not follow the same grouping
+        /// Passes for units 0 and 1 and throws for others, which follows the same grouping
         /// as ReadValue.
         /// </summary>
         public override int GetInt(int index)
         {
             int result;
-            if (unit != 0 ? unit != 2 : false)
+            if (unit != 0 ? unit != 1 : false)
             {
                 throw new NotImplementedException("Unsupported Integer value with unit: " + unit);
             }
@@ -60,12 +60,12 @@ namespace fi240Q
         }
 
         /// <summary>
-        /// Passes for units 1 and 3 and throws for others.
+        /// Passes for units 2 and 3 and throws for others.
         /// </summary>
         public override long GetLong(int index)
         {
             long result;
-            if (unit != 3 ? unit != 1 : false)
+            if (unit != 3 ? unit != 2 : false)
             {
                 throw new NotImplementedException("Unsupported Long value unit: " + unit);
             }
