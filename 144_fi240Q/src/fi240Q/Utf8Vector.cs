@@ -62,9 +62,9 @@ namespace fi240Q
                     int end = offsetBuffer.e(p + 1);
                     CheckOffsets(num, end, dataBuffer.p());
 
-                    // Returns offsetBuffer.l while taking start from dataBuffer.Q() plus the data
+                    // Returns dataBuffer.l while taking start from dataBuffer.Q() plus the data
                     // offset.
-                    bytes = offsetBuffer.l;
+                    bytes = dataBuffer.l;
                     start = dataBuffer.Q() + num;
                     length = end - num;
                     encoding = jF.asi;
