@@ -16,8 +16,8 @@ namespace fi240Q {
       this.connection = connection;
 #region Cluster
       if (op is YN) {
-        // Any other RK leaves cluster null, and the methods take their plain paths. ll and JZ do
-        // not check for null, so they assume a cluster is present.
+        // Any other RK leaves cluster null, and the methods take their plain paths. ll does
+        // not check for null, so it assumes a cluster is present.
         this.cluster = (YN) op;
       }
 #endregion
@@ -293,7 +293,7 @@ namespace fi240Q {
           ret = this.connection.JZ(request);
         }
         catch (Exception exception) {
-          if (this.cluster.Wc(exception, this.connection)) {
+          if (this.cluster != null && this.cluster.Wc(exception, this.connection)) {
             this.connection.JV();
             this.connection.JY();
             ret = this.connection.JZ(request);
