@@ -45,9 +45,8 @@ namespace fi240Q {
       // is attempted.
       while (activeException != null && !(activeException is Odj)) {
         if (activeException is KQB) {
-          // This reads the outer exception's message, not the message of the KQB currently being
-          // inspected.
-          string message = exception.Message.ToLower();
+          // This reads the message of the KQB currently being inspected.
+          string message = activeException.Message.ToLower();
           if (message.Contains("actively refused")) break;
         }
         activeException = activeException.InnerException;
