@@ -67,7 +67,7 @@ internal sealed class Z : Y {
 	 entries[22] = "Anonymous";
 	 // Offset 4 holds a comma-separated list with no spaces. A reader that splits on commas gets
 	 // the exact allowed tokens.
-	 entries[23] = "Anonymous,Plain,LDAP";
+	 entries[23] = "Anonymous,Plain,LDAP,NoSasl,Kerberos";
 	 entries[24] = "The authentication scheme used. Accepted entries are Plain, LDAP, NoSasl, and Kerberos.";
 	 entries[25] = "false";
 	 entries[26] = "Authentication";
