@@ -252,7 +252,7 @@ namespace fi240Q
             if (aim.ContainsKey(a)){
                 // b allows the base path to be remapped; the existing entry for the same path is
                 // popped first so it is not stacked twice.
-                if ((!this.Q.e() && this.Q.s().StartsWith(a)) || b){
+                if ((this.Q.e() || !this.Q.s().StartsWith(a)) || b){
                     if (b && !this.Q.e() && aix.A(this.Q.s())){
                         this.Q.u();
                     }
