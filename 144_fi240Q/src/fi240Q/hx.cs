@@ -176,6 +176,7 @@ namespace fi240Q
 					try
 					{
 						attempt++;
+						this.error = null;
 						this.Download();
 						bool flag = false;
 						try
@@ -266,7 +267,10 @@ namespace fi240Q
 			{
 				hdR builder = new hdR();
 				builder.GM("Connection error: ").GM(code).GM("description: ").GM(description);
-				this.settings.dW().f(2, dW.F, builder.ToString(), new object[0]);
+				if (this.settings.dW() != null)
+				{
+					this.settings.dW().f(2, dW.F, builder.ToString(), new object[0]);
+				}
 				this.error = new tW("CoreException", jF.@do("Code: {0}, description: {1}", new string[]
 				{
 					jF.tu(code),
@@ -510,7 +514,7 @@ namespace fi240Q
 				catch (ThreadInterruptedException)
 				{
 				}
-				// Returns after any single signal, not only when every chunk is done.
+				// Returns after any single signal, so the caller can take each chunk as it arrives.
 				if (flag)
 				{
 					break;
@@ -540,7 +544,7 @@ namespace fi240Q
 
 		private hh NextChunk()
 		{
-			// This bounds check runs before taking the lock, so two callers can both pass it when
+			// This bounds check runs before taking the lock, so it is repeated under the lock when
 			// one chunk is left.
 			if (this.nextIndex >= this.chunks.get_Count())
 			{
@@ -551,8 +555,11 @@ namespace fi240Q
 			try
 			{
 				Monitor.Enter(this.syncRoot, ref flag);
-				result = this.chunks.US(this.nextIndex);
-				this.nextIndex++;
+				if (this.nextIndex < this.chunks.get_Count())
+				{
+					result = this.chunks.US(this.nextIndex);
+					this.nextIndex++;
+				}
 			}
 			finally
 			{
