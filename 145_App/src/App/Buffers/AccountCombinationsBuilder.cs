@@ -23,12 +23,16 @@ namespace App.Buffers {
 				base.entries.Clear();
 				// Rows are fetched in pages of up to 100 until RowScanDepth rows have come back
 				// through the callback. A page that returns no rows leaves rowCount unchanged and
-				// the loop fetches the next offset.
+				// ends the loop.
 				while (rowCount < rowsToScan) {
 					int top = Math.Min(rowsToScan - rowCount, 100);
+					int countBefore = rowCount;
 					scanningRows = true;
 					ResourceDescriptor existingFu = RestDataService.CreateSqlQuery(request, this, "/json/items", false);
 					RestDataService.ExecuteQuery(b, existingFu, "accountCombinationsLOV?limit=" + top + "&offset=" + limit, true);
+					if (rowCount == countBefore) {
+						break;
+					}
 					limit += 100;
 				}
 				ColumnMetadataWriter.WriteColumns(base.entries, request);
