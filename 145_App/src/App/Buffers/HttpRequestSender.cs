@@ -112,11 +112,12 @@ namespace App.Buffers {
                 this.Transport.F(method);
             } catch (System.Exception error) {
                 NotifyListener(error);
+                return;
             } finally {
                 this.Transport.P();
             }
-            // This runs even after an exception was already reported, so a listener can be
-            // notified twice. With no failure it is still called with null to deliver the status
+            // This runs only when the transport did not throw. With no failure it is still
+            // called with null to deliver the status
             // and buffered body.
             NotifyListener(Failure);
         }
