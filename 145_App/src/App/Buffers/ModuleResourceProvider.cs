@@ -37,7 +37,7 @@ namespace App.Buffers {
                 this.Links.Add("cashBankAccountTransfers", "cashBankAccountTransfers");
                 this.Links.Add("cashPools", "cashPools,cashPools.cashPoolMembers");
                 this.Links.Add("collectionPromises", "collectionPromises,collectionPromises.collectionPromiseDFF");
-                this.Links.Add("collectionsDelinquencies", "collectionsDelinquencies,collectionsDelinquencies.strategyTemplateTasks,collectionsDelinquencies.strategyExecutionTasks,collectionStrategies.strategyUserTasks");
+                this.Links.Add("collectionsDelinquencies", "collectionsDelinquencies,collectionsDelinquencies.strategyTemplateTasks,collectionsDelinquencies.strategyExecutionTasks,collectionsDelinquencies.strategyUserTasks");
                 this.Links.Add("dataPointValues", "dataPointValues");
                 this.Links.Add("creditAndCollectionsDataPoints", "creditAndCollectionsDataPoints");
                 this.Links.Add("currencyRates", "currencyRates");
@@ -396,7 +396,7 @@ namespace App.Buffers {
                     if (!f) {
                         this.Links.Add("awardBudgetSummary", "awardBudgetSummary,awardBudgetSummary.Resources,awardBudgetSummary.Resources.BudgetLines,awardBudgetSummary.Resources.BudgetLines.PlanningAmountDetails,awardBudgetSummary.Tasks,awardBudgetSummary.Tasks.BudgetLines,awardBudgetSummary.Tasks.BudgetLines.PlanningAmountDetails,awardBudgetSummary.VersionErrors");
                         this.Links.Add("awardBudgets", "awardBudgets,awardBudgets.Attachments,awardBudgets.PlanningOptions,awardBudgets.PlanningOptions.PlanningOptionsDFF,awardBudgets.PlanningResources,awardBudgets.PlanningResources.PlanningAmounts,awardBudgets.PlanningResources.PlanningAmounts.PlanLinesDFF,awardBudgets.PlanningResources.PlanningAmounts.PlanningAmountDetails,awardBudgets.VersionErrors");
-                        this.Links.Add("awardFundingPatterns", "awardFundingPatterns,awardFundingPatterns.dibutionSets,awardFundingPatterns.distributionSets.distributionSetRules");
+                        this.Links.Add("awardFundingPatterns", "awardFundingPatterns,awardFundingPatterns.distributionSets,awardFundingPatterns.distributionSets.distributionSetRules");
                         this.Links.Add("awardProjects", "awardProjects");
                         this.Links.Add("awards", "awards,awards.Attachment,awards.AwardBudgetPeriod,awards.AwardCertification,awards.AwardCFDA,awards.AwardDepartmentCredit,awards.AwardHeaderDFF,awards.AwardError,awards.AwardFundingSource,awards.AwardFunding,awards.AwardFunding.AwardProjectFunding,awards.AwardKeyword,awards.AwardPersonnel,awards.AwardPersonnel.AwardPersonnelDFF,awards.AwardProject,awards.AwardProject.AwardProjectAttachment,awards.AwardProject.AwardProjectCertification,awards.AwardProject.AwardProjectDFF,awards.AwardProject.AwardProjectFundingSource,awards.AwardProject.AwardProjectKeyword,awards.AwardProject.AwardProjectDepartmentCredit,awards.AwardProject.AwardProjectOverrideBurdenSchedules,awards.AwardProject.AwardProjectOverrideBurdenSchedules.Versions,awards.AwardProject.AwardProjectPersonnel,awards.AwardProject.AwardProjectPersonnel.AwardProjectPersonnelDFF,awards.AwardProject.AwardProjectReference,awards.AwardProject.AwardProjectTaskBurdenSchedule,awards.AwardReference,awards.AwardTerms");
                         this.Links.Add("changeOrders", "changeOrders,changeOrders.ChangeImpacts,changeOrders.ChangeImpacts.ChangeImpactDetails,changeOrders.ChangeParticipants");
