@@ -187,6 +187,7 @@ namespace App.Buffers {
 			bool rightHandled = false;
 			if (kind == YuZ.And || kind == YuZ.Or) {
 				string joiner = null;
+				int startLength = whereBuilder.S();
 				leftHandled = BuildFilter(logical.F(), leftColumns, negated);
 				if (leftHandled) {
 					joiner = kind == YuZ.And ? "and" : "or";
@@ -197,6 +198,9 @@ namespace App.Buffers {
 				rightHandled = BuildFilter(logical.K(), columns, negated);
 				if (leftHandled && !rightHandled && whereBuilder.S() != 0) {
 					whereBuilder.v(whereBuilder.S() - (joiner.Length + 2));
+				}
+				if (kind == YuZ.Or && !(leftHandled && rightHandled) && whereBuilder.S() > startLength) {
+					whereBuilder.v(startLength);
 				}
 			}
 			return rightHandled && leftHandled;
