@@ -251,6 +251,17 @@ internal abstract class CipherModeTransform : SymmetricTransformBase
                     // These padding modes store the pad length in the last byte, e.g. 0x04 means
                     // drop 4 bytes.
                     paddingLength = output[output.Length - 1];
+                    if (paddingLength == 0 || paddingLength > _blockSize)
+                    {
+                        throw new CryptographicException("Invalid padding. This may be an indication that the key is incorrect.");
+                    }
+                    for (int index = output.Length - paddingLength; index < output.Length - 1; index++)
+                    {
+                        if ((_padding == PaddingMode.PKCS7 && output[index] != paddingLength) || (_padding == PaddingMode.ANSIX923 && output[index] != 0))
+                        {
+                            throw new CryptographicException("Invalid padding. This may be an indication that the key is incorrect.");
+                        }
+                    }
                     break;
                 case PaddingMode.Zeros:
                     // Zero padding removes every trailing zero byte, including zeros that belonged
