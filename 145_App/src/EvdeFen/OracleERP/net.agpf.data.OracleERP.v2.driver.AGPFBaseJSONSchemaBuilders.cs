@@ -21,6 +21,7 @@ namespace EvdeFen.OracleERP {
 				InitializeResources();
 				database = db;
 				useSimpleNames = db.GetBoolean("usesimplenames", false);
+				includeCustomObjects = db.GetBoolean("includeCustomObjects", false);
 				JsonView v = JsonSchema.CreateView(this.context, this, "/json/Resources/", false);
 				// The first describe lists resources while listingResources is true. ProcessRow
 				// fills the resources map from it.
