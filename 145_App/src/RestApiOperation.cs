@@ -177,7 +177,7 @@ internal class RestApiOperation : BaseOperation
 
     /// <summary>
     /// Walks And/Or trees. The connector is appended after a pushed left side and removed again if
-    /// the right side cannot be pushed, so q never ends with a dangling connector.
+    /// the right side pushes nothing, so q never ends with a dangling connector.
     /// </summary>
     public override bool VisitExpression(IExpression expression, ParameterList<QueryParameter> parameters, bool isOrExpression)
     {
@@ -191,6 +191,7 @@ internal class RestApiOperation : BaseOperation
 
             if (kind == FilterExpressionType.And || kind == FilterExpressionType.Or)
             {
+                int startLength = _requestQuery.Length;
                 string exprStr = null;
                 isLeftConsumbale = VisitExpression(binaryExpression.Left, leftParameters, isOrExpression);
                 if (isLeftConsumbale)
@@ -201,12 +202,17 @@ internal class RestApiOperation : BaseOperation
                         _requestQuery.Append(kind == FilterExpressionType.And ? " and " : " or ");
                     }
                 }
+                int connectorEnd = _requestQuery.Length;
                 isRightConsumbale = VisitExpression(binaryExpression.Right, parameters, isOrExpression);
-                if (isLeftConsumbale && !isRightConsumbale)
+                if (isLeftConsumbale && !isRightConsumbale && _requestQuery.Length == connectorEnd)
                 {
                     // Removes the connector with its two surrounding spaces, e.g. " and " is 3+2
                     // characters.
                     _requestQuery.Length -= (exprStr.Length + 2);
+                }
+                if (kind == FilterExpressionType.Or && !(isLeftConsumbale && isRightConsumbale))
+                {
+                    _requestQuery.Length = startLength;
                 }
             }
             // The whole expression counts as handled only when both sides were pushed.
@@ -227,11 +233,11 @@ internal class RestApiOperation : BaseOperation
         {
             if (StringUtils.IsNullOrEmpty(_tableAttributes[RestApiSharedInstance.ParentTable]))
             {
+                string columnName = _tableSchema.GetColumn(orderByItem.GetColumnName())["other:internalname"];
                 if (_orderBy.Length > 0)
                 {
                     _orderBy.Append(",");
                 }
-                string columnName = _tableSchema.GetColumn(orderByItem.GetColumnName())["other:internalname"];
                 // Each sort item is written as "name:asc" or "name:desc", separated by commas.
                 _orderBy.Append(columnName).Append(":").Append(StringUtils.ToLowerCase(orderByItem.GetDirection().ToString()));
                 return true;
