@@ -122,7 +122,7 @@ namespace DataProviderSettings
                             {
                                 // On a MetadataException the cache is called with the parent and
                                 // child kind names before the live fetch below stores fresh rows.
-                                lDataLayer.r(null, null, null, "CATALOG", "SCHEMA");
+                                lDataLayer.r(null, null, null, "ROOT", "CATALOG");
                             }
 
                             // return results
@@ -294,7 +294,7 @@ namespace DataProviderSettings
                         {
                             TableInfo[] _Tables = this.GetTablesByType(pCatalog, pSchema, pTableMask, _TabTypes[i]);
 
-                            for (int j = 0; j < _Tables.Length; j++)
+                            for (int j = 0; _Tables != null && j < _Tables.Length; j++)
                             {
                                 lTables.Add(_Tables[j]);
                             }
@@ -304,7 +304,7 @@ namespace DataProviderSettings
                         {
                             TableInfo[] _Tables = this.GetTablesByType(pCatalog, pSchema, pTableMask, _ViewTypes[i]);
 
-                            for (int j = 0; j < _Tables.Length; j++)
+                            for (int j = 0; _Tables != null && j < _Tables.Length; j++)
                             {
                                 lTables.Add(_Tables[j]);
                             }
@@ -319,7 +319,7 @@ namespace DataProviderSettings
                         {
                             TableInfo[] _Tables = this.GetTablesByType(pCatalog, pSchema, pTableMask, _TabTypes[i]);
 
-                            for (int j = 0; j < _Tables.Length; j++)
+                            for (int j = 0; _Tables != null && j < _Tables.Length; j++)
                             {
                                 lTables.Add(_Tables[j]);
                             }
@@ -329,7 +329,7 @@ namespace DataProviderSettings
                         {
                             TableInfo[] _Tables = this.GetTablesByType(pCatalog, pSchema, pTableMask, _ViewTypes[i]);
 
-                            for (int j = 0; j < _Tables.Length; j++)
+                            for (int j = 0; _Tables != null && j < _Tables.Length; j++)
                             {
                                 lTables.Add(_Tables[j]);
                             }
@@ -686,9 +686,9 @@ namespace DataProviderSettings
                             }
                             catch (MetadataException ex)
                             {
-                                // The names passed here are "PROCEDURE" and "PARAMETERS", while
-                                // RefreshProcedures passes "SCHEMA" and "PROCEDURE".
-                                lDataLayer.r(pCatalog, pSchema, pProcLikeMask, "PROCEDURE", "PARAMETERS");
+                                // The names passed here are "SCHEMA" and "PROCEDURE", matching
+                                // RefreshProcedures.
+                                lDataLayer.r(pCatalog, pSchema, pProcLikeMask, "SCHEMA", "PROCEDURE");
                             }
 
                             // return results
