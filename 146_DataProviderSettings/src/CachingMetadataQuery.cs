@@ -878,6 +878,10 @@ namespace DataProviderSettings
             int keyIndex = this.lastTableKey.Length - 1;
             while (nameIndex >= 0)
             {
+                if (keyIndex < 0)
+                {
+                    return true;
+                }
                 char current = this.lastTableKey[keyIndex];
                 if (current == (char)0)
                 {
@@ -907,6 +911,10 @@ namespace DataProviderSettings
                 nameIndex = schemaName.Length - 1;
                 while (nameIndex >= 0)
                 {
+                    if (keyIndex < 0)
+                    {
+                        return true;
+                    }
                     char current = this.lastTableKey[keyIndex];
                     if (current == (char)0)
                     {
@@ -934,6 +942,10 @@ namespace DataProviderSettings
                     nameIndex = catalogName.Length - 1;
                     while (nameIndex >= 0)
                     {
+                        if (keyIndex < 0)
+                        {
+                            return true;
+                        }
                         char current = this.lastTableKey[keyIndex];
                         if (current == (char)0)
                         {
