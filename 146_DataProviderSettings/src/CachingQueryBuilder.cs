@@ -78,8 +78,8 @@ namespace DataProviderSettings
 			IRowSet res;
 
 			// The cursor is rebuilt only when none exists or the query text changed. The text
-			// comparison ignores case.
-			if (this.dataReader == null || this.dataSource == null || !KeywordHelper.EqualsIgnoreCase(this.dataReader.GetQuery().GetParsedStatement().GetSourceText(), query.GetSourceText()))
+			// comparison is case sensitive.
+			if (this.dataReader == null || this.dataSource == null || !String.Equals(this.dataReader.GetQuery().GetParsedStatement().GetSourceText(), query.GetSourceText(), StringComparison.Ordinal))
 			{
 				CommandRequest smt = new CommandRequest(query, GetParameterMode(), null, null);
 				this.dataReader = conn.CreateCursor(smt);
