@@ -24,8 +24,7 @@ namespace DataProviderSettings
         public override CatalogInfo[] GetTables()
         {
             CatalogList flatCatalogs = null;
-            // azs is used here only when non-null, but GetProcedures below calls it without that
-            // check.
+            // azs is used here only when non-null, as in the other methods.
             if (azs != null)
             {
                 flatCatalogs = new CatalogList(azs.GetTables());
@@ -121,7 +120,7 @@ namespace DataProviderSettings
                     return viewDefPrimaryKeys;
                 }
             }
-            ColumnInfo[] primaryKeys = azs.GetProcedures(catalog, schema, table);
+            ColumnInfo[] primaryKeys = azs != null ? azs.GetProcedures(catalog, schema, table) : new ColumnInfo[0];
             return primaryKeys;
         }
 
