@@ -37,10 +37,11 @@ namespace DataProviderSettings
         private static readonly int DROP_VIEW = 2;
 
         /// <summary>
-        /// One instance per connection id for the life of the process; the dictionary is not
-        /// locked, so concurrent first calls may each build one.
+        /// One instance per connection id for the life of the process; access to the dictionary
+        /// is locked.
         /// </summary>
         private static Dictionary<string, CachedViewSchema> sViewDefinitions;
+        private static readonly object sViewDefinitionsLock = new object();
 
         private string mFilePath;
         private string[] mTableNames;
@@ -51,6 +52,8 @@ namespace DataProviderSettings
 
         public static CachedViewSchema GetInstance(SageConnection properties, string viewPath)
         {
+            lock (sViewDefinitionsLock)
+            {
             if (sViewDefinitions == null)
             {
                 sViewDefinitions = new Dictionary<string, CachedViewSchema>();
@@ -70,6 +73,7 @@ namespace DataProviderSettings
                 sViewDefinitions[key] = definition;
             }
             return definition;
+            }
         }
 
         public CachedViewSchema(SageConnection context, string filePath)
