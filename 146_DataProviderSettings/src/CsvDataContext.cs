@@ -166,8 +166,12 @@ namespace DataProviderSettings
         public IRowSet ExecuteStatement(IDocumentContext command, ColumnBinder parameters, int maxRows)
         {
             CommandRequest cdEntity = command.GetQuery();
-            // The kept command, when set, wins over the command passed in, so a later call may
-            // execute a statement other than its own.
+            // The kept command is dropped when another command is executed, so each call
+            // executes its own statement.
+            if (mNextCommand != command)
+            {
+                mNextCommand = null;
+            }
             ParsedStatement query = mNextCommand == null ? cdEntity.L() : mNextCommand.GetQuery().L();
 
             IRowSet readerResult;
@@ -386,6 +390,7 @@ namespace DataProviderSettings
         /// </summary>
         private IRowSet ReadFile()
         {
+            CloseFile();
             using (TextReader reader = File.OpenText(mFileName))
             {
                 ColumnDescriptor2[] columns;
@@ -427,6 +432,7 @@ namespace DataProviderSettings
         {
             lock (mFileLock)
             {
+                CloseFile();
                 if (KeywordHelper.R(filePath))
                 {
                     KeywordHelper.QM(filePath);
