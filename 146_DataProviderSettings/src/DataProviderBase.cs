@@ -324,9 +324,13 @@ namespace DataProviderSettings
 					{
 						table = new ClientInfo(statement.GetSourceText());
 					}
-					if (table == null)
+					if (table == null && parts.Length >= 3)
 					{
 						table = new ClientInfo(parts[0], parts[1], parts[2]);
+					}
+					else if (table == null)
+					{
+						table = new ClientInfo(statement.GetSourceText());
 					}
 				}
 				ProcedureParameterInfo[] found = new ProcedureParameterInfo[0];
