@@ -117,6 +117,8 @@ namespace DataProviderSettings
 		public DiagnosticRecord WithMessage(string message)
 		{
 			DiagnosticRecord record = new DiagnosticRecord(this.nativeErrorCode, this.sqlState, message);
+			record.source = this.source;
+			record.origin = this.origin;
 
 			return record;
 		}
