@@ -955,8 +955,12 @@ namespace DataProviderSettings
         {
             int mode;
             // An unfiltered delete goes direct (mode 0) only when AllowUnfilteredDelete is on.
-            // Otherwise it goes through normal resolution, where ValidateKeyFilter rejects it
-            // without a WHERE clause.
+            // Otherwise, unless it has a nested source, it fails with error 405 without a WHERE
+            // clause.
+            if (query.GetStatement().sQ() == null && !connection.GetBoolOption(CacheFeature.AllowUnfilteredDelete, false) && !HasTarget())
+            {
+                throw fu.W(405);
+            }
             if (query.GetStatement().sQ() != null || !connection.GetBoolOption(CacheFeature.AllowUnfilteredDelete, false))
             {
                 mode = base.ResolveMode(source, statement);
