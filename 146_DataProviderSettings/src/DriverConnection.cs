@@ -1076,7 +1076,7 @@ namespace DataProviderSettings
                             typeName = "string";
                         }
 
-                        String columnSize = "" + (int)rows.GetValue(2);
+                        String columnSize = "" + rows.GetValue(2);
                         if (String.IsNullOrEmpty(columnSize))
                         {
                             columnSize = "";
