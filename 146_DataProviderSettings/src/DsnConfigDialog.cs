@@ -721,6 +721,7 @@ namespace DataProviderSettings
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
+            string initialDriverName = this.driverName;
             if( String.IsNullOrEmpty(this.GetHelpFile())
                 && this.Controls.IndexOf(this.buttonHelp) > -1 )
             {
@@ -777,12 +778,16 @@ namespace DataProviderSettings
                         || this.dialogMode == DialogMode.FILE
                         || this.dialogMode == DialogMode.DSN
                         ) 
-                    && String.IsNullOrEmpty(driverName))
+                    && String.IsNullOrEmpty(initialDriverName))
                 {
-                    driverName = this.ResolveDriverName(this.connectionString);
-                    if (String.IsNullOrEmpty(driverName) && !String.IsNullOrEmpty(this.dsnName))
+                    string resolvedDriver = this.ResolveDriverName(this.connectionString);
+                    if (String.IsNullOrEmpty(resolvedDriver) && !String.IsNullOrEmpty(this.dsnName))
                     {
-                        driverName = this.ResolveDriverName("DSN=" + this.dsnName);
+                        resolvedDriver = this.ResolveDriverName("DSN=" + this.dsnName);
+                    }
+                    if (!String.IsNullOrEmpty(resolvedDriver))
+                    {
+                        driverName = resolvedDriver;
                     }
                 }
 
