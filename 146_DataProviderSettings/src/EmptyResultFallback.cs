@@ -83,8 +83,9 @@ namespace DataProviderSettings
 								flag2 = (null == table);
 								if (flag2)
 								{
-									// Without a table name there is nothing to look up, so an
-									// empty list is returned.
+									// Without a table name there is nothing to look up, so the
+									// constant COLUMN0 expression serves as the sole select item.
+									list.Add((T)(object)new FunctionNode("COLUMN0", new ValueExpression(FieldKind.Integer, "1")));
 									result = list;
 								}
 								else
