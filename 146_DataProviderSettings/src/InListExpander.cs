@@ -26,15 +26,22 @@ namespace DataProviderSettings
             if (e.GetKind() == ParameterKind.Select)
             {
                CurrentKey = e.GetStatement().G().ToLower();
-               // Filters are collected from a clone so the caller's statement is not rewritten.
-               CollectFilters((ParsedStatement)e.Clone());
-               Initialize();
-               BuildRequests(b);
-               // Returns null when no batches were built; the shared lists are cleared so the next
-               // call starts empty.
-               if (requests.sB() > 0) { g = requests.R(typeof(CommandRequest)); requests.Clear(); }
-               InListValues.Clear();
-               Columns.Clear();
+               try
+               {
+                  // Filters are collected from a clone so the caller's statement is not rewritten.
+                  CollectFilters((ParsedStatement)e.Clone());
+                  Initialize();
+                  BuildRequests(b);
+                  // Returns null when no batches were built; the shared lists are cleared so the next
+                  // call starts empty.
+                  if (requests.sB() > 0) { g = requests.R(typeof(CommandRequest)); requests.Clear(); }
+               }
+               finally
+               {
+                  requests.Clear();
+                  InListValues.Clear();
+                  Columns.Clear();
+               }
             }
             j = g;
          }
