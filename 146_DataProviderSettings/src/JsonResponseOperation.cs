@@ -85,9 +85,8 @@ namespace DataProviderSettings
                 }
             }
 
-            // The count check reads "JSONarrayResponseAttrName" while the loop reads
-            // "JSONArrayResponseAttrName".
-            if (request.GetCount("JSONArrayResponsePath") != request.GetCount("JSONarrayResponseAttrName"))
+            // The count check and the loop both read "JSONArrayResponseAttrName".
+            if (request.GetCount("JSONArrayResponsePath") != request.GetCount("JSONArrayResponseAttrName"))
                 throw ErrorFactory.Create("500", "You must specify an JSONArrayResponsePath for each JSONArrayResponseAttrName, and vice versa.");
             else {
                 for (int i = 0; i < request.GetCount("JSONArrayResponsePath"); i++) {
