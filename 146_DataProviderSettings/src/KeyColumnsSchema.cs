@@ -180,6 +180,17 @@ namespace DataProviderSettings
                     for (int i = 0; b != null && i < b.Length; i++)
                     {
                         ForeignKeyInfo row = b[i];
+
+                            if (aColumnName.Resolved != null)
+                            {
+                                if (!KeywordHelper.Im(aColumnName.Resolved, row.G()))
+                                    continue;
+                            }
+                            else if (aColumnName.Escaped != null)
+                            {
+                                if (!KeywordHelper.nF(aColumnName.Escaped, row.G()))
+                                    continue;
+                            }
                             
                             RowValues ec = new RowValues(columns.Length);
                             ec.M(columns.Length);
