@@ -28,10 +28,10 @@ namespace DataProviderSettings
             {
                 ClientInfo table = SqlParser.ParseTableIdentifier(parser, context);
                 this.tableName = table.GetTableName();
+                token = parser.ReadToken();
             }
-            // A further token is read whether or not INTO was present, so WITH is recognized only
-            // in that position.
-            token = parser.ReadToken();
+            // A further token is read only after an INTO target, so WITH is recognized either
+            // directly after the keyword or after the table.
             if (token.Is("WITH"))
             {
                 // Skips the token after WITH before the option list is parsed.
@@ -135,13 +135,16 @@ namespace DataProviderSettings
         {
         }
         /// <summary>
-        /// Clone has no CopyFrom override here, so only fields the base CopyFrom copies reach the
-        /// copy.
+        /// Clone copies the base fields through CopyFrom and this statement's own fields directly.
         /// </summary>
         public override object Clone()
         {
             LoadStatement result = new LoadStatement(null);
             result.CopyFrom(this);
+            result.tableName = this.tableName;
+            result.options = (ColumnList<OptionSetting>)this.options.Clone();
+            result.projection = this.projection == null ? null : (ColumnList<CommandNode>)this.projection.Clone();
+            result.cacheColumns = (ColumnList<CacheColumn>)this.cacheColumns.Clone();
             object copy = result;
             return copy;
         }
