@@ -33,8 +33,8 @@ namespace DataProviderSettings
                 }
                 parser.Expect("USING");
                 string[] sourceName = SqlParser.ParseQualifiedName(parser, base.Context);
-                // The source alias also defaults to the target table name, not to the source name.
-                this.source = new ClientInfo(sourceName[0], sourceName[1], sourceName[2], MergeStatement.ParseAlias(parser, target[2]));
+                // The source alias defaults to the source table name.
+                this.source = new ClientInfo(sourceName[0], sourceName[1], sourceName[2], MergeStatement.ParseAlias(parser, sourceName[2]));
                 if (target[2] == null || target[2].Length < 0)
                 {
                     throw parser.CreateError(MessageFormatter.Format("Expected table name but statement ended prematurely.", new object[0]));
