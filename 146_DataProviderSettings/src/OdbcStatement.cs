@@ -1773,7 +1773,7 @@ namespace DataProviderSettings
 			});
 			base.ClearDiagnostics();
 			int num = 0;
-			if (this.parsedQuery.GetStatement() != null)
+			if (this.parsedQuery != null && this.parsedQuery.GetStatement() != null)
 			{
 				num = this.parsedQuery.GetStatement().GetParameters().Count;
 				this.WriteLog(OdbcHandle.LogDataDump, null, "pcpar: {0}", new object[]
@@ -3435,6 +3435,10 @@ namespace DataProviderSettings
 				this.columnCaches = new ColumnCache[columns.Length];
 			}
 			// icol must be at least 1; 0 would index before the array.
+			if (icol > this.columnCaches.Length)
+			{
+				return null;
+			}
 			ColumnCache cache = this.columnCaches[icol - 1];
 			if (cache == null)
 			{
@@ -3522,7 +3526,7 @@ namespace DataProviderSettings
 					{
 						continue;
 					}
-					if (i > 0)
+					if (stringBuilder2.Length > 0)
 					{
 						stringBuilder.Append(", ");
 						stringBuilder2.Append(", ");
@@ -4479,6 +4483,8 @@ namespace DataProviderSettings
 											if (written == -1)
 											{
 												columnResult = OdbcErrors.IndicatorVariableRequired;
+												this.AddDiagnosticRecord(columnResult);
+												fatal = columnResult;
 												break;
 											}
 										}
