@@ -401,7 +401,10 @@ namespace DataProviderSettings
 					// in case of follow-up exceptions
 					this.RecordRetry(retryError);
 					// retry the operation
-					this.ExecuteInner();
+					if (!this.HasExhaustedRetries())
+					{
+						this.ExecuteInner();
+					}
 				}
 			}
 			if (succeeded)
