@@ -342,8 +342,8 @@ namespace DataProviderSettings
 					}
 					else
 					{
-						String itemName = item.GetName();
-						String itemAlias = item.GetName();
+						String itemName = item.GetText();
+						String itemAlias = item.IsNamed() ? item.GetName() : item.GetText();
 						bool found = false;
 
 						for (int i = 0; i < p_tk.GetParameterCount(); i++)
