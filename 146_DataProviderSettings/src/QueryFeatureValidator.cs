@@ -180,9 +180,8 @@ namespace DataProviderSettings
 			if (query is QueryCommand)
 			{
 				ColumnList<ClientInfo> tableList = ((QueryCommand)query).L();
-				// More than one table in the list marks Partial only when comma joins are allowed,
-				// the reverse of the other checks.
-				if (tableList != null && tableList.W() > 1 && this.allowCommaJoins)
+				// More than one table in the list marks Partial when comma joins are not allowed.
+				if (tableList != null && tableList.W() > 1 && !this.allowCommaJoins)
 				{
 					result.T(DataSourceKind.Partial);
 				}
