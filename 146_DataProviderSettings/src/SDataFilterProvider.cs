@@ -4,8 +4,9 @@ using System;
 namespace DataProviderSettings {
     class SDataFilterProvider : QueryHandlerBase {
         /// <summary>
-        /// Static, so all provider instances share the last built validator.
+        /// Static per thread, so provider instances on one thread share the last built validator.
         /// </summary>
+        [ThreadStatic]
         private static SDataQueryBuilder validator;
 
         /// <summary>
