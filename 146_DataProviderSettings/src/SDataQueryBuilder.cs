@@ -291,9 +291,9 @@ namespace DataProviderSettings {
                             direction = "desc";
                         }
 
-                        // index also counts items that are not plain columns, so the comma test
-                        // depends on the item's position, not on how many names were written.
-                        if (index > 0) {
+                        // The comma test depends on how many names were written, so items that are
+                        // not plain columns leave no leading comma.
+                        if (orderby.Length() > 0) {
                             orderby.Append(",");
                         }
                         orderby.Append(oname).Append(" ").Append(direction);
