@@ -813,7 +813,7 @@ namespace DataProviderSettings{
 				"  </rsb:info>" +
 				"  <!-- Important table information -->" +
 				"  <rsb:set attr=\"Resource\"          value=\"salesCredits\"/>" +
-				"  <rsb:set attr=\"Include\"           value=\"postalAddresses,tradingAccount,buyerContact,salesCreditLineItems\"/>" +
+				"  <rsb:set attr=\"Include\"           value=\"postalAddresses,tradingAccount,buyerContact,salesCreditLines\"/>" +
 				"    <rsb:set attr=\"AggregateColumns\"  value=\"ItemsAggregate\"/>" +
 				"  <rsb:set attr=\"ChildTables\"       value=\"SalesCreditLineItems\"/>" +
 				"  <!-- Operation definitions -->" +
