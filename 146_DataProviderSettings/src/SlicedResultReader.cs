@@ -272,8 +272,9 @@ namespace DataProviderSettings
                                     // columns, starting from 1. For one key value whose hash is 5,
                                     // h = 31*1 + 5 = 36. A row with no key columns keeps h = 1 and
                                     // is always kept. Different keys that produce the same hash
-                                    // are treated as duplicates.
+                                    // are told apart by comparing their key values.
                                     int keyHash = 1;
+                                    List<object> keyValues = new List<object>();
                                     for (int i = 0; i < this.columns.Length; i++)
                                     {
                                         object value = reader.GetValue(i);
@@ -281,6 +282,7 @@ namespace DataProviderSettings
                                         if (this.groupByKey && this.columns[i].QM())
                                         {
                                             keyHash = (31 * keyHash) + ((value == null) ? 0 : value.GetHashCode());
+                                            keyValues.Add(value);
                                         }
                                     }
                                     if (keyHash == 1)
@@ -290,8 +292,14 @@ namespace DataProviderSettings
                                     }
                                     if (!seenKeys.Contains(keyHash))
                                     {
-                                        this.rows.Add(values);
                                         seenKeys.Add(keyHash);
+                                        this.seenKeyValues[keyHash] = new List<object[]>();
+                                    }
+                                    object[] key = keyValues.ToArray();
+                                    if (!this.HasSeenKey(keyHash, key))
+                                    {
+                                        this.rows.Add(values);
+                                        this.seenKeyValues[keyHash].Add(key);
                                     }
                                 }
                             }
@@ -305,6 +313,28 @@ namespace DataProviderSettings
                     }
                     this.loadedEmpty = this.rows.sB() == 0;
                 }
+            }
+
+            private bool HasSeenKey(int keyHash, object[] key)
+            {
+                List<object[]> seen;
+                if (!this.seenKeyValues.TryGetValue(keyHash, out seen))
+                {
+                    return false;
+                }
+                foreach (object[] other in seen)
+                {
+                    bool same = other.Length == key.Length;
+                    for (int i = 0; same && (i < key.Length); i++)
+                    {
+                        same = object.Equals(key[i], other[i]);
+                    }
+                    if (same)
+                    {
+                        return true;
+                    }
+                }
+                return false;
             }
 
             private IRowSet ExecuteSlice(IDocumentContext document, int index)
@@ -410,6 +440,7 @@ namespace DataProviderSettings
                     // Passes the grouping decision on to the next slice, whose own key detection
                     // is off.
                     this.next.groupByKey = this.groupByKey;
+                    this.next.seenKeyValues = this.seenKeyValues;
                 }
                 return this.next;
             }
@@ -428,6 +459,7 @@ namespace DataProviderSettings
             private bool groupByKey = false;
             private bool detectKeys = false;
             private int rowIndex = -1;
+            private Dictionary<int, List<object[]>> seenKeyValues = new Dictionary<int, List<object[]>>();
         }
     }
 }
