@@ -685,6 +685,7 @@ namespace DataProviderSettings
 			if (!KeywordHelper.IsNullOrEmpty(lockName))
 			{
 				LockManager.Release(lockName);
+				CacheOptions.LockName = null;
 			}
 		}
 		private IDataDriver GetTransfer()
@@ -1068,10 +1069,10 @@ namespace DataProviderSettings
 			}
 			if (mappers.GetCount() > 0)
 			{
-				// Per-row work calls MapColumns on the first mapper only, passing the live row
-				// context. The second mapper contributes only column metadata through MapColumns
+				// Per-row work calls ApplyPrimaryMapping on the first mapper only, passing the live
+				// row context. The second mapper contributes only column metadata through MapColumns
 				// above.
-				mappers.GetAt(0).MapColumns(context);
+				mappers.GetAt(0).ApplyPrimaryMapping(context);
 			}
 		}
 	}
