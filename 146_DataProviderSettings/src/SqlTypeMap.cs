@@ -114,7 +114,7 @@ namespace DataProviderSettings
 			9,   "date",             10,             "'",  "'",  null,              1, 0, 3, null, null, 0,    "date",             null, null, 9,   null, null, null,
 			91,  "date",             10,             "'",  "'",  null,              1, 0, 3, null, null, 0,    "date",             null, null, 9,   1,    null, null,
 			11,  "datetime",         23,             "'",  "'",  null,              1, 0, 3, null, null, 0,    "datetime",         3,    7,    11,  null, null, 12,
-			93,  "datetime",         23,             "'",  "'",  null,              1, 0, 3, null, null, 0,    "datetime",         3,    7,    9,   93,   null, 12,
+			93,  "datetime",         23,             "'",  "'",  null,              1, 0, 3, null, null, 0,    "datetime",         3,    7,    9,   3,    null, 12,
 		};
 		#endregion
 
