@@ -258,29 +258,32 @@ namespace DataProviderSettings
                 {
                     // Only drop the temporary if it was ever
                     // created.
-                    try
+                    lock (avq.X())
                     {
-                        SchemaHelper.J(avq, tempTableName);
-                        if (avr != null)
+                        try
                         {
-                            avr.g(CacheProvider.auf, "[ |Q-Id]\t[{1}|{2}] [Temporary Table Mode] ",
-                                "The temporary table {0} is deleted.",
-                                new string[] { tempTableName.X('[', ']'), "SQL ", "Bulk  " },
-                                "SQL ", "Bulk  ");
+                            SchemaHelper.J(avq, tempTableName);
+                            if (avr != null)
+                            {
+                                avr.g(CacheProvider.auf, "[ |Q-Id]\t[{1}|{2}] [Temporary Table Mode] ",
+                                    "The temporary table {0} is deleted.",
+                                    new string[] { tempTableName.X('[', ']'), "SQL ", "Bulk  " },
+                                    "SQL ", "Bulk  ");
+                            }
                         }
-                    }
-                    catch (Exception err)
-                    {
-                        if (avr != null)
+                        catch (Exception err)
                         {
-                            avr.g(CacheProvider.aue, "[ |Q-Id]\t[{2}|{3}] [Temporary Table Mode] ",
-                                "Unable to delete the temporary table: {0}. Error: {1}",
-                                new string[]
-                                {
-                                    tempTableName.X('[', ']'),
-                                    KeywordHelper.WA(err), "SQL ", "Bulk  "
-                                },
-                                "SQL ", "Bulk  ");
+                            if (avr != null)
+                            {
+                                avr.g(CacheProvider.aue, "[ |Q-Id]\t[{2}|{3}] [Temporary Table Mode] ",
+                                    "Unable to delete the temporary table: {0}. Error: {1}",
+                                    new string[]
+                                    {
+                                        tempTableName.X('[', ']'),
+                                        KeywordHelper.WA(err), "SQL ", "Bulk  "
+                                    },
+                                    "SQL ", "Bulk  ");
+                            }
                         }
                     }
                 }
