@@ -1395,7 +1395,15 @@ namespace DataProviderSettings
 		{
 			if (chunkWriter != null && pendingInput != null)
 			{
-				WriteToReceiver(pendingInput, 0, pendingInput.Length);
+				int written = WriteToReceiver(pendingInput, 0, pendingInput.Length);
+				if (written < pendingInput.Length)
+				{
+					pendingInput = TlsUtilities.W(pendingInput, written, pendingInput.Length - written);
+				}
+				else
+				{
+					pendingInput = null;
+				}
 			}
 		}
 
@@ -2673,7 +2681,7 @@ namespace DataProviderSettings
 							}
 						}
 					}
-					if (!GetRenegotiationFlag())
+					if (GetRenegotiationFlag())
 					{
 						break;
 					}
