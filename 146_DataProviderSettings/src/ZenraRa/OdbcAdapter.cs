@@ -260,9 +260,9 @@ namespace DataProviderSettings {
                             HandleInvoker.G(data.Message(), messageText, length, textLength, typeof(System.Int16), false, encodingType);
 
                             if (textLength != System.IntPtr.Zero) {
-                                // The length reported is that of the possibly shortened text, not
-                                // the full message.
-                                HandleInvoker.L((System.Int16)input.Length, textLength, 0);
+                                // The length reported is that of the full message, not the
+                                // possibly shortened text.
+                                HandleInvoker.L(len, textLength, 0);
                             }
 
                             if (last != null) {
