@@ -145,7 +145,10 @@ namespace dzo150g
 			{
 				S3Connection
 					connection = new S3Connection (bucketInfo);
-				connection.PutPublicRead();
+				Stream
+					body = connection.Put();
+				body.Close();
+				connection.Send();
 			}
 			catch (Exception)
 			{
@@ -504,7 +507,7 @@ namespace dzo150g
 			private string CanonicalizedResource() 
 			{
 				string
-					resource = "/" + info.GetBucket();
+					resource = info.ToUri().Host.EndsWith(".s3.amazonaws.com", StringComparison.CurrentCultureIgnoreCase) ? "/" + info.GetBucket() : "";
 				string
 					path = (info.GetPath());
 				string
