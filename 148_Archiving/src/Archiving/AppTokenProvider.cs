@@ -84,7 +84,7 @@ namespace Archiving
         {
             // Client credentials go in the authorization header; the body carries only the grant
             // type.
-            ignored.SetAuthorization("Basic: " + StringUtil.Base64Encode(this.clientId + ":" + secret));
+            ignored.SetAuthorization("Basic " + StringUtil.Base64Encode(this.clientId + ":" + secret));
             ignored.SetContentType("application/json");
             ignored.SetAccept("application/json");
 
