@@ -395,7 +395,7 @@ namespace Archiving {
    return hasRow;
   }
   public bool IsNull(int index) {
-   bool isNull = source.IsNull(index);
+   bool isNull = index < source.GetColumns().Length ? source.IsNull(index) : GetValueAt(index, GetColumns()[index].Precision()) == null;
    return isNull;
   }
   public void Close() {
@@ -451,7 +451,7 @@ namespace Archiving {
      ordinalMap[this.endIndex] = next + 2;
      columns = result;
     } else {
-     if (operationLog && !incremental) {
+     if (operationLog) {
       ColumnMetadata first = new ColumnMetadata(next, "", "", "", "", "_cdatasync_operation", "_cdatasync_operation", 16, 0, 100, 0, 0, false, false, false, true, false, false, false, null, null, null);
       ColumnMetadata second = new ColumnMetadata(next + 1, "", "", "", "", "_cdatasync_version", "_cdatasync_version", 16, 0, 100, 0, 0, false, false, false, true, false, false, false, null, null, null);
       ColumnMetadata third = new ColumnMetadata(next + 2, "", "", "", "", "_cdatasync_start", "_cdatasync_start", 6, 0, 20, 0, 0, false, false, false, true, false, false, false, null, null, null);
@@ -502,6 +502,8 @@ namespace Archiving {
     if (index == activeIndex) value = true;
     else if (index == startIndex) value = source.GetValueAt(startSourceIndex, type);
     else if (index == endIndex) value = null;
+    else if (index == operationIndex) value = "I";
+    else if (index == this.versionIndex) value = version;
     else value = source.GetValueAt(ordinalMap[index], type);
    } else {
     if (index == activeIndex) value = true;
@@ -869,7 +871,7 @@ namespace Archiving {
    return hasRow;
   }
   public bool IsNull(int index) {
-   bool isNull = source.IsNull(index);
+   bool isNull = index == GetColumns().Length - 1 ? false : source.IsNull(index);
    return isNull;
   }
   public void Close() {
