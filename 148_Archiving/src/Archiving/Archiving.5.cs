@@ -349,18 +349,25 @@ namespace Archiving
                 throw ExceptionFactory.CreateDefaultError(new ErrorReport("Invalid Wrap Token length"));
             }
 
-            // The last byte of the first 8-byte block gives the pad count (1 to 8); only the 8 -
-            // padding data bytes in that block are copied out.
-            int padding = plain[7];
+            // The last byte gives the pad count (1 to 8); the payload follows the 8-byte
+            // confounder and ends before the padding.
+            int padding = plain[plain.Length - 1];
 
             if (padding < 1 || padding > 8)
             {
                 throw ExceptionFactory.CreateDefaultError(new ErrorReport("Invalid padding on Wrap Token"));
             }
 
-            int count = 8 - padding;
+            int count = plain.Length - 8 - padding;
+
+            if (count < 0)
+            {
+                throw ExceptionFactory.CreateDefaultError(new ErrorReport("Invalid Wrap Token length"));
+            }
+
             token.PaddingBytes = WrapToken.PaddingTable[padding];
-            ArrayUtil.n(plain, 0, output, outputOffset, count);
+            ArrayUtil.n(plain, 8, output, outputOffset, count);
+            ArrayUtil.n(plain, 0, token.WrapConfounder, 0, 8);
         }
 
         private void SealDes(byte[] key, byte[] confounder, byte[] data, int offset, int length, byte[] padding, TokenWriter writer)
