@@ -93,7 +93,7 @@ return seconds ^ nanoseconds;
 }
 
 public override int CompareTo(TimeInterval other) {
-if (other is LegacyInterval) {
+if (other is SignedInterval) {
 SignedInterval interval = (SignedInterval)other;
 if (seconds > interval.seconds) {
 return 1;
@@ -740,7 +740,7 @@ return Add(text, builder, hash);
 private int HashForward(HtmlWriter builder, int start, int length) {
 int hash = seed + length;
 hash += builder.CharAt(start) ^ hash << 7;
-for (int i = start + 1; i < length; i++) {
+for (int i = start + 1; i < start + length; i++) {
 hash += builder.CharAt(i) ^ hash << 7;
 }
 
