@@ -89,7 +89,7 @@ namespace Archiving
         case 2:
           return (byte)this.EvaluateUInt64(eContext, lObj1, lObj2, this.kind);
         case 14:
-          return (byte)this.EvaluateInt64(eContext, lObj1, lObj2, this.kind);
+          return (sbyte)this.EvaluateInt64(eContext, lObj1, lObj2, this.kind);
         case 8:
           return this.EvaluateDouble(eContext, lObj1, lObj2, this.kind);
         case 15:
