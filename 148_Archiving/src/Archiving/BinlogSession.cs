@@ -107,8 +107,9 @@ namespace Archiving {
 				cursor = new ProcedureResultSet(null, connectionHandler);
 			}
 			else if (commandType == 18) {
-				// This reads executor's parameter list before any EnsureExecutor call, so
-				// parameters must already have been sent or executor is null here.
+				// This reads executor's parameter list, so the executor is created first if no
+				// parameters have been sent yet.
+				EnsureExecutor();
 				cursor = new BinlogDownloader(null, connectionHandler, executor.parameterList);
 			}
 			else {
