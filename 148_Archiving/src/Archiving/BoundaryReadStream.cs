@@ -33,7 +33,7 @@ namespace Archiving
                 index = ArrayComparer.U(buffer, this.delimiter, index, bufferEnd);
                 // In boundary-check mode a match counts only if the byte after it is '-', CR, LF,
                 // space or tab. Otherwise the search resumes just past the false match.
-                if (checkBoundarySuffix && index != -1 && buffer.Length > index + this.delimiter.Length)
+                if (checkBoundarySuffix && index != -1 && bufferEnd > index + this.delimiter.Length)
                 {
                     byte next = buffer[index + this.delimiter.Length];
                     if (next != 45 && next != 13 && next != 10 && next != 32 && next != 9)
