@@ -1814,10 +1814,10 @@ namespace Archiving
 							headers.f("If-Match: %s\r\n", new object[] { resource.O() });
 						}
 						dim(headers.y());
-						dWo("application/json");
 						// The server's own list of received parts is read back and sent in the
 						// commit, so the commit lists exactly what the server holds.
 						ListUploadedParts(digest);
+						dWo("application/json");
 						ConfigureWriter();
 						primaryWriter.xD();
 						if ( clientModifiedTime.j() > 0 ) {
