@@ -113,6 +113,8 @@ namespace Archiving
             catch (System.Exception exception)
             {
                 lastError = exception;
+                currentRow = new ValueList<object>();
+                throw;
             }
         }
     }
