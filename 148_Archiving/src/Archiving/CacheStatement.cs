@@ -1031,9 +1031,8 @@ namespace Archiving {
 				// Rewriters chain in order: configured write target, then pattern rewriter, then
 				// the target's own rewriter.
 				w = w != null ? (IQueryRewriter)(new CompositeRewriter(w, patternRewriter)) : patternRewriter;
-				// This cast throws when the target is neither ISqlExecutor nor TransactionHelper
-				// but name limiting is enabled.
-				cT = ((TransactionHelper)(qr)).GetRewriter() != null;
+				// The target's own rewriter is added only when the target is a TransactionHelper.
+				cT = qr is TransactionHelper && ((TransactionHelper)(qr)).GetRewriter() != null;
 				if (cT) {
 					w = new CompositeRewriter(w, ((TransactionHelper)(qr)).GetRewriter());
 				}
