@@ -1102,13 +1102,13 @@ namespace Archiving
 		/// <param name="subject">subject of the cert</param>
 		internal void ParseCertificate(String data, String certPassword, String subject)
 		{
-			LogInfo("Parsing the input certificate. (data: " + data + ", password: " + (String.IsNullOrEmpty(certPassword) ? "" : "********") + ", subject: " + subject + ")");
+			LogInfo("Parsing the input certificate. (password: " + (String.IsNullOrEmpty(certPassword) ? "" : "********") + ", subject: " + subject + ")");
 			LogCertificateContent(ByteConverter.sg(data), "Input certificate");
 
 			CertificateEntry certStore = new CertificateEntry();
 			try
 			{
-				// The raw data and the password are both logged above, the password masked; the
+				// The password is logged above, masked; the
 				// parse log is written even when the parse throws.
 				certStore.G(ByteConverter.sg(data), true, certPassword);
 				certStore.U(subject);
@@ -1711,12 +1711,13 @@ namespace Archiving
 
 				String keyName = "";
 				// enumFlags starts as 1 and is set to 0 after the first item, so the first call
-				// starts the enumeration and later calls continue it. nameLength is not reset
+				// starts the enumeration and later calls continue it. nameLength is reset
 				// between calls.
 				while (DomainLocator.hey.Invoke(providerHandle.V(), 2u, nameBuffer, ref nameLength, enumFlags))
 				{
 					j();
 					enumFlags = 0u;
+					nameLength = nameBuffer.Length - 1;
 
 					keyName = ReadNullTerminatedString(nameBuffer);
 					NativeStoreHandle keyHandle = new NativeStoreHandle();
