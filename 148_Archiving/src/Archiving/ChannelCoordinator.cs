@@ -326,11 +326,15 @@ namespace Archiving
                     {
                         seg++;
                     }
-                    // An empty message, for example a lone delimiter at index, also stops parsing.
-                    // That leaves the delimiter in the buffer.
-                    if ((seg >= num) || ((seg - index) <= 0))
+                    // An empty message, for example a lone delimiter at index, is skipped.
+                    if (seg >= num)
                     {
                         break;
+                    }
+                    if (seg == index)
+                    {
+                        index++;
+                        continue;
                     }
                     this.client.Receive(ByteConverter.BQ(buffer, index, seg - index), d, g);
                     // CR followed by LF is consumed as one terminator.
