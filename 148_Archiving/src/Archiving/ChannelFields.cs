@@ -76,9 +76,14 @@ namespace Archiving
 		}
 		public object Clone()
 		{
-			// MemberwiseClone copies only the references, so the clone shares its TextBuffer
-			// fields with the original.
-			object copy = this.MemberwiseClone();
+			// Each TextBuffer field is copied into a new buffer, so the clone shares none
+			// of them with the original.
+			ChannelFields copy = new ChannelFields();
+			copy.SetCategory(this.Category());
+			copy.SetCategoryDomain(this.CategoryDomain());
+			copy.SetCopyright(this.Copyright());
+			copy.SetDescription(this.Description());
+			copy.SetDocs(this.Docs());
  			return copy;
 		}
 	}
