@@ -1406,7 +1406,7 @@ namespace Archiving
 				skip = !this.MatchesCombinedPath(path.y(), "/contentLength");
 				if (!skip)
 				{
-					part.SetStartPosition(this.ReadLong());
+					part.SetLastPosition(this.ReadLong());
 				}
 				parts.Add(part);
 				skip = !notify;
