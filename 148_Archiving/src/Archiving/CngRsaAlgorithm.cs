@@ -191,7 +191,7 @@ namespace Archiving
 
 			// Fails when the key cannot be acquired; keySpec then tells a CNG handle (-1) from a
 			// legacy key spec (1 or 2), which is converted to a CNG handle first.
-			if (ICngKeyNativeMethods.C(certificateKey, 0x10001, IntPtr.Zero, ref acquiredKey, ref keySpec, ref callerFree) == false)
+			if (ICngKeyNativeMethods.C(certificateKey, 0x10000, IntPtr.Zero, ref acquiredKey, ref keySpec, ref callerFree) == false)
 				throw new EdiException ("Inner Error: Cannot acquire this non-exportable private key");
 			if (keySpec == -1)
 				keyHandle = acquiredKey;
@@ -454,6 +454,8 @@ namespace Archiving
 				if (status != 0)
 					CheckStatus(status);
 			}
+			if (resultLength < result.Length)
+				Array.Resize(ref result, resultLength);
 
 			return result;
 		}
