@@ -85,9 +85,9 @@ internal sealed class ColumnReferenceRewriter : RewriteRule {
 		if (n) {
 			return null;
 		}
-		// The helper's current result is read again here, after the nested call has used the same
-		// helper.
-		return new DerivedTableNode(a.j(), e, (Condition)d.D(), a.r(), a.w());
+		// The helper's result is read only when this node's own condition was rewritten, since the
+		// nested call has used the same helper.
+		return new DerivedTableNode(a.j(), e, h ? (Condition)d.D() : a.c(), a.r(), a.w());
 	}
 }
 }
