@@ -84,6 +84,8 @@ namespace Archiving
             query = a;
             this.resultCache = new ResultCache();
             this.tables = null;
+            this.evaluationContext = null;
+            this.resourceMapper = null;
         }
 
         /// <summary>
@@ -131,9 +133,15 @@ namespace Archiving
                 else
                 {
                     ColumnNameList tableList = this.GetTables();
-                    // If the prefix matches no table, the table is null, and GetResultColumns then
-                    // calls a member on it.
+                    // If the prefix matches no table, the table is null, and an error is thrown
+                    // before its columns are read.
                     table = tableList.ToTypedArray(prefix.X());
+                    if (table == null)
+                    {
+                        object[] args = new object[1];
+                        args[0] = prefix.X();
+                        throw ErrorFactory3.I(ErrorCode.Sql, "Unable to find the table {0}.", args);
+                    }
                     columns = this.GetResultColumns(table, true);
                     i = columns.GetEnumerator();
                     try
@@ -158,7 +166,7 @@ namespace Archiving
                 // With no qualifier, FindTable uses the statement's main table rather than
                 // searching all tables.
                 table = this.FindTable(a.NY() == null ? null : a.NY().X());
-                columns = this.GetResultColumns(table, false);
+                columns = table == null ? new ResultColumnList(this.options) : this.GetResultColumns(table, false);
                 column = columns.ToTypedArray(a.D());
                 if (column == null)
                 {
@@ -170,8 +178,8 @@ namespace Archiving
                     string message = "Unable to find the column '{0}' in the table '{1}'.";
                     object[] args = new object[2];
                     args[0] = a.D();
-                    // The message reads the table name, so the table must be non-null here.
-                    args[1] = table.w();
+                    // The message reads the table name, or the qualifier when no table was found.
+                    args[1] = table != null ? (object)table.w() : (a.NY() == null ? null : a.NY().X());
                     LogException error = ExceptionFactory.CreateDefaultError(builder.SetFormattedMessage(message, args).AddDetailIfNotNull("exception.code", "COLUMN_NOT_FOUND").GetReport());
                     c.dk(this.GetResourceMapper(), table, a, error, handled);
                     if (!handled[0])
@@ -199,6 +207,7 @@ namespace Archiving
                 // A scalar subquery is resolved by a copy that shares the cache and options, and
                 // it must yield exactly one column. Zero or several columns throw.
                 ColumnResolver copy = this.CreateCopy();
+                copy.parent = this;
                 copy.query = source.G();
                 ItemList2<ColumnMetadata> subColumns = copy.GetResourceMapper().GetAll();
                 if (subColumns != null && subColumns.GetLength() == 1)
@@ -412,6 +421,7 @@ namespace Archiving
                 // A copy resolves the inner query. Each inner column is re-tagged with this
                 // derived table's alias as its table name, so outer references match the alias.
                 h = this.CreateCopy();
+                h.parent = this;
                 h.query = g;
                 o = h.GetResourceMapper().GetAll();
                 for (p = 0; p < o.Count; p++)
@@ -520,6 +530,11 @@ namespace Archiving
                         }
                     }
 
+                    if (f == null)
+                    {
+                        throw ErrorFactory3.I(ErrorCode.Sql, "Unable to find the unpivot column.", new object[0]);
+                    }
+
                     d = a.GetValueColumn();
                     c.Add(new ColumnDefinition(-1, f.Name(), f.TypeName(), f.TableName(), f.DefaultValue(), d.D(), d.U(), f.Precision(), -1, f.Length(), f.Digits(), f.Rank(), false, false, false, true, true, false, false, null, null, null));
                     w = a.GetNameColumn();
@@ -557,11 +572,11 @@ namespace Archiving
                 while (f != null)
                 {
                     g = f.GetTables().ToTypedArray(a);
-                    // When a lookup in the parent also misses, the loop assigns the same parent
-                    // again and searches it again, so only one level up is ever searched.
-                    if (g == null && this.parent != null)
+                    // When a lookup misses, the search moves up to the next parent until none is
+                    // left.
+                    if (g == null && f.parent != null)
                     {
-                        f = this.parent;
+                        f = f.parent;
                     }
                     else
                     {
