@@ -218,9 +218,9 @@ namespace Archiving
         MySqlDateTime arr1 = this.mInspector.M(val1, null);
         MySqlDateTime arr2 = this.mInspector.M(val2, null);
 
-        // Only the right side is checked for a failed date conversion; in this method the left
-        // side is not checked.
-        if (arr2 == null)
+        // Both sides are checked for a failed date conversion; a failure on either side gives
+        // false.
+        if (arr1 == null || arr2 == null)
           return false;
 
         long p1 = arr1.n();
@@ -231,7 +231,7 @@ namespace Archiving
         MySqlDateTime arr1 = this.mInspector.kB(val1, null);
         MySqlDateTime arr2 = this.mInspector.kB(val2, null);
 
-        if (arr2 == null)
+        if (arr1 == null || arr2 == null)
           return false;
 
         long p1 = arr1.n();
