@@ -37,8 +37,8 @@ internal class ConcatenatedStream: Ux {
           count -= read;
         }
       }
-      // Returns -1, not 0, when all streams are exhausted and nothing was read.
-      return ((start == offset) ? -1 : (offset - start));
+      // Returns 0 when all streams are exhausted and nothing was read.
+      return (offset - start);
     }
   }
 
