@@ -40,7 +40,8 @@ namespace Archiving {
       }
       catch (LogException e) {
         if (IsAuthenticating(e)) {
-          return IsConnected();
+          ValidateState(AuthRequestMode.MetaData);
+          return parentSource.IsConnected();
         }
 
         throw;
