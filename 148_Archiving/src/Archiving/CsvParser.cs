@@ -386,6 +386,7 @@ namespace Archiving
                     if (c == quoteChar)
                     {
                         AppendChar(c);
+                        this.trimmedLength = buffer.al();
                         SetState(5);
                     }
                     else
@@ -494,6 +495,12 @@ namespace Archiving
                                 EndLine(c);
                                 lastChar = (char)0;
                             }
+                        }
+                        else if (inComment)
+                        {
+                            this.rowDelimiterIndex = 0;
+                            SetState(7);
+                            Process(c);
                         }
                         else
                         {
