@@ -599,9 +599,9 @@ namespace Archiving {
                     preserveOrder = true;
                     referenceMap = this.connection.GetReferenceMap(statement.GetNode());
                     HtmlWriter columnList = new HtmlWriter();
-                    // rows is read without a null check here. On this path it is non-null only if
-                    // the provider supplied rows or an error replaced them with an empty list.
-                    if (rows.GetLength() > 0) {
+                    // rows may be null here when the provider returned a page, in which case no
+                    // DELETEBY columns are read.
+                    if (rows != null && rows.GetLength() > 0) {
                         string deleteBy = rows.GetItem(0).pi("DELETEBY");
                         if (!StringUtil.IsBlank(deleteBy)) {
                             foreach (string column in StringUtil.Wk(deleteBy, true, ',')) {
