@@ -1354,8 +1354,7 @@ namespace Archiving
             try
             {
                 // ActiveConnection is assigned before OpenConnection so the catch block can close
-                // it. After a failed open the field keeps that closed handler, and a later Open
-                // call throws "already open".
+                // it. After a failed open the field is cleared, so a later Open call can try again.
                 ActiveConnection = DatabaseConnection.CreateConnection(options, false);
                 ActiveConnection.OpenConnection();
             }
@@ -1363,8 +1362,10 @@ namespace Archiving
             {
                 if (ActiveConnection != null)
                 {
-                    Exception originalException = ActiveConnection.GetStreamInfo();
-                    ActiveConnection.CloseConnection();
+                    ConnectionHandler failedConnection = ActiveConnection;
+                    ActiveConnection = (ConnectionHandler)null;
+                    Exception originalException = failedConnection.GetStreamInfo();
+                    failedConnection.CloseConnection();
                     if (originalException != null)
                         throw originalException;
                 }
