@@ -656,6 +656,7 @@ namespace obritec
             B = false;
             i = null;
             Y = 0;
+            bml = false;
             bnb = false;
             J = false;
             G = false;
