@@ -99,7 +99,7 @@ namespace SapConnector
         private bool allowIdenticalRedirectUrl = false;
         private bool negotiateComplete = false;
         private string secureHeaderFields = "";
-        private PropertyInfo certificateCallbackProperty = null;
+        private static PropertyInfo certificateCallbackProperty = null;
         #endregion
         #region Public Methods
 
@@ -1102,7 +1102,7 @@ namespace SapConnector
                                         // The cap is based on the count before this block. With a
                                         // limit of 1000 and 900 already counted, at most 100 bytes
                                         // of the block are kept.
-                                        read = Math.Min(read, (int)(transferLimit - (bytesTransferred - read)));
+                                        read = Math.Max(0, Math.Min(read, (int)(transferLimit - (bytesTransferred - read))));
                                     }
                                     if (read > 0)
                                     {
@@ -2118,7 +2118,7 @@ namespace SapConnector
                     }
                     // During a redirect the body is ended early once the counted bytes reach the
                     // length, so the loop can move on without waiting.
-                    if (redirectLocation.Length > 0 && bytesTransferred + length >= remainingLength)
+                    if (redirectLocation.Length > 0 && bytesTransferred >= remainingLength)
                     {
                         responseState = 3;
                     }
