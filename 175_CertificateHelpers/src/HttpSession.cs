@@ -1719,7 +1719,7 @@ namespace CertificateHelpers {
 
           // While a redirect is pending the body is discarded, and the response is ended once the
           // counted bytes reach the declared length.
-          if ((this.redirectLocation.Length > 0) && (bytesTransferred + length >= this.contentRemaining)) {
+          if ((this.redirectLocation.Length > 0) && (bytesTransferred >= this.contentRemaining)) {
             this.responseState = 3;
           }
           break;
