@@ -138,6 +138,7 @@ namespace EvdeFen.Ulib.Json {
             if (HasValues(itemGrpDef))
                 resetStack.Add(itemGrpDef);
             ResetItemGrp();
+            resetStack = new ItemList<Group>();
         }
         public void AddDynamicOptions(bool setAddDynamicOptions) {
             addDelimitedRowIfNested = setAddDynamicOptions;
