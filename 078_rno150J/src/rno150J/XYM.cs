@@ -112,6 +112,7 @@ namespace rno150J
 					this.completedRows.Add(this.currentRow);
 				}
 				this.PushRows();
+				this.completedRows = new XFU<XCW>();
 			}
 		}
 		public void D(bool trackIndexes)
