@@ -587,7 +587,7 @@ namespace rno150J
                             column = null;
                         }
                     }
-                    else if (inDetail && outputDataMap.ContainsKey(modDocPath))
+                    else if (inDetail && outputDataMap.ContainsKey(modDocPath + "@" + parser.ii(i)))
                     {
                         column = (string)outputDataMap.j(modDocPath + "@" + parser.ii(i));
                     }
