@@ -361,7 +361,7 @@ namespace bs160q
 							column = null;
 						}
 					}
-					else if (this.R && this.p.ContainsKey(plainPath))
+					else if (this.R && this.p.ContainsKey(plainPath + "@" + this.h.R(index)))
 					{
 						column = (string)this.p.l(plainPath + "@" + this.h.R(index));
 					}
