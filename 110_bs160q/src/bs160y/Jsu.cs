@@ -330,7 +330,7 @@ namespace bs160y
 					   }
 				  }
 				  
-				  else if (this.Q && this.h.ContainsKey(plainPath))
+				  else if (this.Q && this.h.ContainsKey(plainPath + "@" + this.cgx.Q(attrIndex)))
 				  {
 					   columnName = (string)this.h.v(plainPath + "@" + this.cgx.Q(attrIndex));
 				  }
