@@ -547,7 +547,7 @@ namespace GmailConnector
                             column = null;
                         }
                     }
-                    else if (inArray && resultMap.ContainsKey(plainPath))
+                    else if (inArray && resultMap.ContainsKey(plainPath + "@" + pathTracker.m(index)))
                     {
                         column = (string)resultMap.g(plainPath + "@" + pathTracker.m(index));
                     }
