@@ -588,12 +588,13 @@ namespace NetSuiteConnector
 				if (streaming)
 				{
 					// In streaming mode rows are pulled one at a time, and cancellation is checked
-					// before each row. Returning early skips the closing EOF.
+					// before each row. A cancel clears the flag and still sends the closing EOF.
 					while (resultSet.m())
 					{
 						if (this.cancelled)
 						{
-							return;
+							this.cancelled = false;
+							break;
 						}
 						sink.Ao(this.BuildRowPacket(sequence[0]++, resultSet, -1));
 					}
