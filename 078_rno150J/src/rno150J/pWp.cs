@@ -407,10 +407,11 @@ namespace rno150J {
             // are taken by index up to v().
             if (resultSet.j()) {
                while (resultSet.G()) {
-                  // On cancel the method returns at once. Packets already queued stay in the
-                  // output and no closing EOF is written.
+                  // On cancel the flag is cleared and the rows stop. Packets already queued stay
+                  // in the output and the closing EOF is still written.
                   if (this.cancelled) {
-                     return;
+                     this.cancelled = false;
+                     break;
                   }
                   output.RM(this.CreateRowPacket(sequence[0]++, resultSet, -1));
                }
