@@ -118,9 +118,9 @@ namespace rno150J
                     // A missing or unreadable IsNullable value is taken as true, so such columns
                     // report NULL as YES.
                     bool nullable = XUG.Ce(result.LP("IsNullable"), true);
-                    // A missing or unreadable IsKey value is also taken as true, so such columns
-                    // are reported as PRI.
-                    bool key = XUG.Ce(result.LP("IsKey"), true);
+                    // A missing or unreadable IsKey value is taken as false, so such columns
+                    // are not reported as PRI.
+                    bool key = XUG.Ce(result.LP("IsKey"), false);
 
                     result.en("FIELD", columnName);
                     result.en("TYPE", XSv.j(dataTypeName, columnSize, true));
@@ -169,9 +169,9 @@ namespace rno150J
                     string columnName = result.LP("ColumnName");
                     if (XUG.DB(columnName)) continue;
 
-                    // As in o, an unreadable IsKey value counts as a key, so such a column appears
-                    // here too.
-                    bool key = XUG.Ce(result.LP("IsKey"), true);
+                    // As in o, an unreadable IsKey value does not count as a key, so such a column
+                    // does not appear here.
+                    bool key = XUG.Ce(result.LP("IsKey"), false);
                     if (!key) continue;
 
                     bool unique = XUG.Ce(result.LP("IsUnique"), true);
