@@ -91,11 +91,11 @@ namespace rjo150g
                     if (!(Xor.Xk(columnName)))
                     {
                         string dataType = column.Qh("DataType");
-                        // A missing or unparsable size falls back to 2000. Both flags fall back to
-                        // true, so a column with no IsKey value is reported as PRI.
+                        // A missing or unparsable size falls back to 2000. IsNullable falls back to
+                        // true and IsKey to false, so a column with no IsKey value is not PRI.
                         int columnSize = Xor.AX(column.Qh("ColumnSize"), 2000);
                         bool isNullable = Xor.Ak(column.Qh("IsNullable"), true);
-                        bool isKey = Xor.Ak(column.Qh("IsKey"), true);
+                        bool isKey = Xor.Ak(column.Qh("IsKey"), false);
                         column.Wk("FIELD", columnName);
                         column.Wk("TYPE", Xpk.s(dataType, columnSize, true));
                         column.Wk("NULL", (isNullable) ? ("YES") : ("NO"));
@@ -132,7 +132,7 @@ namespace rjo150g
                     string columnName = column.Qh("ColumnName");
                     if (!(Xor.Xk(columnName)))
                     {
-                        bool isKey = Xor.Ak(column.Qh("IsKey"), true);
+                        bool isKey = Xor.Ak(column.Qh("IsKey"), false);
                         if (isKey)
                         {    // 已经添加为索引
                             bool isUnique = Xor.Ak(column.Qh("IsUnique"), true);
