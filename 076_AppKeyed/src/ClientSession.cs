@@ -1532,7 +1532,7 @@ namespace App.Keyed
 				value = ((this.state.CurrentDatabase == null) ? "NULL" : this.state.CurrentDatabase.Name);
 			}
 			else if (TextComparer.EqualsIgnoreCase(name, SessionFunctions.TimeDiffName)) {
-				TimeSpan timeSpan = DateTime.Now - DateTime.UtcNow;
+				TimeSpan timeSpan = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
 				value = string.Format("{0:hh\\:mm\\:ss}", timeSpan);
 			}
 			else if (TextComparer.EqualsIgnoreCase(name, SessionFunctions.VersionName)) {
