@@ -416,10 +416,10 @@ namespace reo150R
 						row.Add(fkName);
 						row.Add(3);
 						string referencedTable = column.Mu("ReferencedTableName");
-						// With no primary-key catalog given, every foreign key of the table is
+						// With no primary-key table name given, every foreign key of the table is
 						// returned. Otherwise, only those pointing at the requested primary-key
 						// table are returned.
-						if (WRo.lY(pkCatalog))
+						if (WRo.lY(pkTableName))
 						{
 							rows.Add(row);
 						} 
@@ -787,10 +787,7 @@ namespace reo150R
 				Wct<Wht> tables = ToList(metadata.xn(null));
 				for (int index = 0; index < tables.w(); index ++) 
 				{
-					// This reads the table name from a different metadata key than the foreign-key
-					// procedures use, so those keys must name the same table for the lookup to
-					// work.
-					string tableName = tables.y(index).Mu(GjD.v);
+					string tableName = tables.y(index).Mu(GjD.D);
 					// Each table's rows are appended, so the result lists columns table by table
 					// in the metadata's table order.
 					rows.T(GetColumnRows(tableName, context.y, metadata, collation));
