@@ -232,9 +232,6 @@ namespace App.Reporting
 				int tableIndex = 0;
 				while (tableIndex < tables.w())
 				{
-					// The foreign-key readers take the table name from ColumnNames.k, while
-					// ReadColumnsForTables uses ColumnNames.F for the same purpose. Keep each as
-					// it stands when editing one of them.
 					System.String tableName = tables.K(tableIndex).MW(ColumnNames.k);
 					RowList<FeedItem> tableColumns = ToRowList(connection.a(tableName, LookupMode.Default));
 					int columnIndex = 0;
@@ -841,7 +838,7 @@ namespace App.Reporting
 				index = 0;
 				while (index < tables.w())
 				{
-					System.String tableName = tables.K(index).MW(ColumnNames.F);
+					System.String tableName = tables.K(index).MW(ColumnNames.k);
 					rows.O(ReadColumnRows(tableName, scope.t, connection, options));
 					index++;
 				}
