@@ -890,9 +890,7 @@ namespace rjo150g
             
             while (index < tables.l())
             {
-              // The table name is read through yXo.K here, whereas the other table loops read
-              // yXo.x.
-              string tableName = tables.a(index).Qh(yXo.K);
+              string tableName = tables.a(index).Qh(yXo.x);
               rows.a(BuildColumnRows(tableName, session.a, connection, serverInfo));
               index++;
             }
