@@ -429,10 +429,9 @@ namespace App.Keyed
                         row.Add((object)foreignKeyName);
                         row.Add((object)3);
                         string referencedTable = column.GetProperty(SchemaRowsetBuilder.ReferencedTableNameColumn);
-                        // The referenced-table filter applies only when a primary catalog was
-                        // given. Without one, every key found is returned even if primaryTableName
-                        // is set.
-                        if (StringSplitter.IsNullOrEmpty(primaryCatalog))
+                        // The referenced-table filter applies only when a primary table name was
+                        // given. Without one, every key found is returned.
+                        if (StringSplitter.IsNullOrEmpty(primaryTableName))
                             rows.Add((object)row);
                         else if (TextComparer.EqualsIgnoreCase(referencedTable, primaryTableName))
                             rows.Add((object)row);
