@@ -1522,7 +1522,7 @@ namespace App.Buffering
           {
             if (this.usePendingBuffer)
             {
-              this.dataFilter.Gu(this.receiveBuffer, this.readStart, count);
+              this.dataFilter.Gu(this.receiveBuffer, this.writePosition, count);
               this.usePendingBuffer = false;
             }
             else {
@@ -1591,7 +1591,7 @@ namespace App.Buffering
     private void ShutdownSocket()
     {
       // Clearing hasPendingData stops StartReceive from posting on a socket that is going away.
-      this.hasPendingData = this.receiveEnabled = false;
+      this.hasPendingData = false;
 
       if (this.activeSocket != null)
       {
