@@ -232,7 +232,7 @@ namespace rso200I {
 					options.Add("EQUALS_SELECT");
 				}
 				if (a.mm("groupbycollate")) {
-					options.Add("SQL_GB_COLLATE");
+					options.Add("COLLATE");
 				}
 			}
 			// ContainsName takes a string array, so the ArrayList is converted first.
