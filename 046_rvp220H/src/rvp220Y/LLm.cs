@@ -245,7 +245,7 @@ namespace rvp220Y
 				}
 				if (options.Va("groupbycollate"))
 				{
-					arrayList.Add("SQL_GB_COLLATE");
+					arrayList.Add("COLLATE");
 				}
 			}
 			string[] array = (string[])arrayList.ToArray(typeof(string));
