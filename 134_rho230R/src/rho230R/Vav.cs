@@ -283,7 +283,7 @@ namespace rho230R
 
                 if (options.bW("groupbycollate"))
                 {
-                    arrayList.Add("SQL_GB_COLLATE");
+                    arrayList.Add("COLLATE");
                 }
             }
 
