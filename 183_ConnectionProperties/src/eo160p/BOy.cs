@@ -153,7 +153,7 @@ namespace eo160p {
                arrayLists.Add("EQUALS_SELECT");
             }
             if (Lu.R("groupbycollate")) {
-               arrayLists.Add("SQL_GB_COLLATE");
+               arrayLists.Add("COLLATE");
             }
          }
          string[] strArrays = (string[]) arrayLists.ToArray(typeof(string));
