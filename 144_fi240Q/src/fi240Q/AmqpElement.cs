@@ -1118,7 +1118,7 @@ namespace fi240Q
                     break;
                 case 0x72:
                     kind[0] = 3;
-                    text = "" + this.GetFloat();
+                    text = this.GetFloat().ToString(CultureInfo.InvariantCulture);
                     break;
                 case 0x82:
                     kind[0] = 3;
@@ -1924,7 +1924,7 @@ namespace fi240Q
 
         /// <summary>
         /// The element constructor is taken from the first item and written once. Every item must
-        /// share that type, and an empty array cannot be encoded because items[0] is read.
+        /// share that type, and an empty array is written with the null constructor.
         /// </summary>
         private byte[] EncodeArray()
         {
@@ -2038,9 +2038,8 @@ namespace fi240Q
         {
             try
             {
-                // AMQP char is a four-byte UTF-32 value, and the platform's UTF32 encoding writes
-                // it little-endian.
-                var result = System.Text.Encoding.UTF32.GetBytes((new char[] { value }));
+                // AMQP char is a four-byte UTF-32 value, written here in big-endian order.
+                var result = new System.Text.UTF32Encoding(true, false).GetBytes((new char[] { value }));
                 return result;
             }
             catch (System.Exception ex)
@@ -2056,7 +2055,7 @@ namespace fi240Q
             {
                 // Only the first UTF-16 unit is returned, so a character outside the Basic
                 // Multilingual Plane comes back as half of its surrogate pair.
-                var result = System.Text.Encoding.UTF32.GetString(value)[0];
+                var result = new System.Text.UTF32Encoding(true, false).GetString(value)[0];
                 return result;
 
             }
