@@ -1154,7 +1154,7 @@ namespace NetSuiteConnector
 				break;
 			case 114:
 				kind[0] = 3;
-				result = "" + AsFloat();
+				result = AsFloat().ToString(CultureInfo.InvariantCulture);
 				break;
 			case 130:
 				kind[0] = 3;
@@ -2105,7 +2105,7 @@ namespace NetSuiteConnector
 			{
 				// A char is stored as four UTF-32 bytes; a lone surrogate half cannot be encoded
 				// and is reported as an EdiException.
-				result = Encoding.UTF32.GetBytes(new char[1]
+				result = new UTF32Encoding(true, false).GetBytes(new char[1]
 				{
 					value
 				});
@@ -2123,7 +2123,7 @@ namespace NetSuiteConnector
 			{
 				// Only the first decoded character is returned; an empty payload throws and is
 				// wrapped the same way.
-				return Encoding.UTF32.GetString(data)[0];
+				return new UTF32Encoding(true, false).GetString(data)[0];
 			}
 			catch (Exception inner)
 			{
