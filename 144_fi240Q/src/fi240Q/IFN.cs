@@ -71,6 +71,7 @@ internal sealed class IFN
     // With ":dn" the attribute text starts four bytes after the index, skipping the ":dn" and the
     // colon that follows it, e.g. "cn:dn:rule" yields "cn" and "rule".
     int ind = attr.IndexOf(":dn", StringComparison.Ordinal);
+    bool dn = ind >= 0;
     string attr2 = "";
     string uri = "";
 
@@ -100,8 +101,8 @@ internal sealed class IFN
       filter.o(KWe.Fj(uri),130);
     
     filter.o(KWe.Fj(val),131);
-    // The dn flag is true whenever any colon was found, not only for ":dn".
-    filter.C(ind >= 0,132);
+    // The dn flag is true only when ":dn" was found.
+    filter.C(dn,132);
     
     filter.m(169);
   }
