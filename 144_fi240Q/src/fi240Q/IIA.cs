@@ -308,8 +308,8 @@ namespace fi240Q
         public CLQ g()
         {
             CLQ cLQ = new CLQ();
-            // A finished send side emits an empty FIN frame when there is no error code, and a
-            // reset frame carrying the error code and final offset otherwise.
+            // A send side that has not finished yet emits an empty FIN frame when there is no
+            // error code, and a reset frame carrying the error code and final offset otherwise.
             bool flag = !IsSendable();
             if (!flag)
             {
@@ -375,7 +375,8 @@ namespace fi240Q
 
         /// <summary>
         /// For unidirectional streams, this side can send only on streams it opened: type 2 when
-        /// J.C() is true, type 3 when it is false. Only a finished stream qualifies.
+        /// J.C() is true, type 3 when it is false. Only a stream whose send side has not finished
+        /// qualifies.
         /// </summary>
         private bool IsSendable()
         {
