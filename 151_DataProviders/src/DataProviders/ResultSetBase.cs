@@ -154,9 +154,8 @@ namespace DataProviders {
         }
 
         public bool TrySetRowIndex(int rowNum) {
-            // The check tests the current index, not rowNum, so rowNum itself is not
-            // range-checked.
-            if ((rowIndex <= -1) || (rowIndex >= rowCount - 1)) return false;
+            // The check tests rowNum, so only a row inside the current row set is accepted.
+            if ((rowNum <= -1) || (rowNum >= rowCount)) return false;
             else {
                 this.rowIndex = rowNum;
                 return true;
@@ -242,10 +241,8 @@ namespace DataProviders {
                         ColumnDefinition _Column = this.columns[l];
                         string _ColumnName = _Column.GetColumnName().ToLower();
                         if (!columnIndexMap.ContainsKey(_ColumnName)) {
-                            // The value stored is the map size at insert time, which equals the
-                            // column position only while there are no duplicate names; after a
-                            // duplicate, later columns shift down by one.
-                            columnIndexMap.Put(_ColumnName, columnIndexMap.GetCount());
+                            // The value stored is the column position.
+                            columnIndexMap.Put(_ColumnName, l);
                         }
                     }
                 }
