@@ -130,13 +130,13 @@ namespace esp230y
         }
 
         /// <summary>
-        /// The guard checks the current index, not the requested position, so a position outside
-        /// the current row set is accepted as long as the cursor is somewhere before the last row.
+        /// The guard checks the requested position, so only a row inside the current row set is
+        /// accepted.
         /// </summary>
         public bool Im(int position)
         {
             bool moved;
-            if (this.doj < 0 || this.doj >= this.c - 1)
+            if (position < 0 || position >= this.c)
             {
                 moved = false;
             }
@@ -225,10 +225,8 @@ namespace esp230y
                         key = column.Q().ToLower();
                         if (!this.X.ContainsKey(key))
                         {
-                            // The value stored is the map's size before the insert, not the column
-                            // index. Columns with duplicate names are skipped, so later ordinals
-                            // can differ from the positions in f.
-                            this.X.F(key, this.X.i());
+                            // The value stored is the column index in f.
+                            this.X.F(key, index);
                         }
 
                         index++;
