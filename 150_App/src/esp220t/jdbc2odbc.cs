@@ -670,7 +670,7 @@ namespace esp220t {
 
         public bool bk(int rowIndex) {
             bool bRetVal;
-            if ((this.dtw > -1) && (this.dtw < (this.I - 1))) {
+            if ((rowIndex > -1) && (rowIndex < this.I)) {
                 this.dtw = rowIndex;
                 bRetVal = true;
             } else {
@@ -722,7 +722,7 @@ namespace esp220t {
                         uEL col = this.t[i];
                         string colName = col.H().ToLower();
                         if (!this.H.ContainsKey(colName)) {
-                            this.H.V(colName, this.H.a());
+                            this.H.V(colName, i);
                         }
                     }
                 }
