@@ -698,6 +698,7 @@ namespace DataProvider
 				if (w.Contains("----BEGIN ") && w.Contains("----END ") && !w.Contains("\n"))
 				{
 					w = CertificateChainValidator2.NormalizePem(w);
+					v = System.Text.Encoding.UTF8.GetBytes(w);
 				}
 			}
 			string aa = "";
