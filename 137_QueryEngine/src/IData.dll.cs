@@ -432,13 +432,14 @@ using System.Threading;
                 if(ByteStringHelper.CA(data))
                 {
                     text=ByteStringHelper.Aw(data);
-                    // Single-line PEM text, with markers but no newline, is reduced to its body.
-                    // The result is only kept in text, and the store is still loaded from data.
+                    // Single-line PEM text, with markers but no newline, is rewritten with line
+                    // breaks, and the store is loaded from the rewritten text.
                     if(text.Contains("----BEGIN ")
                         && text.Contains("----END ")
                         && !text.Contains("\n"))
                     {
                         text=ChainValidator.ExtractPemBody(text);
+                        data=System.Text.Encoding.UTF8.GetBytes(text);
                     }
                 }
 
