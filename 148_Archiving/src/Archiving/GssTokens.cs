@@ -239,7 +239,7 @@ namespace Archiving
 			TokenWriter unwrappedToken = new TokenWriter();
 			unwrappedToken.vQ(_GSS_MECH_KRB5);
 			unwrappedToken.vQ(_SGT_SGT_CHECKSUM_4);
-			unwrappedToken.vQ(_SGT_ACCEPTOR);
+			unwrappedToken.vQ(new byte[] { token[17], token[18] });
 			unwrappedToken.vQ(_SGT_F_MUTUAL);
 			unwrappedToken.hB(decryptedText, decryptedTextStart, decryptedTextLen);
 			byte[] finalToken = unwrappedToken.FW();
