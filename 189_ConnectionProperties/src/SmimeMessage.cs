@@ -183,14 +183,13 @@ namespace ConnectionProperties
             algorithm = algorithm.ToUpper(CultureInfo.InvariantCulture);
             cipherAlgorithm = StringUtil.Normalize(algorithm);
 
-            if (cipherAlgorithm.Equals("RC2CBC40") || cipherAlgorithm.Equals("1.2.840.113549.3.2"))
+            if (cipherAlgorithm.Equals("RC2CBC40"))
             {
                 keyLength = 40;
             }
             else
             {
-                if (cipherAlgorithm.Equals("RC2CBC64") ||
-                        cipherAlgorithm.Equals("1.2.840.113549.3.2"))
+                if (cipherAlgorithm.Equals("RC2CBC64"))
                 {
                     keyLength = 64;
                 }
