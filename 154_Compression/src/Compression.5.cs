@@ -178,14 +178,14 @@ namespace Compression
             // locale. A null value throws here.
             value = value.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
             this.encryptionAlgorithm = ArrayUtilities.w(value);
-            bool flag = this.encryptionAlgorithm.Equals("RC2CBC40") || this.encryptionAlgorithm.Equals("1.2.840.113549.3.2");
+            bool flag = this.encryptionAlgorithm.Equals("RC2CBC40");
             if (flag)
             {
                 this.keySize = 40;
             }
             else
             {
-                flag = (this.encryptionAlgorithm.Equals("RC2CBC64") || this.encryptionAlgorithm.Equals("1.2.840.113549.3.2"));
+                flag = this.encryptionAlgorithm.Equals("RC2CBC64");
                 if (flag)
                 {
                     this.keySize = 64;
