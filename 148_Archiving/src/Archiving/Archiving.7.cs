@@ -236,11 +236,11 @@ namespace Archiving
             this.contentEncryptionAlgorithm = ByteConverter.w(a);
             // The key length is chosen from the normalized name or identifier before the name is
             // mapped by AlgorithmNames.D. For example, "AESCBC256" gives keyLength 256.
-            if (this.contentEncryptionAlgorithm.Equals("RC2CBC40") || this.contentEncryptionAlgorithm.Equals("1.2.840.113549.3.2"))
+            if (this.contentEncryptionAlgorithm.Equals("RC2CBC40"))
             {
                 keyLength = 40;
             }
-            else if (this.contentEncryptionAlgorithm.Equals("RC2CBC64") || this.contentEncryptionAlgorithm.Equals("1.2.840.113549.3.2"))
+            else if (this.contentEncryptionAlgorithm.Equals("RC2CBC64"))
             {
                 keyLength = 64;
             }
