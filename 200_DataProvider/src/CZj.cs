@@ -112,9 +112,9 @@ namespace DataProvider{
 		cipher=cipher.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 		cipherOid=StringHelper.C(cipher);
 		// Each named variant fixes the key size. Any name not listed leaves keySize at 0.
-		bool other=!cipherOid.Equals("RC2CBC40")&&!cipherOid.Equals("1.2.840.113549.3.2");
+		bool other=!cipherOid.Equals("RC2CBC40");
 		if(!other){keySize=40;} else{
-		other=!cipherOid.Equals("RC2CBC64")&&!cipherOid.Equals("1.2.840.113549.3.2");
+		other=!cipherOid.Equals("RC2CBC64");
 		if(!other){keySize=64;} else{
 		other=!cipherOid.Equals("RC2CBC128")&&!cipherOid.Equals("1.2.840.113549.3.2");
 		if(!other){keySize=128;} else{
