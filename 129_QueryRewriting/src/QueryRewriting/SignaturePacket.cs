@@ -439,14 +439,14 @@ namespace QueryRewriting {
         }
         
         private PacketBase FindSubpacket(int subpacketTag) {
-            EntryList subpackets = this.GetUnhashedSubpackets();
+            EntryList subpackets = this.GetHashedSubpackets();
             for (int index = 0; index < subpackets.Count; index++) {
                 PacketBase subpacket1 = (PacketBase) subpackets[index];
                 if (subpacket1.GetTag() == subpacketTag) {
                     return subpacket1;
                 }
             }
-            subpackets = this.GetHashedSubpackets();
+            subpackets = this.GetUnhashedSubpackets();
             for (int index = 0; index < subpackets.Count; index++) {
                 PacketBase subpacket1 = (PacketBase) subpackets[index];
                 if (subpacket1.GetTag() == subpacketTag) {
