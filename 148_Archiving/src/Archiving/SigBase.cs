@@ -354,7 +354,7 @@ namespace Archiving {
             if (Version() == 3) {
                 result = issuerKeyIdData.GetBytes();
             } else {
-                // Version 4 searches for issuer subpacket 16, unhashed first and then hashed. If
+                // Version 4 searches for issuer subpacket 16, hashed first and then unhashed. If
                 // there is none, the result is an empty array rather than null.
                 IssuerSubpacket issuer = (IssuerSubpacket) FindSubpacket(16);
                 result = issuer == null ? NewLine2.EmptyBytes : issuer.KeyId();
@@ -634,12 +634,12 @@ namespace Archiving {
         }
 
         /// <summary>
-        /// For version 3 the defaults are appended, and then the lookup below appends them a second
-        /// time, since version 3 has no subpackets. The output therefore gets the defaults twice.
+        /// For version 3, which has no subpackets, only the defaults are appended.
         /// </summary>
         public void CopyPreferredSymmetricAlgorithms(TextBuffer output) {
             if (Version() == 3) {
                 output.AppendBytes(PgpHelpers.GetSessionKeyHeader());
+                return;
             }
             PreferredSymmetricSubpacket preferred = (PreferredSymmetricSubpacket) FindSubpacket(11);
             if (preferred == null) {
@@ -652,6 +652,7 @@ namespace Archiving {
         public void CopyPreferredHashAlgorithms(TextBuffer output) {
             if (Version() == 3) {
                 output.AppendBytes(PgpHelpers.GetSaltHeader());
+                return;
             }
             PreferredHashSubpacket preferred = (PreferredHashSubpacket) FindSubpacket(21);
             if (preferred == null) {
@@ -663,11 +664,12 @@ namespace Archiving {
 
         /// <summary>
         /// The default compression list is exactly 4 bytes. As with the other two Copy methods,
-        /// version 3 appends it twice.
+        /// version 3 appends only the default.
         /// </summary>
         public void CopyPreferredCompressionAlgorithms(TextBuffer output) {
             if (Version() == 3) {
                 output.Append(ByteConstants2.DefaultCompressionAlgorithms, 4);
+                return;
             }
             PreferredCompressionSubpacket preferred = (PreferredCompressionSubpacket) FindSubpacket(22);
             if (preferred == null) {
@@ -693,18 +695,18 @@ namespace Archiving {
         }
         
         /// <summary>
-        /// Searches the unhashed subpackets before the hashed ones, so an unhashed subpacket with
+        /// Searches the hashed subpackets before the unhashed ones, so a hashed subpacket with
         /// the same tag wins. Only the first match is returned.
         /// </summary>
         private Packet FindSubpacket(int type) {
-            ObjectList subpackets = UnhashedSubpackets();
+            ObjectList subpackets = HashedSubpackets();
             for (int index = 0x00; index < subpackets.Count; index++) {
                 Packet subpacket = (Packet) subpackets[index];
                 if (subpacket.GetTag() == type) {
                     return subpacket;
                 }
             }
-            subpackets = HashedSubpackets();
+            subpackets = UnhashedSubpackets();
             for (int index = 0x00; index < subpackets.Count; index++) {
                 Packet subpacket = (Packet) subpackets[index];
                 if (subpacket.GetTag() == type) {
