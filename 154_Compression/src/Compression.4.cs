@@ -331,14 +331,14 @@ namespace Compression {
         }
 
         private Packet FindSubpacket(int tag) {
-            HeaderCollection list = GetUnhashedSubpackets();
+            HeaderCollection list = GetHashedSubpackets();
             for (int i = 0; i < list.Count; i++) {
                 Packet subpacket = (Packet)list[i];
                 if (subpacket.GetTag() == tag) {
                     return subpacket;
                 }
             }
-            list = GetHashedSubpackets();
+            list = GetUnhashedSubpackets();
             for (int i = 0; i < list.Count; i++) {
                 Packet subpacket = (Packet)list[i];
                 if (subpacket.GetTag() == tag) {
