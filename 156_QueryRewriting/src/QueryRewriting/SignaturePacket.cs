@@ -768,8 +768,7 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// For version 3 the defaults are written and then written again, because the subpacket
-		/// lookup still runs.
+		/// For version 3 only the defaults are written.
 		/// </summary>
 		public void CopyLiteralPart(TextBuilder2 output)
 		{
@@ -777,6 +776,7 @@ namespace QueryRewriting
 			if (flag)
 			{
 				output.U(PgpHelpers.GetDefaultKeyBytes());
+				return;
 			}
 			PreferredSymmetricAlgorithms symmetricAlgorithms = (PreferredSymmetricAlgorithms)this.FindSubpacket(11, true);
 			flag = (symmetricAlgorithms == null);
@@ -797,6 +797,7 @@ namespace QueryRewriting
 			if (flag)
 			{
 				output.U(PgpHelpers.GetTagBytes());
+				return;
 			}
 			PreferredHashAlgorithms hashAlgorithms = (PreferredHashAlgorithms)this.FindSubpacket(21, true);
 			flag = (hashAlgorithms == null);
@@ -816,6 +817,7 @@ namespace QueryRewriting
 			if (flag)
 			{
 				output.R(AlgorithmTables.SpecialIds, 4);
+				return;
 			}
 			PreferredCompressionAlgorithms compressionAlgorithms = (PreferredCompressionAlgorithms)this.FindSubpacket(22, true);
 			flag = (compressionAlgorithms == null);
@@ -884,12 +886,23 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// Unhashed subpackets are checked first, so an unhashed entry hides a hashed one with the
+		/// Hashed subpackets are checked first, so a hashed entry hides an unhashed one with the
 		/// same tag when includeUnhashed is true.
 		/// </summary>
 		private Packet FindSubpacket(int tag, bool includeUnhashed)
 		{
-			bool flag = includeUnhashed;
+			bool flag;
+			ObjectList2 hashed = this.HashedSubpacketList();
+			for (int j = 0; j < hashed.Count; j++)
+			{
+				Packet subpacket = (Packet)hashed[j];
+				flag = (subpacket.GetTag() == tag);
+				if (flag)
+				{
+					return subpacket;
+				}
+			}
+			flag = includeUnhashed;
 			if (flag)
 			{
 				ObjectList2 unhashed = this.UnhashedSubpacketList();
@@ -901,16 +914,6 @@ namespace QueryRewriting
 					{
 						return subpacket;
 					}
-				}
-			}
-			ObjectList2 hashed = this.HashedSubpacketList();
-			for (int j = 0; j < hashed.Count; j++)
-			{
-				Packet subpacket = (Packet)hashed[j];
-				flag = (subpacket.GetTag() == tag);
-				if (flag)
-				{
-					return subpacket;
 				}
 			}
 			return null;
