@@ -457,7 +457,7 @@ namespace QueryRewriting
         public byte[] GetIssuerKeyId()
         {
             // Version 3 reads the fixed field; later versions read subpacket 16, looking in the
-            // unhashed list first.
+            // hashed list first.
             if (GetVersion() == 3)
             {
                 return issuerKeyId.M();
@@ -718,11 +718,12 @@ namespace QueryRewriting
         public void WritePreferredSymmetricAlgorithms(TextBuffer b)
         {
             OctetListPacket d;
-            // The version 3 default is written, then the lookup below runs anyway and appends
-            // again. The same pattern appears in the two methods that follow.
+            // For version 3 only the default is written. The same pattern appears in the two
+            // methods that follow.
             if (GetVersion() == 3)
             {
                 b.A(CryptoUtil.Y());
+                return;
             }
 
             d = (OctetListPacket)FindSubpacket(11, true);
@@ -742,6 +743,7 @@ namespace QueryRewriting
             if (d == 3)
             {
                 b.A(CryptoUtil.G());
+                return;
             }
 
             HashAlgorithmListPacket n = (HashAlgorithmListPacket)FindSubpacket(21, true);
@@ -761,6 +763,7 @@ namespace QueryRewriting
             if (GetVersion() == 3)
             {
                 b.F(ProtocolConstants.w, 4);
+                return;
             }
 
             d = (AlgorithmListPacket)FindSubpacket(22, true);
@@ -821,12 +824,24 @@ namespace QueryRewriting
         } 
 
         /// <summary>
-        /// With d true the unhashed list is searched first and its first match is returned;
+        /// The hashed list is searched first; with d true the unhashed list is searched after it;
         /// otherwise only the hashed list is searched. Returns null if nothing matches.
         /// </summary>
         private Failure FindSubpacket(int b, bool d)
         {
             AssertionList n;
+            n = GetHashedSubpackets();
+            for (int y = 0; y < n.Count; y++)
+            {
+                Failure ab = (Failure)n[y];
+                if (ab.G() != b)
+                {
+                    continue;
+                }
+
+                return ab;
+            }
+
             if (d)
             {
                 n = GetUnhashedSubpackets();
@@ -840,18 +855,6 @@ namespace QueryRewriting
 
                     return ab;
                 }
-            }
-
-            n = GetHashedSubpackets();
-            for (int y = 0; y < n.Count; y++)
-            {
-                Failure ab = (Failure)n[y];
-                if (ab.G() != b)
-                {
-                    continue;
-                }
-
-                return ab;
             }
 
             return null;
