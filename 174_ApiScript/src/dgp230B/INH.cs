@@ -424,8 +424,8 @@ namespace dgp230B
 			return result;
 		}
 		/// <summary>
-		/// For version 3 the default is written, and it is written again below when subpacket 11 is
-		/// missing, so callers can get it twice.
+		/// For version 3 only the default is written; otherwise it is written when subpacket 11 is
+		/// missing.
 		/// </summary>
 		public void KMT(IPv output)
 		{
@@ -433,6 +433,7 @@ namespace dgp230B
 			if (flag)
 			{
 				output.X(IRc.U());
+				return;
 			}
 			INa symmetricPacket = (INa)this.FindSubpacket(11);
 			flag = (symmetricPacket == null);
@@ -451,6 +452,7 @@ namespace dgp230B
 			if (flag)
 			{
 				output.X(IRc.i());
+				return;
 			}
 			INF hashPacket = (INF)this.FindSubpacket(21);
 			flag = (hashPacket == null);
@@ -469,6 +471,7 @@ namespace dgp230B
 			if (flag)
 			{
 				output.o(IcT.V, 4);
+				return;
 			}
 			INZ compressionPacket = (INZ)this.FindSubpacket(22);
 			flag = (compressionPacket == null);
@@ -494,12 +497,12 @@ namespace dgp230B
 			}
 		}
 		/// <summary>
-		/// Unhashed subpackets are searched first, so an unhashed entry of a type hides a hashed
+		/// Hashed subpackets are searched first, so a hashed entry of a type hides an unhashed
 		/// one of the same type.
 		/// </summary>
 		private Ice FindSubpacket(int type)
 		{
-			kMT list = this.U();
+			kMT list = this.L();
 			for (int i = 0; i < list.Count; i++)
 			{
 				Ice ice = (Ice)list[i];
@@ -509,7 +512,7 @@ namespace dgp230B
 					return ice;
 				}
 			}
-			list = this.L();
+			list = this.U();
 			for (int i = 0; i < list.Count; i++)
 			{
 				Ice ice = (Ice)list[i];
