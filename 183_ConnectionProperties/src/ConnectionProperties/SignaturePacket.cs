@@ -464,6 +464,7 @@ namespace ConnectionProperties
             if (GetVersion() == 3)
             {
                 inputtream.D(CryptoHelper.F());
+                return;
             }
 
             p = (PreferredSymmetricAlgorithms)this.FindSubpacket(11);
@@ -485,6 +486,7 @@ namespace ConnectionProperties
             if (GetVersion() == 3)
             {
                 inputtream.D(CryptoHelper.v());
+                return;
             }
 
             p = (PreferredHashAlgorithms)this.FindSubpacket(21);
@@ -506,6 +508,7 @@ namespace ConnectionProperties
             if (GetVersion() == 3)
             {
                 inputtream.U(Padding.T, 4);
+                return;
             }
 
             p = (PreferredCompressionAlgorithms)this.FindSubpacket(22);
@@ -536,14 +539,14 @@ namespace ConnectionProperties
         #region FindSubpacket
         private Packet FindSubpacket(int type)
         {
-            ObjectList list = this.GetUnhashedSubpackets();
+            ObjectList list = this.GetHashedSubpackets();
             for (int i = 0; i < list.Count; i++)
             {
                 Packet subPacket = (Packet)list[i];
                 if (subPacket.P() == type) return subPacket;
             }
 
-            list = this.GetHashedSubpackets();
+            list = this.GetUnhashedSubpackets();
             for (int i = 0; i < list.Count; i++)
             {
                 Packet subPacket = (Packet)list[i];
