@@ -455,7 +455,7 @@ namespace App.ConnectionMetadata
 		}
 		private PgpPacket FindSubpacket(int type)
 		{
-			PacketList subpackets = this.GetUnhashedSubpackets();
+			PacketList subpackets = this.GetHashedSubpackets();
 			for (int i = 0; i < subpackets.Count; i++)
 			{
 				PgpPacket subpacket = (PgpPacket)subpackets[i];
@@ -465,7 +465,7 @@ namespace App.ConnectionMetadata
 					return subpacket;
 				}
 			}
-			subpackets = this.GetHashedSubpackets();
+			subpackets = this.GetUnhashedSubpackets();
 			for (int j = 0; j < subpackets.Count; j++)
 			{
 				PgpPacket subpacket = (PgpPacket)subpackets[j];
