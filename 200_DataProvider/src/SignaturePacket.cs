@@ -542,6 +542,7 @@ namespace DataProvider {
 			
 			if (!skip) {
 				output.p(PgpUtility.GetEntropySeed());
+				return;
 			}
 			
 			preferences = (PreferredSymmetricAlgorithmsPacket) FindSubpacket(11);
@@ -565,6 +566,7 @@ namespace DataProvider {
 			
 			if (!skip) {
 				output.p(PgpUtility.GetNonceSeed());
+				return;
 			}
 			
 			preferences = (PreferredHashAlgorithmsPacket) FindSubpacket(21);
@@ -588,6 +590,7 @@ namespace DataProvider {
 			
 			if (!skip) {
 				output.H(OidConstants.p, 4);
+				return;
 			}
 			
 			preferences = (PreferredCompressionAlgorithmsPacket) FindSubpacket(22);
@@ -617,7 +620,7 @@ namespace DataProvider {
 		/// 
 		/// </summary>
 		private PacketBase FindSubpacket(int tag) {
-			ItemList subpackets = this.GetUnhashedSubpackets();
+			ItemList subpackets = IsSubpacket();
 			PacketBase subpacket;
 			
 			for (int index = 0; index < subpackets.Count; index++) {
@@ -628,7 +631,7 @@ namespace DataProvider {
 				}
 			}
 
-			subpackets = IsSubpacket();
+			subpackets = this.GetUnhashedSubpackets();
 			
 			for (int index = 0; index < subpackets.Count; index++) {
 				subpacket = (PacketBase) subpackets[index];
