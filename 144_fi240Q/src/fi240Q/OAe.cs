@@ -619,7 +619,7 @@ namespace fi240Q
 		{
 			if (E.RX())
 			{
-				if (!byd || E.du(sV.bfu))
+				if (!byd || !E.du(sV.bfu))
 				{
 					throw j("Statement", "PASSTHROUGH");
 				}
@@ -841,8 +841,9 @@ namespace fi240Q
 					}
 				}
 			}
-			// Reached even when JZ returns null.
-			E.dX(statement.EW());
+			// Skipped when JZ returns null.
+			if (statement != null)
+				E.dX(statement.EW());
 			return statement;
 		}
 
