@@ -119,7 +119,7 @@ namespace BigQueryConnector {
 				}
 				int block = DataBuffer.ReadInt32(i);
 
-				bytes = DataBuffer.buffer;
+				bytes = OffsetBuffer.buffer;
 				start = OffsetBuffer.GetStart() + block;
 				length = DataBuffer.ReadInt32(i + 1) - block;
 				charset = StringUtils.aus;
@@ -172,7 +172,7 @@ namespace BigQueryConnector {
 		}
 
 		/// <summary>
-		/// Offsets are read as 32-bit values here although GetObject reads them as 64-bit.
+		/// Offsets are read as 64-bit values, as GetObject does.
 		/// </summary>
 		public override bool TryGetBytes(int i, out byte[] bytes, out int start, out int length, out System.Text.Encoding charset) {
 			try {
@@ -184,11 +184,11 @@ namespace BigQueryConnector {
 					charset = null;
 					return true;
 				}
-				int block = OffsetBuffer.ReadInt32(i);
+				long block = OffsetBuffer.ReadInt64(i);
 
-				bytes = OffsetBuffer.buffer;
-				start = DataBuffer.GetStart() + block;
-				length = OffsetBuffer.ReadInt32(i + 1) - block;
+				bytes = DataBuffer.buffer;
+				start = (int)(DataBuffer.GetStart() + block);
+				length = (int)(OffsetBuffer.ReadInt64(i + 1) - block);
 				charset = StringUtils.aus;
 				return true;
 			} catch (System.Exception) {
