@@ -397,14 +397,14 @@ namespace owo240q
 
         public override int ee(int index)
         {
-            if (unit == 0 || unit == 2)
+            if (unit == 0 || unit == 1)
                 return base.q.D(index);
             throw new System.NotImplementedException("Unsupported Integer value with unit: " + unit);
         }
 
         public override long eO(int index)
         {
-            if (unit == 3 || unit == 1)
+            if (unit == 3 || unit == 2)
                 return base.q.E(index);
             throw new System.NotImplementedException("Unsupported Long value unit: " + unit);
         }
@@ -631,7 +631,7 @@ namespace owo240q
                     return true;
                 }
                 int start = w.D(index);
-                data = w.a;
+                data = q.a;
                 offset = q.u() + start;
                 length = w.D(index + 1) - start;
                 encoding = JQ.auo;
@@ -680,10 +680,10 @@ namespace owo240q
                     encoding = null;
                     return true;
                 }
-                int start = w.D(index);
-                data = w.a;
-                offset = q.u() + start;
-                length = w.D(index + 1) - start;
+                long start = w.E(index);
+                data = q.a;
+                offset = (int)(q.u() + start);
+                length = (int)(w.E(index + 1) - start);
                 encoding = JQ.auo;
                 return true;
             }
