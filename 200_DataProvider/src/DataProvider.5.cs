@@ -832,7 +832,7 @@ namespace DataProvider {
 
     /// <summary>
     /// Switching is considered only for multi-server setups. It happens when the exception chain
-    /// holds a LabeledException or an AbortException whose top message contains "actively refused",
+    /// holds a LabeledException or an AbortException whose own message contains "actively refused",
     /// or when a disconnect was recorded earlier.
     /// </summary>
     public bool ShouldFailover(System.Exception p0, IStatementBuilder p1) {
@@ -844,8 +844,8 @@ namespace DataProvider {
         if (current is LabeledException)
           break;
 
-        // The text is checked on the outermost exception p0, not on the current one in the chain.
-        if ((current is AbortException) && (p0.Message).ToLower().Contains("actively refused"))
+        // The text is checked on the current exception in the chain.
+        if ((current is AbortException) && (current.Message).ToLower().Contains("actively refused"))
           break;
 
         current = current.InnerException;
