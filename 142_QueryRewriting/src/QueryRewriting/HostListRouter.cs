@@ -17,7 +17,7 @@ namespace QueryRewriting
 		private System.Exception lastError;
 		/// <summary>
 		/// Fails over on a ConnectionException anywhere in the inner-exception chain, or a refused
-		/// connection whose outer message says "actively refused"; otherwise only when a disconnect
+		/// connection whose own message says "actively refused"; otherwise only when a disconnect
 		/// was recorded earlier.
 		/// </summary>
 		public bool ShouldFailover(System.Exception arg0, IBaseConnection arg1)
@@ -32,9 +32,8 @@ namespace QueryRewriting
 				System.Exception ex = arg0;
 				while (ex != null && !(ex is ConnectionException))
 				{
-					// The text check is on the outer exception's message, not on the
-					// ConnectionRefusedException found in the chain.
-					if (ex is ConnectionRefusedException && arg0.Message.ToLower().Contains("actively refused"))
+					// The text check is on the ConnectionRefusedException found in the chain.
+					if (ex is ConnectionRefusedException && ex.Message.ToLower().Contains("actively refused"))
 					{
 						break;
 					}
