@@ -774,11 +774,11 @@ namespace Compression
 			}
 			Exception cause = error;
 			// Walks the InnerException chain looking for a FailoverException. A
-			// ConnectionRefusedException also stops the walk, but only when the outermost error's
+			// ConnectionRefusedException also stops the walk, but only when its own
 			// message contains "actively refused".
 			while (cause != null && !(cause is FailoverException))
 			{
-				if (cause is ConnectionRefusedException && error.Message.ToLower().Contains("actively refused"))
+				if (cause is ConnectionRefusedException && cause.Message.ToLower().Contains("actively refused"))
 				{
 					break;
 				}
