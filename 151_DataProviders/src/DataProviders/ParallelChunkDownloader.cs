@@ -159,6 +159,7 @@ namespace DataProviders
 					try
 					{
 						attempt++;
+						error = null;
 						ExecuteRequest();
 						lock (chunk)
 						{
@@ -231,7 +232,10 @@ namespace DataProviders
 				SqlStringBuilder builder = new SqlStringBuilder();
 				builder.SL("Connection error: ").SL(code).SL("description: ")
 					.SL(description);
-				context.Ly().ReportError(2, LogLevel.k, builder.ToString());
+				if (context.Ly() != null)
+				{
+					context.Ly().ReportError(2, LogLevel.k, builder.ToString());
+				}
 				error = new NotSupportedException2("CoreException", KeywordValidator.YZ("Code: {0}, description: {1}", KeywordValidator.uT(code), description));
 			}
 
