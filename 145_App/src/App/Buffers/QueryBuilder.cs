@@ -195,8 +195,9 @@ namespace App.Buffers {
 						whereBuilder.sT(kind == YuZ.And ? " and " : " or ");
 					}
 				}
+				int connectorEnd = whereBuilder.S();
 				rightHandled = BuildFilter(logical.K(), columns, negated);
-				if (leftHandled && !rightHandled && whereBuilder.S() != 0) {
+				if (leftHandled && !rightHandled && whereBuilder.S() != 0 && whereBuilder.S() == connectorEnd) {
 					whereBuilder.v(whereBuilder.S() - (joiner.Length + 2));
 				}
 				if (kind == YuZ.Or && !(leftHandled && rightHandled) && whereBuilder.S() > startLength) {
@@ -209,10 +210,10 @@ namespace App.Buffers {
 		public override bool TryAddOrder(YZj order) {
 			try {
 				if (StringHelper.Uh(this.j.yd(RestDataService.ParentTableAnnotation))) {
+					string filterName = g.K(order.R()).yd(RestDataService.FilterNameAnnotation);
 					if (orderBuilder.S() > 0) {
 						orderBuilder.sT(",");
 					}
-					string filterName = g.K(order.R()).yd(RestDataService.FilterNameAnnotation);
 					orderBuilder.sT(filterName).sT(":").sT((int)order.U() == 0 ? "asc" : "desc");
 					return true;
 				}
