@@ -215,6 +215,7 @@ public override bool Ot(rkt ex, rEB<oyr> metas, bool preSuccess)
         // reach the caller.
         if(logicaloperator == (rlP)1 || logicaloperator == (rlP)2) {
             string v = null;
+            int startLength = fields.i();
             childCheck = Ot(expression.m(), params_, preSuccess);
             if(childCheck) {
                 v = logicaloperator == (rlP)1 ? "and" : "or";
@@ -223,12 +224,17 @@ public override bool Ot(rkt ex, rEB<oyr> metas, bool preSuccess)
                    fields.vW (logicaloperator == (rlP)1?" and " : " or ");
                 }
             }
+            int joinerEnd = fields.i();
             result = Ot(expression.d(), metas, preSuccess);
             // If the right side failed, remove the joiner that was appended; its length is the
             // word plus two spaces, e.g. " and " is 5.
-            if(childCheck && !result && fields.i()!=0)
+            if(childCheck && !result && fields.i()!=0 && fields.i()==joinerEnd)
             {
                 fields.e(fields.i()-(v.Length+2));
+            }
+            if(logicaloperator == (rlP)2 && !(childCheck && result))
+            {
+                fields.e(startLength);
             }
 
         }
@@ -249,9 +255,9 @@ public override bool JK(rlX node)
         // Sorting is pushed only for top level tables; entries are "column:asc" or "column:desc"
         // joined by commas.
         if(HX.gx(ddz.BJ(oEw.dff))) {
-            if (orderby.i() > 0) orderby.vW(",");
             string columnName = "";
             columnName = ddy.d(node.i()).BJ("other:internalname");
+            if (orderby.i() > 0) orderby.vW(",");
             orderby.vW(columnName).vW(":").vW((int) node.f() == 0 ? "asc" : "desc");
             return true;
 
