@@ -203,6 +203,14 @@ namespace Ciphers {
           // For these padding modes the last byte gives the pad length. Its value can be up to
           // 255, so the check below rejects a length longer than the output.
           padLength = output[output.Length - 1];
+          if (padLength == 0 || padLength > BlockBytes) {
+            throw new System.Security.Cryptography.CryptographicException(EncodedRecord.DecodeString(null, 2130587930, 4, inputOffset));
+          }
+          for (int index = output.Length - padLength; index < output.Length - 1; index++) {
+            if ((Padding == PaddingMode.PKCS7 && output[index] != padLength) || (Padding == PaddingMode.ANSIX923 && output[index] != 0)) {
+              throw new System.Security.Cryptography.CryptographicException(EncodedRecord.DecodeString(null, 2130587930, 4, inputOffset));
+            }
+          }
           break;
         case PaddingMode.Zeros:
           // Strips every trailing zero, so data that really ends in zero bytes is shortened as
