@@ -213,9 +213,19 @@ namespace App.Ciphers
                     case PaddingMode.PKCS7:
                     case PaddingMode.ANSIX923:
                     case PaddingMode.ISO10126:
-                        // These three paddings store the pad length in the last byte; a value of 0
-                        // removes nothing.
+                        // These three paddings store the pad length in the last byte.
                         i = array2[array2.Length - 1];
+                        if (i == 0 || i > gp)
+                        {
+                            throw new CryptographicException("Invalid padding. This may be an indication that the key is incorrect.");
+                        }
+                        for (int index = array2.Length - i; index < array2.Length - 1; index++)
+                        {
+                            if ((ib == PaddingMode.PKCS7 && array2[index] != i) || (ib == PaddingMode.ANSIX923 && array2[index] != 0))
+                            {
+                                throw new CryptographicException("Invalid padding. This may be an indication that the key is incorrect.");
+                            }
+                        }
                         break;
                     case PaddingMode.Zeros:
                         // Zero padding strips every trailing zero byte, including zeros that
