@@ -41,6 +41,7 @@ namespace ixberia {
 			G();
 
 			this.useSimpleNames = aURL.gZ("usesimplenames", false);
+			this.includeCustomObjects = aURL.gZ("includeCustomObjects", false);
 
 			RN listResTR = IHN.t(this.output, this, "/json/Resources/*/", false);
 			IHN.j(aURL, listResTR, IHN.K + (this.J ? "?metadataMode=" + this.q + "&" : "?") + "include=all", true);
