@@ -48,6 +48,7 @@ namespace MelmeTro {
         InitializeTables();
         _connection = dataSource;
         _useSimpleNames = dataSource.GetOption("usesimplenames", false);
+        _includeCustomObjects = dataSource.GetOption("includeCustomObjects", false);
         // The first request lists all resources; ProcessResult keeps only custom "_c" ones when
         // enabled and predefined ones.
         JsonReader reader = ConnectorHelper.CreateReader(_request, this, "/json/Resources/", false);
