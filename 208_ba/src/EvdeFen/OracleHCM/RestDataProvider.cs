@@ -32,6 +32,7 @@ namespace EvdeFen.OracleHCM {
       connectionSettings = settings;
 
       useSimpleNames = settings.GetBool("usesimplenames", false);
+      includeCustomObjects = settings.GetBool("includeCustomObjects", false);
 
       // The first pass runs with listingResources still true, so the callback only collects
       // resource names and hrefs into resources.
