@@ -75,6 +75,7 @@ namespace App.Buffers
 				this.BeginCatalog();
 				this.EndCatalog();
 				useSimpleNames = exportOptions.bz("usesimplenames", false);
+				includeCustomObjects = exportOptions.bz("includeCustomObjects", false);
 
 				var query = RestDataService.CreateSqlQuery(this.session, this, "/json/Resources/*/", false);
 				// The metadataMode parameter is added only when UseMetadataMode is set;
