@@ -283,6 +283,10 @@ namespace QueryEngine
 		public DbConnection2 OpenReader(ConnectionHandle handle, DataValueCollection values, int flags)
 		{
 			SessionContext context = handle.GetOwner();
+			if (this.currentTable != handle)
+			{
+				this.currentTable = null;
+			}
 			SqlText statement = (this.currentTable == null) ? context.GetSession() : this.currentTable.GetOwner().GetSession();
 			DbConnection2 result;
 			if (statement.cc() != null)
@@ -403,6 +407,7 @@ namespace QueryEngine
 		}
 		private DbConnection2 ReadAll()
 		{
+			this.CloseWriter();
 			IByteStream byteStream = (IByteStream)ProtectedFileIO.OpenRead(EncryptionSettings.Default, this.fileName, 2);
 			System.IO.TextReader textReader = new System.IO.StreamReader((System.IO.Stream)byteStream);
 			ExtendedDescriptor[] array2;
@@ -455,6 +460,7 @@ namespace QueryEngine
 			object @lock = CsvConnection.SyncRoot;
 			lock (@lock)
 			{
+				this.CloseWriter();
 				if (StringUtil.cc(path))
 				{
 					StringUtil.cx(path);
