@@ -213,6 +213,10 @@ namespace DataProvider
         public ResultSet CreateTable(EvdeFenStatement a, TypedValueList d, int f)
         {
             NamedItem i = a.GetOptions();
+            if (scopeStatement != a)
+            {
+                scopeStatement = null;
+            }
             ParsedStatement o = scopeStatement == null ? i.GetTarget() : scopeStatement.GetOptions().GetTarget();
             if (o.AsHaving() != null)
             {
@@ -346,6 +350,7 @@ namespace DataProvider
         /// </summary>
         private ResultSet ReadAll()
         {
+            CloseWriter();
             DataStream a = (DataStream)SecureFile.OpenFileForRead(FileProtectionSettings.Default, fileName, 2);
             TextReader d = new StreamReader((Stream)a);
             ExtendedSettings[] f;
@@ -391,6 +396,7 @@ namespace DataProvider
         {
             lock (syncRoot)
             {
+                CloseWriter();
                 if (StringUtil.Y(a))
                 {
                     StringUtil.SH(a);
