@@ -160,6 +160,10 @@ namespace QueryEngine
 
 		public IRowSet CreateWriter(ExpressionContext b, ResultList<QueryParameter> c, int startRowIdx)
 		{
+			if (pendingContext != b)
+			{
+				pendingContext = null;
+			}
 			CacheQuery keyData = ((pendingContext != null) ? pendingContext : b).GetContext();
 			if (keyData.a() != null)
 			{
