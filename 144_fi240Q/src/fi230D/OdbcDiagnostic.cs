@@ -2,7 +2,7 @@ using System;
 namespace fi230D {
 /// <summary>
 /// A single diagnostic record; the connection and server names are set only on copies made by
-/// WithNames.
+/// WithNames, and WithMessage keeps them.
 /// </summary>
 internal sealed class OdbcDiagnostic {
     private int nativeError;
@@ -100,8 +100,10 @@ internal sealed class OdbcDiagnostic {
     }
     public OdbcDiagnostic WithMessage(string message)
     {
-        // The new record has no connection or server names, even if this one had them.
+        // The new record keeps this one's connection and server names.
         OdbcDiagnostic result = new OdbcDiagnostic(this.nativeError, this.sqlState, message);
+        result.connectionName = this.connectionName;
+        result.serverName = this.serverName;
         return result;
     }
 }
