@@ -203,8 +203,10 @@ namespace ue200O
         /// </returns>
         public OdbcDiagnostic WithMessage(string message)
         {
-            // The copy built here keeps no native information.
+            // The copy built here keeps the native information.
             OdbcDiagnostic copy = new OdbcDiagnostic(returnCode, sqlState, message);
+            copy.nativeSource = nativeSource;
+            copy.nativeMessage = nativeMessage;
             return copy;
         }
 
