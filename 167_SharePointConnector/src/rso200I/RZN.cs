@@ -4,7 +4,7 @@ namespace rso200I
 {
 	/// <summary>
 	/// Diagnostic record. It is immutable: message and subclass origin are set only on copies made
-	/// by N.
+	/// by N, and g keeps them.
 	/// </summary>
 	internal sealed class RZN
 	{
@@ -142,11 +142,13 @@ namespace rso200I
 		}
 
 		/// <summary>
-		/// The copy has no message or subclass origin; those are left null until N is called.
+		/// The copy keeps this record's message and subclass origin.
 		/// </summary>
 		public RZN g(string nativeError)
 		{
 			RZN result = new RZN(code, sqlState, nativeError);
+			result.subclassOrigin = subclassOrigin;
+			result.errorMessage = errorMessage;
 			return result;
 		}
 
