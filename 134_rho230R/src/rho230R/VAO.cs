@@ -129,8 +129,10 @@ namespace rho230R
 		}
 		public VAO r(string newMessage)
 		{
-			// The new record drops the connection and server names.
+			// The new record keeps the connection and server names.
 			VAO result = new VAO(this.nativeError, this.sqlState, newMessage);
+			result.connectionName = this.connectionName;
+			result.serverName = this.serverName;
 			return result;
 		}
 	}
