@@ -132,12 +132,13 @@ namespace TorreDex{
 		}
 
 		/// <summary>
-		/// Keeps this error's code and state but replaces the message; dsn and serverName are not
-		/// carried over and stay null.
+		/// Keeps this error's code, state, dsn and serverName but replaces the message.
 		/// </summary>
 		public OdbcError Create(string message)
 		{
 			OdbcError odbcError = new OdbcError(code, state, message);
+			odbcError.dsn = dsn;
+			odbcError.serverName = serverName;
 			return odbcError;
 		}
 	}
