@@ -807,8 +807,10 @@ namespace QueryEngine
 		// Clones the record but the message will be assigned to the argument.
 		public DiagnosticRecord WithMessage(String option)
 		{
-			// Only the code and state carry over; source and component are left unset on the copy.
+			// The code, state, source and component carry over.
 			DiagnosticRecord ret = new DiagnosticRecord(this.nativeError, this.sqlState, option);
+			ret.source = this.source;
+			ret.component = this.component;
 
 			// Return the value.
 			return ret;
