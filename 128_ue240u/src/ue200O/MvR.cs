@@ -1325,7 +1325,7 @@ namespace ue200O
 							typeName = "string";
 						}
 
-						string size = (int)reader.pk(2) + "";
+						string size = reader.pk(2) + "";
 						if (string.IsNullOrEmpty(size))
 						{
 							size = "";
