@@ -492,6 +492,7 @@ namespace rxo220u
 
 		protected override void OnLoad(EventArgs e)
 		{
+			string initialDriverName = this.driverName;
 			// The help button is dropped only when no help file is configured. The 83-pixel shift
 			// is the gap between the Cancel and Help buttons (562 - 479 = 83), so OK and Cancel
 			// slide right into the freed slot.
@@ -546,15 +547,19 @@ namespace rxo220u
 				flag = (this.mode != AeG.ADD_DRIVER && this.mode != AeG.ADD_DRIVER_USE_TEMPLATE && this.mode != AeG.EDIT);
 				if (!flag)
 				{
-					flag = string.IsNullOrEmpty(this.driverName);
+					flag = string.IsNullOrEmpty(initialDriverName);
 					if (flag)
 					{
-						this.driverName = this.ResolveDriverName(this.connectionTemplate);
-						flag = (string.IsNullOrEmpty(this.driverName) && !string.IsNullOrEmpty(this.dsnKey));
+						string resolvedDriver = this.ResolveDriverName(this.connectionTemplate);
+						flag = (string.IsNullOrEmpty(resolvedDriver) && !string.IsNullOrEmpty(this.dsnKey));
 						if (flag)
 						{
 							// Last fallback: resolve the driver from the DSN entry itself.
-							this.driverName = this.ResolveDriverName("DSN=" + this.dsnKey);
+							resolvedDriver = this.ResolveDriverName("DSN=" + this.dsnKey);
+						}
+						if (!string.IsNullOrEmpty(resolvedDriver))
+						{
+							this.driverName = resolvedDriver;
 						}
 					}
 				}
