@@ -334,6 +334,7 @@ namespace App.Connector.Metadata
 
         protected override void OnLoad(EventArgs e)
         {
+            string initialDriverName = this.driverName;
             // Without a help file the Help button is removed and OK and Cancel move right by 83
             // px. That is the gap between Cancel at x=479 and Help at x=562, so the buttons stay
             // flush with the right edge.
@@ -393,13 +394,17 @@ namespace App.Connector.Metadata
                 // or else looked up from the DSN name in the data sources section.
                 if (this.mode == ConfigMode.UserDsn || this.mode == ConfigMode.SystemDsn || this.mode == ConfigMode.EditDsn)
                 {
-                    if (String.IsNullOrEmpty(this.driverName))
+                    if (String.IsNullOrEmpty(initialDriverName))
                     {
-                        this.driverName = this.GetDriver(this.inputConnectionString);
-                        if (String.IsNullOrEmpty(this.driverName) && !String.IsNullOrEmpty(this.dsnName))
+                        string resolvedDriver = this.GetDriver(this.inputConnectionString);
+                        if (String.IsNullOrEmpty(resolvedDriver) && !String.IsNullOrEmpty(this.dsnName))
                         {
-                            this.driverName = this.GetDriver("DSN=" + this.dsnName);
+                            resolvedDriver = this.GetDriver("DSN=" + this.dsnName);
 
+                        }
+                        if (!String.IsNullOrEmpty(resolvedDriver))
+                        {
+                            this.driverName = resolvedDriver;
                         }
                     }
                 }
