@@ -773,6 +773,7 @@ namespace DataProvider
 
 		protected override void OnLoad(EventArgs e)
 		{
+			string initialDriver = this.driver;
 			// When no help path is registered, the Help button is removed and OK and Cancel shift
 			// right by one button slot, 83 px (Help at 562 minus Cancel at 479), keeping the right
 			// edge aligned.
@@ -821,14 +822,18 @@ namespace DataProvider
 				bool flag3 = this.mode == DsnSetupMode.DSNConfig || this.mode == DsnSetupMode.DoDSNEditin || this.mode == DsnSetupMode.DoDSNAdd;
 				if (flag3)
 				{
-					flag3 = string.IsNullOrEmpty(this.driver);
+					flag3 = string.IsNullOrEmpty(initialDriver);
 					if (flag3)
 					{
-						this.driver = this.GetDriverName(this.connectionInfo);
-						flag3 = !string.IsNullOrEmpty(this.driver) || string.IsNullOrEmpty(this.dsn);
+						string resolvedDriver = this.GetDriverName(this.connectionInfo);
+						flag3 = !string.IsNullOrEmpty(resolvedDriver) || string.IsNullOrEmpty(this.dsn);
 						if (!flag3)
 						{
-							this.driver = this.GetDriverName("DSN=" + this.dsn);
+							resolvedDriver = this.GetDriverName("DSN=" + this.dsn);
+						}
+						if (!string.IsNullOrEmpty(resolvedDriver))
+						{
+							this.driver = resolvedDriver;
 						}
 					}
 				}
