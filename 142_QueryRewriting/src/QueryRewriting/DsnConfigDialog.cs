@@ -611,6 +611,7 @@ namespace QueryRewriting {
         /// connection string and DSN name are loaded.
         /// </summary>
         protected override void OnLoad(EventArgs e) {
+            string initialDriverName = driverName;
             if (string.IsNullOrEmpty(GetHelpFile()) && this.Controls.IndexOf(btHelp) > -1) {
                 this.Controls.Remove(btHelp);
                 int offset = 83;
@@ -655,10 +656,13 @@ namespace QueryRewriting {
                 // looked up in the DSN registry entry through a synthetic "DSN=" string. Template
                 // mode is excluded.
                 if (m_Action == DsnSetupMode.New || m_Action == DsnSetupMode.FromDriver || m_Action == DsnSetupMode.FromDsn) {
-                    if (string.IsNullOrEmpty(driverName)) {
-                        this.driverName = ResolveDriverName(sDSNDriverName);
-                        if (string.IsNullOrEmpty(this.driverName) && !string.IsNullOrEmpty(this.sODBCDSN)) {
-                            driverName = ResolveDriverName("DSN=" + this.sODBCDSN);
+                    if (string.IsNullOrEmpty(initialDriverName)) {
+                        string resolvedDriver = ResolveDriverName(sDSNDriverName);
+                        if (string.IsNullOrEmpty(resolvedDriver) && !string.IsNullOrEmpty(this.sODBCDSN)) {
+                            resolvedDriver = ResolveDriverName("DSN=" + this.sODBCDSN);
+                        }
+                        if (!string.IsNullOrEmpty(resolvedDriver)) {
+                            driverName = resolvedDriver;
                         }
                     }
                 }
