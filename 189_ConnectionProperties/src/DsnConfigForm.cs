@@ -787,6 +787,7 @@ namespace ConnectionProperties
 
 		protected override void OnLoad(EventArgs e)
 		{
+			string initialDriverName = driverName;
 			// With no help file configured, the Help button is removed and OK and Cancel shift
 			// right by 83 pixels. That is the 76-pixel button width plus the 7-pixel spacing, so
 			// the two buttons take up the freed slot.
@@ -834,12 +835,16 @@ namespace ConnectionProperties
 				}
 				// The driver name is resolved from the connection string's DRIVER key, or through
 				// its DSN key. As a last resort it is resolved from the DSN name passed in.
-				if ((mode == DialogMode.DriverOnly || mode == DialogMode.LocalDriver || mode == DialogMode.DataSource) && string.IsNullOrEmpty(driverName))
+				if ((mode == DialogMode.DriverOnly || mode == DialogMode.LocalDriver || mode == DialogMode.DataSource) && string.IsNullOrEmpty(initialDriverName))
 				{
-					driverName = ResolveDriverName(inputConnectionString);
-					if (string.IsNullOrEmpty(driverName) && !string.IsNullOrEmpty(dsnName))
+					string resolvedDriver = ResolveDriverName(inputConnectionString);
+					if (string.IsNullOrEmpty(resolvedDriver) && !string.IsNullOrEmpty(dsnName))
 					{
-						driverName = ResolveDriverName("DSN=" + dsnName);
+						resolvedDriver = ResolveDriverName("DSN=" + dsnName);
+					}
+					if (!string.IsNullOrEmpty(resolvedDriver))
+					{
+						driverName = resolvedDriver;
 					}
 				}
 				Text = driverName + " " + ResourceManagerInstance().GetString(TitleText);
