@@ -721,6 +721,7 @@ namespace Compression {
     }
 
     protected override void OnLoad(EventArgs e) {
+      String initialDriverName = this.driverName;
 
       // When no help file is configured, the Help button is removed. OK and Cancel each slide
       // right by 83 px, the spacing between the Cancel (x 479) and Help (x 562) slots: OK moves
@@ -767,12 +768,15 @@ namespace Compression {
 
         // PresetDsn is left out, so its driver name is only what the host passed in.
         if ((this.setupMode == DsnSetupMode.ConnectionString) || (this.setupMode == DsnSetupMode.EditableConnectionString) || (this.setupMode == DsnSetupMode.ExistingDsn)) {
-          if (string.IsNullOrEmpty(this.driverName)) {
+          if (string.IsNullOrEmpty(initialDriverName)) {
             // The driver is taken from a DRIVER keyword first. Failing that, it is looked up from
             // the DSN name in the ODBC data-source list.
-            this.driverName = this.FindDriverName(this.inputConnectionString);
-            if (string.IsNullOrEmpty(this.driverName) && !string.IsNullOrEmpty(this.selectedDsn)) {
-              this.driverName = this.FindDriverName("DSN=" + this.selectedDsn);
+            String resolvedDriver = this.FindDriverName(this.inputConnectionString);
+            if (string.IsNullOrEmpty(resolvedDriver) && !string.IsNullOrEmpty(this.selectedDsn)) {
+              resolvedDriver = this.FindDriverName("DSN=" + this.selectedDsn);
+            }
+            if (!string.IsNullOrEmpty(resolvedDriver)) {
+              this.driverName = resolvedDriver;
             }
           }
         }
