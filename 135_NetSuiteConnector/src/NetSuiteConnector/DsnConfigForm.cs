@@ -738,6 +738,7 @@ namespace NetSuiteConnector
 			this.displayedDsnName=displayedName;
 		}
 		protected override void OnLoad(EventArgs e){
+			string initialDriverName=this.driverName;
 			// The Help button is removed only when no help file is configured and the button is
 			// still on the form. OK and Cancel then move 83 px right into the freed space. Help
 			// sits at x=562 and Cancel at x=479, and 562-479=83.
@@ -787,12 +788,14 @@ namespace NetSuiteConnector
 				// name.
 				skip=this.configMode!=ConfigMode.JMC&&this.configMode!=ConfigMode.JMF&&this.configMode!=ConfigMode.JMD;
 				if(!skip){
-					skip=!string.IsNullOrEmpty(this.driverName);
+					skip=!string.IsNullOrEmpty(initialDriverName);
 					if(!skip){
-						this.driverName=this.ResolveDriverName(this.initialConnectionString);
-						skip=!string.IsNullOrEmpty(this.driverName)||string.IsNullOrEmpty(this.dataSourceName);
+						string resolvedDriver=this.ResolveDriverName(this.initialConnectionString);
+						skip=!string.IsNullOrEmpty(resolvedDriver)||string.IsNullOrEmpty(this.dataSourceName);
 						if(!skip)
-							this.driverName=this.ResolveDriverName("DSN="+this.dataSourceName);
+							resolvedDriver=this.ResolveDriverName("DSN="+this.dataSourceName);
+						if(!string.IsNullOrEmpty(resolvedDriver))
+							this.driverName=resolvedDriver;
 					}
 				}
 				this.Text=this.driverName+" "+GetResources().GetString(Title2Key);
