@@ -94,7 +94,7 @@ namespace App.Session
                 myColMappings.x( request.eT("JSONResponsePath", i),
                   request.eT("JSONResponseAttrName", i) );
             }
-            if (request.HC("JSONArrayResponsePath") != request.HC("JSONarrayResponseAttrName")) {
+            if (request.HC("JSONArrayResponsePath") != request.HC("JSONArrayResponseAttrName")) {
               throw new ConnectorException("SageUKOpsReceiveData",
                 "You must specify an JSONArrayResponsePath for each JSONArrayResponseAttrName, and vice versa.");
             }
