@@ -1971,8 +1971,8 @@ namespace DataProviderSettings
 
         /// <summary>
         /// Looks up the status row that holds a shared result, where catalog, schema and name are
-        /// all null. Only "Catalogs", "Schemas", "Tables", "Columns", "SPParameters" and "Indexes"
-        /// are handled; any other kind throws.
+        /// all null. Only "Catalogs", "Schemas", "Tables", "Columns", "Procedures", "SPParameters"
+        /// and "Indexes" are handled; any other kind throws.
         /// </summary>
         private String GetSharedStatus(String kind, String subType, String unused)
         {
@@ -1994,6 +1994,10 @@ namespace DataProviderSettings
             else if (kind.Equals("Columns"))
             {
                 executor = statusTable.CreateLookupCommand(null, null, null, "TABLE", "COLUMNS");
+            }
+            else if (kind.Equals("Procedures"))
+            {
+                executor = statusTable.CreateLookupCommand(null, null, null, "SCHEMA", "PROCEDURE");
             }
             else if (kind.Equals("SPParameters"))
             {
