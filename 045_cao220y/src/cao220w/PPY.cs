@@ -88,6 +88,7 @@ namespace cao220w
 								flag2 = (null == table);
 								if (flag2)
 								{
+									remaining.Add((T)((object)new Pen("COLUMN0", new POi((POT)4, "1"))));
 									result = remaining;
 								}
 								else
