@@ -58,6 +58,7 @@ namespace QueryRewriting {
                 return kept;
             }
             if (table == null) {
+                kept.Add((T)(object)new ConstNode("COLUMN0", new RowMatch(LiteralKind.Integer, "1")));
                 return kept;
             }
             if (table.wL()) {
