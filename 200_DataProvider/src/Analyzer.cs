@@ -421,9 +421,12 @@ namespace DataProvider
                     return result;
                 }
 
-                // With no source table the result stays empty.
+                // With no source table the constant COLUMN0 column is used.
                 if (null == table)
                 {
+                    result.Add((T)(object)new ConstantWrapper("COLUMN0",
+                                            new ValueExpression(LiteralKind.Number,
+                                                    "1")));
                     return result;
                 }
                 if (table.IsPlain())
