@@ -60,6 +60,7 @@ namespace QueryRewriting
 
          if (null == table)
          {
+            result.Add((T) (object) new NamedItem("COLUMN0", new Literal((LiteralKind) 4, "1")));
             return result;
          }
 
