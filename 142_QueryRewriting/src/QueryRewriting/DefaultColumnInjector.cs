@@ -60,10 +60,11 @@ namespace QueryRewriting
                         audit.Add((T)(object)new SystemVariableRef("COLUMN0", new Literal(ParameterKind.Number, "1")));
                         return audit;
                     }
-                    // Without a source unit the empty list is returned, leaving the select with no
-                    // columns.
+                    // Without a source unit the constant COLUMN0 column is used, so the select keeps a
+                    // column.
                     if (null == unit)
                     {
+                        audit.Add((T)(object)new SystemVariableRef("COLUMN0", new Literal(ParameterKind.Number, "1")));
                         return audit;
                     }
 
