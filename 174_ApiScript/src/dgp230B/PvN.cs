@@ -66,6 +66,7 @@ namespace dgp230B
 
             if (null == table)
             {
+                result.Add((T) (object) new PTR("COLUMN0", new PNe((PNO) 4, "1")));
                 return result;
             }
 
