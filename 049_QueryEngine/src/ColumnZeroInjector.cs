@@ -66,6 +66,7 @@ namespace QueryEngine
 
             if (null == selList)
             {
+                result.Add((T)(object)new ColumnReference2("COLUMN0", new ColumnRef(ValueKind.Integer, "1")));
                 return result;
             }
             if (selList.IsPlainField())
