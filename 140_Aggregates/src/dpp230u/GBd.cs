@@ -43,6 +43,7 @@ namespace dpp230u {
 				return result;
 			}
 			if (null == table) {
+				result.Add((TItem) (object) new GFU("COLUMN0", new GXs(GXC.W, "1")));
 				return result;
 			}
 			if (table.GY()) {
