@@ -170,7 +170,7 @@ namespace ks230A
 			if (a is Pdu)
 			{
 				PoN<PdM> tables = ((Pdu)a).R();
-				if (tables != null && tables.y() > 1 && D)
+				if (tables != null && tables.y() > 1 && !D)
 				{
 					verdict.U(XFv.JJ);
 				}
