@@ -167,9 +167,9 @@ namespace ks230A {
       }
       if (statement is Pdu) {
         PoN<PdM> tableList = ((Pdu)statement).R();
-        // Several tables in one Pdu form a comma join; as written, the failure is recorded when
-        // the comma-join flag is true.
-        if (tableList != null && tableList.y() > 1 && this.bqd) {
+        // Several tables in one Pdu form a comma join; the failure is recorded when the
+        // comma-join flag is false.
+        if (tableList != null && tableList.y() > 1 && !this.bqd) {
           this.diagnostic.U(XFv.Non);
           this.b(tableList, Pzg.UnsupportedJoin);
         }
