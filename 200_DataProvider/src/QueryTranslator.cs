@@ -311,10 +311,8 @@ namespace DataProvider
 			if (statement is DerivedTable)
 			{
 				ItemList2<QualifiedName> tables = ((DerivedTable)statement).r();
-				// Several tables in a comma list are rejected only when comma joins are allowed,
-				// the inverse of the join-kind check above. Keep this in mind before changing
-				// either condition.
-				if (tables != null && tables.GetCount() > 1 && this.AllowCommaJoins)
+				// Several tables in a comma list are rejected when comma joins are not allowed.
+				if (tables != null && tables.GetCount() > 1 && !this.AllowCommaJoins)
 				{
 					this.result.SetStatus(PlanKind.None);
 					this.RecordFailure(tables, ArgumentKind.Join);
