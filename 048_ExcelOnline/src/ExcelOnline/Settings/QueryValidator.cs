@@ -114,7 +114,7 @@ namespace ExcelOnline.Settings
 			if (isDefinition)
 			{
 				ColumnCollection<SelectItem> items = ((IDefinition)node).R();
-				if (items != null && items.C() > 1 && this.CommaJoinAllowed)
+				if (items != null && items.C() > 1 && !this.CommaJoinAllowed)
 				{
 					this.plan.SetStatus(PlanStatus.Partial);
 				}
