@@ -164,7 +164,7 @@ namespace ExcelOnline.Settings
       if (node is IDefinition)
       {
         ColumnCollection<SelectItem> tables = ((IDefinition)node).GetTables();
-        if (tables != null && tables.GetCount() > 1 && AllowCommaJoins)
+        if (tables != null && tables.GetCount() > 1 && !AllowCommaJoins)
         {
           currentPlan.SetStatus(PlanStatus.Unsupported);
           AddIssue(tables, IssueKind.Join);
