@@ -162,9 +162,9 @@ namespace QueryEngine
 			{
 				{
 					ColumnList<QueryField> list = ((QueryBlock)(query)).GetFieldList();
-					// A field list with more than one entry is rejected only when comma joins are
-					// allowed, so this test depends on the AllowCommaJoins flag being true.
-					if (list != null && list.Count() > 1 && AllowCommaJoins)
+					// A field list with more than one entry is rejected when comma joins are not
+					// allowed.
+					if (list != null && list.Count() > 1 && !AllowCommaJoins)
 					{
 						state.Transition(CacheDecision.Reject);
 					}
