@@ -709,18 +709,18 @@ namespace Archiving {
 
 		/// <summary>
 		/// Cache capacity is PageSize times the number of fields; with PageSize 100 and 3 fields it
-		/// holds 300 values. Parse errors leave the cache unconfigured and tfields null.
+		/// holds 300 values. Parse errors leave the cache unconfigured.
 		/// </summary>
 		private void ConfigureCache() {
+			if (plan.O().GetKind()==(StatementKind) 1)
+				this.tfields = GetFieldNames();
+			else tfields = new string[]{DefaultField};
+
 			string maxRows = props.GetStringSetting("PageSize");
 			if (maxRows!=null) {
 				try
 				{
 					int max = int.Parse(maxRows);
-
-					if (plan.O().GetKind()==(StatementKind) 1)
-						this.tfields = GetFieldNames();
-					else tfields = new string[]{DefaultField};
 
 					cache.ga(max * this.tfields.Length, this.tfields);
 				}
