@@ -51,7 +51,7 @@ namespace DataProvider{
       }
     }
     private string GetAccessToken(HttpRequest2 request) {
-      request.SetAuthorization("Basic: "+StringUtil.Base64Encode(this.clientId+":"+clientSecret));
+      request.SetAuthorization("Basic "+StringUtil.Base64Encode(this.clientId+":"+clientSecret));
       request.SetContentType("application/json");
       request.SetAccept("application/json");
       request.SetUrl(tokenUrl);
