@@ -404,7 +404,7 @@ namespace QueryEngine {
     }
 
     private string GetAccessToken(HttpRequest request) {
-      request.SetAuthorization("Basic: " + StringUtil.Base64Encode(clientId + ":" + clientSecret));
+      request.SetAuthorization("Basic " + StringUtil.Base64Encode(clientId + ":" + clientSecret));
       request.SetContentType("application/json");
       request.SetAccept("application/json");
       request.SetUrl(tokenUrl);
