@@ -58,7 +58,7 @@ namespace QueryEngine
 			json.Set("/json/password", this.properties.Get("SSOPassword"), TypeMap<TypeKind>.String);
 
 			this.request.SetUrl(GetBaseUrl(this.properties.Get("SSOLoginUrl")) + "/crowd/rest/usermanagement/1/session");
-			this.request.SetAuthorization("Basic: " + StringUtil.EncodeBase64(StringUtil.Coalesce(this.properties.Get("AppName"), this.connection.GetOptionString("SSOAppName")) + ":" + StringUtil.Coalesce(this.properties.Get("AppPassword"), this.connection.GetOptionString("SSOAppPassword"))));
+			this.request.SetAuthorization("Basic " + StringUtil.EncodeBase64(StringUtil.Coalesce(this.properties.Get("AppName"), this.connection.GetOptionString("SSOAppName")) + ":" + StringUtil.Coalesce(this.properties.Get("AppPassword"), this.connection.GetOptionString("SSOAppPassword"))));
 
 			ScriptRequest body = new ScriptRequest(this.request);
 			body.SetBody(json.ToString());
@@ -78,7 +78,7 @@ namespace QueryEngine
 			if (StringUtil.IsNullOrEmpty(appPassword)) { throw ErrorMessageProvider.CreateError("CROWD", "AppPassword is required in SSOProperties when using CROWD auth scheme!", new object[0]); }
 
 			this.request.SetUrl(GetBaseUrl(this.properties.Get("SSOLoginUrl")) + "/crowd/rest/usermanagement/1/config/cookie");
-			this.request.SetAuthorization("Basic: " + StringUtil.EncodeBase64(appName + ":" + appPassword));
+			this.request.SetAuthorization("Basic " + StringUtil.EncodeBase64(appName + ":" + appPassword));
 
 			ScriptRequest body = new ScriptRequest(this.request);
 			String response = new HttpClient2().Get(body);
