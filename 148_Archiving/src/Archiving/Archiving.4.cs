@@ -473,13 +473,16 @@ protected override QueryBlock RewriteSelect(AggregateStep step, QueryTree tree)
 		if ((mode is SlicingMode) && ((SlicingMode)(mode)).IsFullMode())
 		{
 			// The inner query is collapsed only when it has no end, ordering, sort columns, NE
-			// part, condition or special calls, and Nu is false. startExpression is cloned here
-			// without a null check.
+			// part, condition or special calls, and Nu is false. A null startExpression is not
+			// recorded.
 			bool simple = (!query.Nu() && (endExpression == null) && ((query.GetOrderItems() == null) || (query.GetOrderItems().L() == 0)) && ((query.GetColumns() == null) || (query.GetColumns().L() == 0)) && (query.NE() == null && query.U() == null) && HasNoSpecialCalls(query.NQ()));
 			if (simple)
 			{
 				query = new ColumnSet(query, true, ColumnSet.ColumnKind.A);
-				tree.Rx(query.NN(), (Expression)(startExpression.Clone()));
+				if (startExpression != null)
+				{
+					tree.Rx(query.NN(), (Expression)(startExpression.Clone()));
+				}
 			}
 		}
 	}
