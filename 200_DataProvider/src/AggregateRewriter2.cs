@@ -411,7 +411,8 @@ namespace DataProvider
                if(simple)
                {
                   table=new AliasScope(table, true, AliasScope.AliasMode.Explicit);
-                  scope.RegisterBinding(table.GetTable(), (Expression)limit.Clone2());
+                  if(limit!=null)
+                     scope.RegisterBinding(table.GetTable(), (Expression)limit.Clone2());
                }
             }
          }
