@@ -438,7 +438,8 @@ namespace EvdeFen.SQLEngine.MetaData
 						query = new XdQ(query, true, XdQ.lr.Subquery);
 						// This gets a copy of the limit clause, so the query and the command do
 						// not share one instance.
-						command.MO(query.Af(), (Pot)limitClause.AD());
+						if (limitClause != null)
+							command.MO(query.Af(), (Pot)limitClause.AD());
 					}
 				}
 			}
