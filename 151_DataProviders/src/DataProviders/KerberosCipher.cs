@@ -326,16 +326,17 @@ namespace DataProviders
 			cipher.r(data, offset, length);
 			cipher.Y();
 			byte[] plain = cipher.i();
-			// The last byte of the first 8 decrypted bytes is the pad count and must be 1..8. Only
-			// the 8 - pad bytes ahead of it are copied out; 5 pad bytes leaves 3.
-			int padding = plain[7];
+			// The last decrypted byte is the pad count and must be 1..8. The bytes between the
+			// 8-byte confounder and the padding are copied out.
+			int padding = plain[plain.Length - 1];
 			if (padding < 1 || padding > 8)
 			{
 				throw new ArgumentException("Invalid padding on Wrap Token");
 			}
-			int count = 8 - padding;
+			int count = plain.Length - 8 - padding;
 			context.D = EncryptionContext.K[padding];
-			ArrayCopier.O(plain, 0, output, outputOffset, count);
+			ArrayCopier.O(plain, 8, output, outputOffset, count);
+			ArrayCopier.O(plain, 0, context.v, 0, 8);
 		}
 
 		private void SealDes(byte[] baseKey, byte[] confounder, byte[] data, int offset, int length, byte[] padding, ResultSink sink)
