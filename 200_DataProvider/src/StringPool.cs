@@ -93,7 +93,7 @@ namespace DataProvider
       int hash = seed + length;
       hash += builder.A(start) ^ hash << 7;
       int index = start + 1;
-      while (index < length)
+      while (index < start + length)
       {
         hash += builder.A(index) ^ (hash << 7);
         index++;
