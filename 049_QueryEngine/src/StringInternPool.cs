@@ -66,10 +66,7 @@ namespace QueryEngine {
 		private int HashForward(TextBuilder builder, int start, int length) {
 			int num = seed + length;
 			num += builder.B(start) ^ (num << 7);
-			// The loop bound compares an absolute index with a length, so with a nonzero start
-			// only part of the slice is hashed; equal content can still hash differently only
-			// through that, and Matches decides equality.
-			for (int k = start + 1; k < length; k++) {
+			for (int k = start + 1; k < start + length; k++) {
 				num += builder.B(k) ^ (num << 7);
 			}
 
