@@ -77,7 +77,7 @@ namespace QueryEngine {
 
 		public override int CompareTo2(TimeValue other) {
 			// Seconds compare first and nanos break ties, so 5 s 1 ns sorts after 5 s 0 ns.
-			if (other is ZonedTimeValue) {
+			if (other is DurationValue) {
 				int i = seconds;
 				int j = ((DurationValue) other).seconds;
 				int k;
