@@ -86,7 +86,7 @@ namespace QueryRewriting
 								result = this.EvaluateInt64(source, obj, obj2, this.op);
 								break;
 							case 14:
-								result = (byte)this.EvaluateInt64(source, obj, obj2, this.op);
+								result = (sbyte)this.EvaluateInt64(source, obj, obj2, this.op);
 								break;
 							case 15:
 								result = (float)this.EvaluateDouble(source, obj, obj2, this.op);
