@@ -68,7 +68,7 @@ namespace Compression
 				index = ResultBuffer.m(this.buffer, this.boundary, index, this.bufferEnd);
 				// In strict mode a match is skipped unless the byte after it is a dash, CR, LF,
 				// space or tab, and the search resumes after that match.
-				if (this.strictBoundary && index != -1 && this.buffer.Length > index + this.boundary.Length)
+				if (this.strictBoundary && index != -1 && this.bufferEnd > index + this.boundary.Length)
 				{
 					byte next = this.buffer[index + this.boundary.Length];
 					if (next != 45 && next != 13 && next != 10 && next != 32 && next != 9)
