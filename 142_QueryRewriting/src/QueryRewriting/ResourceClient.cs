@@ -1281,10 +1281,10 @@ namespace QueryRewriting {
           
           Hk(srcHeaders.L());
 
-          HV("application/json");
           // The commit body must list every part already uploaded, so those parts are fetched and
           // joined into md5 before the body is built.
           ListUploadedParts(md5);
+          HV("application/json");
 
           this.K();
           base.E.HT();
