@@ -1794,10 +1794,10 @@ internal class BoxResourceManager : JsonPathNode, IBatchWriter, IValueWriter, IB
 
 				Ef(headers.w());
 
-				Es("application/json");
 				// The digest buffer is reused here to collect the uploaded part list, which
 				// becomes the "parts" array of the commit body.
 				ListUploadedParts(digest);
+				Es("application/json");
 
 				ResetWriter();
 				base.writer.rM();
