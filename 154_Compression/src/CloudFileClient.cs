@@ -1229,10 +1229,10 @@ namespace Compression {
                         headers.G("If-Match: %s\r\n", new object[] { resource.P() });
                     }
                     tC(headers.e());
-                    tK("application/json");
                     // digest is overwritten with the parts list here, after the header has already
                     // been built from the hash.
                     ReadUploadedParts(digest);
+                    tK("application/json");
                     f();
                     base.S.di();
                     if (clientModifiedTime.a() > 0) {
