@@ -1092,10 +1092,10 @@ namespace dds240O
           Vt(headers.R());
 
           //set the message body
-          yI("application/json");
           // The digest buffer is reused here to hold the comma-joined list of uploaded parts,
           // which the commit body sends as the "parts" array.
           GetUploadedParts(digest);
+          yI("application/json");
 
           //json data
           a();
