@@ -1666,10 +1666,10 @@ namespace QueryRewriting
 						headers.m("If-Match: %s\r\n", new object[] { item.X() });
 					}
 					dnu(headers.b());
-					this.dnn("application/json");
 					// The digest buffer is reused here to collect the JSON of every uploaded part
 					// for the commit body.
 					CollectUploadedParts(digest);
+					this.dnn("application/json");
 					V();
 					fkl.Tb();
 					if (clientModifiedTime.S() > 0) {
