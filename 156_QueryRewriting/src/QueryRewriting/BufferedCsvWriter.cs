@@ -98,6 +98,8 @@ namespace QueryRewriting
 			catch (Exception ex)
 			{
 				error = ex;
+				currentRow = new ItemList<object>();
+				throw;
             }
         }
     }
