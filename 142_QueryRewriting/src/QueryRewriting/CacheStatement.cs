@@ -1273,9 +1273,8 @@ namespace QueryRewriting
                 // An existing filter runs first, then the trim and pattern filter, then the filter
                 // from the transfer if it has one.
                 idPattern = (idPattern != null) ? new ChainedResultFilter(idPattern, commont) : commont;
-                // This cast assumes the transfer is also Jl whenever trimming or a pattern
-                // applies.
-                if (((Jl)dxd).fM() != null)
+                // The transfer's own filter is added only when the transfer is a Jl.
+                if (dxd is Jl && ((Jl)dxd).fM() != null)
                 {
                     idPattern = new ChainedResultFilter(idPattern, ((Jl)dxd).fM());
                 }
