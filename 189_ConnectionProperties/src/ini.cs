@@ -742,7 +742,7 @@ namespace ConnectionProperties {
             } else {
                 sink = builder;
             }
-            if (((DatabaseMetaDataBase)transfer).GetEventSink() != null) {
+            if (transfer is DatabaseMetaDataBase && ((DatabaseMetaDataBase)transfer).GetEventSink() != null) {
                 sink = new CompositePipeline(sink, ((DatabaseMetaDataBase)transfer).GetEventSink());
             }
             return sink;
