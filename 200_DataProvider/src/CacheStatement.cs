@@ -725,7 +725,7 @@ namespace DataProvider
 				// The injected decorator runs first, then the mapper, then any internal column
 				// names.
 				decorator = (decorator == null) ? (IErrorReporter) mapper : new CompositeVisitor(decorator, mapper);
-				if ((planner as DataAccessBase).GetInternalColumnNames() != null) {
+				if (planner is DataAccessBase && (planner as DataAccessBase).GetInternalColumnNames() != null) {
 					decorator = new CompositeVisitor(decorator, (planner as DataAccessBase).GetInternalColumnNames());
 				} 
 			} 
