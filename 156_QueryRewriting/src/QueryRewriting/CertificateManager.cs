@@ -1255,7 +1255,7 @@ namespace QueryRewriting
 				throw new PgpException(702, "TPM functionality is not supported when UseInternalSecurityAPI=true");
 			}
 			// The password is masked in the log unless MaskSensitiveData is off.
-			LogInfo("Parsing the input certificate. (data: " + data + ", password: " + (GetMaskSensitiveData() ? "******" : password) + ", subject: " + subject + ")");
+			LogInfo("Parsing the input certificate. (password: " + (GetMaskSensitiveData() ? "******" : password) + ", subject: " + subject + ")");
 			ReportCertificateFile(StringHelper2.ParseData(data), "Input certificate");
 			CertificateKeyStore inputStore = new CertificateKeyStore();
 			try
@@ -1823,6 +1823,7 @@ namespace QueryRewriting
 				{
 					ThrowPendingError();
 					enumFlags = 0u;
+					size = array.Length - 1;
 					containerName = ReadNullTerminatedString(array);
 					NativeStoreHandle container = new NativeStoreHandle();
 					try
