@@ -1295,9 +1295,9 @@ internal sealed class CertificateManager : EmptyArrays, ICertificateLogger
 			throw new As4Exception(702, "TPM functionality is not supported when UseInternalSecurityAPI=true");
 		}
 
-		// The password is masked unless MaskSensitiveData is false, and the data argument is
-		// always logged in full.
-		this.LogInfo("Parsing the input certificate. (data: " + b + ", password: " + (this.GetMaskSensitiveData() ? "******" : y) + ", subject: " + z + ")");
+		// The password is masked unless MaskSensitiveData is false; the data argument is not
+		// logged.
+		this.LogInfo("Parsing the input certificate. (password: " + (this.GetMaskSensitiveData() ? "******" : y) + ", subject: " + z + ")");
 		this.LogCertificateContent(StringHelper.qI(b), "Input certificate");
 
 		CsrKeyStore inputStore = new CsrKeyStore();
@@ -1962,6 +1962,7 @@ internal sealed class CertificateManager : EmptyArrays, ICertificateLogger
 			{
 				this.Y();
 				enumFlags = 0;
+				bufferLength = nameBuffer.Length - 1;
 				containerName = ReadContainerName(nameBuffer);
 
 				KeyHandle containerHandle = new KeyHandle();
