@@ -604,6 +604,10 @@ namespace DataProvider {
                     while(end < length && bytes[end] != 10 && bytes[end] != 13 && bytes[end] != 0) {
                         end++;
                     }
+                    if(end < length && end == start) {
+                        start++;
+                        continue;
+                    }
                     if(end < length && end - start > 0) {
                         owner.ForwardData(StringHelper.SubArray(bytes,start,end - start),host,port);
                         if(bytes[end] == 13 && end + 1 < length && bytes[end + 1] == 10) {
