@@ -569,6 +569,9 @@ internal sealed class ScopeState : ICloneable {
       long v = m_lastPosition;
       return v;
    }
+   public void SetLastPosition(long v) {
+      m_lastPosition = v;
+   }
    /// <summary>
    /// Shallow copy, so the primary and secondary buffers stay shared.
    /// </summary>
