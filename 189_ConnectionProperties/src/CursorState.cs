@@ -66,6 +66,11 @@ namespace ConnectionProperties
 			return total;
 		}
 
+		public void SetTotal(long newTotal)
+		{
+			total = newTotal;
+		}
+
 		/// <summary>
 		/// Shallow copy: name and value builders are shared between source and clone.
 		/// </summary>
