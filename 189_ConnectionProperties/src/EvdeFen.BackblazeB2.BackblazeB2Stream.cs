@@ -1235,7 +1235,7 @@ namespace ConnectionProperties
 				}
 				if (HasJoinedName(path.w(), "/contentLength"))
 				{
-					part.SetAnchor(ParseLong());
+					part.SetTotal(ParseLong());
 				}
 				parts.Add(part);
 				if (report)
