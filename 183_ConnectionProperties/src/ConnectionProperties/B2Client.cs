@@ -873,7 +873,7 @@ namespace ConnectionProperties
 				PartInfo part = new PartInfo();
 				if (TrySelect(path.ToText(), "/uploadTimestamp"))
 				{
-					part.SetContentLength(GetJsonLong());
+					part.SetUploadTimestamp(GetJsonLong());
 				}
 				if (TrySelect(path.ToText(), "/contentMd5") && !IsJsonNull())
 				{
