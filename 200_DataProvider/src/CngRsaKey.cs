@@ -168,7 +168,7 @@ namespace DataProvider {
                 handle = IntPtr.Zero;
             }
 
-            if (!BCryptKeyNative.AcquireCertificatePrivateKey(key, 65537, IntPtr.Zero, ref keyHandle, ref keySpec, ref mustFreeKey)) {
+            if (!BCryptKeyNative.AcquireCertificatePrivateKey(key, 65536, IntPtr.Zero, ref keyHandle, ref keySpec, ref mustFreeKey)) {
                 throw new ArchiveException("Inner Error: Cannot acquire this non-exportable private key");
             }
             if (keySpec == -1) {
@@ -410,6 +410,9 @@ namespace DataProvider {
                 if (status != 0U) {
                     ThrowCryptographicException(status);
                 }
+            }
+            if (pcbResult < result.Length) {
+                Array.Resize(ref result, pcbResult);
             }
             return result;
         }
