@@ -110,7 +110,7 @@ namespace DataProvider {
 			// Acquires the certificate's private key without requiring export. A keySpec of -1
 			// means a native key handle came back directly, while 1 or 2 mean an older provider
 			// handle that still has to be translated.
-			bool check = BCryptKeyNative.U(certContext, 65537, IntPtr.Zero, ref acquiredHandle, ref keySpec, ref callerFree);
+			bool check = BCryptKeyNative.U(certContext, 65536, IntPtr.Zero, ref acquiredHandle, ref keySpec, ref callerFree);
 
 			if (!check) {
 				throw new ArchiveException("Inner Error: Cannot acquire this non-exportable private key");
