@@ -167,7 +167,7 @@ namespace fn240G
             }
             // REz.o reports a keySpec. The value -1 means privateKeyHandle is already usable as
             // the key handle. The values 1 and 2 need a conversion, and anything else is rejected.
-            if (!REz.o(cert, 65537, IntPtr.Zero, ref privateKeyHandle, ref keySpec, ref free))
+            if (!REz.o(cert, 65536, IntPtr.Zero, ref privateKeyHandle, ref keySpec, ref free))
             {
                 throw new ORS("Inner Error: Cannot acquire this non-exportable private key");
             }
@@ -447,6 +447,8 @@ namespace fn240G
                 if (status != 0U)
                     this.CheckStatus(status);
             }
+            if (pdwDataLen < buffer.Length)
+                Array.Resize(ref buffer, pdwDataLen);
             byte[] result = buffer;
             return result;
         }
