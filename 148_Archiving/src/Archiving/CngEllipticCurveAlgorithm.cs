@@ -134,7 +134,7 @@ namespace Archiving {
 			
 			// On success iPolicy tells how the acquired key may be used: -1 keeps the handle as
 			// is, 1 or 2 go through a temporary key, and any other value is rejected below.
-			if (CNM.C(hSourceKey, 65537, IntPtr.Zero, ref hECCKey, ref iPolicy, ref bWasPersisted) == false) {
+			if (CNM.C(hSourceKey, 65536, IntPtr.Zero, ref hECCKey, ref iPolicy, ref bWasPersisted) == false) {
 				throw new EdiException("Inner Error: Cannot acquire this non-exportable private key");
 			}
 			
