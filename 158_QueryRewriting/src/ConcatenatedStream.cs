@@ -34,9 +34,7 @@ namespace QueryRewriting {
                 offset += read;
                 length -= read;
             }
-            // When nothing at all was read this returns -1 rather than 0.
-            if (start == offset)
-                return -1;
+            // When nothing at all was read this returns 0.
             return (offset - start);
         }
 
