@@ -603,9 +603,8 @@ namespace QueryRewriting
                     count -= read;
                 }
             }
-            // When no byte was read because every stream is exhausted, -1 is returned, not 0.
-            // Callers must test for it.
-            return start == offset ? -1 : offset - start;
+            // When no byte was read because every stream is exhausted, 0 is returned.
+            return offset - start;
         }
 
         public override long Length
