@@ -979,7 +979,7 @@ namespace Archiving {
 
             string columnName = (object)clause is ColumnExpression ? clause.D() : clause.U();
             string label = clause.U();
-            if (columnName == null && label == null)
+            if (columnName == null && label == null && definition != null)
             {
                 columnName = definition.AliasName();
                 label = definition.DefaultExpression();
@@ -1031,6 +1031,10 @@ namespace Archiving {
 
                 object obj;
                 ColumnAccessor accessor = accessors[column];
+                if (accessor == null)
+                {
+                    return null;
+                }
                 try
                 {
                     obj = accessor.iY(cursor, bmo);
@@ -1148,7 +1152,13 @@ namespace Archiving {
             }
 
             // When the current reader runs out, further pages are fetched. A page that starts with
-            // a schema row belongs to the next result set, so it ends this one.
+            // a schema row belongs to the next result set, so it ends this one. Unread rows left on
+            // the current page likewise start the next result set.
+            if (page != null && index < page.GetLength())
+            {
+                return false;
+            }
+
             while (provider.Sp())
             {
                 ItemList2<IConfigSource> rows = provider.Sz();
