@@ -1270,12 +1270,12 @@ namespace fi240Q
                                     // outright, with no further check.
                                     skip = 16 == columnType || 23 == columnType || 9 == columnType || 13 == columnType;
                                     if (!skip) {
-                                        // When FOe.XG accepts the value, the branch breaks without
-                                        // raising an error.
+                                        // When FOe.XG flags the value (true), it is rejected for
+                                        // every column type here.
                                         skip = FOe.XG(value);
                                         if (!skip) {
-                                            // When FOe.XG rejects the value, types 17, 5 and 6
-                                            // still accept it; any other column type is rejected.
+                                            // When FOe.XG does not flag the value, types 17, 5 and 6
+                                            // accept it; any other column type is rejected.
                                             skip = 17 != columnType && 5 != columnType && !(6 == columnType);
                                             if (!skip) {
                                                 break;
