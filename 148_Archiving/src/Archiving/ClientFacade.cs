@@ -798,8 +798,7 @@ internal class ClientFacade : SessionListener2, ISecureClient, IDisposable
 		}
 	}
 	/// <summary>
-	/// Reads the session file description, while SetCipher writes the encryption algorithm. The two
-	/// are separate session calls, so a value set here is not certain to read back.
+	/// Reads the session encryption algorithm, which SetCipher writes.
 	/// </summary>
 	public virtual int GetCipher()
 	{
