@@ -72,7 +72,7 @@ namespace rno150J
             {
                 // The offset is local time minus UTC, e.g. UTC+9 gives 09:00:00 and UTC-5 gives
                 // -05:00:00.
-                System.TimeSpan offset = System.DateTime.Now - System.DateTime.UtcNow;
+                System.TimeSpan offset = System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow);
                 // The hh\:mm\:ss format prints the absolute value of the span, so the minus sign
                 // has to be added separately for zones west of UTC.
                 result = (offset < System.TimeSpan.Zero ? "-" : "") + string.Format("{0:hh\\:mm\\:ss}", offset);
