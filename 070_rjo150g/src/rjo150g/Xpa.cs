@@ -71,7 +71,7 @@ namespace rjo150g
             {
                 // The local UTC offset, for example +09:00 gives "09:00:00". The hh format drops
                 // the sign, so negative offsets print the same as positive ones.
-                TimeSpan diff = System.DateTime.Now - System.DateTime.UtcNow;
+                TimeSpan diff = System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow);
                 result = String.Format("{0:hh\\:mm\\:ss}", diff);
             }
             else if (fun.Equals(Version))
