@@ -780,7 +780,7 @@ namespace App.Session {
     }
     /// <summary>
     /// Forces blocking mode on the socket. If no receive is pending, the next completion wrote into
-    /// the main buffer at readIndex, so usingMainBuffer tells HandleReceived where to find those
+    /// the main buffer at writeIndex, so usingMainBuffer tells HandleReceived where to find those
     /// bytes.
     /// </summary>
     internal void BindHandler(DataStreamHandler streamHandler) {
@@ -881,7 +881,7 @@ namespace App.Session {
         if (received > 0) {
           if (this.handler != null) {
             if (this.usingMainBuffer) {
-              this.handler.Tw(this.buffer, this.readIndex, received);
+              this.handler.Tw(this.buffer, this.writeIndex, received);
               this.usingMainBuffer = false;
             } else {
               this.handler.Tw(this.handlerBuffer, 0, received);
@@ -936,7 +936,7 @@ namespace App.Session {
     /// already be closed.
     /// </summary>
     private void ShutdownSocket() {
-      this.dataAvailable = this.autoReceive = false;
+      this.dataAvailable = false;
       if (this.ActiveSocket != null) {
         while (this.connecting) {
           this.connectionHost.PX();
