@@ -886,7 +886,7 @@ namespace SapConnector
                             // before the handler was set. Otherwise they were received into
                             // overflowBuffer. Either way the handler consumes them, and none are
                             // committed directly.
-                            readHandler.W(receiveBuffer, readPos, count);
+                            readHandler.W(receiveBuffer, writePos, count);
                             needsCopy = false;
                         }
                         else
