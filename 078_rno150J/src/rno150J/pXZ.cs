@@ -140,7 +140,7 @@ namespace rno150J
 			Byte[] pending;
 			pending = sendBuffer.m();
 
-			P(pending, 0, pending.Length, true, true);
+			P(null, 0, 0, true, true);
 		}
 
 		public override void eq(Byte[] data, bool last)
@@ -195,7 +195,7 @@ namespace rno150J
 								// application error.
 								Log(1, 10000, "Packet parsing error", null, null);
 								SendError(16, pWK.WO);
-								break;
+								return;
 						}
 					}
 				}
@@ -518,6 +518,7 @@ namespace rno150J
 			if (!check)
 			{
 				SendError(16, pWK.WO);
+				return;
 			}
 
 			packetId = message.E.f;
@@ -824,6 +825,7 @@ namespace rno150J
 			catch (Exception ex)
 			{
 				Log(1, 10001, XTv.c(ex), null, null);
+				throw new pWR(16, XTv.c(ex));
 			}
 
 			int count;
