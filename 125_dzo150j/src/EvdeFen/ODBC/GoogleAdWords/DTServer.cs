@@ -159,7 +159,7 @@ namespace EvdeFen.ODBC.GoogleAdWords
         {
             mServer.TraceWrite(this.ThreadID());
             byte[] outsend = mOutMultBuffer.GetBytes();
-            OnData(outsend, 0, outsend.Length, true, true);
+            OnData(null, 0, 0, true, true);
         }
         
         /// <summary>
@@ -199,6 +199,7 @@ namespace EvdeFen.ODBC.GoogleAdWords
                         }
                         this.Trace(1, 10000, "Packet parsing error", null, null);
                         HandleError(16, ErrorDefines.ERR_PACKET_PARSE);
+                        return;
                     }
                 }
             }
@@ -473,6 +474,7 @@ namespace EvdeFen.ODBC.GoogleAdWords
             if (i_msg.mProState == null)
             {
                 HandleError(16, ErrorDefines.ERR_PACKET_PARSE);
+                return;
             }
             mPacketId = i_msg.mProState.mPacketId;
             mListenerProps.mRequest = new DTRequestInfo();
