@@ -12,6 +12,7 @@ namespace bs160y
 		private Jdg<string> watchedPaths = new Jdg<string>();
 		private Jdw<string, Jdg<string>> capturedValues = new Jdw<string, Jdg<string>>();
 		private string encoding = "utf-8";
+		private string matchedPath;
 
 		/// <summary>
 		/// This extends the current path, and capture begins when any watched path matches
@@ -34,6 +35,10 @@ namespace bs160y
 					if (Jxg.T(watchedPath, path))
 					{
 						this.J = true;
+						if (this.matchedPath == null)
+						{
+							this.matchedPath = path;
+						}
 						break;
 					}
 
@@ -57,7 +62,7 @@ namespace bs160y
 		public virtual void w(string uri, string localName, string qualifiedName, bool isEmpty)
 		{
 			localName = P(localName);
-			if (this.J)
+			if (this.J && chb.ToString() == this.matchedPath)
 			{
 				try
 				{
@@ -77,6 +82,7 @@ namespace bs160y
 				{
 					this.J = false;
 					this.H = new Jxx();
+					this.matchedPath = null;
 			
 				}
 			}
