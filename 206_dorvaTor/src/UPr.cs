@@ -27,6 +27,10 @@ namespace dorvaTor
                     if (!matched)
                     {
                         E = true;
+                        if (matchedPath == null)
+                        {
+                            matchedPath = currentPath;
+                        }
                         break;
                     }
                 }
@@ -51,7 +55,7 @@ namespace dorvaTor
             string currentPath;
             UBQ<string> list;
             int length;
-            bool skip = !E;
+            bool skip = !(E && p.ToString() == matchedPath);
             if (!skip)
             {
                 try
@@ -73,6 +77,7 @@ namespace dorvaTor
                 {
                     E = false;
                     L = new Ull();
+                    matchedPath = null;
                 }
             }
             // Removes "/" plus the local name from p, which undoes the append in P. This holds
@@ -157,6 +162,7 @@ namespace dorvaTor
         private UBQ<string> watchedPaths = new UBQ<string>();
         private UBS<string, UBQ<string>> values = new UBS<string, UBQ<string>>();
         private string encoding = "utf-8";
+        private string matchedPath;
         public UPr()
         {
         }
