@@ -630,6 +630,10 @@ namespace DataProvider
                 if (StringSlicer.I(path, currentPath))
                 {
                     isCapturing = true;
+                    if (matchedPath == null)
+                    {
+                        matchedPath = currentPath;
+                    }
                     break;
                 }
             }
@@ -638,7 +642,7 @@ namespace DataProvider
         public virtual void EndElement(string uri, string localName, string qName, bool isLeaf)
         {
             localName = StripPrefix(localName);
-            if (isCapturing)
+            if (isCapturing && pathBuffer.ToString() == matchedPath)
             {
                 try
                 {
@@ -662,6 +666,7 @@ namespace DataProvider
                     // next element.
                     isCapturing = false;
                     captureBuffer = new SqlBuilder();
+                    matchedPath = null;
                 }
             }
 
@@ -748,5 +753,6 @@ namespace DataProvider
         private ResultList<string> capturePaths = new ResultList<string>();
         private ConnectionProperties<string, ResultList<string>> capturedContent = new ConnectionProperties<string, ResultList<string>>();
         private string enc = "utf-8";
+        private string matchedPath;
     }
 }
