@@ -240,10 +240,9 @@ namespace dgp200P {
           list.Add("EQUALS_SELECT");
         }
 
-        // The name added here is "SQL_GB_COLLATE", and the check below looks for "COLLATE". The
-        // result therefore depends on how NJ.wP compares names.
+        // The name added here must match the "COLLATE" check below, which sets bit 4.
         if (settings.hr("groupbycollate")) {
-          list.Add("SQL_GB_COLLATE");
+          list.Add("COLLATE");
         }
       }
 
