@@ -258,7 +258,7 @@ namespace QueryEngine
 				}
 				if (connection.IsFeatureEnabled("groupbycollate"))
 				{
-					arrayList.Add("SQL_GB_COLLATE");
+					arrayList.Add("COLLATE");
 				}
 			}
 			string[] array = (string[])arrayList.ToArray(typeof(string));
