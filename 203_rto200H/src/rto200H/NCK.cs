@@ -219,9 +219,8 @@ namespace rto200H
 				// NO_RELATION sets both low bits (2|1 = 3), so it takes the place of EQUALS_SELECT
 				// rather than adding to it.
 				if (d.BW("groupbynorelation")) ch.Add("NO_RELATION"); else ch.Add("EQUALS_SELECT");
-				// The entry added is "SQL_GB_COLLATE", while the check below looks for "COLLATE";
-				// whether bit 4 is set depends on how oA.PS compares the two strings.
-				if (d.BW("groupbycollate")) ch.Add("SQL_GB_COLLATE");
+				// The entry added must match the "COLLATE" check below, which sets bit 4.
+				if (d.BW("groupbycollate")) ch.Add("COLLATE");
 			}
 			string[] list = (string[])ch.ToArray(typeof(String));
 
