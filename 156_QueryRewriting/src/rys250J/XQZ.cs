@@ -826,11 +826,11 @@ namespace rys250J
         /// <summary> Writes the preferred symmetric key algorithms to the buffer.</summary>
         public void c(hXc buffer)
         {
-            // For v3 the default is written, and then the lookup below writes it again because no
-            // subpacket will be found.
+            // For v3 only the default is written, as no subpacket will be found.
             if (d() == 3)
             {
                 buffer.V(Xih.G());
+                return;
             }
             XrP packet = (XrP)findSubPacket(11, true);
             if (packet == null)
@@ -850,6 +850,7 @@ namespace rys250J
             if (version == 3)
             {
                 buffer.V(Xih.c());
+                return;
             }
             Xrd packet = (Xrd)findSubPacket(21, true);
             if (packet == null)
@@ -868,6 +869,7 @@ namespace rys250J
             if (d() == 3)
             {
                 buffer.k(XBU.E, 4);
+                return;
             }
             XrV packet = (XrV)findSubPacket(22, true);
             if (packet == null)
@@ -929,13 +931,23 @@ namespace rys250J
         }
 
         /// <summary>
-        /// The unhashed area is searched first when it is allowed. A value there therefore takes
-        /// precedence over one in the hashed area, which is not covered by the signature.
+        /// The hashed area is searched first; the unhashed area, which is not covered by the
+        /// signature, only when it is allowed. A hashed value therefore takes precedence.
         /// </summary>
         private XBk findSubPacket(int type, bool searchUnhashed)
         {
             int i, count;
             eLF subPackets;
+            subPackets = T();
+
+            for (i = 0, count = subPackets.Count; i < count; i++)
+            {
+                XBk obj = ((XBk)subPackets[i]);
+                if (obj.N() == type)
+                {
+                    return obj;
+                }
+            }
             if (searchUnhashed)
             {
                 subPackets = this.c();
@@ -946,16 +958,6 @@ namespace rys250J
                     {
                         return obj;
                     }
-                }
-            }
-            subPackets = T();
-
-            for (i = 0, count = subPackets.Count; i < count; i++)
-            {
-                XBk obj = ((XBk)subPackets[i]);
-                if (obj.N() == type)
-                {
-                    return obj;
                 }
             }
             return null;
