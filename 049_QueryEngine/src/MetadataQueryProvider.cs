@@ -91,7 +91,7 @@ namespace QueryEngine
             DbConnection2 r = null;
             // When the flag is set, the result holds only the schema: column metadata and no rows.
             // This skips building rows.
-            if (ColumnFlagHelper.TestFlagTwo(e))
+            if (ColumnFlagHelper.TestFlagTwo(e) || j is null)
             {
                 ObjectResultSet m = new ObjectResultSet(this.connection, i, new TypedList<ColumnSpec2>());
                 m.Bind(k);
@@ -99,7 +99,6 @@ namespace QueryEngine
             }
             else
             {
-                // This branch reads the field without a null check, unlike the branch above.
                 SystemTableBase o = FindTable(j.GetSchemaName(), j.GetTableName(), j.GetColumnName(), this.options);
                 TypedList<ColumnSpec2> p = o.BuildRows(this, i, d);
                 ObjectResultSet q = new ObjectResultSet(this.connection, i, p);
