@@ -199,7 +199,7 @@ namespace dxo220r
                 }
             }
             TG result;
-            flag = fM.L(behavior);
+            flag = fM.L(behavior) || table == null;
             if (flag)
             {
                 DiG emptyReader = new DiG(this.connection, select, new DCO<XAX>());
@@ -208,8 +208,6 @@ namespace dxo220r
             }
             else
             {
-                // Unlike the schema-only path, this dereferences table without a null check, so a
-                // SELECT with no table reaches here only if CB returns one.
                 DSW systemTable = DSP.GetTable(table.h(), table.X(), table.i(), this.settings);
                 DCO<XAX> rows = systemTable.uq(this, select, parameters);
                 DiG reader = new DiG(this.connection, select, rows);
