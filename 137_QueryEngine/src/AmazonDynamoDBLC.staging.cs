@@ -114,15 +114,13 @@ namespace QueryEngine {
             DataReader reader;
             // When the behavior flags fail this check, a reader over an empty row list is returned
             // and no table rows are fetched. Metadata is still supplied.
-            if (!PageOps.M(behavior))
+            if (!PageOps.M(behavior) || tableInfo == null)
             {
                 RowListResultSet emptyResult = new RowListResultSet (dataConnection, statement, new ItemList<IDocumentNode> ());
                 emptyResult.Initialize (metadata);
                 reader = emptyResult;
                 return reader;
             }
-            // Unlike the metadata step above, this runs without a null check on tableInfo. It
-            // relies on the statement naming a table.
             SysTable table = FindOrCreateTable(tableInfo.I(), tableInfo.V(), tableInfo.A(), options);
             ItemList<IDocumentNode> rows = table.GetRows (this, statement, parameters);
             RowListResultSet result = new RowListResultSet (dataConnection, statement, rows);
