@@ -120,7 +120,7 @@ namespace DataProviderSettings
 
 			// When Gk.L accepts maxRows, an empty row list is returned with column information
 			// only, and no table rows are built.
-			if (Gk.L(maxRows))
+			if (Gk.L(maxRows) || tb == null)
 			{
 				SelectPlan res0 = new SelectPlan(this.connection, query, new RowList<IValueTree>());
 				res0.NV(specials);
@@ -128,8 +128,6 @@ namespace DataProviderSettings
 				return res0;
 			}
 
-			// Reached with tb possibly null when no table was named; the shown code does not guard
-			// this.
 			mtd = ConnectionMetadataProvider.FindSystemTable(tb.f(), tb.R(), tb.v());
 
 			res = mtd.BuildRows(this, query, parameters);
