@@ -660,6 +660,10 @@ public static PAf K(PQU[] paramInfos, PAx tableRef, bool columnsOnly, PWx model)
 		}//if (tableRef == null)
 			
 		
+		if (tableRef == null)
+		{
+			return null;
+		}
 		string sTableName = tableRef.m();
 
 		string sTableNameLeadName = sTableName.ToLower();
