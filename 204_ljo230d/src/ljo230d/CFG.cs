@@ -92,6 +92,9 @@ namespace ljo230d {
           source =  defaultTable;
         }
       }
+      if (source == null) {
+        return null;
+      }
       string tableName =  source.H();
       string key =  tableName.ToLower();
       skip = ! tableColumns.ContainsKey(key);
