@@ -118,7 +118,7 @@ namespace dxo220r
 			DPf tab;
 			if (column.tD() != null)
 			{
-				// Hu may return null for an unknown table, and tab.E() below then throws.
+				// Hu may return null for an unknown table; null is then returned below.
 				tab = schema.Hu(column.tD().T());
 			}   // column qualifier overrides table qualifier
 			else if (qualifier != null)
@@ -129,6 +129,10 @@ namespace dxo220r
 			{
 				// With no qualifier at all, columns resolve against the schema's own name.
 				tab = schemaName;
+			}
+			if (tab == null)
+			{
+				return null;
 			}
 			string tabName = tab.E();
 			string tabNameLower = tabName.ToLower();
