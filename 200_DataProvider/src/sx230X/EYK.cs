@@ -79,8 +79,7 @@ namespace sx230X
             ERR table;
             if (field.Tq() != null)
             {
-                // Throws if SN returns null for an unknown table, because table.i() is called
-                // without a check.
+                // SN returns null for an unknown table; null is then returned below.
                 table = tables.SN(field.Tq().E());
             }
             else if (contextTable != null)
@@ -90,6 +89,11 @@ namespace sx230X
             else
             {
                 table = defaultTable;
+            }
+
+            if (table == null)
+            {
+                return null;
             }
 
             string sName = table.i();
