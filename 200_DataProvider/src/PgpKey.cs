@@ -130,19 +130,25 @@ using System.Runtime.CompilerServices;
                 signingKey.WriteKeyId(keyId);
                 // Only signatures whose 8-byte issuer id matches the signing key are verified.
                 // Signatures from other issuers are skipped, not rejected.
-                if (keyId.r(this.primarySignature.GetIssuerKeyId(), 8) && !this.primarySignature.VerifyPacket(signingKey, (PacketBase) this.keyPacket))
+                bool matched = keyId.r(this.primarySignature.GetIssuerKeyId(), 8);
+                if (matched && !this.primarySignature.VerifyPacket(signingKey, (PacketBase) this.keyPacket))
                     throw new ArchiveException(119, "Subkey signature is not valid.");
                 int index = 0;
                 while (index < this.signatures.Count)
                 {
                     SignaturePacket signature = (SignaturePacket) this.signatures[index];
-                    if (keyId.r(signature.GetIssuerKeyId(), 8) && !signature.VerifyPacket(signingKey, (PacketBase) this.keyPacket))
+                    bool own = keyId.r(signature.GetIssuerKeyId(), 8);
+                    matched |= own;
+                    if (own && !signature.VerifyPacket(signingKey, (PacketBase) this.keyPacket))
                         throw new ArchiveException(119, "Subkey signature is not valid.");
                     checked { ++index; }
                 }
+                // With no matching issuer id the primary signature itself must verify with the key.
+                if (!matched && !this.primarySignature.VerifyPacket(signingKey, (PacketBase) this.keyPacket))
+                    throw new ArchiveException(119, "Subkey signature is not valid.");
 
-                // State 2 is set only after every matching signature passed, since any failure
-                // throws before this point.
+                // State 2 is set only after some signature verified and no matching one failed,
+                // since any failure throws before this point.
                 this.state = 2;
             }
         }
