@@ -148,6 +148,7 @@ namespace QueryRewriting
 					// Only signatures whose 8-byte issuer id equals this public key's id are
 					// checked; others are skipped silently rather than failing.
 					flag = !keyId.Matches(signature.GetIssuerKeyId(), 8);
+					bool matched = !flag;
 					if (!flag)
 					{
 						flag = signature.Verify(publicKey, keyPacket);
@@ -164,6 +165,7 @@ namespace QueryRewriting
 						flag = !keyId.Matches(subkey.GetIssuerKeyId(), 8);
 						if (!flag)
 						{
+							matched = true;
 							flag = subkey.Verify(publicKey, keyPacket);
 							if (!flag)
 							{
@@ -171,8 +173,12 @@ namespace QueryRewriting
 							}
 						}
 					}
-					// Reached even when no signature was issued by this key, so 2 means "no
-					// mismatch found", not "at least one verified".
+					// With no signature issued by this key, the binding signature itself must
+					// verify with it, so 2 means at least one signature verified.
+					if (!matched && !signature.Verify(publicKey, keyPacket))
+					{
+						throw new PgpException(119, "Subkey signature is not valid.");
+					}
 					state = 2;
 				}
 			}
