@@ -221,6 +221,7 @@ namespace QueryRewriting
 						TextBuffer keyId = new TextBuffer();
 						primaryKey.WriteKeyId(keyId);
 						check = keyId.E(primarySignature.mG(), 8);
+						bool matched = check;
 						if (check)
 						{
 							check = primarySignature.SV(primaryKey, keyPacket);
@@ -235,6 +236,7 @@ namespace QueryRewriting
 							check = keyId.E(signature.mG(), 8);
 							if (check)
 							{
+								matched = true;
 								check = signature.SV(primaryKey, keyPacket);
 								if (!check)
 								{
@@ -242,12 +244,16 @@ namespace QueryRewriting
 								}
 							}
 						}
+						// With no matching key ID the primary signature itself must verify.
+						if (!matched && !primarySignature.SV(primaryKey, keyPacket))
+						{
+							throw new As4Exception(119, "Subkey signature is not valid.");
+						}
 					}
 					else
 					{
 						// On the fingerprint path at least one matching signature must exist,
-						// otherwise the subkey counts as unbound; the key-ID path has no such
-						// requirement.
+						// otherwise the subkey counts as unbound.
 						bool found = false;
 						TextBuffer fingerprint = new TextBuffer();
 						primaryKey.WriteFingerprint(fingerprint);
