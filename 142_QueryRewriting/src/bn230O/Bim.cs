@@ -152,7 +152,8 @@ mtf masterKeyId = new mtf();
 masterKey.R(masterKeyId);
 // Only signatures whose 8-byte issuer key id equals the master key id are checked; signatures from
 // other issuers are skipped without error.
-if (masterKeyId.G(bindingSignature.A(), 8)) {
+bool matched = masterKeyId.G(bindingSignature.A(), 8);
+if (matched) {
 if (!bindingSignature.R(masterKey, keyPacket)) {
 throw new BCD(119, "Subkey signature is not valid!");
 }
@@ -160,10 +161,15 @@ throw new BCD(119, "Subkey signature is not valid!");
 for (int i = 0; i < signatures.Count; i++) {
 BrS signature = (BrS)signatures[i];
 if (masterKeyId.G(signature.A(), 8)) {
+matched = true;
 if (!signature.R(masterKey, keyPacket)) {
 throw new BCD(119, "Subkey signature is not valid!");
 }
 }
+}
+// With no matching issuer the binding signature itself must verify with the master key.
+if (!matched && !bindingSignature.R(masterKey, keyPacket)) {
+throw new BCD(119, "Subkey signature is not valid!");
 }
 // State becomes 2 only after every matching signature has passed; a failure throws and leaves the
 // state unchanged, so the next call checks again.
