@@ -152,17 +152,25 @@ namespace ConnectionProperties
 				primaryKey.WriteKeyId(builder);
 				// Only signatures whose 8-byte issuer id matches the primary key are checked;
 				// signatures from other issuers are passed over without error.
-				if (builder.e(keyPacket.S(), 8) && !keyPacket.k(primaryKey, key))
+				bool matched = builder.e(keyPacket.S(), 8);
+				if (matched && !keyPacket.k(primaryKey, key))
 				{
 					throw new EdiException(119, "Subkey signature is not valid.");
 				}
 				for (int i = 0; i < subkeyPackets.Count; i++)
 				{
 					KeyPacket packet = (KeyPacket)subkeyPackets[i];
-					if (builder.e(packet.S(), 8) && !packet.k(primaryKey, key))
+					bool own = builder.e(packet.S(), 8);
+					matched |= own;
+					if (own && !packet.k(primaryKey, key))
 					{
 						throw new EdiException(119, "Subkey signature is not valid.");
 					}
+				}
+				// With no matching issuer id the binding signature itself must verify.
+				if (!matched && !keyPacket.k(primaryKey, key))
+				{
+					throw new EdiException(119, "Subkey signature is not valid.");
 				}
 				// State becomes 2 only after every matching signature verified; a throw leaves the
 				// state unchanged so a retry checks again.
