@@ -111,15 +111,21 @@ namespace dgp230B {
           primaryKey.b(buffer);
           // Only signatures whose 8-byte issuer id matches the primary key are checked; others are
           // skipped without error.
-          if (buffer.X(bindingSignature.z(), 8))
+          bool matched = buffer.X(bindingSignature.z(), 8);
+          if (matched)
             if (!bindingSignature.m(primaryKey, (Ice)keyPacket))
               throw new Ibk(119, "Subkey signature is not valid!");
           for (int i = 0; i < signatures.Count; i++) {
             INH signature = (INH)signatures[i];
-            if (buffer.X(signature.z(), 8))
+            if (buffer.X(signature.z(), 8)) {
+              matched = true;
               if (!signature.m(primaryKey, (Ice)keyPacket))
                 throw new Ibk(119, "Subkey signature is not valid!");
+            }
           }
+          // With no matching issuer id the binding signature itself must verify.
+          if (!matched && !bindingSignature.m(primaryKey, (Ice)keyPacket))
+            throw new Ibk(119, "Subkey signature is not valid!");
           // Reached only when every matching signature verified, since a failure throws first and
           // leaves the state unchanged.
           state = 2;
