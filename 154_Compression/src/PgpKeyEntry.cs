@@ -228,6 +228,7 @@ namespace Compression
                     // verified, and others are passed over without error. A VerifyPacket result of
                     // false throws PgpException 119.
                     skip = !keyId.Matches(primarySignature.GetIssuerKeyId(), 8);
+                    bool matched = !skip;
                     if (!skip)
                     {
                         skip = primarySignature.VerifyPacket(primaryKey, (Packet)key);
@@ -244,6 +245,7 @@ namespace Compression
                         skip = !keyId.Matches(signature.GetIssuerKeyId(), 8);
                         if (!skip)
                         {
+                            matched = true;
                             skip = signature.VerifyPacket(primaryKey, (Packet)key);
                             if (!skip)
                             {
@@ -251,8 +253,12 @@ namespace Compression
                             }
                         }
                     }
-                    // Reached even when no signature named the primary key as issuer, so state 2
-                    // does not prove that a signature was verified.
+                    // With no signature naming the primary key as issuer, the primary signature
+                    // itself must verify, so state 2 proves that a signature was verified.
+                    if (!matched && !primarySignature.VerifyPacket(primaryKey, (Packet)key))
+                    {
+                        throw new PgpException(119, "Subkey signature is not valid.");
+                    }
                     state = 2;
                 }
             }
