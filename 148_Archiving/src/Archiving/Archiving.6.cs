@@ -432,9 +432,9 @@ namespace Archiving {
                     TextBuffer keyId = new TextBuffer();
                     primaryKey.U(keyId);
                     // Only signatures whose 8-byte issuer id matches the primary key are checked.
-                    // Signatures from other issuers are skipped and do not stop the state from
-                    // becoming 2.
-                    if (keyId.D(bindingSignature.IssuerKeyId(), 8)) {
+                    // When none matches, the binding signature itself must verify.
+                    bool matched = keyId.D(bindingSignature.IssuerKeyId(), 8);
+                    if (matched) {
                         if (!bindingSignature.VerifyPacketData(primaryKey, keyPacket)) {
                             throw new EdiException(119, "Subkey signature is not valid.");
                         }
@@ -444,10 +444,14 @@ namespace Archiving {
                         SignaturePacket packet = (SignaturePacket)signatures[i];
 
                         if (keyId.D(packet.IssuerKeyId(), 8)) {
+                            matched = true;
                             if (!packet.VerifyPacketData(primaryKey, keyPacket)) {
                                 throw new EdiException(119, "Subkey signature is not valid.");
                             }
                         }
+                    }
+                    if (!matched && !bindingSignature.VerifyPacketData(primaryKey, keyPacket)) {
+                        throw new EdiException(119, "Subkey signature is not valid.");
                     }
                     verificationState = 2;
                 }
