@@ -604,7 +604,7 @@ namespace QueryRewriting
 				}
 				// Version 6 signatures are matched by full fingerprint, and at least one match
 				// must exist or the subkey is rejected. Older versions match by the 8-byte issuer
-				// key id, and having no match at all is accepted.
+				// key id; with no match the binding signature itself must verify.
 				if (bindingSignature.GetVersion() == 6)
 				{
 					bool flag = false;
@@ -641,17 +641,24 @@ namespace QueryRewriting
 				{
 					TextBuilder2 keyId = new TextBuilder2();
 					publicKey.WriteKeyId(keyId);
-					if (keyId.S(bindingSignature.GetIssuerKeyId(), 8) && !bindingSignature.VerifyWithPacket(publicKey, key))
+					bool matched = keyId.S(bindingSignature.GetIssuerKeyId(), 8);
+					if (matched && !bindingSignature.VerifyWithPacket(publicKey, key))
 					{
 						throw new PgpException(119, "Subkey signature is not valid.");
 					}
 					for (int j = 0; j < signatures.Count; j++)
 					{
 						SignaturePacket packet = (SignaturePacket)signatures[j];
-						if (keyId.S(packet.GetIssuerKeyId(), 8) && !packet.VerifyWithPacket(publicKey, key))
+						bool own = keyId.S(packet.GetIssuerKeyId(), 8);
+						matched |= own;
+						if (own && !packet.VerifyWithPacket(publicKey, key))
 						{
 							throw new PgpException(119, "Subkey signature is not valid.");
 						}
+					}
+					if (!matched && !bindingSignature.VerifyWithPacket(publicKey, key))
+					{
+						throw new PgpException(119, "Subkey signature is not valid.");
 					}
 				}
 				state = 2;
