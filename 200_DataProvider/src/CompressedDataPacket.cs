@@ -38,6 +38,7 @@ namespace DataProvider
         {
             bool t;
 
+            this.CompletePacket();
             // The body is rebuilt only when the value actually changes.
             t = this.algorithm == a;
             if (!t)
@@ -57,6 +58,7 @@ namespace DataProvider
 
         public void SetRawData(byte[] a, int t)
         {
+            this.CompletePacket();
             this.data.SetBytes(a, t);
             this.BeginWrite();
         }
