@@ -39,6 +39,7 @@ namespace Compression
     /// </summary>
     public void SetAlgorithm(byte value)
     {
+      ParseIfPending();
       if (algorithm != value)
       {
         algorithm = value;
@@ -60,6 +61,7 @@ namespace Compression
 
     public void SetCompressedData(byte[] data, int length)
     {
+      ParseIfPending();
       compressedData.v(data, length);
       BeginBuffering();
     }
