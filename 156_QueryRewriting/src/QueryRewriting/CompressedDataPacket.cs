@@ -38,6 +38,7 @@ namespace QueryRewriting
 
         public void SetAlgorithm(byte value)
         {
+            ((Packet) this).Parse();
             if (algorithm != value)
             {
                 algorithm = value;
@@ -66,6 +67,7 @@ namespace QueryRewriting
 
         public void SetPayload(byte[] value, int length)
         {
+            ((Packet) this).Parse();
             payload.SetData(value, length);
             StartWriting();
         }
