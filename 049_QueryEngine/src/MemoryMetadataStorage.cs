@@ -678,6 +678,8 @@ namespace QueryEngine
             int position = this.lastKey.Length - 1;
             while (index >= 0)
             {
+                if (position < 0)
+                    return true;
                 char ch = this.lastKey[position];
                 if (ch == '\0')
                 {
@@ -705,6 +707,8 @@ namespace QueryEngine
                 index = schema.Length - 1;
                 while (index >= 0)
                 {
+                    if (position < 0)
+                        return true;
                     char ch = this.lastKey[position];
                     if (ch == '\0')
                     {
@@ -730,6 +734,8 @@ namespace QueryEngine
                     index = catalog.Length - 1;
                     while (index >= 0)
                     {
+                        if (position < 0)
+                            return true;
                         char ch = this.lastKey[position];
                         if (ch == '\0')
                         {
