@@ -697,12 +697,15 @@ namespace QueryEngine {
 		/// Walks table, then schema, then catalog backwards against lastKey from its end, skipping
 		/// '\0' separators and comparing against the upper-cased argument characters. Returns false
 		/// only when every supplied part matches and the walk ends at a separator or the key start.
-		/// A null table throws, and a table longer than the stored key can index below zero.
+		/// A null table throws; a table longer than the stored key counts as changed.
 		/// </summary>
 		private bool IsKeyChanged(string catalog, string schema, string table) {
 			int tablePos = table.Length - 1;
 			int catPos = this.lastKey.Length - 1;
 			while(tablePos >= 0) {
+				if (catPos < 0) {
+					return true;
+				}
 				char current = this.lastKey[catPos];
 				if (current == '\0') {
 					catPos--;
@@ -721,6 +724,9 @@ namespace QueryEngine {
 			} else {
 				int schemaPos = schema.Length - 1;
 				while(schemaPos >= 0) {
+					if (catPos < 0) {
+						return true;
+					}
 					char current = this.lastKey[catPos];
 					if (current == '\0') {
 						catPos--;
@@ -739,6 +745,9 @@ namespace QueryEngine {
 				} else {
 					int catalogPos = catalog.Length - 1;
 					while(catalogPos >= 0) {
+						if (catPos < 0) {
+							return true;
+						}
 						char current = this.lastKey[catPos];
 						if (current == '\0') {
 							catPos--;
