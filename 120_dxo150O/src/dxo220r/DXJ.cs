@@ -543,6 +543,9 @@ namespace dxo220r {
 			int nameIndex = table.Length - 1;
 			int keyIndex = lastTableKey.Length - 1;
 			while (nameIndex >= 0) {
+				if (keyIndex < 0) {
+					return true;
+				}
 				char current = lastTableKey[keyIndex];
 				if (current == '\u0000') {
 					keyIndex--;
@@ -562,6 +565,9 @@ namespace dxo220r {
 
 			nameIndex = schema.Length - 1;
 			while (nameIndex >= 0) {
+				if (keyIndex < 0) {
+					return true;
+				}
 				char current = lastTableKey[keyIndex];
 				if (current == '\u0000') {
 					keyIndex--;
@@ -581,6 +587,9 @@ namespace dxo220r {
 
 			nameIndex = catalog.Length - 1;
 			while (nameIndex >= 0) {
+				if (keyIndex < 0) {
+					return true;
+				}
 				char current = lastTableKey[keyIndex];
 				if (current == '\u0000') {
 					keyIndex--;
