@@ -693,11 +693,13 @@ namespace dxo220r {
     /// avoids building a new key for each column row of the same table.
     /// </summary>
     private bool differsFromLastTableKey(string catalog, string schema, string table) {
-      // keyPos is not checked against 0, so a name longer than the stored key would index below
-      // zero.
+      // A name longer than the stored key counts as a different table.
       int pos = table.Length - 1;
       int keyPos = lastTableKey.Length - 1;
       while (pos >= 0) {
+        if (keyPos < 0) {
+          return true;
+        }
         char ch = lastTableKey[keyPos];
         if (ch == '\0') {
           keyPos--;
@@ -719,6 +721,9 @@ namespace dxo220r {
 
       pos = schema.Length - 1;
       while (pos >= 0) {
+        if (keyPos < 0) {
+          return true;
+        }
         char ch = lastTableKey[keyPos];
         if (ch == '\0') {
           keyPos--;
@@ -740,6 +745,9 @@ namespace dxo220r {
 
       pos = catalog.Length - 1;
       while (pos >= 0) {
+        if (keyPos < 0) {
+          return true;
+        }
         char ch = lastTableKey[keyPos];
         if (ch == '\0') {
           keyPos--;
