@@ -963,6 +963,10 @@ namespace ruo230f
 			int position = lastTableKey.Length - 1;
 			while (index >= 0)
 			{
+				if (position < 0)
+				{
+					return true;
+				}
 				char current = lastTableKey[position];
 				if (current == 0)
 				{
@@ -988,6 +992,10 @@ namespace ruo230f
 				index = schema.Length - 1;
 				for (; index >= 0; )
 				{
+					if (position < 0)
+					{
+						return true;
+					}
 					char current = lastTableKey[position];
 					if (current == 0)
 					{
@@ -1013,6 +1021,10 @@ namespace ruo230f
 					index = catalog.Length - 1;
 					for (; index >= 0; )
 					{
+						if (position < 0)
+						{
+							return true;
+						}
 						char current = lastTableKey[position];
 						if (current == 0)
 						{
