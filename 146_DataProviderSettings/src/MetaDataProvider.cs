@@ -578,6 +578,10 @@ namespace DataProviderSettings
             int keyIndex = this.lastTableKey.Length - 1;
             while (nameIndex >= 0)
             {
+                if (keyIndex < 0)
+                {
+                    return true;
+                }
                 char c = this.lastTableKey[keyIndex];
                 if (c == '\0')
                 {
@@ -604,6 +608,10 @@ namespace DataProviderSettings
             nameIndex = schema.Length - 1;
             while (nameIndex >= 0)
             {
+                if (keyIndex < 0)
+                {
+                    return true;
+                }
                 char c = this.lastTableKey[keyIndex];
                 if (c == '\0')
                 {
@@ -630,6 +638,10 @@ namespace DataProviderSettings
             nameIndex = catalog.Length - 1;
             while (nameIndex >= 0)
             {
+                if (keyIndex < 0)
+                {
+                    return true;
+                }
                 char c = this.lastTableKey[keyIndex];
                 if (c == '\0')
                 {
