@@ -845,10 +845,11 @@ namespace dwo230R
       // upper case. This means the stored name must hold upper-case letters to match.
       var iter = table.Length - 1;
       var q = this.qualifiedName.Length - 1;
-      // There is no bounds check on q. The stored name must be at least as long as the parts being
-      // compared.
+      // A name longer than the stored one counts as a different table.
       while (iter >= 0)
       {
+        if (q < 0)
+          return true;
         char c = this.qualifiedName[q];
         if (c == '\0')
         {
@@ -873,6 +874,8 @@ namespace dwo230R
       iter = schema.Length - 1;
       while (iter >= 0)
       {
+        if (q < 0)
+          return true;
         char c = this.qualifiedName[q];
         if (c == '\0')
         {
@@ -897,6 +900,8 @@ namespace dwo230R
       iter = catalog.Length - 1;
       while (iter >= 0)
       {
+        if (q < 0)
+          return true;
         char c = this.qualifiedName[q];
         if (c == '\0')
         {
