@@ -733,6 +733,10 @@ namespace rxo220u
             int keyIndex = this.lastKey.Length - 1;
             while (index >= 0)
             {
+                if (keyIndex < 0)
+                {
+                    return true;
+                }
                 char current = this.lastKey[keyIndex];
                 if (current == '\0')
                 {
@@ -760,6 +764,10 @@ namespace rxo220u
                 index = schema.Length - 1;
                 while (index >= 0)
                 {
+                    if (keyIndex < 0)
+                    {
+                        return true;
+                    }
                     char current = this.lastKey[keyIndex];
                     if (current == '\0')
                     {
@@ -787,6 +795,10 @@ namespace rxo220u
                     index = catalog.Length - 1;
                     while (index >= 0)
                     {
+                        if (keyIndex < 0)
+                        {
+                            return true;
+                        }
                         char current = this.lastKey[keyIndex];
                         if (current == '\0')
                         {
