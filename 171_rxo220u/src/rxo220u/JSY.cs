@@ -491,6 +491,9 @@ namespace rxo220u {
             int nameIndex = table.Length - 1;
             int keyIndex = this.currentKey.Length - 1;
             while (nameIndex >= 0) {
+                if (keyIndex < 0) {
+                    return true;
+                }
                 char ch = this.currentKey[keyIndex];
                 if (ch == '\0') {
                     keyIndex--;
@@ -510,6 +513,9 @@ namespace rxo220u {
             }
             nameIndex = schema.Length - 1;
             while (nameIndex >= 0) {
+                if (keyIndex < 0) {
+                    return true;
+                }
                 char ch = this.currentKey[keyIndex];
                 if (ch == '\0') {
                     keyIndex--;
@@ -528,6 +534,9 @@ namespace rxo220u {
             }
             nameIndex = catalog.Length - 1;
             while (nameIndex >= 0) {
+                if (keyIndex < 0) {
+                    return true;
+                }
                 char ch = this.currentKey[keyIndex];
                 if (ch == '\0') {
                     keyIndex--;
