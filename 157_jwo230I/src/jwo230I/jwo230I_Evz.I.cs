@@ -605,6 +605,9 @@ int i = table.Length - 1;
 int keyIndex = this.currentTableKey.Length - 1;
 
 while(i >= 0){
+if(keyIndex < 0){
+return true;
+}
 char letter = this.currentTableKey[keyIndex];
 
 if(letter != '\0'){
@@ -630,6 +633,9 @@ return true;
 i = schema.Length - 1;
 
 while(i >= 0){
+if(keyIndex < 0){
+return true;
+}
 char letter = this.currentTableKey[keyIndex];
 
 if(letter != '\0'){
@@ -653,6 +659,9 @@ return true;
 i = catalog.Length - 1;
 
 while(i >= 0){
+if(keyIndex < 0){
+return true;
+}
 char letter = this.currentTableKey[keyIndex];
 
 if(letter != '\0'){
