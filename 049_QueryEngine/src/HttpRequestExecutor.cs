@@ -50,8 +50,8 @@ namespace QueryEngine
 		}
 		
 		/// <summary>
-		/// Client.Reset runs even when sending fails. A send error is reported first, then Failure
-		/// from body decoding is reported as well, so a listener may be told twice.
+		/// Client.Reset runs even when sending fails. A send error is reported and ends the call;
+		/// otherwise Failure from body decoding is reported.
 		/// </summary>
 		public void Execute(String cmd)
 		{
@@ -63,9 +63,9 @@ namespace QueryEngine
 				}
 				catch(System.Exception e)
 				{
-					// With no listener this throws, and the Failure report after finally is
-					// skipped.
+					// The Failure report after finally is skipped.
 					ReportResult(e);
+					return;
 				}
 			}
 			finally
