@@ -930,6 +930,7 @@ namespace SalesforceConnector
       }
       catch (System.Exception ex) {
         this.ReportError(ex);
+        return;
       }
       finally {
         this.request.O();
