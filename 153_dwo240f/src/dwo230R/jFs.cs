@@ -60,6 +60,7 @@ namespace dwo230R
 			catch (System.Exception ex)
 			{
 				HandleError(ex);
+				return;
 			}
 			finally
 			{
