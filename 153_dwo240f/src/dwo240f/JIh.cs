@@ -46,6 +46,7 @@ namespace dwo240f
 			catch (System.Exception error)
 			{
 				Finish(error);
+				return;
 			}
 			finally
 			{
