@@ -924,7 +924,7 @@ namespace alviNor {
 
     /// <summary>
     /// Any exception from sending is reported at once, and the connection is closed in every case.
-    /// A decode error stored during the body is then reported as well. With a response handler set,
+    /// Otherwise a decode error stored during the body is reported. With a response handler set,
     /// errors go to the handler. Without one, the first error is thrown.
     /// </summary>
     public virtual void L(string method) {
@@ -933,6 +933,7 @@ namespace alviNor {
       }
       catch (System.Exception ex) {
         Report(ex);
+        return;
       }
       finally {
         this.dvp.s();
