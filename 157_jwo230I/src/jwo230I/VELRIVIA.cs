@@ -47,6 +47,7 @@ namespace jwo230I {
 				}
 				catch (Exception ex) {
 					this.HandleError(ex);
+					return;
 				}
 			}
 			finally {
