@@ -54,6 +54,7 @@ namespace ixberia {
         n.i(method);
       } catch (Exception e) {
         HandleError(e);
+        return;
       } finally {
         n.p();
       }
