@@ -548,6 +548,7 @@ namespace fn230e {
                 }
                 catch (System.Exception ex) {
                     this.D(ex);
+                    return;
                 }
             }
             finally {
