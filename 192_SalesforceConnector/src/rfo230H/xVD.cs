@@ -39,6 +39,7 @@ internal class xVD : AV, AL, yM {
          d.Y(method);
       } catch (Exception ex) {
          ReportError(ex); 
+         return;
       } finally {
          d.G();
       }
