@@ -59,6 +59,7 @@ namespace zenrovik
 			catch (Exception ex)
 			{
 				this.ReportResult(ex);
+				return;
 			}
 			finally
 			{
