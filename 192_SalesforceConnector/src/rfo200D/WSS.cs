@@ -37,13 +37,15 @@ namespace rfo200D {
       this.L("PATCH");
     }
     public void L(string method) {
+      bool failed = false;
       try {
         this.ctq.J(method);
       }
       catch (Exception e) {
+        failed = true;
         this.HandleError(e);
       } finally {
-        this.HandleError(ctu);
+        if (!failed) this.HandleError(ctu);
         this.ctq.l();
       }
     }
