@@ -97,6 +97,7 @@ namespace dwo200f
     /// </summary>
     public void h(string method)
     {
+      bool failed = false;
       try
       {
         try
@@ -105,13 +106,14 @@ namespace dwo200f
         }
         catch (System.Exception error)
         {
+          failed = true;
           this.HandleError(error);
         }
       }
       finally
       {
-        // Runs after a normal finish as well, so a decode failure stored in O still surfaces.
-        this.HandleError(O);
+        // Runs after a normal finish, so a decode failure stored in O still surfaces.
+        if (!failed) this.HandleError(O);
         csu.w();
       }
     }
