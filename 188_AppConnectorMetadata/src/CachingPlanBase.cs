@@ -369,8 +369,8 @@ namespace App.Connector.Metadata
 					if (flag2)
 					{
 						bool found = false;
-						string name = current.O();
-						string label = current.O();
+						string name = current.s();
+						string label = current.Ka() ? current.O() : current.s();
 						for (int i = 0; i < table.b(); i++)
 						{
 							SourceColumn column = table.m(i);
