@@ -338,8 +338,8 @@ namespace QuickBooksAdapter
                     }
                     else
                     {
-                        string name = column.q();
-                        string label = column.q();
+                        string name = column.l();
+                        string label = column.eQ() ? column.q() : column.l();
                         bool found = false;
                         for (int i = 0; i < procedure.g(); i++)
                         {
