@@ -19,6 +19,9 @@ SqlQuery query = request.X();
 ExecutionRequest[] requests = null;
 if (query.O() == QueryKind.SELECT) {
 this.TableName = query.t().n().ToLower();
+this.pendingRequests.Clear();
+this.ColumnMap.Clear();
+this.FieldMap.Clear();
 this.ApplyFieldFilter((SqlQuery)query.IJ());
 this.RegisterColumns();
 this.AddKeyLookupRequests(request);
