@@ -31,6 +31,9 @@ namespace ceo200D
 				if (flag)
 				{
 					this.cxj = query.C().x().ToLower();
+					this.detailQueries.Clear();
+					this.u.Clear();
+					this.w.Clear();
 					this.ApplyColumnMappings((tKp)query.Xc());
 					this.jK();
 					this.BuildDetailQueries(source);
