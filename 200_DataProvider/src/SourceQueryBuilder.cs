@@ -35,6 +35,9 @@ namespace DataProvider {
 			NamedItem[] result = null;
 			if(statement.GetKind() == CommandKind.Select) {
 				CurrentKey = statement.GetNode().F().ToLower();
+				records.Clear();
+				Mappings.Clear();
+				Conditions.Clear();
 				CollectConditions((ParsedStatement)statement.Clone2());
 				Prepare();
 				BuildRecords(item);
