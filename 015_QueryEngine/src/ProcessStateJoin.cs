@@ -36,6 +36,9 @@ namespace QueryEngine
             if (command.GetKind() == ColumnKind.SELECT)
             {
                 this.FieldKey = command.GetTable().GetTableName().ToLower();
+                pendingRequests.Clear();
+                FieldMap.Clear();
+                ParameterMap.Clear();
 
                 // Parameters are collected from a clone so the original command is not changed.
                 CollectParameters((ColumnCheck)command.Clone());
