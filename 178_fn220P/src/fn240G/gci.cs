@@ -19,6 +19,9 @@ namespace fn240G {
         skip = !(query.w() == MiN.Select);
         if (!skip) {
           L = query.A().x().ToLower();
+          results.Clear();
+          V.Clear();
+          q.Clear();
           CollectCriteria((izc)query.PC());
           this.w();
           ExpandQueries(statement);
