@@ -30,6 +30,9 @@ namespace fn220P
 			if (statement.e() == Nee.SelectStatement)
 			{
 				t = statement.b().J().ToLower();
+				splitQueries.Clear();
+				k.Clear();
+				m.Clear();
 				ApplyCriteria((NSg)statement.pl());
 				kf();
 				AddSplitQueries(query);
