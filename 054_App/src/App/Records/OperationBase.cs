@@ -24,6 +24,9 @@ namespace App.Records {
             result = null;
             if (query.F() == ExpansionKind.Select) {
                 CurrentOperation = query.U().U().ToLower();
+                pendingQueries.Clear();
+                ColumnMap.Clear();
+                EntityMap.Clear();
 
                 ApplyEntityDefinitions(query.jw());
                 InitializeMappings();
