@@ -15,6 +15,9 @@ namespace fu220A {
 			WJE[] result = null;
 			if( (statement.w() == (WOp)1) ) {
 				U = statement.v().u().ToLower();
+				splitQueries.Clear();
+				Y.Clear();
+				djt.Clear();
 				this.CollectConditions((WLc)(statement.VN()));
 				this.mN();
 				SplitByKeys(query);
