@@ -454,6 +454,9 @@ namespace QueryRewriting
             if (parser.i() == ImportOption.Select)
             {
                 this.CurrentTable = parser.w().m().ToLower();
+                statements.Clear();
+                TableKeys.Clear();
+                Results.Clear();
                 CollectColumns((SqlParser)parser.Vt());
                 PrepareQuery();
                 ExpandStatement(request);
