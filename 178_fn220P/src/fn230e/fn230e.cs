@@ -299,6 +299,9 @@ namespace fn230e {
                 OVd[] splits = null;
                 if ((query.m() == HQE.Select)) {
                     this.U = query.U().H().ToLower();
+                    this.splitQueries.Clear();
+                    this.a.Clear();
+                    this.s.Clear();
                     this.CollectCriteria(((HyO)(query.ri())));
                     this.Qz();
                     this.SplitByValues(d);
