@@ -121,11 +121,19 @@ internal sealed class KeyColumnsSchema : SchemaRowsBase {
         }
         if ( includeForeignKeys ) {
             try {
-                // Only the ColumnName filter applies to key rows; foreign-key rows are not
-                // filtered by column name.
                 ForeignKeyRecord[] foreignKeys = connection.GetForeignKeys( catalog, schema, table, 1 );
                 for ( int index = 0;  foreignKeys != null && index < foreignKeys.Length;  ++index ) {
                     ForeignKeyRecord foreignKey = foreignKeys[ index ];
+                    if ( column.Pattern != null ) {
+                        if ( !StringHelper.MatchesLike( column.Pattern, foreignKey.GetColumnName() ) ) {
+                            continue;
+                        }
+                    }
+                    else if ( column.Value != null ) {
+                        if ( !StringHelper.EqualsIgnoreCase( column.Value, foreignKey.GetColumnName() ) ) {
+                            continue;
+                        }
+                    }
                     BatchRequest row = new BatchRequest( Columns.Length );
                     row.SetSize( Columns.Length );
                     row.SetValue( CatalogNameOrdinal, foreignKey.GetCatalogName() );
