@@ -131,11 +131,14 @@ namespace DataProvider
                 try
                 {
                     // Direction 1 is the same value ForeignKeysSchema uses for the import case.
-                    // The ColumnName filter is not applied to these rows.
                     ColumnDescriptor3[] foreignKeys = context.GetIndexes(catalog, schema, tableName, 1);
                     for (int index = 0; foreignKeys != null && index < foreignKeys.Length; index++)
                     {
                         ColumnDescriptor3 foreignKey = foreignKeys[index];
+                        if (columnPattern.Pattern != null ? !StringUtil.MatchesPattern(columnPattern.Pattern, foreignKey.GetPrecision()) : (columnPattern.Escaped != null && !StringUtil.EqualsIgnoreCase(columnPattern.Escaped, foreignKey.GetPrecision())))
+                        {
+                            continue;
+                        }
                         TypeMappingList values = new TypeMappingList(columns.Length);
                         values.EnsureSize(columns.Length);
                         values.SetValue(CatalogColumn, foreignKey.GetDefaultValue());
