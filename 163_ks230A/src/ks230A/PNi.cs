@@ -33,8 +33,8 @@ using System.Data.Common;
             {
                 byq = PtX.W(q, dbCommand);
                 byp = byq.y();
+                keyword = q.n();
             }
-            keyword = q.n();
             if (keyword.H("WITH"))
             {
                 // The token after WITH is skipped before the first option.
