@@ -25,8 +25,8 @@ internal class LoadFolderStatement : EnZ {
     if (next.V("INTO")) {
         epi = Emw.D(tokens,context);
         eph = epi.x();
+        next = tokens.B();
     }
-    next = tokens.B();
     if (next.V("WITH")) {
         tokens.B();
 		ParseOptions(options,tokens);
