@@ -36,8 +36,8 @@ namespace QueryEngine
 			{
 				this.table = NodeParser.ParseTargetTable(reader, dialect);
 				this.schema = this.table.GetColumnName();
+				token = reader.ReadToken();
 			}
-			token = reader.ReadToken();
 			if (token.TextEquals("WITH"))
 			{
 				// The token after WITH is skipped before the options.
