@@ -28,8 +28,8 @@ namespace dpp230u
       {
         byu = Gsm.tO(u, s);
         byt = byu.F();
+        token = u.l();
       }
-      token = u.l();
       bool flag2 = token.n("WITH");
       if (flag2)
       {
