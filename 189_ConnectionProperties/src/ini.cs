@@ -643,6 +643,7 @@ namespace ConnectionProperties {
         private void DeleteTempFile(string path) {
             if (!StringUtil2.IsNullOrEmpty(path)) {
                 CacheFileStore.Delete(path);
+                Options.TempFile = null;
             }
         }
         /// <summary>
