@@ -1073,6 +1073,7 @@ namespace QueryEngine
             if (!flag)
             {
                 QueryStatProvider.W(b);
+                Options.evg = null;
             }
         }
 
