@@ -955,6 +955,7 @@ namespace QueryEngine
             if (!StringUtil.yv(cacheKey))
             {
                 EntryRegistry.Remove(cacheKey);
+                Options.fjn = null;
             }
         }
 
