@@ -897,6 +897,7 @@ namespace Archiving {
 			bool cT = StringUtil.IsBlank(a);
 			if (!cT) {
 				TempContextRegistry.Remove(a);
+				Options.TempContext = null;
 			}
 			
 		} 
