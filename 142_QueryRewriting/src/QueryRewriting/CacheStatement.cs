@@ -1124,6 +1124,7 @@ namespace QueryRewriting
             }
 
             TempStorage.m(name);
+            this.Settings.S = null;
         }
 
         private IBulkTransfer GetBulkTransfer()
