@@ -129,6 +129,7 @@ namespace QueryEngine
 					if (!o)
 					{
 						EntryRegistry.RemoveEntry(h);
+						cacheKey = null;
 					}
 				}
 			}
@@ -149,6 +150,7 @@ namespace QueryEngine
 						if (!o)
 						{
 							EntryRegistry.RemoveEntry(h);
+							cacheKey = null;
 						}
 					}
 				}
