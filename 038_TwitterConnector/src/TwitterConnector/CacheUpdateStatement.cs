@@ -74,6 +74,7 @@ protected internal override DataReaderResult CreateResult()
                     if (flag3)
                     {
                         EntryRegistry.RemoveEntry(text);
+                        this.tableName = null;
                     }
                 }
             }
@@ -98,6 +99,7 @@ protected internal override DataReaderResult CreateResult()
                     if (flag4)
                     {
                         EntryRegistry.RemoveEntry(text);
+                        this.tableName = null;
                     }
                 }
             }
