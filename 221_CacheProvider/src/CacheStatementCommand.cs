@@ -54,6 +54,7 @@ namespace CacheProvider {
             // registered.
             if (!StringUtil.pb(reservedName)) {
               CacheStorage.u(reservedName);
+              this.tableName = null;
             }
           }
         }
@@ -71,6 +72,7 @@ namespace CacheProvider {
       finally {
         if (!StringUtil.pb(reserved)) {
           CacheStorage.u(reserved);
+          this.tableName = null;
         }
       }
       return result;
