@@ -227,6 +227,7 @@ namespace GoogleDrive.Metadata
                 // hides the original exception or the result.
                 if (tempTable != null)
                 {
+                    lock (this.s.hO())
                     try
                     {
                         SqlCommandHelper.DropTable(this.s, tempTable);
