@@ -191,6 +191,7 @@ namespace rvp220H
 				//drop temporary table
 				if (tableNameWithTempName != null)
 				{
+					lock (G.MP())
 					try
 					{
 						Svh.S((ShY)G, tableNameWithTempName);
