@@ -311,6 +311,7 @@ namespace QueryRewriting
                 // from the main body.
                 if (tempTable != null)
                 {
+                    lock (this.Context.s())
                     try
                     {
                         try
