@@ -304,6 +304,7 @@ namespace belmelia
                 // turns a success into a failure.
                 if (stagingTable != null)
                 {
+                    lock (h.M())
                     try
                     {
                         // The staging table is dropped in its own transaction, independent of the
