@@ -290,6 +290,7 @@ namespace DataProvider
 				k4 = c != null;
 				if (k4)
 				{
+					lock (Connection.GetSyncRoot())
 					try
 					{
 						bool b5;
