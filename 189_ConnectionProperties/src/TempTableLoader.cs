@@ -280,6 +280,7 @@ namespace ConnectionProperties
 				if (temp_TableName != null)
 				{
 					// delete the temporary table
+					lock (Session.u())
 					try
 					{
 						try
