@@ -60,7 +60,7 @@ namespace DataProvider
 
         public bool IsNullAt(int ordinal)
         {
-            bool result = inner.IsNullAt(ordinal);
+            bool result = ordinal < inner.GetColumns().Length ? inner.IsNullAt(ordinal) : GetValueAt(ordinal, GetColumns()[ordinal].GetPort()) == null;
             return result;
         }
 
@@ -154,7 +154,7 @@ namespace DataProvider
                     ordinalMap[endOrdinal] = next + 2;
                     columns = result;
                 }
-                else if (!useSourceStart)
+                else
                 {
                     ExtendedSettings operation = new ExtendedSettings(
                         next, "", "", "", "", "_cdatasync_operation", "_cdatasync_operation", 16, 0, 100, 0, 0,
@@ -247,6 +247,14 @@ namespace DataProvider
                 else if (ordinal == endOrdinal)
                 {
                     value = null;
+                }
+                else if (ordinal == operationOrdinal)
+                {
+                    value = "I";
+                }
+                else if (ordinal == versionOrdinal)
+                {
+                    value = label;
                 }
                 else
                 {
