@@ -33,7 +33,7 @@ namespace DataProvider
 
         public bool IsNullAt(int index)
         {
-            return inner.IsNullAt(index);
+            return index == GetColumns().Length - 1 ? false : inner.IsNullAt(index);
         }
 
         public void Close()
