@@ -958,7 +958,7 @@ namespace DataProvider
                                     result = (byte)this.ComputeUnsigned(context, leftValue, rightValue, this.operatorKind);
                                     break;
                                 case 14:
-                                    result = (byte)this.ComputeLong(context, leftValue, rightValue, this.operatorKind);
+                                    result = (sbyte)this.ComputeLong(context, leftValue, rightValue, this.operatorKind);
                                     break;
                                 case 8:
                                     result = this.ComputeDouble(context, leftValue, rightValue, this.operatorKind);
