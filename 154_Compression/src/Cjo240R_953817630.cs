@@ -896,10 +896,8 @@ namespace Compression
                 return (short)EvaluateSigned(context, leftValue, rightValue, arithmeticOperator);
             case 2:
                 return (byte)EvaluateUnsigned(context, leftValue, rightValue, arithmeticOperator);
-            // Type 14 uses the signed path but stores its result as a byte, so a negative result
-            // such as -1 wraps to 255.
             case 14:
-                return (byte)EvaluateSigned(context, leftValue, rightValue, arithmeticOperator);
+                return (sbyte)EvaluateSigned(context, leftValue, rightValue, arithmeticOperator);
             case 8:
                 return EvaluateDouble(context, leftValue, rightValue, arithmeticOperator);
             case 15:
