@@ -2003,10 +2003,10 @@ namespace QueryRewriting {
 						}
 						TextBuffer parts = new TextBuffer();
 						this.VKa(headers.L());
-						this.VKJ("application/json");
 						// The commit body has to list every part the server acknowledged, so the
 						// parts list is read back from the server rather than tracked here.
 						this.ListUploadedParts(parts);
+						this.VKJ("application/json");
 						base.j();
 						this.esd.mB();
 						if ((this.clientModifiedTime.q() > 0)) {
