@@ -417,6 +417,8 @@ namespace QueryRewriting
 			catch (Exception ex)
 			{
 				this.lastError = ex;
+				this.currentRow = new ItemList<object>();
+				throw;
 			}
 		}
 
