@@ -80,7 +80,9 @@ internal class ConstantFilterRewriter : SubqueryColumnRewriter {
                     bool plain = !query.IsMaterialized() && preserved == null && (query.fo() == null || query.fo().V() == 0) && (query.lh() == null || query.lh().V() == 0) && (query.GetForeignKey() == null && query.H() == null) && HasNoAggregates(query.GetColumns());
                     if (plain) {
                         query = new SelectBuilder(query, true, (SelectBuilder.SelectMode)2);
-                        context.RN(query.GetTable(), (Expression)limit.Clone());
+                        if (limit != null) {
+                            context.RN(query.GetTable(), (Expression)limit.Clone());
+                        }
                     }
                 }
             }
