@@ -358,8 +358,8 @@ namespace QueryRewriting
                 if (binding is BindingInfo && ((BindingInfo)binding).IsSliced())
                 {
                     // Only a plain projection of a sliced table (no DISTINCT, OFFSET, GROUP BY,
-                    // ORDER BY, filters or aggregates) gets the limit bound to the source as well.
-                    // limit.Clone() assumes a limit exists here.
+                    // ORDER BY, filters or aggregates) gets the limit bound to the source as well,
+                    // when a limit exists.
                     bool simple = !inner.IsDistinct() && offset == null
                         && (inner.GetGroupBy() == null || inner.GetGroupBy().GetCount() == 0)
                         && (inner.GetOrderBy() == null || inner.GetOrderBy().GetCount() == 0)
@@ -368,7 +368,10 @@ namespace QueryRewriting
                     if (simple)
                     {
                         inner = new DerivedQueryBuilder(inner, true, DerivedQueryBuilder.OutputFlags.Aggregated);
-                        opt_ctx.BindResolved(inner.GetSourceQuery(), (Expression)limit.Clone());
+                        if (limit != null)
+                        {
+                            opt_ctx.BindResolved(inner.GetSourceQuery(), (Expression)limit.Clone());
+                        }
                     }
                 }
             }
