@@ -67,7 +67,9 @@ namespace dpp230u {
                 // and registers the limit with the context for the source.
                 if (info is dXK && ((dXK)info).U() && !clone.oI() && clause == null && (clone.Po() == null || clone.Po().B() == 0) && (clone.PG() == null || clone.PG().B() == 0) && clone.oa() == null && clone.X() == null && HasNoAggregate(clone.oS())) {
                     clone = new dXI(clone, true, (dXI.fI)2);
-                    context.Lv(clone.oM(), (GOF)limit.oN());
+                    if (limit != null) {
+                        context.Lv(clone.oM(), (GOF)limit.oN());
+                    }
                 }
             }
             string alias = dTU.X("mq1234567890");
