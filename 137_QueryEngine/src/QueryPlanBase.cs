@@ -283,7 +283,10 @@ namespace QueryEngine
                         if (isSimple) 
                         {
                             select = new ScopedNode(select, true, true);
-                            command.Attach(select.fu(), (Expr)outerClause.fq());
+                            if (outerClause != null)
+                            {
+                                command.Attach(select.fu(), (Expr)outerClause.fq());
+                            }
                         }
                     }
                 }
