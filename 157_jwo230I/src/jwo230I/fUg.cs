@@ -81,7 +81,9 @@ namespace jwo230I {
 					simpleQuery = !schemaPlusTableEND.cN() && nasP == null && (schemaPlusTableEND.ss() == null || schemaPlusTableEND.ss().f() == 0) && (schemaPlusTableEND.sv() == null || schemaPlusTableEND.sv().f() == 0) && (schemaPlusTableEND.cw() == null && schemaPlusTableEND.H() == null) && HasNoMarkedNames(schemaPlusTableEND.cT());
 					if (simpleQuery) {
 						schemaPlusTableEND = new fNg(schemaPlusTableEND, true, (fNg.xN) 2);
-						rewriter.Pm(schemaPlusTableEND.cj(), (ERU) selector.cK());
+						if (selector != null) {
+							rewriter.Pm(schemaPlusTableEND.cj(), (ERU) selector.cK());
+						}
 					}
 				}
 			}
