@@ -123,7 +123,7 @@ namespace QueryEngine {
 			}
 			// KeySpec -1 means the handle is already a CNG key and is used directly; 1 and 2 are
 			// legacy key specs that get converted.
-			bool acquired = KeyHandleHelper.C (handle, 65537, IntPtr.Zero, ref acquiredHandle, ref keySpec, ref callerFree);
+			bool acquired = KeyHandleHelper.C (handle, 65536, IntPtr.Zero, ref acquiredHandle, ref keySpec, ref callerFree);
 			if (!acquired) {
 				throw new CertificateException ("Inner Error: Cannot acquire this non-exportable privite key");
 			}
@@ -367,6 +367,9 @@ namespace QueryEngine {
 				if (status != 0) {
 					CheckStatus (status);
 				}
+			}
+			if (length < result.Length) {
+				Array.Resize (ref result, length);
 			}
 			return result;
 		}
