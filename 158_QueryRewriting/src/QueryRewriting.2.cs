@@ -777,6 +777,7 @@ namespace QueryRewriting
 				if (b == this.quoteChar)
 				{
 					this.AppendChar(b);
+					this.trimmedLength = this.buffer.Y();
 					this.SetState(5);
 				}
 				else
@@ -860,10 +861,16 @@ namespace QueryRewriting
 					this.previousChar = '\0';
 					this.ProcessChar(b);
 				}
-				// Mismatch inside a multi-character row delimiter: the prefix is replayed as data
-				// with both delimiters suppressed for its first character, and any comment state
-				// is dropped.
-				if (this.rowDelimiter[this.rowDelimiterIndex] != b)
+				// Mismatch inside a multi-character row delimiter: in a comment the comment goes on;
+				// otherwise the prefix is replayed as data with both delimiters suppressed for its
+				// first character.
+				if (this.inComment && this.rowDelimiter[this.rowDelimiterIndex] != b)
+				{
+					this.rowDelimiterIndex = 0;
+					this.SetState(7);
+					this.ProcessChar(b);
+				}
+				else if (this.rowDelimiter[this.rowDelimiterIndex] != b)
 				{
 					int matched = this.rowDelimiterIndex;
 					this.rowDelimiterIndex = 0;
