@@ -728,9 +728,13 @@ if (rowDelimiterIndex == rowDelimiter.Length) {
 this.EndLine(c);
 lastChar='\0';
 }
+} else if (inComment) {
+rowDelimiterIndex=0;
+this.SetState(7);
+this.ProcessChar(c);
 } else {
 // The row delimiter broke off partway. Its matched prefix is replayed as field text with both
-// delimiter matches suppressed. This also ends comment mode, since the line did not actually end.
+// delimiter matches suppressed.
 d=rowDelimiterIndex;
 rowDelimiterIndex=0;
 skipRowDelimiter=true;
