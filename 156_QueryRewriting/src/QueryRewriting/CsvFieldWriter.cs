@@ -358,6 +358,7 @@ namespace QueryRewriting
 					{
 						// A doubled quote inside quotes stands for one literal quote.
 						AppendChar(ch);
+						trimmedLength = buffer.D();
 						SetState(5);
 					}
 					else
@@ -453,10 +454,15 @@ namespace QueryRewriting
 								lastChar = '\0';
 							}
 						}
+						else if (inComment)
+						{
+							rowDelimiterIndex = 0;
+							SetState(7);
+							Process(ch);
+						}
 						else
 						{
-							// Partial row delimiter match failed: replay its prefix as field text
-							// and leave any comment state.
+							// Partial row delimiter match failed: replay its prefix as field text.
 							int length2 = rowDelimiterIndex;
 							rowDelimiterIndex = 0;
 							skipRowDelimiter = true;
