@@ -499,10 +499,16 @@ namespace QueryEngine
 								previousChar = '\0';
 							}
 						}
+						else if (inComment)
+						{
+							rowDelimIndex = 0;
+							SetState(7);
+							Process(b);
+						}
 						else
 						{
 							// On a mismatch the matched part of the row delimiter becomes field
-							// text, and the comment flag is cleared.
+							// text.
 							int f = rowDelimIndex;
 							rowDelimIndex = 0;
 							this.replayingRow = true;
