@@ -631,7 +631,7 @@ namespace QueryRewriting {
                 TextBuilder keyColumns = new TextBuilder();
                 // The first row's DELETEBY value names the key columns. For example, "a,b" gives
                 // "SELECT [a], [b] FROM [table]".
-                if (rows.lK() > 0){
+                if (rows != null && rows.lK() > 0){
                     string deleteBy = rows.RX(0).Hg("DELETEBY");
                     if (!StringUtil.uu(deleteBy)){
                         string[] keys = StringUtil.aB(deleteBy, true, ',');
