@@ -576,8 +576,8 @@ namespace DataProviderSettings
 					keyColumnsOnly = true;
 					columnMap = connection.GetMetadataMap(statement.GetStatement());
 					StringBuffer deleteBy = new StringBuffer();
-					// Assumes rows is not null at this point.
-					if (rows.GetCount() > 0)
+					// rows is null when the reader returned parts; then no DELETEBY columns are read.
+					if (rows != null && rows.GetCount() > 0)
 					{
 						string text = rows.Get(0).GetString("DELETEBY");
 						if (!KeywordHelper.IsNullOrEmpty(text))
