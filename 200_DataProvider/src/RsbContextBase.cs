@@ -881,7 +881,7 @@ namespace DataProvider
 									columnMappings = this.activeConnection.GetColumnMappings (statement.GetNode());
 									SqlBuilder columnList = new SqlBuilder ();
 									{
-										bool first2 = rows.Length() > 0;
+										bool first2 = rows != null && rows.Length() > 0;
 										if ( first2 ) {
 											string deleteBy = rows.GetAt(0).GetAttribute("DELETEBY");
 											{
