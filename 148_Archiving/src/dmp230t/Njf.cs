@@ -1260,8 +1260,10 @@ namespace dmp230t
 			{
 				if (dvp != null)
 				{
-					Exception ex = dvp.fh();
-					dvp.T();
+					Njd failed = dvp;
+					dvp = null;
+					Exception ex = failed.fh();
+					failed.T();
 					if (ex != null)
 					{
 						throw ex;
