@@ -1243,9 +1243,10 @@ namespace dmp220p {
 				// exception.
 				Exception ex = D.v();
 				// The connection is closed before rethrowing so a failed open leaves no socket
-				// behind, but D keeps its reference, so a later le() call reports "already open".
+				// behind, and D is cleared, so a later le() call can open again.
 				if (D != null) {
 					D.P();
+					D = null;
 				}
 				if (ex != null) {
 					throw ex;
