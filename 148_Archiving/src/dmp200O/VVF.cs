@@ -1201,6 +1201,7 @@ namespace dmp200O
 				if (flag)
 				{
 					this.cnn.T();
+					this.cnn = null;
 				}
 				flag = (ex2 != null);
 				if (flag)
