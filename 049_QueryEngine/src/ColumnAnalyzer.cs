@@ -86,6 +86,13 @@ namespace QueryEngine
 				{
 					ColumnAnalyzer.TableMatchList tableList2 = this.GetTables();
 					QueryField table = tableList2.ToTypedArray(owner.GetAlias());
+					if (table == null)
+					{
+						throw ErrorFactory.q("StatementAnalyze", "Unable to find the table {0}.", new object[]
+						{
+							owner.GetAlias()
+						});
+					}
 					ColumnAnalyzer.ColumnMatchList matches2 = this.GetColumns(table, true);
 					Cursor2<ColumnMetadata> cursor2 = matches2.CreateEnumerator();
 					try
@@ -107,7 +114,7 @@ namespace QueryEngine
 			else if (column is ResultColumn)
 			{
 				QueryField table = this.FindTable((column.bN() == null) ? null : column.bN().GetAlias());
-				ColumnAnalyzer.ColumnMatchList matches = this.GetColumns(table, false);
+				ColumnAnalyzer.ColumnMatchList matches = (table == null) ? new ColumnAnalyzer.ColumnMatchList(this.matchFlags) : this.GetColumns(table, false);
 				ColumnMetadata metadata = matches.ToTypedArray(column.h());
 				if (metadata == null)
 				{
@@ -117,7 +124,7 @@ namespace QueryEngine
 					SinkException error = ErrorFactory.q("COLUMN_NOT_FOUND", "Unable to find the column '{0}' in the table '{1}'.", new object[]
 					{
 						column.h(),
-						table.GetQualifiedName()
+						(table != null) ? (object)table.GetQualifiedName() : ((column.bN() == null) ? null : column.bN().GetAlias())
 					});
 					sink.HandleColumnError(this.GetResolver(), table, column, error, handled);
 					if (!handled[0])
@@ -141,6 +148,7 @@ namespace QueryEngine
 			{
 				SubqueryClause subquery = (SubqueryClause)((FromItem)column).GetValueSource();
 				ColumnAnalyzer analyzer = this.CloneAnalyzer();
+				analyzer.parent = this;
 				analyzer.statement = subquery.GetInnerExpression();
 				TypedList<ExtendedDescriptor> descriptors = analyzer.GetResolver().CollectColumns();
 				ColumnMetadata metadata3;
@@ -295,6 +303,7 @@ namespace QueryEngine
 			{
 				ColumnSource source = table.GetNestedQuery();
 				ColumnAnalyzer analyzer = this.CloneAnalyzer();
+				analyzer.parent = this;
 				analyzer.statement = source;
 				TypedList<ExtendedDescriptor> descriptors = analyzer.GetResolver().CollectColumns();
 				for (int i = 0; i < descriptors.Count; i++)
