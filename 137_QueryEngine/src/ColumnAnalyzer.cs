@@ -86,6 +86,10 @@ namespace QueryEngine
                 {
                     TableMatcher allTables = GetTables();
                     TableInfo table=allTables.SetCapacity(tableRef.C());
+                    if (table == null)
+                    {
+                        throw ErrorFactory2.g("StatementAnalyze", "Unable to find the table {0}.", new object[] { tableRef.C() });
+                    }
 
                     ColumnMatcher columns = BuildColumns(table, true);
                     ColumnEnumerator<IColumnInfo> enumerator = columns.CreateEnumerator();
@@ -118,13 +122,13 @@ namespace QueryEngine
                     table = FindTable(columnExpression.fv().C());
                 }
 
-                ColumnMatcher columns = BuildColumns(table, false);
+                ColumnMatcher columns = table == null ? new ColumnMatcher(this.flags) : BuildColumns(table, false);
                 IColumnInfo column = columns.SetCapacity(columnExpression.e());
                 if (column == null)
                 {
                     bool[] handled = new bool[1];
                     handled[0] = false;
-                    CdcException error = ErrorFactory2.g("COLUMN_NOT_FOUND", "Unable to find the column '{0}' in the table '{1}'.", new object[] { columnExpression.e(), table.g() });
+                    CdcException error = ErrorFactory2.g("COLUMN_NOT_FOUND", "Unable to find the column '{0}' in the table '{1}'.", new object[] { columnExpression.e(), table != null ? (object)table.g() : (columnExpression.fv() == null ? null : columnExpression.fv().C()) });
                     visitor.OnColumnVisited(GetParameterReader(), table, columnExpression, error, handled);
                     if (!handled[0])
                     {
@@ -147,6 +151,7 @@ namespace QueryEngine
                 {
                     GroupingNode grouping = (GroupingNode)((ColumnReference)expression).fZ();
                     ColumnAnalyzer nested = Clone();
+                    nested.parent = this;
                     nested.source = grouping.M();
                     ItemList<ColumnDefinition3> definitions = nested.GetParameterReader().GetParameters();
                     IColumnInfo column;
@@ -309,6 +314,7 @@ namespace QueryEngine
             {
                 ColumnSet columnSet = (ColumnSet)table.L();
                 ColumnAnalyzer nested = Clone();
+                nested.parent = this;
                 nested.source = columnSet;
                 ItemList<ColumnDefinition3> definitions = nested.GetParameterReader().GetParameters();
 
@@ -359,9 +365,9 @@ namespace QueryEngine
                 while (current!=null)
                 {
                     TableInfo found = current.GetTables().SetCapacity(alias);
-                    if (found==null && this.parent!=null)
+                    if (found==null && current.parent!=null)
                     {
-                        current=this.parent;
+                        current=current.parent;
                     }
                     else
                     {
