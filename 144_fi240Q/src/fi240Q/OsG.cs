@@ -14,8 +14,8 @@ namespace fi240Q
     internal class OsG : OAe
     {
         /// <summary>
-        /// Index of the current statement. It starts at 0 after construction, and A() must be
-        /// called before the first statement is current. The value -2 marks the end and -1 marks
+        /// Index of the current statement. It starts at 0 after construction, so the first fV runs
+        /// statement 0, and A() moves on from there. The value -2 marks the end and -1 marks
         /// closed.
         /// </summary>
         private OAe[] n;
@@ -41,7 +41,7 @@ namespace fi240Q
         /// <returns>True if there a valid result, or false if positioned at the end of results.</returns>
         public bool A()
         {
-            // The first call moves from 0 to 1, so statement 0 is skipped. After the end is
+            // The first call moves from 0 to 1, after statement 0 has run. After the end is
             // reached, u stays at -2 or below and every later call returns false.
             u++;
             if (u > -1 && u < n.Length)
@@ -115,8 +115,8 @@ namespace fi240Q
             {
                 foreach (OAe statement in n)
                 {
-                    // The counts are combined with bitwise OR, not added. For example, 2 | 3 gives
-                    // 3 and -1 | 5 gives -1. With no statements the result is 0.
+                    // The values are flags (callers test bits such as 2), so they are combined
+                    // with bitwise OR. With no statements the result is 0.
                     rowsAffected |= statement.XX();
                 }
             }
