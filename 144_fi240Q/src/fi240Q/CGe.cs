@@ -85,9 +85,8 @@ namespace fi240Q
         {
             IGF builder = new IGF();
             builder.A(path);
-            // Removes everything from the start through the last '/', keeping only the final
-            // segment; with no '/', Os presumably yields -1, so the length is 0 and nothing is
-            // removed.
+            // Keeps everything from the start through the last '/', so the new name replaces
+            // only the final segment; with no '/', Os presumably yields -1, so nothing is kept.
             builder.L(0, builder.Os('/') + 1);
             builder.B(newName);
             this.h(path, builder.r());
