@@ -472,9 +472,9 @@ namespace QueryEngine
 			object @lock = CsvConnection.SyncRoot;
 			lock (@lock)
 			{
-				// The writer is opened once in append mode and reused until Disconnect. The
-				// Utf8Bom setting picks between the UTF-8 encoding with a byte-order mark and the
-				// one without.
+				// The writer is opened in append mode and reused until Disconnect, a read or a
+				// delete closes it. The Utf8Bom setting picks between the UTF-8 encoding with a
+				// byte-order mark and the one without.
 				if (this.writer == null)
 				{
 					IByteStream byteStream = (IByteStream)ProtectedFileIO.OpenWrite(EncryptionSettings.Default, path, 2, true);
