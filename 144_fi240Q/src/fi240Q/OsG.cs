@@ -89,8 +89,8 @@ namespace fi240Q
             OAe currentStatement = p();
             if (currentStatement == null)
             {
-                // This fails when there is no current statement: before the first advance, after
-                // the end, or after closing.
+                // This fails when there is no current statement: with no statements, after the
+                // end, or after closing.
                 throw new tW("EvdeFenStatement", xG.I("No statement to execute."));
             }
             else
