@@ -517,8 +517,7 @@ internal sealed class TextSlots : ICloneable {
    }
 } // TextSlots.
 /// <summary>
-/// The start position and level reset to -1, but the last position resets to 0. The last position
-/// has no setter, so only Reset changes it here.
+/// The start position and level reset to -1, but the last position resets to 0.
 /// </summary>
 internal sealed class ScopeState : ICloneable {
    private long m_startPosition;
