@@ -6,7 +6,7 @@ namespace DataProviderSettings
 
     /// <summary>
     /// Reads a sliced pushed query one slice at a time. Each SliceCursor holds up to MaxSliceRows
-    /// source statements (-1 means no limit), and rows whose key hash was already seen in an
+    /// source statements (-1 means no limit), and rows whose key values were already seen in an
     /// earlier slice are skipped.
     /// </summary>
     internal sealed class SlicedResultReader : IRowSet
