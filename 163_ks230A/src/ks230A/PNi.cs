@@ -21,8 +21,8 @@ using System.Data.Common;
         }
 
         /// <summary>
-        /// Reads the keyword, then an optional INTO target, then an optional WITH option list. A
-        /// token is consumed at each step whether or not it matches.
+        /// Reads the keyword, then an optional INTO target, then an optional WITH option list. The
+        /// token after the keyword, or after the INTO target, is checked for WITH.
         /// </summary>
         public PNi(Pdo q, oF dbCommand) : base(dbCommand)
         {
