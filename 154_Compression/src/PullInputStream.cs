@@ -55,8 +55,8 @@ namespace Compression
 		}
 
 		/// <summary>
-		/// Reads the first byte through ReadByte, so an exhausted channel returns -1 here rather
-		/// than 0.
+		/// Reads the first byte through ReadByte, so an exhausted channel returns 0 here rather
+		/// than -1.
 		/// </summary>
 		public override int Read(byte[] buffer, int offset, int count)
 		{
@@ -86,7 +86,7 @@ namespace Compression
 					length = length + chunk;
 				}
 			}
-			return length;
+			return (length == -1) ? 0 : length;
 		}
 
 		public int ComputeLength()
