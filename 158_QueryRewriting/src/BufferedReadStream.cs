@@ -29,10 +29,10 @@ return value;
 }
 /// See Read().
 public override int Read(byte [] buf, int off, int len){
-// The first byte is read on its own so that an exhausted channel returns -1 rather than zero.
+// The first byte is read on its own so that an exhausted channel returns zero.
 int first=this.ReadNextByte();
 if(first==-1)
-return first;
+return 0;
 buf[off]=(byte)first;
 int ret=1;
 --len;
