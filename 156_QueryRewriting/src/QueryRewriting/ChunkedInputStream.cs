@@ -36,7 +36,7 @@ namespace QueryRewriting
         }
 
         /// <summary>
-        /// Reads at least one byte unless the data is exhausted, and returns -1 (not 0) at end of
+        /// Reads at least one byte unless the data is exhausted, and returns 0 (not -1) at end of
         /// data. It keeps filling until count is met or the channel runs dry, so one call can span
         /// several buffer refills.
         /// </summary>
@@ -45,7 +45,7 @@ namespace QueryRewriting
             int total = ReadNextByte(); // Try to read 1 byte
             if (total == -1) // Nothing read?
             {
-                return total; // Warn caller
+                return 0; // Warn caller
             }
             buffer[offset] = (byte)total;
             // From here, total is both the bytes returned so far and the write offset into the
