@@ -971,7 +971,7 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// statement.pQ() is called even when nZ returned null.
+		/// statement.pQ() is skipped when nZ returned null.
 		/// </summary>
 		protected internal virtual ISqlContext CreatePreparedStatement(IDataSource a, IOptions b)
 		{
@@ -992,7 +992,10 @@ namespace QueryRewriting
 					}
 				}
 			}
-			ActiveConnection.ld(statement.pQ());
+			if (statement != null)
+			{
+				ActiveConnection.ld(statement.pQ());
+			}
 			return statement;
 		}
 
