@@ -1242,7 +1242,7 @@ namespace QueryRewriting
 
         /// <summary>
         /// The fetch size and any stored bind values are applied to each new statement. The session
-        /// id is then taken from it, which requires a non-null statement.
+        /// id is then taken from it when the statement is not null.
         /// </summary>
         protected internal virtual CacheRequest CreatePreparedStatement(IQuerySource source, ConnectionSource request)
         {
@@ -1266,7 +1266,10 @@ namespace QueryRewriting
                 }
             }
 
-            dataSource.SetSessionIdKey(statement.GetWorkspaceName());
+            if (statement != null)
+            {
+                dataSource.SetSessionIdKey(statement.GetWorkspaceName());
+            }
             CacheRequest result = statement;
             return result;
         }
