@@ -832,8 +832,9 @@ namespace DataProvider {
                     }
                 }
       }
-      // If CreateTableHandle returns null, this line dereferences null.
-      Database.SetCurrentSchema(z.GetSchemaName());
+      // Skipped when CreateTableHandle returns null.
+      if (z != null)
+        Database.SetCurrentSchema(z.GetSchemaName());
       return z;
     }
 
