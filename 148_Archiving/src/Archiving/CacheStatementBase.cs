@@ -921,7 +921,8 @@ namespace Archiving
                 }
             }
 
-            this.connection.SetLogFileTag(h.ki());
+            if (h != null)
+                this.connection.SetLogFileTag(h.ki());
             QueryRequest ac = h;
             return ac;
         }
