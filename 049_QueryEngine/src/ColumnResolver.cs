@@ -87,8 +87,8 @@ namespace QueryEngine
 			if (expr.GetTable() != null)
 			{
 				// Explicit table qualifiers take precedence over the parent, and the parent over
-				// the primary field. A qualifier not found in the node leaves table null, and the
-				// next line throws.
+				// the primary field. A qualifier not found in the node leaves table null, and null
+				// is returned.
 				table = queryNode.FindField(expr.GetTable().GetAlias());
 			}
 			else if (parent != null)
@@ -98,6 +98,10 @@ namespace QueryEngine
 			else
 			{
 				table = primaryField;
+			}
+			if (table == null)
+			{
+				return null;
 			}
 			string tableName = table.GetDisplayName();
 			string key = tableName.ToLower();
