@@ -115,6 +115,10 @@ namespace Archiving
 					resolvedTable = this.defaultTable;
 				}
 			}
+			if (resolvedTable == null)
+			{
+				return null;
+			}
 			string text = resolvedTable.P();
 			string key = text.ToLower();
 			ColumnDefinition result;
