@@ -54,7 +54,7 @@ internal sealed class Pyv : LO {
       }
       /// <summary>
       /// The table comes from the column's own reference, then the table passed in, then the
-      /// schema's default. If schema.Tx returns null, tableRef.t() throws.
+      /// schema's default. If schema.Tx returns null, null is returned.
       /// </summary>
       private jWj DescribeColumn(PcF table, PTG column) {
             PcF tableRef;
@@ -64,6 +64,9 @@ internal sealed class Pyv : LO {
                   tableRef = schema.Tx(table.o());
             } else {
                   tableRef = defaultTable;
+            }
+            if (tableRef == null) {
+                  return null;
             }
             string tableName = tableRef.t();
             string key = tableName.ToLower();
