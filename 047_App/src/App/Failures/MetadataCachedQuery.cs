@@ -86,7 +86,7 @@ namespace App.Failures
 			ExportProvider provider = this.z();
 			// A previously prepared session is reused only when its command text matches the
 			// current command.
-			bool flag = this.ekv != null && this.ekw != null && StringUtil2.pk(this.ekv.GetSettings().F().w(), this.E.w());
+			bool flag = this.ekv != null && this.ekw != null && String.Equals(this.ekv.GetSettings().F().w(), this.E.w(), StringComparison.Ordinal);
 			IQueryResult result;
 			if (flag)
 			{
