@@ -75,7 +75,7 @@ namespace QueryEngine
 			BaseProvider provider = v();
 			// Reuses the prepared handle Q when its session text equals the current statement
 			// text. This avoids preparing the statement again for each execution.
-			if (this.Q != null && epp != null && StringUtil.Qn(this.Q.Ke().GetSession().g(), F.g()))
+			if (this.Q != null && epp != null && String.Equals(this.Q.Ke().GetSession().g(), F.g(), StringComparison.Ordinal))
 			{
 				return provider.yj(this.Q, epo, scanMode);
 			}
