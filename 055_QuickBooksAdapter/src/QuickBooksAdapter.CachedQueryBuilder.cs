@@ -73,7 +73,7 @@ namespace QuickBooksAdapter
             QueryPlan plan = this.ww();
             // Reuse the existing request only while it was made for the same query text; otherwise
             // build a new one.
-            if (e != null && egk != null && StringHelper2.sC(e.NZ().l().l(), k.l()))
+            if (e != null && egk != null && String.Equals(e.NZ().l().l(), k.l(), StringComparison.Ordinal))
             {
                 return plan.kZ(e, S, limit);
             }
