@@ -85,7 +85,7 @@ namespace dto200R
             Tp result;
             // A prepared command is reused only while its text still equals the current statement;
             // otherwise the command is prepared again.
-            if (this.axz != null && ((kc)this).o != null && Bn.xo(this.axz.cJ().u().N(), this.ayb.N()))
+            if (this.axz != null && ((kc)this).o != null && String.Equals(this.axz.cJ().u().N(), this.ayb.N(), StringComparison.Ordinal))
             {
                 result = provider.AU(this.axz, this.axx, options);
             }
