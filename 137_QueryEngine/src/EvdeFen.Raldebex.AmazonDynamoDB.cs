@@ -654,7 +654,7 @@ namespace QueryEngine {
       int flags = this.GetFlags();
       IExecutionSource commandSource = this.GetCommandFactory();
       // A prepared statement is reused only when its stored query text matches the current query.
-      if (this.Statement != null && this.PreparedHandle != null && StringUtil.Ay(this.Statement.qX().C().M(), this.CurrentQuery.M()))
+      if (this.Statement != null && this.PreparedHandle != null && String.Equals(this.Statement.qX().C().M(), this.CurrentQuery.M(), StringComparison.Ordinal))
         return commandSource.ExecuteReader(this.Statement, this.Parameters, flags);
       DbRequest request = new DbRequest(this.CurrentQuery, this.GetPosition(), (string) null, (string) null);
       if (this.Connection.iX((ConnectionOption) 49, false))
