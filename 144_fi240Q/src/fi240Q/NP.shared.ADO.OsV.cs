@@ -94,8 +94,8 @@ namespace fi240Q {
             int mode = r();
             jL provider = B();
             // A prepared bxs is reused only when bxt is set and its statement text matches P.F()
-            // by jF.on. Otherwise a new request carrying "DataMetadata" is built.
-            bool ok = bxs == null || bxt == null || !jF.on(bxs.El().B().F(), P.F());
+            // exactly, case included. Otherwise a new request carrying "DataMetadata" is built.
+            bool ok = bxs == null || bxt == null || !String.Equals(bxs.El().B().F(), P.F(), StringComparison.Ordinal);
             PY result;
             if (!ok) {
                 result = provider.MU(bxs, bxr, mode);
