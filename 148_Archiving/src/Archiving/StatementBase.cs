@@ -122,9 +122,9 @@ namespace Archiving {
             KeyedStore<string, object> properties;
             CacheReader result;
             // The existing request is reused only when a cached plan exists and the owning
-            // statement's source text contains this statement's text. Otherwise a fresh plan owner
+            // statement's source text equals this statement's text. Otherwise a fresh plan owner
             // is built, carrying DataMetadata in its properties.
-            bool condition = request == null || cachedPlan == null || !StringUtil.ContainsItem(request.GetOwner().GetStatement().GetSourceText(), statement.GetSourceText());
+            bool condition = request == null || cachedPlan == null || !String.Equals(request.GetOwner().GetStatement().GetSourceText(), statement.GetSourceText(), StringComparison.Ordinal);
             if (!condition) {
                 result = core.CreateCommand(request, parameters, mode);
             }
