@@ -78,7 +78,7 @@ protected internal override IResultReader BuildPlan() {
 int isGrouped=a();
 ConnectionHandle currentStrategy=D();
 IStatementOptions queryKey;
-if (cec!=null && ced!=null && StringUtil.HV(cec.CC().G().D(),cef.D())) {
+if (cec!=null && ced!=null && String.Equals(cec.CC().G().D(),cef.D(),StringComparison.Ordinal)) {
 return currentStrategy.qJ(cec,cea,isGrouped);
 }
 else {
