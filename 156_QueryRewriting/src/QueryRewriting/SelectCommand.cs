@@ -125,9 +125,9 @@ namespace QueryRewriting
             IQuerySource executor = this.GetStatementFactory();
             
             // Reuses the existing prepared statement when a cursor is open and its text matches
-            // the current query by StringUtil2.uQ; otherwise a new one is prepared.
+            // the current query exactly, case included; otherwise a new one is prepared.
             if (((this.preparedStatement != null) && (this.cursor != null)) &&
-                StringUtil2.uQ(this.preparedStatement.GetWorkspaceOptions().q().k(), query.k()))
+                String.Equals(this.preparedStatement.GetWorkspaceOptions().q().k(), query.k(), StringComparison.Ordinal))
             {
                 return executor.GetItemOptions(this.preparedStatement, boundParameters, num1);
             }
