@@ -103,7 +103,7 @@ namespace QueryRewriting
             IDataSource dataSource = this.GetStatementFactory();
             // The prepared statement is reused only while a cursor is open and its query text
             // still matches the current query.
-            if (this.CurrentStatement != null && this.Cursor != null && StringUtil.nk(this.CurrentStatement.pw().k().F(), this.CurrentQuery.F()))
+            if (this.CurrentStatement != null && this.Cursor != null && String.Equals(this.CurrentStatement.pw().k().F(), this.CurrentQuery.F(), StringComparison.Ordinal))
             {
                 return dataSource.VQ(this.CurrentStatement, this.Parameters, rowLimit);
             }
