@@ -81,7 +81,7 @@ namespace rxo220u
       rxo220u.JGh query;
       // The prepared query a is reused only while bey is set and its SQL still matches N;
       // otherwise it is prepared again.
-      bool stale = (null == a) || (null == bey) || (false == pO.QN(a.Hy().G().m(), N.m()));
+      bool stale = (null == a) || (null == bey) || (false == String.Equals(a.Hy().G().m(), N.m(), StringComparison.Ordinal));
       if (!stale)
       {
         return provider.sD(a, s, mode);
