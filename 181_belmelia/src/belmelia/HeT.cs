@@ -89,7 +89,7 @@ namespace belmelia
 			We result;
 			// The prepared request in cas is reused only when cat is set and the statement text is
 			// unchanged. Otherwise a new request is built that carries DataMetadata.
-			bool flag = this.cas != null && this.cat != null && rH.Dm(this.cas.UU().h().e(), this.t.e());
+			bool flag = this.cas != null && this.cat != null && String.Equals(this.cas.UU().h().e(), this.t.e(), StringComparison.Ordinal);
 			if (flag)
 			{
 				result = provider.fv(this.cas, this.J, num);
