@@ -85,8 +85,8 @@ namespace App.Connector.Metadata
 			SourceSpec spec;
 			IPlanResult result;
 			// The prepared statement Y is reused only while its source text still matches the
-			// current query, compared with StringHelper.YU.
-			bool flag = this.Y != null && this.bbe != null && StringHelper.YU(this.Y.SZ().W().k(), base.C.k());
+			// current query, compared case-sensitively.
+			bool flag = this.Y != null && this.bbe != null && System.String.Equals(this.Y.SZ().W().k(), base.C.k(), System.StringComparison.Ordinal);
 			if (flag)
 			{
 				result = stage.xC(this.Y, this.bbc, executionFlags);
