@@ -68,8 +68,8 @@ internal class DefaultCacheStatement : CachedStatementBase {
         int mode = ExecutionMode();
         IStatementBuilder builder = this.GetCommandFactory();
         // The prepared command is reused only when a handle exists and its target text matches the
-        // current query text, ignoring case.
-        bool skip = PreparedCommand == null || CommandHandle == null || !StringUtil.EqualsIgnoreCase(PreparedCommand.GetItem().GetTarget().GetText(), Query.GetText());
+        // current query text, case included.
+        bool skip = PreparedCommand == null || CommandHandle == null || !String.Equals(PreparedCommand.GetItem().GetTarget().GetText(), Query.GetText(), StringComparison.Ordinal);
         ResultSet result;
         if (!skip) {
             result = builder.CreateTable(PreparedCommand, Parameters2, mode);
