@@ -97,8 +97,8 @@ namespace QueryEngine {
             }
             // When no view columns were found, the base provider answers the whole request.
             if (columns.CountItems() == 0)
-                return G.GetViewColumns(catalog, schema, table);
-            var baseColumns = G.GetViewColumns(catalog, schema, table);
+                return G != null ? G.GetViewColumns(catalog, schema, table) : new ColumnMetadata[0];
+            var baseColumns = G != null ? G.GetViewColumns(catalog, schema, table) : new ColumnMetadata[0];
             columns.AddRange(baseColumns);
             return columns.ToArray();
         }
