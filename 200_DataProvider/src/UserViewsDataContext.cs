@@ -144,12 +144,12 @@ namespace DataProvider
                     }
                 }
             }
-            // Next is used without a null check in this method, unlike the other overrides.
+            // Next is used only when non-null, as in the other overrides.
             if (q.Length() == 0)
             {
-                return Next.GetColumns(a, d, f, i);
+                return Next != null ? Next.GetColumns(a, d, f, i) : new ConnectionSettings5[0];
             }
-            ConnectionSettings5[] ab = Next.GetColumns(a, d, f, i);
+            ConnectionSettings5[] ab = Next != null ? Next.GetColumns(a, d, f, i) : new ConnectionSettings5[0];
             q.AddAll(ab);
             return q.ToArray();
         }
