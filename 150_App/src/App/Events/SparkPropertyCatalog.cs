@@ -29,7 +29,7 @@ namespace App.Events
                 _configuration = new[]
                 {
  "AsyncQueryTimeout", "Async Query Timeout", "int", "300", "", "The timeout for asynchronous requests issued by the provider to download large result sets.", "false", "", "true", "", "", "99", "", "", "", "AsyncQueryTimeout", "", "", "",
- "AuthScheme", "Auth Scheme", "string", "Plain", "Plain", "The authentication scheme used. Accepted entries are Plain, LDAP, NOSASL, and Kerberos.", "true", "Authentication", "true", "","1", "1", 
+ "AuthScheme", "Auth Scheme", "string", "Plain", "Plain,NOSASL,LDAP,Kerberos", "The authentication scheme used. Accepted entries are Plain, LDAP, NOSASL, and Kerberos.", "true", "Authentication", "true", "","1", "1", 
  "", "", "", "AuthScheme", "RequiredBasic", "", "",
 
  "BrowsableSchemas", "Browsable Schemas", "string", "", "", "Optional setting that restricts the schemas reported to a subset of all available schemas. For example, BrowsableSchemas=SchemaA,SchemaB,SchemaC .", "false", "Schema", "true", "", "2", "35", 
