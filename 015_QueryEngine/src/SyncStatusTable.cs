@@ -1025,7 +1025,10 @@ namespace QueryEngine
 					this.RecordRetry(retry);
 					// Unlike Fetch, a retry here also re-runs the inner Fetch before asking again
 					// for the results.
-					this.Reconnect();
+					if (!this.IsExhausted())
+					{
+						this.Reconnect();
+					}
 				}
 			}
 			if (flag)
