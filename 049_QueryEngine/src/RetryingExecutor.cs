@@ -178,9 +178,6 @@ namespace QueryEngine
 								proxy.SetAccessMode(AccessMode.Reconnect);
 							}
 						}
-						// Runs the statement again before GetResults is retried, since the results
-						// are fetched from that new run.
-						ExecuteOnce();
 						// this error is retried once more,
 						// but when it occurs again we bail out
 						connectionErrors++;
@@ -188,6 +185,9 @@ namespace QueryEngine
 						{
 							throw;
 						}
+						// Runs the statement again before GetResults is retried, since the results
+						// are fetched from that new run.
+						ExecuteOnce();
 					}
 					else
 					{
@@ -209,7 +209,10 @@ namespace QueryEngine
 					TrackRetry(error);
 					// Runs the statement again after the wait, so the next GetResults reads fresh
 					// results.
-					ExecuteOnce();
+					if (!this.IsRetryLimitReached())
+					{
+						ExecuteOnce();
+					}
 				}
 			}
 			// reset the retry stack, since we just completed the method
