@@ -142,14 +142,14 @@ namespace QueryEngine
 								proxy.A(AuthMode.Refresh);
 							}
 						}
-						// The inner executor runs once more before the count is checked, so a
-						// second auth failure still triggers one extra Execute before the rethrow.
-						ExecuteOnce();
+						// The inner executor runs once more after the count is checked, so a
+						// second auth failure is rethrown without an extra Execute.
 						authFailures++;
 						if (authFailures >= 2)
 						{
 							throw;
 						}
+						ExecuteOnce();
 					}
 					else
 					{
@@ -170,7 +170,10 @@ namespace QueryEngine
 					this.RecordRetry(retriable);
 					// Query retries re-run Execute before the next Query, because
 					// StatementExecutor4 only fills its collector during Execute.
-					ExecuteOnce();
+					if (!IsRetryLimitReached())
+					{
+						ExecuteOnce();
+					}
 				}
 			}
 			if (succeeded)
