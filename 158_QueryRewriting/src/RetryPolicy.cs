@@ -146,11 +146,11 @@ namespace QueryRewriting
                 init = connectionError != null;
                 if (init)
                 {
-                    init = !forResult;
+                    init = !forResult || this.internalRetries >= 1;
                     if (!init)
                     {
-                        // For result requests the inner operation is run once more here before the
-                        // internal retry count is checked.
+                        // For result requests the inner operation is run once more here, unless
+                        // this error is the second one and is rethrown below.
                         this.RunInnerOperation();
                     }
 
