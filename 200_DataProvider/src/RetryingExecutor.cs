@@ -198,14 +198,14 @@ namespace DataProvider {
               }
             }
 
-            // After a connection fault the inner request is run again before the next query
-            // attempt, so the query reads from a fresh execution.
-            ExecuteInner();
             connectionFailures++;
 
             if (connectionFailures >= 2) {
               throw;
             }
+            // After a connection fault the inner request is run again before the next query
+            // attempt, so the query reads from a fresh execution.
+            ExecuteInner();
           } else {
             e = FindParseError(wr);
 
