@@ -79,7 +79,7 @@ namespace Archiving
 				bool flag4 = filtered != null;
 				if (flag4)
 				{
-					bool flag5 = !allowReprepare;
+					bool flag5 = !allowReprepare || this.reprepareCount >= 1;
 					if (!flag5)
 					{
 						this.RunInner();
