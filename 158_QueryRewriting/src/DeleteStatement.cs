@@ -52,6 +52,9 @@ namespace QueryRewriting
 			// allows unfiltered deletes directly.
 			if (CurrentQuery.j().GetRelation() == null && ActiveConnection.dy(ConnectionFlag.UnfilteredDeleteDirect, false))
 				return 0;
+			// Otherwise, unless it has a subquery source, it fails with error 405.
+			if (CurrentQuery.j().GetRelation() == null && !IsBatchManaged())
+				throw BH.i(405);
 			return base.ResolveBatchStrategy(context, target);
 		}
 
