@@ -1689,9 +1689,9 @@ namespace EvdeFen.ODBCm.SQL
             }
             base.j();
             int count = 0;
-            // This throws if no statement has been parsed yet, since statement is null before the
-            // first prepare or execute.
-            if (this.statement.t() != null)
+            // Before the first prepare or execute statement is null, and the call fails with a
+            // sequence error.
+            if (this.statement != null && this.statement.t() != null)
             {
                 count = this.statement.t().N().get_Count();
                 if (this.QQX() != null)
@@ -3342,6 +3342,10 @@ namespace EvdeFen.ODBCm.SQL
             }
             // columnStates is sized lazily from the current result's column count. Column numbers
             // are 1-based, so column n is at n-1.
+            if (n > this.columnStates.Length)
+            {
+                return null;
+            }
             XDH state = this.columnStates[n - 1];
             if (state == null)
             {
@@ -3419,7 +3423,7 @@ namespace EvdeFen.ODBCm.SQL
                     // the column list and the VALUES list.
                     if ((int)record.w(0) != -6)
                     {
-                        if (i > 0)
+                        if (stringBuilder2.Length > 0)
                         {
                             stringBuilder.Append(", ");
                             stringBuilder2.Append(", ");
@@ -4482,10 +4486,13 @@ namespace EvdeFen.ODBCm.SQL
                                     if (appRecord.G() == IntPtr.Zero)
                                     {
                                         // Without an indicator buffer a NULL value (written == -1)
-                                        // cannot be reported, so the remaining columns of the row
-                                        // are skipped.
+                                        // cannot be reported, so the row fails and the remaining
+                                        // columns of the row are skipped.
                                         if (written == -1)
                                         {
+                                            error = XVS.BW;
+                                            this.P(error);
+                                            columnError = error;
                                             break;
                                         }
                                     }
