@@ -1522,7 +1522,7 @@ namespace ralvetro {
             base.K();
             int count = 0;
 
-            flag = statement.e() == null;
+            flag = statement == null || statement.e() == null;
             if(!flag) {
                 count = statement.e().gB().get_Count();
 
@@ -3021,6 +3021,9 @@ namespace ralvetro {
 
                 boundColumns = new mjw[columns.Length];
             }
+            if(columnNumber > boundColumns.Length) {
+                return null;
+            }
             column = boundColumns[columnNumber - 1];
             flag = !(column == null);
             if(!flag) {
@@ -3103,7 +3106,7 @@ namespace ralvetro {
                     continue;
                 }
 
-                flag = i > 0;
+                flag = values.Length > 0;
                 if(flag) {
                     sql.Append(", ");
                     values.Append(", ");
@@ -4045,6 +4048,8 @@ namespace ralvetro {
                                         // because the null cannot be reported.
                                         if(length == -1) {
                                             columnError = maU.Uo;
+                                            this.C(columnError);
+                                            fatalError = columnError;
                                             break;
                                         }
                                     } else {
