@@ -1623,7 +1623,7 @@ namespace TorreDex
             ClearError();
 
             int num = 0;
-            if (sqlParser.h != null)
+            if (sqlParser != null && sqlParser.h != null)
             {
                 num = sqlParser.h.s().Count;
                 Log(LOG_LEVEL_DEBUG, null, "pcpar: {0}", num);
