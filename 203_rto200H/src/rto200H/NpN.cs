@@ -1104,7 +1104,7 @@ namespace rto200H {
       parameterCount = 0;
       // Parameter markers are counted on the parsed statement. Without a parsed statement the call
       // fails with NCT.A.
-      if (query.m() != null) {
+      if (query != null && query.m() != null) {
         parameterCount = query.m().v().get_Count();
         a(NCJ.G, null, "pcpar: {0}", new object[] { parameterCount });
       } else {
@@ -2028,6 +2028,7 @@ namespace rto200H {
         if (resultColumns == null) { return null; }
         columnData = new Npi[resultColumns.Length];
       }
+      if (paramPos > columnData.Length) { return null; }
       Npi data = columnData[paramPos - 1];
       if (data == null) {
         resultColumns = resultSet.Yu();
@@ -2590,6 +2591,8 @@ namespace rto200H {
                     // Processing of the remaining columns in this row stops.
                     if (length == -1) {
                       error = NCT.vJ;
+                      Q(error);
+                      columnError = error;
                       break; }
                   } else {
                     try {
