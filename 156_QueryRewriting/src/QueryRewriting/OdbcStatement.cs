@@ -3122,8 +3122,10 @@ namespace QueryRewriting
         columnBindings = new ColumnBinding[columns.Length];
       }
 
-      // Note that column is used as an index here before it is checked against the result width
-      // below.
+      if (column > columnBindings.Length)
+      {
+        return null;
+      }
       binding = columnBindings[column - 1];
       if (binding == null)
       {
@@ -3217,9 +3219,9 @@ namespace QueryRewriting
           if (indicator == -6)
             continue;
 
-          // The separator depends on the column position, not on whether an earlier column was
-          // written. If column 0 is ignored, the list begins with ", ".
-          if (index > 0)
+          // The separator is written only after an earlier column, so ignored columns leave no
+          // stray ", ".
+          if (values.Length > 0)
           {
             sql.Append(", ");
             values.Append(", ");
@@ -4464,6 +4466,8 @@ namespace QueryRewriting
                     if (written == -1)
                     {
                       columnError = ReturnCodes.CG;
+                      Y(columnError);
+                      rowError = columnError;
                       break;
                     }
                   }
