@@ -2998,8 +2998,9 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
             columnCursors = new ByteCursor[columns.Length];
         }
 
-        // A column number larger than the array throws here, before the bounds check further down
-        // is reached.
+        if (columnNumber > columnCursors.Length) {
+            return null;
+        }
         cursor = columnCursors[columnNumber - 1];
 
         if (cursor == null) {
@@ -4140,6 +4141,8 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
                                 if (record.GetHandle() == IntPtr.Zero) {
                                     if (length == -1) {
                                         columnError = ReturnCodes.IndicatorRequired;
+                                        this.AddDiagnostic(columnError);
+                                        columnFailure = columnError;
                                         break;
                                     }
                                 } else {
