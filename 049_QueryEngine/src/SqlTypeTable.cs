@@ -855,7 +855,7 @@ namespace QueryEngine
 				3,
 				7,
 				9,
-				93,
+				3,
 				null,
 				12
 			};
