@@ -974,7 +974,7 @@ namespace DataProviderSettings{
 				"  </rsb:info>" +
 				"  <!-- Important table information -->" +
 				"  <rsb:set attr=\"Resource\"          value=\"salesInvoices\"/>" +
-				"  <rsb:set attr=\"Include\"           value=\"postalAddresses,tradingAccount,buyerContact\"/>" +
+				"  <rsb:set attr=\"Include\"           value=\"postalAddresses,tradingAccount,buyerContact,salesInvoiceLines\"/>" +
 				"  <rsb:set attr=\"AggregateColumns\"  value=\"ItemsAggregate\"/>" +
 				"  <rsb:set attr=\"ChildTables\"       value=\"SalesInvoiceLineItems\"/>" +
 				"  " +
@@ -1007,9 +1007,8 @@ namespace DataProviderSettings{
 				"    </rsb:call>" +
 				"  </rsb:script>" +
 				"</rsb:script>");
-			// Stored under SALESINVOICES.RSD. Its Include does not list salesInvoiceLines, while
-			// ItemsAggregate reads from that path. A change to Include affects which nested data
-			// the GET returns.
+			// Stored under SALESINVOICES.RSD. ItemsAggregate reads salesInvoiceLines/salesInvoiceLine,
+			// and that path is in Include.
 			dataSource.L("SALESINVOICES.RSD", query.ToString());
 
 			// SalesOrderDeliveries is query-only. The customer exchange-rate columns use xPaths
