@@ -1589,7 +1589,7 @@ namespace SapConnector
                 certificates.Add(encoded);
                 read+=certificateLength;
                 flag=this.IsConnectionClosed();
-                if(!flag)
+                if(flag)
                 {
                     break;
                 }
