@@ -1746,7 +1746,15 @@ namespace QueryRewriting
         {
             if (eventHandler != null && pendingAppData != null)
             {
-                DeliverAppData(pendingAppData, 0, pendingAppData.Length);
+                int delivered = DeliverAppData(pendingAppData, 0, pendingAppData.Length);
+                if (delivered < pendingAppData.Length)
+                {
+                    pendingAppData = ByteUtil.y(pendingAppData, delivered, (pendingAppData.Length - delivered));
+                }
+                else
+                {
+                    pendingAppData = null;
+                }
             }
         }
 
