@@ -1143,7 +1143,16 @@ namespace SapConnector
             bool nothing=this.stream==null || this.pendingPlaintext==null;
             if(!nothing)
             {
-                this.DeliverPlaintext(this.pendingPlaintext,0,this.pendingPlaintext.Length);
+                int delivered=this.DeliverPlaintext(this.pendingPlaintext,0,this.pendingPlaintext.Length);
+                bool flag=delivered>=this.pendingPlaintext.Length;
+                if(!flag)
+                {
+                    this.pendingPlaintext=CertificateEncoder.P(this.pendingPlaintext,delivered,this.pendingPlaintext.Length-delivered);
+                }
+                else
+                {
+                    this.pendingPlaintext=null;
+                }
             }
         }
         
