@@ -159,15 +159,15 @@ namespace DataProvider {
         /// column. A missing or unparsable PageSize leaves the buffer unsized.
         /// </summary>
         private void InitializeBuffer() {
+            if (item.GetTarget().GetKind().Equals(CommandKind.G)) {
+                columnNames = GetSelectColumns();
+            } else {
+                columnNames = new String[] {AffectRowsColumn};
+            }
             string pageSizeText = connection.GetConnectionOption("PageSize");
             if (pageSizeText != null) {
                 try {
                     int pageSize = int.Parse(pageSizeText);
-                    if (item.GetTarget().GetKind().Equals(CommandKind.G)) {
-                        columnNames = GetSelectColumns();
-                    } else {
-                        columnNames = new String[] {AffectRowsColumn};
-                    }
                     pageBuffer.RJ(pageSize * columnNames.Length, columnNames);
                 } catch (Exception) {
                 }
