@@ -176,19 +176,20 @@ namespace ConnectionProperties {
 		}
 
 		private void SetupPageSize() {
+			// Result sets buffer one field per column; other commands buffer only the
+			// affected row count.
+			if (u_rsi.o().B() == ColumnKind.ResultSet) {
+				// Need to setup columns...
+				fields = GetColumnNames();
+			} else {
+				// Only the affected rows count
+				fields = new string[1] { AffectRows };
+			}
+
 			string pageSize = connprops.Mx("PageSize");
 			if (pageSize != null) {
 				try {
 					int size = int.Parse(pageSize);
-					// Result sets buffer one field per column; other commands buffer only the
-					// affected row count.
-					if (u_rsi.o().B() == ColumnKind.ResultSet) {
-						// Need to setup columns...
-						fields = GetColumnNames();
-					} else {
-						// Only the affected rows count
-						fields = new string[1] { AffectRows };
-					}
 
 					// Size the buffer for one page
 					buffer.Push(size * fields.Length, fields);
