@@ -198,24 +198,24 @@ namespace dwo240f
 
 		private void InitBuffer()
 		{
+			// Select statements buffer their result columns. Other statements buffer a
+			// single AffectRows column.
+			if (this.statement.BM().U() == Dsf.Select)
+			{
+				this.columns = this.ColumnNames();
+			}
+			else
+			{
+				string[] array = new string[1];
+				array[0] = gOP.AffectRowsColumn;
+				this.columns = array;
+			}
 			string text = this.settings.Wu("PageSize");
 			if (text != null)
 			{
 				try
 				{
 					int num = global::System.Int32.Parse(text);
-					// Select statements buffer their result columns. Other statements buffer a
-					// single AffectRows column.
-					if (this.statement.BM().U() == Dsf.Select)
-					{
-						this.columns = this.ColumnNames();
-					}
-					else
-					{
-						string[] array = new string[1];
-						array[0] = gOP.AffectRowsColumn;
-						this.columns = array;
-					}
 					// Capacity is rows times columns, e.g. PageSize 100 with 4 columns gives 400.
 					// A missing or invalid PageSize leaves the buffer unsized.
 					this.buffer.Vr(num * this.columns.Length, this.columns);
