@@ -161,17 +161,17 @@ namespace dds240O {
         }
 
         private void InitializeBuffer() {
+            // Kind 1 tables buffer every schema column. Other kinds buffer only the
+            // AffectRows value.
+            if (this.table.B().s() == (gtU) 1) {
+                columns = GetColumnNames();
+            } else {
+                columns = new string[] { AffectRowsColumn };
+            }
             string pageSizeValue = connection.LM("PageSize");
             if (pageSizeValue != null) {
                 try {
                     int pageSize = int.Parse(pageSizeValue);
-                    // Kind 1 tables buffer every schema column. Other kinds buffer only the
-                    // AffectRows value.
-                    if (this.table.B().s() == (gtU) 1) {
-                        columns = GetColumnNames();
-                    } else {
-                        columns = new string[] { AffectRowsColumn };
-                    }
 
                     // The buffer is sized as PageSize times the column count, for example 100 rows
                     // × 4 columns = 400. A bad PageSize leaves the buffer uninitialized, without
