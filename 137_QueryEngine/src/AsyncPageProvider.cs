@@ -218,6 +218,16 @@ namespace QueryEngine
 
         private void InitializeBuffer()
         {
+            if (dbRequest.GetStatement().GetOperationType() == OperationType.Select)
+            {
+                columnNames = GetColumnNames();
+            }
+            else
+            {
+                // Statements other than select are buffered as a single AffectRows column.
+                columnNames = new System.String[] { AffectRowsColumn };
+            }
+
             System.String s = dataConnection.GetOptionString("PageSize");
 
             if (s != null)
@@ -227,16 +237,6 @@ namespace QueryEngine
                     // Without a valid PageSize option the pool is never initialised here; parse
                     // errors are ignored.
                     int p = int.Parse(s);
-
-                    if (dbRequest.GetStatement().GetOperationType() == OperationType.Select)
-                    {
-                        columnNames = GetColumnNames();
-                    }
-                    else
-                    {
-                        // Statements other than select are buffered as a single AffectRows column.
-                        columnNames = new System.String[] { AffectRowsColumn };
-                    }
 
                     // Capacity is PageSize times the column count. For example, 100 rows with 4
                     // columns gives 400.
