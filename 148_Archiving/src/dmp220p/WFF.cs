@@ -142,6 +142,7 @@ namespace dmp220p
                 flag = (this.commandCode == 18);
                 if (flag)
                 {
+                    this.n();
                     this.result = new WFB(null, this.client, this.request.cxw);
                 }
                 else
