@@ -170,8 +170,7 @@ namespace dmp230t
         {
             Ntc e_ResultSet;
             // Object type 4 and 18 pick specialised result set classes; type 18 needs the
-            // builder's j, so _stmBuilder must be non-null here, and RunResultSet only creates it
-            // afterwards.
+            // builder's j, so the builder is created first if it does not exist yet.
             if ((_objectType == 4))
             {
                 _resultSet = new Njc(null, _connection);
@@ -179,6 +178,7 @@ namespace dmp230t
             else
                 if ((_objectType == 18))
                 {
+                    InitStmBuilder();
                     _resultSet = new Ntz(null, _connection, _stmBuilder.j);
                 }
                 else
