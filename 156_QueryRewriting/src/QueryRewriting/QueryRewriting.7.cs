@@ -1501,12 +1501,17 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// MemberwiseClone copies the field references, so the copy shares the TextBuilder2 objects
-		/// with the original and a setter called on either is seen by both.
+		/// Each TextBuilder2 field is copied into a new object, so the copy shares none of them
+		/// with the original.
 		/// </summary>
 		public object Clone()
 		{
-			object result = this.MemberwiseClone();
+			SignatureFields result = new SignatureFields();
+			result.SetAlgorithm(this.GetAlgorithm());
+			result.SetCredential(this.GetCredential());
+			result.SetSignedHeaders(this.GetSignedHeaders());
+			result.SetSignature(this.GetSignature());
+			result.SetTimestamp(this.GetTimestamp());
 			return result;
 		}
 	}
