@@ -62,9 +62,14 @@ namespace QueryRewriting {
     /// Returns a clone of this CloudCredentials object.
     /// </summary>
     public object Clone() {
-      // MemberwiseClone copies the TextBuffer references, so the clone and the original share the
-      // same buffers and a setter on one changes both.
-      object sx = this.MemberwiseClone();
+      // Each TextBuffer field is copied into a new buffer, so the clone shares none of them with
+      // the original.
+      CloudCredentials sx = new CloudCredentials();
+      sx.SetAccessToken(this.GetAccessToken());
+      sx.SetSecretAccessKey(this.GetSecretAccessKey());
+      sx.SetSessionToken(this.GetSessionToken());
+      sx.SetRefreshToken(this.GetRefreshToken());
+      sx.SetClientSecret(this.GetClientSecret());
       return sx;
     }
 
