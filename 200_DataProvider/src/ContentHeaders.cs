@@ -72,12 +72,17 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// MemberwiseClone copies field references, so the clone shares its TextBuilder instances
+		/// Each TextBuilder field is copied into a new instance, so the clone shares none of them
 		/// with the original.
 		/// </summary>
 		public object Clone()
 		{
-		   object o = MemberwiseClone();
+		   ContentHeaders o = new ContentHeaders();
+		   o.SetName(GetName());
+		   o.SetKind(GetKind());
+		   o.SetValue(GetValue());
+		   o.SetGroup(GetGroup());
+		   o.SetTag(GetTag());
 		   return o;
 		}
 	}
