@@ -364,6 +364,8 @@ row=new RecordList<object>();
 } catch (System.Exception b) {
 this.error=new
 ImportException("CSVHandler",ImportHelpers.oV(b));
+row=new RecordList<object>();
+throw;
 }
 }
 public static int
