@@ -104,9 +104,11 @@ namespace QueryEngine
 			}
 			catch (System.Exception d)
 			{
-				// The exception is stored, not thrown, and currentRow is not replaced on this
-				// path.
+				// The exception is stored and rethrown, and currentRow is replaced so the next
+				// record starts empty.
 				error = new SinkException("CSVHandler", StringUtil.GetMessage(d));
+				currentRow = new ValueList<object>();
+				throw;
 			}
 		}
 	}
