@@ -128,9 +128,9 @@ namespace QueryRewriting
 				}
 				else
 				{
-					// When logging with a timestamp column, no extra columns are created, so the
-					// three extra slots stay null.
-					if (this.logChanges && !this.useTimestampColumn)
+					// Logging adds operation, version and start, with or without a timestamp
+					// column.
+					if (this.logChanges)
 					{
 						ColumnDescriptor operation = new ErrorInfo(next, "", "", "", "", "_cdatasync_operation", "_cdatasync_operation", 16, 0, 100, 0, 0, false, false, false, true, false, false, false, null, null, null);
 						ColumnDescriptor versionColumn = new ErrorInfo(next + 1, "", "", "", "", "_cdatasync_version", "_cdatasync_version", 16, 0, 100, 0, 0, false, false, false, true, false, false, false, null, null, null);
@@ -206,6 +206,14 @@ namespace QueryRewriting
 						if (ordinal == this.endIndex)
 						{
 							result = null;
+						}
+						else if (ordinal == this.operationIndex)
+						{
+							result = "I";
+						}
+						else if (ordinal == this.versionIndex)
+						{
+							result = this.version;
 						}
 						else
 						{
