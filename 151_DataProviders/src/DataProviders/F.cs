@@ -54,6 +54,8 @@ internal sealed class ColumnResolver
       // nothing resolved against the previous query carries over.
       this.cache = new ResolveCache();
       this.tables = null;
+      this.context = null;
+      this.finder = null;
    }
 
    public void AnalyzeColumn(ExprNode column, IVisitorCallback callback)
@@ -80,6 +82,10 @@ internal sealed class ColumnResolver
          {
             TableNameMatcher tables = this.GetTables();
             TableIdentifier table = tables.FindFirst(qualifier.GetSchemaName());
+            if (table == null)
+            {
+               throw ErrorMessages.Create("StatementAnalyze", "Unable to find the table {0}.", new object[1] { qualifier.GetSchemaName() });
+            }
             ColumnMetaMatcher columns = this.GetColumns(table, true);
             foreach (ColumnInfo info in columns)
             {
@@ -90,7 +96,7 @@ internal sealed class ColumnResolver
       else if (column is ColumnRef)
       {
          TableIdentifier table = this.FindTable(column.GetTable() == null ? null : column.GetTable().GetSchemaName());
-         ColumnMetaMatcher columns = this.GetColumns(table, false);
+         ColumnMetaMatcher columns = table == null ? new ColumnMetaMatcher(this.flags) : this.GetColumns(table, false);
          ColumnInfo info = columns.FindFirst(column.GetName());
          // A missing column is passed to the callback first; it is thrown only when the callback
          // does not set the handled flag.
@@ -98,7 +104,7 @@ internal sealed class ColumnResolver
          {
             bool[] handled = new bool[1] { false };
             NotSupportedException2 error = ErrorMessages.Create("COLUMN_NOT_FOUND", "Unable to find the column '{0}' in the table '{1}'.",
-               new object[2] { column.GetName(), table.Render() });
+               new object[2] { column.GetName(), table != null ? (object)table.Render() : (column.GetTable() == null ? null : column.GetTable().GetSchemaName()) });
             callback.CheckColumnMissing(this.GetFinder(), table, column, error, handled);
             if (!handled[0])
             {
@@ -122,6 +128,7 @@ internal sealed class ColumnResolver
          // becomes this column's metadata.
          ScopeLink link = (ScopeLink)((NamedReference)column).GetTarget();
          ColumnResolver child = this.CreateChild();
+         child.parent = this;
          child.source = link.GetScope();
          ItemList<ColumnDefinition> columns = child.GetFinder().GetSelectColumns();
          if (columns != null && columns.CountItems() == 1)
@@ -288,6 +295,7 @@ internal sealed class ColumnResolver
       {
          QueryNode query = table.GetSource();
          ColumnResolver child = this.CreateChild();
+         child.parent = this;
          child.source = query;
          ItemList<ColumnDefinition> definitions = child.GetFinder().GetSelectColumns();
          for (int index = 0; index < definitions.Count; index++)
@@ -375,6 +383,10 @@ internal sealed class ColumnResolver
                template = columns.FindFirst(((ColumnRef)targets[0]).GetName());
             }
          }
+         if (template == null)
+         {
+            throw ErrorMessages.Create("StatementAnalyze", "Unable to find the unpivot column.");
+         }
          ExprNode nameColumn = group.GetSourceColumn();
          columns.Add(new ColumnInfo(-1, template.GetCatalogName(), template.GetSchemaName(), template.GetTableName(), template.GetBaseTableName(), nameColumn.GetName(), nameColumn.GetAlias(), template.GetDataType(), -1, template.GetColumnSize(), template.GetPrecision(),
             template.GetScale(), false, false, false, true, true, false, false, null, null, null));
@@ -402,9 +414,9 @@ internal sealed class ColumnResolver
       while (resolver != null)
       {
          TableIdentifier table = resolver.GetTables().FindFirst(alias);
-         if (table == null && this.parent != null)
+         if (table == null && resolver.parent != null)
          {
-            resolver = this.parent;
+            resolver = resolver.parent;
             continue;
          }
          return table;
