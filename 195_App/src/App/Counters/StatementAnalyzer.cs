@@ -50,6 +50,8 @@ namespace App.Counters {
             statement = sqlTableExprEx;
             tableCache = new TableCache();
             tables = null;
+            context = null;
+            columnLookup = null;
         }
 
         /// <summary>
@@ -73,6 +75,7 @@ namespace App.Counters {
                 else {
                     TableSearchList columns = GetTables();
                     TableReference table = columns.FindFirst(tableName.H());
+                    if (table == null) throw ErrorFactory.g("StatementAnalyze", "Unable to find the table {0}.", tableName.H());
                     ColumnList columnList = GetTableColumns(table, true);
                     foreach (ColumnDefinition column in columnList) {
                         dRSResolver.Ow(GetColumnLookup(), table, sqlDeriveColumn, column);
@@ -83,14 +86,14 @@ namespace App.Counters {
                 // A bound column with no qualifier resolves to the statement's single source
                 // table. The column must then be found in that table.
                 TableReference table = FindTable(sqlDeriveColumn.cf() == null ? null : sqlDeriveColumn.cf().H());
-                ColumnList columnList = GetTableColumns(table, false);
+                ColumnList columnList = table == null ? new ColumnList(flags) : GetTableColumns(table, false);
 
                 ColumnDefinition column = columnList.FindFirst(((ColumnBinding) sqlDeriveColumn).y());
                 if (column == null) {
                     // The visitor may set the flag to true to take over the missing column. If it
                     // stays false, the error is thrown.
                     bool[] flagRef = new bool[1] {false};
-                    ComparisonException error = ErrorFactory.g("COLUMN_NOT_FOUND", "Unable to find the column '{0}' in the table '{1}'.", ((ColumnBinding) sqlDeriveColumn).y(), table.v());
+                    ComparisonException error = ErrorFactory.g("COLUMN_NOT_FOUND", "Unable to find the column '{0}' in the table '{1}'.", ((ColumnBinding) sqlDeriveColumn).y(), table != null ? (object) table.v() : (sqlDeriveColumn.cf() == null ? null : sqlDeriveColumn.cf().H()));
                     dRSResolver.e(GetColumnLookup(), table, sqlDeriveColumn, error, flagRef);
                     if (!flagRef[0]) throw error;
                 }
@@ -113,6 +116,7 @@ namespace App.Counters {
                 // yield exactly one column. Zero columns, several columns or a null result all
                 // throw.
                 StatementAnalyzer child = CreateChild();
+                child.parent = this;
                 child.statement = sqlSelectEx.y();
                 ItemList<ColumnInfo3> childColumns = child.GetColumnLookup().o();
                 ColumnDefinition column;
@@ -245,6 +249,7 @@ namespace App.Counters {
             if (sqlTableName.y() != null) {
                 FromClause sqlTableExprEx = (FromClause) sqlTableName.y();
                 StatementAnalyzer child = CreateChild();
+                child.parent = this;
                 child.statement = sqlTableExprEx;
                 ItemList<ColumnInfo3> childColumns = child.GetColumnLookup().o();
                 for (var t = 0 ; t < childColumns.Count ; t++) {
@@ -310,8 +315,7 @@ namespace App.Counters {
                     }
                 }
                 ColumnRef aggField = pivotRelation.E();
-                // Throws if the first UNPIVOT output is missing, is not a binding, or names no
-                // existing column, because baseColumn is still null at that point.
+                if (baseColumn == null) throw ErrorFactory.g("StatementAnalyze", "Unable to find the unpivot column.");
                 resultColumns.Add(new ColumnDefinition(-1, baseColumn.C(), baseColumn.u(), baseColumn.F(), baseColumn.QQ(), aggField.y(), aggField.N(), baseColumn.t(), -1, baseColumn.Z(), baseColumn.YO(), baseColumn.YY(), false, false, false, true, true, false, false, null, null, null));
                 ColumnRef sqlTableName = pivotRelation.N();
                 resultColumns.Add(new ColumnDefinition(-1, baseColumn.C(), baseColumn.u(), baseColumn.F(), baseColumn.QQ(), sqlTableName.y(), sqlTableName.N(), 16, -1, 2000, 0, 0, false, false, false, true, true, false, false, null, null, null));
@@ -336,11 +340,11 @@ namespace App.Counters {
                 StatementAnalyzer analyzer = this;
                 while (analyzer != null) {
                     TableReference found = analyzer.GetTables().FindFirst(sqlTableAlias);
-                    if (found != null || this.parent == null) {
+                    if (found != null || analyzer.parent == null) {
                         result = found;
                         break;
                     }
-                    analyzer = this.parent;
+                    analyzer = analyzer.parent;
                 }
             }
             return result;
