@@ -55,6 +55,8 @@ namespace ljo230d
    statement=query;
    columnCache=new CaG.vr();
    tables=null;
+   context=null;
+   resolver=null;
   }
   /// <summary>
   /// Reports every result column the given select item expands to, calling handler.fv once per
@@ -77,6 +79,9 @@ namespace ljo230d
     } else {
      CaG.vl allTables=GetTables();
      Col table=allTables.P(qualifier.J());
+     if (table==null) {
+      throw CNC.P("StatementAnalyze","Unable to find the table {0}.",qualifier.J());
+     }
      CaG.vP columns=GetColumns(table,true);
      foreach (uNu match in columns) {
       handler.fv(GetResolver(),table,column,match);
@@ -84,13 +89,13 @@ namespace ljo230d
     }
    } else if (column is Ctt) {
     Col table=FindTable(column.Xf()==null?null:column.Xf().J());
-    CaG.vP columns=GetColumns(table,false);
+    CaG.vP columns=table==null?new CaG.vP(options):GetColumns(table,false);
     uNu match=columns.P(column.L());
     // The handler may mark the error as handled. In that case fv still runs, with a null match.
     if (match==null) {
      bool[] handled=new bool[1];
      handled[0]=false;
-     Fa error=CNC.P("COLUMN_NOT_FOUND","Unable to find the column \u0027{0}\u0027 in the table \u0027{1}\u0027.",column.L(),table.d());
+     Fa error=CNC.P("COLUMN_NOT_FOUND","Unable to find the column \u0027{0}\u0027 in the table \u0027{1}\u0027.",column.L(),table!=null?(object)table.d():(column.Xf()==null?null:column.Xf().J()));
      handler.M(GetResolver(),table,column,error,handled);
      if (!handled[0]) {
       throw error;
@@ -110,6 +115,7 @@ namespace ljo230d
     // throw.
     CoF subquery=(CoF)((CoY)column).Xt();
     CaG nested=this.o();
+    nested.parent=this;
     nested.statement=subquery.L();
     Car<uNx> results=nested.GetResolver().i();
     uNu match;
@@ -225,6 +231,7 @@ namespace ljo230d
    if (source!=null) {
     CoN subquery=table.B();
     CaG nested=this.o();
+    nested.parent=this;
     nested.statement=subquery;
     Car<uNx> results=nested.GetResolver().i();
     for (int index=0; index<results.Count; index++) {
@@ -281,6 +288,9 @@ namespace ljo230d
       template=columns.P(((Ctt)sources[0]).L());
      }
     }
+    if (template==null) {
+     throw CNC.P("StatementAnalyze","Unable to find the unpivot column.");
+    }
     CQx value=pivot.Y();
     columns.Add(new uNu(-1,template.o(),template.Y(),template.L(),template.XS(),value.L(),value.N(),template.r(),-1,template.V(),template.T(),template.z(),false,false,false,true,true,false,false,null,null,null));
     CQx name=pivot.L();
@@ -302,10 +312,10 @@ namespace ljo230d
    CaG scope=this;
    while (scope!=null) {
     Col match=scope.GetTables().P(name);
-    if (match!=null||this.parent==null) {
+    if (match!=null||scope.parent==null) {
      return match;
     }
-    scope=this.parent;
+    scope=scope.parent;
    }
    return null;
   }
