@@ -47,6 +47,8 @@ namespace QueryEngine
             this.source = value;
             this.cache = new ResultCache();
             this.tables = null;
+            this.resolver = null;
+            this.parameterReader = null;
         }
 
         public void EmitColumn(Expression expression, IColumnVisitor visitor)
