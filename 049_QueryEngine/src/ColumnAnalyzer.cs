@@ -48,6 +48,8 @@ namespace QueryEngine
 			this.statement = statement;
 			this.columnCache = new ColumnAnalyzer.ColumnCache();
 			this.tables = null;
+			this.evaluationContext = null;
+			this.resolver = null;
 		}
 
 		public void Visit(ColumnBase column, ResolverBase sink)
