@@ -21,11 +21,11 @@ namespace QueryEngine
 					return InnerManager.HasValidSession();
 				}
 			} catch (SinkException ex) {
-				// The retry is recursive with no counter, so it ends only when the inner call
-				// succeeds or the condition stops holding.
+				// The call is retried once, after CheckMode has resynced the credentials.
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					return HasValidSession();
+					CheckMode(AccessMode.Metadata);
+					return InnerManager.HasValidSession();
 				}
 				throw;
 			}
