@@ -51,10 +51,10 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     // An expires-in of 1 second makes GetCredentialState see the token as expired,
-                    // so the retried call's CheckState fetches a new one. There is no retry count,
-                    // so a call that keeps failing this way keeps recursing.
+                    // so CheckState fetches a new one before the single retry.
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return IsRoot();
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.IsRoot();
                 }
                 throw;
             }
