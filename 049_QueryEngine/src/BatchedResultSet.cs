@@ -141,6 +141,11 @@ namespace QueryEngine
 			{
 				return true;
 			}
+			// Unread rows left in the current batch start the next result set.
+			if (batchRows != null && batchIndex < batchRows.CountItems())
+			{
+				return false;
+			}
 			while (resultsReader.HasMoreResults())
 			{
 				TypedList<ColumnSpec2> rows = resultsReader.NextResults();
