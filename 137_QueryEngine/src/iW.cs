@@ -284,6 +284,10 @@ namespace QueryEngine
 				return val;
 			}
 			ConvertedNode node = converters[ix];
+			if (node == null)
+			{
+				return null;
+			}
 			object obj;
 			try
 			{
@@ -648,6 +652,11 @@ namespace QueryEngine
 			if (ecs.HasRows())
 			{
 				return true;
+			}
+			// Unread rows left on the current page start the next result set.
+			if (page != null && position < page.CountItems())
+			{
+				return false;
 			}
 			while (reader.AdvancePage())
 			{
