@@ -56,6 +56,10 @@ namespace QueryRewriting {
 			if (this.boe.IsReadOnly()) {
 				return true;
 			}
+			// Unread rows left in the current batch start the next result set.
+			if (this.batch != null && this.position < this.batch.ra()) {
+				return false;
+			}
 			// Non-empty batches keep replacing the current result until one reports a row or the
 			// statement runs out; empty batches are skipped.
 			while (this.statement.HasRows()) {
