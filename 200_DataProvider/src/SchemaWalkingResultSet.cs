@@ -71,6 +71,10 @@ internal sealed class SchemaWalkingResultSet: ColumnFilteringAccessor,ResultCurs
         if ( inner.HasPreviousRow () ) {
             return true;
         }
+        // Unread rows left on the current page start the next result set.
+        if ( page != null && position < page.Length () ) {
+            return false;
+        }
 
         RecordList2<AttributeCollection2> nextPage;
         while ( queryState.WaitForNextRows () ) {
