@@ -72,6 +72,11 @@ namespace ljo230d
             {
                 return true;
             }
+            // Unread rows left in the current batch start the next result.
+            if (rows != null && rowIndex < rows.WM())
+            {
+                return false;
+            }
             while (source.lA())
             {
                 Car<ICF> batch = source.ln();
