@@ -74,6 +74,11 @@ namespace DataProviderSettings
 			{
 				return true;
 			}
+			// Unread elements left on the current page start the next result set.
+			if (this.page != null && this.position < this.page.sB())
+			{
+				return false;
+			}
 			// Pages with no elements are skipped. Fetching a page replaces the current page and
 			// closes the old iterator.
 			while (repository.gF())
