@@ -73,6 +73,10 @@ namespace QueryRewriting {
 			if (this.bno.MoveNext()) {
 				return true;
 			}
+			// Unread rows left in the current batch start the next result set.
+			if (this.rows != null && rowIndex < this.rows.lK()) {
+				return false;
+			}
 			// Pulls further batches until one yields a row. A batch that starts with a schema row
 			// ends this result set, leaving the batch for Restart.
 			while (this.source.QU()) {
