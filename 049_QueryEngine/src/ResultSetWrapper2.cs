@@ -471,6 +471,10 @@ namespace QueryEngine
 				return value;
 			}
 			Expression2 expression = this.expressions[index];
+			if (expression == null)
+			{
+				return null;
+			}
 			try
 			{
 				value = expression.Evaluate(fetchOptions, inner);
@@ -717,7 +721,7 @@ namespace QueryEngine
 					}
 					int ordinal = -1;
 					// A name missing from the inner set binds ordinal -1; if that column has no
-					// expression, reading it fails on the null expression.
+					// expression, reading it gives null.
 					if (found != null)
 					{
 						ordinal = (int) found;
