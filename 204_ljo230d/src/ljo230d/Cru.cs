@@ -260,6 +260,10 @@ namespace ljo230d
                 }
             }
             tH expression = expressions[index];
+            if (expression == null)
+            {
+                return null;
+            }
             object value;
             try
             {
