@@ -218,6 +218,9 @@ internal sealed class WrapperResultSet:ColumnFilteringAccessor, ICountable,IChun
             }
         } else {
             IResultFactory c = formulas[i];
+            if ( c == null ) {
+                return null;
+            }
             object oj;
             try {
                 oj = c.GetValue ( engine, inner );
@@ -369,8 +372,7 @@ internal sealed class WrapperResultSet:ColumnFilteringAccessor, ICountable,IChun
                     }
                 }
 
-                // An unmatched item keeps ordinal -1; with no formula, reading it would fail on
-                // the null formula.
+                // An unmatched item keeps ordinal -1; with no formula, reading it gives null.
                 int ordinal = -1;
                 if (right != null) {
                     ordinal = (int)right;
@@ -399,7 +401,7 @@ internal sealed class WrapperResultSet:ColumnFilteringAccessor, ICountable,IChun
         }
         string cName = y is ColumnExpression ? y.GetName() : y.GetAlias ();
         string dName = y.GetAlias ();
-        if ( cName == null && dName == null ) {
+        if ( cName == null && dName == null && source != null ) {
             cName = source.GetPassword ();
             dName = source.GetUnitName ();
         }
