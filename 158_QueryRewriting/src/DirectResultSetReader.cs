@@ -40,6 +40,10 @@ namespace QueryRewriting
 				else
 				{
 					ColumnSource source = this.columnSources[ordinal];
+					if (source == null)
+					{
+						return null;
+					}
 					System.Object value;
 					try
 					{
