@@ -381,7 +381,8 @@ namespace DataProviderSettings {
 					mark = "";
 			}
 
-			// Only the opening quote character is prepended, with no closing quote.
+			// The character is only prepended, as a prefix: the same override in 049 builds a
+			// parameter name this way.
 			return mark+ name;
 		}
 
