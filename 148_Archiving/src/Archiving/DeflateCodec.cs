@@ -229,15 +229,15 @@ namespace Archiving
     /// </summary>
     public override void Write(byte[] buf, int offset, int count)
     {
-      if (position + count > buffer.Length)
+      if (count > 0)
       {
         byte[] oldBytes = new byte[buffer.Length];
         Array.Copy(buffer, 0, oldBytes, 0, buffer.Length);
-        buffer = new byte[count + position];
+        buffer = new byte[count + oldBytes.Length];
         Array.Copy(oldBytes, 0, buffer, 0, oldBytes.Length);
       }
 
-      Array.Copy(buf, offset, buffer, position, count);
+      Array.Copy(buf, offset, buffer, buffer.Length - count, count);
     }
 
     public GrowableBufferStream(byte[] inBytes)
