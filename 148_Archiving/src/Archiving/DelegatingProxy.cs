@@ -221,9 +221,11 @@ namespace Archiving {
             return result;
         }
 
+        private bool connectRetrying;
+
         /// <summary>
-        /// Authentication runs before the target connects, and it runs again on every recursive
-        /// retry.
+        /// Authentication runs before the target connects, and it runs again on the single
+        /// retry after a network failure.
         /// </summary>
         public void ConnectWithRetry() {
             this.Authenticate(AuthRequestMode.Connect);
@@ -233,13 +235,17 @@ namespace Archiving {
                 } catch (LogException ex) {
                     // The retry happens only for a network-level failure while an initiate mode is
                     // set. Any other error is rethrown unchanged.
-                    if (ExceptionFactory.GetNetworkException(ex) != null && this.GetInitiateMode() != 0) {
+                    if (ExceptionFactory.GetNetworkException(ex) != null && this.GetInitiateMode() != 0 && !this.connectRetrying) {
                         // The stored token expiry is set to 1 so that the following Authenticate
                         // call treats the token as expired and fetches a new one before
-                        // reconnecting. If the retry fails again with a network error, it recurses
-                        // once more.
+                        // reconnecting. If the retry fails again, that error is thrown.
                         this.connection.SetProperty("oauthexpiresin", "1");
-                        this.ConnectWithRetry();
+                        this.connectRetrying = true;
+                        try {
+                            this.ConnectWithRetry();
+                        } finally {
+                            this.connectRetrying = false;
+                        }
                     } else {
                         throw;
                     }
