@@ -50,6 +50,8 @@ namespace Archiving {
 
     private delegate void CommitAction();
 
+    private delegate void RollbackAction();
+
     private delegate TableSchema[] UniqueKeysGetter(string catalog, string schema, string pattern);
 
     private delegate void IntSetter(int value);
@@ -229,11 +231,15 @@ namespace Archiving {
     }
 
     /// <summary>
-    /// Unlike the other members, rollback always calls the inner connection directly and bypasses
-    /// the invoker.
+    /// Like the other members, rollback is routed through the invoker when one is set.
     /// </summary>
     public virtual void RollbackTransaction() {
-      inner.RollbackTransaction();
+      if (invoker != null) {
+        RollbackAction d = new RollbackAction(inner.RollbackTransaction);
+        invoker.Invoke(d, null);
+      } else {
+        inner.RollbackTransaction();
+      }
     }
 
     public virtual void CloseConnection() {
