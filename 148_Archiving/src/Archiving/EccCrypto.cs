@@ -1124,6 +1124,7 @@ namespace Archiving
 				}
 				plainText = last;
 			}
+			this.pendingData = null;
 			return plainText;
 		}
 
