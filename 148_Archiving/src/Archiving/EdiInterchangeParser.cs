@@ -396,7 +396,7 @@ internal sealed class EdiInterchangeParser : IEdiParser
 		}
 		else if (m_schema.dkR() == 3)
 		{
-			previous = m_currentSegmentData.Length == 0 ? '\0' : m_currentSegmentData[m_currentSegmentData.Length - 1];
+			previous = m_currentSegmentData.Length < 2 ? '\0' : m_currentSegmentData[m_currentSegmentData.Length - 2];
 			delimiters = m_schema.j();
 			// A delimiter closes the header only when it is not the first character and the
 			// character before it is not one for which y returns true.
