@@ -75,6 +75,7 @@ namespace Archiving {
 			copy.MgfMethod.dRo(MgfMethod.y());
 			copy.OaepParams.dRo(OaepParams.y());
 			copy.ElementType.dRo(ElementType.y());
+			copy.MimeType.dRo(MimeType.y());
 			copy.CipherValue.dRo(CipherValue.y());
 			for(int i = 0; i < ReferenceUris.r(); i++) {
 				copy.ReferenceUris.dCR(ReferenceUris.dCh(i));
