@@ -38,7 +38,8 @@ namespace Archiving {
       if (!StringUtil.IsBlank(userKey)) {
         try {
           bytes = StringUtil.Su(userKey);
-        } catch (Exception) {
+        } catch (Exception e) {
+          throw new ArgumentException("The encryption key could not be decoded.", nameof(userKey), e);
         }
       }
 
