@@ -407,7 +407,7 @@ namespace Archiving
 		public void AddFilter(string catalog, string schema, string table)
 		{
 			string catalogName = StringUtil.lS(catalog) ? GetCatalog() : catalog;
-			string schemaName = StringUtil.lS(catalog) ? GetSchema() : schema;
+			string schemaName = StringUtil.lS(schema) ? GetSchema() : schema;
 			IProviderHooks hooks = GetLoggerChain();
 			if (hooks != null)
 			{
@@ -1227,6 +1227,7 @@ namespace Archiving
 			// nulled here so that it is recomputed on the next open.
 			properties = new KeyedStore<string, object>();
 			pseudoColumnSet = null;
+			extraConnectionString = null;
 			isOpen = false;
 			Connection = null;
 			connectionState = null;
