@@ -364,14 +364,14 @@ namespace Archiving
 				if (ConnectObjectProperty.dlz())
 				{
 					// rawRequest is null until the first request or acquisition.
-					return (this.rawRequest.K() != null) ? this.rawRequest.K() : "";
+					return (this.rawRequest != null && this.rawRequest.K() != null) ? this.rawRequest.K() : "";
 				}
 			}
 			else if (ConnectObjectProperty.dCh("RawResponse"))
 			{
 				if (ConnectObjectProperty.dlz())
 				{
-					return (this.rawResponse.K() != null) ? this.rawResponse.K() : "";
+					return (this.rawResponse != null && this.rawResponse.K() != null) ? this.rawResponse.K() : "";
 				}
 			}
 			else if (ConnectObjectProperty.dCh("UserRealm"))
@@ -985,6 +985,10 @@ namespace Archiving
             this.parser.dig();
             this.parser.Ys(true); 
             this.parser.dRR(this.decryptedAssertion);
+			this.claims = new ObjectList();
+			this.nameId = "";
+			this.notBefore = "";
+			this.notOnOrAfter = "";
 			if (!this.parser.YO(this.assertionXPath))
 			{
 				throw new EdiException(606, "Cannot find xpath: " + this.assertionXPath);
