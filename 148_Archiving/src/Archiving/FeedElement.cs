@@ -27,8 +27,7 @@ namespace Archiving
 		}
 		protected internal void LoadFrom(FeedParser parser, FeedNode node, bool includeChildren)
 		{
-			// The prefix check for "image" ignores case but the one for "textinput" matches only
-			// that exact spelling, so a parent named "textInput" gets no prefix.
+			// The prefix checks for "image" and "textinput" both ignore case.
 			elementName = node.U();
 			FeedNode parent = node.K();
 			bool matches = parent != null && parent.U().ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("image");
@@ -38,7 +37,7 @@ namespace Archiving
 			}
 			else
 			{
-				matches = parent != null && parent.U().Equals("textinput");
+				matches = parent != null && parent.U().ToLower(System.Globalization.CultureInfo.InvariantCulture).Equals("textinput");
 				if (matches)
 				{
 					elementName = "textInput/" + elementName;
