@@ -1298,7 +1298,10 @@ namespace Archiving
 				resourceType = ((AuthenticatorBase)this).Ba("File", zi()) == 0 ? 0 : 1;
 
 				path.dRo(directory);
-				path.dRz('/');
+				if (!path.dTg("/"))
+				{
+					path.dRz('/');
+				}
 				P("/EnumerationResults/Entries", index, "/Name");
 				path.dRu(zR());
 
@@ -1546,6 +1549,10 @@ namespace Archiving
 			for (int i = 0; i < this.sasParams.Count; i++)
 			{
 				var param = (QueryParameter)this.sasParams[i];
+				if (yG(elj, param.f()))
+				{
+					continue;
+				}
 				yn(param.f(), param.b());
 			}
 
