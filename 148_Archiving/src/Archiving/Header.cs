@@ -1340,7 +1340,8 @@ namespace Archiving
       {
          bool d;
 
-         // Bit 512 of the column flags is NO_DEFAULT_VALUE.
+         // Bit 512 of the column flags is AUTO_INCREMENT; ResultSetCursor2 uses this as the
+         // auto-increment attribute despite the method name.
          d = (Flags & 512) > 0;
 
          return d;
@@ -1743,7 +1744,7 @@ namespace Archiving
 
                int o;
                // Reads the remaining bytes of a possible multi-byte terminator. If one of them is
-               // nonzero, the leading zero is appended and scanning resumes.
+               // nonzero, the zero bytes read so far are appended and scanning resumes with that byte.
                for (o = 1; o < g; o++)
                {
                   int p;
@@ -1752,7 +1753,9 @@ namespace Archiving
                   if (p != 0)
                   {
                      n = false;
-                     d.oS(m);
+                     for (int q = 0; q < o; q++)
+                        d.oS(0);
+                     m = p;
                      break;
                   }
                }
