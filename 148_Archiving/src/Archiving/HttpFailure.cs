@@ -161,10 +161,10 @@ namespace Archiving
 		
 		public void ThrowClassified()
 		{
-			string text = ResolveMessage();
-			// Falls back to fallbackMessage when the resolved message is blank; text2 can still be
-			// null if both are blank.
-			string text2 = (!StringUtil.IsBlank(text) ? text : fallbackMessage);
+			string text = ResolveMessage() ?? "";
+			// Falls back to fallbackMessage when the resolved message is blank; text2 is empty if
+			// both are blank.
+			string text2 = (!StringUtil.IsBlank(text) ? text : fallbackMessage) ?? "";
 			string text3 = GetHostAndPort(url);
 			int num = MapErrorCode(statusCode, 0);
 			// The host prefix is skipped when the message already names the host and port, so it
@@ -189,7 +189,7 @@ namespace Archiving
 				{
 					throw CreateError(262145,text2);
 				}
-				if (text.Contains("Connection failed: An existing connection was forcibly closed") || text2.StartsWith("Connection failed: Connection reset by peer"))
+				if (text.Contains("Connection failed: An existing connection was forcibly closed") || text.StartsWith("Connection failed: Connection reset by peer"))
 				{
 					throw CreateError(num,text2);
 				}
@@ -197,7 +197,7 @@ namespace Archiving
 				{
 					throw CreateError(num,text2);
 				}
-				if (text2.StartsWith("Connection Closed") || text2.StartsWith("Connection closed"))
+				if (text.StartsWith("Connection Closed") || text.StartsWith("Connection closed"))
 				{
 					throw CreateError(num,text2);
 				}
