@@ -187,7 +187,7 @@ namespace Archiving
                 return sb.ToString();
             }
 
-            if (s.StartsWith("\"") && s.EndsWith("\"") || s.StartsWith("'") && s.EndsWith("'"))
+            if (s.Length >= 2 && (s.StartsWith("\"") && s.EndsWith("\"") || s.StartsWith("'") && s.EndsWith("'")))
             {
                 s = s.Substring(1, s.Length - 1 - 1);
             }
