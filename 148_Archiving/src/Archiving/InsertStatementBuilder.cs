@@ -41,8 +41,7 @@ namespace Archiving
 		public override void WriteRows(CommandParameterList parameters)
 		{
 			base.RowCount++;
-			// A row with no parameters appends only the connection's database text to the pending
-			// SQL.
+			// A row with no parameters is rendered as a plain statement after the pending SQL.
 			bool flag = parameters != null && parameters.L() != 0;
 			if (flag)
 			{
@@ -109,7 +108,7 @@ namespace Archiving
 			}
 			else
 			{
-				this.sqlBuilder.pF(this.Connection.GetDatabase());
+				this.WriteStatement(parameters);
 			}
 		}
 		/// <summary>
