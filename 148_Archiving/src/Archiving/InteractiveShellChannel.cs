@@ -183,6 +183,8 @@ namespace Archiving {
                                     this.channelId = this.session.NextRequestId();
                                 }
                                 byte[] a = ByteConverter.ToBytes(this.GetPendingLine());
+                                this.lastError = null;
+                                this.SetClosed(false);
                                 this.Send(a, 0, a.Length);
                                 this.state = 2;
                                 break;
