@@ -509,7 +509,7 @@ namespace Archiving
 
 			// The validity date is checked only after the chain has passed; a positive value means
 			// expired and a negative value means not yet valid.
-			int validity = a.dWg();
+			int validity = (o & 1) != 0 ? 0 : a.dWg();
 			if (validity > 0)
 			{
 				throw new EdiException(401, "The certificate has expired.");
