@@ -322,7 +322,10 @@ internal abstract class JsonXPathWriter : BlobClientCore {
       bool v;
       // With force set, a value whose text is the "null" literal reports false, the same as a path
       // that does not match.
-      if ( !MatchesPath(name) || (force && IsNullLiteral())) {
+      if ( !MatchesPath(name)) {
+         v = false;
+      } else if (force && IsNullLiteral()) {
+         secondaryWriter.dkg(lastCursor);
          v = false;
       } else {
          rs.dRo(secondaryWriter.xf());
