@@ -339,6 +339,7 @@ namespace Archiving
 			try
 			{
 				this.jws.Primary.Clear();
+				this.jws.Secondary.Clear();
 				JoseHelpers.CopyStream(inputStream, this.jws.Primary);
 				this.ComputeSignature(jws);
 				this.WriteSerialized(jws);
