@@ -256,8 +256,12 @@ namespace Archiving {
                 encoder.AddPrimitive(key.EdPrivateKey, 4);
                 encoder.EndTagged();
                 if (hasPublic) {
-                    // 129 is implicit context tag [1], the optional public key field.
-                    encoder.AddPrimitive(key.EdPublicKey, 129);
+                    // 129 is implicit context tag [1], the optional public key field. Its BIT
+                    // STRING content starts with the unused-bits byte.
+                    ArrayComparer publicBits = new ArrayComparer();
+                    publicBits.AppendByte(0);
+                    publicBits.Append(key.EdPublicKey);
+                    encoder.AddPrimitive(publicBits.ToArray(), 129);
                 }
             } else {
                 encoder.AddBitString(key.EdPublicKey, 3);
@@ -533,13 +537,27 @@ namespace Archiving {
                     }
 
                     string extensionOid = element.GetObjectIdentifier(0);
-                    BerEncoder extensionValue = element.GetElement(1);
+                    BerEncoder criticalFlag = null;
+                    BerEncoder extensionValue;
+                    // A third element means the optional critical BOOLEAN sits before the value.
+                    try {
+                        extensionValue = element.GetElement(2);
+                        criticalFlag = element.GetElement(1);
+                    } catch (Exception) {
+                        extensionValue = element.GetElement(1);
+                    }
+
                     ExtensionEntry entry = new ExtensionEntry();
                     entry.ExtnId.Id = extensionOid;
                     entry.ExtnValue.Value = extensionValue.Content;
-                    // Criticality is never taken from the request, so every extracted entry is
-                    // non-critical.
-                    entry.Critical.IsPresent = false;
+                    // Criticality is taken from the request when the flag is present. Otherwise
+                    // the entry is non-critical.
+                    if (criticalFlag != null) {
+                        entry.Critical.IsPresent = true;
+                        entry.Critical.Value = criticalFlag.Content;
+                    } else {
+                        entry.Critical.IsPresent = false;
+                    }
                     extensions.AddItem(entry);
                 }
             }
