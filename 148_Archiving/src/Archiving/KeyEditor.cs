@@ -1283,6 +1283,7 @@ namespace Archiving
             // after this works with target, never with keyId.
             if (!(target.j() > 0 && !target.dTW("*")))
             {
+                target.D();
                 currentKey.ExportCertificate(target);
                 message.dRo("Use key id \"");
                 message.dRu(target.y());
