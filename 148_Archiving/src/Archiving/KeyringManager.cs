@@ -577,7 +577,8 @@ namespace Archiving
 					key.ExportKeyPackets(warning);
 					warning.dRu(". ");
 					warning.dRu(EdiException.j(error));
-					listener.l(117, warning.y());
+					if (listener != null)
+						listener.l(117, warning.y());
 				}
 			}
 		}
@@ -608,7 +609,7 @@ namespace Archiving
 			LogDetail("Starting to decode PGP keys");
 			warnings = new StringList();
 			PgpKeyRing.ReadKeyRing(data.P(), data.j(), keyRings, trustAll, warnings);
-			if (warnings.r() > 0)
+			if (warnings.r() > 0 && listener != null)
 			{
 				for (index = 0; index < warnings.r(); index++)
 					listener.l(117, warnings.dCh(index));
