@@ -441,7 +441,7 @@ namespace Archiving
 		        {
 		            attributes.Clear();
 		            baseDn = ByteConverter.ap( ((string)groupsDNs[index]), (((string)groupsDNs[index]).IndexOf(",", System.StringComparison.Ordinal) + 1) );
-			        filter = "(&(objectclass=group)(distinguishedName=" + groupsDNs[index] + "))";
+			        filter = "(&(objectclass=group)(distinguishedName=" + EscapeFilterValue( (string)groupsDNs[index] ) + "))";
 	                Execute( 3 );
 
 	                OnGroupEntry( GetAttribute( "name" ),
@@ -1254,7 +1254,7 @@ namespace Archiving
           			operation.Nl( extOid, 128 );
            			if( extValue != null && extValue.Length > 0 )
            			{
-          				operation.Nl( extValue, 128 );
+          				operation.Nl( extValue, 129 );
            			}
                 break;
 			}
@@ -1973,6 +1973,10 @@ namespace Archiving
 			codec.f( 8 );
 			for( int index = 0; index < ac.Count; index++ )
 			{
+				if( index > 0 )
+				{
+					text.dCh( ' ' );
+				}
 				codec.j( (byte[])ae[index] );
 				codec.of( 2 );
 				text.dCh( ByteConverter.sk( (byte[])ac[index] ) );
