@@ -36,11 +36,11 @@ namespace Archiving {
         return new LikeClause(0, null, null, escapeString);
       }
 
-      // With a single token, "%" gives mode 1; any other character gives mode 0.
+      // With a single token, "%" gives mode 0; any other character gives mode 1.
       if (chars.Length == 1) {
         int result;
         string wildcard;
-        if (!chars[0].GetWildcardFlag()) {
+        if (chars[0].GetWildcardFlag()) {
           result = 0;
           wildcard = null;
         } else {
