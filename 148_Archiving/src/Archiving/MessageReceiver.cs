@@ -781,7 +781,7 @@ namespace Archiving
                 throw new EdiException(651, "Input format field not specified in message.");
             }
 
-            missing = (payload.Length == 0);
+            missing = ((payload == null) || (payload.Length == 0));
             if (missing)
             {
                 RequestStatus = "EEDM103: Missing data file";
@@ -1197,10 +1197,10 @@ namespace Archiving
             htmlPart.SetContentType("text/html");
             var html = "<HTML><HEAD><TITLE>Acknowledgement Receipt ";
             MimePart textPart;
-            // Reads the first character of RequestStatus, so the status must be non-empty at this
-            // point. EEDM codes ("E...") give an Error title, "W..." gives Warning, and anything
-            // else, such as "ok", gives Success.
-            switch (RequestStatus[0])
+            // Reads the first character of RequestStatus; an empty status, left when processing
+            // failed before one was set, is read as 'E'. EEDM codes ("E...") give an Error title,
+            // "W..." gives Warning, and anything else, such as "ok", gives Success.
+            switch (RequestStatus.Length > 0 ? RequestStatus[0] : 'E')
             {
                 case 'E':
                     html += "Error";
