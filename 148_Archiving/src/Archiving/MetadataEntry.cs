@@ -51,8 +51,12 @@ namespace Archiving
 		}
 		public object Clone()
 		{
-			// The copy is shallow and shares its buffers with the original.
-			object copy = this.MemberwiseClone();
+			// The copy gets its own buffers holding the same name and value.
+			MetadataEntry copy = (MetadataEntry)this.MemberwiseClone();
+			copy.name = new TextBuffer();
+			copy.name.dRo(name.y());
+			copy.value = new TextBuffer();
+			copy.value.dRo(value.y());
  			return copy;
 		}
 	}
