@@ -138,7 +138,7 @@ namespace Archiving
 			}
 			else
 			{
-				base.LoadSettings(reader);
+				return base.LoadSettings(reader);
 			}
 			return "";
 		}
