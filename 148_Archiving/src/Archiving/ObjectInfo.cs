@@ -164,11 +164,26 @@ namespace Archiving
 		{
 			expires.dRo(value);
 		}
+
+		private static TextBuffer CopyBuffer(TextBuffer source)
+		{
+			TextBuffer result = new TextBuffer();
+			result.dRo(source.y());
+			return result;
+		}
 		public object Clone()
 		{
-			// MemberwiseClone shares each TextBuffer between original and copy, so a setter called
-			// on either one changes both.
-			object copy = this.MemberwiseClone();
+			// MemberwiseClone copies the value fields; each TextBuffer is then replaced with its own
+			// copy so the original and the clone can be changed independently.
+			ObjectInfo copy = (ObjectInfo)this.MemberwiseClone();
+			copy.contentType = CopyBuffer(contentType);
+			copy.contentEncoding = CopyBuffer(contentEncoding);
+			copy.contentLanguage = CopyBuffer(contentLanguage);
+			copy.cacheControl = CopyBuffer(cacheControl);
+			copy.contentDisposition = CopyBuffer(contentDisposition);
+			copy.eTag = CopyBuffer(eTag);
+			copy.location = CopyBuffer(location);
+			copy.expires = CopyBuffer(expires);
  			return copy;
 		}
 	}
