@@ -576,7 +576,7 @@ namespace Archiving
 				{
 					// The stream path is resolved against the test file's location.
 					string path = StringUtil.Ti(this.testFile);
-					d.agj = StringUtil.I(path, StringHelper.e(text2, 15));
+					d.agj = StringUtil.I(path, StringHelper.e(value, 15));
 				}
 			}
 		}
