@@ -1788,7 +1788,7 @@ namespace Archiving
                 input.Close();
                 FileHelper file = new FileHelper(currentFile);
                 CollectionUtil.MoveFile(currentFile, System.IO.Path.Combine(file.GetParent(), fileName + ".processed"));
-                encodedFileName = file.GetFullPath();
+                encodedFileName = new FileHelper(System.IO.Path.Combine(file.GetParent(), fileName + ".processed")).GetFullPath();
                 input = null;
             }
             else
@@ -2090,7 +2090,7 @@ namespace Archiving
         private void HandleAuthenticationChallenge()
         {
             int length = PacketBuilder.ReadLength(packet[1], packet[2]);
-            byte[] challenge = ByteConverter.Slice(packet, 3, 7 + length);
+            byte[] challenge = ByteConverter.Slice(packet, 3, length);
             CmsEncoder decryptor = new CmsEncoder(new SmimeLogger(this), new object());
             try
             {
