@@ -54,7 +54,13 @@ namespace Archiving
             // the send completes.
             wf.UseSecondarySink(caller);
 
-            wf.SendGetRequest();
+            try {
+                wf.SendGetRequest();
+            } catch (LogException se) {
+                e = se;
+
+                throw new ConfigurationException(e);
+            }
 
             try {
                 return caller.GetResponseBytes();
