@@ -619,7 +619,7 @@ namespace Archiving
                 KeepNoneCopy.KeepNoneCopyInstance,
                 KeepNoneCopy.KeepNoneCopyInstance,
                 KeepNoneCopy.KeepNoneCopyInstance,
-                KeepNone.KeepNoneInstance,
+                KeepFirst.KeepFirstInstance,
                 KeepNoneCopy.KeepNoneCopyInstance,
                 KeepBoth.KeepBothInstance
             },
