@@ -106,7 +106,12 @@ namespace Archiving
 
         public override bool Equals(Object anObject)
         {
-            return ((object) this == anObject || GetHashCode() == anObject.GetHashCode());
+            if ((object) this == anObject)
+            {
+                return true;
+            }
+            OrderKey other = anObject as OrderKey;
+            return other != null && IsPriced() == other.IsPriced() && CompareKey(other) == 0;
         }
 
         public sealed class OrderKeyComparer : OrderKeyComparerBase, IComparer<OrderKey>
