@@ -1012,10 +1012,16 @@ namespace Archiving {
 					bool flag = true;
 					for (int i = 1; i < numBytes; i++)
 					{
-						if (reader.aB() != 0)
+						int next = reader.aB();
+						if (next != 0)
 						{
 							flag = false;
 							builder.oS(num);
+							for (int j = 1; j < i; j++)
+							{
+								builder.oS(0);
+							}
+							num = next;
 							break;
 						}
 					}
