@@ -68,7 +68,7 @@ namespace Archiving {
             int columnCount = this.tempTable.GetColumnCount();
             Expression[] values;
             CookieCollection row;
-            int parameterIndex;
+            int parameterIndex = 0;
             int i;
             Clause column;
             object value;
@@ -82,9 +82,8 @@ namespace Archiving {
                     values = rowEnum.Current;
                     row = new CookieCollection(columnCount);
                     row.SetCount(columnCount);
-                    // Parameters are used in order across the column list. parameterIndex restarts
-                    // for every row, so each row binds the same parameters from index 0.
-                    parameterIndex = 0;
+                    // Parameters are used in order across the column list. parameterIndex continues
+                    // across rows, so each row binds the parameters that follow the previous row's.
                     for (i = 0; i < columns.GetCount(); i++) {
                         column = columns.Get(i);
                         condition = !column.IsParameter();
