@@ -36,21 +36,22 @@ namespace Archiving
         return base.Evaluate(eContext, row);
 
       string key = ((IdentifierExpression)source).V();
-      // One parsed document is shared by all calls that name the same identifier in this context;
-      // a later row with different text keeps using the cached parser.
+      // One parser is shared by all calls that name the same identifier in this context;
+      // a later row with different text reloads the cached parser.
       ParserSession session = (ParserSession)eContext.BC(key);
+      string text = (string)source.Evaluate(eContext, row);
+
+      // A null, empty or blank document yields null, and nothing is cached, so the next row
+      // tries again.
+      if (StringUtil2.IsBlank(text))
+        return null;
 
       if (session == null) {
-        string text = (string)source.Evaluate(eContext, row);
-
-        // A null, empty or blank document yields null, and nothing is cached, so the next row
-        // tries again.
-        if (StringUtil2.IsBlank(text))
-          return null;
-
         session = new ParserSession();
         session.Feed(text);
         eContext.X(key, session);
+      } else if (session.text != text) {
+        session.Feed(text);
       }
 
       ColumnMatch function = this.BW(eContext);
@@ -76,6 +77,11 @@ namespace Archiving
       public readonly JsonTextParser parser;
 
       /// <summary>
+      /// The document text last loaded into the parser.
+      /// </summary>
+      public string text;
+
+      /// <summary>
       /// Constructor.
       /// </summary>
       public ParserSession()
@@ -95,6 +101,7 @@ namespace Archiving
       public void Feed(string text)
       {
         parser.ReadAndReset(text);
+        this.text = text;
       }
 
       /// <summary>
