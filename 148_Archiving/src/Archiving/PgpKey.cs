@@ -853,7 +853,7 @@ namespace Archiving
 			TextBuffer buffer = new TextBuffer();
 			this.ResolvePassphrase(buffer);
 			this.GetSecretKey().ProtectSecretKeys(this.GetSecretKey(), buffer.y(), seconds);
-			if (!this.HasPublicKey())
+			if (this.HasPublicKey())
 			{
 				this.GetPublicKeyData().ProtectSecretKeys(this.GetSecretKey(), buffer.y(), seconds);
 			}
