@@ -735,7 +735,7 @@ namespace Archiving
 			{
 				throw new EdiException(508, "No secret key.");
 			}
-			if (!revoker.HasKeyId(keyId))
+			if (!revoker.HasKeyId(keyId) || !this.HasKeyId(keyId))
 			{
 				TextBuffer fingerprint = new TextBuffer();
 				revoker.WriteArmoredKey(fingerprint);
