@@ -136,6 +136,9 @@ namespace Archiving {
         private static void CollectRelations(QueryTree tree, ItemList2<ObjectName> relations, ObjectName relation, KeyedStore<string, string> aliases, KeyedStore<string, ItemList2<Clause>> sources, BaseExecModel execModel) {
             // The relation is added before recursing, so the list is in depth-first order with the
             // starting relation at index 0.
+            if ((relation == null)) {
+                return;
+            }
             relations.Add(relation);
             if ((relation.HasQueryBlock() == true)) {
                 QueryContext2.CollectRelations(tree, relations, relation.GetQueryBlock().GetTable(), aliases, sources, execModel);
