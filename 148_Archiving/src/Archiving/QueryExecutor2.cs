@@ -41,6 +41,10 @@ namespace Archiving {
       // stored as a plain string.
       if (query == null) {
         query = (SqlStatement)dataaccess.oo("query");
+        if (query == null) {
+          return;
+        }
+
         queryParameters = (CommandParameterList)dataaccess.oo("parameters");
         string queryId = (string)dataaccess.oo("queryid");
         queryInfo = new PlanOwner(query, (query.GetNode() == null) ? 4 : 1, queryId);
@@ -74,11 +78,6 @@ namespace Archiving {
         }
       } else {
         queryInfo = new PlanOwner(query, (query.GetNode() == null) ? 4 : 1);
-      }
-
-      // Reached only when neither the request text nor the context supplied a statement.
-      if (query == null) {
-        return;
       }
 
       ConnectionCore dataAccess = (ConnectionCore)dataaccess.oo("dataaccess");
