@@ -93,6 +93,7 @@ namespace Archiving {
                 }
             }
             catch (System.Exception ) {
+                dataSource = null;
             }
             this.execModel = ((BaseExecModel)((dataSource == null) 
                         ? execModel : dataSource));
