@@ -29,9 +29,9 @@ namespace Archiving {
             DictionaryHelper.Put(fieldFormats, "env:variablevalue", "%s,s");
             DictionaryHelper.Put(fieldFormats, "exec:command", "%s");
             DictionaryHelper.Put(fieldFormats, "exit-status:status", "%i");
-            DictionaryHelper.Put(fieldFormats, "exit-signal:signalName", "%s");
-            DictionaryHelper.Put(fieldFormats, "exit-signal:coreDumped", "%s,f");
-            DictionaryHelper.Put(fieldFormats, "exit-signal:errorMessage", "%s,f,s");
+            DictionaryHelper.Put(fieldFormats, "exit-signal:signalname", "%s");
+            DictionaryHelper.Put(fieldFormats, "exit-signal:coredumped", "%s,f");
+            DictionaryHelper.Put(fieldFormats, "exit-signal:errormessage", "%s,f,s");
             DictionaryHelper.Put(fieldFormats, "exit-signal:language", "%s,f,s,s");
             DictionaryHelper.Put(fieldFormats, "subsystem:subsystem", "%s");
             DictionaryHelper.Put(fieldFormats, "xon-xoff:clientcando", "%f");
