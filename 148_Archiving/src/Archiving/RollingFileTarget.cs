@@ -161,9 +161,9 @@ namespace Archiving
 					array2 = new DateTime[num];
 					for (int i = 0; i < num; i++)
 					{
-						array2[i] = File.GetLastAccessTime(array[i]);
+						array2[i] = File.GetLastWriteTime(array[i]);
 					}
-					// This is an insertion sort by last access time, oldest first, and the names
+					// This is an insertion sort by last write time, oldest first, and the names
 					// move together with their times.
 					for (int i = 1; i < num; i++)
 					{
