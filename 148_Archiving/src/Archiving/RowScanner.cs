@@ -1010,7 +1010,7 @@ namespace Archiving {
             this.WriteDescriptor(writer, 119L);
           }
         }
-        writer.y("type", typeName, 6);
+        writer.y("type", typeName, 2);
         reader.dkg("/json/value");
         writer.y("value", reader.xf(), 6);
       }
