@@ -260,22 +260,21 @@ namespace Archiving
 			}
 			else
 			{
-				// Values are concatenated without escaping, so any markup characters in them pass
-				// straight into the output.
-				builder.dCh("<image>\r\n<title>" + ImageTitle() + "</title>\r\n");
-				builder.dCh("<url>" + ImageUrl() + "</url>\r\n");
-				builder.dCh("<link>" + ImageLink() + "</link>\r\n");
+				// Values are escaped before they are concatenated into the markup.
+				builder.dCh("<image>\r\n<title>" + Esc(ImageTitle()) + "</title>\r\n");
+				builder.dCh("<url>" + Esc(ImageUrl()) + "</url>\r\n");
+				builder.dCh("<link>" + Esc(ImageLink()) + "</link>\r\n");
 				if (ImageDescription().Length > 0)
 				{
-					builder.dCh("<description>" + ImageDescription() + "</description>\r\n");
+					builder.dCh("<description>" + Esc(ImageDescription()) + "</description>\r\n");
 				}
 				if (ImageHeight().Length > 0)
 				{
-					builder.dCh("<height>" + ImageHeight() + "</height>\r\n");
+					builder.dCh("<height>" + Esc(ImageHeight()) + "</height>\r\n");
 				}
 				if (ImageWidth().Length > 0)
 				{
-					builder.dCh("<width>" + ImageWidth() + "</width>\r\n");
+					builder.dCh("<width>" + Esc(ImageWidth()) + "</width>\r\n");
 				}
 				builder.dCh("</image>\r\n");
 			}
@@ -290,19 +289,27 @@ namespace Archiving
 			}
 			else
 			{
-				builder.dCh("<textinput>\r\n<description>" + TextInputDescription() + "</description>\r\n");
-				builder.dCh("<link>" + TextInputLink() + "</link>\r\n");
-				builder.dCh("<name>" + TextInputName() + "</name>\r\n");
-				builder.dCh("<title>" + TextInputTitle() + "</title>\r\n</textinput>\r\n");
+				builder.dCh("<textinput>\r\n<description>" + Esc(TextInputDescription()) + "</description>\r\n");
+				builder.dCh("<link>" + Esc(TextInputLink()) + "</link>\r\n");
+				builder.dCh("<name>" + Esc(TextInputName()) + "</name>\r\n");
+				builder.dCh("<title>" + Esc(TextInputTitle()) + "</title>\r\n</textinput>\r\n");
 			}
 		}
+		private static string Esc(string value)
+		{
+			return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+		}
+		private RssChannel(bool empty) : base("channel", "")
+		{
+			this.Dirty = true;
+		}
 		/// <summary>
-		/// The new channel already holds default children from its constructor, and the copied
-		/// children are appended after them. Attributes and Reserved are not copied.
+		/// The new channel starts without default children, and the copied children are added to
+		/// it. Attributes and Reserved are not copied.
 		/// </summary>
 		public override System.Object Clone()
 		{
-			RssChannel anon_channel = new RssChannel();
+			RssChannel anon_channel = new RssChannel(true);
 			System.Object result;
 			int i = 0;
 			while (i < Size())
