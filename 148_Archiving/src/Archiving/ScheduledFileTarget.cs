@@ -224,8 +224,14 @@ namespace Archiving
 				// The file is closed before it is renamed and reopened afterwards, so the new
 				// period starts in a fresh file at the same path.
 				this.Close();
-				this.ArchiveCurrentFile();
-				this.Open();
+				try
+				{
+					this.ArchiveCurrentFile();
+				}
+				finally
+				{
+					this.Open();
+				}
 			}
 		}
 
