@@ -100,7 +100,7 @@ private void AddChildNodes(SchemaNode o, SchemaDefinition o2, ObjectList o3)
             for (; i < n6.Count; i++)
             {
                 SchemaElement2 n7 = (SchemaElement2)n6[i];
-                SchemaElement2 n8 = null;
+                SchemaElement2 n8 = n7;
                 if(EdiUtility.dBJ(n7.GetReferencedName()) == false )
                    n8 = n5.GetElementByName(n7.GetReferencedName());
                 int j = 0;
