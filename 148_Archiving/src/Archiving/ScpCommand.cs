@@ -877,7 +877,7 @@ namespace Archiving {
                                         base.session.ReportFileList(base.requestId, 0, entry.requestType, "", entry.channelName, modes);
                                         // Directories are declared with size 0, as the protocol
                                         // expects for D lines.
-                                        command = "D" + modes[0] + " 0 " + QuoteArgument(entry.description) + NewLine2.Text;
+                                        command = "D" + modes[0] + " 0 " + entry.description + NewLine2.Text;
 
                                         this.Send(ByteConverter.ToBytes(command));
                                     }
@@ -916,7 +916,7 @@ namespace Archiving {
                                     }
                                 }
 
-                                string fileCommand = "C" + fileModes[0] + " " + entry.bytesReceived + " " + QuoteArgument(entry.channelName) + NewLine2.Text;
+                                string fileCommand = "C" + fileModes[0] + " " + entry.bytesReceived + " " + entry.channelName + NewLine2.Text;
 
                                 this.Send(ByteConverter.ToBytes(fileCommand));
 
@@ -966,10 +966,11 @@ namespace Archiving {
                                 int count = 0;
                                 try
                                 {
-                                    // A read failure leaves count at 0, so the loop keeps polling
-                                    // without progress.
+                                    // A read failure ends this entry with an error.
                                     count = entry.stream.Read(chunk, 0, chunk.Length);
-                                } catch (System.Exception) {}
+                                } catch (System.Exception readError) {
+                                    throw new ProtocolException(readError);
+                                }
 
                                 if (count < 0) {
                                     break;
@@ -984,7 +985,7 @@ namespace Archiving {
                                 // multiple, pending packets are processed so window updates and
                                 // errors are seen.
                                 if (this.transferredBytes % 262144 == 0) {
-                                    this.ProcessTransfer();
+                                    base.session.ProcessPackets();
                                 }
 
                                 // calc progress
