@@ -47,10 +47,8 @@ namespace Archiving
 
         public override int GetTransactionLevel()
         {
-            // This forwards a commit to the underlying source, then always reports -1 whatever
-            // that source does.
-            if (parentSource != null) parentSource.Commit();
-            return -1;
+            // This reports the underlying source's level, or -1 when there is none.
+            return (parentSource != null) ? parentSource.GetTransactionLevel() : -1;
         }
 
         public override void SetIsolationLevel(int tran)
@@ -324,8 +322,7 @@ namespace Archiving
                             }
                         }
                     }
-                    // A procedure that fails the name pattern is dropped only in the per-schema
-                    // branch below; the ExpandProceduresBySchema branch adds it anyway.
+                    // A procedure that fails the name pattern is dropped in both branches below.
                     bool hascode = true;
                     if (procPattern != null)
                     {
@@ -339,7 +336,8 @@ namespace Archiving
                                     : mss.daq;
                     if (fh && !StringUtil.lS(cat) && !StringUtil.lS(schema))
                     {
-                        procs.e(new ProcedureInfo(cat, schema, procName,
+                        if (hascode)
+                            procs.e(new ProcedureInfo(cat, schema, procName,
                                     "PROCEDURE", hi, ss, col));
                     }
                     else
@@ -424,8 +422,8 @@ namespace Archiving
                     if (si != null)
                     {
                         ScriptDefinition o = connInfo.t(si).czj.I();
-                        // A script with no definition gets an empty name; IsHidden below still
-                        // reads its attributes, so such a script must never reach that call.
+                        // A script with no definition gets an empty name; the IsHidden check below
+                        // is skipped for it, since that check reads the definition's attributes.
                         String procName = (o != null) ? o.daf : "";
 
                         if (MetadataStore.bxk == si.Rank)
@@ -436,7 +434,7 @@ namespace Archiving
                         {
                             procName = GetScriptName(rsName);
                         }
-                        if (IsHidden(o))
+                        if (o != null && IsHidden(o))
                             continue;
 
                         acq = connInfo.I(si);
@@ -667,8 +665,8 @@ namespace Archiving
                 return new ikW(PlanKind.Default);
             }
             IColumnResolver resolver = connection.hQ();
-            // Unlike ResolveDefault, this does not check the connection's resolver for null.
-            return resolver.ResolveTable(eq);
+            // Like ResolveDefault, a missing resolver gives a default plan.
+            return (resolver != null) ? resolver.ResolveTable(eq) : new ikW(PlanKind.Default);
         }
 
         public IPlanTree ResolveDefault(PlanOwner table)
