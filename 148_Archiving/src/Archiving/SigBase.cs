@@ -404,9 +404,9 @@ namespace Archiving {
         }
 
         public void AddEmbeddedSignature(byte[] value, int length) {
-            // An existing subpacket 32 is cast to IssuerSubpacket even though CreateSubpacket
-            // builds EmbeddedSignatureSubpacket for that tag.
-            IssuerSubpacket embedded = (IssuerSubpacket) FindSubpacket(32);
+            // An existing subpacket 32 is cast to EmbeddedSignatureSubpacket, the class
+            // CreateSubpacket builds for that tag.
+            EmbeddedSignatureSubpacket embedded = (EmbeddedSignatureSubpacket) FindSubpacket(32);
             if (embedded == null) {
                 EmbeddedSignatureSubpacket created = (EmbeddedSignatureSubpacket) CreateSubpacket(32, false);
                 created.SetData(value, length);
