@@ -41,11 +41,11 @@ namespace Archiving {
         }
 
         /// <summary>
-        /// Sensitive sets the class to 0x40, otherwise 0x80. Either value replaces the whole class
+        /// Sensitive sets the class to 0xC0, otherwise 0x80. Either value replaces the whole class
         /// byte.
         /// </summary>
         public void SetSensitive(bool value) {
-            SetRevocationClass(value ? 0x40 : 0x80);
+            SetRevocationClass(value ? 0xC0 : 0x80);
         }
 
         /// <summary>
