@@ -36,6 +36,10 @@ namespace Archiving {
             if(this.ContainsKeyNormalized(key)) {
                 return false;
             }
+            if(((this.dataType == 16) 
+                        && (!key.IsNull()))) {
+                key = new ConstantValue(this.context.Ya(false).BC(key.GetRawValue()));
+            }
             this.RS(key, SortedKeySet.Marker);
             return true;
         }
