@@ -193,7 +193,9 @@ namespace Archiving {
             this.channel.Shutdown();
         }
         public void NotifyWaiters() {
-            Monitor.PulseAll(this.channel);
+            lock (this.channel) {
+                Monitor.PulseAll(this.channel);
+            }
         }
         public void SetHost(string addr) {
             this.channel.SetServerName(addr);
