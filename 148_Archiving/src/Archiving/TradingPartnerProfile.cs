@@ -90,6 +90,10 @@ namespace Archiving
                 if (!file.G() && !file.Wc())
                 {
                     file = new FileHelper(dataDirectory + FileHelper.WM() + certificate);
+                    if (file.G())
+                    {
+                        certificate = file.Ne();
+                    }
                 }
                 if (password != null)
                 {
@@ -524,6 +528,7 @@ namespace Archiving
         {
             try
             {
+                settings = new Hashtable();
                 LoadProfile(aggregate, null, false);
             }
             catch (EdiException ex)
