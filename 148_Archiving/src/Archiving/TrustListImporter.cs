@@ -275,25 +275,25 @@ internal sealed class TrustListImporter {
             for (int i = 0; i < trustedCertificates.Count; i++) {
                 X509Certificate2 trusted = ToX509Certificate((KeyMaterial)trustedCertificates.ItemAt(i));
                 chain.ChainPolicy.ExtraStore.Add(trusted);
-                issuers.Add(trusted.Issuer);
+                issuers.Add(trusted.Thumbprint);
             }
 
             // Build a certificate chain from the certificate to the root
             chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
             chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EndCertificateOnly;
-            chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+            chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllowUnknownCertificateAuthority | X509VerificationFlags.IgnoreEndRevocationUnknown;
 
             if (!chain.Build(target)) {
                 throw new EdiException(690, "Failed to build certificate chain.");
             }
 
-            // Check if the root of the certificate chain is issued by a trusted issuer
+            // Check if the certificate chain contains one of the trusted certificates
             if (chain.ChainElements.Count > 0) {
                 X509Certificate2 root = chain.ChainElements[chain.ChainElements.Count - 1].Certificate;
                 Boolean found = false;
                 for (int i = 0; i < issuers.Count; i++) {
                     String issuer = (String)issuers.ItemAt(i);
-                    if (KeyDecoder.YR(root.Issuer, issuer)) {
+                    if (ChainContains(chain, issuer)) {
                         found = true;
                         break;
                     }
@@ -305,6 +305,18 @@ internal sealed class TrustListImporter {
         } catch (Exception ex) {
             throw new EdiException(690, ex.Message);
         }
+    }
+
+    ////////////////////////////////////////////////////////////////////////////////
+    // This method checks whether the chain contains a certificate with the specified thumbprint.
+    private static Boolean ChainContains (X509Chain chain, String thumbprint)
+    {
+        foreach (X509ChainElement element in chain.ChainElements) {
+            if (String.Equals(element.Certificate.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)) {
+                return true;
+            }
+        }
+        return false;
     }
 
     ////////////////////////////////////////////////////////////////////////////////
