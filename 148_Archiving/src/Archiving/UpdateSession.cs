@@ -147,7 +147,7 @@ namespace Archiving {
 						AesCoder aesCoder = (AesCoder) coder;
 						// The cached key is keyed by the string from GetItemName, so the key is
 						// derived once per password and reused for later folders.
-						string text = callback.GetItemName(i);
+						string text = callback.GetItemName(folder.ItemIndexes.Get(0));
 						aesCoder.SetCodecName(text);
 						byte[] array = callback.LoadProperty(text);
 						if (array == null) {
@@ -229,7 +229,7 @@ namespace Archiving {
 			}
 			if (tempStream != null) {
 				try {
-					outputFile.SetSize((int) tempStream.GetLength());
+					outputFile.SetSize(tempStream.GetLength());
 				}
 				catch (System.IO.IOException ex) {
 					throw new ProtocolException(ex);
