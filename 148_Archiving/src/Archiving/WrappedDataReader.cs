@@ -36,6 +36,10 @@ namespace Archiving
 				}
 				else
 				{
+					if (this.current != null)
+					{
+						this.current.Close();
+					}
 					this.current = this.readers.GetItem(this.index);
 					result = true;
 				}
