@@ -197,7 +197,6 @@ namespace Archiving {
 
                         if (indexes[0] >= 0)
                         {
-                            currentNode.V(JsonValueTypes<JsonValueType>.o);
                             AddIndexedNode(indexes, isLast, nodeType, nodeValue, valueType);
                         }
 
@@ -209,6 +208,7 @@ namespace Archiving {
                             {
                                 currentNode.V(nodeType);
                                 currentNode.D(nodeValue);
+                                currentNode.s(valueType);
                             }
                         }
 
@@ -275,6 +275,7 @@ namespace Archiving {
                                     {
                                         currentNode.V(nodeType);
                                         currentNode.D(nodeValue);
+                                        currentNode.s(valueType);
                                     }
 
                                     else if (allowOverwrite)
@@ -282,6 +283,7 @@ namespace Archiving {
                                         currentNode.O();
                                         currentNode.V(nodeType);
                                         currentNode.D(nodeValue);
+                                        currentNode.s(valueType);
                                     }
                                 }
 
@@ -302,6 +304,10 @@ namespace Archiving {
                 // Failures from the node model are reported as DataError 327684 with the path
                 // context.
                 throw ExceptionFactory.ConvertException(ex, new ErrorReport(ErrorCode.DataError, 327684, "Error adding XPath: " + ex.GetFullMessage()));
+            }
+            finally
+            {
+                currentNode = null;
             }
         }
 
@@ -417,24 +423,25 @@ namespace Archiving {
                         }
 
                         node = node.f(foundIndex);
-                        if (indexes[0] >= 0)
+                    }
+
+                    if (indexes[0] >= 0)
+                    {
                         {
+                            int level = 0;
+                            while (level < indexes.Length)
                             {
-                                int level = 0;
-                                while (level < indexes.Length)
+                                if (indexes[level] < node.j().n())
                                 {
-                                    if (indexes[level] < node.j().n())
-                                    {
-                                        node = node.f(indexes[level]);
-                                    }
-
-                                    else
-                                    {
-                                        return;
-                                    }
-
-                                    level++;
+                                    node = node.f(indexes[level]);
                                 }
+
+                                else
+                                {
+                                    return;
+                                }
+
+                                level++;
                             }
                         }
                     }
