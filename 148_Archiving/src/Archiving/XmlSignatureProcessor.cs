@@ -463,8 +463,9 @@ return result;
                 h.K(false);
                 h.G(11);
                 h.j(m);
-                if (this.keyBytes.dSd() > 0)
-                    h.b(this.keyBytes.dlv());
+                if (this.keyBytes.dSd() <= 0)
+                    throw new EdiException(604, "Failed to verify signature.");
+                h.b(this.keyBytes.dlv());
                 h.dRg();
                 u2.dRo(ByteConverter.sk(ByteConverter.Yz(h.dkz(), false)));
                 if (u2.dTW(signature.signatureValue.y()) == false)
