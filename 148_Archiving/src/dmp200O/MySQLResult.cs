@@ -738,9 +738,9 @@ namespace dmp200O {
                     }
                 }
 
-                // A NULL value returns null, except for DATETIME and TIMESTAMP (12 and 7), which
-                // go on to the zero-date check.
-                if (wString == null && !(12 == wValue.a || 7 == wValue.a))
+                // A NULL value returns null, except for DATETIME and TIMESTAMP (12 and 7) when zero
+                // dates are read as null, which go on to the zero-date check.
+                if (wString == null && (!zeroDatesAsNull || !(12 == wValue.a || 7 == wValue.a)))
                 {
                     return null;
                 }
@@ -884,7 +884,7 @@ namespace dmp200O {
                 // too. Example: "-838:59:59" gives hours -838.
                 if (iFractionSeperatorPos > 0 && iFractionSeperatorPos < (iTextLen - 1))
                 {
-                    iMillisecPart = Int32.Parse(text.Substring(iFractionSeperatorPos + 1));
+                    iMillisecPart = Int32.Parse((text.Substring(iFractionSeperatorPos + 1) + "00").Substring(0, 3));
                     iSecondPart = Int32.Parse(text.Substring(iFractionSeperatorPos - 2, 2));
                     iMinutePart = Int32.Parse(text.Substring((iFractionSeperatorPos - 5), 2));
 
