@@ -85,8 +85,8 @@ namespace dmp200O
         /// <exclude/>
         public override object YC(int i, int j)
         {
-            // This calls itself with the same index, so it never returns normally.
-            return this.YC(i, 11); // Integer.
+            // Every column is returned as an integer, whatever type is asked for.
+            return this.Vo(i); // Integer.
         }
 
         /// <exclude/>
