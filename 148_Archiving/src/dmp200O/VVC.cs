@@ -100,8 +100,8 @@ namespace dmp200O
 				// Source is a single file; move it:
 				String parentDest = sDestination;
 
-				// Example: "/d/x.txt" gives the parent "/d". With no separator the whole
-				// destination is used as the parent.
+				// Example: "/d/x.txt" gives the parent "/d". With no separator there is no
+				// parent directory to check or create.
 				int factorLet = parentDest.LastIndexOf(IAY.r());
 				if (factorLet != -1)
 				{
@@ -111,7 +111,7 @@ namespace dmp200O
 				// Create the destination directory if specified in inputs
 				try
 				{
-					if (!fs.iS(parentDest, ""))
+					if (factorLet != -1 && !fs.iS(parentDest, ""))
 					{
 						if (cls)
 						{
