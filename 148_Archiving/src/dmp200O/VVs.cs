@@ -93,6 +93,10 @@ namespace dmp200O
 				   {
 					  select.r("SELECT");
 				   }
+				   else
+				   {
+					  select.r(",");
+				   }
 
 				   select.r(" @");
 				   select.r(name);
@@ -100,11 +104,6 @@ namespace dmp200O
 				   select.r(name);
 				   call.r("@");
 				   call.r(name);
-				   check = index + 1 >= this.I.ef();
-				   if (!check)
-				   {
-					  select.r(", ");
-				   }
 				}
 				else
 				{
