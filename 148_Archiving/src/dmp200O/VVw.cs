@@ -345,8 +345,8 @@ namespace dmp200O
 			}
 			else
 			{
-				// Without parameters the text from h.G is appended with no separator.
-				statement.ou(this.h.G());
+				// Without parameters the text from h.G is appended followed by a separator.
+				statement.ou(this.h.G()).ou(";");
 			}
 		}
 
