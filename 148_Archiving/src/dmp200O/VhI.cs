@@ -155,13 +155,13 @@ namespace dmp200O
 		}
 
 		/// <summary>
-		/// Drops the unit argument and keeps the two date operands in their original order.
+		/// Drops the unit argument and passes the two date operands in reverse order.
 		/// </summary>
 		private static OQx BuildDateDiff(OQx func)
 		{
 			Oek<Oer> args;
-			(args = new Oek<Oer>()).Add(func.y().B(1));
-			args.Add(func.y().B(2));
+			(args = new Oek<Oer>()).Add(func.y().B(2));
+			args.Add(func.y().B(1));
 			OQx result;
 			
 			// Carries over the original call's F() value when gS() reports one.
