@@ -306,15 +306,18 @@ namespace dmp200O
 		}
 
 		/// <summary>
-		/// Resets the queue and parse state without taking the lock; the buffer array itself is
+		/// Resets the queue and parse state under the lock; the buffer array itself is
 		/// kept for reuse.
 		/// </summary>
 		public void r()
 		{
-			this.packets = null;
-			this.bufferLength = 0;
-			this.pendingPacketLength = -1;
-			this.queuedBytes = 0;
+			lock (syncRoot)
+			{
+				this.packets = null;
+				this.bufferLength = 0;
+				this.pendingPacketLength = -1;
+				this.queuedBytes = 0;
+			}
 		}
 	}
 }
