@@ -176,8 +176,8 @@ namespace dmp220p
 			 // Retrieve out parameters
 			 if (outColumns == null)
 			 {
-				 // Assigned before fetching, so a failure leaves an empty column list and the
-				 // fetch is never tried again.
+				 // Assigned before fetching; a failure clears it again so the fetch can be
+				 // tried again.
 				 outColumns = new lag();
 
 				 try
@@ -204,6 +204,9 @@ namespace dmp220p
 				 }
 				 catch (Exception)
 				 {
+					 outColumns = null;
+					 outResult = null;
+					 throw;
 				 }
 			 }
 		 }
