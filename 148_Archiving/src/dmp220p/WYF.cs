@@ -88,8 +88,8 @@ namespace dmp220p
 		 public override object lQ(int index, int type)
 		 {
 			 object value;
-			 // Calls itself with the same index, so this recursion never ends for any type.
-			 value = this.lQ(index, 11);
+			 // Any requested type is read as type 11 through the base class.
+			 value = base.lQ(index, 11);
 			 return value;
 		 }
 
