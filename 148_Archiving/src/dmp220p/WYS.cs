@@ -45,13 +45,18 @@ namespace dmp220p
 			 }
 			 // The shared registry lets one listener be registered by several proxies; ux runs
 			 // only once its last registration has been removed.
-			 if (activeListeners.Contains(listener))
+			 bool release = false;
+			 lock (listenersLock)
 			 {
-				 lock (listenersLock)
+				 if (activeListeners.Contains(listener))
 				 {
 					 activeListeners.Remove(listener);
+					 release = !activeListeners.Contains(listener);
 				 }
-				 if (listener != null && !activeListeners.Contains(listener))
+			 }
+			 if (release)
+			 {
+				 if (listener != null)
 				 {
 					 try
 					 {
