@@ -305,10 +305,13 @@ namespace dmp220p
 		 /// </summary>
 		 public void j()
 		 {
-			 packets = null;
-			 pendingLength = 0;
-			 expectedPacketLength = -1;
-			 bufferedBytes = 0;
+			 lock (sync)
+			 {
+				 packets = null;
+				 pendingLength = 0;
+				 expectedPacketLength = -1;
+				 bufferedBytes = 0;
+			 }
 		 }
 
 		 private laK<byte[]> packets;
