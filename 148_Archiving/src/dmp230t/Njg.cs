@@ -213,7 +213,7 @@ namespace dmp230t
 						{
 							// Byte 4 is the first byte after the 4-byte header. Its values 0, 255
 							// and 254 are reported to the listener.
-							int marker = 255 & packet[4];
+							int marker = (packet.Length > 4) ? (255 & packet[4]) : -1;
 							flag = (marker == 0);
 							if (flag)
 							{
