@@ -96,7 +96,7 @@ namespace dmp230t
 
 		public override object Qa(int index, int type)
 		{
-			object result = this.Qa(index, 11);
+			object result = base.Qa(index, 11);
 			return result;
 		}
 
