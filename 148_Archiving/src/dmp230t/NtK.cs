@@ -9,6 +9,7 @@ private NQN escapeBuffer = new NQN();
 private NQN rowBuffer = new NQN();
 private LRo<string> batches = new LRo<string>();
 private bool insertOnly = true;
+private bool pendingInsert = false;
 public NtK(NjU owner, Lgx statement) : base(owner, statement) {
 }
 public bool s() {
@@ -16,9 +17,14 @@ return insertOnly;
 }
 public override void aJ(dUz parameters) {
 dua++;
-// With no parameters the statement text is appended as is, with no batching and no change to
-// insertOnly.
+// With no parameters the pending statement is flushed first, then the text is appended as is, with
+// no change to insertOnly.
 if (parameters == null || parameters.M() == 0) {
+if (sql.F() > 0) {
+batches.Add(sql.ToString());
+sql.M(0);
+}
+pendingInsert = false;
 sql.YX(u.s());
 return;
 }
@@ -37,6 +43,10 @@ columns = u.UJ().Qd(null, insert.di().n(), insert.di().M());
 } else {
 columns = u.UJ().Qd(insert.di().n(), null, insert.di().M());
 }
+}
+if (sql.F() > 0 && !pendingInsert) {
+batches.Add(sql.ToString());
+sql.M(0);
 }
 // An empty buffer means a new statement, so the full INSERT header is written before the first
 // row.
@@ -66,6 +76,7 @@ AppendInsert(insert, parameters);
 }
 private void AppendInsert(Lyx insert, dUz parameters) {
 cc lookup = new cc(columns);
+pendingInsert = true;
 sql.YX("INSERT INTO ");
 if (insert.di().n() != null) {
 sql.YX("`").YX(insert.di().n()).YX("`").YX(".");
@@ -113,6 +124,7 @@ if (sql.F() > 0) {
 batches.Add(sql.ToString());
 sql.M(0);
 }
+pendingInsert = false;
 sql.YX(generator.Gc(n.x()));
 }
 private void AppendValues(NQN target, NQN escaped, bool[] quote, dUz parameters, Lyx insert) {
@@ -152,7 +164,7 @@ text = hex.YX("X'").YX(parameters.L(parameterIndex).v()).YX("'").ToString();
 } else {
 text = parameters.L(parameterIndex).v();
 }
-if (quote[i]) {
+if (quote[i] || data is string) {
 escaped.M(0);
 LmR.T(escaped, text);
 target.YX(escaped.ToString());
