@@ -45,13 +45,13 @@ moreResults = false;
 duh = false;
 dateSetting = false;
 dateOnlySetting = false;
-if (dum.fT() is xd) {
+if (dum != null && dum.fT() is xd) {
 typeInfo = ((xd)dum.fT()).kU();
 } else {
 typeInfo = new gN(null);
 }
-string timezone = dum.fT().mf("ServerTimezone");
-if (fi.RO(timezone, "LOCAL")) {
+string timezone = dum == null ? null : dum.fT().mf("ServerTimezone");
+if (timezone != null && fi.RO(timezone, "LOCAL")) {
 useLocalTimezone = true;
 }
 }
@@ -372,11 +372,12 @@ started = true;
 state = 0;
 moreResults = false;
 int columnCount;
+byte[] packet;
 // OK packets, where the column count is 0, are taken one after another; each one records the
 // affected rows and the insert id, and the loop stops at the first row set or at an OK without the
 // more-results flag.
 while (true) {
-byte[] packet = channel.g(true);
+packet = channel.g(true);
 columnCount = Njp.B(packet, -1);
 if (columnCount != 0) {
 break;
@@ -401,7 +402,7 @@ if (columnCount == 255) {
 state = 2;
 NgL error;
 try {
-error = NjA.w(new NWg(packet: null), due.y(), due.r());
+error = NjA.w(new NWg(packet), due.y(), due.r());
 } catch (NgA ex) {
 throw new AN("QueryResult", Nyz.D(ex));
 }
