@@ -1407,10 +1407,16 @@ namespace dmp230t
             if (timeDiffDataReader.HasRows())
             {
                string time = (string)timeDiffDataReader.GetValue(0, 16);
-               // Only the whole hours before the first colon are kept; minutes are dropped. A
-               // reply of "05:30:00" gives 5, and "-03:00:00" gives -3. A reply with no colon
-               // makes IndexOf return -1, and Substring then throws.
+               // The hours before the first colon and the minutes after it are kept, and the
+               // minutes take the sign of the reply. A reply of "05:30:00" gives 5 hours and 30
+               // minutes, and "-03:00:00" gives -3 hours. A reply with no colon makes IndexOf
+               // return -1, and Substring then throws.
                int hour = Int32.Parse(time.Substring(0, time.IndexOf(':')));
+               int minute = Int32.Parse(time.Substring(time.IndexOf(':') + 1, 2));
+               if (time.TrimStart().StartsWith("-"))
+               {
+                  minute = -minute;
+               }
                // For over max-utcOffset
                if (hour > 14)
                {
@@ -1421,7 +1427,7 @@ namespace dmp230t
                {
                   hour += 24;
                }
-               TimeSpan utcOffset = new TimeSpan(hour, 0, 0);
+               TimeSpan utcOffset = new TimeSpan(hour, minute, 0);
                // The requested id is used as the id, display name and standard name. A later
                // lookup by that id therefore finds this custom zone by name.
                timeZone = TimeZoneInfo.CreateCustomTimeZone(timeZoneId, utcOffset, timeZoneId, timeZoneId);
