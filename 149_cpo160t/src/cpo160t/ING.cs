@@ -242,7 +242,7 @@ namespace cpo160t
 			                            {
 			                               elementPath.Length = fLen - label.Length;
 			                               fLen = elementPath.Length;
-			                               if (fLen > 0 && elementPath.ToString().IndexOf("/") == fLen-1)
+			                               if (fLen > 0 && elementPath.ToString().LastIndexOf("/") == fLen-1)
 			                               {
 			                                   elementPath.Length = fLen - 1;
 			                               }
