@@ -71,7 +71,7 @@ internal class INS : NE {
                         if (candidateFName.Length > 0) {
                            // A mapped field name that is already in the list is not added again.
                            // This keeps duplicates out when two columns map to the same field.
-                           if (sb.m(candidateFName) < 0) {
+                           if (("," + sb.ToString() + ",").IndexOf("," + candidateFName + ",", StringComparison.Ordinal) < 0) {
                               fName = candidateFName;
                            }
                         } else {
