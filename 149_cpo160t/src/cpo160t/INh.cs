@@ -297,7 +297,7 @@ namespace cpo160t {
 
       #region method addFormParameter
       public void Gy(string e, string f) {
-         R.T(e, f);
+         u.T(e, f);
       }
       #endregion
 
