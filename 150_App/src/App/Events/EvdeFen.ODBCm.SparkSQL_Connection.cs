@@ -1180,6 +1180,7 @@ namespace App.Events {
 			// anything cached lazily elsewhere in this class must be reset here too, or a reopened
 			// connection keeps stale values.
 			this.connectionParameters = new LookupTable<string, object>();
+			I = null;
 			this.f = null;
 			this.bih = false;
 			Y = null;
