@@ -129,6 +129,9 @@ namespace App.Events {
             try {
               results.Sf();
             } catch (Exception ex) { }
+            if (i != null) {
+              i.tq();
+            }
           }
         }
       }
