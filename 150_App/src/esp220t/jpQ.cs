@@ -101,7 +101,7 @@ namespace esp220t
 				this.input = source;
 				this.singleByte = new byte[1];
 				// The window holds up to 64 KiB of earlier output so dependent blocks can refer
-				// back to it; AppendToWindow never fills past the first 65536 bytes.
+				// back to it; NextBlock slides it back to the last 65536 bytes before each block.
 				this.window = new byte[196608];
 				// The header is parsed in the constructor, so a stream that is short or not LZ4
 				// throws here, before any read.
@@ -311,6 +311,12 @@ namespace esp220t
 					this.finished = true;
 					return;
 				}
+				// Only the last 64 KiB of earlier output is kept for the new block.
+				if (this.windowPosition > 65536)
+				{
+					System.Array.Copy(this.window, this.windowPosition - 65536, this.window, 0, 65536);
+					this.windowPosition = 65536;
+				}
 				// The block reader shares singleByte with this stream, so single-byte reads on
 				// either one use the same buffer.
 				jpQ.hu block = new jpQ.hu(this.input, blockSize, this.singleByte);
@@ -383,9 +389,10 @@ namespace esp220t
 
 			private void AppendToWindow(byte[] buffer, int offset, int count)
 			{
-				// Any append that would run past 64 KiB throws; the position is never moved back,
-				// so the total appended over the frame cannot go beyond 65536 bytes.
-				if ((count > 65536) || (this.windowPosition + count > 65536))
+				// The window holds up to 64 KiB of earlier blocks followed by the current block,
+				// which the block decoder also writes here, so it is only slid between blocks.
+				// An append past 131072 bytes throws.
+				if ((count > 65536) || (this.windowPosition + count > 131072))
 				{
 					throw new System.IO.IOException("Detected the block length was larger then the LZ4 WINDOWS SIZE");
 				}
