@@ -113,8 +113,8 @@ namespace esp230y
         }
 
         /// <summary>
-        /// A job failure is only logged here. The job's finally block still marks it finished, so
-        /// the reader sees end of data.
+        /// A job failure is only logged here. The job keeps the error and its finally block marks it
+        /// finished, so the reader gets the error after the queued row sets.
         /// </summary>
         public void p(MaU worker, sM job, System.Exception error)
         {
@@ -225,6 +225,7 @@ namespace esp230y
             private int maxQueued;
             private bool stopped = false;
             private bool finished = false;
+            private System.Exception error;
             private TOperationHandle operation;
             private LZf connection;
             private Queue<TRowSet> queue;
@@ -259,6 +260,11 @@ namespace esp230y
                         }
                         else if (this.finished)
                         {
+                            if (this.error != null)
+                            {
+                                throw new InvalidOperationException("Fetching results failed.", this.error);
+                            }
+
                             break;
                         }
                         else
@@ -333,8 +339,9 @@ namespace esp230y
                         }
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception error)
                 {
+                    this.error = error;
                     throw;
                 }
                 finally
