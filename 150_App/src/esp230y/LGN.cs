@@ -74,15 +74,15 @@ namespace esp230y
                 this.settings.IA().f(2, EY.n.W("ArrowLink"), "Arrow data is downloaded, index: " + index);
             }
 
-            // done is set by whichever call passes last. It is set before the chunk is inserted,
-            // so a reader can see done before that final chunk is present.
-            this.done = last;
+            // done is set only by the last call, and only after its chunk has been inserted,
+            // so a reader cannot see done before that final chunk is present.
             LGN.MV chunk = new LGN.MV(index, data);
             lock (this.sync)
             {
                 if (this.head == null)
                 {
                     this.head = chunk;
+                    if (last) { this.done = true; }
                     return;
                 }
 
@@ -104,6 +104,7 @@ namespace esp230y
                         }
 
                         chunk.L = current;
+                        if (last) { this.done = true; }
                         return;
                     }
 
@@ -112,6 +113,7 @@ namespace esp230y
                 }
 
                 previous.L = chunk;
+                if (last) { this.done = true; }
             }
         }
 
