@@ -428,10 +428,10 @@ namespace esp230y {
 					System.Exception error = null;
 					LUc.BatchWriter writer = batches.Jx(index);
 					writer.Flush(rowCount);
-					// The upload path is taken only when the upload API is enabled and
-					// insert-select syntax is off. An INSERT ... SELECT STACK batch always goes
-					// through plain statements.
-					bool upload = !writer.UseInsertSelect() && useUploadApi;
+					// The upload path is taken only when the upload API is enabled,
+					// insert-select syntax is off and the writer holds inserts. An INSERT ...
+					// SELECT STACK batch or a DELETE batch always goes through plain statements.
+					bool upload = !writer.UseInsertSelect() && useUploadApi && writer.GetStatement().L() != MXG.DELETE;
 					if (!upload) {
 						while (writer.HasChunks())
 						{
@@ -1955,7 +1955,7 @@ namespace esp230y {
 				if (fields.o() == 0) {
 					// With no column list and one parameter per table column, parameters map to
 					// columns by position.
-					if (parameters.o() == columns.Length) {
+					if (parameters != null && parameters.o() == columns.Length) {
 						for (int index = 0; index < columns.Length; index++)
 						{
 							fMM parameter = parameters.Q(index);
@@ -2165,6 +2165,7 @@ namespace esp230y {
 				private LsI uploadFile = null;
 				private bool useUploadApi = false;
 				private int rangeStart = 0;
+				private int rangeEnd = 0;
 				private bool isDelete = false;
 				public BatchWriter(MWW statement, kI context, LUT settings, LZL connection, bool useUploadApi) {
 					this.statement = statement;
@@ -2344,7 +2345,9 @@ namespace esp230y {
 					return result;
 				}
 				public void AddRow(int row, fMf parameters) {
+					rangeEnd = row + 1;
 					if (columns == null) {
+						rangeStart = row;
 						MXY table = statement.a().qp();
 						columns = Ns.E(context, table.B(), table.L(), table.N());
 					}
@@ -2363,7 +2366,7 @@ namespace esp230y {
 						// Rows are separated by " OR " for deletes and ", " for inserts, or by a
 						// newline in upload mode, where each row becomes one CSV line.
 						if (current.h() > 0) {
-							if (!useUploadApi) {
+							if (!useUploadApi || isDelete || settings.S) {
 								if (isDelete) {
 									current.xI(" OR ");
 								}
@@ -2385,8 +2388,8 @@ namespace esp230y {
 				}
 				public void Flush(int row) {
 					// Always queues the remaining buffer, even when it is empty. It must run
-					// before NextChunk so the last rows, up to the total row count, get a range.
-					chunks.Enqueue(new LUc.SqlChunk(current, new int[]{ rangeStart, row } ));
+					// before NextChunk so the last rows, up to this writer's last row, get a range.
+					chunks.Enqueue(new LUc.SqlChunk(current, new int[]{ rangeStart, rangeEnd } ));
 					current = new LsT();
 				}
 				public bool HasChunks() {
