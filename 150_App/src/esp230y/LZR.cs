@@ -226,6 +226,12 @@ namespace esp230y
 			}
 			else
 			{
+				// Only the last 65536 bytes of earlier output are kept for the new block.
+				if (this.windowOffset > 65536)
+				{
+					LLE.E(this.window, this.windowOffset - 65536, this.window, 0, 65536);
+					this.windowOffset = 65536;
+				}
 				MH block = new MH(this.source, length, this.singleByte);
 				if (this.frameInfo.U.E.X)
 				{
@@ -298,8 +304,10 @@ namespace esp230y
 
 		private void AppendToWindow(byte[] array, int offset, int count)
 		{
-			// Throws once the kept history would pass 65536 bytes in total.
-			if (count > 65536 || this.windowOffset + count > 65536)
+			// The window holds up to 65536 bytes of earlier blocks followed by the current block,
+			// which the block decoder also writes here, so it is only slid between blocks.
+			// Throws once the window would pass 131072 bytes.
+			if (count > 65536 || this.windowOffset + count > 131072)
 			{
 				throw new IOException("Detected the block length was larger then the LZ4 WINDOWS SIZE");
 			}
