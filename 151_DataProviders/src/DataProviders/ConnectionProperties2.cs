@@ -7,7 +7,7 @@ namespace DataProviders {
   /// Sealed internal subclass whose only visible job is to reset every setting field to its
   /// starting value before user settings are read.
   /// </summary>
-  internal sealed class ConnectionProperties2 : ConnectionPropertiesBase {
+  internal sealed partial class ConnectionProperties2 : ConnectionPropertiesBase {
   #region AUTOGEN SETTINGS
     /// <summary>
     /// Assigns every field unconditionally, so calling it again discards any values set earlier.
