@@ -176,25 +176,23 @@ namespace DataProviders
         /// <summary>
         /// Returns the text between the first "(" at or after the position and its matching ")",
         /// and moves the reader past it. It returns null if the parentheses never balance. Depth is
-        /// counted over bytes, so parentheses inside quoted strings are counted too.
+        /// counted over characters, so parentheses inside quoted strings are counted too.
         /// </summary>
         public static string ExtractParenthesizedText(TokenReader reader, int position) {
             reader.SetPosition(position);
             reader.SkipUntil(Token.OpenParen.text);
             position = reader.GetPosition();
             string text = reader.GetText();
-            // The byte indices are used as string indices. This only lines up when the text is
-            // single-byte.
-            byte[] bytes = KeywordValidator.hk(text);
+            // The characters are scanned by the same string indices that the reader uses.
             int depth = 1;
             int end = -1;
-            for (int index = position; (index < bytes.Length); index = (index + 1)) {
-                byte current = bytes[index];
-                if ((current == 40)) {
+            for (int index = position; (index < text.Length); index = (index + 1)) {
+                char current = text[index];
+                if ((current == '(')) {
                     depth = (depth + 1);
                 }
                 else {
-                    if ((current == 41)) {
+                    if ((current == ')')) {
                         depth = (depth - 1);
                     }
                 }
