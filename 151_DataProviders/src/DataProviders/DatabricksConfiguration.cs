@@ -214,7 +214,7 @@ namespace DataProviders
 				DatabricksConfiguration.FunctionRegistry.e("ASIN", new FunctionInfo2("ASIN", 8, 1, 1));
 				DatabricksConfiguration.FunctionRegistry.e("ASSERT_TRUE", new FunctionInfo2("ASSERT_TRUE", -99, 1, 1));
 				DatabricksConfiguration.FunctionRegistry.e("ATAN", new FunctionInfo2("ATAN", 8, 1, 1));
-				DatabricksConfiguration.FunctionRegistry.e("ATAN2", new FunctionInfo2("ATAN2", 8, 1, 1));
+				DatabricksConfiguration.FunctionRegistry.e("ATAN2", new FunctionInfo2("ATAN2", 8, 2, 2));
 				DatabricksConfiguration.FunctionRegistry.e("AVG", new FunctionInfo2("AVG", 13, 1, 1));
 				DatabricksConfiguration.FunctionRegistry.e("BASE64", new FunctionInfo2("BASE64", 16, 1, 1));
 				DatabricksConfiguration.FunctionRegistry.e("BIN", new FunctionInfo2("BIN", 16, 1, 1));
