@@ -828,7 +828,7 @@ internal class DropboxClient : JsonXPathWriter, IClientEvents, IBlobRequestTarge
 		base.ConfigureWriter();
 		base.primaryWriter.xD();
 		this.WriteString("path", ae.y());
-		WriteOptionalString("parent_rev", ifRevision.y(), 2);
+		WriteOptionalString("parent_rev", ifRevision.j() > 4 ? ifRevision.y().Substring(4) : "", 2);
 		base.primaryWriter.Bc();
 		this.b(permanentlyDelete ? "https://api.dropboxapi.com/2/files/permanently_delete" : "https://api.dropboxapi.com/2/files/delete_v2", 2, base.primaryWriter.n());
 	}
@@ -1205,7 +1205,7 @@ internal class DropboxClient : JsonXPathWriter, IClientEvents, IBlobRequestTarge
 			base.primaryWriter.dkl("mode");
 			base.primaryWriter.xD();
 			this.WriteString(".tag", ae);
-			this.WriteString("update", ifRevision.y());
+			this.WriteString("update", ifRevision.y().Substring(4));
 			base.primaryWriter.Bc();
 		}
 		else
