@@ -1781,6 +1781,8 @@ namespace App.CertificateSelection
             try { plain = cipherTransform.TransformFinalBlock(pendingData, 0, dataLength); }
             catch (System.Exception ex) { throw new CryptographicException(ex.Message); }
 
+            pendingData = null;
+
             byte[] result = plain;
             return result;
         }
