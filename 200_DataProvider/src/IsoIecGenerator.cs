@@ -340,7 +340,7 @@ namespace DataProvider
 			}
 			else if (syntax.GetSyntaxVersion() == 3)
 			{
-				char y = tokenBuffer.Length == 0 ? '\0' : tokenBuffer[tokenBuffer.Length - 1];
+				char y = tokenBuffer.Length < 2 ? '\0' : tokenBuffer[tokenBuffer.Length - 2];
 				DelimiterSet v4 = syntax.GetDelimiters();
 
 				if (v4.IsSegmentTerminator(c) && y != '\0' && !v4.IsReleaseCharacter(y))
