@@ -315,7 +315,7 @@ namespace BigQueryConnector {
 					return false;
 				}
 			} else if (syntax.SyntaxKind() == 3) {
-				previous = token.Length == 0 ? '\0' : token[token.Length - 1];
+				previous = token.Length < 2 ? '\0' : token[token.Length - 2];
 				separators = syntax.Separators();
 				// A terminator preceded by the release character is escaped data, not a segment
 				// end.
