@@ -114,6 +114,7 @@ namespace QueryRewriting
 			copy.mgfAlgorithm.k(this.mgfAlgorithm.L());
 			copy.oaepParams.k(this.oaepParams.L());
 			copy.type.k(this.type.L());
+			copy.mimeType.k(this.mimeType.L());
 			copy.cipherValue.k(this.cipherValue.L());
 			
 			int index = 0;
