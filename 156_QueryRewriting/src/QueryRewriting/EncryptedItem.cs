@@ -92,6 +92,7 @@ namespace QueryRewriting
 			clone.MaskGenAlgorithm.V(this.MaskGenAlgorithm.b());
 			clone.OaepParams.V(this.OaepParams.b());
 			clone.EncryptionType.V(this.EncryptionType.b());
+			clone.MimeType.V(this.MimeType.b());
 			clone.CipherValue.V(this.CipherValue.b());
 			for (int index = 0; index < this.DataReferences.X(); ++index)
 				clone.DataReferences.F(this.DataReferences.c(index));
