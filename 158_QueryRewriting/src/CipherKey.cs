@@ -20,8 +20,8 @@ namespace QueryRewriting
                 // A fresh 32-byte Iv is made on every encrypted construction, whatever key is
                 // supplied.
                 Iv = DataTypeConverter.RandomBytes(32); byte[] keyBytes = null;
-                // A key text that fails to decode is treated the same as no key at all.
-                if (!StringUtil.IsNullOrEmpty(keyText)) { try { keyBytes = StringUtil.DecodeBytes(keyText); } catch (Exception) { } }
+                // A key text that fails to decode is rejected rather than replaced by the built-in key.
+                if (!StringUtil.IsNullOrEmpty(keyText)) { try { keyBytes = StringUtil.DecodeBytes(keyText); } catch (Exception e) { throw new ArgumentException("The encryption key could not be decoded.", nameof(keyText), e); } }
                 if (keyBytes == null)
                 {
                     byte[] seed = new byte[] { 0, 0, 0, 0, 0, 0, 0 }; byte[] defaultKey = null;
