@@ -405,9 +405,7 @@ namespace NetSuiteConnector
 		public void WriteLogEntry(string catalog, string schema, string table)
 		{
 			string text = StringUtil.IsNullOrEmpty(catalog) ? GetCatalogName() : catalog;
-			// The schema falls back only when catalog is empty, not when schema is empty: a given
-			// catalog with a null schema passes the null through.
-			string text2 = StringUtil.IsNullOrEmpty(catalog) ? GetSchemaName() : schema;
+			string text2 = StringUtil.IsNullOrEmpty(schema) ? GetSchemaName() : schema;
 			ILogTarget target = GetLogChain();
 			if (target != null)
 			{
@@ -1170,10 +1168,11 @@ namespace NetSuiteConnector
 				((TokenCache)TokenStore).Save();
 			}
 			ConnectionRegistry.Remove(this);
-			// Parameters is replaced rather than cleared, so BuildConnectionString must not be
-			// relied on after Close unless connectionString was already cached.
+			// Parameters is replaced rather than cleared. The connectionString cached from the old
+			// parameters is dropped too, so it is built again from the new ones after reopening.
 			Parameters = new LookupTable<string, object>();
 			pseudoColumns = null;
+			connectionString = null;
 			isOpen = false;
 			ActiveConnection = null;
 			setup = null;
