@@ -333,13 +333,13 @@ namespace QueryRewriting {
                 if (atts.q()) {
                     // Nothing is recorded until an issue call has made a request, so the
                     // empty-string fallback covers a log with no text yet.
-                    r = (rawRequest.u() == null ? "" : rawRequest.u());
+                    r = (rawRequest == null || rawRequest.u() == null ? "" : rawRequest.u());
                 } else {
                     return "";
                 }
             } else if (atts.k("RawResponse")) {
                 if (atts.q()) {
-                    r = (rawResponse.u() == null ? "" : rawResponse.u());
+                    r = (rawResponse == null || rawResponse.u() == null ? "" : rawResponse.u());
                 } else {
                     return "";
                 }
@@ -856,6 +856,10 @@ namespace QueryRewriting {
             reader.VOy();
             reader.ul(true);
             reader.VnK(this.decryptedAssertion);
+            claims = new AssertionList();
+            nameIdentifier = "";
+            notBefore = "";
+            notOnOrAfter = "";
 
             if (!reader.uu(this.assertionXPath)) {
                 throw new As4Exception(606, "Cannot find xpath: " + this.assertionXPath);
