@@ -371,7 +371,7 @@ namespace QueryRewriting
 					flag = parameter.k();
 					if (flag)
 					{
-						result = (this.rawRequest.W() ?? "");
+						result = (this.rawRequest?.W() ?? "");
 						return result;
 					}
 				}
@@ -383,7 +383,7 @@ namespace QueryRewriting
 						flag = parameter.k();
 						if (flag)
 						{
-							result = (this.rawResponse.W() ?? "");
+							result = (this.rawResponse?.W() ?? "");
 							return result;
 						}
 					}
@@ -999,6 +999,10 @@ namespace QueryRewriting
 			this.xmlReader.dnv();
 			this.xmlReader.qm(true);
 			this.xmlReader.duf(this.assertionXml);
+			this.claims = new ObjectList2();
+			this.nameIdentifier = "";
+			this.notBefore = "";
+			this.notOnOrAfter = "";
 			bool flag = !this.xmlReader.qh(this.assertionXPath);
 			if (flag)
 			{
