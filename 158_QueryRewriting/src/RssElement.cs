@@ -39,7 +39,7 @@ namespace QueryRewriting {
       // so GetValueByPath("image/title") can find it as a direct child.
       if(start != null && start.s().ToLower(CultureInfo.InvariantCulture).Equals("image")) {
         nodeName = "image/"+nodeName;
-      } else if (start != null && start.s().Equals("textinput")) {
+      } else if (start != null && start.s().ToLower(CultureInfo.InvariantCulture).Equals("textinput")) {
         nodeName = "textInput/"+nodeName;
       }
 
