@@ -44,7 +44,7 @@ namespace QueryRewriting
 			 {
 				 name = "image/" + name;
 			 }
-			 else if (parent != null && parent.G().Equals("textinput"))
+			 else if (parent != null && parent.G().ToLower(CultureInfo.InvariantCulture).Equals("textinput"))
 			 {
 				 name = "textInput/" + name;
 			 }
