@@ -598,7 +598,7 @@ namespace QueryRewriting
 			E.HT();
 			
 			m( "path", path.L() );
-			i( "parent_rev", revision.L(), 2 );
+			i( "parent_rev", revision.K() > 4 ? revision.L().Substring( 4 ) : "", 2 );
 			
 			E.HR();
 			
@@ -753,7 +753,7 @@ namespace QueryRewriting
 				E.CP( "mode" );
 				E.HT();
 				m( ".tag", mode );
-				m( "update", revision.L() );
+				m( "update", revision.L().Substring( 4 ) );
 				E.HR();
 			} else {
 				m( "mode", mode );
