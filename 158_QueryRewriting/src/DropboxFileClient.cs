@@ -602,7 +602,7 @@ namespace QueryRewriting {
             base.j();
             esd.mB();
             W("path", path.L());
-            pT("parent_rev", revisionId.L(), 2);
+            pT("parent_rev", revisionId.q() > 4 ? revisionId.L().Substring(4) : "", 2);
             esd.mq();
             // PermanentlyDelete switches to a different endpoint. The optional parent_rev makes
             // the delete conditional on that revision.
@@ -907,7 +907,7 @@ namespace QueryRewriting {
                 esd.F("mode");
                 esd.mB();
                 W(".tag", mode);
-                W("update", revisionId.L());
+                W("update", revisionId.L().Substring(4));
                 esd.mq();
             } else {
                 W("mode", mode);
