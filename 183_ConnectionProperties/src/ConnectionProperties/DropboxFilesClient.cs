@@ -466,7 +466,7 @@ namespace ConnectionProperties {
             base.O("path", path.a());
             // The parent revision is sent only when IfRevision is set, so deleting an item
             // requires it to still be at that revision.
-            c("parent_rev", ifRevision.a(), 2);
+            c("parent_rev", ifRevision.E() > 4 ? ifRevision.a().Substring(4) : "", 2);
             fcs.Dj();
             // PermanentlyDelete removes the item for good, while the default delete_v2 call keeps
             // it recoverable.
@@ -598,7 +598,7 @@ namespace ConnectionProperties {
                 fcs.c("mode");
                 fcs.Z();
                 base.O(".tag", mode);
-                base.O("update", ifRevision.a());
+                base.O("update", ifRevision.a().Substring(4));
                 fcs.Dj();
             } else {
                 base.O("mode", mode);
