@@ -628,7 +628,7 @@ namespace NetSuiteConnector
       base.Q();
       base.x.oC();
       J("path", path.r());
-      J("parent_rev", ifRevision.r(), 2);
+      J("parent_rev", ifRevision.M() > 4 ? ifRevision.r().Substring(4) : "", 2);
       base.x.ow();
       A(permanentlyDelete ? "https://api.dropboxapi.com/2/files/permanently_delete" : "https://api.dropboxapi.com/2/files/delete_v2", 2, base.x.N());
     }
@@ -780,7 +780,7 @@ namespace NetSuiteConnector
         base.x.uj("mode");
         base.x.oC();
         J(".tag", mode);
-        J("update", ifRevision.r());
+        J("update", ifRevision.r().Substring(4));
         base.x.ow();
       }
       else
