@@ -754,7 +754,7 @@ namespace frp240r
 			L();
 			K.Nc();
 			j("path", path.t());
-			V("parent_rev", ifRevision.t(), 2);
+			V("parent_rev", ifRevision.g() > 4 ? ifRevision.t().Substring(4) : "", 2);
 			K.NM();
 			
 			((YHF) this).q(permanentlyDelete ? "https://api.dropboxapi.com/2/files/permanently_delete" : "https://api.dropboxapi.com/2/files/delete_v2", 2, K.j());
@@ -933,7 +933,7 @@ namespace frp240r
 				K.Nc();
 				
 				j(".tag", mode);
-				j("update", ifRevision.t());
+				j("update", ifRevision.t().Substring(4));
 				
 				K.NM();
 			}
