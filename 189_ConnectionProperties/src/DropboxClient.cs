@@ -469,7 +469,7 @@ internal class DropboxClient : JsonPathNode, IRowWriter, IValueWriter, IBlockWri
 		ResetWriter();
 		writer.rM();
 		this.WriteNamedString("path", ae.w());
-		WriteConditionalString("parent_rev", revisionId.w(), 2);
+		WriteConditionalString("parent_rev", revisionId.H() > 4 ? revisionId.w().Substring(4) : "", 2);
 		writer.rx();
 		// PermanentlyDelete switches to an endpoint that removes the item without a restorable
 		// copy. parent_rev is sent only when a revision is set.
@@ -605,7 +605,7 @@ internal class DropboxClient : JsonPathNode, IRowWriter, IValueWriter, IBlockWri
 			writer.Tw("mode");
 			writer.rM();
 			this.WriteNamedString(".tag", ae);
-			this.WriteNamedString("update", revisionId.w());
+			this.WriteNamedString("update", revisionId.w().Substring(4));
 			writer.rx();
 		} else {
 			this.WriteNamedString("mode", ae);
