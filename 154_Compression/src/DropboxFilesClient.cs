@@ -563,7 +563,7 @@ namespace Compression
 			this.f();
 			S.di();
 			base.m("path", path.e());
-			G("parent_rev", revision.e(), 2);
+			G("parent_rev", revision.a() > 4 ? revision.e().Substring(4) : "", 2);
 			S.@do();
 			N(permanentlyDelete ? "https://api.dropboxapi.com/2/files/permanently_delete" : "https://api.dropboxapi.com/2/files/delete_v2", 2, S.e());
 		}
@@ -706,7 +706,7 @@ namespace Compression
 				S.tm("mode");
 				S.di();
 				base.m(".tag", mode);
-				base.m("update", revision.e());
+				base.m("update", revision.e().Substring(4));
 				S.@do();
 			}
 			else
