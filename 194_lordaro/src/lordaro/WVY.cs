@@ -608,7 +608,7 @@ namespace lordaro
             base.Q();
             this.X.UU();
             this.I("path", path.W());
-            this.x("parent_rev", this.ifRevision.W(), 2);
+            this.x("parent_rev", this.ifRevision.p() > 4 ? this.ifRevision.W().Substring(4) : "", 2);
             this.X.UA();
             this.Y(this.permanentlyDelete ? "https://api.dropboxapi.com/2/files/permanently_delete" : "https://api.dropboxapi.com/2/files/delete_v2", 2, this.X.U());
         }
@@ -774,7 +774,7 @@ namespace lordaro
                 this.X.gE("mode");
                 this.X.UU();
                 this.I(".tag", mode);
-                this.I("update", this.ifRevision.W());
+                this.I("update", this.ifRevision.W().Substring(4));
                 this.X.UA();
             }
             else 
