@@ -679,7 +679,7 @@ namespace dds240O
 			v("path", path.R());
 			// parent_rev is sent only when a revision is set, so the delete fails if the file has
 			// changed since then.
-			this.C("parent_rev", ifRevision.R(), 2);
+			this.C("parent_rev", ifRevision.l() > 4 ? ifRevision.R().Substring(4) : "", 2);
 			this.j.xh();
 			m(permanentlyDelete ? "https://api.dropboxapi.com/2/files/permanently_delete" : "https://api.dropboxapi.com/2/files/delete_v2", 2, this.j.x());
 		}
@@ -846,7 +846,7 @@ namespace dds240O
 				this.j.v("mode");
 				this.j.xt();
 				v(".tag", mode);
-				v("update", ifRevision.R());
+				v("update", ifRevision.R().Substring(4));
 				this.j.xh();
 			}
 			else
