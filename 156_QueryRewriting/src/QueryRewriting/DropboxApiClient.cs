@@ -858,7 +858,7 @@ namespace QueryRewriting
 
             X("path", ap.b());
 
-            A("parent_rev", ifRevision.b(), 2);
+            A("parent_rev", ifRevision.S() > 4 ? ifRevision.b().Substring(4) : "", 2);
 
             fkl.TD();
 
@@ -1329,7 +1329,7 @@ namespace QueryRewriting
                 fkl.Tb();
 
                 X(".tag", ap);
-                X("update", ifRevision.b());
+                X("update", ifRevision.b().Substring(4));
 
                 fkl.TD();
             }
