@@ -456,10 +456,10 @@ namespace Compression
                         flag = (this.syntax.GetSyntaxVersion() == 3);
                         if (flag)
                         {
-                            lastChar = ((this.headerBuffer.Length == 0) ? '\0' : this.headerBuffer[this.headerBuffer.Length - 1]);
+                            lastChar = ((this.headerBuffer.Length < 2) ? '\0' : this.headerBuffer[this.headerBuffer.Length - 2]);
                             delimiters = this.syntax.i();
-                            // Splits only on a delimiter that does not follow another delimiter; a
-                            // delimiter as the first character never splits.
+                            // Splits only on a delimiter that does not follow the release (escape)
+                            // character; a delimiter as the first character never splits.
                             flag = (delimiters.f(t) && lastChar != '\0' && !delimiters.N(lastChar));
                             if (flag)
                             {
