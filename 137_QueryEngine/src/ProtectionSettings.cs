@@ -25,8 +25,9 @@ namespace QueryEngine
 				{
 					array = StringUtil.jj(keySource);
 				}
-				catch (Exception)
+				catch (Exception e)
 				{
+					throw new ArgumentException("The encryption key could not be decoded.", nameof(keySource), e);
 				}
 			}
 			if (array == null)
