@@ -21,7 +21,7 @@ namespace DataProvider {
 			byte[] keyBytes = null;
 			if (StringUtil.vO(keyText) == false) {
 				try { keyBytes = StringUtil.Iq(keyText); }
-				catch (Exception) {}
+				catch (Exception e) { throw new ArgumentException("The encryption key could not be decoded.", nameof(keyText), e); }
 			}
 			if (keyBytes == null) {
 				byte[] keyMaterial = new byte[] {0, 0, 0, 0, 0, 0, 0};
