@@ -2422,6 +2422,7 @@ namespace QueryRewriting
       ReaderIterator.RemoveAllForConnection(this);
       connectionValues = new LookupTable<String,Object>();
       pseudoColumns = null;
+      connectionStringValue = null;
       isOpen = false;
       dataSource = null;
       metadataCacheFactory = null;
