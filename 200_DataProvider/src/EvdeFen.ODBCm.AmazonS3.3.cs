@@ -449,10 +449,8 @@ internal partial class ConnectionContext: IDatabaseEx , IDatabase, IOptionWriter
         }
     }
 	public void SetRecordFilter(string catalog, string schema, string table) {
-        // The schema default is chosen by whether the catalog is empty, not the schema, so an
-        // empty schema with a non-empty catalog is passed on unchanged.
         string catalogName = StringUtil.vO(catalog) ? GetServerName() : catalog;
-        string schemaName = StringUtil.vO(catalog) ? GetDatabaseName() : schema;
+        string schemaName = StringUtil.vO(schema) ? GetDatabaseName() : schema;
         IRecordTracker tracker = BuildCompositeHandler();
         bool exists = tracker!=null;
         if(exists) {
@@ -1262,6 +1260,7 @@ internal partial class ConnectionContext: IDatabaseEx , IDatabase, IOptionWriter
         PagedQueryCommand.CleanupConnection(this);
         connectionProperties = new ConnectionProperties<string, object>();
         pseudoColumns = null;
+        connectionString = null;
         isOpen = false;
         activeConnection = null;
         holder = null;
