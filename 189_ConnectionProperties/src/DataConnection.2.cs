@@ -1274,6 +1274,7 @@ namespace ConnectionProperties
 			// The properties are replaced with an empty map rather than cleared in place, so
 			// holders of the old map keep their view of it.
 			this.ConnectionProperties = new ConnectionProperties2<string, object>();
+			this.connectionString = null;
 			this.context = null;
 			this.isOpen = false;
 			this.ActiveSession = null;
