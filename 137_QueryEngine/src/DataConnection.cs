@@ -2403,6 +2403,7 @@ namespace QueryEngine
 			}
 			mXN.e(this);
 			properties = new SyncHashtable<string, object>();
+			connectionString = null;
 			isOpen = false;
 			executor = null;
 			executorCache = null;
