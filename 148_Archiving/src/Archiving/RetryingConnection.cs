@@ -357,6 +357,12 @@ namespace Archiving {
       return null;
     }
 
+    private bool openRetrying;
+
+    /// <summary>
+    /// Unlike the calls above, a failed open is retried only once; if the retry fails again, that
+    /// error is thrown.
+    /// </summary>
     public void Open() {
       Authenticate(AuthRequestMode.Data);
       try {
@@ -364,8 +370,13 @@ namespace Archiving {
           inner.Open();
         }
       } catch (LogException ex) {
-        if (ShouldRetry(ex)) {
-          Open();
+        if (!openRetrying && ShouldRetry(ex)) {
+          openRetrying = true;
+          try {
+            Open();
+          } finally {
+            openRetrying = false;
+          }
         } else {
           throw;
         }
