@@ -349,6 +349,10 @@ namespace QueryRewriting {
             }
             return null;
         }
+        private bool openRetrying;
+        /// <summary>
+        /// A failed open is retried only once; if the retry fails again, that error is thrown.
+        /// </summary>
         public void Open() {
             AuthenticateWithMode(ActionKind.Execute);
             try {
@@ -356,8 +360,13 @@ namespace QueryRewriting {
                     this.inner.Open();
                 }
             } catch (LogException error) {
-                if (ShouldRetry(error)) {
-                    this.Open();
+                if (!this.openRetrying && ShouldRetry(error)) {
+                    this.openRetrying = true;
+                    try {
+                        this.Open();
+                    } finally {
+                        this.openRetrying = false;
+                    }
                 }
                 else {
                     throw;
