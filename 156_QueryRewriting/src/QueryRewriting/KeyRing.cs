@@ -644,8 +644,8 @@ namespace QueryRewriting
 					key.WritePublicKey(tempStr);
 					tempStr.R(". ");
 					tempStr.R(PgpException.D(e));
-					// Warnings use listener without a null check, unlike the log helpers.
-					listener.s(117, tempStr.b());
+					if (listener != null)
+						listener.s(117, tempStr.b());
 				}
 			}
 		}
@@ -676,7 +676,7 @@ namespace QueryRewriting
 				LogDebug("Starting to decode PGP keys");
 				StringList3 gwS = new StringList3();
 				KeyRing2.ParseKeyBlock(data.Y(), data.S(), keys, strict, gwS);
-				if (gwS.X() > 0)
+				if (gwS.X() > 0 && listener != null)
 				{
 					for (int i = 0; i < gwS.X(); i++)
 					{
