@@ -653,7 +653,7 @@ namespace Compression
 					request.m(this.extendedRequestName, 128);
 					if ((this.extendedRequestValue != null) && (this.extendedRequestValue.Length > 0))
 					{
-						request.m(this.extendedRequestValue, 128);
+						request.m(this.extendedRequestValue, 129);
 					}
 					break;
 				}
@@ -1182,6 +1182,10 @@ namespace Compression
 			
 			for (int i = 0; i < oids.Count; i++)
 			{
+				if (i > 0)
+				{
+					text.qpR(' ');
+				}
 				transform.T((byte[]) values[i]);
 				transform.De(2);
 				text.qpR(ArrayUtilities.ip((byte[]) oids[i]));
