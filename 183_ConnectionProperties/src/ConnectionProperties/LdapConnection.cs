@@ -494,7 +494,7 @@ namespace ConnectionProperties {
     operation.SetTag(119);
     operation.WriteTaggedOctets(this.extendedName, 128);
     if (this.extendedValue != null && this.extendedValue.Length > 0) {
-     operation.WriteTaggedOctets(this.extendedValue, 128);
+     operation.WriteTaggedOctets(this.extendedValue, 129);
     }
 
     break;
@@ -955,6 +955,9 @@ namespace ConnectionProperties {
    reader.SetFormat(8);
 
    for (int index = 0; index < oids.Count; index++) {
+    if (index > 0) {
+     text.Append(' ');
+    }
     reader.SetDecoded((byte[]) values[index]);
     reader.Convert(2);
     text.Append(StringUtil.BytesToString((byte[]) oids[index]));
