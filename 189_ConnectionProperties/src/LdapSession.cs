@@ -512,7 +512,7 @@ namespace ConnectionProperties
 					body.u(extendedName,128);
 					if(extendedValue!=null && extendedValue.Length>0)
 					{
-						body.u(extendedValue,128);
+						body.u(extendedValue,129);
 					}
 					break;
 			}
@@ -952,6 +952,10 @@ namespace ConnectionProperties
 			encoder.p(8);
 			for(int index=0; index<oids.Count; index++)
 			{
+				if(index>0)
+				{
+					text.YLb(' ');
+				}
 				encoder.m((byte[])values[index]);
 				encoder.Dm(2);
 				text.YLb(StringUtil.kJ((byte[])oids[index]));
