@@ -624,7 +624,7 @@ namespace DataProvider
 
                         if (this.extendedValue != null && this.extendedValue.Length > 0)
                         {
-                            body.A(this.extendedValue, 128);
+                            body.A(this.extendedValue, 129);
                         }
                     }
                     break;
@@ -1183,7 +1183,7 @@ namespace DataProvider
 
         /// <summary>
         /// This is the inverse of ParseControls: each OID is followed by its value encoded back, or
-        /// "-" when the value is empty. No separator is written between controls.
+        /// "-" when the value is empty. Controls are separated by a space.
         /// </summary>
         public string FormatControls(ItemList oids, ItemList values)
         {
@@ -1194,6 +1194,10 @@ namespace DataProvider
 
             for (int index = 0; index < oids.Count; index++)
             {
+                if (index > 0)
+                {
+                    text.byu(' ');
+                }
                 encoder.C((byte[])values[index]);
                 encoder.Ky(2);
 
