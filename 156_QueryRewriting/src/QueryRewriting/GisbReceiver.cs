@@ -562,7 +562,7 @@ namespace QueryRewriting
 				RequestStatus = "EEDM102: Missing input format";
 				throw new PgpException(651, "Input format field not specified in message.");
 			}
-			present = inputData.Length != 0;
+			present = inputData != null && inputData.Length != 0;
 			if (!present)
 			{
 				RequestStatus = "EEDM103: Missing data file";
@@ -955,8 +955,9 @@ namespace QueryRewriting
 			htmlPart.J("text/html");
 			string text = "<HTML><HEAD><TITLE>Acknowledgement Receipt ";
 			// The title reflects the status prefix: E is Error, W is Warning, anything else is
-			// Success. RequestStatus must not be empty here or indexing it fails.
-			char c = RequestStatus[0];
+			// Success. An empty status, left when processing failed before one was set, is read
+			// as E.
+			char c = RequestStatus.Length > 0 ? RequestStatus[0] : 'E';
 			char c2 = c;
 			if (c2 != 'E')
 			{
