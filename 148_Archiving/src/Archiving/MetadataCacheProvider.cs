@@ -549,6 +549,11 @@ namespace Archiving
 				for (int i = 0; i < tableTypes.Length; i++)
 				{
 					string tType = QueryStatusRulesFileStatus(conn, argsCatalog, argsSchema, null, "SCHEMA", tableTypes[i]);
+					if (tType == null)
+					{
+						checkResult = null;
+						break;
+					}
 					checkResult = CheckResult(checkResult, tType);
 				}
 				// With no status for the full listing, a named lookup (argsNameRefine set) can
@@ -857,9 +862,9 @@ namespace Archiving
 				else
 				{
 					string checkResult;
-					if (ConnectionFactory3.HasSetting(fPrefs, "Functions"))
+					if (ConnectionFactory3.HasSetting(fPrefs, "FunctionParameters"))
 					{
-						checkResult = QueryOneStatusFieldStatus(conn, "Functions", null, null);
+						checkResult = QueryOneStatusFieldStatus(conn, "FunctionParameters", null, null);
 					}
 					else
 					{
@@ -2527,7 +2532,7 @@ namespace Archiving
 		/// <summary>
 		/// Reads a global status row (null catalog, schema and object) for a named setting.
 		/// Supported keys are "Catalogs", "Schemas", "Tables", "Columns", "Procedures",
-		/// "SPParameters" and "Indexes"; any other key throws. itemType is used only for "Tables", and obj is
+		/// "SPParameters", "Functions", "FunctionParameters" and "Indexes"; any other key throws. itemType is used only for "Tables", and obj is
 		/// never used.
 		/// </summary>
 		private string QueryOneStatusFieldStatus(CacheSession conn, string statusKey, string itemType, string obj)
@@ -2556,6 +2561,14 @@ namespace Archiving
 			else if (statusKey.Equals("SPParameters"))
 			{
 				command = fStatusRulesQueryFile.CreateSelectStatusCommand(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
+			}
+			else if (statusKey.Equals("Functions"))
+			{
+				command = fStatusRulesQueryFile.CreateSelectStatusCommand(null, null, null, "SCHEMA", "FUNCTION");
+			}
+			else if (statusKey.Equals("FunctionParameters"))
+			{
+				command = fStatusRulesQueryFile.CreateSelectStatusCommand(null, null, null, "FUNCTION", "FUNCTIONPARAMETERS");
 			}
 			else if (statusKey.Equals("Indexes"))
 			{
