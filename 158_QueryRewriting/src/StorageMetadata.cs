@@ -42,8 +42,12 @@ namespace QueryRewriting {
     /// Returns a clone of this StorageMetadata object.
     /// </summary>
     public object Clone() {
-      // The clone shares the TextBuffer instances with the original.
-      object sx = this.MemberwiseClone();
+      // The clone gets its own TextBuffer instances holding the same name and value.
+      StorageMetadata sx = (StorageMetadata)this.MemberwiseClone();
+      sx.headerName = new TextBuffer();
+      sx.headerName.k(this.headerName.L());
+      sx.headerValue = new TextBuffer();
+      sx.headerValue.k(this.headerValue.L());
       return sx;
     }
     private TextBuffer headerName = new TextBuffer();
