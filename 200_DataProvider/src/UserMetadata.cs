@@ -46,11 +46,15 @@ namespace DataProvider
 		 }
 
 		/// <summary>
-		/// Shallow copy: both the header and value builders are shared with the original.
+		/// The copy gets its own header and value builders holding the same text.
 		/// </summary>
 		public object Clone()
 		{
-		   object o = MemberwiseClone();
+		   UserMetadata o = (UserMetadata)MemberwiseClone();
+		   o.header = new TextBuilder();
+		   o.header.C(header.E());
+		   o.headerValue = new TextBuilder();
+		   o.headerValue.C(headerValue.E());
 		   return o;
 		}
 	}
