@@ -139,10 +139,9 @@ namespace Compression {
 
 										logLevel = reader.GetIntValue();
 									} else {
-										// Names not handled here go to the base class; its answer
-										// is discarded, so queries for base settings return an
-										// empty string from this override.
-										base.ReadSetting(reader);
+										// Names not handled here go to the base class, and its
+										// answer is returned.
+										return base.ReadSetting(reader);
 									}
 								}
 							}
