@@ -206,9 +206,8 @@ namespace DataProvider
             }
             else
             {
-                // Keys not handled here are passed to the base host; its reply is discarded, and
-                // this method returns an empty string for them.
-                base.GetSetting(entry);
+                // Keys not handled here are passed to the base host, and its reply is returned.
+                return base.GetSetting(entry);
             }
             return "";
         }
