@@ -28,8 +28,7 @@ namespace DataProvider
 
 		/// <summary>
 		/// Restores defaults: inactive, isDefault true, length 0, and every text field cleared
-		/// through its builder. The builder objects themselves are kept, so any clone that shares
-		/// them is cleared as well.
+		/// through its builder. The builder objects themselves are kept.
 		/// </summary>
 		public void Reset()
 		{
@@ -172,12 +171,28 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// Shallow copy. The flags and length are copied by value, but the eight TextBuilder fields
-		/// are shared, so setting text on the clone also changes the original.
+		/// The flags and length are copied by value, and each of the eight TextBuilder fields gets
+		/// its own copy, so setting text on the clone does not change the original.
 		/// </summary>
 		public object Clone()
 		{
-		   object o = base.MemberwiseClone();
+		   ObjectOptions o = (ObjectOptions)base.MemberwiseClone();
+		   o.bucket = new TextBuilder();
+		   o.bucket.C(this.bucket.E());
+		   o.key = new TextBuilder();
+		   o.key.C(this.key.E());
+		   o.contentType = new TextBuilder();
+		   o.contentType.C(this.contentType.E());
+		   o.cacheControl = new TextBuilder();
+		   o.cacheControl.C(this.cacheControl.E());
+		   o.etag = new TextBuilder();
+		   o.etag.C(this.etag.E());
+		   o.encoding = new TextBuilder();
+		   o.encoding.C(this.encoding.E());
+		   o.language = new TextBuilder();
+		   o.language.C(this.language.E());
+		   o.disposition = new TextBuilder();
+		   o.disposition.C(this.disposition.E());
 		   return o;
 		}
 	}
