@@ -330,7 +330,7 @@ namespace DataProvider {
                 } else if (lower.StartsWith("streamresponse=")) {
                     string folder = StringUtil.d(testFile);
                     // The streamed response file is resolved against the test file's folder.
-                    options.Label = StringUtil.F(folder, StringSlicer.j(lower, 15));
+                    options.Label = StringUtil.F(folder, StringSlicer.j(option, 15));
                 }
             }
         }
