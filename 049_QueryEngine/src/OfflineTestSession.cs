@@ -475,7 +475,7 @@ namespace QueryEngine
 				{
 					string cwd = StringUtil.GetDirectory(filename);
 					// The stream file path is resolved relative to the directory of the test file.
-					defn.SourceName = StringUtil.CombinePath(cwd, StringUtil2.Substring(datal, 15));
+					defn.SourceName = StringUtil.CombinePath(cwd, StringUtil2.Substring(data, 15));
 				}
 			}
 		}
