@@ -499,10 +499,9 @@ namespace QueryRewriting
 																												if (lower.StartsWith("streamresponse="))
 																												{
 																													// The stream file is resolved against the test
-																													// file's own path, and the name is the lowercased
-																													// value.
+																													// file's own path, and the name keeps its case.
 																													string[] paths = StringUtil2.S(this.testFileName);
-																													test.y = StringUtil2.X(paths, StringHelper.N(lower, "streamresponse=".Length));
+																													test.y = StringUtil2.X(paths, StringHelper.N(value, "streamresponse=".Length));
 																												}
 																											}
 																										}
