@@ -588,6 +588,11 @@ namespace DataProvider
 				for (int index = 0; index < types.Length; index++)
 				{
 					string typeStatus = ReadStatus(connection, catalog, schema, null, "SCHEMA", types[index]);
+					if (typeStatus == null)
+					{
+						status = null;
+						break;
+					}
 					status = MergeStatus(status, typeStatus);
 				}
 				// A non-null status means every requested type has a status row. "F" means rows
@@ -896,9 +901,9 @@ namespace DataProvider
 				}
 				else
 				{
-					if (ConnectionHelper.HasColumnNamed(services, "Functions"))
+					if (ConnectionHelper.HasColumnNamed(services, "FunctionParameters"))
 					{
-						status = this.ReadCollectionStatus(connection, "Functions", null, null);
+						status = this.ReadCollectionStatus(connection, "FunctionParameters", null, null);
 					}
 					else
 					{
@@ -2652,6 +2657,14 @@ namespace DataProvider
 									if (collection.Equals("Indexes"))
 									{
 										command = statusCollection.BuildRestrictionQuery((string)null, (string)null, (string)null, "TABLE", "INDEX");
+									}
+									else if (collection.Equals("Functions"))
+									{
+										command = statusCollection.BuildRestrictionQuery((string)null, (string)null, (string)null, "SCHEMA", "FUNCTION");
+									}
+									else if (collection.Equals("FunctionParameters"))
+									{
+										command = statusCollection.BuildRestrictionQuery((string)null, (string)null, (string)null, "FUNCTION", "FUNCTIONPARAMETERS");
 									}
 									else
 									{
