@@ -423,8 +423,8 @@ namespace ConnectionProperties {
         }
 
         /// <summary>
-        /// The status of each requested table type is merged with MergeStatus, so the answer
-        /// depends on the types listed.
+        /// The status of each requested table type is merged with MergeStatus; a type with no
+        /// status makes the answer null, so the listing counts as cached only if every type has one.
         /// </summary>
         public override TableInfo[] GetTables(string catalog, string schema, string table, string[] types) {
             IDbSession session = this.GetReadSession();
@@ -439,6 +439,10 @@ namespace ConnectionProperties {
                 string status = null;
                 for (int index = 0; index < types.Length; index++) {
                     string typeStatus = this.GetStatus(session, catalog, schema, (string) null, (string) "SCHEMA", (string) types[index]);
+                    if (typeStatus == null) {
+                        status = null;
+                        break;
+                    }
                     status = DbMetadataStorage.MergeStatus((string) status, (string) typeStatus);
                 }
                 ;
@@ -666,8 +670,8 @@ namespace ConnectionProperties {
                 }
                 ;
                 string status;
-                if (ConfigReader.u(bxe, (string) "Functions")) {
-                    status = this.GetGlobalStatus(session, "Functions", (string) null, (string) null);
+                if (ConfigReader.u(bxe, (string) "FunctionParameters")) {
+                    status = this.GetGlobalStatus(session, "FunctionParameters", (string) null, (string) null);
                 } else {
                     status = this.GetStatus(session, catalog, schema, function, "FUNCTION", "FUNCTIONPARAMETERS");
                 }
@@ -1960,6 +1964,10 @@ namespace ConnectionProperties {
                                 statement = this.statusTable.Q(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
                             } else if (scope.Equals("Indexes")) {
                                 statement = this.statusTable.Q(null, null, null, "TABLE", "INDEX");
+                            } else if (scope.Equals("Functions")) {
+                                statement = this.statusTable.Q(null, null, null, "SCHEMA", "FUNCTION");
+                            } else if (scope.Equals("FunctionParameters")) {
+                                statement = this.statusTable.Q(null, null, null, "FUNCTION", "FUNCTIONPARAMETERS");
                             } else {
                                 throw new System.Exception((string) "Unsupported.");
                             }
