@@ -504,13 +504,17 @@ namespace Compression
 					tableTypes = FeatureFlags.GetDefaultTableTypes();
 				}
 
-				// Starts as null so that the first "E" seen can set it. Once any type has returned
-				// null, MergeStatus keeps returning null for that type, so a missing status row
-				// for even one requested type leaves the merged result null.
+				// Starts as null so that the first "E" seen can set it. A missing status row for
+				// even one requested type stops the loop and leaves the merged result null.
 				string status = null;
 				for (int i = 0; i < tableTypes.Length; i++)
 				{
 					string typeStatus = QueryStatus(session, catalog, schema, null, "SCHEMA", tableTypes[i]);
+					if (typeStatus == null)
+					{
+						status = null;
+						break;
+					}
 					status = MergeStatus(status, typeStatus);
 				}
 
@@ -808,9 +812,9 @@ namespace Compression
 				}
 
 				string status;
-				if (UriFormatter.IsUnscoped(source, "Functions"))
+				if (UriFormatter.IsUnscoped(source, "FunctionParameters"))
 				{
-					status = this.QueryGlobalStatus(session, "Functions", null, null);
+					status = this.QueryGlobalStatus(session, "FunctionParameters", null, null);
 				}
 				else
 				{
@@ -2613,7 +2617,7 @@ namespace Compression
 
 		/// <summary>
 		/// Maps an unscoped kind to its global status row, with null catalog, schema and name.
-		/// Kinds not listed throw, and the get methods pass "Functions" here.
+		/// Kinds not listed throw.
 		/// </summary>
 		private string QueryGlobalStatus(DbSession session, string kind, string tableType, string table)
 		{
@@ -2645,6 +2649,14 @@ namespace Compression
 			else if (kind.Equals("Indexes"))
 			{
 				command = this.statusTable.CreateStatusQuery(null, null, null, "TABLE", "INDEX");
+			}
+			else if (kind.Equals("Functions"))
+			{
+				command = this.statusTable.CreateStatusQuery(null, null, null, "SCHEMA", "FUNCTION");
+			}
+			else if (kind.Equals("FunctionParameters"))
+			{
+				command = this.statusTable.CreateStatusQuery(null, null, null, "FUNCTION", "FUNCTIONPARAMETERS");
 			}
 			else
 			{
