@@ -710,9 +710,13 @@ namespace QueryRewriting
                     while (index < tableTypes.Length)
                     {
                         // For example, with types {A, B}: statuses "F" and "E" merge to "F". "E"
-                        // and "E" merge to "E". Any null merges to null, unless a later type is
-                        // "F", which resets the result to "F".
+                        // and "E" merge to "E". Any null makes the result null and stops the loop.
                         string typeStatus = this.ReadStatus(target, catalog, schema, null, "SCHEMA", tableTypes[index]);
+                        if (typeStatus == null)
+                        {
+                            status = null;
+                            break;
+                        }
                         status = CacheMetadataProvider.MergeStatus(status, typeStatus);
                         index++;
                     }
@@ -1145,11 +1149,11 @@ namespace QueryRewriting
                     }
                     else
                     {
-                        flag = !ColumnMapRewriter.MB(this.Connection, "Functions");
+                        flag = !ColumnMapRewriter.MB(this.Connection, "FunctionParameters");
                         string status;
                         if (!flag)
                         {
-                            status = this.ReadGlobalStatus(target, "Functions", null, null);
+                            status = this.ReadGlobalStatus(target, "FunctionParameters", null, null);
                         }
                         else
                         {
@@ -3161,8 +3165,7 @@ namespace QueryRewriting
 
         /// <summary>
         /// Reads a global status row, keyed with null catalog, schema and table. Any kind not
-        /// listed, such as "Functions" or "FunctionParameters", throws "Unsupported."
-        /// before any query runs.
+        /// listed throws "Unsupported." before any query runs.
         /// </summary>
         private string ReadGlobalStatus(IDatabaseSession session, string kind, string type, string name)
         {
@@ -3218,7 +3221,23 @@ namespace QueryRewriting
                                     }
                                     else
                                     {
-                                        throw SqlExceptionFactory.CreateExceptionForInstance((ErrorCode)6, "Unsupported.");
+                                        flag = !kind.Equals("Functions");
+                                        if (!flag)
+                                        {
+                                            query = statusTable.G(null, null, null, "SCHEMA", "FUNCTION");
+                                        }
+                                        else
+                                        {
+                                            flag = !kind.Equals("FunctionParameters");
+                                            if (!flag)
+                                            {
+                                                query = statusTable.G(null, null, null, "FUNCTION", "FUNCTIONPARAMETERS");
+                                            }
+                                            else
+                                            {
+                                                throw SqlExceptionFactory.CreateExceptionForInstance((ErrorCode)6, "Unsupported.");
+                                            }
+                                        }
                                     }
                                 }
                             }
@@ -3463,8 +3482,7 @@ namespace QueryRewriting
         {
             string resolvedCatalog = base.ResolveSchema(catalog);
             string resolvedSchema = base.ResolveTable(schema);
-            // The global-key choice here tests "FunctionParameters", while ReadGlobalStatus has no
-            // such kind. GetParametersInfo chooses by testing "Functions".
+            // The global-key choice tests "FunctionParameters", as GetParametersInfo does.
             bool useGlobalStatus = ColumnMapRewriter.MB(this.Connection, "FunctionParameters");
             QueryExecution query;
             if (useGlobalStatus)
