@@ -424,6 +424,10 @@ namespace QueryEngine {
                 string status = null;
                 for (int index = 0; index < tableTypes.Length; index++) {
                     string typeStatus = ReadStatus(reader, catalog, schema, null, "SCHEMA", tableTypes[index]);
+                    if (typeStatus == null) {
+                        status = null;
+                        break;
+                    }
                     status = MergeStatus(status, typeStatus);
                 }
                 // With no known status, a lookup of one named table still queries the object
