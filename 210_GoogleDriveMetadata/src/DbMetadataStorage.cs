@@ -323,6 +323,11 @@ namespace GoogleDrive.Metadata
                 // Every requested table type must have a recorded status before the cache can
                 // answer for the whole schema. One type with no status row leaves the merged
                 // status null, and the caller then falls back to a name lookup or a miss.
+                if (typeStatus == null)
+                {
+                    status = null;
+                    break;
+                }
                 status = MergeStatus(status, typeStatus);
             }
 
@@ -1886,10 +1891,10 @@ namespace GoogleDrive.Metadata
 
         /// <summary>
         /// Folds one table type's status into the running result across several types. A null
-        /// status for any type makes the whole result null, and that null is never overwritten
-        /// because this check runs first. "F" for any type wins over "E". "E" only takes hold while
+        /// status gives null; GetTables stops at the first such type, so that null is never
+        /// overwritten. "F" for any type wins over "E". "E" only takes hold while
         /// nothing else has been seen yet. For example, the inputs "E", "F" give "F", and "F",
-        /// null, "E" give null.
+        /// null, "E" give null in GetTables.
         /// </summary>
         private static string MergeStatus(string current, string status)
         {
