@@ -384,7 +384,12 @@ namespace alviNor {
 
         public Object Clone()
         {
-            Object temp = MemberwiseClone();
+            // The copy gets its own name and value buffers holding the same text.
+            FWu temp = (FWu)MemberwiseClone();
+            temp.name = new FFk();
+            temp.name.R(name.vgF());
+            temp.value = new FFk();
+            temp.value.R(this.value.vgF());
             return temp;
         }
     }
