@@ -558,9 +558,26 @@ namespace alviNor {
             searchHeaders.R(val);
         }
 
+        private static FFk CopyBuffer(FFk source)
+        {
+            FFk result = new FFk();
+            result.R(source.vgF());
+            return result;
+        }
+
         public Object Clone()
         {
-            Object temp = MemberwiseClone();
+            // The flags and maxResults are copied by value, and each FFk field gets its own copy,
+            // so the clone and the original can be changed independently.
+            FWO temp = (FWO)MemberwiseClone();
+            temp.method = CopyBuffer(method);
+            temp.url = CopyBuffer(url);
+            temp.request = CopyBuffer(request);
+            temp.keyID = CopyBuffer(keyID);
+            temp.@string = CopyBuffer(@string);
+            temp.requestheaders = CopyBuffer(requestheaders);
+            temp.extraheaders = CopyBuffer(extraheaders);
+            temp.searchHeaders = CopyBuffer(searchHeaders);
             return temp;
         }
     }
