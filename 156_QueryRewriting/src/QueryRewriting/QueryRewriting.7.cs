@@ -1805,7 +1805,12 @@ namespace QueryRewriting
 
 			public object Clone()
 			{
-				object result = this.MemberwiseClone();
+				// The copy gets its own builders holding the same text.
+				ObjectMetadata result = (ObjectMetadata)this.MemberwiseClone();
+				result.metadata = new TextBuilder2();
+				result.metadata.V(this.metadata.b());
+				result.extraHeaders = new TextBuilder2();
+				result.extraHeaders.V(this.extraHeaders.b());
 				return result;
 			}
 		}
