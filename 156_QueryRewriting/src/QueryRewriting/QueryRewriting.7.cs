@@ -1976,13 +1976,28 @@ namespace QueryRewriting
 			this.storageClass.V(value);
 		}
 
+		private static TextBuilder2 CopyBuilder(TextBuilder2 source)
+		{
+			TextBuilder2 result = new TextBuilder2();
+			result.V(source.b());
+			return result;
+		}
+
 		/// <summary>
-		/// The clone shares the TextBuilder2 fields with this object, while the bool and long
-		/// fields are copied.
+		/// The bool and long fields are copied, and each TextBuilder2 field gets its own copy, so
+		/// the clone and this object can be changed independently.
 		/// </summary>
 		public object Clone()
 		{
-			object result = this.MemberwiseClone();
+			RequestSettings2 result = (RequestSettings2)this.MemberwiseClone();
+			result.host = CopyBuilder(this.host);
+			result.path = CopyBuilder(this.path);
+			result.region = CopyBuilder(this.region);
+			result.accessKey = CopyBuilder(this.accessKey);
+			result.secretKey = CopyBuilder(this.secretKey);
+			result.contentType = CopyBuilder(this.contentType);
+			result.contentEncoding = CopyBuilder(this.contentEncoding);
+			result.storageClass = CopyBuilder(this.storageClass);
 			return result;
 		}
 	}
