@@ -140,9 +140,23 @@ namespace QueryRewriting {
     /// Returns a clone of this ObjectProperties object.
     /// </summary>
     public object Clone() {
-      // The TextBuffer fields are shared with the clone, while the bool and long fields are
-      // copied.
-      object sx = this.MemberwiseClone();
+      // The bool and long fields are copied, and each TextBuffer field gets its own copy, so the
+      // clone and the original can be changed independently.
+      ObjectProperties sx = (ObjectProperties)this.MemberwiseClone();
+      sx.bucketName = CopyBuffer(this.bucketName);
+      sx.objectKey = CopyBuffer(this.objectKey);
+      sx.etag = CopyBuffer(this.etag);
+      sx.contentEncoding = CopyBuffer(this.contentEncoding);
+      sx.contentMd5 = CopyBuffer(this.contentMd5);
+      sx.versionId = CopyBuffer(this.versionId);
+      sx.owner = CopyBuffer(this.owner);
+      sx.storageClass = CopyBuffer(this.storageClass);
+      return sx;
+    }
+
+    private static TextBuffer CopyBuffer(TextBuffer source) {
+      TextBuffer sx = new TextBuffer();
+      sx.k(source.L());
       return sx;
     }
 
