@@ -351,7 +351,7 @@ internal sealed class WildcardNode : SchemaNode
         string result;
         // A wildcard takes its name from a nested wildcard first, then from its first child. With
         // no children the name is empty.
-        bool test = !IsChildWildcard(0);
+        bool test = GetChildCount() <= 0 || !IsChildWildcard(0);
         if (!test)
         {
             result = GetChildAsWildcard(0).GetNodeName();
@@ -994,7 +994,7 @@ internal sealed class MllpClient : ChannelCore
         base.Reset();
         inputStream = null;
         inputFile = "";
-        inputData = null;
+        inputData = AuthenticatorBase.EmptyBytes;
         version = 2;
         startBlock = 11;
         endBlock = 28;
