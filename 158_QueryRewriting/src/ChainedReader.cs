@@ -38,6 +38,10 @@ namespace QueryRewriting
                 init = this.currentIndex >= this.readers.lK();
                 if (!init)
                 {
+                    if (this.current != null)
+                    {
+                        this.current.pK();
+                    }
                     this.current = this.readers.RX(this.currentIndex);
                     result = true;
                 }
