@@ -665,9 +665,10 @@ namespace rys250J
 				hmac.c(false);
 				hmac.s(11);
 				hmac.l(signedInfo);
-				if (digestedSignedProperties.A() > 0) {
-					hmac.e(digestedSignedProperties.j());
+				if (digestedSignedProperties.A() <= 0) {
+					throw new htc(604, "Failed to verify signature.");
 				}
+				hmac.e(digestedSignedProperties.j());
 				hmac.W();
 				computed.c(XYn.nHt(XYn.G(hmac.l(), false)));
 
