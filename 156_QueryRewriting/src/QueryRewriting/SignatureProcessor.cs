@@ -520,10 +520,11 @@ namespace QueryRewriting
 				asn1Writer.J(false);
 				asn1Writer.k(11);
 				asn1Writer.S(data);
-				if (this.signatureValue.J() > 0)
+				if (this.signatureValue.J() <= 0)
 				{
-					asn1Writer.Y(this.signatureValue.c());
+					throw new PgpException(604, "Failed to verify signature.");
 				}
+				asn1Writer.Y(this.signatureValue.c());
 				asn1Writer.A();
 				expected.V(StringHelper2.aU(StringHelper2.G(asn1Writer.W(), false)));
 				if (!expected.yR(this.signedXml.SignatureValueText.b()))
