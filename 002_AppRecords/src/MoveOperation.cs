@@ -106,7 +106,7 @@ namespace App.Records
             if (!flag)
             {
                 // For a file move, the destination's parent is the text before the last separator;
-                // with no separator, the whole destination is checked as the parent.
+                // with no separator there is no parent directory to check or create.
                 string str2 = str;
                 int length = str2.LastIndexOf(PathSeparator.n());
                 flag = length == -1;
@@ -118,7 +118,7 @@ namespace App.Records
                 {
                     // A missing parent directory is created only with force; otherwise the move
                     // stops with an error.
-                    flag = service.QB(str2, "");
+                    flag = length == -1 || service.QB(str2, "");
                     if (!flag)
                     {
                         flag = !this.forceCreate;
