@@ -86,7 +86,7 @@ namespace QueryEngine
 
 				try
 				{
-					if (!fileService.Exists(destDir, ""))
+					if (lastSep != -1 && !fileService.Exists(destDir, ""))
 					{
 						if (force)
 						{
