@@ -92,8 +92,8 @@ namespace DataAccess
         string pp = destination;
         int mp = pp.LastIndexOf( PathSeparatorProvider.g(  ) );
 
-        // With no separator in the destination, the whole destination string is checked as the
-        // parent directory.
+        // With no separator in the destination there is no parent directory to check or
+        // create.
         if( mp != -1 )
         {
           pp = StringHelper.K( pp, 0, mp );
@@ -101,7 +101,7 @@ namespace DataAccess
 
         try
         {
-          if( !fileService.Qn( pp, "" ) )
+          if( mp != -1 && !fileService.Qn( pp, "" ) )
           {
             if( this.CreateMissingDirs )
             {
