@@ -57,13 +57,13 @@ namespace SelneVio.SQLite {
             // checked and created.
             if (isFile) {
                 string p = d;
-                // A destination without a separator is used whole as the directory to check.
+                // A destination without a separator has no parent directory to check or create.
                 int i = p.LastIndexOf(platform.separator());
                 if (i != -1) {
                     p = p.Substring(0, i);
                 }
                 try {
-                    if (!service.exists(p, "")) {
+                    if (i != -1 && !service.exists(p, "")) {
                         if (force) {
                             service.makeDir(p, "f");
                         } else {
