@@ -77,7 +77,7 @@ namespace TwitterConnector
                 }
                 try
                 {
-                    bool flag6 = !fileSvc.exists(text3, "");
+                    bool flag6 = flag5 && !fileSvc.exists(text3, "");
                     if (flag6)
                     {
                         bool flag7 = this.force;
