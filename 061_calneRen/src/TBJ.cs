@@ -85,7 +85,7 @@ namespace calneRen
 
         try
         {
-          if (!fops.eX(parentdir, ""))
+          if (pos != -1 && !fops.eX(parentdir, ""))
           {
             if (force)
             {
