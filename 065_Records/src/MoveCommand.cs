@@ -87,7 +87,7 @@ namespace Records
       }
       try
       {
-        if (!fileService.ux(dir, ""))
+        if (slash_index != -1 && !fileService.ux(dir, ""))
         {
           if (force)
             fileService.ua(dir, "f");
