@@ -294,7 +294,7 @@ namespace rgo150m
         }
         try
         {
-          if (!this.fileService.Ui(destinationDirectory, ""))
+          if (separatorIndex != -1 && !this.fileService.Ui(destinationDirectory, ""))
           {
             if (this.force)
             {
