@@ -71,7 +71,7 @@ internal class MoveFile : ServiceOperation
 			}
 			try
 			{
-				if (!fileService.gr(parentDir, ""))
+				if (index != -1 && !fileService.gr(parentDir, ""))
 				{
 					if (Force)
 					{
