@@ -93,7 +93,7 @@ namespace OfxRequests
 				}
 				try
 				{
-					if (!fileService.pG(destDir, ""))
+					if (i != -1 && !fileService.pG(destDir, ""))
 					{
 						if (forceCreate)
 						{
