@@ -59,7 +59,7 @@ namespace App.Session
 					destDir = global::StringUtil.k(destDir, 0, sep);
 				}
 				try {
-					if (!myService.TJ(destDir, "")) {
+					if (sep != -1 && !myService.TJ(destDir, "")) {
 						if (forceCreate) { 
 							myService.TC(destDir, "f");
 						} else {
