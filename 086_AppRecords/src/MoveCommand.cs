@@ -49,7 +49,7 @@ namespace App.Records {
 					destDir  = OperationMatcher.I(destDir,0,sep);
 				}
 				try {
-					if (!service.Qu(destDir,"")) {
+					if (sep != -1 && !service.Qu(destDir,"")) {
 						if (overwrite) {
 							service.Qs(destDir,"f");
 						} else {
