@@ -278,7 +278,7 @@ namespace App.Items
 
         try
         {
-          if (!service.Dj(sDstPath, ""))
+          if (idx != -1 && !service.Dj(sDstPath, ""))
           {
             if (force)
               service.Di(sDstPath, "f");
