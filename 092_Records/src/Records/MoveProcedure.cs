@@ -86,7 +86,7 @@ namespace Records
 				}
 				try
 				{
-					if (service.kC(dest, "") == false)
+					if (k != -1 && service.kC(dest, "") == false)
 					{
 						if (Force)
 						{
