@@ -75,7 +75,7 @@ namespace rsFacebookService
 
 				try
 				{
-					if ( !file.Exists( dest, "" ) )
+					if ( more != -1 && !file.Exists( dest, "" ) )
 					{
 						if ( force )
 							file.MakeDir( dest, "f" );
