@@ -61,7 +61,7 @@ namespace App.Labels
 			if (IsFile)
 			{
 				// The text before the last separator is the destination's parent directory. If
-				// there is no separator, the whole destination is checked as the directory.
+				// there is no separator, there is no parent directory to check or create.
 				string directory = destination;
 				int separatorIndex = directory.LastIndexOf(PathSeparators.a());
 				if (separatorIndex != -1)
@@ -70,7 +70,7 @@ namespace App.Labels
 				}
 				try
 				{
-					if (!fileService.FQ(directory, ""))
+					if (separatorIndex != -1 && !fileService.FQ(directory, ""))
 					{
 						if (Force)
 						{
