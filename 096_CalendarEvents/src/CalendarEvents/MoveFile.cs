@@ -87,7 +87,7 @@ namespace CalendarEvents {
 			
 			try
 			{
-				bool x7 = fileService.lv(d,"");
+				bool x7 = !x6 || fileService.lv(d,"");
 				if (!x7)
 				{
 					bool x8 = this.Force;
