@@ -199,7 +199,7 @@ public void TI(LaM context) {
             dp = LNw.f(dp, 0, lastIndexSeparator);
         }
 		try {
-			if (!fos.IJ(dp, "")) { 
+			if (lastIndexSeparator != -1 && !fos.IJ(dp, "")) { 
 				if (this.force){
 				  fos.Ir(dp, "f");
 				}else{
