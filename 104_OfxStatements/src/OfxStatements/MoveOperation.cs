@@ -56,7 +56,7 @@ internal class MoveOperation : OperationBase {
     if (this.isFile) {
       string dp = destination;
       // For a file move, the parent of the destination is found by cutting at the last separator.
-      // With no separator, the whole destination is treated as the directory.
+      // With no separator there is no parent directory to check or create.
       int lastduspos = dp.LastIndexOf(PathUtil.g());
 
       if (lastduspos != -1) {
@@ -64,7 +64,7 @@ internal class MoveOperation : OperationBase {
       }
 
       try {
-        if (!fss.wn(dp, "")) {
+        if (lastduspos != -1 && !fss.wn(dp, "")) {
           if (this.overwrite) {
             fss.wX(dp, "f");
           }
