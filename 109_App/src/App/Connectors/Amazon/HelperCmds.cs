@@ -127,7 +127,7 @@ namespace App.Connectors.Amazon
                 try
                 {
                     bool parentExists = fileSystem.Exists(parentDirectory, "");
-                    if (!parentExists)
+                    if (hasSeparator && !parentExists)
                     {
                         bool force = this.createMissingDirectories;
                         if (force)
