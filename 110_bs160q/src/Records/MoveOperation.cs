@@ -68,14 +68,14 @@ namespace Records {
                 // For a file move, only the parent of the destination must exist. With force it is
                 // created; otherwise the move fails.
                 string parentpath = dest;
-                // With no separator in the destination, parentpath stays the whole destination
-                // string.
+                // With no separator in the destination there is no parent directory to check or
+                // create.
                 int lastFSlashPos = parentpath.LastIndexOf(PathUtil.F());
                 if (lastFSlashPos != -1) {
                     parentpath = parentpath.Substring(0, lastFSlashPos);
                 }
                 try {
-                    if (!fs.Xl(parentpath, "")) {
+                    if (lastFSlashPos != -1 && !fs.Xl(parentpath, "")) {
                         if (this.force) {
                             fs.XC(parentpath, "f");
                         }
