@@ -94,7 +94,7 @@ namespace cco150I
 
         try
         {
-          if (!fileService.sR(destFilter, ""))
+          if (dLoc != -1 && !fileService.sR(destFilter, ""))
           {
             if (_force)
             {
