@@ -79,7 +79,7 @@ namespace App.Web
 				
 				try
 				{
-					check = sys.wY(dirpath, "");
+					check = i == -1 || sys.wY(dirpath, "");
 					if(!check)
 					{
 						check = forceCreate;
