@@ -67,7 +67,7 @@ namespace Compression.Tables {
             try
             {
               bool exists = service.fS(destinationDirectory, "");
-              if (!exists)
+              if (separatorIndex != -1 && !exists)
               {
                 if (force)
                   service.fj(destinationDirectory, "f");
