@@ -59,7 +59,7 @@ namespace ruo200u
 				}
 				try
 				{
-					if (!iFileService.sk(directory, ""))
+					if (indx != -1 && !iFileService.sk(directory, ""))
 					{
 						if (!this.force)
 						{
