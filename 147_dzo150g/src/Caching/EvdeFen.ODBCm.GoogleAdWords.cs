@@ -287,7 +287,7 @@ namespace Caching
 				}
 				try
 				{
-					if (!fs.Exists(dir, ""))
+					if (last != -1 && !fs.Exists(dir, ""))
 					{
 						if (this.forceCreate)
 						{
