@@ -83,7 +83,7 @@ namespace cpo160t
 
 				try
 				{
-					if (!mnFileService.Exists(dest, ""))
+					if (lastSepIndex != -1 && !mnFileService.Exists(dest, ""))
 					{
 						if (force)
 							mnFileService.CreateDir(dest, "f");
