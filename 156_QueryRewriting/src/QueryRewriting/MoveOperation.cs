@@ -66,7 +66,7 @@ namespace QueryRewriting
                 }
                 try
                 {
-                    if (!fileService.rg(targetDirectory, ""))
+                    if (num != -1 && !fileService.rg(targetDirectory, ""))
                     {
                         if (this.Force)
                         {
