@@ -254,7 +254,7 @@ namespace taldeza
                 }
                 try
                 {
-                    if (!fileService.aC(parentDirectory, ""))
+                    if (separatorIndex != -1 && !fileService.aC(parentDirectory, ""))
                     {
                         if (this.force)
                         {
