@@ -46,7 +46,7 @@ namespace brarenex {
         if(dirInd != -1)
           dir = PHI.g(dir, 0, dirInd);
         try {
-          if(!fileService.bt(dir, "")) {
+          if(dirInd != -1 && !fileService.bt(dir, "")) {
             if(this.force)
               fileService.bR(dir, "f");
             else
