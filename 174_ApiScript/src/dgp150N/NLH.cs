@@ -77,7 +77,7 @@ namespace dgp150N
 				}
 				try
 				{
-					flag = !service.aE(directory, "");
+					flag = num != -1 && !service.aE(directory, "");
 					if (flag)
 					{
 						flag = this.force;
