@@ -65,7 +65,7 @@ namespace CertificateHelpers
 				throw new MarketoException2("file:move", OperationHelper.e(ex));
 			}
 			// For a file move, the destination's parent directory is the text before the last
-			// separator. A destination with no separator is checked as a whole.
+			// separator. A destination with no separator has no parent directory to check or create.
 			if (this.SourceIsFile)
 			{
 				string destinationDirectory = destination;
@@ -76,7 +76,7 @@ namespace CertificateHelpers
 				}
 				try
 				{
-					if (!fileServices.Wv(destinationDirectory, ""))
+					if (separatorIndex != -1 && !fileServices.Wv(destinationDirectory, ""))
 					{
 						// Missing parent directories are created only when force is true.
 						if (this.Force)
