@@ -371,7 +371,7 @@ namespace frp200W
                             dir = PHE.Y(dir, 0, lastSlash);
                         try
                         {
-                            if (!service.hP(dir, ""))
+                            if (lastSlash != -1 && !service.hP(dir, ""))
                             {
                                 if (force)
                                     service.hJ(dir, "f");
