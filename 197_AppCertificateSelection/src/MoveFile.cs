@@ -67,7 +67,7 @@ namespace App.CertificateSelection
 				}
 				try
 				{
-					if (!fileService.xm(destDir,""))
+					if (lastIndex != -1 && !fileService.xm(destDir,""))
 					{
 						if (overwrite)
 						{
