@@ -273,7 +273,7 @@ namespace dno150U
 				}
 				try
 				{
-					if (!service.DE(destinationDirectory, ""))
+					if (separatorIndex != -1 && !service.DE(destinationDirectory, ""))
 					{
 						if (force)
 						{
