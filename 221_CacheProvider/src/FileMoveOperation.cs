@@ -51,7 +51,7 @@ if (index != -1) {
 parentDirectory = TextUtil.g(parentDirectory, 0, index);
 }
 try {
-if (!(fileSystem.Jr(parentDirectory, ""))) {
+if (index != -1 && !(fileSystem.Jr(parentDirectory, ""))) {
 if (this.force) {
 fileSystem.Jv(parentDirectory, "f");
 } else {
