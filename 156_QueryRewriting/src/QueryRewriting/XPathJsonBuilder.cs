@@ -171,7 +171,6 @@ namespace QueryRewriting
 						}
 						if (indexes[0] >= 0)
 						{
-							current.SetNodeKind(JsonNodeBase<SortedJsonNode>.NodeArrayKind);
 							AddIndexedPath(indexes, isLast, kind, text, valueKind);
 						}
 						else if (isLast)
@@ -182,6 +181,7 @@ namespace QueryRewriting
 							{
 								current.SetNodeKind(kind);
 								current.SetText(text);
+								current.SetValueKind(valueKind);
 							}
 						}
 						else
@@ -231,12 +231,14 @@ namespace QueryRewriting
 								{
 									current.SetNodeKind(kind);
 									current.SetText(text);
+									current.SetValueKind(valueKind);
 								}
 								else if (allowOverwrite)
 								{
 									current.ClearChildren();
 									current.SetNodeKind(kind);
 									current.SetText(text);
+									current.SetValueKind(valueKind);
 								}
 							}
 							else if (current.GetNodeKind() == JsonNodeBase<SortedJsonNode>.NodeUnsetKind)
@@ -252,6 +254,10 @@ namespace QueryRewriting
 			catch (LogException ex)
 			{
 				throw ExceptionConverter.WrapWithRecord(ex, new EvdeFen.Sql.ErrorRecord(ErrorCode.InvalidData, 327684, "Error adding XPath: " + ex.GetDetails()));
+			}
+			finally
+			{
+				current = null;
 			}
 		}
 
@@ -328,17 +334,17 @@ namespace QueryRewriting
 						return;
 					}
 					node = node.GetChild(foundIndex);
-					if (indexes[0] >= 0)
+				}
+				if (indexes[0] >= 0)
+				{
+					// A path whose index is out of range is left alone.
+					for (int position = 0; position < indexes.Length; position++)
 					{
-						// A path whose index is out of range is left alone.
-						for (int position = 0; position < indexes.Length; position++)
+						if (indexes[position] >= node.GetChildren().Count())
 						{
-							if (indexes[position] >= node.GetChildren().Count())
-							{
-								return;
-							}
-							node = node.GetChild(indexes[position]);
+							return;
 						}
+						node = node.GetChild(indexes[position]);
 					}
 				}
 				if (isLast)
