@@ -760,12 +760,12 @@ internal class XPathJsonWriter {
                 if (!ar) {
                   current.SetNodeType(y);
                   current.SetText(ab);
+                  current.SetValueType(d);
                 }
               } else {
                 current.SetNodeType(JsonNode<JsonNodeItem>.TypeArray);
               } 
             } else {
-              current.SetNodeType(JsonNode<JsonNodeItem>.TypeReference);
               this.AddIndexedNodes(x,s,y,ab,d);
             } 
           } else {
@@ -802,12 +802,14 @@ internal class XPathJsonWriter {
                   if (!ar) {
                     current.SetNodeType(y);
                     current.SetText(ab);
+                    current.SetValueType(d);
                   } else {
                     ar = !ResetOnFirst;
                     if (!ar) {
                       current.ClearChildNodes();
                       current.SetNodeType(y);
                       current.SetText(ab);
+                      current.SetValueType(d);
                     } 
                   } 
                 } 
@@ -824,7 +826,9 @@ internal class XPathJsonWriter {
     } catch (SinkException aq) {
       // Path errors are rethrown with the XPath error prefix.
       throw new TimeParseException("Error adding XPath: "+aq.GetDetails());
-    } 
+    } finally {
+      current = null;
+    }
   }
   public void Reset() {
     for (int b = 0; b < roots.u(); b++) {
@@ -888,17 +892,17 @@ internal class XPathJsonWriter {
             return;
           }
           d = d.GetChildNode(ab);
-          l=t[0] < 0;
-          if (!l) {
-            for (int af = 0; af < t.Length; af++) {
-              l = t[af] >= d.GetChildNodes().k();
-              if (l) {
-                return;
-              }
-              d=d.GetChildNode(t[af]);
-            }
-          } 
         }
+        l=t[0] < 0;
+        if (!l) {
+          for (int af = 0; af < t.Length; af++) {
+            l = t[af] >= d.GetChildNodes().k();
+            if (l) {
+              return;
+            }
+            d=d.GetChildNode(t[af]);
+          }
+        } 
         l = !o;
         if (!l) {
           d.ClearChildNodes();
