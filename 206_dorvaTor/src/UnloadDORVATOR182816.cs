@@ -584,13 +584,13 @@ namespace dorvaTor {
 
 						// add the array [1] at the dead end
 						if(indices[0] >= 0) {
-							CurrentJsonNode.v(UPB.c);
 							this.AddArrayNodes(indices, isLastNode, nodeType, tmpVal, pValType);
 						} else {
 							if(isLastNode) {
 								if(CurrentJsonNode.q().v() == 0) {
 									CurrentJsonNode.v(nodeType);
 									CurrentJsonNode.g(tmpVal);
+									CurrentJsonNode.O(pValType);
 								}
 							} else {
 								CurrentJsonNode.v(UPB.u);
@@ -630,6 +630,7 @@ namespace dorvaTor {
 								if(isLastNode && CurrentJsonNode.q().v() == 0) {
 									CurrentJsonNode.v(nodeType);
 									CurrentJsonNode.g(tmpVal);
+									CurrentJsonNode.O(pValType);
 								}
 							}
 						}
@@ -641,6 +642,8 @@ namespace dorvaTor {
 			} catch (UgQ ex) {
 				// Internal errors are re-raised as UnQ with the path context added.
 				throw new UnQ("Error adding XPath: " + ex.k());
+			} finally {
+				CurrentJsonNode = null;
 			}
 		}
 
