@@ -147,6 +147,8 @@ namespace AttributeFormatters {
 				// Only OperationException is rewrapped, with its message carried over. Other
 				// exceptions propagate unchanged.
 				throw new ProcessingException("Error adding XPath: " + ex.g()); 
+			} finally {
+				this.currentNode = null;
 			}
 		}
 
