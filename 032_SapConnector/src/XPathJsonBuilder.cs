@@ -388,6 +388,8 @@ internal class XPathJsonBuilder {
                 // Path errors are rethrown as ConnectorException carrying the message of the
                 // original error.
                 throw new ConnectorException("Error adding XPath: " + ex.c());
+            } finally {
+                current = null;
             }
         }
 
