@@ -463,6 +463,10 @@ namespace EvdeFen.ODBC.LDAP.Remoting
                 // message.
                 throw new Xoa("Error adding XPath: " + error.g());
             }
+            finally
+            {
+                current = null;
+            }
         }
         /// <summary>
         /// Returns the attribute name of a path step.
