@@ -464,6 +464,10 @@ namespace rno150J
                 // Internal path errors are rethrown as XUW with the message prefixed.
                 throw new XUW("Error adding XPath: " + je.f());
 			}
+			finally
+			{
+                this.currentElement = null;
+			}
 		}
 
 		/// <summary>
