@@ -189,6 +189,10 @@ namespace bs160q
 			{
 				throw new Lpa("Error adding XPath: " + ex.D());
 			}
+			finally
+			{
+				this.current = null;
+			}
 		}
 
 		private string GetAttributeName(string useXPath)
