@@ -198,6 +198,10 @@ namespace bs160y
 			{
 				throw new JRg("Error adding XPath: " + ex.i());
 			}
+			finally
+			{
+				this.currentNode = null;
+			}
 		}
 		
 		private string GetAttributeName(string part)
