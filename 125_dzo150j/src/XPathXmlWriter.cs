@@ -193,6 +193,10 @@ namespace dzo150j
 			{
 				throw new GXX("Error adding XPath: " + x.m());
 			}
+			finally
+			{
+				current = null;
+			}
 		}
 
 		private string GetAttributeName(string part)
