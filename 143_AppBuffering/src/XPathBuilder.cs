@@ -216,6 +216,10 @@ namespace App.Buffering
 			{
 				throw new XPathException("Error adding XPath: " + ex.C());
 			}
+			finally
+			{
+				this.current = null;
+			}
 		}
 
 		private string GetAttributeName(string part)
