@@ -369,6 +369,8 @@ namespace calrebex {
 				// Only CgF is rewrapped as Cny with the prefixed message; other exceptions pass
 				// through unchanged.
 				throw new calrebex.Cny("Error adding XPath: " + ex.W());
+			} finally {
+				currentNode=null;
 			}
 		} // H
 
