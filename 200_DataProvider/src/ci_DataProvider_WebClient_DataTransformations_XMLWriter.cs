@@ -508,6 +508,10 @@ namespace DataProvider
                 // exceptions of other types pass through unchanged.
                 throw new ParseException("Error adding XPath: " + e.GetDetails());
             }
+            finally
+            {
+                currentElement = null;
+            }
         }
 
         public void Reset()
