@@ -230,6 +230,10 @@ namespace dorvaTor
             {
                 throw new UnQ("Error adding XPath: " + ex.k());
             }
+            finally
+            {
+                current = null;
+            }
         }
         private string GetAttributeName(string part)
         {
