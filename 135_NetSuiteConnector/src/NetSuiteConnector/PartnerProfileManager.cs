@@ -89,6 +89,9 @@ namespace NetSuiteConnector
 				// data directory.
 				if (!tpDirFile.e() && !tpDirFile.mb()) {
 					tpDirFile = new FileLocation(this.dataDirectory + FileLocation.mZ() + o);
+					if (tpDirFile.e()) {
+						o = tpDirFile.mJ();
+					}
 				}
 				if (j!=null) {
 					if (tpDirFile.e()) {
