@@ -88,7 +88,10 @@ namespace QueryRewriting
 				// When the store is neither found as given nor matched by the second check, it is
 				// looked up again relative to the data directory.
 				if (!((file.c()) || (file.Gc())))
+				{
 					file = new FileHandle(this.dataDir + FileHandle.Gb() + store);
+					if (file.c()) store = file.GG();
+				}
 
 				if (password != null)
 				{
@@ -608,6 +611,7 @@ namespace QueryRewriting
         {
             try
             {
+                this.attributes = new System.Collections.Hashtable();
                 this.ParseProfile(e, null, false);
             }
             catch (PgpException ex)
