@@ -72,6 +72,9 @@ namespace QueryRewriting {
 				// Retries the name relative to the data directory before the code is chosen.
 				if (!f.G() && !f.Sh()) {
 					f = new ExpiryParser(mDir + ExpiryParser.SD() + nameOrUrl);
+					if (f.G()) {
+						nameOrUrl = f.B();
+					}
 				}
 				if (password != null) {
 					if (f.G()) {
@@ -431,6 +434,7 @@ namespace QueryRewriting {
 		
 		public void LoadAggregate(string directory) {
 			try {
+				mAggCon = new Hashtable();
 				// A null root lets the document decide whether it is a MyInfo or a PartnerInfo
 				// aggregate.
 				loadProfile(directory, null, false);
