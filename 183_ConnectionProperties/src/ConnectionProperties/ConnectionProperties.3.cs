@@ -115,7 +115,7 @@ public static string EncodeFileName(string b){AsnReader h=new AsnReader(null,new
 /// under the data directory. With a password the type is 2 if the file exists, else 3. Without one
 /// it is 8 or 9. The subject defaults to "*".
 /// </summary>
-private Certificate CreateCertificate(string b,string h,string p,string q){if(h==null){return null;}int z=0;if(b==null){FilePath ah=new FilePath(h);if(!(ah.Exists()||ah.IsAbsolute())){ah=new FilePath(dataDirectory+FilePath.GetSeparatorChar()+h);}if(p!=null){z=ah.Exists()?2:3;}else{z=ah.Exists()?8:9;}}else{z=int.Parse(b);}if(q==null){q="*";}return new Certificate(z,h,p,q);}
+private Certificate CreateCertificate(string b,string h,string p,string q){if(h==null){return null;}int z=0;if(b==null){FilePath ah=new FilePath(h);if(!(ah.Exists()||ah.IsAbsolute())){ah=new FilePath(dataDirectory+FilePath.GetSeparatorChar()+h);if(ah.Exists()){h=ah.GetFullPath();}}if(p!=null){z=ah.Exists()?2:3;}else{z=ah.Exists()?8:9;}}else{z=int.Parse(b);}if(q==null){q="*";}return new Certificate(z,h,p,q);}
 /// <summary>
 /// When no root name is given, the first element decides the profile kind. For PartnerInfo,
 /// partnerName is taken from Organization. The DataDir child is passed to ParseInt rather than
