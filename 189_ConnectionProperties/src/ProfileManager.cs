@@ -91,6 +91,10 @@ namespace ConnectionProperties
 					if (!(file.o() || file.ft()))
 					{
 						file = new FileLocator(dataDirectory + FileLocator.fN() + store);
+						if (file.o())
+						{
+							store = file.S();
+						}
 					}
 					// Without an explicit type, the store type comes from two things: whether a
 					// password is given and whether the path is a file. That gives 2 or 3 with a
