@@ -69,9 +69,9 @@ namespace DataProvider
 			{
 				return null;
 			}
-			// With no explicit store type, the kind depends on whether the path exists as given (2
-			// or 8) or was resolved under the data directory (3 or 9), and on whether a password
-			// is present.
+			// With no explicit store type, the kind depends on whether the path names an existing
+			// file, as given or under the data directory (2 or 8), or not (3 or 9), and on whether
+			// a password is present. A file found under the data directory is passed on resolved.
 			int storeKind;
 			if (storeType == null)
 			{
@@ -79,6 +79,10 @@ namespace DataProvider
 				if (!file.H() && !file.rf())
 				{
 					file = new FileHandle(dataDirectory + FileHandle.ri() + cert);
+					if (file.H())
+					{
+						cert = file.rc();
+					}
 				}
 				if (password != null)
 				{
