@@ -51,21 +51,21 @@ namespace DataProvider
 				{
 					X509Certificate2 x509Certificate = CertificateChainValidator.ToX509Certificate((CertStoreSettings)chainCertificates.ItemAt(i));
 					chain.ChainPolicy.ExtraStore.Add(x509Certificate);
-					issuers.Add(x509Certificate.Issuer);
+					issuers.Add(x509Certificate.Thumbprint);
 				}
 				chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
 				// Revocation is checked online for the end certificate only; chain certificates
 				// are not checked for revocation.
 				chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EndCertificateOnly;
-				// AllFlags ignores chain errors such as an unknown root or time faults, so a
-				// successful build is not enough to count as trusted.
-				chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+				// Only an unknown root and an unknown end revocation status are ignored; the chain
+				// counts as trusted only if it contains one of the supplied certificates.
+				chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllowUnknownCertificateAuthority | X509VerificationFlags.IgnoreEndRevocationUnknown;
 				if (!chain.Build(endCertificate))
 				{
 					throw new ArchiveException(690, "Failed to build certificate chain.");
 				}
-				// The last element is the root; it counts as trusted only if its issuer matches
-				// the issuer of one of the supplied certificates.
+				// The chain counts as trusted only if it contains one of the supplied certificates,
+				// compared by thumbprint.
 				if (chain.ChainElements.Count > 0)
 				{
 					X509Certificate2 root = chain.ChainElements[chain.ChainElements.Count - 1].Certificate;
@@ -73,7 +73,7 @@ namespace DataProvider
 					for (int i = 0; i < issuers.Count; i++)
 					{
 						string issuer = (string)issuers.ItemAt(i);
-						if (CertificateChainValidator2.DnContains(root.Issuer, issuer))
+						if (CertificateChainValidator.ChainContains(chain, issuer))
 						{
 							trusted = true;
 							break;
@@ -89,6 +89,21 @@ namespace DataProvider
 			{
 				throw new ArchiveException(690, ex.Message);
 			}
+		}
+
+		/// <summary>
+		/// Returns true when the chain contains a certificate with the given thumbprint.
+		/// </summary>
+		private static bool ChainContains(X509Chain chain, string thumbprint)
+		{
+			foreach (X509ChainElement element in chain.ChainElements)
+			{
+				if (string.Equals(element.Certificate.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>
