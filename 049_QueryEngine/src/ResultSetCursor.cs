@@ -27,6 +27,9 @@ namespace QueryEngine {
       if(this.index>=this.resultSets.CountItems()) {
         return false; }
 
+      if(this.current!=null) {
+        this.current.Close(); }
+
       this.current = this.resultSets.GetAt(this.index);
 
       return true;
