@@ -45,6 +45,14 @@ namespace NetSuiteConnector
 
                 {
 
+                    if (this.current != null)
+
+                    {
+
+                        this.current.CloseReader();
+
+                    }
+
                     this.current = this.resultSets.qP(this.index);
 
                     result = true;
