@@ -66,7 +66,7 @@ namespace dmp220p
 		 /// <returns> transformed AST </returns>
 		 protected override lKd WW(lKd node)
 		 {
-			 // DATEDIFF(unit, a, b) is rewritten as the two-argument DATEDIFF(a, b), which counts
+			 // DATEDIFF(unit, a, b) is rewritten as the two-argument DATEDIFF(b, a), which counts
 			 // days, then scaled to the unit; other units are left alone.
 			 if ((node is lra) && Bd.hy("DATEDIFF", node.w()))
 			 {
@@ -134,8 +134,8 @@ namespace dmp220p
 		 private static lra ToDateDiff(lra expr)
 		 {
 			 lKV<lKI> operands = new lKV<lKI>();
-			 operands.Add(expr.M().k(1));
 			 operands.Add(expr.M().k(2));
+			 operands.Add(expr.M().k(1));
 
 			 lra datediff;
 			 // The qualifier of the original call, when present, is carried over to the rewritten
