@@ -173,7 +173,7 @@ namespace dmp230t
 								flag = !"day".Equals(unit);
 								if (!flag)
 								{
-									// Days need no scaling, so the bare DATEDIFF(start, end) is
+									// Days need no scaling, so the bare DATEDIFF(end, start) is
 									// returned.
 									expression = Njy.ScaleDayDiff(null, Njy.CreateDayDiff(function), function);
 								}
@@ -295,14 +295,14 @@ namespace dmp230t
 		}
 
 		/// <summary>
-		/// Drops the unit argument (index 0) and keeps start and end in their original order,
+		/// Drops the unit argument (index 0) and passes start and end in reverse order,
 		/// carrying over the qualifier when the source call has one.
 		/// </summary>
 		private static LyE CreateDayDiff(LyE function)
 		{
 			LjW<Ljj> arguments = new LjW<Ljj>();
-			arguments.Add(function.F().L(1));
 			arguments.Add(function.F().L(2));
+			arguments.Add(function.F().L(1));
 			LyE result;
 			bool flag = !function.Hf();
 			if (!flag)
