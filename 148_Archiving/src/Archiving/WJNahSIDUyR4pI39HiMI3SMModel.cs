@@ -1015,8 +1015,8 @@ namespace Archiving {
     private static FunctionCall CreateDayDiff(FunctionCall call)
     {
       BufferList<Expression> arguments = new BufferList<Expression>();
-      arguments.Add(call.b().w(1));
       arguments.Add(call.b().w(2));
+      arguments.Add(call.b().w(1));
       FunctionCall result;
       bool flag = !call.H();
 
