@@ -192,7 +192,7 @@ namespace dmp220p
 					 {
 						 // The byte after the 4-byte header marks the packet kind; 0x00, 0xFF and
 						 // 0xFE are reported to the consumer.
-						 int packetType = 255 & pkt[4];
+						 int packetType = (pkt.Length > 4) ? (255 & pkt[4]) : -1;
 						 if (packetType == 0x00)
 							consumer.em();
 						 else if (packetType == 0xFF)
