@@ -377,10 +377,13 @@ namespace dmp230t
 		/// </summary>
 		public void g()
 		{
-			this.packets = null;
-			this.bufferLength = 0;
-			this.pendingPacketLength = -1;
-			this.bufferedBytes = 0;
+			lock (this.syncRoot)
+			{
+				this.packets = null;
+				this.bufferLength = 0;
+				this.pendingPacketLength = -1;
+				this.bufferedBytes = 0;
+			}
 		}
 	}
 }
