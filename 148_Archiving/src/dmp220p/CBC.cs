@@ -383,8 +383,8 @@ namespace dmp220p
             IntPtr count = IntPtr.Zero;
             UInt32[] slotIdList = null;
             // The count comes from the list of all slots, but the buffer is filled from the
-            // token-present list, which can be shorter; count is updated by the second call, yet
-            // the loop still uses s, the count of all slots.
+            // token-present list, which can be shorter; count is updated by the second call, and
+            // the loop uses that updated count.
             Int32 j = getSlotList(false, null, ref count);
             CheckResult(j, "C_GetSlotList");
             Int32 s = (Int32)count;
@@ -397,7 +397,7 @@ namespace dmp220p
             {
                 throw new CBa(900, "Cannot connect to token, verify a token is present.");
             }
-            for (Int32 n = 0; n < s; n++)
+            for (Int32 n = 0; n < (Int32)count; n++)
             {
                 IntPtr sInfo = IntPtr.Zero;
                 try
