@@ -902,9 +902,9 @@ namespace dmp220p {
 				Yd result = null;
 
 				if (isSelect) {
-					result = ExecutePreparedQuery(prepared.M(), parameters, columns);
+					result = ExecutePreparedQuery(connection, prepared.M(), parameters, columns);
 				} else {
-					WYF updateResult = (WYF) ExecutePreparedUpdate(prepared.M(), parameters, hasTarget ? query.M().cc().aN() : null, columns);
+					WYF updateResult = (WYF) ExecutePreparedUpdate(connection, prepared.M(), parameters, hasTarget ? query.M().cc().aN() : null, columns);
 
 					if (hasTarget && updateResult != null) {
 						ldh target = query.M().cc().aN();
@@ -1203,8 +1203,8 @@ namespace dmp220p {
 				WFa connection = null;
 				try {
 					connection = E(props, false);
-					TestConnection(connection);
 					connection.H();
+					TestConnection(connection);
 				} finally {
 					if (connection != null) {
 						connection.P();
@@ -1290,7 +1290,7 @@ namespace dmp220p {
 			WFh batch = batches.ad() > 0 ? batches.FV(batches.ad() - 1) : null;
 			lII lastStatement = batch == null ? null : batch.q();
 
-			if (lastStatement == null || !Bd.hy(lastStatement.b(), statement.b())) {
+			if (lastStatement == null || !string.Equals(lastStatement.b(), statement.b())) {
 				WFF command = null;
 
 				if (statement.G() != null) {
@@ -1686,8 +1686,8 @@ namespace dmp220p {
 
 		// Supplementary routines - execution
 
-		private Yd ExecutePreparedQuery(int statementId, lmV parameters, lNK[] columns) {
-			WFz protocol = D.n();
+		private Yd ExecutePreparedQuery(WFa connection, int statementId, lmV parameters, lNK[] columns) {
+			WFz protocol = connection.n();
 			WYu channel = protocol.o();
 			WBm packet = new WBQ();
 
@@ -1700,20 +1700,20 @@ namespace dmp220p {
 				if (response == null) {
 					throw new uI("Statement", "No expected response packet from server.");
 				}
-				WFg results = new WFg(null, D);
-				results.Fd(D.n(), response);
+				WFg results = new WFg(null, connection);
+				results.Fd(connection.n(), response);
 				results.eI();
 				results.s(true);
-				results.y(D.y());
-				results.G(D.X());
+				results.y(connection.y());
+				results.G(connection.X());
 				return results;
 			} catch (uI e) {
 				throw new uI("Statement", Bd.MY(e));
 			}
 		}
 
-		private Yd ExecutePreparedUpdate(int statementId, lmV parameters, ldh target, lNK[] columns) {
-			WFz protocol = D.n();
+		private Yd ExecutePreparedUpdate(WFa connection, int statementId, lmV parameters, ldh target, lNK[] columns) {
+			WFz protocol = connection.n();
 			WYu channel = protocol.o();
 			WBm packet = new WBQ();
 
