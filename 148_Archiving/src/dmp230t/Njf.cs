@@ -945,9 +945,9 @@ namespace dmp230t
 				dUL[] columns = prepared.g();
 				if (isQuery)
 				{
-					return ExecutePreparedQuery(prepared.D(), originalParameters, columns);
+					return ExecutePreparedQuery(connection, prepared.D(), originalParameters, columns);
 				}
-				Njz updateResult = (Njz)ExecutePreparedUpdate(prepared.D(), originalParameters, hasGeneratedKeys ? commandParameters.D().fI().di() : null, columns);
+				Njz updateResult = (Njz)ExecutePreparedUpdate(connection, prepared.D(), originalParameters, hasGeneratedKeys ? commandParameters.D().fI().di() : null, columns);
 				if (hasGeneratedKeys && updateResult != null)
 				{
 					LxV keyTable = commandParameters.D().fI().di();
@@ -1219,8 +1219,8 @@ namespace dmp230t
 			try
 			{
 				connection = M(settings, false);
-				TestConnection(connection);
 				connection.h();
+				TestConnection(connection);
 			}
 			finally
 			{
@@ -1306,7 +1306,7 @@ namespace dmp230t
 			}
 			Ntx batch = ((batches.dJ() <= 0) ? null : batches.RJ(batches.dJ() - 1));
 			Lgx lastStatement = ((batch != null) ? batch.j() : null);
-			if (!(lastStatement != null && fi.RO(lastStatement.M(), parameters.M())))
+			if (!(lastStatement != null && string.Equals(lastStatement.M(), parameters.M())))
 			{
 				NjU command = null;
 				if (parameters.x() != null)
@@ -1754,9 +1754,9 @@ namespace dmp230t
 			}
 		}
 
-		private oy ExecutePreparedQuery(int handle, dUz queryParams, dUL[] columns)
+		private oy ExecutePreparedQuery(Njd connection, int handle, dUz queryParams, dUL[] columns)
 		{
-			Njj protocol = dvp.K();
+			Njj protocol = connection.K();
 			NjH channel = protocol.C();
 			NWx writer = new NWm();
 			try
@@ -1768,13 +1768,13 @@ namespace dmp230t
 				{
 					throw new AN("Statement", "No expected response packet from server.");
 				}
-				Ntc reader = new Ntc(null, dvp);
-				reader.RZ(dvp.K(), response);
+				Ntc reader = new Ntc(null, connection);
+				reader.RZ(connection.K(), response);
 				reader.iV();
 				reader.s(true);
-				reader.q(dvp.I());
-				reader.C(dvp.v());
-				reader.T(dvp.fK());
+				reader.q(connection.I());
+				reader.C(connection.v());
+				reader.T(connection.fK());
 				return reader;
 			}
 			catch (AN exception)
@@ -1783,9 +1783,9 @@ namespace dmp230t
 			}
 		}
 
-		private oy ExecutePreparedUpdate(int handle, dUz queryParams, LxV procedureName, dUL[] columns)
+		private oy ExecutePreparedUpdate(Njd connection, int handle, dUz queryParams, LxV procedureName, dUL[] columns)
 		{
-			Njj protocol = dvp.K();
+			Njj protocol = connection.K();
 			NjH channel = protocol.C();
 			NWx writer = new NWm();
 			try
