@@ -1004,7 +1004,7 @@ namespace Archiving
                     // For the branch recognised by AsDelete, the target table's ColumnInfo is
                     // passed so ExecutePreparedUpdate can build key columns for the generated-key
                     // result.
-                    ResultSetReader wqb = (ResultSetReader)this.ExecutePreparedUpdate(wqk.GetIndex(), dwK, flag2 ? fvf.O().AsDelete().NN() : (ColumnInfo)null, fwnArray);
+                    ResultSetReader wqb = (ResultSetReader)this.ExecutePreparedUpdate(connection, wqk.GetIndex(), dwK, flag2 ? fvf.O().AsDelete().NN() : (ColumnInfo)null, fwnArray);
                     if (flag2 && wqb != null)
                     {
                         ColumnInfo aTj1 = fvf.O().AsDelete().NN();
@@ -1014,7 +1014,7 @@ namespace Archiving
                     ar = (ExecutionResult)wqb;
                 }
                 else
-                    ar = this.ExecutePrepared(wqk.GetIndex(), dwK, fwnArray);
+                    ar = this.ExecutePrepared(connection, wqk.GetIndex(), dwK, fwnArray);
 
                 return ar;
             }
@@ -1414,7 +1414,7 @@ namespace Archiving
             ResultWriterBase wld = batchWriters.GetLength() <= 0 ? null : batchWriters.GetItem(batchWriters.GetLength() - 1);
             SqlStatement fka1 = wld != null ? wld.GetFactory() : null;
 
-            if (fka1 == null || !StringUtil2.ContainsItem(fka1.GetSourceText(), fka.GetSourceText()))
+            if (fka1 == null || !string.Equals(fka1.GetSourceText(), fka.GetSourceText()))
             {
                 BinlogSession wlN = null;
                 if (fka.GetNode() != null)
@@ -1878,9 +1878,9 @@ namespace Archiving
         /// Sends a binary execute for an already-prepared statement id and wraps the reply as a
         /// buffered cursor. The date options are passed through to the cursor setters as shown.
         /// </summary>
-        private ExecutionResult ExecutePrepared(int dfJ, ParameterCollection dfI, ColumnDefinition[] soR)
+        private ExecutionResult ExecutePrepared(ConnectionHandler connection, int dfJ, ParameterCollection dfI, ColumnDefinition[] soR)
         {
-            CharsetRegistry aTq = this.ActiveConnection.GetSession();
+            CharsetRegistry aTq = connection.GetSession();
             ProtocolSession2 aTr = aTq.GetConnection();
 
             BufferWriter inPacket = (BufferWriter)new TokenWriter();
@@ -1891,20 +1891,20 @@ namespace Archiving
             if (packet == null)
                 throw ExceptionFactory.CreateDefaultError(MessageTranslator.CreateException("No expected response packet from server.", new object[0]).c(ErrorCode.ConnectionError).b(0).b());
 
-            ResultSetCursor2 wla = new ResultSetCursor2(null, this.ActiveConnection);
-            wla.Initialize(this.ActiveConnection.GetSession(), packet);
+            ResultSetCursor2 wla = new ResultSetCursor2(null, connection);
+            wla.Initialize(connection.GetSession(), packet);
             wla.ReadResultHeader();
             wla.SetBuffered(true);
-            wla.SetEnableBinary(this.ActiveConnection.GetZeroDatesToNull());
-            wla.SetStrictMode(this.ActiveConnection.GetReplaceInvalidDates());
-            wla.SetIncludeWarnings(this.ActiveConnection.GetConvertDateTimeToGmt());
+            wla.SetEnableBinary(connection.GetZeroDatesToNull());
+            wla.SetStrictMode(connection.GetReplaceInvalidDates());
+            wla.SetIncludeWarnings(connection.GetConvertDateTimeToGmt());
 
             return (ExecutionResult)wla;
         }
 
-        private ExecutionResult ExecutePreparedUpdate(int dfJ, ParameterCollection dfI, ColumnInfo boH, ColumnDefinition[] soR)
+        private ExecutionResult ExecutePreparedUpdate(ConnectionHandler connection, int dfJ, ParameterCollection dfI, ColumnInfo boH, ColumnDefinition[] soR)
         {
-            CharsetRegistry session = this.ActiveConnection.GetSession();
+            CharsetRegistry session = connection.GetSession();
             ProtocolSession2 soV = session.GetConnection();
 
             BufferWriter inPacket = (BufferWriter)new TokenWriter();
