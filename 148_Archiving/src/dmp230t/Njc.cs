@@ -179,8 +179,8 @@ namespace dmp230t
 
 		/// <summary>
 		/// Runs once, while columns is still null. Every remaining result is consumed first, as the
-		/// follow-up query cannot run until the call's results are read. Any failure leaves an
-		/// empty column list.
+		/// follow-up query cannot run until the call's results are read. Any failure clears the
+		/// column list again and is passed on, so a later call tries again.
 		/// </summary>
 		private void LoadOutParameters()
 		{
@@ -210,6 +210,9 @@ namespace dmp230t
 				}
 				catch (Exception)
 				{
+					this.columns = null;
+					this.outParameterResults = null;
+					throw;
 				}
 			}
 		}
