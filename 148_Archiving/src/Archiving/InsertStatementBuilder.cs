@@ -287,7 +287,7 @@ namespace Archiving
 								}
 							}
 						}
-						flag = quote[i];
+						flag = quote[i] || obj is string;
 						if (flag)
 						{
 							quoted.pv(0);
