@@ -434,7 +434,7 @@ namespace dmp200O
 							parameterStr = ksr.B(paramIndex).E();
 						}
 
-						if (isLiteral[i])
+						if (isLiteral[i] || o is string)
 						{
 							tempStr.I(0);
 							OgL.I(tempStr, parameterStr);
