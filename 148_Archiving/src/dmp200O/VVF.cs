@@ -1247,7 +1247,7 @@ namespace dmp200O
 			}
 			VVw batch = (this.batches.ef() <= 0) ? null : this.batches.Sh(this.batches.ef() - 1);
 			OwM lastStatement = (batch != null) ? batch.v() : null;
-			flag = (lastStatement == null || !NU.ku(lastStatement.W(), statement.W()));
+			flag = (lastStatement == null || !string.Equals(lastStatement.W(), statement.W()));
 			if (flag)
 			{
 				VVY command = null;
