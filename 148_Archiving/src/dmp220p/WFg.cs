@@ -29,9 +29,8 @@ namespace dmp220p
             this.hadOkPacket = false;
             this.cvw = false;
             this.convertOptionA = false;
-            // This line runs even when client is null, so a null client fails here although the
-            // branch above allows for it.
-            flag = !(this.r.i() is dV);
+            // A null client, which the branch above allows for, gets the default type info.
+            flag = this.r == null || !(this.r.i() is dV);
             if (flag)
             {
                 this.typeInfo = new IJ(null);
