@@ -55,9 +55,9 @@ namespace dmp200O {
             coe = false;
             zeroDatesAsNull = false;
 
-            // The handshake is dereferenced here without a null check, so a null handshake
-            // response fails at this point even though the converter above tolerates it.
-            if (handshake.D() is jh)
+            // A null handshake response, which the converter above tolerates, gets the default
+            // settings.
+            if (handshake != null && handshake.D() is jh)
                 typeInfo = ((jh) handshake.D()).CJ();
             else
                 typeInfo = new gC(null); // Use default settings.
