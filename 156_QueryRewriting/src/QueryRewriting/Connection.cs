@@ -220,9 +220,8 @@ namespace QueryRewriting {
 		}
 		
 		public String BuildConnectionString() {
-			// The result is built once and cached. ResetState replaces the properties but does not
-			// clear this field, so a later call still returns the string built from the earlier
-			// properties.
+			// The result is built once and cached. ResetState replaces the properties and clears
+			// this field, so a later call builds the string from the new properties.
 			if (StringUtil2.IsNullOrEmpty(CachedConnectionString)) {
 				ChecksumBuilder e = new ChecksumBuilder();
 				TextBuilder j = new TextBuilder();
@@ -1108,6 +1107,7 @@ namespace QueryRewriting {
 			// Cached paths, converters and names are nulled so the next use recomputes them from
 			// the new settings.
 			properties = new PropertyDictionary<string, object>();
+			CachedConnectionString = null;
 			PseudoColumnSet = null;
 			Initialized2 = false;
 			Handle = null;
