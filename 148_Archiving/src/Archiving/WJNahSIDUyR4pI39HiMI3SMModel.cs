@@ -1542,12 +1542,16 @@ namespace Archiving {
 
     public bool Clear()
     {
-      bool hadPackets = this.packets != null && this.packets.GetLength() > 0;
-      this.packets = null;
-      length = 0;
-      pendingLength = -1;
-      queuedBytes = 0;
-      this.throttled = false;
+      bool hadPackets;
+      lock (this.syncRoot)
+      {
+        hadPackets = this.packets != null && this.packets.GetLength() > 0;
+        this.packets = null;
+        length = 0;
+        pendingLength = -1;
+        queuedBytes = 0;
+        this.throttled = false;
+      }
       bool result = hadPackets;
 
       return result;
