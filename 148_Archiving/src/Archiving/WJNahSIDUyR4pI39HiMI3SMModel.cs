@@ -1386,7 +1386,7 @@ namespace Archiving {
 
             if (listener != null)
             {
-              int packetType = 255 & (int) packet[4];
+              int packetType = (packet.Length > 4) ? (255 & (int) packet[4]) : -1;
 
               if (packetType == 0)
               {
