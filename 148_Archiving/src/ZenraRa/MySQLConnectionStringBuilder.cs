@@ -2200,6 +2200,10 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
 
     public override bool Remove(string key)
     {
+        if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+        {
+            return true;
+        }
         string displayName = PropertyManagerInternal.h(regex.Replace(key, string.Empty).ToLowerInvariant());
         key = string.IsNullOrEmpty(displayName) ? key : displayName;
         if (base.Remove(key) && this.PropertyManagerInternal.i(key))
