@@ -1873,9 +1873,14 @@ namespace ZenraRa
 		public override bool Remove(string key)
 		{
 			bool result = false;
-			// Returns true only when the key is removed from both the base store and the property
-			// manager. Because && short-circuits, the property manager is left untouched when the
-			// base store does not have the key. Hidden values are never removed here.
+			// A hidden value is removed from its own list. Otherwise true is returned only when the
+			// key is removed from both the base store and the property manager. Because &&
+			// short-circuits, the property manager is left untouched when the base store does not
+			// have the key.
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+			{
+				return true;
+			}
 			string displayName = PropertyManagerInternal.GetProperKeyword(regex.Replace(key, string.Empty).ToLowerInvariant());
 			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.RemoveValue(key))
