@@ -748,11 +748,14 @@ namespace SelneVio.Twitter {
 			}
 		}
 		public override bool Remove(string key) {			
+		    if(UndocumentedProperties.Remove(Regex.Replace(key, @"\s+", String.Empty).ToLowerInvariant())) {
+		        return true;
+		    }
 		    // The name is compared with its spaces intact, unlike TryGetValue and TrySetValue, so
 		    // "AccountId" does not match here. A setting is reset to its default only when the
 		    // base dictionary actually held the key; otherwise the chain moves on and ends up
-		    // returning false. Extra keys are never matched, so Remove returns false for them and
-		    // they stay in the dictionary.
+		    // returning false. Extra keys are removed from UndocumentedProperties first, before the
+		    // chain runs.
 		    if(0 == _comparer.Compare(key, "Account Id") && base.Remove(key)) {
 		        _AccountId = "";
 		        return true;
