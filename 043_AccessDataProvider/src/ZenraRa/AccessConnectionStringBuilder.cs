@@ -495,12 +495,17 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 	}
 	
 	/// <summary>
+	/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 	/// Only the spaced display names match here, for example "Data Source" but not "DataSource".
 	/// The field is reset to its default only when the base actually held the key. Otherwise the
 	/// method returns false and the field keeps its value.
 	/// </summary>
 	public override bool Remove(string key)
 	{
+		if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+		{
+			return true;
+		}
 		if (_comparer.Compare(key, "Browsable Schemas") == 0 && base.Remove(key)) 
 		{
 			_BrowsableSchemas = "";
