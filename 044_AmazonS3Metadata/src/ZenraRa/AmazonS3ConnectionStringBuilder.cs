@@ -1694,12 +1694,16 @@ namespace ZenraRa {
     }
 
     /// <summary>
+    /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
     /// Only the spaced display names ("Auth Scheme", not "AuthScheme") are matched here, with case
     /// ignored. A field is reset to its default only when base.Remove actually removed the key. If
     /// the key was absent, the chain falls through and the method returns false, leaving the field
     /// unchanged.
     /// </summary>
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // Each default restored in this chain must equal both the one set in Clear and the
       // DefaultValue attribute on the property. Otherwise a removed key would read back a
       // different value than a fresh builder does.
