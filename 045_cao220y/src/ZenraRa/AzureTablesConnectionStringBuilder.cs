@@ -1399,11 +1399,15 @@ namespace ZenraRa
 		/// <summary>
 		/// Names are matched only against the spaced display form, such as "Access Key", and case
 		/// is ignored. A key resets its field to the default only if the base dictionary actually
-		/// held it. Otherwise the method falls through and returns false, as it also does for
-		/// undocumented options.
+		/// held it. Otherwise the method falls through and returns false. An undocumented option is
+		/// removed from UndocumentedProperties first.
 		/// </summary>
 		public override bool Remove(string key)
 		{
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+			{
+				return true;
+			}
 			if (_comparer.Compare(key, "Access Key") == 0)
 			{
 				if (base.Remove(key))
