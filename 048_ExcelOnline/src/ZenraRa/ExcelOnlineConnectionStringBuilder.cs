@@ -1830,12 +1830,16 @@ namespace ZenraRa {
             }
         }
         /// <summary>
+        /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
         /// Matches only the display form with spaces, for example "Cache Location"; "CacheLocation"
         /// returns false. The backing field is reset only when the base dictionary actually held
         /// the key. If the option was never set, the call returns false and the field stays as it
         /// is.
         /// </summary>
         public override bool Remove(string key) {
+            if (UndocumentedProperties.Remove(ExcelOnlineConnectionStringBuilder.regex.Replace(key,string.Empty).ToLowerInvariant())) {
+                return true;
+            }
             // The order of the && operands matters: base.Remove runs only for the matching
             // keyword, so a non-matching branch never drops another option's entry.
             if ((_comparer.Compare(key, "Allow Formula") == 0 && base.Remove("Allow Formula"))) {
@@ -2134,7 +2138,8 @@ namespace ZenraRa {
                 this._Workbook = "";
                 return true;
             }
-            // Hidden options and unrecognized keys are not removed by this method.
+            // Hidden options are removed from UndocumentedProperties above; unrecognized keys
+            // are not removed by this method.
             return false;
         }
         /// <summary>
