@@ -1581,10 +1581,14 @@ namespace ZenraRa {
     }
 
     /// <summary>
+    /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
     /// Only the spaced display name matches here, with case ignored. "AuthScheme" without the space
     /// returns false, even though ContainsKey accepts it.
     /// </summary>
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, String.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // The field is reset only when the base dictionary really held the key. Removing an option
       // that was never set returns false and leaves the field unchanged. After a successful
       // removal the option is back at its default and leaves ConnectionString output.
