@@ -1327,12 +1327,17 @@ namespace ZenraRa
         }
 
         /// <summary>
+        /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
         /// Only the spaced display name is matched, for example "Company File" and not
         /// "CompanyFile". The field is reset only when the base dictionary actually held the key,
         /// and a false return leaves the field unchanged.
         /// </summary>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             // The base removal runs only after the name matches, because && stops at the first
             // false operand.
             if (_comparer.Compare(key, "Application Name") == 0 && base.Remove(key))
