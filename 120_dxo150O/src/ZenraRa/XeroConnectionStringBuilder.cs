@@ -985,11 +985,16 @@ QueryEngine.ConnectionSettings parserItem;
 		}
 
 		/// <summary>
+		/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 		/// Returns true only when the key is present in the base dictionary and the settings object
 		/// also removes it. The settings object is asked only if the base removal succeeded.
 		/// </summary>
 		public override bool Remove(string key)
 		{
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+			{
+				return true;
+			}
 			string displayName = PropertyManagerInternal.GetPropertyName(regex.Replace(key, string.Empty).ToLowerInvariant());
 			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.RemoveProperty(key))
