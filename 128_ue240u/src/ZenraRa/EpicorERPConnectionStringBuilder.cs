@@ -1782,9 +1782,13 @@ namespace ZenraRa
         /// Removes the value with the specified key from the EpicorERPConnectionStringBuilder instance.
         /// </summary>
         /// <param name="key">The key of the key/value pair to remove.</param>
-        /// <returns>true if the key was removed from both the connection string and the property manager; otherwise, false.</returns>
+        /// <returns>true if a hidden key was dropped from UndocumentedProperties, or the key was removed from both the connection string and the property manager; otherwise, false.</returns>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             // True only when both stores held the key. Because of the short-circuit, the manager
             // is not asked when the base class had no such key.
             string displayName = PropertyManagerInternal.GetPropertyName(regex.Replace(key, string.Empty).ToLowerInvariant());
