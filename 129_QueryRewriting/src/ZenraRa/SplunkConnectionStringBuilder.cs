@@ -1221,6 +1221,10 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
     /// <exception cref="ArgumentException">An unknown key is used.</exception>
     public override bool Remove(string key)
     {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+      {
+        return true;
+      }
       // The manager is asked only when the base class removed the key, because && short-circuits.
       // A key present only in the manager is not removed from it.
       string displayName = PropertyManagerInternal.GetDisplayName(regex.Replace(key, string.Empty).ToLowerInvariant());
