@@ -1563,11 +1563,15 @@ namespace ZenraRa {
 			}
 		}
 		/// <summary>
+		/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 		/// Returns true only if both the base builder and the property manager removed the key. The
 		/// base is tried first, and because of short-circuit evaluation the manager is not asked
 		/// when the base had no such key.
 		/// </summary>
 		public override bool Remove(string key) {
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			string displayName = PropertyManagerInternal.w(regex.Replace(key, string.Empty).ToLowerInvariant());
 			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.X(key)) {
