@@ -1466,6 +1466,9 @@ namespace ZenraRa {
 		}
 
 		public override bool Remove(string key) {
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			// Both removals must succeed for true to be returned. The base dictionary holds the
 			// display name, so a normalized key such as "authscheme" is removed under that name.
 			string displayName = PropertyManagerInternal.X(regex.Replace(key, string.Empty).ToLowerInvariant());
