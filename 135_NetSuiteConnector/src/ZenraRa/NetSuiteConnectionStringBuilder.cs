@@ -1918,11 +1918,15 @@ namespace ZenraRa
     }
 
     /// <summary>
+    /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
     /// Returns true only when the base entry was removed and the manager reports that the key is
     /// defined. A setting that exists only in the manager can never be removed this way.
     /// </summary>
     public override bool Remove(string key)
     {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // The && short-circuits, so the manager is never consulted when the base dictionary lacked
       // the key.
       string displayName = PropertyManagerInternal.GetSettingText(regex.Replace(key, string.Empty).ToLowerInvariant());
