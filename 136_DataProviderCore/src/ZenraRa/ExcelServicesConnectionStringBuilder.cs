@@ -1304,6 +1304,9 @@ namespace ZenraRa {
     }
 
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // Returns true only when the base builder removed the key and the ProviderBase recognises
       // it; IsKnown then puts that setting back to its default. The base entry is removed even
       // when the method then returns false.
