@@ -1440,12 +1440,17 @@ namespace ZenraRa
         }
 
         /// <summary>
+        /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
         /// Returns true only when both the base store and the property manager removed the key.
         /// Because of the &amp;&amp; short-circuit, the manager is not asked at all when the base
         /// store had no such key.
         /// </summary>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             string displayName = PropertyManagerInternal.GetMappingName(regex.Replace(key, string.Empty).ToLowerInvariant());
             key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if ((base.Remove(key)) && this.PropertyManagerInternal.RemoveProviderProperty(key))
