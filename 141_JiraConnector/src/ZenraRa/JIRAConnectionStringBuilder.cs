@@ -1793,11 +1793,15 @@ internal PlatformPropertyManager PropertyManagerInternal {
 		}
 
 		/// <summary>
+		/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 		/// The manager's Remove runs only if the base store removed the key, because of
 		/// short-circuit evaluation. The method reports true only when both removals succeed. A key
 		/// held by the manager but missing from the base store is left in the manager.
 		/// </summary>
 		public override bool Remove(string key) {
+			if(UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			string displayName = PropertyManagerInternal.GetPrimaryKeyword(regex.Replace(key, string.Empty).ToLowerInvariant());
 			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if(base.Remove(key) && this.PropertyManagerInternal.Remove(key)){
