@@ -1998,10 +1998,14 @@ namespace ZenraRa {
     }
 
     /// <summary>
+    /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
     /// Returns true only when both the base entry and the manager's value were removed. Because of
     /// short-circuiting, the manager is not asked when the base has no entry for the key.
     /// </summary>
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       string displayName = PropertyManagerInternal.d(regex.Replace(key, string.Empty).ToLowerInvariant());
       key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.q(key)) {
