@@ -1489,9 +1489,13 @@ namespace ZenraRa
     /// </summary>
     public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             // Returns true only when both the base store and the property manager drop the key.
             // The base store is tried first, so a key absent there never reaches the manager.
-            // Undocumented keywords are not touched here.
+            // Undocumented keywords are removed from their own list above.
             string displayName = PropertyManagerInternal.L(regex.Replace(key, string.Empty).ToLowerInvariant());
             key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.o(key)) return true;
