@@ -367,6 +367,10 @@ namespace ZenraRa {
 		} 
 		public override bool Remove(string key)
 		{
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+			{
+				return true;
+			}
 			// Removes from the base class first. J is called only when that succeeds, and true is
 			// returned only when both steps succeed. If the base removal succeeds but J fails, the
 			// base entry is already gone even though the call returns false.
