@@ -1413,6 +1413,10 @@ namespace ZenraRa
 
 		public override bool Remove(string key)
 		{
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+			{
+				return true;
+			}
 			// Both removals must succeed for a true result. Because of short-circuit evaluation,
 			// the store is not asked when the base builder does not hold the key.
 			string displayName = PropertyManagerInternal.F(regex.Replace(key, string.Empty).ToLowerInvariant());
