@@ -1325,10 +1325,13 @@ namespace ZenraRa
 
         /// <summary>
         /// Returns true only when both removals succeed. The manager is not touched when the base
-        /// has no entry, because &amp;&amp; short-circuits. Undocumented properties are never
-        /// removed by this method.
+        /// has no entry, because &amp;&amp; short-circuits. An undocumented property is removed
+        /// from UndocumentedProperties first.
         /// </summary>
         public override bool Remove(string key) {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+                return true;
+            }
             string displayName = PropertyManagerInternal.y(regex.Replace(key, string.Empty).ToLowerInvariant());
             key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.P(key)) {
