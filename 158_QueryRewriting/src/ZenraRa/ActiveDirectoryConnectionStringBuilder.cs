@@ -1106,6 +1106,9 @@ namespace ZenraRa {
 
     /// <summary>Removes the entry with the specified key from the ActiveDirectoryConnectionStringBuilder instance.</summary>
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // The result is true only when the base class removed the key and the manager knows the
       // option; IsOptionSet then puts it back to its default.
       string displayName = PropertyManagerInternal.GetOption(regex.Replace(key, string.Empty).ToLowerInvariant());
