@@ -1175,10 +1175,14 @@ namespace ZenraRa {
     }
     /// <summary>
     /// Succeeds only when both the base entry and the manager entry are removed. The base entry is
-    /// removed first, so a failure in the manager still leaves it gone. Keys in the hidden list are
-    /// not touched.
+    /// removed first, so a failure in the manager still leaves it gone. A key in the hidden list is
+    /// removed from UndocumentedProperties first.
     /// </summary>
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+      {
+        return true;
+      }
       string displayName = PropertyManagerInternal.w(regex.Replace(key, string.Empty).ToLowerInvariant());
       key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.r(key))
