@@ -2003,9 +2003,12 @@ namespace ZenraRa {
     /// <summary>
     /// Returns true only when the base store held the key and the option store also removed it.
     /// Because of &amp;&amp;, the option store is not touched when the base store lacks the key.
-    /// Values in the undocumented map are not removed here.
+    /// A value in the undocumented map is removed from that map first.
     /// </summary>
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       string displayName = PropertyManagerInternal.GetKeyName(regex.Replace(key, string.Empty).ToLowerInvariant());
       key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && this.PropertyManagerInternal.RemoveOption(key)) {
