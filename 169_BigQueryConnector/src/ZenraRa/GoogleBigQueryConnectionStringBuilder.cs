@@ -1813,6 +1813,10 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
         /// <param name="key">The keyword to remove</param>
         public override bool Remove(String key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             // True only when the base store held the key and the settings object also knows it. A
             // key removed from the base store alone still returns false, though it is gone.
             string displayName = PropertyManagerInternal.GetSetting(regex.Replace(key, string.Empty).ToLowerInvariant());
