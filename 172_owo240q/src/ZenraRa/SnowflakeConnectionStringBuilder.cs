@@ -2596,6 +2596,10 @@ namespace ZenraRa
         /// <returns>true if the key existed within the connection string and was removed, false if the key did not exist.</returns>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             // Remove reports true only when the base dictionary and the manager both had the key.
             // Because && short-circuits, the manager is not told to remove the key when the base
             // did not have it.
