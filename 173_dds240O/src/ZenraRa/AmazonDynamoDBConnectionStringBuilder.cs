@@ -2742,6 +2742,10 @@ namespace ZenraRa
 		/// <returns>true if the key existed within the connection string and was removed; false if the key did not exist.</returns>
 		public override bool Remove(string key)
 		{
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+			{
+				return true;
+			}
 			// The base entry is removed first. The method reports true only when the base store
 			// and the manager both report a removal.
 			string displayName = PropertyManagerInternal.L(regex.Replace(key, string.Empty).ToLowerInvariant());
