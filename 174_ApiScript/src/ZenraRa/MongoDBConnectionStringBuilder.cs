@@ -1992,11 +1992,16 @@ namespace ZenraRa
         }
 
         /// <summary>
+        /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
         /// Both removals must succeed; the property manager is asked only when the base dictionary
         /// held the key, because &amp;&amp; stops early.
         /// </summary>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             string displayName = PropertyManagerInternal.I(regex.Replace(key, string.Empty).ToLowerInvariant());
             key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && PropertyManagerInternal.k(key))
