@@ -1413,6 +1413,9 @@ namespace ZenraRa {
         }
         
         public override bool Remove(string key) {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+                return true;
+            }
             // The manager's removal runs only when the base dictionary held the key, and both
             // removals must succeed for true.
             string displayName = PropertyManagerInternal.f(regex.Replace(key, string.Empty).ToLowerInvariant());
