@@ -2154,11 +2154,16 @@ namespace ZenraRa
 		}
 
         /// <summary>
+        /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
         /// The key is removed from base first. True comes back only when base and the property
         /// manager both report a removal.
         /// </summary>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             string displayName = PropertyManagerInternal.M(regex.Replace(key, string.Empty).ToLowerInvariant());
             key = string.IsNullOrEmpty(displayName) ? key : displayName;
             if (base.Remove(key) && this.PropertyManagerInternal.l(key))
