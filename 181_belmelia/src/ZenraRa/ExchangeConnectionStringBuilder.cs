@@ -2033,11 +2033,16 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 	}
 
 	/// <summary>
+	/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 	/// Because &amp;&amp; short-circuits, T(key) runs only when the base dictionary held the key.
 	/// The result is true only when both removals succeed.
 	/// </summary>
 	public override bool Remove(string key)
 	{
+		if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+		{
+			return true;
+		}
 		string displayName = PropertyManagerInternal.a(regex.Replace(key, string.Empty).ToLowerInvariant());
 		key = string.IsNullOrEmpty(displayName) ? key : displayName;
 		if (base.Remove(key) && PropertyManagerInternal.T(key))
