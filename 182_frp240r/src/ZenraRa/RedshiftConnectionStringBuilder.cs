@@ -2202,6 +2202,10 @@ namespace ZenraRa
 
     public override bool Remove(string key)
     {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+      {
+        return true;
+      }
       string displayName = PropertyManagerInternal.GetPropertyName(regex.Replace(key, string.Empty).ToLowerInvariant());
       key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.Remove(key))
