@@ -2789,6 +2789,9 @@ namespace ZenraRa {
       }
     }
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       string displayName = PropertyManagerInternal.GetSetting(regex.Replace(key, string.Empty).ToLowerInvariant());
       key = string.IsNullOrEmpty(displayName) ? key : displayName;
       if (base.Remove(key) && PropertyManagerInternal.HasSetting(key)) { 
