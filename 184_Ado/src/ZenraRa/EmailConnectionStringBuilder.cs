@@ -1281,6 +1281,10 @@ public string ConnectionString
       }
     }
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+      {
+        return true;
+      }
       // Returns true only when the base dictionary removed the key and the settings object has a
       // setting by that name; HasSetting then puts it back to its default.
       string displayName = PropertyManagerInternal.GetSetting(regex.Replace(key, string.Empty).ToLowerInvariant());
