@@ -1611,10 +1611,14 @@ namespace ZenraRa
 		}
 
 		/// <summary>
+		/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 		/// Removes an explicitly set option and restores its field default. Only the spaced display
 		/// name matches: "Max Rows" is removed, but "MaxRows" returns false.
 		/// </summary>
 		public override bool Remove(string key) {
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			// If the base dictionary does not hold the key, the field is left unchanged and the
 			// method returns false.
 			if (_comparer.Compare(key, "ADFS Server") == 0 && base.Remove(key)) {
