@@ -2815,6 +2815,10 @@ namespace ZenraRa
         /// <returns><i>true</i> if the key existed within the connection string and was removed; <i>false</i> if the key did not exist.</returns>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             // && short-circuits, so the manager is only asked to remove the key when the base
             // actually held it. True needs both removals to succeed; the base entry stays removed
             // even when the result is false.
