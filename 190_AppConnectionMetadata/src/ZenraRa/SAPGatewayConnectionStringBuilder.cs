@@ -1659,11 +1659,15 @@ namespace ZenraRa {
 		}
 		
 		/// <summary>
+		/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 		/// The &amp;&amp; short-circuits. When the base store has no such key, the manager's
 		/// removal is never called and the result is false. The result is true only when both
 		/// stores report a removal.
 		/// </summary>
 		public override bool Remove(string key) {
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			string displayName = PropertyManagerInternal.E(regex.Replace(key, string.Empty).ToLowerInvariant());
 			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.p(key)) {
