@@ -2496,6 +2496,10 @@ namespace ZenraRa {
 		/// if the keyword did not exist.</returns>
 		public override bool Remove(string key)
 		{
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+			{
+				return true;
+			}
 			// Both stores must report the key for true. Because && short-circuits, the translator
 			// is asked only when the base dictionary actually held the key.
 			string displayName = PropertyManagerInternal.w(regex.Replace(key, string.Empty).ToLowerInvariant());
