@@ -2544,6 +2544,10 @@ namespace ZenraRa {
     /// <returns>true if the key existed within the connection string and was removed; false if the key did not exist.</returns>
     public override bool Remove(string key)
     {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+      {
+        return true;
+      }
       // Both stores must succeed. The manager removal runs only when the base removal succeeded,
       // so a key present only in the manager is not removed from it and the method returns false.
       string displayName = PropertyManagerInternal.B(regex.Replace(key, string.Empty).ToLowerInvariant());
