@@ -2246,6 +2246,9 @@ namespace ZenraRa {
 		/// </summary>
 		/// <param name="key">The key to remove.</param>
 		public override bool Remove(string key) {
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			// This returns true only when the key is removed from both the base dictionary and the
 			// property manager.
 			string displayName = PropertyManagerInternal.h(regex.Replace(key, string.Empty).ToLowerInvariant());
