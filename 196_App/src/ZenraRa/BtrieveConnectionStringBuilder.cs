@@ -1231,12 +1231,17 @@ namespace ZenraRa
         }
 
         /// <summary>
+        /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
         /// Only the display-name form with spaces matches here. "BatchSize" without the space falls
         /// through and returns false. The field is reset to its default only after base.Remove
         /// succeeds. A key that was never set leaves the field untouched and returns false.
         /// </summary>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             if (0 == _comparer.Compare(key, "Batch Size") && base.Remove(key))
             {
                 _BatchSize = 0;
