@@ -1962,6 +1962,9 @@ namespace ZenraRa
 		///</summary>
 		///<param name="key">The key</param>		
 		public override bool Remove(string key) {
+			if(UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			// base.Remove runs first. Because of short-circuiting, the manager is asked to drop
 			// the property only when the base dictionary had the key. The result is true only when
 			// both removals succeed.
