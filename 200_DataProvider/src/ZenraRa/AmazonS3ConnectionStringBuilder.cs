@@ -2024,11 +2024,15 @@ public  string Views {
   }
 
   /// <summary>
+  /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
   /// The manager is asked to remove the key only when the base dictionary held it, because
   /// &amp;&amp; stops at the first false. The result is true only when both removals succeed.
   /// </summary>
   public override bool Remove(string key)
   {
+    if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+      return true;
+    }
     string displayName = PropertyManagerInternal.V(regex.Replace(key, string.Empty).ToLowerInvariant());
     key = string.IsNullOrEmpty(displayName) ? key : displayName;
     if (base.Remove(key) && PropertyManagerInternal.D(key))
