@@ -1867,11 +1867,16 @@ namespace ZenraRa
 			}
 		}	
 		/// <summary>
+		/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 		/// The settings object is asked to remove the key only when the base dictionary actually
 		/// held it. True is returned only when both removals succeed.
 		/// </summary>
 		public override bool Remove(string key)
 		{
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+			{
+				return true;
+			}
 			string displayName = PropertyManagerInternal.p(regex.Replace(key, string.Empty).ToLowerInvariant());
 			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if(base.Remove(key) && PropertyManagerInternal.u(key))
