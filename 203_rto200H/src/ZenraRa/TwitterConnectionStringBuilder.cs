@@ -954,6 +954,9 @@ public string Views { get { return _Views; } set { _Views = value; SetValue("Vie
       }
 
       public override bool Remove(string key) {
+        if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+          return true;
+        }
         // Only the spaced display names match here, in any case. Each branch calls base.Remove
         // first and resets the field only when the base held the keyword. If it did not, the chain
         // moves on and finally returns false without changing the field.
