@@ -1065,6 +1065,9 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
   }
 
   public override bool Remove(string key) {
+    if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+      return true;
+    }
     // Returns true only if both the base dictionary and the manager remove the key. Because of
     // short-circuiting, the manager is not asked at all when the base dictionary does not hold the
     // key.
