@@ -1242,6 +1242,9 @@ namespace System.Data.CData.MongoDB {
     /// <param name="key">The key of the key/value pair to be removed from the connection string in this MongoDBConnectionStringBuilder.</param>
     /// <returns>true if the key existed within the connection string and was removed; false if the key did not exist.</returns>
     public override bool Remove(String key) {
+      if (UndocumentedProperties.Remove(System.Text.RegularExpressions.Regex.Replace(key, "\\s+", String.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // Each branch resets the field only if the base dictionary actually held the key. Removing a
       // key that was never set therefore leaves the field unchanged and falls through to return
       // false.
@@ -1429,8 +1432,6 @@ namespace System.Data.CData.MongoDB {
         _Views = "";
         return true;
       }
-      // Undocumented keys are never removed here, so their values remain in
-      // UndocumentedProperties.
       return false;
     }
 
