@@ -6,6 +6,7 @@ namespace ZenraRa
     public partial class CSVConnectionStringBuilder : System.Data.Common.DbConnectionStringBuilder
     {
         /// <summary>
+        /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
         /// Removes a setting and puts its backing field back to that setting's default, so the
         /// typed value and the stored key/value pairs stay in step. For each name, base.Remove is
         /// called only after _comparer reports a match, because &amp;&amp; short-circuits. If the
@@ -16,6 +17,10 @@ namespace ZenraRa
         /// </summary>
         public override bool Remove(string key)
         {
+            if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant()))
+            {
+                return true;
+            }
             // Every branch follows the same rule: match the name with _comparer, remove it from
             // the base store, then reset the field. Only one branch can run, as long as no two
             // names below compare equal under _comparer. When you add a setting, add a branch with
