@@ -31,11 +31,15 @@ namespace ZenraRa {
 
 	public partial class ExcelConnectionStringBuilder : System.Data.Common.DbConnectionStringBuilder    {
 		/// <summary>
+		/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 		/// Removes a setting by its display name and puts its backing field back to the value
 		/// written in its branch. Returns true only when the name is one of the listed settings and
 		/// the base dictionary held it. In every other case nothing changes and false is returned.
 		/// </summary>
 		public override bool Remove(string key) {
+			if(UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			// Names are compared through _comparer, so its equality rule decides which spellings
 			// match. The branches are tested top to bottom and the first match wins, so each
 			// display name must appear only once.
