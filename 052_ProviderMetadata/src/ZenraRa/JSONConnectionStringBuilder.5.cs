@@ -10,12 +10,16 @@ namespace ZenraRa {
     #region Overrides 
 
     /// <summary>
+    /// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
     /// Clears one setting and puts its backing field back to the default, so a property read after
     /// removal gives the same value as a builder that never held the key. Returns true only when
     /// the base dictionary actually held the key. If the key matches a known name but is absent, or
     /// matches no name, nothing is reset and the result is false.
     /// </summary>
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // Each check pairs a name match through _comparer with base.Remove, and the name is tested
       // first. A known name whose key is absent therefore falls through every later check to
       // false, and the field keeps whatever value it already had.
