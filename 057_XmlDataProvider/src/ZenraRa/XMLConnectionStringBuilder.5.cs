@@ -17,6 +17,9 @@ namespace ZenraRa {
     /// with no branch here keeps its old field value after removal.
     /// </summary>
     public override bool Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // The && short-circuits, so base.Remove runs only when the key matches this name. If the key
       // matches but base.Remove returns false because no entry was stored, the field is not
       // touched. The search then moves on through the later names and ends in false.
