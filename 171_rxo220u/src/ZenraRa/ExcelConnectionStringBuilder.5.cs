@@ -14,6 +14,9 @@ namespace ZenraRa {
     /// existed.
     /// </summary>
     public override bool Remove(string key) {
+      if(UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // The comparison runs before base.Remove, so short-circuit evaluation keeps a non-matching
       // key from ever reaching the base dictionary. Reordering the two conditions would let the
       // first branch remove any key from the base while resetting the wrong field. Each branch
