@@ -1064,10 +1064,13 @@ namespace ZenraRa {
 		}
 
 		/// <summary>
-		/// Remove clears one documented key from the base dictionary and restores its typed
-		/// default, so the key is no longer written out.
+		/// Remove drops a hidden key from its own list, or clears one documented key from the base
+		/// dictionary and restores its typed default, so the key is no longer written out.
 		/// </summary>
 		override public bool Remove(string key) {
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			// The key must be the spaced display form, e.g. "Auth Scheme"; case is ignored but
 			// whitespace is not stripped, so "AuthScheme" does not match. If the key was never
 			// set, base.Remove fails and the check moves on.
@@ -1271,8 +1274,7 @@ namespace ZenraRa {
 				_Views = "";
 				return true; 
 			}
-			// Hidden settings cannot be removed here; this returns false for them and for any
-			// unknown key.
+			// Hidden settings were handled at the top; this returns false for any unknown key.
 			return false;
 		}
 
