@@ -1429,12 +1429,16 @@ namespace ZenraRa {
 		}
 	
 		/// <summary>
+		/// A hidden key is dropped from UndocumentedProperties first and gives true. For any other key:
 		/// Both the base dictionary and the settings object are consulted. The result is true only
 		/// when the base removal succeeds and HasSetting, which puts the setting back to its
 		/// default, finds the key. Because of the short-circuit, HasSetting is never called when the
 		/// base removal fails.
 		/// </summary>
 		public override bool  Remove(string key) {
+			if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+				return true;
+			}
 			string displayName = PropertyManagerInternal.GetSettingValue(regex.Replace(key, string.Empty).ToLowerInvariant());
 			key = string.IsNullOrEmpty(displayName) ? key : displayName;
 			if (base.Remove(key) && PropertyManagerInternal.HasSetting(key)) {
