@@ -123,9 +123,13 @@ namespace Backend.Tests.Builders134to158
             // A name on the undocumented list is taken in any case, and again.
             builder["Cache Command Timeout"] = "10";
             builder["cachecommandtimeout"] = "20";
-            // A "_persist_" name reads as unset, and again, where the builder takes one.
-            if (type.Namespace == "ZenraRa")
-                Assert.Null(builder["_persist_x"] ?? builder["_persist_x"]);
+            // A "_persist_" name reads as unset, and again, where the builder takes one; there a
+            // removed undocumented name is no longer written out.
+            if (type.Namespace != "ZenraRa")
+                return;
+            Assert.Null(builder["_persist_x"] ?? builder["_persist_x"]);
+            Assert.True(builder.Remove("Cache Command Timeout"));
+            Assert.DoesNotContain("cachecommandtimeout", (string)type.GetProperty("ConnectionString", typeof(string)).GetValue(builder));
         }
 
         [Theory]
