@@ -32,7 +32,7 @@ internal sealed class IdentityTable : SystemTable { public IdentityTable():base(
  // rule matches the in-memory branch.
  try { int successOrdinal = resultColumns.A("Success", null); int statusCodeOrdinal = resultColumns.A("ErrorStatusCode", null); int errorMessageOrdinal = resultColumns.A("ErrorMessage", null); int keyOrdinal = KeywordHelper.Qk(keyColumn) ? -1 : resultColumns.A(keyColumn, null); while (rowSet.MoveNext()) { RowValues values = new RowValues(columns.Length);  values.M(columns.Length); if (keyOrdinal > (-1)) { values.R(IdColumn, ((string)rowSet.GetValueAs(keyOrdinal, 16)));}  values.R(BatchColumn, batch);  values.R(OperationColumn, operation); if (!((bool)rowSet.GetValueAs(successOrdinal, 3))) { string errorMessage = ((string)rowSet.GetValueAs(errorMessageOrdinal, 16)); string statusCode = ((string)rowSet.GetValueAs(statusCodeOrdinal, 16)); if (!(KeywordHelper.Qk(errorMessage))) { string message = KeywordHelper.Qk(statusCode) ? "FAILED" : (statusCode + (":" + errorMessage));  values.R(MessageColumn, message); }; }
  // The row set is closed whatever happens, and errors raised while closing are ignored.
- IValueTree row = new DataRowWrapper(new RowSource("", new RowOptions(false, columnIndex, values, null)), true);  rows.Add(row); } } finally { try { rowSet.CloseSource(); } catch (System.Exception) {} } }
+ IValueTree row = new DataRowWrapper(new RowSource("", new RowOptions(false, columnIndex, values, null)), true);  rows.Add(row); } } finally { try { rowSet.CloseSource(); } catch (System.Exception) {} if (!ReferenceEquals(document, null)) { document.Detach(); } } }
  }
  return rows; }
  /// <summary>
