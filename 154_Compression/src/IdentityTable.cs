@@ -197,6 +197,11 @@ namespace Compression
                         catch (Exception)
                         {
                         }
+
+                        if (statement != null)
+                        {
+                            statement.CU();
+                        }
                     }
                 }
             }
