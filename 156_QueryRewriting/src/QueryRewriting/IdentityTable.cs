@@ -171,6 +171,10 @@ namespace QueryRewriting
 						catch (Exception)
 						{
 						}
+						if (request != null)
+						{
+							request.ReleaseNode();
+						}
 					}
 				}
 			}
