@@ -197,6 +197,11 @@ namespace DataProvider
                         {
 
                         }
+
+                        if ( resultStatement != null )
+                        {
+                            resultStatement.Close();
+                        }
                     }
                 }
             }
