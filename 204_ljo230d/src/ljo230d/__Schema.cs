@@ -315,6 +315,9 @@ namespace ljo230d  {
               }
             } catch(Exception) {
             }
+            if (tableContext != null) {
+              tableContext.tG();
+            }
           }
         }
       }
