@@ -168,6 +168,10 @@ namespace GoogleDrive.Metadata
             catch (Exception)
             {
             }
+            if (statement != null)
+            {
+              statement.IG();
+            }
           }
         }
       }
