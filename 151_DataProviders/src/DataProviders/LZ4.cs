@@ -690,6 +690,11 @@ internal class Lz4FrameInputStream : ReadableStream, IDisposable
             this.frameEnded = true;
             return;
         }
+        if (this.historyLength > 65536)
+        {
+            ArrayCopier.O(this.history, this.historyLength - 65536, this.history, 0, 65536);
+            this.historyLength = 65536;
+        }
         DataBlockStream block = new DataBlockStream(this.input, blockSize, this.singleByte);
         if (this.frame.descriptor.flags.BlockChecksum)
         {
@@ -753,7 +758,7 @@ internal class Lz4FrameInputStream : ReadableStream, IDisposable
     }
     private void AppendHistory(byte[] buffer, int offset, int count)
     {
-        if (count > 65536 || this.historyLength + count > 65536)
+        if (count > 65536 || this.historyLength + count > 131072)
         {
             throw new IOException("Detected the block length was larger then the LZ4 WINDOWS SIZE");
         }
