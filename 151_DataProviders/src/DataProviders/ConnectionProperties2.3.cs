@@ -4,7 +4,7 @@ namespace DataProviders {
 /// Supplies the full set of setting names this driver variant recognises, as the override of the
 /// base class list.
 /// </summary>
-internal sealed class ConnectionProperties2 : ConnectionPropertiesBase {
+internal sealed partial class ConnectionProperties2 : ConnectionPropertiesBase {
 public override List<string>  GetPropertyNames() {
 // A new list is built on every call, so a caller may add or remove entries without changing what
 // later calls return.
