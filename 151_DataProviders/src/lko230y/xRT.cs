@@ -168,7 +168,7 @@ namespace lko230y {
       e.S("ASIN", new DD("ASIN", 8, 1, 1));
       e.S("ASSERT_TRUE", new DD("ASSERT_TRUE", -99, 1, 1));
       e.S("ATAN", new DD("ATAN", 8, 1, 1));
-      e.S("ATAN2", new DD("ATAN2", 8, 1, 1));
+      e.S("ATAN2", new DD("ATAN2", 8, 2, 2));
       e.S("AVG", new DD("AVG", 13, 1, 1));
       e.S("BASE64", new DD("BASE64", 16, 1, 1));
       e.S("BIN", new DD("BIN", 16, 1, 1));
