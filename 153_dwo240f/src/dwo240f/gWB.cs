@@ -141,6 +141,9 @@ namespace dwo240f {
                             reader.Vh();
                         } catch (System.Exception) {
                         }
+                        if (source != null) {
+                            source.OM();
+                        }
                     }
                 }
             }
