@@ -866,6 +866,9 @@ namespace QueryEngine {
                         ItemList<IDocumentNode> partial = rows;
                         return partial;
                     }
+                    if ((cursor != null)) {
+                        cursor.Reset();
+                    }
                 }
             }
             ItemList<IDocumentNode> result2 = rows;
