@@ -346,6 +346,11 @@ namespace QueryEngine
 						catch (System.Exception)
 						{
 						}
+
+						if (handle != null)
+						{
+							handle.KU();
+						}
 					}
 				}
 			}
