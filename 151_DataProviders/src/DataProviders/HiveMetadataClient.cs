@@ -726,7 +726,7 @@ namespace DataProviders
                 HiveMetadataClient.UploadBatch sInfo = batches.GetItemAt(i);
                 sInfo.FlushBatch(batchRowCount);
 
-                bool useNativeBatchDataToServer = sInfo.IsInsertSelect() == false && useUploadApi;
+                bool useNativeBatchDataToServer = sInfo.IsInsertSelect() == false && useUploadApi && sInfo.GetTable().F() != CommandType.DELETE;
 
 
                 if (useNativeBatchDataToServer == false)
@@ -3003,7 +3003,7 @@ namespace DataProviders
 
             if (metaData.j() == 0)
             {
-                if (filterExpressions.j() == tableMetaData.Length)
+                if (filterExpressions != null && filterExpressions.j() == tableMetaData.Length)
                 {
                     for (int index = 0; index < filterExpressions.j(); index++)
                     {
@@ -3276,6 +3276,8 @@ namespace DataProviders
 
             private int segmentStart;
 
+            private int rangeEnd;
+
             public UploadBatch(ExecuteCommand query, ConnectionProperties context, ConnectionSettingsOptions settings, HiveSession session, bool upload)
             {
                 this.query = query;
@@ -3488,8 +3490,10 @@ namespace DataProviders
 
             public void AppendRow(int rowIndex, CommandSink values)
             {
+                this.rangeEnd = rowIndex + 1;
                 if (this.columns == null)
                 {
+                    this.segmentStart = rowIndex;
                     Mid tableReference = query.i().Ma();
 
                     this.columns = RequestPopulator.h(this.context, tableReference.GetRawText(), tableReference.GetAliasName(), tableReference.GetTableName());
@@ -3505,7 +3509,7 @@ namespace DataProviders
                 }
                 else if (this.currentValues.O() > 0)
                 {
-                    if (this.useUpload == false)
+                    if (this.useUpload == false || this.isDelete == true || this.settings.c == true)
                     {
                         if (this.isDelete == true)
                         {
@@ -3534,7 +3538,7 @@ namespace DataProviders
 
             public void FlushBatch(int rowCount)
             {
-                this.segments.Enqueue(new BatchSegment(this.currentValues, new int[] { this.segmentStart, rowCount }));
+                this.segments.Enqueue(new BatchSegment(this.currentValues, new int[] { this.segmentStart, this.rangeEnd }));
                 currentValues = new SqlStringBuilder();
             }
 
