@@ -614,7 +614,7 @@ namespace fi240Q
                 Exception exception = null;
                 BatchWriter writer = _batchWriters.US(index);
                 writer.Flush(_pendingRowCount);
-                bool useUpload = !writer.UsesInsertSelect() && _useUploadApi;
+                bool useUpload = !writer.UsesInsertSelect() && _useUploadApi && writer.Statement().g() != FBA.Delete;
 
                 if (!useUpload)
                 {
@@ -2388,7 +2388,7 @@ namespace fi240Q
 
             if (insertColumns.B() == 0)
             {
-                if (parameters.B() == columns.Length)
+                if (parameters != null && parameters.B() == columns.Length)
                 {
                     for (int index = 0; index < columns.Length; index++)
                     {
@@ -2637,6 +2637,7 @@ namespace fi240Q
             private hdL _uploadFile;
             private bool _useUploadApi;
             private int _batchStart;
+            private int _batchEnd;
             private bool _deleteMode = false;
 
             public BatchWriter(OZW statement, RI context, COe settings, ChR connection, bool useUploadApi)
@@ -2848,8 +2849,10 @@ namespace fi240Q
 
             public void AddRow(int row, FhU parameters)
             {
+                _batchEnd = row + 1;
                 if (_columns == null)
                 {
+                    _batchStart = row;
                     FBO table = _statement.B().bf();
                     _columns = NB.h(_context, table.e(), table.j(), table.u());
                 }
@@ -2861,7 +2864,7 @@ namespace fi240Q
                 }
                 else if (_values.o() > 0)
                 {
-                    if (!_useUploadApi)
+                    if (!_useUploadApi || _deleteMode || _settings.W)
                     {
                         if (_deleteMode)
                             _values.GM(" OR ");
@@ -2884,7 +2887,7 @@ namespace fi240Q
 
             public void Flush(int row)
             {
-                _pending.Enqueue(new PendingBatch(_values, new int[] { _batchStart, row }));
+                _pending.Enqueue(new PendingBatch(_values, new int[] { _batchStart, _batchEnd }));
                 _values = new hdR();
             }
 
