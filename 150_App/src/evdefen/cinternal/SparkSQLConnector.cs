@@ -2127,7 +2127,7 @@ namespace evdefen.cinternal {
 
             Mhw<MhA> columnData = f.eK();
             if (columnData.h() == 0) {
-                if (c.h() == e.Length) {
+                if (c != null && c.h() == e.Length) {
                     for (int i = 0; i < e.Length; i++) {
                         Mrs value = c.T(i);
                         MQr column = e[i];
@@ -2319,6 +2319,7 @@ namespace evdefen.cinternal {
             private JQu values;
             private Queue<PendingBatch> batches;
             private int firstRow;
+            private int endRow;
 
             public BulkInsertCommand(Mvh c, vb e, ConnectionParameters f) {
                 this.query = c;
@@ -2338,7 +2339,9 @@ namespace evdefen.cinternal {
             }
 
             public void AddRow(int c, MrF e) {
+                endRow = c + 1;
                 if (this.columns == null) {
+                    firstRow = c;
                     MvD table = this.query.T().ef();
                     this.columns = LM.Y(context, table.O(), table.a(), table.X());
                 }
@@ -2358,7 +2361,7 @@ namespace evdefen.cinternal {
             }
 
             public void Flush(int c) {
-                this.batches.Enqueue(new PendingBatch(values, new int[] { firstRow, c }));
+                this.batches.Enqueue(new PendingBatch(values, new int[] { firstRow, endRow }));
                 values = new JQu();
             }
 
