@@ -2155,7 +2155,7 @@ namespace lko230y
             for (int i = 0; i < batches.YV(); i++)
             {
                 xFn.yM batch = batches.Lx(i);
-                // Closes each batch's last chunk with bufferedRowCount as its end index before
+                // Closes each batch's last chunk, ending after that batch's last row, before
                 // that batch's chunks are executed.
                 batch.F(bufferedRowCount);
                 switch (batch.X().n())
@@ -3197,6 +3197,7 @@ namespace lko230y
             private JJE currentChunk;
             private FZY[] columns;
             private int chunkStart;
+            private int chunkEnd;
 
             public yM(FDR order, xFn.yO table, wJ properties, Jmx helper, JTR connection, xFT serverInfo, bool useLegacyDataModel)
             {
@@ -3326,13 +3327,13 @@ namespace lko230y
             }
 
             /// <summary>
-            /// Flushes the open chunk, even when it is empty, with the end index rowIndex, the
-            /// total buffered row count. Without this the rows after the last size-triggered split
-            /// would never be sent.
+            /// Flushes the open chunk, even when it is empty, with the end index after this
+            /// batch's last row. Without this the rows after the last size-triggered split would
+            /// never be sent.
             /// </summary>
             public void F(int rowIndex)
             {
-                chunks.Enqueue(new Jms.yP(currentChunk, new int[] { chunkStart, rowIndex }));
+                chunks.Enqueue(new Jms.yP(currentChunk, new int[] { chunkStart, chunkEnd }));
                 currentChunk = new JJE();
             }
 
@@ -3343,10 +3344,12 @@ namespace lko230y
 
             public void X(int rowIndex, BRn parameters)
             {
+                chunkEnd = rowIndex + 1;
                 // The column list is loaded once, on the first row, and reused for every later row
                 // of this batch. All rows of one batch target the same table.
                 if (columns == null)
                 {
+                    chunkStart = rowIndex;
                     FDU tableName = order.d().Ya();
                     string catalog = tableName.d() != null ? tableName.d() : table.R;
                     string schema = tableName.U() != null ? tableName.U() : table.F;
