@@ -764,22 +764,20 @@ namespace lko230y
                         parser.e();
                         start = parser.G();
                         {
-                            // Positions from the parser are used as byte offsets into the encoded
-                            // SQL but as character offsets in JJs.R. With multi-byte text before
-                            // the list, these offsets disagree.
-                            byte[] bytes = aE.Jc(sql);
+                            // Positions from the parser are used as character offsets into the
+                            // SQL, the same offsets that JJs.R takes.
                             // Depth starts at 1 because the opening bracket has already been
                             // consumed. The scan stops at the bracket that closes it, and brackets
                             // inside quotes are counted too.
                             int depth = 1;
                             int end = -1;
                             int i = start;
-                            while (i < bytes.Length)
+                            while (i < sql.Length)
                             {
-                                byte current = bytes[i];
-                                if (current == 40)
+                                char current = sql[i];
+                                if (current == '(')
                                     depth++;
-                                else if (current == 41)
+                                else if (current == ')')
                                     depth--;
                                 if (depth == 0)
                                 {
