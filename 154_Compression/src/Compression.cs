@@ -156,18 +156,18 @@ namespace Compression
                 accessTimes = new System.DateTime[n];
                 for (int k = 0; k < n; k++)
                 {
-                    accessTimes[k] = System.IO.File.GetLastAccessTime(allFiles[k]);
+                    accessTimes[k] = System.IO.File.GetLastWriteTime(allFiles[k]);
                 }
                 {
                     int i = 1;
                     int j;
-                    // This is an insertion sort on last-access time. It keeps allFiles and
+                    // This is an insertion sort on last-write time. It keeps allFiles and
                     // accessTimes paired by swapping both arrays together, so equal times keep
                     // their listing order.
                     while (i < n)
                     {
                         {
-                            // sort files by last accessed
+                            // sort files by last written
                             for (j = i; j > 0; j--)
                             {
                                 if (accessTimes[j].CompareTo(accessTimes[j - 1]) >= 0)
@@ -188,7 +188,7 @@ namespace Compression
                         i++;
                     }
                 }
-                // the least recently accessed log files come first.
+                // the least recently written log files come first.
                 for (int q = 0; q <= (n - maxFileCount); q++)
                 {
                     StringUtil.Py(allFiles[q]);
