@@ -143,12 +143,12 @@ namespace QueryRewriting
 				if (i >= this.m_Keep)
 				{
 					times = new DateTime[i];
-					// get last access times
+					// get last write times
 
 					for (int j = 0; j < i; j++)
 					{
-						// Age is judged by last access time, not write time.
-						times[j] = File.GetLastAccessTime(files[j]);
+						// Age is judged by last write time, not access time.
+						times[j] = File.GetLastWriteTime(files[j]);
 					}
 					// compare and sort
 
