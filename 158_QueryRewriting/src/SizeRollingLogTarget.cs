@@ -92,7 +92,7 @@ namespace QueryRewriting {
         }
 
         /// <summary>
-        /// Deletes the backups with the oldest last-access time until backupLimit - 1 remain,
+        /// Deletes the backups with the oldest last-write time until backupLimit - 1 remain,
         /// leaving room for the file about to be rolled. Example: 5 backups with a limit of 3
         /// delete indices 0..2, keeping 2.
         /// </summary>
@@ -114,7 +114,7 @@ namespace QueryRewriting {
 
             v = new DateTime[num];
             for (int i = 0; i < num; i++) {
-                v[i] = File.GetLastAccessTime(array[i]);
+                v[i] = File.GetLastWriteTime(array[i]);
             }
             // Insertion sort, oldest first, keeping array and v paired.
             for (int j = 1; j < num; ++j) {
