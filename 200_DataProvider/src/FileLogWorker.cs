@@ -108,9 +108,9 @@ namespace DataProvider
 			DateTime[] accessTimes = new DateTime[count];
 			for (int i = 0; i < count; i++)
 			{
-				accessTimes[i] = File.GetLastAccessTime(files[i]);
+				accessTimes[i] = File.GetLastWriteTime(files[i]);
 			}
-			// Insertion sort by last access time, oldest first, with the file names kept in step.
+			// Insertion sort by last write time, oldest first, with the file names kept in step.
 			for (int i = 1; i < count; i++)
 			{
 				for (int j = i; j > 0 && accessTimes[j].CompareTo(accessTimes[j - 1]) < 0; j--)
