@@ -1087,7 +1087,7 @@ internal sealed class MimePart : Asn1Base
       else
         WriteDescriptor(target, 119L);
 
-      target.I("type", type, 6);
+      target.I("type", type, 2);
       source.O("/json/value");
       target.I("value", source.Tq(), 6);
     }
