@@ -32,12 +32,12 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// True gives class 64 and false gives class 128. Re-encoding happens only when the class
+		/// True gives class 192 and false gives class 128. Re-encoding happens only when the class
 		/// changes.
 		/// </summary>
 		public void SetNewPacket(bool value)
 		{
-			this.SetClass(value ? 64 : 128);
+			this.SetClass(value ? 192 : 128);
 		}
 
 		public int IsNewPacket()
