@@ -38,9 +38,9 @@ namespace rys250J
         /// </param>
         public void V(bool authorise)
         {
-            // Class 0x40 marks the revocation key as sensitive, and 0x80 sets only the required
+            // Class 0xC0 marks the revocation key as sensitive, and 0x80 sets only the required
             // high bit.
-            G(authorise ? 0x40 : 0x80);
+            G(authorise ? 0xC0 : 0x80);
         }
 
         /// <summary> Gets public key algorithm number.
