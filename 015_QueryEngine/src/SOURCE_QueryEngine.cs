@@ -155,6 +155,10 @@ internal class SortedNodeSet : GroupedColumnMap<INodeItem, object>, INodeItem
 				bool contains = ContainsNormalized(item);
 				if (!contains)
 					{
+						if (this.dataType == 16 && !item.IsEmpty())
+							{
+								item = new RecordValue((object)ExecutionContext2.GetFormatter(false).Format(item.GetPayload()));
+							}
 						AddEntry(item, SortedNodeSet.Placeholder);
 					}
 			}
