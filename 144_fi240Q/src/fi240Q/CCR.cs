@@ -117,7 +117,10 @@ namespace fi240Q
 
 		public void ia()
 		{
-			Monitor.PulseAll(this.sshClient);
+			lock (this.sshClient)
+			{
+				Monitor.PulseAll(this.sshClient);
+			}
 		}
 
 		public void iX(string host)
