@@ -244,7 +244,10 @@ namespace fi240Q
 
 		public void ia()
 		{
-			Monitor.PulseAll(this.socket);
+			lock (this.socket)
+			{
+				Monitor.PulseAll(this.socket);
+			}
 		}
 
 		public void iX(string host)
