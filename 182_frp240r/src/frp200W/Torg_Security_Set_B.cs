@@ -236,7 +236,10 @@ namespace frp200W
 
         public void NW()
         {
-            Monitor.PulseAll(this.client);
+            lock (this.client)
+            {
+                Monitor.PulseAll(this.client);
+            }
         }
 
         public void RA(string s)
@@ -584,7 +587,10 @@ namespace frp200W
 
         public void NW()
         {
-            Monitor.PulseAll(this.sshClient);
+            lock (this.sshClient)
+            {
+                Monitor.PulseAll(this.sshClient);
+            }
         }
 
         public void RA(string s)
