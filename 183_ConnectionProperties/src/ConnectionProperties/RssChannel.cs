@@ -139,20 +139,19 @@ namespace ConnectionProperties
             // image metadata is only included if title, url and link are set
             if (!(GetImageTitle().Length == 0 || GetImageUrl().Length == 0 || this.GetImageLink().Length == 0))
             {
-                // These values are added without escaping, so any markup in them goes into the
-                // output as it is.
-                sb.YIA("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
-                sb.YIA("<url>" + GetImageUrl() + "</url>\r\n");
-                sb.YIA("<link>" + this.GetImageLink() + "</link>\r\n");
+                // These values are escaped before they are added to the markup.
+                sb.YIA("<image>\r\n<title>" + Esc(GetImageTitle()) + "</title>\r\n");
+                sb.YIA("<url>" + Esc(GetImageUrl()) + "</url>\r\n");
+                sb.YIA("<link>" + Esc(this.GetImageLink()) + "</link>\r\n");
 
                 if (GetImageDescription().Length > 0)
-                    sb.YIA("<description>" + GetImageDescription() + "</description>\r\n");
+                    sb.YIA("<description>" + Esc(GetImageDescription()) + "</description>\r\n");
 
                 if (GetImageHeight().Length > 0)
-                    sb.YIA("<height>" + GetImageHeight() + "</height>\r\n");
+                    sb.YIA("<height>" + Esc(GetImageHeight()) + "</height>\r\n");
 
                 if (GetImageWidth().Length > 0)
-                    sb.YIA("<width>" + GetImageWidth() + "</width>\r\n");
+                    sb.YIA("<width>" + Esc(GetImageWidth()) + "</width>\r\n");
                 
                 sb.YIA("</image>\r\n");
             }
@@ -165,19 +164,29 @@ namespace ConnectionProperties
             if (!(GetTextInputDescription().Length == 0 || GetTextInputLink().Length == 0 || GetValue().Length == 0 || GetElementName().Length == 0))
             {
                 sb.YIA("<textinput>\r\n<description>" + 
-                    GetTextInputDescription() + "</description>\r\n");
-                sb.YIA("<link>" + GetTextInputLink() + "</link>\r\n");
-                sb.YIA("<name>" + GetValue() + "</name>\r\n");
-                sb.YIA("<title>" + GetElementName() + "</title>\r\n</textinput>\r\n");
+                    Esc(GetTextInputDescription()) + "</description>\r\n");
+                sb.YIA("<link>" + Esc(GetTextInputLink()) + "</link>\r\n");
+                sb.YIA("<name>" + Esc(GetValue()) + "</name>\r\n");
+                sb.YIA("<title>" + Esc(GetElementName()) + "</title>\r\n</textinput>\r\n");
             }
+        }
+
+        private static string Esc(string s)
+        {
+            return s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+        }
+
+        // Constructor for Clone: no default children.
+        private RssChannel(bool empty) : base("channel", "")
+        {
+            IsModified = true;
         }
 
         // Method: Clone RSS Node
         public override Object Clone()
         {
-            // Starts from a fresh channel, whose constructor already adds default generator, docs,
-            // title and description; the cloned children are appended after those.
-            RssChannel n = new RssChannel();
+            // Starts from an empty channel, so the cloned children are its only children.
+            RssChannel n = new RssChannel(true);
             
             for (int i = 0; i < this.v(); i++)
             {
