@@ -364,25 +364,25 @@ namespace QueryRewriting {
 
     /// <summary>
     /// The image block is written only when title, url and link are all non-empty. Values are
-    /// written without escaping.
+    /// escaped.
     /// </summary>
     public void WriteImage(TraceLog buf) {
       // Any missing required part suppresses the whole block, so a partial image never appears in
       // output.
       if(GetImageTitle().Length == 0 || GetImageUrl().Length == 0 || GetImageLink().Length == 0) { return; }
 
-      buf.Vww("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
-      buf.Vww("<url>" + GetImageUrl() + "</url>\r\n");
-      buf.Vww("<link>" + GetImageLink() + "</link>\r\n");
+      buf.Vww("<image>\r\n<title>" + Esc(GetImageTitle()) + "</title>\r\n");
+      buf.Vww("<url>" + Esc(GetImageUrl()) + "</url>\r\n");
+      buf.Vww("<link>" + Esc(GetImageLink()) + "</link>\r\n");
 
       if(GetImageDescription().Length > 0) {
-        buf.Vww("<description>" + GetImageDescription() + "</description>\r\n");
+        buf.Vww("<description>" + Esc(GetImageDescription()) + "</description>\r\n");
       }
       if(GetImageHeight().Length > 0) {
-        buf.Vww("<height>" + GetImageHeight() + "</height>\r\n");
+        buf.Vww("<height>" + Esc(GetImageHeight()) + "</height>\r\n");
       }
       if(GetImageWidth().Length > 0) {
-        buf.Vww("<width>" + GetImageWidth() + "</width>\r\n");
+        buf.Vww("<width>" + Esc(GetImageWidth()) + "</width>\r\n");
       }
       buf.Vww("</image>\r\n");
     }
@@ -394,18 +394,27 @@ namespace QueryRewriting {
     public void WriteTextInput(TraceLog buf) {
       if(GetTextInputDescription().Length == 0 || GetTextInputLink().Length == 0 || GetTextInputName().Length == 0 || GetTextInputTitle().Length == 0) { return; }
 
-      buf.Vww("<textinput>\r\n" + "<description>" + GetTextInputDescription() + "</description>\r\n");
-      buf.Vww("<link>" + GetTextInputLink() + "</link>\r\n");
-      buf.Vww("<name>" + GetTextInputName() + "</name>\r\n");
-      buf.Vww("<title>" + GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+      buf.Vww("<textinput>\r\n" + "<description>" + Esc(GetTextInputDescription()) + "</description>\r\n");
+      buf.Vww("<link>" + Esc(GetTextInputLink()) + "</link>\r\n");
+      buf.Vww("<name>" + Esc(GetTextInputName()) + "</name>\r\n");
+      buf.Vww("<title>" + Esc(GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
+    }
+
+    private static string Esc(string value) {
+      return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+    }
+
+    // Used by Clone: a channel without the default children.
+    private RssChannel(bool empty) : base("channel", "") {
+      modified = true;
     }
 
     /// <summary>
-    /// Builds a fresh channel, which already holds the default generator and docs, then appends
-    /// copies of every child. The result can hold duplicates of those two entries.
+    /// Builds an empty channel, then adds copies of every child, so the result holds no
+    /// duplicate entries.
     /// </summary>
     public override object Clone() {
-	  RssChannel rss = new RssChannel();
+	  RssChannel rss = new RssChannel(true);
       for(int i=0 ; i<k() ; i++) {
 	    // Children that can be cloned are deep-copied; any others are shared between the two
 	    // channels.
