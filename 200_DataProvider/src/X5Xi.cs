@@ -1064,17 +1064,17 @@ namespace DataProvider {
 			if ( !c ) {
 				return;
 			}
-			a.byu("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
-			a.byu("<url>" + GetImageUrl() + "</url>\r\n");
-			a.byu("<link>" + GetCount() + "</link>\r\n");
+			a.byu("<image>\r\n<title>" + Esc(GetImageTitle()) + "</title>\r\n");
+			a.byu("<url>" + Esc(GetImageUrl()) + "</url>\r\n");
+			a.byu("<link>" + Esc(GetCount()) + "</link>\r\n");
 			if ( GetElementName().Length > 0 ) {
-				a.byu("<description>" + GetElementName() + "</description>\r\n");
+				a.byu("<description>" + Esc(GetElementName()) + "</description>\r\n");
 			}
 			if ( GetImageHeight().Length > 0 ) {
-				a.byu("<height>" + GetImageHeight() + "</height>\r\n");
+				a.byu("<height>" + Esc(GetImageHeight()) + "</height>\r\n");
 			}
 			if ( GetImageWidth().Length > 0 ) {
-				a.byu("<width>" + GetImageWidth() + "</width>\r\n");
+				a.byu("<width>" + Esc(GetImageWidth()) + "</width>\r\n");
 			}
 			a.byu("</image>\r\n");
 		}
@@ -1084,14 +1084,22 @@ namespace DataProvider {
 			if ( !c ) {
 				return;
 			}
-			a.byu("<textinput>\r\n<description>" + GetTextInputDescription() + "</description>\r\n");
-			a.byu("<link>" + GetTextInputLink() + "</link>\r\n");
-			a.byu("<name>" + GetElementValue() + "</name>\r\n");
-			a.byu("<title>" + GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+			a.byu("<textinput>\r\n<description>" + Esc(GetTextInputDescription()) + "</description>\r\n");
+			a.byu("<link>" + Esc(GetTextInputLink()) + "</link>\r\n");
+			a.byu("<name>" + Esc(GetElementValue()) + "</name>\r\n");
+			a.byu("<title>" + Esc(GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
+		}
+		
+		private static string Esc(string a) {
+			return a.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+		}
+		
+		private RssChannel(bool a) : base("channel", "") {
+			IsDirty = true;
 		}
 		
 		public override object Clone() {
-			RssChannel a = new RssChannel();
+			RssChannel a = new RssChannel(true);
 			for ( int c = 0; c < base.GetCount(); c++ ) {
 				if ( GetAt(c) is ICloneable ) {
 					a.Add(((RssElement) GetAt(c)).Clone());
