@@ -796,27 +796,27 @@ namespace QueryRewriting
 		 public void WriteImage(HeaderWriter output)
 		 {
 			 // The image block is written only when title, url and link are all present; its
-			 // values are not escaped.
+			 // values are escaped.
 			 if (this.GetImageTitle().Length == 0 || this.GetImageUrl().Length == 0 || this.GetImageLink().Length == 0)
 			 {
 				return;
 			 }
-			 output.dCL("<image>\r\n<title>" + this.GetImageTitle() + "</title>\r\n");
-			 output.dCL("<url>" + this.GetImageUrl() + "</url>\r\n");
-			 output.dCL("<link>" + this.GetImageLink() + "</link>\r\n");
+			 output.dCL("<image>\r\n<title>" + Esc(this.GetImageTitle()) + "</title>\r\n");
+			 output.dCL("<url>" + Esc(this.GetImageUrl()) + "</url>\r\n");
+			 output.dCL("<link>" + Esc(this.GetImageLink()) + "</link>\r\n");
 			 if (this.GetImageDescription().Length > 0)
 			 {
-				output.dCL("<description>" + this.GetImageDescription() + "</description>\r\n");
+				output.dCL("<description>" + Esc(this.GetImageDescription()) + "</description>\r\n");
 			 }
 			 
 			 if (this.GetImageHeight().Length > 0)
 			 {
-				output.dCL("<height>" + this.GetImageHeight() + "</height>\r\n");
+				output.dCL("<height>" + Esc(this.GetImageHeight()) + "</height>\r\n");
 			 }
 			 
 			 if (this.GetImageWidth().Length > 0)
 			 {
-				output.dCL("<width>" + this.GetImageWidth() + "</width>\r\n");
+				output.dCL("<width>" + Esc(this.GetImageWidth()) + "</width>\r\n");
 			 }
 			 
 			 output.dCL("</image>\r\n");
@@ -826,16 +826,21 @@ namespace QueryRewriting
 		 
 		 public void WriteTextInput(HeaderWriter output)
 		 {
-			 // All four textinput fields are required or the block is skipped; its values are not
+			 // All four textinput fields are required or the block is skipped; its values are
 			 // escaped.
 			 if (this.GetTextInputDescription().Length == 0 || this.GetTextInputLink().Length == 0 || this.GetTextInputName().Length == 0 || this.GetTextInputTitle().Length == 0)
 			 {
 				return;
 			 }
-			 output.dCL("<textinput>\r\n<description>" + this.GetTextInputDescription() + "</description>\r\n");
-			 output.dCL("<link>" + this.GetTextInputLink() + "</link>\r\n");
-			 output.dCL("<name>" + this.GetTextInputName() + "</name>\r\n");
-			 output.dCL("<title>" + this.GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+			 output.dCL("<textinput>\r\n<description>" + Esc(this.GetTextInputDescription()) + "</description>\r\n");
+			 output.dCL("<link>" + Esc(this.GetTextInputLink()) + "</link>\r\n");
+			 output.dCL("<name>" + Esc(this.GetTextInputName()) + "</name>\r\n");
+			 output.dCL("<title>" + Esc(this.GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
+		 }
+		 
+		 private static string Esc(string value)
+		 {
+			 return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 		 }
 		 
 		 public override object Clone()
