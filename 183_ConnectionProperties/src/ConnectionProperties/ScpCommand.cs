@@ -843,7 +843,7 @@ namespace ConnectionProperties
 
 											base.M.Yd( B, 0, entry.name, "", entry.description, modes );
 
-											line    = "D" + modes[0] + " 0 " + QuoteIfNeeded(entry.label) + ArrayDefaults.R;
+											line    = "D" + modes[0] + " 0 " + entry.label + ArrayDefaults.R;
 
 											P( StringUtil.nF(	line ) );
 										}
@@ -882,7 +882,7 @@ namespace ConnectionProperties
 											}
 										}
 
-										string fileLine = "C" + modes[0] + " " + entry.offset + " " + QuoteIfNeeded(entry.description) + ArrayDefaults.R;
+										string fileLine = "C" + modes[0] + " " + entry.offset + " " + entry.description + ArrayDefaults.R;
 
 										P( StringUtil.nF(	fileLine ) );
 										
@@ -940,8 +940,9 @@ namespace ConnectionProperties
 										{
 											count	= entry.window.pm(buffer, 0, buffer.Length);
 										}
-										catch ( Exception )
+										catch ( Exception readError )
 										{
+											throw new PgpException( readError );
 										}
 
 										if ( count >= 0 )
@@ -956,7 +957,7 @@ namespace ConnectionProperties
 											// 262144, for example after 256 full 1024-byte reads.
 											if ( bytesTransferred % 262144	 == 0)
 											{
-												Step();
+												base.M.Jh();
 											}
 
 											byte[] chunk	= StringUtil.w(buffer, 0, count);
