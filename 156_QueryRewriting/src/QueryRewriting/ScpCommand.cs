@@ -761,7 +761,7 @@ namespace QueryRewriting
 										// The D header always gives size 0. When task.k is set,
 										// the task is a directory marker: a task with c set opens
 										// the directory and a task with c clear closes it with E.
-										header = "D" + modes[0] + " 0 " + QuoteIfNeeded(task.k) + ByteConstants.M;
+										header = "D" + modes[0] + " 0 " + task.k + ByteConstants.M;
 										yA(StringUtil.al(header));
 									}
 									else
@@ -795,7 +795,7 @@ namespace QueryRewriting
 									}
 								}
 
-								String fileHeader = "C" + fileModes[0] + " " + task.d + " " + QuoteIfNeeded(task.S) + ByteConstants.M;
+								String fileHeader = "C" + fileModes[0] + " " + task.d + " " + task.S + ByteConstants.M;
 								yA(StringUtil.al(fileHeader));
 
 								String reply = ReadResponse(false);
@@ -841,8 +841,9 @@ namespace QueryRewriting
 									{
 										count = task.lux.uy(buffer, 0, buffer.Length);
 									}
-									catch (Exception)
+									catch (Exception readError)
 									{
+										throw new PgpException(readError);
 									}
 									// A negative count means the stream has ended before
 									// expectedSize was reached. The task stays in state 4 and is
@@ -856,11 +857,11 @@ namespace QueryRewriting
 									c.dje(0);
 									transferredBytes += count;
 
-									// Every 256 KiB (262144 bytes) a nested step is run so that
-									// the queue and the responses keep moving during a long send.
+									// Every 256 KiB (262144 bytes) pending packets are processed so
+									// that the responses keep moving during a long send.
 									if (transferredBytes % 262144 == 0)
 									{
-										ExecuteStep();
+										c.@as();
 									}
 
 									byte[] progressData = StringUtil.W(buffer, 0, count);
