@@ -844,7 +844,7 @@ namespace Compression {
                       string[] directoryModes = new String[] { directoryMode };
 
                       scpSink.ReportFileList(base.W, 0, item.label, "", item.j, directoryModes);
-                      header = "D" + directoryModes[0] + " 0 " + QuoteIfNeeded(item.detail) + DefaultBytes.y;
+                      header = "D" + directoryModes[0] + " 0 " + item.detail + DefaultBytes.y;
 
                       Ji(ArrayUtilities.iQ(header));
                     }
@@ -882,7 +882,7 @@ namespace Compression {
 
                   // The file header gives mode, size and name, for example "C0600 5 a.txt\n"; the
                   // server must reply with a zero byte before data follows.
-                  string fileHeader = "C" + fileModes[0] + ' ' + (item.byteCount) + ' ' + QuoteIfNeeded(item.j) + DefaultBytes.y;
+                  string fileHeader = "C" + fileModes[0] + ' ' + (item.byteCount) + ' ' + item.j + DefaultBytes.y;
 
                   Ji(ArrayUtilities.iQ(fileHeader));
 
@@ -931,8 +931,9 @@ namespace Compression {
                   try {
                     count = item.stream.Cq(buffer, 0, buffer.Length);
                   }
-                  catch (System.Exception) {
-                    //  Nothing was read.
+                  catch (System.Exception readError) {
+                    //  A read failure ends this item with an error.
+                    throw new PgpException(readError);
                   }
 
                   // A negative count means end of stream; the item waits without finishing unless
@@ -946,9 +947,9 @@ namespace Compression {
                   scpSink.SH(0);
                   bytesTransferred = bytesTransferred + count;
 
-                  // Every 256 KiB (262144 bytes) ProcessNext is called again to step the transfer.
+                  // Every 256 KiB (262144 bytes) pending packets are processed.
                   if ((bytesTransferred % 262144) == 0) {
-                    ProcessNext();
+                    scpSink.tI();
                   }
 
                   byte[] sent = ArrayUtilities.Q(buffer, 0, count);
