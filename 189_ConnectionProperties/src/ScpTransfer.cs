@@ -851,7 +851,7 @@ internal sealed class ScpTransfer : SessionChannel
 							string[] perm = new string[]{directoryMode};
 							O.ReportDirectoryListing(LastMessage, 0, downFile.prompt, "", downFile.command, perm);
 
-							s = "D" + perm[0] + " 0 " + QuoteIfNeeded(downFile.label) + BinaryDefaults.E;
+							s = "D" + perm[0] + " 0 " + downFile.label + BinaryDefaults.E;
 							this.WriteBytes(StringUtil.kt(s));
 						}
 						else
@@ -887,7 +887,7 @@ internal sealed class ScpTransfer : SessionChannel
 
 					// Example: "C0600 1234 a.txt" followed by the line end announces a 1234-byte
 					// file.
-					object[] fileLine = new object[] {"C", filePerm[0], " ", (object)downFile.offset, " ", QuoteIfNeeded(downFile.command), BinaryDefaults.E};
+					object[] fileLine = new object[] {"C", filePerm[0], " ", (object)downFile.offset, " ", downFile.command, BinaryDefaults.E};
 					string s6 = string.Concat(fileLine);
 					this.WriteBytes(StringUtil.kt(s6));
 
@@ -938,7 +938,7 @@ internal sealed class ScpTransfer : SessionChannel
 					}
 					catch (Exception e)
 					{
-
+						throw new EdiException(e);
 					}
 
 					// A negative read means no more data; this file stays at step 4 until the loop
@@ -955,10 +955,10 @@ internal sealed class ScpTransfer : SessionChannel
 
 					transferred += len;
 
-					// Every 256 KiB (262144 bytes) sent, the pending transfer is pushed on again.
+					// Every 256 KiB (262144 bytes) sent, pending packets are processed.
 					if (transferred % 262144L == 0L)
 					{
-						OnCloseRequested();
+						O.EP();
 					}
 
 					byte[] tmp = StringUtil.V(data, 0, len);
