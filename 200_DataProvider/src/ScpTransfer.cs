@@ -396,7 +396,7 @@ namespace DataProvider
 							NotifyTransferStart(0, localPath, "", remoteEntry, permissions);
 							// The D line opens a remote directory; the matching E line after the
 							// recursive call closes it again, so entries nest in the right place.
-							string line = "D" + permissions[0] + " 0 " + QuoteIfNeeded(name) + "\n";
+							string line = "D" + permissions[0] + " 0 " + name + "\n";
 							this.SendChannelData(channel, StringHelper.wr(line));
 							UploadDirectory(pattern, localPath, remoteEntry);
 							line = "E\n";
@@ -459,7 +459,7 @@ namespace DataProvider
 				string timeReply = ReadResponse();
 				if(HasText(timeReply)) throw new ArchiveException(1103, "SCP protocol error. " + timeReply + ".");
 			}
-			string header = "C" + mode[0] + " " + length + " " + QuoteIfNeeded(fileName) + "\n";
+			string header = "C" + mode[0] + " " + length + " " + fileName + "\n";
 			this.SendChannelData(channel, StringHelper.wr(header));
 			string headerReply = ReadResponse();
 			if(HasText(headerReply)) throw new ArchiveException(1103, "SCP protocol error. " + headerReply + ".");
