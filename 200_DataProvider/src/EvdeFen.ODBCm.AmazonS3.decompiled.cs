@@ -165,7 +165,7 @@ namespace DataProvider
         }
         /// <summary>
         /// Called back to resume an active transfer: pendingCode 1 is a download and 2 is an
-        /// upload. Upload also calls it every 256 KiB to re-enter its loop.
+        /// upload.
         /// </summary>
         public override void OnClosed()
         {
@@ -687,7 +687,7 @@ namespace DataProvider
                                     base.d.OnFileNames(base.Label, 0, item.Name, "", item.Label, permissions);
                                     // The directory permissions can be changed by the OnFileNames
                                     // handler through the array before the line is sent.
-                                    line = "D" + permissions[0] + " 0 " + QuoteIfNeeded(item.Value) + EnvironmentInfo.l;
+                                    line = "D" + permissions[0] + " 0 " + item.Value + EnvironmentInfo.l;
                                     Send(StringHelper.wr(line));
                                 }
                                 else
@@ -716,7 +716,7 @@ namespace DataProvider
                                         throw new ArchiveException(1103, "SCP protocol error. " + timesReply + ".");
                                     }
                                 }
-                                string header = "C" + permissions[0] + " " + item.ByteCount + " " + QuoteIfNeeded(item.Label) + EnvironmentInfo.l;
+                                string header = "C" + permissions[0] + " " + item.ByteCount + " " + item.Label + EnvironmentInfo.l;
                                 Send(StringHelper.wr(header));
                                 string headerReply = ReadResponse(false);
                                 if (!StringHelper.yC(headerReply))
@@ -755,24 +755,24 @@ namespace DataProvider
                                 int read = 0;
                                 try
                                 {
-                                    // A read failure leaves read at 0. Zero bytes are then sent
-                                    // and no progress is made.
+                                    // A read failure ends this item with an error.
                                     read = item.Stream.ReadInto(chunk, 0, chunk.Length);
                                 }
-                                catch (Exception)
+                                catch (Exception readError)
                                 {
+                                    throw new ArchiveException(readError);
                                 }
                                 if (read >= 0)
                                 {
                                     SendRange(chunk, 0, read);
                                     base.d.cN(0);
                                     this.transferredBytes += read;
-                                    // Every 256 KiB re-enters through OnClosed. transferredBytes
+                                    // Every 256 KiB pending packets are processed. transferredBytes
                                     // only lands on exact multiples if reads return the full 1024
                                     // bytes.
                                     if (this.transferredBytes % 262144L == 0L)
                                     {
-                                        OnClosed();
+                                        base.d.fy();
                                     }
                                     byte[] sent = StringHelper.yV(chunk, 0, read);
                                     // With 0 expected bytes the percent is -1, not a division by
