@@ -679,7 +679,7 @@ namespace dds230x
 							{
 								string[] modes = new string[] { dirPermissions };
 								lwl.KD(lwk, 0, current.h, "", current.X, modes);
-								line = string.Concat(new string[] { "D", modes[0], " 0 ", Quote(current.s), hXE.o });
+								line = string.Concat(new string[] { "D", modes[0], " 0 ", current.s, hXE.o });
 								m(aLo.rB(line));
 							}
 							else
@@ -707,7 +707,7 @@ namespace dds230x
 									throw new TkU(1103, "SCP protocol error. " + timesReply + ".");
 								}
 							}
-							string header = string.Concat(new object[] { "C", modes[0], " ", current.M, " ", Quote(current.X), hXE.o });
+							string header = string.Concat(new object[] { "C", modes[0], " ", current.M, " ", current.X, hXE.o });
 							m(aLo.rB(header));
 							string headerReply = ReadResponse(false);
 							if (!aLo.xp(headerReply))
@@ -750,21 +750,21 @@ namespace dds230x
 							{
 								count = current.L.RY(buffer, 0, buffer.Length);
 							}
-							catch (Exception)
+							catch (Exception readError)
 							{
+								// A failed read ends the entry with an error.
+								throw new TkU(readError);
 							}
-							// A failed read leaves count at 0, so the entry only completes once
-							// transferred reaches fileSize.
 							if (count >= 0)
 							{
 								o(buffer, 0, count);
 								lwl.TY(0);
 								transferred += count;
-								// Triggers an extra step on each exact multiple of 256 KiB
+								// Pumps pending packets on each exact multiple of 256 KiB
 								// (262144) sent; a count that never lands on a multiple skips it.
 								if (transferred % 262144L == 0L)
 								{
-									KIB();
+									lwl.NX();
 								}
 								byte[] data = aLo.o(buffer, 0, count);
 								int percent = (fileSize != 0L) ? (int) ((double) transferred / (double) fileSize * 100.0) : -1;
