@@ -738,7 +738,7 @@ namespace dds240O
 								{
 									string[] directoryModes = new string[] { directoryMode };
 									kab.pc(p, 0, entry.a, "", entry.G, directoryModes);
-									header = string.Concat(new string[] { "D", directoryModes[0], " 0 ", QuotePath(entry.n), dgz.M });
+									header = string.Concat(new string[] { "D", directoryModes[0], " 0 ", entry.n, dgz.M });
 									this.SQ(IWz.Js(header));
 								}
 								else
@@ -765,7 +765,7 @@ namespace dds240O
 									throw new WIk(1103, string.Concat("SCP protocol error. ", timesResponse, "."));
 								}
 							}
-							string fileHeader = string.Concat(new object[] { "C", fileModes[0], " ", entry.M, " ", QuotePath(entry.G), dgz.M });
+							string fileHeader = string.Concat(new object[] { "C", fileModes[0], " ", entry.M, " ", entry.G, dgz.M });
 							this.SQ(IWz.Js(fileHeader));
 							string headerResponse = this.ReadResponse(false);
 							if (!IWz.Dg(headerResponse))
@@ -806,8 +806,9 @@ namespace dds240O
 							{
 								read = entry.j.Lz(buffer, 0, buffer.Length);
 							}
-							catch (System.Exception)
+							catch (System.Exception readError)
 							{
+								throw new WIk(readError);
 							}
 							// Leaves the entry in state 4 and tries again on a later pass rather
 							// than finishing it.
@@ -818,11 +819,11 @@ namespace dds240O
 							v(buffer, 0, read);
 							kab.Gq(0);
 							bytesTransferred += (long)read;
-							// Calls pMp once every 256 KiB, which is 262144 bytes. This only
-							// happens when bytesTransferred lands exactly on a multiple.
+							// Pumps pending packets once every 256 KiB, which is 262144 bytes. This
+							// only happens when bytesTransferred lands exactly on a multiple.
 							if (bytesTransferred % (long)262144 == (long)0)
 							{
-								pMp();
+								kab.yf();
 							}
 							byte[] data = IWz.E(buffer, 0, read);
 							// Percentage is -1 when the size is zero. For example, 512 of 2048
