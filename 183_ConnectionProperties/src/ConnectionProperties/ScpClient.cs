@@ -437,7 +437,7 @@ namespace ConnectionProperties
                             string header = "D"
                              + permissions[0]
                              + " 0 "
-                             + QuoteIfNeeded(entry)
+                             + entry
                              + "\n";
                             // The "D" header uses permissions[0] after NotifyEntries, so a
                             // listener can change the mode through the array it is given.
@@ -538,7 +538,7 @@ namespace ConnectionProperties
             + " "
             + length
             + " "
-            + QuoteIfNeeded(fileName)
+            + fileName
             + "\n";
             SendChannelBytes(channel, StringUtil.nF(fileHeader));
             string fileResponse = ReadResponse();
