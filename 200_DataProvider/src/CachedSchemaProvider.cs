@@ -398,14 +398,16 @@ namespace DataProvider
                             }
                         }
                         // With ProceduresInRequestedSchema and both catalog and schema given, the
-                        // procedure is added under that catalog and schema even when its name does
-                        // not match the requested procedure. Only the other branch checks the
-                        // name.
+                        // procedure is added under that catalog and schema. Both branches check
+                        // the name against the requested procedure.
                         bool matches = procedure == null || StringUtil.tA(procedure, procedureName);
                         string description = StringUtil.vO(definition.dhy) ? null : definition.dhy;
                         if (useRequestedLocation && !StringUtil.vO(catalog) && !StringUtil.vO(schema))
                         {
-                            procedures.r(new SchemaEntry(catalog, schema, procedureName, "PROCEDURE", hidden, description, properties));
+                            if (matches)
+                            {
+                                procedures.r(new SchemaEntry(catalog, schema, procedureName, "PROCEDURE", hidden, description, properties));
+                            }
                         }
                         else
                         {
@@ -497,8 +499,8 @@ namespace DataProvider
                         }
                         ScriptRecord scriptRecord = scripts.BuildScriptSource(location);
                         ScriptDefinition definition = scriptRecord.c.m();
-                        // A null definition gives an empty name. IsHidden below still reads the
-                        // definition, so it must not be null at that point.
+                        // A null definition gives an empty name, and the IsHidden check below is
+                        // skipped for it, since that check reads the definition.
                         string procedureName = definition != null ? definition.dhu : "";
                         if (ScriptContext.SearchEmbedded == location.source)
                         {
@@ -508,7 +510,7 @@ namespace DataProvider
                         {
                             procedureName = GetFileBaseName(fileName);
                         }
-                        if (IsHidden(definition))
+                        if (definition != null && IsHidden(definition))
                         {
                             continue;
                         }
@@ -744,7 +746,8 @@ namespace DataProvider
                 return new TranslationResult(PlanKind.Unsupported);
             }
             ICursorFactory factory = activeConnection.GetResultSetFactory();
-            return factory.Translate(statement);
+            // Like TranslateRequest, a missing factory gives an unsupported plan.
+            return factory != null ? factory.Translate(statement) : new TranslationResult(PlanKind.Unsupported);
         }
 
         public ICursorState TranslateRequest(NamedItem item)
