@@ -72,7 +72,7 @@ namespace QueryRewriting
             int num = -1;
             if (this.InnerProvider != null)
             {
-                this.InnerProvider.Unlock();
+                num = this.InnerProvider.GetVersion();
             }
             return num;
         }
@@ -435,12 +435,12 @@ namespace QueryRewriting
                             flag4 = false;
                         }
                         string remarks = StringUtil2.CZ(qvz.dmc) ? null : qvz.dmc;
-                        // With UseRequestedCatalogSchema on and both names given, each procedure
-                        // is listed once under those names. This happens before the name filter,
-                        // so strProcName is not applied on this path.
+                        // With UseRequestedCatalogSchema on and both names given, each matching
+                        // procedure is listed once under those names.
                         if (flag2 && !StringUtil2.CZ(strCatalog) && !StringUtil2.CZ(strSchema))
                         {
-                            qfx.AddItem(new ProcedureInfo(strCatalog, strSchema, strScriptName, "PROCEDURE", flag3, remarks, additionalProperties));
+                            if (flag4)
+                                qfx.AddItem(new ProcedureInfo(strCatalog, strSchema, strScriptName, "PROCEDURE", flag3, remarks, additionalProperties));
                             continue;
                         }
                         // The catalog and schema list is fetched once and reused for every script.
@@ -538,8 +538,9 @@ namespace QueryRewriting
                             strScriptName = this.GetFileBaseName(filename);
                         }
                         // Hidden scripts are left out of the full listing, and each visible one is
-                        // repeated for every matching catalog and schema pair.
-                        if (!this.IsHidden(qvz))
+                        // repeated for every matching catalog and schema pair. A script without a
+                        // definition is not checked, since IsHidden reads the definition.
+                        if (qvz == null || !this.IsHidden(qvz))
                         {
                             qsx = qso.FetchResults(qd);
                             SessionInfo[] qzArray = this.GetCatalogSchemas(strCatalog, strSchema);
@@ -801,7 +802,8 @@ namespace QueryRewriting
             else
             {
                 IQueryContext pseudoTableDescriber = Connection.yd();
-                return pseudoTableDescriber.GetItemByRef(execute);
+                // Like FindItem, a missing describer gives an empty descriptor.
+                return pseudoTableDescriber != null ? pseudoTableDescriber.GetItemByRef(execute) : new StateContext(ResultKind.Empty);
             }
         }
 
