@@ -50,7 +50,7 @@ namespace fu220A {
 
         public override int Fl() {
             if (big != null) {
-                big.FO();
+                return big.Fl();
             }
             return -1;
         }
@@ -270,7 +270,9 @@ namespace fu220A {
                             // once under the requested catalog and schema instead of once per
                             // available catalog/schema pair.
                             if (useRequestedSchema && !pf.DY(catalog) && !pf.DY(schema)) {
-                                builder.T(new WJc(catalog, schema, name, "PROCEDURE", hidden, description, null));
+                                if (matches) {
+                                    builder.T(new WJc(catalog, schema, name, "PROCEDURE", hidden, description, null));
+                                }
                             } else {
                                 // The catalog/schema list is built at most once per call and is
                                 // shared by all scripts.
@@ -340,7 +342,7 @@ namespace fu220A {
                         }
                         // Hidden procedures are left out of the all-procedures parameter listing,
                         // though FF still lists them flagged as hidden.
-                        if (this.IsHidden(header)) {
+                        if (header != null && this.IsHidden(header)) {
                             continue;
                         }
                         items = scripts.X(script);
