@@ -68,14 +68,13 @@ namespace dwo240f
 		}
 
 		/// <summary>
-		/// This always returns -1, even when a provider is present. The provider call made here is
-		/// DI, not Du.
+		/// Returns the provider's Du, or -1 when there is no provider.
 		/// </summary>
 		public override int Du()
 		{
 			if (this.blb != null)
 			{
-				this.blb.DI();
+				return this.blb.Du();
 			}
 			return -1;
 		}
@@ -451,11 +450,14 @@ namespace dwo240f
 						}
 						string description = LA.Gh(info.C) ? null : info.C;
 						// With property 173 set and both catalog and schema given, the procedure
-						// is reported once under the caller's values. The name filter k is not
-						// applied in this branch.
+						// is reported once under the caller's values. The name filter k is
+						// applied in both branches.
 						if (useGivenSchema && !LA.Gh(b) && !LA.Gh(f))
 						{
-							builder.n(new DJk(b, f, procedureName, "PROCEDURE", isHidden, description, properties));
+							if (nameMatches)
+							{
+								builder.n(new DJk(b, f, procedureName, "PROCEDURE", isHidden, description, properties));
+							}
 						}
 						else
 						{
@@ -550,8 +552,8 @@ namespace dwo240f
 						{
 							JVB parsed = provider.AE(scriptFile);
 							JWD info = parsed.M.j();
-							// When info is null the name falls back to an empty string, but
-							// IsHidden(info) below dereferences info.
+							// When info is null the name falls back to an empty string, and the
+							// IsHidden check below is skipped, since it dereferences info.
 							string procedureName = (info == null) ? "" : info.k;
 							if (hV.l == scriptFile.r)
 							{
@@ -561,7 +563,7 @@ namespace dwo240f
 							{
 								procedureName = this.GetScriptName(fileName);
 							}
-							if (!this.IsHidden(info))
+							if (info == null || !this.IsHidden(info))
 							{
 								items = provider.Aq(scriptFile);
 								DJN[] schemas = this.GetSchemas(b, f);
@@ -822,7 +824,8 @@ namespace dwo240f
 				}
 			}
 			gDV handler = this.blc.Wk();
-			return handler.qq(b);
+			// Like qE, with no handler this falls back to gDA((DJB)1).
+			return (handler != null) ? handler.qq(b) : new gDA((DJB)1);
 		}
 
 		public gDO qE(DJC b)
