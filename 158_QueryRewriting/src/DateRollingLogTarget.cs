@@ -119,8 +119,11 @@ namespace QueryRewriting {
 				return;
 			}
 			this.Close();
-			this.ArchiveCurrentFile();
-			Open();
+			try {
+				this.ArchiveCurrentFile();
+			} finally {
+				Open();
+			}
 		}
 
 		/// <summary>
