@@ -84,11 +84,16 @@ namespace QueryRewriting
 			{
 				// close file
 				this.OnStop();
-				// rename the current file with the previous period's suffix
-				this.move();
-				// prepare log file
-
-				OnStart();
+				try
+				{
+					// rename the current file with the previous period's suffix
+					this.move();
+				}
+				finally
+				{
+					// prepare log file, even when the rename failed
+					OnStart();
+				}
 			}
 		}
 
