@@ -105,7 +105,7 @@ namespace DataProvider
             for (int j = 0; j < parts.Count; j++)
             {
                 SchemaNode part = (SchemaNode)parts[j];
-                SchemaNode partDefinition = null;
+                SchemaNode partDefinition = part;
                 if (EdiHelpers.IsEmpty(part.GetReferenceName()) == false)
                 {
                     partDefinition = registry.FindSegment(part.GetReferenceName());
