@@ -119,7 +119,7 @@ namespace ConnectionProperties
             while (index < children.Count)
             {
                 SchemaNode2 child = (SchemaNode2)children[index];
-                SchemaNode2 childDefinition = null;
+                SchemaNode2 childDefinition = child;
                 if (EdiStrings.IsEmpty(child.GetReference()) == false)
                 {
                     childDefinition = context.FindSegmentDef(child.GetReference());
