@@ -531,7 +531,7 @@ namespace dds240O {
 			   dRs components = definition.v();
 			   for (int i = 0; i < components.Count; i++) {
 					WkX component = (WkX)components[i];
-					WkX componentDefinition = null;
+					WkX componentDefinition = component;
 					if (!WXH.g(component.C())) {
 						 componentDefinition = schema.Q(component.C());
 					}
@@ -553,7 +553,7 @@ namespace dds240O {
 			   }
 			   element.Y(reference.m());
 			   element.P(reference.J());
-			   // A component without a ref has a null definition here.
+			   // A component without a ref is its own definition here.
 			   element.d(definition.x());
 			   element.v(definition.R());
 			   element.T(ToDataType(definition.U()));
