@@ -27,12 +27,12 @@ internal sealed class KeyFingerprintPacket:PacketBase
     }
   }
   /// <summary>
-  /// Passing true stores class 64 and false stores 128; no other class value comes out of this
-  /// setter.
+  /// Passing true stores class 192 (128 with the sensitive bit 64) and false stores 128; no other
+  /// class value comes out of this setter.
   /// </summary>
   public void SetPrivateKeyFlag(bool value)
   {
-    SetClassCode((value?64:128));
+    SetClassCode((value?192:128));
   }
   public int GetKeyAlgorithm()
   {
