@@ -55,6 +55,10 @@ namespace QueryEngine
 			bool flag = this.ContainsValue(value);
 			if (!flag)
 			{
+				if (this.valueType == 16 && !value.IsNull())
+				{
+					value = new ValueNode(this.comparerSource.GetFormatter(false).Format(value.GetValue()));
+				}
 				this.SetValue(value, ValueSet.Present);
 			}
 		}
