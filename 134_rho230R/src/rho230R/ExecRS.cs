@@ -554,6 +554,8 @@ namespace rho230R
     {
       if (this.hl(value))
         return;
+      if (this.valueType == 16 && !value.vC())
+        value = (typ) new tyK((object) this.context.vn(false).AF(value.vF()));
       this.Ek(value, tGM.Marker);
     }
 
