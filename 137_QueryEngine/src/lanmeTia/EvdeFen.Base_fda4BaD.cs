@@ -46,6 +46,10 @@ namespace lanmeTia
         {
             if (!cV(key))
             {
+                if (valueType == 16 && !key.aY())
+                {
+                    key = new MrY(context.rr(false).XW(key.aP()));
+                }
                 TF(key, marker);
             }
         }
