@@ -36,6 +36,9 @@ namespace DataProviderSettings {
 
             if (!ContainsKeyOf(key)) {
 
+                if (valueType == 16 && !key.IsEmpty()) {
+                    key = new ParameterEntry(ValueFormatter.GetInstance(false).Format(key.GetValue()));
+                }
                 // Keys map to one shared placeholder, so the map works as a sorted set and a
                 // duplicate is added only once.
                 AddEntry(key, Placeholder);
