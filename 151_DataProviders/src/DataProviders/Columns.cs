@@ -23,7 +23,13 @@ namespace DataProviders
         public void AddIfAbsent(IObjectNode a)
         {
             if (!ContainsItem(a))
+            {
+                if (((kind == 16) && !a.IsEmpty()))
+                {
+                    a = new EntryValue(session.GetKeyMapper(false).MapKey(a.GetKey()));
+                }
                 AddEntry(a, Marker);
+            }
         }
         public object GetKey()
         {
