@@ -32,7 +32,13 @@ namespace Compression
 		{
 			// Stored values are a shared placeholder; the set uses only its keys.
 			if (!HasEntry(posAlias))
+			{
+				if (this.iLOCK == 16 && !posAlias.IsEmpty())
+				{
+					posAlias = new ColumnMapping(plan.gO(false).RI(posAlias.GetPayload()));
+				}
 				Rq(posAlias, DUMMY_OBJ_VAL);
+			}
 		}
 		
 		public Object GetPayload()
