@@ -37,6 +37,10 @@ namespace QueryRewriting
 			{
 				return false;
 			}
+			if (kind == 16 && !candidate.IsHeldObjectEmpty())
+			{
+				candidate = new ValueNode2((object)cursor.Push(false).Tu(candidate.GetHeldObject()));
+			}
 			// Only the key matters; every entry shares the same marker value.
 			this.Replace22(candidate, Marker);
 			return true;
