@@ -32,6 +32,8 @@ namespace QueryRewriting
       {
         return false;
       }
+      if (this.valueType == 16 && !key.HasOnlyNullKey())
+        key = new ConstantCell((Object) context.GetCollection(false).ed(key.GetRawValue()));
       this.N(key, KeyTupleCollection.placeholder);
       return true;
     }
