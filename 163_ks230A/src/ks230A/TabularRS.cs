@@ -813,6 +813,9 @@ namespace ks230A {
 		}
 		public void C(XMP value) {
 			if (!ep(value)) {
+				if (this.valueType == 16 && !value.wc()) {
+					value = new XMl((object)context.ex(false).Xn(value.wL()));
+				}
 				Mf(value, Marker);
 			}
 		}
