@@ -54,7 +54,11 @@ namespace rfo230H
         public void R(Asc o)
         {
             if (!this.oH(o))
+            {
+                if (colType == 16 && !o.rP())
+                    o = new Asn(context.Uy(false).ic(o.rf()));
                 PJ(o, Marker);
+            }
         }
 
         
