@@ -239,9 +239,11 @@ namespace esp230y
 
 		public void uz()
 		{
-			// The caller must hold the monitor of socket, or PulseAll throws
-			// SynchronizationLockException.
-			Monitor.PulseAll(this.socket);
+			// PulseAll needs the monitor of socket, so it is taken here.
+			lock (this.socket)
+			{
+				Monitor.PulseAll(this.socket);
+			}
 		}
 
 		public void ul(string dataSource)
