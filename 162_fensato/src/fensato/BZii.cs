@@ -224,7 +224,9 @@ internal sealed class ECW : Of, EdA
     }
 
     public void xl() {
-        System.Threading.Monitor.PulseAll(socket);
+        lock (socket) {
+            System.Threading.Monitor.PulseAll(socket);
+        }
     }
 
     public void qq(String iface) {
@@ -495,7 +497,9 @@ internal sealed class ECO : ECV, EdA
         }
 
         public void xl() {
-            System.Threading.Monitor.PulseAll(this.socket);
+            lock (this.socket) {
+                System.Threading.Monitor.PulseAll(this.socket);
+            }
         }
 
         public void qq(String iface) {
