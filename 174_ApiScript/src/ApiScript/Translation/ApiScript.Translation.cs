@@ -230,7 +230,10 @@ namespace ApiScript.Translation
 		}
 		public void NotifyWaiters()
 		{
-			Monitor.PulseAll(transport);
+			lock (transport)
+			{
+				Monitor.PulseAll(transport);
+			}
 		}
 		public void SetServerHost(string host)
 		{
@@ -556,7 +559,10 @@ namespace ApiScript.Translation
 		}
 		public void NotifyWaiters()
 		{
-			Monitor.PulseAll(sshClient);
+			lock (sshClient)
+			{
+				Monitor.PulseAll(sshClient);
+			}
 		}
 		public void SetRemoteHost(string host)
 		{
