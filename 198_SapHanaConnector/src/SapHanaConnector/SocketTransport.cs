@@ -260,7 +260,10 @@ internal sealed class SocketTransport : SocketBase, ISocketTransport
 
 	public void NotifyAll()
 	{
-		Monitor.PulseAll(engine);
+		lock (engine)
+		{
+			Monitor.PulseAll(engine);
+		}
 	}
 
 	public void SetHost(string host)
