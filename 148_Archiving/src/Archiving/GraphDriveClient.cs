@@ -1522,6 +1522,7 @@ internal class GraphDriveClient : JsonXPathWriter, IClientForwarder, IBlobReques
 			SetDeltaToken(MatchesPath("/json/@odata.deltaLink") ? GetCurrentText() : "");
 			break;
 		case 1:
+		case 3:
 			SetResourceMarker(MatchesPath("/json/@odata.nextLink") ? GetCurrentText() : "");
 			break;
 		case 2:
