@@ -888,11 +888,11 @@ namespace QueryRewriting {
       ReadPendingItems();
       switch (mode) {
         case 0:
-          // Mode 3 stores no continuation link.
           this.SetNextLink(b("/json/@odata.nextLink") ? this.O() : "");
           SetRootPath(b("/json/@odata.deltaLink") ? this.O() : "");
           break;
         case 1:
+        case 3:
           SetParentId(b("/json/@odata.nextLink") ? this.O() : "");
           break;
         case 2:
