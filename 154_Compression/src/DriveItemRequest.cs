@@ -1326,7 +1326,7 @@ namespace Compression
 			}
 			ParseItemList();
 			// Stores the next page link for each type (delta also stores the final delta link).
-			// Shared listings keep none of this, so each call fetches the first page again.
+			// Shared listings use the same link as children.
 			switch (listType)
 			{
 				case 0:
@@ -1336,6 +1336,7 @@ namespace Compression
 						break;
 					}
 				case 1:
+				case 3:
 					{
 						SetItemId(base.P("/json/@odata.nextLink") ? T() : "");
 						break;
