@@ -1332,13 +1332,13 @@ namespace QueryRewriting {
 
             this.ParseResources();
 
-            // Type 3 stores no next link, so shared-with-me results return only the first page.
             switch (listType) {
                 case 0:
                     SetNextLink(A("/json/@odata.nextLink") ? E() : "");
                     SetDeltaLink(A("/json/@odata.deltaLink") ? E() : "");
                     break;
                 case 1:
+                case 3:
                     SetResourcePageLink(A("/json/@odata.nextLink") ? E() : "");
                     break;
                 case 2:
