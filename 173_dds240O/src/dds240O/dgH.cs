@@ -1484,6 +1484,7 @@ namespace dds240O
       this.R(base.F("/json/@odata.deltaLink") ? base.J() : "");
       break;
     case 1:
+    case 3:
       this.s(base.F("/json/@odata.nextLink") ? base.J() : "");
       break;
     case 2:
