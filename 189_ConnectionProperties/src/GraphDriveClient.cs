@@ -989,7 +989,7 @@ namespace ConnectionProperties
 			ReadItems();
 			// Page links are stored per list type. Type 0 keeps both nextLink and deltaLink; only
 			// one of them can stay set because each setter clears the other. Type 3 (shared items)
-			// does not store a nextLink here.
+			// shares the type 1 link.
 			switch (listType)
 			{
 				case 0:
@@ -997,6 +997,7 @@ namespace ConnectionProperties
 					SetDeltaLink(base.HasName("/json/@odata.deltaLink") ? base.GetText() : "");
 					break;
 				case 1:
+				case 3:
 					SetParentFolderId(base.HasName("/json/@odata.nextLink") ? base.GetText() : "");
 					break;
 				case 2:
