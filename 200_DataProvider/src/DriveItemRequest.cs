@@ -432,7 +432,7 @@ internal class DriveItemRequest : JsonElementWriter, IRecordLog, IBoxApiSession,
     // Delta paging stores both links. The setters keep at most one of them non-empty.
     case 0:SetNextLink((base.SetLocalFile("/json/@odata.nextLink")?GetText():""));SetDeltaLink((base.SetLocalFile("/json/@odata.deltaLink")?GetText():""));
         break;
-    case 1:SetFolderLink((base.SetLocalFile("/json/@odata.nextLink")?GetText():""));break;
+    case 1:case 3:SetFolderLink((base.SetLocalFile("/json/@odata.nextLink")?GetText():""));break;
     case 2:SetSearchLink((base.SetLocalFile("/json/@odata.nextLink")?GetText():""));break;
          }lastListMode=aa;
     }
