@@ -1354,6 +1354,7 @@ namespace QueryRewriting
             targetId.V(keyId);
             if (targetId.S() == 0 || targetId.yR("*"))
             {
+                targetId.c();
                 currentKey.WriteKeyInfo(targetId);
 
                 message.V("Use key id \"");
