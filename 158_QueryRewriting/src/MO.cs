@@ -573,8 +573,8 @@ namespace QueryRewriting {
     }
 
     public void ThrowIfFailed() {
-      string text = GetMessage();
-      string detail = StringUtil.uu(text) ? this.fallbackMessage : text;
+      string text = GetMessage() ?? "";
+      string detail = (StringUtil.uu(text) ? this.fallbackMessage : text) ?? "";
 
       string host = FormatHostPort(this.url);
       int code = MapStatusCode(statusCode, 0);
@@ -600,7 +600,7 @@ namespace QueryRewriting {
           throw CreateError(code, detail);
         }
 
-        if (detail.StartsWith("Connection failed: Connection reset by peer")) {
+        if (text.StartsWith("Connection failed: Connection reset by peer")) {
           throw CreateError(code, detail);
         }
 
@@ -608,7 +608,7 @@ namespace QueryRewriting {
           throw CreateError(code, detail);
         }
 
-        if (detail.StartsWith("Connection Closed") || detail.StartsWith("Connection closed")) {
+        if (text.StartsWith("Connection Closed") || text.StartsWith("Connection closed")) {
           throw CreateError(code, detail);
         }
 
