@@ -69,10 +69,10 @@ namespace DataProvider
         /// <exclude />
         public static void ValidateConnection(System.Exception error, string message, string url, int statusCode, string statusText, bool checkConnection, string[] fatalMessages)
         {
-            string resolved = ResolveMessage(error, message, statusText, statusCode);
+            string resolved = ResolveMessage(error, message, statusText, statusCode) ?? "";
             // Empty resolved text falls back to the status text, so the message still says
             // something when the error gave no text.
-            string text = resolved != null && !StringUtil.vO(resolved) ? resolved : statusText;
+            string text = (resolved != null && !StringUtil.vO(resolved) ? resolved : statusText) ?? "";
             string hostAndPort = GetHostAndPort(url);
             if (!StringUtil.vO(hostAndPort))
             {
@@ -86,8 +86,7 @@ namespace DataProvider
 
             if (checkConnection)
             {
-                // These checks read resolved, which is null when both error and message are null,
-                // so they are only reached with some message text.
+                // These checks read resolved, which is empty when both error and message are null.
                 if (resolved.Contains("Action impossible while not connected."))
                 {
                     throw new ParseErrorDetails(statusCode.ToString(), text);
@@ -103,7 +102,7 @@ namespace DataProvider
                     throw new ParseErrorDetails(statusCode.ToString(), text);
                 }
 
-                if (resolved.Contains("Connection failed: An existing connection was forcibly closed") || text.StartsWith("Connection failed: Connection reset by peer"))
+                if (resolved.Contains("Connection failed: An existing connection was forcibly closed") || resolved.StartsWith("Connection failed: Connection reset by peer"))
                 {
                     throw new ParseErrorDetails(statusCode.ToString(), text);
                 }
@@ -113,7 +112,7 @@ namespace DataProvider
                     throw new ParseErrorDetails(statusCode.ToString(), text);
                 }
 
-                if (text.StartsWith("Connection Closed") || text.StartsWith("Connection closed"))
+                if (resolved.StartsWith("Connection Closed") || resolved.StartsWith("Connection closed"))
                 {
                     throw new ParseErrorDetails(statusCode.ToString(), text);
                 }
