@@ -245,8 +245,8 @@ namespace QueryRewriting
         /// </summary>
         public void ThrowMappedError()
         {
-            string resolved = this.ResolveMessage();
-            string text = !StringUtil2.CZ(resolved) ? resolved : this.fallbackMessage;
+            string resolved = this.ResolveMessage() ?? "";
+            string text = (!StringUtil2.CZ(resolved) ? resolved : this.fallbackMessage) ?? "";
             string hostPort = HttpErrorBuilder.FormatHostPort(this.url);
             int code = HttpErrorBuilder.MapStatusCode(this.statusCode, 0);
             // The host and port are put in front only when they are known and not already in the
@@ -273,7 +273,7 @@ namespace QueryRewriting
                     throw this.CreateError(262145, text);
                 }
 
-                if (resolved.Contains("Connection failed: An existing connection was forcibly closed") || text.StartsWith("Connection failed: Connection reset by peer"))
+                if (resolved.Contains("Connection failed: An existing connection was forcibly closed") || resolved.StartsWith("Connection failed: Connection reset by peer"))
                 {
                     throw this.CreateError(code, text);
                 }
@@ -283,7 +283,7 @@ namespace QueryRewriting
                     throw this.CreateError(code, text);
                 }
 
-                if (text.StartsWith("Connection Closed") || text.StartsWith("Connection closed"))
+                if (resolved.StartsWith("Connection Closed") || resolved.StartsWith("Connection closed"))
                 {
                     throw this.CreateError(code, text);
                 }
