@@ -1254,6 +1254,7 @@ namespace QueryRewriting
 
 			if (target.q() == 0 || target.z("*"))
 			{
+				target.v();
 				currentKey.E(target);
 				message.k("Use key id \"");
 				message.B(target.L());
