@@ -211,6 +211,8 @@ namespace QueryRewriting
 							this.r = this.D.ECH();
 						}
 						commandBytes = StringHelper2.iU(this.GetCommand());
+						this.d = null;
+						base.SetClosed(false);
 						base.i(commandBytes, 0, commandBytes.Length);
 						base.ktb = 2;
 						break;
