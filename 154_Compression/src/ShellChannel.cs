@@ -171,6 +171,7 @@ namespace Compression {
 									this.ChannelId = Session.NextUniqueId();
 								}
 								commandBytes = ArrayUtilities.StringToBytes(base.GetCommand());
+								SetActive(false);
 								WriteData(commandBytes, 0, commandBytes.Length);
 								base.State = 2;
 								break;
