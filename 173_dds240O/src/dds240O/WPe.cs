@@ -171,6 +171,8 @@ namespace dds240O
                                 p = kab.pDz();
                             }
                             byte[] commandBytes = IWz.Ji(F());
+                            ((Wyz)this).U = null;
+                            a(false);
                             v(commandBytes, 0, commandBytes.Length);
                             ((Wyz)this).a = 2;
                             break;
