@@ -282,6 +282,8 @@ namespace rxo220u
 									base.V = this.J.ssQ();
 								}
 								Byte [] command = AMf.TI(base.q());
+								base.j = null;
+								base.G(false);
 								this.x(command, 0, command.Length);
 								((AVB) this).q = 2;
 							}
