@@ -305,6 +305,8 @@ namespace Ado.Email
                                 this.jwv = this.l.kGa();
                             }
                             c = ByteArrayUtil.hq(this.GetCommand());
+                            this.f = null;
+                            this.SetOpened(false);
                             this.w(c, 0, c.Length);
                             this.kbm = 2;
                             break;
