@@ -299,6 +299,8 @@ namespace NetSuiteConnector
 
 						c = EdiText.ee(base.GetCommand());
 
+						SetFinished(false);
+
 						f(c, 0, c.Length);
 
 						X = 2;
