@@ -187,6 +187,8 @@ namespace ConnectionProperties {
                             LastMessage = this.Session.NextIdentifier();
                         }
                         byte[] commandBytes = StringUtil.ToBytes(GetMaxPacketSize());
+                        LastException = null;
+                        SetEof(false);
                         this.WriteSegment(commandBytes, 0, commandBytes.Length);
                         ExitStatus = 2;
                         break;
