@@ -188,6 +188,8 @@ namespace DataProvider {
 
               // Send the command
               byte[] aa = StringHelper.rZ(this.GetErrorCount());
+              this.lastError = null;
+              this.SetClosed(false);
               this.SendRange(aa,0,aa.Length);
               this.errorCount = 2;
 
