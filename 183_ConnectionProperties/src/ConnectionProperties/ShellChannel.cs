@@ -220,6 +220,8 @@ namespace ConnectionProperties
 							}
 							// send command
 							Command = StringUtil.nx(GetCommand());
+							lch = null;
+							base.SetFinished(false);
 							a(Command, 0, Command.Length);
 							G = 2;
 							break;
