@@ -186,6 +186,8 @@ namespace QueryRewriting
                                 UserName = kyv.Vgl();
                             }
                             commandBytes = StringHelper.qL(base.GetFlushThreshold());
+                            LastError = default;
+                            SetStarted(false);
                             SendData(commandBytes, 0, commandBytes.Length);
                             ExitStatus = 2;
                             break;
