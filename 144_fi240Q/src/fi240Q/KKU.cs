@@ -257,6 +257,8 @@ namespace fi240Q
                         }
 
                         commandBytes = KWe.FG(base.h());
+                        kcb = null;
+                        I(false);
                         B(commandBytes, 0, commandBytes.Length);
                         base.K = 2;
                         break;
