@@ -180,8 +180,8 @@ namespace rno150J {
         }
         else
         {
-            flag = ( text.StartsWith( "\"" ) && text.EndsWith( "\"" )) ||
-                ( text.StartsWith( "'" ) && text.EndsWith( "'" ));
+            flag = text.Length >= 2 && (( text.StartsWith( "\"" ) && text.EndsWith( "\"" )) ||
+                ( text.StartsWith( "'" ) && text.EndsWith( "'" )));
             if ( flag )
             {
                 text = XFY.E( text, 1, text.Length - 1 );
