@@ -343,16 +343,21 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// The path is restored only on success. On failure the writer may stay at the path it
-		/// tried. With skipNull, a JSON null counts as not found.
+		/// The path is restored whenever the lookup matched, also when a JSON null is skipped. When
+		/// the path does not match, the writer may stay at the path it tried. With skipNull, a JSON
+		/// null counts as not found.
 		/// </summary>
 		internal bool TryReadValue(string path, bool skipNull, TextBuffer target)
 		{
 			string currentPath = ContentWriter.o();
 			bool found;
-			bool ok = SetLocalFile(path) && (!skipNull || !IsNull());
-			if (!ok)
+			if (!SetLocalFile(path))
 			{
+				found = false;
+			}
+			else if (skipNull && IsNull())
+			{
+				ContentWriter.H(currentPath);
 				found = false;
 			}
 			else
