@@ -316,13 +316,18 @@ namespace ConnectionProperties
 
 		internal bool TryReadValue(string path, bool skipNull, TextBuilder target)
 		{
-			// On success the reader goes back to the saved path, so lookups do not move the
-			// caller's position; on failure it is not restored.
+			// After a match the reader goes back to the saved path, so lookups do not move the
+			// caller's position; when the path does not match it is not restored.
 			string savedPath = reader.t();
 			// With skipNull set, a value whose text is "null" counts as absent and leaves target
 			// unchanged.
-			if (HasName(path) && (!skipNull || !IsNull()))
+			if (HasName(path))
 			{
+				if (skipNull && IsNull())
+				{
+					reader.C(savedPath);
+					return false;
+				}
 				target.B(reader.y());
 				reader.C(savedPath);
 				return true;
