@@ -1151,7 +1151,10 @@ namespace QueryRewriting
                 {
                     info.U.i = 1;
                     Asn1Validator publicEncoder = new Asn1Validator();
-                    publicEncoder.l(key.Q, 129);
+                    // The implicit BIT STRING content starts with the unused-bits byte.
+                    byte[] publicBits = new byte[key.Q.Length + 1];
+                    Array.Copy(key.Q, 0, publicBits, 1, key.Q.Length);
+                    publicEncoder.l(publicBits, 129);
                     info.t = publicEncoder.qO();
                 }
             }
