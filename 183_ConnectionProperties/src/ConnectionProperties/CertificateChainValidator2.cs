@@ -1422,7 +1422,10 @@ namespace ConnectionProperties
 					// key under tag 129.
 					p.B.o = 1;
 					Asn1Stream r = new Asn1Stream();
-					r.y(o.EncodedPublicKey, 129);
+					// The implicit BIT STRING content starts with the unused-bits byte.
+					byte[] publicBits = new byte[o.EncodedPublicKey.Length + 1];
+					Array.Copy(o.EncodedPublicKey, 0, publicBits, 1, o.EncodedPublicKey.Length);
+					r.y(publicBits, 129);
 					p.idm = r.ce();
 				}
 			}
