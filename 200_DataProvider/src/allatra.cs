@@ -1249,7 +1249,10 @@ namespace DataProvider {
 
         int type = ((ByteConstants)this).d("File", q()) == 0 ? 0 : 1;
         path.C(directory);
-        path.Np('/');
+        if (!path.Nl("/"))
+        {
+          path.Np('/');
+        }
         j("/EnumerationResults/Entries", n, "/Name");
         path.q(base.U());
 
@@ -1479,6 +1482,10 @@ namespace DataProvider {
       for(int n = 0; n < queryParameters.Count; ++n)
       {
         QueryParameter parameter = (QueryParameter)queryParameters[n];
+        if(ContainsHeader(ExtraHeaders, parameter.s()))
+        {
+          continue;
+        }
         AddExtraHeader(parameter.s(), parameter.j());
       }
 
