@@ -633,7 +633,9 @@ namespace QueryRewriting {
         // An entry named "File" gets type 0. Any other entry gets type 1, which means directory.
         entryType = ((b("File", K()) == 0) ? 0 : 1);
         fullPath.U(directoryPath);
-        fullPath.S('/');
+        if (!fullPath.rK("/")) {
+          fullPath.S('/');
+        }
         L("/EnumerationResults/Entries", index, "/Name");
         fullPath.L(base.m());
         FileEntry entry = new FileEntry();
@@ -812,6 +814,9 @@ namespace QueryRewriting {
       result.w();
       for (int index = 0; index < callParams.Count; index++) {
         HttpHeader param = (HttpHeader) callParams[index];
+        if (re(base.G, param.L())) {
+          continue;
+        }
         ri(param.L(), param.m());
       }
       int queryStart = result.rU('?');
