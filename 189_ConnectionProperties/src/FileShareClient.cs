@@ -744,7 +744,10 @@ namespace ConnectionProperties
                 // 1.
                 int type = ((EmptyBytes)this).y("File", base.G()) == 0 ? 0 : 1;
                 path.B(directory);
-                path.w('/');
+                if (!path.GC("/"))
+                {
+                    path.w('/');
+                }
                 V("/EnumerationResults/Entries", i, "/Name");
                 path.G(base.j());
                 QueryState entry = new QueryState();
@@ -937,6 +940,10 @@ namespace ConnectionProperties
             for (int i = 0; i < parameters.Count; i++)
             {
                 QueryParameter parameter = (QueryParameter)parameters[i];
+                if (Db(O, parameter.t()))
+                {
+                    continue;
+                }
                 DG(parameter.t(), parameter.F());
             }
             int queryStart = requestUrl.GM('?');
