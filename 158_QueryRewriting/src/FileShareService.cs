@@ -1777,6 +1777,9 @@ namespace QueryRewriting {
 
       for (int i = 0; i < queryParams.Count; i++) {
         QueryParameter param = (QueryParameter)queryParams[i];
+        if (hh(ekw, param.u())) {
+          continue;
+        }
         z(param.u(), param.A());
       }
 
