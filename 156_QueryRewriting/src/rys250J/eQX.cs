@@ -2155,6 +2155,11 @@ namespace rys250J
 			{
 				rys250J.eeo param = (rys250J.eeo)queryParams[index];
 
+				if (this.ec(base.n, param.d()))
+				{
+					continue;
+				}
+
 				eu(param.d(), param.k());
 			}
 
