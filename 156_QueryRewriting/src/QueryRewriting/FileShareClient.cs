@@ -1526,6 +1526,9 @@ namespace QueryRewriting {
 			output.E();
 			for (int i = 0; i < queryParams.Count; i++) {
 				NameValuePair param = (NameValuePair)queryParams[i];
+				if (ContainsHeader(ExtraHeaders, param.D())) {
+					continue;
+				}
 				AddExtraHeader(param.D(), param.I());
 			}
 
