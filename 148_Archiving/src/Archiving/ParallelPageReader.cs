@@ -452,7 +452,13 @@ namespace Archiving
                 ParallelPageReader.PageSlot slot = this.slots[index % this.slots.Length];
                 // Takes a semaphore permit before waiting on the slot, which limits in-flight
                 // calls to threadCount.
-                this.slotSemaphore.WaitOne();
+                while (!this.slotSemaphore.WaitOne(200))
+                {
+                    if (this.stopped)
+                    {
+                        return;
+                    }
+                }
                 while (slot.state == 1)
                 {
                     lock (slot)
