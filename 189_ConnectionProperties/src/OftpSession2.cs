@@ -1413,7 +1413,7 @@ namespace ConnectionProperties
         input.ZL();
         FileLocator result = new FileLocator(currentPath);
         CollectionUtil.p(currentPath, Path.Combine(result.t(), fileName + ".processed"));
-        this.encodedFileName = result.y();
+        this.encodedFileName = new FileLocator(Path.Combine(result.t(), fileName + ".processed")).y();
         input = null;
       }
       return input;
@@ -1720,7 +1720,7 @@ namespace ConnectionProperties
     private void ProcessAuthChallenge()
     {
       int length = PacketBuffer.CombineBytes(this.packetData[1], this.packetData[2]);
-      byte[] challenge = StringUtil.V(this.packetData, 3, 7 + length);
+      byte[] challenge = StringUtil.V(this.packetData, 3, length);
       SmimeProcessor2 smime = new SmimeProcessor2(new SmimeLogAdapter(this), new object());
       try
       {
