@@ -881,7 +881,7 @@ namespace QueryRewriting
 			TextBuilder2 secret = new TextBuilder2();
 			WritePassphrase(secret);
 			GetSecretKeyData().ApplyCertifications(GetSecretKeyData(), secret.b(), expiration);
-			if (!HasPublicKeyData())
+			if (HasPublicKeyData())
 			{
 				GetPublicKeyData().ApplyCertifications(GetSecretKeyData(), secret.b(), expiration);
 			}
