@@ -666,8 +666,8 @@ namespace QueryRewriting {
             if (revoker == null || !revoker.HasSecretKey()) {
                 throw new PgpException(508, "No secret key.");
             }
-            // The revoker must either own keyId or be listed as a designated revoker of this key.
-            if (!revoker.HasSubkey(keyId)) {
+            // Unless keyId is in both the revoker and this key, the revoker must be a designated revoker.
+            if (!revoker.HasSubkey(keyId) || !HasSubkey(keyId)) {
                 TextBuilder2 revokerId = new TextBuilder2();
                 revoker.WriteKeyId(revokerId);
                 if (!HasRevoker(revokerId.GetString())) {
