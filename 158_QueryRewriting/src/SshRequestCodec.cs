@@ -31,9 +31,9 @@ namespace QueryRewriting
             DictionaryHelper.i(fieldFormats, "env:variablevalue", "%s,s");
             DictionaryHelper.i(fieldFormats, "exec:command", "%s");
             DictionaryHelper.i(fieldFormats, "exit-status:status", "%i");
-            DictionaryHelper.i(fieldFormats, "exit-signal:signalName", "%s");
-            DictionaryHelper.i(fieldFormats, "exit-signal:coreDumped", "%s,f");
-            DictionaryHelper.i(fieldFormats, "exit-signal:errorMessage", "%s,f,s");
+            DictionaryHelper.i(fieldFormats, "exit-signal:signalname", "%s");
+            DictionaryHelper.i(fieldFormats, "exit-signal:coredumped", "%s,f");
+            DictionaryHelper.i(fieldFormats, "exit-signal:errormessage", "%s,f,s");
             DictionaryHelper.i(fieldFormats, "exit-signal:language", "%s,f,s,s");
             DictionaryHelper.i(fieldFormats, "subsystem:subsystem", "%s");
             DictionaryHelper.i(fieldFormats, "xon-xoff:clientcando", "%f");
