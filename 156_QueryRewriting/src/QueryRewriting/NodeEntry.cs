@@ -107,7 +107,7 @@ namespace QueryRewriting {
         new NodeEntry.Combinator[] { KeepIfLess.Instance16,KeepIfNotGreater.Instance14,KeepIfEqual.Instance,KeepIfNotLess.Instance12,KeepIfGreater.Instance6,KeepNone.Instance19,KeepFirst.Instance21,KeepBoth.Instance },
         new NodeEntry.Combinator[] { KeepBothIfLess.Instance8,MergeOnEqual.Instance26,KeepIfNotLessReversed.Instance25,KeepMaximum.Instance2,KeepMinimumTieSecond.Instance13,KeepNone.Instance19,KeepFirst.Instance21,KeepBoth.Instance },
         new NodeEntry.Combinator[] { KeepBothIfLessBranch.Instance10,KeepBothIfGreaterReversed.Instance29,KeepIfGreaterReversed.Instance7,KeepMinimumTieSecondReversed.Instance23,KeepMaximumCopy.Instance4,KeepNone.Instance19,KeepFirst.Instance21,KeepBoth.Instance },
-        new NodeEntry.Combinator[] { KeepNoneCopy.Instance20,KeepNoneCopy.Instance20,KeepNoneCopy.Instance20,KeepNoneCopy.Instance20,KeepNoneCopy.Instance20,KeepNone.Instance19,KeepNoneCopy.Instance20,KeepBoth.Instance },
+        new NodeEntry.Combinator[] { KeepNoneCopy.Instance20,KeepNoneCopy.Instance20,KeepNoneCopy.Instance20,KeepNoneCopy.Instance20,KeepNoneCopy.Instance20,KeepFirst.Instance21,KeepNoneCopy.Instance20,KeepBoth.Instance },
         new NodeEntry.Combinator[] { KeepSecond.Instance24,KeepSecond.Instance24,KeepSecond.Instance24,KeepSecond.Instance24,KeepSecond.Instance24,KeepNone.Instance19,KeepSecond.Instance24,KeepBoth.Instance },
         new NodeEntry.Combinator[] { KeepBoth.Instance,KeepBoth.Instance,KeepBoth.Instance,KeepBoth.Instance,KeepBoth.Instance,KeepBoth.Instance,KeepBoth.Instance,KeepBoth.Instance }
       };
