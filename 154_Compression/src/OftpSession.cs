@@ -1302,7 +1302,7 @@ namespace Compression
                 source.ZA();
                 FileHelper result = new FileHelper(currentTemp);
                 EdiHashLookup.h(currentTemp, Path.Combine(result.i(), fileName + ".processed"));
-                processedFilePath = result.Vc();
+                processedFilePath = new FileHelper(Path.Combine(result.i(), fileName + ".processed")).Vc();
                 source = null;
             }
             else
@@ -1594,7 +1594,7 @@ namespace Compression
         private void ProcessAuthenticationChallenge()
         {
             int length = PacketWriter.m(packet[5], packet[6]);
-            byte[] challenge = ArrayUtilities.Q(packet, 7, 7 + length);
+            byte[] challenge = ArrayUtilities.Q(packet, 7, length);
             HeaderReader decryptor = new HeaderReader(new CmsCallback(this), new object());
             try
             {
