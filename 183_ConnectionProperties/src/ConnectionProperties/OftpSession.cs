@@ -1523,7 +1523,7 @@ namespace ConnectionProperties
                 bh.Close();
                 FilePath jgrObj = new FilePath(az);
                 SystemUtil.MovePath(az, System.IO.Path.Combine(jgrObj.K(), ao + ".processed"));
-                lastProcessedFile = jgrObj.GK();
+                lastProcessedFile = new FilePath(System.IO.Path.Combine(jgrObj.K(), ao + ".processed")).GK();
                 bh = null;
             }
             else
@@ -1862,7 +1862,7 @@ namespace ConnectionProperties
         private void HandleAuthenticationChallenge()
         {
             int bk = PacketBuffer.CombineBytes(lastCommand[5], lastCommand[6]);
-            byte[] bl = StringUtil.w(lastCommand, 7, 7 + bk);
+            byte[] bl = StringUtil.w(lastCommand, 7, bk);
             CertificateSigner bm = new CertificateSigner(new SmimeLogAdapter(this), new object());
             try
             {
