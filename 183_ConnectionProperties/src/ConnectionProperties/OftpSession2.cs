@@ -1191,7 +1191,7 @@ namespace ConnectionProperties {
             ah.Close();
             FilePath bj = new FilePath( az );
             SystemUtil.MovePath( az, System.IO.Path.Combine( bj.K(), ao + ".processed" ) );
-            encodedFileName = bj.GK();
+            encodedFileName = new FilePath( System.IO.Path.Combine( bj.K(), ao + ".processed" ) ).GK();
             ah = null;
           }
           else
@@ -1436,7 +1436,7 @@ namespace ConnectionProperties {
 
         private void HandleAuthChallenge() {
           int ah = PacketBuffer.CombineBytes( packet[1], packet[2] );
-          byte[] ao = StringUtil.w( packet, 3, 7 + ah );
+          byte[] ao = StringUtil.w( packet, 3, ah );
           CertificateSigner aq = new CertificateSigner( new SmimeLogAdapter( this ), new object() );
           string az;
           try {
