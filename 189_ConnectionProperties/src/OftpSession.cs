@@ -1348,7 +1348,7 @@ namespace ConnectionProperties
                 input.ZL();
                 file = new FileLocator(currentPath);
                 CollectionUtil.p(currentPath, System.IO.Path.Combine(file.t(), fileName + ".processed"));
-                encodedFileName = file.y();
+                encodedFileName = new FileLocator(System.IO.Path.Combine(file.t(), fileName + ".processed")).y();
                 input = null;
             }
             else
@@ -1647,7 +1647,7 @@ namespace ConnectionProperties
         private void AnswerAuthChallenge()
         {
             int byteLength = PacketBuffer.CombineBytes(packet[5],packet[6]);
-            byte[] encrypted = StringUtil.V(packet, 7, 7 + byteLength);
+            byte[] encrypted = StringUtil.V(packet, 7, byteLength);
             
             var decryptor = new SmimeProcessor2(new SmimeLogAdapter(this), new object());
             try
