@@ -1605,7 +1605,7 @@ namespace DataProvider {
 					Path.Combine(
 						file.x(), fileName + ".processed"));
 
-				encodedFilePath = file.rP();
+				encodedFilePath = new FileHandle(Path.Combine(file.x(), fileName + ".processed")).rP();
 
 				input =
 					null;
@@ -2103,7 +2103,7 @@ namespace DataProvider {
 			int length = PacketBuffer2.MakeWord( packet[5], packet[6] );
 
 			byte[] data =
-				StringHelper.yV( packet, 7, (7 + length) );
+				StringHelper.yV( packet, 7, length );
 
 			SmimeProcessor2 decryptor = new SmimeProcessor2(new SmimeLogForwarder(this), new object());
 
