@@ -1078,7 +1078,7 @@ namespace DataProvider {
 				value.CloseStream();
 				FileHandle file = new FileHandle(text2);
 				SystemUtils.MoveEntry(text2, Path.Combine(file.x(), ext + ".processed"));
-				this.encodedFileName = file.rP();
+				this.encodedFileName = new FileHandle(Path.Combine(file.x(), ext + ".processed")).rP();
 				value = null;
 			} else {
 				this.processedFilePath = text2;
@@ -1330,7 +1330,7 @@ namespace DataProvider {
 
 		private void ProcessAuthenticationChallenge() {
 			int num = PacketBuffer2.MakeWord(this.receivedPacket[1], this.receivedPacket[2]);
-			byte[] data = StringHelper.yV(this.receivedPacket, 3, 7 + num);
+			byte[] data = StringHelper.yV(this.receivedPacket, 3, num);
 			SmimeProcessor2 smime = new SmimeProcessor2(new SmimeLogForwarder(this), new object());
 			try {
 				smime.SetInputBytes(data);
