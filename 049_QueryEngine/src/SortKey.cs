@@ -131,8 +131,9 @@ namespace QueryEngine
 
 		public override bool Equals(object other)
 		{
-			// Equality rests on hash codes alone, so two keys whose hashes collide count as equal.
-			bool equal = this == other || (other != null && GetHashCode() == other.GetHashCode());
+			// Equal when both keys are constant or both are not, and the key order finds no difference.
+			SortKey key = other as SortKey;
+			bool equal = this == other || (key != null && HasNoData() == key.HasNoData() && CompareTo(key) == 0);
 			return equal;
 		}
 
