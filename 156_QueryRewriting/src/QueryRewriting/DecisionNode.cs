@@ -121,11 +121,12 @@ namespace QueryRewriting {
       return result;
     }
     /// <summary>
-    /// Equality is by hash only, so two root nodes always compare equal, and other different nodes
-    /// are equal if their hashes collide.
+    /// Equal when both nodes are roots or both are not, and the strict comparison finds no
+    /// difference; a null or other object is never equal.
     /// </summary>
     public override bool Equals(object other) {
-      bool result=((this)==other||GetHashCode()==other.GetHashCode());
+      DecisionNode node=other as DecisionNode;
+      bool result=((this)==other||(node!=null&&IsLeaf()==node.IsLeaf()&&CompareStrict(node)==0));
       return result;
     }
     /// <summary>
