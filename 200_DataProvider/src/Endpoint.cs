@@ -114,7 +114,7 @@ namespace DataProvider {
 
         /// <summary>
         /// The hash is built from the lower-cased owner alias followed by the name. All literal
-        /// endpoints share -1, so they count as equal under Equals.
+        /// endpoints share -1.
         /// </summary>
         public override int GetHashCode() {
             if (hashCode == -1 && !IsSolid()) {
@@ -124,14 +124,15 @@ namespace DataProvider {
         }
 
         /// <summary>
-        /// Equality rests only on hash codes, so two different endpoints whose hashes collide are
-        /// treated as equal.
+        /// Equal when both endpoints are literals or both are not, and the comparer finds no
+        /// difference; a null or other object is never equal.
         /// </summary>
         public override bool Equals(object obj) {
-            if (this == obj || GetHashCode() == obj.GetHashCode()) {
+            if (this == obj) {
                 return true;
             }
-            return false;
+            Endpoint other = obj as Endpoint;
+            return other != null && IsSolid() == other.IsSolid() && CompareEndpoints(other) == 0;
         }
     }
 }
