@@ -40,9 +40,9 @@ namespace DataProvider {
 
         /// <summary>
         /// Indexed as [this kind][other kind] using GetKindIndex, so the row and column order must
-        /// match that switch. Row 5 is IsNull, and it drops the pair against any comparison. Row 6
-        /// is IsNotNull, and it yields the other fragment. Row and column 7 are unknown kinds, and
-        /// both fragments are always kept.
+        /// match that switch. Row 5 is IsNull, and it drops the pair against any comparison; two
+        /// IsNull fragments keep one. Row 6 is IsNotNull, and it yields the other fragment. Row and
+        /// column 7 are unknown kinds, and both fragments are always kept.
         /// </summary>
         private static Combiner[][] combiners = new Combiner[8][]
         {
@@ -108,7 +108,7 @@ namespace DataProvider {
                 DropAllDerived.Shared14,
                 DropAllDerived.Shared14,
                 DropAllDerived.Shared14,
-                DropAll.Shared2,
+                KeepFirst.Shared9,
                 DropAllDerived.Shared14,
                 KeepBoth.Shared
             },
