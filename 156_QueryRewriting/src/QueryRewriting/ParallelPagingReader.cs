@@ -390,7 +390,10 @@ namespace QueryRewriting {
                 // never refilled while all permits are still held by unread pages.
                 int index = System.Threading.Interlocked.Increment(ref this.writeIndex) % this.slots.Length;
                 ParallelPagingReader.PageSlot threadEntry = this.slots[index];
-                this.slotSemaphore.WaitOne();
+                while (!this.slotSemaphore.WaitOne(200)) {
+                    if (this.stopping)
+                        return;
+                }
 
                 // wait until the slot's previous page is no longer being fetched
                 while (threadEntry.state == 1) {
