@@ -483,7 +483,11 @@ namespace QueryRewriting {
 				ParallelPageReader.PageSlot slot = this.slots[next % this.slots.Length];
 				// A permit is taken before waiting for the slot to free, so at most parallelism
 				// requests run at once.
-				slotLimit.WaitOne();
+				while(!slotLimit.WaitOne(200)) {
+					if(closing) {
+						return;
+					}
+				}
 				while(slot.state == 1) {
 					lock(slot) {
 						MonitorUtil.Wait(slot, 20);
