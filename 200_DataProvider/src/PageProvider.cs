@@ -372,7 +372,11 @@ namespace DataProvider {
                 lock (workers) {
                     var index = Interlocked.Increment(ref dispatchIndex);
                     var worker = workers[index % workers.Length];
-                    workerSlots.WaitOne();
+                    while (!workerSlots.WaitOne(200)) {
+                        if (closing) {
+                            return;
+                        }
+                    }
                     while (worker.state == 1) {
                         lock (worker) {
                             ThreadHelper.U(worker, 20);
