@@ -401,7 +401,11 @@ namespace ConnectionProperties {
 
 					// Blocks while every slot is in use; ReadPage releases one permit per page
 					// read.
-					semaphore.WaitOne();
+					while (!semaphore.WaitOne(200)) {
+						if (requestToStop) {
+							return;
+						}
+					}
 
 					// Wait until the slot is free
 					while (t.State == 1) {
