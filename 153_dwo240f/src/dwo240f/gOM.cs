@@ -522,7 +522,13 @@ namespace dwo240f
 					gOM.PageBuffer buffer = this.buffers[index % this.buffers.Length];
 					// The slot is taken before waiting on the buffer, which bounds concurrent
 					// queries to bpz.
-					this.slots.WaitOne();
+					while (!this.slots.WaitOne(200))
+					{
+						if (this.closed)
+						{
+							return;
+						}
+					}
 					object syncRoot = buffer;
 					// Waits until the reader has consumed the previous page held in this slot.
 					while (buffer.State == 1)
