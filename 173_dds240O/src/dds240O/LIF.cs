@@ -366,7 +366,11 @@ namespace dds240O {
                 lock (pages) {
                     int next = Interlocked.Increment(ref this.fetchIndex);
                     dQ page = pages[next % pages.Length];
-                    fetchSlots.WaitOne();
+                    while (!fetchSlots.WaitOne(200)) {
+                        if (this.stopped) {
+                            return;
+                        }
+                    }
                     // Waits for the reader to consume the previous page in this slot before
                     // overwriting it.
                     while (page.G == 1) {
