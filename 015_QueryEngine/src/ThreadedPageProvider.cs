@@ -425,7 +425,10 @@ namespace QueryEngine {
                     lock (this.workers) {
                         c = Interlocked.Increment(ref this.dispatchIndex);
                         d = workers[c % workers.Length];
-                        slots.WaitOne();
+                        while (!slots.WaitOne(200)) {
+                            if (this.stopping)
+                                return;
+                        }
 
                         // A worker is not reused while its current cursor is still running.
                         while (d.State == 1) {
