@@ -425,7 +425,11 @@ namespace QueryEngine
 
                     // The permit is taken before waiting for the slot; NextPage releases it after
                     // the page is read.
-                    this.throttle.WaitOne();
+                    while (!this.throttle.WaitOne(200))
+                    {
+                        if (this.stopping)
+                            return;
+                    }
 
                     // Get free resource. Blocks if all busy.
                     while (task.State == 1)
