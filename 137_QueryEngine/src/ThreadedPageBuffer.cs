@@ -476,7 +476,10 @@ namespace QueryEngine
                     int next = System.Threading.Interlocked.Increment(ref writeIndex);
                     ThreadedPageBuffer.BufferSlot resource = slots[next % slots.Length];
                     // Wait until the slot is no longer busy, then claim it.
-                    semaphore.WaitOne();
+                    while (!semaphore.WaitOne(200))
+                    {
+                        if (closing) return;
+                    }
                     while (resource.state == 1)
                     {
                         lock (resource)
