@@ -152,7 +152,7 @@ namespace DataProvider
                     ++dispatchIndex; next = this.workers[dispatchIndex % this.workers.Length];
                     // Blocks until a running page frees a slot, so at most maxThreads pages are in
                     // flight.
-                    workerSlots.WaitOne();
+                    while (!workerSlots.WaitOne(200)) { if (finished) { return; } }
                     lock (next)
                     {
                         // Get Next Page
