@@ -102,6 +102,9 @@ namespace QueryRewriting {
         /// added.
         /// </summary>
         private static void CollectTables(ISessionChannel channel, ValueList<MappingSpec> tables, MappingSpec table, LookupTable<string, string> aliases, LookupTable<string, ValueList<NamedReference>> rows, IConnectionFactory factory) {
+            if (table == null) {
+                return;
+            }
             tables.Add(table);
             if (table.wc()) {
                 CollectTables(channel, tables, table.k().GetIdentifier(), aliases, rows, factory);
