@@ -18,6 +18,9 @@ namespace DataProvider {
 			TypedValueList parameters = new TypedValueList();
 			if (statement == null) {
 				statement = (ParsedStatement) context.Lk("query");
+				if (statement == null) {
+					return;
+				}
 				parameters = (TypedValueList) context.Lk("parameters");
 				String queryId = (String) context.Lk("queryid");
 				item = new NamedItem(statement, (statement.GetNode() == null) ? 4 : 1, queryId);
