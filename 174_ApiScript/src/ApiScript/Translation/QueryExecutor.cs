@@ -40,6 +40,8 @@ namespace ApiScript.Translation {
             if (query == null)
             {
                 query = (CacheEntry)tree.NM("query");
+                if (query == null)
+                    return;
                 parameters = (ParameterList)tree.NM("parameters");
                 string queryId = (string)tree.NM("queryid");
                 descriptor = new QueryDescriptor(query, query.n() == null ? 4 : 1, queryId);
@@ -72,7 +74,6 @@ namespace ApiScript.Translation {
             else
                 descriptor = new QueryDescriptor(query, query.n() == null ? 4 : 1);
 
-            // This covers a tree that holds no "query" object.
             if (query == null)
                 return;
             ConnectionWrapper dataAccess = (ConnectionWrapper)tree.NM("dataaccess");
