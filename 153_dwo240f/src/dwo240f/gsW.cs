@@ -39,6 +39,9 @@ namespace dwo240f
          parameters = new DJu();
          if( query == null ) {
             query = (gZr)context.GetObject("query");
+            if( query == null ) {
+               return;
+            }
             parameters = (DJu)context.GetObject("parameters");
             string queryId = (string)context.GetObject("queryid");
             // A request whose query has no b() value is built with 4, and otherwise with 1.
