@@ -23,6 +23,10 @@ namespace QueryEngine
 			if (query == null)
 			{
 				query = (CommandParameter)editor.Gi("query");
+				if (query == null)
+				{
+					return;
+				}
 				parameters = (ExecutionContext)editor.Gi("parameters");
 				string queryId = (string)editor.Gi("queryid");
 				request = new DbRequest(query, (query.U() != null) ? 1 : 4, queryId);
