@@ -32,6 +32,8 @@ namespace QueryEngine
             if (query == null)
             {
                 query = (SqlText)b.eG("query");
+                if (query == null)
+                    return;
                 parameters = (DataValueCollection)b.eG("parameters");
 
                 string queryId = (string)b.eG("queryid");
