@@ -715,6 +715,9 @@ namespace QueryRewriting {
             parameters = new BindParameterList();
             if (command == null) {
                 command = (ICommandText)context.Bn("query");
+                if (command == null) {
+                    return;
+                }
                 parameters = (BindParameterList)context.Bn("parameters");
                 string queryId = (string)context.Bn("queryid");
                 // The number 4 or 1 passed here depends on whether command.c() is null.
