@@ -33,12 +33,13 @@ namespace QueryRewriting {
             this.column = column;
             IDataSource source = factory.CreateExecutor();
             try {
-                // Any failure while walking the chain is ignored. When no factory is found in the
-                // chain, the factory passed in is used.
+                // When the walk fails or no factory is found in the chain, the factory passed in
+                // is used.
                 while (source != null && !(source is IConnectionFactory)) {
                     source = source.GetSourceChain();
                 }
             } catch (Exception) {
+                source = null;
             }
             this.factory = (source == null) ? factory : ((IConnectionFactory)source);
             this.executionContext = context;
