@@ -17,13 +17,14 @@ namespace QueryEngine {
 			this.clause = clause;
 			BaseProvider provider = model.GetExecutor();
 			try {
-				// Walks down the chain of inner sources until it reaches an ExecModelBase. Any
-				// exception during the walk is swallowed, and a chain that ends in null falls back
-				// to the model that was passed in.
+				// Walks down the chain of inner sources until it reaches an ExecModelBase. An
+				// exception during the walk, like a chain that ends in null, falls back to the
+				// model that was passed in.
 				while(provider != null && !(provider is ExecModelBase)) {
 					provider = provider.GetInnerSource();
 				}
 			} catch {
+				provider = null;
 			}
 			execModel = provider == null ? model : (ExecModelBase)provider;
 			this.comparers = comparers;
