@@ -406,6 +406,7 @@ namespace QueryEngine
             }
             catch (Exception)
             {
+                source = null;
             }
             this.buildContext = source == null ? buildContext : (BuildContext)source;
             this.queryContext = queryContext;
