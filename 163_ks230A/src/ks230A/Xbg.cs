@@ -492,7 +492,7 @@ namespace ks230A {
             while(g != null && !(g is Xbd)) {
                 g = g.cZ();
             }
-        } catch(Exception) {}
+        } catch(Exception) { g = null; }
         _parser = g == null ? parser : (Xbd)g;
         
         _context = context;
