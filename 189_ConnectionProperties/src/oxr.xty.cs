@@ -74,10 +74,10 @@ namespace ConnectionProperties
 
             ITokenReader reader = contextFactory.GetOrigin();
             try {
-                // Clones readers until an IContextFactory appears. Any exception ends the loop
-                // with the current reader, and a null reader falls back to the passed factory.
+                // Clones readers until an IContextFactory appears. Any exception, like a null
+                // reader, falls back to the passed factory.
                 for (; reader != null && !(reader is IContextFactory); reader = reader.Clone()) { }
-            } catch (Exception) { }
+            } catch (Exception) { reader = null; }
             factory = reader == null ? contextFactory : (IContextFactory)reader;
 
             binder = contextBinder;
