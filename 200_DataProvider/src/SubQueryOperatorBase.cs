@@ -40,7 +40,7 @@ namespace DataProvider {
             try
             {
                 // Climbs the builder chain to the nearest IFactory and falls back to the given
-                // factory if none is found; any exception along the way is swallowed.
+                // factory if none is found or an exception is thrown along the way.
                 while (builder != null && !(builder is IFactory))
                 {
                     builder = builder.GetInner();
@@ -48,6 +48,7 @@ namespace DataProvider {
             }
             catch (System.Exception)
             {
+                builder = null;
             }
             this.factory = builder == null ? factory : (IFactory)builder;
             this.context = context;
