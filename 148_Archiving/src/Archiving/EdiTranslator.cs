@@ -1555,17 +1555,17 @@ namespace Archiving {
     {
       // Errors while writing a single element are swallowed so that one bad element does not stop
       // the rest of the segment or the run.
-      try {
-        int count = segment.GetElementCount();
-        for (int i = 0; i < count; i++) {
+      int count = segment.GetElementCount();
+      for (int i = 0; i < count; i++) {
+        try {
           FieldCursor element = segment.GetElement(i);
           string name = GetRenamedName(element.GetEffectiveText());
           if (name == null || ((AuthenticatorBase)this).TextLength(name) != 0) {
             writer.WriteElement(element, name);
           }
         }
+        catch (Exception) { }
       }
-      catch (Exception) { }
     }
 
     /// <summary>
