@@ -1041,17 +1041,17 @@ using System.ComponentModel;
         }
 
         private void WriteElements(EdiLoop c) {
-            try {
-                int aa = c.GetSegmentCount();
-                for (int ab = 0; ab < aa; ab++) {
+            int aa = c.GetSegmentCount();
+            for (int ab = 0; ab < aa; ab++) {
+                try {
                     RepeatingFieldState ac = c.GetSegment(ab);
                     string ae = this.RenameElement(ac.ResolveValue());
                     if (ae == null || this.m(ae) != 0) {
                         this.writer.WriteElementData(ac, ae);
                     }
                 }
+                catch (Exception) { }
             }
-            catch (Exception) { }
         }
 
         private string GetNillableAttribute(SimpleNode c) {
