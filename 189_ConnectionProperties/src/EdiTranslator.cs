@@ -1219,9 +1219,9 @@ namespace ConnectionProperties {
 		private void WriteElements(ControlNode segment) {
 			FieldRepetitions field;
 			int index;
-			try {
-				int count = segment.V();
-				for (index = 0; index < count; index++) {
+			int count = segment.V();
+			for (index = 0; index < count; index++) {
+				try {
 					field = segment.i(index);
 					string name = RenameElement(field.DisplayName());
 					bool write = name == null || V(name) != 0;
@@ -1230,8 +1230,8 @@ namespace ConnectionProperties {
 					}
 					writer.WriteElement(field, name);
 				}
-			}
-			catch (Exception) {
+				catch (Exception) {
+				}
 			}
 		}
 
