@@ -961,20 +961,20 @@ namespace Compression {
 		}
 
 		/// <summary>
-		/// Any exception while writing elements is discarded, so one bad element stops the rest of
-		/// that segment without stopping the translation.
+		/// Any exception while writing an element is discarded, so one bad element is skipped
+		/// without stopping the rest of that segment or the translation.
 		/// </summary>
 		private void WriteElements(EdiSegmentData segment) {
-			try {
-				int count = segment.m();
-				for (int i = 0; i < count; i++) {
+			int count = segment.m();
+			for (int i = 0; i < count; i++) {
+				try {
 					FieldCursor field = segment.LQ(i);
 					string name = MapName(field.GetValue());
 					if (name != null && P(name) == 0) {
 						writer.WriteSegmentElements(field, name);
 					}
+				} catch (Exception) {
 				}
-			} catch (Exception) {
 			}
 		}
 
