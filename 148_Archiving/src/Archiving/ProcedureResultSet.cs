@@ -186,7 +186,7 @@ namespace Archiving
 		}
 		/// <summary>
 		/// Runs only once, because the collection is assigned before any work. If fetching throws,
-		/// the collection stays empty and is not retried.
+		/// the collection is cleared and the error is passed on, so a later call tries again.
 		/// </summary>
 		private void EnsureOutputParameters()
 		{
@@ -221,6 +221,8 @@ namespace Archiving
 				}
 				catch (Exception)
 				{
+					this.parameters = null;
+					throw;
 				}
 			}
 		}
