@@ -1061,7 +1061,7 @@ namespace dmp220p
 					flag = dotIndex > 0 & dotIndex < textLength - 1;
 					if (flag)
 					{
-						milliseconds = int.Parse (hth.L (text, dotIndex + 1));
+						milliseconds = int.Parse ((hth.L (text, dotIndex + 1) + "00").Substring (0, 3));
 						seconds = int.Parse (hth.H (text, dotIndex - 2, dotIndex));
 						minutes = int.Parse (hth.H (text, dotIndex - 5, dotIndex - 3));
 						hours = int.Parse (hth.H (text, 0, dotIndex - 6));
