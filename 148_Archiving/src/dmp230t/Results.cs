@@ -1237,7 +1237,7 @@ namespace dmp230t
                 // after it. A trailing dot falls through to the branch without a fraction.
                 if (num > 0 && num < length - 1)
                 {
-                    fraction = int.Parse(StringHelper.SubstringFrom(timeSpan, num + 1));
+                    fraction = int.Parse((StringHelper.SubstringFrom(timeSpan, num + 1) + "00").Substring(0, 3));
                     // The seconds, minutes and hours sit at fixed places before the dot. For
                     // "12:34:56.5" the dot is at 8, giving seconds 56 (6..8), minutes 34 (3..5)
                     // and hours 12 (0..2).
@@ -1262,8 +1262,8 @@ namespace dmp230t
                     seconds = -seconds;
                     fraction = -fraction;
                 }
-                // The fraction is passed as the milliseconds argument without any scaling by its
-                // digit count.
+                // The fraction is padded or cut to three digits and passed as milliseconds, so
+                // ".5" gives 500 ms.
                 return new TimeSpan(0, hours, minutes, seconds, fraction);
             }
             catch (Exception)
