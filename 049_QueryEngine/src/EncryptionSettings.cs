@@ -25,7 +25,7 @@ namespace QueryEngine
                 byte[] array = null;
                 if (!StringUtil.yv(keyText))
                 {
-                    try { array = StringUtil.GJ(keyText); } catch (Exception) { }
+                    try { array = StringUtil.GJ(keyText); } catch (Exception e) { throw new ArgumentException("The encryption key could not be decoded.", nameof(keyText), e); }
                 }
 
                 if (array == null)
