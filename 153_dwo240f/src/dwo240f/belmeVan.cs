@@ -24,12 +24,13 @@ namespace dwo240f
          } else {
             this.u = IO.Qt(32);
             byte[] keyBytes = null;
-            // If the key fails to parse through LA.sT, the exception is swallowed and the built-in
-            // key is used instead.
+            // A key that fails to parse through LA.sT is rejected; the built-in key is used only
+            // when no key is given.
             if( !LA.Gh(key) ) {
                try {
                   keyBytes = LA.sT(key);
-               } catch (System.Exception) {
+               } catch (System.Exception e) {
+                  throw new System.ArgumentException("The encryption key could not be decoded.", nameof(key), e);
                }
             }
             if( keyBytes == null ) {
