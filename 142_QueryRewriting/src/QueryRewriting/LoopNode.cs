@@ -18,7 +18,7 @@ namespace QueryRewriting
             string result;
             // When the first child is a segment it is still read through GetLoop. That cast throws
             // unless the child is a LoopNode.
-            if (IsSegmentAt(0))
+            if (GetChildCount() > 0 && IsSegmentAt(0))
             {
                 result = GetLoop(0).GetTag();
             }
