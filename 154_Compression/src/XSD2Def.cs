@@ -290,7 +290,7 @@ namespace Compression
         public override string DescribeTag()
         {
             string result;
-            if (IsChildGroup(0))
+            if (GetChildCount() > 0 && IsChildGroup(0))
             {
                 result = GetGroupChild(0).DescribeTag();
             }
