@@ -21,7 +21,7 @@ namespace QueryRewriting
         /// </summary>
         public override string GetTag()
         {
-            if (this.IsSegmentAt(0))
+            if (this.GetChildCount() > 0 && this.IsSegmentAt(0))
             {
                 return this.GetElementAt(0).GetTag();
             }
