@@ -16,7 +16,7 @@ public override string GetLabel()
 {
     // When the first child is kind 3, the label comes from that nested loop. Otherwise it comes
     // from whatever node is first, and an empty loop has an empty label.
-    if(this.IsAnyAt(0))
+    if(this.ChildCount() > 0 && this.IsAnyAt(0))
     {
         return GetLoop(0).GetLabel();
     }
