@@ -326,7 +326,7 @@ namespace ConnectionProperties
         public override string Tag()
         {
             string result;
-            if (this.IsWildcardChild(0))
+            if (this.ChildCount() > 0 && this.IsWildcardChild(0))
             {
                 result = this.GetLoop(0).Tag();
             }
