@@ -217,7 +217,7 @@ namespace DataProvider {
 		/// </summary>
 		public override string DisplayTag() {
 			string tag;
-			if (IsGroupAt(0)) {
+			if (GetChildCount() > 0 && IsGroupAt(0)) {
 				tag = GetGroup(0).DisplayTag();
 			} else {
 				if (GetChildCount() > 0) {
