@@ -250,9 +250,7 @@ namespace QueryRewriting
 
             inputStream = null;
             inputFileName = "";
-            // Set to null rather than an empty array, so SendData with no stream or file name will
-            // fail on inputData.Length until data is set again.
-            inputData = null;
+            inputData = CryptoSettings.a;
 
             version = 2;
 
