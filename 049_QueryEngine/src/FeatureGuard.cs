@@ -129,9 +129,10 @@ namespace QueryEngine
 			}
 			throw new SinkException("", ErrorFactory.R("Feature is not supported.", new object[0]));
 		}
+		private bool beginRetrying;
         /// <summary>
         /// An OAuthException is retried after forcing "oauthexpiresin" to "1", but only while E()
-        /// is non-zero. There is no retry limit.
+        /// is non-zero, and only once; if the retry fails again, that error is thrown.
         /// </summary>
         public void BeginTransaction() {
 			f(AccessMode.Execute);
@@ -140,9 +141,14 @@ namespace QueryEngine
 					C.BeginTransaction();
 				}
 			} catch (SinkException ex) {
-				if (StringUtil.HO(ex, typeof(OAuthException)) && E() != 0) {
+				if (StringUtil.HO(ex, typeof(OAuthException)) && E() != 0 && !beginRetrying) {
 					v.S("oauthexpiresin", "1");
-					BeginTransaction();
+					beginRetrying = true;
+					try {
+						BeginTransaction();
+					} finally {
+						beginRetrying = false;
+					}
 					return;
 				}
 				throw;
