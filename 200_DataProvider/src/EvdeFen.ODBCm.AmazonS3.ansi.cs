@@ -836,6 +836,7 @@ throw new DetailedException("", ErrorFactory5.q("Feature is not supported.", new
 }
 return result;
 }
+private bool openRetrying;
 /// <summary>
 /// Authentication runs before the inner connection is opened, and it runs again on each retry.
 /// </summary>
@@ -852,12 +853,19 @@ catch (DetailedException ex)
 {
 // Only a ConnectorException is retried, and only when an OAuth initiate mode is set (nonzero). Any
 // other DetailedException is rethrown unchanged.
-if ((StringUtil.CU(ex, typeof(ConnectorException)) && (GetInitiateOAuthMode() != 0)))
+if ((StringUtil.CU(ex, typeof(ConnectorException)) && (GetInitiateOAuthMode() != 0) && !openRetrying))
 {
 // Setting "oauthexpiresin" to "1" marks the current token as about to expire. The recursive Open
-// then authenticates again before it retries the inner Open.
+// then authenticates again before it retries the inner Open once; if that fails again, the error
+// is thrown.
 Connection.SetConnectionProperty("oauthexpiresin", "1");
+openRetrying = true;
+try {
 Open();
+}
+finally {
+openRetrying = false;
+}
 }
 else 
 {
