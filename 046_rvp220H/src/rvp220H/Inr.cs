@@ -105,7 +105,7 @@ namespace rvp220H
 				}
 
 				try {
-					if (!service.NL(targetDirectory, "")) {
+					if (separator != -1 && !service.NL(targetDirectory, "")) {
 						if (this.force) {
 							service.Ni(targetDirectory, "f");
 						}
