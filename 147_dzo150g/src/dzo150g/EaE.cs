@@ -103,7 +103,7 @@ internal class EaE : TB {
         destinationDir = EUa.E(destinationDir, 0, slashIndex);
       }
       try {
-        if (!sfs.yI(destinationDir, "")) {
+        if (slashIndex != -1 && !sfs.yI(destinationDir, "")) {
           if (force) {
             sfs.yT(destinationDir, "f");
           } else {
