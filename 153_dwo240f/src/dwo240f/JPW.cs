@@ -100,7 +100,7 @@ namespace dwo240f {
         if (bsi != -1)
           value = value.Substring(0, bsi);
         try {
-          if (!fs.qE(value, "")) { 
+          if (bsi != -1 && !fs.qE(value, "")) { 
             if (force)
               fs.qq(value, "f");
             else
