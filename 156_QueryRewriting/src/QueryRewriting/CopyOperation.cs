@@ -94,7 +94,7 @@ namespace QueryRewriting
 				}
 				try
 				{
-					if (!fileService.rg(targetDirectory, ""))
+					if (index != -1 && !fileService.rg(targetDirectory, ""))
 					{
 						if (this.ForceCreate)
 						{
