@@ -16,6 +16,9 @@ namespace ZenraRa {
     /// otherwise, false. Also returns false if the specified keyword did not exist in the DbConnectionStringBuilder.
     /// </returns>
     public override Boolean Remove(string key) {
+      if (UndocumentedProperties.Remove(regex.Replace(key, string.Empty).ToLowerInvariant())) {
+        return true;
+      }
       // Each block compares first and calls base.Remove only on a match, so at most one stored
       // entry is removed per call. Because of the short-circuit, a key that matches but is absent
       // from the base dictionary leaves the backing field untouched and falls through to the next
@@ -402,10 +405,10 @@ namespace ZenraRa {
         _WaitForBulkResults = false;
         return true;
       }
-      // Reached for any key that is not one of the listed display names, and for a listed name
-      // that was not set in the builder. An alias or a different spelling that _comparer does not
-      // treat as equal ends here and removes nothing, even if the base dictionary holds such a
-      // key.
+      // Reached for a key that is neither hidden nor one of the listed display names, and for a
+      // listed name that was not set in the builder. An alias or a different spelling that
+      // _comparer does not treat as equal ends here and removes nothing, even if the base
+      // dictionary holds such a key.
       return false;
     }
   }
