@@ -1623,8 +1623,7 @@ namespace QueryRewriting
 				this.ClearResources();
 			}
 			this.ParseResources();
-			// Mode 3 (shared items) stores no next link, so a later call to ListResources builds a
-			// fresh request.
+			// Mode 3 (shared items) stores its next link with mode 1, which it reads back above.
 			switch (mode)
 			{
 			case 0:
@@ -1634,6 +1633,7 @@ namespace QueryRewriting
 				this.OpenPath(this.k("/json/@odata.deltaLink") ? this.D() : "");
 				break;
 			case 1:
+			case 3:
 				this.SetChildrenNextLink(this.k("/json/@odata.nextLink") ? this.D() : "");
 				break;
 			case 2:
