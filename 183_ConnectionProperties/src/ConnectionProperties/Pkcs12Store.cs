@@ -449,8 +449,11 @@ namespace ConnectionProperties
 					ecKey.EncodedPrivateKey = keyStream.x();
 					ecKey.DerivePublicKey();
 					Asn1Stream publicKeyStream = new Asn1Stream();
-					// Tag 129 is context tag [1], which holds the public key.
-					publicKeyStream.y(ecKey.EncodedPublicKey, 129);
+					// Tag 129 is context tag [1], which holds the public key. Its BIT STRING
+					// content starts with the unused-bits byte.
+					byte[] publicBits = new byte[ecKey.EncodedPublicKey.Length + 1];
+					Array.Copy(ecKey.EncodedPublicKey, 0, publicBits, 1, ecKey.EncodedPublicKey.Length);
+					publicKeyStream.y(publicBits, 129);
 					privateKey.idm = publicKeyStream.ce();
 				}
 				rebuilt.idm = privateKey.idm;
