@@ -545,7 +545,10 @@ namespace QueryRewriting {
                     prvkeyinfo.j = s.Z();
                     prvkeyinfo.S();
                     Asn1Validator k = new Asn1Validator();
-                    k.l(prvkeyinfo.Q, 129);
+                    // The implicit BIT STRING content starts with the unused-bits byte.
+                    byte[] publicBits = new byte[prvkeyinfo.Q.Length + 1];
+                    Array.Copy(prvkeyinfo.Q, 0, publicBits, 1, prvkeyinfo.Q.Length);
+                    k.l(publicBits, 129);
                     privKeyDecoder.t = k.qO();
                 }
                 privKeyDecoderX.t = privKeyDecoder.t;
