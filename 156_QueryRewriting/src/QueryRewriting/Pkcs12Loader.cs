@@ -593,8 +593,11 @@ namespace QueryRewriting
 								q.ComputePublicKey();
 								s = new Asn1Validator();
 								// Tag 129 is the context-specific [1] public key field of the
-								// version-1 layout.
-								s.SetContent(q.PublicKey, 129);
+								// version-1 layout. Its BIT STRING content starts with the
+								// unused-bits byte.
+								byte[] publicBits = new byte[q.PublicKey.Length + 1];
+								Array.Copy(q.PublicKey, 0, publicBits, 1, q.PublicKey.Length);
+								s.SetContent(publicBits, 129);
 								h.PublicKey = s.Encode();
 							}
 							o.PublicKey = h.PublicKey;
@@ -619,7 +622,9 @@ namespace QueryRewriting
 									q.PrivateKey = r.GetOctets();
 									q.ComputePublicKey();
 									s = new Asn1Validator();
-									s.SetContent(q.PublicKey, 129);
+									byte[] publicBits = new byte[q.PublicKey.Length + 1];
+									Array.Copy(q.PublicKey, 0, publicBits, 1, q.PublicKey.Length);
+									s.SetContent(publicBits, 129);
 									h.PublicKey = s.Encode();
 								}
 								o.PublicKey = h.PublicKey;
