@@ -306,7 +306,7 @@ namespace Archiving
 		{
 			IndentLevel = level;
 		}
-		private static string Escape(string value, bool inAttribute)
+		protected static string Escape(string value, bool inAttribute)
 		{
 			EscapingBuilder anon_StringBuilder = new EscapingBuilder();
 			int i = 0;
