@@ -261,20 +261,20 @@ namespace Archiving
 			else
 			{
 				// Values are escaped before they are concatenated into the markup.
-				builder.dCh("<image>\r\n<title>" + Esc(ImageTitle()) + "</title>\r\n");
-				builder.dCh("<url>" + Esc(ImageUrl()) + "</url>\r\n");
-				builder.dCh("<link>" + Esc(ImageLink()) + "</link>\r\n");
+				builder.dCh("<image>\r\n<title>" + Escape(ImageTitle(), false) + "</title>\r\n");
+				builder.dCh("<url>" + Escape(ImageUrl(), false) + "</url>\r\n");
+				builder.dCh("<link>" + Escape(ImageLink(), false) + "</link>\r\n");
 				if (ImageDescription().Length > 0)
 				{
-					builder.dCh("<description>" + Esc(ImageDescription()) + "</description>\r\n");
+					builder.dCh("<description>" + Escape(ImageDescription(), false) + "</description>\r\n");
 				}
 				if (ImageHeight().Length > 0)
 				{
-					builder.dCh("<height>" + Esc(ImageHeight()) + "</height>\r\n");
+					builder.dCh("<height>" + Escape(ImageHeight(), false) + "</height>\r\n");
 				}
 				if (ImageWidth().Length > 0)
 				{
-					builder.dCh("<width>" + Esc(ImageWidth()) + "</width>\r\n");
+					builder.dCh("<width>" + Escape(ImageWidth(), false) + "</width>\r\n");
 				}
 				builder.dCh("</image>\r\n");
 			}
@@ -289,15 +289,11 @@ namespace Archiving
 			}
 			else
 			{
-				builder.dCh("<textinput>\r\n<description>" + Esc(TextInputDescription()) + "</description>\r\n");
-				builder.dCh("<link>" + Esc(TextInputLink()) + "</link>\r\n");
-				builder.dCh("<name>" + Esc(TextInputName()) + "</name>\r\n");
-				builder.dCh("<title>" + Esc(TextInputTitle()) + "</title>\r\n</textinput>\r\n");
+				builder.dCh("<textinput>\r\n<description>" + Escape(TextInputDescription(), false) + "</description>\r\n");
+				builder.dCh("<link>" + Escape(TextInputLink(), false) + "</link>\r\n");
+				builder.dCh("<name>" + Escape(TextInputName(), false) + "</name>\r\n");
+				builder.dCh("<title>" + Escape(TextInputTitle(), false) + "</title>\r\n</textinput>\r\n");
 			}
-		}
-		private static string Esc(string value)
-		{
-			return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 		}
 		private RssChannel(bool empty) : base("channel", "")
 		{
