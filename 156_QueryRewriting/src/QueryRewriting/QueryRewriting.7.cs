@@ -306,7 +306,7 @@ namespace QueryRewriting
 		 }
 		 
 		 // Returns the string with "<" characters replaced.
-		 private static string Escape(string value, bool inAttribute)
+		 protected static string Escape(string value, bool inAttribute)
 		 {
 			 HeaderWriter result = new HeaderWriter();
 			 for (int i = 0; i < value.Length; ++i)
@@ -801,22 +801,22 @@ namespace QueryRewriting
 			 {
 				return;
 			 }
-			 output.dCL("<image>\r\n<title>" + Esc(this.GetImageTitle()) + "</title>\r\n");
-			 output.dCL("<url>" + Esc(this.GetImageUrl()) + "</url>\r\n");
-			 output.dCL("<link>" + Esc(this.GetImageLink()) + "</link>\r\n");
+			 output.dCL("<image>\r\n<title>" + Escape(this.GetImageTitle(), false) + "</title>\r\n");
+			 output.dCL("<url>" + Escape(this.GetImageUrl(), false) + "</url>\r\n");
+			 output.dCL("<link>" + Escape(this.GetImageLink(), false) + "</link>\r\n");
 			 if (this.GetImageDescription().Length > 0)
 			 {
-				output.dCL("<description>" + Esc(this.GetImageDescription()) + "</description>\r\n");
+				output.dCL("<description>" + Escape(this.GetImageDescription(), false) + "</description>\r\n");
 			 }
 			 
 			 if (this.GetImageHeight().Length > 0)
 			 {
-				output.dCL("<height>" + Esc(this.GetImageHeight()) + "</height>\r\n");
+				output.dCL("<height>" + Escape(this.GetImageHeight(), false) + "</height>\r\n");
 			 }
 			 
 			 if (this.GetImageWidth().Length > 0)
 			 {
-				output.dCL("<width>" + Esc(this.GetImageWidth()) + "</width>\r\n");
+				output.dCL("<width>" + Escape(this.GetImageWidth(), false) + "</width>\r\n");
 			 }
 			 
 			 output.dCL("</image>\r\n");
@@ -832,15 +832,10 @@ namespace QueryRewriting
 			 {
 				return;
 			 }
-			 output.dCL("<textinput>\r\n<description>" + Esc(this.GetTextInputDescription()) + "</description>\r\n");
-			 output.dCL("<link>" + Esc(this.GetTextInputLink()) + "</link>\r\n");
-			 output.dCL("<name>" + Esc(this.GetTextInputName()) + "</name>\r\n");
-			 output.dCL("<title>" + Esc(this.GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
-		 }
-		 
-		 private static string Esc(string value)
-		 {
-			 return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+			 output.dCL("<textinput>\r\n<description>" + Escape(this.GetTextInputDescription(), false) + "</description>\r\n");
+			 output.dCL("<link>" + Escape(this.GetTextInputLink(), false) + "</link>\r\n");
+			 output.dCL("<name>" + Escape(this.GetTextInputName(), false) + "</name>\r\n");
+			 output.dCL("<title>" + Escape(this.GetTextInputTitle(), false) + "</title>\r\n</textinput>\r\n");
 		 }
 		 
 		 public override object Clone()
