@@ -272,7 +272,7 @@ namespace QueryRewriting {
     /// Escapes &amp;, &lt; and &gt;. Double quotes are escaped only inside attribute values; all
     /// other characters, including whitespace, pass through unchanged.
     /// </summary>
-    private static String Escape(String str, bool inAtt) {
+    protected static String Escape(String str, bool inAtt) {
       TraceLog buf = new TraceLog();
       for(int i=0 ; i<str.Length ; i++) {
         char c = str[i];
