@@ -371,18 +371,18 @@ namespace QueryRewriting {
       // output.
       if(GetImageTitle().Length == 0 || GetImageUrl().Length == 0 || GetImageLink().Length == 0) { return; }
 
-      buf.Vww("<image>\r\n<title>" + Esc(GetImageTitle()) + "</title>\r\n");
-      buf.Vww("<url>" + Esc(GetImageUrl()) + "</url>\r\n");
-      buf.Vww("<link>" + Esc(GetImageLink()) + "</link>\r\n");
+      buf.Vww("<image>\r\n<title>" + Escape(GetImageTitle(), false) + "</title>\r\n");
+      buf.Vww("<url>" + Escape(GetImageUrl(), false) + "</url>\r\n");
+      buf.Vww("<link>" + Escape(GetImageLink(), false) + "</link>\r\n");
 
       if(GetImageDescription().Length > 0) {
-        buf.Vww("<description>" + Esc(GetImageDescription()) + "</description>\r\n");
+        buf.Vww("<description>" + Escape(GetImageDescription(), false) + "</description>\r\n");
       }
       if(GetImageHeight().Length > 0) {
-        buf.Vww("<height>" + Esc(GetImageHeight()) + "</height>\r\n");
+        buf.Vww("<height>" + Escape(GetImageHeight(), false) + "</height>\r\n");
       }
       if(GetImageWidth().Length > 0) {
-        buf.Vww("<width>" + Esc(GetImageWidth()) + "</width>\r\n");
+        buf.Vww("<width>" + Escape(GetImageWidth(), false) + "</width>\r\n");
       }
       buf.Vww("</image>\r\n");
     }
@@ -394,14 +394,10 @@ namespace QueryRewriting {
     public void WriteTextInput(TraceLog buf) {
       if(GetTextInputDescription().Length == 0 || GetTextInputLink().Length == 0 || GetTextInputName().Length == 0 || GetTextInputTitle().Length == 0) { return; }
 
-      buf.Vww("<textinput>\r\n" + "<description>" + Esc(GetTextInputDescription()) + "</description>\r\n");
-      buf.Vww("<link>" + Esc(GetTextInputLink()) + "</link>\r\n");
-      buf.Vww("<name>" + Esc(GetTextInputName()) + "</name>\r\n");
-      buf.Vww("<title>" + Esc(GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
-    }
-
-    private static string Esc(string value) {
-      return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+      buf.Vww("<textinput>\r\n" + "<description>" + Escape(GetTextInputDescription(), false) + "</description>\r\n");
+      buf.Vww("<link>" + Escape(GetTextInputLink(), false) + "</link>\r\n");
+      buf.Vww("<name>" + Escape(GetTextInputName(), false) + "</name>\r\n");
+      buf.Vww("<title>" + Escape(GetTextInputTitle(), false) + "</title>\r\n</textinput>\r\n");
     }
 
     // Used by Clone: a channel without the default children.
