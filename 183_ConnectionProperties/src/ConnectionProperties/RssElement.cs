@@ -255,7 +255,7 @@ namespace ConnectionProperties
             this.EscapeMode = val;
         }
         
-        private static string Escape(string s, bool quote)
+        protected static string Escape(string s, bool quote)
         {
             TextBuilder ps = new TextBuilder();
             
