@@ -140,18 +140,18 @@ namespace ConnectionProperties
             if (!(GetImageTitle().Length == 0 || GetImageUrl().Length == 0 || this.GetImageLink().Length == 0))
             {
                 // These values are escaped before they are added to the markup.
-                sb.YIA("<image>\r\n<title>" + Esc(GetImageTitle()) + "</title>\r\n");
-                sb.YIA("<url>" + Esc(GetImageUrl()) + "</url>\r\n");
-                sb.YIA("<link>" + Esc(this.GetImageLink()) + "</link>\r\n");
+                sb.YIA("<image>\r\n<title>" + Escape(GetImageTitle(), false) + "</title>\r\n");
+                sb.YIA("<url>" + Escape(GetImageUrl(), false) + "</url>\r\n");
+                sb.YIA("<link>" + Escape(this.GetImageLink(), false) + "</link>\r\n");
 
                 if (GetImageDescription().Length > 0)
-                    sb.YIA("<description>" + Esc(GetImageDescription()) + "</description>\r\n");
+                    sb.YIA("<description>" + Escape(GetImageDescription(), false) + "</description>\r\n");
 
                 if (GetImageHeight().Length > 0)
-                    sb.YIA("<height>" + Esc(GetImageHeight()) + "</height>\r\n");
+                    sb.YIA("<height>" + Escape(GetImageHeight(), false) + "</height>\r\n");
 
                 if (GetImageWidth().Length > 0)
-                    sb.YIA("<width>" + Esc(GetImageWidth()) + "</width>\r\n");
+                    sb.YIA("<width>" + Escape(GetImageWidth(), false) + "</width>\r\n");
                 
                 sb.YIA("</image>\r\n");
             }
@@ -164,16 +164,11 @@ namespace ConnectionProperties
             if (!(GetTextInputDescription().Length == 0 || GetTextInputLink().Length == 0 || GetValue().Length == 0 || GetElementName().Length == 0))
             {
                 sb.YIA("<textinput>\r\n<description>" + 
-                    Esc(GetTextInputDescription()) + "</description>\r\n");
-                sb.YIA("<link>" + Esc(GetTextInputLink()) + "</link>\r\n");
-                sb.YIA("<name>" + Esc(GetValue()) + "</name>\r\n");
-                sb.YIA("<title>" + Esc(GetElementName()) + "</title>\r\n</textinput>\r\n");
+                    Escape(GetTextInputDescription(), false) + "</description>\r\n");
+                sb.YIA("<link>" + Escape(GetTextInputLink(), false) + "</link>\r\n");
+                sb.YIA("<name>" + Escape(GetValue(), false) + "</name>\r\n");
+                sb.YIA("<title>" + Escape(GetElementName(), false) + "</title>\r\n</textinput>\r\n");
             }
-        }
-
-        private static string Esc(string s)
-        {
-            return s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
         }
 
         // Constructor for Clone: no default children.
