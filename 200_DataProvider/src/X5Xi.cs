@@ -915,7 +915,7 @@ namespace DataProvider {
 			EscapeMode = a;
 		}
 		
-		private static string Escape(string a, bool c) {
+		protected static string Escape(string a, bool c) {
 			TextBuilder2 d = new TextBuilder2();
 			for ( int f = 0; f < a.Length; f++ ) {
 				char i = a[f];
@@ -1064,17 +1064,17 @@ namespace DataProvider {
 			if ( !c ) {
 				return;
 			}
-			a.byu("<image>\r\n<title>" + Esc(GetImageTitle()) + "</title>\r\n");
-			a.byu("<url>" + Esc(GetImageUrl()) + "</url>\r\n");
-			a.byu("<link>" + Esc(GetCount()) + "</link>\r\n");
+			a.byu("<image>\r\n<title>" + Escape(GetImageTitle(), false) + "</title>\r\n");
+			a.byu("<url>" + Escape(GetImageUrl(), false) + "</url>\r\n");
+			a.byu("<link>" + Escape(GetCount(), false) + "</link>\r\n");
 			if ( GetElementName().Length > 0 ) {
-				a.byu("<description>" + Esc(GetElementName()) + "</description>\r\n");
+				a.byu("<description>" + Escape(GetElementName(), false) + "</description>\r\n");
 			}
 			if ( GetImageHeight().Length > 0 ) {
-				a.byu("<height>" + Esc(GetImageHeight()) + "</height>\r\n");
+				a.byu("<height>" + Escape(GetImageHeight(), false) + "</height>\r\n");
 			}
 			if ( GetImageWidth().Length > 0 ) {
-				a.byu("<width>" + Esc(GetImageWidth()) + "</width>\r\n");
+				a.byu("<width>" + Escape(GetImageWidth(), false) + "</width>\r\n");
 			}
 			a.byu("</image>\r\n");
 		}
@@ -1084,14 +1084,10 @@ namespace DataProvider {
 			if ( !c ) {
 				return;
 			}
-			a.byu("<textinput>\r\n<description>" + Esc(GetTextInputDescription()) + "</description>\r\n");
-			a.byu("<link>" + Esc(GetTextInputLink()) + "</link>\r\n");
-			a.byu("<name>" + Esc(GetElementValue()) + "</name>\r\n");
-			a.byu("<title>" + Esc(GetTextInputTitle()) + "</title>\r\n</textinput>\r\n");
-		}
-		
-		private static string Esc(string a) {
-			return a.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+			a.byu("<textinput>\r\n<description>" + Escape(GetTextInputDescription(), false) + "</description>\r\n");
+			a.byu("<link>" + Escape(GetTextInputLink(), false) + "</link>\r\n");
+			a.byu("<name>" + Escape(GetElementValue(), false) + "</name>\r\n");
+			a.byu("<title>" + Escape(GetTextInputTitle(), false) + "</title>\r\n</textinput>\r\n");
 		}
 		
 		private RssChannel(bool a) : base("channel", "") {
