@@ -87,7 +87,7 @@ namespace DataProviders
     protected internal override string BuildWhereClause(Mid tableId, ColumnInfo[] columnMetadataArr, int[] columnOrdinalArr, ColumnOptions evdefenSyncExtendedProperty)
     {
       ValueExpr whereCondition = null;
-      for (int i = 0; i < columnMetadataArr.Length; i++)
+      for (int i = 0; i < columnOrdinalArr.Length; i++)
       {
         // An ordinal of -1 marks a column that takes no part in the key, so it adds no predicate.
         if (columnOrdinalArr[i] == -1)
