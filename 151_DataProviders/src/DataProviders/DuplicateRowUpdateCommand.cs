@@ -63,9 +63,8 @@ namespace DataProviders
         }
           
         int[] columnMetadataNaturalOrder = new int[columnMetadataArr.Length];
-        // Indexed by the length of columnOrdinalArr but sized by columnMetadataArr, so the ordinal
-        // array must not be longer than the column array.
-        for (int i = 0; i < columnOrdinalArr.Length; i++)
+        // Indexed by column ordinal, so every entry of columnMetadataArr gets its own slot.
+        for (int i = 0; i < columnMetadataArr.Length; i++)
         {
           // Finds each source column's position in the reader by name, using option m; -1 means
           // the reader has no such column.
