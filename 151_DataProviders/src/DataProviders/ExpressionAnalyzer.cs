@@ -114,8 +114,7 @@ namespace DataProviders
         }
         /// <summary>
         /// A call whose own name is an aggregate gives true. For any other call the arguments are
-        /// checked with IsNonDeterministic, not IsAggregate, so a nested aggregate inside a plain
-        /// call is not reported by this path.
+        /// checked with IsNonDeterministic.
         /// </summary>
         public static bool IsAggregate(SqlExpr a)
         {
@@ -212,9 +211,8 @@ namespace DataProviders
                             if (FunctionNames.IsNonDeterministic(name))
                             {
                                 ExprList<SqlExpr> args = call.GetArgs();
-                                // Reads the first argument without a size check, so a call with no
-                                // arguments will fail here.
-                                if (args.Get(0) is Literal)
+                                // A call with no arguments has no literal first argument.
+                                if (args.Size() > 0 && args.Get(0) is Literal)
                                 {
                                     flag = true;
                                 }
