@@ -69,9 +69,9 @@ namespace DataProviders
                 ParameterExpr parameter = (ParameterExpr)this.expression;
                 if (this.name != null)
                 {
-                    // Keeps the old alias flag while replacing the name. With no new name, an
-                    // aliased parameter keeps its name but loses the flag.
-                    result = new ParameterExpr(this.name, (BinaryExpression)parameter.GetValue(), parameter.HasAlias());
+                    // Takes the alias flag given with the name while replacing the name. With no
+                    // new name, an aliased parameter keeps its name but loses the flag.
+                    result = new ParameterExpr(this.name, (BinaryExpression)parameter.GetValue(), this.quoted);
                 }
                 else if (((ParameterExpr)this.expression).HasAlias())
                 {
