@@ -170,7 +170,7 @@ namespace DataProviders {
       // names for the SELECT to work.
       ColumnInfo[] columns = GetColumns(target.GetRawText(), target.GetAliasName(), target.GetTableName(), null);
       SqlStringBuilder sql = new SqlStringBuilder();
-      sql.Append("INSERT INTO ").Append(target.GetTableName());
+      sql.Append("INSERT INTO ").Append(this.QuoteTableName(ProviderBase.Qualify(target, DefaultCatalog)));
       sql.Append(" SELECT ");
       for (int i = 0; i < columns.Length; i++) {
         if (i != 0) {
@@ -180,7 +180,7 @@ namespace DataProviders {
         sql.Append(this.Quote(columns[i].GetName()));
       }
 
-      sql.Append(" FROM ").Append(source.GetTableName());
+      sql.Append(" FROM ").Append(this.QuoteTableName(ProviderBase.Qualify(source, DefaultCatalog)));
       return sql.ToString();
     }
 
