@@ -46,10 +46,9 @@ namespace DataProviders {
                 this.resultSet.LogMessage(2, "ArrowLink", "Arrow data is downloaded, index: -1");
 
                 if (useLosslessTypeMapping) {
-                    // The row count is used here as the expected decompressed size; a value of 0
-                    // or less falls back to growing-buffer decompression.
-                    int expectedBytes = (int)link.GetRowCount();
-                    byte[] decompressBytes = expectedBytes > 0 ? DecompressSized(arrowData, expectedBytes) : DecompressAll(arrowData);
+                    // The link does not carry the decompressed size, so growing-buffer
+                    // decompression is used.
+                    byte[] decompressBytes = DecompressAll(arrowData);
                     base.currentBuffer = new MessageReader(decompressBytes, 0, decompressBytes.Length);
                 } else {
                     base.currentBuffer = new MessageReader(arrowData, 0, arrowData.Length);
@@ -83,8 +82,7 @@ namespace DataProviders {
 
                         if (useLosslessTypeMapping) {
                             link = this.resultLinks.GetItemAt(this.linkIndex);
-                            int expectedBytes = (int)link.GetRowCount();
-                            byte[] decompressBytes = expectedBytes > 0 ? DecompressSized(batchData, expectedBytes) : DecompressAll(batchData);
+                            byte[] decompressBytes = DecompressAll(batchData);
                             base.currentBuffer = new MessageReader(decompressBytes, 0, decompressBytes.Length);
                         } else {
                             base.currentBuffer = new MessageReader(batchData, 0, batchData.Length);
