@@ -418,8 +418,8 @@ namespace DataProviders
             }
             /// <summary>
             /// Without explicit parts, the schema, table and name become parts 0 to 2; with parts,
-            /// values are merged through KeywordValidator.QF and written back into the same array,
-            /// which may be shared with the Mid it came from.
+            /// values are merged through KeywordValidator.QF and written into a copy of the array,
+            /// so the Mid it came from keeps its own parts.
             /// </summary>
             public Mid Build()
             {
@@ -434,6 +434,7 @@ namespace DataProviders
                 }
                 else
                 {
+                    this.parts = (string[])this.parts.Clone();
                     this.schema = KeywordValidator.QF(this.schema, this.parts[0]);
                     this.parts[0] = this.schema;
                     this.table = KeywordValidator.QF(this.table, this.parts[1]);
