@@ -239,11 +239,11 @@ namespace DataProviders
         private void NormalizeCondition(ExprList<ExprNode> a, TableSource[] c, ValueExpr[] f, MergeMode g, SqlExpr[] h, ExecutionState i)
         {
             ValueExpr condition = f[0];
-            bool flag = !(condition is CaseNode) && !(condition is BinaryExpr);
+            bool flag = !(condition is BinaryExpr);
             if (!flag)
             {
                 TableSource table = c[0];
-                // The cast is unchecked; a CaseNode that is not a BinaryExpr would fail here.
+                // The condition is known to be a BinaryExpr here.
                 BinaryExpr binary = (BinaryExpr)condition;
                 bool flag2 = !(binary.GetRight() is ScopeLink) || (this.dialect != SqlDialect2.InSubquery && this.dialect != SqlDialect2.All);
                 if (!flag2)
@@ -345,9 +345,9 @@ namespace DataProviders
                         ValueExpr[] right = array2;
                         this.NormalizeCondition(a, c, left, g, h, i);
                         this.NormalizeCondition(a, c, right, g, h, i);
-                        // Both sides changed, so the operator is rebuilt. If only one side
-                        // survives as non-null, it becomes the whole condition.
-                        bool flag12 = left[0] != first && right[0] != second;
+                        // If either side changed and both survive, the operator is rebuilt. If only
+                        // one side survives as non-null, it becomes the whole condition.
+                        bool flag12 = (left[0] != first || right[0] != second) && left[0] != null && right[0] != null;
                         if (flag12)
                         {
                             f[0] = new CaseExpr(left[0], logical.GetOperator(), right[0]);
@@ -365,6 +365,10 @@ namespace DataProviders
                                 if (flag14)
                                 {
                                     f[0] = right[0];
+                                }
+                                else if (left[0] == null)
+                                {
+                                    f[0] = null;
                                 }
                             }
                         }
