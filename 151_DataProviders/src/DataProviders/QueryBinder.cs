@@ -173,6 +173,7 @@ namespace DataProviders
           string tableName = column.Eq().GetTableName();
           if (columnName.Equals("*"))
           {
+            int next = column.tE();
             foreach (NodeCollection mask in pMaskTree.Values)
             {
               // A bucket with more than one open source cannot tell which table the star refers
@@ -184,7 +185,6 @@ namespace DataProviders
               // A star in the main set is replaced in place by the first non-flagged column of
               // each mask bucket, taking consecutive ordinals from the star's position so the
               // expanded columns keep its place.
-              int next = column.tE();
               pMain.RemoveColumn(column);
               using (TextEnumerator<IRowNode> it = mask.GetNodes().GetItemEnumerator())
               {
