@@ -134,8 +134,8 @@ public abstract class QueryNode: CommandParameters {
 	}
 	
 	/// <summary>
-	/// Only Grouping is cloned. Selected, Filter and Source are shared with the source node, so
-	/// changing one of those objects affects both nodes.
+	/// Only Grouping is cloned. Selected, Filter, Source, Having and Paging are shared with the
+	/// source node, so changing one of those objects affects both nodes.
 	/// </summary>
 	protected override void  CopyFrom(CommandParameters source) {
 		base.CopyFrom(source);
@@ -145,6 +145,8 @@ public abstract class QueryNode: CommandParameters {
 		Grouping = other.Grouping == null ? null : (SqlExpr)other.Grouping.Clone();
 		distinct = other.distinct;
 		Source = other.Source;
+		Having = other.Having;
+		Paging = other.Paging;
 	}
 }
 
