@@ -73,7 +73,7 @@ namespace DataProviders
         {
             visitor.VisitWriter(this);
 
-            ExprEnumerator<ExprNode> sourceEnum = sources.Y();
+            ExprEnumerator<ExprNode> sourceEnum = (sources ?? new ExprList<ExprNode>()).Y();
             try
             {
                 while (sourceEnum.MoveNext())
