@@ -36,7 +36,7 @@ internal class ServerVersion
 			this.SetVersion(major, minor, patch);
 		}
 		
-		ServerVersion result = null;
+		ServerVersion result = this;
 		return result;
 	}
 	
