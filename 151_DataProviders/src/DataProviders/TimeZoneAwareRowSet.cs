@@ -98,7 +98,7 @@ namespace DataProviders
 								} else if ((this.columns[columnIndex].VE() == targetType)){
 									return column.T().m()[rowIndex];
 								} else {
-									value = column.T().m()[rowIndex];
+									value = System.Text.Encoding.UTF8.GetString(column.T().m()[rowIndex]);
 								}
 							} else if ((column.__isset.boolVal == true)){
 								if((ResultSetBase.IsNull(rowIndex,column.v().O()) == true)){
