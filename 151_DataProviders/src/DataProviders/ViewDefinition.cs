@@ -61,6 +61,7 @@ namespace DataProviders
             orReplace = other.orReplace;
             isTemporary = other.isTemporary;
             isGlobal = other.isGlobal;
+            ifNotExists = other.ifNotExists;
             ceg = other.ceg;
             cef = other.cef;
             bodyText = other.bodyText;
