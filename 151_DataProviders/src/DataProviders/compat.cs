@@ -86,7 +86,7 @@ namespace DataProviders
       // The backup sits next to the source under the same qualifier; for table orders it is
       // orders_evdefen_backup_table_.
       string backupTableId = tableId.GetTableName() + "_evdefen_backup_table_";
-      Mid newTableId = Mid.ForQualified(tableId.GetRawText(), tableId.GetAliasName(), backupTableId).Render();
+      Mid newTableId = Mid.ForQualified(tableId.GetRawText(), tableId.GetAliasName(), backupTableId).Build();
       return newTableId;
     }
   }
