@@ -453,7 +453,7 @@ namespace DataProviders
         public SqlExpr Min(SqlExpr expr, SqlExpr parent)
         {
             // When the source has indexes, references are left unchanged.
-            if (result.GetSource().GetIndexes().GetCount() > 0)
+            if (null != result.GetSource().GetIndexes() && result.GetSource().GetIndexes().GetCount() > 0)
             {
                 return expr;
             }
