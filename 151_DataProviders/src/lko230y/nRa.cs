@@ -27,6 +27,11 @@ namespace lko230y
 
     private void OpenNextFile(string path)
     {
+      if (W != null && !(maxSize > 0L && path.IndexOf("?", StringComparison.Ordinal) > 0))
+      {
+        bytesWritten = 0L;
+        return;
+      }
       try
       {
         if (W != null)
@@ -39,8 +44,8 @@ namespace lko230y
         throw new npx(304, "Error closing file \"" + path + "\".");
       }
       bytesWritten = 0L;
-      // Numbering needs a size limit and a '?' after the first character; otherwise every call
-      // reopens the same path.
+      // Numbering needs a size limit and a '?' after the first character; otherwise later calls
+      // keep writing to the file already open.
       if (maxSize > 0L && path.IndexOf("?", StringComparison.Ordinal) > 0)
       {
         int start = path.IndexOf("?", StringComparison.Ordinal);
@@ -120,8 +125,8 @@ namespace lko230y
         int num = length;
         if (maxSize > 0L)
         {
-          // Caps each chunk at the space left in the current file, so a file never exceeds maxSize
-          // when a limit is set.
+          // Caps each chunk at the space left in the current file, so a numbered file never exceeds
+          // maxSize when a limit is set.
           num = (int)Math.Min(length, maxSize - bytesWritten);
         }
         W.JN(buffer, offset, num);
