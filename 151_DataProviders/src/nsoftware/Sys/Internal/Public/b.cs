@@ -228,7 +228,7 @@ namespace nsoftware.Sys.Internal.Public {
 		/// dwSize must hold the marshalled size of the struct before the call.
 		/// </summary>
 		public int dwSize;
-		public int hwndOwnder;
+		public IntPtr hwndOwnder;
 		public int dwFlags;
 		public int DialogX;
 		public int DialogY;
@@ -254,8 +254,8 @@ namespace nsoftware.Sys.Internal.Public {
 		public string pszName;
 		[MarshalAs(UnmanagedType.LPWStr)]
 		public string pszAlgid;
-		public ulong dwLegacyKeySpec;
-		public ulong dwFlags;
+		public uint dwLegacyKeySpec;
+		public uint dwFlags;
 	}
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	internal enum NodeTypes {
