@@ -30,6 +30,7 @@ namespace CosmosDb.Metadata
 			}
 			catch (Exception)
 			{
+				this.PartitionResolver = null;
 			}
 			QueryPlan result = base.CreatePlan(query);
 			return result;
@@ -139,11 +140,14 @@ namespace CosmosDb.Metadata
 				{
 					if (base.SupportsGroupBy(expression))
 					{
+						result = this.PartitionResolver.AddGroupByColumn(expression);
 						// A supported GROUP BY is run fully by the service, with no residual left
 						// for local work.
-						this.SetResidual(QueryPipelineBase.EmptyExpression);
-						this.SetPushdown(PushdownMode.Complete);
-						result = this.PartitionResolver.AddGroupByColumn(expression);
+						if (result)
+						{
+							this.SetResidual(QueryPipelineBase.EmptyExpression);
+							this.SetPushdown(PushdownMode.Complete);
+						}
 					}
 				}
 				catch (ConnectorException)
