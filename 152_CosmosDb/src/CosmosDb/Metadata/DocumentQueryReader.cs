@@ -167,8 +167,8 @@ namespace CosmosDb.Metadata {
 						int rowIndex = 0;
 						foreach (RowContext row in pendingRows) {
 							// Caps this page so that earlier pushed rows plus this page never pass
-							// the limit; a negative limit pushes every row.
-							if (rowLimit < 0 || pushedCount + rowIndex < rowLimit) {
+							// the limit; a limit of zero or less pushes every row.
+							if (rowLimit <= 0 || pushedCount + rowIndex < rowLimit) {
  								WriteRow(row);
 								rowIndex++;
 							} else {
