@@ -629,7 +629,7 @@ namespace CosmosDb.Metadata
                             //Main element contains nested data, clone it.
                             if ((incoming.Children.u()) > 0)
                             {
-                                while ((incoming.Children).Equals((existing.Name)))
+                                while ((incoming.Name).Equals((existing.Name)))
                                 {
                                     DocumentNode copy = existing.DeepCopy();
                                     //Clone extended/nested data into each
