@@ -190,7 +190,7 @@ FunctionRegistry.s(new FunctionDefinition("SIGN",11,1,1,false));
 FunctionRegistry.s(new FunctionDefinition("ACOS",8,1,1,false));
 FunctionRegistry.s(new FunctionDefinition("ASIN",8,1,1,false));
 FunctionRegistry.s(new FunctionDefinition("ATAN",8,1,1,false));
-FunctionRegistry.s(new FunctionDefinition("ATN2",8,1,1,false));
+FunctionRegistry.s(new FunctionDefinition("ATN2",8,2,2,false));
 FunctionRegistry.s(new FunctionDefinition("COS",8,1,1,false));
 FunctionRegistry.s(new FunctionDefinition("COT",8,1,1,false));
 FunctionRegistry.s(new FunctionDefinition("DEGREES",8,1,1,false));
