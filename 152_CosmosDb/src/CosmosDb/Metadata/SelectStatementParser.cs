@@ -177,15 +177,15 @@ namespace CosmosDb.Metadata
 						if (!flag)
 						{
 							// Only JOIN ... IN is handled here; any other JOIN, or no JOIN at all,
-							// rewinds to position 0 and reparses with the base parser.
-							reader.Seek(0);
+							// rewinds to the statement start and reparses with the base parser.
+							reader.Seek(start);
 							return base.ParseSelect(reader);
 						}
 						source.AddSource(tableRef);
 					}
 					else
 					{
-						reader.Seek(0);
+						reader.Seek(start);
 						return base.ParseSelect(reader);
 					}
 					rangeList = new PartitionKeyRangeList(source, PartitionKeyRangeList.CollectRanges(source));
@@ -280,8 +280,9 @@ namespace CosmosDb.Metadata
 				catch (Exception)
 				{
 					// After a failure the reader rewinds to the last good position and the loop
-					// tries again while tokens remain.
+					// ends.
 					reader.Seek(position);
+					break;
 				}
 			}
 			rangeList.SetRanges(ranges);
