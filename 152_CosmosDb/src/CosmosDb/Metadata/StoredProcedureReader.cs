@@ -9,6 +9,7 @@ namespace CosmosDb.Metadata {
 	/// </summary>
 	internal class StoredProcedureReader: DocumentDbBase, IAuthStep, eR {
 		private string collectionName;
+		private string procedureSchemaName;
 		public void Execute(RequestContext context) {
 			InitializeFromContext(context);
 			string schemaName = Connection.dv ("schema");
@@ -30,9 +31,8 @@ namespace CosmosDb.Metadata {
 				// collections stay apart.
 				context.XJ ("ProcedureName", sp.rw("collName") + "_" + sp.rw("id"));
 				context.XJ("Description", sp.rw("body"));
-				// With no schema set this holds the last schema looped over, and every row gets
-				// it.
-				context.XJ("BaseSchemaName", schemaName);
+				// Each row carries the schema its collection was read from.
+				context.XJ("BaseSchemaName", sp.rw("schemaName"));
 				context.XJ("BaseCatalogName", Connection.Gh());
 				context.XJ("OTHER:SPRID", sp.rw("_rid"));
 				context.XJ("OTHER:SPCOL", sp.rw("collid"));
@@ -51,6 +51,7 @@ namespace CosmosDb.Metadata {
 				InitializeOperationSettings(context);
 				CollectionResourceId = collection.rw("id");
 				collectionName = collection.rw("tablename");
+				procedureSchemaName = schemaName;
 				RequestHeaders.UN("token", CreateAuthToken("GET", CollectionResourceId.ToLower(), "sprocs"));
 				RequestHeaders.UN("x-ms-date", RequestDate);
 				RequestHeaders.UN("repeatelementxpath", "/json/StoredProcedures");
@@ -65,6 +66,7 @@ namespace CosmosDb.Metadata {
 		public void MapCollection(ConnectionProperties procedure) {
 			procedure.UN ("collid", CollectionResourceId);
 			procedure.UN ("collName", collectionName);
+			procedure.UN ("schemaName", procedureSchemaName);
 			procedures.Add (procedure);
 		}
 		public string GetDefaultText() {
