@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace CosmosDb.Metadata
 {
@@ -67,7 +68,7 @@ namespace CosmosDb.Metadata
 							collectionId = parameter.GetAttribute("OTHER:SPCOL");
 							// The partition key is sent as a one-element JSON array holding the
 							// value as a string, e.g. abc becomes ["abc"].
-							RequestHeaders.Set("partitionkey", "[\"" + value + "\"]");
+							RequestHeaders.Set("partitionkey", "[\"" + EscapeJsonString(value) + "\"]");
 							flag = !ConnectionStringUtil.IsNullOrEmpty(schema);
 							if (!flag)
 							{
@@ -90,7 +91,7 @@ namespace CosmosDb.Metadata
 						}
 						// Every other argument is quoted as a JSON string, in parameter order: a,
 						// b gives "a","b".
-						arguments.Append("\"").Append(value).Append("\"");
+						arguments.Append("\"").Append(EscapeJsonString(value)).Append("\"");
 					}
 				}
 				base.InitializeOperationSettings(context);
@@ -113,6 +114,38 @@ namespace CosmosDb.Metadata
 			{
 				throw ErrorMessageFactory.CreateException("500", "Currently only stored procedures are supported.", new object[0]);
 			}
+		}
+
+		private static string EscapeJsonString(string text)
+		{
+			if (text == null)
+			{
+				return null;
+			}
+			StringBuilder sb = new StringBuilder();
+			foreach (char c in text)
+			{
+				switch (c)
+				{
+					case '"':
+						sb.Append("\\\"");
+						break;
+					case '\\':
+						sb.Append("\\\\");
+						break;
+					default:
+						if (c < ' ')
+						{
+							sb.Append("\\u").Append(((int)c).ToString("x4"));
+						}
+						else
+						{
+							sb.Append(c);
+						}
+						break;
+				}
+			}
+			return sb.ToString();
 		}
 
 		public string GetResourceLink()
