@@ -466,8 +466,8 @@ namespace ehp200V
 				else if (dZ.Ik(func, "SUM"))
 				{
 					long total = dZ.IP(current, 0L) + dZ.IP(value, 0L);
-					// A total of exactly -2 is written as empty instead of a number.
-					aggs.B(agg, total == -2L ? "" : total.ToString());
+					// The total is written as a number.
+					aggs.B(agg, total.ToString());
 				}
 			}
 		}
