@@ -59,7 +59,7 @@ namespace ehp200V
                     postxpath.Md(",");
                 }
                 postxpath.Md("\"");
-                postxpath.Md(paramValue);
+                postxpath.Md(EscapeJsonString(paramValue));
                 postxpath.Md("\"");
             }                    
             else
@@ -112,6 +112,16 @@ namespace ehp200V
     public string rl()
       {
       return null;
+    }
+
+    // Escapes backslashes and double quotes for use inside a JSON string literal.
+    private static string EscapeJsonString(string value)
+      {
+      if (value == null)
+        {
+        return value;
+      }
+      return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
     }
 
     protected internal override void Oj(gMn stmt)
