@@ -250,7 +250,7 @@ namespace ehp200V
                         // the start by the base parser.
                         if (c.N("IN") == false)
                         {
-                            tok.N(0);
+                            tok.N(i);
                             return base.dT(tok);
                         }
 
@@ -258,7 +258,7 @@ namespace ehp200V
                     }
                     else
                     {
-                        tok.N(0);
+                        tok.N(i);
                         return base.dT(tok);
                     }
 
@@ -349,9 +349,9 @@ namespace ehp200V
                 }
                 catch (System.Exception)
                 {
-                    // After a failure the position is restored, and the loop continues while
-                    // tokens remain.
+                    // After a failure the position is restored, and the loop ends.
                     tok.N(i);
+                    break;
                 }
             }
 
