@@ -5,6 +5,7 @@ namespace ehp200V
 	internal class SlT : Sda, Bx, aM
     {
         private string collectionName;
+        private string currentSchema;
         private gYp<gfd> procedures = new gYp<gfd>();
 
         public void rn(gMn engine)
@@ -40,9 +41,8 @@ namespace ehp200V
                 // different collections stay distinct.
                 engine.PC("ProcedureName", procedure.HX("collName") + "_" + procedure.HX("id"));
                 engine.PC("Description", procedure.HX("body"));
-                // Without a configured schema this is the last schema looped over, not necessarily
-                // the one the procedure came from.
-                engine.PC("BaseSchemaName", schemaName);
+                // The schema recorded on the row is the one the procedure came from.
+                engine.PC("BaseSchemaName", procedure.HX("schemaName"));
                 engine.PC("BaseCatalogName", s.dy());
                 engine.PC("OTHER:SPRID", procedure.HX("_rid"));
                 engine.PC("OTHER:SPCOL", procedure.HX("collid"));
@@ -57,6 +57,7 @@ namespace ehp200V
             gfd[] collections = engine.Pz(new SlB(), request);
             Oj(engine);
             string databaseRid = N(schema);
+            currentSchema = schema;
             foreach (gfd collection in collections)
             {
                 // The request state is reset before each collection so that headers from the
@@ -79,6 +80,7 @@ namespace ehp200V
             // collectionName change for every collection.
             row.yT("collid", y);
             row.yT("collName", collectionName);
+            row.yT("schemaName", currentSchema);
             procedures.Add(row);
         }
 
