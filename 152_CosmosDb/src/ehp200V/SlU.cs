@@ -41,8 +41,8 @@ namespace ehp200V
 						tt = root.I(j);
 					} // node was found which matches the node element
 				}
-				// A missing step is created with its full path, but root is not moved into it, so
-				// later steps search the same list.
+				// A missing step is created with its full path, and root is moved into it, so
+				// later steps search its children.
 				if (dZ.rK(tt.U)) // if node was not found
 				{
 					// Create a new node, name it, give it a path, and add it to the collection
@@ -50,6 +50,7 @@ namespace ehp200V
 					tt.U = path_arr;
 					tt.X = path;
 					root.Add(tt);
+					root = tt.O;
 				}
 				else
 				{
@@ -125,7 +126,7 @@ namespace ehp200V
 							{
 								if (fEle.O.L() > 0)
 								{
-									while (fEle.O.Equals(c.U))
+									while (fEle.U.Equals(c.U))
 									{
 										Slx sTle = c.B();
 										v(sTle.O, fEle.O, vIndex);
