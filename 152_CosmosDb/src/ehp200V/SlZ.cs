@@ -153,14 +153,14 @@ namespace ehp200V
 		public float Te()
 		{
 			byte[] bytes = p(4);
-			float value = a(bytes, 0);
+			float value = a(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3] }, 0);
 			return value;
 		}
 
 		public double TX()
 		{
 			byte[] bytes = p(8);
-			double value = o(bytes, 0);
+			double value = o(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3], bytes[4], bytes[5], bytes[6], bytes[7] }, 0);
 			return value;
 		}
 
