@@ -207,7 +207,7 @@ namespace ehp200V
 			}
 
 			// This is a prefix match, so the path "/a" also takes in "/ab".
-			if (cxPath.StartsWith(xPath)) // proceed if inside xPath
+			if (cxPath.Equals(xPath) || (Ele.L() > 0 && cxPath.StartsWith(xPath))) // proceed if inside xPath
 			{
 				/* Create Element object */
 				tEleCreate(n, tArrCnt);
