@@ -524,9 +524,9 @@ namespace App.Session {
 					pushed = true;
 				}
 				this.Writer.b(path + "[nameElement]", (string)AttributeNameMap.S(path), name);
-				// This reads ValueNameMap without checking HasValueNameMap, so a ValueNameMap must
-				// be set whenever this branch can run.
-				if (ValueNameMap.ContainsKey((object)(path))) {
+				// The value for the named pair is written only when a ValueNameMap is set and has
+				// an entry for this path.
+				if (ValueNameMap != null && ValueNameMap.ContainsKey((object)(path))) {
 					this.Writer.b(path, (string)ValueNameMap.S(path), CurrentValue);
 				}
 				// A row pushed only for this named pair is closed again so later values return to
