@@ -4887,7 +4887,6 @@ namespace App.Session
 					"",
 					"",
 					"",
-					"",
 					"true",
 					"",
 					"OAuthRefreshContext",
