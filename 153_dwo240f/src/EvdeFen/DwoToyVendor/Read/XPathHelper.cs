@@ -71,7 +71,7 @@ namespace EvdeFen.DwoToyVendor.Read {
           parsedXPath = parsedXPath.Substring(0, parsedXPath.Length - 1);
         }
 
-        if ("/".Equals(xPath)) {
+        if ("/".Equals(parsedXPath)) {
           xPaths.Add("/[1]/");
           return xPaths;
         } else {
@@ -150,11 +150,11 @@ namespace EvdeFen.DwoToyVendor.Read {
                 }
               }
 
-              // A trailing slash adds a final empty-named step. IsXPathExist accepts it for every
-              // child, because its Name is not null.
+              // A trailing slash adds a final unnamed step. IsXPathExist accepts it for every
+              // child, because its Name is null.
               if (parsedXPath.EndsWith("/")) {
                 XPathNode selfNode = new XPathNode();
-                selfNode.Name = "";
+                selfNode.Name = null;
                 xPathNodes.Add(selfNode);
               }
 
