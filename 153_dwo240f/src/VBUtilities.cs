@@ -489,26 +489,38 @@ internal class PatIndex : SqlFormatter, RSBFormatter
         if (startsWithWildCard  &&  endsWithWildCard){
             pattern = pattern.Length > 1 ? pattern.Substring(1, pattern.Length - 2) : "";
         }else if (! startsWithWildCard  &&  endsWithWildCard){
-            pattern = StringHelpers.Right(pattern, 1) + "$";
+            pattern = pattern.Substring(0, pattern.Length - 1);
         }else if (startsWithWildCard  &&  ! endsWithWildCard){
-            // A leading '%' alone drops the final character and anchors the match at the start of
-            // the text.
-            pattern = "^" + pattern.Substring(0, pattern.Length - 1);
+            // A leading '%' alone is dropped and the match is anchored at the end of the text.
+            pattern = pattern.Substring(1);
         }else{
             return "0";
         }
         newPattern = new StringBuilder();
+        bool inSet = false;
         for (int i = 0; i < pattern.Length; i++){
             char c = pattern[i];
-            // Each '_' becomes ".+", which matches one or more characters. Every other character
-            // is copied into the regex unescaped and keeps any regex meaning it has.
-            if (c == '_'){
-                newPattern.Append(".+");
-            }else{
+            // Each '_' becomes ".", which matches exactly one character. A "[...]" set is copied
+            // as it is; every other character is escaped so it matches literally.
+            if (inSet){
                 newPattern.Append(c);
+                inSet = c != ']';
+            }else if (c == '['){
+                newPattern.Append(c);
+                inSet = true;
+            }else if (c == '_'){
+                newPattern.Append(".");
+            }else{
+                newPattern.Append(Regex.Escape(c.ToString()));
             }
         }
         pattern = newPattern.ToString();
+        if (! startsWithWildCard){
+            pattern = "^" + pattern;
+        }
+        if (! endsWithWildCard){
+            pattern = pattern + "$";
+        }
         // Singleline lets '.' match newlines too, so "_" also spans line breaks.
         Regex regex = new Regex(pattern, RegexOptions.Singleline);
         Match match = regex.Match(arg[1]);
