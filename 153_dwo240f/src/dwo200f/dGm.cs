@@ -368,6 +368,7 @@ namespace dwo200f {
       context.GetOutputItem().GetValues().Clear();
       for (int i = 0; i < this.columnNames.Length; i++) {
         context.GetOutputItem().UseVectorItem(true);
+        context.GetOutputItem().ClearAttrs("*");
         string value = Hv.iF(this.columnNames[i], " ", "_");
         value = Hv.iF(value, "*", "" + pathDelimiter);
         context.SetOutput("@isschema", "true");
