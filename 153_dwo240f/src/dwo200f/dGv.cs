@@ -142,7 +142,7 @@ namespace dwo200f {
 
 					if (path.EndsWith("/")) {
 						dGZ empty = new dGZ();
-						empty.r = "";
+						empty.r = null;
 						targetParts.Add(empty);
 					}
 
