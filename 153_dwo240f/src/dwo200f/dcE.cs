@@ -30,13 +30,13 @@ namespace dwo200f
       {
         if (!Hv.xz(id))
         {
-          arguments.CZ("{\"path\":\"").CZ(id).CZ("\"}");
+          arguments.CZ("{\"path\":\"").CZ(JsonEscape(id)).CZ("\"}");
         }
         else
         {
           if (!Hv.xz(path))
           {
-            arguments.CZ("{\"path\":\"").CZ(path).CZ("\"}");
+            arguments.CZ("{\"path\":\"").CZ(JsonEscape(path)).CZ("\"}");
           }
           else
           {
@@ -134,6 +134,27 @@ namespace dwo200f
     {
       string result = null;
       return result;
+    }
+
+    private static string JsonEscape(string value)
+    {
+      System.Text.StringBuilder sb = new System.Text.StringBuilder();
+      foreach (char c in value)
+      {
+        if (c == '"' || c == '\\')
+        {
+          sb.Append('\\').Append(c);
+        }
+        else if (c < 0x20 || c > 0x7e)
+        {
+          sb.Append("\\u").Append(((int)c).ToString("x4"));
+        }
+        else
+        {
+          sb.Append(c);
+        }
+      }
+      return sb.ToString();
     }
 
     private static bool IsInsideFolder(string folder, string path)
