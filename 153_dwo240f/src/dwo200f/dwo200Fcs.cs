@@ -16,7 +16,7 @@ namespace dwo200f
 internal class doE : doS, MelmeTro.RSBOperation, MelmeTro.RSBCallback
 {
 private Sv columnSet;
-private bool affectedRowsHandled;
+private bool affectedRowsHandled = true;
 internal MelmeTro.RSBItem[] outputColumns;
 
 public string Info()
