@@ -712,9 +712,9 @@ namespace dwo220T
                 // gives "c.csv".
                 string name = key.LastIndexOf("/") != -1 ? PkH.x(key, key.LastIndexOf("/") + 1) : key;
                 Qlt entry = new Qlt(Qll.pr, key, name, true, modified);
-                // The token is read from each entry in turn, so the last entry fired decides the
+                // The token is read from each fired item in turn, so the last item fired decides the
                 // next page.
-                nextToken = entry.ff("rows@next");
+                nextToken = a.GetAttr("rows@next");
                 items.Add(entry);
             }
 
