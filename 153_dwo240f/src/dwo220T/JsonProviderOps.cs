@@ -137,7 +137,7 @@ namespace dwo220T
 								// example "$.store.books" with alias "books". The vertical table
 								// is then appended after a '.' unless the path already ends in '.'
 								// or '/'.
-								if (path.EndsWith("." + alias) || path.EndsWith("/" + alias) || (rootMatch && path.Equals("$.s"))) {
+								if (path.EndsWith("." + alias) || path.EndsWith("/" + alias) || (rootMatch && path.Equals("$."))) {
 									result = path;
 									// with all of these "endswith" checks, result will be set to the last one, which is the correct one.
 									// it's possible there are duplicates in temp, but also not a problem.
