@@ -130,6 +130,7 @@ namespace dwo220T
             {
               using (SortedDictionary<string, PbS.aX.ag>.ValueCollection.Enumerator ownGroups = ownBindings.Values.GetEnumerator())
               {
+                int position = column.BZ();
                 while (ownGroups.MoveNext())
                 {
                   PbS.aX.ag group = ownGroups.Current;
@@ -138,7 +139,6 @@ namespace dwo220T
                   {
                     H(column.hn(), column.hd());
                   }
-                  int position = column.BZ();
                   parentBindings.D(column);
                   using (Pkx<Pay> items = group.D().Q())
                   {
