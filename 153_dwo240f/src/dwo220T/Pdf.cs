@@ -1008,7 +1008,7 @@ namespace dwo220T
 
     /// <summary>
     /// A list of condition groups, all on the column ckw. a() writes the conditions inside a group
-    /// joined by OR and the groups joined by AND.
+    /// joined by AND and the groups joined by OR.
     /// </summary>
     internal class Pdl : gCx<PdM>
     {
@@ -1433,7 +1433,7 @@ namespace dwo220T
                                 break;
                             }
                             // Each condition becomes a comparison on the column; later ones are
-                            // joined to the earlier ones with OR.
+                            // joined to the earlier ones with AND.
                             gHH = new gHM(column, current2.U(), gHW);
                             if (gHH3 == null)
                             {
@@ -1441,7 +1441,7 @@ namespace dwo220T
                             }
                             else
                             {
-                                gHH = new gHb(gHH3, gbM.OR, gHH);
+                                gHH = new gHb(gHH3, gbM.AND, gHH);
                                 gHH3 = gHH;
                             }
                         }
@@ -1463,9 +1463,9 @@ namespace dwo220T
                     }
                     else
                     {
-                        // Each group's expression is joined to the previous groups with AND, so
-                        // the AND chain nests to the left.
-                        gHH = new gHb(gHH2, gbM.AND, gHH);
+                        // Each group's expression is joined to the previous groups with OR, so
+                        // the OR chain nests to the left.
+                        gHH = new gHb(gHH2, gbM.OR, gHH);
                         gHH2 = gHH;
                     }
                 }
