@@ -1125,11 +1125,11 @@ namespace dwo220T
 
             ListColumn action = new ListColumn();
             action.Type = CurrentItem.GetAttr("Type");
-            // For calculated columns, CalculatedType holds "type(resulttype)" and Exec wraps it
-            // again in Type's parentheses. Example: type "Calculated", result "Number" gives
-            // "Calculated(Calculated(Number))".
+            // For calculated columns, CalculatedType holds the result type and Exec wraps it
+            // in Type's parentheses. Example: type "Calculated", result "Number" gives
+            // "Calculated(Number)".
             if (Wv.wq("calculated", CurrentItem.GetAttr("type")) && !Wv.gm(r))
-                action.CalculatedType = CurrentItem.GetAttr("type") + "(" + r + ")";
+                action.CalculatedType = r;
             else if (Wv.wq("TaxonomyFieldType", CurrentItem.GetAttr("type"))) {
                 action.TermStoreId = CurrentItem.GetAttr("ListFields.0.SspId");
                 action.TermSetId = CurrentItem.GetAttr("ListFields.0.TermSetId");
