@@ -276,6 +276,10 @@ namespace dwo220T
 				{
 					client.N();
 				}
+				if (streamError != null)
+				{
+					throw streamError;
+				}
 				parser.C();
 			}
 		}
