@@ -190,15 +190,15 @@ namespace dwo220T
 
             output.hA("\n");
 
-            // This XPath value is written without EscapeAttributeValue, unlike the ParentTablePath
-            // below.
+            // An XPath from the table found above is written as it is; the input XPath is written
+            // with EscapeAttributeValue, like the ParentTablePath below.
             if (!Wv.gm(xPath))
             {
                 output.hA("  <api:set attr=\"XPath\" value=\"").hA(xPath).hA("\" />\n");
             } 
             else 
             {
-                output.hA("  <api:set attr=\"XPath\" value=\"").hA(dud.GetAttr("XPath")).hA("\" />\n");
+                output.hA("  <api:set attr=\"XPath\" value=\"").hA(EscapeAttributeValue(dud.GetAttr("XPath"))).hA("\" />\n");
             }
 
             if (!Wv.gm(parentTablePath))
