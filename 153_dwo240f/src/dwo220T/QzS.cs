@@ -101,6 +101,12 @@ namespace dwo220T
                     }
                 }
 
+                if (this.R == null)
+                {
+                    duc.Call(new rgQ(), dud, this);
+                    return;
+                }
+
                 if (R.e())
                 {
                     String path;
