@@ -110,6 +110,7 @@ namespace dwo220T
             // defaultIds is cleared on every lq call, so a() only lists ids found during the
             // current parse.
             this.defaultIds.Clear();
+            this.defaultIdList = new gCx<string>();
             // parentTablesMode set through of is forced back to 0 unless the output mode is 1.
             // Call oT before lq for it to take effect.
             if (outputMode != 1)
