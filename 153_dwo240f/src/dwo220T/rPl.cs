@@ -485,11 +485,16 @@ namespace dwo220T
 							this.x = ex;
 							return;
 						}
-						this.rowCount++;
+						if (!this.skipNextRow)
+						{
+							this.rowCount++;
+						}
 						// skipNextRow drops the header line when column names come from elsewhere.
 						if (this.skipNextRow || (this.q.K != -1 && this.rowCount > this.q.K))
 						{
 							this.skipNextRow = false;
+							this.values = new Pun(this.keyIndex.y());
+							this.values.hA(this.keyIndex.y());
 							return;
 						}
 						else
@@ -603,6 +608,10 @@ namespace dwo220T
             gCx<MelmeTro.RSBItem> s = this.q.dxe.s();
 			int num = 0;
             MelmeTro.RSBItem[] array1 = s.s();
+			if (this.numericColumns.Length < array1.Length)
+			{
+				Array.Resize(ref this.numericColumns, array1.Length);
+			}
 			foreach (MelmeTro.RSBItem rSBItem in array1)
 			{
 				if (Wv.wq(rSBItem.GetAttr("DataTypeName"), "currency"))
@@ -657,7 +666,7 @@ namespace dwo220T
 				string ms = text;
 				// An empty name skips the duplicate check, so several empty headers can stay
 				// empty.
-				for (int i = 1; !Wv.gm(ms) && hashSet.ContainsKey(ms); i++)
+				for (int i = 1; !Wv.gm(ms) && hashSet.ContainsKey(ms.ToLower()); i++)
 				{
 					ms = text + i;
 				}
