@@ -153,7 +153,11 @@ namespace dwo220T
         /// <param name="columnValue">The value to add to the row</param>
         private void writeRow(Qbt stream, string columnValue)
         {
-            // A null value writes nothing, not even padding, so the later columns shift left.
+            // A null value is written as padding only, so the later columns keep their place.
+            if (columnValue == null)
+            {
+                columnValue = "";
+            }
             if (columnValue != null)
             {
                 int i = 0;
@@ -165,6 +169,16 @@ namespace dwo220T
                 {
                     // The width counts UTF-16 chars, not encoded bytes, so multi-byte characters
                     // give longer rows in bytes.
+                    if (char.IsHighSurrogate(chars[i]) && i + 1 < chars.Length && char.IsLowSurrogate(chars[i + 1]))
+                    {
+                        if (i + 1 >= fieldWidths[column])
+                        {
+                            break;
+                        }
+                        Write(stream, new string(chars, i, 2));
+                        i += 2;
+                        continue;
+                    }
                     Write(stream, chars[i] + "");
                     i++;
                 }
@@ -193,7 +207,7 @@ namespace dwo220T
             }
             catch (System.IO.IOException)
             {
-                // ignore
+                throw;
             }
         }
 
@@ -211,7 +225,7 @@ namespace dwo220T
             }
             catch (System.IO.IOException)
             {
-                // ignore
+                throw;
             }
         }
     }
