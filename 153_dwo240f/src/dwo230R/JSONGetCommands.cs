@@ -24,7 +24,7 @@ namespace dwo230R
 				E(context);
 			}
 		}
-		private bool affectedRowsReported = false;
+		private bool affectedRowsReported = true;
 		public void b(MelmeTro.RSBContext context)
 		{
 			int index;
@@ -83,10 +83,8 @@ namespace dwo230R
 							      string part;
 							      int partIndex;
 
-							      // This re-reads the repeatelement attribute without an index,
-							      // not the entry at index. If several entries hold semicolons,
-							      // the same parts can be added more than once.
-							      parts = KK.mV(dsp.GetAttr("repeatelement"),true,";");
+							      // This splits the repeatelement entry at index into its parts.
+							      parts = KK.mV(dsp.GetAttr("repeatelement",index),true,";");
 							      part = null;
 							      int partsEnd = parts.Length-1;
 							      for (partIndex=0; partIndex <= partsEnd; partIndex++)
