@@ -1898,7 +1898,7 @@ namespace dwo230R
 
             public override object eK(Nax d, Nax e, NFF f)
             {
-                object h = -base.eu(e, d, f);
+                object h = -(int)base.eK(e, d, f);
                 return h;
             }
 
@@ -4443,7 +4443,7 @@ namespace dwo230R
 
             public override int eu(Nax d, Nax e, NFF f)
             {
-                int h = base.eu(e, d, f);
+                int h = -base.eu(e, d, f);
                 return h;
             }
 
