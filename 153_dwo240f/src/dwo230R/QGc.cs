@@ -84,6 +84,16 @@ namespace dwo230R {
      }
     }
 
+    flag = this.dsv == null;
+    if (flag) {
+     // With no parsed query, the request goes straight to Qdm.
+     Qdm request = new Qdm();
+     request.b(this.dsx);
+
+     this.dsu.Call(request, this.u, this);
+     return;
+    }
+
     flag = !this.dsv.o();
     if (!flag) {
      QGO resultColumns = this.GetProcedureColumns();
@@ -202,7 +212,7 @@ namespace dwo230R {
      Qdm request = new Qdm();
      request.b(this.dsx);
 
-     this.dsu.Call(new Qdm(), this.u, this);
+     this.dsu.Call(request, this.u, this);
     } else {
      flag = !this.dsv.o();
      if (!flag) {
