@@ -96,7 +96,8 @@ namespace dwo230R
 
         private void WriteValue(jOa os, string value)
         {
-            // A null value writes nothing, not even padding, so the columns after it shift left.
+            // A null value is written as padding only, so the columns after it keep their positions.
+            value = value ?? "";
             bool flag = value != null;
             if (flag)
             {
@@ -118,7 +119,7 @@ namespace dwo230R
         }
 
         /// <summary>
-        /// Writes and flushes each piece, ignoring IOExceptions.
+        /// Writes and flushes each piece.
         /// </summary>
         private void WriteString(jOa os, string a)
         {
@@ -129,6 +130,7 @@ namespace dwo230R
             }
             catch (IOException)
             {
+                throw;
             }
         }
 
@@ -141,6 +143,7 @@ namespace dwo230R
             }
             catch (IOException)
             {
+                throw;
             }
         }
     }
