@@ -81,7 +81,7 @@ namespace dwo230R {
                 catch (System.IO.IOException) {
                  // If the name cannot be resolved, the text after the last '/' or, failing that,
                  // '\' is used.
-                 tableName = jNR.C(table, table.Contains("/") ? table.LastIndexOf("/") : table.LastIndexOf("\\"));
+                 tableName = jNR.C(table, (table.Contains("/") ? table.LastIndexOf("/") : table.LastIndexOf("\\")) + 1);
                 }
             }
             else {
