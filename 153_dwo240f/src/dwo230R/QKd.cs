@@ -245,8 +245,8 @@ namespace dwo230R
         }
 
         /// <summary>
-        /// Closes the streams. For updates and deletes it then deletes the input file, moves the
-        /// output into its place, and deletes the output if it still exists.
+        /// Closes the streams. For updates and deletes with no recorded error it then deletes the
+        /// input file, moves the output into its place, and deletes the output if it still exists.
         /// </summary>
         public virtual void U()
         {
@@ -254,6 +254,10 @@ namespace dwo230R
             bool flag = this.mutationType != QKy.fI.I;
             if (flag)
             {
+                if (this.E != null)
+                {
+                    throw this.E;
+                }
                 KK.Rs(this.x.GetAttr("InputStreamURI"));
                 KK.v(this.x.GetAttr("OutputStreamURI"), this.x.GetAttr("InputStreamURI"));
                 flag = KK.Ra(this.x.GetAttr("OutputStreamURI"));
@@ -319,8 +323,8 @@ namespace dwo230R
         }
 
         /// <summary>
-        /// Flushes the encoder first and then closes the streams. All errors are swallowed so that
-        /// the output is always closed.
+        /// Flushes the encoder first and then closes the streams. Errors are not thrown so that
+        /// the output is always closed; a flush or input close error is kept in E.
         /// </summary>
         public void S()
         {
@@ -337,8 +341,9 @@ namespace dwo230R
                     this.dxd.rx();
                 }
             }
-            catch (Exception)
+            catch (Exception ee)
             {
+                this.E = new RSBException("300", KK.BG(ee));
             }
             try
             {
