@@ -298,6 +298,8 @@ namespace dwo230R {
                 // Currency columns are cleaned of symbols like decimal ones; j counts from 0, so
                 // ordinals follow schema order, not the ColN numbers.
                 if (KK.Rd(col.GetAttr("DataTypeName"), "currency")) {
+                    if (j >= numericColumns.Length)
+                        Array.Resize(ref numericColumns, j + 1);
                     numericColumns[j] = true;
                 }
                 columns.Set(col.GetAttr("ColumnName"), j++);
@@ -476,6 +478,8 @@ namespace dwo230R {
                 row[resourceUriIndex] = dwh.A;
             }
             if (dwh.R && rowNumberIndex != -1) {
+                if (columns.Count() > row.D())
+                    row.o(columns.Count());
                 row[rowNumberIndex] = KK.aM(pushedCount);
             }
 
