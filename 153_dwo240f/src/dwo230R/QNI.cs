@@ -77,7 +77,7 @@ namespace dwo230R {
         try {
           // The list item is looked up by the name input, or by the uploaded file's name when that
           // input is empty.
-          listTarget = Qjl.S(context.GetInput("siteurl"), context.GetInput("list"), KK.aG(context.GetInput("name")) ? target.J : context.GetInput("name"));
+          listTarget = Qjl.S(context.GetInput("siteurl"), KK.aG(context.GetInput("list")) ? context.GetInput("library") : context.GetInput("list"), KK.aG(context.GetInput("name")) ? target.J : context.GetInput("name"));
           uploader.RR(listTarget.S);
           uploader.Tg();
           attributes = uploader.RC(listTarget.J);
