@@ -97,9 +97,11 @@ namespace dwo230R {
       //Identify the output population operation status.
       //Indicate success.
       //
-      context.SetOutput("Success", "true");
-      //Data is ready to send to output. Pushes to the client as a result row.
-      context.PushItem();
+      if (!resultPushed) {
+        context.SetOutput("Success", "true");
+        //Data is ready to send to output. Pushes to the client as a result row.
+        context.PushItem();
+      }
     }
     /// <summary>
     /// Provide any useful information about the class and Exec method when returning errors.
@@ -147,6 +149,7 @@ namespace dwo230R {
               context.SetOutput("Success", "true");
             }
             context.PushItem();
+            resultPushed = true;
           }
         }
     }
@@ -157,5 +160,6 @@ namespace dwo230R {
     private string listName = "";
     private bool searchingLists = true;
     private bool searchingColumns = false;
+    private bool resultPushed = false;
   }
 }
