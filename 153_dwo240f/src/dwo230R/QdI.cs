@@ -45,7 +45,7 @@ namespace dwo230R
 				// This allows the user/application to reload on every request.
 				string _uri = context.GetInput("uri");
 				string _xmlTEXT = context.GetInput("text");
-				string schemaFile = handle;
+				string schemaFile = null;
 				if (!KK.aG(_uri))
 				{
 					// The cached object is reused only when cj reports that it matches this uri.
