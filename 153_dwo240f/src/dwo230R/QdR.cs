@@ -69,7 +69,7 @@ namespace dwo230R
             {
                 string[] elements = tables.o(typeof(string));
                 // The DOCUMENT model emits only top-level tables. Elements are processed in KK.BE
-                // order, and any element whose path starts with an already-emitted one is skipped.
+                // order, and any element equal to or nested under an already-emitted one is skipped.
                 // For example, from "/a", "/a/b" and "/c", only "/a" and "/c" are pushed.
                 elements = KK.BE(elements);
                 if (elements.Length > 0)
@@ -89,7 +89,8 @@ namespace dwo230R
                         {
                             while (pushed.MoveNext())
                             {
-                                if (element.StartsWith(pushed.Current))
+                                string prefix = pushed.Current;
+                                if (element.Equals(prefix) || element.StartsWith(prefix.EndsWith("/") ? prefix : prefix + "/"))
                                 {
                                     isTopLevel = false;
                                     break;
