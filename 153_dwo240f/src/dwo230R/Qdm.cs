@@ -283,7 +283,7 @@ namespace dwo230R
 						if (this.pusherrors == true)
 						{
 							// if the option is set to push errors, we will simply add the exceptions to the results
-							results.Add(context.GetInput("uri", i));
+							results.Add(uris.iu(i));
 							resultsData.Add(_ex.GetMessage());
 							dtu = null;
 						} else
