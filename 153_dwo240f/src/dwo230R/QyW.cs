@@ -78,7 +78,7 @@ namespace dwo230R {
 							string[] known = (string[]) repeatElements.o(typeof (string));
 							bool isNew = true;
 							foreach (string existing in known) {
-								if (context.GetOutputItem().GetAttr("repeatelement").StartsWith(existing)) {
+								if (context.GetOutputItem().GetAttr("repeatelement").StartsWith(existing + "/")) {
 									isNew = false;
 									break;
 								}
