@@ -170,7 +170,7 @@ namespace dwo230R {
    if (!flag) {
     this.schema.Kw("  <api:set attr=\"XPath\" value=\"").Kw(xpath).Kw("\" />\n");
    } else {
-    this.schema.Kw("  <api:set attr=\"XPath\" value=\"").Kw(this.u.GetAttr("XPath")).Kw("\" />\n");
+    this.schema.Kw("  <api:set attr=\"XPath\" value=\"").Kw(this.EscapeValue(this.u.GetAttr("XPath"))).Kw("\" />\n");
    }
 
    flag = KK.aG(parentTablePath);
