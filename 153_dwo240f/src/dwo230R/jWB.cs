@@ -58,8 +58,8 @@ namespace dwo230R
 						{
 							string str = e.rB(fromIndex);
 							string str1 = e.rB(toIndex);
-							json.U("/json/entries["+count+"]/from_path", "\"" + str + "\"");
-							json.U("/json/entries["+count+"]/to_path", "\"" + str1 + "\"");
+							json.U("/json/entries["+count+"]/from_path", "\"" + EscapeJson(str) + "\"");
+							json.U("/json/entries["+count+"]/to_path", "\"" + EscapeJson(str1) + "\"");
 							count++;
 						}
 					}
@@ -72,8 +72,8 @@ namespace dwo230R
 				
 			}else{
 				// Single moves use the same json object, so the two flags above stay in the body.
-				json.U("/json/from_path", "\"" + fromPath + "\"");
-				json.U("/json/to_path", "\"" + toPath + "\"");
+				json.U("/json/from_path", "\"" + EscapeJson(fromPath) + "\"");
+				json.U("/json/to_path", "\"" + EscapeJson(toPath) + "\"");
 				
 				this.SendRequest(json.ToString(), context, "https://api.dropboxapi.com/2/files/move_v2");
 			}
@@ -92,6 +92,12 @@ namespace dwo230R
 					context.SetOutput("success", "true");
 					context.PushItem();
 				}
+		}
+
+		private static string EscapeJson(string s)
+		{
+			if (s == null) return s;
+			return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
 		}
 
 		public void jt(RSBContext context)
