@@ -127,9 +127,9 @@ namespace dwo230R {
 
             if(_includeErrors)
             {
-                // A row whose errortext is not empty is reported as Success=true, and an empty
+                // A row whose errortext is empty is reported as Success=true, and a non-empty
                 // errortext gives Success=false.
-                if(!KK.aG(row.GetAttr("errortext")))
+                if(KK.aG(row.GetAttr("errortext")))
                 context.SetOutput("Success", "true");
                 else
                 {
@@ -333,8 +333,8 @@ namespace dwo230R {
 }
 
     /// <summary>
-    /// Adds users to the role named by "role". The name input is written through the same setter as
-    /// loginname after it, so where both are given the name value is written last.
+    /// Adds users to the role named by "role". The name input is written through its own setter, so
+    /// it does not replace the loginname value.
     /// </summary>
     class QlN : RSBOperation, Qll
     {
@@ -365,7 +365,7 @@ namespace dwo230R {
                     if(context.GetInputCount("loginname") > i)
                     this._connection.b(i, context.GetInput("loginname", i));
                     if(context.GetInputCount("name") > i)
-                    this._connection.b(i, context.GetInput("name", i));
+                    this._connection.U(i, context.GetInput("name", i));
                     if(context.GetInputCount("email") > i)
                     this._connection.Y(i, context.GetInput("email", i));
                     if(context.GetInputCount("notes") > i)
@@ -586,6 +586,7 @@ namespace dwo230R {
                     if(context.GetInputCount("description") > i) this._connection.v(i, context.GetInput("description", i));
                     if(context.GetInputCount("permissions") > i) this._connection.E(i, KK.Rp(context.GetInput("permissions", i)));
                 }
+                this._connection.Xt(this);
                 this._connection.H();
             }
             catch (QNs e)
