@@ -80,19 +80,19 @@ namespace dwo240f {
             // comment colour.
             if(element=="!--" && endtag=="-->")
             {
-                result += "<span style='color:" + colors["comment"] + "'>&lt;--" + args + "--&gt; </span>";
+                result += "<span style='color:" + colors["comment"] + "'>&lt;--" + args.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "--&gt; </span>";
             }
             else
             {
-                // Only the delimiters are escaped here; element and args text is written into the
-                // HTML as it stands.
+                // The delimiters, element and args text are escaped before being written into the
+                // HTML.
                 result += "<span style='color:" + colors["tag"] + "'>" + starttag.Replace("<","&lt;").Replace(">","&gt;") + "</span>";
-                result += "<span style='color:" + colors["element"] + "'>" + element + "</span>";
+                result += "<span style='color:" + colors["element"] + "'>" + element.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "</span>";
                 
                 // An empty args group adds no span, so a bare tag yields three spans.
                 if(args!="")
                 {
-                    result += "<span style='color:" + colors["args"] + "'>" + argRegex.Replace(args, new MatchEvaluator(this.EvaluateArg)) + "</span>";
+                    result += "<span style='color:" + colors["args"] + "'>" + argRegex.Replace(args.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;"), new MatchEvaluator(this.EvaluateArg)) + "</span>";
                 }
                 
                 result += "<span style='color:" + colors["tag"] + "'>" + endtag.Replace("<","&lt;").Replace(">","&gt;") + "</span>";
