@@ -20,12 +20,12 @@ namespace dwo240f
 
 
 		/// <summary>
-		/// No argument, or a null argument, returns "0". Otherwise the result is the UTF-16 code of
+		/// No argument, or a null or empty argument, returns "0". Otherwise the result is the UTF-16 code of
 		/// the first char, so "A" gives "65".
 		/// </summary>
 		public override string Mr(string[] cnt)
 		{
-			if (cnt.Length <= 0 || cnt[0] == null) {
+			if (cnt.Length <= 0 || string.IsNullOrEmpty(cnt[0])) {
 				return 0.ToString();
 			}
 
