@@ -95,6 +95,11 @@ namespace dwo240f {
 				param2--;
 			}
 
+			// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+			// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+			if (param3 > 0 && Math.Round(param1 % 1, Math.Min(param3, 15)) >= 1.0) {
+				param1 = Math.Floor(param1) + 1.0;
+			}
 			long res = (long)(Math.Floor(param1));
 			string s1 = "";
 			// When the integer part does not fit, the whole remaining width is filled with '*';
@@ -130,8 +135,8 @@ namespace dwo240f {
 			// Adding 1 before scaling keeps leading zeros of the fraction; Substring(1) then
 			// removes that 1. Example: 0.05 with two places gives 105, written as "05". Digits
 			// past count are cut off, not rounded.
-			return str + ((long)((num+1)*(Math.Pow(10, count))))
-											.ToString().Substring(1);
+			return str + ((long)Math.Round((num+1)*(Math.Pow(10, param3))))
+											.ToString().Substring(1, count);
 		}
     }
 }
