@@ -160,15 +160,15 @@ namespace dwo240f
                 this.sb.Append("  <api:set attr=\"URI\" value=\"" + convertedURI(this.capabilities.GetAttr("URI")) + "\" />\n");
             }
             this.sb.Append("\n");
-            // A stored-definition xpath wins; otherwise the XPath capability is written. Neither
-            // value passes through convertEscapesPath here.
+            // A stored-definition xpath wins; otherwise the XPath capability is written. The
+            // capability value passes through convertEscapesPath here.
             if (LA.Gh(xpath) == false)
             {
                 this.sb.Append("  <api:set attr=\"XPath\" value=\"" + xpath + "\" />\n");
             }
             else
             {
-                this.sb.Append("  <api:set attr=\"XPath\" value=\"" + this.capabilities.GetAttr("XPath") + "\" />\n");
+                this.sb.Append("  <api:set attr=\"XPath\" value=\"" + convertEscapesPath(this.capabilities.GetAttr("XPath")) + "\" />\n");
             }
             if (LA.Gh(text6) == false)
             {
