@@ -128,6 +128,7 @@ internal class FileReadStream : VsI, IA
 				this.stream.Seek(bytes, SeekOrigin.End);
 				break;
 			}
+			this.position = this.stream.Position;
 		}
 		else
 			throw new System.IO.IOException("Seek/reset is not supported.");
