@@ -55,9 +55,11 @@ namespace dwo240f {
 		Boolean result = false;
 		try
 		{
-			// The test is a plain prefix match on whatever o returns, so "C:\tempdir" starts with
-			// "C:\temp" and counts as a child; it is also case sensitive.
-			result = p1.o().StartsWith(p2.o());
+			// The test is a prefix match on whatever o returns that must end at a separator, so
+			// "C:\tempdir" is not a child of "C:\temp"; letter case is ignored.
+			String child = p1.o();
+			String parent = p2.o().TrimEnd('\\', '/');
+			result = child.StartsWith(parent, StringComparison.OrdinalIgnoreCase) && (child.Length == parent.Length || child[parent.Length] == '\\' || child[parent.Length] == '/');
 		}
 		catch (Exception)
 		{
