@@ -36,14 +36,17 @@ namespace dwo240f
 			// character is required.
 			if (LA.Gh(input)) return ifNotUpper;
 
+			bool hasLetter = false;
 			for (int i = 0; i < input.Length; i++)
 			{
 				Char c = input[i];
-				// Every character must be uppercase, so "ABC" passes while "AB1" or "A B" return
-				// ifNotUpper even though their letters are all uppercase.
+				// Only letters must be uppercase, so "ABC", "AB1" and "A B" pass while "Ab" returns
+				// ifNotUpper, and at least one letter is required.
+				if (!Char.IsLetter(c)) continue;
+				hasLetter = true;
 				if (!Char.IsUpper(c)) return ifNotUpper;
 			}
-			return ifUpper;
+			return hasLetter ? ifUpper : ifNotUpper;
 		}
 	}
 
