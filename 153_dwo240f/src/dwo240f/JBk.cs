@@ -36,14 +36,16 @@ namespace dwo240f
 			// the loop touches it.
 			if (LA.Gh(input)) return ifNotLower;
 
+			bool hasLetter = false;
 			for (int i = 0; i < input.Length; i++)
 			{
 				Char c = input[i];
-				// Every character must be lowercase, so a digit, space or punctuation mark
-				// anywhere yields ifNotLower; "abc" passes, "ab c" and "ab1" do not.
-				if (!Char.IsLower(c)) return ifNotLower;
+				// Every letter must be lowercase and at least one letter must appear; digits,
+				// spaces and punctuation are ignored, so "abc" and "ab c" pass, "aBc" and "12" do not.
+				if (Char.IsLetter(c) && !Char.IsLower(c)) return ifNotLower;
+				if (Char.IsLetter(c)) hasLetter = true;
 			}
-			return ifLower;
+			return hasLetter ? ifLower : ifNotLower;
 		}
 	}
 }
