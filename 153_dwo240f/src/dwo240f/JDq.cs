@@ -70,7 +70,7 @@ internal sealed class JDq : JgX {
           update = new JVW(v, parser);
         } else if(n.Equals("priority")) {
           v = v.ToLower();
-          if(v.Equals("low") || v.Equals("belownormal") || v.Equals("normal") || v.Equals("abovenormal") || v.Equals("high") || v.Equals("notremoveable")) {
+          if(v.Equals("low") || v.Equals("belownormal") || v.Equals("normal") || v.Equals("abovenormal") || v.Equals("high") || v.Equals("notremoveable") || v.Equals("notremovable")) {
             priority = v;
           } else {
             throw new JDs(this.keywordName, "Cache priority must be one of the following: Low, BelowNormal, Normal, AboveNormal, High, NotRemovable.", this.parser);
