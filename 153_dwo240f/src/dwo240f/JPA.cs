@@ -61,14 +61,13 @@ namespace dwo240f {
         JPO.n("The file name specified \"" + fn + "\" is not a valid file name.");
       }
 
-      String dt = context.GetInput("data");
+      String dt = context.GetInput("data") ?? "";
       String md = context.GetInput("mode");
-      // Throws NullReferenceException if no encoding input is supplied, since nothing here gives a
-      // default.
-      String enc = context.GetInput("encoding").ToUpper();
+      // Falls back to the declared UTF-8 default if no encoding input is supplied.
+      String enc = (context.GetInput("encoding") ?? "UTF-8").ToUpper();
 
       if (md == null)
-        md = "";
+        md = "truncate";
       bool trunc = false;
 
       if (md.Equals("truncate"))
@@ -86,7 +85,7 @@ namespace dwo240f {
         m = m + "f";
 
       try {
-        // Throws if no data input is supplied, because GetBytes does not accept null.
+        // GetBytes does not accept null, so an omitted data input is an empty string here.
         byte[] bytes = System.Text.Encoding.GetEncoding(enc).GetBytes(dt);
         JDW s = (JDW)(System.IO.Stream)fs.OpenWrite(ft, m, trunc);
         s.kZ(bytes);
