@@ -28,9 +28,11 @@ namespace dwo240f {
 			paramList.Add(principalArn);
 			paramList.Add("SAMLAssertion");
 			paramList.Add(samlAssertion);
-			// Policy comes from the connection, not the item, and is added even when empty.
-			paramList.Add("Policy");
-			paramList.Add(policy);
+			// Policy comes from the connection, not the item, and is added only when set.
+			if (!String.IsNullOrEmpty(policy)) {
+				paramList.Add("Policy");
+				paramList.Add(policy);
+			}
 
 			this.U(this.dfc, "POST", null, paramList, true);
 		}
