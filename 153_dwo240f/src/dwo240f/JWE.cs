@@ -193,18 +193,17 @@ namespace dwo240f {
 
         JJY[] row = new JJY[count];
 
-        // The whole array is pushed below even when fewer rows came back, so trailing slots can be
-        // null.
+        // Only the rows that came back are pushed below; trailing slots may stay null.
         int actualReturned = this.ReadRows(row, 0, row.Length);
 
         if (JsT.a(41)) {
           JJY cache = context.G();
-          for (int i = 0; i < row.Length; i++) {
+          for (int i = 0; i < actualReturned; i++) {
             cache.EA(row[i], false);
             context.XB(cache);
           }
         } else {
-          for (int i = 0; i < row.Length; i++) {
+          for (int i = 0; i < actualReturned; i++) {
             context.XB(row[i]);
           }
         }
