@@ -71,7 +71,7 @@ namespace dwo240f {
       JJY aggRow = o.p();
 
       // Vector and plain rows can't be mixed; copy only between items of the same kind.
-      if (aggRow.TL() != source.IsVectorItem()) {
+      if (aggRow.TL() != this.row.TL()) {
         throw new MelmeTro.RSBException("rsb:item", "You can only copy from similar items.");
       }
 
