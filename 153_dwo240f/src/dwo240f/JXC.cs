@@ -104,7 +104,7 @@ namespace dwo240f
 		}
 		
 		public override bool fT() {
-			bool more = u;
+			bool more = u && rowCount > 0;
 			return more;
 		}
 	}
