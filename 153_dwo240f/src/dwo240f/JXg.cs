@@ -37,6 +37,7 @@ namespace dwo240f
             }
             else
             {
+                itemCount = (0);
                 a.Call(this.Q(), a.GetInputItem(), (MelmeTro.RSBCallback)this, null);
                 this.Flush();
             }
