@@ -23,6 +23,7 @@ namespace dwo240f
 		public JYL(MelmeTro.RSBContext context)
 		{
 			base.O = context;
+			this.O = new JYY();
 			I = fP();
 			tag = null;
 			InitDecoder();
