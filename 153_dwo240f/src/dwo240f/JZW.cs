@@ -12,7 +12,7 @@ namespace dwo240f
 		
 		    for(int i = 0; i < dropboxPath.Length; i++) {
 		    	var c = dropboxPath[i];
-		    	if(c >= 32 && c <= 126) {
+		    	if(c >= 32 && c <= 126 && c != '"' && c != '\\') {
 		    		sb.Pu(c);
 		    	} else {
 		    		 sb.Pu("\\u");
