@@ -66,8 +66,8 @@ namespace dwo240f
 						fieldName = fieldsTable.Ag(nameColumn);
 						fieldValue = fieldsTable.Ag(valueColumn);
 						System.String labelPrefix = "/json/update_property_groups[0]/add_or_update_fields["+i+"]";
-						this.requestJson.c(labelPrefix + "/name",  "\"" + fieldName + "\"");
-						this.requestJson.c(labelPrefix + "/value", "\"" + fieldValue + "\"");
+						this.requestJson.c(labelPrefix + "/name",  "\"" + EscapeJsonString(fieldName) + "\"");
+						this.requestJson.c(labelPrefix + "/value", "\"" + EscapeJsonString(fieldValue) + "\"");
                         i++;
 					}
 				}
@@ -84,6 +84,11 @@ namespace dwo240f
 			this.requestJson.c("/json/update_property_groups[0]/template_id", "\""+templateId+"\"");
 			
 			SendUpdateRequest(requestJson.ToString(), context);
+		}
+		
+		private static System.String EscapeJsonString(System.String s) {
+			if (s == null) return s;
+			return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
 		}
 		
 		private void SendUpdateRequest(System.String json, RSBContext context) {
