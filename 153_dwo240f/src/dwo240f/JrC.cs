@@ -11,19 +11,19 @@ namespace dwo240f {
             string result = attrvalue;
 
             if (attrvalue.Length > 0) {
-                // Positions are found in the trimmed copy but cut from the untrimmed result, so
-                // leading white space shifts the first cut; later searches use result.
+                // Positions are found in and cut from result, so leading white space
+                // does not shift any cut.
                 attrvalue = attrvalue.Trim();
 
-                int pos1 = attrvalue.IndexOf('<');
-                int pos2 = attrvalue.IndexOf('>');
+                int pos1 = result.IndexOf('<');
+                int pos2 = pos1 >= 0 ? result.IndexOf('>', pos1) : -1;
 
                 // Stops when no '>' follows a '<', leaving unmatched angle brackets in place.
                 while (pos1 >= 0 && pos2 > 0 && pos2 > pos1) {
                     result = result.Substring(0, pos1) + result.Substring(pos2 + 1);
 
                     pos1 = result.IndexOf('<');
-                    pos2 = result.IndexOf('>');
+                    pos2 = pos1 >= 0 ? result.IndexOf('>', pos1) : -1;
                 }
             }
 
