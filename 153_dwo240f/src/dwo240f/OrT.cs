@@ -619,11 +619,10 @@ namespace dwo240f
             if (!OXu.jR(method, "none")) {
                string[] enabledMethods = OXu.ji(allowedMethods[0], ",");
                bool hasSignature = false;
-               // A method not in the allowed list is answered with a failure here and again below,
-               // as accepted stays false.
-               if (!OXu.jG(enabledMethods, method))
-                  SendAuthFailure(allowedMethods, false);
-               else if (OXu.jR(method, "password")) {
+               // A method not in the allowed list is answered only by the failure sent below, as
+               // accepted stays false.
+               if (!OXu.jG(enabledMethods, method)) {
+               } else if (OXu.jR(method, "password")) {
                   hasSignature = packet.j();
                   string password = null;
                   password = !server.S() ? packet.Ra() : packet.lA("UTF-8");
