@@ -461,13 +461,15 @@ internal class VWB : MelmeTro.RSBOperation, VWu {
 		} catch(VqD ex) {
 			VqM.y(context, (VJh)client, (System.Exception)ex);
 			VqM.m(context, (System.Exception)ex);
+			VqM.w(context, (VJh)client);
+			return;
 		} catch(MelmeTro.RSBException ex) {
 			VqM.y(context, (VJh)client, (System.Exception)ex);
 			throw;
 		}
 		VqM.w(context, (VJh)client);
 		context.SetOutput("result", "true");
-		// The success row is pushed even after a VqD error was reported in the catch above.
+		// The success row is pushed only when no VqD error was reported in the catch above.
 		context.PushItem(("Successfully performing approval item on " + context.GetInput("list")), ((string)null));
 	}
 	public string Info() {
