@@ -124,8 +124,26 @@ internal class UploadFileOperation : MelmeTro.RSBOperation
 					source = null;
 				}
 			}
-			catch (System.IO.IOException)
-			{}
+			catch (System.IO.IOException ex)
+			{
+				/* Values */
+				JDW failedSource = source;
+				
+				source = null;
+				
+				if( failedSource != null )
+				{
+					try
+					{
+						failedSource.Ts();
+					}
+					catch (System.IO.IOException)
+					{
+					}
+				}
+				
+				throw new MelmeTro.RSBException("", "Error reading input: " + ex.Message);
+			}
 		}
 		else 
 			buffer = LA.hj(parameters.GetContent());
