@@ -510,6 +510,7 @@ namespace dwo240f {
                     }
                     throw;
                 }
+                throw;
             } finally {
                 if (http != null) {
                     http.v();
@@ -648,8 +649,8 @@ namespace dwo240f {
         }
 
         /// <summary>
-        /// Kind 1 is the response body. Chunks pile up in responseData and the whole text gathered
-        /// so far is passed to Parse each time. A parse error is stored so that SendRequest can
+        /// Kind 1 is the response body. Each chunk is added to responseData and the text taken
+        /// from it is passed to Parse. A parse error is stored so that SendRequest can
         /// throw it on a 400.
         /// </summary>
         public void V(int kind, long position, int count, byte[] data) {
@@ -1199,12 +1200,12 @@ namespace dwo240f {
         }
 
         /// <summary>
-        /// Removes the given character from both ends. The left loop has no length check of its
-        /// own, so it depends on CharAt when the text consists only of that character.
+        /// Removes the given character from both ends. The left loop stops at the end of the
+        /// text, so text made only of that character becomes empty.
         /// </summary>
         public void Trim(char value) {
             int i;
-            for (i = 0; this.CharAt(i) == value; i++) {
+            for (i = 0; i < this.GetLength() && this.CharAt(i) == value; i++) {
             }
             this.Skip(i);
             for (i = this.GetLength(); i > 0 && this.CharAt(i - 1) == value; i--) {
@@ -1273,11 +1274,13 @@ namespace dwo240f {
         }
 
         /// <summary>
-        /// Replaces only the first match. The position is not checked before use.
+        /// Replaces only the first match. Nothing changes when there is no match.
         /// </summary>
         public void Replace(string oldValue, string newValue) {
             int pos = this.text.e(oldValue);
-            this.text.v(pos, pos + oldValue.Length, newValue);
+            if (pos >= 0) {
+                this.text.v(pos, pos + oldValue.Length, newValue);
+            }
         }
 
         /// <summary>
