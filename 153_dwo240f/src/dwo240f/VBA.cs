@@ -114,6 +114,10 @@ namespace dwo240f
 			{
 				i(text);
 				w();
+				if (U != null)
+				{
+					throw U;
+				}
 			}
 		}
 		/// <summary>
