@@ -542,9 +542,8 @@ namespace dwo240f
                 if (!LA.Gh(value) && !this.typeDetector.S(this.columnNames[index]).Equals("string"))
                 {
                     int length = value.Length;
-                    // Needs at least one character. A lone '"' (length 1) matches both ends, so it
-                    // is stripped and leaves an empty value.
-                    if (length > 0 && value[0] == '"' && value[length - 1] == '"')
+                    // Needs at least two characters. A lone '"' (length 1) is left as it is.
+                    if (length > 1 && value[0] == '"' && value[length - 1] == '"')
                     {
                         value = JqD.Q(value, 1, length - 1);
                         wasQuoted = true;
