@@ -28,9 +28,9 @@ namespace dwo240f
 				}
 				headers.e(name.ToLower(), value);
 			}
-			// Content-Type is matched case-sensitively and passed on to choose the parser, unless
+			// Content-Type is matched case-insensitively and passed on to choose the parser, unless
 			// ignoreContentType is set.
-			if (this.contentTypeHandler != null && !ignoreContentType && name.Equals("Content-Type"))
+			if (this.contentTypeHandler != null && !ignoreContentType && name.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
 			{
 				this.contentTypeHandler.p(value);
 			}
