@@ -79,6 +79,7 @@ namespace dwo240f
 				rsbItem.SetAttr("OutputStreamURI", IO.QQ(statement.uY() + "_target"));
 			}
 			U(rsbContext, rsbItem);
+			bool written = false;
 			try
 			{
 				if (statement is ghN)
@@ -97,6 +98,7 @@ namespace dwo240f
 				{
 					throw new RSBException("300", "Support for `" + IO.QD(dsj.U()) + "` is unavailable.");
 				}
+				written = true;
 				// With an empty key query no result rows were pushed by U in the finally block, so
 				// a single row reporting one affected row is pushed here.
 				if (LA.Gh(keyQuery))
@@ -113,9 +115,11 @@ namespace dwo240f
 			finally
 			{
 				writer.Ih();
-				// This runs even when the write fails, so result rows are reported after any
-				// exception is raised.
-				U(keyQuery, connection, rows, rsbContext);
+				// Result rows are only reported when the write completed.
+				if (written)
+				{
+					U(keyQuery, connection, rows, rsbContext);
+				}
 			}
 		}
 
