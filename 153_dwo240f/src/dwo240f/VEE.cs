@@ -81,7 +81,8 @@ namespace dwo240f {
             }
             else {
                 // Example: body {"a":1} and addition {"b":2} give {"a":1,"b":2}.
-                body = JqD.Q(body, 0, body.LastIndexOf("}")).Trim() + "," + JqD.H(addition, 1);
+                string head = JqD.Q(body, 0, body.LastIndexOf("}")).Trim();
+                body = head + (head.EndsWith("{") ? "" : ",") + JqD.H(addition, 1);
             }
 
             result = body;
@@ -146,6 +147,10 @@ namespace dwo240f {
             return result;
         }
 
+        private static bool IsOnTargetPath(string target, string path) {
+            return target.Equals(path) || target.StartsWith(path + "/") || target.StartsWith(path + "[");
+        }
+
         /// <summary>
         /// Walks the JSON tree from the given path. It only descends into nodes that are a prefix
         /// of some target path, and records every other node whole as a path, value and type
@@ -162,7 +167,7 @@ namespace dwo240f {
             string text;
             foreach (string item in targets) {
                 target = item;
-                if (target.StartsWith(path)) {
+                if (IsOnTargetPath(target, path)) {
                     isParent = true;
                     break;
                 }
@@ -223,7 +228,7 @@ namespace dwo240f {
             int count;
             int index;
             string text;
-            if (target.StartsWith(path)) {
+            if (IsOnTargetPath(target, path)) {
                 if (nodeType == 1) {
                     format = "/[{0}]";
                     count = json.f();
@@ -397,7 +402,7 @@ namespace dwo240f {
                             current = JqD.Q(current, 0, current.Length - 1);
                         }
 
-                        while (!current.Equals("/json")) {
+                        while (!found && !current.Equals("/json")) {
                             if (json.b(current)) {
                                 found = true;
                                 break;
@@ -409,7 +414,7 @@ namespace dwo240f {
                         // One existing ancestor for any path is enough to rebuild the whole body
                         // through MergeAll.
                         if (found) {
-                            break;
+                            continue;
                         }
                     }
 
