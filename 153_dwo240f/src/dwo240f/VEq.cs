@@ -46,6 +46,7 @@ namespace dwo240f
 			// The location is read again because VVI.x may change the connection settings taken
 			// from the item.
 			location = VVI.Q(connection, null);
+			useTempFile = VVI.y(location);
 			bool isDirectory = VVI.R(location);
 			string value = null;
 			bool downloadExisting;
