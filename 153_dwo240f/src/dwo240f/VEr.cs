@@ -66,9 +66,9 @@ namespace dwo240f {
         }
 
         /// <summary>
-        /// Adds "=" filters from "info:default" for filtered columns the item does not set. If the
-        /// item sets a column to exactly its default, that column is only added when no filter
-        /// exists for it yet.
+        /// Adds "=" filters from "info:default" for filtered columns the item does not set or sets
+        /// to exactly its default; either way a column is only added when no filter exists for it
+        /// yet.
         /// </summary>
         private void ApplyDefaults(RSBItem item, XM schema) {
             DDW[] columns = schema.x();
@@ -85,7 +85,7 @@ namespace dwo240f {
                             string value = item.GetAttr(name);
 
                             if (value == null) {
-                                AddFilter(column, "=", defaultValue);
+                                AddFilter(column, "=", defaultValue, true);
                             } else {
                                 if (value.Equals(defaultValue)) {
                                     this.AddFilter(column, "=", value, true);
