@@ -122,10 +122,10 @@ internal class VLT {
       gEA<string> paths = new gEA<string>();
       int index;
       for (index = 0; index < count; index++) {
-        // A position above 0 means the value holds several ";"-separated paths. Note that the
-        // split reads the first repeatelement value, not the one at index.
+        // A position above 0 means the value holds several ";"-separated paths. The split reads
+        // the repeatelement value at index.
         if (LA.LU(item.GetAttr("repeatelement", index), "").IndexOf(dtd) > 0) {
-          string[] parts = LA.oj(item.GetAttr("repeatelement"), true, dtd);
+          string[] parts = LA.oj(item.GetAttr("repeatelement", index), true, dtd);
           int partIndex;
           for (partIndex = 0; partIndex < parts.Length; partIndex++) {
             string part = parts[partIndex];
