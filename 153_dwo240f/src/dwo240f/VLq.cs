@@ -120,10 +120,10 @@ namespace dwo240f {
                         string[] parts = LA.oj(item.GetAttr("repeatelement", index), true, ";");
                         foreach (string path in parts) {
                             if (hasVertical) {
-                                // This branch compares against "$.s", while the single-path
-                                // branches below compare against "$.", so a root path written as
-                                // "$." inside a ";" list does not match here.
-                                if (path.EndsWith("." + parentName) || path.EndsWith("/" + parentName) || (isRoot && path.Equals("$.s"))) {
+                                // This branch compares against "$.", as the single-path
+                                // branches below do, so a root path written as
+                                // "$." inside a ";" list matches here.
+                                if (path.EndsWith("." + parentName) || path.EndsWith("/" + parentName) || (isRoot && path.Equals("$."))) {
                                     matchedPath = path;
                                     list.Add(path + (!path.EndsWith(".") && !path.EndsWith("/") ? "." : "") + verticalTable);
                                 }
