@@ -294,7 +294,8 @@ throw new MelmeTro.RSBException("300",LA.hx(ex));
 }
 try {
 ed.gJ();
-} catch (Exception) {
+} catch (Exception ex) {
+throw new MelmeTro.RSBException("300",LA.hx(ex));
 }
 if (exeException!=null) {
 throw exeException;
@@ -376,6 +377,9 @@ outputStream.Ag();
 }
 } catch (Exception ex) {
 exception=ex;
+}
+if (exception!=null) {
+throw exception;
 }
 }
 
@@ -713,11 +717,12 @@ this.writeText(c," ");
 }
 
 private void writeText(VsI c,string string2) {
-// Write errors for single characters are silently ignored.
+// Write errors for single characters are reported as RSBException.
 try {
 c.TM(this.encoder.j(string2));
 c.ID();
-} catch (IOException) {
+} catch (IOException ex) {
+throw new MelmeTro.RSBException("300",LA.hx(ex));
 }
 }
 
@@ -725,7 +730,8 @@ private void writeBytes(VsI c,byte[] byArray) {
 try {
 c.TM(byArray);
 c.ID();
-} catch (IOException) {
+} catch (IOException ex) {
+throw new MelmeTro.RSBException("300",LA.hx(ex));
 }
 }
 
