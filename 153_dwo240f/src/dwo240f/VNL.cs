@@ -335,9 +335,14 @@ namespace dwo240f
             gEA<RSBItem> columns = n.H.c();
             int index = 0;
 
+            if (numericColumns.Length < columns.Lq())
+            {
+                Array.Resize(ref numericColumns, columns.Lq());
+            }
+
             foreach (RSBItem column in columns.i())
             {
-                if (LA.NL(column.GetAttr("DataTypeName"), "currency"))
+                if (LA.NL(column.GetAttr("DataTypeName"), "currency") || LA.NL(column.GetAttr("DataTypeName"), "decimal"))
                 {
                     numericColumns[index] = true;
                 }
@@ -583,6 +588,11 @@ namespace dwo240f
 
             if (n.dwi && rowNumberIndex != -1)
             {
+                if (columnMap.Count() > rowValues.m())
+                {
+                    rowValues.y(columnMap.Count());
+                }
+
                 // The row number is the 1-based count of pushed rows, since pushedRows is
                 // incremented before PushRow is called.
                 rowValues[rowNumberIndex] = LA.Gj(pushedRows);
@@ -1298,7 +1308,12 @@ namespace dwo240f
 
                 if (LA.NL(mask, "NOEXT"))
                 {
-                    return filter.IndexOf('.') == -1;
+                    if (filter.IndexOf('.') == -1)
+                    {
+                        return true;
+                    }
+
+                    continue;
                 }
 
                 if (LA.Tw(mask, filter))
