@@ -22,6 +22,7 @@ namespace dwo240f {
 
 		public void Exec(RSBContext ctx) {
 			context = ctx;
+			keyIndex = null;
 			VqT client = new VqT (this);
 			VqM.y (ctx, client);
 			string fields;
