@@ -349,7 +349,7 @@ namespace dwo240f
               curNode.fB(curNodeRelPath);
 
               parentNode = LA.LL(curNodeManagedPath, curNodeRelPath);
-              CollectMatchingNodes(curFileDesc, parentNode, remainingExplodedPath, headIndex + 1, listToPopulate, curNodeVirtPath, curDepth);
+              CollectMatchingNodes(curFileDesc, parentNode, remainingExplodedPath, headIndex < remainingExplodedPath.Length ? headIndex : headIndex + 1, listToPopulate, curNodeVirtPath, curDepth);
             }
             else
             {
