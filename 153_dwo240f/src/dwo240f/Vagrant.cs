@@ -742,7 +742,6 @@ namespace dwo240f
 				VqM.y(context, (VJh)request, ex);
 				throw;
 			}			
-			context.PushItem();
 			context.SetOutput("name", request.K(0));
 			context.SetOutput("description", request.y(0));
 			context.SetOutput("permissions", string.Concat(request.j(0)));
