@@ -93,8 +93,8 @@ namespace dwo240f
 						bool addThis = true;
 						foreach (string existing in paths)
 						{
-							// Plain string prefix: "/a/bc" is also dropped when "/a/b" is kept.
-							if (check.StartsWith(existing))
+							// Path prefix: "/a/b/c" is dropped when "/a/b" is kept, "/a/bc" is not.
+							if (check.Equals(existing) || check.StartsWith(existing.EndsWith("/") ? existing : existing + "/"))
 							{
 								addThis = false;
 								break;
