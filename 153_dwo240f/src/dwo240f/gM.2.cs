@@ -3435,7 +3435,6 @@ return((hm != null) ? hm : (hm = new string[] {
 "",
 "Local,Amazon S3,Azure Blob Storage,Azure Data Lake Storage Gen1,Azure Data Lake Storage Gen2,Azure Data Lake Storage Gen2 SSL,Azure Files,Box,Dropbox,FTP,FTPS,Google Cloud Storage,Google Drive,HDFS,HDFS Secure,HTTP,HTTPS,IBM Object Storage Source,OneDrive,OneLake,Oracle Cloud Storage,SFTP,SharePoint REST,SharePoint SOAP,Custom Stream,",
 "",
-"",
 "false",
 "Connection",
 "false", 
