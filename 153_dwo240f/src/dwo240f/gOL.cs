@@ -564,7 +564,7 @@ namespace dwo240f
                         }
                     }
                 }
-                else
+                else if (rows != null)
                 {
                     JAf<MelmeTro.RSBItem> items = rows.H();
                     try
