@@ -7,7 +7,7 @@ namespace DataProvider {
             for (int i = 0; i < value.Length; i++)
             {
                 char ch = value[i];
-                if (ch < ' ' || ch > '~')
+                if (ch < ' ' || ch > '~' || ch == '"' || ch == '\\')
                 {
                     builder.NM("\\u");
                     builder.NM(string.Format("{0:x4}", (int)ch));
