@@ -5,14 +5,14 @@ using System.ComponentModel;
 namespace nsoftware.Sys.Internal.Public
 {
   /// <summary>
-  /// dwSize must be set before use. hwndOwnder is an int, so it holds a 32-bit handle value.
+  /// dwSize must be set before use. hwndOwnder is a pointer-sized window handle.
   /// </summary>
   [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Unicode)]
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	internal struct MY_RASDIALDLG
 	{
 		public int dwSize;
-		public int hwndOwnder;
+		public IntPtr hwndOwnder;
 		public int dwFlags;
 		public int xDlg;
 		public int yDlg;
