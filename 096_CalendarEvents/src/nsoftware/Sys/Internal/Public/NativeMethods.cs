@@ -138,7 +138,7 @@ namespace nsoftware.Sys.Internal.Public
 	internal struct MY_RASDIALDLG
 	{
 		public int dwSize;
-		public int hwndOwnder;
+		public IntPtr hwndOwnder;
 		public int dwFlags;
 		public int xDlg;
 		public int yDlg;
