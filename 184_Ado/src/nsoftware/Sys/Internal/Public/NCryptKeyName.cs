@@ -16,8 +16,8 @@ namespace nsoftware.Sys.Internal.Public {
         [MarshalAs(UnmanagedType.LPWStr)]
         public string pszAlgid;
         
-        public ulong dwLegacyKeySpec;
+        public uint dwLegacyKeySpec;
         
-        public ulong dwFlags;
+        public uint dwFlags;
     }
 }
