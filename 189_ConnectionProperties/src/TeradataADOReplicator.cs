@@ -178,7 +178,7 @@ namespace ConnectionProperties
 				// Target column index to source column index by name, honouring IgnoreCase; -1
 				// when the source has no such column.
 				int[] sourceColMap = new int[columns.Length];
-				for (int index = 0; index < colMap.Length; index++)
+				for (int index = 0; index < columns.Length; index++)
 				{
 					sourceColMap[index] = TempTableHelper.FindColumn(source.GetColumns(), columns[index].GetName(), options.IgnoreCase);
 				}
