@@ -37,10 +37,9 @@ namespace fi240Q {
 				byte[] data = response.s();
 				w.y(2, "ArrowLink", "Arrow data is downloaded, index: -1");
 				if (n) {
-					int length = (int)firstLink.it();
-					// A positive row-count hint from the link is passed to decompression;
-					// otherwise the overload without a size is used.
-					byte[] decompressed = length > 0 ? T(data, length) : T(data);
+					// The link does not carry the decompressed size, so the overload without a
+					// size is used.
+					byte[] decompressed = T(data);
 					base.n = new hAA(decompressed, 0, decompressed.Length);
 				}
 				else {
@@ -68,8 +67,7 @@ namespace fi240Q {
 				if (downloaded != null) {
 					if (n) {
 						TSparkArrowResultLink link = this.x.US(E);
-						int length = (int)link.it();
-						byte[] decompressed = length > 0 ? T(downloaded, length) : T(downloaded);
+						byte[] decompressed = T(downloaded);
 						base.n = new hAA(decompressed, 0, decompressed.Length);
 					}
 					else {
