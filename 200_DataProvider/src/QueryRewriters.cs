@@ -903,7 +903,7 @@ internal sealed class NormalizingRewriter : RewriteStage
 			// left is already in place when the right side is handled.
 			RewritePredicate(columns, sourceRef, leftRef, kind, clauses, lookup);
 			RewritePredicate(columns, sourceRef, rightRef, kind, clauses, lookup);
-			if (!((object)leftRef[0] == (object)left || (object)rightRef[0] == (object)right))
+			if (((object)leftRef[0] != (object)left || (object)rightRef[0] != (object)right) && leftRef[0] != null && rightRef[0] != null)
 			{
 				conditionRef[0] = new BinaryPredicate(leftRef[0], binary.GetOperator(), rightRef[0]);
 			}
@@ -914,6 +914,10 @@ internal sealed class NormalizingRewriter : RewriteStage
 			else if (rightRef[0] != null && leftRef[0] == null)
 			{
 				conditionRef[0] = rightRef[0];
+			}
+			else if (leftRef[0] == null)
+			{
+				conditionRef[0] = null;
 			}
 		}
 		else if ((object)predicate is PredicateWrapper2 && kind == ColumnKind.Semi)
