@@ -781,9 +781,9 @@ namespace QueryRewriting
                 ARD[] rightRef = new ARD[] { (ARD)right };
                 NormalizeCondition(columns, tableRef, leftRef, joinType, limits, context);
                 NormalizeCondition(columns, tableRef, rightRef, joinType, limits, context);
-                // A new compound is built only when both sides changed. If one side became null,
-                // the other takes the whole slot. Otherwise the slot is left as it was.
-                if (!ReferenceEquals(leftRef[0], left) && !ReferenceEquals(rightRef[0], right))
+                // A new compound is built when either side changed and both survive. If one side
+                // became null, the other takes the whole slot; if both did, the slot is null.
+                if ((!ReferenceEquals(leftRef[0], left) || !ReferenceEquals(rightRef[0], right)) && leftRef[0] != null && rightRef[0] != null)
                 {
                     conditionRef[0] = new CompoundCondition(leftRef[0], compound.i(), rightRef[0]);
                 }
@@ -794,6 +794,10 @@ namespace QueryRewriting
                 else if (rightRef[0] != null && leftRef[0] == null)
                 {
                     conditionRef[0] = rightRef[0];
+                }
+                else if (leftRef[0] == null)
+                {
+                    conditionRef[0] = null;
                 }
             }
             else if (condition is NegatedCondition && joinType == ATO.LeftSemi)
