@@ -300,10 +300,9 @@ namespace eg220n
                 var rightRef = new EIq[1] { (EIq)right };
                 RewriteCondition(columns, tableRef, leftRef, mode, paging, connection);
                 RewriteCondition(columns, tableRef, rightRef, mode, paging, connection);
-                // If both sides changed, the node is rebuilt. If one side became null, only the
-                // other side is kept. If both are null, or only one changed without becoming null,
-                // the original node stays.
-                if ((object)leftRef[0] != (object)left && (object)rightRef[0] != (object)right)
+                // If either side changed and both survive, the node is rebuilt. If one side became
+                // null, only the other side is kept. If both are null, the condition is null.
+                if (((object)leftRef[0] != (object)left || (object)rightRef[0] != (object)right) && leftRef[0] != null && rightRef[0] != null)
                 {
                     conditionRef[0] = new EIl(leftRef[0], logical.c(), rightRef[0]);
                 }
@@ -314,6 +313,10 @@ namespace eg220n
                 else if (rightRef[0] != null && leftRef[0] == null)
                 {
                     conditionRef[0] = rightRef[0];
+                }
+                else if (leftRef[0] == null)
+                {
+                    conditionRef[0] = null;
                 }
             }
             else if (condition is EIy && mode == EnS.Q)
