@@ -295,9 +295,9 @@ namespace QueryRewriting
 				UnnestSubqueries(columns, tables, leftConditions, kind, clauses, context);
 				UnnestSubqueries(columns, tables, rightConditions, kind, clauses, context);
 
-				// A new pair is built only when both sides changed; if one side became null, the
-				// other is kept alone.
-				if (!(ReferenceEquals(leftConditions[0], left) || ReferenceEquals(rightConditions[0], right)))
+				// A new pair is built when either side changed and both survive; if one side became
+				// null, the other is kept alone, and if both did, the condition is null.
+				if (!(ReferenceEquals(leftConditions[0], left) && ReferenceEquals(rightConditions[0], right)) && leftConditions[0] != null && rightConditions[0] != null)
 				{
 					conditions[0] = new Pair(leftConditions[0], pair.GetKind(), rightConditions[0]);
 				}
@@ -308,6 +308,10 @@ namespace QueryRewriting
 				else if (!(rightConditions[0] == null || leftConditions[0] != null))
 				{
 					conditions[0] = rightConditions[0];
+				}
+				else if (leftConditions[0] == null)
+				{
+					conditions[0] = null;
 				}
 			}
 			else if (condition is Unary && kind == JoinKind.LeftOuter)
