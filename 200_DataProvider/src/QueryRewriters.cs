@@ -506,7 +506,7 @@ internal sealed class ExpressionBuilder
 			ExpressionWrapper wrapper = (ExpressionWrapper)(object)expression;
 			if (alias != null)
 			{
-				return new ExpressionWrapper(alias, (BinaryExpression)(object)wrapper.GetExpression(), wrapper.m());
+				return new ExpressionWrapper(alias, (BinaryExpression)(object)wrapper.GetExpression(), aliasFlag);
 			}
 			if (!wrapper.m())
 			{
