@@ -172,7 +172,7 @@ namespace DataProvider {
         private string BuildInsertSql(QualifiedName qda1, QualifiedName qda2) {
             var tableColumns = GetColumns(qda1.GetCatalog(), qda1.GetSchema(), qda1.GetName(), null);
             var sb = new SqlBuilder();
-            sb.NM("INSERT INTO ").NM(qda1.GetName());
+            sb.NM("INSERT INTO ").NM(QuoteName(DataAccessBase.vu(qda1, avm)));
             sb.NM(" SELECT ");
             for (var ii2 = 0; ii2 < tableColumns.Length; ii2++) {
                 bool rng1 = 0 == ii2;
@@ -181,7 +181,7 @@ namespace DataProvider {
                 }
                 sb.NM(bC(tableColumns[ii2].GetPassword()));
             }
-            sb.NM(" FROM ").NM(qda2.GetName());
+            sb.NM(" FROM ").NM(QuoteName(DataAccessBase.vu(qda2, avm)));
 
             var sql = sb.ToString();
             return sql;
