@@ -175,8 +175,8 @@ namespace QueryRewriting
 			}
 
 			/// <summary>
-			/// Build writes catalog, schema and name back into a supplied parts array, so that
-			/// array is changed in place and must hold at least three slots.
+			/// Build writes catalog, schema and name into a copy of a supplied parts array, which
+			/// must hold at least three slots, so the query it came from keeps its own parts.
 			/// </summary>
 			public SelectQuery Build()
 			{
@@ -196,6 +196,7 @@ namespace QueryRewriting
 				{
 					// An explicit catalog or schema wins over the value already in parts; parts[2]
 					// is always overwritten with the name.
+					this.parts = (string[])this.parts.Clone();
 					this.catalog = StringUtil2.Coalesce(this.catalog, this.parts[0]);
 					this.parts[0] = this.catalog;
 					this.schema = StringUtil2.Coalesce(this.schema, this.parts[1]);
