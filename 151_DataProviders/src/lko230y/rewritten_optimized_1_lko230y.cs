@@ -609,7 +609,7 @@ namespace lko230y
                 {
                     return column.c().R()[erh];
                 }
-                value = column.c().R()[erh];
+                value = Encoding.UTF8.GetString(column.c().R()[erh]);
             }
             else if (column.__isset.boolVal)
             {
@@ -689,8 +689,8 @@ namespace lko230y
             {
                 throw new YO("ResultSet", "It doesn't support the data type [" + erg[columnIndex].k() + "].");
             }
-            // A binary value reaches this point only when the types differ. Its ToString() is the
-            // array's type name, not its content.
+            // A binary value reaches this point only when the types differ, already decoded as
+            // UTF-8 text.
             object result = erk.F(value.ToString(), this.h(sqlType, columnIndex), erg[columnIndex].v());
             return result;
         }
