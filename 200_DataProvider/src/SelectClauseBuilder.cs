@@ -167,6 +167,7 @@ namespace DataProvider
                 // first non-constant column of each inner set is taken.
                 if (name.Equals("*"))
                 {
+                    int position = column.GetPriority();
                     foreach (NodeSet innerSet in inner.Values)
                     {
                         // A shared inner set means the same name comes from more than one source,
@@ -175,7 +176,6 @@ namespace DataProvider
                         {
                             ThrowAmbiguousColumn(column.GetName(), column.GetOwner());
                         }
-                        int position = column.GetPriority();
                         outer.RemoveColumn(column);
                         foreach (ITypeNode innerColumn in innerSet.GetItems())
                         {
