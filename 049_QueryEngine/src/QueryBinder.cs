@@ -129,13 +129,13 @@ namespace QueryEngine {
           // Positions count up from the star's value index, so a star at 3 over two entries gives
           // 3 and 4 and the select order is kept.
           if (columnName.Equals("*")) {
+            int position = column.GetValueIndex();
             foreach (QueryBinder.ColumnDictionary.ColumnEntry entry in ownColumns.Values) {
               // More than one non-constant copy means the inner column cannot be mapped to a
               // single value, so the reference is ambiguous.
               if (entry.HasMultipleAggregates()) {
                 ThrowAmbiguousColumn(column.GetColumnName(), column.GetTypeInfo());
               }
-              int position = column.GetValueIndex();
               // The star is removed before its replacements are added so it is never registered
               // alongside them.
               parentColumns.RemoveColumn(column);
