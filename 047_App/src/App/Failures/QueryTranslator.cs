@@ -125,6 +125,7 @@ namespace App.Failures
           // the star's ordinal upward, so the expanded columns keep its place in the select list.
           if (name.Equals("*"))
           {
+            int ordinal = column.Dv();
             foreach (ColumnMap.ColumnNodeSet sourceSet in source.Values)
             {
               // A star cannot expand when a set has more than one non-fD column, since it could
@@ -132,7 +133,6 @@ namespace App.Failures
               if (sourceSet.HasMultipleSources())
                 ThrowAmbiguousColumn(column.PQ(), column.Pu());
 
-              int ordinal = column.Dv();
               target.RemoveColumn(column);
 
               foreach (ResultColumn sourceColumn in sourceSet.GetNodes())
