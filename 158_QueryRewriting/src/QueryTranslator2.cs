@@ -178,6 +178,7 @@ namespace QueryRewriting
 						// order positions that continue from the star's own position.
 						if (colName.Equals("*"))
 						{
+							int found = csum.GetLowerBound();
 							foreach (snD tnd in inner.Values)
 							{
 								if (tnd.t())
@@ -185,7 +186,6 @@ namespace QueryRewriting
 									ThrowAmbiguousColumn(csum.ba(), csum.bm());
 								}
 								
-								int found = csum.GetLowerBound();
 								outer.RemoveColumn(csum);
 								Enumerator2<ITableRow> innerIter = tnd.M().M();
 								try
