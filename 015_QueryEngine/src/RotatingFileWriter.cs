@@ -19,6 +19,10 @@ private int fileIndex = 0;
       int markerPos, markerCount, pos;
       string indexText;
       bool exists;
+      if (Writer != null && !(maxFileSize > 0L && (path.IndexOf("?") > 0))) {
+        bytesWritten = 0L;
+        return;
+      }
       try {
         if ((Writer != null)) {
           Writer.Close();
@@ -30,7 +34,7 @@ private int fileIndex = 0;
       }
       bytesWritten = 0L;
       // Numbering only applies when a size limit is set and the path has a '?' run after its first
-      // character; otherwise every reopen targets the same path.
+      // character; otherwise later calls keep writing to the file already open.
       if ((maxFileSize > 0L && (path.IndexOf("?") > 0))) {
         markerPos = path.IndexOf("?");
         markerCount = 0;
@@ -130,8 +134,9 @@ private int fileIndex = 0;
         count = count-chunk;
         bytesWritten = bytesWritten+(Int64)chunk;
         
-        // Rotates as soon as a file is full, so the next write never starts on a file that is
-        // already at the limit.
+        // Rotates as soon as a numbered file is full, so the next write never starts on a file
+        // that is already at the limit; without numbering only the count is reset and writing
+        // continues in the same file.
         if (maxFileSize > 0L && bytesWritten >= maxFileSize) {
           OpenNextFile(filePattern);
           
