@@ -3,7 +3,8 @@ namespace ruo200u
     /// <summary>
     /// Writes to a chain of files named from a pattern; a run of '?' after the first character is
     /// replaced by a zero-padded index, and a new file starts each time maxFileSize bytes have gone
-    /// to the current one.
+    /// to the current one. Without such a run, the limit only restarts the byte count and writing
+    /// goes on in the same file.
     /// </summary>
     internal sealed class YKi : WOF
     {
@@ -25,6 +26,11 @@ namespace ruo200u
         {
             bool exists;
             bool condition;
+            if (W != null && !(maxFileSize > 0 && fileName.IndexOf("?") > 0))
+            {
+                bytesWritten = 0;
+                return;
+            }
             try
             {
                 condition = (W != null) ? true : false;
@@ -144,8 +150,8 @@ namespace ruo200u
                 k = ((maxFileSize > 0L && bytesWritten >= maxFileSize) ? true : false);
                 if (k)
                 {
-                    // Rolls over as soon as the limit is reached, so a write ending exactly on the
-                    // limit opens an empty next file.
+                    // Rolls over as soon as the limit is reached, so with numbered names a write
+                    // ending exactly on the limit opens an empty next file.
                     OpenNextFile(fileNamePattern);
                 }
                 if (!(count > 0))
