@@ -40,6 +40,11 @@ namespace SapConnector
             string number;
             bool exists;
             bool condition;
+            if (InnerStream != null && (this.maxSize <= 0L || !(path.IndexOf("?") > 0)))
+            {
+                this.bytesWritten = 0L;
+                return;
+            }
             try
             {
                 condition = InnerStream == null;
