@@ -5,13 +5,13 @@ using System.Windows.Forms;
 namespace nsoftware.Sys.Internal.Public
 {
 	/// <summary>
-	/// hwndOwnder is an int, not a pointer-sized field.
+	/// hwndOwnder is a pointer-sized window handle.
 	/// </summary>
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	internal struct MY_RASDIALDLG
 	{
 		public int dwSize;
-		public int hwndOwnder;
+		public IntPtr hwndOwnder;
 		public int dwFlags;
 		public int xDlg;
 		public int yDlg;
