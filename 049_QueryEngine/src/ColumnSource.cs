@@ -191,8 +191,8 @@ namespace QueryEngine
 		#endregion
 
 		/// <summary>
-		/// WHERE, HAVING and ORDER BY are copied deeply. The join spec is shared by reference, so a
-		/// change through either node shows in both.
+		/// WHERE, HAVING and ORDER BY are copied deeply. The join spec, limit and alias are shared by
+		/// reference, so a change through either node shows in both.
 		/// </summary>
 		protected override void	CopyFrom(IQueryNode	source)
 		{
@@ -205,6 +205,8 @@ namespace QueryEngine
 
 			this.distinct = other.distinct;
 			this.joinSpec = other.joinSpec;
+			this.limit = other.limit;
+			this.alias = other.alias;
 		}
 	}
 }
