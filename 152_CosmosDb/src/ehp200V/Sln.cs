@@ -19,8 +19,9 @@ namespace ehp200V
             string tableName;
             nYU idColumn;
             string partitionPath;
-            // Any failure while building the query model is swallowed, which leaves d or U unset;
-            // every pushdown check then reports false and the base class handles the work itself.
+            // Any failure while building the query model is swallowed and d is cleared, so no
+            // half-built or stale model stays set; every pushdown check then reports false and the
+            // base class handles the work itself.
             try
             {
                 tableName = G(((nlg)statement).a());
@@ -34,6 +35,7 @@ namespace ehp200V
             }
             catch (Exception)
             {
+                this.d = null;
             }
 
             xQ result = base.PO(statement);
@@ -161,11 +163,14 @@ namespace ehp200V
                     noQuery = !base.Pj(criteria);
                     if (!noQuery)
                     {
-                        // These state changes are made before d.J is called. Only CQ is caught
-                        // here, so any other exception from this block propagates.
-                        this.U(xM.S);
-                        this.D((nBo)2);
+                        // These state changes are made only after d.J has accepted the column.
+                        // Only CQ is caught here, so any other exception from this block propagates.
                         result = this.d.J(criteria);
+                        if (result)
+                        {
+                            this.U(xM.S);
+                            this.D((nBo)2);
+                        }
                     }
                 }
                 catch (CQ)
