@@ -310,7 +310,7 @@ namespace ehp200V
             {
                 // The total across all pages is capped at maxRows; pushedCount holds the rows sent
                 // on earlier pages.
-                if (maxRows >= 0 && pushedCount + pushed >= maxRows)
+                if (maxRows > 0 && pushedCount + pushed >= maxRows)
                     break;
                 PushRow(row);
                 pushed++;
