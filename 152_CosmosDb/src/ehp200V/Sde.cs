@@ -70,7 +70,7 @@ namespace ehp200V
                     sp_orig_url = param.VA("OTHER:SPCOL");
 
                     // The partition key is sent as a one-element JSON array, for example ["v"].
-                    S.yT("partitionkey", "[\"" + paramValue + "\"]");
+                    S.yT("partitionkey", "[\"" + EscapeJsonString(paramValue) + "\"]");
 
                     if (dZ.rK(schema) == true)
                         {
