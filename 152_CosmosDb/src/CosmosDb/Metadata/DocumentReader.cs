@@ -197,7 +197,7 @@ namespace CosmosDb.Metadata
             {
                 return;
             }
-            skip = !currentPath.StartsWith(rootPath);
+            skip = !(currentPath.Equals(rootPath) || ((roots.u()) > 0 && currentPath.StartsWith(rootPath)));
 
             if (!skip)
             {
