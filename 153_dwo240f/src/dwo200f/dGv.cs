@@ -65,7 +65,7 @@ namespace dwo200f {
 				path = path.Substring(0, path.Length - 1);
 			}
 
-			if ("/".Equals(xpath)) {
+			if ("/".Equals(path)) {
 				result.Add("/[1]/");
 				return result;
 			}
