@@ -656,9 +656,8 @@ public virtual void BeginPaths(ItemList<string> ignoreList)
 				}
 			
 				Builder.AddColumn(path + "[nameElement]", (string) NameMap.Get(path), content);
-				// ScalarValues is read here without a null test, so this branch assumes a scalar
-				// map has been set.
-				if (ScalarValues.ContainsKey(path))
+				// The value is written only when a scalar map is set and has this path.
+				if (ScalarValues != null && ScalarValues.ContainsKey(path))
 				{
 					Builder.AddColumn(path, (string) ScalarValues.Get(path), CurrentValue);
 				}
