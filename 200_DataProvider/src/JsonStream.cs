@@ -704,7 +704,7 @@ namespace DataProvider
 				
 				OutputBuffer.AddAttribute(pathAsAString + "[nameElement]", (string) NameElements.Get(pathAsAString), id);
 				
-				if (ExpectedPaths.ContainsKey(pathAsAString))
+				if (ExpectedPaths != null && ExpectedPaths.ContainsKey(pathAsAString))
 				{
 					OutputBuffer.AddAttribute(pathAsAString, (string) ExpectedPaths.Get(pathAsAString), currentValue);
 				}
