@@ -601,7 +601,7 @@ namespace QuickBooksAdapter
 
                                 PathState.s(path + "[nameElement]", (string)NameMap.J(path), name);
 
-                                if (PathValues.ContainsKey(path))
+                                if (PathValues != null && PathValues.ContainsKey(path))
                                 {
                                         PathState.s(path, (string)PathValues.J(path), this.CurrentValue);
                                 }
