@@ -766,7 +766,7 @@ namespace AmazonS3Metadata
                     }
                     PathBuilder.B(q + "[nameElement]", (string)NameMap.B(q),
                         b);
-                    o = PathValueMap.ContainsKey(q);
+                    o = PathValueMap != null && PathValueMap.ContainsKey(q);
                     if (o)
                     {
                         PathBuilder.B(q, (string)PathValueMap.B(q), CurrentValue);
