@@ -601,7 +601,7 @@ namespace QueryEngine
 					entered = true;
 				}
 				Scopes.AddPrefixedColumn(path + "[nameElement]", (string)NameElements.M(path), name);
-				if (PathAliases.ContainsKey(path))
+				if (PathAliases != null && PathAliases.ContainsKey(path))
 				{
 					Scopes.AddPrefixedColumn(path, (string)PathAliases.M(path), CurrentValue);
 				}
