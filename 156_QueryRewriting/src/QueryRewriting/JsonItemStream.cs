@@ -520,7 +520,7 @@ namespace QueryRewriting {
                         y = true;
                     }
                     output.SetAttribute(s + "[nameElement]", (string)nameMap.Get(s), h);
-                    ae = !pathNameMap.ContainsKey((object)s);
+                    ae = pathNameMap == null || !pathNameMap.ContainsKey((object)s);
                     if (!ae) {
                         output.SetAttribute(s, (string)pathNameMap.Get(s), currentValue);
                     }
