@@ -135,7 +135,7 @@ namespace dwo240f
       column.I = b.GetAttr("Type");
       if (LA.NL("calculated", b.GetAttr("type")) && !LA.Gh(resultType)) 
       {
-        column.S = b.GetAttr("type") + "(" + resultType + ")";
+        column.S = resultType;
       }
       else if (LA.NL("TaxonomyFieldType", b.GetAttr("type"))) 
       {
