@@ -701,7 +701,7 @@ namespace rxo220u {
 			field.Type = row.MH("Type");
 
 			if(pO.QN("calculated", row.MH("type")) && !pO.YF(resultType)) {
-				field.CalculatedType = row.MH("type") + "(" + resultType + ")";
+				field.CalculatedType = resultType;
 			} else {
 				if(pO.QN("TaxonomyFieldType", row.MH("type"))) {
 					field.TermStoreId = row.MH("ListFields.0.SspId");
