@@ -150,7 +150,7 @@ namespace DataProvider
 
 	            field.Type = record.Get("Type");
 	            if (global::DataProvider.StringUtil.EqualsIgnoreCase("calculated", record.Get("type")) && !global::DataProvider.StringUtil.IsNullOrEmpty(resultType))
-	            	field.TypeDetail = record.Get("type") + "(" + resultType + ")";
+	            	field.TypeDetail = resultType;
 		        else if (global::DataProvider.StringUtil.EqualsIgnoreCase("TaxonomyFieldType", record.Get("type")))
 		        {
 		            global::System.String[] names = record.FindNames("customization.arrayofproperty.property*.name");
