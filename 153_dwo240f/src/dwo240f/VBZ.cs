@@ -620,6 +620,7 @@ namespace dwo240f
             for (int index = 0; index < this.columnNames.Length; ++index)
             {
                 context.GetOutputItem().UseVectorItem(true);
+                context.GetOutputItem().ClearAttrs("*");
                 string columnName = LA.ot(this.columnNames[index], " ", "_");
                 columnName = LA.ot(columnName, "*", this.pathDelimiter + "");
                 context.SetOutput("@isschema", "true");
