@@ -414,6 +414,7 @@ namespace dwo230R {
 
 			for (int r = 0; r < columnNames.Length; r++) {
 				context.GetOutputItem().UseVectorItem(true);
+				context.GetOutputItem().ClearAttrs("*");
 
 				string columnName = KK.Bo(columnNames[r], " ", "_");
 
