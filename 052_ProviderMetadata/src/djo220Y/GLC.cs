@@ -488,6 +488,7 @@ namespace djo220Y
         for (int column = 0; column < this.columnNames.Length; column++)
         {
           settings.UJ().UW(true);
+          settings.UJ().Uf("*");
 
           string columnName;
           columnName = bsM.EO(this.columnNames[column], " ", "_");
