@@ -449,6 +449,7 @@ namespace ProviderMetadata
       for (int i = 0; i < this.ColumnNames.Length; ++i)
       {
         context.gN().gc(true);
+        context.gN().gp("*");
 
         String columnName = StringUtil.aD(this.ColumnNames[i], " ", "_");
         columnName = StringUtil.aD(columnName, "*", PathDelimiter + "");
