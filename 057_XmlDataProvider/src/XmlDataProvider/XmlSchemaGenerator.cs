@@ -177,7 +177,7 @@ namespace XmlDataProvider
       if( !StringHelper.LJ( strXPath ) )
         sbSchema.CX( "  <api:set attr=\"XPath\" value=\"" ).CX( strXPath ).CX( "\" />\n" );
       else
-        sbSchema.CX( "  <api:set attr=\"XPath\" value=\"" ).CX( Schema.YY( "XPath" ) ).CX( "\" />\n" );
+        sbSchema.CX( "  <api:set attr=\"XPath\" value=\"" ).CX( EncodeXMLChars( Schema.YY( "XPath" ) ) ).CX( "\" />\n" );
       // ParentTablePath is written only when an existing definition provided one.
       if( !StringHelper.LJ( strParentTablePath ) )
         sbSchema.CX( "  <api:set attr=\"ParentTablePath\" value=\"" ).CX( EncodeXMLChars( strParentTablePath ) ).CX( "\" />\n" );
