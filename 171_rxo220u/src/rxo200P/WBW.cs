@@ -29,7 +29,7 @@ namespace rxo200P
 			{
 				if (!LF.Sk(id))
 				{
-					argument.bz("{\"path\":\"").bz(id).bz("\"}");
+					argument.bz("{\"path\":\"").bz(JsonEscape(id)).bz("\"}");
 				}
 				else
 				{
@@ -37,7 +37,7 @@ namespace rxo200P
 					{
 						throw new HB("Execute Request", "To query this table you have to specify a file Id.");
 					}
-					argument.bz("{\"path\":\"").bz(path).bz("\"}");
+					argument.bz("{\"path\":\"").bz(JsonEscape(path)).bz("\"}");
 				}
 			}
 			else
@@ -115,6 +115,27 @@ namespace rxo200P
 			string success = (data.Length != 0) ? "True" : "False";
 			request.Rv("Success", success);
 			request.KP();
+		}
+
+		private static string JsonEscape(string value)
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach (char c in value)
+			{
+				if (c == '"' || c == '\\')
+				{
+					sb.Append('\\').Append(c);
+				}
+				else if (c < 0x20 || c > 0x7e)
+				{
+					sb.Append("\\u").Append(((int)c).ToString("x4"));
+				}
+				else
+				{
+					sb.Append(c);
+				}
+			}
+			return sb.ToString();
 		}
 
 		private static bool IsInsideFolder(string folder, string target)
