@@ -186,11 +186,14 @@ namespace dwo230R {
             if (lp)
                 return;
 
-            rowCount++;
+            if (!skipRow)
+                rowCount++;
             // skipRow is set once, when the file header is not used for names; clearing it here
             // means only that one line is dropped.
             if (skipRow || (dwh.H != -1 && rowCount > dwh.H)) {
                 skipRow = false;
+                row = new jNl(columns.Count());
+                row.o(columns.Count());
                 return;
             }
             // pushedCount counts rows past the skip and limit checks, even when the value-count
