@@ -622,12 +622,15 @@ namespace rvp220H
                 M = e;
                 return;
             }
-            rowsRead++;
+            if ( !skipNextRow ) {
+                rowsRead++;
+            }
             // This second limit check stops pushing exactly at the limit, while the earlier check
-            // only halts streaming; a header row consumed by skipNextRow is counted in rowsRead
-            // but not in rowsPushed.
+            // only halts streaming; a header row consumed by skipNextRow is not counted.
             if ( skipNextRow || ( G.gol != -1 && rowsRead > G.gol ) ) {
                 skipNextRow = false;
+                row = new ICl ( columns.e() );
+                row.J ( columns.e() );
                 return;
             }
             rowsPushed++;
@@ -723,6 +726,9 @@ namespace rvp220H
         int index = 0;
         IlW column;
         IlW[] items = schemaColumns.T ();
+        if ( numericColumns.Length < items.Length ) {
+            Array.Resize ( ref numericColumns, items.Length );
+        }
         for ( int i = 0; i < items.Length; i++ ) {
             column = items[i];
             if ( ShP.yW ( column.jE ( "DataTypeName" ), "currency" ) ) {
@@ -767,12 +773,12 @@ namespace rvp220H
             int j                             = 0;
             // Suffixes are added until the name is unused, so duplicates become Name, Name1,
             // Name2; blank names are left blank and skip the loop.
-            while ( !ShP.wL ( text ) && dic.ContainsKey ( text ) ) {
+            while ( !ShP.wL ( text ) && dic.ContainsKey ( text.ToLower () ) ) {
                 j++;
                 text = baseName + j;
             }
-            // Names are stored lowercased but looked up with their original case, so duplicates
-            // differing only in case are not detected.
+            // Names are stored and looked up lowercased, so duplicates differing only in case
+            // are renamed too.
             dic.pZ ( text.ToLower (), "" );
             headers.S ( i, text );
         }
