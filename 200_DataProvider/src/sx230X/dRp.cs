@@ -169,6 +169,7 @@ namespace sx230X
                 // are skipped here and added once in the loop below.
                 if (columnName.Equals("*"))
                 {
+                    int position = outerColumn.IV();
                     foreach (dRs innerEntry in inner.Values)
                     {
                         // A star over an entry flagged by g cannot be expanded to one column and
@@ -177,7 +178,6 @@ namespace sx230X
                         {
                             dRp.v(outerColumn.Jy(), outerColumn.Jw());
                         }
-                        int position = outerColumn.IV();
                         outer.L(outerColumn);
                         TTW<doI> innerColumns = innerEntry.n().m();
                         while (innerColumns.MoveNext())
