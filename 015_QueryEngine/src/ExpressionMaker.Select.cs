@@ -112,13 +112,13 @@ namespace QueryEngine
 						// columns keep the star's place in the output order.
 						if (alias.Equals("*"))
 						{
+							int ordinal = column.GetLength();
 							foreach (SelectPlanner.ProjectionIndex.ColumnEntry entry in ownIndex.Values)
 							{
 								if (entry.HasDuplicateColumns())
 								{
 									SelectPlanner.ThrowAmbiguousColumn(column.GetAlias(), column.GetOrdering());
 								}
-								int ordinal = column.GetLength();
 								parentIndex.RemoveColumnReference(column);
 								ItemEnumerator<IAttributeNode> childEnumerator = entry.GetColumns().d();
 								try
