@@ -77,9 +77,9 @@ namespace DataProvider {
                     ch = pattern[index];
                     check = (ch == '_');
                     if ((check == true)) {
-                        // Each _ becomes ".+", which matches one or more characters rather than
-                        // exactly one. Other characters are passed to the regex unescaped.
-                        builder.NM(".+");
+                        // Each _ becomes ".", which matches exactly one character. Other characters
+                        // are passed to the regex unescaped.
+                        builder.NM(".");
                     }
                     else {
                         builder.NM(ch);
