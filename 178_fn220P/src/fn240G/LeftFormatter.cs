@@ -443,16 +443,16 @@ namespace fn240G {
                 for (int i = 0; i < pattern.Length; i++) {
                     char chr = pattern[i];
                     if ((chr == '_')) {
-                        // Each _ becomes ".+" and other characters are copied as they are. For
-                        // example, "%ab_" becomes "ab_$" and then "ab.+$".
-                        builder.dd(".+");
+                        // Each _ becomes "." and other characters are copied as they are. For
+                        // example, "%ab_" becomes "ab_$" and then "ab.$".
+                        builder.dd(".");
                     } else {
                         builder.dd(chr);
                     }
                 }
                 pattern = builder.ToString();
-                // Singleline lets "." also match newlines, so the ".+" from an underscore can span
-                // lines.
+                // Singleline lets "." also match newlines, so the "." from an underscore can match
+                // a line break.
                 Regex regex = new Regex(pattern, RegexOptions.Singleline);
                 Match match = regex.Match(args[1]);
                 if (match.Success) {
