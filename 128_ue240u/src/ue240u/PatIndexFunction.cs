@@ -63,9 +63,8 @@ namespace ue240u
                     char c = text[i];
                     if (c == '_')
                     {
-                        // Each '_' becomes ".+", which matches one or more characters rather than
-                        // exactly one.
-                        ieu.Gc(".+");
+                        // Each '_' becomes ".", which matches exactly one character.
+                        ieu.Gc(".");
                     }
                     else
                     {
