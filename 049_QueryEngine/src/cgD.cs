@@ -934,12 +934,12 @@ namespace QueryEngine
                 index = (index + 1))
                 {
                     char character = pattern[index];
-                    // '_' is turned into ".+", one or more characters. Every other character,
+                    // '_' is turned into ".", exactly one character. Every other character,
                     // including a '%' inside the pattern, goes into the regular expression as
                     // written.
                     if ((character == '_'))
                     {
-                        builder.NV(".+");
+                        builder.NV(".");
                     }
                     else
                     {
