@@ -71,11 +71,11 @@ internal class CAr : dxo230F.CyP, dxo230F.CyF {
 			 builder = new dxo230F.kke();
 			 for (index = 0; index < pattern.Length; index++) {
 				 current = pattern[index];
-				 // Each '_' becomes ".+", which matches one or more characters. Every other
+				 // Each '_' becomes ".", which matches exactly one character. Every other
 				 // character is copied into the regex as it is.
 				 flag = !(current == '_');
 				 if (!flag) {
-					 builder.TV(".+");
+					 builder.TV(".");
 				 }
 				 else {
 					 builder.TV(current);
