@@ -204,6 +204,10 @@ namespace dwo240f
       {
         transfer.v();
       }
+      if (this.streamError != null)
+      {
+        throw this.streamError;
+      }
       this.parser.m();
     }
 
