@@ -279,6 +279,10 @@ namespace dwo230R
 				{
 					client.J();
 				}
+				if (streamError != null)
+				{
+					throw streamError;
+				}
 				parser.b();
 			}
 		}//end exec
