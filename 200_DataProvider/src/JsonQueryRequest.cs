@@ -264,6 +264,10 @@ namespace DataProvider
                 {
                     httpConnection.Reset();
                 }
+                if (lastError != null)
+                {
+                    throw lastError;
+                }
                 responseMapper.d();
             }
         }
