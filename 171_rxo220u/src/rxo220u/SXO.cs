@@ -273,6 +273,9 @@ namespace rxo220u {
 				finally {
 					hd.j();
 				}
+				if (Cause != null) {
+					throw Cause;
+				}
 				Api.X();
 			}
 		}
@@ -315,7 +318,7 @@ namespace rxo220u {
 
 		public void s(int level, long curr, int total, byte[] b) {
 			// Only level 1 chunks are passed to the parser; an Af raised while parsing is kept in
-			// Cause, not thrown.
+			// Cause and thrown after the request.
 			if (level == 1) {
 				try {
 					con.n(b);
