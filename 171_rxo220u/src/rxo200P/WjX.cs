@@ -284,6 +284,10 @@ namespace rxo200P
 					// The client is released even when the request throws.
 					client.g();
 				}
+				if (this.lastError != null)
+				{
+					throw this.lastError;
+				}
 				this.parser.r();
 			}
 		}
@@ -350,7 +354,7 @@ namespace rxo200P
 
 		/// <summary>
 		/// Streaming callback. Only type 1 chunks are buffered and fed to the parser, and parse
-		/// errors are kept in lastError instead of being thrown.
+		/// errors are kept in lastError and thrown after the request.
 		/// </summary>
 		public void w(int type, long offset, int count, byte[] data)
 		{
