@@ -8,7 +8,7 @@ using MelmeTro.dto;
 
 namespace dwo230R {
  class QGc: QGa, RSBOperation, RSBCallback {
-  private bool affectedRowsHandled;
+  private bool affectedRowsHandled = true;
 
   public string Info() {
    string result = "";
