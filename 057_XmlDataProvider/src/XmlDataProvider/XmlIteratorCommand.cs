@@ -93,6 +93,12 @@ namespace XmlDataProvider
           }
         }
 
+        if ( Query == null )
+        {
+          Context.gU( new XmlGetOperation(), Schema, this );
+          return;
+        }
+
         if ( Query.T() )
         {
           string strTableName;
