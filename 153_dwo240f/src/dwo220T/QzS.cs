@@ -18,7 +18,7 @@ namespace dwo220T
         #region Implementation of MelmeTroOperation
 
         private Ek columnInfo;
-        private bool affectedRowsHandled;
+        private bool affectedRowsHandled = true;
         internal MelmeTro.RSBItem[] schemaColumns;
 
         public void Exec(MelmeTro.RSBContext c)
