@@ -8,7 +8,7 @@ using dwo240f;
 
 namespace dwo240f {
     internal class VLM : VLq, MelmeTro.RSBOperation, MelmeTro.RSBCallback {
-  private  bool affectedRowsHandled;
+  private  bool affectedRowsHandled = true;
   public string Info() {
 			string s = "";
 			return s;
