@@ -970,7 +970,7 @@ namespace ks230A {
 			}
 
 			public override object Subtract(XMP left, XMP right, Xoe options) {
-				return -base.Compare(right, left, options);
+				return -(int)base.Subtract(right, left, options);
 			}
 
 			public override XMP Convert(XMP value, int type, Xoe options) {
