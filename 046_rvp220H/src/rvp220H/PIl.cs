@@ -59,7 +59,7 @@ namespace rvp220H
                 catch (System.IO.IOException)
                 {
                     this.filePath = ICY.J(
-                        filePath, filePath.Contains("/") ? filePath.LastIndexOf("/") : filePath.LastIndexOf("\\"));
+                        filePath, (filePath.Contains("/") ? filePath.LastIndexOf("/") : filePath.LastIndexOf("\\")) + 1);
                 }
             }
 
