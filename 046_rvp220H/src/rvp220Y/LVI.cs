@@ -65,7 +65,7 @@ namespace rvp220Y
 				}
 				catch (System.IO.IOException)
 				{
-					this.fileName = VSG.y(path, path.Contains("/") ? path.LastIndexOf("/") : path.LastIndexOf("\\"));
+					this.fileName = VSG.y(path, (path.Contains("/") ? path.LastIndexOf("/") : path.LastIndexOf("\\")) + 1);
 				}
 			}
 			else
