@@ -718,7 +718,7 @@ namespace dwo240f
                 }
                 catch (IOException)
                 {
-                    fileName = JqD.H(path, path.Contains("/") ? path.LastIndexOf("/") : path.LastIndexOf("\\"));
+                    fileName = JqD.H(path, (path.Contains("/") ? path.LastIndexOf("/") : path.LastIndexOf("\\")) + 1);
                 }
             }
             else
