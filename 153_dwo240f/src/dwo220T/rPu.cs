@@ -449,6 +449,10 @@ namespace dwo220T
             // the input. The next mutation then reads the changed data.
             if (mutationType != rPk.ve.INSERT)
             {
+                if (dyt != null)
+                {
+                    throw dyt;
+                }
                 // Move the output file to the input so subsequent update and delete operations will continue to work
                 Wv.aK(d.GetAttr("InputStreamURI"));
                 Wv.U(d.GetAttr("OutputStreamURI"), d.GetAttr("InputStreamURI"));
@@ -546,9 +550,10 @@ namespace dwo220T
                     F.vX();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Ignore errors while closing
+                // A flush or input close error is kept in dyt; the output is still closed below.
+                dyt = new MelmeTro.RSBException("300", Wv.Tu(ex));
             }
 
             try
