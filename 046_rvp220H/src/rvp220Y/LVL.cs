@@ -232,8 +232,8 @@ namespace rvp220Y
 		}
 
 		/// <summary>
-		/// For updates and deletes the rewritten output replaces the input: the input is deleted,
-		/// the output is moved onto it, and the output is removed if it is still present.
+		/// For updates and deletes with no recorded error the rewritten output replaces the input: the
+		/// input is deleted, the output is moved onto it, and the output is removed if it is still present.
 		/// </summary>
 		public virtual void X()
 		{
@@ -241,6 +241,10 @@ namespace rvp220Y
 			bool flag = this.operation != LVj.GK.j;
 			if (flag)
 			{
+				if (this.gln != null)
+				{
+					throw this.gln;
+				}
 				FtU.nV(this.G.QD("InputStreamURI"));
 				FtU.q(this.G.QD("OutputStreamURI"), this.G.QD("InputStreamURI"));
 				bool flag2 = FtU.nn(this.G.QD("OutputStreamURI"));
@@ -316,8 +320,9 @@ namespace rvp220Y
 					this.f.Jx();
 				}
 			}
-			catch (System.Exception)
+			catch (System.Exception ex)
 			{
+				this.gln = new FCL("300", FtU.xE(ex));
 			}
 			try
 			{
