@@ -246,9 +246,13 @@ namespace rvp220H
 			C();
 
 			// Updates and deletes write to a separate output, which then replaces the input file,
-			// and the output path is removed afterwards.
+			// and the output path is removed afterwards. A recorded error is thrown first.
 			if (_updCriteria != PII.QC.Insert)
 			{
+				if (M != null)
+				{
+					throw M;
+				}
 				String inputStreamUri  = gpv.jE("InputStreamURI");
 				String outputStreamUri = gpv.jE("OutputStreamURI");
 				ShP.ht(inputStreamUri);
@@ -336,6 +340,8 @@ namespace rvp220H
 			catch (Exception e)
 			{
 				err = e;
+				// A flush or input close error is kept in M, so J() does not replace the input.
+				M = new SFC("300", ShP.YR(e));
 			}
 
 			try
