@@ -782,10 +782,18 @@ namespace dwo220T
 			}
 			if (this.q.Q && this.resourceUriIndex != -1)
 			{
+				if (this.keyIndex.y() > this.values.F())
+				{
+					this.values.hA(this.keyIndex.y());
+				}
 				this.values[this.resourceUriIndex] = this.q.c;
 			}
 			if (this.q.dxf && this.rowNumberIndex != -1)
 			{
+				if (this.keyIndex.y() > this.values.F())
+				{
+					this.values.hA(this.keyIndex.y());
+				}
 				this.values[this.rowNumberIndex] = Wv.gP(this.pushedRows);
 			}
 			outputItem.SetValues(this.values);
