@@ -62,9 +62,9 @@ namespace rso200w {
 						ctx.AF( name , ( data.WR( name ) ) );
 					}
 					try {
-						// The lookup uses the list input and the name that was uploaded, so ID
-						// only matches when the list holds that document.
-						tsq item = tst.G( ctx.hy( "siteurl" ) , ctx.hy( "list" ) , BW.wy( ctx.hy( "name" ) ) ? target.i : ctx.hy( "name" ) );
+						// The lookup uses the list input (or the library when no list is given)
+						// and the name that was uploaded.
+						tsq item = tst.G( ctx.hy( "siteurl" ) , BW.wy( ctx.hy( "list" ) ) ? ctx.hy( "library" ) : ctx.hy( "list" ) , BW.wy( ctx.hy( "name" ) ) ? target.i : ctx.hy( "name" ) );
 						client.C( item.A );
 						client.CJ( item.i );
 						// Only the first returned row is read, so ID assumes the lookup returns
