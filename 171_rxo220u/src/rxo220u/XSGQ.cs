@@ -618,7 +618,8 @@ namespace rxo220u{
           try{
             SharePointUrl itemUrl = StatementHelper.parseUrl(
               context.getProperty("siteurl"),
-              context.getProperty("list"),
+              Util.isEmpty(context.getProperty("list")) ?
+                context.getProperty("library") : context.getProperty("list"),
               Util.isEmpty(context.getProperty("name")) ?
                 url.ItemName : context.getProperty("name")
               );
