@@ -54,10 +54,9 @@ namespace dwo240f
 							System.String fromPathValue = table.Ag(fromPathColumn);
 							System.String toPathValue = table.Ag(toPathColumn);
 
-							// Values are quoted without escaping, so a path containing a quote
-							// breaks the JSON.
-							this.requestJson.c("/json/entries["+i+"]/from_path", "\"" + fromPathValue + "\"");
-							this.requestJson.c("/json/entries["+i+"]/to_path",   "\"" + toPathValue + "\"");
+							// Values are escaped and quoted as JSON strings.
+							this.requestJson.c("/json/entries["+i+"]/from_path", "\"" + EscapeJson(fromPathValue) + "\"");
+							this.requestJson.c("/json/entries["+i+"]/to_path",   "\"" + EscapeJson(toPathValue) + "\"");
 						}
 					}
 				} else {
@@ -66,8 +65,8 @@ namespace dwo240f
 				}
 				SendMoveRequest(requestJson.ToString(), context, "https://api.dropboxapi.com/2/files/move_batch_v2");
 			} else {
-				requestJson.c("/json/from_path", "\"" + fromPath + "\"");
-				requestJson.c("/json/to_path", "\"" + toPath + "\"");
+				requestJson.c("/json/from_path", "\"" + EscapeJson(fromPath) + "\"");
+				requestJson.c("/json/to_path", "\"" + EscapeJson(toPath) + "\"");
 				SendMoveRequest(requestJson.ToString(), context, "https://api.dropboxapi.com/2/files/move_v2");
 			}
 		}
@@ -84,6 +83,11 @@ namespace dwo240f
 				context.SetOutput("success", "true");
 				context.PushItem();
 			}
+		}
+
+		private static string EscapeJson(string s) {
+			if (s == null) return s;
+			return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
 		}
 
         public void gY(RSBContext context)
