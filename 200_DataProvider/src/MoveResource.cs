@@ -59,8 +59,8 @@ namespace DataProvider
                         {
                             string prop1val = temp.GetString(fromPathIndex);
                             string prop2val = temp.GetString(toPathIndex);
-                            json.U("/json/entries[" + j + "]/from_path", "\"" + prop1val + "\"");
-                            json.U("/json/entries[" + j + "]/to_path", "\"" + prop2val + "\"");
+                            json.U("/json/entries[" + j + "]/from_path", "\"" + EscapeJson(prop1val) + "\"");
+                            json.U("/json/entries[" + j + "]/to_path", "\"" + EscapeJson(prop2val) + "\"");
                         }
                     }
 				}
@@ -72,8 +72,8 @@ namespace DataProvider
             }
             else
             {
-                json.U("/json/from_path", "\"" + fromPath + "\"");
-                json.U("/json/to_path", "\"" + this.toPath + "\"");
+                json.U("/json/from_path", "\"" + EscapeJson(fromPath) + "\"");
+                json.U("/json/to_path", "\"" + EscapeJson(this.toPath) + "\"");
                 moveFiles(json.ToString(), ctx, "https://api.dropboxapi.com/2/files/move_v2");
             }
         }
@@ -92,6 +92,12 @@ namespace DataProvider
                 ctx.Oh();
             }
 		}
+
+        private static string EscapeJson(string s)
+        {
+            if (s == null) return s;
+            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
 
 		public void Initialize(RequestContext ctx)
         {}
