@@ -94,6 +94,7 @@ namespace eo230H {
             mStream.Seek(index, SeekOrigin.End);
             break;
         }
+        mCounter = mStream.Position;
       } else {
         // Only seekable streams support seek and reset.
         throw new IOException("Seek/reset is not supported.");
