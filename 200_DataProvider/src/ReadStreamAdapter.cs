@@ -57,6 +57,7 @@ internal class ReadStreamAdapter : IStreamSink,
         else if(mode == SeekMode.End) {
           stream.Seek(offset, System.IO.SeekOrigin.End);
         }
+        position = stream.Position;
       }
       else {
          throw new System.IO.IOException("Seek/reset is not supported.");
