@@ -43,7 +43,7 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// Moves the underlying stream without updating the tracked position; an unknown origin
+		/// Moves the underlying stream and the tracked position; an unknown origin
 		/// does nothing.
 		/// </summary>
 		public void SetSizeHint(long offset, StreamOrigin origin)
@@ -55,13 +55,13 @@ namespace DataProvider
 				switch (streamOrigin)
 				{
 				case StreamOrigin.Current:
-					this.stream.Seek(offset, SeekOrigin.Current);
+					this.position = this.stream.Seek(offset, SeekOrigin.Current);
 					return;
 				case StreamOrigin.Begin:
-					this.stream.Seek(offset, SeekOrigin.Begin);
+					this.position = this.stream.Seek(offset, SeekOrigin.Begin);
 					return;
 				case StreamOrigin.End:
-					this.stream.Seek(offset, SeekOrigin.End);
+					this.position = this.stream.Seek(offset, SeekOrigin.End);
 					return;
 				default:
 					return;
