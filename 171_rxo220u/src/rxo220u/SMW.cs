@@ -87,6 +87,7 @@ namespace rxo220u {
 						V.Seek(offset, SeekOrigin.End);
 						break;
 				}
+				this.J = V.Position;
 			} else {
 				throw new IOException("Seek/reset is not supported.");
 			}
