@@ -130,8 +130,6 @@ namespace rxo200P
                 switch (origin)
                 {
                     case WMg.Current:
-                        // p_position is not updated by these seeks, so iR/iP/iG afterwards work
-                        // from the old position.
                         this.p_stream.Seek(offset, System.IO.SeekOrigin.Current);
                         break;
                     case WMg.Begin:
@@ -141,6 +139,7 @@ namespace rxo200P
                         this.p_stream.Seek(offset, System.IO.SeekOrigin.End);
                         break;
                 }
+                p_position = this.p_stream.Position;
             }
             else
             {
