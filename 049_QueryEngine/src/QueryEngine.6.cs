@@ -833,7 +833,7 @@ namespace QueryEngine
             }
             ResponseMessage record = other.GetRecord();
             // Copying is allowed only between two list items or two non-list items.
-            if (record.E() != source.IsListItem())
+            if (record.E() != this.message.E())
             {
                 throw new SinkException("rsb:item", "You can only copy from similar items.");
             }
