@@ -9,7 +9,7 @@ namespace dwo220T {
 			Pkl escaped = new Pkl();
 			for (int i = 0; i < value.Length; i++) {
 				char ch = value[i];
-				if (ch < ' ' || ch > '~') {
+				if (ch < ' ' || ch > '~' || ch == '"' || ch == '\\') {
 					escaped.hA("\\u");
 					escaped.hA(string.Format("{0:x4}", (int)ch));
 				} else {
