@@ -13,7 +13,7 @@ namespace rxo220u
             for (int i = 0; i < s.Length; i++)
             {
                 char c = s[i];
-                if (c >= ' ' && c <= '~')
+                if (c >= ' ' && c <= '~' && c != '"' && c != '\\')
                 {
                     sb.Mg(c);
                 }
