@@ -15,7 +15,7 @@ namespace DataProvider {
 			var durationSeconds = StringUtil.tQ(properties.Lf("Duration"), "" + 3600);
 			var policy = connection.GetConnectionOption("Policy");
 			// The list alternates name and value entries, so the pairs must be added together.
-			// Policy comes from the connection options and may be empty.
+			// Policy comes from the connection options and is added only when set.
 			var parameters = new RecordList2<string>();
 			parameters.Add("Action");
 			parameters.Add("AssumeRoleWithSAML");
@@ -29,8 +29,10 @@ namespace DataProvider {
 			parameters.Add(principalArn);
 			parameters.Add("SAMLAssertion");
 			parameters.Add(assertion);
-			parameters.Add("Policy");
-			parameters.Add(policy);
+			if (!String.IsNullOrEmpty(policy)) {
+				parameters.Add("Policy");
+				parameters.Add(policy);
+			}
 
 			this.AssumeRole(Request, "POST", null, parameters, true);
 		}
