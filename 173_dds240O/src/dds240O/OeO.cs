@@ -34,9 +34,11 @@ namespace dds240O
 			lQParams.Add(principalArn);
 			lQParams.Add("SAMLAssertion");
 			lQParams.Add(samlAssertion);			
-			// Policy is always added, even when the context gives no value for it.
-			lQParams.Add("Policy");
-			lQParams.Add(sessionPolicy);
+			// Policy is added only when the context gives a value for it.
+			if (!String.IsNullOrEmpty(sessionPolicy)) {
+				lQParams.Add("Policy");
+				lQParams.Add(sessionPolicy);
+			}
 
 			this.F(p, "POST", null, lQParams);
 		}
