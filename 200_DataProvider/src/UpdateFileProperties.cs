@@ -59,8 +59,8 @@ namespace DataProvider
                     {
                         string propval = temp.GetString(nameIndex);
                         string valueval = temp.GetString(valueIndex);
-                        json.U("/json/update_property_groups[0]/add_or_update_fields[" + j + "]/name", "\"" + propval + "\"");
-                        json.U("/json/update_property_groups[0]/add_or_update_fields[" + j + "]/value", "\"" + valueval + "\"");
+                        json.U("/json/update_property_groups[0]/add_or_update_fields[" + j + "]/name", "\"" + EscapeJsonString(propval) + "\"");
+                        json.U("/json/update_property_groups[0]/add_or_update_fields[" + j + "]/value", "\"" + EscapeJsonString(valueval) + "\"");
                     }
                 }
             }
@@ -117,6 +117,12 @@ namespace DataProvider
         {
            string target = null;
            return target;
+        }
+
+        private static string EscapeJsonString(string s)
+        {
+            if (s == null) return s;
+            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
     }
 }
