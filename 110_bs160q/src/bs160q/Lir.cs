@@ -18,17 +18,16 @@ namespace bs160q
     String val = attr;
     if(attr.Length > 0)
     {
-      // Indexes are first taken from the trimmed copy, but cuts apply to the untrimmed val, so
-      // leading whitespace can shift the first cut.
+      // Indexes are found in and cut from val, so leading whitespace does not shift any cut.
       attr = attr.Trim();
-      int start = attr.IndexOf('<');
-      int end = attr.IndexOf('>');
+      int start = val.IndexOf('<');
+      int end = start >= 0 ? val.IndexOf('>', start) : -1;
 
-      // Stops at the first '>' that comes before a '<': "a>b<c>" is returned unchanged.
+      // Stops when no '>' follows a '<'.
       while (start >= 0 && end > 0 && end > start){
         val = Lja.O(val, 0, start) + Lja.O(val, end + 1);
         start = val.IndexOf('<');
-        end = val.IndexOf('>');
+        end = start >= 0 ? val.IndexOf('>', start) : -1;
       }
     }
     return val;
