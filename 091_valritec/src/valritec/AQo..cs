@@ -1151,22 +1151,22 @@ internal class AVQ : Ank, gU
         int start, end;
         if (a.Length > 0)
         {
-            // Only this copy is trimmed. The cutting below works on the untrimmed text, so the
-            // first pair of positions can be off by the leading white space that was removed.
+            // Only this copy is trimmed. The positions are found in and cut from ret, so the
+            // leading white space does not shift them.
             a = a.Trim();
 
-            start = a.IndexOf('<');
-            end = a.IndexOf('>');
+            start = ret.IndexOf('<');
+            end = start >= 0 ? ret.IndexOf('>', start) : -1;
 
-            // Each pass cuts out the first '<' through the first '>' after it. The loop stops at a
-            // lone '<' or '>', or when the first '>' comes before the first '<'.
+            // Each pass cuts out the first '<' through the first '>' after it. The loop stops when
+            // no '>' follows a '<'.
             while (start >= 0 && end > 0 && end > start)
             {
                 // The positions are searched again after every cut because removing text shifts
                 // everything that follows.
                 ret = AUB.k(ret, 0, start) + AUB.v(ret, end + 1);
                 start = ret.IndexOf('<');
-                end = ret.IndexOf('>');
+                end = start >= 0 ? ret.IndexOf('>', start) : -1;
             }
         }
 
