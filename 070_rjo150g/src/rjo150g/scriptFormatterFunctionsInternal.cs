@@ -194,13 +194,13 @@ namespace rjo150g
             {
                 attrVal = attrVal.Trim();
                 int startIndex = retVal.IndexOf('<');
-                int endIndex = retVal.IndexOf('>');
+                int endIndex = startIndex >= 0 ? retVal.IndexOf('>', startIndex) : -1;
 
                 while (startIndex >= 0 && endIndex > 0 && endIndex > startIndex)
                 {
                     retVal = Xry.P(retVal, 0, startIndex) + Xry.a(retVal, endIndex + 1);
                     startIndex = retVal.IndexOf('<');
-                    endIndex = retVal.IndexOf('>');
+                    endIndex = startIndex >= 0 ? retVal.IndexOf('>', startIndex) : -1;
                 }
             }
 
