@@ -14,14 +14,13 @@ namespace dorvaTor {
     	if (input.Length > 0) {
     		result = input.Trim();
 	      int li1 = result.IndexOf('<');
-	      int li2 = result.IndexOf('>');
-	      // The loop stops once the first ">" comes before the first "<", so text such as "a>b<c>"
-	      // is left unchanged.
+	      int li2 = li1 >= 0 ? result.IndexOf('>', li1) : -1;
+	      // The loop stops once no ">" follows the first "<".
 	      while (li1 >= 0 && li2 > 0 && li2 > li1) {
-	        // Each pass removes the span from the first "<" to the first ">", inclusive.
+	        // Each pass removes the span from the first "<" to the next ">", inclusive.
 	        result = UlQ.I(result, 0, li1) + UlQ.y(result, li2 + 1);
 	      	li1 = result.IndexOf('<');
-	      	li2 = result.IndexOf('>');
+	      	li2 = li1 >= 0 ? result.IndexOf('>', li1) : -1;
 	      }
 
       }
