@@ -623,13 +623,13 @@ namespace CodeMessages
       string result = value;
       if (value.Length > 0) {
         result = value.Trim();
-        int open = result.IndexOf('<'), close = result.IndexOf('>');
+        int open = result.IndexOf('<'), close = open >= 0 ? result.IndexOf('>', open) : -1;
         // Trim runs only on non-empty values. The loop runs only while a '>' follows the first
-        // '<', and it stops once either is missing or the first '>' comes before the first '<'.
+        // '<', and it stops once either is missing.
         while (open >= 0 && close > 0 && close > open) {
           result = JsonUtil.t(result,0,open) + JsonUtil.l(result,close+1);
           open = result.IndexOf('<');
-          close = result.IndexOf('>');
+          close = open >= 0 ? result.IndexOf('>', open) : -1;
         }
       }
       return result;
