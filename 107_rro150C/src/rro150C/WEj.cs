@@ -18,14 +18,13 @@ namespace rro150C {
 
       if (value.Length > 0) {
         int start = result.IndexOf('<');
-        int end = result.IndexOf('>');
+        int end = start >= 0 ? result.IndexOf('>', start) : -1;
 
-        // Stops once a ">" comes before the first "<", so text after such a stray ">" keeps its
-        // tags.
+        // Stops once no ">" follows the first "<".
         while (start >= 0 && end > 0 && end > start) {
           result = result.Substring(0, start) + result.Substring(end + 1);
           start = result.IndexOf('<');
-          end = result.IndexOf('>');
+          end = start >= 0 ? result.IndexOf('>', start) : -1;
         }
       }
       return result;
