@@ -1008,14 +1008,14 @@ namespace Formatters
             if (value.Length > 0)
             {
                 int firstIndex = originalValue.IndexOf('<');
-                int lastIndex = originalValue.IndexOf('>');
-                // Each pass removes everything from the first '<' through the first '>'.
+                int lastIndex = firstIndex >= 0 ? originalValue.IndexOf('>', firstIndex) : -1;
+                // Each pass removes everything from the first '<' through the next '>' after it.
                 // "a<b>c</b>" becomes "ac". The loop stops once no '>' follows the first '<'.
                 while (firstIndex >= 0 && lastIndex > 0 && lastIndex > firstIndex)
                 {
                     originalValue = StringUtil.Q(originalValue, 0, firstIndex) + StringUtil.N(originalValue, lastIndex + 1);
                     firstIndex = originalValue.IndexOf('<');
-                    lastIndex = originalValue.IndexOf('>');
+                    lastIndex = firstIndex >= 0 ? originalValue.IndexOf('>', firstIndex) : -1;
                 }
             }
 
