@@ -158,7 +158,7 @@ namespace ProviderMetadata {
      // handled like a single entry.
      cond = StringUtil.fd( props.Oq("repeatelement", i), "").IndexOf( ";") <= 0;
      if (!cond) {
-      parts = StringUtil.aV( props.uu("repeatelement"), true, ";");
+      parts = StringUtil.aV( props.Oq("repeatelement", i), true, ";");
       for ( j = 0; j < parts.Length; j++) {
        path = parts[j];
        cond = !vertical;
