@@ -99,12 +99,11 @@ namespace ProviderMetadata
                 for (int x = 0; x < repeatelementsizex; x++)
                 {
                     string repeatelementx = (StringUtil.fd(schema.Oq("repeatelement", x), ""));
-                    // When any entry contains ';' past its first character, the whole first
-                    // repeatelement value is split and added. The entries already collected stay
-                    // in the list as well.
+                    // When an entry contains ';' past its first character, that entry is split and
+                    // its paths added. The entries already collected stay in the list as well.
                     if (repeatelementx.IndexOf(';') > 0)
                     {
-                        string[] jsonpathcmd = (StringUtil.aV(schema.uu("repeatelement"), true, ";"));
+                        string[] jsonpathcmd = (StringUtil.aV(schema.Oq("repeatelement", x), true, ";"));
                         foreach (string tagname in jsonpathcmd)
                         {
                             repeatElements.Add(tagname);
