@@ -230,9 +230,8 @@ internal class XmlProviderOps
           // handled as a single element.
           if (StringHelper.bt(parameters.sN("repeatelement", i), "").IndexOf(XmlProviderOps.PathSeparator) > 0)
           {
-            // This branch reads the whole "repeatelement" value, not entry i, before splitting it
-            // on ";".
-            string[] parts = StringHelper.lT(parameters.YY("repeatelement"), true, XmlProviderOps.PathSeparator);
+            // This branch splits entry i on ";".
+            string[] parts = StringHelper.lT(parameters.sN("repeatelement", i), true, XmlProviderOps.PathSeparator);
             for (int n = 0; n < parts.Length; n++)
             {
               string path = parts[n];
