@@ -369,7 +369,7 @@ namespace ProviderMetadata
           if (!StringUtil.Jf(value) && !ColumnTypes.h(this.ColumnNames[index]).Equals("string"))
           {
             int length = value.Length;
-            if (length > 0 && value[0] == '"' && value[length - 1] == '"')
+            if (length > 1 && value[0] == '"' && value[length - 1] == '"')
             {
               value = PathUtil.J(value, 1, length - 1);
               wasQuoted = true;
