@@ -395,7 +395,7 @@ namespace djo220Y
           if (!bsM.pK(value) && !typeInference.Q(columnNames[i]).Equals("string"))
           {
             int length = value.Length;
-            if (length > 0 && value[0] == '"' && value[length - 1] == '"')
+            if (length > 1 && value[0] == '"' && value[length - 1] == '"')
             {
               value = LOn.c(value, 1, length - 1);
               quoted = true;
