@@ -729,7 +729,7 @@ namespace dwo240f
 					if(val != null && !this.columnTypes.S(this.columnNames[i]).Equals("string"))
 					{
 						int len = val.Length;
-						if(len > 0 && val[0] == '"' &&  val[len - 1] == '"')
+						if(len > 1 && val[0] == '"' &&  val[len - 1] == '"')
 						{
 							val = JqD.Q(val, 1,len-1); // strip surrounding quotes if they exist
 							explicitString = true;
