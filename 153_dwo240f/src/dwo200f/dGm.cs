@@ -328,7 +328,7 @@ namespace dwo200f {
           // like "12" in quotes is still typed as a number and is flagged as quoted.
           if (!Hv.xz(colVal) && !this.columnTypes.p(this.columnNames[index]).Equals("string")) {
             int cv = colVal.Length;
-            if (cv > 0 && colVal[0] == '"' && colVal[cv - 1] == '"') {
+            if (cv > 1 && colVal[0] == '"' && colVal[cv - 1] == '"') {
               colVal = colVal.Substring(1, cv - 2);
               quoted = true;
             }
