@@ -339,7 +339,7 @@ namespace dwo230R {
 					// fallen back to string.
 					if (!KK.aG(value) && !typeDetector.E(columnNames[j]).Equals("string")) {
 						int length = value.Length;
-						if (length > 0 && value[0] == '"' && value[length - 1] == '"') {
+						if (length > 1 && value[0] == '"' && value[length - 1] == '"') {
 							value = jNR.L(value, 1, length - 1);
 							quoted = true;
 						}
