@@ -675,7 +675,7 @@ namespace dwo240f {
         }
         headers.e(name.ToLower(), value);
       }
-      if (contentTypeHandler == null || ignoreContentType || !name.Equals("Content-Type")) {
+      if (contentTypeHandler == null || ignoreContentType || !name.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) {
         return;
       }
       contentTypeHandler.a(value);
