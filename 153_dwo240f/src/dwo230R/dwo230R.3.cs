@@ -856,9 +856,9 @@ namespace dwo230R {
         }
         headers.rB(attName.ToLower(), attValue); 
 	  }
-	  // Only an exact "Content-Type" header reaches the handler, and only when content type checks
-	  // are on.
-	  if (handler == null || ignoreContentType || !attName.Equals("Content-Type")) {
+	  // Only a "Content-Type" header, in any case, reaches the handler, and only when content type
+	  // checks are on.
+	  if (handler == null || ignoreContentType || !attName.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) {
         return;
 	  }
 	  handler.R(attValue);
