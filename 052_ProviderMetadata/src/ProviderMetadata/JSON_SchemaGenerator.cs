@@ -204,7 +204,7 @@ internal sealed class HeaderCapturingResponse : qDz
 			}
 			headers.rZ(name.ToLower(), value);
 		}
-		if (resultSink != null && !this.skipContentType && name.Equals("Content-Type"))
+		if (resultSink != null && !this.skipContentType && name.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
 		{
 			resultSink.Q(value);
 		}
