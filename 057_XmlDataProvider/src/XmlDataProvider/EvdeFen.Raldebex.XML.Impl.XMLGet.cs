@@ -225,8 +225,8 @@ namespace XmlDataProvider {
 				}
 				headers.Put(name.ToLower(), value);
 			}
-			// This name comparison is case-sensitive, unlike the header map keys.
-			if (resultWriter != null && !contentTypeHandled && name.Equals("Content-Type")) {
+			// This name comparison ignores case, like the header map keys.
+			if (resultWriter != null && !contentTypeHandled && name.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) {
 				resultWriter.SetContentType(value);
 			}
 		}
