@@ -307,12 +307,12 @@ namespace ProviderMetadata
                             string columnName = config.X();
 
                             string value = _db.uu(columnName);
-                            // When the request has no value, the default is sent. When the request
-                            // value equals the default, it is added only as a fallback. Any other
-                            // request value adds nothing here.
+                            // When the request has no value, or its value equals the default, the
+                            // default is added only as a fallback. Any other request value adds
+                            // nothing here.
                             if (value == null)
                             {
-                                AddCondition(config, "=", defaultValue);
+                                AddCondition(config, "=", defaultValue, true);
                             }
                             else if (value.Equals(defaultValue))
                             {
