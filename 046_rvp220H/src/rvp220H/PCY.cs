@@ -89,6 +89,7 @@ namespace rvp220H {
 
             this.A(req, props);
 
+            bool written = false;
             try
             {
                 if (clause is erC)
@@ -107,6 +108,7 @@ namespace rvp220H {
                 {
                     throw new SFC("300", ("Support for `" + SoS.Ji(R.W()) + "` is unavailable."));
                 }
+                written = true;
 
                 // When the statement names no document, one affected row is always reported,
                 // without counting.
@@ -126,8 +128,11 @@ namespace rvp220H {
             {
                 this.writer.C();
 
-                // Caching Key
-                PCY.l(this.documentPath, connection, modifiedRows, req);
+                // Caching Key, reported only when the write completed.
+                if (written)
+                {
+                    PCY.l(this.documentPath, connection, modifiedRows, req);
+                }
             }
         }
         public void A(CWh req, IlW props)
