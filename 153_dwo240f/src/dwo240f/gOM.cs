@@ -136,7 +136,7 @@ namespace dwo240f
 					if (buffer.State == 2)
 					{
 						long num2 = global::System.Convert.ToInt64(this.waitSeconds) * 1000L + JAA.t();
-						while (buffer.State == 2 && JAA.t() > num2)
+						while (buffer.State == 2 && JAA.t() < num2)
 						{
 							JEJ.U(buffer, 20);
 						}
@@ -229,7 +229,7 @@ namespace dwo240f
 			}
 			int num = 0;
 			// Moves to the next ring slot, then polls every 20 ms under the buffer lock until the
-			// worker has loaded it.
+			// worker has loaded it or has stopped.
 			System.Threading.Interlocked.Increment(ref this.readIndex);
 			num = this.readIndex;
 			int num2 = num % this.buffers.Length;
