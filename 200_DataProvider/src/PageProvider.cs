@@ -113,7 +113,7 @@ namespace DataProvider {
                     // Deadline in milliseconds, for example 30 s gives the current time plus
                     // 30000.
                     long deadline = this.timeoutSeconds * 1000 + Clock.r();
-                    while (worker.state == 2 && Clock.r() > deadline) {
+                    while (worker.state == 2 && Clock.r() < deadline) {
                         ThreadHelper.U(worker, 20);
                     }
                     if (worker.state == 2) {
