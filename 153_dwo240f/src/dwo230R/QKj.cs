@@ -298,9 +298,9 @@ namespace dwo230R {
 
             BmU<RSBItem> cols = dwh.dvu.M();
             foreach (RSBItem col in cols.A()) {
-                // Currency columns are cleaned of symbols like decimal ones; j counts from 0, so
-                // ordinals follow schema order, not the ColN numbers.
-                if (KK.Rd(col.GetAttr("DataTypeName"), "currency")) {
+                // Decimal columns, Currency included since the schema stores it as decimal, are
+                // cleaned of symbols; j counts from 0, so ordinals follow schema order, not ColN.
+                if (KK.Rd(col.GetAttr("DataTypeName"), "currency") || KK.Rd(col.GetAttr("DataTypeName"), "decimal")) {
                     if (j >= numericColumns.Length)
                         Array.Resize(ref numericColumns, j + 1);
                     numericColumns[j] = true;
