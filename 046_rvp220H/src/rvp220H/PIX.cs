@@ -731,7 +731,7 @@ namespace rvp220H
         }
         for ( int i = 0; i < items.Length; i++ ) {
             column = items[i];
-            if ( ShP.yW ( column.jE ( "DataTypeName" ), "currency" ) ) {
+            if ( ShP.yW ( column.jE ( "DataTypeName" ), "currency" ) || ShP.yW ( column.jE ( "DataTypeName" ), "decimal" ) ) {
                 numericColumns[index] = true;
             }
             columns.l ( column.jE ( "ColumnName" ), index++ );
@@ -891,6 +891,9 @@ namespace rvp220H
             row[resourceColumnIndex] = G.k;
         }
         if ( G.c && rowNumberIndex != -1 ) {
+            if ( columns.e () > row.l () ) {
+                row.J ( columns.e () );
+            }
             row[rowNumberIndex] = ShP.hs ( rowsPushed );
         }
         target.si ( row );
