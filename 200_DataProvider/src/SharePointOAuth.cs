@@ -693,6 +693,7 @@ namespace DataProvider {
 		public void Accept(RequestContext sSe)
 		{
 			context = sSe;
+			recordValues = null;
 
 			ListsSoapClient oSharePointClientRequest = new ListsSoapClient(this);
 			RequestDispatcher.B(sSe, oSharePointClientRequest);
