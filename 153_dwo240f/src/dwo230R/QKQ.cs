@@ -549,10 +549,12 @@ namespace dwo230R {
             
             string[] kdws = KK.mV(list, true, ",");
             foreach (string exts in kdws) {
-                // NOEXT matches only names with no '.' and ends the search at once, so the entries
-                // after it in the list are never checked.
+                // NOEXT matches only names with no '.'; other names go on to the entries after it.
                 if (KK.Rd(exts, "NOEXT")) {
-                    return entry.IndexOf('.') == -1;
+                    if (entry.IndexOf('.') == -1) {
+                        return true;
+                    }
+                    continue;
                 }
                 
                 if (KK.BE(exts, entry)) {
