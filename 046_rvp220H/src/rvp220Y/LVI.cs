@@ -754,8 +754,8 @@ namespace rvp220Y
 
 		/// <summary>
 		/// Entries of the list may be "NOEXT", a full pattern, ".ext", "*..." or a bare "ext",
-		/// which is widened to "*.ext". A NOEXT entry returns immediately, so entries listed after
-		/// it are never checked.
+		/// which is widened to "*.ext". A NOEXT entry matches names without a dot; other names are
+		/// checked against the entries listed after it.
 		/// </summary>
 		private static bool MatchesExtension(string name, string extensionList)
 		{
@@ -774,8 +774,12 @@ namespace rvp220Y
 					bool flag2 = FtU.Pg(extension, "NOEXT");
 					if (flag2)
 					{
-						result = (name.IndexOf('.') == -1);
-						return result;
+						if (name.IndexOf('.') == -1)
+						{
+							result = true;
+							return result;
+						}
+						continue;
 					}
 					bool flag3 = FtU.ng(extension, name);
 					if (flag3)
