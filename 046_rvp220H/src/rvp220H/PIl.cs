@@ -670,8 +670,8 @@ namespace rvp220H
         }
 
         /**
-        * Tells us if the name passed in matches the filter list. When the NOEXT option
-        * is reached, only names without an extension are accepted.
+        * Tells us if the name passed in matches the filter list. The NOEXT option
+        * accepts names without an extension; other names go on to the later entries.
         *
         * @return  True only when "name" matches the filter list.
         */
@@ -687,9 +687,13 @@ namespace rvp220H
             {
                 if (ShP.yW(f2_t, "NOEXT"))
                 {
-                    /* If NOEXT is reached, only files without
-                        * an extension are accepted. */
-                    return name.IndexOf('.') == -1;
+                    /* NOEXT accepts files without an extension;
+                        * other files are checked against the later entries. */
+                    if (name.IndexOf('.') == -1)
+                    {
+                        return true;
+                    }
+                    continue;
                 }
 
                 if (ShP.bW(f2_t, name))
