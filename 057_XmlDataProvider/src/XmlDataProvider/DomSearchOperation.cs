@@ -21,6 +21,7 @@ public void Execute(IExecutionContext context){
     }
     return ;
   }
+  handle= null;
   object previous= context.Yb("_xml");
   IXmlDocument document= ((IXmlDocument)(previous));
   string uri= context.Ys("uri");
