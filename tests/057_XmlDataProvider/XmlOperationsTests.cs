@@ -56,6 +56,11 @@ namespace Backend.Tests.XmlDataProvider
             new DomSearchOperation().Execute(search);
             Assert.Equal(new[] { "/people/person[1]", "/people/person[2]" }, search.Rows.Select(r => r["xpath"]));
             Assert.All(search.Rows, r => Assert.Equal("person", r["xname"]));
+            // An empty handle searches the document the context already holds, and closes no handle.
+            var cached = new Context().In("handle", "").In("xpath", "/people/person");
+            cached.JW("_xml", XmlHandleRegistry.GetReaderHandle(new Context().In("uri", file), null));
+            new DomSearchOperation().Execute(cached);
+            Assert.Equal(new[] { "/people/person[1]", "/people/person[2]" }, cached.Rows.Select(r => r["xpath"]));
 
             var names = new List<string>();
             var load = new Context().In("uri", file).In("xpath", "/people/person");
