@@ -939,7 +939,7 @@ namespace CosmosDb.Metadata
             RequestHeaders.UN("requesttype", "POST");
             RequestHeaders.UN("x-ms-date", RequestDate);
             RequestHeaders.UN("token", CreateAuthToken("POST", table.JM("id").ToLower(), "docs"));
-            RequestHeaders.UN("partitionkey", "[\"" + context.rS("partitionkey") + "\"]");
+            RequestHeaders.UN("partitionkey", "[\"" + EscapeJsonString(context.rS("partitionkey")) + "\"]");
             RequestHeaders.UN("url", AccountEndpoint + "/dbs/" + table.JM("dbrid") + "/colls/" + table.JM("id") + "/docs");
             RequestHeaders.UN("postdata", context.rS("document"));
             OperationSettings.pA("text/plain; charset=UTF-8");
@@ -959,6 +959,14 @@ namespace CosmosDb.Metadata
         public string GetNullValue()
         {
             return null;
+        }
+        private static string EscapeJsonString(string value)
+        {
+            if (value == null)
+            {
+                return value;
+            }
+            return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
         public DocumentDbWriter()
         {
