@@ -16,7 +16,7 @@ namespace ehp200V
 			reqParams.yT("x-ms-date", doCnonce);
 			reqParams.yT("token", this.GenToken("POST", t.VA("id").ToLower(), "docs"));
 			// The partition key value is sent as a one-element JSON array of a string.
-			reqParams.yT("partitionkey", "[\"" + md.Wu("partitionkey") + "\"]");
+			reqParams.yT("partitionkey", "[\"" + EscapeJsonString(md.Wu("partitionkey")) + "\"]");
 			reqParams.yT("url", endpoint + "/dbs/" + t.VA("dbrid") + "/colls/" + t.VA("id") + "/docs");
 
 			reqParams.yT("postdata", md.Wu("document"));
@@ -44,6 +44,15 @@ namespace ehp200V
 		{
 			string ret = null;
 			return ret;
+		}
+
+		private static string EscapeJsonString(string value)
+		{
+			if (value == null)
+			{
+				return value;
+			}
+			return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
 		}
 		
 	}
