@@ -120,14 +120,14 @@ namespace sno200J
         public float lM()
         {
             byte[] bytes = h(4);
-            float value = h(bytes, 0);
+            float value = h(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3] }, 0);
             return value;
         }
 
         public double lT()
         {
             byte[] bytes = h(8);
-            double value = u(bytes, 0);
+            double value = u(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3], bytes[4], bytes[5], bytes[6], bytes[7] }, 0);
             return value;
         }
 
