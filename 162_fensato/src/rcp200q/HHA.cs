@@ -114,7 +114,7 @@ public float pT()
 {
 float value = 0;
    byte[] bytes = this.y(4);
-     value = U(bytes, 0);
+     value = U(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3] }, 0);
 return value;
 }
 
@@ -122,7 +122,7 @@ public double pc()
 {
 double value = 0;
    byte[] bytes = this.y(8);
-     value = n(bytes, 0);
+     value = n(new byte[] { bytes[0], bytes[1], bytes[2], bytes[3], bytes[4], bytes[5], bytes[6], bytes[7] }, 0);
 return value;
 }
 
