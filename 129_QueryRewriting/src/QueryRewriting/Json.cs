@@ -184,7 +184,7 @@ namespace QueryRewriting {
 							// mergeType 1 matches records by their IsKey child.
 							if (mergeType == 0) {
 								if (singleObj.Children.s() > 0) {
-									while (singleObj.Children.Equals(baseObj.Name)) {
+									while (singleObj.Name.Equals(baseObj.Name)) {
 										ElementNode copy = baseObj.Clone();
 										MergeNodes(copy.Children, singleObj.Children, mergeType);
 										baseElements.YS(j++, copy);
