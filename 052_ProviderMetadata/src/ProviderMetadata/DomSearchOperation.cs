@@ -39,6 +39,7 @@ namespace ProviderMetadata
 			}
 			else
 			{
+				sHandle = null;
 				object objCache = op.uF("_json");
 				Wqh obj = (Wqh)objCache;
 				string uri = op.uO("uri");
