@@ -35,6 +35,7 @@ namespace EvdeFen.REST {
           context.PushItem();
         }
       } else {
+        handle = null;
         Object cacheObj = context.GetObject("_xml");
         VuV xmlDoc = (VuV)cacheObj;
         string uri = context.GetInput("uri");
