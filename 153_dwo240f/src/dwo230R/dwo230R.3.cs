@@ -1008,6 +1008,7 @@ namespace dwo230R {
         return;
 	  }
       
+	  handle = null;
 	  Object jsonO = ctx.GetObject("_json");
       QTp jdReader = (QTp)jsonO;
       
