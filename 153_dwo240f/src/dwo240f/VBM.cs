@@ -38,6 +38,7 @@ namespace dwo240f
 			}
 			// Without a handle a document loaded from uri or text is reused when it matches, and
 			// searches are made relative to its current path.
+			handle = null;
 			object previous = context.GetObject("_json");
 			VuV json = (VuV)previous;
 			string uri = context.GetInput("uri");
@@ -99,8 +100,8 @@ namespace dwo240f
 			}
 			finally
 			{
-				// A handle given or loaded here is always released afterwards, so a
-				// caller-supplied handle is closed as well.
+				// A handle loaded here is always released afterwards; a caller-supplied
+				// handle returned earlier and stays open.
 				if (handle != null)
 				{
 					VBB.U(handle);
