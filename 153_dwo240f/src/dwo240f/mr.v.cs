@@ -802,6 +802,7 @@ namespace dwo240f {
         }
       }
       else {
+        handle = null;
         object previous = context.GetObject("_xml");
         VuV document = (VuV)previous;
         string uri = context.GetInput("uri");
