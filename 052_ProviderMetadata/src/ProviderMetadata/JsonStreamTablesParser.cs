@@ -97,7 +97,7 @@ namespace ProviderMetadata
             bool isNewPath = true;
             foreach (String knownPath in knownPaths)
             {
-              if (context.gN().uu("repeatelement").StartsWith(knownPath))
+              if (context.gN().uu("repeatelement").StartsWith(knownPath + "/"))
               {
                 isNewPath = false;
                 break;
