@@ -768,7 +768,7 @@ namespace djo220Y
               bool isNew = true;
               foreach (string known in knownTables)
               {
-                if (row.UJ().CC("repeatelement").StartsWith(known))
+                if (row.UJ().CC("repeatelement").StartsWith(known + "/"))
                 {
                   isNew = false;
                   break;
