@@ -93,7 +93,7 @@ namespace XmlDataProvider
 					{
 						while (cursor.MoveNext())
 						{
-							if (path.StartsWith(cursor.Current))
+							if (path.Equals(cursor.Current) || path.StartsWith(cursor.Current.EndsWith("/") ? cursor.Current : cursor.Current + "/"))
 							{
 								isNew = false;
 								break;
