@@ -58,7 +58,7 @@ namespace dvo220Y {
                     egL<string> selectedPaths=selected.S();
                     try {
                         while (selectedPaths.MoveNext()) {
-                            if (path.StartsWith(selectedPaths.Current)) {
+                            if (path.Equals(selectedPaths.Current) || path.StartsWith(selectedPaths.Current.EndsWith("/") ? selectedPaths.Current : selectedPaths.Current + "/")) {
                                 isNew=false;
                                 break;
                             }
