@@ -612,7 +612,7 @@ namespace dwo200f {
         // Each repeat element is considered only once.
         if (!this.tables.Contains(context.GetOutputItem().GetAttr("repeatelement"))) {
           // In the document model only top-level tables are kept. A path that starts with an
-          // already known table is treated as its child. This is a plain string prefix test.
+          // already known table followed by "/" is treated as its child.
           if (this.dataModel == DataModelDocument) { // document
             if (this.tables.dP() == 0) {
               this.tables.Add(context.GetOutputItem().GetAttr("repeatelement"));
@@ -622,7 +622,7 @@ namespace dwo200f {
               string[] keys = this.tables.E(typeof(string));
               bool isChild = true;
               foreach (string key in keys) {
-                if (context.GetOutputItem().GetAttr("repeatelement").StartsWith(key)) {
+                if (context.GetOutputItem().GetAttr("repeatelement").StartsWith(key + "/")) {
                   isChild = false;
                   break;
                 }
