@@ -885,7 +885,7 @@ namespace dwo240f
                 Q();
                 return;
             }
-            // Under DOCUMENT, a path that starts with a known path is treated as nested and not
+            // Under DOCUMENT, a path that starts with a known path and "/" is treated as nested and not
             // added. Other models add every new path.
             if (!repeatElements.Contains(context.GetOutputItem().GetAttr("repeatelement")))
             {
@@ -901,7 +901,7 @@ namespace dwo240f
                         var isNew = true;
                         foreach (var known in knownElements)
                         {
-                            if (context.GetOutputItem().GetAttr("repeatelement").StartsWith(known))
+                            if (context.GetOutputItem().GetAttr("repeatelement").StartsWith(known + "/"))
                             {
                                 isNew = false;
                                 break;
