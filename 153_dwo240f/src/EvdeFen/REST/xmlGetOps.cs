@@ -252,9 +252,8 @@ namespace EvdeFen.REST {
             }
           } catch (RSBException e) {
             if (this.pusherrorsinresultset) {
-              // This records the uri input at the same index, which matches this.uri only when the
-              // uri list came from the inputs.
-              this.plainoutput.Add(context.GetInput("uri", currUrl));
+              // This records the uri from the list at the same index, the one that failed.
+              this.plainoutput.Add(urls.EN(currUrl));
               this.erroroutput.Add(e.GetMessage());
               base.O = null;
             } else {
