@@ -73,8 +73,11 @@ namespace AmazonS3Metadata
                 RequestHelper.Cleanup(input, client, ex);
                 throw;
             }
-            input.SetOutput("Result", "Success");
-            input.WriteRow();
+            if (!resultPushed)
+            {
+                input.SetOutput("Result", "Success");
+                input.WriteRow();
+            }
         }
 
         public string GetStatusText()
@@ -114,6 +117,7 @@ namespace AmazonS3Metadata
                     output.SetOutput("Result", "Success");
                 }
                 output.WriteRow();
+                resultPushed = true;
             }
         }
 
@@ -124,5 +128,6 @@ namespace AmazonS3Metadata
         private string listName = "";
         private bool searchingLists = true;
         private bool searchingColumns = false;
+        private bool resultPushed = false;
     }
 }
