@@ -302,8 +302,10 @@ namespace rxo220u{
         StatementHelper.showError(context, client, clientError);
         throw;
       }
-      context.setOutputValue("Result", "Success");
-      context.finishRow();
+      if(! resultPushed){
+        context.setOutputValue("Result", "Success");
+        context.finishRow();
+      }
     }
 
     public String getResponseType(){
@@ -343,6 +345,7 @@ namespace rxo220u{
             context.setOutputValue("Result", "Success");
           }
           context.finishRow();
+          resultPushed = true;
         }
       }
     }
@@ -354,6 +357,7 @@ namespace rxo220u{
     private string listName = "";
     private bool findingList = true;
     private bool findingColumn = false;
+    private bool resultPushed = false;
   }
 
   internal class UpdateGroupStatement : Statement{
