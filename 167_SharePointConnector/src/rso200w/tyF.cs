@@ -23,7 +23,7 @@ namespace rso200w {
 						client.T(index, input.Ay("loginname", index));
 					}
 					if (input.hM("name") > index) {
-						client.T(index, input.Ay("name", index));
+						client.G(index, input.Ay("name", index));
 					}
 					if (input.hM("email") > index) {
 						client.S(index, input.Ay("email", index));
