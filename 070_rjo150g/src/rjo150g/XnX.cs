@@ -580,15 +580,15 @@ namespace rjo150g
 			string rstr;
 
 			// Comments are spotted by element "!--" together with end "-->"; the comment body is
-			// emitted from args with no escaping.
+			// emitted from args, escaped.
 			if ((element == "!--") && (endtag == "-->")) {
-				tmpStr1 = tmpStr1 + "<span style='color:" + colors["comment"] + "'>" + "&lt;--" + args + "--&gt;" + " </span>";
+				tmpStr1 = tmpStr1 + "<span style='color:" + colors["comment"] + "'>" + "&lt;--" + args.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "--&gt;" + " </span>";
 			} else {
 
 				tmpStr1 = tmpStr1 + "<span style='color:" + colors["tag"] + "'>" + starttag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
-				tmpStr1 = tmpStr1 + "<span style='color:" + colors["element"] + "'>" + element + "</span>";
+				tmpStr1 = tmpStr1 + "<span style='color:" + colors["element"] + "'>" + element.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "</span>";
 				if (!args.Equals(""))
-					tmpStr1 = tmpStr1 + "<span style='color:" + colors["args"] + "'>" + attrValueRegex.Replace(args, new MatchEvaluator(ColorizeAttrValue)) + "</span>";
+					tmpStr1 = tmpStr1 + "<span style='color:" + colors["args"] + "'>" + attrValueRegex.Replace(args.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;"), new MatchEvaluator(ColorizeAttrValue)) + "</span>";
 
 				tmpStr1 = tmpStr1 + "<span style='color:" + colors["tag"] + "'>" + endtag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
 
