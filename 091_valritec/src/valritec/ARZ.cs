@@ -47,13 +47,13 @@ namespace valritec
 			var endTag = match.Groups["endtag"].Value;
 
 			if(element=="!--" && endTag == "-->") {
-				html += "<span style='color:" + colors["comment"] + "'>&lt;--" + args + "--&gt; </span>";
+				html += "<span style='color:" + colors["comment"] + "'>&lt;--" + args.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "--&gt; </span>";
 			} else {
 				html += "<span style='color:" + colors["tag"] + "'>" + startTag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
-				html += "<span style='color:" + colors["element"] + "'>" + element + "</span>";
+				html += "<span style='color:" + colors["element"] + "'>" + element.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "</span>";
 
 				if(args!="") {
-					html += "<span style='color:" + colors["args"] + "'>" + argValueRegex.Replace(args,ColorizeArgValue) + "</span>";
+					html += "<span style='color:" + colors["args"] + "'>" + argValueRegex.Replace(args.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;"),ColorizeArgValue) + "</span>";
 				}
 
 				html += "<span style='color:" + colors["tag"] + "'>" + endTag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
