@@ -473,18 +473,18 @@ namespace Formatters {
 			// "-->". It is emitted as one colored span instead of separate tag, element and args
 			// spans.
 			if (velement == "!--" && vendtag == "-->") {
-				result += "<span style='color:" + colors["comment"] + "'>&lt;--" + vargs + "--&gt; </span>";
+				result += "<span style='color:" + colors["comment"] + "'>&lt;--" + vargs.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "--&gt; </span>";
 				return result;
 			}
 
-			// Only the opener and closer are escaped here. The element name and attribute text are
-			// written as they came.
+			// The opener, closer, element name and attribute text are escaped before being written
+			// into the HTML.
 			result += "<span style='color:" + colors["tag"] + "'>" + vtag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
 			
-			result += "<span style='color:" + colors["element"] + "'>" + velement + "</span>";
+			result += "<span style='color:" + colors["element"] + "'>" + velement.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "</span>";
 			
 			if (vargs != "") {
-				result += "<span style='color:" + colors["args"] + "'>" + attributeValueRegex.Replace(vargs, new MatchEvaluator(ColorizeAttributeValue)) + "</span>";
+				result += "<span style='color:" + colors["args"] + "'>" + attributeValueRegex.Replace(vargs.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;"), new MatchEvaluator(ColorizeAttributeValue)) + "</span>";
 			}
 			
 			result += "<span style='color:" + colors["tag"] + "'>" + vendtag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
