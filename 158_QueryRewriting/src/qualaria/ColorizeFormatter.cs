@@ -60,17 +60,17 @@ namespace qualaria {
 			// closing run ends in "-->", e.g. "<!-- x -->".
 			if (element == "!--" && endTag == "-->") {
 				// it's a <!-- comment -->
-				outpStr += "<span style='color:" + colors["comment"] + "'>&lt;!--" + args + "--&gt; </span>";
+				outpStr += "<span style='color:" + colors["comment"] + "'>&lt;!--" + args.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "--&gt; </span>";
 			}
 			else {
-				// Only the angle brackets are escaped here, so the delimiters show as text instead
-				// of being parsed as markup.
+				// The delimiters' angle brackets are escaped so they show as text instead of being
+				// parsed as markup; element and args text is HTML-escaped as well.
 				outpStr += "<span style='color:" + colors["tag"] + "'>" + beginTag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
-				outpStr += "<span style='color:" + colors["element"] + "'>" + element + "</span>";
+				outpStr += "<span style='color:" + colors["element"] + "'>" + element.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "</span>";
 				if (args != "") {
 					// Only args that are not empty get wrapped, so a bare tag like "<br>" emits no
 					// empty args span.
-					outpStr += "<span style='color:" + colors["args"] + "'>" + argValueRegex.Replace(args, new MatchEvaluator(FormatArgValue)) + "</span>";
+					outpStr += "<span style='color:" + colors["args"] + "'>" + argValueRegex.Replace(args.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;"), new MatchEvaluator(FormatArgValue)) + "</span>";
 				}
 				outpStr += "<span style='color:" + colors["tag"] + "'>" + endTag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
 			}
