@@ -66,16 +66,16 @@ namespace DataProvider
 			// split into parts.
 			if (element == "!--" && endTag == "-->")
 			{
-				result = result + "<span style='color:" + colors["comment"] + "'>&lt;--" + arguments + "--&gt; </span>";
+				result = result + "<span style='color:" + colors["comment"] + "'>&lt;--" + arguments.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") + "--&gt; </span>";
 				return result;
 			}
 			// Angle brackets in the start and end tags are escaped so the browser shows them as
 			// text.
 			result = result + "<span style='color:" + colors["tag"] + "'>" + startTag.Replace("<", "&lt;").Replace(">", "&gt;")+"</span>";
-			result = result + "<span style='color:"+colors["element"]+"'>"+element+"</span>";
+			result = result + "<span style='color:"+colors["element"]+"'>"+element.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;")+"</span>";
 			if(arguments != "")
 			{
-				result = result + "<span style='color:" + colors["args"] + "'>" + argumentRegex.Replace(arguments, new MatchEvaluator(ColorizeArgument)) + "</span>";
+				result = result + "<span style='color:" + colors["args"] + "'>" + argumentRegex.Replace(arguments.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;"), new MatchEvaluator(ColorizeArgument)) + "</span>";
 			}
 			result = result + "<span style='color:" + colors["tag"] + "'>" + endTag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
 
