@@ -83,7 +83,7 @@ namespace dorvaTor
         strText += "<span style='color:" +
                    colorizeList["comment"] +
                    "'>&lt;--" +
-                   strArgs +
+                   strArgs.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") +
                    "--&gt; </span>";
         return strText;
       }
@@ -105,7 +105,7 @@ namespace dorvaTor
       strText += "<span style='color:" +
                  colorizeList["element"] +
                  "'>" +
-                 strElementName +
+                 strElementName.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;") +
                  "</span>";
 
       //  did we find any arguments? if so handle them...
@@ -118,7 +118,7 @@ namespace dorvaTor
         strText += "<span style='color:" +
                    colorizeList["args"] +
                    "'>" +
-                   colorizeQuotePattern.Replace(strArgs,
+                   colorizeQuotePattern.Replace(strArgs.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;"),
                                                 new MatchEvaluator(ColorQuote)) +
                    "</span>";
       }
