@@ -703,6 +703,10 @@ internal class RadiansFunction : ud
 				dest_length--;
 			}
 
+			// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+			// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+			if ( dest_decimal > 0 && RoundDecimal( System.Math.Min( dest_decimal, 15 ), sourcenum % 1 ) >= 1.0 )
+				sourcenum = System.Math.Floor( sourcenum ) + 1.0;
 			long	intpart  = ToLong( System.Math.Floor( sourcenum) );
 			string storepart = "";
 			// Fills the whole length with '*'. In this case the prefix is not added, so negatives
@@ -729,8 +733,8 @@ internal class RadiansFunction : ud
 				int remain_length = System.Math.Min( dest_length, dest_decimal );
 				// Adding 1 before scaling keeps leading zeros, which the Substring(1) then strips.
 				// For example, 0.05 with 2 places gives 105, and the result is ".05".
-				string s = ToText( ToLong( (decimalpart +1) * System.Math.Pow( 10, remain_length ) ) );
-				return	prefix + storepart + s.Substring( 1 );
+				string s = ToText( ToLong( System.Math.Round( (decimalpart +1) * System.Math.Pow( 10, dest_decimal ) ) ) );
+				return	prefix + storepart + s.Substring( 1, remain_length );
 			}
 
             return	storepart;
