@@ -172,6 +172,13 @@ namespace bs160q
 					value = Math.Abs(value);
 					length--;
 				}
+				// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+				// rounded: Math.Round on the whole number misrounds values such as 123.45 at one
+				// place.
+				if (decimals > 0 && LLt.RoundTo(Math.Min(decimals, 15), value % 1.0) >= 1.0)
+				{
+					value = Math.Floor(value) + 1.0;
+				}
 				long integerPart = LLt.ToLong(Math.Floor(value));
 				string digits = "";
 				// When the integer digits alone do not fit, the result is that many '*'
@@ -216,7 +223,7 @@ namespace bs160q
 							// Adding 1.0 before scaling keeps leading zeros, and Substring(1)
 							// drops the added '1'. Example: fraction 0.05 at 2 places gives 105,
 							// which becomes "05". places is also capped by the remaining length.
-							result = sign + digits + LLt.LongToString(LLt.ToLong((fraction + 1.0) * Math.Pow(10.0, (double)places))).Substring(1);
+							result = sign + digits + LLt.LongToString(LLt.ToLong(Math.Round((fraction + 1.0) * Math.Pow(10.0, (double)decimals)))).Substring(1, places);
 						}
 					}
 				}
