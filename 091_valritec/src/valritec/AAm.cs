@@ -96,6 +96,12 @@ namespace valritec
 				// The minus sign takes up one place of the length.
 				length--;
 			}
+			// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+			// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+			if (decimals > 0 && RoundFraction(decimals, number % 1.0) >= 1.0)
+			{
+				number = Math.Floor(number) + 1.0;
+			}
 			long integerPart = Truncate(Math.Floor(number));
 			string text = string.Empty;
 			// When the integer digits do not fit, the result is filled with '*' for the remaining
@@ -127,9 +133,9 @@ namespace valritec
 			// removing the first digit gives "05".
 			fraction += 1.0;
 			int digits = Math.Min(length, decimals);
-			// Rounding can carry the fraction up to 1.0, which would add a digit. For example,
-			// 9.999 at 2 digits gives "9.00" because the integer part does not change.
-			string fractionText = Format(Truncate(fraction * Math.Pow(10.0, digits))).Substring(1);
+			// A carry was added to the integer part above, so 9.999 at 2 digits gives "10.00".
+			// The scaled fraction is rounded, not cut, so no unit is lost in the last digit.
+			string fractionText = Format(Truncate(Math.Round(fraction * Math.Pow(10.0, decimals)))).Substring(1, digits);
 			return sign + text + fractionText;
 		}
 
