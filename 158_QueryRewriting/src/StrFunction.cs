@@ -73,6 +73,12 @@ namespace QueryRewriting
                 length--;
             }
 
+            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+            if(decimals > 0 && RoundTo(System.Math.Min(decimals, 15), number % 1.0) >= 1.0)
+            {
+                number = System.Math.Floor(number) + 1.0;
+            }
             long integerPart = ToLong(System.Math.Floor(number));
             string result = "";
             // If the integer digits do not fit, the result is asterisks. For example, 12345 with
@@ -107,7 +113,7 @@ namespace QueryRewriting
             // Adding 1.0 keeps leading zeros in the fraction: 0.05 with 2 digits gives 1.05*100 =
             // 105, "105", then Substring(1) gives "05". Digits is the smaller of the room left and
             // decimals.
-            return sign + result + ToText(ToLong(((fraction + 1.0) * System.Math.Pow(10.0, digits)))).Substring(1);
+            return sign + result + ToText(ToLong(System.Math.Round((fraction + 1.0) * System.Math.Pow(10.0, decimals)))).Substring(1, digits);
         }
 
         /// <summary>
