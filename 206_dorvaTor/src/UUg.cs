@@ -75,6 +75,11 @@ namespace dorvaTor {
                 num2--;
             }
 
+            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+            if (num3 > 0 && Round(num % 1, Math.Min(num3, 15)) >= 1.0) {
+                num = Math.Floor(num) + 1.0;
+            }
             long num4 = (long)Math.Floor(num);
             string text2 = "";
             // If the integer digits do not fit, the result is all asterisks. For example,
@@ -100,9 +105,8 @@ namespace dorvaTor {
                 num5 = Round(num5, num3);
                 int num6 = Math.Min(num2, num3);
                 // Adding 1 before scaling keeps leading zeros, and Substring(1) then removes the
-                // "1". For example, 0.05 at 2 places gives 105, then "05". Rounding up to 1.0
-                // carries into that leading digit instead.
-                return text + text2 + ToStr(ToLong((num5 + 1) * Math.Pow(10.0, num6))).Substring(1);
+                // "1". For example, 0.05 at 2 places gives 105, then "05".
+                return text + text2 + ToStr(ToLong(Math.Round((num5 + 1) * Math.Pow(10.0, num3)))).Substring(1, num6);
             }
         }
 
