@@ -69,6 +69,11 @@ namespace DataProvider {
                     // The minus sign uses one place of the total length.
                     length = (length - 1);
                 }
+                // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+                // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+                if (((decimals > 0) && (RoundDigits(System.Math.Min(decimals, 15), (number % 1)) >= 1.0))) {
+                    number = (System.Math.Floor(number) + 1.0);
+                }
                 whole = Truncate(System.Math.Floor(number));
                 digits = "";
                 // If the integer part does not fit, the whole field is filled with '*', e.g.
@@ -102,12 +107,10 @@ namespace DataProvider {
                             fraction = RoundDigits(decimals, fraction);
                             places = System.Math.Min(length, decimals);
                             // Adding 1 keeps leading zeros in the fraction. With fraction .05 and
-                            // 2 places, 1.05×100=105, and dropping the first digit gives "05". If
-                            // rounding gives 1.0, the result reads as ".00" and the integer part
-                            // is not incremented.
+                            // 2 places, 1.05×100=105, and dropping the first digit gives "05".
                             result = (((sign + digits) 
-                                        + ToText(Truncate((((fraction + 1) 
-                                                * System.Math.Pow(10, places))))).Substring(1)));
+                                        + ToText(Truncate(System.Math.Round(((fraction + 1) 
+                                                * System.Math.Pow(10, decimals))))).Substring(1, places)));
                         }
                     }
                 }
