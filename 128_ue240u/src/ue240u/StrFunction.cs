@@ -68,6 +68,12 @@ namespace ue240u
                 num2--;
             }
 
+            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+            if (num3 > 0 && Math.Round(num % 1.0, Math.Min(num3, 15)) >= 1.0)
+            {
+                num = Math.Floor(num) + 1.0;
+            }
             long num4 = (long)Math.Floor(num);
             string text2 = "";
             // An integer part too long for the width yields a row of '*' the length of the
@@ -103,7 +109,7 @@ namespace ue240u
             int num6 = Math.Min(num2, num3);
             // Adding 1 before scaling keeps leading zeros: 0.05 at 2 places gives 105, and
             // dropping the '1' leaves "05".
-            return text + text2 + ((long)((num5 + 1.0) * Math.Pow(10.0, (double)num6))).ToString().Substring(1);
+            return text + text2 + ((long)Math.Round((num5 + 1.0) * Math.Pow(10.0, (double)num3))).ToString().Substring(1, num6);
         }
     }
 }
