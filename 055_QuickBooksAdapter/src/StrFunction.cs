@@ -76,7 +76,12 @@ internal class StrFunction : FunctionBase, IFunctionInfo {
             length--;
         }
 
-        // Get the digits.
+        // Get the digits. A fraction that rounds up to 1 carries into the integer part. Only the
+        // fraction is rounded: Math.Round on the whole number misrounds values such as 123.45 at
+        // one place.
+        if (decimalPlaces > 0 && Math.Round(dres % 1, Math.Min(decimalPlaces, 15)) >= 1.0) {
+          dres = Math.Floor(dres) + 1.0;
+        }
         long digit = (long)Math.Floor(dres);
         String digits = "";
         // If the integer digits do not fit, the result is length asterisks with no sign, so
@@ -113,7 +118,7 @@ internal class StrFunction : FunctionBase, IFunctionInfo {
         int numberOfDecimalPlaces = Math.Min(length, decimalPlaces);
 
         // Return the result.
-        return sign + digits + ((Int64)(((dec + 1.0)) * (Math.Pow(10, numberOfDecimalPlaces)))).ToString().Substring(1);
+        return sign + digits + ((Int64)Math.Round(((dec + 1.0)) * (Math.Pow(10, decimalPlaces)))).ToString().Substring(1, numberOfDecimalPlaces);
     }
 }
 }
