@@ -224,6 +224,11 @@ namespace EvdeFen.Drivers.SAPHANA {
                 iLength--;
             }
 
+            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+            if (iDecimal > 0 && trimLongDouble(Math.Min(iDecimal, 15), d % 1) >= 1.0) {
+                d = Math.Floor(d) + 1.0;
+            }
             long integerPart = convertToLong(Math.Floor(d));
             String integerPartString = convertToString(integerPart);
             // If the integer digits do not fit the length, the result is a row of asterisks as
@@ -262,7 +267,7 @@ namespace EvdeFen.Drivers.SAPHANA {
             // left, so the precision is min(8, 2) = 2. Then (0.14 + 1) * 100 = 114, and dropping
             // the leading "1" gives "14", so the result is "3.14". The added 1 keeps leading zeros
             // of the fraction, so 0.05 becomes "105" and then "05".
-            return strSign + integerPartString + convertToString(convertToLong((dDecimal + 1) * Math.Pow(10.0d, iPrecision))).Substring(1);
+            return strSign + integerPartString + convertToString(convertToLong(Math.Round((dDecimal + 1) * Math.Pow(10.0d, iDecimal)))).Substring(1, iPrecision);
         }
 
         static private long convertToLong(double data) {
