@@ -62,6 +62,12 @@ namespace QueryEngine
 					// The minus sign takes one position of the width.
 					num2--;
 				}
+				// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+				// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+				if (num3 > 0 && RoundTo(System.Math.Min(num3, 15), num % 1.0) >= 1.0)
+				{
+					num = System.Math.Floor(num) + 1.0;
+				}
 				long num4 = ToLong(System.Math.Floor(num));
 				string text2 = "";
 				// If the integer part does not fit, the result is all '*' in the remaining width.
@@ -95,7 +101,7 @@ namespace QueryEngine
 						int num6 = System.Math.Min(num2, num3);
 						// Adding 1.0 and then dropping the leading digit keeps leading zeros. A
 						// fraction of .05 at 2 digits becomes 105, which gives "05".
-						result = text + text2 + ToText(ToLong((num5 + 1.0) * System.Math.Pow(10.0, (double)num6))).Substring(1);
+						result = text + text2 + ToText(ToLong(System.Math.Round((num5 + 1.0) * System.Math.Pow(10.0, (double)num3)))).Substring(1, num6);
 					}
 				}
 			}
