@@ -77,6 +77,11 @@ namespace evdefen.client.odbcm.engine.local {
                 d = Math.Abs(d);
                 length--;
             }
+            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+            if (decimals > 0 && Round(Math.Min(decimals, 15), d % 1) >= 1.0) {
+                d = Math.Floor(d) + 1.0;
+            }
             long ceil = ConvertDoubleToLong(Math.Floor(d));
             String filler = "";
 
@@ -111,9 +116,8 @@ namespace evdefen.client.odbcm.engine.local {
             int prec = Math.Min(length, decimals);
 
             // Adding 1 keeps leading zeros: rem 0.05 with prec 2 gives (1.05*100)=105, then
-            // dropping the leading "1" leaves "05". A rem that rounds up to 1 becomes "200" and
-            // shows "00" without carrying into the whole part.
-            String retVal = sign + whole + ConvertLongToString(ConvertDoubleToLong((rem + 1) * Math.Pow(10, prec))).Substring(1);
+            // dropping the leading "1" leaves "05".
+            String retVal = sign + whole + ConvertLongToString(ConvertDoubleToLong(Math.Round((rem + 1) * Math.Pow(10, decimals)))).Substring(1, prec);
 
             return retVal;
         }
