@@ -1031,6 +1031,12 @@ namespace QueryRewriting
                 // The minus sign uses one position of the width.
                 length--;
             }
+            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+            if (decimals > 0 && this.RoundTo(Math.Min(decimals, 15), value % 1) >= 1.0)
+            {
+                value = Math.Floor(value) + 1.0;
+            }
             long integerPart = this.ToLong(Math.Floor(value));
             string text = "";
             // If the integer digits do not fit, the result is '*' repeated for the remaining
@@ -1062,7 +1068,7 @@ namespace QueryRewriting
             int digits = Math.Min(length, decimals);
             // Adding 1 keeps the leading zeros of the fraction, and Substring(1) drops that 1
             // again. For example, a fraction of 0.05 with 2 digits gives 105, which becomes "05".
-            return sign + text + this.ToText(this.ToLong((fraction + 1) * Math.Pow(10, digits))).Substring(1);
+            return sign + text + this.ToText(this.ToLong(Math.Round((fraction + 1) * Math.Pow(10, decimals)))).Substring(1, digits);
         }
         
         private long ToLong(double value)
