@@ -3,7 +3,8 @@ using System;
 namespace valritec
 {
     /// <summary>
-    /// Every character must be uppercase, not only the letters.
+    /// Every letter must be uppercase and at least one letter must appear; other characters
+    /// are skipped.
     /// </summary>
     class IsUpper : Ank, gU
     {
@@ -24,13 +25,16 @@ namespace valritec
                 return ifNotUpper;
             }
 
+            bool hasLetter = false;
             for (int index = 0; index < value.Length; index++)
             {
                 char character = value[index];
-                // Digits, spaces and punctuation fail Char.IsUpper, so "AB1" returns ifNotUpper.
+                // Only letters are tested, so "AB1" returns ifUpper; at least one letter is required.
+                if (!Char.IsLetter(character)) continue;
+                hasLetter = true;
                 if (!Char.IsUpper(character)) return ifNotUpper;
             }
-            return ifUpper;
+            return hasLetter ? ifUpper : ifNotUpper;
         }
     }
 }
