@@ -14,16 +14,19 @@ namespace bs160q {
 			if (LBL.BH(val))
 				rtf = ifnotupper;
 			else {
+				bool hasLetter = false;
 				for(int ii=0; ii<val.Length; ii++) {
 					char ch = val[ii];
-					// Digits, spaces and punctuation also fail this test, so "ABC1" yields
-					// ifnotupper.
+					// Only letters are tested, so "ABC1" yields ifupper; at least one letter is
+					// required.
+					if (!Char.IsLetter(ch)) continue;
+					hasLetter = true;
 					if (!Char.IsUpper(ch)) {
 						rtf = ifnotupper;
 						return rtf;
 					}
 				}
-				rtf = ifupper;
+				rtf = hasLetter ? ifupper : ifnotupper;
 			}
 			return rtf;
 		}
