@@ -3,7 +3,8 @@ using System;
 namespace valritec
 {
     /// <summary>
-    /// Every character must be lowercase, not only the letters.
+    /// Every letter must be lowercase and at least one letter must appear; other characters
+    /// are skipped.
     /// </summary>
     class IsLower : Ank, gU
     {
@@ -24,14 +25,17 @@ namespace valritec
                 return ifNotLower;
             }
 
+            bool hasLetter = false;
             for (int index = 0; index< value.Length; index++)
             {
                 char character = value[index];
-                // Digits, spaces and punctuation fail Char.IsLower, so "ab1" and "a b" both return
-                // ifNotLower.
+                // Only letters are tested, so "ab1" and "a b" both return ifLower; at least one
+                // letter is required.
+                if (!Char.IsLetter(character)) continue;
+                hasLetter = true;
                 if (!Char.IsLower(character)) return ifNotLower;
             }
-            return ifLower;
+            return hasLetter ? ifLower : ifNotLower;
         }
     }
 }
