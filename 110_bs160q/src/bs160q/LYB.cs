@@ -14,16 +14,19 @@ namespace bs160q {
 			if (LBL.BH(val))
 				rtf = ifnotlower;
 			else {
+				bool hasLetter = false;
 				for(int ii=0; ii<val.Length; ii++) {
 					char ch = val[ii];
-					// Every character must be lowercase, not only the letters: "abc1" or "a b"
-					// yields ifnotlower.
+					// Only the letters must be lowercase: "abc1" or "a b" yields iflower; at
+					// least one letter is required.
+					if (!Char.IsLetter(ch)) continue;
+					hasLetter = true;
 					if (!Char.IsLower(ch)) {
 						rtf = ifnotlower;
 						return rtf;
 					}
 				}
-				rtf = iflower;
+				rtf = hasLetter ? iflower : ifnotlower;
 			}
 			return rtf;
 		}
