@@ -26,15 +26,18 @@ namespace qualaria {
 			if ( Utilities.IsNullOrEmpty(value) ) {
 				return ifNotLower;
 			}
+			bool hasLetter = false;
 			for ( i = 0; i < value.Length; i++ ) {
 				char ch = value[i];
-				// Every character must be lowercase, so digits, spaces and punctuation make "abc
-				// 1" fail.
+				// Only letters must be lowercase, so "abc 1" passes; at least one letter is
+				// required.
+				if ( !Char.IsLetter(ch) ) continue;
+				hasLetter = true;
 				if ( !( Char.IsLower(ch))) {
 					return ifNotLower;
 				}
 			}
-			return ifLower;
+			return hasLetter ? ifLower : ifNotLower;
 		} 
 	}
 }
