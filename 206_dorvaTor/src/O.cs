@@ -75,7 +75,7 @@ namespace dorvaTor
     }
 
     /// <summary>
-    /// Character-class test in which every character must be lowercase.
+    /// Character-class test in which every letter must be lowercase; other characters are skipped.
     /// </summary>
     internal class Uyo : Unr, Al
     {
@@ -94,12 +94,17 @@ namespace dorvaTor
             // the loop never sees an empty string.
             if (Uni.MB(value)) return ifnotlower;
 
-            // Every character must pass char.IsLower, so digits, spaces and punctuation all fail.
-            // "abc" gives iflower, and "abc 1" gives ifnotlower.
+            // Only letters must pass char.IsLower, and at least one letter is required. "abc" and
+            // "abc 1" give iflower, "aBc" and "12" give ifnotlower.
+            bool hasLetter = false;
             for (int i = 0; i < value.Length; i++)
+            {
+                if (!char.IsLetter(value[i])) continue;
+                hasLetter = true;
                 if (!char.IsLower(value[i])) return ifnotlower;
+            }
 
-            return iflower;
+            return hasLetter ? iflower : ifnotlower;
         }
     }
 
@@ -132,7 +137,7 @@ namespace dorvaTor
     }
 
     /// <summary>
-    /// Character-class test in which every character must be uppercase.
+    /// Character-class test in which every letter must be uppercase; other characters are skipped.
     /// </summary>
     internal class UyA : Unr, Al
     {
@@ -150,12 +155,17 @@ namespace dorvaTor
             // When Uni.MB reports true for the value, ifnotupper is returned before the loop.
             if (Uni.MB(value)) return ifnotupper;
 
-            // Every character must pass char.IsUpper, so "ABC" gives ifupper, and "AB-C" or "AB1"
-            // gives ifnotupper.
+            // Only letters must pass char.IsUpper, and at least one letter is required. "ABC",
+            // "AB-C" and "AB1" give ifupper, "AbC" gives ifnotupper.
+            bool hasLetter = false;
             for (int i = 0; i < value.Length; i++)
+            {
+                if (!char.IsLetter(value[i])) continue;
+                hasLetter = true;
                 if (!char.IsUpper(value[i])) return ifnotupper;
+            }
 
-            return ifupper;
+            return hasLetter ? ifupper : ifnotupper;
         }
     }
 
