@@ -2,7 +2,7 @@ using System;
 using DataProvider;
 namespace DataProvider {
 /// <summary>
-/// Template function isupper: each character is tested with char.IsUpper, not only letters.
+/// Template function isupper: each letter is tested with char.IsUpper; other characters are skipped.
 /// </summary>
 class IsUpperFormatter : AttributeFormatterBase, IPathResolver {
 public string GetRootName() {
@@ -15,13 +15,17 @@ public override string wD(string value, string[] values) {
   // An empty value yields ifnotupper rather than ifupper.
   if (StringUtil.vO(value))
     return ifnotupper;
+  bool hasLetter = false;
   for (int i = 0; i < value.Length; ++i) {
-    // Digits, spaces and punctuation also fail char.IsUpper, so "AB1" returns ifnotupper.
+    // Digits, spaces and punctuation are skipped, so "AB1" returns ifupper.
+    if (!char.IsLetter(value[i]))
+      continue;
+    hasLetter = true;
     if (!char.IsUpper(value[i]))
       return ifnotupper;
   }
 
-  return ifupper;
+  return hasLetter ? ifupper : ifnotupper;
 
 }
 }
