@@ -26,18 +26,21 @@ namespace DataProvider
 			// Returns ifFalse for an empty value, because at least one character is required.
 			if(!StringUtil.HasValue(value)) return ifFalse;
 
+			bool hasLetter = false;
 			for(int i=0; i<value.Length; i++)
 			{
 				char ch = value[i];
-				// Every character must be lowercase, so digits, spaces and punctuation also give
-				// ifFalse; "ab c" fails.
+				// Only letters must be lowercase, so digits, spaces and punctuation are skipped;
+				// "ab c" passes. At least one letter is required.
+				if(!Char.IsLetter(ch)) continue;
+				hasLetter = true;
 				if(!Char.IsLower(ch))
 				{
 					return ifFalse;
 				}
 			}
 
-			return ifTrue;
+			return hasLetter ? ifTrue : ifFalse;
 		}
 	}
 }
