@@ -3,8 +3,8 @@ namespace Formatters
 	using System;
 	
 	/// <summary>
-	/// Returns ifupper only when every character is uppercase. Digits and spaces make the result
-	/// ifnotupper.
+	/// Returns ifupper only when every letter is uppercase and there is at least one letter. Digits
+	/// and spaces are skipped.
 	/// </summary>
 	internal class IsUpperFormatter : FormatterBase, IFormatter
 	{
@@ -25,17 +25,23 @@ namespace Formatters
 				return ifnotupper;
 			}
 			
+			bool hasLetter = false;
 			for (int i = 0; i < a.Length; i++)
 			{
-				// The loop stops at the first non-uppercase character, for example at the space in
-				// "AB C".
+				// The loop stops at the first letter that is not uppercase; the space in "AB C" is
+				// skipped.
+				if (!(char.IsLetter(a[i])))
+				{
+					continue;
+				}
+				hasLetter = true;
 				if (!(char.IsUpper(a[i])))
 				{
 					return ifnotupper;
 				}
 			}
 			
-			return ifupper;
+			return hasLetter ? ifupper : ifnotupper;
 		}
 	}
 }
