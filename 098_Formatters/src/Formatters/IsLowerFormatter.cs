@@ -3,8 +3,8 @@ namespace Formatters
 	using System;
 	
 	/// <summary>
-	/// Returns iflower only when every character is lowercase. Any digit, space or punctuation
-	/// character yields ifnotlower.
+	/// Returns iflower only when every letter is lowercase and there is at least one letter. Digits,
+	/// spaces and punctuation are skipped.
 	/// </summary>
 	internal class IsLowerFormatter : FormatterBase, IFormatter
 	{
@@ -26,17 +26,23 @@ namespace Formatters
 				return ifnotlower;
 			}
 			
-			// The loop stops at the first non-lowercase character, for example at the "1" in
-			// "ab1".
+			// The loop stops at the first letter that is not lowercase; the "1" in "ab1" is
+			// skipped.
+			bool hasLetter = false;
 			for (int i = 0; i < a.Length; i++)
 			{
+				if (!(char.IsLetter(a[i])))
+				{
+					continue;
+				}
+				hasLetter = true;
 				if (!(char.IsLower(a[i])))
 				{
 					return ifnotlower;
 				}
 			}
 			
-			return iflower;
+			return hasLetter ? iflower : ifnotlower;
 		}
 	}
 }
