@@ -150,8 +150,8 @@ var result = left < right ? ifTrue : ifFalse;
 return result;}
 }
 /// <summary>
-/// Every character, not only letters, must pass char.IsLower. "abc" returns iflower, but "abc1" and
-/// "ab c" return ifnotlower.
+/// Only letters must pass char.IsLower, and at least one letter is required. "abc", "abc1" and
+/// "ab c" return iflower.
 /// </summary>
 internal class XQi : Xon, jr {
 public string xM() {
@@ -164,14 +164,17 @@ var ok = !Xor.Xk(value);
 if (!ok) {
 return ifFalse;
 } else {
+var hasLetter = false;
 for (var index = 0; index < value.Length; index++) {
 var character = value[index];
+if (!char.IsLetter(character)) continue;
+hasLetter = true;
 ok = char.IsLower(character);
 if (!ok) {
 return ifFalse;
 }
 }
-return ifTrue;}
+return hasLetter ? ifTrue : ifFalse;}
 }
 }
 internal class XQp : Xon, jr {
@@ -200,8 +203,8 @@ return ifTrue;}
 }
 }
 /// <summary>
-/// Every character must pass char.IsUpper, so digits, spaces or punctuation anywhere give
-/// ifnotupper.
+/// Every letter must pass char.IsUpper and at least one letter is required; digits, spaces and
+/// punctuation are skipped.
 /// </summary>
 internal class XQj : Xon, jr {
 public string xM() {
@@ -214,14 +217,17 @@ var ok = !Xor.Xk(value);
 if (!ok) {
 return ifFalse;
 } else {
+var hasLetter = false;
 for (var index = 0; index < value.Length; index++) {
 var character = value[index];
+if (!char.IsLetter(character)) continue;
+hasLetter = true;
 ok = char.IsUpper(character);
 if (!ok) {
 return ifFalse;
 }
 }
-return ifTrue;}
+return hasLetter ? ifTrue : ifFalse;}
 }
 }
 internal class XQZ : XQr {
