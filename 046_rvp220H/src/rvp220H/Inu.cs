@@ -43,17 +43,17 @@ namespace rvp220H
 			this.force = PIM.D(a.jp("force"));
 			// An empty result, or ".", means the path has no file name, so it is rejected.
 			if (fileName != null && !fileName.Equals("") && !fileName.Equals(".")) {
-				string data = a.jp("data");
+				string data = a.jp("data") ?? "";
 				string mode = a.jp("mode");
-				// The encoding input is read with no null check.
-				string encodingName = a.jp("encoding").ToUpper();
+				// The encoding input falls back to the declared UTF-8 default.
+				string encodingName = (a.jp("encoding") ?? "UTF-8").ToUpper();
 				if (mode == null) {
-					mode = "";
+					mode = "truncate";
 				}
 
 				bool truncate = false;
-				// Only "truncate" sets the truncate flag. Any other mode, including an empty one,
-				// writes without it.
+				// Only "truncate" (also the default) sets the truncate flag. Any other mode writes
+				// without it.
 				if (mode.Equals("truncate")) {
 					truncate = true;
 				}
