@@ -54,15 +54,15 @@ internal class EaF : TB {
       Eav.W ("The file name specified \"" + name + "\" is not a valid file name.");
 
     // setting: data
-    string data = request.HQ("data");
+    string data = request.HQ("data") ?? "";
 
     // setting: mode
     string mode = request.HQ("mode");
-    string encoding = request.HQ("encoding").ToUpper();
+    string encoding = (request.HQ("encoding") ?? "UTF-8").ToUpper();
 
 
     if (mode==null)
-      mode = "";
+      mode = "truncate";
 
     bool truncate = false;
     if (mode.Equals("truncate"))
