@@ -38,11 +38,11 @@ namespace QueryRewriting
             {
                 FileHelper.ThrowError("The file name specified \"" + fileName + "\" is not a valid file name.");
             }
-            string data = context.aa("data");
+            string data = context.aa("data") ?? "";
             string mode = context.aa("mode");
             if (mode == null)
             {
-                mode = "";
+                mode = "truncate";
             }
             bool truncate = false;
             if (mode.Equals("truncate"))
@@ -61,7 +61,7 @@ namespace QueryRewriting
             }
             try
             {
-                string encoding = context.aa("encoding").ToUpper();//获取设置的编码格式
+                string encoding = (context.aa("encoding") ?? "UTF-8").ToUpper();//获取设置的编码格式
                 byte[] bytes = System.Text.Encoding.GetEncoding(encoding).GetBytes(data);
                 StreamAdapter stream = (StreamAdapter)fileService.oh(file, flags, truncate);
                 stream.Write(bytes);
