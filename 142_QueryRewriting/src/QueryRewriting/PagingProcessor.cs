@@ -67,7 +67,7 @@ namespace QueryRewriting
 
         public override bool NeedsMoreRows()
         {
-            bool result = hasMorePages;
+            bool result = hasMorePages && rowCount > 0;
             return result;
         }
     }
