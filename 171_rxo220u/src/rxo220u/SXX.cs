@@ -58,7 +58,7 @@ namespace rxo220u
 
 		public override bool BD()
 		{
-			return this.C;
+			return this.C && this.rowCount > 0;
 		}
 
 		private string lastKey;
