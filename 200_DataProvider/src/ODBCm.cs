@@ -642,7 +642,7 @@ namespace DataProvider {
         /// <returns></returns>
         public override bool ShouldContinue() {
             bool retVal;
-            retVal = HasMorePages;
+            retVal = HasMorePages && this.rowIndex > 0;
             return retVal;
         }
 
