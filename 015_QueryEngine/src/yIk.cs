@@ -1632,7 +1632,7 @@ namespace QueryEngine
 
         public override bool IsEnabled()
         {
-            bool result = HasMorePages;
+            bool result = HasMorePages && rowCount > 0;
             return result;
         }
     }
