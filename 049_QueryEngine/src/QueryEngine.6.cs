@@ -250,7 +250,7 @@ namespace QueryEngine
             count = count < 0 ? this.queue.Count : count;
             count = count <= 0 ? 1 : count;
             // DequeueItems can return fewer than count items, for example when it stops at an
-            // error entry. Unfilled slots stay null and are still passed to bf in the loops below.
+            // error entry. Only the items read are passed to bf in the loops below.
             ResponseMessage[] items = new ResponseMessage[count];
             int read = this.DequeueItems(items, 0, items.Length);
             if (FeatureFlags.g(41))
@@ -259,7 +259,7 @@ namespace QueryEngine
                 // item and resubmitted, instead of passing each queued message on directly.
                 ResponseMessage reused = targetContext.g();
                 int h;
-                for (h = 0; h < items.Length; h++)
+                for (h = 0; h < read; h++)
                 {
                     reused.Y(items[h], false);
                     targetContext.bf(reused);
@@ -268,7 +268,7 @@ namespace QueryEngine
             else
             {
                 int i;
-                for (i = 0; i < items.Length; i++)
+                for (i = 0; i < read; i++)
                 {
                     targetContext.bf(items[i]);
                 }
