@@ -610,7 +610,7 @@ namespace DataProvider {
 					bool doAuth = false;
 					bool iC_supported = StringHelper.Oc(authMethodList, method);
 					if (!iC_supported) {
-						doAuthWithOutputText(output, false);
+						// Answered only by the failure sent after the checks.
 					} else {
 						if (StringHelper.sj(method, "password")) {
 							doAuth = p.ReadBool();
