@@ -553,10 +553,9 @@ namespace QueryRewriting {
 				}
 				if (!ByteUtil.Iw(method, "none")) {
 					string[] methods = ByteUtil.Ig(methodList[0], ",");
-					// A method missing from the advertised list gets a failure reply here, and
-					// again after the loop, and it counts as an attempt.
+					// A method missing from the advertised list gets only the failure reply sent
+					// after the checks, and it counts as an attempt.
 					if (!ByteUtil.Ij(methods, method)) {
-						SendAuthFailure(methodList, false);
 					}
 					else if (ByteUtil.Iw(method, "password")) {
 						// change-password flag
