@@ -946,7 +946,7 @@ namespace QueryRewriting
 					bool en_pw = false;
 					if (!StringHelper2.Gc(known_meths, user_auth_type))
 					{
-						this.SendAuthFailure(authed_login, false);
+						//answered only by the failure sent after the checks
 					}
 					else if (StringHelper2.GM(user_auth_type, "password"))
 					{
