@@ -733,11 +733,10 @@ namespace ConnectionProperties
                 {
                     string[] allowed = StringUtil.Dm(methods[0], ",");
                     bool hasSignature = false;
-                    // A method outside the allowed list gets an immediate failure reply. success
-                    // is still false, so a second failure is sent at the end of the round.
+                    // A method outside the allowed list gets no reply here. success is still
+                    // false, so the failure sent at the end of the round answers it.
                     if (!StringUtil.Da(allowed, method))
                     {
-                        this.SendAuthFailure(methods, false);
                     }
                     else if (StringUtil.DP(method, "password"))
                     {
