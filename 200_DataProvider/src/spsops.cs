@@ -605,13 +605,15 @@ namespace DataProvider {
 			} catch (CodedException jv) {
 				RequestDispatcher.F(a, client, jv);
 				RequestDispatcher.F(a, jv);
+				RequestDispatcher.r(a, client);
+				return;
 			} catch (DetailedException cs) {
 				RequestDispatcher.F(a, client, cs);
 				throw;
 			}
 
 			RequestDispatcher.r(a, client);
-			// result is set to true after the request even if a coded error was recorded above.
+			// result is set to true only when no coded error was recorded above.
 			a.hS("result", "true");
 			a.hZ("Successfully performing approval item on " + a.La("list"), null);
 		}
