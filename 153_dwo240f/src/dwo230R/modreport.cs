@@ -763,6 +763,8 @@ namespace dwo230R {
             {
                 Qjl.X(context, _connection, e);
                 Qjl.T(context, e);
+                Qjl.L(context, _connection);
+                return;
             }
             catch (RSBException e)
             {
