@@ -60,13 +60,15 @@ namespace rxo220u {
       catch (ServiceException e) {
         SharePointHelper.destroyConnection(con, conn, e);
         SharePointHelper.printException(con, e);
+        SharePointHelper.releaseConnection(con, conn);
+        return;
       }
       catch (AppException e) {
         SharePointHelper.destroyConnection(con, conn, e);
         throw;
       }
 
-      // Also runs after a printed service error, so "result" is still set to true.
+      // A printed service error returns above, so "result" is set to true only on success.
       SharePointHelper.releaseConnection(con, conn);
 
       con.set("result", "true");
