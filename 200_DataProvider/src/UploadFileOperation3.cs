@@ -119,8 +119,21 @@ namespace DataProvider
             this.fs = null;
           }
         }
-        catch(IOException)
-        {}
+        catch(IOException ex)
+        {
+          DataStream failedStream = this.fs;
+          this.fs = null;
+          if(failedStream != null)
+          {
+            try
+            {
+              failedStream.Oe();
+            }
+            catch(IOException)
+            {}
+          }
+          throw new DetailedException("", "Error reading input: " + ex.Message);
+        }
       }
       else
       {
