@@ -66,7 +66,16 @@ namespace rxo220u {
 						inputStream.Jt();
 						inputStream=null;
 					}
-				} catch(IOException) {
+				} catch(IOException ex) {
+					cIZ failedStream=inputStream;
+					inputStream=null;
+					if(failedStream!=null) {
+						try{
+							failedStream.Jt();
+						} catch(IOException) {
+						}
+					}
+					throw new Af("", "Error reading input: "+ex.Message);
 				}
 			} else {								  
 				chunk=pO.FE(parameters.O());			
