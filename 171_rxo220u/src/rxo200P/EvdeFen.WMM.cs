@@ -91,8 +91,21 @@ namespace rxo200P
                         g_source = null;
                     }
                 }
-                catch (System.IO.IOException)
+                catch (System.IO.IOException ex)
                 {
+                    iyZ failedSource = g_source;
+                    g_source = null;
+                    if (failedSource != null)
+                    {
+                        try
+                        {
+                            failedSource.KH();
+                        }
+                        catch (System.IO.IOException)
+                        {
+                        }
+                    }
+                    throw new HB("", "Error reading input: " + ex.Message);
                 }
             }
             else
