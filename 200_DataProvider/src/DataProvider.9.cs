@@ -1007,6 +1007,7 @@ namespace DataProvider {
 					}
 					throw;
 				}
+				throw;
 			} finally {
 				if (j != null) {
 					j.Reset();
