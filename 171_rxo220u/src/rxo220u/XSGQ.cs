@@ -1137,6 +1137,7 @@ namespace rxo220u{
           }
           throw error;
         }
+        throw;
       }
       finally{
         flag = request != null;
