@@ -110,7 +110,7 @@ namespace DataProvider {
         public void TrimChar(char trimChar)
 {
             int i = 0;
-            while (CharAt(i) == (trimChar)) {
+            while ((i < this.GetLength()) && (CharAt(i) == (trimChar))) {
                 i++;
             }
 
@@ -210,7 +210,9 @@ namespace DataProvider {
         public void ReplaceText(string oldText, string newText)
 {
             int pos = this.builder.H(oldText);
-            this.builder.q(pos, pos + oldText.Length, newText);
+            if (pos >= 0) {
+                this.builder.q(pos, pos + oldText.Length, newText);
+            }
         }
 
         public void SetLength(int newLength)
