@@ -84,13 +84,12 @@ namespace rxo220u {
         }
 
         /// <summary>
-        /// The leading scan relies on the character read past the end differing from c; trailing
-        /// scan stops at length 0.
+        /// The leading scan stops at the end of the text; trailing scan stops at length 0.
         /// </summary>
         public void TrimChar(char c)
         {
             int i;
-            for (i = 0; builder.O(i) == c; i++)
+            for (i = 0; i < this.Length() && builder.O(i) == c; i++)
             {
             }
             this.RemoveLeading(i);
@@ -188,7 +187,10 @@ namespace rxo220u {
         public void Replace(String replace, String with)
         {
             int inx = builder.f(replace);
-            builder.h(inx, inx + replace.Length, with);
+            if (inx >= 0)
+            {
+                builder.h(inx, inx + replace.Length, with);
+            }
         }
 
         /// <summary>
