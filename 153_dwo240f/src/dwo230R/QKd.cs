@@ -208,12 +208,13 @@ namespace dwo230R
             }
             try
             {
-                // Errors while finishing the reader are ignored. An encoder error saved in E
-                // during the callbacks is thrown here instead.
+                // Errors while finishing the reader are thrown. An encoder error saved in E
+                // during the callbacks is thrown below.
                 this.reader.je();
             }
-            catch (Exception)
+            catch (Exception ee)
             {
+                throw new RSBException("300", KK.BG(ee));
             }
             bool flag = this.E != null;
             if (flag)
@@ -324,7 +325,7 @@ namespace dwo230R
 
         /// <summary>
         /// Flushes the encoder first and then closes the streams. Errors are not thrown so that
-        /// the output is always closed; a flush or input close error is kept in E.
+        /// the output is always closed; the first flush or close error is kept in E.
         /// </summary>
         public void S()
         {
@@ -353,8 +354,12 @@ namespace dwo230R
                     this.B.rx();
                 }
             }
-            catch (Exception)
+            catch (Exception ee)
             {
+                if (this.E == null)
+                {
+                    this.E = new RSBException("300", KK.BG(ee));
+                }
             }
         }
 
