@@ -389,13 +389,13 @@ namespace dwo220T
 
             try
             {
-                // This flushes the last row if the input doesn't end with a newline. Errors are
-                // swallowed so that the stored dyt still surfaces.
+                // This flushes the last row if the input doesn't end with a newline. Its errors
+                // are thrown; a handler error stored in dyt is thrown below.
                 reader.j();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Don't do anything, this is just used to close regardless
+                throw new MelmeTro.RSBException("300", Wv.Tu(ex));
             }
 
             // Only the last stored handler error is thrown, because later rows overwrite dyt.
@@ -563,9 +563,14 @@ namespace dwo220T
                     r.vX();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Ignore errors while closing
+                // An output close error is kept in dyt too, unless an earlier error is already
+                // there.
+                if (dyt == null)
+                {
+                    dyt = new MelmeTro.RSBException("300", Wv.Tu(ex));
+                }
             }
         }
 
