@@ -193,14 +193,15 @@ namespace rvp220Y
 					throw new FCL("300", FtU.xE(ex));
 				}
 			}
-			// Errors raised at the end of parsing are discarded; the first write error, recorded
-			// in gln during row callbacks, is thrown instead.
+			// Errors raised at the end of parsing are thrown; otherwise the first write error,
+			// recorded in gln during row callbacks, is thrown.
 			try
 			{
 				this.parser.ON();
 			}
-			catch (System.Exception)
+			catch (System.Exception ex)
 			{
+				throw new FCL("300", FtU.xE(ex));
 			}
 			bool flag2 = this.gln != null;
 			if (flag2)
@@ -332,8 +333,12 @@ namespace rvp220Y
 					this.y.Jx();
 				}
 			}
-			catch (System.Exception)
+			catch (System.Exception ex)
 			{
+				if (this.gln == null)
+				{
+					this.gln = new FCL("300", FtU.xE(ex));
+				}
 			}
 		}
 
