@@ -204,10 +204,9 @@ namespace rvp220H
 			{
 				formatter.pQ();
 			}
-			// ReSharper disable once EmptyGeneralCatchClause
-			catch (Exception)
+			catch (Exception e)
 			{
-				//ignore
+				throw new SFC("300", ShP.YR(e));
 			}
 
 			if (M != null)
