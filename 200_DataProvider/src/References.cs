@@ -55,9 +55,9 @@ namespace DataProvider {
     ///Makes a deep copy of this object.
     ///</summary>
     public object Clone2( ){
-      // Condition, parent and source are deep-copied; options, ordering, hint and the parts array
-      // stay shared. Catalog, schema and index are not passed, so Build takes catalog and schema
-      // back from the parts and the index resets to -1.
+      // Condition, parent and source are deep-copied; options, ordering and hint stay shared, and
+      // Build copies the parts array. Catalog, schema and index are not passed, so Build takes
+      // catalog and schema back from the parts and the index resets to -1.
       object oRetVal = new QualifiedName.Builder( m_table )
         .WithParts( m_parts )
         .WithAlias( m_tableAlias )
@@ -434,7 +434,7 @@ namespace DataProvider {
     	}
     	
     	/// <summary>
-    	/// Copies the references, not deep copies; Build also reuses the same parts array.
+    	/// Copies the references, not deep copies; Build writes into a copy of the parts array.
     	/// </summary>
     	public Builder( QualifiedName a_base ){
     		this.Name = a_base.GetName( );
@@ -553,6 +553,7 @@ namespace DataProvider {
   				Parts[2] = Name;
   			} else {
   				//set the parts array appropriately.
+  				Parts = (string[])Parts.Clone();
   				Catalog = StringUtil.tQ( Catalog, Parts[0] ); 
   				Parts[0] = Catalog;
   				Schema = StringUtil.tQ( Schema, Parts[1] ); 
