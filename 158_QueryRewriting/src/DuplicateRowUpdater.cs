@@ -92,7 +92,7 @@ namespace QueryRewriting {
                 // sourceOrdinals is indexed by target column. A value of -1 means the source has
                 // no column of that name, and the parameter is then bound to null.
                 sourceOrdinals = new int[columns.Length];
-                for (index = 0; index < mapping.Length; index++) {
+                for (index = 0; index < columns.Length; index++) {
                     sourceOrdinals[index] = SyncHelper.q(reader.pd(), columns[index].GetNativeTypeName(), options.e);
                 }
                 statementInfo = new IOptions(statement, 1);
