@@ -73,7 +73,7 @@ namespace QueryRewriting
 				ExprWrapper a = (ExprWrapper)column;
 				if (alias != null)
 				{
-					return new ExprWrapper(alias, (ColumnPair)a.GetParentNode(), a.IsDelimited());
+					return new ExprWrapper(alias, (ColumnPair)a.GetParentNode(), aliasFlag);
 				}
 				if (!column.IsDelimited())
 				{
