@@ -81,7 +81,7 @@ namespace QueryRewriting
 				Aliased aliased = (Aliased)expression;
 				if (alias != null)
 				{
-					retVal = new Aliased(alias, (Join)aliased.GetChild(), aliased.IsNullable());
+					retVal = new Aliased(alias, (Join)aliased.GetChild(), aliasFlag);
 				}
 				else if (!aliased.IsNullable())
 				{
