@@ -286,7 +286,7 @@ namespace QueryRewriting
                 AZy aliased = (AZy)node;
                 if (alias != null)
                 {
-                    return new AZy(alias, (AZc)aliased.Vl(), aliased.T());
+                    return new AZy(alias, (AZc)aliased.Vl(), explicitAlias);
                 }
 
                 if (!aliased.T())
