@@ -67,8 +67,8 @@ namespace BigQueryConnector {
             } else if (expression is WrappedExpr) {
                 WrappedExpr acstar = (WrappedExpr) expression;
                 if (alias != null) {
-                    // A new alias keeps the wrapper's existing y() flag rather than aliasFlag.
-                    result = new WrappedExpr(alias, (BinaryExpr) acstar.ix(), acstar.y());
+                    // A new alias takes aliasFlag, as in the other branches.
+                    result = new WrappedExpr(alias, (BinaryExpr) acstar.ix(), aliasFlag);
                 } else {
                     if (((WrappedExpr) expression).y()) {
                         // Clearing an alias builds the wrapper with the flag false.
