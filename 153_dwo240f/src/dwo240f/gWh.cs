@@ -35,7 +35,7 @@ namespace dwo240f
                 {
                     owner.w().ML();
                 }
-                // The method continues only when R() is true or n() is false. Otherwise the
+                // The method continues only when R() is false and n() is true. Otherwise the
                 // sequence has ended and it returns false before the statement is even checked.
                 skip = !owner.R() && owner.n();
                 if (!skip)
