@@ -118,8 +118,8 @@ namespace dwo230R
                 this.buffer.Append(this.newLine);
                 startWithNewLine = false;
             }
-            // A null row carries only column names. It writes the header when HDR asks for one,
-            // and writes nothing when it does not.
+            // A null row carries only column names and always writes the header: update and delete
+            // copy the input's header this way. Other rows write it only when HDR asks for one.
             flag = !writeHeader && !mutation.L();
             if (!flag)
             {
