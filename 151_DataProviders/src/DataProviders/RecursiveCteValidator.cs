@@ -24,7 +24,8 @@ namespace DataProviders {
 				RecursiveCteValidator.RecursiveTermChecker.ValidationState state = new RecursiveCteValidator.RecursiveTermChecker.ValidationState();
 				if (node is QueryScope) {
 					QueryScope scope = (QueryScope) node;
-					// A WHERE clause or non-empty filters set ContainsAggregate for this scope.
+					// A HAVING clause (GetWhere) or a non-empty GROUP BY (GetFilters) sets ContainsAggregate
+					// for this scope.
 					if (null != scope.GetWhere() || null != scope.GetFilters() && scope.GetFilters().GetCount() > 0)
 						state.ContainsAggregate = true;
 				}
