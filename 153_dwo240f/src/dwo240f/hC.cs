@@ -67,7 +67,7 @@ namespace dwo240f
 			}
 			JqO builder = new JqO();
 			builder.Pu("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://apiscript.com/ns?v1\">\n\n");
-			builder.Pu("  <api:info title=\"" + input2 + "\" desc=\"" + str + "\" other:version=\"" + 20 + "\" ");
+			builder.Pu("  <api:info title=\"" + System.Security.SecurityElement.Escape(input2) + "\" desc=\"" + str + "\" other:version=\"" + 20 + "\" ");
 			builder.Pu(c());
 			builder.Pu(">\n");
 			builder.Pu("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
