@@ -533,8 +533,9 @@ namespace dwo240f
             {
                 if (script == null)
                 {
-                    script = new JVB(null);
-                    script.H(SchemaItem.a, SchemaItem.K, SchemaItem.V, null, null);
+                    JVB parsed = new JVB(null);
+                    parsed.H(SchemaItem.a, SchemaItem.K, SchemaItem.V, null, null);
+                    script = parsed;
                 }
 
                 script.Pq(request);
