@@ -607,9 +607,9 @@ namespace dwo240f {
     public static string j(byte[] data, string defaultEncoding, bool[] hasBom, int[] bomLength) {
       string bomEncoding = LA.bj(data, hasBom, bomLength);
       string encoding;
-      // Without a BOM the encoding found by LA.bj is used. With a BOM the XML declaration is
+      // With a BOM the encoding found by LA.bj is used. Without a BOM the XML declaration is
       // checked, and if that check fails the default encoding is used.
-      if (!hasBom[0]) {
+      if (hasBom[0]) {
         encoding = bomEncoding;
       }
       else try {
