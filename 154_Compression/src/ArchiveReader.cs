@@ -238,6 +238,11 @@ namespace Compression
         {
             ReadSignatureHeader();
 
+            if (RemainingHeaderBytes() == 0)
+            {
+                return;
+            }
+
             int a = ReadId();
 
             if (a == -1)
@@ -1249,8 +1254,12 @@ namespace Compression
             }
             try
             {
-                int re123 = stream.ReadByte() & 0xFF;
-                return re123;
+                int re123 = stream.ReadByte();
+                if (re123 < 0)
+                {
+                    throw new EdiException("Unexpected end of stream");
+                }
+                return re123 & 0xFF;
             }
             catch (IOException ex)
             {
