@@ -67,7 +67,7 @@ namespace Compression {
         entry.lod = size;
       }else if(data != null) {
         entry.lod = (data.Zt());
-        if(entry.lod > 0) {
+        if(entry.lod < 0) {
           entry.lod = size;
         }
       }else {
