@@ -389,9 +389,12 @@ namespace Compression
                 flag = read >= 1 && ERR.T((byte)(first[0] & 255));
                 if (!flag)
                 {
-                    byte[] target = buffer;
-                    int position = bufferLength++;
-                    target[position] = (byte)(first[0] & 255);
+                    if (read >= 1)
+                    {
+                        byte[] target = buffer;
+                        int position = bufferLength++;
+                        target[position] = (byte)(first[0] & 255);
+                    }
                     blockKind = 99;
                     return;
                 }
