@@ -142,7 +142,14 @@ return;
 this.namespaces.Add((object)new EkA(namespaceUri, prefix));
 }
 private int ReadInt(ByteStream stream) {
-stream.Cq(intBuffer, 0, 4);
+int read=0;
+while(read < 4){
+int count=stream.Cq(intBuffer, read, 4 - read);
+if(count <= 0){
+throw new System.IO.EndOfStreamException();
+}
+read += count;
+}
 int result=ArrayUtilities.X(intBuffer, 0, 4);
 return result;
 }
