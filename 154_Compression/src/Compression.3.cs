@@ -608,10 +608,9 @@ namespace Compression
 			}
 
 			CertifiedUserId newest = null;
-			// The search starts at index 1, so the first user id is chosen only when it is the
-			// sole one. The newest of the rest becomes the primary text and all others are listed
-			// comma-separated.
-			for ( int i = 1; i < this.userIds.Count; i++ ) {
+			// The search covers every user id. The newest one becomes the primary text and all
+			// others are listed comma-separated.
+			for ( int i = 0; i < this.userIds.Count; i++ ) {
 				CertifiedUserId userId = ( CertifiedUserId )this.userIds[ i ];
 				if ( newest == null || userId.IsNewerThanUserId( newest ) ) {
 					newest = userId;
