@@ -308,6 +308,15 @@ namespace Compression
                                     z.SetPendingLength(pending);
                                 }
                             }
+                            else if (t.GetLength() > 0)
+                            {
+                                // Earlier chunks already hold the prefix and part of the literal
+                                // header, so this final chunk only supplies the rest of it.
+                                s = false;
+                                int headerEnd = z.GetVersion() + literal.GetHeaderLength(t.GetBuffer());
+                                z.SetPendingLength(t.GetLength() + x - headerEnd);
+                                x = headerEnd - t.GetLength();
+                            }
                             else
                             {
                                 l = d.Read(r, z.GetVersion());
