@@ -278,7 +278,7 @@ namespace Compression
 
         public void ClickAdvancedView() 
         {
-            if (advancedViewButton != null && advancedViewButton.Visible) 
+            if (advancedViewButton != null && advancedViewButton.Available) 
             {
                 advancedViewButton.PerformClick();
             }
