@@ -1912,15 +1912,15 @@ namespace Compression
 						{
 							command = this.statusTable.CreateSetStatusCommand(statusCatalog, statusSchema, procedure, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
 						}
-					}
 
-					try
-					{
-						command.Execute(session);
-					}
-					finally
-					{
-						command.Close();
+						try
+						{
+							command.Execute(session);
+						}
+						finally
+						{
+							command.Close();
+						}
 					}
 
 					try
@@ -2932,15 +2932,15 @@ namespace Compression
 				{
 					command = this.statusTable.CreateSetStatusCommand(statusCatalog, statusSchema, function, "FUNCTION", "FUNCTIONPARAMETERS", "E");
 				}
-			}
 
-			try
-			{
-				command.Execute(session);
-			}
-			finally
-			{
-				command.Close();
+				try
+				{
+					command.Execute(session);
+				}
+				finally
+				{
+					command.Close();
+				}
 			}
 		}
 
