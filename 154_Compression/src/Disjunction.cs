@@ -267,7 +267,7 @@ namespace Compression
 		}
 
 		/// <summary>
-		/// Renders as (c op v1 OR c op v2 ...) AND (...) over the key column. Any comparison
+		/// Renders as (c op v1 AND c op v2 ...) OR (...) over the key column. Any comparison
 		/// without a value expression stops the build and gives null.
 		/// </summary>
 		public string BuildText()
@@ -293,7 +293,7 @@ namespace Compression
 					}
 					else
 					{
-						srcTree = new LogicalExpression(q2, LogicalOperator.Or, srcTree);
+						srcTree = new LogicalExpression(q2, LogicalOperator.And, srcTree);
 						q2 = srcTree;
 					}
 				}
@@ -306,7 +306,7 @@ namespace Compression
 					value = srcTree;
 					continue;
 				}
-				srcTree = new LogicalExpression(value, LogicalOperator.And, srcTree);
+				srcTree = new LogicalExpression(value, LogicalOperator.Or, srcTree);
 				value = srcTree;
 			}
 			return (srcTree != null) ? HgO.j().z(srcTree) : null;
