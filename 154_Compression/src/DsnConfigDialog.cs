@@ -1839,7 +1839,7 @@ namespace Compression {
           database_dispose.Disconnect();
         }
       }
-      return true;
+      return false;
     }
 
     /// <summary>
