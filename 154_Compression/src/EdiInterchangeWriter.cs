@@ -705,7 +705,7 @@ namespace Compression
                 throw new PgpException(1010, "A RepeatDelimiter must be set before starting a new document if repeated elements are used.");
             // The element was already advanced past by EndElement, so the index steps back to add
             // a repeat to the same element.
-            if (elementOpen)
+            if (!elementOpen)
                 elementIndex--;
             FieldCursor field;
             field = currentSegment.LQ(elementIndex);
