@@ -58,11 +58,14 @@ namespace Compression
 			bool flag = true;
 			int num = 0;
 			int num1 = 0;
-			byte[] numArray = new byte[4096];
+			byte[] readBuffer = new byte[4096];
+			byte[] numArray = readBuffer;
 			try
 			{
-				while ((num = d.Read(numArray)) > 0)
+				while ((num = d.Read(readBuffer)) > 0)
 				{
+					numArray = readBuffer;
+					num1 = 0;
 					bool flag1 = this.pemReader.Feed(numArray, 0, num);
 					if (flag1)
 					{
