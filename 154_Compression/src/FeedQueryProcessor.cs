@@ -958,9 +958,9 @@ namespace Compression
 			{
 				if ((false == UsesClientPaging))
 				{
-					// Without client paging, a plain next-link is forwarded only when a positive
+					// Without client paging, a plain next-link is forwarded unless a positive
 					// TopRows is below the page size.
-					if ((TopRows > 0 && (TopRows < PageSize)))
+					if (!(TopRows > 0 && (TopRows < PageSize)))
 					{
 						((IPageLinkWriter)PageProvider).Kg(ResolveRelativeUrl(ServiceUrl, m_sNextPageposition));
 					}
