@@ -122,6 +122,7 @@ namespace Compression
 			this.bindPairs.j();
 			this.coderOrder.j();
 			this.unpackSizes.j();
+			this.outStreams = new OutStreamList();
 		}
 
 		/// <summary>
