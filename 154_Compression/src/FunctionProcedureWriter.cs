@@ -411,6 +411,12 @@ namespace Compression {
 				if (baseType != null) {
 					processEntityColumns(service, services, table, baseType, procedureName, prefix, isCollection, isNested, sourceProps);
 				}
+				else {
+					StructuralDefinition baseComplexType = FindSchemaType(services, complexType.DefaultValue);
+					if (baseComplexType != null && !object.ReferenceEquals(baseComplexType, complexType)) {
+						WriteEntityProperties(service, services, table, baseComplexType, procedureName, prefix, isCollection, isNested, expandCollections, sourceProps);
+					}
+				}
 			}
 			// A return collection is unwrapped only when the type has exactly one non-primitive
 			// collection member; two or more turn it off.
