@@ -1668,6 +1668,7 @@ namespace Compression
             messageId = "";
             messageSubject = "";
             messageContentType = "";
+            messageCharset = "";
             contentEncoding = "";
             messageInReplyTo = "";
             messageNetId = "";
