@@ -98,7 +98,7 @@ namespace Compression
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(Bare);
         }
     }
 }
