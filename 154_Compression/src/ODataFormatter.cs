@@ -789,9 +789,9 @@ namespace Compression {
         if (isQuoted) {
           value = StringHelper2.Slice(value, value.IndexOf("'") + 1, value.Length - 1);
         } else {
-          // Suffixes are matched in lower case only. So "5L" keeps its "L", while "5l" becomes
-          // "5". FormatLiteralValue writes an upper-case "L" for Int64.
-          bool hasSuffix = (edmType.Equals("edm.int64") && value.EndsWith("l"))
+          // Suffixes are matched in lower case, except that Int64 also accepts the upper-case "L"
+          // that FormatLiteralValue writes. So both "5L" and "5l" become "5".
+          bool hasSuffix = (edmType.Equals("edm.int64") && (value.EndsWith("l") || value.EndsWith("L")))
                            || (edmType.Equals("edm.decimal") && value.EndsWith("m"))
                            || (edmType.Equals("edm.double") && value.EndsWith("d"))
                            || (edmType.Equals("edm.single") && value.EndsWith("f"))
