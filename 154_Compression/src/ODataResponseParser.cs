@@ -306,7 +306,7 @@ namespace Compression
                 }
             }
 
-            if (xmlReader != null)
+            if (xmlReader != null && "XML".Equals(Format))
             {
                 xmlReader.WritePagingMetadata();
                 if (xmlReader.PageCount == 0)
