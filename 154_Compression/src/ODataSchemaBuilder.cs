@@ -376,6 +376,9 @@ namespace Compression {
       CurrentCatalog = ODataRequestWriter.GetSchemaName(Connection, Parameters);
       foreach (SchemaCatalog2 catalog in schema.Entries) {
         foreach (CaseInsensitiveNameComparer entitySet in catalog.Parameters) {
+          if (entitySet.Parent == null) {
+            continue;
+          }
           foreach (SortableEntry2 binding in entitySet.Parent.Bindings) {
             nameBuilder.y(0);
             nameBuilder.dt(this.GetTableName(entitySet.Name)).dt("_").dt(binding.Key);
