@@ -96,7 +96,7 @@ namespace Compression
 					this.awaitingHeader = false;
 					if (num != this.buffer.h())
 					{
-						this.buffer.G(data, offset + num, count - num);
+						this.buffer.G(data, offset + num, offset + count);
 						this.pendingBytes = this.buffer.G();
 						this.pendingOffset = 0;
 						this.pendingLength = (int)this.pendingBytes.Length;
