@@ -47,7 +47,7 @@ namespace Compression
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Jid != null ? Jid.GetHashCode() : 0;
         }
 
         public override object Clone()
