@@ -463,9 +463,9 @@ namespace Compression
 			else
 			{
 				baseUrl = url;
-				// The template form uses the alternate key path directoryRoles/roleTemplateId=<id>
-				// in place of a quoted key.
-				url = baseUrl + "/roleTemplateId=" + StringUtil.TP(roleTemplateId) + "/members('" + StringUtil.TP(userId) + "')/$ref";
+				// The template form uses the alternate key path directoryRoles(roleTemplateId='<id>')
+				// in place of a plain quoted key.
+				url = baseUrl + "(roleTemplateId='" + StringUtil.TP(roleTemplateId) + "')/members('" + StringUtil.TP(userId) + "')/$ref";
 			}
 			request.gk(url);
 			response = new ContentKind(request, false);
