@@ -301,8 +301,15 @@ namespace Compression
 							ah.D(GetLength());
 						}
 
-						// Unwrapping (false) with the private key and the sender's ephemeral key.
-						ProcessSessionKey(aa, false, GetField2(), ag, ah, p, x);
+						// Unwrapping (false) with the private key and the sender's ephemeral key;
+						// the leading length byte of field2 is not part of the wrapped key.
+						byte[] af = new byte[Math.Max(IsCritical() - 1, 0)];
+						if (af.Length > 0)
+						{
+							Array.Copy(GetField2(), 1, af, 0, af.Length);
+						}
+
+						ProcessSessionKey(aa, false, af, ag, ah, p, x);
 					}
 					else
 					{
@@ -536,9 +543,12 @@ namespace Compression
 					if (!d)
 					{
 						ReadMpi(field1);
-						// For algorithm 18 field2 is a one-byte length and that many bytes; other
-						// unknown algorithm ids leave both fields empty without an error.
-						base.CopyBytes(field2, ReadLengthOctets(1));
+						// For algorithm 18 field2 is a one-byte length and that many bytes, kept
+						// together; other unknown algorithm ids leave both fields empty without an
+						// error.
+						int n = ReadLengthOctets(1);
+						Packet.WriteOctets(field2, n, 1);
+						base.CopyBytes(field2, n);
 					}
 				}
 			}
