@@ -773,7 +773,7 @@ namespace Compression {
                     QueryTranslator.AppendPathSegments((DistinctSpec)item.GetExpression(), key);
                     // Aggregate sort keys are matched through the select aliases. aliases is null
                     // when IncludeSelect is off.
-                    if (aliases.ContainsKey(key.ToString())) {
+                    if (aliases != null && aliases.ContainsKey(key.ToString())) {
                         result = aliases.Get(key.ToString());
                     }
                 }
@@ -1339,7 +1339,7 @@ namespace Compression {
                         clause = rootPath + "/any(" + rootPath + ": " + clause + ")";
                     }
 
-                    if (this.IsFilterAllowed(clause, comparison)) {
+                    if (result != QueryTranslator.FilterResult.Unsupported && this.IsFilterAllowed(clause, comparison)) {
                         filter.Append(clause);
                     }
                     else {
