@@ -199,6 +199,16 @@ namespace Compression
             // At end of input, a partial line is emitted without a trailing CRLF.
             if (this.pushback == -1 && this.lineLength > 0)
             {
+                // trailing whitespace must be encoded
+                byte last = this.line[this.lineLength - 1];
+                if (last == ' ' || last == '\t')
+                {
+                    this.line[this.lineLength - 1] = (byte) '=';
+                    this.line[this.lineLength++] = HexDigits[(last >> 4) & 0x0F];
+                    this.line[this.lineLength++] = HexDigits[last & 0x0F];
+                    if (this.lineLength > 76)
+                        this.FlushLine();
+                }
                 ArrayCopier.m(this.line, 0, this.encoded, this.available, this.lineLength);
                 this.available += this.lineLength;
                 this.lineLength = 0;
