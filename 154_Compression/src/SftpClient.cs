@@ -2661,7 +2661,7 @@ namespace Compression {
 											continue;
 										}
 										if (handle.kyk.D() == 0) {
-											handle.kyk.G(6);
+											handle.kyk.G(preserveFileTime && !interrupted ? 8 : 6);
 										}
 									} else {
 										// SSH_FXP_WRITE
@@ -2790,7 +2790,7 @@ namespace Compression {
 										bool[] stop = new bool[1];
 										RaiseTransferProgress(0, handle.Vi(), handle.Vj(), handle.w(), percent, sentData, stop);
 										if (stop[0]) {
-											handle.kyk.G(6);
+											handle.kyk.G(preserveFileTime && !interrupted ? 8 : 6);
 										}
 										if (realTimeUpload) {
 											handle.P(new DateUtil().f(realTimeUploadAgeLimit));
@@ -2799,20 +2799,19 @@ namespace Compression {
 										response = ReceiveResponse(103, 1, lowestId, "Close file handle");
 										handle.kyk.e(lowestId);
 										if (SshSession2.getPacketType(response) == 101 && handle.kyk.D() == 0) {
-											// After an interrupt the file times are not copied.
-											// The handle goes straight to finished.
-											if (preserveFileTime && !interrupted) {
-												// Copy the local file times to the remote file
-												handle.kyk.G(8);
-											} else {
-												handle.kyk.G(10);
-											}
+											handle.kyk.G(10);
 										}
 									} else if (handle.kyk.j() == 9) {
-										response = ReceiveResponse(101, 0, lowestId, "Set file properties");
+										try {
+											ReceiveResponse(101, 0, lowestId, "Set file properties");
+										} catch (PgpException ex) {
+											// Do not fail the upload for failing to set the file times
+											RaiseError(1100, string.Concat("Failed to set remote file times. (", PgpException.o(ex), ")"));
+										}
 										handle.kyk.e(lowestId);
-										if (SshSession2.getPacketType(response) == 101 && handle.kyk.D() == 0) {
-											handle.kyk.G(10);
+										if (handle.kyk.D() == 0) {
+											// Close the remote file once its times are set
+											handle.kyk.G(6);
 										}
 									}
 								}
@@ -3046,6 +3045,14 @@ namespace Compression {
 										}
 									}
 									pendingWrites = null;
+									if (timesPacket != null && error == null) {
+										try {
+											SendRequest(timesPacket, (byte)101, 0, "Set file properties");
+										} catch (Exception ex) {
+											// Do not fail the upload for failing to set the file times
+											RaiseError(1100, string.Concat("Failed to set remote file times. (", PgpException.o(ex), ")"));
+										}
+									}
 									CloseRemoteHandle(handle.j());
 								} catch (PgpException ex) {
 									error = ex;
@@ -3057,14 +3064,6 @@ namespace Compression {
 								}
 								RaiseErrorDetail(error.y(), error.o(), handle.Vi(), handle.Vj());
 							} else if (finished) {
-								if (timesPacket != null) {
-									try {
-										SendRequest(timesPacket, (byte)101, 0, "Set file properties");
-									} catch (Exception ex) {
-										// Do not fail the upload for failing to set the file times
-										RaiseError(1100, string.Concat("Failed to set remote file times. (", PgpException.o(ex), ")"));
-									}
-								}
 								RaiseFileCompleted(0, handle.Vi(), handle.Vj());
 							}
 						}
