@@ -165,6 +165,9 @@ namespace Compression {
 								// An error from an earlier command is dropped before the next one.
 								LastError = null;
 								if (ArrayUtilities.IsNullOrEmpty(base.GetCommand())) {
+									if (this.Blocking) {
+										return ChannelId;
+									}
 									break;
 								}
 								if (this.Blocking) {
