@@ -55,7 +55,7 @@ namespace Compression {
                              // The replacement slice is not linked to the failed one, so the
                              // failed slice's queries are abandoned; s still advances so slice
                              // numbering in the trace stays global.
-                             t = new SliceBuilder (d, h, i, l, s, o, false);
+                             t = new SliceBuilder (d, h, i, l, s, o, true);
                          }
                      } else {
                          firstSlice = t;
@@ -644,6 +644,15 @@ namespace Compression {
           }
       }
 
+      try {
+          if (firstResult != null) {
+              firstResult.Close ();
+          }
+      } catch (Exception) {
+      }
+      firstResult = null;
+      results.Clear ();
+      exhausted = false;
       rows.Clear ();
      }
 
