@@ -74,22 +74,17 @@ namespace Compression
 
 		public void Truncate(int value) {
 			highestIndex = value;
-			// Clearing starts at value - 1, so that slot is emptied too while highestIndex is set
-			// to value; value 0 would start at -1 and throw.
-			for (int i = value - 1; i < items.Count; i++) {
+			// Clearing starts at value + 1, so only slots above the new highestIndex are emptied.
+			for (int i = value + 1; i < items.Count; i++) {
 				items[i] = null;
 			}
 			InvalidateEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator() {
-			// One enumerator is reused and rewound on each call, so two loops over the cache at
-			// once share its position.
-			if (enumerator == null) {
-				enumerator = items.GetEnumerator();
-			}
-			enumerator.Reset();
-			return enumerator;
+			// Each call returns its own enumerator, so two loops over the cache at once keep
+			// separate positions.
+			return items.GetEnumerator();
 		}
 
 		/// <summary>
