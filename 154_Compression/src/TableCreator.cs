@@ -245,8 +245,7 @@ namespace Compression
 			if (this.entityNames.Contains(element.Alias.ToLower()))
 			{
 				// RemoveAt inside this ascending loop shifts the next entry into the current
-				// index, which is then passed over; a second table with the same entity waits for
-				// a later call.
+				// index, so the index is stepped back to check that entry as well.
 				for (int index = 0; index < tables.bC(); index++)
 				{
 					if (StringUtil.HV(element.Alias, tables.pM(index).WY("entity")))
@@ -256,6 +255,7 @@ namespace Compression
 						// one table do not clash with the next.
 						ReservedNames.Clear();
 						tables.RemoveAt(index);
+						index--;
 					}
 				}
 			}
