@@ -90,7 +90,7 @@ result = base.Equals(other);
 return result;
 }
 public override int GetHashCode() {
-int result=base.GetHashCode();
+int result=(namespaceUri == null ? 0 : namespaceUri.GetHashCode()) * 31 + (name == null ? 0 : name.GetHashCode());
 return result;
 }
 /// <summary>
