@@ -980,6 +980,10 @@ namespace Compression
                     schema.Add(column.GetName().ToLower(), index++);
                     if (!(column.GetValue() is EntityTypeMarker) && !(column.GetValue() is DistinctSpec))
                     {
+                        if (column.GetValue() is ExpressionItem)
+                        {
+                            throw ResourceFormatter.Create("UpdateStatement", "SubQuery is not supported in a Update statement.", new object[0]);
+                        }
                         ValueSource literal = column.GetLiteral();
                         if (literal != null)
                         {
@@ -1289,7 +1293,7 @@ namespace Compression
                         sql.Append(" AND ");
                     }
                     sql.Append(prefix);
-                    sql.Append("[").Append(IdentifierHelper.Escape(keyColumns[position].GetBaseName(), "[", "]")).Append("]");
+                    sql.Append("[").Append(IdentifierHelper.Escape(!StringUtil.IsNullOrEmpty(keyColumns[position].GetBaseName()) ? keyColumns[position].GetBaseName() : keyColumns[position].GetName(), "[", "]")).Append("]");
                     // A null key cannot match with "=", so IS NULL is written instead and no
                     // parameter is used.
                     if (value == null)
