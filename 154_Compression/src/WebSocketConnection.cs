@@ -165,6 +165,11 @@ namespace Compression
 			disconnectTimeout = 60;
 			messageLength = 0;
 			messageCount = 0;
+			compressionActive = false;
+			webSocketDecompressor = null;
+			webSocketCompressor = null;
+			compressedInput = null;
+			outputBuffer = new TextBuffer();
             jg(1);
             A = eri = "WS";
 			erj = "WSS";
@@ -195,6 +200,10 @@ namespace Compression
 				// Connect
 				lastDataSize = 0;
 				state = 0;
+				webSocketCompressor = null;
+				webSocketDecompressor = null;
+				compressedInput = null;
+				outputBuffer = new TextBuffer();
 
                 // Set so the listener is told writing can go on once the first flush succeeds.
                 canWriteNotify = true;
@@ -438,7 +447,7 @@ namespace Compression
 							// Only a message's first frame carries the data opcode; continuation
 							// frames use opcode 0.
 							packet = new WebSocketFrame(13, messageCount > 0 ? 0 : t, true, compressedBytes, 0, compressedBytes.Length, -1);
-							packet.P(true);
+							packet.P(messageCount == 0);
 						}
 						else
 						{
@@ -981,8 +990,8 @@ namespace Compression
 									packet = null;
 								}
 
-								// The frame points into the reused buffer, so it must go out
-								// before the next read writes over it.
+								// The frame copies the bytes it is given, so the next read
+								// cannot write over it.
 								packet = new WebSocketFrame(13, rOpCode, true, buffer, 0, readCount, -1);
 								// Frames after the first are continuations, opcode 0.
 								rOpCode = 0;
@@ -1255,7 +1264,7 @@ namespace Compression
 		            compressionActive = true;
 		            // Keeps the decoder only when the server said server_no_context_takeover.
 		            keepWebSocketDecompressor = v.Contains("server_no_context_takeover");
-		            keepWebSocketCompressor = true;
+		            keepWebSocketCompressor = !v.Contains("client_no_context_takeover");
 		            OnLog(1, "WebSocket permessage-deflate is enabled.", "WebSocket");
 		        }
 		    }
@@ -1284,23 +1293,27 @@ namespace Compression
 
 			// Wait until we can write the data (prevents recursive data
 			// writes such as may occur from handling pings).
-			while (this.writing)
+			while (true)
 			{
-			    tI();
+				bool lockTaken = false;
+				try
+				{
+					Monitor.Enter(ekt, ref lockTaken);
+					if (!this.writing)
+					{
+						writing = true;
+						break;
+					}
+				}
+				finally
+				{
+					if (lockTaken)
+					{
+						Monitor.Exit(ekt);
+					}
+				}
+				tI();
 			}
-			bool lockTaken = false;
-			try
-			{
-				Monitor.Enter(ekt, ref lockTaken);
-			    writing = true;
-			}
-		    finally
-		    {
-                if (lockTaken)
-                {
-                    Monitor.Exit(ekt);
-                }
-		    }
 
             try
             {
