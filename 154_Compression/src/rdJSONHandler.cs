@@ -279,8 +279,8 @@ namespace Compression
 					if (Label.Contains("."))
 					{
 						// A dotted category term such as Ns.Customer gives Customer; only the
-						// second part is kept.
-						this.FirstTable = StringUtil.Pj(Label, ".")[1];
+						// last part is kept.
+						this.FirstTable = Label.Substring(Label.LastIndexOf('.') + 1);
 					}
 					else
 					{
