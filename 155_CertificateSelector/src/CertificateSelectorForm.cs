@@ -1141,6 +1141,7 @@ namespace CertificateSelector
 				catch( Exception ex )
 				{
 					MessageBox.Show( this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error );
+					textBoxBase64Text.Modified = false;
 				}
 			}
 		}
@@ -1190,6 +1191,7 @@ namespace CertificateSelector
 				catch( Exception ex )
 				{
 					MessageBox.Show( this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error );
+					textSshPubKey.Modified = false;
 				}
 			}
 		}
@@ -1273,7 +1275,7 @@ namespace CertificateSelector
 				// This uses the Enhanced Key Usage OID that the message above names.
 				tmp.v().E( "1.3.6.1.5.5.7.3.1" );
 				tmp.l(1);
-				tmp.i( CertificateTools.fr(allowHasPrivateKeyOnly ? (string)comboBoxSystemStore.SelectedItem : (string)comboBoxUserStore.SelectedItem) );
+				tmp.i( CertificateTools.fr((string)comboBoxSystemStore.SelectedItem) );
 				// 1825 is 5 × 365, so the period falls a day short of five calendar years whenever
 				// it crosses a leap day.
 				tmp.h(1825);	//5 years
