@@ -107,9 +107,10 @@ namespace EvdeFen.Sql
 
         public IEnumerable<ErrorRecord> GetRecords()
         {
-            // The cast requires _records to be a ResultList at run time, because List does not
-            // convert to it. The records are enumerated newest first.
-            return new ReverseEnumerable<ErrorRecord>((ResultList<ErrorRecord>)_records);
+            // The records are returned as a copy, enumerated newest first.
+            List<ErrorRecord> reversed = new List<ErrorRecord>(_records);
+            reversed.Reverse();
+            return reversed;
         }
 
         public ErrorRecord GetLastRecord()
