@@ -88,7 +88,7 @@ namespace QueryRewriting {
         public AggregateState Clone() {
             AggregateState copy = this.CloneEmpty();
             copy.counter = this.counter;
-            copy.seen = this.seen;
+            copy.seen = this.seen == null ? null : new HashSet<object>(this.seen);
             return copy;
         }
 
