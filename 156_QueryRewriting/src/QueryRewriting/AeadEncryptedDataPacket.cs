@@ -234,7 +234,6 @@ namespace QueryRewriting {
                     byte[] nonce = new byte[iv.Length];
                     ComputeNonce(nonce);
                     cipher = PgpHelpers.CreateAeadCipher((int)cipherAlgorithm, (int)aeadAlgorithm, sessionKey, nonce, associatedData, tagSize, true);
-                    chunkIndex++;
                 }
                 int remaining = total - position;
                 flag = chunkLength < chunkCapacity;
@@ -267,6 +266,7 @@ namespace QueryRewriting {
                         processedLength += processed.Length;
                         output.q(processed);
                         chunkLength = 0;
+                        chunkIndex++;
                     }
                     flag = isLastChunk;
                     if (flag) {
