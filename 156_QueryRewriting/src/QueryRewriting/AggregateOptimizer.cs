@@ -180,6 +180,14 @@ namespace QueryRewriting
                             return null;
                         }
 
+                        // A second aggregate could come from another row than the first one's
+                        // extreme row, so only a single aggregate is rewritten.
+                        flag = !aggregates.IsEmpty();
+                        if (flag)
+                        {
+                            return null;
+                        }
+
                         aggregates.Add(aggregate);
                     }
                     else
