@@ -135,7 +135,7 @@ namespace QueryRewriting
                 {
                     // The new alias replaces the old one, and the inner binary operator is kept.
                     return new ColumnAliasNode(alias, (BinaryOperator)_eBA6.Ld(),
-                         _eBA6.A());
+                         this.aliasFlag);
                 }
                 else
                 {
