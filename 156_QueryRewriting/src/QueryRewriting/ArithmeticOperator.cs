@@ -52,8 +52,8 @@ internal sealed class ArithmeticOperator : Si {
       case 2:
         return (byte) ComputeUnsigned(context, leftValue, rightValue, kind);
       case 14:
-        // Code 14 is computed signed but cast to byte, so -1 becomes 255.
-        return (byte) ComputeSigned(context, leftValue, rightValue, kind);
+        // Code 14 is computed signed and cast to sbyte.
+        return (sbyte) ComputeSigned(context, leftValue, rightValue, kind);
       case 8:
         return ComputeDouble(context, leftValue, rightValue, kind);
       case 15:
