@@ -360,13 +360,13 @@ namespace QueryRewriting {
                     Connection.MY (setting.X ());
                 }
             } else if (setting.U ("LogOptions")) {
-                base.ApplySetting (setting);
+                result = base.ApplySetting (setting);
             } else if (setting.U ("LogDebug")) {
-                base.ApplySetting (setting);
+                result = base.ApplySetting (setting);
             } else if (setting.U ("RequireEncrypt")) {
-                base.ApplySetting (setting);
+                result = base.ApplySetting (setting);
             } else if (setting.U ("RequireSign")) {
-                base.ApplySetting (setting);
+                result = base.ApplySetting (setting);
             } else {
                 // Any name not matched above is passed to the handler, which supplies the result
                 // string.
