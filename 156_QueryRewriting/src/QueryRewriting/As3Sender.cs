@@ -70,9 +70,9 @@ namespace QueryRewriting {
                     this.handler.MY (setting.X ());
                 }
             } else if (setting.U ("LogOptions")) {
-                base.ApplySetting (setting);
+                result = base.ApplySetting (setting);
             } else if (setting.U ("LogDebug")) {
-                base.ApplySetting (setting);
+                result = base.ApplySetting (setting);
             } else {
                 result = this.handler.dji (setting);
             }
