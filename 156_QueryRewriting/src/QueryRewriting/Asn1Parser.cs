@@ -153,6 +153,8 @@ internal sealed class Asn1Parser : Asn1Base
 					}
 					if (found)
 						break;
+					if (bytes.Length < 2)
+						throw new PgpException(446, "CAsnParser: Can not find the 0x00, 0x00.");
 
 					// The window advances by Length-1, not Length, so a zero pair split across two
 					// 128-byte windows is still found. The last byte of one window is the first
