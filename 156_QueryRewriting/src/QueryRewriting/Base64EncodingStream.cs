@@ -63,7 +63,11 @@ namespace QueryRewriting
         {
             if (position >= this.available)
             {
-                FillBuffer();
+                do
+                {
+                    FillBuffer();
+                }
+                while (this.available == 0 && pending.Length > 0);
                 if (this.available == 0)
                 {
                     return -1;
@@ -102,9 +106,9 @@ namespace QueryRewriting
                     this.lineLength = 0;
                 }
             }
-            // The tail is padded with '=' only once a fill produces fewer than 3 bytes in total,
+            // The tail is padded with '=' only once the source reports no more bytes,
             // which is taken as the end of input.
-            if (total < 3 && pending.Length > 0)
+            if (read <= 0 && pending.Length > 0)
             {
                 if (pending.Length == 1)
                 {
