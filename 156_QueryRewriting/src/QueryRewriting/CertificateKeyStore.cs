@@ -99,9 +99,9 @@ namespace QueryRewriting {
                     if (elem.Key != null)
                         certs.Add(null);
                     if (elem.TrustEntry != null)
-                        certs.Add(elem.TrustEntry.b);
+                        certs.Add(elem.TrustEntry.b != null ? elem.TrustEntry.b.Certificate : null);
                     if (elem.LeafEntry != null)
-                        certs.Add(elem.LeafEntry.LeafCertificate);
+                        certs.Add(elem.LeafEntry.LeafCertificate.Certificate);
                 }
                 this.selectedIndex = KeyFormatter.FindCertificateIndex(certs, e);
                 if (selectedIndex < 0)
@@ -369,6 +369,9 @@ namespace QueryRewriting {
             // entries, provided the indices were recorded in ascending order.
             for (int i = linked.X() - 1; i >= 0; i--) {
                 int index = linked.X(i);
+                for (int k = i + 1; k < linked.X(); k++)
+                    if (linked.X(k) > linked.X(i))
+                        index++;
                 KeyEntry entry = this.GetEntry(index);
                 entries.RemoveAt(index);
                 entries.TC(entry, 0);
