@@ -200,7 +200,7 @@ namespace QueryRewriting
 			state[11] = ChaCha20Stream.ReadUInt32(key, 28);
 
 			// A 12-byte nonce uses a 32-bit counter in word 12. An 8-byte nonce splits a 64-bit
-			// counter across words 12 (high) and 13 (low). Other lengths leave words 12-15
+			// counter across words 12 (low) and 13 (high). Other lengths leave words 12-15
 			// unchanged.
 			if (mode == 0)
 			{
@@ -215,8 +215,8 @@ namespace QueryRewriting
 				{
 					if (nonce.Length == 8)
 					{
-						state[12] = (uint)(counter >> 32);
-						state[13] = (uint)counter;
+						state[12] = (uint)counter;
+						state[13] = (uint)(counter >> 32);
 						state[14] = ChaCha20Stream.ReadUInt32(nonce, 0);
 						state[15] = ChaCha20Stream.ReadUInt32(nonce, 4);
 					}
