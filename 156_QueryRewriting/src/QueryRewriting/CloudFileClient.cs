@@ -807,9 +807,9 @@ namespace QueryRewriting
 			// to decide whether listing callbacks count, and EnsureIdle uses it to reject a second
 			// action started from a callback with error 143.
 			currentAction = action;
-			PrepareProvider();
 			try
 			{
+				PrepareProvider();
 				switch (currentAction)
 				{
 					case 6 :
