@@ -1013,9 +1013,8 @@ namespace QueryRewriting
 			}
 			catch (PgpException ae)
 			{
-				// The cleanup and rethrow only run when the internal API is selected. Under the
-				// Crypto API the PgpException is swallowed and execution continues to
-				// CloseStreams.
+				// Under the internal API only the streams this class opened are closed. Under the
+				// Crypto API CloseStreams runs. The PgpException is rethrown in both cases.
 				ag=this.IsUsingCryptoApi();
 				if (!ag)
 				{
@@ -1041,8 +1040,16 @@ namespace QueryRewriting
 					}
 					throw ae;
 				}
+				try
+				{
+					this.CloseStreams();
+				}
+				catch (PgpException)
+				{
+				}
+				throw ae;
 			}
-			// This is reached only on success or on a swallowed exception; the Reset path returns
+			// This is reached only on success; the Reset path returns
 			// earlier and never opens or closes streams.
 			this.CloseStreams();
 			this.currentOperation = 0;
