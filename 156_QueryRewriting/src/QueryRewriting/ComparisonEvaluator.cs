@@ -387,6 +387,8 @@ internal sealed class ComparisonEvaluator : IValueEvaluator
       return left == null;
     if (right is bool)
     {
+      if (left == null)
+        return false;
       bool leftValue = converter.ConvertToBool(left, false);
       bool rightValue = converter.ConvertToBool(right, false);
       return leftValue == rightValue;
