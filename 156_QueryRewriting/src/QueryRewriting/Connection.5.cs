@@ -217,11 +217,11 @@ namespace QueryRewriting
                 ChangeNotifier settings = r.GetSettingsCache();
                 // Renumbering is on when option 109 lists "Columns".
                 bool renumber = Connection.IndexOfName((String[])r.GetOption((OptionKey)109), "Columns") > - 1;
-                // The loop is skipped only when no mapping is configured and renumbering is off.
-                // Renumbering alone is enough to enter it.
-                if (!(! settings.UpperCaseIdentifiers && settings.ReturnCatalog && settings.ReturnSchema && !renumber)) {
+                // The loop is skipped when the inner result is null, or when no mapping is
+                // configured and renumbering is off. Renumbering alone is enough to enter it.
+                if (columns != null && !(! settings.UpperCaseIdentifiers && settings.ReturnCatalog && settings.ReturnSchema && !renumber)) {
                     int position = 0;
-                    // The array is dereferenced without a null check once the loop is entered.
+                    // The array is known to be non-null once the loop is entered.
                     for (int i = 0; i < columns.Length; i++) {
                         ColumnInfo2 item = columns[i];
                         String catalogName = item.c();
