@@ -98,19 +98,21 @@ namespace QueryRewriting{
 						}position++;
 					}
 				}bool includeViews=false;
-				// With no type list, TABLE counts as requested, so views are always appended when
-				// ReturnViewsAsTables is on.
+				// With no type list, TABLE counts as requested. Views are appended when
+				// ReturnViewsAsTables is on and the first read did not already return them.
 				if(settings.ReturnViewsAsTables){
 					if(typeSet!=null){
 						includeViews=typeSet.ContainsKey("TABLE");
 					}else{
 						includeViews=true;
 					}
+					bool viewsRead=!StringUtil2.CZ(viewFilter)||StringUtil2.CZ(tableFilter)&&(typeSet==null||typeSet.ContainsKey("VIEW"));
+					includeViews=includeViews&&!viewsRead;
 				}if(includeViews){
 					// Reads again with the exclude-path types in place of the caller's types, so
-					// views are listed a second time and come back retyped as TABLE by the rename
-					// pass above. This runs only when ReturnViewsAsTables is on and TABLE was
-					// requested, or no type list was given.
+					// views are listed and come back retyped as TABLE by the rename pass above.
+					// This runs only when ReturnViewsAsTables is on, TABLE was requested or no
+					// type list was given, and the first read did not already list views.
 					result.AddItems(ReadTables(catalog,schema,table,owner.GetDataTypeMap().GetExcludePaths()));
 				}TableInfo[]tables=result.ToArray();return tables;
 			}
