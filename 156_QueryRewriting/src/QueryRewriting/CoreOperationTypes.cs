@@ -58,9 +58,9 @@ namespace QueryRewriting
                     if (W) {
                         opsTable = new PropertyDictionary<string, Type>();
                         opsTable.W("MELMETRO.COREOPS.PSEUDOTABLESELECT", typeof(ReaderExecutor));
-                        opsTable.W("MELMETRO.COREOPS.PSEUDOTABLEINSERT", typeof(UpdateExecutor));
-                        opsTable.W("MELMETRO.COREOPS.PSEUDOTABLEUPDATE", typeof(DeleteExecutor));
-                        opsTable.W("MELMETRO.COREOPS.PSEUDOTABLEDELETE", typeof(InsertExecutor));
+                        opsTable.W("MELMETRO.COREOPS.PSEUDOTABLEINSERT", typeof(InsertExecutor));
+                        opsTable.W("MELMETRO.COREOPS.PSEUDOTABLEUPDATE", typeof(UpdateExecutor));
+                        opsTable.W("MELMETRO.COREOPS.PSEUDOTABLEDELETE", typeof(DeleteExecutor));
                         opsTable.W("MELMETRO.COREOPS.EXECOPERATION", typeof(QueryExecutor3));
                         opsTable.W("MELMETRO.COREOPS.INSTALLLICENSE", typeof(LicenseFileGenerator));
                         opsTable.W("MELMETRO.COREOPS.CLEARMETADATACACHE", typeof(SqlCacheTableManager));
