@@ -66,7 +66,7 @@ namespace QueryRewriting {
 			sb.Md("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://apiscript.com/ns?v1\">\n\n");
 			
 			sb.Md("  <api:info title=\"")
-			.Md(tableName)
+			.Md(System.Security.SecurityElement.Escape(tableName))
 			.Md("\" desc=\"")
 			.Md(comment)
 			.Md("\" other:version=\"20\" ");
