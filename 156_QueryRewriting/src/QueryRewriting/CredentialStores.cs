@@ -970,7 +970,7 @@ namespace QueryRewriting {
             int frameLength = StringHelper2.A( buffer.b(), 0, 4 );
             // At most one complete frame is delivered per call; further buffered frames wait for
             // the next data.
-            if ( buffer.O() >= frameLength )
+            if ( buffer.O() >= frameLength + 4 )
             {
                 this.session.ur( buffer.vY( 4 ), host, port );
                 // The delivered frame and its 4-byte prefix are removed, e.g. 4 + 10 bytes for a
