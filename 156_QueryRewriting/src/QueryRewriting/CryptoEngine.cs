@@ -967,12 +967,12 @@ namespace QueryRewriting
                         }
                     }
                 }
-                // Under FIPS, the hash (not the signature) is padded or trimmed to the modulus
+                // Under FIPS, the signature (not the hash) is padded or trimmed to the modulus
                 // byte length before verification.
-                check = hash.Length == GetKeySize() / 8;
+                check = signature.Length == GetKeySize() / 8;
                 if (!check)
                 {
-                    hash = PadOrTrimBytes(GetKeySize() / 8, hash);
+                    signature = PadOrTrimBytes(GetKeySize() / 8, signature);
                 }
             }
             verified = this.AsRsaKeyHolder().VerifyRsa(hash, signature, hashAlgorithm, pss, pssHashAlgorithm, saltLength, checkDigestInfo);
