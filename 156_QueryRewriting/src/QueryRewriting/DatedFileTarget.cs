@@ -105,8 +105,8 @@ namespace QueryRewriting
 		{
 			ConfigPath configPath = new ConfigPath(Destination);
 
-			// Loops until a free target name turns up, but each pass builds the same name, so an
-			// existing target repeats it forever.
+			// If an archive for that period already exists, the current file is not renamed and
+			// keeps growing into the new period.
 			while (true)
 			{
 				string text = this.m_Rollover.GetPreviousPeriod();
@@ -127,8 +127,8 @@ namespace QueryRewriting
 				if (!StringUtil2.Exists(target))
 				{
 					configPath.RenameTo(target);
-					break;
 				}
+				break;
 			}
 		}
 
