@@ -242,7 +242,7 @@ else if (leftNested && rightNested)
 result = this.BuildComparison(left.X()[0], right.X()[0], notDistinct);
 for (int index = 1; index < left.X().Length; index++)
 {
-result = new LogicalCondition(result, LogicalOperator.And, this.BuildComparison(left.X()[index], right.X()[index], notDistinct));
+result = new LogicalCondition(result, notDistinct ? LogicalOperator.And : LogicalOperator.Or, this.BuildComparison(left.X()[index], right.X()[index], notDistinct));
 }
 }
 else
@@ -352,7 +352,7 @@ outerColumns.Add(reference);
 inner.N().ix(innerColumns);
 outer.N().ix(outerColumns);
 outer.N().iM(nestedQuery);
-LogicalCondition combined = null;
+PredicateNode combined = null;
 LogicalOperator joinOperator = LogicalOperator.And;
 for (int index = 0; index < innerColumns.l(); index++)
 {
@@ -367,7 +367,7 @@ comparison = this.ReplaceNotDistinctFrom(new BinaryExpression(values.X()[index],
 }
 if (combined == null)
 {
-combined = (LogicalCondition)comparison;
+combined = comparison;
 }
 else
 {
