@@ -2435,6 +2435,7 @@ uploadSessionId.b(), StartByte);
                 }
 
                 bh.V(Bx());
+                bm.V(Bx());
 
                 // The path-root header is added unless the caller already supplied one.
                 // DropboxRootPath wins over DropboxNamespacePath, and with neither set the home
