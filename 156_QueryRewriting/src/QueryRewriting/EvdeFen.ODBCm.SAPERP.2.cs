@@ -881,6 +881,7 @@ namespace QueryRewriting {
         protected override bool VisitNode(QueryNode node) {
             // The root node is processed by the caller. Only nested queries are handed to the
             // runner, each in its own child scope.
+            QueryScope outer = this.scope ;
             if(isRoot)
             {
                 isRoot = false ;
@@ -891,6 +892,7 @@ namespace QueryRewriting {
                 this.runner.Run(node, this.dataSource, this.scope ) ;
             }
             base.VisitNode(node);
+            this.scope = outer ;
             // Returning false tells callers, such as RewriteExpression, that the node was not
             // replaced.
             return false ;
