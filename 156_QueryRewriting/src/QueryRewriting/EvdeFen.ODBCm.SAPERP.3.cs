@@ -1739,8 +1739,11 @@ bo = container.b();
 // FetchBlobInfo works on Container, so the source container is put there for this one call and
 // then restored. The call also replaces Blobs and MetadataPairs and reports to the listener.
 container.V(bl.b());
+try {
 FetchBlobInfo(bm.b());
+} finally {
 container.V(bo);
+}
 bs = !(blobs.Count == 0);
 if (!bs) {
 bp = new TextBuilder2();
