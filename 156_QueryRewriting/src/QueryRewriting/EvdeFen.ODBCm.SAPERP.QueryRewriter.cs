@@ -290,7 +290,9 @@ namespace QueryRewriting {
                 }
               }
 
-              innerFields.X(derived.J());
+              if (innerFields != null) {
+                innerFields.X(derived.J());
+              }
               // handledFields is dereferenced here without a check, so callers taking this path
               // must pass a list.
               handledFields.X(derived.J());
