@@ -123,13 +123,12 @@ namespace QueryRewriting {
 				// Example: a global and a local query both named Q1 give one view Q1 with internal
 				// name "Q1_LOCAL".
 				internalName = internalName + "_LOCAL";
+			} else {
+				this.queryNames.Add(tableName);
 			}
 
 			QueryTableReader.TableEntry queryInfo = new QueryTableReader.TableEntry(userGroup,internalName,tableName,this.workspace);
 			entries.W(tableName,queryInfo);
-			// A duplicate name is added to queryNames again, so WriteTables writes it twice using
-			// the same latest entry.
-			this.queryNames.Add(tableName);
 		}
 
 		internal sealed class TableEntry {
