@@ -66,7 +66,7 @@ namespace QueryRewriting {
           continue;
         }
 
-        ExpressionList<Expression2> sourceTerms = GetSourceTerms(planner, tree.Tv(), (AliasedColumn)field);
+        ExpressionList<Expression2> sourceTerms = GetSourceTerms(planner, tree.Tv(), (AliasedColumn)copy);
 
         if (sourceTerms != null && !sourceTerms.t()) {
           Expression2 rewritten = copy;
