@@ -174,7 +174,7 @@ namespace QueryRewriting {
            }
            if ( CaseInsensitive ) {
                AppendSeparator( builder );
-               builder.Md( "CaseSensitive" );
+               builder.Md( "CaseInsensitive" );
            }
            if ( EncodeRequest ) {
                AppendSeparator( builder );
