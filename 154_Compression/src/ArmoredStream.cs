@@ -111,7 +111,7 @@ namespace Compression
         }
 
         /// <summary>
-        /// Removes the same index from both lists, so names and values stay paired.
+        /// Sets both lists to the given count, so names and values stay paired.
         /// </summary>
         public void RemoveHeader(int index)
         {
