@@ -359,7 +359,7 @@ namespace Compression {
                 AppendDigits(builder, leftover, value, !integerPart);
             }
             if (integerPart) {
-                // started is true when a sign or leftover digits are already present. From that
+                // started is true when leftover digits are already present. From that
                 // point, later groups pad to 9 digits so that inner zeros are kept.
                 bool started = builder.j() > start;
                 for (int i = 0; i < groups; i++) {
@@ -627,13 +627,13 @@ namespace Compression {
                     }
                     evt.g = serverId;
                     evt.L = timestamp;
+                    RefillIfNeeded();
                     // A rotate event (type 4) or an empty buffer ends the stream.
                     if (eventType != 4 && bufferOffset < bufferLength) {
                         state = 3;
                     } else {
                         state = -1;
                     }
-                    RefillIfNeeded();
                     result = evt;
                     break;
                 }
@@ -857,8 +857,8 @@ namespace Compression {
             if (eventType == 24 || eventType == 31) {
                 ReadBytes((columnCount + 7) / 8);
             }
-            // Reads rows until only the 4-byte checksum tail remains. This assumes the trailing
-            // checksum is present, and at least one row is always read.
+            // Reads rows until only the 4-byte checksum tail, if any, remains. At least one row
+            // is always read.
             do {
                 byte[] nullBitmap = ReadBytes((columnCount + 7) / 8);
                 object[] row = new object[columnCount];
@@ -892,7 +892,7 @@ namespace Compression {
                     }
                     evt.D.Add(afterRow);
                 }
-            } while (RemainingInEvent() > 4);
+            } while (RemainingInEvent() > (hasChecksum ? 4 : 0));
             SkipToEventEnd();
         }
 
@@ -1132,7 +1132,7 @@ namespace Compression {
                         // TIME2 uses the top bit as the sign bit, where a clear bit is read as
                         // negative here. It is followed by 10 bits of hour, 6 bits of minute and 6
                         // bits of second.
-                        bool positive = (data[0] & 128) >> 7 == 0;
+                        bool positive = (data[0] & 128) >> 7 != 0;
                         int hour = ((data[0] & 63) << 4) + ((data[1] & 240) >> 4);
                         int minute = ((data[1] & 15) << 2) + ((data[2] & 192) >> 6);
                         int second = data[2] & 63;
