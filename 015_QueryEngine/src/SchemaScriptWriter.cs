@@ -62,8 +62,7 @@ namespace QueryEngine
 			TextBuilder dssb = new TextBuilder();
 
 			dssb.Ys("<api:script xmlns:api=\"http://apiscript.example/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://apiscript.example/ns?v1\">\n\n");
-			// TableName is written into the attribute as is, with no escaping.
-			dssb.Ys("  <api:info title=\"" + TableName + "\" desc=\"" + TableDesc + "\">\n");
+			dssb.Ys("  <api:info title=\"" + System.Security.SecurityElement.Escape(TableName) + "\" desc=\"" + TableDesc + "\">\n");
 			dssb.Ys("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
 
 			int ColumnCount = ipot.hD("ColumnNames");
