@@ -54,7 +54,7 @@ return null;
 
            TextBuilder sSchemaBuffer = new TextBuilder();
            sSchemaBuffer.NV("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://apiscript.com/ns?v1\">\n\n");
-           sSchemaBuffer.NV("  <api:info title=\"" + sTableName + "\" desc=\"" + sDescription + "\" other:version=\"20\" ");
+           sSchemaBuffer.NV("  <api:info title=\"" + System.Security.SecurityElement.Escape(sTableName) + "\" desc=\"" + sDescription + "\" other:version=\"20\" ");
            sSchemaBuffer.NV(this.GetInfoAttributes());
            sSchemaBuffer.NV(">\n");
            sSchemaBuffer.NV("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
