@@ -142,7 +142,7 @@ namespace QueryEngine {
       else {
         SqlBuilder builder=new SqlBuilder();
         builder.Py("<api:script xmlns:api=\"http://apiscript.example/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://apiscript.example/ns?v1\">\n\n");
-        builder.Py("  <api:info title=\""+tableName+"\" desc=\""+description+"\" other:version=\"20\" ");
+        builder.Py("  <api:info title=\""+System.Security.SecurityElement.Escape(tableName)+"\" desc=\""+description+"\" other:version=\"20\" ");
         builder.Py(Header());
         builder.Py(">\n");
         builder.Py("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
