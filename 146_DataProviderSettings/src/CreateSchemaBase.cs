@@ -79,8 +79,7 @@ namespace DataProviderSettings
 			{
 				StringBuffer buffer = new StringBuffer();
 				buffer.Append("<api:script xmlns:api=\"http://scripting.example/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://scripting.example/ns?v1\">\n\n");
-				// The table name and description are inserted without XML escaping.
-				buffer.Append("  <api:info title=\"" + tableName + "\" desc=\"" + description + "\" other:version=\"20\" " + GetExtraHeader());
+				buffer.Append("  <api:info title=\"" + System.Security.SecurityElement.Escape(tableName) + "\" desc=\"" + description + "\" other:version=\"20\" " + GetExtraHeader());
 				buffer.Append(">\n");
 				buffer.Append("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
 				int count = Context.GetCount("ColumnNames");
