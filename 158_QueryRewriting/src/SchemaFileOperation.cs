@@ -81,7 +81,7 @@ namespace QueryRewriting
 				// create the string for output to the file
 				TextBuilder buffer = new TextBuilder();
 				buffer.ZT("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://apiscript.com/ns?v1\">\n\n");
-				buffer.ZT(string.Concat("  <api:info title=\"", tableName, "\" desc=\"", description, "\" other:version=\"20\" "));
+				buffer.ZT(string.Concat("  <api:info title=\"", System.Security.SecurityElement.Escape(tableName), "\" desc=\"", description, "\" other:version=\"20\" "));
 				buffer.ZT(GetExtraInfoAttributes());
 				buffer.ZT(">\n");
 				buffer.ZT("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
