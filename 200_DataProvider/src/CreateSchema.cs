@@ -575,7 +575,7 @@ namespace DataProvider{
       }else{
         SqlBuilder buf=new SqlBuilder();
         buf.NM("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://apiscript.com/ns?v1\">\n\n");
-        buf.NM("  <api:info title=\"").NM(schemaName).NM("\" desc=\"").NM(desc).NM("\" other:version=\"20\" ");
+        buf.NM("  <api:info title=\"").NM(System.Security.SecurityElement.Escape(schemaName)).NM("\" desc=\"").NM(desc).NM("\" other:version=\"20\" ");
         buf.NM(this.GetInfoAttributes())
               .NM(">\n");
               buf.NM("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
