@@ -589,8 +589,9 @@ namespace QueryRewriting
 					
 					if ((script) == null)
 					{
-						script = new ScriptRecord((string) null);
-						script.b(info.M, info.w, info.y, null, null);
+						ScriptRecord parsed = new ScriptRecord((string) null);
+						parsed.b(info.M, info.w, info.y, null, null);
+						script = parsed;
 					}
 
 					script.Bg(builder);
