@@ -471,15 +471,16 @@ namespace DataProvider {
           }
         }
         if (nm == null) {
-          nm = new ScriptRecord(null);
-          nm.S(resource.directory, resource.name, resource.content, null, null);
+          ScriptRecord parsed = new ScriptRecord(null);
+          parsed.S(resource.directory, resource.name, resource.content, null, null);
+          nm = parsed;
         }
         nm.LP(md);
       }
       finally {
         // The finally block puts the record back only when the cache is still empty, so a record
-        // another thread stored meanwhile is kept. On a failure before a record exists, nm is null
-        // and the empty cache stays empty.
+        // another thread stored meanwhile is kept. On a failure before a record is parsed, nm is
+        // null and the empty cache stays empty.
         lock (this.syncRoot) {
           if (cachedScript == null) {
             if (nm != null) {
