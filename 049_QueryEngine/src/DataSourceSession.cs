@@ -356,8 +356,9 @@ namespace QueryEngine {
           }
         }
         if (writer == null) {
-          writer = new SchemaRowWriter((string)null);
-          writer.n(location.Directory, location.FileName, location.Source, (string)null, (string)null);
+          SchemaRowWriter parsed = new SchemaRowWriter((string)null);
+          parsed.n(location.Directory, location.FileName, location.Source, (string)null, (string)null);
+          writer = parsed;
         }
         writer.eH(state);
       } finally {
