@@ -318,7 +318,9 @@ namespace QueryRewriting
 				// pass-through (type 99) and that byte is kept as the first byte of output.
 				if (!(vLength >= 1 && Len.Df((byte)(vData[0] & 0xff))))
 				{
-					buffer[bufferLength++] = (byte) (vData[0] & 0xff); armorType = 99;
+					if (vLength >= 1)
+						buffer[bufferLength++] = (byte) (vData[0] & 0xff);
+					armorType = 99;
 					return ;
 				}
 			}
