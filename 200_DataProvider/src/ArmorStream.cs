@@ -607,7 +607,10 @@ namespace DataProvider
 					if (!isNull)
 					{
 						// The peeked byte is not lost; ReadNextByte returns it first.
-						m_scratchBuffer[m_cbScratchHave++] = (byte)(b[0] & 0xFF);
+						if (read >= 1)
+						{
+							m_scratchBuffer[m_cbScratchHave++] = (byte)(b[0] & 0xFF);
+						}
 
 						m_type = ArmorNone;
 
