@@ -150,7 +150,16 @@ namespace ConnectionProperties
 
         private int ReadInt(BodyStream stream)
         {
-            stream.Read(fIntBuffer, 0, 4);
+            int read = 0;
+            while (read < 4)
+            {
+                int count = stream.Read(fIntBuffer, read, 4 - read);
+                if (count <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += count;
+            }
             int retval = StringUtil.ReadInt(fIntBuffer, 0, 4);
             return retval;
         }
