@@ -118,7 +118,14 @@ namespace DataProvider {
         }
 
         private int ReadInt(StreamWrapper stream) {
-            stream.ReadInto(intBuffer, 0, 4);
+            int read = 0;
+            while (read < 4) {
+                int count = stream.ReadInto(intBuffer, read, 4 - read);
+                if (count <= 0) {
+                    throw new EndOfStreamException();
+                }
+                read += count;
+            }
             return StringHelper.ya(intBuffer, 0, 4);
         }
     }
