@@ -1310,9 +1310,9 @@ namespace Archiving
 			else
 			{
 				PrimaryKeyBundle primary = null;
-				// With several user ids, the newest bundle from index 1 onward is chosen. Every
-				// other bundle is listed, comma-separated, in the other-ids text.
-				for (int i = 1; i < this.userIds.Count; i++)
+				// With several user ids, the newest bundle is chosen. Every other bundle is
+				// listed, comma-separated, in the other-ids text.
+				for (int i = 0; i < this.userIds.Count; i++)
 				{
 					PrimaryKeyBundle candidate = (PrimaryKeyBundle)this.userIds[i];
 					if (primary == null || candidate.IsNewerThanBundle(primary))
