@@ -1150,9 +1150,8 @@ namespace QueryRewriting {
                 return;
             }
             KeyBlock primary = null;
-            // The loop starts at 1, so with two or more user IDs the first one is never picked as
-            // primary; it is listed with the others.
-            for (int i = 1; i < userIds.Count; i++) {
+            // The newest of all user IDs is picked as primary; the others are listed.
+            for (int i = 0; i < userIds.Count; i++) {
                 KeyBlock block = (KeyBlock)userIds[i];
                 if (primary == null || block.IsNewerThan(primary)) {
                     primary = block;
