@@ -665,9 +665,8 @@ namespace BigQueryConnector
 				return;
 			}
 			PgpUserId primary = null;
-			// The scan starts at 1, so the first user id is never chosen as primary when there are
-			// two or more; U() decides which one is preferred.
-			for (int index = 1; index < userIds.Count; index++)
+			// Every user id is scanned; U() decides which one is preferred.
+			for (int index = 0; index < userIds.Count; index++)
 			{
 				userId = (PgpUserId)userIds[index];
 				if (primary == null || userId.U(primary))
