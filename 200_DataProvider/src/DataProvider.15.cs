@@ -694,7 +694,7 @@ namespace DataProvider
 				return;
 			}
 			UserIdentity primary = null;
-			for (int index = 1; index < userIds.Count; index++)
+			for (int index = 0; index < userIds.Count; index++)
 			{
 				userIdentity = (UserIdentity)userIds[index];
 				if (primary == null || userIdentity.SameSignerAs(primary))
