@@ -662,15 +662,15 @@ namespace QueryRewriting {
                     result.S = serverId;
                     result.P = eventTimestamp;
 
+                    // 读取事件数据时，需要保证输入缓冲区有8192以上
+                    this.EnsureBufferSpace();
+
                     // 遇到Rotate事件或缓冲区数据已读完时，修改状态，不读取下一个事件
                     if (eventType == 4 || bufferOffset >= bufferLength) {
                         state = -1;
                     } else {
                         state = 3;
                     }
-
-                    // 读取事件数据时，需要保证输入缓冲区有8192以上
-                    this.EnsureBufferSpace();
 
                     return result;
                 default:
@@ -944,7 +944,7 @@ namespace QueryRewriting {
                     rows.r.Add(afterRow);
                 }
 
-                hasMoreRows = (RemainingEventBytes() > 4) ? true : false;
+                hasMoreRows = (RemainingEventBytes() > (checksumEnabled ? 4 : 0)) ? true : false;
             }
             while (hasMoreRows);
 
@@ -1214,7 +1214,7 @@ namespace QueryRewriting {
                 case 19: // MYSQL_TYPE_TIME2
                     if (newTemporalFormat) {
                         bytes = this.ReadBytes(3);
-                        positive = ((bytes[0] & 0x80) >> 7) == 0;
+                        positive = ((bytes[0] & 0x80) >> 7) != 0;
                         hour = ((bytes[0] & 0x3f) << 4) + ((bytes[1] & 0xf0) >> 4);
                         minute = ((bytes[1] & 0x0f) << 2) + ((bytes[2] & 0xc0) >> 6);
                         second = bytes[2] & 0x3f;
