@@ -955,6 +955,7 @@ namespace DataProvider
                         }                        
                         ext.LogPosition = this.nextPosition;
                         ext.Timestamp = this.eventTimestamp;
+                        this.RefillIfNeeded();
                         flag = ((this.eventType == 4) || (this.bufferPosition >= this.bufferLength));
                         if (flag == true)
                         {
@@ -964,7 +965,6 @@ namespace DataProvider
                         {
                             this.state = 3;
                         }
-                        this.RefillIfNeeded();
                         return ext;
                     }
 
@@ -1304,7 +1304,7 @@ namespace DataProvider
                     rowsEvent.ChangedRows.Add(array6);
                 }
             }
-            while (this.GetRemaining() > 4);
+            while (this.GetRemaining() > (this.checksumEnabled ? 4 : 0));
             this.SkipToEventEnd();
         }
 
@@ -1602,7 +1602,7 @@ namespace DataProvider
                         if (flag == true)
                         {
                             byte[] array = this.ReadBytes(3);
-                            bool positive = ((array[0] & 128) >> 7 == 0);
+                            bool positive = ((array[0] & 128) >> 7 != 0);
                             int day = ((array[0] & 63) << 4) + ((array[1] & 240) >> 4);
                             int hour = ((array[1] & 15) << 2) + ((array[2] & 192) >> 6);
                             int minute = (int)(array[2] & 63);
