@@ -839,6 +839,9 @@ namespace QueryEngine
 						}
 						q.NextPosition = this.serverId;
 						q.Timestamp = this.eventTimestamp;
+						// The buffer is topped up after each event, so the next header and body
+						// start in a compacted buffer.
+						this.RefillBuffer();
 						// Reading stops after a rotate event or once every buffered byte is used.
 						// Otherwise the next call reads another common header.
 						bool flag2 = (this.eventType == 4 || this.position > this.bufferEnd);
@@ -850,9 +853,6 @@ namespace QueryEngine
 						{
 							this.state = 3;
 						}
-						// The buffer is topped up after each event, so the next header and body
-						// start in a compacted buffer.
-						this.RefillBuffer();
 						result3 = q;
 						break;
 					}
@@ -1450,7 +1450,7 @@ namespace QueryEngine
 							int num8 = (((int)array3[1] & 15) << 2) + (((int)array3[2] & 192) >> 6);
 							int num9 = (int)array3[2] & 63;
 							int num10 = this.ReadFractionalSeconds(metadata[offset]);
-							result = new TimeValue2(0, isNegativeDay, num7, num8, num9, num10);
+							result = new TimeValue2(0, !isNegativeDay, num7, num8, num9, num10);
 						}
 						else
 						{
