@@ -575,12 +575,12 @@ internal class BinlogReader  {
 			}
 			evt.ServerId=serverId;
 			evt.Timestamp=eventTimestamp;
+			RefillBuffer();
 			if ((eventType==4 || (bufferPos>bufferEnd))){
 				this.state=-1;}
 			else{
 				this.state=3;
 			}
-			RefillBuffer();
 			return evt;
 		case -1:
 			return null;
@@ -1044,7 +1044,7 @@ internal class BinlogReader  {
 			check=hasFractionalTimes;
 			if (check){
 				byte[] packed=ReadBytes(3);
-				bool signFlag=(((packed[0]&128)>>7) == 0);
+				bool signFlag=(((packed[0]&128)>>7) != 0);
 				int hours=((packed[0]&63)<<4)+((packed[1]&240)>>4);
 				int minutes=((packed[1]&15)<<2)+((packed[2]&192)>>6);
 				int seconds=(packed[2]&63);
