@@ -24,7 +24,7 @@ internal sealed class ArchiveBuilder {
   {entry.DataLength=data.RemainingLength();
   // Data length comes from the stream only when no size is given; a negative result is then
   // treated as unbounded.
-  if(entry.DataLength>0){entry.DataLength=size;}}else{entry.DataLength=0;}}entry.HeaderOffset=time==0L?0L:UnixTime.ToUnixMillis(time);entry.Data=data;
+  if(entry.DataLength<0){entry.DataLength=size;}}else{entry.DataLength=0;}}entry.HeaderOffset=time==0L?0L:UnixTime.ToUnixMillis(time);entry.Data=data;
   
   // IsDone carries the folder flag and is read back when empty files are told apart from
   // directories.
