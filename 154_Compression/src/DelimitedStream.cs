@@ -214,7 +214,7 @@ namespace Compression
 				}
 				else
 				{
-					bool flag4 = this.position == this.refillLimit;
+					bool flag4 = this.position >= this.refillLimit;
 					if (flag4)
 					{
 						this.Refill();
