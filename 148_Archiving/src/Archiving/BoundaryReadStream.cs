@@ -125,7 +125,7 @@ namespace Archiving
                 // part.
                 result = -2;
             }
-            else if (this.position == this.refillLimit)
+            else if (this.position >= this.refillLimit)
             {
                 Refill();
                 FindBoundary();
