@@ -64,7 +64,7 @@ namespace QueryRewriting
                 // Scans from the read position forward; -1 means no match among the valid bytes.
                 index = BufferUtils.v(this.buffer, boundary, index, length);
                 // @spec http://www.w3.org/TR/2001/WD-html40-20010208/interact/forms.html#h-17.13.4.1
-                bool found = !checkLineEnd || index == -1 || buffer.Length <= index + boundary.Length || isHtmlBoundaryChar(buffer[index + boundary.Length]);
+                bool found = !checkLineEnd || index == -1 || length <= index + boundary.Length || isHtmlBoundaryChar(buffer[index + boundary.Length]);
                 if (found) { break; }
                 // Skips past a rejected match so the next scan cannot find it again.
                 index += boundary.Length;
@@ -175,7 +175,7 @@ namespace QueryRewriting
                 boundaryReached = true;
                 return BoundaryEof;
             }
-            if (position == refillIndex)
+            if (position >= refillIndex)
             {
                 Refill();
                 FindBoundary();
