@@ -663,8 +663,8 @@ namespace Compression
 			return result;
 		}
 		/// <summary>
-		/// Moves or renames the selected item by sending a PATCH through CopyItem. At least one of
-		/// newName or parentId must be non-empty, else 604.
+		/// Copies the selected item through CopyItem (an async POST to the copy action). At least
+		/// one of newName or parentId must be non-empty, else 604.
 		/// </summary>
 		public void UpdateItem(string parentId, string newName)
 		{
