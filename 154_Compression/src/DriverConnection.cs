@@ -404,8 +404,8 @@ namespace Compression {
 		/// <summary>
 		/// Turns a property map back into a connection string. Behaviour is driven by flag bits: 1
 		/// sorts the keys. 256, 512, 1024, 2048 and 4096 each drop keys that match one connection
-		/// predicate. 16 and 32 mask secrets. 8192 lets non-string values through as their hash
-		/// code.
+		/// predicate. 16 and 32 mask secrets. 8192 drops non-string values; without it they are
+		/// written as their hash code.
 		/// </summary>
 		internal sealed class PropertyListBuilder {
 			private DriverConnection connection;
@@ -507,7 +507,7 @@ namespace Compression {
 				}
 				else {
 					bool keepHash;
-					// Without bit 8192 a non-string value is dropped entirely. With it, only the
+					// With bit 8192 a non-string value is dropped entirely. Without it, only the
 					// value's hash code is written, never the value itself.
 					keepHash = (this.flags & 8192) <= 0;
 					if (!keepHash) {
