@@ -799,7 +799,10 @@ namespace Compression
                             {
                                 // Error 1011 while reading the group control number is reported
                                 // and the number stays empty.
-                                this.errorSink.U(10, PgpException.o((System.Exception) ex), p.l(), p.w(), "024", "8", "1", p.m() + 1, p.gw(p.m() + 1), p.gX(p.m() + 1));
+                                if (this.errorSink != null)
+                                {
+                                    this.errorSink.U(10, PgpException.o((System.Exception) ex), p.l(), p.w(), "024", "8", "1", p.m() + 1, p.gw(p.m() + 1), p.gX(p.m() + 1));
+                                }
                             }
                             else
                             {
