@@ -622,7 +622,8 @@ namespace DataProvider
 					// tolerated. The control number then stays empty.
 					if (cov.U() == 1011)
 					{
-						errorSink.X(10, ArchiveException.A(cov), n.GetCurrentIndex(), n.GetName(), "024", "8", "1", n.GetSegmentCount() + 1, n.GetStartLine(n.GetSegmentCount() + 1), n.GetStartOffset(n.GetSegmentCount() + 1));
+						if (errorSink != null)
+							errorSink.X(10, ArchiveException.A(cov), n.GetCurrentIndex(), n.GetName(), "024", "8", "1", n.GetSegmentCount() + 1, n.GetStartLine(n.GetSegmentCount() + 1), n.GetStartOffset(n.GetSegmentCount() + 1));
 					}
 					else
 						throw cov;
