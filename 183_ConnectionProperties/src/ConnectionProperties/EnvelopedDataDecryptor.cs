@@ -51,17 +51,19 @@ namespace ConnectionProperties
             bool detectEncoding = true;
             int count = 0;
             int offset = 0;
-            byte[] buffer = new byte[4096];
+            byte[] readBuffer = new byte[4096];
+            byte[] buffer = readBuffer;
 
             try
             {
-                while ((count = input.Read(buffer)) > 0)
+                while ((count = input.Read(readBuffer)) > 0)
                 {
+                    buffer = readBuffer;
+                    offset = 0;
                     if (this.pemReader.Feed(buffer, 0, count))
                     {
-                        // From here on, buffer may point at the PEM reader's data or at the
-                        // caller's array. The array that input reads into next is taken from
-                        // buffer.
+                        // From here on, buffer points at the PEM reader's data; input still
+                        // reads into readBuffer.
                         buffer = this.pemReader.GetData();
                         offset = this.pemReader.GetOffset();
                         count = this.pemReader.GetLength();
