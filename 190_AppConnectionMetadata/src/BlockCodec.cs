@@ -287,6 +287,13 @@ namespace App.ConnectionMetadata
                                     encrypted.SetDataLength(dataLength);
                                 }
                             }
+                            else if (body.GetLength() > 0)
+                            {
+                                needMore = false;
+                                prefixLength = encrypted.GetVersion() + literal.GetHeaderLength(body.GetBuffer());
+                                encrypted.SetDataLength(body.GetLength() + remaining - prefixLength);
+                                remaining = prefixLength - body.GetLength();
+                            }
                             else
                             {
                                 value = reader.Read(chunk, encrypted.GetVersion());
