@@ -313,7 +313,7 @@ namespace QueryRewriting
 
         public void ShowAdvancedView()
         {
-            if (_advancedViewButton != null && _advancedViewButton.Visible)
+            if (_advancedViewButton != null && _advancedViewButton.Available)
             {
                 _advancedViewButton.PerformClick();
             }
