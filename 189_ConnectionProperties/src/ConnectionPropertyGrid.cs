@@ -317,7 +317,7 @@ namespace ConnectionProperties
 
         public void SelectAdvancedView()
         {
-            bool t1 = this.advancedViewButton == null || !this.advancedViewButton.Visible;
+            bool t1 = this.advancedViewButton == null || !this.advancedViewButton.Available;
             if (!t1)
             {
                 this.advancedViewButton.PerformClick();
