@@ -337,7 +337,7 @@ namespace DataProvider
 		/// </summary>
 		public void ShowAdvancedView()
 		{
-			if (ShowAdvancedDisplayViewButton != null && ShowAdvancedDisplayViewButton.Visible == true)
+			if (ShowAdvancedDisplayViewButton != null && ShowAdvancedDisplayViewButton.Available == true)
 				ShowAdvancedDisplayViewButton.PerformClick();
 		}
 		
