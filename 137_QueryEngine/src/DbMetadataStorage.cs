@@ -1320,11 +1320,11 @@ namespace QueryEngine {
                         } else {
                             command = statusTable.CreateInsertCommand(resolvedCatalog, resolvedSchema, procedure, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
                         }
-                    }
-                    try {
-                        command.Execute(writer);
-                    } finally {
-                        command.Release();
+                        try {
+                            command.Execute(writer);
+                        } finally {
+                            command.Release();
+                        }
                     }
                     try {
                         ((DatabaseMetaDataBase) writer).ov();
