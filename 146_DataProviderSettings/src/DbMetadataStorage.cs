@@ -1562,15 +1562,15 @@ namespace DataProviderSettings
                     {
                         statusExecutor = statusTable.CreateInsertCommand(catalogName, schemaName, procedure, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
                     }
-                }
 
-                try
-                {
-                    statusExecutor.Execute(transaction);
-                }
-                finally
-                {
-                    statusExecutor.Dispose();
+                    try
+                    {
+                        statusExecutor.Execute(transaction);
+                    }
+                    finally
+                    {
+                        statusExecutor.Dispose();
+                    }
                 }
 
                 try
