@@ -1871,14 +1871,14 @@ namespace Archiving
 						{
 							command = fStatusRulesQueryFile.CreateInsertStatusCommand(tableCat, tableSch, argsTable, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
 						}
-					}
-					try
-					{
-						command.Execute(conn);
-					}
-					finally
-					{
-						command.Close();
+						try
+						{
+							command.Execute(conn);
+						}
+						finally
+						{
+							command.Close();
+						}
 					}
 					try
 					{
@@ -2837,14 +2837,14 @@ namespace Archiving
 				{
 					command = fStatusRulesQueryFile.CreateInsertStatusCommand(tableCat, tableSch, argsFunction, "FUNCTION", "FUNCTIONPARAMETERS", "E");
 				}
-			}
-			try
-			{
-				command.Execute(conn);
-			}
-			finally
-			{
-				command.Close();
+				try
+				{
+					command.Execute(conn);
+				}
+				finally
+				{
+					command.Close();
+				}
 			}
 		}
 	}
