@@ -1920,14 +1920,14 @@ namespace DataProvider
 						{
 							command = statusCollection.BuildParameterizedQuery(statusCatalog, statusSchema, procedure, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
 						}
-					}
-					try
-					{
-						command.Execute(connection);
-					}
-					finally
-					{
-						command.ReleaseResources();
+						try
+						{
+							command.Execute(connection);
+						}
+						finally
+						{
+							command.ReleaseResources();
+						}
 					}
 					try
 					{
@@ -2916,14 +2916,14 @@ namespace DataProvider
 				{
 					command = statusCollection.BuildParameterizedQuery(statusCatalog, statusSchema, function, "FUNCTION", "FUNCTIONPARAMETERS", "E");
 				}
-			}
-			try
-			{
-				command.Execute(connection);
-			}
-			finally
-			{
-				command.ReleaseResources();
+				try
+				{
+					command.Execute(connection);
+				}
+				finally
+				{
+					command.ReleaseResources();
+				}
 			}
 		}
 
