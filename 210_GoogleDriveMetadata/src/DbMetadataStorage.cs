@@ -1429,13 +1429,11 @@ namespace GoogleDrive.Metadata
                     {
                         statusRunner = this.statusTable.CreateStatusInsertRunner(statusCatalog, statusSchema, procedure, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
                     }
-                }
 
-                // When no "E" row was built, statusRunner still refers to the delete runner from
-                // above, so the delete runs again here.
-                using (statusRunner)
-                {
-                    statusRunner.Execute(writeDB);
+                    using (statusRunner)
+                    {
+                        statusRunner.Execute(writeDB);
+                    }
                 }
 
 
