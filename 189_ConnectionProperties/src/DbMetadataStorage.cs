@@ -1416,13 +1416,13 @@ namespace ConnectionProperties {
                         } else {
                             statement = this.statusTable.G((string) statusCatalog, (string) statusSchema, (string) procedure, (string) "PROCEDURE", (string) "PROCEDUREPARAMETERS", (string) "E");
                         }
+                        try {
+                            statement.y(session);
+                        } finally {
+                            statement.p();
+                        }
                     }
                     ;
-                    try {
-                        statement.y(session);
-                    } finally {
-                        statement.p();
-                    }
                     try {
                         ((DatabaseMetaDataBase) session).xL();
                     } catch (Exception) {
@@ -2174,11 +2174,11 @@ namespace ConnectionProperties {
                 } else {
                     statement = this.statusTable.G((string) statusCatalog, (string) statusSchema, (string) function, "FUNCTION", (string) "FUNCTIONPARAMETERS", (string) "E");
                 }
-            }
-            try {
-                statement.y(session);
-            } finally {
-                statement.p();
+                try {
+                    statement.y(session);
+                } finally {
+                    statement.p();
+                }
             }
         }
 
