@@ -2086,7 +2086,7 @@ namespace ConnectionProperties
 			{
 				temporaryConnection?.Release();
 			}
-			return true;
+			return false;
 		}
 
 		private void LoadFromPreset(string dsn)
