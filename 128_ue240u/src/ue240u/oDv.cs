@@ -1632,6 +1632,7 @@ namespace ue240u
 			messageId = "";
 			subject = "";
 			contentType = "";
+			bodyCharset = "";
 			transferEncoding = "";
 			inReplyTo = "";
 			envelopeMessageId = "";
