@@ -1504,6 +1504,7 @@ namespace ConnectionProperties
          this.messageId="";
          this.messageSubject="";
          this.messageContentType="";
+         this.messageCharset="";
          this.messageContentEncoding="";
          this.messageInReplyTo="";
          this.messageIdHeader="";
