@@ -1158,6 +1158,7 @@ void ClearMessageInfo(){
 messageId = "";
 messageSubject = "";
 messageContentType = "";
+messageCharset = "";
 messageEncoding = "";
 messageInReplyTo = "";
 messageNetId = "";
