@@ -1089,6 +1089,7 @@ namespace CalendarEvents
 			messageId = aa;
 			messageSubject = "";
 			messageContentType = "";
+			bodyCharset = "";
 			contentEncoding = "";
 			messageInReplyTo = "";
 			messageNetId = "";
