@@ -7,7 +7,8 @@ namespace Compression
         }
 
         /// <summary>
-        /// Keeps the larger value; an empty accumulator takes the input.
+        /// Keeps the smaller value (the input when the accumulator compares greater); an empty
+        /// accumulator takes the input.
         /// </summary>
         protected override IEntryKey ApplyMax(ValueBase accumulator, IEntryKey input)
         {
