@@ -7,7 +7,8 @@ namespace Compression
         }
 
         /// <summary>
-        /// Keeps the smaller value; an empty accumulator takes the input.
+        /// Keeps the larger value (the input when the accumulator compares less); an empty
+        /// accumulator takes the input.
         /// </summary>
         protected override IEntryKey ApplyMin(ValueBase accumulator, IEntryKey input)
         {
