@@ -80,7 +80,7 @@ namespace ConnectionProperties {
 		}
 
 		public override int GetHashCode() {
-			int hash = base.GetHashCode();
+			int hash = StringComparer.OrdinalIgnoreCase.GetHashCode(BareJid);
 			return hash;
 		}
 	}
