@@ -540,8 +540,8 @@ namespace Compression
 					request.G(this.EncodeText(this.dn));
 					// searchScope defaults to 2 (whole subtree).
 					request.DD(this.searchScope);
-					request.DD(this.sizeLimit);
-					request.z(this.derefAliases);
+					request.DD(this.derefAliases);
+					request.z(this.sizeLimit);
 					request.z(this.timeLimit);
 					request.DB(!this.retrieveValues);
 					byte[] filterBytes = this.EncodeText(this.searchFilter);
