@@ -417,9 +417,9 @@ namespace ConnectionProperties
 					LogField(null,targetDn,log);
 					body.N(EncodeText(targetDn));
 					body.DD(scope);
-					body.DD(sizeLimit);
+					body.DD(derefPolicy);
+					body.z(sizeLimit);
 					body.z(timeLimit);
-					body.z(derefPolicy);
 					// The field on the wire is typesOnly, so it is the inverse of retrieveValues.
 					body.DG(!retrieveValues);
 					byte[] filterBytes = EncodeText(searchFilter);
