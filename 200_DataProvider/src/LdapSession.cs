@@ -489,8 +489,8 @@ namespace DataProvider
                         body.tU(EncodeString(this.distinguishedName));
                         body.tg(searchScope);
                         body.tg(derefAliases);
-                        body.tr(timeLimit);
                         body.tr(sizeLimit);
+                        body.tr(timeLimit);
                         // When returnValues is false, typesOnly is set to true, so the server
                         // returns attribute names without values.
                         body.tC(!this.returnValues);
