@@ -262,6 +262,7 @@ namespace Compression
                         this.LogVerbose("Received a start block character.");
                         bytesReceived = 0;
                         outputData.a();
+                        pendingHeader.a();
                         // The offset stays on the start byte so that state 1 can compare all four
                         // bytes against the ACK and NAK frames.
                         offset = index;
@@ -502,6 +503,9 @@ namespace Compression
                         fileStream = null;
                     }
                 }
+
+                state = 0;
+                receiveDeadline = -1L;
             }
 
             if (listener != null)
