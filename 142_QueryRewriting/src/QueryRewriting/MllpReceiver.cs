@@ -235,6 +235,7 @@ namespace QueryRewriting
                         LogVerbose("Received a start block character.");
                         bytesReceived = 0;
                         outputData.v();
+                        frameBuffer.v();
                         // The position stays on the start byte, because state 1 compares the
                         // 4-byte frame from the start character onward.
                         i = start;
@@ -472,6 +473,8 @@ namespace QueryRewriting
                     fileOutput = null;
                 }
             }
+            state = 0;
+            timeoutTicks = -1L;
             if (listener != null)
             {
                 listener.GY(code, description);
