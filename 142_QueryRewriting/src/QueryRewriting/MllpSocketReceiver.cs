@@ -60,6 +60,7 @@ namespace QueryRewriting
                         host.m(S(), "Received a start block character.");
                         bytesReceived = 0L;
                         outputData.v();
+                        frameBuffer.v();
                         i = start;
                         state = 1;
                         break;
