@@ -159,6 +159,7 @@ namespace Archiving
 							this.server.LogVerbose(this.ddg(), "Received a start block character.");
 							this.bytesReceived = 0;
 							this.outputData.dSm();
+							this.packetBuffer.dSm();
 							// i stays on the start char, which state 1 reads as the first byte of
 							// a possible four-byte ACK or NAK.
 							i = n;
