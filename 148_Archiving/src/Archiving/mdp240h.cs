@@ -1204,6 +1204,7 @@ internal sealed class MllpClient : ChannelCore
                     // Clear the received data stream; we've received a valid start block
                     // character and are about to receive data.
                     outputData.Clear();
+                    ackBuffer.Clear();
 
                     // Stay on the start block character.
                     position = found;
@@ -1509,6 +1510,8 @@ internal sealed class MllpClient : ChannelCore
                     outputWriter = null;
                 }
             }
+            state = 0;
+            receiveDeadline = -1;
         }
         test = listener != null;
         if (test)
