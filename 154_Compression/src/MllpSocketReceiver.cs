@@ -80,6 +80,7 @@ namespace Compression
                         server.LogVerbose(w(), "Received a start block character.");
 						bytesReceived = 0L;
 						outputData.a();
+						this.pendingHeader.a();
                         offset = index;
                         state = 1;
                         break;
