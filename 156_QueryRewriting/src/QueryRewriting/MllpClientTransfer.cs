@@ -475,6 +475,7 @@ namespace QueryRewriting
 
             bytesReceived = 0;
             outputData.Y();
+            pendingAck.Y();
 
             // position stays on the start character; state 1 checks the 4-byte ACK/NAK frame,
             // which itself begins with that character.
@@ -721,6 +722,8 @@ namespace QueryRewriting
               catch (Exception) { }
               finally { outputFile = null; }
           }
+          state = 0;
+          receiveDeadline = -1;
 
           if (markerWriter != null)
               markerWriter.WriteMarkerCode(code, text);
