@@ -235,6 +235,7 @@ namespace QueryRewriting
 
                     bytesReceived = 0;
                     outputData.Y();
+                    pendingAck.Y();
 
                     // position stays on the start character because the 4-byte ACK/NAK frame
                     // starts with it.
