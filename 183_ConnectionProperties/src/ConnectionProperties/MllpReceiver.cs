@@ -285,6 +285,7 @@ public MllpReceiver(object owner, object state)
             this.LogVerbose("Received a start block character.");
             this.bytesReceived=0;
             this.outputData.Reset();
+            this.pendingBytes.Reset();
             // The offset stays on the start char, so the 4-byte head checked in state 1 includes
             // it.
             offset = index;
@@ -565,6 +566,8 @@ nak[3] = eolChar;
   }
 
  }
+ this.state=0;
+ this.deadline=-1L;
 
     }
 
