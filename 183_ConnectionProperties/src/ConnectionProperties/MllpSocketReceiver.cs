@@ -91,6 +91,7 @@ public  override void receiveData(byte[] data, bool last)
             this.host.g(base.R(),"Received a start block character.");
             this.bytesReceived=0;
             this.outputData.Reset();
+            this.pendingBytes.Reset();
             // Keeps the start char so it is part of the 4-byte head comparison.
             offset = index;
             this.state=1;
