@@ -97,6 +97,7 @@ namespace ConnectionProperties
                         this.server.m(this.D(), "Received a start block character.");
                         this.bytesReceived = 0L;
                         this.outputData.o();
+                        this.pendingBytes.o();
                         position = index;
                         this.parseState = 1;
 
