@@ -315,6 +315,7 @@ namespace ConnectionProperties
                         this.LogVerbose("Received a start block character.");
                         this.bytesReceived = 0;
                         this.outputData.o();
+                        this.pendingBytes.o();
                         // The position stays on the start character, because state 1 compares 4
                         // bytes from there against the ACK/NAK frames.
                         position = index;
@@ -557,8 +558,8 @@ namespace ConnectionProperties
         }
 
         /// <summary>
-        /// A disconnect in the middle of a message closes any open file, but parseState is left as
-        /// it is.
+        /// A disconnect in the middle of a message closes any open file and resets parseState to 0,
+        /// so the next connection starts at a new message.
         /// </summary>
         public override void OnDisconnected(int code, string description)
         {
@@ -583,6 +584,8 @@ namespace ConnectionProperties
                         this.fileStream = null;
                     }
                 }
+                this.parseState = 0;
+                this.timeoutDeadline = -1L;
             }
 
             skip = this.listener == null;
