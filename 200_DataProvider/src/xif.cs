@@ -591,6 +591,7 @@ namespace DataProvider {
 					LogVerbose("Received a start block character.");
 					bytesReceived = 0;
 					outputData.Clear();
+					pendingBytes.Clear();
 					// pos points at the start character itself and is not advanced, because state
 					// 1 reads the full four-byte frame from there.
 					pos = found;
@@ -759,6 +760,8 @@ namespace DataProvider {
 					} catch (Exception ) {
 					} finally { fileStream = null; }
 				}
+				state = 0;
+				timeout = -1;
 			}
 			if (listener != null) {
 				listener.kL(code, description);
@@ -894,6 +897,7 @@ namespace DataProvider {
 					server.LogVerbose(base.GetName(), "Received a start block character.");
 					bytesReceived = 0;
 					outputData.Clear();
+					pendingBytes.Clear();
 					pos = found;
 					state = 1;
 					break;
