@@ -573,7 +573,7 @@ namespace belmelia
         }
       }
 
-      if (xmlReader != null)
+      if (xmlReader != null && "XML".Equals(dyo))
       {
         xmlReader.o();
         // Headers are pushed and paging goes on only when S is 0.
