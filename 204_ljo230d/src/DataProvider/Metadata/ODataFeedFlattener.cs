@@ -203,7 +203,7 @@ namespace DataProvider.Metadata {
                     }
                 }
             }
-            if (xmlAggregator != null) {
+            if (xmlAggregator != null && "XML".Equals(dvg)) {
                 xmlAggregator.Q();
                 if (xmlAggregator.J == 0) {
                     PushHeaderRow();
