@@ -514,6 +514,10 @@ namespace cao220y
 			{
 				foreach (CjO entitySet in schema.i)
 				{
+					if (entitySet.C == null)
+					{
+						continue;
+					}
 					foreach (Cjn navigation in entitySet.C.A)
 					{
 						buffer.Y(0);
