@@ -581,6 +581,10 @@ namespace cjo240E
 			{
 				foreach (UAb entitySet in schema.A)
 				{
+					if (entitySet.K == null)
+					{
+						continue;
+					}
 					foreach (UwQ navigation in entitySet.K.L)
 					{
 						this.nameBuilder.N(0);
