@@ -470,6 +470,9 @@ namespace SharePointConnector {
       foreach (EdmSchema schema in model.Schemas){
         foreach (EntitySet set in schema.EntitySets){
 
+          if (set.EntityType == null) {
+            continue;
+          }
           foreach (NavigationProperty navigation in set.EntityType.NavigationProperties){
             this.buffer.SetLength(0);
             this.buffer.Append(this.ResolveTableName(set.Name)).Append("_").Append(navigation.Name);
