@@ -638,6 +638,10 @@ namespace obdevan
 						while (entitySets.MoveNext())
 						{
 							deN entitySet = (deN)entitySets.Current;
+							if (entitySet.D == null)
+							{
+								continue;
+							}
 							IEnumerator navigations = entitySet.D.o.GetEnumerator();
 							try
 							{
