@@ -461,6 +461,9 @@ namespace belmelia {
 
         foreach (QGN entitySet in schema.ead) {
 
+          if (entitySet.c == null) {
+            continue;
+          }
           foreach (QGe navigation in entitySet.c.f) {
 
             this.nameBuilder.F(0);
