@@ -310,7 +310,7 @@ namespace QueryEngine
                     }
                     else
                     {
-                        m_buf.a(data, offset + sizeToAdd, count - sizeToAdd);
+                        m_buf.a(data, offset + sizeToAdd, offset + count);
                         m_FilteredData = m_buf.C();
 
                         m_StartOffset  = 0;
