@@ -130,7 +130,7 @@ namespace ConnectionProperties
                     }
                     else
                     {
-                        this.buffer.AppendRange(input, start + take, count - take);
+                        this.buffer.AppendRange(input, start + take, start + count);
                         data = this.buffer.ToArray();
                         offset = 0;
                         this.length = data.Length;
