@@ -67,7 +67,7 @@ namespace DataProvider {
 						// the rest of this call are returned as output.
 						searchingBegin = false;
 						if (take != pending.Length()) {
-							pending.AppendRange(data, offset + take, count - take);
+							pending.AppendRange(data, offset + take, offset + count);
 							output = pending.ToArray();
 							outputOffset = 0;
 							outputLength = output.Length;
