@@ -40,7 +40,7 @@ namespace ConnectionProperties {
 		}
 
 		public override int GetHashCode() {
-			int hash = base.GetHashCode();
+			int hash = Address != null ? Address.GetHashCode() : 0;
 			return hash;
 		}
 
