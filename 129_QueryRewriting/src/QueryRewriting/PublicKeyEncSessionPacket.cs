@@ -274,7 +274,13 @@ internal sealed class PublicKeyEncSessionPacket
 
             // On decryption the parsed ephemeral key takes the public-key role and the caller's
             // key supplies the private part, the reverse of the order used in EncryptSessionKey.
-            WrapOrUnwrapKey(decrypted, false, this.GetSecondValue(), ecKey, ecdh, derivationData, kdfParameters);
+            // The leading length byte of the second value is not part of the wrapped key.
+            byte[] wrappedKey = new byte[Math.Max(this.GetSecondValueLength() - 1, 0)];
+            if (wrappedKey.Length > 0)
+            {
+                Array.Copy(this.GetSecondValue(), 1, wrappedKey, 0, wrappedKey.Length);
+            }
+            WrapOrUnwrapKey(decrypted, false, wrappedKey, ecKey, ecdh, derivationData, kdfParameters);
         }
         else
         {
@@ -501,8 +507,12 @@ internal sealed class PublicKeyEncSessionPacket
         {
             ReadMpi(firstValue);
             // The ECDH wrapped key is a one-byte length followed by that many raw bytes, not an
-            // MPI.
-            ReadBytes(secondValue, ReadInt(1));
+            // MPI; the length byte is kept in front, as WriteBody writes the value raw.
+            int wrappedLength = ReadInt(1);
+            ByteBuffer wrapped = new ByteBuffer();
+            ReadBytes(wrapped, wrappedLength);
+            PacketBase.WriteInt(secondValue, wrappedLength, 1);
+            secondValue.Append(wrapped.GetBytes(), wrapped.GetLength());
         }
     }
 
