@@ -222,7 +222,14 @@ namespace QueryRewriting {
 					fingerKey.c(this.GetEncryptedValue1());
 				}
 
-				EncryptedSessionKeyPacket.WrapOrUnwrapSessionKey(sessioKeyData, false, this.GetEncryptedValue2(), key, fingerKey, pubInfo, identityInfo);
+				// The leading length byte of the second field is not part of the wrapped key.
+				byte[] wrappedKey = new byte[Math.Max(this.GetEncryptedValue2Length() - 1, 0)];
+				if (wrappedKey.Length > 0)
+				{
+					Array.Copy(this.GetEncryptedValue2(), 1, wrappedKey, 0, wrappedKey.Length);
+				}
+
+				EncryptedSessionKeyPacket.WrapOrUnwrapSessionKey(sessioKeyData, false, wrappedKey, key, fingerKey, pubInfo, identityInfo);
 			}
 			else
 			{
@@ -436,8 +443,12 @@ namespace QueryRewriting {
 			{
 				this.e(this.encryptedValue1);
 				// For ECC, the second field is read as a one-byte length followed by that many raw
-				// bytes.
-				this.U(this.encryptedValue2, (int)this.i(1));
+				// bytes; the length byte is kept in front, as WriteBody writes the field raw.
+				int wrappedLength = (int)this.i(1);
+				TextBuffer wrapped = new TextBuffer();
+				this.U(wrapped, wrappedLength);
+				PacketBase.A(this.encryptedValue2, wrappedLength, 1);
+				this.encryptedValue2.Q(wrapped.m(), wrapped.K());
 			}
 		}
 
