@@ -252,7 +252,13 @@ namespace QueryRewriting
                         {
                             ephemeralKey.I(GetEncryptedField1());
                         }
-                        PublicKeyEncryptedSessionPacket.WrapOrUnwrapSessionKey(sessionData, false, GetEncryptedField2(), privateKey, ephemeralKey, fingerprint, kdfParameters);
+                        // The leading length byte of the second field is not part of the wrapped key.
+                        byte[] wrappedKey = new byte[Math.Max(GetEncryptedField2Length() - 1, 0)];
+                        if (wrappedKey.Length > 0)
+                        {
+                            Array.Copy(GetEncryptedField2(), 1, wrappedKey, 0, wrappedKey.Length);
+                        }
+                        PublicKeyEncryptedSessionPacket.WrapOrUnwrapSessionKey(sessionData, false, wrappedKey, privateKey, ephemeralKey, fingerprint, kdfParameters);
                     }
                     else
                     {
@@ -573,8 +579,13 @@ namespace QueryRewriting
                     {
                         ReadMpi(this.encryptedField1);
                         // ECDH stores the ephemeral point as an MPI, followed by a wrapped key
-                        // with a 1-byte length prefix.
-                        base.ReadFixedBytes(this.encryptedField2, base.ReadUInt(1));
+                        // with a 1-byte length prefix, which is kept in front as WriteBody
+                        // writes the field raw.
+                        int wrappedLength = base.ReadUInt(1);
+                        TextBuilder2 wrapped = new TextBuilder2();
+                        base.ReadFixedBytes(wrapped, wrappedLength);
+                        Packet.WriteUInt(this.encryptedField2, wrappedLength, 1);
+                        this.encryptedField2.R(wrapped.Y(), wrapped.S());
                     }
                     else
                     {
