@@ -252,7 +252,13 @@ namespace rys250J
 						{
 							ephemeralKey.r(h());
 						}
-						r(decoded, false, O(), recipientKey, ephemeralKey, fingerprintData, kdfParameters);
+						// The leading length byte of field2 is not part of the wrapped key.
+						byte[] wrappedKey = new byte[Math.Max(P() - 1, 0)];
+						if (wrappedKey.Length > 0)
+						{
+							Array.Copy(O(), 1, wrappedKey, 0, wrappedKey.Length);
+						}
+						r(decoded, false, wrappedKey, recipientKey, ephemeralKey, fingerprintData, kdfParameters);
 					}
 					else
 					{
@@ -561,7 +567,13 @@ namespace rys250J
 					if (flag2)
 					{
 						c(field1);
-						y(field2, base.s(1));
+						// The length byte is kept in front of the wrapped key, as the writer
+						// writes field2 raw.
+						int wrappedLength = base.s(1);
+						hXc wrapped = new hXc();
+						y(wrapped, wrappedLength);
+						XBk.k(field2, wrappedLength, 1);
+						field2.k(wrapped.s(), wrapped.q());
 					}
 					else
 					{
