@@ -222,7 +222,13 @@ namespace QueryRewriting
 				{
 					ephemeralKey.v(GetField1());
 				}
-				AesWrapSessionKey(decoded, false, GetField2(), privateKey, ephemeralKey, recipientFingerprint, kdfParameters);
+				// The leading length byte of field2 is not part of the wrapped key.
+				byte[] wrappedKey = new byte[Math.Max(GetField2Length() - 1, 0)];
+				if (wrappedKey.Length > 0)
+				{
+					Array.Copy(GetField2(), 1, wrappedKey, 0, wrappedKey.Length);
+				}
+				AesWrapSessionKey(decoded, false, wrappedKey, privateKey, ephemeralKey, recipientFingerprint, kdfParameters);
 			}
 			else if (algorithm == 25)
 			{
@@ -483,7 +489,13 @@ namespace QueryRewriting
 			else if (publicKeyAlgorithm == 18)
 			{
 				t(field1);
-				s(field2, F(1));
+				// The length byte is kept in front of the wrapped key, as the writer writes
+				// field2 raw.
+				length = F(1);
+				TextBuffer wrapped = new TextBuffer();
+				s(wrapped, length);
+				Failure.v(field2, length, 1);
+				field2.F(wrapped.M(), wrapped.q());
 			}
 			else if (publicKeyAlgorithm == 25)
 			{
