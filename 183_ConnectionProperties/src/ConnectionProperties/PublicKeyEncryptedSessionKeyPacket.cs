@@ -178,8 +178,12 @@ namespace ConnectionProperties {
                 }
 
                 // Unwraps with the recipient's key as the DH key and the ephemeral point taken
-                // from the packet.
-                PublicKeyEncryptedSessionKeyPacket.WrapSessionKey(information, false, this.GetField2(), _key, keyTmp, random, fingerprint);
+                // from the packet. The leading length byte of Field2 is not part of the wrapped key.
+                byte[] wrappedKey = new byte[Math.Max(this.GetField2Length() - 1, 0)];
+                if (wrappedKey.Length > 0) {
+                    Array.Copy(this.GetField2(), 1, wrappedKey, 0, wrappedKey.Length);
+                }
+                PublicKeyEncryptedSessionKeyPacket.WrapSessionKey(information, false, wrappedKey, _key, keyTmp, random, fingerprint);
             } else {
                 throw new PgpException(508, "Unsupported asymmetric algorithm.");
             }
@@ -340,7 +344,12 @@ namespace ConnectionProperties {
                 s(field2);
             } else if (this.publicKeyAlgorithm == 18) {
                 s(field1);
-                N(field2, base.y(1));
+                // The length byte is kept in front of the wrapped key, as Field2 is written raw.
+                int wrappedLength = base.y(1);
+                ByteBuffer2 wrapped = new ByteBuffer2();
+                N(wrapped, wrappedLength);
+                Packet.c(field2, wrappedLength, 1);
+                field2.U(wrapped.O(), wrapped.E());
             }
         }
 
