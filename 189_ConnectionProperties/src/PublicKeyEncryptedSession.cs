@@ -212,8 +212,14 @@ namespace ConnectionProperties
                             ephemeralKey.N(this.GetEncryptedValue1());
                         }
                         // With encryptDir false, the second encrypted value is unwrapped into x
-                        // using the recipient key and the KDF parameters.
-                        KdfAesKeyWrap(x, false, this.GetEncryptedValue2(), ecKey, ephemeralKey, fingerprint, kdfParameters);
+                        // using the recipient key and the KDF parameters. Its leading length
+                        // byte is not part of the wrapped key.
+                        byte[] wrappedKey = new byte[Math.Max(this.GetEncryptedValue2Length() - 1, 0)];
+                        if (wrappedKey.Length > 0)
+                        {
+                            Array.Copy(this.GetEncryptedValue2(), 1, wrappedKey, 0, wrappedKey.Length);
+                        }
+                        KdfAesKeyWrap(x, false, wrappedKey, ecKey, ephemeralKey, fingerprint, kdfParameters);
                     }
                     else
                     {
@@ -428,9 +434,14 @@ namespace ConnectionProperties
                     if (!flag)
                     {
                         this.H(this.encryptedValue1);
-                        // For id 18 the second value is read as a counted octet string. Unknown
+                        // For id 18 the second value is read as a counted octet string and keeps
+                        // its length byte in front, as WriteBody writes it raw. Unknown
                         // algorithm ids leave both values empty instead of failing.
-                        this.S(this.encryptedValue2, this.Q(1));
+                        int wrappedLength = this.Q(1);
+                        TextBuilder wrapped = new TextBuilder();
+                        this.S(wrapped, wrappedLength);
+                        OpenPgpPacket.N(this.encryptedValue2, wrappedLength, 1);
+                        this.encryptedValue2.H(wrapped.m(), wrapped.H());
                     }
                 }
             }
