@@ -236,7 +236,13 @@ namespace App.ConnectionMetadata
 							{
 								t10.Q(GetField1());
 							}
-							WrapOrUnwrapKey(t0, false, GetField2(), t6, t10, fingerprint, kdfParameters);
+							// The leading length byte of field 2 is not part of the wrapped key.
+							byte[] wrappedKey = new byte[System.Math.Max(GetField2Length() - 1, 0)];
+							if (wrappedKey.Length > 0)
+							{
+								System.Array.Copy(GetField2(), 1, wrappedKey, 0, wrappedKey.Length);
+							}
+							WrapOrUnwrapKey(t0, false, wrappedKey, t6, t10, fingerprint, kdfParameters);
 						}
 					}
 				}
@@ -454,9 +460,14 @@ namespace App.ConnectionMetadata
 					if (t)
 					{
 						I(encryptedDataField1);
-						// The ECDH wrapped key is read using its own 1-byte length, not as an MPI.
+						// The ECDH wrapped key is read using its own 1-byte length, not as an MPI,
+						// and keeps that length byte in front, as WriteBody writes field 2 raw.
 						// Algorithms not handled here leave both fields empty.
-						B(encryptedDataField2, base.u(1));
+						int wrappedLength = base.u(1);
+						ByteBuffer wrapped = new ByteBuffer();
+						B(wrapped, wrappedLength);
+						MpiWriter.J(encryptedDataField2, wrappedLength, 1);
+						encryptedDataField2.B(wrapped.N(), wrapped.P());
 					}
 				}
 			}
