@@ -220,9 +220,14 @@ namespace DataProvider
 						{
 							ae.ImportPoint(IsWriting());
 						}
-						// The wrapped key in field B is unwrapped with the recipient's private key
-						// and the ephemeral public point.
-						AesKeyWrap(w, false, GetEncryptedDataB(), ac, ae, n, t);
+						// The wrapped key in field B, after its leading length byte, is unwrapped
+						// with the recipient's private key and the ephemeral public point.
+						byte[] wrappedKey = new byte[Math.Max(IsEnabled() - 1, 0)];
+						if (wrappedKey.Length > 0)
+						{
+							Array.Copy(GetEncryptedDataB(), 1, wrappedKey, 0, wrappedKey.Length);
+						}
+						AesKeyWrap(w, false, wrappedKey, ac, ae, n, t);
 					}
 					else
 					{
@@ -409,9 +414,13 @@ namespace DataProvider
 					if (publicKeyAlgorithm == 18)
 					{
 						ReadMpi(encryptedDataA);
-						// The length byte is consumed, not stored, so field B read here lacks the
-						// prefix that EncryptSessionKey puts in.
-						CopyBytesTo(encryptedDataB, ReadNumber(1));
+						// The length byte is kept in front of field B, as EncryptSessionKey puts it
+						// in and the writer writes field B raw.
+						int wrappedLength = ReadNumber(1);
+						TextBuilder wrapped = new TextBuilder();
+						CopyBytesTo(wrapped, wrappedLength);
+						PacketBase.WriteNumber(encryptedDataB, wrappedLength, 1);
+						encryptedDataB.AppendBytes(wrapped.GetBytes(), wrapped.Length());
 					}
 				}
 			}
