@@ -527,12 +527,13 @@ namespace Compression
 						if (!ao)
 						{
 							ag = (EcKeyParameters)d;
-							// Keys of either kind tested here keep only the point and get
-							// algorithm 18 or 22 without setting the curve id; other EC keys set
-							// the curve and become algorithm 19.
+							// Keys of either kind tested here set the curve, keep only the point and
+							// get algorithm 18 or 22; other EC keys set the curve and become
+							// algorithm 19.
 							ao = !ag.vd() && !ag.m();
 							if (!ao)
 							{
+								SetCurveId(ag.fmc);
 								ah = ERR.c(ag.fma);
 								SetEcPoint(ah, ah.Length);
 								this.SetAlgorithm(ag.m() ? (byte)18 : (byte)22);
