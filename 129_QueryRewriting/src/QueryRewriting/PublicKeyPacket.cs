@@ -511,10 +511,11 @@ internal class PublicKeyPacket
         else if (parameters is  EcSecretKey)
         {
             EcSecretKey pub = (EcSecretKey)parameters;
-            // For Ed25519 and X25519 the curve ID is not set here, unlike the other curves; every
-            // other curve is stored as ECDSA.
+            // Ed25519 and X25519 set the curve ID like the other curves; every other curve is
+            // stored as ECDSA.
             if (pub.IsEd25519() || pub.IsX25519())
             {
+                this.SetCurveId (pub.CurveId);
                 byte[] pubBytes = PgpUtil.EncodeCurvePoint (pub.RawKey);
                 this.SetEcPoint (pubBytes, pubBytes.Length);
                 if (pub.IsX25519())
