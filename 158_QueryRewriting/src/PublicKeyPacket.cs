@@ -517,10 +517,11 @@ namespace QueryRewriting
 						{
 							EcKeyParameters ecKey = (EcKeyParameters)parameters;
 							// Edwards and Montgomery points go through native encoding; the curve
-							// id is not updated on this path.
+							// id is set on both paths.
 							flag = (ecKey.IsEdwardsCurve() || ecKey.IsMontgomeryCurve());
 							if (flag)
 							{
+								this.SetCurveId(ecKey.CurveId);
 								byte[] array2 = CryptoUtil.EncodeNativePoint(ecKey.PublicKey);
 								this.SetEcPoint(array2, array2.Length);
 							}
