@@ -384,10 +384,11 @@ namespace DataProvider
 						if (a is EccKeyBlob)
 						{
 							EccKeyBlob aa = (EccKeyBlob) a;
-							// For the 25519 curves the curve id is not set here, so it must be set
-							// beforehand for WriteBody to find the curve OID.
+							// The 25519 curves set the curve id too, so WriteBody finds the curve
+							// OID.
 							if (aa.IsEd25519() || aa.IsX25519())
 							{
+								SetCurveId(aa.CurveId);
 								byte[] ab = PgpUtility.EncodeEdPoint(aa.EdPoint);
 								SetEcPoint(ab, ab.Length);
 								SetAlgorithm(aa.IsX25519()?(byte) 18:(byte) 22);
