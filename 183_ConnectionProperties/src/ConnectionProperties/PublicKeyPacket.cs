@@ -38,7 +38,7 @@ namespace ConnectionProperties {
 
         /// <summary>
         /// The value -1 means no curve is set. For EC keys it is filled from the OID when decoding,
-        /// or by SetCurveId when writing a non-25519 key.
+        /// or by SetCurveId when loading a key.
         /// </summary>
         protected internal int CurveId = -1;
 
@@ -337,9 +337,9 @@ namespace ConnectionProperties {
             } else if (key is EcKey) {
                 EcKey _key = (EcKey)key;
 
-                // The curve id is not set for Edwards and X25519 keys, so it must already hold the
-                // right value before encoding.
+                // The curve id is set for Edwards and X25519 keys as for the other curves.
                 if (_key.IsEdwards() || _key.IsX25519()) {
+                    this.SetCurveId(_key.CurveId);
                     byte[] buf = CryptoHelper.j(_key.EncodedPublicKey);
                     SetEcPoint(buf, buf.Length);
 
