@@ -389,12 +389,12 @@ namespace ConnectionProperties
             if (key is EcKeyPair)
             {
                 ecKey = (EcKeyPair)key;
-                // For one curve kind the point goes through CryptoUtil.UN and the curve id is not
-                // set here. Otherwise the curve id is stored and the point is written in the
-                // format given by k(false).
+                // The curve id is stored for every curve. For one curve kind the point goes through
+                // CryptoUtil.UN; otherwise the point is written in the format given by k(false).
                 bool flag = !ecKey.eV() && !ecKey.N();
                 if (!flag)
                 {
+                    this.SetCurveId(ecKey.Y);
                     point = CryptoUtil.UN(ecKey.eyg);
                     this.SetEcPoint(point, point.Length);
                     // EcKeyPair.N selects id 18, which carries KDF parameters; otherwise id 22 is
