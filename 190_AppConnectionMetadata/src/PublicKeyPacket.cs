@@ -340,10 +340,11 @@ namespace App.ConnectionMetadata
 			else if (key is EccParameters)
 			{
 				var t3 = (EccParameters)key;
-				// These curve kinds keep their raw point and get id 18 (ECDH) or 22. Other curves
-				// store the curve id and an uncompressed point, algorithm 19.
+				// These curve kinds store the curve id, keep their raw point and get id 18 (ECDH)
+				// or 22. Other curves store the curve id and an uncompressed point, algorithm 19.
 				if (t3.hq() || t3.hD())
 				{
+					this.SetCurveId(t3.exg);
 					var t4 = ONE.u(t3.exf);
 					this.SetEcPoint(t4, t4.Length);
 					this.SetAlgorithm(t3.hD() ? (byte)18 : (byte)22);
