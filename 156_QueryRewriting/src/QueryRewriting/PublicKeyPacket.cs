@@ -479,12 +479,13 @@ namespace QueryRewriting {
                             if (!flag) {
                                 SetCurveId(ecKey.fzs);
                                 // Weierstrass curves store the point from D(false); EdDSA-style
-                                // curves, chosen by yR or m, keep the prefixed point and do not
-                                // set CurveIndex here.
+                                // curves, chosen by yR or m, set the curve too and keep the
+                                // prefixed point.
                                 byte[] point = ecKey.D(false);
                                 SetEcPoint(point, point.Length);
                             }
                             else {
+                                SetCurveId(ecKey.fzs);
                                 byte[] prefixedPoint = PgpHelpers.AddEdDsaPrefix(ecKey.Q);
                                 SetEcPoint(prefixedPoint, prefixedPoint.Length);
                             }
