@@ -512,12 +512,13 @@ namespace rys250J
 						if (!other)
 						{
 							ecKey = (eXk) parameters;
-							// When either z() or F() is true, the raw fsj value is encoded
-							// directly and the curve is not set here. Otherwise the curve is
-							// copied from the key and the point is taken from V(false).
+							// The curve is copied from the key. When either z() or F() is true,
+							// the raw fsj value is encoded directly; otherwise the point is taken
+							// from V(false).
 							other = !ecKey.z() && !ecKey.F();
 							if (!other)
 							{
+								N(ecKey.B);
 								encoded = Xih.y(ecKey.fsj);
 								P(encoded, encoded.Length);
 							}
