@@ -1018,7 +1018,7 @@ namespace belmelia {
                QpQ.ww((HYp)item.r(), key);
                // An aggregate that is not in the select list has no alias, and it is dropped from
                // the sort.
-               if (aliases.ContainsKey(key.ToString()))
+               if (aliases != null && aliases.ContainsKey(key.ToString()))
                {
                   expression = aliases.b(key.ToString());
                }
@@ -1719,7 +1719,7 @@ namespace belmelia {
                         {
                            expression = navProperty + "/any(" + navProperty + ": " + expression + ")";
                         }
-                        if (this.Y(expression, comparison))
+                        if (result != QpQ.ee.Unsupported && this.Y(expression, comparison))
                         {
                            filter.BK(expression);
                         }
