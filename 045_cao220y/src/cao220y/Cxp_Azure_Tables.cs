@@ -202,8 +202,8 @@ namespace cao220y {
         /// <summary>
         /// Returns null for anything that cannot be sorted on the service. That covers collection
         /// or navigation columns, columns without orderby support, and EvdeFen paths. It also
-        /// covers navigation-set columns when $apply is empty, and aggregates with no alias.
-        /// aliases must not be null when the sort is on an aggregate.
+        /// covers navigation-set columns when $apply is empty, and aggregates with no alias,
+        /// including every aggregate when aliases is null.
         /// </summary>
         public static string F(Dia sort, tQC table, string navigation, string navigationType, bool applyEmpty, string[] functions, sxa<string, string> aliases) {
             string path = null;
@@ -221,7 +221,7 @@ namespace cao220y {
                 if (D((DkR)sort.B(), functions)) {
                     Clx key = new Clx();
                     k((Dav)(DkR)sort.B(), key);
-                    if (aliases.ContainsKey(key.ToString())) {
+                    if (aliases != null && aliases.ContainsKey(key.ToString())) {
                         path = aliases.v(key.ToString());
                     }
                 }
