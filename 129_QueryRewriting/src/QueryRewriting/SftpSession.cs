@@ -3182,7 +3182,7 @@ namespace QueryRewriting
 										}
 										if (transfer.h.V() == 0)
 										{
-											transfer.h.V(6);
+											transfer.h.V(preserveFileTime && !interruptRequested ? 8 : 6);
 										}
 									}
 									else
@@ -3358,7 +3358,7 @@ namespace QueryRewriting
 										OnTransferProgress(0, transfer.SH(), transfer.Sd(), transfer.m(), percent, sentData, cancel);
 										if (cancel[0])
 										{
-											transfer.h.V(6);
+											transfer.h.V(preserveFileTime && !interruptRequested ? 8 : 6);
 										}
 										
 										// allows realtime upload transfer stats to reconnect and continue
@@ -3374,23 +3374,25 @@ namespace QueryRewriting
 
 										if (SftpProtocolBase.ws(received) == 101 && transfer.h.V() == 0)
 										{
-											if (preserveFileTime && !interruptRequested)
-											{
-												transfer.h.V(8);
-											}
-											else
-											{
-												transfer.h.V(10);
-											}
+											transfer.h.V(10);
 										}
 									}
 									else if (transfer.h.A() == 9)
 									{
-										received = ReceiveResponse(101, 0, lowestId, "Set file properties");
-										transfer.h.H(lowestId);
-										if (SftpProtocolBase.ws(received) == 101 && transfer.h.V() == 0)
+										try
 										{
-											transfer.h.V(10);
+											ReceiveResponse(101, 0, lowestId, "Set file properties");
+										}
+										catch (PgpException ex)
+										{
+											// failing to set the file times does not fail the upload
+											OnError(1100, "Failed to set remote file times. (" + PgpException.m(ex) + ")");
+										}
+										transfer.h.H(lowestId);
+										if (transfer.h.V() == 0)
+										{
+											// the remote file is closed once its times are set
+											transfer.h.V(6);
 										}
 									}
 								}
@@ -3741,6 +3743,17 @@ namespace QueryRewriting
 									}
 									pendingWrites = null; // reset
 									
+									if (setTimesPacket != null && failure == null)
+									{
+										try
+										{
+											SendRequest(setTimesPacket, 101, 0, "Set file properties");
+										}
+										catch (System.Exception ex)
+										{
+											OnError(1100, "Failed to set remote file times. (" + PgpException.m(ex) + ")");
+										}
+									}
 									CloseHandle(transfer.d());
 								}
 								catch (PgpException ex)
@@ -3759,17 +3772,6 @@ namespace QueryRewriting
 							}
 							else if (complete)
 							{
-								if (setTimesPacket != null)
-								{
-									try
-									{
-										SendRequest(setTimesPacket, 101, 0, "Set file properties");
-									}
-									catch (System.Exception ex)
-									{
-										OnError(1100, "Failed to set remote file times. (" + PgpException.m(ex) + ")");
-									}
-								}
 								OnRemoteEvent(0, transfer.SH(), transfer.Sd());
 							}
 						}
