@@ -3766,7 +3766,7 @@ namespace fendavel
                                                 disregard = transfer.v.q() != 0;
                                                 if (!disregard)
                                                 {
-                                                    transfer.v.q(6);
+                                                    transfer.v.q(preserveFileTime && !interrupted ? 8 : 6);
                                                 }
                                             }
                                             else
@@ -3963,7 +3963,7 @@ namespace fendavel
                                                 disregard = !cancel[0];
                                                 if (!disregard)
                                                 {
-                                                    transfer.v.q(6);
+                                                    transfer.v.q(preserveFileTime && !interrupted ? 8 : 6);
                                                 }
 
                                                 disregard = !realTimeUpload;
@@ -3982,15 +3982,7 @@ namespace fendavel
                                                     disregard = GtR.fL(response) != 101 || transfer.v.q() != 0;
                                                     if (!disregard)
                                                     {
-                                                        disregard = !preserveFileTime || interrupted;
-                                                        if (!disregard)
-                                                        {
-                                                            transfer.v.q(8);
-                                                        }
-                                                        else
-                                                        {
-                                                            transfer.v.q(10);
-                                                        }
+                                                        transfer.v.q(10);
                                                     }
                                                 }
                                                 else
@@ -3998,12 +3990,21 @@ namespace fendavel
                                                     disregard = transfer.v.n() != 9;
                                                     if (!disregard)
                                                     {
-                                                        EoJ response = m(101, 0, responseId, "Set file properties");
+                                                        try
+                                                        {
+                                                            m(101, 0, responseId, "Set file properties");
+                                                        }
+                                                        catch (MhD ex)
+                                                        {
+                                                            // Failing to set the file times does not fail the upload.
+                                                            J(1100, "Failed to set remote file times. (" + MhD.U(ex) + ")");
+                                                        }
                                                         transfer.v.T(responseId);
-                                                        disregard = GtR.fL(response) != 101 || transfer.v.q() != 0;
+                                                        disregard = transfer.v.q() != 0;
                                                         if (!disregard)
                                                         {
-                                                            transfer.v.q(10);
+                                                            // The remote file is closed once its times are set.
+                                                            transfer.v.q(6);
                                                         }
                                                     }
                                                 }
@@ -4388,6 +4389,17 @@ namespace fendavel
                                     }
 
                                     pendingWrites = null;
+                                    if (timesPacket != null && failure == null)
+                                    {
+                                        try
+                                        {
+                                            SendAndReceive(timesPacket, 101, 0, "Set file properties");
+                                        }
+                                        catch (System.Exception ex)
+                                        {
+                                            J(1100, "Failed to set remote file times. (" + MhD.U(ex) + ")");
+                                        }
+                                    }
                                     Vn(transfer.O());
                                 }
                                 catch (MhD mhD)
@@ -4412,19 +4424,6 @@ namespace fendavel
                                 disregard = !finished;
                                 if (!disregard)
                                 {
-                                    disregard = timesPacket == null;
-                                    if (!disregard)
-                                    {
-                                        try
-                                        {
-                                            SendAndReceive(timesPacket, 101, 0, "Set file properties");
-                                        }
-                                        catch (System.Exception ex)
-                                        {
-                                            J(1100, "Failed to set remote file times. (" + MhD.U(ex) + ")");
-                                        }
-                                    }
-
                                     R(0, transfer.s(), transfer.R());
                                 }
                             }
