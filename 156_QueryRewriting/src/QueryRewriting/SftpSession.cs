@@ -4136,7 +4136,7 @@ namespace QueryRewriting
 
                                         if (transfer.lol.k() == 0)
                                         {
-                                            transfer.lol.m(ST_CLOSE_FILE);
+                                            transfer.lol.m(preserveFileTime == true && interrupted == false ? ST_SET_REMOTE_FILE : ST_CLOSE_FILE);
                                         }
                                     }
                                     else
@@ -4325,7 +4325,7 @@ namespace QueryRewriting
 
                                         if (abort[0] == true)
                                         {
-                                            transfer.lol.m(ST_CLOSE_FILE);
+                                            transfer.lol.m(preserveFileTime == true && interrupted == false ? ST_SET_REMOTE_FILE : ST_CLOSE_FILE);
                                         }
 
                                         if (realTimeUpload)
@@ -4341,24 +4341,26 @@ namespace QueryRewriting
 
                                         if (SshSessionBase.GetPacketType(response) == FXP_STATUS && transfer.lol.k() == 0)
                                         {
-                                            if (preserveFileTime == true && interrupted == false)
-                                            {
-                                                transfer.lol.m(ST_SET_REMOTE_FILE);
-                                            }
-                                            else
-                                            {
-                                                transfer.lol.m(ST_DONE);
-                                            }
+                                            transfer.lol.m(ST_DONE);
                                         }
                                     }
                                     else if (transfer.lol.b() == ST_SETTING_REMOTE)
                                     {
-                                        BitBuffer response = ReceiveResponse(FXP_STATUS, 0, lowId, "Set file properties");
+                                        try
+                                        {
+                                            ReceiveResponse(FXP_STATUS, 0, lowId, "Set file properties");
+                                        }
+                                        catch (PgpException timesError)
+                                        {
+                                            // failing to set the file times does not fail the upload
+                                            NotifyError(1100, "Failed to set remote file times. (" + PgpException.D(timesError) + ")");
+                                        }
                                         transfer.lol.N(lowId);
 
-                                        if (SshSessionBase.GetPacketType(response) == FXP_STATUS && transfer.lol.k() == 0)
+                                        if (transfer.lol.k() == 0)
                                         {
-                                            transfer.lol.m(ST_DONE);
+                                            // the remote file is closed once its times are set
+                                            transfer.lol.m(ST_CLOSE_FILE);
                                         }
                                     }
                                     else if (transfer.lol.b() == ST_CLOSE_FILE)
@@ -4761,6 +4763,17 @@ namespace QueryRewriting
                                     }
 
                                     pendingWrites = null;
+                                    if (setTimes != null && error == null)
+                                    {
+                                        try
+                                        {
+                                            this.SendAndReceive(setTimes, FXP_STATUS, 0, "Set file properties");
+                                        }
+                                        catch (Exception e)
+                                        {
+                                            NotifyError(1100, "Failed to set remote file times. (" + PgpException.D(e) + ")");
+                                        }
+                                    }
                                     ReleaseHandle(transfer.D());
                                     transfers.RemoveAt(k);
                                 }
@@ -4781,18 +4794,6 @@ namespace QueryRewriting
                             }
                             else if (done)
                             {
-                                if (setTimes != null)
-                                {
-                                    try
-                                    {
-                                        this.SendAndReceive(setTimes, FXP_STATUS, 0, "Set file properties");
-                                    }
-                                    catch (Exception e)
-                                    {
-                                        NotifyError(1100, "Failed to set remote file times. (" + PgpException.D(e) + ")");
-                                    }
-                                }
-
                                 ReportFileDone(0, transfer.DD(), transfer.Da());
                             }
                         }
