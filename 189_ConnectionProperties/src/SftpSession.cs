@@ -3075,7 +3075,7 @@ namespace ConnectionProperties
                                         }
                                         if (file.AckQueue.l() == 0)
                                         {
-                                            file.AckQueue.p(6);
+                                            file.AckQueue.p((this.preserveFileTime && !this.interrupted) ? 8 : 6);
                                         }
                                     }
                                 }
@@ -3204,7 +3204,7 @@ namespace ConnectionProperties
                                         this.NotifyProgress(0, file.GetDisplayName(), file.GetPath(), file.GetPendingBytes(), num18, lastData, flag10);
                                         if (flag10[0])
                                         {
-                                            file.AckQueue.p(6);
+                                            file.AckQueue.p((this.preserveFileTime && !this.interrupted) ? 8 : 6);
                                         }
                                         if (this.realTimeUpload)
                                         {
@@ -3217,23 +3217,26 @@ namespace ConnectionProperties
                                         file.AckQueue.j(lowestId);
                                         if ((SshSession.GetMessageType(packet5) == 0x65) && (file.AckQueue.l() == 0))
                                         {
-                                            if (this.preserveFileTime && !this.interrupted)
-                                            {
-                                                file.AckQueue.p(8);
-                                            }
-                                            else
-                                            {
-                                                file.AckQueue.p(10);
-                                            }
+                                            file.AckQueue.p(10);
                                         }
                                     }
                                     else if (file.AckQueue.S() == 9)
                                     {
-                                        ByteBuffer packet5 = this.ReceiveResponse(0x65, 0, lowestId, "Set file properties");
-                                        file.AckQueue.j(lowestId);
-                                        if ((SshSession.GetMessageType(packet5) == 0x65) && (file.AckQueue.l() == 0))
+                                        try
                                         {
-                                            file.AckQueue.p(10);
+                                            this.ReceiveResponse(0x65, 0, lowestId, "Set file properties");
+                                        }
+                                        catch (EdiException timesError)
+                                        {
+                                            // Failing to set the file times does not fail the upload.
+                                            this.OnStatusMessage(0x44c, "Failed to set remote file times. (" +
+                                                  EdiException.G(timesError) + ")");
+                                        }
+                                        file.AckQueue.j(lowestId);
+                                        if (file.AckQueue.l() == 0)
+                                        {
+                                            // The remote file is closed once its times are set.
+                                            file.AckQueue.p(6);
                                         }
                                     }
                                 }
@@ -3566,6 +3569,18 @@ namespace ConnectionProperties
                                         }
                                     }
                                     pendingIds = null;
+                                    if ((setTimesPacket != null) && (exception4 == null))
+                                    {
+                                        try
+                                        {
+                                            this.SendRequest(setTimesPacket, 0x65, 0, "Set file properties");
+                                        }
+                                        catch (Exception exception10)
+                                        {
+                                            this.OnStatusMessage(0x44c, "Failed to set remote file times. (" +
+                                                  EdiException.G(exception10) + ")");
+                                        }
+                                    }
                                     this.CloseRemoteHandle(file.GetData());
                                 }
                                 catch (EdiException exception9)
@@ -3583,18 +3598,6 @@ namespace ConnectionProperties
                             }
                             else if (flag3)
                             {
-                                if (setTimesPacket != null)
-                                {
-                                    try
-                                    {
-                                        this.SendRequest(setTimesPacket, 0x65, 0, "Set file properties");
-                                    }
-                                    catch (Exception exception10)
-                                    {
-                                        this.OnStatusMessage(0x44c, "Failed to set remote file times. (" +
-                                              EdiException.G(exception10) + ")");
-                                    }
-                                }
                                 this.NotifyTransferEvent(0, file.GetDisplayName(), file.GetPath());
                             }
                         }
