@@ -3305,7 +3305,7 @@ namespace DataProvider
 
                     if (transfer.Buffer.T() == 0)
                     {
-                      transfer.Buffer.T(6);
+                      transfer.Buffer.T(preserveFileTime && !interrupted ? 8 : 6);
                     }
                   }
                   else
@@ -3475,7 +3475,7 @@ namespace DataProvider
                     NotifyFileProgress(0, transfer.GetLocalPath(), transfer.GetRemoteName(), transfer.GetBytesDone(), percent, sentData, cancel);
                     if (cancel[0])
                     {
-                      transfer.Buffer.T(6);
+                      transfer.Buffer.T(preserveFileTime && !interrupted ? 8 : 6);
                     }
 
                     if (realTimeUpload)
@@ -3489,23 +3489,25 @@ namespace DataProvider
                     transfer.Buffer.l(lowestId);
                     if (SshTransportBase.GetMessageType(response) == 101 && transfer.Buffer.T() == 0)
                     {
-                      if (preserveFileTime && !interrupted)
-                      {
-                        transfer.Buffer.T(8);
-                      }
-                      else
-                      {
-                        transfer.Buffer.T(10);
-                      }
+                      transfer.Buffer.T(10);
                     }
                   }
                   else if (transfer.Buffer.r() == 9)
                   {
-                    response = this.ReceiveResponse(101, 0, lowestId, "Set file properties");
-                    transfer.Buffer.l(lowestId);
-                    if (SshTransportBase.GetMessageType(response) == 101 && transfer.Buffer.T() == 0)
+                    try
                     {
-                      transfer.Buffer.T(10);
+                      this.ReceiveResponse(101, 0, lowestId, "Set file properties");
+                    }
+                    catch (ArchiveException timesError)
+                    {
+                      // Failing to set the file times does not fail the upload.
+                      this.OnError(1100, "Failed to set remote file times. (" + ArchiveException.A(timesError) + ")");
+                    }
+                    transfer.Buffer.l(lowestId);
+                    if (transfer.Buffer.T() == 0)
+                    {
+                      // The remote file is closed once its times are set.
+                      transfer.Buffer.T(6);
                     }
                   }
                 }
@@ -3861,6 +3863,18 @@ namespace DataProvider
                   }
 
                   pendingWrites = null;
+                  if (setTimesRequest != null && error == null)
+                  {
+                    try
+                    {
+                      SendRequest(setTimesRequest, 101, 0, "Set file properties");
+                    }
+                    catch (Exception ex)
+                    {
+                      this.OnError(1100, "Failed to set remote file times. (" + ArchiveException.A(ex) + ")");
+                    }
+                  }
+
                   CloseRemoteHandle(transfer.GetData());
                 }
                 catch (ArchiveException ex)
@@ -3880,18 +3894,6 @@ namespace DataProvider
               }
               else if (done)
               {
-                if (setTimesRequest != null)
-                {
-                  try
-                  {
-                    SendRequest(setTimesRequest, 101, 0, "Set file properties");
-                  }
-                  catch (Exception ex)
-                  {
-                    this.OnError(1100, "Failed to set remote file times. (" + ArchiveException.A(ex) + ")");
-                  }
-                }
-
                 NotifyFileDone(0, transfer.GetLocalPath(), transfer.GetRemoteName());
               }
             }
