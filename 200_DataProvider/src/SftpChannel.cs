@@ -2336,6 +2336,10 @@ internal sealed class SftpChannel: SessionChannel {
 									continue;
                                 }
 								if(request.PendingCount() == 0) { // done
+									if(request.HasError) { // set the remote file times before the close
+										request.Mode = 9;
+										goto case 9;
+									}
 									request.Mode = 7;
 									goto case 7;
 								}
@@ -2373,6 +2377,10 @@ internal sealed class SftpChannel: SessionChannel {
 							request.Mode = 5;
 							goto case 5;
 						}
+						if(request.HasError) { // set the remote file times before the close
+							request.Mode = 9;
+							goto case 9;
+						}
 						request.Mode = 7;
 						goto case 7;
 					}
@@ -2395,10 +2403,6 @@ internal sealed class SftpChannel: SessionChannel {
 			        request.PopPending();
 			        request.DequeueItem();
 			        if(GetPacketType(response) == 101) {
-				        if(request.HasError) {
-					        request.Mode = 9;
-					        goto case 9;
-				        }
 				        request.Mode = 11;
 			        }
 			        break;
@@ -2415,11 +2419,15 @@ internal sealed class SftpChannel: SessionChannel {
 					}
 					id = request.PeekPending();
 					response = request.PeekItem();
-					CheckResponse(response, 101, 0, id, "Set file properties");
+					try {
+						CheckResponse(response, 101, 0, id, "Set file properties");
+					} catch(ArchiveException ex) { // failing to set the file times does not fail the upload
+						handler.h(1100, "Failed to set remote file times. (" + ArchiveException.A(ex) + ")");
+					}
 					request.PopPending();
 					request.DequeueItem();
-					request.Mode = 11;
-                    break;
+					request.Mode = 7; // close the remote file once its times are set
+					goto case 7;
 		        }
 	        } catch(Exception ex) {
 		        if(ex is ArchiveException) {
