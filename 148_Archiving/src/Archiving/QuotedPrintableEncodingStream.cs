@@ -313,6 +313,16 @@ namespace Archiving
 			//  Add the final characters on to the buffer.
 			if (pendingChar == -1 && lineLength > 0)
 			{
+				// trailing whitespace must be encoded
+				byte ucLast = line[lineLength - 1];
+				if (ucLast == (char) 32 || ucLast == (char) 9)
+				{
+					line[lineLength - 1] = (byte) '=';
+					line[lineLength++] = HexDigits[(ucLast >> 4) & 15];
+					line[lineLength++] = HexDigits[ucLast & 15];
+					if (lineLength > 76)
+						FlushLine();
+				}
 				Tab.H(line, 0, encoded, available, lineLength);
 				available += lineLength;
 				lineLength = 0;
