@@ -140,9 +140,18 @@ namespace ConnectionProperties {
 					break;
 				}
 			}
-			// At end of input, the last partial line is copied without a trailing CRLF and without
-			// escaping trailing whitespace.
+			// At end of input, the last partial line is copied without a trailing CRLF; trailing
+			// whitespace is escaped.
 			if (current == -1 && this.lineLength > 0) {
+				byte last=this.lineBuffer[this.lineLength - 1];
+				if (last == 32 || last == 9) {
+					this.lineBuffer[this.lineLength - 1]=61;
+					this.lineBuffer[this.lineLength++]=QuotedPrintableEncodeStream.HexDigits[last >> 4 & 15];
+					this.lineBuffer[this.lineLength++]=QuotedPrintableEncodeStream.HexDigits[last & 15];
+					if (this.lineLength > 76) {
+						this.FlushLine();
+					}
+				}
 				ArrayUtil.xL(this.lineBuffer, 0, this.outputBuffer, this.outputLength, this.lineLength);
 				this.outputLength=this.outputLength + this.lineLength;
 				this.lineLength=0;
