@@ -175,9 +175,21 @@ namespace DataProvider
 					break;
 				}
 			}
-			// The last partial line goes out with no CRLF, and only at true end of input.
+			// The last partial line goes out with no CRLF, and only at true end of input; trailing
+			// whitespace is escaped.
 			if (pushback == -1 && lineLength > 0)
 			{
+				byte last = line[lineLength - 1];
+				if (last == ' ' || last == 0x09)
+				{
+					line[lineLength - 1] = (byte)'=';
+					line[lineLength++] = QuotedPrintableEncodingStream.HexDigits[(last >> 4) & 0xf];
+					line[lineLength++] = QuotedPrintableEncodingStream.HexDigits[last & 0xf];
+					if (lineLength > 76)
+					{
+						this.FlushLine();
+					}
+				}
 				IoUtil.CopyRange(line, 0, outBuffer, outCount, lineLength);
 				outCount += lineLength;
 				lineLength = 0;
