@@ -829,7 +829,7 @@ if(stream==null)
 if(streams.i(streamFrame.w))
 {
 LogVerbose("Recv STREAM frame for an old stream: "+streamFrame.w+", ignore it");
-return;
+break;
 }
 LogVerbose("Open stream: "+streamFrame.w);
 stream=streams.X(streamFrame.w);
