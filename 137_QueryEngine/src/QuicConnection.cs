@@ -784,7 +784,7 @@ namespace QueryEngine
                                 if (Streams.IsStreamClosed(streamFrame.StreamId))
                                 {
                                     LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.StreamId + ", ignore it");
-                                    return;
+                                    break;
                                 }
                                 LogVerbose("Open stream: " + streamFrame.StreamId);
                                 stream = Streams.CreateStream(streamFrame.StreamId);
