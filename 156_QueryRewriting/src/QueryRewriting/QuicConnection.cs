@@ -976,9 +976,7 @@ namespace QueryRewriting
                             if (streamManager.IsStreamClosed(streamFrame.hnb))
                             {
                                 LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.hnb + ", ignore it");
-                                // This return ends processing of the whole packet, so later frames
-                                // and the ack tracking below are skipped for this packet.
-                                return;
+                                break;
                             }
                             LogVerbose("Open stream: " + streamFrame.hnb);
                             stream = streamManager.TryCreateStream(streamFrame.hnb);
