@@ -1026,7 +1026,7 @@ namespace QueryRewriting
 								if (streamManager.L(streamFrame.gvz))
 								{
 									LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.gvz + ", ignore it");
-									return;
+									continue;
 								}
 								
 								LogVerbose("Open stream: " + streamFrame.gvz);
