@@ -723,7 +723,7 @@ namespace DataProvider
                             if (streams.ContainsRetired(streamFrame.StreamId))
                             {
                                 LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.StreamId + ", ignore it");
-                                return;
+                                break;
                             }
                             LogVerbose("Open stream: " + streamFrame.StreamId);
                             stream = streams.CreateStream(streamFrame.StreamId);
