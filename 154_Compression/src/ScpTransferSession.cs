@@ -936,10 +936,13 @@ namespace Compression {
                     throw new PgpException(readError);
                   }
 
-                  // A negative count means end of stream; the item waits without finishing unless
-                  // fileSize has been reached.
+                  // A negative count means end of stream; before fileSize is reached this ends the
+                  // file with an error, otherwise (an empty file) the file is finished below.
                   if (count < 0) {
-                    break;
+                    if (bytesTransferred < fileSize) {
+                      throw new PgpException(new System.IO.EndOfStreamException());
+                    }
+                    count = 0;
                   }
 
                   G(buffer, 0, count);
