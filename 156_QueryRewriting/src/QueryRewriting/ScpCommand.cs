@@ -845,12 +845,16 @@ namespace QueryRewriting
 									{
 										throw new PgpException(readError);
 									}
-									// A negative count means the stream has ended before
-									// expectedSize was reached. The task stays in state 4 and is
-									// tried again on the next pass.
+									// A negative count means the stream has ended. Before
+									// expectedSize is reached this ends the task with an error;
+									// otherwise (an empty file) the task is finished below.
 									if (count < 0)
 									{
-										break;
+										if (transferredBytes < expectedSize)
+										{
+											throw new PgpException(new System.IO.EndOfStreamException());
+										}
+										count = 0;
 									}
 
 									m(buffer, 0, count);
