@@ -755,6 +755,16 @@ namespace dds230x
 								// A failed read ends the entry with an error.
 								throw new TkU(readError);
 							}
+							// The end of the stream before fileSize is reached ends the entry with an error; an
+							// empty file is finished below.
+							if (count < 0)
+							{
+								if (transferred < fileSize)
+								{
+									throw new TkU(new System.IO.EndOfStreamException());
+								}
+								count = 0;
+							}
 							if (count >= 0)
 							{
 								o(buffer, 0, count);
