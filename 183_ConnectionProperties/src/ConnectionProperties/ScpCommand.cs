@@ -945,6 +945,17 @@ namespace ConnectionProperties
 											throw new PgpException( readError );
 										}
 
+										// The end of the stream before fileSize is reached ends the
+										// entry with an error; an empty file is finished below.
+										if ( count < 0 )
+										{
+											if ( bytesTransferred < fileSize )
+											{
+												throw new PgpException( new System.IO.EndOfStreamException() );
+											}
+											count = 0;
+										}
+
 										if ( count >= 0 )
 										{
 											a( buffer, 0, count );
