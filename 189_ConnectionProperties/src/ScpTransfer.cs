@@ -941,11 +941,15 @@ internal sealed class ScpTransfer : SessionChannel
 						throw new EdiException(e);
 					}
 
-					// A negative read means no more data; this file stays at step 4 until the loop
-					// ends.
+					// A negative read means no more data; before fileSize is reached this ends the file
+					// with an error, otherwise (an empty file) the file is finished below.
 					if (len < 0)
 					{
-						break;
+						if (transferred < fileSize)
+						{
+							throw new EdiException(new System.IO.EndOfStreamException());
+						}
+						len = 0;
 					}
 
 					WriteSegment(data, 0, len);
