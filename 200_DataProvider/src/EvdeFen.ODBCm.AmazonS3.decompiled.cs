@@ -762,6 +762,16 @@ namespace DataProvider
                                 {
                                     throw new ArchiveException(readError);
                                 }
+                                // The end of the stream before expectedSize is reached ends this item with an
+                                // error; an empty file is finished below.
+                                if (read < 0)
+                                {
+                                    if (this.transferredBytes < this.expectedSize)
+                                    {
+                                        throw new ArchiveException(new System.IO.EndOfStreamException());
+                                    }
+                                    read = 0;
+                                }
                                 if (read >= 0)
                                 {
                                     SendRange(chunk, 0, read);
