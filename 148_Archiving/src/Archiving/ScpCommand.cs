@@ -972,8 +972,13 @@ namespace Archiving {
                                     throw new ProtocolException(readError);
                                 }
 
+                                // The end of the stream before totalBytes is reached ends this entry with an
+                                // error; an empty file is finished below.
                                 if (count < 0) {
-                                    break;
+                                    if (this.transferredBytes < this.totalBytes) {
+                                        throw new ProtocolException(new System.IO.EndOfStreamException());
+                                    }
+                                    count = 0;
                                 }
 
                                 this.Write(chunk, 0, count);
