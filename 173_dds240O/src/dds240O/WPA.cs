@@ -810,11 +810,15 @@ namespace dds240O
 							{
 								throw new WIk(readError);
 							}
-							// Leaves the entry in state 4 and tries again on a later pass rather
-							// than finishing it.
+							// The end of the stream before fileSize is reached ends the entry with an
+							// error; an empty file is finished below.
 							if (read < 0)
 							{
-								break;
+								if (bytesTransferred < fileSize)
+								{
+									throw new WIk(new System.IO.EndOfStreamException());
+								}
+								read = 0;
 							}
 							v(buffer, 0, read);
 							kab.Gq(0);
