@@ -184,6 +184,18 @@ namespace Ciphers {
          }
          if (OutputIndex > 0)
          {
+            // A trailing space or tab of the last line is escaped too.
+            byte h = OutputBuffer[OutputIndex - 1];
+            if (h == 32 || h == 9)
+            {
+               OutputBuffer[OutputIndex - 1] = 61;
+               OutputBuffer[OutputIndex++] = (byte)HexDigitsUpper[h >> 4 & 15];
+               OutputBuffer[OutputIndex++] = (byte)HexDigitsUpper[h & 15];
+               if (OutputIndex > 76)
+               {
+                  this.EncodeLines();
+               }
+            }
             OutputStream.Write(OutputBuffer, 0, OutputIndex);
          }
       }
