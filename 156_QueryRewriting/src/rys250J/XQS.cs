@@ -285,8 +285,6 @@ namespace rys250J
 					nonce = new byte[iv.Length];
 					ComputeNonce(nonce);
 					cipher = Xih.S(cipherAlgorithm, aeadAlgorithm, sessionKey, nonce, associatedData, tagLength, true);
-					// The index is increased after the cipher is built, so chunk n uses index n.
-					chunkIndex++;
 				}
 				remaining = total - processed;
 				flag = chunkLength >= chunkCapacity;
@@ -323,6 +321,7 @@ namespace rys250J
 						totalPlainLength += plain.Length;
 						output.W(plain);
 						chunkLength = 0;
+						chunkIndex++;
 					}
 					flag = !lastChunk;
 					if (!flag)
