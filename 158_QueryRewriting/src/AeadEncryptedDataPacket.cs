@@ -272,9 +272,6 @@ namespace QueryRewriting
 					byte[] array2 = new byte[this.iv.Length];
 					this.ComputeNonce(array2);
 					this.cipher = CryptoUtil.CreateAeadCipher((int)this.cipherAlgorithm, (int)this.aeadAlgorithm, this.sessionKey, array2, array, num3, true);
-					// The index advances after the nonce is built, so the first chunk uses index
-					// 0.
-					this.chunkIndex += 1L;
 				}
 				int num5 = num - num4;
 				flag = (this.chunkLength < num2);
@@ -309,6 +306,7 @@ namespace QueryRewriting
 						this.processedBytes += (long)array4.Length;
 						output.Append(array4);
 						this.chunkLength = 0;
+						this.chunkIndex += 1L;
 					}
 					flag = flag2;
 					if (flag)
