@@ -1048,6 +1048,11 @@ namespace QueryRewriting
                         }
                         if (!IsHiddenColumn(table, argument.GetName()))
                         {
+                            // A second aggregate could come from another row, so only one is rewritten.
+                            if (!aggregates.D())
+                            {
+                                return null;
+                            }
                             aggregates.Add(aggregate);
                             continue;
                         }
