@@ -159,15 +159,14 @@ namespace DataProvider {
 				}
 				this.engine.Sk(entry.GetBoolean());
 			} else if (entry.KeyIs("LogOptions")) {
-				// These four keys are passed to the base, and its result is dropped, so a read
-				// through here always yields an empty string.
-				base.ApplyConfigSetting(entry);
+				// These four keys are passed to the base, which reads or writes them.
+				return base.ApplyConfigSetting(entry);
 			} else if (entry.KeyIs("LogDebug")) {
-				base.ApplyConfigSetting(entry);
+				return base.ApplyConfigSetting(entry);
 			} else if (entry.KeyIs("RequireEncrypt")) {
-				base.ApplyConfigSetting(entry);
+				return base.ApplyConfigSetting(entry);
 			} else if (entry.KeyIs("RequireSign")) {
-				base.ApplyConfigSetting(entry);
+				return base.ApplyConfigSetting(entry);
 			} else {
 				// Any key not named above goes to the engine, which reads or writes it.
 				return this.engine.GetOptionValue(entry);
