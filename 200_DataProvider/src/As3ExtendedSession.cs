@@ -69,11 +69,10 @@ namespace DataProvider {
 				}
 				this.engine.Sk(entry.GetBoolean());
 			} else if (entry.KeyIs("LogOptions")) {
-				// The base result is dropped, so a read of these keys always yields an empty
-				// string.
-				base.ResolveOptionValue(entry);
+				// These keys are passed to the base, which reads or writes them.
+				return base.ResolveOptionValue(entry);
 			} else if (entry.KeyIs("LogDebug")) {
-				base.ResolveOptionValue(entry);
+				return base.ResolveOptionValue(entry);
 			} else {
 				// Any key not named above goes to the engine.
 				return this.engine.GetOptionValue(entry);
