@@ -126,6 +126,9 @@ namespace QueryRewriting {
                                 }
                             }
                             if (!found) {
+                                if (chunk.Length < 2) {
+                                    throw new As4Exception(446, "CAsnParser: Can not find the 0x00, 0x00.");
+                                }
                                 // Advances by one byte less than the chunk, so a 00 00 pair split
                                 // across two chunks is still found in the next chunk.
                                 contentLength[0] += chunk.Length - 1;
