@@ -1310,7 +1310,11 @@ namespace rys250J {
         public override int ZS() {
             if (this.position >= this.count)
             {
-                this.Fill();
+                do
+                {
+                    this.Fill();
+                }
+                while (this.count == 0 && this.remainder.Length > 0);
                 if (this.count == 0)
                 {
                     return -1;
@@ -1371,9 +1375,8 @@ namespace rys250J {
                 }
                 group++;
             }
-            // Padding is written only when fewer than 3 bytes were gathered, which happens once
-            // the inner stream has nothing more to add to the remainder.
-            if (total < 3 && this.remainder.Length > 0)
+            // Padding is written only once the inner stream reports no more bytes.
+            if (read <= 0 && this.remainder.Length > 0)
             {
                 int next;
                 if (this.remainder.Length == 1)
