@@ -682,7 +682,7 @@ namespace fi240Q
 			int c = -1;
 			if (index >= limit)
 			{
-				FillBuffer();
+				do FillBuffer(); while (limit == 0 && this.backToSchool.Length > 0);
 				if (limit == 0) return c;
 			}
 
@@ -733,9 +733,8 @@ namespace fi240Q
 				n++;
 			}
 
-			// Padding is written only when the source gave too few bytes to make a full group, so
-			// a tail is finished with '=' only once the source has run dry.
-			if (count < 3 && this.backToSchool.Length > 0)
+			// Padding is written only once the source reports no more bytes.
+			if (leng <= 0 && this.backToSchool.Length > 0)
 			{
 				if (this.backToSchool.Length == 1)
 				{
