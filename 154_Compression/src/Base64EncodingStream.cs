@@ -110,7 +110,11 @@ namespace Compression
 			int value;
 			if (readPosition >= encodedLength)
 			{
-				EncodeNextBlock();
+				do
+				{
+					EncodeNextBlock();
+				}
+				while (encodedLength == 0 && (int)remainder.Length > 0);
 				if (encodedLength == 0)
 				{
 					value = -1;
@@ -158,10 +162,10 @@ namespace Compression
 					lineLength = 0;
 				}
 			}
-			// Padding is written only when fewer than 3 bytes remain in total, meaning the source
-			// is exhausted. One leftover byte gives two characters and two padding characters. Two
-			// give three characters and one padding character.
-			if (length < 3 && (int)remainder.Length > 0)
+			// Padding is written only once the source reports no more bytes. One leftover byte
+			// gives two characters and two padding characters. Two give three characters and one
+			// padding character.
+			if (read <= 0 && (int)remainder.Length > 0)
 			{
 				if ((int)remainder.Length == 1)
 				{
