@@ -34,8 +34,8 @@ namespace QueryRewriting
 
 			try
 			{
-				// A failure that IsIgnorableError accepts is swallowed and leaves catalogs null,
-				// which gives an empty result.
+				// IsIgnorableError returns true for errors that must be rethrown. Any other failure
+				// is swallowed and leaves catalogs null, which gives an empty result.
 				catalogs = ((Connection)((ConnectionAdapter)source).gn()).GetVisibleViews();
 			}
 			catch (System.Exception e)
