@@ -175,11 +175,11 @@ namespace QueryEngine
 				}
 				if (val5.Extension != null)
 				{
-					val4.Add(val5.Extension.Q);
+					val4.Add(val5.Extension.Q != null ? val5.Extension.Q.H : null);
 				}
 				if (val5.ReferenceEntry != null)
 				{
-					val4.Add(val5.ReferenceEntry.w);
+					val4.Add(val5.ReferenceEntry.w.H);
 				}
 			}
 			selectedIndex = ChainValidator.FindCertificateIndex(val4, name);
