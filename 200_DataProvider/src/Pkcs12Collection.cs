@@ -86,8 +86,8 @@ namespace DataProvider {
           if (entry.Certificate != null) subjects.Add(entry.Certificate.P);
           // A bare key has no subject; null keeps its slot so later positions stay aligned.
           if (entry.Key != null) subjects.Add(null);
-          if (entry.Attributes != null) subjects.Add(entry.Attributes.P);
-          if (entry.Extra != null) subjects.Add(entry.Extra.P);
+          if (entry.Attributes != null) subjects.Add(entry.Attributes.P != null ? entry.Attributes.P.P : null);
+          if (entry.Extra != null) subjects.Add(entry.Extra.P.P);
         }
         // The search result is stored straight into selectedIndex; a miss throws error 271.
         selectedIndex = CertificateChainValidator2.wB(subjects, subjectName);
@@ -315,6 +315,9 @@ namespace DataProvider {
       keyIndex = moved.Count() - 1;
       while (keyIndex >= 0) {
         int index = moved.GetInt(keyIndex);
+        for (int k = keyIndex + 1; k < moved.Count(); k++)
+          if (moved.GetInt(k) > moved.GetInt(keyIndex))
+            index++;
         StoreEntry entry = EntryAt(index);
         entries.RemoveAt(index);
         entries.InsertItem(entry, 0);
