@@ -140,7 +140,7 @@ namespace renreVex
 							candidates.Add(null);
 						// PKCS#11 store
 						if (entry.T != null)
-							candidates.Add(entry.T.e);
+							candidates.Add(entry.T.e != null ? entry.T.e.p : null);
 					}
 
 					selectedIndex = AQZ.mx(candidates, subject);
