@@ -118,7 +118,9 @@ return length;
 public override int VKK(){
 int i;
 if(outputPos>=outputLength){
+do{
 Encode();
+}while(outputLength==0&&remainder.Length>0);
 if(outputLength==0)
 return -1;
 }
@@ -160,7 +162,7 @@ lineLength=0;
 }
 }
 // now, handle the end
-if(total<3&&remainder.Length>0){
+if(read<=0&&remainder.Length>0){
 if(remainder.Length==1){
 output[outputLength++]=((byte)alphabet[((remainder[0]>>2)&0x3f)]);
 // One leftover byte: its low 2 bits fill the top of the second character, and two '=' follow.
