@@ -472,30 +472,28 @@ namespace Archiving
                                     ag = !ac.dCh("LogOptions");
                                     if (!ag)
                                     {
-                                        // For these four keys the base's return value is dropped,
-                                        // so the caller always gets "".
-                                        base.ApplySetting(ac);
+                                        return base.ApplySetting(ac);
                                     }
                                     else
                                     {
                                         ag = !ac.dCh("LogDebug");
                                         if (!ag)
                                         {
-                                            base.ApplySetting(ac);
+                                            return base.ApplySetting(ac);
                                         }
                                         else
                                         {
                                             ag = !ac.dCh("RequireEncrypt");
                                             if (!ag)
                                             {
-                                                base.ApplySetting(ac);
+                                                return base.ApplySetting(ac);
                                             }
                                             else
                                             {
                                                 ag = !ac.dCh("RequireSign");
                                                 if (!ag)
                                                 {
-                                                    base.ApplySetting(ac);
+                                                    return base.ApplySetting(ac);
                                                 }
                                                 else
                                                 {
