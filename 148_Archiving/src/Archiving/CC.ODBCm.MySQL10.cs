@@ -108,14 +108,14 @@ namespace Archiving
                                 ag = !ac.dCh("LogOptions");
                                 if (!ag)
                                 {
-                                    base.ApplySetting(ac);
+                                    return base.ApplySetting(ac);
                                 }
                                 else
                                 {
                                     ag = !ac.dCh("LogDebug");
                                     if (!ag)
                                     {
-                                        base.ApplySetting(ac);
+                                        return base.ApplySetting(ac);
                                     }
                                     else
                                     {
