@@ -79,9 +79,9 @@ namespace Ciphers
             else if (IV.Length == 8)
             {
                 // An 8-byte nonce gives a 64-bit counter in words 12 and 13, so the offset is
-                // split into high and low halves.
-                x[12] = (uint)((ulong)KeystreamOffset >> 32);
-                x[13] = (uint)KeystreamOffset;
+                // split into low and high halves.
+                x[12] = (uint)KeystreamOffset;
+                x[13] = (uint)((ulong)KeystreamOffset >> 32);
                 x[14] = ReadUInt32LE(IV, 0);
                 x[15] = ReadUInt32LE(IV, 4);
             }
