@@ -671,8 +671,8 @@ namespace QueryRewriting {
 		private void RunAction(int action, string argument) {
 			CheckIdle();
 			currentAction = action;
-			ConfigureProvider();
 			try {
+				ConfigureProvider();
 				switch (currentAction) {
 					case 6:
 						CreateDirectoryCore(argument);
