@@ -1150,6 +1150,16 @@ namespace Archiving
 
                     throw;
                 }
+
+                try
+                {
+                    CloseStreams();
+                }
+                catch (EdiException)
+                {
+                }
+
+                throw;
             }
 
             CloseStreams();
