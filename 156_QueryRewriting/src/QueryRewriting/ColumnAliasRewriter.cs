@@ -1,8 +1,8 @@
 namespace QueryRewriting
 {
 /// <summary>
-/// Resolves select-list aliases used in GROUP BY and ORDER BY, and points select column references
-/// at the matching select columns.
+/// Resolves select-list aliases used in GROUP BY (ORDER BY column references are left as they are),
+/// and points select column references at the matching select columns.
 /// </summary>
 internal class ColumnAliasRewriter : SqlTreeRewriter
 {
