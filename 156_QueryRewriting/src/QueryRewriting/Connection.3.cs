@@ -56,8 +56,8 @@ if (z == null)
 {
 // An unqualified wildcard uses the query's own source. If that source has no entry, all known
 // sources are merged, and the merge throws on duplicate names.
-string af = e.Tv().GetDisplayName().ToLower();
-if (!j.ContainsKey(af))
+string af = e.Tv() == null ? null : e.Tv().GetDisplayName().ToLower();
+if (af == null || !j.ContainsKey(af))
 {
 ae = BuildColumnMap(j);
 }
