@@ -730,8 +730,8 @@ namespace NetSuiteConnector
 					if (item is WildcardColumn) {
 						ColumnDescriptor table = item.GetTable();
 						if (table == null) {
-							string mainTable = statement.GetMainTable().GetName().ToLower();
-							if (!tables.ContainsKey(mainTable)) {
+							string mainTable = statement.GetMainTable() == null ? null : statement.GetMainTable().GetName().ToLower();
+							if (mainTable == null || !tables.ContainsKey(mainTable)) {
 								result = BuildColumnCollection(tables);
 							} else {
 								result = tables.Get(mainTable);
