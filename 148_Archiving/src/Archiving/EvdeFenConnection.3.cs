@@ -750,8 +750,8 @@ namespace Archiving {
                 if (j is ArgumentPlaceholder) {
                     ObjectName k = j.GetSource();
                     if (k == null) {
-                        string l = a.GetTable().GetName().ToLower();
-                        if (!g.ContainsKey(l)) {
+                        string l = a.GetTable() == null ? null : a.GetTable().GetName().ToLower();
+                        if (l == null || !g.ContainsKey(l)) {
                             h = MergeColumns(g);
                         } else {
                             h = g.Get(l);
