@@ -3277,8 +3277,8 @@ namespace rxo220u
 						JMk source = item.ry();
 						if (source == null)
 						{
-							string key = statement.og().E().ToLower();
-							if (!tables.ContainsKey(key))
+							string key = statement.og() == null ? null : statement.og().E().ToLower();
+							if (key == null || !tables.ContainsKey(key))
 							{
 								result = MergeColumns(tables);
 							}
