@@ -939,8 +939,8 @@ namespace ConnectionProperties
 						FilterBuilder table = column.WP();
 						if (table == null)
 						{
-							string key = command.WI().t().ToLower();
-							if (!tables.ContainsKey(key))
+							string key = (command.WI() == null) ? null : command.WI().t().ToLower();
+							if (key == null || !tables.ContainsKey(key))
 							{
 								result = this.BuildColumns(tables);
 							}
