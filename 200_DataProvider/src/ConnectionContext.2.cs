@@ -1032,8 +1032,8 @@ namespace DataProvider
 						QualifiedName table = node.Gk();
 						if (table == null)
 						{
-							string key = f.GX().GetDisplayName().ToLower();
-							if (!i.ContainsKey(key))
+							string key = (f.GX() != null) ? f.GX().GetDisplayName().ToLower() : null;
+							if (key == null || !i.ContainsKey(key))
 							{
 								columns = this.BuildColumnMap(i);
 							}
