@@ -3570,8 +3570,8 @@ namespace QueryRewriting
             ColumnMapping source = null;
             if (owner == null)
             {
-              String key = query.GetIdentifier().GetAliasName().ToLower();
-              if (!tables.ContainsKey(key))
+              String key = query.GetIdentifier() == null ? null : query.GetIdentifier().GetAliasName().ToLower();
+              if (key == null || !tables.ContainsKey(key))
               {
                 source = this.MergeColumns(tables);
               }
