@@ -864,8 +864,8 @@ int du = dt.S();
 for (int @do = 0; @do < ds.Count(); @do++)
 {
 ColumnInfo2 dx = ds.ColumnAt(@do);
-// An extra column tied to a table is added only when no table was asked for or the table name
-// matches. Columns with no table are always added.
+// An extra column tied to a table is added only when a table was asked for and it matches the
+// extra column's name, not its table. Columns with no table are always added.
 if (!(StringUtil2.CZ(dx.Y()) == false && (StringUtil2.CZ(o) || StringUtil2.uQ(o, dx.J()) == false)))
 {
 ae.AddItem(ColumnInfo2.A(dx, du++, dt.c(), dt.k(), dt.Y(), dt.GetTypeName(), dx.J(), dx.GetDisplayName(), dx.m(), dx.X(), dx.l(), dx.H(), dx.U(), dx.R(), dx.G(), dx.O(), dx.Z(), dx.Si(), dx.SS(), dx.Sc(), dx.Sk(), dx.SY()));
