@@ -387,7 +387,7 @@ namespace ConnectionProperties {
         }
 
         // The extra view query below runs only when tables were requested, or when no type filter
-        // was given.
+        // was given, and the first read did not already return views.
         bool addViewsAsTables = false;
         if (settings.ReturnViewsAsTables) {
           if (types != null) {
@@ -395,6 +395,8 @@ namespace ConnectionProperties {
           } else {
             addViewsAsTables = true;
           }
+          bool viewsRead = !PropertyNameValidator.aE(viewFilter) || PropertyNameValidator.aE(tableFilter) && (types == null || types.ContainsKey("VIEW"));
+          addViewsAsTables = addViewsAsTables && !viewsRead;
         }
         if (addViewsAsTables) {
           // This recursive call asks only for the view types, so ReturnViewsAsTables leads to at
