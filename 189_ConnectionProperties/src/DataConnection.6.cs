@@ -872,7 +872,8 @@ namespace ConnectionProperties
                 }
                 // With ReturnViewsAsTables, views are fetched by a recursive call that passes fL()
                 // as the type list, and the rows are appended. This happens when there is no type
-                // filter or the filter names TABLE. The recursive call builds its type set from
+                // filter or the filter names TABLE, and the first read did not already return
+                // views. The recursive call builds its type set from
                 // fL(), so it recurses again whenever that set contains "TABLE".
                 bool addViewsAsTables = false;
                 condition = settings.ReturnViewsAsTables;
@@ -887,6 +888,8 @@ namespace ConnectionProperties
                     {
                         addViewsAsTables = true;
                     }
+                    bool viewsRead = !StringUtil2.Ak(viewList) || StringUtil2.Ak(tableList) && (typeSet == null || typeSet.ContainsKey("VIEW"));
+                    addViewsAsTables = addViewsAsTables && !viewsRead;
                 }
                 condition = addViewsAsTables;
                 if (condition)
