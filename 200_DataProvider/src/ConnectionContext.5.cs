@@ -499,9 +499,9 @@ namespace DataProvider
             index++;
           }
         }
-        // When views are reported as tables, they are also appended to a TABLE request by a nested
-        // call for the view type only. That nested call adds further rows only if its type map
-        // contains TABLE.
+        // When views are reported as tables and the first read did not already return them, they
+        // are also appended to a TABLE request by a nested call for the view type only. That nested
+        // call adds further rows only if its type map contains TABLE.
         bool addViewsAsTables = false;
         if (settings.ReturnViewsAsTables)
         {
@@ -509,6 +509,8 @@ namespace DataProvider
             addViewsAsTables = types.ContainsKey("TABLE");
           else
             addViewsAsTables = true;
+          bool viewsRead = !StringUtil.vO(viewList) || StringUtil.vO(tableList) && (types == null || types.ContainsKey("VIEW"));
+          addViewsAsTables = addViewsAsTables && !viewsRead;
         }
         if (addViewsAsTables)
           result.T(ListTables(catalog, schema, tableName, owner.GetServiceLocator().ah()));
