@@ -530,10 +530,12 @@ namespace NetSuiteConnector
 					{
 						addViewsAsTables = true;
 					}
+					bool viewsRead = !StringUtil.IsEmpty(viewList) || StringUtil.IsEmpty(tableList) && (requestedTypes == null || requestedTypes.ContainsKey("VIEW"));
+					addViewsAsTables = addViewsAsTables && !viewsRead;
 				}
 				if (addViewsAsTables)
 				{
-					// Views are appended a second time, through a nested call whose requested
+					// Views not already read are appended, through a nested call whose requested
 					// types are the reader's view types. In that call the type rewrite above
 					// already relabels them as "TABLE". The nesting stops unless those view types
 					// themselves include "TABLE", because only then is addViewsAsTables true
