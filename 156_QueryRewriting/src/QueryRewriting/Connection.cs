@@ -477,7 +477,7 @@ namespace QueryRewriting {
 		
 		public void LogMessage(String e, String j, String o) {
 			String s = (StringUtil2.IsNullOrEmpty(e) ? GetDefaultCatalog() : e);
-			String u = (StringUtil2.IsNullOrEmpty(e) ? GetDefaultSchema() : j);
+			String u = (StringUtil2.IsNullOrEmpty(j) ? GetDefaultSchema() : j);
 			IBatchRunner y = FindErrorSink();
 			if ((y != null)) {
 				y.RunBatchTarget(SelectQuery.StartQualified(s, u, o).Render());
