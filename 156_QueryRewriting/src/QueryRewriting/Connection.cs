@@ -664,8 +664,8 @@ namespace QueryRewriting {
 			ConnectionStringBuilder2 e = new ConnectionStringBuilder2(this);
 			int j = 2817;
 			e.SetFlags(j);
-			// When initiateoauth is OFF, the driver's hidden setting keys are excluded from the
-			// string.
+			// When initiateoauth is OFF, the driver's hidden setting keys are written to the
+			// string even when a skip flag would otherwise drop them.
 			if (StringUtil2.EqualsIgnoreCase("OFF", GetSettingString("initiateoauth"))) {
 				String[] o = DriverMetadata.GetHiddenSettingKeys();
 				foreach (String s in o) {
