@@ -709,9 +709,9 @@ namespace NetSuiteConnector
 			// The listing callback J checks for code 7. This value must be set before the provider
 			// is called, or listed entries would be dropped.
 			this.currentAction = c;
-			this.PrepareClient();
 			try
 			{
+				this.PrepareClient();
 				switch (this.currentAction)
 				{
 				case 6:
