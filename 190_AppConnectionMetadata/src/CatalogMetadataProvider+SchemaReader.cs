@@ -529,15 +529,17 @@ namespace App.ConnectionMetadata {
 				}
 				bool addViewsAsTables = false;
 				// With b set and a request for TABLE (or no filter at all), views are collected
-				// again through a recursive call using only the view type. Because the types are
-				// no longer null, that call can read the view list only when its filter contains
-				// "VIEW".
+				// through a recursive call using only the view type, unless the first read already
+				// returned them. Because the types are no longer null, that call can read the view
+				// list only when its filter contains "VIEW".
 				if (opts.b) {
 					if (typeFilter != null) {
 						addViewsAsTables = typeFilter.ContainsKey("TABLE");
 					} else {
 						addViewsAsTables = true;
 					}
+					bool viewsRead = !TextUtil.Wv(viewList) || TextUtil.Wv(tableList) && (typeFilter == null || typeFilter.ContainsKey("VIEW"));
+					addViewsAsTables = addViewsAsTables && !viewsRead;
 					if (addViewsAsTables) {
 						results.Ap(this.CollectTablesAndViews(catalog, schema, table, owner.Al().ln()));
 					}
