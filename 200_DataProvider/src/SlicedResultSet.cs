@@ -64,7 +64,7 @@ namespace DataProvider
               else
               {
                 offset = offset + cursor.GetBufferedCount(); //compute base offset
-                cursor = new SliceCursor(builder, factory, commandBehavior, emitContext, offset, executeDirect, false);
+                cursor = new SliceCursor(builder, factory, commandBehavior, emitContext, offset, executeDirect, true);
               }
             }
             else
@@ -703,6 +703,19 @@ namespace DataProvider
           }
         }
 
+        try
+        {
+          if (this.firstResult != null)
+          {
+            this.firstResult.Release();
+          }
+        }
+        catch (System.Exception)
+        {
+        }
+        this.firstResult = null;
+        this.results.Clear();
+        this.exhausted = false;
         this.rows.Clear();
       }
 
