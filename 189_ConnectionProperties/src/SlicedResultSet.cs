@@ -554,6 +554,14 @@ namespace ConnectionProperties {
 					}
 					catch ( System.Exception ) {}
 
+				try {
+					if ( firstResult != null )
+						firstResult.CloseAll();
+				}
+				catch ( System.Exception ) {}
+				firstResult = null;
+				results.Clear();
+				exhausted = false;
 				rows.Clear();
 			}
 
@@ -648,7 +656,7 @@ namespace ConnectionProperties {
 						}
 
 						offset += group.SliceCount();
-						group = new SliceGroup( tokenReader, contextFactory, fetchSize, session, offset, directExecution, false );
+						group = new SliceGroup( tokenReader, contextFactory, fetchSize, session, offset, directExecution, true );
 						continue;
 					}
 
