@@ -20,8 +20,8 @@ namespace fi240Q
 			this.firstBatch = null;
 			int n1stRec = 0;
 			// Slices are packed into a chain of batches of at most batchSize queries each (no
-			// limit when batchSize <= 0). Only the first batch created here is asked to detect key
-			// columns from metadata.
+			// limit when batchSize <= 0). Only the first batch, or a batch that replaces it because
+			// it gave no metadata, is asked to detect key columns from metadata.
 			SliceBatch curr = new SliceBatch(drv, wrapper, retryLimit, statement, n1stRec, fetchAll, true);
 			OZA slQry;
 			{
@@ -56,7 +56,7 @@ namespace fi240Q
 									n1stRec += curr.Count();
 									// This replacement batch is not linked to any earlier one, so
 									// the batch that gave no metadata is dropped from the chain.
-									curr = new SliceBatch(drv, wrapper, retryLimit, statement, n1stRec, fetchAll, false);
+									curr = new SliceBatch(drv, wrapper, retryLimit, statement, n1stRec, fetchAll, true);
 								}
 							}
 							else
@@ -602,6 +602,19 @@ namespace fi240Q
 						enn.Dispose();
 					}
 				}
+				try
+				{
+					if (metadataResult != null)
+					{
+						metadataResult.Wa();
+					}
+				}
+				catch (Exception)
+				{
+				}
+				metadataResult = null;
+				this.results.Clear();
+				exhausted = false;
 				this.rows.Clear();
 			}
 			public void SetExpander(xU expd)
