@@ -701,6 +701,14 @@ namespace QueryRewriting {
 					}
 				}
 
+				try {
+					if(firstDriver != null) {
+						firstDriver.ClearItems();
+					}
+				} catch(Exception) {}
+				firstDriver = null;
+				drivers.Clear();
+				exhausted = false;
 				rows.Clear();
 				}
 
@@ -804,7 +812,7 @@ namespace QueryRewriting {
 								// pageOffset advanced by the slices already counted, keeping trace
 								// numbering continuous.
 								p += r.CountSlices();
-								r = new SlicedQuery.SliceExecutor(e,f,q,h,p,i,false,l);
+								r = new SlicedQuery.SliceExecutor(e,f,q,h,p,i,true,l);
 								s = r;
 							}
 						}
