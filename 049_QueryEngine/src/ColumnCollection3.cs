@@ -85,12 +85,12 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Slots from b - 1 onward are nulled, but the list is not shortened.
+		/// Slots above b are nulled, but the list is not shortened.
 		/// </summary>
 		public void Length(int b)
 		{
 			highestIndex = b;
-			for (int i = b - 1; i < items.Count; i++)
+			for (int i = b + 1; i < items.Count; i++)
 			{
 				items[i] = null;
 			}
@@ -124,17 +124,12 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// A single enumerator is cached and reset on every call. Any change to the list drops it
-		/// so that a fresh one is built next time.
+		/// Each call returns its own enumerator, so two loops over the list at once keep separate
+		/// positions.
 		/// </summary>
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			if (enumerator == null)
-			{
-				enumerator = items.GetEnumerator();
-			}
-			enumerator.Reset();
-			return enumerator;
+			return items.GetEnumerator();
 		}
 
 		private void InvalidateEnumerator()
