@@ -75,9 +75,9 @@ namespace DataProvider
     public void SetCount(int value)
     {
       count = value;
-      int f = value - 1;
-      // Clears from index value - 1 up, so the slot at value - 1 is dropped too. Slots are nulled,
-      // not removed, so the list length stays the same.
+      int f = value + 1;
+      // Clears from index value + 1 up, so only slots above the new count are dropped. Slots are
+      // nulled, not removed, so the list length stays the same.
       while (f < items.Count)
       {
         items[f] = null;
@@ -117,15 +117,9 @@ namespace DataProvider
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
-      // One cached enumerator is shared and rewound on each call. Every change to items clears it,
-      // so a stale one is never reused.
-      if (enumerator == null)
-      {
-        enumerator = items.GetEnumerator();
-      }
-
-      enumerator.Reset();
-      return enumerator;
+      // Each call returns its own enumerator, so two loops over the list at once keep separate
+      // positions.
+      return items.GetEnumerator();
     }
 
     private void InvalidateEnumerator()
