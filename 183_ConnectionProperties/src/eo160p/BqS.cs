@@ -66,7 +66,7 @@ namespace eo160p
         public void P(int value)
         {
             maxIndex = value;
-            int index = value - 1;
+            int index = value + 1;
             while (index < items.Count)
             {
                 items[index] = null;
