@@ -88,7 +88,7 @@ namespace TorreDex
 			set
 			{
 				this.maxRecordIndex = value;
-				for (int i = value - 1; i < this.innerList.Count; i++)
+				for (int i = value + 1; i < this.innerList.Count; i++)
 				{
 					this.innerList[i] = null;
 				}
