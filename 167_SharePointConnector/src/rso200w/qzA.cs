@@ -121,13 +121,13 @@ namespace rso200w
 
 
         /// <summary>
-        /// Slots from value-1 up to the end are set to null. The list length does not change, so
+        /// Slots from value+1 up to the end are set to null. The list length does not change, so
         /// padding in N still works from highestIndex.
         /// </summary>
         public void O(int value)
         {
             this.highestIndex = value;
-            for (int i = value - 1; i < this.entries.Count; i++)
+            for (int i = value + 1; i < this.entries.Count; i++)
             {
                 this.entries[i] = null;
             }
