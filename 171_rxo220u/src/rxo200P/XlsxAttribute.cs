@@ -45,7 +45,7 @@ namespace rxo200P
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (this.namespaceUri == null ? 0 : this.namespaceUri.GetHashCode()) * 31 + (this.name == null ? 0 : this.name.GetHashCode());
         }
 
         public override string ToString()
