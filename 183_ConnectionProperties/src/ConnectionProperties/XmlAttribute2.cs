@@ -89,7 +89,7 @@ namespace ConnectionProperties
 
         public override int GetHashCode()
         {
-            int retval = base.GetHashCode();
+            int retval = (NamespaceUri == null ? 0 : NamespaceUri.GetHashCode()) * 31 + (LocalName == null ? 0 : LocalName.GetHashCode());
             return retval;
         }
 
