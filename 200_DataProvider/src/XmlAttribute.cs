@@ -66,7 +66,7 @@ namespace DataProvider {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            return (namespaceUri == null ? 0 : namespaceUri.GetHashCode()) * 31 + (localName == null ? 0 : localName.GetHashCode());
         }
 
         public override string ToString() {
