@@ -163,7 +163,7 @@ return oo;
 
 public override int GetHashCode() {
 
-int oo = base.GetHashCode();
+int oo = (qualifiedName == null ? 0 : qualifiedName.GetHashCode()) * 31 + (localName == null ? 0 : localName.GetHashCode());
 
 return oo;
 }
