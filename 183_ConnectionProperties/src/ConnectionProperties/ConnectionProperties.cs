@@ -1417,7 +1417,7 @@ internal sealed  class ScopedAttribute : AttributeBase
 
 	public override   int GetHashCode ()
 	{
-		int b = base.GetHashCode();
+		int b = (NamespaceUri == null ? 0 : NamespaceUri.GetHashCode()) * 31 + (Name == null ? 0 : Name.GetHashCode());
 		return b;
 	}
 
