@@ -44,7 +44,7 @@ namespace ExcelCore.Internal
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return (scope == null ? 0 : scope.GetHashCode()) * 31 + (name == null ? 0 : name.GetHashCode());
 		}
 
 		public override string ToString()
