@@ -71,7 +71,7 @@ namespace QueryEngine
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return (this.NamespaceUri == null ? 0 : this.NamespaceUri.GetHashCode()) * 31 + (this.LocalName == null ? 0 : this.LocalName.GetHashCode());
 		}
 
 		public override string ToString()
