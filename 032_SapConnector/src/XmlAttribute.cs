@@ -91,7 +91,7 @@ namespace SapConnector {
 		 * Returns the hash code value for this object.
 		 */
 		public override int GetHashCode() {
-			int result = base.GetHashCode();
+			int result = (this.NamespaceUri == null ? 0 : this.NamespaceUri.GetHashCode()) * 31 + (this.LocalName == null ? 0 : this.LocalName.GetHashCode());
 			return result;
 		}
 
