@@ -86,7 +86,7 @@ namespace cos160P
 
         public override int GetHashCode()
         {
-            int local = base.GetHashCode();
+            int local = (this.NamespaceUri == null ? 0 : this.NamespaceUri.GetHashCode()) * 31 + (this.LocalName == null ? 0 : this.LocalName.GetHashCode());
             return local;
         }
 
