@@ -1212,6 +1212,10 @@ namespace QueryRewriting
                     // its select list.
                     if (!(assignment.GetOperand() is ColumnReference) && !(assignment.GetOperand() is Call))
                     {
+                        if (assignment.GetOperand() is GroupExpression)
+                        {
+                            throw MessageFormatter.y("UpdateStatement", "SubQuery is not supported in a Update statement.", new object[0]);
+                        }
                         ConstantInfo value = assignment.GetResultType();
                         if (value != null)
                         {
@@ -1573,7 +1577,7 @@ namespace QueryRewriting
                     }
 
                     builder.XX(prefix);
-                    builder.XX("[").XX(IdentifierHelper.Q(columns[i].fE(), "[", "]")).XX("]");
+                    builder.XX("[").XX(IdentifierHelper.Q(!Compare.yO(columns[i].fE()) ? columns[i].fE() : columns[i].c(), "[", "]")).XX("]");
                     // A NULL key value is matched with IS NULL because "= NULL" never matches a
                     // row.
                     if (value == null)
