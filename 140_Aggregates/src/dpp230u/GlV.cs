@@ -680,6 +680,9 @@ namespace dpp230u {
                     GOT column = columns.c(index);
                     indexes.V(column.i().ToLower(), n++);
                     if (!(column.Pf() is GFF || column.Pf() is GFE)) {
+                        if (column.Pf() is GXp) {
+                            throw zG.m("UpdateStatement", "SubQuery is not supported in a Update statement.", new object[0]);
+                        }
                         GXh constant = column.F();
                         if (constant != null) {
                             if (GXC.E == constant.F()) {
@@ -901,7 +904,7 @@ namespace dpp230u {
                     } else if (! YW.AW(keys[index].p())) {
                         sql.Mj("[").Mj(Ghq.n(keys[index].p(), "[", "]")).Mj("].");
                     }
-                    sql.Mj("[").Mj(Ghq.n(keys[index].Pt(), "[", "]")).Mj("]");
+                    sql.Mj("[").Mj(Ghq.n(YW.AW(keys[index].Pt()) ? keys[index].i() : keys[index].Pt(), "[", "]")).Mj("]");
                     if (value == null) {
                         sql.Mj(" IS NULL");
                     } else {
