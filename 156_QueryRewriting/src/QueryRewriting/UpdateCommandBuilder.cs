@@ -1522,6 +1522,11 @@ namespace QueryRewriting
                     // each staged row fills it from the reader in ExecuteKeyedBulkUpdate.
                     if (!(assignment.TM() is ColumnReference) && !(assignment.TM() is AliasedColumn))
                     {
+                        if (assignment.TM() is ProcedureCall)
+                        {
+                            throw SqlExceptionFactory.CreateExceptionForInstance(ErrorCode.NotImplemented,
+                                       "SubQuery is not supported in a Update statement.");
+                        }
                         SqlValue constant = assignment.l();
                         if (constant != null)
                         {
@@ -1896,7 +1901,7 @@ namespace QueryRewriting
                     }
 
                     sql.Md(prefix);
-                    sql.Md("[").Md(www.U(columns[i].GetDisplayName(), "[", "]")).Md("]");
+                    sql.Md("[").Md(www.U(!StringUtil2.CZ(columns[i].GetDisplayName()) ? columns[i].GetDisplayName() : columns[i].J(), "[", "]")).Md("]");
 
                     // A null key value is matched with IS NULL, because "= @p" with a null value
                     // never matches a row.
