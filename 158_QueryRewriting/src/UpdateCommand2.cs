@@ -1112,6 +1112,10 @@ namespace QueryRewriting
 					if(! (ad.GetReferencedNode() is NamedExpression 
 						|| ad.GetReferencedNode() is RoutineReference))
 					{
+						if(ad.GetReferencedNode() is ColumnReference)
+						{
+							throw CacheErrorFactory.W(ErrorCode.NotSupported, "SubQuery is not supported in a Update statement.");
+						}
 						LiteralValue ah = ad.GetValueType();
 						if(ah != null)
 						{
@@ -1419,7 +1423,7 @@ namespace QueryRewriting
 						ax.ZT(" AND ");
 					}
 					ax.ZT(bc);
-					ax.ZT("[").ZT(jsD.h(m[bf].GetBaseColumnName(), "[", "]")).ZT("]");
+					ax.ZT("[").ZT(jsD.h((!StringUtil.uu(m[bf].GetBaseColumnName()))? m[bf].GetBaseColumnName():m[bf].GetNativeTypeName(), "[", "]")).ZT("]");
 					// A null key is matched with IS NULL, because "= @p" never matches a null.
 					if(bg == null)
 					{
