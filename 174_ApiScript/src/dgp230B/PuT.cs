@@ -876,6 +876,10 @@ namespace dgp230B
                   // each fetched row in MultipleUpdateBulkExecute.
                   if (!(pr.sN() is PLX) && !(pr.sN() is PLb))
                   {
+                      if (pr.sN() is Pca)
+                      {
+                          throw Zc.q("UpdateStatement", "SubQuery is not supported in a Update statement.", new object[0]);
+                      }
                       PNu pm = pr.b();
                       if (pm != null)
                       {
@@ -1185,7 +1189,7 @@ namespace dgp230B
                   {
                       iUpdateQueryString.PV("[").PV(PRI.q(columns[i].L(), "[", "]")).PV("].");
                   }
-                  iUpdateQueryString.PV("[").PV(PRI.q(columns[i].sO(), "[", "]")).PV("]");
+                  iUpdateQueryString.PV("[").PV(PRI.q(Ga.UG(columns[i].sO()) ? columns[i].a() : columns[i].sO(), "[", "]")).PV("]");
                   if (iData == null)
                   {
                       iUpdateQueryString.PV(" IS NULL");
