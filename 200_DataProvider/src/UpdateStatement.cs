@@ -1102,6 +1102,10 @@ namespace DataProvider
                     ordinals.U(column.q().ToLower(), ordinal++);
                     if (!(column.GL() is ColumnExpression) && !(column.GL() is FunctionCall))
                     {
+                        if (column.GL() is SourceExpression)
+                        {
+                            throw ErrorFactory5.d("UpdateStatement", "SubQuery is not supported in a Update statement.", new object[0]);
+                        }
                         SqlValue value = column.n();
                         if (value != null)
                         {
@@ -1436,7 +1440,7 @@ namespace DataProvider
                         builder.NM(" AND ");
                     }
                     builder.NM(prefix);
-                    builder.NM("[").NM(SqlQuoter.d(keys[k].GetUnitName(), "[", "]")).NM("]");
+                    builder.NM("[").NM(SqlQuoter.d((!StringUtil.vO(keys[k].GetUnitName())) ? keys[k].GetUnitName() : keys[k].GetPassword(), "[", "]")).NM("]");
                     // A null key becomes IS NULL rather than a parameter, because "= NULL" never
                     // matches a row in SQL.
                     if (obj == null)
