@@ -178,8 +178,8 @@ namespace cao220y {
                 if (tableName == null && !tEv.Un(categoryTerm)) {
                     if (categoryTerm.Contains(".")) {
                         // A namespaced term such as "Ns.Customers" gives "Customers"; only the
-                        // first two dot parts are read.
-                        tableName = tEv.cV(categoryTerm, ".")[1];
+                        // last dot part is read.
+                        tableName = categoryTerm.Substring(categoryTerm.LastIndexOf('.') + 1);
                     } else {
                         tableName = categoryTerm;
                     }
