@@ -278,10 +278,9 @@ namespace belmelia
                 {
                     if (categoryTerm.Contains("."))
                     {
-                        // For a qualified term such as "NS.Orders", the part after the first dot
-                        // is used. A term with several dots therefore keeps only its second
-                        // segment.
-                        this.tableName = rH.Aq(categoryTerm, ".")[1];
+                        // For a qualified term such as "NS.Orders", the part after the last dot
+                        // is used.
+                        this.tableName = categoryTerm.Substring(categoryTerm.LastIndexOf('.') + 1);
                     }
                     else
                     {
