@@ -255,9 +255,9 @@ namespace App.ConnectionMetadata {
         // it is set.
         if (this.entityTypeName == null && !TextUtil.Wv(categoryTerm)) {
           if (categoryTerm.Contains(".")) {
-            // A qualified term such as "Ns.Type" gives "Type". This takes the second piece only,
-            // so for "A.B.C" it gives "B".
-            this.entityTypeName = TextUtil.Jq(categoryTerm, ".")[1];
+            // A qualified term such as "Ns.Type" gives "Type". This takes the last piece, so for
+            // "A.B.C" it gives "C".
+            this.entityTypeName = categoryTerm.Substring(categoryTerm.LastIndexOf('.') + 1);
           }
           else {
             this.entityTypeName = categoryTerm;
