@@ -1184,6 +1184,7 @@ namespace Records
           }
         } catch ( System.Exception ex ){
           System.Windows.Forms.MessageBox.Show( this, ex.Message, "Error Parsing Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand );
+          this.publicKeyTextBox.Modified = false;
         }
       }
     }
@@ -1222,6 +1223,7 @@ namespace Records
           }
         } catch ( System.Exception ex ){
           System.Windows.Forms.MessageBox.Show( this, ex.Message, "Error Parsing SSH Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand );
+          this.sshPublicKeyTextBox.Modified = false;
         }
       }
     }
@@ -1275,7 +1277,7 @@ namespace Records
     }
 
     /// <summary>
-    /// Creates a self-signed server certificate in the selected system or user store, valid 1825
+    /// Creates a self-signed server certificate in the selected system store, valid 1825
     /// days (five years) and signed with SHA-256. The OID 1.3.6.1.5.5.7.3.1 is server
     /// authentication. Windows versions with a major version of 5 or lower are refused before any
     /// work is done. The platform security setting is switched off for the build and switched back
@@ -1291,7 +1293,7 @@ namespace Records
       manager.V(new CertificateEntry());
       manager.L().e("1.3.6.1.5.5.7.3.1");
       manager.L(1);
-      manager.j(CertificateUtil.MM(this.privateKeyMode ? (string)this.storeNameComboSystem.SelectedItem : (string)this.storeNameComboUser.SelectedItem));
+      manager.j(CertificateUtil.MM((string)this.storeNameComboSystem.SelectedItem));
       manager.u(1825);
       manager.P("sha256");
       manager.o("CN=MelmeTroServer", new System.Random().Next());
