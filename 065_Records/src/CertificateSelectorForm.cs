@@ -1294,6 +1294,7 @@ namespace Records
 				catch (System.Exception o)
 				{
 					System.Windows.Forms.MessageBox.Show(this, o.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					publicKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1348,6 +1349,7 @@ namespace Records
 				catch (System.Exception o)
 				{
 					System.Windows.Forms.MessageBox.Show(this, o.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					sshKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1438,9 +1440,8 @@ namespace Records
 				create.l(new CertificateItem());
 				create.q().n("1.3.6.1.5.5.7.3.1");
 				create.o(1);
-				// In private key mode the certificate goes into the store chosen on the system
-				// tab; otherwise it goes into the store chosen on the user tab.
-				create.K(CertificateUtilities.ug((privateKeyMode ? (string)systemStoreComboBox.SelectedItem : (string)userStoreComboBox.SelectedItem)));
+				// The certificate goes into the store chosen on the system tab.
+				create.K(CertificateUtilities.ug((string)systemStoreComboBox.SelectedItem));
 				// The validity is 365 * 5 = 1825 days, roughly five years.
 				create.s(365 * 5);
 				create.Z("sha256");
