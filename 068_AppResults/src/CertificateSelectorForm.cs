@@ -1290,6 +1290,7 @@ namespace  App.Results
 				catch (System.Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					txtPubKeyData.Modified = false;
 				}
 			}
 		}
@@ -1344,6 +1345,7 @@ namespace  App.Results
 				catch (System.Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.txtSSHKeyData.Modified = false;
 				}
 			}
 		}
@@ -1428,9 +1430,8 @@ namespace  App.Results
 				// else branch also states.
 				cert.D().j("1.3.6.1.5.5.7.3.1");
 				cert.j(1);
-				// In private-key mode the certificate goes into the selected system store,
-				// otherwise into the selected user store. Either way, lstCerts is reloaded below.
-				cert.b(KeyTextConverter.SW(privateKeyMode ? (string)cboStore.SelectedItem : (string)cboUserStore.SelectedItem));
+				// The certificate goes into the selected system store, and lstCerts is reloaded below.
+				cert.b(KeyTextConverter.SW((string)cboStore.SelectedItem));
 				// 1825 days is 5 × 365, which is about five years.
 				cert.m(1825);
 				cert.a("sha256");
