@@ -1439,6 +1439,7 @@ namespace djo160V
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					txtPublicData.Modified = false;
 				}
 			}
 		}
@@ -1499,6 +1500,7 @@ namespace djo160V
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					txtSSHPubKeyData.Modified = false;
 				}
 			}
 		}
@@ -1603,9 +1605,9 @@ namespace djo160V
 		    genCert.K(new QiV());
 			genCert.H().B("1.3.6.1.5.5.7.3.1");
 			genCert.j(1);
-			// Private-key mode writes into the store picked on the System Store tab, otherwise
-			// into the one picked on the User Store tab. A null selection is passed on unchanged.
-			genCert.s(jOT.z(privateKeyOnly ? (string)ComboBoxCurSystem.SelectedItem : (string)cmbCurUserStore.SelectedItem));
+			// The certificate goes into the store picked on the System Store tab. A null selection
+			// is passed on unchanged.
+			genCert.s(jOT.z((string)ComboBoxCurSystem.SelectedItem));
 			// 1825 days is five years of validity (5 x 365, leap days not counted).
 			genCert.o(1825);
 			genCert.y("sha256");
