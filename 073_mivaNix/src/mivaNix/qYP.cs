@@ -920,6 +920,7 @@ internal class qYP: System.Windows.Forms.Form, qYo {
                 }
             } catch (System.Exception ex) {
                 System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                publicKeyDataTextBox.Modified = false;
             }
         }
     }
@@ -954,6 +955,7 @@ internal class qYP: System.Windows.Forms.Form, qYo {
                 }
             } catch (System.Exception ex) {
                 System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                sshPublicKeyDataTextBox.Modified = false;
             }
         }
     }
@@ -1010,9 +1012,9 @@ internal class qYP: System.Windows.Forms.Form, qYo {
             // authentication. The message shown on older systems asks for the same OID.
             manager.d().T("1.3.6.1.5.5.7.3.1");
             manager.K(1);
-            // The target store follows the dialog mode: the system combo in private-key mode, the
-            // user combo otherwise. The selected item may be null if its combo is empty.
-            manager.d(LmE.B(privateKeyMode ? (string) systemStoreCombo.SelectedItem : (string) userStoreCombo.SelectedItem));
+            // The target store comes from the system combo. The selected item may be null if the
+            // combo is empty.
+            manager.d(LmE.B((string) systemStoreCombo.SelectedItem));
             // 1825 days is 5 × 365, a validity of about five years, with no allowance for leap
             // days.
             manager.T(1825);
