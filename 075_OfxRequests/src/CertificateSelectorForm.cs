@@ -1217,6 +1217,7 @@ namespace OfxRequests
 				catch (System.Exception pke)
 				{
 					System.Windows.Forms.MessageBox.Show(this, pke.Message, "Error Parsing Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+					this.tPublicKeyPEM.Modified = false;
 				}
 			}
 		}
@@ -1263,6 +1264,7 @@ namespace OfxRequests
 				catch (System.Exception pke)
 				{
 					System.Windows.Forms.MessageBox.Show(this, pke.Message, "Error Parsing SSH Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+					this.tSSHPublicKeyPEM.Modified = false;
 				}
 			}
 		}
@@ -1343,9 +1345,8 @@ namespace OfxRequests
 			pktemp.H(new CertificateInfo());
 			pktemp.k().d("1.3.6.1.5.5.7.3.1");
 			pktemp.Y(1);
-			// The store name comes from the system combo in private-key mode and from the user
-			// combo otherwise. Y(1) is set for both cases.
-			pktemp.R(CertificateFormatter.tN(this.needPrivate ? (string)this.cbSystemStore.SelectedItem : (string)this.cbUserStore.SelectedItem));
+			// The store name comes from the system combo, matching Y(1).
+			pktemp.R(CertificateFormatter.tN((string)this.cbSystemStore.SelectedItem));
 			pktemp.g(1825);
 			pktemp.M("sha256");
 			// Next(Int32.MaxValue) yields a value from 0 to 2147483646.
