@@ -466,6 +466,7 @@ namespace App.Keyed
 				catch (System.Exception g)
 				{
 					System.Windows.Forms.MessageBox.Show(this, g.Message, "Error Parsing Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+					this.txtPublicKeyData.Modified = false;
 				}
 			}
 		}
@@ -510,6 +511,7 @@ namespace App.Keyed
 				catch (System.Exception g)
 				{
 					System.Windows.Forms.MessageBox.Show(this, g.Message, "Error Parsing SSH Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+					txtSSHPublicData.Modified = false;
 				}
 			}
 		}
@@ -588,9 +590,9 @@ namespace App.Keyed
 			csc.n(new CertificateItem());
 			csc.X().p("1.3.6.1.5.5.7.3.1");
 			csc.A(1);
-			// The target store is whichever store is shown in the combo box for the current mode.
+			// The target store is the one shown in the system store combo box.
 			// If nothing is selected, the cast yields null.
-			csc.s(CertificateConverter.eg(this.privateKeyMode ? (string)comboBoxCMStores.SelectedItem : (string)this.comboBoxUserStores.SelectedItem));
+			csc.s(CertificateConverter.eg((string)comboBoxCMStores.SelectedItem));
 			// 5 * 365 = 1825 days. Leap days are not counted, so the validity ends a day or two
 			// short of five calendar years.
 			csc.F(5 * 365);															// 5 years
