@@ -1232,6 +1232,7 @@ namespace rno150J
         catch (Exception exc)
         {
           MessageBox.Show(this, exc.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+          this.publicKeyDataTextBox.Modified = false;
         }
       }
     }
@@ -1281,6 +1282,7 @@ namespace rno150J
         catch (Exception exc)
         {
           MessageBox.Show(this, exc.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+          this.sshKeyDataTextBox.Modified = false;
         }
       }
     }
@@ -1372,9 +1374,8 @@ namespace rno150J
 
         cgpm.X().u("1.3.6.1.5.5.7.3.1"); //Enhanced Key Usage OID - Server Authentication
         cgpm.MI(1);
-        // The store is picked from the system combo box in private key mode and from the user
-        // combo box otherwise, whichever tab is showing.
-        cgpm.Ma(XTK.NQ(this.selectPrivateKey ? (string)this.systemStoreComboBox.SelectedItem : (string)this.userStoreComboBox.SelectedItem));
+        // The store is picked from the system combo box.
+        cgpm.Ma(XTK.NQ((string)this.systemStoreComboBox.SelectedItem));
         // 1825 days is about five years of validity.
         cgpm.Mn(1825);
         cgpm.MC("sha256");
