@@ -880,6 +880,7 @@ namespace App.Reporting
       catch (System.Exception ex)
       {
         MessageBox.Show((IWin32Window)this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+        publicKeyDataTextBox.Modified = false;
       }
     }
 
@@ -904,6 +905,7 @@ namespace App.Reporting
        catch (System.Exception ex)
        {
         MessageBox.Show((IWin32Window)this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+        sshKeyDataTextBox.Modified = false;
        }
     }
 
@@ -959,9 +961,8 @@ namespace App.Reporting
           builder.U(new CertificateEntry());
           builder.w().m("1.3.6.1.5.5.7.3.1");
           builder.E(1);
-          // The store name comes from the system combo in private-key mode and from the user combo
-          // otherwise.
-          builder.j(ByteConverter.gg(privateKeyMode ? (string)systemStoreComboBox.SelectedItem : (string)userStoreComboBox.SelectedItem));
+          // The store name comes from the system combo.
+          builder.j(ByteConverter.gg((string)systemStoreComboBox.SelectedItem));
           builder.B(1825);
           builder.Ut("sha256");
           byte[] serialBytes = new byte[4];
