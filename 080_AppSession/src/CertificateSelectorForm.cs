@@ -1219,6 +1219,7 @@ namespace App.Session {
         }
         catch (Exception exc) {
           MessageBox.Show(this, exc.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+          kCert.Modified = false;
         }
       }
     }
@@ -1261,6 +1262,7 @@ namespace App.Session {
         }
         catch (Exception exc) {
           MessageBox.Show(this, exc.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+          bKeyCertData.Modified = false;
         }
       }
     }
@@ -1330,10 +1332,8 @@ namespace App.Session {
         generator.Certificate.AddEnhancedKeyUsage("1.3.6.1.5.5.7.3.1");
 
         generator.CertificateStoreType = StoreMachine;
-        // The target store name comes from the System Store box when only private-key certificates
-        // are wanted, otherwise from the User Store box, though the store type is always the
-        // machine store.
-        generator.CertificateStore = ArrayHelper.ToStoreBytes(certonly ? (string)this.sStore.SelectedItem : (string)this.uStore.SelectedItem);
+        // The target store name comes from the System Store box, matching the machine store type.
+        generator.CertificateStore = ArrayHelper.ToStoreBytes((string)this.sStore.SelectedItem);
         generator.ExpirationDays = 1825;
         generator.SignatureAlgorithm = "sha256";
         generator.CreateCertificate("CN=MelmeTroServer", new Random().Next(int.MaxValue));
