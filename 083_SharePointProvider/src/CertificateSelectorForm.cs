@@ -1066,6 +1066,7 @@ namespace SharePointProvider
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this.publicKeyDataText.Modified = false;
 				}
 			}
 		}
@@ -1117,6 +1118,7 @@ namespace SharePointProvider
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this.sshKeyDataText.Modified = false;
 				}
 			}
 		}
@@ -1211,9 +1213,8 @@ namespace SharePointProvider
 				certificateGenerator.Q(new CertificateEntry());
 				certificateGenerator.v().B("1.3.6.1.5.5.7.3.1");
 				certificateGenerator.B(1);
-				// The target store comes from the system combo in private-key mode and from the
-				// user combo otherwise. Either way, the store type set just above is 1.
-				certificateGenerator.d(CertificateConverter.Wi((this.privateKeyMode ? (string)this.systemStoreCombo.SelectedItem : (string)this.userStoreCombo.SelectedItem)));
+				// The target store comes from the system combo, matching the store type 1 set just above.
+				certificateGenerator.d(CertificateConverter.Wi((string)this.systemStoreCombo.SelectedItem));
 				// The validity figure is 1825, which is 5 × 365 if the unit is days.
 				certificateGenerator.y(1825);
 				certificateGenerator.o("sha256");
