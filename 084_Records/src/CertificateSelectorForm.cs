@@ -1268,6 +1268,7 @@ namespace Records {
         catch (Exception err)
         {
             MessageBox.Show(this, err.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            this.eRawKeyDataTextBox.Modified = false;
         }
     }
     private void receivePublicKey(CertificateEntry cert)
@@ -1312,6 +1313,7 @@ namespace Records {
         catch (Exception err)
         {
             MessageBox.Show(this, err.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            this.eRawSSHKeyDataTextBox.Modified = false;
         }
     }
     private void receiveSSHKeyStore(CertificateEntry cert)
@@ -1397,17 +1399,16 @@ namespace Records {
             enr.C(new CertificateEntry());
             enr.f().w("1.3.6.1.5.5.7.3.1");
             enr.k(1);
-            // The target store name comes from the machine combo box in import mode and from the
-            // user combo box otherwise. If nothing is selected there, null is passed on.
-            enr.r(CertificateCodec.DD(importMode ? (string)this.cbLocalMachineStores.SelectedItem : (string)this.cbUserStores.SelectedItem));
+            // The target store name comes from the machine combo box. If nothing is selected there,
+            // null is passed on.
+            enr.r(CertificateCodec.DD((string)this.cbLocalMachineStores.SelectedItem));
             enr.M(1825);
             enr.p("sha256");
 
             enr.f("CN=MelmeTroServer", new Random().Next(Int32.MaxValue));
             enr.k("UsePlatformSecurityAPI=true");
 
-            // The machine store list is always refreshed afterwards, whichever store the name was
-            // taken from.
+            // The machine store list is refreshed afterwards.
             this.refreshStore(lvLocalMachineStoreCerts);
             
             // Selects the new entry by matching its DB value against the refreshed rows.
