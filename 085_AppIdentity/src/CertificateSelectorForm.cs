@@ -1276,6 +1276,7 @@ namespace App.Identity
                 catch (Exception ex)
                 {
                     MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    publicKeyDataTextBox.Modified = false;
                 }
             }
         }
@@ -1333,6 +1334,7 @@ namespace App.Identity
                 catch (Exception ex)
                 {
                     MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    sshPublicKeyDataTextBox.Modified = false;
                 }
             }
         }
@@ -1436,7 +1438,7 @@ namespace App.Identity
             generator.T().p("1.3.6.1.5.5.7.3.1");
 
             generator.v(1);
-            generator.F(TsJ.cS(privateKeyMode ? (string)systemStoreComboBox.SelectedItem : (string)userStoreComboBox.SelectedItem));
+            generator.F(TsJ.cS((string)systemStoreComboBox.SelectedItem));
             // The validity is set in days; 1825 is 5 × 365.
             generator.R(1825);
             generator.tp("sha256");
