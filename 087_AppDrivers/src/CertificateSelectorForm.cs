@@ -1216,6 +1216,7 @@ this.LoadPubkeyCertUI(new CertificateItem(CertificateTextHelper.oW(b64)));
 catch (System.Exception m)
 {
 MessageBox.Show(this, m.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+this.publicKeyData.Modified = false;
 }
 }
 }
@@ -1261,6 +1262,7 @@ LoadSshPubUI(new CertificateItem(10, CertificateTextHelper.oW(b64), "", "*"));
 catch (System.Exception m)
 {
 MessageBox.Show(this, m.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+this.sshPublicKeyData.Modified = false;
 }
 }
 }
@@ -1344,10 +1346,9 @@ private void CreateCert(object sender, EventArgs e)
 	creator.n().A("1.3.6.1.5.5.7.3.1");
 	creator.F(1);
 
-	// The target store name comes from the system store combo in private key mode and from the
-	// user store combo otherwise, yet the list refreshed afterwards is always the system store
-	// list.
-	creator.S(CertificateTextHelper.oo(privateKeyMode ? (string)systemStoreNameCombobox.SelectedItem : (string)userStoreNameCombobox.SelectedItem));
+	// The target store name comes from the system store combo, and the system store list is
+	// refreshed afterwards.
+	creator.S(CertificateTextHelper.oo((string)systemStoreNameCombobox.SelectedItem));
 	// 1825 days is 5 × 365, about five years.
 	creator.W(1825);
 	creator.K("sha256");
