@@ -996,6 +996,7 @@ namespace YouTubeAnalytics {
                     }
                 } catch (Exception ex) {
                     MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    publicKeyDataTextBox.Modified = false;
                 }
             }
         }
@@ -1038,6 +1039,7 @@ namespace YouTubeAnalytics {
                     }
                 } catch (Exception ex) {
                     MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    sshKeyDataTextBox.Modified = false;
                 }
             }
         }
@@ -1102,10 +1104,9 @@ namespace YouTubeAnalytics {
                 provider.c(new CertificateEntry());
                 provider.G().d("1.3.6.1.5.5.7.3.1");
                 provider.A(StoreTypeSystem);
-                // In private-key mode the system store combo is used. Otherwise the user store
-                // combo is used, even though the store type was set to system just above. If the
-                // chosen combo has nothing selected, a null name is passed on.
-                provider.d(CertificateHelper.Ok(this.privateKeyMode ? (string)systemStoreCombo.SelectedItem : (string)userStoreCombo.SelectedItem));
+                // The system store combo is used, matching the store type set just above. If it has
+                // nothing selected, a null name is passed on.
+                provider.d(CertificateHelper.Ok((string)systemStoreCombo.SelectedItem));
                 // 1825 days is five times 365.
                 provider.h(1825);
                 provider.L("sha256");
