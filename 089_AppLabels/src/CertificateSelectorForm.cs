@@ -1146,6 +1146,7 @@ namespace App.Labels {
                         "Error Parsing Public Key Data",
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
+                    publicKeyDataTextBox.Modified = false;
                 }
             }
         }
@@ -1199,6 +1200,7 @@ namespace App.Labels {
                         "Error Parsing SSH Public Key Data",
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
+                    sshKeyDataTextBox.Modified = false;
                 }
             }
         }
@@ -1289,10 +1291,9 @@ namespace App.Labels {
             creator.V().S("1.3.6.1.5.5.7.3.1");
 
             creator.S(1);
-            // The store is taken from the system combo box in private-key mode and from the user
-            // combo box otherwise, while the store type is always set to 1. When nothing is
+            // The store is taken from the system combo box, matching store type 1. When nothing is
             // selected, a null store name is passed on.
-            creator.q(CertificateEncoding.jD(selectPrivateKey ? (string)this.systemStoreComboBox.SelectedItem : (string)userStoreComboBox.SelectedItem));
+            creator.q(CertificateEncoding.jD((string)this.systemStoreComboBox.SelectedItem));
             // The certificate is valid for 1825 days, which is five years of 365 days.
             creator.u(1825);
             creator.r("sha256");
