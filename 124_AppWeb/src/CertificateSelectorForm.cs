@@ -1111,6 +1111,7 @@ namespace App.Web {
 					else { this.ShowPublicKey(new CertificateItem(EncodingHelper.z(keyData))); }
 				} catch(Exception ex) {
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.tbPublicKeyData.Modified = false;
 				}
 			}
 		}
@@ -1148,6 +1149,7 @@ namespace App.Web {
 					else { ShowSSHPublicKey(new CertificateItem(10, EncodingHelper.z(keyData), "", "*")); }
 				} catch(Exception ex) {
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.tbSSHPublicKeyData.Modified = false;
 				}
 			}
 		}
@@ -1213,9 +1215,8 @@ namespace App.Web {
 				manager.d(new CertificateItem());
 				manager.m().g("1.3.6.1.5.5.7.3.1");
 				manager.C(1);
-				// In private-key mode the store name comes from the system combo box, otherwise
-				// from the user combo box. The manager is always set to store type 1.
-				manager.n(EncodingHelper.Lr(this.privateKeyMode ? (string)this.cbSystemFilter.SelectedItem : (string)this.cbUserFilter.SelectedItem));
+				// The store name comes from the system combo box, matching store type 1.
+				manager.n(EncodingHelper.Lr((string)this.cbSystemFilter.SelectedItem));
 				manager.A(1825);
 				manager.W("sha256");
 				// The serial number is a random non-negative Int32.
