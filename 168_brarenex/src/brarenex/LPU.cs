@@ -976,6 +976,7 @@ namespace brarenex
 				catch (Exception ex)
 				{
 					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+					publicKeyDataText.Modified = false;
 				}
 			}
 		}
@@ -1025,6 +1026,7 @@ namespace brarenex
 				catch (Exception ex)
 				{
 					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+					sshKeyDataText.Modified = false;
 				}
 			}
 		}
@@ -1111,7 +1113,7 @@ namespace brarenex
 				// the message above.
 				manager.l().q("1.3.6.1.5.5.7.3.1");
 				manager.V(MachineStore);
-				manager.e(brarenex.PQr.eb(privateKeyMode ? (string)systemStoreCombo.SelectedItem : (string)userStoreCombo.SelectedItem));
+				manager.e(brarenex.PQr.eb((string)systemStoreCombo.SelectedItem));
 				manager.F(1825);
 				manager.Y("sha256");
 				// The random value lies in the range 0 to int.MaxValue - 1.
