@@ -1283,6 +1283,7 @@ namespace reo150R
 				catch (Exception ex) 
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.textBoxPublicKeyData.Modified = false;
 				}
 			}
 		}
@@ -1336,6 +1337,7 @@ namespace reo150R
 				catch (Exception ex) 
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.textBoxSshKeyData.Modified = false;
 				}
 			}
 		}
@@ -1419,10 +1421,9 @@ namespace reo150R
 			manager.x(new GxW());
 			manager.b().T("1.3.6.1.5.5.7.3.1"); // EKU for SSL/TLS server used by SK and FTPS
 			manager.f(1);
-			// The store name comes from the system combo box in keypicker mode and from the user
-			// combo box otherwise, even though store type 1 was just set. If that combo box has
-			// nothing selected, a null name is passed on.
-			manager.N(Wls.ur( keyPickerMode ? (string)this.comboBoxSystemStore.SelectedItem : (string)this.comboBoxUserStore.SelectedItem));
+			// The store name comes from the system combo box, matching store type 1 just set. If it
+			// has nothing selected, a null name is passed on.
+			manager.N(Wls.ur( (string)this.comboBoxSystemStore.SelectedItem));
 			
 			// The validity value is 1825, which is five 365-day years if the unit is days.
 			manager.i(1825);
