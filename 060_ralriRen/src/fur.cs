@@ -1163,6 +1163,7 @@ namespace ralriRen {
                     }
                 } catch (Exception x) {
                     MessageBox.Show(this, x.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    publicKeyDataTextBox.Modified = false;
                 }
             }
         }
@@ -1204,6 +1205,7 @@ namespace ralriRen {
                     }
                 } catch (Exception x) {
                     MessageBox.Show(this, x.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    sshPublicKeyDataTextBox.Modified = false;
                 }
             }
         }
@@ -1266,10 +1268,9 @@ namespace ralriRen {
                 certificateCreator.M(new fCB());
                 certificateCreator.B().o("1.3.6.1.5.5.7.3.1");
                 certificateCreator.U(1);
-                // In private-key mode the target name comes from the system store combo, otherwise
-                // from the user store combo. Either way the store type set above is 1, and the
-                // result is listed in the system tab.
-                certificateCreator.f(BoE.bk(privateKeyMode ? (String)(systemStoreComboBox.SelectedItem) : (String)(userStoreComboBox.SelectedItem)));
+                // The target name comes from the system store combo, matching the store type 1 set
+                // above, and the result is listed in the system tab.
+                certificateCreator.f(BoE.bk((String)(systemStoreComboBox.SelectedItem)));
                 // 1825 days is 5 × 365, so leap days make the lifetime a day or two short of five
                 // calendar years.
                 certificateCreator.i(1825);
