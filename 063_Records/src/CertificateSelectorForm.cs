@@ -1304,6 +1304,7 @@ namespace Records {
                 }
                 catch (Exception ex) {
                     MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    tiPKD.Modified = false;
                 }
             }
         }
@@ -1345,6 +1346,7 @@ namespace Records {
                 }
                 catch (Exception ex) {
                     MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    this.tiSSH.Modified = false;
                 }
             }
         }
@@ -1426,9 +1428,8 @@ namespace Records {
                 // This OID is the standard Server Authentication extended key usage.
                 secureString.v().X("1.3.6.1.5.5.7.3.1");
                 secureString.X(1);
-                // In private-key mode the store name comes from the system combo. Otherwise it
-                // comes from the user combo.
-                secureString.T(CertificateEncoding.VP(this.m_createForm ? this.cmbSysStore.SelectedItem as string : this.cmbUser.SelectedItem as string));
+                // The store name comes from the system combo, matching store type 1.
+                secureString.T(CertificateEncoding.VP(this.cmbSysStore.SelectedItem as string));
                 secureString.a(1825);
                 secureString.m("sha256");
                 // Four random bytes make the serial. Masking with Int32.MaxValue clears the sign
