@@ -569,6 +569,7 @@ namespace Configuration
 				catch (System.Exception ex)
 				{
 					System.Windows.Forms.MessageBox.Show(/* Parent */this, ex.Message, CertificateSelectorForm.ErrorParsingPublicKey, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+					tbDirectPublicKey.Modified = false;
 				}
 			}
 		}
@@ -624,6 +625,7 @@ namespace Configuration
 				catch (System.Exception ex)
 				{
 					System.Windows.Forms.MessageBox.Show(/* Parent */this, ex.Message, CertificateSelectorForm.ErrorParsingSSHPublicKey, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+					tbSSHPublicKey.Modified = false;
 				}
 			}
 		}
@@ -719,7 +721,7 @@ namespace Configuration
 				myFac.o().l("1.3.6.1.5.5.7.3.1");
 
 				myFac.g(1); 
-				myFac.C(CertificateUtil.II(privateKeyMode ? (System.String)cbStore.SelectedItem : (System.String)cbUserStore.SelectedItem));
+				myFac.C(CertificateUtil.II((System.String)cbStore.SelectedItem));
 				// The certificate is valid for 365 * 5 = 1825 days.
 				myFac.f(365 * 5);
 				myFac.u("sha256");
