@@ -991,6 +991,7 @@ namespace NetSuiteConnector
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this.publicKeyDataText.Modified = false;
 				}
 			}
 		}
@@ -1042,6 +1043,7 @@ namespace NetSuiteConnector
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this.sshPublicKeyDataText.Modified = false;
 				}
 			}
 		}
@@ -1135,10 +1137,9 @@ namespace NetSuiteConnector
 				store.N(new CertificateEntry());
 				store.B().f("1.3.6.1.5.5.7.3.1");
 				store.e(1);
-				// The target store name is taken from the system combo in private key mode and
-				// from the user combo otherwise, while the location is always set to 1. If the
-				// chosen combo has no selection, the cast yields null.
-				store.m(CertificateUtils.cR(this.privateKeyMode ? ((string)this.systemStoreCombo.SelectedItem) : ((string)this.userStoreCombo.SelectedItem)));
+				// The target store name is taken from the system combo, matching location 1. If it
+				// has no selection, the cast yields null.
+				store.m(CertificateUtils.cR((string)this.systemStoreCombo.SelectedItem));
 				// 1825 days is five years of validity.
 				store.I(1825);
 				store.q("sha256");
