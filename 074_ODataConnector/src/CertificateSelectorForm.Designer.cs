@@ -1023,6 +1023,7 @@ namespace ODataConnector
 				catch (System.Exception ee)
 				{
 					System.Windows.Forms.MessageBox.Show(this, ee.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this._PublicKey_KeyEditor.Modified = false;
 				}
 			}
 		}
@@ -1070,6 +1071,7 @@ namespace ODataConnector
 				catch (System.Exception ee)
 				{
 					System.Windows.Forms.MessageBox.Show(this, ee.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this._SSHPublicKey_KeyEditor.Modified = false;
 				}
 			}
 		}
@@ -1148,7 +1150,7 @@ namespace ODataConnector
 				cspims.SetCertificate(new CertificateEntry());
 				cspims.GetCertificate().SetExtendedKeyUsage("1.3.6.1.5.5.7.3.1");
 				cspims.SetCertStoreType(1);
-				cspims.SetCertStore(AddressHelper.EncodeStoreName(this._privateKeySelector ? (string)this._Sys_Store.SelectedItem : (string)this._User_Store.SelectedItem));
+				cspims.SetCertStore(AddressHelper.EncodeStoreName((string)this._Sys_Store.SelectedItem));
 				cspims.SetValidityDays(1825);
 				cspims.SetSignatureAlgorithm("sha256");
 				cspims.CreateCertificate("CN=ExampleServer", new System.Random().Next(System.Int32.MaxValue));
