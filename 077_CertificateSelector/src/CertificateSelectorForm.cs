@@ -1284,6 +1284,7 @@ namespace CertificateSelector
     catch (System.Exception e)
     {
      System.Windows.Forms.MessageBox.Show(this, e.Message, "Error Parsing Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+     this.txtPublicKeyData.Modified = false;
     }
    }
   }
@@ -1340,6 +1341,7 @@ namespace CertificateSelector
     catch (System.Exception e)
     {
      System.Windows.Forms.MessageBox.Show(this, e.Message, "Error Parsing SSH Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+     this.txtKeyData.Modified = false;
     }
    }
   }
@@ -1432,9 +1434,8 @@ namespace CertificateSelector
     // Create certificate
     builder.k().a("1.3.6.1.5.5.7.3.1");
     builder.w(1);
-    // The target store comes from the system combo in private-key mode and from the user combo
-    // otherwise.
-    builder.U(DataConverter.bE(this.privateKeyMode ? (string)(this.cmbStoreSys.SelectedItem) : (string)(this.cmbStoreUser.SelectedItem)));
+    // The target store comes from the system combo.
+    builder.U(DataConverter.bE((string)(this.cmbStoreSys.SelectedItem)));
 
     builder.t(1825);
     builder.l("sha256");
