@@ -1104,6 +1104,7 @@ namespace Interop
 				catch( Exception ex )
 				{
 					MessageBox.Show( this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand );
+					tPublicKey.Modified = false;
 				}
 			}
 		}
@@ -1149,6 +1150,7 @@ namespace Interop
 				catch( Exception ex )
 				{
 					MessageBox.Show( this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand );
+					tSshPublicKey.Modified = false;
 				}
 			}
 		}
@@ -1245,7 +1247,7 @@ namespace Interop
 				temp.set_certificate( new CertificateEntry() );
 				temp.get_certificate().add_oid( "1.3.6.1.5.5.7.3.1" );
 				temp.set_type( StoreTypeMachine );
-				temp.set_store( CertificateUtilities.NullableStringToBytes( privateKeySelect ? ( string ) cSysLocation.SelectedItem : (string)cUserLocation.SelectedItem ) );
+				temp.set_store( CertificateUtilities.NullableStringToBytes( ( string ) cSysLocation.SelectedItem ) );
 				// 1825 days is five 365-day years.
 				temp.set_days_valid( 1825 );
 				temp.set_hash_alg( "sha256" );
