@@ -920,6 +920,7 @@ namespace App.Records
 					}
 				} catch (System.Exception ex) {
 					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+					this.publicKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -954,6 +955,7 @@ namespace App.Records
 					}
 				} catch (System.Exception ex) {
 					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+					this.sshPublicKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1011,10 +1013,9 @@ namespace App.Records
 				// message above names for older Windows.
 				creator.L().A("1.3.6.1.5.5.7.3.1");
 				creator.W(1);
-				// The target store follows the mode: the system store combo in private-key mode,
-				// otherwise the user store combo. With nothing selected in that combo,
+				// The target store comes from the system store combo. With nothing selected in it,
 				// SelectedItem is null.
-				creator.L(CertificateFormatter.AA(this.privateKeyMode ? ((System.String)(this.systemStoreCombo.SelectedItem)) : ((System.String)(this.userStoreCombo.SelectedItem))));
+				creator.L(CertificateFormatter.AA((System.String)(this.systemStoreCombo.SelectedItem)));
 				// 1825 is five 365-day years, counted from creation.
 				creator.V(1825);
 				creator.P("sha256");
