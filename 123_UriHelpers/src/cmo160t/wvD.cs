@@ -1271,6 +1271,7 @@ namespace cmo160t
 				{
 					MessageBox.Show(this, v_Ex.Message, "Error Parsing Public Key Data", 
 						MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.m_PublicKeyTextBox.Modified = false;
 				}
 			}
 		}
@@ -1326,6 +1327,7 @@ namespace cmo160t
 				{
 					MessageBox.Show(this, v_Ex.Message, "Error Parsing SSH Public Key Data", 
 						MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.m_SSHPublicKeyTextBox.Modified = false;
 				}
 			}
 		}
@@ -1419,9 +1421,8 @@ namespace cmo160t
 				// This OID is the TLS server authentication Enhanced Key Usage.
 				v_Helper.p().H("1.3.6.1.5.5.7.3.1");
 				v_Helper.C(1);
-				// In private-key mode the store chosen on the system tab is used; otherwise the
-				// store chosen on the user tab is used.
-				v_Helper.U(KBt.Bv(this.m_PrivateKeysOnly ? (string)this.m_StoreComboBox.SelectedItem : (string)this.m_UserStoreComboBox.SelectedItem));
+				// The store chosen on the system tab is used.
+				v_Helper.U(KBt.Bv((string)this.m_StoreComboBox.SelectedItem));
 				v_Helper.r(1825);
 				v_Helper.z("sha256");
 				// The serial number is a random non-negative Int32 and is not checked for
