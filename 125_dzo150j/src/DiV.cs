@@ -1227,6 +1227,7 @@ namespace dzo150j
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this.publicKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1278,6 +1279,7 @@ namespace dzo150j
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this.sshPublicKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1367,10 +1369,9 @@ namespace dzo150j
                 fFInterop.c(new Dpf());
                 fFInterop.N().o("1.3.6.1.5.5.7.3.1");
                 fFInterop.I(1);
-				// The certificate goes into the store selected in the system combo in private key
-				// mode, and the user combo otherwise. The result is null if that combo has no
-				// selection.
-				fFInterop.r(Gui.Kh((this.privateKeyMode ? ((string)this.systemStoreComboBox.SelectedItem) : ((string)this.userStoreComboBox.SelectedItem))));
+				// The certificate goes into the store selected in the system combo. The result is
+				// null if that combo has no selection.
+				fFInterop.r(Gui.Kh((string)this.systemStoreComboBox.SelectedItem));
                 fFInterop.G(1825);
                 fFInterop.N("sha256");
 				// The serial number is random in the range 0 to 2147483646.
