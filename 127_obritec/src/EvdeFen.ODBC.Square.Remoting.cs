@@ -1089,6 +1089,7 @@ namespace obritec {
 				}
 				catch (System.Exception ex) {
 					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+					publicKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1140,6 +1141,7 @@ namespace obritec {
 				}
 				catch (System.Exception ex) {
 					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+					sshPublicKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1213,10 +1215,9 @@ namespace obritec {
 				generator.i(new nPH());
 				generator.T().T("1.3.6.1.5.5.7.3.1");
 				generator.K(1);
-				// The new certificate goes into the store picked on the System Store tab when
-				// selecting a private key, otherwise into the store picked on the User Store tab;
-				// a null selection is passed on as it is.
-				generator.J(gdS.Fk(this.selectPrivateKey ? ((string)this.systemStoreComboBox.SelectedItem) : ((string)this.userStoreComboBox.SelectedItem)));
+				// The new certificate goes into the store picked on the System Store tab; a null
+				// selection is passed on as it is.
+				generator.J(gdS.Fk((string)this.systemStoreComboBox.SelectedItem));
 				// 1825 days is five years of validity.
 				generator.B(1825);
 				generator.s("sha256");
