@@ -1052,6 +1052,7 @@ namespace MarketoConnector
 				catch (System.Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this.publicKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1109,6 +1110,7 @@ namespace MarketoConnector
 				catch (System.Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					this.sshKeyDataTextBox.Modified = false;
 				}
 			}
 		}
@@ -1210,9 +1212,8 @@ namespace MarketoConnector
 				// This OID is the TLS server authentication extended key usage.
 				store.c().K("1.3.6.1.5.5.7.3.1");
 				store.O(1);
-				// In private-key mode the name comes from the system store combo box, otherwise
-				// from the user store combo box.
-				store.A(CertificateEncoding.xH(this.privateKeyMode ? ((string)this.systemStoreComboBox.SelectedItem) : ((string)this.userStoreComboBox.SelectedItem)));
+				// The name comes from the system store combo box.
+				store.A(CertificateEncoding.xH((string)this.systemStoreComboBox.SelectedItem));
 				// 1825 days, which is 5 × 365, about five years of validity.
 				store.X(1825);
 				store.S("sha256");
