@@ -1168,6 +1168,7 @@ namespace CertificateSelection {
 					}
 				} catch (Exception ex) {
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+					m_publicKeyInfo.Modified = false;
 				}
 			}
 		}
@@ -1215,6 +1216,7 @@ namespace CertificateSelection {
 					}
 				} catch (Exception ex) {
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+					m_sshKeyInfo.Modified = false;
 				}
 			}
 		}
@@ -1292,10 +1294,9 @@ namespace CertificateSelection {
 			cr.SetHandle(new CertificateInfo());
 			cr.GetCertificate().SetExtendedKeyUsage("1.3.6.1.5.5.7.3.1");
 			cr.SetStoreType(STORE_TYPE_MACHINE);
-			// The target store is always the machine store type, but the store name comes from the
-			// system combo only in private key mode; in public key mode it is taken from the user
-			// combo.
-			cr.SetCertificateStoreName(EncodingHelper.EncodeStoreName(this.privateKeyMode ? (string)m_sysCertStoresCombo.SelectedItem : (string)m_userCertStoreCombo.SelectedItem));
+			// The target store is the machine store type, and the store name comes from the
+			// system combo.
+			cr.SetCertificateStoreName(EncodingHelper.EncodeStoreName((string)m_sysCertStoresCombo.SelectedItem));
 			cr.SetValidDays(365 * 5); // 5 years
 			cr.SetSignatureAlgorithm("sha256");
 
