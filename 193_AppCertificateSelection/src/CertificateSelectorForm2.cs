@@ -1555,6 +1555,7 @@ namespace App.CertificateSelection {
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.publicKeyDataText.Modified = false;
 				}
 			}
 		}
@@ -1611,6 +1612,7 @@ namespace App.CertificateSelection {
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					this.sshKeyDataText.Modified = false;
 				}
 			}
 		}
