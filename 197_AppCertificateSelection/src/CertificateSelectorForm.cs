@@ -1373,6 +1373,7 @@ namespace App.CertificateSelection
 						"Error Parsing Public Key Data",
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Error);
+					this.tbCERKey.Modified = false;
 				}
 			}
 		}
@@ -1467,6 +1468,7 @@ namespace App.CertificateSelection
 						"Error Parsing SSH Public Key Data",
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Error);
+					this.tbSSHKey.Modified = false;
 				}
 			}
 		}
@@ -1542,9 +1544,8 @@ namespace App.CertificateSelection
 			manager.setCertificate(new CertificateEntry());
 			manager.getCertificate().setEnhancedKeyUsage("1.3.6.1.5.5.7.3.1");
 			manager.setStoreLocation(1);
-			// The target store name comes from the system combo in private mode and from the user
-			// combo otherwise. Store location 1 is set either way.
-			manager.setStorageName(CertificateUtils.enforceTextValue(this.privateMode? (String) this.cmbSysStore.SelectedItem:(String) this.cmbUserStore.SelectedItem));
+			// The target store name comes from the system combo, matching store location 1.
+			manager.setStorageName(CertificateUtils.enforceTextValue((String) this.cmbSysStore.SelectedItem));
 			manager.setEffectiveYears(1825);
 			manager.setDigestType("sha256");
 			manager.RSADfromUserName("CN=MelmeTroServer", nextSerialNumber());
