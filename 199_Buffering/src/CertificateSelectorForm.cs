@@ -1241,6 +1241,7 @@ namespace Buffering
 					// Text that cannot be parsed keeps the previous selection, and the error is
 					// shown.
 					MessageBox.Show(this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					tbPublicKey.Modified = false;
 				}
 			}
 		}
@@ -1295,6 +1296,7 @@ namespace Buffering
 				catch (Exception ex)
 				{
 					MessageBox.Show(this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					tbSSHPubKey.Modified = false;
 				}
 			}
 		}
@@ -1394,7 +1396,7 @@ namespace Buffering
 				// be used by a server.
 				manager.D().L("1.3.6.1.5.5.7.3.1");
 				manager.A(1);
-				manager.p(TextCodec.Gm(this.privateKeyMode ? ((string)this.cbSystemStore.SelectedItem) : ((string)this.cbUserStore.SelectedItem)));
+				manager.p(TextCodec.Gm((string)this.cbSystemStore.SelectedItem));
 				manager.L(1825);
 				manager.y("sha256");
 				// The random value is in the range 0 to int.MaxValue - 1, so it is never negative.
