@@ -1722,10 +1722,10 @@ namespace ZenraRa
 			}
 
 			string keyLower = key.ToLowerInvariant();
-			// A known undocumented keyword is overwritten when present and added otherwise. The
-			// value is kept as a string, and a null value becomes an empty string through
-			// Convert.ToString.
-			if (ProviderUndocumentedPropertyList.Contains(keyLower))
+			// A known undocumented keyword, or one that starts with _persist_, is overwritten when
+			// present and added otherwise. The value is kept as a string, and a null value becomes an
+			// empty string through Convert.ToString.
+			if (ProviderUndocumentedPropertyList.Contains(keyLower) || keyLower.StartsWith("_persist_"))
 			{
 				if (UndocumentedProperties.ContainsKey(keyLower))
 					UndocumentedProperties[keyLower] = Convert.ToString(value);
@@ -1733,8 +1733,7 @@ namespace ZenraRa
 					UndocumentedProperties.Add(keyLower, Convert.ToString(value));
 				return true;
 			}
-			// A keyword that is neither documented nor listed is refused here, which makes the
-			// indexer throw.
+			// Any other keyword is refused here, which makes the indexer throw.
 			return false;
 		}
 
