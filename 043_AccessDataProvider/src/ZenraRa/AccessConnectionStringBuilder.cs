@@ -951,7 +951,7 @@ public class AccessConnectionStringBuilder : DbConnectionStringBuilder
 
 		// A hidden setting that is set again replaces the stored text instead of adding a second
 		// entry.
-		if (ProviderUndocumentedPropertyList.Contains(key))
+		if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 		{
 			if (UndocumentedProperties.ContainsKey(key))
 			{
