@@ -2540,7 +2540,7 @@ namespace ZenraRa {
         Verbosity = Convert.ToString(value);
       } else if(_comparer.Compare(key, "views") == 0) {
         Views = Convert.ToString(value);
-      } else if(ProviderUndocumentedPropertyList.Contains(key)) {
+      } else if(ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         if(UndocumentedProperties.ContainsKey(key)) {
           UndocumentedProperties[key] = Convert.ToString(value);
         } else {
