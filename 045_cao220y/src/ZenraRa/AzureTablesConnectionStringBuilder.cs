@@ -2702,7 +2702,7 @@ namespace ZenraRa
 			// dictionary. The ConnectionString getter adds them back separately, after the
 			// documented options. A repeated key overwrites the earlier value, so the last one
 			// written wins.
-			if (ProviderUndocumentedPropertyList.Contains(key))
+			if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				if (UndocumentedProperties.ContainsKey(key))
 				{
