@@ -690,7 +690,7 @@ namespace ZenraRa
 		// Hidden names are checked only after every known name, so a known name always wins over
 		// an entry in ProviderUndocumentedPropertyList. The key stored here is the normalized
 		// lowercase form, not the spelling the caller passed in.
-		if (ProviderUndocumentedPropertyList.Contains(key)) {
+		if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
 			// A repeated hidden name overwrites the earlier value instead of throwing, which
 			// matches how the typed properties behave when set twice.
 			if (UndocumentedProperties.ContainsKey(key)) {
