@@ -742,7 +742,7 @@ namespace ZenraRa
             // option and listed here therefore always goes to the typed property and never to
             // UndocumentedProperties. The list is searched with the normalised key, not the name
             // as the caller wrote it.
-            if(ProviderUndocumentedPropertyList.Contains(key))
+            if(ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
             // The ContainsKey check keeps Add from being called for a key already present. A
             // repeated hidden option therefore replaces the earlier value instead of adding a
