@@ -3185,7 +3185,7 @@ namespace ZenraRa {
                 this.Workbook = Convert.ToString(value);
                 return true;
             }
-            else if (ProviderUndocumentedPropertyList.Contains(key)) {
+            else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
             	if (UndocumentedProperties.ContainsKey(key)) {
                     UndocumentedProperties[key] = Convert.ToString(value);
                 } else {
