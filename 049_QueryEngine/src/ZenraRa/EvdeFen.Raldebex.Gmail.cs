@@ -2579,7 +2579,7 @@ namespace ZenraRa {
       } else if (_comparer.Compare(key, "views") == 0) {
         Views = Convert.ToString(value);
         return true;
-      } else if (ProviderUndocumentedPropertyList.Contains(key)) {
+      } else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         if (UndocumentedProperties.ContainsKey(key)) {
           UndocumentedProperties[key] = Convert.ToString(value);
         }
@@ -2589,8 +2589,7 @@ namespace ZenraRa {
 
         return true;
       }
-      // Returning false makes the indexer throw ArgumentException. This includes keys with the
-      // _persist_ prefix, which only TryGetValue accepts.
+      // Returning false makes the indexer throw ArgumentException.
       return false;
     }
   }
