@@ -630,7 +630,7 @@ namespace ZenraRa {
             // Names not handled above are still accepted when they appear in the hidden-option
             // list. The lookup uses the already-normalised key, so entries in that list must be in
             // normalised form to be found.
-            if (ProviderUndocumentedPropertyList.Contains(key)) {
+            if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
                 // Hidden options keep a single entry per normalised key. A repeated key, including
                 // one spelled differently that normalises the same, replaces the earlier value
                 // rather than adding a second entry.
