@@ -2529,7 +2529,7 @@ namespace ZenraRa
                 Views = Convert.ToString(value);
                 return true;
             }
-            else if (ProviderUndocumentedPropertyList.Contains(key))
+            else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 if (UndocumentedProperties.ContainsKey(key))
                 {
