@@ -405,7 +405,7 @@ namespace ZenraRa
             {
                 WaitForBulkResults = Convert.ToBoolean(value);
             }
-            else if (this.ProviderUndocumentedPropertyList.Contains(key))
+            else if (this.ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 // Repeating a hidden option overwrites the earlier value instead of adding a
                 // duplicate, so the last occurrence in a connection string wins. Calling Add on an
