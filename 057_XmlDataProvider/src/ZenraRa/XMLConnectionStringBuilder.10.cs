@@ -327,7 +327,7 @@ namespace ZenraRa
                 XMLFormat = Convert.ToString(value);
             else if (_comparer.Compare(key, "xpath") == 0)
                 XPath = Convert.ToString(value);
-            else if (ProviderUndocumentedPropertyList.Contains(key))
+            else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 // Known extra settings are stored as strings whatever the type of the incoming
                 // value, keyed by the normalized name. Checking ContainsKey first makes a repeated
