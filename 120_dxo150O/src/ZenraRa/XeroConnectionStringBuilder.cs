@@ -1342,8 +1342,8 @@ QueryEngine.ConnectionSettings parserItem;
 		}
  
         /// <summary>
-        /// Typed settings first, then whitelisted hidden keys. Anything else is refused and makes
-        /// the indexer throw.
+        /// Typed settings first, then whitelisted hidden keys and "_persist_" keys. Anything else
+        /// is refused and makes the indexer throw.
         /// </summary>
         private bool TrySetValue(string key, object value)
         {
@@ -1368,7 +1368,7 @@ QueryEngine.ConnectionSettings parserItem;
                 SetValue(realPropertyName, value);
                 return true;
 
-            }else if (ProviderUndocumentedPropertyList.Contains(key))
+            }else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 // Overwrites an existing hidden value or adds a new one. Values are kept as
                 // strings using the current culture, and a null value becomes an empty string.
