@@ -2125,7 +2125,7 @@ namespace ZenraRa
                 SetValue(_base, value);
                 return true;
             }
-            else if (ProviderUndocumentedPropertyList.Contains(key))
+            else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 // Setting a key again overwrites its value, so duplicates keep the last one.
                 // Convert.ToString turns a null object into an empty string, so a stored value is
