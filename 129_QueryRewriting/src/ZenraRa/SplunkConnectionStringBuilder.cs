@@ -1390,7 +1390,7 @@ public class SplunkConnectionStringBuilder : DbConnectionStringBuilder
           return true;
         }
       }
-      else if (this.ProviderUndocumentedPropertyList.Contains(key))
+      else if (this.ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
       {
         // Setting the same hidden key twice overwrites the earlier value. A null value is stored
         // as an empty string.
