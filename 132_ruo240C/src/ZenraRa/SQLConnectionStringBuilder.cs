@@ -1758,7 +1758,7 @@ namespace ZenraRa {
 				SetValue(displayName,value);
 				return true;
 			}
-			else if (ProviderUndocumentedPropertyList.Contains(key)) {
+			else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
 				if (this.UndocumentedProperties.ContainsKey(key)) {
 					this.UndocumentedProperties[key] = Convert.ToString(value);
 				}
