@@ -1762,7 +1762,7 @@ namespace ZenraRa {
 			}
 			// Undocumented values are always stored as strings. Setting one again overwrites the
 			// earlier value instead of adding a duplicate.
-			if (ProviderUndocumentedPropertyList.Contains(key)) {
+			if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
 				if (UndocumentedProperties.ContainsKey(key)) {
 					UndocumentedProperties[key] = Convert.ToString(value);
 				}
