@@ -2094,8 +2094,8 @@ namespace ZenraRa
 
     /// <summary>
     /// Documented keys go to the property manager and then mirror into the base dictionary under
-    /// their display text. Listed undocumented keys are kept as strings. Any other key returns
-    /// false, and the indexer turns that into an exception.
+    /// their display text. Listed undocumented keys and "_persist_" keys are kept as strings. Any
+    /// other key returns false, and the indexer turns that into an exception.
     /// </summary>
     private bool TrySetValue(string key, object value)
     {
@@ -2110,7 +2110,7 @@ namespace ZenraRa
           SetValue(setting_key, value);
           return true;
         }
-      } else if (ProviderUndocumentedPropertyList.Contains(key)) {
+      } else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         if (UndocumentedProperties.ContainsKey(key)) {
           UndocumentedProperties[key] = Convert.ToString(value);
         } else {
