@@ -1598,8 +1598,8 @@ namespace ZenraRa {
     }
 
     /// <summary>
-    /// Assignment order: the ProviderBase first, then the hidden-name list. Names in neither place
-    /// are rejected and nothing is stored.
+    /// Assignment order: the ProviderBase first, then the hidden-name list and "_persist_" names.
+    /// Any other name is rejected and nothing is stored.
     /// </summary>
     private bool TrySetValue(string key, object value) {
       key = regex.Replace(key, string.Empty).ToLowerInvariant();
@@ -1615,7 +1615,7 @@ namespace ZenraRa {
         }
         SetValue(originalKey, value);
         return true;
-      } else if (ProviderUndocumentedPropertyList.Contains(key)) {
+      } else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         // Setting a hidden name again overwrites the earlier value instead of adding a second
         // entry.
         if (UndocumentedProperties.ContainsKey(key)) {
