@@ -1381,8 +1381,8 @@ namespace ZenraRa
         }
 
         /// <summary>
-        /// Both accessors throw an ArgumentException for keywords that are neither documented nor
-        /// in the undocumented list. A "_persist_" key reads without error but cannot be written.
+        /// Both accessors throw an ArgumentException for keywords that are neither documented, in
+        /// the undocumented list nor "_persist_" keys.
         /// </summary>
         public override object this[string key]
         {
@@ -1764,7 +1764,7 @@ namespace ZenraRa
                 this.SetValue(normalizedKey, value);
                 return true;
             }
-            else if (this.ProviderUndocumentedPropertyList.Contains(key))
+            else if (this.ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
 
                 // An undocumented key is overwritten in place, so setting it twice keeps only the
