@@ -1756,8 +1756,8 @@ internal PlatformPropertyManager PropertyManagerInternal {
 				}
 				throw InvalidKeyword(key);
 			}
-			// Writing goes through TrySetValue. Any keyword that is neither a platform keyword nor
-			// a listed hidden keyword is rejected with ArgumentException.
+			// Writing goes through TrySetValue. Any keyword that is neither a platform keyword, a
+			// listed hidden keyword nor a "_persist_" key is rejected with ArgumentException.
 			set {
 				if(!TrySetValue(key, value)){
 					throw InvalidKeyword(key);
@@ -1992,7 +1992,7 @@ internal PlatformPropertyManager PropertyManagerInternal {
 		}
 		// Hidden values are kept as strings. A null value becomes an empty string through
 		// Convert.ToString. Re-assigning the same key overwrites it instead of adding a duplicate.
-		if(ProviderUndocumentedPropertyList.Contains(key)) {
+		if(ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
 			if (UndocumentedProperties.ContainsKey(key)) {
 				UndocumentedProperties[key] = Convert.ToString(value);
 			}else{
