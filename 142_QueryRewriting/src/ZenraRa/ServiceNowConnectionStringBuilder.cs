@@ -1757,7 +1757,7 @@ namespace ZenraRa {
 				}
 				SetValue(cKey, value);
 				return true;
-			} else if (ProviderUndocumentedPropertyList.Contains(key)) {
+			} else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
 					if (UndocumentedProperties.ContainsKey(key)) {
 						// Convert.ToString turns a null value into an empty string, so an
 						// undocumented key set to null is later written out as an empty value.
