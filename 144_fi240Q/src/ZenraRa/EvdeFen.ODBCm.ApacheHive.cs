@@ -2303,9 +2303,9 @@ namespace ZenraRa {
 
     /// <summary>
     /// This uses the same key normalisation as TryGetValue. A value the property manager accepts is
-    /// stored under the manager's own name for the key. A name on the undocumented list is stored
-    /// as text, and a repeated set overwrites the earlier one. Any other key returns false, and the
-    /// indexer turns that into an ArgumentException.
+    /// stored under the manager's own name for the key. A name on the undocumented list or with the
+    /// "_persist_" prefix is stored as text, and a repeated set overwrites the earlier one. Any
+    /// other key returns false, and the indexer turns that into an ArgumentException.
     /// </summary>
     private bool TrySetValue(string key, object value) {
       key = ApacheHiveConnectionStringBuilder.regex.Replace(key, string.Empty).ToLowerInvariant();
@@ -2320,7 +2320,7 @@ namespace ZenraRa {
         return true;
       }
 
-      else if (ProviderUndocumentedPropertyList.Contains(key)) {
+      else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         if(UndocumentedProperties.ContainsKey(key)) {
           UndocumentedProperties[key] = Convert.ToString(value);
         } else {
