@@ -2054,7 +2054,7 @@ namespace ZenraRa {
 			}
 			// Hidden settings keep their text form only, with no type check. A later write
 			// replaces the earlier value.
-			if (ProviderUndocumentedPropertyList.Contains(key))
+			if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				if (UndocumentedProperties.ContainsKey(key))
 				{
