@@ -2518,7 +2518,7 @@ public class MySQLConnectionStringBuilder : DbConnectionStringBuilder
             return true;
         }
 
-        if (ProviderUndocumentedPropertyList.Contains(rKey))
+        if (ProviderUndocumentedPropertyList.Contains(rKey) || rKey.StartsWith("_persist_"))
         {
             if (UndocumentedProperties.ContainsKey(rKey))
             {
