@@ -2232,8 +2232,8 @@ namespace ZenraRa
         }
         
         /// <summary>
-        /// Returns false for keys that are neither typed keywords nor hidden ones, and the indexer
-        /// then throws.
+        /// Returns false for keys that are neither typed keywords, hidden ones nor "_persist_" keys,
+        /// and the indexer then throws.
         /// </summary>
         private bool TrySetValue(string key, object value)
         {
@@ -2256,7 +2256,7 @@ namespace ZenraRa
 				SetValue(realKey, value);
 				return true;
             }
-            else if (ProviderUndocumentedPropertyList.Contains(key))
+            else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 // Hidden values are stored as strings and overwrite any earlier value. A null
                 // value is stored as the empty string, because that is what Convert.ToString
