@@ -1677,7 +1677,7 @@ namespace ZenraRa
       }
        // Undocumented keywords are stored as strings and overwrite any earlier value. A null value
        // becomes an empty string through Convert.ToString.
-       if (ProviderUndocumentedPropertyList.Contains(key))
+       if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
        {
            if (UndocumentedProperties.ContainsKey(key))
            {
