@@ -307,7 +307,7 @@ namespace ZenraRa {
 				SetValue(tmpKey, value);
 				return true;
 			} 
-			else if (ProviderUndocumentedPropertyList.Contains(key)) {
+			else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
 				// Overwrites an existing entry instead of calling Add, so setting the same
 				// undocumented key twice does not throw.
 				if (UndocumentedProperties.ContainsKey(key)) {
@@ -325,8 +325,7 @@ namespace ZenraRa {
 
 		/// <summary>
 		/// The getter and setter both throw ArgumentException ("Keyword not supported") for a key
-		/// that is neither a platform key nor an undocumented name. The only exception is the
-		/// "_persist_" prefix, which the getter accepts.
+		/// that is neither a platform key, an undocumented name nor a "_persist_" key.
 		/// </summary>
 		public override object this[string key] {
 			get { 
