@@ -1646,7 +1646,7 @@ namespace ZenraRa
                     SetValue(connKeyword, value);
                 }
             }
-            else if (ProviderUndocumentedPropertyList.Contains(key))
+            else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 if (UndocumentedProperties.ContainsKey(key))
                 {
