@@ -2334,7 +2334,7 @@ namespace ZenraRa
 			}
 			// Hidden options are kept as text only. A later write replaces an earlier one, so a
 			// repeated key keeps its last value.
-			if (ProviderUndocumentedPropertyList.Contains(key))
+			if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				if (UndocumentedProperties.ContainsKey(key))
 				{
