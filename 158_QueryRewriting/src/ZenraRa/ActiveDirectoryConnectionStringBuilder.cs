@@ -1391,8 +1391,8 @@ namespace ZenraRa {
 
     /// <summary>
     /// Keys go through the same space removal and lowercasing as reads. Options the manager accepts
-    /// are also written under their display name to the base class; listed pass-through keys are
-    /// stored as text. Any other key is refused, and the indexer then throws.
+    /// are also written under their display name to the base class; listed pass-through keys and
+    /// "_persist_" keys are stored as text. Any other key is refused, and the indexer then throws.
     /// </summary>
     bool TrySetValue(string key, object value) {
       key = regex.Replace(key, string.Empty).ToLowerInvariant();
@@ -1406,7 +1406,7 @@ namespace ZenraRa {
         SetValue(propName, value);
         return true;
       }
-      else if (ProviderUndocumentedPropertyList.Contains(key)) {
+      else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         // A second set of the same key replaces the stored text instead of adding a duplicate.
         if (UndocumentedProperties.ContainsKey(key)) {
           UndocumentedProperties[key] = Convert.ToString(value);
