@@ -1474,8 +1474,8 @@ namespace ZenraRa {
     }
 
     /// <summary>
-    /// Setting follows the same order as lookup: the property manager first, then the hidden list.
-    /// Keys found in neither place return false, and the indexer turns that into an
+    /// Setting follows the same order as lookup: the property manager first, then the hidden list
+    /// and the "_persist_" prefix. Other keys return false, and the indexer turns that into an
     /// ArgumentException.
     /// </summary>
     bool TrySetValue(string key, object value) {
@@ -1493,7 +1493,7 @@ namespace ZenraRa {
 
       //manage the undocumented property
 #pragma warning disable 162
-      if (ProviderUndocumentedPropertyList.Contains(key)) {
+      if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         // A hidden value is stored as a string. A null value goes through Convert.ToString and is
         // stored however that call formats null.
         if (UndocumentedProperties.ContainsKey(key)) {
