@@ -2332,7 +2332,7 @@ namespace ZenraRa {
       // Listed undocumented keys bypass the option store and are kept as strings. Convert.ToString
       // of a null object gives "", so a null value is stored as an empty string. Setting the same
       // key again overwrites the earlier value.
-      if (ProviderUndocumentedPropertyList.Contains(key)) {
+      if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         if (UndocumentedProperties.ContainsKey(key)) {
           UndocumentedProperties[key] = Convert.ToString(value);
         } else {
