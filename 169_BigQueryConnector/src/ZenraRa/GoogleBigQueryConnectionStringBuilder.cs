@@ -2012,8 +2012,8 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
 
     /// <summary>
     /// Setting a value follows the same order as reading one. A known platform setting is applied
-    /// to the settings object first; otherwise a listed hidden property is stored as text; any
-    /// other key makes the indexer throw.
+    /// to the settings object first; otherwise a listed hidden property or a "_persist_" key is
+    /// stored as text; any other key makes the indexer throw.
     /// </summary>
     private bool TrySetValue(string key, object value)
     {
@@ -2033,7 +2033,7 @@ if (ShouldSerialize(key) && TryGetValue(key, out value))
         SetValue(text, value);
         return true;
       }
-      else if (ProviderUndocumentedPropertyList.Contains(key))
+      else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
       {
         if (UndocumentedProperties.ContainsKey(key))
         {
