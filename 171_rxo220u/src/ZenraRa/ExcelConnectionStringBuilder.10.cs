@@ -609,7 +609,7 @@ namespace ZenraRa {
 		// in that same lowercase, stripped form. They are checked only after every named option
 		// has failed, so a name present both here and among the branches above is always stored in
 		// its property and never in the hidden dictionary.
-		if (ProviderUndocumentedPropertyList.Contains(key))
+		if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 		{
 		    // The key is checked first because Dictionary.Add throws on a duplicate key. Setting
 		    // the same hidden option twice therefore replaces the earlier value rather than
