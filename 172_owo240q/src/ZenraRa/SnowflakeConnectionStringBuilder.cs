@@ -2918,8 +2918,8 @@ namespace ZenraRa
 
         /// <summary>
         /// Setting a value takes the same order as reading one: the property manager first, then
-        /// the fixed hidden list. Keys that neither knows are rejected, and the indexer turns that
-        /// rejection into an ArgumentException.
+        /// the fixed hidden list and the "_persist_" prefix. Other keys are rejected, and the
+        /// indexer turns that rejection into an ArgumentException.
         /// </summary>
         private bool TrySetValue(string key, object value)
         {
@@ -2940,7 +2940,7 @@ namespace ZenraRa
             }
             // A hidden setting is stored as a string, and a repeated set overwrites the earlier
             // value instead of adding a duplicate.
-            if (ProviderUndocumentedPropertyList.Contains(key))
+            if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 if (UndocumentedProperties.ContainsKey(key))
                     UndocumentedProperties[key] = Convert.ToString(value);
