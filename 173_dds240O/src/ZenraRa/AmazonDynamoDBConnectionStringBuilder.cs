@@ -2957,10 +2957,10 @@ namespace ZenraRa
 				return true;
 			}
 
-			// Only keys in the undocumented list are accepted here, and their values are stored as
-			// strings. Assigning again overwrites the earlier value rather than adding a
-			// duplicate.
-			if (ProviderUndocumentedPropertyList.Contains(key))
+			// Only keys in the undocumented list or with the "_persist_" prefix are accepted here,
+			// and their values are stored as strings. Assigning again overwrites the earlier value
+			// rather than adding a duplicate.
+			if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				if(UndocumentedProperties.ContainsKey(key))
 				{
