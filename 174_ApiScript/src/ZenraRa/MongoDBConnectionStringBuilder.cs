@@ -2341,7 +2341,7 @@ namespace ZenraRa
                     return false;
                 }
             }
-            else if (ProviderUndocumentedPropertyList.Contains(key))
+            else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 if (UndocumentedProperties.ContainsKey(key))
                 {
