@@ -1706,7 +1706,7 @@ namespace ZenraRa {
                     return false;
                 }
                 SetValue(canonicalKeyName, value);
-            } else if (this.ProviderUndocumentedPropertyList.Contains(key)) { 
+            } else if (this.ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) { 
                 // Undocumented values are stored as strings and a repeated key overwrites the
                 // earlier value. They bypass the base dictionary, so ConnectionString appends them
                 // separately.
