@@ -2494,9 +2494,10 @@ namespace ZenraRa
 		}
 
 		/// <summary>
-		/// Returns false for any key that is neither a manager property nor on the undocumented
-		/// list. The indexer turns that false into an ArgumentException. Keys are normalized the
-		/// same way as in TryGetValue, so a name can be set and read back in any spacing or case.
+		/// Returns false for any key that is not a manager property, an undocumented-list key or a
+		/// "_persist_" key. The indexer turns that false into an ArgumentException. Keys are
+		/// normalized the same way as in TryGetValue, so a name can be set and read back in any
+		/// spacing or case.
 		/// </summary>
 		private bool TrySetValue(string key, object value)
 		{
@@ -2519,7 +2520,7 @@ namespace ZenraRa
 				SetValue(propertyName, value);
 				return true;
 			}
-			else if (ProviderUndocumentedPropertyList.Contains(key))
+			else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				// Undocumented values are kept as strings. Setting one again overwrites it, so a
 				// duplicate key never throws here.
