@@ -2217,8 +2217,8 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 	}
 
 	/// <summary>
-	/// The typed store is tried first. Only keys it rejects fall through to the undocumented list,
-	/// and anything else fails. "_persist_" keys are not accepted here, unlike in TryGetValue.
+	/// The typed store is tried first. Only keys it rejects fall through to the undocumented list
+	/// and the "_persist_" prefix, as in TryGetValue, and anything else fails.
 	/// </summary>
 	private bool TrySetValue(string key, object value)
 	{
@@ -2239,7 +2239,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 			this.SetValue(normalKey, value);
 			return (true);
 		}
-		if (this.ProviderUndocumentedPropertyList.Contains(key))
+		if (this.ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 		{
 			// Setting a listed key again overwrites the earlier value, so the last assignment
 			// wins. The value is kept as its string form, and a null value becomes an empty
