@@ -262,8 +262,8 @@ namespace ZenraRa
 
     /// <summary>
     /// Resolves a keyword for the indexer setter. Typed properties are tried first, then the
-    /// hidden-settings whitelist. Any other key returns false, and the indexer turns that into an
-    /// ArgumentException.
+    /// hidden-settings whitelist and the "_persist_" prefix. Any other key returns false, and the
+    /// indexer turns that into an ArgumentException.
     /// </summary>
     private bool TrySetValue(string key, object value)
     {
@@ -287,7 +287,7 @@ namespace ZenraRa
         SetValue(propName, value);
         return true;
       }
-      else if (ProviderUndocumentedPropertyList.Contains(key))
+      else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
       {
         if (UndocumentedProperties.ContainsKey(key))
         {
