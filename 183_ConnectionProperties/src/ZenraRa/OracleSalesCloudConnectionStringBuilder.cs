@@ -3064,7 +3064,7 @@ namespace ZenraRa {
         }
         SetValue(originalKey, value);
         return true;
-      } else if(ProviderUndocumentedPropertyList.Contains(key))  {
+      } else if(ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))  {
         if(UndocumentedProperties.ContainsKey(key)) {
           UndocumentedProperties[key] = Convert.ToString(value);
         } else {
