@@ -1575,7 +1575,7 @@ public string ConnectionString
             
             // Undocumented keys are kept only as strings, and a null value becomes an empty
             // string. A second set of the same key overwrites the first.
-            if (ProviderUndocumentedPropertyList.Contains(key))
+            if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 if (this.UndocumentedProperties.ContainsKey(key))
                 {
