@@ -2688,7 +2688,7 @@ namespace ZenraRa
 			// Hidden options are stored as strings under their normalised name. Setting one again
 			// overwrites it, and a later key that differs only in spacing or case replaces the
 			// earlier value.
-			if (ProviderUndocumentedPropertyList.Contains(key)) {
+			if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
 				if (UndocumentedProperties.ContainsKey(key)) {
 					UndocumentedProperties[key] = Convert.ToString(value);
 				} else {
