@@ -3207,7 +3207,7 @@ namespace ZenraRa
                 SetValue(keytemp, value);
                 return true;
             }
-            else if (ProviderUndocumentedPropertyList.Contains(keyword))
+            else if (ProviderUndocumentedPropertyList.Contains(keyword) || keyword.StartsWith("_persist_"))
             {
                 // Undocumented values are kept as text and a later write replaces the earlier one.
                 // Convert.ToString turns a null object into an empty string, so null is stored as
@@ -3224,8 +3224,7 @@ namespace ZenraRa
             }
             else
             {
-                // Keys that are neither typed nor on the list are refused. Unlike on read,
-                // "_persist_" keys cannot be set through this path.
+                // Keys that are neither typed, on the list nor "_persist_" keys are refused.
                 return false;
             }
         }
