@@ -1846,7 +1846,7 @@ namespace ZenraRa {
 				SetValue(normalKey, value);
 				return true;
 			}
-			else if(ProviderUndocumentedPropertyList.Contains(key))
+			else if(ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				if(UndocumentedProperties.ContainsKey(key))
 				{
