@@ -2875,7 +2875,7 @@ namespace ZenraRa {
 					return true;
 				}
 			}
-			else if (ProviderUndocumentedPropertyList.Contains(key))
+			else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				if (UndocumentedProperties.ContainsKey(key))
 				{
