@@ -2783,7 +2783,7 @@ namespace ZenraRa {
         SetValue(upperCaseKey, value);
         return true;
       }
-      else if (ProviderUndocumentedPropertyList.Contains(key))
+      else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
       {
         // Undocumented values are kept only as strings in UndocumentedProperties and never enter
         // the base dictionary. Setting the same key again overwrites the old value instead of
