@@ -2330,7 +2330,7 @@ namespace ZenraRa {
 				}
 				SetValue(sanitizedName, value);
 				return true;
-			} else if (ProviderUndocumentedPropertyList.Contains(key)) {
+			} else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
 				if (UndocumentedProperties.ContainsKey(key)) {
 					// Hidden options are kept as strings. Assigning the same key again overwrites
 					// the old value instead of adding a duplicate. A null value becomes an empty
