@@ -2315,7 +2315,7 @@ namespace ZenraRa
             }
             // A hidden option is added or overwritten, so repeating a key in the string keeps the
             // last value. It is stored as a string, and null stays null.
-            if (ProviderUndocumentedPropertyList.Contains(key))
+            if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
             {
                 if (UndocumentedProperties.ContainsKey(key))
                 {
