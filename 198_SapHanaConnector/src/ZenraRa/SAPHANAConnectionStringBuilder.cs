@@ -1920,8 +1920,8 @@ namespace ZenraRa
 				else throw InvalidKeyword(key);
 			}
 			set {
-				// TrySetValue accepts only documented properties and names on the hidden list. Any
-				// other key, including "_persist_" ones, throws here.
+				// TrySetValue accepts documented properties, names on the hidden list and "_persist_"
+				// keys. Any other key throws here.
 				if(!TrySetValue(key, value))
 					throw InvalidKeyword(key);
 			}
@@ -2291,7 +2291,7 @@ namespace ZenraRa
 				return true;
 			}
 			// Should not exist as value in SAPHANAProperties, so check undocumented properties
-			if(ProviderUndocumentedPropertyList.Contains(key))
+			if(ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				if(UndocumentedProperties.ContainsKey(key))
 				{
@@ -2310,7 +2310,7 @@ namespace ZenraRa
 
 
 
-			// Keys outside the manager and the hidden list are rejected, which the indexer reports
+			// Any other key is rejected, which the indexer reports
 			// as an unsupported keyword.
 			return false;
 		}
