@@ -2167,7 +2167,7 @@ public  string Views {
         SetValue(normalized, value);
         return true;
       }
-    } else if (ProviderUndocumentedPropertyList.Contains(key)) {
+    } else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
       if (UndocumentedProperties.ContainsKey(key)) {
         UndocumentedProperties[key] = Convert.ToString(value);
       } else {
