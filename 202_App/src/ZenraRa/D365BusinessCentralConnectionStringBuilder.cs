@@ -2199,7 +2199,7 @@ namespace ZenraRa
 				SetValue(canonicalKey, value);
 				return true;
 			}
-			else if (ProviderUndocumentedPropertyList.Contains(key))
+			else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_"))
 			{
 				if(UndocumentedProperties.ContainsKey(key))
 				{
