@@ -1866,7 +1866,7 @@ public string Views { get { return _Views; } set { _Views = value; SetValue("Vie
       } else if (_comparer.Compare(key, "views") == 0) {
           Views = Convert.ToString(value);
           return true;
-      } else if (ProviderUndocumentedPropertyList.Contains(key)) {
+      } else if (ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
           if (UndocumentedProperties.ContainsKey(key))
           {
               UndocumentedProperties[key] = Convert.ToString(value);
