@@ -1215,7 +1215,7 @@ public class Dynamics365ConnectionStringBuilder : DbConnectionStringBuilder {
     else {
       // A hidden key that the manager does not accept is stored as a string, overwriting any
       // earlier value. It is not placed in the base dictionary or the user-input store.
-      if(ProviderUndocumentedPropertyList.Contains(key)) {
+      if(ProviderUndocumentedPropertyList.Contains(key) || key.StartsWith("_persist_")) {
         if(UndocumentedProperties.ContainsKey(key)) {
           UndocumentedProperties[key] = Convert.ToString(value);
         } else {
