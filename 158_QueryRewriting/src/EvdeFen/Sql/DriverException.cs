@@ -102,7 +102,8 @@ namespace EvdeFen.Sql {
         }
 
         public IEnumerable<ErrorRecord> GetRecords() {
-            IEnumerable<ErrorRecord> result = new DriverException.RecordEnumerator<ErrorRecord>((ValueList<ErrorRecord>)this.records);
+            List<ErrorRecord> result = new List<ErrorRecord>(this.records);
+            result.Reverse();
             return result;
         }
 
