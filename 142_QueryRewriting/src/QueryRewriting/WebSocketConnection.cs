@@ -125,6 +125,10 @@ namespace QueryRewriting
                     throw new InteropException(104, "Already connected. If you want to reconnect, close the current connection first.");
                 bytesSent = 0;
                 ReadyState = 0;
+                deflater = null;
+                inflater = null;
+                fragmentBuffer = null;
+                pendingData = new TextBuffer();
                 notifyReady = true;
 
                 gt(1);
@@ -324,7 +328,7 @@ namespace QueryRewriting
                                 deflater = null;
                             // Every chunk after the start of a message uses continuation opcode 0.
                             outFrame = new WebSocketFrame(13, (messageOffset > 0) ? 0 : opcode, true, compressed, 0, compressed.Length, -1);
-                            outFrame.m(true);
+                            outFrame.m(messageOffset == 0);
                         }
                         else
                         {
@@ -965,13 +969,17 @@ namespace QueryRewriting
                     HI();
                 SendRaw(null, 0, 0);
             }
-            while (sendingFrame)
+            while (true)
             {
+                lock (c)
+                {
+                    if (!sendingFrame)
+                    {
+                        sendingFrame = true;
+                        break;
+                    }
+                }
                 HI();
-            }
-            lock (c)
-            {
-                sendingFrame = true;
             }
             try
             {
