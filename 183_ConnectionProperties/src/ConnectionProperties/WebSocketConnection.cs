@@ -142,6 +142,10 @@ namespace ConnectionProperties
 
 				bytesSent = 0;
 				state = 0;
+				encoder = null;
+				decoder = null;
+				compressedFragments = null;
+				pendingOutput = new ByteBuffer2();
 				// Set before the handshake so the listener gets one OnReadyToSend once the
 				// connection is open.
 				readyToSendPending = true;
@@ -384,7 +388,7 @@ namespace ConnectionProperties
 							// Only the first frame of a message carries the opcode; later ones are
 							// continuations (opcode 0).
 							webSocketFrame = new WebSocketFrame(13, (messageBytesQueued > 0) ? 0 : num, true, src, 0, src.Length, -1);
-							webSocketFrame.SetRsv1(true);
+							webSocketFrame.SetRsv1(messageBytesQueued == 0);
 						}
 						else
 						{
@@ -1261,25 +1265,29 @@ namespace ConnectionProperties
 			}
 
 			// The sending flag keeps the parts of one frame from interleaving with another frame.
-			while (sending)
+			while (true)
 			{
-				processPending();
-			}
+				bool lockTaken = false;
 
-			bool lockTaken = false;
-
-			try
-			{
-				Monitor.Enter(SyncRoot, ref lockTaken);
-
-				sending = true;
-			}
-			finally
-			{
-				if (lockTaken)
+				try
 				{
-					Monitor.Exit(SyncRoot);
+					Monitor.Enter(SyncRoot, ref lockTaken);
+
+					if (!sending)
+					{
+						sending = true;
+						break;
+					}
 				}
+				finally
+				{
+					if (lockTaken)
+					{
+						Monitor.Exit(SyncRoot);
+					}
+				}
+
+				processPending();
 			}
 
 			try
