@@ -63,6 +63,10 @@ namespace ConnectionProperties
                 }
                 bytesSent = 0;
                 readyState = 0;
+                deflateCodec = null;
+                inflater = null;
+                fragmentBuffer = null;
+                sendQueue = new TextBuilder();
                 readyToSend = true;
                 Qp(1);
                 EM(1);
@@ -262,7 +266,7 @@ namespace ConnectionProperties
                             // Only the first frame of a message carries the opcode; the frames
                             // after it use 0 (continuation).
                             frame = new WebSocketFrame(13, messageOffset > 0 ? 0 : opcode, true, compressed, 0, compressed.Length, -1);
-                            frame.D(true);
+                            frame.D(messageOffset == 0);
                         }
                         else
                         {
@@ -944,13 +948,17 @@ namespace ConnectionProperties
                 WriteQueued(null, 0, 0);
             }
             // Waits for any other frame to finish, so the parts of two frames never interleave.
-            while (sending)
+            while (true)
             {
+                lock (dxr)
+                {
+                    if (!sending)
+                    {
+                        sending = true;
+                        break;
+                    }
+                }
                 EP();
-            }
-            lock (dxr)
-            {
-                sending = true;
             }
             try
             {
