@@ -198,6 +198,10 @@ namespace DataProvider {
                 
                 m_nBytesWritten = 0; // Reset the byte counts.
                 ReadyState = STATE_UNCONNECTED;
+                m_Compressor = null;
+                m_Decompressor = null;
+                m_baUncompressedReadStream = null;
+                m_UncompressedBuffer = new TextBuilder();
 
                 // Set so the first flush after the handshake tells the listener it may start
                 // sending.
@@ -413,8 +417,8 @@ namespace DataProvider {
                                 m_Compressor = new DeflateCodec();
                             }
                             
-                            // Each fragment is compressed on its own and carries RSV1, so with
-                            // distinct contexts every frame is inflatable by itself.
+                            // Each fragment is compressed on its own; only the first fragment of a
+                            // message carries RSV1.
                             baPackage = m_Compressor.Compress(pBaData, m_nBytesWritten + pnOffset, iMaximumPacketSize, false);
                             baPackage = DeflateCodec.NormalizeTrailer(baPackage); // Remove the 0x00 0x00 0xFF 0xFF trailer.
 
@@ -431,7 +435,7 @@ namespace DataProvider {
                                     baPackage.Length,
                                     -1
                             );
-                            cPacket.SetRsv1(true);
+                            cPacket.SetRsv1(m_nMessageBytesWritten == 0);
                         } else {
                             // Create a packet for the chunk that we are writing.
                             cPacket = new WebSocketFrame(
@@ -1118,12 +1122,14 @@ namespace DataProvider {
             }
             
             // Wait until no other frame is being sent.
-            while (m_bSendInProgress) {
+            while (true) {
+                lock (((ByteConstants) this).P) {
+                    if (!m_bSendInProgress) {
+                        m_bSendInProgress = true;
+                        break;
+                    }
+                }
                 fy();
-            }
-            
-            lock (((ByteConstants) this).P) {
-                m_bSendInProgress = true;
             }
                 
             try {
