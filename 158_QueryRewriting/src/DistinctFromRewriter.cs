@@ -214,7 +214,7 @@ namespace QueryRewriting {
             } else if (leftNested && rightNested) {
                 result = BuildComparison(left.GetItems()[0], right.GetItems()[0], notDistinct);
                 for (int i = 1; i < left.GetItems().Length; i++) {
-                    result = new LogicalExpression(result, LogicalOperator.And, BuildComparison(left.GetItems()[i], right.GetItems()[i], notDistinct));
+                    result = new LogicalExpression(result, notDistinct ? LogicalOperator.And : LogicalOperator.Or, BuildComparison(left.GetItems()[i], right.GetItems()[i], notDistinct));
                 }
             } else {
                 // When only one side is nested, each of its rows is compared with the whole other
