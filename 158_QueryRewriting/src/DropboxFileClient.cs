@@ -1670,6 +1670,7 @@ namespace QueryRewriting {
                     VKJ("");
                 }
                 headers.k(Zw());
+                savedHeaders.k(Zw());
                 // A Path-Root header is added unless the caller already supplied one. RootPath
                 // takes precedence over NamespacePath, and with neither the home root is used.
                 if (addPathRootHeaders && !headers.Io("Dropbox-API-Path-Root:")) {
