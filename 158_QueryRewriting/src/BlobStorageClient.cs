@@ -1651,8 +1651,11 @@ namespace QueryRewriting {
         ContentSource.OV(sourceUrl.L(), sourceContainer, sourceBlob, true);
         string savedContainer = containerName.L();
         containerName.k(sourceContainer.L());
-        FetchBlobProperties(sourceBlob.L());
-        containerName.k(savedContainer);
+        try {
+          FetchBlobProperties(sourceBlob.L());
+        } finally {
+          containerName.k(savedContainer);
+        }
         if (blobs.Count == 0) {
           TextBuffer message = new TextBuffer();
           message.C("Cannot get info from this url [%s]: ", new object[] { copySourceUrl.L() });
