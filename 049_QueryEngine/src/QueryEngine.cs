@@ -146,7 +146,7 @@ internal class TestSpec {
 		}
 		if (CaseSensitive) {
 			AppendSeparator(builder);
-			builder.NV("CaseSensitive");
+			builder.NV("CaseInsensitive");
 		}
 		if (EncodeRequest) {
 			AppendSeparator(builder);
