@@ -164,9 +164,8 @@ namespace fi240Q
 		}
 
 		/// <summary>
-		/// Writes the flags back as a comma list, but the field N flag is written as
-		/// "CaseSensitive" while parsing reads "CaseInsensitive", so the text does not parse back
-		/// into the same flag.
+		/// Writes the flags back as a comma list; the field N flag is written as "CaseInsensitive",
+		/// the name parsing reads.
 		/// </summary>
 		public override string ToString()
 		{
@@ -218,7 +217,7 @@ namespace fi240Q
 			if (this.N)
 			{
 				this.AppendSeparator(builder);
-				builder.GM("CaseSensitive");
+				builder.GM("CaseInsensitive");
 			}
 			if (this.D)
 			{
