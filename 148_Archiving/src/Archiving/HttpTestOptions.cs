@@ -193,7 +193,7 @@ namespace Archiving
             if (this.CaseSensitive)
             {
                 this.AppendSeparator(builder);
-                builder.pF("CaseSensitive");
+                builder.pF("CaseInsensitive");
             }
             if (this.EncodeRequest)
             {
