@@ -150,8 +150,8 @@ namespace QueryRewriting {
 
 				if (!(StringUtil.x(file2))) {
 					file.j(file2);
-					break;
 				}
+				break;
 			}
 		}
 	}
