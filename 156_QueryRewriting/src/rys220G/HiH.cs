@@ -123,18 +123,20 @@ namespace rys220G
             string internalName = ((string)values.N(1)).Trim();
             // The first name seen becomes the key. For a second row with the same name, only the
             // internal name gets _LOCAL, and the queries map entry is replaced, so the later row
-            // wins. The name is still added to queryNames again, so it can be written more than
-            // once.
+            // wins. The name is added to queryNames only once, so it is written once.
             string name = internalName;
             if (queries.ContainsKey((object)name))
             {
                 internalName += "_LOCAL";
             }
+            else
+            {
+                this.queryNames.Add(name);
+            }
             // The constructor takes name before workspace, but stores workspace in C and name in
             // P.
             Iz value = new Iz(userGroup, internalName, name, workspace);
             queries.L(name, value);
-            this.queryNames.Add(name);
         }
     }
 
