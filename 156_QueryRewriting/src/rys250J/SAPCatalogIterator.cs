@@ -135,6 +135,11 @@ namespace rys250J
             {
                 lname = lname + "_LOCAL";
             }
+            else
+            {
+                // A name is listed once; handleQueries fires one row for it with the last info.
+                htcontainer.Add(letablesimp);
+            }
 
             // The constructor takes (usergroup, query, finaltable, workspace). Here that maps to
             // usergroup=ltable, querytableName=lname, tableName=the plain name and
@@ -143,9 +148,6 @@ namespace rys250J
                 , dataType);
 
             queryTableInfoList.put(letablesimp, le_info);
-            // The name is added again even when it is a duplicate, so handleQueries fires one row
-            // per occurrence. All of those rows read the same (last) info.
-            htcontainer.Add(letablesimp);
         }
 
         private static string escapeLiteral(string value)
