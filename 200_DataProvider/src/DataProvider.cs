@@ -300,7 +300,7 @@ namespace DataProvider {
 			}
 			if ( CaseInsensitive ) {
 				this.AppendSeparator(builder);
-				builder.Append("CaseSensitive");
+				builder.Append("CaseInsensitive");
 			}
 			if ( EncodeRequest ) {
 				this.AppendSeparator(builder);
