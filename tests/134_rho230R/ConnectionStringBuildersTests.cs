@@ -123,11 +123,13 @@ namespace Backend.Tests.Builders134to158
             // A name on the undocumented list is taken in any case, and again.
             builder["Cache Command Timeout"] = "10";
             builder["cachecommandtimeout"] = "20";
-            // A "_persist_" name reads as unset, and again, where the builder takes one; there a
-            // removed undocumented name is no longer written out.
+            // A "_persist_" name reads as unset, and again, and as set from a connection string,
+            // where the builder takes one; there a removed undocumented name is no longer written
+            // out.
             if (type.Namespace != "ZenraRa")
                 return;
             Assert.Null(builder["_persist_x"] ?? builder["_persist_x"]);
+            Assert.Equal("1", New(type, "_persist_x=1")["_persist_x"]);
             Assert.True(builder.Remove("Cache Command Timeout"));
             Assert.DoesNotContain("cachecommandtimeout", (string)type.GetProperty("ConnectionString", typeof(string)).GetValue(builder));
         }
