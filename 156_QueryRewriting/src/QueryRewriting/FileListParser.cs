@@ -39,6 +39,7 @@ return fileName;
 }
 public void ParseEntry(string entry) {
 Tokenizer2 tokens = new Tokenizer2(entry, " ;");
+string time = null;
 // Extra values beyond the known fields are ignored; missing values leave the earlier results as
 // they are.
 for (int n = 0; n < this.fieldNames.Length && tokens.k(); n++) {
@@ -48,17 +49,20 @@ if (StringHelper2.GM(field, "filename")) {
 fileName = value;
 }
 else if (StringHelper2.GM(field, "filetime")) {
-if (this.fileTime.Length > 0) {
-this.fileTime += " ";
+if (time != null) {
+time += " ";
 }
 // File time values are joined with spaces, so a date and time spread over several fields become
-// one string. They keep adding up across calls.
-this.fileTime += value;
+// one string. Each entry builds its own time.
+time += value;
 }
 else if (StringHelper2.GM(field, "filesize")) {
 // Throws on a size value that is not numeric.
 fileSize = long.Parse(value);
 }
+}
+if (time != null) {
+this.fileTime = time;
 }
 }
 }
