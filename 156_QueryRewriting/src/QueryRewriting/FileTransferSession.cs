@@ -198,10 +198,10 @@ if (!IsConnected()) {
 break;
 }
 if (codec != null) {
-// The compressed buffer replaces the read buffer, so the next read can go into a buffer of a
-// different size.
-buffer = codec.b(buffer, 0, read);
-this.WriteBlockRange(buffer, 0, buffer.Length, 3);
+// The compressed block is kept apart from the read buffer, so the next read always uses the full
+// buffer size.
+byte[] packed = codec.b(buffer, 0, read);
+this.WriteBlockRange(packed, 0, packed.Length, 3);
 }
 else {
 this.WriteBlockRange(buffer, 0, read, 3);
