@@ -191,7 +191,12 @@ namespace QueryRewriting
 
                     if (simpleParts != null)
                     {
-                        expanded = this.CrossAnd(this.ToFilterNodes(simpleParts, cursor), expanded, cursor);
+                        foreach (var simpleNode in this.ToFilterNodes(simpleParts, cursor))
+                        {
+                            var single = new ResultList<FilterNode>();
+                            single.Add(simpleNode);
+                            expanded = this.CrossAnd(single, expanded, cursor);
+                        }
                     }
 
                     results.AddRange(expanded);
