@@ -388,21 +388,23 @@ namespace QueryRewriting {
                 Boolean differsFromPk = false;
                 // A group made only of primary key columns adds nothing to the join and is
                 // skipped.
-                for (int j = 0; j < primaryKeyGroup.l() && !differsFromPk; j++)
+                for (int j = 0; j < workCondGroup.l() && !differsFromPk; j++)
                 {
-                    Expression2 pkQCol = primaryKeyGroup.t(j);
-                    using (ListEnumerator<Expression2> it = workCondGroup.c())
+                    Expression2 wgQCol = workCondGroup.t(j);
+                    Boolean isPk = false;
+                    using (ListEnumerator<Expression2> it = primaryKeyGroup.c())
                     {
                         while (it.MoveNext())
                         {
-                            Expression2 wgQCol = it.Current;
-                            if (!(StringUtil.NamesEqual(wgQCol.N(), pkQCol.N()) && StringUtil.NamesEqual(wgQCol.F(), pkQCol.F())))
+                            Expression2 pkQCol = it.Current;
+                            if (StringUtil.NamesEqual(wgQCol.N(), pkQCol.N()) && StringUtil.NamesEqual(wgQCol.F(), pkQCol.F()))
                             {
-                                differsFromPk = true;
+                                isPk = true;
                                 break;
                             }
                         }
                     }
+                    differsFromPk = !isPk;
                 }
 
                 if (!differsFromPk)
