@@ -42,7 +42,13 @@ namespace QueryRewriting
 			{
 				text += ConfigPath.J();
 			}
-			string text5 = text + text2;
+			string text7 = StringUtil2.vv(text2);
+			flag = text7.StartsWith("_");
+			if (flag)
+			{
+				text7 = StringHelper.N(text7, 1);
+			}
+			string text5 = text + text7;
 			flag = !StringUtil2.uQ("View", this.schemaType);
 			string text6;
 			if (flag)
@@ -190,7 +196,7 @@ namespace QueryRewriting
 		{
 			TextBuilder builder = new TextBuilder();
 			builder.Md("<api:script xmlns:api='http://apiscript.com/ns?v1'>\r\n");
-			builder.Md("  <api:info title='").Md(functionName).Md("' description='").Md(functionDescription)
+			builder.Md("  <api:info title='").Md(functionName).Md("' description='").Md(System.Security.SecurityElement.Escape(functionDescription))
 				.Md("'>\r\n");
 			using (RowEnumerator<FunctionSchemaWriter.FunctionParameter> enumerator = functionInputParams.c())
 			{
@@ -202,7 +208,7 @@ namespace QueryRewriting
 						.Md(parameter.DataType)
 						.Md("'")
 						.Md(" description='")
-						.Md(parameter.Description)
+						.Md(System.Security.SecurityElement.Escape(parameter.Description))
 						.Md("'")
 						.Md(" columnsize='")
 						.Md(parameter.ColumnSize)
@@ -242,7 +248,7 @@ namespace QueryRewriting
 		{
 			TextBuilder builder = new TextBuilder();
 			builder.Md("<api:script xmlns:api='http://apiscript.com/ns?v1'>\r\n");
-			builder.Md("  <api:info title='").Md(functionName).Md("' description='").Md(functionDescription)
+			builder.Md("  <api:info title='").Md(functionName).Md("' description='").Md(System.Security.SecurityElement.Escape(functionDescription))
 				.Md("' other:version='20'")
 				.Md(" other:isStandardTable='")
 				.Md(base.IsSapStandardName(functionName))
@@ -257,7 +263,7 @@ namespace QueryRewriting
 						.Md(parameter.DataType)
 						.Md("'")
 						.Md(" description='")
-						.Md(parameter.Description)
+						.Md(System.Security.SecurityElement.Escape(parameter.Description))
 						.Md("'")
 						.Md(" columnsize='")
 						.Md(parameter.ColumnSize)
@@ -293,7 +299,7 @@ namespace QueryRewriting
 						.Md(column.DataType)
 						.Md("'")
 						.Md(" description='")
-						.Md(column.Description)
+						.Md(System.Security.SecurityElement.Escape(column.Description))
 						.Md("'")
 						.Md(" columnsize='")
 						.Md(column.ColumnSize)
