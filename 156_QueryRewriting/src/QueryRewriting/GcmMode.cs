@@ -264,6 +264,7 @@ namespace QueryRewriting
             // Back to state 0, so the next call sets up the cipher again from the stored key,
             // nonce and counter.
             this.state = 0;
+            this.dataLength = 0;
             byte[] result = output;
             return result;
         }
