@@ -398,8 +398,12 @@ namespace QueryRewriting
         {
             PacketWriter dest = new PacketWriter();
             dest.c(this.pushId);           // Push ID
-            dest.J(this.encodedFieldSection);           // Encoded field section
-            SetPayload(dest.J());
+            byte[] idBytes = dest.J();
+            // Encoded field section follows the push id without a length prefix
+            byte[] body = new byte[idBytes.Length + this.encodedFieldSection.Length];
+            Buffer.BlockCopy(idBytes, 0, body, 0, idBytes.Length);
+            Buffer.BlockCopy(this.encodedFieldSection, 0, body, idBytes.Length, this.encodedFieldSection.Length);
+            SetPayload(body);
         }
 
         protected internal override void DecodeBody()
