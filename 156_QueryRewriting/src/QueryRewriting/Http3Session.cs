@@ -224,6 +224,7 @@ namespace QueryRewriting
             // frames.
             long streamId = base.OpenBidirectionalStream();
             DictionaryHelper.D(requestStreams, streamId, streamId);
+            contentLength = -1;
 
             return streamId;
         }
@@ -265,9 +266,10 @@ namespace QueryRewriting
                 byte[] chunk;
 
                     // A chunk that exactly fills the buffer never sets endStream, so a body whose
-                    // size is a multiple of 5 MB (or is empty) does not end the stream here.
+                    // size is a multiple of 5 MB (or is empty) ends the stream after the loop.
                     chunk = new byte[5 * 1024 * 1024];  // 5 MB per chunk
                     count = 0;
+                    bool ended = false;
                     while ((count = body.uy(chunk, 0, chunk.Length)) > 0)
                     {
                         if (connection.aP() >= 3) connection.Tn(StringHelper2.aH(StringHelper2.R(8, chunk, 0, count, true)), "RequestBody");
@@ -277,10 +279,17 @@ namespace QueryRewriting
 
                         // A chunk shorter than the buffer is the last one and ends the stream
                         bool last = (count < chunk.Length) ? true : false;
+                        ended = last;
 
                         // Passing -1 means no stream-type prefix, because request streams are
                         // bidirectional.
                         SendFrame(streamId, frame, -1, last);
+                    }
+                    if (!ended)
+                    {
+                        DataFrame endFrame = new DataFrame();
+                        endFrame.SetBody(new byte[0]);
+                        SendFrame(streamId, endFrame, -1, true);
                     }
             }
             catch (Exception ex)
