@@ -822,7 +822,7 @@ namespace QueryRewriting {
         MimePart2 attachment = (MimePart2)additionalDocuments[i];
         string contentId = attachment.b();
         if (StringHelper2.Ha(contentId)) {
-          contentId = CreateContentId("service-attachment");
+          contentId = CreateContentId("service-attachment" + i);
           attachment.A(contentId);
         }
       }
@@ -862,7 +862,7 @@ namespace QueryRewriting {
 
       for(int i=0;i<additionalDocuments.Count;i++) {
         MimePart2 attachment = (MimePart2)additionalDocuments[i];
-        if (wrapContentIds) {
+        if (wrapContentIds && !attachment.b().StartsWith("<", System.StringComparison.Ordinal)) {
           attachment.N("<" + attachment.b() + ">");
         }
         else {
@@ -1126,11 +1126,17 @@ namespace QueryRewriting {
         throw new PgpException(3010, "Invalid signature length: Bad RosettaNet Object format.");
       }
 
-      // A zero signature length means the sender did not sign; the stored signature is then left
-      // as it was.
+      // A zero signature length means the sender did not sign; the stored signature is then
+      // cleared.
       if (signatureLength > 0) {
         signer.X(StringHelper2.W(rawMessage, 8, contentLength), StringHelper2.W(rawMessage, contentLength + 12, signatureLength));
         signature = signer.MZ();
+      }
+      else {
+        signature = CryptoSettings.a;
+        if (signatureRequired) {
+          throw new PgpException(1240, "A signature was expected and not provided.");
+        }
       }
     }
 
