@@ -149,7 +149,7 @@ namespace QueryRewriting {
 
 		public int SetImportFormat(int i)
 		{
-			if ( ImportFormat != 0 && ImportFormat != 1 && ImportFormat != 2 )
+			if ( i != 0 && i != 1 && i != 2 )
 				throw new DataException(840, "Invalid import format value.");
 
 			ImportFormat = i;
