@@ -94,7 +94,7 @@ namespace QueryRewriting {
         }
       }
 
-      left=leftOperand.Execute(context,row);
+      left=leftOperand==null ? null : leftOperand.Execute(context,row);
       right=rightOperand.Execute(context,row);
 
       // The comparison returns true, false or null (unknown).
@@ -203,13 +203,13 @@ namespace QueryRewriting {
         return false;
       }
 
-      // The NOT IN loop returns false when RowEquals gives false, that is, when a row does not
-      // match.
+      // The NOT IN loop returns false when RowEquals gives true, that is, when a row
+      // matches.
       for (index=0;index < rightOperands.ra();++index) {
         matches=RowEquals(context,row,values,rightOperands.LB(index));
         if (matches==null) {
           hasNull=true;
-        } else if (!(Boolean)matches) {
+        } else if ((Boolean)matches) {
           return false;
         }
       }
