@@ -60,8 +60,7 @@ namespace QueryRewriting
 						{
 							return null;
 						}
-						row = nestedRows.LB(0);
-						rows.Add(row);
+						rows.Add(nestedRows.LB(0));
 						continue;
 					}
 					ColumnExpression2 column = (IsSupportedArgument(current, tracer, lenient) ? ((ColumnExpression2)current) : null);
