@@ -251,7 +251,8 @@ namespace QueryRewriting
 				path = h.ToString();
 				// The /json prefix is added only when it is missing, ignoring case; for example
 				// "a.b" gives /json/a/b.
-				bool u = !path.ToLower().StartsWith("/json");
+				string lowerPath = path.ToLower();
+				bool u = !(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json["));
 				if (u)
 				{
 					path = "/json" + path;
