@@ -623,7 +623,7 @@ namespace QueryRewriting
 				}
 				else
 				{
-					RowConsumer.LeaveVisitor(ResultSink);
+					RowConsumer.AcceptVisitor(ResultSink);
 				}
 			}
 		}
