@@ -373,18 +373,17 @@ namespace QueryRewriting
 
             certificate.iet.U.H = signAlgOID;
             string otherHash = "SHA1";
-            // The hash given to the signer must match signAlgOID. It is taken from the key being
-            // certified, so a mismatch between the issuer's key type and this key's type can throw
-            // here.
-            if (privatekey.c())
+            // The hash given to the signer must match signAlgOID. It is taken from the signer's
+            // key type, the same one that chose signAlgOID above.
+            if (privateKeyType == 1)
             {
                 otherHash = HashNameFromRsaOid(signAlgOID);
             }
-            else if (privatekey.Y() == true)
+            else if (privateKeyType == 3)
             {
                 otherHash = HashNameFromEcdsaOid(signAlgOID);
             }
-            else if (privatekey.J() == true)
+            else if (privateKeyType == 4)
             {
                 // This key type writes an absent parameters field for its signature algorithm.
                 certificate.iet.D.k(false);
