@@ -927,6 +927,14 @@ namespace QueryRewriting
 							{
 								rsaKey.gnv.Q = StringHelper2.p(child.Cb());
 							}
+							else if (child.q("DP"))
+							{
+								rsaKey.gnv.DP = StringHelper2.p(child.Cb());
+							}
+							else if (child.q("DQ"))
+							{
+								rsaKey.gnv.DQ = StringHelper2.p(child.Cb());
+							}
 							else if (child.q("InverseQ"))
 							{
 								rsaKey.gnv.InverseQ = StringHelper2.p(child.Cb());
