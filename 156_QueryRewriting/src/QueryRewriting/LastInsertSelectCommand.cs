@@ -238,6 +238,11 @@ namespace QueryRewriting
                 first = false;
             }
             
+            if (first)
+            {
+                throw SqlExceptionFactory.CreateExceptionForInstance((ErrorCode) 4, "Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new Object[] { tableName });
+            }
+            
             return ICommandText.J(sql.ToString());
         }
 
