@@ -408,7 +408,8 @@ namespace QueryRewriting
         /// <returns>Return true, if it can be.</returns>
         private bool UsesOperator(PredicateNode e, LogicalOperator f)
         {
-            // A leaf counts as consistent; only logical nodes are checked against the operator.
+            // A comparison leaf counts as consistent and any other leaf stops the merge; only
+            // logical nodes are checked against the operator.
             if (e is LogicalCondition)
             {
                 LogicalCondition _eBAD = (LogicalCondition)e;
@@ -436,6 +437,10 @@ namespace QueryRewriting
                         return false;
                     }
                 }
+            }
+            else if (!(e is BinaryExpression))
+            {
+                return false;
             }
 
             return true;
