@@ -228,7 +228,10 @@ namespace QueryRewriting
                             "ignoring... (HexEncoded Data: " + StringHelper2.Ux(ignored) + ").");
 
                         if (index < 0)
+                        {
+                            receiveDeadline = -1;
                             return;
+                        }
                     }
 
                     owner.b(GetServerName(), "Received a start block character.");
