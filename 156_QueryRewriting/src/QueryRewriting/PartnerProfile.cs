@@ -279,9 +279,9 @@ namespace QueryRewriting
 
 			try
 			{						
-				// The name list goes out when notifyWriter is set or there is no writer. When
-				// notifyWriter is false and a writer exists, the call is skipped.
-				bool skip = !((notifyWriter == true) || (pairWriter == null));
+				// The name list goes out when notifyWriter is set and a writer exists. Otherwise
+				// the call is skipped.
+				bool skip = !((notifyWriter == true) && (pairWriter != null));
 				if (!skip)
 				{
 					this.pairWriter.WriteNameList(name, directories);
