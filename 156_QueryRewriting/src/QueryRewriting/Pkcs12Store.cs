@@ -240,12 +240,12 @@ namespace QueryRewriting {
                     cert = c;
 
                 // A byte-for-byte match with rootCert counts as well as a subject match; when
-                // nothing matches, cert stays null and the next line throws.
+                // nothing matches, cert stays null and null is returned.
                 if (StringHelper2.GG(rootCert, I(c.hwn)))
                     cert = c;
             }
 
-            return CertificateStoreBase.J(cert.hwn);
+            return cert == null ? null : CertificateStoreBase.J(cert.hwn);
         }
 
         /// <summary>
