@@ -71,11 +71,11 @@ internal class ProcedureCatalogReader
 
         public void Visit(ResultRow row) {
             if (StringUtil2.uQ(this.stage, "RetrieveName")) {
-                this.functionNames.Add(row.Br("FUNCNAME"));
+                this.functionNames.Add(row.Br("FUNCNAME").Trim());
             } else {
                 if (StringUtil2.uQ(this.stage, "RetrieveDesc")) {
-                    // Names are trimmed before use as keys. WriteProcedures looks them up
-                    // untrimmed, so a padded name gets an empty description.
+                    // Names are trimmed before use as keys, matching the trimmed names
+                    // that WriteProcedures looks up.
                     this.descriptions.W(row.Br("FUNCNAME").Trim(), row.Br("STEXT"));
                 }
 
