@@ -262,7 +262,7 @@ namespace QueryRewriting
                     }
                     else
                     {
-                        flag = algorithm == 25;
+                        flag = algorithm == 25 || algorithm == 26;
                         if (!flag)
                         {
                             throw new PgpException(508, "Unsupported asymmetric algorithm.");
@@ -538,14 +538,18 @@ namespace QueryRewriting
                     int fingerprintLength = (this.keyVersion == 4) ? 20 : 32;
                     base.WriteBytesTo(this.keyFingerprint, fingerprintLength);
                 }
-                flag = (this.keyVersion == 6);
+                flag = (count > 0 && this.keyVersion == 6);
                 if (flag)
                 {
                     this.keyId.t(keyFingerprint.c(), 8);
                 }
-                else
+                else if (count > 0)
                 {
                     this.keyId.t(this.keyFingerprint.QU(this.keyFingerprint.J() - 8), 8);
+                }
+                else
+                {
+                    this.keyId.c();
                 }
             }
             else
