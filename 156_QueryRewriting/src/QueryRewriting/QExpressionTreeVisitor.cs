@@ -71,6 +71,9 @@ namespace QueryRewriting
 						// Strips escape characters so the literal matches what the pattern meant,
 						// for example a pattern of a\_b under the default escape yields a_b.
 						string text = TextUtil.U (pattern, escapeChars);
+						if (!(comparison.N () is VariableExpression) && text != pattern) {
+								return comparison;
+						}
 						return new BinaryExpression (comparison.U (), replacement, this.ReplaceLiteral (comparison.N (), text));
 				}
 
@@ -508,10 +511,10 @@ namespace QueryRewriting
 										result = new WrapperNode (comparison);
 										break;
 
-								// The operator H() is reused unchanged, so a custom comparison is
-								// rebuilt without being inverted.
+								// A custom comparison has no known inverse, so the NOT stays
+								// around it.
 								case ConditionOperator.Custom:
-										result = new BinaryExpression (comparison.U (), comparison.H (), comparison.N ());
+										result = new WrapperNode (comparison);
 										break;
 
 								default:
