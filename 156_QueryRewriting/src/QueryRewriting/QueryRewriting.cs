@@ -135,6 +135,15 @@ namespace QueryRewriting
             int toRead=codec.GetEncodedLength(RoundUpToBlock(remaining));
             byte[] raw=new byte[toRead];
             int read=source.ReadBlock(raw,0,toRead);
+            while(read > 0 && read < toRead)
+            {
+                int more=source.ReadBlock(raw,read,toRead - read);
+                if(more <= 0)
+                {
+                    break;
+                }
+                read+=more;
+            }
             if(read <= 0)
             {
                 // At end of input, returns what came from the queue, or 0 to signal the end.
@@ -309,6 +318,10 @@ namespace QueryRewriting
                         // 3. The last 2 new bytes are queued, starting at offset + 3 - 1.
                         pending.Enqueue(buffer,offset + encodable - buffered,offset + count);
                     }
+                }
+                else
+                {
+                    pending.Enqueue(buffer,offset,offset + count);
                 }
                 this.chunks.Clear();
             }
@@ -849,10 +862,10 @@ namespace QueryRewriting
                   return 2;
                 case "-":
                 case "−":
-                  // A minus after an operand or right after "(" is binary subtraction (42);
+                  // A minus after an operand or right after ")" is binary subtraction (42);
                   // otherwise it is unary negation (11). The second check uses the previous
-                  // operator code, so "(-" yields 42 even at the start of a group.
-                  return previousKind == 2 || previousOperator < 10 ? 42 : 11;
+                  // operator code, so "(-" yields 11 at the start of a group.
+                  return previousKind == 2 || previousOperator == 2 ? 42 : 11;
                 case "!":
                   return 12;
                 case "~":
