@@ -156,7 +156,7 @@ namespace QueryRewriting
 			builder.Md("\n</api:script>\n\n\n");
 			builder.Md("</api:script>");
 			this.Connection.k(TraceFlags.DiskIoName, "CreateQuerySchema");
-			ProtectedFile.WriteUtf8File(context, builder.ToString(), text7, 2, false);
+			ProtectedFile.WriteUtf8File(context, builder.ToString(), text4, 2, false);
 			context.rw("result", "success");
 			context.rw("schemafile", text4);
 			context.ra("Schema: " + text2 + ".rsd", "The schema " + text4 + " was created.");
