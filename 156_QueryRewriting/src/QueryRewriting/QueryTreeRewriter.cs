@@ -41,6 +41,27 @@ namespace QueryRewriting
             }
 
             /// <summary>
+            /// A resolver for a nested SELECT over its own FROM sources followed by these sources,
+            /// so inner aliases bind first and outer ones remain reachable.
+            /// </summary>
+            internal QueryTreeRewriter.ReferenceResolver ForNested(SelectNode select)
+            {
+                ExpressionList<SelectQuery> scoped = new ExpressionList<SelectQuery>();
+                ExpressionList<SelectQuery> inner = NameNormalizer.CollectSources(select, QueryTreeRewriter.matcher);
+                for (int i = 0; i < inner.Count(); i++)
+                {
+                    scoped.Add(inner.ItemAt(i));
+                }
+
+                for (int i = 0; i < this.sources.Count(); i++)
+                {
+                    scoped.Add(this.sources.ItemAt(i));
+                }
+
+                return new QueryTreeRewriter.ReferenceResolver(scoped, select.GetColumns(), this.owner, this.dataSource);
+            }
+
+            /// <summary>
             /// Decides whether Merge should rewrite a node: subquery terminals always qualify, and
             /// column references qualify only when their table carries an alias with no schema or
             /// catalog.
@@ -119,9 +140,13 @@ namespace QueryRewriting
                 Expression result;
                 if (flag)
                 {
-                    // The same resolver, with its current mode, is reused for the nested SELECT,
-                    // so the subquery resolves against the outer sources.
-                    this.owner.RewriteSelect((SelectNode) ((TerminalCondition) node).GetSource(), this, this.dataSource);
+                    // The nested SELECT gets its own resolver, so inner aliases bind first and outer
+                    // ones remain reachable.
+                    SelectNode sub = (SelectNode) ((TerminalCondition) node).GetSource();
+                    if (sub.GetFrom() != null)
+                    {
+                        this.owner.RewriteSelect(sub, this.ForNested(sub), this.dataSource);
+                    }
                     result = node;
                     return result;
                 }
@@ -229,7 +254,7 @@ namespace QueryRewriting
                     flag = query.GetFrom() != null;
                     if (flag)
                     {
-                        this.RewriteSelect((SelectNode) query, resolver, source);
+                        this.RewriteSelect((SelectNode) query, resolver.ForNested((SelectNode) query), source);
                     }
 
                     rewritten.Add(column);
