@@ -67,7 +67,7 @@ namespace QueryRewriting
         public byte[] ReceiveFrame(StreamFrame send)
         {
             m_hasWriteOutData = true;
-            m_isFinReceived = send.l();
+            m_isFinReceived |= send.l();
 
             long offset = 0;
             if (send.D())
@@ -168,8 +168,9 @@ namespace QueryRewriting
             }
 
             // The fin flag goes on the frame that empties the send buffer. A frame taken from the
-            // lost list can also carry it when the buffer is already empty.
-            if (send != null && m_isFinQueued == true && m_outStream.b() <= 0)
+            // lost list can also carry it when the buffer is already empty and it ends the stream.
+            if (send != null && m_isFinQueued == true && m_outStream.b() <= 0
+                && send.I + send.A.Length >= m_outOffset)
             {
                 send.W(true);
             }
