@@ -81,10 +81,12 @@ namespace QueryRewriting
 
         static void WriteChars(System.IO.MemoryStream ms, char[] fld, int fldmax, bool unicode)
         {
-            // Pads with '\0' or truncates to exactly fldmax chars, so every field has a fixed
-            // width; a null array becomes fldmax zero chars.
+            // Pads with '\0' or truncates to exactly fldmax chars, and the bytes to the field's
+            // width, so every field has a fixed width even where a char takes several bytes; a
+            // null array becomes fldmax zero chars.
             Array.Resize<char>(ref fld, fldmax);
             byte[] bytes = GetEncoding(unicode).GetBytes(fld);
+            Array.Resize<byte>(ref bytes, unicode ? fldmax * 2 : fldmax);
             ms.Write(bytes, 0, bytes.Length);
         }
 
@@ -101,6 +103,7 @@ namespace QueryRewriting
         {
             char[] one = new char[1] { val };
             byte[] bytes = GetEncoding(unicode).GetBytes(one);
+            Array.Resize<byte>(ref bytes, unicode ? 2 : 1);
             ms.Write(bytes, 0, bytes.Length);
         }
 
