@@ -541,7 +541,7 @@ namespace QueryRewriting
                         }
                     }
                 }
-                else
+                else if (rows != null)
                 {
                     using (RowEnumerator<ResultRow> enumerator = rows.GetItems())
                     {
