@@ -212,6 +212,7 @@ namespace QueryRewriting
                     // Ignore exceptions;
                 }
 			operation = null;
+			this.completedQuery = null;
 			this.runner = null;
 			this.context = null;
 			lastResults = null;
