@@ -31,6 +31,9 @@ namespace QueryRewriting
             bool _success = false;
             RequestEntry _entry = (RequestEntry) request.GetObject();
 
+            // Each call starts with a full budget of attempts and no error from an earlier call.
+            retryCount = 0;
+            lastError = null;
             while (retryCount < maxAttempts)
             {
                 LogException _ex = null;
@@ -68,6 +71,8 @@ namespace QueryRewriting
                             }
                             ExecuteEntry(_entry);
                             connectionRetries++;
+                            _success = true;
+                            break;
                         }
                         else
                         {
