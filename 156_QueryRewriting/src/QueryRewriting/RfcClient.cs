@@ -2372,11 +2372,7 @@ namespace QueryRewriting {
         [DllImport("sapnwrfc", EntryPoint = "RfcGetNum", CharSet = CharSet.Unicode)]
         internal static extern RfcReturnCode RfcGetNum(nint container, string name, char[] buffer, uint length, ref RfcNative.ErrorInfo error);
 
-        /// <summary>
-        /// The entry point string is exactly as written here, and binding resolves it by that name
-        /// when RfcGetDate is first called.
-        /// </summary>
-        [DllImport("sapnwrfc", EntryPoint = "RfcGetNumRfcGetDate", CharSet = CharSet.Unicode)]
+        [DllImport("sapnwrfc", EntryPoint = "RfcGetDate", CharSet = CharSet.Unicode)]
         internal static extern RfcReturnCode RfcGetDate(nint container, string name, string value, ref RfcNative.ErrorInfo error);
 
         [DllImport("sapnwrfc", EntryPoint = "RfcGetTime", CharSet = CharSet.Unicode)]
