@@ -1035,7 +1035,7 @@ namespace QueryRewriting
 				paramsTable.AddTypedColumn("DECIMALS", 104, 4, 'I');
 				paramsTable.AddTypedColumn("DEFAULT", 108, 21, 'C');
 				paramsTable.AddTypedColumn("PARAMTEXT", 129, 79, 'C');
-				paramsTable.AddTypedColumn("OPTIONAL", 400, 1, 'C');
+				paramsTable.AddTypedColumn("OPTIONAL", 208, 1, 'C');
 			}
 			// PARAMS is made the only, selected table so that the call fills it with the interface
 			// rows.
@@ -2964,7 +2964,7 @@ namespace QueryRewriting
 			bool flag = this.ConnectionSettings.GetCertificate().Length > 0;
 			if (flag)
 			{
-				num = 14;
+				num = 13;
 			}
 			bool flag2 = this.ConnectionSettings.IsSncEnabled();
 			if (flag2)
@@ -3637,7 +3637,7 @@ namespace QueryRewriting
 					bool flag15 = num2 < 0;
 					if (flag15)
 					{
-						text = text.Substring(h.Level);
+						text = text.Substring(text.Length - h.Level);
 					}
 					else
 					{
@@ -4589,7 +4589,7 @@ namespace QueryRewriting
 					if (flag2)
 					{
 						Segment dataType = new Segment();
-						dataType.J(ByteConverter.ReadStringFromPointer(intPtr, 185, this.m(4), this.unicodeFlag));
+						dataType.J(ByteConverter.ReadStringFromPointer(intPtr, this.unicodeFlag ? 370 : 185, this.m(4), this.unicodeFlag));
 						dataType.U();
 						bool flag3 = dataType.t("STRU");
 						if (flag3)
