@@ -157,7 +157,7 @@ namespace QueryRewriting
             }
             // Any other type is copied raw and capped at maxLength, so a length of 10 with
             // maxLength 8 keeps 8 bytes.
-            Data = ArrayHelper.N(buffer, 0, length > maxLength ? maxLength : length);
+            Data = ArrayHelper.N(buffer, 0, maxLength >= 0 && length > maxLength ? maxLength : length);
             return 0;
         }
 
