@@ -248,8 +248,8 @@ namespace QueryRewriting
                 return null;
 
             ExpressionList<SelectQuery> sources = ((SelectNode)tree).GetSources();
-            SelectQuery first = sources.GetCount() > 0 ? sources.GetAt(0) : null;
-            if (!(sources.GetCount() <= 1 && first != null && !first.HasWhere()))
+            SelectQuery first = sources != null && sources.GetCount() > 0 ? sources.GetAt(0) : null;
+            if (!(first != null && sources.GetCount() <= 1 && !first.HasWhere()))
                 return null;
 
             SelectQuery table = tree.GetSourceQuery();
