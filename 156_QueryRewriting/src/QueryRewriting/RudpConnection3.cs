@@ -719,11 +719,11 @@ namespace QueryRewriting
 			{
 				if (reader.k())
 				{
-                    result = "" + base.GetAcceptUdpData();
+                    result = "" + GetAcceptUdpData();
 				}
 				else
 				{
-                    base.SetAcceptUdpData(reader.X());
+                    SetAcceptUdpData(reader.X());
 					result = "";
 				}
 			}
@@ -1218,19 +1218,22 @@ namespace QueryRewriting
 				{
 					ReliableSegment segment = null;
 
-					// With a cipher key set, each chunk is encrypted on its own, so every segment
-					// can be decrypted independently on arrival.
-					if (HasCipherKey())
+					lock (base.x)
 					{
-						byte[] encrypted = EncryptPayload(buffer, sentLength+offset, chunk);
-						segment = BuildDataSegment(encrypted);
-					}
-					else
-					{
-						segment = BuildDataSegment(buffer, sentLength+offset, chunk);
-					}
+						// With a cipher key set, each chunk is encrypted on its own, so every segment
+						// can be decrypted independently on arrival.
+						if (HasCipherKey())
+						{
+							byte[] encrypted = EncryptPayload(buffer, sentLength+offset, chunk);
+							segment = BuildDataSegment(encrypted);
+						}
+						else
+						{
+							segment = BuildDataSegment(buffer, sentLength+offset, chunk);
+						}
 				
-					SendSegment(segment, true);
+						SendSegment(segment, true);
+					}
 
 					sentLength += chunk;
 					length -= chunk;
@@ -1869,7 +1872,7 @@ namespace QueryRewriting
 					}
 					else if (segment.IsNul())
 					{
-						receiveSequence = segment.GetSequenceNumber();
+						AcceptData(segment);
 					}
 					else if (segment.IsSyn())
 					{
@@ -1926,7 +1929,10 @@ namespace QueryRewriting
         {
             ResolveConnectStage();
             TryConnect();
-            OnConnectResult(0, "OK");
+            if (connectStage != 1 || IsConnected())
+            {
+                OnConnectResult(0, "OK");
+            }
         }
 
 		private void StartCloseWaitTimer()
@@ -2202,6 +2208,10 @@ namespace QueryRewriting
             // layer. The plaintext comes back through ProcessBlock.
             if (tlsLayer != null)
             {
+                if (HasCipherKey())
+                {
+                    data = DecryptPayload(data);
+                }
                 tlsLayer.Write(data, 0, data.Length);
             }
             else
@@ -2214,7 +2224,7 @@ namespace QueryRewriting
 		{
 			// Payload decryption happens before both the sink and OnRawData, so both receive the
 			// decrypted bytes.
-			if (HasCipherKey())
+			if (HasCipherKey() && tlsLayer == null)
 			{
 				data = DecryptPayload(data);
 			}
