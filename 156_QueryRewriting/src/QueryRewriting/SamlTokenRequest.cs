@@ -46,6 +46,8 @@ namespace QueryRewriting
 
 		private Certificate securityToken;
 
+		private bool securityTokenFromAssertion;
+
 		private string assertionXml = "";
 
 		private string binarySecurityToken = "";
@@ -115,6 +117,11 @@ namespace QueryRewriting
 		public void ProcessInputToken(string value)
 		{
 			this.inputToken = value;
+			if (this.securityTokenFromAssertion)
+			{
+				this.securityToken = null;
+				this.securityTokenFromAssertion = false;
+			}
 			this.DecryptIfEncrypted();
 			this.ParseAssertion();
 			this.VerifyAssertionSignature();
@@ -280,6 +287,7 @@ namespace QueryRewriting
 		public void SetSecurityToken(Certificate value)
 		{
 			this.securityToken = value;
+			this.securityTokenFromAssertion = false;
 		}
 
 		public string GetUserRealmEndpoint()
@@ -961,6 +969,7 @@ namespace QueryRewriting
 				if (flag)
 				{
 					this.securityToken = assigner.F();
+					this.securityTokenFromAssertion = true;
 				}
 			}
 			catch (PgpException ex)
@@ -974,6 +983,7 @@ namespace QueryRewriting
 					if (flag)
 					{
 						this.securityToken = assigner.F();
+						this.securityTokenFromAssertion = true;
 					}
 				}
 				else
