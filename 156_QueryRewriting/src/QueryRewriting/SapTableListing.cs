@@ -151,9 +151,9 @@ namespace QueryRewriting {
 			Command.rw( "other:tableClass", secondValue );
 			Command.rw( "other:saptabletype", "SAPTable" );
 			
-			// Matches the displayed name, which may be a label, against the configured table list;
+			// Matches the technical table name against the configured table list;
 			// anything unmatched is reported as a view.
-			if ( this.IsListedTable( name ) ) {
+			if ( this.IsListedTable( tableName ) ) {
 				Command.rw( "TableType", "TABLE" );
 			} else {
 				Command.rw( "TableType", "VIEW" );
@@ -301,6 +301,9 @@ namespace QueryRewriting {
 			    string[] split = StringUtil2.ky( position, "|" );
 			    
 			    if (split.Length == 2) {
+			        string current = filter.ToString();
+			        filter.k(0);
+			        filter.Md("( ").Md(current).Md(" )");
 			        filter.Md(" AND ").Md(split[1]);
 				}
 			}
@@ -427,6 +430,9 @@ namespace QueryRewriting {
 				}
 			}
 			if (filter.D() > 0) {
+				string names = filter.ToString();
+				filter.k(0);
+				filter.Md(" ( ").Md(names).Md(" ) ");
 				filter.Md(" AND ");
 			}
 			// Only active entries in the requested language are read.
