@@ -138,7 +138,7 @@ namespace QueryRewriting
                 // selected columns is what triggers it.
                 if (message.IndexOf("DATA_BUFFER_EXCEEDED") != -1)
                 {
-                    message = message + SapMessages.Format("{0} SAP row buffer exceeded. Fewer columns must be selected.", new Object[0]);
+                    message = SapMessages.Format("{0} SAP row buffer exceeded. Fewer columns must be selected.", new Object[] { message });
                 }
 
                 // The stored code and message are reported only when a call failed while hasError
