@@ -115,12 +115,15 @@ namespace QueryRewriting
                 }
 
                 hasError = false;
+                pendingError = null;
                 // With ColumnStr enabled each returned row arrives as one string in
                 // OnStructureData; it is switched off again in finally.
                 client.E("IncludeColumnStr=True");
                 client.E("IncludeTableRowData=False");
                 client.GetTransactionMode();
                 hasError = false;
+                if (pendingError != null)
+                    throw pendingError;
             }
             catch (System.Exception ex)
             {
