@@ -74,10 +74,10 @@ namespace QueryRewriting {
                   reader=((Connection)host).GetConnectionCache();
                   maxPrecision=reader.GetMaxLength(typeCode);
                   maxScale=reader.GetCharacterSetId(typeCode);
-                  // These keep the larger of the computed value and the connection's per-type
-                  // value, so the result is never below the connection's figures.
-                  precision=(precision > maxPrecision ? precision : maxPrecision);
-                  scale=(scale > maxScale ? scale : maxScale);
+                  // These keep the smaller of the computed value and the connection's per-type
+                  // value, so the result never exceeds the connection's figures.
+                  precision=(precision < maxPrecision ? precision : maxPrecision);
+                  scale=(scale < maxScale ? scale : maxScale);
                 }
               }
             }
