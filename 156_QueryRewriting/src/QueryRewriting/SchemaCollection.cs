@@ -174,12 +174,12 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// Returns the default only for null. Unlike ReadBool and ReadInt, DBNull is not checked
-		/// here and would fail the cast.
+		/// Returns the default for null or DBNull, as ReadBool and ReadInt do.
 		/// </summary>
 		protected internal string ReadString(IItemCollection items, int column, string defaultValue)
 		{
-			string text = (string)items.GetItemPair(column, 16);
+			object value = items.GetItemPair(column, 16);
+			string text = (value == DBNull.Value) ? null : (string)value;
 			bool isMissing = text == null;
 			string result;
 			if (isMissing)
