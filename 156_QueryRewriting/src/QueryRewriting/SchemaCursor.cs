@@ -207,7 +207,7 @@ namespace QueryRewriting
 				{
 					pel.ReportMissing(visitor, loops, 
 						seg != null ? seg.GetDisplayName():null, 
-							seg.GetLineNumber(0), seg.GetColumnNumber(0));
+							seg != null ? seg.GetLineNumber(0) : 0, seg != null ? seg.GetColumnNumber(0) : 0);
 				}
 			}
 		}
