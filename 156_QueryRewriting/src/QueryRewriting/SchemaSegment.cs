@@ -374,6 +374,8 @@ namespace QueryRewriting
             target.SetHierarchyLevel(this.GetHierarchyLevel());
             target.SetParent(GetParent());
             target.SetTypeCode(this.GetTypeCode());
+            target.SetByteBasedLength(byteBasedLength);
+            target.SetRightAligned(rightAligned);
             for(int index = 0; index < fields.p(); index++)
             {
                 SchemaField source = (SchemaField)fields.U(index);
