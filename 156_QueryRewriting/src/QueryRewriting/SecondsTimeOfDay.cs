@@ -167,7 +167,7 @@ namespace QueryRewriting
         int millis = that.ck();
         // The sub-millisecond ticks are scaled by 100 into nanoseconds below, and then compared
         // with this value's nanoseconds.
-        long micro = that.b() % 1000;
+        long micro = that.b() % 10000;
         // The day is fixed at 0, so only the time of day of the DateValue takes part in the
         // comparison.
         long seconds = 
