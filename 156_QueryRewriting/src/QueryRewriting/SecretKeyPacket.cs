@@ -1184,10 +1184,9 @@ namespace QueryRewriting
                     flag = s2kLengthPosition <= 0;
                     if (!flag)
                     {
-                        // Backfills the S2K length: bytes written since the placeholder minus
-                        // nothing, so a 10-byte specifier plus the placeholder byte gives 11 - 0
-                        // from the placeholder position.
-                        Packet.WriteUIntAt(output, s2kLengthPosition, output.S() - s2kLengthPosition, 1);
+                        // Backfills the S2K length: bytes written after the placeholder byte, so
+                        // a 10-byte specifier gives 10.
+                        Packet.WriteUIntAt(output, s2kLengthPosition, output.S() - s2kLengthPosition - 1, 1);
                     }
                 }
                 else
@@ -1202,14 +1201,16 @@ namespace QueryRewriting
             {
                 throw new PgpException(113, PgpHelpers.GetErrorText(113));
             }
+            int dataPosition = output.S();
             output.R(this.encryptedData.Y(), this.encryptedData.S());
             flag = countPosition <= 0;
             if (!flag)
             {
-                // The count byte sits one position before countPosition, so the value written is
-                // the length of everything after it; with an empty preamble that is the encrypted
-                // data length.
-                Packet.WriteUIntAt(output, countPosition - 1, this.encryptedData.S() - countPosition, 1);
+                // The count byte sits one position before countPosition; it counts the S2K
+                // parameter fields after it, up to the end of the IV (or AEAD nonce) that starts
+                // the encrypted data.
+                int ivLength = (this.s2kUsage == 253) ? PgpHelpers.GetAeadNonceSize(this.aeadAlgorithm) : PgpHelpers.GetCipherBlockSize(this.symmetricAlgorithm) / 8;
+                Packet.WriteUIntAt(output, countPosition - 1, dataPosition - countPosition + ivLength, 1);
             }
         }
         protected internal override void ParseBody()
