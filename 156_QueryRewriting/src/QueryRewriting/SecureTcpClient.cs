@@ -4381,22 +4381,8 @@ namespace QueryRewriting
 			if (base.Q == null)
 			{
 				Transport.US(true);
-				Transport.StartReceive();
-			}
-			else
-			{
-				try
-				{
-					ConnectCore(false, false);
-				}
-				catch (PgpException)
-				{
-				}
-			}
-			if (base.Q == null)
-			{
-				Transport.US(true);
-				Transport.StartReceive();
+				if (startReceive)
+					Transport.StartReceive();
 			}
 			else
 			{
