@@ -56,7 +56,8 @@ namespace QueryRewriting
 		/// </summary>
 		private void EnsureCapacity(int minLength)
 		{
-			if (this.Slots == null)
+			bool fillOwn = this.Slots == null;
+			if (fillOwn)
 			{
 				this.Slots = new int[0x400];
 			}
@@ -75,8 +76,16 @@ namespace QueryRewriting
 				}
 				int[] destinationArray = new int[newLength];
 				// Only the used entries are copied, and the rest of the new array is zero.
-				Array.Copy(this.Slots, 0, destinationArray, 0, this.FilledCount + this.PendingCount);
+				Array.Copy(this.Slots, 0, destinationArray, 0, Math.Min(this.Slots.Length, this.FilledCount + this.PendingCount));
 				this.Slots = destinationArray;
+			}
+			if (fillOwn)
+			{
+				// A buffer without slots stores its filled entries as 1.
+				for (int i = 0; i < this.FilledCount && i < this.Slots.Length; i++)
+				{
+					this.Slots[i] = 1;
+				}
 			}
 		}
 	}
