@@ -723,9 +723,9 @@ namespace QueryRewriting
             }
             if (!IsLengthInRange(o, h.GetMinLength(), h.GetMaxLength(), h.E()))
             {
-                string diagMsg = "Value for field " + h.O() + " has length (" + o.Length + ") outside of range [" + h.GetMinLength() + "," + h.GetMaxLength() + "].";
+                string diagMsg = "Value for field " + h.O() + " has length (" + ((o == null) ? 0 : o.Length) + ") outside of range [" + h.GetMinLength() + "," + h.GetMaxLength() + "].";
                 // Secondary code "4" means too short and "5" means too long.
-                e.TransformRecord(11, diagMsg, d.GetCurrentIndex(), d.GetTag(), "000", "8", (o.Length < h.GetMinLength()) ? "4" : "5", p, d.GetLineNumber(p), d.GetColumnNumber(p));
+                e.TransformRecord(11, diagMsg, d.GetCurrentIndex(), d.GetTag(), "000", "8", (((o == null) ? 0 : o.Length) < h.GetMinLength()) ? "4" : "5", p, d.GetLineNumber(p), d.GetColumnNumber(p));
             }
             if (!h.IsValidValue(o))
             {
