@@ -170,6 +170,7 @@ namespace QueryRewriting
                 if (parentName.Equals("*"))
                 {
                     // for all columns
+                    int positionL = parentNodeToFind.GetWidth();
                     foreach (wzO parentOfParent in localMap.Values)
                     {
                         if (parentOfParent.U())
@@ -177,7 +178,6 @@ namespace QueryRewriting
                             ThrowAmbiguousColumn(parentNodeToFind.GetNodeText(), parentNodeToFind.GetNodeOwner());
                         }
 
-                        int positionL = parentNodeToFind.GetWidth();
                         // The star node is removed again on every local entry. Only the entries
                         // added in its place stay in the parent map.
                         parentMap.RemoveColumnNode(parentNodeToFind);
