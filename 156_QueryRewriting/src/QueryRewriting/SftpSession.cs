@@ -1342,7 +1342,7 @@ namespace QueryRewriting
                     {
                         try
                         {
-                            copyLength = int.Parse(value);
+                            copyLength = long.Parse(value);
                         }
                         catch (Exception)
                         {
@@ -1353,7 +1353,7 @@ namespace QueryRewriting
                     {
                         try
                         {
-                            copyWriteOffset = int.Parse(value);
+                            copyWriteOffset = long.Parse(value);
                         }
                         catch (Exception)
                         {
