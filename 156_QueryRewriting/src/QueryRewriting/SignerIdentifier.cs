@@ -31,9 +31,7 @@ namespace QueryRewriting
             }
             else if (SubjectKeyIdentifier != null)
             {
-                builder.BeginElement(128);
                 builder.WriteElement(128, this.SubjectKeyIdentifier);
-                builder.EndElement();
             }
             else
             {
