@@ -202,11 +202,24 @@ namespace QueryRewriting
 			
 			ObjectList2 vals1 = this.allowedValues;
 			ObjectList2 vals2 = mlu.allowedValues;
-			// Only the number of allowed values is compared, not the values themselves.
-			return (this.type == mlu.type && this.minLen == mlu.minLen &&
+			// The number of allowed values is compared first, then the values themselves.
+			if (!(this.type == mlu.type && this.minLen == mlu.minLen &&
 					this.maxLen == mlu.maxLen && 
 					(vals1 != null ? vals1.Count:0) == 
-						(vals2 != null ? vals2.Count:0));
+						(vals2 != null ? vals2.Count:0)))
+			{
+				return false;
+			}
+
+			for (int i = 0; vals1 != null && i < vals1.Count; i ++)
+			{
+				if (!object.Equals(vals1[i], vals2[i]))
+				{
+					return false;
+				}
+			}
+
+			return true;
 		}
 
 		/// <exclude />
