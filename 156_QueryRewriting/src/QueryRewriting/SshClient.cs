@@ -1064,14 +1064,20 @@ namespace QueryRewriting {
           String[] signingKeyOut = new String[1];
           String[] diagnostic = new String[1];
           uint validationStatus = 0;
+          bool validated = false;
           try {
             validationStatus = KeyFormatter.ValidateCertificate(receivedHostKey, "", "", "", 0, signingKeyOut, diagnostic);
+            validated = true;
           }
-          catch (Exception) {}
+          catch (Exception ex) {
+            diagnostic[0] = PgpException.D(ex);
+          }
           
-          // For X.509 host keys the validation result overrides every earlier decision. A failure
-          // inside validation leaves the status at 0.
-          acceptState[0] = validationStatus == 0;
+          // For X.509 host keys a completed validation overrides every earlier decision. If the
+          // validation throws, the earlier decision stands.
+          if (validated) {
+            acceptState[0] = validationStatus == 0;
+          }
           if (!StringHelper2.Ha(diagnostic[0])) {
             descOrMsgPart = diagnostic[0];
           }
@@ -1218,7 +1224,7 @@ namespace QueryRewriting {
           BitBuffer ecInfo = new BitBuffer(keyBytes);
           return ecInfo.Kc();
         }
-        if (ValidateSslProvider() == 4 && (StringHelper2.Ha(configured) || StringHelper2.GM(current, "ssh-ed448"))) {  
+        if (ValidateSslProvider() == 4 && (StringHelper2.Ha(configured) ? StringHelper2.GM(new BitBuffer(EncodePublicKeyBlob(GetLocalCertificate())).Kc(), "ssh-ed448") : StringHelper2.GM(current, "ssh-ed448"))) {  
           return "ssh-ed448";
         }
         if (ValidateSslProvider() == 4 && (StringHelper2.Ha(configured) || StringHelper2.GM(current, "ssh-ed25519"))) {
@@ -2169,7 +2175,9 @@ namespace QueryRewriting {
         var validBefore = fcs.KU();
         var criticalOptions = fcs.KN();
         var exOptions = fcs.KN();
+        var reservedField = fcs.KN();
         var caPBK = fcs.KN();
+        var sigPos = fcs.c();
         var sig = fcs.KN();
         var caPBKI = new BitBuffer(caPBK);
         var caKeyType = caPBKI.Kc();
@@ -2183,7 +2191,7 @@ namespace QueryRewriting {
           DictionaryHelper.D(certFields, "Result", "False");
         }
         else {
-          var pos = fcs.c();
+          var pos = sigPos;
           fcs.N();
           // The signed region is everything before the signature field. The read position is
           // saved, rewound, and that many bytes are read back.
