@@ -1018,7 +1018,7 @@ namespace QueryRewriting
                         // Block until the forwarding thread has assigned forwardingServer; the
                         // thread creates it asynchronously, so dereferencing it before this loop
                         // could hit null.
-                        while (forwardingServer == null)
+                        while (forwardingServer == null && udpRunning)
                         {
                             @as();
                         }
@@ -1026,7 +1026,7 @@ namespace QueryRewriting
 						// Keep waiting until the forwarding server reports ready, but give up if
 						// the thread has already cleared udpRunning after a failure, so a failed
 						// start does not spin forever.
-						while (!forwardingServer.O() && udpRunning)
+						while (udpRunning && !forwardingServer.O())
 						{
 							@as();
 						}
@@ -1071,12 +1071,20 @@ namespace QueryRewriting
 
         private void RunForwardingServer(String localHost, int localPort, int remotePort)
         {
-            forwardingServer = new ForwardingServer(remotePort);
-            forwardingServer.cV(localPort);
-            forwardingServer.U(localHost);
-            forwardingServer.IH("");
-            forwardingServer.IF("");
-            forwardingServer.U();
+            try
+            {
+                forwardingServer = new ForwardingServer(remotePort);
+                forwardingServer.cV(localPort);
+                forwardingServer.U(localHost);
+                forwardingServer.IH("");
+                forwardingServer.IF("");
+                forwardingServer.U();
+            }
+            catch (Exception)
+            {
+                udpRunning = false;
+                return;
+            }
 
             // Pump the forwarding server until it stops or udpRunning is cleared; any exception
             // ends the loop by clearing udpRunning, which also releases the wait in SetActive.
