@@ -195,6 +195,10 @@ namespace QueryRewriting
                         {
                             validationError = "INVALID FINGERPRINT value.";
                         }
+                        else if (key != null && key.Length != 0 && !hasIntegrity)
+                        {
+                            validationError = "MESSAGE-INTEGRITY/MESSAGE-INTEGRITY-SHA256 expected but not exists.";
+                        }
                         return;
                     }
                 }
@@ -569,10 +573,10 @@ namespace QueryRewriting
             ByteBuffer2 builder = new ByteBuffer2();
             builder.Y(data, offset, count);
             // Legacy mode zero-pads the HMAC input to a multiple of 64 bytes. The padding is sized
-            // from the whole data array, not from count.
-            if (legacy && data.Length % 64 != 0)
+            // from count, not from the whole data array.
+            if (legacy && count % 64 != 0)
             {
-                builder.q(new byte[64 - data.Length % 64]);
+                builder.q(new byte[64 - count % 64]);
             }
             byte[] hmac = CryptoEngine.ComputeHmac(algorithm, key, builder.b());
             return hmac;
