@@ -227,6 +227,7 @@ namespace QueryRewriting {
             BigEndianWriter.U(hex, authTag);
         }
         public string GetAuthTagHex() {
+            authTagText.c();
             if (algorithm == 11 && this.UsesEncodedData()) {
                 authTagText.ym(authTag);
             }
