@@ -238,7 +238,9 @@ namespace QueryRewriting {
                 // A key token has the form "rowcount,filter". The filter part is checked against
                 // the template for this query before it is appended, so a token from another query
                 // or table cannot add its own conditions.
-                string[] tokenParts = StringUtil2.Split(context.GetValue("rows@next"), ",");
+                string keyToken = context.GetValue("rows@next");
+                int commaIndex = keyToken == null ? -1 : keyToken.IndexOf(',');
+                string[] tokenParts = commaIndex < 0 ? null : new string[] { keyToken.Substring(0, commaIndex), keyToken.Substring(commaIndex + 1) };
                 if (tokenParts != null && tokenParts.Length == 2 && !StringUtil2.IsNullOrEmpty(tokenParts[1])) {
                     string tokenShape = StripLiterals(tokenParts[1]);
                     // The check compares the shape only: every quoted literal is reduced to '' and
