@@ -289,6 +289,7 @@ namespace QueryRewriting
                     else
                     {
                         this.currentRow = StringUtil2.CG(row.Br("Row"));
+                        i--;
                     }
                 }
             }
