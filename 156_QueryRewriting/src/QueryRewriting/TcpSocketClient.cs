@@ -1322,6 +1322,7 @@ namespace QueryRewriting
             object lockObj = default(object);
             System.Boolean bound;
             System.Int32 startPort, attempt, port;
+            System.Boolean connected = false;
             System.Exception error;
             var lockTaken = false;
             try
@@ -1431,6 +1432,7 @@ namespace QueryRewriting
                 // A second buffer the size of the receive buffer is allocated only when
                 // ReduceMemoryAllocation is set; otherwise igx is cleared.
                 this.igx = this.igr.ReduceMemoryAllocation ? new byte[this.igw.Length] : null;
+                connected = this.igs.Connected;
                 // OnConnected runs whether or not the connect succeeded. It tells the two cases
                 // apart by igs.Connected and reports ihe on failure.
                 this.OnConnected(this.igs);
@@ -1443,7 +1445,7 @@ namespace QueryRewriting
             // probe, and a failure resets it so the next attempt probes again.
             if (this.GetIPVersion() == 3)
             {
-                if (this.ihe == null)
+                if (connected)
                 {
                     this.happyEyeballs.SetResolved(true);
                     this.happyEyeballs.SetIPv6(this.remoteAddress.AddressFamily == AddressFamily.InterNetworkV6);
