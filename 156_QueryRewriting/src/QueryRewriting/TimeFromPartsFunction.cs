@@ -121,7 +121,7 @@ namespace QueryRewriting
             // would throw on it.
             if (!s.Equals(""))
             {
-                fractionValue = int.Parse(s);
+                fractionValue = int.Parse((s + "000").Substring(0, 3));
             }
 
             object result = new DateValue(0x7b2, 1, 1, hour, minute, second, fractionValue);
