@@ -162,8 +162,8 @@ namespace QueryRewriting {
             int rowWidth = 19;
             int next = this.offset + rowWidth;
             // A trailing partial row shorter than 19 values is never exposed. It is skipped when
-            // the next offset reaches the end of the list.
-            if( next >= this.values.Length ) {
+            // fewer than 19 values remain from the next offset.
+            if( next + rowWidth > this.values.Length ) {
                 return false;
             }
             this.offset = next;
