@@ -1032,6 +1032,7 @@ namespace QueryRewriting
             CmsContent input, output;
             bool closeInput = true;
             bool closeOutput = true;
+            CmsAttributeSet memoryOutput = null;
             flag = !encrypt;
             if (!flag)
             {
@@ -1098,7 +1099,8 @@ namespace QueryRewriting
                 }
                 else
                 {
-                    output = new CmsAttributeSet();
+                    memoryOutput = new CmsAttributeSet();
+                    output = memoryOutput;
                 }
                 flag = !IsCompressionEnabled();
                 if (!flag)
@@ -1147,10 +1149,13 @@ namespace QueryRewriting
                     flag = !closeOutput || output == null;
                     if (!flag)
                     {
-                        flag = !(output is CmsAttributeSet) || encrypt || W(GetLocalPathText()) != 0;
+                        flag = memoryOutput == null || encrypt || W(GetLocalPathText()) != 0;
                         if (!flag)
                         {
-                            data.b(((CmsAttributeSet)output).N());
+                            // A compression writer around the memory output is flushed first, so
+                            // its last chunk reaches the memory output before it is read.
+                            output.djs();
+                            data.b(memoryOutput.N());
                         }
                         output.djr();
                         output = null;
