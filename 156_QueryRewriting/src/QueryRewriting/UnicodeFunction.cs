@@ -27,8 +27,9 @@ namespace QueryRewriting
             }
             else
             {
-                // An empty string has no first character, so indexing it throws.
-                result = (int)Converter.ConvertToText(args[0], null)[0];
+                // An empty string has no first character, so it yields null.
+                var text = Converter.ConvertToText(args[0], null);
+                result = text.Length > 0 ? (object)(int)text[0] : null;
             }
 
             return result;
