@@ -150,11 +150,11 @@ namespace QueryRewriting {
 
 				// When l is false, slicedQuery is null, so the loop ends and false is returned.
 				if(l) {
-					// Advance to the current result set if any
-					slicedQuery.ContainsIndex(-1);
 					// A new driver does not inherit the context, so the saved query properties are
 					// passed on again.
 					slicedQuery.AddItem(queryContext);
+					// Advance to the current result set if any
+					slicedQuery.ContainsIndex(-1);
 				}
 			}
 			return false;
