@@ -161,9 +161,9 @@ namespace QueryRewriting
             }
             else
             {
-                // Only the name passes to the new node. CopyFrom copies just the scope, so the
-                // prefixed flag and the qualifier reset to false and null on the copy.
-                copy = new QueryRewriting.VariableExpression(name, null);
+                // The name, prefixed flag and qualifier pass to the new node; CopyFrom copies
+                // the scope.
+                copy = new QueryRewriting.VariableExpression(name, prefixed, null, qualifier);
                 copy.CopyFrom(this);
                 result = copy;
             }
