@@ -1055,7 +1055,7 @@ namespace QueryRewriting {
       this.LogMessage(level, message, null, true);
     }
     public void LogMessage(int level , String message, string[] args, bool decorate) {
-      if(!this.writer.HasTarget() || message == null) {
+      if(this.writer == null || !this.writer.HasTarget() || message == null) {
         return;
       }
       // -1 bypasses the level filter; otherwise messages above the handle's level are discarded.
