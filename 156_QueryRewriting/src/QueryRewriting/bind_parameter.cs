@@ -186,7 +186,7 @@ namespace QueryRewriting {
 
       // Numbers and other formattable values use the culture passed in, e.g. invariant "1.5"
       // rather than "1,5".
-      if (value is IFormattable) {
+      if (value is IFormattable && (signed || !(value is sbyte || value is short || value is int || value is long))) {
         return ((IFormattable)value).ToString(null, culture);
       }
 
@@ -286,8 +286,8 @@ namespace QueryRewriting {
       ListEnumerator<BindParameter> items = c();
       try {
         while (items.MoveNext()) {
-          // A null entry, such as padding added by Resize, would throw here.
-          copy.Add((BindParameter)items.Current.Clone());
+          // A null entry, such as padding added by Resize, is copied as null.
+          copy.Add(items.Current == null ? null : (BindParameter)items.Current.Clone());
         }
       } finally {
         // The enumerator is always disposed, even when copying fails part way.
