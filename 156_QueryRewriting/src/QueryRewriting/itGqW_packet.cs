@@ -117,8 +117,7 @@ namespace QueryRewriting
     } // class
 
     /// <summary>
-    /// An OCTET STRING, an optional GeneralizedTime, and an optional AnnotationBlock that is read
-    /// only if the time is present.
+    /// An OCTET STRING, an optional GeneralizedTime, and an optional AnnotationBlock.
     /// </summary>
     internal sealed class LabeledValue
     {
@@ -134,7 +133,10 @@ namespace QueryRewriting
 
             if (parser.HasMoreChildren())
             {
-                this.Label = parser.ReadGeneralizedTimeString();
+                if (parser.ReadTag() == 0x18)
+                {
+                    this.Label = parser.ReadGeneralizedTimeString();
+                }
 
                 if (parser.HasMoreChildren())
                 {
@@ -152,8 +154,8 @@ namespace QueryRewriting
 
             builder.WriteOctetString(this.Payload);
 
-            // Annotation is written even when Label is null, which produces an encoding ReadFrom
-            // would parse as a time.
+            // Annotation is written even when Label is null; ReadFrom checks the tag before
+            // reading a time.
             if (Label != null)
             {
                 builder.WriteGeneralizedTimeString(this.Label);
