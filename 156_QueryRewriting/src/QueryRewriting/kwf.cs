@@ -213,7 +213,7 @@ namespace QueryRewriting
             }
             // This runs on the pairwise-reduced list. The result depends on whether the groups'
             // single-key ranges join into one unbroken span from no lower bound to no upper bound.
-            if (!CoversAll(resolved))
+            if (CoversAll(resolved))
             {
                 resolved.Clear();
             }
