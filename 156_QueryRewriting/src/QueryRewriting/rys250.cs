@@ -447,10 +447,14 @@ namespace QueryRewriting
 				TransferCore.SplitPath(target, parent, name, false);
 				// Ensures the target's parent starts with '/' so it matches the keys stored in the
 				// path map.
-				parent.Y("/%s", new object[]
+				flag = !parent.b().StartsWith("/", StringComparison.Ordinal);
+				if (flag)
 				{
-					parent.b()
-				});
+					parent.Y("/%s", new object[]
+					{
+						parent.b()
+					});
+				}
 				this.ResolveId(parent.b(), parentId, false);
 				string newId = this.CopyFile(id.b(), name.b(), parentId.b());
 				flag = base.W(newId) > 0;
