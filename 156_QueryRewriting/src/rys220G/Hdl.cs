@@ -223,9 +223,8 @@ namespace rys220G
 											else
 											{
 												// Other types are cut to maxLength. A negative
-												// maxLength would be passed to WK.K here as is,
-												// because this branch has no >= 0 check.
-												this.E = WK.K(data, 0, (dataLength > maxLength) ? maxLength : dataLength);
+												// maxLength means no limit.
+												this.E = WK.K(data, 0, (maxLength >= 0 && dataLength > maxLength) ? maxLength : dataLength);
 												result = 0;
 											}
 										}
