@@ -93,9 +93,9 @@ namespace rys220G
 					{
 						QueryField field = new QueryField();
 						this.m.o(i);
-						// The lookup uses the untrimmed name, but output names were stored
-						// trimmed, so names with padding are added again as separate input fields.
-						bool known = fieldIndexes.ContainsKey(this.m.b());
+						// The lookup uses the trimmed name, matching how output names were stored,
+						// so names with padding are merged into the output field.
+						bool known = fieldIndexes.ContainsKey(this.m.b().Trim());
 						if (!known)
 						{
 							string typeName = this.w(this.m.q());
@@ -110,7 +110,7 @@ namespace rys220G
 						}
 						else
 						{
-							int index = As.UM(string.Concat(fieldIndexes.D(this.m.b())));
+							int index = As.UM(string.Concat(fieldIndexes.D(this.m.b().Trim())));
 							field = fields.h(index);
 							field.InputIndex = string.Concat(this.m.M());
 							bool noDescription = As.Uz(this.m.X());
