@@ -1050,7 +1050,7 @@ namespace rys220G {
             if (request.D("QueryFieldsOriginalName"))
             {
                 index = request.o();
-                if ((index < 0) || (index > fields.G()))
+                if ((index < 0) || (index >= fields.G()))
                 {
                     value = "";
                 }
