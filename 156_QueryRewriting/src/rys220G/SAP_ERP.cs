@@ -437,7 +437,7 @@ namespace rys220G {
 
         /// <summary>
         /// A value starting with '*' becomes "". A trailing minus moves to the front, so "12.5-"
-        /// gives "-12.5". Spaces are replaced with '\0' characters, not removed.
+        /// gives "-12.5". Spaces are removed.
         /// </summary>
         public static string G(string value)
         {
@@ -454,7 +454,7 @@ namespace rys220G {
                     isEmpty = !(value[value.Length - 1] == '-');
                     if (!isEmpty)
                     {
-                        value = value.Replace(' ', '\0');
+                        value = value.Replace(" ", "");
                         value = PbT.j(value, 0, value.Length - 1);
                         value = "-" + value;
                     }
