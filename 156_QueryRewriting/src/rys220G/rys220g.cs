@@ -125,6 +125,11 @@ namespace rys220G
 				received = true;
 				dmw.K();
 				received = false;
+				aax = ex == null;
+				if (!aax)
+				{
+					throw ex;
+				}
 				dmx = false;
 			}
 			catch (System.Exception exp)
@@ -216,7 +221,7 @@ namespace rys220G
 						aax = !useTabDlm5;
 						if (!aax)
 						{
-							aax = !received || !As.UM(rtype, "et_data");
+							aax = !As.UM(rtype, "et_data");
 							if (!aax)
 							{
 								for (int jrx = 0; jrx < dmw.oo(); jrx++)
@@ -511,17 +516,16 @@ namespace rys220G
 						byte[] bytes = As.Pe(columnStr, "utf-8");
 						int offset = fieldOffsets[index];
 						int length = fieldLengths[index];
-						// The bounds test compares the character length of the row with byte
-						// offsets, so rows holding multi-byte characters can still reach the
-						// truncated branch.
-						aax = columnStr.Length <= offset + length;
+						// The bounds test compares the byte length of the row with the byte
+						// offsets.
+						aax = bytes.Length <= offset + length;
 						if (!aax)
 						{
 							value = As.Uh(bytes, offset, length);
 						}
 						else
 						{
-							aax = columnStr.Length <= offset;
+							aax = bytes.Length <= offset;
 							if (!aax)
 							{
 								value = As.Uh(bytes, offset, bytes.Length - offset);
@@ -704,8 +708,8 @@ namespace rys220G
 				}
 				else
 				{
-					// The check for "global" is repeated, so the Hgm.W branch can never be taken
-					// and any workspace value leads to Hgm.s.
+					// "global" selects Hgm.s and "local" selects Hgm.W. Any other workspace value
+					// leaves the workspace as it was.
 					ica = !dwa.sz("workspace").ToLower().Equals("global");
 					if (!ica)
 					{
@@ -713,7 +717,7 @@ namespace rys220G
 					}
 					else
 					{
-						ica = !dwa.sz("workspace").ToLower().Equals("global");
+						ica = !dwa.sz("workspace").ToLower().Equals("local");
 						if (!ica)
 						{
 							this.m.T(Hgm.W);
@@ -856,10 +860,10 @@ namespace rys220G
 					if (!ica)
 					{
 						requested = As.UB(sw.sz("AutoCommit"), true);
-						// Enabling autocommit when it is already on does nothing. Turning it on
+						// Setting autocommit to its current value does nothing. Turning it on
 						// commits and closes the open transaction, and turning it off starts a new
 						// one.
-						ica = !(autoCommit && requested);
+						ica = !(autoCommit == requested);
 						if (!ica)
 						{
 							return;
