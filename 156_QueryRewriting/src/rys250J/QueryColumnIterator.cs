@@ -16,6 +16,7 @@ namespace rys250J
           // Builds column rows for one query. First it collects the query's variants, then its
           // fields, and it finishes with a "Variant" pseudo column.
           init(request);
+          queryfunctionresult = new SimpleData();
 
           baseCatalogName = props.GetCatalogName();
           baseSchemaName = props.GetSchemaName();
@@ -202,8 +203,8 @@ namespace rys250J
 
 
         /// <summary>
-        /// This is an instance field that Restart never clears, so a second Restart on the same
-        /// object would fire earlier fields again.
+        /// This is an instance field that Restart replaces with an empty list at the start of
+        /// each run.
         /// </summary>
         private SimpleData queryfunctionresult = new SimpleData();
         private string querynamelist = "";
