@@ -49,6 +49,7 @@ namespace rys250J
           // fieldData is replaced before the function call, because resultSetData fills it by row
           // index through getFieldInfo.
           fieldData = new SimpleData();
+          columnNameCache = new MapLike<string, string>();
 
           ((IBlockExecutor)request).executeBlockRequest(new SAPFunctionWorker(), blockReq, this);
 
@@ -427,6 +428,7 @@ namespace rys250J
                   }
                 } else {
                   rownum = Util.StringToInt(resultset.getString("Row"));
+                  i--;
                 }
               }
           }
@@ -469,8 +471,8 @@ namespace rys250J
 
           int i = 2;
           // The check is case-insensitive, but the suffix number keeps counting, for example
-          // "Key", "Key2", "Key3". The cache is never cleared, so names stay reserved across
-          // Restart calls on the same iterator.
+          // "Key", "Key2", "Key3". The cache is cleared on each Restart, so names are reserved
+          // only within one call.
           while (columnNameCache.ContainsKey(lname.ToLower()))
           {
               lname = name + i;
