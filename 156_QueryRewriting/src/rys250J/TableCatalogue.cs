@@ -116,10 +116,10 @@ namespace rys250J
                 rowData.setProperty("other:internaltablename", ltable);
                 rowData.setProperty("other:tableClass", lvalue);
                 rowData.setProperty("other:saptabletype", "SAPTable");
-                // The check is made against the exposed name, which may be a label or shortened
+                // The check is made against the internal name, not the exposed label or shortened
                 // name. Only names listed in the Tables property count as TABLE; everything else
                 // is reported as VIEW.
-                if (isTransparentTable(lname))
+                if (isTransparentTable(ltable))
                 {
                     rowData.setProperty("TableType", "TABLE");
                 } else {
@@ -152,7 +152,7 @@ namespace rys250J
 
             QueryClauseBuilder qb = getQueryClause(searchfilter);
             // Under Key paging the name comparison is appended with AND after the whole clause. A
-            // clause built from OR'd names is not grouped, so the AND binds only to the last name.
+            // clause built from OR'd names is grouped, so the AND applies to every name.
             addTableOffsetComparison(tableoffsetcomparison, paginationScheme, qb);
             blockReq.setBlockProperty("Query", qb.ToString());
 
@@ -385,6 +385,13 @@ namespace rys250J
                 }
             }
 
+            if (qb.Length() > 0)
+            {
+                string lnames = qb.ToString();
+                qb.setLength(0);
+                qb.append("( ").append(lnames).append(" )");
+            }
+
             // With no name filter, the table mode picks a predefined clause by position in
             // viewInfoView. "*" and "All" both select every active table.
             if (qb.Length() == 0) 
@@ -502,6 +509,9 @@ namespace rys250J
             // active-version condition is left.
             if (qb.Length() > 0) 
             {
+                string lnames = qb.ToString();
+                qb.setLength(0);
+                qb.append(" ( ").append(lnames).append(" ) ");
                 qb.append(" AND ");
             }
 
@@ -562,9 +572,9 @@ namespace rys250J
                 ;
             temp[1] = "NOT TABNAME LIKE \'%/%\' AND TABCLASS = \'TRANSP\' AND ( CONTFLAG = \'C\' OR CONTFLAG = \'G\' ) AND AS4LOCAL = \'A\'"
                 ;
-            // In this clause the AS4LOCAL test sits inside the parentheses with the last CONTFLAG
-            // test, so AND binds it only to CONTFLAG = 'W'.
-            temp[2] = "NOT TABNAME LIKE \'%/%\' AND TABCLASS = \'TRANSP\' AND ( CONTFLAG = \'E\' OR CONTFLAG = \'S\' OR CONTFLAG = \'W\' AND AS4LOCAL = \'A\' )"
+            // In this clause the AS4LOCAL test sits outside the parentheses, so it applies to
+            // every CONTFLAG test.
+            temp[2] = "NOT TABNAME LIKE \'%/%\' AND TABCLASS = \'TRANSP\' AND ( CONTFLAG = \'E\' OR CONTFLAG = \'S\' OR CONTFLAG = \'W\' ) AND AS4LOCAL = \'A\'"
                 ;
             temp[3] = "NOT TABNAME LIKE \'%/%\' AND TABCLASS = \'POOL\' AND AS4LOCAL = \'A\'"
                 ;
