@@ -842,11 +842,11 @@ bool connected = Vc();
 
 								bool plainChunk = compressor == null;
 								if (!plainChunk) {
-	    // The compressed output replaces buffer, so the next read goes into the compressor's
-	    // array; its length then limits the size of later reads.
-	    buffer = compressor.x(buffer, 0, read);
+	    // The compressed output is kept apart from buffer, so the next read always uses the
+	    // full buffer size.
+	    System.Byte[] packed = compressor.x(buffer, 0, read);
 
-									T(buffer, 0, buffer.Length, 3);
+									T(packed, 0, packed.Length, 3);
 								} else {
 									T(buffer, 0, read, 3);
 								}
