@@ -804,10 +804,10 @@ namespace QueryRewriting
 											break;
 										if(compressor != null)
 										{
-											// The compressed result replaces the read buffer, so
-											// the next read uses that array's length.
-											data = compressor.Compress(data, 0, pos);
-											WriteData(data, 0, data.Length, 3);
+											// The compressed result is kept apart from the read
+											// buffer, so the next read always uses its full size.
+											byte[] packed = compressor.Compress(data, 0, pos);
+											WriteData(packed, 0, packed.Length, 3);
 										}
 										else
 										{
