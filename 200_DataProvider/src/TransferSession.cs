@@ -451,10 +451,10 @@ internal sealed class TransferSession : PassiveDataConnection {
 										break;
 									// For Mode Z
 									if (inflater != null) {
-										// The compressed result replaces buffer, so the next read
-										// uses that array's length.
-										buffer = inflater.K(buffer, 0, count);
-										this.q(buffer, 0, buffer.Length, L_DTINFO_ACTION_SEND);
+										// The compressed result is kept apart from buffer, so the
+										// next read always uses the full buffer size.
+										byte[] packed = inflater.K(buffer, 0, count);
+										this.q(packed, 0, packed.Length, L_DTINFO_ACTION_SEND);
 									} else {
 										this.q(buffer, 0, count, L_DTINFO_ACTION_SEND);
 									}
