@@ -216,7 +216,12 @@ namespace QueryRewriting
 					flag = singleColumns == null;
 					if (!flag)
 					{
-						combined = CrossMerge(Expand(singleColumns, context), combined, context);
+						using (Enumerator2<FilterClause> singles = Expand(singleColumns, context).M()) while (singles.MoveNext())
+						{
+							ValueList<FilterClause> single = new ValueList<FilterClause>();
+							single.Add(singles.get_Current());
+							combined = CrossMerge(single, combined, context);
+						}
 					}
 					results.N(combined);
 					return;
