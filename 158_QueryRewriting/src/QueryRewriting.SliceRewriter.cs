@@ -316,18 +316,20 @@ namespace QueryRewriting
 				// A slice is skipped only when every column matches a previous key by owner and
 				// name. Such a slice holds nothing but key columns, and joining it would add
 				// nothing.
-				for (int previousIndex = 0; previousIndex < previousPrimaryKey.Size() && !hasDifference; previousIndex++)
+				for (int columnIndex = 0; columnIndex < partColumns.Size() && !hasDifference; columnIndex++)
 				{
-					NamedReference prev = previousPrimaryKey.GetAt(previousIndex);
-					foreach (NamedReference partColumn in partColumns)
+					NamedReference partColumn = partColumns.GetAt(columnIndex);
+					bool isKey = false;
+					foreach (NamedReference prev in previousPrimaryKey)
 					{
 						bool identicalName = IdentifierUtils.NamesEqual(partColumn.GetOwnerName(), prev.GetOwnerName()) && IdentifierUtils.NamesEqual(partColumn.GetName(), prev.GetName());
-						if (!identicalName)
+						if (identicalName)
 						{
-							hasDifference = true;
+							isKey = true;
 							break;
 						}
 					}
+					hasDifference = !isKey;
 				}
 
 				if (!hasDifference)
