@@ -169,7 +169,7 @@ class sapadoCreateFunctionSchema : Hex, sv, KT
 					.Append("' xs:type='string' ")
 					.Append(ll.a(16, outputp.n, 0, 0))
 					.Append(" description='")
-					.Append(As.Uz(outputp.A) ? outputp.w : outputp.A)
+					.Append(System.Security.SecurityElement.Escape(As.Uz(outputp.A) ? outputp.w : outputp.A))
 					.Append(other)
 					.Append("' readonly='false'/>\r\n");
 			}
@@ -186,7 +186,7 @@ class sapadoCreateFunctionSchema : Hex, sv, KT
 				resources.Append("    <attr name='")
 					.Append(!As.Uz(outputp.C) ? As.UP(outputp.C + "_" + outputp.w, false, true) : As.UP(outputp.w, false, true))
 					.Append("#' xs:type='string' description='")
-					.Append(As.Uz(outputp.A) ? outputp.w : outputp.A)
+					.Append(System.Security.SecurityElement.Escape(As.Uz(outputp.A) ? outputp.w : outputp.A))
 					.Append("' readonly='false" + csa + t + "'/>\r\n");
 
 				if(!viewTables.Contains(outputp.C))
@@ -318,7 +318,7 @@ class sapadoCreateFunctionSchema : Hex, sv, KT
 					.Append("' xs:type='")
 					.Append(abap_type)
 					.Append("' description='")
-					.Append(As.Uz(outputp.A) ? outputp.w : outputp.A)
+					.Append(System.Security.SecurityElement.Escape(As.Uz(outputp.A) ? outputp.w : outputp.A))
 					.Append("' readonly='false")
 					.Append(attr_string + " other:tablename='" + outputp.C + "'/>\r\n");
 			}
