@@ -126,7 +126,7 @@ namespace SapConnector
             string schemaFile = location + fileName;
             TextBuffer schema = new TextBuffer();
             schema.Sy("");
-            schema.Sy("  <rsb:info title=\"" + title + "\" description=\"" + description + ".\">\r\n\r\n");
+            schema.Sy("  <rsb:info title=\"" + title + "\" description=\"" + HttpUtil.AJ(description) + ".\">\r\n\r\n");
             schema.Sy("    <attr name='ID' xs:type='integer' columnsize='10' description='The index of the row.' readonly='true'/>\r\n");
             int importCount = 0;
             for (keys = this.importParameters.e(); keys.HX(); ++importCount)
@@ -138,11 +138,11 @@ namespace SapConnector
                 string other = "' other:datatype='" + parameter.DataElement + "' other:abaptype='" + parameter.AbapType;
                 if (this.schemaType.Equals("View"))
                 {
-                    schema.Sy("    <attr name='INPUT_" + parameter.Name + "' xs:type='string' columnsize='" + parameter.DisplayLength + "' description='" + (HttpUtil.AK(parameter.Reference) ? parameter.Name : parameter.Reference) + other + "' readonly='false'/>\r\n");
+                    schema.Sy("    <attr name='INPUT_" + parameter.Name + "' xs:type='string' columnsize='" + parameter.DisplayLength + "' description='" + HttpUtil.AJ(HttpUtil.AK(parameter.Reference) ? parameter.Name : parameter.Reference) + other + "' readonly='false'/>\r\n");
                 }
                 else
                 {
-                    schema.Sy("    <input name='" + parameter.Name + "' description='" + (HttpUtil.AK(parameter.Reference) ? parameter.Name : parameter.Reference) + "'/>\r\n");
+                    schema.Sy("    <input name='" + parameter.Name + "' description='" + HttpUtil.AJ(HttpUtil.AK(parameter.Reference) ? parameter.Name : parameter.Reference) + "'/>\r\n");
                 }
             }
             for (int index = 0; index < this.inputTableFields.m(); ++index)
@@ -170,11 +170,11 @@ namespace SapConnector
                 string other = "' other:datatype='" + field.DataElement + "' other:abaptype='" + field.AbapType + "' other:fieldname='" + field.Name + "' other:tablename='" + field.Domain;
                 if (this.schemaType.Equals("View"))
                 {
-                    schema.Sy("    <attr name='INPUT_" + (!HttpUtil.AK(field.Domain) ? field.Domain + "_" + field.Name : field.Name) + "#' xs:type='string' description='" + (HttpUtil.AK(field.Reference) ? field.Name : field.Reference) + "' readonly='false" + columnSize + other + "'/>\r\n");
+                    schema.Sy("    <attr name='INPUT_" + (!HttpUtil.AK(field.Domain) ? field.Domain + "_" + field.Name : field.Name) + "#' xs:type='string' description='" + HttpUtil.AJ(HttpUtil.AK(field.Reference) ? field.Name : field.Reference) + "' readonly='false" + columnSize + other + "'/>\r\n");
                 }
                 else
                 {
-                    schema.Sy("    <output name='" + field.Name + "' description='" + (HttpUtil.AK(field.Reference) ? field.Name : field.Reference) + "' readonly='true'/>\r\n");
+                    schema.Sy("    <output name='" + field.Name + "' description='" + HttpUtil.AJ(HttpUtil.AK(field.Reference) ? field.Name : field.Reference) + "' readonly='true'/>\r\n");
                 }
             }
             if (this.outputFields.m() > 0)
@@ -202,11 +202,11 @@ namespace SapConnector
                 string other = "' other:datatype='" + field.DataElement + "' other:abaptype='" + field.AbapType + "' other:fieldname='" + field.Name + "' other:tablename='" + field.Domain;
                 if (this.schemaType.Equals("View"))
                 {
-                    schema.Sy("    <attr name='" + (!HttpUtil.AK(field.Domain) ? field.Domain + "_" + field.Name : field.Name) + "' xs:type='string' description='" + (HttpUtil.AK(field.Reference) ? field.Name : field.Reference) + "' readonly='true" + columnSize + other + "'/>\r\n");
+                    schema.Sy("    <attr name='" + (!HttpUtil.AK(field.Domain) ? field.Domain + "_" + field.Name : field.Name) + "' xs:type='string' description='" + HttpUtil.AJ(HttpUtil.AK(field.Reference) ? field.Name : field.Reference) + "' readonly='true" + columnSize + other + "'/>\r\n");
                 }
                 else
                 {
-                    schema.Sy("    <output name='" + field.Name + "' description='" + (HttpUtil.AK(field.Reference) ? field.Name : field.Reference) + "' readonly='true'/>\r\n");
+                    schema.Sy("    <output name='" + field.Name + "' description='" + HttpUtil.AJ(HttpUtil.AK(field.Reference) ? field.Name : field.Reference) + "' readonly='true'/>\r\n");
                 }
             }
             schema.Sy("  </rsb:info>\r\n\r\n\r\n\r\n");
