@@ -145,9 +145,9 @@ internal class FunctionSchemaWriter : SapValueConverter, IRfcFunction, IRecordSi
       otherAttributes = "' other:datatype='" + field.DataElement + "' other:abaptype='" + field.TypeCode;
       skip = !(this.schemaType.Equals("View"));
       if (!skip) {
-        schema.VJ("    <attr name='INPUT_" + field.FieldName + "' xs:type='string' columnsize='" + field.Size + "' description='" + (CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + otherAttributes + "' readonly='false'/>\r\n");
+        schema.VJ("    <attr name='INPUT_" + field.FieldName + "' xs:type='string' columnsize='" + field.Size + "' description='" + CommonHelpers.EscapeXml(CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + otherAttributes + "' readonly='false'/>\r\n");
       } else {
-        schema.VJ("    <input name='" + field.FieldName + "' description='" + (CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "'/>\r\n");
+        schema.VJ("    <input name='" + field.FieldName + "' description='" + CommonHelpers.EscapeXml(CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "'/>\r\n");
       }
       inputCount++;
     }
@@ -178,9 +178,9 @@ internal class FunctionSchemaWriter : SapValueConverter, IRfcFunction, IRecordSi
       otherAttributes = "' other:datatype='" + field.DataElement + "' other:abaptype='" + field.TypeCode + "' other:fieldname='" + field.FieldName + "' other:tablename='" + field.TableName;
       skip = !(this.schemaType.Equals("View"));
       if (!skip) {
-        schema.VJ("    <attr name='INPUT_" + (!CommonHelpers.IsNullOrEmpty(field.TableName) ? field.TableName + "_" + field.FieldName : field.FieldName) + "#' xs:type='string' description='" + (CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "' readonly='false" + sizeAttributes + otherAttributes + "'/>\r\n");
+        schema.VJ("    <attr name='INPUT_" + (!CommonHelpers.IsNullOrEmpty(field.TableName) ? field.TableName + "_" + field.FieldName : field.FieldName) + "#' xs:type='string' description='" + CommonHelpers.EscapeXml(CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "' readonly='false" + sizeAttributes + otherAttributes + "'/>\r\n");
       } else {
-        schema.VJ("    <output name='" + field.FieldName + "' description='" + (CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "' readonly='true'/>\r\n");
+        schema.VJ("    <output name='" + field.FieldName + "' description='" + CommonHelpers.EscapeXml(CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "' readonly='true'/>\r\n");
       }
       index++;
     }
@@ -211,9 +211,9 @@ internal class FunctionSchemaWriter : SapValueConverter, IRfcFunction, IRecordSi
       otherAttributes = "' other:datatype='" + field.DataElement + "' other:abaptype='" + field.TypeCode + "' other:fieldname='" + field.FieldName + "' other:tablename='" + field.TableName;
       skip = !(this.schemaType.Equals("View"));
       if (!skip) {
-        schema.VJ("    <attr name='" + (!CommonHelpers.IsNullOrEmpty(field.TableName) ? field.TableName + "_" + field.FieldName : field.FieldName) + "' xs:type='string' description='" + (CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "' readonly='true" + sizeAttributes + otherAttributes + "'/>\r\n");
+        schema.VJ("    <attr name='" + (!CommonHelpers.IsNullOrEmpty(field.TableName) ? field.TableName + "_" + field.FieldName : field.FieldName) + "' xs:type='string' description='" + CommonHelpers.EscapeXml(CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "' readonly='true" + sizeAttributes + otherAttributes + "'/>\r\n");
       } else {
-        schema.VJ("    <output name='" + field.FieldName + "' description='" + (CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "' readonly='true'/>\r\n");
+        schema.VJ("    <output name='" + field.FieldName + "' description='" + CommonHelpers.EscapeXml(CommonHelpers.IsNullOrEmpty(field.Description) ? field.FieldName : field.Description) + "' readonly='true'/>\r\n");
       }
       index++;
     }
