@@ -201,6 +201,7 @@ namespace ConnectionProperties
 		{
 			long streamId = this.fup.l();
 			CollectionUtil.G(this.requestStreams, streamId, streamId);
+			this.contentLength = -1L;
 			return streamId;
 		}
 
@@ -232,6 +233,7 @@ namespace ConnectionProperties
 				byte[] array = null;
 				// The body is read in 5 MiB chunks, and each chunk becomes one DATA frame.
 				array = new byte[5242880];
+				bool ended = false;
 				while ((num = body.MU(array, 0, array.Length)) > 0)
 				{
 					if (this.owner.EI() >= 3)
@@ -243,9 +245,15 @@ namespace ConnectionProperties
 					// carries exactly num bytes.
 					dataFrame.SetData((num == array.Length) ? array : StringUtil.V(array, 0, num));
 					// A read shorter than the buffer ends the stream. A body whose length is an
-					// exact multiple of 5 MiB ends on a full chunk, so that chunk does not set the
-					// end flag.
-					this.SendFrame(streamId, dataFrame, -1, num < array.Length);
+					// exact multiple of 5 MiB (or is empty) is ended after the loop.
+					ended = num < array.Length;
+					this.SendFrame(streamId, dataFrame, -1, ended);
+				}
+				if (!ended)
+				{
+					DataFrame endFrame = new DataFrame();
+					endFrame.SetData(new byte[0]);
+					this.SendFrame(streamId, endFrame, -1, true);
 				}
 			}
 			catch (Exception ex)
