@@ -196,6 +196,7 @@ public long OpenRequestStream()
 {
 long id = gza.YYr();
 SystemUtil.SyncSet(requestStreams, id, id);
+contentLength = -1;
 return id;
 }
 
@@ -230,6 +231,7 @@ byte[] rb = null;
 
 // Each read fills at most 5 MiB (5242880 bytes), and each read is sent as one DATA frame.
 rb = new byte[5242880];
+bool ended = false;
 while((r = bodyStream.pm(rb, 0, rb.Length)) > 0)
 {
 
@@ -242,8 +244,16 @@ DataFrame bodyFrame = new DataFrame();
 // A full buffer is sent as it is; a short read is copied down to exactly r bytes.
 bodyFrame.SetData(r == rb.Length ? rb : StringUtil.w(rb, 0, r));
 // A read shorter than the buffer marks the last frame on the stream. For example, reads of 5242880
-// and then 100 bytes send the second frame as final.
-SendFrame(streamId, bodyFrame, -1, r < rb.Length);
+// and then 100 bytes send the second frame as final. A body that is empty or a multiple of 5 MiB
+// is ended after the loop.
+ended = r < rb.Length;
+SendFrame(streamId, bodyFrame, -1, ended);
+}
+if (!ended)
+{
+DataFrame endFrame = new DataFrame();
+endFrame.SetData(new byte[0]);
+SendFrame(streamId, endFrame, -1, true);
 }
 
 }
