@@ -227,6 +227,7 @@ namespace DataProvider
             long id = quic.OpenStream();
 
             SystemUtils.SyncSet(requestStreams, id, id);
+            this.contentLength = -1;
             return id;
         }
 
@@ -265,7 +266,7 @@ namespace DataProvider
                 // Body data is sent in chunks of up to 5 MiB, one DATA frame per read.
                 buff = new byte[5 * 1024 * 1024];
 
-
+                bool ended = false;
                 while ((len = body.ReadInto(buff, 0, buff.Length)) > 0)
                 {
                     if (transport.GetLogLevel() >= 3)
@@ -278,8 +279,16 @@ namespace DataProvider
                     // for the next read is fine.
                     dataFrame.SetData(len == buff.Length ? buff : StringHelper.SubBytes(buff, 0, len));
                     // Fin is set on the first read that returns fewer bytes than the buffer size;
-                    // that chunk is treated as the last one.
-                    WriteToStreamAndLog(id, dataFrame, -1, len < buff.Length);
+                    // that chunk is treated as the last one. A body that is empty or a multiple of
+                    // the buffer size is ended after the loop.
+                    ended = len < buff.Length;
+                    WriteToStreamAndLog(id, dataFrame, -1, ended);
+                }
+                if (!ended)
+                {
+                    DataFrame endFrame = new DataFrame();
+                    endFrame.SetData(new byte[0]);
+                    WriteToStreamAndLog(id, endFrame, -1, true);
                 }
             }
             catch (System.Exception ex)
