@@ -789,7 +789,7 @@ namespace Archiving {
 				AttachmentPart attachment = (AttachmentPart)parts[index];
 				string attachmentId = attachment.GetDescription();
 				if (ByteConverter.wM(attachmentId)) {
-					attachmentId = this.CreateContentId("service-attachment");
+					attachmentId = this.CreateContentId("service-attachment" + index);
 					attachment.SetDescription(attachmentId);
 				}
 
@@ -827,7 +827,7 @@ namespace Archiving {
 
 			for (index = 0; index < parts.Count; ++index) {
 				AttachmentPart attachment = (AttachmentPart)parts[index];
-				if (this.wrapContentIds) {
+				if (this.wrapContentIds && !attachment.GetDescription().StartsWith("<", System.StringComparison.Ordinal)) {
 					attachment.dhk("<" + attachment.GetDescription() + ">");
 				} else {
 					attachment.dhk(attachment.GetDescription());
@@ -1063,7 +1063,7 @@ namespace Archiving {
 							int signatureLength = ByteConverter.Fh(this.rawPayload, contentLength + 8);
 							// The signature must fit in what remains after the content and both
 							// length words. A length of zero means unsigned, and then messageBytes
-							// keeps its earlier value.
+							// is cleared.
 							if (signatureLength < 0 || this.rawPayload.Length - contentLength - 12 < signatureLength) {
 								throw new ProtocolException(3010, "Invalid signature length: Bad RosettaNet Object format.");
 							} else {
@@ -1072,6 +1072,11 @@ namespace Archiving {
 									// the same span BuildVersion1Message signs.
 									this.cms.V(ByteConverter.BQ(this.rawPayload, 8, contentLength), ByteConverter.BQ(this.rawPayload, contentLength + 12, signatureLength));
 									this.messageBytes = this.cms.dlT();
+								} else {
+									this.messageBytes = ByteConstants.d;
+									if (this.signatureRequired) {
+										throw new ProtocolException(1240, "A signature was expected and not provided.");
+									}
 								}
 
 							}
