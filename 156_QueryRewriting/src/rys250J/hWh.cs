@@ -254,14 +254,21 @@ namespace rys250J
 			{
 				throw new htc(3010, "Invalid signature length: Bad RosettaNet Object format.");
 			}
-			// A zero length means the object was sent unsigned, so the digest keeps its previous
-			// value.
+			// A zero length means the object was sent unsigned, so the digest is cleared.
 			if (signatureLength > 0)
 			{
 				// The signature covers exactly the content bytes from offset 8, the same span the
 				// writer feeds to signing.
 				this.smime.X(XYn.q(this.rnifObject, 8, contentLength), XYn.q(this.rnifObject, contentLength + 12, signatureLength));
 				this.messageDigest = this.smime.Ax();
+			}
+			else
+			{
+				this.messageDigest = eBg.elh;
+				if (this.requireSignature)
+				{
+					throw new htc(1240, "A signature was expected and not provided.");
+				}
 			}
 		}
 
@@ -349,7 +356,7 @@ namespace rys250J
 				string attachmentId = attachment.P();
 				if (XYn.nHS(attachmentId))
 				{
-					attachmentId = this.CreateContentId("service-attachment");
+					attachmentId = this.CreateContentId("service-attachment" + i);
 					attachment.W(attachmentId);
 				}
 			}
@@ -386,7 +393,7 @@ namespace rys250J
 			for (int i = 0; i < attachments.Count; i++)
 			{
 				hWe attachment = (hWe)attachments[i];
-				if (this.bracketContentIds)
+				if (this.bracketContentIds && !attachment.P().StartsWith("<", StringComparison.Ordinal))
 				{
 					attachment.l("<" + attachment.P() + ">");
 				}
