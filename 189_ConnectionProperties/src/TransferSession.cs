@@ -493,10 +493,10 @@ namespace ConnectionProperties {
                       break;
                     }
                     if(modeZBuffer!=null) {
-                      // The deflated output replaces temp, so the next read goes into a buffer
-                      // sized by the compressed output rather than the original size.
-                      temp=modeZBuffer.Deflate(temp,0,data_read);
-                      SendBytes(temp,0,temp.Length,3);
+                      // The deflated output is kept apart from temp, so the next read always uses
+                      // the full buffer size.
+                      byte[] packed=modeZBuffer.Deflate(temp,0,data_read);
+                      SendBytes(packed,0,packed.Length,3);
                     } else {
                       SendBytes(temp,0,data_read,3);
                     }
