@@ -182,6 +182,7 @@ namespace QueryEngine
 		{
 			long num = this.beg.OpenNextStreamId();
 			SystemUtils.SyncSet(this.requestStreams, num, num);
+			this.contentLength = -1L;
 			return num;
 		}
 
@@ -213,9 +214,10 @@ namespace QueryEngine
 					this.owner.k("Sending Body", "Info");
 					int count = 0;
 					// Reads up to 5 MiB at a time; a short read marks the last DATA frame with
-					// EOF, so a body whose length is an exact multiple of 5 MiB ends without FIN
-					// on that frame.
+					// EOF. A body that is empty or an exact multiple of 5 MiB is ended after the
+					// loop.
 					byte[] buffer = new byte[5242880];
+					bool ended = false;
 					while ((count = body.b(buffer, 0, buffer.Length)) > 0)
 					{
 						if (this.owner.E() >= 3)
@@ -227,7 +229,14 @@ namespace QueryEngine
 						// bytes.
 						frame.SetPayload(count == buffer.Length ? buffer : ByteStringHelper.p(buffer, 0, count));
 						// seq -1 writes no stream type byte before the frame.
-						this.SendFrame(id, frame, -1, count < buffer.Length);
+						ended = count < buffer.Length;
+						this.SendFrame(id, frame, -1, ended);
+					}
+					if (!ended)
+					{
+						DataFrame endFrame = new DataFrame();
+						endFrame.SetPayload(new byte[0]);
+						this.SendFrame(id, endFrame, -1, true);
 					}
 				}
 				catch (Exception ex)
