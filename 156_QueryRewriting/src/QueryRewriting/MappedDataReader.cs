@@ -414,8 +414,8 @@ namespace QueryRewriting
 						var table = column.TB() ?? defaultTable;
 						var name = column.t()
 						           ?? valueReader.PC(table, column).GetDisplayName();
-						if(nativePathEnabled) {
-							// table may be null here if no default table exists.
+						if(nativePathEnabled && (table != null)) {
+							// without a table or default table the name stays unqualified.
 							var schema = table.GetAlias();
 							if(!StringUtil2.CZ(schema))
 								name = schema.ToLower() + "." + name;
