@@ -184,7 +184,7 @@ namespace QueryRewriting {
                 try {
                     // A value of token type 5 is stored as null, so WriteText treats it like a
                     // missing value. Type 2 values are the only ones passed through the formatter,
-                    // and only when escapeValues is set.
+                    // and only when escapeValues is not set.
                     s = !(tokenizer.GetTokenType() == 5);
                     if (!s) {
                         currentValue = null;
