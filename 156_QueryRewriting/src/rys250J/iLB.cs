@@ -193,15 +193,11 @@ namespace rys250J
         return result;
       }
 
-      /// <summary>
-      /// The check tests the current Y, not the argument, so any format value is stored as long as
-      /// Y is currently 0, 1 or 2.
-      /// </summary>
       public int i(int format)
       {
         int result;
 
-        bool valid = this.Y == 0 || this.Y == 1 || this.Y == 2;
+        bool valid = format == 0 || format == 1 || format == 2;
 
         if (!valid)
         {
