@@ -47,8 +47,7 @@ namespace QueryRewriting
           ValueList<ITableRow[]> nestedRows = depth > 1 ? null : nested.CollectRows(errors, false, depth + 1, false);
           if (nestedRows == null || nestedRows.lK() != 1)
             return null;
-          row = nestedRows.RX(0);
-          rows.Add(row);
+          rows.Add(nestedRows.RX(0));
         }
         else 
         {
