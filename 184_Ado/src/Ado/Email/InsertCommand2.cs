@@ -1332,7 +1332,7 @@ namespace Ado.Email
                 tableColumns = GetColumns(L());
                 values = rows.g(0);
                 for (valueIndex = 0, columnIndex = 0; columnIndex < tableColumns.Length; columnIndex++) {
-                    flag = valueIndex < values.Length;
+                    flag = valueIndex < values.Length || !IsInsertableColumn(tableColumns[columnIndex]);
                     if (!flag) {
                         break;
                     }
