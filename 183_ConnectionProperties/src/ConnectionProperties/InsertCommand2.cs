@@ -1119,7 +1119,7 @@ namespace ConnectionProperties {
       FilterNode[] values = rows.Get(0);
       int valueIndex = 0, columnIndex = 0;
       for (; columnIndex < columns.Length; columnIndex++) {
-        if (!(valueIndex < values.Length)) {
+        if (!(valueIndex < values.Length) && IsWritableColumn(columns[columnIndex])) {
           break;
         }
         ColumnInfo column = columns[columnIndex];
