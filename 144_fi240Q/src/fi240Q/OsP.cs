@@ -1403,7 +1403,7 @@ namespace fi240Q
                 // the value index advances only when a column is taken, so with three values and a
                 // table of five columns where the second is read-only, the first four columns are
                 // visited.
-                for (valueIndex = 0, columnIndex = 0; valueIndex < values.Length && columnIndex < metadata.Length; columnIndex++) {
+                for (valueIndex = 0, columnIndex = 0; columnIndex < metadata.Length && (valueIndex < values.Length || !IsWritable(metadata[columnIndex])); columnIndex++) {
                     column = metadata[columnIndex];
                     skip = !IsWritable(column);
                     if (!skip) {
