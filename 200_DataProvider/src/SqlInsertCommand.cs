@@ -1364,10 +1364,10 @@ namespace DataProvider
 				valueIndex = 0;
 				// Table columns are paired with values in metadata order, and non-writable columns
 				// are skipped without using up a value. The loop stops once every value has a
-				// column.
+				// column and a writable column remains.
 				for (columnIndex = 0; columnIndex < metadata.Length; columnIndex++)
 				{
-					if (valueIndex >= firstRow.Length)
+					if (valueIndex >= firstRow.Length && SqlInsertCommand.IsWritableColumn(metadata[columnIndex]))
 					{
 						break;
 					}
