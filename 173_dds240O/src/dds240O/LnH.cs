@@ -1223,9 +1223,9 @@ namespace dds240O {
 				int valueIndex = 0;
 				columnIndex = 0;
 				while (columnIndex < metadata.Length) {
-					// Stops once every value is paired; if writable columns remain, the later
+					// Stops once every value is paired and a writable column remains; the later
 					// length check turns that into an error.
-					if (!(valueIndex < values.Length)) {
+					if (!(valueIndex < values.Length) && IsWritable(metadata[columnIndex])) {
 						break;
 					}
 					candidate = metadata[columnIndex];
