@@ -740,7 +740,7 @@ int valueIndex = 0;
 int definitionIndex = 0;
 // Values are assigned to writable columns in table order, skipping expression and hidden columns.
 for (; definitionIndex < definitions.Length; definitionIndex++) {
-if (valueIndex >= values.Length) {
+if (valueIndex >= values.Length && IsWritable(definitions[definitionIndex])) {
 break;
 }
 ColumnDefinition definition = definitions[definitionIndex];
