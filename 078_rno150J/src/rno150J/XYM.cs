@@ -199,7 +199,8 @@ namespace rno150J
 					{
 						path = "/" + path;
 					}
-					bool flag10 = !path.ToLower().StartsWith("/json");
+					string lowerPath = path.ToLower();
+					bool flag10 = !(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json["));
 					if (flag10)
 					{
 						path = "/json" + path;
