@@ -192,7 +192,8 @@ namespace EvdeFen.Ulib.Json {
                 setDelPath = "/" + setDelPath;
             }
             // The prefix check ignores case, but the rest of the path keeps its original case.
-            if (!setDelPath.ToLower().StartsWith("/json")) {
+            string lowerPath = setDelPath.ToLower();
+            if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json["))) {
                 setDelPath = "/json" + setDelPath;
             }
             if (setDelPath.EndsWith("/")) {
