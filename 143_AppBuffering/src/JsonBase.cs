@@ -226,7 +226,8 @@ namespace App.Buffering {
 
             path = result.ToString();
             if (!path.StartsWith("/")){path = "/" + path;}
-            if (!path.ToLower().StartsWith("/json")){path = "/json" + path;}
+            string lowerPath = path.ToLower();
+            if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json["))){path = "/json" + path;}
             // Only one trailing '/' is removed.
             if (path.EndsWith("/")) {
                 path = StringComparer.b(path, 0, path.Length - 1);
