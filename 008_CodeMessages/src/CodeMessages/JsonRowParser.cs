@@ -235,7 +235,8 @@ namespace CodeMessages
 			}
 
 			// add json to the front
-			if (!path.ToLower().StartsWith("/json"))
+			string lowerPath = path.ToLower();
+			if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
 			{
 				path = "/json" + path;
 			}
