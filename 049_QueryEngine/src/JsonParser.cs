@@ -186,7 +186,8 @@ namespace QueryEngine {
                 path = builder.ToString();
                 // Example: "$.a.b[*]" becomes "/json/a/b[%]"; the /json prefix is added only if it
                 // is missing, and the comparison ignores case.
-                if (!path.ToLower().StartsWith("/json")) {
+                string lowerPath = path.ToLower();
+                if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json["))) {
                     path = "/json" + path;
                 }
                 if (path.EndsWith("/")) {
