@@ -413,7 +413,8 @@ namespace ralvetro {
                 }
                 // Every normalized path is rooted at "/json", matching the prefix the path buffers
                 // build during parsing.
-                flag = path.ToLower().StartsWith ("/json");
+                string lowerPath = path.ToLower ();
+                flag = lowerPath == "/json" || lowerPath.StartsWith ("/json/") || lowerPath.StartsWith ("/json[");
                 if (!flag) {
                     path = "/json" + path;
                 }
