@@ -339,6 +339,18 @@ namespace App.Channels
 						rsaParameters.Q = PemEncoder.FromBase64(child.GetText());
 					}
 						
+						// Check whether the element is a <ds:DP> element.
+					else if (child.IsNamed("DP"))
+					{
+						rsaParameters.DP = PemEncoder.FromBase64(child.GetText());
+					}
+						
+						// Check whether the element is a <ds:DQ> element.
+					else if (child.IsNamed("DQ"))
+					{
+						rsaParameters.DQ = PemEncoder.FromBase64(child.GetText());
+					}
+						
 						// Check whether the element is a <ds:InverseQ> element.
 					else if (child.IsNamed("InverseQ"))
 					{
