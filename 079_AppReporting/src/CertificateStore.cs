@@ -278,6 +278,14 @@ namespace App.Reporting
 					{
 						rsaParameters.Q = TextUtil.H(child.n());
 					}
+					else if (child.U("DP"))
+					{
+						rsaParameters.DP = TextUtil.H(child.n());
+					}
+					else if (child.U("DQ"))
+					{
+						rsaParameters.DQ = TextUtil.H(child.n());
+					}
 					else if (child.U("InverseQ"))
 					{
 						rsaParameters.InverseQ = TextUtil.H(child.n());
