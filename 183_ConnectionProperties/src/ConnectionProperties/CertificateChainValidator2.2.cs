@@ -626,8 +626,7 @@ namespace ConnectionProperties
                 {
                     KeyDecodeResult key = new KeyDecodeResult();
                     key.KeyType = 1;
-                    // Unknown child names are ignored. DP and DQ are never read from the XML, so
-                    // those fields stay unset.
+                    // Unknown child names are ignored.
                     for (int index = 0; index < element.GetChildCount(); index++)
                     {
                         XmlElement child = element.GetChild(index);
@@ -650,6 +649,14 @@ namespace ConnectionProperties
                         else if (child.IsNamed("Q"))
                         {
                             key.Rsa.Q = StringUtil.FromBase64(child.GetText());
+                        }
+                        else if (child.IsNamed("DP"))
+                        {
+                            key.Rsa.DP = StringUtil.FromBase64(child.GetText());
+                        }
+                        else if (child.IsNamed("DQ"))
+                        {
+                            key.Rsa.DQ = StringUtil.FromBase64(child.GetText());
                         }
                         else if (child.IsNamed("InverseQ"))
                         {
