@@ -315,7 +315,15 @@ namespace GmailConnector
 										}
 										else
 										{
-											if (child.K("InverseQ"))
+											if (child.K("DP"))
+											{
+												rsaParameters.DP = TextUtil.o(child.g());
+											}
+											else if (child.K("DQ"))
+											{
+												rsaParameters.DQ = TextUtil.o(child.g());
+											}
+											else if (child.K("InverseQ"))
 											{
 												rsaParameters.InverseQ = TextUtil.o(child.g());
 											}
