@@ -312,6 +312,14 @@ namespace QueryEngine
                     {
                         rsaParameters.Q = ByteConverter.RK(child.GetText());
                     }
+                    else if (child.MatchesName("DP"))
+                    {
+                        rsaParameters.DP = ByteConverter.RK(child.GetText());
+                    }
+                    else if (child.MatchesName("DQ"))
+                    {
+                        rsaParameters.DQ = ByteConverter.RK(child.GetText());
+                    }
                     else if (child.MatchesName("InverseQ"))
                     {
                         rsaParameters.InverseQ = ByteConverter.RK(child.GetText());
