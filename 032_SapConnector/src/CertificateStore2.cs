@@ -311,6 +311,14 @@ namespace SapConnector
 					{
 						rsaKeyParams.Q = SapConnector.CertificateEncoder.e(xmlChildNode.t());
 					}
+					else if (xmlChildNode.R("DP"))
+					{
+						rsaKeyParams.DP = SapConnector.CertificateEncoder.e(xmlChildNode.t());
+					}
+					else if (xmlChildNode.R("DQ"))
+					{
+						rsaKeyParams.DQ = SapConnector.CertificateEncoder.e(xmlChildNode.t());
+					}
 					else if (xmlChildNode.R("InverseQ"))
 					{
 						rsaKeyParams.InverseQ = SapConnector.CertificateEncoder.e(xmlChildNode.t());
