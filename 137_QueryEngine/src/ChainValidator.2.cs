@@ -783,7 +783,7 @@ namespace QueryEngine {
 
               key.KeyType = 1;
 
-              // Children not listed here, such as DP and DQ, are ignored.
+              // Children not listed here are ignored.
               for (index = 0; index < element.GetChildCount(); index++) {
                 child = element.GetChild(index);
 
@@ -812,6 +812,14 @@ namespace QueryEngine {
                           key.RsaParameters.Q = ByteStringHelper.FromBase64(child.GetText());
                         }
                         else {
+                          flag = child.HasName("DP");
+                          if (flag) {
+                            key.RsaParameters.DP = ByteStringHelper.FromBase64(child.GetText());
+                          }
+                          flag = child.HasName("DQ");
+                          if (flag) {
+                            key.RsaParameters.DQ = ByteStringHelper.FromBase64(child.GetText());
+                          }
                           flag = child.HasName("InverseQ");
                           if (flag) {
                             key.RsaParameters.InverseQ = ByteStringHelper.FromBase64(child.GetText());
