@@ -203,6 +203,11 @@ namespace QueryRewriting
                 }
             }
 
+            if (first)
+            {
+                throw CacheErrorFactory.W(ErrorCode.GeneralError, "Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { tableName });
+            }
+
             QueryDefinition query = QueryDefinition.i(builder.ToString());
             return query;
         }
