@@ -216,6 +216,11 @@ namespace Archiving {
                     first = false;
                 }
             }
+            if (first) {
+                throw ErrorFactory3.Create(ErrorCode.General, "Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] {
+                        tableName
+                    });
+            }
             return SqlStatement.Parse(sql.ToString());
         }
         
