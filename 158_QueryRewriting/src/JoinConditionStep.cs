@@ -97,6 +97,10 @@ namespace QueryRewriting
 					return false;
 				}
 			}
+			else if (!(a is ComparisonExpression))
+			{
+				return false;
+			}
 			return true;
 		}
 
