@@ -319,6 +319,7 @@ namespace DataProvider
         if (binary.GetLeft() is Predicate && !IsUniformOperator((Predicate)binary.GetLeft(), op)) return false;
         if (binary.GetRight() is Predicate && !IsUniformOperator((Predicate)binary.GetRight(), op)) return false;
       }
+      else if (!(predicate is ComparePredicate)) return false;
       return true;
     }
 
