@@ -391,7 +391,8 @@ namespace QueryRewriting {
 		/// </summary>
 		private bool IsUniformCondition(Condition condition, ConditionKind kind)
 		{
-			// A leaf condition counts as uniform; only the connectives of Pair nodes are checked.
+			// A comparison leaf counts as uniform and any other leaf stops the merge; only the
+			// connectives of Pair nodes are checked.
 			if (condition is Pair)
 			{
 				Pair localPair = (Pair)condition;
@@ -409,6 +410,10 @@ namespace QueryRewriting {
 				{
 					return false;
 				}
+			}
+			else if (!(condition is Binary))
+			{
+				return false;
 			}
 			return true;
 		}
