@@ -216,9 +216,9 @@ namespace QueryRewriting
 
                     // Bytes before the start character are reported and dropped; with none found
                     // the rest of the buffer is discarded.
-                    if (index != 0)
+                    if (index != position)
                     {
-                        byte[] ignored = index < 0 ? data : StringHelper2.W(data, 0, index);
+                        byte[] ignored = index < 0 ? StringHelper2.W(data, position, data.Length - position) : StringHelper2.W(data, position, index - position);
 
                         owner.I(GetServerName(), 671, "Data received prior to receiving a start block " +
                             "character; ignoring... (HexEncoded Data: " +
