@@ -74,10 +74,10 @@ public  override void receiveData(byte[] data, bool last)
         {
     case 0:
             index = this.IndexOf(data, this.host.s(), offset);
-            ok = index != 0;
+            ok = index != offset;
             if(ok)
             {
-                byte[] skipped = index < 0 ? data : StringUtil.w(data, 0, index);
+                byte[] skipped = index < 0 ? StringUtil.w(data, offset, data.Length - offset) : StringUtil.w(data, offset, index - offset);
                 this.host.K(base.R(),    671,                 "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + StringUtil.ni(skipped) + ").");
                 this.host.b(base.R(),"Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + StringUtil.ni(skipped) + ").");
                 ok = index >= 0;
