@@ -266,12 +266,12 @@ public MllpReceiver(object owner, object state)
         {
     case 0:
             index = this.IndexOf(data, this.startBlockChar, offset);
-            ok = index != 0;
+            ok = index != offset;
             if(ok)
             {
                 // Leading bytes before the start char are reported and discarded. If the chunk has
-                // no start char at all, the whole chunk is dropped.
-                byte[] skipped = index < 0 ? data : StringUtil.w(data, 0, index);
+                // no start char at all, the rest of the chunk is dropped.
+                byte[] skipped = index < 0 ? StringUtil.w(data, offset, data.Length - offset) : StringUtil.w(data, offset, index - offset);
                 this.raiseFailure(671, "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + StringUtil.ni(skipped) + ").");
                 this.LogInfo("Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + StringUtil.ni(skipped) + ").");
                 ok = index >= 0;
