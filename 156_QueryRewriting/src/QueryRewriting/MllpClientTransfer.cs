@@ -468,7 +468,10 @@ namespace QueryRewriting
                 "ignoring... (HexEncoded Data: " + StringHelper2.Ux(ignored) + ").");
 
               if (index < 0)
+              {
+                receiveDeadline = -1;
                 return;
+              }
             }
 
             this.LogVerbose("Received a start block character.");
