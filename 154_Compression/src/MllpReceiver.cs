@@ -255,6 +255,7 @@ namespace Compression
                             // the state stays 0.
                             if (index < 0)
                             {
+                                receiveDeadline = -1L;
                                 return;
                             }
                         }
