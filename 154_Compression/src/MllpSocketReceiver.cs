@@ -73,6 +73,7 @@ namespace Compression
                             server.LogInfo(w(), "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + ArrayUtilities.ib(skipped) + ").");
                             if (index < 0)
                             {
+                                receiveDeadline = -1L;
                                 return;
                             }
                         }
