@@ -229,6 +229,7 @@ namespace QueryRewriting
                             // state stays 0.
                             if (start < 0)
                             {
+                                timeoutTicks = -1L;
                                 return;
                             }
                         }
