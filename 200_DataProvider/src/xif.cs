@@ -585,6 +585,7 @@ namespace DataProvider {
 						OnError(671, "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + StringHelper.rP(skipped) + ").");
 						LogInfo("Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + StringHelper.rP(skipped) + ").");
 						if (found < 0) {
+							timeout = -1;
 							return;
 						}
 					}
@@ -891,6 +892,7 @@ namespace DataProvider {
 						server.NotifyError(base.GetName(), 671, "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + StringHelper.rP(skipped) + ").");
 						server.LogInfo(base.GetName(), "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + StringHelper.rP(skipped) + ").");
 						if (found < 0) {
+							timeout = -1;
 							return;
 						}
 					}
