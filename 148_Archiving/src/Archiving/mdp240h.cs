@@ -1195,6 +1195,7 @@ internal sealed class MllpClient : ChannelCore
                         test = found < 0;
                         if (test)
                         {
+                            receiveDeadline = -1;
                             return;
                         }
                     }
