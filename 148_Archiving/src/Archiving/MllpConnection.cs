@@ -152,6 +152,7 @@ namespace Archiving
 
 								if (n < 0)
 								{
+									this.timeoutDeadline = -1;
 									return;
 								}
 							}
