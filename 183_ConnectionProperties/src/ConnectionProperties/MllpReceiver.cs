@@ -277,6 +277,7 @@ public MllpReceiver(object owner, object state)
                 ok = index >= 0;
                 if(!ok)
                 {
+                    this.deadline=-1L;
                     return;
                 }
 
