@@ -308,6 +308,7 @@ namespace ConnectionProperties
                             flag = index >= 0;
                             if (!flag)
                             {
+                                this.timeoutDeadline = -1L;
                                 return;
                             }
                         }
