@@ -173,6 +173,10 @@ namespace QueryEngine
 					flag = false;
 				}
 			}
+			if (flag)
+			{
+				throw new MetadataException("", ErrorFactory.G("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { tableName }));
+			}
 			CacheQuery result = CacheQuery.h(sql.ToString());
 			return result;
 		}
