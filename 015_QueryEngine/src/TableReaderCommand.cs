@@ -206,6 +206,11 @@ internal sealed class TableReaderCommand : QueryCommand
 			}
 		}
 
+		if (firstTime)
+		{
+			throw new ConnectionException("", ErrorFactory.y("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { tableName }));
+		}
+
 		ColumnCheck rt = ColumnCheck.n(buf.ToString());
 
 		return rt;
