@@ -1226,6 +1226,9 @@ namespace Buffering
 				}
 			}
 
+			if (first)
+				throw ErrorFactory.G("ExecuteException", "Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", tableName);
+
 			CommandDefinition recordIdZoomer = CommandDefinition.t(bob.ToString());
 
 			return recordIdZoomer;
