@@ -148,6 +148,9 @@ namespace QueryEngine {
           first = false;
         }
       }
+      if (first) {
+        throw new SinkException("", ErrorFactory.Format("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { tableName }));
+      }
       return SqlText.Parse(sql.ToString());
     }
 
