@@ -1565,6 +1565,11 @@ namespace Records
 				}
 			}
 
+			if (isFirst)
+			{
+				throw ErrorFactory.Create("ExecuteException", "Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { table });
+			}
+
 			return QueryStatement.Parse(query.ToString());
 		}
 
