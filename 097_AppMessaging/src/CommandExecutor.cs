@@ -1094,7 +1094,7 @@ namespace App.Messaging
         /// <summary>
         /// Builds "SELECT * FROM [t] WHERE [k] = v AND ..." from key columns. int and long values
         /// are not quoted. Other values are quoted, with quotes doubled, so O'Neil becomes
-        /// 'O''Neil'. With no key columns, the text ends in "WHERE ".
+        /// 'O''Neil'. With no key columns, it throws.
         /// </summary>
         private CommandDefinition BuildKeyQuery(string sTable, ResultList<AttributeBag> columnInfoResults, AttributeBag columnResult)
         {
@@ -1124,6 +1124,11 @@ namespace App.Messaging
 
                     bIsFirst = false;
                 }
+            }
+
+            if (bIsFirst)
+            {
+                throw ConnectionErrors.Create("ExecuteException", "Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", (object)sTable);
             }
 
             CommandDefinition dc = CommandDefinition.Parse(insert.ToString());
