@@ -882,6 +882,9 @@ namespace cos160P {
                     first = false;
                 }
             }
+            if (first) {
+                throw ErrorFactory2.Create("ExecuteException", "Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { table });
+            }
             return DatabaseInfo.Parse(sql.ToString());
         }
 
