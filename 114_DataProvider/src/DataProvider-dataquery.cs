@@ -1141,6 +1141,10 @@ namespace DataProvider
                     first = false;
                 }
             }
+            if (first)
+            {
+                throw new DataAccessException("", CacheErrors.Format("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { tableName }));
+            }
             return CommandText.Parse(text.ToString());
         }
     }
