@@ -230,6 +230,11 @@ namespace QueryEngine
 				}
 			}
 
+			if (isFirst)
+			{
+				throw new CdcException("", ErrorFactory2.x("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", tableName));
+			}
+
 			return CommandParameter.A(builder.ToString());
 		}
 
