@@ -617,6 +617,10 @@ namespace fi240Q
 					first = false;
 				}
 			}
+			if (first)
+			{
+				throw new tW("", xG.I("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new Object[] { tableName }));
+			}
 			return OZW.y(select.ToString());
 		}
 
