@@ -192,6 +192,9 @@ first = false;
 }
 index++;
 }
+if (first) {
+throw new CodedException("", ResourceFormatter.Format("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { tableName }));
+}
 QueryOperation query = QueryOperation.Parse(sql.ToString());
 return query;
 }
