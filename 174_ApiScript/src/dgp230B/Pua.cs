@@ -212,6 +212,11 @@ namespace dgp230B
 				}
 			}
 
+			if (first)
+			{
+				throw new yR("", Zc.X("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { table }));
+			}
+
 			return Pcu.L(b.ToString());
 		}
 
