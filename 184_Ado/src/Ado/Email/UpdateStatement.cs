@@ -178,6 +178,10 @@ namespace Ado.Email
 					isFirst = false;
 				}
 			}
+			if ( isFirst )
+			{
+				throw new CompilerException("", ErrorFactory2.P("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[] { tc }));
+			}
 			return SqlParser.U(queryString.ToString());
 		}
 
