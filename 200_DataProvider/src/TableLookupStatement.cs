@@ -174,7 +174,7 @@ namespace DataProvider
 
         /// <summary>
         /// WHERE equates each read-only column with the row's value joined by AND; with none, it
-        /// ends in "WHERE ".
+        /// throws.
         /// </summary>
         private static ParsedStatement BuildKeyQuery(string tableName, ColumnInfoCollection columns, AttributeCollection2 row)
         {
@@ -224,6 +224,10 @@ namespace DataProvider
                     }
                     first = false;
                 }
+            }
+            if (first)
+            {
+                throw new DetailedException("", ErrorFactory5.Format("Unable to retrieve the inserted keys for table '{0}', the data source does not support this functionality.", new object[1] { tableName }));
             }
             ParsedStatement statement = ParsedStatement.ParseSingle(builder.ToString());
             return statement;
