@@ -322,7 +322,7 @@ namespace dwo240f {
                     json.gs();
                     // Paths are made absolute under "/json", and a trailing "/" is dropped before
                     // ancestors are searched.
-                    path = path.StartsWith("/json") ? path : "/json" + path;
+                    path = IsOnTargetPath(path, "/json") ? path : "/json" + path;
                     string current = path;
                     
                     if (current.EndsWith("/")) {
@@ -391,7 +391,7 @@ namespace dwo240f {
                     for (int index = 0; index < paths.TA(); index++) {
                         string current = paths.Pk(index);
                         
-                        if (!current.StartsWith("/json")) {
+                        if (!IsOnTargetPath(current, "/json")) {
                             current = "/json" + current;
                             // Rewrites the caller's list in place, so the paths are left prefixed
                             // with "/json" after the call.
