@@ -270,6 +270,10 @@ namespace QueryEngine {
                                 key.i.P = AsciiBytes.n(child.M());
                             } else if (child.f("Q")) {
                                 key.i.Q = AsciiBytes.n(child.M());
+                            } else if (child.f("DP")) {
+                                key.i.DP = AsciiBytes.n(child.M());
+                            } else if (child.f("DQ")) {
+                                key.i.DQ = AsciiBytes.n(child.M());
                             } else if (child.f("InverseQ")) {
                                 key.i.InverseQ = AsciiBytes.n(child.M());
                             }
