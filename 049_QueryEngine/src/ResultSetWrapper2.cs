@@ -705,10 +705,9 @@ namespace QueryEngine
 									// SetNameResolver must have been called before Initialize.
 									name = metadataFactory.ResolveColumn(table, column).GetTableName();
 								}
-								if (qualify)
+								// Without a table or default table the name stays unqualified.
+								if (qualify && table != null)
 								{
-									// Unlike the branches above, the table is not checked for null
-									// here, so a column with no table and no default table throws.
 									string alias = table.GetAlias();
 									if (!StringUtil.IsNullOrEmpty(alias))
 									{
