@@ -485,7 +485,7 @@ namespace QueryEngine
 							{
 								lookupName = evaluator.Evaluate(owner, expression).mu();
 							}
-							if (qualifyNames)
+							if (qualifyNames && owner != null)
 							{
 								string ownerName = owner.C();
 								if (StringUtil.wF(ownerName) == false)
