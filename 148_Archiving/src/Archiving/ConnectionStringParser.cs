@@ -940,7 +940,7 @@ namespace Archiving {
                                 name = nameResolver.ix(table, clause).DefaultExpression();
                             }
 
-                            if (qualifyNames)
+                            if (qualifyNames && table != null)
                             {
                                 string tableName = table.X();
                                 if (!StringUtil.lS(tableName))
