@@ -660,10 +660,9 @@ namespace QueryRewriting
 									key = resolved.GetBaseColumnName();
 								}
 							}
-							if (qualify)
+							// Without an owner or default owner the key stays unqualified.
+							if (qualify && owner != null)
 							{
-								// Here the owner is assumed non-null once qualifying is on; a null
-								// owner with no default would throw.
 								System.String ownerName = owner.GetName();
 								if (!StringUtil.IsNullOrEmpty(ownerName))
 								{
