@@ -362,7 +362,7 @@ internal sealed class WrapperResultSet:ColumnFilteringAccessor, ICountable,IChun
                         if (key == null) {
                             key = this.namer.ResolveColumn (z, node).GetUnitName();
                         }
-                        if (qualify) {
+                        if (qualify && z != null) {
                             string alias = z.GetAlias();
                             if (!StringUtil.IsNullOrEmpty(alias)) {
                                 key = alias.ToLower() + "." + key;
