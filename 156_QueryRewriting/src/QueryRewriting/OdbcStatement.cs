@@ -892,7 +892,7 @@ namespace QueryRewriting
       if (connection.dQL() != null) connection.dQL().c(LogLevel.mnm, "SQLExtendedFetch", "Handler: {0}, fFetchType: {1}, irow: {2}, pcrow: {3}, rgfRowStatus: {4}", I(), fetchType, row, rowCount, rowStatus);
       V();
 
-      if (cursorType != 0 && fetchType != 1)
+      if (cursorType == 0 && fetchType != 1)
       {
         return S(ReturnCodes.O);
       }
@@ -1134,7 +1134,7 @@ namespace QueryRewriting
       if (connection.dQL() != null) connection.dQL().X(LogLevel.mnm, "SQLFetchScroll", "Handler: {0}, fetchOrientation: {1}, fetchOffset: {2}", I(), fetchOrientation, fetchOffset);
       V();
 
-      if (cursorType != 0 && fetchOrientation != 1)
+      if (cursorType == 0 && fetchOrientation != 1)
       {
         return S(ReturnCodes.O);
       }
@@ -1980,7 +1980,7 @@ namespace QueryRewriting
       implRecord.I(data, (int)strLenOrInd);
       if (implRecord.p != null && appRecord.c() != IntPtr.Zero)
       {
-        length = appRecord.S(pendingParameter);
+        length = appRecord.S(pendingRow);
         if (length != -2L)
         {
           // The bound length uses SQL_LEN_DATA_AT_EXEC(n) = -100 - n, so this recovers n. For
@@ -3584,13 +3584,10 @@ namespace QueryRewriting
         {
           value = MQz.V((SecurityHeader)value);
         }
-        else if (normalizeBitAsBool)
+        else if (normalizeBitAsBool && appRecord.A == -7 && value != null)
         {
           // For SQL_C_BIT (-7), any non-zero value becomes true.
-          if (appRecord.A == -7)
-          {
-            value = ((int)value == 0 ? 0 : 1) != 0;
-          }
+          value = Convert.ToInt32(value) != 0;
         }
         else if (value is byte[])
         {
