@@ -1921,7 +1921,7 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
                 // The expected value comes back in the same -(x + 100) encoding as
                 // dataAtExecParameter. A result of 0 means the length is not known yet, so the
                 // parameter stays open for more PutData calls.
-                expected = -(appRecord.ComputeBufferSize(dataAtExecParameter) + 100);
+                expected = -(appRecord.ComputeBufferSize(dataAtExecRow) + 100);
 
                 if (expected == 0) {
                     dataAtExecParameter = -parameter - 100;
@@ -3359,10 +3359,8 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
                 value = ValueWriter.ToDecimal((NumericStruct)value, appRecord.Format);
             } else if (value is GuidStruct) {
                 value = ValueWriter.ToGuid((GuidStruct)value);
-            } else if (normalizeBitAsBool) {
-                if (appRecord.TypeCode == -7) {
-                    value = (int)value != 0;
-                }
+            } else if (normalizeBitAsBool && appRecord.TypeCode == -7 && value != null) {
+                value = Convert.ToInt32(value) != 0;
             } else if (value is byte[]) {
                 value = new DataStream((byte[])value);
             }
