@@ -2279,7 +2279,7 @@ namespace DataProviderSettings
 					// -150 means 50 bytes. An indicator of -100 (plain SQL_DATA_AT_EXEC) gives 0,
 					// and the parameter is marked finished in the encoded form instead of the idle
 					// -1.
-					int num2 = -(appRecord.GetIndicatorValue(this.dataAtExecParam) - -100);
+					int num2 = -(appRecord.GetIndicatorValue(this.dataAtExecRow) - -100);
 					if (num2 == 0)
 					{
 						this.dataAtExecParam = -num + -100;
