@@ -2145,7 +2145,7 @@ namespace EvdeFen.ODBCm.SQL
             {
                 if (appRecord.G() != IntPtr.Zero)
                 {
-                    int expectedLength = -(appRecord.w(this.pendingParameter) - -100);
+                    int expectedLength = -(appRecord.w(this.pendingRow) - -100);
                     if (expectedLength == 0)
                     {
                         // When the expected length works out to 0, the parameter switches to the
@@ -3745,15 +3745,11 @@ namespace EvdeFen.ODBCm.SQL
                 {
                     value = XDg.Y((XDk)value);
                 }
-                else if (this.normalizeBitAsBool)
+                else if (this.normalizeBitAsBool && appRecord.gne == -7 && value != null)
                 {
                     // When bit normalisation is enabled, a SQL_C_BIT value is sent as a boolean;
-                    // any non-zero value is true. This branch is checked before the byte[] branch,
-                    // so with the option on, byte arrays are not wrapped.
-                    if (appRecord.gne == -7)
-                    {
-                        value = (int)value != 0;
-                    }
+                    // any non-zero value is true.
+                    value = Convert.ToInt32(value) != 0;
                 }
                 else if (value is byte[])
                 {
