@@ -1947,7 +1947,7 @@ namespace ralvetro {
                     // The application length arrives offset by -100, and this removes the offset.
                     // A reported -110 gives an expected 10 bytes. Zero means the total length is
                     // unknown.
-                    int expected = -(appDescriptor.X(dataAtExecParameter) - -100);
+                    int expected = -(appDescriptor.X(dataAtExecRow) - -100);
                     flag = !(expected == 0);
                     if(!flag) {
                         // With no declared total, the parameter is re-encoded as -parameter-100 (5
@@ -3382,12 +3382,10 @@ namespace ralvetro {
                     value = mje.oM((mjI)value, appDescriptor.A);
                 } else if(value is mjn) {
                     value = mje.G((mjn)value);
-                } else if(normalizeBitAsBool) {
-                    if(appDescriptor.d == -7) {
-                        // With AllowNormalizeBitAsBool, a SQL_C_BIT value (-7) becomes a boolean.
-                        // Zero gives false; anything else gives true.
-                        value = ((int)value == 0 ? 0 : 1) != 0;
-                    }
+                } else if(normalizeBitAsBool && appDescriptor.d == -7 && value != null) {
+                    // With AllowNormalizeBitAsBool, a SQL_C_BIT value (-7) becomes a boolean.
+                    // Zero gives false; anything else gives true.
+                    value = Convert.ToInt32(value) != 0;
                 } else if(value is byte[]) {
                     value = new wRl((byte[])value);
                 }
