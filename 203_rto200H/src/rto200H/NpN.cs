@@ -1382,7 +1382,7 @@ namespace rto200H {
       parameter.r(rowCount, (int)value);
       if (parameter.ftl != null) {
         if (prd.E() != System.IntPtr.Zero) {
-          arrayPos = -(prd.f(pendingParameter) - -100);
+          arrayPos = -(prd.f(pendingRecord) - -100);
           // Re-encodes the current parameter as -(n) - 100 (3 becomes -103) while more array
           // elements are still expected. Once the collected chunk count reaches arrayPos, the
           // value is reset to -1, which ends the data-at-execution sequence.
