@@ -190,8 +190,8 @@ namespace ConnectionProperties
 					match = candidate;
 				}
 			}
-			// Throws if nothing matched, because match stays null.
-			return CertificateStoreBase.K(match.Certificate);
+			// Nothing matched when match stays null, and null is returned.
+			return match == null ? null : CertificateStoreBase.K(match.Certificate);
 		}
 
 		private byte[] DecryptContent(byte[] encrypted, string algorithm, Asn1Collection parameters)
