@@ -376,7 +376,7 @@ namespace SapConnector
 
 		/// <summary>
 		/// Matching here is case-sensitive and uses substring search, and the last match wins. If
-		/// nothing matches, match stays null and the call below throws.
+		/// nothing matches, match stays null and null is returned.
 		/// </summary>
 		public override string ExportPublicKeyPem(string name, byte[] thumb)
 		{
@@ -402,7 +402,7 @@ namespace SapConnector
 				}
 			}
 
-			string pem = CertificateStore2.GetPublicKeyPem(match.Certificate);
+			string pem = match == null ? null : CertificateStore2.GetPublicKeyPem(match.Certificate);
 			return pem;
 		}
 
