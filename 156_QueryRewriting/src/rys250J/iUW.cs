@@ -73,7 +73,7 @@ namespace rys250J
     {
       if (tQ.Eo(this.stage, "RetrieveName"))
       {
-        this.functionNames.Add(row.pf("FUNCNAME"));
+        this.functionNames.Add(row.pf("FUNCNAME").Trim());
       }
       else if (tQ.Eo(this.stage, "RetrieveDesc"))
       {
