@@ -1242,9 +1242,9 @@ namespace QueryRewriting
 			// The current headers are saved before the Prefer header is added, so the finally
 			// block below can put them back even if the request throws.
 			savedHeaders.V(this.Bx());
+			headers.V(this.Bx());
 			if (copy)
 			{
-				headers.V(this.Bx());
 				if (headers.S() > 0 && !headers.yc("\r\n"))
 				{
 					headers.R("\r\n");
