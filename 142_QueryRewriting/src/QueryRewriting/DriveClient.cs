@@ -626,8 +626,8 @@ namespace QueryRewriting {
       // The caller's headers are saved and restored in the finally block, even when the request
       // fails.
       savedHeaders.U(Jd());
+      headers.U(Jd());
       if (copy) {
-        headers.U(Jd());
         bool needsBreak = (headers.K() > 0 && !headers.rK("\r\n"));
         if (needsBreak) {
           headers.L("\r\n");
