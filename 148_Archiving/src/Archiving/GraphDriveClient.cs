@@ -1174,9 +1174,9 @@ internal class GraphDriveClient : JsonXPathWriter, IClientForwarder, IBlobReques
 		TextBuffer headers = new TextBuffer();
 		TextBuffer savedHeaders = new TextBuffer();
 		savedHeaders.dRo(vC());
+		headers.dRo(vC());
 		if (copy)
 		{
-			headers.dRo(vC());
 			if (headers.j() > 0 && !headers.dTg("\r\n"))
 			{
 				headers.dRu("\r\n");
