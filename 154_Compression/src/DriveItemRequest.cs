@@ -978,10 +978,10 @@ namespace Compression
 			// The caller's custom headers are saved and put back in finally, so the added Prefer
 			// or other temporary headers never carry over to later requests.
 			savedHeaders.o(this.LY());
+			headers.o(this.LY());
 			bool flag = !isCopy;
 			if (!flag)
 			{
-				headers.o(this.LY());
 				flag = headers.a() <= 0 || headers.f("\r\n");
 				if (!flag)
 				{
