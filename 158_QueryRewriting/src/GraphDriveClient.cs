@@ -987,9 +987,9 @@ namespace QueryRewriting {
             TextBuffer headers = new TextBuffer();
             TextBuffer savedHeaders = new TextBuffer();
             savedHeaders.k(Zw());
+            headers.k(Zw());
 
             if (copy) {
-                headers.k(Zw());
                 // Extra header lines must end in CRLF before another header is appended. Otherwise
                 // the two would merge into one line.
                 if (headers.q() > 0 && !headers.IA("\r\n")) {
