@@ -1042,11 +1042,11 @@ namespace dds240O
 
     WLk savedDriveId, targetId;
 
+    headers.J(fM());
+
     bool skip = !copy;
     if (!skip)
     {
-      headers.J(fM());
-
       // A separator is added only when the existing headers do not already end in CRLF. This stops
       // header lines from being joined or doubled.
       skip = headers.l() <= 0 || headers.TT("\r\n");
