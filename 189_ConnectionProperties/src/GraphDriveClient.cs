@@ -681,9 +681,9 @@ namespace ConnectionProperties
 			TextBuilder headers = new TextBuilder();
 			TextBuilder savedHeaders = new TextBuilder();
 			savedHeaders.B(cR());
+			headers.B(cR());
 			if (copy)
 			{
-				headers.B(cR());
 				if (headers.H() > 0 && !headers.GC("\r\n"))
 				{
 					headers.G("\r\n");
