@@ -300,7 +300,7 @@ internal class DriveItemRequest : JsonElementWriter, IRecordLog, IBoxApiSession,
         ah.C(SP());
         // Copy runs asynchronously. The respond-async preference is appended to any existing
         // headers, with a CRLF added first if the existing headers do not end in one.
-        bool ai=!ac; if(!ai) {ag.C(SP());ai=(ag.x()<=0||ag.Nl("\r\n")); if(!ai) {ag.q("\r\n");}ag.q("Prefer: respond-async\r\n");}
+        ag.C(SP());bool ai=!ac; if(!ai) {ai=(ag.x()<=0||ag.Nl("\r\n")); if(!ai) {ag.q("\r\n");}ag.q("Prefer: respond-async\r\n");}
         BuildItemUrl((ac?"copy":""),"",ae);
         UpdateConflictBehavior();base.InitElementWriter();ElementWriter.Wb();ElementWriter.T("@microsoft.graph.conflictBehavior",conflictBehavior.E(),2);
         ai=!ac; if(!ai) {WriteAttributeIfAny("name",ab,2);}
