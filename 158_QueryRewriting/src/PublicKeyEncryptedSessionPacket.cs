@@ -230,7 +230,7 @@ namespace QueryRewriting
 				}
 				AesWrapSessionKey(decoded, false, wrappedKey, privateKey, ephemeralKey, recipientFingerprint, kdfParameters);
 			}
-			else if (algorithm == 25)
+			else if (algorithm == 25 || algorithm == 26)
 			{
 				if (!(key is EcKeyParameters))
 				{
@@ -458,13 +458,17 @@ namespace QueryRewriting
 				}
 				// The key id comes from the first 8 fingerprint bytes for version 6 keys and from
 				// the last 8 for other key versions.
-				if (keyVersion == 6)
+				if (fingerprintMarker > 0 && keyVersion == 6)
 				{
 					keyId.k(fingerprint.u(), 8);
 				}
-				else
+				else if (fingerprintMarker > 0)
 				{
 					keyId.k(fingerprint.Y(fingerprint.D() - 8), 8);
+				}
+				else
+				{
+					keyId.v();
 				}
 			}
 			else
