@@ -262,7 +262,7 @@ namespace rys250J
 					}
 					else
 					{
-						flag = algorithm == 25;
+						flag = algorithm == 25 || algorithm == 26;
 						if (!flag)
 						{
 							throw new htc(508, "Unsupported asymmetric algorithm.");
@@ -529,14 +529,18 @@ namespace rys250J
 				}
 				// The key id is the first 8 fingerprint bytes for key version 6, otherwise the
 				// last 8.
-				flag = keyVersion == 6;
+				flag = fingerprintLength > 0 && keyVersion == 6;
 				if (flag)
 				{
 					keyId.d(fingerprint.j(), 8);
 				}
-				else
+				else if (fingerprintLength > 0)
 				{
 					keyId.d(fingerprint.y(fingerprint.A() - 8), 8);
+				}
+				else
+				{
+					keyId.c();
 				}
 			}
 			else
