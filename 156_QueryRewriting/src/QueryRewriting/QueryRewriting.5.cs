@@ -81,10 +81,10 @@ namespace QueryRewriting
         }
 
         /// <summary>
-        /// The matcher is static and keeps the name between SetName and Collect. Two rewrites
-        /// running at once would overwrite each other's name.
+        /// The matcher belongs to each rewriter instance and keeps the name between SetName and
+        /// Collect.
         /// </summary>
-        private static OrderByRewriter.AliasMatcher < Expression2 > aliasMatcher = new OrderByRewriter.AliasMatcher < Expression2 > ();
+        private OrderByRewriter.AliasMatcher < Expression2 > aliasMatcher = new OrderByRewriter.AliasMatcher < Expression2 > ();
 
         private sealed class AliasMatcher < TItem > : IValidator < TItem > where TItem : Expression2
         {
