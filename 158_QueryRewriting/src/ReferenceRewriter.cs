@@ -1,6 +1,6 @@
 namespace QueryRewriting {
 	internal sealed class ReferenceRewriter : BaseRewriter {
-		private static ReferenceRewriter.NameMatcher<NamedReference> matcher = new ReferenceRewriter.NameMatcher<NamedReference>();
+		private ReferenceRewriter.NameMatcher<NamedReference> matcher = new ReferenceRewriter.NameMatcher<NamedReference>();
 		
 		/// <summary>
 		/// Drops a sort item that cannot change the order: one over a hidden source with a single
