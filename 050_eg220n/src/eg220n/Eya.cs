@@ -6,7 +6,7 @@ namespace eg220n
     /// </summary>
     internal sealed class Eya : chX
     {
-        private static NameMatcher<EIJ> matcher = new NameMatcher<EIJ>();
+        private NameMatcher<EIJ> matcher = new NameMatcher<EIJ>();
 
         protected override ERw JI(ERw a)
         {
