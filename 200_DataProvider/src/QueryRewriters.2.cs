@@ -64,10 +64,10 @@ namespace DataProvider
         }
 
         /// <summary>
-        /// This matcher is shared by every instance. Its table name is set just before CopyMatching
+        /// Each instance has its own matcher. Its table name is set just before CopyMatching
         /// uses it.
         /// </summary>
-        private static TableNameMatcher<SqlNode> mMatcher = new TableNameMatcher<SqlNode>();
+        private TableNameMatcher<SqlNode> mMatcher = new TableNameMatcher<SqlNode>();
 
         //
         // Matches nodes by table name (wildcard sources always match)
