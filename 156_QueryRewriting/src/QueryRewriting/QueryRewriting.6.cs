@@ -1097,11 +1097,12 @@ namespace QueryRewriting
         
         public override object Invoke(ProviderContext context, object[] args)
         {
+            this.ValidateArguments(args);
             bool ignoreCase = false;
             if (args.Length > 2)
             {
-                // The third argument is cast directly to string before parsing as a boolean.
-                ignoreCase = StringUtil2.ParseBoolean((string)args[2], false);
+                // The third argument is converted to string before parsing as a boolean.
+                ignoreCase = StringUtil2.ParseBoolean(ScalarFunctionBase.Converter.ConvertToString(args[2], null), false);
             }
             bool firstNull = this.IsNullOrDefault(args[0]);
             bool secondNull = this.IsNullOrDefault(args[1]);
