@@ -11,12 +11,13 @@ namespace QueryRewriting
 
         public override object Invoke(EvaluationContext context, object[] args)
         {
+            this.ValidateArgumentCount(args);
             bool flag = false;
             if(args.Length > 2)
             {
-                // The third argument is cast straight to string before StringUtil.nw reads it,
+                // The third argument is converted to string before StringUtil.nw reads it,
                 // with false as its default.
-                flag = StringUtil.nw((string)args[2], false);
+                flag = StringUtil.nw(ValueConverter.pn(args[2], null), false);
             }
 
             // The IsValidArgument checks decide first. When exactly one argument meets it the
