@@ -12,15 +12,16 @@ namespace DataProvider {
         }
         
         /// <summary>
-        /// ValidateArguments is not called here. A third argument is cast to string, so a
-        /// non-string value raises InvalidCastException.
+        /// The argument count is validated, and a third argument is converted to string before
+        /// it is read as a flag.
         /// </summary>
         public override object Evaluate(FormulaContext context, object[] args) {
+            ValidateArguments(args);
             bool ignoreCase = false;
             object result;
             bool check = (args.Length > 2);
             if ((check == true)) {
-                ignoreCase = StringUtil.tX(((string)(args[2])), false);
+                ignoreCase = StringUtil.tX(ScalarFunction.Functions.VN(args[2], null), false);
             }
             // A flagged value sorts before any other value. Two flagged values compare equal.
             check = ((IsTrueValue(args[0]) == false) 
