@@ -14,13 +14,13 @@ namespace ue240u
 
         public override object Sh(CNH a, object[] b)
         {
+            n(b);
             bool flag = false;
             object value;
             if (b.Length > 2)
             {
-                // The third argument is cast straight to string, so a non-string value there
-                // throws.
-                flag = jj.ls((string)b[2], false);
+                // The third argument is converted to string before it is read as a flag.
+                flag = jj.ls(Clr.K.SM(b[2], null), false);
             }
 
             // Only the first argument null gives 1.
