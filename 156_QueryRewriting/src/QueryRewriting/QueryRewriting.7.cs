@@ -1034,7 +1034,7 @@ namespace QueryRewriting
 		 {
 			 // An explicit isPermaLink attribute overrides the stored flag; any value other than
 			 // "true" counts as false.
-			 if (this.GetValue("guid@isPermaLink").Length > 0)
+			 if (!string.IsNullOrEmpty(this.GetValue("guid@isPermaLink")))
 				 this.permaLink = this.GetValue("guid@isPermaLink").Equals("true");
 			 bool result = this.permaLink;
 			 return result;
@@ -1524,8 +1524,8 @@ namespace QueryRewriting
 		{
 			private CmsContent inner = null;
 			/// <summary>
-			/// The decoded buffer is five times the 64 KiB read size, leaving room for one read's
-			/// output from the encoder.
+			/// The decoded buffer starts at five times the 64 KiB read size and grows when one
+			/// read's output from the encoder needs more room.
 			/// </summary>
 			private byte[] buffer = new byte[65536 * 5];
 			private ChunkEncoder encoder = null;
@@ -1634,9 +1634,11 @@ namespace QueryRewriting
 			
 			public void WriteBytes(byte[] data)
 			{
-				// Output is copied to the current position, which Fill leaves at zero, and extends
+				// Output is appended at the current length, which Fill leaves at zero, and extends
 				// the available length.
-				ArrayUtil.U(data, 0, buffer, this.position, data.Length);
+				if (this.length + data.Length > buffer.Length)
+					Array.Resize(ref buffer, Math.Max(buffer.Length * 2, this.length + data.Length));
+				ArrayUtil.U(data, 0, buffer, this.length, data.Length);
 				this.length += data.Length;
 			}
 
@@ -1740,13 +1742,13 @@ namespace QueryRewriting
 			{
 			    try
 			    {
-			        // Write failures on the inner stream are discarded here, so encoded data can
-			        // be lost without an error.
+			        // Encoded data goes to the inner stream; a write failure is passed on to the
+			        // caller.
 			        this.inner.Write(data, 0, data.Length);
 			    }
 			    catch (Exception)
 			    {
-			        // ignore write errors
+			        throw;
 			    }			    
 			}
 
