@@ -149,7 +149,7 @@ namespace Archiving
 		public new bool GetText()
 		{
 			bool result;
-			if (this.GetValue("guid@isPermaLink").Length > 0)
+			if (!string.IsNullOrEmpty(this.GetValue("guid@isPermaLink")))
 			{
 				this.isPermaLink = this.GetValue("guid@isPermaLink").Equals("true");
 			}
