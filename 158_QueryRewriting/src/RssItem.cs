@@ -157,7 +157,7 @@ namespace QueryRewriting {
     /// Without one, the last stored flag is returned, which defaults to true.
     /// </summary>
     public bool GetIsPermaLink() {
-      if(GetValueByPath("guid@isPermaLink").Length > 0) {
+      if(!string.IsNullOrEmpty(GetValueByPath("guid@isPermaLink"))) {
         isPermaLink = GetValueByPath("guid@isPermaLink").Equals("true");
       }
 
