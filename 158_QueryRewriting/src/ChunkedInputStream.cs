@@ -8,8 +8,8 @@ namespace QueryRewriting {
   internal sealed class ChunkedInputStream : CipherStream, IDataSink {
     private CipherStream source = null;
     /// <summary>
-    /// Holds decoded data between reads. Append writes at position, so a fill beginning at 0 relies
-    /// on FillBuffer resetting both indexes.
+    /// Holds decoded data between reads. Append writes at end, so a fill beginning at 0 relies
+    /// on FillBuffer resetting both indexes; the buffer grows when a fill needs more room.
     /// </summary>
     private byte[] buffer = new byte[327680];
     private ChunkWriter chunkWriter = null;
@@ -101,7 +101,10 @@ namespace QueryRewriting {
     }
 
     public void Append(byte[] b) {
-      ArrayCopier.u(b, 0, this.buffer, this.position, b.Length);
+      if (this.end + b.Length > this.buffer.Length) {
+        System.Array.Resize(ref this.buffer, System.Math.Max(this.buffer.Length * 2, this.end + b.Length));
+      }
+      ArrayCopier.u(b, 0, this.buffer, this.end, b.Length);
       this.end += b.Length;
     }
 
