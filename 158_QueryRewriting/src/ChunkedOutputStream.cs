@@ -83,13 +83,10 @@ namespace QueryRewriting {
     }
 
     /// <summary>
-    /// Failures to write to the target are ignored, so data can be lost without notice.
+    /// Failures to write to the target are passed on to the caller.
     /// </summary>
     public void WriteData(byte[] b) {
-      try {
-        this.target.pp(b, 0, b.Length);
-      } catch (Exception) {
-      }
+      this.target.pp(b, 0, b.Length);
     }
 
     public void OnStatus(int i, string s) {
