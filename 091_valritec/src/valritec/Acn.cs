@@ -198,7 +198,7 @@ namespace valritec {
       int code;
       if (token.Equals("(")) { code = 1; }
       else if (token.Equals(")")) { code = 2; }
-      else if (token.Equals("-")) { code = (previousType == 2 || previousOperator < 10) ? 42 : 11; }
+      else if (token.Equals("-")) { code = (previousType == 2 || previousOperator == 2) ? 42 : 11; }
       else if (token.Equals("!")) { code = 12; }
       else if (token.Equals("~")) { code = 13; }
       else if (token.Equals("**")) { code = 21; }
