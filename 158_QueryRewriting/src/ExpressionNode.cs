@@ -154,9 +154,9 @@ namespace QueryRewriting
 			}
 			else if (token.Equals("-") || token.Equals("−"))
 			{
-				// Minus is binary (42) after an operand or another operator outside the brackets;
-				// otherwise it is unary negation (11).
-				result = ((previousType == 2 || previousCode < 10) ? 42 : 11);
+				// Minus is binary (42) after an operand or right after ")"; otherwise it is unary
+				// negation (11), as after "(" or at the start.
+				result = ((previousType == 2 || previousCode == 2) ? 42 : 11);
 			}
 			else if (token.Equals("!"))
 			{
