@@ -669,8 +669,8 @@ namespace App.Core
             operands.i(new ConstantNode(tokenizer.o(), token, flags));
             break;
           case 1:
-            // "-" becomes binary 42 after an operand (token type 2) or after an operator code
-            // below 10, which is "(" or ")"; otherwise it becomes unary 11.
+            // "-" becomes binary 42 after an operand (token type 2) or right after ")";
+            // otherwise it becomes unary 11.
             op = GetOperatorCode(token, previous, op);
             if (op > 10)
             {
@@ -791,7 +791,7 @@ namespace App.Core
       }
       else if (token.Equals("-"))
       {
-        code = (previousType == 2 || previousOp < 10) ? 42 : 11;
+        code = (previousType == 2 || previousOp == 2) ? 42 : 11;
       }
       else if (token.Equals("!"))
       {
