@@ -178,9 +178,9 @@ namespace rjo150g
 			}
 			if (token.Equals("-"))
 			{
-				// A '-' is binary (42) after a number or after an operator whose code is 10 or
-				// more, and unary (11) otherwise, including after '(' or at the start.
-				return (previousType == 2 || previousOperator < 10) ? 42 : 11;
+				// A '-' is binary (42) after a number or right after ')', and unary (11)
+				// otherwise, including after '(' or at the start.
+				return (previousType == 2 || previousOperator == 2) ? 42 : 11;
 			}
 			if (token.Equals("!"))
 			{
