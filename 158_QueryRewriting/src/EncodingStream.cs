@@ -47,6 +47,10 @@ namespace QueryRewriting
 					pending.Enqueue(data, offset + ready - queued, offset + count);
 				}
 			}
+			else
+			{
+				pending.Enqueue(data, offset, offset + count);
+			}
 			source.W();
 		}
 		public override void FlushStream()
