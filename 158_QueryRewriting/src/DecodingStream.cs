@@ -43,8 +43,17 @@ namespace QueryRewriting
 				int remaining = count - queued;
 				int readSize = codec.PaddedLength(RoundUpToBlock(remaining));
 				byte[] raw = new byte[readSize];
-				int read;
-				if ((read = source.ReadInto(raw, 0, readSize)) <= 0)
+				int read = source.ReadInto(raw, 0, readSize);
+				while (read > 0 && read < readSize)
+				{
+					int more = source.ReadInto(raw, read, readSize - read);
+					if (more <= 0)
+					{
+						break;
+					}
+					read += more;
+				}
+				if (read <= 0)
 				{
 					// End of source: returns only what came from the queue, or 0 when nothing was
 					// queued.
