@@ -134,7 +134,7 @@ internal class QuerySchemaWriter : IRfcFunction, IRecordSink {
     schema.VJ("  </rsb:call>\n");
     schema.VJ("\n</rsb:script>\n\n\n");
     schema.VJ("</rsb:script>");
-    CommonHelpers.WriteFileText(this.connection, schema.ToString(), fileName, false);
+    CommonHelpers.WriteFileText(this.connection, schema.ToString(), location, false);
     this.connection.SetFieldValue("result", "success");
     this.connection.SetFieldValue("schemafile", location);
     this.connection.SetParameter(("Schema: " + tableName) + ".rsd", "The schema " + location + " was created.");
