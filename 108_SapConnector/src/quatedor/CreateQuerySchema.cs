@@ -152,7 +152,7 @@ namespace quatedor
 			schema.Yb("\n</rsb:script>\n\n\n");
 			schema.Yb("</rsb:script>");
 
-			Tam.y(this.context, schema.ToString(), schemaFileName, false);
+			Tam.y(this.context, schema.ToString(), schemaFilePath, false);
 
 			this.context.KL("result", "success");
 			this.context.KL("schemafile", schemaFilePath);
