@@ -131,7 +131,7 @@ namespace SapConnector
             schema.Sy("  </rsb:call>\n");
             schema.Sy("\n</rsb:script>\n\n\n");
             schema.Sy("</rsb:script>");
-            HttpUtil.G(this.context, schema.ToString(), fileName, false);
+            HttpUtil.G(this.context, schema.ToString(), schemaFile, false);
             this.context.au("result", "success");
             this.context.au("schemafile", schemaFile);
             this.context.aD("Schema: " + tableName + ".rsd", "The schema " + schemaFile + " was created.");
