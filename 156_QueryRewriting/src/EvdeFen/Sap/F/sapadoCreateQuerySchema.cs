@@ -168,7 +168,7 @@ class sapadoCreateQuerySchema : Hex, sv, KT
 		resources.Append("</api:script>");
 
 		this.dnm.r(Tu.k, "CreateQuerySchema");
-		bl.p(cntxtdoit, resources.ToString(), filename, 2, false);
+		bl.p(cntxtdoit, resources.ToString(), location, 2, false);
 
 		cntxtdoit.dH("result", "success");
 		cntxtdoit.dH("schemafile", location);
