@@ -127,7 +127,7 @@ namespace rys250J {
             script.pI("\n</api:script>\n\n\n");
             script.pI("</api:script>");
             R.j(AS.D, "CreateQuerySchema");
-            QAF.e(context, script.ToString(), fileName, 2, false);
+            QAF.e(context, script.ToString(), location, 2, false);
             context.tH("result", "success");
             context.tH("schemafile", location);
             context.tg("Schema: " + tableName + ".rsd", "The schema " + location + " was created.");
