@@ -36,7 +36,7 @@ namespace DataProvider {
                 return;
             }
             // The table list and the select's own columns are fixed here; one rewriter is reused
-            // for every clause and nested select below.
+            // for every clause below, and each nested select gets its own.
             ItemList2<QualifiedName> tables = SqlTypeMapper.CollectColumnsByRule(select, columnComparer);
             ColumnReferenceRewriter rewriter = new ColumnReferenceRewriter(tables, select.GetColumns(), this, lookup);
             RewriteSelect(select, rewriter, lookup);
@@ -58,7 +58,7 @@ namespace DataProvider {
                     SourceExpression source = (SourceExpression)((ColumnItem)column).GetItem();
                     SelectStatement subquery = source.GetSource();
                     if (subquery.GetSourceTable() != null) {
-                        RewriteSelect((DerivedTable)subquery, rewriter, lookup);
+                        RewriteSelect((DerivedTable)subquery, rewriter.ForNested((DerivedTable)subquery), lookup);
                     }
                     rewrittenColumns.Add(column);
                 }
@@ -171,6 +171,21 @@ namespace DataProvider {
                 return this;
             }
 
+            /// <summary>
+            /// A rewriter for a nested select over its own tables followed by these tables, so
+            /// inner aliases bind first and outer ones remain reachable.
+            /// </summary>
+            internal SubqueryRewriter.ColumnReferenceRewriter ForNested(DerivedTable sub) {
+                ItemList2<QualifiedName> scoped = new ItemList2<QualifiedName>();
+                foreach (QualifiedName table in SqlTypeMapper.CollectColumnsByRule(sub, SubqueryRewriter.columnComparer)) {
+                    scoped.Add(table);
+                }
+                foreach (QualifiedName table in tables) {
+                    scoped.Add(table);
+                }
+                return new ColumnReferenceRewriter(scoped, sub.GetColumns(), owner, this.lookup);
+            }
+
             public bool ShouldReplace(Expression node, Expression parent) {
                 // Value predicates always match so their nested select can be rewritten in
                 // ReplaceNode.
@@ -205,10 +220,14 @@ namespace DataProvider {
             }
 
             public Expression ReplaceNode(Expression node, Expression parent) {
-                // The nested select is rewritten in place with this same rewriter and scope, and
-                // the node itself is returned.
+                // The nested select is rewritten in place with its own rewriter over its own tables
+                // followed by the outer ones, so inner aliases bind first, and the node itself is
+                // returned.
                 if (node is ValuePredicate) {
-                    owner.RewriteSelect((DerivedTable)((ValuePredicate)node).GetValue(), this, this.lookup);
+                    DerivedTable sub = (DerivedTable)((ValuePredicate)node).GetValue();
+                    if (sub.GetSourceTable() != null) {
+                        owner.RewriteSelect(sub, ForNested(sub), this.lookup);
+                    }
                     return node;
                 }
                 ColumnExpression column = (ColumnExpression)node;
