@@ -701,6 +701,7 @@ namespace QueryRewriting
             {
                 // The sender thread must stop before the close frame is sent directly from this
                 // thread.
+                int priorState = state;
                 StopSenderThread();
 
                 if (h)
@@ -710,7 +711,7 @@ namespace QueryRewriting
                 }
                 else
                 {
-                    if (!IsConnected() && state == StateClosing)
+                    if (!IsConnected() && priorState == StateClosing)
                     {
                         return;
                     }
@@ -775,9 +776,6 @@ namespace QueryRewriting
             }
             else if (h is RetryPacket)
             {
-                // A Retry restarts packet numbering with a fresh tracker, even when the Retry is
-                // later rejected as a duplicate or on a bad tag.
-                packetTracker = new PacketNumberTracker(this);
                 RetryPacket retry = (RetryPacket)h;
                 connectionIds.q(retry.GetFrames());
 
@@ -800,6 +798,8 @@ namespace QueryRewriting
                     return;
                 }
 
+                // An accepted Retry restarts packet numbering with a fresh tracker.
+                packetTracker = new PacketNumberTracker(this);
                 // The Retry token is stored and sent in every later Initial packet.
                 // ProgressHandshake then resends the ClientHello.
                 token = retry.GetPacketLength();
@@ -2209,7 +2209,7 @@ namespace QueryRewriting
             }
             else
             {
-                idleTimeout = peerParameters.hmj < localParameters.hmj ? peerParameters.hmj : localParameters.hmj;
+                idleTimeout = peerParameters.hmj == 0 ? localParameters.hmj : localParameters.hmj == 0 ? peerParameters.hmj : (peerParameters.hmj < localParameters.hmj ? peerParameters.hmj : localParameters.hmj);
             }
 
             // Local limits cap streams the peer opens, and peer limits cap streams this side
