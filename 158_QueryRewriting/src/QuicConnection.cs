@@ -711,6 +711,7 @@ namespace QueryRewriting
 			{
 				// The sender thread is stopped first so it cannot interleave packets with the
 				// CONNECTION_CLOSE.
+				int priorState = state;
 				StopSenderThread();
 				if (local)
 				{
@@ -719,7 +720,7 @@ namespace QueryRewriting
 				}
 				else
 				{
-					if (!IsConnected() && state == 5)
+					if (!IsConnected() && priorState == 5)
 					{
 						return;
 					}
@@ -798,9 +799,8 @@ namespace QueryRewriting
 			{
 				if (packet is RetryPacket)
 				{
-					// A Retry restarts packet numbering. Only one Retry is accepted, and only
-					// while the first Initial is outstanding (state 1).
-					packetNumbers = new PacketNumberState(this);
+					// Only one Retry is accepted, and only while the first Initial is outstanding
+					// (state 1).
 					RetryPacket retry = (RetryPacket)packet;
 					connectionIds.E(retry.GetPacketNumber());
 					if (state != 1)
@@ -822,6 +822,8 @@ namespace QueryRewriting
 						return;
 					}
 					
+					// An accepted Retry restarts packet numbering.
+					packetNumbers = new PacketNumberState(this);
 					// The token is stored before state 2, so the Initial rebuilt by
 					// QueueCryptoFrames carries it. CreateInitialPacket attaches retryToken to
 					// every Initial.
@@ -2397,12 +2399,12 @@ namespace QueryRewriting
 			flowController.UpdateSendWindow(peerTransportParams.N);
 			
 			// The smaller of the two idle timeouts applies, and 0 means none. For example, peer
-			// 30000 and local 60000 give 30000. Because the comparison is a plain minimum, one
-			// side sending 0 also gives 0.
+			// 30000 and local 60000 give 30000. When only one side sends 0, the other side's
+			// value applies.
 			var bothUnlimited = (peerTransportParams.gvb == 0 && localTransportParams.gvb == 0);
 			if (!bothUnlimited)
 			{
-				idleTimeout = (peerTransportParams.gvb < localTransportParams.gvb ? peerTransportParams.gvb : localTransportParams.gvb);
+				idleTimeout = peerTransportParams.gvb == 0 ? localTransportParams.gvb : localTransportParams.gvb == 0 ? peerTransportParams.gvb : (peerTransportParams.gvb < localTransportParams.gvb ? peerTransportParams.gvb : localTransportParams.gvb);
 			}
 			else
 			{
