@@ -497,6 +497,7 @@ namespace DataProvider
         {
             try
             {
+                bool established = IsEstablished();
                 StopSenderThread();
                 if (local)
                 {
@@ -505,7 +506,7 @@ namespace DataProvider
                 }
                 else
                 {
-                    if (!IsEstablished())
+                    if (!established)
                     {
                         return;
                     }
@@ -566,7 +567,6 @@ namespace DataProvider
             }
             else if (packet is RetryPacket)
             {
-                lossDetector = new SendManager(this);
                 RetryPacket retry = (RetryPacket)packet;
                 connectionIds.SetRemoteId(((LongHeaderPacket)retry).GetSourceConnectionId());
                 if (state != 1)
@@ -583,6 +583,7 @@ namespace DataProvider
                     OnRetryIntegrityFailure("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
                     return;
                 }
+                lossDetector = new SendManager(this);
                 initialDestinationId = retry.GetSourceConnectionId();
                 state = 2;
                 SendHandshakeFlight(null);
@@ -1723,7 +1724,7 @@ namespace DataProvider
             }
             else
             {
-                idleTimeout = peerSettings.MaxIdleTimeout < localSettings.MaxIdleTimeout ? peerSettings.MaxIdleTimeout : localSettings.MaxIdleTimeout;
+                idleTimeout = peerSettings.MaxIdleTimeout == 0 ? localSettings.MaxIdleTimeout : localSettings.MaxIdleTimeout == 0 ? peerSettings.MaxIdleTimeout : (peerSettings.MaxIdleTimeout < localSettings.MaxIdleTimeout ? peerSettings.MaxIdleTimeout : localSettings.MaxIdleTimeout);
             }
             streams.SetBidiLimit(localSettings.InitialMaxStreamsBidi);
             streams.SetUniLimit(localSettings.InitialMaxStreamsUni);
