@@ -604,6 +604,7 @@ private void CloseConnection(bool local, ConnectionCloseFrame closeFrame)
 {
 try
 {
+bool connected=IsConnected();
 StopSenderThread();
 if(local)
 {
@@ -612,7 +613,7 @@ state=StateClosing;
 }
 else
 {
-if(!IsConnected())
+if(!connected)
 {
 return;
 }
@@ -673,7 +674,6 @@ idTracker.m(initialPacket.m());
 }
 else if(packet is RetryPacket)
 {
-packetSpaces=new PacketNumberSpaces(this);
 RetryPacket retryPacket=(RetryPacket)packet;
 idTracker.m(retryPacket.m());
 if(state!=StateInitial)
@@ -690,6 +690,7 @@ if(!ResultBuffer.k(integrityTag, expectedTag))
 FailConnection("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
 return;
 }
+packetSpaces=new PacketNumberSpaces(this);
 token=retryPacket.i();
 state=StateRetried;
 SendHandshakePackets(null);
@@ -1828,7 +1829,7 @@ idleTimeout=0;
 }
 else
 {
-idleTimeout=peerParameters.gvh<localParameters.gvh?peerParameters.gvh:localParameters.gvh;
+idleTimeout=peerParameters.gvh==0?localParameters.gvh:localParameters.gvh==0?peerParameters.gvh:(peerParameters.gvh<localParameters.gvh?peerParameters.gvh:localParameters.gvh);
 }
 streams.u(localParameters.G);
 streams.j(localParameters.h);
