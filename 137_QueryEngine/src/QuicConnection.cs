@@ -535,6 +535,7 @@ namespace QueryEngine
             long closeDelay, closeDeadline;
             try
             {
+                Boolean established = IsEstablished();
                 StopSenderThread();
                 if (local)
                 {
@@ -543,7 +544,7 @@ namespace QueryEngine
                 }
                 else
                 {
-                    if (!(IsEstablished()))
+                    if (!(established))
                     {
                         return;
                     }
@@ -1921,7 +1922,7 @@ namespace QueryEngine
             StreamFlow.UpdateSendWindow(PeerParams.InitialMaxData);
             if (!(PeerParams.MaxIdleTimeout == 0 && LocalParams.MaxIdleTimeout == 0))
             {
-                EffectiveIdleTimeout = PeerParams.MaxIdleTimeout < LocalParams.MaxIdleTimeout ? PeerParams.MaxIdleTimeout : LocalParams.MaxIdleTimeout;
+                EffectiveIdleTimeout = PeerParams.MaxIdleTimeout == 0 ? LocalParams.MaxIdleTimeout : LocalParams.MaxIdleTimeout == 0 ? PeerParams.MaxIdleTimeout : (PeerParams.MaxIdleTimeout < LocalParams.MaxIdleTimeout ? PeerParams.MaxIdleTimeout : LocalParams.MaxIdleTimeout);
             }
             else
             {
