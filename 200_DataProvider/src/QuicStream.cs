@@ -122,7 +122,7 @@ namespace DataProvider
         public byte[] ReceiveStreamFrame(StreamFrame frame)
         {
             this.written = true;
-            this.finalReceived = frame.HasFin();
+            this.finalReceived |= frame.HasFin();
             // A frame with no offset field starts at offset 0.
             long offset = frame.HasOffset() ? frame.StreamOffset : 0L;
             int status = this.receiveStream.r(offset, frame.Data);
@@ -230,8 +230,9 @@ namespace DataProvider
                     SystemUtils.SyncSet(this.unackedFrames, frame.StreamOffset, frame);
                 }
 
-                // FIN goes only on a frame that empties the buffer after FIN was requested.
-                setResult = !this.finRequested || this.sendBuffer.U() != 0;
+                // FIN goes only on a frame that empties the buffer after FIN was requested and
+                // ends the stream.
+                setResult = !this.finRequested || this.sendBuffer.U() != 0 || frame.StreamOffset + frame.Data.Length < this.sendOffset;
                 if (!setResult)
                 {
                     frame.SetFin(true);
