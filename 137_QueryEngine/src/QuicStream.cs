@@ -80,7 +80,7 @@ internal sealed partial class QuicStream : CloneableBase {
 
     public byte[] ReceiveData(StreamFrame frame) {
         hasActivity = true;
-        finalFrameReceived = frame.HasFin();
+        finalFrameReceived |= frame.HasFin();
         // A frame without an offset starts at 0. The reassembler returns -1 for a duplicate, 0 for
         // in order and 1 for out of order.
         long offset = frame.HasOffset() ? frame.Offset : 0L;
@@ -166,8 +166,9 @@ internal sealed partial class QuicStream : CloneableBase {
             }
 
             // FIN goes on the frame that empties the send buffer after the application asked for
-            // it.
-            if (frame != null && finRequested && sendBuffer.GetBufferedLength() == 0) {
+            // it, and only when that frame ends the stream.
+            if (frame != null && finRequested && sendBuffer.GetBufferedLength() == 0
+                && frame.Offset + frame.Data.Length >= sendOffset) {
                 frame.HasFin(true);
             }
 
