@@ -125,7 +125,7 @@ namespace fi240Q
         public byte[] e(ICR dataStreamFrame)
         {
             mShouldSend = true;
-            mReceivedFin = dataStreamFrame.w();
+            mReceivedFin |= dataStreamFrame.w();
             // A frame without an offset is treated as starting at 0.
             long offset = dataStreamFrame.s() ? dataStreamFrame.n : 0L;
             // mReceive.T returns -1 for a duplicate, 1 for an out-of-order frame, and any other
@@ -263,8 +263,8 @@ namespace fi240Q
                 }
 
                 // FIN is set only on the frame that drains the write buffer after fin was
-                // requested.
-                flag = !mFin || mReadBuffer.C() != 0 || iCR == null;
+                // requested and ends the stream.
+                flag = !mFin || mReadBuffer.C() != 0 || iCR == null || iCR.n + iCR.Y.Length < mOffset;
                 if (!flag)
                 {
                     iCR.g(true);
