@@ -85,13 +85,15 @@ namespace SapConnector
 		}
 
 		/// <summary>
-		/// Array.Resize truncates or pads with '\0' to exactly length characters, which keeps each
-		/// field at a fixed width. A null value becomes an all-'\0' array.
+		/// Array.Resize truncates or pads with '\0' to exactly length characters, and the bytes to
+		/// the field's width, which keeps each field at a fixed width even where a character takes
+		/// several bytes. A null value becomes an all-'\0' array.
 		/// </summary>
 		private static void WriteChars(MemoryStream stream, char[] value, int length, bool unicode)
 		{
 			Array.Resize<char>(ref value, length);
 			byte[] bytes = BinarySerializer.GetEncoding(unicode).GetBytes(value);
+			Array.Resize<byte>(ref bytes, unicode ? length * 2 : length);
 			stream.Write(bytes, 0, bytes.Length);
 		}
 
@@ -116,6 +118,7 @@ namespace SapConnector
 				value
 			};
 			byte[] bytes = BinarySerializer.GetEncoding(unicode).GetBytes(chars);
+			Array.Resize<byte>(ref bytes, unicode ? 2 : 1);
 			stream.Write(bytes, 0, bytes.Length);
 		}
 
