@@ -33,9 +33,10 @@ namespace ConnectionProperties
 		{
 			bool flag = false;
 			OperationHost.Request request = (OperationHost.Request)args.Ie();
-			// attempt is zeroed only on success, so one instance keeps counting failed attempts
-			// across calls until a run succeeds; maxAttempts is 1 until Initialize sets it to the
-			// configured retry count plus one.
+			// Each call starts with a full budget of attempts and no error from an earlier call;
+			// maxAttempts is 1 until Initialize sets it to the configured retry count plus one.
+			this.attempt = 0;
+			this.lastError = null;
 			while (this.attempt < this.maxAttempts)
 			{
 				RetryableException ex = null;
@@ -79,6 +80,8 @@ namespace ConnectionProperties
 						// Execute directly and is not retried.
 						this.Run(request);
 						this.transientRetries++;
+						flag = true;
+						break;
 					}
 				}
 				bool flag3 = ex != null;
