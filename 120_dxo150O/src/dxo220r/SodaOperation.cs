@@ -76,7 +76,10 @@ namespace dxo220r
             DBA.fh wm = (DBA.fh)_rp.Hk();
 
             // maxAttempts starts at 1 and Configure replaces it, so without Configure the request
-            // gets one attempt and a failure leaves lastException null.
+            // gets one attempt and a failure leaves lastException null. Each call starts with a
+            // full budget of attempts and no error from an earlier call.
+            attempt = 0;
+            this.lastException = null;
             while (this.attempt < this.maxAttempts)
             {
                 nS ex = null;
@@ -121,6 +124,9 @@ namespace dxo220r
                         ExecuteCommand(wm);
 
                         this.retries++;
+
+                        flag = true;
+                        break;
                     }
                     else
                     {
