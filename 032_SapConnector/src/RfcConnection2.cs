@@ -751,7 +751,7 @@ char[] value,
 uint valueLength, 
 ref ErrorTypes.ErrorInfo errorInfo);
 
-        [System.Runtime.InteropServices.DllImport("sapnwrfc", CharSet = System.Runtime.InteropServices.CharSet.Unicode, EntryPoint = "RfcGetNumRfcGetDate")]
+        [System.Runtime.InteropServices.DllImport("sapnwrfc", CharSet = System.Runtime.InteropServices.CharSet.Unicode, EntryPoint = "RfcGetDate")]
         internal extern static RfcConnection2.RfcReturnCode RfcGetNumRfcGetDate(
 System.IntPtr dataContainerHandle, 
 string name, 
