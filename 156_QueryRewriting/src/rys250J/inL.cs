@@ -1161,7 +1161,7 @@ namespace rys250J
                 paramsTable.h("DECIMALS", 104, 4, 'I');
                 paramsTable.h("DEFAULT", 108, 21, 'C');
                 paramsTable.h("PARAMTEXT", 129, 79, 'C');
-                paramsTable.h("OPTIONAL", 400, 1, 'C');
+                paramsTable.h("OPTIONAL", 208, 1, 'C');
             }
 
             // Only the PARAMS table is marshalled for this call.
@@ -3124,7 +3124,7 @@ namespace rys250J
             iLm.eYa[] parameters;
             if ((dur.sf().Length <= 0) == false)
             {
-                count = 14;
+                count = 13;
             }
 
             if ((dur.sb() == true))
@@ -3837,7 +3837,7 @@ namespace rys250J
                         padding = (parameter.H - value.Length);
                         if ((padding < 0))
                         {
-                            value = value.Substring(parameter.H);
+                            value = value.Substring(value.Length - parameter.H);
                         }
                         else
                         {
@@ -4799,7 +4799,7 @@ namespace rys250J
                 if ((type == -1))
                 {
                     iAt typeKind = new iAt();
-                    typeKind.O(iAr.c(line, 185, X(4), base.u));
+                    typeKind.O(iAr.c(line, (base.u == true) ? 370 : 185, X(4), base.u));
                     typeKind.q();
                     if (typeKind.r("STRU"))
                     {
