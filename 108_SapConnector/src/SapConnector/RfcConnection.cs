@@ -2478,11 +2478,11 @@ namespace SapConnector {
                     case 6: {
                             string digits = BufferHelper.ToText(parameter.Buffer.GetBytes());
                             // Kind 6 is left-padded with zeros to Decimals digits, so with
-                            // Decimals 5, "42" becomes "00042". Longer input keeps its characters
-                            // from position Decimals onward.
+                            // Decimals 5, "42" becomes "00042". Longer input keeps its last
+                            // Decimals characters.
                             int padding = parameter.Decimals - digits.Length;
                             if (padding < 0) {
-                                digits = digits.Substring(parameter.Decimals);
+                                digits = digits.Substring(digits.Length - parameter.Decimals);
                             } else {
                                 while (padding-- > 0) {
                                     digits = "0" + digits;
@@ -3135,7 +3135,7 @@ namespace SapConnector {
                 kind = GetCharCode(typeCode);
                 if (kind == -1) {
                     typeKind = new TextBuffer3();
-                    typeKind.SetText(NativeConvert.ReadByteStringFromPointer(line, 185, base.GetTable(4), libraryUnicode));
+                    typeKind.SetText(NativeConvert.ReadByteStringFromPointer(line, (libraryUnicode ? 370 : 185), base.GetTable(4), libraryUnicode));
                     typeKind.Trim();
                     // Dictionary kinds missing from the type map are recognised by name: STRU
                     // becomes structure (17) and TTYP becomes table type (5).
