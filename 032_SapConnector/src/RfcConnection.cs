@@ -3196,7 +3196,7 @@ namespace SapConnector
                             int nPad = parameter.Position - strText.Length;
                             if (nPad < 0)
                             {
-                                strText = strText.Substring(parameter.Position);
+                                strText = strText.Substring(strText.Length - parameter.Position);
                             }
                             else
                             {
@@ -3984,7 +3984,7 @@ namespace SapConnector
                     if (nType == -1)
                     {
                         SapConnector.RfcTraceBuilder kind = new SapConnector.RfcTraceBuilder();
-                        kind.p(MarshalHelper.ReadUnicodeString(rowPtr, 185, ScaleTimeout(4), useUnicode));
+                        kind.p(MarshalHelper.ReadUnicodeString(rowPtr, useUnicode ? 370 : 185, ScaleTimeout(4), useUnicode));
                         kind.j();
                         if (kind.g("STRU"))
                         {
