@@ -138,7 +138,7 @@ namespace SapConnector
 			}
 			else
 			{
-				this.valueBytes = BufferHelper.M(data, 0, ((dataSize > fieldLength)?fieldLength:dataSize));
+				this.valueBytes = BufferHelper.M(data, 0, ((fieldLength >= 0 && dataSize > fieldLength)?fieldLength:dataSize));
 			}
 			return 0;
 		}
