@@ -191,7 +191,7 @@ namespace SapConnector
                                             }
                                             else
                                             {
-                                                this.rawValue = CertificateEncoder.P(data, 0, (size > fieldLength) ? fieldLength : size);
+                                                this.rawValue = CertificateEncoder.P(data, 0, (fieldLength >= 0 && size > fieldLength) ? fieldLength : size);
                                                 result = 0;
                                             }
                                         }
