@@ -345,8 +345,8 @@ namespace QueryRewriting
 
             bool finalized = stmt.IsFinalized();
             ExpressionList<SelectQuery> sources = ((SelectNode)tree).GetSources();
-            SelectQuery first = sources.GetCount() > 0 ? sources.GetAt(0) : null;
-            if (!(sources.GetCount() <= 1 && first != null && !first.HasWhere()))
+            SelectQuery first = sources != null && sources.GetCount() > 0 ? sources.GetAt(0) : null;
+            if (!(first != null && sources.GetCount() <= 1 && !first.HasWhere()))
                 return null;
 
             DerivedQueryBuilder aggregate_query = BuildAggregateQuery(stmt, opt_ctx, (SelectNode)tree, true, true, finalized);
