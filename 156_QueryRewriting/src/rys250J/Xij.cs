@@ -614,11 +614,11 @@ namespace rys250J
             {
                 if (!option.i())
                 {
-                    result = "" + base.nfK();
+                    result = "" + nfK();
                 }
                 else
                 {
-                    base.nuY(option.W());
+                    nuY(option.W());
                 }
             }
             else if (option.T("SequencedDelivery"))
@@ -1059,16 +1059,19 @@ namespace rys250J
 
                     Xim packet = null;
 
-                    if (VB())
+                    lock (this.elw)
                     {
-                        byte[] encrypted = Encrypt(buffer, bytesWritten + offset, chunk);
-                        packet = BuildPacket(encrypted);
+                        if (VB())
+                        {
+                            byte[] encrypted = Encrypt(buffer, bytesWritten + offset, chunk);
+                            packet = BuildPacket(encrypted);
+                        }
+                        else
+                        {
+                            packet = BuildPacket(buffer, bytesWritten + offset, chunk);
+                        }
+                        Send(packet, true);
                     }
-                    else
-                    {
-                        packet = BuildPacket(buffer, bytesWritten + offset, chunk);
-                    }
-                    Send(packet, true);
                     bytesWritten += chunk;
                     length -= chunk;
                     chunk = ((maxPayload > length) ? length : maxPayload);
@@ -1644,7 +1647,7 @@ namespace rys250J
                         }
                         else if (packet.z())
                         {
-                            receiveSequence = packet.W();
+                            Receive(packet);
                         }
                         else if (packet.G())
                         {
@@ -1697,7 +1700,10 @@ namespace rys250J
         {
             GS();
             Gc();
-            b(0, "OK");
+            if (kyq != 1 || Li())
+            {
+                b(0, "OK");
+            }
         }
 
         private void StartCloseWaitTimer()
@@ -1935,6 +1941,10 @@ namespace rys250J
         {
             if (secureLayer != null)
             {
+                if (VB())
+                {
+                    data = Decrypt(data);
+                }
                 secureLayer.KI(data, 0, data.Length);
             }
             else
@@ -1945,7 +1955,7 @@ namespace rys250J
 
         private void Dispatch(byte[] data)
         {
-            if (VB())
+            if (VB() && secureLayer == null)
             {
                 data = Decrypt(data);
             }
