@@ -14,6 +14,7 @@ namespace QueryRewriting {
         private AssertionList claims = null;
         private CertificateFingerprint clientCertificate;
         private CertificateFingerprint signerCertificate;
+        private bool signerCertificateFromAssertion;
         /// <summary>
         /// Shift added to the current time to form the expiration timestamp in each request,
         /// through TimestampFormatter.t.
@@ -97,6 +98,10 @@ namespace QueryRewriting {
         /// </summary>
         public void LoadAssertion(string value) {
             assertionXml = value;
+            if (signerCertificateFromAssertion) {
+                signerCertificate = null;
+                signerCertificateFromAssertion = false;
+            }
             DecryptIfEncrypted();
             ParseAssertion();
             VerifyAssertionSignature();
@@ -241,6 +246,7 @@ namespace QueryRewriting {
 
         public void SetSignedXmlResult(CertificateFingerprint value) {
             signerCertificate = value;
+            signerCertificateFromAssertion = false;
         }
 
         public string GetUserRealmEndpoint() {
@@ -816,6 +822,7 @@ namespace QueryRewriting {
                 // beforehand, so a certificate supplied through SetSignedXmlResult is kept.
                 if (signerCertificate == null) {
                     signerCertificate = saml.GetOutputFile();
+                    signerCertificateFromAssertion = true;
                 }
             } catch (As4Exception e) {
                 if (e.N() == 606) {
@@ -828,6 +835,7 @@ namespace QueryRewriting {
 
                     if (signerCertificate == null) {
                         signerCertificate = saml.GetOutputFile();
+                        signerCertificateFromAssertion = true;
                     }
                 } else {
                     throw e;
