@@ -19,6 +19,7 @@ namespace Archiving
 		private ObjectList claims = new ObjectList();
 		private KeyMaterial signingKey = null;
 		private KeyMaterial outputKey = null;
+		private bool outputKeyFromAssertion = false;
 		private int tokenLifetime = 5;
 		private FeedParser parser = null;
 		private ClientContext clientContext = null;
@@ -90,6 +91,11 @@ namespace Archiving
 		public void ProcessAssertion(string str)
 		{
 			this.assertion = str;
+			if (this.outputKeyFromAssertion)
+			{
+				this.outputKey = null;
+				this.outputKeyFromAssertion = false;
+			}
             this.DecryptAssertionIfNeeded();
             this.ParseAssertion();
             this.VerifyAssertion(); 
@@ -272,6 +278,7 @@ namespace Archiving
 		public void SetOutputKey(KeyMaterial cxyVal)
 		{
             this.outputKey = cxyVal;
+            this.outputKeyFromAssertion = false;
 		} 
 
 		public string GetRealmDiscoveryUrl()
@@ -941,6 +948,7 @@ namespace Archiving
 				if (this.outputKey == null)
 				{
 					this.outputKey = vai.r();
+					this.outputKeyFromAssertion = true;
 				}
 			}
 			catch (EdiException vhl)
@@ -955,6 +963,7 @@ namespace Archiving
 					if (this.outputKey == null)
 					{
 						this.outputKey = vai.r();
+						this.outputKeyFromAssertion = true;
 					}
 				}
 				else
