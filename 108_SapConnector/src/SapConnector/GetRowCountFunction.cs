@@ -168,7 +168,7 @@ namespace SapConnector
                 // the message advises selecting fewer columns.
                 if (message.IndexOf("DATA_BUFFER_EXCEEDED") != -1) 
                {
-	                 message = message + MessageCatalog.FormatMessage("{0} SAP row buffer exceeded. Fewer columns must be selected.", new object[0]);
+	                 message = MessageCatalog.FormatMessage("{0} SAP row buffer exceeded. Fewer columns must be selected.", new object[] { message });
                }
                 if ( HasStatus && !(HttpUtil.AK(context.Sr("RFCUrl"))) )
               {
