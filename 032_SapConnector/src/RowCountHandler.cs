@@ -192,7 +192,7 @@ namespace SapConnector
                 // columns were selected.
                 if (msg.IndexOf("DATA_BUFFER_EXCEEDED") != -1)
                 {
-                    msg += MessageCatalog.FormatMessage("{0} SAP row buffer exceeded. Fewer columns must be selected.", new object[0]);
+                    msg = MessageCatalog.FormatMessage("{0} SAP row buffer exceeded. Fewer columns must be selected.", new object[] { msg });
                 }
                 if (HasError && !CommonHelpers.IsNullOrEmpty(centObj.GetFieldType("RFCUrl")))
                 {
