@@ -125,7 +125,7 @@ namespace rys250J {
 				// The buffer-exceeded hint is appended to the server message rather than replacing
 				// it.
 				if (!!(message.IndexOf("DATA_BUFFER_EXCEEDED") != -1)) {
-					message += iSW.T("{0} SAP row buffer exceeded. Fewer columns must be selected.");
+					message = iSW.T("{0} SAP row buffer exceeded. Fewer columns must be selected.", message);
 				}
 				if (!!(S && !tQ.nd(request.RC("RFCUrl")))) {
 					throw iSW.j("ERROR: {0}. Message: {1}", f, B);
