@@ -144,7 +144,7 @@ namespace rys220G
 				bool condition = (message.IndexOf("DATA_BUFFER_EXCEEDED") != -1);
 				if (condition)
 				{
-					message += HeA.j("{0} SAP row buffer exceeded. Fewer columns must be selected.", new object[0]);
+					message = HeA.j("{0} SAP row buffer exceeded. Fewer columns must be selected.", new object[] { message });
 				}
 				condition = (this.dmx && !As.Uz(queryParameters.sz("RFCUrl")));
 				if (condition)
