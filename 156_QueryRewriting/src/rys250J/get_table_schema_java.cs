@@ -93,10 +93,14 @@ namespace rys250J {
 					iAc.i(eay, "USE_ET_DATA_4_RETURN", "X");
 				}
 				S = (false);
+				callbackError = null;
 				eay.W("IncludeColumnStr=True");
 				eay.W("IncludeTableRowData=False");
 				eay.N();
 				S = (false);
+				if (!!(callbackError != null)) {
+					throw callbackError;
+				}
 			} 
 			catch (Exception ex)
 			{
