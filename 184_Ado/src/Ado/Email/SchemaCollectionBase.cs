@@ -153,9 +153,10 @@ internal abstract class SchemaCollectionBase
 
 	protected internal string GetStringOrDefault(DataCursor pReader, int pIndex, string pDefaultValue)
 	{
-		// If the cell is null this returns the default. Any other non-string value makes the cast
-		// throw.
-		string text = (string)pReader.GetValueAt(pIndex, 16);
+		// If the cell is null or DBNull this returns the default. Any other non-string value makes
+		// the cast throw.
+		object value = pReader.GetValueAt(pIndex, 16);
+		string text = (value == DBNull.Value) ? null : (string)value;
 		if (text != null) {
 			return text;
 		}
