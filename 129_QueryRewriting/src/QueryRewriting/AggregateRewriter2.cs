@@ -181,10 +181,10 @@ using k6;
                 }
             }
             ItemList<SqlTable> tables = ((Builder)statement).d();
-            SqlTable first = tables.V() > 0 ? tables.d(0) : null;
+            SqlTable first = tables != null && tables.V() > 0 ? tables.d(0) : null;
             // A table for which SF() is true does not count as a single plain table, so the
             // rewrite is not applied.
-            bool singleTable = tables.V() <= 1 && first != null && !first.SF();
+            bool singleTable = first != null && tables.V() <= 1 && !first.SF();
             if (!singleTable)
             {
                 return null;
