@@ -59,8 +59,8 @@ internal class SubqueryColumnRewriter : ProjectionRewriter2 {
                 return null;
             }
             ItemList<SqlTable> tables = ((Builder)statement).d();
-            SqlTable first = tables.V() > 0 ? tables.d(0) : null;
-            bool singleTable = tables.V() <= 1 && first != null && !first.SF();
+            SqlTable first = tables != null && tables.V() > 0 ? tables.d(0) : null;
+            bool singleTable = first != null && tables.V() <= 1 && !first.SF();
             if (!singleTable)
             {
                 return null;
