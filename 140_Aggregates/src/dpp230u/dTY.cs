@@ -145,9 +145,9 @@ namespace dpp230u {
                         ((IDisposable)hintEnumerator).Dispose();
                     }
                     GOn<GXr> tableList = ((GXd)statement).J();
-                    GXr first = (tableList.B() <= 0) ? null : tableList.c(0);
+                    GXr first = (tableList == null || tableList.B() <= 0) ? null : tableList.c(0);
                     // Only a single, ordinary table is split; Gq tables and joins are declined.
-                    if (tableList.B() <= 1 && first != null && !first.Gq()) {
+                    if (first != null && tableList.B() <= 1 && !first.Gq()) {
                         dXI split = Split(query, (GXd)statement, true, true);
                         if (split == null) {
                             result = null;
