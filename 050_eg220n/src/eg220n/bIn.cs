@@ -157,9 +157,9 @@ namespace eg220n
             }
 
             var tables = ((ERm)statement).p();
-            var firstTable = tables.M() > 0 ? tables.w(0) : null;
+            var firstTable = tables != null && tables.M() > 0 ? tables.w(0) : null;
             // Only a single table that is not VG can be rewritten; otherwise this gives up.
-            if (!(tables.M() <= 1 && firstTable != null && !firstTable.VG()))
+            if (!(firstTable != null && tables.M() <= 1 && !firstTable.VG()))
             {
                 return null;
             }
