@@ -104,9 +104,9 @@ namespace QueryEngine
                 }
 
                 NodeList<TableInfo> tables = ((JoinStatement)statement).H();
-                TableInfo firstTable = tables.fv() > 0 ? tables.A(0) : null;
+                TableInfo firstTable = tables != null && tables.fv() > 0 ? tables.A(0) : null;
                 // Joins, several tables, or a table flagged by ID() are left unrewritten.
-                bool isSingleTable = tables.fv() <= 1 && firstTable != null && !firstTable.ID();
+                bool isSingleTable = firstTable != null && tables.fv() <= 1 && !firstTable.ID();
                 if (!isSingleTable) 
                 {
                     return null;
