@@ -754,9 +754,9 @@ namespace QueryEngine
 			{ if (! (cursor == null))
 				{ ((System.IDisposable)cursor).Dispose(); } }
 		fields = ((QueryBlock)node).GetFieldList();
-		firstField = fields.C() > 0 ? fields.t(0) : null;
+		firstField = fields != null && fields.C() > 0 ? fields.t(0) : null;
 		// Only a single field without a table ref is handled; any other shape is not rewritten.
-		if (! (fields.C() <= 1 && firstField != null && ! firstField.HasTableRef()))
+		if (! (firstField != null && fields.C() <= 1 && ! firstField.HasTableRef()))
 			{ return null; }
 		rewritten = BuildAggregateQuery(resolver, (QueryBlock)node, true);
 		if (rewritten == null)
