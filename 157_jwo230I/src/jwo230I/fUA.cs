@@ -72,9 +72,9 @@ namespace jwo230I {
 
 			obtainedValue1 = ((END) actualQ).b();
 			//Must be only 1 TABLE
-			firstTable = obtainedValue1.f() > 0 ? obtainedValue1.l(0) : null;
+			firstTable = obtainedValue1 != null && obtainedValue1.f() > 0 ? obtainedValue1.l(0) : null;
 			// Accepts exactly one table, and it must not be flagged Ae.
-			if (!(obtainedValue1.f() <= 1 && firstTable != null && !firstTable.Ae())) {
+			if (!(firstTable != null && obtainedValue1.f() <= 1 && !firstTable.Ae())) {
 				return null;
 			}
 			baseQ = actualQ.cj();
