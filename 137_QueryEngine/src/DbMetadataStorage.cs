@@ -1989,7 +1989,8 @@ namespace QueryEngine {
                 return result;
             }
             protected string ReadStringOrDefault(DataReader reader, int column, string fallback) {
-                string value = (string) reader.GetMappedValue(column, 16);
+                object cell = reader.GetMappedValue(column, 16);
+                string value = (cell == System.DBNull.Value) ? null : (string) cell;
                 string result;
                 bool present     = !(value == null);
                 if (!present) {
