@@ -157,7 +157,8 @@ namespace Compression
 
 		protected internal string ReadString(IResultReader reader, int index, string defaultValue)
 		{
-			string value = (string)reader.GetValue(index, 16);
+			object cell = reader.GetValue(index, 16);
+			string value = (cell == DBNull.Value) ? null : (string)cell;
 			string result;
 			if(value == null)
 			{
