@@ -178,12 +178,12 @@ namespace BigQueryConnector
 		}
 
 		/// <summary>
-		/// Null falls back to defaultValue. DBNull is not checked here, unlike ReadBool and
-		/// ReadInt.
+		/// Null and DBNull fall back to defaultValue, as in ReadBool and ReadInt.
 		/// </summary>
 		protected internal string ReadString(DataReader reader, int index, string defaultValue)
 		{
-			string text = (string)reader.RV(index, 16);
+			object value = reader.RV(index, 16);
+			string text = (value == DBNull.Value) ? null : (string)value;
 			string result;
 			if (text == null)
 			{
