@@ -123,11 +123,11 @@ namespace dds240O {
             return column;
         }
         /// <summary>
-        /// Only null falls back to the default here, unlike the boolean and integer readers, which
-        /// also map DBNull.
+        /// Null and DBNull fall back to the default here, as in the boolean and integer readers.
         /// </summary>
         protected internal string GetString(Xy reader, int index, string defaultValue) {
-            string value = (string)reader.tf(index, 16);
+            object cell = reader.tf(index, 16);
+            string value = (cell == (object)System.DBNull.Value) ? null : (string)cell;
             if (value == null) {
                 return defaultValue;
             }
