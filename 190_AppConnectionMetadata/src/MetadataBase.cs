@@ -178,7 +178,8 @@ namespace App.ConnectionMetadata
 		/// </summary>
 		protected internal string GetStringOrDefault(DataRecord record, int ordinal, string defaultValue)
 		{
-			string value = (string)record.MT(ordinal, 16);
+			object cell = record.MT(ordinal, 16);
+			string value = (cell == DBNull.Value) ? null : (string)cell;
 			string text = value;
 			string result;
 			if (text == null)
