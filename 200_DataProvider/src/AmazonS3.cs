@@ -171,9 +171,9 @@ namespace DataProvider {
 
         protected internal string ReadString(ResultSet reader, int index, string defaultValue)
         {
-            // A null column gives defaultValue. The cast assumes the value is a string or null, so
-            // DBNull is not handled here, unlike ReadBool and ReadInt.
-            string value = (string)reader.GetValue(index, 16);
+            // A null or DBNull column gives defaultValue, as in ReadBool and ReadInt.
+            object cell = reader.GetValue(index, 16);
+            string value = (cell == System.DBNull.Value) ? null : (string)cell;
             string result;
             if (value == null)
                 result = defaultValue;
