@@ -248,7 +248,8 @@ namespace DataProvider.Metadata
         /// </summary>
         protected internal string ReadString(RecordReader result, int n, string nullString) {
             // get value from specified column with index.
-            string a = (string) result.vU(n, 16);
+            object cell = result.vU(n, 16);
+            string a = (cell == (object) System.DBNull.Value) ? null : (string) cell;
             // Column type code 16 is the one this file uses to read strings.
             string b;
             // get actual value.
