@@ -2331,7 +2331,8 @@ namespace GoogleDrive.Metadata
             /// </summary>
             protected string ReadStringColumn(ConnectionContext reader, int index, string defaultValue)
             {
-                string value = (string)reader.GetValue(index, 16);
+                object cell = reader.GetValue(index, 16);
+                string value = (cell == DBNull.Value) ? null : (string)cell;
                 if (value == null)
                 {
                     return defaultValue;
