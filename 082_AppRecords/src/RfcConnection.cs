@@ -2965,7 +2965,7 @@ namespace App.Records
                         int padding = param.asa - digits.Length;
                         if (padding < 0)
                         {
-                            digits = digits.Substring(param.asa);
+                            digits = digits.Substring(digits.Length - param.asa);
                         }
                         else
                         {
@@ -3779,7 +3779,7 @@ namespace App.Records
                 if (typeCode == -1)
                 {
                     TextBuffer objectType = new TextBuffer();
-                    objectType.Ac(NativeMarshal.P(fieldRow, 185, this.I(4), this.aeb));
+                    objectType.Ac(NativeMarshal.P(fieldRow, this.aeb ? 370 : 185, this.I(4), this.aeb));
                     objectType.W();
                     if (objectType.Ai("STRU"))
                     {
