@@ -475,8 +475,9 @@ namespace QueryRewriting
                         f = ((WindowFunctionBase)resultNode).GetFunction();
                     }
 
-                    // After the time-window branch above, f is the inner function. This check runs
-                    // again on f, so a time window wrapped once more is unwrapped a second time.
+                    // After the time-window branch above, f is still the same window call, so this
+                    // check matches again and the window node is built once more; a plain node is
+                    // made only for a call that is no time window.
                     if (IsTimeWindowCall(f))
                     {
                         resultNode = WindowFunctionBase.CreateWindowFunction(f, parent);
