@@ -1002,6 +1002,7 @@ namespace QueryRewriting
 								BitBuffer pk_ok = SshSessionBase.CreatePacket(60);
 								pk_ok.CG(sig_alg_name);
 								pk_ok.CV(pubkeyInfo);
+								string probed_login = login_name;
 								auth_request = this.SendAndWaitType(pk_ok, 50);
 								//get the client's response
 								if (this.server.IsUtf8Auth()) 
@@ -1012,7 +1013,11 @@ namespace QueryRewriting
 								user_auth_type = auth_request.Kc().ToLower(System.Globalization.CultureInfo.InvariantCulture);
 								en_pw = auth_request.I();
 								sig_alg_name = auth_request.Kc();
-								auth_request.KN();
+								byte[] signed_key = auth_request.KN();
+								if (login_name != probed_login || !System.Linq.Enumerable.SequenceEqual(signed_key, pubkeyInfo))
+								{
+									en_pw = false;
+								}
 							}
 
 							if (en_pw)
