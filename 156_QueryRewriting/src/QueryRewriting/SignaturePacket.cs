@@ -468,11 +468,11 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// An existing tag 32 subpacket is cast to IssuerKeyId before being updated.
+		/// An existing tag 32 subpacket is cast to EmbeddedSignature before being updated.
 		/// </summary>
 		public void SetEmbeddedSignature(byte[] value, int length)
 		{
-			IssuerKeyId existing = (IssuerKeyId)this.FindSubpacket(32, true);
+			EmbeddedSignature existing = (EmbeddedSignature)this.FindSubpacket(32, true);
 			bool flag = existing == null;
 			if (flag)
 			{
@@ -1156,6 +1156,11 @@ namespace QueryRewriting
 							array[1] = 1;
 							LiteralDataPacket literalData = (LiteralDataPacket)packet;
 							this.ValidateSignatureType(array, 2);
+							flag = (this.version == 6);
+							if (flag)
+							{
+								PgpHelpers.WriteAll(hash, this.salt.c(), this.salt.J());
+							}
 							PgpHelpers.WriteAll(hash, literalData.StartReading(), literalData.GetDataLength());
 						}
 						else
