@@ -53,7 +53,7 @@ namespace QueryRewriting
     protected ResultList<object> UnsupportedNodes = null;
     protected PropertyDictionary<ContextKey, ResultList<object>> ErrorsByCode = new PropertyDictionary<ContextKey, ResultList<object>>();
     protected internal PropertyDictionary<object, object> Replacements = null;
-    protected readonly ResultList<BinaryExpression> AggregateCalls = new ResultList<BinaryExpression>();
+    protected ResultList<BinaryExpression> AggregateCalls = new ResultList<BinaryExpression>();
 
     public IKeyStoreSource GetItem2(ConnectionSource e)
     {
@@ -694,12 +694,13 @@ namespace QueryRewriting
     private IKeyStoreSource ValidateRequest(ConnectionSource e)
     {
       this.CurrentRequest = e;
-      // State, ErrorsByCode and Replacements are reset on every run, but AggregateCalls is not
-      // reset here, so it carries over between calls on the same instance.
+      // State, ErrorsByCode, Replacements and AggregateCalls are reset on every run, so nothing
+      // carries over between calls on the same instance.
       this.ValidationState = new StateContext(ResultKind.Supported);
       this.UnsupportedNodes = null;
       this.ErrorsByCode = new PropertyDictionary<ContextKey, ResultList<object>>();
       this.Replacements = null;
+      this.AggregateCalls = new ResultList<BinaryExpression>();
       // Only requests of kind 1 are inspected; all others are reported Supported.
       if (e.W() == 1)
       {
