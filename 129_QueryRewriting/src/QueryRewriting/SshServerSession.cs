@@ -593,12 +593,13 @@ namespace QueryRewriting {
 						}
 						if (success[0] || partialSuccess[0]) {
 							// A query without a signature gets PK_OK, and the client then re-sends
-							// the request signed. The key blob from the first request is kept; the
-							// re-sent blob is read and discarded.
+							// the request signed. The re-sent request must name the same user and
+							// key blob, or it counts as unsigned.
 							if (!hasSignature) {
 								TlsBuffer keyAccepted = SftpProtocolBase.Lo(60); // SSH_MSG_USERAUTH_PK_OK
 								keyAccepted.Sy(algorithm);
 								keyAccepted.Sx(keyBlob);
+								string probedUser = userName;
 								request = r(keyAccepted, (byte) 50);
 								if (host.b()) {
 									userName = request.id("UTF-8");
@@ -610,7 +611,10 @@ namespace QueryRewriting {
 								method = request.Ld().ToLower(CultureInfo.InvariantCulture);
 								hasSignature = request.A();
 								algorithm = request.Ld();
-								request.LL();
+								byte[] signedKey = request.LL();
+								if (userName != probedUser || !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob)) {
+									hasSignature = false;
+								}
 							}
 							if (hasSignature) {
 								TlsCertificate publicKey;
