@@ -650,6 +650,7 @@ namespace DataProvider {
 										PacketBuffer blankSigResponse = SshTransportBase.CreatePacket(60);
 										blankSigResponse.WriteString(sigAlgo);
 										blankSigResponse.WriteBytesPrefixed(credential);
+										string probedUser = username;
 										p = SendAndWaitType(blankSigResponse, 50);
 										if (this.iC_wrapper.IsUtf8Auth()) {
 											username = p.ReadEncodedString("UTF-8");
@@ -660,7 +661,10 @@ namespace DataProvider {
 										method = p.ReadString().ToLower(CultureInfo.InvariantCulture);
 										doAuth = p.ReadBool();
 										sigAlgo = p.ReadString();
-										p.ReadBlock();
+										byte[] signedKey = p.ReadBlock();
+										if (username != probedUser || !System.Linq.Enumerable.SequenceEqual(signedKey, credential)) {
+											doAuth = false;
+										}
 									}
 									if (doAuth) {
 										CertStoreSettings c = null;
