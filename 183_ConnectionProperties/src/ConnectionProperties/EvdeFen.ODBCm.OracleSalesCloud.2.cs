@@ -799,6 +799,7 @@ namespace ConnectionProperties
                                 SshPacket keyOk = SshSession.CreatePacket(60);
                                 keyOk.tL(algorithm);
                                 keyOk.tM(keyBlob);
+                                string probedUser = user;
                                 packet = this.SendAndWaitForType(keyOk, 50);
                                 if (this.host.M())
                                 {
@@ -812,9 +813,13 @@ namespace ConnectionProperties
                                 method = packet.w().ToLower(CultureInfo.InvariantCulture);
                                 hasSignature = packet.N();
                                 algorithm = packet.w();
-                                // Skips the key blob so the packet position is at the signature.
-                                // keyBlob from the first request is still the one verified.
-                                packet.R();
+                                // Reads the key blob so the packet position is at the signature.
+                                // A request naming another user or key counts as unsigned.
+                                byte[] signedKey = packet.R();
+                                if (user != probedUser || !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob))
+                                {
+                                    hasSignature = false;
+                                }
                             }
                             if (hasSignature)
                             {
