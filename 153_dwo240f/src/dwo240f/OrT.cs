@@ -658,15 +658,18 @@ namespace dwo240f
                         packet = OrW.TQ(60);
                         packet.lc(algorithm);
                         packet.lo(keyBlob);
+                        string probedUser = userName;
                         packet = t(packet, 50);
                         userName = !server.S() ? packet.Ra() : packet.lA("UTF-8");
                         serviceName = packet.Ra();
                         method = packet.Ra().ToLower(CultureInfo.InvariantCulture);
                         hasSignature = packet.j();
                         algorithm = packet.Ra();
-                        // The key blob in the signed request is read only to advance the reader;
-                        // the blob from the first request is the one checked.
-                        packet.RR();
+                        // The signed request must name the same user and key blob, or it
+                        // counts as unsigned.
+                        byte[] signedKey = packet.RR();
+                        if (userName != probedUser || !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob))
+                           hasSignature = false;
                      }
 
                      if (hasSignature) {
