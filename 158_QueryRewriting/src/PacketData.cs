@@ -1080,11 +1080,15 @@ namespace QueryRewriting
                     }
 
                     // Literal data allows only signature types 0 and 1, and only its data bytes
-                    // are hashed.
+                    // are hashed, after the salt for version 6.
                     ad[0] = 0;
                     ad[1] = 1;
                     LiteralDataPacket ao = (LiteralDataPacket)y;
                     this.CheckSignatureType(ad, 2);
+                    if (version == 6)
+                    {
+                        CryptoUtil.i(ak, salt.u(), (int)salt.D());
+                    }
                     CryptoUtil.i(ak, ao.GetData(), (int)ao.GetDataLength());
                 }
 
