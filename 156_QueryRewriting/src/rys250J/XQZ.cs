@@ -1197,6 +1197,10 @@ namespace rys250J
                     verSigTypes[1] = 1;
                     XQd signature = (XQd)packet;
                     checkSignatureType(verSigTypes, 2);
+                    if (sigVersion == 6)
+                    {
+                        Xih.k(signatureOutput, salt.j(), salt.A());
+                    }
                     Xih.k(signatureOutput, signature.A(), signature.d());
                 }
                 else
