@@ -711,7 +711,7 @@ namespace QueryRewriting
 						{
 							try
 							{
-								copyLength = System.Int32.Parse(value);
+								copyLength = System.Int64.Parse(value);
 							}
 							catch (System.Exception)
 							{
@@ -722,7 +722,7 @@ namespace QueryRewriting
 						{
 							try
 							{
-								copyWriteOffset = System.Int32.Parse(value);
+								copyWriteOffset = System.Int64.Parse(value);
 							}
 							catch (System.Exception)
 							{
