@@ -711,7 +711,7 @@ namespace ConnectionProperties
                         {
                             try
                             {
-                                this.copyLength = int.Parse(str2);
+                                this.copyLength = long.Parse(str2);
                             }
                             catch (Exception)
                             {
@@ -722,7 +722,7 @@ namespace ConnectionProperties
                         {
                             try
                             {
-                                this.copyWriteOffset = int.Parse(str2);
+                                this.copyWriteOffset = long.Parse(str2);
                             }
                             catch (Exception)
                             {
