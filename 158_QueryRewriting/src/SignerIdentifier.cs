@@ -36,9 +36,7 @@ namespace QueryRewriting
             }
             else if (this.SubjectKeyIdentifier != null)
             {
-                builder.BeginElement(128);
                 builder.WriteElement(128, this.SubjectKeyIdentifier);
-                builder.EndElement();
             }
             else
             {
