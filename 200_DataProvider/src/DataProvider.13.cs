@@ -1108,8 +1108,16 @@ namespace DataProvider
 			c = (SimpleNode) a;
 			f = enumValues;
 			p = c.enumValues;
-			// Code lists are compared only by size, not by content.
-			return dataType == c.dataType && minLength == c.minLength && maxLength == c.maxLength && (f != null ? f.Count : 0) == (p != null ? p.Count : 0);
+			// Code lists are compared by size, then value by value.
+			if(!(dataType == c.dataType && minLength == c.minLength && maxLength == c.maxLength && (f != null ? f.Count : 0) == (p != null ? p.Count : 0))) {
+				return false;
+			}
+			for(int i = 0; f != null && i < f.Count; i++) {
+				if(!object.Equals(f[i], p[i])) {
+					return false;
+				}
+			}
+			return true;
 		}
 
 		public override ElementDefinition BuildXmlElement() {
