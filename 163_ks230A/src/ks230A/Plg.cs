@@ -628,7 +628,7 @@ namespace ks230A {
       }
       this.y.Add(item);
     }
-    private readonly PjN<PQi> formulas = new PjN<PQi>();
+    private PjN<PQi> formulas = new PjN<PQi>();
 
     protected internal void l(object formula, object message) {
       bool missing = this.formulaMessages == null;
@@ -648,6 +648,7 @@ namespace ks230A {
       this.y = null;
       this.bqm = new Xjj<Pzg, PjN<object>>();
       this.formulaMessages = null;
+      this.formulas = new PjN<PQi>();
 
       PNz query;
       Plz result;
