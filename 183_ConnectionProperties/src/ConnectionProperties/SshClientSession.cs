@@ -1407,15 +1407,22 @@ namespace ConnectionProperties {
 					chainStatus = new string[1];
 					chainMessage = new string[1];
 					chainResult = 0;
+					bool chainChecked = false;
 					try
 					{
 						chainResult = CertificateChainValidator2.ExecuteDefault(serverHostKey, new ObjectList(), "", "", 0, "", "", chainStatus, chainMessage);
-					} catch (Exception)
-					{}
+						chainChecked = true;
+					} catch (Exception ex)
+					{
+						chainError = PgpException.c(ex);
+					}
 					
-					// For X.509 host keys the chain result replaces every earlier decision. A
-					// chain check that throws leaves the result at 0, which reads as success.
-					accepted[0] = chainResult == 0;
+					// For X.509 host keys a completed chain check replaces every earlier decision. If
+					// the chain check throws, the earlier decision stands.
+					if (chainChecked)
+					{
+						accepted[0] = chainResult == 0;
+					}
 					if (!StringUtil.qR(chainMessage[0]))
 					{
 						chainError = chainMessage[0];
@@ -1583,7 +1590,7 @@ namespace ConnectionProperties {
 					return new SshPacket(keyBlob).w();
 				}
 				
-				if (GetSignatureKeyType() == 4 && (StringUtil.qR(configured) || StringUtil.DP(candidate, "ssh-ed448")))
+				if (GetSignatureKeyType() == 4 && (StringUtil.qR(configured) ? StringUtil.DP(new SshPacket(GetPublicKeyBlob(GetCertificate())).w(), "ssh-ed448") : StringUtil.DP(candidate, "ssh-ed448")))
 				{
 					return "ssh-ed448";
 				}
