@@ -459,6 +459,9 @@ namespace rys250J {
                     if (XYn.b(data, 0, data.Length) != fingerprint) {
                         this.errorReason = "INVALID FINGERPRINT value.";
                     }
+                    else if (key != null && key.Length != 0 && !hasIntegrity) {
+                        this.errorReason = "MESSAGE-INTEGRITY/MESSAGE-INTEGRITY-SHA256 expected but not exists.";
+                    }
                     // Parsing always stops here, even when the value matches, so any attribute
                     // after the fingerprint is never read.
                     return;
@@ -941,8 +944,8 @@ namespace rys250J {
             builder.s(data, offset, count);
             // In classic mode the input is zero-padded to a multiple of 64 bytes. Example: 100
             // bytes gain 28 zero bytes, for 128 in all.
-            if (classic && data.Length % 64 != 0) {
-                builder.W(new byte[64 - data.Length % 64]);
+            if (classic && count % 64 != 0) {
+                builder.W(new byte[64 - count % 64]);
             }
             byte[] array = edS.V(algorithm, key, builder.s());
             return array;
