@@ -585,9 +585,9 @@ namespace DataProvider.Metadata {
 
       string message;
       if (!EdiSegment.IsLengthValid(value, definition.h(), definition.sYY(), definition.P())) {
-        message = "Value for field " + definition.W() + " has length (" + value.Length + ") outside of range [" + definition.h() + "," + definition.sYY() + "].";
+        message = "Value for field " + definition.W() + " has length (" + (value == null ? 0 : value.Length) + ") outside of range [" + definition.h() + "," + definition.sYY() + "].";
         // Too short reports code "4", too long reports code "5".
-        report.H(11, message, segment.GetPosition(), segment.GetTag(), "000", "8", value.Length < definition.h() ? "4" : "5", position, segment.GetStartOffset(position), segment.GetEndOffset(position));
+        report.H(11, message, segment.GetPosition(), segment.GetTag(), "000", "8", (value == null ? 0 : value.Length) < definition.h() ? "4" : "5", position, segment.GetStartOffset(position), segment.GetEndOffset(position));
       }
 
       if (!definition.b(value)) {
