@@ -795,10 +795,10 @@ namespace DataProvider
             bn = scDataValid(elVal, testSc.n(), testSc.CountLeafNodes(), testSc.GetPath());
             if (!bn)
             {
-                tm = "Value for field " + testSc.GetName() + " has length (" + elVal.Length + ") outside of range [";
+                tm = "Value for field " + testSc.GetName() + " has length (" + (elVal == null ? 0 : elVal.Length) + ") outside of range [";
                 tm += testSc.n() + "," + testSc.CountLeafNodes() + "].";
                 // Code "4" means too short and "5" means too long.
-                errTrg.X(11, tm, ctx.GetCurrentIndex(), ctx.GetName(), "000", "8", elVal.Length < testSc.n() ? "4" : "5", segPos, ctx.GetStartLine(segPos), ctx.GetStartOffset(segPos));
+                errTrg.X(11, tm, ctx.GetCurrentIndex(), ctx.GetName(), "000", "8", (elVal == null ? 0 : elVal.Length) < testSc.n() ? "4" : "5", segPos, ctx.GetStartLine(segPos), ctx.GetStartOffset(segPos));
             }
             bn = testSc.SetValue(elVal);
             if (!bn)
