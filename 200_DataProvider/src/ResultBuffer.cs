@@ -36,7 +36,8 @@ namespace DataProvider {
 		/** Check the length **/
 		private void EnsureCapacity(int t) 
 		{
-	         if (Items==null) {
+	         bool fillOwn = Items==null;
+	         if (fillOwn) {
 	            Items = new int[1024];
 	         }
 	         
@@ -47,9 +48,11 @@ namespace DataProvider {
 	            int newcap = Items.Length<<1;
 	            if(newcap<0) newcap = int.MaxValue;
 	            int[] newbuf = new int[newcap]; 
-	            Clock.U(Items, 0, newbuf, 0, this.Count+this.Offset);
+	            Clock.U(Items, 0, newbuf, 0, Math.Min(Items.Length, this.Count+this.Offset));
 	            Items = newbuf;
 	         }
+	         // A buffer without items stores its counted entries as 1.
+	         if (fillOwn) for(int i=0;i<this.Count && i<Items.Length;i++) Items[i] = 1;
 	      }
 	}
 }
