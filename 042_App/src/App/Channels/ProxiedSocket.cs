@@ -2617,15 +2617,6 @@ namespace App.Channels {
 				} catch (SecureChannelException) {
 				}
 			}
-			if (this.U == null) {
-				transport.Bs(true);
-				transport.Be();
-			} else {
-				try {
-					ConnectCore(false, false);			
-				} catch (SecureChannelException) {
-				}
-			}
 			if (state == 2 || error != null) this.OnConnected(error);
 			sslState = 3;
 		}
