@@ -3549,20 +3549,6 @@ namespace SapConnector
 				catch (RfcException2)
 				{}
 			}
-			if (lastError == null)
-			{
-				transport.SetPrimary(true);
-				transport.ClearFlags();
-			}
-			else
-			{
-				try
-				{
-					StartConnection(false, false);
-				}
-				catch (RfcException2)
-				{}
-			}
 			if (connectionState == CS_CONNECTED || error != null)
 			{
 				FinishConnectAttempt(error);
