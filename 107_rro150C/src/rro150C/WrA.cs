@@ -2490,24 +2490,7 @@ namespace rro150C
 
         internal void T(WSH error, object ab, object ac, bool ad)
         {
-            // This same step runs twice in a row. Either it marks the stream ready when no error
-            // is stored, or it disconnects.
-            if (base.v == null)
-            {
-                e.Q = true;
-                e.RX();
-            }
-            else
-            {
-                try
-                {
-                    this.d(false, false);
-                }
-                catch (WSH)
-                {
-                }
-            }
-
+            // Either it marks the stream ready when no error is stored, or it disconnects.
             if (base.v == null)
             {
                 e.Q = true;
