@@ -91,7 +91,7 @@ namespace DataProvider
 		
 		protected ConnectionProperties<ArgumentKind, RecordList2<object>> failures = new ConnectionProperties<ArgumentKind, RecordList2<object>>();
 		
-		protected readonly RecordList2<ComparePredicate> aggregateColumns = new RecordList2<ComparePredicate>();
+		protected RecordList2<ComparePredicate> aggregateColumns = new RecordList2<ComparePredicate>();
 		
 		/// <summary>
 		/// Locks the instance because request, context and result are shared fields that a
@@ -927,6 +927,7 @@ namespace DataProvider
 			this.unsupportedItems = null;
 			this.failures = new ConnectionProperties<ArgumentKind, RecordList2<object>>();
 			this.columnMappings = null;
+			this.aggregateColumns = new RecordList2<ComparePredicate>();
 			if (item.GetIndex() == 1)
 			{
 				ParsedStatement statement = item.GetTarget();
