@@ -1167,9 +1167,9 @@ namespace DataProvider
           PacketBuffer reader = new PacketBuffer(keyBlob);
           return reader.ReadString();
         }
-        // Key type 4 checks ed448 before ed25519. With nothing configured, a type 4 key is
-        // therefore always named ssh-ed448.
-        if (GetServerKeyType() == 4 && (StringHelper.yC(configured) || StringHelper.sj(algorithm, "ssh-ed448")))
+        // Key type 4 checks ed448 before ed25519. With nothing configured, the name is taken
+        // from the key blob, so an Ed25519 key is named ssh-ed25519.
+        if (GetServerKeyType() == 4 && (StringHelper.yC(configured) ? StringHelper.sj(new PacketBuffer(GetPublicKeyBlob(GetServerKey())).ReadString(), "ssh-ed448") : StringHelper.sj(algorithm, "ssh-ed448")))
         {
           return "ssh-ed448";
         }
