@@ -1315,7 +1315,7 @@ namespace ConnectionProperties
 					ByteBuffer reader = new ByteBuffer(keyBlob);
 					return reader.ReadString();
 				}
-				else if (this.GetLocalKeyType() == 4 && (StringUtil.IsNullOrEmpty(configured) || StringUtil.EqualsIgnoreCase(algorithm, "ssh-ed448")))
+				else if (this.GetLocalKeyType() == 4 && (StringUtil.IsNullOrEmpty(configured) ? StringUtil.EqualsIgnoreCase(new ByteBuffer(this.EncodeHostKeyBlob(this.GetLocalKey())).ReadString(), "ssh-ed448") : StringUtil.EqualsIgnoreCase(algorithm, "ssh-ed448")))
 				{
 					return "ssh-ed448";
 				}
