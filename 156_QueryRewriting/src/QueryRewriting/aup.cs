@@ -95,7 +95,7 @@ namespace QueryRewriting {
         if(track) {
           this.elements.k(name, value);
         }
-        // Each attribute is resolved as path/@name, then popped so the element path is left
+        // Each attribute is resolved as path@name, then popped so the element path is left
         // unchanged.
         Path.AppendAttribute(name);
         ResolvePath(Path.ToString(), value);
