@@ -170,8 +170,8 @@ namespace QueryRewriting
     } // class
 
     /// <summary>
-    /// An OID with an optional value. The value is read as an OCTET STRING and written back as raw
-    /// content.
+    /// An OID with an optional value. The value is read as the whole encoded element, tag and
+    /// length included, and written back unchanged as raw content.
     /// </summary>
     internal sealed class AnnotationBlock
     {
