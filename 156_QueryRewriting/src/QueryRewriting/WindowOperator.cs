@@ -843,12 +843,12 @@ namespace QueryRewriting
                     isFirst = false;
                     // The oldest queued group is released once the queue count shows its
                     // look-ahead window is filled.
-                    ready = pending.Count < following;
+                    ready = pending.Count >= following;
                     queue = pending.StartQueue();
                 }
                 else
                 {
-                    ready = true;
+                    ready = false;
                     queue = pending.GetCurrentQueue();
                 }
                 queue.Enqueue2(rg);
