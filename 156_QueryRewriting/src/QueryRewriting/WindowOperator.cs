@@ -91,8 +91,8 @@ namespace QueryRewriting
             foreach (ILeafNode vg in GetChildren())
             {
                 ITreeNode kernel = vg;
-                // Only children that are dirty or visible are kept, inserted right after this node
-                // in their original order.
+                // Children that are dirty or visible are left out; the others are inserted right
+                // after this node in their original order.
                 c = !kernel.IsDirty() && !kernel.IsVisible();
                 if (!c)
                 {
