@@ -344,7 +344,7 @@ namespace QueryRewriting
 					}
 					if (this.tokenKind == JsonSchemaReader.KindRef)
 					{
-						this.current.Name = this.ResolveReference();
+						this.ApplyKeyword(token);
 						return;
 					}
 					this.ApplyKeyword(token);
