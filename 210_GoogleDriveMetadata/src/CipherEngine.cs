@@ -290,6 +290,7 @@ namespace GoogleDrive.Metadata {
 
     public string GetAuthTagHex() {
       string value;
+      this.authTagHex.Clear();
       bool flag = this.authTagHex.GetLength() > 0 || this.authTag.GetLength() <= 0;
       if (!flag)
         ArchiveHelpers.WriteDigest(this.authTag.GetBytes(), this.authTag.GetLength(), this.authTagHex);
