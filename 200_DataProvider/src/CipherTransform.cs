@@ -247,6 +247,7 @@ namespace DataProvider {
     }
 
     public String GetAuthTagHex() {
+      authTagHex.Clear();
       if (algorithm == 11 && this.IsEncoded() == true) {
         authTagHex.CopyFrom(authTag);
       }
