@@ -767,6 +767,7 @@ namespace ruo200u {
             Ybv.T(hexTag, authTag);
         }
         public string O() {
+            authTagHex.F();
             if ((authTagHex.W() <= 0) && (authTag.W() > 0)) {
                 Ybv.G(authTag.u(), authTag.W(), authTagHex);
             }
