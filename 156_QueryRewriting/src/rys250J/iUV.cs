@@ -255,7 +255,9 @@ namespace rys250J
 			} else {
 				flag = tQ.Eo(this.paginationScheme, "key");
 				if (flag) {
-					string[] array = tQ.bd(eje.RC("rows@next"), ",");
+					string keyToken = eje.RC("rows@next");
+					int commaIndex = keyToken == null ? -1 : keyToken.IndexOf(',');
+					string[] array = commaIndex < 0 ? null : new string[] { keyToken.Substring(0, commaIndex), keyToken.Substring(commaIndex + 1) };
 					flag = array == null || array.Length != 2 || tQ.nd(array[1]) || !this.IsKeyFilter(array[1], this.columnInfos, this.keyColumns);
 					if (!flag) {
 						flag = tQ.nd(text);
