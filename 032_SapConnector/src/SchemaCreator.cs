@@ -279,6 +279,7 @@ namespace SapConnector
 				else 
 				{
 					rowNumber = CommonHelpers.ParseInteger(record.Vi("Row"));
+					i--;
 				}
 			}
 
