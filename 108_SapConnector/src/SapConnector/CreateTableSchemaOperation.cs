@@ -273,6 +273,7 @@ internal class CreateTableSchemaOperation : SapValueFormatter, IOperation , IHea
 			  else
 			  {
 				  currentRow = HttpUtil.Av(header.GetAttr("Row"));
+				  i--;
 			  }
 		  }
 	  }
