@@ -243,6 +243,7 @@ namespace rys250J {
                         }
                     } else {
                         currentRow = tQ.Hg(row.pf("Row"));
+                        index--;
                     }
                 }
             }
