@@ -113,9 +113,8 @@ namespace QueryRewriting
             int microsecond = 0;
             if(!StringUtil.uu(tmp))
             {
-                // Precision is at most 7, so the digits always fit in Int32. The number is passed
-                // as the microsecond argument whatever the precision.
-                microsecond = Int32.Parse(tmp);
+                // The digits are padded or cut to three, the milliseconds the argument takes.
+                microsecond = Int32.Parse((tmp + "000").Substring(0, 3));
             }
             DateTimeParameterValue value = new DateTimeParameterValue(1970, 1, 1, hour, minutes, seconds, microsecond);
             value.Nc(2);
