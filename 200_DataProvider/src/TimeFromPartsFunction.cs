@@ -104,7 +104,7 @@ namespace DataProvider
       int fractionValue = 0;
       if (!StringUtil.vO(fractionText))
       {
-        fractionValue = int.Parse(fractionText);
+        fractionValue = int.Parse((fractionText + "000").Substring(0, 3));
       }
       // The date part is fixed at 1970-01-01, so only the time fields carry the caller's input.
       return new DateTimeParser(1970, 1, 1, hour, minute, second, fractionValue);
