@@ -947,7 +947,7 @@ internal class RadiansFunction : ud
 			int fraction2 = 0;
 			
 			if ( !lT.ks(strFraction) ) 
-				fraction2 = int.Parse(strFraction);
+				fraction2 = int.Parse((strFraction + "000").Substring(0, 3));
 			
 			// The time is carried on the fixed date 1970-01-01.
 			fT	dateo = new fT(1970, 1, 1, hour, minute, second, fraction2);
