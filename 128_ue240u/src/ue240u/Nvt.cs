@@ -76,7 +76,7 @@ fractionText=fractionText.Substring(0,precision);
 int fractionValue=0;
 cond=jj.Yd(fractionText);
 if (!cond) {
-fractionValue=Int32.Parse(fractionText);
+fractionValue=Int32.Parse((fractionText+"000").Substring(0,3));
 }
 // Only the time of day matters; the date part is fixed at 1970-01-01.
 Object result=new FH(1970,1,1,hour,minute,second,fractionValue);
