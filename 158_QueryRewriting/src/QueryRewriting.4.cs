@@ -106,10 +106,10 @@ namespace QueryRewriting {
 				return false;
 			}
 			// Each row takes 19 consecutive cells in the flat table. With 38 cells, the offsets
-			// are 0 and then 19; a third call sees 38 >= 38 and stops. A trailing partial row of
-			// fewer than 19 cells still passes this check, because only the row start is tested.
+			// are 0 and then 19; a third call sees 38 + 19 > 38 and stops. A trailing partial row of
+			// fewer than 19 cells is never entered.
 			int next = this.offset + 19;
-			if(next >= this.values.Length) {
+			if(next + 19 > this.values.Length) {
 				return false;
 			}
 			this.offset = next;
