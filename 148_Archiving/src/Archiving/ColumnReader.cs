@@ -25,8 +25,8 @@ namespace Archiving
                 return false;
             }
             int next = this.offset + 19;
-            // A partial trailing record is never entered: moving needs offset + 19 < length.
-            if (next >= this.values.Length)
+            // A partial trailing record is never entered: moving needs next + 19 <= length.
+            if (next + 19 > this.values.Length)
             {
                 return false;
             }
