@@ -18,7 +18,9 @@ namespace QueryRewriting
 
             // Returns only the first UTF-16 code unit; for a surrogate pair this is the high
             // surrogate.
-            return (int)ValueConverter.pn(args[0], null)[0];
+            // An empty string has no first character, so it yields null.
+            string text = ValueConverter.pn(args[0], null);
+            return text.Length > 0 ? (object)(int)text[0] : null;
         }
     }
 }
