@@ -16,8 +16,9 @@ namespace DataProvider
       {
         return 0;
       }
-      // An empty string throws here, since index 0 does not exist.
-      return (int) Functions.ReadString(args[0], null)[0];
+      // An empty string has no first character, so it yields null.
+      string text = Functions.ReadString(args[0], null);
+      return text.Length > 0 ? (object) (int) text[0] : null;
     }
   }
 }
