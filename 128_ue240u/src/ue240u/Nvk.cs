@@ -13,8 +13,9 @@ if (!cond) {
 result=0;
 }
 else {
-// An empty string throws here because there is no first character.
-result=(int)Clr.K.SM(args[0],null)[0];
+// An empty string has no first character, so it yields null.
+string text=Clr.K.SM(args[0],null);
+result=text.Length>0 ? (Object)(int)text[0] : null;
 }
 return result;
 }
