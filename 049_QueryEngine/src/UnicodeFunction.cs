@@ -7,8 +7,8 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Returns the UTF-16 code of the first character. Null gives 0, and an empty string fails
-		/// on the index.
+		/// Returns the UTF-16 code of the first character. Null gives 0, and an empty string gives
+		/// null.
 		/// </summary>
 		public override object Go(EvaluationContextBase b, object[] d)
 		{
@@ -17,7 +17,9 @@ namespace QueryEngine
 			{
 				return 0;
 			}
-			return (int)FunctionBase.ValueCast.ll(d[0], null)[0];
+			// An empty string has no first character, so it yields null.
+			string text = FunctionBase.ValueCast.ll(d[0], null);
+			return text.Length > 0 ? (object)(int)text[0] : null;
 		}
 	}
 }
