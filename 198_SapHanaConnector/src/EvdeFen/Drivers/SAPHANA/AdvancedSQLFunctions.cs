@@ -740,7 +740,9 @@ namespace EvdeFen.Drivers.SAPHANA {
             } else {
                 // This returns the UTF-16 code unit of the first character, not a full code point
                 // for surrogate pairs.
-                return (int)DataConvertUtils.ToString(args[0], null)[0];
+                // An empty string has no first character, so it yields null.
+                String text = DataConvertUtils.ToString(args[0], null);
+                return text.Length > 0 ? (Object)(int)text[0] : null;
             }
         }
     }
