@@ -22,8 +22,8 @@ internal class UnicodeFunction : FunctionBase, IFunctionInfo {
           throw FunctionErrors.Create(StringHelper2.GetName(this), "You must set one parameter.");
         }
 
-        // Return zero for null.
-        if (args[0] == null) {
+        // Return zero for null or an empty string.
+        if (args[0] == null || args[0].Length == 0) {
            return ("" + 0);
         }
 
