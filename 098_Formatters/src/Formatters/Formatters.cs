@@ -224,10 +224,9 @@ while(count-- >0) result += " "; return result;
 		public string GetInfo() { return "<rsb:info title='UNICODE(ncharacter_expression)' desc='Returns the integer value defined by the Unicode standard of the first character of the input expression.'><ns prefix=SqlString         name=http://www.melmetro.com/formatters/string /><input name='ncharacter_expression' desc='The Unicode character expression.' req=true/><output desc='The integer code as defined by the Unicode standard of the first character.' xs:type='int'/></rsb:info>"; }
 		/// <summary>
 		/// Reads a single UTF-16 code unit, so a character outside the basic plane yields its high
-		/// surrogate. A null argument gives "0", and an empty string fails when its first character
-		/// is read.
+		/// surrogate. A null argument or an empty string gives "0".
 		/// </summary>
-		public override string Evaluate(string[] args) { if(!(args.Length == 1)){throw ErrorFactory.L((HttpUtil.pL(this)),"You must set one parameter.");} if(args[0]==null) return "" + 0; return "" + ((int)args[0][0]);}
+		public override string Evaluate(string[] args) { if(!(args.Length == 1)){throw ErrorFactory.L((HttpUtil.pL(this)),"You must set one parameter.");} if(args[0]==null || args[0].Length == 0) return "" + 0; return "" + ((int)args[0][0]);}
 	}
 	/*<summary>Returns a character expression after converting lowercase character data to uppercase.</summary>*/
 	class Upper:IFunction,IFormatter {
