@@ -851,10 +851,10 @@ namespace fi240Q
 				}
 				if (reopened)
 				{
-					// A freshly opened set must be started with -1 and given the current expander
-					// before rows are read from it.
-					this.slices.WN(-1);
+					// A freshly opened set must be given the current expander before it is started
+					// with -1, which runs its first slice.
 					this.slices.dc(this.expander);
+					this.slices.WN(-1);
 				}
 			}
 			return false;
