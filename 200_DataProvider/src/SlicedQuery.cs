@@ -91,7 +91,7 @@ namespace DataProvider
     }
     /// <summary>
     /// After a group ends it is released and the next pending group is composed without requiring
-    /// metadata, then rewound and given the current session.
+    /// metadata, then given the current session and rewound.
     /// </summary>
     public bool AdvanceRow()
     {
@@ -128,8 +128,8 @@ namespace DataProvider
 
         if (composed)
         {
-          this.current.Fetch(-1);
           this.current.SetSessionSource(this.session);
+          this.current.Fetch(-1);
         }
       }
 
