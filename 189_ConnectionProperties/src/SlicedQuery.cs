@@ -105,10 +105,10 @@ namespace ConnectionProperties
 				}
 
 				if ( found ) {
-					// A freshly composed set must be positioned and given the writer before the
-					// loop advances it.
-					result.TryFetch( -1 );
+					// A freshly composed set must be given the writer before it is positioned,
+					// which runs its first slice.
 					result.BindParameters(writer);
+					result.TryFetch( -1 );
 				}
 			}
 
