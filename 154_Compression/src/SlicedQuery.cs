@@ -118,8 +118,8 @@ namespace Compression {
           }
 
           if (a) {
-              inner.NavigateTo (-1);
               inner.BindParameters (parameters);
+              inner.NavigateTo (-1);
           }
       }
 
