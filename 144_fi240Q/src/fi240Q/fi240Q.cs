@@ -195,7 +195,7 @@ namespace fi240Q {
 					inSchema = false;
 				}
 			} else if (tokenKind == kindRef) {
-				currentSchema.I = ResolveRef();
+				SetAttribute(name);
 			} else {
 				SetAttribute(name);
 			}
