@@ -236,7 +236,7 @@ namespace Archiving
         }
       }
       else if (tokenType == RefToken)
-        this.currentSchema.H = ResolveRef();
+        SetAttribute(key);
       else
         SetAttribute(key);
     }
