@@ -17,7 +17,10 @@ namespace QueryRewriting
             this.Value = parser.ReadValueBytes();
             if (parser.HasMoreChildren())
             {
-                this.Label = parser.ReadGeneralizedTimeString();
+                if (parser.ReadTag() == 0x18)
+                {
+                    this.Label = parser.ReadGeneralizedTimeString();
+                }
                 if (parser.HasMoreChildren())
                 {
                     this.Annotation = new AnnotationBlock();
