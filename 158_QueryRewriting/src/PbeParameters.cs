@@ -7,8 +7,8 @@ namespace QueryRewriting
         public OptionalAlgorithm Algorithm = null;
 
         /// <summary>
-        /// Salt is required; the time string and algorithm are optional, and the algorithm is read
-        /// only when the time string is present.
+        /// Salt is required; the time string and algorithm are optional, and the time string is
+        /// read only when the next tag is a GeneralizedTime.
         /// </summary>
         public void ReadPbeParameters(AsnParser a)
         {
@@ -16,7 +16,10 @@ namespace QueryRewriting
             this.Salt = a.ReadContent();
             if (a.HasMoreChildren())
             {
-                this.Label = a.ReadGeneralizedTimeString();
+                if (a.PeekTag() == 0x18)
+                {
+                    this.Label = a.ReadGeneralizedTimeString();
+                }
                 if (a.HasMoreChildren())
                 {
                     this.Algorithm = new OptionalAlgorithm();
@@ -30,8 +33,6 @@ namespace QueryRewriting
         {
             a.BeginSequence();
             a.WriteOctetString(this.Salt);
-            // Writing a non-null Algorithm with a null Label produces an encoding that reading
-            // parses differently.
             if (this.Label != null) a.WriteGeneralizedTimeString(this.Label);
             if (this.Algorithm != null) this.Algorithm.WriteOptionalAlgorithm(a);
             a.EndSequence();
