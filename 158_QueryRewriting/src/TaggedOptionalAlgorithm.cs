@@ -7,8 +7,8 @@ namespace QueryRewriting
         public OptionalAlgorithm Algorithm = null;
 
         /// <summary>
-        /// Data is required; the time string and algorithm are optional, and the algorithm is read
-        /// only after a time string.
+        /// Data is required; the time string and algorithm are optional, and the time string is
+        /// read only when the next tag is a GeneralizedTime.
         /// </summary>
         public void ReadTaggedOptionalAlgorithm(AsnParser a, int tag)
         {
@@ -16,7 +16,10 @@ namespace QueryRewriting
             this.Data = a.ReadContent();
             if (a.HasMoreChildren())
             {
-                this.Label = a.ReadGeneralizedTimeString();
+                if (a.PeekTag() == 0x18)
+                {
+                    this.Label = a.ReadGeneralizedTimeString();
+                }
                 if (a.HasMoreChildren())
                 {
                     this.Algorithm = new OptionalAlgorithm();
@@ -30,8 +33,6 @@ namespace QueryRewriting
         {
             a.BeginElement(tag);
             a.WriteOctetString(this.Data);
-            // As in PbeParameters, an algorithm written without a label will not read back in the
-            // same place.
             if (this.Label != null) a.WriteGeneralizedTimeString(this.Label);
             if (this.Algorithm != null) this.Algorithm.WriteOptionalAlgorithm(a);
             a.EndElement();
