@@ -14,9 +14,8 @@ namespace dorvaTor {
             }
 
             string result;
-            // A null argument gives "0". An empty string throws when its first character is
-            // indexed.
-            if (values[0] == null) {
+            // A null argument or an empty string gives "0".
+            if (values[0] == null || values[0].Length == 0) {
                 result = 0 + "";
             } else {
                 result = (int)values[0][0] + "";
