@@ -159,7 +159,7 @@ namespace DataProvider
 		/// </summary>
 		public void LogFormatted(int messageLevel, string message, string[] args, bool addTimestamp)
 		{
-			if (sink.HasTarget() && message != null)
+			if (sink != null && sink.HasTarget() && message != null)
 			{
 				if (messageLevel == -1 || messageLevel <= level)
 				{
