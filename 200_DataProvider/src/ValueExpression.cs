@@ -234,9 +234,8 @@ namespace DataProvider
       /// </summary>
       /// <returns>A deep copy of this instance.</returns>
       public override object Clone() {
-         // Only the value is copied. The clone keeps the name, but its record flag is false and
-         // its table id null.
-         ValueExpression copy = new ValueExpression(name, null);
+         // The name, record flag and table id pass to the new node; CopyFrom copies the value.
+         ValueExpression copy = new ValueExpression(name, fromRecord, null, tableId);
          copy.CopyFrom(this);
          object result = copy;
          return result;
@@ -248,7 +247,7 @@ namespace DataProvider
       /// <param name="newName">New name to use.</param>
       /// <returns>Copy of this with the new name.</returns>
       public ValueExpression WithName(string newName) {
-         // As with Clone, the record flag and table id are not carried over.
+         // Unlike Clone, the record flag and table id are not carried over.
          ValueExpression copy = new ValueExpression(newName, null);
          copy.CopyFrom(this);
          ValueExpression result = copy;
