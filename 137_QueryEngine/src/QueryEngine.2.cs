@@ -539,8 +539,8 @@ namespace QueryEngine
 
     public override object Clone()
     {
-      // The copy keeps the name and a cloned value. flagged resets to false and alias to null.
-      BoolConstant copy = new BoolConstant(this.name, (MarkerStyle) null);
+      // The copy keeps the name, flagged and alias; CopyFrom gives it a cloned value.
+      BoolConstant copy = new BoolConstant(this.name, this.flagged, (MarkerStyle) null, this.alias);
       copy.CopyFrom((Expr) this);
       object o = (object) copy;
       return o;
