@@ -436,7 +436,7 @@ public void n(Neg parameterValue) {
 value = parameterValue;
 }
 public override object pl() {
-Nej copy = new Nej(name, (Neg) null);
+Nej copy = new Nej(name, flag, (Neg) null, annotation);
 copy.uA(this);
 object result = copy;
 return result;
