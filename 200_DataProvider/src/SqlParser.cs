@@ -204,7 +204,7 @@ namespace DataProvider
                 }
                 return ((DateTime)value).ToString(pattern, culture);
             }
-            if (value is IFormattable)
+            if (value is IFormattable && (keepSigned || !(value is sbyte || value is short || value is int || value is long)))
             {
                 // Numbers and other IFormattable values use the given culture with the default
                 // format, so ToText gives "." as the decimal separator.
@@ -322,8 +322,8 @@ namespace DataProvider
             }
         }
         /// <summary>
-        /// Deep copy at the item level: each entry is cloned, so a null entry added by Resize would
-        /// throw here.
+        /// Deep copy at the item level: each entry is cloned, and a null entry added by Resize is
+        /// copied as null.
         /// </summary>
         public override object Clone2()
         {
@@ -335,7 +335,7 @@ namespace DataProvider
                 while (enumerator.MoveNext())
                 {
                     TypedValue item = enumerator.Current;
-                    copy.Add((TypedValue)item.Clone());
+                    copy.Add(item == null ? null : (TypedValue)item.Clone());
                 }
             }
             finally
