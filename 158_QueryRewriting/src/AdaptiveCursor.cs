@@ -110,7 +110,7 @@ namespace QueryRewriting
                 }
 
                 // The used-up cursor is closed before any pending slices are fetched. When a new
-                // one opens, it is rewound and bound to the cancel sink that was set before.
+                // one opens, it is bound to the cancel sink that was set before and then rewound.
                 source.Close();
                 source = null;
 
@@ -119,8 +119,8 @@ namespace QueryRewriting
                 TraceInvoker.Invoke(builder.trace, new TraceInvoker.ResultDelegate(builder.Build));
                 if (builder.found[0])
                 {
-                    source.Seek(-1);
                     source.BindParameters(sink);
+                    source.Seek(-1);
                 }
             }
 
