@@ -1231,7 +1231,7 @@ namespace QueryRewriting
             types.W("xhtml", "application/xhtml+xml");
             types.W("xls", "application/vnd.ms-excel");
             types.W("xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
-            types.W("xml", "application/xm");
+            types.W("xml", "application/xml");
             types.W("xul", "application/vnd.mozilla.xul+xml");
             types.W("zip", "application/zip");
             types.W("3gp", "video/3gpp");
