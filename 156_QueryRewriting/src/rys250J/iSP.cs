@@ -76,8 +76,8 @@ namespace rys250J {
 					H.G(i);
 					// An input whose name matches an output only gains an input index, and a
 					// description when the output had none; its class stays "output".
-					if (!!fieldIndexes.ContainsKey(H.uG())) {
-						int index = tQ.Hg("" + fieldIndexes.e(H.uG()));
+					if (!!fieldIndexes.ContainsKey(H.uG().Trim())) {
+						int index = tQ.Hg("" + fieldIndexes.e(H.uG().Trim()));
 						field = fields.h(index);
 						field.InputIndex = ("" + H.N());
 						if (!tQ.nd(H.uW())) {
