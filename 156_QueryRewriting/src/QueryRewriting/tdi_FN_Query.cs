@@ -974,9 +974,9 @@ namespace QueryRewriting {
                     // A selection criterion whose name matches an output field is merged into that
                     // field. It sets InputIndex and fills in the description only when the field
                     // has none.
-                    if (fieldIndexes.ContainsKey(client.GetCurrentTableName()))
+                    if (fieldIndexes.ContainsKey(client.GetCurrentTableName().Trim()))
                     {
-                        int FieldIndex = StringUtil2.ToInt("" + fieldIndexes.Get(client.GetCurrentTableName()));
+                        int FieldIndex = StringUtil2.ToInt("" + fieldIndexes.Get(client.GetCurrentTableName().Trim()));
                         field = fields.GetAt(FieldIndex);
                         field.InputIndex = "" + client.GetCharset();
 
