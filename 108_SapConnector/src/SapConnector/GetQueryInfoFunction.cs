@@ -72,9 +72,9 @@ namespace SapConnector
 		          // A selection field matching an output field name updates that entry rather than
 		          // adding a second one, so the field is reported once with class output and an
 		          // input index.
-		          if (fieldIndexes.ContainsKey(Builder.J()))
+		          if (fieldIndexes.ContainsKey(Builder.J().Trim()))
                   {
-		            int index = HttpUtil.Av("" + fieldIndexes.w(Builder.J()));
+		            int index = HttpUtil.Av("" + fieldIndexes.w(Builder.J().Trim()));
                     field = (QueryField)fields.T(index);
 		            field.InputIndex = "" + Builder.P();
 		            
