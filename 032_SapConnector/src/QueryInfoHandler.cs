@@ -94,13 +94,13 @@ namespace SapConnector
 
                     QueryInfoHandler.QueryField qif = new QueryInfoHandler.QueryField();
                     Builder.SelectInput(i);
-                    // The lookup uses the untrimmed input name, while output names were stored
-                    // trimmed, so a name with padding will not match.
-                    if (hsAdded.ContainsKey(Builder.GetInputName()))
+                    // The lookup uses the trimmed input name, matching how output names were
+                    // stored, so a name with padding is merged into the output field.
+                    if (hsAdded.ContainsKey(Builder.GetInputName().Trim()))
                     {
                         // The index is read back through a string, so hsAdded.Get must return a
                         // value that prints as an integer.
-                        int iIndex = CommonHelpers.ParseInteger("" + hsAdded.Get(Builder.GetInputName()));
+                        int iIndex = CommonHelpers.ParseInteger("" + hsAdded.Get(Builder.GetInputName().Trim()));
                         // QueryField is a class, so changing qif here updates the output entry
                         // already in the list; it is not re-added.
                         qif = qif_list[iIndex];
