@@ -631,8 +631,8 @@ namespace rys220G
             {
                 for (int i = 0; i < record.RB("Name"); i++)
                 {
-                    // When the row number changes, only currentRow moves forward, and that pair is
-                    // not read. So cells are assumed to be grouped by row.
+                    // When the row number changes, currentRow moves forward, and that pair is
+                    // read again. So cells are assumed to be grouped by row.
                     if (As.UM(record.RA("Row")) == currentRow)
                     {
                         string name = record.Od("Name", i);
@@ -708,6 +708,7 @@ namespace rys220G
                     else
                     {
                         currentRow = As.UM(record.RA("Row"));
+                        i--;
                     }
                 }
             }
