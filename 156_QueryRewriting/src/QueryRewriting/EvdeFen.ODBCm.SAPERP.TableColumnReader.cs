@@ -236,8 +236,8 @@ namespace QueryRewriting {
 			if( ! StringUtil2.CZ(row.Br("Table")) && "DFIES_TAB".Equals(row.Br("Table")) ) {
 				for (int i = 0; i < row.Bs("Name"); ++i) {
 					// Values for a row are applied only after currentRow has moved to it. The
-					// first name that arrives for a new row only moves the pointer, and that
-					// name's value is skipped.
+					// first name that arrives for a new row moves the pointer, and that name is
+					// then read again.
 					if (StringUtil2.CG(row.Br("Row")) == this.currentRow) {
 						string columnName = row.sh("Name",i);
 						string theValue = row.sh("Value",i);
@@ -293,6 +293,7 @@ namespace QueryRewriting {
 						}
 					} else {
 						this.currentRow = StringUtil2.CG(row.Br("Row"));
+						i--;
 					}
 				}
 			}
