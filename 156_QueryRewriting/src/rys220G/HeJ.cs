@@ -292,6 +292,7 @@ namespace rys220G
                     else
                     {
                         rowCounter = As.UM(arg.RA("Row"));
+                        x--;
                     }
                 }
             }
