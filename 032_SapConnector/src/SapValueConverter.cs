@@ -51,11 +51,11 @@ namespace SapConnector {
 
         /// <summary>
         /// Moves a trailing minus to the front, so "12.5-" becomes "-12.5"; spaces are first
-        /// replaced with NUL characters rather than removed.
+        /// removed.
         /// </summary>
         public string NormalizeTrailingMinus(string parameterName) {
             if (!CommonHelpers.IsNullOrEmpty(parameterName) && parameterName[parameterName.Length - 1] == '-') {
-                parameterName = parameterName.Replace(' ', (char)0);
+                parameterName = parameterName.Replace(" ", "");
                 parameterName = parameterName.Substring(0,parameterName.Length - 1);
                 parameterName = "-" + parameterName;
             }
