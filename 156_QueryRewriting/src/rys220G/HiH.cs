@@ -239,6 +239,7 @@ namespace rys220G
         public void r(Pyl row)
         {
             h(row);
+            fields = new Pbo();
             catalog = dnm.EE();
             schema = dnm.El();
             useSimpleNames = dnm.JE("UseSimpleNames", useSimpleNames);
