@@ -422,6 +422,7 @@ namespace rys220G
             dnn.OO("Function", "DDIF_FIELDINFO_GET");
             // Reset before the call, because xi fills fields by row index through GetField.
             fields = new Pbo();
+            usedLabels = new Pdb<string, string>();
             ((PyJ)row).nP((sv)(object)new HgK(), dnn, (KT)(object)this);
             bool customReadFunction = false;
             if (!As.Uz(dnm.nW("ReadTableFunction")) && !dnm.nW("ReadTableFunction").Equals("RFC_READ_TABLE"))
