@@ -17,6 +17,9 @@ namespace rys250J
         {
             init(request);
 
+            htcontainer = new ItemList<string>();
+            queryTableInfoList = new MapLike<string, QueryCatalogue.QueryTableInfo>();
+
             baseCatalogName = props.GetCatalogName();
             baseSchemaName = props.GetSchemaName();
 
