@@ -692,7 +692,7 @@ namespace rys250J
 		}
 
 		/// <summary>
-		/// Writes the packet body: version, creation time, expiry days (v3 only), algorithm, then
+		/// Writes the packet body: version, creation time, expiry days (v2 and v3 only), algorithm, then
 		/// the key material. Version 6 adds a 4-byte length before the key material.
 		/// </summary>
 		protected internal override void naK(hXc output)
