@@ -7,8 +7,8 @@ namespace QueryRewriting
     internal sealed class NamedEntry
     {
         /// <summary>
-        /// Reads an OID and then a SET of values. Each value is captured as octet-string content
-        /// and appended to Values.
+        /// Reads an OID and then a SET of values. Each value is kept as its whole encoded element,
+        /// tag and length included (ReadOctetString returns it so), and appended to Values.
         /// </summary>
         public void Decode(Asn1Parser parser)
         {
