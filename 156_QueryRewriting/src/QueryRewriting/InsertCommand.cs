@@ -763,8 +763,8 @@ namespace QueryRewriting {
                 int valueIndex = 0;
                 int columnIndex = 0;
                 for (; columnIndex < columnInfos.Length; columnIndex++) {
-                    // Stops when the values run out and a writable column remains. A single row pairs values with columns, while
-                    // multiple rows add names only, so valueIndex never advances.
+                    // Stops when the values run out and a writable column remains. A single row pairs
+                    // values with columns, while multiple rows add names only, so valueIndex never advances.
                     if (valueIndex >= values.Length && IsComputedColumn(columnInfos[columnIndex])) {
                         break;
                     }
