@@ -244,6 +244,12 @@ namespace rys250J
             {
                 int offset = 0;
 
+                while (available <= 0)
+                {
+                    ikq.RD();
+                    available = Math.Min(ts(), data.Length);
+                }
+
                 while (offset < data.Length)
                 {
                     q(data, offset, available);
@@ -412,6 +418,9 @@ namespace rys250J
                                 {
                                     throw readExc;
                                 }
+
+                                //释放锁
+                                XYA.l(elw, 10);
                             }
 
                             ikv = false;
