@@ -1914,7 +1914,7 @@ namespace rys250J
                             outOfOrderQueue.nam(queued);
                             continue;
                         }
-                        if (packet.W() <= receiveSequence)
+                        if (queued.W() <= receiveSequence)
                         {
                             outOfOrderQueue.nam(queued);
                             continue;
