@@ -181,9 +181,8 @@ namespace rys250J
 
                 int dataStart = padding + 1;
 
-                // This takes length minus dataStart bytes from the decrypted buffer, where length
-                // is the full wire length including IV and tag.
-                byte[] result = XYn.q(decrypted, dataStart, length - dataStart);
+                // This takes the rest of the decrypted buffer after the padding.
+                byte[] result = XYn.q(decrypted, dataStart, decrypted.Length - dataStart);
 
                 return result;
             }
