@@ -28,6 +28,7 @@ namespace rys250J
 			this.signaturePaths.G();
 			this.insideSignature = false;
 			signatures.G();
+			paths.G();
 			this.WU(0, 0);
 			this.j();
 			this.WU(100, 0);
