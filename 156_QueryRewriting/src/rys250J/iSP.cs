@@ -127,7 +127,9 @@ namespace rys250J {
 			{
 			// Runs on success and failure alike, so the connection is closed even when the fields
 			// cannot be read.
-			H.Sw();
+			if (H != null) {
+				H.Sw();
+			}
 			}
 		}
 		internal  sealed class QueryField {
