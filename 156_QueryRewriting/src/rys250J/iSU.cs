@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using system.data.common;
+using System.Data.Common;
 using Provider.Common;
 
 namespace rys250J
@@ -527,7 +527,7 @@ namespace rys250J
                 language.e("SV", "V");
                 language.e("BG", "W");
                 language.e("LT", "X");
-                language.e("LV", "V");
+                language.e("LV", "Y");
                 language.e("Z1", "Z");
                 language.e("AF", "a");
                 language.e("IS", "b");
