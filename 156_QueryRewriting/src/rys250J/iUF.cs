@@ -70,9 +70,10 @@ namespace rys250J
         this.stage = "CDHDR";
         iVA dateFilter = new iVA();
         // Only comparisons on ReplicateDateTimeColumn become UDATE/UTIME conditions; if the
-        // criteria have none, the header query starts with " AND".
+        // criteria have none, the header query has only the object class condition.
         AppendDateFilter(this.deletedOnly ? query.VG().BH() : query.b().BH(), dateFilter, timeZone);
-        string headerQuery = dateFilter.ToString() + " AND OBJECTCLAS IN " + builder.ToString();
+        string headerQuery = (dateFilter.l() > 0 ? dateFilter.ToString() + " AND " : "")
+          + "OBJECTCLAS IN " + builder.ToString();
 
         this.ebm.vB("Cols", "CHANGENR");
         this.ebm.vB("Query", headerQuery);
@@ -281,16 +282,16 @@ namespace rys250J
           }
 
           op = comparison.c();
-          // The column is on the left here, so the operator is turned around to match the
-          // right-hand value.
+          // The column is on the right here, so the operator is turned around to put the
+          // column first.
           if (op == QSP.TF)
-            op = QSP.TH;
-          else if (op == QSP.TD)
             op = QSP.TK;
+          else if (op == QSP.TD)
+            op = QSP.TH;
           else if (op == QSP.TK)
-            op = QSP.TD;
-          else if (op == QSP.TH)
             op = QSP.TF;
+          else if (op == QSP.TH)
+            op = QSP.TD;
         }
         else if (comparison.V() is Qcn && comparison.r() is rQB && tQ.Eo(((QUV)(Qcn)comparison.V()).r(), "ReplicateDateTimeColumn"))
         {
