@@ -464,8 +464,8 @@ namespace rys250J
 						}
 					}
 					// Each requested ordering is followed by ", ", so the key columns that follow
-					// join the list correctly; if there are no key columns the list ends with a
-					// trailing separator.
+					// join the list correctly; if there are no key columns the trailing separator
+					// is removed at the end.
 					orderBy.pI(", ");
 				}
 			} finally {
@@ -483,6 +483,9 @@ namespace rys250J
 				}
 			}
 			string result = orderBy.ToString();
+			if (keys.e() == 0 && result.EndsWith(", ")) {
+				result = result.Substring(0, result.Length - 2);
+			}
 			return result;
 		}
 		/// <summary>
