@@ -224,9 +224,8 @@ namespace rys250J
             inputValues.c(inputNames[i], context.tm(inputNames[i], 0));
             if (tableColumns.ContainsKey(inputNames[i].ToUpper()) == false)
             {
-              // Substring(6) removes a six-character prefix such as "INPUT_"; a custom prefix of
-              // another length is cut at the same position.
-              ebm.vB("param:" + inputNames[i].Substring(6), context.RC(inputNames[i]));
+              // The matched prefix, such as "INPUT_", is removed from the name.
+              ebm.vB("param:" + inputNames[i].Substring(prefix.Length), context.RC(inputNames[i]));
             }
             else
             {
@@ -515,9 +514,9 @@ namespace rys250J
         string name = row.va("Name", i);
         string value = row.va("Value", i);
 
-        if (this.columnTypes.ContainsKey(name.ToLower()))
+        if (this.columnTypes.ContainsKey(name))
         {
-          value = ConvertValue(value, this.columnTypes.l(name.ToLower()));
+          value = ConvertValue(value, this.columnTypes.l(name));
         }
 
         S.tH(name, value);
@@ -550,9 +549,9 @@ namespace rys250J
         string name = row.va("Name", i);
         string value = row.va("Value", i);
 
-        if (this.columnTypes.ContainsKey(name.ToLower()))
+        if (this.columnTypes.ContainsKey(name))
         {
-          value = ConvertValue(value, this.columnTypes.l(name.ToLower()));
+          value = ConvertValue(value, this.columnTypes.l(name));
         }
 
         target.tH(name, value);
