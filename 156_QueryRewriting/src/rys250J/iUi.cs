@@ -90,7 +90,7 @@ namespace rys250J {
                         columnSize = field.ebw + 2;
                     }
                     restrictions = LX.W(QQm.s(field.A()), columnSize, precision, scale);
-                    script.pI("    <attr name='" + tQ.eJ(field.S, false, true) + "' xs:type='" + field.A() + "'" + restrictions + other + " description='" + (field.Y.Equals("") ? field.S : field.Y) + "' readonly='true'/>\n");
+                    script.pI("    <attr name='" + tQ.eJ(field.S, false, true) + "' xs:type='" + field.A() + "'" + restrictions + other + " description='" + System.Security.SecurityElement.Escape(field.Y.Equals("") ? field.S : field.Y) + "' readonly='true'/>\n");
                 } else {
                     ok = inputsStarted;
                     if (!ok) {
@@ -98,7 +98,7 @@ namespace rys250J {
                         inputsStarted = true;
                     }
                     restrictions = LX.W(QQm.s(field.A()), columnSize, precision, scale);
-                    script.pI("    <input name='" + tQ.eJ(field.S, false, true) + "' xs:type='" + field.A() + "'" + restrictions + other + " description='" + (field.Y.Equals("") ? field.S : field.Y) + "' readonly='true'/>\n");
+                    script.pI("    <input name='" + tQ.eJ(field.S, false, true) + "' xs:type='" + field.A() + "'" + restrictions + other + " description='" + System.Security.SecurityElement.Escape(field.Y.Equals("") ? field.S : field.Y) + "' readonly='true'/>\n");
                 }
             }
             string variant = "";
