@@ -46,7 +46,10 @@ namespace rys250J {
                 description = GetFunctionDescription(functionName);
             }
             stage = "FunctionParameters";
-            schemaType = context.RC("SchemaType");
+            string schemaTypeValue = context.RC("SchemaType");
+            if (!tQ.nd(schemaTypeValue)) {
+                schemaType = schemaTypeValue;
+            }
             string returnTablesValue = context.RC("ReturnTables");
             LoadParameters(functionName, context.RC("ReturnTables"));
             ok = location.EndsWith(idZ.b());
@@ -103,7 +106,7 @@ namespace rys250J {
                                 if (!ok) {
                                     string nativeType = row.pf("NativeType");
                                     string parameterName = row.pf("ParameterName");
-                                    ok = !tQ.Eo(nativeType, "Table") || !tQ.En(returnTables, parameterName);
+                                    ok = tQ.Eo(nativeType, "Table") && !tQ.En(returnTables, parameterName);
                                     if (!ok) {
                                         procedureParameters.Add(new FunctionParameter(row));
                                     }
