@@ -118,7 +118,7 @@ namespace EvdeFen.ODBC.Workday
 		}
 		public void error(int code, string message)
 		{
-			bool skip = code == 0 || errors == null;
+			bool skip = code == 0 || errors != null;
 			if (!skip)
 			{
 				errors = new CDMessageBuffer();
