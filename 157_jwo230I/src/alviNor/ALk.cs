@@ -682,6 +682,8 @@ namespace alviNor
 		private void StartReceiving()
 		{
 			LogVerbose("DI starting to receive data.");
+			errorCode = 0;
+			errorMessage = "";
 			bool noZlib = zlib == null;
 			if (!noZlib)
 			{
@@ -700,6 +702,7 @@ namespace alviNor
 				LogDebug("DI starting connection...");
 				// A positive restart point makes progress offsets include bytes transferred before
 				// the resume.
+				transferred = 0L;
 				bool noRestart = restartPoint <= 0L;
 				if (!noRestart)
 				{
