@@ -323,7 +323,7 @@ namespace alviNor
 					}
 					NextToken();
 					alias = sR.RL(ParseAlias(), function + "(" + distinct + fieldName + ")");
-					return cO.I(fieldName, alias, function);
+					return cO.I(fieldName, alias, function, true);
 				}
 				else if (token.M == xYH._TU)
 				{
@@ -452,6 +452,7 @@ namespace alviNor
 			public readonly String duq;
 			public readonly RCR<cF> M;
 			public readonly String g;
+			private bool countDistinct;
 			/// <summary>
 			/// The kind T decides which fields are set: _TD has only a name and alias, _fD adds a
 			/// field list, WO adds a function and may have a null name.
@@ -474,6 +475,12 @@ namespace alviNor
 			public static cO I(String name, String alias, String function)
 			{
 				cO element = new cO(cn.WO, name, alias, null, function);
+				return element;
+			}
+			internal static cO I(String name, String alias, String function, bool distinctValues)
+			{
+				cO element = new cO(cn.WO, name, alias, null, function);
+				element.countDistinct = distinctValues;
 				return element;
 			}
 
@@ -527,7 +534,8 @@ namespace alviNor
 							{
 								return false;
 							}
-							return g.Equals(element.g) && duq.Equals(element.duq) && (c == null || c.Equals(element.c));
+							return g.Equals(element.g) && duq.Equals(element.duq) && (c == null || c.Equals(element.c))
+								&& countDistinct == element.countDistinct;
 						}
 					default:
 						{
@@ -569,7 +577,7 @@ namespace alviNor
 							{
 								text = g + "() AS " + duq;
 							}
-							else if (WeA.o(g, "COUNT"))
+							else if (countDistinct)
 							{
 								text = g + "(DISTINCT " + c + ") AS " + duq;
 							}
