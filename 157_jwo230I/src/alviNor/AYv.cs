@@ -77,6 +77,7 @@ namespace alviNor
             requestOptions = f();
 
 			concealedRepeatersEmbeddingXPath = new xjF<string, string>();
+			resultColumnMetaData = new RCR<WFQ>();
 
 			// This condition forces sequential paging with a single thread.
 			if (Hk.h(o))
