@@ -366,9 +366,9 @@ namespace alviNor
                         {
                             string column = columns.get_Current();
                             // Columns in one group can hold different numbers of values; when a
-                            // column has fewer values than the current position it is set to null
+                            // column has no value at the current position it is set to null
                             // instead of a value.
-                            if (original.WJ(column) >= position)
+                            if (original.WJ(column) > position)
                             {
                                 row.tN(column, original.tF(column, position));
                             }
