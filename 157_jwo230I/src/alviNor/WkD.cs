@@ -12,6 +12,7 @@ namespace alviNor
 
 		public void Ug(WWY item)
 		{
+			isProcessingUser = false;
 			XW(item);
 			RLB command = Y.o();
 			m(command);
