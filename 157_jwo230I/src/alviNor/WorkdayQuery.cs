@@ -785,6 +785,10 @@ namespace alviNor
 						serverPaging = false;
 					}
 				}
+				else
+				{
+					serverPaging = false;
+				}
 			}
 			if (!serverPaging)
 			{
