@@ -684,7 +684,7 @@ namespace alviNor
 
 						// A reference property has exactly one ID member, and the type attribute
 						// comes first. isReferenceProperty has already checked both.
-						ARt idMember = ((ARM)item.dti.M).k.T(0);
+						ARt idMember = ((ARM)aggInputType).k.T(0);
 						ARt typeAttribute = ((ARM)idMember.M).M.T(0);
 
 						bool multipleAttributes = ((ARM)idMember.M).M.Q() > 1;
