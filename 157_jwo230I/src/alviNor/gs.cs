@@ -620,7 +620,7 @@ namespace alviNor
             scale = ((scale >= G) ? scale : G);
           }
         }
-        if (scale > V(type))
+        if (V(type) != -1 && scale > V(type))
         {
           scale = V(type);
         }
@@ -1429,7 +1429,7 @@ namespace alviNor
             scale = ((scale >= G) ? scale : G);
           }
         }
-        if (scale > V(type))
+        if (V(type) != -1 && scale > V(type))
         {
           scale = V(type);
         }
