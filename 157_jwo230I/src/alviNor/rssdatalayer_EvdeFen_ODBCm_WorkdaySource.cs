@@ -15,6 +15,13 @@ namespace alviNor {
         private String cachedText = "";
         private String itemComment = "";
 
+        // Builds an item with no children, for use as a clone target.
+        private FWe(Boolean empty)
+            : base("item", "")
+        {
+            K = true;
+        }
+
         public FWe(String title, String description, String link)
             : base("item", "")
         {
@@ -68,7 +75,7 @@ namespace alviNor {
         /// </summary>
         public override Object Clone()
         {
-            FWe newObject = new FWe();
+            FWe newObject = new FWe(true);
 
             for (int i = 0; i < ((AHu)this).o(); i++)
             {
