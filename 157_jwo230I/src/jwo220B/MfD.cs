@@ -126,9 +126,9 @@ namespace jwo220B {
 		}
 
         public void P(int level, String name) {
-            // A new error buffer starts only at a nonzero level and only when one already exists,
-            // which replaces earlier text.
-            if (level != 0 && errorText != null) {
+            // A new error buffer starts only at a nonzero level and only when none exists yet,
+            // so earlier text is kept.
+            if (level != 0 && errorText == null) {
                 errorText = new DZ();
                 try {
                     errorText.X("[").X(""+level).X("] ").X(name);
