@@ -252,9 +252,9 @@ namespace jwo220B
 									foreach (MfC child in responseData.d)
 									{
 										// Only the first repeating child becomes the row source.
-										// When a mapping exists for the first table's name, only
+										// When a mapping exists for this table's name, only
 										// the mapped child is taken.
-										if (child.a.Equals("unbounded") && (!MrN.cwi.ContainsKey(tables[0].j()) || child.R.Equals(MrN.cwi.e(tables[0].j()))))
+										if (child.a.Equals("unbounded") && (!MrN.cwi.ContainsKey(table.j()) || child.R.Equals(MrN.cwi.e(table.j()))))
 										{
 											string foreignKey = null;
 											string masterColumnName = null;
