@@ -152,8 +152,11 @@ namespace jwo220B {
 				if(tx.hB(host) || tx.hB(tenant) || tx.hB(service)) {
 					throw new UV("WorkdayUrl", "Either Host, Service, and Tenant, or URL must be specified to connect to Workday.");
 				}
+				if(tx.hB(user) || tx.hB(pwd)) {
+					throw new UV("Credentials", "Both username and password must be specified in order to connect to workday.");
+				}
 			} else {
-				// Credentials and WSDL details are required only when APIURL is given.
+				// Credentials are always required, and WSDL details are required only when APIURL is given.
 				if(tx.hB(user) || tx.hB(pwd)) {
 					throw new UV("Credentials", "Both username and password must be specified in order to connect to workday.");
 				}
