@@ -506,7 +506,7 @@ namespace jwo220B
 					namePath.NY(".");
 				}
 				namePath.NY(attribute.R);
-				xpath.NY("@").NY(attribute.R);
+				xpath.NY("/@").NY(attribute.R);
 
 				dataType = attribute.cxi;
 				// MoneyType maps to decimal even though it is a complex type.
@@ -574,9 +574,9 @@ namespace jwo220B
 					{
 						idType = (Mfo)(object)idAttribute.g;
 					}
-					else if (element.g == null)
+					else if (idAttribute.g == null)
 					{
-						string idTypeKey = element.d + ":" + element.q;
+						string idTypeKey = idAttribute.d + ":" + idAttribute.q;
 						if (schemaTypes.ContainsKey(idTypeKey) && (object)schemaTypes.e(idTypeKey) is Mfo)
 						{
 							idType = (Mfo)(object)schemaTypes.e(idTypeKey);
