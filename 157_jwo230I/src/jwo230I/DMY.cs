@@ -712,7 +712,7 @@ namespace jwo230I
 
         private void RemoveNamespace(string prefix)
         {
-            if (!GetNamespaces().ContainsKey(prefix))
+            if (GetNamespaces().ContainsKey(prefix))
                 GetNamespaces().k(prefix);
         }
 
@@ -772,9 +772,9 @@ namespace jwo230I
                         if (response != null)
                             response.X();
                     }
-                    // Downloaded content is written back to the cache only when caching is on. The
-                    // path joins the directory, another separator and the key.
-                    if (this.I.NP())
+                    // Downloaded content is written back to the cache only when caching is on and a
+                    // directory is set. The path joins the directory, another separator and the key.
+                    if (this.I.NP() && !Hw.Fe(cacheDirectory))
                         DMP.b(connection, content, cacheDirectory + DfH.p() + key);
                 }
                 else
