@@ -13,7 +13,7 @@ namespace jwo230I {
   }
 
   public void uN(char[] chars) {
-   buffer.Kh((object) chars);
+   buffer.Ar(chars, 0, chars.Length);
   }
 
   public void ui(char[] chars, int offset, int length) {
