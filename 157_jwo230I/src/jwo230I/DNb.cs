@@ -84,6 +84,7 @@ namespace jwo230I {
       return true;
      }
     }
+    json.p("/json/errors/[1]");
    }
    return base.TN(json);
   }
