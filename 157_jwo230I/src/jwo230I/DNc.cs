@@ -134,8 +134,8 @@ namespace jwo230I {
   }
 
   public void uu(int code, string message) {
-   // Only rebuilds the message when a non-200 status has already created an error body.
-   if (code != 0 && errorBody != null) {
+   // Records the message unless error body bytes have already been captured.
+   if (code != 0 && (errorBody == null || errorBody.l() == 0)) {
     errorBody = new qP();
     try {
      errorBody.k("[").k("" + code).k("] ").k(message);
