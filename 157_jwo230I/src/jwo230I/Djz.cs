@@ -147,6 +147,11 @@ namespace jwo230I
         // role is: 1 for aggregate argument, 2 for ordering, 3 for total aggregate, 4 for any property.
         private bool IsSupportedProperty(Ezf field, int role)
         {
+            if (field == null)
+            {
+                return false;
+            }
+
             if (Hw.Hr(field.Lr("other:isfake"), false))
             {
                 return false;
