@@ -84,7 +84,10 @@ namespace jwo230I
         else
         {
           entry = this.I(catalog);
-          entry.X(feature, schema, name);
+          if (entry != null)
+          {
+            entry.X(feature, schema, name);
+          }
         }
       }
     }
