@@ -84,9 +84,12 @@ namespace jwo230I
         }
         else
         {
-          // k returns null for an uncached schema, so invalidating one that is not cached throws.
+          // k returns null for an uncached schema, so invalidating one that is not cached is ignored.
           entry = k(schema);
-          entry.M(feature, name);
+          if (entry != null)
+          {
+            entry.M(feature, name);
+          }
         }
       }
     }
