@@ -208,14 +208,18 @@ namespace jwo230I
       else if (feature == ETI.Procedure)
       {
         key = ETf.M(name);
-        if (procedures.b(key))
+        ETq locked = procedures;
+        lock (locked)
         {
-          procedures.H(key);
-          procedures.y(key, value);
-        }
-        else
-        {
-          procedures.y(key, value);
+          if (locked.b(key))
+          {
+            locked.H(key);
+            locked.y(key, value);
+          }
+          else
+          {
+            locked.y(key, value);
+          }
         }
       }
     }
@@ -292,9 +296,9 @@ namespace jwo230I
       ETq lockObject = null;
       Egx<object> collection = new Egx<object>();
       Egx<string> keys = new Egx<string>();
-      // Unlike GetTableTypes, a types array starting with a null element is not treated as all
-      // types, and ToUpper throws on the null element.
-      if (types == null)
+      // As in GetTableTypes, a types array starting with a null element is treated as all
+      // types.
+      if (types == null || (types.Length > 0 && types[0] == null))
       {
         bool lockTaken = false;
         try
