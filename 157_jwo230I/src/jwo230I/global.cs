@@ -286,6 +286,7 @@ namespace jwo230I {
 			timeout = Hw.Hg(A.AP("Timeout"), 60);
 			columnOptions = g();
 			columnNames = new fgH<string, string>();
+			columns = new Egx<DIw>();
 			// When this check holds, all paging and lookups run on a single thread.
 			if (lP.p((oI) A)) {
 				maxThreads = 1;
