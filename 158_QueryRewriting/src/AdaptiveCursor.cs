@@ -68,6 +68,10 @@ namespace QueryRewriting
             // With prefetch, a cursor whose probe slice gave no columns counts as empty. It is
             // dropped, and the caller then tries the next pending slices.
             source = prefetch && cursor.GetColumns() == null ? null : cursor;
+            if (source == null)
+            {
+                cursor.Close();
+            }
             return (source != null);
         }
 
