@@ -206,7 +206,7 @@ namespace QueryRewriting {
             }
             if (diskStream != null) {
                 try {
-                    output.VwV((int)diskStream.F());
+                    output.VwV(diskStream.F());
                 } catch(System.IO.IOException ex) {
                     throw new PgpException((System.Exception)ex);
                 }
