@@ -44,11 +44,23 @@ namespace QueryRewriting {
     public void SetNinthValue(string value) { ninth.k(value); }
 
     /// <summary>
-    /// MemberwiseClone copies references only, so the copy and the original hold the same nine
-    /// TextBuffer objects. A k call made through either one acts on the buffer both share. Only
-    /// authMechanism is held separately by each.
+    /// MemberwiseClone copies references only, so each of the nine TextBuffer objects is then
+    /// replaced in the copy by a new buffer holding the same text. A k call made through either
+    /// one acts only on its own buffer, and authMechanism is held separately by each.
     /// </summary>
-    public object Clone() { object value = MemberwiseClone(); return value; }
+    public object Clone() {
+      AuthSettings value = (AuthSettings)MemberwiseClone();
+      value.first = CopyBuffer(first); value.second = CopyBuffer(second); value.third = CopyBuffer(third);
+      value.fourth = CopyBuffer(fourth); value.fifth = CopyBuffer(fifth); value.sixth = CopyBuffer(sixth);
+      value.seventh = CopyBuffer(seventh); value.eighth = CopyBuffer(eighth); value.ninth = CopyBuffer(ninth);
+      return value;
+    }
+
+    private static TextBuffer CopyBuffer(TextBuffer source) {
+      TextBuffer copy = new TextBuffer();
+      copy.k(source.L());
+      return copy;
+    }
 
     TextBuffer first = new TextBuffer(), second = new TextBuffer(), third = new TextBuffer(), fourth = new TextBuffer();
     int authMechanism;
