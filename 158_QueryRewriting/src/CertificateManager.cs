@@ -2523,8 +2523,7 @@ internal sealed class CertificateManager : EmptyArrays, ICertificateLogger
 			CertExtension extension = (CertExtension)customExtensions.D(i);
 			if(b.Equals(extension.j()))
 			{
-				// When the OID is not yet in the list, null or empty data still reaches the Add
-				// below.
+				// When the OID is not yet in the list, null or empty data adds nothing below.
 				if(y == null || y.Length == 0)
 				{
 					customExtensions.VOQ(i);
@@ -2537,6 +2536,8 @@ internal sealed class CertificateManager : EmptyArrays, ICertificateLogger
 			}
 		}
 
+		if(y == null || y.Length == 0)
+			return;
 		customExtensions.Add(new CertExtension(b, y, false));
 	} // SetCustomExtension(string, byte[])
 
