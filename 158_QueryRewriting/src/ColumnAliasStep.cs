@@ -33,9 +33,9 @@ namespace QueryRewriting
 				while (t.MoveNext())
 				{
 					NamedReference n = t.Current;
-					// Columns that are not delimited keep their form; only delimited ones of the
+					// Columns that are delimited keep their form; only undelimited ones of the
 					// three kinds below are renamed.
-					if (!n.IsDelimited())
+					if (n.IsDelimited())
 					{
 						l.Add(n);
 					}
