@@ -13,8 +13,8 @@ namespace QueryRewriting
             a.BeginElement(tag);
             this.Identifier.k(a);
             this.Content = a.ReadBitString();
-            // The element is closed with EndSequence instead of EndElement.
-            a.EndSequence();
+            // The element is closed with EndElement.
+            a.EndElement();
         }
 
         public void WriteImplicitContent(AsnBuilder a, int tag)
