@@ -33,10 +33,11 @@ namespace QueryRewriting
 			parser.F("SCHEMA");
 
 			SqlToken currTok = parser.N();
-			// IF must be followed by EXISTS; the pair sets ifNotExists.
+			// IF must be followed by NOT EXISTS; the clause sets ifNotExists.
 			if (currTok.x("IF"))
 			{
 				parser.t();
+				parser.F("NOT");
 				parser.F("EXISTS");
 
 				ifNotExists = true;
