@@ -104,18 +104,19 @@ namespace QueryRewriting
 		}
 
 		/// 
-		/// Parses the optional IF EXISTS clause and the table name.
+		/// Parses the optional IF NOT EXISTS clause and the table name.
 		/// 
 		/// @param parser the parser
 		/// 
 		private void ParseTableName(CommandTextSource parser)
 		{
 			SqlToken currTok = parser.N();
-			// IF EXISTS is accepted here and stored as ifNotExists; it must come before the table
+			// IF NOT EXISTS is accepted here and stored as ifNotExists; it must come before the table
 			// name.
 			if (currTok.x("IF"))
 			{
 				parser.t();
+				parser.F("NOT");
 				parser.F("EXISTS");
 
 				this.ifNotExists = true;
