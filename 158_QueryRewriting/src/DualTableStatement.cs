@@ -64,8 +64,8 @@ namespace QueryRewriting
 			string suffix, string name, ValueList<Binding> bindings)
 		{
 			LookupTable<string, ColumnMapping> map = new LookupTable<string, ColumnMapping>();
-			// A name equal to DUAL gets an empty map, so no table columns are registered for it.
-			if (!StringSlice.F(name, "DUAL"))
+			// Only a name equal to DUAL gets the dual columns registered; other names get an empty map.
+			if (StringSlice.F(name, "DUAL"))
 				map.j(name.ToLower(), GetDualColumns(prefix, suffix, name.ToLower()));
 			return map;
 		}
