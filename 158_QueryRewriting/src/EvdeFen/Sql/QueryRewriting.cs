@@ -475,8 +475,8 @@ namespace QueryRewriting {
 
         /// <summary>
         /// Returns a set with the given values laid over the overrides, except for entries whose
-        /// value already matches the base list; those are dropped as redundant. If nothing is left
-        /// to add, this same instance is returned.
+        /// value already matches the base list and whose key has no override; those are dropped as
+        /// redundant. If nothing is left to add, this same instance is returned.
         /// </summary>
         public NameValueSet RemoveKeys(Hashtable values) {
             Hashtable remaining;
@@ -501,10 +501,12 @@ namespace QueryRewriting {
                             } else {
                                 string value = (string) values[current];
                                 string baseValue = this.basePairs.RX(found + 1);
-                                // Only a base value that matches, as decided by StringUtil.nh,
-                                // lets the entry be dropped; a differing value stays and later
-                                // becomes an override.
-                                bool differs = !StringUtil.nh(baseValue, value);
+                                // Only a base value that matches, as decided by StringUtil.nh, on
+                                // a key with no override lets the entry be dropped; any other
+                                // entry stays and later becomes an override.
+                                bool differs = !StringUtil.nh(baseValue, value) || (this.overridePairs != null
+                                    && PairListHelper.FindKeyIndex(this.overridePairs, this.overridePairs.lK(), key,
+                                        key.Length) >= 0);
                                 if (!differs) {
                                     // The caller's table is copied into a new one before the first
                                     // removal, so the table passed in is never changed.
