@@ -61,9 +61,9 @@ namespace QueryRewriting
 			}
 			catch(Exception)
 			{
-				// Execution errors are swallowed unless verbose mode is on, so a plan can still be
-				// returned even when the query fails.
-				if(ExplainMode.IsVerbose(innerStatement))
+				// Execution errors are swallowed only when explain capture started and verbose mode is off,
+				// so a plan can still be returned even when the query fails.
+				if(ExplainMode.IsVerbose(innerStatement) || !explainStarted)
 					throw;
 			}
 			finally
