@@ -1494,8 +1494,9 @@ namespace QueryRewriting {
               share.B(property.QY());
             }
             else if (((EmptyArrays)this).C(property.M(), "shareUsageBytes") == 0) {
-              // Usage bytes and quota are parsed as int, which throws for values beyond int range.
-              share.G(int.Parse(property.QY()));
+              // Usage bytes are parsed as long and capped at the int range the share's field holds;
+              // quota is parsed as int, which throws for values beyond int range.
+              share.G((int)Math.Min(long.Parse(property.QY()), int.MaxValue));
             }
             else if (((EmptyArrays)this).C(property.M(), "shareQuota") == 0) {
               share.t(int.Parse(property.QY()));
