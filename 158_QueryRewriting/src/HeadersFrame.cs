@@ -302,7 +302,7 @@ namespace QueryRewriting
                     table.Add(name, value);
                     table.SetMaxSize(stream.Connection().HeaderTableSize());
                 }
-                else if ((first & 16) == 16)
+                else if ((first & 240) == 16)
                 {
                     if (first != 16)
                     {
