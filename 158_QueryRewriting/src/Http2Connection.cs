@@ -158,6 +158,7 @@ namespace QueryRewriting
             this.prefaceSent = false;
             this.nextStreamId = 1;
             this.SendWindow = 65535;
+            this.ReceiveWindow = 65535;
         }
 
         public void SendClientPreface()
@@ -172,7 +173,7 @@ namespace QueryRewriting
             update.SetWindowSizeIncrement(this.connectionWindowSize);
             SendFrame(update.Serialize());
             LogInfo("Send HTTP/2 Frame type is WindowUpdateFrame(" + update.FrameType() + ").", "HTTP2");
-            this.SendWindow += this.connectionWindowSize;
+            this.ReceiveWindow += this.connectionWindowSize;
             this.prefaceSent = true;
         }
 
@@ -186,7 +187,7 @@ namespace QueryRewriting
 
         public void WriteStreamData(byte[] data, int offset, int count, bool endStream)
         {
-            if (this.stream.Connection() != null)
+            if (this.stream != null && this.stream.Connection() != null)
             {
                 this.stream.SendData(data, offset, count, endStream);
             }
@@ -206,7 +207,7 @@ namespace QueryRewriting
 
         public void CloseStream()
         {
-            if (this.stream.Connection() != null)
+            if (this.stream != null && this.stream.Connection() != null)
             {
                 this.stream.Close();
             }
