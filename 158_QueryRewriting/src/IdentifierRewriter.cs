@@ -67,9 +67,10 @@ namespace QueryRewriting {
         /// </summary>
         protected override NamedReference Rewrite(NamedReference column) {
             if (!(column is NamedExpression) || column is ComputedColumn) {
+                bool wasNested = nested;
                 nested = true;
                 column = base.Rewrite(column);
-                nested = false;
+                nested = wasNested;
                 return column;
             }
             string name = column.IsDelimited() && useAliases ? column.GetAlias() : column.GetName();
