@@ -50,6 +50,7 @@ namespace QueryRewriting
                     finally {
                         ((KeyListCriteria)right).EnableFetchAll();
                     }
+                    text = ((KeyListCriteria)right).BuildSqlText(usefilter);
                 }
                 else
                 {
