@@ -240,9 +240,9 @@ namespace QueryRewriting
 
                                 if (include)
                                 {
-                                    // Elements are addressed as index + 1, so a zero-based "[0]"
+                                    // Elements are addressed as position + 1, so a zero-based "[0]"
                                     // and a one-based "[1]" both address the same first element.
-                                    string itemPath = firstPart.ToString() + "[" + (index + 1) + "]" + secondPart.ToString();
+                                    string itemPath = firstPart.ToString() + "[" + (i + 1) + "]" + secondPart.ToString();
 
                                     string itemValue = null;
 
