@@ -43,13 +43,17 @@ namespace QueryRewriting {
         }
 
         public override object Clone() {
-            object copy = base.MemberwiseClone();
+            JwtClaim copy = (JwtClaim)base.MemberwiseClone();
+            copy.name = new TextBuffer();
+            copy.name.k(this.name.L());
+            copy.value = new TextBuffer();
+            copy.value.k(this.value.L());
             return copy;
         }
 
         /// <summary>
-        /// Two claims are equal when their name, value and type all match. GetHashCode is inherited
-        /// from the base class.
+        /// Two claims are equal when their name, value and type all match. GetHashCode is derived
+        /// from the value type so that equal claims share a hash code.
         /// </summary>
         public override bool Equals(object obj) {
             bool result;
@@ -64,7 +68,7 @@ namespace QueryRewriting {
         }
 
         public override int GetHashCode() {
-            int hashCode = base.GetHashCode();
+            int hashCode = this.valueType.GetHashCode();
             return hashCode;
         }
     }
