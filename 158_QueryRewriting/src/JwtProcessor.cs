@@ -558,8 +558,10 @@ namespace QueryRewriting {
             this.outputMessage.E(this.jweEngine.j());
             // If the decrypted content is itself a five-part or three-part token, it is kept as
             // the new encodedToken for a following Verify or Decrypt, and no claims are read from
-            // it. Otherwise the content is parsed as the claims JSON.
-            if (this.IsEncryptedToken(this.outputMessage.L()) || this.IsSignedToken(this.outputMessage.L())) {
+            // it. Otherwise the content is parsed as the claims JSON; content that starts with "{"
+            // is claims JSON even when dots in its values split it into three or five parts.
+            bool isToken = this.IsEncryptedToken(this.outputMessage.L()) || this.IsSignedToken(this.outputMessage.L());
+            if (isToken && !this.outputMessage.L().TrimStart().StartsWith("{", StringComparison.Ordinal)) {
                 this.encodedToken.k(this.outputMessage.L());
             } else {
                 this.ParseClaims(this.outputMessage.L());
