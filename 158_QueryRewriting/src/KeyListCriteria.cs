@@ -390,8 +390,10 @@ namespace QueryRewriting
         else
         {
           if ((text = this.GetPlanContext().GetCollection(false).ed(key.GetRawValue())) != null)
+          {
             builder.ZT(appended ? ",'" : "'").ZT(text.Replace("'", "''")).ZT("'");
-          appended = true;
+            appended = true;
+          }
         }
       }
       // When nothing was appended after the prefix, null is returned instead of an empty list such
