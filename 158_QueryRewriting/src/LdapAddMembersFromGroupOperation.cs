@@ -65,7 +65,7 @@ public void Execute(IFileSystemView input)
 		if (StringUtil.ac(memberList, ";", true)) { memberList = StringUtil.En(memberList, ';'); }
 		CommandParameters odp=new CommandParameters();
         string sql = "UPDATE Group Set Member = @userDNs Where Id = @group";
-        odp.Add(new DbParameter2("@group", (int) 16, base.H.Xa("Groupid")));
+        odp.Add(new DbParameter2("@group", (int) 16, GroupId));
         odp.Add(new DbParameter2("@userDNs", (int) 16, memberList));
         try
         {
