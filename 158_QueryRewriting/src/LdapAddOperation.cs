@@ -20,6 +20,7 @@ public void Execute(IFileSystemView input)
 		string delimiter= StringUtil.na(input.Xa("delimiter"), ";");
 		// AttrType#, AttrEncoding#, PushDataFormat#, AttrValue#
 		// 1 based index
+		int attrIndex= 0;
 		for(int index= 0; true; index++)
 		{
 			string attrType= input.Xa("attrType#" + (index + 1));
@@ -32,7 +33,7 @@ public void Execute(IFileSystemView input)
 				break;
 			}
             // Handling delimited attribute values.
-			if (pushDatFormat.Equals("DELIMITED"))
+			if ("DELIMITED".Equals(pushDatFormat))
 			{
 				string[] values= StringUtil.s(attrVal,false, delimiter[0], true, false);
 				for (int i = 0; i < values.Length; i++)
@@ -45,18 +46,21 @@ public void Execute(IFileSystemView input)
 							// A Base64 value is set by the attribute index, so index must match
 							// the position of the attribute just added.
 							Session.o(attrType);
-							Session.aQ(index, StringUtil.uZ(values[i].Trim()));
-							Session.C(index, 0);
+							Session.aQ(attrIndex, StringUtil.uZ(values[i].Trim()));
+							Session.C(attrIndex, 0);
+							attrIndex++;
                         }
 						else
 						{
 							Session.u(attrType, values[i].Trim());
+							attrIndex++;
 						}
                     }
 					else
 					{
 						// Further values are added with an empty attribute type.
 						Session.u("", values[i].Trim());
+						attrIndex++;
 					}
 				}
 			}
@@ -66,12 +70,14 @@ public void Execute(IFileSystemView input)
 				if (pValValueFormat != null && pValValueFormat.Equals("BASE64"))
 				{
 					Session.o(attrType);
-					Session.aQ(index, StringUtil.uZ(attrVal.Trim()));
-					Session.C(index, 0);
+					Session.aQ(attrIndex, StringUtil.uZ(attrVal.Trim()));
+					Session.C(attrIndex, 0);
+					attrIndex++;
                 }
 				else
 				{
 					Session.u(attrType, attrVal.Trim());
+					attrIndex++;
 				}
 			}
 		}
