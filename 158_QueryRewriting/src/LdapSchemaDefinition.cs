@@ -81,7 +81,7 @@ namespace QueryRewriting {
 					sb.Clear();
 				}
 				keyword = tokens[i];
-		  } else {
+		  } else if (i < tokens.Length - 1 || tokens[i] != ")") {
 				sb.Add(tokens[i]);
 		  }
       }
@@ -100,8 +100,8 @@ namespace QueryRewriting {
 	  }
       switch (keyword) {
       case "NAME":
-		if (StringUtil.Contains(value, "'")) {
-			name = StringUtil.Trim(StringUtil.SubstringBefore(value, " "));
+		if (StringUtil.Contains(value, "'") && !StringUtil.Contains(value, "(")) {
+			name = StringUtil.Trim(StringUtil.SubstringBefore(value, " ")).Trim('\'');
 		} else if (StringUtil.Contains(value, "(")) {
 			// For NAME ( 'a' 'b' ) the first two quoted names are kept: apostrophes 0 and 1
 			// delimit name, 2 and 3 delimit secondName. Any further names are ignored.
@@ -117,7 +117,9 @@ namespace QueryRewriting {
 				}
 			}
 			name = StringSlice.Substring(value, aposes[0] + 1, aposes[1]);
-			secondName = StringSlice.Substring(value, aposes[2] + 1, aposes[3]);
+			if (aposIndex > 3) {
+				secondName = StringSlice.Substring(value, aposes[2] + 1, aposes[3]);
+			}
 		} else {
 			name = value;
 		}
@@ -146,7 +148,7 @@ namespace QueryRewriting {
 		if (value.Contains("(")) {
 			string[] mayArr = StringUtil.Split(StringSlice.Substring(value, 1, value.IndexOf(")")), " $ ");
 			for (int i = 0; i < mayArr.Length; i++) {
-				this.mays.Add(StringUtil.SubstringBefore(mayArr[i], " "));
+				this.mays.Add(StringUtil.SubstringBefore(StringUtil.Trim(mayArr[i]), " "));
 			}
 		} else {
 			string[] mayArr = value.Split(new string[] {" $ "} , StringSplitOptions.None);
@@ -159,15 +161,16 @@ namespace QueryRewriting {
 		if (value.StartsWith("(")) {
 			string[] mustArr = StringUtil.Split(StringSlice.Substring(value, 1, value.IndexOf(")")), " $ ");
 			for (int i = 0; i < mustArr.Length; i++) {
-				this.musts.Add(mustArr[i]);
+				this.musts.Add(StringUtil.Trim(mustArr[i]));
 			}
 		} else {
 			this.musts.Add(value);
 		}
 		break;
+	  case "SYNTAX"://ignored
+		break;
 	  default:
-		// SYNTAX is a known keyword with no case here, so any definition that carries SYNTAX
-		// throws.
+		// A keyword with no case here throws.
 		throw ExceptionFactory.NewErrorException(new ErrorRecord.ErrorRecordBuilder().SetCode(0).SetMessage("LDAP parsing failed to find matching value type").SetProperty("Attribute Field", value).BuildWithSource());
       }
     }
