@@ -132,14 +132,14 @@ namespace QueryRewriting {
         private LogCategory(String catCode, String specCode, bool isSample)
             : this(catCode,
                    specCode,
-                   false,
+                   true,
                    StringUtil.Gf(StringUtil.hA(catCode)) + (specCode == null ? "" : "." + StringUtil.Gf(StringUtil.hA(specCode))),
                    isSample) {
         }
 
         /// <summary>
-        /// cloneRequired is false for the static categories, so their With* methods change the
-        /// shared instance in place. Copies are made with true and are not registered.
+        /// cloneRequired is true for the static categories, so their With* methods return a new
+        /// copy. Copies are made with false, change in place and are not registered.
         /// </summary>
         private LogCategory(String catCode, String specCode, bool cloneRequired, String fullCatCode, bool recordFullCode) {
             component = catCode;
@@ -164,7 +164,7 @@ namespace QueryRewriting {
 
         /// <summary>
         /// Returns this instance or a copy according to requiresClone. For the static categories it
-        /// is the same shared object.
+        /// is a new copy.
         /// </summary>
         public ErrorCategory WithIndex(String sessCounter) {
             LogCategory newLogSession = CopyIfRequired();
@@ -310,7 +310,7 @@ namespace QueryRewriting {
             if (!requiresClone)
                 return this;
 
-            LogCategory o = new LogCategory(component, subComponent, true, fullName, false);
+            LogCategory o = new LogCategory(component, subComponent, false, fullName, false);
             o.index = index;
             o.source = source;
             o.message = message;
