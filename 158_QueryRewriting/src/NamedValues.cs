@@ -60,11 +60,10 @@ namespace QueryRewriting {
 		}
 		
 		/// <summary>
-		/// Uses the base hash, which is reference-based, while Equals compares names. Two equal
-		/// instances can therefore hash differently.
+		/// Uses the hash of the name, ignoring case, matching Equals, which compares names.
 		/// </summary>
 		public override int GetHashCode() {
-			int hash = base.GetHashCode();
+			int hash = ((this.name == null) ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(this.name));
 			return hash;
 		}
 	}
