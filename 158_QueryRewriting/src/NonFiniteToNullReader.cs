@@ -23,7 +23,7 @@ namespace QueryRewriting
 		}
 		public bool IsNull(int ordinal)
 		{
-			bool result = this.source.IsNull(ordinal);
+			bool result = this.source.IsNull(ordinal) || this.ToNullIfNotFinite(this.source.GetValue(ordinal)) == null;
 			return result;
 		}
 		public void Close()
