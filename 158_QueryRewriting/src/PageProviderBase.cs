@@ -394,7 +394,7 @@ namespace QueryRewriting
                         ++index;
                     }
                 }
-                else
+                else if (socketres != null)
                 {
                     Enumerator2<IStringList> rowEnumerator = socketres.M();
                     try
