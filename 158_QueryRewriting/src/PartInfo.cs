@@ -82,8 +82,18 @@ namespace QueryRewriting {
     /// Returns a clone of this PartInfo object.
     /// </summary>
     public object Clone() {
-      // The text fields share their buffers with the original; the index and length are copied.
-      object sx = this.MemberwiseClone();
+      // The text fields get their own buffers holding the original's text; the index and length are copied.
+      PartInfo sx = (PartInfo)this.MemberwiseClone();
+      sx.partName = new TextBuffer();
+      sx.partPath = new TextBuffer();
+      sx.partType = new TextBuffer();
+      sx.partHash = new TextBuffer();
+      sx.partTag = new TextBuffer();
+      sx.partName.k(this.partName.L());
+      sx.partPath.k(this.partPath.L());
+      sx.partType.k(this.partType.L());
+      sx.partHash.k(this.partHash.L());
+      sx.partTag.k(this.partTag.L());
       return sx;
     }
     private TextBuffer partName = new TextBuffer();
