@@ -76,7 +76,8 @@ namespace QueryRewriting
                             {
                                 // In parallel mode, stepping back puts the same item through
                                 // again; it then lands in the next batch, so that slice is run
-                                // again along with the rest.
+                                // again along with the rest; the probe rows are not returned.
+                                current.MarkProbeOnly();
                                 --index;
                             }
                         }
@@ -222,9 +223,11 @@ namespace QueryRewriting
         {
             /// <summary>
             /// This holds the result of the first slice when it is run ahead to read the metadata.
-            /// BatchFiller adds it to results instead of running the batch's slices.
+            /// BatchFiller adds it to results instead of running the batch's slices, unless the
+            /// slice runs again in a later batch, in which case only its layout is used.
             /// </summary>
             private DataReaderWrapper probeResult;  // result of the slice read in advance
+            private bool probeOnly = false;         // probe slice runs again in a later batch
             private IConnectionFactory factory;
             private InnerModel innerModel;
             private int fetchSize;
@@ -570,6 +573,10 @@ namespace QueryRewriting
                 this.next = batch;
                 return next;
             }
+            public void MarkProbeOnly()
+            {
+                this.probeOnly = true;
+            }
             public CursorBatch GetNext()
             {
                 return next;
@@ -864,7 +871,20 @@ namespace QueryRewriting
                     {
                         // the first slice was read in advance
                         batch.PrepareResult(batch.items.RX(0), batch.probeResult);
-                        batch.results.Add(batch.probeResult);
+                        if (batch.probeOnly)
+                        {
+                            try
+                            {
+                                batch.probeResult.Close();
+                            }
+                            catch (System.Exception)
+                            {
+                            }
+                        }
+                        else
+                        {
+                            batch.results.Add(batch.probeResult);
+                        }
                     }
                     else if (batch.parallel)
                     {
