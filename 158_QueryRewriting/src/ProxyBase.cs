@@ -17,10 +17,13 @@ namespace QueryRewriting
         public IDataSource GetInner() { IDataSource inner = Inner; return inner; }
         public abstract void Release();
         /// <summary>
-        /// Commit always goes straight to Inner and never passes through the interceptor, unlike
-        /// Rollback.
+        /// Commit passes through the interceptor when one is set, like Rollback.
         /// </summary>
-        public virtual void Commit() { Inner.Commit(); }
+        public virtual void Commit()
+        {
+            ProxyBase.CommitCall call;
+            if (!(Interceptor == null)) { call = new ProxyBase.CommitCall(Inner.Commit); Interceptor.Invoke(call, null); } else { Inner.Commit(); }
+        }
         public int GetCommandTimeout()
         {
             ProxyBase.GetCommandTimeoutCall call; int result;
@@ -289,6 +292,7 @@ namespace QueryRewriting
         private delegate void CancelCall();
         private delegate ServerDetails[] GetSpecialColumnsCall(string p0, string p1, string p2, int p3);
         private delegate void RollbackCall();
+        private delegate void CommitCall();
         private delegate ColumnDescriptor[] GetColumnPrivilegesCall(string p0, string p1, string p2, string p3);
         private delegate FieldDescriptor[] GetTablePrivilegesCall(string p0, string p1, string p2);
         private delegate ProcedureInfo[] GetTableTypesCall(string p0, string p1, string p2);
