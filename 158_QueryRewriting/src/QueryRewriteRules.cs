@@ -854,12 +854,12 @@ namespace QueryRewriting
 				}
 			if (rebuilt.Count() > 0)
 				{
-				result = rebuilt.Get(0);
+				result = rebuilt.Get(rebuilt.Count() - 1);
 				// The chain is linked from the end back to the start, so each rebuilt table joins
 				// the already rebuilt table after it.
 				for (int index = rebuilt.Count() - 1; index >= 1; index--)
 					{
-					MappingSpec next = rebuilt.Get(index);
+					MappingSpec next = result;
 					MappingSpec previous = rebuilt.Get(index - 1);
 					Binding previousJoin = previous.GetJoin();
 					previous = MappingSpec.Create(previous.GetCatalog(), previous.GetSchema(), previous.GetName()).WithAlias(previous.GetAlias()).WithJoin(new Binding(previousJoin.GetJoinKind(), next, previousJoin.GetCondition(), previousJoin.GetExtra(), previousJoin.GetOptions())).WithHints(previous.GetHints()).WithSubquery(previous.GetSubquery()).WithColumnAliases(previous.GetColumnAliases()).WithTableFunction(previous.GetTableFunction()).WithPosition(previous.GetPosition()).Build();
