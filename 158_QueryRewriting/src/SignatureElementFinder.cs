@@ -24,6 +24,7 @@ namespace QueryRewriting {
 			signaturePaths.B();
 			inSignature = false;
 			foundSignatures.B();
+			foundPaths.B();
 			Ox(0, 0);
 			((XmlNamespaceFilter)this).ProcessInputs();
 			Ox(100, 0);
