@@ -16,6 +16,7 @@ namespace QueryRewriting
 			signaturePaths.t ();
 			this.insideSignature = false;
 			signatureElements.t ();
+			elementPaths.t ();
 			Nt (0, 0);
 			((XmlParser)this).G ();
 			Nt (100, 0);
