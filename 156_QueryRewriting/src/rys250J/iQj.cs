@@ -233,7 +233,10 @@ namespace rys250J
 			finally
 			{
 				// Runs on both success and failure, including the swallowed no-data case.
-				H.Sw();
+				if (H != null)
+				{
+					H.Sw();
+				}
 			}
 		}
 	}
