@@ -1,4 +1,4 @@
-using system.data.common;
+using System.Data.Common;
 
 namespace rys250J
 {
