@@ -263,20 +263,20 @@ internal class ChangeRecordExtractor
                     }
 
                     op = comparison.G();
-                    // The literal is on the right, so the operator is mirrored here. The else
-                    // branch, where the column is on the right, keeps the operator as is, so both
+                    // The column is on the right, so the operator is mirrored here. The else
+                    // branch, where the column is on the left, keeps the operator as is, so both
                     // paths share the mapping below.
                     if (op == ConditionOperator.GreaterThan) {
-                        op = ConditionOperator.LessThanOrEqual;
+                        op = ConditionOperator.LessThan;
                     } else {
                         if (op == ConditionOperator.GreaterThanOrEqual) {
-                            op = ConditionOperator.LessThan;
+                            op = ConditionOperator.LessThanOrEqual;
                         } else {
                             if (op == ConditionOperator.LessThan) {
-                                op = ConditionOperator.GreaterThanOrEqual;
+                                op = ConditionOperator.GreaterThan;
                             } else {
                                 if (op == ConditionOperator.LessThanOrEqual) {
-                                    op = ConditionOperator.GreaterThan;
+                                    op = ConditionOperator.GreaterThanOrEqual;
                                 }
                             }
                         }
