@@ -215,8 +215,8 @@ namespace rys250J
 				flag = "ReplicateDateTimeColumn".Equals(column.A());
 				if (!flag) {
 					string columninfo = this.tableColumns.EB(i, "other");
-					// Current schemas hold a comma in each column's "other" info; a comma at
-					// position 0 or none at all means an older format that is rejected.
+					// A comma after the first character of a column's "other" info marks an older
+					// schema format, which is rejected; current schemas use other:* attributes.
 					flag = tQ.nd(columninfo) || !(columninfo.IndexOf(',') > 0);
 					if (!flag) {
 						throw new Fe("The table schema for " + query.r().q() + " is no longer supported. Please run the CreateTableSchema stored procedure again to generate a new one.");
