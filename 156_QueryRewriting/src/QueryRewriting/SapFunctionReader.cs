@@ -171,9 +171,8 @@ namespace QueryRewriting
               this.inputTableRows.b(strArray2[index], e.rx(strArray2[index], 0));
               if (!fpsx.ContainsKey(strArray2[index].ToUpper()))
               {
-                // Substring(6) removes a six-character prefix such as "INPUT_", which leaves the
-                // parameter name. A shorter prefix passed in input_tables would cut into the name.
-                this.RequestContext.sf("param:" + strArray2[index].Substring(6), e.aa(strArray2[index]));
+                // The matched prefix, such as "INPUT_", is removed, which leaves the parameter name.
+                this.RequestContext.sf("param:" + strArray2[index].Substring(str2.Length), e.aa(strArray2[index]));
               }
               else
               {
@@ -448,9 +447,9 @@ namespace QueryRewriting
         {
           string key1 = e.sh("Name", index);
           string s = e.sh("Value", index);
-          if (this.columnTypes.ContainsKey(key1.ToLower()))
+          if (this.columnTypes.ContainsKey(key1))
           {
-            int keytype = this.columnTypes.Y(key1.ToLower());
+            int keytype = this.columnTypes.Y(key1);
             s = this.ConvertValue(s, keytype);
           }
           this.Command.rw(key1, s);
@@ -481,9 +480,9 @@ namespace QueryRewriting
       {
         string key1 = e.sh("Name", index);
         string s = e.sh("Value", index);
-        if (this.columnTypes.ContainsKey(key1.ToLower()))
+        if (this.columnTypes.ContainsKey(key1))
         {
-          int keytype = this.columnTypes.Y(key1.ToLower());
+          int keytype = this.columnTypes.Y(key1);
           s = this.ConvertValue(s, keytype);
         }
         g.rw(key1, s);
