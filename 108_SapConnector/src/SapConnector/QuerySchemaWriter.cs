@@ -89,7 +89,7 @@ namespace SapConnector
                     {
                         scale = " scale='" + field.decimals + "'";
                     }
-                    schema.Sy("    <attr name='" + field.name + "' xs:type='" + field.GetDataType() + "'" + columnSize + scale + other + " description='" + (field.description.Equals("") ? field.name : field.description) + "' readonly='true'/>\n");
+                    schema.Sy("    <attr name='" + field.name + "' xs:type='" + field.GetDataType() + "'" + columnSize + scale + other + " description='" + System.Security.SecurityElement.Escape(field.description.Equals("") ? field.name : field.description) + "' readonly='true'/>\n");
                 }
                 else
                 {
@@ -98,7 +98,7 @@ namespace SapConnector
                         schema.Sy("\n");
                         inputsStarted = true;
                     }
-                    schema.Sy("    <input name='" + field.name + "' xs:type='" + field.GetDataType() + "'" + columnSize + other + " description='" + (field.description.Equals("") ? field.name : field.description) + "' readonly='true'/>\n");
+                    schema.Sy("    <input name='" + field.name + "' xs:type='" + field.GetDataType() + "'" + columnSize + other + " description='" + System.Security.SecurityElement.Escape(field.description.Equals("") ? field.name : field.description) + "' readonly='true'/>\n");
                 }
             }
             string variant = "";
