@@ -97,14 +97,14 @@ internal class QuerySchemaWriter : IRfcFunction, IRecordSink {
         if (!skip) {
           scaleAttribute = " scale='" + column.decimals + "'";
         }
-        schema.VJ("    <attr name='" + column.fieldName + "' xs:type='" + column.GetXmlType() + "'" + sizeAttribute + scaleAttribute + otherAttribute + " description='" + (column.description.Equals("") ? column.fieldName : column.description) + "' readonly='true'/>\n");
+        schema.VJ("    <attr name='" + column.fieldName + "' xs:type='" + column.GetXmlType() + "'" + sizeAttribute + scaleAttribute + otherAttribute + " description='" + CommonHelpers.EscapeXml(column.description.Equals("") ? column.fieldName : column.description) + "' readonly='true'/>\n");
       } else {
         skip = inputsStarted;
         if (!skip) {
           schema.VJ("\n");
           inputsStarted = true;
         }
-        schema.VJ("    <input name='" + column.fieldName + "' xs:type='" + column.GetXmlType() + "'" + sizeAttribute + otherAttribute + " description='" + (column.description.Equals("") ? column.fieldName : column.description) + "' readonly='true'/>\n");
+        schema.VJ("    <input name='" + column.fieldName + "' xs:type='" + column.GetXmlType() + "'" + sizeAttribute + otherAttribute + " description='" + CommonHelpers.EscapeXml(column.description.Equals("") ? column.fieldName : column.description) + "' readonly='true'/>\n");
       }
       index++;
     }
