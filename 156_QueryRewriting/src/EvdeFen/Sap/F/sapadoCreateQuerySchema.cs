@@ -110,7 +110,7 @@ class sapadoCreateQuerySchema : Hex, sv, KT
 					.Append(sizeAttrs)
 					.Append(otherAttr)
 					.Append(" description='")
-					.Append(xmlrow.description.Equals("") ? xmlrow.name : xmlrow.description)
+					.Append(System.Security.SecurityElement.Escape(xmlrow.description.Equals("") ? xmlrow.name : xmlrow.description))
 					.Append("' readonly='true'/>\n");
 			}
 			else
@@ -130,7 +130,7 @@ class sapadoCreateQuerySchema : Hex, sv, KT
 					.Append(sizeAttrs)
 					.Append(otherAttr)
 					.Append(" description='")
-					.Append(xmlrow.description.Equals("") ? xmlrow.name : xmlrow.description)
+					.Append(System.Security.SecurityElement.Escape(xmlrow.description.Equals("") ? xmlrow.name : xmlrow.description))
 					.Append("' readonly='true'/>\n");
 			}
 		}
