@@ -95,7 +95,7 @@ namespace QueryRewriting
 					array2[5] = text9;
 					array2[6] = text8;
 					array2[7] = " description='";
-					array2[8] = (field.Description.Equals("") ? field.ApiName : field.Description);
+					array2[8] = System.Security.SecurityElement.Escape(field.Description.Equals("") ? field.ApiName : field.Description);
 					array2[9] = "' IsStandardColumn='";
 					array2[10] = flag2.ToString();
 					array2[11] = "' readonly='true'/>\n";
@@ -119,7 +119,7 @@ namespace QueryRewriting
 					array3[5] = text9;
 					array3[6] = text8;
 					array3[7] = " description='";
-					array3[8] = (field.Description.Equals("") ? field.ApiName : field.Description);
+					array3[8] = System.Security.SecurityElement.Escape(field.Description.Equals("") ? field.ApiName : field.Description);
 					array3[9] = "' readonly='true'/>\n";
 					builder.Md(string.Concat(array3));
 				}
