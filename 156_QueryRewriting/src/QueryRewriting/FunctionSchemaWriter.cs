@@ -34,7 +34,11 @@ namespace QueryRewriting
 				text3 = this.GetFunctionDescription(text2);
 			}
 			this.stage = "FunctionParameters";
-			this.schemaType = context.aa("SchemaType");
+			string schemaTypeValue = context.aa("SchemaType");
+			if (!StringUtil2.CZ(schemaTypeValue))
+			{
+				this.schemaType = schemaTypeValue;
+			}
 			string text4 = context.aa("ReturnTables");
 			this.LoadFunctionParameters(text2, context.aa("ReturnTables"));
 			flag = !text.EndsWith(ConfigPath.J());
@@ -109,7 +113,7 @@ namespace QueryRewriting
 								{
 									string text3 = row.Br("NativeType");
 									string text4 = row.Br("ParameterName");
-									flag = StringUtil2.uQ(text3, "Table") && StringUtil2.uo(this.returnTables, text4);
+									flag = !StringUtil2.uQ(text3, "Table") || StringUtil2.uo(this.returnTables, text4);
 									if (flag)
 									{
 										this.procedureParameters.Add(new FunctionSchemaWriter.FunctionParameter(row));
