@@ -3736,6 +3736,7 @@ namespace rys250J
                 // leak the first.
                 if (((parameter.l == 29) 
                             || (parameter.l == 28) 
+                            || (parameter.l == 30) 
                             || (parameter.l == 5)) == false)
                 {
                     target.n = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(bufferSize);
