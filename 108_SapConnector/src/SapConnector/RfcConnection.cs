@@ -2398,7 +2398,7 @@ namespace SapConnector {
                 }
                 // Those kinds already own their pointer cell, and a second allocation would
                 // replace it.
-                if (parameter.Kind != 29 && parameter.Kind != 28 && parameter.Kind != 5) {
+                if (parameter.Kind != 29 && parameter.Kind != 28 && parameter.Kind != 5 && parameter.Kind != 30) {
                     descriptor.Address = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(bufferSize);
                 }
             }
