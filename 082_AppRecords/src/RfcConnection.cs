@@ -2862,7 +2862,7 @@ namespace App.Records
                 }
                 // Indirect types already allocated their pointer cell above, so they must not be
                 // allocated again here.
-                if (((param.arz != 0x1d) && (param.arz != 0x1c)) && (param.arz != 5))
+                if (((param.arz != 0x1d) && (param.arz != 0x1c)) && (param.arz != 5) && (param.arz != 0x1e))
                 {
                     descriptor.alh = Marshal.AllocCoTaskMem(bufferSize);
                 }
