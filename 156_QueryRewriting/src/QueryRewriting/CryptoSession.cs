@@ -159,7 +159,7 @@ namespace QueryRewriting
 
                 int padLength = plain[0] & 0xFF;
                 int start = padLength + 1;
-                val = StringHelper2.SubArray(plain, start, length - start);
+                val = StringHelper2.SubArray(plain, start, plain.Length - start);
             }
             catch (Exception ex)
             {
