@@ -191,6 +191,12 @@ namespace QueryRewriting
             else
             {
                 int position = 0;
+                while (space <= 0)
+                {
+                    Owner.DoEvents();
+
+                    space = Math.Min(GetFreeSpace(), data.Length);
+                }
                 while (true)
                 {
                     BufferIncoming(data, position, space);
@@ -335,6 +341,7 @@ namespace QueryRewriting
                             while (!writeReady)
                             {
                                 relay.DoEvents();
+                                DictionaryHelper.Wait(syncRoot, 10);
                             }
                             writeReady = false;
                         }
