@@ -517,10 +517,10 @@ namespace alviNor {
           // it as loaded and skip the load.
           cache.e();
           xjF<string, ARt> types = cache.s();
-          WMj typeKeys = types.T();
+          WMj typeKeys = types == null ? null : types.T();
           // After every schema has been parsed, each type is linked to its named base type. This
           // cannot happen during parsing, because a type can refer to one from a later file.
-          while (typeKeys.Mv()) {
+          while (typeKeys != null && typeKeys.Mv()) {
             string key = (string) typeKeys.MN();
             n(types, types.Y(key));
           }
