@@ -124,7 +124,7 @@ namespace alviNor
         }
         public void vv(int code, string description)
         {
-            if (code == 0 || errorBuffer == null)
+            if (code == 0 || errorBuffer != null)
             {
                 return;
             }
