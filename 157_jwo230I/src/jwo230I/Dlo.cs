@@ -500,7 +500,7 @@ namespace jwo230I
 								requestReferences.k(item.k.d);
 							}
 						}
-						DMI idElement = ((DME)item.k.N).D.S(0);
+						DMI idElement = ((DME)elementType).D.S(0);
 						DMI typeAttribute = ((DME)idElement.N).K.S(0);
 						bool hasParentAttribute = ((DME)idElement.N).K.H() > 1;
 						DMf enumType = (DMf)typeAttribute.N;
