@@ -551,7 +551,7 @@ namespace DataProvider
                         }
                         // For decimal (7), GetMaxLength returns MaxPrecision, so the scale is
                         // capped at that value.
-                        if (scale > GetMaxLength(typeCode))
+                        if (GetMaxLength(typeCode) != -1 && scale > GetMaxLength(typeCode))
                         {
                             scale = GetMaxLength(typeCode);
                         }
@@ -1229,7 +1229,7 @@ namespace DataProvider
                                 thirdValue = ((thirdValue < MinimumDecimalScale) ? MinimumDecimalScale : thirdValue);
                             }
                         }
-                        if (thirdValue > GetMaxLength(typeCode))
+                        if (GetMaxLength(typeCode) != -1 && thirdValue > GetMaxLength(typeCode))
                         {
                             thirdValue = GetMaxLength(typeCode);
                         }
