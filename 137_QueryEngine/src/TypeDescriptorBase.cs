@@ -330,7 +330,7 @@ namespace QueryEngine {
             // The scale is capped by GetMaximumSize, which for decimal is MaxPrecision. This runs
             // after the precision reduction, so a scale larger than the final precision limit
             // cannot survive.
-            if (scale > this.GetMaximumSize(dataType)) {
+            if ((this.GetMaximumSize(dataType) != -1) && (scale > this.GetMaximumSize(dataType))) {
               scale = this.GetMaximumSize(dataType);
             }
             if (this.decimalDescriptor == null) {
@@ -793,7 +793,7 @@ namespace QueryEngine {
             }
             // This caps the scale at MaxPrecision after the reduction above, in the same order as
             // the strict path.
-            if (scale > this.GetMaximumSize(7)) {
+            if ((this.GetMaximumSize(7) != -1) && (scale > this.GetMaximumSize(7))) {
                 {
                 scale = this.GetMaximumSize(7);}
             }
