@@ -265,6 +265,7 @@ namespace Archiving
 		public override System.Object Clone()
 		{
 			RssItem anon_item = new RssItem();
+			anon_item.Clear();
 			System.Object result;
 			int i = 0;
 			while (i < Size())
