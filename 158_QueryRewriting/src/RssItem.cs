@@ -287,6 +287,7 @@ namespace QueryRewriting {
     /// </summary>
     public override Object Clone() {
       RssItem item = new RssItem();
+      item.Clear();
 	  
       for(int i=0 ; i<base.k() ; i++) {
 	    if(D(i) is ICloneable) {
