@@ -147,8 +147,8 @@ namespace alviNor
 			RLB columns;
 			columns = Y.o();
 			m(columns);
-			// Records without a parent table are handed to a separate writer, and only child
-			// records use the builder path below.
+			// Child records (a parent table is set) are handed to a separate writer, and only
+			// records without a parent table use the builder path below.
 			if (!(sR.TV(E.KO("other:parentTable"))))
 			{
 				new Wkv().s(context, columns, E, r);
