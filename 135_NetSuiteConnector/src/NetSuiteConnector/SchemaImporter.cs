@@ -719,7 +719,7 @@ namespace NetSuiteConnector
 
         private void RemovePrefix(string prefix)
         {
-            if (!CurrentNamespaces().ContainsKey(prefix))
+            if (CurrentNamespaces().ContainsKey(prefix))
             {
                 CurrentNamespaces().O(prefix);
             }
@@ -790,7 +790,7 @@ namespace NetSuiteConnector
                     }
                     // The download is written to the cache using the document key as the file
                     // name; the cache lookup searches with that same key.
-                    if (ResourceProvider.XL())
+                    if (ResourceProvider.XL() && !StringUtil.Ot(cacheDirectory))
                     {
                         SafeFileOps.TryWriteFile(this.processContext, content, cacheDirectory + PathHelper.G() + fileName);
                     }
