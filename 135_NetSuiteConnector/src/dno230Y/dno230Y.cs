@@ -760,7 +760,7 @@ namespace dno230Y
         }
         void RemovePrefix(string prefix)
         {
-            if (!Prefixes().ContainsKey(prefix))
+            if (Prefixes().ContainsKey(prefix))
             {
                 Prefixes().f(prefix);
             }
@@ -834,7 +834,7 @@ namespace dno230Y
                                 response.A();
                             }
                         }
-                        if (this.c.VF())
+                        if (this.c.VF() && !wn.sT(cacheDirectory))
                         {
                             qIf.W(cacheContext, content, cacheDirectory + qhm.k() + key);
                         }
