@@ -616,7 +616,7 @@ namespace dno220A
                             response.L();
                         }
                     }
-                    if (I.RD()) {
+                    if (I.RD() && !ap.uW(cacheFolder)) {
                         BNN.M(connection, content, cacheFolder + UGX.W() + fileName);
                     }
                 }
