@@ -14,7 +14,7 @@ namespace alviNor
 
 		public void vq(char[] text)
 		{
-			buffer.WF((object)text);
+			buffer.JU(text, 0, text.Length);
 		}
 
 		public void vg(char[] text, int start, int length)
