@@ -188,7 +188,7 @@ namespace alviNor
         }
         public void vv(int code, string description)
         {
-            if (code == 0 || errorBuffer == null)
+            if (code == 0 || (errorBuffer != null && errorBuffer.V() > 0))
             {
                 return;
             }
