@@ -116,7 +116,7 @@ namespace jwo230I
         }
 
         /// <summary>
-        /// Returns null for fields without a prompt name, which IsSupportedProperty treats as
+        /// Returns null for fields with a prompt name, which IsSupportedProperty treats as
         /// supported; sub-repeat fields and, with the ID index on, workdayIDIndex are marked
         /// PseudoExpanded so they are never pushed down.
         /// </summary>
