@@ -897,8 +897,9 @@ namespace jwo230I
 					StoreColumns(key, columns);
 				}
 				// columnsLoaded is set only when "Columns" is among the configured cached metadata
-				// types, and only after a non-empty load.
-				if (Hw.Hl(settings.S, "Columns") > -1)
+				// types, and only after a non-empty load that covered the whole scope.
+				if (Hw.Hl(settings.S, "Columns") > -1 && table == null &&
+					(!settings.g || catalog == null) && (!settings.m || schema == null))
 				{
 					columnsLoaded = true;
 				}
