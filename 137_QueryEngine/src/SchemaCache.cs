@@ -938,7 +938,9 @@ namespace QueryEngine {
 
                 // viewsComplete is set only when the CachedMetadata setting (options.E) lists
                 // "Columns", and only after a non-empty store.
-                if (StringUtil.AB(this.options.E, "Columns") > -1) this.viewsComplete = true;
+                if (StringUtil.AB(this.options.E, "Columns") > -1 && name == null
+                    && (this.options.G ? (catalog == null) : true)
+                    && (this.options.J ? (schema == null) : true)) this.viewsComplete = true;
             }
         }
 
