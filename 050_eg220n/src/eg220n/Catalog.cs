@@ -305,10 +305,13 @@ internal sealed class SchemaEntry {
   }
   else if (kind == EPE.Procedures) {
    string key = EPa.w(name);
-   if (procedures.Contains(key)) {
-    procedures.Remove(key);
+   LockedDictionary locked = procedures;
+   lock (locked) {
+    if (locked.Contains(key)) {
+     locked.Remove(key);
+    }
+    locked.Add(key, value);
    }
-   procedures.Add(key, value);
   }
  }
  public EDh<object> Get(EPE kind, string name, string[] types)
@@ -351,9 +354,9 @@ internal sealed class SchemaEntry {
  {
   EDh<object> result = new EDh<object>();
   EDh<string> keys = new EDh<string>();
-  // Unlike GetTableTypes, a non-null array is always treated as a filter, and unknown types are
-  // skipped silently.
-  if (types == null) {
+  // As in GetTableTypes, a null array or one whose first element is null selects every type;
+  // unknown types are skipped silently.
+  if (types == null || (types.Length > 0 && types[0] == null)) {
    lock (tableTypes) {
     IDictionaryEnumerator enumerator = tableTypes.GetEnumerator();
     while (enumerator.MoveNext()) {
