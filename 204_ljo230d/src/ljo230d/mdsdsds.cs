@@ -476,11 +476,14 @@ namespace ljo230d {
                 tables.B(name,value);
             } else if(level==CYz.Procedure) {
                 string key=CFC.c(name);
-                if(procedures.P(key)) {
-                    procedures.e(key);
-                    procedures.P(key,value);
-                } else {
-                    procedures.P(key,value);
+                CFF locked=procedures;
+                lock(locked) {
+                    if(locked.P(key)) {
+                        locked.e(key);
+                        locked.P(key,value);
+                    } else {
+                        locked.P(key,value);
+                    }
                 }
             }
         }
@@ -523,9 +526,9 @@ namespace ljo230d {
         private Car<object> GetTables(string name,string[] types) {
             Car<object> result=new Car<object>();
             Car<string> keys=new Car<string>();
-            // Only a null list selects every type, unlike GetTableTypes, so a list whose first
-            // element is null reaches ToUpper on that null.
-            if(types==null) {
+            // As in GetTableTypes, a null list or one whose first element is null selects every
+            // type.
+            if(types==null||(types.Length>0&&types[0]==null)) {
                 lock(tableTypes) {
                     System.Collections.IDictionaryEnumerator entries=tableTypes.P();
                     while(entries.MoveNext()) {
