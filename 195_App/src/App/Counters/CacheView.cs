@@ -218,14 +218,18 @@ namespace App.Counters
                 string columnNameStr = NameUtil.Normalize(columnName);
                 // Remove then add, so a name stored again replaces the old entry instead of
                 // throwing on a duplicate key.
-                if (this.rows.ContainsKey(columnNameStr))
+                KeyedStore locked = this.rows;
+                lock (locked)
                 {
-                    this.rows.RemoveKey(columnNameStr);
-                    this.rows.AddEntry(columnNameStr, metaData);
-                }
-                else
-                {
-                    this.rows.AddEntry(columnNameStr, metaData);
+                    if (locked.ContainsKey(columnNameStr))
+                    {
+                        locked.RemoveKey(columnNameStr);
+                        locked.AddEntry(columnNameStr, metaData);
+                    }
+                    else
+                    {
+                        locked.AddEntry(columnNameStr, metaData);
+                    }
                 }
             }
             else if (catalogType == ChangeKind.Function)
@@ -316,7 +320,7 @@ namespace App.Counters
         {
             ItemList<object> allMetaDataObjs = new ItemList<object>();
             ItemList<string> typeNameAry = new ItemList<string>();
-            if (typeNames == null)
+            if (typeNames == null || (typeNames.Length > 0 && typeNames[0] == null))
             {
                 lock (this.entries)
                 {
