@@ -728,7 +728,8 @@ namespace QueryRewriting {
         }
       }
       public bool IsUnbounded() {
-        return lowerBound == null || !IsNoLimit() && lowerBound.wd().Equals(BoundaryKind.UnboundedPreceding) && upperBound.wd().Equals(BoundaryKind.CurrentRow);
+        return lowerBound == null || !IsNoLimit() && lowerBound.wd().Equals(BoundaryKind.UnboundedPreceding)
+          && (upperBound == null || upperBound.wd().Equals(BoundaryKind.CurrentRow));
       }
       public ValueList<IRowList2> GetRows() {
         return rows;
