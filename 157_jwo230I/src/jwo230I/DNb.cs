@@ -9,6 +9,7 @@ namespace jwo230I {
  internal class DNb : DNN, bP, Yj {
 
   public void xw(fbM fbm) {
+   isProcessingUser = false;
    jw(fbm);
    ERv erv = ((DgH)this).k.a();
    U(erv);
