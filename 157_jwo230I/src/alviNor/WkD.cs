@@ -116,6 +116,7 @@ namespace alviNor
 						return true;
 					}
 				}
+				json.W("/json/errors/[1]");
 			}
 
 			bool result;
