@@ -125,7 +125,7 @@ namespace QueryRewriting {
                                             value = reader.ln(ordinal);
                                         }
                                         parameter.P(value);
-                                        parameter.B(columns[parameterMap[index]].GetColumnSize());
+                                        parameter.B(columns[mapping[parameterMap[index]]].GetColumnSize());
                                         skip = !logDebug;
                                         if (!skip) {
                                             skip = !(parameterLog == null);
