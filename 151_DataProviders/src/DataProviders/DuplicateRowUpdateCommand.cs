@@ -103,7 +103,7 @@ namespace DataProviders
                 }
 
                 parameter.v(val);
-                parameter.i(columnMetadataArr[columnMetadataAssoc[i]].VE());
+                parameter.i(columnMetadataArr[columnOrdinalArr[columnMetadataAssoc[i]]].VE());
                 // The parameter summary is only built when an error handler is present, so the
                 // Prepared Parameters log below never sees a null builder.
                 if (azk != null)
