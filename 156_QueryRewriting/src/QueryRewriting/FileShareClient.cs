@@ -1273,9 +1273,9 @@ namespace QueryRewriting {
 						if (D(property.A(), "lastModifiedTime") == 0) {
 							info.U(property.W());
 						} else if (D(property.A(), "shareUsageBytes") == 0) {
-							// int.Parse throws on values over int.MaxValue, so usage above about 2
-							// GiB fails here.
-							info.D(int.Parse(property.W()));
+							// Usage bytes are parsed as long and capped at the int range the field holds,
+							// so usage above about 2 GiB does not fail.
+							info.D((int)Math.Min(long.Parse(property.W()), int.MaxValue));
 						} else if (D(property.A(), "shareQuota") == 0) {
 							info.N(int.Parse(property.W()));
 						} else if (D(property.A(), "metadata") == 0) {
