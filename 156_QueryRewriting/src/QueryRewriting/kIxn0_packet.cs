@@ -162,9 +162,9 @@ namespace QueryRewriting
             Algorithm.Decode(parser);
             this.Parameters = parser.ReadBitString();
 
-            // The element is opened with ExpectTag but closed with EndSequence, unlike the
-            // EndElement used by the other tagged readers.
-            parser.EndSequence();
+            // The element is opened with ExpectTag and closed with EndElement, like the other
+            // tagged readers.
+            parser.EndElement();
         }
 
         public void WriteTagged(Asn1Builder builder, int tag)
