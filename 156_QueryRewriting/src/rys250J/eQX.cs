@@ -1820,9 +1820,9 @@ namespace rys250J
 							else
 								if (BD(property.F(), "shareUsageBytes") == 0)
 								{
-									// int.Parse throws on values that are not whole numbers or
-									// that fall outside the int range.
-									shareInfo.G(int.Parse(property.l()));
+									// Usage bytes are parsed as long and capped at the int range the share's field
+									// holds.
+									shareInfo.G((int)Math.Min(long.Parse(property.l()), int.MaxValue));
 								}
 								else
 									if (BD(property.F(), "shareQuota") == 0)
