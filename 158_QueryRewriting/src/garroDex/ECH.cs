@@ -21,6 +21,7 @@ namespace garroDex {
             this.a(this.J);
             this.T();
             string delimiter = lA.Sh(input.ki("delimiter"), ";");
+            int attrIndex = 0;
             for (int index = 0; ; ++index) {
                 string attrType = input.ki("attrType#" + (object)(index + 1));
                 string attrEncoding = input.ki("attrEncoding#" + (object)(index + 1));
@@ -28,23 +29,23 @@ namespace garroDex {
                 string attrValue = input.ki("attrValue#" + (object)(index + 1));
                 if (!(attrType == null))
                 {
-                    // pushDataFormat is dereferenced without a null check, so every attrType needs
-                    // one. A non-delimited attribute with no value is skipped.
-                    if (!pushDataFormat.Equals("DELIMITED"))
+                    // A missing pushDataFormat counts as non-delimited. A non-delimited attribute
+                    // with no value is skipped.
+                    if (!"DELIMITED".Equals(pushDataFormat))
                     {
                         if (attrValue != null)
                         {
                             if (attrEncoding != null && attrEncoding.Equals("BASE64"))
                             {
                                 // The base64 path adds the attribute first and then sets its bytes
-                                // by index. This assumes the component's attribute indexes match
-                                // the input numbering.
+                                // by attrIndex, the component's index of the attribute just added.
                                 this.M.w(attrType);
-                                this.M.e(index, lA.eB(attrValue.Trim()));
-                                this.M.L(index, 0);
+                                this.M.e(attrIndex, lA.eB(attrValue.Trim()));
+                                this.M.L(attrIndex, 0);
                             }
                             else
                                 this.M.Q(attrType, attrValue.Trim());
+                            ++attrIndex;
                         }
                     }
                     else
@@ -52,15 +53,15 @@ namespace garroDex {
                         // Only the first delimiter character is used. Parts after the first are
                         // added with an empty type, which continues the same attribute.
                         string[] parts = lA.y(attrValue, false, delimiter[0], true, false);
-                        for (int partIndex = 0; partIndex < parts.Length; ++partIndex)
+                        for (int partIndex = 0; partIndex < parts.Length; ++partIndex, ++attrIndex)
                         {
                             if (partIndex == 0)
                             {
                                 if (attrEncoding != null && attrEncoding.Equals("BASE64"))
                                 {
                                     this.M.w(attrType);
-                                    this.M.e(index, lA.eB(parts[partIndex].Trim()));
-                                    this.M.L(index, 0);
+                                    this.M.e(attrIndex, lA.eB(parts[partIndex].Trim()));
+                                    this.M.L(attrIndex, 0);
                                 }
                                 else
                                     this.M.Q(attrType, parts[partIndex].Trim());
