@@ -70,9 +70,8 @@ namespace garroDex {
                 memberList = lA.vm(memberList, ';');
             DpY parameters = new DpY();
             parameters.Add((object)new DpC("@member", (Dr)16, (object)memberList));
-            // The WHERE value is read as "Groupid", not "GroupId". It reaches this field only if
-            // input lookups ignore case.
-            parameters.Add((object)new DpC("@group", (Dr)16, (object)((nR)this).o.ki("Groupid")));
+            // The WHERE value is the GroupId checked and read in EF.
+            parameters.Add((object)new DpC("@group", (Dr)16, (object)this.groupId));
             string str = "UPDATE Group Set Member = @member Where Id = @group";
             try {
                 this.connection.PH().NC(this.connection, 1, str).Ei(parameters);
