@@ -716,9 +716,12 @@ namespace QueryRewriting {
         /// </summary>
         private MappingSpec ResolveTable(QueryDefinition query, int kind) {
             if (kind == 4){
-                CommandTextSource text = new CommandTextSource(query.F());
-                MappingSpec parsed = QueryParser.F(text);
-                if (parsed.G().Length >= 3){
+                MappingSpec parsed = null;
+                try{
+                    parsed = QueryParser.F(new CommandTextSource(query.F()));
+                } catch (Exception){
+                }
+                if (parsed != null && parsed.G().Length >= 3){
                     string name = parsed.M();
                     MappingSpec table = MappingSpec.P(name).v();
                     return table;
