@@ -681,8 +681,13 @@ namespace Archiving {
         /// </summary>
         private ObjectName ResolveTargetName(SqlStatement statement, int kind) {
             if (kind == 4) {
-                ObjectName name = CallParser.L(new SqlTokenizer(statement.GetSourceText()));
-                if (name.y().Length >= 3) {
+                ObjectName name = null;
+                try {
+                    name = CallParser.L(new SqlTokenizer(statement.GetSourceText()));
+                }
+                catch (Exception) {
+                }
+                if (name != null && name.y().Length >= 3) {
                     return ObjectName.U(name.H()).QT();
                 }
             }
