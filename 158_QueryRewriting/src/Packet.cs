@@ -219,6 +219,10 @@ namespace QueryRewriting
             {
               lpkg = new RetryPacket(version); // Retry Packet
             }
+            if (lpkg == null)
+            {
+              throw new As4Exception("Invalid packet type: " + flags);
+            }
             lpkg.ReadFrom(eBitConverter, ctx);
             return lpkg;
           }
@@ -239,6 +243,10 @@ namespace QueryRewriting
             else if ((flags & 0xf0) == 0xc0)
             {
               lpkg = new RetryPacket(version); // Retry Packet
+            }
+            if (lpkg == null)
+            {
+              throw new As4Exception("Invalid packet type: " + flags);
             }
             lpkg.ReadFrom(eBitConverter, ctx);
             return lpkg;
