@@ -135,7 +135,10 @@ namespace QueryRewriting {
                 // Unknown versions are rejected before any body is read.
                 throw new PgpException(1001, "Unsupported QUIC Version: " + version);
             }
-            // If no branch matched, packet stays null and this call fails.
+            // If no branch matched, the packet type is invalid.
+            if (packet == null) {
+                throw new PgpException("Invalid packet type: " + firstByte);
+            }
             packet.ReadBody(buffer, session);
             return packet;
         }
