@@ -203,7 +203,7 @@ namespace QueryRewriting {
 					if(this.MoveNext()) {
 						// Recursion continues through consecutive failing pages until one succeeds
 						// or none are left.
-						rows = this.ReadPage();
+						return this.ReadPage();
 					}else{
 						rows = new ValueList<IStringList>();
 						pagingError = ex;
@@ -405,12 +405,12 @@ namespace QueryRewriting {
 				TextBuilder key = new TextBuilder();
 				for(int n = 0; n < keyColumns.Size(); n++) {
 					string value = row.GetValue(keyColumns.Get(n));
-					// Empty key values are skipped and the rest are joined with no separator, so
-					// different key tuples can yield the same text.
+					// Each key value is prefixed with its length, so different key tuples yield
+					// different text; a row whose key values are all empty has no key.
 					if(!StringUtil.IsNullOrEmpty(value)) {
 						hasKey = true;
-						key.Append(value);
 					}
+					key.Append((value == null ? 0 : value.Length) + ":" + value);
 				}
 				if(hasKey) {
 					string keyText = key.ToString();
