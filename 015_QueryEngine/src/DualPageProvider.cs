@@ -320,8 +320,8 @@ namespace QueryEngine
                 if (!StringHelper.Ev(value))
                 {
                     hasValue = true;
-                    hasher.Write(value);
                 }
+                hasher.Write((value == null ? 0 : value.Length) + ":" + value);
             }
             if (hasValue)
             {
