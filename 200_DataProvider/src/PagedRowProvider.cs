@@ -153,7 +153,7 @@ namespace DataProvider
 					flag = WaitForNextRows();
 					if (flag)
 					{
-						bef = ReadPage();
+						return ReadPage();
 					}
 					else
 					{
@@ -385,8 +385,8 @@ namespace DataProvider
 			{
 				bool flag2 = false;
 				SqlBuilder builder = new SqlBuilder();
-				// The key is the non-empty key values joined together. A row whose key values are
-				// all empty is never compared or recorded.
+				// The key is the key values, each prefixed with its length. A row whose key values
+				// are all empty is never compared or recorded.
 				for (int j = 0; j < keyColumns.Length(); j++)
 				{
 					string text = record.Lf(keyColumns.GetAt(j));
@@ -394,8 +394,8 @@ namespace DataProvider
 					if (flag)
 					{
 						flag2 = true;
-						builder.NM(text);
 					}
+					builder.NM((text == null ? 0 : text.Length) + ":" + text);
 				}
 				flag = !flag2;
 				if (!flag)
