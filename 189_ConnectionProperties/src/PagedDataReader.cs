@@ -101,7 +101,7 @@ namespace ConnectionProperties {
                 // If the reader can still advance, the read is retried. Otherwise an empty page is
                 // returned and the exception is kept for GetException.
                 if (this.IsOpen()) {
-                    rows = GetRows();
+                    return GetRows();
                 } else {
                     rows = new ElementList<IStringList>();
                     lastException = ex;
@@ -271,12 +271,12 @@ namespace ConnectionProperties {
             SqlBuilder builder = new SqlBuilder();
             for (int p = 0; p < keyColumnNames.Count(); p++) {
                 string value = row.GetValue(keyColumnNames.Get(p));
-                // Empty key values are left out of the concatenated key. A row whose key values
-                // are all empty is never treated as a duplicate.
+                // Each key value is prefixed with its length. A row whose key values are all empty
+                // is never treated as a duplicate.
                 if (!StringUtil2.IsNullOrEmpty(value)) {
                     hasKey = true;
-                    builder.Append(value);
                 }
+                builder.Append((value == null ? 0 : value.Length) + ":" + value);
             }
             if (hasKey) {
                 string key = builder.ToString();
