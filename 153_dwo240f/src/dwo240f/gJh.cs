@@ -102,7 +102,7 @@ internal sealed class gJh : gDf, gDZ, qM {
          // If more data is still available, the read is retried; otherwise an empty list is
          // returned and the error is kept for EA.
          if (this.ED()) {
-            items = this.EV();
+            return this.EV();
          } else {
             items = new gEA<MelmeTro.RSBItem>();
             this.lastError = ex;
@@ -276,11 +276,12 @@ internal sealed class gJh : gDf, gDZ, qM {
          string value;
 
          for (int i = 0; i < this.keyColumns.Lq(); ++i) {
-            // Empty key values are skipped; a row whose key values are all empty is never removed.
+            // Each key value is prefixed with its length; a row whose key values are all empty is
+            // never removed.
             if (!LA.Gh(value = item.GetAttr(this.keyColumns.EN(i)))) {
                hasKey = true;
-               keyBuilder.Pu(value);
             }
+            keyBuilder.Pu((value == null ? 0 : value.Length) + ":" + value);
          }
 
          if (hasKey) {
