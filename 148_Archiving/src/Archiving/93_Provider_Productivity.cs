@@ -904,7 +904,7 @@ namespace Archiving {
 				bool k = (ExceptionFactory.GetMessageOnlyException(exEx) != null);
 				if (k && !this.xProps.GetBoolSetting("ThrowsKeyNotFound", false)) {
 					if (this.FetchPage()) {
-						pm = this.ReadRows();
+						return this.ReadRows();
 					}
 					else {
 						pm = new ItemList2<IConfigSource>();
@@ -1088,8 +1088,8 @@ namespace Archiving {
 				string currentWildCol = curRow.pi(wildcardColumns.GetItem(i));
 				if (!StringUtil.lS(currentWildCol)) {
 					modified = true;
-					rowOrGrp.pF(currentWildCol);
 				}
+				rowOrGrp.pF((currentWildCol == null ? 0 : currentWildCol.Length) + ":" + currentWildCol);
 			}
 
 			if (modified) {
