@@ -29,7 +29,7 @@ namespace DataProvider
 
         public bool IsNullAt(int ordinal)
         {
-            bool result = this.inner.IsNullAt(ordinal);
+            bool result = this.inner.IsNullAt(ordinal) || this.ToFiniteValue(this.inner.GetValue(ordinal)) == null;
             return result;
         }
 
