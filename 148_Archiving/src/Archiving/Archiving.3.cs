@@ -615,7 +615,7 @@ namespace Archiving {
    return hasRow;
   }
   public bool IsNull(int index) {
-   bool isNull = source.IsNull(index);
+   bool isNull = source.IsNull(index) || this.Sanitize(source.GetValue(index)) == null;
    return isNull;
   }
   public void Close() {
