@@ -230,7 +230,7 @@ namespace QueryEngine
                 }
                 else
                 {
-                    packet = null;
+                    throw new CertificateException("Invalid packet type: " + temp);
                 }
             }
             //short header packet
