@@ -795,6 +795,10 @@ namespace QueryRewriting
 					this.AppendChar(this.escapeChar);
 				}
 				this.AppendChar(b);
+				if (!this.IsWhiteSpace(b))
+				{
+					this.trimmedLength = this.buffer.Y();
+				}
 				this.SetState(5);
 				break;
 			// After a closing quote, characters other than a delimiter are dropped, so "ab"xy,c
