@@ -405,6 +405,10 @@ namespace Archiving
                         AppendChar(pendingChar);
                     }
                     AppendChar(c);
+                    if (!IsWhitespace(c))
+                    {
+                        this.trimmedLength = buffer.al();
+                    }
                     SetState(5);
 
                     break;
