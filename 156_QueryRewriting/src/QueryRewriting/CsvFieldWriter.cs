@@ -375,6 +375,10 @@ namespace QueryRewriting
 						AppendChar(escapeChar);
 					}
 					AppendChar(ch);
+					if (!IsWhiteSpace(ch))
+					{
+						trimmedLength = buffer.D();
+					}
 					SetState(5);
 					break;
 				case 3:
