@@ -84,6 +84,11 @@ namespace QueryRewriting {
 		private System.Threading.Thread pagingThread = null;
 
 		/// <summary>
+		/// The error that stopped the paging thread, if any.
+		/// </summary>
+		private volatile System.Exception pagingError = null;
+
+		/// <summary>
 		/// Default constructor.
 		/// </summary>
 		/// <param name="provider">the metadata provider.</param>
@@ -266,9 +271,13 @@ namespace QueryRewriting {
 			int index = current % this.slots.Length;
 			ParallelPageReader.PageSlot slot = this.slots[index];
 			// Spins until the next slot has a request running; this never times out, but returns false
-			// once closing is set.
+			// once closing is set, or throws the error that stopped paging.
 			while(slot.state != 1) {
 				if(closing) {
+					if(pagingError != null) {
+						throw ExceptionFactory.Create(pagingError,
+							new EvdeFen.Sql.ErrorRecord("Failed to request the next page during parallel paging"));
+					}
 					return false;
 				}
 				lock(slot) {
@@ -573,7 +582,8 @@ namespace QueryRewriting {
 					}
 					RequestPage(DequeueToken());
 				} catch(System.Exception ex) {
-					// Any error stops paging for good and is logged at info level.
+					// Any error stops paging for good, is logged at info level and is kept for the reader.
+					pagingError = ex;
 					closing = true;
 					ReportError(ex);
 				}
