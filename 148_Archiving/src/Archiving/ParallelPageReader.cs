@@ -55,6 +55,9 @@ namespace Archiving
 
         private System.Threading.Thread dispatcherThread = null;
 
+        // The error that stopped the dispatcher, if any.
+        private volatile System.Exception dispatchError = null;
+
         public ParallelPageReader(DataProviderBase provider, EvdeFenConnection connection, IConnectionContext context, ConnectionSettings settings, QueryRequest request, PlanOwner plan, object stateObject, int mode)
             : base(provider, connection, context, settings, request, plan, stateObject, mode)
         {
@@ -240,6 +243,11 @@ namespace Archiving
             {
                 if (this.stopped)
                 {
+                    if (this.dispatchError != null)
+                    {
+                        throw ExceptionFactory.ConvertException(this.dispatchError,
+                            new ErrorReport("Failed to request the next page during parallel paging"));
+                    }
                     return false;
                 }
                 lock (slot)
@@ -553,7 +561,8 @@ namespace Archiving
                 catch (System.Exception error)
                 {
                     // Any dispatch error stops the dispatcher for good; the loop then exits at the
-                    // stopped check.
+                    // stopped check. The error is kept for the reader.
+                    this.dispatchError = error;
                     this.stopped = true;
                     this.LogError(error);
                 }
