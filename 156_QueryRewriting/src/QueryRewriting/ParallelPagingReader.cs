@@ -40,6 +40,7 @@ namespace QueryRewriting {
         private Semaphore slotSemaphore = null;
         private string lastToken = null;
         private Thread workerThread = null;
+        private volatile System.Exception workerError = null;
 
         public ParallelPagingReader(ProviderBase2 command, Connection settings, RequestContext ns, FPS ps, CacheRequest cacheRequest, ConnectionSource source, object state, int operationTimeout) : base(command, settings, ns, ps, cacheRequest, source, state, operationTimeout) {
             // The writer starts one position behind the reader's first slot. FetchPage increments
@@ -203,8 +204,12 @@ namespace QueryRewriting {
             int index = i % this.slots.Length;
             ParallelPagingReader.PageSlot threadEntry = this.slots[index];
             while (threadEntry.state != 1) {
-                if (this.stopping)
+                if (this.stopping) {
+                    if (this.workerError != null)
+                        throw ExceptionConverter.WrapWithRecord(this.workerError,
+                            new ErrorRecord("Failed to request the next page during parallel paging"));
                     return false;
+                }
                 lock (threadEntry) {
                     FbQ.U(threadEntry, 20);
                 }
@@ -477,6 +482,7 @@ namespace QueryRewriting {
                     this.FetchPage(this.DequeueToken());
 
                 } catch (System.Exception ex) {
+                    this.workerError = ex;
                     this.stopping = true;
                     this.LogError(ex);
                 }
