@@ -26,6 +26,10 @@ namespace QueryEngine
         /// ignored.
         /// </summary>
         private bool closing;
+        /// <summary>
+        /// The failure that stopped the worker, if any; AdvancePage throws it to the reader.
+        /// </summary>
+        private volatile Exception workerError;
         private bool closed = false;
         private System.Threading.Semaphore semaphore = null;
         /// <summary>
@@ -225,11 +229,16 @@ namespace QueryEngine
             int page = i % slots.Length;
             ThreadedPageBuffer.BufferSlot resource = slots[page];
             // Spins until the worker has started a request in the next slot. There is no timeout;
-            // once closing is set (Close or a worker failure) it returns false.
+            // once closing is set (Close or a worker failure) it returns false, or throws the
+            // worker's failure.
             while (resource.state != 1)
             {
                 if (closing)
                 {
+                    if (workerError != null)
+                    {
+                        throw new CdcException("", ExceptionFormatter.GetMessage(workerError), workerError);
+                    }
                     return false;
                 }
                 lock (resource)
@@ -575,6 +584,7 @@ namespace QueryEngine
                 {
                     // Any failure shuts the worker down for good; pages not yet started are never
                     // fetched.
+                    workerError = e;
                     closing = true;
                     LogError(e);
                 }
