@@ -170,6 +170,9 @@ namespace QueryRewriting {
 			// Driver.
 			private IItemCollection firstDriver;
 
+			// The first slice runs again in the next executor, so the driver only gives metadata.
+			private Boolean metadataOnly = false;
+
 			// Join uniter.
 			private IJsonSession session;
 			// Join domain object mappings engine.
@@ -550,7 +553,9 @@ namespace QueryRewriting {
 					// not queried twice.
 					if(this.firstDriver != null) {
 						this.RegisterSlice(slices.LB(0),this.firstDriver);
-						drivers.Add(this.firstDriver);
+						if(!this.metadataOnly) {
+							drivers.Add(this.firstDriver);
+						}
 					} else {
 						if(asynchronous) {
 							try {
@@ -605,6 +610,10 @@ namespace QueryRewriting {
 				firstDriver = this.FetchSlice(slices.LB(0),0);
 				return firstDriver == null ? null : firstDriver.GetAllItems();
 				}
+
+			public void MarkMetadataOnly() {
+				metadataOnly = true;
+			}
 
 			/// <summary>
 			/// Link a new slicing engine continuation.
@@ -804,7 +813,8 @@ namespace QueryRewriting {
 
 								q = g;
 								if(o) {
-									// continue with the last slice
+									// continue with the last slice; its rows come from the next executor
+									r.MarkMetadataOnly();
 									u--;
 								}
 							} else {
