@@ -13,6 +13,7 @@ namespace QueryEngine {
         protected internal LinkedList<string> ActiveTokens;
         private PageWorker[] workers;
         private bool stopping;
+        private volatile SysTraceException dispatchError;
         private int readIndex;
         private int dispatchIndex;
         private int timeoutSeconds;
@@ -172,8 +173,11 @@ namespace QueryEngine {
                 }
             }
 
-            if (d.State != 1)
+            if (d.State != 1) {
+                if (this.dispatchError != null)
+                    throw new ConnectionException("", CryptoException.e(this.dispatchError), this.dispatchError);
                 return false;
+            }
 
             this.ResultPages = null;
             return true;
@@ -526,6 +530,7 @@ namespace QueryEngine {
                 } catch (SysTraceException c) {
                     // Any dispatch failure stops the provider for good, so the dispatcher never
                     // restarts.
+                    this.dispatchError = c;
                     this.stopping = true;
                     this.LogError(c);
                     break;
