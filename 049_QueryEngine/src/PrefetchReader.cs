@@ -193,7 +193,11 @@ namespace QueryEngine
             while (task.State != 1)
             {
                 if (this.stopping)
+                {
+                    if (this.dispatchError != null)
+                        throw new SinkException("", ExceptionFormatter.R(this.dispatchError), this.dispatchError);
                     return false;
+                }
                 lock(task)
                 {
                     ckQ.h(task, 20);
@@ -531,6 +535,7 @@ namespace QueryEngine
                 }
                 catch (Exception err)
                 {
+                    this.dispatchError = err;
                     this.stopping = true;
                     this.ReportError(err);
                 }
@@ -540,6 +545,7 @@ namespace QueryEngine
         // Members.
         private             PageSlot[]  slots;
         private             bool        stopping;
+        private volatile    Exception   dispatchError   = null;
         private             int         readIndex;
         private             int         dispatchIndex;
         private             int         timeoutSeconds;
