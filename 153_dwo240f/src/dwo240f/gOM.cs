@@ -17,6 +17,8 @@ namespace dwo240f
 
 		private bool closed;
 
+		private volatile global::System.Exception fetchError;
+
 		protected internal int bpz;
 
 		protected internal System.Collections.Generic.LinkedList<string> D;
@@ -239,6 +241,10 @@ namespace dwo240f
 			{
 				if (this.closed)
 				{
+					if (this.fetchError != null)
+					{
+						throw new MelmeTro.RSBException(global::System.String.Empty, JED.d(this.fetchError), this.fetchError);
+					}
 					result = false;
 					return result;
 				}
@@ -676,6 +682,7 @@ namespace dwo240f
 				{
 					// Any failure stops the worker for good: closed is set and no further pages
 					// are fetched.
+					this.fetchError = f;
 					this.closed = true;
 					this.LogError(f);
 				}
