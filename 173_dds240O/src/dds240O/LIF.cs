@@ -14,6 +14,7 @@ namespace dds240O {
         protected internal object bsa = new object();
         private dQ[] pages;
         private bool stopped;
+        private volatile System.Exception fetchError;
         private bool closed = false;
         private int readIndex;
         private int fetchIndex;
@@ -183,9 +184,13 @@ namespace dds240O {
             int slot = i % pages.Length;
             dQ page = pages[slot];
             // Waits until the fetcher has started a request into the next slot. This loop has no
-            // timeout; once stopped is set (Kz or a fetch failure) it returns false.
+            // timeout; once stopped is set (Kz or a fetch failure) it returns false, or throws the
+            // fetch failure.
             while (page.G != 1) {
                 if (this.stopped) {
+                    if (this.fetchError != null) {
+                        throw new kR("", OCW.F(this.fetchError), this.fetchError);
+                    }
                     return false;
                 }
                 lock (page) {
@@ -462,8 +467,9 @@ namespace dds240O {
                     }
                     FetchPage(this.TakeNextToken());
                 } catch (System.Exception error) {
-                    // Any fetch error ends the background loop for good. The reader then finds no
-                    // new pages.
+                    // Any fetch error ends the background loop for good. The reader then gets the
+                    // error.
+                    fetchError = error;
                     stopped = true;
                     LogError(error);
                 }
