@@ -185,6 +185,9 @@ namespace ConnectionProperties {
 
 			while (slot.State != 1) {
 				if (requestToStop) {
+					if (prepareError != null) {
+						throw new ProviderException("", ExceptionHelper.u(prepareError), prepareError);
+					}
 					return false;
 				}
 				// Wait until the page of the slot is prepared
@@ -382,6 +385,7 @@ namespace ConnectionProperties {
 					PrepareNextPage(DequeueToken());
 				} catch (Exception e) {
 					// Lets not prepare the page anymore
+					prepareError = e;
 					requestToStop = true;
 					HandleException(e);
 				}
@@ -482,6 +486,7 @@ namespace ConnectionProperties {
 		protected internal LinkedList<string> ActiveTokens;
 		private PageSlot[] threads;
 		private bool requestToStop;
+		private volatile Exception prepareError;
 		private int threadindex;
 		private int prepareindex;
 		private int timeout;
