@@ -15,6 +15,7 @@ namespace DataProvider {
         protected internal LinkedList<string> inFlightTokens;
         private PageWorker[] workers;
         private bool closing;
+        private volatile Exception dispatchError;
         private int currentIndex;
         protected internal object syncLock = new object();
         private int dispatchIndex;
@@ -170,7 +171,7 @@ namespace DataProvider {
         /// <summary>
         /// Returns false when no token is queued and none is in flight. Otherwise it advances to
         /// the next slot and spins until that worker has an issued request (state 1), or returns
-        /// false once closing is set.
+        /// false once closing is set, or throws the error that stopped dispatch.
         /// </summary>
         public override bool WaitForNextRows() {
             if (serialMode) {
@@ -190,6 +191,9 @@ namespace DataProvider {
             PageWorker worker = workers[slot];
             while (worker.state != 1) {
                 if (closing) {
+                    if (dispatchError != null) {
+                        throw new DetailedException("", ExceptionFormatter.T(dispatchError), dispatchError);
+                    }
                     return false;
                 }
                 lock (worker) {
@@ -461,6 +465,7 @@ namespace DataProvider {
                     }
                     Dispatch(TakeNextToken());
                 } catch (Exception ex) {
+                    dispatchError = ex;
                     closing = true;
                     LogError(ex);
                 }
