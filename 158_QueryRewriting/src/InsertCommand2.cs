@@ -1377,12 +1377,12 @@ internal class InsertCommand2 : QueryCommandBase
                             {
                                 throw CacheErrorFactory . Create ( ErrorCode . NotSupported , StringUtil . Format ( "Column [{0}] could not be inserted. This column is read-only." , z . GetName ( ) ) ) ;
                             }
-                            ak = ! n || ad . IsHidden ( ) ;
+                            ak = ! n || ad . IsHidden ( ) || ad . IsNullable ( ) ;
                             if ( ! ak )
                             {
                                 // Under the Nullable rule, an explicit NULL literal is rejected
-                                // for a column that is not hidden. A column with no value given
-                                // passes.
+                                // for a column that is neither hidden nor nullable. A column
+                                // with no value given passes.
                                 ak = z . GetReferencedNode ( ) == null || ! z . GetReferencedNode ( ) . HasValue ( ) || ! ( z . GetReferencedNode ( ) . GetSqlValue ( ) == LiteralValue . GetNull ( ) ) ;
                                 if ( ! ak )
                                 {
