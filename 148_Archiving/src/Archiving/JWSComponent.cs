@@ -866,7 +866,12 @@ internal sealed class JwtClaim : ClaimBase {
 	}
 
   public override Object Clone() {
-    return(base.MemberwiseClone());
+    JwtClaim copy = (JwtClaim) base.MemberwiseClone();
+    copy.name = new TextBuffer();
+    copy.name.dRo(this.name.y());
+    copy.value = new TextBuffer();
+    copy.value.dRo(this.value.y());
+    return(copy);
   }
 
   public override bool Equals(Object obj) {
@@ -879,9 +884,9 @@ internal sealed class JwtClaim : ClaimBase {
   }
 
   public override int GetHashCode() {
-    // Equals compares by content, but the hash code is the base identity hash. Equal claims can
-    // therefore hash differently, and so are not fit for use as hashed keys.
-    return(base.GetHashCode());
+    // The hash code comes from the value type, which Equals also compares, so equal claims
+    // share a hash code.
+    return(this.valueType.GetHashCode());
   }
 }
 }
