@@ -379,8 +379,8 @@ namespace QueryRewriting
                                 // Single quotes are doubled so the value stays inside its SQL
                                 // literal. For example, O'Brien becomes 'O''Brien'.
                                 builder.Append(separator ? ",'" : "'").Append(text.Replace("'", "''")).Append("'");
+                                separator = true;
                             }
-                            separator = true;
                         }
                     }
                 }
