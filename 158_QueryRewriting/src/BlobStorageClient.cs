@@ -1507,8 +1507,11 @@ namespace QueryRewriting {
 
       // The URL is set only for this one call and then cleared.
       copySourceUrl.k(sourceUrl);
-      PutBlockCore(blob, blockId, elb, (ByteBuffer)null, true);
-      copySourceUrl.k("");
+      try {
+        PutBlockCore(blob, blockId, elb, (ByteBuffer)null, true);
+      } finally {
+        copySourceUrl.k("");
+      }
 
       return elb.L();
     }
@@ -1641,7 +1644,7 @@ namespace QueryRewriting {
         }
       }
 
-      // A zero length is taken from the source blob's size. FetchBlobProperties is pointed at the
+      // A zero length is the source blob's size less the start. FetchBlobProperties is pointed at the
       // source's container for the lookup, and the Container property is set back afterwards.
       if (length == 0L) {
         TextBuffer sourceUrl = new TextBuffer();
@@ -1662,7 +1665,7 @@ namespace QueryRewriting {
           throw new As4Exception(202, message.L());
         }
         BlobItem source = (BlobItem)blobs[0];
-        length = source.x();
+        length = source.x() - sourceStart;
       }
 
       // Example: a write offset of 1024, a source start of 0 and a length of 512 give
@@ -2601,6 +2604,7 @@ namespace QueryRewriting {
       TextBuffer tempFile = new TextBuffer();
       bool usedTempFile = false;
       bool savedSendMetadataOnPutBlockList = sendMetadataOnPutBlockList;
+      bool savedEncodeBlockIds = encodeBlockIds;
 
       try {
         ekx = true;
@@ -2626,6 +2630,7 @@ namespace QueryRewriting {
           W(size, sourceBytes, tempFile.L());
         }
         sendMetadataOnPutBlockList = sendMetadata;
+        encodeBlockIds = true;
         CommitBlockList(blob, "");
         // The running total is reset only after a successful commit. If the upload fails, the
         // total is kept.
@@ -2635,6 +2640,7 @@ namespace QueryRewriting {
         // Everything this method changed is restored, and the temporary file removed, even when
         // the upload or the commit throws.
         sendMetadataOnPutBlockList = savedSendMetadataOnPutBlockList;
+        encodeBlockIds = savedEncodeBlockIds;
         ekx = false;
         uploadBlobName.v();
         if (usedTempFile) {
