@@ -1599,8 +1599,11 @@ this.ValidateArgument(aq, (@"The CopySourceURL property must be set before calli
 // CopySourceURL is set only for this one block put and emptied afterwards, so later calls do not
 // copy from it.
 copySourceUrl.V(aq);
+try {
 PutBlock(z, ap, PendingBuffer, null, true);
+} finally {
 copySourceUrl.V(@"");
+}
 String be = PendingBuffer.b();
 return be;
 }
@@ -1717,8 +1720,8 @@ bh.X(0, bg);
 be = bh.t();
 bs = RangeHeader.S() <= bg + 1;
 if (!bs) {
-// An open range such as "100-" leaves the length at 0, and the length is then taken from the whole
-// source blob below.
+// An open range such as "100-" leaves the length at 0, and the length is then taken from the
+// source blob's size less the start below.
 bh.V(RangeHeader.RU(bg + 1));
 // For Range "0-1023" the source start is 0 and the length is 1024.
 bf = bh.t() - be + 1;
@@ -1751,7 +1754,7 @@ bp.Y((@"Cannot get info from this url [%s]: "), copySourceUrl.b());
 throw new PgpException(202, bp.b());
 }
 bq = (BlobItem)blobs[0];
-bf = bq.O();
+bf = bq.O() - be;
 }
 // With write offset 512 and a 1024-byte source range starting at 0, the destination is
 // "bytes=512-1535" and the source is "bytes=0-1023".
@@ -2737,6 +2740,7 @@ TextBuilder2 aq = new TextBuilder2();
 bool be = false;
 // The caller's SendMetadataOnPutBlockList is saved here and restored in finally.
 bool bf = sendMetadataOnPutBlockList;
+bool savedEncodeBlockIds = encodeBlockIds;
 bool bg;
 try {
 SuppressLog = true;
@@ -2763,11 +2767,13 @@ TransferFragments(ap, blockData, aq.b());
 // The final commit should carry the metadata chosen for the create, so it follows SendMetadata for
 // this one call.
 sendMetadataOnPutBlockList = sendMetadata;
+encodeBlockIds = true;
 this.CommitBlockList(z, (@""));
 // StartByte is reset only after the commit succeeds, so a failed commit can be resumed.
 StartByte = 0L;
 } finally {
 sendMetadataOnPutBlockList = bf;
+encodeBlockIds = savedEncodeBlockIds;
 SuppressLog = false;
 uploadBlobName.c();
 bg = !be;
