@@ -1311,6 +1311,7 @@ namespace ConnectionProperties {
          // temporarily replaced by sendMetadata, so a block upload sends the same metadata a
          // single-request upload would.
          bool savedSendMetadata = sendMetadataOnPutBlockList;
+         bool savedEncode = encodeBlockIds;
          try {
             ewm = true;
             qw();
@@ -1334,6 +1335,7 @@ namespace ConnectionProperties {
                D(size, blobData, workPath.a());
             }
             sendMetadataOnPutBlockList = sendMetadata;
+            encodeBlockIds = true;
             // An empty string keeps the blocks collected in blockList during the upload instead of
             // parsing a new list.
             CommitBlockList(blobName, "");
@@ -1345,6 +1347,7 @@ namespace ConnectionProperties {
             // Restores state even when a block or the commit fails, so a failed upload leaves the
             // metadata flag, ewm and currentBlobName as they were.
             sendMetadataOnPutBlockList = savedSendMetadata;
+            encodeBlockIds = savedEncode;
             ewm = false;
             currentBlobName.g();
             if (usedWorkPath) {
