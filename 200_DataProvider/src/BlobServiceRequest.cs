@@ -1939,6 +1939,7 @@ namespace DataProvider
             bool ah;
             ae = false;
             ag = this.sendMetadataOnPutBlockList;
+            bool savedEncode = this.encodeBlockIds;
             try
             {
                 base.TraceDisabled = true;
@@ -1971,6 +1972,7 @@ namespace DataProvider
                 // SendMetadata. This lets metadata set for the upload reach the blob. The caller's
                 // setting is restored in the finally block.
                 this.sendMetadataOnPutBlockList = this.sendMetadata;
+                this.encodeBlockIds = true;
                 this.CommitBlockList(aa, "");
                 // StartByte returns to zero only after a successful commit. After a failure it
                 // still holds the resume point.
@@ -1979,6 +1981,7 @@ namespace DataProvider
             finally
             {
                 this.sendMetadataOnPutBlockList = ag;
+                this.encodeBlockIds = savedEncode;
                 base.TraceDisabled = false;
                 this.currentBlob.Clear();
                 ah = !ae;
