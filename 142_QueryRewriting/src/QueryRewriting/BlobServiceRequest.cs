@@ -1230,6 +1230,7 @@ private void UploadInBlocks(string blob, long dataSize) {
 TextBuffer tempFile = new TextBuffer();
 bool usedTempFile = false;
 bool previousSendMetadata = sendMetadataOnPutBlockList;
+bool previousEncodeBlockIds = encodeBlockIds;
 try {
 // Setting this flag keeps SendRequest from running iA after each block, so per-upload state
 // survives until the whole sequence finishes; it is cleared in the finally block.
@@ -1253,10 +1254,12 @@ R(dataSize, uploadStream, tempFile.L());
 // Block commits carry the same metadata a direct upload would send; the caller's
 // SendMetadataOnPutBlockList setting is put back in the finally block.
 sendMetadataOnPutBlockList = sendMetadata;
+encodeBlockIds = true;
 PutBlockList(blob, "");
 base.B = 0L;
 } finally {
 sendMetadataOnPutBlockList = previousSendMetadata;
+encodeBlockIds = previousEncodeBlockIds;
 this.l = false;
 currentBlobName.i();
 if (usedTempFile) {
