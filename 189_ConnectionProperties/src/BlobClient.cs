@@ -1710,6 +1710,7 @@ namespace ConnectionProperties {
             TextBuilder tempFile = new TextBuilder();
             bool usedTempFile = false;
             bool savedSendMetadata = sendMetadataOnPutBlockList;
+            bool savedEncode = encodeBlockIds;
             bool flag;
             try {
                 eer = true;
@@ -1735,11 +1736,13 @@ namespace ConnectionProperties {
                 // The automatic commit uses SendMetadata, not SendMetadataOnPutBlockList; the
                 // caller's setting is put back in finally.
                 sendMetadataOnPutBlockList = sendMetadata;
+                encodeBlockIds = true;
                 CommitBlockList(blobName, "");
                 // Reset only after a successful commit; after a failure A keeps the resume point.
                 this.A = 0L;
             } finally {
                 sendMetadataOnPutBlockList = savedSendMetadata;
+                encodeBlockIds = savedEncode;
                 eer = false;
                 uploadBlobName.a();
                 flag = !usedTempFile;
