@@ -1609,6 +1609,7 @@ namespace Compression {
 			TextBuilder tempFile = new TextBuilder();
 			bool usedTempFile = false;
 			bool previousSendMetadata = sendMetadataOnPutBlockList;
+			bool previousEncode = encodeBlockIds;
 			bool flag;
 			try {
 				esv = true;
@@ -1632,12 +1633,14 @@ namespace Compression {
 				// The commit uses the SendMetadata choice for this upload. The previous value is
 				// restored in finally.
 				sendMetadataOnPutBlockList = sendMetadata;
+				encodeBlockIds = true;
 				PutBlockList(blob, "");
 				// Resets the progress counter only after a successful commit, so a failed upload
 				// leaves esm showing how far it got.
 				esm = 0L;
 			} finally {
 				sendMetadataOnPutBlockList = previousSendMetadata;
+				encodeBlockIds = previousEncode;
 				esv = false;
 				uploadBlobName.D();
 				flag = !usedTempFile;
