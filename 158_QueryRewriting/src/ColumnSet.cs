@@ -31,6 +31,11 @@ namespace QueryRewriting {
         public FactorCombiner(RewriteStep parent, ValueList<Exception> errors):base(parent, errors) {}
 
         public override void Process(DbObject node, QueryContext query, RewriteContext context) {
+            // In a joined query a variable may belong to another table, so nothing is removed.
+            SourceItem select = node as SourceItem;
+            if (select != null && select.GetJoins() != null && select.GetJoins().GetCount() > 0) {
+                return;
+            }
             TableRef relation = node.GetRelation();
             TableRef reduced = RemoveRedundant(relation, node.GetIdentifier());
 
