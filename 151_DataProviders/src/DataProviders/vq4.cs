@@ -728,6 +728,11 @@ namespace DataProviders
         }
         public override void RewriteSelectExpression(CommandParameters query, ExecutionState state)
         {
+            // In a joined query a column may belong to another table, so nothing is removed.
+            if (null != query.GetPrimaryItem() && null != query.GetPrimaryItem().GetArguments())
+            {
+                return;
+            }
             ValueExpr condition = query.GetCondition();
             ValueExpr reduced = RemoveRedundant(condition, query.GetPrimaryItem());
             // The condition is replaced only when something was removed. It becomes null when
