@@ -133,14 +133,25 @@ namespace Archiving
             this.keyId.dRo(value);
         }
         /// <summary>
-        /// MemberwiseClone copies the field references and not the TextBuffer objects. The clone
-        /// and the original therefore share the same buffers. A Set or ClearAll call on either one
-        /// changes what the other returns. Only authMechanism, an int, is copied independently.
+        /// MemberwiseClone copies the field references, and each TextBuffer is then replaced in the
+        /// clone by a new buffer holding the same text. A Set or ClearAll call on either one does
+        /// not change what the other returns.
         /// </summary>
         public object Clone()
         {
-            object result = base.MemberwiseClone();
+            Credentials result = (Credentials)base.MemberwiseClone();
+            result.username = CopyBuffer(this.username); result.password = CopyBuffer(this.password);
+            result.source = CopyBuffer(this.source); result.database = CopyBuffer(this.database);
+            result.realm = CopyBuffer(this.realm); result.serviceName = CopyBuffer(this.serviceName);
+            result.domain = CopyBuffer(this.domain); result.audience = CopyBuffer(this.audience);
+            result.keyId = CopyBuffer(this.keyId);
             return result;
+        }
+        private static TextBuffer CopyBuffer(TextBuffer source)
+        {
+            TextBuffer copy = new TextBuffer();
+            copy.dRo(source.y());
+            return copy;
         }
     }
 }
