@@ -10,8 +10,8 @@ namespace QueryRewriting {
         private int authMechanism;
         
         public void Reset() {
-            // Reset works on the existing TextBuilder2 objects instead of replacing them, so any
-            // clone that shares them is affected too.
+            // Reset works on the existing TextBuilder2 objects instead of replacing them; a clone
+            // holds its own copies, so it is not affected.
             this.usernameValue.c();
             this.passwordValue.c();
             this.sourceValue.c();
@@ -115,10 +115,22 @@ namespace QueryRewriting {
         }
         
         public object Clone() {
-            // MemberwiseClone makes a shallow copy, so the clone and this object share the same
-            // TextBuilder2 instances for every text setting. A change made through one is seen
-            // through the other; only authMechanism is copied by value.
-            return this.MemberwiseClone();
+            // MemberwiseClone makes a shallow copy, and each TextBuilder2 is then replaced in the
+            // clone by a new one holding the same text, so a change made through one is not seen
+            // through the other.
+            ConnectionSettings4 copy = (ConnectionSettings4)this.MemberwiseClone();
+            copy.usernameValue = CopyText(this.usernameValue); copy.passwordValue = CopyText(this.passwordValue);
+            copy.sourceValue = CopyText(this.sourceValue); copy.replicaSetValue = CopyText(this.replicaSetValue);
+            copy.applicationNameValue = CopyText(this.applicationNameValue);
+            copy.databaseValue = CopyText(this.databaseValue); copy.authSourceValue = CopyText(this.authSourceValue);
+            copy.proxyHostValue = CopyText(this.proxyHostValue); copy.serverNameValue = CopyText(this.serverNameValue);
+            return copy;
+        }
+        
+        private static TextBuilder2 CopyText(TextBuilder2 source) {
+            TextBuilder2 copy = new TextBuilder2();
+            copy.V(source.b());
+            return copy;
         }
         
         /// <summary>
