@@ -2373,7 +2373,7 @@ namespace Archiving
 		{
 			// Setting an existing OID replaces its value, a null or empty value removes it, and an
 			// unknown OID is appended as a non-critical extension. An empty value for an unknown
-			// OID is still appended.
+			// OID adds nothing.
 			for (int i = 0; i < customExtensions.Size(); i++)
 			{
 				CertificateExtension extension = (CertificateExtension)customExtensions.GetItem(i);
@@ -2390,6 +2390,10 @@ namespace Archiving
 					}
 					return;
 				}
+			}
+			if (value == null || value.Length == 0)
+			{
+				return;
 			}
 			customExtensions.Add(new CertificateExtension(oid, value, false));
 		}
