@@ -2384,8 +2384,8 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// Upserts one extension by OID. A null or empty value removes the existing entry, but when
-		/// no entry matches it is still appended with that null or empty value.
+		/// Upserts one extension by OID. A null or empty value removes the existing entry, and when
+		/// no entry matches it adds nothing.
 		/// </summary>
 		private void SetCustomExtension(string oid, byte[] value)
 		{
@@ -2405,6 +2405,10 @@ namespace QueryRewriting
 					return;
 				}
 				index++;
+			}
+			if (value == null || value.Length == 0)
+			{
+				return;
 			}
 			customExtensions.Add(new CertificateExtension(oid, value, false));
 		}
