@@ -550,7 +550,7 @@ namespace QueryRewriting {
 					// there are no rows so far - open driver(s) and read the first one
 					h.BeginOperation("Slicing a bunch of queries " + ((asynchronous)?("asynchronously"):("synchronously")));
 					// Reuses the driver already opened by InitializeMetadata so the first slice is
-					// not queried twice.
+					// not queried twice, unless it runs again in the next executor (metadataOnly).
 					if(this.firstDriver != null) {
 						this.RegisterSlice(slices.LB(0),this.firstDriver);
 						if(!this.metadataOnly) {
