@@ -50,14 +50,14 @@ namespace QueryRewriting
 				this.values.Add(value);
 				this.SiftUp(d);
 			}
-			else if (this.CompareKeys(key, this.keys.GetAt(0)) < 0)
+			else if (d > 0 && this.CompareKeys(key, this.keys.GetAt(0)) < 0)
 			{
 				this.keys.SetAt(0, key);
 				this.values.SetAt(0, value);
 				this.SiftDown(0, this.keys.Count);
 			}
 
-			// Clear does not reset this flag, so IsEmpty stays false after the first put.
+			// IsEmpty stays false after the first put until Clear resets this flag.
 			this.empty = false;
 		}
 
@@ -103,6 +103,7 @@ namespace QueryRewriting
 			this.keys.Clear();
 			this.values.Clear();
 			sorted = false;
+			this.empty = true;
 		}
 
 		private void SiftUp(int a)
