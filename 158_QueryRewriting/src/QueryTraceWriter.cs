@@ -457,8 +457,8 @@ namespace QueryRewriting
             return list;
 		}
         /// <summary>
-        /// bool, int, long, double and float are written unquoted through ToString. Everything else
-        /// except JSON containers becomes an escaped string.
+        /// int, long, double and float are written unquoted with the invariant culture, and bool as
+        /// true or false. Everything else except JSON containers becomes an escaped string.
         /// </summary>
         private static string ToJsonValue(object value)
         {            
@@ -474,11 +474,15 @@ namespace QueryRewriting
             {
                 return ((JsonArray)value).ToJson();
             }            
-            // ToString depends on culture, so a double can come out with a comma decimal
-            // separator, and a bool comes out as "True".
-            if(value is bool || value is int || value is long || value is double || value is float)
+            // Numbers use the invariant culture, so the decimal separator is always a dot, and a
+            // bool is written in lower case.
+            if(value is bool)
             {
-                return value.ToString();
+                return (bool)value ? "true" : "false";
+            }
+            if(value is int || value is long || value is double || value is float)
+            {
+                return ((IFormattable)value).ToString(null,System.Globalization.CultureInfo.InvariantCulture);
             }            
             else
             {
