@@ -1064,6 +1064,7 @@ namespace QueryRewriting {
           this.client.gu("");
         }
         // An explicit body takes precedence. Otherwise postData is encoded with the charset.
+        string baseUrl = null;
         byte[] data = this.body;
         if (data == null) {
           data = StringUtil.EO(this.postData, this.charset);
@@ -1097,8 +1098,9 @@ namespace QueryRewriting {
         else if (StringSlice.F(method, "post")) {
           string encoding = StringUtil.na(this.settings.q(), "URL");
           // Query-string encoding turns the POST into a GET with the fields on the URL. The URL is
-          // always joined with '?' and written back into settings.
+          // always joined with '?' and written into settings for the duration of the request.
           if (StringSlice.F(encoding, "querystring")) {
+            baseUrl = this.settings.Uo();
             string url = this.settings.Uo() + "?" + ResponseWriter.EncodeFormFields(formFields);
             this.settings.jB(url);
             this.client.qO(url);
@@ -1184,6 +1186,9 @@ namespace QueryRewriting {
           // The response is handled here if the headers never arrived, so a failure still turns
           // into a pending error. The order is handle, finish the sinks, then throw pending,
           // status or transport errors.
+          if (baseUrl != null) {
+            this.settings.jB(baseUrl);
+          }
           if (!this.responseHandled) {
             this.HandleResponse(failure);
           }
@@ -1747,6 +1752,8 @@ namespace QueryRewriting {
               }
               catch (CodedException ex) {
                 this.WriteBuffer(this.requestBuffer, this.DescribeMaskingError(ex), false);
+                data = new byte[0];
+                offset = 0;
               }
               // After masking, count follows the masked bytes. offset is not changed.
               count = data.Length;
@@ -1760,10 +1767,13 @@ namespace QueryRewriting {
               }
               catch (CodedException ex) {
                 this.WriteBuffer(this.responseBuffer, this.DescribeMaskingError(ex), false);
+                logResponseBody = false;
               }
               count = data.Length;
             }
-            this.AppendToBuffer(this.responseBuffer, data, offset, count, true);
+            if (logResponseBody) {
+              this.AppendToBuffer(this.responseBuffer, data, offset, count, true);
+            }
           }
         }
         // Response chunks feed the error handler until it produces a pending error.
