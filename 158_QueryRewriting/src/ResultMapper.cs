@@ -84,7 +84,7 @@ namespace QueryRewriting
                     }
                     else
                     {
-                        info = this.CreateInfo(this.columns.lK(), column, spec.v(), null);
+                        info = this.CreateInfo(this.columns.lK(), column, owner.v(), null);
                     }
                 }
                 else
