@@ -76,7 +76,7 @@ namespace QueryRewriting {
 
         protected internal override string BuildCommandText(MappingSpec table, ColumnDescriptor[] columns, int[] mapping, BulkOptions options) {
             // The WHERE clause is an AND of equalities over every mapped column. If no column is
-            // mapped, the condition stays null and the statement is built with no filter.
+            // mapped, no statement is built and an exception is thrown.
             TableRef condition = null;
             for (int index = 0; index < columns.Length; index++) {
                 if (mapping[index] != -1) {
@@ -88,6 +88,9 @@ namespace QueryRewriting {
                         condition = new LogicalExpression(condition, LogicalOperator.And, new ComparisonExpression(column, ComparisonOp.Equal, parameter));
                     }
                 }
+            }
+            if (condition == null) {
+                throw new InvalidOperationException("No column is mapped to build the row filter.");
             }
             string sql;
             // In SoftDelete mode, matching rows are kept and their "_cdatasync_deleted" column is
