@@ -524,7 +524,7 @@ namespace QueryRewriting
                                             string errorText = StringHelper.SD(this.H, 2);
                                             errorText = errorText.Trim();
                                             errorText = StringHelper.qp(StringHelper.Y(errorText));
-                                            this.SendCommand("\r\n");
+                                            this.SendCommand("");
                                             throw new As4Exception(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + errorText + ".");
                                         }
                                         break;
