@@ -256,9 +256,9 @@ namespace QueryRewriting {
           sb.Vww(nodeValue);
         }
         for(int i=0 ; i<k() ; i++) {
-          // Children inherit the parent's indent before writing, which decides whether their text
-          // is escaped.
-          GetChild(i).SetIndent(indent);
+          // Children get an indent one deeper than the parent's before writing, which decides
+          // whether their text is escaped.
+          GetChild(i).SetIndent(indent+1);
           GetChild(i).WriteTo(sb);
         }
       }
