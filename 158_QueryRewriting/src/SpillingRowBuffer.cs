@@ -28,6 +28,10 @@ namespace QueryRewriting
         }
         public void AddRow(IRowList2 row)
         {
+            if (writer == null && memoryRows == null)
+            {
+                memoryRows = new ValueList<IRowList2>();
+            }
             rowCount++;
             // The limit is only checked while rows are still in memory. Once a writer exists,
             // every later row goes straight to the file.
