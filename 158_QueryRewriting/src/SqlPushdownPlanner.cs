@@ -114,7 +114,10 @@ namespace QueryRewriting
                         ResultCollector collector = new ResultCollector();
                         PredicateSet predicates = _BuildPredicateSet(condition, table, equivalences, collector, strict, false);
                         if (predicates == null)
+                        {
+                            fullyPushed = false;
                             continue;
+                        }
                         predicates.Collapse();
                         if (predicates.HasMultiple())
                             hasMultiple = true;
@@ -677,7 +680,7 @@ namespace QueryRewriting
             if (node.IsConstant())
                 return true;
             if (!(node is ITableRow))
-                return false;
+                return children != null && children.lK() > 0;
             ITableRow column = (ITableRow)node;
             foreach (MappingSpec table in tables)
             {
@@ -1366,7 +1369,7 @@ namespace QueryRewriting
                     if (joinColumnsUnique)
                     {
                         // With i at 0, first is table 0 and second is table 1. Non-unique join
-                        // columns leave both null, so only the limit is recorded.
+                        // columns leave both null, which clears the limit too.
                         first = tables.RX(i % 2);
                         second = tables.RX((i + 1) % 2);
                     }
