@@ -385,7 +385,7 @@ namespace QueryRewriting {
         string name = cache.Lookup(target);
         // Keyword lookup is done on the upper-cased text, while the token keeps the original
         // spelling.
-        token = new SqlToken(name, GetKeywordKind(name.ToUpper()));
+        token = new SqlToken(name, GetKeywordKind(name.ToUpperInvariant()));
       }
       SqlToken result = token;
       return result;
