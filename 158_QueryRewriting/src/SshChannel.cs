@@ -414,6 +414,7 @@ namespace QueryRewriting {
 					this.pendingData.N();
 				}
 				this.terminatorFound=h >= 0;
+				h=-1;
 				y.VKn();
 				y.qk(a);
 				y.u();
