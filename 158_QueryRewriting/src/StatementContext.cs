@@ -194,7 +194,7 @@ namespace QueryRewriting {
 
         /// <summary>
         /// Sets up merge-join plans only for read-only selects with at most one entry in wT(). The
-        /// config value "disable_merge_join" equal to "yes" turns this off.
+        /// config value "disable_merge_join" equal to "yes" in any case turns this off.
         /// </summary>
         public void PrepareMergeJoin(DbObject node, IConnectionFactory factory) {
             if (!(node is SelectStatement2)) {
@@ -204,7 +204,7 @@ namespace QueryRewriting {
             if (select.IsReadOnly() && select.wT().j() <= 1) {
                 {
                     object setting = this.GetConfig().GetObject("disable_merge_join");
-                    if ((setting is string) && ((string)setting).Equals("yes")) {
+                    if ((setting is string) && ((string)setting).Equals("yes", StringComparison.OrdinalIgnoreCase)) {
                         return;
                     }
                 }
@@ -229,7 +229,7 @@ namespace QueryRewriting {
                     // root, is not such a leaf, the method returns before any field is set.
                     for (int index = 0; index < tables.lK(); index++) {
                         MappingSpec candidate = tables.RX(index);
-                        if (!candidate.wc() && !candidate.ww() && key.Equals(candidate.M())) {
+                        if (!candidate.wc() && !candidate.ww() && key.Equals((candidate.M() != null) ? candidate.M().ToLower() : null)) {
                             int count = counts.ContainsKey(key) ? (counts.t(key) + 1) : 1;
                             counts.j(key, count);
                         } else {
