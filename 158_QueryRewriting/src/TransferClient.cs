@@ -2148,7 +2148,7 @@ namespace QueryRewriting {
 			TextBuffer name = new TextBuffer();
 			ContentSource.OV(path, parent, name, false);
 			EnsureParentFolder(parent.L());
-			DeleteFileCore(path);
+			CreateDirectoryCore(path);
 		}
 
 		private void CheckIdle() {
