@@ -117,6 +117,7 @@ namespace QueryRewriting {
 
         protected override DataReaderWrapper CreateState(IQueryPlan queryPlan, MappingSpec target, ColumnDescriptor[] columns, IRowList2 row, int options) {
             this.parentRow = row;
+            this.topExhausted = false;
             plan = queryPlan;
             topResult = this.ExecutePart(null, topQuery, queryPlan, row, options, "top");
             if (FlagTests.HasFlagEight(options)) {
