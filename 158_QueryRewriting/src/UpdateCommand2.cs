@@ -246,7 +246,7 @@ namespace QueryRewriting
 							// Computed values send execution to the bulk-with-values or parameter
 							// path. A subquery value rules out batching altogether.
 							hasComputedValues = true;
-							break;
+							continue;
 						}
 						if(ad is ColumnReference)
 						{
