@@ -29,7 +29,7 @@ namespace QueryRewriting
 		{
 			ValueParser2 b = Default.Clone();
 			b.SetAllowLooseDates(a.dy(ConnectionFlag.AllowLooseDates, false));
-			b.SetUseUtc(GetBooleanSetting((ConfigReader)a, "convertdatetimetogmt", false));
+			b.SetUseUtc(a.dy(ConnectionFlag.UseUtc, false));
 			b.SetConvertToGmt(GetBooleanSetting((ConfigReader)a, "convertdatetimetogmt", false));
 			string k = a.ym("DateTimeStringFormat");
 			if (System.Convert.ToBoolean(StringUtil.uu(k)!=false))
@@ -2068,7 +2068,7 @@ namespace QueryRewriting
 						// The fraction keeps its dot and gets a leading "0", so ".25" becomes 0.25
 						// and then 250 milliseconds. Digits beyond the third are dropped by the
 						// int cast.
-						ah = (int) (1000 * System.Double.Parse("0" + StringSlice.s(ar, at, ar.Length)));
+						ah = (int) (1000 * System.Double.Parse("0" + StringSlice.s(ar, at, ar.Length), System.Globalization.CultureInfo.InvariantCulture));
 					}
 					else
 					{
