@@ -557,13 +557,13 @@ namespace QueryRewriting
    long dataPos=headerPos+30+nameLength+extraLength;
    long compressedSize=0;
    long uncompressedSize=0;
-   // Without bit 3 (data descriptor), the sizes and CRC in the local header are not compared. The
+   // With bit 3 (data descriptor), the sizes and CRC in the local header are not compared. The
    // data starts after the 30-byte fixed header plus the name and extra field.
    check=((flags&8)==8);//We don't support code 50 here, but probably shouldn't anyway since it only applies to 
    //strong encryption and CD vs Local differences be damned.
-   if(!check){
+   if(check){
     long result=dataPos;
-    return result;//Always go off of the CD values only if D flag is unset.
+    return result;//Always go off of the CD values only if D flag is set.
    }
    ArchiveStream.D(headerPos+14);
    check=(entry.i()==(ReadStreamInt()&0xFFFFFFFFL));
@@ -586,7 +586,7 @@ namespace QueryRewriting
    // If either local size is saturated, both are taken from the local Zip64 extra field instead.
    check=(localCompressed!=0xFFFFFFFFL && localUncompressed!=0xFFFFFFFFL);
    if(!check) {
-    /*If we have a data descriptor and a zip64 extended information extra field header then we need
+    /*If we have a zip64 extended information extra field header then we need
       to have the zip64 extended information extra header contain real lengths.*/
     ArchiveStream.D(headerPos+30+nameLength);
     byte[] extra=new byte[extraLength];
@@ -973,10 +973,9 @@ namespace QueryRewriting
       dataSize+=newEntry.t();
 
       // Advances the running offset by the new local header: 30 fixed bytes, the name, the extra
-      // field, and 20 bytes for the Zip64 extra when D() holds. The entry's DO() and DQ() are
+      // field, and 20 bytes for the Zip64 extra when D() holds. The entry's DQ() is
       // added to this total.
       dataSize+=30+EncodeString(Entries[i].j()).Length+Entries[i].Dm().Length+(Entries[i].D()?20:0);
-      dataSize+=newEntry.DO();
       dataSize+=newEntry.DQ();
      }
     }
