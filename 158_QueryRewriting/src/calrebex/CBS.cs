@@ -274,7 +274,11 @@ namespace calrebex
 						crd.Clear();
 						crd.Add(originalPath.S());
 						originalPath.yF("/").yF((y ? cqs+":" : "")).yF(localName);
-						CountRepeat(localName);
+						if (!cqv) {
+							CountRepeat(localName);
+						} else if (cqt>0) {
+							originalPath.yF("[").yF(cqt).yF("]");
+						}
 						
 						if (outputMode.Equals(h)) {
 							xmlBuilder=new calrebex.CBv();
@@ -303,7 +307,7 @@ namespace calrebex
 							cqj.f(column).Add(w.P(k));
 							column=null;
 						}
-					} else if (I && cqi.ContainsKey(plainPath)) {
+					} else if (I && cqi.ContainsKey(plainPath+"@"+w.o(k))) {
 						column=(string)cqi.f(plainPath+"@"+w.o(k));
 					} else if (cqw.ContainsKey (attributePath)) {
 						column=(string)cqw.f(attributePath);
