@@ -40,9 +40,9 @@ namespace calvidex {
       F.L(request.rr("dn"));
       F.SY(request.rr("newRDN"));
       R();
-      // A non-zero result code sets V and emits the result row; code 0 produces no row and no
+      // A zero result code sets V and emits the result row; a non-zero code produces no row and no
       // message.
-      check = (F.k() == 0);
+      check = (F.k() != 0);
       if (!check) {
         this.V = true;
         request.fy("@affectedrows", 1.ToString());
