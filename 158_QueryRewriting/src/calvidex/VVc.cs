@@ -67,7 +67,7 @@ namespace calvidex {
       F.T();
       R();
       check = (F.k() == 0);
-      if (!check) {
+      if (check) {
         this.V = true;
       }
       request.fy("resultcode", F.k().ToString());
@@ -76,7 +76,7 @@ namespace calvidex {
       w();
       aGu target = request;
       string message;
-      // A zero result code gives the LDAP code and description message; a non-zero code gives the
+      // A non-zero result code gives the LDAP code and description message; a zero code gives the
       // success text.
       if (!this.V) {
         string resultFormat = "LDAP Code: {0}. Description: {1}";
