@@ -39,7 +39,7 @@ namespace calvidex {
       F.SO(request.rr("NewParentDN"));
       R();
       check = (F.k() == 0);
-      if (!check) {
+      if (check) {
         this.V = true;
       }
       // The result row is written whatever the outcome, so the closing message can read resultcode
