@@ -964,7 +964,7 @@ namespace QueryRewriting
 			public static string Render(ExplainTracer.OperationNode node)
 			{
 				TextBuilder builder = new TextBuilder();
-				RenderNode(builder, node, "", true);
+				RenderNode(builder, node, null, true);
 				string text = builder.ToString();
 				return text;
 			}
@@ -975,11 +975,11 @@ namespace QueryRewriting
 			{
 				// The top-level node gets no branch marker; deeper nodes use "`-- " when last
 				// among their siblings, otherwise "+-- ".
-				string branch = indent.Length == 0 ? "" : (last ? "`-- " : "+-- ");
+				string branch = indent == null ? "" : (last ? "`-- " : "+-- ");
 				// Below a last sibling the vertical bar is replaced by spaces so that no line
 				// continues past the end of the branch.
-				string childIndent = indent + (indent.Length == 0 ? "" : (last ? "    " : "|   "));
-				builder.Append(indent).Append(branch).Append(FormatHeader(node)).Append("\r\n");
+				string childIndent = indent == null ? "" : indent + (last ? "    " : "|   ");
+				builder.Append(indent == null ? "" : indent).Append(branch).Append(FormatHeader(node)).Append("\r\n");
 				ValueList<string> lines = GetLines(node);
 				int lineCount = lines.Count();
 				int childCount = node.children.Count();
