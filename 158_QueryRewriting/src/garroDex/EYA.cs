@@ -876,7 +876,11 @@ namespace garroDex
 			// found.
 			if (commandTemplate.km("attrType") == 0)
 			{
-				if (lA.jw(currentEntry.kH("dn")))
+				if (currentEntry == null && EEX.e(modOp, "REPLACE"))
+				{
+					currentEntry = FetchEntry(Oq.j(CommandTree.e().Ab(), "ID"));
+				}
+				if (currentEntry == null || lA.jw(currentEntry.kH("dn")))
 				{
 					commandTemplate.@is("EmptyUpdateBehavior", "NOROWSAFFECTED");
 				}
@@ -1016,20 +1020,23 @@ namespace garroDex
                 String columnEncoding = lA.Sh(attrDescriptor.xC("other:encoding"), "UTF8");
 				if (EEX.e(dataFormat, "splitDataByRow"))
 				{
-					VirtualTableDataFormatHashColumns.Add(columnName);
+					if (!ContainsColumn(VirtualTableDataFormatHashColumns, columnName))
+						VirtualTableDataFormatHashColumns.Add(columnName);
 					SetColumnEncoding(columnEncoding, columnName);
 				}
 				else if (EEX.e(dataFormat, "splitDataByCol")) 
 				{
 					// For splitDataByCol, only the part before the last underscore is registered,
 					// so "addr_city" and "addr_zip" both register "addr".
-					VirtualTableDataFormatByVirtColumns.Add(EEX.c(columnName, 0, columnName.LastIndexOf("_")));
+					if (!ContainsColumn(VirtualTableDataFormatByVirtColumns, EEX.c(columnName, 0, columnName.LastIndexOf("_"))))
+						VirtualTableDataFormatByVirtColumns.Add(EEX.c(columnName, 0, columnName.LastIndexOf("_")));
 
 					SetColumnEncoding(columnEncoding, EEX.c(columnName, 0, columnName.LastIndexOf("_")));
 				}
 				else
 				{
-					VirtualTableDataFormatDelimitedColumns.Add(columnName);
+					if (!ContainsColumn(VirtualTableDataFormatDelimitedColumns, columnName))
+						VirtualTableDataFormatDelimitedColumns.Add(columnName);
                     SetColumnEncoding(columnEncoding, columnName);
 				}
 			}
@@ -1087,7 +1094,12 @@ namespace garroDex
 				// not end the rdn.
 				if (currChar == '\\')
 				{
+					rdn.JR(currChar);
 					i++;
+					if (i < chars.Length)
+					{
+						rdn.JR(chars[i]);
+					}
 				}
 				else
 				{
