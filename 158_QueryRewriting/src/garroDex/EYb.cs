@@ -188,14 +188,14 @@ namespace garroDex
       }
 
       // Without an explicit BaseDN the entry is placed under the connection's DN property;
-      // otherwise it goes under the DN column value.
+      // otherwise it goes under the BaseDN column value.
       if (lA.jw(baseDn))
       {
         properties.@is("dn", rdn + "," + properties.kH("DN"));
       }
       else
       {
-        properties.@is("dn", rdn + "," + dn);
+        properties.@is("dn", rdn + "," + baseDn);
       }
 
       return columns;
@@ -292,8 +292,8 @@ namespace garroDex
 
         leftSkipped = BuildFilter(branch.OD(), enhancedSql, part);
         rightSkipped = BuildFilter(branch.Oi(), enhancedSql, part);
-        // This overwrites any earlier value of the flag rather than ORing with it.
-        hasSkippedCriteria = leftSkipped ? true : rightSkipped;
+        // Once set, the flag stays set; it is ORed with the children's results.
+        hasSkippedCriteria = hasSkippedCriteria || leftSkipped || rightSkipped;
 
         ///only append the string if neither child was skipped,
         ///or if we were performing an AND.
@@ -317,7 +317,7 @@ namespace garroDex
         if (enhancedSql)
         {
           part = new EEH();
-          part.JR("!(");
+          part.JR("(!");
           innerSkipped = BuildFilter((gXC) ((gXT) node).K(), enhancedSql, part);
           part.JR(")");
 
@@ -369,6 +369,8 @@ namespace garroDex
         }
 
         oper = GetOperator(comparison, reversed, enhancedSql);
+        // Strict comparisons are mapped to inclusive ones, so they are reported as skipped.
+        skipped = skipped || (enhancedSql && (comparison.j() == (gwH) 3 || comparison.j() == (gwH) 5));
 
         if (oper.Equals("skipcriteria"))
         {
@@ -471,9 +473,10 @@ namespace garroDex
                 if (value.Contains(valueDelimiter))
                 {
                   // A multi-valued value in delimited format yields one clause per part. From the
-                  // second part onward, existing output is wrapped as "(&" + prior + clause + ")",
+                  // second part onward, the clauses built so far are wrapped as "(&" + prior + clause + ")",
                   // which requires every part to match.
                   values = lA.YV(value, true, valueDelimiter);
+                  EEH joined = new EEH();
 
                   for (int n = 0; n < values.Length; n++)
                   {
@@ -487,18 +490,19 @@ namespace garroDex
                     {
                       if (n > 0)
                       {
-                        output.iC(0, "(&");
-                        output.JR(clause.ToString() + ")");
+                        joined.iC(0, "(&");
+                        joined.JR(clause.ToString() + ")");
                       }
                       else
                       {
-                        output.JR(clause.ToString());
+                        joined.JR(clause.ToString());
                       }
                     }
 
                     clause.K(0);
                   }
 
+                  output.JR(joined);
                   return false;
                 }
                 else if (oper.Equals("LIKE"))
@@ -800,7 +804,7 @@ namespace garroDex
 
       gzq column = FindColumn(columnRef.f());
       value.c = column;
-      value.v = column.w();
+      value.v = column != null ? column.w() : "";
 
       EYb.Bp result = value;
       return result;
@@ -851,7 +855,7 @@ namespace garroDex
       try
       {
         // A failed lookup is rethrown with the column and table names; when the table is null or
-        // U() holds, null is returned and FromColumn then fails on it.
+        // U() holds, null is returned and FromColumn then leaves the value blank.
         if (table != null && !table.U())
         {
           column = table.B(name);
