@@ -1069,7 +1069,7 @@ internal sealed class hKr : NSz
             {
                 // Only close the stream if we're really disposing.
                 str.Dispose();
-                this.req.GetResponse();
+                this.req.GetResponse().Close();
                 str = null;
             }
         }
