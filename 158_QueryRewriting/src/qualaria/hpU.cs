@@ -69,7 +69,10 @@ namespace qualaria
             hpS.q(context, request);
             followReferrals = KQ.Z(request.fu("FollowReferrals"), false);
             string action = request.fu("action");
-            LoadColumnFormats(request);
+            if (rowSplitColumns.od() == 0 && columnSplitPrefixes.od() == 0 && delimitedColumns.od() == 0)
+            {
+                LoadColumnFormats(request);
+            }
             delimiter = KQ.rr(request.fu("delimiter"), ";");
             string logFile = request.fu("logfile");
             string next = request.fu("rows@next");
@@ -735,11 +738,15 @@ namespace qualaria
                     }
                 }
             }
-            // Here existing is only loaded if some value was empty, so with non-empty values and
-            // no modifications it is null when dereferenced.
+            // Here existing is only loaded if some value was empty, so for REPLACE it is fetched
+            // when still missing. For ADD a missing entry counts as no rows affected.
             if (request.fs("attrType") == 0)
             {
-                if (KQ.kY(existing.fu("dn")))
+                if (existing == null && NJx.g(operation, "REPLACE"))
+                {
+                    existing = FetchEntry(eF.b((vcI) query.M().oe(), "ID"));
+                }
+                if (existing == null || KQ.kY(existing.fu("dn")))
                 {
                     request.Bu("EmptyUpdateBehavior", "NOROWSAFFECTED");
                 }
@@ -925,8 +932,8 @@ namespace qualaria
 		}
 		/// <summary>
 		/// Splits at the first comma that is not escaped with a backslash. An escaped character is
-		/// skipped and the backslash dropped, so for "cn=a\,b,dc=x" the result is "cn=a" and
-		/// "dc=x", and the comma after the backslash is lost.
+		/// kept together with its backslash, so for "cn=a\,b,dc=x" the result is "cn=a\,b" and
+		/// "dc=x".
 		/// </summary>
 		private string[] SplitDn(string dn) 
 		{
@@ -942,7 +949,12 @@ namespace qualaria
                 }
                 if (m == '\\')
                 {
+                    f.fv(m);
                     i++;
+                    if (i < d.Length)
+                    {
+                        f.fv(d[i]);
+                    }
                 } else {
                     f.fv(m);
                 }
