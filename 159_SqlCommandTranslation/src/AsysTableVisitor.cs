@@ -111,10 +111,10 @@ namespace SqlCommandTranslation
             return result;
         }
         /// <summary>
-        /// Limit, Skip, Distinct, Apply, Except, Element and the other no-op overrides stop the
+        /// Distinct, Except, Element and the other no-op overrides stop the
         /// walk, so a scan beneath them is never reached and never sets found.
         /// </summary>
-        public override void Visit(DbLimitExpression expression) { }
+        public override void Visit(DbLimitExpression expression) { expression.Argument.Accept(this); }
         public override void Visit(DbComparisonExpression expression) { }
         public override void Visit(DbPropertyExpression expression) { }
         public override void Visit(DbConstantExpression expression) { }
@@ -125,7 +125,11 @@ namespace SqlCommandTranslation
         public override void Visit(DbIsNullExpression expression) { }
         public override void Visit(DbNewInstanceExpression expression) { }
         public override void Visit(DbExpression expression) { }
-        public override void Visit(DbApplyExpression expression) { }
+        public override void Visit(DbApplyExpression expression)
+        {
+            expression.Input.Expression.Accept(this);
+            expression.Apply.Expression.Accept(this);
+        }
         public override void Visit(DbArithmeticExpression expression) { }
         public override void Visit(DbCaseExpression expression) { }
         public override void Visit(DbCastExpression expression) { }
@@ -144,7 +148,7 @@ namespace SqlCommandTranslation
         public override void Visit(DbRefExpression expression) { }
         public override void Visit(DbRefKeyExpression expression) { }
         public override void Visit(DbRelationshipNavigationExpression expression) { }
-        public override void Visit(DbSkipExpression expression) { }
+        public override void Visit(DbSkipExpression expression) { expression.Input.Expression.Accept(this); }
         public override void Visit(DbTreatExpression expression) { }
         public override void Visit(DbVariableReferenceExpression expression) { }
     }
