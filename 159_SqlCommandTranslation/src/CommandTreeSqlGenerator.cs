@@ -294,6 +294,7 @@ namespace SqlCommandTranslation
 
                     case PrimitiveTypeKind.Decimal:
                     case PrimitiveTypeKind.Double:
+                        text = Convert.ToString(constantExpr.Value, CultureInfo.InvariantCulture);
                         type = SqlValueType.Numeric;
                         break;
                 }
