@@ -115,7 +115,7 @@ namespace SqlCommandTranslation
 
 				// The name match ignores case. Only the canonical IndexOf(target, source) shape is
 				// recognised: the searched-for text comes first and the property second.
-				if (functionExpression.Function.Name.ToLower().Equals("indexof"))
+				if (functionExpression.Function.Name.ToLowerInvariant().Equals("indexof"))
 				{
 					Int32 val = 0;
 
