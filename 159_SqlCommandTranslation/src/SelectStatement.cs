@@ -305,9 +305,8 @@ namespace SqlCommandTranslation {
                 GroupBy().WriteTo(writer, context);
             }
 
-            // ORDER BY is written only when Descending is set or a LIMIT is present. Otherwise the
-            // ordering is dropped even when it is not empty.
-            c = ((null == orderByClause) || OrderBy().y() || (!Descending() && (Limit() == null)));
+            // ORDER BY is written whenever the ordering is not empty.
+            c = ((null == orderByClause) || OrderBy().y());
             if (!c) {
                 writer.WriteLine();
                 writer.Write("ORDER BY ");
