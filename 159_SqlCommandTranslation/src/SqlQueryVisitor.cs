@@ -662,7 +662,7 @@ namespace SqlCommandTranslation
                 }
                 else if (sqlExpr is SqlSubQueryExpression)
                 {
-                    if (string.IsNullOrEmpty(alias))
+                    if (!string.IsNullOrEmpty(alias))
                     {
                         column = new SqlSubQueryColumn(alias, sqlExpr as SqlSubQueryExpression);
                     }
