@@ -5,7 +5,7 @@ namespace SqlCommandTranslation {
         private string value;
 
         public override int GetHashCode() {
-            int _ =  base.GetHashCode();
+            int _ =  value != null ? value.GetHashCode() : 0;
             return _;
         }
 
