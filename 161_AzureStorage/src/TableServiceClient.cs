@@ -173,10 +173,9 @@ namespace Azure.Storage
 				keys.Append(rowKey.Value()); 
 
 				int si;
-				// Property sets are found by the label "PartitionKey_RowKey", so keys that contain
-				// "_" can produce the same label; for example "a_b"+"c" and "a"+"b_c" both give
-				// "a_b_c", and the first match wins.
-				si = FindPropertySet(keys.Value());
+				// Property sets are stored in the same order as the entities, so the set at the
+				// same index belongs to the selected entity.
+				si = (index < propertySets.Count()) ? index : -1;
 				if(si >= 0)
 				{
 					ItemCollection propName = (ItemCollection)propertySets.Get(si);
