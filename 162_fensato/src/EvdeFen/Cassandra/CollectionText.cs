@@ -171,7 +171,7 @@ namespace EvdeFen.Cassandra
                         break;
                     }
                 }
-                else if (IsStringValue(indice) || item is kDc)
+                else if (item is kDc)
                 {
                     object property = GetValueToRemoveIllegalCharacter(indice);
 
@@ -208,7 +208,7 @@ namespace EvdeFen.Cassandra
                         break;
                     }
                 }
-                else if (IsStringValue(indice))
+                else if (IsStringValue(indice) && item is kDc)
                 {
                     object property = GetValueToRemoveIllegalCharacter(indice);
 
