@@ -102,15 +102,15 @@ namespace EvdeFen.Cassandra
                         }
                     }
 
-                    if (!nR.GT(table2.i()))
+                    if (!nR.GT(table.g()))
                     {
                         if (conf.cyt)
                         {
-                            namespace_ += QuoteIdentifier(table2.i());
+                            namespace_ += QuoteIdentifier(table.g());
                         }
                         else
                         {
-                            namespace_ += table2.i();
+                            namespace_ += table.g();
                         }
                     }
 
