@@ -239,11 +239,12 @@ namespace ellalix
                     }
                 }
 
-                // The table qualifier is removed while any alias is kept.
+                // The table qualifier is removed while any value or alias is kept.
                 if (column.GetTable() != null)
                 {
                     var reference = (SqlColumnRef) column;
-                    column = reference.HasAlias() ? new SqlColumnRef(reference.GetName(), reference.GetAlias()) : new SqlColumnRef(reference.GetName());
+                    column = reference.GetExpression() != null ? new SqlColumnRef(reference.GetName(), reference.GetExpression())
+                        : reference.HasAlias() ? new SqlColumnRef(reference.GetName(), reference.GetAlias()) : new SqlColumnRef(reference.GetName());
                 }
 
                 if (this.columnMap != null && this.columnMap.GetNames().Contains(column.GetName()))
@@ -257,7 +258,8 @@ namespace ellalix
                     {
                         mappedName = mappedNames[0].ToString();
                     }
-                    column = column.HasAlias() ? new SqlColumnRef(mappedName, column.GetAlias()) : new SqlColumnRef(mappedName);
+                    column = column.GetExpression() != null ? new SqlColumnRef(mappedName, column.GetExpression())
+                        : column.HasAlias() ? new SqlColumnRef(mappedName, column.GetAlias()) : new SqlColumnRef(mappedName);
                 }
             }
             else
