@@ -24,7 +24,7 @@ namespace fensato {
             }
             VdE comparison = (VdE)node;
             // Only column = literal comparisons are used; all other predicates are ignored here.
-            if (comparison.j() != VIL.Equal || !comparison.D().dp()) {
+            if (comparison.j() != VIL.Equal || !comparison.D().dp() || !(comparison.b() is VdM)) {
                 return;
             }
             VMX literal = (VMX)comparison.D();
