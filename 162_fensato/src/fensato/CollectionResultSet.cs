@@ -48,7 +48,7 @@ namespace fensato {
             if (page == null) {
                 page = connection.D(query, null);
                 ReadRows(page, rows);
-                return page.X() > 0;
+                return page.X() > 0 || page.j();
             }
             // Stops when the server reports no further pages.
             if (!page.j()) {
@@ -59,7 +59,7 @@ namespace fensato {
             rows.Clear();
             rowIndex = -1;
             ReadRows(page, rows);
-            return page.X() > 0;
+            return page.X() > 0 || page.j();
         }
         private void ReadRows(EdJ source, VJI<object[]> target) {
             while (source.Q()) {
@@ -80,7 +80,7 @@ namespace fensato {
             return columns;
         }
         public object Jt(int column) {
-            int type = columns[column].I();
+            int type = Jd()[column].I();
             return Wi(column, type);
         }
         /// <summary>
