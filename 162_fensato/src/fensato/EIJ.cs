@@ -177,7 +177,7 @@ namespace fensato
             // If n == -2 no byte should follow and
             // the value represented is `not set` not resulting in any change to the existing value.
             // n < -2 is an invalid value and results in an error.
-            int valueSize = reader.qR();
+            int valueSize = reader.qi();
             byte[] valueBytes;
             if (valueSize < 0)
             {
