@@ -50,6 +50,7 @@ namespace fensato
 				SL rewriter = new ETQ();
 				VCN node = new VCN(null, current, VfV.A);
 				rewriter.Nz(node);
+				current = node.I();
 			}
 
 			ETE resolver = new ETE(ro, table);
