@@ -67,7 +67,7 @@ namespace fensato
             {
                 nodePool = new EUP();
                 nodePool.U(connectionName);
-                nodePool.S(connectionInfo.Jy());
+                nodePool.S(connectionInfo != null ? connectionInfo.Jy() : null);
                 NodePools.n(connectionName, nodePool);
             }
         }
@@ -720,6 +720,10 @@ namespace fensato
                 session = node.b;
                 InitializeServices();
             }
+            else if (batch == null)
+            {
+                InitializeServices();
+            }
         }
 
         /// <summary>
@@ -1115,7 +1119,7 @@ namespace fensato
         }
 
         /// <summary>
-        /// Returns false when no more pages exist or the fetch fails, and fetch errors are logged.
+        /// Returns false when no more pages exist. Fetch errors are logged and rethrown.
         /// The old page is released before it is replaced, so callers must not keep rows from it.
         /// </summary>
         protected internal bool n()
@@ -1152,7 +1156,7 @@ namespace fensato
             catch (Exception ex)
             {
                 dgl.Av(0, PP.BV(ex));
-                return false;
+                throw;
             }
         }
 
