@@ -769,6 +769,11 @@ namespace fensato
 
                 case 16:
 
+                    if (data.Length == 16)
+                    {
+                        return new System.Net.IPAddress(data).ToString();
+                    }
+
                     return "" + (255 & data[0]) + "." + (255 & data[1]) + "." + (255 & data[2]) + "." + (255 & data[3]);
 
                 case 17:
@@ -803,7 +808,7 @@ namespace fensato
 
                 case 20:
 
-                    return data[0];
+                    return (sbyte)data[0];
 
                 case 34:
 
