@@ -326,7 +326,7 @@ namespace fensato
 
                     }
 
-                    count -= value >> 31;
+                    count -= (int)((uint)value >> 31);
 
                     result = count;
                 }
