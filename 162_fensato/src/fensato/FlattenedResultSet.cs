@@ -79,7 +79,7 @@ namespace fensato {
                 }
                 return converter.D(text, type, scale);
             }
-            return EUM.V(converter, value, f()[column].Q(), type);
+            return EUM.V(converter, value, f()[index].Q(), type);
         }
         public int JH() {
             return columns.Length;
