@@ -29,6 +29,9 @@ namespace fensato {
         public void Bind(string user, string password) {
             // Reset first so a stale success from an earlier bind cannot pass.
             bound = false;
+            if (!string.IsNullOrEmpty(user) && string.IsNullOrEmpty(password)) {
+                throw EUU.h("bind", "LDAP bind failed!", new object[0]);
+            }
             ldap.S(user);
             ldap.o(password);
             ldap.L();
@@ -39,6 +42,7 @@ namespace fensato {
         }
         public string Search(string baseName, string filter) {
             searchSucceeded = false;
+            searchResult = null;
             ldap.S(baseName);
             ldap.g(filter);
             // Relies on the search callbacks having run before g() returns; the last entry name
