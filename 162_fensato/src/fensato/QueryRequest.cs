@@ -54,7 +54,7 @@ namespace fensato {
         /// flag is not written.
         /// </summary>
         private void WriteV2(EJO output) {
-            byte flags = GetFlags();
+            byte flags = (byte)(GetFlags() & ~64);
             output.yE(b);
             output.yt(flags);
             if ((flags & 1) > 0) {
@@ -79,7 +79,7 @@ namespace fensato {
             // Named values also set the values flag, since values are always present when names
             // are.
             if ((flags & 1) > 0 || (flags & 64) > 0) {
-                WriteValues(output, names, values, types);
+                WriteValues(output, (flags & 64) > 0 ? names : null, values, types);
             }
             if ((flags & 4) > 0) {
                 output.yB(pageSize);
