@@ -221,9 +221,9 @@ namespace rcp200q
 				}
 				string comparator = (string)reader.ur(3);
 				string[] comparatorTypes = HLk.SplitComposite(comparator);
-				// The last comparator component is dropped, so CompositeType(A,B,C) leaves A and B
-				// for the clustering names.
-				string[] columnTypes = new string[comparatorTypes.Length - 1];
+				// For a composite comparator the last component is dropped, so CompositeType(A,B,C)
+				// leaves A and B for the clustering names.
+				string[] columnTypes = new string[nR.z(comparator, "org.apache.cassandra.db.marshal.CompositeType(", true) ? comparatorTypes.Length - 1 : comparatorTypes.Length];
 				int typeIndex = 0;
 				while (typeIndex < columnTypes.Length)
 				{
@@ -265,7 +265,7 @@ namespace rcp200q
 
 		/// <summary>
 		/// Splits CompositeType(A,B) into A and B, using the text between the first "(" and the
-		/// first ")". Any other validator comes back as a one-element array.
+		/// last ")". Any other validator comes back as a one-element array.
 		/// </summary>
 		private static string[] SplitComposite(string validator)
 		{
@@ -273,7 +273,7 @@ namespace rcp200q
 			string[] result;
 			if (isComposite)
 			{
-				validator = kDP.D(validator, validator.IndexOf("(") + 1, validator.IndexOf(")"));
+				validator = kDP.D(validator, validator.IndexOf("(") + 1, validator.LastIndexOf(")"));
 				string[] parts = nR.lr(validator, ",");
 				result = parts;
 			}
