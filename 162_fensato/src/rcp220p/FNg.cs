@@ -130,7 +130,7 @@ namespace rcp220p
 				object result = tupleStrategy.G(text, type, size);
 				return result;
 			}
-			object converted = FRN.Q(tupleStrategy, value, W()[column].P(), type);
+			object converted = FRN.Q(tupleStrategy, value, W()[index].P(), type);
 			return converted;
 		}
 
