@@ -69,7 +69,7 @@ namespace rcp220p
 
 		private void WriteVersion2(FhW writer)
 		{
-			byte flags = GetFlags();
+			byte flags = (byte)(GetFlags() & ~64);
 
 			writer.Ba(q);
 			writer.BI(flags);
@@ -106,7 +106,7 @@ namespace rcp220p
 			// preceded by its name.
 			if ((flags & 1) > 0 || (flags & 64) > 0)
 			{
-				WriteValues(writer, names, values, types);
+				WriteValues(writer, (flags & 64) > 0 ? names : null, values, types);
 			}
 
 			if ((flags & 4) > 0)
