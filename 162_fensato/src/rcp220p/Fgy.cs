@@ -443,6 +443,10 @@ namespace rcp220p {
 
       case 16: // Big-Endian order: e.g. 127.0.0.1 == 0x7F000001
       {
+        if ( data . Length == 16 ) {
+          result = new System.Net.IPAddress ( data ) . ToString ( );
+          break;
+        }
         result = ( 255 & data [ 0 ] ) + "." + ( 255 & data [ 1 ] ) + "." + ( 255 & data [ 2 ] ) + "." + ( 255 & data [ 3 ] );
         break;
       }
@@ -474,7 +478,7 @@ namespace rcp220p {
       }
 
       case 20: {
-        result = data [ 0 ];
+        result = ( sbyte ) data [ 0 ];
         break;
       }
 
