@@ -200,9 +200,8 @@ namespace rcp240Y
             }
             else
             {
-              // The || lets a map be entered with an int key; a string segment on a non-map throws
-              // at the cast.
-              if (COH.IsKey(segment) || current is Cba)
+              // A map may be entered with an int key; a string segment on a non-map is skipped.
+              if (current is Cba)
               {
                 object key = COH.CopyKey(segment);
                 Cba map = (Cba)current;
@@ -247,7 +246,7 @@ namespace rcp240Y
             }
             else
             {
-              if (COH.IsKey(segment))
+              if (COH.IsKey(segment) && current is Cba)
               {
                 object key = COH.CopyKey(segment);
                 Cba map = (Cba)current;
