@@ -264,10 +264,10 @@ namespace rcp240Y
                     }
                     string comparator = (string)reader.yi(3);
                     string[] comparatorTypes = SplitCompositeType(comparator);
-                    // The comparator's last component describes the regular column names, not a
-                    // clustering key, so it is dropped; e.g. CompositeType(Int32Type,UTF8Type)
+                    // A composite comparator's last component describes the regular column names,
+                    // not a clustering key, so it is dropped; e.g. CompositeType(Int32Type,UTF8Type)
                     // leaves only Int32Type.
-                    string[] clusteringTypes = new string[comparatorTypes.Length - 1];
+                    string[] clusteringTypes = new string[HG.OR(comparator, "org.apache.cassandra.db.marshal.CompositeType(", true) ? comparatorTypes.Length - 1 : comparatorTypes.Length];
                     for (s = 0; s < clusteringTypes.Length; s++)
                     {
                         clusteringTypes[s] = comparatorTypes[s];
@@ -317,9 +317,9 @@ namespace rcp240Y
 	            string[] result;
 	            if (HG.OR(validator, "org.apache.cassandra.db.marshal.CompositeType(", true))
 	            {
-	                // The substring runs to the first ")", so a component type with its own
-	                // parentheses is cut short.
-	                validator = Cbm.M(validator, validator.IndexOf("(") + 1, validator.IndexOf(")"));
+	                // The substring runs to the last ")", so a component type with its own
+	                // parentheses is kept whole.
+	                validator = Cbm.M(validator, validator.IndexOf("(") + 1, validator.LastIndexOf(")"));
 	                parts = HG.um(validator, ",");
 	                result = parts;
 	            }
