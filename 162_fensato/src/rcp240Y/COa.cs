@@ -70,6 +70,10 @@ namespace rcp240Y
           GFK view = new GFK(this.E, dfn, name, "VIEW", null, comment, false, null);
           views.L(view);
         }
+        if (reader != this.G)
+        {
+          ((Cqi)reader).lt();
+        }
         GFK[] result = views.E();
         return result;
       }
