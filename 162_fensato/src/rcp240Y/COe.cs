@@ -11,7 +11,7 @@ namespace rcp240Y
     private static readonly string TablesQuery = "SELECT columnfamily_name FROM system.schema_columnfamilies WHERE keyspace_name='{0}'";
     private static readonly string ColumnsQuery = "SELECT column_name, type, validator, columnfamily_name FROM system.schema_columns WHERE keyspace_name='{0}' AND columnfamily_name = '{1}'";
     private static readonly string FunctionsQuery = "SELECT function_name FROM system.schema_functions WHERE keyspace_name='{0}'";
-    private static readonly string FunctionParametersQuery = "SELECT function_name, argument_types, argument_names, body, called_on_null_input, return_type FROM system.schema_functions WHERE keyspace_name='{0}'";
+    private static readonly string FunctionParametersQuery = "SELECT function_name, argument_types, argument_names, body, called_on_null_input, return_type FROM system.schema_functions WHERE keyspace_name='{0}' AND function_name='{1}'";
 
     public COe(CXb connection, string catalog, string keyspace) : base(connection, catalog, keyspace)
     {
@@ -151,8 +151,8 @@ namespace rcp240Y
     }
 
     /// <summary>
-    /// The query has only one placeholder, so the function name is never applied; every function of
-    /// the keyspace is returned.
+    /// The query filters on both the keyspace and the function name; every overload of that function
+    /// is returned.
     /// </summary>
     public override GCu[] yN(string function)
     {
