@@ -108,7 +108,7 @@ namespace rcp240Y {
             else {
                 this.nodes = new CXt();
                 this.nodes.F(this.dataSourceKey);
-                this.nodes.P(this.configuration.wr());
+                this.nodes.P(this.configuration != null ? this.configuration.wr() : null);
                 NodesByDataSource.n(this.dataSourceKey, this.nodes);
             }
 
@@ -966,12 +966,15 @@ namespace rcp240Y {
         /// Open the connection.
         /// </summary>
         public void pH() {
-            // Opening is idempotent: node selection and Initialize() run only while no connection
-            // is held.
+            // Opening is idempotent: node selection runs only while no connection is held, and
+            // Initialize() runs only while the cached state has not been built.
             if (this.connection == null) {
                 COK.P(this.configuration, this.nodes);
                 CXm node = this.nodes.R();
                 this.connection = node.U;
+            }
+
+            if (this.commandExecutor == null) {
                 this.Initialize();
             }
         }
@@ -1421,7 +1424,7 @@ namespace rcp240Y {
                 }
                 catch (System.Exception e) {
                     this.h.mf(0, HG.Tk(e));
-                    result = false;
+                    throw;
                 }
             }
             else {
