@@ -20,6 +20,7 @@ namespace rcp240Y
 			COq.X (writer, Y, (byte)0, k, (byte)13);
 			writer.iZ (batchType);
 			writer.yB (queries.mB ());
+			bool hasNames = false;
 
 			for (int index = 0; index < queries.mB (); index++) {
 				string query = queries.fQ (index);
@@ -45,6 +46,7 @@ namespace rcp240Y
 						// A name is written only when one is present, so positional and named
 						// values can both pass through.
 						if (names[position] != null) {
+							hasNames = true;
 							COq.E (writer, names[position]);
 						}
 
@@ -55,7 +57,7 @@ namespace rcp240Y
 
 			// The request's short value and then the flags follow the queries.
 			writer.yB (base.M);
-			writer.iZ (batchFlags);
+			writer.iZ (hasNames ? batchFlags : (byte)(batchFlags & ~64));
 		}
 
 		private readonly KJV<string> queries;
