@@ -165,7 +165,7 @@ namespace rcp240Y {
       public int S = -1;
       /// <summary>
       /// A whole number sets S. Otherwise the value is read as comma-separated "path=count"
-      /// entries; a missing "=" throws from parts[1], and S stays -1.
+      /// entries; an entry without "=" is skipped, and S stays -1.
       /// </summary>
       public static CqG.FlattenArraysSetting V(mV settings) {
         string value = settings.wp("FlattenArrays");
@@ -180,6 +180,9 @@ namespace rcp240Y {
         for (int index = 0; index < setting.C.Length; index++) {
           CqG.FlattenArraysEntry entry = new CqG.FlattenArraysEntry();
           string[] parts = HG.uY(entries[index], '=');
+          if (parts.Length < 2) {
+            continue;
+          }
           entry.D = int.Parse(parts[1]);
           
           try {
