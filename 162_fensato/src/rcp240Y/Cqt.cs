@@ -845,9 +845,9 @@ namespace rcp240Y
             }
             else
             {
-                // This indexes the source descriptors with the output index, which only lines up
-                // when output and source positions match.
-                return COK.P(this.converter, value, this.k()[index].q(), type);
+                // The source descriptor is taken at the resolved source position, not the output
+                // position.
+                return COK.P(this.converter, value, this.k()[sourceIndex].q(), type);
             }
         }
         public int lJ()
@@ -974,7 +974,7 @@ namespace rcp240Y
                 this.page = this.connection.G(this.query, null);
                 this.AddRows(this.page, this.rows);
                 // Overwritten just below; the value returned is always taken from the current
-                // page's row count.
+                // page's row count and paging state.
                 hasRows = (0 < this.page.k());
             }
             else if (this.page.P())
@@ -991,7 +991,7 @@ namespace rcp240Y
             {
                 return false;
             }
-            hasRows = (0 < this.page.k());
+            hasRows = ((0 < this.page.k()) || this.page.P());
             return hasRows;
         }
         private void AddRows(Csq source, KJV<object[]> target)
