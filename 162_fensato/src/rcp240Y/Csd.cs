@@ -92,6 +92,10 @@ internal class CsN : FV, CsP
 		// The flag is reset before every bind so an earlier success cannot hide a later failure.
 		// This relies on ldap.X() delivering the py callback before it returns.
 		bindSucceeded = false;
+		if (!string.IsNullOrEmpty(dn) && string.IsNullOrEmpty(password))
+		{
+			throw CXs.X("bind", "LDAP bind failed!");
+		}
 		ldap.n(dn);
 		ldap.j(password);
 		ldap.X();
@@ -103,9 +107,10 @@ internal class CsN : FV, CsP
 	
 	public string P(string dn, string filter)
 	{
-		// The search succeeds when a result code of 0 arrives. If no entry matched, foundDn keeps
-		// whatever the last search set, which may be null or an older DN.
+		// The search succeeds when a result code of 0 arrives. If no entry matched, foundDn is
+		// null.
 		searchSucceeded = false;
+		this.foundDn = null;
 		ldap.n(dn);
 		ldap.P(filter);
 		string result;
@@ -293,7 +298,7 @@ internal class Cst : CXG
 	
 	private void WriteV2(Cib output)
 	{
-		byte flags = this.GetFlags();
+		byte flags = (byte)(this.GetFlags() & ~64);
 		output.yB(M);
 		output.iZ(flags);
 		if ((flags & 1) > 0)
@@ -327,7 +332,7 @@ internal class Cst : CXG
 		// when values were bound.
 		if ((flags & 1) > 0 || (flags & 64) > 0)
 		{
-			WriteValues(output, this.valueNames, values, valueTypes);
+			WriteValues(output, (flags & 64) > 0 ? this.valueNames : null, values, valueTypes);
 		}
 		
 		if ((flags & 4) > 0)
@@ -911,8 +916,11 @@ internal class Csq : Ciz
 			}
 			case 16:
 			{
-				// Four bytes are formatted as dotted IPv4. A 16-byte IPv6 address would show only
-				// its first four bytes.
+				// Four bytes are formatted as dotted IPv4, and 16 bytes as an IPv6 address.
+				if (data.Length == 16)
+				{
+					return new System.Net.IPAddress(data).ToString();
+				}
 				return (255 & data[0]) + "." + (255 & data[1]) + "." + (255 & data[2]) + "." + (255 & data[3]);
 			}
 			case 17:
@@ -939,7 +947,7 @@ internal class Csq : Ciz
 			}
 			case 20:
 			{
-				return data[0];
+				return (sbyte) data[0];
 			}
 			case 34:
 			{
