@@ -94,7 +94,7 @@ internal sealed class Css
 					a <<= 2;
 				}
 				
-				num -= a >> 31;
+				num -= (int) ((uint) a >> 31);
 			}
 
 			return num;
