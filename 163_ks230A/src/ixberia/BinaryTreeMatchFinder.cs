@@ -49,6 +49,7 @@ namespace ixberia
         public void DZ()
         {
             Init();
+            Array.Clear(_hash, 0, (int)_hashSizeSum);
             _cyclicBufferPos = 0u;
             // Starts Pos at 1 so that 0 can serve as the empty link value.
             ReduceOffsets(-1);
