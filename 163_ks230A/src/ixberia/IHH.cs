@@ -404,7 +404,7 @@ namespace ixberia {
 				if (!noKeyColumn && OG.BU(row.Pg(keyColumnName))) {
 					return;
 				}
-				string lastChildCount = row.Pg("childcount" + (childPath.Length - 1));
+				string lastChildCount = row.Pg("childCount" + (childPath.Length - 1));
 				if (noKeyColumn && (OG.YI(lastChildCount, "0") || OG.BU(lastChildCount))) {
 					return;
 				}
