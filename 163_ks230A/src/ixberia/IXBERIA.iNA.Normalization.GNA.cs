@@ -109,6 +109,7 @@ namespace ixberia {
 		protected internal virtual GFB eI(GFX gFX)
 		{
 			GBL<GFF> gBL = new GBL<GFF>();
+			bool changed = false;
 			GNA.dn dn = this.y;
 			// Arguments are visited in value mode, and the caller's mode is restored afterwards.
 			this.y = GNA.dn.A;
@@ -120,6 +121,7 @@ namespace ixberia {
 					GFF gFF = gBV.Current;
 					GFF gFF2 = this.eI(gFF);
 					gBL.Add(gFF2);
+					changed |= gFF2 != gFF;
 				}
 			}
 			finally
@@ -131,9 +133,13 @@ namespace ixberia {
 			}
 			this.y = dn;
 			GFB result;
-			if (gFX is GFZ)
+			if (!changed)
 			{
-				// Always builds a new function node, even when no argument changed.
+				result = gFX;
+			}
+			else if (gFX is GFZ)
+			{
+				// Builds a new function node when an argument changed.
 				result = new GFZ(gFX.j(), gFX.u(), gBL, gFX.Q(), gFX.JD(), ((GFZ)gFX).K());
 			}
 			else
