@@ -190,10 +190,10 @@ namespace ixberia
 						if (gFB is GXY)
 						{
 							GXY gXY = (GXY)gFB;
-							// A column that already has an alias is copied as is.
+							// A column that already has an alias is kept as is.
 							if (gXY.Q())
 							{
-								gFB2 = new GXY(gXY.JO(), gXY.j());
+								gFB2 = gXY;
 							}
 							else
 							{
