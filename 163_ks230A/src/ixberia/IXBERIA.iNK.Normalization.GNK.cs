@@ -94,7 +94,7 @@ namespace ixberia {
     /// </summary>
     private static bool W(GZZ zZZ) {
       bool flag = false;
-      bool flag2 = zZZ == null || !zZZ.Il();
+      bool flag2 = zZZ == null || (!zZZ.Il() && !zZZ.IP());
       bool result;
       if (flag2) {
         result = flag;
