@@ -2,7 +2,7 @@ using System;
 
 namespace ks230A {
   internal sealed class PQC : PQl {
-    private readonly PNy m_operator;
+    private PNy m_operator;
 
     private readonly Pot m_left;
     private readonly Pot m_right;
@@ -87,9 +87,15 @@ namespace ks230A {
     }
 
     /// <summary>
-    /// Negation is passed to both sides without swapping AND and OR.
+    /// Negation is passed to both sides, and AND and OR are swapped.
     /// </summary>
     public override void TG() {
+      if (PNy.AND == m_operator) {
+        m_operator = PNy.OR;
+      } else if (PNy.OR == m_operator) {
+        m_operator = PNy.AND;
+      }
+
       if (m_left is PQl) {
         ((PQl)m_left).TG();
       }
