@@ -823,11 +823,10 @@ namespace ks230A
 				}
 			}
 			// Walks the join chain so that every derived table in it is normalized too.
-			while (table.Ab())
+			if (table.Ab())
 			{
 				PNl join = table.U();
 				JZ(join.a());
-				table = join.a();
 			}
 		}
 
@@ -1384,7 +1383,10 @@ namespace ks230A
 			}
 			else if (node is PQg || node is PdN || node is PQb)
 			{
-				node.Ix(this.ResolveTable(node.Af(), schema));
+				if (schema != null)
+				{
+					node.Ix(this.ResolveTable(node.Af(), schema));
+				}
 				PdC query;
 				if (node is PQg)
 				{
