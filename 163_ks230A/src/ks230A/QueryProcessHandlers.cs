@@ -469,19 +469,20 @@ namespace ks230A
             if (rebuilt.P() > 0)
             {
                 result = rebuilt.i(0);
+                PdM right = rebuilt.i(rebuilt.P() - 1);
 
                 // Linking runs from the last table back toward the first, so each copy points to a
                 // right side that is already rebuilt. With tables A-B-C: B is linked to C, then A
                 // is linked to the new B, and A becomes the result.
                 for (int index = rebuilt.P() - 1; index >= 1; index--)
                 {
-                    PdM right = rebuilt.i(index);
                     PdM left = rebuilt.i(index - 1);
 
                     PNl leftJoin = left.U();
                     left = new PdM(left.X(), left.k(), left.y(), left.g(), new PNl(leftJoin.W(), right, leftJoin.i(), leftJoin.l(), leftJoin.X()), left.E(), left.b(), left.d(), left.z(), left.AX());
 
                     result = left;
+                    right = left;
                 }
             }
 
