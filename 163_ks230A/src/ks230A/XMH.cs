@@ -464,7 +464,7 @@ namespace ks230A
         }
 
         /// <summary>
-        /// Sample variant: the divisor is n-1. With a single row this divides by zero.
+        /// Sample variant: the divisor is n-1. With a single row the result is null.
         /// </summary>
         public class uD : XMH.uM
         {
@@ -476,6 +476,23 @@ namespace ks230A
             {
                 long count = state.m() - 1L;
                 return count;
+            }
+
+            public override XMP AI(XMC state)
+            {
+                XMP result;
+                bool singleRow = state != null && !state.wc() && AA(state) == 0L;
+                if (singleRow)
+                {
+                    state.Ip((object)null);
+                    result = state;
+                }
+                else
+                {
+                    result = base.AI(state);
+                }
+
+                return result;
             }
         }
 
