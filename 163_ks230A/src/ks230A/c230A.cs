@@ -80,9 +80,9 @@ namespace ks230A {
 					{
 						while (enumerator.MoveNext())
 						{
-							// The recursion uses s rather than b, so nested arguments are checked
-							// against the Pde.i rule, not Pde.P.
-							if (s(enumerator.Current))
+							// The recursion uses b, so nested arguments are checked
+							// against the Pde.P rule.
+							if (b(enumerator.Current))
 							{
 								found = true;
 								break;
