@@ -561,6 +561,7 @@ internal class XQk {
                         Xjz unsupported = new Xjz();
                         XNi filter = this.TranslateFilter(condition, table, index, unsupported, pushAll);
                         if (filter == null) {
+                            fullyPushed = false;
                             continue;
                         }
                         filter.y();
