@@ -482,7 +482,7 @@ namespace ks230A {
         public PNN t() => cal;
 
         /// <summary>
-        /// K, c, caj and cak are shared by reference; only h is deep-copied.
+        /// K, c, caj, cak, L and cal are shared by reference; only h is deep-copied.
         /// </summary>
         protected override void Ir(PoS source)
         {
@@ -493,6 +493,8 @@ namespace ks230A {
             h = other.h == null ? null : (Pot)other.h.AD();
             caj = other.caj;
             cak = other.cak;
+            L = other.L;
+            cal = other.cal;
         }
     }
 }
