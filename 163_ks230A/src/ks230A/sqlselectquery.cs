@@ -69,12 +69,15 @@ namespace ks230A {
         {
             visitor.JZ((PoS)this);
 
-            using (var iterator = selectItems.F())
+            if (selectItems != null)
             {
-                while (iterator.MoveNext())
+                using (var iterator = selectItems.F())
                 {
-                    var item = iterator.Current;
-                    item.JB(visitor);
+                    while (iterator.MoveNext())
+                    {
+                        var item = iterator.Current;
+                        item.JB(visitor);
+                    }
                 }
             }
 
