@@ -119,13 +119,14 @@ namespace ck150I
                     }
                     catch (Exception ex)
                     {
-                        // An exception only logs and does not clear the result, so a throwing
-                        // listener does not stop the rest or fail the start; quiet mode logs
-                        // nothing.
+                        // An exception logs and clears the result, so a throwing listener stops
+                        // the rest and fails the start; quiet mode logs nothing.
                         if (!quiet)
                         {
                             OnM.O("Listeners could not be initialized.", ex);
                         }
+                        result = false;
+                        break;
                     }
                 }
                 // On failure every listener is stopped again, including those that started, so no
