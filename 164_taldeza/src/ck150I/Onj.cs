@@ -7,12 +7,13 @@ namespace ck150I
     internal class Onj
     {
         /// <summary>
-        /// Ids are handed out from a shared static counter with no locking, so concurrent
-        /// construction can hand out duplicate ids.
+        /// Ids are handed out from a shared static counter under a lock, so concurrent
+        /// construction gets distinct ids.
         /// </summary>
         private static long nextId = 0x3600000000L;
         private static long maxId = 0x36FFFFFFFFL;
         private static long minId = 0x3600000000L;
+        private static readonly object idLock = new object();
 
         private long id;
         private byte[] idBytes;
@@ -20,12 +21,15 @@ namespace ck150I
 
         public Onj(Ouq d)
         {
-            this.id = nextId++;
-            // Wraps back to the start of the range once the counter reaches maxId, so maxId itself
-            // is never issued and ids repeat after the range is used up.
-            if ( nextId == maxId )
+            lock (idLock)
             {
-                nextId = minId;
+                this.id = nextId++;
+                // Wraps back to the start of the range once the counter reaches maxId, so maxId itself
+                // is never issued and ids repeat after the range is used up.
+                if ( nextId == maxId )
+                {
+                    nextId = minId;
+                }
             }
             // Little-endian encoding: id 0x3600000001 gives bytes 01 00 00 00 36 00 00 00.
             idBytes = new byte[8];
