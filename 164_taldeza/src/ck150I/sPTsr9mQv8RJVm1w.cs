@@ -741,6 +741,7 @@ namespace ck150I
             // continuations.
             if (!suspended && pending != null)
             {
+                pending.H(rowCount);
                 pending.c(connection);
                 connection.hw(null);
             }
@@ -1403,7 +1404,7 @@ namespace ck150I
             {
                 Ar type = (Ar)node.J[1];
                 // A cast to sysname is rewritten to string; casts are not searched further inside.
-                if (type.Equals("sysname"))
+                if ("sysname".Equals(type.bew, System.StringComparison.OrdinalIgnoreCase))
                 {
                     type.bew = "string";
                 }
