@@ -18,10 +18,10 @@ namespace MelmeTro
             try
             {
                 IntPtr ptr = IntPtr.Zero;
-                // Attributes are separated by NUL characters; the marshaled string's own
-                // terminating NUL ends the list. Request 2 is ODBC_CONFIG_DSN in the ODBC
+                // Attributes are separated by NUL characters; a trailing NUL plus the marshaled
+                // string's own terminating NUL ends the list. Request 2 is ODBC_CONFIG_DSN in the ODBC
                 // installer API.
-                SQLConfigDataSource(ptr, 2, "CData ODBC Driver For PreEmptive Analytics 2016", String.Format("DSN={0}\0PLAT=AUTO", "CData EvbeNia"));
+                SQLConfigDataSource(ptr, 2, "CData ODBC Driver For PreEmptive Analytics 2016", String.Format("DSN={0}\0PLAT=AUTO\0", "CData EvbeNia"));
             }
             catch (Exception e)
             {
