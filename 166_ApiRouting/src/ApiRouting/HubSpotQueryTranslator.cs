@@ -120,14 +120,16 @@ namespace ApiRouting
                         if (flag)
                         {
                             // Each "HubSpotFilter" request rebuilds the request URL from scratch.
-                            // The operation is reset here so that a choice made for a previous
-                            // query cannot leak into this one.
+                            // The operation and the contact offset are reset here so that a choice
+                            // made for a previous query cannot leak into this one.
                             var builder = new XmlBuilder();
                             operation = RequestRouter.ApiOperation.None;
-                            // These two lines read the query before the null check just below. The
-                            // cast also requires the query object to be a SelectQuery.
-                            var fromColumns = ((SelectQuery)context.V.E()).L;
-                            string fromTable = context.V.E().t;
+                            contactOffset = "";
+                            // These two lines read the query before the null check just below, and
+                            // yield null when there is none. The cast also requires the query
+                            // object to be a SelectQuery.
+                            var fromColumns = ((SelectQuery)context.V.E())?.L;
+                            string fromTable = context.V.E()?.t;
                             flag = context.V.E() != null;
                             if (flag)
                             {
