@@ -42,7 +42,7 @@ using System.Runtime;
 			string isSelect = queryProps.md("HubSpotIsSelect");
 			// Only the exact string "true" runs the table logic. Any other value, including a
 			// missing one, falls through to the stored-procedure branch.
-			bool doNotRunTableLogic = !isSelect.Equals("true");
+			bool doNotRunTableLogic = !"true".Equals(isSelect);
 			if(!doNotRunTableLogic)
 			{
 				string tableName = queryProps.md("table");
