@@ -1273,6 +1273,7 @@ namespace ApiRouting {
                 case ApiOperation.SelectAllContacts:
                 case ApiOperation.SelectContactsInList:
                 case ApiOperation.SelectContactsInCompany:
+                case ApiOperation.SelectRecentContactsInList:
                 case ApiOperation.SearchContacts: {
                     // Every contact-returning listing and contact search reads rows from the
                     // contacts array.
