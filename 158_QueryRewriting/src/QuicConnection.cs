@@ -385,7 +385,7 @@ namespace QueryRewriting
 				return "";
 			}
 			
-			if (!reader.q() || !reader.k("SSLNegotiatedVersion") && !reader.k("SSLNegotiatedCipher") && !reader.k("SSLNegotiatedCipherEncAlg") && !reader.k("SSLNegotiatedCipherSuite") && !reader.k("SSLNegotiatedKeySize") && !reader.k("SSLNegotiatedKeyExchange") && !reader.k("SSLNegotiatedKeyExchangeSize"))
+			if (reader.q() || !reader.k("SSLNegotiatedVersion") && !reader.k("SSLNegotiatedCipher") && !reader.k("SSLNegotiatedCipherEncAlg") && !reader.k("SSLNegotiatedCipherSuite") && !reader.k("SSLNegotiatedKeySize") && !reader.k("SSLNegotiatedKeyExchange") && !reader.k("SSLNegotiatedKeyExchangeSize"))
 			{
 				return base.GetConfigValue(reader);
 			}
@@ -802,7 +802,6 @@ namespace QueryRewriting
 					// Only one Retry is accepted, and only while the first Initial is outstanding
 					// (state 1).
 					RetryPacket retry = (RetryPacket)packet;
-					connectionIds.E(retry.GetPacketNumber());
 					if (state != 1)
 					{
 						CloseWithError(1002, "Ignore duplicated RETRY packet.");
@@ -811,7 +810,7 @@ namespace QueryRewriting
 					
 					byte[] header = retry.GetRetryHeader();
 					byte[] integrityTag = retry.GetEncodedLength();
-					byte[] originalConnectionId = connectionIds.C();
+					byte[] originalConnectionId = connectionIds.u();
 					// The integrity tag is recomputed from the original destination connection id
 					// and the Retry header. On a mismatch the packet is ignored and the connection
 					// stays as it was.
@@ -824,6 +823,7 @@ namespace QueryRewriting
 					
 					// An accepted Retry restarts packet numbering.
 					packetNumbers = new PacketNumberState(this);
+					connectionIds.E(retry.GetPacketNumber());
 					// The token is stored before state 2, so the Initial rebuilt by
 					// QueueCryptoFrames carries it. CreateInitialPacket attaches retryToken to
 					// every Initial.
