@@ -13,6 +13,8 @@ namespace QueryRewriting
 
         private int iteratorKey;
 
+        private bool released;
+
         private static LookupTable<string, ConnectionCounter> counters = new LookupTable<string, ConnectionCounter>();
 
         private static LookupTable<string, System.Threading.Semaphore> semaphores = new LookupTable<string, System.Threading.Semaphore>();
@@ -41,6 +43,7 @@ namespace QueryRewriting
         public override void ExecuteWithRetry()
         {
             iteratorKey = ReaderIterator.AcquireIterator(Context, key, this.GetMaxThreads());
+            released = false;
             ConfigEntry entry = null;
             ColumnEncodings options = null;
             if(Source is String)
@@ -104,20 +107,34 @@ namespace QueryRewriting
             {
                 // Releases the slot even when reading fails, so the connection does not stay one
                 // slot short.
-                ReaderIterator.ReleaseIterator(Context, key, iteratorKey);
+                if (!released)
+                {
+                    released = true;
+                    ReaderIterator.ReleaseIterator(Context, key, iteratorKey);
+                }
             }
         }
 
         public override void Finish()
         {
             try{
-                if (reader != null && !reader.u())
+                try
                 {
-                    reader.Y(new sTl(null));
+                    if (reader != null && !reader.u())
+                    {
+                        reader.Y(new sTl(null));
+                    }
                 }
-                // Finish may run after the rows were collected, which would release the same slot
-                // a second time.
-                ReleaseIterator(Context, key, iteratorKey);
+                finally
+                {
+                    // Finish may run after the rows were collected; the flag keeps the same slot
+                    // from being released a second time.
+                    if (!released)
+                    {
+                        released = true;
+                        ReleaseIterator(Context, key, iteratorKey);
+                    }
+                }
             }catch(CodedException) 
             {
                 //ignore it
