@@ -10,6 +10,7 @@ namespace QueryRewriting
     {
         private int Z_queueIndex;
         private string Z_queueType;
+        private bool Z_released;
 
         /// <summary>
         /// Shared across all instances and guarded by locking the dictionary itself; semaphores are
@@ -50,6 +51,7 @@ namespace QueryRewriting
             // The slot is taken before the reader is built, so this call may block for up to two
             // minutes when the connection is at its limit.
             Z_queueIndex = AcquireSlot(Database, Z_queueType);
+            Z_released = false;
             ObjectInfo l_accessor = null;
             FPS l_conditions = null;
             if (Argument is string)
@@ -101,7 +103,11 @@ namespace QueryRewriting
             }
             finally
             {
-                ReleaseSlot(Database, Z_queueType, Z_queueIndex);
+                if (!Z_released)
+                {
+                    Z_released = true;
+                    ReleaseSlot(Database, Z_queueType, Z_queueIndex);
+                }
             }
         }
 
@@ -114,11 +120,22 @@ namespace QueryRewriting
             DataCommand l_enumerator = Z_enumerator;
             try
             {
-                if (l_enumerator != null && !l_enumerator.U())
+                try
                 {
-                    l_enumerator.l(new CancelledException(null));
+                    if (l_enumerator != null && !l_enumerator.U())
+                    {
+                        l_enumerator.l(new CancelledException(null));
+                    }
                 }
-                ReleaseSlot(Database, Z_queueType, Z_queueIndex);
+                finally
+                {
+                    // The flag keeps a slot already given back by ReadAll from being released again.
+                    if (!Z_released)
+                    {
+                        Z_released = true;
+                        ReleaseSlot(Database, Z_queueType, Z_queueIndex);
+                    }
+                }
             }
             catch (LogException)
             {
