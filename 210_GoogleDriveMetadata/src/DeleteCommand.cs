@@ -57,7 +57,7 @@ namespace GoogleDrive.Metadata
 		protected internal override string BuildSql(QualifiedName table, ColumnInfo[] columns, int[] columnIndexes, TransferOptions options) {
 			uaw condition = null;
 			// Builds "col1 = @p1 AND col2 = @p2 ..." over every mapped column; with no mapped
-			// column the condition stays null.
+			// column an exception is thrown.
 			for (int index = 0; index < columns.Length; index++)
 			{
 				if (columnIndexes[index] == -1)
@@ -74,6 +74,10 @@ namespace GoogleDrive.Metadata
 				{
 					condition = new uaa(condition, uNN.a, new uag(column, uOE.b, parameter));
 				}
+			}
+			if (condition == null)
+			{
+				throw new System.InvalidOperationException("No column is mapped to build the row filter.");
 			}
 			// Soft delete writes the deleted-flag column instead of removing the row, so the row
 			// stays but is marked.
