@@ -111,6 +111,10 @@ namespace DataProviders
 
         }
       }
+      if (whereCondition == null)
+      {
+        throw new InvalidOperationException("No column is mapped to build the row filter.");
+      }
       string sql;
       // With soft delete the rows stay in place and only the _cdatasync_deleted column is set to
       // the boolean literal; otherwise a plain DELETE is built. Both use the same WHERE condition.
