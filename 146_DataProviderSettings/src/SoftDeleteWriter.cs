@@ -114,6 +114,10 @@ namespace DataProviderSettings
                         LogicalOperator.And, new BinaryExpression(column, ComparisonOperator.Equal, value));
                 }
             }
+            if (conditions == null)
+            {
+                throw new System.InvalidOperationException("No column is mapped to build the row filter.");
+            }
 
             // The "SoftDelete" mode updates rows instead of removing them. Any other value issues
             // a real DELETE.
