@@ -107,6 +107,10 @@ namespace DataProvider
                     condition = new BinaryPredicate(condition, CompareOperator.And, new ComparePredicate(column, ComparisonKind.Equal, parameter));
                 }
             }
+            if (condition == null)
+            {
+                throw new InvalidOperationException("No column is mapped to build the row filter.");
+            }
 
             // The option text is matched without regard to case. Any other value, including null,
             // falls through to a plain delete.
