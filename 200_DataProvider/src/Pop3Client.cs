@@ -446,7 +446,7 @@ namespace DataProvider {
                             string sr = StringHelper.ss(ResponseText, 2);
                             sr = sr.Trim();
                             sr = StringHelper.rG(StringHelper.A(sr));
-                            ExecuteCommand("\r\n");
+                            ExecuteCommand("");
                             throw new ArchiveException(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + sr + ".");
                         }
                         break;
