@@ -378,7 +378,7 @@ namespace ConnectionProperties {
 									string error = StringUtil.AF(base.s, 2);
 									error = error.Trim();
 									error = StringUtil.kJ(StringUtil.B(error));
-									SendCommand("\r\n");
+									SendCommand("");
 									throw new EdiException(171,
 									                       "POP protocol error.  Invalid SASL XOAUTH2 credentials. " +
 									                       error + ".");
