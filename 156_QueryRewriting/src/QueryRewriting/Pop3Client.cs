@@ -597,7 +597,7 @@ namespace QueryRewriting
                     // exception message.
                     json = json.Trim();
                     json = StringHelper2.aU(StringHelper2.p(json));
-                    SendCommand("\r\n");
+                    SendCommand("");
                     throw new PgpException(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + json + ".");
                   }
                   break;
