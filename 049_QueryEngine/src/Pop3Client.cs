@@ -269,7 +269,7 @@ this.SendCommand(authCommand + " " + initialResponse);
 // exchange before throwing.
 if(this.azy.StartsWith("+ " , StringComparison.Ordinal)){
 string errorDetails = AsciiBytes.eq(this.azy , 2); errorDetails=errorDetails.Trim();errorDetails=AsciiBytes.uR(AsciiBytes.n(errorDetails));
-this.SendCommand("\r\n");
+this.SendCommand("");
 throw new CodecException(171, "POP protocol error.  " + "Invalid SASL XOAUTH2 credentials. " + errorDetails + "." );
 }
 }break;}
