@@ -422,7 +422,7 @@ namespace ConnectionProperties
 										oauthError = StringUtil.DB(est, 2);
 										oauthError = oauthError.Trim();
 										oauthError = StringUtil.nM(StringUtil.x(oauthError));
-										SendCommand("\r\n");
+										SendCommand("");
 										throw new PgpException(171, "POP protocol error.  Invalid SASL XOAUTH2 credentials. " + oauthError + ".");
 									}
 	
