@@ -568,7 +568,6 @@ namespace DataProvider
             else if (packet is RetryPacket)
             {
                 RetryPacket retry = (RetryPacket)packet;
-                connectionIds.SetRemoteId(((LongHeaderPacket)retry).GetSourceConnectionId());
                 if (state != 1)
                 {
                     ReportError2(1002, "Ignore duplicated RETRY packet.");
@@ -576,7 +575,7 @@ namespace DataProvider
                 }
                 byte[] destinationId = retry.GetDestinationConnectionId();
                 byte[] integrityTag = retry.IsLongHeader();
-                byte[] previousId = connectionIds.GetPreviousRemoteId();
+                byte[] previousId = connectionIds.GetRemoteId();
                 byte[] expectedTag = tls.ComputeRetryIntegrityTag(previousId, destinationId);
                 if (!ByteBuffer.ContentEquals(integrityTag, expectedTag))
                 {
@@ -584,6 +583,7 @@ namespace DataProvider
                     return;
                 }
                 lossDetector = new SendManager(this);
+                connectionIds.SetRemoteId(((LongHeaderPacket)retry).GetSourceConnectionId());
                 initialDestinationId = retry.GetSourceConnectionId();
                 state = 2;
                 SendHandshakeFlight(null);
