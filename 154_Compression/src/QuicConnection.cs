@@ -675,7 +675,6 @@ idTracker.m(initialPacket.m());
 else if(packet is RetryPacket)
 {
 RetryPacket retryPacket=(RetryPacket)packet;
-idTracker.m(retryPacket.m());
 if(state!=StateInitial)
 {
 CloseWithError(1002, "Ignore duplicated RETRY packet.");
@@ -683,7 +682,7 @@ return;
 }
 byte[] retryData=retryPacket.j();
 byte[] integrityTag=retryPacket.N();
-byte[] originalId=idTracker.G();
+byte[] originalId=idTracker.e();
 byte[] expectedTag=tls.j(originalId, retryData);
 if(!ResultBuffer.k(integrityTag, expectedTag))
 {
@@ -691,6 +690,7 @@ FailConnection("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
 return;
 }
 packetSpaces=new PacketNumberSpaces(this);
+idTracker.m(retryPacket.m());
 token=retryPacket.i();
 state=StateRetried;
 SendHandshakePackets(null);
