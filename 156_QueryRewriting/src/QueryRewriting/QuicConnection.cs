@@ -777,8 +777,6 @@ namespace QueryRewriting
             else if (h is RetryPacket)
             {
                 RetryPacket retry = (RetryPacket)h;
-                connectionIds.q(retry.GetFrames());
-
                 // Only one Retry is honored, and only before any Handshake packet arrives.
                 if (state != StateInitial)
                 {
@@ -788,7 +786,7 @@ namespace QueryRewriting
 
                 byte[] retryData = retry.GetPacketNumber();
                 byte[] tag = retry.GetIntegrityTag();
-                byte[] originalId = connectionIds.l();
+                byte[] originalId = connectionIds.J();
                 byte[] expectedTag = tlsManager.ComputeRetryTag(originalId, retryData);
                 // A Retry whose integrity tag does not match the tag computed over the original
                 // destination ID is ignored, and the token stays unchanged.
@@ -800,6 +798,7 @@ namespace QueryRewriting
 
                 // An accepted Retry restarts packet numbering with a fresh tracker.
                 packetTracker = new PacketNumberTracker(this);
+                connectionIds.q(retry.GetFrames());
                 // The Retry token is stored and sent in every later Initial packet.
                 // ProgressHandshake then resends the ClientHello.
                 token = retry.GetPacketLength();
