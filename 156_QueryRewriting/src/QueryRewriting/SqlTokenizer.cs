@@ -578,7 +578,7 @@ namespace QueryRewriting
 
         string name = normalizer.I(buffer);
         // The keyword check uses the upper-cased name, while the token keeps the original casing.
-        token = new Token(name, GetKeywordKind(name.ToUpper()));
+        token = new Token(name, GetKeywordKind(name.ToUpperInvariant()));
       }
 
       return token;
