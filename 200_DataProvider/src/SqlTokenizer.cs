@@ -507,7 +507,7 @@ namespace DataProvider {
                 string s = st.ToString();
                 // The word is classified on its upper-case form, but the token keeps the original
                 // case.
-                result = new Token( s, ClassifyWord( s.ToUpper() ) );
+                result = new Token( s, ClassifyWord( s.ToUpperInvariant() ) );
             }
 
             return result;
