@@ -150,6 +150,7 @@ namespace ConnectionProperties
 				}
 				// Lets the handler tell a delimited record from one cut off by packetLimit.
 				delimiterFound = (num >= 0);
+				num = -1;
 				packet.ZW();
 				packet.TX(chunk);
 				packet.m();
