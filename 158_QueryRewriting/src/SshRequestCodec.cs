@@ -69,7 +69,7 @@ namespace QueryRewriting
                         string requestType = buffer.GG();
                         if (StringHelper.St(fieldName, "requestType"))
                         {
-                            return new byte[] { messageType };
+                            return StringHelper.qL(requestType);
                         }
                         bool wantsReply = buffer.v();
                         if (StringHelper.St(fieldName, "wantsReply"))
@@ -124,11 +124,11 @@ namespace QueryRewriting
                             }
                             else
                             {
-                                // A boolean field ends reading at once and returns its value, so
-                                // nothing after "f" in a format is read.
+                                // A boolean field is read like the others and kept as the current
+                                // value.
                                 if (StringHelper.St(fieldType, "f"))
                                 {
-                                    return StringHelper.qL(buffer.v() + "");
+                                    value = StringHelper.qL(buffer.v() + "");
                                 }
                                 else
                                 {
