@@ -104,10 +104,9 @@ namespace Archiving {
                     ac = ByteConverter.ToBytes(System.Convert.ToString(o.ReadByte()));
                     continue;
                 }
-                // A boolean field returns at once, which means any field listed after an "f" is
-                // never read.
                 if (ByteConverter.SameText(ag, "f")) {
-                    return ByteConverter.ToBytes(System.Convert.ToString(o.ReadBool()));
+                    ac = ByteConverter.ToBytes(System.Convert.ToString(o.ReadBool()));
+                    continue;
                 }
                 throw new ProtocolException(1500, "Cannot read parameter: field type unknown.");
             }
