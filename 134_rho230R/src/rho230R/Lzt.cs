@@ -416,7 +416,7 @@ internal class Lzt {
 
 			// The word is upper-cased before lookup, so keywords match in any case; the token
 			// keeps the original text.
-			token=new LGU(text, ClassifyWord(text.ToUpper()));
+			token=new LGU(text, ClassifyWord(text.ToUpperInvariant()));
 		}
 
 		LGU result=token;
