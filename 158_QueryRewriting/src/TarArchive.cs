@@ -76,15 +76,18 @@ namespace QueryRewriting  {
 
 
   /// <summary>
-  /// Reads bytes from the current position up to the first NUL and decodes them as a name. If the
-  /// stream ends before a NUL, this throws instead of returning a partial name.
+  /// Reads bytes from the current position up to the first NUL, or at most 100 bytes (the width of
+  /// the name field), and decodes them as a name. If the stream ends before a NUL, this throws
+  /// instead of returning a partial name.
   /// </summary>
   private string ReadNullTerminatedString()
   {
-      int value;
+      int value = 0;
+      int count = 0;
       BufferUtils buffer = new BufferUtils();
-      while ((value = this.archiveStream.t()) > 0) {
+      while (count < 100 && (value = this.archiveStream.t()) > 0) {
   buffer.j((byte) (value & 255));
+  count++;
       }
       if (value == -1) {
   throw new System.IO.IOException("Expected null character not found.");
@@ -1199,14 +1202,14 @@ namespace QueryRewriting  {
       // then goes on the next 512 boundary after it, which overwrites the old end-of-archive
       // padding. For example, if the last data byte is at 1300, the header goes at 1536.
       long position = this.archiveStream.Y();
-      while (position-- >= 0L) {
+      while (--position >= 0L) {
   this.archiveStream.D(position);
   byte value = this.archiveStream.G();
   if (value != 0) {
       break;
   }
       }
-      position = (position / 512L + 1L) * 512L;
+      position = position < 0L ? 0L : (position / 512L + 1L) * 512L;
       this.archiveStream.Y(position);
       this.archiveStream.D(position);
       this.archiveStream.t(headerBytes);
