@@ -102,9 +102,11 @@ internal class TarComponent : ArchiveOperation, IArchiveSink, ICleanable, IArchi
     ByteBuffer ac = new ByteBuffer();
 
     
-    int ae;
-    while ((ae = Reader.o()) > 0) {
+    int ae = 0;
+    int count = 0;
+    while (count < 100 && (ae = Reader.o()) > 0) {
       ac.AppendByte((byte) (ae & 0xff));
+      count++;
     }
     
     if (ae == -1) {
