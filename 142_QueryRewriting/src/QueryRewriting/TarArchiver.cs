@@ -60,9 +60,11 @@ namespace QueryRewriting
 		private string ReadNullTerminatedString()
 		{
 			ByteAccumulator buffer = new ByteAccumulator();
-			int value;
-			while ((value = InputStream.Q()) > 0) {
+			int value = 0;
+			int count = 0;
+			while (count < 100 && (value = InputStream.Q()) > 0) {
 				buffer.i((byte)(value & 255));
+				count++;
 			}
 			if (value == -1) {
 				throw new IOException("Expected null character not found.");
