@@ -51,9 +51,11 @@ internal class TarArchive : ExtractorBase, IArchiveWriter, IArchiveReader, IArch
 
   private string ReadNullTerminatedString() {
     ByteBuffer2 buffer = new ByteBuffer2();
-    int value;
-    while ((value = reader.D()) > 0) {
+    int value = 0;
+    int count = 0;
+    while (count < 100 && (value = reader.D()) > 0) {
       buffer.j((byte) (value & 0xFF));
+      count++;
     }
     if (value == -1) {
       throw new IOException("Expected null character not found.");
