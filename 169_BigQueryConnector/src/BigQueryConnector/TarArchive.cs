@@ -52,9 +52,11 @@ namespace BigQueryConnector {
 
 		private string ReadCString() {
 			ByteBuilder buffer = new ByteBuilder();
-			int value;
-			while ((value = this.ArchiveStream.D()) > 0) {
+			int value = 0;
+			int count = 0;
+			while (count < 100 && (value = this.ArchiveStream.D()) > 0) {
 				buffer.t((byte) (value & 0xFF));
+				count++;
 			}
 			if (value == -1) {
 				throw new IOException("Expected null character not found.");
