@@ -49,9 +49,12 @@ namespace Archiving {
     // A utility function that will read a null-terminated String from the reader.
     private string ReadNullTerminatedString() {
       ArrayComparer output = new ArrayComparer();
-      int data;
-      while ((data = this.ArchiveStream.X()) > 0)
+      int data = 0;
+      int count = 0;
+      while (count < 100 && (data = this.ArchiveStream.X()) > 0) {
         output.YL((byte)(data & 0xff));
+        count++;
+      }
       if (data == -1)
         throw new System.IO.IOException("Expected null character not found.");
 
@@ -605,7 +608,7 @@ namespace Archiving {
 
         // Skip to the second to last 512 block of data, it may/may not be all 0x00
         long pos = ArchiveStream.b();
-        while (pos-- >= 0)
+        while (--pos >= 0)
         {
           ArchiveStream.V(pos);
           byte val = ArchiveStream.t();
@@ -614,7 +617,7 @@ namespace Archiving {
         }
 
         // Increment to next 512 block
-        pos = (pos / 512 + 1) * 512;
+        pos = pos < 0 ? 0 : (pos / 512 + 1) * 512;
         ArchiveStream.f(pos);
         ArchiveStream.V(pos);
 
