@@ -1915,9 +1915,10 @@ namespace QueryEngine
 					{
 						seconds = int.Parse(StringUtil2.C(secondText, 0, dot));
 						// Prefixing "0" turns ".5" into "0.5". So "PT1H30M2.5S" gives 1 hour, 30
-						// minutes, 2 seconds and 500 milliseconds. double.Parse uses the current
+						// minutes, 2 seconds and 500 milliseconds. double.Parse uses the invariant
 						// culture here.
-						milliseconds = (int)(1000.0 * double.Parse("0" + StringUtil2.C(secondText, dot, secondText.Length)));
+						milliseconds = (int)(1000.0 * double.Parse("0" + StringUtil2.C(secondText, dot, secondText.Length),
+							CultureInfo.InvariantCulture));
 					}
 					else
 					{
