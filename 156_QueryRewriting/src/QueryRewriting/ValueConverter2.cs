@@ -2083,7 +2083,8 @@ namespace QueryRewriting
 							seconds = int.Parse(StringHelper.Slice(secondsText, 0, dotIndex));
 							// The fraction text keeps its leading '.', so "0" + ".5" parses as
 							// 0.5, which is 500 ms. The result is truncated, not rounded.
-							milliseconds = (int)(1000.0 * double.Parse("0" + StringHelper.Slice(secondsText, dotIndex, secondsText.Length)));
+							milliseconds = (int)(1000.0 * double.Parse("0" + StringHelper.Slice(secondsText, dotIndex, secondsText.Length),
+								CultureInfo.InvariantCulture));
 						}
 						else
 						{
