@@ -76,9 +76,9 @@ namespace calvidex {
         F.L(request.rr("dn"));
         F.T();
         R();
-        // Result code 0 leaves V false; any other code sets V, and the row output and success
+        // Result code 0 sets V; any other code leaves V false, and the row output and success
         // message below follow V.
-        check = (F.k() == 0);
+        check = (F.k() != 0);
         if (!check) {
           this.V = true;
         }
