@@ -81,7 +81,10 @@ namespace QueryRewriting
       ConnectionStringMapper.MapConnectionSettings(context, request);
       this.FollowReferrals = StringUtil.nw(request.Hg("FollowReferrals"), false);
       requestAction = request.Hg("action");
-      this.LoadColumnFormats(request);
+      if (this.RowSplitAttributes.lK() == 0 && this.ColumnSplitAttributes.lK() == 0 && this.DelimitedAttributes.lK() == 0)
+      {
+        this.LoadColumnFormats(request);
+      }
       this.Delimiter = StringUtil.na(request.Hg("delimiter"), ";");
       string logFile = request.Hg("logfile");
       string referral = request.Hg("rows@next");
@@ -877,7 +880,11 @@ namespace QueryRewriting
       flag = request.Hy("attrType") == 0;
       if (flag)
       {
-        flag = StringUtil.uu(existing.Hg("dn"));
+        if (existing == null && StringSlice.F(modOp, "REPLACE"))
+        {
+          existing = this.FetchEntry(DataTypeConverter.N((SchemaNode)this.Query.j().Ry(), "ID"));
+        }
+        flag = existing == null || StringUtil.uu(existing.Hg("dn"));
         if (flag)
         {
           request.QU("EmptyUpdateBehavior", "NOROWSAFFECTED");
@@ -1109,7 +1116,12 @@ namespace QueryRewriting
         flag = c == '\\';
         if (flag)
         {
+          rdn.ZT(c);
           i++;
+          if (i < chars.Length)
+          {
+            rdn.ZT(chars[i]);
+          }
         }
         else
         {
