@@ -61,6 +61,7 @@ internal sealed class BinTreeMatchFinder : LzInWindow, IChecksumStream, IByteStr
 	public void Start()
 	{
 		this.Init();
+		Array.Clear(this.hash, 0, (int)this.hashSizeSum);
 		this.cyclicBufferPos = 0u;
 		base.ReduceOffsets(-1);
 	}
