@@ -410,7 +410,7 @@ namespace App.Hcm {
           if (!noKeyColumn && ProductMatcher.il(row.iB(keyColumnName))) {
             return;
           }
-          string lastCount = row.iB("childcount" + (childPath.Length - 1));
+          string lastCount = row.iB("childCount" + (childPath.Length - 1));
           if (noKeyColumn && (ProductMatcher.rh(lastCount, "0") || ProductMatcher.il(lastCount))) {
             return;
           }
