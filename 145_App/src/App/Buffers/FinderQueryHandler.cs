@@ -446,7 +446,7 @@ internal class FinderQueryHandler : GeneratorBase, IItemHandler {
           // never return a row that has no value in the key column.
           return;
         }
-        string sChildCount = oConnection.sb("childcount" + (m_arrPrefix.Length - 1));
+        string sChildCount = oConnection.sb("childCount" + (m_arrPrefix.Length - 1));
         if (m_bNoSliceColumn && (StringHelper.si(sChildCount, "0") || StringHelper.Uh(sChildCount))) {
           // never return a row whose deepest child level has no items.
           return;
