@@ -196,6 +196,7 @@ namespace ks230A {
         // C collects IN-list and nested-select conditions into the formulas list; each is probed
         // against its column's table, falling back to the request's main table when the column has
         // none.
+        this.formulas = new PjN<PQi>();
         this.C(statement.AY());
         for (int index = 0; index < this.formulas.AT(); index++) {
           PQi formula = this.formulas.Jw(index);
@@ -250,14 +251,14 @@ namespace ks230A {
       }
       if (statement.l() != null) {
         Pot offset = statement.l();
-        // Offset stays 0 when it is not a literal or cannot be read, so only a literal offset
-        // greater than 0 is checked; OFFSET 0 always passes.
-        int offsetValue = 0;
+        // Offset stays -1 when it is not a literal or cannot be read, so it is still checked;
+        // OFFSET 0 always passes.
+        int offsetValue = -1;
         if (offset.AB()) {
           Pdz value = offset.AZ();
           try { offsetValue = value.y(-1); } catch (Exception) { }
         }
-        if (offsetValue > 0 && !this.q(offset)) {
+        if (offsetValue != 0 && !this.q(offset)) {
           this.diagnostic.U(XFv.Not);
           this.b(statement.l(), Pzg.UnsupportedOffset);
         }
