@@ -229,9 +229,9 @@ namespace ks230A
 			if (a.l() != null)
 			{
 				Pot offset = a.l();
-				int offsetValue = 0;
+				int offsetValue = -1;
 				// Only a literal offset is read. A non-literal offset, or one whose conversion
-				// throws, leaves 0, so the offset capability is never checked for it.
+				// throws, leaves -1, so the offset capability is still checked for it.
 				if (offset.AB())
 				{
 					Pdz literal = offset.AZ();
@@ -244,7 +244,7 @@ namespace ks230A
 					}
 				}
 				// An offset of zero has no effect and needs no support from the source.
-				if (offsetValue > 0 && !b(offset))
+				if (offsetValue != 0 && !b(offset))
 				{
 					verdict.U(XFv.JJ);
 				}
