@@ -178,9 +178,9 @@ namespace ks230A {
 						XaS.s(expression != null && expression.QV() >= 0, "Incorrect keys");
 						XMP value = key.j().Ax(row);
 						// Symmetric to ReadBoundaryValues: once the types are known, key values
-						// are converted to the boundary column types so both sides hash alike.
-						if (boundaryTypes != null) {
-							value = XMX.R(value, boundaryTypes[index], boundaryScales[index], keyMap.a());
+						// are converted to the key column types so both sides hash alike.
+						if (keyTypes != null) {
+							value = XMX.R(value, keyTypes[index], keyScales[index], keyMap.a());
 							index++;
 						}
 						values.X(value);
