@@ -238,12 +238,12 @@ namespace ExcelOnline.Settings
         }
       }
 
-      // Only a literal offset greater than zero is checked. A zero offset, a non-literal offset,
-      // or a literal whose conversion throws keeps offsetValue at 0 and is never flagged.
+      // A zero offset is never checked. A non-literal offset, or a literal whose conversion
+      // throws, keeps offsetValue at -1 and is still checked.
       if (node.GetOffset() != null)
       {
         IExpression2 offset = node.GetOffset();
-        int offsetValue = 0;
+        int offsetValue = -1;
         if (offset.IsLiteral())
         {
           ILimitCounter literal = offset.GetLiteral();
@@ -256,7 +256,7 @@ namespace ExcelOnline.Settings
           }
         }
 
-        if (offsetValue > 0 && !IsOffsetAllowed(offset))
+        if (offsetValue != 0 && !IsOffsetAllowed(offset))
         {
           currentPlan.SetStatus(PlanStatus.Partial);
           AddIssue(node.GetOffset(), IssueKind.Offset);
