@@ -169,9 +169,9 @@ namespace ExcelOnline.Settings
 			if (node.n() != null)
 			{
 				IExpression2 offset = node.n();
-				// count stays 0 when the offset has no counter or the counter throws. In that case
-				// the offset feature is never checked. For example, OFFSET 0 never forces Partial.
-				int count = 0;
+				// count stays -1 when the offset has no counter or the counter throws. In that case
+				// the offset feature is still checked. OFFSET 0 never forces Partial.
+				int count = -1;
 				if (offset.ws())
 				{
 					ILimitCounter counter = offset.wv();
@@ -183,7 +183,7 @@ namespace ExcelOnline.Settings
 					{
 					}
 				}
-				if (count > 0 && !this.IsOffsetAllowed(offset))
+				if (count != 0 && !this.IsOffsetAllowed(offset))
 				{
 					this.plan.SetStatus(PlanStatus.Partial);
 				}
