@@ -306,9 +306,9 @@ namespace QueryEngine
 			if (c.a() != null)
 			{
 				ExpressionBase offset = c.a();
-				// An offset that is not a constant, or that fails to convert, stays 0 and is never
-				// checked, so OFFSET 0 or a non-literal offset never degrades the result.
-				int num = 0;
+				// An offset that is not a constant, or that fails to convert, stays -1 and is still
+				// checked; only OFFSET 0 never degrades the result.
+				int num = -1;
 				if (offset.bQ())
 				{
 					ColumnMeta value = offset.be();
@@ -320,7 +320,7 @@ namespace QueryEngine
 					{
 					}
 				}
-				if (num > 0 && !this.IsOffsetAllowed(offset))
+				if (num != 0 && !this.IsOffsetAllowed(offset))
 				{
 					this.state.Transition(CacheDecision.Partial);
 					this.RecordError(c.a(), ExecutionLevel.Offset);
