@@ -256,23 +256,23 @@ namespace QueryEngine
 			{
 				ExpressionBase offset = query.GetOffset();
 				// A non-literal offset, or a literal that cannot be read as an int, leaves count
-				// at zero, so the offset flag is never consulted for it. For example, OFFSET 0
+				// at -1, so the offset flag is still consulted for it. For example, OFFSET 0
 				// passes even when offsets are off, and OFFSET 5 needs AllowOffset.
-				int count = 0;
+				int count = -1;
 				if (offset.IsLiteral())
 				{
 					ColumnMeta meta = offset.Evaluate();
 					try
 					{
 						// Any failure while reading the literal is swallowed, and count keeps its
-						// default of zero.
+						// default of -1.
 						count = meta.GetInt(-1);
 					}
 					catch (Exception)
 					{
 					}
 				}
-				if (count > 0 && !IsOffsetAllowed(offset))
+				if (count != 0 && !IsOffsetAllowed(offset))
 				{
 					state.Transition(CacheDecision.Reject);
 				}
