@@ -365,9 +365,9 @@ namespace QueryEngine
 			if (statement.U() != null)
 			{
 				offset = statement.U();
-				offsetValue = 0;
-				// The offset is only read when it is a literal value. If reading it throws,
-				// offsetValue stays 0, and an offset of 0 or less never counts as unsupported.
+				offsetValue = -1;
+				// The offset is only read when it is a literal value. Otherwise, or if reading it
+				// throws, offsetValue stays -1 and is checked; only an offset of 0 never is.
 				if (offset.fX())
 				{
 					offsetMarker = offset.fr();
@@ -379,7 +379,7 @@ namespace QueryEngine
 					{
 					}
 				}
-				if (offsetValue > 0 && !this.IsOffsetAllowed(offset))
+				if (offsetValue != 0 && !this.IsOffsetAllowed(offset))
 				{
 					result.SetState((EvaluationMode)2);
 					this.RecordError(statement.U(), (IExecutionLevel)7);
