@@ -182,7 +182,7 @@ namespace QueryEngine
 			if (f.U() != null)
 			{
 				Expr offset = f.U();
-				int offsetValue = 0;
+				int offsetValue = -1;
 				if (offset.fX())
 				{
 					MarkerStyle value = offset.fr();
@@ -194,10 +194,9 @@ namespace QueryEngine
 					{
 					}
 				}
-				// The offset counts only when it is a constant that reads as a positive integer. A
-				// non-constant offset, or one whose read throws, keeps offsetValue at 0 and is
-				// never flagged.
-				if (offsetValue > 0 && !this.IsOffsetAllowed(offset))
+				// An offset of 0 never counts. A non-constant offset, or one whose read throws,
+				// keeps offsetValue at -1 and is still checked.
+				if (offsetValue != 0 && !this.IsOffsetAllowed(offset))
 				{
 					this.result.SetState(EvaluationMode.Partial);
 				}
