@@ -349,14 +349,14 @@ namespace QueryRewriting
       if (e.U() != null)
       {
         Expression offset = e.U();
-        // An offset that is not a constant, or cannot be read, stays 0 and is never flagged.
-        int offsetValue = 0;
+        // An offset that is not a constant, or cannot be read, stays -1 and is still checked.
+        int offsetValue = -1;
         if (offset.Tw())
         {
           SqlValue constant = offset.Ta();
           try
           {
-            // -1 is passed as the fallback; a negative or zero offset is never treated as needing
+            // -1 is passed as the fallback; only a zero offset is never treated as needing
             // support.
             offsetValue = constant.F(-1);
           }
@@ -364,7 +364,7 @@ namespace QueryRewriting
           {
           }
         }
-        if (offsetValue > 0 && !this.IsOffsetAllowed(offset))
+        if (offsetValue != 0 && !this.IsOffsetAllowed(offset))
         {
           this.ValidationState.SetState(ResultKind.PartiallySupported);
           this.AddError(e.U(), ContextKey.Offset);
