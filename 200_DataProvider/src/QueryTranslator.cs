@@ -437,9 +437,9 @@ namespace DataProvider
 			if (statement.W() != null)
 			{
 				Expression offset = statement.W();
-				int offsetValue = 0;
-				// Only a literal offset is read. A non-literal offset stays 0, and a literal that
-				// cannot convert falls back to -1, so neither is ever flagged.
+				int offsetValue = -1;
+				// Only a literal offset is read. A non-literal offset, or a literal that cannot
+				// convert, stays -1, so it is still checked; an offset of 0 never is.
 				if (offset.GJ())
 				{
 					SqlValue value = offset.GM();
@@ -451,7 +451,7 @@ namespace DataProvider
 					{
 					}
 				}
-				if (offsetValue > 0 && !this.IsOffsetSupported(offset))
+				if (offsetValue != 0 && !this.IsOffsetSupported(offset))
 				{
 					this.result.SetStatus(PlanKind.Partial);
 					this.RecordFailure(statement.W(), ArgumentKind.Offset);
