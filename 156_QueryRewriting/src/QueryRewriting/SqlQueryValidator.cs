@@ -272,6 +272,7 @@ namespace QueryRewriting
         // Aggregate rewriting needs a schema context because it sends a probe query through it.
         if (this.SchemaContext != null)
         {
+          this.AggregateCalls = new ResultList<BinaryExpression>();
           this.CollectAggregates((Expression) e.Tf());
           for (int index = 0; index < this.AggregateCalls.ra(); ++index)
           {
