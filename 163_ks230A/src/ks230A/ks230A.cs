@@ -837,8 +837,8 @@ namespace ks230A
             }
             this.a = value;
             // A new function is built even when no argument changed, and the last constructor
-            // argument is passed as null.
-            Por result = new PQw(((Por)c).X(), ((Por)c).k(), pon, c.Tr(), null);
+            // argument carries over the original function's own extra part.
+            Por result = new PQw(((Por)c).X(), ((Por)c).k(), pon, c.Tr(), c.k());
             return result;
         }
 
