@@ -940,8 +940,8 @@ namespace cao220w {
             }
 
             p = previous;
-            // Function calls are always rebuilt, and the F field is dropped (passed as null).
-            Pei result = new PVP(function.r(), function.t(), arguments, function.Ju(), null);
+            // Function calls are always rebuilt, and the F field is carried over.
+            Pei result = new PVP(function.r(), function.t(), arguments, function.Ju(), function.F());
             return result;
         }
 
