@@ -205,6 +205,8 @@ namespace DataProviders {
               else
                 canLimit = false;
             }
+            else
+              canLimit = false;
           }
         }
       }
