@@ -168,6 +168,10 @@ namespace DataProvider
 									pushDownPaging = false;
 								}
 							}
+							else
+							{
+								pushDownPaging = false;
+							}
 						}
 					}
 				}
