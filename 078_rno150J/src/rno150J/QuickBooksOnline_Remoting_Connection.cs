@@ -98,7 +98,7 @@ namespace rno150J
 			if ((name!=null)&&(XFY.i(name,"cast")))
 			{
 				MS constant=(MS)expr.v[1];
-				if (constant.Equals("sysname"))
+				if ("sysname".Equals(constant.F, System.StringComparison.OrdinalIgnoreCase))
 				{
 					constant.F="string";
 				}
