@@ -60,7 +60,7 @@ namespace djo160V
 			if (name != null && jRw.P(name, "cast"))
 			{
 				sd target = (sd)call.U[1];
-				if (target.Equals("sysname"))
+				if ("sysname".Equals(target.F, System.StringComparison.OrdinalIgnoreCase))
 				{
 					target.F = "string";
 				}
