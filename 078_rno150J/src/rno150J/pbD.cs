@@ -127,10 +127,12 @@ namespace rno150J
                     }
                     catch (Exception exception)
                     {
-                        // An exception here does not clear result, so a listener that throws still
-                        // counts as started.
+                        // An exception here clears result, so a listener that throws fails the
+                        // start.
                         if (!silently)
                             pGv.j("Listeners could not be initialized.", exception);
+                        result = false;
+                        break;
                     }
                 }
                 // All-or-nothing rule: one failure stops every listener, including those started
