@@ -69,9 +69,8 @@ namespace App.Keyed {
 				bool success = true;
 				foreach (IListener listener in _listeners) {
 					try {
-						// A listener that returns false ends the loop. An exception is logged
-						// unless errors are ignored, does not count as failure, and the loop goes
-						// on.
+						// A listener that returns false or throws ends the loop and counts as
+						// failure. An exception is logged unless errors are ignored.
 						if (listener.xf() && !listener.xx()) {
 							bool started = listener.fc(ignoreErrors);
 							if (!started) {
@@ -81,6 +80,8 @@ namespace App.Keyed {
 						}
 					} catch (System.Exception ex) {
 						if (!ignoreErrors) Logger.W("Listeners could not be initialized.", ex);
+						success = false;
+						break;
 					}
 				}
 				// Rollback if any driver is not able to startup
