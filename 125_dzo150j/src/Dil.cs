@@ -125,6 +125,8 @@ namespace dzo150j
             {
               Dif.s("Listeners could not be initialized.", ex);
             }
+            result = false;
+            break;
           }
         }
 
