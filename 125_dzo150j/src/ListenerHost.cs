@@ -103,10 +103,11 @@ namespace dzo150j
           }
           catch (Exception ex)
           {
-            // An exception does not change started, so the loop goes on and the overall result can
-            // still be true.
+            // An exception clears started, so the loop stops and the start fails.
             if (!fail)
               Log.Error("Listeners could not be initialized.", ex);
+            started = false;
+            break;
           }
         }
         if (!started)
