@@ -107,12 +107,14 @@ namespace obritec
                     }
                     catch (Exception ex)
                     {
-                        // An exception from one listener is logged unless silent and does not
-                        // clear success, so the loop carries on with the remaining listeners.
+                        // An exception from one listener is logged unless silent and clears
+                        // success, so the loop stops and the start fails.
                         if (!silent)
                         {
                             nOH.s("Listeners could not be initialized.", ex);
                         }
+                        success = false;
+                        break;
                     }
                 }
                 // One listener failing to start stops all of them, including those already
