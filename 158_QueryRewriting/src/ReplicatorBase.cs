@@ -376,8 +376,8 @@ namespace QueryRewriting
             }
 
             bool hasDestTable = (destColumns != null && destColumns.Length > 0);
-            // Outside history mode, a table that already holds history columns is refused unless
-            // beu or option bit 1 is set.
+            // A table that already holds history columns is refused in history mode, or when beu
+            // or option bit 1 is set.
             bool checkTableName = !rOption.bfe && !rOption.beu && !rOption.h(1);
 
             if (hasDestTable)
