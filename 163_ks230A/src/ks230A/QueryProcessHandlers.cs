@@ -594,8 +594,8 @@ namespace ks230A
     }
 
     /// <summary>
-    /// Rewrites comparisons of the form column op literal, changing some operators for others as
-    /// listed in the switch; it recurses through logical nodes.
+    /// Rewrites comparisons of the form literal op column as column op literal, changing some
+    /// operators for others as listed in the switch; it recurses through logical nodes.
     /// </summary>
     internal sealed class PeX : ky
     {
@@ -630,8 +630,8 @@ namespace ks230A
             else if (condition is PQi)
             {
                 PQi comparison = (PQi)condition;
-                // Only comparisons with a column on the left and a literal on the right are
-                // changed; the operands stay in their places.
+                // Only comparisons with a literal on the left and a column on the right are
+                // changed; they are rebuilt with the column on the left.
                 if (comparison.k() is PQt && comparison.X() is PwF)
                 {
                     switch (comparison.b())
