@@ -202,11 +202,14 @@ namespace rcp240Y
         /// </summary>
         public void V()
         {
+            // Stopping first waits for the monitor loop to finish its current poll before its
+            // function pointers and the library go away.
+            Y(false);
+
             initialize = null;
             getSlotList = null;
             getSlotInfo = null;
             openSession = null;
-            closeSession = null;
             login = null;
             logout = null;
             findObjectsInit = null;
@@ -242,15 +245,12 @@ namespace rcp240Y
             keyId = Flw.M;
             currentKey = -1;
 
-            // Stopping here waits for the monitor loop to finish its current poll before the
-            // library goes away.
-            Y(false);
-
             if (sessionHandle != IntPtr.Zero && closeSession != null)
             {
                 closeSession(sessionHandle);
             }
             sessionHandle = IntPtr.Zero;
+            closeSession = null;
 
             finalize = null;
 
