@@ -87,9 +87,9 @@ namespace rcp220p
 			{
 				page = connection.y(query, null);
 				AddRows(page, rows);
-				// The return value follows the server's count for the page, not the number of
-				// expanded rows; the caller checks the buffer again.
-				return page.x() > 0;
+				// The return value follows the server's count for the page and its paging state,
+				// not the number of expanded rows; the caller checks the buffer again.
+				return page.x() > 0 || page.si();
 			}
 
 			if (page.si())
@@ -100,7 +100,7 @@ namespace rcp220p
                 AddRows(page, rows);
             }
             else return false;
-			return page.x() > 0;
+			return page.x() > 0 || page.si();
 		}
 
 		private void AddRows(Fgy source, Wjh<object[]> target)
