@@ -36,6 +36,10 @@ namespace rcp220p
 		public void G(string dn, string password)
 		{
 			bindSucceeded = false;
+			if (!string.IsNullOrEmpty(dn) && string.IsNullOrEmpty(password))
+			{
+				throw FRV.L("bind", "LDAP bind failed!");
+			}
 			ldap.J(dn);
             ldap.e(password);
             ldap.y();
@@ -48,11 +52,12 @@ namespace rcp220p
 
 		/// <summary>
 		/// Searches with the given base and filter, and returns the last value reported by the
-		/// callback. On a success with no value, the value from an earlier search is returned.
+		/// callback. On a success with no value, null is returned.
 		/// </summary>
 		public string i(string dn, string filter)
 		{
 			searchSucceeded = false;
+			attributeValue = null;
 
 			ldap.J(dn);
 			ldap.Q(filter);
