@@ -251,10 +251,10 @@ namespace fensato
 
                 string comparator = (string)reader.yx(3);
                 string[] comparatorTypes = SplitComposite(comparator);
-                // The last comparator component is dropped, and the rest give the clustering types
-                // in order. For example, CompositeType(Int32Type,UTF8Type) yields one clustering
-                // type, Int32Type. A single-type comparator yields none.
-                string[] clusteringTypes = new string[comparatorTypes.Length - 1];
+                // The last component of a composite comparator is dropped, and the rest give the
+                // clustering types in order. For example, CompositeType(Int32Type,UTF8Type) yields
+                // one clustering type, Int32Type. A single-type comparator yields that type.
+                string[] clusteringTypes = new string[PP.n(comparator, "org.apache.cassandra.db.marshal.CompositeType(", true) ? comparatorTypes.Length - 1 : comparatorTypes.Length];
                 for (int index = 0; index < clusteringTypes.Length; index++)
                 {
                     clusteringTypes[index] = comparatorTypes[index];
@@ -296,7 +296,7 @@ namespace fensato
         }
 
         /// <summary>
-        /// Returns the comma-separated contents between the first "(" and the first ")" of a
+        /// Returns the comma-separated contents between the first "(" and the last ")" of a
         /// CompositeType. Any other validator becomes a single-element array.
         /// </summary>
         private static string[] SplitComposite(string validator)
@@ -304,7 +304,7 @@ namespace fensato
             string[] result;
             if (PP.n(validator, "org.apache.cassandra.db.marshal.CompositeType(", true))
             {
-                validator = EEK.w(validator, validator.IndexOf("(") + 1, validator.IndexOf(")"));
+                validator = EEK.w(validator, validator.IndexOf("(") + 1, validator.LastIndexOf(")"));
                 result = PP.Ms(validator, ",");
             }
             else
