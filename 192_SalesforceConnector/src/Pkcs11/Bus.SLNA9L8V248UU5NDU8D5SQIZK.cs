@@ -144,6 +144,9 @@ namespace Pkcs11 {
     public void Reset() {
       // Every function pointer is dropped before the module is unloaded, so nothing can call into
       // freed code through a stale delegate. Note that C_Finalize is never invoked here.
+      // The monitor thread is stopped first, because that thread calls into the library through
+      // waitForSlotEvent and getSlotList.
+      SetMonitorSlots(false);
       initialize = null;
       getSlotList = null;
       getSlotInfo = null;
@@ -177,9 +180,6 @@ namespace Pkcs11 {
       outputData = ByteArrays.Empty;
       keyId = ByteArrays.Empty;
       currentKey = -1;
-      // The monitor thread is stopped before the session is closed and the library is freed below,
-      // because that thread calls into the library through waitForSlotEvent and getSlotList.
-      SetMonitorSlots(false);
       // Only a session that was opened is closed, and only while the closeSession pointer is still
       // loaded. The pointer is cleared only after this call.
       if (session != IntPtr.Zero && closeSession != null) {
