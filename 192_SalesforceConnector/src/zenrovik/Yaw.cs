@@ -186,6 +186,8 @@ namespace zenrovik {
     /// again on dispose.
     /// </summary>
     public void e() {
+      // The watcher is stopped first, because its thread keeps calling into the library.
+      GL(false);
       initializeFunc = null;
       getSlotListFunc = null;
       getSlotInfoFunc = null;
@@ -219,9 +221,6 @@ namespace zenrovik {
       outputData = CZR.f;
       keyId = CZR.f;
       keyIndex = -1;
-      // The watcher is stopped before the session and library are released, because its thread
-      // keeps calling into the library.
-      GL(false);
       // The session is closed before C_Finalize, and C_Finalize runs before FreeLibrary, because
       // the function pointers become invalid once the module is unloaded.
       bool m = !(sessionHandle != IntPtr.Zero) || closeSessionFunc == null;
