@@ -233,11 +233,13 @@ namespace dmp220p
         }
         public void H()
         {
+            // The slot monitor is stopped first, because that thread keeps calling into the
+            // library.
+            L(false);
             initialize = null;
             getSlotList = null;
             getSlotInfo = null;
             openSession = null;
-            closeSession = null;
             login = null;
             logout = null;
             findObjectsInit = null;
@@ -267,15 +269,13 @@ namespace dmp220p
             signature = WpJ.h;
             selectedKeyId = WpJ.h;
             currentKey = -1;
-            // The slot monitor is stopped before the session is closed and the library finalized,
-            // because that thread keeps calling into the library.
-            L(false);
             // The function pointers were cleared above, but closeSession and finalize are assigned
             // null only after their own calls, so those two can still run here.
             if (session != IntPtr.Zero && closeSession != null)
             {
                 closeSession(session);
             }
+            closeSession = null;
             session = IntPtr.Zero;
             // C_Finalize has to run before FreeLibrary; the module handle is released last.
             if (finalize != null)
