@@ -398,6 +398,9 @@ namespace QueryRewriting
         //
         public void Reset()//Internal dispose
         {
+            // Polling is stopped first, so the watcher thread never calls through a cleared
+            // delegate or into an unloaded module.
+            SetPolling(false);
             initialize = null;
             getSlotList = null;
             getSlotInfo = null;
@@ -431,9 +434,6 @@ namespace QueryRewriting
             signature = CryptoSettings.Empty;
             keyId = CryptoSettings.Empty;
             this.currentKey = -1;
-            // Polling is stopped before the session is closed and the library is freed, so the
-            // watcher thread never calls into an unloaded module.
-            SetPolling(false);
             // The session is closed only while the closeSession delegate is still loaded. That is
             // why closeSession is cleared after this step and not in the list above.
             if (sessionHandle != IntPtr.Zero && closeSession != null)
