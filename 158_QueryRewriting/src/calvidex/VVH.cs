@@ -123,7 +123,7 @@ namespace calvidex {
       H();
       R();
       check = (F.k() == 0);
-      if (!check) {
+      if (check) {
         this.V = true;
       }
       w();
