@@ -56,6 +56,12 @@ namespace gallaZa
 							S.G(attrType, attrValue[valueIndex].Trim());
 						}
 					}
+					else if (attrEncoding.Equals("BASE64"))
+					{
+						S.G("");
+						S.d(attrIndex, MaN.lt(attrValue[valueIndex].Trim()));
+						S.e(attrIndex, 0);
+					}
 					else
 					{
 						S.G("", attrValue[valueIndex].Trim());
@@ -67,6 +73,7 @@ namespace gallaZa
 			S.I();
 			m();
 
+			if (S.Y() == 0) T = true;
 			context.qB("resultcode", S.Y() + "");
 			context.qB("result", S.l());
 			context.qB("success", T + "");
