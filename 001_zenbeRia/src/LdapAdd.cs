@@ -68,6 +68,12 @@ namespace zenbeRia
 	                        ldap.v( type, values[r].Trim() );
 	                    }
 	                }
+	                else if( encoding.Equals( ("BASE64") ) )
+	                {
+	                    ldap.I( "" );
+	                    ldap.n( attrIndex, Lic.aW( (values[r].Trim()) ) );
+	                    ldap.u( attrIndex, 0 );
+	                }
 	                else
 	                {
 	                    // Later values get an empty type so they are added to the attribute named
