@@ -56,6 +56,13 @@ public void Execute(IFileSystemView input)
 							attrIndex++;
 						}
                     }
+					else if (pValValueFormat != null && pValValueFormat.Equals("BASE64"))
+					{
+						Session.o("");
+						Session.aQ(attrIndex, StringUtil.uZ(values[i].Trim()));
+						Session.C(attrIndex, 0);
+						attrIndex++;
+					}
 					else
 					{
 						// Further values are added with an empty attribute type.
