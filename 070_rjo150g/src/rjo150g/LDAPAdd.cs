@@ -57,6 +57,12 @@ namespace rjo150g
 							LDP.addAttribute(attName,attListStr[j].Trim());
 						}
 					}
+					else if(attEnc.Equals("BASE64"))
+					{
+						LDP.addAttribute("");
+						LDP.setAttributeValue(attIndex,CUt.fromBase64(attListStr[j].Trim()));
+						LDP.setAttributeModOp(attIndex,0);
+					}
 					else
 					{
 						LDP.addAttribute("",attListStr[j].Trim());
