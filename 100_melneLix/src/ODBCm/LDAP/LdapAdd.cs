@@ -47,6 +47,12 @@ namespace ODBCm.LDAP
                             ldapObject.AddAttribute(attrType, attrValue[mv].Trim());
                         }
                     }
+                    else if (attrEncoding.Equals("BASE64"))
+                    {
+                        ldapObject.AddAttributeType("");
+                        ldapObject.put_AttrValueB(attrIndex, Util.fromBase64(attrValue[mv].Trim()));
+                        ldapObject.put_AttrModOp(attrIndex, 0);
+                    }
                     else
                     {
                         ldapObject.AddAttribute("", attrValue[mv].Trim());
