@@ -54,6 +54,12 @@ namespace melneLix
 							m.u(type, values[i].Trim());
 						}
 					}
+					else if (encoding.Equals("BASE64"))
+					{
+						m.u("");
+						m.B(attrIndex, Lfg.YO(values[i].Trim()));
+						m.E(attrIndex, 0);
+					}
 					else
 					{
 						m.u("", values[i].Trim());
