@@ -136,7 +136,7 @@ namespace QueryRewriting {
 			if (StringUtil.uu(baseDn)) {
 				properties.QU("dn", rdn + "," + properties.Hg("DN"));
 			} else {
-				properties.QU("dn", rdn + "," + dn);
+				properties.QU("dn", rdn + "," + baseDn);
 			}
 
 			return result;
@@ -201,7 +201,7 @@ namespace QueryRewriting {
 
 				bool leftPostFilter = AppendCriteria(logical.o(), enhancedSql, group);
 				bool rightPostFilter = AppendCriteria(logical.s(), enhancedSql, group);
-				needsPostFilter = leftPostFilter || rightPostFilter;
+				needsPostFilter = needsPostFilter || leftPostFilter || rightPostFilter;
 				if (!((leftPostFilter || rightPostFilter) && logicalOperator != LogicalOperator.And)) {
 					if (rightPostFilter) {
 						group.E(0, 2, "");
@@ -244,6 +244,7 @@ namespace QueryRewriting {
 				}
 
 				string comparisonOperator = this.GetOperator(comparison, reversed, enhancedSql);
+				postFilter = postFilter || (enhancedSql && (comparison.W() == ComparisonOp.Greater || comparison.W() == ComparisonOp.Less));
 				if (comparisonOperator.Equals("skipcriteria")) {
 					if (enhancedSql) {
 						postFilter = true;
@@ -326,6 +327,7 @@ namespace QueryRewriting {
 							if (enhancedSql && StringUtil.nk(dataFormat, "delimitedData")) {
 								if (literal.Contains(delimiter)) {
 									string[] parts = StringUtil.au(literal, true, delimiter);
+									TextBuilder joined = new TextBuilder();
 									for (int index = 0; index < parts.Length; index++) {
 										if (parts[index].Equals("%")) {
 											continue;
@@ -333,16 +335,17 @@ namespace QueryRewriting {
 
 										if (AppendComparison(condition, ldapType, attribute, comparisonOperator, parts[index], enhancedSql)) {
 											if (index > 0) {
-												output.QQ(0, "(&");
-												output.ZT(condition.ToString() + ")");
+												joined.QQ(0, "(&");
+												joined.ZT(condition.ToString() + ")");
 											} else {
-												output.ZT(condition.ToString());
+												joined.ZT(condition.ToString());
 											}
 										}
 
 										condition.C(0);
 									}
 
+									output.ZT(joined);
 									return false;
 								}
 
@@ -520,7 +523,7 @@ namespace QueryRewriting {
 			info.Kind = LdapTable.ColumnKind.Column;
 			ColumnDescriptor column = FindColumn(reference.t());
 			info.Column = column;
-			info.Name = column.GetNativeTypeName();
+			info.Name = column != null ? column.GetNativeTypeName() : "";
 			return info;
 		}
 
