@@ -556,8 +556,7 @@ namespace garroDex {
 			}else {
 				
 				// This branch only runs when dn is empty, so the condition reduces to
-				// "noUserFilter is empty". A base DN is therefore required unless noUserFilter is
-				// set.
+				// "noUserFilter is set". A base DN is therefore required when noUserFilter is set.
 				_tmp = !(lA.jw(input.ki("dn")) && lA.jw(input.ki("noUserFilter")));
 				if (_tmp){
 					throw EYg.L("500", "Property ' {0} ' must be specified in connection string.", new object[] {  "BaseDN" });
