@@ -99,9 +99,9 @@ namespace rno150J
                     // The request stream has to be closed before GetResponse, or the body is not
                     // complete.
                     requestStream.Dispose();
-                    // The response is fetched only to complete the request and is not disposed; an
+                    // The response is fetched only to complete the request and is then closed; an
                     // HTTP error status surfaces here as a WebException.
-                    request.GetResponse();
+                    request.GetResponse().Close();
                     requestStream = null;
                 }
             }
