@@ -104,9 +104,9 @@ namespace App.Session
                 if (!skip)
                 {
                     // The body must be closed before GetResponse sends the request; the response
-                    // is requested but not kept.
+                    // is requested and closed.
                     requestStream.Dispose();
-                    request.GetResponse();
+                    request.GetResponse().Close();
                     // Cleared last so a second dispose does nothing.
                     requestStream = null;
                 }
