@@ -78,14 +78,14 @@ namespace melneLix
 
       /// <summary>
       /// The body must be closed before GetResponse sends the request. Clearing inner makes a
-      /// second Dispose do nothing. The response is not kept or closed.
+      /// second Dispose do nothing. The response is closed at once.
       /// </summary>
       protected override void Dispose(bool disposing)
       {
         if (!disposing || this.inner == null)
           return;
         this.inner.Dispose();
-        this.request.GetResponse();
+        this.request.GetResponse().Close();
         this.inner = (Stream) null;
       }
 
