@@ -60,7 +60,7 @@ internal sealed class EIf:EId {
 					}
 				
                     String[]entries=PP.Mr(value,',');options.Rules=new FlattenRule[entries.Length];for(int i=0;i<entries.Length;i++) {
-                        FlattenRule rule=new FlattenRule();String[]parts=PP.Mr(entries[i],'=');rule.Count=int.Parse(parts[1]);try {
+                        FlattenRule rule=new FlattenRule();String[]parts=PP.Mr(entries[i],'=');if(parts.Length<2) continue;rule.Count=int.Parse(parts[1]);try {
 						rule.Path=PP.Mg(parts[0],'.');
 					} catch (rr error) {
 						throw new Exception(null,error);
