@@ -1103,15 +1103,14 @@ namespace fensato
         }
 
         /// <summary>
-        /// When autoFetch is set and the current page is exhausted, one more page is requested. An
-        /// empty next page still ends the read.
+        /// When autoFetch is set and the current page is exhausted, further pages are requested
+        /// until one has a row or no more pages exist, so an empty page does not end the read.
         /// </summary>
         public bool xu()
         {
             bool hasRow = currentPage.Q();
-            if (autoFetch && !hasRow)
+            while (autoFetch && !hasRow && n())
             {
-                n();
                 hasRow = currentPage.Q();
             }
 
