@@ -1371,11 +1371,10 @@ namespace rcp240Y {
         public bool NJ() {
             bool hasRow = this.statement.q();
             bool result;
-            // With auto-fetch, exhausting a page loads the next one and reads its first row.
-            // Without it, the caller must call j().
+            // With auto-fetch, exhausting a page loads the next ones until one has a row or no
+            // more pages exist. Without it, the caller must call j().
             if (this.autoFetch) {
-                if (!hasRow) {
-                    this.j();
+                while (!hasRow && this.j()) {
                     hasRow = this.statement.q();
                 }
             }
