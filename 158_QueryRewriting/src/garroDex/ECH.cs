@@ -66,6 +66,12 @@ namespace garroDex {
                                 else
                                     this.M.Q(attrType, parts[partIndex].Trim());
                             }
+                            else if (attrEncoding != null && attrEncoding.Equals("BASE64"))
+                            {
+                                this.M.w("");
+                                this.M.e(attrIndex, lA.eB(parts[partIndex].Trim()));
+                                this.M.L(attrIndex, 0);
+                            }
                             else
                                 this.M.Q("", parts[partIndex].Trim());
                         }
