@@ -152,7 +152,7 @@ namespace rho230R
 
     /// <summary>
     /// Samples one row built from each column list to learn the value types on each side. Each side
-    /// is later converted to the other's types so equal keys hash alike. Both sides must yield the
+    /// is later converted to the key types so equal keys hash alike. Both sides must yield the
     /// same number of values.
     /// </summary>
     private void Initialize(Lzy[] keyColumns, Lzy[] boundaryColumns)
@@ -239,11 +239,11 @@ namespace rho230R
           tAi q = key.Q();
           tMi.c(q != null && q.mY() >= 0, "Incorrect keys");
           typ value = key.Q().Xn(row);
-          // Key values are converted to boundary types, and boundary values to key types, so both
+          // Key values are converted to key types, like boundary values, so both
           // sides compare in one form.
-          if (this.boundaryTypes != null)
+          if (this.keyTypes != null)
           {
-            value = tyr.g(value, this.boundaryTypes[index], this.boundarySubTypes[index], this.keyMap.Q());
+            value = tyr.g(value, this.keyTypes[index], this.keySubTypes[index], this.keyMap.Q());
             ++index;
           }
           bucket.N(value);
