@@ -185,7 +185,7 @@ namespace DataProvider
                 f=CreateEmptyRow(c);
                 i=CreateEmptyRow(a);
                 // While this runs keyHashes is still null, so the boundary key is left
-                // unconverted. BuildKey then runs while boundaryHashes is filled neither, so both
+                // unconverted. BuildKey then runs while keyHashes is still null too, so both
                 // type probes see raw types.
                 l=BuildBoundaryKey(f);
                 t=BuildKey(i);
@@ -310,11 +310,11 @@ namespace DataProvider
                         // allowed.
                         Assertions.Assert(t != null && !(t.GetOrdinal() < 0), "Incorrect keys");
                         u=l.GetNode().Wrap(a);
-                        if(this.boundaryHashes != null)
+                        if(keyHashes != null)
                         {
-                            // The value is converted to the child boundary type, the mirror of the
-                            // conversion in BuildBoundaryKey.
-                            u=BoundFactory.Convert(u, this.boundaryHashes[f], this.boundaryDepths[f], intervals.GetComparerSource());
+                            // The value is converted to the parent key type, as in
+                            // BuildBoundaryKey, so both sides hash alike.
+                            u=BoundFactory.Convert(u, keyHashes[f], keyDepths[f], intervals.GetComparerSource());
                             f++;
                         }
                         c.AddKey(u);
