@@ -345,11 +345,11 @@ namespace QueryEngine
                         ColumnReference2 reference = ((uhX<ColumnReference2>)key).A();
                         Check.g(reference != null && !(reference.GetOrder() < 0), "Incorrect keys");
                         IValueNode value = ((uhX<ColumnReference2>)key).A().Resolve(row);
-                        if (boundaryKinds != null)
+                        if (keyKinds != null)
                         {
-                            // Key values are likewise converted to the boundary kind, so both
+                            // Key values are likewise converted to the key kind, so both
                             // sides share one representation.
-                            value = Defaults.W(value, boundaryKinds[index], boundarySizes[index], joinPlan.C());
+                            value = Defaults.W(value, keyKinds[index], keySizes[index], joinPlan.C());
                             index++;
                         }
 
