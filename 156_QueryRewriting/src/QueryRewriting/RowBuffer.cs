@@ -217,8 +217,8 @@ namespace QueryRewriting
 
 
                     // The boundary's index and count fill the key arrays and the key's fill the
-                    // boundary arrays. CollectKeys reads keyIndexes when building keys, so this
-                    // crossing is what lets each key be adjusted to its paired boundary.
+                    // boundary arrays. CollectBoundaries and CollectKeys both read boundaryIndexes,
+                    // so both sides are adjusted to the key's type and hash alike.
                     keyIndexes[index] = boundary.GetHeldIndex();
                     this.keyCounts[index] = boundary.GetHeldCount();
                     IObjectHolder2 key = keyValues.GetItemAt(index);
@@ -304,9 +304,9 @@ namespace QueryRewriting
 
                     IObjectHolder2 value = key.Y().vM(content);
 
-                    if (this.keyIndexes != null)
+                    if (this.boundaryIndexes != null)
                     {
-                        value = NodeBase.c(value, this.keyIndexes[index], this.keyCounts[index], nodeSet.GetComparer());
+                        value = NodeBase.c(value, this.boundaryIndexes[index], boundaryCounts[index], nodeSet.GetComparer());
                         index++;
                     }
 
