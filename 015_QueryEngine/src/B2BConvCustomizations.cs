@@ -801,9 +801,8 @@ namespace QueryEngine
 								INodeItem value = attribute.GetValueFromRow(row);
 								if (keyRanks != null)
 								{
-									// Probe values are converted to the key side's type, and key
-									// values to the probe side's type, so both hash in matching
-									// forms.
+									// Probe values are converted to the key side's type, as key
+									// values are, so both hash in matching forms.
 									value = RuntimeHost.ConvertItem(value, keyRanks[position], keySentinels[position]);
 									position++;
 								}
@@ -827,9 +826,9 @@ namespace QueryEngine
 						IAttributeNode attribute = key.GetAttribute();
 						Check.Require(attribute != null && attribute.GetOrdinal() >= 0, "Incorrect keys");
 						INodeItem value = key.GetAttribute().GetValueFromRow(row);
-						if (probeRanks != null)
+						if (keyRanks != null)
 						{
-							value = RuntimeHost.ConvertItem(value, probeRanks[position], probeSentinels[position]);
+							value = RuntimeHost.ConvertItem(value, keyRanks[position], keySentinels[position]);
 							position++;
 						}
 						bucket.AddKey(value);
