@@ -230,8 +230,8 @@ namespace QueryEngine
                 {
                     IValue value = boundaryGroup.GetAt(i);
                     // The maps are crossed: keyTypes comes from the boundary values and
-                    // boundaryTypes from the key values. Each side is later converted to the
-                    // other's types, so hashes of equal keys match.
+                    // boundaryTypes from the key values. Both sides are later converted to
+                    // boundaryTypes (the key types), so hashes of equal keys match.
                     this.keyTypes[i] = value.GetTypeCode();
                     this.keyFormats[i] = value.GetFormatCode();
                     IValue value2 = keyGroup.GetAt(i);
@@ -312,10 +312,10 @@ namespace QueryEngine
                         Record record = sortKey.GetRecord();
                         AssertHelper.Assert(record != null && record.GetIndex() >= 0, "Incorrect keys");
                         IValue value = sortKey.GetRecord().Evaluate(row);
-                        bool flag = this.keyTypes != null;
+                        bool flag = this.boundaryTypes != null;
                         if (flag)
                         {
-                            value = ValueBase.ConvertValue(value, this.keyTypes[num], this.keyFormats[num], this.table.GetComparerSource());
+                            value = ValueBase.ConvertValue(value, this.boundaryTypes[num], this.boundaryFormats[num], this.table.GetComparerSource());
                             num++;
                         }
                         cursor.AddValue(value);
