@@ -306,11 +306,11 @@ namespace rfo230H
 
                     Asc k = key.D().Ky(keys);
 
-                    // Same rule in the other direction: values convert to the original types once
-                    // InitTypes has set origTypes.
-                    if (origTypes != null)
+                    // Same rule as in BoundaryKeys: values convert to the target column types once
+                    // InitTypes has set newTypes.
+                    if (newTypes != null)
                     {
-                        k = AsP.F(k, origTypes[ic], origScales[ic], map.t());
+                        k = AsP.F(k, newTypes[ic], newScales[ic], map.t());
                         ++ic;
                     }
                     ek.k(k);
