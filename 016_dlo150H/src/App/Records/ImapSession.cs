@@ -1451,6 +1451,8 @@ namespace App.Records
                     written += lines[index].Length + 2;
                     OnData(1, written, lines[index] + "\r\n");
                 }
+                if (lines[index].Length == 0)
+                    continue;
                 string name = "";
                 string value = lines[index];
                 // A line starting with whitespace is a folded continuation and is passed with an
@@ -2322,6 +2324,7 @@ namespace App.Records
 
                         case 16:
                             {
+                                listedFolders.Clear();
                                 SendCommand("LSUB \"\"", EncodeMailbox(mailbox));
                                 break;
                             }
@@ -2643,9 +2646,9 @@ namespace App.Records
             // headerLimit -1 means unlimited. Continuations may still join the last stored field
             // when the list is exactly at the limit. Beyond the limit, fields are dropped, but the
             // listener is still notified of every line.
-            if (name.Length == 0 && (headerLimit == -1 || headers.GetCount() <= headerLimit))
+            if (name.Length == 0 && headers.GetCount() > 0 && (headerLimit == -1 || headers.GetCount() <= headerLimit))
                 ((HeaderField)headers.GetLast()).AppendContinuation(value, unchanged);
-            else if (headerLimit == -1 || headers.GetCount() < headerLimit)
+            else if (name.Length > 0 && (headerLimit == -1 || headers.GetCount() < headerLimit))
                 headers.Append(new HeaderField(name, value));
             OnHeaderLine(name, value);
         }
