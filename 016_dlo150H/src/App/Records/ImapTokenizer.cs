@@ -115,12 +115,8 @@ namespace App.Records
                                         // not change the depth. A quote preceded by a backslash is
                                         // escaped and does not close the string.
                                         case '"':
-                                            this.position = this.text.IndexOf('"', this.position);
-                                            while (this.text[this.position - 1] == '\\')
-                                            {
-                                                this.position = this.text.IndexOf('"', this.position + 1);
-                                            }
-                                            this.position++;
+                                            this.position = ImapTokenizer.ReadQuotedContent(
+                                                this.text, this.position, new TextBuilder()) + 1;
                                             break;
                                         // Literal contents are skipped by their declared length so
                                         // brackets inside them are not counted.
