@@ -746,6 +746,7 @@ namespace dlo150H
 		private AHW queue = null;
 		private string logScript = null;
 		public bool L = false;
+		public bool exiting = false;
 		public AWV(ApD engineValue, AHW queueValue, string logScriptPath)
 		{
 			this.engine = engineValue;
@@ -757,7 +758,7 @@ namespace dlo150H
 			AHW result = null;
 			int idleCount = 0;
 			// The worker exits after 20 consecutive empty polls or when L is set; AWZ.U starts a
-			// new thread if this one has ended, so an idle exit loses no queued event.
+			// new thread if this one has ended or is exiting, so an idle exit loses no queued event.
 			while (!L && idleCount < 20)
 			{
 				AWL pending = null;
@@ -800,6 +801,17 @@ namespace dlo150H
 							// With the monitor held, this waits up to 100 ms on the queue, so a
 							// producer that adds an event and signals can wake the worker early.
 							AGE.y(queue, 100);
+							if (idleCount >= 20)
+							{
+								if (queue.v() > 0)
+								{
+									idleCount--;
+								}
+								else
+								{
+									exiting = true;
+								}
+							}
 						}
 						AGE.l(queue);
 					}
@@ -988,11 +1000,12 @@ namespace dlo150H
 			}
 			try
 			{
-				// This branch calls the callback with null but does not return, so execution
-				// continues with the same name.
+				// This branch calls the callback, if any, with null and returns.
 				if (name==null||name.Length<1||E==null)
 				{
-					callback.Jc(null);
+					if (callback!=null)
+						callback.Jc(null);
+					return;
 				}
 				AWW output=new AWW(null);
 				Aqq script=E.b(output,null,null);
@@ -1010,10 +1023,11 @@ namespace dlo150H
 					try
 					{
 						queue.Add(pending);
-						// Starts a worker only when none is running, so there is at most one
-						// worker per queue.
-						if (worker==null||!worker.IsAlive)
+						// Starts a worker only when none is running or the running one is exiting,
+						// so at most one worker takes events from the queue.
+						if (worker==null||!worker.IsAlive||runner.exiting)
 						{
+							runner.exiting = false;
 							worker = new System.Threading.Thread(new System.Threading.ThreadStart(runner.a));
 							worker.Start();
 						}
