@@ -751,10 +751,9 @@ namespace dlo150H
 			}
 			catch (AqH handlerError)
 			{
-				// An error thrown by a handler replaces the original as the pending error, but
-				// when no handler caught the original, the check below overwrites it again with
-				// the original error.
+				// An error thrown by a handler replaces the original as the pending error.
 				this.bns = handlerError;
+				handled = true;
 			}
 			// An error no handler caught becomes pending and is rethrown by Ld or by the item
 			// loop.
