@@ -180,7 +180,7 @@ namespace DataAccess
                     string filter = query.GetAttribute("AnalyticsFilter");
                     // A trailing ";" or "," is dropped, so "ga:country==US;" is sent as
                     // "ga:country==US". Only one trailing character is removed.
-                    if (filter.Length > 0 && (filter.EndsWith(";") || filter.EndsWith(",")))
+                    if (!string.IsNullOrEmpty(filter) && (filter.EndsWith(";") || filter.EndsWith(",")))
                     {
                         filter = filter.Substring(0, filter.Length - 1);
                     }
@@ -555,10 +555,10 @@ namespace DataAccess
                         throw ErrorMessages.CreateException("GetAnalyticsDataException", "Value for UseDefaultMetrics connection property is not set to a valid boolean.", new object[0]);
                     }
                 }
-                else
+
                 {
 
-                    // If not in query, check if to use dimension defaults.
+                    // Check if to use dimension defaults.
                     if (!String.IsNullOrEmpty(conn.GetAttribute("usedefaultdimensions")))
                     {
                         try
