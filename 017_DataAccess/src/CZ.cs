@@ -410,6 +410,7 @@ namespace DataAccess
             ColumnListBuilder builder = new ColumnListBuilder();
             string prefix = this.commandFactory.qx();
             builder.CJ("INSERT INTO ").CJ(this.commandFactory.h(connection.x())).CJ(" (");
+            bool first = true;
             for (int column = 1; column <= count; column++)
             {
                 if (SchemaColumns.IsExpression(row, column))
@@ -417,12 +418,13 @@ namespace DataAccess
                     continue;
                 }
 
-                if (column > 1)
+                if (!first)
                 {
                     builder.CJ(", ");
                 }
 
                 builder.CJ(this.commandFactory.h(SchemaColumns.GetColumnName(row, column)));
+                first = false;
             }
 
             builder.CJ(") VALUES (");
@@ -433,7 +435,7 @@ namespace DataAccess
                     continue;
                 }
 
-                if (column > 1)
+                if (columns.q() > 0)
                 {
                     builder.CJ(", ");
                 }
