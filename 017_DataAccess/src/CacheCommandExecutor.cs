@@ -709,6 +709,9 @@ namespace DataAccess
                 throw ex;
             } finally {
                 this.Context.asb = previousState;
+                if (rows != null) {
+                    rows.Bv();
+                }
             }
             return new RowCountResult();
         }
@@ -729,7 +732,7 @@ namespace DataAccess
             }
             if (request.G != null && request.G.Length > 0) {
                 if (request.c) {
-                    if (OpenTransactions.ContainsKey(request.G)) {
+                    if (OpenTransactions.ContainsKey(request.G.ToUpper())) {
                         throw LocalizedExceptions.b("ExecutionException", "Transaction [{0}] is already open.", request.G);
                     }
                     CacheConnection transaction = this.Context.XM();
