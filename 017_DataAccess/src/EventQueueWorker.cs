@@ -54,6 +54,7 @@ namespace DataAccess
                         continue;
                     }
                     idleCount = 0;
+                    bool callbackInvoked = false;
                     try
                     {
                         // Each event runs in a fresh buffered context in event mode, with the
@@ -67,15 +68,16 @@ namespace DataAccess
                         results = capture.GetResults();
                         if (queuedEvent.Callback != null)
                         {
+                            callbackInvoked = true;
                             queuedEvent.Callback.OnResult(results);
                         }
                     }
                     catch (Exception exception)
                     {
-                        // On failure the callback still receives null. A log event is queued
-                        // unless the failed event was itself a log, so a failing log script cannot
-                        // feed the queue again.
-                        if (queuedEvent.Callback != null)
+                        // On failure the callback still receives null unless it has already been
+                        // called. A log event is queued unless the failed event was itself a log,
+                        // so a failing log script cannot feed the queue again.
+                        if (queuedEvent.Callback != null && !callbackInvoked)
                         {
                             queuedEvent.Callback.OnResult(null);
                         }
