@@ -72,8 +72,11 @@ namespace DataAccess
                 NamespaceDeclaration declaration = new NamespaceDeclaration(this.namespaceExpression.Evaluate(context));
                 if (declaration != null)
                 {
-                    // The namespace is removed before the null check on Target below.
-                    Target.RemoveNamespace(declaration.Prefix, declaration.Uri);
+                    // The namespace is removed before the attribute or item, and only when Target exists.
+                    if (Target != null)
+                    {
+                        Target.RemoveNamespace(declaration.Prefix, declaration.Uri);
+                    }
                 }
                 else
                 {
