@@ -43,6 +43,7 @@ namespace DataAccess {
             attributes.Add(MetricsAttribute); // AnalyticsMetrics
             attributes.Add(StartDateAttribute); // AnalyticsStartDate
             attributes.Add(EndDateAttribute); // AnalyticsEndDate
+            attributes.Add(SegmentsAttribute); // AnalyticsSegments
             attributes.Add(OrderByAttribute); // AnalyticsOrderBy
             attributes.Add(CriteriaFieldsAttribute); // AnalyticsCriteriaFields
             
@@ -222,9 +223,8 @@ namespace DataAccess {
                                     definition = definitions.Current;
                                     // Here a column counts as a metric unless its
                                     // "other:dimension" flag is true; the default passed for a
-                                    // missing flag is true, the reverse of LoadColumnKinds, which
-                                    // assumes false.
-                                    metricColumns.I(definition.CB("columnname").ToLower(), !StringHelper2.Z(definition.CB("other:dimension"), true));
+                                    // missing flag is false, matching LoadColumnKinds.
+                                    metricColumns.I(definition.CB("columnname").ToLower(), !StringHelper2.Z(definition.CB("other:dimension"), false));
                                 }
                             }
                             finally {
@@ -305,10 +305,9 @@ namespace DataAccess {
                                     this.ConvertList(this.ParseWhere(defaultFilter).f().awu, defaultFilters, null, pseudoColumn);
                                 }
 
-                                // Parameters are not passed here, so a bound parameter in a date
-                                // or segment condition is read from the raw placeholder value
-                                // rather than its bound value.
-                                this.ConvertList(options.F.f().awu, queryValues, null, pseudoColumn);
+                                // Parameters are passed here, so a bound parameter in a date
+                                // or segment condition is read from its bound value.
+                                this.ConvertList(options.F.f().awu, queryValues, options.t, pseudoColumn);
                                 
                                 queryText = queryValues.ToString();
                                 defaultValuesText = defaultFilters.ToString();
@@ -331,8 +330,8 @@ namespace DataAccess {
                                 test = !StringHelper.g(attribute, OrderByAttribute);
                                 if (!test) {
                                     orderBy = new ColumnListBuilder();
-                                    // Each ORDER BY item must be "name direction"; an item without
-                                    // a direction has no parts[1] and fails with an index error.
+                                    // Each ORDER BY item is "name direction"; an item without
+                                    // a direction is taken as ascending.
                                     // Example: "sessions DESC" becomes "-ga:sessions", "country
                                     // ASC" becomes "ga:country".
                                     orderItems = StringHelper2.L(base.GetQueryValue("orderby", options), true, ",");
@@ -343,7 +342,7 @@ namespace DataAccess {
                                         if (!test) {
                                             orderBy.CJ(",");
                                         }
-                                        orderBy.CJ((parts[1].Trim().ToUpper().Equals("ASC") 
+                                        orderBy.CJ(((parts.Length < 2 || parts[1].Trim().ToUpper().Equals("ASC")) 
                                                     ? ("ga:" + parts[0]) 
                                                     : ("-ga:" + parts[0])));
                                     }
