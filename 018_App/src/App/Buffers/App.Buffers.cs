@@ -252,6 +252,7 @@ namespace App.Buffers
 				SetValue("true");
 			else
 				SetValue("false");
+			valueKind = 1;
 		}
 
 		public void SetValue(string s)
@@ -291,6 +292,7 @@ namespace App.Buffers
 				TextBuffer text = new TextBuffer();
 				AssignName (document.O());
 				text.A (document.nn());
+				valueKind = text.Eg("\"") ? 0 : 1;
 				TrimQuotes(text);
 				SetValue(text.p ());
 				SetDepth(0);
