@@ -924,10 +924,11 @@ namespace App.Buffers {
             if ((this.downloadStream != null)) {
                 ((DriveRequestBase)(this.FileRequest)).v(null);
             }
-            if ((this.GetLocalPathIndex() > 0)) {
+            if (((this.GetLocalPathIndex() > 0) 
+                        || (this.downloadTempFile.y() > 0))) {
                 ((DriveRequestBase)(this.FileRequest)).n("");
             }
-            if ((savedHeaders.y() > 0)) {
+            if ((this.transferOffset > 0)) {
                 this.FileRequest.r(savedHeaders.p());
             }
             // Decrypts the temp file into the local path (or contentBytes when there is no path),
@@ -1951,7 +1952,7 @@ namespace App.Buffers {
         }
         
         /// <summary>
-        /// Length of the upload source, checked in the order stream, contentBytes, local path. A
+        /// Length of the upload source, checked in the order stream, local path, contentBytes. A
         /// stream IOException or a missing file gives 0, which means metadata only.
         /// </summary>
         private long GetUploadLength() {
@@ -1964,7 +1965,8 @@ namespace App.Buffers {
                 }
             }
             else {
-                if ((this.contentBytes.H() != 0)) {
+                if (((this.contentBytes.H() != 0) 
+                            && (this.GetLocalPathIndex() == 0))) {
                     return this.contentBytes.H();
                 }
                 else {
@@ -2158,7 +2160,7 @@ namespace App.Buffers {
                 }
                 catch (DriveException) {
                     // The file is closed before the error is passed on, so a resume can reopen it.
-                    if ((this.GetLocalPathIndex() > 0)) {
+                    if ((stream != null)) {
                         try {
                             stream.RP();
                         }
@@ -2187,7 +2189,7 @@ namespace App.Buffers {
             this.transferOffset = 0;
             this.fragmentIndex = 0;
             this.fragmentCount = 0;
-            if ((this.GetLocalPathIndex() > 0)) {
+            if ((stream != null)) {
                 try {
                     stream.RP();
                 }
