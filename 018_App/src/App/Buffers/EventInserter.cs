@@ -413,7 +413,7 @@ namespace App.Buffers {
 						// output pair. When there are several properties, each pair overwrites the
 						// key and value outputs rather than adding to a list, because these names
 						// carry no "#".
-						childName = cws.B(child);
+						childName = cws.B(child - 1);
 						cws.D("./[" + child + "]");
 						for (item = 0; item < cws.D(); item++) {
 							itemName = cws.B(item);
