@@ -59,7 +59,7 @@ namespace rgo150X
             requestPropertyValues = new NameValueCollection();
             requestPropertyValues.Add("calendarId",  id);
             requestPropertyValues.Add("eventId",  evtid);
-            // These query values are appended below without encoding, unlike the path segments
+            // These query values are URL-encoded below, like the path segments
             // above.
             requestPropertyValues.Add("destination", destination);
 
@@ -87,7 +87,7 @@ namespace rgo150X
                 {
                     requestStrBuilder.Append("&");
                 }
-                requestStrBuilder.Append(requestProperty).Append("=").Append(requestPropertyValue);
+                requestStrBuilder.Append(requestProperty).Append("=").Append(Global.UrlEncode(requestPropertyValue));
             }
             MoveEventURL += requestStrBuilder.ToString();
             
