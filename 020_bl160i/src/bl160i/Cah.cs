@@ -318,6 +318,7 @@ namespace bl160i {
 
 			// A source row that matched any rule is dropped. The new rows come before the rows
 			// that are kept, so the order of the conditions changes.
+			CJE<string[]> RemappedOperators = new CJE<string[]>();
 			for (int j = 0; j < a.v(); j++)
 			{
 				bool wasdeleterow = false;
@@ -328,9 +329,16 @@ namespace bl160i {
 				}
 
 				if (!wasdeleterow) {
+					for (int k = 0; k < this.conditionOperators.v(); k++)
+					{
+						if (int.Parse(this.conditionOperators.B(k)[0]) == j)
+							RemappedOperators.Add(new string[] { RowsCopy.v().ToString(), this.conditionOperators.B(k)[1] });
+					}
 					RowsCopy.Add(a.B(j));
 				}
 			}
+			// The stored indices follow the kept rows to their new positions.
+			this.conditionOperators = RemappedOperators;
 			return RowsCopy;
 		}
 
