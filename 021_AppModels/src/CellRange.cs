@@ -99,7 +99,7 @@ namespace App.Models
 						position++;
 					}
 					
-					SetStartColumn(ValidationHelper.Nf(part, 0));
+					SetStartColumn(ValidationHelper.Nf(part, 0) - 1);
 				}
 			}
 			else
@@ -142,7 +142,7 @@ namespace App.Models
 						position++;
 					}
 					
-					SetEndColumn(ValidationHelper.Nf(part, 0));
+					SetEndColumn(ValidationHelper.Nf(part, 0) - 1);
 				}
 			}
 			
@@ -175,8 +175,8 @@ namespace App.Models
 		}
 		
 		/// <summary>
-		/// Gives the zero-based index of each letter times a power of 26, so "C" is 2 and "BC" is
-		/// 1*26+2 = 28. A scheme with A as zero makes "AA" equal "A".
+		/// Reads the letters as a base-26 number with A as 1 and subtracts one, so "C" is 2 and
+		/// "BC" is 2*26+3-1 = 54.
 		/// </summary>
 		public static int ColumnNameToIndex(string name)
 		{
@@ -187,11 +187,11 @@ namespace App.Models
 			
 			while (index < name.Length)
 			{
-				total = total + (int)(LetterIndex(name[index]) * Math.Pow(26,(length - (index + 1))));
+				total = total + (int)((LetterIndex(name[index]) + 1) * Math.Pow(26,(length - (index + 1))));
 				index++;
 			}
 			
-			int result = total;
+			int result = total - 1;
 			return result;
 		}
 		
@@ -226,16 +226,16 @@ namespace App.Models
 		}
 		
 		/// <summary>
-		/// This is the inverse only for single letters: 28 gives "BC", and 26 gives "BA".
+		/// This is the inverse of ColumnNameToIndex: 28 gives "AC", and 26 gives "AA".
 		/// </summary>
 		public static string ColumnIndexToName(int index)
 		{
 			var name = "";
 			
-			while (index / 26 > 1)
+			while (index >= 26)
 			{
 				name = LetterAt(index % 26) + name;
-				index = index / 26;
+				index = index / 26 - 1;
 			}
 			
 			name = LetterAt(index % 26) + name;
