@@ -132,7 +132,7 @@ namespace App.Models
 	    descriptor.EP(ServiceBase.cfc);                     
 	    descriptor.EP("<input name=editlink                     desc='The editlink of the contact you want to update.' req=true />");   
 	    descriptor.EP("<input name=group                        desc='The name of the contact group.' />"); 
-	    descriptor.EP("<input name=etag                         desc='Sets this tag to avoid overwriting other ones' modifications of the contact. Use the ContactGet operation to get the ETag of the contact.' />"); 
+	    descriptor.EP("<input name=etag                         desc='Sets this tag to avoid overwriting other ones&apos; modifications of the contact. Use the ContactGet operation to get the ETag of the contact.' />"); 
 	    descriptor.EP("<input name=extendedpropertytype#        desc='The type of the extended property to associate with the group.'  values='KEYVALUEPAIR, XMLBLOB'  def='KEYVALUEPAIR' />");
 	    descriptor.EP("<input name=extendedpropertyname#        desc='The name of the extended property to associate with the group. Each group may have at most ten (10) extended properties associated.' />");
 	    descriptor.EP("<input name=extendedpropertyvalue#       desc='The value of the extended property to associate with the group. Each group may have at most ten (10) extended properties associated.' />");      
