@@ -71,11 +71,11 @@ namespace App.Models
 								}
 								
 								// A term with no direction such as "name" leaves parts with one
-								// element, and reading parts[1] would then fail.
+								// element, and is then treated as ascending.
 								var parts = ValidationHelper.NG(firstOrder, " ");
 								var orderColumn = parts[0];
 								input.nh("orderby", orderColumn.ToLower());
-								var direction = parts[1];
+								var direction = parts.Length > 1 ? parts[1] : "";
 								
 								if (StringSplitter.B(direction, "desc"))
 								{
