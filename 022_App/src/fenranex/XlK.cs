@@ -172,7 +172,7 @@ namespace fenranex
 				if (IsHash())
 					vFiltered.SetValue(itemKey, new Xuu((ICollection)GetValue(itemKey, cloneChildren)));
 				else
-					vFiltered.SetAttrValue(m_strName, GetAttr(itemKey, cloneChildren));
+					vFiltered.SetAttrValue(itemKey, GetAttr(itemKey, cloneChildren));
 			}
 
 			return vFiltered;
