@@ -57,8 +57,9 @@ namespace almera
 						}
 						else
 						{
-							spincnt++;
 							BCX.r(list, 100);
+							if (list.FR() == 0)
+								spincnt++;
 						}
 						BCX.t(list); // end of locked block to add, remove nodes in the list
 					}
