@@ -147,6 +147,7 @@ namespace almera
             {
                 //''' clean up the context
                 context.z();
+                pendingError = null;
                 errorItem.Nw(null);
                 errorItem.FQ();
             }
