@@ -796,6 +796,9 @@ namespace almera
         //''' Initializes the call.
         protected internal void r(BdX context)
         {
+            //''' remember which request was active in case we switch it to access another feed below
+            savedRequestId = context.W.bdd;
+
             // This resets all per-run state, so the same activity instance can run again with a
             // clean slate.
             context.f();
@@ -833,9 +836,6 @@ namespace almera
 
             //''' Store the operation in the HTTP settings.
             this.httpSettings.V = bex.A(context);
-
-            //''' remember which request was active in case we switch it to access another feed below
-            savedRequestId = context.W.bdd;
 
             //''' set username attribute if specified.
             if (m != null)
