@@ -135,7 +135,7 @@ namespace MailChimp.Schemas{
 				"</rsb:script>");
 			
 			
-			// GET is the only block. The resource stops at automations/{workflow_id} while xpath
+			// GET is the only block. The resource is automations/{workflow_id}/emails and xpath
 			// is 'emails', so the rows come from the emails of one automation, and WorkflowId is
 			// what fills the path. 'title' appears as internalname under both settings and
 			// social_card, so internalname alone does not tell columns apart in this table; the
@@ -192,7 +192,7 @@ namespace MailChimp.Schemas{
 				"    <input name=\"Rows@Next\"           desc=\"Identifier for the next page of results. Do not set this value manually.\" />" + 
 				"  </rsb:info>" + 
 				"  <!-- Important table information -->" + 
-				"  <rsb:set attr='resource' value='automations/{workflow_id}' />" + 
+				"  <rsb:set attr='resource' value='automations/{workflow_id}/emails' />" + 
 				"  <rsb:set attr='xpath' value='emails' />" + 
 				"  <rsb:script method=\"GET\">" + 
 				"    <rsb:set attr=\"operation\" value=\"mailchimpQuery\" />" + 
