@@ -122,6 +122,7 @@ namespace App.MarketoLeads {
 			requestBuilder.O(strSoapMsg);
 
 			// GET RESPONSE XML FROM SERVER
+			if ( strResp.Length == 0 )
 			try {
 				strResp = requestBuilder.E();
 			} // try
