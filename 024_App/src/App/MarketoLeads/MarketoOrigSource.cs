@@ -323,8 +323,9 @@ else
 throw new MarketoException("MarketoOpsCampaigns","Invalid SoapOperation.");
 string sFullSoapXML=BuildEnvelope(soapReq.ToString());
 requestBuilder.O(sFullSoapXML);
+if(Strings.LC(sResponse)){
 try{sResponse=requestBuilder.E();}
-catch(MarketoException ex){ThrowSoapFault(this,ex,requestBuilder.H(),"MarketoOpsCampaigns");}
+catch(MarketoException ex){ThrowSoapFault(this,ex,requestBuilder.H(),"MarketoOpsCampaigns");}}
 ResponseParser rsbb=new ResponseParser(request);
 rsbb.B(this);
 rsbb.a(true);
@@ -332,7 +333,7 @@ rsbb.c(false);
 rsbb.U(sResponse,new RecordSink(),entityPath,true);
 // When GetCampaignsForSource yields a count of zero and no source was set, the method runs once
 // more with Source "SALES". A non-empty Source stops any further repeat.
-if(((Operation.Equals("GetCampaignsForSource"))&&(Strings.c(this.ExtractXmlValue(sResponse,"/Envelope/Body/successRequestCampaign/result/returnCount"),0)==0))&&(Source.Length==0)){
+if(((Operation.Equals("GetCampaignsForSource"))&&(Strings.c(this.ExtractXmlValue(sResponse,"/Envelope/Body/successGetCampaignsForSource/result/returnCount"),0)==0))&&(Source.Length==0)){
 Source="SALES";
 Execute(request);}
 SoapClient.i();}
