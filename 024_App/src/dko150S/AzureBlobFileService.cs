@@ -52,6 +52,7 @@ namespace dko150S
 			try
 			{
 				global::System.IO.Stream stream2 = new BlobWriteStream(address2);
+				bool copied = false;
 				try
 				{
 					// The copy streams through a 4096 byte buffer, so the blob is never held whole
@@ -61,12 +62,13 @@ namespace dko150S
 					{
 						stream2.Write(array, 0, count);
 					}
+					copied = true;
 				}
 				finally
 				{
 					// Disposing the write stream is what sends the PUT, so the copy only lands if
 					// this runs.
-					if (stream2 != null)
+					if (stream2 != null && copied)
 					{
 						((global::System.IDisposable)stream2).Dispose();
 					}
@@ -105,8 +107,11 @@ namespace dko150S
 		{
 			BlobAddress address = ParseAddress(path);
 			BlobRequest request = new BlobRequest(address);
-			global::System.Net.HttpWebResponse httpWebResponse = request.GetProperties();
-			global::System.DateTime time = httpWebResponse.LastModified.ToLocalTime();
+			global::System.DateTime time;
+			using (global::System.Net.HttpWebResponse httpWebResponse = request.GetProperties())
+			{
+				time = httpWebResponse.LastModified.ToLocalTime();
+			}
 			// Last-Modified is converted to local time before its ticks are passed on.
 			return Oml.b(time.Ticks);
 		}
@@ -153,6 +158,8 @@ namespace dko150S
 
 		internal sealed class BlobAddress
 		{
+			private string scheme;
+
 			private string host;
 
 			private int port;
@@ -210,6 +217,7 @@ namespace dko150S
 			public BlobAddress(string uri)
 			{
 				global::System.Uri uri2 = new global::System.Uri(uri);
+				scheme = uri2.Scheme;
 				host = uri2.Host;
 				port = uri2.Port;
 				ParsePath(uri2.AbsolutePath);
@@ -221,6 +229,7 @@ namespace dko150S
 				BlobAddress obj = new BlobAddress
 				{
 					account = account,
+					scheme = scheme,
 					port = port,
 					sharedKey = sharedKey,
 					host = host
@@ -243,6 +252,7 @@ namespace dko150S
 			{
 				return new UriBuilder
 				{
+					Scheme = scheme,
 					Host = host,
 					Port = port,
 					Path = path,
@@ -381,6 +391,10 @@ namespace dko150S
 				try
 				{
 					response = (HttpWebResponse)request.GetResponse();
+					if (request.Method != "GET" && request.Method != "HEAD")
+					{
+						response.Close();
+					}
 				}
 				catch (WebException ex)
 				{
