@@ -343,7 +343,7 @@ namespace cx160C
         {
           if (!Qbb.Pt(selectedTable) && inlineNames.Contains((object) ("odata:inline" + this.navigationTargets.i(selectedTable).ToLower())))
           {
-            Qjo selectedRows = (Qjo) inlineRows.Y(this.navigationTargets.i(selectedTable).ToLower());
+            Qjo selectedRows = (Qjo) inlineRows.Y(selectedTable.ToLower());
             // One row number is shared by every row produced from the same parent entry.
             ++rowNumber;
             for (int selectedIndex = 0; selectedIndex < selectedRows.u(); ++selectedIndex)
