@@ -90,7 +90,10 @@ namespace cx160H
 					PropertyInfo property = (PropertyInfo)owner.Properties.fW(pending.PropertyIndex);
 					// Flattened members are appended to the owner's properties, so the stored
 					// property indexes of earlier pending entries remain valid.
-					this.ExpandComplexType((int)complexTypeIndexes.v(pending.TypeName), property, pending.EntityTypeIndex);
+					if (complexTypeIndexes.ContainsKey(pending.TypeName) == true)
+					{
+						this.ExpandComplexType((int)complexTypeIndexes.v(pending.TypeName), property, pending.EntityTypeIndex);
+					}
 				}
 			}
 
@@ -188,7 +191,7 @@ namespace cx160H
 
 				if (usePrimaryKeys == true)
 				{
-					//write the key property first and take it out of the remaining properties
+					//write the key property first; the remaining properties skip it
 					for (int ag = 0; ag < entityType.Properties.i(); ag++)
 					{
 						PropertyInfo property = (PropertyInfo)entityType.Properties.fW(ag);
@@ -202,11 +205,11 @@ namespace cx160H
 							base.n.xO("property_required#", property.Required);
 							base.n.xO("property_iskey#", "true");
 							base.n.xO("property_iscollection#", property.IsCollection + "");
+							base.n.xO("property_otherattrnames#", property.OtherAttributeNames + "");
+							base.n.xO("property_otherattrvalues#", property.OtherAttributeValues + "");
 							this.WriteEnumDetails(property.Type);
-							// Removing while iterating is safe only because the loop breaks at
-							// once; the removed key is then not written a second time in the
-							// general property loop below.
-							entityType.Properties.fz(ag);
+							// The key property is skipped in the general property loop below, so
+							// it is not written a second time.
 							break;
 						}
 					}
@@ -216,6 +219,10 @@ namespace cx160H
 			for (int ag = 0; ag < entityType.Properties.i(); ag++)
 			{
 				PropertyInfo property = (PropertyInfo)entityType.Properties.fW(ag);
+				if (usePrimaryKeys == true && entityType.Keys.Contains(entityType.Namespace + "." + property.Name) == true)
+				{
+					continue;
+				}
 				base.n.xO("property_name#", property.Name);
 				base.n.xO("property_nullable#", property.Nullable);
 				base.n.xO("property_type#", property.Type);
@@ -716,7 +723,9 @@ namespace cx160H
 						AssociationInfo association = (AssociationInfo)this.associations.F();
 						association.Constraint.M.Add(this.a.VI("Name"));
 					}
-					else if (this.includeDetails)
+					else if (this.includeDetails && qualifiedName.Equals("ComplexType") == false && qualifiedName.Equals("EnumType") == false
+						&& this.currentPath.ToLower().Equals("/edmx/dataservices/schema/complextype/property") == false
+						&& this.currentPath.ToLower().Equals("/edmx/dataservices/schema/enumtype/member") == false)
 					{
 						// Keys and properties are recorded against the most recently opened entity
 						// type, so they rely on the path check that they sit directly under an
