@@ -1231,7 +1231,7 @@ namespace elremex
         /// <param name="useVectors">use vector and list based item.</param>
         public void Q (bool useVectors)
         {
-            if (hashMode == !useVectors)
+            if (hashMode == useVectors)
             {
                 hashMode = !useVectors;
                 if (hashMode)
