@@ -75,9 +75,8 @@ namespace QbXmlRequests
         public AdditionalContactRef GetItemAt(int index)
         {
             AdditionalContactRef result;
-            // An index equal to the count passes this check, so callers should keep index below
-            // the count.
-            if (index < 0 || index > this.IsOwnerSerializable())
+            // An index outside the list yields null.
+            if (index < 0 || index >= this.IsOwnerSerializable())
             {
                 result = null;
             }
