@@ -73,8 +73,8 @@ namespace QbXmlRequests
         public ContactsRet GetItemAt(int index)
         {
             ContactsRet result;
-            // Same bound as the other lists: an index equal to the count is not rejected here.
-            if (index < 0 || index > this.MarkDirty())
+            // An index equal to the count is rejected here.
+            if (index < 0 || index >= this.MarkDirty())
             {
                 result = null;
             }
