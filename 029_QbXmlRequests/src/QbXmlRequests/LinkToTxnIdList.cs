@@ -37,8 +37,11 @@ namespace QbXmlRequests
         }
         public override void AddLine(string text)
         {
-            // Each call replaces the whole list, so only the last added line is kept.
-            this.Lines = new ObjectList();
+            // Each call appends a line to the list, creating the list first if it is absent.
+            if (this.Lines == null)
+            {
+                this.Lines = new ObjectList();
+            }
             StringField field = new StringField(this.GetOwner(), "", "LinkToTxnID", "LinkToTxnID", base.GetValueCode(), this.GetAlternateCode(), this.GetCategory());
             string str = "<" + field.GetDisplayName() + ">";
             string str2 = "</" + field.GetDisplayName() + ">";
