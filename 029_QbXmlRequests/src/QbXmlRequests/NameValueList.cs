@@ -96,9 +96,8 @@ namespace QbXmlRequests
             {
                 while (this.Lines.m() < count)
                 {
-                    // Padding entries use Name as their element name, while AddLine uses W; the
-                    // two may differ.
-                    ReferenceField value = new ReferenceField(this.GetOwner(), "", this.Name, this.Name, this.GetValueCode(), this.GetAlternateCode(), this.GetCategory());
+                    // Padding entries use W as their element name, as AddLine does.
+                    ReferenceField value = new ReferenceField(this.GetOwner(), "", this.W, this.W, this.GetValueCode(), this.GetAlternateCode(), this.GetCategory());
                     this.Lines.Add(value);
                 }
             }
