@@ -49,7 +49,9 @@ namespace rqo150w {
 				throw new DXV("executestatement", error.Message);
 			}
 			finally {
-				request.IQ().pT("data:connection", connection.ma(false));
+				if (connection != null) {
+					request.IQ().pT("data:connection", connection.ma(false));
+				}
 				try {
 					// The command is released before the connection is closed. Each step catches
 					// its own failure, so one failing never skips the other. If both fail, the
