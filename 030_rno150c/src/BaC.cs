@@ -558,6 +558,7 @@ namespace rno150c
         // An error thrown inside a handler takes the place of the first error; if a handler had
         // already matched, that new error is kept all the same.
         bmj = ex;
+        handled = true;
       }
       // An unhandled error is not thrown here; it is kept in bmj and thrown once the current row
       // or the whole call has unwound.
