@@ -26,7 +26,7 @@ internal class aMD : aMH, va, py {
         }
         string url = rs.uN("reportUrl");
         string reportId = rs.uN("reportId");
-        string serverUrl = rs.uN("serverurl");
+        string serverUrl = F;
         int index = serverUrl.IndexOf("salesforce.com/");
         serverUrl = axt.m(serverUrl, 0, index + "salesforce.com/".Length);
         if (aBo.iU(reportId))
