@@ -21,6 +21,8 @@ internal class aMM : aMH, va, Ze {
             aBo.yZ(rs, null);
         }
         ((aMW)this).u = rs;
+        this.errorCode = null;
+        errorMessage = null;
         // A new SOAP helper is created for each call so that no state carries over from an earlier
         // run.
         this.x = new aZt(rs);
