@@ -268,7 +268,7 @@ if (FvE.Bj(item.dr(field, row))) {
 					g.A("<ns:"+ FvE.Bo(FwG.A(field, 4)) +">"+FvE.BR(item.dr(field, row))+"</ns:"+ FvE.Bo(FwG.A(field, 4)) +">");
 				}
 			}
-			g.A("</sObjects>");
+			if (row < rowCount - 1) g.A("</sObjects>");
 		}
 		if (FvE.Bj(item.WO("fileData"))) {
 			if (FvE.Bj(item.WO("file")) == false) g.A("<ns:Body>" + B(item, item.WO("file")) + "</ns:Body>");
@@ -276,6 +276,7 @@ if (FvE.Bj(item.dr(field, row))) {
  else {
  			g.A("<ns:Body>"+System.Security.SecurityElement.Escape(item.WO("fileData"))+"</ns:Body>");
 		}
+		if (rowCount > 0) g.A("</sObjects>");
  }
 
 	public string B(FDX item, string file) {
