@@ -183,7 +183,7 @@ reader.E(soapString, null, "/soapenv:Envelope/soapenv:Body/describeSObjectRespon
 		///<summary> * details are added to the field, which is then pushed as a separate output. </summary>
 		///<param name="context"> The output into which each field will be placed. </param> */ 
 		public void IG(FDX context) {
-if (FwG.h(objectName, "PickListValues") && (!FvE.Bj(fieldName) && !FwG.h(fieldName, context.Wt().ve("name")))) {
+if (!FvE.Bj(fieldName) && !IsRequestedField(context.Wt().ve("name"))) {
 return;
 }
 
@@ -194,6 +194,15 @@ context.dO("cascadeDeletes", cascadeDeletes.ToString());
 context.dO("deprecatedAndHiddens", deprecatedAndHiddens.ToString());
 
 context.WP();
+		}
+
+		private bool IsRequestedField(String name) {
+foreach (String f in fieldName.Split(',')) {
+if (FwG.h(f.Trim(), name)) {
+return true;
+}
+}
+return false;
 		}
 
 	}//class
