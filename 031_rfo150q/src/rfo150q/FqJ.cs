@@ -25,7 +25,7 @@ I= (((String)((context.WO("sessionid")))));} else {
 Y(context);}
 string reportUrl = (((String)((context.WO("reportUrl")))));
 string reportId = (((String)((context.WO("reportId")))));
-string baseUrl = (((String)((context.WO("serverurl")))));
+string baseUrl = (((String)(this.q)));
 // If the server url lacks "salesforce.com/", IndexOf returns -1 and the cut keeps only the first
 // 14 characters, which yields a wrong base url rather than an error.
 int domainIndex = (baseUrl.IndexOf("salesforce.com/" ));
