@@ -29,8 +29,15 @@ namespace rfo150q
 			else
 			{
 				string serverUrl = context.WO("serverurl");
+				if (String.IsNullOrEmpty(serverUrl))
+				{
+					serverUrl = Fqm.i;
+				}
 				int pos = serverUrl.IndexOf("salesforce.com/");
-				serverUrl = FwG.s(serverUrl,0,pos + "salesforce.com/".Length);
+				if (pos != -1)
+				{
+					serverUrl = FwG.s(serverUrl,0,pos + "salesforce.com/".Length);
+				}
 				String user = context.WO("user");
 				String password = context.WO("password");
 				String reportId = context.WO("reportId");
