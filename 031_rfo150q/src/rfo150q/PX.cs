@@ -135,7 +135,7 @@ namespace rfo150q {
             if (string.IsNullOrEmpty(name)) {
                 return script;
             }
-            string key = name.ToUpper();
+            string key = name.ToUpperInvariant();
             if (scripts.ContainsKey((object)key)) {
                 script = scripts.M(key);
             }
