@@ -655,6 +655,12 @@ namespace SapConnector
                     csInput.f('>');
                 }
             }
+            if (alias.d() > 0)
+            {
+                csInput.e("</");
+                csInput.e(alias.w());
+                csInput.f('>');
+            }
             return num;
         }
 
