@@ -170,11 +170,10 @@ namespace SapConnector
                     throw new RfcException2(0x1fc, "Error building row from column data.");
                 }
                 body.j(column.rawValue);
-                // Fills with 32-bit zero words until the buffer reaches the field alignment, so
-                // the buffer can overshoot by up to three bytes.
+                // Fills with zero bytes until the buffer reaches the field alignment.
                 while (csapRow.GetLength() < column.GetAlignment())
                 {
-                    csapRow.AppendInt32(0);
+                    csapRow.AppendByte(0);
                 }
                 switch (this.GetColumnType(i))
                 {
@@ -315,11 +314,10 @@ namespace SapConnector
                         break;
                 }
             }
-            // Pads the tail with 32-bit words of 0x20 up to the line length, so the result can
-            // exceed the line length by up to three bytes.
+            // Pads the tail with 0x20 bytes up to the line length.
             while (csapRow.GetLength() < this.GetLineLength())
             {
-                csapRow.AppendInt32(0x20);
+                csapRow.AppendByte(0x20);
             }
             return csapRow.ToArray();
         }
