@@ -67,6 +67,7 @@ namespace SapConnector
 		private string ignorePrefix;
 		private string previousToken = null;
 		private HttpSettings httpSettings = new HttpSettings();
+		private bool hasHttpSettings = false;
 		private ValueExpression separatorExpression = null;
 		private ValueExpression proxyHostExpression = null;  // proxy:host
 		private ValueExpression proxyPortExpression = null;    // proxy:port
@@ -489,7 +490,7 @@ namespace SapConnector
 				// Restores the token saved in Prepare even when no authtoken attribute was set,
 				// which resets any change made during the call.
 				context.Credentials.AuthToken = previousToken;
-                if (httpSettings.Operation != null)
+                if (hasHttpSettings)
                     context.PopHttpSettings(httpSettings);
 
 				// Puts back the items that the output and meta names pointed to before Prepare
@@ -725,6 +726,7 @@ namespace SapConnector
 			HasMetaNode = false;
 			HasResultNode = false;
 			IsScopeOpen = false;
+			hasHttpSettings = false;
 			IsCached = false;
 			IsPaged = false;
 			PageSize = -1;
@@ -751,8 +753,8 @@ namespace SapConnector
 			}
 
 			// PushHttpSettings is reached only after every auth and SSL value has been checked. If
-			// a check throws first, Operation stays set from an earlier run or stays null, and the
-			// finally block uses that to decide whether to pop.
+			// a check throws first, nothing is pushed, and the finally block pops only when the
+			// push happened.
 			httpSettings.Operation = OperationExpression.Evaluate(context);
 
 			previousToken = context.Credentials.AuthToken;
@@ -867,6 +869,7 @@ namespace SapConnector
 			}
 
 			context.PushHttpSettings(httpSettings);
+			hasHttpSettings = true;
 
 			// A page attribute that is not an integer leaves paging off unless a pagesize is also
 			// given. A page count of zero or less keeps the previous PageSize.
