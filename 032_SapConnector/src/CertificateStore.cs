@@ -299,7 +299,7 @@ namespace SapConnector
 		private int GetPublicKeyType(IntPtr handle)
 		{
 			int keyType = GetKeyType();
-			if (keyType == -1)
+			if (keyType == -1 || (keyType == 0 && handle != IntPtr.Zero))
 			{
 				string algorithm = CertLib.GetPublicKeyAlgorithm(handle);
 				if (algorithm == null)
@@ -831,6 +831,9 @@ namespace SapConnector
 					{
 						throw new RfcException2(ex, 283, ex.Message);
 					}
+					byte[] trimmed = new byte[length];
+					Array.Copy(encoded, 0, trimmed, 0, length);
+					encoded = trimmed;
 				}
 				else
 				{
