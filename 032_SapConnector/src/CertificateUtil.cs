@@ -594,8 +594,8 @@ namespace SapConnector
 						throw new RfcException2(271, message);
 					}
 				}
-				// Only 8 bytes of IV are derived even for AES. When deriveIv is false the salt
-				// itself is the IV, and a non-empty explicitIv overrides both.
+				// No IV is derived: when deriveIv is true the IV is 8 zero bytes, even for AES. When
+				// deriveIv is false the salt itself is the IV, and a non-empty explicitIv overrides both.
 				key = new byte[keyLength];
 				if (deriveIv)
 				{
@@ -670,6 +670,7 @@ namespace SapConnector
 						throw new RfcException2(271, RfcException2.t(ex));
 					}
 					CryptoUtilities.R(symmetricAlgorithm, CipherMode.CBC);
+					CryptoUtilities.k(symmetricAlgorithm, PaddingMode.None);
 					try
 					{
 						byte[] passphraseBytes = CertificateEncoder.vw(passphrase);
@@ -946,8 +947,8 @@ namespace SapConnector
 			{
 				RSAParameters rsaParameters = (RSAParameters)keyParameters;
 				RsaPublicKeyData rsaPublicKey = new RsaPublicKeyData();
-				rsaPublicKey.d.n = rsaParameters.Exponent;
-				rsaPublicKey.G.n = rsaParameters.Modulus;
+				rsaPublicKey.d.n = CertificateUtil.ToPositiveInteger(rsaParameters.Exponent);
+				rsaPublicKey.G.n = CertificateUtil.ToPositiveInteger(rsaParameters.Modulus);
 				encoded = rsaPublicKey.c();
 				// The BIT STRING content starts with one byte giving the unused-bit count. It is
 				// left at zero, so the encoded key starts at offset 1.
