@@ -1100,7 +1100,15 @@ namespace SapConnector
             ItemList3<QueryParameter> parameters = commandFactory.GetParameters();
             // Lookups are logged at level 5, more verbose than the level 4 used for DML.
             PrepareReader(command, commandFactory.GetExistsSql(), CommandBehavior.Default, parameters, 5);
-            return dbManager.ReadNext();
+            try
+            {
+                return dbManager.ReadNext();
+            }
+            finally
+            {
+                // The reader is closed here so the next command on the shared manager can run.
+                dbManager.CloseReader();
+            }
         }
 
         /// <summary>
