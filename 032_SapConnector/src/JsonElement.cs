@@ -190,17 +190,21 @@ namespace SapConnector {
 				outVect.VJ(lineBreak);
 			}
 			// An unnamed leaf is an array item written as its raw value; null-typed items are
-			// wrapped in quotes.
+			// written in quotes, escaped as for named elements.
 			if(!childrenPresent && CommonHelpers.IsNullOrEmpty(GetElementName()))
 			{	
 				outVect.VJ(currTabSpace);
-				if (GetElementType() == TypeNull) {
-					outVect.VJ("\"");
+				if (GetElementType() == TypeNull && !CommonHelpers.IsNullOrEmpty(GetValue())) {
+					outVect.VJ(GetFormattedValue());
+				} else {
+					if (GetElementType() == TypeNull) {
+						outVect.VJ("\"");
+					}
+					outVect.VJ(GetValue());
+					if (GetElementType() == TypeNull) {
+						outVect.VJ("\"");
+					}		
 				}
-				outVect.VJ(GetValue());
-				if (GetElementType() == TypeNull) {
-					outVect.VJ("\"");
-				}		
 			}
 			else
 			{
