@@ -726,6 +726,11 @@ namespace SapConnector
 			this.modulus = modulus;
 			this.exponent = publicExponent;
 			this.privateExponent = privateExponent;
+			this.p = null;
+			this.q = null;
+			this.dp = null;
+			this.dq = null;
+			this.inverseQ = null;
 
 			if ((parameters.P != null) && (parameters.P.Length > 0)) 
 			{
@@ -1055,6 +1060,14 @@ namespace SapConnector
 				if (temp[length++] != 0)
 				{
 					return false;
+				}
+
+				for (int i = 0; i < rgbOID.Length; i++)
+				{
+					if (temp[length + i] != rgbOID[i])
+					{
+						return false;
+					}
 				}
 			}
 			else
