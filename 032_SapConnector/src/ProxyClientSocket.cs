@@ -2294,6 +2294,11 @@ namespace SapConnector
 						firewallState = 3;
 						transport.SetReadOnly(false);
 						transport.SetBytes(EmptyBuffers.Empty);
+						if (contentLength == 0)
+						{
+							firewallState = 4;
+							SendDigestAuthorization();
+						}
 					}
 					string paramName = HeaderUtils.GetName(line);
 					string paramValue = HeaderUtils.GetValue(line);
@@ -2310,7 +2315,7 @@ namespace SapConnector
 				case 3:
 					receivedLength += data.Length;
 					// Once the whole challenge body has been consumed, the authorized request is
-					// sent. With Content-Length 0, this happens on the first body chunk.
+					// sent. With Content-Length 0, this happens as soon as the headers end.
 					if (receivedLength >= contentLength)
 					{
 						firewallState = 4;
