@@ -307,7 +307,7 @@ namespace SapConnector
 		{
 			if (query.u() != null && query.u().blp.l() > 0 && !OperationRegistry.SettingsReader.f("IsJoinSupport"))
 			{
-				ErrorFactory.o(402);
+				throw ErrorFactory.o(402);
 			}
 			if (query.N() != null || query.d() != null || query.R() != null || query.x() != null)
 			{
@@ -871,11 +871,12 @@ namespace SapConnector
 			RequestHandler previousHandler = this.context.commandHandler;
 			int flags = 0;
 			this.context.commandHandler = new RequestHandler(flags, source, queryParameters, this.context);
+			RecordBase rows = null;
 			try
 			{
 				try
 				{
-					RecordBase rows = this.strategy.q(flags, queryParameters, counts);
+					rows = this.strategy.q(flags, queryParameters, counts);
 					if (!database.TableExists(tableName))
 					{
 						return new EmptyResult();
@@ -917,6 +918,10 @@ namespace SapConnector
 			finally
 			{
 				this.context.commandHandler = previousHandler;
+				if (rows != null)
+				{
+					rows.mC();
+				}
 			}
 			return new EmptyResult();
 		}
@@ -1092,9 +1097,8 @@ namespace SapConnector
 			{
 				if (track)
 				{
-					// The edit flag is set to true even on failure, while EndCache receives the
-					// real outcome.
-					this.context.EditFlag(tableName, true);
+					// The edit flag and EndCache both receive the real outcome.
+					this.context.EditFlag(tableName, !failed);
 				}
 				database.EndCache(!failed);
 				this.context.commandHandler = previousHandler;
