@@ -105,7 +105,7 @@ namespace SapConnector
             // The high length word takes the 3 bits that shifting lengthLow left by 3 pushes out
             // (lengthLow >> 29), plus lengthHigh shifted into bits 3 and up. For example,
             // lengthLow = 2^29 bytes gives word 14 = 0 and word 15 = 1.
-            array[15] = (uint)((int)lengthLow >> 29 | lengthHigh << 3);
+            array[15] = ((uint)lengthLow >> 29) | ((uint)lengthHigh << 3);
             Compress(array);
             // The output is 20 bytes: five 32-bit words at offsets 0, 4, 8, 12 and 16.
             HashValue = new byte[HashSizeValue / 8];
