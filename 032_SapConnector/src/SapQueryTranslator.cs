@@ -393,7 +393,14 @@ internal class SapQueryTranslator: TranslatorCore
         }
         else {
             Comparison comp = (Comparison) where;
-            FilterCriterion afilter = new FilterCriterion(comp.Q.E, comp.R, comp.blz.E, comp.blz.E);
+            string value = comp.blz.E;
+            if(comp.blz.e() && filters != null) {
+                CacheParameter parm = TypeMapper.c(filters, comp.blz.E);
+                if(parm != null && parm.L != null) {
+                    value = "" + parm.L;
+                }
+            }
+            FilterCriterion afilter = new FilterCriterion(comp.Q.E, comp.R, value, value);
             if(afilter.Operator.ToUpper().Equals("LIKE")) {
                 // LIKE wildcards are changed from % to * in both values.
                 afilter.Value = CommonHelpers.ReplaceIfNotEmpty(afilter.Value, "%", "*");
