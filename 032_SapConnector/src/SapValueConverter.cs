@@ -192,6 +192,8 @@ namespace SapConnector {
                 fieldMetadataCopy.Description = Description;
                 fieldMetadataCopy.RawLength = RawLength;
                 fieldMetadataCopy.Position = Position;
+                fieldMetadataCopy.MaxLength = MaxLength;
+                fieldMetadataCopy.IsKey = IsKey;
                 fieldMetadataCopy.Size = Size;
                 fieldMetadataCopy.DataType = DataType;
                 fieldMetadataCopy.Scale = Scale;
