@@ -152,13 +152,13 @@ namespace SapConnector
             {
                 // Any table name not listed above is taken as a user table, and its layout is read
                 // back as the rows sys_tablecolumns would return for that name. The name is
-                // appended to the query text as it stands.
-                CacheQuery columnQuery = CacheQuery.q("Select * from sys_tablecolumns WHERE TableName=" + select.T);
+                // appended to the query text as a quoted string literal.
+                CacheQuery columnQuery = CacheQuery.q("Select * from sys_tablecolumns WHERE TableName='" + select.T.Replace("'", "''") + "'");
                 columns = this.GetMetadataRows(columnQuery.u(), null);
             }
             // The column map is keyed by the lower-cased table name, so the reader has to look it
             // up the same way.
-            columnMap.w(select.T.ToLowerInvariant(), columns);
+            columnMap.w((select.T ?? "").ToLowerInvariant(), columns);
             RecordBase reader = new SchemaTableReader(rows, columnMap, select, this.connection);
             return reader;
         }
