@@ -464,7 +464,7 @@ namespace SapConnector {
 			try {
 				while(requested.MoveNext()) {
 					ColumnRule rule = requested.get_Current();
-					string name = (rule.q.IndexOf(".") != -1 ? rule.q.Substring(rule.q.IndexOf(".") + 1) : rule.q);
+					string name = (rule.q.LastIndexOf(".") != -1 ? rule.q.Substring(rule.q.LastIndexOf(".") + 1) : rule.q);
 
 					// A requested column is accepted if either its bare name or its qualified name
 					// was registered by AddSchemaRow. "*" is always allowed. Anything else fails
