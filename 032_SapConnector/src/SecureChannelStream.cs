@@ -56,7 +56,7 @@ namespace SapConnector
        /// later setter calls must happen before Open.
        /// </summary>
        public SecureChannelStream(bool isClient, bool credentialOption, int protocolFlags, string algorithmList, int policyFlags, bool reuseSession, int chainFlags, bool includeChain)
-          : base(new object())
+          : base()
        {
           this.isClient = isClient;
           this.credentialOption = credentialOption;
@@ -394,7 +394,11 @@ namespace SapConnector
           object lockObject = this.writeLock;
           lock (lockObject)
           {
-             this.SendCloseNotify();
+             if (this.remoteClosed)
+             {
+                this.SendCloseNotify();
+             }
+
              if (this.handshaking)
              {
                 throw new SocketException(10035);
