@@ -134,6 +134,10 @@ namespace SapConnector
 
 			// == SELECT ==
 			sql.VJ("SELECT ");
+			if (Distinct)
+			{
+				sql.VJ("DISTINCT ");
+			}
 
 			if (blr)
 			{
