@@ -92,7 +92,7 @@ namespace SapConnector
                 throw new RfcException2(831, "Table parameter DFIES_TAB missing, call QueryTableFields before attempting this operation.");
             }
 
-            if (!(rowIndex >= 0 || rowIndex < f()))
+            if (!(rowIndex >= 0 && rowIndex < f()))
             {
                 throw new RfcException2(432, "Index out of range.");
             }
