@@ -66,9 +66,8 @@ namespace SapConnector
         }
 
         /// <summary>
-        /// Clears rows, cached rows, layout and names so the object can be refilled. Returns 0.
-        /// Flags and aliases are not cleared here, so a later AddColumnDefinition appends to
-        /// whatever those two lists still hold.
+        /// Clears rows, cached rows, layout, names, flags and aliases so the object can be refilled.
+        /// Returns 0.
         /// </summary>
         public int Reset()
         {
@@ -78,6 +77,8 @@ namespace SapConnector
             this.m_vColumnSizes.H();
             this.m_vColumnScales.H();
             this.m_vColumnTypes.H();
+            this.m_vColumnFlags.H();
+            this.m_vColumnAliases.H();
             this.m_u32Tag = 0;
             this.m_bRawData = false;
             this.m_vCachedRows.Clear();
