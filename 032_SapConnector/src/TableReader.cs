@@ -253,8 +253,12 @@ namespace SapConnector
 
             ColumnInfo2 disOutput = centObj.GetFieldList();
             NameIndex disOutputColNames = new NameIndex();
+            for (int k = 0; k < colStrVector.Size(); k++)
+            {
+                disOutputColNames.Put(colStrVector.GetString(k), k);
+            }
             // Column names are set now so output has a schema even with NoData or no rows; they
-            // are set again after the first row fills them in.
+            // are set again after the first row.
             disOutput.SetAutoAdvance(true);
             disOutput.SetColumnNames(disOutputColNames);
 
