@@ -213,7 +213,7 @@ internal class XPathJsonBuilder {
                                             }
                                             // Arrays of Row entries receive their values through
                                             // new Row elements, not bare values.
-                                            if (!existing.GetChild(0).GetElementName().Equals("Row")) {
+                                            if (existing.GetChildren().w() == 0 || !existing.GetChild(0).GetElementName().Equals("Row")) {
                                                 JsonElement child = new JsonElement("", nodeValue, type);
                                                 existing.AddChild(child);
                                             }
