@@ -829,6 +829,7 @@ namespace SapConnector
                 // The new node takes the current attribute and namespace lists. Fresh lists are
                 // assigned right after, so nodes do not share them.
                 domCurrent = new XmlNode(domCurrent, name, pendingAttributes, declaredNamespaces, elementStart, position);
+                declaredNamespaces = new ObjectList();
             }
             pendingAttributes = new ObjectList();
             currentElementName = "";
@@ -890,7 +891,7 @@ namespace SapConnector
                     for (int index = 0; index < scope.Y(); index++)
                     {
                         NamespaceBinding binding = (NamespaceBinding)scope.d(index);
-                        ReportEndElement(binding.o());
+                        ReportEndElement(binding.j());
                     }
                 }
             }
@@ -1518,7 +1519,7 @@ namespace SapConnector
                             state = 8;
                             break;
                         }
-                        state = value == '=' ? 6 : 5;
+                        state = value == '=' ? 6 : 3;
                     }
                     else
                     {
