@@ -295,9 +295,13 @@ namespace SapConnector {
                         arrayPathLengths.Add(capturePath.f());
                         capturePath.VJ("/").VJ(this.namespacesEnabled ? namespacePrefix + ":" : "").VJ(name);
                         
-                        // TrackRepeat runs here to index the captured root. It moves depth too,
-                        // which the end-element handler undoes while capturing.
-                        this.TrackRepeat(name);
+                        // TrackRepeat runs here to index the captured root unless it already ran
+                        // above. It moves depth too, which the end-element handler undoes while capturing.
+                        if (!this.indexRepeats) {
+                            this.TrackRepeat(name);
+                        } else if (this.repeatIndex >= 1 && !currentPath.ToString().Equals(this.rootNodePath) && !currentPath.ToString().Equals(this.rootBasePath)) {
+                            capturePath.VJ("[").VJ(this.repeatIndex).VJ("]");
+                        }
 
                         if (captureType.Equals(XmlFormat)) {
                             xmlWriter = new JsonStringWriter();
@@ -326,7 +330,7 @@ namespace SapConnector {
                             repeatedGroups.a((object)column).Add(attributeReader.GetNodeRaw(index));
                             column = null;
                         }
-                    } else if (this.insideRoot && pathKeys.ContainsKey((object)basePath)) { //detail att
+                    } else if (this.insideRoot && pathKeys.ContainsKey((object)(basePath + "@" + attributeReader.GetNodeValue(index)))) { //detail att
                         column = (string)pathKeys.H(basePath + "@" + attributeReader.GetNodeValue(index));
                     } else if (nameMappings.ContainsKey((object)attributePath)) { //repeated atts
                         column = (string)nameMappings.H((object)attributePath);
