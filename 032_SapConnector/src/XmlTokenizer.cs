@@ -736,7 +736,10 @@ namespace SapConnector
 
             ReportStartElement(entry.M, entry.r, elementName, selfClosing);
             if (buildDom)
+            {
                 currentNode = new XmlElement(currentNode, entry, currentNodes, namespaceDecls, elementStart, charCount, this, lineNumber);
+                namespaceDecls = new ColumnIndex();
+            }
             currentNodes = new ColumnIndex();
             elementName = "";
         }
@@ -886,6 +889,8 @@ namespace SapConnector
             XmlNamespaceDecl decl = FindNamespace(prefix);
             if (decl == null)
             {
+                if (prefix == null || prefix.Length == 0)
+                    return "";
                 ExceptionText error = new ExceptionText(202, "Unknown element prefix (can't find namespace).");
                 if (!GetIgnoreBadElementPrefixes())
                     throw error;
