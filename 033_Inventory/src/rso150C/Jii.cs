@@ -67,9 +67,10 @@ namespace rso150C
 			{
 				client.rT("ExpandRecurrence=" + input.St("expandrecurrence"));
 			}
-			if(!JeM.fa(input.St("itemmarker")))
+			string nextPage = JeM.fa(input.St("nextpage")) ? input.St("itemmarker") : input.St("nextpage");
+			if(!JeM.fa(nextPage))
 			{
-				client.h(JeM.fK(input.St("itemmarker")));
+				client.h(JeM.fK(nextPage));
 			}
 			if(!JeM.fa(input.St("filter")))
 			{
