@@ -610,6 +610,10 @@ namespace Buffering
                 if (expression.bbt.V())
                 {
                     ParameterValue bind = FindParameter(paramsIn, expression.bbt.E);
+                    if (bind == null)
+                    {
+                        throw ErrorFactory.G("CommandException", "Unable to bind the parameter: {0}.", expression.bbt.E);
+                    }
                     if (bind.P == null)
                     {
                         // A bound value of null turns the operand into SR.k; numbers and booleans
