@@ -45,7 +45,7 @@ namespace SelneVio.SQLite {
             bool append = mode.Equals("append") ? true : false;
             bool force = rs_util.stringToBoolean(rs.getString("force"));
             string data = rs.getString("data");
-            string charset = rs.getString("encoding").ToUpper();
+            string charset = (rs.getString("encoding") ?? "UTF-8").ToUpper();
             // The service flags are built as "w", plus "+" to append and "f" to create missing
             // directories.
             string arg = "w";
