@@ -330,6 +330,8 @@ namespace nortedex {
 					connObj.Hm("transactionid", transactionId);
 					connObj.HX("End the transaction successfully.", "The transaction id is " + transactionId);
 				}
+				transactionId = null;
+				d(true);
 			}
 
 			else {
@@ -929,7 +931,7 @@ namespace nortedex {
 						names[i] = rs.VG(i).Replace(" ", "").ToLower();
 						bp = "".Equals(names[i]);
 						if (bp) {
-							names[i] = "column" + num;
+							names[i] = "column" + i;
 						}
 						names[i] = pvq.jp(names[i]);
 					}
