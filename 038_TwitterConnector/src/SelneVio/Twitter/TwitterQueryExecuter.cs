@@ -123,6 +123,7 @@ namespace SelneVio.Twitter {
     }
 
     private int ExecuteNonQuery(string queryString, string[] paramNames, string[] paramValues) {
+      DataReaderResult resultSetObj = null;
       try {
         ParameterList paramList = new ParameterList();
         if ((paramNames != null) && (paramValues != null) && (paramNames.Length == paramValues.Length)) {
@@ -133,7 +134,7 @@ namespace SelneVio.Twitter {
             paramList.Add(paramObj);
           }
         }
-        DataReaderResult resultSetObj = ExecuteQuery(queryString, paramList, false);
+        resultSetObj = ExecuteQuery(queryString, paramList, false);
         _persistString = GetPersistFromConnection();
         int recordsAffected = resultSetObj.GetRecordsAffected();
         // A negative count from the reader is reported as zero, so callers always see a
@@ -141,6 +142,10 @@ namespace SelneVio.Twitter {
         return (recordsAffected > -1) ? recordsAffected : 0;
       } catch {
         throw;
+      } finally {
+        if (resultSetObj != null) {
+          resultSetObj.Close();
+        }
       }
     }
 
