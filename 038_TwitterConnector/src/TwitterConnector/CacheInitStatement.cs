@@ -25,7 +25,10 @@ protected internal override DataReaderResult CreateResult()
             ConnectionHost host = cache.I;
             try
             {
-                host.h();
+                if (host != null)
+                {
+                    host.h();
+                }
                 cache.T();
                 if (host != null)
                 {
@@ -58,7 +61,10 @@ protected internal override DataReaderResult CreateResult()
                     {
                     }
                 }
-                host.K();
+                if (host != null)
+                {
+                    host.K();
+                }
                 throw ErrorWrapper.c(ex);
             }
             // Reached only when the host is null, and then an empty result is returned.
