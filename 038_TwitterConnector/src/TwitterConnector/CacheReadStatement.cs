@@ -36,7 +36,16 @@ protected internal override DataReaderResult CreateResult()
             {
                 e.LH(this.Context);
                 e.LD();
-                DataReaderResult result = e.nH(new MetadataCommand(this.Query, 1), this.Parameters, this.Level);
+                DataReaderResult result;
+                try
+                {
+                    result = e.nH(new MetadataCommand(this.Query, 1), this.Parameters, this.Level);
+                }
+                catch
+                {
+                    e.Lw();
+                    throw;
+                }
                 // The host stays open after the read for queries that match the v check.
                 if (!CommandTextInfo.v(this.Query.b()))
                 {
