@@ -1423,7 +1423,7 @@ internal abstract class ConnectionBase : ConnectionSettings, IConnectionContext 
       table = PathUtils.SubstringFrom(table, 1);
     } else {
       mode = 1;
-      exactName = table;
+      exactName = StringUtil.Unescape(table);
     }
     if (table != null) {
       // Unescaping happens after the % wildcards are stripped, so an escaped percent sign in the
@@ -1475,6 +1475,7 @@ internal abstract class ConnectionBase : ConnectionSettings, IConnectionContext 
             level = 3;
           }
           SetProperty("verbosity", StringUtil.IntToString(level));
+          verbosity = level;
         }
         TraceWriter writer = TraceWriter.Create(logFile, verbosity, this.GetMaxLogFileSize());
         if (_traceListener != null) {
