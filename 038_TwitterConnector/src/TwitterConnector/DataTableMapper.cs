@@ -322,6 +322,10 @@ namespace TwitterConnector
                 values = new object[cols == -1 ? this.columnOrder.Length : cols];
                 foreach (int colIndex in this.columnOrder)
                 {
+                    if (cols != -1 && index >= cols)
+                    {
+                        break;
+                    }
                     values[index++] = this.columns.yA(colIndex).GetValue();
                 }
             }
