@@ -17,7 +17,7 @@ internal class FacebookOAuthOperation : ConnectorOperation, CommandBase, IFileOp
 		ConnectionConfigurator.ConfigureConnection(callInfo, Request);
 
 		bool retry = !StringUtil.Pl(Request.BH("token"));
-		if (!retry)
+		if (retry)
 		{
 			// With a token given, it and secret_key are echoed back as a single row and no
 			// authentication runs.
