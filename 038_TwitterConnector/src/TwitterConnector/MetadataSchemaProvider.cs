@@ -874,7 +874,7 @@ namespace TwitterConnector
 						}
 						// Checks the slot just read as the schema. When it is absent or null, the
 						// default schema may replace it.
-						bool present = num > -1 && parts[num + 1] != null;
+						bool present = num + 1 > -1 && parts[num + 1] != null;
 						flag = (present || omitDefaultSchema);
 						if (!flag)
 						{
@@ -887,7 +887,7 @@ namespace TwitterConnector
 						}
 						// The default catalog is filled in unless OmitDefaultReferencedCatalog is
 						// set or this check finds a non-null part.
-						present = (num > -1 && parts[num + 1] != null);
+						present = (num + 1 > -1 && parts[num + 1] != null);
 						flag = (present || omitDefaultCatalog);
 						if (!flag)
 						{
