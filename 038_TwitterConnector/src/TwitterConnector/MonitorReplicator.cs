@@ -20,7 +20,7 @@ namespace TwitterConnector
         }
 
         /// <summary>
-        /// Guards entries and each Available flag across all instances.
+        /// Guards entries across all instances. Each Available flag is guarded by its own entry.
         /// </summary>
         private static readonly object syncRoot = new Object();
         private static readonly Dictionary<string, LockEntry> entries = new Dictionary<string, LockEntry>();
@@ -59,10 +59,13 @@ namespace TwitterConnector
                     entries.Add(cacheKey, key);
                 }
 
-                if (key.Available)
+                lock (key)
                 {
-                    key.Available = false;
-                    return;
+                    if (key.Available)
+                    {
+                        key.Available = false;
+                        return;
+                    }
                 }
             }
 
@@ -74,7 +77,11 @@ namespace TwitterConnector
             {
                 try
                 {
-                    wait(key, waitTime);
+                    while (!key.Available)
+                    {
+                        if (!wait(key, waitTime)) break;
+                    }
+                    key.Available = false;
                 }
                 catch (Exception)
                 {
@@ -94,18 +101,18 @@ namespace TwitterConnector
                 if (entries.ContainsKey(fullQCName))
                 {
                     LockEntry key = entries[cacheKey];
-                    key.Available = true;
                     lock (key)
                     {
+                        key.Available = true;
                         pulse(key);
                     }
                 }
             }
         }
 
-        private static void wait(object key, int millis)
+        private static bool wait(object key, int millis)
         {
-            Monitor.Wait(key, millis);
+            return Monitor.Wait(key, millis);
         }
 
         private static void pulse(object key)
