@@ -22,14 +22,14 @@ namespace TwitterConnector {
 		/// executes the directly specified query.
 		/// </summary>
 		public override void Execute() {
-				// The slot is reserved before anything else, because AcquirePage writes it into
-				// Headers. If a later step throws, the slot is released before rethrowing.
+				// The slot is reserved before the rest of the setup, because AcquirePage writes it
+				// into Headers. If a later step throws, the slot is released before rethrowing.
+				if ((Headers == null))
+					Headers = new ConnectionPropertySet();
 				slot = AcquirePage(Logger, operationName, Headers);
 				try {
 				this.ResolveCached();
 				CommandTextInfo text = Query == null ? null : Query.E();
-				if ((Headers == null))
-					Headers = new ConnectionPropertySet();
 				Prepare(Query, Parameters, text, Behavior, Headers, this.Method, null);
 				if (Cached != null) {
 					this.reader = this.ExecuteLookup(Cached, Headers, handler);
@@ -187,7 +187,11 @@ namespace TwitterConnector {
 						throw new ConnectionException("rsb:iterator", "Timeout.");
 					}
 				} catch (Exception) {
+					pool.Release(slot);
 					throw new ConnectionException("rsb:iterator", "semaphore acquire failed.");
+				}
+				lock (heldSemaphores) {
+					heldSemaphores.j(connectionKey + ":" + slot, semaphore);
 				}
 				return slot;
 			}
@@ -198,8 +202,11 @@ namespace TwitterConnector {
 				Semaphore semaphore = null;
 				string connectionKey = settings.GetStringProperty("_userconnection");
 				SlotPool pool;
-				if (semaphores.ContainsKey((object) (connectionKey + ":" + operationName))) {
-					semaphore = semaphores.Y(connectionKey + ":" + operationName);
+				lock (heldSemaphores) {
+					if (heldSemaphores.ContainsKey((object) (connectionKey + ":" + slot))) {
+						semaphore = heldSemaphores.Y(connectionKey + ":" + slot);
+						heldSemaphores.S(connectionKey + ":" + slot);
+					}
 				}
 				if (pools.ContainsKey((object) connectionKey)) {
 					pool = pools.Y(connectionKey);
@@ -207,7 +214,8 @@ namespace TwitterConnector {
 				}
 				// The semaphore is released even when no pool is found, so the count matches the
 				// WaitOne in AcquirePage.
-				semaphore.Release(1);
+				if (semaphore != null)
+					semaphore.Release(1);
 			}
 
 		/// <summary>
@@ -248,5 +256,6 @@ namespace TwitterConnector {
 		/// </summary>
 		private static Dictionary2<string, SlotPool> pools = new Dictionary2<string, SlotPool>();
 		private static Dictionary2<string, Semaphore> semaphores = new Dictionary2<string, Semaphore>();
+		private static Dictionary2<string, Semaphore> heldSemaphores = new Dictionary2<string, Semaphore>();
 	}
 }
