@@ -41,7 +41,7 @@ namespace TwitterConnector
                 while ((num2 = fileInputStream.read(array)) != -1)
                 {
                     array2 = this.merge(array2, array);
-                    int num3 = this.findEndOfLine(array2, text3);
+                    int num3 = this.findEndOfLine(array2, text3, encoding);
                     bool flag = num3 != -1;
                     if (flag)
                     {
@@ -77,9 +77,9 @@ namespace TwitterConnector
             }
         }
 
-        private int findEndOfLine(byte[] data, string endOfLineStr)
+        private int findEndOfLine(byte[] data, string endOfLineStr, string encodingName)
         {
-            Encoding encoding = Encoding.GetEncoding("UTF-8");
+            Encoding encoding = Encoding.GetEncoding(encodingName);
             byte[] bytes;
             bytes = encoding.GetBytes(endOfLineStr);
             int result = -1;
