@@ -34,7 +34,7 @@ namespace TwitterConnector
       this.InvalidateCache();
       try
       {
-        return new ReplicationResult(ReadRows(r), rowsAffected);
+        return new ReplicationResult(r == null ? new List2<IInfoRow>() : ReadRows(r), rowsAffected);
       }
       finally
       {
