@@ -557,7 +557,7 @@ namespace TwitterConnector
 
 	}
 
-	internal class MentionsTimeline :  TwitterOperationBase, CommandBase
+	internal class MentionsTimeline :  TwitterOperationBase, CommandBase, IResponseHandler
 	{
 
 		public void Execute(OperationContext inputNode)
@@ -617,9 +617,8 @@ namespace TwitterConnector
 			
 			SendRequest(scope, "GET", url, parameters);
 
-			// Read as a single result with no response handler, so no next page token is produced
-			// even though nextpagetoken is accepted as input.
-			ReadJsonResult(scope.h(), "/json");
+			// Paged through this handler; SetNextPage supplies max_id for the next call.
+			ReadPagedResult(scope.h(), "/json", this);
 		}
 
 		
@@ -649,6 +648,14 @@ namespace TwitterConnector
 
 			return description;
 		}
+
+		public void SetNextPage(OperationContext inputNode) 
+		{
+			inputNode.BJ().Az("nextpage", ""+(StringUtil.Z((inputNode.BJ().BH("id")), 0L)-1));
+			inputNode.Bo();
+		}
+
+		public void HandleResults(List2<IInfoRow> kG) {}
 	}
 
 	internal class StatusRetweets :  TwitterOperationBase, CommandBase
@@ -839,8 +846,7 @@ namespace TwitterConnector
 			if (StringUtil.Pl(context.Gr("min_id")) == false)
 				parameters.l("since_id", context.Gr("min_id"));
 
-			// This class implements SetNextPage, but the results are read without the handler, so
-			// that method is not reached from this path.
+			// The results are read with this handler, so SetNextPage supplies the next token.
 			if (!StringUtil.Pl(context.Gr("nextpagetoken")))
 				parameters.l("max_id", context.Gr("nextpagetoken"));
 			else
@@ -867,7 +873,7 @@ namespace TwitterConnector
 			
 			SendRequest(scope, "GET", url, parameters);
 
-			ReadJsonResult(scope.h(), "/json");
+			ReadPagedResult(scope.h(), "/json", this);
 			
 		}
 
