@@ -20,10 +20,12 @@ namespace TwitterConnector {
 				object lockObject = null;
 					try {
 						System.Threading.Monitor.Enter(lockObject = SlotPool.syncRoot, ref lockTaken);
-						if (!HasFreeSlot()) {
+						while (!HasFreeSlot()) {
 							if (slot < 0) {
 								// No page is immediately available... make sure not to lock this thread up indefinitely.
-                                System.Threading.Monitor.Wait(SlotPool.syncRoot, 120000);
+                                if (!System.Threading.Monitor.Wait(SlotPool.syncRoot, 120000)) {
+                                    break;
+                                }
                             }
 						}
                         slot = FindFreeSlot();
@@ -47,6 +49,7 @@ namespace TwitterConnector {
 						// pool of 5 frees index 2.
 						int index = slot % this.slots.Length;
 						this.slots[index] = false;
+						System.Threading.Monitor.PulseAll(SlotPool.syncRoot);
 				} finally {
 						if (lockTaken) {
 							System.Threading.Monitor.Exit(lockObject);
