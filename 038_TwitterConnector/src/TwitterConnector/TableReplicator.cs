@@ -371,10 +371,10 @@ namespace TwitterConnector
 				// Columns are grouped so that each group plus the always-included key columns fits
 				// under the cache limit: with 3 key columns a group is closed every 123 columns,
 				// so each chunk selects at most 126 columns.
-				int pos = colctr % (maximum_columns - moreThanColumnCount);
+				int pos = (colctr + 1) % (maximum_columns - moreThanColumnCount);
 				// A group closes when the counter wraps to a multiple of the group size, and the
 				// last column always closes the final group so no trailing columns are dropped.
-				if ((pos == 0 && colctr != 0)
+				if (pos == 0
 						|| colctr == colSymbols.g() - 1)
 				{
 					colSubSet.Add(bits.ToString());
@@ -959,7 +959,8 @@ namespace TwitterConnector
 		private StringBuilderList BuildSelectList(string table, StringBuilderList rawList, bool keepVowels, int maxLength)
 		{
 			StringBuilderList q = new StringBuilderList();
-			ColumnFilter<string> t = CommandSource.RJ().N();
+			ReplicationTarget select = CommandSource.RJ() == null ? CommandSource.RV() : CommandSource.RJ();
+			ColumnFilter<string> t = select.N();
 			// "*" is used only when names need no shortening or vowel removal and no columns are
 			// filtered out.
 			if (maxLength == -1 && keepVowels && t.c() == 0)
@@ -968,7 +969,7 @@ namespace TwitterConnector
 			}
 			else
 			{
-				return TableReplicator.BuildColumnList(GetColumnDefinitions(CommandSource.RJ().Z(), table), keepVowels, maxLength, CommandSource.RJ().Z() == null, t, rawList);
+				return TableReplicator.BuildColumnList(GetColumnDefinitions(select.Z(), table), keepVowels, maxLength, select.Z() == null, t, rawList);
 			}
 		}
 
