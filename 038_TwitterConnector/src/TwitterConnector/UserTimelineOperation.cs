@@ -64,7 +64,7 @@ namespace TwitterConnector
                 parameters.l("max_id", context.Gr("max_id"));
             }
 
-            if (context.Gr("trim_user").Equals("true"))
+            if ("true".Equals(context.Gr("trim_user")))
             {
                 parameters.l("trim_user", context.Gr("trim_user"));
             }
