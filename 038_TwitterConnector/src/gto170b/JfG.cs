@@ -81,7 +81,7 @@ namespace gto170b
 
             L(request, "GET", url, parameters);
 
-            X(request.r(), "/json");
+            G(request.r(), "/json", this);
         }
 
         public string sc()
