@@ -86,8 +86,8 @@ namespace gto170b {
       // rows.
       if(page <= 50) {
         if(vR.hT(this.nextPage)) {
-          // Without a token, the next page is 2.
-          this.nextPage = "2";
+          // Without a token, the next page follows the page input, or is 2 when none is given.
+          this.nextPage = (page > 0 ? page + 1 : 2) + "";
         }else{
           // A non-numeric token throws here before any request is sent.
           this.nextPage = int.Parse(this.nextPage) + 1 + "";
