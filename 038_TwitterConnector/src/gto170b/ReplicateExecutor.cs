@@ -944,14 +944,15 @@ namespace gto170b
 
         private Jih BuildCacheColumns(string tableName, Jih aliases, bool preserveNames, int maxLength)
         {
-            JPS<string> excluded = statement.kI().e();
+            bhy query = statement.kI() == null ? statement.kF() : statement.kI();
+            JPS<string> excluded = query.e();
             // With no length limit, names preserved and nothing excluded, "*" is used as is and
             // aliases stay empty.
             if (maxLength == -1 && preserveNames && excluded.n() == 0)
             {
                 return new Jih("*");
             }
-            return BuildColumnList(GetColumns(statement.kI().JO(), tableName), preserveNames, maxLength, statement.kI().JO() == null, excluded, aliases);
+            return BuildColumnList(GetColumns(query.JO(), tableName), preserveNames, maxLength, query.JO() == null, excluded, aliases);
         }
 
         private byl[] GetColumns(bhh query, string tableName)
