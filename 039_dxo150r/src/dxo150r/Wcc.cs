@@ -56,7 +56,7 @@ internal class Wcc : WcG, jG {
 		}		
 		
 		//determine what to do based on requested operation type
-		if (method.ig("Operation").Equals("DELETE")) {
+		if (WvA.m(method.ig("Operation"), "DELETE")) {
 			
 			//add object id to URI
 			if (!WdW.UJ(method.ig("ResourceId"))) {
