@@ -376,10 +376,10 @@ namespace dxo150r
 							string path = this.GetColumnPath(index, basePath);
 							if (this.subItemColumns.Contains(name.ToLower()) && path.StartsWith(subItemPrefix))
 							{
-								names.Add(name + "#" + lastItemNumber);
+								names.Add(name.ToLower() + "#" + lastItemNumber);
 							} else
 							{
-								names.Add(name);
+								names.Add(name.ToLower());
 							}
 							values.Add(existingRow.nr(name));
 						}
@@ -539,7 +539,7 @@ namespace dxo150r
 								inputs.rw("xmlRequestPathValue#", value.ToLower());
 							} else
 							{
-								if (WvA.m(dataType, "datetime"))
+								if (WvA.m(dataType, "datetime") && !value.Equals(""))
 								{
 									string formatted = WRA.wl(value, false, true).xt("yyyy-MM-dd'T'HH:mm:ss");
 									inputs.rw("xmlRequestPathValue#", formatted);
@@ -966,7 +966,7 @@ namespace dxo150r
 					text = ".startsWith(\"" + text + "\")";
 				} else
 				{
-					text = "\"" + text + "\"";
+					text = "==\"" + text + "\"";
 				}
 			} else
 			{
