@@ -20,7 +20,7 @@ namespace Configuration
       if(!string.IsNullOrEmpty(name))
       {
         string key = name.ToUpper();
-        if(values.ContainsKey(key))
+        if(values != null && values.ContainsKey(key))
         {
           value = values.w(key);
         }
