@@ -81,8 +81,9 @@ internal class YouTubeQueryBuilder : gV
         QueryParameters = new hOJ<QueryParameter>();
         hOJ<string> columns = q.w();
         string[] columnNames = new string[columns.w()];
-        // Parts are filled in only for SELECT * or an empty first column; named columns add no
-        // part parameters, and a table missing from this list also gets none.
+        // Parts are filled in for SELECT * and for named columns, since every request needs a
+        // part; an empty first column adds no part parameters, and a table missing from this list
+        // also gets none.
         if ((hUd.Ed(columns.S(0), "*") || !hUd.xU(columns.S(0))))
         {
             if (hUd.Ed(q.azh, "Activities"))
@@ -272,7 +273,7 @@ internal class YouTubeQueryBuilder : gV
                 // Any other column is sent under its own name, so column names must match the API
                 // parameter names.
                 if (op.Equals("="))
-                    QueryParameters.Add(new QueryParameter(columnName, value));
+                    QueryParameters.Add(new QueryParameter(columnName, System.Uri.EscapeDataString(value ?? "")));
                 else
                     throw YouTubeErrorCatalog.CreateException("500", "Operator {0} not supported", op);
             }
