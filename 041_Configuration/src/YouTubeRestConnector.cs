@@ -11,12 +11,13 @@ internal class YouTubeRestConnector : IN, bI, CF
     internal mivaVik ApiClient;
     internal hbh ResultMapper;
     /// <summary>
-    /// RequestUrl and requestFailed are static, so they are shared by every instance and persist
-    /// between requests.
+    /// RequestUrl is static and holds the URL of the most recent request; each instance pages
+    /// with its own copy and keeps its own failure state.
     /// </summary>
     public static string RequestUrl = "";
     public static string JsonContentType = "application/json";
-    private static bool requestFailed = false;
+    private bool requestFailed = false;
+    private string requestUrl = "";
     public void ProcessPage(hth rowData)
     {
         // A failed GET is reported on the first page callback rather than when it was thrown, so
@@ -41,17 +42,17 @@ internal class YouTubeRestConnector : IN, bI, CF
                         string pageToken = "&pageToken=";
                         // An existing pageToken is replaced by cutting everything after it, so it
                         // must be the last parameter of the URL.
-                        if (RequestUrl.Contains(pageToken))
+                        if (requestUrl.Contains(pageToken))
                         {
-                            RequestUrl = RequestUrl.Substring(0, RequestUrl.IndexOf(pageToken) + pageToken.Length) + nextPageToken;
+                            requestUrl = requestUrl.Substring(0, requestUrl.IndexOf(pageToken) + pageToken.Length) + nextPageToken;
                         }
                         else
                         {
-                            RequestUrl = RequestUrl + pageToken + nextPageToken;
+                            requestUrl = requestUrl + pageToken + nextPageToken;
                         }
                         // The next request is passed on as "url|count" so the following call can
                         // resume the running total.
-                        rowData.eM("rows@next", RequestUrl + "|" + (PageIndex + ResultsSoFar));
+                        rowData.eM("rows@next", requestUrl + "|" + (PageIndex + ResultsSoFar));
                     }
                 }
             }
@@ -66,7 +67,9 @@ internal class YouTubeRestConnector : IN, bI, CF
         ApiClient = new mivaVik(evdefenContext.Ye());
         ApiClient.w(JsonContentType);
         ApiClient.b("Bearer " + connection.aO("oauthaccesstoken"));
-        RequestUrl = evdefenContext.YB("url");
+        requestUrl = evdefenContext.YB("url");
+        RequestUrl = requestUrl;
+        requestFailed = false;
         string cmdType = evdefenContext.YB("requesttype");
         string responseString = "";
 
@@ -91,7 +94,7 @@ internal class YouTubeRestConnector : IN, bI, CF
             // the error can surface through rows.
             try
             {
-                responseString = ApiClient.p(RequestUrl);
+                responseString = ApiClient.p(requestUrl);
             }
             catch (htW)
             {
@@ -118,18 +121,18 @@ internal class YouTubeRestConnector : IN, bI, CF
         {
             ApiClient.F(JsonContentType);
             ApiClient.v(evdefenContext.YB("postdata"));
-            responseString = ApiClient.m(RequestUrl);
+            responseString = ApiClient.m(requestUrl);
         }
         else if (cmdType.Equals("PUT"))
         {
             ApiClient.F(JsonContentType);
             ApiClient.v(evdefenContext.YB("postdata"));
-            ApiClient.I(RequestUrl);
+            ApiClient.I(requestUrl);
             responseString = ApiClient.p();
         }
         else if (cmdType.Equals("DELETE"))
         {
-            responseString = ApiClient.E(RequestUrl);
+            responseString = ApiClient.E(requestUrl);
         }
 
         foreach (string path in hUd.EO(xPath, ";"))
