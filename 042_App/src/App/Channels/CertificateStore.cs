@@ -1424,8 +1424,8 @@ namespace App.Channels
 		}
 		
 		/// <summary>
-		/// Follows issuers upward by matching each certificate's subject against the candidates'
-		/// issuer names. It stops at a self-issued certificate or when no candidate's signature
+		/// Follows issuers upward by matching each certificate's issuer against the candidates'
+		/// subject names. It stops at a self-issued certificate or when no candidate's signature
 		/// check succeeds.
 		/// </summary>
 		private void  AppendChain(X509Record record, EntryList chain)
@@ -1439,8 +1439,8 @@ namespace App.Channels
 			for (int i = 0; i < entries.Size(); i++)
 			{
 				X509Record candidate = ((CertEntry) entries.ItemAt(i)).Record;
-				string candidateName = GetIssuerName(candidate);
-				if (subject.Equals(candidateName))
+				string candidateName = this.GetSubjectName(candidate);
+				if (issuer.Equals(candidateName))
 				{
 					CertBlob blob = new CertBlob(PemEncoder.WrapPem(GetRawData(candidate), "CERTIFICATE"));
 					try
