@@ -1498,7 +1498,7 @@ namespace App.Channels {
 					// catch and is reported as a firewall error.
 					if(statusLine[9] == '2')
 						OnProxyConnected();
-					else if(statusLine[9] == '4')
+					else
 						throw new SecureChannelException(118, "Firewall error. " + PemEncoder.DI(statusLine, httpErrorEncoding) + ".");	
 				}						
 				catch(Exception)
@@ -1611,6 +1611,10 @@ namespace App.Channels {
 						proxyStep = 3;
 						transport.BB(false);
 						transport.BH(ErrorReporter.H);
+						if(contentLength == 0) {
+							proxyStep = 4;
+							goto case 4;
+						}
 					}
 					string headerName = UP.a(line);
 					string headerValue = UP.y(line);
