@@ -673,6 +673,7 @@ namespace App.Channels
             catch (XmlBuildException e)
             {
                 this.PendingError = e;
+                flag = true;
             }
             // A match that threw still ends with flag true, so the thrown error kept above is not
             // replaced here.
@@ -689,6 +690,9 @@ namespace App.Channels
         /// </summary>
         protected internal void Initialize(mOO context)
         {
+            // Saved before the authtoken attribute can replace it. Execute restores it whatever
+            // happens.
+            this.SavedAuthToken = context.P.bfo;
             context.y();
             context.nb(this.Depth);
             this.SeparatorWritten = false;
@@ -720,9 +724,6 @@ namespace App.Channels
                 this.FeedAttribute = "feed";
             }
             this.CallSettings.t = this.Operation.u(context);
-            // Saved before the authtoken attribute can replace it. Execute restores it whatever
-            // happens.
-            this.SavedAuthToken = context.P.bfo;
             if (this.User != null)
             {
                 this.CallSettings.bft = this.User.u(context);
