@@ -328,6 +328,8 @@ namespace App.Channels {
 					String msg = "Remote end disconnected during SSL handshake.";
 					Log.SendString(msg);
 					handshaking = false;
+					has_read_data_encrypted = buff_read_data_size;
+					OnHandshakeComplete(new SecureChannelException(276, msg));
 				}
 			}
 			else
@@ -552,6 +554,8 @@ namespace App.Channels {
 				handshaking = false;
 				OnHandshakeComplete(new SecureChannelException(276, msg));
 				Abort();
+				has_read_data_encrypted = buff_read_data_size;
+				return false;
 			}
 			
 			// Drops the consumed handshake bytes. SaveExtra then moves any unprocessed trailing
