@@ -533,8 +533,21 @@ namespace App.Channels
 							this.ScopeLengths.Add(this.aliasPathBuilder.b());
 							this.aliasPathBuilder.TX("/").TX(this.NamespaceEnabled ? (this.NamespacePrefix + ":") : "").TX(name);
 							// The alias path starts fresh at this element, so its repeat index has
-							// to be recomputed for that path.
-							this.UpdateRepeatIndex(name);
+							// to be computed here when it was not computed above; otherwise the
+							// index computed above is added to the alias path.
+							flag = !this.TrackRepeats;
+							if (flag)
+							{
+								this.UpdateRepeatIndex(name);
+							}
+							else
+							{
+								flag = this.RepeatIndex >= 1;
+								if (flag)
+								{
+									this.aliasPathBuilder.TX("[").TX(this.RepeatIndex).TX("]");
+								}
+							}
 							flag = this.outputFormat.Equals(XmlRecordBuilder.XmlFormat);
 							if (flag)
 							{
