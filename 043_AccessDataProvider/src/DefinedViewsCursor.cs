@@ -199,9 +199,9 @@ namespace AccessDataProvider
                 var cDef_ = mColumns[colIndex_];
                 var columnName_ = cDef_.b();
                 var specType_ = cDef_.g();
-                // The location template is looked up by output position, not by source column
-                // index. It lines up with the column only when the selection follows table order.
-                var locationTemplate_ = mLocationTemplates[cInfosIndex];
+                // The location template is looked up by source column index, so it matches the
+                // column in any selection order.
+                var locationTemplate_ = mLocationTemplates[colIndex_];
 
                 cInfos_[cInfosIndex] = new ColumnDefinition(
                     cInfosIndex, // Ordinal 
