@@ -126,11 +126,13 @@ namespace AccessDataProvider {
         }
 
         public PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string tableName) {
+            EnsureSession();
             PrimaryKeyInfo[] l = tableContainer.GetPrimaryKeys(tableName);
             return l;
         }
 
         public ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string tableName, int direction) {
+            EnsureSession();
             ForeignKeyInfo[] l = tableContainer.GetForeignKeys(tableName, direction == 1);
             return l;
         }
@@ -331,12 +333,16 @@ namespace AccessDataProvider {
                     using (IEnumeratorOf<object[]> rows = inserted.Iterate()) {
                         while (rows.MoveNext()) {
                             object[] values = rows.Current;
-                            resultLog.LogResult(null, values);
+                            if (resultLog != null) {
+                                resultLog.LogResult(null, values);
+                            }
                         }
                     }
                 } catch (Exception e) {
                     if (resultLog != null) {
                         resultLog.LogResult(e.Message, null);
+                    } else {
+                        throw;
                     }
                 }
             } finally {
@@ -405,8 +411,8 @@ namespace AccessDataProvider {
                         if (keyCount == 0 || keyColumns.GetCount() < keyCount) {
                             throw new Exception("Key was not applied in batch update");
                         }
-                        // Rows are keyed by their key-column values, in source column order. The
-                        // lookup below builds keys in keyColumns order.
+                        // Rows are keyed by their key-column values in keyColumns order, the same
+                        // order the lookup below uses.
                         SortedKeyMap<object[], CodeMap<string, object>> sourceValues = new SortedKeyMap<object[], CodeMap<string, object>>(new JetSchemaProvider.RowValueComparer());
                         ResultList<object> key = new ResultList<object>();
                         while (sourceRows.MoveNext()) {
@@ -416,6 +422,9 @@ namespace AccessDataProvider {
                             key.Clear();
                             foreach (ColumnInfo sourceColumn in sourceColumns) {
                                 ColumnInfo matched = matchedColumns.Get(sourceColumn);
+                                if (matched == null) {
+                                    continue;
+                                }
                                 // Source values are read with the matched target column's type, so
                                 // they compare against the target row's values of the same type.
                                 object value = sourceRows.GetValueAt(sourceColumn.GetOrdinal(), matched.GetDataType());
@@ -424,10 +433,10 @@ namespace AccessDataProvider {
                                 if (value is INullableValue) {
                                     value = ((INullableValue) value).GetValue();
                                 }
-                                if (keyColumns.ContainsKey(sourceColumn)) {
-                                    key.Add(value);
-                                }
                                 rowValues.Put(matched.GetName(), value);
+                            }
+                            foreach (ColumnInfo keyColumn in keyColumns.Values) {
+                                key.Add(rowValues.Get(keyColumn.GetName()));
                             }
                             sourceValues.Put(key.ToArray(), rowValues);
                         }
@@ -444,8 +453,8 @@ namespace AccessDataProvider {
                             if (newValues != null) {
                                 // Only columns present in the source are overwritten. Other target
                                 // columns keep their values.
-                                foreach (ColumnInfo sourceColumn in sourceColumns) {
-                                    string targetName = matchedColumns.Get(sourceColumn).GetName();
+                                foreach (ColumnInfo matchedColumn in matchedColumns.Values) {
+                                    string targetName = matchedColumn.GetName();
                                     ((IDictionary<string, object>) updatingRow)[targetName] = newValues.Get(targetName);
                                 }
                                 // Writes the changed record back to the table after its fields are
@@ -464,6 +473,8 @@ namespace AccessDataProvider {
                     } catch (Exception e) {
                         if (resultLog != null) {
                             resultLog.LogResult(e.Message, null);
+                        } else {
+                            throw;
                         }
                     }
                 } finally {
@@ -538,15 +549,24 @@ namespace AccessDataProvider {
                         SortedKeyMap<object[], IDataRecord> sourceKeys = new SortedKeyMap<object[], IDataRecord>(new JetSchemaProvider.RowValueComparer());
                         ResultList<object> key = new ResultList<object>();
                         while (sourceRows.MoveNext()) {
-                            key.Clear();
+                            CodeMap<string, object> keyValues = new CodeMap<string, object>();
                             foreach (ColumnInfo sourceColumn in sourceColumns) {
                                 if (keyColumns.ContainsKey(sourceColumn)) {
                                     ColumnInfo matched = matchedColumns.Get(sourceColumn);
                                     // Only key columns feed the lookup key. The map keeps no
                                     // values, because membership alone decides deletion.
                                     object value = sourceRows.GetValueAt(sourceColumn.GetOrdinal(), matched.GetDataType());
-                                    key.Add(value);
+                                    if (value is INullableValue) {
+                                        value = ((INullableValue) value).GetValue();
+                                    }
+                                    keyValues.Put(matched.GetName(), value);
                                 }
+                            }
+                            // The key is built in keyColumns order, the same order the lookup
+                            // below uses.
+                            key.Clear();
+                            foreach (ColumnInfo keyColumn in keyColumns.Values) {
+                                key.Add(keyValues.Get(keyColumn.GetName()));
                             }
                             sourceKeys.Put(key.ToArray(), null);
                         }
@@ -569,6 +589,8 @@ namespace AccessDataProvider {
                     } catch (Exception e) {
                         if (resultLog != null) {
                             resultLog.LogResult(e.Message, null);
+                        } else {
+                            throw;
                         }
                     }
                 } finally {
@@ -852,10 +874,8 @@ namespace AccessDataProvider {
             }
 
             public bool MoveToPosition(int newPosition) {
-                // Any position of zero or less moves to the first row.
-                if (newPosition <= 0) {
-                    position = 0;
-                }
+                // Positions are clamped to the range from -1 to the row count.
+                position = Math.Max(-1, Math.Min(newPosition, rows.GetCount()));
                 return IsValidPosition();
             }
 
@@ -886,8 +906,8 @@ namespace AccessDataProvider {
         private sealed class RowValueComparer : IComparer<object[]> {
             public int Compare(object[] x, object[] y) {
                 // Orders key arrays by a hash combined over their elements (h += 31*h +
-                // elementHash, starting at 1). Arrays whose combined hashes are equal compare
-                // equal. Both arrays are expected to have the same length.
+                // elementHash, starting at 1). Arrays whose combined hashes are equal are ordered
+                // element by element. Both arrays are expected to have the same length.
                 int hashX = 1;
                 int hashY = 1;
                 for (int i = 0; i < x.Length; i++) {
@@ -896,7 +916,33 @@ namespace AccessDataProvider {
                     hashX += 31 * hashX + (valueX == null ? 0 : valueX.GetHashCode());
                     hashY += 31 * hashY + (valueY == null ? 0 : valueY.GetHashCode());
                 }
-                return hashY - hashX;
+                if (hashX != hashY) {
+                    return hashY.CompareTo(hashX);
+                }
+                for (int i = 0; i < x.Length; i++) {
+                    int result = CompareValues(x[i], y[i]);
+                    if (result != 0) {
+                        return result;
+                    }
+                }
+                return 0;
+            }
+
+            private static int CompareValues(object a, object b) {
+                if (object.Equals(a, b)) {
+                    return 0;
+                }
+                if (a == null) {
+                    return -1;
+                }
+                if (b == null) {
+                    return 1;
+                }
+                if (a.GetType() == b.GetType() && a is IComparable) {
+                    return ((IComparable) a).CompareTo(b);
+                }
+                int result = string.CompareOrdinal(a.GetType().FullName, b.GetType().FullName);
+                return result != 0 ? result : string.CompareOrdinal(a.ToString(), b.ToString());
             }
         }
 
@@ -965,9 +1011,9 @@ namespace AccessDataProvider {
                 if (success && values != null) {
                     ColumnInfo[] columns = this.GetColumnDefinitions();
                     // Row values are written out only when the row holds at least one value and
-                    // fewer values than the cursor has columns. Each value is read at its column's
-                    // ordinal.
-                    if (values.Length > 0 && values.Length < columns.Length) {
+                    // at least as many values as the cursor has columns. Each value is read at its
+                    // column's ordinal.
+                    if (values.Length > 0 && values.Length >= columns.Length) {
                         foreach (ColumnInfo column in columns) {
                             object value = values[column.GetOrdinal()];
                             string name = StringHelper.ToKeyName(column.GetName());
