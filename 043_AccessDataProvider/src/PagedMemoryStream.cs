@@ -93,9 +93,12 @@ namespace AccessDataProvider {
                 throw new System.ArgumentException("negative size");
             }
             if (size < this.r) {
-                // Shrinking drops every page that lies wholly past the new size. A kept page can
-                // still hold stale bytes beyond the size, but reads are bounded by the length.
+                // Shrinking drops every page that lies wholly past the new size. A kept page has
+                // its bytes beyond the size cleared, so a later write past the size leaves zeros.
                 // Growing never changes the length here.
+                if (PageOffset(size) > 0) {
+                    System.Array.Clear(this.B[PageIndex(size)], PageOffset(size), 4096 - PageOffset(size));
+                }
                 for (int index = PageCount(size); index < PageCount(this.r); index++) {
                     this.B[index] = null;
                 }
