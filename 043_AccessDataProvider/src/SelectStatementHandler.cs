@@ -62,9 +62,10 @@ namespace AccessDataProvider
 
             IList<IValueRow> selectList_ = statement_.lZ();
 
-            // The parameter is reassigned to a new list, so the data types added below never reach
-            // the caller's list. Only the columns list is filled for the caller.
-            dataTypes = new ResultList<IExpression>();
+            // A new list is created only when the caller passes none, so the data types added below
+            // reach the caller's list along with the columns.
+            if (dataTypes == null)
+                dataTypes = new ResultList<IExpression>();
 
             foreach (var selectItem_ in selectList_)
             {
