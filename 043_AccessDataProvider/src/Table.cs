@@ -1645,6 +1645,7 @@ namespace AccessDataProvider
                 if (copiedRows == null)
                 {
                   copiedRows = new ResultList<object[]>();
+                  copiedRows.R(rows.q());
                   rows = copiedRows;
                 }
                 copiedRows.e(i, row);
