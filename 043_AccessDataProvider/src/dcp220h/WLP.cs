@@ -126,16 +126,19 @@ namespace dcp220h {
         }
 
         public tID[] cp(string catalogName, string schemaName, string tableName) {
+            this.nG();
             tID[] result = this.catalog.x(tableName);
             return result;
         }
 
         public tIs[] cU(string catalogName, string schemaName, string tableName, int kind) {
+            this.nG();
             tIs[] result = this.catalog.Y(tableName, kind == 1);
             return result;
         }
 
         public tIW[] cm(string catalogName, string schemaName, string tableName) {
+            this.nG();
             tIW[] result = this.catalog.C(tableName);
             return result;
         }
@@ -338,7 +341,9 @@ namespace dcp220h {
                     try {
                         while (enumerator.MoveNext()) {
                             object[] inserted = enumerator.get_Current();
-                            this.resultInfoCursor.ReportResult(null, inserted);
+                            if (this.resultInfoCursor != null) {
+                                this.resultInfoCursor.ReportResult(null, inserted);
+                            }
                         }
                     } finally {
                         if (enumerator != null) {
@@ -346,11 +351,13 @@ namespace dcp220h {
                         }
                     }
                 } catch (Exception ex) {
-                    // A failed batch is reported once with the error message. Rows already written
-                    // before the failure stay written, and whatever was collected is still
-                    // returned.
+                    // With a reporting cursor, a failed batch is reported once with the error
+                    // message. Rows already written before the failure stay written, and whatever
+                    // was collected is still returned. Without one, the error is thrown.
                     if (this.resultInfoCursor != null) {
                         this.resultInfoCursor.ReportResult(ex.Message, null);
+                    } else {
+                        throw;
                     }
                 } finally {
                     this.resultInfoCursor = null;
@@ -429,6 +436,9 @@ namespace dcp220h {
                             keyValues.Clear();
                             for (int k = 0; k < sourceColumns.Length; k++) {
                                 tgK sourceColumn = sourceColumns[k];
+                                if (!matchedColumns.ContainsKey(sourceColumn)) {
+                                    continue;
+                                }
                                 tgK targetColumn = matchedColumns.r(sourceColumn);
                                 // The source value is read as the target column's type, so the
                                 // stored value already matches the table.
@@ -466,6 +476,9 @@ namespace dcp220h {
                             if (matchedValues != null) {
                                 for (int l = 0; l < sourceColumns.Length; l++) {
                                     tgK sourceColumn = sourceColumns[l];
+                                    if (!matchedColumns.ContainsKey(sourceColumn)) {
+                                        continue;
+                                    }
                                     string columnName = matchedColumns.r(sourceColumn).v();
                                     // Every matched source column is written, not just the non-key
                                     // ones, so key columns get the same values back.
@@ -475,12 +488,16 @@ namespace dcp220h {
                                 object[] updated = new object[matchedValues.Q()];
                                 matchedValues.Values.CopyTo(updated, 0);
                                 rows.Add(updated);
-                                this.resultInfoCursor.ReportResult(null, updated);
+                                if (this.resultInfoCursor != null) {
+                                    this.resultInfoCursor.ReportResult(null, updated);
+                                }
                             }
                         }
                     } catch (Exception ex) {
                         if (this.resultInfoCursor != null) {
                             this.resultInfoCursor.ReportResult(ex.Message, null);
+                        } else {
+                            throw;
                         }
                     } finally {
                         // The reporting cursor is cleared after every batch, whether it succeeded
@@ -565,6 +582,9 @@ namespace dcp220h {
                                 if (keyColumns.ContainsKey(sourceColumn)) {
                                     tgK targetColumn = matchedColumns.r(sourceColumn);
                                     object value = sourceRows.Hi(sourceColumn.h(), targetColumn.t());
+                                    if (value is Xqn) {
+                                        value = ((Xqn)value).nX();
+                                    }
                                     keyValues.Add(value);
                                 }
                             }
@@ -585,7 +605,9 @@ namespace dcp220h {
                                 object[] deleted = new object[row.Count];
                                 row.Values.CopyTo(deleted, 0);
                                 rows.Add(deleted);
-                                this.resultInfoCursor.ReportResult(null, deleted);
+                                if (this.resultInfoCursor != null) {
+                                    this.resultInfoCursor.ReportResult(null, deleted);
+                                }
                             }
                         }
                     } catch (Exception ex) {
@@ -943,7 +965,7 @@ namespace dcp220h {
                 }
                 // The result is negative when x's hash is larger, so the order is by descending
                 // hash. It reads y[i] for each index of x, so y must be at least as long as x.
-                return hashY - hashX;
+                return hashY.CompareTo(hashX);
             }
         }
 
@@ -1010,10 +1032,10 @@ namespace dcp220h {
                 }
                 if (success && values != null) {
                     tgK[] columns = this.UA();
-                    // Named column values are added only when the row has some values and fewer
-                    // values than the cursor has columns. Otherwise only the success and error
-                    // entries are written.
-                    if (values.Length > 0 && values.Length < columns.Length) {
+                    // Named column values are added only when the row has some values and at
+                    // least as many values as the cursor has columns. Otherwise only the success
+                    // and error entries are written.
+                    if (values.Length > 0 && values.Length >= columns.Length) {
                         for (int i = 0; i < columns.Length; i++) {
                             tgK column = columns[i];
                             // Each column's h() is used as an index into values, so it must fall
