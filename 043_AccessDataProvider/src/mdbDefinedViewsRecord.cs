@@ -453,19 +453,29 @@ namespace AccessDataProvider
                 while (ret_)
                 {
                     var sp_ = 1;
+                    var values_ = new List<object>();
                     foreach (var column_ in KU())
                     {
                         var value_ = mADOXRecordset.Ka(column_.p());
+                        values_.Add(value_);
                         // The row hash starts at 1 and is multiplied by 31 for each column, with
                         // null counting as 0. For values hashing to 2 and 3 the result is
                         // (31+2)*31+3 = 1026.
                         sp_ = 31 * sp_ + (value_ == null ? 0 : value_.GetHashCode());
                     }
 
-                    // Only the hash is compared, so two different rows with equal hashes are
-                    // treated as duplicates and the second one is skipped.
-                    if (!mRowHashTable.ContainsKey(sp_))
+                    // Rows with equal hashes are compared value by value, and only a row equal to
+                    // one already seen is skipped.
+                    List<List<object>> rows_;
+                    if (!mRowValues.TryGetValue(sp_, out rows_))
                     {
+                        rows_ = new List<List<object>>();
+                        mRowValues[sp_] = rows_;
+                    }
+
+                    if (!rows_.Exists(r_ => SameValues(r_, values_)))
+                    {
+                        rows_.Add(values_);
                         mRowHashTable.T(sp_, cConstantObjectForRowHash);
                         break;
                     }
@@ -601,6 +611,21 @@ namespace AccessDataProvider
         /// One shared marker value. Only the keys of mRowHashTable matter.
         /// </summary>
         private static object cConstantObjectForRowHash = new object();
+
+        private readonly Dictionary<int, List<List<object>>> mRowValues = new Dictionary<int, List<List<object>>>();
+
+        private static bool SameValues(List<object> a_, List<object> b_)
+        {
+            if (a_.Count != b_.Count)
+                return false;
+            for (var i_ = 0; i_ < a_.Count; i_++)
+            {
+                if (!Equals(a_[i_], b_[i_]))
+                    return false;
+            }
+
+            return true;
+        }
     }
 
     internal abstract class NumericValueBase
