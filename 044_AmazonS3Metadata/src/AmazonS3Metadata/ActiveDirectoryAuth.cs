@@ -51,15 +51,15 @@ namespace AmazonS3Metadata
 			stringBuilder.Oh("\r\n    <a:ReplyTo>");
 			stringBuilder.Oh("\r\n      <a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address>");
 			stringBuilder.Oh("\r\n    </a:ReplyTo>");
-			stringBuilder.Oh("\r\n    <a:To s:mustUnderstand=\"1\">").Oh(endpoint).Oh("</a:To>");
+			stringBuilder.Oh("\r\n    <a:To s:mustUnderstand=\"1\">").Oh(System.Security.SecurityElement.Escape(endpoint)).Oh("</a:To>");
 			stringBuilder.Oh("\r\n    <o:Security s:mustUnderstand=\"1\" xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">");
 			stringBuilder.Oh("\r\n      <u:Timestamp Id=\"Timestamp\">");
 			stringBuilder.Oh("\r\n        <u:Created>").Oh(text2).Oh("</u:Created>");
 			stringBuilder.Oh("\r\n        <u:Expires>").Oh(text3).Oh("</u:Expires>");
 			stringBuilder.Oh("\r\n      </u:Timestamp>");
 			stringBuilder.Oh("\r\n      <o:UsernameToken>");
-			stringBuilder.Oh("\r\n        <o:Username>").Oh(username).Oh("</o:Username>");
-			stringBuilder.Oh("\r\n        <o:Password>").Oh(password).Oh("</o:Password>");
+			stringBuilder.Oh("\r\n        <o:Username>").Oh(System.Security.SecurityElement.Escape(username)).Oh("</o:Username>");
+			stringBuilder.Oh("\r\n        <o:Password>").Oh(System.Security.SecurityElement.Escape(password)).Oh("</o:Password>");
 			stringBuilder.Oh("\r\n      </o:UsernameToken>");
 			stringBuilder.Oh("\r\n    </o:Security>");
 			stringBuilder.Oh("\r\n  </s:Header>");
