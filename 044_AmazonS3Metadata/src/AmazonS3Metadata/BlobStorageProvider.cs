@@ -142,7 +142,7 @@ namespace AmazonS3Metadata
 			string container = BlobStorageProvider.SplitPath(context.GetPath(), true);
 			string blobName = BlobStorageProvider.SplitPath(context.GetPath(), false);
 			// A trailing "/" is cut so a folder path addresses the marker blob named without it.
-			bool flag = !blobName.EndsWith("/");
+			bool flag = blobName == null || !blobName.EndsWith("/");
 			if (!flag)
 			{
 				blobName = PathMatch.Substring(blobName, 0, blobName.Length - 1);
