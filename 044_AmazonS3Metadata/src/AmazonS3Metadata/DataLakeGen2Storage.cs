@@ -68,10 +68,9 @@ namespace AmazonS3Metadata
 				{
 					path = PathMatch.Substring(path, 0, path.Length - 1);
 				}
-				string continuation;
+				string continuation = null;
 				do
 				{
-					continuation = null;
 					string filePath = AzureUrlHelper.BuildPath(this.settings.GetRemoteValue("ADLGen2FileSystem"), path, false);
 					string url = this.settings.GetRemoteValue("ADLGen2Domain") + filePath + "?recursive=true";
 					flag = StringUtils.IsNullOrEmpty(this.settings.GetProperty("Timeout"));
@@ -79,16 +78,19 @@ namespace AmazonS3Metadata
 					{
 						url = url + "&timeout=" + this.settings.GetProperty("Timeout");
 					}
-					// Headers come from the client's previous request, which before the first
-					// delete may belong to an unrelated earlier call.
+					if (continuation != null)
+					{
+						url = url + "&continuation=" + continuation;
+					}
+					this.client.Send(this.settings.GetProperties(), url, this.settings.GetRemoteValue("ADLGen2Account"), "DELETE", null);
+					// Headers come from the delete request just sent.
 					HeaderCollection headers = this.client.LastResponseHeaders();
+					continuation = null;
 					flag = (headers == null || !headers.ContainsKey("x-ms-continuation"));
 					if (!flag)
 					{
 						continuation = (string)headers.B("x-ms-continuation");
-						url = url + "&continuation=" + continuation;
 					}
-					this.client.Send(this.settings.GetProperties(), url, this.settings.GetRemoteValue("ADLGen2Account"), "DELETE", null);
 				}
 				while (continuation != null);
 				result = true;
