@@ -20,9 +20,9 @@ namespace AmazonS3Metadata
           	
 			for (int i = 0; i < data.Length; i++) 
 			{
-				// Outside text mode every byte, including the introducing escape, goes into the
+				// While a sequence is open every byte after the introducing escape goes into the
 				// sequence buffer until a final byte closes it.
-				if (this.textMode != true) 
+				if (this.textMode == true) 
 				{
           			sequence.y(data[i]);
 					if (IsSequenceComplete(data[i]) == true) 
