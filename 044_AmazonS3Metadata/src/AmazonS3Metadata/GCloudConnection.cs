@@ -38,6 +38,11 @@ namespace AmazonS3Metadata
                     long offset = 0;
                     byte[] chunk = new byte[chunkSize];
                     int read = content.W(chunk, 0, chunkSize);
+                    if (read <= 0)
+                    {
+                        UploadChunk(sessionUrl, new byte[0], "bytes */0");
+                    }
+
                     while (read > 0)
                     {
                         // A short final read is trimmed so that the body length matches the
