@@ -71,6 +71,7 @@ namespace CalendarEvents
 			{
 				SetValue("false");
 			}
+			valueFormat = 1;
 		}
 
 		/// <summary>
@@ -113,6 +114,7 @@ namespace CalendarEvents
 				TextBuffer text = new TextBuffer();
 				SetName(reader.H());
 				text.F(reader.ms());
+				valueFormat = text.jV("\"") ? 0 : 1;
 				Unquote(text);
 				SetValue(text.g());
 				SetKind(0);
