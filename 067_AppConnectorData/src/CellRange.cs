@@ -79,7 +79,7 @@ namespace App.Connector.Data
                         numericValue = numericValue + range[i];
                     }
 
-                    SetStartColumn(StringSplitter.GetIntValue(numericValue, 0));
+                    SetStartColumn(StringSplitter.GetIntValue(numericValue, 0) - 1);
                 }
             }
             else
@@ -117,7 +117,7 @@ namespace App.Connector.Data
                         numericValue = numericValue + range[i];
                     }
 
-                    SetEndColumn(StringSplitter.GetIntValue(numericValue, 0));
+                    SetEndColumn(StringSplitter.GetIntValue(numericValue, 0) - 1);
 
                 }
 
@@ -153,10 +153,10 @@ namespace App.Connector.Data
 
             for (int chNum = 0; chNum < colName.Length; chNum++)
             {
-                numericalValue += ConvertCharToIndex(colName[chNum]) * (int)Math.Pow(26, (colNameLen - (chNum + 1)));
+                numericalValue += (ConvertCharToIndex(colName[chNum]) + 1) * (int)Math.Pow(26, (colNameLen - (chNum + 1)));
             }
 
-            return numericalValue;
+            return numericalValue - 1;
         }
 
         private static int ConvertCharToIndex(char col)
@@ -182,10 +182,10 @@ namespace App.Connector.Data
 
             string returnVal = "";
 
-            while ((int)(divideVal / 26) > 1)
+            while (divideVal >= 26)
             {
                 returnVal = ConvertNumericTo1Char(divideVal % 26) + returnVal;
-                divideVal = (int)divideVal / 26;
+                divideVal = (int)divideVal / 26 - 1;
             }
 
             returnVal = ConvertNumericTo1Char(divideVal % 26) + returnVal;
