@@ -89,7 +89,7 @@ namespace App.Messaging {
 				}
 				else { //range is in R1C1 format.
 					// This drops the leading "R". For "R4C7" the first digits give row 4, the "C"
-					// is skipped, and the next digits give column index 7.
+					// is skipped, and the next digits give column 7, index 6.
 					range = StringHelper.Tail(range, 1);
 
 					string iMinYStr = "";
@@ -105,7 +105,7 @@ namespace App.Messaging {
 						iMinYStr = iMinYStr + range[index];
 						index++;
 					}
-					SetStartColumnIndex(FormatHelpers.ParseInt(iMinYStr, 0));
+					SetStartColumnIndex(FormatHelpers.ParseInt(iMinYStr, 0) - 1);
 				}
 			}
 			else {
@@ -137,7 +137,7 @@ namespace App.Messaging {
 						iMinYStr = iMinYStr + range[index];
 						index++;
 					}
-					SetEndColumnIndex(FormatHelpers.ParseInt(iMinYStr, 0));
+					SetEndColumnIndex(FormatHelpers.ParseInt(iMinYStr, 0) - 1);
 				}
 			}
 		}
@@ -168,15 +168,15 @@ namespace App.Messaging {
 		/// <param name="letter"></param>
 		/// <returns></returns>
 		public static int ColumnNameToIndex(string letter) {
-			// The name is read as base 26 with A=0. "B" gives 1, and "BA" gives 1*26 + 0 = 26.
-			// Characters outside A-Z count as 0.
+			// The name is read as base 26 with A=1, less one. "B" gives 1, and "BA" gives 2*26 + 1 - 1 = 52.
+			// Characters outside A-Z count as A.
 			letter = letter.ToUpper();
 			int numDigits = letter.Length;
 			int sum = 0;
 			for (int leftIndex = 0; leftIndex < letter.Length; leftIndex++) {
-				sum = sum + (CharToRangeNumber(letter[leftIndex]) * (int)System.Math.Pow(26, numDigits - (leftIndex + 1)));
+				sum = sum + ((CharToRangeNumber(letter[leftIndex]) + 1) * (int)System.Math.Pow(26, numDigits - (leftIndex + 1)));
 			}
-			return sum;
+			return sum - 1;
 		}
 
 		/// <summary>
@@ -216,9 +216,9 @@ namespace App.Messaging {
 			// Digits are built from the right, base 26 with A=0. 0 gives "A" and 25 gives "Z".
 			String retVal = "";
 
-			while (i / 26 > 1) {
+			while (i >= 26) {
 				retVal = RangeNumberToLetter(i % 26) + retVal;
-				i = i / 26;
+				i = i / 26 - 1;
 			}
 			retVal = RangeNumberToLetter(i % 26) + retVal;
 			return retVal;
