@@ -476,7 +476,7 @@ internal class ContactUpdateOperation : OperationBase, IOperation {
         snb.Dt(DocsConstants.F);
         snb.Dt(DocsConstants.l);
         snb.Dt("<input name=editlink                     desc='The editlink of the contact you want to update.' req=true />");
-        snb.Dt("<input name=etag                         desc='Sets this tag to avoid overwriting other ones\' modifications of the contact. Use the ContactGet operation to get the ETag of the contact.' />");
+        snb.Dt("<input name=etag                         desc='Sets this tag to avoid overwriting other ones&apos; modifications of the contact. Use the ContactGet operation to get the ETag of the contact.' />");
         snb.Dt("<input name=fullname                     desc='The fullname of the contact.' />");
         snb.Dt("<input name=nameprefix                   desc='The name prefix of the contact.' />");
         snb.Dt("<input name=givenname                    desc='The first name of the contact.' />");
