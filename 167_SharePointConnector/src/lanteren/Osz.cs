@@ -213,13 +213,14 @@ namespace lanteren {
     }
     /// <summary>
     /// Maps the key algorithm name to 1 for RSA, 2 for DSA, 3 for EC, 255 for any other name and 0
-    /// when there is no name. The lookup happens only when tf() reports -1, which means a
-    /// certificate is held on a store type below 6; otherwise tf()'s value is returned unchanged.
+    /// when there is no name. The lookup happens when tf() reports -1, which means a
+    /// certificate is held on a store type below 6, or 0 with a certificate given; otherwise
+    /// tf()'s value is returned unchanged.
     /// </summary>
     private int GetKeyAlgorithm(IntPtr cert)
     {
       int algorithm = this.tf();
-      if (algorithm == -1) {
+      if (algorithm == -1 || (algorithm == 0 && cert != IntPtr.Zero)) {
         string name = CertLib.GetPublicKeyAlgorithm(cert);
         if (name == null) {
           algorithm = 0;
@@ -610,8 +611,8 @@ namespace lanteren {
         } catch (NSSystemException ex) {
           throw new OnP(ex, 283, ex.Message);
         }
-        // The buffer holds 3000 bytes; size is updated to the encoded length, but the full buffer
-        // is what gets stored.
+        // The buffer holds 3000 bytes; size is updated to the encoded length, and the buffer is
+        // trimmed to it before it is stored.
         byte[] encoded = new byte[size];
         if (selfSigned) {
           info.Issuer = subjectName.GetBlob();
@@ -620,6 +621,9 @@ namespace lanteren {
           } catch (NSSystemException ex) {
             throw new OnP(ex, 283, ex.Message);
           }
+          byte[] trimmed = new byte[size];
+          Array.Copy(encoded, 0, trimmed, 0, size);
+          encoded = trimmed;
         } else {
           encoded = SignCertificate(info);
         }
