@@ -138,18 +138,25 @@ namespace CalendarEvents
       {
         output.XG (newLine);
       }
-      // An unnamed leaf is a bare value, quoted only when its type is unset.
+      // An unnamed leaf is a bare value, quoted only when its type is unset, and then escaped as
+      // a named one is.
       if (! hasChildren && StringUtil2.LC (GetElementName ()))
       {
         output.XG (indent);
-        if (this.GetElementType () == TypeUnset)
+        if (this.GetElementType () == TypeUnset && ! StringUtil2.LC (elementValue))
         {
-          output.XG ("\"");
-        }
-        output.XG (GetValue ());
-        if (this.GetElementType () == TypeUnset)
+          output.XG (GetFormattedValue ());
+        } else
         {
-          output.XG ("\"");
+          if (this.GetElementType () == TypeUnset)
+          {
+            output.XG ("\"");
+          }
+          output.XG (GetValue ());
+          if (this.GetElementType () == TypeUnset)
+          {
+            output.XG ("\"");
+          }
         }
       } else
       {
