@@ -254,19 +254,26 @@ namespace rno150J
 				writer.CB(delim);
 			}
 
-			// A leaf with no name is an array item and is written as a bare value, quoted only for
-			// StringType.
+			// A leaf with no name is an array item and is written as a bare value, quoted and
+			// escaped only for StringType.
 			if (!parentIsJsonObject && XUG.DB(GetElementName()))
 			{
 				writer.CB(indent);
-                if (GetElementType() == StringType)
+				if (GetElementType() == StringType && !XUG.DB(elementContent))
 				{
-					writer.CB("\"");
+					writer.CB(GetElementContent());
 				}
-				writer.CB(GetRawElementContent());
-                if (GetElementType() == StringType)
+				else
 				{
-					writer.CB("\"");
+					if (GetElementType() == StringType)
+					{
+						writer.CB("\"");
+					}
+					writer.CB(GetRawElementContent());
+					if (GetElementType() == StringType)
+					{
+						writer.CB("\"");
+					}
 				}
 
 			}
