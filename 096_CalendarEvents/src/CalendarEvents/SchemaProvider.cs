@@ -40,8 +40,8 @@ SchemaRows.CreateColumnSchema(catalog,schema,"sys_connection_props","Name",ordin
 =new ItemList<AttributeItemBase>();columns.Add(SchemaRows.CreateColumnSchema(catalog,schema,"sys_connection_props",
 "Name",0,"string",false,true));columns.Add(SchemaRows.CreateColumnSchema(catalog,schema,"sys_connection_props","Value",1,
 "string",false,true));}else{if(StringUtil2.NT("DUAL",select.m)){columns=new ItemList<AttributeItemBase>();columns.Add(SchemaRows.CreateColumnSchema(catalog,schema,"DUAL","DUMMY",0,"string",false,true));}else{SqlParser columnQuery=SqlParser.F(
-"Select * from sys_tablecolumns WHERE TableName="+select.m);columns=this.GetMetadataRows(columnQuery.
-j(),null);}}}}}}}}}columnMap.O(select.m.ToLowerInvariant(),columns);ReaderBase reader=new ResultSetReader(rows,columnMap,select,this.connection);return reader
+"Select * from sys_tablecolumns WHERE TableName='"+select.m.Replace("'","''")+"'");columns=this.GetMetadataRows(columnQuery.
+j(),null);}}}}}}}}}columnMap.O((select.m??"").ToLowerInvariant(),columns);ReaderBase reader=new ResultSetReader(rows,columnMap,select,this.connection);return reader
 ;}public static ItemList<AttributeItemBase> TablesSchema(string catalog,string schema){ItemList<AttributeItemBase> columns=new ItemList<AttributeItemBase>();int ordinal=0;columns.
 Add(SchemaRows.CreateColumnSchema(catalog,schema,"sys_tables","Id",ordinal++,"string",true,true));columns.Add(SchemaRows.CreateColumnSchema(catalog,schema,"sys_tables",
 "SchemaName",ordinal++,"string",false,true));columns.Add(SchemaRows.CreateColumnSchema(catalog,schema,"sys_tables","TableName",ordinal++,
