@@ -169,13 +169,13 @@ namespace Formatters
 			else
 			{
 				/* not a metadata table: describe its columns through sys_tablecolumns */
-				ParsedQuery tableMetadata = ParsedQuery.F("Select * from sys_tablecolumns WHERE TableName=" + selectCmd.bdw);
+				ParsedQuery tableMetadata = ParsedQuery.F("Select * from sys_tablecolumns WHERE TableName='" + selectCmd.bdw.Replace("'", "''") + "'");
 				metadataArgs = this.GetMetadataRows(tableMetadata.s(), null);
 			}
 
 			// Entries are keyed by the lowercased table name, so "SYS_TABLES" and "sys_tables"
 			// land under the same key.
-			materializedTables.h(selectCmd.bdw.ToLowerInvariant(), metadataArgs);
+			materializedTables.h((selectCmd.bdw ?? "").ToLowerInvariant(), metadataArgs);
 
 			QueryCursor result = new MetadataResultSet(lastSelectArgs, materializedTables, selectCmd, connection);
 			return result;
