@@ -161,7 +161,7 @@ namespace cos160P
 			
 			// The layout is keyed by the lower-cased table name, so the reader must look it up in
 			// lower case whatever casing the query used.
-			resultMetaTables.W(select.l.ToLowerInvariant(), metatables);
+			resultMetaTables.W((select.l ?? "").ToLowerInvariant(), metatables);
 			return new ScriptDataReader(rows, resultMetaTables, (QueryBase)select, connection);
 		}
 		
