@@ -106,6 +106,10 @@ namespace SecureStorage
 		{
 			SqlTextBuilder sql = new SqlTextBuilder();
 			sql.Append("SELECT ");
+			if (Distinct)
+			{
+				sql.Append("DISTINCT ");
+			}
 			if (isAggregate)
 			{
 				sql.Append("_LAST_ ");
