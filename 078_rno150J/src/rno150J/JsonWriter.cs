@@ -247,7 +247,7 @@ namespace rno150J
 												tmpNode.AddChild(arrayNode);
 											}
 
-                                            if (!tmpNode.GetChild(0).GetElementName().Equals("Row"))
+                                            if (tmpNode.GetChildElements().c() == 0 || !tmpNode.GetChild(0).GetElementName().Equals("Row"))
 											{
                                                 JsonElement iE = new JsonElement("", value, elementType);
                                                 tmpNode.AddChild(iE);
