@@ -97,8 +97,11 @@ namespace dcp220h {
             }
 
             if (size < N) {
-                // Blocks wholly past the new size are dropped, but the last kept block may still
-                // hold stale bytes beyond the size.
+                // Blocks wholly past the new size are dropped, and the last kept block has its
+                // bytes beyond the size cleared.
+                if (BlockOffset(size) > 0) {
+                    System.Array.Clear(c[BlockIndex(size)], BlockOffset(size), 4096 - BlockOffset(size));
+                }
                 for (int index = BlockCount(size); index < BlockCount(N); index++) {
                     c[index] = null;
                 }
