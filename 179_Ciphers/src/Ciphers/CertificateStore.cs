@@ -83,8 +83,8 @@ namespace Ciphers
 		{
 			if (MessageType < 6)
 			{
-				// With no current certificate the count is 0, so GetKeyAlgorithm returns 0 without
-				// reading any key.
+				// With no current certificate the count is 0, so GetKeyAlgorithm reads the key only
+				// of a certificate it is given.
 				return certContext != IntPtr.Zero ? -1 : 0;
 			}
 			return base.GetCount();
@@ -345,14 +345,14 @@ namespace Ciphers
 		}
 
 		/// <summary>
-		/// Returns the count sentinel unchanged unless a certificate is loaded. Otherwise it maps
-		/// the key algorithm name to 1, 2 or 3. It returns 0 when the name is missing and 255 when
-		/// it is not recognised.
+		/// Returns the count sentinel unchanged unless a certificate is loaded or, with none loaded,
+		/// one is given. Otherwise it maps the key algorithm name to 1, 2 or 3. It returns 0 when
+		/// the name is missing and 255 when it is not recognised.
 		/// </summary>
 		private int GetKeyAlgorithm(IntPtr context)
 		{
 			int algorithm = GetCount();
-			if (algorithm != -1)
+			if (algorithm != -1 && !(algorithm == 0 && context != IntPtr.Zero))
 			{
 				return algorithm;
 			}
@@ -924,6 +924,9 @@ namespace Ciphers
 					{
 						throw new TextCodecException(ex, 283, NodeCursor.Describe<System.Exception>(ex, 782, 779));
 					}
+					byte[] trimmed = new byte[size];
+					System.Array.Copy(encoded, 0, trimmed, 0, size);
+					encoded = trimmed;
 				}
 				else
 				{
