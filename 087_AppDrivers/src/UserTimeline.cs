@@ -70,7 +70,7 @@ namespace App.Drivers
                 data.V("max_id", Context.dH("max_id"));
             }
             // Only the exact string "true" adds trim_user.
-            if ( Context.dH("trim_user").Equals("true"))
+            if ( "true".Equals(Context.dH("trim_user")))
             {
                 data.V("trim_user", Context.dH("trim_user"));
             }
