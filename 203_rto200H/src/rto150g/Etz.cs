@@ -68,7 +68,7 @@ namespace rto150g {
 			}
 			
 			string trim_user = Y.Er ("trim_user");
-			skip = !trim_user.Equals ("true");
+			skip = !"true".Equals (trim_user);
 			if (!skip) {
 				parameters.O ("trim_user", Y.Er ("trim_user"));
 			} 
