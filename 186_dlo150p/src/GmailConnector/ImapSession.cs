@@ -1423,6 +1423,8 @@ namespace GmailConnector
 					position += lines[index].Length + 2;
 					NotifyProgress(1, position, lines[index] + "\r\n");
 				}
+				if (lines[index].Length == 0)
+					continue;
 				string name = "";
 				string value = lines[index];
 				if (!char.IsWhiteSpace(lines[index][0]))
@@ -2187,6 +2189,7 @@ namespace GmailConnector
 						ExecuteCommand("LIST \"\"", EncodeMailboxName(mailbox));
 						break;
 					case 16:
+						mailboxes.Clear();
 						ExecuteCommand("LSUB \"\"", EncodeMailboxName(mailbox));
 						break;
 					case 17:
@@ -2463,11 +2466,11 @@ namespace GmailConnector
 
 		private void AddHeader(string name, string value, bool unchanged)
 		{
-			if (name.Length == 0 && !(headerLimit != -1 && headers.d() > headerLimit))
+			if (name.Length == 0 && headers.d() > 0 && !(headerLimit != -1 && headers.d() > headerLimit))
 			{
 				((HeaderItem)headers.o()).q(value, unchanged);
 			}
-			else if (headerLimit == -1 || headers.d() < headerLimit)
+			else if (name.Length > 0 && (headerLimit == -1 || headers.d() < headerLimit))
 			{
 				headers.h(new HeaderItem(name, value));
 			}
