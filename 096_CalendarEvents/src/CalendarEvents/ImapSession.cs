@@ -1209,6 +1209,8 @@ namespace CalendarEvents
 					num += array[i].Length + 2;
 					OnBodyData(1, num, array[i] + "\r\n");
 				}
+				if (array[i].Length == 0)
+					continue;
 				string text = "";
 				string text2 = array[i];
 				// A line starting with ':' becomes a field only when empty field names are
@@ -2075,6 +2077,7 @@ namespace CalendarEvents
 					SendCommand("LIST \"\"", EncodeMailboxName(mailbox));
 					break;
 				case 16:
+					mailboxes.Clear();
 					SendCommand("LSUB \"\"", EncodeMailboxName(mailbox));
 					break;
 				case 17:
@@ -2384,11 +2387,11 @@ namespace CalendarEvents
 		/// </summary>
 		private void AddHeader(string aa, string ab, bool ac)
 		{
-			if (aa.Length == 0 && (headerLimit == -1 || headers.A() <= headerLimit))
+			if (aa.Length == 0 && headers.A() > 0 && (headerLimit == -1 || headers.A() <= headerLimit))
 			{
 				((ImapHeader)headers.x()).K(ab, ac);
 			}
-			else if (headerLimit == -1 || headers.A() < headerLimit)
+			else if (aa.Length > 0 && (headerLimit == -1 || headers.A() < headerLimit))
 			{
 				headers.r(new ImapHeader(aa, ab));
 			}
