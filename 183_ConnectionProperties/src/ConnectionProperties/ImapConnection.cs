@@ -2588,6 +2588,7 @@ namespace ConnectionProperties
                   this.SendCommand("LIST \"\"",this.EncodeFolderName(this.folder));
                   break;
                case 16:
+                  this.folders.Clear();
                   this.SendCommand("LSUB \"\"",this.EncodeFolderName(this.folder));
                   break;
                case 17:
