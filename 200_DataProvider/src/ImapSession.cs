@@ -1965,6 +1965,7 @@ mailboxes.Clear();
 RunCommand("LIST \"\"", EncodeMailboxName(mailbox));
 break;
 case 16:
+mailboxes.Clear();
 RunCommand("LSUB \"\"", EncodeMailboxName(mailbox));
 break;
 case 17:
