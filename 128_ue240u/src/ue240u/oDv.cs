@@ -2637,6 +2637,7 @@ namespace ue240u
 					SendCommand("LIST \"\"", EncodeMailbox(mailbox));
 					break;
 				case 16:
+					mailboxes.Clear();
 					SendCommand("LSUB \"\"", EncodeMailbox(mailbox));
 					break;
 				case 17:
