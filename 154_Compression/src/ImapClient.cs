@@ -2781,6 +2781,7 @@ namespace Compression
                         SendCommand("LIST \"\"", EncodeMailbox(this.mailbox));
                         break;
                     case 16:
+                        this.mailboxes.Clear();
                         SendCommand("LSUB \"\"", EncodeMailbox(this.mailbox));
                         break;
                     case 17:
