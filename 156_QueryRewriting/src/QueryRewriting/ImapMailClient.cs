@@ -2494,6 +2494,7 @@ namespace QueryRewriting {
             Execute("LIST \"\"", EncodeMailboxName(mailbox));
             break;
           case 16:
+            folders.Clear();
             Execute("LSUB \"\"", EncodeMailboxName(mailbox));
             break;
           case 17:
