@@ -78,7 +78,10 @@ namespace almera
 				BWP SelectedNS = new BWP(_ns.A(ec));
 				if (SelectedNS != null)
 				{
-					_node.HT(SelectedNS.J, SelectedNS.I);
+					if (_node != null)
+					{
+						_node.HT(SelectedNS.J, SelectedNS.I);
+					}
 				}
 				else
 				{
