@@ -148,7 +148,10 @@ namespace ConnectionProperties
 				NamespaceDeclaration nsDeclaration = new NamespaceDeclaration(unset.namespaceSelector.D(context));
 				if (nsDeclaration != null)
 				{
-					ns.RemoveSetting(nsDeclaration.U, nsDeclaration.y);
+					if (ns != null)
+					{
+						ns.RemoveSetting(nsDeclaration.U, nsDeclaration.y);
+					}
 				}
 				else
 				{
