@@ -122,8 +122,10 @@ namespace dlo150p
 				// Always true for a new object, so the else branch does not run.
 				if (nsdef != null)
 				{
-					// l is used before the null check below.
-					this.l.OE(nsdef.S, nsdef.t);	// remove the namespace on the current item object
+					if (this.l != null)
+					{
+						this.l.OE(nsdef.S, nsdef.t);	// remove the namespace on the current item object
+					}
 				}
 				else
 				{
