@@ -82,7 +82,10 @@ namespace dxo150O
 				ns = new LDG(nsName.d(context));
 				if (ns != null)
 				{
-					g.vr(ns.r, ns.U);
+					if (g != null)
+					{
+						g.vr(ns.r, ns.U);
+					}
 				}
 				else
 				{
