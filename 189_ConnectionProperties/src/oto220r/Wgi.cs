@@ -100,7 +100,9 @@ internal sealed class Wgi : WHN {
 			if (!k) {
 				// The namespace is declared on the target before any removal, so it applies even
 				// when no attribute is removed.
-				data.Mi(nsDecl.b, nsDecl.U);
+				if (data != null) {
+					data.Mi(nsDecl.b, nsDecl.U);
+				}
 			}
 			else {
 				throw new WHq(keyword.on(), "Invalid namespace declaration: " + keyword.nsDeclaration.j(context), keyword.script);
