@@ -86,13 +86,16 @@ namespace MarketoConnector
       var envelope = BuildEnvelope(sb.ToString());
       this.SoapClient.R(envelope);
       
-      try
+      if (StringSplitter.uV(ResponseXML))
       {
-        ResponseXML = this.SoapClient.b();
-      }
-      catch (ConnectorException ex)
-      {
-        ThrowFault(this, ex, this.SoapClient.F(), "MarketoOpsCampaigns");
+        try
+        {
+          ResponseXML = this.SoapClient.b();
+        }
+        catch (ConnectorException ex)
+        {
+          ThrowFault(this, ex, this.SoapClient.F(), "MarketoOpsCampaigns");
+        }
       }
 
       var writer = new ReportWriter(context);
@@ -102,9 +105,8 @@ namespace MarketoConnector
       writer.A(ResponseXML, new JsonPathMap(), responseXPath, true);
 
       // With no campaigns found and no source given, the query runs once more with the source set
-      // to SALES. Setting Source first is what stops a third run. The count is read from the
-      // successRequestCampaign path.
-      if (SoapOperation.Equals("GetCampaignsForSource") && StringSplitter.h(EncryptValue(ResponseXML, "/Envelope/Body/successRequestCampaign/result/returnCount"), 0) == 0 && this.Source.Length == 0)
+      // to SALES. Setting Source first is what stops a third run.
+      if (SoapOperation.Equals("GetCampaignsForSource") && StringSplitter.h(EncryptValue(ResponseXML, "/Envelope/Body/successGetCampaignsForSource/result/returnCount"), 0) == 0 && this.Source.Length == 0)
       {
         this.Source = "SALES";
         Run(context);
