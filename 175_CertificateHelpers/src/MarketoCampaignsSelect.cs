@@ -66,13 +66,16 @@ namespace CertificateHelpers
 			}
 			string lsS = this.BuildEnvelope(fjO.ToString());
 			this.Handler.SetPostData(lsS);
-			try
+			if (ValueHelper.xD(text))
 			{
-				text = this.Handler.Post();
-			}
-			catch (MarketoException2 rsbException)
-			{
-				this.ThrowFault(this, rsbException, this.Handler.ResponseText(), "MarketoOpsCampaigns");
+				try
+				{
+					text = this.Handler.Post();
+				}
+				catch (MarketoException2 rsbException)
+				{
+					this.ThrowFault(this, rsbException, this.Handler.ResponseText(), "MarketoOpsCampaigns");
+				}
 			}
 
 			ResponseProcessor fGu = new ResponseProcessor(V);
