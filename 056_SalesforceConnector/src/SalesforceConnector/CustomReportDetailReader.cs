@@ -48,7 +48,7 @@ namespace SalesforceConnector
 			}
 
 			string strReportUrl = wd.AX("reportUrl");
-			string serverUrl = wd.AX("serverurl");
+			string serverUrl = this.ServerUrl;
 			int sfIndex = serverUrl.IndexOf("salesforce.com/");
 			serverUrl = ColumnPathHelper.d(serverUrl, 0, (sfIndex + "salesforce.com/".Length));
 
