@@ -51,7 +51,7 @@ namespace SalesforceConnector
 			}
 
 			String strReportUrl = wd.AX("reportUrl");
-			String serverUrl = wd.AX("serverurl");
+			String serverUrl = ServerUrl;
 			int sfIndex = serverUrl.IndexOf("salesforce.com/");
 			serverUrl = ColumnPathHelper.d(serverUrl, 0, (sfIndex + "salesforce.com/".Length));
 
