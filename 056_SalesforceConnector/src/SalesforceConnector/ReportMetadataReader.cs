@@ -35,7 +35,7 @@ namespace SalesforceConnector
 
 			string reportUrl = context.AX("reportUrl");
 			string reportId = context.AX("reportId");
-			string serverUrl = context.AX("serverurl");
+			string serverUrl = this.ServerUrl;
 			int sfIndex = serverUrl.IndexOf("salesforce.com/");
 			serverUrl = ColumnPathHelper.d(serverUrl, 0, (sfIndex + "salesforce.com/".Length));
 
