@@ -8,7 +8,7 @@ namespace rfo220k
 		public void qr(RvR context)
 		{
 			if(Htv.gj(context.XW("sessionid"))||Htv.gj(context.XW("serverurl"))){this.S(context);}else{fly=context.XW("serverurl");flx=context.XW("sessionid");}
-			string reportUrl=context.XW("reportUrl"),reportId=context.XW("reportId"),serverUrl=context.XW("serverurl");
+			string reportUrl=context.XW("reportUrl"),reportId=context.XW("reportId"),serverUrl=fly;
 			int index=serverUrl.IndexOf("salesforce.com/");
 			serverUrl=UOQ.h(serverUrl,0,index+"salesforce.com/".Length);
 			if(Htv.gj(reportId)){throw new HtR("Unable to get customer report, please fill the report ID.");}
