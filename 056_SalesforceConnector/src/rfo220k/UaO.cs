@@ -28,7 +28,7 @@ namespace rfo220k
 			string reportId=context.XW("ReportId");
 			if(Htv.gj(reportId)){throw UKR.v("300","The attribute {0} is required by {1}.",new object[2]{"ReportId","GetCustomReportRest"});}
 			if(Htv.gj(context.XW("sessionid"))||Htv.gj(context.XW("serverurl"))){this.S(context);}else{fly=context.XW("serverurl");flx=context.XW("sessionid");}
-			string reportUrl=context.XW("reportUrl"),serverUrl=context.XW("serverurl");
+			string reportUrl=context.XW("reportUrl"),serverUrl=fly;
 			int index=serverUrl.IndexOf("salesforce.com/");
 			serverUrl=UOQ.h(serverUrl,0,index+"salesforce.com/".Length);
 			allColumns=!Htv.gj(context.XW("allcolumns"));
