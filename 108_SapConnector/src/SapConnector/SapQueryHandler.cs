@@ -424,7 +424,14 @@ namespace SapConnector{
 			}
 			else{
 				Criterion sapCriterion = (Criterion)sapCriteria;
-				FilterEntry entry = new FilterEntry(sapCriterion.Column.Name, sapCriterion.Operator, sapCriterion.Value.Text, sapCriterion.Value.Text);
+				string value = sapCriterion.Value.Text;
+				if (sapCriterion.Value.IsParameter() && colDefined != null){
+					RowRecord sapInitialVal = ParameterNameHelper.FindRecord(colDefined, sapCriterion.Value.Text);
+					if (sapInitialVal != null && sapInitialVal.Value != null){
+						value = "" + sapInitialVal.Value;
+					}
+				}
+				FilterEntry entry = new FilterEntry(sapCriterion.Column.Name, sapCriterion.Operator, value, value);
 				if(entry.Operator.ToUpper().Equals("LIKE")){
 					entry.Value = HttpUtil.Replace(entry.Value, "%", "*");
 					entry.OtherValue = HttpUtil.Replace(entry.OtherValue, "%", "*");
