@@ -1187,7 +1187,17 @@ namespace App.Records
 
             var opredicate = (jI)(condition);
 
-            var qV = new FilterCondition(opredicate.A.t, opredicate.bqt, opredicate.s.t, opredicate.s.t);
+            string value = opredicate.s.t;
+            if (opredicate.s.q() && parameters != null)
+            {
+                KB oValue = Kp.I(parameters, opredicate.s.t);
+                if (!(oValue == null || oValue.T == null))
+                {
+                    value = oValue.T + "";
+                }
+            }
+
+            var qV = new FilterCondition(opredicate.A.t, opredicate.bqt, value, value);
 
             // In LIKE values, the % wildcard is turned into *.
             if ((qV.operatorName.ToUpper().Equals("LIKE")))
