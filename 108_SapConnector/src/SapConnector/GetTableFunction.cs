@@ -240,6 +240,10 @@ namespace SapConnector
         } // for (int i=0;i< ParamWriter.F();i++)
         IAttributeRow attributeRow = context.Hq();
         NameValueStore keyIndex = new NameValueStore();
+        for (int col=0;col<columnNames.m();col++)
+        {
+            keyIndex.J(columnNames.e(col), col);
+        }
         // The key index is set before the NoData return so a schema-only request still gets an
         // output row set up.
         attributeRow.UseVectorItem(true);
