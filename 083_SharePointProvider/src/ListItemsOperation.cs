@@ -64,11 +64,12 @@ namespace SharePointProvider
 			{
 				client.Config("ExpandRecurrence=" + ctx.GetInput("expandrecurrence"));
 			}
-			if (!PlatformHelper.IsNullOrEmpty(ctx.GetInput("itemmarker"))) 
+			string nextPage = PlatformHelper.IsNullOrEmpty(ctx.GetInput("nextpage")) ? ctx.GetInput("itemmarker") : ctx.GetInput("nextpage");
+			if (!PlatformHelper.IsNullOrEmpty(nextPage)) 
 			{
 				// The paging marker from a previous result page is decoded before it is handed
 				// back to the service.
-				client.SetPositionNext(PlatformHelper.Decode(ctx.GetInput("itemmarker")));
+				client.SetPositionNext(PlatformHelper.Decode(nextPage));
 			}
 			if (!PlatformHelper.IsNullOrEmpty(ctx.GetInput("filter"))) 
 			{
