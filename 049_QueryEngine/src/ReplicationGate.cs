@@ -80,17 +80,20 @@ namespace QueryEngine
                     state = new MonitorReplicationGate.GateState();
                     States.Swap(this.resourceName, state);
                 }
-                condition = !state.IsSignaled;
-                if (!condition)
+                lock (state)
                 {
-                    state.IsSignaled = false;
-                    return;
+                    condition = !state.IsSignaled;
+                    if (!condition)
+                    {
+                        state.IsSignaled = false;
+                        return;
+                    }
                 }
             } finally { if (lockTaken) { Monitor.Exit(lockObject);
                 }
             }
-            // Between leaving the shared lock and entering the state lock, a Release can pulse
-            // with no one waiting. That pulse is lost, and this Wait then runs until its timeout.
+            // IsSignaled is checked again under the state lock, so a Release between leaving the
+            // shared lock and entering the state lock is not missed.
             stateLockTaken = false;
             MonitorReplicationGate.GateState stateLock = default(MonitorReplicationGate.GateState);
             try { Monitor.Enter(stateLock = state, ref stateLockTaken);
@@ -99,7 +102,11 @@ namespace QueryEngine
                     // A timeout makes Monitor.Wait return false without throwing, so the call
                     // returns normally. Only an exception from the wait is turned into
                     // ReplicateBusyException.
-                    WaitOn(state, timeout);
+                    while (!state.IsSignaled)
+                    {
+                        if (!WaitOn(state, timeout)) break;
+                    }
+                    state.IsSignaled = false;
                 }
                 catch (Exception )
                 {
@@ -128,11 +135,11 @@ namespace QueryEngine
                 if (!condition)
                 {
                     state = States.GetItem(this.resourceName);
-                    state.IsSignaled = true;
                     stateLockTaken = false;
                     // The state lock is taken while the shared lock is still held, which is the
                     // same order Wait uses, so the two methods cannot deadlock on each other.
                     try { Monitor.Enter(stateLock = state, ref stateLockTaken);
+                        state.IsSignaled = true;
                         PulseOn(state);
                     } finally { if (stateLockTaken) { Monitor.Exit(stateLock);
                         }
@@ -142,8 +149,8 @@ namespace QueryEngine
                 }
             }
         }
-        private static void WaitOn(object target, int timeout)
-            { System.Threading.Monitor.Wait(target, timeout); }
+        private static bool WaitOn(object target, int timeout)
+            { return System.Threading.Monitor.Wait(target, timeout); }
                 private static void PulseOn(object target)
                 { Monitor.Pulse(target); }
         /// <summary>
