@@ -54,11 +54,14 @@ namespace DataProvider
 
 				// A free entry is taken at once while SyncLock is still held, so two callers
 				// cannot both see it as free.
-				shouldWaitOnReplicationCompletion = mutexInstance.isFree;
-				if (shouldWaitOnReplicationCompletion == true)
+				lock (mutexInstance)
 				{
-					mutexInstance.isFree = false;
-					return;
+					shouldWaitOnReplicationCompletion = mutexInstance.isFree;
+					if (shouldWaitOnReplicationCompletion == true)
+					{
+						mutexInstance.isFree = false;
+						return;
+					}
 				}
 			}
 			finally
@@ -66,8 +69,8 @@ namespace DataProvider
 				System.Threading.Monitor.Exit(tmpCachedSyncLock);
 			}
 
-			// SyncLock is released before waiting. A Pulse in that gap is lost, and the waiter
-			// runs out its timeout.
+			// SyncLock is released before waiting. isFree is checked again under the entry lock,
+			// so a Release in that gap is not missed.
 			System.Threading.Monitor.Enter(tmpInstanceLock = mutexInstance);
 			try
 			{
@@ -75,7 +78,11 @@ namespace DataProvider
 				{
 					// Monitor.Wait returns false on timeout rather than throwing, so after a
 					// timeout this returns with isFree left unchanged.
-					Wait(mutexInstance, timeout_milliseconds);
+					while (!mutexInstance.isFree)
+					{
+						if (!Wait(mutexInstance, timeout_milliseconds)) break;
+					}
+					mutexInstance.isFree = false;
 				}
 				catch (System.Exception)
 				{
@@ -100,13 +107,13 @@ namespace DataProvider
 				if (shouldWaitOnReplicationCompletion == true)
 				{
 					mutexInstance = Entries.Lookup(_operationName);
-					// Marked free before the pulse, so a woken waiter that checks the entry finds
-					// it free.
-					mutexInstance.isFree = true;
 					System.Object tmpState;
 					System.Threading.Monitor.Enter(tmpState = mutexInstance);
 					try
 					{
+						// Marked free before the pulse, so a woken waiter that checks the entry
+						// finds it free.
+						mutexInstance.isFree = true;
 						// Pulse wakes one waiter, and only one that is already waiting on this
 						// entry.
 						Pulse(mutexInstance);
@@ -123,9 +130,9 @@ namespace DataProvider
 			}
 		}
 
-		private static void Wait(System.Object @this, int @base)
+		private static bool Wait(System.Object @this, int @base)
 		{
-			System.Threading.Monitor.Wait(@this, @base);
+			return System.Threading.Monitor.Wait(@this, @base);
 		}
 
 		private static void Pulse(System.Object @this)
