@@ -47,7 +47,7 @@ namespace dxo150V {
 			}
 			// A delete sends only the first path containing "Status", set to "DELETED", and
 			// ignores the supplied values.
-			if (context.rL("Operation").Equals("DELETE")) {
+			if (Emi.X(context.rL("Operation"), "DELETE")) {
 				if (!EXS.Ul(context.rL("ResourceId"))) {
 					url += "/" + context.rL("ResourceId");
 				} else {
