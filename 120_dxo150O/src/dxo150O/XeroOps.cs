@@ -39,9 +39,7 @@ namespace dxo150O {
             if (context.Hj("xmlRequestPath") != context.Hj("xmlRequestPathValue")) {
                 throw new LVJ("XeroOpsSendData", "You must specify an xmlRequestPath for each xmlRequestPathValue, and vice versa.");
             }
-            // This test uses exact-case Equals, while the operation switch below uses LNG.b. Any
-            // value that fails this test takes the else branch.
-            if (context.HS("Operation").Equals("DELETE")) {
+            if (LNG.b(context.HS("Operation"), "DELETE")) {
                 if (!LmJ.jW(context.HS("ResourceId"))) {
                     url += "/" + context.HS("ResourceId");
                 } else {
