@@ -578,11 +578,11 @@ namespace Buffering
 
 							if (SubRepeatColumns.Contains(col.ToLower()) && colpath.StartsWith(prefix))
 							{
-							    inSet.Add(col + "#" + lineItemId);
+							    inSet.Add(col.ToLower() + "#" + lineItemId);
 							}
 							else
 							{
-                                inSet.Add(col);
+                                inSet.Add(col.ToLower());
 							}
 
 							inValues.Add(id.aJ(col));
@@ -792,7 +792,7 @@ namespace Buffering
 								{
 									outIns.VN("xmlRequestPathValue#", subtag.ToLower());
 								}
-								else if (StringHelper.n(datatype, "datetime"))
+								else if (StringHelper.n(datatype, "datetime") && !subtag.Equals(""))
 								{
 									XeroDate date2 = XeroDate.E(subtag, false, true);
 
