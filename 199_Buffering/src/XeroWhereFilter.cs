@@ -349,7 +349,7 @@ namespace Buffering
 				else
 				{
 					// The else covers default end character interpretation...
-					value = "\"" + value + "\"";
+					value = "==\"" + value + "\"";
 				}
 			}
 			else
