@@ -423,11 +423,11 @@ namespace dxo150V
               b = !subListColumns.Contains(attr.ToLower()) || !relativePath.StartsWith(subPath);
               if (!b)
               {
-                names.Add(attr + "#" + subIndex);
+                names.Add(attr.ToLower() + "#" + subIndex);
               }
               else
               {
-                names.Add(attr);
+                names.Add(attr.ToLower());
               }
               items.Add(row.GetAttr(attr));
             }
@@ -609,7 +609,7 @@ namespace dxo150V
                 }
                 else
                 {
-                  b = !Emi.X(dataType, "datetime");
+                  b = !Emi.X(dataType, "datetime") || value.Equals("");
                   if (!b)
                   {
                     string dateValue = EXi.V(value, false, true).w("yyyy-MM-dd'T'HH:mm:ss");
@@ -650,8 +650,8 @@ namespace dxo150V
                 }
                 else
                 {
-                  // An empty datetime is passed through unchanged rather than parsed. The
-                  // positioned branch above has no such check.
+                  // An empty datetime is passed through unchanged rather than parsed, as in the
+                  // positioned branch above.
                   b = !Emi.X(dataType, "datetime") || value.Equals("");
                   if (!b)
                   {
