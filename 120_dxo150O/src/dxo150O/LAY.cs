@@ -455,11 +455,11 @@ namespace dxo150O
 							pt=!cdy.Contains(attrName.ToLower()) || !requestPath.StartsWith(subPath);
 							if (!pt)
 							{
-								names.Add((attrName + ("#" + rowNumber)));
+								names.Add((attrName.ToLower() + ("#" + rowNumber)));
 							}
 							else
 							{
-								names.Add(attrName);
+								names.Add(attrName.ToLower());
 							}
 							values.Add(row.GetAttr(attrName));
 						}
@@ -690,7 +690,7 @@ namespace dxo150O
 									}
 									else
 									{
-										pt=!LNG.b(dataType,"datetime");
+										pt=!LNG.b(dataType,"datetime") || cellValue.Equals("");
 										if (!pt)
 										{
 											string formatted;
