@@ -648,7 +648,10 @@ namespace rpo150X
                 Ceo ino = new Ceo(this.ns.Q(cx));
                 if (ino != null)
                 {
-                    dCol.nv(ino.Q, ino.bns);
+                    if (dCol != null)
+                    {
+                        dCol.nv(ino.Q, ino.bns);
+                    }
                 }
                 else
                 {
