@@ -796,7 +796,9 @@ namespace SapConnector
             // Write buffering is off, so the body streams out instead of being held in memory. A
             // length or chunked mode must then be set before writing.
             request.AllowWriteStreamBuffering = false;
+            string pendingCookies = httpCookies;
             sentBytes = GetRequestBytes(method);
+            httpCookies = pendingCookies;
             ObjectList headers = new ObjectList();
             HeaderUtils.ParseHeaders(headers, BuildRequestHeaders(method, false));
             foreach (HttpHeader header in headers)
@@ -838,6 +840,9 @@ namespace SapConnector
                         continue;
                     case "User-Agent":
                         request.UserAgent = header.GetValue();
+                        continue;
+                    case "Range":
+                        ApplyRange(request, range);
                         continue;
                 }
                 request.Headers[header.GetName()] = header.GetValue();
@@ -1186,6 +1191,28 @@ namespace SapConnector
             }
             bool result = accepted[0];
             return result;
+        }
+
+        private static void ApplyRange(HttpWebRequest request, string value)
+        {
+            foreach (string part in value.Split(','))
+            {
+                int dash = part.IndexOf('-');
+                string from = part.Substring(0, dash).Trim();
+                string to = part.Substring(dash + 1).Trim();
+                if (from.Length == 0)
+                {
+                    request.AddRange(-long.Parse(to));
+                }
+                else if (to.Length == 0)
+                {
+                    request.AddRange(long.Parse(from));
+                }
+                else
+                {
+                    request.AddRange(long.Parse(from), long.Parse(to));
+                }
+            }
         }
 
         private void OnAsyncCompleted(IAsyncResult result)
