@@ -68,6 +68,7 @@ namespace almera
 						continue;
 					// Any event resets the idle counter.
 					spincnt = 0;
+					bool callbackInvoked = false;
 					try
 					{
 						// execute one node that was stored in the loop
@@ -85,14 +86,15 @@ namespace almera
 						
 						if (ev.Callback != null)
 						{
+							callbackInvoked = true;
 							ev.Callback.Il(evntLogs);
 						}
 					}
 					catch (System.Exception e)
 					{
-						// The callback is always invoked, with null on failure, so callers waiting
-						// for it are not left hanging.
-						if (ev.Callback != null)
+						// The callback is invoked with null on failure, unless it has already been
+						// called, so callers waiting for it are not left hanging.
+						if (ev.Callback != null && !callbackInvoked)
 						{
 							ev.Callback.Il(null);
 						}
