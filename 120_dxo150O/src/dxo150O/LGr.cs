@@ -65,6 +65,7 @@ namespace dxo150O
 					// Any event resets the idle counter, so the thread lives while work keeps
 					// arriving.
 					idleCount = 0;
+					bool callbackInvoked = false;
 					try
 					{
 						LCY output = new LCY(null);
@@ -76,12 +77,13 @@ namespace dxo150O
 						LGY result = output.b();
 						if (evt.T != null)
 						{
+							callbackInvoked = true;
 							evt.T.mW(result);
 						}
 					}
 					catch (System.Exception ex)
 					{
-						if (evt.T != null)
+						if (evt.T != null && !callbackInvoked)
 						{
 							evt.T.mW(null);
 						}
