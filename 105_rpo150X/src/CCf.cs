@@ -871,6 +871,7 @@ namespace rpo150X
                     // A dequeued event resets the idle count, so only consecutive empty passes
                     // count toward the exit limit of 20.
                     idleCount = 0;
+                    bool callbackInvoked = false;
                     try
                     {
                         CvM crmon = new CvM(null);
@@ -885,15 +886,17 @@ namespace rpo150X
                         CHM rslt = crmon.y();
                         if (evOb.G != null)
                         {
+                            callbackInvoked = true;
                             evOb.G.DH(rslt);
                         }
 
                     }
                     catch (System.Exception e)
                     {
-                        // The result sink is still called with null on failure, so a caller
-                        // waiting on it is not left without an answer.
-                        if (evOb.G != null)
+                        // The result sink is still called with null on failure, unless it has
+                        // already been called, so a caller waiting on it is not left without an
+                        // answer.
+                        if (evOb.G != null && !callbackInvoked)
                         {
                             evOb.G.DH(null);
                         }
