@@ -95,6 +95,7 @@ namespace dlo150p
 				iCounter = 0;
 
 				Cey tz = null;
+				bool callbackInvoked = false;
 
 				try
 				{
@@ -112,13 +113,14 @@ namespace dlo150p
 					if (mgEvt.M != null)
 					{
 						// The callback gets the output table, or null if the event failed.
+						callbackInvoked = true;
 						mgEvt.M.bP(oldTable);
 					}
 				}
 				catch (Exception eapp)
 				{
 
-					if (mgEvt.M != null)
+					if (mgEvt.M != null && !callbackInvoked)
 					{
 						mgEvt.M.bP(null);
 					}
