@@ -43,8 +43,11 @@ namespace DataAccess
                         }
                         else
                         {
-                            idleCount++;
                             ThreadHelper.Wait(queue, 100);
+                            if (queue.Count() == 0)
+                            {
+                                idleCount++;
+                            }
                         }
                         // Waiters on the queue are woken after each take or timed-out wait.
                         ThreadHelper.NotifyAll(queue);
