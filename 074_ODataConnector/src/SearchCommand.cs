@@ -414,7 +414,7 @@ namespace ODataConnector {
           if(!flag) { //Primary Table... output one stream of records per Primary Table record.
             // Each primary row becomes an output row. The parent and every other inline table's
             // first row are repeated next to it, all under one row number.
-            ObjectList primaryRows = (ObjectList)inlineRows.r(this.navigationTargets.N(primaryTable).ToLower());
+            ObjectList primaryRows = (ObjectList)inlineRows.r(primaryTable.ToLower());
             rowCount += 1;
             for(int j = 0; j < primaryRows.m(); j++) {
               this.OutputRow(this.tableName, record, rowCount);
