@@ -442,7 +442,7 @@ namespace meltevik
                     skip = XDz.WB(primaryNavigation) || !inlineNames.Contains("odata:inline" + navigationTargets.O(primaryNavigation).ToLower());
                     if (!skip)
                     {
-                        XIM navigationRows = (XIM)inlineResults.S(navigationTargets.O(primaryNavigation).ToLower());
+                        XIM navigationRows = (XIM)inlineResults.S(primaryNavigation.ToLower());
                         // Every child of the primary navigation shares one row number, because the
                         // parent is only counted once.
                         rowNumber = rowNumber + 1;
