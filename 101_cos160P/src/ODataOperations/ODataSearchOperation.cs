@@ -314,7 +314,7 @@ namespace ODataOperations {
 
         if (joinedTables.Count() > 0 && inlineResults.Count() > 0) {
           if (!Util.IsNullOrEmpty(joinedTable) && inlineNames.Contains("odata:inline" + navigationTargets.Get(joinedTable).ToLower())) {
-            ObjectList joinedRecords = (ObjectList)inlineResults.Get(navigationTargets.Get(joinedTable).ToLower());
+            ObjectList joinedRecords = (ObjectList)inlineResults.Get(joinedTable.ToLower());
             // All rows produced from one parent record share one row index, so a paging token
             // never points into the middle of a parent's joined rows.
             rowIndex++;
