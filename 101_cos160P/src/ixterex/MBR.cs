@@ -469,7 +469,7 @@ namespace ixterex
                     // property; otherwise the row falls back to one combined row per record.
                     if (!MTH.Mj(collectionTable) && inlineNames.Contains("odata:inline" + ((String)this.navigationTargets.S(collectionTable)).ToLower()))
                     {
-                        MYY collectionRows = (MYY)inlineResults.a(((String)this.navigationTargets.S(collectionTable)).ToLower());
+                        MYY collectionRows = (MYY)inlineResults.a(collectionTable.ToLower());
                         // All rows expanded from one record share a single row number, and the
                         // limit is checked on that number.
                         rowCount++;
