@@ -366,7 +366,7 @@ namespace cx160D
 				if (joinedTables.d() > 0 && inlineRow.h() > 0) {
 					// Make sure that the root is not null
 					if (!FKy.Ov(root) && odataInline.Contains("odata:inline" + navigationTargets.F(root).ToLower())) {
-						FoJ childRows = (FoJ) inlineRow.a(navigationTargets.F(root).ToLower());
+						FoJ childRows = (FoJ) inlineRow.a(root.ToLower());
 						// The index advances once per parent record, not once per child, so all
 						// children share the parent's row number in rows@next.
 						i++;
