@@ -633,7 +633,9 @@ namespace App.Buffering {
 			// body is written.
 			req.AllowWriteStreamBuffering = false;
 
+			string pendingCookies = this.httpCookies;
 			SentRequestBytes = GetRequestBytes(Method);
+			this.httpCookies = pendingCookies;
 			ObjectList toRem = new ObjectList();
 			xZ.m(toRem, BuildRequestText(Method, false));
 
