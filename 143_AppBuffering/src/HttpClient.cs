@@ -681,6 +681,10 @@ namespace App.Buffering {
 						req.UserAgent = di.b();
 						continue;
 					}
+					case "Range": {
+						ApplyRange(req, range);
+						continue;
+					}
 					default: {
 						req.Headers[di.M()] = di.b();
 						continue;
@@ -939,6 +943,21 @@ namespace App.Buffering {
 			}
 			bool markerResult = accept[0];
 			return markerResult;
+		}
+
+		private static void ApplyRange(HttpWebRequest req, string value) {
+			foreach (string part in value.Split(',')) {
+				int dash = part.IndexOf('-');
+				string from = part.Substring(0, dash).Trim();
+				string to = part.Substring(dash + 1).Trim();
+				if (from.Length == 0) {
+					req.AddRange(-long.Parse(to));
+				} else if (to.Length == 0) {
+					req.AddRange(long.Parse(from));
+				} else {
+					req.AddRange(long.Parse(from), long.Parse(to));
+				}
+			}
 		}
 
 		//callback thread
