@@ -1076,7 +1076,9 @@ namespace ConnectionProperties {
 			bb.AllowWriteStreamBuffering = false;
 
 			//build headers by iterating through headers list
+			string pendingCookies = this.cookieHeader;
 			this.sentHeaders = this.encodeHeaders(ah);
+			this.cookieHeader = pendingCookies;
 
 			ObjectList be = new ObjectList();
 			HeaderReader.ParseHeaders(be, this.buildRequestMessage(ah, false));
