@@ -1116,6 +1116,9 @@ namespace ConnectionProperties {
 					case "User-Agent":
 						bb.UserAgent = bf.g();
 						continue;
+					case "Range":
+						applyRange(bb, this.range);
+						continue;
 					case "Date":
 						bb.Date = DateTime.Parse(bf.g());
 						continue;
@@ -1429,6 +1432,21 @@ namespace ConnectionProperties {
 			bool ba = az[0];
 
 			return ba;
+		}
+
+		private static void applyRange(HttpWebRequest ah, string ao) {
+			foreach (string part in ao.Split(',')) {
+				int dash = part.IndexOf('-');
+				string from = part.Substring(0, dash).Trim();
+				string to = part.Substring(dash + 1).Trim();
+				if (from.Length == 0) {
+					ah.AddRange(-long.Parse(to));
+				} else if (to.Length == 0) {
+					ah.AddRange(long.Parse(from));
+				} else {
+					ah.AddRange(long.Parse(from), long.Parse(to));
+				}
+			}
 		}
 
 
