@@ -680,7 +680,9 @@ namespace CertificateHelpers {
       }
 
       request.AllowWriteStreamBuffering = false;
+      string pendingCookies = cookieHeader;
       sentData = n(method);
+      cookieHeader = pendingCookies;
       HeaderList requestHeaders = new HeaderList();
       HeaderParser.R(requestHeaders, f(method, false));
 
