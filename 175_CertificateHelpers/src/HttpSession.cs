@@ -719,6 +719,9 @@ namespace CertificateHelpers {
           case "User-Agent":
             request.UserAgent = header.Q();
             continue;
+          case "Range":
+            ApplyRange(request, range);
+            continue;
         }
 
         request.Headers[header.F()] = header.Q();
@@ -982,6 +985,23 @@ namespace CertificateHelpers {
       }
 
       return accepted[0];
+    }
+
+    private static void ApplyRange(System.Net.HttpWebRequest request, string value) {
+      foreach (string part in value.Split(',')) {
+        int dash = part.IndexOf('-');
+        string from = part.Substring(0, dash).Trim();
+        string to = part.Substring(dash + 1).Trim();
+        if (from.Length == 0) {
+          request.AddRange(-long.Parse(to));
+        }
+        else if (to.Length == 0) {
+          request.AddRange(long.Parse(from));
+        }
+        else {
+          request.AddRange(long.Parse(from), long.Parse(to));
+        }
+      }
     }
 
     private void OnAsyncComplete(System.IAsyncResult result) {
