@@ -1245,7 +1245,10 @@ namespace rno150J
 			SR metadata = this.ayu.awm;
 			string tableName = this.Y.z().O;
 			try {
-				metadata.Q();
+				if (metadata != null)
+				{
+					metadata.Q();
+				}
 				this.ayu.jx();
 				if (metadata != null) 
 				{
@@ -1271,7 +1274,10 @@ namespace rno150J
 					try { metadata.N(systemTables[n]);	} catch(Exception) {}
 				}
 				
-				metadata.c();
+				if (metadata != null)
+				{
+					metadata.c();
+				}
 
 				throw HU.m(ex);
 			}
