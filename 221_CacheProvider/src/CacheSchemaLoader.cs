@@ -16,7 +16,9 @@ namespace CacheProvider {
 
       IDataReader reader;
       try {
-        connection.x();
+        if (connection != null) {
+          connection.x();
+        }
         session.L();
         if (connection != null) {
           reader = connection.u(this.c.uH().V(), CommandBehavior.Default, this.e);
@@ -37,7 +39,9 @@ namespace CacheProvider {
           catch (System.Exception) {
           }
         }
-        connection.n();
+        if (connection != null) {
+          connection.n();
+        }
         throw ProviderErrors.M(ex);
       }
 
