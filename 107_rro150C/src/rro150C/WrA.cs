@@ -1394,14 +1394,13 @@ namespace rro150C
                 try
                 {
                     // Index 9 is the first digit of the status code in a reply like "HTTP/1.0 200
-                    // Connection established"; 50 is '2' and 52 is '4'. A status line shorter than
-                    // ten bytes throws here, and the catch turns that into the same firewall
-                    // error.
+                    // Connection established"; 50 is '2'. A status line shorter than ten bytes
+                    // throws here, and the catch turns that into the same firewall error.
                     if (proxyStatusLine[9] == 50)
                     {
                         OnTunnelReady();
                     }
-                    else if (proxyStatusLine[9] == 52)
+                    else
                     {
                         throw new WSH(118, "Firewall error. " + WSr.U(proxyStatusLine) + ".");
                     }
