@@ -2755,13 +2755,13 @@ namespace QueryRewriting
 				try
 				{
 					// Index 9 is the first digit of the status code in "HTTP/1.x NNN". 2xx opens
-					// the tunnel, and 4xx or 5xx fail. The catch also turns a status line that is
-					// too short into a firewall error.
+					// the tunnel, and any other status fails. The catch also turns a status line
+					// that is too short into a firewall error.
 					if (mStatusLine[9] == '2')
 					{
 						CompleteConnection();
 					}
-					else if (mStatusLine[9] == '4' || mStatusLine[9] == '5')
+					else
 					{
 						string msg = "Firewall error. " + StringHelper2.GA(mStatusLine, mHttpErrorEncoding) + ".";
 						NotifyError(118, msg);
