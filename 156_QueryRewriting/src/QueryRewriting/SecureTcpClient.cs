@@ -3030,6 +3030,11 @@ namespace QueryRewriting
 						mFirewallStage = 3;
 						((TransportBase)Transport).A(false);
 						Transport.k(CryptoSettings.a);
+						if (mContentLength == 0)
+						{
+							mFirewallStage = 4;
+							SendDigestAuthorization();
+						}
 					}
 
 					string opName = HeaderParser.N(line);
