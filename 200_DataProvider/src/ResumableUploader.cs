@@ -33,6 +33,9 @@ namespace DataProvider
 					// One block is always read ahead, so the final chunk is the one that carries
 					// the real total instead of "*".
 					int read = StringUtil.ReadBlock(stream, buffer);
+					if ((read <= 0)) {
+						SendChunk(sessionUrl, new byte[0], "bytes */0");
+					}
 					while ((read > 0)) {
 
 						//note: possibly slice buffer down to end of stream
