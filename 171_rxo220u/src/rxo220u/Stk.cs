@@ -37,6 +37,10 @@ namespace rxo220u
 					long offset = 0;
 					byte[] chunk = new byte[chunkSize];
 					int read = reader.R(chunk, 0, chunkSize);
+					if (read <= 0)
+					{
+						UploadChunk(sessionUrl, new byte[0], "bytes */0");
+					}
 					while (read > 0)
 					{
 						// A short final read is trimmed so only read bytes are sent.
