@@ -98,13 +98,7 @@ namespace CertificateSelection {
           while (position < length) {  
             switch (text[position++]) {
               case '\"' :
-                position = text.IndexOf('\"', position);
-
-                while (text[position - 1] == '\\') {
-                  position = text.IndexOf('\"', position + 1);              
-                }
-
-                position++;
+                position = ReadEscapedString(text, position, new TokenBuilder()) + 1;
                 break;
 
               case '{' :
