@@ -15,6 +15,8 @@ namespace almera
 		// the log file to log to
 		private System.String _logFile = null;
 		public bool Stop = false;
+		// set under the list lock when the idle limit is reached, so Post starts a new worker
+		public bool Exiting = false;
 		
 		public BEa(BdQ script_instance, BEi event_list, System.String log_file_name)
 		{
@@ -60,6 +62,8 @@ namespace almera
 							BCX.r(list, 100);
 							if (list.FR() == 0)
 								spincnt++;
+							if (spincnt >= 20)
+								Exiting = true;
 						}
 						BCX.t(list); // end of locked block to add, remove nodes in the list
 					}
