@@ -192,11 +192,12 @@ namespace almera
                     {
                         localevent.Add(ev);
 
-                        // The worker is started lazily and restarted when it has exited after
-                        // idling. Checking under the lock stops two posts from starting two
-                        // workers.
-                        if (worker_thread == null || !worker_thread.IsAlive)
+                        // The worker is started lazily and restarted when it has exited, or is
+                        // exiting, after idling. Checking under the lock stops two posts from
+                        // starting two workers.
+                        if (worker_thread == null || !worker_thread.IsAlive || processor.Exiting)
                         {
+                            processor.Exiting = false;
                             worker_thread = new System.Threading.Thread(new System.Threading.ThreadStart(processor.MainEventLoop));
                             worker_thread.Start();
                         }
