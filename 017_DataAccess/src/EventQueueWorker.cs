@@ -13,6 +13,8 @@ namespace DataAccess
         private ResultCollection queue = null;
         private string logEventPath = null;
         public bool StopRequested = false;
+        // Set under the queue lock when the idle limit is reached, so QueueEvent starts a new worker.
+        public bool Exiting = false;
         
         public EventQueueWorker(ScriptEngine engine, ResultCollection queue, string logEventPath)
         {
@@ -26,7 +28,7 @@ namespace DataAccess
             ResultCollection results = null;
             int idleCount = 0;
             // The loop ends after 20 empty waits of about 100 ms each, roughly 2 s idle;
-            // QueueEvent starts a new thread when this one has ended.
+            // QueueEvent starts a new thread when this one has ended or is exiting.
             while (!StopRequested && idleCount < 20)
             {
                 QueuedEvent queuedEvent = null;
@@ -47,6 +49,10 @@ namespace DataAccess
                             if (queue.Count() == 0)
                             {
                                 idleCount++;
+                            }
+                            if (idleCount >= 20)
+                            {
+                                Exiting = true;
                             }
                         }
                         // Waiters on the queue are woken after each take or timed-out wait.
