@@ -147,8 +147,9 @@ namespace DataAccess
                         queue.Add(queuedEvent);
                         // The worker thread is started or restarted inside the queue lock, so at
                         // most one worker is started at a time.
-                        if (workerThread == null || !workerThread.IsAlive)
+                        if (workerThread == null || !workerThread.IsAlive || this.worker.Exiting)
                         {
+                            this.worker.Exiting = false;
                             workerThread = new Thread(new ThreadStart(this.worker.ProcessQueue));
                             workerThread.Start();
                         }
