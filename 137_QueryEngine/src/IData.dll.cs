@@ -1165,9 +1165,9 @@ using System.Threading;
 	for(int index=0;index < Certificates.Count;index++)
 	{
 	    CertificateInfo2 entry=(CertificateInfo2) Certificates[index];
-	    string entryIssuer=GetIssuer(entry.Certificate);
+	    string entrySubject=GetSubject(entry.Certificate);
 
-	    if(subject.Equals(entryIssuer))
+	    if(issuer.Equals(entrySubject))
 	    {
 		Certificate candidate=new Certificate(ByteStringHelper.M(GetEncodedBytes(entry.Certificate),"CERTIFICATE"));
 		    
