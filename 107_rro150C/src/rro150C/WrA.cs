@@ -1527,6 +1527,12 @@ namespace rro150C
                     }
 
                     lineBuffer.o();
+                    // With no body at all, the token is sent at once instead of waiting for data.
+                    if (proxyStep == 3 && proxyContentLength == 0)
+                    {
+                        goto case 3;
+                    }
+
                     break;
 
                 case 3:
