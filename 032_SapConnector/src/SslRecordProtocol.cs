@@ -2649,6 +2649,8 @@ namespace SapConnector
             catch(Exception ex)
             {
                 this.ReportError(280,"Error verifying certificate chain: "+ex);
+                status=275u;
+                message="Error verifying certificate chain: "+ex.Message;
             }
             flag=!this.isClient;
             if(!flag)
