@@ -75,7 +75,7 @@ namespace CalendarEvents
                 }
                 query.Append( parameterName)
                     .Append( "=")
-                    .Append( parameterValue);
+                    .Append( StringUtil2.UrlEncode(parameterValue));
             }
             // Complete URI.
             uri += query.ToString();
