@@ -182,7 +182,7 @@ namespace CalendarEvents
                     // emitted as a separate key output and value output.
                     jsonReader.Navigate( "/json/[" + (i+1) + "]");
                     for ( int j = 1; j <= jsonReader.Count(); j++) {
-                        string  subname = jsonReader.GetName( j);
+                        string  subname = jsonReader.GetName( j - 1);
                         jsonReader.Navigate( "./[" + j + "]");
                         for ( int k = 0; k < jsonReader.Count(); k++) {
                             string  key = jsonReader.GetName( k);
