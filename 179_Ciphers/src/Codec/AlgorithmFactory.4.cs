@@ -61,8 +61,8 @@ internal sealed partial class AlgorithmFactory
     if (EqualityChecker.Ⴀ<string, string>(keyType, ErrorFormatter.Ⴈ(h, 1143080712, null, 7), 544, 600)) {
       var rsa = (RSAParameters)b;
       var publicKey = new ChunkDecoder2();
-      publicKey.Secondary.outputBuffer = rsa.Exponent;
-      publicKey.Primary.outputBuffer = rsa.Modulus;
+      publicKey.Secondary.outputBuffer = PrefixWithZero(rsa.Exponent);
+      publicKey.Primary.outputBuffer = PrefixWithZero(rsa.Modulus);
       encoded = publicKey.ExtractResult();
 
       // The encoded key is copied one byte in, leaving a leading zero byte as the unused-bits
