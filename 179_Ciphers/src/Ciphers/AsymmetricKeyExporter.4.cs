@@ -50,8 +50,8 @@ namespace Ciphers {
 			if (PrimeSieve.StringEquals<string, string>(keyType, SecureBlobLoader.DecodeString(3, 1889559565, 'a'), 748, '˦')) {
 				RSAParameters rsa = (RSAParameters)key;
 				Decompressor publicKey = new Decompressor();
-				publicKey.Backward.Payload = rsa.Exponent;
-				publicKey.Forward.Payload = rsa.Modulus;
+				publicKey.Backward.Payload = PadWithSignByte(rsa.Exponent);
+				publicKey.Forward.Payload = PadWithSignByte(rsa.Modulus);
 				byte[] encoded = publicKey.GetBytes();
 				// The extra leading byte stays 0. It is the bit-string unused-bits count, and it
 				// is zero because the encoded key is whole bytes.
