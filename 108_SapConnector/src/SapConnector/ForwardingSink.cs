@@ -68,8 +68,7 @@ namespace SapConnector
             {
                 throw new RfcException(831, "Table parameter DFIES_TAB missing, call QueryTableFields before attempting this operation.");
             }
-            // A negative index is not caught here and is left to GetRow.
-            if (index >= GetRowCount())
+            if (index < 0 || index >= GetRowCount())
                 throw new RfcException(432, "Index out of range.");
             DataTable2 table = GetCurrentTable();
             QueryResult row = table.GetRow(index);
