@@ -968,11 +968,11 @@ namespace CalendarEvents
 			{
 				FileRequest.SetResponseSink(null);
 			}
-			if (LocalPathLength() > 0)
+			if (LocalPathLength() > 0 || downloadTempFile.n() > 0)
 			{
 				FileRequest.AddParameter("");
 			}
-			if (savedHeaders.n() > 0)
+			if (transferOffset > 0)
 			{
 				((TransferRequest)FileRequest).AddHeader(savedHeaders.g());
 			}
@@ -2031,7 +2031,7 @@ namespace CalendarEvents
 					return 0;
 				}
 			}
-			else if (fileContent.j() != 0)
+			else if (fileContent.j() != 0 && LocalPathLength() == 0)
 			{
 				return fileContent.j();
 			}
@@ -2259,9 +2259,8 @@ namespace CalendarEvents
 				}
 				catch (DriveException ex)
 				{
-					// The reader is closed only when a local path is set; with a temp file and no
-					// local path it stays open when this exception is rethrown.
-					if (LocalPathLength() > 0)
+					// The reader is closed before the exception is rethrown.
+					if (reader != null)
 					{
 						try
 						{
@@ -2297,7 +2296,7 @@ namespace CalendarEvents
 			currentFragment = 0;
 			fragmentCount = 0;
 
-			if (LocalPathLength() > 0)
+			if (reader != null)
 			{
 				try
 				{
