@@ -959,13 +959,13 @@ namespace rgo150m
 			{
 				this.ahm.s((JS)null);
 			}
-			flag = (this.tf() > 0);
+			flag = (this.tf() > 0 || this.downloadTempFile.o() > 0);
 			if (flag)
 			{
 				this.ahm.b("");
 			}
 			// Restores the caller's headers so the Range header does not leak into later requests.
-			flag = (savedHeaders.o() > 0);
+			flag = (this.transferOffset > 0L);
 			if (flag)
 			{
 				this.ahm.D(savedHeaders.W());
@@ -2274,7 +2274,7 @@ namespace rgo150m
 					return result;
 				}
 			}
-			flag = (this.resourceData.R() != 0);
+			flag = (this.resourceData.R() != 0 && this.tf() == 0);
 			if (flag)
 			{
 				result = this.resourceData.R();
@@ -2500,7 +2500,7 @@ namespace rgo150m
 					}
 					catch (YM ex)
 					{
-						flag = (this.tf() > 0);
+						flag = (file != null);
 						if (flag)
 						{
 							try
@@ -2540,7 +2540,7 @@ namespace rgo150m
 				this.transferOffset = 0L;
 				this.fragmentIndex = 0;
 				this.fragmentCount = 0;
-				flag = (this.tf() > 0);
+				flag = (file != null);
 				if (flag)
 				{
 					try
