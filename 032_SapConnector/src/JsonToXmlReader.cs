@@ -1643,8 +1643,8 @@ z=(string)tagStack.M
 
 bool keep;
 
-// With markup, the top tag is popped when it matches, or when a bracket closes an array tag. Tags
-// kept on a closing brace are the ones not opened by a brace or bracket.
+// With markup, the top tag is popped when it matches, or when a bracket closes an array tag. A
+// closing brace keeps an array tag on top and pops any other tag, such as a member name.
 if (!z.Equals(r) && (!r.Equals("]") || !z.Equals("[")))
 {
 
