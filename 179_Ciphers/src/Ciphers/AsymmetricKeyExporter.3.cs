@@ -28,6 +28,7 @@ namespace Ciphers
 				throw new TextCodecException(271, TextCodecException.FormatMessage(ex));
 			}
 			CryptoHelper2.SetCipherMode(cipher as SymmetricAlgorithm, CipherMode.CBC);
+			CryptoHelper2.SetPaddingMode(cipher as SymmetricAlgorithm, PaddingMode.None);
 			try
 			{
 				byte[] passwordBytes = ByteConverter.EncodeDefault(password);
