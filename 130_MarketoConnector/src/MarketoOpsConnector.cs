@@ -103,6 +103,7 @@ namespace MarketoConnector
 			}
 			string envelope = base.BuildEnvelope(body.ToString());
 			SoapClient.R(envelope);
+			if (response.Length == 0)
 			try
 			{
 				response = SoapClient.b();
