@@ -191,7 +191,10 @@ namespace CertificateHelpers
 			Handler.SetPostData(envelope);
 			try
 			{
-				response=Handler.Post();
+				if (response.Length == 0)
+				{
+					response=Handler.Post();
+				}
 			}
 			catch (MarketoException2 ex)
 			{
