@@ -87,9 +87,11 @@ namespace ODataConnector
 					
 					// Complex types may be declared after the entity types that use them. Those
 					// properties were deferred while parsing and are flattened here, once every
-					// complex type has an index. The deferred type must have been registered by
-					// now.
-					SetComplexProperties((int)m_htComplexTypeIndexes.r(odataPropertyRef.type), odataComplexProperty, odataPropertyRef.entityTypeIndex);
+					// complex type has an index. A type that was never registered is skipped.
+					if (m_htComplexTypeIndexes.ContainsKey(odataPropertyRef.type))
+					{
+						SetComplexProperties((int)m_htComplexTypeIndexes.r(odataPropertyRef.type), odataComplexProperty, odataPropertyRef.entityTypeIndex);
+					}
 				}
 			}
 
@@ -162,9 +164,8 @@ namespace ODataConnector
 
 				Context.ML("key#", strPropertyKey);
 
-				// Key columns are written ahead of the other properties and removed from the list,
-				// so the loop below does not write them a second time. This changes the stored
-				// entity type's property list.
+				// Key columns are written ahead of the other properties, and the loop below skips
+				// them so they are not written a second time.
 				if (useprimarykeys)
 				{
 					for (int k = 0; k < odataEntityType.properties.m(); k++)
@@ -182,8 +183,9 @@ namespace ODataConnector
 							Context.ML("property_required#", tmpOdataProperty.required);
 							Context.ML("property_iskey#", "true");
 							Context.ML("property_iscollection#", "" + tmpOdataProperty.isCollection);
+							Context.ML("property_otherattrnames#", tmpOdataProperty.otherAttributeNames);
+							Context.ML("property_otherattrvalues#", tmpOdataProperty.otherAttributeValues);
 							GetMultiSelect(tmpOdataProperty.type);
-							odataEntityType.properties.E(k);
 							break;
 						}
 					}
@@ -193,6 +195,10 @@ namespace ODataConnector
 			for (i = 0; i < odataEntityType.properties.m(); i++)
 			{
 				EdmProperty	odataProperty = (EdmProperty)odataEntityType.properties.B(i);
+				if (useprimarykeys && odataEntityType.keys.Contains(odataEntityType.namespaceName + "." + odataProperty.name))
+				{
+					continue;
+				}
 				Context.ML("property_name#", odataProperty.name);
 				Context.ML("property_nullable#", odataProperty.nullable);
 				Context.ML("property_type#", odataProperty.type);
