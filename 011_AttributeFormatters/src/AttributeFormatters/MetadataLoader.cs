@@ -82,7 +82,10 @@ namespace AttributeFormatters
                     EdmProperty property = (EdmProperty)owner.Properties.I(deferred.PropertyIndex);
                     // Expanded members are appended to the owner's property list, so they follow
                     // all properties declared directly on the entity type.
-                    ExpandComplexProperty((int)complexTypeIndexes.y(deferred.TypeName), property, deferred.EntityTypeIndex);
+                    if (complexTypeIndexes.ContainsKey((object)deferred.TypeName))
+                    {
+                        ExpandComplexProperty((int)complexTypeIndexes.y(deferred.TypeName), property, deferred.EntityTypeIndex);
+                    }
                 }
             }
 
@@ -165,10 +168,8 @@ namespace AttributeFormatters
             {
                 string key = (string)entityType.Keys.I(i);
                 context.RE("key#", key);
-                // With primary keys enabled, each key property is written first and then removed
-                // from Properties, so the general loop below does not write it twice. This changes
-                // the stored list, so a later call for the same type finds no key properties left
-                // to remove.
+                // With primary keys enabled, each key property is written first and the general
+                // loop below skips it, so it is not written twice.
                 if (usePrimaryKeys)
                 {
                     for (int j = 0; j < entityType.Properties.o(); j++)
@@ -184,10 +185,9 @@ namespace AttributeFormatters
                             context.RE("property_required#", property.Required);
                             context.RE("property_iskey#", "true");
                             context.RE("property_iscollection#", property.IsCollection.ToString());
+                            context.RE("property_otherattrnames#", property.OtherAttributeNames);
+                            context.RE("property_otherattrvalues#", property.OtherAttributeValues);
                             WriteEnumInfo(property.TypeName);
-                            // Removing the item while the index loop runs is safe only because of
-                            // the break that follows.
-                            entityType.Properties.q(j);
                             break;
                         }
                     }
@@ -197,6 +197,10 @@ namespace AttributeFormatters
             for (int i = 0; i < entityType.Properties.o(); i++)
             {
                 EdmProperty property = (EdmProperty)entityType.Properties.I(i);
+                if (usePrimaryKeys && entityType.Keys.Contains((object)(entityType.Namespace + "." + property.Name)))
+                {
+                    continue;
+                }
                 context.RE("property_name#", property.Name);
                 context.RE("property_nullable#", property.Nullable);
                 context.RE("property_type#", property.TypeName);
@@ -204,7 +208,7 @@ namespace AttributeFormatters
                 context.RE("property_unicode#", property.Unicode);
                 context.RE("property_required#", property.Required);
                 // Key membership is recomputed here because, without primary keys enabled, key
-                // properties remain in this list.
+                // properties are written by this loop.
                 context.RE("property_iskey#", entityType.Keys.Contains((object)(entityType.Namespace + "." + property.Name)).ToString());
                 context.RE("property_iscollection#", property.IsCollection.ToString());
                 context.RE("property_otherattrnames#", property.OtherAttributeNames);
