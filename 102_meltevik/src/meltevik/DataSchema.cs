@@ -169,11 +169,11 @@ namespace meltevik {
 							clz.rJ("property_required#", property.Required);
 							clz.rJ("property_iskey#", "true");
 							clz.rJ("property_iscollection#", ("" + property.IsCollection));
+							clz.rJ("property_otherattrnames#", property.OtherAttributeNames);
+							clz.rJ("property_otherattrvalues#", property.OtherAttributeValues);
 							WriteEnumInfo(property.Type);
-							// The matched key property is removed from the list so the general
-							// loop below does not emit it a second time. This leaves key columns
-							// first, in key order. The removal changes the stored entity type.
-							entity.Properties.g(q);
+							// The general loop below skips key properties so it does not emit
+							// them a second time. This leaves key columns first, in key order.
 							break;
 						}
 					}
@@ -181,6 +181,9 @@ namespace meltevik {
 			}
 			for (int q = 0; (q < entity.Properties.w()); q++) {
 				var property = (MetadataProperty) entity.Properties.K(q);
+				if ((usePrimaryKeys == true) && (entity.Keys.Contains((entity.Namespace + ("." + property.Name))) == true)) {
+					continue;
+				}
 				clz.rJ("property_name#", property.Name);
 				clz.rJ("property_nullable#", property.Nullable);
 				clz.rJ("property_type#", property.Type);
