@@ -90,9 +90,11 @@ namespace cos160A {
 					pending = (MiR)this.pendingComplexProperties.H(index);
 					entityType = (Mib)this.entityTypes.H(pending.w);
 					property = (MiE)entityType.j.H(pending.V);
-					// A pending type name that never appeared as a complex or enum type makes the
-					// lookup fail here, and nothing catches it in this method.
-					this.ExpandComplexType((int)this.complexTypeLookup.Q(pending.g), property, pending.w);
+					// A pending type name that never appeared as a complex or enum type is skipped.
+					test = this.complexTypeLookup.ContainsKey(pending.g);
+					if (test == true) {
+						this.ExpandComplexType((int)this.complexTypeLookup.Q(pending.g), property, pending.w);
+					}
 				}
 			}
 
@@ -188,8 +190,8 @@ namespace cos160A {
 				key = (string)entityType.B.H(keyIndex);
 				
 				base.i.ot("key#", key);
-				// With keysFirst each key property is written and then removed from the property
-				// list, so the full pass below does not write it again.
+				// With keysFirst each key property is written here and skipped by the full pass
+				// below, so it is not written again.
 				if (keysFirst == true) {
 					for (index = 0; index < entityType.j.WA(); index++) {
 						property = (MiE)entityType.j.H(index);
@@ -206,18 +208,18 @@ namespace cos160A {
 							base.i.ot("property_required#", property.l);
 							base.i.ot("property_iskey#", "true");
 							base.i.ot("property_iscollection#", "" + property.T);
+							base.i.ot("property_otherattrnames#", property.i);
+							base.i.ot("property_otherattrvalues#", property.p);
 							this.WriteEnumInfo(property.r);
-							
-							// Removing the property changes the list itself, so a second call for
-							// the same entity type no longer finds these keys among its
-							// properties.
-							entityType.j.U(index);
 							break; 
 				}}}}
 			
 			for (index = 0; index < entityType.j.WA(); index++) {
 				property = (MiE)entityType.j.H(index);
-				
+				test = keysFirst == true && entityType.B.Contains(entityType.x + "." + property.b) == true;
+				if (test == true) {
+					continue;
+				}
 				base.i.ot("property_name#", property.b);
 				base.i.ot("property_nullable#", property.t);
 				base.i.ot("property_type#", property.r);
