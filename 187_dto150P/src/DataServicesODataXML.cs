@@ -83,7 +83,10 @@ namespace dto150P
 			            // Expanded columns are appended to the entity type's property list, so
 			            // they follow the directly declared properties unless columns are sorted
 			            // later.
-			            AddComplexProperties((int) typeIndexes.R(type.R), op, type.Q);
+			            if (typeIndexes.ContainsKey(type.R))
+			            {
+			                AddComplexProperties((int) typeIndexes.R(type.R), op, type.Q);
+			            }
 			        }
 			    }
 			    entitySets = SortEntitySets(entitySets);
@@ -167,13 +170,13 @@ namespace dto150P
 							E.Ht("property_required#", op.V);
 							E.Ht("property_iskey#", "true");
 							E.Ht("property_iscollection#", op.csc + "");
+							E.Ht("property_otherattrnames#", op.R);
+							E.Ht("property_otherattrvalues#", op.K);
 
 							WriteEnumInfo(op.B);
 
-							// A property already written as a key is removed so the general loop
-							// below does not write it again; the break keeps the removal from
-							// upsetting the index.
-							entityType.w.C(p);
+							// A property already written as a key is skipped by the general loop
+							// below, so it is not written again.
 							break;
 						}
 					}
@@ -182,6 +185,9 @@ namespace dto150P
 
 			for (int p = 0; p < entityType.w.q(); p++) {
 				yIr op = (yIr)entityType.w.q(p);
+				if (usePrimaryKeys && entityType.G.Contains(entityType.X + "." + op.D)) {
+					continue;
+				}
 
 				E.Ht("property_name#", op.D);
 				E.Ht("property_nullable#", op.E);
