@@ -95,12 +95,14 @@ namespace cx160C {
             if (readProperties) {
                 // Each pending entry stores owner and property positions, so the properties list
                 // must not be reordered before this loop. A type name never declared as a complex
-                // type fails the index lookup here.
+                // type is skipped.
                 for (int i = 0; i < pendingComplexProperties.u(); i++) {
                     PendingComplexProperty pending = (PendingComplexProperty)pendingComplexProperties.D(i);
                     EntityTypeInfo owner = (EntityTypeInfo)entityTypes.D(pending.EntityTypeIndex);
                     PropertyInfo pendingProperty = (PropertyInfo)owner.Properties.D(pending.PropertyIndex);
-                    ExpandComplexProperty((int)complexTypeIndexes.Y(pending.TypeName), pendingProperty, pending.EntityTypeIndex);
+                    if (complexTypeIndexes.ContainsKey(pending.TypeName)) {
+                        ExpandComplexProperty((int)complexTypeIndexes.Y(pending.TypeName), pendingProperty, pending.EntityTypeIndex);
+                    }
                 }
             }
 
@@ -178,9 +180,8 @@ namespace cx160C {
             for (int k = 0; k < entityType.Keys.u(); k++) {
                 string key = (string)entityType.Keys.D(k);
                 caf.bt("key#", key);
-                // With usePrimaryKeys set, each key property is written first and removed from
-                // Properties, so it is not written again below. The removal changes the shared
-                // type and stays in effect for later sets of that type.
+                // With usePrimaryKeys set, each key property is written first and skipped below,
+                // so it is not written again.
                 if (usePrimaryKeys) {
                     for (int p = 0; p < entityType.Properties.u(); p++) {
                         PropertyInfo property = (PropertyInfo)entityType.Properties.D(p);
@@ -193,8 +194,9 @@ namespace cx160C {
                             caf.bt("property_required#", property.Required);
                             caf.bt("property_iskey#", "true");
                             caf.bt("property_iscollection#", String.Concat(property.IsCollection));
+                            caf.bt("property_otherattrnames#", property.OtherAttributeNames);
+                            caf.bt("property_otherattrvalues#", property.OtherAttributeValues);
                             WriteEnumInfo(property.Type);
-                            entityType.Properties.M(p);
                             break;
                         }
                     }
@@ -203,6 +205,9 @@ namespace cx160C {
 
             for (int p = 0; p < entityType.Properties.u(); p++) {
                 PropertyInfo property = (PropertyInfo)entityType.Properties.D(p);
+                if (usePrimaryKeys && entityType.Keys.Contains(String.Concat(entityType.Namespace, ".", property.Name))) {
+                    continue;
+                }
                 caf.bt("property_name#", property.Name);
                 caf.bt("property_nullable#", property.Nullable);
                 caf.bt("property_type#", property.Type);
