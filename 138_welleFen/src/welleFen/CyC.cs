@@ -1046,7 +1046,7 @@ namespace welleFen
         /// </summary>
         public void u(bool b)
         {
-            if (hashBased == !b)
+            if (hashBased == b)
             {
                 hashBased = !b;
                 if (hashBased)
