@@ -1130,7 +1130,7 @@ namespace DataProvider
     {
       // Nothing happens when the mode already matches. Otherwise the old structure is dropped
       // together with all its attributes and values, and a new one is built with flag false.
-      if (_isVector == !hashBased) // !hashBased since it is the opposite of the vector mode.
+      if (_isVector == hashBased) // equal flags mean the requested mode differs.
       {
         _isVector = !hashBased;
         if (_isVector)
