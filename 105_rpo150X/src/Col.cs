@@ -917,7 +917,7 @@ namespace rpo150X
         public
         void mc(bool vector)
         {
-            if (isHash == !vector)
+            if (isHash == vector)
             {
                 // Either branch replaces the storage with a new, empty one created with flag
                 // false, so all existing attributes are dropped.
