@@ -17,6 +17,8 @@ class ListObjectsOperation : ConnectorOperationBase, IOperation, IDisposable2 {
       ConnectorUtil.xl(context, null);
     }
     cuw = context;
+    errorCode = null;
+    errorMessage = null;
     N = new SalesforceSoapClient(context);
     // Login runs if either the session id or the server URL is missing. Both values must be given
     // to reuse an existing session.
