@@ -25,6 +25,8 @@ if(FvE.T()) {
 FvE.yy(context);
 }}
 e = context;
+this.errorcode = null;
+this.exceptionMessage = null;
 // A new FzG is created on each call, so no state from an earlier call is reused.
 g= new FzG(context);
 // A session id and server url given together are used as they are; if either is empty, Y is called
