@@ -671,6 +671,8 @@ namespace SalesforceConnector {
         }
         public void Execute(IStatementContext context) {
             Context=context;
+            errorCode=null;
+            errorMessage=null;
             SoapServiceClient client=new SoapServiceClient(context);
             client.SetBufferResponses(true);
             client.SetSoapNamespace(SoapRequestBase.GetApiNamespace(context));
