@@ -263,7 +263,7 @@ namespace rno150J
 
 		private void ValidateQuery(MD query) {
 			if (query.K() != null && query.K().bby.X() > 0 && !XRC.v.j("IsJoinSupport"))
-				HU.N(402);
+				throw HU.N(402);
 
 			// Insert, update and delete style statements are refused for tables whose script lists
 			// only "get" as a method; any failure reading the script is ignored and the update is
@@ -726,8 +726,9 @@ namespace rno150J
 			int behavior = 0;
 			this.ayu.axc = new DA(behavior, select, queryParameters, this.ayu);
 			
+			He rows = null;
 			try {
-				He rows = this.ayt.p(behavior, queryParameters, affected);
+				rows = this.ayt.p(behavior, queryParameters, affected);
 
 				// If the cache does not hold the target table, nothing is written, although the
 				// select has already run.
@@ -772,6 +773,8 @@ namespace rno150J
 			finally 
 			{
 				this.ayu.axc = previousContext;
+				if (rows != null)
+					rows.eB();
 			}
 		}
 
