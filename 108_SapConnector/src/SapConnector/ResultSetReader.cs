@@ -488,7 +488,7 @@ namespace SapConnector
                 while (enumerator.MoveNext())
                 {
                     QueryColumn column = enumerator.Current;
-                    string columnName = column.G.IndexOf(".") != -1 ? column.G.Substring(column.G.IndexOf(".") + 1) : column.G;
+                    string columnName = column.G.LastIndexOf(".") != -1 ? column.G.Substring(column.G.LastIndexOf(".") + 1) : column.G;
                     if (!this.addedColumnNames.Contains(columnName.ToUpper()) &&
                         !columnName.Equals("*") &&
                         !this.addedColumnNames.Contains(column.G.ToUpper()))
