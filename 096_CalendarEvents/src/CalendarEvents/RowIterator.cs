@@ -526,7 +526,7 @@ namespace CalendarEvents
                 while (selected.MoveNext())
                 {
                     ColumnRef column = selected.Current;
-                    string name = (column.d.IndexOf(".") != -1) ? column.d.Substring(column.d.IndexOf(".") + 1) : column.d;
+                    string name = (column.d.LastIndexOf(".") != -1) ? column.d.Substring(column.d.LastIndexOf(".") + 1) : column.d;
                     if (!this.addedColumns.Contains(name.ToUpper()) && !name.Equals("*") && !this.addedColumns.Contains(column.d.ToUpper()))
                     {
                         throw ErrorFactory2.m(400, "Column \"" + column.d + "\" doesn't exist.");
