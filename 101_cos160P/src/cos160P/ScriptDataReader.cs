@@ -367,14 +367,14 @@ namespace cos160P
             }
 
             // Every selected column must match an alias recorded by AddSchemaRow. The match is
-            // tried on the name after its first dot and on the full name, in either case. A
+            // tried on the name after its last dot and on the full name, in either case. A
             // wildcard always passes. Any other name fails with a 400 error, after the schema has
             // already been built.
             using (ColumnEnumerator<ColumnDef> selCol = queryItem.bcz.t()) {
                 while (selCol.MoveNext()) {
                     var curSelCol = selCol.get_Current();
-                    string checkedName = curSelCol.c.IndexOf(".") != -1
-                        ? curSelCol.c.Substring(curSelCol.c.IndexOf(".") + 1)
+                    string checkedName = curSelCol.c.LastIndexOf(".") != -1
+                        ? curSelCol.c.Substring(curSelCol.c.LastIndexOf(".") + 1)
                         : curSelCol.c;
 
                     if (!(this.columnAliases.Contains(checkedName.ToUpper()) ||
