@@ -1534,7 +1534,7 @@ namespace QueryEngine
             else
             {
                 matchMode = 1;
-                table = pattern;
+                table = MetadataHelper.Hw(pattern);
             }
             if ((pattern != null))
             {
