@@ -2729,7 +2729,7 @@ namespace DataProvider {
 				value = ColumnDefinitionBuilder.Substring(value, 1);
 			} else {
 				PatternKind = 1;
-				LiteralValue = value;
+				LiteralValue = NameUtil.UnescapePattern(value);
 			}
 			// Unescaping runs after the '%' stripping, so an escaped percent inside the text is
 			// not mistaken for a wildcard.
