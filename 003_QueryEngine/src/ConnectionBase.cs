@@ -1600,8 +1600,8 @@ namespace QueryEngine
                             level = 3;
                         }
                         this.SetSetting("verbosity", MetadataHelper.HU(level));
+                        verbosity = level;
                     }
-                    // The verbosity read before the sink adjustment is the one passed here.
                     jw log = jw.j(logFile, verbosity, this.GetMaxLogFileSize());
                     if ((eventSink != null))
                     {
