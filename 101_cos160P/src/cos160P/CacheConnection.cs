@@ -3959,6 +3959,7 @@ namespace cos160P
                         if (sinkVerbosity < 3)
                             sinkVerbosity = 3;
                         SetProperty("verbosity", StringUtil.ej(sinkVerbosity));
+                        verbosity = sinkVerbosity;
                     }
 
                     FileLogger logger = FileLogger.k(logFile, verbosity, GetMaxLogFileSize());
