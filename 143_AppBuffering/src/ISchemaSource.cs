@@ -3012,6 +3012,7 @@ namespace App.Buffering {
               level = 3;
             }
             Set("verbosity", ValueHelper.FormatInt(level));
+            verbosity = level;
           }
           Logger logger = Logger.Create(logFile, verbosity, GetMaxLogFileSize());
           if (logListener != null) {
