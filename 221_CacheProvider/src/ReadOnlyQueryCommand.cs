@@ -30,7 +30,8 @@ namespace CacheProvider {
 			// invalidated even when reading rows fails.
 			this.NotifyCacheChanged();
 			try {
-				output = new RowCountResult(this.ReadRows(result), this.affectedRows);
+				output = new RowCountResult(result == null ? new EntityList<ConnectionSettings>() : this.ReadRows(result),
+					this.affectedRows);
 			} finally {
 				// Closing the source result never masks the outcome, since close errors are
 				// swallowed.
