@@ -791,7 +791,7 @@ namespace eo160m
             try {
                 // The engine result is closed after the rows are copied; a failure while closing
                 // is ignored.
-                return new CIA(ToRows(rs), affectedRows);
+                return new CIA(rs == null ? new CGr<CFH>() : ToRows(rs), affectedRows);
             }
             finally {
                 try {
