@@ -30,7 +30,7 @@ internal class ReadOperation : QueryStatement {
 		rowCount = rows == null ? 0 : rows.GetColumnCount();
 		InvalidateCache();
 		try {
-			result = new RowCursor(ToRecords(rows), rowCount);
+			result = new RowCursor(rows == null ? new ResultList<IRequestParameters>() : ToRecords(rows), rowCount);
 		} finally {
 			try {
 				rows.Reset();
