@@ -215,7 +215,7 @@ namespace DataProvider
             InvalidateQueryCache();
             try
             {
-                return new CacheResult(ReadRows(result), affectedRows);
+                return new CacheResult(result == null ? new ItemList<IPropertyBag>() : ReadRows(result), affectedRows);
             }
             finally
             {
