@@ -60,7 +60,10 @@ namespace App.Drivers {
             parameters.V("per_page", "20");
             flag = ApiHelpers.bK(this.nextPage);
             if (flag) {
-                this.nextPage = "2";
+                // Without a token, the next page follows the page input, or is 2 when none is given.
+                int page;
+                this.nextPage = int.TryParse(this.Context.dH("page"), out page) && page > 0
+                    ? Convert.ToString(page + 1) : "2";
             }
             else {
                 // For example, token "3" sends page=3 and stores "4". A token that is not an
