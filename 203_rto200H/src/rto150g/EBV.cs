@@ -68,12 +68,13 @@ namespace rto150g
 			// Fixed at 20 per page. With the 1000-result cap stated in HV, that means at most 50
 			// pages.
 			parameters.O("per_page", "20");
-			// No token gives "2", and token "3" gives "4". A non-numeric token makes int.Parse
-			// throw FormatException, which uA rethrows as EKf.
+			// No token gives the page input plus one, or "2" without one, and token "3" gives "4". A
+			// non-numeric token makes int.Parse throw FormatException, which uA rethrows as EKf.
 			flag = !EKj.yU(this.nextPage);
 			if (!flag)
 			{
-				this.nextPage = "2";
+				int page;
+				this.nextPage = int.TryParse(this.Y.Er("page"), out page) && page > 0 ? (page + 1) + "" : "2";
 			}
 			else
 			{
