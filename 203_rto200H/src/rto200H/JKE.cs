@@ -451,9 +451,10 @@ namespace rto200H {
             parameters.x("include_entities", includeEntities);
             // Pages above 50 send no request, so the search ends silently there.
             if (!(page > 50)) {
-                // The token handed back is one past the current page: "2" when none was given,
-                // else the given token plus one. A non-numeric token makes int.Parse throw here.
-                if (oA.GK(nextPage)) {nextPage = "2";}
+                // The token handed back is one past the current page: the page input plus one, or
+                // "2" when none was given, else the given token plus one. A non-numeric token makes
+                // int.Parse throw here.
+                if (oA.GK(nextPage)) {nextPage = "" + (page > 0 ? page + 1 : 2);}
                 else {nextPage = "" + (int.Parse(nextPage) + 1);}
                 JW webRequest = new JW(settings);
                 dh handler = new dh(webRequest);
