@@ -626,6 +626,7 @@ namespace reo150g
 			catch (PFH ex)
 			{
 				bnr = ex;
+				handled = true;
 			}
 			if (!handled)
 			{
@@ -640,6 +641,9 @@ namespace reo150g
 		/// </summary>
 		protected internal void v(Pxr context)
 		{
+			// Saved first, so the finally block can restore the caller's token even when loading
+			// the operation fails.
+			savedAuthToken = context.m.X;
 			context.Q();
 			context.Jv(bng);
 			E = false;
@@ -668,10 +672,8 @@ namespace reo150g
 			{
 				h = "feed";
 			}
-			// Both the HTTP settings and the saved auth token are captured before any override, so
-			// IE can restore them.
+			// The HTTP settings are captured before any override, so IE can restore them.
 			httpSettings.W = f.o(context);
-			savedAuthToken = context.m.X;
 			if (bnw != null)
 			{
 				httpSettings.Q = bnw.o(context);
