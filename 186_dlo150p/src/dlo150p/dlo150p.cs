@@ -621,6 +621,7 @@ namespace dlo150p
       catch (Cau handlerError)
       {
         bvn = handlerError;
+        handled = true;
       }
 
       if (!handled)
@@ -633,6 +634,9 @@ namespace dlo150p
     /// </summary>
     protected internal void c(ChJ context)
     {
+      // Saved first, so the finally block can restore the caller's token even when loading
+      // the operation fails.
+      savedAuthToken = context.bxw.A;
       context.D();
       context.@is(A);
       bus = false;
@@ -667,7 +671,6 @@ namespace dlo150p
       }
 
       httpSettings.J = a.J(context);
-      savedAuthToken = context.bxw.A;
 
       bm = bvr == null;
       if (!bm)
