@@ -400,6 +400,7 @@ namespace dto150U
 			catch (MfP ex)
 			{
 				bnw = ex;
+				handled = true;
 			}
 			if (!handled)
 				bnw = error;
@@ -408,6 +409,8 @@ namespace dto150U
 		// Setup the rsb:call according to the parameter values passed to it.
 		protected internal void t(MIw context)
 		{
+			// Saved here so that oE can restore the caller's token when it finishes.
+			previousAuthToken = context.bqj.bmb;
 			context.a();
 			context.Ai(this.w);
 
@@ -442,8 +445,6 @@ namespace dto150U
 
 			// Set http properties
 			httpSettings.i = bnr.W(context);
-			// Saved here so that oE can restore the caller's token when it finishes.
-			previousAuthToken = context.bqj.bmb;
 			if (bob != null)
 			{
 				httpSettings.a = bob.W(context);
