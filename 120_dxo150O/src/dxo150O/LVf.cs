@@ -591,7 +591,7 @@ namespace dxo150O
 		}
 		/// <summary>
 		/// Handlers run in order until one reports handled; an error raised inside a handler is
-		/// stored as pending, but an unhandled original still replaces it.
+		/// stored as pending in place of the original.
 		/// </summary>
 		protected internal void s(LOW context, LVJ error)
 		{
@@ -616,6 +616,7 @@ namespace dxo150O
 			{
 				// Unhandled exception raised by the error handler ...
 				bhd = ex;
+				handled = true;
 			}
 			// If no exception handler has been found, cache the exception thrown
 			if (!handled)
@@ -625,6 +626,8 @@ namespace dxo150O
 		}
 		protected internal void U(LOW context)
 		{
+			// The current token is saved here so Hl's finally can put it back.
+			savedAuthToken = context.I.bfc;
 			// Resets per-run state because the same instance runs again each time the element
 			// executes.
 			context.i();
@@ -656,8 +659,6 @@ namespace dxo150O
 				F = "feed";
 			}
 			connectionSettings.s = n.d(context);
-			// The current token is saved here so Hl's finally can put it back.
-			savedAuthToken = context.I.bfc;
 			if (this.V != null)
 			{
 				connectionSettings.A = this.V.d(context);
