@@ -650,7 +650,7 @@ namespace App.Buffering
     /// <summary>
     /// Offers the error to each catch block in order, and the first that matches stops the search.
     /// An error thrown inside a catch block becomes the pending error. If no block catches, the
-    /// original error is kept pending, and that overrides an error thrown from a catch block.
+    /// original error is kept pending.
     /// </summary>
     protected internal void HandleError(RequestContext context, RemotingException error)
     {
@@ -673,6 +673,7 @@ namespace App.Buffering
       catch (RemotingException ex)
       {
         this.PendingError = ex;
+        caught = true;
       }
       if (!caught)
       {
@@ -688,6 +689,8 @@ namespace App.Buffering
     /// </summary>
     protected internal void Initialize(RequestContext context)
     {
+      // Kept so that Execute can restore the token after the call.
+      this.SavedAuthToken = context.bkh.o;
       context.N();
       context.GM(this.RequestFlags);
       this.SeparatorWritten = false;
@@ -728,8 +731,6 @@ namespace App.Buffering
         this.FeedName = "feed";
       }
       this.HttpSettings.W = this.OperationExpression.k(context);
-      // Kept so that Execute can restore the token after the call.
-      this.SavedAuthToken = context.bkh.o;
       if (this.UserExpression != null)
       {
         this.HttpSettings.r = this.UserExpression.k(context);
