@@ -845,9 +845,9 @@ namespace rpo150X
 			catch (CoT ex)
 			{
 				this.bqf = ex;
+				flag = true;
 			}
-			// bqf is also set when a handler threw. In that case flag is still false, so bqf ends
-			// up as q and the handler's own error is overwritten.
+			// A handler that threw sets flag as well, so its own error stays in bqf.
 			if (!flag)
 			{
 				this.bqf = q;
@@ -861,6 +861,8 @@ namespace rpo150X
 		/// </summary>
 		protected internal void r(Caa p)
 		{
+			// Saved before any authtoken override so that DC can restore it in finally.
+			this.previousAuthToken = p.bte.bnz;
 			p.u();
 			p.OX(this.o);
 			this.g = false;
@@ -893,8 +895,6 @@ namespace rpo150X
 				this.bpr = "feed";
 			}
 			this.requestSettings.F = this.bpz.Q(p);
-			// Saved before any authtoken override so that DC can restore it in finally.
-			this.previousAuthToken = p.bte.bnz;
 			flag = (this.bqk != null);
 			if (flag)
 			{
