@@ -315,9 +315,9 @@ namespace dyo150f
 			}
 			catch (Srj ex)
 			{
-				// An error thrown by a handler replaces the one being handled, but when no handler
-				// set the flag the original error still wins, because of the check below.
+				// An error thrown by a handler replaces the one being handled.
 				this.blj = ex;
+				flag = true;
 			}
 			if (!flag)
 			{
@@ -376,6 +376,9 @@ namespace dyo150f
 
 		protected internal void H(SiM _spl)
 		{
+			// The current token is kept so the finally block in qI can restore it after this call
+			// overrides it.
+			this.previousAuthToken = _spl.B.N;
 			_spl.R();
 			_spl.id(this.bky);
 			this.I = false;
@@ -408,9 +411,6 @@ namespace dyo150f
 				this.U = "feed";
 			}
 			this.httpSettings.N = this.ble.H(_spl);
-			// The current token is kept so the finally block in qI can restore it after this call
-			// overrides it.
-			this.previousAuthToken = _spl.B.N;
 			if (this.g != null)
 			{
 				this.httpSettings.g = this.g.H(_spl);
