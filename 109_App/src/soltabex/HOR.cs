@@ -619,7 +619,7 @@ namespace soltabex
 		/// <summary>
 		/// Offers the error to each catch child in declaration order and stops at the first one
 		/// that reports a match. If a catch block throws, that becomes the pending error. If
-		/// nothing matched, the original error is pending instead and overrides it.
+		/// nothing matched, the original error is pending instead.
 		/// </summary>
 		protected internal void HandleError(HLC caller, HOu error)
 		{
@@ -643,6 +643,7 @@ namespace soltabex
 			catch (HOu ex)
 			{
 				pendingError = ex;
+				caught = true;
 			}
 
 			if (!caught)
@@ -656,6 +657,9 @@ namespace soltabex
 		/// </summary>
 		protected internal void  Initialize(HLC caller)
 		{
+			// The caller's token is saved so MB can restore it after the authtoken attribute
+			// overrides it.
+			savedAuthToken = caller.n.O;
 			caller.H();
 			caller.wd(sourceLine);
 			this.firstItemSeen = false;
@@ -691,10 +695,6 @@ namespace soltabex
 			}
 			
 			httpSettings.d = ble.Y(caller);
-			
-			// The caller's token is saved so MB can restore it after the authtoken attribute
-			// overrides it.
-			savedAuthToken = caller.n.O;
 			
 			if (userParam != null)
 			{
