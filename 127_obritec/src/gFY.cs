@@ -620,8 +620,8 @@ namespace obritec
             try
             {
                 // Handlers are tried in declaration order and the first to report handled stops
-                // the search. An error thrown inside a handler becomes pending, but an unhandled
-                // original error replaces it.
+                // the search. An error thrown inside a handler becomes pending; otherwise an unhandled
+                // original error does.
                 for (int idx = 0; idx < this.m.U(); idx++)
                 {
                     gFK handler = ((gFK)this.m.Q(idx));
@@ -637,6 +637,7 @@ namespace obritec
             catch (gPn nested)
             {
                 i = nested;
+                handled = true;
             }
 
             if (!handled)
@@ -647,6 +648,9 @@ namespace obritec
 
         protected internal void K(gmX context)
         {
+            // The caller's auth token is saved here and restored in Ih's finally block, so an
+            // authtoken attribute only lasts for this call.
+            savedAuthToken = context.bpz.e;
             // Resets the per-run counters so the element can run repeatedly.
             context.H();
             context.Se(bmo);
@@ -684,9 +688,6 @@ namespace obritec
             }
 
             httpSettings.e = bmv.W(context);
-            // The caller's auth token is saved here and restored in Ih's finally block, so an
-            // authtoken attribute only lasts for this call.
-            savedAuthToken = context.bpz.e;
             if (D != null)
             {
                 httpSettings.l = D.W(context);
