@@ -741,6 +741,9 @@ internal sealed class RRt : Rks, RkZ, UGn
     /// </summary>
     protected internal void n(RMD context)
     {
+      // The token is saved so the finally block in U can restore it after the authtoken parameter
+      // overrides it for this call.
+      savedAuthToken = context.g.cup;
       cws = false;
       cwr = false;
       cwv = 0;
@@ -770,9 +773,6 @@ internal sealed class RRt : Rks, RkZ, UGn
       if (b == null && cwq != null)
         b = "feed";
       httpSettings.w = cxd.f(context);
-      // The token is saved so the finally block in U can restore it after the authtoken parameter
-      // overrides it for this call.
-      savedAuthToken = context.g.cup;
       if (L != null)
         httpSettings.n = L.f(context);
       if (cxi != null)
