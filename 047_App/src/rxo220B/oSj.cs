@@ -954,6 +954,9 @@ namespace rxo220B
 
 		protected internal void Y(Rpf bsiContext)
 		{
+			// Saved first, so the finally block can restore the caller's token even when loading
+			// the operation fails.
+			savedAuthToken = bsiContext.gkq.x;
 			gdo = false;
 			v = false;
 			gdt = 0;
@@ -985,7 +988,6 @@ namespace rxo220B
 
 	
 			this.httpSettings.v = gef.v(bsiContext);
-			savedAuthToken = bsiContext.gkq.x;
 
 			//Set http parameters
 			if (N != null)
