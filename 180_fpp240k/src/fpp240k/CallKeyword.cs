@@ -494,6 +494,9 @@ namespace fpp240k {
         }
 
         protected internal void Prepare(NDN context) {
+            // The auth token is captured before authtoken may overwrite it. The outer finally in
+            // oa restores it.
+            previousAuthToken = context.l.c;
             // Per-run state is reset, so one keyword instance can be executed again.
             firstExecuted = false;
             hasItems = false;
@@ -518,9 +521,6 @@ namespace fpp240k {
                 feedName = "feed";
             }
             requestSettings.R = k.J(context);
-            // The auth token is captured before authtoken may overwrite it. The outer finally in
-            // oa restores it.
-            previousAuthToken = context.l.c;
             if (userExpr != null) {
                 requestSettings.F = userExpr.J(context);
             }
