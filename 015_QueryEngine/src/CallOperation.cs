@@ -649,6 +649,9 @@ namespace QueryEngine
 		/// </summary>
 		protected internal void Initialize(ExecutionContext parseContext)
 		{
+			// Saved first, so the finally block can restore the caller's token even when loading
+			// the operation fails.
+			SavedUser = parseContext.b.k;
 			FirstExecuted = false;
 			CacheReplayed = false;
 			HasRecords = false;
@@ -680,7 +683,6 @@ namespace QueryEngine
 				FeedName = "feed";
 
 			Options.u = Operation.B(parseContext);
-			SavedUser = parseContext.b.k;
 			if (UserExpression != null)
 				Options.D = UserExpression.B(parseContext);
 			if (PasswordExpression != null)
