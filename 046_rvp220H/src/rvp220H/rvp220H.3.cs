@@ -351,10 +351,9 @@ namespace rvp220H
 				{
 					path = ICY.F(path, 0, path.Length - 1);
 				}
-				string continuation;
+				string continuation = null;
 				do
 				{
-					continuation = null;
 					string filePath = ItW.u(this.connection.m("ADLGen2FileSystem"), path, false);
 					string url = this.connection.m("ADLGen2Domain") + filePath + "?recursive=true";
 					flag = ShP.wL(this.connection.l("Timeout"));
@@ -362,14 +361,18 @@ namespace rvp220H
 					{
 						url = url + "&timeout=" + this.connection.l("Timeout");
 					}
+					if (continuation != null)
+					{
+						url = url + "&continuation=" + continuation;
+					}
+					this.client.J(this.connection.V(), url, this.connection.m("ADLGen2Account"), "DELETE", null);
 					ICb headers = this.client.b();
+					continuation = null;
 					flag = headers == null || !headers.ContainsKey("x-ms-continuation");
 					if (!flag)
 					{
 						continuation = (string)headers.A("x-ms-continuation");
-						url = url + "&continuation=" + continuation;
 					}
-					this.client.J(this.connection.V(), url, this.connection.m("ADLGen2Account"), "DELETE", null);
 				}
 				while (continuation != null);
 				return true;
