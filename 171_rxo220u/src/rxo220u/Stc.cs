@@ -59,27 +59,30 @@ namespace rxo220u
 				{
 					path = cuZ.m(path, 0, path.Length - 1);
 				}
-				string continuation;
+				string continuation = null;
 				string url;
 				cut headers;
 				do
 				{
-					continuation = null;
 					url = StW.n(this.connection.w("ADLGen2FileSystem"), path, false);
 					url = this.connection.w("ADLGen2Domain") + url + "?recursive=true";
 					if (!pO.YF(this.connection.K("Timeout")))
 					{
 						url = url + "&timeout=" + this.connection.K("Timeout");
 					}
-					// Headers come from the previous request on the shared requester; the loop
-					// repeats while they return a continuation token for the recursive delete.
-					headers = this.requester.E();
-					if (headers != null && headers.ContainsKey("x-ms-continuation"))
+					if (continuation != null)
 					{
-						continuation = (string)headers.U("x-ms-continuation");
 						url = url + "&continuation=" + continuation;
 					}
 					this.requester.R(this.connection.j(), url, this.connection.w("ADLGen2Account"), "DELETE", null);
+					// Headers come from the delete just sent; the loop repeats while they return a
+					// continuation token for the recursive delete.
+					headers = this.requester.E();
+					continuation = null;
+					if (headers != null && headers.ContainsKey("x-ms-continuation"))
+					{
+						continuation = (string)headers.U("x-ms-continuation");
+					}
 				}
 				while (continuation != null);
 				return true;
