@@ -11,8 +11,8 @@ namespace QbXmlRequests {
 			aV(context, request);
 			c(context, request);
 			U(context, request);
-			// The flag is inverted twice, so writeToFile ends up true only when FlagHelper.rW
-			// reports the "writetofile" input as not set; the else branch then writes the request.
+			// FlagHelper.rW is true for an empty value, so writeToFile is true only when the
+			// "writetofile" input is set; the else branch then writes the request.
 			bool writeToFile = !FlagHelper.rW(context.TF("writetofile"));
 			if (!writeToFile) {
 				request.Cr();
