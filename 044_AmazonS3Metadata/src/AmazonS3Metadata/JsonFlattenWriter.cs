@@ -506,8 +506,8 @@ if (this.isCapturing) {
 if (this.IsArrayOpened || this.IsObjectOpened) {
 string mappedPath  = this.pathStack.ToString();
 if (base.PathValueMap.ContainsKey(mappedPath)) {
-// A new capture scope starts only if none is active or the mapped path is outside the current one,
-// so nested mapped paths stay inside the outer capture.
+// A new capture scope starts unless the active scope's path starts with the mapped path, so the same
+// path opening again stays in its scope and a nested mapped path opens a scope of its own.
 if (captureScope.V() || !captureScope.H().StartsWith(mappedPath)) {
 this.captureScope.u(mappedPath);
 this.pendingKeys = null;
