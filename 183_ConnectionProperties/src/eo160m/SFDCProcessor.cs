@@ -221,9 +221,8 @@ namespace eo160m
         protected internal override void ok()
         {
             base.ok();
-            // The error object is built here but not thrown.
             if (k.P() != null && k.P().Eo().e() > 0 && !EBQ.j.N((CAm)24)) {
-                XB.c(402);
+                throw XB.c(402);
             }
         }
 
