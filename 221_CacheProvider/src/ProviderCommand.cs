@@ -37,11 +37,10 @@ namespace CacheProvider {
 
 		protected internal override void CheckRowLimit() {
 			base.CheckRowLimit();
-			// Statements with GG() entries need join support; otherwise error 402 is built, though
-			// it is not thrown.
+			// Statements with GG() entries need join support; otherwise error 402 is thrown.
 			bool allowed = this.c.M() == null || this.c.M().GG().t() <= 0 || ConnectorRegistry.ProviderSettings.n(SettingKey.SupportsJoins);
 			if (!allowed) {
-				ProviderErrors.O(402);
+				throw ProviderErrors.O(402);
 			}
 		}
 
