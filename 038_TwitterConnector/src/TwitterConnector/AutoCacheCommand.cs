@@ -51,9 +51,7 @@ namespace TwitterConnector
       base.OnBegin();
       if (Query.i() != null && Query.i().Hs().R() > 0 && !TwitterOperationRegistry.ConfigProperties.p(ConfigKey.SupportsJoins))
       {
-        // The result of h is discarded, so joins on a provider without join support do not stop
-        // the command here.
-        ErrorWrapper.h(402);
+        throw ErrorWrapper.h(402);
       }
     }
 
