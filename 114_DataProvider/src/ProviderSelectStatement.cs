@@ -42,8 +42,7 @@ namespace DataProvider
 			base.ValidateQuery();
 			if (this.Request.GetSelect() != null && this.Request.GetSelect().GetGroupBy().Size() > 0 && !ProviderBootstrap.Settings.HasFlag(ConfigKey.SupportsGroupBy))
 			{
-				// The exception is created but not thrown, so GROUP BY without support continues.
-				ExceptionFactory.CreateException(402);
+				throw ExceptionFactory.CreateException(402);
 			}
 		}
 		protected internal override IRecordCursor ProcessResult(IRecordCursor cursor)
