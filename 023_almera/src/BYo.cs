@@ -784,6 +784,7 @@ namespace almera
             {
                 //''' Delay the exception raised by the handler.
                 bfc = ex;
+                handled = true;
             }
             if (!handled)
             {
