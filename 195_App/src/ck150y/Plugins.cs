@@ -950,6 +950,7 @@ namespace ck150y
             catch (LUV handlerError)
             {
                 this.pendingError = handlerError;
+                handled = true;
             }
             if (!handled)
             {
