@@ -207,6 +207,7 @@ namespace welleFen
             catch (CRt ex)
             {
                 _pendingError = ex;
+                handled = true;
             }
             if (!handled)
             {
