@@ -254,6 +254,7 @@ internal sealed class LCm : Lxs, LVV, LxN
 		catch (LVJ handlerError)
 		{
 			pendingError = handlerError;
+			handled = true;
 		}
 
 		if (!handled)
