@@ -197,6 +197,7 @@ namespace rpo150X
 			catch(CoT rethrown)
 			{
 				pendingError=rethrown;
+				handled=true;
 			}
 			if (!handled)
 				pendingError=error;
