@@ -933,6 +933,7 @@ internal sealed class SHv : Srr, SrD, SKw {
       }
     } catch (Srj bEF) {
         defErr = bEF;
+        didCatch = true;
     }
     //
     if (!didCatch) {
