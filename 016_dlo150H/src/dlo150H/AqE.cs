@@ -766,6 +766,7 @@ namespace dlo150H
 
 		protected internal void T(Apq context)
 		{
+			savedAuthToken = context.bpx.g;
 			context.p();
 			context.bq(this.A);
 
@@ -809,7 +810,6 @@ namespace dlo150H
 				bne = "feed";
 			}
 			connectionSettings.Q = bnn.R(context);
-			savedAuthToken = context.bpx.g;
 			if (x != null)
 			{
                 connectionSettings.u = x.R(context);
