@@ -792,10 +792,7 @@ namespace rno150J
 			{
 				if (statement.bch)
 				{
-					// The check uses the raw transaction id while the map is keyed by its
-					// upper-cased form, so reopening a transaction under different letter case is
-					// not caught here.
-					if (DZ.transactions.ContainsKey(statement.U))
+					if (DZ.transactions.ContainsKey(statement.U.ToUpper()))
 						throw DY.j("ExecutionException", "Transaction [{0}] is already open.", statement.U);
 				
 					SR connection = ayu.jp();
