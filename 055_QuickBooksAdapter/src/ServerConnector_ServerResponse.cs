@@ -762,9 +762,11 @@ namespace QuickBooksAdapter
         
 		public override void AddItem(string value)
 		{
-			// Items is replaced with a new list before the field is added, so after each call only
-			// the most recently added ID remains.
-			this.Items = new ItemList();
+			// Each call appends the field, creating the list first if it is absent.
+			if (this.Items == null)
+			{
+				this.Items = new ItemList();
+			}
 			StringField field = new StringField(base.s(), "", "LinkToTxnID", "LinkToTxnID", this.B(), this.E(), this.i());
 			string text = "<" + field.MX() + ">";
 			string text2 = "</" + field.MX() + ">";
