@@ -385,9 +385,8 @@ namespace QuickBooksAdapter
 		public AdditionalContact GetItem(int i)
 		{
 			AdditionalContact result;
-			// This guard lets i equal Count() reach Items.q. Only negative indexes and those above
-			// Count() give null.
-			if (i < 0 || i > Count())
+			// An index outside the list gives null.
+			if (i < 0 || i >= Count())
 			{
 				result = null;
 			}
@@ -565,7 +564,7 @@ namespace QuickBooksAdapter
 		public ContactsResult GetItem(int i)
 		{
 			ContactsResult result;
-			if (i < 0 || i > this.GetLines())
+			if (i < 0 || i >= this.GetLines())
 			{
 				result = null;
 			}
