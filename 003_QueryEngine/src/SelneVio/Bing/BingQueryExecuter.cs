@@ -118,6 +118,7 @@ namespace SelneVio.Bing
       return stringBuilder;
     }
     private int ExecuteNonQuery(string queryString, string[] paramNames, string[] paramValues) {
+      IRowSet command = null;
       try {
         List<QueryParameter> parameterList = new List<QueryParameter>();
         if (paramNames != null && paramValues != null && paramNames.Length == paramValues.Length) {
@@ -126,7 +127,7 @@ namespace SelneVio.Bing
             parameterList.Add(myParam);
           }
         }
-        IRowSet command = ExecuteQuery(queryString, parameterList, false);
+        command = ExecuteQuery(queryString, parameterList, false);
         // Reads the persist string again after execution, as ExecuteQuery already did.
         _persistString = GetPersistFromConnection();
         int recordsAffected = command.GetColumnCount();
@@ -135,6 +136,10 @@ namespace SelneVio.Bing
       }
       catch {
         throw;
+      }
+      finally {
+        if (command != null)
+          command.Reset();
       }
     }
     private IRowSet ExecuteQuery(string sql, List<QueryParameter> parameterList, bool isStoredProcedure) {
