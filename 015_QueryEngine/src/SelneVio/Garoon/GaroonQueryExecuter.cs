@@ -160,6 +160,7 @@ namespace SelneVio.Garoon
     #region Privates
 
     private int ExecuteNonQuery(string queryString, string[] paramNames, string[] paramValues) {
+        IResultSet set = null;
         try
         {
           ParameterList parms = new ParameterList();
@@ -171,7 +172,7 @@ namespace SelneVio.Garoon
             }
           }    
           
-          IResultSet set = ExecuteQuery(queryString, parms, false);
+          set = ExecuteQuery(queryString, parms, false);
           _persistString = GetPersistFromConnection();
           int rowsAffected = set.GetFieldCount();
 
@@ -182,7 +183,13 @@ namespace SelneVio.Garoon
         {
           throw;
         }
-        
+        finally
+        {
+          if (set != null)
+          {
+            set.Close();
+          }
+        }
     }
         
     private IResultSet ExecuteQuery(String sql, ParameterList parameterList, bool isStoredProcedure)
