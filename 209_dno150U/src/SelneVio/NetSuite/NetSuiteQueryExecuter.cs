@@ -345,6 +345,7 @@ namespace SelneVio.NetSuite
 		/// </summary>
 		int ExecuteNonQuery(string queryString, string[] paramNames, string[] paramValues)
 		{
+			sK reader = null;
 			try
 			{
 				var parameterList = new List<TD>(); // Create the parameter list to be passed to the sql command
@@ -359,7 +360,7 @@ namespace SelneVio.NetSuite
 					}
 				}
 
-				sK reader = ExecuteQuery(queryString, parameterList, false);
+				reader = ExecuteQuery(queryString, parameterList, false);
 
 				// Store current connection properties to memory if anything changed in the back stage
 				_persistString = GetPersistFromConnection();
@@ -379,6 +380,11 @@ namespace SelneVio.NetSuite
 			catch
 			{
 				throw;
+			}
+			finally
+			{
+				if (reader != null)
+					reader.pD();
 			}
 		}
 
