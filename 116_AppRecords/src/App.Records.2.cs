@@ -813,12 +813,16 @@ namespace App.Records {
 			/* Wait for the semaphore */
 			try {
 				// A timeout, or any failure while waiting, turns into a DataAccessException. The
-				// page taken from the pool above has not been returned at that point.
+				// page taken from the pool above is given back first.
 				if (!semaphore.WaitOne(120000)) {
 					throw new DataAccessException("mirorel:iterator", "Timeout.");
 				}
 			} catch (Exception e) {
+				pool.Release(page);
 				throw new DataAccessException("mirorel:iterator", "semaphore acquire failed.");
+			}
+			lock(heldSemaphores) {
+				heldSemaphores.Put(user + ":" + page, semaphore);
 			}
 			
 			
@@ -842,8 +846,11 @@ namespace App.Records {
 			/* 
 			 * The thread count keeper
 			 */
-			if (semaphores.ContainsKey(user + ":" + queryId)) {
-				semaphore = semaphores.Get(user + ":" + queryId);
+			lock(heldSemaphores) {
+				if (heldSemaphores.ContainsKey(user + ":" + page)) {
+					semaphore = heldSemaphores.Get(user + ":" + page);
+					heldSemaphores.Remove(user + ":" + page);
+				}
 			}
 			
 			/* Give the page back to the pool */
@@ -925,6 +932,7 @@ namespace App.Records {
 		/* global pages... */
 		private static KeyedMap<string, ConnectionSlotPool> slotPools = new KeyedMap<string, ConnectionSlotPool>();
 		private static KeyedMap<string, System.Threading.Semaphore> semaphores = new KeyedMap<string, System.Threading.Semaphore>();
+		private static KeyedMap<string, System.Threading.Semaphore> heldSemaphores = new KeyedMap<string, System.Threading.Semaphore>();
 
 	} // end class ThrottledPageCommand
 	
