@@ -448,9 +448,9 @@ namespace DataProvider
           semaphore = semaphores.Lookup(s + ":" + round);
         }
       }
+      SlotPool pool = null;
       lock (slotPools)
       {
-        SlotPool pool = null;
         // Slot pools are keyed by connection alone and shared across its request ids.
         if (!slotPools.ContainsKey(s))
         {
@@ -470,7 +470,7 @@ namespace DataProvider
       try
       {
         // Waits up to 120000 ms, two minutes. The timeout exception is caught by the handler below
-        // and reported as an acquire failure, and the slot taken above is not returned.
+        // and reported as an acquire failure, and the slot taken above is returned.
         if (!semaphore.WaitOne(120000))
         {
           throw new DataAccessException("rsb:iterator", "Timeout.");
@@ -478,7 +478,12 @@ namespace DataProvider
       }
       catch (Exception)
       {
+        pool.Release(result);
         throw new DataAccessException("rsb:iterator", "semaphore acquire failed.");
+      }
+      lock (heldSemaphores)
+      {
+        heldSemaphores.Replace(s + ":" + result, semaphore);
       }
       return result;
     }
@@ -487,11 +492,15 @@ namespace DataProvider
     {
       Semaphore semaphore = null;
       string s = connection.GetSetting("_userconnection");
-      // Reads the shared tables without a lock; a key removed by a reset is skipped here.
-      if (semaphores.ContainsKey(s + ":" + round))
+      lock (heldSemaphores)
       {
-        semaphore = semaphores.Lookup(s + ":" + round);
+        if (heldSemaphores.ContainsKey(s + ":" + hash))
+        {
+          semaphore = heldSemaphores.Lookup(s + ":" + hash);
+          heldSemaphores.RemoveKey(s + ":" + hash);
+        }
       }
+      // Reads the slot pools without a lock; a key removed by a reset is skipped here.
       if (slotPools.ContainsKey(s))
       {
         SlotPool pw = slotPools.Lookup(s);
@@ -564,6 +573,7 @@ namespace DataProvider
 
     private static TypedHashtable<string, SlotPool> slotPools = new TypedHashtable<string, SlotPool>();
     private static TypedHashtable<string, Semaphore> semaphores = new TypedHashtable<string, Semaphore>();
+    private static TypedHashtable<string, Semaphore> heldSemaphores = new TypedHashtable<string, Semaphore>();
   }
 
   /// <summary>
