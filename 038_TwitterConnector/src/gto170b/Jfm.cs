@@ -7,10 +7,9 @@ using gnu.AA;
 namespace gto170b
 {
     /// <summary>
-    /// Reads mentions. It does not implement Rd, and rows are written with X, so ll is never
-    /// supplied a nextpage.
+    /// Reads mentions with max_id paging; ll supplies the nextpage token.
     /// </summary>
-    class Jfm : JRt, Ry
+    class Jfm : JRt, Ry, Rd
     {
         public void Ou(JJE context)
         {
@@ -47,7 +46,6 @@ namespace gto170b
                 parameters.y("since_id", a.AH("min_id"));
             }
 
-            // nextpagetoken is read here as max_id, but this class never produces one itself.
             skip = vR.hT(a.AH("nextpagetoken"));
             if (!skip)
             {
@@ -78,7 +76,7 @@ namespace gto170b
 
             L(request, "GET", url, parameters);
 
-            X(request.r(), "/json");
+            G(request.r(), "/json", this);
         }
 
         public string sc()
@@ -102,6 +100,16 @@ namespace gto170b
             string result = info.ToString();
 
             return result;
+        }
+
+        public void ll(JJE context)
+        {
+            context.IE().KZ("nextpage", string.Concat(vR.z(context.IE().IT("id"), 0L) - 1L));
+            context.Ig();
+        }
+
+        public void lv(bfb<Jtq> rows)
+        {
         }
     }
 }
