@@ -70,9 +70,8 @@ namespace App.Drivers {
       flag = base.TrySend(ctx, "GET", uri, oauthrequestinfo);
       if(flag)
       {
-        // Only the first page is fetched; even though the class implements IPageable, Run does not
-        // pass itself as a handler.
-        base.FetchFirstPage(ctx.Q(), "/json");
+        // Paged through this class, so SetNextPage supplies the next token.
+        base.FetchPageWithCursor(ctx.Q(), "/json", this);
       }
     }
 		
