@@ -4,7 +4,7 @@ namespace App.Drivers {
   /// <summary>
   /// Operation over tweets that mention the authenticated user.
   /// </summary>
-  internal class MentionsTimeline : TwitterConnectorBase, IApiMethod {
+  internal class MentionsTimeline : TwitterConnectorBase, IApiMethod, IPageable {
     public void Execute(IRequestContext req)
     {
       base.Context = req;
@@ -39,8 +39,7 @@ namespace App.Drivers {
         oauthrequestinfo.V("since_id", base.Context.dH("min_id"));
       }
 
-      // nextpagetoken is mapped to max_id as in the other timelines. No IPageable handler is
-      // passed below, so this class never writes a next token itself.
+      // nextpagetoken is mapped to max_id as in the other timelines.
       flag = !ApiHelpers.bK(base.Context.dH("nextpagetoken"));
       if(flag)
       {
@@ -70,8 +69,8 @@ namespace App.Drivers {
       flag = base.TrySend(ctx, "GET", uri, oauthrequestinfo);
       if(flag)
       {
-        // Only the first page is fetched; no handler is passed that would set a next page.
-        base.FetchFirstPage(ctx.Q(), "/json");
+        // Paged through this class, so SetNextPage supplies the next token.
+        base.FetchPageWithCursor(ctx.Q(), "/json", this);
       }
     }
 
@@ -93,6 +92,12 @@ namespace App.Drivers {
       stringBuilder.qd("</rsb:info>");
       string result = stringBuilder.ToString();
       return result;
+    }
+
+    public void SetNextPage(IRequestContext id)
+    {
+      id.dC().CY("nextpage", string.Concat(ApiHelpers.t(id.dC().Ea("id"), 0L) - 1L));
+      id.dE();
     }
   }
 }
