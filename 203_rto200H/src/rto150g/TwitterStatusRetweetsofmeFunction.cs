@@ -62,7 +62,7 @@ namespace rto150g
 			if (K(A_1, "GET", text, interfaceAuthQueryParams))
 			{
 				uX stream = A_1.n();
-				I(stream, "/json");
+				s(stream, "/json", this);
 			}
 		}
 
