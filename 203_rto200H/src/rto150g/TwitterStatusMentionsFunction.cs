@@ -3,10 +3,9 @@ using System;
 namespace rto150g
 {
 	/// <summary>
-	/// Reads the mentions timeline. It does not implement Bi and has no uD, so its rows get no
-	/// nextpage from here.
+	/// Reads the mentions timeline, paging backwards by max_id.
 	/// </summary>
-	internal class TwitterStatusMentionsFunction : Eft, mO
+	internal class TwitterStatusMentionsFunction : Eft, mO, Bi
 	{
 		public void uA(Enf A_1)
 		{
@@ -64,7 +63,7 @@ namespace rto150g
 			if (K(A_1, "GET", text, interfaceAuthQueryParams))
 			{
 				uX stream = A_1.n();
-				I(stream, "/json");
+				s(stream, "/json", this);
 			}
 		}
 
@@ -84,6 +83,12 @@ namespace rto150g
 			eVB.xb(Eft.y("user_"));
 			eVB.xb("</rsb:info>");
 			return eVB.ToString();
+		}
+
+		public void uD(Enf A_1)
+		{
+			A_1.EH().SetAttr("nextpage", EKj.c(A_1.EH().GetAttr("id"), 0L) - 1L + "");
+			A_1.Ex();
 		}
 	}
 }
