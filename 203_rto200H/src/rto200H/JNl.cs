@@ -66,9 +66,8 @@ internal class JNl : JJi, TK, JC
 			JW writer = new JW(results);
 			dh response = new dh(writer);
 			string body = this.W(response, writer, results, "GET", url, parameters, null);
-			// Uses p, so FC is not called and no next page token is produced, despite the FC
-			// method below.
-			this.p(body, "/json", response.K());
+			// t hands each row to FC on this object, which produces the next page token.
+			this.t(body, "/json", response.K(), this);
 		}
 
 		public virtual void FC(drp context)
