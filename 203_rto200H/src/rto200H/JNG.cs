@@ -2,7 +2,7 @@ using System;
 using rtm032f;
 namespace rto200H
 {
-internal class JNG : JJi, TK
+internal class JNG : JJi, TK, JC
 {
 		public virtual string PG()
 		{
@@ -60,8 +60,18 @@ internal class JNG : JJi, TK
 			JW writer = new JW(results);
 			dh response = new dh(writer);
 			string body = this.W(response, writer, results, "GET", url, parameters, null);
-			// Uses p, not t, so no next page token is produced for this timeline.
-			this.p(body, "/json", response.K());
+			// t hands each row to FC on this object, which produces the next page token.
+			this.t(body, "/json", response.K(), this);
+		}
+
+		public virtual void FC(drp context)
+		{
+			context.dY().uq("nextpage", Convert.ToString(((oA.Z(context.dY().IB("id"), 0L)) - 1)));
+			context.du();
+		}
+
+		public virtual void FB(ENX<dYB> rows)
+		{
 		}
 }
 
