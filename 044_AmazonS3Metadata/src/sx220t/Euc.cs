@@ -51,17 +51,15 @@ namespace sx220t {
       l.Jg("\r\n    <a:ReplyTo>");
       l.Jg("\r\n      <a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address>");
       l.Jg("\r\n    </a:ReplyTo>");
-      l.Jg("\r\n    <a:To s:mustUnderstand=\"1\">").Jg(stsUrl).Jg("</a:To>");
+      l.Jg("\r\n    <a:To s:mustUnderstand=\"1\">").Jg(System.Security.SecurityElement.Escape(stsUrl)).Jg("</a:To>");
       l.Jg("\r\n    <o:Security s:mustUnderstand=\"1\" xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">");
       l.Jg("\r\n      <u:Timestamp Id=\"Timestamp\">");
       l.Jg("\r\n        <u:Created>").Jg(created).Jg("</u:Created>");
       l.Jg("\r\n        <u:Expires>").Jg(expires).Jg("</u:Expires>");
       l.Jg("\r\n      </u:Timestamp>");
       l.Jg("\r\n      <o:UsernameToken>");
-      l.Jg("\r\n        <o:Username>").Jg(user).Jg("</o:Username>");
-      // The user and password are inserted as plain text without XML escaping, so markup
-      // characters in them change the envelope.
-      l.Jg("\r\n        <o:Password>").Jg(password).Jg("</o:Password>");
+      l.Jg("\r\n        <o:Username>").Jg(System.Security.SecurityElement.Escape(user)).Jg("</o:Username>");
+      l.Jg("\r\n        <o:Password>").Jg(System.Security.SecurityElement.Escape(password)).Jg("</o:Password>");
       l.Jg("\r\n      </o:UsernameToken>");
       l.Jg("\r\n    </o:Security>");
       l.Jg("\r\n  </s:Header>");
