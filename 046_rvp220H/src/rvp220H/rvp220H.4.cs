@@ -438,15 +438,15 @@ namespace rvp220H {
             envelope.sw("\r\n    <a:ReplyTo>");
             envelope.sw("\r\n      <a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address>");
             envelope.sw("\r\n    </a:ReplyTo>");
-            envelope.sw("\r\n    <a:To s:mustUnderstand=\"1\">").sw(endpoint).sw("</a:To>");
+            envelope.sw("\r\n    <a:To s:mustUnderstand=\"1\">").sw(System.Security.SecurityElement.Escape(endpoint)).sw("</a:To>");
             envelope.sw("\r\n    <o:Security s:mustUnderstand=\"1\" xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">");
             envelope.sw("\r\n      <u:Timestamp Id=\"Timestamp\">");
             envelope.sw("\r\n        <u:Created>").sw(created).sw("</u:Created>");
             envelope.sw("\r\n        <u:Expires>").sw(expires).sw("</u:Expires>");
             envelope.sw("\r\n      </u:Timestamp>");
             envelope.sw("\r\n      <o:UsernameToken>");
-            envelope.sw("\r\n        <o:Username>").sw(user).sw("</o:Username>");
-            envelope.sw("\r\n        <o:Password>").sw(password).sw("</o:Password>");
+            envelope.sw("\r\n        <o:Username>").sw(System.Security.SecurityElement.Escape(user)).sw("</o:Username>");
+            envelope.sw("\r\n        <o:Password>").sw(System.Security.SecurityElement.Escape(password)).sw("</o:Password>");
             envelope.sw("\r\n      </o:UsernameToken>");
             envelope.sw("\r\n    </o:Security>");
             envelope.sw("\r\n  </s:Header>");
