@@ -33,15 +33,15 @@ namespace sx230X {
 			envelope.MG("\r\n    <a:ReplyTo>");
 			envelope.MG("\r\n      <a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address>");
 			envelope.MG("\r\n    </a:ReplyTo>");
-			envelope.MG("\r\n    <a:To s:mustUnderstand=\"1\">").MG(stsUrl).MG("</a:To>");
+			envelope.MG("\r\n    <a:To s:mustUnderstand=\"1\">").MG(System.Security.SecurityElement.Escape(stsUrl)).MG("</a:To>");
 			envelope.MG("\r\n    <o:Security s:mustUnderstand=\"1\" xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">");
 			envelope.MG("\r\n      <u:Timestamp Id=\"Timestamp\">");
 			envelope.MG("\r\n        <u:Created>").MG(created).MG("</u:Created>");
 			envelope.MG("\r\n        <u:Expires>").MG(expires).MG("</u:Expires>");
 			envelope.MG("\r\n      </u:Timestamp>");
 			envelope.MG("\r\n      <o:UsernameToken>");
-			envelope.MG("\r\n        <o:Username>").MG(user).MG("</o:Username>");
-			envelope.MG("\r\n        <o:Password>").MG(password).MG("</o:Password>");
+			envelope.MG("\r\n        <o:Username>").MG(System.Security.SecurityElement.Escape(user)).MG("</o:Username>");
+			envelope.MG("\r\n        <o:Password>").MG(System.Security.SecurityElement.Escape(password)).MG("</o:Password>");
 			envelope.MG("\r\n      </o:UsernameToken>");
 			envelope.MG("\r\n    </o:Security>");
 			envelope.MG("\r\n  </s:Header>");
