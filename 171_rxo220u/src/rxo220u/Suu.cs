@@ -59,15 +59,15 @@ namespace rxo220u
       soap.Mg("\r\n    <a:ReplyTo>");
       soap.Mg("\r\n      <a:Address>http://www.w3.org/2005/08/addressing/anonymous</a:Address>");
       soap.Mg("\r\n    </a:ReplyTo>");
-      soap.Mg("\r\n    <a:To s:mustUnderstand=\"1\">").Mg(fedAuthURL).Mg("</a:To>");
+      soap.Mg("\r\n    <a:To s:mustUnderstand=\"1\">").Mg(System.Security.SecurityElement.Escape(fedAuthURL)).Mg("</a:To>");
       soap.Mg("\r\n    <o:Security s:mustUnderstand=\"1\" xmlns:o=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd\">");
       soap.Mg("\r\n      <u:Timestamp Id=\"Timestamp\">");
       soap.Mg("\r\n        <u:Created>").Mg(timestamp_created).Mg("</u:Created>");
       soap.Mg("\r\n        <u:Expires>").Mg(timestamp_expires).Mg("</u:Expires>");
       soap.Mg("\r\n      </u:Timestamp>");
       soap.Mg("\r\n      <o:UsernameToken>");
-      soap.Mg("\r\n        <o:Username>").Mg(username).Mg("</o:Username>");
-      soap.Mg("\r\n        <o:Password>").Mg(password).Mg("</o:Password>");
+      soap.Mg("\r\n        <o:Username>").Mg(System.Security.SecurityElement.Escape(username)).Mg("</o:Username>");
+      soap.Mg("\r\n        <o:Password>").Mg(System.Security.SecurityElement.Escape(password)).Mg("</o:Password>");
       soap.Mg("\r\n      </o:UsernameToken>");
       soap.Mg("\r\n    </o:Security>");
       soap.Mg("\r\n  </s:Header>");
