@@ -1240,6 +1240,7 @@ namespace DataProvider {
 				OnStartElement(info.b, info.k, elementName, isEmpty);
 				if (buildDom) {
 					currentNode = new ElementDefinition(currentNode, info, attributes, namespaces, elementStart, position);
+					namespaces = new ItemList();
 					if (currentNode.bDi() == null) {
 						rootNode = currentNode;
 					} else {
