@@ -17,6 +17,8 @@ namespace dxo150O
 
 		public bool M = false;
 
+		public bool exiting = false;
+
 		public LGr(LOk owner, LGY events, string logPath)
 		{
 			engine = owner;
@@ -48,6 +50,17 @@ namespace dxo150O
 						{
 							idleCount++;
 							Lkf.E(queue, 100);
+							if (idleCount >= 20)
+							{
+								if (queue.R() > 0)
+								{
+									idleCount--;
+								}
+								else
+								{
+									exiting = true;
+								}
+							}
 						}
 						Lkf.h(queue);
 					}
