@@ -165,7 +165,10 @@ namespace dxo150O
 			{
 				if (name == null || name.Length < 1 || T == null)
 				{
-					callback.mW(null);
+					if (callback != null)
+					{
+						callback.mW(null);
+					}
 					return;
 				}
 				output = new LCY(null);
@@ -187,8 +190,9 @@ namespace dxo150O
 				{
 					System.Threading.Monitor.Enter(lockObject = queue, ref taken);
 					queue.Add(evt);
-					if (thread == null || !thread.IsAlive)
+					if (thread == null || !thread.IsAlive || worker.exiting)
 					{
+						worker.exiting = false;
 						thread = new System.Threading.Thread(worker.h);
 						thread.Start();
 					}
