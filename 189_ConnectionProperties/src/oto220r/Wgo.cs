@@ -13,6 +13,7 @@ internal sealed class Wgo {
 	 * Flag that indicates if the runner run must stop.
 	 */
 	public bool dai = false;
+	public bool exiting = false;
 	public Wgo(WKP owner, oto225r.JNZ<WgF> queue) {
 		this.owner = owner;
 		this.queue = queue;
@@ -47,6 +48,14 @@ internal sealed class Wgo {
 					else {
 						idleCount++;
 						WPt.l((object)queue, 100);
+						if (idleCount >= 20) {
+							if (queue.Lo() > 0) {
+								idleCount--;
+							}
+							else {
+								exiting = true;
+							}
+						}
 					}
 
 					WPt.l((object)queue);
