@@ -79,9 +79,10 @@ internal sealed class WgC {
 			lock (this.queue) {
 				this.queue.Add(evt);
 				// The worker ends on its own after an idle spell, so it is started again whenever
-				// an event arrives and no thread is alive.
-				q = thread != null && thread.IsAlive;
+				// an event arrives and no thread is alive or the running one is exiting.
+				q = thread != null && thread.IsAlive && !runner.exiting;
 				if (!q) {
+					runner.exiting = false;
 					thread = new System.Threading.Thread(new System.Threading.ThreadStart(runner.u));
 					// As a background thread, the worker does not keep the process running on
 					// exit.
