@@ -821,6 +821,8 @@ namespace rpo150X
 
         public bool forceStop = false;
 
+        public bool exiting = false;
+
         public Cvn(Cav rb, CHM events, string log)
         {
             rbt = rb;
@@ -861,6 +863,17 @@ namespace rpo150X
                         {
                             idleCount++;
                             CyC.N(events, 100);
+                            if (idleCount >= 20)
+                            {
+                                if (events.N() > 0)
+                                {
+                                    idleCount--;
+                                }
+                                else
+                                {
+                                    exiting = true;
+                                }
+                            }
                         }
                         CyC.d(events);
                     }
@@ -1075,9 +1088,10 @@ namespace rpo150X
 
                 if (l == null || l.Length < 1 || rbt == null)
                 {
-                    // This is reached with r dereferenced before the null check on it, so callers
-                    // must pass a non-null sink when l may be empty.
-                    r.DH(null);
+                    if (r != null)
+                    {
+                        r.DH(null);
+                    }
                     return;
                 }
 
@@ -1097,11 +1111,11 @@ namespace rpo150X
                     lock (events)
                     {
                         events.Add(evOb);
-                        // The thread is started inside the same lock that adds the event, so an
-                        // event cannot be queued while a dying runner goes unnoticed and no second
-                        // runner is started for it.
-                        if (thrd == null || !thrd.IsAlive)
+                        // The thread is started inside the same lock that adds the event; a runner
+                        // that is exiting counts as gone, so the event is not left without one.
+                        if (thrd == null || !thrd.IsAlive || eThread.exiting)
                         {
+                            eThread.exiting = false;
                             thrd = new Thread(new ThreadStart(eThread.c));
                             thrd.Start();
                         }
