@@ -22,6 +22,11 @@ namespace ConnectionProperties
 		public bool StopRequested = false;
 
 		/// <summary>
+		/// The last empty wait ended with nothing queued, so this thread is about to exit.
+		/// </summary>
+		public bool Exiting = false;
+
+		/// <summary>
 		/// Construct a thread to execute events.
 		/// </summary>
 		/// <param name="manager"> </param>
@@ -77,6 +82,17 @@ namespace ConnectionProperties
 						{
 							count++;
 							ThreadHelper.c(this.buffer, 100);
+							if (count >= 20)
+							{
+								if (this.buffer.Ap() > 0)
+								{
+									count--;
+								}
+								else
+								{
+									Exiting = true;
+								}
+							}
 						}
 						ThreadHelper.P(this.buffer);
 					}
