@@ -98,11 +98,12 @@ namespace ConnectionProperties
 				{
 					System.Threading.Monitor.Enter(monitor = this.buffer, ref monitorTaken);
 					this.buffer.Add(eventSpec);
-					// The worker starts lazily and is restarted if the previous one exited after
-					// going idle. It is a background thread, so it does not keep the process
-					// alive.
-					if (this.workerThread == null || !this.workerThread.IsAlive)
+					// The worker starts lazily and is restarted if the previous one exited or is
+					// exiting after going idle. It is a background thread, so it does not keep the
+					// process alive.
+					if (this.workerThread == null || !this.workerThread.IsAlive || dispatcher.Exiting)
 					{
+						dispatcher.Exiting = false;
 						this.workerThread = new System.Threading.Thread(new System.Threading.ThreadStart(dispatcher.DispatchLoop));
 						this.workerThread.IsBackground = true;
 						this.workerThread.Start();
