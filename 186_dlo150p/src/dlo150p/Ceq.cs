@@ -22,6 +22,9 @@ namespace dlo150p
 		// kept public to allow for unclean stop (ie OnApplicationExit handler will not wait period)
 		public bool S = false;
 
+		// set under the table lock when the idle limit is reached with nothing queued
+		public bool exiting = false;
+
 		public Ceq(Chh thiscfgobj, Cyy EvtTable, string logpath)
 		{
 			this.config = thiscfgobj;
@@ -79,6 +82,17 @@ namespace dlo150p
 						// Sleep until process is interrupted or times out
 
 						Cxn.B(this.eventTable, 100);
+						if (iCounter >= 20)
+						{
+							if (this.eventTable.t() > 0)
+							{
+								iCounter--;
+							}
+							else
+							{
+								this.exiting = true;
+							}
+						}
 					}
 
 					Cxn.p(this.eventTable);
