@@ -191,9 +191,10 @@ namespace dlo150p
 				//Condition to get an acction if the pEvent key doesn't exist
 				if (pEventKey == null || pEventKey.Length < 1 || this.E == null)
 				{
-					// pCallback is called without a null check here, so a null callback throws and
-					// is caught below.
-					pCallback.bP(null);	//No event table
+					if (pCallback != null)
+					{
+						pCallback.bP(null);	//No event table
+					}
 					return;
 				}
 
@@ -235,10 +236,11 @@ namespace dlo150p
 					// processing slightly, but assures an event processes timely
 
 					// Notify any idle event threads
-					if (this.eventThread == null || !this.eventThread.IsAlive)
+					if (this.eventThread == null || !this.eventThread.IsAlive || this.processor.exiting)
 					{
-						// A thread is started only if none is alive; the wake-up below reaches an
-						// idle one.
+						// A thread is started only if none is alive or the alive one is exiting; the
+						// wake-up below reaches an idle one.
+						this.processor.exiting = false;
 						this.eventThread = new System.Threading.Thread(new System.Threading.ThreadStart(this.processor.I));
 						this.eventThread.Start();
 					}
