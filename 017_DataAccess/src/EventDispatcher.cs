@@ -114,8 +114,7 @@ namespace DataAccess
 
         /// <summary>
         /// Returns at once without calling the callback when PathHelper.IsDisabled is true. For a
-        /// null or empty name the callback is called with null, so a null callback throws there and
-        /// lands in the handler below.
+        /// null or empty name the callback, if any, is called with null.
         /// </summary>
         public void QueueEvent(string eventName, AttributeItem data, IResultHandler callback)
         {
@@ -127,7 +126,10 @@ namespace DataAccess
             {
                 if (eventName == null || eventName.Length < 1 || this.Engine == null)
                 {
-                    callback.OnResult(null);
+                    if (callback != null)
+                    {
+                        callback.OnResult(null);
+                    }
                     return;
                 }
                 ResultCapture capture = new ResultCapture(null);
