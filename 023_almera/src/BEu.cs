@@ -161,11 +161,13 @@ namespace almera
             }
             try
             {
-                // The callback must not be null here, because it is invoked for an empty name.
                 if (scriptName == null || scriptName.Length < 1 || script == null)
                 {
                     // if the scriptName is empty then we return
-                    _callback.Il(null);
+                    if (_callback != null)
+                    {
+                        _callback.Il(null);
+                    }
                     return;
                 }
 
