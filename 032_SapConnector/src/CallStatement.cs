@@ -672,7 +672,7 @@ namespace SapConnector
 		/// <summary>
 		/// Offers the error to each catch handler in declaration order, and the first one that
 		/// matches stops the search. If a handler throws, its error becomes pending. When no
-		/// handler caught the original error, that original error is what stays pending.
+		/// handler caught or threw, the original error is what stays pending.
 		/// </summary>
 		protected internal void HandleError(ExecutionContext context, RfcException error)
 		{
@@ -700,6 +700,7 @@ namespace SapConnector
 			catch (RfcException failure)
 			{
 				PendingError = failure;
+				handled = true;
 			}
 			if (!(handled))
 			{
