@@ -39,6 +39,7 @@ namespace rno150c
     protected internal Bug d, M;
     private string savedAuthToken = null;
     private Bgp httpSettings = new Bgp();
+    private bool hasHttpSettings = false;
     protected internal bool L, C, bmk, bml;
     public string S = "_meta";
     public Bit k = null;
@@ -388,7 +389,7 @@ namespace rno150c
         // it for this call.
         context.box.R = this.savedAuthToken;
 
-          if (httpSettings.l != null)        
+          if (hasHttpSettings)        
             context.m(httpSettings);          
           
         // The out and meta names are pointed back at the items they had before p bound them, so
@@ -587,6 +588,7 @@ namespace rno150c
       bmi = -1;
       U = 1;
 
+      hasHttpSettings = false;
       string operation = bmh.p(context);
       try {
         bmc.sQ("_op", operation);
@@ -688,6 +690,7 @@ namespace rno150c
       }
 
       context.j(httpSettings);
+      hasHttpSettings = true;
 
       // With page set to a number, the page size defaults to 10; a page of 0 or less keeps the old
       // bmi but still turns paging on.
