@@ -77,6 +77,7 @@ internal sealed class RRt : Rks, RkZ, UGn
     protected internal string t = null;
     private string savedAuthToken = null;
     private RUp httpSettings = new RUp();
+    private bool hasHttpSettings = false;
     private RED separator = null;
     private string workingDirectory = null;
     private string fileBeingParsed = null;
@@ -492,7 +493,7 @@ internal sealed class RRt : Rks, RkZ, UGn
         if (keyword.cxl)
           context.a();
         context.g.cup = keyword.savedAuthToken;
-        if (keyword.httpSettings.w != null)
+        if (keyword.hasHttpSettings)
           context.n(keyword.httpSettings);
         if (keyword.u != null && keyword.Q != null)
         {
@@ -756,6 +757,7 @@ internal sealed class RRt : Rks, RkZ, UGn
       cxl = false;
       cxj = false;
       string operation;
+      hasHttpSettings = false;
       operation = cxd.f(context);
       try
       {
@@ -855,6 +857,7 @@ internal sealed class RRt : Rks, RkZ, UGn
 
 
       context.G(httpSettings);
+      hasHttpSettings = true;
       // Paging turns on only for a numeric page value. A page above 0 gets a default size of 10,
       // or pagesize when it is positive.
       if (D != null)
