@@ -65,6 +65,7 @@ namespace reo150g
 		protected internal string bnv = null;
 		private string savedAuthToken = null;
 		private PMW httpSettings = new PMW();
+		private bool hasHttpSettings = false;
 		private Pst separatorParam = null;
 		private Pst proxyHostParam = null;
 		private Pst proxyPortParam = null;
@@ -446,7 +447,7 @@ namespace reo150g
 				// The auth token is restored even if "authtoken" was never given, because v always
 				// saves it.
 				n.m.X = savedAuthToken;
-				if (httpSettings.W != null)
+				if (hasHttpSettings)
 				{
 					n.F(httpSettings);
 				}
@@ -658,6 +659,7 @@ namespace reo150g
 			bnq = false;
 			bnp = -1;
 			bno = 1;
+			hasHttpSettings = false;
 			string operation = f.o(context);
 			try
 			{
@@ -768,6 +770,7 @@ namespace reo150g
 				}
 			}
 			context.l(httpSettings);
+			hasHttpSettings = true;
 			// A page number with no pagesize uses 10 items per page. A page that is zero or less
 			// leaves bnp at -1, so no item falls inside the page.
 			if (B != null)
