@@ -58,6 +58,7 @@ namespace dlo150p
     protected internal string bvq = null;
     private string savedAuthToken = null, ignorePrefix;
     private Cfm httpSettings = new Cfm();
+    private bool hasHttpSettings = false;
     private CJa separatorAttr = null;
     private CJa proxyHostAttr = null, proxyPortAttr = null, proxyUserAttr = null, proxyPasswordAttr = null;
     private CJa proxyAuthTypeAttr = null, proxySslTypeAttr = null;
@@ -437,7 +438,7 @@ namespace dlo150p
         // The auth token is restored even when the operation fails, because c() overwrote it with
         // the 'authtoken' value.
         context.bxw.A = savedAuthToken;
-        check = httpSettings.J != null;
+        check = hasHttpSettings;
         if (check)
         {
           context.B(httpSettings);
@@ -652,6 +653,7 @@ namespace dlo150p
       bvl = -1;
       bvk = 1;
 
+      hasHttpSettings = false;
       string operation = a.J(context);
       try
       {
@@ -795,6 +797,7 @@ namespace dlo150p
         }
       }
       context.g(httpSettings);
+      hasHttpSettings = true;
 
       // A numeric 'page' turns paging on with page size 10 unless 'pagesize' gives a positive
       // number. A page value of 0 or less keeps paging on, but the page range then admits no rows.
