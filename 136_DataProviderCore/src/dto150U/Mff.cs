@@ -212,7 +212,7 @@ namespace dto150U
 				// The auth token is put back to the value saved in t(), even when the operation
 				// failed.
 				context.bqj.bmb = previousAuthToken;
-				if (httpSettings.i != null)
+				if (hasHttpSettings)
 				{
 					context.U(httpSettings);
 				}
@@ -423,6 +423,7 @@ namespace dto150U
 			X = false;
 			f = -1;
 			bnu = 1;
+			hasHttpSettings = false;
 
 			// Resolve operation name
 			string op = bnr.W(context);
@@ -542,6 +543,7 @@ namespace dto150U
 				}
 			}
 			context.b(httpSettings);
+			hasHttpSettings = true;
 
 			// Setup paging if supported
 			if (bnd != null)
@@ -1068,6 +1070,7 @@ namespace dto150U
 		protected internal string boa = null;
 		private string previousAuthToken = null;
 		private Mjz httpSettings = new Mjz();
+		private bool hasHttpSettings = false;
 
 		private Max separator = null;
 		private Max proxyHost = null;
