@@ -64,6 +64,7 @@ namespace dxo150O
 		protected internal string e = null;
 		private string savedAuthToken = null;
 		private LDP connectionSettings = new LDP();
+		private bool hasConnectionSettings = false;
 		private LfN separatorParam = null;
 		private LfN proxyHostParam = null;
 		private LfN proxyPortParam = null;
@@ -437,7 +438,7 @@ namespace dxo150O
 				}
 				// Auth token and connection settings are put back even when the call throws.
 				context.I.bfc = savedAuthToken;
-				if (connectionSettings.s != null)
+				if (hasConnectionSettings)
 				{
 					context.V(connectionSettings);
 				}
@@ -644,6 +645,7 @@ namespace dxo150O
 			bhc = false;
 			bhb = -1;
 			bha = 1;
+			hasConnectionSettings = false;
 			string operation = n.d(context);
 			try
 			{
@@ -755,6 +757,7 @@ namespace dxo150O
 				}
 			}
 			context.O(connectionSettings);
+			hasConnectionSettings = true;
 			// A numeric page turns paging on; pages <= 0 leave the size unset.
 			if (bgm != null)
 			{
