@@ -67,6 +67,7 @@ namespace App.Buffering
     protected internal string CacheAddress = null;
     private string SavedAuthToken = null;
     private HttpOptions HttpSettings = new HttpOptions();
+    private bool UsesHttpSettings = false;
     private Expression SeparatorExpression = null;
     private Expression ProxyHostExpression = null;
     private Expression ProxyPortExpression = null;
@@ -478,7 +479,7 @@ namespace App.Buffering
         // Restores the caller's auth token, which Initialize may have replaced with the authtoken
         // attribute.
         context.bkh.o = this.SavedAuthToken;
-        if (this.HttpSettings.W != null)
+        if (this.UsesHttpSettings)
         {
           context.W(this.HttpSettings);
         }
@@ -698,6 +699,7 @@ namespace App.Buffering
       this.PendingError = null;
       this.ExecutionCount = 0;
       this.CacheHit = false;
+      this.UsesHttpSettings = false;
       this.UsesOutputData = false;
       this.UsesInputReferences = false;
       this.UsesInputData = false;
@@ -826,6 +828,7 @@ namespace App.Buffering
         }
       }
       context.d(this.HttpSettings);
+      this.UsesHttpSettings = true;
       // A numeric page turns paging on. A page number greater than 0 defaults the size to 10, or
       // to a positive pagesize. Page 0 or below keeps the previous size (-1 by default), so no
       // record falls in range.
