@@ -691,7 +691,7 @@ namespace rxo220B
 				// first.
 				bsiContext.gkq.x = theClass.savedAuthToken;	//reset back
 
-				if( theClass.httpSettings.v != null )
+				if( theClass.hasHttpSettings )
 				{
 					bsiContext.t(theClass.httpSettings);
 				}
@@ -969,6 +969,7 @@ namespace rxo220B
 			T = -1;
 			B = 1;
 
+			this.hasHttpSettings = false;
 			string service_name = gef.v(bsiContext);
 
 			try
@@ -1105,8 +1106,9 @@ namespace rxo220B
 			}
 
 			// Settings are applied before paging and inputs are resolved; the finally block of e
-			// restores them only when httpSettings.v was set, which always happens just above.
+			// restores them only when they were pushed here.
 			bsiContext.F(this.httpSettings);
+			this.hasHttpSettings = true;
 
 			if (g!=null)
 			{
@@ -1361,6 +1363,7 @@ namespace rxo220B
 		private string savedAuthToken = null;
 
 		private ohS httpSettings = new ohS();
+		private bool hasHttpSettings = false;
 
 		private Rtf separator = null;
 
