@@ -319,7 +319,7 @@ namespace fpp240k {
                 // The caller's auth token is always restored, even when authtoken replaced it in
                 // Prepare.
                 o.l.c = h.previousAuthToken;
-                if (h.requestSettings.R != null) {
+                if (h.settingsPushed) {
                     o.I(h.requestSettings);
                 }
                 // The items that were registered under the out/meta names before the call are put
@@ -509,6 +509,7 @@ namespace fpp240k {
             paged = false;
             pageSize = -1;
             page = 1;
+            settingsPushed = false;
             string operation = k.J(context);
             try {
                 magicAttributes.ct("_op", operation);
@@ -596,6 +597,7 @@ namespace fpp240k {
                 requestSettings.K = NLH.pL(sslProtocolsExpr.J(context));
             }
             context.p(requestSettings);
+            settingsPushed = true;
             if (pageExpr != null) {
                 string pageValue = pageExpr.J(context);
                 // A page value that fails the NLH.py test leaves paging off. Page values of 0 or
@@ -1040,6 +1042,7 @@ namespace fpp240k {
         protected internal string cacheKey = null;
         private string previousAuthToken = null;
         private NLq requestSettings = new NLq();
+        private bool settingsPushed = false;
         private NON separatorExpr = null;
         private string scriptDirectory = null;
         private string scriptFile = null;
