@@ -129,6 +129,7 @@ namespace rpo150X
 		private string previousAuthToken = null;
 
 		private CeJ requestSettings = new CeJ();
+		private bool hasRequestSettings = false;
 
 		private CSS separator = null;
 
@@ -654,7 +655,7 @@ namespace rpo150X
 				// Restores the authentication token saved in r, so a per-call authtoken does not
 				// leak into the tags that follow.
 				p.bte.bnz = this.previousAuthToken;
-				flag = (this.requestSettings.F != null);
+				flag = this.hasRequestSettings;
 				if (flag)
 				{
 					p.N(this.requestSettings);
@@ -877,6 +878,7 @@ namespace rpo150X
 			this.bqd = false;
 			this.n = -1;
 			this.bqc = 1;
+			this.hasRequestSettings = false;
 			string text = this.bpz.Q(p);
 			try
 			{
@@ -1025,6 +1027,7 @@ namespace rpo150X
 				}
 			}
 			p.O(this.requestSettings);
+			this.hasRequestSettings = true;
 			// A numeric page value turns paging on with a default size of 10. If the page value is
 			// 0 or negative, n stays at -1.
 			flag = (this.i != null);
