@@ -144,7 +144,7 @@ namespace dyo150f
 				// The auth token was swapped in H(_spl) when authtoken is set, so it is always put
 				// back, even when the operation fails.
 				_spl.B.N = this.previousAuthToken;
-				if (this.httpSettings.N != null)
+				if (this.hasHttpSettings)
 				{
 					_spl.i(this.httpSettings);
 				}
@@ -393,6 +393,7 @@ namespace dyo150f
 			this.x = false;
 			this.blh = -1;
 			this.m = 1;
+			this.hasHttpSettings = false;
 			string text = this.ble.H(_spl);
 			try
 			{
@@ -510,6 +511,7 @@ namespace dyo150f
 				}
 			}
 			_spl.o(this.httpSettings);
+			this.hasHttpSettings = true;
 			if (this.a != null)
 			{
 				string text5 = this.a.H(_spl);
@@ -1038,6 +1040,7 @@ namespace dyo150f
 		private string previousAuthToken = null;
 
 		private SKH httpSettings = new SKH();
+		private bool hasHttpSettings = false;
 
 		private SPw separator = null;
 
