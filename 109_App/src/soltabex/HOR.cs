@@ -66,6 +66,7 @@ namespace soltabex
 		protected internal System.String cacheKey = null;
 		private System.String savedAuthToken = null;
 		private Haa httpSettings = new Haa();
+		private bool hasHttpSettings = false;
 		private HvP separatorParam = null;
 		private HvP proxyHostParam = null;
 		private HvP proxyPortParam = null;
@@ -467,7 +468,7 @@ namespace soltabex
 					caller.q();
 				}
 				caller.n.O = savedAuthToken;
-				if (this.httpSettings.d != null)
+				if (this.hasHttpSettings)
 				{
 					caller.C(this.httpSettings);
 				}
@@ -674,6 +675,7 @@ namespace soltabex
 			paging = false;
 			pageSize = -1;
 			pageNumber = 1;
+			hasHttpSettings = false;
 			System.String opstr = ble.Y(caller);
 			try
 			{
@@ -802,6 +804,7 @@ namespace soltabex
 			}
 
 			caller.X(httpSettings);
+			hasHttpSettings = true;
 
 			// A non-numeric page value leaves paging off. A page of zero or less still turns
 			// paging on, but keeps the current size.
