@@ -61,6 +61,7 @@ namespace obritec
         protected internal string bnd = null;
         private string savedAuthToken = null;
         private gOW httpSettings = new gOW();
+        private bool hasHttpSettings = false;
         private gPS separator = null;
         private gPS proxyHost = null;
         private gPS proxyPort = null;
@@ -451,7 +452,7 @@ namespace obritec
                     e.qJ();
                 }
                 e.bpz.e = savedAuthToken;
-                if (httpSettings.e != null)
+                if (hasHttpSettings)
                 {
                     e.W(httpSettings);
                 }
@@ -670,6 +671,7 @@ namespace obritec
             bmy = -1;
             bmx = 1;
 
+            hasHttpSettings = false;
             String op = bmv.W(context);
             try
             {
@@ -783,6 +785,7 @@ namespace obritec
                 }
             }
             context.x(httpSettings);
+            hasHttpSettings = true;
 
             // When page is numeric, a positive page uses size 10 unless pagesize is positive. A
             // page of zero or less leaves bmy from earlier or -1, yet paging is still turned on.
