@@ -31,6 +31,7 @@ namespace QueryEngine
 		protected internal bool FlushOnFinish;
 		protected internal bool PushInputs;
 		protected internal bool PushMeta;
+		protected internal bool PushOptions;
 		protected internal bool PushWork;
 		protected internal AttributeValue UserExpression;
 		protected internal AttributeValue AuthTokenExpression;
@@ -416,7 +417,7 @@ namespace QueryEngine
 				// The user that AuthTokenExpression may have replaced during Initialize is
 				// restored here.
 				parseContext.b.k = _this.SavedUser;
-				if (_this.Options.u != null)
+				if (_this.PushOptions)
 					parseContext.e(_this.Options);
 
 				// The output and meta items are rebound to their own records. Initialize had bound
@@ -660,6 +661,7 @@ namespace QueryEngine
 			PushWork = false;
 			PushInputs = false;
 			PushMeta = false;
+			PushOptions = false;
 			FlushOnFinish = false;
 			IsPaged = false;
 			PageSize = -1;
@@ -746,6 +748,7 @@ namespace QueryEngine
 				Options.v = PathResolver.yX(SslProtocolsExpression.B(parseContext));
 
 			parseContext.S(Options);
+			PushOptions = true;
 
 			// A numeric page attribute turns paging on. A page number of 0 or less still sets
 			// IsPaged but leaves PageSize at the -1 that Initialize set. With PageSize -1 the
