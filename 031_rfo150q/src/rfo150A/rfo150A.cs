@@ -296,7 +296,9 @@ namespace rfo150A {
 						this.soapClient.E("<ns:" + aBo.ic(axt.m(field, 4)) + ">" + aBo.Ls(b.gM(field, row)) + "</ns:" + aBo.ic(axt.m(field, 4)) + ">");
 					}
 				}
-				this.soapClient.E("</sObjects>");
+				if (row < rowCount - 1) {
+					this.soapClient.E("</sObjects>");
+				}
 			}
 			if (aBo.iU(b.uN("fileData"))) {
 				if (!aBo.iU(b.uN("file"))) {
@@ -304,6 +306,9 @@ namespace rfo150A {
 				}
 			} else {
 				this.soapClient.E("<ns:Body>" + b.uN("fileData") + "</ns:Body>");
+			}
+			if (rowCount > 0) {
+				this.soapClient.E("</sObjects>");
 			}
 		}
 
