@@ -365,7 +365,10 @@ namespace SalesforceConnector
 					string polyExternalFieldName = DataUtils.ToXmlName(state.GetInputs().GetValueAt("polymorphicExternalFieldName", i));
 					builder.AddRawBodyPart("<ns:" + polyTypeName + " xsi:type='ns:" + polyFieldType + "'> <ns:" + polyExternalFieldName + ">" + polyTypeValue + "</ns:" + polyExternalFieldName + "></ns:" + polyTypeName + ">");
 				}
-				builder.AddRawBodyPart("</sObjects>");
+				if (j < totalrows - 1)
+				{
+					builder.AddRawBodyPart("</sObjects>");
+				}
 			}
 			// Note: Body is special, it is the name of an element, but it
 			// is allowed to be mixed content
@@ -380,6 +383,10 @@ namespace SalesforceConnector
 			else
 			{
 				builder.AddRawBodyPart("<ns:Body>" + state.GetValue("fileData") + "</ns:Body>");
+			}
+			if (totalrows > 0)
+			{
+				builder.AddRawBodyPart("</sObjects>");
 			}
 		}
 		/// <summary>
