@@ -449,7 +449,10 @@ namespace rfo200D{
 					}
 				}
 
-				v.v("</sObjects>");
+				if (j < rowCount - 1)
+				{
+					v.v("</sObjects>");
+				}
 				j++;
 			}
 
@@ -463,6 +466,11 @@ namespace rfo200D{
 			else
 			{
 				v.v("<ns:Body>" + Dz.XI(input.eq("fileData")) + "</ns:Body>");
+			}
+
+			if (rowCount > 0)
+			{
+				v.v("</sObjects>");
 			}
 		}
 
