@@ -381,7 +381,9 @@ namespace SalesforceConnector {
           this.EnvelopeWriter.AddRawContent("<ns:" + SafeStringUtil.PX(relationName) + " xsi:type='ns:" + SafeStringUtil.PX(fieldType) + "'> <ns:" + SafeStringUtil.PX(externalFieldName) + ">" + SafeStringUtil.PS(fieldValue) + "</ns:" + SafeStringUtil.PX(externalFieldName) + "></ns:" + SafeStringUtil.PX(relationName) + ">");
         }
         
-        this.EnvelopeWriter.AddRawContent("</sObjects>");
+        if (row < rowCount - 1) {
+          this.EnvelopeWriter.AddRawContent("</sObjects>");
+        }
       }
       
       flag = !SafeStringUtil.Pd(context.AX("fileData"));
@@ -392,6 +394,9 @@ namespace SalesforceConnector {
         }
       } else {
         this.EnvelopeWriter.AddRawContent("<ns:Body>" + context.AX("fileData") + "</ns:Body>");
+      }
+      if (rowCount > 0) {
+        this.EnvelopeWriter.AddRawContent("</sObjects>");
       }
     }
     
