@@ -467,11 +467,11 @@ namespace QueryRewriting
 						throw new DataException(508, "Error building row from column data.");
 					}
 					buffer.WriteBlobOrReset(column.Data);
-					// The record is padded with zero Int32s until it reaches the column's
+					// The record is padded with zero bytes until it reaches the column's
 					// position. GetMode here gives the byte offset at which the column must start.
 					while (record.Length() < column.GetMode())
 					{
-						record.AppendInt32(0);
+						record.AppendByte(0);
 					}
 					switch (this.GetColumnScale(i))
 					{
@@ -641,7 +641,7 @@ namespace QueryRewriting
 				// length.
 				while (record.Length() < this.GetLineLength())
 				{
-					record.AppendInt32(32);
+					record.AppendByte(32);
 				}
 				result = record.ToArray();
 			}
