@@ -555,9 +555,12 @@ namespace rno150J
                         aggregatePathLen.Clear();
                         aggregatePathLen.Add(aggregatePath.j());
                         aggregatePath.CB("/").CB(keepPrefixes ? curPrefix + ":" : "").CB(localName);
-                        // The start element is counted again on the fresh fragment path, which
-                        // raises the depth a second time.
-                        countSibling(localName);
+                        // The start element is counted here only when it was not counted above;
+                        // otherwise the index found above is added to the fragment path.
+                        if (!indexRepeats)
+                            countSibling(localName);
+                        else if (siblingIndex >= 1)
+                            aggregatePath.CB("[").CB(siblingIndex).CB("]");
                         if (aggregateFormat.Equals(r))
                         {
                             xmlAggregator = new XMp();
