@@ -327,7 +327,14 @@ namespace bs160q
 						this.cjy.Clear();
 						this.cjy.Add(this.aggregatePath.X());
 						this.aggregatePath.GW("/").GW(this.cjt ? this.u + ":" : "").GW(localName);
-						this.TrackElement(localName);
+						if (!this.cju)
+						{
+							this.TrackElement(localName);
+						}
+						else if (this.I >= 1)
+						{
+							this.aggregatePath.GW("[").GW(this.I).GW("]");
+						}
 						if (this.outputFormat.Equals(f))
 						{
 							this.xmlWriter = new LwO();
