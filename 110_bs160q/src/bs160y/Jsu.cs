@@ -289,7 +289,14 @@ namespace bs160y
 					   this.r.Clear();
 					   this.r.Add(this.nestedPath.G());
 					   this.nestedPath.Ab("/").Ab(this.K ? this.W + ":" : "").Ab(localName);
-					   this.AppendRepeatIndex(localName);
+					   if (!this.X)
+					   {
+						   this.AppendRepeatIndex(localName);
+					   }
+					   else if (this.n >= 1)
+					   {
+						   this.nestedPath.Ab("[").Ab(this.n).Ab("]");
+					   }
 					   if (this.nestedFormat.Equals(v))
 					   {
 							this.nestedXmlWriter = new JsR();
