@@ -569,8 +569,16 @@ namespace dyo150R
                         I.Clear();
                         I.Add(includePathBuffer.B());
                         includePathBuffer.Tk("/").Tk(ciy ? cis + ":" : "").Tk(name);
-                        // Counted again so the include buffer gets its own index for this element.
-                        CountRepeatElement(name);
+                        // Counted here only when it was not counted above; otherwise the index
+                        // found above is added to the include buffer.
+                        if (!cja)
+                        {
+                            CountRepeatElement(name);
+                        }
+                        else if (ciu >= 1)
+                        {
+                            includePathBuffer.Tk("[").Tk(ciu).Tk("]");
+                        }
                         if (sourceFormat.Equals(cih))
                         {
                             xmlEncoder = new ywr();
