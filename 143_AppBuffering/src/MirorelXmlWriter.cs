@@ -327,8 +327,16 @@ namespace App.Buffering
 						this.RowIndexes.Add(this.structuredPath.U());
 						this.structuredPath.ui("/").ui(this.HasNamespace ? this.NamespacePrefix + ":" : "").ui(localName);
 						// The captured subtree gets its own sibling counting, so its paths carry
-						// the indexes that XPathBuilder needs to place repeated children.
-						this.EnterElement(localName);
+						// the indexes that XPathBuilder needs to place repeated children. The
+						// element is counted here only when it was not counted above.
+						if (!this.WriteIndexes)
+						{
+							this.EnterElement(localName);
+						}
+						else if (this.ElementIndex >= 1)
+						{
+							this.structuredPath.ui("[").ui(this.ElementIndex).ui("]");
+						}
 						ce = !this.structuredFormat.Equals(MirorelXmlWriter.XmlFormat);
 						if (!ce)
 						{
