@@ -291,7 +291,11 @@ namespace dorvaTor
                             cnd.Clear();
                             cnd.Add((object)nestedPath.j());
                             nestedPath.SU("/").SU(a ? e + ":" : "").SU(localName);
-                            UpdateRepeatIndex(localName);
+                            if (!cmu) {
+                                UpdateRepeatIndex(localName);
+                            } else if (cmp >= 1) {
+                                nestedPath.SU("[").SU((object)cmp).SU("]");
+                            }
                             // For nested formats other than "xml" and "json" no writer is created.
                             skip = !nestedFormat.Equals(m);
                             if (!skip) {
