@@ -513,7 +513,14 @@ namespace GmailConnector
                         structStarts.Clear();
                         structStarts.Add(capturePath.K());
                         capturePath.Dt("/").Dt(useNamespaces ? namespacePrefix + ":" : "").Dt(name);
-                        TrackRepeat(name);
+                        if (!repeatOrderEnabled)
+                        {
+                            TrackRepeat(name);
+                        }
+                        else if (repeatIndex >= 1)
+                        {
+                            capturePath.Dt("[").Dt(repeatIndex).Dt("]");
+                        }
                         if (outputFormat.Equals(XmlFormat))
                         {
                             xmlWriter = new XmlStreamWriter();
