@@ -70,7 +70,7 @@ namespace DataAccess
       bool append = mode.Equals( "append" );
       bool force = BoolConverter.U( req.vD( "force" ) );
       string data = req.vD( "data" );
-      string encoding = req.vD("encoding").ToUpper();
+      string encoding = (req.vD("encoding") ?? "UTF-8").ToUpper();
 
       String options = "w";
 
