@@ -696,7 +696,7 @@ namespace rgo150m
       bool append = mode.Equals("append") ? true : false;
       bool force = DLT.L(context.qC("force"));
       string data = context.qC("data");
-      string encoding = context.qC("encoding").ToUpper();
+      string encoding = (context.qC("encoding") ?? "UTF-8").ToUpper();
       string openMode = "w";
       if (append)
       {
