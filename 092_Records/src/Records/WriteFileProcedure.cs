@@ -58,7 +58,7 @@ namespace Records
 			force = BoolConverter.I(connection.ST("force"));
 
 			string data = connection.ST("data");
-			string encoding = connection.ST("encoding").ToUpper();
+			string encoding = (connection.ST("encoding") ?? "UTF-8").ToUpper();
 			// The mode flags are built as "w", then "+" for append, then "f" for force. For
 			// example, append with force gives "w+f".
 			string extra = "w";
