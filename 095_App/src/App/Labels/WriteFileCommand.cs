@@ -44,7 +44,7 @@ namespace App.Labels
 			bool append = mode.Equals("append");
 			bool force = ConversionHelpers.l(context.sr("force"));
 			string data = context.sr("data");
-			string encoding = context.sr("encoding").ToUpper();
+			string encoding = (context.sr("encoding") ?? "UTF-8").ToUpper();
 			// The flags start with "w", and "+" is added for append and "f" for force.
 			string flags = "w";
 			if (append)
