@@ -72,7 +72,7 @@ namespace CalendarEvents {
 		text = a.kJ("data");
 		System.String w;
 		System.String str3;
-		w = a.kJ("encoding").ToUpper();
+		w = (a.kJ("encoding") ?? "UTF-8").ToUpper();
 		str3 = "w";
 		if (flag2)
 		{
