@@ -320,7 +320,7 @@ namespace ruo200u
 			bool append = mode.Equals("append");
 			bool force = Wnv.D(context.fo("force"));
 			string data = context.fo("data");
-			string encoding = context.fo("encoding").ToUpper();
+			string encoding = (context.fo("encoding") ?? "UTF-8").ToUpper();
 			string options = "w";
 			if (append)
 			{
