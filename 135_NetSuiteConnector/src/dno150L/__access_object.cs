@@ -379,7 +379,7 @@ namespace dno150L {
 
       string data = ctx.qy("data");
 
-      string encoding = ctx.qy("encoding").ToUpper();
+      string encoding = (ctx.qy("encoding") ?? "UTF-8").ToUpper();
 
       // The mode string always starts with "w"; "+" and "f" are appended depending on the inputs.
       string params_p = "w";
