@@ -625,7 +625,7 @@ namespace taldeza
             bool append = (mode.Equals("append")) ? true : false;
             bool force = MxE.W(item.OL("force"));
             string data = item.OL("data");
-            string encoding = item.OL("encoding").ToUpper();
+            string encoding = (item.OL("encoding") ?? "UTF-8").ToUpper();
             string options = "w";
             if (append)
             {
