@@ -38,7 +38,7 @@ namespace renreVex {
 			bool append = mode.Equals("append");
 			bool force = rGs.a(context.iB("force"));
 			string data = context.iB("data");
-			string encoding = context.iB("encoding").ToUpper();
+			string encoding = (context.iB("encoding") ?? "UTF-8").ToUpper();
 			string openMode = "w";
 			if(append) {
 				openMode += "+";
