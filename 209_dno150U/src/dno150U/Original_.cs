@@ -578,7 +578,7 @@ namespace dno150U
 			bool append = mode.Equals("append");
 			bool force = Pmm.Q(input.GE("force"));
 			string data = input.GE("data");
-			string name = input.GE("encoding").ToUpper();
+			string name = (input.GE("encoding") ?? "UTF-8").ToUpper();
 			string options = "w";
 			if (append)
 			{
