@@ -32,7 +32,7 @@ truncate = true;
 bool append = ((mode.Equals("append")) ? true : false);
 bool force = ValueParser.ParseBool((eventInfo.qD("force")));
 string data = eventInfo.qD("data");
-string encoding = eventInfo.qD("encoding").ToUpper();
+string encoding = (eventInfo.qD("encoding") ?? "UTF-8").ToUpper();
 string options = "w";
 if (append) {
 options += "+";
