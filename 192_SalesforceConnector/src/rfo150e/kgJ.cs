@@ -164,10 +164,9 @@ namespace rfo150e
         /// </summary>
         public void jI(kfZ broker)
         {
-            // For the PickListValues object with a field name given, only the row whose name
-            // matches is emitted; other rows are dropped. With no field name, every row is
-            // emitted.
-            if (klu.Lv(this.objectName, "PickListValues") && !kIh.ap(this.fieldName) && !klu.Lv(this.fieldName, broker.Of().GetAttr("name")))
+            // With field names given, only a row whose name is in the comma-separated list is
+            // emitted; other rows are dropped. With no field name, every row is emitted.
+            if (!kIh.ap(this.fieldName) && !this.IsRequestedField(broker.Of().GetAttr("name")))
             {
                 return;
             }
@@ -179,6 +178,18 @@ namespace rfo150e
             broker.Ya("cascadeDeletes", this.cascadeDeletes.ToString());
             broker.Ya("deprecatedAndHiddens", this.deprecatedAndHiddens.ToString());
             broker.OL();
+        }
+
+        private bool IsRequestedField(string name)
+        {
+            foreach (string field in this.fieldName.Split(','))
+            {
+                if (klu.Lv(field.Trim(), name))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private kMk childTables = new kMk();
