@@ -200,10 +200,10 @@ namespace rfo150J
         
         public void DataBuilderRun(RunData d)
         {
-            // Fields are filtered only when the object name is PICKLISTVALUES, without regard to
-            // case, and a fieldname list is given. The match is on a substring of the whole list,
-            // so "Name" also matches a list holding "AccountName".
-            if (Strings.UCase (this.m_ObjectType) == "PICKLISTVALUES" && Util.IsValid(this.fields) && !Strings.UCase(this.fields).Contains(Strings.UCase(d.St().GetAttr("name"))))
+            // Fields are filtered only when a fieldname list is given. The match is on a substring
+            // of the whole list, without regard to case, so "Name" also matches a list holding
+            // "AccountName".
+            if (Util.IsValid(this.fields) && !Strings.UCase(this.fields).Contains(Strings.UCase(d.St().GetAttr("name"))))
             {
                 return;
             }
