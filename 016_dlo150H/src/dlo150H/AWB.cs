@@ -823,6 +823,7 @@ namespace dlo150H
 						continue;
 					}
 					idleCount = 0;
+					bool callbackInvoked = false;
 					try
 					{
 						AWW output = new AWW(null);
@@ -834,14 +835,15 @@ namespace dlo150H
 						result = output.s();
 						if (pending.j != null)
 						{
+							callbackInvoked = true;
 							pending.j.Jc(result);
 						}
 					}
 					catch (System.Exception ex)
 					{
-						// The callback always hears back: with the result on success, with null on
-						// failure.
-						if (pending.j != null)
+						// The callback always hears back once: with the result on success, with null
+						// on failure when it has not been called yet.
+						if (pending.j != null && !callbackInvoked)
 						{
 							pending.j.Jc(null);
 						}
