@@ -448,10 +448,12 @@ namespace dcp220h {
                                 if (value is Xqn) {
                                     value = ((Xqn)value).nX();
                                 }
-                                if (keyColumns.ContainsKey(sourceColumn)) {
-                                    keyValues.Add(value);
-                                }
                                 sourceValues.e(targetColumn.v(), value);
+                            }
+                            // The key is built in keyColumns order, the same order the lookup
+                            // below uses.
+                            foreach (tgK keyColumn in keyColumns.Values) {
+                                keyValues.Add(sourceValues.r(keyColumn.v()));
                             }
                             // A later source row with the same key replaces the one stored
                             // earlier, if nJ replaces entries.
@@ -576,7 +578,7 @@ namespace dcp220h {
                         bPE<object[], WPt> sourceKeys = new bPE<object[], WPt>((System.Collections.Generic.IComparer<object[]>)new WLP.KeyComparer());
                         tvy<object> keyValues = new tvy<object>();
                         while (sourceRows.Up()) {
-                            keyValues.Clear();
+                            bPf<string, object> sourceKey = new bPf<string, object>();
                             for (int k = 0; k < sourceColumns.Length; k++) {
                                 tgK sourceColumn = sourceColumns[k];
                                 if (keyColumns.ContainsKey(sourceColumn)) {
@@ -585,8 +587,14 @@ namespace dcp220h {
                                     if (value is Xqn) {
                                         value = ((Xqn)value).nX();
                                     }
-                                    keyValues.Add(value);
+                                    sourceKey.e(targetColumn.v(), value);
                                 }
+                            }
+                            // The key is built in keyColumns order, the same order the lookup
+                            // below uses.
+                            keyValues.Clear();
+                            foreach (tgK keyColumn in keyColumns.Values) {
+                                keyValues.Add(sourceKey.r(keyColumn.v()));
                             }
                             sourceKeys.nJ(keyValues.D(), null);
                         }
