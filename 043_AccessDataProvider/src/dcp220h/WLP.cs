@@ -621,6 +621,8 @@ namespace dcp220h {
                     } catch (Exception ex) {
                         if (this.resultInfoCursor != null) {
                             this.resultInfoCursor.ReportResult(ex.Message, null);
+                        } else {
+                            throw;
                         }
                     } finally {
                         this.resultInfoCursor = null;
