@@ -308,8 +308,8 @@ namespace dcp220h {
             // The name "mdbDefinedViews" is served by WLv. Any other name is opened as a table
             // first, then as a saved query.
             XPg cursor = bzJ.C(tableName, "mdbDefinedViews") ? new WLv(database, columns) : this.OpenTableOrView(database, tableName, columns);
-            // Every cursor returned from here gets Ul(-1) first. On a ListCursor, any target of 0
-            // or less moves to the first row.
+            // Every cursor returned from here gets Ul(-1) first. On a ListCursor, -1 moves before
+            // the first row.
             cursor.Ul(-1);
             result = cursor;
             return result;
@@ -930,9 +930,8 @@ namespace dcp220h {
             }
 
             public bool Ul(int target) {
-                if (target <= 0) {
-                    this.position = 0;
-                }
+                // Targets are clamped to the range from -1 to the row count.
+                this.position = Math.Max(-1, Math.Min(target, this.rows.WG()));
                 return this.HasRow();
             }
 
