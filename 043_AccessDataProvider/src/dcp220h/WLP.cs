@@ -426,9 +426,9 @@ namespace dcp220h {
                         if (keyCount == 0 || keyColumns.Q() < keyCount) {
                             throw new Exception("Key was not applied in batch update");
                         }
-                        // The comparer orders keys by a hash built from their items, so two keys
-                        // with equal hashes count as the same entry. For a one-item key whose item
-                        // hashes to 5, the hash is 1 + 31*1 + 5 = 37.
+                        // The comparer orders keys by a hash built from their items, and keys with
+                        // equal hashes item by item. For a one-item key whose item hashes to 5, the
+                        // hash is 1 + 31*1 + 5 = 37.
                         bPE<object[], bPf<string, object>> sourceByKey = new bPE<object[], bPf<string, object>>((System.Collections.Generic.IComparer<object[]>)new WLP.KeyComparer());
                         tvy<object> keyValues = new tvy<object>();
                         while (sourceRows.Up()) {
@@ -973,8 +973,35 @@ namespace dcp220h {
                     hashY += 31 * hashY + ((itemY == null) ? 0 : itemY.GetHashCode());
                 }
                 // The result is negative when x's hash is larger, so the order is by descending
-                // hash. It reads y[i] for each index of x, so y must be at least as long as x.
-                return hashY.CompareTo(hashX);
+                // hash; equal hashes are ordered item by item. It reads y[i] for each index of x,
+                // so y must be at least as long as x.
+                if (hashX != hashY) {
+                    return hashY.CompareTo(hashX);
+                }
+                for (int i = 0; i < x.Length; i++) {
+                    int result = CompareValues(x[i], y[i]);
+                    if (result != 0) {
+                        return result;
+                    }
+                }
+                return 0;
+            }
+
+            private static int CompareValues(object a, object b) {
+                if (object.Equals(a, b)) {
+                    return 0;
+                }
+                if (a == null) {
+                    return -1;
+                }
+                if (b == null) {
+                    return 1;
+                }
+                if (a.GetType() == b.GetType() && a is IComparable) {
+                    return ((IComparable)a).CompareTo(b);
+                }
+                int result = string.CompareOrdinal(a.GetType().FullName, b.GetType().FullName);
+                return result != 0 ? result : string.CompareOrdinal(a.ToString(), b.ToString());
             }
         }
 
