@@ -831,10 +831,9 @@ namespace cx160C
                     flag = name.StartsWith("entry:");
                     if (flag)
                     {
-                        // In id-url mode the entry id is emitted separately through properties, so
-                        // it is not repeated here. Inline entries are never emitted. entry_etag is
-                        // renamed to "etag".
-                        flag = (!this.useIdUrl || !name.Equals("entry:id")) && !name.StartsWith("entry:inline");
+                        // The entry id is emitted only in id-url mode, where it fills the Id column.
+                        // Inline entries are always emitted. entry_etag is renamed to "etag".
+                        flag = this.useIdUrl && name.Equals("entry:id") || name.StartsWith("entry:inline");
                         if (flag)
                         {
                             string columnName = Qbb.X(name, "entry:", "");
@@ -1063,6 +1062,7 @@ namespace cx160C
                         }
                         string subKey = (string)subKeys.of();
                         QKa subColumn = (QKa)complexColumn.g.Y(subKey);
+                        subColumn.L = subColumn.t;
                         string text = this.FormatJsonProperty(subColumn, indent + "    ");
                         json.mE(text);
                     }
@@ -1128,6 +1128,7 @@ namespace cx160C
                     {
                         string subKey = (string)subKeys.of();
                         QKa subColumn = (QKa)complexColumn.g.Y(subKey);
+                        subColumn.L = subColumn.t;
                         string text = this.FormatAtomProperty(subColumn, "        ");
                         properties.mE(text);
                     }
@@ -1308,7 +1309,7 @@ namespace cx160C
                 flag = column.N.Equals("Edm.DateTime") || column.N.Equals("Edm.DateTimeOffset");
                 if (!flag)
                 {
-                    flag = column.N.Equals("Edm.String") || column.N.Equals("Edm.Binary") || column.N.Equals("Edm.Duration") || column.N.Equals("") || column.N.Equals("Edm.Decimal") || column.N.Equals("Edm.Double") || column.N.Equals("Edm.Single") || column.N.Equals("Edm.Guid") || column.N.Equals("Edm.Int16") || column.N.Equals("Edm.Int32") || column.N.Equals("Edm.Int64") || column.N.Equals("Edm.SByte") || column.N.Equals("Edm.Byte") || column.N.Equals("Edm.Boolean");
+                    flag = column.N.Equals("Edm.String") || column.N.Equals("Edm.Binary") || column.N.Equals("Edm.Duration") || column.N.Equals("") || column.N.Equals("Edm.Decimal") || column.N.Equals("Edm.Double") || column.N.Equals("Edm.Single") || column.N.Equals("Edm.Guid") || column.N.Equals("Edm.Int16") || column.N.Equals("Edm.Int32") || column.N.Equals("Edm.Int64") || column.N.Equals("Edm.SByte") || column.N.Equals("Edm.Byte") || column.N.Equals("Edm.Boolean") || column.N.Equals("Edm.Date") || column.N.Equals("Edm.TimeOfDay");
                     if (flag)
                     {
                         // Numeric and Boolean values are written unquoted, except NaN, INF and
@@ -1371,7 +1372,7 @@ namespace cx160C
                         }
                         else
                         {
-                            flag = column.N.Equals("Edm.Binary") || column.N.Equals("Edm.Duration") || column.N.Equals("") || column.N.Equals("Edm.Decimal") || column.N.Equals("Edm.Double") || column.N.Equals("Edm.Single") || column.N.Equals("Edm.Guid") || column.N.Equals("Edm.Int16") || column.N.Equals("Edm.Int32") || column.N.Equals("Edm.Int64") || column.N.Equals("Edm.SByte") || column.N.Equals("Edm.Byte");
+                            flag = column.N.Equals("Edm.Binary") || column.N.Equals("Edm.Duration") || column.N.Equals("") || column.N.Equals("Edm.Decimal") || column.N.Equals("Edm.Double") || column.N.Equals("Edm.Single") || column.N.Equals("Edm.Guid") || column.N.Equals("Edm.Int16") || column.N.Equals("Edm.Int32") || column.N.Equals("Edm.Int64") || column.N.Equals("Edm.SByte") || column.N.Equals("Edm.Byte") || column.N.Equals("Edm.Time") || column.N.Equals("Edm.Date") || column.N.Equals("Edm.TimeOfDay");
                             if (flag)
                             {
                                 text = indent + "<d:" + column.L + " m:type=\"" + column.N + "\">" + Qbb.PR(column.P) + "</d:" + column.L + ">\r\n";
@@ -1628,6 +1629,7 @@ namespace cx160C
                 QLj[] columns = this.GetTableColumns(connection, tableName, this.connectionConfig);
                 bool useEtags = Qbb.p(connection.md("useetags"), true);
                 int keyCount = 0;
+                bool checkedColumn = false;
                 for (int i = 0; i < columns.Length; i++)
                 {
                     QLj definition = columns[i];
@@ -1640,6 +1642,7 @@ namespace cx160C
                         flag = name.ToLower().Equals("etag") && useEtags;
                         if (!flag)
                         {
+                            checkedColumn = true;
                             bool isKey = Qbb.p(definition.md("ISKEY"), false);
                             flag = isKey;
                             if (flag)
@@ -1654,16 +1657,19 @@ namespace cx160C
                                 }
                                 keyColumn = definition;
                             }
-                            // This runs for every non-id, non-etag column, so it throws if the
-                            // first such column is not a key.
-                            flag = (keyColumn == null);
-                            if (flag)
-                            {
-                                throw new Qbj("Unable to resolve a primary key for the column " + columnName + ". There may be a problem with the definition of the " + tableName + " table.");
-                            }
-                            keys.s(columnName, keyColumn);
                         }
                     }
+                }
+                // Throws only if no non-id, non-etag column is a key. If every column was
+                // skipped, nothing is cached and nothing is thrown.
+                flag = checkedColumn && (keyColumn == null);
+                if (flag)
+                {
+                    throw new Qbj("Unable to resolve a primary key for the column " + columnName + ". There may be a problem with the definition of the " + tableName + " table.");
+                }
+                if (checkedColumn)
+                {
+                    keys.s(columnName, keyColumn);
                 }
             }
         }
