@@ -1117,6 +1117,7 @@ namespace ODataConnector {
 
             //get the odata column
             ColumnDefinition memberColumn = (ColumnDefinition)complexType.Properties.r(member);
+            memberColumn.ServerColumnName = memberColumn.ColumnName;
 
             //add the convert value
             string rowvalue = ToJsonProperty(memberColumn, indent + "    ");
@@ -1194,6 +1195,7 @@ namespace ODataConnector {
 
             //get the odata column
             ColumnDefinition memberColumn = (ColumnDefinition)complexType.Properties.r(member);
+            memberColumn.ServerColumnName = memberColumn.ColumnName;
 
             //add the convert value
             string rowvalue = ToXmlProperty(memberColumn, "        ");
@@ -1401,7 +1403,7 @@ namespace ODataConnector {
       {
         builder.gL(indent + PayloadUtil.IL(column.ServerColumnName) + ": " + PayloadUtil.IL(FormatDateTimeValue(column.Owner)));
       }
-      else if (type.Equals("Edm.String") || type.Equals("Edm.Binary") || type.Equals("Edm.Duration") || type.Equals("") || type.Equals("Edm.Decimal") || type.Equals("Edm.Double") || type.Equals("Edm.Single") || type.Equals("Edm.Guid") || type.Equals("Edm.Int16") || type.Equals("Edm.Int32") || type.Equals("Edm.Int64") || type.Equals("Edm.SByte") || type.Equals("Edm.Byte") || type.Equals("Edm.Boolean"))
+      else if (type.Equals("Edm.String") || type.Equals("Edm.Binary") || type.Equals("Edm.Duration") || type.Equals("") || type.Equals("Edm.Decimal") || type.Equals("Edm.Double") || type.Equals("Edm.Single") || type.Equals("Edm.Guid") || type.Equals("Edm.Int16") || type.Equals("Edm.Int32") || type.Equals("Edm.Int64") || type.Equals("Edm.SByte") || type.Equals("Edm.Byte") || type.Equals("Edm.Boolean") || type.Equals("Edm.Date") || type.Equals("Edm.TimeOfDay"))
       {
         // Numbers and booleans are written bare. NaN, INF and -INF are quoted because JSON has no
         // literal for them.
@@ -1447,7 +1449,7 @@ namespace ODataConnector {
         // DateTimeOffset values are also tagged as Edm.DateTime in Atom.
         xml = indent + "<d:" + name + " m:type=\"Edm.DateTime\">" + PayloadUtil.Is(FormatDateTimeValue(column.Owner)) + "</d:" + name + ">\r\n";
       }
-      else if (type.Equals("Edm.Binary") || type.Equals("Edm.Duration") || type.Equals("") || type.Equals("Edm.Decimal") || type.Equals("Edm.Double") || type.Equals("Edm.Single") || type.Equals("Edm.Guid") || type.Equals("Edm.Int16") || type.Equals("Edm.Int32") || type.Equals("Edm.Int64") || type.Equals("Edm.SByte") || type.Equals("Edm.Byte"))
+      else if (type.Equals("Edm.Binary") || type.Equals("Edm.Duration") || type.Equals("") || type.Equals("Edm.Decimal") || type.Equals("Edm.Double") || type.Equals("Edm.Single") || type.Equals("Edm.Guid") || type.Equals("Edm.Int16") || type.Equals("Edm.Int32") || type.Equals("Edm.Int64") || type.Equals("Edm.SByte") || type.Equals("Edm.Byte") || type.Equals("Edm.Time") || type.Equals("Edm.Date") || type.Equals("Edm.TimeOfDay"))
       {
         xml = indent + "<d:" + name + " m:type=\"" + type + "\">" + PayloadUtil.Is(column.Owner) + "</d:" + name + ">\r\n";
       }
