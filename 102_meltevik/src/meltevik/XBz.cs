@@ -994,6 +994,7 @@ namespace meltevik {
 
             string memberName = (String)members.qb();
             column = (XcX)complex.cnt.S(memberName);
+            column.R = column.cnq;
             text = FormatJsonProperty(column, indent + "    ");
             builder.ah(text);
             memberCount++;
@@ -1057,6 +1058,7 @@ namespace meltevik {
           while (members.qh()) {
             string memberName = (String)members.qb();
             column = (XcX)complex.cnt.S(memberName);
+            column.R = column.cnq;
             text = FormatAtomProperty(column, "        ");
             builder.ah(text);
           }
@@ -1232,7 +1234,7 @@ namespace meltevik {
       else if (column.p.Equals("Edm.DateTime") == true || column.p.Equals("Edm.DateTimeOffset") == true) {
         builder.ah(indent + XDz.WD(column.R) + ": " + XDz.WD(g(column.O)));
       }
-      else if (column.p.Equals("Edm.String") == true || column.p.Equals("Edm.Binary") == true || column.p.Equals("Edm.Duration") == true  || column.p.Equals("") == true || column.p.Equals("Edm.Decimal") == true || column.p.Equals("Edm.Double") == true || column.p.Equals("Edm.Single") == true || column.p.Equals("Edm.Guid") == true || column.p.Equals("Edm.Int16") == true || column.p.Equals("Edm.Int32") == true || column.p.Equals("Edm.Int64") == true || column.p.Equals("Edm.SByte") == true || column.p.Equals("Edm.Byte") == true || column.p.Equals("Edm.Boolean") == true) {
+      else if (column.p.Equals("Edm.String") == true || column.p.Equals("Edm.Binary") == true || column.p.Equals("Edm.Duration") == true  || column.p.Equals("") == true || column.p.Equals("Edm.Decimal") == true || column.p.Equals("Edm.Double") == true || column.p.Equals("Edm.Single") == true || column.p.Equals("Edm.Guid") == true || column.p.Equals("Edm.Int16") == true || column.p.Equals("Edm.Int32") == true || column.p.Equals("Edm.Int64") == true || column.p.Equals("Edm.SByte") == true || column.p.Equals("Edm.Byte") == true || column.p.Equals("Edm.Boolean") == true || column.p.Equals("Edm.Date") == true || column.p.Equals("Edm.TimeOfDay") == true) {
         Boolean quote = !(column.p.Equals("Edm.Boolean") == true || column.p.Equals("Edm.Byte") == true || column.p.Equals("Edm.SByte") == true || column.p.Equals("Edm.Int16") == true || column.p.Equals("Edm.Int32") == true || column.p.Equals("Edm.Int64") == true || column.p.Equals("Edm.Single") == true || column.p.Equals("Edm.Double") == true || column.p.Equals("Edm.Decimal") == true) || (column.O.Equals("NaN") == true || column.O.Equals("INF") == true || column.O.Equals("-INF") == true);
 
         builder.ah(indent + XDz.WD(column.R) + ": " + XDz.WW(column.O, quote));
@@ -1265,7 +1267,7 @@ namespace meltevik {
         // Both date types are tagged Edm.DateTime in Atom output.
         text = indent + "<d:" + column.R + " m:type=\"Edm.DateTime\">" + XDz.WQ(g(column.O)) + "</d:" + column.R + ">\r\n";
       }
-      else if (column.p.Equals("Edm.Binary") == true || column.p.Equals("Edm.Duration") == true || column.p.Equals("") == true || column.p.Equals("Edm.Decimal") == true || column.p.Equals("Edm.Double") == true || column.p.Equals("Edm.Single") == true || column.p.Equals("Edm.Guid") == true || column.p.Equals("Edm.Int16") == true || column.p.Equals("Edm.Int32") == true || column.p.Equals("Edm.Int64") == true || column.p.Equals("Edm.SByte") == true || column.p.Equals("Edm.Byte") == true) {
+      else if (column.p.Equals("Edm.Binary") == true || column.p.Equals("Edm.Duration") == true || column.p.Equals("") == true || column.p.Equals("Edm.Decimal") == true || column.p.Equals("Edm.Double") == true || column.p.Equals("Edm.Single") == true || column.p.Equals("Edm.Guid") == true || column.p.Equals("Edm.Int16") == true || column.p.Equals("Edm.Int32") == true || column.p.Equals("Edm.Int64") == true || column.p.Equals("Edm.SByte") == true || column.p.Equals("Edm.Byte") == true || column.p.Equals("Edm.Time") == true || column.p.Equals("Edm.Date") == true || column.p.Equals("Edm.TimeOfDay") == true) {
         text = indent + "<d:" + column.R + " m:type=\"" + column.p + "\">" + XDz.WQ(column.O) + "</d:" + column.R + ">\r\n";
       }
       else {
