@@ -46,7 +46,10 @@ namespace CalendarEvents
                 // The result is written even on failure, before the connection is released.
                 context.tD("result", success);
                 // connection may be null if opening failed.
-                context.kt().SetAttr("data:connection", connection.Nf(false));
+                if (connection != null)
+                {
+                    context.kt().SetAttr("data:connection", connection.Nf(false));
+                }
                 try
                 {
                     if (ownsConnection && connection != null)
