@@ -63,7 +63,10 @@ namespace CalendarEvents
             finally
             {
                 // Runs even when opening failed, so connection may be null at this point.
-                context.kt().SetAttr("data:connection", connection.Nf(false));
+                if (connection != null)
+                {
+                    context.kt().SetAttr("data:connection", connection.Nf(false));
+                }
                 try
                 {
                     if (reader != null)
