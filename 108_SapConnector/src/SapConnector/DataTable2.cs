@@ -1391,6 +1391,13 @@ namespace SapConnector
 					output.T('>');
 				}
 			}
+			bool flag9 = group.J() > 0;
+			if (flag9)
+			{
+				output.J("</");
+				output.J(group.w());
+				output.T('>');
+			}
 			return result;
 		}
 
