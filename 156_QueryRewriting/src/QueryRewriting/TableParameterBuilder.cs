@@ -1494,6 +1494,12 @@ namespace QueryRewriting
 					output.c('>');
 				}
 			}
+			if (group.F() > 0)
+			{
+				output.I("</");
+				output.I(group.R());
+				output.c('>');
+			}
 			return status;
 		}
 
