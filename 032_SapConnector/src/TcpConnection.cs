@@ -761,9 +761,10 @@ namespace SapConnector
 			connectionState = 0;
 			if (remoteAddress == null)
 				throw new RfcException2(102, "The RemoteHost address is invalid.");
-			// With no local host set, binding uses the wildcard address of the chosen family.
+			// With no local host set, binding uses the wildcard address of the remote address's family,
+			// which is the family of the socket created below.
 			if (localAddress == null)
-				localAddress = useIPv6 ? IPAddress.IPv6Any : IPAddress.Any;
+				localAddress = remoteAddress.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any;
 			if (socket != null)
 			{
 				activeSocket = socket;
