@@ -876,8 +876,8 @@ namespace App.Buffering
         throw new ConnectionException(0x66, "The RemoteHost address is invalid.");
       }
       if (this.localAddress == null) {
-        // No local host set: bind to any address of the chosen family.
-        this.localAddress = this.useIPv6 ? IPAddress.IPv6Any : IPAddress.Any;
+        // No local host set: bind to any address of the remote address's family, as the socket is.
+        this.localAddress = this.remoteAddress.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any;
       }
       if (this.pendingSocket != null)
       {
