@@ -1316,7 +1316,7 @@ namespace DataProvider {
 					if (bindings != null) {
 						for (int i = 0; i < bindings.Count; i++) {
 							NameValuePair2 binding = bindings[i];
-							OnNodeEnd(binding.s());
+							OnNodeEnd(binding.B());
 						}
 					}
 					namespaceScope.l();
@@ -1947,7 +1947,7 @@ namespace DataProvider {
 								}
 								state = 8;
 							} else {
-								state = 5;
+								state = 3;
 							}
 						}
 						break;
