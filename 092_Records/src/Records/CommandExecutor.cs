@@ -746,6 +746,10 @@ namespace Records
 				{
 					NamedValue parameter = FindParameter(parameters, comparison.Left.Text);
 
+					if (parameter == null)
+					{
+						throw ErrorFactory.Create("CommandException", "Unable to bind the parameter: {0}.", new object[] { comparison.Left.Text });
+					}
 					if (parameter.Value == null)
 					{
 						comparison.Left = ValueNode.Null;
