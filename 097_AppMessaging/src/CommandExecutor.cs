@@ -560,11 +560,14 @@ namespace App.Messaging
                     if (assignment.Left.IsParameter())
                     {
                         QueryParam parametric = FindParameter(cpArray, assignment.Left.Text);
+                        if (parametric == null)
+                        {
+                            throw ConnectionErrors.Create("CommandException", "Unable to bind the parameter: {0}.", assignment.Left.Text);
+                        }
                         if (parametric.Value == null)
                         {
                             // A parameter on the left is replaced by its value in place, which
-                            // changes the parsed command for later use. FindParameter may return
-                            // null, and this line reads .Value on it.
+                            // changes the parsed command for later use.
                             assignment.Left = KeyInfo.Null;
                         }
                         else if (DataTypes.IsNumeric(parametric.Value))
