@@ -445,6 +445,9 @@ namespace cos160P {
             // statement itself changes and later passes see the literal instead of the parameter.
             if (comparison.Left.IsParameter()) {
                 BoundParameter bound = FindParameter(parameters, comparison.Left.Text);
+                if (bound == null) {
+                    throw ErrorFactory2.Create("CommandException", "Unable to bind the parameter: {0}.", new object[] { comparison.Left.Text });
+                }
                 if (bound.Value == null) {
                     comparison.Left = ConstantSpec.Null;
                 } else if (ParameterResolver.IsNumeric(bound.Value)) {
