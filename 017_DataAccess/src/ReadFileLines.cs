@@ -69,7 +69,7 @@ namespace DataAccess
         while ((len = reader.vY(onebyte)) != -1)
         {
           fdata = Concat(fdata, onebyte);
-          int i = FindSeparator(fdata, separator);
+          int i = FindSeparator(fdata, separator, encoding);
           if (i != -1)
           {
             // The separator bytes are cut off before decoding, so lines are pushed without it.
@@ -99,10 +99,10 @@ namespace DataAccess
     /// Returns where the separator starts if the buffer ends with it, else -1; e.g. buffer "ab\n"
     /// and "\n" give 2.
     /// </summary>
-    private int FindSeparator(byte[] fdata, String separator)
+    private int FindSeparator(byte[] fdata, String separator, String encoding)
     {
-      // The separator is matched as UTF-8 bytes whatever the file encoding is.
-      Encoding enc = Encoding.GetEncoding("UTF-8");
+      // The separator is matched in the file encoding.
+      Encoding enc = Encoding.GetEncoding(encoding);
       byte[] dataArray = enc.GetBytes(separator);
       int cloop = -1;
       int dl = 0;
