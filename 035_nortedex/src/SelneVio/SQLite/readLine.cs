@@ -44,7 +44,7 @@ namespace SelneVio.SQLite {
                     outData = concat(outData, readData);
                     // The separator is matched against the end of the pending bytes; a match gives
                     // the length of the line before it.
-                    int display = getIndexOf(outData, separator);
+                    int display = getIndexOf(outData, separator, charset);
                     if (display != -1) {
                         // The separator itself is not included in the output line, and the buffer
                         // is then cleared.
@@ -68,10 +68,10 @@ namespace SelneVio.SQLite {
 
         /// <summary>
         /// Returns the index where the separator starts if the bytes end with it, else -1; the
-        /// separator is always encoded as UTF-8, whatever the file encoding.
+        /// separator is encoded in the file encoding.
         /// </summary>
-        int getIndexOf(byte[] groundTruthByte, string separator) {
-            System.Text.Encoding enc = System.Text.Encoding.GetEncoding("UTF-8");
+        int getIndexOf(byte[] groundTruthByte, string separator, string charset) {
+            System.Text.Encoding enc = System.Text.Encoding.GetEncoding(charset);
             byte[] separatorByte = enc.GetBytes(separator);
             int index = -1;
             int i = 0;
