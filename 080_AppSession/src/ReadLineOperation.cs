@@ -41,7 +41,7 @@ namespace App.Session
 				while ((numread = myBS.Hb(totalbuff)) != -1)
 				{
 					buff = JoinByte(buff, totalbuff);
-					int location = Index(buff, separator);
+					int location = Index(buff, separator, fenc);
 					if (location != -1) {
 						request.ee("data", OperationHelpers.h(SplitByte(buff, location), fenc));
 						request.ee("line", line+"");
@@ -62,8 +62,8 @@ namespace App.Session
 		}
 
 
-		private int Index (byte[] source, string findvalue) {
-			System.Text.Encoding enc = System.Text.Encoding.GetEncoding("UTF-8");
+		private int Index (byte[] source, string findvalue, string fenc) {
+			System.Text.Encoding enc = System.Text.Encoding.GetEncoding(fenc);
 			byte[] findarr = enc.GetBytes(findvalue);
 			int ifind = 0; 
 			int isource = 0;
