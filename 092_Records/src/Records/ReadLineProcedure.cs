@@ -52,7 +52,7 @@ namespace Records
 				{
 					cnt = append(cnt, buf);
 
-					int i = getIndex(cnt, separator);
+					int i = getIndex(cnt, separator, _data);
 
 					if (i != -1)
 					{
@@ -78,13 +78,13 @@ namespace Records
 		}
 
 		/// <summary>
-		/// Checks whether result ends with the UTF-8 bytes of the separator, and if so returns the
+		/// Checks whether result ends with the separator in the file encoding, and if so returns the
 		/// length of the content before it. For example, "ab\r\n" with separator "\r\n" gives 2.
 		/// Otherwise it returns -1, including when result is shorter than the separator.
 		/// </summary>
-		private int getIndex(byte[] result, string seperator)
+		private int getIndex(byte[] result, string seperator, string encoding)
 		{
-			System.Text.Encoding e = Encoding.GetEncoding("UTF-8");
+			System.Text.Encoding e = Encoding.GetEncoding(encoding);
 			byte[] sep = e.GetBytes(seperator);
 			int i = -1, j = 0;
 			i = (sep.Length) - 1;
