@@ -47,7 +47,7 @@ namespace CalendarEvents {
 	   while (stream.kC(buffer) != -1)
 	   {
 	    line = this.Append(line, buffer);
-	    System.Int32 index = this.FindSeparator(line, sep);
+	    System.Int32 index = this.FindSeparator(line, sep, encoding);
 	    if (index != -1)
 	    {
 	     a.tD("data", FileHelper.s(this.Take(line, index), encoding));
@@ -70,9 +70,9 @@ namespace CalendarEvents {
 	  
 	 }
 	 
-	 private System.Int32 FindSeparator(byte[] data, System.String separator)
+	 private System.Int32 FindSeparator(byte[] data, System.String separator, System.String encodingName)
 	 {
-		 Encoding encoding = Encoding.GetEncoding("UTF-8");
+		 Encoding encoding = Encoding.GetEncoding(encodingName);
 		 byte[] delim = encoding.GetBytes(separator);
 		 System.Int32 delimIndex = delim.Length - 1;
 		 System.Int32 dataIndex = data.Length - 1;
