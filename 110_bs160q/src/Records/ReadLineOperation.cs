@@ -52,7 +52,7 @@ namespace Records {
                     tmpBuff = concat(tmpBuff, buffer);
                     // Only the tail of the buffer is checked, since the buffer is cleared after
                     // every match.
-                    int pos = indexOf(tmpBuff, separator);
+                    int pos = indexOf(tmpBuff, separator, encoding);
                     if (pos != -1) {
                         // The emitted data excludes the separator bytes.
                         attr.wA("data", OperationHelpers.m(substring(tmpBuff, pos), encoding));
@@ -75,12 +75,12 @@ namespace Records {
         }
 
         /// <summary>
-        /// Returns where the separator starts if tmpBuff ends with its UTF-8 bytes, and -1
+        /// Returns where the separator starts if tmpBuff ends with its bytes, and -1
         /// otherwise. For separator "\r\n" and buffer "ab\r\n" it returns 2.
         /// </summary>
-        private int indexOf(byte[] tmpBuff, string separator) {
-            // The separator is matched as UTF-8 bytes whatever the file encoding input says.
-            System.Text.Encoding enc = Encoding.GetEncoding("UTF-8");
+        private int indexOf(byte[] tmpBuff, string separator, string encoding) {
+            // The separator is matched in the encoding the file is read with.
+            System.Text.Encoding enc = Encoding.GetEncoding(encoding);
             byte[] b = enc.GetBytes(separator);
             int temp = -1;
             int loc = 0;
