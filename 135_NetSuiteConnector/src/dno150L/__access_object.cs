@@ -258,7 +258,7 @@ namespace dno150L {
         // soon as its last byte arrives, even when it spans several bytes.
         while ((c = reader.qI(co)) != -1) {
           d0 = JoinBytes(d0, co);
-          int p = FindSeparator(d0, separator);
+          int p = FindSeparator(d0, separator, ecnoding);
           if (p != -1) {
             // The separator bytes are dropped from the output. The buffer is then reset and the
             // line counter advanced.
@@ -283,10 +283,10 @@ namespace dno150L {
     /// <summary>
     /// Returns the index where the separator starts if the buffer ends with it, else -1. The buffer
     /// "ab\r\n" with separator "\r\n" gives 2, so the line "ab" is the first 2 bytes. The separator
-    /// is always encoded as UTF-8, whatever encoding the file uses.
+    /// is encoded in the encoding the file uses.
     /// </summary>
-    private int FindSeparator(byte[] bytes, string separator) {
-      System.Text.Encoding encoding = System.Text.Encoding.GetEncoding("UTF-8");
+    private int FindSeparator(byte[] bytes, string separator, string encodingName) {
+      System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
       byte[] seperatorBytes = encoding.GetBytes(separator);
       int separatorIndex = -1;
       int bytesIndex = 0;
