@@ -440,7 +440,7 @@ namespace taldeza
                 while ((count = stream.Om(buffer)) != -1)
                 {
                     line = this.Concat(line, buffer);
-                    int separatorIndex = this.FindSeparator(line, separator);
+                    int separatorIndex = this.FindSeparator(line, separator, encoding);
                     if (separatorIndex != -1)
                     {
                         item.kV("data", Mrk.s(this.Truncate(line, separatorIndex), encoding));
@@ -461,9 +461,9 @@ namespace taldeza
             }
         }
 
-        private int FindSeparator(byte[] data, string separator)
+        private int FindSeparator(byte[] data, string separator, string encodingName)
         {
-            Encoding encoding = Encoding.GetEncoding("UTF-8");
+            Encoding encoding = Encoding.GetEncoding(encodingName);
             byte[] separatorBytes = encoding.GetBytes(separator);
             int separatorIndex = -1;
             int dataIndex = 0;
