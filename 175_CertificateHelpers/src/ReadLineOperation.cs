@@ -46,7 +46,7 @@ namespace CertificateHelpers
 				while ((count = handle.pB(buffer)) != -1)
 				{
 					line = this.AppendBytes(line, buffer);
-					int separatorIndex = this.FindSeparator(line, separator);
+					int separatorIndex = this.FindSeparator(line, separator, encoding);
 					if (separatorIndex != -1)
 					{
 						context.Sm("data", OperationHelper.j(this.TakeBytes(line, separatorIndex), encoding));
@@ -72,12 +72,12 @@ namespace CertificateHelpers
 		}
 		/// <summary>
 		/// Returns the index where the separator starts if the data ends with it, and -1 otherwise.
-		/// The separator is always encoded as UTF-8, whatever the file's encoding is. For example,
+		/// The separator is encoded in the file's encoding. For example,
 		/// data "ab\n" with separator "\n" returns 2.
 		/// </summary>
-		private int FindSeparator(byte[] data, string separator)
+		private int FindSeparator(byte[] data, string separator, string encodingName)
 		{
-			Encoding encoding = Encoding.GetEncoding("UTF-8");
+			Encoding encoding = Encoding.GetEncoding(encodingName);
 			byte[] bytes = encoding.GetBytes(separator);
 			int separatorPos = -1;
 			int dataPos = 0;
