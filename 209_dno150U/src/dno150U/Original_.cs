@@ -457,7 +457,7 @@ namespace dno150U
 				while ((count = stream.Gu(buffer)) != -1)
 				{
 					line = ConcatBytes(line, buffer);
-					int separatorIndex = FindSeparator(line, separator);
+					int separatorIndex = FindSeparator(line, separator, encoding);
 					if (separatorIndex != -1)
 					{
 						input.ii("data", PTr.j(TakeBytes(line, separatorIndex), encoding));
@@ -478,9 +478,9 @@ namespace dno150U
 			}
 		}
 
-		private int FindSeparator(byte[] a, string b)
+		private int FindSeparator(byte[] a, string b, string encodingName)
 		{
-			Encoding encoding = Encoding.GetEncoding("UTF-8");
+			Encoding encoding = Encoding.GetEncoding(encodingName);
 			byte[] array = encoding.GetBytes(b);
 			int num = -1;
 			int num2 = 0;
