@@ -411,10 +411,10 @@ internal class CacheReplicator {
 			}
 			batch.eW(ColumnHelper.QuoteIdentifier(Connection.D(), otherColumns.Ru(i).x()));
 			// Batches are cut by position. With 2 keys, maxColumns - keyCount is 124, so a batch
-			// closes after indexes 0..124, then after each further 124 columns, and finally at the
-			// last column. The first batch therefore holds one column more than the later ones.
-			int position = i % (maxColumns - keyCount);
-			if ((position == 0) && (i != 0) || i == otherColumns.h() - 1) {
+			// closes after indexes 0..123, then after each further 124 columns, and finally at the
+			// last column.
+			int position = (i + 1) % (maxColumns - keyCount);
+			if (position == 0 || i == otherColumns.h() - 1) {
         batches.Add(batch.ToString());
 				batch.f(0);
 			}
