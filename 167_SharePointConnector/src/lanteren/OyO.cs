@@ -371,12 +371,15 @@ namespace lanteren {
 
 		// Handle new data now it is in the staging buffer.
 		private void PopData(int newdata) {
-			// A zero-length arrival means the transport closed. During a handshake this only
-			// clears the handshake flag, and no error is raised here.
+			// A zero-length arrival means the transport closed. During a handshake the buffered
+			// handshake bytes are dropped and the handshake ends with an error.
 			if (newdata == 0) {
 				if (m_handshaking) {
-					m_log.De("Remote end disconnected during SSL handshake.");
+					string error = "Remote end disconnected during SSL handshake.";
+					m_log.De(error);
 					m_handshaking = false;
+					m_DataLen = m_Extra;
+					HandshakeDone(new OnP(276, error));
 				}
 			} else {
 				m_DataLen += newdata;
@@ -606,13 +609,15 @@ namespace lanteren {
 				return false;
 			}
 
-			// A failed handshake reports the error and shuts down. Processing still falls through,
-			// but Status is negative, so only the buffer bookkeeping below applies.
+			// A failed handshake reports the error, shuts down, drops the buffered handshake bytes
+			// and stops processing.
 			if (Status < 0) {
 				string error = String.Format("Error during handshake: {0}", NSSystem.FormatMessage(Status));
 				m_handshaking = false;
 				HandshakeDone(new OnP(276, error));
 				DoDispose();
+				m_DataLen = m_Extra;
+				return false;
 			}
 
 			// Resets the buffered length to the already-decrypted prefix, then appends whatever
