@@ -87,7 +87,7 @@ namespace QueryEngine {
       string file = null;
       string key, result;
       if (!string.IsNullOrEmpty(name)) {
-        key = name.ToUpper();
+        key = name.ToUpperInvariant();
         if (files.ContainsKey(key)) {
           file = files.Get(key);
         }
