@@ -201,7 +201,7 @@ namespace QueryEngine {
       if(string.IsNullOrEmpty(str)) {
         return file;
       }
-      upper = str.ToUpper();
+      upper = str.ToUpperInvariant();
       // The key is checked before reading, so a missing name gives null rather than reaching the
       // read.
       if(this.files.ContainsKey(upper)) {
