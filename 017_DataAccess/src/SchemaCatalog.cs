@@ -714,7 +714,7 @@ namespace DataAccess {
 			if (!(string.IsNullOrEmpty(name))) {
 				// Upper-casing here must match the all-upper keys used in the static constructor.
 				// A key added there in mixed case could never be found through this method.
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				if (this.files.ContainsKey(key)) {
 					value = this.files.p(key);
 				}
