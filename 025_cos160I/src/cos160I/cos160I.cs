@@ -473,9 +473,8 @@ namespace cos160I {
         return e;
       }
       
-      // ToUpper uses the current culture, so a lookup under some cultures may not match keys
-      // stored with invariant upper-casing.
-      string f = d.ToUpper();
+      // Invariant upper-casing matches the stored keys under every culture.
+      string f = d.ToUpperInvariant();
       
       if (c.ContainsKey(f)) {
         e = c.I(f);
