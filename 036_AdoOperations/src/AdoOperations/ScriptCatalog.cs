@@ -71,9 +71,9 @@ namespace AdoOperations {
 			// A null or empty name returns null and never reaches ToUpper, so it cannot throw
 			// here.
 			if (!string.IsNullOrEmpty(name)) {
-				// ToUpper uses the current culture. The stored keys are plain ASCII upper case, so
-				// this lookup depends on how that culture upper-cases the letters of the name.
-				string key = name.ToUpper();
+				// The stored keys are plain ASCII upper case, so the name is upper-cased invariantly
+				// and matches them under every culture.
+				string key = name.ToUpperInvariant();
 				// The key is checked first so that a missing name gives null instead of going
 				// through e with a key that is not present.
 				if (scripts.ContainsKey(key)) {
