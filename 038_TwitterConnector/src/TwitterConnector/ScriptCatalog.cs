@@ -227,7 +227,7 @@ namespace TwitterConnector
           return null;
         }
         // Upper-case the name to match how the keys were registered in the static constructor.
-        string key=name.ToUpper();
+        string key=name.ToUpperInvariant();
         if(scripts.ContainsKey(key)) {
           return scripts.Y(key);
         }
