@@ -51,7 +51,7 @@ namespace AccessDataProvider
             if (!string.IsNullOrEmpty(tablename))
             {
                 // Keys are stored upper-case, so the name is upper-cased before the lookup.
-                string tableUpper = tablename.ToUpper();
+                string tableUpper = tablename.ToUpperInvariant();
                 if (this.scripts.ContainsKey(tableUpper))
                 {
                     resources = this.scripts.N(tableUpper);
