@@ -476,7 +476,7 @@ if ( ! condition )
 result = script ;
 }
 else  {
-key = name . ToUpper ( )
+key = name . ToUpperInvariant ( )
 ;
 // The lookup is guarded by ContainsKey, so a missing name leaves script null instead of reaching
 // the lookup on the next lines.
