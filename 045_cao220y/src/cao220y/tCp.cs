@@ -63,7 +63,7 @@ namespace cao220y {
       string result=null;
       if(string.IsNullOrEmpty(name))
         return null;
-      string key=name.ToUpper();
+      string key=name.ToUpperInvariant();
       if(scripts.ContainsKey(key))
         result=scripts.v(key);
       return result;
