@@ -378,7 +378,7 @@ namespace rvp220H {
             if (string.IsNullOrEmpty(fileName)) {
                 return content;
             }
-            string key = fileName.ToUpper();
+            string key = fileName.ToUpperInvariant();
             if (schemafileitems.ContainsKey(key)) {
                 content = schemafileitems[key];
             }
