@@ -495,9 +495,9 @@ namespace ExcelOnline.Settings {
         // A null or empty name falls through to the initial null.
         result = script;
       } else {
-        // ToUpper uses the current culture. The stored keys are plain ASCII, upper-cased the same
-        // way at load time.
-        key = name.ToUpper();
+        // The stored keys are plain ASCII upper case; invariant upper-casing matches them under
+        // every culture.
+        key = name.ToUpperInvariant();
         // Containment is checked before Get, so an absent key yields null and never reaches Get.
         missing = !schemas.ContainsKey(key);
         if (!missing) {
