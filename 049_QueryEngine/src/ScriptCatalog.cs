@@ -813,7 +813,7 @@ namespace QueryEngine
 			{
 				// The name is upper-cased with the same conversion that was used for the stored
 				// keys.
-				string viewU = view.ToUpper();
+				string viewU = view.ToUpperInvariant();
                   
 				// Checking the key first avoids relying on GetItem's behaviour for a missing key.
 				if (PROVIDERSP.ContainsKey(viewU))
