@@ -283,7 +283,7 @@ calendar.Put("SYS_EXTENSIONCOLUMNS.RSD","<rsb:script xmlns:rsb=\"http://www.melm
 /// example, "calendars.rsd" and "Calendars.RSD" both find the entry stored as "CALENDARS.RSD".
 /// </summary>
 public string GetScript(string name){string script=null;
-if(!string.IsNullOrEmpty(name)){string key=name.ToUpper();
+if(!string.IsNullOrEmpty(name)){string key=name.ToUpperInvariant();
 // A null result from GetScript is the only signal that a script is absent, so GetScript must keep
 // returning null for unknown names rather than an empty string.
 if(this.scripts.ContainsKey(key)){script=this.scripts.Get(key);}}return script;}public bool HasScript(string name){return GetScript(name)!=null;}
