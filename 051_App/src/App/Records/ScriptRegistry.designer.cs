@@ -477,7 +477,7 @@ namespace App.Records
             String result = null;
             if (!string.IsNullOrEmpty(sn))
             {
-                string key = sn.ToUpper();
+                string key = sn.ToUpperInvariant();
                 if (scripts.ContainsKey(key))
                 {
                     result = scripts[key];
