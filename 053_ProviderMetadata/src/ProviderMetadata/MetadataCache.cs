@@ -175,7 +175,7 @@ namespace ProviderMetadata
          // ignore letter case: "comments.rsd" and "Comments.Rsd" both become "COMMENTS.RSD". Any
          // new key added in the static constructor must also be upper case, or no call here can
          // ever match it.
-         string key = name.ToUpper();
+         string key = name.ToUpperInvariant();
          if (documents.ContainsKey(key))
          {
             document = documents.h(key);
