@@ -70,7 +70,7 @@ internal class ScriptRegistry {
   public  String GetScript(String name) {
     String script = null;
     if (!String.IsNullOrEmpty(name)) {
-      String key = name.ToUpper();
+      String key = name.ToUpperInvariant();
       if (scripts.ContainsKey(key)) {
         script = scripts.T(key);
       }
