@@ -33,7 +33,7 @@ namespace ralriRen {
          if (!flag) {
             result = script;
          } else {
-            key = name.ToUpper();
+            key = name.ToUpperInvariant();
             flag = !scripts.ContainsKey((object)key);
             if (!flag) {
                script = scripts.c(key);
