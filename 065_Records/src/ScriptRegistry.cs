@@ -1040,9 +1040,9 @@ public string GetEntry(string name) {
 string result = null;
 if (!string.IsNullOrEmpty(name)) {
 // Every stored key is written in upper case, so uppercasing the argument is what makes
-// "clients.rsd" and "CLIENTS.RSD" find the same entry. ToUpper uses the current culture, so a name
-// with an "i" may not match under a culture that uppercases "i" to a dotted capital.
-string key = name.ToUpper();
+// "clients.rsd" and "CLIENTS.RSD" find the same entry. Invariant upper-casing keeps a name with an
+// "i" matching under a culture that uppercases "i" to a dotted capital.
+string key = name.ToUpperInvariant();
 // Checked first so that a missing name yields null instead of whatever the map does for an absent
 // key.
 if (scripts.ContainsKey(key)) {
