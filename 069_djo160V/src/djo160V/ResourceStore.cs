@@ -36,7 +36,7 @@ namespace djo160V
 			if(String.IsNullOrEmpty(name))
 				return nr;
 			
-			string key = name.ToUpper();
+			string key = name.ToUpperInvariant();
 
 			if(m_resources.ContainsKey(key)) 
 				nr = m_resources[key];
