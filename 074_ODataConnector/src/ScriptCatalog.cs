@@ -412,7 +412,7 @@ namespace ODataConnector
 			else {
 				// Upper-cased to match the form in which the keys were stored. For example,
 				// "events.rsd" finds "EVENTS.RSD".
-				key = name.ToUpper();
+				key = name.ToUpperInvariant();
 				// Checked first so that an unknown name leaves script as null instead of reaching
 				// N.
 				bool missing = !this.scripts.ContainsKey(key);
