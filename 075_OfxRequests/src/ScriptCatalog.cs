@@ -96,7 +96,7 @@ namespace OfxRequests
 			 {
 				// Stored names are upper case, so the requested name must be upper-cased to find
 				// them.
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				// The key is checked before reading, so a missing name leaves script as null
 				// rather than going on to the read.
 				if(this.scripts.ContainsKey(key))
