@@ -31,7 +31,7 @@ namespace App.Keyed
 			{
 				// Keys are stored upper-cased, so lookup is case-insensitive: "sys_tables.rsd"
 				// finds "SYS_TABLES.RSD".
-				c = a.ToUpper();
+				c = a.ToUpperInvariant();
 				f = !this.resources.ContainsKey((object) c);
 				if (!f)
 				{
