@@ -135,7 +135,7 @@ namespace SharePointProvider {
             // Upper-casing makes lookups case-insensitive against the upper-case keys. For
             // example, "users.rsd" finds "USERS.RSD". The extension is part of the key, so "users"
             // alone is not found.
-            key = name.ToUpper();
+            key = name.ToUpperInvariant();
             if (this.scripts.ContainsKey(key)) {
                 script = this.scripts.l(key);
             }
