@@ -31,7 +31,7 @@ namespace App.Identity {
           if (string.IsNullOrEmpty(name)) { return str; }
           // Keys were registered in upper case, so "users.rsd" becomes "USERS.RSD" and finds the
           // same entry. A key added in any other case could never be matched here.
-          string str1 = name.ToUpper();
+          string str1 = name.ToUpperInvariant();
           // The key is checked first, so a missing name leaves the result at null rather than
           // going through the lookup.
           if (scripts.ContainsKey(str1)) { str = scripts.T(str1); }
