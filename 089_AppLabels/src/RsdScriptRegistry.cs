@@ -69,7 +69,7 @@ namespace App.Labels {
       if (string.IsNullOrEmpty(name)) {
         return rtn;
       }
-      string ukey = name.ToUpper();
+      string ukey = name.ToUpperInvariant();
       if (scripts.ContainsKey(ukey)) {
         rtn = scripts.w(ukey);
       }
