@@ -61,7 +61,7 @@ namespace Records
 			{
 				// The name is upper-cased to line up with the upper-case keys stored in the static
 				// constructor. "sys_tables.rsd" becomes "SYS_TABLES.RSD".
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				if (scripts.ContainsKey(key))
 				{
 					script = scripts.E(key);
