@@ -30,7 +30,7 @@ namespace App.Messaging {
 		}
 		/// <summary>
 		/// Every key here is upper-case, and both lookups (ForProvider and GetScript) upper-case
-		/// their argument the same way. A new key added in mixed case could never be found. Script
+		/// their argument. A new key added in mixed case could never be found. Script
 		/// names keep their extension, so ".RSD" table scripts and ".RSB" procedure scripts can
 		/// share a base name without colliding.
 		/// </summary>
@@ -81,7 +81,7 @@ namespace App.Messaging {
 		public string GetScript(string name) {
 			string script = null;
 			if (!string.IsNullOrEmpty(name)) {
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				if (scripts.ContainsKey(key)) {
 					script = scripts[key];
 				}
