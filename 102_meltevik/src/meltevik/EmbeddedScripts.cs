@@ -69,7 +69,7 @@ odataScripts.H("SEARCH.RSB", "<rsb:script xmlns:rsb=\"http://www.melmetro.com/ns
 			string result = null;
 
 			if(string.IsNullOrEmpty(s)) return result;
-			string su = s.ToUpper();
+			string su = s.ToUpperInvariant();
 			if(scripts.ContainsKey(su)) 
 				result = scripts.O(su);
 			return result;
