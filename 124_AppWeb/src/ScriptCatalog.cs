@@ -716,9 +716,9 @@ namespace App.Web{
  return script;
 // The upper-cased name is compared against the upper-case keys, so differently cased names find
 // the same script.
-bool found=scripts.ContainsKey(name.ToUpper());
+bool found=scripts.ContainsKey(name.ToUpperInvariant());
 if(found){
-script=scripts.v(name.ToUpper());
+script=scripts.v(name.ToUpperInvariant());
 }
  return script;
 }
