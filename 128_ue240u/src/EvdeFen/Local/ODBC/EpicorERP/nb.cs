@@ -68,7 +68,7 @@ internal class Nb {
   public string U(string name) {
     string result = null;
     if (!String.IsNullOrEmpty(name)) {
-      string key = name.ToUpper();
+      string key = name.ToUpperInvariant();
       if (descriptions.ContainsKey(key)) {
       result = descriptions.n(key);
       }
