@@ -69,7 +69,7 @@ namespace ruo240C
 			}
 			// Upper-casing the name makes "getoauthaccesstoken.rsb" and "GETOAUTHACCESSTOKEN.RSB"
 			// resolve to the same entry.
-			string key = name.ToUpper();
+			string key = name.ToUpperInvariant();
 			if (scripts.ContainsKey(key))
 			{
 				script = scripts.E(key);
