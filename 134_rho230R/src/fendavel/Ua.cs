@@ -67,7 +67,7 @@ namespace fendavel {
 		public string B(string b) {
 			string b2 = null;
 			if (!string.IsNullOrEmpty(b)) {
-				string text = b.ToUpper();
+				string text = b.ToUpperInvariant();
 				if (this.scripts.ContainsKey(text)) {
 					b2 = this.scripts.w(text);
 				}
