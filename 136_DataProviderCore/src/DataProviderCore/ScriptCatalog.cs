@@ -49,7 +49,7 @@ namespace DataProviderCore
             string result = null;
             if (!string.IsNullOrEmpty(str))
             {
-                string key = str.ToUpper();
+                string key = str.ToUpperInvariant();
                 if (this.scripts.ContainsKey(key))
                 {
                     result = this.scripts.D(key);
