@@ -63,7 +63,7 @@ table.Put("SYS_EXTENSIONCOLUMNS.RSD", "<rsb:script xmlns:rsb=\"http://www.melmet
 /// case-insensitive, for example "sys_tables.rsd" finds SYS_TABLES.RSD.
 /// </summary>
 public string GetScript(string name){
-string result=null;if(string.IsNullOrEmpty(name))return result;string key=name.ToUpper();if(scripts.ContainsKey(key)){result=scripts.Get(key);}
+string result=null;if(string.IsNullOrEmpty(name))return result;string key=name.ToUpperInvariant();if(scripts.ContainsKey(key)){result=scripts.Get(key);}
 return result;}
 /// <summary>
 /// True only when GetScript finds a script for the name.
