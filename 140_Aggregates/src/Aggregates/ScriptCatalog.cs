@@ -90,7 +90,7 @@ namespace Aggregates
 			if (!string.IsNullOrEmpty(name))
 			{
 				// The lookup ignores case, so "sys_tables.rsd" finds "SYS_TABLES.RSD".
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				if (scripts.ContainsKey(key))
 				{
 					result = scripts.H(key);
