@@ -418,7 +418,7 @@ namespace QueryRewriting
       String result = null;
       if (String.IsNullOrEmpty(name))
         return result;
-      String key = name.ToUpper();
+      String key = name.ToUpperInvariant();
       if (scripts.ContainsKey(key))
         result = scripts.m(key);
       return result;
