@@ -242,7 +242,7 @@ namespace App.Buffers {
 			
 			// The stored keys are upper-case literals, so the lookup upper-cases too. A key added
 			// to the map in mixed case could never be found through this method.
-			var key = o.ToUpper();
+			var key = o.ToUpperInvariant();
 			// Checked first, so a name the map lacks returns null instead of reaching K with an
 			// absent key.
 			if (scripts.ContainsKey(key))
