@@ -1563,7 +1563,7 @@ namespace DataProviderSettings{
 		    // Guards ToUpper, which would throw on null. An empty name can never match a stored
 		    // key anyway.
 		    if (!string.IsNullOrEmpty(query)){
-			    String temp = query.ToUpper();
+			    String temp = query.ToUpperInvariant();
 			
 			    // Checks membership first so that a missing name leaves sqlQuery null instead of
 			    // reaching the fetch.
