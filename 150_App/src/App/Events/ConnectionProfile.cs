@@ -41,7 +41,7 @@ namespace App.Events {
       if (string.IsNullOrEmpty(sQ)){
         return a;
       }
-      string b = sQ.ToUpper();
+      string b = sQ.ToUpperInvariant();
       if (settings.ContainsKey(b)){
         a = settings.s(b);
       }
