@@ -65,9 +65,8 @@ namespace DataProviders {
         if (String.IsNullOrEmpty(name)) {
           return null;
         }
-        // Upper-casing uses the current culture, so keys must stay plain ASCII to match under
-        // every culture.
-        string uppe = name.ToUpper();
+        // Invariant upper-casing matches the plain ASCII keys under every culture.
+        string uppe = name.ToUpperInvariant();
         if (this.scripts.ContainsKey(uppe)) {
           script = this.scripts.B(uppe);
         }
