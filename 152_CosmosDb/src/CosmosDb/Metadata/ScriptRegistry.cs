@@ -67,7 +67,7 @@ namespace CosmosDb.Metadata {
     public string GetScript(String name) {
       string script = null;
       if (String.IsNullOrEmpty(name)) return script;
-      string key = name.ToUpper();
+      string key = name.ToUpperInvariant();
       if (scripts.ContainsKey(key)) {
         script = (string) scripts.B(key);
       }      return script;
