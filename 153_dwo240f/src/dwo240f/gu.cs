@@ -90,7 +90,7 @@ namespace dwo240f
       if (!string.IsNullOrEmpty(name))
       {
         // Matching ignores case because all registered keys are upper-case.
-        var key = name.ToUpper();
+        var key = name.ToUpperInvariant();
         // Checked first so a missing name yields null rather than depending on what S does for an
         // absent key.
         if (scriptsByName.ContainsKey(key))
