@@ -153,9 +153,9 @@ namespace Compression {
       string result = null;
       // A null or empty name returns null without any lookup.
       if (!string.IsNullOrEmpty(name)) {
-        // Keys are stored upper-cased, so the lookup ignores case. ToUpper uses the current
-        // culture, so a name upper-cased in another culture may not match a stored key.
-        string key = name.ToUpper();
+        // Keys are stored upper-cased, so the lookup ignores case. Invariant upper-casing
+        // matches the stored keys under every culture.
+        string key = name.ToUpperInvariant();
         // The key is checked first, so an unknown name yields null rather than whatever X does on
         // a miss.
         if (Documents.ContainsKey(key))
