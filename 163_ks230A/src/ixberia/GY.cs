@@ -190,7 +190,7 @@ providerScripts.v("SYS_EXTENSIONCOLUMNS.RSD", "<rsb:script xmlns:rsb=\"http://ww
 string script = (string)null;
 if (!string.IsNullOrEmpty(name))
 {
-  string key = name.ToUpper();
+  string key = name.ToUpperInvariant();
   if (scripts.ContainsKey((object) key))
     script = scripts.u(key);
 }
