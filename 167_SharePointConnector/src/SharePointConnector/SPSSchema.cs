@@ -308,7 +308,7 @@ Products.S("SOAP", soap);
                 return result;
             }
 
-            String tableKey = table.ToUpper();
+            String tableKey = table.ToUpperInvariant();
 	        // Checks for the key first, so a missing name yields null instead of reaching the map
 	        // read.
 	        if (files.ContainsKey(tableKey)) {
