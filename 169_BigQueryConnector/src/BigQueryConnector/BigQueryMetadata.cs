@@ -180,7 +180,7 @@ namespace BigQueryConnector {
       if (!String.IsNullOrEmpty(tableFile)) {
         // Every key is stored in upper case, so the lookup is upper-cased as well. This is what
         // makes lookups ignore letter case.
-        var tFile = tableFile.ToUpper();
+        var tFile = tableFile.ToUpperInvariant();
         if (this.tableMap.ContainsKey(tFile)) {
           result = this.tableMap.X(tFile);
         }
