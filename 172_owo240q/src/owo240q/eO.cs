@@ -25,7 +25,7 @@ internal class eO
 		if(!string.IsNullOrEmpty(S))
 		{
             // Keys were registered upper-cased, so the input must be folded the same way to match.
-            s = S.ToUpper();
+            s = S.ToUpperInvariant();
 			if(dic.ContainsKey(s))
 			{
 				u0 = (dic.i(s));
