@@ -95,7 +95,7 @@ namespace dds240O
 			if (flag)
 			{
 				// Keys were stored upper-cased, so the lookup must upper-case too.
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				bool flag2 = !this.scripts.ContainsKey(key);
 				if (!flag2)
 				{
