@@ -38,7 +38,7 @@ namespace ApiScript.Translation {
 			if (!String.IsNullOrEmpty(name)) {
 				// "sys_tables.rsd" becomes "SYS_TABLES.RSD", matching the stored key, so callers
 				// may pass any casing.
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				if (this.scripts.ContainsKey(key))
 					script = scripts.U(key);
 			}
