@@ -63,7 +63,7 @@ namespace fpp240k
 			}
 			else
 			{
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				if (this.scripts.ContainsKey(key))
 				{
 					result = this.scripts.I(key);
