@@ -71,7 +71,7 @@ namespace frp240r {
 		public string x(string e) {
 			string sb = null;
 			if (!string.IsNullOrEmpty(e)) {
-				string key = e.ToUpper();
+				string key = e.ToUpperInvariant();
 				if (resources.ContainsKey(key)) {
 					sb = resources.t(key);
 				}
