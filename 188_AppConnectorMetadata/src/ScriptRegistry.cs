@@ -87,9 +87,9 @@ internal class ScriptRegistry {
 	public string FindScript(string name) {
 		string ret = null;
 		if (!string.IsNullOrEmpty(name)) {
-			// ToUpper uses the current culture, so matching against the upper-case keys can vary
-			// with the thread culture for names that contain letters such as 'i'.
-			string key = name.ToUpper();
+			// Invariant upper-casing matches the upper-case keys whatever the thread culture, also
+			// for names that contain letters such as 'i'.
+			string key = name.ToUpperInvariant();
 			if (scripts.ContainsKey(key)) {
 				ret = scripts.c(key);
 			}
