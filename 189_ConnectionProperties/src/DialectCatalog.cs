@@ -47,7 +47,7 @@ internal class DialectCatalog
     {
         if (!string.IsNullOrEmpty(name))
         {
-            string key = name.ToUpper();
+            string key = name.ToUpperInvariant();
             if (this.scripts.ContainsKey(key))
             {
                 return scripts.t(key);
