@@ -77,7 +77,7 @@ namespace App.ConnectionMetadata
 		public string FindScript(string name) {
 			string script = (string)null;
 			if (!string.IsNullOrEmpty(name)) {
-                string key = name.ToUpper();
+                string key = name.ToUpperInvariant();
 				// The key is checked first, so an absent name gives null instead of going through
 				// bb.
 				if (this.scripts.ContainsKey((object)key))
