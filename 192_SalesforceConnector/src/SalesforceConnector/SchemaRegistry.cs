@@ -130,7 +130,7 @@ namespace SalesforceConnector
 	public string GetDefinition(string name) {
 		string definition = null;
 		if (!string.IsNullOrEmpty(name)) {
-			string key = name.ToUpper();
+			string key = name.ToUpperInvariant();
 			// ContainsKey is checked before Get, so a missing key gives null rather than relying
 			// on what Get does for an absent key.
 			if (definitions.ContainsKey(key)) {
