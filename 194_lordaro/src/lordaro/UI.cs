@@ -98,7 +98,7 @@ namespace lordaro {
       // Guarding here avoids calling ToUpper on null and keeps empty names from reaching the
       // lookup.
       if (!string.IsNullOrEmpty(name)) {
-        string key = name.ToUpper();
+        string key = name.ToUpperInvariant();
         // Checking the key first means a missing name returns null rather than relying on the
         // indexer's behavior for absent keys.
         if (this.scripts.ContainsKey(key)) {
