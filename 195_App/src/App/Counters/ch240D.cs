@@ -88,7 +88,7 @@ namespace App.Counters
             // Null and empty names return null before ToUpper is called, so they never throw.
             if (string.IsNullOrEmpty(a)) return d;
             // The argument is upper-cased to match the upper-case keys stored above.
-            string i = a.ToUpper();
+            string i = a.ToUpperInvariant();
             if (scripts.ContainsKey(i)) d = scripts.r(i);
             return d;
         }
