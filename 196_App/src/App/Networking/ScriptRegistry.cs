@@ -73,7 +73,7 @@ namespace App.Networking {
             } else {
                 // Script keys are stored in upper case, so "sys_tables.rsd" finds
                 // "SYS_TABLES.RSD".
-                String key = name.ToUpper();
+                String key = name.ToUpperInvariant();
                 if (scripts.ContainsKey(key)) {
                     script = scripts.v(key);
                 }
