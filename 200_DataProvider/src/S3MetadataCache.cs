@@ -99,9 +99,9 @@ namespace DataProvider {
 		public string GetScript(string A_0) {
 			string result = null;
 			if (!System.String.IsNullOrEmpty(A_0)) {
-				// The lookup key is built with the current culture's upper-casing. The stored keys
-				// are plain ASCII upper case.
-				string text = A_0.ToUpper();
+				// The lookup key is built with invariant upper-casing. The stored keys are plain
+				// ASCII upper case.
+				string text = A_0.ToUpperInvariant();
 				if (scripts.ContainsKey(text)) {
 					result = scripts.j(text);
 				}
