@@ -89,7 +89,7 @@ namespace App.Interop
                 return result;
             }
 
-            string key = name.ToUpper();
+            string key = name.ToUpperInvariant();
             if (scripts.ContainsKey(key))
             {
                 result = scripts.m(key);
