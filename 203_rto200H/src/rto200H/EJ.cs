@@ -834,7 +834,7 @@ namespace rto200H {
 				// makes lookups case-insensitive. For example, "tweets.rsd" becomes "TWEETS.RSD"
 				// and matches the stored entry. Any new entry must also be added with an
 				// upper-case key, or V will never return it.
-				string key = name.ToUpper();
+				string key = name.ToUpperInvariant();
 				bool missing = !scripts.ContainsKey(key);
 				if (!missing) {
 					script = scripts[key];
