@@ -40,10 +40,9 @@ namespace DataProvider.Metadata
 					return result;
 				}
 			
-				// ToUpper uses the current culture, while the stored keys were upper-cased the
-				// same way; a culture whose upper-casing maps letters differently (for example a
-				// dotted or dotless i) can produce a key that does not match the stored one.
-				string key = name.ToUpper();
+				// The stored keys are plain ASCII upper case; invariant upper-casing matches them
+				// even under a culture with a dotted or dotless i.
+				string key = name.ToUpperInvariant();
 				
 				
 				
