@@ -44,7 +44,7 @@ namespace App.Hcm {
 		public string GetScript(string name) {
 			string result = null;
 			if (string.IsNullOrEmpty(name)) { return result; }
-			string key = name.ToUpper();
+			string key = name.ToUpperInvariant();
 			if (this.scripts.ContainsKey(key)) { result = this.scripts.V(key); }
 			return result;
 		}	
