@@ -807,7 +807,7 @@ namespace GoogleDrive.Metadata
                 // Every key is registered in upper case in the static constructor, so this
                 // conversion is what lets callers use any casing. A script added with a lower-case
                 // key would never be found here.
-                string key = name.ToUpper();
+                string key = name.ToUpperInvariant();
                 if(scripts.ContainsKey(key))
                 {
                     result = scripts.u(key);
