@@ -116,7 +116,7 @@ namespace CacheProvider {
       string script = null;
       if (string.IsNullOrEmpty(name)) return script;
 
-      string key = name.ToUpper();
+      string key = name.ToUpperInvariant();
 
       if (this.scripts.ContainsKey(key))
         script = this.scripts.Q(key);
