@@ -42,9 +42,9 @@ namespace mivavik170B {
 			if (string.IsNullOrEmpty(k))
 				return s;
 			string lk;
-		  	// ToUpper uses the current culture, matching how the keys were stored in the static
-		  	// constructor.
-		  	lk=k.ToUpper();
+		  	// Invariant upper-casing matches the upper-case keys stored in the static constructor
+		  	// under every culture.
+		  	lk=k.ToUpperInvariant();
 		  	if (this.scripts.ContainsKey(lk)) {
 		    	s=this.scripts.y(lk);
 		  	}
