@@ -77,7 +77,10 @@ namespace cos160P
 			{
 				// This runs even after a failure, so whatever rows were gathered before the error
 				// are still sorted and written out.
-				result.OO().SetAttr("data:connection", statement.BuildConnectionString(false));
+				if(statement != null)
+				{
+					result.OO().SetAttr("data:connection", statement.BuildConnectionString(false));
+				}
 
 				string [] order = { "tablename" };
 
