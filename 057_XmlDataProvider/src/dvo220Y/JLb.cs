@@ -1016,8 +1016,16 @@ namespace dvo220Y
 					ejz.Add(captureBuilder.Y());
 					captureBuilder.Ep("/").Ep(ekp && !Jve.Nj(ejm) ? ejm + ":" : "").Ep(name);
 					// The root of the captured element gets its sibling index as well, so the
-					// captured paths show which repeat it was.
-					AppendSiblingIndex(name);
+					// captured paths show which repeat it was. With trackIndexes it was counted
+					// above, so only the index is added.
+					if (!trackIndexes) 
+					{
+						AppendSiblingIndex(name);
+					}
+					else if (ekm >= 1) 
+					{
+						captureBuilder.Ep("[").Ep(ekm).Ep("]");
+					}
 					if (captureFormat == FormatXml) 
 					{
 						if (xmlWriter == null) 
