@@ -260,7 +260,7 @@ currentPath=dgu.jP(dgw);check=this.V;if(!check){check=!hasWildcardRows||!this.wi
 dha[i]=dgy[i];i++;}
 dgx.fV(wildcardPath);dhe=currentPath;dhr=0;this.V=true;rowElementName=localName;}else{check=!rowPaths.Contains(currentPath)&&(!this.indexRepeats||!rowPaths.Contains(dgu.jP(dgv)));if(!check){this.V=true;rowElementName=localName;dhe=currentPath;dgv.R(0);dgv.fV(currentPath);dhr=0;}}}
 check=!hasNestedRows||!nestedRowPaths.Contains(currentPath);if(!check){dhg=true;this.k=currentPath;dhr=0;}
-check=!hasFragmentMappings||this.capturingFragment||!this.V;if(!check){check=!fragmentMappings.ContainsKey(currentPath)&&!fragmentMappings.ContainsKey(dgu.jP(dgx));if(!check){this.capturingFragment=true;fragmentPath.R(0);dhn.Clear();dhn.Add(fragmentPath.G());fragmentPath.fV("/").fV(dhs&&!UnV.QF(dhc)?dhc+":":"").fV(localName);CountSibling(localName);check=!(fragmentFormat==FragmentXml);if(!check){check=!(xmlFragment==null);if(!check){xmlFragment=new UDz();}
+check=!hasFragmentMappings||this.capturingFragment||!this.V;if(!check){check=!fragmentMappings.ContainsKey(currentPath)&&!fragmentMappings.ContainsKey(dgu.jP(dgx));if(!check){this.capturingFragment=true;fragmentPath.R(0);dhn.Clear();dhn.Add(fragmentPath.G());fragmentPath.fV("/").fV(dhs&&!UnV.QF(dhc)?dhc+":":"").fV(localName);check=this.indexRepeats;if(!check){CountSibling(localName);}else{check=dhr<1;if(!check){fragmentPath.fV("[").fV(dhr).fV("]");}}check=!(fragmentFormat==FragmentXml);if(!check){check=!(xmlFragment==null);if(!check){xmlFragment=new UDz();}
 else{xmlFragment.Y();}
 xmlFragment.h(false);}else{check=!(fragmentFormat==FragmentJson);if(!check){check=!(jsonFragment==null);if(!check){jsonFragment=new UDB();}else{jsonFragment.U();}
 jsonFragment.F(true);}}}}
