@@ -14,11 +14,10 @@ namespace App.Records
         /// Returns the index where the separator starts if the data ends with it, otherwise -1. For
         /// example, data "ab\n" with separator "\n" gives 2.
         /// </summary>
-        private int FindSeparator(byte[] data, string separator)
+        private int FindSeparator(byte[] data, string separator, string encodingName)
         {
-            // The separator is always matched as UTF-8 bytes, whatever encoding the file is
-            // decoded with.
-            Encoding encoding = Encoding.GetEncoding("UTF-8");
+            // The separator is matched as bytes in the encoding the file is decoded with.
+            Encoding encoding = Encoding.GetEncoding(encodingName);
             byte[] bytes = encoding.GetBytes(separator);
             int num = -1;
             int length = 0;
@@ -101,7 +100,7 @@ namespace App.Records
                 while ((num = stream.Pi(n)) != -1)
                 {
                     destinationArray = this.Combine(destinationArray, n);
-                    int num3 = this.FindSeparator(destinationArray, str);
+                    int num3 = this.FindSeparator(destinationArray, str, str2);
                     if (num3 != -1)
                     {
                         // The separator bytes are cut off before decoding, and the buffer then
