@@ -56,7 +56,7 @@ namespace QueryEngine
 				while ((bytesRead = fileReader.Read(b)) != -1)
 				{
 					result = Append(result, b);
-					int index = IndexOf(result, sep);
+					int index = IndexOf(result, sep, encoding);
 					if (index != -1) 
 					{
 						settings.SetText("data", OperationHelpers.BytesToString(SubString(result, index), encoding));
@@ -88,10 +88,10 @@ namespace QueryEngine
 			}
 		}
 
-		private int IndexOf(byte[] source, String separatorStr)
+		private int IndexOf(byte[] source, String separatorStr, String encodingName)
 		{
-			System.Text.Encoding utf8 = System.Text.Encoding.GetEncoding("UTF-8");
-			byte[] separator = utf8.GetBytes(separatorStr);
+			System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
+			byte[] separator = encoding.GetBytes(separatorStr);
 
 			int sepPos = -1;
 			int resPos = 0;
