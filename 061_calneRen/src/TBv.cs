@@ -57,7 +57,7 @@ namespace calneRen
 
             buffer = Join(buffer, temp);
 
-            int result = encompr(buffer, row);
+            int result = encompr(buffer, row, encoding);
             if (result != -1)
             {
               appinst.wd("data", TWq.J(cut(buffer, result), encoding));
@@ -78,9 +78,9 @@ namespace calneRen
       }
     }
 
-    private int encompr(byte[] join, String rowSep)
+    private int encompr(byte[] join, String rowSep, String encoding)
     {
-      Encoding enC = Encoding.GetEncoding("UTF-8");
+      Encoding enC = Encoding.GetEncoding(encoding);
 
       byte[] rowSepC = enC.GetBytes(rowSep);
 
