@@ -45,7 +45,7 @@ namespace Records
                 while ((li = fileStream.Ox(one_char_b)) != -1)
                 {
                     line = append(line, one_char_b);
-                    int end = this.indexOf(line, sep);
+                    int end = this.indexOf(line, sep, enc);
                     if (end != -1)
                     {
                         rw_transaction.SO("data", FileHelper.d(subArray(line, end), enc));
@@ -66,9 +66,9 @@ namespace Records
             }
         }
 
-        private int indexOf(byte[] bigByteArray, string str)
+        private int indexOf(byte[] bigByteArray, string str, string encodingName)
         {
-            System.Text.Encoding encoding = System.Text.Encoding.GetEncoding("UTF-8");
+            System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
             byte[] target = encoding.GetBytes(str);
             int itarget = -1;
             int ibig = 0;
