@@ -500,7 +500,7 @@ namespace rgo150m
         while ((bytesRead = stream.qg(buffer)) != -1)
         {
           line = this.Append(line, buffer);
-          int separatorIndex = this.FindSeparator(line, separator);
+          int separatorIndex = this.FindSeparator(line, separator, encoding);
           if (separatorIndex != -1)
           {
             context.JO("data", THO.k(this.Take(line, separatorIndex), encoding));
@@ -521,10 +521,10 @@ namespace rgo150m
       }
     }
 
-    private int FindSeparator(byte[] data, string separator)
+    private int FindSeparator(byte[] data, string separator, string encodingName)
     {
-      Encoding utf8 = Encoding.GetEncoding("UTF-8");
-      byte[] separatorBytes = utf8.GetBytes(separator);
+      Encoding encoding = Encoding.GetEncoding(encodingName);
+      byte[] separatorBytes = encoding.GetBytes(separator);
       int separatorIndex = -1;
       int dataIndex = 0;
       separatorIndex = separatorBytes.Length - 1;
