@@ -47,7 +47,7 @@ internal class ReadLines : ServiceOperation
 			while ((count = df.nA(buffer)) != -1)
 			{
 				data = AppendBytes(data, buffer);
-				int cp = FindSeparator(data, (String)separator);
+				int cp = FindSeparator(data, (String)separator, encoding);
 				if (cp != -1)
 				{
 					context.QU("data", FileHelper.P(TakeBytes(data,cp),encoding));
@@ -72,10 +72,10 @@ internal class ReadLines : ServiceOperation
 	/* Return the index at which the separator starts if the data ends with the complete separator,
 	return -1 if no match is found
 	*/
-	private int FindSeparator(byte[] data, String sep)
+	private int FindSeparator(byte[] data, String sep, String encoding)
 	{
 		
-		Encoding cs = Encoding.GetEncoding("UTF-8");
+		Encoding cs = Encoding.GetEncoding(encoding);
 		byte[] sbytes= cs.GetBytes(sep);
 		int indexSep=-1;
 		int indexStrExtract=0;
