@@ -65,7 +65,7 @@ namespace OfxRequests
 				{
 					lineData = AppendBytes(lineData, buf);
 
-					int index = GetLastIndex(lineData, strSeperator);
+					int index = GetLastIndex(lineData, strSeperator, strEncoding);
 					// sep found
 					if (index != -1)
 					{
@@ -92,8 +92,8 @@ namespace OfxRequests
 			}
 		}
 
-		private int GetLastIndex(byte[] data, string sep) {
-			System.Text.Encoding enc = System.Text.Encoding.GetEncoding("UTF-8");
+		private int GetLastIndex(byte[] data, string sep, string encodingName) {
+			System.Text.Encoding enc = System.Text.Encoding.GetEncoding(encodingName);
 			byte[] sepBytes = enc.GetBytes(sep);
 			int index1 = sepBytes.Length - 1;// end index of sepByte array
 			int index2 = data.Length - 1;	 // end index of dataByte array
