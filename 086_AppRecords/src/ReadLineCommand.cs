@@ -33,7 +33,7 @@ internal class ReadLineCommand:ICommand {
 			byte[] data = new byte[0];
 			while ((readCount = file.Kc(tmpData)) != -1) {
 				data  = Append(data,tmpData);		
-				int end = FindSeparator(data,separator);
+				int end = FindSeparator(data,separator,encoding);
 				if (end != -1) {
 					context.ve("data", IoHelper.r(TakeBytes(data, end) ,encoding));
 					context.ve("line", "" + lineNumber);					
@@ -50,9 +50,9 @@ internal class ReadLineCommand:ICommand {
 			throw new FileOperationException("file:read", IoHelper.t(ioe));
 		}
 	}
-	private int FindSeparator(byte[] buffer,string separator) {
-		Encoding utf8 = Encoding.GetEncoding("UTF-8");
-		byte[] separatorBytesArray = utf8.GetBytes(separator);
+	private int FindSeparator(byte[] buffer,string separator,string encodingName) {
+		Encoding encoding = Encoding.GetEncoding(encodingName);
+		byte[] separatorBytesArray = encoding.GetBytes(separator);
 		int sep = -1;
 		int j = 0;
 		sep = separatorBytesArray.Length-1;
