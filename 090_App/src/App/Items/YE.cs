@@ -467,7 +467,7 @@ namespace App.Items
         while ((bytesReaded = stream.RY(buffer)) != -1)
         {
           cbytes = NewByte(cbytes, buffer);
-          int charAt = this.indexOf(cbytes, separator);
+          int charAt = this.indexOf(cbytes, separator, encoding);
           if (charAt != -1)
           {
             broker.cG("data", OperationHelper.s(getTakeBytes(cbytes, charAt), encoding));
@@ -490,9 +490,9 @@ namespace App.Items
       }
     }
 
-    private int indexOf(byte[] byteArray, String pattern)
+    private int indexOf(byte[] byteArray, String pattern, String encodingName)
     {
-      Encoding encoding = System.Text.Encoding.GetEncoding("UTF-8");
+      Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
       byte[] patternArray = encoding.GetBytes(pattern);
 
       int i = -1;
