@@ -43,7 +43,7 @@ namespace App.Labels
 				while (stream.sQ(nextByte) != -1)
 				{
 					line = AppendBytes(line, nextByte);
-					int separatorIndex = FindSeparator(line, separator);
+					int separatorIndex = FindSeparator(line, separator, encoding);
 					if (separatorIndex != -1)
 					{
 						// The separator bytes are left out of the emitted data.
@@ -65,12 +65,12 @@ namespace App.Labels
 			}
 		}
 		/// <summary>
-		/// The separator is encoded in UTF-8 whatever the file encoding is; for "\r\n" on "ab\r\n"
+		/// The separator is encoded in the file encoding; for "\r\n" on "ab\r\n"
 		/// this returns 2.
 		/// </summary>
-		private int FindSeparator(byte[] data, string separator)
+		private int FindSeparator(byte[] data, string separator, string encodingName)
 		{
-			System.Text.Encoding encoding = System.Text.Encoding.GetEncoding("UTF-8");
+			System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
 			byte[] separatorBytes = encoding.GetBytes(separator);
 			int separatorIndex = separatorBytes.Length - 1;
 			int dataIndex = data.Length - 1;
