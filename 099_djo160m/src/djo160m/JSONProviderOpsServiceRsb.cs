@@ -339,11 +339,10 @@ public void TI(LaM context) {
 		byte[] resdata = new byte[0];
 		
 		while ((count = r.Er(buf)) != -1) {
-			// The separator is matched in raw bytes as UTF-8, while records are decoded with the
-			// chosen encoding; with a multibyte encoding such as UTF-16 the "\n" bytes may not
-			// match.
+			// The separator is matched in raw bytes in the chosen encoding, the one records are
+			// decoded with.
 			resdata = Append(resdata, buf);
-			int pos = SeparatorIndex(resdata, lineSep);
+			int pos = SeparatorIndex(resdata, lineSep, genmode);
 		    if (pos != -1) {                       			       
 				// Head keeps only the bytes before the separator, so the separator itself never
 				// appears in the data output.
@@ -366,8 +365,8 @@ public void TI(LaM context) {
 /// Returns where the separator starts if the data ends with it, otherwise -1. Example: data "ab\n"
 /// (3 bytes) with "\n" gives 2.
 /// </summary>
-int SeparatorIndex(byte[] data,string separator){
-	Encoding encoding = System.Text.Encoding.GetEncoding("UTF-8");
+int SeparatorIndex(byte[] data,string separator,string encodingName){
+	Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
 	byte[] sepBytes = encoding.GetBytes(separator);
 	int sepPos = -1;
 	int dataPos = 0;
