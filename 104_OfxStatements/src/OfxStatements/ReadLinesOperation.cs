@@ -44,7 +44,7 @@ internal class ReadLinesOperation : OperationBase {
         right = AppendBytes(right, allbytes);
         // The separator is matched only as a suffix of the bytes pending since the last row, so a
         // multi-byte separator is found once it is complete.
-        int lgsep = FindSeparator(right, seps);
+        int lgsep = FindSeparator(right, seps, encoding);
         if (lgsep != -1) {
           req.tO("data", OperationHelper.e(this.TakeBytes(right, lgsep), encoding));
           req.tO("line", ("" + line));
@@ -59,9 +59,9 @@ internal class ReadLinesOperation : OperationBase {
       req.tf("File read.", "File data for " + name);
     } catch (IOException ioe) { throw new OperationException("file:read", OperationHelper.Q(ioe)); }
   }
-  private int FindSeparator(byte[] data, string seps) {
-    System.Text.Encoding encoding = System.Text.Encoding.GetEncoding("UTF-8");
-    // The separator is always UTF-8 encoded, regardless of the file encoding input.
+  private int FindSeparator(byte[] data, string seps, string encodingName) {
+    System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
+    // The separator is encoded in the file encoding input.
     byte[] byteSep = encoding.GetBytes(seps);
 
     int m = -1;
