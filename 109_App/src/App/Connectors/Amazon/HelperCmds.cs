@@ -361,7 +361,7 @@ namespace App.Connectors.Amazon
                 while ((count = stream.Read(buffer)) != -1)
                 {
                     line = this.ConcatBytes(line, buffer);
-                    int separatorPosition = this.FindSeparator(line, separator);
+                    int separatorPosition = this.FindSeparator(line, separator, encoding);
                     bool found = separatorPosition != -1;
                     if (found)
                     {
@@ -383,9 +383,9 @@ namespace App.Connectors.Amazon
             }
         }
 
-        private int FindSeparator(byte[] data, string separator)
+        private int FindSeparator(byte[] data, string separator, string encodingName)
         {
-            Encoding encoding = Encoding.GetEncoding("UTF-8");
+            Encoding encoding = Encoding.GetEncoding(encodingName);
             byte[] bytes = encoding.GetBytes(separator);
             int separatorIndex = bytes.Length - 1;
             int dataIndex = data.Length - 1;
