@@ -63,7 +63,7 @@ namespace cco150I
                 while (file.It(block) != -1)
                 {
                     lineBytes = ConcatBytes(lineBytes, block);
-                    int sepIndex = FindSeparator(lineBytes, separator);
+                    int sepIndex = FindSeparator(lineBytes, separator, encoding);
                     if (sepIndex != -1)
                     {
                         doc.of("data", yIn.a(TakeBytes(lineBytes, sepIndex), encoding));
@@ -89,11 +89,10 @@ namespace cco150I
         /// <summary>
         /// Returns the index at which the separator starts if the data ends with it, otherwise -1.
         /// </summary>
-        private int FindSeparator(byte[] data, string separator)
+        private int FindSeparator(byte[] data, string separator, string encodingName)
         {
-            // The separator is matched on its UTF-8 bytes, whatever encoding is chosen for the
-            // data.
-            byte[] sepBytes = System.Text.Encoding.GetEncoding("UTF-8").GetBytes(separator);
+            // The separator is matched on its bytes in the encoding chosen for the data.
+            byte[] sepBytes = System.Text.Encoding.GetEncoding(encodingName).GetBytes(separator);
             int sepIdx = sepBytes.Length - 1;
             int dataIdx = data.Length - 1;
             while (sepIdx >= 0 && dataIdx >= 0)
