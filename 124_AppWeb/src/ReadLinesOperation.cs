@@ -49,7 +49,7 @@ namespace App.Web
 				while((length = file.LX(bytes)) != -1)
 				{
 					lineBytes = AppendBytes(lineBytes, bytes);
-					int index = getIndex(lineBytes, separator);
+					int index = getIndex(lineBytes, separator, enc);
 					if(index != -1)
 					{
 						context.Uc("data", OperationHelpers.f(SubArray(lineBytes, index), enc));
@@ -77,9 +77,9 @@ namespace App.Web
 		/// <param name="Byte[]"/> data The data to find the substring in.
 		/// <param name="String"/> form The format string.
 		/// <returns name="int"/> Returns the index of the first index.
-		private int getIndex(byte[] data, string form)
+		private int getIndex(byte[] data, string form, string encodingName)
 		{
-			System.Text.Encoding oEncoding = System.Text.Encoding.GetEncoding("UTF-8");
+			System.Text.Encoding oEncoding = System.Text.Encoding.GetEncoding(encodingName);
 			byte[] be = oEncoding.GetBytes(form);
 			int i = -1;
 			int j = 0;
