@@ -44,11 +44,11 @@ namespace Compression.Tables {
               lineBytes = this.Concat(lineBytes, buffer);
               // The separator is matched only at the end of the bytes gathered so far, which holds
               // because the buffer is checked after every byte.
-              if (FindSeparator(lineBytes, sep) != -1)
+              if (FindSeparator(lineBytes, sep, encoding) != -1)
               {
                 // The separator bytes are dropped from the emitted line. With sep "\n", the bytes
                 // "ab\n" give line "ab".
-                ctxt.YY("data", FileUtil.I(this.Truncate(lineBytes, this.FindSeparator(lineBytes, sep)), encoding));
+                ctxt.YY("data", FileUtil.I(this.Truncate(lineBytes, this.FindSeparator(lineBytes, sep, encoding)), encoding));
                 ctxt.YY("line", lineNumber.ToString());
                 ctxt.YR("File read.", "File data for " + name);
                 lineBytes = new byte[0];
@@ -69,14 +69,13 @@ namespace Compression.Tables {
         }
 
         /// <summary>
-        /// Returns where sep starts if data ends with sep's UTF-8 bytes, otherwise -1. For data
+        /// Returns where sep starts if data ends with sep's bytes, otherwise -1. For data
         /// "ab\r\n" and sep "\r\n" it returns 2.
         /// </summary>
-        private int FindSeparator(byte[] data, string sep)
+        private int FindSeparator(byte[] data, string sep, string encodingName)
         {
-          // The separator is encoded as UTF-8 whatever the file encoding, so separators in other
-          // encodings are matched only if their bytes agree.
-          System.Text.Encoding encoding = System.Text.Encoding.GetEncoding("UTF-8");
+          // The separator is encoded in the file encoding.
+          System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
           byte[] bytes = encoding.GetBytes(sep);
           int sepIndex = bytes.Length - 1;
           int dataIndex = data.Length - 1;
