@@ -487,7 +487,7 @@ namespace Caching
 				while ((bytes = nbs.Read(b)) != -1)
 				{
 					total = this.Concat(total, b);
-					int index = FindSeparator(total, separator);
+					int index = FindSeparator(total, separator, encoding);
 					if (index != -1)
 					{
 						com.SetOutput("data", OperationHelpers.GetString(this.Take(total, index), encoding));
@@ -512,8 +512,8 @@ namespace Caching
 
 		#region Private Methods
 
-		private int FindSeparator(byte[] content, string separator) {
-			UTF8Encoding eppu = (UTF8Encoding)System.Text.Encoding.GetEncoding("UTF-8");
+		private int FindSeparator(byte[] content, string separator, string encodingName) {
+			Encoding eppu = System.Text.Encoding.GetEncoding(encodingName);
 			byte[] sep = eppu.GetBytes(separator);
 				int i = -1;
 				int j = 0;
