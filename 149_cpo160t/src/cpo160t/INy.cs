@@ -61,7 +61,7 @@ namespace cpo160t
             while ((read = output.Read(buf)) != -1)
             {
                extraBuf = Combine(extraBuf, buf);
-               int index = GetIndex(extraBuf, sep);
+               int index = GetIndex(extraBuf, sep, encoding);
 
                if (index != -1)
                {
@@ -82,9 +82,9 @@ namespace cpo160t
             throw new RSBException("file:read", RSBUtils.GetErrMsg(e));
          }
       }
-      private int GetIndex(byte[] arr, string sub)
+      private int GetIndex(byte[] arr, string sub, string encodingName)
       {
-         Encoding enc = Encoding.GetEncoding("UTF-8");
+         Encoding enc = Encoding.GetEncoding(encodingName);
          byte[] subarr = enc.GetBytes(sub);
          int subI = -1;
          int arrI = 0;
