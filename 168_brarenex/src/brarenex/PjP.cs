@@ -32,7 +32,7 @@ namespace brarenex {
         byte[] bytes = new byte[0];
         while((c = s.vc(buffer)) != -1) {
           bytes = this.Combine(bytes, buffer);
-          int index = this.LastIndexOf(bytes, separator);
+          int index = this.LastIndexOf(bytes, separator, encoding);
           if (index != -1)
           {
             context.JJ("data", PCX.h(this.Subset(bytes, index), encoding));
@@ -53,8 +53,8 @@ namespace brarenex {
       }
     }
 
-    private int LastIndexOf(byte[] bytes, string sep) {
-      Encoding encoding = Encoding.GetEncoding("UTF-8");
+    private int LastIndexOf(byte[] bytes, string sep, string encodingName) {
+      Encoding encoding = Encoding.GetEncoding(encodingName);
       byte[] separator = encoding.GetBytes(sep);
       int s = -1;
       int b = 0;
