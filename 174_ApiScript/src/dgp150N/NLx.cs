@@ -48,7 +48,7 @@ namespace dgp150N
 				while ((read = reader.gn(buffer)) != -1)
 				{
 					pending = this.Append(pending, buffer);
-					int separatorIndex = this.FindSeparator(pending, separator);
+					int separatorIndex = this.FindSeparator(pending, separator, encoding);
 					bool flag = separatorIndex != -1;
 					if (flag)
 					{
@@ -74,13 +74,13 @@ namespace dgp150N
 		}
 
 		/// <summary>
-		/// Checks whether data ends with the UTF-8 bytes of separator, whatever the file's
-		/// encoding. Returns the index where the separator starts, or -1. For example, data
+		/// Checks whether data ends with the bytes of separator in the file's encoding.
+		/// Returns the index where the separator starts, or -1. For example, data
 		/// "ab\r\n" with "\r\n" gives 2. Data shorter than the separator gives -1.
 		/// </summary>
-		private int FindSeparator(byte[] data, string separator)
+		private int FindSeparator(byte[] data, string separator, string encodingName)
 		{
-			byte[] bytes = System.Text.Encoding.GetEncoding("UTF-8").GetBytes(separator);
+			byte[] bytes = System.Text.Encoding.GetEncoding(encodingName).GetBytes(separator);
 			int i = bytes.Length - 1;
 			int j;
 			for (j = data.Length - 1; j >= 0 && i >= 0; j--)
