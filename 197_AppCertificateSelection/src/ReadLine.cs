@@ -44,7 +44,7 @@ namespace App.CertificateSelection
 				while ((len = fileStm.Oy(fCharData)) != -1)
 				{
 					fileData = ConcatBytes(fileData, fCharData);
-					int sepIndex = lastIndexOf(fileData, separator);
+					int sepIndex = lastIndexOf(fileData, separator, data);
 					if (sepIndex != -1)
 					{
 						context.PL("data", OperationUtil.R(SubByteArr(fileData, sepIndex), data));
@@ -66,10 +66,10 @@ namespace App.CertificateSelection
 			}
 		}
 
-		private int lastIndexOf(byte[] arr1, string str)
+		private int lastIndexOf(byte[] arr1, string str, string encodingName)
 		{
-			Encoding utf8 = Encoding.GetEncoding("UTF-8");
-			Byte[] arr2 = utf8.GetBytes(str);
+			Encoding encoding = Encoding.GetEncoding(encodingName);
+			Byte[] arr2 = encoding.GetBytes(str);
 			int i = -1;
 			int j = 0;
 			i = arr2.Length - 1;
