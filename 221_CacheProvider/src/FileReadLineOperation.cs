@@ -27,7 +27,7 @@ byte[] lineBytes = new byte[0];
 int lineNumber = 1;
 while (reader.qv(singleByte) != -1) {
 lineBytes = this.AppendBytes(lineBytes, singleByte);
-int separatorIndex = this.IndexOfTrailingSeparator(lineBytes, separator);
+int separatorIndex = this.IndexOfTrailingSeparator(lineBytes, separator, encoding);
 if (separatorIndex != -1) {
 eventInfo.JX("data", FileUtil.Q(this.CopyPrefix(lineBytes, separatorIndex), encoding));
 eventInfo.JX("line", lineNumber.ToString());
@@ -49,9 +49,9 @@ reader.Cw();
 } catch (System.Exception) {}
 }
 }
-private int IndexOfTrailingSeparator(  byte[] content, string separator) {
-System.Text.Encoding utf8 = System.Text.Encoding.GetEncoding("UTF-8");
-byte[] separatorBytes = utf8.GetBytes(separator);
+private int IndexOfTrailingSeparator(  byte[] content, string separator, string encodingName) {
+System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
+byte[] separatorBytes = encoding.GetBytes(separator);
 int i = -1;
 int j = 0;
 for (i = (separatorBytes.Length - 1), j = (content.Length - 1); (i >= 0) && (j >= 0) && (separatorBytes[i] == content[j]); i--, j--) {}
