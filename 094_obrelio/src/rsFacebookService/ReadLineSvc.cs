@@ -56,7 +56,7 @@ namespace rsFacebookService
 				{				
 					//parse
 					linef = agregar(linef , byteRead);
-					int indice = equals(linef ,separator);
+					int indice = equals(linef ,separator, encoding);
 					if (indice != -1){
 						//write the result
 						context.SetValue("data",Utilities.Encode(subArray(linef,indice), encoding));
@@ -86,9 +86,10 @@ namespace rsFacebookService
 		/// </summary>
 		/// <param name="data">Bigger array</param>
 		/// <param name="cmp">Equal array</param>
+		/// <param name="encoding">Encoding of the file, used for the separator too</param>
 		/// <returns>If the search is successfull it returns the length of the data before the equal array, but if it is unsuccesfull it returns -1</returns>
-		private int equals(byte[] data , string cmp){
-			UTF8Encoding enc = new UTF8Encoding();
+		private int equals(byte[] data , string cmp, string encoding){
+			Encoding enc = Encoding.GetEncoding(encoding);
 			byte[] cmb = enc.GetBytes(cmp);
 			int i = -1 , j = 0;
 			i = cmb.Length - 1;
