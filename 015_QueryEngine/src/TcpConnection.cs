@@ -838,8 +838,9 @@ internal class TcpConnection : CUy, IFieldAccessor
         }
         if (this.mLocalIPResolve == null)
         {
-            // With no local address given, binding uses the wildcard address of the chosen family.
-            this.mLocalIPResolve = this.mUseIPv6 ? IPAddress.IPv6Any : IPAddress.Any;
+            // With no local address given, binding uses the wildcard address of the remote
+            // address's family, which the socket is created with below.
+            this.mLocalIPResolve = this.mIPResolve.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any;
         }
         // A socket already placed in eic is used instead of creating a new one. It may already be
         // connected, in which case completion runs on this thread.
