@@ -629,8 +629,9 @@ namespace App.Buffering {
         throw new ConnectionException2(102, "The RemoteHost address is invalid.");
       }
       if (localAddress == null) {
-        // With no LocalHost set, the bind uses the wildcard address of the chosen IP family.
-        localAddress = useIPv6 ? System.Net.IPAddress.IPv6Any : System.Net.IPAddress.Any;
+        // With no LocalHost set, the bind uses the wildcard address of the remote address's family,
+        // which the socket is created with.
+        localAddress = remoteAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? System.Net.IPAddress.IPv6Any : System.Net.IPAddress.Any;
       }
       // A socket adopted through aex, such as an accepted one, is used instead of creating a new
       // one; if already connected it skips the connect worker.
