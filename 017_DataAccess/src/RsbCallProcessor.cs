@@ -539,9 +539,9 @@ internal class RsbCallProcessor:Directive, IChildCollector, IRsbScriptPart
         e++;
       }  
     } catch(ConversionException ae) {
-      // If a handler throws before any handler catches, k stays false and the original error below
-      // replaces the handler's error as the pending one.
+      // An error thrown by a handler becomes the pending one and is not replaced below.
       this.PendingError = ae;
+      k = true;
     }
     //if not have catch..(assuming it to be an unwanted error to break the process..pass it to the template ELSE
     //push the errors to the upper caller incase of recursion.
