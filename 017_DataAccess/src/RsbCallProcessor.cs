@@ -554,6 +554,8 @@ internal class RsbCallProcessor:Directive, IChildCollector, IRsbScriptPart
   /// through nested calls.
   /// </summary>
   protected internal void InitializeCall(ScriptContext n) { 
+    // Saved first so that the finally block in Execute can restore it, even when loading fails.
+    SavedAuthToken = n.bek.y;
     n.I();
     n.il(NestingLevel);
     //var initialisations
@@ -593,8 +595,6 @@ internal class RsbCallProcessor:Directive, IChildCollector, IRsbScriptPart
     // dynamic value may differ between these uses.
     CallOptions.G = OperationExpression.Evaluate(n);
 
-    // Saved so that the finally block in Execute can restore it.
-    SavedAuthToken = n.bek.y;
     if(UserExpression != null)
      CallOptions.E = UserExpression.Evaluate(n);
     if(this.PasswordExpression != null)
