@@ -24,7 +24,7 @@ internal class RsbCallProcessor:Directive, IChildCollector, IRsbScriptPart
   private SMS SeparatorExpression=null;
   protected internal SMS AuthTypeExpression=null;
 
-  protected internal bool ContextPushed,BodyPushed,MetaPushed,OutputPushed;
+  protected internal bool ContextPushed,BodyPushed,MetaPushed,OutputPushed,OptionsPushed;
 
   protected internal FinallyBlock FinallyBlock=null;
   private bool StreamOutput=false;
@@ -391,7 +391,7 @@ internal class RsbCallProcessor:Directive, IChildCollector, IRsbScriptPart
       //undo changes to  system variables
       n.bek.y = this.SavedAuthToken;
 
-      if(CallOptions.G != null)
+      if(this.OptionsPushed)
         n.N(CallOptions);
 
       // Output and meta items are written back to their target names once the temporary nodes have
@@ -572,6 +572,7 @@ internal class RsbCallProcessor:Directive, IChildCollector, IRsbScriptPart
     this.BodyPushed=false;
     this.MetaPushed=false;
     ContextPushed=false;
+    OptionsPushed=false;
 
     string s = OperationExpression.Evaluate(n);
     //get the operation to execute
@@ -657,6 +658,7 @@ internal class RsbCallProcessor:Directive, IChildCollector, IRsbScriptPart
     }
 
     n.m(CallOptions);//net settings..
+    this.OptionsPushed = true;
     	
     //define paging..
     if(PageExpression!=null) {
