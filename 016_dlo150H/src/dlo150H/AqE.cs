@@ -81,6 +81,7 @@ namespace dlo150H
 		protected internal bool bnt;
 		protected internal bool y;
 		protected internal bool K;
+		private bool settingsPushed = false;
 		/// <summary>
 		/// The attribute used to hold the User name.
 		/// </summary>
@@ -553,7 +554,7 @@ namespace dlo150H
 				// The auth token saved in T is always put back here, so an authtoken attribute on
 				// this call does not leak into later calls in the same context.
 				context.bpx.g = savedAuthToken;
-                if (connectionSettings.Q != null)
+                if (settingsPushed)
 				{
 					context.y(connectionSettings);
 				}
@@ -785,6 +786,7 @@ namespace dlo150H
 			p = false;
 			bnr = -1;
 			bnq = 1;
+			settingsPushed = false;
 
 			// get the name string...
 			string operation = bnn.R(context);
@@ -915,6 +917,7 @@ namespace dlo150H
 				}
 			}
 			context.b(connectionSettings);
+			settingsPushed = true;
 
 
 			if (this.bnd != null)
