@@ -129,6 +129,8 @@ namespace almera
         private string savedRequestId = null;
         //''' The HTTP Settings structure.
         private BHH httpSettings = new BHH();
+        //''' Indicates whether the HTTP settings were pushed.
+        private bool settingsPushed = false;
         //''' Item separator attribute
         private Bas separator = null;
         //''' The name of the proxy host 
@@ -579,7 +581,7 @@ namespace almera
                 // token replaced the request id.
                 context.W.bdd = savedRequestId;  // restore the original request id
                 //''' Restore the HTTP settings.
-                if (this.httpSettings.V != null)
+                if (this.settingsPushed)
                 {
                     context.v(this.httpSettings);
                 }
@@ -817,6 +819,7 @@ namespace almera
             bfa = false;
             G = -1;
             w = 1;
+            this.settingsPushed = false;
             //''' Lookup the operation to use by resolving the op attribute as an expression
             string operation = bex.A(context);
             try
@@ -970,6 +973,7 @@ namespace almera
 
             //''' apply HTTP settings.
             context.c(this.httpSettings);
+            this.settingsPushed = true;
 
             //''' Enable paging if a page is given.
             if (p != null)
