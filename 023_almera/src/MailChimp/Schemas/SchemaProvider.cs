@@ -1573,7 +1573,7 @@ namespace MailChimp.Schemas{
 				// constructor is written in upper case; a key containing a lower-case ASCII letter
 				// could never equal an upper-cased lookup name. The suffix is part of the key, so
 				// "Lists" on its own is a different string from "LISTS.RSD" and finds nothing.
-				string key=name.ToUpper();
+				string key=name.ToUpperInvariant();
 				// q is reached only after ContainsKey has confirmed the key. A name with no script
 				// therefore leaves result at null, instead of reaching q with a missing key.
 				if(schemas.ContainsKey(key)){
