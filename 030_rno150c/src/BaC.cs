@@ -572,6 +572,7 @@ namespace rno150c
     /// </summary>
     protected internal void p(BDi context)
     {
+      this.savedAuthToken = context.box.R;
       context.F();
       context.ms(bmb);
       N = false;
@@ -601,8 +602,6 @@ namespace rno150c
         this.u = "feed";
 
       httpSettings.l = bmh.p(context);
-
-      this.savedAuthToken = context.box.R;
 
       if (a != null)
       {
