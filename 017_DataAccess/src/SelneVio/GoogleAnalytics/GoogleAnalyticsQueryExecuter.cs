@@ -342,6 +342,7 @@ namespace SelneVio.GoogleAnalytics
         /// <param name="paramValues">A parameter value for each parameter name</param>
         /// <returns>An integer value corresponding to the success of the query</returns>
         private int ExecuteNonQuery(string queryString, string[] paramNames, string[] paramValues) {
+      ResultSet set = null;
       try {
         List<ParameterValue> parameterList = new List<ParameterValue>();
         if (paramNames != null && paramValues != null && paramNames.Length == paramValues.Length) {
@@ -351,7 +352,7 @@ namespace SelneVio.GoogleAnalytics
           }
         }
 
-        ResultSet set = this.ExecuteQuery(queryString, parameterList, false);
+        set = this.ExecuteQuery(queryString, parameterList, false);
         _persistString = GetPersistFromConnection();
 
         // Statements that return a row count pass that count back; a status result maps to 1 for
@@ -366,6 +367,10 @@ namespace SelneVio.GoogleAnalytics
         return 0;
       } catch {
         throw;
+      } finally {
+        if (set != null) {
+          set.Bv();
+        }
       }
     }
 
