@@ -841,9 +841,9 @@ namespace DataAccess
                     failed = true;
                     throw error;
                 } finally {
-                    // HR is always passed true here; only T receives the actual outcome.
+                    // HR and T both receive the actual outcome.
                     if (notify) {
-                        this.Context.HR(tableName, true);
+                        this.Context.HR(tableName, !failed);
                     }
                     connection.T(!failed);
                     this.Context.asb = previousState;
