@@ -1114,7 +1114,9 @@ namespace DataAccess
             this.Context.Go();
             CacheConnection connection = this.Context.G;
             try {
-                connection.e();
+                if (connection != null) {
+                    connection.e();
+                }
                 this.Context.GE();
                 if (connection != null) {
                     IDataReader reader = connection.I(this.CurrentQuery.IP().q, CommandBehavior.Default, this.parameters);
@@ -1130,7 +1132,9 @@ namespace DataAccess
                     } catch (Exception) {
                     }
                 }
-                connection.o();
+                if (connection != null) {
+                    connection.o();
+                }
                 throw ErrorTranslator.p(ex);
             }
             return new RowCountResult();
