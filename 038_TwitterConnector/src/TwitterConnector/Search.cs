@@ -58,9 +58,9 @@ namespace TwitterConnector
 					parameters.l("max_id", context.Gr("max_id"));
 
 			// Only the exact lowercase string "true" forwards the flag; "True", "1" or anything
-			// else sends nothing and leaves the service default. This assumes Gr never returns
-			// null, since Equals is called on the result.
-			bool notTrue = !context.Gr("trim_user").Equals("true");
+			// else sends nothing and leaves the service default. The two flags below assume Gr never
+			// returns null, since Equals is called on the result.
+			bool notTrue = !"true".Equals(context.Gr("trim_user"));
 			if (notTrue == false)
 			{
 				parameters.l("trim_user", context.Gr("trim_user"));
@@ -406,7 +406,7 @@ namespace TwitterConnector
 			parameters.l("id", context.Gr("id"));
 
 			string trimUser = context.Gr("trim_user");
-			bool notTrue = !trimUser.Equals("true");
+			bool notTrue = !"true".Equals(trimUser);
 
 			if (notTrue == false) 
 			{
@@ -480,7 +480,7 @@ namespace TwitterConnector
 					parameters.l("max_id", context.Gr("max_id"));
 				
 			string trimUser = context.Gr("trim_user");
-			bool notTrue = !trimUser.Equals("true");
+			bool notTrue = !"true".Equals(trimUser);
 			if (notTrue == false) 
 			{
 				parameters.l("trim_user", trimUser);
@@ -600,7 +600,7 @@ namespace TwitterConnector
 					parameters.l("max_id", context.Gr("max_id"));				
 				
 			string trimUser = context.Gr("trim_user");
-			bool notTrue = !trimUser.Equals("true");
+			bool notTrue = !"true".Equals(trimUser);
 			if (notTrue == false) 
 			{
 				parameters.l("trim_user", trimUser);
@@ -705,7 +705,7 @@ namespace TwitterConnector
 			}
 
 			string trimUser = context.Gr("trim_user");
-			bool notTrue = !trimUser.Equals("true");
+			bool notTrue = !"true".Equals(trimUser);
 			if (notTrue == false) 
 			{
 				parameters.l("trim_user", trimUser);
@@ -779,7 +779,7 @@ namespace TwitterConnector
 			ConnectionPropertySet parameters = new ConnectionPropertySet();
 
 			string trimUser = context.Gr("trim_user");
-			bool notTrue = !trimUser.Equals("true");
+			bool notTrue = !"true".Equals(trimUser);
 			if (notTrue == false) 
 			{
 				parameters.l("trim_user", trimUser);
@@ -854,7 +854,7 @@ namespace TwitterConnector
 					parameters.l("max_id", context.Gr("max_id"));
 
 			string trimUser = context.Gr("trim_user");
-			bool notTrue = !trimUser.Equals("true");
+			bool notTrue = !"true".Equals(trimUser);
 
 			if (notTrue == false) 
 			{
@@ -1130,7 +1130,7 @@ namespace TwitterConnector
 			string trimUser = context.Gr("trim_user");
 			string includeEntities = context.Gr("include_entities");
 			
-			bool notTrue = !trimUser.Equals("true");
+			bool notTrue = !"true".Equals(trimUser);
 			if (notTrue == false) 
 			{
 				parameters.l("trim_user", trimUser);
