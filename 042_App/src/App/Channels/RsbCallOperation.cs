@@ -117,6 +117,8 @@ namespace App.Channels
 
         private mwe CallSettings = new mwe();
 
+        private bool SettingsPushed = false;
+
         private string IgnorePrefix;
 
         private mSS SeparatorParameter = null;
@@ -496,7 +498,7 @@ namespace App.Channels
                     context.AA();
                 }
                 context.P.bfo = this.SavedAuthToken;
-                if (this.CallSettings.t != null)
+                if (this.SettingsPushed)
                 {
                     context.c(this.CallSettings);
                 }
@@ -703,6 +705,7 @@ namespace App.Channels
             this.HasInputScope = false;
             this.NeedsCleanup = false;
             this.IsOpen = false;
+            this.SettingsPushed = false;
             this.FeedStored = false;
             this.IsPaged = false;
             this.PageSizeLimit = -1;
@@ -819,6 +822,7 @@ namespace App.Channels
                 }
             }
             context.S(this.CallSettings);
+            this.SettingsPushed = true;
             // A numeric "page" turns on paging with 10 records per page, or "pagesize" when it is
             // positive. A page of zero or less still sets IsPaged.
             if (this.PageParam != null)
