@@ -314,6 +314,8 @@ namespace SapConnector
                 this.logger.ReadText(message);
 
                 this.handshaking = false;
+                this.bufferedCount = this.decryptedCount;
+                this.CompleteHandshake(new RfcException2(276, message));
              }
           }
           else
@@ -529,6 +531,8 @@ namespace SapConnector
                 this.handshaking = false;
                 this.CompleteHandshake(new RfcException2(276, message));
                 this.Abort();
+                this.bufferedCount = this.decryptedCount;
+                return false;
              }
 
              // Consumed handshake bytes are dropped, and any extra bytes the provider reports are
