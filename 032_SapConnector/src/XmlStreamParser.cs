@@ -995,6 +995,10 @@ namespace SapConnector
             NamespaceBinding binding = FindNamespace(prefix);
             if (binding == null)
             {
+                if (prefix == null || prefix.Length == 0)
+                {
+                    return "";
+                }
                 RfcException2 error = new RfcException2(202, "Unknown element prefix (can't find namespace).");
                 if (!GetIgnoreBadElementPrefixes())
                 {
