@@ -714,6 +714,7 @@ namespace SapConnector
 		/// </summary>
 		protected internal void Prepare(ExecutionContext context)
 		{
+			previousToken = context.Credentials.AuthToken;
 			context.CheckCancelled();
 			context.SetPosition(Depth);
 
@@ -757,8 +758,6 @@ namespace SapConnector
 			// a check throws first, nothing is pushed, and the finally block pops only when the
 			// push happened.
 			httpSettings.Operation = OperationExpression.Evaluate(context);
-
-			previousToken = context.Credentials.AuthToken;
 
 			if (UserExpression != null)
 			{
