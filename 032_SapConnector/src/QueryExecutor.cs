@@ -1444,7 +1444,10 @@ namespace SapConnector
 			DatabaseCache database = this.context.MetadataDatabase;
 			try
 			{
-				database.Connect();
+				if (database != null)
+				{
+					database.Connect();
+				}
 				this.context.RefreshMetadataCache();
 				if (database != null)
 				{
@@ -1475,7 +1478,10 @@ namespace SapConnector
 					{
 					}
 				}
-				database.ReleaseConnection();
+				if (database != null)
+				{
+					database.ReleaseConnection();
+				}
 				throw ErrorFactory.I(ex);
 			}
 			return new EmptyResult();
