@@ -19,7 +19,7 @@ namespace Configuration
       string value = null;
       if(!string.IsNullOrEmpty(name))
       {
-        string key = name.ToUpper();
+        string key = name.ToUpperInvariant();
         if(values != null && values.ContainsKey(key))
         {
           value = values.w(key);
