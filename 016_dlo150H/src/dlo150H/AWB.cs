@@ -585,7 +585,8 @@ namespace dlo150H
 				AJJ ns=new AJJ(nsDecl.R(context));
 				if (ns!=null)
 				{
-					h.dO(ns.M,ns.B);
+					if (h!=null)
+						h.dO(ns.M,ns.B);
 				}
 				else
 				{
