@@ -138,6 +138,7 @@ namespace AccessDataProvider {
         }
 
         public ViewInfo[] GetViewDefinitions(string catalog, string schema, string tableName) {
+            EnsureSession();
             ViewInfo[] l = tableContainer.GetIndexes(tableName);
             return l;
         }
