@@ -382,7 +382,8 @@ public virtual bool RequiresRewrite()
 public void ApplyExclusions(CommandTextInfo e)
 {try {CriteriaText r = GetExclusionCriteria();bool v = r != null;if (v){e.d(r);}} catch (Exception t) {this.Context.WriteTrace(MessageFormatter.E("Warning: {0}",new object[1]{StringUtil.bS(t)}),2);}}
 /// <summary>
-/// Rules run only when the level has bit 2 set or when always-apply is on.
+/// Rules run only when neither the level's bit 2 (schema only) nor alwaysApplyRules is set; the
+/// flag skips them, as skipParameterCheck does in 003 QueryStatement.
 /// </summary>
 public void ApplyParameterRules()
 {bool e = !this.alwaysApplyRules && !CacheFlags.HasBitTwo(this.Level);bool r = !e;if (!r){ConnectionHelper2.j(this.Query, this.Parameters, TwitterOperationRegistry.ConfigProperties.h(ConfigKey.ParameterRules,new string[0]));}}
