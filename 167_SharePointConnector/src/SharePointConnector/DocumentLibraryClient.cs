@@ -574,7 +574,7 @@ namespace SharePointConnector
             // requests, even when the transfer throws.
             if (rangeOffset > 0L)
             {
-                this.V("Range", "bytes=" + rangeOffset);
+                this.V("Range", "bytes=" + rangeOffset + "-");
                 rangeSet = true;
             }
             if (wH() != null)
@@ -686,7 +686,7 @@ namespace SharePointConnector
         /// <summary>
         /// Looks up one item by its file name (LinkFilename) and returns Id, FileRef, and the
         /// document ID values when present. It returns an empty table when nothing matches. The
-        /// folder part of the name is appended to subfolder, which Reset is the only thing to
+        /// folder part of the name replaces subfolder, which Reset is the only thing to
         /// clear.
         /// </summary>
         public MessageTable<string, string> GetDocumentInfo(string documentName)
@@ -703,7 +703,7 @@ namespace SharePointConnector
             string folder = StringUtil.H(documentName, 0, documentName.LastIndexOf("/") < 0 ? 0 : documentName.LastIndexOf("/"));
             if (!ODataHelper.hY(folder))
             {
-                subfolder.p(dwt.t());
+                subfolder.M(dwt.t());
                 subfolder.p(GetLibraryUrl());
                 subfolder.p("/");
                 subfolder.p(folder);
