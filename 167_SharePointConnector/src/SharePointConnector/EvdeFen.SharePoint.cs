@@ -115,9 +115,13 @@ internal class CamlQueryBuilder : QueryFormatter
                             foreach (ColumnInfo selectedColumn in selected)
                             {
                                 String columnName = selectedColumn.GetName();
-                                // An unknown column gives a null definition here; GetColumnName
-                                // does not check for null before reading it.
+                                // An unknown column gives a null definition here and is left
+                                // out of the list.
                                 ColumnDefinition column = tableMetadata.GetColumn(columnName);
+                                if (column == null)
+                                {
+                                    continue;
+                                }
                                 if (columns.Length() > 0)
                                 {
                                     columns.Append(",");
@@ -190,6 +194,19 @@ internal class CamlQueryBuilder : QueryFormatter
                     }
                     // When no source type is given, the value is sent as text.
                     String dataType = ODataHelper.IsNullOrEmpty(dataSourceType) ? "text" : dataSourceType.ToLower();
+                    if (dataType.StartsWith("calculated"))
+                    {
+                        if (dataType.Contains("(") && dataType.EndsWith(")"))
+                        {
+                            // "calculated(x)" is reduced to the type in the brackets. This runs
+                            // before FormatValue, so values are formatted as x.
+                            dataType = StringUtil.SubString(dataType, dataType.IndexOf("(") + 1, dataType.IndexOf(")"));
+                        }
+                        else // the calculated data type is not specified.
+                        {
+                            dataType = "Calculated";
+                        }
+                    }
 
                     ComparisonOperator op = comparison.GetOperator();
                     ColumnList<String> values = new ColumnList<String>();
@@ -222,20 +239,6 @@ internal class CamlQueryBuilder : QueryFormatter
                         }
                     }
 
-                    if (dataType.StartsWith("calculated"))
-                    {
-                        if (dataType.Contains("(") && dataType.EndsWith(")"))
-                        {
-                            // "calculated(x)" is reduced to the type in the brackets. This runs
-                            // after FormatValue, so values were formatted as the calculated type
-                            // and not as x.
-                            dataType = StringUtil.SubString(dataType, dataType.IndexOf("(") + 1, dataType.IndexOf(")"));
-                        }
-                        else // the calculated data type is not specified.
-                        {
-                            dataType = "Calculated";
-                        }
-                    }
                     String searchType = DetectSearchType(comparison);
                     if (searchType == null)
                     {
@@ -565,10 +568,9 @@ internal class CamlQueryBuilder : QueryFormatter
                         }
                         else
                         {
-                            // An empty string (not null) is returned here, so BuildFilterCaml does
-                            // not reject it and BuildComparison builds its generic element with an
-                            // empty name.
-                            searchType = "";
+                            // Null is returned here, so BuildFilterCaml treats the comparison as
+                            // one that cannot be sent.
+                            searchType = null;
                         }
                         break;
                 }
@@ -744,8 +746,8 @@ internal class CamlQueryBuilder : QueryFormatter
             if (this.forcenull)
             {
                 // Only filters on the id are sent to the server.
-                ComparisonNode comparison = (ComparisonNode)expression;
-                if (comparison.GetOperator() == ComparisonOperator.Equal)
+                ComparisonNode comparison = expression as ComparisonNode;
+                if (comparison != null && comparison.GetOperator() == ComparisonOperator.Equal)
                 {
                     if (comparison.GetRight() is DocumentNode && ODataHelper.EqualsIgnoreCase(comparison.GetRightName(), "id"))
                     {
@@ -918,9 +920,8 @@ internal class CamlQueryBuilder : QueryFormatter
             {
                 return null;
             }
-            // For "views", each key column that has an IN filter produces its own set of queries,
-            // so one that filters on both list and id gives one query per list value plus one per
-            // id value.
+            // For "views", only the first key column that has an IN filter is split; an IN on a
+            // later key column stays in each of the split queries.
             foreach (String keyColumn in relationMap.Get(table))
             {
                 ComparisonNode comparison = FindInFilter(filter, keyColumn);
@@ -948,6 +949,7 @@ internal class CamlQueryBuilder : QueryFormatter
                         }
                         result.Add(new CommandParameters(statement, parameters.GetConnection(), parameters.GetParameters(), parameters.GetOptions()));
                     }
+                    break;
                 }
             }
             // If no IN filter was found on a key column, an empty array is returned rather than
