@@ -40,8 +40,8 @@ namespace SharePointConnector
                 string table = internalTablename.jm("internaltablename");
                 Row.bl("list", table);
 
-                // Columns named in the included-columns list are always sent with an empty value,
-                // even when the statement sets no value for them.
+                // Columns named in the included-columns list are always sent, with an empty value
+                // when the statement sets no value for them.
                 string includedColumns = ServerEditionResolver.a(Query.p()).ToLower();
                 LookupTable<string> includedColumnList = ODataHelper.QB(StringUtil.y(includedColumns, ","));
 
@@ -63,7 +63,7 @@ namespace SharePointConnector
                         {//Not an identity column
                             string val = Capabilities.sp(exps, key);
 
-                            if (includedColumnList.IndexOf(key.ToLower()) !=-1)
+                            if (val == null && includedColumnList.IndexOf(key.ToLower()) !=-1)
                             {
                                 Row.bl("name#", ifm.jm("internalcolumnname"));
                                 Row.bl("value#","");//null
