@@ -909,13 +909,13 @@ namespace SharePointConnector {
                 column.NavigationEntitySet=this.Intern(this.buffer);
 
                 this.buffer.SetLength(0);
-                this.buffer.Append(column.NavIsCollection).Append(',').Append(targetSetName);
+                this.buffer.Append(column.NavIsCollection).Append(',').Append(navigation.IsCollection ? "true" : "false");
                 column.NavIsCollection=this.Intern(this.buffer);
 
               }else {
                 column.NavProperty=navigation.Name;
                 column.NavigationEntitySet=targetSetName;
-                column.NavIsCollection=targetSetName;
+                column.NavIsCollection=navigation.IsCollection ? "true" : "false";
               }
             }
           }
