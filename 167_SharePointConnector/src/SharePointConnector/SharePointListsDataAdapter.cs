@@ -390,9 +390,9 @@ namespace SharePointConnector
                     }
                 }
 
-                // Once the shared counter reaches LIMIT, the row is still written but no next-page
-                // marker is set. The loop then stops after this row.
-                if (limit > -1 && ((RowCounter)rowCounter).GetCount() >= limit)
+                // Once this row brings the shared counter to LIMIT, the row is still written but no
+                // next-page marker is set. The loop then stops after this row.
+                if (limit > -1 && ((RowCounter)rowCounter).GetCount() + 1 >= limit)
                 {
                     isTop = true;
                 }
