@@ -441,6 +441,16 @@ internal class ifV : fQ {
         }
       }
 
+      // "calculated(currency)" minus its first 10 characters is "(currency)", which
+      // KeepLowercaseLetters reduces to "currency". The type is then replaced with "Calculated"
+      // before any output is written.
+      if (valueType.StartsWith("calculated")) {
+        isCalculated = true;
+        // trim anything in parentheses at the end - i.e. 'Calculated: (Currency)'
+        valueType = imB.B(valueType, "calculated".Length);
+        valueType = KeepLowercaseLetters(valueType);
+      }
+
       // Handle time formats.
       for (int index = 0; index < values.V(); ++index) {
        // Datetime values are rewritten as "yyyy-MM-ddTHH:mm:ss" plus "Z", and the value element is
@@ -458,16 +468,6 @@ internal class ifV : fQ {
         }
       }
       
-      // "calculated(currency)" minus its first 10 characters is "(currency)", which
-      // KeepLowercaseLetters reduces to "currency". The type is then replaced with "Calculated"
-      // before any output is written.
-      if (valueType.StartsWith("calculated")) {
-        isCalculated = true;
-        // trim anything in parentheses at the end - i.e. 'Calculated: (Currency)'
-        valueType = imB.B(valueType, "calculated".Length);
-        valueType = KeepLowercaseLetters(valueType);
-      }
-
       // Only the first value is read. For example, '%abc%' becomes Contains abc, '%abc' becomes
       // Contains abc, 'abc%' becomes BeginsWith abc, and 'abc' becomes Eq abc; every % is removed
       // from the value.
@@ -670,7 +670,7 @@ internal class ifN : iUU, SS, Um {
       if (!((type.Equals("user") || type.Equals("lookup")) && getLookupFields == false)) 
       {
         U.gv("hidden", "" + isHidden);
-        U.gv("frombasetype", "" + isHidden);
+        U.gv("frombasetype", "" + iOc.dV(column.GetAttr("frombasetype"), false));
         U.gv("datasourcedatatype", column.GetAttr("type"));
 
         U.gv("displayname", columnName);
@@ -722,7 +722,7 @@ internal class ifN : iUU, SS, Um {
         columnName = MakeUnique(columnName = columnName + "_ID");
       
         U.gv("hidden", "" + isHidden);
-        U.gv("frombasetype", "" + isHidden);
+        U.gv("frombasetype", "" + iOc.dV(column.GetAttr("frombasetype"), false));
         U.gv("datasourcedatatype", column.GetAttr("type") + "_id");
         U.gv("displayname", columnName);
 
