@@ -17,10 +17,10 @@ namespace draleRex {
 
             // Minus two is outside the valid range, so a value that cannot convert returns null
             // below.
-            float value = Py.t.o(args[0], -2f);
+            double value = Py.t.J(args[0], -2d);
 
             // Inputs outside minus one to one return null instead of NaN.
-            if (-1f > value || value > 1f) {
+            if (-1d > value || value > 1d) {
                 return null;
             }
 
