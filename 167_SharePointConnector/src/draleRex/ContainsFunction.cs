@@ -16,7 +16,7 @@ namespace draleRex {
                 return false;
             }
 
-            if (args[1] == null) {
+            if (args.Length < 2 || args[1] == null) {
                 throw RCQ.m("Function", RCQ.H("The parameter is not a valid value.", new object[0]), new object[0]);
             }
 
