@@ -256,9 +256,10 @@ namespace draleRex {
 
          public void nh(RQD row) {
             RJy group;
-            // An empty index keeps the previously selected group and does not clear it.
+            // An empty index has no group to select, so the current group is cleared.
             if (jf() == 0)
             {
+               current = null;
                return;
             }
             group = this.LookupKey(row);
