@@ -41,9 +41,10 @@ namespace draleRex
         }
 
         /// <summary>
-        /// Static, so it is shared by all instances and threads; set by y() for the next P call,
-        /// which clears it.
+        /// Thread-static, so it is shared by all instances but not across threads; set by y() for
+        /// the next P call on the same thread, which clears it.
         /// </summary>
+        [ThreadStatic]
         private static Rhi mThreadRestorerState = null;
 
         public static bool r = false;
