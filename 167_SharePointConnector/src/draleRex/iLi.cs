@@ -151,8 +151,7 @@ namespace draleRex
 
         /// <summary>
         /// Builds a single XML document holding every user in the collection, so all of them are
-        /// added in one request. Values are appended unescaped, so a value containing a quote
-        /// character changes the markup.
+        /// added in one request. Values are XML-escaped before they are appended to the markup.
         /// </summary>
         public void e(string groupName)
         {
@@ -166,13 +165,13 @@ namespace draleRex
             {
                 iLE user = (iLE)this.users.p(index);
                 xml.H("<User Name='");
-                xml.H(user.C());
+                xml.H(System.Security.SecurityElement.Escape(user.C()));
                 xml.H("'  LoginName='");
-                xml.H(user.m());
+                xml.H(System.Security.SecurityElement.Escape(user.m()));
                 xml.H("'  Email='");
-                xml.H(user.t());
+                xml.H(System.Security.SecurityElement.Escape(user.t()));
                 xml.H("'  Notes='");
-                xml.H(user.N());
+                xml.H(System.Security.SecurityElement.Escape(user.N()));
                 xml.H("'/>");
             }
             xml.H("</Users>");
@@ -194,13 +193,13 @@ namespace draleRex
             {
                 iLE user = (iLE)this.users.p(index);
                 xml.H("<User Name='");
-                xml.H(user.C());
+                xml.H(System.Security.SecurityElement.Escape(user.C()));
                 xml.H("'  LoginName='");
-                xml.H(user.m());
+                xml.H(System.Security.SecurityElement.Escape(user.m()));
                 xml.H("'  Email='");
-                xml.H(user.t());
+                xml.H(System.Security.SecurityElement.Escape(user.t()));
                 xml.H("'  Notes='");
-                xml.H(user.N());
+                xml.H(System.Security.SecurityElement.Escape(user.N()));
                 xml.H("'/>");
             }
             xml.H("</Users>");
