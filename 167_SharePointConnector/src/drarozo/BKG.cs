@@ -179,12 +179,11 @@ namespace drarozo
                     if (columnIndexes.ContainsKey(columnName))
                     {
                         int columnIndex = (int)columnIndexes.x(columnName);
-                        // Calculated values arrive as "prefix;#value". Only the first two
-                        // characters are dropped, which assumes the marker sits at the start of
-                        // the value.
+                        // Calculated values arrive as "prefix;#value". Everything up to and
+                        // including the first separator is dropped.
                         if (calculated[columnIndex] && value.IndexOf(";#") >= 0)
                         {
-                            value = BBN.L(value, ";#".Length);
+                            value = BBN.L(value, value.IndexOf(";#") + ";#".Length);
                         }
 
                         // Rows are filled by column position. Result fields with no matching
@@ -193,13 +192,14 @@ namespace drarozo
                     }
                 }
 
-                this.M.uq().ja(row);
-                // The marker is written only into the final row of the buffer, after ja has
-                // already been called for that row.
+                // The marker is written only into the final row of the buffer, before ja is
+                // called for that row.
                 if (rowIndex >= i.T() - 1)
                 {
                     row.m((int)columnIndexes.x("rows@next"), nextItemMarker);
                 }
+
+                this.M.uq().ja(row);
 
                 this.M.ub();
             }
