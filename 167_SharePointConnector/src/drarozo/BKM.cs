@@ -66,9 +66,10 @@ namespace drarozo {
 							}
 						}
 					}
-					// If the table qualifies but no IN condition is found, this returns an empty
-					// array, not null.
-					return slices.o(typeof(AGT));
+					// If the table qualifies but no IN condition is found, this returns null, so
+					// the request runs unsplit.
+					AGT[] result = slices.o(typeof(AGT));
+					return result.Length > 0 ? result : null;
 				}
 			}
 			return null;
