@@ -179,6 +179,7 @@ namespace drarozo {
 		{
 			// This is reset for each query because the instance is reused across queries.
 			isVersionsTable = false;
+			fullClientFilter = false;
 			if(bxl.c() != null && bxl.c().o() != null)
 			{
 				GuA table = bxl.c().o().au();
@@ -330,7 +331,7 @@ namespace drarozo {
 				{
 					D(expression);
 				}
-				else if(GetFullClientFilterMode(expression) == BKv.B)
+				else if(GetFullClientFilterMode(expression) != BKv.B)
 				{
 					D(expression);
 				}
