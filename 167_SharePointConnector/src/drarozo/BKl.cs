@@ -129,9 +129,13 @@ namespace drarozo
 		                    {
 			                    GIM selectItem = selectEnumerator.Current;
 			                    string columnName = selectItem.T();
-			                    // Unlike the sort path, the lookup result is passed to B without a
-			                    // null check.
+			                    // As in the sort path, select items whose column cannot be
+			                    // resolved are dropped.
 			                    GZw column = columns.s(columnName);
+			                    if(column == null)
+			                    {
+				                    continue;
+			                    }
 			                    if(builder.s() > 0)
 			                    {
 				                    builder.jE(",");
@@ -475,6 +479,20 @@ namespace drarozo
                     }
                     // A missing source type is treated as text.
                     string dataType = lT.ks(sourceType) ? "text" : sourceType.ToLower();
+                    if(dataType.StartsWith("calculated"))
+                    {
+	                    // Calculated columns carry their result type in parentheses, for example
+	                    // "calculated(number)" becomes "number". This extraction happens before
+	                    // FormatValue, so the values are formatted as the result type.
+	                    if(dataType.Contains("(") && dataType.EndsWith(")"))
+	                    {
+		                    dataType = BBN.L(dataType, dataType.IndexOf("(") + 1, dataType.IndexOf(")"));
+	                    }
+	                    else
+	                    {
+		                    dataType = "Calculated";
+	                    }
+                    }
                     GqG kind = comparison.Q();
                     Gpf<string> values = new Gpf<string>();
                     if(kind == GqG.In)
@@ -501,20 +519,6 @@ namespace drarozo
 	                    if(literal.Q() != GuI.Null)
 	                    {
 		                    values.Add(FormatValue(kind, dataType, literal.D("", System.Globalization.CultureInfo.InvariantCulture)));
-	                    }
-                    }
-                    if(dataType.StartsWith("calculated"))
-                    {
-	                    // Calculated columns carry their result type in parentheses, for example
-	                    // "calculated(number)" becomes "number". This extraction happens after
-	                    // FormatValue, so the values were formatted as the outer type.
-	                    if(dataType.Contains("(") && dataType.EndsWith(")"))
-	                    {
-		                    dataType = BBN.L(dataType, dataType.IndexOf("(") + 1, dataType.IndexOf(")"));
-	                    }
-	                    else
-	                    {
-		                    dataType = "Calculated";
 	                    }
                     }
                     string op = GetCamlOperator(comparison);
