@@ -244,6 +244,7 @@ namespace lanteren {
 			m_client = sink;
 
 			m_staging_buffer = new byte[65536];
+			m_DataLen = 0;
 			m_remoteClosed = false;
 			m_open = m_openSend = false;
 			m_alpnSelected = "";
@@ -403,6 +404,8 @@ namespace lanteren {
 						keepReading = HandshakeRead();
 					} else if (m_open) {
 						keepReading = DecryptRead();
+					} else {
+						keepReading = false;
 					}
 				}
 			}
