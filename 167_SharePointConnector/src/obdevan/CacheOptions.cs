@@ -275,6 +275,9 @@ namespace obdevan
 			if (this.ContinueOnError) {
 				builder.FT("ContinueOnError").FT(",");
 			}
+			else {
+				builder.FT("ContinueOnError").FT("=False").FT(",");
+			}
 			if (ReplaceInvalidDatesWithNull) {
 				builder.FT("ReplaceInvalidDatesWithNull").FT(",");
 			}
