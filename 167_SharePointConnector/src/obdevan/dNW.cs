@@ -1184,14 +1184,14 @@ namespace obdevan
 								this.nameBuilder.FT(column.H).FT(",").FT(targetSet);
 								column.H = this.BuildString(this.nameBuilder);
 								this.nameBuilder.w(0);
-								this.nameBuilder.FT(column.G).FT(",").FT(targetSet);
+								this.nameBuilder.FT(column.G).FT(",").FT(navigation.R ? "true" : "false");
 								column.G = this.BuildString(this.nameBuilder);
 							}
 							else
 							{
 								column.l = navigation.c;
 								column.H = targetSet;
-								column.G = targetSet;
+								column.G = (navigation.R ? "true" : "false");
 							}
 						}
 					}
