@@ -418,12 +418,12 @@ namespace renreVex {
 								else
 								if(!header.G("MIME-Version") || includeVersion)
 								{
-										keep=true;
+										this.H.D(header);
 								}
+								else
+										keep=false;
 								if(keep)
 										this.ffb.Add(header);
-								else
-										this.H.D(header);
 						}
 				}
 				public AQx iy() {
