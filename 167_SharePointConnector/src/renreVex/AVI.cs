@@ -23,8 +23,8 @@ namespace renreVex {
 		/// </summary>
 		public AVU s( System.Int32 index, System.Boolean create ) {
 			AVU avu;
-			if ( index > this.highestIndex ) {
-				this.records.AddRange( new System.Object[ index - this.highestIndex ] );
+			if ( index >= this.records.Count ) {
+				this.records.AddRange( new System.Object[ index + 1 - this.records.Count ] );
 			}
 			avu = ( this.records[ index ] as AVU );
 			if ( avu == null && create ) {
@@ -61,12 +61,12 @@ namespace renreVex {
 
 		/// <summary>
 		/// Sets highestIndex to count and nulls every slot from count-1 upward, without shrinking
-		/// the list. A count of 0 would start at -1 and throw.
+		/// the list. A count of 0 starts at slot 0.
 		/// </summary>
 		[SpecialName]
 		public void I( Int32 count ) {
 			this.highestIndex = count;
-			Int32 i = count - 1;
+			Int32 i = Math.Max( count - 1, 0 );
 			while ( i < this.records.Count ) {
 				this.records[ i ] = null;
 				i++;
