@@ -1066,7 +1066,7 @@ namespace renreVex
                                 {
                                     candidates.Add(suite);
                                 }
-                                else if (certificate.Qp() == 1 && suite.gp())
+                                else if (certificate.Qp() == 1 && suite.gp() && (!suite.gB() || hasSupportedCurve))
                                 {
                                     candidates.Add(suite);
                                 }
