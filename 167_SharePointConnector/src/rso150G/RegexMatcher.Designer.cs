@@ -15,13 +15,10 @@ namespace rso150G
             {
                 _options |= System.Text.RegularExpressions.RegexOptions.Singleline;
             }
-            else
+            flagMissing = ((flags & 2) != 2);
+            if (flagMissing == false)
             {
-                flagMissing = ((flags & 2) != 2);
-                if (flagMissing == false)
-                {
-                    _options |= System.Text.RegularExpressions.RegexOptions.Multiline;
-                }
+                _options |= System.Text.RegularExpressions.RegexOptions.Multiline;
             }
             flagMissing = ((flags & 4) != 4);
             if (flagMissing == false)
