@@ -51,6 +51,7 @@ internal class RefreshOAuthTokenOperation : SimpleProcedureOperation, OAuthLooku
 			} catch (Exception) {
 				throw exception;
 			}
+			throw exception;
 		}
 	}
 
