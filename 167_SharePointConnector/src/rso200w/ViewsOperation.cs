@@ -14,6 +14,7 @@ internal class ViewsOperation : SimpleProcedureOperation, ViewsHandler {
 
 	public void execute(Request req) {
 		this.request = req;
+		ViewItemList.Clear();
 
 		paramlistname = request.getParameterValue("list");
 		String viewid = request.getParameterValue("viewid");
