@@ -301,8 +301,8 @@ namespace rso200w {
 					this.owner.e( ( ( int )this.owner.stateStack.J( ) ) , a , this.owner.textBuffer.ToString( ) );
 					this.owner.stateStack.i( );
 				} catch ( Ge ex ) {
-					// The wrapped message replaces the error only when one was already set.
-					if ( !BW.wy( this.owner.errorMessage ) ) {
+					// The wrapped message is stored only when no error was set yet.
+					if ( BW.wy( this.owner.errorMessage ) ) {
 						this.owner.errorMessage = BW.CB( "The XML could not be parsed: {0}" , BW.Px( ex ) );
 					}
 				}
@@ -326,7 +326,7 @@ namespace rso200w {
 					this.owner.e( state , this.owner.currentName );
 					this.owner.stateStack.C( ( ( object )state ) );
 				} catch ( Ge ex ) {
-					if ( !BW.wy( this.owner.errorMessage ) ) {
+					if ( BW.wy( this.owner.errorMessage ) ) {
 						this.owner.errorMessage = BW.CB( "The XML could not be parsed: {0}" , BW.Px( ex ) );
 					}
 				}
