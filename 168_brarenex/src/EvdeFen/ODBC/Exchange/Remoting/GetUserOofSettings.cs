@@ -16,7 +16,7 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
   	
     private EvdeFen.ODBC.Exchange.RemotingProtocolInfo protocolInfo;
     /// <summary>
-    /// Fetches the out-of-office settings for the mailbox named by OofUser and maps state,
+    /// Fetches the out-of-office settings for the mailbox named by OofUser or user and maps state,
     /// audience, duration and both reply messages into one row.
     /// </summary>
     public void oP(EvdeFen.ODBC.Exchange.RemotingProtocolInfo info) {
@@ -37,6 +37,9 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
       }
 
       string oofUser = protocolInfo.GetInputParameter("OofUser");
+      if (EvdeFen.ODBC.Internal.ATUtilities1.IsNullOrEmpty(oofUser)) {
+        oofUser = protocolInfo.GetInputParameter("user");
+      }
       // Unlike ListUserConfigurations, this method wraps the formatted header in soap:Header
       // itself, because oofRequestBody has no Header element.
       string soapHeader = "  <soap:Header>\r\n" + 
