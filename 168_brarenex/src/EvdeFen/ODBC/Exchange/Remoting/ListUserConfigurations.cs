@@ -33,7 +33,7 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
 
       EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.PrepareDDXSchema(info, client);
 
-      if (!EvdeFen.ODBC.Internal.ATUtilities1.IsPINVOKEEnabled()) {
+      if (EvdeFen.ODBC.Internal.ATUtilities1.IsPINVOKEEnabled()) {
         EvdeFen.ODBC.Internal.ATUtilities1.AddConfigurationSettings(info, null);
         client.SetConfigurationSetting("UsePlatformHTTPClient=true");
       }
