@@ -42,8 +42,8 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
 
       string soapHeader = EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.FormatSOAPHeader(protocolInfo.GetInputParameter("ImpersonationUser"), protocolInfo.GetInputParameter("ImpersonationType"));
 
-      // saveItemToFolder defaults to true when it is absent or cannot be parsed.
-      bool saveItem = EvdeFen.ODBC.Internal.ATUtilities1.ParseBoolean(protocolInfo.GetInputParameter("saveItemToFolder"), true);
+      // savetofolder defaults to true when it is absent or cannot be parsed.
+      bool saveItem = EvdeFen.ODBC.Internal.ATUtilities1.ParseBoolean(protocolInfo.GetInputParameter("savetofolder"), true);
 		
 	  string savedFolderNode = "";
       if (saveItem == true) {
