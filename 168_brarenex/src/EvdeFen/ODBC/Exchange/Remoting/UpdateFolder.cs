@@ -15,10 +15,9 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
   	private static string string_request_response_xml_xpath = ("/Envelope/Body/UpdateItemResponse/ResponseMessages/UpdateItemResponseMessage");
 
   	/// <summary>
-  	/// {0} is filled with the generated update fragment in oP, so the result path depends on the
-  	/// whole update XML text.
+  	/// {0} is filled with the plain Folder element name in oP.
   	/// </summary>
-  	private static string string_itemid_xpath = string_request_response_xml_xpath + "/Items/{0}/ItemId";
+  	private static string string_itemid_xpath = "/Envelope/Body/UpdateFolderResponse/ResponseMessages/UpdateFolderResponseMessage/Folders/{0}/FolderId";
   
   	/// <summary>
   	/// This array is not read; filtering uses RemotingUtils.UPDATE_UNSUPPORTED_FIELDS.
@@ -97,10 +96,9 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
 
         EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.SetProtocolInfo(protocolInfo, client);
 
-        // The formatted path carries the entire fieldUris XML as a path step, so it resolves only
-        // if the parser tolerates that.
+        // The formatted path uses the plain Folder element as its path step.
         string itemIdXPath = String.Format(string_itemid_xpath, new string[] {
-          fieldUris });
+          "Folder" });
         ddx.CreateColumn(itemIdXPath + "@Id", "ItemId");
         ddx.CreateColumn(itemIdXPath + "@ChangeKey", "ChangeKey");
 
