@@ -50,9 +50,9 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
 
       string soapHeader = EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.FormatSOAPHeader(protocolInfo.GetInputParameter("ImpersonationUser"), protocolInfo.GetInputParameter("ImpersonationType"));
 
-      // Only the capitalised names "Calendar" and "Tasks" trigger this call;
-      // GetOperationAttributeForRequest compares lowercase names. A null foldername throws here.
-      if (folderName.Equals("Calendar") || folderName.Equals("Tasks")) {
+      // The lowercase names "calendar" and "tasks" trigger this call, matching
+      // GetOperationAttributeForRequest. A null foldername throws here.
+      if (folderName.Equals("calendar") || folderName.Equals("tasks")) {
         EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.CalendarOrTasksGroupEntryId(protocolInfo, folderName);
       }
 
@@ -89,9 +89,9 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
 
         EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.SetProtocolInfo(protocolInfo, client);
 
-        // {0} is filled with the whole generated update fragment, as in UpdateFolder.
+        // {0} is filled with the item node for the folder.
         string itemIdXPath = String.Format(string_itemid_xpath, new string[] {
-          fieldUris });
+          EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.GetNestedNodeForFolder(folderName) });
         ddx.CreateColumn(itemIdXPath + "@Id", "ItemId");
         ddx.CreateColumn(itemIdXPath + "@ChangeKey", "ChangeKey");
 
