@@ -52,9 +52,9 @@ string bodytype="";
 if(includemimecontent||(!(PgY.rj(bt)))){
 
 // For example, IncludeMimeContent=true with BodyType "html" gives
-// <IncludeMimeContent>True</IncludeMimeContent> and <BodyType>HTML</BodyType>, since Concat of a
-// bool yields "True".
-bodytype=PgY.nj(AttachmentShapeFormat, new string[]{ string.Concat(includemimecontent), this.BodyTypeName(bt) });
+// <IncludeMimeContent>true</IncludeMimeContent> and <BodyType>HTML</BodyType>, since the
+// bool is written in lower case.
+bodytype=PgY.nj(AttachmentShapeFormat, new string[]{ includemimecontent ? "true" : "false", this.BodyTypeName(bt) });
 }
 
 string request=PgY.nj(RequestTemplate, new string[]{ SecurityElement.Escape(platform), attachmentIDs, bodytype, impersonation });
