@@ -158,9 +158,9 @@ namespace brarenex {
         o.of("pagesize", "" + pageSize);
       }
 
-      // Nothing is requested once the last page is reached, the limit is met, or the page size
-      // comes out as zero.
-      if (lastPage || (limit > 0 && rowIndex >= limit) || pageSize == 0) {
+      // Nothing is requested once the last page is reached, the limit is met, or a page size
+      // set on the connection comes out as zero.
+      if (lastPage || (limit > 0 && rowIndex >= limit) || (!PgY.rj(connection.IU("pagesize")) && pageSize == 0)) {
         return;
       }
 
