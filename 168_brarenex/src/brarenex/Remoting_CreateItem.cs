@@ -108,7 +108,7 @@ namespace brarenex
         AppUtils.RefineSslErrorLexically(_mughargs, sbuff);
 
         // OUTPUT!
-        String iTable   = String.Format(ITEM_XPATH, payload);
+        String iTable   = String.Format(ITEM_XPATH, AppUtils.ItemRootPath(inTable));
         mT.Put(iTable   + "@Id"       , "ItemId"    );
         mT.Put(iTable   + "@ChangeKey", "ChangeKey"  );
         xmlInterop.SetTables( mT, iTable, false );
@@ -167,7 +167,7 @@ namespace brarenex
           {
             path = AppUtils.BuildFieldPath(rootPath, fieldXPath, fieldIndex);
           }
-          if (StringUtil.mid(path, 0, path.Length - 1).Equals("/"))
+          if (path.EndsWith("/"))
           {
             path = StringUtil.mid(path, 0, path.Length - 1);
           }
