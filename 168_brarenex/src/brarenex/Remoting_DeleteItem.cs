@@ -148,7 +148,7 @@ namespace brarenex
       String DLT_ATTR = "DeleteType=\"{0}\"";
       // The leading space separates this attribute from DeleteType when they are joined.
       String CLD_ATTR = " SendMeetingCancellations=\"SendToNone\"";
-      String ATD_ATTR = " AffectedTaskOccurrences=\"SpecifiedOccurenceOnly\"";
+      String ATD_ATTR = " AffectedTaskOccurrences=\"SpecifiedOccurrenceOnly\"";
 
       String toReturn = "";
       toReturn = String.Format(DLT_ATTR, SecurityElement.Escape(deletetype));
