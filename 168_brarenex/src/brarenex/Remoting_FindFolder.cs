@@ -139,7 +139,7 @@ namespace brarenex
       }
       
       // The indexed paging crap
-      addSelect = CreateRequestedOffset(nextPage, pageSize);
+      addSelect = CreateRequestedOffset(nextPage, pageSize > 0 ? pageSize : limit);
 
       // Put the QS in da thingbuff
       sbuff.SetPostData(String.Format(REQUEST_TEMPLATE,
