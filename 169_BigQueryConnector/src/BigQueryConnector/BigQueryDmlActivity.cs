@@ -79,14 +79,14 @@ namespace BigQueryConnector{
 						if (columnMetadata.Length > 0 && columnMetadata[0] != null){
 							string metaJobStatus=columnMetadata[0].qV("status_state");
 							if (StringHelper.I(metaJobStatus,"DONE")){
-								// The counts are still read from the first queries response, not
-								// from the job lookup, so they keep whatever values that response
-								// carried.
-								long affectedRows=StringUtils.BF(resultSet.qV("dmlStats_insertedRowCount"),0L);
-								affectedRows+=StringUtils.BF(resultSet.qV("dmlStats_deletedRowCount"),0L);
-								affectedRows+=StringUtils.BF(resultSet.qV("dmlStats_updatedRowCount"),0L);
+								// The counts are read from the finished job's query statistics,
+								// since the first queries response did not carry them yet.
+								ConfigRecord doneJob=columnMetadata[0];
+								long affectedRows=StringUtils.BF(doneJob.qV("statistics_query_dmlStats_insertedRowCount"),0L);
+								affectedRows+=StringUtils.BF(doneJob.qV("statistics_query_dmlStats_deletedRowCount"),0L);
+								affectedRows+=StringUtils.BF(doneJob.qV("statistics_query_dmlStats_updatedRowCount"),0L);
 								if (affectedRows == 0L){
-									affectedRows+=StringUtils.BF(resultSet.qV("numDmlAffectedRows"),0L);
+									affectedRows+=StringUtils.BF(doneJob.qV("statistics_query_numDmlAffectedRows"),0L);
 								}
 								Connection.BZ("affectedrows",""+affectedRows);
 								Connection.YF();
