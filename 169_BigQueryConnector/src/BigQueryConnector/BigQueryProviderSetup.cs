@@ -498,6 +498,7 @@ internal sealed class MatchFinder : InputWindow, IIndexStore, IStreamReader {
 
     public void Reset() {
         this.Init();
+        Array.Clear(this.hashTable, 0, (int)this.hashSizeSum);
         this.cyclicPos = 0;
         // Shifts the origin by one so the first position is 1. A stored position of 0 then means
         // an empty slot, since it is never above matchMinPos.
