@@ -507,6 +507,11 @@ namespace BigQueryConnector
                     padding--;
                 }
 
+                if (text.StartsWith("-"))
+                {
+                    micros = -micros;
+                }
+
                 // For example, "1.5" gives (62135596800 + 1) * 10^7 + 5000000.
                 long ticks = (BigQueryValueConverter.EpochOffsetSeconds + seconds) * BigQueryValueConverter.TicksPerSecond + micros * BigQueryValueConverter.TicksPerMicrosecond;
                 string value = "" + ticks;
