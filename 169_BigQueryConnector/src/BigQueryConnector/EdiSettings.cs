@@ -193,6 +193,9 @@ namespace BigQueryConnector {
         
         public void SetJsonElementPrefix(string value) {
             jsonElementPrefix = value;
+            if ((mode == 6)) {
+                ((IBraceSyntax)(state)).v(value);
+            }
         }
         
         public bool GetCheckIsaQualifiers() {
@@ -244,6 +247,9 @@ namespace BigQueryConnector {
         
         public void SetOutputCommentsToJson(bool value) {
             outputCommentsToJson = value;
+            if ((mode == 6)) {
+                ((IBraceSyntax)(state)).E(value);
+            }
         }
         
         public EdiDocument GetDocument() {
