@@ -91,6 +91,7 @@ namespace BigQueryConnector
 		protected internal virtual ColumnExpr Rewrite(FunctionCall b)
 		{
 			ExpressionList<ConditionOperand> c = new ExpressionList<ConditionOperand>();
+			bool changed = false;
 			ExpressionTransformer.RewriteState e = State;
 			// Arguments are visited in the FunctionArgument state, and the earlier state is
 			// restored afterwards so that sibling nodes see the right context.
@@ -102,6 +103,10 @@ namespace BigQueryConnector
 				{
 					ConditionOperand f = k.Current;
 					ConditionOperand g = this.Rewrite(f);
+					if (g != f)
+					{
+						changed = true;
+					}
 					c.Add(g);
 				}
 			}
@@ -113,8 +118,12 @@ namespace BigQueryConnector
 				}
 			}
 			State = e;
-			// A new call is always returned here, even when no argument changed. Callers that
-			// compare by reference will therefore see a function call as changed.
+			// A new call is built only when an argument changed, which keeps the original
+			// instance when nothing changed.
+			if (!changed)
+			{
+				return b;
+			}
 			if (b is AliasedFunctionCall)
 			{
 				return new AliasedFunctionCall(b.GetName(), b.GetAlias(), c, b.HasAlias(), b.GetOwner(), ((AliasedFunctionCall)b).GetWindow());
