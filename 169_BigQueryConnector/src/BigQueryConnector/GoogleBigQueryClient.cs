@@ -263,11 +263,10 @@ namespace BigQueryConnector
 			}
 
 			// Schemas of the source query are merged in, and an existing key is overwritten. The
-			// source is always read from the UPDATE node, even when nestedQuery came from INSERT
-			// or DELETE.
+			// source is read from nestedQuery, whichever statement it came from.
 			if (nestedQuery != null && nestedQuery.iu() != null && !ConditionFactory.G(nestedQuery.iu().v()))
 			{
-				NameMap<string, TableSchema> nestedSchemas = Connection.Sl((CommandSource)Query.ul().X());
+				NameMap<string, TableSchema> nestedSchemas = Connection.Sl((CommandSource)nestedQuery);
 				DictionaryCursor cursor = nestedSchemas.J();
 				while (cursor.go())
 				{
