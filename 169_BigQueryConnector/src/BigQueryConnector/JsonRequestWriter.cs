@@ -32,8 +32,8 @@ namespace BigQueryConnector{
 			return this;
 		}
 		/// <summary>
-		/// Pops the innermost scope to choose "}" or "]". It does not set needsComma, so an item
-		/// written right after a closed object gets no comma unless a value was written before it.
+		/// Pops the innermost scope to choose "}" or "]". It sets needsComma, so an item
+		/// written right after a closed object or array is preceded by a comma.
 		/// </summary>
 		public JsonRequestWriter WriteEnd(){
 			if (scopes.N() == 1){
@@ -41,6 +41,7 @@ namespace BigQueryConnector{
 			}else{
 				buffer.YH("]");
 			}
+			needsComma=true;
 			return this;
 		}
 		public JsonRequestWriter WriteProperty(string i){
