@@ -281,14 +281,16 @@ namespace BigQueryConnector {
 				// by the left.
 				NormalizeJoin(ifs, tabOut, leftOut, type, op1Op2, md);
 				NormalizeJoin(ifs, tabOut, rightOut, type, op1Op2, md);
-				// The compound is rebuilt only when both sides changed; with one side changed, the
-				// non-null result replaces the whole condition.
-				if (!(leftOut[0] == weLeft || rightOut[0] == weRight)) {
+				// The compound is rebuilt only when both sides changed and neither became null; a
+				// lone non-null side replaces the whole condition, and with both null none remains.
+				if (!(leftOut[0] == weLeft || rightOut[0] == weRight) && leftOut[0] != null && rightOut[0] != null) {
 					jcOut[0] = new CompositeCondition(leftOut[0], we.h (), rightOut[0]);
 				} else if (leftOut[0]   != null && rightOut[0] == null) {
 					jcOut[0] = leftOut[0];
 				} else if (rightOut[0]  != null && leftOut[0] == null) {
 					jcOut[0] = rightOut[0];
+				} else if (leftOut[0] == null && rightOut[0] == null) {
+					jcOut[0] = null;
 				}
 			} else if (wz is NotExpr && type == JoinKind.Bushy) {
 				ConditionOperand arg = ((NotExpr) wz).Q();
