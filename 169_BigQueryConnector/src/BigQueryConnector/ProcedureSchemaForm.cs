@@ -189,7 +189,6 @@ namespace BigQueryConnector
 			{
 				this.errorMessage = null;
 				this.state = RUNNING;
-				this.UpdateControls();
 			}
 
 			// finished
@@ -198,7 +197,6 @@ namespace BigQueryConnector
 				// Clearing the thread makes a later AbortWorker skip Thread.Abort.
 				this.thread = null;
 				this.state = FINISHED;
-				this.UpdateControls();
 			}
 
 			// failed
@@ -206,7 +204,6 @@ namespace BigQueryConnector
 			{
 				this.thread = null;
 				this.state = FAILED;
-				this.UpdateControls();
 			}
 
 			// aborted
@@ -230,6 +227,7 @@ namespace BigQueryConnector
 				{
 					this.SetRunning();
 				}
+				this.UpdateControls();
 
 				ExecutionRequest req = parameter as ExecutionRequest;
 
@@ -256,6 +254,7 @@ namespace BigQueryConnector
 						this.SetFailed();
 					}
 				}
+				this.UpdateControls();
 			}
 
 			private void btnCancel_Click(object sender, EventArgs e)
