@@ -1045,8 +1045,8 @@ namespace BigQueryConnector
 
 		/// <summary>
 		/// When the parse has no table name, the name is cut from the SQL text. It is the word
-		/// after the first " FROM ", with surrounding [] removed. For example, "SELECT * FROM [t]
-		/// x" gives "t".
+		/// after the first FROM (any case, with blanks or line breaks around it), with surrounding []
+		/// removed. For example, "SELECT * FROM [t] x" gives "t".
 		/// </summary>
 		public DatasetReference GetSourceTable(SqlParser parser)
 		{
@@ -1060,7 +1060,8 @@ namespace BigQueryConnector
 			{
 				string sql = parser.h();
 				string marker = " FROM ";
-				string tableName = StringHelper.m(sql, sql.IndexOf(marker) + marker.Length);
+				string scan = sql.Replace('\r', ' ').Replace('\n', ' ').Replace('\t', ' ');
+				string tableName = StringHelper.m(scan, scan.IndexOf(marker, StringComparison.OrdinalIgnoreCase) + marker.Length);
 				flag = tableName.IndexOf(" ") > 0;
 				if (flag)
 				{
