@@ -662,13 +662,20 @@ namespace BigQueryConnector {
             copy.lineNumber = lineNumber;
             copy.columnNumber = columnNumber;
             copy.SetPreferRaw(preferRaw);
-            if (IsComposite()) {
-                for (int i = 0; i < GetElementCount(); i++) {
-                    copy.AppendElement(GetElement( i));
+            copy.groups.Clear();
+            copy.repeatValues.Clear();
+            for (int r = 0; r < repeatCount; r++) {
+                ComponentList src = (ComponentList) groups[r];
+                ComponentList l = new ComponentList();
+                for (int i = 0; i < src.GetCount(); i++) {
+                    EdiElement e = src.GetItem(i);
+                    l.AddItem(e == null ? null : (EdiElement) e.Clone());
                 }
-            } else{
-                copy.SetRepeatValue(GetRepeatValue());
+                copy.groups.Add(l);
+                copy.repeatValues.Add(repeatValues[r]);
             }
+            copy.repeatCount = repeatCount;
+            copy.repeatIndex = repeatIndex;
             object res = copy;
             return res;
         }
