@@ -290,15 +290,15 @@ namespace BigQueryConnector
 					if (flag)
 					{
 						TableScope subqueryTables = new TableScope(null);
-						// subqueryTables is still empty at this point, so assigning its schemas
-						// resets tables.schemas to an empty map.
+						// subqueryTables shares the outer schema map, so schemas registered so
+						// far are kept.
 						this.RegisterSubquery(table, tables, columns);
 						flag = (tables == null);
 						if (flag)
 						{
 							tables = new TableScope(null);
 						}
-						tables.schemas = subqueryTables.schemas;
+						subqueryTables.schemas = tables.schemas;
 						this.tableScopes.X(source, tables);
 					}
 					else
