@@ -397,7 +397,7 @@ namespace BigQueryConnector
                 // parent.
                 for (int level = current.depth; level < segments.Length - 1; level++)
                 {
-                    if (current.fullPath != null && repeatedPaths.ContainsKey(current.fullPath))
+                    if (repeatedPaths.ContainsKey(string.Join(".", segments, 0, level + 1)))
                     {
                         current = current.AddChild(segments[level], "RECORD", "REPEATED");
                     }
