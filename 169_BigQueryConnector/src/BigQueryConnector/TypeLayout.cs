@@ -70,8 +70,8 @@ internal class TypeLayout
                 }
                 else
                 {
-                    // Binary and list columns both get validity, offsets and 8-bit data buffers.
-                    skip = !(type is BinaryTypeBase) && !(type is ListType);
+                    // Binary columns get validity, offsets and 8-bit data buffers.
+                    skip = !(type is BinaryTypeBase);
                     if (!skip)
                     {
                         layout = VariableWidthLayout();
@@ -156,7 +156,7 @@ internal class TypeLayout
                                         }
                                         // These types get validity and offset buffers but no data
                                         // buffer.
-                                        skip = !(type is MapTypeBase) && !(type is TimestampTypeBase) && !(type is LargeListTypeBase);
+                                        skip = !(type is MapTypeBase) && !(type is TimestampTypeBase) && !(type is LargeListTypeBase) && !(type is ListType);
                                         if (!skip)
                                         {
                                             list = new ItemList<BufferLayout>();
