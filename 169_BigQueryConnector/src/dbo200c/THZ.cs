@@ -128,9 +128,9 @@ namespace dbo200c
                 }
 
                 Nkw<fwx> page;
-                // The reader also prefers page 0, so page order is not strictly first in, first
-                // out.
-                if (this.filled[0]) {
+                // When both pages are filled the reader takes the one not written last, so pages
+                // are read first in, first out.
+                if (this.filled[0] && (!this.filled[1] || this.writeIndex == 1)) {
                     this.readIndex = 0;
                     return this.firstPage;
                 }
