@@ -92,9 +92,9 @@ namespace dbo200c
             this.w(this, false, false);
 
             fNL<string, int> columnIndexes = new fNL<string, int>();
-            // keyIndexes has one slot per schema column; a key name not in the schema is resolved
+            // keyIndexes has one slot per key column; a key name not in the schema is resolved
             // by columnIndexes.E.
-            int[] keyIndexes = new int[this.eft.KU("SchemaColumnName")];
+            int[] keyIndexes;
 
             for (int i = 0; i < this.eft.KU("SchemaColumnName"); ++i) {
                 columnIndexes.L(this.eft.le("SchemaColumnName", i), i);
@@ -103,6 +103,7 @@ namespace dbo200c
             }
 
             string[] keyColumns = DZ.ht(this.eft.Kj("ColumnKeyIndex"), ',');
+            keyIndexes = new int[keyColumns.Length];
             for (int i = 0; i < keyColumns.Length; ++i) {
                 keyIndexes[i] = columnIndexes.E(keyColumns[i]);
             }
