@@ -220,7 +220,8 @@ namespace dbo200c
                     break;
                 if (i < 0x00)
                 {
-                    l = Math.Abs(i);
+                    i = Math.Abs(i);
+                    ReadLong();
                 }
                 p = 0x00;
                 while (i-- > 0x00 || (l -= p) > 0x00)
@@ -310,7 +311,7 @@ namespace dbo200c
             {
                 throw new IOException("Invalid bytes length " + len);
             }
-            var ret = len == _sync.Length ? _sync : new byte[(int)len];
+            var ret = new byte[(int)len];
             ReadBuffer(ret);
             var d = ret;
             return d;
