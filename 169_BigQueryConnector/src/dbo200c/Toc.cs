@@ -217,7 +217,8 @@ namespace dbo200c
                 {
                     field.efh = Tok.Decimal;
                     field.efi = int.Parse(container.H("precision").CP());
-                    field.Y = int.Parse(container.H("scale").CP());
+                    Toq scale = container.H("scale");
+                    field.Y = scale != null ? int.Parse(scale.CP()) : 0;
                 }
                 else if (ToB.J.Equals(logicalType.CP()))
                 {
