@@ -47,7 +47,7 @@ namespace dbo200c
             }
             // When ProcedureName is set, one row is added for it as given, with no lookup. This
             // means the routine is not checked to exist and gets no description.
-            if (settings.KW("ProcedureName") > 0)
+            if (!DZ.Kn(context.Kj("ProcedureName")))
             {
                 r.lQ("BaseCatalogName", projectId);
                 r.lQ("BaseSchemaName", datasetId);
