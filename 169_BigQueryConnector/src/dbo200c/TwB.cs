@@ -6,15 +6,16 @@ namespace dbo200c {
 	/// </summary>
 	internal sealed class TwB : TTw<TwB>, TTI, System.IEquatable<TwB>, TTv<TwB> {
 		
-		private static readonly TTZ<TwB> _parser;
+		private static readonly TTZ<TwB> _parser = new TTZ<TwB>(() => new TwB());
 		
 		private Tkk _unknownFields;
 		
 		private TIg metadata_;
 		
-		private static readonly TkP<string, string>.XB _map_properties_codec;
+		private static readonly TkP<string, string>.XB _map_properties_codec =
+			new TkP<string, string>.XB(TTD.q(10u), TTD.q(18u), 26u);
 		
-		private static readonly TTP<Twr> _repeated_options_codec;
+		private static readonly TTP<Twr> _repeated_options_codec = TTD.k<Twr>(34u, Twr.Parser);
 		
 		private bool enabled_;
 		
