@@ -880,7 +880,9 @@ static Tof(){parser=new TTZ<Tof>(delegate {return new Tof();});}
             depth--;
             // If the stack is empty, the path resets to "" rather than reading from an empty
             // stack.
-            currentPath = pathStack.g () == 0 ? "" : pathStack.q ();
+            if (pathStack.g () > 0)
+                pathStack.q ();
+            currentPath = pathStack.g () == 0 ? "" : pathStack.k ();
             if (depth == 0){
                 try{
                     if (sink != null)
@@ -913,12 +915,12 @@ static Tof(){parser=new TTZ<Tof>(delegate {return new Tof();});}
         /// Writes one leaf value under a key built from the root prefix, the current path and the
         /// name. A map name takes precedence over an array name, so a value inside a map inside an
         /// array is keyed as "map:name" and does not consume an array index. Byte arrays are
-        /// encoded through DZ.QC, not ToString. Null is dropped only on the plain branch; inside a
-        /// map or array, value.ToString() runs first, so a null value there raises
-        /// NullReferenceException, which is not caught.
+        /// encoded through DZ.QC, not ToString. Null values are dropped on every branch.
         /// </summary>
         public void As (string name,ToJ type,Tok kind,object value){
             name = rootPrefix + currentPath + name;
+            if (value == null)
+                return;
             try{
                 if (!DZ.Kn (mapName))
                     output.iO ().OY (mapName + ":" + name, value.ToString ());
