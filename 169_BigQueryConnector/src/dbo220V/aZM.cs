@@ -514,7 +514,7 @@ namespace dbo220V
       {
         for (int i = 0; i < names.hm(); i++)
         {
-          aliases.w(names.Re(i), "_evdefen_" + i);
+          aliases.w("_evdefen_" + i, names.Re(i));
         }
       }
       wia<aZq> columns = new wia<aZq>();
@@ -555,9 +555,8 @@ namespace dbo220V
             renamed = true;
             fieldName = fieldName + "_" + suffix;
           }
-          // The stored key keeps its original case while the lookups above use lower case.
-          // Mixed-case names can therefore miss earlier entries.
-          converted.w(fieldName, fieldName);
+          // The stored key is lower case, matching the lookups above.
+          converted.w(fieldName.ToLower(), fieldName);
           autoMeta.Ru("FieldQueryMeta", fieldName);
           autoMeta.Ru("TableQueryMeta", column.I);
           // For join columns that are not computed, the key index is "table.column" in lower case,
@@ -962,6 +961,7 @@ namespace dbo220V
           wbF column = enumerator.Current;
           if (column is wvH)
           {
+            int countBefore = columns.p();
             wjq table = column.du();
             if (table != null)
             {
@@ -991,7 +991,7 @@ namespace dbo220V
               }
             }
             // An expansion that produced nothing keeps the original "*".
-            if (columns.p() == 0)
+            if (columns.p() == countBefore)
             {
               columns.Add(column);
             }
