@@ -401,8 +401,8 @@ namespace dbo220V {
 				throw new lj( "BulkRowsManager", Uv.Rx(ex), ex);
 			}
 			kow kow = asFail ? aZj.w("Batch DML insert failed", failedReason) : aZj.l("CREATED", this.efm);
-			// Throws if InsertStrategy is unset, since Equals is called on the looked-up value.
-			bool flag = this.efh.nB("InsertStrategy").Equals("streaming");
+			// An unset InsertStrategy is treated as non-streaming.
+			bool flag = "streaming".Equals(this.efh.nB("InsertStrategy"));
 			if (flag) {
 				kow.Add((object)"");
 			}
