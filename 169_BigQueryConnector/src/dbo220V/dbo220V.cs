@@ -58,7 +58,7 @@ namespace dbo220V
             }
             // When a procedure name is set, a single row is echoed back without calling the
             // service.
-            if (settings.GetLength("ProcedureName") > 0)
+            if (!Util.IsNullOrEmpty(context.GetInput("ProcedureName")))
             {
                 this.Context.SetOutput("BaseCatalogName", projectId);
                 this.Context.SetOutput("BaseSchemaName", datasetId);
@@ -412,6 +412,7 @@ namespace dbo220V
         public override void RegisterDialects()
         {
             CapabilitySet standard = new CapabilitySet();
+            BigQueryProviderConfig.Configure(standard);
             standard.Set(Capability.QueryRewrites, new string[]
             {
                 "OperationExpression",
@@ -422,7 +423,6 @@ namespace dbo220V
                 "EmptyGroupBy"
             });
             standard.Set(Capability.CommaIsUnion, false);
-            BigQueryProviderConfig.Configure(standard);
             this.AddDialect("standard", standard);
         }
 
