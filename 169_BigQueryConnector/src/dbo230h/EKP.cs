@@ -334,7 +334,8 @@ namespace dbo230h
 				for (level = node.depth; level < segments.Length - 1; level++)
 				{
 					string segment = segments[level];
-					if (node.path != null && repeated.ContainsKey(node.path))
+					string childPath = (node.name != null) ? (node.path + "." + segment) : segment;
+					if (repeated.ContainsKey(childPath))
 					{
 						node = node.X(segment, "RECORD", "REPEATED");
 					}
