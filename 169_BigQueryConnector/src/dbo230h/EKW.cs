@@ -426,7 +426,7 @@ namespace dbo230h
 						roundUp = digits[6] - 48 >= 5;
 						digits = KKa.I(digits, 0, 6);
 					}
-					fraction = aa.PP(digits, 0) + (roundUp ? 1 : 0);
+					fraction = (aa.PP(digits, 0) + (roundUp ? 1 : 0)) * ((d[0] == '-') ? (-1) : 1);
 					for (int i = 0; i < padding; i++)
 					{
 						fraction *= 10;
