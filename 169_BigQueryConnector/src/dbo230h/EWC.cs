@@ -117,15 +117,21 @@ namespace dbo230h
 			// whenever tables are requested.
 			if (settings.Ce("TableName") > 0)
 			{
+				string tableName;
+				tableName = settings.Ca("TableName");
+				if (!aa.SZ(handler.Cq("TableName")))
+				{
+					tableName = handler.Cq("TableName");
+				}
 				emh.Dx("BaseCatalogName", projectFilter);
 				emh.Dx("BaseSchemaName", datasetFilter);
-				emh.Dx("TableName", handler.Cq("TableName"));
+				emh.Dx("TableName", tableName);
 				emh.Dx("TableType", includeTables ? "TABLE" : "VIEW");
 				string description;
 				description = null;
 				if (showDescriptions)
 				{
-					description = d(emh, settings, projectFilter, datasetFilter, handler.Cq("TableName"));
+					description = d(emh, settings, projectFilter, datasetFilter, tableName);
 				}
 				emh.Dx("Description", aa.PJ(description, ""));
 				emh.ap();
