@@ -71,6 +71,10 @@ namespace dbo230h
 			}
 			bool flag = aa.Pg(kqf.Ca("useLegacySQL"), true);
 			string text3 = kqf.Ca("ProcedureName");
+			if (!aa.SZ(c.Cq("ProcedureName")))
+			{
+				text3 = c.Cq("ProcedureName");
+			}
 			// EKh.A returns project, dataset and routine parts in that order, with the legacy-SQL
 			// flag defaulting to true.
 			string[] array = EKh.A(text, text2, text3, flag);
