@@ -174,19 +174,20 @@ namespace dbo230h
 								{
 									string table;
 									table = tableNames.Current;
-									// When no TableName is configured, the first table seen
-									// becomes the reported table name for every later table too,
-									// since tableName is never reset inside the loop.
-									if (aa.SZ(tableName))
+									// When no TableName is configured, each table is reported
+									// under its own name.
+									string reportedName;
+									reportedName = tableName;
+									if (aa.SZ(reportedName))
 									{
-										tableName = table;
+										reportedName = table;
 									}
 									// AddTableColumns and AddColumn read these fields, so they
 									// must be set before the call.
 									this.projectId = project;
 									this.datasetId = dataset;
 									this.tableId = table;
-									this.tableName = tableName;
+									this.tableName = reportedName;
 									// Clears the ancestor path so one table's array nesting never
 									// leaks into the next.
 									this.arrayAncestors.Y(0);
