@@ -66,10 +66,15 @@ namespace dbo230h {
 
             try {
                 if (!aa.SZ(mapName)) {
-                    rows.au().nD(mapName + ":" + name, value.ToString());
+                    if (value != null) {
+                        rows.au().nD(mapName + ":" + name, value.ToString());
+                    }
                 } else if (!aa.SZ(arrayName)) {
                     Kqf row = rows.au();
-                    row.fL(arrayName, value.ToString(), arrayIndex++);
+                    if (value != null) {
+                        row.fL(arrayName, value.ToString(), arrayIndex);
+                    }
+                    arrayIndex++;
                 } else if (value is byte[]) {
                     rows.au().nD(name, aa.hb((byte[])value));
                 } else if (value != null) {
