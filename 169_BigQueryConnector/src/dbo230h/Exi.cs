@@ -79,7 +79,7 @@ namespace dbo230h
 			}
 			else
 			{
-				flag = !table.xB();
+				flag = table.xB();
 				if (!flag)
 				{
 					result = text;
