@@ -227,7 +227,7 @@ namespace EvdeFen.ODBC.Email.Remoting.EmailadoOps
 
         if (!MW.isNull(prmTuple.GetValueString("MessageBody")))
         {
-          if (prmTuple.GetValueString("IsHTML").ToLower().Equals("true"))
+          if (prmTuple.GetValueString("IsHTML").ToLower().Equals("yes"))
             prmTuple.Add("html", prmTuple.GetValueString("MessageBody"));
           else
             prmTuple.Add("text", prmTuple.GetValueString("MessageBody"));
@@ -265,8 +265,8 @@ namespace EvdeFen.ODBC.Email.Remoting.EmailadoOps
 
 
         if (!((MW.isNull(WorkspaceOps.getTupleValue("Labels")) || MW.isNull(WorkspaceOps.getTupleValue("Flags")))
-              && (MW.isNull(query.GetValueString("DestinationMailbox")) || MW.isNull(WorkspaceOps.getTupleValue("Labels")))
-              && (MW.isNull(query.GetValueString("DestinationMailbox")) || MW.isNull(WorkspaceOps.getTupleValue("Flags")))))
+              && (MW.isNull(query.GetValueString("Mailbox")) || MW.isNull(WorkspaceOps.getTupleValue("Labels")))
+              && (MW.isNull(query.GetValueString("Mailbox")) || MW.isNull(WorkspaceOps.getTupleValue("Flags")))))
             throw Str.d("MailMessages", "You cannot update multiple Labels, Flags, or Mailboxes at the same time.");
 
         if (!MW.isNull(WorkspaceOps.getTupleValue("Labels")))
@@ -322,6 +322,7 @@ namespace EvdeFen.ODBC.Email.Remoting.EmailadoOps
                 prmTuple.Add("startid", prmTuple.GetValueString("id"));
                 prmTuple.Add("maxitems", "1");
                 prmTuple.Add("IncludeMessage", "TRUE");
+                m_includeMessage = true;
             }
 
             RemoteTableName = "popListMessages";
@@ -348,7 +349,7 @@ namespace EvdeFen.ODBC.Email.Remoting.EmailadoOps
 
             if (!MW.isNull(prmTuple.GetValueString("MessageBody")))
             {
-                if (prmTuple.GetValueString("IsHTML").ToLower().Equals("true"))
+                if (prmTuple.GetValueString("IsHTML").ToLower().Equals("yes"))
                     prmTuple.Add("html", prmTuple.GetValueString("MessageBody"));
                 else
                     prmTuple.Add("text", prmTuple.GetValueString("MessageBody"));
