@@ -89,9 +89,10 @@ namespace reo150R
                     noOperator = true;
                     name = "NAMES";
                     string charset = GWY.S(tokens, true);
-                    text = GWY.IB(tokens);
-                    if (Wcz.q(text, "COLLATE"))
+                    GWY.Ih(tokens);
+                    if (!tokens.cn() && Wcz.q(tokens.cL().bky, "COLLATE"))
                     {
+                        tokens.Z();
                         string collation = GWY.S(tokens, true);
                         value = charset + "." + collation;
                     }
