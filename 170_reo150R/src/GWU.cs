@@ -21,9 +21,13 @@ namespace reo150R
         {
             int sh = b();
             long res;
-            if (sh <= 251)
+            if (sh < 251)
             {
                 res = (long)sh;
+            }
+            else if (sh == 251)
+            {
+                res = -1L;
             }
             else if (sh == 252)
             {
@@ -83,10 +87,15 @@ namespace reo150R
                     bool trueNull = true;
                     for (int j = 1; j < maxNullBytes; j++)
                     {
-                        if (b() != 0)
+                        int next = b();
+                        if (next != 0)
                         {
                             trueNull = false;
-                            output.ps(sh);
+                            for (int z = 0; z < j; z++)
+                            {
+                                output.ps(sh);
+                            }
+                            sh = next;
                             break;
                         }
                     }
