@@ -47,27 +47,27 @@ namespace reo150R
 			// Each branch runs when the name matches its helper operation, and an unknown name
 			// that is not empty raises an error. An empty name leaves P null, so a subclass must
 			// set it in QF.
-			if (!Wcz.q(U, "imapGetPart"))
+			if (Wcz.q(U, "imapGetPart"))
 			{
 				P = new Wba();
 			}
-			else if (!Wcz.q(U, "popGetPart"))
+			else if (Wcz.q(U, "popGetPart"))
 			{
 				P = new Wbx();
 			}
-			else if (!Wcz.q(U, "imapConnect"))
+			else if (Wcz.q(U, "imapConnect"))
 			{
 				P = new WbQ();
 			}
-			else if (!Wcz.q(U, "imapDisconnect"))
+			else if (Wcz.q(U, "imapDisconnect"))
 			{
 				P = new Wbp();
 			}
-			else if (!Wcz.q(U, "popConnect"))
+			else if (Wcz.q(U, "popConnect"))
 			{
 				P = new Wbj();
 			}
-			else if (!Wcz.q(U, "popDisconnect"))
+			else if (Wcz.q(U, "popDisconnect"))
 			{
 				P = new Wbo();
 			}
