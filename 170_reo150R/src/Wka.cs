@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace reo150R
 {
@@ -28,6 +29,7 @@ internal class Wka : WkM, vl
   private Boolean showMsgId = false;
   private static WcI connectionPool = new WcI();
   private static object poolLock = new object();
+  private static HashSet<vD> busyConnections = new HashSet<vD>();
   private string currentMailbox = "";
   private WcG aclEntries = new WcG();
   private WcG messages = new WcG();
@@ -148,6 +150,11 @@ connectionPool.b(current);
 // is empty when none were idle.
 result=result+"Disconnected: "+connection.O()+" for user: "+connection.DH()+" ";
 connection.Dispose();
+skip=!FillPoolGap(key,current,index);
+if(!skip)
+{
+continue;
+}
 }
 current=key+index;
 index++;
@@ -167,7 +174,7 @@ while(connectionPool.ContainsKey(current))
 {
 vD connection=(vD)connectionPool.S(current);
 String idle=connection.Wk("Idle");
-skip=!Wcz.q(idle,"true");
+skip=!Wcz.q(idle,"true")||busyConnections.Contains(connection);
 if(!skip)
 {
 skip=!(imap==null);
@@ -175,6 +182,7 @@ if(!skip)
 {
 imap=connection;
 imap.G(this);
+busyConnections.Add(imap);
 }
 else
 {
@@ -185,6 +193,11 @@ connection.DR();
 }
 connection.Dispose();
 connectionPool.b(current);
+skip=!FillPoolGap(key,current,index);
+if(!skip)
+{
+continue;
+}
 }
 }
 current=key+index;
@@ -204,6 +217,40 @@ AddPooledConnection(current);
   {
 imap=new vD(this);
 connectionPool.J(key,imap);
+busyConnections.Add(imap);
+  }
+  /* ------------------------------------------------------------------ */
+  private Boolean FillPoolGap(String key,String gap,Int32 index)
+  {
+// Moves the last entry of the chain into the removed slot so that every entry stays reachable.
+String last=gap;
+while(connectionPool.ContainsKey(key+index))
+{
+last=key+index;
+index++;
+}
+Boolean skip=last.Equals(gap);
+if(!skip)
+{
+connectionPool.J(gap,(vD)connectionPool.S(last));
+connectionPool.b(last);
+}
+return !skip;
+  }
+  /* ------------------------------------------------------------------ */
+  private String FindBodyPartId(WcG messageParts)
+  {
+String result="";
+for(Int32 index=0;(index<messageParts.e());index++)
+{
+WbW part=(WbW)messageParts.y(index);
+Boolean skip=!part.O.Equals("")||(!part.L.ToLower().Equals("text/plain")&&!part.L.ToLower().Equals("text/html"));
+if(!skip)
+{
+result=part.p;
+}
+}
+return result;
   }
   /* ------------------------------------------------------------------ */
   private void Release()
@@ -214,6 +261,10 @@ Boolean skip=imap==null||keepAlive||!imap.L();
 if(!skip)
 {
 imap.DR();
+}
+lock(poolLock)
+{
+busyConnections.Remove(imap);
 }
 imap=null;
   }
@@ -1672,14 +1723,15 @@ WRo.l(m,imap.DM(),emlFolder+subFolder+fileName+".eml",true);
 m.Fa("headers",imap.Z());
 String fullBody=imap.DM();
 String body;
-skip=!bodyPartId.Equals("");
+String messageBodyPartId=FindBodyPartId(message.cln);
+skip=!messageBodyPartId.Equals("");
 if(!skip)
 {
 body=fullBody;
 }
 else
 {
-imap.WM(bodyPartId);
+imap.WM(messageBodyPartId);
 skip=imap.DM().Equals("");
 if(!skip)
 {
@@ -1956,23 +2008,23 @@ String cc="";
 String bcc="";
 for(Int32 index=0;(index<imap.Dg());index++)
 {
-// Separators are added whenever a list is non-empty, even if this recipient goes to another list.
-Boolean empty=toNames.Equals("");
+// Separators are added only when a list is non-empty and this recipient joins that list.
+Boolean empty=toNames.Equals("")||!(imap.WU(index)==0);
 if(!empty)
 {
 toNames+=", ";
 }
-empty=toEmails.Equals("");
+empty=toEmails.Equals("")||!(imap.WU(index)==0);
 if(!empty)
 {
 toEmails+=", ";
 }
-empty=ccNames.Equals("");
+empty=ccNames.Equals("")||!(imap.WU(index)==1);
 if(!empty)
 {
 ccNames+=", ";
 }
-empty=ccEmails.Equals("");
+empty=ccEmails.Equals("")||!(imap.WU(index)==1);
 if(!empty)
 {
 ccEmails+=", ";
