@@ -173,8 +173,9 @@ namespace reo150R
 						search += " ";
 					}
 					
-					// The raw query goes inside quotes as given; quotes within it are not escaped.
-					search += "X-GM-RAW \"" + mailboxSearch.N() + "\"";
+					// The raw query goes inside quotes; backslashes and quotes within it are escaped and
+					// line breaks become spaces.
+					search += "X-GM-RAW \"" + mailboxSearch.N().Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", " ").Replace("\n", " ") + "\"";
 				}
 				
 				if (mailboxSearch.T().Length > 0)
