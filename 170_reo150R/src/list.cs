@@ -31,12 +31,12 @@ internal class list : PopResource, se {
     // itemsperpage and startpageindex work together. For example, itemsperpage 10 with
     // startpageindex 2 would begin at the 21st item, and nextpageindex reports the index to pass
     // on the next call.
-    sb.Append("<input name=itemsperpage        desc='The maximum number of items to be returned per page.'");
-    sb.Append("<input name=startpageindex      desc='The page index to begin listing items at. (Zero-based index)'");
+    sb.Append("<input name=itemsperpage        desc='The maximum number of items to be returned per page.' />");
+    sb.Append("<input name=startpageindex      desc='The page index to begin listing items at. (Zero-based index)' />");
     // Including bodies and headers makes the listing slower, as the description warns. The default
     // is FALSE.
     sb.Append("<input name=IncludeMessage      desc='Determines whether to include message body and message headers in the listing.  This will greatly decrease performance.' default='FALSE'/>");
-    sb.Append("<input name=downloadattachments desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded. default='FALSE' />");
+    sb.Append("<input name=downloadattachments desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded.' default='FALSE' />");
     // When attachmentfolder is set, the attachment data goes to files instead of the
     // attachmentdata output.
     sb.Append("<input name=attachmentfolder    desc='Folder to download attachments to.  If this is set, AttachmentData will not contain data, data will be written to files.' />");
