@@ -151,7 +151,7 @@ namespace reo150R {
       sb.MX(E);
       sb.MX(WDp.L("imap"));
       sb.MX("<ns prefix='ssl' name='http://www.melmetro.com/ns?ssl/' />");
-      sb.MX("<input name=mailbox     desc='The IMAP mailbox to be deleted.' required=true '/>");
+      sb.MX("<input name=mailbox     desc='The IMAP mailbox to be deleted.' required=true />");
       sb.MX("<output name=success    desc='Boolean response indicating whether or not the operation was successful.'/>");
       sb.MX("</rsb:info>");
       return sb.ToString();
@@ -172,7 +172,7 @@ namespace reo150R {
       sb.MX(E);
       sb.MX(WDp.L("imap"));
       sb.MX("<ns prefix='ssl' name='http://www.melmetro.com/ns?ssl/' />");
-      sb.MX("<input name=mailbox     desc='The IMAP mailbox to be modified.' required=true '/>");
+      sb.MX("<input name=mailbox     desc='The IMAP mailbox to be modified.' required=true />");
 
       sb.MX("<input name=user        desc='The user whose permissions you would like to remove.' required=true default=''/>");
       sb.MX("<output name=success    desc='Boolean response indicating whether or not the operation was successful.'/>");
@@ -487,13 +487,13 @@ namespace reo150R {
       sb.MX("<input name=sortcriteria    desc='List of sort field criteria for the results (i.e.. ARRIVAL, DATE, CC, FROM, SUBJECT, TO, SIZE). The sort order is ascending unless you use the &apos;REVERSE&apos; keyword, as in &apos;REVERSE DATE&apos;. Note that this is only valid when &apos;uidmode&apos; is TRUE.' />");
       sb.MX("<input name=showlabels           desc='Whether to return the Gmail labels.' default='FALSE'/>");
       sb.MX("<input name=showthreadid         desc='Whether to return the Gmail thread ID.' default='FALSE'/>");
-      sb.MX("<input name=itemsperpage         desc='The maximum number of items to be returned per page.'");
-      sb.MX("<input name=startpageindex       desc='The page index to begin listing items at. (Zero-based index)'");
+      sb.MX("<input name=itemsperpage         desc='The maximum number of items to be returned per page.' />");
+      sb.MX("<input name=startpageindex       desc='The page index to begin listing items at. (Zero-based index)' />");
       // pagewisePush controls the order of the pushed rows. The example it describes is a request
       // for 4,3,2,1 that the server answers as 1,2,3,4.
       sb.MX("<input name=pagewisePush         desc='Determines what order to push items returned by the fetch.  This necessary so page orders arent flipped when the msgSet=4,3,2,1 and the fetch response msgset=1,2,3,4.  If false, we assume response msgset to be ascending, ignoring the msgSet order input.' default='FALSE' />");
       sb.MX("<input name=IncludeMessage       desc='Determines whether to include message body and message headers in the listing.  This will greatly decrease performance.' default='FALSE'/>");
-      sb.MX("<input name=downloadattachments  desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded. default='FALSE' />");
+      sb.MX("<input name=downloadattachments  desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded.' default='FALSE' />");
       sb.MX("<input name=attachmentfolder     desc='Folder to download attachments to.  If this is set, AttachmentData will not contain data, data will be written to files.' />");
       sb.MX("<input name=isGmailSpecial       desc='Whether to accept special IMAP commands for the google server' default='FALSE' />");
 
