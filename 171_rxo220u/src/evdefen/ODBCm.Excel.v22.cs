@@ -255,7 +255,7 @@ internal class JSONCloudStorage_Google_Storage: JSONStorage, IStorageProvider
 
 internal sealed class GCloudStorageJSONProvider_GoogleDriveHelper
 {
-  private TDictionary<string, string> idmap;
+  private TDictionary<string, string> idmap = new TDictionary<string, string>();
   private Prefixer pfxr;
   private readonly ProviderContext context;
   private readonly PropertySet connection;
@@ -637,6 +637,7 @@ internal sealed class GCloudStorageJSONProvider_GoogleDriveHelper
     public void addResources(TList<Folder> gfr) {
       foreach (Folder f in gfr)
       {
+        if (contains(f.getID())) continue;
         setResource(root, f.getID(), f.getName(), f.isFile(), f.getParents(), f.getModifiedTime(), f.getCreationTime());
       }
     }
