@@ -102,6 +102,7 @@ namespace rxo200P
             // All properties are re-read on each call, so this object can be reused for another
             // operation.
             this.g_op = operation;
+            this.P = new ked<ON>();
             this.g_path = properties.Lu("Path");
             this.g_groups = properties.Lu("Group");
             this.g_owner = properties.Lu("Owner");
