@@ -52,8 +52,8 @@ namespace rxo200P
             // The URL is the resource path followed by the request part.
             string urlToPass = path + url;
 
-            // Sent with GET through r(), so only the response headers are kept.
-            g_util.r(source, urlToPass, resourceGroup, "GET", contentHeaders);
+            // Sent with PUT through r(), so only the response headers are kept.
+            g_util.r(source, urlToPass, resourceGroup, "PUT", contentHeaders);
         }
     }
 }
