@@ -160,7 +160,7 @@ namespace rxo200P
                     if (dfj.HR() < F())
                         dfj.I(data);
 
-                    ((dU)P).B(data, 0, data.Length);
+                    ((dU)P).B(data, start, len);
                 }
                 catch (System.Exception e)
                 {
