@@ -82,9 +82,9 @@ namespace rxo200P
                 jsonParser.s(jsonResult, "/json/paths/");
             }
             while (continuationToken != null);
-            // When names were trimmed and exactly one row came back, an empty list is returned
-            // instead of that single row.
-            ked<WPB> results = !needsModifyName || g_rows.EL() != 1 ? g_rows : new ked<WPB>();
+            // When names were trimmed and exactly one row came back that is the listed file itself,
+            // an empty list is returned instead of that single row.
+            ked<WPB> results = !needsModifyName || g_rows.EL() != 1 || !fail_name ? g_rows : new ked<WPB>();
             return results;
 
         }
@@ -100,13 +100,12 @@ namespace rxo200P
             // The timeout is sent as the string "901".
             parameters.Add(new ON("timeout", "901"));
 
-            // A continuation request sends the directory as given, but the first request passes it
-            // through WTi.l.
+            // Both the first request and continuation requests pass the directory through WTi.l.
             if (!LF.Sk(paths) && !LF.Sk(continuationToken))
             {
                 needsModifyName = true;
                 parameters.Add(new ON("continuation", continuationToken));
-                parameters.Add(new ON("directory", paths));
+                parameters.Add(new ON("directory", WTi.l(paths)));
             }
             else if (!LF.Sk(paths))
             {
