@@ -3026,7 +3026,7 @@ namespace rxo200P
 
                 h("uploadId", resumableUploadId.n());
 
-                if (fuk)
+                if (includePartMD5)
                 {
                     HVi md5 = new HVi();
                     ComputeHash(7, "", data, true, md5);
