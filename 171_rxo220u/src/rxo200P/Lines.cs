@@ -57,6 +57,7 @@ namespace rxo200P {
         files.A(GetSharedItems());
       } else if (LF.Sk(dir.X())) {
         files.A(GetSharedItems());
+        files.A(GetChildren(dir));
       } else {
         if (dir.X().StartsWith("SharedWithMe/") && LF.Sk(dir.t("DriveId"))) {
           dir = new WPB(19, StripSharedPrefix(dir.X()));
