@@ -248,7 +248,7 @@ namespace rxo200P
 				a.PN("TypeDetectionScheme", typeDetectionScheme);
 			}
 			string rowScanDepth = this.Q.yD("RowScanDepth");
-			if (LF.Sk(rowScanDepth))
+			if (!LF.Sk(rowScanDepth))
 			{
 				a.PN("RowScanDepth", rowScanDepth);
 			}
