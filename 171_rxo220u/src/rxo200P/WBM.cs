@@ -33,9 +33,10 @@ internal class WBM : qL, WV {
                     chunkCount = 1;
                 }
                 for (int index = 0; index < chunkCount; index++) {
-                    // Integer division can drop up to chunkCount-1 trailing bytes when the length
-                    // is not evenly divisible.
-                    chunks.Add(new byte[length / chunkCount]);
+                    // The last part also takes the trailing bytes left over by integer division.
+                    chunks.Add(new byte[index == chunkCount - 1
+                        ? length - (length / chunkCount) * (chunkCount - 1)
+                        : length / chunkCount]);
                     input.Lb(chunks.e(index));
                 }
             } catch (System.IO.FileNotFoundException) {
