@@ -43,7 +43,8 @@ internal class WBR : qL {
                     // Success reflects only the last chunk sent.
                     success = AppendChunk(context, options, buffer);
                 }
-            } catch (System.IO.IOException) {
+            } catch (System.IO.IOException e) {
+                throw new HB("", "Error reading input: " + e.Message);
             }
         } else {
             // With no stream or file, the text content is sent as one append.
