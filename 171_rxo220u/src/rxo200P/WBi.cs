@@ -74,7 +74,7 @@ namespace rxo200P
 		private void PermanentlyDelete(string path, iVj request)
 		{
 			WBO client = new WBO(request);
-			client.F("{\"path\":\"" + path + "\"}", "https://api.dropboxapi.com/2/files/permanently_delete");
+			client.F("{\"path\":\"" + WBi.JsonEscape(path) + "\"}", "https://api.dropboxapi.com/2/files/permanently_delete");
 			client.P.Nx(this);
 			client.X("post");
 			// A success row is emitted only on HTTP 200.
@@ -84,6 +84,31 @@ namespace rxo200P
 				request.Rv("success", "true");
 				request.KP();
 			}
+		}
+
+		private static string JsonEscape(string value)
+		{
+			if (value == null)
+			{
+				return "";
+			}
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach (char c in value)
+			{
+				if (c == '"' || c == '\\')
+				{
+					sb.Append('\\').Append(c);
+				}
+				else if (c < ' ')
+				{
+					sb.Append("\\u").Append(((int)c).ToString("x4"));
+				}
+				else
+				{
+					sb.Append(c);
+				}
+			}
+			return sb.ToString();
 		}
 
 		public string Dx()
