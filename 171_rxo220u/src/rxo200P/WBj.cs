@@ -14,7 +14,7 @@ internal class WBj : WBL, qL {
         }
         // Each optional policy is added with a trailing comma, so force_async must always come
         // last to close the object.
-        body.bz("{\"path\":\"").bz(path).bz("\",");
+        body.bz("{\"path\":\"").bz(path.Replace("\\", "\\\\").Replace("\"", "\\\"")).bz("\",");
         if (aclUpdatePolicy != null) {
             // Policy values are lowercased to match the API's tag names.
             body.bz("\"acl_update_policy\":\"").bz(LF.oZ(aclUpdatePolicy).ToLower()).bz("\",");
