@@ -222,7 +222,7 @@ namespace rxo200P {
 
 
 		/// <summary>
-		/// When dV[0] is set, the fallback fR is returned in place of the detected name, and iI[0]
+		/// When dV[0] is set, the detected name is returned, otherwise the fallback fR, and iI[0]
 		/// gives the count of leading bytes to skip.
 		/// </summary>
 		protected internal virtual string B(byte[] data, string fR, bool[] dV, int[] iI) {
@@ -230,7 +230,7 @@ namespace rxo200P {
 
 			string ret;
 
-			if (!dV[0]) {
+			if (dV[0]) {
 				ret = detected;
 			} else {
 				ret = fR;
@@ -248,11 +248,10 @@ namespace rxo200P {
 				int[] a = new int[1];
 				string t = B(data, defaultCharset, z, a);
 				// For example, a 3-byte marker on a 100-byte chunk gives offset 3 and length 97;
-				// note that the offset becomes the marker size, not the previous offset plus that
-				// size.
+				// the offset becomes the previous offset plus the marker size.
 				if (z[0]) {
 					q = q - a[0];
-					p = a[0];
+					p = p + a[0];
 				}
 				decoder = new Oc(t, this);
 			}
