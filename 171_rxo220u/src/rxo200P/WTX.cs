@@ -17,10 +17,10 @@ namespace rxo200P {
         }
 
         public void iE(WPB writeTable) {
-            // Downloads the object named by the connection info (V) and passes it to the status
+            // Downloads the object named by writeTable and passes it to the status
             // listener.
             objectList = new WTg(xmlGetMetaConnInfo.n(), xmlGetMetaConnInfo.p());
-            objectList.X(xmlGetMetaConnInfo.V(), statusListener);
+            objectList.X(writeTable.X(), statusListener);
         }
 
         public WPB[] iq(WPB readTable) {
