@@ -67,11 +67,11 @@ namespace rxo200P {
                             // in an "in parents" clause. Its files are fetched by the
                             // sharedWithMeOnly mode instead.
                             if (LF.CY(queryClauses.GD(i), "SharedWithMe")) continue;
-                            ++csvIndex;
-                            data.bz("'").bz(queryClauses.GD(i)).bz("' in parents");
-                            if (i < objIndex + batchSize - 1 && i < queryClauses.EL() - 1) {
+                            if (csvIndex > 0) {
                                 data.bz(" or ");
                             }
+                            ++csvIndex;
+                            data.bz("'").bz(queryClauses.GD(i)).bz("' in parents");
                         }
                         data.bz(")");
                         // A batch whose ids were all skipped adds no query.
@@ -516,6 +516,7 @@ namespace rxo200P {
             root = root.GetSubTree(parentFolderPath, depth);
 
             ked<WPB> locations = new ked<WPB>();
+            fileIds = new iii<string, string>();
             if (root != null) {
                 ked<string> ids = root.GetIds();
 
