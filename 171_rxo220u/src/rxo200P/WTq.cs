@@ -72,6 +72,8 @@ internal class WTq : WMc
         {
 	        bucket = path.Substring(0, slash);
 	        prefix = path.Substring(slash + 1);
+        } else {
+	        bucket = path;
         }
 
         ObjectCollector collector = new ObjectCollector (bucket, prefix);
@@ -177,11 +179,11 @@ internal class WTq : WMc
             iBq values = row.Ka();
 
             string name = values.bP("name");
-            int slash = name.LastIndexOf('/');
+            int slash = name.TrimEnd('/').LastIndexOf('/');
             // A name ending in '/' is a folder placeholder object.
             bool isFile = !name.EndsWith("/");
             // Example: "dir/sub/a.txt" gives short name "a.txt".
-            string shortName = slash != -1 ? name.Substring(slash + 1) : name;
+            string shortName = (slash != -1 ? name.Substring(slash + 1) : name).TrimEnd('/');
 
             long modified = !LF.Sk(values.bP("updated")) ? HT.h(values.bP("updated")).ey() : -1;
 
