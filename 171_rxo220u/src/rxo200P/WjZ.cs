@@ -110,13 +110,13 @@ namespace rxo200P
 					reader = new iPg(file);
 					int size = (int)file.B();
 					// The file is split into equal 256 MiB chunks. Any remainder from the integer
-					// division is dropped, so a 300 MiB file gives one 300 MiB chunk. Sizes above
+					// division goes into the last chunk, so a 300 MiB file gives one 300 MiB chunk. Sizes above
 					// int range overflow at the cast.
 					int chunkCount = size / 268435456;
 					chunkCount = (chunkCount == 0) ? 1 : chunkCount;
 					for (int i = 0; i < chunkCount; i++)
 					{
-						chunks.Add(new byte[size / chunkCount]);
+						chunks.Add(new byte[(i == chunkCount - 1) ? size - (size / chunkCount) * i : size / chunkCount]);
 						reader.Lb(chunks.e(i));
 					}
 				}
