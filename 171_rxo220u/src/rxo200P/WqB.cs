@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using EvdeFen.ODBCDriver.Common;
 
 namespace rxo200P
@@ -77,14 +78,21 @@ namespace rxo200P
                 }
                 else
                 {
-                    // Rows are removed in the given order without re-indexing, so earlier
-                    // deletions shift the rows that later RowIds refer to.
+                    // Rows are removed from the highest RowId down, so earlier deletions do not
+                    // shift the rows that later RowIds refer to.
+                    List<int> ordered = new List<int>();
                     foreach (Object id in rowIds)
                     {
-                        // RowIds are one-based; they are converted to zero-based before deleting.
-                        int row = Wqy.l((int)id);
-                        cells.ER(row, count);
+                        ordered.Add((int)id);
                         item.Rv("RowId#", "" + id);
+                    }
+                    ordered.Sort();
+                    ordered.Reverse();
+                    foreach (int id in ordered)
+                    {
+                        // RowIds are one-based; they are converted to zero-based before deleting.
+                        int row = Wqy.l(id);
+                        cells.ER(row, count);
                     }
                 }
                 if (recalculate)
