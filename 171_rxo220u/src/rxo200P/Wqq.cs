@@ -76,7 +76,7 @@ namespace rxo200P
 
             // Opening a new file appends the sheet after the existing ones; a missing file starts
             // at index 0.
-            if (!LF.h(settings.dic))
+            if (LF.h(settings.dic))
             {
                 int count = engine.W();
                 engine.t(count);
