@@ -643,6 +643,7 @@ namespace rxo200P
 				if (sheetName.Length == 0)
 					return null;
 
+				sheetName = eiH.I(sheetName);
 				sheetIndex = workbook.m.xf(sheetName);
 				if (sheetIndex == -1)
 					return new eHM(eiW.edb, workbook);
