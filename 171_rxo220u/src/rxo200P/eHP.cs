@@ -24,9 +24,8 @@ namespace rxo200P
 			object[] values = new object[arguments.Length];
 			for (int index = 0; index < arguments.Length; index++)
 			{
-				// This checks the new array slot, which is still null at this point, against the
-				// shared marker node.
-				if (values[index] == (object)eHy.L && !function.xb(index))
+				// This checks the argument node against the shared marker node.
+				if ((object)arguments[index] == (object)eHy.L && !function.xb(index))
 				{
 					return eiW.S;
 				}
