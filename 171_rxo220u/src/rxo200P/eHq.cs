@@ -31,13 +31,13 @@ namespace rxo200P
 
 		public override eHy Dw(int row, int column, int sheet)
 		{
+			eHy moved = inner;
 			if (inner != null)
 			{
-				// The moved node returned here is discarded, so the result still wraps the
-				// original inner node.
-				inner.Dw(row, column, sheet);
+				// The moved node returned here is wrapped by the result.
+				moved = inner.Dw(row, column, sheet);
 			}
-			return new eHq(inner, l);
+			return new eHq(moved, l);
 		}
 
 		public override void xM(eWA.bM location)
