@@ -44,6 +44,7 @@ namespace rxo200P
       this.pendingCells = new ePU();
       this.sheets = new ePU();
       this.definedNames = new ejj<string, eHy>();
+      this.chartNames = new ejj<string, eHy>();
     }
 
     /// <summary>
@@ -1331,6 +1332,7 @@ namespace rxo200P
         {
           if (!this.owner.P)
           {
+            this.owner.eho = definedNameDisplay;
             throw new eAA(508, ex.n());
           }
           else
