@@ -74,6 +74,7 @@ namespace rxo200P
 
 		public void xG(ePN b)
 		{
+			this.fileName = null;
 			this.inputStream = b;
 			this.Open();
 		}
@@ -113,8 +114,9 @@ namespace rxo200P
 				}
 				relationshipPart = null;
 			}
-			// Only the current worksheet part is closed here; other cached parts stay in
-			// worksheetParts.
+			// Only the current worksheet part is closed here; the cache of worksheet parts is
+			// reset so none is reused by the next package.
+			this.worksheetParts = new ePU();
 			if (this.worksheetPart != null)
 			{
 				try
@@ -170,8 +172,7 @@ namespace rxo200P
 					GE(554, "InputStream close error: " + eAA.m(ex));
 				}
 			}
-			// fileName is not cleared here, so the next open still takes the file path before any
-			// stream.
+			// fileName is not cleared here; opening from a stream clears it.
 			inputStream = null;
 		}
 
