@@ -37,7 +37,7 @@ namespace rxo220u {
         if (!test) {
           count = 0;
         }
-        test = offset + count <= source.Length;
+        test = count <= source.Length - offset;
         if (!test) {
           count = source.Length - offset;
         }
