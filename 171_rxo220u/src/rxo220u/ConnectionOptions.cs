@@ -138,12 +138,21 @@ namespace rxo220u {
             this.extraValue.h(value);
         }
         /// <summary>
-        /// MemberwiseClone copies the SuY fields as references, so the copy shares those objects
-        /// with the original and a text set on one is seen by both.
+        /// MemberwiseClone copies the SuY fields as references; the texts that have setters are
+        /// then given their own SuY objects, so a text set on the copy is not seen by the original.
         /// </summary>
         public Object Clone() {
-            var copy = this.MemberwiseClone();
+            var copy = (ConnectionOptions)this.MemberwiseClone();
+            copy.nameValue = CopyText(this.nameValue);
+            copy.descriptionValue = CopyText(this.descriptionValue);
+            copy.pathValue = CopyText(this.pathValue);
+            copy.extraValue = CopyText(this.extraValue);
             return copy;
+        }
+        private static SuY CopyText(SuY source) {
+            var result = new SuY();
+            result.h(source.q());
+            return result;
         }
     }
 }
