@@ -586,7 +586,7 @@ namespace rxo220u
 									markerMap.h(flattenedPath);
 									if (recordPathTypes)
 									{
-										potentialColumns.HJ(flattenedPath, "array");
+										potentialColumns.HJ(flattenedPath, "object");
 									}
 								}
 								else if (akl && flattensArrays())
