@@ -176,14 +176,13 @@ namespace rxo220u {
 				if (!ok) {
 					result = WJR.F;
 				} else {
-					// Equal bounds are accepted. Random.Next treats its upper bound as exclusive
-					// except when low equals high, so high itself is never returned unless the
-					// bounds are equal.
+					// Equal bounds are accepted. Both bounds are inclusive, so low and high can
+					// each be returned.
 					ok = high[0] >= low[0];
 					if (!ok) {
 						result = WJR.w;
 					} else {
-						result = this.random.Next(low[0], high[0]);
+						result = (int)(low[0] + (long)(this.random.NextDouble() * ((long)high[0] - low[0] + 1)));
 					}
 				}
 			}
