@@ -364,9 +364,9 @@ namespace rxo220u {
       _builtInFunctions.i("SEARCH", LF);
     }
     public WAX q(string functionName) {
-      // Names are matched case-insensitively by upper-casing with the current culture; every key
+      // Names are matched case-insensitively by upper-casing with the invariant culture; every key
       // registered below is already upper case, so the registration must stay upper case too.
-      string upperName = functionName.ToUpper();
+      string upperName = functionName.ToUpperInvariant();
       WAX function = _builtInFunctions.S(upperName);
       WAX r;
       // A built-in name always wins over a custom one with the same name, since custom functions
