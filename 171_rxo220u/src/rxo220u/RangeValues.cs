@@ -35,9 +35,9 @@ namespace rxo220u
 		public object[] GetValues(bool skipEmpty)
 		{
 			cup values = new cup();
-		    // Literal rows take precedence over the range; an empty literal array falls through to
-		    // the range.
-		    if (literalValues != null && literalValues.Length > 0)
+		    // Literal rows take precedence over the range; an empty literal array gives an empty
+		    // result.
+		    if (literalValues != null)
 		    {
 				foreach (var literalRow in literalValues)
 				{
