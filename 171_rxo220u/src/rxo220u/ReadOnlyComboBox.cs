@@ -15,7 +15,7 @@ namespace rxo220u
 
 		protected override void OnKeyDown(KeyEventArgs e)
 		{
-			int mappedKey = MapVirtualKey((uint)e.KeyData, 2);
+			int mappedKey = MapVirtualKey((uint)e.KeyCode, 2);
 			char keyChar = Convert.ToChar(mappedKey);
 			bool isNonPrintable = !Char.IsLetterOrDigit(keyChar) && !Char.IsWhiteSpace(keyChar)
 				&& !Char.IsSeparator(keyChar) && !Char.IsPunctuation(keyChar)
