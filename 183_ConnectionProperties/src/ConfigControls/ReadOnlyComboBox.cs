@@ -27,7 +27,7 @@ namespace ConfigControls
         protected override void OnKeyDown(KeyEventArgs e)
         {
             // Get the unicode representation of this key.
-            int i = MapVirtualKey((uint)e.KeyData, 2);
+            int i = MapVirtualKey((uint)e.KeyCode, 2);
 
             // Convert it to a character.
             char c = Convert.ToChar(i & 0xFFFF);
