@@ -8,7 +8,7 @@ namespace ConnectionProperties {
 			
 			// Map type 2 turns the virtual key into its unshifted character, or 0 when the key has
 			// none, so arrow and function keys pass through.
-			int mapped = MapVirtualKey((uint)e.KeyData, 2);
+			int mapped = MapVirtualKey((uint)e.KeyCode, 2);
 			char c = Convert.ToChar(mapped);
 			bool printable = char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || char.IsSeparator(c) || char.IsPunctuation(c) || char.IsSymbol(c);
 			if (printable) {
