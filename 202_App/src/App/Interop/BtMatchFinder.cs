@@ -48,6 +48,7 @@ namespace App.Interop
     public void ResetMatcher()
     {
       Init();
+      Array.Clear(hash, 0, (int)hashSizeSum);
       cyclicBufferPos = 0;
       Skip(-1);
     }
