@@ -276,7 +276,7 @@ namespace dbo200c
 				string[] parts = DZ.ht(columnName, '.');
 				for (int level = node.depth; level < parts.Length - 1; level++)
 				{
-					if (node.path != null && repeatedColumns.ContainsKey(node.path))
+					if (repeatedColumns.ContainsKey(string.Join(".", parts, 0, level + 1)))
 					{
 						node = node.p(parts[level], "RECORD", "REPEATED");
 					}
