@@ -37,7 +37,6 @@ namespace EvdeFen.CSV {
       }
       if (ShP.wL(entry.J())) {
         result.e(this.GetSharedEntries());
-        return result;
       }
       if (entry.J().StartsWith("SharedWithMe/") && ShP.wL(entry.e("DriveId"))) {
         entry = new Ion(IoF.ONEDRIVE, this.GetSharedResourceName(entry.J()));
