@@ -69,13 +69,14 @@ namespace rxo220u {
 			SIl aggregatedResults = Sen.K(connInfo);
 			
 			// Both the shared folder itself and the drive root list the items shared with the
-			// user; the root does not list its own children.
+			// user; the root also lists its own children.
 			if (pO.QN(remoteResource.S(), "SharedWithMe") || pO.QN(remoteResource.S(), "SharedWithMe/")) {
 				// List all files in the shared all files folder
 				aggregatedResults.T(DiscoverSharedWithMe());
 			} else if (pO.YF(remoteResource.S())) {
 				// The root lists the shared files as well
 				aggregatedResults.T(DiscoverSharedWithMe());
+				aggregatedResults.T(DiscoverFilesRecursive(remoteResource));
 			} else if (remoteResource.S().StartsWith("SharedWithMe/") && pO.YF(remoteResource.C("DriveId"))) {
 				// Listing a subfolder of SharedWithMeFolder (DriveId unknown)
 				SeS returnDataModel = new SeS(Sec.OneDrive, GetRemotePath(remoteResource.S()));
