@@ -315,6 +315,15 @@ namespace SharePointProvider
                 }
             }
 
+            // For example "calculated(datetime)" becomes "datetime" here, but the final Value Type
+            // becomes "Calculated" below.
+            if (dataType.StartsWith("calculated"))
+            {
+                isCalculated = true;
+                dataType = StringHelper.G(dataType, "calculated".Length);
+                dataType = KeepLowercaseLetters(dataType);
+            }
+
             // Dates are rewritten as UTC-marked ISO text, for example 2020-01-02T03:04:05Z.
             // Booleans become 1 or 0.
             for (int index = 0; index < values.w(); index++)
@@ -331,15 +340,6 @@ namespace SharePointProvider
                 {
                     values.Q(index, BoolConverter.c((string)values.x(index)) ? "1" : "0");
                 }
-            }
-
-            // For example "calculated(datetime)" becomes "datetime" here, but the final Value Type
-            // becomes "Calculated" below.
-            if (dataType.StartsWith("calculated"))
-            {
-                isCalculated = true;
-                dataType = StringHelper.G(dataType, "calculated".Length);
-                dataType = KeepLowercaseLetters(dataType);
             }
 
             // LIKE is mapped from where its % wildcards sit: a leading % gives Contains and only a
