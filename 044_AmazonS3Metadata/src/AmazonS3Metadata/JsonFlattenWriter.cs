@@ -747,7 +747,7 @@ if (this.IsObjectOpened && !this.rootIsArray) {
 string nestedPath  = keyPath.ToString();
 pathStack2.u(nestedPath);
 if (this.trackValueTypes) {
-this.valueTypes.dC(nestedPath,  "array");
+this.valueTypes.dC(nestedPath,  "object");
 }
 }
 else if (this.IsArrayOpened && this.HasMaxDepth()) {
