@@ -202,7 +202,7 @@ namespace App.Failures
                                             n = !RecordsTypes;
                                             if (!n)
                                             {
-                                                KeyTypes.Qr(k, "array");
+                                                KeyTypes.Qr(k, "object");
                                             }
                                         }
                                         else
