@@ -106,7 +106,7 @@ internal partial class JsonStreamWriter : JsonStream
 								string path = E.ToString();
 								dyp.i(path);
 								if (F)
-									h.v(path, "array");
+									h.v(path, "object");
 							}
 							else if (IsArrayStart && HasDepthLimit())
 							{
