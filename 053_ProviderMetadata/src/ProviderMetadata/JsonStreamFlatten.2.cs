@@ -151,8 +151,8 @@ namespace ProviderMetadata
                                     Stack.t(key);
                                     if (HasNames)
                                     {
-                                        // This records "array" for an object start.
-                                        KeyTypes.A(key, "array");
+                                        // This records "object" for an object start.
+                                        KeyTypes.A(key, "object");
                                     }
                                 }
                                 else if (IsArrayStart && HasDepth())
