@@ -177,7 +177,7 @@ namespace QuickBooksAdapter
 										flag = !TrackKeyTypes;
 										if (!flag)
 										{
-											KeyTypes.Set(prefix, "array");
+											KeyTypes.Set(prefix, "object");
 										}
 									}
 									else
