@@ -130,7 +130,7 @@ namespace QueryEngine {
 										this.KeyPaths.R(arrayPath);
 										flag = !this.C;
 										if (!flag) {
-											this.ExcludedPaths.Put(arrayPath, "array");
+											this.ExcludedPaths.Put(arrayPath, "object");
 										}
 									} else {
 										flag = !this.ArrayOpened || !this.HasNameLimit();
