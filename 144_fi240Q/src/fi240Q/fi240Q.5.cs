@@ -379,7 +379,7 @@ namespace fi240Q
                                     currElemName = akh.ToString();
                                     F.v(currElemName);
                                     if (e){
-                                        r.T(currElemName, "array");
+                                        r.T(currElemName, "object");
                                     }
                                 }else if (aji && HasDepthLimit()){
                                     currElemName = akh.ToString();
