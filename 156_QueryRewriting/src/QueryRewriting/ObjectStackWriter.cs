@@ -85,7 +85,7 @@ namespace QueryRewriting {
 										text2 = aod.ToString();
 										this.E.R(text2);
 										if (C) {
-											aoe.W(text2, "array");
+											aoe.W(text2, "object");
 										}
 									} else if (isArray && HasArrayLimit()) {
 										text2 = aod.ToString();
