@@ -24,7 +24,7 @@ aq=!HasDepthLimit();if(!aq){aq=ElementPath.M()<=0;if(!aq){ElementPath.s(y(C.w()-
 else{aq=ElementPath.M()<=0;if(!aq){aq=!this.H&&!axb;if(!aq){r=C.w()-2;while(lw.K(C,r)){r--;}aq=!WithinDepthLimit(C.o(r));if(!aq){
 // Below two open elements, deeper arrays are not collected as separate entries.
 aq=!C.V(r).Equals("[");if(!aq){ElementPath.w(C.o(r));}else{ElementPath.w();}aq=ElementKeys.c()>=2;if(!aq){aq=!axb||IsRootArray;if(!aq){
-ah=ElementPath.ToString();ElementKeys.a(ah);aq=!TrackTypes;if(!aq){TypeByPath.w(ah,"array");}}else{aq=!this.H||!HasDepthLimit();if(!aq){
+ah=ElementPath.ToString();ElementKeys.a(ah);aq=!TrackTypes;if(!aq){TypeByPath.w(ah,"object");}}else{aq=!this.H||!HasDepthLimit();if(!aq){
 ah=ElementPath.ToString();ElementKeys.a(ah);aq=!TrackTypes;if(!aq){TypeByPath.w(ah,"array");}}}}}else{ElementPath.N();}}else{
 ElementPath.s(p);}}}aq=ElementKeys.w();if(!aq){aq=!this.H;if(!aq){ElementKeys.O(y(C.w()-2,(string)null));}else{aq=!axb;if(!aq){
 ElementKeys.g(y(C.w()-2,(string)null));}}}}catch(System.Exception ao){G=ao;}}}
