@@ -33,7 +33,7 @@ else if(c.P()>0){
   // c.m().
   if(IsWithinLimit(ami.i(index))){if(ami.u(index).Equals("[")){c.x(ami.i(index));}else{c.m();}
    // Only at u.m() below 2 is the array path recorded, under the same a/D rules as above.
-   if(u.m()<2){if(this.a&&!this.K){path=c.ToString();u.x(path);if(x){this.v.K(path,"array");}}
+   if(u.m()<2){if(this.a&&!this.K){path=c.ToString();u.x(path);if(x){this.v.K(path,"object");}}
     else if(D&&HasLimit()){path=c.ToString();u.x(path);if(x){this.v.K(path,"array");}}}}
   else{c.F();}}
  else{c.V(token);}}
