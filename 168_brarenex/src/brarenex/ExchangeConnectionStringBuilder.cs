@@ -602,7 +602,7 @@ namespace brarenex {
 				// TryGetValue reads the base dictionary, so the value returned is the stored
 				// string form. A bool set through a property comes back as "True" or "False", not
 				// as a Boolean.
-				if (TryGetValue(keyword, out value)) {
+				if (TryGetValue(keyword, out value) || TryGetFieldValue(keyword, out value)) {
 					return value;
 				} else {
 					throw KeywordNotSupported(keyword);
@@ -904,6 +904,21 @@ namespace brarenex {
 		/// </summary>
 		void SetValue(string keyword, object value) {
 			base[keyword] = Convert.ToString(value);
+		}
+
+		/// <summary>
+		/// Reads the typed property whose DisplayName matches the keyword, in its string form.
+		/// </summary>
+		bool TryGetFieldValue(string keyword, out object value) {
+			value = null;
+			foreach (var prop in GetType().GetProperties()) {
+				var attr = (DisplayNameAttribute)Attribute.GetCustomAttribute(prop, typeof(DisplayNameAttribute));
+				if (attr != null && keyComparer.Compare(attr.DisplayName, keyword) == 0) {
+					value = Convert.ToString(prop.GetValue(this, null));
+					return true;
+				}
+			}
+			return false;
 		}
 		#endregion
 
