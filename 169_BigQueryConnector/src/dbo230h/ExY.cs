@@ -32,8 +32,8 @@ namespace dbo230h
 		
 		/// <summary>
 		/// Drops a HAVING that only tests "row count &gt; 0" (or "0 &lt; row count") from a select
-		/// with GROUP BY items and no aggregate in its select list. The select is changed in place
-		/// and the same object returned.
+		/// without GROUP BY items and with no aggregate in its select list. The select is changed
+		/// in place and the same object returned.
 		/// </summary>
 		private static SOa DropRowCountHaving(SOa query)
 		{
@@ -45,7 +45,7 @@ namespace dbo230h
 			else
 			{
 				SOC select = (SOC)(object)query;
-				// Without GROUP BY items there is nothing to rewrite.
+				// With GROUP BY items the HAVING filters groups, so it is kept.
 				bool flag = select.uj() == null || !(select.uj().B() > 0);
 				if (!flag)
 				{
