@@ -20,15 +20,18 @@ namespace rno150J
 		}
 		
 		/// <summary>
-		/// Length-encoded integer: a first byte up to 251 is the value itself, 252 adds 2 bytes,
-		/// 253 adds 3 and 254 adds 8; any other first byte throws. For example FC 10 27 gives
-		/// 10000.
+		/// Length-encoded integer: a first byte below 251 is the value itself, 251 (NULL) gives -1,
+		/// 252 adds 2 bytes, 253 adds 3 and 254 adds 8; any other first byte throws. For example
+		/// FC 10 27 gives 10000.
 		/// </summary>
 		public long S()
 		{
 			int i = T();
-			if (i <= 251) {
+			if (i < 251) {
 				return i;
+			}
+			if (i == 251) {
+				return -1;
 			}
 			if (i == 252) {
 				return this.K();
@@ -95,7 +98,10 @@ namespace rno150J
 						int c2 = T();
 						if (c2 != 0) {
 							terminator = false;
-							ms.BF(c);
+							for (int z = 0; z < i; z++) {
+								ms.BF(c);
+							}
+							c = c2;
 							break;
 						}
 					}
