@@ -57,11 +57,15 @@ namespace Archiving {
 		public static long ReadLengthEncodedInt(IPacketReader reader)
 		{
 			int num = reader.aB();
-			// First-byte values up to 251 are returned as they are. 252, 253 and 254 select 2-, 3-
-			// and 8-byte values, and 255 throws.
-			if (num <= 251)
+			// First-byte values below 251 are returned as they are, and 251 (NULL) gives -1. 252, 253
+			// and 254 select 2-, 3- and 8-byte values, and 255 throws.
+			if (num < 251)
             {
 				return (long) num;
+			}
+			else if (num == 251)
+			{
+				return -1L;
 			}
 			else if (num == 252)
 			{
