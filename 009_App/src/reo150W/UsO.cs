@@ -1884,22 +1884,22 @@ namespace reo150W
 				bccList = "";
 				index = 0;
 				while (index < imap.VC()) {
-					skip = toNames.Equals("");
+					skip = toNames.Equals("") || !(imap.gq(index) == 0);
 					if (!skip) {
 						toNames += ", ";
 					}
 
-					skip = toEmails.Equals("");
+					skip = toEmails.Equals("") || !(imap.gq(index) == 0);
 					if (!skip) {
 						toEmails += ", ";
 					}
 
-					skip = ccNames.Equals("");
+					skip = ccNames.Equals("") || !(imap.gq(index) == 1);
 					if (!skip) {
 						ccNames += ", ";
 					}
 
-					skip = ccEmails.Equals("");
+					skip = ccEmails.Equals("") || !(imap.gq(index) == 1);
 					if (!skip) {
 						ccEmails += ", ";
 					}
