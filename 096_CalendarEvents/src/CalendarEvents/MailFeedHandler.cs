@@ -96,19 +96,19 @@ namespace CalendarEvents
 			index = 0;
 			while (index < addresses.j())
 			{
-				if (!toNames.Equals(""))
+				if (!toNames.Equals("") && addresses.O(index) == 0)
 				{
 					toNames += ", ";
 				}
-				if (!toAddresses.Equals(""))
+				if (!toAddresses.Equals("") && addresses.O(index) == 0)
 				{
 					toAddresses += ", ";
 				}
-				if (!ccNames.Equals(""))
+				if (!ccNames.Equals("") && addresses.O(index) == 1)
 				{
 					ccNames += ", ";
 				}
-				if (!ccAddresses.Equals(""))
+				if (!ccAddresses.Equals("") && addresses.O(index) == 1)
 				{
 					ccAddresses += ", ";
 				}
