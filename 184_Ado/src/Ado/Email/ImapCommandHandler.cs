@@ -1898,19 +1898,19 @@ namespace Ado.Email
 				string fullBcc = "";
 				for (int index = 0; index < client.DP(); ++index)
 				{
-					if (!toNames.Equals(""))
+					if (!toNames.Equals("") && client.IC(index) == 0)
 					{
 						toNames += ", ";
 					}
-					if (!toEmails.Equals(""))
+					if (!toEmails.Equals("") && client.IC(index) == 0)
 					{
 						toEmails += ", ";
 					}
-					if (!ccNames.Equals(""))
+					if (!ccNames.Equals("") && client.IC(index) == 1)
 					{
 						ccNames += ", ";
 					}
-					if (!ccEmails.Equals(""))
+					if (!ccEmails.Equals("") && client.IC(index) == 1)
 					{
 						ccEmails += ", ";
 					}
