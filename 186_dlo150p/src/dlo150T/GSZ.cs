@@ -1407,19 +1407,19 @@ namespace dlo150T {
 
 				string toNames = "", toEmails = "", ccNames = "", ccEmails = "", toList = "", ccList = "", bccList = "";
 				for (int index = 0; index < client.NN(); index++) {
-					if (!toNames.Equals("")) {
+					if (!toNames.Equals("") && client.PF(index) == AddressTypeTo) {
 						toNames += ", ";
 					}
 
-					if (!toEmails.Equals("")) {
+					if (!toEmails.Equals("") && client.PF(index) == AddressTypeTo) {
 						toEmails += ", ";
 					}
 
-					if (!ccNames.Equals("")) {
+					if (!ccNames.Equals("") && client.PF(index) == AddressTypeCc) {
 						ccNames += ", ";
 					}
 
-					if (!ccEmails.Equals("")) {
+					if (!ccEmails.Equals("") && client.PF(index) == AddressTypeCc) {
 						ccEmails += ", ";
 					}
 
