@@ -78,8 +78,8 @@ namespace dwo200f
     private void PermanentlyDelete(string path, RSBContext context)
     {
       dci request = new dci(context);
-      // The path goes into the JSON body as is, with no escaping.
-      request.nd("{\"path\":\"" + path + "\"}", "https://api.dropboxapi.com/2/files/permanently_delete");
+      // The path is escaped for the JSON body.
+      request.nd("{\"path\":\"" + JsonEscape(path) + "\"}", "https://api.dropboxapi.com/2/files/permanently_delete");
       request.cqa.Pj(this);
       request.N("post");
       // A row is pushed only on HTTP 200, so other statuses give no output.
@@ -88,6 +88,31 @@ namespace dwo200f
         context.SetOutput("success", "true");
         context.PushItem();
       }
+    }
+
+    private static string JsonEscape(string value)
+    {
+      if (value == null)
+      {
+        return "";
+      }
+      System.Text.StringBuilder sb = new System.Text.StringBuilder();
+      foreach (char c in value)
+      {
+        if (c == '"' || c == '\\')
+        {
+          sb.Append('\\').Append(c);
+        }
+        else if (c < ' ')
+        {
+          sb.Append("\\u").Append(((int)c).ToString("x4"));
+        }
+        else
+        {
+          sb.Append(c);
+        }
+      }
+      return sb.ToString();
     }
 
     public string Info()
