@@ -23,7 +23,7 @@ namespace drarozo
 			}
 			else
 			{
-				float x = ud.E.lO(args[0], -2);
+				double x = ud.E.lv(args[0], -2);
 
 				if (-1 > x || x > 1)
 				{
