@@ -70,8 +70,8 @@ namespace BigQueryConnector {
 		}
 		public string GroupControl()
 		{
-			// This returns the transaction control number, not the group control number.
-			string value = transactionControl;
+			// This returns the group control number.
+			string value = groupControl;
 			return value;
 		}
 		public bool IsUnaRead()
