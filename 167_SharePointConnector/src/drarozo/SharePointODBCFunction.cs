@@ -293,10 +293,12 @@ internal class RadiansFunction : ud
 					Truncated  = true;
 			}
 			
-			// First rounds to the number of decimals written in the text. This pulls the double
-			// back to the written value before the requested rounding, so 2.675 stored as
-			// 2.67499... still rounds to 2.68 at precision 2.
-			double	newnum = RoundTo( nDestPS, sourcenum );
+			// First rounds to the number of decimals written in the text, unless the text uses
+			// exponent notation. This pulls the double back to the written value before the
+			// requested rounding, so 2.675 stored as 2.67499... still rounds to 2.68 at precision 2.
+			double	newnum = sourcenum;
+			if ( sNumber.IndexOfAny( new char[] { 'E', 'e' } ) < 0 )
+				newnum = RoundTo( nDestPS, sourcenum );
 			if ( Truncated )
 				newnum = Truncate(precision, newnum);
 			else
