@@ -182,10 +182,11 @@ namespace dbo230h {
 			string logicalType = logicalTypeNode.GetText();
 			if (ESZ.c.Equals(logicalType)) {
 				field.L = EhE.Decimal;
-				// Decimal needs both precision and scale. If either one is missing, Get returns
-				// null and this line throws.
+				// Decimal needs precision; if it is missing, Get returns null and this line throws.
+				// A missing scale gives 0.
 				field.i = int.Parse(obj.Get("precision").GetText());
-				field.Y = int.Parse(obj.Get("scale").GetText());
+				JsonNode scale = obj.Get("scale");
+				field.Y = scale != null ? int.Parse(scale.GetText()) : 0;
 			} else if (ESZ.M.Equals(logicalType)) {
 				field.L = EhE.Uuid;
 			} else if (ESZ.D.Equals(logicalType)) {
