@@ -72,7 +72,8 @@ namespace rxo220u {
 							break;
 						}
 					} 
-				} catch(IOException) {
+				} catch(IOException ex) {
+					throw new Af("", "Error reading input: "+ex.Message);
 				}
 			} else {								 
 				byte[] content=pO.FE(parameters.O()); 				
