@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using evdefen.util;
 using evdefen.core;
 
@@ -73,13 +74,20 @@ namespace rxo220u
 				}
 				else
 				{
-					// Each id removes "count" rows starting at its own position. Earlier deletions
-					// shift the rows below, so later ids then point at different content.
+					// Each id removes "count" rows starting at its own position. Rows are removed
+					// from the highest id down, so earlier deletions do not shift later ids.
+					List<int> ordered = new List<int>();
 					foreach(int rowId in rowIds)
+					{
+						ordered.Add(rowId);
+						context.aa("RowId#", "" + rowId);
+					}
+					ordered.Sort();
+					ordered.Reverse();
+					foreach(int rowId in ordered)
 					{
 						int rowIndex = SkS.S(rowId);
 						writer.eX(rowIndex, count);
-						context.aa("RowId#", "" + rowId);
 					}
 				}
 				if (recalculate)
