@@ -21,8 +21,8 @@ namespace rxo220u
 			tracker.K(this.function.PH());
 			object[] values = new object[this.args.Length];
 			for (int p = 0;p < this.args.Length; p++) {
-				// values[p] is still null at this point, so this check compares an unset slot.
-				if (values[p] == (object) WWu.r && !this.function.tt(p))
+				// This checks the argument node against the shared empty-argument marker.
+				if ((object) this.args[p] == (object) WWu.r && !this.function.tt(p))
 					return WJR.J;
 				values[p] = this.args[p].WQ(row, column, sheet, tracker);
 				// An error argument stops the call unless the function accepts errors.
