@@ -1144,9 +1144,8 @@ namespace App.Failures
 			object[] values = new object[this.arguments.Length];
 			for (int i = 0; i < this.arguments.Length; i++)
 			{
-				// The values array is freshly allocated, so values[i] has not been assigned yet
-				// when this check runs.
-				if (values[i] == ExpressionNode.PendingArgument && !this.function.IsOptionalArgument(i))
+				// This checks the argument node against the shared empty-argument marker.
+				if (this.arguments[i] == ExpressionNode.PendingArgument && !this.function.IsOptionalArgument(i))
 				{
 					return Sentinel.c;
 				}
