@@ -1158,7 +1158,7 @@ namespace QueryRewriting
       // ROUND first re-rounds x to the number of decimals in its own text form, then applies the
       // requested precision. Example: "2.345" has three decimals, so x is rounded to 2.345 before
       // rounding to y places. A value without '.' gets zero here and is rounded to a whole number
-      // first.
+      // first. Text in exponent notation, such as "1E-05", skips this pre-rounding.
       string value = ScalarFunctionBase.ValueConverter.pn(parametros[0], null);
       int num = value.IndexOf('.');
       int num2 = 0;
@@ -1186,7 +1186,7 @@ namespace QueryRewriting
 
       // This pre-rounding runs before truncation too, so with the third argument set the value is
       // truncated after the first rounding, not the raw double.
-      double num5 = RoundTo(num2, x);
+      double num5 = value.IndexOfAny(new char[] { 'E', 'e' }) > -1 ? x : RoundTo(num2, x);
       if (flag)
       {
         num5 = TruncateTo(num3, num5);
