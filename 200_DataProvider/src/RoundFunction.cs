@@ -56,8 +56,8 @@ namespace DataProvider {
                     }
                 }
                 // Rounding to the input's own scale before the real rounding means, for example,
-                // 2.675 is treated as exactly 2.675.
-                rounded = RoundToDigits(scale, number);
+                // 2.675 is treated as exactly 2.675. Exponent text such as 1E-05 skips this step.
+                rounded = (text.IndexOfAny(new char[] { 'E', 'e' }) > -1) ? number : RoundToDigits(scale, number);
                 check = (truncate == true);
                 if ((check == true)) {
                     rounded = TruncateToDigits(digits, rounded);
