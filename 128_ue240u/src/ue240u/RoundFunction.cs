@@ -53,7 +53,7 @@ namespace ue240u
 
                 // This first pass clears binary noise such as 2.675 stored as 2.67499… before the
                 // real rounding.
-                num3 = RoundToPlaces(num2, num3);
+                num3 = text.IndexOfAny(new char[] { 'E', 'e' }) > -1 ? num3 : RoundToPlaces(num2, num3);
                 if (flag)
                 {
                     num3 = TruncateToPlaces(num4, num3);
