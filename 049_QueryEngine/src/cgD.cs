@@ -1443,10 +1443,11 @@ namespace QueryEngine
                     }
                 }
                 // The first argument is rounded to the number of decimals it was written with,
-                // taken from its text, before the requested length is applied. This clears binary
+                // taken from its text, before the requested length is applied; text in exponent
+                // notation (e.g. "1E-05") skips this first pass. This clears binary
                 // noise from the double, e.g. "2.675" is rounded to 3 places first, so the later
                 // rounding to 2 places works on a cleaned value.
-                double rounded = this.RoundTo(decimals, value);
+                double rounded = text.IndexOfAny(new char[] { 'E', 'e' }) > -1 ? value : this.RoundTo(decimals, value);
                 if (truncate)
                 {
                     rounded = this.TruncateTo(length, rounded);
