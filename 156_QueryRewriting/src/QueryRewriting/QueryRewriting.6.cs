@@ -491,8 +491,8 @@ namespace QueryRewriting
                 return null;
             }
             // The scale is the number of characters after the first '.' in the text form. The
-            // value is first rounded to its own scale, then to the requested digits. For "2.345"
-            // the scale is 3.
+            // value is first rounded to its own scale, unless the text uses exponent notation, then
+            // to the requested digits. For "2.345" the scale is 3.
             string text = ScalarFunctionBase.Converter.ConvertToString(args[0], null);
             int dotIndex = text.IndexOf('.');
             int scale = 0;
@@ -516,7 +516,7 @@ namespace QueryRewriting
                     truncate = true;
                 }
             }
-            double result = this.RoundToDigits(scale, value);
+            double result = text.IndexOfAny(new char[] { 'E', 'e' }) > -1 ? value : this.RoundToDigits(scale, value);
             if (truncate)
             {
                 result = this.TruncateToDigits(digits, result);
