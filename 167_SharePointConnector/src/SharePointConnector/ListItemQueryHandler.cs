@@ -183,13 +183,13 @@ namespace SharePointConnector {
                             flag = !calculated[index];
                             if (!flag)
                             {
-                                // Only calculated columns whose value contains ";#" go through
-                                // StringUtil.G with the separator's length. Other values are
-                                // stored unchanged.
+                                // Only calculated columns whose value contains ";#" have
+                                // everything up to and including the separator dropped. Other
+                                // values are stored unchanged.
                                 flag = value.IndexOf(";#") < 0;
                                 if (!flag)
                                 {
-                                    value = StringUtil.G(value, ";#".Length);
+                                    value = StringUtil.G(value, value.IndexOf(";#") + ";#".Length);
                                 }
                             }
                             row.f((int) columnIndexes.S((object) column), (object) value);
@@ -197,14 +197,14 @@ namespace SharePointConnector {
                     }
                     j++;
                 }
-                Request.hR().vj(row);
-                // The marker is written only into the last row of each item's batch, and after the
-                // row has been handed to vj.
+                // The marker is written only into the last row of each item's batch, before the
+                // row is handed to vj.
                 bool isLastRow = i < this.Rows.S() - 1;
                 if (!isLastRow)
                 {
                     row.f((int) columnIndexes.S((object) "rows@next"), (object) nextMarker);
                 }
+                Request.hR().vj(row);
                 Request.hs();
                 i++;
             }
