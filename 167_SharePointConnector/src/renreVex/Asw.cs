@@ -95,8 +95,10 @@ namespace renreVex
 							// For PKCS#12, the private key with the same key id is also loaded
 							// into r, so the certificate and key returned later belong together.
 							pkcs12.fdr = new AsA((AEo)pkcs12.fdp.J(index));
-							if (!Als.ns((String)pkcs12.Y.J(index)))
+							pkcs12.r = null;
+							if (!Als.ns(pkcs12.D((String)pkcs12.Y.J(index))))
 							{
+								pkcs12.r = new AsF();
 								AQZ.mh(pkcs12.r, pkcs12.D((String)pkcs12.Y.J(index)));
 							}
 						}
@@ -455,7 +457,7 @@ namespace renreVex
 			fdr = fdp.T() == 0 ? null : new AsA((AEo)fdp.J(0));
 
 			// load the private key matching the first certificate, if any
-			if (Als.ns(D((string)this.Y.J(0))))
+			if (fdp.T() == 0 || Als.ns(D((string)this.Y.J(0))))
 				return;
 			r = new AsF();
 			AQZ.mh(r, D((String)this.Y.J(0)));
@@ -532,13 +534,25 @@ namespace renreVex
 		// decrypt with the given password; an empty password is also tried in its other form ("" or "\0")
 		private byte[] DecryptWithFallback(byte[] data, String algorithm, AQp parameters)
 		{
-			byte[] result = Decrypt(data, algorithm, parameters);
+			byte[] result = null;
+			Exception failure = null;
+			bool emptyPassword = this.password.Equals("") || this.password.Equals("\0");
+			try
+			{
+				result = Decrypt(data, algorithm, parameters);
+			}
+			catch (Exception ex)
+			{
+				if (!emptyPassword)
+					throw;
+				failure = ex;
+			}
 			
 			// Some tools derive the key from an empty password as no bytes and others as a single
 			// terminating zero, so an empty password is retried in the other form. The retry is
 			// kept only when its output parses, and any failure in the retry leaves the first
 			// result in place.
-			if ((this.password.Equals("") || this.password.Equals("\0")) && !AQE.Qr(result))
+			if (emptyPassword && (failure != null || !AQE.Qr(result)))
 			{
                 String saved = this.password;
                 try
@@ -549,7 +563,10 @@ namespace renreVex
                     this.password = this.password.Equals("") ? "\0" : "";
                     byte[] retry = Decrypt(data, algorithm, parameters);
                     if (AQE.Qr(retry))
+                    {
                         result = retry;
+                        failure = null;
+                    }
                 }
                 catch
                 {
@@ -559,6 +576,9 @@ namespace renreVex
                     this.password = saved;
                 }
 			}
+
+			if (failure != null)
+				throw failure;
 
             return result;
 		}
