@@ -196,10 +196,23 @@ namespace ConnectionProperties
 
 		private byte[] DecryptContent(byte[] encrypted, string algorithm, Asn1Collection parameters)
 		{
-			byte[] result = DecryptWithAlgorithm(encrypted, algorithm, parameters);
+			byte[] result = null;
+			System.Exception failure = null;
+			try
+			{
+				result = DecryptWithAlgorithm(encrypted, algorithm, parameters);
+			}
+			catch (System.Exception ex)
+			{
+				if (!this.a.Equals("") && !this.a.Equals("\0"))
+				{
+					throw;
+				}
+				failure = ex;
+			}
 			// A non-empty password is used as given. With an empty or NUL password, the other of
-			// the two is tried when the first result does not parse as ASN.1.
-			if ((!this.a.Equals("") && !this.a.Equals("\0")) || Asn1Stream.Kp(result))
+			// the two is tried when the first attempt throws or its result does not parse as ASN.1.
+			if ((!this.a.Equals("") && !this.a.Equals("\0")) || (failure == null && Asn1Stream.Kp(result)))
 			{
 				return result;
 			}
@@ -211,18 +224,22 @@ namespace ConnectionProperties
 				if (Asn1Stream.Kp(retry))
 				{
 					result = retry;
+					failure = null;
 				}
-				return result;
 			}
 			catch (System.Exception)
 			{
-				return result;
 			}
 			finally
 			{
 				// The original password is always restored, even when the retry throws.
 				this.a = password;
 			}
+			if (failure != null)
+			{
+				throw failure;
+			}
+			return result;
 		}
 
 		private byte[] DecryptWithAlgorithm(byte[] encrypted, string algorithm, Asn1Collection parameters)
