@@ -175,8 +175,17 @@ namespace dxo200P {
         /// the retry throws.
         /// </summary>
         private byte[] DecryptContent(byte[] data, string algorithmOid, SlI parameters) {
-            byte[] buffer = Decrypt(data, algorithmOid, parameters);
-            bool flag = (!dzg.Equals("") && !dzg.Equals("\0")) || SDF.Le(buffer);
+            byte[] buffer = null;
+            System.Exception failure = null;
+            try {
+                buffer = Decrypt(data, algorithmOid, parameters);
+            } catch (System.Exception exception) {
+                if (!dzg.Equals("") && !dzg.Equals("\0")) {
+                    throw;
+                }
+                failure = exception;
+            }
+            bool flag = (!dzg.Equals("") && !dzg.Equals("\0")) || (failure == null && SDF.Le(buffer));
             if (!flag) {
                 string savedPassword = dzg;
                 try {
@@ -185,11 +194,15 @@ namespace dxo200P {
                     flag = !SDF.Le(retry);
                     if (!flag) {
                         buffer = retry;
+                        failure = null;
                     }
                 } catch (System.Exception exception) {
                 } finally {
                     dzg = savedPassword;
                 }
+            }
+            if (failure != null) {
+                throw failure;
             }
             return buffer;
         }
