@@ -117,16 +117,28 @@ namespace DataProvider {
     }
     
     private byte[] DecryptWithFallback(byte[] data, string algorithm, BerNode parameters) {
-      byte[] result = Decrypt(data, algorithm, parameters);
+      byte[] result = null;
+      Exception failure = null;
+      bool emptyPassword = password.Equals("") || password.Equals("\x0");
+      try {
+        result = Decrypt(data, algorithm, parameters);
+      }
+      catch (Exception ex) {
+        if (!emptyPassword) {
+          throw;
+        }
+        failure = ex;
+      }
       // For an empty or "\x0" password, a failed result is retried with the other form; the retry
       // is kept only if it succeeds.
-      if ((password.Equals("") || password.Equals("\x0")) && !BerWriter.tm(result)) {
+      if (emptyPassword && (failure != null || !BerWriter.tm(result))) {
         string saved = password;
         try {
           password = (password.Equals("")) ? "\x0" : "";
           byte[] retry = Decrypt(data, algorithm, parameters);
           if (BerWriter.tm(retry)) {
             result = retry;
+            failure = null;
           }
         }
         catch (Exception) {
@@ -135,6 +147,9 @@ namespace DataProvider {
           // The password is restored even when the retry throws.
           password = saved;
         }
+      }
+      if (failure != null) {
+        throw failure;
       }
       return result;
     }
