@@ -134,7 +134,7 @@ namespace dbo220V
 						throw new lj("BigQuery", "Timed out waiting for writer to produce page");
 					}
 				}
-				if (pageFilled[0])
+				if (pageFilled[0] && (!pageFilled[1] || writeIndex == 1))
 				{
 					readIndex = 0;
 					result = firstPage;
