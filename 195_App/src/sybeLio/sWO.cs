@@ -52,8 +52,8 @@ namespace sybeLio {
 
                 hWa<ArrayList> page;
 
-                // The writer takes page 0 if it is free and otherwise page 1. The reader prefers
-                // page 0 as well, so V must follow every N to keep filledPages matching the flags.
+                // The writer takes page 0 if it is free and otherwise page 1. The reader takes the
+                // older page, so V must follow every N to keep filledPages matching the flags.
                 if (!pageFilled[0]) {
                     writeIndex = 0;
                     page = firstPage;
@@ -91,7 +91,7 @@ namespace sybeLio {
                     }
                 }
 
-                if (pageFilled[0]) {
+                if (pageFilled[0] && (!pageFilled[1] || writeIndex == 1)) {
                     readIndex = 0;
                     return firstPage;
                 }
