@@ -34,7 +34,7 @@ namespace dbo200c {
     protected internal override string tW(NIN table) {
       string text = base.tW(table);
       if (table.jW() || table.jv()) return text;
-      if (table.jq()) return text;
+      if (!table.jq()) return text;
       return text + " AS [" + table.k() + "]";
     }
 
