@@ -90,7 +90,7 @@ namespace BigQueryConnector
 			}
 			else
 			{
-				flag = table.GK();
+				flag = !table.GK();
 				if (flag)
 				{
 					result = text;
