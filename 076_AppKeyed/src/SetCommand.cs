@@ -93,10 +93,11 @@ namespace App.Keyed
 					name = "NAMES";
 					ParserHelper.R(this, parser);
 					string charset = parser.O();
-					// The word after the charset is consumed even when it is not COLLATE, and a
+					// The word after the charset is consumed only when it is COLLATE, and a
 					// collation is stored as "charset.collation".
-					word = parser.O();
-					if (TextComparer.T(word, "COLLATE")) {
+					ParserHelper.R(this, parser);
+					if (!parser.On() && TextComparer.T(parser.u().K, "COLLATE")) {
+						parser.Y();
 						ParserHelper.R(this, parser);
 						string collation = parser.O();
 						value = charset + "." + collation;
