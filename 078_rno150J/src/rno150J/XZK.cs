@@ -105,8 +105,9 @@ namespace rno150J {
 					isspecialvariable = true;
 					varName = "NAMES";
 					string charset = XZY.j(sql, true);
-					token = XZY.K(sql);
-					if (XFY.i(token, "COLLATE")) {
+					XZY.v(sql);
+					if (!sql.Bj() && XFY.i(sql.l().F, "COLLATE")) {
+						sql.A();
 						string collate = XZY.j(sql, true);
 						value = charset + "." + collate;
 					} else {
