@@ -284,6 +284,7 @@ namespace rxo220u
 								Byte [] command = AMf.TI(base.q());
 								base.j = null;
 								base.G(false);
+								this.px().f();
 								this.x(command, 0, command.Length);
 								((AVB) this).q = 2;
 							}
