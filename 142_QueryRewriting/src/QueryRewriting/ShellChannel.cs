@@ -213,6 +213,7 @@ namespace QueryRewriting
 						commandBytes = StringHelper2.iU(this.GetCommand());
 						this.d = null;
 						base.SetClosed(false);
+						this.GetOutputBuffer().K();
 						base.i(commandBytes, 0, commandBytes.Length);
 						base.ktb = 2;
 						break;
