@@ -185,6 +185,7 @@ namespace Archiving {
                                 byte[] a = ByteConverter.ToBytes(this.GetPendingLine());
                                 this.lastError = null;
                                 this.SetClosed(false);
+                                this.GetResponseBuffer().Clear();
                                 this.Send(a, 0, a.Length);
                                 this.state = 2;
                                 break;
