@@ -477,7 +477,7 @@ namespace DataProvider {
 			// A positive range start turns the request into a resume from that byte offset. The
 			// header is removed in the finally block so it never carries over to other requests.
 			if (rangeStart > 0L) {
-				base.SetHttpHeader("Range", "bytes=" + rangeStart);
+				base.SetHttpHeader("Range", "bytes=" + rangeStart + "-");
 				rangeSet = true;
 			}
 			if (GetResponseBodyStream() != null) {
@@ -732,11 +732,11 @@ namespace DataProvider {
 			TextBuilder3 options = new TextBuilder3();
 			ConnectionProperties<string, string> properties = new ConnectionProperties<string, string>();
 			ReloadCredentials();
-			// The folder part is everything before the last '/'. Any folder found is appended to
+			// The folder part is everything before the last '/'. Any folder found replaces
 			// the subfolder setting, so it also affects later list queries.
 			string folder = StringSlicer.g(remoteName, 0, remoteName.LastIndexOf("/") < 0 ? 0 : remoteName.LastIndexOf("/"));
 			if (!StringUtil.vO(folder)) {
-				subfolder.Append(base.SiteUrlBase.GetText());
+				subfolder.SetText(base.SiteUrlBase.GetText());
 				subfolder.Append(GetResolvedLibraryPath());
 				subfolder.Append("/");
 				subfolder.Append(folder);
