@@ -578,10 +578,10 @@ namespace AmazonS3Metadata
 			mN();
 			bool rangeSet = false;
 			// A positive resume offset asks the server for the rest of the file from that byte,
-			// e.g. offset 1024 sends "bytes=1024".
+			// e.g. offset 1024 sends "bytes=1024-".
 			if (resumeOffset > 0L)
 			{
-				e("Range", "bytes=" + resumeOffset);
+				e("Range", "bytes=" + resumeOffset + "-");
 				rangeSet = true;
 			}
 
