@@ -657,11 +657,11 @@ namespace rxo220u
 
             bool rangeSet = false;
             // A positive resumeOffset asks the server for the bytes from that offset on, for
-            // example "bytes=1024" to resume after 1 KB. The header is removed in the finally
+            // example "bytes=1024-" to resume after 1 KB. The header is removed in the finally
             // block so later requests do not inherit it.
             if (resumeOffset > 0)
             {
-                this.R("Range", "bytes=" + resumeOffset);
+                this.R("Range", "bytes=" + resumeOffset + "-");
                 rangeSet = true;
             }
 
