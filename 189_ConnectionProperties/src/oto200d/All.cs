@@ -987,7 +987,7 @@ namespace oto200d {
                 } else if (certificate != null) {
                     if ((allowTls13 == true) && (suite.minVersion == 772)) {
                         candidates.Add(suite);
-                    } else if ((certificate.wR() == 1) && (suite.RC() == true)) {
+                    } else if ((certificate.wR() == 1) && (suite.RC() == true) && ((suite.Rz() == false) || (hasSupportedCurve == true))) {
                         candidates.Add(suite);
                     } else if ((certificate.wR() == 2) && (suite.Rl() == true)) {
                         candidates.Add(suite);
