@@ -994,7 +994,7 @@ namespace lanteren
 					{
 						candidates.Add(suite);
 					}
-					else if (certificate.UF() == 1 && suite.UsesRsaCertificate())
+					else if (certificate.UF() == 1 && suite.UsesRsaCertificate() && (!suite.IsEllipticCurve() || curveSupported))
 					{
 						candidates.Add(suite);
 					}
