@@ -194,7 +194,7 @@ namespace belmelia {
             nodekey = t(basenodekey, fieldotherxpath, fieldotherindex);
           }
 
-          if(QTA.X(nodekey, 0, nodekey.Length - 1).Equals("/"))
+          if(nodekey.EndsWith("/"))
           {
             nodekey = QTA.X(nodekey, 0, nodekey.Length - 1);
           }
