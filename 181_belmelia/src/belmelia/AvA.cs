@@ -198,7 +198,7 @@ namespace belmelia {
           }
 
           // Drops a trailing "/" so an empty step does not become an empty "t:" element.
-          if(QTA.X(nodekey, 0, nodekey.Length - 1).Equals("/"))
+          if(nodekey.EndsWith("/"))
           {
             nodekey = QTA.X(nodekey, 0, nodekey.Length - 1);
           }
