@@ -151,8 +151,8 @@ namespace caldeRa {
             objectPath = d(basePath, keyMap, index);
           }
 
-          // ROR.K with length Length-1 is compared to "/" to detect and drop a trailing slash.
-          if (ROR.K(objectPath, 0, objectPath.Length - 1).Equals("/")) {
+          // A trailing slash is detected and dropped.
+          if (objectPath.EndsWith("/")) {
             objectPath = ROR.K(objectPath, 0, objectPath.Length - 1);
           }
 
