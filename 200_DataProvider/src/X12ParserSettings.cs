@@ -77,9 +77,8 @@ namespace DataProvider {
                 syntax = new Hl7MessageParser();
                 break;
             case 6:
-                // Only the JSON-style handler takes the element prefix and the comments flag. They
-                // are read here once, so changing them later has no effect until the standard is
-                // set again.
+                // Only the JSON-style handler takes the element prefix and the comments flag. Their
+                // setters also pass later changes on to it.
                 syntax = new X12Document();
                 ((X12Document)syntax).SetStrict(useRepetitionSeparator);
                 ((X12Document)syntax).SetExpanded(allowSpaceDelimiter);
@@ -151,6 +150,9 @@ namespace DataProvider {
         }
         public void SetJsonElementPrefix(String value) {
             jsonElementPrefix = value;
+            if (standardId == 6) {
+                ((X12Document)syntax).SetTagNames(value);
+            }
         }
         public bool GetCheckIsaQualifiers() {
             bool result = checkIsaQualifiers;
@@ -193,6 +195,9 @@ namespace DataProvider {
         }
         public void SetOutputCommentsToJson(bool value) {
             outputCommentsToJson = value;
+            if (standardId == 6) {
+                ((X12Document)syntax).SetEmitComposites(value);
+            }
         }
         public EdiSchema2 GetSchemaDocument() {
             EdiSchema2 result = schema;
