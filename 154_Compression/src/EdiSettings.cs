@@ -209,6 +209,10 @@ namespace Compression
 		public void SetJsonElementPrefix(string value)
 		{
 			jsonElementPrefix = value;
+			if (ediStandard == 6)
+			{
+				((IEdiEnvelopeSyntax)(object)engine).a(value);
+			}
 		}
 
 		public bool GetCommentsEnabled()
@@ -269,6 +273,10 @@ namespace Compression
 		public void SetCacheJsonSchemas(bool value)
 		{
 			outputCommentsToJson = value;
+			if (ediStandard == 6)
+			{
+				((IEdiEnvelopeSyntax)(object)engine).h(value);
+			}
 		}
 
 		public EdiDocument GetComponentTable()
