@@ -50,7 +50,7 @@ namespace dbo230h
 			}
 			// When a procedure name is given, one row is echoed back from the filters without
 			// calling the service.
-			if (kqf.Ce("ProcedureName") > 0)
+			if (!aa.SZ(c.Cq("ProcedureName")))
 			{
 				this.k.Dx("BaseCatalogName", text);
 				this.k.Dx("BaseSchemaName", text2);
