@@ -4,6 +4,7 @@ namespace dbo230h {
   internal sealed class connectionSettings : SGb {
     public override void to() {
       SZi standard = new SZi();
+      DriverConfiguration.ApplyDefaults(standard);
       standard.E((SZD)76, (object)new string[]{
         "OperationExpression",
         "FixUniqueAlias",
@@ -19,6 +20,7 @@ namespace dbo230h {
       standard.E((SZD)0, false);
 
       SZi unnest = new SZi();
+      DriverConfiguration.ApplyDefaults(unnest);
       unnest.E((SZD)132, (object)false);
       unnest.E((SZD)135, "Disable");
       unnest.E((SZD)76, (object)new string[]{
@@ -35,10 +37,8 @@ namespace dbo230h {
         "WrapSubExpr"});
       unnest.E((SZD)0, false);
 
-      DriverConfiguration.ApplyDefaults(standard);
       s("standard", standard);
 
-      DriverConfiguration.ApplyDefaults(unnest);
       s("unnest", unnest);
     }
 
