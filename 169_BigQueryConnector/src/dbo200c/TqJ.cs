@@ -83,13 +83,14 @@ namespace dbo200c
             // whenever tables are included.
             if (settings.KW("TableName") > 0)
             {
+                string tableName = DZ.Kn(context.Kj("TableName")) ? settings.Kf("TableName") : context.Kj("TableName");
                 A.lQ("BaseCatalogName", projectId);
                 A.lQ("BaseSchemaName", datasetId);
-                A.lQ("TableName", context.Kj("TableName"));
+                A.lQ("TableName", tableName);
                 A.lQ("TableType", includeTables ? "TABLE" : "VIEW");
                 if (showDescriptions)
                 {
-                    string description = L(A, settings, projectId, datasetId, context.Kj("TableName"));
+                    string description = L(A, settings, projectId, datasetId, tableName);
                     if (!DZ.Kn(description))
                     {
                         A.lQ("Description", description);
