@@ -218,14 +218,15 @@ namespace BigQueryConnector
 			// Its type comes from the include flags alone.
 			if (arguments.qe("TableName") > 0)
 			{
+				string tableName = StringUtils.bJ(context.qd("TableName")) ? arguments.qV("TableName") : context.qd("TableName");
 				connection.BZ("BaseCatalogName", projectId);
 				connection.BZ("BaseSchemaName", datasetId);
-				connection.BZ("TableName", context.qd("TableName"));
+				connection.BZ("TableName", tableName);
 				connection.BZ("TableType", includeTables ? "TABLE" : "VIEW");
 				string description = null;
 				if (showDescriptions)
 				{
-					description = GetTableDescription(connection, arguments, projectId, datasetId, context.qd("TableName"));
+					description = GetTableDescription(connection, arguments, projectId, datasetId, tableName);
 				}
 				connection.BZ("Description", StringUtils.BP(description, ""));
 				connection.YF();
