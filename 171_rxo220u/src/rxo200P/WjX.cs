@@ -85,7 +85,7 @@ namespace rxo200P
 					if (this.url.Contains("stream_position="))
 					{
 						int index = this.url.IndexOf("stream_position=") + "stream_position=".Length;
-						long position = long.Parse(iPV.V(this.url, index));
+						string position = iPV.V(this.url, index);
 						this.url = LF.Xf(this.url, "stream_position=" + position, "stream_position=" + row.PK("next_stream_position", 0));
 					}
 					else
