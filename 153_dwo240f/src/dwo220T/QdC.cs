@@ -78,7 +78,7 @@ namespace dwo220T
 					{
 						int index = url.IndexOf("stream_position=");
 						index += "stream_position=".Length;
-						long position = long.Parse(PkH.x(url, index));
+						string position = PkH.x(url, index);
 						url = Wv.Is(url, string.Concat("stream_position=", position), "stream_position=" + item.GetAttr("next_stream_position", 0));
 					}
 					else
