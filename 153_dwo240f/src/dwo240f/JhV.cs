@@ -52,7 +52,7 @@ namespace dwo240f
           if (this.url.Contains("stream_position="))
           {
             int start = this.url.IndexOf("stream_position=") + "stream_position=".Length;
-            long position = long.Parse(JqD.H(this.url, start));
+            string position = JqD.H(this.url, start);
             this.url = LA.ot(this.url, "stream_position=" + position, "stream_position=" + outputItem.GetAttr("next_stream_position", 0));
           }
           else
