@@ -77,7 +77,7 @@ namespace dwo230R
 					if (this.url.Contains("stream_position="))
 					{
 						int start = (this.url.IndexOf("stream_position=") + "stream_position=".Length);
-						long position = long.Parse(jNR.C(this.url, start));
+						string position = jNR.C(this.url, start);
 						this.url = KK.Bo(this.url, "stream_position=" + position, "stream_position=" + item.GetAttr("next_stream_position", 0));
 					}
 					else
