@@ -43,6 +43,7 @@ namespace rxo220u {
 			affectedCells = new cup();
 			sheets = new cup();
 			definedNames = new WQZ<string, WWu>();
+			chartNames = new WQZ<string, WWu>();
 		}
 		/// <summary>
 		/// Calculates the pending cells of the loaded worksheets...
@@ -1250,6 +1251,7 @@ namespace rxo220u {
 				{
 					if (!owner.v)
 					{
+						owner.dvp = oldState;
 						throw new WWf(508, pO.Fh(ex));
 					}
 					owner.X.Y().ss(ex.K(), pO.Fh(ex));
