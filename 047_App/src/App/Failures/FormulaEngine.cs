@@ -1073,6 +1073,7 @@ namespace App.Failures {
                     // that case they are only reported, and node stays null, which clears the
                     // cell's formula.
                     if (!engine.StrictErrors) {
+                        engine.IsEvaluating = saved;
                         throw new ProcessingException(508, StringUtil2.mP(ex));
                     }
                     engine.Diagnostics.x().Xo(ex.q(), StringUtil2.mP(ex));
