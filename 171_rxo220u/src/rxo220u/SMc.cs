@@ -61,7 +61,7 @@ namespace rxo220u {
 					// and cleared so no append follows.
 					if(read != chunkSize) {      
 						Bk buffer=new Bk();
-						buffer.S(chunk, 0, read);
+						buffer.S(chunk, 0, read < 0 ? 0 : read);
 						chunk=buffer.w();
 						inputStream.Jt();
 						inputStream=null;
