@@ -118,7 +118,7 @@ internal class UploadFileOperation : MelmeTro.RSBOperation
 					/* Values */
 					EO tempByteMemoryBlock = new EO();
 					
-					tempByteMemoryBlock.a(buffer, 0, numberOfBytesRead);
+					tempByteMemoryBlock.a(buffer, 0, numberOfBytesRead < 0 ? 0 : numberOfBytesRead);
 					buffer = tempByteMemoryBlock.S();
 					source.Ts();
 					source = null;
