@@ -28,6 +28,8 @@ namespace obdevan
 
 		private int slot;
 
+		private System.Threading.Semaphore slotSemaphore;
+
 		public IteratorPageResult(Kb owner, Uqm context, object source, UJY inputs, gap scope, gOq resultHandler)
 			: base(owner, context, source, inputs)
 		{
@@ -46,7 +48,7 @@ namespace obdevan
 		public override void oL()
 		{
 			// This can block for up to two minutes when the scope's readers are all in use.
-			slot = AcquireSlot(l, scopeKey);
+			slot = AcquireSlot(l, scopeKey, out slotSemaphore);
 			try
 			{
 			KW query = null;
@@ -88,7 +90,7 @@ namespace obdevan
 			}
 			catch
 			{
-				ReleaseSlot(l, scopeKey, slot);
+				ReleaseSlot(l, scopeKey, slot, slotSemaphore);
 				throw;
 			}
 		}
@@ -112,7 +114,7 @@ namespace obdevan
 			{
 				// Runs even when reading throws, so a failed read still frees its slot and
 				// semaphore count.
-				ReleaseSlot(l, scopeKey, slot);
+				ReleaseSlot(l, scopeKey, slot, slotSemaphore);
 			}
 		}
 
@@ -151,10 +153,10 @@ namespace obdevan
 			}
 		}
 
-		private static int AcquireSlot(pN connection, string scope)
+		private static int AcquireSlot(pN connection, string scope, out System.Threading.Semaphore semaphore)
 		{
 			int num = 0;
-			System.Threading.Semaphore semaphore = null;
+			semaphore = null;
 			string text = connection.gP("_userconnection");
 			if (Lc.hh(text))
 			{
@@ -209,16 +211,17 @@ namespace obdevan
 			return num;
 		}
 
-		private static void ReleaseSlot(pN connection, string scope, int slotIndex)
+		private static void ReleaseSlot(pN connection, string scope, int slotIndex, System.Threading.Semaphore acquired)
 		{
 			System.Threading.Semaphore semaphore = null;
 			string text = connection.gP("_userconnection");
 			string key = text + ":" + scope;
 			lock (semaphores)
 			{
-				if (semaphores.ContainsKey(key))
+				// Only the semaphore this reader took is released, never a newer one made after a close.
+				if (semaphores.ContainsKey(key) && semaphores.Nk(key) == acquired)
 				{
-					semaphore = semaphores.Nk(key);
+					semaphore = acquired;
 				}
 			}
 			lock (slotTables)
@@ -229,7 +232,7 @@ namespace obdevan
 					slotTable.Release(slotIndex);
 				}
 			}
-			// The semaphore may already be removed by CloseConnection or CloseScope; then only the
+			// The semaphore may already be removed or replaced by CloseConnection or CloseScope; then only the
 			// slot is freed.
 			semaphore?.Release(1);
 		}
