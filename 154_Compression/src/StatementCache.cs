@@ -22,10 +22,10 @@ namespace Compression
 		}
 
 		public Statement GetOrCreate(int rowIndex, bool forInitialLoad) {
-			// Growing by rowIndex - highestIndex slots keeps rowIndex a valid position as long as
-			// the list length is highestIndex + 1.
-			if ((rowIndex > highestIndex)) {      //increase the size of the list
-				items.AddRange(new object[rowIndex - highestIndex]);
+			// Growing up to rowIndex + 1 slots keeps rowIndex a valid position even after Truncate
+			// raised highestIndex above the list length.
+			if ((rowIndex >= items.Count)) {      //increase the size of the list
+				items.AddRange(new object[rowIndex + 1 - items.Count]);
 				InvalidateEnumerator();
 			}
 
