@@ -30,9 +30,9 @@ namespace QueryEngine
 		/// </summary>
 		public ColumnDescriptor3 GetOrCreate(int b, bool c)
 		{
-			if (b > highestIndex)
+			if (b >= items.Count)
 			{
-				items.AddRange(new object[b - highestIndex]);
+				items.AddRange(new object[b + 1 - items.Count]);
 				InvalidateEnumerator();
 			}
 			ColumnDescriptor3 column = items[b] as ColumnDescriptor3;
