@@ -761,9 +761,11 @@ namespace brarenex
 					switch( certificate.u())
 					{
 						case UserStore:
+							SelectSavedStore(userStoreCombo, certificate);
 							SelectCertificate(userCertificatesList, certificate);
 							break;
 						case MachineStore:
+							SelectSavedStore(systemStoreCombo, certificate);
 							SelectCertificate(systemCertificatesList, certificate);
 							break;
 						case PfxFile:
@@ -791,6 +793,18 @@ namespace brarenex
 			catch (Exception e)
 			{
 				System.Windows.Forms.MessageBox.Show(this, e.Message, "Error Reloading Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+			}
+		}
+		/// <summary>
+		/// Selecting the saved store opens it and fills its list, so the saved certificate can be
+		/// found even when it is not in the first store.
+		/// </summary>
+		private void SelectSavedStore(System.Windows.Forms.ComboBox combo, brarenex.LVH certificate)
+		{
+			int index = combo.Items.IndexOf(brarenex.PQr.s(certificate.V()));
+			if (index >= 0)
+			{
+				combo.SelectedIndex = index;
 			}
 		}
 		private void LoadUserStore()
@@ -1102,6 +1116,8 @@ namespace brarenex
 			}
 			else
 			{
+				try
+				{
 				// A separate manager is used so the dialog's certManager and its callbacks take no
 				// part in creation.
 				var manager = new brarenex.LPa(null, new object());
@@ -1125,6 +1141,11 @@ namespace brarenex
 				if (systemCertificatesList.Items.Count > 0)
 				{
 					SelectCertificate(systemCertificatesList, manager.l());
+				}
+				}
+				catch (Exception ex)
+				{
+					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 				}
 			}
 		}
