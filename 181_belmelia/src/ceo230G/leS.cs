@@ -64,7 +64,7 @@ namespace ceo230G
       {
         attachmentShape = qd.bb("<AttachmentShape>\r\n  <IncludeMimeContent>{0}</IncludeMimeContent>\r\n  <BodyType>{1}</BodyType>\r\n</AttachmentShape>\r\n", new[]
         {
-					string.Concat(includeMimeContent),
+					includeMimeContent ? "true" : "false",
 					ResolveBodyType(bodyType)
 				});
       }
