@@ -45,8 +45,7 @@ namespace BigQueryConnector {
 		}
 
 		/// <summary>
-		/// Reads a zig-zag length then that many bytes; a 16-byte value reuses one shared buffer
-		/// that is overwritten by the next 16-byte read.
+		/// Reads a zig-zag length then that many bytes into a new array.
 		/// </summary>
 		public byte[] ReadBytes() {
 			long length = this.ReadLong();
@@ -54,7 +53,7 @@ namespace BigQueryConnector {
 			if (invalid){
 				throw new BigQueryException("", "Invalid bytes length " + length);
 			}
-			byte[] r = length == scratch.Length ? scratch : new byte[(int)length];
+			byte[] r = new byte[(int)length];
 			ReadInto(r);
 			byte[] f = r;
 			return f;
