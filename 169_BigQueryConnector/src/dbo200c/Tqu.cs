@@ -78,6 +78,10 @@ namespace dbo200c
             // name is split into project, dataset and routine.
             bool useLegacySql = DZ.th(settings.Kf("useLegacySQL"), true);
             string procedureName = settings.Kf("ProcedureName");
+            if (!DZ.Kn(context.Kj("ProcedureName")))
+            {
+                procedureName = context.Kj("ProcedureName");
+            }
             string[] parts = THB.g(projectId, datasetId, procedureName, useLegacySql);
             projectId = parts[0];
             datasetId = parts[1];
