@@ -56,15 +56,15 @@ namespace reo150g {
 
             // Paging inputs: itemsperpage sets the page size and startpageindex counts from zero,
             // so page 2 with 10 items per page starts at item 20.
-            strReturn.qD("<input name=itemsperpage        desc='The maximum number of items to be returned per page.'");
+            strReturn.qD("<input name=itemsperpage        desc='The maximum number of items to be returned per page.' />");
 
-            strReturn.qD("<input name=startpageindex      desc='The page index to begin listing items at. (Zero-based index)'");
+            strReturn.qD("<input name=startpageindex      desc='The page index to begin listing items at. (Zero-based index)' />");
 
             // Off by default because fetching bodies and headers for each message is slow.
             strReturn.qD("<input name=IncludeMessage      desc='Determines whether to include message body and message headers in the listing.  This will greatly decrease performance.' default='FALSE'/>");
 
             // When on, attachment data is returned Base64 encoded.
-            strReturn.qD("<input name=downloadattachments desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded. default='FALSE' />");
+            strReturn.qD("<input name=downloadattachments desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded.' default='FALSE' />");
 
             // If set, attachment data is written to files in this folder instead of being returned
             // in attachmentdata.
