@@ -474,8 +474,8 @@ namespace reo150g
             info.qD("<input name=showlabels           desc='Whether to return the Gmail labels.' default='FALSE'/>");
             info.qD("<input name=showthreadid         desc='Whether to return the Gmail thread ID.' default='FALSE'/>");
 
-            info.qD("<input name=itemsperpage         desc='The maximum number of items to be returned per page.'");
-            info.qD("<input name=startpageindex       desc='The page index to begin listing items at. (Zero-based index)'");
+            info.qD("<input name=itemsperpage         desc='The maximum number of items to be returned per page.' />");
+            info.qD("<input name=startpageindex       desc='The page index to begin listing items at. (Zero-based index)' />");
             // When pagewisePush is false, the response order is taken to be ascending, whatever
             // order the message set was given in.
             info.qD("<input name=pagewisePush         desc='Determines what order to push items returned by the fetch.  This necessary so page orders arent flipped when the msgSet=4,3,2,1 and the fetch response msgset=1,2,3,4.  If false, we assume response msgset to be ascending, ignoring the msgSet order input.' default='FALSE' />");
@@ -484,7 +484,7 @@ namespace reo150g
 
             // Attachments can be returned inline as Base64 data or written to attachmentfolder.
             // When a folder is set, AttachmentData is described as not holding the data.
-            info.qD("<input name=downloadattachments  desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded. default='FALSE' />");
+            info.qD("<input name=downloadattachments  desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded.' default='FALSE' />");
             info.qD("<input name=attachmentfolder     desc='Folder to download attachments to.  If this is set, AttachmentData will not contain data, data will be written to files.' />");
             info.qD("<input name=isGmailSpecial       desc='Whether to accept special IMAP commands for the google server' default='FALSE' />");
             info.qD("<output name=id                desc='The id of the current message.'/>");
