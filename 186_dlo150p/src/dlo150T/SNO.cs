@@ -55,16 +55,16 @@ namespace dlo150T
             sid.Xp("<input name=showlabels           desc='Whether to return the Gmail labels.' default='FALSE'/>");
             sid.Xp("<input name=showthreadid         desc='Whether to return the Gmail thread ID.' default='FALSE'/>");
             sid.Xp("<input name=showmsgid            desc='Whether to return the Gmail MSG ID.' default='FALSE'/>");
-            // The itemsperpage and startpageindex elements are emitted without a closing '/>',
-            // unlike the other inputs.
-            sid.Xp("<input name=itemsperpage         desc='The maximum number of items to be returned per page.'");
-            sid.Xp("<input name=startpageindex       desc='The page index to begin listing items at. (Zero-based index)'");
+            // The itemsperpage and startpageindex elements are closed with '/>', like the other
+            // inputs.
+            sid.Xp("<input name=itemsperpage         desc='The maximum number of items to be returned per page.' />");
+            sid.Xp("<input name=startpageindex       desc='The page index to begin listing items at. (Zero-based index)' />");
             // With pagewisePush false, fetch results are taken as ascending, whatever order the
             // requested message set had. For example, a request for 4,3,2,1 is still pushed as
             // 1,2,3,4.
             sid.Xp("<input name=pagewisePush         desc='Determines what order to push items returned by the fetch.  This necessary so page orders arent flipped when the msgSet=4,3,2,1 and the fetch response msgset=1,2,3,4.  If false, we assume response msgset to be ascending, ignoring the msgSet order input.' default='FALSE' />");
             sid.Xp("<input name=IncludeMessage       desc='Determines whether to include message body and message headers in the listing.  This will greatly decrease performance.' default='FALSE'/>");
-            sid.Xp("<input name=downloadattachments  desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded. default='FALSE' />");
+            sid.Xp("<input name=downloadattachments  desc='Whether to return attachment data in the mail msesage. This will be Base64 Encoded.' default='FALSE' />");
             // When attachmentfolder is set, attachment data is written to files and the
             // attachmentdata output stays empty.
             sid.Xp("<input name=attachmentfolder     desc='Folder to download attachments to.  If this is set, AttachmentData will not contain data, data will be written to files.' />");
