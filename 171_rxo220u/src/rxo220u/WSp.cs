@@ -76,6 +76,7 @@ OpenFile();
 }
 public void d(cIZ stream)
 {
+fileName = null;
 inputStream = stream;
 OpenFile();
 }
@@ -117,6 +118,8 @@ oo(554, "Workbook part close error: " + pO.Fh(error));
 }
 relationshipPart = null;
 }
+// The sheet cache is reset so no part of this package is reused by the next one.
+loadedSheets = new cup();
 missing = worksheetPart == null;
 if (!missing)
 {
@@ -182,8 +185,8 @@ error = caught;
 oo(554, "InputStream close error: " + pO.Fh(error));
 }
 }
-// The stream reference is cleared even when closing it failed. fileName is kept, so a later
-// OpenFile can reopen the same file.
+// The stream reference is cleared even when closing it failed. fileName is kept here; opening
+// from a stream clears it.
 inputStream = null;
 }
 }
