@@ -77,6 +77,7 @@ namespace rxo220B
 
 		public void q(oSR inStrm)
 		{
+			filNam = null;
 			InputStrm = inStrm;
 			Open();
 		}
@@ -112,6 +113,8 @@ namespace rxo220B
 					}
 					relNow = null;
 				}
+				// The sheet cache is reset so no part of this package is reused by the next one.
+				sheetList = new RoC();
 				if (null != sheNow)
 				{
 					try
