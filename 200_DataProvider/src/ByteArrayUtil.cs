@@ -26,7 +26,7 @@ namespace DataProvider {
                     count = 0;
                 }
 
-                isNull = (offset + count) <= data.Length;
+                isNull = count <= data.Length - offset;
                 if (!isNull) {
                     count = data.Length - offset;
                 }
