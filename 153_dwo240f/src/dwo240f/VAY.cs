@@ -958,7 +958,7 @@ namespace dwo240f {
                 if (count < 0) {
                     count = 0;
                 }
-                if (offset + count > data.Length) {
+                if (count > data.Length - offset) {
                     count = data.Length - offset;
                 }
                 result = ByteArrays.CopyRange(data, offset, count);
