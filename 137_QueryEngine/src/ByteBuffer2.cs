@@ -151,7 +151,7 @@ namespace QueryEngine {
 				if (!flag) {
 					length = 0;
 				}
-				flag = offset + length <= source.Length;
+				flag = length <= source.Length - offset;
 				if (!flag) {
 					length = source.Length - offset;
 				}
