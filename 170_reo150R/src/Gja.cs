@@ -1414,6 +1414,8 @@ namespace reo150R
 				MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID '1.3.6.1.5.5.7.3.1'.");
 				return;
 			}
+			try
+			{
 			// This is a separate manager, so the form's own manager keeps its store and selection
 			// while the certificate is created.
 			GYh manager=new GYh(null, new object());
@@ -1449,6 +1451,11 @@ namespace reo150R
 				// The new certificate is matched by its nu() value, so an older entry with the
 				// same value would also be selected.
 				SelectCertificate(listViewSystemCertificates, manager.b());
+			}
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 		static private IFormatProvider InvariantFormat = CultureInfo.InvariantCulture;
