@@ -12,7 +12,7 @@ namespace QueryEngine
 		public override object Invoke(object[] parameters)
 		{
 			base.ValidateArguments(parameters);
-			bool flag = parameters[1] == null;
+			bool flag = parameters.Length < 2 || parameters[1] == null;
 			if (flag)
 			{
 				throw ErrorFactory3.w("CONTAINS", ErrorFactory3.a("The parameter is not a valid value.", new object[0]), new object[0]);
