@@ -15,7 +15,7 @@ namespace QueryEngine
 			{
 				return 0;
 			}
-			if (IsNull(args[1]))
+			if (args.Length < 2 || IsNull(args[1]))
 			{
 				throw ResourceMessages2.CreateException("Function", ResourceMessages2.FormatMessage("The parameter is not a valid value.", new object[0]), new object[0]);
 			}
