@@ -1214,7 +1214,7 @@ namespace ue240u
             {
                 return 0;
             }
-            if (X(args[1]))
+            if (args.Length < 2 || X(args[1]))
             {
                 throw Nro.X("Function", Nro.e("The parameter is not a valid value.", new Object[] { }) ,new Object[] { });
             }
