@@ -22,7 +22,7 @@ namespace drarozo
 			}
 			else
 			{
-				if (U(args[1]))
+				if (args.Length < 2 || U(args[1]))
 				{
 					throw ABB.w("Function", ABB.D("The parameter is not a valid value.", new object[0]), new object[0]);
 				}
