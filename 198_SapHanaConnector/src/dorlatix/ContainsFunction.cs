@@ -27,7 +27,7 @@ namespace dorlatix
             u(parms);
             if (Y(parms[0]))
                 return 0;
-            if (Y(parms[1]))
+            if (parms.Length < 2 || Y(parms[1]))
                 throw FTP.X("Function", FTP.g("The parameter is not a valid value."));
             string s1 = Bq.W.QB(parms[0], null);
             string s2 = Bq.W.QB(parms[1], null);
