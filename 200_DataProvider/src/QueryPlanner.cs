@@ -860,7 +860,7 @@ namespace DataProvider
             {
                 return 0;
             }
-            if (IsTrueValue(args[1]))
+            if (args.Length < 2 || IsTrueValue(args[1]))
             {
                 throw ErrorMessages2.CreateException("Function", ErrorMessages2.FormatMessage("The parameter is not a valid value.", new object[0]), new object[0]);
             }
