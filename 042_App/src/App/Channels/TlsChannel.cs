@@ -167,6 +167,7 @@ namespace App.Channels {
 			// Fixed size of 64 KB. ReceiveData copies in without a bounds check, so incoming
 			// chunks plus the bytes already held must fit.
 			readbuffer = new byte[65536];
+			has_read_data_encrypted=0;
 			
 			nodata_reported=false;
 			encrypting_data=session_established=false;
@@ -361,6 +362,10 @@ namespace App.Channels {
 					else if (encrypting_data)
 					{
 						canprocess = decrypt_and_verify_data();
+					}
+					else
+					{
+						canprocess = false;
 					}
 				}
 			}
