@@ -158,6 +158,7 @@ namespace SapConnector
        {
           this.stream = stream;
           this.receiveBuffer = new byte[65536];
+          this.bufferedCount = 0;
           this.remoteClosed = false;
           this.isConnected = this.sessionOpen = false;
           this.handshaking = true;
@@ -348,6 +349,10 @@ namespace SapConnector
                 else if (this.isConnected)
                 {
                    more = this.DecryptRecords();
+                }
+                else
+                {
+                   more = false;
                 }
              }
           }
