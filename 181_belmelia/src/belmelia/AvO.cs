@@ -134,7 +134,7 @@ namespace belmelia {
 
       string deleteSoapType = "DeleteType=\"" + SecurityElement.Escape(deleteType) + "\"";
       string sendcancellationsmode = rH.Le(c.OO("SendCancellationsMode")) ? " SendMeetingCancellations=\"SendToNone\"" : " SendMeetingCancellations=\"" + SecurityElement.Escape(c.OO("SendCancellationsMode")) + "\"";
-      string affectedtaskoccurrencesmode = " AffectedTaskOccurrences=\"SpecifiedOccurenceOnly\"";
+      string affectedtaskoccurrencesmode = " AffectedTaskOccurrences=\"SpecifiedOccurrenceOnly\"";
 
       if(fname.Equals("calendar"))
       {
