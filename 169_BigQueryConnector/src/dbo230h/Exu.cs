@@ -541,7 +541,7 @@ namespace dbo230h
                 KhD row = failed ? s("Batch DML insert failed", errorMessage) : J("CREATED", p);
                 // The streaming strategy adds one empty column. Other strategies add job id and
                 // location, which are null if no row carried a job id.
-                bool flag = !ekq.Ca("InsertStrategy").Equals("streaming");
+                bool flag = !"streaming".Equals(ekq.Ca("InsertStrategy"));
                 if (!flag)
                 {
                     row.Add("");
