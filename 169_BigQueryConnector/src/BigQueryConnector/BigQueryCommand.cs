@@ -428,7 +428,7 @@ RowValues row=(failed) ? CreateErrorRow("Batch DML insert failed",error) : Creat
 
 // Streaming inserts have no job, so one empty value stands in for the job columns; other
 // strategies add job id and location, giving one column more.
-if(Arguments.qV("InsertStrategy").Equals("streaming"))
+if("streaming".Equals(Arguments.qV("InsertStrategy")))
 {row.Add("");
 }
 else
