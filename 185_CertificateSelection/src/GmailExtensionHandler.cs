@@ -153,9 +153,10 @@ namespace CertificateSelection
 				{
 					search += " ";
 				}
-				// The raw filter is wrapped in quotes but its inner quotes are not escaped, so it
-				// must not contain a double quote itself.
-				search += "X-GM-RAW \"" + filter.GetRawFilter() + "\"";
+				// The raw filter is wrapped in quotes; backslashes and quotes within it are escaped
+				// and line breaks become spaces.
+				search += "X-GM-RAW \"" + filter.GetRawFilter().Replace("\\", "\\\\").Replace("\"", "\\\"")
+					.Replace("\r", " ").Replace("\n", " ") + "\"";
                 }
 			skip = filter.GetMsgIdFilter().Length <= 0;
 			if (!skip)
