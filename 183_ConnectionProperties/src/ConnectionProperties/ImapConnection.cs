@@ -3169,7 +3169,7 @@ namespace ConnectionProperties
          {
             if (this.gmailSearchRaw.Length > 0)
             {
-               criteria = criteria + (((criteria.Length > 0) && !(criteria.EndsWith(" ",StringComparison.Ordinal))) ? " " : "") + "X-GM-RAW \"" + this.gmailSearchRaw + "\"";
+               criteria = criteria + (((criteria.Length > 0) && !(criteria.EndsWith(" ",StringComparison.Ordinal))) ? " " : "") + "X-GM-RAW \"" + this.gmailSearchRaw.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", " ").Replace("\n", " ") + "\"";
             } 
             if (this.gmailSearchId.Length > 0)
             {
