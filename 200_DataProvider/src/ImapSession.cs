@@ -2391,7 +2391,7 @@ throw new ArchiveException(202, ("Invalid Profile value: " + value));
 string AddGmailCriteria(string criteria){
 if (profile.Contains("gmail")){
 if (gmailSearchString.Length > 0){
-criteria = criteria + (((criteria.Length > 0) && !criteria.EndsWith(" ", StringComparison.Ordinal)) ? " " : "") + "X-GM-RAW \"" + gmailSearchString + "\"";
+criteria = criteria + (((criteria.Length > 0) && !criteria.EndsWith(" ", StringComparison.Ordinal)) ? " " : "") + "X-GM-RAW \"" + gmailSearchString.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", " ").Replace("\n", " ") + "\"";
 }
 if (gmailSearchId.Length > 0){
 criteria = criteria + (((criteria.Length > 0) && !criteria.EndsWith(" ", StringComparison.Ordinal)) ? " " : "") + "X-GM-MSGID " + gmailSearchId;
