@@ -3373,7 +3373,7 @@ namespace Compression
                 {
                     // Each Gmail criterion is joined to the rest with one space. Outer parentheses
                     // are removed from the labels, as in "(a b)" becoming "a b".
-                    criteria = criteria + ((criteria.Length > 0 && !criteria.EndsWith(" ", StringComparison.Ordinal)) ? " " : "") + "X-GM-RAW \"" + this.gmailSearchString + "\"";
+                    criteria = criteria + ((criteria.Length > 0 && !criteria.EndsWith(" ", StringComparison.Ordinal)) ? " " : "") + "X-GM-RAW \"" + this.gmailSearchString.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", " ").Replace("\n", " ") + "\"";
                 }
                 if (gmailSearchId.Length > 0)
                 {
