@@ -3171,7 +3171,7 @@ namespace ue240u
 			{
 				if (gmailSearchString.Length > 0)
 				{
-					criteria = criteria + ((criteria.Length > 0 && !criteria.EndsWith(" ", StringComparison.Ordinal)) ? " " : "") + "X-GM-RAW \"" + gmailSearchString + "\"";
+					criteria = criteria + ((criteria.Length > 0 && !criteria.EndsWith(" ", StringComparison.Ordinal)) ? " " : "") + "X-GM-RAW \"" + gmailSearchString.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", " ").Replace("\n", " ") + "\"";
 				}
 				if (gmailSearchId.Length > 0)
 				{
