@@ -2948,7 +2948,7 @@ namespace QueryRewriting {
       string ap, aq;
       if (profile.Contains("gmail")) {
         if (gmailSearchString.Length > 0) {
-          z = z + (z.Length > 0 && !z.EndsWith(" ", StringComparison.Ordinal) ? " " : "") + "X-GM-RAW \"" + gmailSearchString + "\"";
+          z = z + (z.Length > 0 && !z.EndsWith(" ", StringComparison.Ordinal) ? " " : "") + "X-GM-RAW \"" + gmailSearchString.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", " ").Replace("\n", " ") + "\"";
         }
         if (gmailSearchId.Length > 0) {
           z = z + (z.Length > 0 && !z.EndsWith(" ", StringComparison.Ordinal) ? " " : "") + "X-GM-MSGID " + gmailSearchId;
