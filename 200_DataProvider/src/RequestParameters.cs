@@ -70,6 +70,8 @@ namespace DataProvider
     {
       this.operation = op;
 
+      this.queryParams = new RecordList2<NameValuePair4>();
+
       this.baseUrl = pArg.La("baseurl");
 
       this.BlockSize = pArg.La("BlockSize");
