@@ -48,6 +48,7 @@ internal class HadoopRestParams
 	public virtual void Load(MelmeTro.RSBContext context, HadoopRestOperations.OperationType op)
 	{
 		operation = op;
+		queryParams = new gEA<LV>();
 		
 		baseUrl = context.GetInput("baseurl");
 		blockSize = context.GetInput("BlockSize");
@@ -78,8 +79,8 @@ internal class HadoopRestParams
 		bufferSize = context.GetInput("BufferSize");
 	}
 	/// <summary>
-	/// Query parameters build up over the life of this object; AddParams appends each time, so
-	/// calling it twice repeats op and the other names.
+	/// Query parameters are cleared by each Load; AddParams appends each time, so calling it twice
+	/// after one Load repeats op and the other names.
 	/// </summary>
 	internal gEA<LV> queryParams = new gEA<LV>();
 	
