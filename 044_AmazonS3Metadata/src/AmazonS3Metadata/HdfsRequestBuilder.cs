@@ -53,6 +53,7 @@ namespace AmazonS3Metadata
 		public void Initialize(IActionContext context, OperationNames.fT operationType)
 		{
 			this.operation = operationType;
+			this.queryParams = new StringCollection<vHm>();
 			this.baseUrl = context.pk("baseurl");
 			this.blockSize = context.pk("BlockSize");
 			this.content = context.pk("Content");
