@@ -46,6 +46,7 @@ namespace rxo220u {
 		/// </summary>
 		public void d(cef context, Sne.Pk operation) {
 			E=operation;
+			e=new JQl<pR>();
 			this.baseUrl=context.kc("baseurl");
 			blockSize=context.kc("BlockSize");
 			content=context.kc("Content");
