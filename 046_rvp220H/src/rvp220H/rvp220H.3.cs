@@ -474,8 +474,7 @@ namespace rvp220H
 
 		/// <summary>
 		/// A directory of "/" means the file system root, so no directory parameter is sent. A
-		/// trailing slash is trimmed only on requests that carry no continuation; paged requests
-		/// pass the directory exactly as given.
+		/// trailing slash is trimmed on every request, paged requests included.
 		/// </summary>
 		private string BuildQuery(string directory, string continuation, bool recursive)
 		{
@@ -492,7 +491,7 @@ namespace rvp220H
 			if (!flag)
 			{
 				parameters.Add(new ShC("continuation", continuation));
-				parameters.Add(new ShC("directory", directory));
+				parameters.Add(new ShC("directory", ItW.K(directory)));
 			}
 			else
 			{
