@@ -72,7 +72,7 @@ namespace AmazonS3Metadata
 			if (!flag)
 			{
 				parameters.Add(new QueryParameter("continuation", continuation));
-				parameters.Add(new QueryParameter("directory", directory));
+				parameters.Add(new QueryParameter("directory", AzureUrlHelper.TrimTrailingSlash(directory)));
 			}
 			else
 			{
