@@ -77,7 +77,7 @@ namespace rxo220u
 				// is shown.
 				this.relativeNames = true;
 				parameters.Add(new pR("continuation", continuation));
-				parameters.Add(new pR("directory", directory));
+				parameters.Add(new pR("directory", StW.C(directory)));
 			}
 			else if (!pO.YF(directory))
 			{
