@@ -162,7 +162,7 @@ namespace DataProvider {
       queryParameters.Add(new NameValuePair4("timeout", "901"));
       if (!(StringUtil.isNullOrEmpty(path) || StringUtil.isNullOrEmpty(continuation))) {
         queryParameters.Add(new NameValuePair4("continuation", continuation));
-        queryParameters.Add(new NameValuePair4("directory", path));
+        queryParameters.Add(new NameValuePair4("directory", AdlsGen2Url.TrimTrailingSlash(path)));
       } else if (!StringUtil.isNullOrEmpty(path)) {
         queryParameters.Add(new NameValuePair4("directory", AdlsGen2Url.TrimTrailingSlash(path)));
       } else if (!StringUtil.isNullOrEmpty(continuation)) {
