@@ -28,6 +28,11 @@ namespace bj220M
     private int iteratorKey;
 
     /// <summary>
+    /// The semaphore the iterator's key was taken from; only this one is released.
+    /// </summary>
+    private Semaphore iteratorSemaphore;
+
+    /// <summary>
     /// Initializes a new instance of the <see cref="QtK"/> class.
     /// </summary>
     /// <param name="connection">
@@ -68,7 +73,7 @@ namespace bj220M
     {
       // The key is taken before any query runs and is given back in TH, or here if To fails, so every
       // successful call to To must be followed by a call to TH or the semaphore slot and tracker position stay held.
-      iteratorKey = AcquireKey((bK)W, timeout);
+      iteratorKey = AcquireKey((bK)W, timeout, out iteratorSemaphore);
       try
       {
       aM query = null;
@@ -112,7 +117,7 @@ namespace bj220M
       }
       catch
       {
-        ReleaseKey((bK)W, timeout, iteratorKey);
+        ReleaseKey((bK)W, timeout, iteratorKey, iteratorSemaphore);
         throw;
       }
     }
@@ -144,7 +149,7 @@ namespace bj220M
       {
         // Runs on every exit, including an empty page or a failed fetch, so the semaphore is
         // released and the position marked free exactly once per TH call.
-        ReleaseKey((bK)W, timeout, iteratorKey);
+        ReleaseKey((bK)W, timeout, iteratorKey, iteratorSemaphore);
       }
     }
 
@@ -211,10 +216,10 @@ namespace bj220M
     /// <returns>
     /// The cache key.
     /// </returns>
-    private static int AcquireKey(bK connection, string key)
+    private static int AcquireKey(bK connection, string key, out Semaphore semaphore)
     {
       int cacheKey = 0;
-      Semaphore semaphore = null;
+      semaphore = null;
       string userConnection = connection.eM("_userconnection");
       if(hh.gz(userConnection))
       {
@@ -286,7 +291,7 @@ namespace bj220M
     /// <param name="cacheKey">
     /// The cache key.
     /// </param>
-    private static void ReleaseKey(bK connection, string key, int cacheKey)
+    private static void ReleaseKey(bK connection, string key, int cacheKey, Semaphore acquired)
     {
       Semaphore semaphore = null;
       string userConnection = connection.eM("_userconnection");
@@ -295,9 +300,10 @@ namespace bj220M
 
       lock(semaphores)
       {
-        if(semaphores.ContainsKey(semaphoreKey))
+        // Only the semaphore this iterator took is released, never a newer one made after R or S.
+        if(semaphores.ContainsKey(semaphoreKey) && semaphores.P(semaphoreKey) == acquired)
         {
-          semaphore = semaphores.P(semaphoreKey);
+          semaphore = acquired;
         }
       }
 
@@ -310,7 +316,7 @@ namespace bj220M
         }
       }
         
-      // If the semaphore was removed by R or S in the meantime, nothing is released; a later
+      // If the semaphore was removed or replaced by R or S in the meantime, nothing is released; a later
       // AcquireKey creates a fresh, full semaphore.
       if(null != semaphore)
       {
