@@ -13,6 +13,8 @@ namespace QueryRewriting
 
         private int iteratorKey;
 
+        private System.Threading.Semaphore iteratorSemaphore;
+
         private bool released;
 
         private static LookupTable<string, ConnectionCounter> counters = new LookupTable<string, ConnectionCounter>();
@@ -42,7 +44,7 @@ namespace QueryRewriting
 
         public override void ExecuteWithRetry()
         {
-            iteratorKey = ReaderIterator.AcquireIterator(Context, key, this.GetMaxThreads());
+            iteratorKey = ReaderIterator.AcquireIterator(Context, key, this.GetMaxThreads(), out iteratorSemaphore);
             released = false;
             ConfigEntry entry = null;
             ColumnEncodings options = null;
@@ -110,7 +112,7 @@ namespace QueryRewriting
                 if (!released)
                 {
                     released = true;
-                    ReaderIterator.ReleaseIterator(Context, key, iteratorKey);
+                    ReaderIterator.ReleaseIterator(Context, key, iteratorKey, iteratorSemaphore);
                 }
             }
         }
@@ -132,7 +134,7 @@ namespace QueryRewriting
                     if (!released)
                     {
                         released = true;
-                        ReleaseIterator(Context, key, iteratorKey);
+                        ReleaseIterator(Context, key, iteratorKey, iteratorSemaphore);
                     }
                 }
             }catch(CodedException) 
@@ -174,10 +176,11 @@ namespace QueryRewriting
             return Math.Max(StringUtil.nb(maxThreads, 5), 1);
         }
 
-        private static int AcquireIterator(ConfigReader context, string name, int maxCount)
+        private static int AcquireIterator(ConfigReader context, string name, int maxCount,
+            out System.Threading.Semaphore semaphore)
         {
             int result = 0;
-            System.Threading.Semaphore semaphore = null;
+            semaphore = null;
             string connection = context.ym("_userconnection");
             if (StringUtil.uu(connection))
             {
@@ -232,16 +235,18 @@ namespace QueryRewriting
             return result;
         }
 
-        private static void ReleaseIterator(ConfigReader context, string name, int id)
+        private static void ReleaseIterator(ConfigReader context, string name, int id,
+            System.Threading.Semaphore acquired)
         {
             System.Threading.Semaphore semaphore = null;
             string connection = context.ym("_userconnection");
             string semaphoreKey = connection + ":" + name;
             lock (semaphores)
             {
-                if (semaphores.ContainsKey(semaphoreKey))
+                // Only the semaphore this iterator took is released, never a newer one made after a remove.
+                if (semaphores.ContainsKey(semaphoreKey) && semaphores.t(semaphoreKey) == acquired)
                 {
-                    semaphore = semaphores.t(semaphoreKey);
+                    semaphore = acquired;
 
                 }
             }
@@ -255,7 +260,7 @@ namespace QueryRewriting
             }
             if (semaphore != null)
             {
-                // Released outside both locks; if the entry was removed meanwhile, no slot is
+                // Released outside both locks; if the entry was removed or replaced meanwhile, no slot is
                 // given back.
                 semaphore.Release(1);
             }
