@@ -16,6 +16,7 @@ namespace EvdeFen.D365 {
     private EvdeFen.Cluster.IObjectIterator it;
     private string cacheKey_;
     private int pageId;
+    private Semaphore pageSemaphore;
 
     /// <summary>
     /// Both tables are static, so they are shared by every instance in the process; each is guarded
@@ -36,7 +37,7 @@ namespace EvdeFen.D365 {
     public override void PrepareExecution() {
       // Must run before the iterator is built, because the acquired page key is passed to it as
       // "iterator@key". This may block for up to two minutes.
-      pageId = AcquirePage(ProviderConfig, cacheKey_);
+      pageId = AcquirePage(ProviderConfig, cacheKey_, out pageSemaphore);
       try {
 
       EvdeFen.Cluster.QueryPlan queryPlan = null;
@@ -70,7 +71,7 @@ namespace EvdeFen.D365 {
       }
       }
       catch {
-        ReleasePage(ProviderConfig, cacheKey_, pageId);
+        ReleasePage(ProviderConfig, cacheKey_, pageId, pageSemaphore);
         throw;
       }
     }
@@ -91,7 +92,7 @@ namespace EvdeFen.D365 {
         // Runs even when iteration throws, so the semaphore slot and the page key are always
         // handed back. It also runs when the iterator is null, because PrepareExecution acquired
         // the page in every case.
-        ReleasePage(ProviderConfig, cacheKey_, pageId);
+        ReleasePage(ProviderConfig, cacheKey_, pageId, pageSemaphore);
       }
     }
 
@@ -127,9 +128,9 @@ namespace EvdeFen.D365 {
       return ret;
     }
 
-    private static int AcquirePage(EvdeFen.AdoNetServices.ProviderConfiguration config, string cacheKey) {
+    private static int AcquirePage(EvdeFen.AdoNetServices.ProviderConfiguration config, string cacheKey, out Semaphore semaphore) {
       int iteratorKey = 0;
-      Semaphore semaphore = null;
+      semaphore = null;
 
       string clientId = config.GetConfigurationItem("_userconnection");
       if (EvdeFen.Sys.Convert.IsNullOrEmpty(clientId)) {
@@ -178,16 +179,17 @@ namespace EvdeFen.D365 {
       return iteratorKey;
     }
 
-    private static void ReleasePage(EvdeFen.AdoNetServices.ProviderConfiguration config, string cacheKey, int acquiredPageId) {
+    private static void ReleasePage(EvdeFen.AdoNetServices.ProviderConfiguration config, string cacheKey, int acquiredPageId, Semaphore acquired) {
       Semaphore semaphore = null;
 
       string clientId = config.GetConfigurationItem("_userconnection");
-      // The key is built the same way as in AcquirePage. If the semaphore was removed in the
+      // The key is built the same way as in AcquirePage. If the semaphore was removed or replaced in the
       // meantime, no slot is released.
       string key = clientId + ":" + cacheKey;
       lock(iteratorSemaphores_) {
-        if(iteratorSemaphores_.ContainsKey(key)) {
-          semaphore = (Semaphore)iteratorSemaphores_[key];
+        // Only the semaphore this execution took is released, never a newer one made after a clear.
+        if(iteratorSemaphores_.ContainsKey(key) && iteratorSemaphores_[key] == acquired) {
+          semaphore = acquired;
         }
       }
       lock(userConnectionIterators_) {
