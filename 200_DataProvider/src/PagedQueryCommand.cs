@@ -28,6 +28,11 @@ namespace DataProvider {
     private int pageDataId;
 
     /// <summary>
+    /// Holds the semaphore the iterator's PageData ID was acquired from.
+    /// </summary>
+    private Semaphore pageSemaphore;
+
+    /// <summary>
     /// Initializes a new instance of the <see cref="PagedQueryCommand"/> class.
     /// </summary>
     /// <param name="conn">The connection.</param>
@@ -52,7 +57,7 @@ namespace DataProvider {
 
       // A slot is acquired here and released in ExecuteQueryWithRetry, or here if this fails, so
       // each successful execute must be followed by one query call or the semaphore count is lost.
-      pageDataId = AcquirePage(logger, pageResult);
+      pageDataId = AcquirePage(logger, pageResult, out pageSemaphore);
       try {
 
       ScriptLocation collect = null;
@@ -89,7 +94,7 @@ namespace DataProvider {
       }
       }
       catch {
-        ReleasePage(logger, pageResult, pageDataId);
+        ReleasePage(logger, pageResult, pageDataId, pageSemaphore);
         throw;
       }
     }
@@ -116,7 +121,7 @@ namespace DataProvider {
       } finally {
         // The slot and semaphore are released even when reading fails, including the early return
         // for a null query.
-        ReleasePage(logger, pageResult, pageDataId);
+        ReleasePage(logger, pageResult, pageDataId, pageSemaphore);
       }
 
       return responses;
@@ -170,10 +175,11 @@ namespace DataProvider {
     /// </summary>
     /// <param name="command">The command which is calling the method.</param>
     /// <param name="pageresult">The pageResult object.</param>
+    /// <param name="semaphore">The semaphore the page index was acquired from.</param>
     /// <returns>A page index</returns>
-    private static int AcquirePage(IDatabase command, string pageresult) {
+    private static int AcquirePage(IDatabase command, string pageresult, out Semaphore semaphore) {
       int result = 0;
-      Semaphore semaphore = null;
+      semaphore = null;
 
       /* Create the semaphore per iterator and get all availabe page indexes for this iterator session. */
       string userConnection = command.GetConnectionOption("_userconnection");
@@ -230,15 +236,17 @@ namespace DataProvider {
     /// <param name="command">The command which is calling the method.</param>
     /// <param name="pageresult">The key of the iterator object.</param>
     /// <param name="id">The memory id of the pageData element it's using to store and query records.</param>
-    private static void ReleasePage(IDatabase command, string pageresult, int id) {
+    /// <param name="acquired">The semaphore the page index was acquired from.</param>
+    private static void ReleasePage(IDatabase command, string pageresult, int id, Semaphore acquired) {
       Semaphore semaphore = null;
 
       /* Get the semaphore. */
       string userConnection = command.GetConnectionOption("_userconnection");
       string requestIdentifier = userConnection + ":" + pageresult;
       lock (Semaphores) {
-        if (Semaphores.ContainsKey(requestIdentifier)) {
-          semaphore = Semaphores.j(requestIdentifier);
+        // Only the semaphore this command took is released, never a newer one made after a remove.
+        if (Semaphores.ContainsKey(requestIdentifier) && Semaphores.j(requestIdentifier) == acquired) {
+          semaphore = acquired;
         }
       }
 
