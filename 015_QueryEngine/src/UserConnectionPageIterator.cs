@@ -26,6 +26,7 @@ namespace QueryEngine
         private PageReader reader;
         private String key;
         private int itNb;
+        private Semaphore itSema;
 
         public UserConnectionPageIterator(ExtensionColumnReader columnReader, IDocumentNode node,
                Object argument, ConnectionParams parameters, DbCommandRequest request,
@@ -49,7 +50,8 @@ namespace QueryEngine
         {
             // Acquire comes first because it can block for up to two minutes or throw; if it
             // throws, no slot is held and nothing needs releasing.
-            this.itNb = AcquireIterator((IConnectionContext)this.context, this.key);
+            this.itNb = AcquireIterator((IConnectionContext)this.context, this.key,
+                   out this.itSema);
             try
             {
             ExtensionColumnRow request = null;
@@ -95,7 +97,7 @@ namespace QueryEngine
             }
             catch
             {
-                ReleaseIterator((IConnectionContext)this.context, this.key, this.itNb);
+                ReleaseIterator((IConnectionContext)this.context, this.key, this.itNb, this.itSema);
                 throw;
             }
         }
@@ -123,7 +125,7 @@ namespace QueryEngine
             {
                 // This runs even if reading throws, so the permit and slot are not leaked; it
                 // relies on Fetch having run first to set itNb.
-                ReleaseIterator((IConnectionContext)this.context, this.key, this.itNb);
+                ReleaseIterator((IConnectionContext)this.context, this.key, this.itNb, this.itSema);
             }
             return response;
         }
@@ -166,10 +168,11 @@ namespace QueryEngine
             return max;
         }
 
-        private static int AcquireIterator(IConnectionContext connection, String key)
+        private static int AcquireIterator(IConnectionContext connection, String key,
+               out Semaphore sema)
         {
             int itNb = 0;
-            Semaphore sema = null;
+            sema = null;
             String connectionName = connection.ResolveConnection("_userconnection");
             if (StringHelper.IsNullOrEmpty(connectionName))
             {
@@ -232,16 +235,18 @@ namespace QueryEngine
         }
 
         private static void ReleaseIterator(IConnectionContext connection, String key,
-               int itNb)
+               int itNb, Semaphore acquired)
         {
             Semaphore sema = null;
             String connectionName = connection.ResolveConnection("_userconnection");
             String semaName = connectionName + ":" + key;
             lock (semaphores)
             {
-                if (semaphores.ContainsKey(semaName))
+                // Only the semaphore this iterator took is released, never a newer one made
+                // after a reset.
+                if (semaphores.ContainsKey(semaName) && semaphores.Get(semaName) == acquired)
                 {
-                    sema = semaphores.Get(semaName);
+                    sema = acquired;
                 }
             }
 
@@ -257,7 +262,7 @@ namespace QueryEngine
             if (sema != null)
             {
                 // The permit is returned only if the semaphore still exists; after a reset or
-                // dispose the old object is no longer in the map and is not released.
+                // dispose the old object is no longer in the map, or replaced, and is not released.
                 sema.Release(1);
             }
         }
