@@ -1093,6 +1093,7 @@ namespace DataProviderSettings
 		private kfv pageIterator; // resultset / page iterator
 		private string tableName; // the table where the result is coming from
 		private int semaphoreIndex; // index of the acquired iterator slot
+		private System.Threading.Semaphore acquiredSemaphore; // the semaphore the slot was taken from
 		public PagedReader(Dn dataConnection, IEntryTree context, object dataSource, ConfigSection args, CommandRequest request, voo options) : base(dataConnection, context, dataSource, args)
 		{
 			this.pageOptions = options;
@@ -1110,7 +1111,7 @@ namespace DataProviderSettings
 			// The semaphore taken here is released in the finally block of ReadRows, or here if
 			// Execute fails. Every successful Execute must therefore be followed by exactly one
 			// ReadRows, or the slot and the permit stay held.
-			this.semaphoreIndex = PagedReader.AcquireIterator(this.logger, this.tableName);
+			this.semaphoreIndex = PagedReader.AcquireIterator(this.logger, this.tableName, out this.acquiredSemaphore);
 			try
 			{
 			DM document = null;
@@ -1152,7 +1153,7 @@ namespace DataProviderSettings
 			}
 			catch
 			{
-				PagedReader.ReleaseIterator(this.logger, this.tableName, this.semaphoreIndex);
+				PagedReader.ReleaseIterator(this.logger, this.tableName, this.semaphoreIndex, this.acquiredSemaphore);
 				throw;
 			}
 		}
@@ -1175,7 +1176,7 @@ namespace DataProviderSettings
 			{
 				// Runs even when pageIterator is null or reading throws, so the permit taken in
 				// Execute is always returned here.
-				PagedReader.ReleaseIterator(this.logger, this.tableName, this.semaphoreIndex);
+				PagedReader.ReleaseIterator(this.logger, this.tableName, this.semaphoreIndex, this.acquiredSemaphore);
 			}
 			return rows;
 		}
@@ -1220,9 +1221,9 @@ namespace DataProviderSettings
 		/// table. Both a timeout and any other failure reach the caller as the "Failed to acquire"
 		/// error. The slot index is taken only after the semaphore is held.
 		/// </summary>
-		private static int AcquireIterator(IDataSource source, string table)
+		private static int AcquireIterator(IDataSource source, string table, out System.Threading.Semaphore semaphore)
 		{
-			System.Threading.Semaphore semaphore = null;
+			semaphore = null;
 			string userConnection = source.GetStringSetting("_userconnection");
 			if (KeywordHelper.Qk(userConnection))
 			{
@@ -1275,16 +1276,17 @@ namespace DataProviderSettings
 			int result = slots.AcquireIndex();
 			return result;
 		}
-		private static void ReleaseIterator(IDataSource source, string table, int index)
+		private static void ReleaseIterator(IDataSource source, string table, int index, System.Threading.Semaphore acquired)
 		{
 			System.Threading.Semaphore semaphore = null;
 			string userConnection = source.GetStringSetting("_userconnection");
 			string semaphoreKey = userConnection + ":" + table;
 			lock (PagedReader.semaphoreMap)
 			{
-				if (PagedReader.semaphoreMap.ContainsKey(semaphoreKey))
+				// Only the semaphore this reader took is released, never a newer one made after a dispose.
+				if (PagedReader.semaphoreMap.ContainsKey(semaphoreKey) && PagedReader.semaphoreMap.L(semaphoreKey) == acquired)
 				{
-					semaphore = PagedReader.semaphoreMap.L(semaphoreKey);
+					semaphore = acquired;
 				}
 			}
 			lock (PagedReader.resourceMap)
