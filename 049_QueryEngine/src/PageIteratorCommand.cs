@@ -14,6 +14,8 @@ namespace QueryEngine
 
         private int slot;
 
+        private System.Threading.Semaphore slotSemaphore;
+
         public PageIteratorCommand(DataSourceSession paramSession, RequestContext2 paramContext, object paramObject, HeaderCollection paramHeaders, SessionContext paramSessionContext, INotifier paramNotifier)
             : base(paramSession, paramContext, paramObject, paramHeaders)
         {
@@ -35,7 +37,7 @@ namespace QueryEngine
         {
             // This can block for up to two minutes, and it happens before the source is resolved,
             // so a command that ends up with no iterator still holds a slot until GetResults runs.
-            slot = AcquirePage((AdapterOptions)connection, sessionName);
+            slot = AcquirePage((AdapterOptions)connection, sessionName, out slotSemaphore);
             try
             {
             SourceLocation location = null;
@@ -97,7 +99,7 @@ namespace QueryEngine
             }
             catch
             {
-                ReleasePage((AdapterOptions)connection, sessionName, slot);
+                ReleasePage((AdapterOptions)connection, sessionName, slot, slotSemaphore);
                 throw;
             }
         }
@@ -125,7 +127,7 @@ namespace QueryEngine
             {
                 // The slot is given back even when reading throws or no iterator was created.
                 // Calling GetResults a second time would release the same slot again.
-                ReleasePage((AdapterOptions)connection, sessionName, slot);
+                ReleasePage((AdapterOptions)connection, sessionName, slot, slotSemaphore);
             }
         }
 
@@ -191,10 +193,10 @@ namespace QueryEngine
         /// across the whole connection. For example, with MaxThreads 5, sessions "a" and "b" can
         /// each run 5 iterators, and together they use slots 0 to 9.
         /// </summary>
-        private static int AcquirePage(AdapterOptions paramOptions, string paramString)
+        private static int AcquirePage(AdapterOptions paramOptions, string paramString, out System.Threading.Semaphore samphore)
         {
             var num = 0;
-            System.Threading.Semaphore samphore = null;
+            samphore = null;
             var str = paramOptions.Hb("_userconnection");
             var flag = StringUtil.yv(str);
             if (flag)
@@ -280,10 +282,10 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// Each lookup is skipped if its entry is missing, for example after a reset, so releasing
-        /// after a reset does not throw.
+        /// Each lookup is skipped if its entry is missing (or, for the semaphore, replaced), for
+        /// example after a reset, so releasing after a reset does not throw.
         /// </summary>
-        private static void ReleasePage(AdapterOptions paramOptions, string paramString, int paramInt)
+        private static void ReleasePage(AdapterOptions paramOptions, string paramString, int paramInt, System.Threading.Semaphore acquired)
         {
             System.Threading.Semaphore samphore = null;
             var str = paramOptions.Hb("_userconnection");
@@ -293,10 +295,11 @@ namespace QueryEngine
             try
             {
                 System.Threading.Monitor.Enter(obj = semaphores, ref flag);
-                var flag2 = semaphores.ContainsKey(str2);
+                // Only the semaphore this command took is released, never a newer one made after a reset.
+                var flag2 = semaphores.ContainsKey(str2) && semaphores.GetItem(str2) == acquired;
                 if (flag2)
                 {
-                    samphore = semaphores.GetItem(str2);
+                    samphore = acquired;
                 }
             }
             finally
