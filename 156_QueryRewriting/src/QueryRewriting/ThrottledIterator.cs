@@ -11,6 +11,7 @@ namespace QueryRewriting
         private int Z_queueIndex;
         private string Z_queueType;
         private bool Z_released;
+        private System.Threading.Semaphore Z_semaphore;
 
         /// <summary>
         /// Shared across all instances and guarded by locking the dictionary itself; semaphores are
@@ -50,7 +51,7 @@ namespace QueryRewriting
         {
             // The slot is taken before the reader is built, so this call may block for up to two
             // minutes when the connection is at its limit.
-            Z_queueIndex = AcquireSlot(Database, Z_queueType);
+            Z_queueIndex = AcquireSlot(Database, Z_queueType, out Z_semaphore);
             Z_released = false;
             ObjectInfo l_accessor = null;
             FPS l_conditions = null;
@@ -106,7 +107,7 @@ namespace QueryRewriting
                 if (!Z_released)
                 {
                     Z_released = true;
-                    ReleaseSlot(Database, Z_queueType, Z_queueIndex);
+                    ReleaseSlot(Database, Z_queueType, Z_queueIndex, Z_semaphore);
                 }
             }
         }
@@ -133,7 +134,7 @@ namespace QueryRewriting
                     if (!Z_released)
                     {
                         Z_released = true;
-                        ReleaseSlot(Database, Z_queueType, Z_queueIndex);
+                        ReleaseSlot(Database, Z_queueType, Z_queueIndex, Z_semaphore);
                     }
                 }
             }
@@ -181,10 +182,10 @@ namespace QueryRewriting
             return l_result;
         }
         
-        private static int AcquireSlot(IConnectionHost p_vM, string p_type)
+        private static int AcquireSlot(IConnectionHost p_vM, string p_type, out System.Threading.Semaphore l_semaphore)
         {
             int l_result = 0;
-            System.Threading.Semaphore l_semaphore = null;
+            l_semaphore = null;
             string l_connectionName = p_vM.rx("_userconnection");
             if (StringUtil2.CZ(l_connectionName))
                 throw SqlExceptionFactory.CreateExceptionForInstance(ErrorCode.InternalError, "Unknown connection: _userconnection is not defined", new object[0]);
@@ -239,10 +240,10 @@ namespace QueryRewriting
         }
 
         /// <summary>
-        /// Releasing a key that was removed meanwhile only retires the slot number and skips the
-        /// semaphore release.
+        /// Releasing a key that was removed or replaced meanwhile only retires the slot number and
+        /// skips the semaphore release.
         /// </summary>
-        private static void ReleaseSlot(IConnectionHost p_vM, string p_type, int p_thread)
+        private static void ReleaseSlot(IConnectionHost p_vM, string p_type, int p_thread, System.Threading.Semaphore p_acquired)
         {
             System.Threading.Semaphore l_semaphore = null;
             string l_connectionName = p_vM.rx("_userconnection");
@@ -250,9 +251,10 @@ namespace QueryRewriting
             SlotTable l_semaphores;
             lock (Z_semaphores)
             {
-                if (Z_semaphores.ContainsKey(l_key))
+                // Only the semaphore this read took is released, never a newer one made after a remove.
+                if (Z_semaphores.ContainsKey(l_key) && Z_semaphores.Y(l_key) == p_acquired)
                 {
-                    l_semaphore = Z_semaphores.Y(l_key);
+                    l_semaphore = p_acquired;
                 }
             }
             lock (Z_allQueues)
