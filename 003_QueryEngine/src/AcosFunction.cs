@@ -18,15 +18,15 @@ namespace QueryEngine
 			{
 				throw ErrorFactory3.w("Function", ErrorFactory3.a("The parameter is not a valid value.", new object[0]), new object[0]);
 			}
-			float @float = FixedArityFunction.converter.j(parameters[0], -2f);
-			bool flag2 = -1f > @float || @float > 1f;
+			double @double = FixedArityFunction.converter.r(parameters[0], -2.0);
+			bool flag2 = -1.0 > @double || @double > 1.0;
 			if (flag2)
 			{
 				result = null;
 			}
 			else
 			{
-				result = Math.Acos((double)@float);
+				result = Math.Acos(@double);
 			}
 			return result;
 		}
