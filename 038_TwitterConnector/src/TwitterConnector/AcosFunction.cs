@@ -3,7 +3,7 @@ using System;
 namespace TwitterConnector
 {
     /// <summary>
-    /// ACOS parses a float, so precision is lower than the other functions. Input outside [-1, 1]
+    /// ACOS parses a double, as the other functions do. Input outside [-1, 1]
     /// returns null instead of NaN.
     /// </summary>
     class AcosFunction : SqlFunction, ISqlFunction
@@ -20,17 +20,16 @@ namespace TwitterConnector
             {
                 throw FunctionException.U("ACOS", "You must set one parameter.");
             }
-            float[] value = new float[]{0};
-            if(!ArgParser.p(parameters[0], value)) {
+            double[] value = new double[]{0};
+            if(!ArgParser.X(parameters[0], value)) {
                 ArgParser.v("ACOS", parameters[0]);
             }
 
-            if (-1.0f > value[0] || value[0] > 1.0f)
+            if (-1.0 > value[0] || value[0] > 1.0)
             {
                 return null;
             }
 
-            // The float is widened to double, e.g. 0.1f gives about 1.4706289.
             string result = "" + System.Math.Acos(value[0]);
             return result;
         }
