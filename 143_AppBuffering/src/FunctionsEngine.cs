@@ -60,8 +60,8 @@ namespace App.Buffering {
                 throw ErrorFactory.k("ACOS", "You must set one parameter.");
             }
 
-            float[] v = new float[1];
-            if (!NumberParser.W(parameters[0], v)) {
+            double[] v = new double[1];
+            if (!NumberParser.k(parameters[0], v)) {
                 NumberParser.L("ACOS", parameters[0]);
             }
             // Inputs outside -1 to 1 return null rather than NaN. For example, 1.5 gives null,
