@@ -1429,14 +1429,14 @@ namespace DataAccess
                 throw LocalizedExceptions.b("ACOS", "You must set one parameter.", new object[0]);
             }
 
-            float[] number = new float[1];
-            bool parsed = ArgumentParser.Qw(arguments[0], number);
+            double[] number = new double[1];
+            bool parsed = ArgumentParser.QE(arguments[0], number);
             if (!parsed)
             {
                 ArgumentParser.Qn("ACOS", arguments[0]);
             }
 
-            bool inRange = !(-1f > number[0]) && !(number[0] > 1f);
+            bool inRange = !(-1d > number[0]) && !(number[0] > 1d);
             string result;
             if (!inRange)
             {
@@ -1444,7 +1444,7 @@ namespace DataAccess
             }
             else
             {
-                result = string.Concat(Math.Acos((double)number[0]));
+                result = string.Concat(Math.Acos(number[0]));
             }
 
             return result;
