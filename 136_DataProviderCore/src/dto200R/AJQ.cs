@@ -23,7 +23,7 @@ namespace dto200R
         #region AJT Members
 
         /// <summary>
-        /// Exactly one argument is accepted; parsing is done as float, not double, unlike ABS.
+        /// Exactly one argument is accepted; parsing is done as double, as in ABS.
         /// </summary>
         public override string TQ(string[] parameters)
         {
@@ -33,9 +33,9 @@ namespace dto200R
                 throw AnS.M("ACOS", "You must set one parameter.");
             }
 
-            float[] val = new float[] { 0 };
+            double[] val = new double[] { 0 };
             // On a parse failure AzT.j is called; if it returns, val[0] still holds 0.
-            if (!AzT.K(parameters[0], val))
+            if (!AzT.E(parameters[0], val))
             {
                 AzT.j("ACOS", parameters[0]);
             }
