@@ -203,13 +203,12 @@ namespace fn240G {
   }
   public override string yX(string[] args) {
    if (args.Length != 1) throw Mvc.J("ACOS", "You must set one parameter.");
-   float[] number = new float[1];
-   if (!MHJ.N(args[0], number)) {
+   double[] number = new double[1];
+   if (!MHJ.Y(args[0], number)) {
     MHJ.i("ACOS", args[0]);
    }
-   // Out-of-range input returns null instead of NaN, which matches the help text. Parsing into a
-   // float narrows the value before Acos.
-   if (-1f>number[0] || number[0]>1f) {
+   // Out-of-range input returns null instead of NaN, which matches the help text.
+   if (-1d>number[0] || number[0]>1d) {
     return null;
    }
    string result = "" + System.Math.Acos(number[0]);
