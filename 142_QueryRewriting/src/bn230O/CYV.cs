@@ -3,7 +3,7 @@ namespace bn230O
     using System;
     
     /// <summary>
-    /// ACOS: one argument is parsed as float, so precision is lost before widening to double.
+    /// ACOS: one argument is parsed as double, as in ASIN.
     /// </summary>
     internal class CYV : CYD, CYi
     {
@@ -16,15 +16,15 @@ namespace bn230O
             if ((args.Length != 1)) {
                 throw CPU.O("ACOS", "You must set one parameter.");
             }
-            float[] value = new float[1];
-            if ((!ClD.m(args[0], value))) {
+            double[] value = new double[1];
+            if ((!ClD.G(args[0], value))) {
                 ClD.E("ACOS", args[0]);
             }
             // The range check is inclusive, so -1 and 1 give results; anything outside returns
             // null.
             if ((!(-1 > value[0]) 
                         && !(value[0] > 1))) {
-                return string.Concat(Math.Acos(((double)(value[0]))));
+                return string.Concat(Math.Acos(value[0]));
             }
             return null;
         }
