@@ -640,8 +640,8 @@ namespace DataProvider
                 return null;
             }
             // The -2 default is outside [-1, 1], so an unconvertible argument yields null.
-            float number = Functions.ToSingle(args[0], -2f);
-            if (-1f > number || number > 1f)
+            double number = Functions.ToDouble(args[0], -2d);
+            if (-1d > number || number > 1d)
             {
                 return null;
             }
