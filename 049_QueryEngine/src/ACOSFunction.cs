@@ -3,8 +3,7 @@ namespace QueryEngine
 
     using System;
     /// <summary>
-    /// ACOS parses its argument as a float, so values lose precision before they are widened to
-    /// double.
+    /// ACOS parses its argument as a double, as ASIN does.
     /// </summary>
     internal class AcosFunction : SqlFunctionBase, IFunctionDescriptor
     {
@@ -22,15 +21,15 @@ namespace QueryEngine
             if (args.Length != 1) {
                 throw ErrorFactory4.Create("ACOS", "You must set one parameter.", new object[0]);
             }
-            float[] numArray = new float[1];
-            if (!NumericParser.TryParseFloat(args[0], numArray)) {
+            double[] numArray = new double[1];
+            if (!NumericParser.TryParseDouble(args[0], numArray)) {
                 NumericParser.ThrowNotFloat("ACOS", args[0]);
             }
             // An input outside [-1, 1] gives SQL null rather than NaN, as the descriptor promises.
-            if ((-1f > numArray[0]) || (numArray[0] > 1f)) {
+            if ((-1d > numArray[0]) || (numArray[0] > 1d)) {
                 return null;
             }
-            return Math.Acos((double)numArray[0]).ToString();
+            return Math.Acos(numArray[0]).ToString();
         }
 
     }
