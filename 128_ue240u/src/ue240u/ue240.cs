@@ -970,12 +970,12 @@ namespace ue240u
             }
             // The fallback -2 lies outside [-1, 1], so a value that cannot be converted returns
             // null instead of an arccosine.
-            float number = Clr.K.YQ(args[0], -2f);
-            if (-1f > number || number > 1f)
+            double number = Clr.K.SZ(args[0], -2d);
+            if (-1d > number || number > 1d)
             {
                 return null;
             }
-            return t(Math.Acos((double)number));
+            return t(Math.Acos(number));
         }
     }
 
