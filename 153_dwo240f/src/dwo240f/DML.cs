@@ -29,14 +29,14 @@ namespace dwo240f
 				throw DuB.c("ACOS", "You must set one parameter.");
 			}
 
-			float[] midpoints = new float[1];
-			bool hasParseFailed = !DBA.Q(cnt[0], midpoints);
+			double[] midpoints = new double[1];
+			bool hasParseFailed = !DBA.R(cnt[0], midpoints);
 			if (hasParseFailed) {
 				DBA.U("ACOS", cnt[0]);
 			}
 
-			// This range check runs on the parsed float, before Math.Acos is called.
-			if (-1.0F > midpoints[0] || midpoints[0] > 1.0F) {
+			// This range check runs on the parsed double, before Math.Acos is called.
+			if (-1.0 > midpoints[0] || midpoints[0] > 1.0) {
 				return null;
 			}
 
