@@ -1574,7 +1574,7 @@ namespace QueryEngine
 		public override object Evaluate(EvaluationContextBase context, object[] args)
 		{
 			L(args);
-			float number;
+			double number;
 			object result;
 			bool hasValue = !this.g(args[0]);
 			if (!hasValue)
@@ -1585,18 +1585,18 @@ namespace QueryEngine
 			{
 				// The -2 fallback lets the range check below reject values that cannot be
 				// converted.
-				number = FunctionBase.ValueCast.ls(args[0], -2f);
+				number = FunctionBase.ValueCast.lm(args[0], -2.0);
 				// Despite its name, this flag is true when the number lies within [-1, 1]. An
 				// out-of-range or unconvertible argument gives SQL NULL, because the -2 fallback
 				// is always out of range.
-				bool outOfRange = !(-1f > number) && !(number > 1f);
+				bool outOfRange = !(-1.0 > number) && !(number > 1.0);
 				if (!outOfRange)
 				{
 					result = null;
 				}
 				else
 				{
-					result = S(System.Math.Acos((double)number));
+					result = S(System.Math.Acos(number));
 				}
 			}
 			return result;
