@@ -801,16 +801,23 @@ namespace QueryRewriting
 			// Called before any data is copied, so it affects only the copy's initial empty group,
 			// not the elements added after it.
 			copy.SetPreferAlternate(preferAlternate);
-			// Only the current repetition is copied, into the copy's single repetition. The
-			// element objects are added by reference, not duplicated.
-			if(IsComposite()==true)
+			// Every repetition is copied, each with its value and copies of its elements.
+			copy.groups.Clear();
+			copy.values.Clear();
+			for(int r=0;r<repeatCount;r++)
 			{
-				int index;
-				for(index=0;index<GetElementCount();index++)
-					copy.AddElement(GetElement(index));
+				EdiCompositeElement source=(EdiCompositeElement)groups[r];
+				EdiCompositeElement group=new EdiCompositeElement();
+				for(int i=0;i<source.P();i++)
+				{
+					EdiElementDef element=source.D(i);
+					group.y(element==null ? null : (EdiElementDef)element.Clone());
+				}
+				copy.groups.Add(group);
+				copy.values.Add(values[r]);
 			}
-			else
-				copy.SetCurrentValue(CurrentValue());
+			copy.repeatCount=repeatCount;
+			copy.currentIndex=currentIndex;
 			object result=copy;return result;
 		}
 	}
