@@ -1129,7 +1129,7 @@ namespace Archiving
 		}
 
 		/// <summary>
-		/// Returns a copy of this field; the sub fields of the current repetition are added to the copy, but the schema is shared.
+		/// Returns a copy of this field with every repetition and copies of its sub fields, but the schema is shared.
 		/// </summary>
 		public override object Clone()
 		{
@@ -1143,22 +1143,23 @@ namespace Archiving
 			// but not pushed to the sub fields added afterwards.
 			copy.SetPreferAlternate(this.preferAlternate);
 			object result;
-			bool flag = this.HasComplexContent();
-			if (flag)
+			// Every repetition is copied, each with its content and copies of its sub fields.
+			copy.repeats.Clear();
+			copy.values.Clear();
+			for (int r = 0; r < this.repeatCount; r++)
 			{
-				int num = 0;
-				while (num < this.GetItemCount())
+				ItemList source = (ItemList)this.repeats[r];
+				ItemList items = new ItemList();
+				for (int i = 0; i < source.q(); i++)
 				{
-					// Only the current repetition is copied, and the same sub field instances are
-					// added to the copy rather than copies of them.
-					copy.AddItem(this.GetItem(num));
-					num++;
+					Item item = source.y(i);
+					items.r((item == null) ? null : (Item)item.Clone());
 				}
+				copy.repeats.Add(items);
+				copy.values.Add(this.values[r]);
 			}
-			else
-			{
-				copy.SetCurrentValue(this.GetCurrentValue());
-			}
+			copy.repeatCount = this.repeatCount;
+			copy.repeatIndex = this.repeatIndex;
 			result = copy;
 			return result;
 		}
