@@ -989,8 +989,8 @@ namespace Compression
 		///</returns>
 		public override Object Clone()
 		{
-			// The new FieldCursor already holds one empty repeat and label. Only the current
-			// repeat of this object is copied into it.
+			// The new FieldCursor holds one empty repeat and label; they are replaced by copies of
+			// every repeat of this object.
 			FieldCursor copy = new FieldCursor();
 			copy.schema = schema;
 			copy.value = value;
@@ -1000,19 +1000,23 @@ namespace Compression
 			// This is called before the occurrences are added, so copied elements do not get the
 			// prefer-default flag from it.
 			copy.SetPreferDefault(preferDefault);
-			if (IsComposite())
+			copy.groups.Clear();
+			copy.labels.Clear();
+			for (int repeat = 0; repeat < repeatCount; repeat++)
 			{
-				for (int i = 0; i < GetOccurrenceCount(); i++)
+				ElementList source = (ElementList) groups[repeat];
+				ElementList layer = new ElementList();
+				for (int i = 0; i < source.Count(); i++)
 				{
-					// The element objects are shared with the original and not copied, so a change
-					// through either field shows in both.
-					copy.AddOccurrence(GetOccurrence(i));
+					// Each element is copied, so a change through either field does not show in the other.
+					EdiElement2 element = source.GetItem(i);
+					layer.Add(element == null ? null : (EdiElement2) element.Clone());
 				}
+				copy.groups.Add(layer);
+				copy.labels.Add(labels[repeat]);
 			}
-			else
-			{
-				copy.SetLabel(CurrentLabel());
-			}
+			copy.repeatCount = repeatCount;
+			copy.currentRepeat = currentRepeat;
 			Object result = copy;
 			return result;
 		}
