@@ -715,7 +715,7 @@ namespace garroDex
         }
 
         /// <summary>
-        /// The copy holds only the current repetition, either its value or its components. The
+        /// The copy holds every repetition, each with its value and copies of its components. The
         /// schema object is shared with the copy, not duplicated.
         /// </summary>
         public override Object Clone()
@@ -729,11 +729,22 @@ namespace garroDex
             // Visibility is set before components are added, so the loop in v() sees no components
             // yet.
             s.v(hideInInterface);
-            if (!WqR())
-                s.L(WqE());
-            else
-                for (int i = 0; i < WqG(); i++)
-                    s.e(X(i));
+            s.repetitions.Clear();
+            s.values.Clear();
+            for (int c = 0; c < repetitionCount; c++)
+            {
+                Rpw source = (Rpw)repetitions[c];
+                Rpw f = new Rpw();
+                for (int i = 0; i < source.M(); i++)
+                {
+                    Rpq cf = source.S(i);
+                    f.c(cf == null ? null : (Rpq)cf.Clone());
+                }
+                s.repetitions.Add(f);
+                s.values.Add(values[c]);
+            }
+            s.repetitionCount = repetitionCount;
+            s.currentRepetition = currentRepetition;
             return s;
         }
     }
