@@ -629,8 +629,8 @@ namespace ConnectionProperties
         }
 
         /// <summary>
-        /// Copies only the current repetition. Its components are shared with the original, not
-        /// duplicated. The copy has one repetition at index 0.
+        /// Copies every repetition with its value and copies of its components, and keeps the
+        /// repeat index.
         /// </summary>
         public override object Clone()
         {
@@ -641,17 +641,22 @@ namespace ConnectionProperties
             copy.lineNumber = this.lineNumber;
             copy.linePosition = this.linePosition;
             copy.SetNil(this.nil);
-            if (this.HasChildren())
+            copy.groups.Clear();
+            copy.values.Clear();
+            for (int r = 0; r < this.repeatCount; ++r)
             {
-                int i = 0;
-                while (i < this.GetItemCount())
+                ComponentList source = (ComponentList)this.groups[r];
+                ComponentList group = new ComponentList();
+                for (int i = 0; i < source.GetCount(); ++i)
                 {
-                    copy.AppendItem(this.GetItemAt(i));
-                    ++i;
+                    SchemaComponent item = source.GetItem(i);
+                    group.AddItem(item == null ? null : (SchemaComponent)item.Clone());
                 }
+                copy.groups.Add(group);
+                copy.values.Add(this.values[r]);
             }
-            else
-                copy.SetCurrentValue(this.CurrentValue());
+            copy.repeatCount = this.repeatCount;
+            copy.repeatIndex = this.repeatIndex;
             object result = copy;
             return result;
         }
