@@ -667,16 +667,21 @@ namespace DataProvider {
       // matters for the data copied next.
       obj.SetNilled(lb_);
 
-      if (HasComplexContent()) {
-        // Only the current repetition's components or value are copied. The clone has a single
-        // repetition.
-        for (int i = 0; i < GetGroupCount(); i++) {
-          obj.AddItem(GetItemAt(i));
+      // Every repetition is copied, with its value and copies of its components.
+      obj.sfields_.Clear();
+      obj.values_.Clear();
+      for (int rn = 0; rn < repeatNum_; rn++) {
+        ComponentCollection src = (ComponentCollection)sfields_[rn];
+        ComponentCollection sfield = new ComponentCollection();
+        for (int i = 0; i < src.GetText(); i++) {
+          EdiElement2 subField = src.GetAt(i);
+          sfield.Add(subField == null ? null : (EdiElement2)subField.Clone());
         }
-      } else {
-        /* Case of the simple repetitious field */
-        obj.SetCurrentValue(this.CurrentValue());
+        obj.sfields_.Add(sfield);
+        obj.values_.Add(values_[rn]);
       }
+      obj.repeatNum_ = repeatNum_;
+      obj.current_ = current_;
 
       object result = obj;
       return result;
