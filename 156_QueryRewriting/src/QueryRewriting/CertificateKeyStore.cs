@@ -57,8 +57,11 @@ namespace QueryRewriting {
                     int num = KeyFormatter.FindCertificateIndex(pkcs12.CertificateBags, e);
                     if (num >= 0) {
                         pkcs12.PrimaryCertificate = new CertificateEntry((PrivateKeyInfo)pkcs12.CertificateBags[num]);
-                        if (!StringHelper2.Ha((string)pkcs12.CertLocalKeyIds[num]))
+                        pkcs12.Store = null;
+                        if (!StringHelper2.Ha(pkcs12.FindValueByAlias((string)pkcs12.CertLocalKeyIds[num]))) {
+                            pkcs12.Store = new AsymmetricKey();
                             KeyFormatter.LoadPemKey(pkcs12.Store, pkcs12.FindValueByAlias((string)pkcs12.CertLocalKeyIds[num]));
+                        }
                     } else
                         throw new PgpException(271, "No certificate in the store matches the given subject.");
                 }
