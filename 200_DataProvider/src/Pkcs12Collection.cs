@@ -45,8 +45,10 @@ namespace DataProvider {
           int index = CertificateChainValidator2.wB(bundle.certificates, subjectName);
           if (index >= 0) {
             bundle.primaryCertificate = new CertificateHandle((ExtendedCertificateOrCertificate) bundle.certificates[index]);
-            // The key is only loaded when the matched certificate carries a non-empty key id.
-            if (!StringHelper.yC((string) bundle.certificateKeyIds[index])) {
+            // The key matching the certificate's key id, if any, is loaded into a new key store.
+            bundle.primaryKey = null;
+            if (!StringHelper.yC(bundle.LookupAlias((string) bundle.certificateKeyIds[index]))) {
+              bundle.primaryKey = new KeyStore();
               CertificateChainValidator2.rA(bundle.primaryKey, bundle.LookupAlias((string) bundle.certificateKeyIds[index]));
             }            
           } else {
