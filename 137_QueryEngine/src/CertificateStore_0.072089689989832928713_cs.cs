@@ -119,8 +119,10 @@ namespace QueryEngine
 						throw new CertificateException(271, "No certificate in the store matches the given subject.");
 					}
 					val.aye = new CertificateData((ChainNode)val.H[num]);
-					if (!ByteStringHelper.AN((string)val.R[num]))
+					val.y = null;
+					if (!ByteStringHelper.AN(val.O((string)val.R[num])))
 					{
+						val.y = new KeyMaterial();
 						ChainValidator.eJ(val.y, val.O((string)val.R[num]));
 					}
 				}
