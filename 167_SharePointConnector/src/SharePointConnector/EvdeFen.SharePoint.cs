@@ -712,6 +712,7 @@ internal class CamlQueryBuilder : QueryFormatter
             // not carry its own setting.
             this.fullClientFilter = ODataHelper.ConvertToBoolean(this.Connection.GetProperty("FullClientFilter"), false);
             this.forcenull = false;
+            this.clientSideOnly = false;
 
             if (this.Parameters.GetStatement() != null && this.Parameters.GetStatement().GetTable() != null)
             {
@@ -729,7 +730,7 @@ internal class CamlQueryBuilder : QueryFormatter
                 String fullclientfilter_mode = Capabilities.GetFilterProperty(query.GetFilter(), "FullClientFilter");
                 Boolean fullclient = ODataHelper.ConvertToBoolean(fullclientfilter_mode, false);
                 // A FullClientFilter property set on the filter itself overrides the connection
-                // setting. Note that clientSideOnly is never reset to false here.
+                // setting.
                 if (fullclient || (ODataHelper.IsNullOrEmpty(fullclientfilter_mode) && this.fullClientFilter))
                 {
                     this.clientSideOnly = true;
