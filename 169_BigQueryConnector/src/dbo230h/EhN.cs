@@ -328,7 +328,7 @@ namespace dbo230h {
             if (length < 0L || length > limit - position) {
                 throw new System.IO.IOException("Invalid bytes length " + length);
             }
-            byte[] value = length == scratch.Length ? scratch : new byte[(int)length];
+            byte[] value = new byte[(int)length];
             ReadInto(value);
             return value;
         }
