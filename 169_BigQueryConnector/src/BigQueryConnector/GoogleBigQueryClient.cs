@@ -489,6 +489,10 @@ namespace BigQueryConnector
 
 			bool useLegacySql = StringUtils.Bv(args.qV("useLegacySQL"), true);
 			string procedureName = args.qV("ProcedureName");
+			if (!StringUtils.bJ(context.qd("ProcedureName")))
+			{
+				procedureName = context.qd("ProcedureName");
+			}
 			
             // The procedure name may carry project and dataset parts, and those replace the values
             // chosen above.
