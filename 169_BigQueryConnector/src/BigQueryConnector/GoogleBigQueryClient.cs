@@ -666,7 +666,7 @@ namespace BigQueryConnector
 
 			// With a procedure name given, one row is returned without asking the service whether
 			// it exists.
-			if (args.qe("ProcedureName") > 0)
+			if (!StringUtils.bJ(context.qd("ProcedureName")))
 			{
 				Routine.BZ("BaseCatalogName", projectId);
 				Routine.BZ("BaseSchemaName", datasetId);
