@@ -160,8 +160,8 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
           if (EvdeFen.ODBC.Internal.ATUtilities1.IsNullOrEmpty(xpath) == false) {
             s_1 = index + "/" + EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.SplitPathByKeyContext(itemNode, xpath, chk_index);
           }
-          // This is true only when everything but the last character equals "/".
-          if (EvdeFen.ODBC.Internal.StringFunctions.Strings_Left(s_1, s_1.Length - 1).Equals("/") == true) {
+          // A trailing "/" is removed.
+          if (s_1.EndsWith("/")) {
             s_1 = EvdeFen.ODBC.Internal.StringFunctions.Strings_Left(s_1, s_1.Length - 1);
           }
           // A "t:" prefix is added after every slash. For example,
