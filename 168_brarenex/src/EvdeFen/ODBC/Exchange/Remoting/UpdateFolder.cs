@@ -175,10 +175,8 @@ namespace EvdeFen.ODBC.Exchange.Remoting {
           if (EvdeFen.ODBC.Internal.ATUtilities1.IsNullOrEmpty(xpath) == false) {
             s_1 = index + "/" + EvdeFen.ODBC.Exchange.Remoting.RemotingUtils.SplitPathByKeyContext(folderNode, xpath, chk_index);
           }
-          // Strings_Left(s, len-1) returns everything except the last character, so this condition
-          // is true only when that prefix is exactly "/". Ordinary paths with a trailing slash
-          // keep it.
-          if (EvdeFen.ODBC.Internal.StringFunctions.Strings_Left(s_1, s_1.Length - 1).Equals("/") == true) {
+          // A trailing "/" is removed.
+          if (s_1.EndsWith("/")) {
             s_1 = EvdeFen.ODBC.Internal.StringFunctions.Strings_Left(s_1, s_1.Length - 1);
           }
           // AddPrefixToEffectiveXPath puts "t:" after every "/". For example,
