@@ -170,20 +170,20 @@ internal sealed class StorageApiPlanBuilder : BPQ {
 internal sealed class BigQueryDialectSelector : BIm {
     public override void ConfigureDialects() {
         rrD props = new rrD();
-        // These overrides are written before ApplyDefaults runs on the same object, and
-        // ApplyDefaults writes the same keys. Keep that order in mind when changing either.
+        // ApplyDefaults runs first, so these overrides replace the defaults it writes for the
+        // same keys.
+        BigQueryProviderSetup.ApplyDefaults(props);
         props.O(ConnectionFeature.SupportedAlterations, new string[] { "OperationExpression", "FixUniqueAlias", "AnonymousAlias", "ReplaceByAliasInGroupBy", "ReplaceByAliasInOrderBy", "EmptyGroupBy", "FunctionSubstitute", "ExpandAsterisk", "FormulaAlias", "ResolveTableAlias", "WrapSubExpr" });
         props.O(ConnectionFeature.SupportsAggregateCaseSensitive, false);
 
         rrD unnestProps = new rrD();
+        BigQueryProviderSetup.ApplyDefaults(unnestProps);
         unnestProps.O(ConnectionFeature.SupportsGroupByOn, false);
         unnestProps.O(ConnectionFeature.OperatorExpression, "Disable");
         unnestProps.O(ConnectionFeature.SupportedAlterations, new string[] { "OperationExpression", "FixUniqueAlias", "AnonymousAlias", "ReplaceByAliasInGroupBy", "ReplaceByAliasInOrderBy", "EmptyGroupBy", "FunctionSubstitute", "ExpandAsterisk", "FormulaAlias", "ResolveTableAlias", "WrapSubExpr" });
         unnestProps.O(ConnectionFeature.SupportsAggregateCaseSensitive, false);
 
-        BigQueryProviderSetup.ApplyDefaults(props);
         this.J("standard", props);
-        BigQueryProviderSetup.ApplyDefaults(unnestProps);
         this.J("unnest", unnestProps);
     }
 
