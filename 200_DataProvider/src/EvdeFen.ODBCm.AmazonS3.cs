@@ -855,7 +855,7 @@ namespace DataProvider {
                                 string flatKey = FlatPath.ToString();
                                 FlatKeyStack.Push(flatKey);
                                 if (TrackTypes) {
-                                    ValueTypes.I(flatKey, "array");
+                                    ValueTypes.I(flatKey, IsObjectValue ? "object" : "array");
                                 }
                             }
                         } else {
