@@ -271,9 +271,12 @@ namespace rho230R
 
     public void hv(tyH row)
     {
-      // An empty index leaves the active bucket unchanged.
+      // An empty index has no bucket to select, so the active bucket is cleared.
       if (this.kR() == 0)
+      {
+        this.activeBucket = (tOz) null;
         return;
+      }
       tOz bucket = this.GetBoundaryValues(row);
       int hashCode = bucket.GetHashCode();
       while (this.ContainsKey((object) hashCode) && !KeyIndex.SameKeys(this.o(hashCode), bucket))
