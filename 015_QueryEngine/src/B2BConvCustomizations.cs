@@ -853,9 +853,12 @@ namespace QueryEngine
 
 			public void Locate(ValueKey row)
 			{
-				// An empty index leaves the current bucket unchanged.
+				// An empty index has no bucket to select, so the current bucket is cleared.
 				if (GetEntryCount() == 0)
+				{
+					current = null;
 					return;
+				}
 				IRowBucket probe = BuildProbeKey(row);
 				int hash = probe.GetHashCode();
 				while (ContainsKey(hash) && !SameKeys(Get(hash), probe))
