@@ -271,8 +271,8 @@ namespace QueryEngine {
       }
 
       public void Seek(INodeList row) {
-        // An empty index leaves the scan state unchanged, so Next may return nothing or may
-        // continue an earlier scan.
+        // An empty index has no key to scan, so the scan state is cleared and Next returns nothing.
+        this.current = null;
         if (Count != 0) {
           BuildBounds(row);
           IRowList first = this.GetCeilingKey(lowKey);
