@@ -319,10 +319,11 @@ namespace eo160m
             }
 
             /// <summary>
-            /// On an empty index nothing is reset, so current keeps its previous value.
+            /// On an empty index current is cleared, so Next returns null.
             /// </summary>
             public void Reset(CGW row)
             {
+                this.current = null;
                 bool flag = base.Count == 0;
                 if (!flag)
                 {
