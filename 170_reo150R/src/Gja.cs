@@ -1037,9 +1037,11 @@ namespace reo150R
 						switch (value.P())
 						{
 							case 0:
+								comboBoxUserStore.SelectedItem = Wls.Z(value.e());
 								SelectCertificate(listViewUserCertificates, value);
 								break;
 							case 1:
+								comboBoxSystemStore.SelectedItem = Wls.Z(value.e());
 								SelectCertificate(listViewSystemCertificates, value);
 								break;
 							case 2:
