@@ -981,9 +981,11 @@ namespace Records
         if ( entry != null ){
           switch ( entry.e() ){
             case 0 :
+              this.storeNameComboUser.SelectedItem = CertificateUtil.C( entry.t() );
               this.SelectCertificate( this.certificateListUser, entry );
               break;
             case 1 :
+              this.storeNameComboSystem.SelectedItem = CertificateUtil.C( entry.t() );
               this.SelectCertificate( this.certificateListSystem, entry );
               break;
             case 2 :
@@ -1288,6 +1290,7 @@ namespace Records
         MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID '1.3.6.1.5.5.7.3.1'.");
         return;
       }
+      try {
       CertificateManager manager = new CertificateManager(null, new object());
       manager.u("UsePlatformSecurityAPI=false");
       manager.V(new CertificateEntry());
@@ -1302,6 +1305,9 @@ namespace Records
       this.LoadCertificates(this.certificateListSystem);
       if (this.certificateListSystem.Items.Count > 0)
         this.SelectCertificate(this.certificateListSystem, manager.L());
+      } catch ( System.Exception ex ){
+        System.Windows.Forms.MessageBox.Show( this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand );
+      }
     }
 
     private static System.IFormatProvider formatProvider = System.Globalization.CultureInfo.InvariantCulture;
