@@ -952,9 +952,11 @@ namespace ralriRen {
                 if (certificate != null) {
                     switch (certificate.n()) {
                     case 0:
+                        userStoreComboBox.SelectedItem = BoE.n(certificate.w());
                         SelectCertificate(userCertificatesList, certificate);
                         break;
                     case 1:
+                        systemStoreComboBox.SelectedItem = BoE.n(certificate.w());
                         SelectCertificate(systemCertificatesList, certificate);
                         break;
                     case 2:
@@ -1261,6 +1263,7 @@ namespace ralriRen {
             if (Environment.OSVersion.Version.Major <= 5) {
                 MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID '1.3.6.1.5.5.7.3.1'.");
             } else {
+                try {
                 fQV certificateCreator = new fQV(null, new object());
                 // This option is off only for the calls in between and is turned back on once the
                 // certificate is made.
@@ -1289,6 +1292,9 @@ namespace ralriRen {
                 // entry shares that value, the later row wins.
                 if (systemCertificatesList.Items.Count > 0) {
                     SelectCertificate(systemCertificatesList, certificateCreator.B());
+                }
+                } catch (Exception ex) {
+                    MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
         }
