@@ -1078,9 +1078,11 @@ namespace Records {
 								if (value != null) {
 									switch (value.v ()) {
 									case 0:
+										cmbUser.SelectedItem = CertificateEncoding.Y (value.E ());
 										SelectCertificate (lvUserCerts, value);
 										break;
 									case 1:
+										cmbSysStore.SelectedItem = CertificateEncoding.Y (value.E ());
 										SelectCertificate (lvSysCerts, value);
 										break;
 									case 2:
@@ -1420,6 +1422,7 @@ namespace Records {
                 System.Windows.Forms.MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID '1.3.6.1.5.5.7.3.1'.");
             }
             else {
+                try {
                 CertificateManager secureString = new CertificateManager(null, new object());
                 // The flag is set to false only around the creation steps. It is set back to true
                 // afterwards.
@@ -1448,6 +1451,10 @@ namespace Records {
                 ReloadCertificates (lvSysCerts);
                 if (lvSysCerts.Items.Count > 0) {
                     SelectCertificate (lvSysCerts, secureString.v ());
+                }
+                }
+                catch (Exception ex) {
+                    MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
