@@ -259,11 +259,13 @@ namespace Configuration
 						switch (value.u())
 						{
 						case 0: 
+							cbUserStore.SelectedItem = CertificateUtil.a(value.a());
 							FillCerts(lvUserCerts, value);
 							break;
 
 
 						case 1:
+							cbStore.SelectedItem = CertificateUtil.a(value.a());
 							FillCerts(lvCerts, value); 
 							break;
 
@@ -709,6 +711,8 @@ namespace Configuration
 			}
 			else
 			{
+				try
+				{
 				// A separate factory is used, so this form's factory and its store listing are not
 				// disturbed and no callbacks reach this form.
 				CertificateFactory myFac = new CertificateFactory(null, new System.Object());
@@ -738,6 +742,11 @@ namespace Configuration
 				if (lvCerts.Items.Count > 0)
 				{
 					FillCerts(lvCerts, myFac.o());
+				}
+				}
+				catch (System.Exception ex)
+				{
+					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 				}
 			}
 		}
