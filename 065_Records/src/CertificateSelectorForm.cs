@@ -1027,9 +1027,11 @@ namespace Records
 					switch (certificate.l())
 					{
 						case 0:
+							userStoreComboBox.SelectedItem = CertificateUtilities.uP(certificate.j());
 							SelectCertificate(userCertificateListView, certificate);
 							break;
 						case 1:
+							systemStoreComboBox.SelectedItem = CertificateUtilities.uP(certificate.j());
 							SelectCertificate(systemCertificateListView, certificate);
 							break;
 						case 2:
@@ -1435,6 +1437,8 @@ namespace Records
 			}
 			else
 			{
+				try
+				{
 				CertificateProvider create = new CertificateProvider(null, new object());
 				((CertificateProviderBase)create).K("UsePlatformSecurityAPI=false");
 				create.l(new CertificateItem());
@@ -1456,6 +1460,11 @@ namespace Records
 				if (systemCertificateListView.Items.Count > 0)
 				{
 					SelectCertificate(systemCertificateListView, create.q());
+				}
+				}
+				catch (System.Exception ex)
+				{
+					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
 
