@@ -1036,9 +1036,11 @@ namespace  App.Results
 					switch (entry.n())
 					{
 						case 0:
+							cboUserStore.SelectedItem = KeyTextConverter.Si(entry.V());
 							Set_Item_Selected(lstUserCerts, entry);
 							break;
 						case 1:
+							cboStore.SelectedItem = KeyTextConverter.Si(entry.V());
 							Set_Item_Selected(lstCerts, entry);
 							break;
 						case 2:
@@ -1420,6 +1422,8 @@ namespace  App.Results
 			// instead.
 			if (System.Environment.OSVersion.Version.Major > 5)
 			{
+				try
+				{
 				// This generator has no callback and a fresh lock object. UsePlatformSecurityAPI
 				// is turned off for the creation steps and turned back on after the certificate is
 				// made.
@@ -1446,6 +1450,11 @@ namespace  App.Results
 				if (lstCerts.Items.Count > 0)
 				{
 					this.Set_Item_Selected(lstCerts, cert.D());
+				}
+				}
+				catch (System.Exception ex)
+				{
+					MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
 			else
