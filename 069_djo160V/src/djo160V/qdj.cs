@@ -1116,9 +1116,11 @@ namespace djo160V
 					switch (value.P())
 					{
 						case 0:
+							cmbCurUserStore.SelectedItem = jOT.R(value.w());
 							selectCertificate(ListViewCurUser, value);
 							break;
 						case 1:
+							ComboBoxCurSystem.SelectedItem = jOT.R(value.w());
 							selectCertificate(ListViewCurSystem, value);
 							break;
 						case 2:
@@ -1599,6 +1601,8 @@ namespace djo160V
 				return;
 			}
 
+			try
+			{
 			// Create a self-signed certificate with the Enhanced Key Usage 1.3.6.1.5.5.7.3.1
 			QdP genCert = new QdP(null, new object());
 			((jPO)genCert).R("UsePlatformSecurityAPI=false");
@@ -1632,6 +1636,11 @@ namespace djo160V
 			if (ListViewCurSystem.Items.Count > 0)
 			{
 			    selectCertificate(ListViewCurSystem, genCert.H());
+			}
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 		#endregion
