@@ -755,9 +755,11 @@ namespace NetSuiteConnector
 					switch (value.w())
 					{
 					case 0:
+						this.userStoreCombo.SelectedItem = CertificateUtils.cW(value.I());
 						this.SelectCertificateInList(this.userCertificatesList, value);
 						break;
 					case 1:
+						this.systemStoreCombo.SelectedItem = CertificateUtils.cW(value.I());
 						this.SelectCertificateInList(this.systemCertificatesList, value);
 						break;
 					case 2:
@@ -1128,6 +1130,8 @@ namespace NetSuiteConnector
 			}
 			else
 			{
+				try
+				{
 				// A separate store instance is used for creation so that the form's own store, and
 				// its callbacks into this form, are not disturbed; passing null as the first
 				// argument means no store callbacks reach this form while the certificate is
@@ -1160,6 +1164,11 @@ namespace NetSuiteConnector
 				if (this.systemCertificatesList.Items.Count > 0)
 				{
 					this.SelectCertificateInList(this.systemCertificatesList, store.B());
+				}
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
 		}
