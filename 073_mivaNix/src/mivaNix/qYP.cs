@@ -747,9 +747,11 @@ internal class qYP: System.Windows.Forms.Form, qYo {
             if (certificate != null) {
                 switch (certificate.H()) {
                     case 0:
+                        userStoreCombo.SelectedItem = LmE.U(certificate.G());
                         SelectCertificate(userCertificatesList, certificate);
                         break;
                     case 1:
+                        systemStoreCombo.SelectedItem = LmE.U(certificate.G());
                         SelectCertificate(systemCertificatesList, certificate);
                         break;
                     case 2:
@@ -1003,6 +1005,7 @@ internal class qYP: System.Windows.Forms.Form, qYo {
         // Major version 6 and above is Vista or later. Earlier Windows only gets the message
         // below.
         if (System.Environment.OSVersion.Version.Major > 5) {
+            try {
             qJL manager = new qJL(null, new object());
             // The flag is set to false only for this manager while the certificate is built. It is
             // set back to true before the list is reloaded.
@@ -1034,6 +1037,9 @@ internal class qYP: System.Windows.Forms.Form, qYo {
             LoadCertificates(systemCertificatesList);
             if (systemCertificatesList.Items.Count > 0) {
                 SelectCertificate(systemCertificatesList, manager.d());
+            }
+            } catch (System.Exception ex) {
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         } else {
             System.Windows.Forms.MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID '1.3.6.1.5.5.7.3.1'."
