@@ -802,9 +802,11 @@ namespace ODataConnector
 						switch (value.GetStoreType())
 						{
 							case 0:
+								this._User_Store.SelectedItem = AddressHelper.BytesToString(value.GetStore());
 								this.SelectListItem(_User_GridCert, value);
 								break;
 							case 1:
+								this._Sys_Store.SelectedItem = AddressHelper.BytesToString(value.GetStore());
 								this.SelectListItem(_Sys_GridCert, value);
 								break;
 							case 2:
@@ -1145,6 +1147,8 @@ namespace ODataConnector
 			}
 			else
 			{
+				try
+				{
 				CertificateManager cspims = new CertificateManager(null, new object());
 				cspims.Config("UsePlatformSecurityAPI=false");
 				cspims.SetCertificate(new CertificateEntry());
@@ -1159,6 +1163,11 @@ namespace ODataConnector
 				if (_Sys_GridCert.Items.Count > 0)
 				{
 					this.SelectListItem(_Sys_GridCert, cspims.GetCertificate());
+				}
+				}
+				catch (System.Exception ex)
+				{
+					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
 		}
