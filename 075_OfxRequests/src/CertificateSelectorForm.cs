@@ -989,9 +989,11 @@ namespace OfxRequests
 					switch (value.B())
 					{
 						case 0:
+							this.cbUserStore.SelectedItem = CertificateFormatter.tW(value.P());
 							this.SelectCertificate(this.lvUserCerts, value);
 							break;
 						case 1:
+							this.cbSystemStore.SelectedItem = CertificateFormatter.tW(value.P());
 							this.SelectCertificate(this.lvSystemCerts, value);
 							break;
 						case 2:
@@ -1338,6 +1340,8 @@ namespace OfxRequests
 				return;
 			}
 
+			try
+			{
 			CertificateProvider pktemp = new CertificateProvider(null, new Object());
 			// The setting is turned off only for the creation steps and switched back on once the
 			// certificate has been made.
@@ -1358,6 +1362,11 @@ namespace OfxRequests
 
 			if (this.lvSystemCerts.Items.Count > 0)
 				this.SelectCertificate(this.lvSystemCerts, pktemp.k());
+			}
+			catch (System.Exception ex)
+			{
+				System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+			}
 		}
 
 		#endregion
