@@ -222,9 +222,11 @@ namespace App.Keyed
                     switch (a.T())
                     {
                         case (0):
+                            this.comboBoxUserStores.SelectedItem = CertificateConverter.eC(a.E());
                             ShowListView(this.lvCertificatesUser, a);
                             break;
                         case (1):
+                            comboBoxCMStores.SelectedItem = CertificateConverter.eC(a.E());
                             ShowListView(lvCertificatesSys, a);
                             break;
                         case (2):
@@ -584,6 +586,8 @@ namespace App.Keyed
 				return;
 			}
 
+			try
+			{
 			// Generate a self-signed certificate that can be used for SSL
 			CertificateGenerator csc = new CertificateGenerator(null, new Object());
 			((CertificateGeneratorBase)csc).D("UsePlatformSecurityAPI=false");
@@ -612,6 +616,11 @@ namespace App.Keyed
 			if(this.lvCertificatesSys.Items.Count > 0)
 			{
 				ShowListView(this.lvCertificatesSys, csc.X());
+			}
+			}
+			catch (System.Exception ex)
+			{
+				System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 			}
         }
 
