@@ -996,8 +996,10 @@ namespace CertificateSelector
     {
      switch (value.s())
      {
-      case 0: this.SelectCertificate(this.lstCertUser, value); break;
-      case 1: this.SelectCertificate(this.lstCertSys, value); break;
+      case 0: this.cmbStoreUser.SelectedItem = DataConverter.bu(value.l());
+       this.SelectCertificate(this.lstCertUser, value); break;
+      case 1: this.cmbStoreSys.SelectedItem = DataConverter.bu(value.l());
+       this.SelectCertificate(this.lstCertSys, value); break;
       case 2:
        {
         this.txtPfxFilePfx.Text = DataConverter.bu(value.l());
@@ -1422,6 +1424,8 @@ namespace CertificateSelector
    }
    else
    {
+    try
+    {
     // A separate builder is used so that creation does not disturb the dialog's own builder or its
     // listener callbacks.
     CertificateBuilder builder = new CertificateBuilder(null, new object());
@@ -1449,6 +1453,11 @@ namespace CertificateSelector
     if (this.lstCertSys.Items.Count > 0)
     {
      this.SelectCertificate(this.lstCertSys, builder.k());
+    }
+    }
+    catch (Exception ex)
+    {
+     System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
     }
    }
   }
