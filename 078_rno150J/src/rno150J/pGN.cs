@@ -982,10 +982,12 @@ namespace rno150J
           switch (cs.D())
           {
             case 0:
+              this.userStoreComboBox.SelectedItem = XTK.NU(cs.p());
               this.SelectCertificate(this.userCertificatesListView, cs);
               break;
 
             case 1:
+              this.systemStoreComboBox.SelectedItem = XTK.NU(cs.p());
               this.SelectCertificate(this.systemCertificatesListView, cs);
               break;
 
@@ -1363,6 +1365,8 @@ namespace rno150J
       }
       else
       {
+        try
+        {
         // A separate manager with no owning form writes the new certificate, so this form's
         // callbacks never see that work and the current list is reloaded afterwards.
         pGZ cgpm = new pGZ(null, new object());
@@ -1394,6 +1398,11 @@ namespace rno150J
         // skips the selection.
         if (this.systemCertificatesListView.Items.Count > 0)
           this.SelectCertificate(this.systemCertificatesListView, cgpm.X());
+        }
+        catch (Exception ex)
+        {
+          MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
       }
     }
 
