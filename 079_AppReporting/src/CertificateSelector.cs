@@ -762,7 +762,7 @@ namespace App.Reporting
         {
           switch (certificate.R())
           {
-            case 0:     SelectCertificate(userCertificatesList, certificate);                                                                  break;  case 1:     SelectCertificate(systemCertificatesList, certificate);                 break;
+            case 0:     userStoreComboBox.SelectedItem = ByteConverter.K(certificate.j());  SelectCertificate(userCertificatesList, certificate);  break;  case 1:     systemStoreComboBox.SelectedItem = ByteConverter.K(certificate.j());  SelectCertificate(systemCertificatesList, certificate);  break;
             // A PFX entry is restored by reopening its file with the saved password and then
             // matching the entry in the reloaded list.
             case 2:     pfxFileTextBox.Text = ByteConverter.K(certificate.j());  pfxPasswordTextBox.Text = certificate.x();  OpenStore(2, pfxFileTextBox.Text, pfxPasswordTextBox.Text);  LoadCertificates(pfxCertificatesList);  SelectCertificate(pfxCertificatesList, certificate);         break;
@@ -954,6 +954,8 @@ namespace App.Reporting
       if (Environment.OSVersion.Version.Major <= 5)
         MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID '1.3.6.1.5.5.7.3.1'.");
       else {
+          try
+          {
           CertificateBuilder builder = new CertificateBuilder(null, new object());
           // The platform security setting is switched off only while this certificate is created
           // and is switched back on afterwards.
@@ -975,6 +977,11 @@ namespace App.Reporting
           // subject.
           LoadCertificates(this.systemCertificatesList);
           if (this.systemCertificatesList.Items.Count > 0) SelectCertificate(this.systemCertificatesList, builder.w());
+          }
+          catch (System.Exception ex)
+          {
+            MessageBox.Show((IWin32Window)this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+          }
         }
     }
 
