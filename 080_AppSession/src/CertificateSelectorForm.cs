@@ -1006,9 +1006,11 @@ namespace App.Session {
         if (value != null) {
           switch (value.Type) {
             case StoreUser:
+              this.uStore.SelectedItem = ArrayHelper.ToText(value.StoreB64Cert);
               UpdateBrowseStore(this.uCertList, value);
               break;
             case StoreMachine:
+              this.sStore.SelectedItem = ArrayHelper.ToText(value.StoreB64Cert);
               UpdateBrowseStore(this.sCertList, value);
               break;
             case StorePfxFile:
@@ -1325,6 +1327,7 @@ namespace App.Session {
         MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID '1.3.6.1.5.5.7.3.1'.");
       }
       else {
+        try {
         CertificateCreator generator = new CertificateCreator(null, new object());
         
         generator.Config("UsePlatformSecurityAPI=false");
@@ -1345,6 +1348,9 @@ namespace App.Session {
         UpdateBrowseStore(this.sCertList);
         if (this.sCertList.Items.Count > 0) {
           UpdateBrowseStore(this.sCertList, generator.Certificate);
+        }
+        } catch (Exception ex) {
+          MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
       }
     }
