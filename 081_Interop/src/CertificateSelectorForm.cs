@@ -850,9 +850,11 @@ namespace Interop
 						{
 							case StoreTypeUser:
 								// Update UI
+								cUserLocation.SelectedItem = CertificateUtilities.BytesToString( value.get_store() );
 								update_selected_cert( ulUserSlots, value );
 								break;
 							case StoreTypeMachine:
+								cSysLocation.SelectedItem = CertificateUtilities.BytesToString( value.get_store() );
 								update_selected_cert( ulSysSlots, value );
 								break;
 							case StoreTypePfxFile:
@@ -1237,6 +1239,8 @@ namespace Interop
 			}
 			else
 			{
+				try
+				{
 				// Create the certificate builder
 				temp = new CertificateBuilder( null, new object() );
 
@@ -1271,6 +1275,11 @@ namespace Interop
 				{
 					// Render
 					update_selected_cert( ulSysSlots, temp.get_certificate() );
+				}
+				}
+				catch( Exception ex )
+				{
+					MessageBox.Show( this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand );
 				}
 			}
 		}
