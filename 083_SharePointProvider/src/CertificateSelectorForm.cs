@@ -817,9 +817,11 @@ namespace SharePointProvider
 					switch (entry.Q())
 					{
 					case 0:
+						this.userStoreCombo.SelectedItem = CertificateConverter.E(entry.d());
 						this.SelectEntry(this.userCertificatesList, entry);
 						break;
 					case 1:
+						this.systemStoreCombo.SelectedItem = CertificateConverter.E(entry.d());
 						this.SelectEntry(this.systemCertificatesList, entry);
 						break;
 					case 2:
@@ -1204,6 +1206,8 @@ namespace SharePointProvider
 			}
 			else
 			{
+				try
+				{
 				// This uses a separate generator with no event sink, so certificates it touches
 				// never reach this form's entries list or store-name list.
 				CertificateGenerator certificateGenerator = new CertificateGenerator(null, new object());
@@ -1230,6 +1234,11 @@ namespace SharePointProvider
 					// The match is made by the Fi() text through CertificateConverter.BY, so an
 					// older entry with the same text is selected as well.
 					this.SelectEntry(this.systemCertificatesList, certificateGenerator.v());
+				}
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
 		}
