@@ -1040,9 +1040,11 @@ namespace Records {
                 switch (value.f())
                 {
                     case STORE_TYPE_USER:
+                        this.cbUserStores.SelectedItem = CertificateCodec.L(value.t());
                         refreshSelectedMMStore(this.lvUserStoreCerts, value);
                         break;
                     case STORE_TYPE_MACHINE:
+                        this.cbLocalMachineStores.SelectedItem = CertificateCodec.L(value.t());
                         refreshSelectedMMStore(this.lvLocalMachineStoreCerts, value);
                         break;
                     case STORE_TYPE_PFX_FILE:
@@ -1392,6 +1394,8 @@ namespace Records {
         }
         else
         {
+            try
+            {
             CertificateBuilder enr = new CertificateBuilder(null, new object());
             // Platform security API use is switched off only around the creation steps and
             // switched back on right after.
@@ -1413,6 +1417,11 @@ namespace Records {
             
             // Selects the new entry by matching its DB value against the refreshed rows.
             if (lvLocalMachineStoreCerts.Items.Count > 0) refreshSelectedMMStore(lvLocalMachineStoreCerts, enr.f());
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
     }
 
