@@ -979,12 +979,14 @@ namespace App.Identity
                     {
                         case 0:
                         {
+                            userStoreComboBox.SelectedItem = TsJ.cb(entry.dV());
                             SelectCertificate(userCertificatesListView, entry);
                         }
                         break;
 
                         case 1:
                         {
+                            systemStoreComboBox.SelectedItem = TsJ.cb(entry.dV());
                             SelectCertificate(systemCertificatesListView, entry);
                         }
                         break;
@@ -1428,6 +1430,8 @@ namespace App.Identity
                 return;
             }
 
+            try
+            {
             CertificateGenerator generator = new CertificateGenerator(null, new object());
 
             // The platform security API is switched off only while the certificate is generated,
@@ -1453,6 +1457,11 @@ namespace App.Identity
             if (systemCertificatesListView.Items.Count > 0)
             {
                 SelectCertificate(systemCertificatesListView, generator.T());
+            }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
