@@ -748,9 +748,11 @@ namespace App.Records
 					if (value != null) {
 						switch (value.r()) {
 							case 0:
+								this.userStoreCombo.SelectedItem = CertificateFormatter.V(value.N());
 								this.SelectCertificate(this.userCertificatesList, value);
 								break;
 							case 1:
+								this.systemStoreCombo.SelectedItem = CertificateFormatter.V(value.N());
 								this.SelectCertificate(this.systemCertificatesList, value);
 								break;
 							case 2:
@@ -1004,6 +1006,7 @@ namespace App.Records
 			if (System.Environment.OSVersion.Version.Major <= 5) {
 				System.Windows.Forms.MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID \'1.3.6.1.5.5.7.3.1\'.");
 			} else {
+				try {
 				CertificateEnrollment creator = new CertificateEnrollment(null, new object());
 				// The setting is turned off only for the creation calls below and turned back on
 				// once the certificate is made.
@@ -1032,6 +1035,9 @@ namespace App.Records
 				this.LoadCertificates(this.systemCertificatesList);
 				if ((this.systemCertificatesList.Items.Count > 0)) {
 					this.SelectCertificate(this.systemCertificatesList, creator.L());
+				}
+				} catch (System.Exception ex) {
+					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 				}
 			}
 		}
