@@ -990,9 +990,11 @@ if (cert != null)
 switch (cert.A())
 {
 case 0:
+this.userStoreNameCombobox.SelectedItem = CertificateTextHelper.M(cert.F());
 this.selectCert(this.userStoreCertificateList, cert);
 break;
 case 1:
+systemStoreNameCombobox.SelectedItem = CertificateTextHelper.M(cert.F());
 this.selectCert(this.systemStoreCertificateList, cert);
 break;
 case 2:
@@ -1337,6 +1339,8 @@ private void CreateCert(object sender, EventArgs e)
 		return;
 	}
 
+	try
+	{
 	CertificateCreator creator = new CertificateCreator(null, new object());
 	// The platform security setting is false while the certificate is created and set back to true
 	// once h has run.
@@ -1358,6 +1362,11 @@ private void CreateCert(object sender, EventArgs e)
 	if (this.systemStoreCertificateList.Items.Count > 0)
 	{
 		this.selectCert(this.systemStoreCertificateList, creator.n());
+	}
+	}
+	catch (System.Exception ex)
+	{
+		MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 	}
 }
 }
