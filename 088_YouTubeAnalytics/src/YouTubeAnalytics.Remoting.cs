@@ -803,9 +803,11 @@ namespace YouTubeAnalytics {
                 if (certificate != null) {
                     switch (certificate.B()) {
                     case StoreTypeUser:
+                        userStoreCombo.SelectedItem = CertificateHelper.OE(certificate.t());
                         SelectCertificate(userCertificatesList, certificate);
                         break;
                     case StoreTypeSystem:
+                        systemStoreCombo.SelectedItem = CertificateHelper.OE(certificate.t());
                         SelectCertificate(systemCertificatesList, certificate);
                         break;
                     case StoreTypePfx:
@@ -1097,6 +1099,7 @@ namespace YouTubeAnalytics {
             if (Environment.OSVersion.Version.Major <= 5) {
                 MessageBox.Show("Unable to create a certificate in this version of Windows.  Please use the Windows Certificate Creation Tool (makecert.exe) \r\nto create a certificate with the Enhanced Key Usage OID '1.3.6.1.5.5.7.3.1'.");
             } else {
+                try {
                 // This separate provider has no form as its first argument, so creation does not
                 // add rows to this dialog's lists.
                 CertificateProvider provider = new CertificateProvider(null, new object());
@@ -1119,6 +1122,9 @@ namespace YouTubeAnalytics {
                 this.ListCertificates(systemCertificatesList);
                 if (systemCertificatesList.Items.Count > 0) {
                     SelectCertificate(systemCertificatesList, provider.G());
+                }
+                } catch (Exception ex) {
+                    MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
         }
