@@ -891,10 +891,12 @@ namespace App.Labels {
                     switch (entry.n())
 							{
                         case 0: // User tab:
+                            userStoreComboBox.SelectedItem = CertificateEncoding.P(entry.S());
                             SelectCertificate(userCertificatesList, entry);
                             break;
 
                         case 1: // System tab:
+                            systemStoreComboBox.SelectedItem = CertificateEncoding.P(entry.S());
                             SelectCertificate(systemCertificatesList, entry);
                             break;
 
@@ -1277,6 +1279,7 @@ namespace App.Labels {
                 return;
             }
 
+            try {
             CertificateCreator creator;
            
             // A separate creator is used here so that creation does not send results into this
@@ -1315,6 +1318,15 @@ namespace App.Labels {
 
             if (systemCertificatesList.Items.Count > 0) {
                 SelectCertificate(systemCertificatesList, creator.V());
+            }
+            }
+            catch (Exception ex) {
+                MessageBox.Show(
+                    this,
+                    ex.Message,
+                    "Error Creating Certificate",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Error);
             }
         }
 
