@@ -1012,9 +1012,11 @@ namespace cmo160t
 						switch (value.B())
 						{
 							case 0:
+								this.m_UserStoreComboBox.SelectedItem = KBt.BB(value.A());
 								this.LoadCertificate(this.m_UserCertificateListView, value);
 								break;
 							case 1:
+								this.m_StoreComboBox.SelectedItem = KBt.BB(value.A());
 								this.LoadCertificate(this.m_SystemCertificateListView, value);
 								break;
 							case 2:
@@ -1410,6 +1412,8 @@ namespace cmo160t
 			}
 			else
 			{
+				try
+				{
 				// A separate helper with no callback target is used, so certificate creation never
 				// adds entries to m_Results or m_Stores.
 				wvo v_Helper = new wvo(null, new object());
@@ -1436,6 +1440,12 @@ namespace cmo160t
 				if (this.m_SystemCertificateListView.Items.Count > 0)
 				{
 					this.LoadCertificate(this.m_SystemCertificateListView, v_Helper.p());
+				}
+				}
+				catch(Exception ex)
+				{
+					MessageBox.Show(this, ex.Message, "Error Creating Certificate", 
+						MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
 		}
