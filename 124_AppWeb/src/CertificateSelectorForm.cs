@@ -927,8 +927,10 @@ namespace App.Web {
 				this.tabContainer_SelectedIndexChanged(null, null);
 
 				switch (certificate.u()) {
-				case 0: this.SelectCertificate(this.lvUserCertificates, certificate); break;
-				case 1: this.SelectCertificate(this.lvSystemCertificates, certificate); break;
+				case 0: this.cbUserFilter.SelectedItem = EncodingHelper.d(certificate.f());
+					this.SelectCertificate(this.lvUserCertificates, certificate); break;
+				case 1: this.cbSystemFilter.SelectedItem = EncodingHelper.d(certificate.f());
+					this.SelectCertificate(this.lvSystemCertificates, certificate); break;
 				// A PFX file is reopened with the stored path and password, then the certificate
 				// is matched by name in the reloaded list.
 				case 2:
@@ -1206,11 +1208,12 @@ namespace App.Web {
 			}
 			else
 			{
+				try {
 				CertificateManager manager = new CertificateManager(null, new object());
 
 				// The platform security API is turned off only while the certificate is generated
 				// and turned back on afterwards. If generation throws, the setting is not restored
-				// and the exception is not caught here.
+				// and the error is shown in the message box below.
 				manager.d("UsePlatformSecurityAPI=false");
 				manager.d(new CertificateItem());
 				manager.m().g("1.3.6.1.5.5.7.3.1");
@@ -1228,6 +1231,7 @@ namespace App.Web {
 				{
 					this.SelectCertificate(this.lvSystemCertificates, manager.m());
 				}
+				} catch (Exception ex) { MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error); }
 			}
 		}
 
