@@ -979,9 +979,11 @@ namespace dzo150j
 					switch (certificate.E())
 					{
 					case 0:
+						this.userStoreComboBox.SelectedItem = Gui.KF(certificate.t());
 						this.SelectCertificate(this.userCertificatesListView, certificate);
 						break;
 					case 1:
+						this.systemStoreComboBox.SelectedItem = Gui.KF(certificate.t());
 						this.SelectCertificate(this.systemCertificatesListView, certificate);
 						break;
 					case 2:
@@ -1364,6 +1366,8 @@ namespace dzo150j
 			}
 			else
 			{
+				try
+				{
                 Dit fFInterop = new Dit(null, new object());
                 ((Gfm)fFInterop).A("UsePlatformSecurityAPI=false");
                 fFInterop.c(new Dpf());
@@ -1383,6 +1387,11 @@ namespace dzo150j
 					// Selection uses the Dpf held by the creator, and only when the refreshed list
 					// is not empty.
 					this.SelectCertificate(this.systemCertificatesListView, fFInterop.N());
+				}
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
 		}
