@@ -847,9 +847,11 @@ namespace obritec {
 						// Handle the filling in of the form fields
 						switch (value.J()) {
 							case 0:
+								this.userStoreComboBox.SelectedItem = gdS.Fi(value.y());
 								this.SelectCertificate(this.userCertificatesListView, value);
 								return;
 							case 1:
+								this.systemStoreComboBox.SelectedItem = gdS.Fi(value.y());
 								this.SelectCertificate(this.systemCertificatesListView, value);
 								return;
 							case 2:
@@ -1210,6 +1212,7 @@ namespace obritec {
 			}
 			else
 			{
+				try {
 				nOC generator = new nOC(null, new object());
 				((gdI)generator).R("UsePlatformSecurityAPI=false");
 				generator.i(new nPH());
@@ -1235,6 +1238,10 @@ namespace obritec {
 				this.ListCertificates(this.systemCertificatesListView);
 				if (this.systemCertificatesListView.Items.Count > 0) {
 					this.SelectCertificate(this.systemCertificatesListView, generator.T());
+				}
+				}
+				catch (System.Exception ex) {
+					System.Windows.Forms.MessageBox.Show(this, ex.Message, "Error Creating Certificate", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 				}
 			}
 		}
