@@ -791,9 +791,11 @@ namespace MarketoConnector
 					switch (certificate.V())
 					{
 						case 0:
+							this.userStoreComboBox.SelectedItem = CertificateEncoding.xx(certificate.X());
 							this.SelectCertificate(this.userCertificatesListView, certificate);
 							break;
 						case 1:
+							this.systemStoreComboBox.SelectedItem = CertificateEncoding.xx(certificate.X());
 							this.SelectCertificate(this.systemCertificatesListView, certificate);
 							break;
 						case 2:
@@ -1204,6 +1206,8 @@ namespace MarketoConnector
 			}
 			else
 			{
+				try
+				{
 				CertificateStore store = new CertificateStore(null, new object());
 				// The platform security API is turned off only while the certificate is being
 				// created, then turned back on.
@@ -1225,6 +1229,11 @@ namespace MarketoConnector
 				if (supported)
 				{
 					this.SelectCertificate(this.systemCertificatesListView, store.c());
+				}
+				}
+				catch (System.Exception ex)
+				{
+					MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
 		}
