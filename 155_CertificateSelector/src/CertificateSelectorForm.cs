@@ -910,8 +910,10 @@ namespace CertificateSelector
 				{
 					switch( value.Q() )
 					{
-						case 0: SetListViewSelectedCertificate( listViewUserStore, value ); break;
-						case 1: SetListViewSelectedCertificate( listViewLocalMachine, value ); break;
+						case 0: comboBoxUserStore.SelectedItem = CertificateTools.D(value.r());
+							SetListViewSelectedCertificate( listViewUserStore, value ); break;
+						case 1: comboBoxSystemStore.SelectedItem = CertificateTools.D(value.r());
+							SetListViewSelectedCertificate( listViewLocalMachine, value ); break;
 						case 2:
 							textBoxPFXFilePath.Text = CertificateTools.D(value.r());
 							textBoxPFXPassword.Text = value.m();
@@ -1269,6 +1271,8 @@ namespace CertificateSelector
 			}
 			else
 			{
+				try
+				{
 				CertificateManager tmp = new CertificateManager( null, new object() );
 				tmp.s( "UsePlatformSecurityAPI=false" );
 				tmp.E( new CertificateItem() );
@@ -1292,6 +1296,11 @@ namespace CertificateSelector
 				// certificate with the same subject also matches.
 				if( listViewLocalMachine.Items.Count > 0 )
 					SetListViewSelectedCertificate( listViewLocalMachine, tmp.v() );
+				}
+				catch( Exception ex )
+				{
+					MessageBox.Show( this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Error );
+				}
 			}
 		}
 
