@@ -916,9 +916,11 @@ namespace CertificateSelection {
 					
 					switch (c.Type) {
 						case STORE_TYPE_USER:
+							m_userCertStoreCombo.SelectedItem = EncodingHelper.GetString(c.Store);
 							SetCertificateInList(m_userAvailCertListView, c);
 							break;
 						case STORE_TYPE_MACHINE:
+							m_sysCertStoresCombo.SelectedItem = EncodingHelper.GetString(c.Store);
 							SetCertificateInList(m_sysAvailCertListView, c);
 							break;
 						case STORE_TYPE_PFX_FILE:
@@ -1283,6 +1285,7 @@ namespace CertificateSelection {
 				return;
 			}
 
+			try {
 			// A separate manager is used so the form's own manager keeps its store type, store
 			// name and selected handle; passing null as the first argument means this form gets no
 			// callbacks while the certificate is generated.
@@ -1319,6 +1322,9 @@ namespace CertificateSelection {
 			// may be selected as well.
 			if (m_sysAvailCertListView.Items.Count > 0) {
 				SetCertificateInList(m_sysAvailCertListView, cr.GetCertificate());
+			}
+			} catch (Exception ex) {
+				MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Stop);
 			}
 		}
 
