@@ -1261,9 +1261,11 @@ namespace App.CertificateSelection {
 						switch (value.GetStoreType())
 						{
 							case StoreTypeUser:
+								userStoreCombo.SelectedItem = CryptoHelper.BytesToString(value.GetStore());
 								SelectCertificate(userCertificatesList, value);
 								break;
 							case StoreTypeSystem:
+								systemStoreCombo.SelectedItem = CryptoHelper.BytesToString(value.GetStore());
 								SelectCertificate(systemCertificatesList, value);
 								break;
 							case StoreTypePfxFile:
