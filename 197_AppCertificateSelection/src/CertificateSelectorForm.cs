@@ -1101,10 +1101,12 @@ namespace App.CertificateSelection
 					switch (state.getStorageLevel())
 					{
 						case 0:
+							this.cmbUserStore.SelectedItem = CertificateUtils.getKeyValue(state.getFileLocation());
 							this.loadList(this.listUserCert, state);
 							break;
 
 						case 1:
+							this.cmbSysStore.SelectedItem = CertificateUtils.getKeyValue(state.getFileLocation());
 							this.loadList(this.listSysCert, state);
 							break;
 
@@ -1534,6 +1536,8 @@ namespace App.CertificateSelection
 				return;
 			}
 	
+			try
+			{
 			manager = new CertificateRequest(
 				null,
 				new Object());
@@ -1557,6 +1561,16 @@ namespace App.CertificateSelection
 			if (this.listSysCert.Items.Count > 0)
 			{
 				this.loadList(this.listSysCert, manager.getCertificate());
+			}
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(
+					this,
+					ex.Message,
+					"Error Creating Certificate",
+					MessageBoxButtons.OK,
+					MessageBoxIcon.Error);
 			}
 		}
 
