@@ -986,9 +986,11 @@ namespace Buffering
 					switch (certificate.b())
 					{
 						case 0:
+							cbUserStore.SelectedItem = TextCodec.v(certificate.D());
 							SelectCertificate(lvUserCerts, certificate);
 							break;
 						case 1:
+							cbSystemStore.SelectedItem = TextCodec.v(certificate.D());
 							SelectCertificate(lvSystemCerts, certificate);
 							break;
 						case 2:
@@ -1387,8 +1389,10 @@ namespace Buffering
 			}
 			else
 			{
+				try
+				{
 				// The setting is turned off during creation and back on at the end. If any step
-				// throws, it stays off for this manager, and the exception is not caught here.
+				// throws, it stays off for this manager, and the error is shown in the message box below.
 				manager = new CertificateManager(null, new object());
 				manager.j("UsePlatformSecurityAPI=false");
 				manager.j(new CertificateItem());
@@ -1409,6 +1413,11 @@ namespace Buffering
 				if (!empty)
 				{
 					this.SelectCertificate(this.lvSystemCerts, manager.D());
+				}
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show(this, ex.Message, "Error Creating Certificate", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 			}
 		}
