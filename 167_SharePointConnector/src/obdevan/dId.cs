@@ -70,6 +70,9 @@ namespace obdevan
 						}
 					}
 					result = slices.l(typeof(gap));
+					if(result.Length == 0){
+						result = null;
+					}
 				}
 			}
 			return result;
