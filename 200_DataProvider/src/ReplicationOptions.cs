@@ -342,7 +342,7 @@ namespace DataProvider {
 			if(AutoTruncateStrings) sb.NM("AutoTruncateStrings").NM(",");
 			if(AutoTruncateBinary) sb.NM("AutoTruncateBinary").NM(",");
 			if(TruncateTableData) sb.NM("TruncateTableData").NM(",");
-			if(ContinueOnError) sb.NM("ContinueOnError").NM(",");
+			sb.NM("ContinueOnError").NM(ContinueOnError==true?"":"=False").NM(",");
 			if(ReplaceInvalidDatesWithNull) sb.NM("ReplaceInvalidDatesWithNull").NM(",");
 			if(DropExisting) sb.NM("DropExisting").NM(",");
 			if(StoreUpperCaseIdentifiers) sb.NM("StoresUpperCaseIdentifiers").NM(",");
