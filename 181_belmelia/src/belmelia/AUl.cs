@@ -132,7 +132,7 @@ namespace belmelia
       parentFolder = this.K.e();
       this.R.gx("parentfolderid", parentFolder);
       int totalLimit = 0;
-      this.currentPageSize = 0;
+      this.currentPageSize = -1;
       bool finished = false;
       this.traversal = job.OO("traversal");
       this.T = rH.Dm(this.traversal, "Shallow") || rH.Le(this.traversal);
