@@ -79,7 +79,7 @@ namespace EvdeFen.ODBCm.Exchange
       requestNode.SetAttr("parentfolderid", parentFolderId);
         
       int totalItemsInView = 0;
-      int pageSize = 0;
+      int pageSize = -1;
       bool lastItemInRangeIncludded = false;
 
       AttrNode originFields = m_rsbContext.NewQuery();
