@@ -133,7 +133,7 @@ internal class lIl : lOO, Sw, JJq {
 		base.g.gg("parentfolderid",parentFolder);
 
 		int nextLimit = 0;
-		this.pageSize = 0;
+		this.pageSize = -1;
 		bool noMoreData = false; // no more data
 		this.traversal = provider.oJ("traversal");
 		this.V = (lle.yx(this.traversal,"Shallow")) // if the traversal == Shallow
