@@ -69,7 +69,7 @@ private fcc columnMap = new fcc();
 			parentFolderId = query.GetAttr("EXCHANGE_ParentFolderId");
 			this.P.SetAttr("parentfolderid", parentFolderId);
 
-			int total = 0, pageSize = 0;
+			int total = 0, pageSize = -1;
 			bool lastPage = false;
 
 			fKd tableInfo = context.VM();
