@@ -138,7 +138,7 @@ internal class NYh : NYE, dE, Fb {
 		parentFolder = cvk.X();
 		this.B.Pn("parentfolderid", parentFolder);
 		int totalRows = 0;
-		this.pageSize = 0;
+		this.pageSize = -1;
 		bool lastPage = false;
 		traversal = queryPlan.Cv("traversal");
 		// An empty traversal counts as Shallow, and shallow folder finds walk the tree one level
