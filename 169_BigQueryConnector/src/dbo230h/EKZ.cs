@@ -419,8 +419,8 @@ namespace dbo230h
 
         public EES R()
         {
-            // Pops the innermost container and writes its matching bracket. It does not set
-            // needsSeparator, so a value written right after a closed container gets no comma
+            // Pops the innermost container and writes its matching bracket. It sets
+            // needsSeparator, so a value written right after a closed container gets a comma
             // before it.
             var kind = this.containers.F();
             if (kind == 1)
@@ -431,6 +431,7 @@ namespace dbo230h
             {
                 this.builder.at("]");
             }
+            this.needsSeparator = true;
             return this;
         }
 
