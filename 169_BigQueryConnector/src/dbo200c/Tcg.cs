@@ -586,7 +586,8 @@ namespace dbo200c
 			{
 				string data = statement.F();
 				string substr = " FROM ";
-				string tableName = fJr.k(data, data.IndexOf(substr) + substr.Length) ;
+				string scan = data.Replace('\r', ' ').Replace('\n', ' ').Replace('\t', ' ');
+				string tableName = fJr.k(scan, scan.IndexOf(substr, StringComparison.OrdinalIgnoreCase) + substr.Length) ;
 				if (tableName.IndexOf(" ") > 0)
 				{
 					tableName = fJr.k(tableName, 0, tableName.IndexOf(" ")) ;
