@@ -276,6 +276,7 @@ namespace reo150Q {
                     input.SetAttr("startid", input.GetAttr("id"));
                     input.SetAttr("maxitems", "1");
                     input.SetAttr("IncludeMessage", "TRUE");
+                    includeMessage = true;
                 }
                 this.S = "popListMessages";
                 Q = new TbS();
