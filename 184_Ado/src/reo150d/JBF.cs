@@ -438,6 +438,7 @@ namespace reo150d
 					par.SetAttr("startid", par.GetAttr("id"));
 					par.SetAttr("maxitems", "1");
 					par.SetAttr("IncludeMessage", "TRUE");
+					includeMessage = true;
 				}
 				y = "popListMessages";
 				base.p = new JvP();
