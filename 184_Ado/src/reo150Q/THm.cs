@@ -219,8 +219,8 @@ namespace reo150Q {
                 Twg update = language.dj("_update");
                 bool labelsEmpty = Tqg.Tb(this.A.Se("Labels"));
                 bool flagsEmpty = Tqg.Tb(this.A.Se("Flags"));
-                bool destinationEmpty = Tqg.Tb(update.GetAttr("DestinationMailbox"));
-                // The condition allows at most one of Labels, Flags and DestinationMailbox to be
+                bool destinationEmpty = Tqg.Tb(update.GetAttr("Mailbox"));
+                // The condition allows at most one of Labels, Flags and Mailbox to be
                 // set.
                 if (!((labelsEmpty || flagsEmpty) && (destinationEmpty || labelsEmpty) && (destinationEmpty || flagsEmpty))) {
                     throw Tbx.D("MailMessages", "You cannot update multiple Labels, Flags, or Mailboxes at the same time.", new object[0]);
