@@ -399,8 +399,8 @@ namespace Ado.Email {
 			string labels = TypeMapper.PY(query.b().Wp(), "Labels");
 			string flags = TypeMapper.PY(query.b().Wp(), "Flags");
 			// At most one of Labels, Flags and a destination mailbox may be set in one UPDATE.
-			if(!((StringUtil2.DZ(labels) || StringUtil2.DZ(flags)) && (StringUtil2.DZ(dbCommand.aW("DestinationMailbox")) || StringUtil2.DZ(labels))
-				&& (StringUtil2.DZ(dbCommand.aW("DestinationMailbox")) || StringUtil2.DZ(flags)))) {
+			if(!((StringUtil2.DZ(labels) || StringUtil2.DZ(flags)) && (StringUtil2.DZ(TypeMapper.PY(query.b().Wp(), "Mailbox")) || StringUtil2.DZ(labels))
+				&& (StringUtil2.DZ(TypeMapper.PY(query.b().Wp(), "Mailbox")) || StringUtil2.DZ(flags)))) {
 				throw MailExceptionBuilder.P("MailMessages", "You cannot update multiple Labels, Flags, or Mailboxes at the same time.");
 			}
 			if(StringUtil2.DZ(labels) == false) {
