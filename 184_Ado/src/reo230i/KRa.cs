@@ -390,7 +390,7 @@ namespace reo230i
                       string text = uo.KN(this.p.N().lf(), "Flags");
                       // Only one of Labels, Flags or a destination mailbox may be changed in a
                       // single update.
-                      if (!hE.nu(labels) && !hE.nu(text) || !hE.nu(this.f.nY("DestinationMailbox")) && !hE.nu(labels) || !hE.nu(this.f.nY("DestinationMailbox")) && !hE.nu(text))
+                      if (!hE.nu(labels) && !hE.nu(text) || !hE.nu(uo.KN(this.p.N().lf(), "Mailbox")) && !hE.nu(labels) || !hE.nu(uo.KN(this.p.N().lf(), "Mailbox")) && !hE.nu(text))
                       {
                               throw KRt.N("MailMessages", "You cannot update multiple Labels, Flags, or Mailboxes at the same time.", new object[0]);
                       }
