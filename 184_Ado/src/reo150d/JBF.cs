@@ -362,9 +362,9 @@ namespace reo150d
 				bool singleChange;
 				// Only one of Labels, Flags or a mailbox change may be updated in a single
 				// statement.
-				if ((JCC.Jq(base.W.mp("Labels")) || JCC.Jq(base.W.mp("Flags"))) && (JCC.Jq(update.GetAttr("DestinationMailbox")) || JCC.Jq(base.W.mp("Labels"))))
+				if ((JCC.Jq(base.W.mp("Labels")) || JCC.Jq(base.W.mp("Flags"))) && (JCC.Jq(update.GetAttr("Mailbox")) || JCC.Jq(base.W.mp("Labels"))))
 				{
-					singleChange = JCC.Jq(update.GetAttr("DestinationMailbox")) || JCC.Jq(base.W.mp("Flags"));
+					singleChange = JCC.Jq(update.GetAttr("Mailbox")) || JCC.Jq(base.W.mp("Flags"));
 				}
 				else
 				{
