@@ -478,11 +478,11 @@ namespace QueryEngine
             string labels = ColumnBinder.xy(base.query.B().bF(), "Labels");
             string flags = ColumnBinder.xy(base.query.B().bF(), "Flags");
             // The three tests together pass only when at most one of Labels, Flags and
-            // DestinationMailbox is given; any two together fail at least one test, so such an
+            // Mailbox is given; any two together fail at least one test, so such an
             // update is rejected below.
             bool singleTarget = (StringUtil.yv(labels) || StringUtil.yv(flags))
-                && (StringUtil.yv(request.Qz("DestinationMailbox")) || StringUtil.yv(labels))
-                && (StringUtil.yv(request.Qz("DestinationMailbox")) || StringUtil.yv(flags));
+                && (StringUtil.yv(ColumnBinder.xy(base.query.B().bF(), "Mailbox")) || StringUtil.yv(labels))
+                && (StringUtil.yv(ColumnBinder.xy(base.query.B().bF(), "Mailbox")) || StringUtil.yv(flags));
             TextBuilder builder;
             if (!singleTarget)
             {
