@@ -333,8 +333,8 @@ namespace dlo220N
             string lblwhere = oRR.yd(base.J.a().Cq(), "Labels");
             string flgwhere = oRR.yd(base.J.a().Cq(), "Flags");
             if (!((oLz.hN(lblwhere) || oLz.hN(flgwhere))
-                && (oLz.hN(w.HZ("DestinationMailbox")) || oLz.hN(lblwhere))
-                && (oLz.hN(w.HZ("DestinationMailbox")) || oLz.hN(flgwhere))))
+                && (oLz.hN(oRR.yd(base.J.a().Cq(), "Mailbox")) || oLz.hN(lblwhere))
+                && (oLz.hN(oRR.yd(base.J.a().Cq(), "Mailbox")) || oLz.hN(flgwhere))))
                 throw fNo.m("MailMessages", "You cannot update multiple Labels, Flags, or Mailboxes at the same time.");
 
             if (!oLz.hN(lblwhere))
