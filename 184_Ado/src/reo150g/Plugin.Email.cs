@@ -210,7 +210,7 @@ namespace reo150g
             info.qD(Pau.w);
             info.qD(PlP.t(Pau.K));
             info.qD("<ns prefix='ssl' name='http://www.melmetro.com/ns?ssl/' />");
-            info.qD("<input name=mailbox     desc='The IMAP mailbox to be deleted.' required=true '/>");
+            info.qD("<input name=mailbox     desc='The IMAP mailbox to be deleted.' required=true />");
             info.qD("<output name=success    desc='Boolean response indicating whether or not the operation was successful.'/>");
 
             info.qD("</rsb:info>");
@@ -237,7 +237,7 @@ namespace reo150g
             info.qD(Pau.w);
             info.qD(PlP.t(Pau.K));
             info.qD("<ns prefix='ssl' name='http://www.melmetro.com/ns?ssl/' />");
-            info.qD("<input name=mailbox     desc='The IMAP mailbox to be modified.' required=true '/>");
+            info.qD("<input name=mailbox     desc='The IMAP mailbox to be modified.' required=true />");
             info.qD("<input name=user        desc='The user whose permissions you would like to remove.' required=true default=''/>");
             info.qD("<output name=success    desc='Boolean response indicating whether or not the operation was successful.'/>");
 
