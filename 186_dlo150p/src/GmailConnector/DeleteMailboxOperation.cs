@@ -28,7 +28,7 @@ namespace GmailConnector
 			info.Dt("<rsb:info desc='Delete a mailbox on the server.'>");
 			info.Dt(GmailNamespace);
 			info.Dt(SslSchema);
-			info.Dt("<input name=mailbox     desc='The mailbox to be deleted.' required=true '/>");
+			info.Dt("<input name=mailbox     desc='The mailbox to be deleted.' required=true />");
 			info.Dt("<output name=success    desc='Boolean response indicating whether or not the operation was successful.'/>");
 			info.Dt("<output name=ssl:issuer          desc='The issuer of the SSL certificate.' />");
 			info.Dt("<output name=ssl:subject         desc='The subject of the SSL certificate.' />");
