@@ -166,9 +166,8 @@ namespace rxo220u
 
             if (folderId != null)
             {
-                // Builds the JSON by hand. Values are written without escaping, so a quote in Path
-                // would produce invalid JSON.
-                body.Mg("{\"path\":\"").Mg(folderId).Mg("\",");
+                // Builds the JSON by hand. Path has its quotes and backslashes escaped.
+                body.Mg("{\"path\":\"").Mg(folderId.Replace("\\", "\\\\").Replace("\"", "\\\"")).Mg("\",");
                 if (aclUpdatePolicy != null)
                 {
                     // Each policy is included only when supplied, and every fragment ends in a
