@@ -483,7 +483,8 @@ namespace rxo220u {
         /// <summary>
         /// Tells whether a column's catalog, schema and table differ from the ones held in
         /// currentKey, without building a new key. It walks currentKey backwards from its last
-        /// character and skips every '\0'. Each non-null key character must equal the upper-cased
+        /// character and skips '\0', but a '\0' inside a name means a differing name.
+        /// Each non-null key character must equal the upper-cased
         /// name character, so the match ignores case. Table is checked first, then schema, then
         /// catalog.
         /// </summary>
@@ -496,6 +497,9 @@ namespace rxo220u {
                 }
                 char ch = this.currentKey[keyIndex];
                 if (ch == '\0') {
+                    if (nameIndex < table.Length - 1) {
+                        return true;
+                    }
                     keyIndex--;
                 }else {
                     if (ch != char.ToUpper(table[nameIndex])) {
@@ -518,6 +522,9 @@ namespace rxo220u {
                 }
                 char ch = this.currentKey[keyIndex];
                 if (ch == '\0') {
+                    if (nameIndex < schema.Length - 1) {
+                        return true;
+                    }
                     keyIndex--;
                 }else {
                     if (ch != char.ToUpper(schema[nameIndex])) {
@@ -539,6 +546,9 @@ namespace rxo220u {
                 }
                 char ch = this.currentKey[keyIndex];
                 if (ch == '\0') {
+                    if (nameIndex < catalog.Length - 1) {
+                        return true;
+                    }
                     keyIndex--;
                 }else {
                     if (ch != char.ToUpper(catalog[nameIndex])) {
