@@ -117,6 +117,7 @@ namespace rxo220u{
 		if (command != null && command.Hy() != null && command.Hy().G() != null && command.Hy().G().E() != null){
 			JMk tableName = command.Hy().G().E().og();
 			QX info = this.b(tableName.f(), tableName.A(), tableName.G());
+			try{
 			if (info != null && info.w()){
 				JQl<string> columns = this.S(info.R());
 				JQl<string> indexColumns = (info.f() == null) ? null : pO.FU(info.f());
@@ -134,9 +135,11 @@ namespace rxo220u{
 			}
 			result = this.connection.sD(command, null, 0);
 			result = new QA(result, result.DP());
+			}finally{
 			// The cached info was mutated with the caller's position, so it is dropped to keep the
-			// next call reading fresh bounds.
+			// next call reading fresh bounds, also when the call fails.
 			this.RemoveCached(this.BuildKey(tableName.f(), tableName.A(), tableName.G()));
+			}
 		}
 		return	result;
 	}
