@@ -9,9 +9,9 @@ namespace dgp220H
 		protected override void OnKeyDown(System.Windows.Forms.KeyEventArgs b)
 		{
 			// MapVirtualKey with map type 2 turns the key code into its unshifted character, or 0
-			// when the key yields no character. Modifier bits in KeyData are cast in too, so a
-			// chord such as Shift+A can give 0 here.
-			int num = DropDownComboBox.MapVirtualKey((uint)b.KeyData, 2u);
+			// when the key yields no character. Only KeyCode is passed, without the modifier bits,
+			// so a chord such as Shift+A gives the same character as A.
+			int num = DropDownComboBox.MapVirtualKey((uint)b.KeyCode, 2u);
 			char c = System.Convert.ToChar(num);
 			// The flag is true for keys that do not produce a visible or typed character. Such
 			// keys, like arrows and Enter, still reach the base handler.
