@@ -18,7 +18,7 @@ namespace fx220J
             // Mapping type 2 converts a virtual key to its unshifted character. It yields 0 for
             // keys with no character, so navigation keys such as arrows and Enter still reach the
             // base class.
-            int value = DropDownOnlyComboBox.MapVirtualKey((uint)a.KeyData, 2u);
+            int value = DropDownOnlyComboBox.MapVirtualKey((uint)a.KeyCode, 2u);
             char c = Convert.ToChar(value);
             bool flag = char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || char.IsSeparator(c) || char.IsPunctuation(c) || char.IsSymbol(c);
             if (flag)
