@@ -143,7 +143,7 @@ throw new rq(error);
 						path = fieldPath + "/" + this.bi(xpath, fieldXPath, fieldIndex);
 					}
 					if (lle.R(path, path.Length - 1).Equals("/")) {
-						path = lle.R(path, path.Length - 1);
+						path = lle.R(path, 0, path.Length - 1);
 					}
 					path = this.AddPrefix("t", xpath, path);
 					// A "{key}" marker shows which element gets the Key attribute. Without it, the
