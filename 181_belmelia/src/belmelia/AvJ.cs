@@ -142,7 +142,7 @@ using System;
 				}
 				if (QTA.M(path, path.Length - 1).Equals("/"))
 				{
-					path = QTA.M(path, path.Length - 1);
+					path = QTA.X(path, 0, path.Length - 1);
 				}
 				path = this.AddPrefix("t", folderElement, path);
 				if (path.IndexOf("{key}") <= -1)
