@@ -113,7 +113,7 @@ namespace drarozo
         {
             R(context);
             string operationName = context.kj("operationname");
-            // A permissions listing with no item id is handled by its own operation and skips all
+            // A permissions listing with an item id is handled by its own operation and skips all
             // library and list resolution below.
             if ("spsListPermissions".Equals(operationName) && !lT.ks(T.jW("itemid")))
             {
