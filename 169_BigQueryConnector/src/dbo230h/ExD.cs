@@ -252,9 +252,9 @@ namespace dbo230h
 						{
 							tables = new Exj(null);
 						}
-						// The scope is overwritten with the column-type map of a fresh empty
-						// scope.
-						tables.t = subqueryTables.t;
+						// The fresh scope shares this scope's column-type map, so the types
+						// registered so far are kept.
+						subqueryTables.t = tables.t;
 						this.tableScopes.k(source, tables);
 					}
 					else
