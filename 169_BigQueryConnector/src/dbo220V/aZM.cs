@@ -854,8 +854,8 @@ namespace dbo220V
 
     /// <summary>
     /// When the statement did not parse, the table is taken from the text after the first " FROM "
-    /// up to the next space, with one pair of square brackets removed. Lower-case "from" or a
-    /// missing " FROM " are not handled.
+    /// in any case, line breaks and tabs counting as spaces, up to the next space, with one pair of
+    /// square brackets removed. A missing " FROM " is not handled.
     /// </summary>
     public wjq Z(wjl statement)
     {
@@ -864,7 +864,9 @@ namespace dbo220V
       {
         string querystring = statement.E();
         string fromSplitter = " FROM ";
-        string tableString = koq.w(querystring, querystring.IndexOf(fromSplitter) + fromSplitter.Length);
+        string scan = querystring.Replace('\r', ' ').Replace('\n', ' ').Replace('\t', ' ');
+        string tableString = koq.w(scan,
+          scan.IndexOf(fromSplitter, StringComparison.OrdinalIgnoreCase) + fromSplitter.Length);
         if (tableString.IndexOf(" ") > 0)
         {
           tableString = koq.r(tableString, 0, tableString.IndexOf(" "));
