@@ -48,6 +48,9 @@ namespace dbo220V {
 			}
 			bool legacySql = Uv.Cj(settings.nB("useLegacySQL"), true);
 			string procedureName = settings.nB("ProcedureName");
+			if (!Uv.QK(connection.ee("ProcedureName"))) {
+				procedureName = connection.ee("ProcedureName");
+			}
 			string[] parts = aoF.q(projectId, datasetId, procedureName, legacySql);
 			projectId = parts[0];
 			datasetId = parts[1];
