@@ -953,9 +953,10 @@ internal class CamlQueryBuilder : QueryFormatter
                     break;
                 }
             }
-            // If no IN filter was found on a key column, an empty array is returned rather than
-            // null.
-            return result.ToArray(typeof(CommandParameters));
+            // If no IN filter was found on a key column, null is returned, so the query runs
+            // unsplit.
+            CommandParameters[] split = result.ToArray(typeof(CommandParameters));
+            return split.Length > 0 ? split : null;
         }
 
         private ComparisonNode FindInFilter(ErrorHandler filter, String columnName)
