@@ -109,7 +109,7 @@ namespace rxo220u
 					path += "/";
 				}
 				path += source.G();
-				this.inner.NP(source, new SeS(Sec.AzureBlob, path, source.G(), target.j()));
+				this.inner.NP(source, new SeS(Sec.AzureBlob, path, source.G(), source.j()));
 			}
 		}
 
