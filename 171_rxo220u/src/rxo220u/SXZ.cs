@@ -28,7 +28,9 @@ namespace rxo220u
 
             // The refresh token and client credentials go in a form-encoded body, not the query
             // string.
-            string query = "grant_type=refresh_token" + "&refresh_token=" + refreshToken + "&client_id=" + clientId + "&client_secret=" + clientSecret;
+            string query = "grant_type=refresh_token" + "&refresh_token=" + Uri.EscapeDataString(refreshToken ?? "")
+                + "&client_id=" + Uri.EscapeDataString(clientId ?? "")
+                + "&client_secret=" + Uri.EscapeDataString(clientSecret ?? "");
             SB hc = new SB(b.JQ());
 
             // Required keys
