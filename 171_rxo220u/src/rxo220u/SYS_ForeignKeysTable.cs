@@ -87,7 +87,7 @@ namespace rxo220u
 			try
 			{
 				// Only the plain T values reach the provider; u patterns are applied to the rows
-				// below. No table pattern is checked afterwards.
+				// below, including the table pattern.
 				foreignKeys = provider.A(catalogFilter.T, schemaFilter.T, tableFilter.T, direction);
 			}
 			catch (Exception error)
@@ -109,7 +109,7 @@ namespace rxo220u
 			for (int index = 0; index < foreignKeys.Length; index++)
 			{
 				JOI foreignKey = foreignKeys[index];
-				// Rows with a null catalog or schema on the filtered side pass the pattern check.
+				// Rows with a null catalog, schema or table on the filtered side pass the pattern check.
 				if (catalogFilter.u != null)
 				{
 					string catalogName = direction == 2 ? foreignKey.m() : foreignKey.q();
@@ -123,6 +123,15 @@ namespace rxo220u
 				{
 					string schemaName = direction == 2 ? foreignKey.n() : foreignKey.Y();
 					if (schemaName != null && !pO.ry(schemaFilter.u, schemaName))
+                    {
+                        continue;
+                    }
+                }
+
+                if (tableFilter.u != null)
+				{
+					string tableName = direction == 2 ? foreignKey.h() : foreignKey.d();
+					if (tableName != null && !pO.ry(tableFilter.u, tableName))
                     {
                         continue;
                     }
