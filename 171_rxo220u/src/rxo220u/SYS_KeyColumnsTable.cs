@@ -172,6 +172,18 @@ namespace rxo220u
 					for (int index = 0; foreignKeys != null && index < foreignKeys.Length; index++)
 					{
 						JOI foreignKey = foreignKeys[index];
+						if (columnFilter.u != null)
+						{
+							if (!pO.ry(columnFilter.u, foreignKey.l()))
+							{
+								continue;
+							}
+						}
+						else if (columnFilter.T != null && !pO.QN(columnFilter.T, foreignKey.l()))
+						{
+							continue;
+						}
+
 						cup row = new cup(X.Length);
 						row.V(X.Length);
 						row.b(CatalogNameIndex, foreignKey.q());
