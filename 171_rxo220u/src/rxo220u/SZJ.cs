@@ -136,7 +136,7 @@ namespace rxo220u {
                 if (number == -1) {
                     throw Skh.Y("ExcelException", "Sheet is invalid: {0}", new object[] { name });
                 }
-                result = number;
+                result = number - 1;
             }
             return result;
         }
