@@ -104,9 +104,10 @@ namespace rxo220u {
 
         SharePointHelper.destroyConnection(con, conn, e);
         SharePointHelper.printException(con, e);
+        return;
       }
-      // These lines also run after a caught failure, since the error is printed rather than
-      // rethrown.
+      // These lines run only when every step succeeded; a caught failure returns after the
+      // error is printed.
       con.set("result", "true");
       con.printInfo("Successfully created list " + con.getString("list"), null);
     }
