@@ -144,6 +144,10 @@ namespace rxo220u {
                         if (lastRow < cursor.tv() && showEmptyRows) {
                             do {
                                 request.aa("rowid", SkS.V(lastRow) + "");
+                                if (emitted + 1 == pageSize && limit > total + 1) {
+                                    request.aa("rows@next", (lastRow + 1) + "");
+                                    request.aa("nextrow", (lastRow + 1) + "");
+                                }
                                 request.FL();
                                 lastRow++;
                                 emitted++;
