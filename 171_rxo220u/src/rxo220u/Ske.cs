@@ -352,15 +352,15 @@ namespace rxo220u {
         /// is 1-based for the start column and start row.
         /// </summary>
         private WYd DetectRange(cud<object[]> rows) {
-            int[] bounds = new int[] { 1, 1, 1, 1 };
+            int[] bounds = new int[] { 0, 1, 1, 1 };
             bool leadingEmpty = true;
             for (int rowIndex = 0; rowIndex < rows.w(); rowIndex++) {
                 object[] row = rows.A(rowIndex);
-                for (int column = 0; column < row.Length; column++) {
+                for (int column = 1; column < row.Length; column++) {
                     if (row[column] != null) {
-                        // column + 1 turns the 0-based index into a 1-based column; since the
-                        // start value is 1, bounds[0] can never go above 1.
-                        bounds[0] = bounds[0] <= column + 1 ? bounds[0] : column + 1;
+                        // Slot 0 holds the row number and is skipped; raw indexes from 1 already
+                        // match 1-based sheet columns, and 0 marks a start column not yet found.
+                        bounds[0] = bounds[0] != 0 && bounds[0] <= column ? bounds[0] : column;
                         // The last column keeps the raw index; slot 0 of a row is the row number,
                         // so raw indexes already line up with 1-based sheet columns.
                         bounds[1] = bounds[1] >= column ? bounds[1] : column;
@@ -375,6 +375,9 @@ namespace rxo220u {
                 }
             }
 
+            if (bounds[0] == 0) {
+                bounds[0] = 1;
+            }
             bounds[3] = 0;
             return new WYd(bounds[0], bounds[1], bounds[2], bounds[3]);
         }
