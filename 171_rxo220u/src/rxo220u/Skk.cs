@@ -20,11 +20,12 @@ namespace rxo220u {
         public abstract bool tM();
 
         public virtual bool to() {
-            // On the first call (both positions at -1) the cursor starts at the top-left corner
-            // and then steps once, so the first cell seen is the one after it.
+            // On the first call (both positions at -1) the cursor starts at the top-left corner,
+            // so the first cell seen is that corner.
             if (currentRow == -1 && this.currentColumn == -1) {
                 currentRow = y.k;
                 this.currentColumn = y.s;
+                return y.b(currentRow, this.currentColumn);
             }
             if (this.currentColumn >= y.m) {
                 this.currentColumn = y.s;
