@@ -592,7 +592,7 @@ namespace rxo220u
                     {
                         // The parameter value is escaped by doubling single quotes, so a value
                         // containing an apostrophe stays inside the quoted literal.
-                        builder.Mg("Select * From ").Mg(tableRef).Mg(" WHERE [{0}].[{1}] = '").Mg(SlG.EscapeLiteral(this.i.DJ(this.u.T))).Mg("'");
+                        builder.Mg("Select * From ").Mg(tableRef).Mg(" WHERE [{0}].[{1}] = '").Mg(PY.EscapeBraces(SlG.EscapeLiteral(this.i.DJ(this.u.T)))).Mg("'");
                     }
                     else
                     {
@@ -604,7 +604,7 @@ namespace rxo220u
                             // commas; with P of "a" and "b'c" the list reads ('a','b''c').
                             while (index < this.u.P.Length)
                             {
-                                builder.Mg(index == 0 ? "" : ",").Mg("'").Mg(SlG.EscapeLiteral(this.u.P[index])).Mg(
+                                builder.Mg(index == 0 ? "" : ",").Mg("'").Mg(PY.EscapeBraces(SlG.EscapeLiteral(this.u.P[index]))).Mg(
                                     "'");
                                 index++;
                             }
@@ -622,7 +622,7 @@ namespace rxo220u
                 string template = builder.ToString();
                 // A null relation S is turned into an empty string so the {4} slot never prints as
                 // a missing value.
-                string sql = pO.rr(template, this.n, this.u.F, this.u.p, this.u.w, pO.Qf(this.u.S, ""));
+                string sql = pO.rr(template, pO.Qf(this.n, this.y), this.u.F, this.u.p, this.u.w, pO.Qf(this.u.S, ""));
                 JMV parsed = JMV.R(sql);
                 JMV statement = parsed;
                 // The generated SQL is parsed and resolved against the same connection as the
@@ -633,6 +633,10 @@ namespace rxo220u
                 this.ResolveColumnTypes(parsed);
                 JhI result = parsed.E().oZ();
                 return result;
+            }
+            private static string EscapeBraces(string value)
+            {
+                return value == null ? null : value.Replace("{", "{{").Replace("}", "}}");
             }
             private void ResolveColumnTypes(JMV statement)
             {
