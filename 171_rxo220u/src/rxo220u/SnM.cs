@@ -25,6 +25,7 @@ namespace rxo220u {
 			Snt request;
 			// Streaming is used when WriteToFile is set or an output stream was already supplied.
 			bool streamed=!pO.YF(parameters.nq()) || outputStream!=null;
+			bool ownsStream=false;
 			if(!streamed) {
 				request=new Snt(context);
 			} else {
@@ -32,28 +33,36 @@ namespace rxo220u {
 					try{
 						// The local file is opened in append mode, so existing content is kept.
 						outputStream=SMp.O(parameters.nq(), true);
+						ownsStream=true;
 					} catch(Exception ex) {
 						throw SnI.O(ex);
 					}
 				}
 				request=new Snt(context, outputStream);
 			}			
-			request.K("", parameters.n());	
-			// A FileStream from the context also forces the data to be read and returned.
-			if(parameters.q()!=null) {       
-				request.X.kV(parameters.q());
-				streamed=true;
+			try {
+				request.K("", parameters.n());	
+				// A FileStream from the context also forces the data to be read and returned.
+				if(parameters.q()!=null) {       
+					request.X.kV(parameters.q());
+					streamed=true;
+				}
+				if(!streamed) {
+					request.i("get");
+				} else {
+					byte[] data=request.R("get");						
+					// Encoding BASE64 returns the bytes base64-encoded; any other value decodes them
+					// as text.
+					string output=pO.QN(parameters.b(), "BASE64") ? pO.FY(data) : pO.FM(data);
+					context.aa("Output", output);
+				}
+				context.FL();
+			} finally {
+				if(ownsStream) {
+					outputStream.yI();
+					outputStream=null;
+				}
 			}
-			if(!streamed) {
-				request.i("get");
-			} else {
-				byte[] data=request.R("get");						
-				// Encoding BASE64 returns the bytes base64-encoded; any other value decodes them
-				// as text.
-				string output=pO.QN(parameters.b(), "BASE64") ? pO.FY(data) : pO.FM(data);
-				context.aa("Output", output);
-			}
-			context.FL();
 		}
 
 		public string yg() {
