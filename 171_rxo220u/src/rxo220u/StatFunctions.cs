@@ -646,9 +646,9 @@ namespace rxo220u
                 }
             }
 
-            // With zero or one number collected, every kind returns WJR.X, including STDEVP and
-            // VARP.
-            if (numbers.Count <= 1)
+            // With zero numbers collected, every kind returns WJR.X; with one, only STDEV and VAR
+            // do.
+            if (numbers.Count == 0 || (numbers.Count == 1 && (Kind() == 0 || Kind() == 2)))
             {
                 return WJR.X;
 
