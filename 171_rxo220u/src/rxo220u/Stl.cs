@@ -308,7 +308,7 @@ namespace rxo220u
 					long dateLastModified = (!pO.YF(entry.MH("modified_at"))) ? AG.w(entry.MH("modified_at")).nb() : -1L;
 					long dateCreated = (!pO.YF(entry.MH("created_at"))) ? AG.w(entry.MH("created_at")).nb() : -1L;
 					SeS item = new SeS(Sec.Box, path, name, pO.QN(entry.MH("type"), "file"), dateLastModified, dateCreated);
-					item.A("Id", entry.MH("Id"));
+					item.A("Id", entry.MH("id"));
 					this.items.Add(item);
 				}
 			}
