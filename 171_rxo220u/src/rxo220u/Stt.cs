@@ -22,7 +22,7 @@ namespace rxo220u
 		{
 			SB req = StI.G(connection, true);
 			// Download takes its target path in the Dropbox-API-Arg header, not in a body.
-			req.q("Dropbox-API-Arg", "{\"path\": \"" + NormalizePath(file.S()) + "\"}");
+			req.q("Dropbox-API-Arg", "{\"path\": \"" + Sht.K(NormalizePath(file.S())) + "\"}");
 			connector = new ct(req);
 			connector.d((cl)tracker);
 			connector.q();
