@@ -23,10 +23,11 @@ namespace rxo220u
 			return builder.ToString();
 		}
 		public override WWu HN(int row, int column, int sheet) {
-			// The rewritten result is discarded, so the wrapped node stays the same.
+			// The rewritten result becomes the wrapped node.
+			WWu rewritten = this.inner;
 			if (this.inner != null)
-				this.inner.HN(row, column, sheet);
-			return new WAW(this.inner, this.R);
+				rewritten = this.inner.HN(row, column, sheet);
+			return new WAW(rewritten, this.R);
 		}
 		public override void tc(WSl.Di visitor) {
 			if (this.inner != null)
