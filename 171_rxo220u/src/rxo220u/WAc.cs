@@ -13,10 +13,10 @@ namespace rxo220u
 		}
 		protected internal override object WQ(int row, int column, int sheet, WAQ tracker) { return e; }
 		/// <summary>
-		/// Uses the default double formatting of the current culture.
+		/// Uses the default double formatting of the invariant culture.
 		/// </summary>
 		public override string Ha(int row, int column, int sheet) {
-			return "" + e;
+			return e.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 		public override object Clone() {
 			return new WAc(e, this.R);
