@@ -86,7 +86,8 @@ namespace rxo220u
 			object [][]copy=new object[rows.Length][];
 			for (int index=0; index < copy.Length; index++)
 			{
-				cuW.n (rows[index],0,copy,0,rows[index].Length);
+				copy[index]=new object[rows[index].Length];
+				cuW.n (rows[index],0,copy[index],0,rows[index].Length);
 			}
 			object result = new WAl(copy,R);
 			return result;}
