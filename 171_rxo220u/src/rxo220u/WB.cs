@@ -362,7 +362,7 @@ namespace rxo220u
 						{
 							// A cloned column gets a null for every missing index, up to the
 							// number of entries at arrayLevel.
-							if (columnIndex < scopes.u(arrayLevel))
+							while (columnIndex < scopes.u(arrayLevel))
 							{
 								columnIndex++;
 								setValue(potentialClonedColumn, null);
