@@ -916,12 +916,13 @@ namespace rxo220u
 							break;
 						case '\r':
 						{
-							// In line mode a CR reads the following character at once; when it is
-							// LF, the text up to and including the line break is flushed. Any
-							// other following character is consumed without being examined.
-							bool lineBreak = this.lineMode && this.a[this.position++] == '\n';
+							// In line mode a CR looks at the following character in this chunk; when
+							// it is LF, the text up to and including the line break is flushed. Any
+							// other following character is scanned as usual.
+							bool lineBreak = this.lineMode && this.position < end && this.a[this.position] == '\n';
 							if (lineBreak)
 							{
+								this.position++;
 								this.markPosition = this.position - 1;
 								this.textEnd = this.position;
 								this.FlushText(2);
@@ -1161,6 +1162,12 @@ namespace rxo220u
 						bool closing = ch == '>';
 						if (ch == '&')
 						{
+							if (!this.valueBuffered)
+							{
+								this.valueBuffered = true;
+								this.valueBuilder.U(0);
+							}
+							this.tokenEnd = this.position - 1;
 							this.state = 15;
 							this.entityStart = this.position;
 							break;
@@ -1283,6 +1290,7 @@ namespace rxo220u
 					if (ch != ';')
 					{
 						this.position--;
+						this.textStart = (this.textEnd = this.position);
 					}
 					break;
 				}
