@@ -57,8 +57,18 @@ namespace rxo220u
 
 		public object Clone()
 		{
-			// Shallow copy: the clone shares both lists with this instance.
-			object result = base.MemberwiseClone();
+			// The clone gets its own copies of both lists.
+			WOA result = (WOA)base.MemberwiseClone();
+			result.names = new AtJ();
+			result.values = new AtJ();
+			for (int i = 0; i < this.names.E(); i++)
+			{
+				result.names.G(this.names.K(i));
+			}
+			for (int j = 0; j < this.values.E(); j++)
+			{
+				result.values.G(this.values.K(j));
+			}
 			return result;
 		}
 
