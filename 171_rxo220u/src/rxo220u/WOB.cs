@@ -643,7 +643,10 @@ namespace rxo220u
                 this.request.qy(this.versionUrl);
             }
 
-            this.qj(ubAllowedExtraHeaders.R());
+            if (flag)
+            {
+                this.qj(ubAllowedExtraHeaders.R());
+            }
             ((WOJ)this).A(flag);
             base.G(this.request.R());
 
@@ -1095,7 +1098,7 @@ namespace rxo220u
                     }
                 }
 
-                if (ubSuffix.V() > 0)
+                if (ubSuffix.V() > 0 && result.V() > 0)
                 {
                     result.l(ubSuffix.R());
                 }
