@@ -105,10 +105,10 @@ namespace rxo220u {
 		  if (type.Equals("http://schemas.openxmlformats.org/officeDocument/2006/relationships/sharedStrings")) {
 			return 3;
 		  } else {
-			if (type.Equals("schemas.openxmlformats.org/officeDocument/2006/relationships/styles")) {
+			if (type.Equals("http://schemas.openxmlformats.org/officeDocument/2006/relationships/styles")) {
 			  return 1;
 			} else {
-			  if (type.Equals("schemas.openxmlformats.org/officeDocument/2006/relationships/theme")) {
+			  if (type.Equals("http://schemas.openxmlformats.org/officeDocument/2006/relationships/theme")) {
 				return 2;
 			  } else {
 				if (type.Equals("http://schemas.openxmlformats.org/officeDocument/2006/relationships/vmlDrawing")) {
