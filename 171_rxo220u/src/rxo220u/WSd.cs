@@ -720,7 +720,7 @@ namespace rxo220u
          double number;
          double.TryParse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out number);
          if (format.Equals("") || format.Equals("0"))
-            return (number).ToString();
+            return format.Equals("0") ? Math.Round(number, MidpointRounding.AwayFromZero).ToString() : (number).ToString();
          if (format.Equals("@"))
             return value;
          bool positive = true;
@@ -762,9 +762,9 @@ namespace rxo220u
             if (format.Equals("#,##0") || format.Equals("#,##0_);(#,##0)"))
             {
                number = l(number, 0);
-               // "{0:N}" uses the current culture's group separator and default decimal count, so
-               // the displayed text depends on the machine's culture settings.
-               result = string.Format("{0:N}", number);
+               // "{0:N0}" uses the current culture's group separator with no decimals, so the
+               // displayed text depends on the machine's culture settings.
+               result = string.Format("{0:N0}", number);
                if (format.Equals("#,##0"))
                   return positive ? result : "-" + result;
                return positive ? result : "(" + result + ")";
@@ -852,13 +852,13 @@ namespace rxo220u
          if (format.Equals("0.00E+00"))
          {
             result = number.ToString("0.00E+00");
-            return result;
+            return positive ? result : "-" + result;
          }
 
          if (format.Equals("##0.0E+0"))
          {
             result = number.ToString("##0.0E+0");
-            return result;
+            return positive ? result : "-" + result;
          }
 
          if (category.Equals("Special"))
@@ -914,6 +914,7 @@ namespace rxo220u
 
             if (format.Equals("[&lt;=9999999]###\\-####;\\(###\\)\\ ###\\-####"))
             {
+               result = string.Format("{0:0}", number);
                if (result.Length > 4)
                {
                   last = cuZ.m(result, result.Length - 4, result.Length);
@@ -935,7 +936,7 @@ namespace rxo220u
                }
 
                if (!(positive))
-                  return "--" + last;
+                  return "--" + result;
                return "-" + result;
             }
          }
@@ -1562,12 +1563,12 @@ namespace rxo220u
       /// <summary>
       /// Rounds half up by adding 0.5 and truncating, which works for non-negative values only.
       /// Callers in n() strip the sign first. For example, (2.345, 2) gives 234.5 + 0.5 = 235,
-      /// which becomes 2.35. The scaled value must fit in an int, since the cast truncates to int.
+      /// which becomes 2.35. The scaled value is truncated as a double, so it need not fit in an int.
       /// </summary>
       public static double l(double value, int decimals)
       {
          double scaled = value * Math.Pow(10, decimals) + 0.5;
-         int truncated = (int)scaled;
+         double truncated = Math.Truncate(scaled);
          double result = truncated / Math.Pow(10, decimals);
          return result;
       }
