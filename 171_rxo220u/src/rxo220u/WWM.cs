@@ -50,9 +50,9 @@ namespace rxo220u
 						cuW.n(buffer, 0, data, D.Length, read);
 						D = null;
 					} else {
-						// The buffer is used as is, so bytes past read stay in data when fewer
-						// than 4096 come back.
-						data = buffer;
+						// Only the bytes actually read are copied into data.
+						data = new byte[read];
+						cuW.n(buffer, 0, data, 0, read);
 					}
 				}
 				if (data != null && data.Length > 0) {
