@@ -67,6 +67,7 @@ internal class WWX : Wcd {
       ((WSI)(sheets.C(index))).T();
     }
     sheets.Clear();
+    currentSheet = 0;
     sharedStrings.C();
     styles.p();
     theme.Y();
@@ -734,7 +735,7 @@ internal class WWX : Wcd {
         }
       }
     }
-    return "<workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\" xmlns:mc=\"http://schemas.openxmlformats.org/markup-compatibility/2006/\" mc:Ignorable=\"x15\" xmlns:x15=\"http://schemas.microsoft.com/office/spreadsheetml/2010/11/main/\">\r\n" +
+    return "<workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\" xmlns:mc=\"http://schemas.openxmlformats.org/markup-compatibility/2006\" mc:Ignorable=\"x15\" xmlns:x15=\"http://schemas.microsoft.com/office/spreadsheetml/2010/11/main\">\r\n" +
       "  <fileVersion appName=\"xl\" lastEdited=\"5\" lowestEdited=\"5\" rupBuild=\"9303\" />\r\n" +
       workbookPr +
       "  <bookViews>\r\n" +
