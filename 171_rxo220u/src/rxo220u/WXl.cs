@@ -315,7 +315,7 @@ namespace rxo220u
                 options.NI("TypeDetectionScheme", typeDetection);
             }
             var rowScanDepthValue = dzy.DJ("RowScanDepth");
-            if (pO.YF(rowScanDepthValue))
+            if (!pO.YF(rowScanDepthValue))
             {
                 options.NI("RowScanDepth", rowScanDepthValue);
             }
