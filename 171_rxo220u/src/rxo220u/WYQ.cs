@@ -123,6 +123,7 @@ namespace rxo220u
                 int[] bounds;
                 bounds = WJS.n(rangeText);
                 this.range = new WYd(bounds[0], bounds[1], bounds[2], bounds[3]);
+                this.rangeFromDimension = false;
             }
         }
         public void n(string sheetName, WYe sink)
@@ -146,6 +147,11 @@ namespace rxo220u
             }
             this.sheetReader.G(this.workbook.S());
             this.rowSink = sink;
+            if (this.rangeFromDimension)
+            {
+                this.range = null;
+                this.rangeFromDimension = false;
+            }
             if (this.range != null)
             {
                 this.ApplyRange(this.range);
@@ -192,6 +198,7 @@ namespace rxo220u
             if (this.range == null)
             {
                 this.range = new WYd(firstRow, firstColumn, lastRow, lastColumn);
+                this.rangeFromDimension = true;
                 this.ApplyRange(this.range);
             }
         }
@@ -623,6 +630,7 @@ namespace rxo220u
         private WYe rowSink;
         private object[] currentRow;
         private WYd range;
+        private bool rangeFromDimension;
         private clp<string, int> formatCache;
         private int lastRowIndex;
         private WJJ settings;
