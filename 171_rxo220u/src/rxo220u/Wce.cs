@@ -277,11 +277,11 @@ namespace rxo220u
 			cup rows = new cup();
 			cup columns = new cup();
 			// Stored ends are inclusive and the grid reads each cell as start to next start minus
-			// one. The last row and column edge therefore produce no cell of their own.
+			// one. End edges are therefore kept one past the inclusive end.
 			rows.Add(area.H);
-			rows.Add(area.L);
+			rows.Add(area.L + 1);
 			columns.Add(area.J);
-			columns.Add(area.t);
+			columns.Add(area.t + 1);
 
 			for (int index = 0; index < contained.O(); index++)
 			{
@@ -292,9 +292,9 @@ namespace rxo220u
 					rows.Add(range.H);
 				}
 
-				if (!rows.Contains(range.L))
+				if (!rows.Contains(range.L + 1))
 				{
-					rows.Add(range.L);
+					rows.Add(range.L + 1);
 				}
 
 				if (!columns.Contains(range.J))
@@ -302,9 +302,9 @@ namespace rxo220u
 					columns.Add(range.J);
 				}
 
-				if (!columns.Contains(range.t))
+				if (!columns.Contains(range.t + 1))
 				{
-					columns.Add(range.t);
+					columns.Add(range.t + 1);
 				}
 			}
 
