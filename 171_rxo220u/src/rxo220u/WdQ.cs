@@ -82,9 +82,9 @@ namespace rxo220u
 				result = 0;
 				return result;
 			}
-			// The product first*second is computed in int before the division, so large inputs can
-			// wrap.
-			result = first * second / WJu.q(first, second);
+			// First is divided by the GCD before the multiplication, so the intermediate value
+			// stays within the range of the result.
+			result = first / WJu.q(first, second) * second;
 			return result;
 		}
 	}
