@@ -29,9 +29,9 @@ namespace rxo220u
 				result = WJR.X;
 				return result;
 			}
-			// The first argument is passed to Atan2 as its y parameter and the second as its x
+			// The first argument is passed to Atan2 as its x parameter and the second as its y
 			// parameter.
-			result = WJO.j(System.Math.Atan2(first[0], second[0]));
+			result = WJO.j(System.Math.Atan2(second[0], first[0]));
 			return result;
 		}
 
