@@ -38,18 +38,18 @@ namespace rxo220u
 			}
 			WJG.W.U(dates[0]);
 			day = WJG.W.i();
-			// Shifts the weekday from W.i() by a fixed amount for each return type. Types 2 and 3
-			// wrap with "< 0" and types 12 to 17 with "<= 0", so the two groups give different
-			// ranges.
+			// Shifts the weekday from W.i() by a fixed amount for each return type. Type 3 wraps
+			// with "< 0" and types 2, 11 and 12 to 17 with "<= 0", so the two groups give
+			// different ranges.
 			switch (returnType[0])
 			{
 				case 1:
-				case 11:
 					break;
 				case 2:
-					// Example: a raw value of 1 becomes 0, which is not below 0, so it stays 0.
+				case 11:
+					// Example: a raw value of 1 becomes 0, and the "<=" wrap turns it into 7.
 					day -= 1;
-					if (day < 0)
+					if (day <= 0)
 					{
 						day += 7;
 					}
