@@ -28,7 +28,7 @@ namespace rxo220u
         protected override cdu yN(cQG<cVZ> request, cVZ context)
         {
             cdu current;
-            bool isList = request is cnl<XV>;
+            bool isList = request is cnl<cVZ>;
             if (isList)
             {
                 ((cnl<cVZ>)(object)request).q(Jr());
