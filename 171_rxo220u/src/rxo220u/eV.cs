@@ -767,6 +767,9 @@ namespace rxo220u {
                 // parameter.
                 bool nameHasPrefix = name.StartsWith("@");
                 string parameterName  =  parameter.i();
+                if (parameterName == null) {
+                    continue;
+                }
                 bool parameterHasPrefix = parameterName.StartsWith("@");
                 if (pO.h(name, nameHasPrefix ? 1 : 0, parameterName, parameterHasPrefix ? 1 : 0)) {
                     return parameter;
