@@ -94,7 +94,7 @@ namespace rxo220u
             if (times < 0) return WJR.F;
             // The result is limited to 32767 characters. For example, 2 repetitions of a
             // 20000-character text return the error.
-            if (times * text.Length > 32767) return WJR.F;
+            if ((long) times * text.Length > 32767) return WJR.F;
 
             // Repeat to build result text.
             ckS rst = new ckS();
@@ -208,7 +208,7 @@ namespace rxo220u
             int i = 0, j = text.Length;
 
             // Ignore the space at the beginning and ending.
-            for (; text[i] == ' '; ++i) ;
+            for (; i < j && text[i] == ' '; ++i) ;
             // Trailing spaces are kept out of the case loop and added back unchanged after it.
             for (; j > i && text[j - 1] == ' '; --j) ;
             sb.Mg(cuZ.m(text, 0, i));
@@ -337,12 +337,13 @@ namespace rxo220u
                 int[] paNaUR = new int[1];
                 if (!WJO.V(a[3], paNaUR, b)) return WJR.F;
                 int paNa = paNaUR[0];
+                if (paNa <= 0) return WJR.F;
 
                 int ofs = 0;
                 int occ = 1;
 
-                // The loop stops after paNa matches. If paNa is 0 or negative the loop never runs
-                // and ofs stays 0.
+                // The loop stops after paNa matches. paNa is at least 1 here, so the loop runs at
+                // least once.
                 while (occ <= paNa)
                 {
                     // Each search starts after the previous match, so occurrences never overlap.
@@ -1073,9 +1074,16 @@ namespace rxo220u
                 yR[0] = yR[0] + 1900;
             }
 
-            // Month and day are truncated to int and passed through unchanged. A month outside 1
-            // to 12, or a day past the month's end, makes the DateTime constructor throw.
-            return new System.DateTime((int) yR[0], (int) mR[0], (int) dR[0]);
+            // Month and day are truncated to int. A month outside 1 to 12, or a day outside the
+            // month, rolls over into the neighbouring months and years.
+            try
+            {
+                return new System.DateTime((int) yR[0], 1, 1).AddMonths((int) mR[0] - 1).AddDays((int) dR[0] - 1);
+            }
+            catch (System.ArgumentOutOfRangeException)
+            {
+                return WJR.w;
+            }
         }
         public override int Py()
         {
