@@ -48,10 +48,11 @@ namespace rxo220u {
 		/// Returns false when the conditions do not match or the call fails. Call K afterwards to
 		/// tell these apart.
 		/// </summary>
-		[DllImport("kernel32.dll", EntryPoint = "VerifyVersionInfo")]
+		[DllImport("kernel32.dll", EntryPoint = "VerifyVersionInfo", SetLastError = true)]
 		internal static extern bool Y([In] ref i p0, uint p1, ulong p2);
 
-		[DllImport("kernel32.dll", EntryPoint = "GetLastError")]
-		internal static extern uint K();
+		internal static uint K() {
+			return (uint)Marshal.GetLastWin32Error();
+		}
 	}
 }
