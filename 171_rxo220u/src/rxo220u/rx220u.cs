@@ -531,7 +531,9 @@ internal class WVZ {
 					return null;
 				} // end of if-else
 			}else {
-				rowIndex = int.Parse(rowText);
+				if(!int.TryParse(rowText, out rowIndex)) {
+					return null;
+				} // end of if block
 				if(!rowBracket) {
 					rowIndex--;
 				} // end of if block
@@ -552,7 +554,9 @@ internal class WVZ {
 					return null;
 				} // end of if-else
 			}else {
-				columnIndex = int.Parse(columnText);
+				if(!int.TryParse(columnText, out columnIndex)) {
+					return null;
+				} // end of if block
 				if(!columnBracket) {
 					columnIndex--;
 				} // end of if block
@@ -570,6 +574,7 @@ internal class WVZ {
 			if(sheetName.Length <= 0) {
 				return null;
 			} // end of if block
+			sheetName = WJO.A(sheetName);
 			sheetIndex = book.dvm.to(sheetName);
 			if(sheetIndex == -1) {
 				return new WAJ(WJR.e,book);
