@@ -658,7 +658,7 @@ internal sealed class AVX {
 		int growth = 0;
 		while (pos < length) {
 			bool match = true;
-			if (pos + search.Length > data.Length) {
+			if (pos + search.Length > length) {
 				match = false;
 			} else {
 				for (int k = 0; k < search.Length; k++) {
@@ -850,9 +850,11 @@ internal sealed class AVX {
 		// In text mode the payload is rewritten first, so count becomes the rewritten length and
 		// may differ from the caller's.
 		if (textMode == 1 && q(search, replacement)) {
-			payload = S(data, search, replacement, count);
+			byte[] part = new byte[count];
+			AtB.A(data, start, part, 0, count);
+			payload = S(part, search, replacement, count);
 			count = payload.Length;
-			packet.C(payload, start, count);
+			packet.C(payload, 0, count);
 		} else {
 			packet.C(data, start, count);
 			payload = new byte[count];
