@@ -38,11 +38,11 @@ namespace rxo220u
         }
         
         public void BH (bool f) {
-            new Af("ExcelException", "The \"{0}\" method is not supported.", "ExcelDocReader.save");
+            throw new Af("ExcelException", "The \"{0}\" method is not supported.", "ExcelDocReader.save");
         }
         
         public void By (string name) {
-            new Af("ExcelException", "The \"{0}\" method is not supported.", "ExcelDocReader.create");
+            throw new Af("ExcelException", "The \"{0}\" method is not supported.", "ExcelDocReader.create");
         }
         
         public void Ba (string name) {
@@ -183,7 +183,7 @@ namespace rxo220u
         }
         
         public void Bu (string val) {
-            new Af("ExcelException", "The \"{0}\" method is not supported.", "ExcelDocReader.setCellValue");
+            throw new Af("ExcelException", "The \"{0}\" method is not supported.", "ExcelDocReader.setCellValue");
         }
         
         public void Bk (string type) {
@@ -203,7 +203,7 @@ namespace rxo220u
         }
         
         public void eJ (int irowp, int irowc) {
-            new Af("ExcelException", "The \"{0}\" method is not supported.", "ExcelDocReader.insertRows");
+            throw new Af("ExcelException", "The \"{0}\" method is not supported.", "ExcelDocReader.insertRows");
         }
         
         public void eF (int icolp, int icolc) {
