@@ -2318,6 +2318,7 @@ namespace rxo220u
 			P = new clp<string, object>();
 			opened = false;
 			provider = null;
+			metadataProvider = null;
 			valueFormatter = null;
 			valueParser = null;
 			cacheManager = null;
@@ -3816,7 +3817,7 @@ namespace rxo220u
 					for (int k = 0; k < extra.S(); k++)
 					{
 						JOl column = extra.j(k);
-						if (!pO.YF(column.Y()) && (pO.YF(table) || !pO.QN(table, column.T())))
+						if (!pO.YF(column.Y()) && (pO.YF(table) || !pO.QN(table, column.Y())))
 						{
 							continue;
 						}
