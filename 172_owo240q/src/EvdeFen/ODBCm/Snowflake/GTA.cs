@@ -21,7 +21,7 @@ namespace EvdeFen.ODBCm.Snowflake
 				}
 				else
 				{
-					result = CreateColumn(this.h.WQ(), column, table.v(), null);
+					result = CreateColumn(this.h.WQ(), column, owner.v(), null);
 				}
 			}
 			else
