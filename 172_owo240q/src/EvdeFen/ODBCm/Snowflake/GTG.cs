@@ -292,7 +292,7 @@ namespace EvdeFen.ODBCm.Snowflake
 
 		/// <summary>
 		/// The key is the 1-based position among IN (1) and INOUT (2) parameters only. Missing
-		/// values are skipped without taking a position. For example, with directions 1, 4, 1 and
+		/// values are skipped but still take a position. For example, with directions 1, 4, 1 and
 		/// all values set, the keys are 1 and 2.
 		/// </summary>
 		private VCL BindProcedureParameters(XBR procedureParameters, XsG parameters)
@@ -308,6 +308,7 @@ namespace EvdeFen.ODBCm.Snowflake
 					XsV value = FY.j(parameters, parameter.N());
 					if (value == null)
 					{
+						position = position + 1;
 						continue;
 					}
 					VCL binding = new VCL();
@@ -722,14 +723,13 @@ namespace EvdeFen.ODBCm.Snowflake
 				int direction = parameter.C();
 				if (direction == 1 || direction == 2)
 				{
-					arguments.AT("?");
-					// The comma test counts all parameters, so a skipped trailing parameter can
-					// leave a trailing ", ".
-					bool flag = index + 1 < procedureParameters.k();
+					// A separator is written before every placeholder after the first.
+					bool flag = arguments.ToString().Length > 0;
 					if (flag)
 					{
 						arguments.AT(", ");
 					}
+					arguments.AT("?");
 				}
 			}
 			call.AT(arguments.ToString()).AT(")");
