@@ -68,8 +68,8 @@ namespace evdefen.client.odbcm.engine.local {
             // requested length.
             double a = CustomFormulaUtil.Round(decimals, doubleHolder[0]);
             if (round) {
-                // A nonzero function argument calls Ceil, not Round, on the value.
-                a = CustomFormulaUtil.Ceil(length, a);
+                // A nonzero function argument truncates toward zero via Ceil, not Round, on the value.
+                a = a > 0 ? -CustomFormulaUtil.Ceil(length, -a) : CustomFormulaUtil.Ceil(length, a);
             }
             else {
                 a = CustomFormulaUtil.Round(length, a);
