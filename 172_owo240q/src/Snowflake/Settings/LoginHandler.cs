@@ -69,6 +69,9 @@ namespace Snowflake.Settings {
                 StoreCredentials(batch.w().tC(0), settings);
               }
             }
+            catch (RetryLoginException) {
+              throw;
+            }
             catch (System.Exception ex) {
               throw new DriverException2("CoreException", TextHelpers.Pl(ex), ex);
             }
