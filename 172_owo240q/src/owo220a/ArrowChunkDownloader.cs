@@ -52,19 +52,25 @@ namespace owo220a {
                 {
                     requests++;
                     this.Download();
+                    if (!this.IsDownloadComplete())
+                    {
+                        // An incomplete body counts against maxRetries and waits the retry
+                        // timeout, outside the chunk's lock, before the next attempt.
+                        if (requests > chunkDownloadMaxRetries)
+                        {
+                            lastException = new System.IO.IOException("Chunk #" + this.chunk.p +
+                                    " was not downloaded complete.");
+                            break;
+                        }
+
+                        Thread.Sleep(chunkDownloadRetryTimeout);
+                        continue;
+                    }
+
                     // Writes to the chunk happen under its lock so that readers see the buffer and
                     // the state change together.
                     lock (lockedChunk = this.chunk)
                     {
-                        if (!this.IsDownloadComplete())
-                        {
-                            // An incomplete body retries right away, with no sleep and without
-                            // counting against maxRetries beyond the requests increment, so
-                            // repeated short reads loop until one succeeds or an exception stops
-                            // it.
-                            continue;
-                        }
-
                         this.chunk.N = this.GetBuffer();
                         this.chunk.G = 2;
                         VRm.a(this.chunk);
