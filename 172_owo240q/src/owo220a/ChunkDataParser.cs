@@ -119,11 +119,11 @@ namespace owo220a {
                         {
                             this.state = 0;
                         }
-                        else if (next != ' ' && next != '\t')
+                        else if (!char.IsWhiteSpace(next))
                         {
-                            // Any character other than ',', a space or a tab after a row ends
+                            // Any character other than ',' or whitespace after a row ends
                             // parsing for this call and every later call, since state -1 is never
-                            // left. A newline between rows also triggers this.
+                            // left.
                             this.state = -1;
                         }
                         break;
