@@ -542,7 +542,7 @@ namespace owo220a
           values.r(ordinal, tableName);
         }
       }
-      else if (!tableName.StartsWith("SYS$"))
+      else if (!IF.Uq(tableName) && !tableName.StartsWith("SYS$"))
       {
         string realTableName = GetTableName(tableName);
         if (!(IF.Uq(realTableName) || realTableName.Equals(tableName)))
