@@ -68,8 +68,8 @@ namespace owo220a {
     public override string uY () { return this.source; }
     public override void Jf (XLh c) { return; }
     public override object WK () {
-        // The copy is built with a null context and copies only these four fields.
-        GLj copy = new GLj (null);
+        // The copy is built with the same context and copies only these four fields.
+        GLj copy = new GLj (bqi);
         copy.filePathKey = filePathKey;
         copy.parallel = parallel;
         copy.dataFile = this.dataFile;
