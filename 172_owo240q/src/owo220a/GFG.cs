@@ -258,7 +258,12 @@ internal sealed class GFG
         VCL values = parameterValues[index];
         XsV value = (XsV) values.k(row);
         string text;
-        if (value.y() != null)
+        if (value == null)
+        {
+          text = null;
+          uploadBuffer.y(IF.nT(QuoteCsvValue(text)), false);
+        }
+        else if (value.y() != null)
         {
           text = GdW.x(bindingTypes[index], valueFormats[index], (XsV) values.k(row), stage.j);
           uploadBuffer.y(IF.nT(QuoteCsvValue(text)), false);
