@@ -11,8 +11,8 @@ namespace owo220a
 			// Key size follows the decoded master key, e.g. 32 bytes gives 256 bits.
 			this.masterKey = IF.sz(masterKey);
 			this.keySize = this.masterKey.Length * 8;
-			// The iv and file key are random and as long as the master key.
-			this.iv = FY.Uc(this.masterKey.Length);
+			// The iv is random and one AES block long; the file key is random and as long as the master key.
+			this.iv = FY.Uc(16);
 			this.fileKey = FY.Uc(this.masterKey.Length);
 		}
 
