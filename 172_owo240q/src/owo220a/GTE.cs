@@ -180,12 +180,21 @@ namespace owo220a {
         } else if (IF.Uj(property, "FIELD_DELIMITER")) {
           format.FieldDelimiter = Unescape(value);
         } else if (IF.Uj(property, "DATE_FORMAT")) {
-          // AUTO is not replaced here, unlike FromDescribeResult, so a named format with AUTO
-          // passes through ConvertDateFormat unchanged.
+          // AUTO is replaced by the same fixed patterns as in FromDescribeResult before
+          // conversion.
+          if (IF.Uj(value, "AUTO")) {
+            value = "YYYY-MM-DD";
+          }
           format.DateFormat = ConvertDateFormat(value);
         } else if (IF.Uj(property, "TIME_FORMAT")) {
+          if (IF.Uj(value, "AUTO")) {
+            value = "HH24:MI:SS";
+          }
           format.TimeFormat = ConvertDateFormat(value);
         } else if (IF.Uj(property, "TIMESTAMP_FORMAT")) {
+          if (IF.Uj(value, "AUTO")) {
+            value = "YYYY-MM-DD HH24:MI:SS.FF3 TZH:TZM";
+          }
           format.TimestampFormat = ConvertDateFormat(value);
         } else if (IF.Uj(property, "BINARY_FORMAT")) {
           format.BinaryFormat = value;
@@ -230,12 +239,11 @@ namespace owo220a {
         result = IF.UY(result, GTj.dcr[index].u, GTj.dcr[index].L());
       }
       // Fractional seconds are written as FF followed by a digit count. For example, FF3 becomes
-      // fff. The check skips FF at position 0. A non-digit after FF leaves digits at -1, so FF and
-      // that character are removed with nothing in their place. FF at the very end would index
-      // past the string.
+      // fff. The check skips FF at position 0. FF without a following digit, including FF at the
+      // very end, is left as it is.
       int digits = -1;
       int position = result.IndexOf("FF");
-      if (position > 0) {
+      if (position > 0 && position + 2 < result.Length && char.IsDigit(result[position + 2])) {
         char precision = result[position + 2];
         if (char.IsDigit(precision)) {
           digits = precision - '0';
@@ -563,14 +571,14 @@ namespace owo220a {
     }
 
     /// <summary>
-    /// Fills in bucket or container, path and credentials from the lowercased stage URL. The
+    /// Fills in bucket or container, path and credentials from the stage URL. The
     /// credentials come from connection settings, not from the server. Any other scheme returns the
     /// stage unchanged.
     /// </summary>
     protected internal static GTB PrepareExternalStage(String folder, GTB stage, dG connection)
     {
-        String url = stage.j.Url.ToLower();
-        if (url.StartsWith("s3://"))
+        String url = stage.j.Url;
+        if (url.StartsWith("s3://", StringComparison.OrdinalIgnoreCase))
         {
             String bucket = VCm.t(url, 5, url.IndexOf("/", 5));
             String path = VCm.t(url, url.IndexOf("/", 5) + 1);
@@ -583,7 +591,7 @@ namespace owo220a {
             stage.J.cu("AWS_ID", connection.XH("externalstageawsaccesskey"));
             stage.J.cu("AWS_SECRET_KEY", connection.XH("externalstageawssecretkey"));
         }
-        else if (url.StartsWith("azure://"))
+        else if (url.StartsWith("azure://", StringComparison.OrdinalIgnoreCase))
         {
             String path = null;
             String host = VCm.t(url, "azure://".Length);
@@ -591,11 +599,11 @@ namespace owo220a {
             String container = VCm.t(host, host.IndexOf("/") + 1);
             if (container.IndexOf("/") > 0)
             {
-                container = VCm.t(container, 0, container.IndexOf("/"));
                 if (container.IndexOf("/") > 0)
                 {
                     path = VCm.t(container, container.IndexOf("/"));
                 }
+                container = VCm.t(container, 0, container.IndexOf("/"));
             }
             // When path is still null, concatenation treats it as empty, so the result is /folder.
             if (!IF.Uq(folder))
@@ -608,7 +616,7 @@ namespace owo220a {
             stage.J.cu("AZURE_SAS_TOKEN", connection.XH("externalstageazuresastoken"));
             stage.B = container + path;
         }
-        else if (url.StartsWith("gcs://"))
+        else if (url.StartsWith("gcs://", StringComparison.OrdinalIgnoreCase))
         {
             stage.b = 2;
             stage.H = connection.XH("externalstagegcpsignedurl");
