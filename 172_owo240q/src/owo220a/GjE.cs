@@ -50,12 +50,12 @@ namespace owo220a {
 					writer = new VRV(partPath, false);
 
 					this.partFiles.Add(partPath);
-				} catch (IOException) { }
+				} catch (IOException) { throw; }
 			}
 			try {
 				writer.iS(data);
 				this.currentPartSize += data.Length;
-			} catch (IOException) { }
+			} catch (IOException) { throw; }
 		}
 	}
 }
