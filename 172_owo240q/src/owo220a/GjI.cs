@@ -52,14 +52,20 @@ namespace owo220a {
 			if (0 == depth) {
 				succeeded = IF.UU(this.success, true);
 				if (!succeeded) {
-					// The AW assigned here is always replaced by the Ad on the next line, so only
-					// Ad reaches the base class.
+					if (!IF.Uq(this.code)) {
+						try {
+							errorCode = IF.z(this.code, 0);
+						} catch (Ad) { }
+					}
+					// Authentication failures are reported as AW; all other failures reach the base
+					// class as Ad.
 					if ((errorCode == 390110) || (errorCode == 390111) || (errorCode == 390113) || (errorCode == 390114) || (errorCode == 390115) || (errorCode == 390112)) {
 						this.H = new AW(this.code, this.message);
+					} else {
+						// A failure without a code still yields an error, named "CoreException", with
+						// the message formatted as "[code] message".
+						this.H = new Ad(IF.Uq(this.code) ? "CoreException" : this.code, IF.sf("[{0}] {1}", this.code, this.message));
 					}
-					// A failure without a code still yields an error, named "CoreException", with
-					// the message formatted as "[code] message".
-					this.H = new Ad(IF.Uq(this.code) ? "CoreException" : this.code, IF.sf("[{0}] {1}", this.code, this.message));
 				}
 			}
 
