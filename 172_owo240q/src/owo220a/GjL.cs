@@ -192,9 +192,6 @@ namespace owo220a {
 			// "@isschema" marks these rows as schema rows rather than data rows.
 			schema.t("@isschema".ToLower(), schema.C());
 			schema.t("IsKey".ToLower(), schema.C());
-			// NumericScale is added a second time; every name mapped here points to one position
-			// in the row.
-			schema.t("NumericScale".ToLower(), schema.C());
 			schema.t("NumericPrecision".ToLower(), schema.C());
 			schema.t("internaltype".ToLower(), schema.C());
 
