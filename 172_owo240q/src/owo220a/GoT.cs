@@ -97,6 +97,7 @@ internal class GoT
     Um content = this.DownloadBlob(objectName);
     // Metadata is read after the body, and a cipher is set only if the blob carries encryption
     // data headers.
+    cipher = null;
     this.LoadEncryptionMetadata(objectName, masterKey);
     if (cipher != null)
     {
@@ -148,6 +149,7 @@ internal class GoT
     if (IF.Uq(masterKey))
     {
       keySize = 0;
+      cipher = null;
     }
     else
     {
@@ -170,9 +172,9 @@ internal class GoT
     string resourcePath = settings.HH("_azureresourcepath");
     url.AT(baseUrl).AT("/").AT(resourcePath).AT(IF.Ug(fileName)).AT("?").AT("blockid=").AT(IF.Uz(IF.sK(blockId))).AT("&").AT(sasToken).AT("&").AT("comp=block&api-version=2016-05-31");
     Um payload = data;
-    // Encryption applies only when keySize is strictly between 0 and 256, so a 256-bit key uploads
-    // unencrypted.
-    if (keySize > 0 && keySize < 256 && cipher != null)
+    // Encryption applies only when keySize is greater than 0 and at most 256, so a 256-bit key
+    // uploads encrypted.
+    if (keySize > 0 && keySize <= 256 && cipher != null)
     {
       payload = cipher.p(data);
     }
