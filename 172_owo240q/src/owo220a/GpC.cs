@@ -150,6 +150,7 @@ namespace owo220a
                 J.Ef();
                 return;
             }
+            VCG keyRow = (VCG)a.ER().Clone();
             if (this.foreignKeys.ContainsKey(key))
             {
                 // Build a comma-separated list of references and merge it
@@ -167,10 +168,10 @@ namespace owo220a
                 if (fkeys.Length > 0)
                 {
                     int ci = (int)a.Ed()["References".ToLower()];
-                    // Each branch clones the original row, so when a column has both a foreign and
-                    // a primary key, the later HS call replaces the row the foreign key branch
-                    // set.
-                    VCG row = (VCG)a.ER().Clone();
+                    // Both branches update one clone of the original row, so when a column has both
+                    // a foreign and a primary key, the later HS call keeps the foreign key
+                    // references.
+                    VCG row = keyRow;
                     row.r(ci, fkeys.ToString());
                     copy.HS(row);
                 }
@@ -182,7 +183,7 @@ namespace owo220a
                 if (!IF.Uq(name))
                 {
                     int ci = (int)a.Ed()["PrimaryKeyName".ToLower()];
-                    VCG row = (VCG)a.ER().Clone();
+                    VCG row = keyRow;
                     row.r(ci, name);
                     copy.HS(row);
                 }
