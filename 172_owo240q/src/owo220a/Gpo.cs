@@ -560,15 +560,16 @@ namespace owo220a
                             break;
                         }
                         dataread += read;
-                        sb.U(bytes);
+                        byte[] chunk = new byte[read];
+                        Array.Copy(bytes, chunk, read);
+                        sb.U(chunk);
                         // Each chunk gets a fresh array, so a chunk already handed to sb is never
                         // overwritten by the next read.
                         bytes = new byte[bytes.Length];
                     }
                     
-                    // Only the first dataread bytes are used; the final chunk may be partly
-                    // filled, because the buffer is read in 1024-byte pieces until the read
-                    // returns 0 or less.
+                    // Each chunk holds only the bytes read, so sb holds exactly dataread bytes;
+                    // the buffer is read in 1024-byte pieces until the read returns 0 or less.
                     content = IF.sp(IF.sj(sb.U(0, dataread), false), "ISO8859-1");
                 }else{
                     content = rw.cd(col);
