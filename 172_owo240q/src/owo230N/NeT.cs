@@ -40,7 +40,7 @@ namespace owo230N
 
             // Returns the whole buffer array when it fits exactly; otherwise returns a trimmed
             // copy.
-            if (buffer.S().Length == count)
+            if (buffer.S().Length == count && buffer.e() == count)
                 return buffer.S();
             else
                 return buffer.i();
