@@ -51,10 +51,12 @@ namespace owo230N
 				{
 					((NK)this).K = new IV(errorCode, errorMessage);
 				}
+				else
+				{
+					string exceptionCode = !OK.ip(errorCode) ? errorCode : "CoreException";
 
-				string exceptionCode = !OK.ip(errorCode) ? errorCode : "CoreException";
-
-				((NK)this).K = new IT(exceptionCode, OK.pW("[{0}] {1}", new string[] { errorCode, errorMessage }));
+					((NK)this).K = new IT(exceptionCode, OK.pW("[{0}] {1}", new string[] { errorCode, errorMessage }));
+				}
 			}
 
 			base.oL(b);
