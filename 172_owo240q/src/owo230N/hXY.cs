@@ -46,6 +46,7 @@ namespace owo230N
 				}
 				catch (IOException)
 				{
+					throw;
 				}
 			}
 
@@ -57,6 +58,7 @@ namespace owo230N
 			}
 			catch (IOException)
 			{
+				throw;
 			}
 		}
 
