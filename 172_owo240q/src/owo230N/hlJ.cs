@@ -116,15 +116,20 @@ internal class hlT : hb
                 attemptCount++;
                 // Retrieve the chunk from the HTTP-endpoint.
                 Download();
+                if (!IsComplete())
+                {
+                    // An incomplete download is retried after the retry interval until maxAttempts
+                    // is reached.
+                    if (attemptCount > maxAttempts) {
+                        lastException = new IOException("Chunk #" + chunkInfo.n + " was not downloaded complete.");
+                        break;
+                    }
+                    Thread.Sleep(retrySleepTime);
+                    continue;
+                }
                 // The state change and notification happen under a lock on the chunk, so threads
                 // waiting on the chunk observe a complete buffer.
                 lock (chunkInfo) {
-                    if (!IsComplete())
-                    {
-                        // An incomplete download retries at once without sleeping, and it does not
-                        // check maxAttempts.
-                        continue;
-                    }
                     chunkInfo.T = O();
                     // State 2 marks the chunk as downloaded; it is set only after the buffer is
                     // attached.
