@@ -498,12 +498,12 @@ internal class hlV : Yh {
 				continue;
 			}
 
-			markers.kE("?");
-			// The separator is decided by position in the full list, so skipping a trailing
-			// parameter leaves a dangling ", ".
-			if (i + 1 < parameters.m()) {
+			// The separator goes before every marker except the first one written, so skipped
+			// parameters leave no stray ", ".
+			if (markers.ToString().Length > 0) {
 				markers.kE(", ");
 			}
+			markers.kE("?");
 		}
 
 		sql.kE(markers.ToString()).kE(")");
