@@ -132,7 +132,7 @@ namespace owo240q {
 						if (constant.v()) {
 							return new eLm((eYO)new eLs(firstTable, columnRef.T()), comparison.h(), (eYO)new eLs(secondTable, columnRef.T()));
 						} else if (constant.kV()) {
-							return new eLm((eYO)new eLs(firstTable, columnRef.T()), comparison.h(), (eYO)constant);
+							return new eLm((eYO)new eLs(secondTable, columnRef.T()), comparison.h(), (eYO)constant);
 						}
 					}
 				} else if (left is mBc) {
