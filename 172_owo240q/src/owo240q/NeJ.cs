@@ -509,7 +509,7 @@ namespace owo240q
                     response.e(JQ.Wg(rowPath, JQ.Fh(row)));
                     // An entry counts when its text contains "successfully"; the last argument of
                     // YM is true.
-                    string text = response.O(row);
+                    string text = response.O(0);
                     skip = !JQ.YM(text, "successfully", true);
                     if (!skip)
                     {
