@@ -55,11 +55,19 @@ namespace owo240q
                     try
                     {
                         Monitor.Enter(chunkLock = this.chunk, ref locked);
-                        // A short download retries at once with no delay and no retry count check,
-                        // since continue skips the catch.
+                        // A short download is retried after the delay, and fails after maxRetries
+                        // retries.
                         bool complete = this.IsComplete();
                         if (!complete)
                         {
+                            if (attempts > maxRetries)
+                            {
+                                failure = new System.IO.IOException("Chunk #" + this.chunk.a + " was not downloaded complete.");
+                                break;
+                            }
+                            Monitor.Exit(chunkLock);
+                            locked = false;
+                            Thread.Sleep(delay);
                             continue;
                         }
                         this.chunk.j = this.N();
