@@ -800,7 +800,7 @@ namespace owo240q
             }
             if (JQ.Yx(extension, "ZST", true))
             {
-                return "ZTSD";
+                return "ZSTD";
             }
             if (JQ.Yx(extension, "ZZ", true))
             {
