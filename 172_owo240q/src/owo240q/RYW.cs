@@ -66,6 +66,7 @@ namespace owo240q
 
 			copy.stageUrl = this.stageUrl;
 			copy.parallel = this.parallel;
+			copy.contentHash = this.contentHash;
 			copy.overwrite = this.overwrite;
 			copy.sql = this.sql;
 			copy.sourceUrl = this.sourceUrl;
