@@ -98,7 +98,7 @@ namespace owo240q
 			}
 			else if (JQ.IM(token.cqu, "CREATE") ||
 				     JQ.IM(token.cqu, "DESC") ||
-				     JQ.IM(token.cqu, "DESCRIBE "))
+				     JQ.IM(token.cqu, "DESCRIBE"))
 			{
 				// The second or third token is checked because STAGE can follow an optional
 				// modifier, as in CREATE OR REPLACE STAGE or CREATE TEMPORARY STAGE.
@@ -189,6 +189,11 @@ namespace owo240q
 				{
 					eYv column = columns.J(i);
 
+					if (i > 0)
+					{
+						sql.xe(", ");
+					}
+
 					// In the ALTER form, the default and NOT NULL are separate comma-joined
 					// clauses that each repeat the column name, for example "c NUMBER(10, 0), c
 					// SET DEFAULT 0, c SET NOT NULL".
@@ -226,6 +231,11 @@ namespace owo240q
 				for (int i = 0; i < columns.R(); ++i)
 				{
 					eYv column = columns.J(i);
+
+					if (i > 0)
+					{
+						sql.xe(", ");
+					}
 
 					// In the ADD form, modifiers follow inline, each with a trailing space, so the
 					// result can end in a space.
