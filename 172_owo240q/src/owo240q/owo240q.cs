@@ -827,12 +827,12 @@ namespace owo240q {
 				mRs parameter = parameters.J(i);
 				int direction = parameter.J();
 				if (direction == 0 || direction == 2) {
-					arguments.xe("?");
-					// The separator check uses the index among all parameters, so when the last
-					// parameter has another direction, a trailing ", " is left before ")".
-					if (i + 1 < parameters.R()) {
+					// The separator goes before every marker except the first one written, so
+					// parameters with another direction leave no trailing ", ".
+					if (arguments.ToString().Length > 0) {
 						arguments.xe(", ");
 					}
+					arguments.xe("?");
 				}
 			}
 			sql.xe(arguments.ToString()).xe(")");
@@ -1173,12 +1173,12 @@ namespace owo240q
             int position = result.IndexOf("FF");
             if (position > 0)
             {
-                // Reading position + 2 requires a character after "FF", so a format ending in "FF"
-                // throws here. With no digit, digits stays -1, the loop adds nothing and "FF" plus
-                // that character is replaced by an empty string.
-                char digit = result[position + 2];
-                if (char.IsDigit(digit))
-                    digits = digit - '0';
+                // A format ending in "FF" has no character after it. With no digit, digits stays
+                // -1, the loop adds nothing and "FF" plus any following character is replaced by
+                // an empty string.
+                string digit = position + 2 < result.Length ? result.Substring(position + 2, 1) : "";
+                if (digit.Length > 0 && char.IsDigit(digit[0]))
+                    digits = digit[0] - '0';
                 Ruv fraction = new Ruv();
                 for (int i = 0; i < digits; i++)
                     fraction.xe("f");
