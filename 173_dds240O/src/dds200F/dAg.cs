@@ -230,7 +230,7 @@ namespace dds200F
                     crl = ex;
                 }
             }
-            else if (crl != null)
+            if (crl != null)
             {
                 throw new nq(nb.pL(crl));
             }
