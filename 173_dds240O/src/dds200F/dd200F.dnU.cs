@@ -83,6 +83,7 @@ namespace dds200F {
 					}
 				}
 			}
+			names.Add(name.ToLower());
 			String s2 = name;
 			return s2;
 		}
