@@ -34,7 +34,7 @@ namespace dds200F {
 					string type = dKeys.bX(i, DynamoExecuteColumns.InternalTypeKey);
 					bool is_unique = dKeys.vy(i);
 					string value = dKeys.U(i);
-					if (!nb.bF(key))
+					if (!nb.bF(type))
 						keyValues.s(key + "_" + type, value);
 					else {
 						if (is_unique) {
