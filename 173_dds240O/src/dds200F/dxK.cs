@@ -27,7 +27,7 @@ namespace dds200F
 			// returned at least one row and the limit is not yet reached.
 			while (
 				this.e.Length == 0 ||
-				this.e.Length > 0 && rowsRead > 0 && limit > rowsRead )
+				this.e.Length > 0 && rowsRead > 0 && ( limit == -1 || limit > rowsRead ) )
 			{	jpd body = new jpd();
 				body.SF("{\r\n");
 				
