@@ -223,7 +223,7 @@ namespace dds220b
 
 		private readonly char separator;
 
-		private Cff statementKind = null;
+		private Cff statementKind;
 
 		private ORv<string, int> indexHits;
 
