@@ -78,10 +78,10 @@ namespace dds220b
                 }
                 else
                 {
-                    // F returns null for an unknown catalog, so this call throws unless the
-                    // catalog was cached first.
+                    // F returns null for an unknown catalog, so there is nothing to invalidate
+                    // unless the catalog was cached first.
                     CBJ entry = F(catalog);
-                    entry.i(kind, schema, name);
+                    if (entry != null) entry.i(kind, schema, name);
                 }
             }
         }
