@@ -75,10 +75,13 @@ namespace dds220b
                 }
                 else
                 {
-                    // W returns null for an uncached schema, so this call throws unless the schema
+                    // W returns null for an uncached schema, so this call is skipped unless the schema
                     // is present.
                     CBU entry = W(schema);
-                    entry.S(kind, name);
+                    if (entry != null)
+                    {
+                        entry.S(kind, name);
+                    }
                 }
             }
         }
