@@ -275,7 +275,7 @@ namespace dds220b
             CBv locked = default(CBv);
             CER<object> result = new CER<object>();
             CER<string> keys = new CER<string>();
-            if (types == null)
+            if (types == null || (types.Length > 0 && types[0] == null))
             {
                 bool taken = false;
                 try
