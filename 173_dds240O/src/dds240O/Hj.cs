@@ -27,6 +27,8 @@ namespace dds240O
             gCO result = null;
             DbCommand command = null;
             gtt tempTable = null;
+            object syncRoot = null;
+            bool lockTaken = false;
             try
             {
                 try
@@ -41,8 +43,7 @@ namespace dds240O
                     // The whole create, load and merge sequence runs under the connection's sync
                     // object, so two transfers on one connection cannot share the same staging
                     // table name.
-                    object syncRoot = H.s();
-                    bool lockTaken = false;
+                    syncRoot = H.s();
                     try
                     {
                         System.Threading.Monitor.Enter(syncRoot, ref lockTaken);
@@ -270,12 +271,8 @@ namespace dds240O
                     }
                     finally
                     {
-                        // The lock is released before the final log line and before the staging
-                        // table is dropped.
-                        if (lockTaken)
-                        {
-                            System.Threading.Monitor.Exit(syncRoot);
-                        }
+                        // The lock is held until the staging table has been dropped in the outer
+                        // finally.
                     }
                     if (this.C != null)
                     {
@@ -341,6 +338,10 @@ namespace dds240O
                 if (command != null)
                 {
                     command.Dispose();
+                }
+                if (lockTaken)
+                {
+                    System.Threading.Monitor.Exit(syncRoot);
                 }
             }
             if (result == null)
