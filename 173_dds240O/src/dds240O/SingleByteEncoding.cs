@@ -48,6 +48,17 @@ namespace dds240O
         public override int GetByteCount(char[] chars, int index, int count)
         {
             int result = count;
+            int end = index + count;
+            for (int i = index; i < end; i++)
+            {
+                // An unmapped surrogate pair encodes to a single replacement byte.
+                if (char.IsHighSurrogate(chars[i]) && i + 1 < end && char.IsLowSurrogate(chars[i + 1])
+                    && this.CharToByte(chars[i]) == gRt.ckc)
+                {
+                    result--;
+                    i++;
+                }
+            }
             return result;
         }
 
