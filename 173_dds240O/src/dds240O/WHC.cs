@@ -333,12 +333,13 @@ namespace dds240O
                 {
                     WLk wLk3 = new WLk();
                     T(wLk3);
-                    hashAlgorithm.ComputeHash(wLk3.x());
-                    hashAlgorithm.ComputeHash(Ozk.D);
+                    byte[] headerData = wLk3.x();
+                    hashAlgorithm.TransformBlock(headerData, 0, headerData.Length, null, 0);
+                    hashAlgorithm.TransformBlock(Ozk.D, 0, Ozk.D.Length, null, 0);
                     if (hashAlgorithm2 != null)
                     {
-                        hashAlgorithm2.ComputeHash(wLk3.x());
-                        hashAlgorithm2.ComputeHash(Ozk.D);
+                        hashAlgorithm2.TransformBlock(headerData, 0, headerData.Length, null, 0);
+                        hashAlgorithm2.TransformBlock(Ozk.D, 0, Ozk.D.Length, null, 0);
                     }
                 }
             }
