@@ -11,6 +11,7 @@ namespace dds240O
     	internal sealed class WHt : Ozk, Wjg
 	{
 		private Wek verifier = null;
+		private Wek activeEngine = null;
 		private int providerMode = 1;
 		private string providerPath = "";
 		private string providerTypeName = "IPWorksGISBPGPProvider";
@@ -508,6 +509,7 @@ namespace dds240O
 			{
 				// Encrypt the data
 				objRSA = new Wek(this, this.dxd);
+				activeEngine = objRSA;
 				ConfigurePgp(objRSA);
 				objRSA.KF(uData);
 				if (bSigning)
@@ -529,6 +531,7 @@ namespace dds240O
 			{
 				// Create the signature
 				objRSA = new Wek(this, this.dxd);
+				activeEngine = objRSA;
 				ConfigurePgp(objRSA);
 				objRSA.KF(uInputData);
 				objRSA.C(true);
@@ -545,6 +548,7 @@ namespace dds240O
 		{
 			try
 			{
+				activeEngine = verifier;
 				ConfigurePgp(verifier);
 				// The signature bytes go in as a setting string, through IWz.C with mode 8 and
 				// then IWz.Jg.
@@ -579,12 +583,13 @@ namespace dds240O
 				eventSink.br(pubkey, eReason);
 		}
 		/// <summary>
-		/// The same rule applies to the signing key in the verifier's tv list.
+		/// The same rule applies to the signing key in the tv list of the engine currently in use.
 		/// </summary>
 		public void Kr(string pubkey, string tTransactionID, string pIssuer)
 		{
-			if (IWz.Dg(signingKeyPassphrase) && (verifier.tv().Count > 0))
-				((Wet)verifier.tv()[0]).o(pubkey);
+			Wek engine = (activeEngine != null) ? activeEngine : verifier;
+			if (IWz.Dg(signingKeyPassphrase) && (engine.tv().Count > 0))
+				((Wet)engine.tv()[0]).o(pubkey);
 			if (eventSink != null)
 				eventSink.Kr(pubkey, tTransactionID, pIssuer);
 		}
