@@ -247,7 +247,7 @@ namespace dds240O
             }
             if (this.shellPrompt.Length > 0 || (this.shellPromptExpression != null && this.shellPromptExpression.Length > 0))
             {
-                // Data is added before matching and removed again at the end, so matching covers
+                // Data is added before matching and kept until a prompt matches, so matching covers
                 // the new chunk plus whatever the buffer kept.
                 this.receivedData.i(ads);
                 // The user prompt is checked first, then the password prompt; the shell prompt
@@ -255,19 +255,24 @@ namespace dds240O
                 if (PromptMatches(this.receivedData.i(), extraUserPrompt))
                 {
                     Gf(AppendLineEnding(extraUser));
+                    this.receivedData.T();
                 }
                 else
                 {
                     if (PromptMatches(this.receivedData.i(), extraPasswordPrompt))
                     {
                         Gf(AppendLineEnding(extraPassword));
+                        this.receivedData.T();
                     }
                     else
                     {
                         A = PromptMatches(this.receivedData.i(), this.shellPrompt) || this.ExpressionMatches(this.receivedData.i(), this.shellPromptExpression);
                     }
                 }
-                this.receivedData.C(ads);
+                if (A)
+                {
+                    this.receivedData.C(ads);
+                }
             }
         }
         /// <summary>
