@@ -177,7 +177,7 @@ namespace dds240O {
 		/// Handles closing XML tags for this.parserState.
 		/// </summary>
 		public override void Xy(String namespaceURI, String localName, String qualifiedName, bool attributePresent) {
-			String tagName= WXH.o(qualifiedName);
+			String tagName= WXH.o(localName);
 			if (tagName.Equals(WkB.DATA)) {
 				if (this.currentFormat != null) {
 					if (!WXH.g(this.currentFormat.g())) {
