@@ -35,9 +35,9 @@ namespace dds240O {
 		}
 
 		public override void Xy(string namespaceUri, string localName, string qualifiedName, bool isEmpty) {
-			// Compared on the qualified name, unlike the start handler, so a prefixed Field end
-			// tag is not stored.
-			if (IWz.ir(qualifiedName, "Field")) {
+			// Compared on the local name, like the start handler, so a prefixed Field end
+			// tag is stored too.
+			if (IWz.ir(localName, "Field")) {
 				schema.C(fieldName, codes);
 				fieldName = null;
 				codes = null;
