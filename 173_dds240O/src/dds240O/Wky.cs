@@ -92,6 +92,9 @@ namespace dds240O {
                     return null;
                 }
                 m();
+                if (x()) {
+                    return null;
+                }
                 char c= GetChar();
                 if (c == '\'') {
                     return ReadQuotedString();
