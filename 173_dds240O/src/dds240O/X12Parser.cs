@@ -771,6 +771,10 @@ namespace dds240O
 			{
 				matchStart = matchStart.Find(path, isAbsolutePath);
 			}
+			else
+			{
+				matchStart = null;
+			}
 			return matchStart;
 		}
 		
