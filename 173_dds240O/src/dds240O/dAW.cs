@@ -74,7 +74,7 @@ namespace dds240O {
 			below.K = lowest;
 			lowest.F = below;
 			lowest = below;
-			return false;
+			return true;
 		}
 		public dRs x(long[] ranges)
 		{
