@@ -106,7 +106,7 @@ namespace dds240O {
 			long now = IIX.v();
 			if (onTimer)
 			{
-				if (!(W || (e != 0L && e >= now)))
+				if (!(W || (e != 0L && e <= now)))
 				{
 					return null;
 				}
