@@ -364,7 +364,7 @@ namespace dds240O
         {
             // Input words whose top 32 bits equal this marker are split into two steps: fcr-1,
             // then value-59. Other words are fed in once.
-            dCn temp = new dCn(0xfffffff);
+            dCn temp = new dCn(0xffffffff);
             for (int i = 0; i < streamCount; i++)
             {
                 dCn longValue = new dCn(data, i * 8);
