@@ -39,7 +39,7 @@ namespace dds240O {
 			defs[3] = "AwsRootKeys";
 			// The allowed-value list is a single comma-separated string. The default in the slot
 			// before it, AwsRootKeys, is one of its entries.
-			defs[4] = "ADFS,AwsRootKeys,AwsIAMRoles,Okta,PingFederate";
+			defs[4] = "ADFS,AwsRootKeys,AwsIAMRoles,AwsCognitoBasic,AwsCognitoSrp,TemporaryCredentials,AwsWebIdentity,AwsCredentialsFile,Okta,PingFederate";
 			defs[5] = "Specifies the type of authentication to use when connecting to Amazon DynamoDB. If this property is left blank, the default authentication is used.";
 			defs[6] = "false";
 			// Boolean defaults appear both as True/False and as true/false across the catalogue.
