@@ -464,11 +464,11 @@ namespace ApiScript.Translation
                         return false;
                     }
                     // The first int32 of the 8 bytes is read as increment and the second as
-                    // seconds, and their sum times 1000 is reported. For example, increment 1 and
-                    // seconds 1000 gives 1001000.
+                    // seconds, and only the seconds times 1000 are reported. For example, increment 1
+                    // and seconds 1000 gives 1000000.
                     long increment = this.ReadInt32();
                     long seconds = this.ReadInt32();
-                    OnInt64((increment + seconds) * 1000L);
+                    OnInt64(seconds * 1000L);
                     OnElementEnd(current.Name);
                     State = 5;
                     return true;
@@ -493,11 +493,20 @@ namespace ApiScript.Translation
                     State = 5;
                     return true;
                 case 26:
-                    if (!HasBytes(12))
+                    if (!HasBytes(4))
                     {
                         return false;
                     }
-                    ReadBytes(12);
+                    savedPosition = Position;
+                    savedOffset = PendingOffset;
+                    length = this.ReadInt32();
+                    if (length == -1 || !HasBytes(length + 12))
+                    {
+                        Position = savedPosition;
+                        PendingOffset = savedOffset;
+                        return false;
+                    }
+                    ReadBytes(length + 12);
                     OnString((string)null);
                     OnElementEnd(current.Name);
                     State = 5;
