@@ -204,6 +204,10 @@ namespace ApiScript.Translation
 						{
 							WriteString(value.ToString());
 						}
+						else
+						{
+							WriteString(string.Empty);
+						}
 						break;
 					case 65535:
 						this.WriteCString((string)value);
@@ -265,6 +269,7 @@ namespace ApiScript.Translation
 							byte[] id = new byte[12];
 							for (int index = 0; index < 12; index++)
 							{
+								this.hexBuilder.t(0);
 								this.hexBuilder.MN(hex[index * 2]);
 								this.hexBuilder.MN(hex[index * 2 + 1]);
 								id[index] = (byte)int.Parse(this.hexBuilder.ToString(), System.Globalization.NumberStyles.AllowHexSpecifier);
