@@ -34,7 +34,7 @@ namespace ApiScript.Translation
         }
 
         /// <summary>
-        /// Clears only the key cache; the column cache keeps its entries.
+        /// Clears both the column cache and the key cache.
         /// </summary>
         public override void ClearCache()
         {
@@ -43,6 +43,7 @@ namespace ApiScript.Translation
             try
             {
                 System.Threading.Monitor.Enter(obj = this.syncRoot, ref flag);
+                this.columnCache.Clear();
                 this.keyCache.Clear();
                 // Also clears the source's cache when the source is itself a provider.
                 if (this.source is MetadataProvider)
@@ -339,16 +340,19 @@ namespace ApiScript.Translation
         }
 
         /// <summary>
-        /// The source's row count is discarded; this always returns 0.
+        /// Returns the source's row count when the source is a provider; otherwise 0.
         /// </summary>
         public override long GetRowCount()
         {
             long result;
             if (this.source is MetadataProvider)
             {
-                ((MetadataProvider)this.source).GetRowCount();
+                result = ((MetadataProvider)this.source).GetRowCount();
             }
-            result = 0L;
+            else
+            {
+                result = 0L;
+            }
             return result;
         }
 
