@@ -29,8 +29,11 @@ namespace ApiScript.Translation
       query.WS(this.requestMessage.RF());
       query.FY(new DocumentList<Document>());
       query.FZ(this.requestMessage.RR());
-      // This reads as limit and offset; BuildFromCursor keeps limit in t().
-      query.t(((QueryState)this.requestMessage).A());
+      // The limit is read from t(), as BuildFromCursor does; -1 means no limit.
+      int limit = ((ElementContainer)this.requestMessage).t();
+      if (limit != -1) {
+        query.t(new LiteralExpression(new TypedValue(ValueKind.ENT_CHAR, limit.ToString())));
+      }
       ((ElementContainer)query).c(((QueryState)this.requestMessage).i());
       commandBuilder.ApplyContext(query);
       resultBuilder = new DirectSchemaGenerator(connection, this.commandSession, connection.CZ());
