@@ -196,6 +196,9 @@ namespace ApiScript.Translation {
                 if (hasMore) {
                     int nextRequestId = current.NextRequestId;
                     FetchState state = states.U(nextRequestId + "");
+                    if (null == state.Messages) {
+                        this.ReadNextBatch(state);
+                    }
                     current = state;
                     this.cursorId = state.CursorId;
                     position = -1;
@@ -318,9 +321,9 @@ namespace ApiScript.Translation {
             }
 
             this.cursorId = reply.CursorId();
-            // Here remaining >= 0 is tested, whereas SendInitialRequest tests remaining > 0, so
-            // with a remaining of exactly 0 one more batch is requested at page size.
-            if (this.cursorId != 0L && (remaining >= 0 || 0 == request.LimitValue)) {
+            // As in SendInitialRequest, remaining > 0 is tested, so no further batch is requested
+            // once the limit has been used up.
+            if (this.cursorId != 0L && (remaining > 0 || 0 == request.LimitValue)) {
                 int batchSize = connectionSettings.PageSize;
 
                 if (remaining > 0) {
