@@ -32,7 +32,7 @@ namespace ApiScript.Translation
       // Index-typed names, or fields whose paths do not overlap, use a column map; overlapping
       // paths need a pooled factory built from a field-path tree.
       if ((SharedHelpers.ContainsAnyName(request, SharedHelpers.IndexTypes)) || (!SharedHelpers.HasOverlappingPaths(request))) {
-        columnMap = DocumentColumnMap.U(request, settings);
+        columnMap = DocumentColumnMap.Create(request, settings);
         // A single field needs no column split, so the simple factory is used.
         if (1 == request.RW().j()) {
           pipelineSource = new SimpleCursorFactory(settings);
