@@ -487,6 +487,10 @@ namespace ApiScript.Translation {
                     if (IsWhitespace(c)) {
                         break;
                     }
+                    if ((c == ']')) {
+                        state = 102;
+                        break;
+                    }
                     state = 502;
                     TakeBuffer();
                     // Falls through so the first non-space character of the item is processed, not
@@ -494,12 +498,24 @@ namespace ApiScript.Translation {
                     goto case 502;
                 case 502: {
                     bool[] nested = new bool[1] {false};
-                    object nestedValue = ParseNestedValue(c, nested);
+                    bool inQuotes = (quoteChar != '\0');
+                    object nestedValue = null;
+                    if (!inQuotes) {
+                        nestedValue = ParseNestedValue(c, nested);
+                    }
                     if (nested[0]) {
                         value = nestedValue;
                     }
                     else {
-                        if ((c == '(')) {
+                        if (IsQuote(c)) {
+                            if ((quoteChar == '\0')) {
+                                quoteChar = c;
+                            }
+                            else if ((quoteChar == c)) {
+                                quoteChar = '\0';
+                            }
+                        }
+                        else if ((c == '(')) {
                             parenDepth++;
                         }
                         else if ((c == ')')) {
@@ -507,13 +523,13 @@ namespace ApiScript.Translation {
                         }
                         // Commas and brackets inside parentheses belong to helper calls, e.g.
                         // NumberLong(1,2), and do not end the item.
-                        if ((c == ',') && (parenDepth == 0)) {
+                        if ((c == ',') && (parenDepth == 0) && !inQuotes) {
                             state = 501;
                             // A nested value, when present, wins over the text in the buffer.
                             AddArrayItem(((value == null) ? TakeBuffer() : value));
                             value = null;
                         }
-                        else if ((c == ']') && (parenDepth == 0)) {
+                        else if ((c == ']') && (parenDepth == 0) && !inQuotes) {
                             state = 102;
                             AddArrayItem(((value == null) ? TakeBuffer() : value));
                             value = null;
@@ -744,14 +760,14 @@ namespace ApiScript.Translation {
                 }
                 return node;
             }
-            else if (raw.Equals(JsonTextParser.NullName)) {
+            else if (trimmed.Equals(JsonTextParser.NullName)) {
                 node.Type = 10;
                 node.Value = JsonTextParser.NullName;
                 return node;
             }
-            else if ((raw.Equals(JsonTextParser.TrueName) || raw.Equals(JsonTextParser.FalseName))) {
+            else if ((trimmed.Equals(JsonTextParser.TrueName) || trimmed.Equals(JsonTextParser.FalseName))) {
                 node.Type = 8;
-                node.Value = ((string)raw);
+                node.Value = trimmed;
                 return node;
             }
             else {
@@ -871,8 +887,8 @@ namespace ApiScript.Translation {
                     if (((1 < open) && (open < close))) {
                         parts[0] = StringUtility.f(text, 0, open).Trim();
                         string argument = StringUtility.f(text, (open + 1), close).Trim();
-                        char first = argument[0];
-                        char last = argument[(argument.Length - 1)];
+                        char first = ((argument.Length > 0) ? argument[0] : '\0');
+                        char last = ((argument.Length > 0) ? argument[(argument.Length - 1)] : '\0');
                         if (((first == last) && ((first == '\'') || (last == '"')))) {
                             argument = StringUtility.f(argument, 1, (argument.Length - 1));
                         }
