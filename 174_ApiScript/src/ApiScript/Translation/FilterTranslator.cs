@@ -252,7 +252,7 @@ namespace ApiScript.Translation
         /// </summary>
         static string LikeToRegex(String e)
         {
-            string specialChars = "^$[].-+*?/()";
+            string specialChars = "^$[].-+*?/(){}|";
             var builder = new PathBuilder();
             builder.MN("^");
             var escaped = false;
