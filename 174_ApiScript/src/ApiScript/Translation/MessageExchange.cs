@@ -100,12 +100,10 @@ namespace ApiScript.Translation
       while(true);
     }
     private void ReadIntoDocument(ByteStreamBase stream, BsonDocumentWriter writer, ReplyHeader reply) {
-      // Paged replies pass through the compression codec. The codec is made once, sized from the
-      // first paged reply's total count, and later replies reuse that size.
+      // Paged replies pass through the compression codec. A new codec is made for each paged
+      // reply, sized from that reply's total count.
       if ((object)reply is PagedReply paged) {
-        if (codec == null) {
-          codec = new CompressionCodec(paged.GetTotalCount());
-        }
+        codec = new CompressionCodec(paged.GetTotalCount());
         do {
           int count = stream.ReadBytes(buffer);
           if (count > 0) {
