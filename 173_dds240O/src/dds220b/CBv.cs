@@ -5,8 +5,8 @@ using System.Collections.Specialized;
 namespace dds220b
 {
     /// <summary>
-    /// A thread-safe wrapper around OrderedDictionary; each single operation locks the inner
-    /// dictionary.
+    /// A thread-safe wrapper around OrderedDictionary; each single operation locks the wrapper
+    /// object.
     /// </summary>
     internal sealed class CBv
     {
@@ -28,14 +28,14 @@ namespace dds220b
             bool contains;
             try
             {
-                System.Threading.Monitor.Enter(entries, ref taken);
+                System.Threading.Monitor.Enter(this, ref taken);
                 contains = entries.Contains(key);
             }
             finally
             {
                 if (taken)
                 {
-                    System.Threading.Monitor.Exit(entries);
+                    System.Threading.Monitor.Exit(this);
                 }
             }
             return contains;
@@ -47,14 +47,14 @@ namespace dds220b
             object value;
             try
             {
-                System.Threading.Monitor.Enter(entries, ref taken);
+                System.Threading.Monitor.Enter(this, ref taken);
                 value = entries[key];
             }
             finally
             {
                 if (taken)
                 {
-                    System.Threading.Monitor.Exit(entries);
+                    System.Threading.Monitor.Exit(this);
                 }
             }
             return value;
@@ -65,14 +65,14 @@ namespace dds220b
             bool taken = false;
             try
             {
-                System.Threading.Monitor.Enter(entries, ref taken);
+                System.Threading.Monitor.Enter(this, ref taken);
                 entries.Add(key, value);
             }
             finally
             {
                 if (taken)
                 {
-                    System.Threading.Monitor.Exit(entries);
+                    System.Threading.Monitor.Exit(this);
                 }
             }
         }
@@ -82,21 +82,21 @@ namespace dds220b
             bool taken = false;
             try
             {
-                System.Threading.Monitor.Enter(entries, ref taken);
+                System.Threading.Monitor.Enter(this, ref taken);
                 entries.Remove(key);
             }
             finally
             {
                 if (taken)
                 {
-                    System.Threading.Monitor.Exit(entries);
+                    System.Threading.Monitor.Exit(this);
                 }
             }
         }
 
         /// <summary>
-        /// Takes no lock. Callers lock the CBv object, not the inner dictionary, so writes through
-        /// y/i are not blocked while enumerating.
+        /// Takes no lock. Callers lock the CBv object, which y/i also lock, so writes are blocked
+        /// while enumerating.
         /// </summary>
         public IDictionaryEnumerator y()
         {
@@ -110,7 +110,7 @@ namespace dds220b
         /// </summary>
         public CBv D()
         {
-            lock (entries)
+            lock (this)
             {
                 OrderedDictionary copy = new OrderedDictionary(entries.Count);
                 IDictionaryEnumerator enumerator = entries.GetEnumerator();
