@@ -5,8 +5,8 @@ using System.Collections.Specialized;
 namespace dto220g
 {
 	/// <summary>
-	/// Insertion-ordered map whose get, put, containsKey and removeKey all lock the inner
-	/// dictionary.
+	/// Insertion-ordered map whose get, put, containsKey and removeKey all lock the map object
+	/// itself.
 	/// </summary>
 	internal sealed class Bva
 	{
@@ -23,7 +23,7 @@ namespace dto220g
 
 		public bool containsKey(object key)
 		{
-			lock (entries)
+			lock (this)
 			{
 				return entries.Contains(key);
 			}
@@ -31,7 +31,7 @@ namespace dto220g
 
 		public object get(string key)
 		{
-			lock (entries)
+			lock (this)
 			{
 				return entries[(object)key];
 			}
@@ -39,7 +39,7 @@ namespace dto220g
 
 		public void put(object key, object value)
 		{
-			lock (entries)
+			lock (this)
 			{
 				// Add throws on a duplicate key, so callers remove an existing key before putting.
 				entries.Add(key, value);
@@ -48,7 +48,7 @@ namespace dto220g
 
 		public void removeKey(object key)
 		{
-			lock (entries)
+			lock (this)
 			{
 				entries.Remove(key);
 			}
@@ -56,7 +56,7 @@ namespace dto220g
 
 		public IDictionaryEnumerator getEnumerator()
 		{
-			// Takes no lock; callers lock this object's map themselves while enumerating.
+			// Takes no lock; callers lock this object themselves while enumerating.
 			IDictionaryEnumerator result = entries.GetEnumerator();
 			return result;
 		}
@@ -64,7 +64,7 @@ namespace dto220g
 		public Bva copy()
 		{
 			// Shallow copy: values are shared, only the key set is new.
-			lock (entries)
+			lock (this)
 			{
 				OrderedDictionary newEntries = new OrderedDictionary(entries.Count);
 				IDictionaryEnumerator iter = entries.GetEnumerator();
