@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 namespace App.Counters
 {
     /// <summary>
-    /// A wrapper around OrderedDictionary that locks single operations on the inner dictionary.
+    /// A wrapper around OrderedDictionary that locks single operations on the wrapper itself.
     /// Compound check-then-act sequences are not atomic.
     /// </summary>
     internal sealed class KeyedStore
@@ -25,7 +25,7 @@ namespace App.Counters
         public bool ContainsKey(object key)
         {
             bool containsKey;
-            lock (this.items)
+            lock (this)
             {
                 containsKey = this.items.Contains(key);
             }
@@ -35,7 +35,7 @@ namespace App.Counters
         public object GetValue(string key)
         {
             object value;
-            lock (this.items)
+            lock (this)
             {
                 value = this.items[(object)key];
             }
@@ -43,21 +43,21 @@ namespace App.Counters
         }
         public void AddEntry(object key, object value)
         {
-            lock (this.items)
+            lock (this)
             {
                 this.items.Add(key, value);
             }
         }
         public void RemoveKey(object key)
         {
-            lock (this.items)
+            lock (this)
             {
                 this.items.Remove(key);
             }
         }
         /// <summary>
-        /// Not locked itself. Callers lock this KeyedStore object, which is a different lock from
-        /// the one on items, so the enumeration is not guarded against concurrent adds and removes.
+        /// Not locked itself. Callers lock this KeyedStore object, the same lock that adds and
+        /// removes take, so the enumeration is guarded against them.
         /// </summary>
         public IDictionaryEnumerator GetEnumerator()
         {
@@ -71,7 +71,7 @@ namespace App.Counters
         /// </summary>
         public KeyedStore Clone()
         {
-            lock (this.items)
+            lock (this)
             {
                 System.Collections.Specialized.OrderedDictionary copy = new System.Collections.Specialized.OrderedDictionary(this.items.Count);
                 IDictionaryEnumerator enumerator = this.items.GetEnumerator();
