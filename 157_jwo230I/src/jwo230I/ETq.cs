@@ -4,7 +4,7 @@ using System.Collections.Specialized;
 namespace jwo230I
 {
   /// <summary>
-  /// OrderedDictionary wrapper. Single operations lock the current inner dictionary, and removers
+  /// OrderedDictionary wrapper. Single operations lock the wrapper itself, and removers
   /// replace the whole ETq instead of mutating one being enumerated.
   /// </summary>
   sealed internal class ETq
@@ -32,17 +32,16 @@ namespace jwo230I
     {
       bool lockTaken = false;
       bool flag;
-      OrderedDictionary collection = default(OrderedDictionary);
       try
       {
-        System.Threading.Monitor.Enter(collection = this.collection, ref lockTaken);
+        System.Threading.Monitor.Enter(this, ref lockTaken);
         flag = this.collection.Contains(key);
       }
       finally
       {
         if (lockTaken)
         {
-          System.Threading.Monitor.Exit(collection);
+          System.Threading.Monitor.Exit(this);
         }
       }
       return flag;
@@ -52,17 +51,16 @@ namespace jwo230I
     {
       bool lockTaken = false;
       object obj;
-      OrderedDictionary collection = default(OrderedDictionary);
       try
       {
-        System.Threading.Monitor.Enter(collection = this.collection, ref lockTaken);
+        System.Threading.Monitor.Enter(this, ref lockTaken);
         obj = this.collection[(object)key];
       }
       finally
       {
         if (lockTaken)
         {
-          System.Threading.Monitor.Exit(collection);
+          System.Threading.Monitor.Exit(this);
         }
       }
       return obj;
@@ -71,10 +69,9 @@ namespace jwo230I
     public void y(object key, object value)
     {
       bool lockTaken = false;
-      OrderedDictionary collection = default(OrderedDictionary);
       try
       {
-        System.Threading.Monitor.Enter(collection = this.collection, ref lockTaken);
+        System.Threading.Monitor.Enter(this, ref lockTaken);
         // Add throws on a duplicate key, which is why callers remove an existing key first.
         this.collection.Add(key, value);
       }
@@ -82,7 +79,7 @@ namespace jwo230I
       {
         if (lockTaken)
         {
-          System.Threading.Monitor.Exit(collection);
+          System.Threading.Monitor.Exit(this);
         }
       }
     }
@@ -90,24 +87,23 @@ namespace jwo230I
     public void H(object key)
     {
       bool lockTaken = false;
-      OrderedDictionary collection = default(OrderedDictionary);
       try
       {
-        System.Threading.Monitor.Enter(collection = this.collection, ref lockTaken);
+        System.Threading.Monitor.Enter(this, ref lockTaken);
         this.collection.Remove(key);
       }
       finally
       {
         if (lockTaken)
         {
-          System.Threading.Monitor.Exit(collection);
+          System.Threading.Monitor.Exit(this);
         }
       }
     }
 
     /// <summary>
     /// Returns an unlocked enumerator. Callers must hold a lock on this ETq while iterating,
-    /// because the inner dictionary is a different object.
+    /// the same lock that the other methods take.
     /// </summary>
     public IDictionaryEnumerator b()
     {
@@ -121,7 +117,7 @@ namespace jwo230I
     /// </summary>
     public ETq n()
     {
-      lock (this.collection)
+      lock (this)
       {
         OrderedDictionary collection = new OrderedDictionary(this.collection.Count);
         IDictionaryEnumerator enumerator = this.collection.GetEnumerator();
