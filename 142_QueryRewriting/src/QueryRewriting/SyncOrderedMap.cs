@@ -6,8 +6,8 @@ using System.Collections.Generic;
 namespace QueryRewriting
 {
 	/// <summary>
-	/// An OrderedDictionary wrapper that keeps insertion order and locks on the inner map for each
-	/// single operation.
+	/// An OrderedDictionary wrapper that keeps insertion order and locks on itself for each single
+	/// operation.
 	/// </summary>
 	internal sealed class SyncOrderedMap
 	{
@@ -26,7 +26,7 @@ namespace QueryRewriting
 		public bool ContainsKey(object key)
 		{
 			bool contains;
-			lock (map)
+			lock (this)
 			{
 				contains = map.Contains(key);
 			}
@@ -36,7 +36,7 @@ namespace QueryRewriting
 		public object Get(string name)
 		{
 			object value;
-			lock (map)
+			lock (this)
 			{
 				value = map[name];
 			}
@@ -45,7 +45,7 @@ namespace QueryRewriting
 
 		public void Add(object key, object value)
 		{
-			lock (map)
+			lock (this)
 			{
 				map.Add(key, value);
 			}
@@ -53,15 +53,15 @@ namespace QueryRewriting
 
 		public void Remove(object key)
 		{
-			lock (map)
+			lock (this)
 			{
 				map.Remove(key);
 			}
 		}
 
 		/// <summary>
-		/// Nothing is locked here, so callers lock this wrapper while enumerating. That does not
-		/// exclude Add or Remove, which lock the inner map instead.
+		/// Nothing is locked here, so callers lock this wrapper while enumerating. That excludes Add
+		/// and Remove, which lock the wrapper too.
 		/// </summary>
 		public IDictionaryEnumerator GetEnumerator()
 		{
@@ -75,7 +75,7 @@ namespace QueryRewriting
 		/// </summary>
 		public SyncOrderedMap Clone()
 		{
-			lock (map)
+			lock (this)
 			{
 				OrderedDictionary newMap = new OrderedDictionary(map.Count);
 				IDictionaryEnumerator en = map.GetEnumerator();
