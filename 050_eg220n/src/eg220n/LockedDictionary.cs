@@ -4,8 +4,8 @@ using System.Collections.Specialized;
 
 namespace eg220n {
 /// <summary>
-/// Each call takes the lock on the inner dictionary. Callers that enumerate must lock on this
-/// wrapper themselves, which is a separate object from the inner dictionary.
+/// Each call takes the lock on this wrapper. Callers that enumerate must lock on this wrapper
+/// themselves, the same object that each call locks.
 /// </summary>
 internal sealed class LockedDictionary {
  private OrderedDictionary items;
@@ -19,25 +19,25 @@ internal sealed class LockedDictionary {
  }
  public bool Contains(object key)
  {
-  lock (items) {
+  lock (this) {
    return items.Contains(key);
   }
  }
  public object Get(string key)
  {
-  lock (items) {
+  lock (this) {
    return items[(object)key];
   }
  }
  public void Add(object key, object value)
  {
-  lock (items) {
+  lock (this) {
    items.Add(key, value);
   }
  }
  public void Remove(object key)
  {
-  lock (items) {
+  lock (this) {
    items.Remove(key);
   }
  }
@@ -50,7 +50,7 @@ internal sealed class LockedDictionary {
  /// </summary>
  public LockedDictionary Clone()
  {
-  lock (items) {
+  lock (this) {
    OrderedDictionary copy = new OrderedDictionary(items.Count);
    IDictionaryEnumerator enumerator = items.GetEnumerator();
    while (enumerator.MoveNext()) {
