@@ -6,9 +6,9 @@ namespace cao220y{
 	#region File Hashtable.cs
 
 	/// <summary>
-	/// Wraps an OrderedDictionary, locking it for single operations. Enumeration takes no lock, so
-	/// callers lock this wrapper object themselves. Because they lock the wrapper and not the inner
-	/// dictionary, the two locks are different objects.
+	/// Wraps an OrderedDictionary, locking the wrapper for single operations. Enumeration takes no
+	/// lock, so callers lock this wrapper object themselves, the same lock the single operations
+	/// take.
 	/// </summary>
 	sealed internal class SyncedOrderedMap{
 		private OrderedDictionary hashMap;
@@ -21,26 +21,26 @@ namespace cao220y{
 		}
 
 		public bool ContainsKey(object key){
-			lock(hashMap){
+			lock(this){
 				return hashMap.Contains(key);
 			}
 		}
 
 		public object Get(string key){
-			lock(hashMap){
+			lock(this){
 				// OrderedDictionary treats an int key as a position, so the key is cast to object
 				// to look it up by key; a missing key gives null.
 				return hashMap[(object)key];
 			}
 		}
 		public void Add(object objKey, object objObject){
-			lock(hashMap){
+			lock(this){
 				hashMap.Add(objKey, objObject);
 			}
 		}
 
 		public void Remove(object objKey){
-			lock(hashMap){
+			lock(this){
 				hashMap.Remove(objKey);
 			}
 		}
@@ -57,7 +57,7 @@ namespace cao220y{
 		public SyncedOrderedMap Clone(){
 			// The clone is shallow: the keys and values are shared and only the order and
 			// membership are copied.
-			lock(hashMap){
+			lock(this){
 				OrderedDictionary newHashMap = new OrderedDictionary(hashMap.Count);
 				IDictionaryEnumerator me = hashMap.GetEnumerator();
 				while (me.MoveNext()){
