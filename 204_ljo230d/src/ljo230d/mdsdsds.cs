@@ -659,25 +659,25 @@ namespace ljo230d {
 
         public bool P(object key) {
             bool found;
-            lock(entries) {
+            lock(this) {
                 found=entries.Contains(key);
             }
             return found;
         }
         public object K(string key) {
             object value;
-            lock(entries) {
+            lock(this) {
                 value=entries[key];
             }
             return value;
         }
         public void P(object key,object value) {
-            lock(entries) {
+            lock(this) {
                 entries.Add(key,value);
             }
         }
         public void e(object key) {
-            lock(entries) {
+            lock(this) {
                 entries.Remove(key);
             }
         }
@@ -690,7 +690,7 @@ namespace ljo230d {
         /// original.
         /// </summary>
         public CFF K() {
-            lock(entries) {
+            lock(this) {
                 System.Collections.Specialized.OrderedDictionary copy=
 new System.Collections.Specialized.OrderedDictionary(entries.Count);
                 System.Collections.IDictionaryEnumerator enumerator=entries.GetEnumerator();
