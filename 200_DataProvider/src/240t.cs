@@ -1365,7 +1365,7 @@ namespace	DataProvider
 		public bool	ContainsKey(object  a)
 		{
 			bool f;
-			lock (this.entries)
+			lock (this)
 			{
 				f = this.entries.Contains(a);
 			}
@@ -1377,7 +1377,7 @@ namespace	DataProvider
 		{
 			object c;
 			
-			lock (this.entries)
+			lock (this)
 			{
 				c = this.entries[a];
 			}
@@ -1387,7 +1387,7 @@ namespace	DataProvider
 		
 		public void	AddEntry(object  a, object d)
 		{
-			lock (this.entries)
+			lock (this)
 			{
 				this.entries.Add(a, d);
 			}
@@ -1395,7 +1395,7 @@ namespace	DataProvider
 		
 		public void	RemoveEntry(object  a)
 		{
-			lock (this.entries)
+			lock (this)
 			{
 				this.entries.Remove(a);
 			}
@@ -1413,7 +1413,7 @@ namespace	DataProvider
 		/// </summary>
 		public SyncDictionary Clone()
 		{
-			lock (this.entries)
+			lock (this)
 			{
 				OrderedDictionary c = new OrderedDictionary(this.entries.Count);
 				System.Collections.IDictionaryEnumerator f = this.entries.GetEnumerator();
