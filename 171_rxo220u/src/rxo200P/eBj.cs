@@ -603,7 +603,8 @@ namespace rxo200P
 			{
 				if (!rowText.Equals(""))
 				{
-					rowIndex = int.Parse(rowText);
+					if (!int.TryParse(rowText, out rowIndex))
+						return null;
 					if (!rowRelative)
 						rowIndex--;
 					rowRef = new eiF(rowIndex, rowRelative);
@@ -622,7 +623,8 @@ namespace rxo200P
 			{
 				if (!columnText.Equals(""))
 				{
-					colIndex = int.Parse(columnText);
+					if (!int.TryParse(columnText, out colIndex))
+						return null;
 					if (!colRelative)
 						colIndex--;
 					colRef = new eiF(colIndex, colRelative);
