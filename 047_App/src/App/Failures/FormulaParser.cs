@@ -752,7 +752,10 @@ namespace App.Failures
             }
             else
             {
-               rowIndex = int.Parse(rowText);
+               if (!int.TryParse(rowText, out rowIndex))
+               {
+                  return null;
+               }
                if (!rowRelative)
                {
                   rowIndex--;
@@ -780,7 +783,10 @@ namespace App.Failures
             }
             else
             {
-               columnIndex = int.Parse(columnText);
+               if (!int.TryParse(columnText, out columnIndex))
+               {
+                  return null;
+               }
                if (!columnRelative)
                {
                   columnIndex--;
@@ -803,6 +809,7 @@ namespace App.Failures
             {
                return null;
             }
+            sheetName = ValueFormatter.c(sheetName);
             sheetId = engine.Host.HHG(sheetName);
             if (sheetId == -1)
             {
