@@ -689,7 +689,10 @@ namespace rxo220B
 				{
 					// Relative bracket values are kept as given, since they are already offsets.
 					// Absolute values are converted from 1-based.
-					rowIndex = int.Parse(rowText);
+					if (!int.TryParse(rowText, out rowIndex))
+					{
+						return null;
+					}
 					if (!rowRelative)
 					{
 						rowIndex--;
@@ -723,7 +726,10 @@ namespace rxo220B
 				}
 				else
 				{
-					columnIndex = int.Parse(columnText);
+					if (!int.TryParse(columnText, out columnIndex))
+					{
+						return null;
+					}
 					if (!columnRelative)
 					{
 						columnIndex--;
@@ -749,6 +755,7 @@ namespace rxo220B
 				{
 					return null;
 				}
+				sheetName = fDt.S(sheetName);
 				sheet = this.workbook.hnh.JJw(sheetName);
 				if (sheet == -1)
 				{
