@@ -63,7 +63,7 @@ namespace Archiving
 
 			/// <summary>
 			/// Ordinals follow the order of addition, so the first entry is 0. A placeholder with
-			/// an owner takes the table name. A column expression prefers the alias of the table's
+			/// an owner takes its owner's name. A column expression prefers the alias of the table's
 			/// parent.
 			/// </summary>
 			public void VisitEntry(ResourceMapper mapper, ObjectName table, Clause clause, ColumnDefinition column)
@@ -80,7 +80,7 @@ namespace Archiving
 					}
 					else
 					{
-						value = this.CreateMetadata(this.results.GetLength(), column, table.X(), null);
+						value = this.CreateMetadata(this.results.GetLength(), column, owner.X(), null);
 					}
 				}
 				else
