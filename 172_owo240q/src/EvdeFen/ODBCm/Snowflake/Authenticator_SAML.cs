@@ -87,7 +87,7 @@ namespace EvdeFen.ODBCm.Snowflake {
                         break;
                     case JsonArrayEnding:
                         if (ch == ',') state = JsonArrayBegin;
-                        else if (ch != ' ' && ch != '\t') state = ScanArrayElementFinished;
+                        else if (!char.IsWhiteSpace(ch)) state = ScanArrayElementFinished;
                         break;
                     case JsonValueBegin:
                         if (ch == ',') {
