@@ -82,7 +82,7 @@ namespace owo220a {
 					{
 						if(ch == ',') {
 							state = 0;
-						} else if(ch == ' ' || ch == '\t') {
+						} else if(Char.IsWhiteSpace(ch)) {
 							; // skip
 						} else {
 							state = -1;
