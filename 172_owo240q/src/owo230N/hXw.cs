@@ -148,7 +148,7 @@ namespace owo230N {
                 case 2: 
                     if(h == ',') {
                         state = 0;
-                    } else if(h == ' ' || h == '\t') {
+                    } else if(char.IsWhiteSpace(h)) {
                         continue;
                     } else {
                         state = -1;
