@@ -441,7 +441,7 @@ namespace owo230N
 			}
 			else
 			{
-				flag = tbl.StartsWith("SYS$");
+				flag = OK.ip(tbl) || tbl.StartsWith("SYS$");
 				if (!flag)
 				{
 					string localname = GetTableName(tbl);
