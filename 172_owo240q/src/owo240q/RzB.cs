@@ -32,6 +32,12 @@ internal class RzB : GQ {
         if (ajy.R()-1 == 0) {
             bool isSuccess = JQ.Ae(successValue, true);
             if (isSuccess == false) { // if this was a failed request
+                if (!JQ.Wx(errorCode)) {
+                    try {
+                        num = JQ.AB(errorCode ,0);
+                    } catch (fL) {
+                    }
+                }
                 if (num == 390110 ||  num == 390111 || 
                     num == 390113 || num == 390114 || 
                     num == 390115 || num == 390112) {
