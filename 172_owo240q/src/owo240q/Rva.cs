@@ -973,7 +973,7 @@ namespace owo240q
             // Mode 2 has no validity buffer, so missing values are detected through the type
             // buffer instead.
             if (mode == SparseMode)
-                return typeBuffer.D(index) == 0;
+                return typeBuffer.P(index) == 0;
             return base.eZ(index);
         }
 
