@@ -618,7 +618,7 @@ namespace BigQueryConnector {
 			bool isNull;
 			bool isMode2 = mode == 2;
 			if (isMode2) {
-				isNull = this.typeBuffer.ReadInt32(i) == 0;
+				isNull = this.typeBuffer.ReadByte(i) == 0;
 			} else {
 				isNull = base.IsNull(i);
 			}
