@@ -502,6 +502,7 @@ namespace dds150K
                     // Display names may be simplified and made unique, while internaltablename
                     // always keeps the name the service uses.
                     tablename = MakeUnique(usedNames, tablename);
+                    usedNames.Add(tablename.ToLower());
                     context.Qv("tablename", tablename);
                     context.Qv("internaltablename", row.YB("tablenames", t));
                     context.nQ();
