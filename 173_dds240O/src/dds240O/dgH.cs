@@ -2158,10 +2158,11 @@ namespace dds240O
     }
 
     url.T(path);
-    // Without rebuildQuery the path, including any query it carries, is used as it is.
+    // With rebuildQuery set, as for next links, the path, including any query it carries, is used
+    // as it is.
     url.C();
 
-    skip = !rebuildQuery;
+    skip = rebuildQuery;
     if (skip)
     {
       return;
