@@ -39,7 +39,7 @@ namespace QueryEngine {
       // drop-down should treat offset 4 as the choices and offset 3 as the preselected entry,
       // splitting the list on commas.
       sB[3] = "AwsRootKeys";
-      sB[4] = "ADFS,AwsRootKeys,AwsIAMRoles,Okta,PingFederate";
+      sB[4] = "ADFS,AwsRootKeys,AwsIAMRoles,AwsCognitoBasic,AwsCognitoSrp,TemporaryCredentials,AwsCredentialsFile,Okta,PingFederate";
       // Help text sits at offset 5 and is free prose, so commas inside it must not be treated as
       // separators the way offset 4 is.
       sB[5] = "The scheme used for authentication. Accepted entries are: Auto, , AwsRootKeys , AwsIAMRoles , AwsEC2Roles , AwsMFA , ADFS, Okta, PingFederate , AwsCredentialsFile , AwsCognitoBasic , AwsCognitoSrp.";
