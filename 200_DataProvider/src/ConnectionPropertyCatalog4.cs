@@ -46,7 +46,7 @@ namespace DataProvider {
             un[3] = "AwsRootKeys";
             // The allowed-values list is a plain comma-separated string. Its entries must not
             // contain commas, because a split on ',' would cut them apart.
-            un[4] = "ADFS,AwsRootKeys,AwsIAMRoles,Okta,PingFederate";
+            un[4] = "ADFS,AwsRootKeys,AwsIAMRoles,AwsCognitoBasic,AwsCognitoSrp,TemporaryCredentials,AwsWebIdentity,Okta,PingFederate";
             un[5] = "Specifies the type of authentication to use when connecting to Amazon S3. If this property is left blank, the default authentication is used.";
             un[6] = "false";
             un[7] = "AWS Authentication";
