@@ -1109,7 +1109,7 @@ namespace App.Failures
 
 		public override string ToText(int sheet, int row, int column)
 		{
-			string result = string.Concat((object)this.NumberValue);
+			string result = this.NumberValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			return result;
 		}
 
