@@ -12,7 +12,9 @@ namespace dwo230R
 			string refreshToken = context.GetInput("refresh_token");
 			string clientId = context.GetInput("client_id");
 			string clientSecret = context.GetInput("client_secret");
-			string body = "grant_type=refresh_token&refresh_token=" + refreshToken + "&client_id=" + clientId + "&client_secret=" + clientSecret;
+			string body = "grant_type=refresh_token&refresh_token=" + Uri.EscapeDataString(refreshToken ?? "")
+				+ "&client_id=" + Uri.EscapeDataString(clientId ?? "")
+				+ "&client_secret=" + Uri.EscapeDataString(clientSecret ?? "");
 
 			jO request = new jO(context.GetInputItem(), Wa.Qb(context));
 			request.pB().Add("client_id");
