@@ -8,7 +8,9 @@ namespace dwo240f
       string refreshToken = context.GetInput("refresh_token");
       string clientId = context.GetInput("client_id");
       string clientSecret = context.GetInput("client_secret");
-      string postData = "grant_type=refresh_token&refresh_token=" + refreshToken + "&client_id=" + clientId + "&client_secret=" + clientSecret;
+      string postData = "grant_type=refresh_token&refresh_token=" + System.Uri.EscapeDataString(refreshToken ?? "")
+        + "&client_id=" + System.Uri.EscapeDataString(clientId ?? "")
+        + "&client_secret=" + System.Uri.EscapeDataString(clientSecret ?? "");
       VJ vj = new VJ(context.GetInputItem(), IO.cQ(context));
       vj.QR().Add("client_id");
       vj.QR().Add("client_secret");
