@@ -14,11 +14,11 @@ namespace rxo200P
 			string body = string.Concat(new string[]
 			{
 				"grant_type=refresh_token&refresh_token=",
-				refreshToken,
+				System.Uri.EscapeDataString(refreshToken ?? ""),
 				"&client_id=",
-				clientId,
+				System.Uri.EscapeDataString(clientId ?? ""),
 				"&client_secret=",
-				clientSecret
+				System.Uri.EscapeDataString(clientSecret ?? "")
 			});
 			Wi http = new Wi(request.Ky());
 			http.n("application/json");
