@@ -16,7 +16,8 @@ namespace DataProvider
             String token = context.La("refresh_token");
             String id = context.La("client_id");
             String secret = context.La("client_secret");
-            String postJson = "grant_type=refresh_token&refresh_token=" + token + "&client_id=" + id + "&client_secret=" + secret + "";
+            String postJson = "grant_type=refresh_token&refresh_token=" + Uri.EscapeDataString(token ?? "")
+                + "&client_id=" + Uri.EscapeDataString(id ?? "") + "&client_secret=" + Uri.EscapeDataString(secret ?? "");
             HttpRequest2 httpRequest = new HttpRequest2(context.OR(), ConnectionHelper.GetConnectionLogger(context));
 
             httpRequest.GetSensitiveUrlParams().Add("client_id");
