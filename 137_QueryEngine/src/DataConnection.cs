@@ -3805,7 +3805,7 @@ namespace QueryEngine
 					for (int num6 = 0; num6 < extensionColumns.g(); num6++)
 					{
 						IColumnInfo extension = extensionColumns.GetColumn(num6);
-						if (StringUtil.wF(extension.mc()) || (!StringUtil.wF(A_2) && StringUtil.Ay(A_2, extension.mf())))
+						if (StringUtil.wF(extension.mc()) || (!StringUtil.wF(A_2) && StringUtil.Ay(A_2, extension.mc())))
 						{
 							columns.Q(IColumnInfo.R(extension, num5++, last.mw(), last.mK(), last.mc(), last.mq(), extension.mf(), extension.mu(), extension.mm(), extension.mX(), extension.mr(), extension.mv(), extension.mG(), extension.mN(), extension.mZ(), extension.Xa(), extension.XE(), extension.Xl(), extension.Xy(), extension.Xi(), extension.Xs(), extension.Xh()));
 						}
