@@ -580,7 +580,7 @@ namespace DataProvider {
           int ordinal = lastColumn.GetId();
           for (int key = 0; key < extraColumns.GetCount(); key++) {
             ConnectionSettings5 extra = extraColumns.GetRow(key);
-            if (StringUtil.IsNullOrEmpty(extra.GetUsername()) || (!StringUtil.IsNullOrEmpty(table) && StringUtil.EqualsIgnoreCase(table, extra.GetPassword()))) {
+            if (StringUtil.IsNullOrEmpty(extra.GetUsername()) || (!StringUtil.IsNullOrEmpty(table) && StringUtil.EqualsIgnoreCase(table, extra.GetUsername()))) {
               output.Add(ConnectionSettings5.CopyWithFlags(extra, ordinal++, lastColumn.GetHost(), lastColumn.GetDatabase(), lastColumn.GetUsername(), lastColumn.GetDisplayName(), extra.GetPassword(), extra.GetUnitName(), extra.GetPort(), extra.GetTimeout(), extra.GetRetryCount(), extra.GetRetryDelay(), extra.GetPoolSize(), extra.AllowNulls(), extra.IsPooled(), extra.UseCache(), extra.TrackChanges(), extra.ForceEncryption(), extra.AllowBatch(), extra.LogQueries(), extra.GetCharset(), extra.GetCollation()));
             }
           }
