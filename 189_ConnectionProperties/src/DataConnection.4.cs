@@ -450,8 +450,8 @@ namespace ConnectionProperties {
                     for (int index = 0; index < extensionColumns.w(); index++) {
                         ColumnInfo extension = extensionColumns.k(index);
                         // An extension column with an empty m() applies to every table; otherwise
-                        // it is added only when its name matches the requested table.
-                        if (StringUtil2.Ak(extension.m()) || (!StringUtil2.Ak(table) && StringUtil2.gM(table, extension.l()))) {
+                        // it is added only when its table matches the requested table.
+                        if (StringUtil2.Ak(extension.m()) || (!StringUtil2.Ak(table) && StringUtil2.gM(table, extension.m()))) {
                             columns.t(ColumnInfo.y(extension, ordinal++, lastColumn.N(), lastColumn.k(), lastColumn.m(), lastColumn.vq(), extension.l(), extension.vM(), extension.p(), extension.H(), extension.t(), extension.w(), extension.Ue(), extension.UN(), extension.Uq(), extension.UJ(), extension.UO(), extension.Uc(), extension.Uv(), extension.Uk(), extension.Ug(), extension.Um()));
                         }
                     }
