@@ -488,7 +488,7 @@ namespace owo220a
 							break;
 						}
 						readCount += count;
-						binaryData.U(buffer);
+						binaryData.U(buffer, 0, count);
 						buffer = new byte[buffer.Length];
 					}
 					column = IF.sp(IF.sj(binaryData.U(0, readCount), false), "ISO8859-1");
