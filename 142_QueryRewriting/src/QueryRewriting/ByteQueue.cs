@@ -33,7 +33,7 @@ namespace QueryRewriting {
 			available -= buffer.U();
 			byte[] result;
 			// When fewer bytes were queued than requested, a shorter array is returned.
-			if (buffer.O().Length == count) {
+			if (buffer.O().Length == count && buffer.U() == count) {
 				result = buffer.O();
 			}
 			else {
