@@ -38,9 +38,17 @@ namespace QueryEngine {
         }
 
         public override int GetByteCount(char[] chars, int index, int count) {
-            // Single-byte encoding: one char always maps to one byte, so the counts match the
-            // input.
+            // Single-byte encoding: one char maps to one byte, except an unmapped surrogate pair,
+            // which encodes to a single replacement byte.
             int byteCount = count;
+            int end = index + count;
+            for (int i = index; i < end; i++) {
+                if (char.IsHighSurrogate(chars[i]) && i + 1 < end && char.IsLowSurrogate(chars[i + 1])
+                    && FindByte(chars[i]) == EncodingTables.n) {
+                    byteCount--;
+                    i++;
+                }
+            }
             return byteCount;
         }
         public override int GetBytes(char[] chars, int charIndex, int charCount, byte[] bytes, int byteIndex) {
