@@ -125,6 +125,7 @@ namespace owo240q {
       string azureBlobPath = JQ.u(path, keyEncTagFileName, true);
 
       pa pListXml = GetObject(keyEncTagFileName, cb);
+      encryptor = null;
       this.LoadEncryptionMetadata(keyEncTagFileName, keyEncTagMasterKey, cb);
       if (null != encryptor) {
         pListXml = encryptor.m(pListXml);
@@ -169,6 +170,7 @@ namespace owo240q {
       string newMasterKey = connectionProps.xQ("_querytagemasterkey");
       if (JQ.Wx(newMasterKey)) {
         keySize = 0;
+        encryptor = null;
       } else {
         byte[] kData = JQ.PQ(newMasterKey);
         int kSize = kData.Length * 8;
