@@ -35,7 +35,7 @@ namespace QueryRewriting
 
 		public override void OnElementEnd(string uri, string localName, string qualifiedName, bool isEmpty)
 		{
-			if (StringHelper2.EqualsIgnoreCase(qualifiedName, "Field"))
+			if (StringHelper2.EqualsIgnoreCase(localName, "Field"))
 			{
 				this.registry.RegisterCodeList(this.fieldName, this.codes);
 				this.fieldName = null;
