@@ -36,7 +36,7 @@ namespace ConnectionProperties
 
         public override void OnEndElement(string namespaceUri, string localName, string qualifiedName, bool flag)
         {
-            if (StringUtil.EqualsIgnoreCase(qualifiedName, "Field") == true)
+            if (StringUtil.EqualsIgnoreCase(localName, "Field") == true)
             {
                 context.AddCodeList(fieldName, codes);
                 fieldName = null;
