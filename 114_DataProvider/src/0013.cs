@@ -1276,12 +1276,12 @@ namespace DataProvider
 						return false;
 					}
 
-					// Both int32 halves are added and scaled to milliseconds, e.g. increment 1 and
-					// seconds 1000 give 1001000.
+					// The first int32 is the increment and the second the seconds; only the seconds
+					// are scaled to milliseconds, e.g. increment 1 and seconds 1000 give 1000000.
 					long l = this.ReadInt32();
 					long sec = this.ReadInt32();
 
-					this.OnValue(((l + sec) * (long)1000) + "");
+					this.OnValue((sec * (long)1000) + "");
 
 					// Element end
 					this.OnName(this.current.name);
@@ -1331,15 +1331,25 @@ namespace DataProvider
 					this.state = 3;
 					return true;
 				}
-				// A 12-byte value is skipped.
+				// A length-prefixed string and a 12-byte id are skipped.
 				case 4108:
 				{
-					if (!this.HasBytes(12))
+					if (!this.HasBytes(4))
 					{
 						return false;
 					}
+					int savedPosition = this.position;
+					int savedPendingPosition = this.pendingPosition;
+
+					int length = this.ReadInt32();
+					if (length < 0 || !this.HasBytes(length + 12))
+					{
+						this.position = savedPosition;
+						this.pendingPosition = savedPendingPosition;
+						return false;
+					}
 						
-					this.ReadBytes(12);
+					this.ReadBytes(length + 12);
 					this.OnValue((string)null);
 					// Element end of the key name.
 					this.OnName(this.current.name);
