@@ -1148,11 +1148,11 @@ namespace App.Records
                             {
                                 return false;
                             }
-                            // The two 32-bit halves are added, not combined, before scaling by
-                            // 1000. Halves 10 and 1, for example, report 11000.
+                            // The first 32-bit half is the increment and the second the seconds;
+                            // only the seconds are scaled by 1000. Halves 10 and 1 report 1000.
                             long first = this.ReadInt32();
                             long second = this.ReadInt32();
-                            OnValue(string.Concat(new object[] { ((first + second) * 1000L) }));
+                            OnValue(string.Concat(new object[] { (second * 1000L) }));
                             OnElementEnd(current.Name);
                             state = 3;
                             return true;
@@ -1184,13 +1184,22 @@ namespace App.Records
                         state = 3;
                         return true;
                     case 4108:
-                        if (!HasBytes(12))
+                        if (!HasBytes(4))
                         {
                             return false;
                         }
-                        // The 12-byte body is read only to skip it; the element is reported with a
-                        // null value.
-                        ReadBytes(12);
+                        savedPosition = this.inputPosition;
+                        savedPending = pendingPosition;
+                        length = this.ReadInt32();
+                        if (length < 0 || !HasBytes(length + 12))
+                        {
+                            this.inputPosition = savedPosition;
+                            pendingPosition = savedPending;
+                            return false;
+                        }
+                        // The length-prefixed string and the 12-byte id are read only to skip
+                        // them; the element is reported with a null value.
+                        ReadBytes(length + 12);
                         OnValue(null);
                         OnElementEnd(current.Name);
                         state = 3;
