@@ -464,12 +464,12 @@ namespace mivavik170g
 						bHaveLeftData = false;
 						break;
                     }
-                    // The time and increment are added and scaled by 1000; e.g. time 10 and
-                    // increment 2 give 12000.
-                    long timeStamp = this.ReadInt32();
+                    // The increment comes first and the time second; only the time is scaled by
+                    // 1000, e.g. increment 10 and time 2 give 2000.
                     long increment = this.ReadInt32();
+                    long timeStamp = this.ReadInt32();
                     
-                    k = "" + ((timeStamp + increment) * 1000);
+                    k = "" + (timeStamp * 1000);
                     this.m(k);
                     this.o(this.currentElement.Name);
                     
@@ -504,12 +504,23 @@ namespace mivavik170g
                     break;
 
                 case aGu.FSM_TYPE_DBPOINTER:
-                    if (!this.HasBytes(12))
+                    if (!this.HasBytes(4))
                     {
 						bHaveLeftData = false;
 						break;
                     }
-                    this.ReadBytes(12);
+					nStartIndex = this.bxi;
+					nCurrentH = this.H;
+					nLength = this.ReadInt32();
+					if (-1 == nLength || !this.HasBytes(nLength + 12))
+					{
+						//Resume the position
+						this.bxi = nStartIndex;
+						this.H = nCurrentH;
+						bHaveLeftData = false;
+						break;
+					}
+                    this.ReadBytes(nLength + 12);
 					this.m(null);
                     this.o(this.currentElement.Name);
                     this.bxj = aGu.FSM_READ_ELEMENT_TYPE;
