@@ -947,11 +947,11 @@ namespace dgp230B
 					if ( ! HasBytes(8)) {
 						return false;
 					}
-					// The two 32-bit halves are summed and then scaled by 1000 into a single long.
-					// For halves 5 and 10 the result is 15000.
+					// The first 32-bit half is the increment and the second the seconds; only the
+					// seconds are scaled by 1000. For halves 5 and 10 the result is 10000.
 					first = ReadInt32();
 					second = ReadInt32();
-					o((first + second) * 1000L);
+					o(second * 1000L);
 					this.a(current.Name);
 					dqd = NEXT_TYPE;
 					break;
@@ -975,10 +975,18 @@ namespace dgp230B
 					dqd = NEXT_TYPE;
 					break;
 				case READ_DB_POINTER:
-					if ( ! HasBytes(12)) {
+					if ( ! HasBytes(4)) {
 						return false;
 					}
-					ReadBytes(12);
+					savedPosition = j;
+					savedBufferPosition = g;
+					length = this.ReadInt32();
+					if (length == -1 || ! HasBytes(length + 12)) {
+						j = savedPosition;
+						g = savedBufferPosition;
+						return false;
+					}
+					ReadBytes(length + 12);
 					b(null);
 					this.a(current.Name);
 					dqd = NEXT_TYPE;
