@@ -453,10 +453,11 @@ namespace mivavik170S
                         {
                             return false;
                         }
-                        // Reported as (low + high) * 1000, e.g. words 5 and 7 give "12000".
+                        // The low word is the increment; only the high word, the seconds, is
+                        // reported times 1000, e.g. words 5 and 7 give "7000".
                         long tDate = ReadInt32();
                         long tTime = ReadInt32();
-                        u("" + ((tDate + tTime) * 1000));
+                        u("" + (tTime * 1000));
                         L(current.Name);
                         B = StateElementType;
                         break;
@@ -490,13 +491,22 @@ namespace mivavik170S
                     break;
                 case StateValue + 0x0C:
                     {
-                        //12 bytes, skipped
-                        bool bMore = HasBytes(12);
+                        //length-prefixed string and 12 bytes, skipped
+                        bool bMore = HasBytes(4);
                         if (!bMore)
                         {
                             return false;
                         }
-                        ReadBytes(12);
+                        int tStart = bns;
+                        int tIndex = bnt;
+                        int iLength = ReadInt32();
+                        if (iLength == -1 || !HasBytes(iLength + 12))
+                        {
+                            bns = tStart;
+                            bnt = tIndex;
+                            return false;
+                        }
+                        ReadBytes(iLength + 12);
                         u(null);
                         L(current.Name);
                         B = StateElementType;
