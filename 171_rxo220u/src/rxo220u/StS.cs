@@ -24,6 +24,8 @@ namespace rxo220u
 		public SIl m(string path)
 		{
 			this.results = Sen.K(this.connection);
+			this.matchedFile = false;
+			this.relativeNames = false;
 			if (!pO.YF(path))
 			{
 				this.basePath = (path.EndsWith("/") ? path : (path + "/"));
