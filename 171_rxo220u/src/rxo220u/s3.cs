@@ -417,7 +417,7 @@ namespace rxo220u {
 
 				SeS fileMetadata = new SeS(Sec.OneDrive, fileName, name, isFile, modifiedTime, createdTime);
 				fileMetadata.A("DriveId", driveId);
-				fileMetadata.A("ResourceId", element.MH("Id"));
+				fileMetadata.A("ResourceId", element.MH("id"));
 
 				if (isShared) {
 					fileMetadata.A("IsSharedResource", "true");
