@@ -230,7 +230,7 @@ namespace rxo200P {
 
         WPB item = new WPB(19, uri, name, isRemoteFolder, date);
         item.V("DriveId", driveId);
-        item.V("ResourceId", entry.bP("Id"));
+        item.V("ResourceId", entry.bP("id"));
         if (shared) {
           item.V("IsSharedResource", "true");
         }
