@@ -258,7 +258,7 @@ namespace EvdeFen.CSV {
           !ShP.wL(jentry.jE("createdDateTime")) ? SFP.r(jentry.jE("createdDateTime")).Xi() : -1L;
         Ion entry = new Ion(IoF.ONEDRIVE, path, name, noChildCount, modificationTime, creationTime);
         entry.J("DriveId", driveId);
-        entry.J("ResourceId", jentry.jE("Id"));
+        entry.J("ResourceId", jentry.jE("id"));
         if (this.sharedEntries)
           entry.J("IsSharedResource", "true");
         this.entries.Add(entry);
