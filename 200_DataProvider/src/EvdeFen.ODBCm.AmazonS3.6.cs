@@ -488,7 +488,7 @@ private sealed class ItemCollector : IOutputSink {
       long created = !StringUtil.vO(attributes.Lf("createdDateTime")) ? DateTimeParser.q(attributes.Lf("createdDateTime")).Er() : -1L;
       RemoteItem item = new RemoteItem(EntryKind.ONEDRIVE,path,name,isFile,modified,created);
       item.AddAttribute("DriveId", driveId);
-      item.AddAttribute("ResourceId", attributes.Lf("Id"));
+      item.AddAttribute("ResourceId", attributes.Lf("id"));
       if (sharedItems) {
         item.AddAttribute("IsSharedResource", "true");
       }
