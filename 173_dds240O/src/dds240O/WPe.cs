@@ -173,6 +173,7 @@ namespace dds240O
                             byte[] commandBytes = IWz.Ji(F());
                             ((Wyz)this).U = null;
                             a(false);
+                            h().T();
                             v(commandBytes, 0, commandBytes.Length);
                             ((Wyz)this).a = 2;
                             break;
