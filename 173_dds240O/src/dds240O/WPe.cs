@@ -270,12 +270,14 @@ namespace dds240O
                 if (PromptMatches(receivedData.i(), extraUserPrompt))
                 {
                     SQ(AppendLineEnding(extraUser));
+                    receivedData.T();
                 }
                 else
                 {
                     if (PromptMatches(receivedData.i(), extraPasswordPrompt))
                     {
                         SQ(AppendLineEnding(extraPassword));
+                        receivedData.T();
                     }
                     else
                     {
@@ -283,7 +285,10 @@ namespace dds240O
                         a((PromptMatches(receivedData.i(), shellPrompt) || ExpressionMatches(receivedData.i(), shellPromptExpression)));
                     }
                 }
-                receivedData.C(data);
+                if (base.U())
+                {
+                    receivedData.C(data);
+                }
             }
         }
         public override void pMr(dUO packet)
