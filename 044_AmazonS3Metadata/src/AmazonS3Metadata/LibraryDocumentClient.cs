@@ -967,7 +967,7 @@ namespace AmazonS3Metadata
 					}
 				}
 
-				if (subPath.V() > 0)
+				if (subPath.V() > 0 && result.V() > 0)
 				{
 					result.u(subPath.x());
 				}
