@@ -1054,7 +1054,7 @@ namespace SharePointProvider
             break;
           }
         }
-        if(AEFolder.P() > 0)
+        if(AEFolder.P() > 0 && libraryName.P() > 0)
         {
           libraryName.B(AEFolder.S());
         }
