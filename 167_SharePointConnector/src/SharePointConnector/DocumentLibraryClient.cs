@@ -902,9 +902,9 @@ namespace SharePointConnector
         }
         /// <summary>
         /// When names are resolved, the first list whose title or folder matches the part before
-        /// any slash is used. The rest of the path is then appended to it. If no list matches, only
-        /// that rest remains, or nothing at all. When names are not resolved, the name is copied
-        /// with characters above 128 and NUL dropped.
+        /// any slash is used. The rest of the path is then appended to it. If no list matches,
+        /// nothing remains. When names are not resolved, the name is copied with characters above
+        /// 128 and NUL dropped.
         /// </summary>
         private void ResolveLibraryUrl(string name, TextBuilder target)
         {
@@ -950,7 +950,7 @@ namespace SharePointConnector
                         break;
                     }
                 }
-                if (suffix.r() > 0)
+                if (suffix.r() > 0 && target.r() > 0)
                 {
                     target.p(suffix.t());
                 }
