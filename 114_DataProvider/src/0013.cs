@@ -312,6 +312,11 @@ namespace DataProvider
 				{
 					if (!IsWhitespace(c))
 					{
+						if (c == ']')
+						{
+							this.state = 102;
+							break;
+						}
 						this.state = 502;
 						this.TakeBuffer();
 						goto case 502;
@@ -321,17 +326,31 @@ namespace DataProvider
 				// Beginning of array
 				case 502:
 				{
-					// Inside arrays a quote is not tracked, so a comma or ']' inside a quoted
-					// string splits or ends the element.
+					// A comma or ']' inside a quoted string does not split or end the element.
 					bool[] real = new bool[1];
-					object keyword = this.TryParseNested(c, real);
+					object keyword = null;
+					if (this.quoteChar == '\0')
+					{
+						keyword = this.TryParseNested(c, real);
+					}
 					if (real[0])
 					{
 						this.pendingValue = keyword;
 					}
 					else
 					{
-						if (c == '(')
+						if (IsQuote(c))
+						{
+							if (this.quoteChar == '\0')
+							{
+								this.quoteChar = c;
+							}
+							else if (this.quoteChar == c)
+							{
+								this.quoteChar = '\0';
+							}
+						}
+						else if (c == '(')
 						{
 							this.parenDepth++;
 						}
@@ -339,14 +358,14 @@ namespace DataProvider
 						{
 							this.parenDepth--;
 						}
-						if (c == ',' && this.parenDepth == 0)
+						if (c == ',' && this.parenDepth == 0 && this.quoteChar == '\0')
 						{
 							// The element is added.
 							this.state = 501;
 							this.AddArrayElement((this.pendingValue != null) ? this.pendingValue : this.TakeBuffer());
 							this.pendingValue = null;
 						}
-						else if (c == ']' && this.parenDepth == 0)
+						else if (c == ']' && this.parenDepth == 0 && this.quoteChar == '\0')
 						{
 							// The acquisition of an element is completed.
 							this.state = 102;
@@ -438,8 +457,7 @@ namespace DataProvider
 				QueryNode node = new QueryNode();
 				node.Name = name;
 
-				// Value text is trimmed before type checks, but the null, boolean and number
-				// checks below use the untrimmed value, so " true" is stored as a string.
+				// Value text is trimmed before the quote, null and boolean checks.
 				string trimmed = ((string)value).Trim();
 
 				if (JsonParser2.JsonValueText.IsQuoted(trimmed))
@@ -514,7 +532,7 @@ namespace DataProvider
 					return node;
 				}
 
-				if (value.Equals(JsonParser2.NullLiteral))
+				if (trimmed.Equals(JsonParser2.NullLiteral))
 				{
 					// null
 					node.Offset = 10;
@@ -523,12 +541,12 @@ namespace DataProvider
 					return node;
 				}
 
-				if (value.Equals(JsonParser2.TrueLiteral) || value.Equals(JsonParser2.FalseLiteral))
+				if (trimmed.Equals(JsonParser2.TrueLiteral) || trimmed.Equals(JsonParser2.FalseLiteral))
 				{
 					// boolean
 					node.Offset = 8;
 
-					node.Text = Convert.ToString(value);
+					node.Text = trimmed;
 					return node;
 				}
 
@@ -748,10 +766,9 @@ namespace DataProvider
 						parts[0] = StringHelper.W(value, 0, open).Trim();
 
 						string argument = StringHelper.W(value, open + 1, close).Trim();
-						// An empty argument such as "ObjectId()" throws here, because index 0 does
-						// not exist.
-						char first = argument[0];
-						char last = argument[argument.Length - 1];
+						// An empty argument such as "ObjectId()" has no first or last character.
+						char first = (argument.Length > 0) ? argument[0] : '\0';
+						char last = (argument.Length > 0) ? argument[argument.Length - 1] : '\0';
 						// Only a single-quoted argument, or one whose first and last characters
 						// are both double quotes, is unquoted here.
 						if (first == last && (first == '\'' || last == '"'))
