@@ -19,9 +19,9 @@ namespace rxo220u {
       SharePointHelper.assertConnected("role", con);
 
       try {
+        conn.clearUsers();
         for (int i = 0; i < con.getRowCount("loginname"); i++) {
-          // Cleared on every pass, so only the last index holds data when the call is made.
-          conn.clearUsers();
+          // Cleared once before the loop, so every index holds data when the call is made.
 
           // Shorter optional arrays leave later users without those fields.
           if (con.getRowCount("loginname") > i) {
@@ -43,13 +43,14 @@ namespace rxo220u {
       catch (ServiceException e) {
         SharePointHelper.destroyConnection(con, conn, e);
         SharePointHelper.printException(con, e);
+        return;
       }
       catch (AppException e) {
         SharePointHelper.destroyConnection(con, conn, e);
         throw;
       }
 
-      // Echoes only slot 0, and also runs after a printed service error.
+      // Echoes only slot 0.
       con.set("@affectedrows", "1");
       con.set("name", conn.getUserName(0));
       con.set("loginname", conn.getLoginName(0));
