@@ -57,13 +57,13 @@ namespace rxo220u {
       catch (ServiceException e) {
         SharePointHelper.destroyConnection(con, conn, e);
         SharePointHelper.printException(con, e);
+        return;
       }
       catch (AppException e) {
         SharePointHelper.destroyConnection(con, conn, e);
         throw;
       }
 
-      // Reported as success even after a printed service error.
       con.set("Result", "Success");
       con.ready();
     }
