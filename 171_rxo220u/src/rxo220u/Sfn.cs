@@ -49,6 +49,7 @@ namespace rxo220u {
       catch (ServiceException e) {
         SharePointHelper.destroyConnection(con, conn, e);
         SharePointHelper.printException(con, e);
+        return;
       }
       catch (AppException e) {
         SharePointHelper.destroyConnection(con, conn, e);
@@ -57,7 +58,6 @@ namespace rxo220u {
 
       SharePointHelper.releaseConnection(con, conn);
 
-      // Set even after a printed service error.
       con.set("result", "Success");
       con.ready();
     }
