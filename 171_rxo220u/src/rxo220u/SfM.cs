@@ -26,6 +26,7 @@ namespace rxo220u {
       catch (ServiceException e) {
         SharePointHelper.destroyConnection(con, conn, e);
         SharePointHelper.printException(con, e);
+        return;
       }
       catch (AppException e) {
         SharePointHelper.destroyConnection(con, conn, e);
@@ -38,7 +39,6 @@ namespace rxo220u {
       // split path.
       con.set("rss:guid", con.getString("library") + "/" + con.getString("path"));
 
-      // Set even after a printed service error.
       con.set("result", "true");
       con.printInfo("Successfully deleted document (or folder) from the document library " + con.getString("library"), null);
     }
