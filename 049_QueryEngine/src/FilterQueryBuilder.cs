@@ -222,6 +222,10 @@ namespace QueryEngine {
             return ((text == null) ? value : text.Replace("\'", "\'\'"));
         }
         
+        private static string EscapeBraces(object value) {
+            return ((value == null) ? null : value.ToString().Replace("{", "{{").Replace("}", "}}"));
+        }
+        
         /// <summary>
         /// Records each equality or LIKE comparison between a column and a value into the
         /// conditions table. The return value is always false.
@@ -520,22 +524,22 @@ namespace QueryEngine {
                     sb.NV("Select * From " + targetTableOnly + " {4}");
                 }
                 else if ((this.curTableAlias.status == FilterKind.SingleValue)) {
-                    sb.NV("Select * From " + targetTableOnly + " WHERE [{0}].[{1}] = \'" + EscapeLiteral(this.connection.Hb(this.curTableAlias.valueProperty)) + "\'");
+                    sb.NV("Select * From " + targetTableOnly + " WHERE [{0}].[{1}] = \'" + EscapeBraces(EscapeLiteral(this.connection.Hb(this.curTableAlias.valueProperty))) + "\'");
                 }
                 else if ((this.curTableAlias.status == FilterKind.ValueList)) {
                     sb.NV("Select * From " + targetTableOnly + " WHERE [{0}].[{1}] IN (");
                     for (int loop = 0; (loop < this.curTableAlias.tblAliasColRelations.Length); loop = (loop + 1)) {
-                        sb.NV((loop == 0 ? "" : ",")).NV("\'" + EscapeLiteral(this.curTableAlias.tblAliasColRelations[loop]) + "\'");
+                        sb.NV((loop == 0 ? "" : ",")).NV("\'" + EscapeBraces(EscapeLiteral(this.curTableAlias.tblAliasColRelations[loop])) + "\'");
                     }
                     sb.NV(")");
                 }
                 else if ((this.curTableAlias.status == FilterKind.SubQuery)) {
                     sb.NV("Select * From " + targetTableOnly + " WHERE [{0}].[{1}] IN (SELECT [{2}].[{3}] FROM [{2}] {4})");
                 }
-                // Slots: {0} main alias, {1} relation column, {2} internal table, {3} internal
-                // column, {4} the user's carried condition or empty.
+                // Slots: {0} main alias (the main table when there is none), {1} relation column,
+                // {2} internal table, {3} internal column, {4} the user's carried condition or empty.
                 string sqlstr = StringUtil.mw(sb.ToString(), new string[] {
-                            this.mainAlias,
+                            StringUtil.Qs(this.mainAlias, this.mainTable),
                             this.curTableAlias.usrIntTblAliasRelation,
                             this.curTableAlias.InternalTable,
                             this.curTableAlias.InternalColumn,
