@@ -201,6 +201,10 @@ namespace evdefen.vendors.googlecal {
 			return value == null ? null : value.Replace("'", "''");
 		}
 
+		private static string escapeBraces(string value) {
+			return value == null ? null : value.Replace("{", "{{").Replace("}", "}}");
+		}
+
 		/// <summary>
 		/// Records filters the service can apply, keyed by alias-qualified lowercase column name.
 		/// It always returns false.
@@ -485,11 +489,11 @@ namespace evdefen.vendors.googlecal {
 					// A Plain filter only appends the where clause to a select of the same table.
 					sql.CT("Select * From ").CT(tableRef).CT(" {4}");
 				} else if (this.subquery.kind == SubqueryKind.ConnectionProperty) {
-					sql.CT("Select * From ").CT(tableRef).CT(" WHERE [{0}].[{1}] = '").CT(escapeLiteral(definition.fP(this.subquery.propertyName))).CT("'");
+					sql.CT("Select * From ").CT(tableRef).CT(" WHERE [{0}].[{1}] = '").CT(escapeBraces(escapeLiteral(definition.fP(this.subquery.propertyName)))).CT("'");
 				} else if (this.subquery.kind == SubqueryKind.ValueList) {
 					sql.CT("Select * From ").CT(tableRef).CT(" WHERE [{0}].[{1}] IN (");
 					for (int idx = 0; idx < this.subquery.values.Length; idx++) {
-						sql.CT(idx == 0 ? "" : ",").CT("'").CT(escapeLiteral(this.subquery.values[idx])).CT("'");
+						sql.CT(idx == 0 ? "" : ",").CT("'").CT(escapeBraces(escapeLiteral(this.subquery.values[idx]))).CT("'");
 					}
 					sql.CT(")");
 				} else if (this.subquery.kind == SubqueryKind.Subquery) {
@@ -497,7 +501,7 @@ namespace evdefen.vendors.googlecal {
 				}
 
 				string query = JhI.dA(sql.ToString(), new string[] {
-					alias,
+					JhI.Jg(alias, tableName),
 					this.subquery.columnName,
 					this.subquery.sourceTable,
 					this.subquery.sourceColumn,
