@@ -227,6 +227,10 @@ internal partial class RelationalDataSource : cqX {
 		return text == null ? null : text.Replace("'", "''");
 	}
 
+	private static string EscapeBraces(string value) {
+		return value == null ? null : value.Replace("{", "{{").Replace("}", "}}");
+	}
+
 	private string MapColumn(string column, bhw<string, string> columnMap) {
 		string mapped;
 		bool noMap = columnMap == null || columnMap.g() == 0;
@@ -537,14 +541,14 @@ internal partial class RelationalDataSource : cqX {
 				bool isProperty = this.relation.Kind == RelationKind.Property;
 				if (isProperty) {
 					// The property value is written as a quoted literal with its quotes doubled.
-					builder.Ey("Select * From ").Ey(source).Ey(" WHERE [{0}].[{1}] = '").Ey(EscapeLiteral(this.connection.Jb(this.relation.PropertyName))).Ey("'");
+					builder.Ey("Select * From ").Ey(source).Ey(" WHERE [{0}].[{1}] = '").Ey(EscapeBraces(EscapeLiteral(this.connection.Jb(this.relation.PropertyName)))).Ey("'");
 				} else {
 					bool isValues = this.relation.Kind == RelationKind.Values;
 					if (isValues) {
 						builder.Ey("Select * From ").Ey(source).Ey(" WHERE [{0}].[{1}] IN (");
 						for (int index = 0; index < this.relation.Values.Length; index++) {
 							string separator = index == 0 ? "" : ",";
-							builder.Ey(separator).Ey("'").Ey(EscapeLiteral(this.relation.Values[index])).Ey("'");
+							builder.Ey(separator).Ey("'").Ey(EscapeBraces(EscapeLiteral(this.relation.Values[index]))).Ey("'");
 						}
 						builder.Ey(")");
 					} else {
@@ -557,7 +561,7 @@ internal partial class RelationalDataSource : cqX {
 			}
 			text = builder.ToString();
 			string query = cwn.by(text, new string[] {
-				this.alias,
+				cwn.ir(this.alias, this.tableName),
 				this.relation.Column,
 				this.relation.ReferencedTable,
 				this.relation.ReferencedColumn,
