@@ -196,6 +196,11 @@ namespace App.Records
 			return value == null ? null : value.Replace("'", "''");
 		}
 
+		private static string EscapeBraces(string value)
+		{
+			return value == null ? null : value.Replace("{", "{{").Replace("}", "}}");
+		}
+
 		private string ResolveAlias(string name, ParameterMap<string, string> aliases)
 		{
 			string result;
@@ -558,14 +563,14 @@ namespace App.Records
 				}
 				else if (binding.Kind == MatchKind.Constant)
 				{
-					text.ka("Select * From ").ka(source).ka(" WHERE [{0}].[{1}] = '").ka(EscapeLiteral(metadata.Oj(binding.KeyColumn))).ka("'");
+					text.ka("Select * From ").ka(source).ka(" WHERE [{0}].[{1}] = '").ka(EscapeBraces(EscapeLiteral(metadata.Oj(binding.KeyColumn)))).ka("'");
 				}
 				else if (binding.Kind == MatchKind.ValueList)
 				{
 					text.ka("Select * From ").ka(source).ka(" WHERE [{0}].[{1}] IN (");
 					for (int index = 0; index < binding.InValues.Length; index++)
 					{
-						text.ka(index == 0 ? "" : ",").ka("'").ka(EscapeLiteral(binding.InValues[index])).ka("'");
+						text.ka(index == 0 ? "" : ",").ka("'").ka(EscapeBraces(EscapeLiteral(binding.InValues[index]))).ka("'");
 					}
 
 					text.ka(")");
@@ -576,7 +581,7 @@ namespace App.Records
 				}
 
 				string[] arguments = new string[5];
-				arguments[0] = alias;
+				arguments[0] = PropertyChecker.Nt(alias, tableName);
 				arguments[1] = binding.TableName;
 				arguments[2] = binding.Alias;
 				arguments[3] = binding.ColumnName;
