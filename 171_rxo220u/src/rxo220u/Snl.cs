@@ -48,7 +48,7 @@ namespace rxo220u {
 				} catch(FileNotFoundException) {
 					throw new Af("", "File not found: "+parameters.V());
 				}
-			} else if(parameters.m()!=null) {				
+			} else if(inputStream==null && parameters.m()!=null) {				
 				inputStream=parameters.m();
 			}
 			bool success=false;
