@@ -1188,7 +1188,7 @@ namespace rvp220H
 					long lastModified = (!ShP.wL(values.jE("modified_at"))) ? SFP.r(values.jE("modified_at")).Xi() : -1L;
 					long created = (!ShP.wL(values.jE("created_at"))) ? SFP.r(values.jE("created_at")).Xi() : -1L;
 					Ion item = new Ion((IoF)6, path, name, ShP.yW(values.jE("type"), "file"), lastModified, created);
-					item.J("Id", values.jE("Id"));
+					item.J("Id", values.jE("id"));
 					this.items.Add(item);
 				}
 			}
