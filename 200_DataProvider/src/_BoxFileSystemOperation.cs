@@ -328,7 +328,7 @@ namespace DataProvider {
         AttributeCollection2 row = record.getRow();
 
         if (StringUtil.equals(row.get("type"), "file") || StringUtil.equals(row.get("type"), "folder")) {
-          String id = row.get("Id");
+          String id = row.get("id");
           String shortName = row.get("name");
           String absolutePath = _relativePath + shortName;
           long lastModified = (!StringUtil.isNullOrEmpty(row.get("modified_at"))) ? DateTimeParser.parse(row.get("modified_at")).getTime() : -1;
