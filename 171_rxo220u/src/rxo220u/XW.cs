@@ -541,6 +541,7 @@ namespace rxo220u
 				XZ command = null;
 				lO reader = null;
 				System.Exception error;
+				string checkpointFilter = " AND lsn < (SELECT max(lsn) FROM pg_logical_slot_peek_changes('" + EscapeLiteral(slotName) + "', NULL, NULL) WHERE xid=" + XidLiteral(checkpointText) + ")";
 				try
 				{
 					string oldChangesSql = null;
@@ -549,11 +550,11 @@ namespace rxo220u
 						// Commit timestamps are extracted by regex and compared as text against
 						// now minus 5 days. This works only because both are in a lexically
 						// sortable yyyy-mm-dd hh:mm:ss form.
-						oldChangesSql = "SELECT lsn, xid, timestamp FROM (SELECT lsn, xid, SUBSTRING(data, 'at (\\d\\d\\d\\d-(0?[1-9]|1[0-2])-(0?[1-9]|[12][0-9]|3[01]) (00|[0-9]|1[0-9]|2[0-3]):([0-9]|[0-5][0-9]):([0-9]|[0-5][0-9]))') AS timestamp FROM pg_logical_slot_peek_changes('" + EscapeLiteral(slotName) + "', NULL, NULL, 'include-timestamp', 'true') WHERE data LIKE 'COMMIT%') AS S WHERE timestamp < (CURRENT_TIMESTAMP + INTERVAL '-5 day')::varchar ORDER BY lsn desc limit 1;";
+						oldChangesSql = "SELECT lsn, xid, timestamp FROM (SELECT lsn, xid, SUBSTRING(data, 'at (\\d\\d\\d\\d-(0?[1-9]|1[0-2])-(0?[1-9]|[12][0-9]|3[01]) (00|[0-9]|1[0-9]|2[0-3]):([0-9]|[0-5][0-9]):([0-9]|[0-5][0-9]))') AS timestamp FROM pg_logical_slot_peek_changes('" + EscapeLiteral(slotName) + "', NULL, NULL, 'include-timestamp', 'true') WHERE data LIKE 'COMMIT%') AS S WHERE timestamp < (CURRENT_TIMESTAMP + INTERVAL '-5 day')::varchar" + checkpointFilter + " ORDER BY lsn desc limit 1;";
 					}
 					else if (pO.QN(plugin, "wal2json"))
 					{
-						oldChangesSql = "SELECT lsn, xid, timestamp FROM (SELECT lsn, xid, SUBSTRING(data, '\"timestamp\":\"(\\d\\d\\d\\d-(0?[1-9]|1[0-2])-(0?[1-9]|[12][0-9]|3[01]) (00|[0-9]|1[0-9]|2[0-3]):([0-9]|[0-5][0-9]):([0-9]|[0-5][0-9]))') AS timestamp FROM pg_logical_slot_peek_changes('" + EscapeLiteral(slotName) + "', NULL, NULL, 'include-timestamp', 'true')) AS S WHERE timestamp < (CURRENT_TIMESTAMP + INTERVAL '-5 day')::varchar ORDER BY lsn desc limit 1;";
+						oldChangesSql = "SELECT lsn, xid, timestamp FROM (SELECT lsn, xid, SUBSTRING(data, '\"timestamp\":\"(\\d\\d\\d\\d-(0?[1-9]|1[0-2])-(0?[1-9]|[12][0-9]|3[01]) (00|[0-9]|1[0-9]|2[0-3]):([0-9]|[0-5][0-9]):([0-9]|[0-5][0-9]))') AS timestamp FROM pg_logical_slot_peek_changes('" + EscapeLiteral(slotName) + "', NULL, NULL, 'include-timestamp', 'true')) AS S WHERE timestamp < (CURRENT_TIMESTAMP + INTERVAL '-5 day')::varchar" + checkpointFilter + " ORDER BY lsn desc limit 1;";
 					}
 					command = connection.sZ(new JGh(JMV.R(oldChangesSql), 1));
 					reader = connection.sD(command, null, 8);
