@@ -524,7 +524,7 @@ namespace QueryEngine
 
 		/// <summary>
 		/// Permanently removes changes committed more than five days ago, up to the newest such
-		/// lsn. Nothing is removed for a null, empty or "-1" version.
+		/// lsn before the version's transaction. Nothing is removed for a null, empty or "-1" version.
 		/// </summary>
 		private void ConsumeOldChanges(Object a)
 		{
@@ -544,6 +544,7 @@ namespace QueryEngine
 			String e = null;
 			IResultCursor f = null;
 			DataReader g = null;
+			String c = " AND lsn < (SELECT max(lsn) FROM pg_logical_slot_peek_changes('" + QuoteLiteral(this.SlotName) + "', NULL, NULL) WHERE xid=" + StringUtil.ParseLong(d, 0) + ")";
 			try
 			{
 				String h = null;
@@ -553,14 +554,14 @@ namespace QueryEngine
 					// quote_all_identifiers is switched on so table names in test_decoding output
 					// come out quoted, which is also how the change queries build their LIKE
 					// prefixes.
-					h = "SET quote_all_identifiers TO ON;SELECT lsn, xid, timestamp FROM (SELECT lsn, xid, SUBSTRING(data, 'at (\\d\\d\\d\\d-(0?[1-9]|1[0-2])-(0?[1-9]|[12][0-9]|3[01]) ([0-9]|0[0-9]|1[0-9]|2[0-3]):([0-9]|[0-5][0-9]):([0-9]|[0-5][0-9]))') AS timestamp FROM pg_logical_slot_peek_changes('" + QuoteLiteral(this.SlotName) + "', NULL, NULL, 'include-timestamp', 'true') WHERE data LIKE 'COMMIT%') AS S WHERE timestamp < (CURRENT_TIMESTAMP + INTERVAL '-5 day')::varchar ORDER BY lsn desc limit 1;";
+					h = "SET quote_all_identifiers TO ON;SELECT lsn, xid, timestamp FROM (SELECT lsn, xid, SUBSTRING(data, 'at (\\d\\d\\d\\d-(0?[1-9]|1[0-2])-(0?[1-9]|[12][0-9]|3[01]) ([0-9]|0[0-9]|1[0-9]|2[0-3]):([0-9]|[0-5][0-9]):([0-9]|[0-5][0-9]))') AS timestamp FROM pg_logical_slot_peek_changes('" + QuoteLiteral(this.SlotName) + "', NULL, NULL, 'include-timestamp', 'true') WHERE data LIKE 'COMMIT%') AS S WHERE timestamp < (CURRENT_TIMESTAMP + INTERVAL '-5 day')::varchar" + c + " ORDER BY lsn desc limit 1;";
 				}
 				else
 				{
 					b = StringUtil.EqualsIgnoreCase(this.Plugin, "wal2json");
 					if (b)
 					{
-						h = "SELECT lsn, xid, timestamp FROM (SELECT lsn, xid, SUBSTRING(data, '\"timestamp\":\"(\\d\\d\\d\\d-(0?[1-9]|1[0-2])-(0?[1-9]|[12][0-9]|3[01]) ([0-9]|0[0-9]|1[0-9]|2[0-3]):([0-9]|[0-5][0-9]):([0-9]|[0-5][0-9]))') AS timestamp FROM pg_logical_slot_peek_changes('" + QuoteLiteral(this.SlotName) + "', NULL, NULL, 'include-timestamp', 'true')) AS S WHERE timestamp < (CURRENT_TIMESTAMP + INTERVAL '-5 day')::varchar ORDER BY lsn desc limit 1;";
+						h = "SELECT lsn, xid, timestamp FROM (SELECT lsn, xid, SUBSTRING(data, '\"timestamp\":\"(\\d\\d\\d\\d-(0?[1-9]|1[0-2])-(0?[1-9]|[12][0-9]|3[01]) ([0-9]|0[0-9]|1[0-9]|2[0-3]):([0-9]|[0-5][0-9]):([0-9]|[0-5][0-9]))') AS timestamp FROM pg_logical_slot_peek_changes('" + QuoteLiteral(this.SlotName) + "', NULL, NULL, 'include-timestamp', 'true')) AS S WHERE timestamp < (CURRENT_TIMESTAMP + INTERVAL '-5 day')::varchar" + c + " ORDER BY lsn desc limit 1;";
 					}
 				}
 
