@@ -97,7 +97,7 @@ namespace owo240q
 		//	This method returns a clone of this object.
 		public override object kt()
 		{
-			RYi copy = new RYi(null);
+			RYi copy = new RYi(this.cne);
 
 			copy.stageUrl = this.stageUrl;
 			copy.parallel = this.parallel;
