@@ -197,6 +197,7 @@ namespace Compression {
         // Runs even when loading or merging throws. A failed drop is logged and swallowed so it
         // never hides the original exception.
         if (tempTable != null) {
+          lock (Provider.o())
           try {
             {
               bool release = true;
