@@ -243,6 +243,7 @@ namespace QueryEngine {
                 // table can exist yet.
                 flag = tempTable == null;
                 if (!flag) {
+                    lock (g.M())
                     try {
                         try {
                             BackupSqlHelper.BeginBackupTransaction(g, true, options.G, L);
