@@ -139,6 +139,7 @@ namespace AmazonS3Metadata
 		     // Failing to drop the staging table is only logged, so it never hides the original
 		     // exception or a successful result.
 		     if(tempTable != null) {
+		        lock(a.x())
 		        try {
 		           TempTableHelper.x(a, tempTable);
 		           if(Q != null) {
