@@ -512,7 +512,7 @@ namespace fn240G
 	
 		private void PolyUpdate(byte[] bytes)
 		{
-			RET m16 = new RET(0xfffffff);
+			RET m16 = new RET(0xffffffff);
 			for (int i = 0; i < this.streamCount; i++)
 			{
 				RET p = new RET(bytes, i * 8);
