@@ -287,9 +287,8 @@ namespace QueryEngine
 		{
 			if (this.source is SchemaReaderBase)
 			{
-				((SchemaReaderBase)this.source).GetRowCount();
+				return ((SchemaReaderBase)this.source).GetRowCount();
 			}
-			// The wrapped store's count is discarded, so this method always returns 0.
 			return (long)0;
 		}
 
