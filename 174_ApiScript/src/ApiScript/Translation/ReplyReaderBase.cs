@@ -11,9 +11,7 @@ namespace ApiScript.Translation {
          protected internal void ReadReplyDocuments(ByteStreamBase stream, ValueWriterBase sink, ReplyHeader header) {
                int count;
                if (header is PagedReply) {
-                     if (this.codec == null) {
-                           this.codec = new CompressionCodec(((PagedReply)header).GetTotalCount());
-                     }
+                     this.codec = new CompressionCodec(((PagedReply)header).GetTotalCount());
                      do {
                            count = stream.ReadBytes(buffer);
                            if (count > 0) {
