@@ -181,12 +181,15 @@ namespace mivavik170B {
 			if (!flag){
 				result = false;
 			} else{
-				// Moves on only while the current cursor id is not 0; the next page must already
-				// have been read, otherwise its batch is null.
+				// Moves on only while the current cursor id is not 0; a next page that has not
+				// been read yet is read first.
 				hasMore = cursorId != 0L;
 				if (hasMore){
 					int requestId = currentPage.RequestId;
 					gDB.Page next = pages.y(string.Concat((object)(requestId + 1)));
+					if (null == next.Batch){
+						ReadPage(next);
+					}
 					currentPage = next;
 					cursorId = next.CursorId;
 					rowIndex = -1;
@@ -343,9 +346,9 @@ namespace mivavik170B {
 				// If there are no more records, the cursor id is zero.
 				cursorId = reply.E();
 
-				// Uses >= here, whereas SendQuery uses >, so with a limit that has just been
-				// reached one more getMore is still sent.
-				if (cursorId != 0L && (remaining >= 0 || 0 == request.h)){
+				// As in SendQuery, > is used, so no getMore is sent once the limit has been
+				// reached.
+				if (cursorId != 0L && (remaining > 0 || 0 == request.h)){
 					int batchSize = parameters.X;
 					if (remaining > 0){
 						batchSize = System.Math.Min(remaining, batchSize);
