@@ -259,7 +259,7 @@ namespace App.Failures {
                 settings.Ei("TypeDetectionScheme", typeDetectionScheme);
             }
             string rowScanDepthValue = this.Connection.GetValueByName("RowScanDepth");
-            if ((StringUtil2.TU(rowScanDepthValue) == true)) {
+            if ((StringUtil2.TU(rowScanDepthValue) == false)) {
                 settings.Ei("RowScanDepth", rowScanDepthValue);
             }
             // An empty Header means no header row and an empty Orientation means vertical. Each
