@@ -830,6 +830,11 @@ namespace App.Failures
 							while (true)
 							{
 								request.of("rowid", string.Concat(CommandBase.R(startrow)));
+								if ((rows + 1 == max) && (limit > totalRows + 1))
+								{
+									request.of("rows@next", (startrow + 1).ToString());
+									request.of("nextrow", (startrow + 1).ToString());
+								}
 								request.By();
 								startrow++;
 								rows++;
