@@ -314,6 +314,11 @@ namespace rxo220B
               while(true)
               {
                 arg.nE("rowid", string.Concat(fok.b(lastrow)));
+                if (numrows + 1 == count && (limit > _key + 1))
+                {
+                  arg.nE("rows@next", string.Concat(lastrow + 1));
+                  arg.nE("nextrow", string.Concat(lastrow + 1));
+                }
                 arg.dp();
     
                 lastrow = lastrow + 1;
