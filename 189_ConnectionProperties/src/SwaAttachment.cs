@@ -507,12 +507,13 @@ namespace ConnectionProperties
                     TextBuilder hname = new TextBuilder();
                     WriteHeaders(hname);
 
-                    md.ComputeHash(hname.m());
-                    md.ComputeHash(EmptyBytes.Y);
+                    byte[] headerData = hname.m();
+                    md.TransformBlock(headerData, 0, headerData.Length, null, 0);
+                    md.TransformBlock(EmptyBytes.Y, 0, EmptyBytes.Y.Length, null, 0);
                     
                     if (mdSub != null) {
-                        mdSub.ComputeHash(hname.m());
-                        mdSub.ComputeHash(EmptyBytes.Y);
+                        mdSub.TransformBlock(headerData, 0, headerData.Length, null, 0);
+                        mdSub.TransformBlock(EmptyBytes.Y, 0, EmptyBytes.Y.Length, null, 0);
                     }
                 }
             } catch (System.Security.Cryptography.CryptographicException) {
