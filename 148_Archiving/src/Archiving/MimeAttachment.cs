@@ -611,12 +611,13 @@ namespace Archiving
 				{
 					TextBuffer content = new TextBuffer();
 					WriteMimeHeaders(content);
-					hash1.ComputeHash(content.P());
-					hash1.ComputeHash(AuthenticatorBase.eee);
+					byte[] headerData = content.P();
+					hash1.TransformBlock(headerData, 0, headerData.Length, null, 0);
+					hash1.TransformBlock(AuthenticatorBase.eee, 0, AuthenticatorBase.eee.Length, null, 0);
 					if (hash2 != null)
 					{
-						hash2.ComputeHash(content.P());
-						hash2.ComputeHash(AuthenticatorBase.eee);
+						hash2.TransformBlock(headerData, 0, headerData.Length, null, 0);
+						hash2.TransformBlock(AuthenticatorBase.eee, 0, AuthenticatorBase.eee.Length, null, 0);
 					}
 				}
 			}
