@@ -607,7 +607,7 @@ namespace rxo220B
             double.TryParse(input, NumberStyles.Any, CultureInfo.InvariantCulture, out value);
             if (format.Equals("") || format.Equals("0"))
             {
-                return value.ToString();
+                return format.Equals("0") ? System.Math.Round(value, System.MidpointRounding.AwayFromZero).ToString() : value.ToString();
             }
             if (format.Equals("@"))
             {
@@ -651,7 +651,7 @@ namespace rxo220B
                 if (format.Equals("#,##0") || format.Equals("#,##0_);(#,##0)"))
                 {
                     value = Y(value, 0);
-                    text = string.Format("{0:N}", value);
+                    text = string.Format("{0:N0}", value);
                     if (format.Equals("#,##0"))
                     {
                         return positive ? text : ("-" + text);
@@ -758,12 +758,12 @@ namespace rxo220B
             if (format.Equals("0.00E+00"))
             {
                 text = value.ToString("0.00E+00");
-                return text;
+                return positive ? text : ("-" + text);
             }
             if (format.Equals("##0.0E+0"))
             {
                 text = value.ToString("##0.0E+0");
-                return text;
+                return positive ? text : ("-" + text);
             }
             if (category.Equals("Special"))
             {
@@ -817,6 +817,7 @@ namespace rxo220B
                 }
                 if (format.Equals("[&lt;=9999999]###\\-####;\\(###\\)\\ ###\\-####"))
                 {
+                    text = string.Format("{0:0}", value);
                     if (text.Length > 4)
                     {
                         tail = RRR.D(text, text.Length - 4, text.Length);
@@ -839,7 +840,7 @@ namespace rxo220B
                     }
                     if (!positive)
                     {
-                        return "--" + tail;
+                        return "--" + text;
                     }
                     return "-" + text;
                 }
@@ -1528,13 +1529,13 @@ namespace rxo220B
         /// <summary>
         /// Rounds half up to the given number of places by adding 0.5 and truncating: 2.345 with 2
         /// places gives 234.5 + 0.5 = 235, then 2.35. Truncation only rounds up for non-negative
-        /// input, which is why callers strip the sign first. The int cast limits how large the
-        /// scaled value can be.
+        /// input, which is why callers strip the sign first. The scaled value is truncated as a
+        /// double, so it need not fit in an int.
         /// </summary>
         public static double Y(double number, int decimals)
         {
             double scaled = number * System.Math.Pow(10.0, decimals) + 0.5;
-            int truncated = (int)scaled;
+            double truncated = System.Math.Truncate(scaled);
             double result = truncated / System.Math.Pow(10.0, decimals);
             return result;
         }
