@@ -301,7 +301,7 @@ namespace ExcelOnline.Settings
             double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out number);
             if (formatCode.Equals("") || formatCode.Equals("0"))
             {
-                return number.ToString();
+                return formatCode.Equals("0") ? Math.Round(number, MidpointRounding.AwayFromZero).ToString() : number.ToString();
             }
             if (formatCode.Equals("@"))
             {
@@ -349,9 +349,8 @@ namespace ExcelOnline.Settings
                 else if (formatCode.Equals("#,##0") || formatCode.Equals("#,##0_);(#,##0)"))
                 {
                     number = ExcelFormatter.RoundTo(number, 0);
-                    // "{0:N}" uses the current culture's group separator and its default number of
-                    // decimal places.
-                    formatted = string.Format("{0:N}", number);
+                    // "{0:N0}" uses the current culture's group separator and no decimal places.
+                    formatted = string.Format("{0:N0}", number);
                     if (formatCode.Equals("#,##0"))
                     {
                         return positive ? formatted : ("-" + formatted);
@@ -462,15 +461,15 @@ namespace ExcelOnline.Settings
             if (formatCode.Equals("0.00E+00"))
             {
                 // These two codes are passed straight to .NET custom numeric formatting, which
-                // supports the same exponent syntax. The sign was stripped above and is not
-                // restored here.
+                // supports the same exponent syntax. The sign was stripped above and is added back
+                // here.
                 formatted = number.ToString("0.00E+00");
-                return formatted;
+                return positive ? formatted : ("-" + formatted);
             }
             if (formatCode.Equals("##0.0E+0"))
             {
                 formatted = number.ToString("##0.0E+0");
-                return formatted;
+                return positive ? formatted : ("-" + formatted);
             }
             if (formatType.Equals(ExcelFormatter.FormatTypeNames.SpecialType))
             {
@@ -524,6 +523,7 @@ namespace ExcelOnline.Settings
                     }
                     else if (formatCode.Equals("[&lt;=9999999]###\\-####;\\(###\\)\\ ###\\-####"))
                     {
+                        formatted = string.Format("{0:0}", number);
                         if (formatted.Length > 4)
                         {
                             trailing = formatted.Substring(formatted.Length - 4);
@@ -553,7 +553,7 @@ namespace ExcelOnline.Settings
                             {
                                 return "-" + formatted;
                             }
-                            return "--" + trailing;
+                            return "--" + formatted;
                         }
                     }
                 }
@@ -1626,15 +1626,15 @@ namespace ExcelOnline.Settings
         }
 
         /// <summary>
-        /// Rounds half up by adding 0.5 and truncating to int. Example: 2.345 with 2 decimals gives
+        /// Rounds half up by adding 0.5 and truncating. Example: 2.345 with 2 decimals gives
         /// 234.5 + 0.5 = 235, which returns 2.35. Callers pass only the magnitude, because
         /// FormatValue strips the minus sign first.
         /// </summary>
         public static double RoundTo(double value, int decimals)
         {
             double scaled = value * Math.Pow(10.0, (double)decimals) + 0.5;
-            int truncated = (int)scaled;
-            return (double)truncated / Math.Pow(10.0, (double)decimals);
+            double truncated = Math.Truncate(scaled);
+            return truncated / Math.Pow(10.0, (double)decimals);
         }
 
         /// <summary>
