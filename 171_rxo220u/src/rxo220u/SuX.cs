@@ -777,8 +777,8 @@ namespace rxo220u
             SuY options = new SuY();
             documentId.h("");
             camlQuery.h("<Query><Where><Eq><FieldRef Name='LinkFilename'/><Value Type='Text'>");
-            // The file name is inserted into the CAML query without XML escaping.
-            camlQuery.C(fileName);
+            // The file name is inserted into the CAML query with XML escaping.
+            camlQuery.C(System.Security.SecurityElement.Escape(fileName));
             camlQuery.C("</Value></Eq></Where></Query>");
             S();
 
@@ -1007,6 +1007,8 @@ namespace rxo220u
             {
                 SuY resolved = new SuY();
                 ResolveLibrary(targetLibrary, resolved);
+                if (resolved.O() == 0)
+                    resolved.h(targetLibrary);
                 newUrl.h(resolved.q());
             }
 
@@ -1080,9 +1082,9 @@ namespace rxo220u
                     }
                 }
 
-                // The subfolder part is appended even when no list matched, which leaves result
-                // holding only the subfolder path.
-                if (folderPath.O() > 0)
+                // The subfolder part is appended only when a list matched, so an unmatched name
+                // leaves result empty.
+                if (folderPath.O() > 0 && result.O() > 0)
                 {
                     result.C(folderPath.q());
                 }
