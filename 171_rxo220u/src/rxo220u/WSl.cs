@@ -665,6 +665,11 @@ namespace rxo220u {
 			Sz worksheet = FindSheet(sheetIndex);
 			if (worksheet != null)
 			{
+				foreach (Di cell in worksheet.H.h())
+				{
+					pendingCells.Remove(cell);
+					volatileCells.Remove(cell);
+				}
 				sheets.Remove(worksheet);
 			} /* if */
 		} /* method */
