@@ -710,7 +710,7 @@ namespace SharePointConnector
             }
             BuildQueryOptions(queryOptions);
             queryText.M("<Query><Where><Eq><FieldRef Name='LinkFilename'/><Value Type='Text'>");
-            queryText.p(StringUtil.G(documentName, documentName.LastIndexOf("/") + 1));
+            queryText.p(System.Security.SecurityElement.Escape(StringUtil.G(documentName, documentName.LastIndexOf("/") + 1)));
             queryText.p("</Value></Eq></Where></Query>");
             this.t("GetListItems", command);
             this.f("listName", GetLibraryName());
@@ -879,6 +879,10 @@ namespace SharePointConnector
             {
                 TextBuilder resolved = new TextBuilder();
                 ResolveLibraryUrl(targetLibrary, resolved);
+                if (resolved.r() == 0)
+                {
+                    resolved.M(targetLibrary);
+                }
                 newUrl.M(resolved.t());
                 libraryUrl = resolved;
             }
