@@ -744,7 +744,7 @@ namespace DataProvider {
 			BuildQueryOptions(options);
 			query.SetText("<Query><Where><Eq><FieldRef Name='LinkFilename'/><Value Type='Text'>");
 			// The query matches on the file name alone, which is the text after the last '/'.
-			query.Append(StringSlicer.j(remoteName, remoteName.LastIndexOf("/") + 1));
+			query.Append(System.Security.SecurityElement.Escape(StringSlicer.j(remoteName, remoteName.LastIndexOf("/") + 1)));
 			query.Append("</Value></Eq></Where></Query>");
 			BuildSoapRequest("GetListItems", request);
 			SendNormalized("listName", GetLibraryName());
@@ -892,6 +892,9 @@ namespace DataProvider {
 			} else {
 				TextBuilder3 resolved = new TextBuilder3();
 				ResolveLibraryPath(targetLibrary, resolved);
+				if (resolved.GetLength() == 0) {
+					resolved.SetText(targetLibrary);
+				}
 				newUrl.SetText(resolved.GetText());
 				// After this line the cached library path points at the target library, so later
 				// operations on this client use the target rather than the current library.
@@ -929,8 +932,7 @@ namespace DataProvider {
 				TextBuilder3 remainder = new TextBuilder3();
 				library.SetText(name);
 				// A name with a slash is split so that only the part before it is looked up. For
-				// example, "Docs/Sub" resolves "Docs", and "/Sub" is appended to whatever path is
-				// found.
+				// example, "Docs/Sub" resolves "Docs", and "/Sub" is appended to the path found.
 				int slash = library.IndexOfText("/");
 				if (slash != -1) {
 					remainder.SetText(name);
@@ -962,9 +964,9 @@ namespace DataProvider {
 						break;
 					}
 				}
-				// The remainder is appended even when no list matched. In that case the result
-				// holds only the remainder, or stays as the caller left it.
-				if (remainder.GetLength() > 0) {
+				// The remainder is appended only when a list matched, so an unmatched name leaves
+				// the result as the caller left it.
+				if (remainder.GetLength() > 0 && result.GetLength() > 0) {
 					result.Append(remainder.GetText());
 				}
 				// The timeout is restored here because request setup elsewhere sets it to 0.
