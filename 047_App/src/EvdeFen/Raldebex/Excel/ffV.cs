@@ -16,6 +16,7 @@ namespace EvdeFen.Raldebex.Excel
         private ffu output;
         private object[] rowValues;
         private ffE range;
+        private bool rangeFromDimension;
         private oVC<string, int> styleTypes;
         private int lastRow;
         private fww options;
@@ -156,6 +157,7 @@ namespace EvdeFen.Raldebex.Excel
             {
                 int[] bounds = fwb.Y(reference);
                 this.range = new ffE(bounds[0], bounds[1], bounds[2], bounds[3]);
+                this.rangeFromDimension = false;
             }
         }
 
@@ -178,6 +180,11 @@ namespace EvdeFen.Raldebex.Excel
             }
             this.sheetReader.C(this.workbook.F());
             this.output = output;
+            if (this.rangeFromDimension)
+            {
+                this.range = null;
+                this.rangeFromDimension = false;
+            }
             if (this.range != null)
             {
                 this.ApplyRange(this.range);
@@ -228,6 +235,7 @@ namespace EvdeFen.Raldebex.Excel
             if (this.range == null)
             {
                 this.range = new ffE(firstColumn, lastColumn, firstRow, lastRow);
+                this.rangeFromDimension = true;
                 this.ApplyRange(this.range);
             }
         }
