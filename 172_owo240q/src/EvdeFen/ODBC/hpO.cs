@@ -15,7 +15,7 @@ namespace EVDEFEN.ODBC
         {
             this.masterKey = OK.px(masterKey);
             this.keySize = this.masterKey.Length * 8;
-            this.iv = mp.lq(this.masterKey.Length);
+            this.iv = mp.lq(16);
             this.fileKey = mp.lq(this.masterKey.Length);
         }
         public hpO(String masterKey, String encryptedKey, String iv)
