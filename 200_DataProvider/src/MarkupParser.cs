@@ -2034,6 +2034,11 @@ namespace DataProvider {
 				case 7: {
 					bool isEnd = c == '>';
 					if (c == '&') {
+						if (!hasEntityValue) {
+							hasEntityValue = true;
+							valueBuilder.o(0);
+						}
+						markEnd = position - 1;
 						state = 15;
 						entityStart = position;
 						break;
