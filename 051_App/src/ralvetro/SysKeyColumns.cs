@@ -71,8 +71,7 @@ public override fQU<wjj> us(UnB connection, fBh criteria, fYz context)	{
 					fYU[] columns = provider.M(catalog, schema, table, options);
 					for(int index = 0; columns != null && index < columns.Length; index++) {
 						fYU column = columns[index];
-						// Only columns flagged as keys are listed here; the column filter is not
-						// applied to the foreign-key rows below.
+						// Only columns flagged as keys are listed here.
 						if(!column.yM())
 							continue;
 						if(columnFilter.M != null) {
@@ -118,6 +117,13 @@ public override fQU<wjj> us(UnB connection, fBh criteria, fYz context)	{
 					fYI[] foreignKeys = provider.v(catalog, schema, table, 1);
 					for(int index = 0; foreignKeys != null && index < foreignKeys.Length; index++) {
 						fYI foreignKey = foreignKeys[index];
+						if(columnFilter.M != null) {
+							if(!UnV.In(columnFilter.M, foreignKey.C()))
+								continue;
+						} else if(columnFilter.y != null && !UnV.pm(columnFilter.y, foreignKey.C())) {
+							continue;
+						}
+
 						wzz row = new wzz(eli.Length);
 						row.C(eli.Length);
 						row.q(CatalogNameIndex, foreignKey.J());
