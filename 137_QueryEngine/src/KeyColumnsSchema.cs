@@ -114,11 +114,12 @@ namespace QueryEngine {
 
             if (includeForeignKeys) {
                 try {
-                    // Kind 1 is the same value ForeignKeysSchema uses for imported keys. The
-                    // column restriction does not filter these rows.
+                    // Kind 1 is the same value ForeignKeysSchema uses for imported keys.
                     IForeignKeyInfo[] foreignKeys = connection.C(catalog, schema, table, 1);
                     if (foreignKeys != null)
                         foreach (var foreignKey in foreignKeys) {
+                            if (columnName.Name != null) { if (!StringUtil.MS(columnName.Name, foreignKey.T())) { continue; } }
+                            else if (columnName.Catalog != null && !StringUtil.Ay(columnName.Catalog, foreignKey.T())) { continue; }
                             var values = new JsonArray(this.Columns.Length);
                             values.C(this.Columns.Length);
                             values.F(CatalogNameIndex, foreignKey.x());
