@@ -167,12 +167,24 @@ namespace QueryRewriting
             {
                 try
                 {
-                    // The column filter is not applied to foreign key rows, so every foreign key
-                    // column of the table is returned.
                     ConnectionOptions2[] foreignKeys = connection.GetProcedureColumns(catalog, schema, table, 1, true);
                     for(int i = 0; foreignKeys != null && i < foreignKeys.Length; i++)
                     {
                         ConnectionOptions2 foreignKey = foreignKeys[i];
+                        if(columnFilter.Pattern != null)
+                        {
+                            if(!StringUtil2.MatchesPattern(columnFilter.Pattern, foreignKey.GetApplicationName()))
+                            {
+                                continue;
+                            }
+                        }
+                        else if(columnFilter.EscapedPattern != null)
+                        {
+                            if(!StringUtil2.EqualsIgnoreCase(columnFilter.EscapedPattern, foreignKey.GetApplicationName()))
+                            {
+                                continue;
+                            }
+                        }
                         RowValues values = new RowValues(columns.Length);
                         values.SetSize(columns.Length);
                         values.SetValue(KeyCatalogIndex,             foreignKey.GetRole());
