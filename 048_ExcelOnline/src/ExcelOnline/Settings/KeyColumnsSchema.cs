@@ -119,8 +119,6 @@ namespace ExcelOnline.Settings
 						if (!flag) {
 							continue;
 						}
-						// Column-name filter applies only to key rows; foreign key rows below are
-						// not filtered by column name.
 						flag = columnFilter.Pattern == null;
 						if (!flag) {
 							flag = ValueHelper.MatchesPattern (columnFilter.Pattern, column.GetName ());
@@ -173,6 +171,13 @@ namespace ExcelOnline.Settings
 					ForeignKeyInfo[] foreignKeys = provider.GetForeignKeys (catalog, schema, table, 1);
 					for (Int32 index = 0; foreignKeys != null && index < foreignKeys.Length; index++) {
 						ForeignKeyInfo foreignKey = foreignKeys[index];
+						if (columnFilter.Pattern != null) {
+							if (!ValueHelper.MatchesPattern (columnFilter.Pattern, foreignKey.GetColumn ())) {
+								continue;
+							}
+						} else if (columnFilter.Value != null && !ValueHelper.EqualsIgnoreCase (columnFilter.Value, foreignKey.GetColumn ())) {
+							continue;
+						}
 						ColumnList values = new ColumnList (this.Columns.Length);
 						values.SetCount (this.Columns.Length);
 						values.SetValue (KeyColumnsSchema.CatalogIndex, foreignKey.GetCatalog ());
