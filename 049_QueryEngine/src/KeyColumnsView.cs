@@ -191,6 +191,17 @@ namespace QueryEngine
 					{
 						FieldDefinition foreignKey = foreignKeys[i];
 
+						if (columnFilter.Pattern != null)
+						{
+							if (!StringUtil.IsLike(columnFilter.Pattern, foreignKey.GetExpression()))
+								continue;
+						}
+						else if (columnFilter.Escape != null)
+						{
+							if (!StringUtil.NameEquals(columnFilter.Escape, foreignKey.GetExpression()))
+								continue;
+						}
+
 						CellBatch cells = new CellBatch(this.Columns.Length);
 						cells.SetLength(this.Columns.Length);
 						cells.Set(CatalogNameIndex, foreignKey.GetCollation());
