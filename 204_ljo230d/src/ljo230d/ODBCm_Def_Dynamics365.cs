@@ -609,6 +609,15 @@ namespace ljo230d {
                         // no exception is raised.
                         for (int index = 0; (foreignKeys != null) && (index < foreignKeys.Length); index++) {
                             uNP foreignKey = foreignKeys[index];
+                            if (columnFilter.O != null) {
+                                if (!vE.yq(columnFilter.O, foreignKey.Y())) {
+                                    continue;
+                                }
+                            } else if (columnFilter.s != null) {
+                                if (!vE.pb(columnFilter.s, foreignKey.Y())) {
+                                    continue;
+                                }
+                            }
                             IIv row = new IIv(this.O.Length);
                             row.P(this.O.Length);
                             row.e(CatalogNameIndex, foreignKey.Q());
