@@ -842,7 +842,8 @@ namespace DataProvider
 		public void Download(RemoteItem item)
 		{
 			HttpRequest2 client = DropboxClientFactory.CreateClient(this.settings, true);
-			client.SetHeader("Dropbox-API-Arg", "{\"path\": \"" + this.NormalizePath(item.GetFullPath()) + "\"}");
+			string path = JsonEscaper.EscapeJson(this.NormalizePath(item.GetFullPath()));
+			client.SetHeader("Dropbox-API-Arg", "{\"path\": \"" + path + "\"}");
 			// The request field only ever holds the most recent request, which is what Flush and
 			// ClearValue act on.
 			this.request = new HttpRequest(client);
