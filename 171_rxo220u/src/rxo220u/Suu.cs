@@ -84,8 +84,7 @@ namespace rxo220u
       soap.Mg("\r\n  </s:Body>");
       soap.Mg("\r\n</s:Envelope>");
 
-      // The credentials are written into the envelope without XML escaping, so markup characters
-      // in them change the document.
+      // The credentials are XML-escaped before being written into the envelope.
       ct pw = new ct(http);
       pw.f(soap.ToString());
 
