@@ -73,6 +73,7 @@ namespace App.Failures
       for (int i = 0; i < this.sheets.O(); i++)
         ((Worksheet)this.sheets.a(i)).b();
       this.sheets.Clear();
+      this.currentSheetIndex = 0;
       this.sharedStrings.Reset();
       this.styles.Reset();
       this.theme.q();
@@ -791,7 +792,7 @@ namespace App.Failures
       // The active tab written here must point at a visible sheet, so a hidden active tab is moved
       // to the first visible one. This changes the stored activeTab field as a side effect of
       // building the XML. If no sheet is visible, the value is left unchanged.
-      string xml = "<workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\" xmlns:mc=\"http://schemas.openxmlformats.org/markup-compatibility/2006/\" mc:Ignorable=\"x15\" xmlns:x15=\"http://schemas.microsoft.com/office/spreadsheetml/2010/11/main/\">\r\n" +
+      string xml = "<workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\" xmlns:mc=\"http://schemas.openxmlformats.org/markup-compatibility/2006\" mc:Ignorable=\"x15\" xmlns:x15=\"http://schemas.microsoft.com/office/spreadsheetml/2010/11/main\">\r\n" +
 "  <fileVersion appName=\"xl\" lastEdited=\"5\" lowestEdited=\"5\" rupBuild=\"9303\" />\r\n" + workbookPr +
 "  <bookViews>\r\n    <workbookView xWindow=\"480\" yWindow=\"120\" windowWidth=\"27795\" windowHeight=\"12585\" activeTab=\"" + this.activeTab + "\"/>\r\n  </bookViews>\r\n  <sheets>\r\n" + this.BuildSheetsXml() +
 "  </sheets>\r\n" + definedNames.ToString() + calcPr + this.BuildPivotCachesXml() + "</workbook>";
