@@ -77,9 +77,11 @@ namespace evdefen.client.odbcm.engine.local {
                 d = Math.Abs(d);
                 length--;
             }
-            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer
+            // when the length leaves less room) carries into the integer part. Only the fraction is
             // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-            if (decimals > 0 && Round(Math.Min(decimals, 15), d % 1) >= 1.0) {
+            int shown = Math.Min(decimals, length - ConvertLongToString(ConvertDoubleToLong(Math.Floor(d))).Length - 1);
+            if (shown > 0 && Round(Math.Min(shown, 15), d % 1) >= 1.0) {
                 d = Math.Floor(d) + 1.0;
             }
             long ceil = ConvertDoubleToLong(Math.Floor(d));
@@ -111,19 +113,20 @@ namespace evdefen.client.odbcm.engine.local {
             length--;
             whole += ".";
             double rem = d % 1;
-            rem = Round(decimals, rem);
             // The shown decimals are the smaller of the remaining room and the requested count.
+            // The fraction is rounded to them; one that rounds up to 1 was carried above.
             int prec = Math.Min(length, decimals);
+            rem = Round(prec, rem);
 
             // Adding 1 keeps leading zeros: rem 0.05 with prec 2 gives (1.05*100)=105, then
             // dropping the leading "1" leaves "05".
-            String retVal = sign + whole + ConvertLongToString(ConvertDoubleToLong(Math.Round((rem + 1) * Math.Pow(10, decimals)))).Substring(1, prec);
+            String retVal = sign + whole + ConvertLongToString(ConvertDoubleToLong(Math.Round((rem + 1) * Math.Pow(10, prec)))).Substring(1);
 
             return retVal;
         }
 
         private static long ConvertDoubleToLong(double x) {
-            // The cast truncates toward zero; the input here is already floored and non-negative.
+            // The cast truncates toward zero; the input here is already a whole number and non-negative.
             long ret = (long)x;
             return ret;
         }
