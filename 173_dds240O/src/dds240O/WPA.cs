@@ -1009,6 +1009,7 @@ namespace dds240O
 			{
 				string message = string.Concat("Cannot open LocalFile: ", WIk.C(ioException));
 				kab.P(p, 303, message);
+				return;
 			}
 			WPs wPs = new WPs()
 			{
