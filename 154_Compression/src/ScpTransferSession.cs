@@ -1151,10 +1151,9 @@ namespace Compression {
       catch (System.IO.IOException x) {
         message = "Cannot open LocalFile: " + PgpException.o(x);
         scpSink.ReportLog(base.W, 303, message);
+        return;
       }
 
-      // If opening failed, the item is still queued with a null stream, so reading it fails during
-      // the upload.
       ChannelState item = new ChannelState();
       item.stream = stream;
       item.label = localItem;
