@@ -856,6 +856,8 @@ namespace Archiving
 			pathParser.r(true);
 			if (pathParser.M() && node != null) {
 				node = node.w(pathParser, absolute);
+			} else {
+				node = null;
 			}
 			return node;
 		}
