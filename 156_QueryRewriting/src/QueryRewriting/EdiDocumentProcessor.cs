@@ -795,7 +795,7 @@ namespace QueryRewriting {
         /// <summary>
         /// An absolute path such as "/a/b" becomes "root/a/b" and starts at the root. A relative
         /// path starts at the current selection, or at the root when nothing is selected. If the
-        /// path has no tokens, the starting node is returned.
+        /// path has no tokens, nothing is found.
         /// </summary>
         private EdiNode FindNode(string path) {
             bool absolute = false;
@@ -813,6 +813,8 @@ namespace QueryRewriting {
             reader.W(true);
             if (reader.F() && node != null) {
                 node = node.SelectNode(reader, absolute);
+            } else {
+                node = null;
             }
             return node;
         }
