@@ -1039,6 +1039,10 @@ namespace QueryRewriting
 			{
 				start = start.C(parts, absolute);
 			}
+			else
+			{
+				start = null;
+			}
 			EdiTreeNode result = start;
 			return result;
 		}
