@@ -533,6 +533,8 @@ namespace ConnectionProperties
             tokens.F(true);
             if (tokens.G() && (!(start == null))) {
                 start = start.i(tokens, absolute);
+            } else {
+                start = null;
             }
             X12Node result = start;
             return result;
