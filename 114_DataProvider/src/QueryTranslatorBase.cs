@@ -581,10 +581,8 @@ namespace DataProvider
             /// <returns>The <see cref="string"/></returns>
             private static string LikeToRegex(string pattern)
             {
-                // Only characters in this set are escaped for the regex; other regex
-                // metacharacters such as '{', '}' and '|' pass through literally, so a LIKE text
-                // containing them becomes a regex construct.
-                string specialChars = "^$[].-+*?/()";
+                // Characters in this set are escaped for the regex.
+                string specialChars = "^$[].-+*?/(){}|";
 
                 TextBuilder builder = new TextBuilder();
 
