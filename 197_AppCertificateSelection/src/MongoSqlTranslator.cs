@@ -37,7 +37,7 @@ namespace App.CertificateSelection
 		private static string HavingKey = "MONGODB_HAVING";
 
 		private static string SelectJsonExtractKey = "MONGODB_SELECT_JSON_EXTRACT";
-		private static readonly string RegexSpecialChars = "^$[].-+*?/()";  // the special symbols list of mongodb
+		private static readonly string RegexSpecialChars = "^$[].-+*?/(){}|";  // the special symbols list of mongodb
 		private int aggregateCount = 0;
 		private ResultList<ColumnType> parameterValues;
 		private BsonObjectId lastInsertId;
