@@ -281,7 +281,7 @@ namespace mivavik170B
       /// </summary>
       private static System.String ToRegexPattern(System.String pattern)
       {
-        System.String specialChars = "^$[].-+*?/()";
+        System.String specialChars = "^$[].-+*?/(){}|";
         StringBuilder builder = new StringBuilder();
         builder.Append("^");
         bool escaped = false;
