@@ -85,7 +85,9 @@ namespace rxo220u
 
 		/// <summary>
 		/// Splits a path into folder ("remotepath", always ending in "/") and file ("remotefile").
-		/// A last segment with a dot counts as a file; one without a dot counts as a folder.
+		/// With no slash, a name with a dot counts as a file and one without as a folder. Otherwise
+		/// the path is split after the last slash, so "dir/a.csv" and "dir/sub" both name a file,
+		/// unless the path ends with "/" or only an earlier segment has a dot.
 		/// </summary>
 		public static void h(string path, clp<string, string> parts)
 		{
