@@ -158,7 +158,7 @@ namespace dds240O
 				{
 					root = column.ApiName();
 					target = column.RelativePath();
-					// Parallel scans always map by relative path, whatever group says.
+					// Parallel scans always map by full path, whatever group says.
 					skip = this.parallel ? false : group;
 					if (!skip)
 					{
