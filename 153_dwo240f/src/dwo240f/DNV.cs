@@ -95,9 +95,11 @@ namespace dwo240f {
 				param2--;
 			}
 
-			// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+			// A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+			// the length leaves less room) carries into the integer part. Only the fraction is
 			// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-			if (param3 > 0 && Math.Round(param1 % 1, Math.Min(param3, 15)) >= 1.0) {
+			int shown = Math.Min(param3, param2 - ((long)Math.Floor(param1)).ToString().Length - 1);
+			if (shown > 0 && Math.Round(param1 % 1, Math.Min(shown, 15)) >= 1.0) {
 				param1 = Math.Floor(param1) + 1.0;
 			}
 			long res = (long)(Math.Floor(param1));
@@ -130,12 +132,12 @@ namespace dwo240f {
 
 			// get numbers after decimal without the leading 0
 			double num = (param1) % 1;
-			num = Math.Round(num, param3);
 			int count = Math.Min(param2, param3);
+			num = Math.Round(num, count);
 			// Adding 1 before scaling keeps leading zeros of the fraction; Substring(1) then
-			// removes that 1. Example: 0.05 with two places gives 105, written as "05". Digits
-			// past count are cut off, not rounded.
-			return str + ((long)Math.Round((num+1)*(Math.Pow(10, param3))))
+			// removes that 1. Example: 0.05 with two places gives 105, written as "05". The
+			// fraction is rounded to the count shown, not cut off.
+			return str + ((long)Math.Round((num+1)*(Math.Pow(10, count))))
 											.ToString().Substring(1, count);
 		}
     }
