@@ -76,10 +76,12 @@ internal class StrFunction : FunctionBase, IFunctionInfo {
             length--;
         }
 
-        // Get the digits. A fraction that rounds up to 1 carries into the integer part. Only the
+        // Get the digits. A fraction that rounds up to 1 at the shown decimal places (the requested
+        // count, or fewer when the length leaves less room) carries into the integer part. Only the
         // fraction is rounded: Math.Round on the whole number misrounds values such as 123.45 at
         // one place.
-        if (decimalPlaces > 0 && Math.Round(dres % 1, Math.Min(decimalPlaces, 15)) >= 1.0) {
+        int shownPlaces = Math.Min(decimalPlaces, length - ("" + (long)Math.Floor(dres)).Length - 1);
+        if (shownPlaces > 0 && Math.Round(dres % 1, Math.Min(shownPlaces, 15)) >= 1.0) {
           dres = Math.Floor(dres) + 1.0;
         }
         long digit = (long)Math.Floor(dres);
@@ -112,13 +114,13 @@ internal class StrFunction : FunctionBase, IFunctionInfo {
 
         // Get the decimals.
         double dec = dres % 1;
-        dec = System.Math.Round(dec, decimalPlaces);
+        dec = System.Math.Round(dec, Math.Min(length, decimalPlaces));
 
         // Get the number of decimal places.
         int numberOfDecimalPlaces = Math.Min(length, decimalPlaces);
 
         // Return the result.
-        return sign + digits + ((Int64)Math.Round(((dec + 1.0)) * (Math.Pow(10, decimalPlaces)))).ToString().Substring(1, numberOfDecimalPlaces);
+        return sign + digits + ((Int64)Math.Round(((dec + 1.0)) * (Math.Pow(10, numberOfDecimalPlaces)))).ToString().Substring(1, numberOfDecimalPlaces);
     }
 }
 }
