@@ -96,9 +96,11 @@ namespace valritec
 				// The minus sign takes up one place of the length.
 				length--;
 			}
-			// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+			// A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+			// the length leaves less room) carries into the integer part. Only the fraction is
 			// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-			if (decimals > 0 && RoundFraction(decimals, number % 1.0) >= 1.0)
+			int shown = Math.Min(decimals, length - Format(Truncate(Math.Floor(number))).Length - 1);
+			if (shown > 0 && RoundFraction(shown, number % 1.0) >= 1.0)
 			{
 				number = Math.Floor(number) + 1.0;
 			}
@@ -128,14 +130,14 @@ namespace valritec
 			length--;
 			text += ".";
 			double fraction = number % 1.0;
-			fraction = RoundFraction(decimals, fraction);
+			fraction = RoundFraction(Math.Min(length, decimals), fraction);
 			// Adding 1.0 keeps leading zeros in the fraction: 0.05 at 2 digits becomes 105, and
 			// removing the first digit gives "05".
 			fraction += 1.0;
 			int digits = Math.Min(length, decimals);
 			// A carry was added to the integer part above, so 9.999 at 2 digits gives "10.00".
-			// The scaled fraction is rounded, not cut, so no unit is lost in the last digit.
-			string fractionText = Format(Truncate(Math.Round(fraction * Math.Pow(10.0, decimals)))).Substring(1, digits);
+			// The fraction is rounded to the digits shown, not cut, so no unit is lost in the last digit.
+			string fractionText = Format(Truncate(Math.Round(fraction * Math.Pow(10.0, digits)))).Substring(1, digits);
 			return sign + text + fractionText;
 		}
 
