@@ -172,10 +172,12 @@ namespace bs160q
 					value = Math.Abs(value);
 					length--;
 				}
-				// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+				// A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer
+				// when the length leaves less room) carries into the integer part. Only the fraction is
 				// rounded: Math.Round on the whole number misrounds values such as 123.45 at one
 				// place.
-				if (decimals > 0 && LLt.RoundTo(Math.Min(decimals, 15), value % 1.0) >= 1.0)
+				int shown = Math.Min(decimals, length - LLt.LongToString(LLt.ToLong(Math.Floor(value))).Length - 1);
+				if (shown > 0 && LLt.RoundTo(Math.Min(shown, 15), value % 1.0) >= 1.0)
 				{
 					value = Math.Floor(value) + 1.0;
 				}
@@ -218,12 +220,12 @@ namespace bs160q
 							// value is already non-negative here, so value % 1.0 is the fraction
 							// in [0, 1).
 							double fraction = value % 1.0;
-							fraction = LLt.RoundTo(decimals, fraction);
 							int places = Math.Min(length, decimals);
+							fraction = LLt.RoundTo(places, fraction);
 							// Adding 1.0 before scaling keeps leading zeros, and Substring(1)
 							// drops the added '1'. Example: fraction 0.05 at 2 places gives 105,
 							// which becomes "05". places is also capped by the remaining length.
-							result = sign + digits + LLt.LongToString(LLt.ToLong(Math.Round((fraction + 1.0) * Math.Pow(10.0, (double)decimals)))).Substring(1, places);
+							result = sign + digits + LLt.LongToString(LLt.ToLong(Math.Round((fraction + 1.0) * Math.Pow(10.0, (double)places)))).Substring(1, places);
 						}
 					}
 				}
