@@ -1031,9 +1031,11 @@ namespace QueryRewriting
                 // The minus sign uses one position of the width.
                 length--;
             }
-            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+            // the length leaves less room) carries into the integer part. Only the fraction is
             // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-            if (decimals > 0 && this.RoundTo(Math.Min(decimals, 15), value % 1) >= 1.0)
+            int shown = Math.Min(decimals, length - this.ToText(this.ToLong(Math.Floor(value))).Length - 1);
+            if (shown > 0 && this.RoundTo(Math.Min(shown, 15), value % 1) >= 1.0)
             {
                 value = Math.Floor(value) + 1.0;
             }
@@ -1064,11 +1066,11 @@ namespace QueryRewriting
             length--;
             text += ".";
             double fraction = value % 1;
-            fraction = this.RoundTo(decimals, fraction);
             int digits = Math.Min(length, decimals);
+            fraction = this.RoundTo(digits, fraction);
             // Adding 1 keeps the leading zeros of the fraction, and Substring(1) drops that 1
             // again. For example, a fraction of 0.05 with 2 digits gives 105, which becomes "05".
-            return sign + text + this.ToText(this.ToLong(Math.Round((fraction + 1) * Math.Pow(10, decimals)))).Substring(1, digits);
+            return sign + text + this.ToText(this.ToLong(Math.Round((fraction + 1) * Math.Pow(10, digits)))).Substring(1, digits);
         }
         
         private long ToLong(double value)
