@@ -75,9 +75,11 @@ namespace dorvaTor {
                 num2--;
             }
 
-            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+            // the length leaves less room) carries into the integer part. Only the fraction is
             // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-            if (num3 > 0 && Round(num % 1, Math.Min(num3, 15)) >= 1.0) {
+            int num7 = Math.Min(num3, num2 - ToStr((long)Math.Floor(num)).Length - 1);
+            if (num7 > 0 && Round(num % 1, Math.Min(num7, 15)) >= 1.0) {
                 num = Math.Floor(num) + 1.0;
             }
             long num4 = (long)Math.Floor(num);
@@ -102,11 +104,11 @@ namespace dorvaTor {
                 num2--;
                 text2 += ".";
                 double num5 = num % 1;
-                num5 = Round(num5, num3);
                 int num6 = Math.Min(num2, num3);
+                num5 = Round(num5, num6);
                 // Adding 1 before scaling keeps leading zeros, and Substring(1) then removes the
                 // "1". For example, 0.05 at 2 places gives 105, then "05".
-                return text + text2 + ToStr(ToLong(Math.Round((num5 + 1) * Math.Pow(10.0, num3)))).Substring(1, num6);
+                return text + text2 + ToStr(ToLong(Math.Round((num5 + 1) * Math.Pow(10.0, num6)))).Substring(1, num6);
             }
         }
 
