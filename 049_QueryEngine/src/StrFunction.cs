@@ -62,9 +62,11 @@ namespace QueryEngine
 					// The minus sign takes one position of the width.
 					num2--;
 				}
-				// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+				// A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+				// the length leaves less room) carries into the integer part. Only the fraction is
 				// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-				if (num3 > 0 && RoundTo(System.Math.Min(num3, 15), num % 1.0) >= 1.0)
+				int num7 = System.Math.Min(num3, num2 - ToText(ToLong(System.Math.Floor(num))).Length - 1);
+				if (num7 > 0 && RoundTo(System.Math.Min(num7, 15), num % 1.0) >= 1.0)
 				{
 					num = System.Math.Floor(num) + 1.0;
 				}
@@ -97,11 +99,11 @@ namespace QueryEngine
 						num2--;
 						text2 += ".";
 						double num5 = num % 1.0;
-						num5 = RoundTo(num3, num5);
 						int num6 = System.Math.Min(num2, num3);
+						num5 = RoundTo(num6, num5);
 						// Adding 1.0 and then dropping the leading digit keeps leading zeros. A
 						// fraction of .05 at 2 digits becomes 105, which gives "05".
-						result = text + text2 + ToText(ToLong(System.Math.Round((num5 + 1.0) * System.Math.Pow(10.0, (double)num3)))).Substring(1, num6);
+						result = text + text2 + ToText(ToLong(System.Math.Round((num5 + 1.0) * System.Math.Pow(10.0, (double)num6)))).Substring(1, num6);
 					}
 				}
 			}
