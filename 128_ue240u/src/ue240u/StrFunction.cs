@@ -68,9 +68,11 @@ namespace ue240u
                 num2--;
             }
 
-            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+            // the length leaves less room) carries into the integer part. Only the fraction is
             // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-            if (num3 > 0 && Math.Round(num % 1.0, Math.Min(num3, 15)) >= 1.0)
+            int num7 = Math.Min(num3, num2 - ((long)Math.Floor(num)).ToString().Length - 1);
+            if (num7 > 0 && Math.Round(num % 1.0, Math.Min(num7, 15)) >= 1.0)
             {
                 num = Math.Floor(num) + 1.0;
             }
@@ -105,11 +107,11 @@ namespace ue240u
             num2--;
             text2 += ".";
             double num5 = num % 1.0;
-            num5 = Math.Round(num5, num3);
             int num6 = Math.Min(num2, num3);
+            num5 = Math.Round(num5, num6);
             // Adding 1 before scaling keeps leading zeros: 0.05 at 2 places gives 105, and
             // dropping the '1' leaves "05".
-            return text + text2 + ((long)Math.Round((num5 + 1.0) * Math.Pow(10.0, (double)num3))).ToString().Substring(1, num6);
+            return text + text2 + ((long)Math.Round((num5 + 1.0) * Math.Pow(10.0, (double)num6))).ToString().Substring(1, num6);
         }
     }
 }
