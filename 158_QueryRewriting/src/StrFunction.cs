@@ -73,9 +73,11 @@ namespace QueryRewriting
                 length--;
             }
 
-            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+            // the length leaves less room) carries into the integer part. Only the fraction is
             // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-            if(decimals > 0 && RoundTo(System.Math.Min(decimals, 15), number % 1.0) >= 1.0)
+            int shown = System.Math.Min(decimals, length - ToText(ToLong(System.Math.Floor(number))).Length - 1);
+            if(shown > 0 && RoundTo(System.Math.Min(shown, 15), number % 1.0) >= 1.0)
             {
                 number = System.Math.Floor(number) + 1.0;
             }
@@ -108,12 +110,12 @@ namespace QueryRewriting
             length--;
             result = result + ".";
             double fraction = number % 1.0;
-            fraction = RoundTo(decimals, fraction);
             int digits = System.Math.Min(length, decimals);
+            fraction = RoundTo(digits, fraction);
             // Adding 1.0 keeps leading zeros in the fraction: 0.05 with 2 digits gives 1.05*100 =
             // 105, "105", then Substring(1) gives "05". Digits is the smaller of the room left and
             // decimals.
-            return sign + result + ToText(ToLong(System.Math.Round((fraction + 1.0) * System.Math.Pow(10.0, decimals)))).Substring(1, digits);
+            return sign + result + ToText(ToLong(System.Math.Round((fraction + 1.0) * System.Math.Pow(10.0, digits)))).Substring(1, digits);
         }
 
         /// <summary>
