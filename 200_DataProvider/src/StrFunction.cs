@@ -69,9 +69,11 @@ namespace DataProvider {
                     // The minus sign uses one place of the total length.
                     length = (length - 1);
                 }
-                // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+                // A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+                // the length leaves less room) carries into the integer part. Only the fraction is
                 // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-                if (((decimals > 0) && (RoundDigits(System.Math.Min(decimals, 15), (number % 1)) >= 1.0))) {
+                int shown = System.Math.Min(decimals, length - ToText(Truncate(System.Math.Floor(number))).Length - 1);
+                if (((shown > 0) && (RoundDigits(System.Math.Min(shown, 15), (number % 1)) >= 1.0))) {
                     number = (System.Math.Floor(number) + 1.0);
                 }
                 whole = Truncate(System.Math.Floor(number));
@@ -104,13 +106,13 @@ namespace DataProvider {
                             digits = (digits + ".");
                             // This keeps only the fractional part of the now non-negative number.
                             fraction = (number % 1);
-                            fraction = RoundDigits(decimals, fraction);
                             places = System.Math.Min(length, decimals);
+                            fraction = RoundDigits(places, fraction);
                             // Adding 1 keeps leading zeros in the fraction. With fraction .05 and
                             // 2 places, 1.05×100=105, and dropping the first digit gives "05".
                             result = (((sign + digits) 
                                         + ToText(Truncate(System.Math.Round(((fraction + 1) 
-                                                * System.Math.Pow(10, decimals))))).Substring(1, places)));
+                                                * System.Math.Pow(10, places))))).Substring(1, places)));
                         }
                     }
                 }
