@@ -705,9 +705,12 @@ internal class RadiansFunction : ud
 				dest_length--;
 			}
 
-			// A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+			// A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+			// the length leaves less room) carries into the integer part. Only the fraction is
 			// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-			if ( dest_decimal > 0 && RoundDecimal( System.Math.Min( dest_decimal, 15 ), sourcenum % 1 ) >= 1.0 )
+			int shown = System.Math.Min( dest_decimal,
+				dest_length - ToText( ToLong( System.Math.Floor( sourcenum ) ) ).Length - 1 );
+			if ( shown > 0 && RoundDecimal( System.Math.Min( shown, 15 ), sourcenum % 1 ) >= 1.0 )
 				sourcenum = System.Math.Floor( sourcenum ) + 1.0;
 			long	intpart  = ToLong( System.Math.Floor( sourcenum) );
 			string storepart = "";
@@ -731,11 +734,11 @@ internal class RadiansFunction : ud
 				dest_length--;
 				storepart += ".";
 				double decimalpart = sourcenum % 1;
-				decimalpart = RoundDecimal( dest_decimal, decimalpart );
 				int remain_length = System.Math.Min( dest_length, dest_decimal );
+				decimalpart = RoundDecimal( remain_length, decimalpart );
 				// Adding 1 before scaling keeps leading zeros, which the Substring(1) then strips.
 				// For example, 0.05 with 2 places gives 105, and the result is ".05".
-				string s = ToText( ToLong( System.Math.Round( (decimalpart +1) * System.Math.Pow( 10, dest_decimal ) ) ) );
+				string s = ToText( ToLong( System.Math.Round( (decimalpart +1) * System.Math.Pow( 10, remain_length ) ) ) );
 				return	prefix + storepart + s.Substring( 1, remain_length );
 			}
 
