@@ -224,9 +224,11 @@ namespace EvdeFen.Drivers.SAPHANA {
                 iLength--;
             }
 
-            // A fraction that rounds up to 1 carries into the integer part. Only the fraction is
+            // A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
+            // the length leaves less room) carries into the integer part. Only the fraction is
             // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
-            if (iDecimal > 0 && trimLongDouble(Math.Min(iDecimal, 15), d % 1) >= 1.0) {
+            int iShown = Math.Min(iDecimal, iLength - convertToString(convertToLong(Math.Floor(d))).Length - 1);
+            if (iShown > 0 && trimLongDouble(Math.Min(iShown, 15), d % 1) >= 1.0) {
                 d = Math.Floor(d) + 1.0;
             }
             long integerPart = convertToLong(Math.Floor(d));
@@ -259,15 +261,15 @@ namespace EvdeFen.Drivers.SAPHANA {
             // The fraction is taken after the sign has been removed, so it is never negative here.
             double dDecimal = d % 1;
 
-            // the dDecimal portion might contain too many digits, so we need to trim it.
-            dDecimal = trimLongDouble(iDecimal, dDecimal);
+            // the dDecimal portion might contain too many digits, so we round it to the precision shown.
+            dDecimal = trimLongDouble(Math.Min(iLength, iDecimal), dDecimal);
 
             int iPrecision = (int)(Math.Min(iLength, iDecimal));
             // Worked example: 3.14159 with length 10 and 2 decimals gives "3", and 8 length is
             // left, so the precision is min(8, 2) = 2. Then (0.14 + 1) * 100 = 114, and dropping
             // the leading "1" gives "14", so the result is "3.14". The added 1 keeps leading zeros
             // of the fraction, so 0.05 becomes "105" and then "05".
-            return strSign + integerPartString + convertToString(convertToLong(Math.Round((dDecimal + 1) * Math.Pow(10.0d, iDecimal)))).Substring(1, iPrecision);
+            return strSign + integerPartString + convertToString(convertToLong(Math.Round((dDecimal + 1) * Math.Pow(10.0d, iPrecision)))).Substring(1, iPrecision);
         }
 
         static private long convertToLong(double data) {
