@@ -10,6 +10,7 @@ namespace Archiving
 		#region Interfaces.
 
 		ZipEngine engine;
+		ZipEngine activeEngine = null;
 
 		#endregion
 		#region Property fields.
@@ -807,6 +808,7 @@ namespace Archiving
 				// Encrypting and signing use a fresh engine each time, while decrypt and verify
 				// reuse the shared one, which ConfigureEngine resets first.
 				Process = new ZipEngine(this, eeo);
+				activeEngine = Process;
 				ConfigureEngine(Process);
 
 				Process.nV(plainText);
@@ -834,6 +836,7 @@ namespace Archiving
 			{
 
 				Process = new ZipEngine(this, eeo);
+				activeEngine = Process;
 				ConfigureEngine(Process);
 
 				Process.nV(plainText);
@@ -853,6 +856,7 @@ namespace Archiving
 		{
 			try
 			{
+				activeEngine = engine;
 				ConfigureEngine(engine);
 				engine.nV(cipherText);
 				engine.yu();
@@ -869,6 +873,7 @@ namespace Archiving
 		{
 			try
 			{
+				activeEngine = engine;
 				ConfigureEngine(engine);
 
 				// The detached signature is passed to the engine as an encoded configuration
@@ -909,10 +914,11 @@ namespace Archiving
 		}
 		public void SetRecipientUserId(string keyID, string userID, string name)
 		{
-			// Same fallback as SetUserId, here for the recipient key list.
-			if (ByteConverter.wM(recipientUserId) && engine.yo().Count > 0)
+			// Same fallback as SetUserId, here for the recipient key list of the engine in use.
+			ZipEngine current = (activeEngine != null) ? activeEngine : engine;
+			if (ByteConverter.wM(recipientUserId) && current.yo().Count > 0)
 			{
-				((PgpKey)engine.yo()[0]).SelectUserId(keyID);
+				((PgpKey)current.yo()[0]).SelectUserId(keyID);
 			}
 
 			if (this.eventSink != null) this.eventSink.SetRecipientUserId(keyID, userID, name);
