@@ -4,6 +4,7 @@ using System.Reflection;
 namespace ConnectionProperties {
     internal sealed class PgpMimeMessage : ConfigurableBase, IMessageHandler {
         private PgpEngine engine;
+        private PgpEngine activeEngine = null;
         private int engineKind = 1;
         private string providerPath = "";
         private string providerTypeName = "IPWorksGISBPGPProvider";
@@ -472,6 +473,7 @@ namespace ConnectionProperties {
                 // A fresh engine is created for each call, so no keys or settings carry over from
                 // a previous sign or encrypt.
                 worker = new PgpEngine(this, SyncRoot);
+                activeEngine = worker;
                 ConfigureEngine(worker);
                 worker.y(data);
                 bool encryptOnly = (!sign);
@@ -494,6 +496,7 @@ namespace ConnectionProperties {
             string error;
             try {
                 worker = new PgpEngine(this, SyncRoot);
+                activeEngine = worker;
                 ConfigureEngine(worker);
                 worker.y(data);
                 // L(true) is set on signing here and on verifying in VerifyWithEngine.
@@ -515,6 +518,7 @@ namespace ConnectionProperties {
         private bool VerifyWithEngine(byte[] signature, byte[] signedData) {
             string setting, error;
             try {
+                activeEngine = engine;
                 ConfigureEngine(engine);
                 // The detached signature is passed as a text setting, not as data, and the signed
                 // content is supplied as the input.
@@ -549,10 +553,11 @@ namespace ConnectionProperties {
             }
         }
         public void ForwardRecipientName(string name, string value, string extra) {
-            // The same rule applies to the first recipient entry on the engine's T list.
-            bool check = (!StringUtil.qR(recipientName) || !(engine.T().Count > 0));
+            // The same rule applies to the first recipient entry on the T list of the engine in use.
+            PgpEngine current = (activeEngine != null) ? activeEngine : engine;
+            bool check = (!StringUtil.qR(recipientName) || !(current.T().Count > 0));
             if (!check) {
-                ((PgpKeyInfo)(engine.T()[0])).F(name);
+                ((PgpKeyInfo)(current.T()[0])).F(name);
             }
             check = (handler == null);
             if (!check) {
