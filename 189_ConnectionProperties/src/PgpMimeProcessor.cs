@@ -526,6 +526,7 @@ namespace ConnectionProperties
                 // A fresh session is used for each call, so state from one encryption does not
                 // carry into the next.
                 PgpSession session = new PgpSession(this, EmptyBytes.dxr);
+                this.activeSession = session;
                 this.ConfigureSession(session);
                 session.Mu(data);
                 if (sign)
@@ -551,6 +552,7 @@ namespace ConnectionProperties
             try
             {
                 PgpSession session = new PgpSession(this, EmptyBytes.dxr);
+                this.activeSession = session;
                 this.ConfigureSession(session);
                 session.Mu(data);
                 session.G(true);
@@ -571,6 +573,7 @@ namespace ConnectionProperties
             {
                 // The shared verify session is reconfigured on each call, and ConfigureSession
                 // starts by resetting it with Qj().
+                this.activeSession = this.verifySession;
                 this.ConfigureSession(this.verifySession);
                 // The detached signature is handed over as an encoded configuration string and not
                 // as the data input. The signed bytes go in through Mu.
@@ -612,11 +615,12 @@ namespace ConnectionProperties
         }
         public void OnSender(string key, string detail, string extra)
         {
-            // Likewise, the reported key fills the first V() entry when no recipient key data is
-            // set.
-            if (StringUtil.Gp(this.recipientKeyData) && this.verifySession.V().Count > 0)
+            // Likewise, the reported key fills the first V() entry of the session in use when no
+            // recipient key data is set.
+            PgpSession session = (this.activeSession != null) ? this.activeSession : this.verifySession;
+            if (StringUtil.Gp(this.recipientKeyData) && session.V().Count > 0)
             {
-                ((PgpKeyEntry)this.verifySession.V()[0]).ImportKey(key);
+                ((PgpKeyEntry)session.V()[0]).ImportKey(key);
             }
             if (this.logSink != null)
             {
@@ -645,6 +649,7 @@ namespace ConnectionProperties
             }
         }
         private PgpSession verifySession;
+        private PgpSession activeSession = null;
         private int providerMode = 1;
         private string providerAssemblyPath = "";
         private string providerTypeName = "IPWorksGISBPGPProvider";
