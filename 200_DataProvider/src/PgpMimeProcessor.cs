@@ -10,6 +10,8 @@ namespace DataProvider {
 	internal sealed class PgpMimeProcessor : ByteConstants, IPgpEventHandler {
 		/// <summary>The built-in PGP processor.</summary>
 		private PgpMessageProcessor processor;
+		/// <summary>The processor doing the current job.</summary>
+		private PgpMessageProcessor activeProcessor = null;
 		/// <summary>The encryption mode; 0 uses an external PGP provider.</summary>
 		private int encryptionMode = 1;
 		/// <summary>The path to the PGP provider.</summary>
@@ -73,7 +75,7 @@ namespace DataProvider {
 			providerPath = "";
 			// This shared processor gets this instance as its listener, so its events come back
 			// through the Notify methods below. VerifyWithProcessor reuses it, and
-			// NotifyContentType and NotifyDisposition read its key stores.
+			// NotifyContentType reads its key stores.
 			processor = new PgpMessageProcessor(this, owner);
 			// The listener is optional. Anything that does not implement IPgpEventHandler is
 			// ignored, and events are then dropped silently.
@@ -566,6 +568,7 @@ namespace DataProvider {
 				// Each call uses a fresh processor, so these settings never reach the shared one
 				// used for verification.
 				PgpMessageProcessor pgp = new PgpMessageProcessor(this, P);
+				this.activeProcessor = pgp;
 				this.ConfigureProcessor(pgp);
 				pgp.SetInputMessage(data);
 				bool encryptOnly = !sign;
@@ -586,6 +589,7 @@ namespace DataProvider {
 		private byte[] SignWithProcessor(byte[] data) {
 			try {
 				PgpMessageProcessor pgp = new PgpMessageProcessor(this, P);
+				this.activeProcessor = pgp;
 				this.ConfigureProcessor(pgp);
 				pgp.SetInputMessage(data);
 				// A detached signature leaves the payload out of the output. The payload stays in
@@ -602,6 +606,7 @@ namespace DataProvider {
 		/// <summary>Verifies a PGP signature using the built-in processor.</summary>
 		private bool VerifyWithProcessor(byte[] signature, byte[] data) {
 			try {
+				this.activeProcessor = processor;
 				this.ConfigureProcessor(processor);
 				// The signature is passed as setting text instead of being set as the input.
 				string setting = "DetachedSignatureData=" + StringHelper.rf(StringHelper.q(8, signature));
@@ -644,11 +649,12 @@ namespace DataProvider {
 		/// <summary>Adds the reported key to the key ring if no recipient key id
 		/// is set, then forwards the event to the listener.</summary>
 		public void NotifyDisposition(string keyId, string value, string extra) {
-			// This runs only when no recipient key id was set and the key ring is not empty. The
-			// reported key id is then added to its first store.
-			bool skip = !StringHelper.yC(recipientKeyId) || !(processor.GetKeyRing().Count > 0);
+			// This runs only when no recipient key id was set and the key ring of the processor in
+			// use is not empty. The reported key id is then added to its first store.
+			PgpMessageProcessor current = (this.activeProcessor != null) ? this.activeProcessor : processor;
+			bool skip = !StringHelper.yC(recipientKeyId) || !(current.GetKeyRing().Count > 0);
 			if (!skip) {
-				((PgpKeyStore)processor.GetKeyRing()[0]).AddKeyById(keyId);
+				((PgpKeyStore)current.GetKeyRing()[0]).AddKeyById(keyId);
 			}
 			skip = this.eventHandler == null;
 			if (!skip) {
