@@ -309,10 +309,13 @@ namespace QueryEngine
                 valueWriter.W();
               }
             }
-            else if (this.columnIndex < tokenReader.I(depthMark))
+            else
             {
-              this.columnIndex++;
-              WriteColumn(nestedColumn, null);
+              while (this.columnIndex < tokenReader.I(depthMark))
+              {
+                this.columnIndex++;
+                WriteColumn(nestedColumn, null);
+              }
             }
           }
           else if (rowBuilder.I())
