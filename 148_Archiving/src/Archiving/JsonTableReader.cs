@@ -399,7 +399,7 @@ namespace Archiving {
                         else if (rowWriter.A() && ((this.hasColumnPrefix && StringUtil.iW(rowWriter.f(), path + "/" + JsonParserBase.i, true)) || global::StringUtil.L(rowWriter.f(), path)))
                         {
                             // With a columnKey, closing an object inside the row does not end the
-                            // row. It only pads a null cell while columnIndex is below the count
+                            // row. It only pads null cells while columnIndex is below the count
                             // read at lastDepth.
                             if (StringUtil.lS(this.columnKey) || !token.Equals("}"))
                             {
@@ -415,7 +415,7 @@ namespace Archiving {
 
                             else
                             {
-                                if (this.columnIndex < reader.ReadInt(lastDepth))
+                                while (this.columnIndex < reader.ReadInt(lastDepth))
                                 {
                                     this.columnIndex++;
                                     AddValue(this.columnKey, null);
