@@ -349,8 +349,8 @@ namespace QueryRewriting
 					}
 					else if (ColumnWriter.IsActive() && ((UseRowNodes && StringUtil2.LikeMatch(ColumnWriter.GetPath(), path + "/" + JsonSerializerBase.LikeWildcard, true)) || PathBuilder.IsExactMatch(ColumnWriter.GetPath(), path)))
 					{
-						// A "}" inside a named column stays in the same row and moves to the next
-						// column index, up to the item count at RowDepth. Anything else ends the
+						// A "}" inside a named column stays in the same row and writes a null for
+						// each column index up to the item count at RowDepth. Anything else ends the
 						// row and resets ColumnIndex to -1.
 						if (StringUtil2.IsNullOrEmpty(CurrentColumn) || !text.Equals("}"))
 						{
@@ -361,10 +361,13 @@ namespace QueryRewriting
 								ColumnWriter.TakeRow();
 							}
 						}
-						else if (ColumnIndex < JsonReader.GetItemCount(RowDepth))
+						else
 						{
-							ColumnIndex++;
-							WriteValue(CurrentColumn, null);
+							while (ColumnIndex < JsonReader.GetItemCount(RowDepth))
+							{
+								ColumnIndex++;
+								WriteValue(CurrentColumn, null);
+							}
 						}
 					}
 					else if (ObjectWriter.HasRows())
