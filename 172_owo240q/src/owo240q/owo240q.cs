@@ -1169,16 +1169,12 @@ namespace owo240q
             int digits = -1;
             // The fraction is converted only when "FF" is not at the start of the text. A digit
             // right after it gives the number of fraction places, for example "SS.FF3" becomes
-            // "SS.fff".
+            // "SS.fff". "FF" with no digit after it, including "FF" at the very end, is left as it is.
             int position = result.IndexOf("FF");
-            if (position > 0)
+            if (position > 0 && position + 2 < result.Length && char.IsDigit(result[position + 2]))
             {
-                // A format ending in "FF" has no character after it. With no digit, digits stays
-                // -1, the loop adds nothing and "FF" plus any following character is replaced by
-                // an empty string.
-                string digit = position + 2 < result.Length ? result.Substring(position + 2, 1) : "";
-                if (digit.Length > 0 && char.IsDigit(digit[0]))
-                    digits = digit[0] - '0';
+                char digit = result[position + 2];
+                digits = digit - '0';
                 Ruv fraction = new Ruv();
                 for (int i = 0; i < digits; i++)
                     fraction.xe("f");
@@ -1207,11 +1203,24 @@ namespace owo240q
                 else if (JQ.IM(option, "FIELD_DELIMITER"))
                     result.T = Unescape(value);
                 else if (JQ.IM(option, "DATE_FORMAT"))
+                {
+                    // AUTO is swapped for the same fixed patterns as in the inline options.
+                    if (JQ.IM(value, "AUTO"))
+                        value = "YYYY-MM-DD";
                     result.Q = On(value);
+                }
                 else if (JQ.IM(option, "TIME_FORMAT"))
+                {
+                    if (JQ.IM(value, "AUTO"))
+                        value = "HH24:MI:SS";
                     result.H = On(value);
+                }
                 else if (JQ.IM(option, "TIMESTAMP_FORMAT"))
+                {
+                    if (JQ.IM(value, "AUTO"))
+                        value = "YYYY-MM-DD HH24:MI:SS.FF3 TZH:TZM";
                     result.G = On(value);
+                }
                 else if (JQ.IM(option, "BINARY_FORMAT"))
                     result.U = value;
                 else if (JQ.IM(option, "ENCODING"))
