@@ -258,7 +258,7 @@ namespace dds240O {
 		}
 
 		public override void Xy(string namespaceUri, string localName, string qualifiedName, bool isEmpty) {
-			string name = WXH.o(qualifiedName);
+			string name = WXH.o(localName);
 			if (name.Equals("release")) {
 				release = text.Trim();
 			}
