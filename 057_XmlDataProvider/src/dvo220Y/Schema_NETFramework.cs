@@ -427,6 +427,20 @@ namespace dvo220Y
 						for (int i = 0; foreignKeys != null && i < foreignKeys.Length; i++)
 						{
 							gJL foreignKey = foreignKeys[i];
+							if (columnFilter.H != null)
+							{
+								if (!Jve.TJ(columnFilter.H,foreignKey.Y()))
+								{
+									continue;
+								}
+							}
+							else
+							{
+								if (columnFilter.u != null && !Jve.eA(columnFilter.u,foreignKey.Y()))
+								{
+									continue;
+								}
+							}
 							enZ row = new enZ(this.frr.Length);
 							row.Ep(this.frr.Length);
 							row.vw(KeyColumnsSchema.CatalogNameIndex,foreignKey.A());
