@@ -56,7 +56,7 @@ namespace ApiScript.Translation
         this.cursorHandle.SkipCount = request.o();
       }
       resultBuilder = new DirectSchemaGenerator(connection, this.commandSession, connection.CZ());
-      DocumentColumnMap columnMap = DocumentColumnMap.U(request, settings);
+      DocumentColumnMap columnMap = DocumentColumnMap.Create(request, settings);
       // One field gets the simple factory; several use the column map's columns for the array
       // factory.
       if (1 == request.RW().j()) {
