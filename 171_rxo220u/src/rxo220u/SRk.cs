@@ -27,10 +27,10 @@ namespace rxo220u {
         conn.checkIn(name);
       }
       catch (Exception e) {
-        // A failed check-in is printed but not rethrown, so the lines below still run and report
-        // "true".
+        // A failed check-in is printed but not rethrown; it returns before "true" is reported.
         SharePointHelper.destroyConnection(con, conn, e);
         SharePointHelper.printException(con, e);
+        return;
       }
 
       // One empty column with a single "*" row gives the caller a one-row result set.
