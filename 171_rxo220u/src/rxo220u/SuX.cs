@@ -373,8 +373,9 @@ namespace rxo220u
         }
 
         /// <summary>
-        /// Uploads the local file. When remoteName is empty, the remote name falls back to the last
-        /// path segment of the local file name, split at whichever of '\' or '/' comes later.
+        /// Uploads the local file. An empty remoteName is refused by ValidateFileNames, so the
+        /// fallback to the last path segment of the local file name, split at whichever of '\' or
+        /// '/' comes later, is not reached.
         /// </summary>
         public void QJ(string remoteName)
         {
