@@ -23,7 +23,7 @@ namespace ApiScript.Translation {
 			ObjectIdValue r;
 			// The ObjectId("...") wrapper is removed, and it must hold exactly 24 characters.
 			if (trimmedContent.StartsWith(Prefix) && trimmedContent.EndsWith("\")")) {
-				trimmedContent = StringUtility.f(content, Prefix.Length, trimmedContent.Length - 2);
+				trimmedContent = StringUtility.f(trimmedContent, Prefix.Length, trimmedContent.Length - 2);
 				if (trimmedContent.Length == 24) {
 					r = new ObjectIdValue(trimmedContent);
 				}
