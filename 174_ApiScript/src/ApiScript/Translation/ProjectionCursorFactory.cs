@@ -158,6 +158,9 @@ namespace ApiScript.Translation {
                 } else {
                     if (findCall.c() > 0) {
                         findCall.MN(".").MN(token);
+                        if (token.EndsWith(")")) {
+                            break;
+                        }
                     } else {
                         prefix.Add(token);
                     }
