@@ -100,6 +100,18 @@ namespace ApiScript.Translation {
             return false;
         }
 
+        /// <summary>
+        /// True when an array lies above the node; only array-object tables can read such a path.
+        /// </summary>
+        private static bool IsInsideArray(BsonNode node) {
+            for (BsonNode parent = node.Parent; parent != null; parent = parent.Parent) {
+                if (parent.Type == 4) {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         private static bool HasOnlyScalars(BsonNode node) {
             for (int index = 0; index < node.ChildCount(); index++) {
                 BsonNode child = node.GetChildAt(index);
@@ -136,7 +148,7 @@ namespace ApiScript.Translation {
                 this.pathBuilder.MN(CollectionSchemaBase.EscapePathSegment(node.Name, owner.GetSettings().PeriodsSeparator));
                 string tableName = this.pathBuilder.ToString();
                 if (!nestedTables.ContainsKey(tableName)) {
-                    nestedTables.j(tableName, "__" + tableName);
+                    nestedTables.j(tableName, (ContainsDocument(node) || IsInsideArray(node) ? "__" : "") + tableName);
                 }
                 for (int index = 0; index < node.ChildCount(); index++) {
                     // A detector limit of -1 scans every element; otherwise only the first K
