@@ -42,10 +42,10 @@ namespace ApiScript.Translation
 		}
 
         /// <summary>
-        /// Returns false as soon as one path starts with another path in the list, for example
-        /// "a.b" and "a"; an empty or single-item list gives true.
+        /// Returns false as soon as one path starts with another path in the list and the separator
+        /// g, for example "a.b" and "a"; an empty or single-item list gives true.
         /// </summary>
-        public static bool HasOverlappingPaths(ElementContainer d)
+        public static bool HasOverlappingPaths(ElementContainer d, char g = '.')
 		{
             bool flag = true;
 			for (int i = 0; i < d.RW().j(); i++)
@@ -58,8 +58,8 @@ namespace ApiScript.Translation
 					if (j != i)
 					{
 					    string e = document.K();
-						// This is a plain prefix test, so "ab" also counts as overlapping "a".
-						if (e.StartsWith(other.K()))
+						// A path overlaps another when it equals it or starts with it followed by g.
+						if (e == other.K() || e.StartsWith(other.K() + g))
 						{
 							flag2 = true;
 							break;
@@ -119,7 +119,7 @@ namespace ApiScript.Translation
             byte[] array = new byte[12];
             BsonDateTime now = BsonDateTime.o();
             // Only the low 32 bits are kept, so the value wraps instead of overflowing.
-            int value = (int)(4294967295L & (now.n() - ticks));
+            int value = (int)(4294967295L & ((now.n() - ticks) / TimeSpan.TicksPerSecond));
             array[0] = (byte)(value & 255);
             array[1] = (byte)(value >> 8 & 255);
             array[2] = (byte)(value >> 16 & 255);
@@ -153,7 +153,7 @@ namespace ApiScript.Translation
 
         /// <summary>
         /// Looks up the collection info from one source first and then from a second source; gives
-        /// Missing only when the second lookup throws.
+        /// Missing when the second lookup throws or finds nothing.
         /// </summary>
         public static CollectionKind GetCollectionKind(DatabaseSession d, string e, string g)
 		{
@@ -175,6 +175,10 @@ namespace ApiScript.Translation
 					info = handle2.n(g);
 				}
 				catch (Exception)
+				{
+					return CollectionKind.Missing;
+				}
+				if (info == null)
 				{
 					return CollectionKind.Missing;
 				}
@@ -511,9 +515,9 @@ namespace ApiScript.Translation
 				result = StringHelper.SB(text, 0);
 				return result;
 			case 19:
-				// Unlike the other cases this can throw, on null or bad text and under the current
-				// culture.
-				result = decimal.Parse(text);
+				// Unlike the other cases this can throw, on null or bad text; the invariant
+				// culture is used.
+				result = decimal.Parse(text, CultureInfo.InvariantCulture);
 				return result;
 			}
 			result = text;
