@@ -166,7 +166,7 @@ namespace ApiScript.Translation {
             // Reading the collections fills both lists, so this can also load tables that were not
             // yet cached.
             if (views.Fx() == 0) {
-                ReadCollections(tables, views);
+                ReadCollections(tables.Fx() == 0 ? tables : new ChunkList<string[]>(), views);
             }
             if (views.Fx() == 0) {
                 return new CollectionInfo[0];
