@@ -30,8 +30,8 @@ namespace ApiScript.Translation
                 {
                     "Status"
                 }, null, null, null);
-                // Six columns are paired with seven placeholders, @p0 to @p6, while
-                // QueryByParameters binds only p0 to p5.
+                // Six columns are paired with six placeholders, @p0 to @p5, which
+                // QueryByParameters binds as p0 to p5.
                 this.insertCommand = base.n(new string[]
                 {
                     "Catalog",
@@ -47,8 +47,7 @@ namespace ApiScript.Translation
                     new LiteralExpression("@p2"),
                     new LiteralExpression("@p3"),
                     new LiteralExpression("@p4"),
-                    new LiteralExpression("@p5"),
-                    new LiteralExpression("@p6")
+                    new LiteralExpression("@p5")
                 });
                 // Unfiltered select that BuildQuery copies and then narrows with its own WHERE
                 // clause.
