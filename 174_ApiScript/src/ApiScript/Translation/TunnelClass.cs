@@ -437,6 +437,7 @@ namespace ApiScript.Translation {
 		private IUpdateWriter updateOperation = null;
 		private IUpdateWriter deleteOperation = null;
 		private IUpdateWriter currentOperation = null;
+		private bool batchExecuted = false;
 		private FileFinder fileFinder;
 		private ColumnMap<string, bool> schemaFileCache;
 		private ColumnMap<string, CacheEntry> entryCache;
@@ -876,6 +877,7 @@ namespace ApiScript.Translation {
 		/// writer becomes the current one that the later batch calls use.
 		/// </summary>
 		public void AddBatchCommand(ExecutionRequest request, CacheEntry entry) {
+			this.StartNextBatch();
 			if (entry.z() != null) {
 				this.insertOperation.AddBatchCommand(request, entry);
 				this.currentOperation = this.insertOperation;
@@ -890,7 +892,15 @@ namespace ApiScript.Translation {
 			}
 		}
 
+		private void StartNextBatch() {
+			if (this.batchExecuted) {
+				this.currentOperation = null;
+				this.batchExecuted = false;
+			}
+		}
+
 		public void AppendBatchCommand(ExecutionRequest request, CacheEntry entry, ParameterList parameters) {
+			this.StartNextBatch();
 			// This applies only at the start of a batch. If a schema file (name.rsd) exists for
 			// the table, a cached entry for the same query text replaces the given one. The lookup
 			// result is cached per file name.
@@ -936,9 +946,9 @@ namespace ApiScript.Translation {
 			}
 
 			this.currentOperation.ExecuteBatch();
-			// This is cleared after execution, so GetBatchUpdateCounts and the other getters throw
-			// if called after ExecuteBatch.
-			this.currentOperation = null;
+			// The current operation stays available for GetBatchUpdateCounts and the other
+			// getters, and is cleared when the next batch starts.
+			this.batchExecuted = true;
 		}
 
 		public int[] GetBatchUpdateCounts() {
