@@ -95,9 +95,12 @@ namespace ApiScript.Translation {
                             } else {
                                 value = new TypedValue(ValueKind.String, text);
                             }
-                            // The lookup expects every column to have a literal; columns that kept
-                            // their own expression have none registered.
-                            literals.U(column.K()).o(value);
+                            // Only columns with a registered literal are refilled; columns that kept
+                            // their own expression have none registered and stay as they are.
+                            LiteralExpression literal = literals.U(column.K());
+                            if (literal != null) {
+                                literal.o(value);
+                            }
                         }
                     }
                     WriteUpdate(writer, index, filter, values, table);
