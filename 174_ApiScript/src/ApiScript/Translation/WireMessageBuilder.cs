@@ -476,6 +476,7 @@ namespace ApiScript.Translation {
 		/// </summary>
 		private static string[] UncompressibleCommands = new string[] {
 			"hello",
+			"isMaster",
 			"authenticate",
 			"saslStart",
 			"saslContinue",
