@@ -266,7 +266,7 @@ namespace ApiScript.Translation
 					// The column name is split on the first character of PeriodsSeparator and
 					// rejoined with dots, so a nested field reaches the server as a dotted path.
 					bsonBuilder.BeginSimpleElement(FieldPathNode.BuildPath(FieldPathNode.ParseNodes(new string[] {element.A()}, new string[] {element.A()}, ",", Options.PeriodsSeparator[0]), "."), 16);
-					if (element.w() == SortOrder.a_Descending)
+					if (element.w() == SortOrder.Ascending)
 					{
 						bsonBuilder.SetValue("1");
 					}
@@ -809,7 +809,7 @@ namespace ApiScript.Translation
 					}
 
 					bsonBuilder.BeginSimpleElement(field, 16);
-					if (element.w() == SortOrder.a_Descending)
+					if (element.w() == SortOrder.Ascending)
 					{
 						bsonBuilder.SetValue("1");
 					}
