@@ -6,7 +6,7 @@ namespace dgp150N
 	{
 		public string cq()
 		{
-			string StringResult = "<rsb:info desc='Executes a delete against the database.'>" + "<input name='server' desc='The server address' required='true' default='127.0.0.1' />" + "<input name='port' desc='The server port' default='27017' />" + "<input name='timeout' desc='TBD.' default='30' />" + "<input name='user' desc='The username for authentication' />" + "<input name='password' desc='The password for authentication' />" + "<input name='database' desc='The database name' required='true' />" + "<input name='collection' desc='The collection name.' required='true' />" + NxJ.J("Delete", "") + "<input name='singleremove' desc='If set 'true', the database will remove only the first matching document in the collection. Otherwise all matching documents will be removed' default='false' />" + NxJ.x("Delete") + "</rsb:info>";
+			string StringResult = "<rsb:info desc='Executes a delete against the database.'>" + "<input name='server' desc='The server address' required='true' default='127.0.0.1' />" + "<input name='port' desc='The server port' default='27017' />" + "<input name='timeout' desc='TBD.' default='30' />" + "<input name='user' desc='The username for authentication' />" + "<input name='password' desc='The password for authentication' />" + "<input name='database' desc='The database name' required='true' />" + "<input name='collection' desc='The collection name.' required='true' />" + NxJ.J("Delete", "") + "<input name='singleremove' desc='If set \"true\", the database will remove only the first matching document in the collection. Otherwise all matching documents will be removed' default='false' />" + NxJ.x("Delete") + "</rsb:info>";
 			return StringResult;
 		}
 
