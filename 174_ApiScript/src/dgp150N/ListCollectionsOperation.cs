@@ -54,7 +54,7 @@ namespace dgp150N
 		}
 		
 		/// <summary>
-		/// Legacy names have the form "db.coll"; result[1] is returned, so "db.a.b" gives "a".
+		/// Legacy names have the form "db.coll"; the part after the first dot is returned, so "db.a.b" gives "a.b".
 		/// </summary>
 		private static string GetCollectionName(object listCollectionName, bool stripOutSystem)
 		{
@@ -84,7 +84,7 @@ namespace dgp150N
 						{
 							return null;
 						}
-						return result[1];
+						return str.Substring(str.IndexOf('.') + 1);
 					}
 				}
 			}
