@@ -157,7 +157,7 @@ namespace dgp150N
 
 		private string SelectDatabase(string dbName, string authDbName)
 		{
-			string retVal = dbName;
+			string retVal = dbName ?? this._connection.C();
 			
 			if (!NSQ.Pa(authDbName))
 			{
