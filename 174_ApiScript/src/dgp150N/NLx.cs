@@ -61,6 +61,7 @@ namespace dgp150N
 					}
 				}
 				reader.Rq();
+				reader = null;
 				// What follows the last separator is always emitted as a final line, even when
 				// empty. A file ending in the separator therefore yields a trailing empty record.
 				context.cP("data", dgp129N.NLW.A(pending, encoding));
@@ -70,6 +71,13 @@ namespace dgp150N
 			catch (IOException ex2)
 			{
 				throw new dgp129N.NaQ("file:read", dgp129N.NLW.F(ex2));
+			}
+			finally
+			{
+				if (reader != null)
+				{
+					reader.Rq();
+				}
 			}
 		}
 
