@@ -28,10 +28,10 @@ namespace dgp150N
             + NxJ.J("Update", "required='true'")
 
             // Down the line params.
-            + "<input name='upsert' desc='If set 'true', the data"
+            + "<input name='upsert' desc='If set \"true\", the data"
             + " will insert the supplied document into the collection"
             + " if no matching document is found.' default='false' />"
-            + "<input name='multiupdate' desc='If set 'true'"
+            + "<input name='multiupdate' desc='If set \"true\""
             + " the data will update all matching documents in the collection,"
             + " otherwise only updates the first matching document.' default='false' />"
             + NxJ.x("Update")
