@@ -191,7 +191,10 @@ namespace dgp150N
 
                         // A sampling limit is passed here and no values list, so this call only
                         // registers columns and stores nothing.
-                        FlattenDocument(document, rowIndex, sampling, columns, columnInfos, null, "", flattenArraysCount, flattenArraysMap, useJsonExtract, strictMode);
+                        if (document != null)
+                        {
+                            FlattenDocument(document, rowIndex, sampling, columns, columnInfos, null, "", flattenArraysCount, flattenArraysMap, useJsonExtract, strictMode);
+                        }
                     }
                     else if (rowIndex < sampling)
                     {
