@@ -52,10 +52,11 @@ namespace dgp150m {
             mys selector = null;
             try {
                 // An empty selector falls back to mys.cbw. A selector that fails to parse is
-                // logged and left null.
+                // logged and the error is rethrown.
                 selector = myf.x(selectorStr) ? mys.cbw : mys.u(selectorStr);
             } catch (mjo ee) {
                 l(ee, mDn.I);
+                throw;
             }
 
             mDf manager = R(Q);
@@ -201,11 +202,12 @@ namespace dgp150m {
                 string document = Q.DN("documents", n);
                 k("document " + n + ": " + document);
                 try {
-                    // A document that fails to parse is logged and left null in the array; the
-                    // insert still goes ahead with it.
+                    // A document that fails to parse is logged and the error is rethrown, so
+                    // the insert does not go ahead.
                     documents[n] = mys.u(document);
                 } catch (mjo ee) {
                     l(ee, mDn.C);
+                    throw;
                 }
             }
 
