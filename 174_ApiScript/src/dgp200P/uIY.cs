@@ -57,7 +57,7 @@ namespace dgp200P
                 this.reply = urE.a(this.resp, requestID);
             }
             this.ReadResponse(this.resp);
-            check = !this.harness.D();
+            check = this.harness.D();
             bool result;
             if (check)
             {
