@@ -57,6 +57,7 @@ namespace dgp200P
 							}
 							catch (System.Exception)
 							{
+								throw;
 							}
 							lEN rvalue = new lEN(new lEh(lET.cHc, value));
 							// The "_id" column becomes the filter and never goes into "$set"; a
