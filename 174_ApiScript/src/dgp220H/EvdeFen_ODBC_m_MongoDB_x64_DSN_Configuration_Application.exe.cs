@@ -54,10 +54,10 @@ namespace dgp220H
 			short num = 0;
 			OdbcRegistry.SQLGetConfigMode(ref num);
 			TOK result = default(TOK);
-			// With 4-byte pointers the process is 32-bit, and the config mode maps onto the User
-			// and Drivers flags. A 64-bit process maps the same modes onto DataSources and
+			// With 8-byte pointers the process is 64-bit, and the config mode maps onto the User
+			// and Drivers flags. A 32-bit process maps the same modes onto DataSources and
 			// DriversWith64On32.
-			bool flag = System.IntPtr.Size != 8;
+			bool flag = System.IntPtr.Size == 8;
 			if (flag)
 			{
 				short num2 = num;
