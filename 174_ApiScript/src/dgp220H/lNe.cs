@@ -76,8 +76,8 @@ namespace dgp220H {
                 }
             }
 
-            // For SRV addresses, a probe failure from this or an earlier call aborts here instead
-            // of connecting anyway.
+            // For SRV addresses, a probe failure of every member aborts here instead of connecting
+            // anyway.
             if (yh.o(entry.w.h, lNj.E, true) && (null != lastError)) {
                 throw lastError;
             }
@@ -131,6 +131,7 @@ namespace dgp220H {
         }
 
         private lNX ResolveMember(lNl entry, lNy readPreference) {
+            lastError = null;
             // With a single member there is nothing to probe.
             if (1 == entry.l.bc()) {
                 return new lNX(entry.l.Ay(0).e.h, entry.l.Ay(0).e.f);
@@ -161,6 +162,7 @@ namespace dgp220H {
                     if (isSrv) {
                         // For SRV seeds the first member that opens is used directly, with no
                         // status query.
+                        lastError = null;
                         break;
                     }
 
@@ -177,9 +179,9 @@ namespace dgp220H {
                     }
 
                     XgT statusQuery = XgT.w(
-                    "SELECT m._id, m.name, m.stateStr, " +
+                    "SELECT m._id, m.name, m.stateStr " +
                     "FROM [$cmd.members] AS m " +
-                    "JOIN [$cmd] AS b ON a.P_id = b._id");
+                    "JOIN [$cmd] AS b ON m.P_id = b._id");
 
                     lgw select = lgw.T(statusQuery.I());
                     lgj tableRef = lgj.T(statusQuery.I().bl());
@@ -203,6 +205,7 @@ namespace dgp220H {
             }
 
             if (isSrv && (index < entry.l.bc())) {
+                connection.G();
                 return new lNX(entry.l.Ay(index).e.h, entry.l.Ay(index).e.f);
             }
 
