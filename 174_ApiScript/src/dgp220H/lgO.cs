@@ -64,6 +64,7 @@ namespace dgp220H
 		protected lgO(byte[] token, lgs mechanism, lgD encryption)
 		{
 			E = encryption;
+			encryptionRequired = mechanism.m();
 			S = mechanism.j();
 			lyO reader = new lyO(token);
 			W = new lgi(reader);
