@@ -424,6 +424,9 @@ namespace dgp230B {
 			if (hasMore) {
 				int nextRequestId = current.NextRequestId;
 				MongoDBBatchCursor.Batch next = batches.X(string.Concat((object)nextRequestId));
+				if (null == next.Rows) {
+					LoadBatch(next);
+				}
 				current = next;
 				cursorId = next.CursorId;
 				rowIndex = -1;
@@ -1078,8 +1081,9 @@ namespace dgp230B {
 			jWj[] allColumns = reader.Te(table, collection);
 			Psk<ProjectionField> fields = find.ParseProjection();
 			jWj[] selected = null;
-			// An empty projection selects every column; otherwise a column is kept when its name
-			// matches a field, and the kept columns get new ordinals from zero.
+			// An empty projection selects every column; otherwise a column is kept when the first
+			// field matching its name includes it, or, when no field includes any column, when no
+			// field excludes it. The kept columns get new ordinals from zero.
 			if (fields.Ar() == 0) {
 				selected = allColumns;
 			} else {
@@ -1088,19 +1092,31 @@ namespace dgp230B {
 				for (int i = 0; i < allColumns.Length; i++) {
 					jWj column = allColumns[i];
 					jWj match = null;
+					bool excluded = false;
+					bool anyIncluded = false;
 					vvc<ProjectionField> enumerator = fields.c();
 					try {
 						while (enumerator.MoveNext()) {
 							ProjectionField field = enumerator.Current;
-							if (Ga.uQ(column.a(), field.Name) || Ga.WW(column.a(), field.Name, false)) {
-								match = column;
-								break;
+							if (field.Include) {
+								anyIncluded = true;
+							}
+							if (match == null && !excluded &&
+								(Ga.uQ(column.a(), field.Name) || Ga.WW(column.a(), field.Name, false))) {
+								if (field.Include) {
+									match = column;
+								} else {
+									excluded = true;
+								}
 							}
 						}
 					} finally {
 						if (enumerator != null) {
 							((System.IDisposable)enumerator).Dispose();
 						}
+					}
+					if (match == null && !excluded && !anyIncluded) {
+						match = column;
 					}
 					if (match != null) {
 						selectedList.i(new jWj(ordinal++, match));
