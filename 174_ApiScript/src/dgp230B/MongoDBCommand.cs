@@ -171,6 +171,14 @@ namespace dgp230B
                         while (enumerator.MoveNext())
                         {
                             PTG column = enumerator.Current;
+                            // A column that kept its own expression has no mapping entry and
+                            // takes no row value.
+                            PNe target = mapping.X(column.U());
+                            if (target == null)
+                            {
+                                continue;
+                            }
+
                             // Row values are looked up by the column name as converted by Ga.UX,
                             // which may differ from the raw column name.
                             var name = Ga.UX(column.U());
@@ -192,9 +200,8 @@ namespace dgp230B
                                 parameterValue = new PNu(PNO.OTHER, value);
                             }
 
-                            // Every column here must have a mapping entry, so a column that kept
-                            // its own expression makes this lookup come back empty.
-                            mapping.X(column.U()).TF(parameterValue);
+                            // Every column that reaches this point has a mapping entry.
+                            target.TF(parameterValue);
                         }
                     }
                     finally
