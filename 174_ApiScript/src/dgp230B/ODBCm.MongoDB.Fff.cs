@@ -430,7 +430,7 @@ namespace dgp230B {
 				return;
 			}
 			PcF from = statement.AY();
-			if ( !from.cD() ) {
+			if ( !from.cD() || from.co() ) {
 				return;
 			}
 			// If metadata lookup fails, there are no key columns, and the checks below never fire
