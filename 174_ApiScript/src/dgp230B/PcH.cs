@@ -141,6 +141,8 @@ namespace dgp230B {
 			chj = (other.chj == null) ? null : (PTX)other.chj.Ag();
 			chk = other.chk;
 			chl = other.chl;
+			s = other.s;
+			chm = other.chm;
 		}
 	}
 }
