@@ -1051,7 +1051,7 @@ namespace dgp230B
               vvG dataRow = new vvG();
               // The row is presized to hold one slot per key column plus one per data column, so
               // FillMultipleUpdateData can set slots by index.
-              dataRow.b(keyColumns.m() + dataColumns.Length);
+              dataRow.b((keyColumns == null ? 0 : keyColumns.m()) + dataColumns.Length);
               FillMultipleUpdateData(keyColumns, dataColumns, dataCountMap, dataRow);
 
               Psk<object> dataCollection = new Psk<object>();
@@ -1252,7 +1252,7 @@ namespace dgp230B
           int parameterCount = relatedParameters.m() + 1;
 
           jQB modifiedKeyColumns = new jQB();
-          for (int index = 0; index < keyColumns.m(); index++)
+          for (int index = 0; keyColumns != null && index < keyColumns.m(); index++)
           {
               PTG baseKeyColumn = keyColumns.f(index);
               if (baseKeyColumn.sN() is PLX || baseKeyColumn.sN() is PLb)
