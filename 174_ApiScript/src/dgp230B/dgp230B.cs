@@ -282,7 +282,10 @@ namespace dgp230B
       }
       else if(node is PLD||node is PNk||node is PLP)
       {
-        node.TT(Qualify(node.AY(),context));
+        if(context!=null)
+        {
+          node.TT(Qualify(node.AY(),context));
+        }
         PcH subquery;
         if(node is PLD)
         {
