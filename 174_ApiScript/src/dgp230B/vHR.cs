@@ -218,7 +218,7 @@ namespace dgp230B {
             } catch (System.Exception e) {
                 // Any failure is wrapped in yR so the caller can recognise a readHeader failure
                 // and suggest SSL.
-                throw new yR(null, Ga.Ld(e), e);
+                throw new yR("readHeader", Ga.Ld(e), e);
             }
 
             vsD result = response.L().xg(0);
