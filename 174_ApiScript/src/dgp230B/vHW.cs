@@ -267,7 +267,7 @@ namespace dgp230B
         {
             if (this.views.Ar() == 0)
             {
-                m(this.collections, this.views);
+                m(this.collections.Ar() == 0 ? this.collections : new Psk<string[]>(), this.views);
             }
 
             jPX[] array;
