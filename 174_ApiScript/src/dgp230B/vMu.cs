@@ -266,10 +266,10 @@ namespace dgp230B
 					{
 						bool grouped = false;
 						string argumentName = ((PTG)argument).U();
-						PTb<PTX> groupItems = T.o();
+						PTb<PTX> groupItems = T != null ? T.o() : null;
 						try
 						{
-							while (groupItems.MoveNext())
+							while (groupItems != null && groupItems.MoveNext())
 							{
 								PTX groupItem = groupItems.Current;
 								if (groupItem is PLX && Ga.uQ(((PLX)groupItem).U(), argumentName))
@@ -391,10 +391,10 @@ namespace dgp230B
 						}
 						bool grouped = false;
 						string argumentName = ((PTG)argument).U();
-						PTb<PTX> groupItems = T.o();
+						PTb<PTX> groupItems = T != null ? T.o() : null;
 						try
 						{
-							while (groupItems.MoveNext())
+							while (groupItems != null && groupItems.MoveNext())
 							{
 								PTX groupItem = groupItems.Current;
 								if (groupItem is PLX && Ga.uQ(((PLX)groupItem).U(), argumentName))
