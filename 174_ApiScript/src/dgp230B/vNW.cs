@@ -208,6 +208,9 @@ namespace dgp230B {
           // unable to determine.
           return vNb.AH;
         }
+        if (info == null) {
+          return vNb.AH;
+        }
       }
       // Maps NativeTableType to a table kind; any text not listed falls through to WH.
       string type = info.TQ("NativeTableType");
