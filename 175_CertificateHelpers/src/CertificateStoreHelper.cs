@@ -670,10 +670,12 @@ namespace CertificateHelpers
                 // from the converted array.
                 UInt32[] algorithmIds = (UInt32[]) algorithms.ToArray(typeof(UInt32));
                 credential.y = (UInt32) algorithmIds.Length;
-                fixed (UInt32* algorithmPtr = algorithmIds)
+                UInt32* algorithmPtr = stackalloc UInt32[algorithmIds.Length];
+                for (int index = 0; index < algorithmIds.Length; index++)
                 {
-                    credential.b = algorithmPtr;
+                    algorithmPtr[index] = algorithmIds[index];
                 }
+                credential.b = algorithmPtr;
             }
             credentials = new SecHandle();
             status = SecurityBase.AcquireCredentialsHandle(null, packageName, direction, null, (void*) &credential, 0, 0, credentials, (void*) &expiry);
