@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 namespace CertificateHelpers
 {
 	internal class ConnectorSettings:CertificateValidator, IConnectorOperations
@@ -257,7 +258,7 @@ namespace CertificateHelpers
 					builder.mN("<keyValues>");
 					for (int index=0; index < keys.Length; index++)
 					{
-						builder.mN("<stringItem>").mN(keys[index]).mN("</stringItem>");
+						builder.mN("<stringItem>").mN(SecurityElement.Escape(keys[index])).mN("</stringItem>");
 					}
 					builder.mN("</keyValues>");
 					builder.mN("</leadSelector>");
@@ -284,7 +285,8 @@ namespace CertificateHelpers
 						{
 							throw new MarketoException2("MarketoOpsLeads", "Invalid operator. StaticListName must be specified using the '=' operator.");
 						}
-						builder.mN("<staticListName>").mN(filters.G("StaticListName")).mN("</staticListName>");
+						string listName=SecurityElement.Escape(filters.G("StaticListName"));
+						builder.mN("<staticListName>").mN(listName).mN("</staticListName>");
 						filters.I("StaticListName");
 					}
 					builder.mN("</leadSelector>");
@@ -379,25 +381,25 @@ namespace CertificateHelpers
 				// attrName/attrValue pair inside leadAttributeList.
 				if (name.ToLower().Equals("id"))
 				{
-					record.mN("<Id>").mN(value).mN("</Id>");
+					record.mN("<Id>").mN(SecurityElement.Escape(value)).mN("</Id>");
 				}
 				else if (name.ToLower().Equals("email"))
 				{
-					record.mN("<Email>").mN(value).mN("</Email>");
+					record.mN("<Email>").mN(SecurityElement.Escape(value)).mN("</Email>");
 				}
 				else if (name.ToLower().Equals("foreignsystype"))
 				{
-					record.mN("<ForeignSysType>").mN(value).mN("</ForeignSysType>");
+					record.mN("<ForeignSysType>").mN(SecurityElement.Escape(value)).mN("</ForeignSysType>");
 				}
 				else if (name.ToLower().Equals("foreignsyspersonid"))
 				{
-					record.mN("<ForeignSysPersonId>").mN(value).mN("</ForeignSysPersonId>");
+					record.mN("<ForeignSysPersonId>").mN(SecurityElement.Escape(value)).mN("</ForeignSysPersonId>");
 				}
 				else
 				{
 					attributeList.mN("<attribute>");
-					attributeList.mN("<attrName>").mN(name).mN("</attrName>");
-					attributeList.mN("<attrValue>").mN(value).mN("</attrValue>");
+					attributeList.mN("<attrName>").mN(SecurityElement.Escape(name)).mN("</attrName>");
+					attributeList.mN("<attrValue>").mN(SecurityElement.Escape(value)).mN("</attrValue>");
 					attributeList.mN("</attribute>");
 				}
 			}
