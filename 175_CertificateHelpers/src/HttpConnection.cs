@@ -826,8 +826,10 @@ namespace CertificateHelpers
 						}
 						var contentType = client.GetContentType();
 						// A content type set earlier, such as through SetRawHeader, is kept. The
-						// form type is only a default.
-						if (Text2.IsNullOrEmpty(contentType))
+						// form type is only a default, and it also replaces the multipart type left
+						// by an earlier upload or multipart post.
+						if (Text2.IsNullOrEmpty(contentType)
+							|| contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
 						{
 							client.SetContentType("application/x-www-form-urlencoded");
 						}
