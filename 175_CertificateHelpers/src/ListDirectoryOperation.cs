@@ -76,7 +76,7 @@ namespace CertificateHelpers
 					if (separatorIndex != -1)
 					{
 						path = context.pf(StringHelper.w(rawPath, 0, separatorIndex));
-						this.mask = StringHelper.w(rawPath, 0, rawPath.Length);
+						this.mask = StringHelper.w(rawPath, separatorIndex + PathHelper.u().Length, rawPath.Length);
 					}
 					else
 					{
