@@ -414,9 +414,9 @@ namespace CertificateHelpers
                 }
             }
             AttributeBag[] selected = this.SelectAll(tableName, where, true);
-            // Assumes at least one source row; the paging token from the last source row moves to
-            // the last result row.
-            string nextPage = sourceRows.T(sourceRows.P() - 1).GetAttr("rows@next");
+            // With no source rows there is no paging token; otherwise the paging token from the
+            // last source row moves to the last result row.
+            string nextPage = sourceRows.P() > 0 ? sourceRows.T(sourceRows.P() - 1).GetAttr("rows@next") : null;
             ItemList<AttributeBag> list = new ItemList<AttributeBag>();
             bool flag2 = selected != null && selected.Length > 0;
             if (flag2)
