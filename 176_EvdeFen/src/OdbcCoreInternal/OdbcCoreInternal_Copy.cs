@@ -112,12 +112,13 @@ namespace OdbcCoreInternal
                 throw CoreProviderExceptions.Exception("Registry", CoreProviderExceptions.DSN_TOO_LONG, new object[] { dsn, DSN_MAX_LEN });
             }
 
-            // Both user bits map to one HKEY_CURRENT_USER key, so a single User32 write covers
-            // either. The machine scopes use separate 32- and 64-bit keys, so All (15) makes three
-            // writes.
+            // Both user bits map to one HKEY_CURRENT_USER key, so a single write covers either;
+            // User64 alone picks the 64-bit driver list. The machine scopes use separate 32- and
+            // 64-bit keys, so All (15) makes three writes.
             if ((type & ODBCDSNTypes.User) > 0)
             {
-                new ODBCRegistry(ODBCDSNTypes.User32).CreateDSN(dsn, driver);
+                new ODBCRegistry((type & ODBCDSNTypes.User) == ODBCDSNTypes.User64
+                    ? ODBCDSNTypes.User64 : ODBCDSNTypes.User32).CreateDSN(dsn, driver);
             }
 
             if ((type & ODBCDSNTypes.LocalMachine32) > 0)
