@@ -13,9 +13,9 @@ namespace mivavik170S {
             h = new Idk(y, IIX.R, G.w);
             h.p = -1;
             IOJ source;
-            // The reply shape depends on the server version values: below 3 or 5 the rows are read
+            // The reply shape depends on the server version values: below 3.5 the rows are read
             // from "result", otherwise from "cursor.firstBatch".
-            if (G.E.k < 3 || G.E.Y < 5) {
+            if (G.E.k < 3 || (G.E.k == 3 && G.E.Y < 5)) {
                 source = IOJ.L(new SqlTable(IIX.R + ".result"));
             } else {
                 source = IOJ.L(new SqlTable(IIX.R + ".cursor.firstBatch"));
