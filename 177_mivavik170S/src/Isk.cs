@@ -146,25 +146,42 @@ namespace mivavik170S
 
             if (state == 502)
             {
+                bool vInQuote = quote != '\0';
                 bool[] vJsonObjectFlag = new bool[1];
                 // A '{' or '[' starts a nested container parsed in full by b, which also moves
                 // index past it.
-                object vJsonObject = b(iChar, vJsonObjectFlag);
+                object vJsonObject = null;
+                if (!vInQuote)
+                {
+                    vJsonObject = b(iChar, vJsonObjectFlag);
+                }
                 if (vJsonObjectFlag[0])
                 {
                     value = vJsonObject;
                 }
                 else
                 {
-                    if (iChar == '(')
+                    if (IsQuote(iChar) && !this.escaped)
+                    {
+                        if (quote == '\0')
+                        {
+                            quote = iChar;
+                        }
+                        else if (quote == iChar)
+                        {
+                            quote = '\0';
+                        }
+                    }
+                    else if (iChar == '(' && !vInQuote)
                     {
                         depth++;
                     }
-                    else if (iChar == ')')
+                    else if (iChar == ')' && !vInQuote)
                     {
                         depth--;
                     }
-                    if (iChar == ',' && depth == 0)
+                    this.escaped = vInQuote && !this.escaped && iChar == '\\';
+                    if (iChar == ',' && depth == 0 && !vInQuote)
                     {
                         state = 501;
                         // A nested container is kept as is; otherwise the buffered text becomes
@@ -172,11 +189,15 @@ namespace mivavik170S
                         this.AppendArrayItem(value == null ? this.TakeBuffer() : value);
                         value = null;
                     }
-                    else if (iChar == ']' && depth == 0)
+                    else if (iChar == ']' && depth == 0 && !vInQuote)
                     {
-                        // An empty array "[]" still appends one item built from the empty buffer.
+                        // An empty buffer at the closing bracket appends no item, so "[]" stays empty.
                         state = 102;
-                        this.AppendArrayItem(value == null ? this.TakeBuffer() : value);
+                        object vItem = value == null ? this.TakeBuffer() : value;
+                        if (value != null || ((string)vItem).Trim().Length > 0)
+                        {
+                            this.AppendArrayItem(vItem);
+                        }
                         value = null;
                     }
                     else
@@ -294,7 +315,7 @@ namespace mivavik170S
                     }
                     else
                     {
-                        if (IsQuote(iChar))
+                        if (IsQuote(iChar) && !this.escaped)
                         {
                             if (quote == '\0')
                             {
@@ -305,14 +326,15 @@ namespace mivavik170S
                                 quote = '\0';
                             }
                         }
-                        else if (iChar == '(')
+                        else if (iChar == '(' && !vInQuote)
                         {
                             depth++;
                         }
-                        else if (iChar == ')')
+                        else if (iChar == ')' && !vInQuote)
                         {
                             depth--;
                         }
+                        this.escaped = vInQuote && !this.escaped && iChar == '\\';
 
                         if (iChar == ',' && depth == 0 && !vInQuote)
                         {
