@@ -127,9 +127,13 @@ namespace mivavik170S
 				if(hasNext)
 				{
 					int requestId = currentBatch.RequestId;
-					// The next page must already be stored in batches; only the request id + 1
-					// lookup is done here.
+					// The next page is stored in batches under request id + 1 and is read here if
+					// its reply has not been parsed yet.
 					IdF.ReplyBatch next = batches.a("" + (requestId + 1));
+					if(null == next.Rows)
+					{
+						ReadBatch(next);
+					}
 					currentBatch = next;
 					this.cursorId = next.CursorId;
 					rowIndex = -1;
