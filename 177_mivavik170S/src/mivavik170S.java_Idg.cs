@@ -39,6 +39,7 @@ namespace mivavik170S
 					} else
 					{
 						// A reply for an unknown id cannot be routed, so it stops processing.
+						Reset();
 						throw IIl.n("ResponseDispatcher", "Unable to find the requestID {0}.", reply.o().E());
 					}
 					currentReader.G(reply.o().K());
