@@ -11,7 +11,7 @@ namespace mivavik170S
 		public Idq(string command)
 		{
 			this.command = command;
-			// Tokens split on ".", so dots inside the find arguments are split too.
+			// Tokens split on "."; dots inside the find arguments are joined back in h().
 			this.tokenizer = new AET(this.command, ".");
 		}
 		private bool HasMore()
@@ -34,6 +34,10 @@ namespace mivavik170S
 				{
 					if(token.StartsWith("find(") )
 					{
+						while(!token.EndsWith(")") && this.HasMore())
+						{
+							token = token + "." + this.tokenizer.b();
+						}
 						if(token.EndsWith(")"))
 						{
 							// Takes the text between the first "(" and the final ")".
