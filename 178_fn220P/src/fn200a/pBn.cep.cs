@@ -29,9 +29,10 @@ namespace fn200a
 			string accesstoken = (string) input.sO("accesstoken");
 			string clientSecret = (string) input.sO("client_secret");
 			string clientId = (string) input.sO("client_id");
-			// The refresh token and client credentials go in the query string and are not
-			// URL-encoded.
-			string requestURL = (string) input.sO("RefreshTokenUrl") + "?refresh_token=" + refreshToken + "&client_id=" + clientId + "&client_secret=" + clientSecret;
+			// The refresh token and client credentials go in the query string and are URL-encoded.
+			string requestURL = (string) input.sO("RefreshTokenUrl") + "?refresh_token="
+				+ Uri.EscapeDataString(refreshToken ?? "") + "&client_id=" + Uri.EscapeDataString(clientId ?? "")
+				+ "&client_secret=" + Uri.EscapeDataString(clientSecret ?? "");
 			ctj.ds("OAuth " + accesstoken);
 			ctj.dk("xml");
 			ctj.dl(true);
