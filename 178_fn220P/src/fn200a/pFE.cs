@@ -89,8 +89,8 @@ pFC result = M(connection,url,null);
 return result;
 }
 /// <summary>
-/// Double-checked cache: a first lookup without the lock, then a second one under cacheLock, so
-/// only one thread downloads a given address. A non-empty token is sent as a bearer header,
+/// Double-checked cache: a first lookup, then a second one before the download, both under cacheLock,
+/// so only one thread downloads a given address. A non-empty token is sent as a bearer header,
 /// otherwise the connection's authorization setting is used.
 /// </summary>
 public pFC M(WLn connection,string url,string token)
@@ -101,9 +101,8 @@ WR request;
 Wm stream;
 bool lockTaken;
 if (
-documentCache.ContainsKey(url))
+(result = FindCached(url)) != null)
 {
-result = documentCache.FO(url);
 }
 else
 {
@@ -396,7 +395,7 @@ else if (parameter is pkh)
 if (currentName.Equals("description"))
 {
 parameter.Os(value);}
-else if (currentName.Equals("required"))
+else if (currentName.Equals("required") && !currentPath.EndsWith("schema//required"))
 {
 parameter.OP(FO.mb(value,false));}
 else if (currentPath.EndsWith("schema//required"))
@@ -658,5 +657,12 @@ return result;
 /// </summary>
 private static WjL<string, pFC> documentCache = new WjL<string, pFC>();
 private static object cacheLock = new object();
+private static pFC FindCached(string url)
+{
+lock (cacheLock)
+{
+return documentCache.ContainsKey(url) ? documentCache.FO(url) : null;
+}
+}
 }
 }
