@@ -24,8 +24,8 @@ namespace fn220P {
     kf parser = new kf();
     /// <summary>
     /// Shared by every instance and keyed by the exact address string, so two spellings of the same
-    /// address are fetched and stored separately. Reads outside the lock are rechecked inside it in
-    /// Y.
+    /// address are fetched and stored separately. Reads and writes in Y and lR are taken under
+    /// cacheLock.
     /// </summary>
     static kuf<string,Igd> cache = new kuf<string,Igd>();
     kuf<string,Igh> pathItems = new kuf<string,Igh>();
@@ -117,16 +117,19 @@ namespace fn220P {
     }
     /// <summary>
     /// Returns the model for the address, fetching and parsing it only on the first request. The
-    /// check before the lock avoids contention on cache hits, and the repeat inside the lock stops
+    /// first check and read are made under the lock, and the repeat inside the second lock stops
     /// two threads from both fetching the same address.
     /// </summary>
     public Igd Y(kbh connection, string url, string token){
       Igd result = null;
-      bool flag = !cache.ContainsKey(url);
-      if(!flag){
-        result = cache.t(url);
+      bool flag;
+      lock(cacheLock){
+        flag = !cache.ContainsKey(url);
+        if(!flag){
+          result = cache.t(url);
+        }
       }
-      else{
+      if(flag){
         lock(cacheLock){
           flag = !cache.ContainsKey(url);
           if(!flag){
@@ -658,7 +661,8 @@ namespace fn220P {
                                                           parameter.wN(text);
                                                         }
                                                         else{
-                                                          flag = !lastName.Equals("required");
+                                                          flag = !lastName.Equals("required")
+                                                              || currentPath.EndsWith("schema//required");
                                                           if(!flag){
                                                             parameter.ww(fc.wg(text, false));
                                                           }
@@ -1133,7 +1137,9 @@ namespace fn220P {
     /// Empties the shared cache for all instances, so later calls to Y fetch every address again.
     /// </summary>
     public static void lR(){
-      cache.Clear();
+      lock(cacheLock){
+        cache.Clear();
+      }
     }
   }
   class IgM {
