@@ -90,8 +90,8 @@ namespace fn220P {
    if(keys.Length>0) {
     bool found=false;
     ktf values=new ktf();
-    // The row is sized for the twenty charge columns registered in the constructor.
-    values.Q(20);
+    // The row is sized for the charge columns registered in the constructor, at indexes 1..20.
+    values.Q(21);
     values.P((int)this.columns.W("tripid"),(object)tripId);
     values.P((int)this.columns.W("chargetype"),(object)chargeType);
     values.P((int)this.columns.W("segmenttype"),(object)fc.Uq(segmentType));
