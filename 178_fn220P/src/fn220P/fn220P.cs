@@ -331,6 +331,7 @@ private void CopyFrom(Neg source) {
 type = source.type;
 kind = source.kind;
 rawValue = source.rawValue;
+metadata = source.metadata;
 // The cached text is rebuilt so the copy and the source never share one ht.
 cachedText = source.cachedText == null ? null : new ht(source.cachedText.U());
 dateFormat = source.dateFormat;
