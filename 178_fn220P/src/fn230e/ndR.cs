@@ -533,7 +533,7 @@ namespace fn230e
 			else if (criteria is Hua)
 			{
 				Hua condition = (Hua)criteria;
-				if (condition.P() is Huz && !aB.gx(columns, ((Huz)condition.P()).P(), true))
+				if (!(condition.P() is Huz) || !aB.gx(columns, ((Huz)condition.P()).P(), true))
 				{
 					result = condition;
 				}
