@@ -1377,6 +1377,11 @@ namespace fn230e
             (
               "type"
             )
+            &&
+            !currentPath.EndsWith
+            (
+              "//items//type"
+            )
           )
           {
             ( ( nuO ) currentParameter ).Qx
@@ -1446,6 +1451,11 @@ namespace fn230e
             currentElement.Equals
             (
               "required"
+            )
+            &&
+            !currentPath.EndsWith
+            (
+              "schema//required"
             )
           )
           {
