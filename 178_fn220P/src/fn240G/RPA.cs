@@ -177,6 +177,7 @@ namespace fn240G
             IntPtr pbParty1 = IntPtr.Zero;
             IntPtr pbParty2 = IntPtr.Zero;
             IntPtr pbAlgId = IntPtr.Zero;
+            GCHandle hBufferPin = new GCHandle();
 
             // Three buffers for the key derivation, in order: algorithm id, party U info, party V
             // info.
@@ -340,8 +341,9 @@ namespace fn240G
                     aBCryptBuffer[2].i = pbParty2;
 
                     parametersPointer.y = aBCryptBuffer.Length;
-                    // Takes the array's address without pinning it in this method, so the address
-                    // is only valid while the array stays in place during the calls below.
+                    // Pins the array until the finally block, so the address stays valid during the
+                    // calls below.
+                    hBufferPin = GCHandle.Alloc(aBCryptBuffer, GCHandleType.Pinned);
                     parametersPointer.I = System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(aBCryptBuffer, 0);
                     parametersPointer.X = 0;
                 }
@@ -375,6 +377,10 @@ namespace fn240G
             {
                 // Frees the unmanaged buffers and handles in reverse order of creation, whether
                 // the method succeeded or failed.
+                if (hBufferPin.IsAllocated)
+                {
+                    hBufferPin.Free();
+                }
                 if (pbAlgId != IntPtr.Zero)
                 {
                     System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pbAlgId);
