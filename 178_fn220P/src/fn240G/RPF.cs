@@ -186,6 +186,9 @@ internal abstract class RPF : RMO
     public void SetSingleShot(Boolean value)
     {
       singleShot = value;
+      if (value) {
+        authInfo.esc &= ~RPF.ChainCallsFlag;
+      }
     }
 
     public GcmTransform(RPF a, bool c)
@@ -440,7 +443,10 @@ internal abstract class RPF : RMO
         int A_3)
     {
       finalized = false;
-      Initialize(A_0, A_1, A_2, A_3);
+      if (A_0 != null) {
+        owner.OC(A_0);
+      }
+      Initialize(A_1, A_2, encrypting ? gDS.X : owner.U(), A_3);
       // The new tag size is stored on the owner after reinitialising, so the tag-length check in
       // TransformFinalBlock uses the same value.
       owner.g(A_3);
