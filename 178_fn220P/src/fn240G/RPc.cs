@@ -323,6 +323,10 @@ namespace fn240G {
         outputOffset += processed;
       }
 
+      if (final && counter && padding == PaddingMode.None && tail > 0) {
+        done += ProcessCounter(input, inputOffset, tail, output, outputOffset);
+      }
+
       if (final && padding != PaddingMode.None) {
         // The final partial data is padded to exactly 16 bytes. This happens even when tail is 0,
         // so aligned input still gains a full padding block.
@@ -591,6 +595,7 @@ namespace fn240G {
           Array.Copy(tweak, 0, tweaks, blocks * 16, 16);
         }
 
+        input = source;
         for (int i = 0; i < fullBlocks; i++) {
           int pos = i * 16;
           target[pos] = (byte)(input[pos] ^ tweaks[pos]);
