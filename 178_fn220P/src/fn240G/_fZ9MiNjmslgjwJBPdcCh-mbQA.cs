@@ -59,7 +59,7 @@ namespace fn240G
           // A path-parameter value is routed to the filters instead of the values only when the
           // caller did not ask to keep path parameters (d false); the right-hand half of this test
           // can never change the result.
-          skip = isPathParameter && !d && (!isPathParameter || value.S.xx() == null);
+          skip = isPathParameter && !d && (isPathParameter || value.S.xx() == null);
           if (!skip)
           {
             values.Add(value);
@@ -345,9 +345,9 @@ namespace fn240G
       ad = cudFilters.SC() <= 0;
       if (!ad)
       {
-        // The main query already holds parameters at this point, so the CUD filters are appended
-        // without opening a new query string.
-        query = query + gLM.q(cudFilters, true, true, true);
+        // When the main query already holds parameters, the CUD filters are appended without
+        // opening a new query string.
+        query = query + gLM.q(cudFilters, true, query.IndexOf('?') == -1, true);
       }
       return query;
     }
