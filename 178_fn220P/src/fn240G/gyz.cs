@@ -30,6 +30,7 @@ namespace fn240G
 			// belongs to this run and not to a concurrent one.
 			lock (this)
 			{
+				this.pendingError = null;
 				iMH result = base.Tf(query);
 				// Ty can only report a failed fetch as "no more rows", so it stores the error, and
 				// the error is thrown here after the base run has finished.
