@@ -161,7 +161,7 @@ namespace Ciphers {
 
             public override int GetHashCode()
             {
-                int b = base.GetHashCode();
+                int b = this.context.Header.GetHashCode();
                 return b;
             }
 
@@ -247,7 +247,7 @@ namespace Ciphers {
 
             public override int GetHashCode()
             {
-                int b = base.GetHashCode();
+                int b = this.context.Header.GetHashCode();
                 return b;
             }
 
