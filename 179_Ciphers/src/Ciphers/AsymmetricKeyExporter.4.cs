@@ -197,9 +197,13 @@ namespace Ciphers {
 				RSAParameters rsaKey = (RSAParameters)DecodeKeyPair(identity);
 				Pkcs1RsaProvider verifier = new Pkcs1RsaProvider();
 				CoreHelpers.ImportKey<RSA>(verifier, rsaKey, 'Ǒ', 504);
+				byte[] payload = document.Finalizer.Payload;
+				// Offset 1 skips the unused-bits byte written ahead of the signature.
+				byte[] signature = ByteConverter.Slice(payload, 1, payload.Length - 1);
 				// The hash is taken from the algorithm name stored in the document rather than
 				// from the caller, so it matches the one used when signing.
-				valid = verifier.VerifyHash(document.Primary.GetBytes(), CreateHashAlgorithm(document.Validator.Ⴈ.Ⴐ), document.Finalizer.Payload);
+				valid = verifier.VerifyHash(document.Primary.GetBytes(), CreateHashAlgorithm(document.Validator.Ⴈ.Ⴐ),
+					signature);
 			} else if (identity.ReadFlags() == 2) {
 				DSAParameters dsaKey = (DSAParameters)DecodeDsaKey(identity);
 				ManagedDsa verifier = new ManagedDsa();
