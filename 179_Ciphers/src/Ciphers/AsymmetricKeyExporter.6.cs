@@ -82,7 +82,7 @@ internal sealed partial class AsymmetricKeyExporter {
 			}
 			if (PrivateKeyDecoder.ReadCharAt<string>(b[0],i,2,'N') == ',' ||
 			    PrivateKeyDecoder.ReadCharAt<string>(b[0],i,249,'µ') == '=') {
-				token = new ByteBuffer(b[0].Substring(0,1));
+				token = new ByteBuffer(b[0].Substring(0,i));
 				b[0] = b[0].Substring(i);
 				return token.ToString();
 			}
