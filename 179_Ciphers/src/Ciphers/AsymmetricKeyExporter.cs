@@ -214,10 +214,10 @@ namespace Ciphers
 					// The string type is chosen from the mapped name, not from the name as it was
 					// written.
 					record.Pipeline.Channel = ClassifyKind(name);
-					// The value is stored as Latin-1 bytes, so characters above U+00FF cannot
-					// round-trip. SerializeRecord later decodes these same bytes as UTF-8 or with
-					// an explicit charset.
-					record.Pipeline.Payload = ByteConverter.EncodeLatin(ResourceBlob.ConvertToString<object>(value, 'ʭ', 722));
+					// The value is stored as its UTF-8 bytes. SerializeRecord later decodes these
+					// same bytes as UTF-8 or with an explicit charset.
+					record.Pipeline.Payload = System.Text.Encoding.UTF8.GetBytes(
+						ResourceBlob.ConvertToString<object>(value, 'ʭ', 722));
 					PathWriter entry = new PathWriter();
 					entry.AddChild(record);
 					records.AddChild(entry);
