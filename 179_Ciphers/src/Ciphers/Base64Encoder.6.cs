@@ -52,7 +52,7 @@ namespace Ciphers {
                         OutputStream.Write(h);
                         // count may be less than 2 when input ran short, so only the bytes
                         // actually read are copied back.
-                        OutputStream.Write(pair, 0, count);
+                        OutputStream.Write(pair, 0, Math.Max(count, 0));
                         continue;
                     }
                 }
