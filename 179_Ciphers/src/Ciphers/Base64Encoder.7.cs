@@ -48,7 +48,7 @@ namespace Ciphers
 				{
 					// Only a name matching the first pattern is read as a numeric reference: the
 					// number starts after its first character.
-					int codePoint = LengthHelper.Ⴐ<string>(Converter.GetSubstring(name, 1), 23, 61);
+					int codePoint = int.Parse(Converter.GetSubstring(name, 1));
 					output.Append(CodePointToString(codePoint));
 				}
 				else if (Converter.GetEqualsIgnoreCase(name, ConfigWriter.DecodeString(1221375217, 15L, 0)))
@@ -179,13 +179,17 @@ namespace Ciphers
 		{
 			byte[] b = new byte[2048];
 			int c;
-			// Each chunk is converted by itself, so a multi-byte character split across two
-			// 2048-byte reads is converted in two separate pieces.
+			// One decoder serves all chunks, so a multi-byte character split across two 2048-byte
+			// reads is decoded whole.
+			System.Text.Decoder d = NodeWriter.GetTextEncoding(510, 'ƙ').GetDecoder();
+			System.Text.Encoding target = ByteConverter.GetUtf8Encoding();
 			while ((c = InputStream.Read(b, 0, b.Length)) > 0)
 			{
 				UpdateProgress();
-				object e = StreamBuffer.ConvertEncoding<System.Text.Encoding, System.Text.Encoding>(NodeWriter.GetTextEncoding(510, 'ƙ'), ByteConverter.GetUtf8Encoding(), b, 0, c, 'Σ', 'λ');
-				OutputStream.Write((byte[]) e, 0, ((byte[]) e).Length);
+				char[] chars = new char[d.GetCharCount(b, 0, c)];
+				int n = d.GetChars(b, 0, c, chars, 0);
+				byte[] e = target.GetBytes(chars, 0, n);
+				OutputStream.Write(e, 0, e.Length);
 			}
 		}
 
@@ -193,11 +197,15 @@ namespace Ciphers
 		{
 			byte[] b = new byte[2048];
 			int c;
+			System.Text.Decoder d = ByteConverter.GetUtf8Encoding().GetDecoder();
+			System.Text.Encoding target = NodeWriter.GetTextEncoding(244, '\u0093');
 			while ((c = InputStream.Read(b, 0, b.Length)) > 0)
 			{
 				UpdateProgress();
 				// The reverse of TranscodeStream: UTF-8 input to the second encoding.
-				byte[] e = (byte[]) StreamBuffer.ConvertEncoding<System.Text.Encoding, System.Text.Encoding>(ByteConverter.GetUtf8Encoding(), NodeWriter.GetTextEncoding(244, '\u0093'), b, 0, c, 'ǽ', 'ǥ');
+				char[] chars = new char[d.GetCharCount(b, 0, c)];
+				int n = d.GetChars(b, 0, c, chars, 0);
+				byte[] e = target.GetBytes(chars, 0, n);
 				OutputStream.Write(e, 0, ((byte[]) e).Length);
 			}
 		}
