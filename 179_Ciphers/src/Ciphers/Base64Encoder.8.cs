@@ -37,7 +37,7 @@ namespace Ciphers
 				}
 				// Each read is masked to 7 bits, so the high bit of every input byte is dropped.
 				int value = source.Read();
-				if (value < 0)
+				if (value < 0 && !inBase64)
 				{
 					break;
 				}
@@ -58,18 +58,18 @@ namespace Ciphers
 						decoded.Append((char)(current & 255));
 					}
 				}
-				else if (current == shift[1])
+				else if (current == shift[1] || !IsBase64Char(current))
 				{
 					inBase64 = false;
 					// An empty run such as "+-" (or "&-") stands for the literal shift character
 					// itself.
 					if (pending.GetLength() == 0)
 					{
-						if (toStream)
+						if (current == shift[1] && toStream)
 						{
 							OutputStream.Write((int)shift[0]);
 						}
-						else
+						else if (current == shift[1])
 						{
 							decoded.Append((char)(shift[0] & 255));
 						}
@@ -102,6 +102,21 @@ namespace Ciphers
 							decoded.Append(ResourceBlob.ConvertToString<object>(chars, '̱', 846));
 						}
 					}
+					if (value < 0)
+					{
+						break;
+					}
+					if (current != shift[1])
+					{
+						if (toStream)
+						{
+							OutputStream.Write((int)current);
+						}
+						else
+						{
+							decoded.Append((char)(current & 255));
+						}
+					}
 				}
 				else
 				{
@@ -114,6 +129,12 @@ namespace Ciphers
 				}
 			}
 			return ResourceBlob.ConvertToString<object>(decoded, 'Ƿ', 392);
+		}
+
+		private bool IsBase64Char(byte c)
+		{
+			return (c >= 65 && c <= 90) || (c >= 97 && c <= 122) || (c >= 48 && c <= 57)
+				|| c == 43 || c == 47 || (c == 44 && contentHolder.UseImapEncoding);
 		}
 
 		/// <summary>
