@@ -28,7 +28,7 @@ namespace Ciphers
 				{
 					hash = new HmacProvider(sourceBytes);
 				}
-				else if (ByteConverter.EqualsOrdinal(CertificateSlot.ResolveString(15L, 5, 417224137), parts[0]) && parts.Length == 2)
+				else if (ByteConverter.EqualsOrdinal(CertificateSlot.ResolveString(15L, 5, 417224137), parts[0]) && parts.Length >= 2)
 				{
 					lengthIndex = 2;
 					if (ByteConverter.EqualsOrdinal(ContextHolder.DecodeString(110438854, 3, typeof(ConfigStore)), parts[1]))
@@ -48,7 +48,7 @@ namespace Ciphers
 						hash = new ByteSource(sourceBytes);
 					}
 				}
-				// An unknown first token, or the two-token form without exactly two parts or with
+				// An unknown first token, or the two-token form with fewer than two parts or with
 				// an unknown second token, ends up here.
 				if (hash == null)
 				{
@@ -60,7 +60,7 @@ namespace Ciphers
 				// beyond the digest size keep the full length.
 				if (parts.Length > lengthIndex)
 				{
-					length = ReflectionHelper.MinOf(length, LengthHelper.Measure<string>(parts[lengthIndex], 797, 823) / 8, 555, 600);
+					length = ReflectionHelper.MinOf(length, int.Parse(parts[lengthIndex]) / 8, 555, 600);
 				}
 				OutputStream.Write(digest, 0, length);
 			}
