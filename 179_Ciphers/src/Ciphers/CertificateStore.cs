@@ -1404,14 +1404,15 @@ namespace Ciphers
 		}
 
 		/// <summary>
-		/// Without a store, this returns certContext, or zero, unless a key result is pending. In
-		/// that case the key is imported first and the subject is searched in the resulting store.
+		/// Without a store, this returns certContext, or zero, unless a context is set and a key
+		/// result is pending. In that case the key is imported first and the subject is searched in
+		/// the resulting store.
 		/// </summary>
 		public IntPtr OpenCertStore(string subject)
 		{
 			if (StoreHandle == IntPtr.Zero)
 			{
-				if (certContext != IntPtr.Zero || CurrentResult == null)
+				if (certContext == IntPtr.Zero || CurrentResult == null)
 				{
 					return certContext;
 				}
