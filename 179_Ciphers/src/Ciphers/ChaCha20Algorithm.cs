@@ -117,9 +117,8 @@ namespace Ciphers
         /// </summary>
         public override void GenerateIV()
         {
-            // The IV length is FeedbackSizeValue / 8. With the 512 set in the constructor, that is
-            // 64 bytes.
-            this.SetIV(CryptoHelper2.GenerateRandomBytes(this.FeedbackSizeValue / 8));
+            // The IV is a 12-byte (96-bit) nonce, one of the IV lengths InitializeState reads.
+            this.SetIV(CryptoHelper2.GenerateRandomBytes(12));
         }
 
         /// <summary>
