@@ -105,7 +105,7 @@ namespace Ciphers
             long hash = GetChunkLength();
             // The bytes are big-endian, so element 0 holds bits 31 to 24 of the hash.
             byte[] result = new byte[sizeof(Int32)];
-            for (int index = 0; index < 3; ++index)
+            for (int index = 0; index < sizeof(Int32); ++index)
                 result[index] = (byte)((hash >> ((sizeof(Int32) - 1 - index) * 8)) & 0xFF);
             //Spit back the byte array we've built
             return result;
