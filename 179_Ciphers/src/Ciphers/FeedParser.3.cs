@@ -37,8 +37,8 @@ namespace Ciphers {
       }
       else
       {
-        // If the qualified name can't be resolved, the raw key is used as an unprefixed name
-        // instead of aborting the parse.
+        // An unresolved attribute prefix throws only when its option (GetOptionOne, as in
+        // LookupString) is off, and the error then aborts the parse.
         NameSet name;
         try
         {
@@ -46,6 +46,10 @@ namespace Ciphers {
         }
         catch (TextCodecException)
         {
+          if (!GetOptionOne())
+          {
+            throw;
+          }
           name = new NameSet(currentKey);
         }
         AddRegistration(name.Label, name.Suffix, name.Prefix, ResourceBlob.ConvertToString<object>(textBuffer, 'ɜ', 547));
