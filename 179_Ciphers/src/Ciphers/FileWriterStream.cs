@@ -43,8 +43,8 @@ namespace Ciphers
 		  {
 			string marker = StringTable2.DecodeString(1617504608, typeof(PathWriter), 3);
 			int start = b.IndexOf(marker, StringComparison.Ordinal);
-			// A marker at position 0 is not replaced, because start must be greater than 0.
-			if(start > 0)
+			// A marker at any position, including 0, is replaced.
+			if(start >= 0)
 			{
 			  int count = 0;
 			  for(int i = start; i < b.Length && b[i] == '?'; i++)
