@@ -72,7 +72,7 @@ namespace Ciphers
             {
                 // The inner reader is replaced with a DsopHandler only when the identifier
                 // matches; otherwise the generic FrameReader is kept.
-                if (StringEquals<string, string>(this.Output.Identifier,
+                if (!(this.Inner is DsopHandler) && StringEquals<string, string>(this.Output.Identifier,
                     Program.DecryptString(620698327, typeof(IFolderProvider), 5, null), 731, '\u02D1'))
                 {
                     this.Inner = new DsopHandler();
