@@ -62,10 +62,10 @@ namespace Ciphers
             {
                 subprimeBits = 0x100;
             }
-            BigNumber subprimeMin = two.ShiftLeft(subprimeBits - 1);
-            BigNumber subprimeMax = two.ShiftLeft(subprimeBits).Subtract(BigNumber.One);
-            BigNumber primeMin = two.ShiftLeft(base.KeySizeValue - 1);
-            BigNumber primeMax = two.ShiftLeft(base.KeySizeValue).Subtract(BigNumber.One);
+            BigNumber subprimeMin = BigNumber.One.ShiftLeft(subprimeBits - 1);
+            BigNumber subprimeMax = BigNumber.One.ShiftLeft(subprimeBits).Subtract(BigNumber.One);
+            BigNumber primeMin = BigNumber.One.ShiftLeft(base.KeySizeValue - 1);
+            BigNumber primeMax = BigNumber.One.ShiftLeft(base.KeySizeValue).Subtract(BigNumber.One);
             do
             {
                 this.subprime = CryptoHelper2.GeneratePrime(subprimeMin, subprimeMax, BigNumber.Zero, BigNumber.One, random);
@@ -217,15 +217,15 @@ namespace Ciphers
             }
             else
             {
-                rBytes = new byte[hash.Length];
-                Buffer.BlockCopy(signature, 0, rBytes, 0, hash.Length);
-                int remainingLength = signature.Length - hash.Length;
+                rBytes = new byte[signature.Length / 2];
+                Buffer.BlockCopy(signature, 0, rBytes, 0, signature.Length / 2);
+                int remainingLength = signature.Length - signature.Length / 2;
                 if (remainingLength <= 0)
                 {
                     return false;
                 }
                 sBytes = new byte[remainingLength];
-                Buffer.BlockCopy(signature, hash.Length, sBytes, 0, signature.Length - hash.Length);
+                Buffer.BlockCopy(signature, signature.Length / 2, sBytes, 0, signature.Length - signature.Length / 2);
             }
             BigNumber r = new BigNumber(1, rBytes);
             BigNumber s = new BigNumber(1, sBytes);
