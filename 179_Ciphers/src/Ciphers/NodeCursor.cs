@@ -308,6 +308,7 @@ namespace Ciphers {
 			// solrolin twice.
 			if (Sha224Core.IndexOfItem<System.Collections.ArrayList, object>(items, node, 'Á', 145) != -1)
 				return;
+			items.Add(node);
 			// base.version is the child count that GetCount returns and that numeric positions are
 			// checked against.
 			base.version++;
