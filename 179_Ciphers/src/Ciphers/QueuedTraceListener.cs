@@ -70,8 +70,8 @@ namespace Ciphers {
 		public override void TraceData(TraceEventCache eventCache, string source, TraceEventType eventType, int id, params object[] data) {
 			StringBuilder builder = new StringBuilder();
 			for (int index = 0; index < data.Length; index++) {
-				// A direct cast: any item that is not a string throws InvalidCastException.
-				string item = (string)data[index];
+				// Each item is converted to its string form, so items of any type are accepted.
+				string item = Convert.ToString(data[index]);
 				// The separator goes only between items, never before the first; an empty data
 				// array yields an empty message.
 				if (PrivateKeyDecoder.GetLength<StringBuilder>(builder, 404, 'Ʒ') > 0) {
