@@ -61,7 +61,7 @@ namespace Ciphers
 			if (PrimeSieve.StringEquals<string, string>(this.reader.Value, CertificateSlot.ResolveString(7L, 1, 417222751), 632, 'ɲ'))
 			{
 				c = this.nodes.TransformChained(b, c, new EncodingResolver());
-				if (!this.reader.Completed)
+				if (!this.nodes.Completed)
 				{
 					return c;
 				}
@@ -69,7 +69,7 @@ namespace Ciphers
 			else if (PrimeSieve.StringEquals<string, string>(this.reader.Value, StringDecoder.DecodeString(657491256, typeof(CipherTransform), 0), 425, 'ƣ'))
 			{
 				c = this.nodes.TransformChained(b, c, new ResponseProcessor());
-				if (!this.reader.Completed)
+				if (!this.nodes.Completed)
 				{
 					return c;
 				}
