@@ -234,7 +234,9 @@ internal sealed partial class AlgorithmFactory
       var provider = new RsaPkcs1Provider();
       NodeWriter.ImportRsaKey<RSA>(provider, rsa, 'Ȍ', 'Ƞ');
       // The algorithm comes from the document itself, so verifying uses whatever the signer named.
-      return provider.VerifyHashSignature(b.Primary.ExtractResult(), CreateAlgorithm(b.Secondary.Ⴍ.Oid), b.Tracker.outputBuffer);
+      // Offset 1 skips the leading unused-bits byte, as in the DSA branch below.
+      var signature = DataConverter.ReadRange(b.Tracker.outputBuffer, 1, b.Tracker.outputBuffer.Length - 1);
+      return provider.VerifyHashSignature(b.Primary.ExtractResult(), CreateAlgorithm(b.Secondary.Ⴍ.Oid), signature);
     }
 
     if (c.ႥႭ() == 2) {
