@@ -212,7 +212,15 @@ namespace Codec {
                         break;
 
                     case 27:
-                        bytesRead = InputStream.Read(InputBuffer, 63 - InputOffset, InputOffset);
+                        bytesRead = 0;
+                        int got = 1;
+                        // A stream may return fewer bytes than asked before its end, so reading
+                        // goes on until the freed part of the window is full or the input ends.
+                        while (bytesRead < InputOffset && got > 0) {
+                            got = InputStream.Read(InputBuffer, 63 - InputOffset + bytesRead, InputOffset - bytesRead);
+                            if (got > 0)
+                                bytesRead += got;
+                        }
                         state = 37;
                         break;
 
