@@ -61,8 +61,9 @@ namespace Codec
 						}
 						OutputStream.Write(c);
 						OutputStream.Write(h);
-						// count may be 0 or 1 here when the input ended early.
-						OutputStream.Write(pair, 0, count);
+						// count may be -1 (nothing read), 0 or 1 here when the input ended early; a
+						// negative count copies no pair bytes.
+						OutputStream.Write(pair, 0, Math.Max(count, 0));
 						continue;
 					}
 				}
