@@ -26,9 +26,9 @@ namespace Codec
                 {
                     algorithm = new ႼႨ(this.options.InputBytes);
                 }
-                else if (DataConverter.ႥႠ(ErrorFormatter.Ⴈ(9, 1143085392, null, 3), parts[0]) && parts.Length == 2)
+                else if (DataConverter.ႥႠ(ErrorFormatter.Ⴈ(9, 1143085392, null, 3), parts[0]) && parts.Length >= 2)
                 {
-                    // This branch only matches when exactly two parts are present, so no length
+                    // This branch matches when at least two parts are present, so a length
                     // can follow the variant here.
                     lengthIndex = 2;
                     if (DataConverter.ႥႠ(StringResolver.Decode(0, typeof(ChunkReader2), 2007795382, null), parts[1]))
