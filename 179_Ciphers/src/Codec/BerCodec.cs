@@ -552,6 +552,7 @@ namespace Codec
             }
             else
             {
+                this.isLastChunk = false;
                 this.segmentLength = b;
             }
 
@@ -746,7 +747,7 @@ namespace Codec
         /// </summary>
         internal void WriteOid(string b, int c)
         {
-            this.WriteOidComponents(ParseOid(b), 6);
+            this.WriteOidComponents(ParseOid(b), c);
         }
 
         internal void WriteOid(string b)
@@ -1106,10 +1107,12 @@ namespace Codec
                     }
                     else
                     {
-                        // Indefinite form: the first pair of zero octets (bit 6 ignored) is taken
-                        // as the end of contents.
+                        // Indefinite form: the first pair of zero octets (bit 6 ignored) at this
+                        // nesting level is taken as the end of contents.
                         bool found = false;
                         int begin = decoder.position;
+                        var walker = new BerCodec(s);
+                        int depth = 0;
 
                         while (begin < decoder.limit - 1)
                         {
@@ -1118,8 +1121,33 @@ namespace Codec
 
                             if ((b1 & ~32) == 0 && (b2 & ~32) == 0)
                             {
-                                found = true;
-                                break;
+                                if (depth == 0)
+                                {
+                                    found = true;
+                                    break;
+                                }
+
+                                depth--;
+                                begin += 2;
+                                continue;
+                            }
+
+                            if (constructed)
+                            {
+                                walker.position = begin;
+                                walker.ReadTag();
+
+                                if (walker.isLastChunk)
+                                {
+                                    depth++;
+                                }
+                                else
+                                {
+                                    walker.position += walker.segmentLength;
+                                }
+
+                                begin = walker.position;
+                                continue;
                             }
 
                             begin++;
