@@ -94,9 +94,8 @@ namespace Codec
                 // The body decoder depends on the header identifier, so the header must be fully
                 // decoded before the body is read.
                 offset = Body.ReadChained(data, offset, new CodecHelpers());
-                // This tests Header, which was already complete to reach here, so the body's own
-                // completeness is not checked before moving on.
-                if (!Header.isComplete)
+                // A body cut short returns the offset as it stands so decoding can resume.
+                if (!Body.isComplete)
                 {
                     return offset;
                 }
@@ -104,16 +103,22 @@ namespace Codec
             else if (EqualityChecker.AreEqual(Header.Oid, ConstantLookup.GetString(6, 824803745, 27), 907, 1011))
             {
                 offset = Body.ReadChained(data, offset, new CertificateEncoder());
-                if (!Header.isComplete)
+                if (!Body.isComplete)
                 {
                     return offset;
                 }
             }
             else
             {
-                // The exception is constructed but never thrown, so an unrecognised identifier
-                // falls through and decoding continues with the optional set and the group tail.
                 new DecodeException(224, StreamWriter.JoinStrings(ConstantLookup.GetString(6, 824803954, 16), Header.Oid, 311, 341));
+                // The exception above is not thrown: a record with an unrecognised identifier is
+                // kept, its body read past as an opaque value so decoding stays in step, and
+                // callers skip it.
+                offset = Body.ReadChained(data, offset, new FinalDecoder());
+                if (!Body.isComplete)
+                {
+                    return offset;
+                }
             }
             if (offset < data.Length)
             {
