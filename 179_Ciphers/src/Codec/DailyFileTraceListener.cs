@@ -106,7 +106,9 @@ namespace Codec
             // archive.
             if (record.LastIndex > 0)
             {
-                string[] files = Directory.GetFiles(record.Prefix, string.Concat(record.Suffix, StringResolver.Decode(8, typeof(ConvertedItem), 2007796654, null), extension), SearchOption.TopDirectoryOnly);
+                // A bare file name has an empty directory, which means the current one.
+                string directory = string.IsNullOrEmpty(record.Prefix) ? "." : record.Prefix;
+                string[] files = Directory.GetFiles(directory, string.Concat(record.Suffix, StringResolver.Decode(8, typeof(ConvertedItem), 2007796654, null), extension), SearchOption.TopDirectoryOnly);
                 for (int i = 0; i < files.Length; i++)
                 {
                     string file = files[i];
