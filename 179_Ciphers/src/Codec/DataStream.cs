@@ -97,12 +97,11 @@ namespace Codec
     }
     public void WriteRange(byte[] data, int offset, int count)
     {
-      // Writes land at Position, yet Length is always increased, so writing after a seek back
-      // makes Length count bytes twice.
+      // Writes land at Position; Length only grows when the write ends past the current Length.
       this.EnsureCapacity(count);
       SystemUtils.CopyArray(data, offset, this.Buffer, this.Position, count);
       this.Position += count;
-      this.Length += count;
+      this.Length = Math.Max(this.Length, this.Position);
     }
     public void WriteInt(int value)
     {
@@ -113,7 +112,7 @@ namespace Codec
       this.EnsureCapacity(size);
       this.Codec.Process(value, this.Buffer, this.Position, size);
       this.Position += size;
-      this.Length += size;
+      this.Length = Math.Max(this.Length, this.Position);
     }
     public void WriteString(string value)
     {
