@@ -69,7 +69,7 @@ namespace Codec
 			bool exists = new MelmeTro.core.j2cs.JavaFile(path).ႠႠ();
 			// Only the first file must exist; a missing later file ends the series through the
 			// catch below.
-			if (openCount == 0 && !exists)
+			if (openCount <= 1 && !exists)
 			{
 				throw new DecodeException(4, string.Concat(AssemblyLoader.DecodeSecondary('Æ', 695925581, 5, 7), path, NodeWriter.DecryptString(typeof(Marker), 2, 2032559510, '\u0014')));
 			}
@@ -80,7 +80,7 @@ namespace Codec
 			}
 			catch (System.IO.IOException)
 			{
-				if (openCount <= 0)
+				if (openCount <= 1)
 				{
 					throw new DecodeException(4, MelmeTro.core.ConfigSetting.GetMessage(4, 233230773, typeof(CountHelper)) + path + AssemblyLoader.DecodeString(127056490, 2, null));
 				}
