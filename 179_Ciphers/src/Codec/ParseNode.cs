@@ -197,14 +197,14 @@ namespace Codec
 						char quote = RegexPattern.GetCharAt<string>(predicate, end, 233, 210);
 						if(quote == '"' || quote == '\'')
 						{
-							while(RegexPattern.GetCharAt<string>(predicate, index, 973, 1014) == quote)
+							while(index <= end && RegexPattern.GetCharAt<string>(predicate, index, 973, 1014) == quote)
 								index++;
 						}
 
 						quote = RegexPattern.GetCharAt<string>(predicate, end, 990, 997);
 						if(quote == '"' || quote == '\'')
 						{
-							while(RegexPattern.GetCharAt<string>(predicate, end, 624, 587) == quote)
+							while(end >= index && RegexPattern.GetCharAt<string>(predicate, end, 624, 587) == quote)
 								end--;
 						}
 
