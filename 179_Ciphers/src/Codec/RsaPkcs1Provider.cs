@@ -269,7 +269,7 @@ namespace Codec
                 this.GenerateKeyPair();
             }
             RSAParameters parameters = default(RSAParameters);
-            parameters.Modulus = this.keyState.First.ToByteArray();
+            parameters.Modulus = CryptoSetup.ToUnsignedBytes(this.keyState.First);
             parameters.Exponent = CryptoSetup.ToUnsignedBytes(this.keyState.Second);
             if (includePrivateParameters)
             {
