@@ -16,8 +16,8 @@ namespace Codec {
         /// already running is left as it is.
         /// </summary>
         public static void EnsureServiceRunning() {
-            // The static constructor sets this flag, so every start runs the install step first.
-            if (installBeforeStart) {
+            // The static constructor sets this flag, so every start from Stopped runs the install step first.
+            if (installBeforeStart && GetServiceStatus() == ServiceControllerStatus.Stopped) {
                 InstallService();
             }
             ServiceController controller = new ServiceController(StringResolver.Decode(2, typeof(ConfigEntryType), 2007796681, null));
