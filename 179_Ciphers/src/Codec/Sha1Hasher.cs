@@ -61,6 +61,7 @@ namespace Codec
 			
 			words = new uint[80];
 			HashSizeValue = 160;
+			Initialize();
 		}
 		
 		/// <summary>
@@ -155,8 +156,10 @@ namespace Codec
 				throw new System.ArgumentNullException("input");
 			
 			int length;
+			do
+			{
 			// Takes at most enough bytes to fill the current 64-byte block; the remainder is
-			// handled by the recursive call below.
+			// handled by the next pass of the loop.
 			if (64 - bufferOffset <= cbSize)
 			{
 				length = 64 - bufferOffset;
@@ -184,9 +187,9 @@ namespace Codec
 			if (bufferOffset == 64)
 				this.ProcessBlock();
 			
-			// Each recursion consumes up to 64 bytes, so the depth grows with cbSize / 64.
-			if (cbSize > 0)
-				HashCore(array, ibStart, cbSize);
+			// Each pass consumes up to 64 bytes.
+			}
+			while (cbSize > 0);
 		}
 		
 		/// <summary>
