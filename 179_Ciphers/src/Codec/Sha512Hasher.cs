@@ -49,8 +49,7 @@ namespace Codec
 		}
 
 		/// <summary>
-		/// The hash state is left at zero here; Initialize must run before hashing to load the
-		/// starting values.
+		/// The hash state is loaded with the starting values here by calling Initialize.
 		/// </summary>
 		public Sha512Hasher()
 		{
@@ -63,6 +62,7 @@ namespace Codec
 			this.finalized = false;
 			this.counterOverflow = false;
 			this.HashSizeValue = 512;
+			this.Initialize();
 		}
 
 		/// <summary>
