@@ -241,7 +241,7 @@ namespace Codec
                 // isInitialized stays false and the call returns without consuming content.
                 if (offset + lengthByte > buffer.Length)
                 {
-                    return offset;
+                    return offset - 2;
                 }
 
                 for (int i = 0; i < lengthByte; i++)
