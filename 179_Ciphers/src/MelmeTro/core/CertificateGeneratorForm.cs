@@ -418,8 +418,9 @@ namespace MelmeTro.core
 
 			cbValidityUnit.Items.Clear();
 			cbValidityUnit.Items.AddRange(validityValues);
-			// The first entry is selected so the unit combo never starts with no selection.
-			cbValidityUnit.SelectedItem = validityValues[0];
+			// The year entry is selected so the unit combo never starts with no selection, and the
+			// default 5 still gives 5 years.
+			cbValidityUnit.SelectedItem = validityValues[1];
 
 			cbKeySize.Items.Clear();
 			cbKeySize.Items.AddRange(keyLengthValues);
@@ -436,9 +437,11 @@ namespace MelmeTro.core
 			store.SetPageIndex(1);
 			store.GetCursor().LoadItems("CertificateGen_Items");
 			store.GetCursor().RegisterName("CertificateGen_Name");
-			// The count is always the entered number times 365, whatever unit is selected, for
-			// example 5 gives 1825. The unit combo only affects which setting is requested below.
-			store.SetCount((int) tbValidity.Value * 365);
+			// The count is the entered number of days, or the entered number times 365 when the
+			// year unit is selected, for example 5 years gives 1825. The unit combo also affects
+			// which setting is requested below.
+			store.SetCount((int) tbValidity.Value
+				* (object.Equals(cbValidityUnit.SelectedItem, validityValues[0]) ? 1 : 365));
 
 			// The unit combo holds only the two resource strings from validityValues, so this
 			// comparison depends on what those resources return.
