@@ -264,7 +264,7 @@ namespace MelmeTro.core
 			// value.
 			try
 			{
-				bool flag = substring.StartsWith("H");
+				bool flag = substring.StartsWith("0x");
 				if (flag)
 				{
 					result = (int)ByteConverter.ParseHexInt64(MelmeTro.core.j2cs.Converter.GetSubstring(substring, 2));
@@ -294,7 +294,7 @@ namespace MelmeTro.core
 			string substring = this.GetValueAsString().ToLower().Trim();
 			try
 			{
-				bool flag = substring.StartsWith("H");
+				bool flag = substring.StartsWith("0x");
 				if (flag)
 				{
 					result = ByteConverter.ParseHexLong(MelmeTro.core.j2cs.Converter.GetSubstring(substring, 2));
