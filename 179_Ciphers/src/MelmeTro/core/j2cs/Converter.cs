@@ -135,11 +135,12 @@ public class Converter : Constant
         string result;
 
         if (values != null) {
-            length = Math.Min(length, values.Length - offset);
+            length = offset + Math.Min(length, values.Length - offset);
+            int start = offset;
             ByteBuffer stringbuffer = new ByteBuffer();
 
             while (offset < length) {
-                if (offset != 0) {
+                if (offset != start) {
                     stringbuffer.Append(separator);
                 }
 
