@@ -22,7 +22,7 @@ namespace ZalroRex {
 				return false;
 			}
 			if (this.LocalOnlyRadio.Checked && this.settings.ItemList.Items.Count == 0) {
-				if (this.settings.MainTabs.TabPages.Contains(AdvancedTab)) {
+				if (!this.settings.MainTabs.TabPages.Contains(AdvancedTab)) {
 					AddUserEntry(Environment.UserDomainName + "\\" + Environment.UserName, ServerOptionsForm.UIResource.AUTHENTICATION_TYPE_USER);
 				} else {
 					MessageBox.Show(this, "At least one user must be configured.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
