@@ -150,6 +150,7 @@ namespace EvdeFen.ODBCm.PostgreSQL_NS
         eHp[] funcSig = funcMap.I(funcDefKey);
 
         matchedParams = new LGe<LAT>();
+        HashSet<LAT> positional = new HashSet<LAT>();
         LpZ<eHp> dcls_funcSig = new LpZ<eHp>();
         bool only_i_cu = false;
         
@@ -186,11 +187,13 @@ namespace EvdeFen.ODBCm.PostgreSQL_NS
             string cName = commParam.L();
             // A nameless command parameter that passes the kD check is taken for the current
             // declared parameter, so it matches by position.
-            if (cName == null && commParam.kF() != null && commParam.kF().kD())
+            if (cName == null && commParam.kF() != null && commParam.kF().kD() && positional.Add(commParam))
             {
               matchedParams.Add(commParam);
               break;
             }
+            if (cName == null)
+              continue;
             if (cName.StartsWith("@") || cName.StartsWith("$"))
               cName = Npe.L(cName, 1);
             if (vG.Yo(cName, pName))
@@ -201,8 +204,8 @@ namespace EvdeFen.ODBCm.PostgreSQL_NS
           }
         }
         
-        // Only the count is compared, so a command parameter matched twice can stand in for one
-        // that never matched.
+        // Only the count is compared; a nameless command parameter is taken at most once, so the
+        // count is reached only when every command parameter found a declared one.
         if (matchedParams.L() == commParams.L())
         {
           funcDef = funcDefKey;
@@ -239,6 +242,7 @@ namespace EvdeFen.ODBCm.PostgreSQL_NS
       object objValue = null;
       foreach (LAT commParam in matchedParams)
       {
+        objValue = null;
         if (commParam == null)
           throw new System.Exception("Unknown stored function/procedure signature: " + prcName);
         // For this kind of parameter the value is taken from the call descriptor entry with the
@@ -258,8 +262,7 @@ namespace EvdeFen.ODBCm.PostgreSQL_NS
               cName = Npe.L(cName, 1);
             if (vG.Yo(cName, pName))
             {
-              // objValue is not reset per parameter, so an unmatched name reuses the previous
-              // parameter's value.
+              // objValue is reset per parameter, so an unmatched name passes NULL.
               objValue = callParam.u();
               break;
             }
@@ -453,6 +456,8 @@ namespace EvdeFen.ODBCm.PostgreSQL_NS
           {
             eHN callParam = callDescr.B(ix);
             string cName = callParam.K();
+            if (cName == null)
+              continue;
             if (cName.StartsWith("@") || cName.StartsWith("$"))
               cName = Npe.L(cName, 1);
             if (vG.Yo(cName, pName))
