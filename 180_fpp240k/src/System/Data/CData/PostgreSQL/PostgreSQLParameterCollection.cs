@@ -189,8 +189,10 @@ namespace System.Data.CData.PostgreSQL {
       // An existing entry is removed first so the replacement takes its position.
       if (0 <= index) {
         _parameters.RemoveAt(index);
+        this.Insert(index, value);
+      } else {
+        this.Add(value);
       }
-      this.Insert(index, value);
     }
 
     protected override void SetParameter(Int32 index, DbParameter value) {
