@@ -19,7 +19,7 @@ namespace fpp220m
                 if (typeAliases.ContainsKey(typeName))
                 {
                     column.bwq = typeAliases.G(typeName);
-                    typeName = column.bwq;
+                    typeName = column.bwq.Trim();
                 }
                 if (typesWithoutSize.ContainsKey(typeName))
                 {
