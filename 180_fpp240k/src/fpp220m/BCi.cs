@@ -76,10 +76,11 @@ namespace fpp220m {
                         properties.Add(typeName);
                         column = new JaK(index, catalogName, schemaName, tableName, tableName, columnName, columnName, sqlType, 0, columnSize, bufferLength, decimalDigits, false, false, false, false, false, false, false, null, null, properties);
                     } else {
-                        // Skips the 14 bytes of attribute number, type oid, size, modifier and
-                        // format code (2+4+2+4+2). The format code is not read, so it stays 0 for
-                        // cached columns.
-                        offset += 14;
+                        // Skips the 12 bytes of attribute number, type oid, size and modifier
+                        // (2+4+2+4), then reads the 2-byte format code.
+                        offset += 12;
+                        formatCodes[index] = BTr.L(data, offset);
+                        offset += 2;
                         column = JaK.l(index, column.T(), column.Vt(), column.E(), columnName, column);
                     }
                     result[index] = column;
