@@ -347,6 +347,7 @@ namespace fpp220m
 		{
 			if (cancelRequested)
 			{
+				cancelRequested = false;
 				throw new Exception("canceling statement due to user request");
 			}
 			cancelRequested = false;
