@@ -421,6 +421,9 @@ namespace fpp220m {
                     if (parameter == null) {
                         throw new System.Exception("Unknown stored function/procedure signature." + QualifyName(schema, name));
                     }
+                    if (positional && parameter.Q() == 1) {
+                        continue;
+                    }
                     values.Add(parameter.E());
                 }
             } finally {
@@ -432,7 +435,7 @@ namespace fpp220m {
             // Procedures need a placeholder for each output parameter, so a null is appended for
             // each, with a comma if arguments precede.
             if (isProcedure && outParameterCount > 0) {
-                bool needsSeparator = matched.W() > 0;
+                bool needsSeparator = values.Jd() > 0;
                 while (outParameterCount-- > 0) {
                     builder.Nx(needsSeparator ? ", null" : "null");
                     needsSeparator = true;
