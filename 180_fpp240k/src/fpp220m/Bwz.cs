@@ -65,9 +65,10 @@ namespace fpp220m
                 BTT.k(connection, query, row);
                 query.Nx(")");
                 hasRows = true;
-                // A row is removed from the input only once it fits. A row that overflows is
-                // truncated away and left at the head of the list for the next batch.
-                if (!(query.O() > maxLength))
+                // A row is removed from the input only once it fits, or when it is the first row of
+                // the batch. Any other row that overflows is truncated away and left at the head of
+                // the list for the next batch.
+                if (!(query.O() > maxLength) || lastLength == 0)
                 {
                     lastLength = query.O();
                     rowCount++;
@@ -75,8 +76,7 @@ namespace fpp220m
                 }
                 else
                 {
-                    // If even the first row overflows, this truncates back to length zero and the
-                    // builder returns only ")".
+                    // Truncates back to the end of the last row that fit.
                     query.E(lastLength);
                     break;
                 }
