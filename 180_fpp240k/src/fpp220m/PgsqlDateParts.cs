@@ -25,7 +25,7 @@ namespace fpp220m
 			s_parts.qS("sql_tsi_month", new DatePart("'month'", "month", 1, "month"));
 			// A quarter is expressed as three months, so an interval of 2 quarters becomes 6
 			// month.
-			s_parts.qS("sql_tsi_quarter", new DatePart("'quarter'", "month", 3, "month"));
+			s_parts.qS("sql_tsi_quarter", new DatePart("'quarter'", "month", 3, "quarter"));
 			s_parts.qS("sql_tsi_year", new DatePart("'year'", "year", 1, "year"));
 		}
 
