@@ -262,10 +262,13 @@ namespace fpp220m
         /// </summary>
         public void s()
         {
-            closed = true;
-            throttled = false;
-            packets.Clear();
-            queuedBytes = 0;
+            lock (syncRoot)
+            {
+                closed = true;
+                throttled = false;
+                packets.Clear();
+                queuedBytes = 0;
+            }
             Q();
         }
 
