@@ -40,13 +40,13 @@ namespace fpp230T
             string result;
             if (column.Y != null)
             {
-                // The lookup ignores case, but the replacement is stored in its own case and then
-                // used as the key for the size check.
+                // The lookup ignores case, but the replacement is stored in its own case and then,
+                // trimmed of its leading space, used as the key for the size check.
                 typeName = column.Y.ToUpper();
                 if (eQh.typeNames.ContainsKey(typeName))
                 {
                     column.Y = eQh.typeNames.A(typeName);
-                    typeName = column.Y;
+                    typeName = column.Y.Trim();
                 }
                 if (eQh.typeSizes.ContainsKey(typeName))
                 {
