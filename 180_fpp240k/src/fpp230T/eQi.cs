@@ -305,10 +305,13 @@ namespace fpp230T
         /// </summary>
         public void R()
         {
-            this.stopped = true;
-            this.throttled = false;
-            this.packets.Clear();
-            this.queuedBytes = 0L;
+            lock (this.syncRoot)
+            {
+                this.stopped = true;
+                this.throttled = false;
+                this.packets.Clear();
+                this.queuedBytes = 0L;
+            }
             this.t();
             return;
         }
