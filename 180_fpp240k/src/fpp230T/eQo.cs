@@ -201,12 +201,12 @@ namespace fpp230T
 		}
 
 		/// <summary>
-		/// The millisecond field of an interval includes the seconds as well, so this adds the
-		/// seconds in twice. The caller casts the result to int8 because int4 can overflow.
+		/// The millisecond field of an interval includes the seconds as well, so it is added to
+		/// the minutes times 60000. The caller casts the result to int8 because int4 can overflow.
 		/// </summary>
 		private static eeD MillisecondDiff(eeD builder, string start, string end)
 		{
-			SecondDiff(builder.CS("("), start, end).CS("*1000+");
+			MinuteDiff(builder.CS("("), start, end).CS("*60000+");
 			builder.CS(Extract(new eeD(), "millisecond", new eeD(end).CS("-").CS(start)
 				.ToString()));
 			return builder.CS(")");
@@ -269,7 +269,7 @@ namespace fpp230T
 			functionNames.ug("VARP", "VAR_POP");
 			functionNames.ug("LOG10", "LOG");
 			functionNames.ug("LOG", "LN");
-			functionNames.ug("SQUARE", "SQRT");
+			functions.ug("SQUARE", new SquareFunction());
 			functionNames.ug("COUNT_BIG", "COUNT");
 			// SUBSTRING is renamed to SUBSTR only when the server lacks native SUBSTRING.
 			if (!evb.v)
@@ -954,6 +954,19 @@ namespace fpp230T
 					return null;
 				}
 				builder.CS("DEGREES((").CS(formatter.Gj(arguments.B(0))).CS(")::float8").CS(")");
+				return builder;
+			}
+		}
+
+		private sealed class SquareFunction : eQp
+		{
+			public override eeD bK(eeD builder, puW formatter, puJ<pWp> arguments, string name)
+			{
+				if (arguments.B() != 1)
+				{
+					return null;
+				}
+				builder.CS("POWER(").CS(formatter.Gj(arguments.B(0))).CS(",2)");
 				return builder;
 			}
 		}
