@@ -77,9 +77,9 @@ namespace fpp230T
                 eWp.w(connection, builder, row);
                 builder.CS(")");
                 separatorNeeded = true;
-                // A first row that is too long cuts the text to empty, because lastLength starts
-                // at 0, and the closing ")" below is then the only text left.
-                if (builder.R() > maxLength)
+                // The first row is always kept, even if it is too long, so the header stays and
+                // the row is consumed; a later row that is too long is cut off and left in rows.
+                if (builder.R() > maxLength && lastLength > 0x00)
                 {
                     builder.L(lastLength);
                     break;
