@@ -355,7 +355,7 @@ namespace fpp230T
             }
             byte[] buffer = new byte[this.dataLength];
             this.e = new byte[8];
-            if (!this.eji.t())
+            if (this.eji.t())
             {
                 this.n.w(this, this.w, dataStart, this.dataLength, buffer, 0);
             }
@@ -765,12 +765,12 @@ namespace fpp230T
         public XoW(int tokenId, byte[] data, int offset, int length, Xoy session, XoF context) : base(tokenId, session, context)
         {
             this.confounder = Fe.Q(16);
-            // Builds the header and, when unsealed, the checksum before the body is assembled.
-            this.m(data, offset, length, context);
             if (!session.R())
             {
                 context.E(false);
             }
+            // Builds the header and, when unsealed, the checksum before the body is assembled.
+            this.m(data, offset, length, context);
             // Sealing is decided by the context after it may have been turned off above. The
             // unsealed form is the payload followed by the checksum.
             if (!context.t())
