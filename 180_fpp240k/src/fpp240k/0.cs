@@ -109,15 +109,15 @@ namespace fpp240k {
                 NqM.m(null, connection, sql, row);
                 sql.bY(")");
                 hasRows = true;
-                // Truncating back to lastLength drops the partial row. If even the first row
-                // overflows, lastLength is 0 and the whole builder, prefix included, is cleared.
-                if (sql.E() > limit) {
+                // Truncating back to lastLength drops the partial row. The first row is always
+                // kept, even if it overflows, so the prefix stays and the row is consumed.
+                if (sql.E() > limit && lastLength > 0) {
                     sql.y(lastLength);
                     break;
                 }
 
-                // A row is removed only after it fits, so a caller looping until the list is empty
-                // sees each row exactly once.
+                // A row is removed only after it fits or is the first row, so a caller looping until the
+                // list is empty sees each row exactly once.
                 rows.RemoveAt(0);
                 lastLength = sql.E();
             }
@@ -172,9 +172,9 @@ namespace fpp240k {
                 NqM.m(parameters, connection, sql, row);
                 sql.bY(")");
                 hasRows = true;
-                if (sql.E() > limit) {
+                if (sql.E() > limit && lastLength > 0) {
                     // Returns before the final parameter copy, so parameters made for the dropped
-                    // row are not carried into this statement.
+                    // row are not carried into this statement. The first row is always kept.
                     sql.y(lastLength);
                     return sql;
                 }
@@ -235,7 +235,7 @@ namespace fpp240k {
                 NqM.m(null, connection, sql, row);
                 sql.bY(")");
                 hasRows = true;
-                if (sql.E() > limit) {
+                if (sql.E() > limit && lastLength > 0) {
                     sql.y(lastLength);
                     break;
                 }
@@ -508,8 +508,8 @@ namespace fpp240k {
                     b = a.h;
                 }
 
-                if (TypeLengths.ContainsKey(b)) {
-                    a.t = TypeLengths.I(b);
+                if (TypeLengths.ContainsKey(b.Trim())) {
+                    a.t = TypeLengths.I(b.Trim());
                 }
             }
 
