@@ -26,8 +26,8 @@ namespace fpp240k
 
             int pos = 0; // referenced in base class
 
-            // Layout: a two-byte column count, then a four-byte length for each column; only the
-            // lengths are read here.
+            // Layout: a two-byte column count, then for each column a four-byte length followed by
+            // that many value bytes; only the lengths are read here.
             int numCols = NAD.C(data, pos);
             lengths = new long[numCols];
             pos = pos + 2;
@@ -38,6 +38,10 @@ namespace fpp240k
                 long size = NAD.T(data, pos);
                 lengths[i] = size;        // Index started from 0
                 pos = pos + 4;
+                if (size > 0)
+                {
+                    pos = pos + (int)size;
+                }
             }
 
             return data;
