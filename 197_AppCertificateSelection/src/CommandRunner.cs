@@ -118,7 +118,7 @@ namespace App.CertificateSelection
     /// </summary>
     private string ResolveDatabase(string database, string authDatabase)
     {
-      string result = database;
+      string result = database ?? this.session.GetDatabase();
       if (!MongoHelper.PX(authDatabase))
       {
         database = authDatabase;
