@@ -109,7 +109,7 @@ namespace dgp150m {
         /// </summary>
         private string SelectDatabase(string aDatabase, string authDatabase) {
             // gets the selected database
-            string odatabase = aDatabase;
+            string odatabase = aDatabase ?? manager.k();
 
             // switch database
             if (!mPo.Nl(authDatabase))
