@@ -17,8 +17,8 @@ namespace App.CertificateSelection
 			+ "<input name='collection' desc='The collection name.' required='true' />"
 			+ "<input name='document' desc='The update document.' required='true' />"
 			+ ConnectionBase.BuildSelectorXml("Update", "required='true'")
-			+ "<input name='upsert' desc='If set 'true', the data will insert the supplied document into the collection if no matching document is found.' default='false' />"
-			+ "<input name='multiupdate' desc='If set 'true' the data will update all matching documents in the collection, otherwise only updates the first matching document.' default='false' />"
+			+ "<input name='upsert' desc='If set \"true\", the data will insert the supplied document into the collection if no matching document is found.' default='false' />"
+			+ "<input name='multiupdate' desc='If set \"true\" the data will update all matching documents in the collection, otherwise only updates the first matching document.' default='false' />"
 			+ ConnectionBase.BuildSuccessXml("Update") + "</rsb:info>";
 			return info;
 		}
