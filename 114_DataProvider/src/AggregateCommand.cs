@@ -421,6 +421,10 @@ namespace DataProvider
         /// </summary>
         private bool IsGroupedColumn(string name)
         {
+            if (Projections == null)
+            {
+                return false;
+            }
             using (Enumerator2<TableSource> projections = Projections.Enumerate())
             {
                 while (projections.MoveNext())
