@@ -216,9 +216,9 @@ namespace DbBatchProcessing {
                     } else if (QueryHelpers.Yi("count", ((Field)accumulator).P()) && !(argument is LiteralValue)) {
                         bool grouped = false;
                         string argumentName = ((Field)argument).P();
-                        ItemCursor<Expression> cursor = X.u();
+                        ItemCursor<Expression> cursor = X != null ? X.u() : null;
                         try {
-                            while (cursor.MoveNext()) {
+                            while (cursor != null && cursor.MoveNext()) {
                                 Expression groupItem = cursor.Current;
                                 if (groupItem is FieldRef) {
                                     FieldRef reference = (FieldRef)groupItem;
@@ -317,9 +317,9 @@ namespace DbBatchProcessing {
                         } else {
                             bool grouped = false;
                             string argumentName = ((Field)argument).P();
-                            ItemCursor<Expression> cursor = X.u();
+                            ItemCursor<Expression> cursor = X != null ? X.u() : null;
                             try {
-                                while (cursor.MoveNext()) {
+                                while (cursor != null && cursor.MoveNext()) {
                                     Expression groupItem = cursor.Current;
                                     if (groupItem is FieldRef) {
                                         FieldRef reference = (FieldRef)groupItem;
