@@ -237,9 +237,9 @@ namespace mivavik170B {
                         bool flag = false;
                         string columnName = ((SqlColumn)sqlExpression).GetColumnName();
                         SqlCollectionEnum<SqlExpression>
-                            enumerator = base.E.GetEnumerator();
+                            enumerator = base.E != null ? base.E.GetEnumerator() : null;
                         try {
-                            while (enumerator.MoveNext()) {
+                            while (enumerator != null && enumerator.MoveNext()) {
                                 SqlExpression current = enumerator.Current;
                                 if (!(current is SqlGeneralColumn)) {
                                     continue;
@@ -332,9 +332,9 @@ namespace mivavik170B {
                             bool flag = false;
                             string str3 = ((SqlColumn)sqlExpression1).GetColumnName();
                             SqlCollectionEnum<SqlExpression>
-                                enumerator = base.E.GetEnumerator();
+                                enumerator = base.E != null ? base.E.GetEnumerator() : null;
                             try {
-                                while (enumerator.MoveNext()) {
+                                while (enumerator != null && enumerator.MoveNext()) {
                                     SqlExpression current = enumerator.Current;
                                     if (!(current is SqlGeneralColumn)) {
                                         continue;
