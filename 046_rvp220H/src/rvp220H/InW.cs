@@ -64,9 +64,7 @@ namespace rvp220H
 					int separator = rawPath.LastIndexOf(IeZ.K());
 					if (separator != -1) {
 						path = a.jN(ICY.F(rawPath, 0, separator));
-						// The mask is set to the whole trimmed path, not to the part after the
-						// separator.
-						this.mask = ICY.F(rawPath, 0, rawPath.Length);
+						this.mask = ICY.F(rawPath, separator + IeZ.K().Length, rawPath.Length);
 					}
 					else {
 						Int.e("Can't find parent path and mask");
