@@ -39,7 +39,7 @@ namespace App.Records {
 					int sep = inputPath.LastIndexOf(PathHelper.C());
 					if (sep != -1) {
 						srcDir = ctx.Ko(OperationMatcher.I(inputPath,0,sep));
-						mask = OperationMatcher.I(inputPath,0,inputPath.Length);
+						mask = OperationMatcher.I(inputPath,sep+PathHelper.C().Length,inputPath.Length);
 					} else {
 						IoHelper.U("Can't find parent path and mask");
 					}
