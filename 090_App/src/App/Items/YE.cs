@@ -71,7 +71,7 @@ namespace App.Items
         if (idx != -1)
         {
           sPath = broker.RQ(StringHelper.f(sSourcePath, 0, idx));
-          mMask = StringHelper.f(sSourcePath, 0, sSourcePath.Length);
+          mMask = StringHelper.f(sSourcePath, idx + PathHelper.q().Length, sSourcePath.Length);
         }
         else
           OperationHelper.k("Can't find parent path and mask");
