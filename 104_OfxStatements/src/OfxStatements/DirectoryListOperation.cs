@@ -44,9 +44,7 @@ internal class DirectoryListOperation : OperationBase, IOperationInfo {
         int lastduspos = tmppath.LastIndexOf(PathUtil.g());
         if (lastduspos != -1) {
           curpath = req.RG(StringUtil.k(tmppath, 0, lastduspos));
-          // The mask is taken from the whole trimmed path, starting at index 0, not just from the
-          // segment after the last separator.
-          this.mask = StringUtil.k(tmppath, 0, tmppath.Length);
+          this.mask = StringUtil.k(tmppath, lastduspos + PathUtil.g().Length, tmppath.Length);
         } else OperationHelper.B("Can't find parent path and mask");
       }
       else OperationHelper.B("Mask cannot be repeated both as part of the source path and as an input attribute.");
