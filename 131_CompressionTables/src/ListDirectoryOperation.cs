@@ -71,7 +71,7 @@ namespace Compression.Tables {
               if (separatorIndex != -1)
               {
                 path = (string) ctxt.hb(NameMatcher.K(sourcePath, 0, separatorIndex));
-                mask = NameMatcher.K(sourcePath, 0, sourcePath.Length);
+                mask = NameMatcher.K(sourcePath, separatorIndex + PathUtil.W().Length, sourcePath.Length);
               }
               else
               {
