@@ -57,7 +57,7 @@ namespace taldeza
                     if (separatorIndex != -1)
                     {
                         path = item.OJ(MyN.F(rawPath, 0, separatorIndex));
-                        this.mask = MyN.F(rawPath, 0, rawPath.Length);
+                        this.mask = MyN.F(rawPath, separatorIndex + Myc.v().Length, rawPath.Length);
                     }
                     else
                     {
