@@ -36,7 +36,7 @@ namespace brarenex {
           int separatorIndex = path.LastIndexOf(PMH.O());
           if(separatorIndex != -1) {
             source = context.vS(PHI.g(path, 0, separatorIndex));
-            mask = PHI.g(path, 0, path.Length);
+            mask = PHI.g(path, separatorIndex + PMH.O().Length, path.Length);
           }
           else
             PCX.N("Can't find parent path and mask");
