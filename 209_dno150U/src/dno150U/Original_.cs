@@ -64,7 +64,7 @@ namespace dno150U
 					if (separatorIndex != -1)
 					{
 						path = input.Gm(PHX.e(rawPath, 0, separatorIndex));
-						mask = PHX.e(rawPath, 0, rawPath.Length);
+						mask = PHX.e(rawPath, separatorIndex + PeU.n().Length, rawPath.Length);
 					}
 					else
 					{
