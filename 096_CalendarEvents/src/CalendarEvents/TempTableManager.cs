@@ -340,8 +340,8 @@ namespace CalendarEvents
             AttributeItemBase[] selected;
             selected = this.SelectAll(table, filter, true);
             String next;
-            // rows must not be empty, or this index is -1.
-            next = rows.L(rows.B() - 1).GetAttr("rows@next");
+            // With no rows there is no paging token.
+            next = rows.B() > 0 ? rows.L(rows.B() - 1).GetAttr("rows@next") : null;
             ItemList<AttributeItemBase> copied;
             copied = new ItemList<AttributeItemBase>();
             if (selected != null && selected.Length > 0)
