@@ -363,7 +363,7 @@ internal partial class TempTableManager : TableBase, ITableSource
 			}
 		}
 		HOT[] selected = this.SelectRows(tableName, whereClause, true);
-		string nextPage = rows.s(rows.M() - 1).GetAttr("rows@next");
+		string nextPage = rows.M() > 0 ? rows.s(rows.M() - 1).GetAttr("rows@next") : null;
 		RowList<HOT> output = new RowList<HOT>();
 		bool hasRows = selected != null && selected.Length > 0;
 		if (hasRows)
