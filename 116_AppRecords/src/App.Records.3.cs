@@ -129,10 +129,15 @@ namespace App.Records
 
                     case 502:
                         nested = new bool[] { false };
+                        bool inQuoteItem = this.quoteChar != '\0';
+                        value = null;
                         // A '{' or '[' here hands the rest of the text to a child parser. That
                         // call moves position to just before the child's closing bracket, so the
                         // outer loop's increment lands on it.
-                        value = this.ParseNestedValue(ch, nested);
+                        if (!inQuoteItem)
+                        {
+                            value = this.ParseNestedValue(ch, nested);
+                        }
                         if (nested[0])
                         {
                             // Nested values are kept aside rather than appended. The separator
@@ -141,18 +146,29 @@ namespace App.Records
                             break;
                         }
                         // Parentheses are counted so that a comma inside a call such as BinData(0,
-                        // "...") does not end the item.
-                        if (ch == '(')
+                        // "...") does not end the item. Inside a quoted string, brackets, commas
+                        // and parentheses are plain text.
+                        if (IsQuote(ch) && !this.escaped)
+                        {
+                            if (this.quoteChar == '\0')
+                            {
+                                this.quoteChar = ch;
+                            }
+                            else if (this.quoteChar == ch)
+                            {
+                                this.quoteChar = '\0';
+                            }
+                        }
+                        else if (ch == '(' && !inQuoteItem)
                         {
                             this.parenDepth++;
                         }
-                        else if (ch == ')')
+                        else if (ch == ')' && !inQuoteItem)
                         {
                             this.parenDepth--;
                         }
-                        // Inside array items, quotes are not tracked, so a comma inside a quoted
-                        // array string still splits the item.
-                        if (ch == ',' && this.parenDepth == 0)
+                        this.escaped = inQuoteItem && !this.escaped && ch == '\\';
+                        if (ch == ',' && this.parenDepth == 0 && !inQuoteItem)
                         {
                             parseState = 501;
                             // The item is either the nested node or the raw buffered text. The
@@ -160,12 +176,17 @@ namespace App.Records
                             this.AddArrayItem((this.pendingValue == null) ? this.TakeBuffer() : this.pendingValue);
                             this.pendingValue = null;
                         }
-                        else if (ch == ']' && this.parenDepth == 0)
+                        else if (ch == ']' && this.parenDepth == 0 && !inQuoteItem)
                         {
                             // A ']' ends this parser even if the root was opened with '{', because
-                            // no check is made against the opening bracket.
+                            // no check is made against the opening bracket. An empty buffer adds no
+                            // item, so "[]" stays empty.
                             parseState = 102;
-                            this.AddArrayItem((this.pendingValue == null) ? this.TakeBuffer() : this.pendingValue);
+                            object item = (this.pendingValue == null) ? this.TakeBuffer() : this.pendingValue;
+                            if (this.pendingValue != null || ((string)item).Trim().Length > 0)
+                            {
+                                this.AddArrayItem(item);
+                            }
                             this.pendingValue = null;
                         }
                         else
@@ -276,7 +297,7 @@ namespace App.Records
                             }
                             // A quote opens a string only when none is open. Only the same quote
                             // character closes it, so "it's" keeps its apostrophe.
-                            if (IsQuote(ch))
+                            if (IsQuote(ch) && !this.escaped)
                             {
                                 if (this.quoteChar == '\0')
                                 {
@@ -287,14 +308,15 @@ namespace App.Records
                                     this.quoteChar = '\0';
                                 }
                             }
-                            else if (ch == '(')
+                            else if (ch == '(' && !inQuote)
                             {
                                 this.parenDepth++;
                             }
-                            else if (ch == ')')
+                            else if (ch == ')' && !inQuote)
                             {
                                 this.parenDepth--;
                             }
+                            this.escaped = inQuote && !this.escaped && ch == '\\';
                             // inQuote was taken before the quote toggle above. A closing quote
                             // therefore still counts as quoted text and is appended.
                             if (ch == ',' && this.parenDepth == 0 && !inQuote)
