@@ -239,7 +239,12 @@ namespace mivavik170g
 
                 case FSM_LOOKON_SPLIT:
 					bool[] l = new bool[1];
-					Object o = this.n(cTok, l);
+					bool inQuoteItem = quoteChar != '\0';
+					Object o = null;
+					if (!inQuoteItem)
+					{
+						o = this.n(cTok, l);
+					}
 					if (l[0])
 					{
 						//found a root of node;
@@ -247,16 +252,28 @@ namespace mivavik170g
 					}
 					else
 					{
-						if (cTok == BRACKET_START)
+						if (IsQuote(cTok) && !this.escaped)
+						{
+							if (quoteChar == '\0')
+							{
+								quoteChar = cTok;
+							}
+							else if (quoteChar == cTok)
+							{
+								quoteChar = '\0';
+							}
+						}
+						else if (cTok == BRACKET_START && !inQuoteItem)
 						{
 							this.bracketDepth++; //look as if it is a function
 						}
-						else if (cTok == BRACKET_END)
+						else if (cTok == BRACKET_END && !inQuoteItem)
 						{
 							this.bracketDepth--;
 						}
+						this.escaped = inQuoteItem && !this.escaped && cTok == '\\';
 
-						if (cTok == VALUE_SPLIT && this.bracketDepth == 0)
+						if (cTok == VALUE_SPLIT && this.bracketDepth == 0 && !inQuoteItem)
 						{
 							this.state = FSM_LOOKON_ELEMENT_SPLIT;
 							// A value nested in brackets wins over the text gathered around it;
@@ -264,12 +281,16 @@ namespace mivavik170g
 							this.AddArrayElement(null != this.childNode ? this.childNode : this.TakeToken());
 							this.childNode = null;
 						}
-						else if (cTok == ARRAY_END && this.bracketDepth == 0)
+						else if (cTok == ARRAY_END && this.bracketDepth == 0 && !inQuoteItem)
 						{
-							// An empty array "[]" still adds one element built from the empty
-							// token.
+							// An empty token at the closing bracket adds no element, so "[]"
+							// stays empty.
 							this.state = FSM_RETURN;
-							this.AddArrayElement(null != this.childNode ? this.childNode : this.TakeToken());
+							Object item = null != this.childNode ? this.childNode : this.TakeToken();
+							if (null != this.childNode || ((String)item).Trim().Length > 0)
+							{
+								this.AddArrayElement(item);
+							}
 							this.childNode = null;
 						}
 						else
@@ -375,7 +396,7 @@ namespace mivavik170g
 						}
 						else
 						{
-							if (IsQuote(cTok))
+							if (IsQuote(cTok) && !this.escaped)
 							{
 
 								if (quoteChar == '\0')
@@ -387,14 +408,15 @@ namespace mivavik170g
 									quoteChar = '\0';
 								}
 							}
-                            else if (cTok == BRACKET_START)
+                            else if (cTok == BRACKET_START && quoteChar == '\0')
 							{
 								bracketDepth++; //look as if it is a function
 							}
-                            else if (cTok == BRACKET_END)
+                            else if (cTok == BRACKET_END && quoteChar == '\0')
 							{
 								bracketDepth--;
 							}
+							this.escaped = quoteChar != '\0' && !this.escaped && cTok == '\\';
 
 							// A comma ends the value only outside quotes and function parentheses,
 							// e.g. Timestamp(1, 2) stays one value.
