@@ -221,7 +221,7 @@ namespace DataProvider
 						}
 						if (!real[0])
 						{
-							if (IsQuote(c))
+							if (IsQuote(c) && !this.escaped)
 							{
 								if (this.quoteChar == '\0')
 								{
@@ -232,14 +232,15 @@ namespace DataProvider
 									this.quoteChar = '\0';
 								}
 							}
-							else if (c == '(')
+							else if (c == '(' && this.quoteChar == '\0')
 							{
 								this.parenDepth++;
 							}
-							else if (c == ')')
+							else if (c == ')' && this.quoteChar == '\0')
 							{
 								this.parenDepth--;
 							}
+							this.escaped = this.quoteChar != '\0' && !this.escaped && c == '\\';
 
 							// A comma or closing brace ends the value only outside quotes and
 							// parentheses, so "ISODate('a,b')" or "f(1,2)" stays a single value.
@@ -339,7 +340,7 @@ namespace DataProvider
 					}
 					else
 					{
-						if (IsQuote(c))
+						if (IsQuote(c) && !this.escaped)
 						{
 							if (this.quoteChar == '\0')
 							{
@@ -350,14 +351,15 @@ namespace DataProvider
 								this.quoteChar = '\0';
 							}
 						}
-						else if (c == '(')
+						else if (c == '(' && this.quoteChar == '\0')
 						{
 							this.parenDepth++;
 						}
-						else if (c == ')')
+						else if (c == ')' && this.quoteChar == '\0')
 						{
 							this.parenDepth--;
 						}
+						this.escaped = this.quoteChar != '\0' && !this.escaped && c == '\\';
 						if (c == ',' && this.parenDepth == 0 && this.quoteChar == '\0')
 						{
 							// The element is added.
