@@ -507,7 +507,7 @@ namespace ApiScript.Translation {
                         value = nestedValue;
                     }
                     else {
-                        if (IsQuote(c)) {
+                        if (IsQuote(c) && !escaping) {
                             if ((quoteChar == '\0')) {
                                 quoteChar = c;
                             }
@@ -515,12 +515,13 @@ namespace ApiScript.Translation {
                                 quoteChar = '\0';
                             }
                         }
-                        else if ((c == '(')) {
+                        else if ((c == '(') && !inQuotes) {
                             parenDepth++;
                         }
-                        else if ((c == ')')) {
+                        else if ((c == ')') && !inQuotes) {
                             parenDepth--;
                         }
+                        escaping = inQuotes && !escaping && (c == '\\');
                         // Commas and brackets inside parentheses belong to helper calls, e.g.
                         // NumberLong(1,2), and do not end the item.
                         if ((c == ',') && (parenDepth == 0) && !inQuotes) {
@@ -611,7 +612,7 @@ namespace ApiScript.Translation {
                             value = nestedValue;
                         }
                         else {
-                            if (IsQuote(c)) {
+                            if (IsQuote(c) && !escaping) {
                                 if ((quoteChar == '\0')) {
                                     quoteChar = c;
                                 }
@@ -619,12 +620,13 @@ namespace ApiScript.Translation {
                                     quoteChar = '\0';
                                 }
                             }
-                            else if ((c == '(')) {
+                            else if ((c == '(') && !inQuotes) {
                                 parenDepth++;
                             }
-                            else if ((c == ')')) {
+                            else if ((c == ')') && !inQuotes) {
                                 parenDepth--;
                             }
+                            escaping = inQuotes && !escaping && (c == '\\');
                             if ((((c == ',') && (parenDepth == 0)) && !inQuotes)) {
                                 state = 201;
                                 AddProperty(key, ((value == null) ? TakeBuffer() : value));
