@@ -808,23 +808,36 @@ namespace App.CertificateSelection
             if (current == 502)
             {
                 bool[] nested = new bool[1];
-                object value = this.ParseNestedValue(c, nested);
+                bool inQuoteItem = this.quoteChar != '\0';
+                object value = inQuoteItem ? null : this.ParseNestedValue(c, nested);
                 if (nested[0])
                 {
                     this.nestedValue = value;
                     return;
                 }
-                if (c == '(')
+                if (IsQuote(c) && !this.escaped)
+                {
+                    if (this.quoteChar == '\0')
+                    {
+                        this.quoteChar = c;
+                    }
+                    else if (this.quoteChar == c)
+                    {
+                        this.quoteChar = '\0';
+                    }
+                }
+                else if (c == '(' && !inQuoteItem)
                 {
                     this.parenDepth++;
                 }
-                else if (c == ')')
+                else if (c == ')' && !inQuoteItem)
                 {
                     this.parenDepth--;
                 }
-                // Commas inside parentheses, as in BinData(0, "..."), belong to the value, so only
-                // a comma at depth 0 ends an item.
-                if (c == ',' && this.parenDepth == 0)
+                this.escaped = inQuoteItem && !this.escaped && c == '\\';
+                // Commas inside parentheses, as in BinData(0, "..."), or inside quotes belong to
+                // the value, so only a comma at depth 0 outside quotes ends an item.
+                if (c == ',' && this.parenDepth == 0 && !inQuoteItem)
                 {
                     this.state = 501;
                     // A nested document or array takes precedence over the text buffer. The buffer
@@ -832,10 +845,15 @@ namespace App.CertificateSelection
                     this.AddArrayItem(this.nestedValue != null ? this.nestedValue : this.TakeBuffer());
                     this.nestedValue = null;
                 }
-                else if (c == ']' && this.parenDepth == 0)
+                else if (c == ']' && this.parenDepth == 0 && !inQuoteItem)
                 {
+                    // An empty buffer adds no item, so "[]" stays empty.
                     this.state = 102;
-                    this.AddArrayItem(this.nestedValue != null ? this.nestedValue : this.TakeBuffer());
+                    object item = this.nestedValue != null ? this.nestedValue : this.TakeBuffer();
+                    if (this.nestedValue != null || ((string)item).Trim().Length > 0)
+                    {
+                        this.AddArrayItem(item);
+                    }
                     this.nestedValue = null;
                 }
                 else
@@ -926,7 +944,7 @@ namespace App.CertificateSelection
                 if (this.regexState == 0)
                 {
                     bool[] nested = new bool[1];
-                    object value = this.ParseNestedValue(c, nested);
+                    object value = this.quoteChar != '\0' ? null : this.ParseNestedValue(c, nested);
                     if (nested[0])
                     {
                         this.nestedValue = value;
@@ -934,7 +952,7 @@ namespace App.CertificateSelection
                     }
                     // Quote tracking only matches the opening character, so a single quote inside
                     // a double-quoted value is kept as text.
-                    if (IsQuote(c))
+                    if (IsQuote(c) && !this.escaped)
                     {
                         if (this.quoteChar == '\0')
                         {
@@ -945,15 +963,16 @@ namespace App.CertificateSelection
                             this.quoteChar = '\0';
                         }
                     }
-                    else if (c == '(')
+                    else if (c == '(' && this.quoteChar == '\0')
                     {
                         this.parenDepth++;
                     }
-                    else if (c == ')')
+                    else if (c == ')' && this.quoteChar == '\0')
                     {
                         this.parenDepth--;
                     }
                     bool inQuote = this.quoteChar != '\0';
+                    this.escaped = inQuote && !this.escaped && c == '\\';
                     // Separators inside quotes or parentheses are part of the value and do not end
                     // the field.
                     if (c == ',' && this.parenDepth == 0 && !inQuote)
