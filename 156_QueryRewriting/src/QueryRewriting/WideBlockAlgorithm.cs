@@ -53,8 +53,9 @@ namespace QueryRewriting {
         }
 
         public override void GenerateIV() {
-            // The generated IV is one full block, 64 bytes for a 512-bit block.
-            this.SetIv( RandomSource.CW( base.BlockSizeValue / 8 ) );
+            // With rounds 0 the stream reads only an 8- or 12-byte nonce, so a 12-byte one is
+            // generated; otherwise the IV is one full block, 64 bytes for a 512-bit block.
+            this.SetIv( RandomSource.CW( this.rounds == 0 ? 12 : base.BlockSizeValue / 8 ) );
         }
 
         public override ICryptoTransform CreateDecryptor( byte[] key, byte[] iv ) {
