@@ -87,9 +87,11 @@ namespace App.CertificateSelection {
         }
         
         if (this.deleteDays > 0) {
+          // A bare file name has an empty directory, which means the current one.
+          String directory = String.IsNullOrEmpty(logDirectory) ? "." : logDirectory;
           // This pattern matches only copies named by the rotation step, such as
           // name-2024-01-31.log.
-          String[] oldLogs = Directory.GetFiles(logDirectory, logName + "-????-??-??." + logExtension, SearchOption.TopDirectoryOnly);
+          String[] oldLogs = Directory.GetFiles(directory, logName + "-????-??-??." + logExtension, SearchOption.TopDirectoryOnly);
           
           foreach(string oldLog in oldLogs) {
             try {
