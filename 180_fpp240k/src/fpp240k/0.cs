@@ -652,10 +652,16 @@ namespace fpp240k {
         }
 
         protected internal override void @as() {
-            finished = true;
-            throttled = false;
-            pendingBytes = 0L;
-            base.@as();
+            Monitor.Enter(syncRoot);
+            try {
+                finished = true;
+                throttled = false;
+                pendingBytes = 0L;
+                base.@as();
+            }
+            finally {
+                Monitor.Exit(syncRoot);
+            }
         }
 
         /// <summary>
