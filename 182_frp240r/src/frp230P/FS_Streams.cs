@@ -274,12 +274,15 @@ namespace frp230P
 
     public void G()
     {
-      closed = true;
-      throttled = false;
+      lock (sync)
+      {
+        closed = true;
+        throttled = false;
 
-      packets.Clear();
+        packets.Clear();
 
-      queuedBytes = 0;
+        queuedBytes = 0;
+      }
       h();
     }
 
