@@ -97,9 +97,11 @@ namespace frp240r {
 		}
 
 		protected internal override void Ar() {
-			streamReset = true;
-			throttled = false;
-			bufferedBytes = 0;
+			lock (syncRoot) {
+				streamReset = true;
+				throttled = false;
+				bufferedBytes = 0;
+			}
 			base.Ar();
 		}
 
