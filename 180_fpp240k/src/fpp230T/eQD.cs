@@ -58,16 +58,15 @@ namespace fpp230T
                 eWp.w(connection, builder, row);
                 builder.CS(")");
                 separatorNeeded = true;
-                // Cuts the row that went over the limit and leaves it in rows. If even the first
-                // row is too long, lastLength is 0, the text is cut to empty and no row is
-                // consumed.
-                if (builder.R() > maxLength)
+                // Cuts the row that went over the limit and leaves it in rows. The first row is
+                // always kept, even if it is too long, so the prefix stays and the row is consumed.
+                if (builder.R() > maxLength && lastLength > 0x00)
                 {
                     builder.L(lastLength);
                     break;
                 }
-                // A row is removed only after it is known to fit. Removing it earlier would lose a
-                // row that did not fit.
+                // A row is removed only after it is known to fit, or when it is the first row. Removing
+                // it earlier would lose a row that did not fit.
                 rows.RemoveAt(0x00);
                 lastLength = builder.R();
             }
