@@ -63,8 +63,8 @@ namespace frp200W
 				builder.vR(")");
 				hasPreviousRow = true;
 				// The same truncate-and-stop rule as the insert builder. The rejected row stays in
-				// the list.
-				if (builder.F() > maxLength)
+				// the list; the first row is always kept.
+				if (builder.F() > maxLength && lastLength > 0)
 				{
 					builder.t(lastLength);
 					break;
