@@ -34,7 +34,7 @@ namespace frp200W
 			JbW limiter = new JbW(maxLength, connection.bI());
 			// The loop appends one row and then checks the length. If the row pushes the text over
 			// the limit, it truncates back to the last good length and leaves that row in the
-			// list. A single row that is already too long on the first pass truncates to zero.
+			// list. A single row that is already too long on the first pass is kept.
 			while (rows.dv() > 0)
 			{
 				maxLength = limiter.n(builder, iteration++);
@@ -51,7 +51,7 @@ namespace frp200W
 				JJQ.n(connection, builder, row, "'", "''", ',');
 				builder.vR(")");
 				hasPrevious = true;
-				if (builder.F() > maxLength)
+				if (builder.F() > maxLength && lastLength > 0)
 				{
 					builder.t(lastLength);
 					break;
