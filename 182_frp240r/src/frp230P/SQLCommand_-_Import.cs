@@ -52,8 +52,8 @@ namespace frp230P
       int limit = conn.V();
       int index = 0;
       TeN sizer = new TeN(limit, conn.Sb());
-      // Each pass appends one row tuple and keeps it only if the text stays within the limit; the
-      // row is removed from the queue only once it fits.
+      // Each pass appends one row tuple and keeps it only if the text stays within the limit or it is
+      // the first tuple; the row is removed from the queue only once it is kept.
       while (rows.yq() > 0)
       {
         // The limit is recomputed per row from the current text and row index, so the allowed size
@@ -75,9 +75,8 @@ namespace frp230P
         sql.tA(")");
         hasRows = true;
         // A row that pushes the text past the limit is cut back to the length before it and left
-        // in the queue for the next command. If the very first row is too long, the VALUES list
-        // stays empty and no row is consumed.
-        if (sql.Y() > limit)
+        // in the queue for the next command. The very first row is always kept, even if too long.
+        if (sql.Y() > limit && lastLength > 0)
         {
           sql.I(lastLength);
           break;
@@ -149,7 +148,7 @@ namespace frp230P
         Tqu.G(conn, sql, row);
         sql.tA(")");
         hasRows = true;
-        if (sql.Y() > limit)
+        if (sql.Y() > limit && lastLength > 0)
         {
           sql.I(lastLength);
           break;
