@@ -36,8 +36,7 @@ class ElbeVel : xSy
 
   public override string PW(xSL column)
   {
-    // Mapped names keep a leading space, so the boolean lookup is done on the mapped value; after
-    // a mapping, the names in booleanTypes are never matched.
+    // Mapped names keep a leading space, so the boolean lookup trims the mapped value.
     if (column.p != null)
     {
       string typeName = column.p.ToUpper();
@@ -47,9 +46,9 @@ class ElbeVel : xSy
         typeName = column.p;
       }
 
-      if (booleanTypes.ContainsKey(typeName))
+      if (booleanTypes.ContainsKey(typeName.Trim()))
       {
-        column.A = booleanTypes.l(typeName);
+        column.A = booleanTypes.l(typeName.Trim());
       }
     }
 
