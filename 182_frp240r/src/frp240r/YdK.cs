@@ -32,14 +32,13 @@ namespace frp240r {
 			
 			if (column.W != null) {
 				string t = column.W.ToUpper();
-				// The value-map lookup uses the type after mapping, so FLOAT is checked as " REAL"
-				// with its leading space.
+				// The value-map lookup uses the type after mapping, trimmed of its leading space.
 				if (typeMap.ContainsKey(t)) {
 					column.W = typeMap.t(t);
 					t = column.W;
 				}
-				if (valueMap.ContainsKey(t)) {
-					column.V = valueMap.t(t);
+				if (valueMap.ContainsKey(t.Trim())) {
+					column.V = valueMap.t(t.Trim());
 				}
 			}
 						
