@@ -48,7 +48,7 @@ namespace dgp220H
             bool notWrapped = !trimmed.StartsWith(lrK.Prefix) || !trimmed.EndsWith("\")");
             if (!notWrapped)
             {
-                trimmed = aKX.T(text, Prefix.Length, trimmed.Length - 2);
+                trimmed = aKX.T(trimmed, Prefix.Length, trimmed.Length - 2);
                 notWrapped = !(trimmed.Length == 24);
                 if (!notWrapped)
                 {
