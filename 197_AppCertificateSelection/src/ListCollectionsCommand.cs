@@ -64,8 +64,8 @@ namespace App.CertificateSelection
             {
               return null;
             }
-            // Only the second segment is kept, so "db.a.b" yields "a", not "a.b".
-            return parts[1];
+            // The part after the first dot is kept, so "db.a.b" yields "a.b".
+            return text.Substring(text.IndexOf('.') + 1);
           }
         }
       }
