@@ -1198,6 +1198,10 @@ namespace DataProvider
 				{
 					if (next.StartsWith("find("))
 					{
+						while (!next.EndsWith(")") && hasNextCommand())
+						{
+							next = next + "." + tnizer.j();
+						}
 						if (next.EndsWith(")"))
 						{
 							// Takes the text between the first '(' and the last ')' as the find
