@@ -23,8 +23,8 @@ namespace mivavik170B {
 
 		public gDP(string command){
 			this.command = command;
-			// Splitting on every dot also splits dots inside the filter JSON, so a find argument
-			// containing a dot does not arrive as one token.
+			// Splitting on every dot also splits dots inside the filter JSON; A() joins the find
+			// argument's tokens back.
 			tokenizer = new wTz(this.command, ".");
 		}
 		/// <summary>
@@ -57,6 +57,9 @@ namespace mivavik170B {
 					// "getCollection('c')".
 					flag = !token.StartsWith("find(");
 					if (!flag){
+						while (!token.EndsWith(")") && HasMoreTokens()){
+							token = token + "." + tokenizer.n();
+						}
 						flag = !token.EndsWith(")");
 						if (!flag){
 							string arguments = wuo.F(token, token.IndexOf("(") + 1, token.Length - 1);
