@@ -231,8 +231,8 @@ namespace fn240G {
             p = f1;
             q = g;
             generator = new REc(1, f.G);
-            if (f.Y != null) y = new REc(1, f.Y);
             if (f.X != null) x = new REc(1, f.X); else x = null;
+            if (f.Y != null) y = new REc(1, f.Y); else y = generator.U(x, p);
         }
 
         /// <summary>
