@@ -562,7 +562,7 @@ namespace Ciphers
 
 		internal void WriteOidWithTag(string b, int c)
 		{
-			WriteOid(ParseOid(b), 6);
+			WriteOid(ParseOid(b), c);
 		}
 
 		internal void WriteOidString(string b)
@@ -861,7 +861,7 @@ namespace Ciphers
 							return false;
 						}
 					}
-					if (inner != null)
+					if (inner != null && inner.Length > 0)
 					{
 						pending.Add(inner);
 					}
