@@ -835,13 +835,22 @@ namespace Ciphers
 					{
 						bool found = false;
 						int index = reader.Position;
-						// For an indefinite length, the first pair of zero bytes ends the element,
-						// with bit 0x20 ignored as in ReadLength.
+						BerStream walker = new BerStream(data);
+						int depth = 0;
+						// For an indefinite length, the first pair of zero bytes at this nesting level
+						// ends the element, with bit 0x20 ignored as in ReadLength.
 						while (index < reader.Limit - 1)
 						{
 							byte first = reader.Buffer[index];
 							byte second = reader.Buffer[index + 1];
 							found = ((first & ~32) == 0) && ((second & ~32) == 0);
+							if (found && depth > 0)
+							{
+								found = false;
+								depth--;
+								index += 2;
+								continue;
+							}
 							if (found)
 							{
 								if ((reader.CurrentTag & 32) == 32)
@@ -853,6 +862,21 @@ namespace Ciphers
 									rest = ByteConverter.Slice(reader.Buffer, index + 2, reader.Limit - index - 2);
 								}
 								break;
+							}
+							if ((reader.CurrentTag & 32) == 32)
+							{
+								walker.Position = index;
+								walker.ReadTag();
+								if (walker.IsIndefinite)
+								{
+									depth++;
+								}
+								else
+								{
+									walker.Position += walker.ContentLength;
+								}
+								index = walker.Position;
+								continue;
 							}
 							index++;
 						}
