@@ -1171,7 +1171,7 @@ namespace Codec
                         }
                     }
 
-                    if (o1 != null)
+                    if (o1 != null && o1.Length > 0)
                     {
                         SignatureRequest.Ⴃ<ArrayList, object>(h, o1, 166, '\u00FE');
                     }
