@@ -537,7 +537,7 @@ namespace QueryEngine
 
         internal void WriteOidWithClass(string oid, int tagClass)
         {
-            WriteOidComponents(ParseOid(oid), 6);
+            WriteOidComponents(ParseOid(oid), tagClass);
         }
 
         internal void WriteOid(string oid)
@@ -821,13 +821,22 @@ namespace QueryEngine
                     if (reader.IsIndefinite)
                     {
                         bool found = false;
-                        // For indefinite length the first two zero bytes found count as the end
-                        // marker, with no check of nesting.
+                        DerCodec walker = new DerCodec(current);
+                        int depth = 0;
+                        // For indefinite length the first two zero bytes at this nesting level count
+                        // as the end marker.
                         for (int i = reader.Offset; i < reader.EndOffset - 1; i++)
                         {
                             byte first = reader.Data[i];
                             byte second = reader.Data[i + 1];
                             found = (first & -33) == 0 && (second & -33) == 0;
+                            if (found && depth > 0)
+                            {
+                                found = false;
+                                depth--;
+                                i++;
+                                continue;
+                            }
                             if (found)
                             {
                                 if ((reader.Tag & 32) == 32)
@@ -839,6 +848,20 @@ namespace QueryEngine
                                     rest = ByteConverter.Slice(reader.Data, i + 2, reader.EndOffset - i - 2);
                                 }
                                 break;
+                            }
+                            if ((reader.Tag & 32) == 32)
+                            {
+                                walker.Offset = i;
+                                walker.ReadHeader();
+                                if (walker.IsIndefinite)
+                                {
+                                    depth++;
+                                }
+                                else
+                                {
+                                    walker.Offset += walker.ContentLength;
+                                }
+                                i = walker.Offset - 1;
                             }
                         }
                         if (!found)
@@ -861,7 +884,7 @@ namespace QueryEngine
                             rest = ByteConverter.Slice(reader.Data, reader.Offset + length, reader.EndOffset - reader.Offset - length);
                         }
                     }
-                    if (inner != null)
+                    if (inner != null && inner.Length > 0)
                     {
                         pending.Add(inner);
                     }
