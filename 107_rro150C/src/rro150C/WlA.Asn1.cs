@@ -434,6 +434,7 @@ namespace rro150C
             }
             else
             {
+                indefiniteLength = false;
                 length = first;
             }
         }
@@ -568,7 +569,7 @@ namespace rro150C
         }
         internal void WriteOid(string oid, int elementTag)
         {
-            WriteOidValue(ParseOid(oid), 6);
+            WriteOidValue(ParseOid(oid), elementTag);
         }
         internal void WriteOid(string oid)
         {
