@@ -573,11 +573,8 @@ namespace ruo200u {
 			WriteEmpty(5);
 		}
 
-		/// <summary>
-		/// The type argument is not used; the universal OID tag 6 is always written.
-		/// </summary>
 		internal void WriteOid(string oid, int type) {
-			WriteOidValue(ParseOid(oid), 6);
+			WriteOidValue(ParseOid(oid), type);
 		}
 
 		internal void WriteOid(string oid) {
