@@ -1203,11 +1203,13 @@ namespace DataProvider {
 				OnDeclaration(attributeName, GetTextValue());
 			} else {
 				ElementInfo info;
-				// A prefix that cannot be resolved, when not ignored, still keeps the attribute,
-				// under its full name with no namespace.
+				// A prefix that cannot be resolved, when not ignored, aborts the parse.
 				try {
 					info = ResolveAttributeName(attributeName);
 				} catch (ArchiveException) {
+					if (!GetIgnoreBadAttributePrefixes()) {
+						throw;
+					}
 					info = new ElementInfo(attributeName);
 				}
 				AddAttribute(info.k, info.b, info.L, GetTextValue());
