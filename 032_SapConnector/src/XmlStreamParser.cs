@@ -789,6 +789,10 @@ namespace SapConnector
                 }
                 catch (RfcException2)
                 {
+                    if (!GetIgnoreBadAttributePrefixes())
+                    {
+                        throw;
+                    }
                     name = new QualifiedName(currentAttributeName);
                 }
                 AddAttribute(name.e, name.U, name.I, tokenBuffer.H());
