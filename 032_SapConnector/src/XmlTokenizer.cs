@@ -678,14 +678,17 @@ namespace SapConnector
             else
             {
                 NamespaceEntry entry;
-                // An unresolvable prefix does not stop parsing here. The attribute is kept under
-                // its raw name.
+                // An unresolvable prefix stops parsing unless IgnoreBadAttributePrefixes is set.
                 try
                 {
                     entry = ResolveAttributeName(attributeName);
                 }
                 catch (ExceptionText)
                 {
+                    if (!GetIgnoreBadAttributePrefixes())
+                    {
+                        throw;
+                    }
                     entry = new NamespaceEntry(attributeName);
                 }
                 AddNode(entry.r, entry.M, entry.G, nameBuffer.ToString());
