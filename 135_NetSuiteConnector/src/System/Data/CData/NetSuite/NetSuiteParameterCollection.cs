@@ -208,8 +208,8 @@ namespace System.Data.CData.NetSuite {
       if ((num = this.IndexOf(parameterName)) >= 0) {
         _parameters.RemoveAt(num);
       }
-      // If the name was not found, num is -1 and Insert throws.
-      Insert(num, value);
+      // If the name was not found, num is -1 and the parameter is added at the end.
+      Insert(num < 0 ? Count : num, value);
     }
 
     protected override void SetParameter(int index, DbParameter value) {
