@@ -348,8 +348,7 @@ namespace System.Data.CData.ExcelServices {
     /// <param name="value">The <see cref="ExcelServicesParameter" /> object to set. </param>
     protected override void SetParameter(string parameterName, DbParameter value)
     {
-      // When the name is not present the index is -1 and the insert at that index throws, so this
-      // setter only replaces parameters that already exist.
+      // When the name is not present the index is -1 and the parameter is added at the end.
       int index = IndexOf(parameterName);
       if (index >= 0)
       {
@@ -357,7 +356,7 @@ namespace System.Data.CData.ExcelServices {
       }
       // The new parameter goes back at the old position, so order is kept, and it is keyed by its
       // own name, which may differ from parameterName.
-      Insert(index, value);
+      Insert(index < 0 ? Count : index, value);
     }
 
     /// <summary>
