@@ -287,9 +287,8 @@ namespace System.Data.CData.ServiceNow {
       if (index >= 0) {
         _parameters.RemoveAt(index);
       }
-      // When the name is missing, index is -1, so Insert(-1, ...) throws
-      // ArgumentOutOfRangeException and nothing is added.
-      Insert(index, value);
+      // When the name is missing, index is -1 and the parameter is added at the end.
+      Insert(index < 0 ? Count : index, value);
     }
 
     /// <summary>
