@@ -200,7 +200,7 @@ namespace System.Data.CData.REST {
       if (index >= 0) {
         _parameters.RemoveAt(index);
       }
-      this.Insert(index, value);
+      this.Insert(index < 0 ? Count : index, value);
     }
 
     protected override void SetParameter(int index, DbParameter value) {
