@@ -221,7 +221,7 @@ namespace System.Data.CData.ActiveDirectory
 			if (0 <= index) {
 				_parameters.RemoveAt(index);
 			} 
-			Insert(index, value);
+			Insert(index < 0 ? Count : index, value);
 		}
 
 		/// <summary>
