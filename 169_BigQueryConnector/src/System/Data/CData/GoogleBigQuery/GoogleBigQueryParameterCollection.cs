@@ -333,12 +333,12 @@ namespace System.Data.CData.GoogleBigQuery
 		/// </summary>
 		protected override void SetParameter(string parameterName, System.Data.Common.DbParameter value)
 		{
-			// When the name is missing, index stays -1 and the Insert call below receives -1.
+			// When the name is missing, index stays -1 and the parameter is added at the end.
 			int index = IndexOf(parameterName);
 			if (index >= 0)
 				_parameters.RemoveAt(index);
 			// Insert puts the new value in the removed one's slot, so the position is kept.
-			this.Insert(index, value);
+			this.Insert(index < 0 ? Count : index, value);
 		}
 
 		/// <summary>
