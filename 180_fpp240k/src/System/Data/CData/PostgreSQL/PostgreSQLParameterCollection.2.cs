@@ -182,7 +182,7 @@ namespace System.Data.CData.PostgreSQL {
       if (0 <= index) {
         _parameters.RemoveAt(index);
       }
-      this.Insert(index, value);
+      this.Insert(index < 0 ? this.Count : index, value);
     }
 
     protected override void SetParameter(Int32 index, DbParameter value) {
