@@ -205,7 +205,7 @@ namespace System.Data.CData.OracleSalesCloud {
       if (0 <= index) {
         _parameters.RemoveAt(index);
       }
-      Insert(index, value);
+      Insert(index < 0 ? Count : index, value);
     }
     
     protected override void SetParameter(int index, DbParameter value){
