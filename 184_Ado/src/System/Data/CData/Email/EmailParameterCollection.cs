@@ -173,12 +173,12 @@ namespace System.Data.CData.Email {
 
     protected override void SetParameter(string parameterName, System.Data.Common.DbParameter value) {
       int index = IndexOf(parameterName);
-      // When the name exists, the new parameter takes the old one's place. When it does not, index
-      // stays -1 and Insert(-1, ...) throws.
+      // When the name exists, the new parameter takes the old one's place. When it does not, it is
+      // added at the end.
       if (0 <= index) {
         _parameters.RemoveAt(index);
       }
-      Insert(index, value);
+      Insert(index < 0 ? Count : index, value);
     }
 
     protected override void SetParameter(int index, System.Data.Common.DbParameter value) {
