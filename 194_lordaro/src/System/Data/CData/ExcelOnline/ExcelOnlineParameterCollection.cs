@@ -223,7 +223,7 @@ namespace System.Data.CData.ExcelOnline {
             if (0 <= index) {
                 _parameters.RemoveAt(index);
             }
-            Insert(index, value);
+            Insert(index < 0 ? Count : index, value);
         }
 
         protected override void SetParameter(int index, System.Data.Common.DbParameter value) {
