@@ -190,14 +190,14 @@ namespace System.Data.CData.MongoDB{
 		/// <param name="value">The value to set the parameter to.</param>
 		protected override void SetParameter(string parameterName, DbParameter value)
 		{
-		    // Replacing by name keeps the old position. With no match, index is -1 and Insert
-		    // throws.
+		    // Replacing by name keeps the old position. With no match, the parameter is added at the
+		    // end.
 		    int index = IndexOf(parameterName);
 			if (index >= 0)
 		    {
                 _parameters.RemoveAt(index);
 		    }
-			Insert(index, value);
+			Insert(index < 0 ? Count : index, value);
 		}
 
 		/// <summary>
