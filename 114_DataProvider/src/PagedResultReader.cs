@@ -155,8 +155,10 @@ namespace DataProvider
             {
                 PageEntry       crspndItem2Nxt;
                 crspndItem2Nxt  = mIndx2FeightItem.Lookup((this.mCurrItem.PageNumber + 1) + "");
-                // This switches to the page after the current one and takes over its cursor,
-                // whether or not that page has been parsed.
+                // This switches to the page after the current one, parsing its reply first if
+                // that has not happened yet, and takes over its cursor.
+                if (null == crspndItem2Nxt.Rows)
+                    readPage(crspndItem2Nxt);
                 this.mCurrItem  = crspndItem2Nxt;
                 this.mCursrID   = crspndItem2Nxt.Cursor;
                 this.mCurrPos   = (-1);
