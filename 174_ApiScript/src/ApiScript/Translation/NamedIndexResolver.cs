@@ -16,7 +16,7 @@ namespace ApiScript.Translation
 
         /// <summary>
         /// Builds result columns for a find command by sampling the collection, then keeps only the
-        /// sampled columns named in the projection; any other statement yields no columns.
+        /// sampled columns the projection selects; any other statement yields no columns.
         /// </summary>
         protected internal override ColumnDefinition[] ReadResultColumns(string c, object e)
         {
@@ -55,18 +55,25 @@ namespace ApiScript.Translation
             {
                 var selected = new Cursor();
                 var ordinal = 0;
+                // A projection that includes no field keeps every column it does not exclude.
+                var anyIncluded = false;
+                foreach (var field in projection.h())
+                {
+                    anyIncluded |= field.include;
+                }
                 // Output order follows the sampled columns, not the projection, and ordinals are
                 // renumbered from zero over the kept columns only.
                 foreach (var s in sampleColumns)
                 {
-                    ColumnDefinition match = null;
+                    ColumnDefinition match = anyIncluded ? null : s;
                     foreach (var field in projection.h())
                     {
                         // A column matches on either string comparison, so a field listed once can
-                        // select several columns if more than one satisfies either test.
+                        // select several columns if more than one satisfies either test. The first
+                        // matching field includes or excludes the column.
                         if (StringHelper.SY(s.U(), field.text) || StringHelper.L(s.U(), field.text, false))
                         {
-                            match = s;
+                            match = field.include ? s : null;
                             break;
                         }
                     }
