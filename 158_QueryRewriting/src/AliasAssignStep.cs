@@ -55,7 +55,10 @@ namespace QueryRewriting
 			{
 				// Insert, update-like blocks and delete qualify their target table, then recurse
 				// into any source query.
-				a.SetIdentifier(this.QualifyTable(a.GetIdentifier(), b));
+				if (b != null)
+				{
+					a.SetIdentifier(this.QualifyTable(a.GetIdentifier(), b));
+				}
 				SourceItem source;
 				if (a is InsertStatement2)
 				{
