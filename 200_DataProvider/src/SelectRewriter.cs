@@ -60,7 +60,7 @@ namespace DataProvider
         }
         else if (query is ColumnNode || query is UpdateStatement2 || query is ParameterNode)
         {
-          query.SetSourceTable(QualifyTable(query.GetSourceTable(), lookup));
+          if (lookup != null) query.SetSourceTable(QualifyTable(query.GetSourceTable(), lookup));
           SelectStatement subquery;
           if (query is ColumnNode)
             subquery = ((ColumnNode)query).GetSource();
