@@ -305,7 +305,10 @@ namespace sx230X
             {
                 // Update-like nodes qualify their target table first, then recurse into their
                 // subquery when one exists.
-                node.Sw(this.QualifyTable(node.lF(), context));
+                if(!(context == null))
+                {
+                    node.Sw(this.QualifyTable(node.lF(), context));
+                }
                 ERh subquery;
                 if(node is Egc)
                 {
