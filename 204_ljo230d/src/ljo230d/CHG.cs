@@ -52,7 +52,9 @@ namespace ljo230d {
             }
             else if (node is Cto || node is Coa || node is CtJ) {
                 // Statement targets are qualified first, then any query they carry.
-                node.kq(this.Qualify(node.Wn(), context));
+                if (context != null) {
+                    node.kq(this.Qualify(node.Wn(), context));
+                }
                 CoN query;
                 if (node is Cto) {
                     query = ((Cto) node).g();
