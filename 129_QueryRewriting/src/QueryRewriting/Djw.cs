@@ -20,7 +20,10 @@ namespace QueryRewriting {
                 // subquery. Both are resolved. Any other statement kind is ignored.
                 if (context is CastExpression || context is EnumerableExpression || context is FunctionRef)
                 {
-                    context.SetTable(this.ResolveTable(context.GetTable(), op));
+                    if (op != null)
+                    {
+                        context.SetTable(this.ResolveTable(context.GetTable(), op));
+                    }
                     JobHandle localSubquery;
                     if (context is CastExpression)
                     {
