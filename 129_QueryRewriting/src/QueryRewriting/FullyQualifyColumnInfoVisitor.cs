@@ -72,7 +72,10 @@ namespace QueryRewriting
             }
             else if (statement is CastExpression || statement is EnumerableExpression || statement is FunctionRef)
             {
-                statement.SetTable(ResolveTable(statement.GetTable(), context));
+                if (context != null)
+                {
+                    statement.SetTable(ResolveTable(statement.GetTable(), context));
+                }
 
                 JobHandle query;
                 if (statement is CastExpression)
