@@ -431,7 +431,10 @@ namespace QueryEngine
 			}
 			else if (node is UnaryExpression || node is DeleteStatement2 || node is DeleteSelect)
 			{
-				node.KP(ResolveTable(node.fu(), source));
+				if (source != null)
+				{
+					node.KP(ResolveTable(node.fu(), source));
+				}
 				DbObject inner;
 				if (node is UnaryExpression)
 				{
