@@ -612,7 +612,10 @@ namespace DataProviders
             }
             else if (query is ExtendedSource || query is JoinClause || query is DeleteStatement)
             {
-                query.SetPrimaryItem(this.ResolveTable(query.GetPrimaryItem(), state));
+                if (null != state)
+                {
+                    query.SetPrimaryItem(this.ResolveTable(query.GetPrimaryItem(), state));
+                }
                 QueryNode subquery;
                 if (query is ExtendedSource)
                 {
