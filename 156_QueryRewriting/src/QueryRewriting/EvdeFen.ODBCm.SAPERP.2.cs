@@ -961,7 +961,10 @@ namespace QueryRewriting {
             {
                 if( node is QualifiedTarget || node is UpdateStatement || node is SimpleSelect)
                 {
-                    node.iM( ResolveTable(node.Tv() , dataSource));
+                    if( dataSource != null )
+                    {
+                        node.iM( ResolveTable(node.Tv() , dataSource));
+                    }
                     if( node is QualifiedTarget)
                     {
                         inner = ((QualifiedTarget)node).t();
