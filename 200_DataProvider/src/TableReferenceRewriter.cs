@@ -76,9 +76,12 @@ namespace DataProvider
             }
             else if(node is ColumnNode || node is UpdateStatement2 || node is ParameterNode)
             {
-                // This resolves unconditionally, so the node must have a source table, or
-                // ResolveTable would dereference null.
-                node.yu(ResolveTable(node.GetSourceTable(), lookupProvider));
+                // With a lookup provider this always resolves, so the node must have a source
+                // table, or ResolveTable would dereference null.
+                if (lookupProvider != null)
+                {
+                    node.yu(ResolveTable(node.GetSourceTable(), lookupProvider));
+                }
                 SelectStatement source = null;
                 if (node is ColumnNode)
                 {
