@@ -47,7 +47,10 @@ namespace sx230X
                   || (me is ERZ)
                   || (me is Evm))
             {
-               me.Sw(ExpandTableName(me.lF(), etk));
+               if(null != etk)
+               {
+                  me.Sw(ExpandTableName(me.lF(), etk));
+               }
 
                ERh inner;
                if(me is Egc)
