@@ -60,7 +60,10 @@ namespace ljo230d
             else if (query is Cto || query is Coa || query is CtJ)
             {
                 // Resolve the table of the statement.
-                query.kq(ResolveTable(query.Wn(), context));
+                if (context != null)
+                {
+                    query.kq(ResolveTable(query.Wn(), context));
+                }
 
                 CoN inner;
                 if (query is Cto)
