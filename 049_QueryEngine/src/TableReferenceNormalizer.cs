@@ -61,7 +61,10 @@ internal sealed class TableReferenceNormalizer : ChainedVisitor
             matches = b is IVariable || b is CollateExpression || b is DeleteStatement2;
             if (matches)
             {
-                b.SetPrimaryField(ResolveTable(b.GetPrimaryField(), c));
+                if (c != null)
+                {
+                    b.SetPrimaryField(ResolveTable(b.GetPrimaryField(), c));
+                }
                 ColumnSource inner;
                 matches = b is IVariable;
                 if (matches)
