@@ -1087,10 +1087,12 @@ namespace SapConnector
 				RSAParameters rsaParameters = (RSAParameters)CertificateUtil.ExtractKeyParameters(issuer);
 				ManagedRsa rsa = new ManagedRsa();
 				rsa.ImportParameters(rsaParameters);
+				// The signature BIT STRING is read from offset 1 to skip the unused-bits byte.
+				byte[] signature = CertificateEncoder.P(certificate.T.n, 1, certificate.T.n.Length - 1);
 				// The hash is chosen from the signature OID stored in the certificate itself. Any
 				// OID not listed in CreateHashAlgorithm throws CryptographicException instead of
 				// returning false.
-				return rsa.VerifyMessage(certificate.Q.c(), CertificateUtil.CreateHashAlgorithm(certificate.v.I.G), certificate.T.n);
+				return rsa.VerifyMessage(certificate.Q.c(), CertificateUtil.CreateHashAlgorithm(certificate.v.I.G), signature);
 			}
 			if (issuer.du() == 2)
 			{
