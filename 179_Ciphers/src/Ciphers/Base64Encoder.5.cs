@@ -69,7 +69,18 @@ namespace Ciphers {
                   // refills the space this line consumed.
                   GeneralHelpers.CopyArray(InputBuffer, InputIndex, InputBuffer, 0, 63 - InputIndex);
                }
-               x = InputStream.Read(InputBuffer, 63 - InputIndex, InputIndex);
+               // A stream may return fewer bytes than asked before its end, so reading goes on
+               // until the freed part of the window is full or the input ends.
+               x = 0;
+               int got = 1;
+               while (x < InputIndex && got > 0)
+               {
+                  got = InputStream.Read(InputBuffer, 63 - InputIndex + x, InputIndex - x);
+                  if (got > 0)
+                  {
+                     x += got;
+                  }
+               }
                UpdateProgress();
                if (x <= 0)
                {
