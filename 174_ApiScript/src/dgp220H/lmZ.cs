@@ -34,6 +34,7 @@ namespace dgp220H {
         /// To process the batch command.
         /// </summary>
         private rT activeExecutor;
+        private bool batchExecuted;
 
         /// <summary>
         /// Created in uc() only when the provider is a gZ; uE reads it on the first batch command,
@@ -537,6 +538,7 @@ namespace dgp220H {
 
         /// <inheritdoc/>
         public void qu(XgT statement) {
+            this.StartNextBatch();
             // Checked in order p, II, w; a statement with none of these parts leaves
             // activeExecutor unchanged.
             if (statement.p() != null) {
@@ -553,8 +555,16 @@ namespace dgp220H {
             }
         }
 
+        private void StartNextBatch() {
+            if (this.batchExecuted) {
+                this.activeExecutor = null;
+                this.batchExecuted = false;
+            }
+        }
+
         /// <inheritdoc/>
         public void uE(XgT statement, Xcv parameters) {
+            this.StartNextBatch();
             // Only the first command of a batch may be replaced by a cached statement; later ones
             // keep using the active executor.
             if (null == this.activeExecutor) { //The first batch command.
@@ -606,8 +616,9 @@ namespace dgp220H {
             }
 
             this.activeExecutor.qu();
-            // Clearing ends the batch, so the next uE is treated as a first command again.
-            this.activeExecutor = null;
+            // The executor stays for the result getters; the next batch command clears it, so
+            // that uE is treated as a first command again.
+            this.batchExecuted = true;
         }
 
         /// <inheritdoc/>
