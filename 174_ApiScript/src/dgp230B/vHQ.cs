@@ -407,6 +407,7 @@ namespace dgp230B {
         }
 
         public void KV(Hk statement, Pcu commandObject) {
+            this.StartNextBatch();
             if (commandObject.ff() != null) {
                 this.insert.KV(statement, commandObject);
                 this.batchHelper = this.insert;
@@ -420,11 +421,19 @@ namespace dgp230B {
             return;
         }
 
+        private void StartNextBatch() {
+            if (this.batchExecuted) {
+                this.batchHelper = null;
+                this.batchExecuted = false;
+            }
+        }
+
         /// <summary>
         /// When no batch is under way, the statement is swapped for its cached definition whose
         /// schema file was found; each found-or-not result is cached per table.
         /// </summary>
         public void Kx(Hk statement, Pcu commandObject, jPW pcs) {
+            this.StartNextBatch();
             if (this.batchHelper == null) {
                 string key = commandObject.X().G() + ".rsd";
                 bool schemaDiscovered = false;
@@ -465,8 +474,8 @@ namespace dgp230B {
         }
 
         /// <summary>
-        /// Runs the pending batch and clears the helper, so the next statement can start a new
-        /// batch of another kind.
+        /// Runs the pending batch; the helper stays for the result queries and is cleared when the
+        /// next statement starts a new batch, which may be of another kind.
         /// </summary>
         public void ur() {
             if (this.batchHelper == null) {
@@ -474,7 +483,7 @@ namespace dgp230B {
             }
 
             this.batchHelper.ur();
-            this.batchHelper = null;
+            this.batchExecuted = true;
             return;
         }
 
@@ -535,6 +544,7 @@ namespace dgp230B {
         private DQ update;
         private DQ delete;
         private DQ batchHelper;
+        private bool batchExecuted;
         private ZG schemaProvider;
         private jsG<string, bool> schemaCache;
         private jsG<string, Pcu> tableCache;
