@@ -136,7 +136,10 @@ namespace App.CertificateSelection
 					if (flattenObjects)
 					{
 						BsonDocument document = result.Documents.Get(rowIndex);
-						this.FlattenDocument(document, rowIndex, sampling, columns, descriptors, null, "", flattenArrayLimit, flattenArrayOptions, useJsonExtract, strictMode);
+						if (document != null)
+						{
+							this.FlattenDocument(document, rowIndex, sampling, columns, descriptors, null, "", flattenArrayLimit, flattenArrayOptions, useJsonExtract, strictMode);
+						}
 					}
 					else
 					{
