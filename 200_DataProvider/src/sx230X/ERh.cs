@@ -167,8 +167,7 @@ namespace sx230X
 		}
 
 		/// <summary>
-		/// cbu, r and cbw are assigned by reference, while J goes through lG(). cbx and c are not
-		/// carried over.
+		/// cbu, r, cbw, cbx and c are assigned by reference, while J goes through lG().
 		/// </summary>
 		protected override void Sy(EII other)
 		{
@@ -179,6 +178,8 @@ namespace sx230X
 			this.J = ((source.J == null) ? null : ((EvT)source.J.lG()));
 			this.cbv = source.cbv;
 			this.cbw = source.cbw;
+			this.cbx = source.cbx;
+			this.c = source.c;
 		}
 	}
 }
