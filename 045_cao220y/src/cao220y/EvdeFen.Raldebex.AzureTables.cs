@@ -1327,6 +1327,8 @@ namespace cao220y
 			this.ecr = ((diQ.ecr == null) ? null : ((DaB)diQ.ecr.Ka()));
 			this.ecs = diQ.ecs;
 			this.ect = diQ.ect;
+			this.U = diQ.U;
+			this.ecu = diQ.ecu;
 		}
 	}
 }
