@@ -167,8 +167,7 @@ namespace eg220n
 		}
 
 		/// <summary>
-		/// eqn, J and eqo are deep-cloned, but the eqq alias is shared. eqr and eqs are not copied
-		/// and stay unset in the copy.
+		/// eqn, J and eqo are deep-cloned, but the eqq alias, eqr and eqs are shared.
 		/// </summary>
 		protected override void vI(EnZ pOperator)
 		{
@@ -180,6 +179,8 @@ namespace eg220n
 			this.eqo = null == cSelect.eqo ? null : (EID)cSelect.eqo.XS();
 			this.eqp = cSelect.eqp;
 			this.eqq = cSelect.eqq;
+			this.eqr = cSelect.eqr;
+			this.eqs = cSelect.eqs;
 		}
 
 		public abstract void vF(EIT<ERw> qpt);
