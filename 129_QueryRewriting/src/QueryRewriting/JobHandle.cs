@@ -204,6 +204,8 @@ namespace QueryRewriting
             this.joinTarget = (other.joinTarget == null) ? null : (Expression)other.joinTarget.Clone();
             isDistinct = other.isDistinct;
             limit = other.limit;
+            where = other.where;
+            tableAlias = other.tableAlias;
         }
     }
 }
