@@ -177,13 +177,15 @@ namespace QueryEngine
 		{
 			base.CopyFrom(src);
 			ColumnSet v = (ColumnSet)src;
-			// The expressions are deep-cloned, but the column list is shared by reference.
-			// Projection and builder are not copied, so a clone starts with them null.
+			// The expressions are deep-cloned, but the column list, projection and builder are
+			// shared by reference.
 			leftItem = ((v.leftItem == null) ? null : ((Expr)v.leftItem.Clone()));
 			rightItem = ((v.rightItem == null) ? null : ((Expr)v.rightItem.Clone()));
 			filter = ((v.filter == null) ? null : ((Expr)v.filter.Clone()));
 			isDistinct = v.isDistinct;
 			columns = v.columns;
+			projection = v.projection;
+			builder = v.builder;
 		}
 
 		protected Expr leftItem = null;
