@@ -644,6 +644,8 @@ namespace dpp230u
             this.cao = ((gTz.cao == null) ? null : ((GOF)gTz.cao.oN()));
             this.cap = gTz.cap;
             this.caq = gTz.caq;
+            this.car = gTz.car;
+            this.cas = gTz.cas;
         }
     }
 
