@@ -200,8 +200,8 @@ public abstract class QueryBlock : SqlStatement2 {
  public WindowSpec GetWindow(){WindowSpec r=windowSpec;return r;}
  /// <summary>
  /// Only the pivot expression is copied through NB(). The other expressions and the order spec are
- /// shared with the source, and the window spec is not copied at all.
+ /// shared with the source, and so is the window spec.
  /// </summary>
- protected override void CopyFrom(SqlStatement2 source){base.CopyFrom(source);QueryBlock other=(QueryBlock)source;startExpression=other.startExpression;endExpression=other.endExpression;pivotExpression=other.pivotExpression==null?null:(Expression)other.pivotExpression.NB();isDistinct=other.isDistinct;orderSpec=other.orderSpec;}
+ protected override void CopyFrom(SqlStatement2 source){base.CopyFrom(source);QueryBlock other=(QueryBlock)source;startExpression=other.startExpression;endExpression=other.endExpression;pivotExpression=other.pivotExpression==null?null:(Expression)other.pivotExpression.NB();isDistinct=other.isDistinct;orderSpec=other.orderSpec;filterExpression=other.filterExpression;windowSpec=other.windowSpec;}
 }
 }
