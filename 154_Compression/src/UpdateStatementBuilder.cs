@@ -1153,7 +1153,7 @@ namespace Compression
                 BatchPartList template = new BatchPartList();
                 // The template is pre-sized so FillAssignmentTemplate can Set literals at fixed
                 // positions and leave null gaps for the values read per row.
-                template.SetSize(columns.Count() + keyColumns.Length);
+                template.SetSize((columns == null ? 0 : columns.Count()) + keyColumns.Length);
                 this.FillAssignmentTemplate(columns, keyColumns, schema, template);
                 RowList<object> lastRow = new RowList<object>();
                 int rowCount = 0;
@@ -1348,7 +1348,7 @@ namespace Compression
             SchemaContext baseParameters = this.parameters;
             int parameterIndex = baseParameters.Count() + 1;
             IExpressionList<EntityProperty> assignments = new IExpressionList<EntityProperty>();
-            for (int i = 0; i < columns.Count(); i++)
+            for (int i = 0; columns != null && i < columns.Count(); i++)
             {
                 EntityProperty column = columns.Get(i);
                 if (column.GetValue() is EntityTypeMarker || column.GetValue() is DistinctSpec)
