@@ -1404,7 +1404,7 @@ namespace QueryRewriting
                 ValueList values = new ValueList();
                 // Presizes the list so FillTempTableLayoutWithExpressions can write constants at
                 // fixed indexes and leave empty slots for values taken from the selected rows.
-                values.k(assignments.V() + keyColumns.Length);
+                values.k((assignments == null ? 0 : assignments.V()) + keyColumns.Length);
                 this.FillTempTableLayoutWithExpressions(assignments, keyColumns, columnMap, values);
                 CacheList<object> lastRow = new CacheList<object>();
                 int rowCount = 0;
@@ -1638,7 +1638,7 @@ namespace QueryRewriting
             ParameterList parameters = this.cjp;
             int nextParameter = parameters.V() + 1;
             ItemList<ColumnReference2> rewritten = new ItemList<ColumnReference2>();
-            for (int i = 0; i < assignments.V(); i++)
+            for (int i = 0; assignments != null && i < assignments.V(); i++)
             {
                 ColumnReference2 assignment = assignments.d(i);
                 if (assignment.GetOperand() is ColumnReference || assignment.GetOperand() is Call)
