@@ -805,7 +805,7 @@ namespace dpp230u {
                 zd formatter = o.Cb();
                 BdO indexes = new BdO();
                 Bda template = new Bda();
-                template.R(columns.B() + keys.Length);
+                template.R((columns == null ? 0 : columns.B()) + keys.Length);
                 FillIndexedValueTemplate(columns, keys, indexes, template);
                 Gnn<object> lastRow = new Gnn<object>();
                 int rowCount = 0;
@@ -945,7 +945,7 @@ namespace dpp230u {
             Gzz baseParameters = bkh;
             int nextParameter = baseParameters.B() + 1;
             GOn<GOT> setColumns = new GOn<GOT>();
-            for (int index = 0; index < columns.B(); index++) {
+            for (int index = 0; columns != null && index < columns.B(); index++) {
                 GOT column = columns.c(index);
                 if (column.Pf() is GFF || column.Pf() is GFE) {
                     GXs parameter = new GXs("@" + nextParameter, null);
