@@ -1735,7 +1735,7 @@ namespace QueryRewriting
                 // The slots are pre-sized to one per assignment plus one per key column, so
                 // SetKeyColumnValues can write constant values by index and leave the other slots
                 // null.
-                values.R(assignments.l() + keyColumnInfos.Length);
+                values.R((assignments == null ? 0 : assignments.l()) + keyColumnInfos.Length);
 
                 this.SetKeyColumnValues(assignments, keyColumnInfos, columnIndexes, values);
 
@@ -2043,7 +2043,7 @@ namespace QueryRewriting
 
             // Replace the key columns parameters names.
             ExpressionList<Expression2> newAssignments = new ExpressionList<Expression2>();
-            for (int index = 0; index < assignments.l(); ++index)
+            for (int index = 0; assignments != null && index < assignments.l(); ++index)
             {
                 Expression2 assignment = assignments.t(index);
                 if (assignment.TM() is ColumnReference || assignment.TM() is AliasedColumn)
