@@ -1283,7 +1283,7 @@ namespace QueryRewriting
 				StringList2 am = new StringList2();
 				// Pre-sizes the slot list to one entry per updated column plus one per key column,
 				// so BuildValueSlots can set literals by index and leave nulls for fetched values.
-				am.N(y.j() + modifiedColumns.Length);
+				am.N((y == null ? 0 : y.j()) + modifiedColumns.Length);
                 BuildValueSlots(y, modifiedColumns, ak, am);
 				ValueList<object> ao = new ValueList<object>();
 				int aq = 0;
@@ -1529,7 +1529,7 @@ namespace QueryRewriting
 			CommandParameters ak = this.Parameters;
 			int am = ak.j() + 1;
 			ColumnCollection<NamedReference> ao = new ColumnCollection<NamedReference>();
-			for(int aq = 0 ; aq < y.j() ; aq ++)
+			for(int aq = 0 ; y != null && aq < y.j() ; aq ++)
 			{
 				NamedReference ar = y.N(aq);
 				if(ar.GetReferencedNode() is NamedExpression || ar.GetReferencedNode() is RoutineReference)
