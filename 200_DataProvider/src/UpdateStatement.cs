@@ -1293,7 +1293,7 @@ namespace DataProvider
                 TypeMappingList template = new TypeMappingList();
                 // The template is sized to one slot per SET column plus one per key, so
                 // FillBulkExpressionColumns can write to fixed positions.
-                template.j(setColumns.GetCount() + keys.Length);
+                template.j((setColumns == null ? 0 : setColumns.GetCount()) + keys.Length);
                 this.FillBulkExpressionColumns(setColumns, keys, ordinals, template);
                 RecordList2<object> lastRow = new RecordList2<object>();
                 int rowCount = 0;
@@ -1504,7 +1504,7 @@ namespace DataProvider
             // Each column or function assignment is replaced by a fresh placeholder. With 2 user
             // parameters and SET a = b, c = 5, d = UPPER(e), a gets @3 and d gets @4. The literal
             // assignment to c is kept as it is.
-            for (int j = 0; j < setColumns.GetCount(); j++)
+            for (int j = 0; setColumns != null && j < setColumns.GetCount(); j++)
             {
                 SqlNode column = setColumns.GetAt(j);
                 if (column.GL() is ColumnExpression || column.GL() is FunctionCall)
