@@ -189,7 +189,7 @@ namespace fn230e
 
     /// <summary>
     /// Returns the parsed document for url from a static cache shared by all instances. It uses
-    /// double-checked locking: a lock-free lookup first, then a second check under cacheLock, so
+    /// double-checked locking: a first lookup, then a second check, both under cacheLock, so
     /// two threads asking for the same url fetch it only once. Documents from other urls also wait
     /// while one fetch is in progress.
     /// </summary>
@@ -208,20 +208,17 @@ namespace fn230e
 
 
 
-      // This first check is deliberately done without taking the lock. Cache hits skip the lock
-      // entirely.
+      // The first check also takes the lock, because another thread may be writing the cache.
       if
       (
-        nuB.cache.ContainsKey
         (
-          url
-        )
+          iResult = nuB.FindCached
+          (
+            url
+          )
+        ) != null
       )
       {
-        iResult = nuB.cache.Mx
-        (
-          url
-        );
       }
       else
       {
@@ -2886,5 +2883,27 @@ namespace fn230e
     private static object cacheLock = new object
     (
     );
+
+
+
+    private static nuP FindCached
+    (
+      string url
+    )
+    {
+      lock
+      (
+        nuB.cacheLock
+      )
+      {
+        return nuB.cache.ContainsKey
+        (
+          url
+        ) ? nuB.cache.Mx
+        (
+          url
+        ) : null;
+      }
+    }
   }
 }
