@@ -381,7 +381,7 @@ else if (currentName.Equals("description"))
 parameter.Os(value);}}
 else if (parameter is pFF)
 {
-if (currentName.Equals("type"))
+if (currentName.Equals("type") && !currentPath.EndsWith("//items//type"))
 {
 ((pFF)parameter).OE(value);}
 else if (currentName.Equals("required"))
