@@ -66,7 +66,7 @@ namespace rro150h
 
       public override int GetHashCode()
       {
-        int result = base.GetHashCode();
+        int result = this.privateValue.GetHashCode();
         return result;
       }
 
@@ -169,7 +169,7 @@ namespace rro150h
 
       public override int GetHashCode()
       {
-        int result = base.GetHashCode();
+        int result = this.publicValue.GetHashCode();
         return result;
       }
 
