@@ -102,7 +102,7 @@ namespace rho230R
 
 			public override int GetHashCode()
 			{
-				int hash = base.GetHashCode();
+				int hash = publicValue.GetHashCode();
 				return hash;
 			}
 
@@ -180,7 +180,7 @@ namespace rho230R
 
 			public override int GetHashCode()
 			{
-				int hash = base.GetHashCode();
+				int hash = privateValue.GetHashCode();
 				return hash;
 			}
 
