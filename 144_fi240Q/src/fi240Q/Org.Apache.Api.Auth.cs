@@ -716,7 +716,7 @@ namespace fi240Q
 
 			public override int GetHashCode()
 			{
-				int hash = base.GetHashCode();
+				int hash = this.y.GetHashCode();
 				return hash;
 			}
 
@@ -802,7 +802,7 @@ namespace fi240Q
 
 			public override int GetHashCode()
 			{
-				int hash = base.GetHashCode();
+				int hash = this.x.GetHashCode();
 				return hash;
 			}
 
