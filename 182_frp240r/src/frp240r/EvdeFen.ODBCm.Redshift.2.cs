@@ -12,7 +12,7 @@ namespace frp240r
         {
             datePartMap = new TNV<string, ef>();
             // Quarter is expressed as 3 months for arithmetic, and its truncation part stays
-            // 'quarter'. sql_tsi_quarter below truncates by 'month' instead.
+            // 'quarter', as for sql_tsi_quarter below.
             datePartMap.u("quarter", new ef("'quarter'", "month", 3, "'quarter'"));
             datePartMap.u("weekday", new ef("'dow'", "day", 1, "'day'"));
             datePartMap.u("dayofyear", new ef("'doy'", "day", 1, "'day'"));
@@ -23,7 +23,7 @@ namespace frp240r
             datePartMap.u("sql_tsi_day", new ef("'day'", "day", 1, "'day'"));
             datePartMap.u("sql_tsi_week", new ef("'week'", "week", 1, "'week'"));
             datePartMap.u("sql_tsi_month", new ef("'month'", "month", 1, "'month'"));
-            datePartMap.u("sql_tsi_quarter", new ef("'quarter'", "month", 3, "'month'"));
+            datePartMap.u("sql_tsi_quarter", new ef("'quarter'", "month", 3, "'quarter'"));
             datePartMap.u("sql_tsi_year", new ef("'year'", "year", 1, "'year'"));
         }
 
