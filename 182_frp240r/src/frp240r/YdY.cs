@@ -49,7 +49,8 @@ namespace frp240r {
 				ObG.n((ObG.uN)null, parStat, sql, r);
 				sql.NH(")");
 				first = true;
-				if (sql.O() > len) {
+				// The first row is always kept, so the DELETE header is never cut off.
+				if (sql.O() > len && oldLen > 0) {
 					sql.j(oldLen);
 					break;
 				}
