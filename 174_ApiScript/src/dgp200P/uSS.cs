@@ -42,6 +42,7 @@ namespace dgp200P
                         }
                         catch (System.Exception)
                         {
+                            throw;
                         }
                         // The "P_id" column supplies the "_id" filter; its type comes from the
                         // schema, or stays 16 if the lookup fails.
