@@ -36,13 +36,14 @@ namespace DataProvider
 					foreach (ColumnDefinition item in Fields) {
 						String cName = NameUtil.NormalizeName (item.GetName ());
 
-						// Empty string is used when lookup throws, so such fields are set to ""
-						// rather than skipped.
+						// A lookup that throws is rethrown, so the field is not set to "" over the
+						// stored value.
 						String uValue = "";
 
 						try {
 							uValue = this.values [i].GetValue (cName);
 						} catch (Exception) {
+							throw;
 						}
 
 						TableSource updateValue = new BindingExpression (new SqlValue (ValueKind.String, uValue));
