@@ -40,6 +40,7 @@ namespace DataProvider
 					try {
 						uValue = values [i].GetValue (cName);
 					} catch (Exception) {
+						throw;
 					}
 
 					// The "P_id" field supplies the filter on "_id"; it is never added to the set.
