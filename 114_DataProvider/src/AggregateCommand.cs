@@ -140,9 +140,8 @@ namespace DataProvider
             WritePipeline(document);
             document.EndElement();
 
-            // The empty cursor option is written only when MinServerVersion.j is at least 3 and
-            // MinServerVersion.i is at least 5.
-            if (!(Config.MinServerVersion.j < 3 || Config.MinServerVersion.i < 5))
+            // The empty cursor option is written only for MinServerVersion 3.5 (j.i) or later.
+            if (!(Config.MinServerVersion.j < 3 || (Config.MinServerVersion.j == 3 && Config.MinServerVersion.i < 5)))
             {
                 document.BeginElement("cursor", 3);
                 document.EndElement();
