@@ -20,7 +20,8 @@ namespace DataProvider
 			this.Descriptor = new ConnectionInfo(this.TargetName, MessageFactory.CommandCollection, this.Settings.Database);
 			// -1 leaves the aggregate reply unlimited.
 			this.Descriptor.receivedCount = -1;
-			bool flag = this.Settings.ServerVersion.Major >= 3 && this.Settings.ServerVersion.Minor >= 5;
+			bool flag = this.Settings.ServerVersion.Major > 3
+				|| (this.Settings.ServerVersion.Major == 3 && this.Settings.ServerVersion.Minor >= 5);
 			CollectionInfo collectionInfo;
 			// The reply's documents are read either from cursor.firstBatch or from result, as
 			// chosen by the server version check.
