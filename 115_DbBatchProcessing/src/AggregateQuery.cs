@@ -101,9 +101,9 @@ namespace DbBatchProcessing {
             writer.H("pipeline", 4);
             WritePipeline(writer);
             writer.G();
-            // An empty cursor document is added only when both values reach their thresholds.
+            // An empty cursor document is added only for server version 3.5 (p.b) or later.
             // Otherwise the command has no cursor field.
-            if (((CommandBase)this).q.X.p >= 3 && ((CommandBase)this).q.X.b >= 5) {
+            if (((CommandBase)this).q.X.p > 3 || (((CommandBase)this).q.X.p == 3 && ((CommandBase)this).q.X.b >= 5)) {
                 writer.H("cursor", 3);
                 writer.G();
             }
