@@ -18,7 +18,8 @@ namespace App.Records {
             CollectionLookup lookup;
             // The path to the rows inside the aggregation reply depends on the server version:
             // cursor.firstBatch in one case, result in the other.
-            bool flag = this.Settings.ServerVersion.Major < 3 || this.Settings.ServerVersion.Minor < 5;
+            bool flag = this.Settings.ServerVersion.Major < 3
+                || (this.Settings.ServerVersion.Major == 3 && this.Settings.ServerVersion.Minor < 5);
             if(!flag) {
                 lookup = CollectionLookup.Parse(new ConnectionTarget(CollectionInfo.Root + ".cursor.firstBatch"));
             } else {
