@@ -40,9 +40,9 @@ namespace App.Querying {
 			// -1 is the same "not set" value the paged plan checks before copying its limits.
 			bxj.E = -1;
 			oSS selection;
-			// Either version component below its threshold selects the older "result" array;
-			// otherwise rows are read from "cursor.firstBatch".
-			bool legacyServer = t.g.p < 3 || t.g.k < 5;
+			// A server version below 3.5 (p.k) selects the older "result" array; otherwise rows
+			// are read from "cursor.firstBatch".
+			bool legacyServer = t.g.p < 3 || (t.g.p == 3 && t.g.k < 5);
 			if (legacyServer) {
 				selection = oSS.t(new Query(""+ogp.P+".result"));
 			}
