@@ -19,9 +19,9 @@ namespace mivavik170B
             // Set to -1 here as in every command sent by these executors.
             K.h = -1;
             gLg resultPath;
-            // The result array sits under cursor.firstBatch when both version fields are at least
-            // 3 and 5, and under result otherwise.
-            if (c.bpz.L >= 3 && c.bpz.U >= 5)
+            // The result array sits under cursor.firstBatch for server version 3.5 (L.U) or later,
+            // and under result otherwise.
+            if (c.bpz.L > 3 || (c.bpz.L == 3 && c.bpz.U >= 5))
             {
                 resultPath = gLg.P(new SqlTable(gHu.C + ".cursor.firstBatch"));
             }
