@@ -113,7 +113,7 @@ namespace mivavik170B {
             writer.T();
             // The empty cursor option is sent only for server versions at or above the checked
             // major and minor numbers.
-            if (base.bph.bpz.L >= 3 && base.bph.bpz.U >= 5) {
+            if (base.bph.bpz.L > 3 || (base.bph.bpz.L == 3 && base.bph.bpz.U >= 5)) {
                 writer.n("cursor", 3);
                 writer.T();
             }
