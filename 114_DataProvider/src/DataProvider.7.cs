@@ -889,6 +889,7 @@ namespace DataProvider
 						System.String KUW = "Unable to find the requestID {0}.";
 						System.Object[] LIP = new System.Object[1];
 						LIP[0] = byteOrderBreaker.GetSource().GetOpCode();
+						newMessage();
 						throw Messages.CreateError(LJ, KUW, LIP);
 					}
 
