@@ -71,6 +71,7 @@ namespace ApiScript.Translation {
                     currentStream = streams.U(header.GetWriteTimeout() + "");
                 } else {
                     // A reply whose request ID is not registered stops the dispatch with an error.
+                    ResetHeader();
                     throw ErrorMessages.CreateException("ResponseDispatcher", "Unable to find the requestID {0}.", header.GetWriteTimeout());
                 }
 
