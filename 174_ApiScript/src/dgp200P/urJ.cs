@@ -61,6 +61,7 @@ namespace dgp200P
                     }
                     else
                     {
+                        Reset();
                         throw uNS.u("ResponseDispatcher", "Unable to find the requestID {0}.", new object[]
                         {
                             msg.M().e()
