@@ -73,6 +73,7 @@ namespace mivavik170B {
 						string format = "Unable to find the requestID {0}.";
 						object[] args = new object[1];
 						args[0] = reply.m().D();
+						Reset();
 						throw gHo.h(source, format, args);
 					}
 
