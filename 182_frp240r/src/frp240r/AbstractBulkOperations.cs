@@ -187,6 +187,7 @@ namespace frp240r {
 			int[] cursorFlags = null;
 			foreach (TOc candidate in signatures.t()) {
 				matched = new JFY<JbG>();
+				HashSet<JbG> positional = new HashSet<JbG>();
 				TOr[] definitions = signatures.t(candidate);
 				JMJ<TOr> candidateOutputs = new JMJ<TOr>();
 				bool candidateHasCursor = false;
@@ -219,10 +220,14 @@ namespace frp240r {
 							JbG argument = argumentEnumerator.get_Current();
 							string argumentName = argument.I();
 							// An unnamed literal argument claims the current definition
-							// positionally.
-							if (argumentName == null && argument.CH() != null && argument.CH().CS()) {
+							// positionally, once only.
+							if (argumentName == null && argument.CH() != null && argument.CH().CS()
+								&& positional.Add(argument)) {
 								matched.Add(argument);
 								break;
+							}
+							if (argumentName == null) {
+								continue;
 							}
 							// The @ and $ prefixes are ignored, so @id, $id and id all match a
 							// definition named id.
@@ -279,12 +284,12 @@ namespace frp240r {
 			try {
 				while (matchedEnumerator.MoveNext()) {
 					JbG argument = matchedEnumerator.get_Current();
+					value = null;
 					if (argument == null) {
 						throw new Exception(string.Concat("Unknown stored function/procedure signature: ", name));
 					}
 					// A parameter-reference argument takes its value from the caller's parameter
-					// of the same name, ignoring a leading @. The value from the previous argument
-					// is carried over if no name matches.
+					// of the same name, ignoring a leading @. NULL is passed if no name matches.
 					if (argument.CD()) {
 						Tdc reference = (Tdc) argument.CH();
 						string referenceName = reference.B();
@@ -448,6 +453,9 @@ namespace frp240r {
 					for (int k = 0; k < parameters.q(); k++) {
 						TOu parameter = parameters.O(k);
 						string parameterName = parameter.mm();
+						if (parameterName == null) {
+							continue;
+						}
 						if (parameterName.StartsWith("@") || parameterName.StartsWith("$")) {
 							parameterName = OKV.u(parameterName, 1);
 						}
