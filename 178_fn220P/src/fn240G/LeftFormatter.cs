@@ -440,14 +440,23 @@ namespace fn240G {
                     return "0";
                 }
                 gEc builder = new gEc();
+                bool inSet = false;
                 for (int i = 0; i < pattern.Length; i++) {
                     char chr = pattern[i];
-                    if ((chr == '_')) {
-                        // Each _ becomes "." and other characters are copied as they are. For
-                        // example, "%ab_" becomes "ab_$" and then "ab.$".
-                        builder.dd(".");
-                    } else {
+                    if ((inSet)) {
                         builder.dd(chr);
+                        inSet = chr != ']';
+                    } else if ((chr == '_')) {
+                        // Each _ becomes ".". The added anchors and "[...]" sets are copied as they
+                        // are, and other characters are escaped. For example, "%a.b_" becomes
+                        // "a.b_$" and then "a\.b.$".
+                        builder.dd(".");
+                    } else if ((chr == '[' || (i == 0 && !leadingWildcard)
+                            || (i == pattern.Length - 1 && !trailingWildcard))) {
+                        builder.dd(chr);
+                        inSet = chr == '[';
+                    } else {
+                        builder.dd(Regex.Escape(chr.ToString()));
                     }
                 }
                 pattern = builder.ToString();
@@ -819,9 +828,8 @@ namespace fn240G {
             } else {
                 rounded = SqlMathHelper.RoundTo(length[0], rounded);
             }
-            // "#" prints nothing for a zero integer part, so a zero result uses "0" to keep a
-            // digit.
-            string format = ( ( 0 == rounded ) ? "0" : "#" );
+            // "0" always prints the integer digit, so 0.5 gives "0.5" and not ".5".
+            string format = "0";
             if ((0 < decimals)) {
                 // The fraction is padded with zeros to the input's scale. For example, "2.345"
                 // with length 1 gives "2.300".
