@@ -62,7 +62,7 @@ namespace Ciphers
 			bool exists = new JavaFile(path).Exists();
 			// A missing file is an error only on the first open. After that, the open attempt
 			// below decides whether the series continues.
-			if (Ⴀ == 0 && !exists)
+			if (Ⴀ <= 1 && !exists)
 			{
 				throw new TextCodecException(4, EncodedRecord.DecodeString(null, 2130589879, 1, 4) + path + CertificateSlot.ResolveString(9L, 1, 417223697));
 			}
@@ -75,7 +75,7 @@ namespace Ciphers
 				// A failure on the very first file is fatal. Later, a file that cannot be opened
 				// ends the series: the stream becomes null, numbering stops and the counter steps
 				// back to the last file that opened.
-				if (Ⴀ <= 0)
+				if (Ⴀ <= 1)
 				{
 					throw new TextCodecException(4, ContextHolder.DecodeString(110438816, 2, typeof(TypeRefC)) + path + StringResolver.DecodeString(null, 3, null, 985241712));
 				}
