@@ -1494,7 +1494,7 @@ namespace SapConnector
             }
             else
             {
-                r = System.Math.Min(r, i.Length - k);
+                r = k + System.Math.Min(r, i.Length - k);
                 TextBuilder @as = new TextBuilder();
                 while (k < r)
                 {
