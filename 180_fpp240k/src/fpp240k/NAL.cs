@@ -363,6 +363,7 @@ namespace fpp240k
 		{
 			if (this.cancelPending)
 			{
+				this.cancelPending = false;
 				throw new Exception("canceling statement due to user request");
 			}
 		}
