@@ -247,13 +247,14 @@ internal abstract class CQl : QN, bN
 	}
 
 	/// <summary>
-	/// Throws while a cancel is pending. Because the throw exits first, the line that clears the
-	/// flag only runs when it was already false.
+	/// Throws once for a pending cancel. The flag is cleared before the throw, so later calls go
+	/// on.
 	/// </summary>
 	private void ThrowIfCanceled()
 	{
 		if (cancelPending)
 		{
+			cancelPending = false;
 			throw new Exception("canceling statement due to user request");
 		}
 		cancelPending = false;
