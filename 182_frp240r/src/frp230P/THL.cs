@@ -471,8 +471,9 @@ namespace frp230P
 
         private void ThrowIfCanceled()
         {
-            if (cancelRequested) throw new System.Exception("canceling statement due to user request");
+            bool canceled = cancelRequested;
             cancelRequested = false;
+            if (canceled) throw new System.Exception("canceling statement due to user request");
         }
 
         private bool PrepareExecution()
