@@ -694,9 +694,9 @@ namespace frp240r {
             return this.context.PR(false);
         }
         private void CheckCanceled() {
-            // Throws while a cancel is pending; the reset after it runs only when no cancel was
-            // pending.
+            // Throws once for a pending cancel; the flag is reset first, so later calls go on.
             if (this.cancelRequested) {
+                this.cancelRequested = false;
                 throw new Exception("canceling statement due to user request");
             }
             this.cancelRequested = false;
