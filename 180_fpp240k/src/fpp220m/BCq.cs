@@ -26,9 +26,9 @@ namespace fpp220m
                     batch.Nx(";");
                 }
                 batch.Nx(statement);
-                // hasStatements is set only after a statement fits, so the separator before a
+                // hasStatements is set only after a statement is taken, so the separator before a
                 // rejected statement is also cut off by the truncation.
-                if (!(batch.O() > maxLength))
+                if (!(batch.O() > maxLength) || !hasStatements)
                 {
                     hasStatements = true;
                     lastLength = batch.O();
@@ -36,8 +36,8 @@ namespace fpp220m
                 }
                 else
                 {
-                    // This truncates to the last good length. With zero statements fitting, the
-                    // batch is empty.
+                    // This truncates to the last good length. A first statement is always taken,
+                    // even when too long, so the batch is never empty.
                     batch.E(lastLength);
                     break;
                 }
