@@ -46,14 +46,14 @@ namespace fpp230T
                 }
                 builder.CS(statement);
                 // The check includes the ';' separator. When a statement is rejected, both the
-                // separator and the statement are cut away.
-                if (builder.R() > maxLength)
+                // separator and the statement are cut away. A first statement is always kept.
+                if (builder.R() > maxLength && separatorNeeded)
                 {
                     builder.L(lastLength);
                     break;
                 }
-                // The separator flag is set only after a statement is accepted, so a rejected
-                // first statement does not leave a leading ';'.
+                // The separator flag is set only after a statement is accepted, so the first
+                // statement never gets a leading ';'.
                 separatorNeeded = true;
                 statements.H();
                 lastLength = builder.R();
