@@ -107,8 +107,8 @@ internal sealed class Qmm : Qmh
             QdQ.r(connection, buffer, row);
             buffer.fs(lineSeparator);
 
-            // A single row larger than the limit is never written and leaves an empty file.
-            if (buffer.H() > limit)
+            // A first row larger than the limit is still written, so the file is never empty.
+            if (buffer.H() > limit && previousLength > 0)
             {
                 buffer.G(previousLength);
                 break;
