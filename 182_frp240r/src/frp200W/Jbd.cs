@@ -23,7 +23,7 @@ namespace frp200W
 			{
 				maxLength = limiter.n(builder, iteration++);
 				// Reads the next statement without removing it. It is removed through p() only
-				// after it fits.
+				// after it fits, or when it is the first one.
 				string statement = statements.m();
 				if (hasPrevious)
 				{
@@ -32,7 +32,7 @@ namespace frp200W
 				builder.vR(statement);
 				// On overflow the text goes back to the last length, which also drops the
 				// separator added for this statement.
-				if (builder.F() > maxLength)
+				if (builder.F() > maxLength && hasPrevious)
 				{
 					builder.t(lastLength);
 					break;
