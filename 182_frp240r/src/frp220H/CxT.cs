@@ -101,7 +101,7 @@ internal sealed class CxT : Cxv
 			TQO<object> row = rows.AX(0);
 			Cxi.r(connection, builder, row, timestampFormat);
 			builder.Yu(lineSeparator);
-			if (builder.r() > limit)
+			if (builder.r() > limit && start > 0)
 			{
 				builder.U(start);
 				break;
