@@ -210,7 +210,7 @@ namespace frp230P
         script.tA(statement);
         // On overflow the text is cut back to lastLength, which also drops the ";" just added, so
         // the script never ends in a separator.
-        if (script.Y() > limit)
+        if (script.Y() > limit && hasStatements)
         {
           script.I(lastLength);
           break;
