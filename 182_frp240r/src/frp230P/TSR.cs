@@ -141,7 +141,7 @@ namespace frp230P {
               xdq<object> row = rows.jW(0);
               Tqu.Y(options, buffer, row, TSR.DateFormat, nullValue, delimiter);
               buffer.tA(TSR.LineSeparator);
-              bool withinLimit = buffer.Y() <= limit;
+              bool withinLimit = buffer.Y() <= limit || start == 0;
               if (!(withinLimit)) {
                 buffer.I(start);
                 break;
