@@ -130,7 +130,7 @@ namespace frp240r {
                                 JMJ<object> row = rows.XC(0);
                                 ObG.t(settings, text, row, DateTimeFormat, nullValue, delimiter);
                                 text.NH(RowSeparator);
-                                if (text.O() > limit) {
+                                if (text.O() > limit && mark > 0) {
                                         text.j(mark);
                                         break;
                                 }
