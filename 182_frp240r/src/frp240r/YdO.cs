@@ -54,7 +54,7 @@ namespace frp240r {
 				first = true;
 				// On overflow this returns at once. The parameters of the rejected row may already
 				// be in the accumulated list, but they were not copied here.
-				if (sql.O() > len) {
+				if (sql.O() > len && oldLen > 0) {
 					sql.j(oldLen);
 					return sql;
 				}
