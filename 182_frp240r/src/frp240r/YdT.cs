@@ -44,12 +44,12 @@ namespace frp240r {
 				sql.NH(")");
 				first = true;
 				// A tuple that overflows is cut back to the last good length and stays in the list
-				// for the next call. If even the first tuple overflows, the batch is left empty.
-				if (sql.O() > len) {
+				// for the next call. A first tuple is always kept, even when it overflows.
+				if (sql.O() > len && oldLen > 0) {
 					sql.j(oldLen);
 					break;
 				}
-				// The row is removed only after it has fit, so no row is lost on overflow.
+				// The row is removed only after it has fit or is the first, so no row is lost on overflow.
 				rows.RemoveAt(0);
 				oldLen = sql.O();				
 			}
