@@ -25,12 +25,12 @@ namespace frp240r {
 					query.NH(";");
 				}
 				query.NH(q);
-				if (query.O() > limit) {
+				if (query.O() > limit && userRequestParam) {
 					query.j(i);
 					break;
 				}
 				userRequestParam = true;
-				// A statement is dequeued only after it has fit within the limit.
+				// A statement is dequeued once it fits within the limit, or when it is the first one.
 				queries.k();
 				i = query.O();
 			}			
