@@ -57,7 +57,7 @@ namespace frp240r {
 			functionNames.u("VARP", "VAR_POP");
 			functionNames.u("LOG10", "LOG");
 			functionNames.u("LOG", "LN");
-			functionNames.u("SQUARE", "SQRT");
+			functions.u("SQUARE", new SquareFunction());
 			functionNames.u("COUNT_BIG", "COUNT");
 			if (!Olc.K) {
 				functionNames.u("SUBSTRING", "SUBSTR");
@@ -241,7 +241,7 @@ namespace frp240r {
 		}
 
 		static OKc MillisecondDiff(OKc sql, string from, string to) {
-			OzN.SecondDiff(sql.NH("("), from, to).NH("*1000+");
+			OzN.MinuteDiff(sql.NH("("), from, to).NH("*60000+");
 			sql.NH(OzN.Extract(new OKc(), "millisecond", new OKc(to).NH("-").NH(from).ToString()));
 			OKc result = sql.NH(")");
 			return result;
@@ -788,6 +788,18 @@ namespace frp240r {
 
 				string value = builder.x(args.O(0));
 				sql.NH("DEGREES((").NH(value).NH(")::float8").NH(")");
+				return sql;
+			}
+		}
+
+		sealed class SquareFunction : OzP {
+			public override OKc lr(OKc sql, JbS builder, JFY<Jbl> args, string name) {
+				if (args.q() != 1) {
+					return null;
+				}
+
+				string value = builder.x(args.O(0));
+				sql.NH("POWER(").NH(value).NH(",2)");
 				return sql;
 			}
 		}
