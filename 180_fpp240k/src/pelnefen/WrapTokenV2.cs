@@ -7,10 +7,10 @@ namespace pelnefen {
 		public WrapTokenV2 ( int tokenId, byte[] data, int offset, int length, QKn context, QKc prop)
 			: base( tokenId, context, prop) {
 			this.confounder = hu.P(16);
-			this.GenSignAndSeqNumber( data, offset, length, prop);
 			if (!context.C()) {
 				prop.W( false);
 			}
+			this.GenSignAndSeqNumber( data, offset, length, prop);
 			if (!prop.C()) {
 				base.TokenData = new byte[length + base.Checksum.Length];
 				Frm.d( data, offset, base.TokenData, 0, length);
