@@ -12,11 +12,11 @@ namespace dgp220H
 		public lgK(int tokenId, byte[] data, int offset, int length, lgs mechanism, lgD encryption) : base(tokenId, mechanism, encryption)
 		{
 			confounder = re.a(16);
-			K(data, offset, length, encryption);
 			if (!mechanism.m())
 			{
 				encryption.w(false);
 			}
+			K(data, offset, length, encryption);
 			if (!encryption.Y())
 			{
 				this.m = new byte[length + U.Length];
