@@ -10,14 +10,14 @@ namespace frp240r
   {
    // A fresh 16-byte random confounder is generated for every token.
    this.confounder = cA.u(0x10);
-   this.j(data, offset, length, messageProp);
-   // The checksum has already been computed in j with the caller's sealing choice; sealing is only
-   // turned off afterwards, when the context is not confidential.
+   // Sealing is turned off first when the context is not confidential, so j builds the header and
+   // checksum for the form that is sent.
    bool confidential = context.P();
    if (!confidential)
    {
     messageProp.j(false);
    }
+   this.j(data, offset, length, messageProp);
    if (messageProp.W())
    {
     this.dxa = this.r.R(this.confounder, this.R.A, data, offset, length, this.O);
