@@ -770,14 +770,14 @@ namespace Archiving
     public SealedToken(int tokenType, byte[] data, int offset, int length, GssSecurityContext context, GssContextFlags flags) : base(tokenType, context, flags)
     {
       randomConfounder = CryptoHelper.GenerateRandomBytes(16);
-      PrepareEncryption(data, offset, length, flags);
-      // A context that is not open forces the checksum-only form. This check runs after
-      // PrepareEncryption has already built the header.
+      // A context that is not open forces the checksum-only form. This check runs before
+      // PrepareEncryption builds the header.
       bool check = context.IsOpen();
       if (!check)
       {
         flags.SetUsesChecksum(false);
       }
+      PrepareEncryption(data, offset, length, flags);
       check = flags.GetUsesChecksum();
       if (!check)
       {
