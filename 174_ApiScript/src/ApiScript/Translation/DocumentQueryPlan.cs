@@ -31,7 +31,8 @@ namespace ApiScript.Translation
       resultBuilder = new DirectSchemaGenerator(connection, this.commandSession, connection.CZ());
       // Index-typed names, or fields whose paths do not overlap, use a column map; overlapping
       // paths need a pooled factory built from a field-path tree.
-      if ((SharedHelpers.ContainsAnyName(request, SharedHelpers.IndexTypes)) || (!SharedHelpers.HasOverlappingPaths(request))) {
+      if ((SharedHelpers.ContainsAnyName(request, SharedHelpers.IndexTypes))
+          || (!SharedHelpers.HasOverlappingPaths(request, settings.PeriodsSeparator[0]))) {
         columnMap = DocumentColumnMap.Create(request, settings);
         // A single field needs no column split, so the simple factory is used.
         if (1 == request.RW().j()) {
