@@ -597,9 +597,8 @@ namespace DataProvider
             byte[] id = new byte[12];
             DateFormatter now = DateFormatter.Now();
             // Whole seconds since the Unix epoch, masked to the low 32 bits. The ticks difference
-            // is divided by nothing here, so the value is taken as the clock's tick count less the
-            // epoch offset, truncated to an int.
-            int seconds = (int) (0xFFFFFFFFL & now.GetTicks() - epochTicks);
+            // is divided by the 10,000,000 ticks of a second.
+            int seconds = (int) (0xFFFFFFFFL & (now.GetTicks() - epochTicks) / 10000000L);
             // The 12-byte id is filled as 4 bytes of time, 3 of host hash, 2 of process id and 3
             // of counter. Each field is written least significant byte first.
             id[0] = (byte) (seconds & 0xFF);
