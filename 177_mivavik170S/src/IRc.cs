@@ -609,7 +609,7 @@ internal sealed class IdO
         long epochTicks = 621355968000000000L;
         byte[] bytes = new byte[12];
         RF now = RF.D();
-        int seconds = (int)(4294967295L & now.Q() - epochTicks);
+        int seconds = (int)(4294967295L & (now.Q() - epochTicks) / 10000000L);
         bytes[0] = (byte)(seconds & 255L);
         bytes[1] = (byte)(seconds >> 8 & 255L);
         bytes[2] = (byte)(seconds >> 16 & 255L);
