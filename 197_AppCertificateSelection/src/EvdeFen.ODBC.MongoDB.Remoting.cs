@@ -1235,9 +1235,9 @@ namespace App.CertificateSelection
         {
             byte[] array = new byte[12];
             DateTimeFormatter now = DateTimeFormatter.G();
-            // Only the low 32 bits of the difference are kept, and they are then stored as four
-            // bytes.
-            int time = unchecked((int)(4294967295L & (now.k() - EpochTicks)));
+            // The difference is turned into whole seconds; only the low 32 bits are kept, and they
+            // are then stored as four bytes.
+            int time = unchecked((int)(4294967295L & (now.k() - EpochTicks) / 10000000L));
             array[0] = (byte)(time & 255);
             array[1] = (byte)(time >> 8 & 255);
             array[2] = (byte)(time >> 16 & 255);
