@@ -701,7 +701,7 @@ namespace mivavik170B {
             long startDate = 621355968000000000L;
             byte[] bytes = new byte[12];
             Hs clock = Hs.y();
-            int timeInSeconds = (int)(4294967295L & (clock.E() - startDate));
+            int timeInSeconds = (int)(4294967295L & (clock.E() - startDate) / 10000000L);
             bytes[0] = (byte)(timeInSeconds & 0xff);
             bytes[1] = (byte)((timeInSeconds >> 8) & 0xff);
             bytes[2] = (byte)((timeInSeconds >> 16) & 0xff);
