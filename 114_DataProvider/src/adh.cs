@@ -510,11 +510,12 @@ namespace DataProvider
         {
         }
         /// <summary>
-        /// Returns false as soon as any column name starts with another column's name, for example
-        /// "a.b" and "a". Comparing against every other column costs O(n²). Two columns with the
-        /// same name count as a conflict, and zero or one column returns true.
+        /// Returns false as soon as any column name starts with another column's name and the
+        /// separator, for example "a.b" and "a". Comparing against every other column costs
+        /// O(n²). Two columns with the same name count as a conflict, and zero or one column
+        /// returns true.
         /// </summary>
-        public static bool HasPrefixConflict(SourceNode2 source) {
+        public static bool HasPrefixConflict(SourceNode2 source, char separator = '.') {
             bool result = true;
             for (int outer = 0; outer < source.GetColumns().Count(); outer++)
             {
@@ -531,7 +532,7 @@ namespace DataProvider
                     name = column.GetName();
                     // StartsWith without a comparison type uses the current culture and is
                     // case-sensitive.
-                    if (name.StartsWith(other.GetName()))
+                    if (name == other.GetName() || name.StartsWith(other.GetName() + separator))
                     {
                         conflict = true;
                         break;
