@@ -650,7 +650,7 @@ namespace mivavik170B {
      * @return if all columns are renamed
      * 
      */
-    public static bool v(EvdeFen.Sql.SqlQueryStatement ra) {
+    public static bool v(EvdeFen.Sql.SqlQueryStatement ra, char separator = '.') {
             bool isAllRename = true;
             for (int x = 0; x < ra.GetColumns().Size(); x++) {
                 SqlColumn column = ra.GetColumns().Get(x);
@@ -658,7 +658,8 @@ namespace mivavik170B {
                 for (int y = 0; y < ra.GetColumns().Size(); y++) {
                     SqlColumn chkCol = ra.GetColumns().Get(y);
                     if (y != x) {
-                        if (column.GetColumnName().StartsWith(chkCol.GetColumnName())) {
+                        if (column.GetColumnName() == chkCol.GetColumnName()
+                            || column.GetColumnName().StartsWith(chkCol.GetColumnName() + separator)) {
                             isFound = true;
                             break;
                         }
