@@ -146,7 +146,8 @@ namespace DataProvider
 			// A statement that names a content kind, or that has no column-prefix conflict, is
 			// read as whole rows. When exactly one column is selected, the count builder is used
 			// instead. Otherwise each column path is read as a single row.
-			if (SearchHelpers.MatchesAnyName(statement, SearchHelpers.ContentKinds) || !SearchHelpers.HasPrefixConflict(statement))
+			if (SearchHelpers.MatchesAnyName(statement, SearchHelpers.ContentKinds)
+				|| !SearchHelpers.HasPrefixConflict(statement, Settings.PeriodsSeparator[0]))
 			{
 				RowSet index = RowSet.Create(statement, Settings);
 				if (1 == fields.Length)
