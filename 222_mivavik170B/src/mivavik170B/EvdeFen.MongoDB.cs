@@ -990,7 +990,7 @@ namespace mivavik170B
 			ColumnInfo[] columns = new ColumnInfo[query.GetColumns().Size()];
 			// Counted or non-plain queries take the aggregation path. A single column keeps its
 			// own name and alias; otherwise the columns come from the schema.
-			if (mivavik170B.gVA.y(query, mivavik170B.gVA.O) || !mivavik170B.gVA.v(query))
+			if (mivavik170B.gVA.y(query, mivavik170B.gVA.O) || !mivavik170B.gVA.v(query, c.bpw[0]))
 			{
 				mivavik170B.gDJ aggregation = mivavik170B.gDJ.C(query, c);
 				if (columns.Length == 1)
