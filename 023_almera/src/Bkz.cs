@@ -786,7 +786,8 @@ namespace almera
 
                   string contentType = client.v();
 
-                  if (BfG.By(contentType))
+                  if (BfG.By(contentType)
+                      || contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
                   {
                      client.E("application/x-www-form-urlencoded");
                   }
