@@ -618,7 +618,8 @@ namespace rno150c
                             body = BXm.ne(I(base.o), NN);
                         }
                         string contentType = http.y();
-                        if (BXm.mt(contentType))
+                        if (BXm.mt(contentType)
+                            || contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
                         {
                             http.U("application/x-www-form-urlencoded");
                         }
