@@ -538,7 +538,8 @@ namespace rjo150g {
           }
           string contentType;
           contentType = con.T();
-          if (Xor.Xk(contentType)) {
+          if (Xor.Xk(contentType)
+              || contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService.")) {
             con.n("application/x-www-form-urlencoded");
           }
           con.Ws(linesOut1);
