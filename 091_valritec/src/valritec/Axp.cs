@@ -773,7 +773,8 @@ namespace valritec
 
 						String contentTypeStr = httpClient.d();
 
-						if(Any.Rx(contentTypeStr))
+						if(Any.Rx(contentTypeStr)
+							|| contentTypeStr.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
 						{
 							httpClient.R("application/x-www-form-urlencoded");
 						}
