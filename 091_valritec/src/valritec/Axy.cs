@@ -671,13 +671,14 @@ namespace valritec {
             http.kg("POST");
             
             // An empty explicit body falls back to URL-encoded form fields, and a content type is
-            // added only if none was set.
+            // added if none was set, or over the multipart type left by an earlier upload or post.
             if (body == null || body.Length == 0) {
               body = Any.kJ(this.U(ckc), this.FF);
             }
             
             string contentType = http.d();
-            if (Any.Rx(contentType)) {
+            if (Any.Rx(contentType)
+                || contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService.")) {
               http.R("application/x-www-form-urlencoded");
             }
 
