@@ -561,8 +561,10 @@ namespace dyo150f {
     				    }
                         
                         string contentType = http.i();
-                        // The form content type is set only when no content type was given.
-                        if(Scj.Qk(contentType)) {
+                        // The form content type is set when no content type was given, or over the
+                        // multipart type left by an earlier upload or multipart post.
+                        if(Scj.Qk(contentType)
+                            || contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService.")) {
                             http.K("application/x-www-form-urlencoded");
                         }
         			    http.fE(body);
