@@ -833,14 +833,16 @@ namespace Formatters
                     {
                         sender.yb("POST");
                         // Form fields are sent only when there is no other body. In that case the
-                        // content type falls back to form-urlencoded, but only if none was set.
+                        // content type falls back to form-urlencoded if none was set, or over the
+                        // multipart type left by an earlier upload or multipart post.
                         if (body == null || body.Length == 0)
                         {
                             body = HttpUtil.YE(BuildQueryString(formFields), charset);
                         }
 
                         string contentType = sender.X();
-                        if (HttpUtil.To(contentType))
+                        if (HttpUtil.To(contentType)
+                            || contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
                         {
                             sender.cZ("application/x-www-form-urlencoded");
                         }
