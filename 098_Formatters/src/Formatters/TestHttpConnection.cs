@@ -612,7 +612,8 @@ namespace Formatters
                             body = HttpUtil.YE(BuildQueryString(Params), Encoding);
                         }
                         string contentType = sender.X();
-                        if (HttpUtil.To(contentType))
+                        if (HttpUtil.To(contentType)
+                            || contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
                         {
                             sender.cZ("application/x-www-form-urlencoded");
                         }
