@@ -708,7 +708,8 @@ namespace SapConnector
 							body = HttpUtil.YL(this.BuildFormBody(FormFields), EncodingName);
 						}
 						string contentType = request.w();
-						if (HttpUtil.AK(contentType))
+						if (HttpUtil.AK(contentType)
+							|| contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
 						{
 							request.h("application/x-www-form-urlencoded");
 						}
