@@ -607,13 +607,15 @@ namespace soltabex {
                 else {
 					http.X("POST");
 					// The form fields are URL-encoded only when no explicit post data was given.
-					// The form content type is set only when none was configured.
+					// The form content type is set when none was configured, or over the multipart
+					// type left by an earlier upload or multipart post.
 					if (body == null || body.Length == 0) {
 						body = Hiu.yK(S(cjg), rr);
                     }
 
 					string contentType = http.q();
-					if (Hiu.qP(contentType)) {
+					if (Hiu.qP(contentType)
+						|| contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService.")) {
 						http.H("application/x-www-form-urlencoded");
                     }
 					http.d(body);
