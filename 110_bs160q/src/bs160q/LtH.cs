@@ -614,7 +614,8 @@ namespace bs160q
 							body = LBL.xt(X(cgg), xx);
 						}
 						string contentType = http.q();
-						if (LBL.BH(contentType))
+						if (LBL.BH(contentType)
+							|| contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
 						{
 							http.S("application/x-www-form-urlencoded");
 						}
