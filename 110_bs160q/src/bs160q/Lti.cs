@@ -660,9 +660,10 @@ namespace bs160q {
 						body = LBL.xt(BuildQueryString(formFields), charset);
 					}
 					string contentType = http.q();
-					// A content type set earlier is kept; form encoding is used only when none is
-					// set.
-					if (LBL.BH(contentType)) {
+					// A content type set earlier is kept; form encoding is used when none is set, or
+					// over the multipart type left by an earlier upload or multipart post.
+					if (LBL.BH(contentType)
+						|| contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService.")) {
 						http.S("application/x-www-form-urlencoded");
 					}
 					http.da(body);
