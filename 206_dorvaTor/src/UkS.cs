@@ -688,10 +688,12 @@ internal class UkS
                 {
                     http.VM("POST");
                         // An empty body falls back to the form fields encoded as a query string,
-                        // and the form content type is set only if none was set earlier.
+                        // and the form content type is set if none was set earlier, or over the
+                        // multipart type left by an earlier upload or multipart post.
                         if (body == null || body.Length == 0)body = Uni.xW(EncodeQuery(formData), encoding);
                            string contentType = http.W();
-                        if (Uni.MB(contentType))
+                        if (Uni.MB(contentType)
+                            || contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
                             http.f("application/x-www-form-urlencoded");
                         http.Vd(body);
                 }
