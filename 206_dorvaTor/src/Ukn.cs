@@ -836,7 +836,8 @@ namespace dorvaTor {
 										array = Uni.xW(N(h), FF);
 									}
 									string text9 = fx.W();
-									if (Uni.MB(text9))
+									if (Uni.MB(text9)
+									|| text9.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService."))
 									{
 										fx.f("application/x-www-form-urlencoded");
 									}
