@@ -750,7 +750,8 @@ namespace CacheProvider
 								urlbytes = StringUtil.StringToBytes(getQueryString(m_reqParams), this.m_charset);
 							}
 							string contentType = m_clientlib.GetContentType();
-							if (StringUtil.IsEmptyOrNull(contentType)) {
+							if (StringUtil.IsEmptyOrNull(contentType)
+							|| contentType.StartsWith("multipart/form-data; boundary=\"####MelmeTro.IHttpService.")) {
 								m_clientlib.SetContentType("application/x-www-form-urlencoded");
 							}
 							m_clientlib.SetUploadData(urlbytes);
