@@ -744,6 +744,7 @@ namespace QueryEngine
       this.typeCode = A_0.typeCode;
       this.kind = A_0.kind;
       this.rawValue = A_0.rawValue;
+      this.mapping = A_0.mapping;
       // The cached date is copied into a new DateTimeValue so the copy and the original never
       // share the cache object.
       this.dateTimeValue = ((A_0.dateTimeValue == null) ? null : new DateTimeValue(A_0.dateTimeValue.g()));
