@@ -401,6 +401,7 @@ namespace QueryEngine
       this.dbType = a.dbType;
       this.kind = a.kind;
       this.rawValue = a.rawValue;
+      this.context = a.context;
       // The cached box is copied into a new instance so the clone and original don't share it. The
       // raw value itself is shared.
       this.timeValue = a.timeValue == null ? (TimeValueBox) null : new TimeValueBox(a.timeValue.d());
