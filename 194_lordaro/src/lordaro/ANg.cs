@@ -279,8 +279,9 @@ namespace lordaro {
 			sqlType = source.sqlType;
 			kind = source.kind;
 			rawValue = source.rawValue;
+			column = source.column;
 			// The date is rebuilt from b() so the copy does not share a cached date object with
-			// the source. The column is not copied.
+			// the source.
 			dateValue = source.dateValue == null ? null : new gH(source.dateValue.b());
 			format = source.format;
 			culture = source.culture;
