@@ -609,10 +609,10 @@ namespace DataProvider
       /// </summary>
       /// <param name="other">Instance to mirror.</param>
       private void CopyFrom(SqlValue other) {
-         // The descriptor is not copied, so a clone has no converter.
          typeCode = other.typeCode;
          this.kind = other.kind;
          this.rawValue = other.rawValue;
+         this.descriptor = other.descriptor;
          // The cached date is copied into a new DateTimeParser, so the clone and the original do
          // not share the parsed date.
          dateValue = other.dateValue == null ? null : new DateTimeParser(other.dateValue.s());
