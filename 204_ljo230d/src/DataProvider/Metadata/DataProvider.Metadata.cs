@@ -709,8 +709,9 @@ void CopyState(DbValue src) {
 this.typeCode = src.typeCode;
 this.kind = src.kind;
 this.rawValue = src.rawValue;
+this.formatter = src.formatter;
 // The cached date is rebuilt from its m() result instead of shared, so the clone's cache has its
-// own TimedObject. The formatter is not copied, so a clone has no formatter.
+// own TimedObject.
 cachedDate = (src.cachedDate == null) ? null : new TimedObject(src.cachedDate.m ());
 this._dateFormat = src._dateFormat;
 this.culture = src.culture;
