@@ -78,11 +78,11 @@ internal class Cwk : dxo230F.CyP, dxo230F.CyF {
 		 else {
 			 rounded = dxo230F.CAP.O(length[0], rounded);
 		 }
-		 // "0" keeps a zero result printing as "0"; "#" alone would print an empty string.
-		 string fmt = rounded == 0 ? "0" : "#";
+		 // "0" always prints the integer digit, so 0.5 gives "0.5" and not ".5".
+		 string fmt = "0";
 		 flag = decimals <= 0;
 		 if (!flag) {
-			 // For example, ROUND("2.345", 1) rounds to 2.3, the format "#.000" comes from
+			 // For example, ROUND("2.345", 1) rounds to 2.3, the format "0.000" comes from
 			 // REPLICATE("0", 3), and the result is "2.300".
 			 fmt = fmt + "." + new Cwt().Cp(new string[] { "0", decimals + "" });
 		 }
