@@ -78,14 +78,13 @@ namespace EvdeFen.ODBCm.Formatters.Function {
       }
 
       // Perform formatting
-      string format = resultDouble == 0 ? "0" : "#";
+      string format = "0";
       if (orignalDecimalCount > 0) {
-        // Pads the format with one zero per original decimal, for example "#.000" for three
+        // Pads the format with one zero per original decimal, for example "0.000" for three
         // digits. The precision of the input is kept even after rounding to fewer digits.
         format = format + "." + new Replicate().Run(new String[] { "0", orignalDecimalCount + "" });
       }
-      // With "#", a value below 1 loses its leading zero, so 0.5 formats as ".500" when there are
-      // three digits.
+      // "0" keeps the leading zero, so 0.5 formats as "0.500" when there are three digits.
       string resultString = resultDouble.ToString(format);
       return resultString;
     }
