@@ -969,18 +969,13 @@ internal class Round : SqlFormatter, RSBFormatter
         }else{
             num = Util.Round(ints[0], num);
         }
-        // The "#" placeholder prints nothing for a zero integer part, so a zero result needs "0"
-        // or it would come out empty or as ".00".
-        if (num == 0){
-            str = "0";
-        }else{
-            str = "#";
-        }
+        // The "0" placeholder always prints the integer digit, so 0.5 does not come out as ".5".
+        str = "0";
         // Keeps as many decimals as the input text had, whatever length was requested.
-        // ROUND("2.5", 0) gives format "#.0" and result "3.0".
+        // ROUND("2.5", 0) gives format "0.0" and result "3.0".
         if (digits > 0){
             // Replicate returns `digits` zeros, for example "000" for 3, which turns the format
-            // into "#.000".
+            // into "0.000".
             str += "." + new Replicate().Format(new string[] {"0", "" + digits});
         }
         // The number is formatted with the current culture's decimal separator.
