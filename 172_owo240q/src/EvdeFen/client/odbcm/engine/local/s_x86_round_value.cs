@@ -74,11 +74,10 @@ namespace evdefen.client.odbcm.engine.local {
             else {
                 a = CustomFormulaUtil.Round(length, a);
             }
-            // A zero result gets "0" as the integer part; otherwise "#" omits a leading zero, so
-            // 0.5 formats as ".500" when decimals is 3.
-            String format = a == 0 ? "0" : "#";
+            // "0" always prints the integer digit, so 0.5 formats as "0.500" when decimals is 3.
+            String format = "0";
             if (decimals > 0) {
-                // Builds the fraction mask with REPLICATE, e.g. 3 decimals gives "#.000", so the
+                // Builds the fraction mask with REPLICATE, e.g. 3 decimals gives "0.000", so the
                 // output keeps as many decimals as the input had.
                 format = format + "." + new S_X86_REPLICATE_VALUE().Evaluate(new string[] { "0", "" + decimals });
             }
