@@ -364,9 +364,16 @@ public override string Evaluate(string[] args)
 {pattern = StringUtil.SubstringFrom(pattern, 1) + "$";}else 
 {flag = leading || !trailing ;if(!flag )
 {pattern = "^" + StringUtil.SubstringRange(pattern, 0, pattern.Length - 1);}else 
-{return "0";}}}builder = new TextBuilder();position = 0 ;while(position < pattern.Length ){ch = pattern [position ];flag = !(ch == '_' );if(!flag )
-{builder.Append(".");}else 
-{builder.Append(ch);}++position ;}pattern = builder.ToString();regex = new System.Text.RegularExpressions.Regex(pattern, System.Text.RegularExpressions.RegexOptions.Singleline);match = regex.Match(args [1 ] );flag = !match.Success ;if(!flag )
+{return "0";}}}builder = new TextBuilder();
+bool inSet = false ;position = 0 ;while(position < pattern.Length ){ch = pattern [position ];
+flag = !(ch == '_' ) || inSet ;if(!flag )
+{builder.Append(".");}else if(inSet || ch == '[' || (position == 0 && !leading )
+|| (position == pattern.Length - 1 && !trailing ))
+{builder.Append(ch);inSet = ch != ']' && (inSet || ch == '[');}else 
+{builder.Append(System.Text.RegularExpressions.Regex.Escape(ch.ToString()));}++position ;}
+pattern = builder.ToString();
+regex = new System.Text.RegularExpressions.Regex(pattern, System.Text.RegularExpressions.RegexOptions.Singleline);
+match = regex.Match(args [1 ] );flag = !match.Success ;if(!flag )
 {result = "" + (match.Index + 1);}else 
 {result = "0";}}return result ;}
 }
