@@ -69,16 +69,23 @@ internal class CAr : dxo230F.CyP, dxo230F.CyF {
 				 }
 			 }
 			 builder = new dxo230F.kke();
+			 bool inSet = false;
 			 for (index = 0; index < pattern.Length; index++) {
 				 current = pattern[index];
-				 // Each '_' becomes ".", which matches exactly one character. Every other
-				 // character is copied into the regex as it is.
-				 flag = !(current == '_');
+				 // Each '_' becomes ".", which matches exactly one character. The added anchors
+				 // and "[...]" sets are copied as they are; every other character is escaped so
+				 // it matches literally.
+				 flag = !(current == '_') || inSet;
 				 if (!flag) {
 					 builder.TV(".");
 				 }
-				 else {
+				 else if (inSet || current == '[' || (index == 0 && !leadingWildcard)
+					 || (index == pattern.Length - 1 && !trailingWildcard)) {
 					 builder.TV(current);
+					 inSet = current != ']' && (inSet || current == '[');
+				 }
+				 else {
+					 builder.TV(System.Text.RegularExpressions.Regex.Escape(current.ToString()));
 				 }
 			 }
 			 pattern = builder.ToString();
