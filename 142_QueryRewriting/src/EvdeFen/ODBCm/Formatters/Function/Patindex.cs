@@ -71,14 +71,21 @@ namespace EvdeFen.ODBCm.Formatters.Function {
 
       // Replace underscores
       System.Text.StringBuilder patternSB = new System.Text.StringBuilder();
+      bool inSet = false;
       for (int i = 0; i < pattern.Length; i++) {
         char c = pattern[i];
-        if (c == '_') {
-          // Each underscore becomes ".+", one or more characters. Other regex metacharacters in
-          // the pattern pass through as regex syntax.
-          patternSB.Append(".+");
-        } else {
+        if (inSet) {
           patternSB.Append(c);
+          inSet = c != ']';
+        } else if (c == '_') {
+          // Each underscore becomes ".", exactly one character. The added anchors and "[...]"
+          // sets are copied as they are; other characters are escaped so they match literally.
+          patternSB.Append(".");
+        } else if (c == '[' || (i == 0 && !startsWith) || (i == pattern.Length - 1 && !endsWith)) {
+          patternSB.Append(c);
+          inSet = c == '[';
+        } else {
+          patternSB.Append(System.Text.RegularExpressions.Regex.Escape(c.ToString()));
         }
       }
       pattern = patternSB.ToString();
