@@ -56,15 +56,24 @@ namespace evdefen.client.odbcm.engine.local {
             }
 
             StringBuilder sb = new StringBuilder();
+            bool inSet = false;
             for (int i = 0; i < e.Length; ++i) {
                 char c = e[i];
-                if (c == '_') {
-                    // Each _ becomes ".+", so it matches one or more characters. Other characters
-                    // pass through unescaped and keep their regex meaning.
-                    sb.Append(".+");
+                if (inSet) {
+                    sb.Append(c);
+                    inSet = c != ']';
+                }
+                else if (c == '_') {
+                    // Each _ becomes ".", so it matches exactly one character. The added anchors
+                    // and "[...]" sets are copied as they are; other characters are escaped.
+                    sb.Append(".");
+                }
+                else if (c == '[' || (i == 0 && !ss) || (i == e.Length - 1 && !ee)) {
+                    sb.Append(c);
+                    inSet = c == '[';
                 }
                 else {
-                    sb.Append(c);
+                    sb.Append(Regex.Escape(c.ToString()));
                 }
             }
             e = sb.ToString();
