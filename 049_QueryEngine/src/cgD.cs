@@ -928,22 +928,34 @@ namespace QueryEngine
                     }
                 }
                 TextBuilder builder = new TextBuilder();
+                bool inSet = false;
                 int index = 0;
                 for (
                 ; (index < pattern.Length); 
                 index = (index + 1))
                 {
                     char character = pattern[index];
-                    // '_' is turned into ".", exactly one character. Every other character,
-                    // including a '%' inside the pattern, goes into the regular expression as
-                    // written.
-                    if ((character == '_'))
+                    // '_' is turned into ".", exactly one character. The added anchors and "[...]"
+                    // sets are copied as written; every other character, including a '%' inside
+                    // the pattern, is escaped so it matches literally.
+                    if (inSet)
+                    {
+                        builder.NV(character);
+                        inSet = character != ']';
+                    }
+                    else if ((character == '_'))
                     {
                         builder.NV(".");
                     }
-                    else
+                    else if (character == '[' || (index == 0 && !leadingWildcard)
+                        || (index == pattern.Length - 1 && !trailingWildcard))
                     {
                         builder.NV(character);
+                        inSet = character == '[';
+                    }
+                    else
+                    {
+                        builder.NV(Regex.Escape(character.ToString()));
                     }
                 }
                 pattern = builder.ToString();
