@@ -58,17 +58,30 @@ namespace ue240u
                 }
 
                 Ieu ieu = new Ieu();
+                bool inSet = false;
                 for (int i = 0; i < text.Length; i++)
                 {
                     char c = text[i];
-                    if (c == '_')
+                    if (inSet)
+                    {
+                        ieu.Gc(c);
+                        inSet = c != ']';
+                    }
+                    else if (c == '_')
                     {
                         // Each '_' becomes ".", which matches exactly one character.
                         ieu.Gc(".");
                     }
+                    else if (c == '[' || (i == 0 && !flag) || (i == text.Length - 1 && !flag2))
+                    {
+                        // The added anchors and "[...]" sets are copied as they are.
+                        ieu.Gc(c);
+                        inSet = c == '[';
+                    }
                     else
                     {
-                        ieu.Gc(c);
+                        // Any other character is escaped so it matches literally.
+                        ieu.Gc(Regex.Escape(c.ToString()));
                     }
                 }
 
