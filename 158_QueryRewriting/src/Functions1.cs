@@ -463,8 +463,8 @@ namespace QueryRewriting
       bool flag = false;
       bool flag2 = false;
       // Turns a SQL LIKE-style pattern into a regex. A leading or trailing '%' drops that anchor,
-      // a missing one adds ^ or $, and '_' becomes '.'. Example: "ab%" becomes "^ab". Any other
-      // regex metacharacters in the pattern, including an inner '%', keep their regex meaning.
+      // a missing one adds ^ or $, and '_' becomes '.'. Example: "ab%" becomes "^ab". "[...]" sets
+      // are kept; any other character, including an inner '%', is escaped so it matches literally.
       if (text.StartsWith("%"))
       {
         flag = true;
@@ -490,16 +490,27 @@ namespace QueryRewriting
         text = "^" + text + "$";
       }
       TextBuilder builder = new TextBuilder();
+      bool inSet = false;
       for (int i = 0; i < text.Length; i++)
       {
         char c = text[i];
-        if (c == '_')
+        if (inSet)
+        {
+          builder.ZT(c);
+          inSet = c != ']';
+        }
+        else if (c == '_')
         {
           builder.ZT(".");
         }
-        else
+        else if (c == '[' || (i == 0 && !flag) || (i == text.Length - 1 && !flag2))
         {
           builder.ZT(c);
+          inSet = c == '[';
+        }
+        else
+        {
+          builder.ZT(Regex.Escape(c.ToString()));
         }
       }
       text = builder.ToString();
