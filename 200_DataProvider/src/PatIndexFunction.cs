@@ -73,16 +73,23 @@ namespace DataProvider {
                     }
                 }
                 builder = new SqlBuilder();
+                bool inSet = false;
                 for (index = 0; (index < pattern.Length); index = (index + 1)) {
                     ch = pattern[index];
-                    check = (ch == '_');
+                    check = (ch == '_') && (inSet == false);
                     if ((check == true)) {
-                        // Each _ becomes ".", which matches exactly one character. Other characters
-                        // are passed to the regex unescaped.
+                        // Each _ becomes ".", which matches exactly one character. The added
+                        // anchors and "[...]" sets are copied as they are; other characters are
+                        // escaped so they match literally.
                         builder.NM(".");
                     }
-                    else {
+                    else if (inSet || ch == '[' || (index == 0 && leadingWildcard == false)
+                                || (index == pattern.Length - 1 && trailingWildcard == false)) {
                         builder.NM(ch);
+                        inSet = ch != ']' && (inSet || ch == '[');
+                    }
+                    else {
+                        builder.NM(Regex.Escape(ch.ToString()));
                     }
                 }
                 pattern = builder.ToString();
