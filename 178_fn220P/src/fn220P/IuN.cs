@@ -20,7 +20,8 @@ namespace fn220P {
       string clientSecret = input.fl("client_secret");
       string clientId = input.fl("client_id");
       string url = input.fl("RefreshTokenUrl");
-      url = url + "?refresh_token=" + refreshToken + "&client_id=" + clientId + "&client_secret=" + clientSecret;
+      url = url + "?refresh_token=" + Uri.EscapeDataString(refreshToken ?? "") + "&client_id="
+        + Uri.EscapeDataString(clientId ?? "") + "&client_secret=" + Uri.EscapeDataString(clientSecret ?? "");
       U.wM("OAuth " + accessToken);
       U.wO("xml");
       U.wp(true);
