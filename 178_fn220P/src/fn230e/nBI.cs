@@ -23,7 +23,9 @@ namespace fn230e {
       string client_id = obj.ir("client_id");
       string refreshtokenurl = obj.ir("RefreshTokenUrl");
 
-      refreshtokenurl = refreshtokenurl + "?refresh_token=" + oauthrefreshtoken + "&client_id=" + client_id + "&client_secret=" + client_secret;
+      refreshtokenurl = refreshtokenurl + "?refresh_token=" + Uri.EscapeDataString(oauthrefreshtoken ?? "")
+        + "&client_id=" + Uri.EscapeDataString(client_id ?? "")
+        + "&client_secret=" + Uri.EscapeDataString(client_secret ?? "");
       this.i.MM("OAuth " + accesstoken );
       this.i.MK("xml");
       this.i.MO(true);
