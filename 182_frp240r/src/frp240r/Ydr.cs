@@ -101,8 +101,8 @@ namespace frp240r {
 				streamReset = true;
 				throttled = false;
 				bufferedBytes = 0;
+				base.Ar();
 			}
-			base.Ar();
 		}
 
 		/// <summary>
