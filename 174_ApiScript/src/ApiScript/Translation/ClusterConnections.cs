@@ -121,6 +121,8 @@ namespace ApiScript.Translation
 		private ServerEndpoint DiscoverEndpoint(ClusterMember member, ConnectionMode mode, TagSet[] tagSets)
 		{
 			ServerEndpoint result = null;
+			// Only a failure of this probe, with no member chosen, may stop SelectServer.
+			lastError = null;
 			if (1 == member.Addresses.Count())
 			{
 				return new ServerEndpoint(member.Addresses.Get(0).Address.Server, member.Addresses.Get(0).Address.Port);
@@ -229,6 +231,10 @@ namespace ApiScript.Translation
 			{
 				ConnectionSettings address = member.Address;
 				result = new ServerEndpoint(address.Server, address.Port);
+			}
+			else
+			{
+				lastError = null;
 			}
 			return result;
 		}
