@@ -129,6 +129,8 @@ namespace dgp230B
 		private vHF SelectMember(vTW d, vTI g, vLW[] h)
 		{
 			vHF selected = null;
+			// Only a failure of this probe, with no member chosen, may stop L.
+			this.lastError = null;
 			if (1 == d.dsh.Ar())
 			{
 				return new vHF(d.dsh.xg(0).C.L, d.dsh.xg(0).C.dsp);
@@ -255,6 +257,10 @@ namespace dgp230B
 			{
 				vTL settings = d.dsi;
 				selected = new vHF(settings.L, settings.dsp);
+			}
+			else
+			{
+				this.lastError = null;
 			}
 			return selected;
 		}
