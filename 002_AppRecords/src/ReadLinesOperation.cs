@@ -113,6 +113,7 @@ namespace App.Records
                     }
                 }
                 stream.xg();
+                stream = null;
                 // The leftover after the last separator is always emitted as a final row, even
                 // when empty, so a file ending in the separator gives one extra empty line.
                 context.cv("data", FileOpsHelper.X(destinationArray, str2));
@@ -122,6 +123,13 @@ namespace App.Records
             catch (IOException exception2)
             {
                 throw new OperationException("file:read", FileOpsHelper.q(exception2));
+            }
+            finally
+            {
+                if (stream != null)
+                {
+                    stream.xg();
+                }
             }
         }
     }
