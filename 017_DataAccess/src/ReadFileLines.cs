@@ -83,6 +83,7 @@ namespace DataAccess
         }
 
         reader.vH();
+        reader = null;
 
         // The bytes after the last separator are always pushed as a final line, even when empty.
         req.kP("data", Utility.o(fdata, encoding));
@@ -92,6 +93,13 @@ namespace DataAccess
       catch (IOException e)
       {
         throw new ConversionException("file:read", Utility.y(e));
+      }
+      finally
+      {
+        if (reader != null)
+        {
+          reader.vH();
+        }
       }
     }
 
