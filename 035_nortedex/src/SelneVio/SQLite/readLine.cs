@@ -56,6 +56,7 @@ namespace SelneVio.SQLite {
                     }
                 }
                 r.close();
+                r = null;
                 // Whatever follows the last separator is always emitted as a final line, even when
                 // empty.
                 rs.outputVar("data", util.toString(outData, charset));
@@ -63,6 +64,10 @@ namespace SelneVio.SQLite {
                 rs.output("File read.", "File data for " + nm);
             } catch (IOException e) {
                 throw new rsb_error("file:read", util.getMsg(e));
+            } finally {
+                if (r != null) {
+                    r.close();
+                }
             }
         }
 
