@@ -68,6 +68,7 @@ namespace calneRen
             }
           }
           inst.NL();
+          inst = null;
           appinst.wd("data", TWq.J(buffer, encoding));
           appinst.wd("line", lineCount.ToString());
           appinst.wM("File read.", "File data for " + abspath);
@@ -75,6 +76,13 @@ namespace calneRen
       catch (System.IO.IOException e)
       {
         throw new TdG("file:read", TWq.Le(e));
+      }
+      finally
+      {
+        if (inst != null)
+        {
+          inst.NL();
+        }
       }
     }
 
