@@ -56,6 +56,7 @@ namespace Records
                     }
                 }
                 fileStream.Ou();
+                fileStream = null;
                 rw_transaction.SO("data", FileHelper.d(line, enc));
                 rw_transaction.SO("line", i_line.ToString());
                 rw_transaction.SI("File read.", "File data for " + dataStr);
@@ -63,6 +64,13 @@ namespace Records
             catch (System.IO.IOException ioex)
             {
                 throw new ActivityException("file:read", FileHelper.s(ioex));
+            }
+            finally
+            {
+                if (fileStream != null)
+                {
+                    fileStream.Ou();
+                }
             }
         }
 
