@@ -511,6 +511,7 @@ namespace rgo150m
           }
         }
         stream.qO();
+        stream = null;
         context.JO("data", THO.k(line, encoding));
         context.JO("line", lineNumber.ToString());
         context.JK("File read.", ("File data for " + fileName));
@@ -518,6 +519,13 @@ namespace rgo150m
       catch (IOException exception)
       {
         throw new TpY("file:read", THO.u(exception));
+      }
+      finally
+      {
+        if (stream != null)
+        {
+          stream.qO();
+        }
       }
     }
 
