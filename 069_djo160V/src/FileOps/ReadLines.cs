@@ -58,6 +58,7 @@ internal class ReadLines : ServiceOperation
 				}
 			}
 			df.nJ();
+			df = null;
 			context.QU("data", FileHelper.P(data, encoding)); // will give last line even though its length is 0 or
 			// last readLine returns -1.
 			context.QU("line", line + "");
@@ -66,6 +67,13 @@ internal class ReadLines : ServiceOperation
 		catch (IOException ie)
 		{
 			throw new OperationException("file:read", FileHelper.e(ie));
+		}
+		finally
+		{
+			if (df != null)
+			{
+				df.nJ();
+			}
 		}
 	}
 	
