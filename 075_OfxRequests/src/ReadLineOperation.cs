@@ -80,6 +80,7 @@ namespace OfxRequests
 					}
 				}
 				fileToRead.Jr();
+				fileToRead = null;
 
 				context.hi("data", OperationHelper.d(lineData, strEncoding));
 				context.hi("line", line.ToString());
@@ -89,6 +90,13 @@ namespace OfxRequests
 			catch (IOException e)
 			{
 				throw new OfxException("file:read", OperationHelper.j(e));
+			}
+			finally
+			{
+				if (fileToRead != null)
+				{
+					fileToRead.Jr();
+				}
 			}
 		}
 
