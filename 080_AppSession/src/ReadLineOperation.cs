@@ -51,6 +51,7 @@ namespace App.Session
 					}
 				}
 				myBS.Ks();
+				myBS = null;
 				request.ee("data", OperationHelpers.h(buff, fenc));
 				request.ee("line", line+"");
 				request.er("File read.", "File data for " + fnameCanon);
@@ -58,6 +59,13 @@ namespace App.Session
             catch (System.IO.IOException ex)
             {
 				throw new ConnectorException("file:read", OperationHelpers.N(ex));
+			}
+			finally
+			{
+				if (myBS != null)
+				{
+					myBS.Ks();
+				}
 			}
 		}
 
