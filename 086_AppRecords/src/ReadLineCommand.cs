@@ -43,11 +43,16 @@ internal class ReadLineCommand:ICommand {
 				}
 			}
 			file.Fa( );
+			file = null;
 			context.ve("data", IoHelper.r(data, encoding));
 			context.ve("line", "" + lineNumber);
 			context.vm("File read.","File data for " + fileName);
 		} catch (System.IO.IOException ioe) {
 			throw new FileOperationException("file:read", IoHelper.t(ioe));
+		} finally {
+			if (file != null) {
+				file.Fa();
+			}
 		}
 	}
 	private int FindSeparator(byte[] buffer,string separator,string encodingName) {
