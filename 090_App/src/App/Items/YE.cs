@@ -479,6 +479,7 @@ namespace App.Items
         }
 
         stream.PW();
+        stream = null;
 
         broker.cG("data", OperationHelper.s(cbytes, encoding));
         broker.cG("line", line.ToString());
@@ -487,6 +488,13 @@ namespace App.Items
       catch (IOException ioe)
       {
         throw new OperationException("file:read", OperationHelper.X(ioe));
+      }
+      finally
+      {
+        if (stream != null)
+        {
+          stream.PW();
+        }
       }
     }
 
