@@ -67,6 +67,7 @@ namespace Records
 				}
 				
 				fis.RB();
+				fis = null;
 				connection.@if("data", ProcedureHelpers.r(cnt, _data));
 				connection.@if("line", line + "");
 				connection.ij("File read.", "File data for " + _file);
@@ -74,6 +75,13 @@ namespace Records
 			catch (IOException IOExc)
 			{
 				throw new CryptoException("file:read", ProcedureHelpers.M(IOExc));
+			}
+			finally
+			{
+				if (fis != null)
+				{
+					fis.RB();
+				}
 			}
 		}
 
