@@ -68,6 +68,7 @@ namespace rsFacebookService
 				
 				}
 				fi.Close();
+				fi = null;
 
 				//write the result
 				context.SetValue("data",Utilities.Encode(linef, encoding));
@@ -78,6 +79,13 @@ namespace rsFacebookService
 			catch ( IOException ioEx )
 			{
 				throw new WebServiceException("file:read", Utilities.ErrMsg( ioEx ) );
+			}
+			finally
+			{
+				if (fi != null)
+				{
+					fi.Close();
+				}
 			}
 		}
 
