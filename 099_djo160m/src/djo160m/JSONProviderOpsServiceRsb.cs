@@ -354,11 +354,16 @@ public void TI(LaM context) {
 			}
 		}
 		r.Eb();
+		r = null;
 		context.CT("data", LrS.H(resdata, genmode));
 		context.CT("line", line.ToString());
 		context.CE("File read.", "File data for " + file);
     } catch (System.IO.IOException ioe) {
 		throw new Law("file:read", LrS.d(ioe));
+    } finally {
+		if (r != null) {
+			r.Eb();
+		}
     }
 }
 /// <summary>
