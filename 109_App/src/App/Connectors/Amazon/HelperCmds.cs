@@ -373,6 +373,7 @@ namespace App.Connectors.Amazon
                     }
                 }
                 stream.Close();
+                stream = null;
                 context.SetOutput("data", OperationHelper.GetString(line, encoding));
                 context.SetOutput("line", lineNumber.ToString());
                 context.Push("File read.", "File data for " + fileName);
@@ -380,6 +381,13 @@ namespace App.Connectors.Amazon
             catch (IOException ex2)
             {
                 throw new ResultStateException("file:read", OperationHelper.GetMessage(ex2));
+            }
+            finally
+            {
+                if (stream != null)
+                {
+                    stream.Close();
+                }
             }
         }
 
