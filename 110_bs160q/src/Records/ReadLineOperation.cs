@@ -63,6 +63,7 @@ namespace Records {
                     }
                 }
                 input.qy();
+                input = null;
                 // The trailing record is always emitted, even when empty, so a file ending in a
                 // separator yields an extra empty line.
                 attr.wA("data", OperationHelpers.m(tmpBuff, encoding));
@@ -71,6 +72,11 @@ namespace Records {
             }
             catch (IOException e) {
                 throw new OperationException("file:read", OperationHelpers.n(e));
+            }
+            finally {
+                if (input != null) {
+                    input.qy();
+                }
             }
         }
 
