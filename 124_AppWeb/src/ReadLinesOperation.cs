@@ -61,6 +61,7 @@ namespace App.Web
 					
 				}
 				file.LF();
+				file = null;
 				context.Uc("data", OperationHelpers.f(lineBytes, enc));
 				context.Uc("line", count.ToString());
 				context.UL("File read.", "File data for " + fullPath);
@@ -68,6 +69,13 @@ namespace App.Web
 			catch(System.IO.IOException ioe)
 			{
 				throw new ConnectorException("file:read", OperationHelpers.W(ioe));
+			}
+			finally
+			{
+				if (file != null)
+				{
+					file.LF();
+				}
 			}
 		}
 		
