@@ -56,6 +56,7 @@ namespace Compression.Tables {
               }
             }
             stream.wq();
+            stream = null;
             // Any remaining bytes are always emitted as a final row, so a file ending in a
             // separator yields one last empty line.
             ctxt.YY("data", FileUtil.I(lineBytes, encoding));
@@ -65,6 +66,13 @@ namespace Compression.Tables {
           catch (System.IO.IOException ex)
           {
             throw new OperationException("file:read", FileUtil.V(ex));
+          }
+          finally
+          {
+            if (stream != null)
+            {
+              stream.wq();
+            }
           }
         }
 
