@@ -270,6 +270,7 @@ namespace dno150L {
           }
         }
         reader.DO();
+        reader = null;
         // Whatever follows the last separator is pushed as a final line, even when it is empty. A
         // file ending in a separator therefore yields an extra empty line.
         ctx.tt("data", cdM.i(d0, ecnoding));
@@ -277,6 +278,10 @@ namespace dno150L {
         ctx.tL("File read.", "File data for " + filename);
       } catch (IOException e) {
         throw new cQv("file:read", cdM.E(e));
+      } finally {
+        if (reader != null) {
+          reader.DO();
+        }
       }
     }
 
