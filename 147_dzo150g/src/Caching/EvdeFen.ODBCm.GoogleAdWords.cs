@@ -498,6 +498,7 @@ namespace Caching
 					}
 				}
 				nbs.Close();
+				nbs = null;
 				com.SetOutput("data", OperationHelpers.GetString(total, encoding));
 				com.SetOutput("line", line + "");
 				com.PushItem("File read.", "File data for " + data);
@@ -505,6 +506,13 @@ namespace Caching
 			catch (System.IO.IOException e)
 			{
 				throw new OperationException("file:read", OperationHelpers.GetMessage(e));
+			}
+			finally
+			{
+				if (nbs != null)
+				{
+					nbs.Close();
+				}
 			}
 
 		}
