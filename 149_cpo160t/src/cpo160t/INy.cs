@@ -73,6 +73,7 @@ namespace cpo160t
                }
             }
             output.CloseFile();
+            output = null;
             result.SetOutputParam("data", RSBUtils.ConstructString(extraBuf, encoding));
             result.SetOutputParam("line", "" + i);
             result.SendResults("File read.", "File data for " + normPath);
@@ -80,6 +81,13 @@ namespace cpo160t
          catch (System.IO.IOException e)
          {
             throw new RSBException("file:read", RSBUtils.GetErrMsg(e));
+         }
+         finally
+         {
+            if (output != null)
+            {
+               output.CloseFile();
+            }
          }
       }
       private int GetIndex(byte[] arr, string sub, string encodingName)
