@@ -451,6 +451,7 @@ namespace taldeza
                     }
                 }
                 stream.OS();
+                stream = null;
                 item.kV("data", Mrk.s(line, encoding));
                 item.kV("line", lineNumber.ToString());
                 item.kO("File read.", "File data for " + fileName);
@@ -458,6 +459,13 @@ namespace taldeza
             catch (IOException ex)
             {
                 throw new MSt("file:read", Mrk.s(ex));
+            }
+            finally
+            {
+                if (stream != null)
+                {
+                    stream.OS();
+                }
             }
         }
 
