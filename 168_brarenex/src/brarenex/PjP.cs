@@ -44,12 +44,18 @@ namespace brarenex {
         }
 
         s.kP();
+        s = null;
         context.JJ("data", PCX.h(bytes, encoding));
         context.JJ("line", line.ToString());
         context.Jo("File read.", "File data for " + fileName);
       }
       catch(System.IO.IOException ioe) {
         throw new PVQ("file:read", PCX.K(ioe));
+      }
+      finally {
+        if (s != null) {
+          s.kP();
+        }
       }
     }
 
