@@ -59,6 +59,7 @@ namespace CertificateHelpers
 					}
 				}
 				handle.pC();
+				handle = null;
 				// A final item is always emitted, even when it is empty. For example, "a\nb\n"
 				// gives lines 1 "a", 2 "b" and 3 "".
 				context.Sm("data", OperationHelper.j(line, encoding));
@@ -68,6 +69,13 @@ namespace CertificateHelpers
 			catch (IOException ex)
 			{
 				throw new MarketoException2("file:read", OperationHelper.e(ex));
+			}
+			finally
+			{
+				if (handle != null)
+				{
+					handle.pC();
+				}
 			}
 		}
 		/// <summary>
