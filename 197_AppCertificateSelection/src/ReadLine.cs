@@ -55,6 +55,7 @@ namespace App.CertificateSelection
 					}
 				}
 				fileStm.aE();
+				fileStm = null;
 				//Create the output rowset.
 				context.PL("data", OperationUtil.R(fileData, data));
 				context.PL("line", Convert.ToString(lineNum));
@@ -63,6 +64,13 @@ namespace App.CertificateSelection
 			catch (System.IO.IOException ex)
 			{
 				throw new OperationException("file:read", OperationUtil.e(ex));
+			}
+			finally
+			{
+				if (fileStm != null)
+				{
+					fileStm.aE();
+				}
 			}
 		}
 
