@@ -468,6 +468,7 @@ namespace dno150U
 					}
 				}
 				stream.ts();
+				stream = null;
 				input.ii("data", PTr.j(line, encoding));
 				input.ii("line", lineNumber.ToString());
 				input.ip("File read.", "File data for " + fileName);
@@ -475,6 +476,13 @@ namespace dno150U
 			catch (IOException ex)
 			{
 				throw new PnT("file:read", PTr.B(ex));
+			}
+			finally
+			{
+				if (stream != null)
+				{
+					stream.ts();
+				}
 			}
 		}
 
