@@ -55,6 +55,7 @@ namespace App.Labels
 					}
 				}
 				stream.sF();
+				stream = null;
 				context.vs("data", ConnectorHelpers.k(line, encoding));
 				context.vs("line", lineNumber.ToString());
 				context.vo("File read.", "File data for " + fileName);
@@ -62,6 +63,13 @@ namespace App.Labels
 			catch (System.IO.IOException ex)
 			{
 				throw new ConnectorException("file:read", ConnectorHelpers.c(ex));
+			}
+			finally
+			{
+				if (stream != null)
+				{
+					stream.sF();
+				}
 			}
 		}
 		/// <summary>
