@@ -59,6 +59,7 @@ namespace CalendarEvents {
 	   }
 	   
 	   stream.kD();
+	   stream = null;
 	   a.tD("data", FileHelper.s(line, encoding));
 	   a.tD("line", pos.ToString());
 	   a.tY("File read.", "File data for " + fileName);
@@ -66,6 +67,13 @@ namespace CalendarEvents {
 	  catch (System.IO.IOException ex)
 	  {
 	   throw new ServiceException("file:read", FileHelper.u(ex));
+	  }
+	  finally
+	  {
+	   if (stream != null)
+	   {
+	    stream.kD();
+	   }
 	  }
 	  
 	 }
