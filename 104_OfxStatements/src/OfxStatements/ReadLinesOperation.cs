@@ -54,10 +54,16 @@ internal class ReadLinesOperation : OperationBase {
         }
       }
       stream.Rs();
+      stream = null;
       req.tO("data", OperationHelper.e(right, encoding));
       req.tO("line", ("" + line));
       req.tf("File read.", "File data for " + name);
     } catch (IOException ioe) { throw new OperationException("file:read", OperationHelper.Q(ioe)); }
+    finally {
+      if (stream != null) {
+        stream.Rs();
+      }
+    }
   }
   private int FindSeparator(byte[] data, string seps, string encodingName) {
     System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(encodingName);
