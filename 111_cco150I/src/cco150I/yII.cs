@@ -74,6 +74,7 @@ namespace cco150I
                     }
                 }
                 file.QY();
+                file = null;
                 // The rest after the last separator is always emitted as a final row, even when
                 // empty, so a file ending in a separator yields an extra empty line.
                 doc.of("data", yIn.a(lineBytes, encoding));
@@ -83,6 +84,13 @@ namespace cco150I
             catch (IOException e)
             {
                 throw new yfS("file:read", yIn.u(e));
+            }
+            finally
+            {
+                if (file != null)
+                {
+                    file.QY();
+                }
             }
         }
 
