@@ -75,6 +75,10 @@ namespace dgp200P
                     if (started)
                     {
                         findCommand.wz(".").wz(cmd);
+                        if (cmd.EndsWith(")"))
+                        {
+                            break;
+                        }
                     }
                     else
                     {
