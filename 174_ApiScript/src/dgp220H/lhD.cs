@@ -82,6 +82,10 @@ namespace dgp220H
                 {
                     // The argument of find contains dots.
                     findCall.ys(".").ys(token);
+                    if (token.EndsWith(")"))
+                    {
+                        break;
+                    }
                 }
                 else
                 {
