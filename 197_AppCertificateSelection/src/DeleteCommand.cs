@@ -10,7 +10,7 @@ namespace App.CertificateSelection
       object[] array = new object[5];
       array[0] = "<rsb:info desc='Executes a delete against the database.'><input name='server' desc='The server address' required='true' default='127.0.0.1' /><input name='port' desc='The server port' default='27017' /><input name='timeout' desc='TBD.' default='30' /><input name='user' desc='The username for authentication' /><input name='password' desc='The password for authentication' /><input name='database' desc='The database name' required='true' /><input name='collection' desc='The collection name.' required='true' />";
       array[1] = ConnectionBase.BuildSelectorXml("Delete", "");
-      array[2] = "<input name='singleremove' desc='If set 'true', the database will remove only the first matching document in the collection. Otherwise all matching documents will be removed' default='false' />";
+      array[2] = "<input name='singleremove' desc='If set \"true\", the database will remove only the first matching document in the collection. Otherwise all matching documents will be removed' default='false' />";
       array[3] = ConnectionBase.BuildSuccessXml("Delete");
       array[4] = "</rsb:info>";
       return string.Concat(array);
