@@ -86,8 +86,8 @@ namespace QueryEngine
             }
 
             var from = source.vK();
-            // Only a single base-table source has key metadata to rely on.
-            switch (from.Ot())
+            // Only a single base-table source without joins has key metadata to rely on.
+            switch (from.Ot() && !from.OD())
             {
                 case false:
                     return;
