@@ -413,7 +413,7 @@ namespace dpp230u {
             }
             GXr table = statement.oM();
             // Only a single base table can be checked against catalog key columns.
-            if (!table.GY()) {
+            if (!table.GY() || table.Gq()) {
                 return;
             }
             GzG[] tableColumns = new GzG[0];
