@@ -649,7 +649,7 @@ namespace ks230A
                 return;
 
             source = query.Af();
-            if (!source.AU())
+            if (!source.AU() || source.Ab())
                 return;
 
             // With no schema, keys stays empty and the keys.AT() > 0 guards prevent any change.
