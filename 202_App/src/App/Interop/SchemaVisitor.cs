@@ -57,7 +57,7 @@ namespace App.Interop
 				return;
 
 			QueryNode source = statement.GetSource();
-			if (!source.IsTable())
+			if (!source.IsTable() || source.HasBranch())
 				return;
 
 			// When there is no data source, or the lookup throws, the column list stays empty. No
