@@ -571,7 +571,8 @@ namespace mivavik170S
                         break;
                     }
                 default:
-                    break;
+                    // An unknown type byte cannot be skipped, since its length is unknown.
+                    throw new Exception("BSONp: Unexpected BSON type " + current.Type);
             }
             return true;
         }
