@@ -1279,7 +1279,8 @@ namespace App.Records
                         }
                         return true;
                     default:
-                        return true;
+                        // An unknown type byte cannot be skipped, since its length is unknown.
+                        throw new Exception("BSONp: Unexpected BSON type " + current.Type);
                 }
             }
         }
