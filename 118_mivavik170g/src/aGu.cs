@@ -585,6 +585,10 @@ namespace mivavik170g
 						this.bxj = aGu.FSM_READ_ELEMENT_TYPE;
                     }
                     break;
+
+                default:
+                    // An unknown type byte cannot be skipped, since its length is unknown.
+                    throw new System.Exception("BSONp: Unexpected BSON type " + this.currentElement.Type);
 			}
             return bHaveLeftData;
         }
