@@ -37,7 +37,7 @@ namespace Codec
                     this.ReportProgress();
                 }
                 int value = source.Read();
-                if (value < 0)
+                if (value < 0 && !inBase64)
                 {
                     break;
                 }
@@ -49,12 +49,13 @@ namespace Codec
                     encoded.Reset();
                     continue;
                 }
-                if (inBase64 && current == shift[1])
+                // A run ends at '-', or at any byte outside the base64 alphabet or the end of input.
+                if (inBase64 && (current == shift[1] || !IsBase64Char(current)))
                 {
                     inBase64 = false;
                     // An empty run ("+-", or "&-" in the folder-name variant) stands for a literal
                     // shift character, not for decoded data.
-                    if (encoded.GetLength() == 0)
+                    if (encoded.GetLength() == 0 && current == shift[1])
                     {
                         if (toStream)
                         {
@@ -92,7 +93,15 @@ namespace Codec
                     {
                         result.Append(chars.ToString());
                     }
-                    continue;
+                    if (value < 0)
+                    {
+                        break;
+                    }
+                    // The '-' is dropped; any other byte that ended the run is copied as plain.
+                    if (current == shift[1])
+                    {
+                        continue;
+                    }
                 }
                 if (inBase64)
                 {
@@ -114,6 +123,12 @@ namespace Codec
                 }
             }
             return result.ToString();
+        }
+
+        private bool IsBase64Char(byte c)
+        {
+            return (c >= 65 && c <= 90) || (c >= 97 && c <= 122) || (c >= 48 && c <= 57)
+                || c == 43 || c == 47 || (c == 44 && this.options.HasError);
         }
 
         /// <summary>
