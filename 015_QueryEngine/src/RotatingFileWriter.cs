@@ -19,7 +19,7 @@ private int fileIndex = 0;
       int markerPos, markerCount, pos;
       string indexText;
       bool exists;
-      if (Writer != null && !(maxFileSize > 0L && (path.IndexOf("?") > 0))) {
+      if (Writer != null && !(maxFileSize > 0L && (path.IndexOf("?") >= 0))) {
         bytesWritten = 0L;
         return;
       }
@@ -33,9 +33,9 @@ private int fileIndex = 0;
         
       }
       bytesWritten = 0L;
-      // Numbering only applies when a size limit is set and the path has a '?' run after its first
-      // character; otherwise later calls keep writing to the file already open.
-      if ((maxFileSize > 0L && (path.IndexOf("?") > 0))) {
+      // Numbering only applies when a size limit is set and the path has a '?' run, at any
+      // position; otherwise later calls keep writing to the file already open.
+      if ((maxFileSize > 0L && (path.IndexOf("?") >= 0))) {
         markerPos = path.IndexOf("?");
         markerCount = 0;
         
