@@ -40,7 +40,7 @@ namespace SapConnector
             string number;
             bool exists;
             bool condition;
-            if (InnerStream != null && (this.maxSize <= 0L || !(path.IndexOf("?") > 0)))
+            if (InnerStream != null && (this.maxSize <= 0L || !(path.IndexOf("?") >= 0)))
             {
                 this.bytesWritten = 0L;
                 return;
@@ -58,7 +58,7 @@ namespace SapConnector
                 throw new ConnectionException2(0x130, "Error closing file \"" + path + "\".");
             }
             this.bytesWritten = 0L;
-            condition = this.maxSize <= 0L || !(path.IndexOf("?") > 0);
+            condition = this.maxSize <= 0L || !(path.IndexOf("?") >= 0);
             if (!condition)
             {
                 markStart = path.IndexOf("?");
