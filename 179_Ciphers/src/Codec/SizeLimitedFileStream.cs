@@ -52,7 +52,7 @@ namespace Codec
 			// index is padded at the front until it is as long as the number of '?' counted. A
 			// longer index is not cut. A limit of zero or less keeps a single file with the name
 			// unchanged.
-			if (this.sizeLimit > 0 && file.IndexOf(AssemblyLoader.DecodeString(127056484, 0, null)) > 0)
+			if (this.sizeLimit > 0 && file.IndexOf(AssemblyLoader.DecodeString(127056484, 0, null)) >= 0)
 			{
 				int start = file.IndexOf(AssemblyLoader.DecodeString(127056485, 1, null));
 				int count = 0;
