@@ -1,7 +1,7 @@
 namespace ruo200u
 {
     /// <summary>
-    /// Writes to a chain of files named from a pattern; a run of '?' after the first character is
+    /// Writes to a chain of files named from a pattern; a run of '?' at any position is
     /// replaced by a zero-padded index, and a new file starts each time maxFileSize bytes have gone
     /// to the current one. Without such a run, the limit only restarts the byte count and writing
     /// goes on in the same file.
@@ -26,7 +26,7 @@ namespace ruo200u
         {
             bool exists;
             bool condition;
-            if (W != null && !(maxFileSize > 0 && fileName.IndexOf("?") > 0))
+            if (W != null && !(maxFileSize > 0 && fileName.IndexOf("?") >= 0))
             {
                 bytesWritten = 0;
                 return;
@@ -44,10 +44,10 @@ namespace ruo200u
                 throw new YKM(304, "Error closing file \"" + fileName + "\".");
             }
             bytesWritten = 0;
-            // Numbering needs both a positive size limit and a '?' past position zero; otherwise
+            // Numbering needs both a positive size limit and a '?' at any position; otherwise
             // the pattern is used as the file name itself. With "out??.dat" and index 3 the name
             // is "out03.dat"; index 100 gives "out100.dat", since padding never truncates.
-            condition = ((maxFileSize > 0 && fileName.IndexOf("?") > 0) ? true : false);
+            condition = ((maxFileSize > 0 && fileName.IndexOf("?") >= 0) ? true : false);
             if (condition)
             {
                 int start, width;
