@@ -27,7 +27,7 @@ namespace lko230y
 
     private void OpenNextFile(string path)
     {
-      if (W != null && !(maxSize > 0L && path.IndexOf("?", StringComparison.Ordinal) > 0))
+      if (W != null && !(maxSize > 0L && path.IndexOf("?", StringComparison.Ordinal) >= 0))
       {
         bytesWritten = 0L;
         return;
@@ -44,9 +44,9 @@ namespace lko230y
         throw new npx(304, "Error closing file \"" + path + "\".");
       }
       bytesWritten = 0L;
-      // Numbering needs a size limit and a '?' after the first character; otherwise later calls
-      // keep writing to the file already open.
-      if (maxSize > 0L && path.IndexOf("?", StringComparison.Ordinal) > 0)
+      // Numbering needs a size limit and a '?' at any position; otherwise later calls keep
+      // writing to the file already open.
+      if (maxSize > 0L && path.IndexOf("?", StringComparison.Ordinal) >= 0)
       {
         int start = path.IndexOf("?", StringComparison.Ordinal);
         int count = 0;
