@@ -498,6 +498,7 @@ namespace ralriRen
 			}
 			else
 			{
+				j = false;
 				h = l;
 
 			}
@@ -666,7 +667,7 @@ namespace ralriRen
 		// rStr should be in dotted form.
 		internal void d(string rStr, int l)
 		{
-			g(q(rStr), 6);
+			g(q(rStr), l);
 		}
 
 		// this enables shorthand forms of OID assignment...
