@@ -196,12 +196,16 @@ namespace Codec
 		{
 			byte[] buffer = new byte[2048];
 			int count;
-			// Each chunk is converted on its own, so a multi-byte character split across a
-			// 2048-byte boundary may not convert correctly.
+			// One decoder serves all chunks, so a multi-byte character split across a 2048-byte
+			// boundary is decoded whole.
+			System.Text.Decoder decoder = EncodingSource.Get(772, 787).GetDecoder();
+			Encoding target = DataConverter.GetTextEncoding();
 			while ((count = lf.Read(buffer, 0, buffer.Length)) > 0)
 			{
 				ReportProgress();
-				byte[] converted = Encoding.Convert(EncodingSource.Get(772, 787), DataConverter.GetTextEncoding(), buffer, 0, count);
+				char[] chars = new char[decoder.GetCharCount(buffer, 0, count)];
+				int n = decoder.GetChars(buffer, 0, count, chars, 0);
+				byte[] converted = target.GetBytes(chars, 0, n);
 				lg.Write(converted, 0, converted.Length);
 			}
 		}
@@ -213,10 +217,14 @@ namespace Codec
 		{
 			byte[] buffer = new byte[2048];
 			int count;
+			System.Text.Decoder decoder = DataConverter.GetTextEncoding().GetDecoder();
+			Encoding target = EncodingSource.Get(798, 777);
 			while ((count = lf.Read(buffer, 0, buffer.Length)) > 0)
 			{
 				ReportProgress();
-				byte[] converted = Encoding.Convert(DataConverter.GetTextEncoding(), EncodingSource.Get(798, 777), buffer, 0, count);
+				char[] chars = new char[decoder.GetCharCount(buffer, 0, count)];
+				int n = decoder.GetChars(buffer, 0, count, chars, 0);
+				byte[] converted = target.GetBytes(chars, 0, n);
 				lg.Write(converted, 0, converted.Length);
 			}
 		}
