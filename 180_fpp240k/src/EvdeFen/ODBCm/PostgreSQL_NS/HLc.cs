@@ -124,8 +124,9 @@ namespace EvdeFen.ODBCm.PostgreSQL_NS
             NAJ assign = forward.J(connection, lease);
             forward.L(assign, lease);
             bool deferred = forward.S();
-            // Deferral returns before the finally block's drop, so the connection stays open until
-            // a later termination finishes.
+            // Deferral still runs the finally block, but its drop skips a deferred hook unless
+            // forced (closing, or messages collected), so the connection stays open until a later
+            // termination finishes.
             if (deferred)
             {
               pendingGroup = forward;
