@@ -294,7 +294,8 @@ namespace fpp230T
             try
             {
                 bool tracking = this.BeginCancelTracking();
-                // Reset before executing so HasRows waits for the new result to complete.
+                // Reset before executing so d() records the new result's completion (it ignores calls
+                // while completed is set). HasRows never waits: rows come through execution.hx().
                 this.completed = false;
                 if (this.RunDescribe(describeOnly, !tracking))
                 {
