@@ -124,8 +124,8 @@ namespace fpp220m
     }
 
     /// <summary>
-    /// Lists the schemas of the current database, narrowed by the connection's oid list and its
-    /// include and exclude schema lists.
+    /// Lists the schemas of the current database, narrowed by the connection's privilege
+    /// restrictions (USAGE on the schema) and its include and exclude schema lists.
     /// </summary>
     internal sealed class PgSchemasQuery : Bon
     {
@@ -147,8 +147,8 @@ namespace fpp220m
             string[] oids = connection.qE();
             string[] included, excluded;
             string sql;
-            // The oid filter is added only when the connection supplies at least one oid. A null
-            // or empty array leaves the schema list unfiltered by oid.
+            // The USAGE privilege filter is added only when the connection supplies at least one
+            // privilege restriction. A null or empty array leaves the schema list unfiltered.
             if (oids != null && oids.Length > 0)
             {
                 Bon.Y(g, "n.oid");
@@ -299,8 +299,8 @@ namespace fpp220m
                 Bon.Y(o.Nx(" AND "), "nc.", excluded, false);
             }
 
-            // A table name filter takes precedence; the connection's oid list applies only when no
-            // table name is given.
+            // A table name filter takes precedence; the connection's privilege restrictions
+            // (has_table_privilege) apply only when no table name is given.
             if (!ve.gF(table))
             {
                 Bon.Q(o.Nx(" AND "), "c.relname", table, "");
