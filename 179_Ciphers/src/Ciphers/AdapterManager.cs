@@ -171,16 +171,16 @@ namespace Ciphers
     protected internal override int ReadChunk(byte[] data, int offset)
     {
       offset = Primary.ReadFrame(data, offset);
-      // Reading stops here until the primary field is complete, because the optional flag follows
-      // it.
+      // Reading stops here until the primary field is complete, because the optional BOOLEAN
+      // field follows it.
       if (!Primary.Completed)
         return offset;
 
-      // The optional flag is read once per node; without this guard a resumed read would treat
-      // later bytes as the flag.
+      // The optional field's tag is peeked once per node; without this guard a resumed read
+      // would take later bytes for that tag.
       if (!optionalChecked)
       {
-        // At the end of the buffer, the flag is left unread so that the next chunk supplies it.
+        // At the end of the buffer, the tag is left unpeeked so that the next chunk supplies it.
         if (offset >= data.Length)
           return offset;
         ReadOptionalFlag(data, offset);
@@ -198,7 +198,8 @@ namespace Ciphers
 
     private void ReadOptionalFlag(byte[] data, int offset)
     {
-      // Only a flag byte of 1 activates the secondary field; any other value leaves it inactive.
+      // Peeks at the next tag without consuming it: only the BOOLEAN tag 1 marks the optional
+      // secondary field as present, and Secondary.ReadFrame then reads that tag itself.
       if (ReadByte(data, offset) == 1)
         Secondary.SetActive(true);
       else
