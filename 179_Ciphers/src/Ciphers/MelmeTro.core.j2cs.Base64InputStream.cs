@@ -3,8 +3,8 @@ namespace Ciphers {
   internal sealed partial class Base64Encoder : QueryConfigurator {
     
     /// <summary>
-    /// The padding flag is kept in the isDisposed field, so EncodeAll and EncodeChunked read the
-    /// same value through it.
+    /// Despite the name, this is the line-wrap flag (EncodeBlocks' wrapLines), not padding. It is
+    /// kept in the isDisposed field, so EncodeAll and EncodeChunked read the same value through it.
     /// </summary>
     public bool GetPadding() {
       return this.isDisposed;
