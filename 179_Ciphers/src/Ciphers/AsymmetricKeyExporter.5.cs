@@ -162,7 +162,8 @@ namespace Ciphers
 
         /// <summary>
         /// Despite the name, this method derives a key and an IV from the salt, the passphrase and
-        /// the iteration count, then decrypts data with the cipher chosen by the algorithm name.
+        /// the iteration count, then encrypts data with the cipher chosen by the algorithm name
+        /// (CryptoUtil.DecryptBlock and SymmetricDecryptor.Decrypt encrypt despite their names).
         /// </summary>
         private static byte[] ComputeHash(byte[] data, string algorithm, byte[] salt, int iterations, string passphrase)
         {
@@ -204,7 +205,7 @@ namespace Ciphers
             try
             {
                 // The key and the IV come from the same deriver, salt, passphrase and iteration
-                // count, so all of these must match the values used when the data was encrypted.
+                // count, so all of these must match the values used later to decrypt the data.
                 // The IV is always 8 bytes whatever the key length.
                 byte[] key = (byte[])deriver.DeriveKeyBlock(iterations, keyBits / 8);
                 byte[] iv = (byte[])deriver.DeriveKeyBlockFromSalt(iterations, 8);
@@ -226,7 +227,7 @@ namespace Ciphers
                 }
                 else
                 {
-                    // A recognised key size with no matching decryption branch yields the shared
+                    // An algorithm name with no matching encryption branch yields the shared
                     // empty buffer instead of throwing. Callers therefore have to treat an empty
                     // result as a failure.
                     result = SettingNode.EmptyBuffer;
