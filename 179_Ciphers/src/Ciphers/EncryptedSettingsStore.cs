@@ -294,7 +294,7 @@ namespace Ciphers
 					algorithm = CryptoHelper2.CreateSymmetricAlgorithm(CertificateSlot.ResolveString(4L, 2, 417225959));
 					CryptoHelper2.SetPaddingMode(algorithm, PaddingMode.PKCS7);
 					CryptoHelper2.SetCipherMode(algorithm, CipherMode.CBC);
-					// The feedback size is set to the same bit count as the key length.
+					// Despite its name, SetFeedbackSize sets the key size, to the key's bit count h.
 					CryptoHelper2.SetFeedbackSize(algorithm, h);
 					ICryptoTransform transform = algorithm.CreateDecryptor(key, iv);
 					return transform.TransformFinalBlock(b, 0, b.Length);
