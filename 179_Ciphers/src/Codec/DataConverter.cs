@@ -384,7 +384,7 @@ namespace Codec
 
 		/// <summary>
 		/// Finds the body between header and footer. If the header is missing, the input is treated
-		/// as a file path, and that file's contents are appended and searched instead.
+		/// as a file path, and that file's contents replace the buffer's and are searched instead.
 		/// </summary>
 		internal static byte[] ExtractBlock(byte[] data, string label)
 		{
