@@ -8,8 +8,9 @@ namespace Ciphers
 	internal sealed class KeyedBlockEncryptor : SymmetricTransformBase2
 	{
 		/// <summary>
-		/// Uses 8-byte blocks like its decrypting counterpart, so both consume the stream in
-		/// identical steps.
+		/// Uses 8-byte blocks like its counterpart KeyedBlockDecryptor, so both consume the stream in
+		/// identical steps. Despite the names, this class decrypts (SymmetricTransformBase2, returned
+		/// by SymmetricCipher2.CreateDecryptor) and KeyedBlockDecryptor encrypts.
 		/// </summary>
 		internal KeyedBlockEncryptor(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding)
 		{
@@ -22,8 +23,8 @@ namespace Ciphers
 
 		protected override void ProcessBlock()
 		{
-			// Mirrors the decryptor; both sides must process the same number of bytes in the same
-			// order to stay aligned.
+			// Mirrors KeyedBlockDecryptor (the encrypting side); both sides must process the same
+			// number of bytes in the same order to stay aligned.
 			KeyStreamXor.ApplyKeyStream(bu, CipherCore);
 		}
 
