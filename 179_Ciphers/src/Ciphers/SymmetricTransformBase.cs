@@ -181,8 +181,9 @@ namespace Ciphers
 		}
 
 		/// <summary>
-		/// For CTS, everything past the last two blocks is encrypted through ProcessCbc, and up to
-		/// two blocks stay in PendingBuffer for the final call. With 16-byte blocks, 10 pending and
+		/// For CTS, everything past the last two blocks goes through ProcessCbc (which encrypts in
+		/// BlockCipherTransform and decrypts in SymmetricTransformBase2), and up to two blocks stay in
+		/// PendingBuffer for the final call. With 16-byte blocks, 10 pending and
 		/// 40 new bytes (50 total), 32 bytes are processed and 18 are kept.
 		/// </summary>
 		protected int TransformPadded(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
