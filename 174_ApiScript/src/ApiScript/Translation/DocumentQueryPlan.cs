@@ -29,8 +29,9 @@ namespace ApiScript.Translation
         this.cursorHandle.SkipCount = request.o();
       }
       resultBuilder = new DirectSchemaGenerator(connection, this.commandSession, connection.CZ());
-      // Index-typed names, or fields whose paths do not overlap, use a column map; overlapping
-      // paths need a pooled factory built from a field-path tree.
+      // Index-typed names, or fields whose paths overlap, use a column map (HasOverlappingPaths
+      // returns true when no path overlaps); non-overlapping paths use a pooled factory built from
+      // a field-path tree.
       if ((SharedHelpers.ContainsAnyName(request, SharedHelpers.IndexTypes))
           || (!SharedHelpers.HasOverlappingPaths(request, settings.PeriodsSeparator[0]))) {
         columnMap = DocumentColumnMap.Create(request, settings);
