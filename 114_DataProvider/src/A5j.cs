@@ -143,9 +143,10 @@ namespace DataProvider
 			}
 			Translator = new QuerySchemaReader(Config, Context, Config.GetDataSourceName());
 			ColumnInfo[] fields = new ColumnInfo[statement.it().B()];
-			// A statement that names a content kind, or that has no column-prefix conflict, is
-			// read as whole rows. When exactly one column is selected, the count builder is used
-			// instead. Otherwise each column path is read as a single row.
+			// A statement that names a content kind, or that has a column-prefix conflict, is read
+			// as whole rows (HasPrefixConflict returns true when there is no conflict). When exactly
+			// one column is selected, the count builder is used instead. Otherwise each column path
+			// is read as a single row.
 			if (SearchHelpers.MatchesAnyName(statement, SearchHelpers.ContentKinds)
 				|| !SearchHelpers.HasPrefixConflict(statement, Settings.PeriodsSeparator[0]))
 			{
