@@ -132,8 +132,8 @@ namespace CertificateHelpers
                         while (tableColumns.MoveNext())
                         {
                             ColumnInfo column = tableColumns.Current;
-                            // For RF statements identity columns are left out; for editable
-                            // statements every column is kept.
+                            // For RF statements only the key columns (IsIdentity) are kept; for
+                            // editable statements every column is kept.
                             flag = (flag2 && !column.IsIdentity());
                             if (!flag)
                             {
