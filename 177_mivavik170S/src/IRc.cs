@@ -540,7 +540,7 @@ internal sealed class IdO
     private static int counter;
     public static readonly string[] v;
     private IdO(){}
-    public static bool n(EvdeFen.Sql.SqlQueryStatement statement, char separator = '.')
+    public static bool n(EvdeFen.Sql.SqlQueryStatement statement)
     {
         bool result = true;
         for (int i = 0;i < statement.GetColumns().Size(); i++) {
@@ -553,7 +553,7 @@ internal sealed class IdO
                     continue;
                 }
                 string name = column.GetColumnName();
-                if (name == other.GetColumnName() || name.StartsWith(other.GetColumnName() + separator))
+                if (name == other.GetColumnName() || name.StartsWith(other.GetColumnName() + "."))
                 {
                     prefixed = true;
                     break;
