@@ -878,7 +878,7 @@ namespace fpp240k
 				flag2 = true;
 				if (force || this.connection.SE())
 				{
-					Heu.T(2, this.connection, "Canceling query: {0}", ((NAe)this).Qs());
+					Heu.T(2, this.connection, "Canceling query: {0}", (this as NAe)?.Qs());
 					lock (this.rows)
 					{
 						if (!this.completed)
