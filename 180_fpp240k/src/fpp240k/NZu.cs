@@ -9,7 +9,7 @@ namespace fpp240k {
 		}
 
 		static private String BuildQuery(NBq connection, String schemaPattern, String tablePattern) {
-			NpD query = new NpD("SELECT\ncurrent_database() AS catalog,\nn.nspname AS schema,\nc.relname AS tablename,\nix.iname AS indexname,\na.attname AS columnname, \nix.key_pos AS keyordinal,\nix.isprimary,\nix.isunique,\nCASE WHEN ix.indoption[k-1] & 1 = 1 THEN 'D' ELSE 'A' END AS descflag\nFROM\n(\n  SELECT \n    ic.relname iname, \n    i.indrelid toid, \n    i.indoption,\n    i.indisunique isunique,\n    i.indisprimary isprimary,\n    unnest(i.indkey) as k,\n    generate_series(1, ");
+			NpD query = new NpD("SELECT\ncurrent_database() AS catalog,\nn.nspname AS schema,\nc.relname AS tablename,\nix.iname AS indexname,\na.attname AS columnname, \nix.key_pos AS keyordinal,\nix.isprimary,\nix.isunique,\nCASE WHEN ix.indoption[ix.key_pos-1] & 1 = 1 THEN 'D' ELSE 'A' END AS descflag\nFROM\n(\n  SELECT \n    ic.relname iname, \n    i.indrelid toid, \n    i.indoption,\n    i.indisunique isunique,\n    i.indisprimary isprimary,\n    unnest(i.indkey) as k,\n    generate_series(1, ");
 			// Caps how many entries of indkey are numbered per index.
 			query.bY(32);
 			query.bY(") key_pos\n  FROM pg_index i\n  JOIN pg_class ic ON i.indexrelid = ic.oid\n) ix\nJOIN pg_attribute a ON ix.toid = a.attrelid AND ix.k is not null AND a.attnum = ix.k\nJOIN pg_class c ON c.oid = ix.toid AND c.relkind = 'r'\nJOIN pg_namespace n ON n.oid = c.relnamespace\nLEFT JOIN pg_constraint p ON p.conrelid = c.oid AND a.attnum = ANY (p.conkey)\n");
