@@ -132,6 +132,10 @@ namespace fpp240k {
 
 		protected internal virtual void @as() {
 			this.messages.Clear();
+			this.current = null;
+			this.expectedLength = -1;
+			Array.Clear(header, 0, header.Length);
+			headerLength = 0;
 			// Queued messages are dropped before the pool is reset.
 			this.J();
 		}
