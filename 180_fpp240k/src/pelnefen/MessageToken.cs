@@ -28,6 +28,7 @@ namespace pelnefen {
 
 		protected MessageToken( byte[] tokenBytes, QKn context, QKc prop) {
 			Prop = prop;
+			Context = context;
 			cipherHelper = context.T();
 			Qsj reader = new Qsj(tokenBytes);
 			GssHeader = new QKy(reader);
