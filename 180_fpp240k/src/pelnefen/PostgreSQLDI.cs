@@ -385,9 +385,8 @@ namespace pelnefen {
                 // User provided value so it will be used
                 PostgresSchemaProviderBase.AppendEquals(j.fs("AND "), "nspname", schema, "n.");
             } else {
-                // With no schema given, the exclusion patterns are applied to c.relname rather
-                // than to n.nspname.
-                PostgresSchemaProviderBase.AppendSchemaExclusion(j.fs("AND "), "c.relname");
+                // With no schema given, the exclusion patterns are applied to n.nspname.
+                PostgresSchemaProviderBase.AppendSchemaExclusion(j.fs("AND "), "n.nspname");
             }
             j.fs(" AND attname LIKE '%'").fs(" ORDER BY nspname, c.relname, attnum )");
             
@@ -488,7 +487,7 @@ namespace pelnefen {
                 i = typeModifier;
                 if (lengths.ContainsKey(s)) {
                     int h = lengths.K(s);
-                    if (h >= 0) {
+                    if (h > 0) {
                         i = h;
                     }
                     else if (h == -1) {
