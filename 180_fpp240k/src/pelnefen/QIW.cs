@@ -480,7 +480,7 @@ namespace pelnefen
 						if (flag)
 						{
 							short[] mask = d();
-							flag = (index >= 0 && index < mask.Length && mask[index] != 0);
+							flag = (mask != null && index >= 0 && index < mask.Length && mask[index] != 0);
 							if (flag)
 							{
 								result = value;
