@@ -8,6 +8,7 @@ internal class Qmd
     {
         this.maxSize = maxSize;
         this.encodingName = encodingName;
+        this.currentLimit = maxSize;
     }
 
     /// <summary>
@@ -32,7 +33,7 @@ internal class Qmd
 
         if (!isCheckpoint)
         {
-            result = limit;
+            result = this.currentLimit;
         }
         else
         {
@@ -46,6 +47,8 @@ internal class Qmd
                 limit = (int)(limit - limit * overhead);
             }
 
+            this.currentLimit = limit;
+
             result = limit;
         }
 
@@ -54,6 +57,7 @@ internal class Qmd
 
     private int maxSize;
     private string encodingName;
+    private int currentLimit;
     private static int[] checkpoints = new int[]{ 100, 500, 1000 };
 }
 }
