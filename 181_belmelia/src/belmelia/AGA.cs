@@ -427,6 +427,10 @@ internal sealed class AGA:Apz {
                             transferredBytes += offset;
                             j(1,transferredBytes,Adv.efw);
                         }
+                        if (offset>0&&!this.xK()){
+                            errorCode=204;
+                            errorMessage="Error on sending data: connection closed before the file was sent.";
+                        }
                     } catch(dWA e){
                         // An error code already set is kept, so the first recorded failure wins.
                         if (errorCode==0){
