@@ -66,7 +66,7 @@ namespace belmelia {
         /// lock stops two threads that both passed the first check from adding the entries twice.
         /// </summary>
         private static void InitializeOperators() {
-            if (operators.n() == 0) {
+            if (!operatorsReady) {
                 lock (operatorsLock) {
                     if (operators.n() == 0) {
                         // Keys are "Table.column". Each value is a comma-separated list of the
@@ -222,6 +222,7 @@ namespace belmelia {
                         operators.k("Calendars.color", new AHr("="));
                         operators.k("Calendars.defaultonlinemeetingprovider", new AHr("="));
                     }
+                    operatorsReady = true;
                 }
             }
         }
@@ -448,6 +449,7 @@ namespace belmelia {
         private vJd<string, HBv<string>> childColumns = new vJd<string, HBv<string>>();
         public AHB() : base() {}
         private static object operatorsLock = new object();
+        private static volatile bool operatorsReady = false;
         private static vJd<string, AHr> operators = new vJd<string, AHr>();
     }
 }
