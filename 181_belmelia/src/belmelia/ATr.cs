@@ -618,10 +618,10 @@ namespace belmelia
 		private void Perform(int action, string argument) {
 			CheckNotBusy();
 			currentAction = action;
-			// Settings are pushed to the provider client on every action, so property changes made
-			// between actions take effect on the next call.
-			ConfigureProvider();
 			try {
+				// Settings are pushed to the provider client on every action, so property changes made
+				// between actions take effect on the next call.
+				ConfigureProvider();
 				switch (currentAction) {
 					case 6:
 					DeleteFile(argument);
@@ -1623,6 +1623,10 @@ namespace belmelia
 				ezc.e(provider7Bucket.D());
 				flag = !(provider7Key.e() == 0);
 				if (!flag) {
+					ezc.aY();
+					for (index = 0; (index < ezc.G().Count); index = (index + 1)) {
+						ezc.sx(((dAc)(ezc.G()[index])).e());
+					}
 					ezc.ah();
 				}
 				else {
