@@ -73,10 +73,8 @@ namespace belmelia {
 
             version = e();
             impersonationUser = b(c.OO("ImpersonationUser"), c.OO("ImpersonationType"));
-            // The parent folder name, not the new folder's name, picks the disposition attribute:
-            // calendar gets SendMeetingInvitations, contacts and tasks get none, anything else
-            // gets SaveOnly.
-            attributeType = SaveOnlyOrSendInDisposition(parentfoldername);
+            // CreateFolder takes no disposition attribute, so none is set.
+            attributeType = "";
             folderSchema = request(foldername);
 
             // Placeholders: {0} server version, {1} CreateFolder attributes, {2} parent folder
@@ -187,7 +185,7 @@ namespace belmelia {
         {
           string nodekey = basenodekey;
 
-          if(fieldname.IndexOf("_Aggregate") < 0)
+          if(c.Nz("fieldname", j).IndexOf("_Aggregate") < 0)
           {
             nodekey += "/" + fieldname;
           }
