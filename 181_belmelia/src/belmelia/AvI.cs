@@ -81,20 +81,20 @@ namespace belmelia {
         // check response
         if(result.IndexOf("NoError") < 0)     // an error occurred
         {
-          // Error fields are read from DeleteItemResponse paths, and success from
-          // DeleteItemResponseMessage attributes.
-          ncol.F("/Envelope/Body/DeleteItemResponse/ResponseMessages/DeleteItemResponseMessage/ResponseCode", "ResponseCode");
-          ncol.F("/Envelope/Body/DeleteItemResponse/ResponseMessages/DeleteItemResponseMessage/MessageText", "MessageText");
+          // Error fields are read from DeleteFolderResponse paths, and success from
+          // DeleteFolderResponseMessage attributes.
+          ncol.F("/Envelope/Body/DeleteFolderResponse/ResponseMessages/DeleteFolderResponseMessage/ResponseCode", "ResponseCode");
+          ncol.F("/Envelope/Body/DeleteFolderResponse/ResponseMessages/DeleteFolderResponseMessage/MessageText", "MessageText");
           dbm.A("");
-          dbm.D(ncol, "/Envelope/Body/DeleteItemResponse/ResponseMessages/DeleteItemResponseMessage", false);
+          dbm.D(ncol, "/Envelope/Body/DeleteFolderResponse/ResponseMessages/DeleteFolderResponseMessage", false);
           dbm.X(result);
           rows = dbm.u();
           throw new OW("ExchangeError [" + rows.gm(0).BI("ResponseCode") + "]", rows.gm(0).BI("MessageText"));
         }
 
-        ncol.F("/Envelope/Body/DeleteItemResponse/ResponseMessages/DeleteItemResponseMessage@ResponseClass", "ResponseClass");
-        ncol.F("/Envelope/Body/DeleteItemResponse/ResponseMessages/DeleteItemResponseMessage@ResponseCode", "ResponseCode");
-        dbm.D(ncol, "/Envelope/Body/DeleteItemResponse/ResponseMessages/DeleteItemResponseMessage", false);
+        ncol.F("/Envelope/Body/DeleteFolderResponse/ResponseMessages/DeleteFolderResponseMessage@ResponseClass", "ResponseClass");
+        ncol.F("/Envelope/Body/DeleteFolderResponse/ResponseMessages/DeleteFolderResponseMessage@ResponseCode", "ResponseCode");
+        dbm.D(ncol, "/Envelope/Body/DeleteFolderResponse/ResponseMessages/DeleteFolderResponseMessage", false);
         dbm.X(result);
         dbm.q();
 
