@@ -220,6 +220,14 @@ namespace belmelia {
           recurrenceFields.F("", "rec_dur");
           parser.D(recurrenceFields, "", false);
         }
+        if (table.Equals("Calendar") || table.Equals("Tasks")) {
+          parser.X(source);
+          HBv<QdM> rows = parser.u();
+          if (rows.SW() > 0) {
+            this.SetRecurrenceType(rows.gm(0).BI("rec_type"));
+            this.SetRecurrenceDuration(rows.gm(0).BI("rec_dur"));
+          }
+        }
       }
     }
 
@@ -271,7 +279,7 @@ namespace belmelia {
       string[] fileList = rH.Aq(files, ",");
       foreach (string file in fileList) {
         try {
-          if (rH.t(file)) {
+          if (rH.t(file) || rH.pD(file)) {
             // A name with wildcards is expanded, and each existing match is attached. Names that
             // don't exist are skipped without an error.
             if (!rH.pD(file)) {
