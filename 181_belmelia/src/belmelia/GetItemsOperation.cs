@@ -75,9 +75,9 @@ namespace belmelia
 				String restrictionContainer = "      <m:Restriction>{0}</m:Restriction>\r\n";
 				restrictions = Util.Format(restrictionContainer, new String[]{ filter });
 			}
-			// folderName must not be null here, as ToLower is called on it even when
-			// parentfolderid was given.
-			if (folderName.ToLower().Equals("calendar") && isCalendarView)
+			// folderName may be null here, as when only parentfolderid was given, so it is
+			// checked before ToLower is called on it.
+			if (!Util.IsNullOrEmpty(folderName) && folderName.ToLower().Equals("calendar") && isCalendarView)
 			{
 				// A calendar view takes its cap from limit, not pagesize, and the server rejects a
 				// restriction or sort order alongside it, so both are cleared.
