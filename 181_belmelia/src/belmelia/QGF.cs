@@ -1653,6 +1653,11 @@ namespace belmelia
             }
             catch (OW oe)
             {
+                if (response is null)
+                {
+                    throw;
+                }
+
                 // Use the parsed error for plain text responses.
                 if (!(response.D() is null) && response.D().Contains("text/plain") && httpStatus is object && !(httpStatus.j is null))
                 {
@@ -2075,11 +2080,11 @@ namespace belmelia
         /// </summary>
         public void vb(String format)
         {
-            // A mixed-case JSON or XML value is stored as given, yet later comparisons are
-            // case-sensitive and expect upper case.
+            // A JSON or XML value is stored in upper case, as later case-sensitive comparisons
+            // expect.
             if (format.ToUpper().Equals("JSON") || format.ToUpper().Equals("XML"))
             {
-                dyo = format;
+                dyo = format.ToUpper();
             }
             else if (format.Equals("ATOM"))
             {
