@@ -246,6 +246,7 @@ namespace belmelia
       target.P = P;
       target.c = this.c;
       target.b = b;
+      target.y = y;
       target.F = F;
       target.dyw = dyw;
       target.B = B;
