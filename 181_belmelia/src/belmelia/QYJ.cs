@@ -61,10 +61,6 @@ namespace belmelia {
 
       bool proceduresAsViews = this.dsu.TC("StoredProceduresAsViews", false);
 
-      if (proceduresAsViews) {
-        this.AddStoredProcedureColumns();
-      }
-
       vQl table = null;
 
       this.duw = this.dsu.TC("NavigationPropertiesAsViews", this.duw);
@@ -161,6 +157,10 @@ namespace belmelia {
           }
         }
       } catch (Exception) {
+      }
+
+      if (proceduresAsViews) {
+        this.AddStoredProcedureColumns();
       }
 
       QGc model = schemaReader.i();
@@ -511,7 +511,7 @@ namespace belmelia {
 
       // Keys from the parent's base types are added first, so their order follows the inheritance
       // chain.
-      if (parentType.S != null) {
+      if (parentType.S != null && parentType.S != parentType) {
         this.i(model, entitySetName, entityType, viewName, columns, parentType.S);
       }
 
@@ -600,7 +600,7 @@ namespace belmelia {
 
     ///<summary>This subroutine generates the navigation key columns for the given navigation property.</summary>
     protected internal void k(HBv<QzU> columns, QGW targetType, QGe navigation, QGN targetSet, QTT builder, String entitySetName) {
-      if (targetType.S != null) {
+      if (targetType.S != null && targetType.S != targetType) {
         this.k(columns, targetType.S, navigation, targetSet, builder, entitySetName);
       }
 
