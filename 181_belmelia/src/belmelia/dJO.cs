@@ -121,6 +121,10 @@ internal sealed class dJO : dKK {
 	CL("");
 	CZ("");
 	CN("");
+	j("");
+	sx("");
+	sC("");
+	ss("");
 	}catch(dWA){
 	}finally{
 	fTI();
