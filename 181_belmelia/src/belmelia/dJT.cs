@@ -38,7 +38,13 @@ internal sealed class dJT : AdO {
 			this.tertiaryText = value;
 		}
 		public void L(int value){
-			entries.w(value);
+			// Sets the entry count: the list is cut to value or grows with empty entries.
+			while (entries.Count > value && entries.Count > 0) {
+				entries.RemoveAt(entries.Count - 1);
+			}
+			while (entries.Count < value) {
+				entries.Add(new Entry());
+			}
 		}
 		public void w(int value){
 			selectedIndex = value;
