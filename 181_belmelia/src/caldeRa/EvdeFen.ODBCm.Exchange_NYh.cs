@@ -201,7 +201,8 @@ internal class NYh : NYE, dE, Fb {
 						this.B.Pn("fieldotherxpath#",xpath.Replace("{rec_type}",type));
 						this.B.Pn("fielduri#",fieldUri);
 						this.B.Pn("fieldindex#",fieldIndex);
-						this.sqlToEws.N(xpath.Replace("{key}","/"+fieldIndex).ToLower(),columnName.ToLower());
+						this.sqlToEws.N(xpath.Replace("{rec_type}",type).Replace("{key}","/"+fieldIndex).ToLower(),
+							columnName.ToLower());
 					}
 				}
 				else if (xpath.IndexOf("{rec_dur}")>-1)
@@ -442,15 +443,15 @@ internal class NYh : NYE, dE, Fb {
 						string value = "";
 						// A field with several values is written as repeated "column#" entries
 						// instead of one value.
-						if (row.N(name) > 1) {
-							RFP values = row.K(name);
+						if (row.N("ews:" + name) > 1) {
+							RFP values = row.K("ews:" + name);
 							foreach (object item in values) {
 								queryPlan.hQ(MF.Os(column + "#"),item.ToString());
 							}
 						} else {
 							int recurringIndex = NYE.W(Q,column);
 							if (recurringIndex > -1) {
-								value = ResolveRecurringValue(recurringIndex, row, "ews", value);
+								value = ResolveRecurringValue(recurringIndex, row, "ews", row.b("ews:" + name));
 							} else {
 								value = row.b("ews:" + name);
 							}
