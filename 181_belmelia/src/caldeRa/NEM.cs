@@ -158,7 +158,7 @@ namespace caldeRa {
     /* If the query has the form of field/subfield, return subfield */
     public String d(String attributePath, String OtherXPath, String otherIndex) {
       int index = OtherXPath.IndexOf(attributePath + "/");
-      String xpath = ROR.X(OtherXPath, index);
+      String xpath = index < 0 ? OtherXPath : ROR.X(OtherXPath, index);
       int i1 = xpath.IndexOf("[");
       int i2 = xpath.IndexOf("]");
       if (i1 > 0 && i2 > 0 && MF.OO(otherIndex)) {
