@@ -89,6 +89,8 @@ namespace ceo150m {
 				else if(fQd.nQ(context.Vs("ItemChangeKey"))) {
 					throw new fUd("ExchangeError", "ItemdChangeKey is required to send an item.");
 				}
+				this.P.SetAttr("itemid", context.Vs("ItemId"));
+				this.P.SetAttr("itemchangekey", context.Vs("ItemChangeKey"));
 			}
 			else if(operation.Equals("ewsCreateFolder")) {
 				string table = query.GetAttr("table");
