@@ -21,7 +21,7 @@ namespace ceo230G {
         }
 
         // A value replaces least only when least compares greater than it.
-        if (comparer.LP(value, least, Jml.Greater)) {
+        if (comparer.LP(least, value, Jml.Greater)) {
           least = value;
         }
       }
