@@ -148,6 +148,7 @@ namespace ceo230G {
                 }
               } else if(c == '[') {
                 inBracket = true;
+                index.e(0);
               } else if(inBracket && c == '\'') {
                 // ignore quotation marks
               } else if(c == ']') {
@@ -331,8 +332,8 @@ namespace ceo230G {
         }
       }
 
-      // Only the upper bound is checked here; a negative index is passed on to map.X.
-      if (i >= map.R().B()) {
+      // Both bounds are checked here before the index is passed on to map.X.
+      if (i < 0 || i >= map.R().B()) {
         throw new kU("JSON_EXTRACT", "Invalid index value specified.");
       }
 
