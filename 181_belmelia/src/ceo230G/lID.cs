@@ -40,7 +40,7 @@ internal class lId : Jwf {
 			if(properties.dq() != null) {
 				Jbq<string> keyValues = new Jbq<string>();
 				// Looks up the key columns by the lowercased table name. Entries stored with mixed
-				// case, such as "SentItems", will not match a lowercased name.
+				// case, such as "SentItems", also have a lowercased entry in D.
 				string[] keyColumns = lle.Fv(u(table.ToLower()), ",");
 				if(keyColumns != null) {
 					foreach(string keyColumn in keyColumns) {
@@ -91,6 +91,10 @@ internal class lId : Jwf {
 		this.k.y("DeletedItems","parentfolderid,itemid");
 		this.k.y("Drafts","parentfolderid,itemid");
 		this.k.y("JunkEmail","parentfolderid,itemid");
+		this.k.y("sentitems","parentfolderid,itemid");
+		this.k.y("deleteditems","parentfolderid,itemid");
+		this.k.y("drafts","parentfolderid,itemid");
+		this.k.y("junkemail","parentfolderid,itemid");
 		this.k.y("contacts","itemid");
 		this.k.y("tasks","itemid");
 	}
