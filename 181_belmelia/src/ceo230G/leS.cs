@@ -141,6 +141,10 @@ namespace ceo230G
             if (!overwrite && qd.yF(attachmentDirectoryPath + attachmentFileName))
             {
               int dotIndex = attachmentFileName.LastIndexOf(".");
+              if (dotIndex < 0)
+              {
+                dotIndex = attachmentFileName.Length;
+              }
               string namePart = lle.R(attachmentFileName, 0, dotIndex);
               string extensionPart = lle.R(attachmentFileName, dotIndex);
               int duplicateIndex = 1;
