@@ -1657,10 +1657,10 @@ namespace ceo230G {
       lYJ parms = new lYJ();
 
       // A non-empty scope already in the extra parameters wins over the scope argument; otherwise
-      // the argument is added to those parameters.
-      bool hasScope = headers.ContainsKey("scope") && !qd.Ft((string)headers.v("scope"));
+      // the argument is sent as the scope.
+      bool hasScope = headers != null && headers.ContainsKey("scope") && !qd.Ft((string)headers.v("scope"));
 
-      if (!qd.Ft(scope) && (!hasScope)) {
+      if (!qd.Ft(scope) && (!hasScope) && headers != null) {
         headers.K("scope", scope);
       }
 
@@ -1687,6 +1687,8 @@ namespace ceo230G {
           string name = (string)en.YL();
           parms.Fm("&" + name + "=" + qd.FS((string)headers.v(name)));
         }
+      } else if (!qd.Ft(scope)) {
+        parms.Fm("&scope=" + qd.FS(scope));
       }
 
       strm.I(parms.ToString());
