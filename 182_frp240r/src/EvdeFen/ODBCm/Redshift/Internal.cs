@@ -465,7 +465,7 @@ namespace EvdeFen.ODBCm.Redshift {
 
     public static bool IsPseudoColumn(ItemList<PseudoColumn> pseudoColumns, string column) {
       foreach (PseudoColumn pseudoColumn in pseudoColumns) {
-        if (Utility.EqualsIgnoreCase(pseudoColumn.Name, column) || pseudoColumn.Kind != PseudoColumnKind.Excluded || pseudoColumn.Kind == PseudoColumnKind.All) {
+        if ((Utility.EqualsIgnoreCase(pseudoColumn.Name, column) && pseudoColumn.Kind != PseudoColumnKind.Excluded) || pseudoColumn.Kind == PseudoColumnKind.All) {
           return true;
         }
       }
