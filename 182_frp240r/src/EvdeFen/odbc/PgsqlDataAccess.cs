@@ -454,9 +454,14 @@ namespace evdefen.odbc {
 				case TdX.Procedure:
 					// EXECUTE is replaced before EXEC; the other order would leave the trailing
 					// "UTE" of EXECUTE in the text.
-					query = query.Replace("EXECUTE", " ");
-					query = query.Replace("EXEC", " ");
-					query = query.Replace("CALL", " ");
+					string head = query.TrimStart();
+					if (head.StartsWith("EXECUTE")) {
+						query = " " + head.Substring(7);
+					} else if (head.StartsWith("EXEC")) {
+						query = " " + head.Substring(4);
+					} else if (head.StartsWith("CALL")) {
+						query = " " + head.Substring(4);
+					}
 					query = prefix + query;
 					return new YJK(connection, query);
 				}
