@@ -18,6 +18,8 @@ sql=writer.p();
 // The cursor is opened and used inside its own transaction, and COMMIT follows the fetch. Without
 // BEGIN the cursor declaration would have no transaction to live in.
 connection.oT("BEGIN");
+try
+{
 TTK builder=new TTK("DECLARE __cdataschemaonly CURSOR FOR (").tA(sql).tA(")");
 connection.oT(builder.ToString());
 builder.I(0);
@@ -28,6 +30,12 @@ sql=builder.ToString();
 Wf result=connection.m((TSK)(connection),command,sql,new IyT(),fetchMode,true);
 connection.oT("COMMIT");
 return result;
+}
+catch
+{
+connection.oT("ROLLBACK");
+throw;
+}
 }}
 internal sealed class TSS: WB
 {
@@ -185,6 +193,8 @@ bool locked=false;
 try
 {
 System.Threading.Monitor.Enter(lockObject = this.syncRoot, ref locked);
+try
+{
 while(pending.J()>0)
 {
 TSq.Upload upload=pending.o();
@@ -196,9 +206,16 @@ continue;
 }
 remaining.G(upload);
 }
+}
+finally
+{
+// Uploads not yet reached are kept with the remaining ones.
+while(pending.J()>0)
+remaining.G(pending.o());
 // The pending list is replaced while the lock is still held, so no other thread sees the
 // half-drained list.
-pending=remaining; }
+pending=remaining;
+} }
 finally
 {
 if (locked) 
