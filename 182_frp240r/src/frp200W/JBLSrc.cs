@@ -762,11 +762,11 @@ namespace frp200W {
 			};
 			
 		private static Regex intervalPattern = 
-			new Regex(@"^([-,+]?\d+\s*year[s]?)?\s*([-,+]?\d+\s*mon[s]?)?\s*([-,+]?\d+\s*day[s]?)?\s*([+,-]?\d{2}:\d{2}:\d{2})?\b");
+			new Regex(@"^([-,+]?\d+\s*year[s]?)?\s*([-,+]?\d+\s*mon[s]?)?\s*([-,+]?\d+\s*day[s]?)?\s*([+,-]?\d{2,}:\d{2}:\d{2})?\b");
 		private static Regex unitPattern = 
 			new Regex(@"^(\d+)(\s*\D+)\b");
 		private static Regex timePattern = 
-			new Regex(@"^(\d{2}):(\d{2}):(\d{2})\b");
+			new Regex(@"^(\d{2,}):(\d{2}):(\d{2})\b");
 		/// <summary>
 		/// Seconds per year, month, day, hour, minute and second, indexed by regex group minus one.
 		/// </summary>
