@@ -75,7 +75,7 @@ namespace frp200W {
       }
       PUT<string, object> matched = new PUT<string, object>();
       int count = 0;
-      Uox<Uoo> enumerator = columns.m();
+      Uox<Uoo> enumerator = BX(statement).m();
       try {
         while (enumerator.MoveNext()) {
           string name = enumerator.Current.w().ToLower();
