@@ -44,7 +44,7 @@ namespace frp200W
 			{
 				while (enumerator.MoveNext())
 				{
-					string[] field = enumerator.get_Current();
+					string[] field = enumerator.Current;
 					string code = field[0];
 					if (PHE.c(code, "C"))
 					{
