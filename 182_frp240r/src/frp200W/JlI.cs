@@ -42,7 +42,7 @@ namespace frp200W
             definitions[15] = new object[] { "name", 16, 64 };
             definitions[16] = new object[] { "cidr", 16, 50 };
             definitions[17] = new object[] { "inet", 16, 50 };
-            definitions[18] = new object[] { "bit", 16 };
+            definitions[18] = new object[] { "bit", 16, -3 };
             definitions[19] = new object[] { "bit varying", 16 };
             definitions[20] = new object[] { "varbit", 16 };
             definitions[21] = new object[] { "uuid", 9 };
