@@ -567,7 +567,8 @@ namespace frp200W  {
 					}
 					bool sendCancel = cancel || this.connection.Ue();
 					if (sendCancel) {
-						Jcd.x(2, this.connection, "Canceling query: {0}", new object[] {((JlP) this).Q()});
+						Jcd.x(2, this.connection, "Canceling query: {0}",
+							new object[] {this is JlP ? (object) ((JlP) this).Q() : null});
 						bool cancelLocked = false;
 						try {
 							Monitor.Enter(this.rows, ref cancelLocked);
