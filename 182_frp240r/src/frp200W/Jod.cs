@@ -51,7 +51,7 @@ namespace frp200W
 			UWx e;
 			object i;
 			object j;
-			bool l = c.r() == null;
+			bool l = c == null || c.r() == null;
 			if (!l)
 			{
 				e = c.Q();
@@ -142,6 +142,7 @@ namespace frp200W
 			for (int l = 0; l < array3.Length; l++)
 			{
 				UdS udS2 = array3[l];
+				uoP2 = new UoP<Uoo>();
 				UdH[] array4 = pUT.p(udS2);
 				Uxx<UdH> uxx = new Uxx<UdH>();
 				bool flag3 = false;
