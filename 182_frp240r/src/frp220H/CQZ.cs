@@ -25,12 +25,12 @@ internal abstract class CQZ : CQi
 	{
 		TOj table = m.cZ();
 		GiQ w = new GiQ();
-		// The schema is added only when present. Names are wrapped in double quotes but embedded
-		// quotes are not escaped, giving "schema"."table".
+		// The schema is added only when present. Names are wrapped in double quotes and embedded
+		// quotes are doubled, giving "schema"."table".
 		if (!kN.YB(table.y())) {
-			w.Yu('"').Yu(table.y()).Yu("\".");
+			w.Yu('"').Yu(table.y().Replace("\"", "\"\"")).Yu("\".");
         }
-		w.Yu('"').Yu(table.r()).Yu('"');
+		w.Yu('"').Yu(table.r().Replace("\"", "\"\"")).Yu('"');
         var tableName = w.ToString();
 
         var command = this.q(c, e, tableName, n, p).ToString();
