@@ -785,7 +785,8 @@ internal abstract class CQl : QN, bN
 
                 if (cancel || connection.Mq())
                 {
-                    CSQ.Q(2, connection, "Canceling query: {0}", new object[] { ((CQi) this).Q() });
+                    CSQ.Q(2, connection, "Canceling query: {0}",
+                        new object[] { this is CQi ? (object) ((CQi) this).Q() : null });
                     lock (rowQueue)
                     {
                         // A cancel is sent only when no command completion is in progress; if one
