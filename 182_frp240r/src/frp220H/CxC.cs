@@ -29,6 +29,8 @@ namespace frp220H
             }
 
 			connection.Gl("BEGIN");
+			try
+			{
 			builder = new GiQ("DECLARE __cdataschemaonly CURSOR FOR (");
 			builder.Yu(sql).Yu(")");
 			connection.Gl(builder.ToString());
@@ -38,8 +40,12 @@ namespace frp220H
 			builder.Yu(" FROM __cdataschemaonly;");
 			sql = builder.ToString();
 			result = connection.r(connection, statementInfo, sql, new TUw(), mode, true);
-			// COMMIT is skipped if the fetch throws, which leaves the transaction open.
+			}
+			finally
+			{
+			// COMMIT runs even if the fetch throws, so the transaction is always closed.
 			connection.Gl("COMMIT");
+			}
 			n = result;
 			return n;
 		}
