@@ -87,6 +87,7 @@ namespace frp220H
   public Cxk(int count, Cbf owner)
   {
    remaining = count;
+   completed = count <= 0;
    connection = owner;
   }
   public void TL(frp220H.CaQ request)
