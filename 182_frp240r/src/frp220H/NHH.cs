@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
 namespace frp220H{
 [ComVisibleAttribute(false)]
 internal sealed class NHH:NOr, NOl
@@ -473,11 +474,12 @@ internal sealed class NHH:NOr, NOl
 internal sealed class NHa
 {
     /// <summary>
-    /// Shared static tables: calls to f that overlap on different threads would corrupt each
-    /// other's dictionary, since every call resets and fills the same arrays.
+    /// Shared static tables: calls to f on different threads run one at a time, since every
+    /// call resets and fills the same arrays.
     /// </summary>
     private static int[] hashTable = new int[69019];
     private static int[] codeTable = new int[69019];
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public static void f(Njl input, Njl output, NHl progress, long totalLength)
     {
         // Header bytes 31, 157 identify the .Z format; 144 sets the block-mode flag together with
