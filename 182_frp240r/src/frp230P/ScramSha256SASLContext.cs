@@ -34,10 +34,10 @@ namespace frp230P
     private string EscapeName(string v)
     {
       if (v == null) v = "";
-      // String.Replace returns a new string; these results are discarded, so v is returned
-      // unchanged.
-      v.Replace(",", "=2C");
-      v.Replace("=", "=3C");
+      // String.Replace returns a new string; "=" is escaped first so the "=2C" sequences stay
+      // intact.
+      v = v.Replace("=", "=3D");
+      v = v.Replace(",", "=2C");
       
       string escaped = v;
       return escaped;
