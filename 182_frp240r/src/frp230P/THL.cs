@@ -78,7 +78,7 @@ namespace frp230P
             {
                 var sel = new Idc<string,object>();
                 int cel = 0;
-                foreach (var lic in this.columns.Y())
+                foreach (var lic in syd.yv().Y())
                 {
                     var na2 = lic.Y().ToLower();
                     if (columnNames.Contains((object)na2) && !sel.Contains((object)na2))
@@ -960,7 +960,7 @@ namespace frp230P
                 xqp = true;
                 if (cxq || statement.Ih())
                 {
-                    Tvg.w(2, statement, "Canceling query: {0}", ((TSI)this).G());
+                    Tvg.w(2, statement, "Canceling query: {0}", this is TSI ? (object)((TSI)this).G() : null);
 
                     bool jmk = false;
                     try 
