@@ -233,12 +233,20 @@ namespace frp230P
 				{
 					string k = NormalizeParameter(tokenParameter);
 					if (k.StartsWith(nullAs))
-						Kq(nullAs, UnquoteValue(nullAs, TTa.F(k, nullAs.Length)));
+						Kq(nullAs, UnquoteValue(nullAs, RawValue(tokenParameter, k, nullAs)));
 					else if (k.StartsWith(delimiter))
-						Kq(delimiter, UnquoteValue(delimiter, TTa.F(k, delimiter.Length)));
+						Kq(delimiter, UnquoteValue(delimiter, RawValue(tokenParameter, k, delimiter)));
 					else
 						Kq(k, tokenParameter);
 				}
+			}
+
+			//---------------------------------------------------------------------
+			private static string RawValue( string token, string k, string key )
+			{
+				// The quoted value is taken from the original token so its case and spaces stay.
+				int i = token.IndexOf('\'');
+				return i < 0 ? TTa.F(k, key.Length) : token.Substring(i).Trim();
 			}
 
 			//---------------------------------------------------------------------
