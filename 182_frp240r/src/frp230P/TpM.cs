@@ -613,10 +613,15 @@ namespace frp230P
                     }
                     else
                     {
-                        // Only the first word is looked up, so "character varying(10)" resolves
-                        // through "character".
-                        string[] parts = TaI.I(typeName.ToLower(), " ");
-                        if (sqlTypes.ContainsKey(parts[0]))
+                        // The whole name is looked up first, then only the first word, so
+                        // "character varying" resolves as itself before falling back to "character".
+                        string lowerName = typeName.ToLower();
+                        string[] parts = TaI.I(lowerName, " ");
+                        if (sqlTypes.ContainsKey(lowerName))
+                        {
+                            sqlType = sqlTypes.l(lowerName);
+                        }
+                        else if (sqlTypes.ContainsKey(parts[0]))
                         {
                             sqlType = sqlTypes.l(parts[0]);
                         }
@@ -642,7 +647,7 @@ namespace frp230P
             int result;
             if (uuidAsString && NW.ub(typeName, "uuid"))
             {
-                result = 32;
+                result = 36;
             }
             else if (timeAsString && NW.ub(typeName, "time"))
             {
