@@ -42,7 +42,7 @@ namespace frp240r {
 		/// </summary>
 		private void Run(bool forced) {
 			lock (this.syncRoot) {
-				if (this.context.L()) {
+				if (this.context.L() && !this.Ao()) {
 					return;
 				}
 				bool ready = forced ? this.context.O() : true;
