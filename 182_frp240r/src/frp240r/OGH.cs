@@ -197,17 +197,25 @@ namespace frp240r
           string normalized = OGH.uB.Normalize(parameter);
           if (normalized.StartsWith(OGH.uB.NullAsKey))
           {
-            // The value part is taken from the normalized text, so it is already lowercased and
-            // has no spaces.
-            this.u(OGH.uB.NullAsKey, OGH.uB.Unquote(OGH.uB.NullAsKey, OKV.u(normalized, OGH.uB.NullAsKey.Length)));
+            // The value part is taken from the original text, so its case and spaces are kept.
+            string value = OGH.uB.ValueOf(parameter, normalized, OGH.uB.NullAsKey);
+            this.u(OGH.uB.NullAsKey, OGH.uB.Unquote(OGH.uB.NullAsKey, value));
           }
           else if (normalized.StartsWith(OGH.uB.DelimiterKey))
           {
-            this.u(OGH.uB.DelimiterKey, OGH.uB.Unquote(OGH.uB.DelimiterKey, OKV.u(normalized, OGH.uB.DelimiterKey.Length)));
+            string value = OGH.uB.ValueOf(parameter, normalized, OGH.uB.DelimiterKey);
+            this.u(OGH.uB.DelimiterKey, OGH.uB.Unquote(OGH.uB.DelimiterKey, value));
           }
           else
             this.u(normalized, parameter);
         }
+      }
+
+      private static string ValueOf(string parameter, string normalized, string key)
+      {
+        string value = OKV.u(normalized, key.Length);
+        int quote = parameter.IndexOf('\'');
+        return value.StartsWith("'") && quote >= 0 ? parameter.Substring(quote).TrimEnd(' ') : value;
       }
 
       public string a() => "''";
