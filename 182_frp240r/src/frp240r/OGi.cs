@@ -19,7 +19,13 @@ namespace frp240r
     /// </summary>
     protected internal override void GA(byte[] data, int offset, int count, bool singleByte)
     {
-      this.decompressor.V(new OKE(data));
+      byte[] input = data;
+      if (offset != 0 || count != data.Length)
+      {
+        input = new byte[count];
+        System.Array.Copy(data, offset, input, 0, count);
+      }
+      this.decompressor.V(new OKE(input));
       int Dest;
       while (-1 != (Dest = this.decompressor.u(this.buffer)))
         base.GA(this.buffer, 0, Dest, false);
