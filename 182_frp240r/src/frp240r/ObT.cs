@@ -181,21 +181,31 @@ namespace frp240r
             lock (syncRoot)
             {
                 OKT<PendingTransfer> remaining = new OKT<PendingTransfer>();
-                while (pending.t() > 0)
+                try
                 {
-                    PendingTransfer transfer = pending.R();
-                    if (all || ReferenceEquals(transfer.Target(), target))
+                    while (pending.t() > 0)
                     {
-                        transfer.Complete();
-                    }
-                    else
-                    {
-                        remaining.s(transfer);
+                        PendingTransfer transfer = pending.R();
+                        if (all || ReferenceEquals(transfer.Target(), target))
+                        {
+                            transfer.Complete();
+                        }
+                        else
+                        {
+                            remaining.s(transfer);
+                        }
                     }
                 }
-                // Swapping in a rebuilt list keeps entries that were not handled; the lock guards
-                // both the drain and the swap.
-                pending = remaining;
+                finally
+                {
+                    while (pending.t() > 0)
+                    {
+                        remaining.s(pending.R());
+                    }
+                    // Swapping in a rebuilt list keeps entries that were not handled; the lock guards
+                    // both the drain and the swap.
+                    pending = remaining;
+                }
             }
         }
 
