@@ -14,10 +14,10 @@ internal sealed class OzE : frp240r.OzV
 	{
 		frp240r.OKc sql = new frp240r.OKc("SELECT current_database(), "); //0
 		sql.NH("pkschema, pktable, pkcolumn, fkschema, fktable, fkcolumn, fkname, pkname, deff, ");
-		// Converts the character position key_pos into a 1-based key sequence by subtracting the
-		// spaces before it. Example: padded " 3 5 " with column 5 at key_pos 4 has two spaces in
-		// substr(...,0,4), giving sequence 2.
-		sql.NH("key_pos - (length(substr(fconkey, 0, key_pos)) - length(replace(substr(fconkey, 0, key_pos), ' ', ''))), "); 
+		// Converts the character position key_pos into a 1-based key sequence by counting the
+		// spaces up to and including it. Example: padded " 3 5 " with column 5 at key_pos 3 has two spaces in
+		// substr(...,1,3), giving sequence 2.
+		sql.NH("(length(substr(fconkey, 1, key_pos)) - length(replace(substr(fconkey, 1, key_pos), ' ', ''))), "); 
 		sql.NH("update_rule, delete_rule ");
 		sql.NH("FROM (SELECT ");
 		sql.NH("pkns.nspname pkschema, pkc.relname pktable, pkcol.attname pkcolumn, ");
