@@ -519,7 +519,7 @@ namespace frp240r
 				query.NH("SELECT columnname, tablename, schemaname, columnnum, ");
 				query.NH("CASE part_key WHEN 0 THEN 'YES' ELSE 'NO' END, ");
 				query.NH("external_type, -1, 0, -1, ");
-				query.NH("current_database(), NULL, NULL, 'NO', NULL, '0', ''\n");
+				query.NH("current_database(), NULL, NULL, 'NO', NULL, '0', '', NULL\n");
 				query.NH("FROM SVV_EXTERNAL_COLUMNS WHERE 1=1\n");
 				if (!cJ.vm(schema))
 				{
@@ -534,7 +534,7 @@ namespace frp240r
 				query.NH("SELECT col_name, view_name, view_schema, col_num, ");
 				query.NH("'NO', ");
 				query.NH("col_type, -1, 0, -1, ");
-				query.NH("current_database(), NULL, NULL, 'NO', NULL, '0', ''\n");
+				query.NH("current_database(), NULL, NULL, 'NO', NULL, '0', '', NULL\n");
 				query.NH("FROM pg_get_late_binding_view_cols() cols(view_schema name, view_name name, col_name name, col_type text, col_num int)\nWHERE 1=1\n");
 				if (!cJ.vm(schema))
 				{
