@@ -10,7 +10,7 @@ internal sealed class OzX : frp240r.OzV
 
 	private static string BuildQuery(frp240r.OGV conn, string schema, string table)
 	{
-		frp240r.OKc sql = new frp240r.OKc("SELECT\n");
+		frp240r.OKc sql = new frp240r.OKc("SELECT DISTINCT\n");
 		sql.NH("current_database() AS catalog,\n");
 		sql.NH("n.nspname AS schema,\n");
 		sql.NH("c.relname AS tablename,\n");
@@ -19,9 +19,9 @@ internal sealed class OzX : frp240r.OzV
 		sql.NH("ix.key_pos AS keyordinal,\n"); //5
 		sql.NH("ix.isprimary,\n");
 		sql.NH("ix.isunique,\n");
-		// indoption is zero-based while k indexes from 1 here, so k-1 reads the option bit; bit 1
+		// indoption is zero-based while key_pos counts from 1 here, so key_pos-1 reads the option bit; bit 1
 		// set means descending.
-		sql.NH("CASE WHEN ix.indoption[k-1] & 1 = 1 THEN 'D' ELSE 'A' END AS descflag\nFROM\n(\n"); //8
+		sql.NH("CASE WHEN ix.indoption[ix.key_pos-1] & 1 = 1 THEN 'D' ELSE 'A' END AS descflag\nFROM\n(\n"); //8
 		sql.NH("  SELECT \n");
 		sql.NH("    ic.relname iname, \n");
 		sql.NH("    i.indrelid toid, \n");
