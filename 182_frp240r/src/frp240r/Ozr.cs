@@ -82,10 +82,10 @@ namespace frp240r
                     hasSchemaFilter = true;
                 }
                 string[] excludedSchemas = connection.eS();
-                // If both lists are set, this second branch adds a second WHERE keyword.
+                // If both lists are set, this second branch joins its condition with AND.
                 if (excludedSchemas != null)
                 {
-                    B(query.NH("WHERE "), "n.", excludedSchemas, false);
+                    B(query.NH(hasSchemaFilter ? " AND " : "WHERE "), "n.", excludedSchemas, false);
                     hasSchemaFilter = true;
                 }
             }
@@ -355,13 +355,13 @@ namespace frp240r
                     }
                     else
                     {
-                        count = parts.Length;
+                        count = Math.Max(count, parts.Length);
                         result = new string[count];
                         unnamed = 1;
                         index = 0;
                         while (index < count)
                         {
-                            name = parts[index];
+                            name = (index < parts.Length) ? parts[index] : "";
                             if (cJ.vm(name))
                             {
                                 name = "$" + unnamed++;
