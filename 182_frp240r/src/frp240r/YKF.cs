@@ -625,7 +625,7 @@ namespace frp240r {
 			// A listing continues from the stored marker only when the same kind of listing ran
 			// last and a marker exists. File versions need versionMarker, the other kinds need
 			// nextMarker.
-			bool resume = lastListType == kind && (kind == 2 && versionMarker.g() > 0 || nextMarker.g() > 0);
+			bool resume = lastListType == kind && (kind == 2 ? versionMarker.g() > 0 : nextMarker.g() > 0);
 			// A key restricted to a name prefix lists under that prefix when no prefix was set.
 			if (R(this.account.c()) > 0 && prefix.g() == 0) {
 				prefix.rlX(this.account.c());
