@@ -36,6 +36,7 @@ namespace frp240r
   protected YOM(byte[] token, YOu context, YOV messageProp)
   {
    w = messageProp;
+   dwu = context;
    L = context.B();
    ONF reader = new ONF(token);
    x = new YOH(reader);
@@ -223,9 +224,8 @@ namespace frp240r
 
     default:
     {
-     // Any other algorithm returns the data itself as the "checksum", with no hashing.
-     checksum = data;
-     break;
+     // Any other algorithm is not supported.
+     throw new ArgumentException("Unsupported signing algorithm: " + algorithm);
     }
 
    }
