@@ -153,6 +153,14 @@ namespace frp240r
                     if (index >= rKH()
                         .Count)
                     {
+                        // Further pages are fetched until R(g()) is no longer positive.
+                        if (R(g()) > 0)
+                        {
+                            jy();
+                            index = 0;
+                            continue;
+                        }
+
                         jm();
                         return;
                     }
