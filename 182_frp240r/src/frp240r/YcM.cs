@@ -130,7 +130,7 @@ namespace frp240r
 								break;
 							}
 						}
-						check = ((YHP)this).R(u()) > 0;
+						check = !found && ((YHP)this).R(u()) > 0;
 					}
 					while (check);
 					check = found;
@@ -327,6 +327,7 @@ namespace frp240r
 				// move.
 				this.ResolveId(targetParent.t(), targetParentId, false);
 				R(sourceId.t(), targetParentId.t(), targetName.t());
+				RemoveFromCache(source, true);
 			}
 		}
 	}
