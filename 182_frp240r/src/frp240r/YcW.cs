@@ -153,6 +153,13 @@ namespace frp240r
                     if (index >= rKH()
                         .Count)
                     {
+                        if (R(g()) > 0)
+                        {
+                            jy();
+                            index = 0;
+                            continue;
+                        }
+
                         jm();
                         return;
                     }
