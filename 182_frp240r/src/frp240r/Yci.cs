@@ -151,23 +151,39 @@ namespace frp240r
             SetBucket(bucket);
             if (objectPath.g() == 0)
             {
-                jy();
-                int index = 0;
-                int next;
-                while (true)
+                try
                 {
-                    if (index >= rKH()
-                        .Count)
+                    jy();
+                    int index = 0;
+                    int next;
+                    while (true)
                     {
-                        jm();
-                        return;
-                    }
+                        if (index >= rKH()
+                            .Count)
+                        {
+                            if (base.R(g()) > 0)
+                            {
+                                jy();
+                                index = 0;
+                                continue;
+                            }
 
-                    hY(((uHH)rKH()[index]).W());
-                    // checked makes an index overflow throw instead of wrapping.
-                    next = checked(index + 1);
-                    index = next;
+                            break;
+                        }
+
+                        hY(((uHH)rKH()[index]).W());
+                        // checked makes an index overflow throw instead of wrapping.
+                        next = checked(index + 1);
+                        index = next;
+                    }
                 }
+                finally
+                {
+                    z("");
+                }
+
+                jm();
+                return;
             }
 
             if (!objectPath.rlw("/"))
