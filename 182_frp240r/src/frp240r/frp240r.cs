@@ -176,7 +176,7 @@ namespace frp240r {
             } else {
                 matched = new TNV<string, object>();
                 count = 0;
-                JFV<JbG> enumerator = this.columns.P();
+                JFV<JbG> enumerator = (He(parsed) ?? this.columns).P();
                 try {
                     while (enumerator.MoveNext()) {
                         column = enumerator.get_Current();
@@ -1047,7 +1047,7 @@ namespace frp240r {
                 }
                 cleared = true;
                 if (forceCancel || context.eA()) {
-                    YTc.t(2, context, "Canceling query: {0}", ((OlS)this).x());
+                    YTc.t(2, context, "Canceling query: {0}", this is OlS ? (object)((OlS)this).x() : null);
                     lock (this.rows) {
                         // The server cancel is sent only while the fetch is still running;
                         // buffered rows are discarded either way.
