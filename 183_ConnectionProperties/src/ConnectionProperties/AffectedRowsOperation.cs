@@ -16,6 +16,7 @@ namespace ConnectionProperties {
         }
 
         public void Execute(ContextHandle a) {
+            records = new ItemList2<IItem>();
             var query = ItemFactory.Create();
             PropertyNameValidator.CopyAttributes(a.GetInput(), query, false);
             // Marks the query so the inner command knows it runs for an affected-rows count.
