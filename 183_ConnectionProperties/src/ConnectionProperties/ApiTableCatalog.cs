@@ -28,7 +28,7 @@ namespace ConnectionProperties {
             key = name.ToUpper();
             // The flag is reused here and now holds the opposite: false means the key is present,
             // so the value is read only in that case.
-            hasName = !(entries.ContainsKey(key));
+            hasName = entries == null || !(entries.ContainsKey(key));
             if (!hasName) {
                 value = entries.g(key);
             }
@@ -56,6 +56,9 @@ namespace ConnectionProperties {
             ChildIterator iterator;
             string[] values;
             int index;
+            if (entries == null) {
+                return null;
+            }
             iterator = entries.E();
             values = new string[entries.j()];
             index = 0;
