@@ -266,7 +266,7 @@ namespace ConnectionProperties
 		/// </summary>
 		public int AppendBuffer(BufferWriter other)
 		{
-			return AppendFirstBytes(other.GetBytes(), other.Length());
+			return AppendBytesPrefix(other.GetBytes(), other.Length());
 		}
 
 		/// @~english 
