@@ -165,7 +165,8 @@ namespace ConnectionProperties
 		/// </summary>
 		public ByteBuffer PutRange(byte[] abData, int uiStartIndex, int uiLength)
 		{
-			return dwWriteOffset == 0 ? Assign(abData, uiStartIndex, uiLength) : AppendRange(abData, uiStartIndex, uiLength);
+			return dwWriteOffset == 0 ? Assign(abData, uiStartIndex, uiLength)
+				: AppendRange(abData, uiStartIndex, uiStartIndex + uiLength);
 		}
 
 		/// @~english 
