@@ -541,10 +541,11 @@ namespace ConnectionProperties
         try {
           string[] lines = new string[1];
           lines[0] = text;
-          // Several "ssh-" lines are split and parsed one by one. Any line that fails throws, and
-          // after that no more lines are tried, but items already added for earlier lines stay in
-          // output.
-          bool multiLine = text.StartsWith("ssh-", StringComparison.Ordinal) && (text.Contains("\n") || text.Contains("\r"));
+          // Several "ssh-" or "ecdsa-" lines are split and parsed one by one. Any line that fails
+          // throws, and after that no more lines are tried, but items already added for earlier
+          // lines stay in output.
+          bool multiLine = (text.StartsWith("ssh-", StringComparison.Ordinal)
+              || text.StartsWith("ecdsa-", StringComparison.Ordinal)) && (text.Contains("\n") || text.Contains("\r"));
           if (multiLine) {
             text = text.Replace("\r\n", "\n").Replace("\r", "\n");
             lines = StringUtil.P(text, "\n", true, false);
