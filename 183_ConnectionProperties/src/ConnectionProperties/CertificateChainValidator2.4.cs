@@ -146,7 +146,7 @@ namespace ConnectionProperties
                             if (!skip) 
                             {
                                 string[] trustedCrlPems = CertificateChainValidator2.ExtractCertificates(trustedCertificates);
-                                for (index = 1; index < trustedCrlPems.Length; index++) 
+                                for (index = 0; index < trustedCrlPems.Length; index++) 
                                 {
                                     Certificate trustedCrlCert = new Certificate(9, trustedCrlPems[index], "", "*");
                                     CertificateChainValidator2.CheckCrl(trustedCrlCert, index, target, chain, trustedCertificates, false, validationTime);
