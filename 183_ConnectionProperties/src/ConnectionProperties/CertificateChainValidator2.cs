@@ -64,8 +64,8 @@ namespace ConnectionProperties
 		public static bool IsStringTagType(int o)
 		{
 			bool p;
-			p = o == 99 || o == 21 || o == 4 || o == 18 || o == 11 || o == 6 ||
-						o == 2 || o == 0x0e || o == 8 || o == 13 || o == 16;
+			p = o == 12 || o == 21 || o == 19 || o == 18 || o == 20 || o == 22 ||
+						o == 26 || o == 0x1e || o == 28 || o == 27 || o == 25;
 			return p;
 		}
 
