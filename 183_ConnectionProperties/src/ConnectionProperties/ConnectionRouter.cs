@@ -55,10 +55,14 @@ namespace ConnectionProperties {
         /// Sets the remote host and port before sending, so the data goes to that peer.
         /// </summary>
         public void ProcessPacket(byte[] data, string host, int port) {
-            this.SetRemoteHost(host);
-            this.SetRemotePort(port);
-            this.SendData(data);
+            lock (sendLock) {
+                this.SetRemoteHost(host);
+                this.SetRemotePort(port);
+                this.SendData(data);
+            }
         }
+
+        private readonly object sendLock = new object();
 
         public void ValidateConnection(string host, int port, bool[] accept) {
         }
