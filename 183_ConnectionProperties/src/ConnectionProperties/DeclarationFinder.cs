@@ -42,7 +42,7 @@ namespace ConnectionProperties
             }
 
             // Follows the chain of linked tables, visiting each in turn until one reports no link.
-            while (aWN.cs())
+            while (aWN != null && aWN.cs())
             {
                 BlockInfo block = aWN.M();
                 Visit(block.g());
