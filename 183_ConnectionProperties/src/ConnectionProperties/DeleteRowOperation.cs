@@ -19,7 +19,6 @@ namespace ConnectionProperties
 		public void Execute(ContextHandle handle)
 		{
 			this.ExecuteQuery(handle);
-			this.DeleteSelected();
 
 			bool unsupported =
 				this.query.K() != SqlNodeKind.Delete;
@@ -27,6 +26,8 @@ namespace ConnectionProperties
 			if(unsupported)
 				throw ErrorMessages2.CreateError("500", "The SQL statement '{0}' is not supported.", new Object[] {
 					this.query.N()});
+
+			this.DeleteSelected();
 		}
 
 		public void DeleteSelected()
@@ -102,6 +103,7 @@ namespace ConnectionProperties
 			{
 				// While selectingRow is set, ProcessLink records the canonical link instead of
 				// emitting rows.
+				this.canonicalUrl = null;
 				this.selectingRow = true;
 
 				queryDefinition.H(true);
@@ -118,7 +120,14 @@ namespace ConnectionProperties
 				context.WB(new RequestExecutor(), this.request, this);
 
 				// The DELETE targets the url captured from the GET. If no canonical link came
-				// back, canonicalUrl keeps its earlier value, which starts as null.
+				// back, no DELETE is sent.
+				if(this.canonicalUrl == null)
+				{
+					this.selectingRow = false;
+					throw ErrorMessages2.CreateError("500", "No canonical link was returned for the row to delete.",
+						new Object[] {});
+				}
+
 				this.request.IB("url", this.canonicalUrl);
 			}
 			else
