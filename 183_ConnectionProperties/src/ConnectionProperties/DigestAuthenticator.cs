@@ -245,7 +245,7 @@ namespace ConnectionProperties
 				flag = (num2 == -1);
 				if (flag)
 				{
-					num2 = header.Length - 1;
+					num2 = (header[num - 1] == '"') ? header.Length - 1 : header.Length;
 				}
 				result = StringUtil.wt(header, num, num2);
 			}
