@@ -251,10 +251,9 @@ internal sealed class EnumKeyword : ScriptKeyword, OaQ {
 			} else if (keyword.listExpr != null) {
 				EnumerateList(keyword,context);
 			} else {
-				// Any recurse value other than "false", in any case, turns recursion off, so
-				// recurse="true" disables it; only an absent attribute or "false" keeps the
-				// default.
-				if (keyword.recurseExpr != null && !keyword.recurseExpr.D(context).ToLower().Equals("false")) {
+				// A recurse value of "false", in any case, turns recursion off; an absent
+				// attribute or any other value keeps the default.
+				if (keyword.recurseExpr != null && keyword.recurseExpr.D(context).ToLower().Equals("false")) {
 					recurse=false;
 				}
 				// A name ending in '#', or any name without a trailing '*', is one attribute whose
