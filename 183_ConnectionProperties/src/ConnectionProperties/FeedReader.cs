@@ -159,7 +159,7 @@ internal sealed class FeedReader : IQueueHost {
 					}
 				}
 				if (!found) {
-					for (int cachedIndex=index - 1;cachedIndex >= 1 && cachedIndex < cachedItems.y();cachedIndex--) {
+					for (int cachedIndex=Math.Min(index - 1,cachedItems.y() - 1);cachedIndex >= 1;cachedIndex--) {
 						if (IsSameItem(item,(AttributeItem) cachedItems.F(cachedIndex),MatchByLink)) {
 							found=true;
 							break;
@@ -236,7 +236,7 @@ internal sealed class FeedReader : IQueueHost {
 					context.PushOutput(output);
 					context.PushCallback(this);
 					string url=FileName;
-					if (url.IndexOf("://") != -1) {
+					if (url.IndexOf("://") == -1) {
 						url="file://" + url;
 					}
 					FileFeedReader fileReader=new FileFeedReader(url,true);
