@@ -2,7 +2,7 @@ using System.IO;
 
 namespace ConnectionProperties {
 /// <summary>
-/// Reads a feed from a file through the file service and parses it chunk by chunk. The query text
+/// Reads a feed from a file through the file service and parses it once all bytes are read. The query text
 /// is appended to the location to form the path.
 /// </summary>
 internal sealed class FileFeedReader : OaH {
@@ -28,12 +28,15 @@ internal sealed class FileFeedReader : OaH {
 			Ofl fileService=(Ofl) context.GetService("file.service");
 			stream=(StreamValue) fileService.Wk(fileName,"r",false);
 			parser=new Off(context);
-			// The loop ends when E returns -1, so a return of 0 would loop forever. Decoding each
-			// 2048-byte chunk on its own can split a multi-byte character across chunks.
+			// The loop ends when E returns -1, so a return of 0 would loop forever. The bytes are
+			// collected first and decoded together so no multi-byte character is split.
+			MemoryStream collected=new MemoryStream();
 			while ((read=stream.E(buffer)) != -1) {
-				string text=Orl.s(buffer,0,read);
-				parser.a(text);
+				collected.Write(buffer,0,read);
 			}
+			byte[] all=collected.ToArray();
+			string text=Orl.s(all,0,all.Length);
+			parser.a(text);
 			// A parse error is raised only after all input is consumed.
 			if (parser.M() != null) {
 				throw new QueueException(parser.M(),parser.H());
