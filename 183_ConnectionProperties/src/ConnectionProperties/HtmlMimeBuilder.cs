@@ -458,7 +458,8 @@ namespace ConnectionProperties
 							if (data != null && data.Length > 0)
 							{
 								message.SetPartBytes(partIndex, ((MessageBody)images[index]).GetBytes());
-								message.SetPartValue(partIndex, "image/bmp");
+								message.SetPartValue(partIndex,
+									((MailMessageBase)this.GetImageResource(index)).GetContentType());
 							}
 							else
 							{
