@@ -76,7 +76,7 @@ protected internal void UpdatePathCounts(bool p){CT q;string r;int ah;string ao,
 bd=PathBuilder.M()!=base.A.L().Length&&(!w||!this.d.Contains(base.A.L()));if(!bd){bd=!(ValueMode==2);if(!bd){
 // Mode 2: paths shorter than the shortest seen are ignored, paths equal to it bump the outer
 // counter, and deeper ones write generated id values.
-q=PathBuilder.M()==0&&w?o:PathBuilder;r=q.ToString();ah=r.Length;bd=ah<minPathLength;if(!bd){bd=!(ah==minPathLength);if(!bd){counters[0]++;}
+q=PathBuilder.M()==0&&w?o:PathBuilder;r=q.ToString();ah=r.Length;if(minPathLength<0){minPathLength=ah;}bd=ah<minPathLength;if(!bd){bd=!(ah==minPathLength);if(!bd){counters[0]++;}
 else{bd=!(r.Length+(p?2:0)==base.A.L().Length);if(!bd){
 bd=PropertyNameValidator.aE(idPrefix);if(!bd){q.s(idPrefix+IdSuffix);ao=q.ToString();q.H();bd=!avb.ContainsKey(ao);if(!bd){
 base.A.R(ao,(string)avb.a(ao),PropertyNameValidator.aC(counters[0]));}else{base.A.R(ao,idPrefix+IdSuffix,PropertyNameValidator.aC(counters[0]));}}
