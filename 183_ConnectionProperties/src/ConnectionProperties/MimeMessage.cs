@@ -858,7 +858,7 @@ namespace ConnectionProperties
                         buffer = ConfigurableBase.EmptyBytes;
                     }
                     // Runs while the part is not yet in m_parts. Its header events therefore carry
-                    // the index m_parts.Count - 1.
+                    // the index m_parts.Count, which the part takes when it is added.
                     InitializePartHeaders(tempPart);
 
                     tempPart.gqx = boundaryStart;
@@ -1009,9 +1009,9 @@ namespace ConnectionProperties
                 }
             }
 
-            // Events for top-level headers carry -1. For a part, they carry the last stored part's
-            // index.
-            int index = m_parts.Count - 1;
+            // Events for top-level headers carry -1. For a part, they carry the index the part
+            // will take when it is stored.
+            int index = m_parts.Count;
 
             if (p_r == m_attributes)
             {
