@@ -1160,8 +1160,11 @@ namespace ConnectionProperties
                                 (now - this.OutgoingCtrlPacketTime > this.GetKeepAliveInterval() * 1000))
                         {
                             this.SendPacket(new MqttPacket(12));//PINGREQ
-                            // Holds the time the ping was sent. A PINGRESP resets it to 0.
-                            this.KeepAliveCounter = now;
+                            // Holds the time the first unanswered ping was sent. A PINGRESP resets it to 0.
+                            if (this.KeepAliveCounter == 0)
+                            {
+                                this.KeepAliveCounter = now;
+                            }
                         }
                         // If no PINGRESP arrives within one more interval after the ping, the
                         // connection is dropped and an error is raised.
