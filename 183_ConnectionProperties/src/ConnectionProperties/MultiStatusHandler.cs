@@ -379,6 +379,7 @@ internal sealed class MultiStatusHandler:
                   entry.K(localName);
                   entry.j(ResolveNamespaceUri(prefix));
                   // build up the value
+                  propertyXml.YIA("</").YIA(qualifiedName).YIA(">");
                   xml=propertyXml.g();
                   valueStart=xml.IndexOf(">",StringComparison.Ordinal)+1;
                   valueEnd=xml.LastIndexOf("<",StringComparison.Ordinal);
