@@ -41,12 +41,12 @@ namespace ConnectionProperties {
 
         /// <summary>
         /// A provider "error" is reported only when no auth code came back. The description
-        /// parameter name defaults to "error", and URL decoding is applied only for that one server
+        /// parameter name defaults to "error_description", and URL decoding is applied only for that one server
         /// URL.
         /// </summary>
         public virtual void HandleAuthError(QueueException a) {
             var paramsMap = OAuthContext.GetResponseParameters();
-            var errorDescriptionParameterName = PropertyNameValidator.Coalesce(OAuthContext.GetContext().GetProperty("errorDescriptionParameterName"), "error");
+            var errorDescriptionParameterName = PropertyNameValidator.Coalesce(OAuthContext.GetContext().GetProperty("errorDescriptionParameterName"), "error_description");
             var scheme = PropertyNameValidator.EqualsIgnoreCase(OAuthContext.GetServerUrl(), "https://oauth.vendor.example/oauth/");
             var errorDescription = (string)paramsMap.Get("error");
             if (!PropertyNameValidator.IsNullOrEmpty(errorDescription) && PropertyNameValidator.IsNullOrEmpty(OAuthContext.GetAuthCode())) {
