@@ -187,7 +187,7 @@ namespace ConnectionProperties {
 
                      // Marks that the "q=" search has already been set, so CollectColumns does not
                      // overwrite it with its own search.
-                     searchApplied = true;
+                     searchApplied = search.H() > 0;
                   } else {
                      BuildFilterCriteria((FilterNode)source.uI(), new PropertyMap(), new PropertyMap());
                   }
@@ -287,7 +287,7 @@ namespace ConnectionProperties {
 
                // A path-parameter column is added to SelectedColumns only once; if an equal value
                // is already there, it is handled as an ordinary column instead.
-               bool notPathParameter = !PropertyNameValidator.Kp(value.Attribute.hA(BatchRequestProcessor.PathParameterOption), false) || SelectedColumns.Contains(value);
+               bool notPathParameter = !PropertyNameValidator.Kp(value.Attribute.hA(BatchRequestProcessor.PathParameterOption), false) || HasSelectedValue(value);
                if (!notPathParameter) {
                   SelectedColumns.Add(value);
 
@@ -295,7 +295,7 @@ namespace ConnectionProperties {
                   if (retrieveMode) {
                      bool searchable = PropertyNameValidator.Kp(value.Attribute.hA(BatchRequestProcessor.QueryableOption), true) &&
                         PropertyNameValidator.sh(tableInfo.hA("other:selectpathforuniqueid"), value.Attribute.s(), true);
-                     if (searchable) {
+                     if (searchable && !searchApplied) {
 
                         if (search.H() != 0) {
                            search.SS(";");
@@ -631,6 +631,7 @@ namespace ConnectionProperties {
             }
 
             if (!this.IsSupportedOperator(comparison)) {
+               Issues.Add(new FilterIssue(node, (IssueKind)2));
                return false;
             }
 
@@ -824,6 +825,18 @@ namespace ConnectionProperties {
          // values, the result is false.
          bool result = PropertyNameValidator.aE(columnName) ? allInPath : hasColumn && allInPath;
          return result;
+      }
+       private bool HasSelectedValue(ColumnValue value) {
+         using (ColumnEnumerator<ColumnValue> values = SelectedColumns.v()) {
+            while (values.MoveNext()) {
+               ColumnValue current = values.Current;
+               if (current.Attribute.s().Equals(value.Attribute.s()) && string.Equals(current.Value, value.Value)) {
+                  return true;
+               }
+            }
+         }
+
+         return false;
       }
        private bool PathContainsAllParameters() {
          bool result = PathContainsParameters("");
