@@ -262,6 +262,9 @@ namespace ConnectionProperties {
                 cancelToken.i(); // cancel the operation
                 SetCancelException(error); // cache used for giving a capability to exit the op-iteration
                 SetState(DIR_NEW_REQUIRED_INPUT); // wait until the op terminates
+                if (Thread.CurrentThread == thread) {
+                    return; // the worker itself cannot wait for its own end
+                }
                 bool lockTaken = false;
                 try {
                     Monitor.Enter(sync, ref lockTaken);
@@ -575,6 +578,7 @@ namespace ConnectionProperties {
                 // queued for the reader.
                 if (!error.Equals(cancelException))
                     Enqueue(error);
+            } catch (ThreadInterruptedException) {
             } finally {
                 // The state always ends as finished, which ends the waits in EnsureStarted and
                 // Stop.
