@@ -140,9 +140,9 @@ namespace ConnectionProperties {
             if (delimitedPaths.Count() == 0) {
                 int i;
                 for (i = 0; i < a.GetAttrCount("delimitedpath"); i++) {
-                    // Unlike the element and aggregate maps, this one is keyed by name, with the
-                    // path as value.
-                    this.delimitedPaths.Put(a.GetAttrAt("delimitedname", i), a.GetAttrAt("delimitedpath", i));
+                    // Like the element and aggregate maps, this one is keyed by path, with the
+                    // name as value.
+                    this.delimitedPaths.Put(a.GetAttrAt("delimitedpath", i), a.GetAttrAt("delimitedname", i));
                 }
             }
         }
