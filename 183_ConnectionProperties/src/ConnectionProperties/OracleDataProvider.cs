@@ -1127,7 +1127,7 @@ namespace ConnectionProperties
 				if (result.ServerVersion.Major >= 12)
 				{
 					sql = "SELECT SYS_CONTEXT('USERENV', 'CON_ID') AS container_id,"
-						+ "  SYS_CONTEXT('USERENV', 'CON_NAME') AS container_name FROM DUAL;";
+						+ "  SYS_CONTEXT('USERENV', 'CON_NAME') AS container_name FROM DUAL";
 
 					// handle and rdr are reassigned here without closing the previous ones. Only
 					// the last pair is closed in finally.
