@@ -501,11 +501,15 @@ namespace ConnectionProperties
 			{
 				PrivateKeyInfo keyBag = ((KeyEntry)keyEntries[0]).PrivateKeyBag;
 				byte[] decrypted = null;
-				string algorithm = keyBag.a.n.o;
-				Asn1Collection parameters = keyBag.a.c;
-				decrypted = DecryptContent(keyBag.B.l, algorithm, parameters);
-				PrivateKeyStructure privateKey = new PrivateKeyStructure();
-				privateKey.E(decrypted);
+				PrivateKeyStructure privateKey = ((KeyEntry)keyEntries[0]).ShroudedKeyBag;
+				if (keyBag != null)
+				{
+					string algorithm = keyBag.a.n.o;
+					Asn1Collection parameters = keyBag.a.c;
+					decrypted = DecryptContent(keyBag.B.l, algorithm, parameters);
+					privateKey = new PrivateKeyStructure();
+					privateKey.E(decrypted);
+				}
 				keyAlgorithm = privateKey.M.n.o;
 				if (keyAlgorithm.Equals("1.2.840.113549.1.1.1"))
 				{
@@ -547,6 +551,7 @@ namespace ConnectionProperties
 				else if (entry.ShroudedKeyBag != null)
 				{
 					privateKey = entry.ShroudedKeyBag;
+					decrypted = privateKey.R();
 				}
 				// Without a plain key bag, the shrouded bag is used as the parsed structure.
 				if (privateKey == null)
