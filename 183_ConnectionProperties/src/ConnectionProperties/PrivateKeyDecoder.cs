@@ -334,8 +334,8 @@ namespace ConnectionProperties
 				else if (current == 32)
 				{
 					// A space right after a newline is treated as indentation and does not end a
-					// token.
-					if (previous == 10)
+					// token, unless a '(' follows it.
+					if (previous == 10 && pos < offset + count && line[pos] != 40)
 					{
 						continue;
 					}
