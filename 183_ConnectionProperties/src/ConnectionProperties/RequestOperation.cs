@@ -66,7 +66,7 @@ namespace ConnectionProperties {
                 Client.Send(b);
             }
             catch (QueueException ex) {
-                this.HandleError(ex);
+                lastException = ex;
                 if (lastException is RequestOperation.RequestAborted) {
                     lastException = null;
                 }
@@ -76,7 +76,7 @@ namespace ConnectionProperties {
                 Client.Close();
             }
 
-            // Called again with no error so that reader errors and the response check still run.
+            // Called even with no error so that reader errors and the response check still run.
             this.HandleError(lastException);
         }
 
