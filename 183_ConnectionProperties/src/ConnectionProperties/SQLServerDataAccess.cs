@@ -326,7 +326,7 @@ namespace ConnectionProperties {
         keys[i] = keyIndexes.Get(i);
       }
 
-      String sql = BuildMergeStatement(QuoteTableName(targetTable), QuoteTableName(source), columnNames, keys);
+      String sql = BuildMergeStatement(QuoteTableName(targetTable), QuoteTableName(sourceTable), columnNames, keys);
       ExecuteNonQuery(new CommandRequest(new SqlParser(sql, (ParameterSetSource)null, SqlNodeKind.Statement), 1), (ParameterCache)null, 0, options.Transaction);
     }
 
@@ -551,7 +551,7 @@ namespace ConnectionProperties {
 
       SqlTextBuilder sb = BuildTempTableScript(source, temporaryTable, dropIfExist);
 
-      ExecuteNonQuery(new CommandRequest(new SqlParser(sb.ToString(), (ParameterSetSource)null, SqlNodeKind.Statement), 1), (ParameterCache)null, 0, context.Transaction);
+      ExecuteNonQuery(new CommandRequest(new SqlParser(sb.ToString(), (ParameterSetSource)null, SqlNodeKind.Statement), 1), (ParameterCache)null, 0, context != null ? context.Transaction : null);
       return temporaryTable;
     }
 
@@ -567,9 +567,15 @@ namespace ConnectionProperties {
       pkParams.Add(new ParameterDefinition("table_qualifier", catalog));
       DataRowReader rs = ExecuteQuery(sql, pkParams);
       ItemList2<PrimaryKeyInfo> keys = new ItemList2<PrimaryKeyInfo>();
-      while (rs.Read()) {
-        PrimaryKeyInfo key = ReadPrimaryKey(rs);
-        keys.Add(key);
+      try {
+        while (rs.Read()) {
+          PrimaryKeyInfo key = ReadPrimaryKey(rs);
+          keys.Add(key);
+        }
+      } finally {
+        if (rs != null) {
+          rs.Close();
+        }
       }
       return keys.ToTypedArray(typeof(PrimaryKeyInfo));
     }
