@@ -51,6 +51,10 @@ namespace ConnectionProperties
 
       public void AddHeaderEntry(int value)
       {
+         while (this.entries.Count < value)
+         {
+            this.entries.Add(new ServiceHeaderHandler.HeaderEntry());
+         }
          this.entries.w(value);
       }
 
