@@ -782,11 +782,10 @@ namespace ConnectionProperties
            skip = !this.K("QualityOfServiceSpecification", false);
            if(!skip)
            {
-               // Only QualityOfServiceElement[...] is tried once here. The string concatenation of
-               // Count and 1 makes the index "01", not 2.
+               // XPath-style indexes start at 1, so the next element read is always
+               // QualityOfServiceElement[Count + 1] and the loop stops at the first gap.
                this.qualityOfService.Clear();
-               skip = !this.K("QualityOfServiceElement[" + this.qualityOfService.Count + 1 + "]", false);
-               if(!skip)
+               while(this.K("QualityOfServiceElement[" + (this.qualityOfService.Count + 1) + "]", false))
                {
                    ByteBuffer2 name = new ByteBuffer2();
                    ByteBuffer2 value = new ByteBuffer2();
