@@ -541,7 +541,7 @@ internal sealed class SftpSession : SshServerConnection, ISftpHandler {
 			ApplyHandleAttributes(handleId, name, attributes[index], status);
 			names[index] = name[0];
 			longNames[index] = longName;
-			if (status[0] == 1) {
+			if (status[0] == 1 || status[0] == 9) {
 				count = index;
 				break;
 			}
@@ -1378,6 +1378,8 @@ internal sealed class SftpSession : SshServerConnection, ISftpHandler {
                 } catch (System.IO.IOException ex) {
                     string message = "Can't read from file \"" + handle.U() + "\": " + PgpException.c(ex);
                     NotifyStatus(305, message);
+                    status[0] = 4;
+                    SetTargetHost(message);
                 }
             }
             var previous = transferData;
