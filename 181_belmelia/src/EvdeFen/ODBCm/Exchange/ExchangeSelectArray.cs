@@ -125,7 +125,7 @@ namespace EvdeFen.ODBCm.Exchange
         
         // The lower-cased name is the key used to match response field names back to the schema's
         // original casing.
-        if (!executedQueryMap.ContainsKey(columnName))
+        if (!executedQueryMap.ContainsKey(columnName.ToLower()))
           executedQueryMap.Put(columnName.ToLower(), columnName);
           
         // A placeholder column is expanded into one request field per recurrence variant; for
@@ -310,10 +310,10 @@ namespace EvdeFen.ODBCm.Exchange
 
           listItemName = GuidUtils.RemovePrefix(listItemName, 4);
 
-          if (!executedQueryMap.ContainsKey(listItemName))
+          if (!executedQueryMap.ContainsKey(listItemName.ToLower()))
             continue;
           //map result columns to our outs
-          string orob = (string)executedQueryMap.Get(listItemName);
+          string orob = (string)executedQueryMap.Get(listItemName.ToLower());
           string colVal = "";
           // A field with several values is written as repeated "#" entries instead of a single
           // value.
