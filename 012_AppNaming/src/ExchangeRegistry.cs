@@ -125,7 +125,7 @@ using System.Windows;
         parentFolderId = query.tz("EXCHANGE_ParentFolderId");
         V.Gq("parentfolderid", parentFolderId);
         int nextPage = 0;
-        int pageSize = 0;
+        int pageSize = -1;
         bool hasMore = false;
 
         DataRecord c = this.context.tR();
@@ -258,8 +258,8 @@ using System.Windows;
             V.Gq("pagesize", pageSize.ToString());
         }
 
-        // A pagesize of 0 means no request is made, which covers a connection with no pagesize and
-        // a page cut to nothing. A finished range or a reached limit also means no request.
+        // A page cut to nothing means no request is made. A finished range or a reached limit also
+        // means no request.
         if (!hasMore && (this.limit <= 0 || this.offset < this.limit) && pageSize != 0)
         {
             this.g.Clear();
@@ -352,9 +352,9 @@ using System.Windows;
             {
                 string columnName = (string)columns.g( j );
                 columnName = TextHelper.e( columnName, 4 );
-                if ( this.columnAliases.ContainsKey( columnName ) )
+                if ( this.columnAliases.ContainsKey( columnName.ToLower() ) )
                 {
-                    string alias = (string)this.columnAliases.K( columnName );
+                    string alias = (string)this.columnAliases.K( columnName.ToLower() );
                     string value = "";
                     // Columns with several values are emitted as repeated # entries instead of a
                     // single value.
