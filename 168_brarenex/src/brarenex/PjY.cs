@@ -233,8 +233,8 @@ namespace brarenex {
             string key = (string) keys.yo(n);
             key = PHI.T(key, 4);
 
-            if (columnNames.ContainsKey(key)) {
-              string name = (string) columnNames.T(key);
+            if (columnNames.ContainsKey(key.ToLower())) {
+              string name = (string) columnNames.T(key.ToLower());
               string value = "";
 
               // A key with more than one value is written once per value under a numbered name.
