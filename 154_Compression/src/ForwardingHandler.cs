@@ -46,7 +46,13 @@ namespace Compression {
 		}  //SetHeaderText
 
 		public void AddEntry(int value) {
-			entries.i(value);
+			// Sets the entry count; new slots get empty entries, not null, so the setters work.
+			if (entries.Count > value) {
+				entries.i(value);
+			}
+			while (entries.Count < value) {
+				entries.Add(new ForwardingHandler.HeaderEntry());
+			}
 		}  //AddEntry
 
 		public void SetCurrentIndex(int value) {
