@@ -747,7 +747,8 @@ namespace fpp230T
                     drained = true;
                     if (force || this.connection.QR())
                     {
-                        eAi.L(2, this.connection, "Canceling query: {0}", new object[] { ((eLu)this).w() });
+                        eAi.L(2, this.connection, "Canceling query: {0}",
+                            new object[] { this is eLu ? (object)((eLu)this).w() : null });
 
                         lock (this.rows)
                         {
