@@ -976,7 +976,7 @@ namespace fpp220m
 				{
 					Bil.v(2, connection, "Canceling query: {0}", new object[]
 					{
-						((BoJ)this).B()
+						this is BoJ ? (object)((BoJ)this).B() : null
 					});
 					lock (rows)
 					{
