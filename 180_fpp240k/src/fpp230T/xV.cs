@@ -223,8 +223,7 @@ namespace fpp230T
 				break;
 			}
 			default:
-				result = data;
-				break;
+				throw new System.ArgumentException("Unsupported signing algorithm: " + algorithm);
 			}
 			return result;
 		}
