@@ -238,9 +238,7 @@ namespace Archiving
           algorithmWriter.vR(algorithm);
           throw ExceptionFactory.CreateDefaultError(new ErrorReport("Deprecate encrypt type. (SGN ALG [" + StringUtil2.SW(algorithmWriter.FW()) + "])"));
         default:
-          // For an unknown algorithm the data itself is returned unchanged as the "checksum".
-          result = data;
-          break;
+          throw ExceptionFactory.CreateDefaultError(new ErrorReport("Unsupported signing algorithm: " + algorithm));
       }
       return result;
     }
