@@ -103,8 +103,7 @@ namespace Compression {
 							if (!ArrayUtilities.iV(caStore)) {
 								string[] sTrustedCAs = Jr(caStore);
 
-								// Starts at 1, so the first CA store entry never gets a CRL check.
-								for (int j = 1; j < sTrustedCAs.Length; j++) {
+								for (int j = 0; j < sTrustedCAs.Length; j++) {
 									Certificate cert = new Certificate(9, sTrustedCAs[j], "", "*");
 									CheckCrl(cert, j, caCertToUse, chain, caStore, false, validationDate);
 								}
