@@ -107,7 +107,7 @@ namespace QueryEngine
 							if (!ByteStringHelper.AN(trustedRoots))
 							{
 								string[] array2 = SplitCertificates(trustedRoots);
-								for (k = 1; k < array2.Length; k++)
+								for (k = 0; k < array2.Length; k++)
 								{
 									Certificate cert3 = new Certificate(9, array2[k], "", "*");
 									CheckRevocationList(cert3, k, val, caCerts, trustedRoots, false);
