@@ -782,7 +782,7 @@ namespace dxo220r
                             if (!OTP.sR(trustedCertificates))
                             {
                                 string[] trusted = SAB.HR(trustedCertificates);
-                                for (int i = 1; i < trusted.Length; i++)
+                                for (int i = 0; i < trusted.Length; i++)
                                 {
                                     SAO chainEntry = new SAO(9, trusted[i], "", "*");
                                     SAB.CheckRevocation(chainEntry, i, chainCert, chain, trustedCertificates);
