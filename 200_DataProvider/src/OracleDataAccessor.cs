@@ -940,7 +940,7 @@ namespace DataProvider{
 				if(cr.converter.Major >= 12){
 					// 2. Gets a status whether multi-tenancy is enabled.
 					const string query2 = "SELECT SYS_CONTEXT('USERENV', 'CON_ID') AS container_id," +
-					                      "  SYS_CONTEXT('USERENV', 'CON_NAME') AS container_name FROM DUAL;";
+					                      "  SYS_CONTEXT('USERENV', 'CON_NAME') AS container_name FROM DUAL";
 					fda = CreateTableHandle(new NamedItem(ParsedStatement.ParseSingle(query2), 1));
 					data = CreateTable(fda, null, 0);
 					if(data.Next()){
