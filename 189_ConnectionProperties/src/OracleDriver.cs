@@ -1147,7 +1147,7 @@ namespace ConnectionProperties
                 flag = (info.O.O >= 12);
                 if (flag)
                 {
-                    sql = "SELECT SYS_CONTEXT('USERENV', 'CON_ID') AS container_id,  SYS_CONTEXT('USERENV', 'CON_NAME') AS container_name FROM DUAL;";
+                    sql = "SELECT SYS_CONTEXT('USERENV', 'CON_ID') AS container_id,  SYS_CONTEXT('USERENV', 'CON_NAME') AS container_name FROM DUAL";
                     command = this.JZ(new CommandRequest(ResultMetadata.k(sql), 1));
                     reader = this.ExecuteReader(command, null, 0);
                     flag = reader.qn();
