@@ -31,10 +31,10 @@ namespace ConnectionProperties {
 				if (!e) {
 					result = false;
 				} else {
-					result = Address.Equals(other);
+					result = object.Equals(Address, other);
 				}
 			} else {
-				result = Address.Equals((object)((Presence)other).Address);
+				result = object.Equals(Address, (object)((Presence)other).Address);
 			}
 			return result;
 		}
