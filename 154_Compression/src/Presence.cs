@@ -35,11 +35,11 @@ namespace Compression
         {
             if (obj is Presence)
             {
-                return Jid.Equals(((Presence)obj).Jid);
+                return object.Equals(Jid, ((Presence)obj).Jid);
             }
             else if (obj is Jid)
             {
-                return Jid.Equals(obj);
+                return object.Equals(Jid, obj);
             }
 
             return false;
