@@ -832,7 +832,7 @@ namespace pelnefen
 							if (!flag)
 							{
 								object[] args = new object[1];
-								args[0] = ((QIj)this).H();
+								args[0] = (this as QIj)?.H();
 								Qsn.K(2, connection, "Canceling query: {0}", args);
 								lock (rows)
 								{
