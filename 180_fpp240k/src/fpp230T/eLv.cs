@@ -464,7 +464,7 @@ namespace fpp230T
             if (type == column.X())
             {
                 short[] mask = this.Q();
-                if (index < mask.Length && mask[index] != 0)
+                if (mask != null && index < mask.Length && mask[index] != 0)
                 {
                     return value;
                 }
