@@ -620,7 +620,7 @@ namespace fpp220m
                 short[] mask = k();
 				// A non-zero mask entry for this column means the value already has its final
 				// form.
-				if (index < mask.Length && mask[index] != 0)
+				if (mask != null && index < mask.Length && mask[index] != 0)
 				{
 					return value;
                 }
