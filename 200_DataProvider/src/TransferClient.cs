@@ -771,12 +771,12 @@ namespace DataProvider
 		{
 			this.CheckNotBusy();
 			currentAction = seq_type;
-			// PrepareProvider is called on every action so that setting changes made since the
-			// last call reach the provider before it works.
-			this.PrepareProvider();
 
 			try
 			{
+				// PrepareProvider is called on every action so that setting changes made since the
+				// last call reach the provider before it works.
+				this.PrepareProvider();
 
 				switch (currentAction)
 				{
