@@ -2101,6 +2101,13 @@ namespace DataProvider
 
 					if (folder_key3.x() == 0)
 					{
+						wasabiStorage.nS();
+
+						for (int file_index = 0; file_index < wasabiStorage.nn().Count; ++file_index)
+						{
+							wasabiStorage.KI(((ObjectOptions)wasabiStorage.nn()[file_index]).GetContentType());
+						}
+
 						wasabiStorage.nc();
 					}
 					else
