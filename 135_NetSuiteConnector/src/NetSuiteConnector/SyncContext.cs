@@ -1726,7 +1726,7 @@ namespace NetSuiteConnector
 				Slot key = new Slot();
 				SyncHelper.i(path.r(), bucket, key, true);
 				ews.A(bucket.r());
-				// An empty key removes the whole bucket. For providers 0 and 8 each object in the
+				// An empty key removes the whole bucket. For providers 0, 7 and 8 each object in the
 				// list is deleted first.
 				bool flag = key.M() == 0;
 				if (flag)
@@ -1818,6 +1818,11 @@ namespace NetSuiteConnector
 				bool flag = key.M() == 0;
 				if (flag)
 				{
+					exb.ub();
+					for (int num4 = 0; num4 < exb.Q().Count; num4++)
+					{
+						exb.ue(((WtR)exb.Q()[num4]).J());
+					}
 					exb.uF();
 				}
 				else
