@@ -1652,6 +1652,10 @@ namespace QueryRewriting {
 					ContentSource.OV(fullPath.L(), bucket, key, true);
 					sftpClient.Y(bucket.L());
 					if (key.q() == 0) {
+						sftpClient.En();
+						for (int i = 0; i < sftpClient.i().Count; i++) {
+							sftpClient.iZ(((ObjectProperties) sftpClient.i()[i]).GetEtag());
+						}
 						sftpClient.Ex();
 					} else {
 						if (!key.IA("/")) {
