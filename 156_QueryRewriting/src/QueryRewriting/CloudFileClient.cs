@@ -1885,6 +1885,11 @@ namespace QueryRewriting
 					w.R(bucket.b());
 					if (key.S() == 0)
 					{
+						w.ck();
+						for (int index = 0; index < w.G().Count; index++)
+						{
+							w.qh(((RequestSettings2) w.G()[index]).GetRegion());
+						}
 						w.SZ();
 					}
 					else
