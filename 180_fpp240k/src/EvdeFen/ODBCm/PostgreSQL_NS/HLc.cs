@@ -82,7 +82,7 @@ namespace EvdeFen.ODBCm.PostgreSQL_NS
       lock (syncRoot)
       {
         // Only this check runs under the lock; the group run below is not serialized.
-        if (connection.H() || (close && !connection.W()))
+        if ((connection.H() && !Qo()) || (close && !connection.W()))
         {
           // not found or already closed
           return;
