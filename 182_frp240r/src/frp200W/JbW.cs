@@ -12,11 +12,14 @@ namespace frp200W
 
 		private int limit;
 
+		private int shrunkLimit;
+
 		private string encodingName;
 
 		public JbW(int maxLength, string encoding)
 		{
 			this.limit = maxLength;
+			this.shrunkLimit = maxLength;
 			this.encodingName = encoding;
 		}
 
@@ -46,6 +49,11 @@ namespace frp200W
 				{
 					result = (int)(result - result * ratio);
 				}
+				this.shrunkLimit = result;
+			}
+			else if (iteration > JbW.checkpoints[0])
+			{
+				result = this.shrunkLimit;
 			}
 			return result;
 		}
