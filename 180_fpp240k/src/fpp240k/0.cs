@@ -17,10 +17,12 @@ namespace fpp240k {
 
     internal class BatchSizeLimiter {
         private int maxLength;
+        private int shrunkLength;
         private string encodingName;
 
         public BatchSizeLimiter(int a, string b) {
             maxLength = a;
+            shrunkLength = a;
             encodingName = b;
         }
 
@@ -28,7 +30,7 @@ namespace fpp240k {
         /// Shrinks the byte limit only at iterations 100, 500 and 1000. The limit is reduced in
         /// proportion to how many more encoded bytes than characters the SQL has so far. For
         /// example, with limit 1000, 400 chars and 500 bytes, the ratio is 0.25 and the limit
-        /// becomes 750. Elsewhere the full limit is returned.
+        /// becomes 750. Elsewhere the last computed limit is returned, or the full one before 100.
         /// </summary>
         public int GetLimit(NpD a, int b) {
             int limit = maxLength;
@@ -41,7 +43,7 @@ namespace fpp240k {
             }
 
             if (!isCheckpoint) {
-                return limit;
+                return b > Checkpoints[0] ? shrunkLength : limit;
             }
 
             byte[] bytes = System.Text.Encoding.GetEncoding(encodingName).GetBytes(a.ToString());
@@ -52,6 +54,7 @@ namespace fpp240k {
                 limit = (int)(limit - limit * ratio);
             }
 
+            shrunkLength = limit;
             return limit;
         }
 
