@@ -1042,9 +1042,10 @@ namespace ConnectionProperties
 		{
 			HeaderField field;
 			// With maxHeaders == -1 there is no limit. A continuation is still added when Count
-			// equals maxHeaders, so the last allowed header keeps its folded lines. A new header
-			// is accepted only while Count < maxHeaders.
-			if (name.Length == 0 && (maxHeaders == -1 || headers.Count <= maxHeaders))
+			// equals maxHeaders, so the last allowed header keeps its folded lines; those of a
+			// dropped header are dropped too. A new header is accepted only while Count < maxHeaders.
+			if (name.Length == 0
+				&& (maxHeaders == -1 || (headers.Count <= maxHeaders && lastHeaderIndex == headers.Count - 1)))
 			{
 				field = (HeaderField) ListHelper.a(headers);
 				rawValue = rawValue.Trim();
@@ -1063,6 +1064,10 @@ namespace ConnectionProperties
 			{
 				headers.Add(new HeaderField(name, value));
 				lastHeaderIndex = headers.Count - 1;
+			}
+			else
+			{
+				lastHeaderIndex = -1;
 			}
 			// The raw value is saved even when the header was dropped, so the next line's
 			// encoded-word check always compares with the line just before it.
