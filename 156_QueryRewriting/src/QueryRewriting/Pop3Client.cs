@@ -1625,7 +1625,8 @@ namespace QueryRewriting
 
       // An empty header name means a folded continuation line. It is appended to the last header
       // only while the header count is within maxHeaders, and -1 means unlimited.
-      if (header.Length == 0 && (this.maxHeaders == -1 || this.headers.Count <= this.maxHeaders))
+      if (header.Length == 0 && (this.maxHeaders == -1
+          || (this.headers.Count <= this.maxHeaders && this.lastHeaderIndex == this.headers.Count - 1)))
       {
         item = (HeaderEntry)ListHelper.J(this.headers);
         old = old.Trim();
@@ -1641,6 +1642,8 @@ namespace QueryRewriting
         headers.Add(new HeaderEntry(header, value));
         this.lastHeaderIndex = headers.Count - 1;
       }
+      else
+        this.lastHeaderIndex = -1;
 
       this.lastHeaderValue = old;
 
