@@ -1379,7 +1379,8 @@ namespace QueryRewriting
         public virtual void Y(string headerName, string headerValue, string encodedValue)
         {
             if (headerName.Length == 0 &&
-                (this.maxHeaders == -1 || this.headers.Count <= this.maxHeaders))
+                (this.maxHeaders == -1 ||
+                 (this.headers.Count <= this.maxHeaders && this.lastHeaderIndex == this.headers.Count - 1)))
             {
                 HeaderPair header = (HeaderPair)CollectionHelper.G(this.headers);
                 encodedValue = encodedValue.Trim();
@@ -1399,6 +1400,10 @@ namespace QueryRewriting
             {
                 this.headers.Add(new HeaderPair(headerName, headerValue));
                 this.lastHeaderIndex = this.headers.Count - 1;
+            }
+            else
+            {
+                this.lastHeaderIndex = -1;
             }
             // Stored on every line, even when the header was dropped for being over the limit.
             this.lastEncodedValue = encodedValue;
