@@ -896,7 +896,8 @@ namespace ConnectionProperties {
 			// A line with no name is appended to the newest header. Adjacent encoded words ("?="
 			// followed by "=?") are joined without the separating whitespace. New headers stop
 			// once maxHeaders is reached; -1 means no limit.
-			if (name.Length == 0 && (maxHeaders == -1 || headers.Count <= maxHeaders)) {
+			if (name.Length == 0
+			    && (maxHeaders == -1 || (headers.Count <= maxHeaders && lastHeaderIndex == headers.Count - 1))) {
 				ElementPair header = (ElementPair) global::CollectionUtil.i(headers);
 				rawValue = rawValue.Trim();
 				
@@ -909,6 +910,8 @@ namespace ConnectionProperties {
 			} else if (maxHeaders == -1 || headers.Count < maxHeaders) {
 				headers.Add(new ElementPair(name, value));
 				lastHeaderIndex = headers.Count - 1;
+			} else {
+				lastHeaderIndex = -1;
 			}
 
 			lastHeaderValue = rawValue;
