@@ -1000,8 +1000,9 @@ namespace DataProvider {
 
         public virtual void AddHeader(string n, string v, string originalValue) {
             // A nameless continuation is added only while the header cap allows it. The `<=` lets
-            // it join the last stored header once the list is full.
-            if (n.Length == 0 && (maxHeaders == -1 || headers.Count <= maxHeaders)) {
+            // it join the last stored header once the list is full, unless a header was dropped.
+            if (n.Length == 0
+                && (maxHeaders == -1 || (headers.Count <= maxHeaders && lastHeaderIndex == headers.Count - 1))) {
                 FtpCommand lastHeader = (FtpCommand)StackUtil.q(this.headers);
 
                 originalValue = originalValue.Trim();
@@ -1019,6 +1020,8 @@ namespace DataProvider {
                 if (maxHeaders == -1 || headers.Count < maxHeaders) {
                     headers.Add(new FtpCommand(n, v));
                     lastHeaderIndex = headers.Count - 1;
+                } else {
+                    lastHeaderIndex = -1;
                 }
             }
 
