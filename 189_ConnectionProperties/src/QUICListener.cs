@@ -70,10 +70,14 @@ namespace ConnectionProperties {
 
 		public void HandleIncomingPacket(byte[] packet, string host, int port) {
 			// The remote endpoint is set before ProcessData so the data is tied to this sender.
-			SetRemoteHost(host);
-			SetRemotePort(port);
-			ProcessData(packet);
+			lock (sendLock) {
+				SetRemoteHost(host);
+				SetRemotePort(port);
+				ProcessData(packet);
+			}
 		}
+
+		private readonly object sendLock = new object();
 
 		public void ValidateInitialPacket(string host, int port, bool[] accepted) {
 		}
