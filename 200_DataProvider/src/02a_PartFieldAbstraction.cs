@@ -297,10 +297,14 @@ namespace DataProvider
 		}
 		public void ProcessPacket(byte[] data, string host, int port)
 		{
-			mN(host);
-			mQ(port);
-			I(data);
+			lock (sendLock)
+			{
+				mN(host);
+				mQ(port);
+				I(data);
+			}
 		}
+		private readonly object sendLock = new object();
 		public void ValidateInitialPacket(string host, int port, bool[] accept)
 		{
 		}
