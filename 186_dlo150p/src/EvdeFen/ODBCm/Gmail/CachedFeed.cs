@@ -245,7 +245,7 @@ namespace EvdeFen.ODBCm.Gmail
 
           if (!found)
           {
-            for (var u = k - 1; u >= 1 && u < cachedItems.Size(); u--)
+            for (var u = Math.Min(k - 1, cachedItems.Size() - 1); u >= 1; u--)
             {
               if (IsSameItem(item, (Item)cachedItems.ElementAt(u), CompareLinks))
               {
@@ -353,7 +353,7 @@ namespace EvdeFen.ODBCm.Gmail
 
         var path = CacheFile;
 
-        if (path.IndexOf("://") != -1)
+        if (path.IndexOf("://") == -1)
           path = "file://" + path;
 
         var fileCall = new FileFeedCall(path, true);
