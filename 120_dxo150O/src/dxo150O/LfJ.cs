@@ -190,7 +190,7 @@ namespace dxo150O {
        break;
       }
      }
-     for (int j=i-1; !found && j >= 1 && j < newRecs.R(); j--)
+     for (int j=System.Math.Min(i-1, newRecs.R()-1); !found && j >= 1; j--)
      {
       if (IsSameItem(irec, (LVs) newRecs.c(j), biu))
       {
@@ -298,7 +298,7 @@ namespace dxo150O {
       context.Z(this);
 
       String furl = bit;
-      if (furl.IndexOf("://") != -1) furl = "file://" + furl;
+      if (furl.IndexOf("://") == -1) furl = "file://" + furl;
       LfE feedFile = new LfE(furl, true);
       feedFile.vm(context, false);
       records.A(0, newRootPos);
