@@ -71,6 +71,7 @@ namespace CertificateHelpers {
     private HttpEvents events = null;
     private int maxCookies = -1;
     private int maxHeaders = -1;
+    private bool headerDropped = false;
     protected internal HeaderList headers = new HeaderList();
     private GzipDecompressor decompressor = null;
     private int compressionType = -1;
@@ -2988,11 +2989,15 @@ namespace CertificateHelpers {
     public void I(string name, string value) {
       // A header with no name continues the previous header's value. The maxHeaders limit of -1
       // means unlimited.
-      if ((name.Length == 0) && (maxHeaders == -1 || headers.j() <= maxHeaders)) {
+      if ((name.Length == 0) && (maxHeaders == -1 || (headers.j() <= maxHeaders && !headerDropped))) {
         ((HttpHeader)headers.y()).L(value);
       }
       else if ((maxHeaders == -1) || (headers.j() < maxHeaders)) {
         headers.O(new HttpHeader(name, value));
+        headerDropped = false;
+      }
+      else {
+        headerDropped = true;
       }
 
       E(name, value);
