@@ -80,6 +80,7 @@ namespace App.Buffering {
 		private NI events = null;
 		private int maxCookies = -1;
 		private int maxHeaders = -1;
+		private bool headerDropped = false;
 		protected internal ObjectList requestHeaders = new ObjectList();
 		private sq inflater = null;
 		private int compressionType = -1;
@@ -3163,10 +3164,13 @@ namespace App.Buffering {
 		/// An empty name continues the previous header line. maxHeaders of -1 means no limit.
 		/// </summary>
 		public void AddHeader(string rH, string sc) {
-			if (rH.Length == 0 && (maxHeaders == -1 || requestHeaders.I() <= maxHeaders)) {
+			if (rH.Length == 0 && (maxHeaders == -1 || (requestHeaders.I() <= maxHeaders && !headerDropped))) {
 				((CT) requestHeaders.Q()).U(sc);
 			} else if (maxHeaders == -1 || requestHeaders.I() < maxHeaders) {
 				requestHeaders.U(new CT(rH, sc));
+				headerDropped = false;
+			} else {
+				headerDropped = true;
 			}
 			FireHeaderReceived(rH, sc);
 		}
