@@ -88,10 +88,13 @@ namespace QueryEngine {
 			return connection;
 		}
 		public void RouteDatagram(byte[] data, string host, int port) {
-			this.mc(host);
-			this.mt(port);
-			this.Y(data);
+			lock (sendLock) {
+				this.mc(host);
+				this.mt(port);
+				this.Y(data);
+			}
 		}
+		private readonly object sendLock = new object();
 		/// <summary>
 		/// Accepts every address as shown; an override point for filtering.
 		/// </summary>
