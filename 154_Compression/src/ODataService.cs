@@ -1413,7 +1413,7 @@ namespace Compression {
         public void SetFormat(string format) {
             bool skip = !format.ToUpper().Equals("JSON") && !format.ToUpper().Equals("XML");
             if (!skip) {
-                Format = format;
+                Format = format.ToUpper();
             } else {
                 skip = !format.Equals("ATOM");
                 if (!skip) {
