@@ -1916,12 +1916,12 @@ namespace AttributeFormatters
 		}
 		public void SetDataFormat(string format)
 		{
-			// Only JSON or ATOM (any case) is accepted. Other values leave the format unchanged,
-			// and the value is stored in the case given.
+			// Only JSON or ATOM (any case) is accepted and stored in upper case. Other values leave
+			// the format unchanged.
 			bool unsupported = !format.ToUpper().Equals("JSON") && !format.ToUpper().Equals("ATOM");
 			if (!unsupported)
 			{
-				dataFormat = format;
+				dataFormat = format.ToUpper();
 			}
 		}
 		private void AddCustomHeaders(HttpRequest request)
