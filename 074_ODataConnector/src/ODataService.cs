@@ -1583,11 +1583,11 @@ namespace ODataConnector
 
         public void SetFormat(string format)
         {
-            // Only JSON or ATOM in any case is accepted, and the original casing is stored. Other
+            // Only JSON or ATOM in any case is accepted, and stored in upper case. Other
             // values leave Format unchanged, and later checks compare against the upper-case
             // strings.
             if (format.ToUpper().Equals("JSON") || format.ToUpper().Equals("ATOM"))
-                Format = format;
+                Format = format.ToUpper();
         }
 
         void AddCustomHeaders(RestClient httpRequest)
