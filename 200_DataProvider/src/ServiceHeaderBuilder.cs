@@ -118,6 +118,10 @@ namespace DataProvider {
                     this.SetToPartnerClassification((@""));
                     this.SetTransactionInstanceId((@""));
                     this.SetTransactionCode((@""));
+                    this.SetFreeFormText((@""));
+                    this.SetAcknowledgeAcceptanceTime((@""));
+                    this.SetAcknowledgeReceiptTime((@""));
+                    this.SetPerformTime((@""));
                 }
                 catch (ArchiveException)
                 {
