@@ -103,6 +103,10 @@ namespace QueryRewriting {
           SetToPartnerClassification("");
           SetTransactionInstanceId("");
           SetTransactionCode("");
+          SetFreeFormText("");
+          SetAcceptanceTimeout("");
+          SetReceiptTimeout("");
+          SetPerformTimeout("");
         }
         catch (InteropException) {
         }
