@@ -120,6 +120,10 @@ namespace ConnectionProperties {
 						SetToPartnerClassCode("");
 						SetTransactionInstanceId("");
 						SetTransactionCode("");
+						SetMessageStandard("");
+						SetAcceptanceTimeout("");
+						SetReceiptTimeout("");
+						SetPerformTimeout("");
 					}
 					catch (EdiException) {
 					}
