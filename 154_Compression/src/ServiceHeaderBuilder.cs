@@ -106,6 +106,10 @@ namespace Compression {
 				SetToPartnerClassification("");
 				SetTransactionInstanceId("");
 				SetTransactionCode("");
+				SetMessageStandard("");
+				SetAcknowledgeAcceptanceTime("");
+				SetAcknowledgeReceiptTime("");
+				SetPerformTime("");
 			} catch (PgpException) {    // Resetting should be clean
 			} finally {
 				// This sits in finally so it runs even when one of the setters above throws.
