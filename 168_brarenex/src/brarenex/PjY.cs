@@ -198,11 +198,11 @@ namespace brarenex {
       return columns;
     }
 
-    string ResolveRecurringFlag(string name, int index, PVw record) {
-      string result = "";
+    string ResolveRecurringFlag(string name, int index, PVw record, string value) {
+      string result = value;
       string itemType = record.g(itemTypeColumns[index]);
 
-      // The flag is set only for a recurring master item; all other types give an empty value.
+      // The flag is set only for a recurring master item; all other types keep the row's value.
       if (PHI.j(itemType, recurringMasterTypes[index])) {
         result = recurringFlagValues[index];
       }
@@ -246,7 +246,7 @@ namespace brarenex {
               } else {
                 int index = V(recurringFlagColumns, name);
                 if (index > -1) {
-                  value = ResolveRecurringFlag(name, index, record);
+                  value = ResolveRecurringFlag(name, index, record, record.g(key));
                 } else {
                   value = record.g(key);
                 }
