@@ -312,8 +312,8 @@ using System.Windows;
     /// <param name="c">The index of the find value name.</param>
     /// <param name="d">The FindItem response record.</param>
     /// <returns>The updated item value.</returns>
-    private string ResolveDerivedValue(string a,int c,ResultRow d) {
-      string p = "";
+    private string ResolveDerivedValue(string a,int c,ResultRow d,string e) {
+      string p = e;
       string q = d.d(sourceColumns[c]);
       string r;
       bool s = !TextHelper.h(q, sourceValues[c]);
@@ -366,7 +366,7 @@ using System.Windows;
                     } else {
                         int index = OperationBase.P( derivedColumns, alias );
                         if ( index > -1 ) {
-                            value = this.ResolveDerivedValue( alias, index, row );
+                            value = this.ResolveDerivedValue( alias, index, row, row.d( columnName ) );
                         } else {
                             value = row.d( columnName );
                         }
