@@ -673,7 +673,7 @@ namespace frp220H {
                 GMw<string, object> seen = new GMw<string, object>();
                 Tba column;
                 string columnName;
-                TbO<Tba> enumerator = this.columns.t();
+                TbO<Tba> enumerator = (this.GetTargetColumns(table) ?? this.columns).t();
                 try {
                     while (enumerator.MoveNext()) {
                         column = enumerator.Current;
