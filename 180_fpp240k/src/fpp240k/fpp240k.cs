@@ -100,7 +100,7 @@ namespace fpp240k {
 			ese<string, object> seen = new ese<string, object>();
 			int count = 0;
 
-			using (LGH<LAT> enumerator = columns.T()) {
+			using (LGH<LAT> enumerator = (GetColumns(table) ?? columns).T()) {
 				while (enumerator.MoveNext()) {
 					string name;
 
