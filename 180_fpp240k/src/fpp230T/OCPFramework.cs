@@ -266,7 +266,7 @@ namespace fpp230T
             {
                 GKL<string, object> defs = new GKL<string, object>();
                 int c = 0;
-                puz<pWG> items = ecw.s();
+                puz<pWG> items = (Sf(b) ?? ecw).s();
                 try
                 {
                     while (items.MoveNext())
