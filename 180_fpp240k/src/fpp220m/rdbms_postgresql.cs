@@ -936,10 +936,10 @@ namespace fpp220m
         {
             Xrd o = new Xrd("SELECT current_database(), ");
             o.Nx("pkschema, pktable, pkcolumn, fkschema, fktable, fkcolumn, fkname, pkname, deff, ");
-            // Turns key_pos from a character offset into a 1-based key sequence by subtracting the
-            // spaces before it. For example, in " 3 5 " column 5 sits at offset 4, with 2 spaces
-            // before it, giving 2.
-            o.Nx("key_pos - (length(substr(fconkey, 0, key_pos)) - length(replace(substr(fconkey, 0, key_pos), ' ', ''))) ");
+            // Turns key_pos from a character offset into a 1-based key sequence by counting the
+            // spaces up to and including it. For example, in " 3 5 " column 5 sits at offset 3,
+            // with 2 spaces in substr(...,1,3), giving 2.
+            o.Nx("(length(substr(fconkey, 1, key_pos)) - length(replace(substr(fconkey, 1, key_pos), ' ', ''))) ");
             o.Nx("FROM (SELECT ");
             o.Nx("pkns.nspname pkschema, pkc.relname pktable, pkcol.attname pkcolumn, ");
             o.Nx("fkns.nspname fkschema, fkc.relname fktable, fkcol.attname fkcolumn, ");
