@@ -15,9 +15,9 @@ internal sealed class OzA : frp240r.OzV
 	{
 		frp240r.OKc sql = new frp240r.OKc("SELECT current_database(), "); //0
 		sql.NH("pkschema, pktable, pkcolumn, pkname, ");
-		// Gives the 1-based position of the column in the key by removing the count of spaces
-		// before key_pos from the character offset.
-		sql.NH("key_pos - (length(substr(pconkey, 0, key_pos)) - length(replace(substr(pconkey, 0, key_pos), ' ', ''))) ");
+		// Gives the 1-based position of the column in the key by counting the spaces up to and
+		// including key_pos.
+		sql.NH("(length(substr(pconkey, 1, key_pos)) - length(replace(substr(pconkey, 1, key_pos), ' ', ''))) ");
 		sql.NH("FROM (SELECT ");
 		sql.NH("pkns.nspname pkschema, pkc.relname pktable, pkcol.attname pkcolumn, pkcnstr.conname pkname, ");
 		sql.NH("key_pos, ");
