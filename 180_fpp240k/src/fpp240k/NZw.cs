@@ -5,10 +5,9 @@ namespace fpp240k {
 		static private String BuildQuery(NBq connection, String schema, String table) {
 			NpD query = new NpD("SELECT current_database(), ");
 			query.bY("pkschema, pktable, pkcolumn, pkname, ");
-			// The column ordinal is key_pos minus the count of spaces before it in pconkey, which
-			// turns a character position into a 1-based key position; for pconkey " 3 7 " and
-			// column 7 at position 3, that is 3 - 2 = 1... so 2 after the leading space counts.
-			query.bY("key_pos - (length(substr(pconkey, 0, key_pos)) - length(replace(substr(pconkey, 0, key_pos), ' ', ''))) ");
+			// The column ordinal is the count of spaces up to and including key_pos in pconkey; for
+			// pconkey " 3 7 " and column 7 at position 3, substr(...,1,3) holds 2 spaces, giving 2.
+			query.bY("(length(substr(pconkey, 1, key_pos)) - length(replace(substr(pconkey, 1, key_pos), ' ', ''))) ");
 			query.bY("FROM (SELECT ");
 			query.bY("pkns.nspname pkschema, pkc.relname pktable, pkcol.attname pkcolumn, pkcnstr.conname pkname, ");
 			query.bY("key_pos, ");
