@@ -120,13 +120,11 @@ namespace DataProvider {
                             if (!flag) {
                                 id.C(item.rr());
                                 found = true;
-                                // Leaves only the inner loop; the outer loop still fetches
-                                // remaining pages, whose items are cached as well.
                                 break;
                             }
                             num++;
                         }
-                        flag = this.m(this.GetMarker()) > 0;
+                        flag = !found && this.m(this.GetMarker()) > 0;
                     } while (flag);
                     flag = !found;
                     if (flag) {
