@@ -113,7 +113,7 @@ namespace ConnectionProperties
                             }
                         }
                     }
-                    while (V(GetPaginationMarker()) > 0);
+                    while (!flag && V(GetPaginationMarker()) > 0);
                     if (!flag)
                     {
                         // The id is cleared before the throw, so a caller that catches the
