@@ -617,6 +617,11 @@ namespace ConnectionProperties {
                     throw new PgpException    ("Error decoding MAGIC.");
                 }
                 string      cipherName =  packet.ReadString().ToLower(CultureInfo.InvariantCulture);
+                if(cipherName.StartsWith("aes128", StringComparison.Ordinal)) {
+                    cipherKey          =  new byte[16];
+                } else if(cipherName.StartsWith("aes192", StringComparison.Ordinal)) {
+                    cipherKey          =  new byte[24];
+                }
                 string      kdfName    =  packet.ReadString();
                 if(StringUtil.EqualsIgnoreCase(kdfName, "none")) {
                     // With KDF "none" the options string is empty and is just skipped. Otherwise
@@ -632,7 +637,7 @@ namespace ConnectionProperties {
                 packet.ReadInt32();
                 packet.ReadInt32();
                 // Key and IV are derived before the public section is read, and filled into the
-                // 32- and 16-byte buffers: AES-256 key size and AES block size.
+                // key buffer sized for the named AES cipher and the 16-byte IV buffer.
                 DeriveOpenSshKey(password, kdfName, salt, rounds, cipherKey, cipherIv);
                 string      publicType =  packet.ReadString();
                 // The public key fields are read only to advance the cursor. An unknown public
