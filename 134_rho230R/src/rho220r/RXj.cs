@@ -730,6 +730,12 @@ namespace rho220r {
           throw new RbQ("Error decoding MAGIC.");
         }
         cipherName = reader.AJ().ToLower(CultureInfo.InvariantCulture);
+        if (cipherName.StartsWith("aes128", StringComparison.Ordinal)) {
+          cipherKey = new byte[16];
+        }
+        else if (cipherName.StartsWith("aes192", StringComparison.Ordinal)) {
+          cipherKey = new byte[24];
+        }
         kdfName = reader.AJ();
         // With kdf "none" the options field is an empty string. Otherwise it is a length, then the
         // salt, then a 32-bit round count.
