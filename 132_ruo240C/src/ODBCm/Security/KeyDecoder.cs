@@ -528,6 +528,14 @@ namespace ODBCm.Security
 				}
 
 				string cipherName = reader.XD().ToLower();
+				if (cipherName.StartsWith("aes128", StringComparison.Ordinal))
+				{
+					cipherKey = new byte[16];
+				}
+				else if (cipherName.StartsWith("aes192", StringComparison.Ordinal))
+				{
+					cipherKey = new byte[24];
+				}
 				string kdfName = reader.XD();
 				if (YKd.nk(kdfName, "none"))
 				{
