@@ -22,6 +22,14 @@ namespace Archiving
                     throw new EdiException("Error decoding MAGIC.");
                 }
                 string cipher = buffer.bf().ToLower(CultureInfo.InvariantCulture);
+                if (cipher.StartsWith("aes128", StringComparison.Ordinal))
+                {
+                    key2 = new byte[16];
+                }
+                else if (cipher.StartsWith("aes192", StringComparison.Ordinal))
+                {
+                    key2 = new byte[24];
+                }
                 string kdf = buffer.bf();
                 if (ByteConverter.av(kdf, "none"))
                 {
