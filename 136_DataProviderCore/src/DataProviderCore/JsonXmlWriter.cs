@@ -461,6 +461,10 @@ namespace DataProviderCore
 
                 string currentKey = keyPath.ToString();
                 int keyLength = currentKey.Length;
+                if (this.baseKeyLength < 0)
+                {
+                    this.baseKeyLength = keyLength;
+                }
 
                 // Keys shorter than baseKeyLength are ignored; a key of exactly that length is the
                 // parent level and only advances the parent counter counters[0].
