@@ -414,6 +414,10 @@ namespace QueryEngine
         JsonPathBuilder path = primaryPath.S() == 0 && HasRepeatPaths ? PathState : primaryPath;
         string pathText = path.ToString();
         int length = pathText.Length;
+        if (baseLength < 0)
+        {
+          baseLength = length;
+        }
         if (length < baseLength)
         {
           return;
