@@ -299,6 +299,9 @@ if (TranslateName == 2) {
 contextPath = (keyPath.c() == 0 && HasRepeatedPaths) ? this.pathStack : keyPath;
 contextKey = contextPath.ToString();
 contextLength = contextKey.Length;
+if (contextPathLength < 0) {
+contextPathLength = contextLength;
+}
 // A context key shorter than the recorded context length is deliberately left alone, so no counter
 // moves for it.
 if (contextLength < contextPathLength) {
