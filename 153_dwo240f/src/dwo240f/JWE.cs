@@ -224,6 +224,9 @@ namespace dwo240f {
       this.cancellation.Cancel();
       this.SetFailure(killException);
       this.SetState(JWE.STATE_STOPPING);
+      if (System.Threading.Thread.CurrentThread == this.worker) {
+        return; // the worker itself cannot wait for its own end
+      }
 
       bool lazyKill = false;
       try {
@@ -584,6 +587,7 @@ namespace dwo240f {
           if (!e.Equals(this.failure)) {
             this.Enqueue(e);
           }
+        } catch (System.Threading.ThreadInterruptedException) {
         }
       } finally {
         // Always reached, so Q's wait loop and EnsureStarted's wait loop both end.
