@@ -288,6 +288,10 @@ namespace QueryEngine
             this.cancellation.g();
             this.SetAbortError(error);
             this.SetState(2);
+            if (Thread.CurrentThread == this.workerThread)
+            {
+                return; // the worker itself cannot wait for its own end
+            }
             lock (this.syncRoot)
             {
                 long start = Clock.O();
@@ -664,6 +668,9 @@ namespace QueryEngine
                     {
                         this.Enqueue(error);
                     }
+                }
+                catch (ThreadInterruptedException)
+                {
                 }
             }
             finally
