@@ -85,7 +85,7 @@ namespace rvp220H
 		}
 		catch (SFC ex)
 		{
-		this.ZM(ex);
+		this.M = ex;
 		if (this.M is IKr.rN)
 		{
 			this.M = null;
