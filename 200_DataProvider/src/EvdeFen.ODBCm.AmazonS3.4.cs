@@ -815,7 +815,7 @@ namespace DataProvider
             }
             catch (DetailedException val)
             {
-                ThrowIfError(val);
+                LastError = val;
                 if (LastError is QueryExecutor2.AbortException)
                 {
                     LastError = null;
