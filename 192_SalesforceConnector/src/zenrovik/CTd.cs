@@ -81,7 +81,7 @@ namespace zenrovik
 			}
 			catch (dM exc)
 			{
-				e(exc);
+				V = exc;
 				if (V is OK)
 				{
 					V = null;
