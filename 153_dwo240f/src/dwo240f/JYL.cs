@@ -73,7 +73,7 @@ namespace dwo240f
 			}
 			catch (MelmeTro.RSBException error)
 			{
-				TW(error);
+				a = error;
 				if (a is qv)
 				{
 					a = null;
