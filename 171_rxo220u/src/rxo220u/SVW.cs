@@ -64,7 +64,7 @@ namespace rxo220u
 				}
 				catch (Af ex)
 				{
-					Fs(ex);
+					dfm = ex;
 					if (dfm is SVW.PG)
 					{
 						dfm = null;
