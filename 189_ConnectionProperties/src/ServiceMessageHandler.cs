@@ -36,9 +36,12 @@ namespace ConnectionProperties {
 				messageId = s;
 			}
 			/// <summary>
-			/// Truncates the entry list to i items; it does not add anything.
+			/// Sets the entry list to i items; added items are new empty entries.
 			/// </summary>
 			public void AddEntry( int i ) {
+				while (entries.Count < i) {
+					entries.Add(new HeaderEntry());
+				}
 				entries.Truncate(i);
 			}
 			public void SetEntryIndex( int i ) {
