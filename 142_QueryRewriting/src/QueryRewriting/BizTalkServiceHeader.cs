@@ -743,10 +743,12 @@ namespace QueryRewriting {
     public void SetEndpointUrl(string x) { this.m_EndpointUrl = x; }
     public void SetMimeType(string x) { this.m_MimeType = x; }
     /// <summary>
-    /// Resizes the part list to x entries rather than adding one. The setters cast the entries to
-    /// MessagePart.
+    /// Resizes the part list to x entries; added entries are new empty parts.
     /// </summary>
-    public void AddPart(int x) { this.m_Parts.Resize(x); }
+    public void AddPart(int x) {
+      while (this.m_Parts.Count < x) this.m_Parts.Add(new ServiceMessageContext.MessagePart());
+      this.m_Parts.Resize(x);
+    }
     public void SelectPart(int x) { this.m_PartIndex = x; }
     /// <summary>
     /// The part setters ignore an index outside 0 to Count-1, including the initial -1 before
