@@ -325,9 +325,9 @@ namespace frp240r
             // Optional signed year, month and day counts, then an optional signed hh:mm:ss time.
             // Group numbers matter: groups 1 to 3 are the unit parts and group 4 is the time,
             // which ParseIntervalComponent depends on.
-            intervalPattern = new System.Text.RegularExpressions.Regex("^([-,+]?\\d+\\s*year[s]?)?\\s*([-,+]?\\d+\\s*mon[s]?)?\\s*([-,+]?\\d+\\s*day[s]?)?\\s*([+,-]?\\d{2}:\\d{2}:\\d{2})?\\b");
+            intervalPattern = new System.Text.RegularExpressions.Regex("^([-,+]?\\d+\\s*year[s]?)?\\s*([-,+]?\\d+\\s*mon[s]?)?\\s*([-,+]?\\d+\\s*day[s]?)?\\s*([+,-]?\\d{2,}:\\d{2}:\\d{2})?\\b");
             unitValuePattern = new System.Text.RegularExpressions.Regex("^(\\d+)(\\s*\\D+)\\b");
-            timePattern = new System.Text.RegularExpressions.Regex("^(\\d{2}):(\\d{2}):(\\d{2})\\b");
+            timePattern = new System.Text.RegularExpressions.Regex("^(\\d{2,}):(\\d{2}):(\\d{2})\\b");
             // Seconds per year, month, day, hour, minute and second, with a month taken as 30 days
             // and a year as 360 days. Index = regex group number - 1, so the order must follow
             // intervalPattern.
