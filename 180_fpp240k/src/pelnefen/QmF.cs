@@ -22,9 +22,9 @@ internal class QmF : Gn
     /// Groups 1 to 4 capture years, months, days and an hh:mm:ss clock part, each optional, in that
     /// fixed order; group position picks the unit.
     /// </summary>
-    private static Regex                 intervalRegex           = new Regex("^([-,+]?\\d+\\s*year[s]?)?\\s*([-,+]?\\d+\\s*mon[s]?)?\\s*([-,+]?\\d+\\s*day[s]?)?\\s*([+,-]?\\d{2}:\\d{2}:\\d{2})?\\b");
+    private static Regex                 intervalRegex           = new Regex("^([-,+]?\\d+\\s*year[s]?)?\\s*([-,+]?\\d+\\s*mon[s]?)?\\s*([-,+]?\\d+\\s*day[s]?)?\\s*([+,-]?\\d{2,}:\\d{2}:\\d{2})?\\b");
     private static Regex                 unitRegex               = new Regex("^(\\d+)(\\s*\\D+)\\b");
-    private static Regex                 timeRegex               = new Regex("^(\\d{2}):(\\d{2}):(\\d{2})\\b");
+    private static Regex                 timeRegex               = new Regex("^(\\d{2,}):(\\d{2}):(\\d{2})\\b");
     /// <summary>
     /// Seconds per unit, indexed by interval group position minus one: a year counts as 12
     /// thirty-day months, a month as 30 days, then day, hour, minute, second.
