@@ -40,7 +40,7 @@ namespace frp240r {
 			OHz<string[]> creNumeratedFieldList = fields.B();
 			try {
 				while (creNumeratedFieldList.MoveNext()) {
-					string[] g = creNumeratedFieldList.get_Current();
+					string[] g = creNumeratedFieldList.Current;
 					string s = g[0];
 					if (OKV.B(s, "C")) {
 						sbServErr.NH(" [SQL state: ").NH(g[1]).NH("]");
