@@ -21,7 +21,7 @@ namespace eo160p
 		{
 			// Map type 2 turns the virtual key into its character value; keys with no character
 			// give 0, which counts as non-printable and is let through.
-			int charCode = SelectOnlyComboBox.MapVirtualKey((uint)((int)e.KeyData), 2U);
+			int charCode = SelectOnlyComboBox.MapVirtualKey((uint)((int)e.KeyCode), 2U);
 			char keyChar = Convert.ToChar(charCode & 0xFFFF);
 			bool isNonPrintable = !char.IsLetterOrDigit(keyChar) && !char.IsWhiteSpace(keyChar) && !char.IsSeparator(keyChar) && !char.IsPunctuation(keyChar) && !char.IsSymbol(keyChar);
 			if (!isNonPrintable)
