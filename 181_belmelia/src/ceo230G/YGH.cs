@@ -611,10 +611,12 @@ namespace ceo230G
 				try
 				{
 					string[] lines = new string[1] { text };
-					// Multi-line text that starts with "ssh-" is treated as one OpenSSH public key
-					// per line. If any line fails, the catch below skips to the next format, but
-					// keys from earlier lines stay in the store.
-					if (text.StartsWith("ssh-", StringComparison.Ordinal) && (text.Contains("\n") || text.Contains("\r")))
+					// Multi-line text that starts with "ssh-" or "ecdsa-" is treated as one OpenSSH
+					// public key per line. If any line fails, the catch below skips to the next
+					// format, but keys from earlier lines stay in the store.
+					if ((text.StartsWith("ssh-", StringComparison.Ordinal)
+						|| text.StartsWith("ecdsa-", StringComparison.Ordinal))
+						&& (text.Contains("\n") || text.Contains("\r")))
 					{
 						text = text.Replace("\r\n", "\n").Replace("\r", "\n");
 						lines = Pal.e(text, "\n", true, false);
