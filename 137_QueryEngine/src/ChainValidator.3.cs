@@ -497,7 +497,9 @@ namespace QueryEngine {
                             // Try OpenSSH public key
                             try {
                                 string[] lines = new string[] { text };
-                                if (text.StartsWith("ssh-", StringComparison.Ordinal) && (text.Contains("\n") || text.Contains("\r"))) {
+                                if ((text.StartsWith("ssh-", StringComparison.Ordinal)
+                                        || text.StartsWith("ecdsa-", StringComparison.Ordinal))
+                                        && (text.Contains("\n") || text.Contains("\r"))) {
                                     text = text.Replace("\r\n", "\n").Replace("\r", "\n");
                                     lines = ByteStringHelper.O(text, "\n", true, false);
                                 }
