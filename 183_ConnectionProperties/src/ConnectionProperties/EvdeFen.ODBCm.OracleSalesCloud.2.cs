@@ -800,6 +800,7 @@ namespace ConnectionProperties
                                 keyOk.tL(algorithm);
                                 keyOk.tM(keyBlob);
                                 string probedUser = user;
+                                string probedAlgorithm = algorithm;
                                 packet = this.SendAndWaitForType(keyOk, 50);
                                 if (this.host.M())
                                 {
@@ -814,9 +815,11 @@ namespace ConnectionProperties
                                 hasSignature = packet.N();
                                 algorithm = packet.w();
                                 // Reads the key blob so the packet position is at the signature.
-                                // A request naming another user or key counts as unsigned.
+                                // A request naming another user, algorithm or key counts as
+                                // unsigned.
                                 byte[] signedKey = packet.R();
-                                if (user != probedUser || !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob))
+                                if (user != probedUser || algorithm != probedAlgorithm
+                                    || !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob))
                                 {
                                     hasSignature = false;
                                 }
