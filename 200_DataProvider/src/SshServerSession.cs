@@ -651,6 +651,7 @@ namespace DataProvider {
 										blankSigResponse.WriteString(sigAlgo);
 										blankSigResponse.WriteBytesPrefixed(credential);
 										string probedUser = username;
+										string probedAlgo = sigAlgo;
 										p = SendAndWaitType(blankSigResponse, 50);
 										if (this.iC_wrapper.IsUtf8Auth()) {
 											username = p.ReadEncodedString("UTF-8");
@@ -662,7 +663,8 @@ namespace DataProvider {
 										doAuth = p.ReadBool();
 										sigAlgo = p.ReadString();
 										byte[] signedKey = p.ReadBlock();
-										if (username != probedUser || !System.Linq.Enumerable.SequenceEqual(signedKey, credential)) {
+										if (username != probedUser || sigAlgo != probedAlgo
+											|| !System.Linq.Enumerable.SequenceEqual(signedKey, credential)) {
 											doAuth = false;
 										}
 									}
