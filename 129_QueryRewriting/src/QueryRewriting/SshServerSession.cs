@@ -600,6 +600,7 @@ namespace QueryRewriting {
 								keyAccepted.Sy(algorithm);
 								keyAccepted.Sx(keyBlob);
 								string probedUser = userName;
+								string probedAlgorithm = algorithm;
 								request = r(keyAccepted, (byte) 50);
 								if (host.b()) {
 									userName = request.id("UTF-8");
@@ -612,7 +613,8 @@ namespace QueryRewriting {
 								hasSignature = request.A();
 								algorithm = request.Ld();
 								byte[] signedKey = request.LL();
-								if (userName != probedUser || !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob)) {
+								if (userName != probedUser || algorithm != probedAlgorithm
+									|| !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob)) {
 									hasSignature = false;
 								}
 							}
