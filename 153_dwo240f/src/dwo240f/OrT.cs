@@ -659,16 +659,18 @@ namespace dwo240f
                         packet.lc(algorithm);
                         packet.lo(keyBlob);
                         string probedUser = userName;
+                        string probedAlgorithm = algorithm;
                         packet = t(packet, 50);
                         userName = !server.S() ? packet.Ra() : packet.lA("UTF-8");
                         serviceName = packet.Ra();
                         method = packet.Ra().ToLower(CultureInfo.InvariantCulture);
                         hasSignature = packet.j();
                         algorithm = packet.Ra();
-                        // The signed request must name the same user and key blob, or it
-                        // counts as unsigned.
+                        // The signed request must name the same user, algorithm and key blob,
+                        // or it counts as unsigned.
                         byte[] signedKey = packet.RR();
-                        if (userName != probedUser || !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob))
+                        if (userName != probedUser || algorithm != probedAlgorithm
+                           || !System.Linq.Enumerable.SequenceEqual(signedKey, keyBlob))
                            hasSignature = false;
                      }
 
