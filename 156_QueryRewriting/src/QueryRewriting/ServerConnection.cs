@@ -1003,6 +1003,7 @@ namespace QueryRewriting
 								pk_ok.CG(sig_alg_name);
 								pk_ok.CV(pubkeyInfo);
 								string probed_login = login_name;
+								string probed_alg = sig_alg_name;
 								auth_request = this.SendAndWaitType(pk_ok, 50);
 								//get the client's response
 								if (this.server.IsUtf8Auth()) 
@@ -1014,7 +1015,8 @@ namespace QueryRewriting
 								en_pw = auth_request.I();
 								sig_alg_name = auth_request.Kc();
 								byte[] signed_key = auth_request.KN();
-								if (login_name != probed_login || !System.Linq.Enumerable.SequenceEqual(signed_key, pubkeyInfo))
+								if (login_name != probed_login || sig_alg_name != probed_alg
+									|| !System.Linq.Enumerable.SequenceEqual(signed_key, pubkeyInfo))
 								{
 									en_pw = false;
 								}
