@@ -389,9 +389,9 @@ namespace DataProvider
 				field.SetText(this.J.H(field.GetText()));
 			}
 
-			// Parts are added before their headers are read, so the newest part is the last index.
-			// The root part reports -1.
-			int partIndex = (this.parts.Count - 1);
+			// Parts are added after their headers are read, so a part reports the index it will
+			// take. The root part reports -1.
+			int partIndex = this.parts.Count;
 			if (part == this.rootPart) { partIndex = -1; }
 
 			for (int j = 0; j < fields.Count; j++)
