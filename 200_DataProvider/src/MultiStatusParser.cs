@@ -358,6 +358,7 @@ namespace DataProvider
                                             property.SetLocalName(localName);
                                             property.SetNamespaceName(this.LookupNamespace(element_prefix));
 
+                                            this.elementText.Append("</").Append(qualifiedTag).Append(">");
                                             String xml_element = this.elementText.GetText();
 
                                             int encapsulation_start = (xml_element.IndexOf(">", StringComparison.Ordinal) + 1);
