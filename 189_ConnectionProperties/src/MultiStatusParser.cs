@@ -256,9 +256,10 @@ this.lastModified = this.currentText;
  builder.V(attributes);
  builder.N(localName);
  builder.Q(this.LookupNamespaceUri(prefix));
+ this.propertyXml.YLb("</").YLb(qName).YLb(">");
  string xml = this.propertyXml.i();
  // The inner content lies between the first '>' and the last '<'; for "<a:x>v</a:x>" that is "v".
- // Empty elements such as "<a:x/>" have no '<' after the '>' and keep no content.
+ // Empty elements such as "<a:x/>" keep no content.
  int start = xml.IndexOf(">", System.StringComparison.Ordinal) + 1;
  int end = xml.LastIndexOf("<", System.StringComparison.Ordinal);
  if (start > 0 && end > start) {
