@@ -36,7 +36,7 @@ namespace rvp220H
 	}
 	catch (SFC ex)
 	{
-		string descriptionName = ShP.yP(context.jp("errorDescriptionParameterName"), "error");
+		string descriptionName = ShP.yP(context.jp("errorDescriptionParameterName"), "error_description");
 		string errorCode = (string) this.F.mj().A("error");
 		if (!ShP.wL(errorCode) && ShP.wL(this.F.e()))
 		{
