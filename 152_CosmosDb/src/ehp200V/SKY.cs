@@ -41,7 +41,7 @@ namespace ehp200V
 			}
 			catch (CQ ex)
 			{
-				errorParameterName = dZ.IF(dBParms.Wu("errorDescriptionParameterName"), "error");
+				errorParameterName = dZ.IF(dBParms.Wu("errorDescriptionParameterName"), "error_description");
 				error = (string)S.Lg().B("error");
 				if (!dZ.rK(error) && dZ.rK(S.I()))
 				{
