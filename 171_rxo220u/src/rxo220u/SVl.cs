@@ -36,7 +36,7 @@ namespace rxo220u
 			}
 			catch (Af ex)
 			{
-				descriptionParameter = pO.Qf(context.kc("errorDescriptionParameterName"), "error");
+				descriptionParameter = pO.Qf(context.kc("errorDescriptionParameterName"), "error_description");
 				error = (string)j.iQ().U("error");
 				k = pO.YF(error) || !pO.YF(j.l());
 				if (!k)
