@@ -34,7 +34,7 @@ internal class OAuthGetTokenAction : mI
 		}
 		catch (Ad ex)
 		{
-			errorDescriptionName = IF.Um(settings.HY("errorDescriptionParameterName"), "error");
+			errorDescriptionName = IF.Um(settings.HY("errorDescriptionParameterName"), "error_description");
 			error = (string)oauthClient.tf().o("error");
 			skip = IF.Uq(error) || !IF.Uq(oauthClient.b());
 			if (!skip)
