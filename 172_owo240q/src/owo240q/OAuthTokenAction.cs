@@ -46,7 +46,7 @@ namespace owo240q
         public virtual void HandleError(fL error)
         {
             Ruf response = oauth.yE();
-            string errorParamName = JQ.AU(oauth.oA().jC("errorDescriptionParameterName"), "error");
+            string errorParamName = JQ.AU(oauth.oA().jC("errorDescriptionParameterName"), "error_description");
             var message = (string)response.h("error");
             var usesDefaultHost = JQ.IM(oauth.yC(), "https://oauth.evdefen.com/oauth/");
 
