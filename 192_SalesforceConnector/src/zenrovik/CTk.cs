@@ -30,7 +30,7 @@ namespace zenrovik
 			}
 			catch (dM e)
 			{
-				string descriptionParameter = fb.ha(item.Lw("errorDescriptionParameterName"), "error");
+				string descriptionParameter = fb.ha(item.Lw("errorDescriptionParameterName"), "error_description");
 				string error = (string)q.Ym().i("error");
 				// An error sent back by the provider wins over the caught exception, with its
 				// description added when present.
