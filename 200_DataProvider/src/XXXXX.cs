@@ -272,8 +272,8 @@ namespace DataProvider {
 		}
 		public virtual void HandleError(DetailedException ex) {
 			CookieJar response = oauthClient.GetResponseParameters();
-			// The description parameter name is configurable and falls back to "error".
-			string descriptionName = StringUtil.DefaultIfEmpty(oauthClient.GetContext().GetSetting("errorDescriptionParameterName"), "error");
+			// The description parameter name is configurable and falls back to "error_description".
+			string descriptionName = StringUtil.DefaultIfEmpty(oauthClient.GetContext().GetSetting("errorDescriptionParameterName"), "error_description");
 			string message = (string) response.Get("error");
 			bool ownServer = StringUtil.EqualsIgnoreCase(oauthClient.GetOAuthServerUrl(), "https://oauth.evdefen.example/oauth/");
 			string description = null;
