@@ -587,12 +587,14 @@ namespace QueryRewriting {
         public override int GetKeyAlgorithmIndex() {
             if (keyEntries.Count > 0) {
                 KeyBag diag = ((PrivateKeyEntry) keyEntries[0]).KeyBag;
-                // Only the first key is examined, and it must be a KeyBag entry; a SecretKeyBag
-                // entry here has a null KeyBag.
-                byte[] encData = this.DecryptConstructed(diag.A());
+                // Only the first key is examined; a SecretKeyBag entry is used as it is.
+                PrivateKeyInfoReader privKeyDecoder = ((PrivateKeyEntry) keyEntries[0]).SecretBag;
+                if (diag != null) {
+                    byte[] encData = this.DecryptConstructed(diag.A());
 
-                PrivateKeyInfoReader privKeyDecoder = new PrivateKeyInfoReader();
-                privKeyDecoder.b(encData);
+                    privKeyDecoder = new PrivateKeyInfoReader();
+                    privKeyDecoder.b(encData);
+                }
 
                 this.keyAlgorithmOid = privKeyDecoder.a.U.H;
                 if (this.keyAlgorithmOid.Equals("1.2.840.113549.1.1.1"))
@@ -630,9 +632,10 @@ namespace QueryRewriting {
                     // Descrypt constructed octet strings
                     remainder = DecryptConstructed(retVal.KeyBag.A());
                 } else if (retVal.SecretBag != null) {
-                    // A secret bag is used as the decoder directly, so remainder stays null for
-                    // the EC and Edwards branches below.
+                    // A secret bag is used as the decoder directly; its encoding is kept for the
+                    // EC and Edwards branches below.
                     privKeyDecoder = retVal.SecretBag;
+                    remainder = StringHelper2.l(retVal.SecretBag.A());
                 }
 
                 if (privKeyDecoder == null) {
