@@ -745,10 +745,11 @@ namespace QueryRewriting
 									}
 									while (this.sendStream != null && (read = this.sendStream.oE(buffer, 0, buffer.Length)) > 0)
 									{
-										// Stops early when the link is down; the loop ends without
-										// an error status.
+										// Stops early with an error status when the link is down.
 										if (this.Ys() == false)
 										{
+											this.exitStatus = 204;
+											this.exitDescription = "Connection closed before the file was sent.";
 											break;
 										}
 										if (this.compressor == null)
