@@ -595,9 +595,11 @@ namespace Compression {
                       this.LogDebug("DI ModeZ enabled for sending file. ModeZLevel = " + this.GetCompressionLevel());
                     }
                     while ((this.reader != null) && ((cnt = this.reader.Cq(data, 0, data.Length)) > 0)) {
-                      // When tS() turns false the loop stops before this chunk is sent, and no
-                      // error is recorded.
+                      // When tS() turns false the loop stops before this chunk is sent, with an
+                      // error.
                       if (!this.tS()) {
+                        this.errorCode = 204;
+                        this.errorMessage = "Connection closed before the file was sent.";
                         break;
                       }
                       if (this.codec != null) {
