@@ -778,6 +778,8 @@ namespace alviNor
 											// connected (vvt returns !Hr()).
 											if (!Hr())
 											{
+												errorCode = 204;
+												errorMessage = "Connection closed before the file was sent.";
 												break;
 											}
 											noZlib = zlib == null;
