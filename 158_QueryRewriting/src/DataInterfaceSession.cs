@@ -798,10 +798,13 @@ namespace QueryRewriting
 										{
 											break;
 										}
-										// The loop stops quietly when the connection drops; an
-										// error is set only by exceptions.
+										// The loop stops with an error when the connection drops.
 										if (!IsConnected())
+										{
+											errorCode = 204;
+											errorMessage = "Connection closed before the file was sent.";
 											break;
+										}
 										if(compressor != null)
 										{
 											// The compressed result is kept apart from the read
