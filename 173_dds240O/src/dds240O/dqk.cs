@@ -837,6 +837,8 @@ this.LogDebug("DI ModeZ enabled for sending file. ModeZLevel = " + v());
 								
 bool connected = Vc();
 								if (!connected) {
+									errorCode = 204;
+									errorMessage = "Connection closed before the file was sent.";
 									break;
 								}
 
