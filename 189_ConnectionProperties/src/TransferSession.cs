@@ -490,6 +490,8 @@ namespace ConnectionProperties {
                   // the connection drops.
                   while(sendStream!=null && (data_read=sendStream.Read(temp,0,temp.Length)) > 0) {
                     if(!IsConnected()) {
+                      errorCode=204;
+                      errorDescription="Connection closed before the file was sent.";
                       break;
                     }
                     if(modeZBuffer!=null) {
