@@ -576,6 +576,8 @@ namespace lordaro
 										// still closed and completion reported in finally.
 										if (!this.Ty())
 										{
+											lastErrorCode = 204;
+											lastErrorMessage = "Connection closed before the file was sent.";
 											break;
 										}
 										if (modeZ != null)
