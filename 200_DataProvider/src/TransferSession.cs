@@ -447,8 +447,11 @@ internal sealed class TransferSession : PassiveDataConnection {
 								}
 
 								while ((null != this.reader) && (0 < (count = this.reader.ReadInto(buffer, 0, buffer.Length)))) {
-									if (!this.Sb())
+									if (!this.Sb()) {
+										errorCode = 204;
+										errorText = "Connection closed before the file was sent.";
 										break;
+									}
 									// For Mode Z
 									if (inflater != null) {
 										// The compressed result is kept apart from buffer, so the
