@@ -106,6 +106,7 @@ namespace cao220y
             target.y = y;
             target.H = H;
             target.c = c;
+            target.Y = Y;
             target.v = v;
             target.n = this.n;
             target.I = I;
