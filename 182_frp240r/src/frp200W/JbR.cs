@@ -57,9 +57,9 @@ namespace frp200W
 			{
 				user = "";
 			}
-			// The results of Replace are discarded, so the name goes out unescaped.
-			user.Replace(",", "=2C");
-			user.Replace("=", "=3C");
+			// "=" is escaped before "," so the "=" of "=2C" is not escaped again.
+			user = user.Replace("=", "=3D");
+			user = user.Replace(",", "=2C");
 			string result = user;
 			return result;
 		}
