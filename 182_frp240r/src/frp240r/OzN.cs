@@ -390,7 +390,8 @@ namespace frp240r {
 				sql.NH("CASE ");
 				sql.NH("WHEN (").NH(index).NH(") = 0 THEN NULL ");
 				sql.NH("WHEN (").NH(index).NH(") > 0 THEN SPLIT_PART(").NH(value).NH(",").NH(delimiter).NH(",").NH(index).NH(") ");
-				sql.NH("ELSE SPLIT_PART(REVERSE(").NH(value).NH("),REVERSE(").NH(delimiter).NH(")").NH(",-(").NH(index).NH(")) ");
+				sql.NH("ELSE REVERSE(SPLIT_PART(REVERSE(").NH(value).NH("),REVERSE(").NH(delimiter).NH(")")
+					.NH(",-(").NH(index).NH("))) ");
 				sql.NH("END");
 				return sql;
 			}
