@@ -737,8 +737,8 @@ namespace fpp220m
 
         /// <summary>
         /// Parses a "{a,b,c}" array literal. Empty entries become $1, $2 and so on, counted among
-        /// the unnamed entries only. For example, "{x,,y,}" gives x, $1, y, $2. The result length
-        /// follows the literal, not count.
+        /// the unnamed entries only. For example, "{x,,y,}" gives x, $1, y, $2. The result holds at
+        /// least count entries.
         /// </summary>
         private string[] ParseArgumentNames(int count, string names)
         {
@@ -765,13 +765,13 @@ namespace fpp220m
                 return DefaultArgumentNames(count);
             }
 
-            count = parts.Length;
+            count = System.Math.Max(count, parts.Length);
             string[] result = new string[count];
             int unnamedIndex = 1;
 
             for (int i = 0; i < count; i++)
             {
-                string name = parts[i];
+                string name = i < parts.Length ? parts[i] : "";
 
                 if (ve.gF(name))
                 {
