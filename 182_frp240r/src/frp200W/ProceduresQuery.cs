@@ -241,11 +241,11 @@ namespace frp200W
             {
                 return DefaultArgumentNames(count);
             }
-            string[] result = new string[parts.Length];
+            string[] result = new string[System.Math.Max(count, parts.Length)];
             int unnamed = 1;
-            for (int index = 0; index < parts.Length; index++)
+            for (int index = 0; index < result.Length; index++)
             {
-                string part = parts[index];
+                string part = index < parts.Length ? parts[index] : "";
                 if (bV.yb(part))
                 {
                     part = "$" + unnamed++;
