@@ -730,7 +730,8 @@ internal class B2Client : ApiClientBase, IB2Listener, IAuthProvider, IB2Session 
         TextBuffer url = new TextBuffer();
         // Paging continues only when the same list kind as last time is requested and a cursor
         // exists. Switching list kinds starts from the beginning.
-        bool continuing = (this.lastListKind == kind) && (((kind == 2) && (this.continuationToken.K() > 0)) || (this.nextFileCursor.K() > 0));
+        bool continuing = (this.lastListKind == kind)
+            && ((kind == 2) ? (this.continuationToken.K() > 0) : (this.nextFileCursor.K() > 0));
         // A key restricted to a name prefix supplies that prefix when the caller has not set one.
         if ((this.T(this.accountInfo.m()) > 0) && (this.namePrefix.K() == 0)) {
             this.namePrefix.U(this.accountInfo.m());
