@@ -830,7 +830,7 @@ namespace fi240Q {
         /// </summary>
         private void ListFiles(int kind, string bucketId) {
             IGF url = new IGF();
-            bool resume = lastListKind == kind && (kind == 2 && versionMarker.y() > 0 || nextMarker.y() > 0);
+            bool resume = lastListKind == kind && (kind == 2 ? versionMarker.y() > 0 : nextMarker.y() > 0);
             // When the key is restricted to a name prefix and no prefix is given, the key's prefix
             // is used so the listing stays inside what the key may read.
             if (Mcf(account.g()) > 0 && prefix.y() == 0) {
