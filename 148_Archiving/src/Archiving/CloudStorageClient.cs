@@ -969,7 +969,8 @@ namespace Archiving
 		private void ListFiles(int mode, string bucketId)
 		{
 			TextBuffer url = new TextBuffer();
-			bool continuing = this.lastListMode == mode && (mode == 2 && this.nextVersionMarker.j() > 0 || this.nextMarker.j() > 0);
+			bool continuing = this.lastListMode == mode
+				&& (mode == 2 ? this.nextVersionMarker.j() > 0 : this.nextMarker.j() > 0);
 			// When the account key is restricted to a name prefix and no prefix was set, the
 			// allowed prefix is used. This keeps the listing inside the scope the key allows.
 			bool keepPrefix = base.b(this.accountState.GetSortText()) <= 0 || this.namePrefix.j() != 0;
