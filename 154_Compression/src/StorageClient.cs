@@ -1048,7 +1048,7 @@ namespace Compression
 			// mode. Switching between names, versions and unfinished files always starts from the
 			// beginning. Version listing resumes from nextFileKey, which stores "name<#[|]#>id";
 			// the other modes use startPosition.
-			bool continuing = lastListMode == mode && ((mode == 2 && nextFileKey.a() > 0) || startPosition.a() > 0);
+			bool continuing = lastListMode == mode && (mode == 2 ? nextFileKey.a() > 0 : startPosition.a() > 0);
 			CertificateInfo keyParts;
 			// When the key is restricted to a name prefix and no prefix is set, the allowed prefix
 			// is used, so the listing stays within the key's scope.
