@@ -954,7 +954,7 @@ namespace dds240O
         private void ListFileEntries(int kind, string bucketId)
         {
             WLk url = new WLk();
-            bool continuing = (lastListKind == kind && ((kind == 2 && versionMarker.l() > 0) || marker.l() > 0));
+            bool continuing = (lastListKind == kind && (kind == 2 ? versionMarker.l() > 0 : marker.l() > 0));
 
             // When the key is restricted to a name prefix, that prefix is used whenever the caller
             // did not set one, so the listing stays within what the key allows.
