@@ -761,7 +761,7 @@ private void ListFiles(int mode, string bucketId)
 dOA url = new dOA();
 // Paging resumes only when the previous call used the same list mode and left a marker. Mode 2
 // uses its own combined name/id marker.
-bool resume = lastListMode == mode && (mode == 2 && nextVersionMarker.e() > 0 || nextMarker.e() > 0);
+bool resume = lastListMode == mode && (mode == 2 ? nextVersionMarker.e() > 0 : nextMarker.e() > 0);
 IWQ marker;
 // A key restricted to a name prefix forces that prefix when none is set, since the server rejects
 // listings outside it.
