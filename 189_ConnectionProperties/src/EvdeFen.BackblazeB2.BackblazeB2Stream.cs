@@ -873,7 +873,8 @@ namespace ConnectionProperties
 			TextBuilder url = new TextBuilder();
 			// A listing continues from the saved key only when the previous listing was of the
 			// same kind and a key is present. Any other call starts from the beginning.
-			bool continuing = lastListKind == kind && ((kind == 2 && versionPaginationKey.H() > 0) || paginationKey.H() > 0);
+			bool continuing = lastListKind == kind
+				&& (kind == 2 ? versionPaginationKey.H() > 0 : paginationKey.H() > 0);
 			// A name prefix that comes with the authorization is used when the caller set none.
 			if (V(accountInfo.GetFourth()) > 0 && namePrefix.H() == 0)
 			{
