@@ -18,6 +18,7 @@ namespace QueryEngine
 		/// </summary>
 		public void oz(RequestContext2 j)
 		{
+			rows = new TypedList<ColumnSpec2>();
             ColumnSpec2 v = SchemaFactory.CreateReader();
 			StringUtil.Sj(j.Nm(), v, false);
 			v.HU("FromRecordsAffected", "true");
