@@ -298,6 +298,7 @@ namespace ConnectionProperties
 				signedData.idz.S.o = "1.2.840.113549.1.7.1";
 				signedData.idz.S.L(false);
 				signedData.idz.W.L(false);
+				contentInfo.S.o = "1.2.840.113549.1.7.2";
 			}
 			CertNode node = new CertNode();
 			CmsSigner content = new CmsSigner();
