@@ -287,6 +287,7 @@ namespace fi230D
 				signedData.T.E.fjd = "1.2.840.113549.1.7.1";
 				signedData.T.E.V(false);
 				signedData.T.U.V(false);
+				pkcs7.E.fjd = "1.2.840.113549.1.7.2";
 			}
 			sHf cert = new sHf();
 			sHM parsed = new sHM();
