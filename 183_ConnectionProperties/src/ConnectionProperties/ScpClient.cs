@@ -281,11 +281,12 @@ namespace ConnectionProperties
         /// </summary>
         private void PerformAction(int newAction)
         {
-            // previousAction is read before the lock and put back in finally, so action returns to
+            // previousAction is read under the lock and put back in finally, so action returns to
             // its earlier value even when the action fails.
-            int previousAction = action;
+            int previousAction;
             lock (SyncRoot)
             {
+                previousAction = action;
                 // Interrupt is allowed while busy, so it is checked before the busy test.
                 if (newAction == 0)
                 {
@@ -977,9 +978,10 @@ namespace ConnectionProperties
                             // Applies the time from the last "T" line to the file; it is skipped
                             // when the output is a stream.
                             UpdateFileTime(currentLocalPath, false);
-                            // Code 201 stored during the file is rethrown after cleanup, ending
-                            // the whole download.
-                            if (((ConfigurableBase)this).PendingError != null && ((ConfigurableBase)this).PendingError.w() == 201)
+                            // Code 201, or any error in a single-file download, stored during the
+                            // file is rethrown after cleanup, ending the whole download.
+                            if (((ConfigurableBase)this).PendingError != null
+                                && (((ConfigurableBase)this).PendingError.w() == 201 || !multipleFiles))
                             {
                                 throw ((ConfigurableBase)this).PendingError;
                             }
