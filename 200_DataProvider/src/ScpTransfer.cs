@@ -288,10 +288,11 @@ namespace DataProvider
 		/// </summary>
 		private void RunAction(int action)
 		{
-			int previousAction = currentAction;
+			int previousAction;
 
 			lock (((ByteConstants)this).P)
             {
+				previousAction = currentAction;
 				// Action 0 (Pump) cancels instead of starting anything; it passes the busy check
 				// because it returns first.
 				if (action == ActionNone)
@@ -876,10 +877,9 @@ namespace DataProvider
                             // last T line; it does nothing when the output is a caller's stream.
                             UpdateFileTime(currentLocalPath, false); // Preserve file time
 
-                            // Only code 201 aborts the whole download after the file is closed;
-                            // other parked errors carry over to the next loop pass, where
-                            // HandleError decides.
-                            if (ekk != null && ekk.U() == 201)
+                            // Code 201, or any error in a single-file download, aborts the whole
+                            // download after the file is closed.
+                            if (ekk != null && (ekk.U() == 201 || !multipleFiles))
                                 throw ekk;
                         }
                     }
