@@ -1039,7 +1039,7 @@ namespace QueryRewriting
 		
 		private void  RunAction(int action)
 		{
-			int previousAction = currentAction;
+			int previousAction;
 			
 			TlsBuffer request, response;
 			string path;
@@ -1047,6 +1047,7 @@ namespace QueryRewriting
 			
 			lock(erc)
 			{
+				previousAction = currentAction;
 				if (action == 0)
 				{
 					DisconnectSession();
