@@ -1366,10 +1366,11 @@ namespace fendavel
 
         private void RunAction(int ab)
         {
-            int previousAction = currentAction;
+            int previousAction;
             bool disregard;
             lock (((EUD) this).g)
             {
+                previousAction = currentAction;
                 disregard = ab != 0;
                 if (!disregard)
                 {
