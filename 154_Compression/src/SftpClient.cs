@@ -1020,8 +1020,9 @@ namespace Compression {
 			// The previous action is restored in the finally block. Nested calls, such as the
 			// auto-connect through StartAction(1), therefore return the outer action to its own
 			// state.
-			int previousAction = currentAction;
+			int previousAction;
 			lock (ekt) {
+				previousAction = currentAction;
 				if (action == 0) {
 					WaitForConnection();
 					return;
