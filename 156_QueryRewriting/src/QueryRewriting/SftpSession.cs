@@ -1718,10 +1718,11 @@ namespace QueryRewriting
         /// <param name="action">Action code to perform.</param>
         private void PerformAction(int action)
         {
-            int previousAction = currentAction;
+            int previousAction;
 
             lock (((CryptoSettings)this).x)
             {
+                previousAction = currentAction;
                 if (action == CTX_IDLE)
                 {
                     this.FlushOutput();
