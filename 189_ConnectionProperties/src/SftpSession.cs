@@ -1050,9 +1050,10 @@ namespace ConnectionProperties
 
         private void ExecuteAction(int action)
         {
-            int previousAction = this.currentAction;
+            int previousAction;
             lock (this.dxr)
             {
+                previousAction = this.currentAction;
                 if (action == 0)
                 {
                     this.WaitUntilIdle();
