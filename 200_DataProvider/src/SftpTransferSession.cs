@@ -1094,9 +1094,10 @@ namespace DataProvider
     /// </summary>
     private void RunAction(int action)
     {
-      int previousAction = currentAction;
+      int previousAction;
       lock (((ByteConstants)this).P)
       {
+        previousAction = currentAction;
         if (action == 0)
         {
           CloseConnection();
