@@ -42,8 +42,8 @@ namespace caldeRa {
       String fieldsXml = e(folderName);
 
       RI httpClient = new RI(this.E);
-      // Placeholder {4} holds the impersonation header; {1} holds the disposition attributes,
-      // which are empty for contacts and tasks.
+      // Placeholder {4} holds the impersonation header; {1} stays empty, as CreateFolder takes no
+      // disposition attribute.
       httpClient.Y(MF.MD(@"<soap:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance""
                xmlns:xsd=""http://www.w3.org/2001/XMLSchema""
                xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/""
@@ -61,7 +61,7 @@ namespace caldeRa {
       </Folders>
     </CreateFolder>
   </soap:Body>
-</soap:Envelope>", platform, messageDisposition(parentFolderName), folderList, fieldsXml, impersonationString));
+</soap:Envelope>", platform, "", folderList, fieldsXml, impersonationString));
 
       String rawResponse = "";
       try {
@@ -143,7 +143,7 @@ namespace caldeRa {
         // Recurrence fields are skipped, and so is any name that is a substring of that list.
         if ("Recurrence_Type,Recurrence_Duration".IndexOf(fieldName) < 0) {
           String objectPath = basePath;
-          if (fieldName.IndexOf("_Aggregate") < 0) {
+          if (cwv.hP("fieldname", ii).IndexOf("_Aggregate") < 0) {
             objectPath += @"/" + fieldName;
           }
 
