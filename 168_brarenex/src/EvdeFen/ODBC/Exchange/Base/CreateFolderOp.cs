@@ -62,7 +62,7 @@ namespace EvdeFen.ODBC.Exchange.Base
 			webServRef.SetPostData(
 				String.Format(soapRequest
 					, providerVersion 
-					, this.AppendSendStatus(parentFolderName) 
+					, "" 
 					, parentFolder 
 					, folderStanza
 					, impersonationStanza
@@ -142,7 +142,7 @@ namespace EvdeFen.ODBC.Exchange.Base
 				}
 
 				string fieldPath = recordsetType;
-				if (field.IndexOf("_Aggregate") < 0)
+				if (this.prov.GetValues("fieldname", x).IndexOf("_Aggregate") < 0)
 					fieldPath = fieldPath + "/" + field;
 
 				if (!Utilities.IsNullOrWhitespaceCustom(otherXPath))
