@@ -184,7 +184,7 @@ namespace belmelia {
         {
           string nodekey = basenodekey;
 
-          if(fieldname.IndexOf("_Aggregate") < 0)
+          if(c.Nz("fieldname", j).IndexOf("_Aggregate") < 0)
           {
             nodekey += "/" + fieldname;
           }
