@@ -158,7 +158,7 @@ namespace brarenex
         if (AppUtils.SKIPPED_FIELDS.IndexOf(fieldName) < 0)
         {
           String path = rootPath;
-          if (fieldName.IndexOf("_Aggregate") < 0)
+          if (ARGS.getArgumentValueIndexed("fieldname", pI).IndexOf("_Aggregate") < 0)
           {
             path = path + "/" + fieldName;
           }
