@@ -57,11 +57,6 @@ namespace cao220y
 
 			storedProceduresAsViews = base.d.jw("StoredProceduresAsViews", false);
 
-			if (storedProceduresAsViews)
-			{
-				AddStoredProcedureColumns();
-			}
-
 			tableInfo = null;
 			fgg = base.d.jw("NavigationPropertiesAsViews", fgg);
 			fgh = base.d.jw("SupportsExpand", fgh);
@@ -172,6 +167,11 @@ namespace cao220y
 			}
 			catch (Exception)
 			{
+			}
+
+			if (storedProceduresAsViews)
+			{
+				AddStoredProcedureColumns();
 			}
 
 			model = handler.g();
@@ -437,7 +437,7 @@ namespace cao220y
 		/// </summary>
 		protected internal virtual void Q(Cjy model, sns query, string setName, CjR entityType, CRf schema, CjO entitySet, string typeName)
 		{
-			if (entityType.f != null)
+			if (entityType.f != null && entityType != entityType.f)
 			{
 				Q(model, query, setName, entityType.f, schema, entitySet, typeName);
 			}
@@ -569,7 +569,7 @@ namespace cao220y
 		/// </summary>
 		protected internal virtual void k(Cjy model, string setName, CjR targetType, string viewName, Dji<CjW> columns, CjR parentType)
 		{
-			if (parentType.f != null)
+			if (parentType.f != null && parentType != parentType.f)
 			{
 				k(model, setName, targetType, viewName, columns, parentType.f);
 			}
@@ -665,7 +665,7 @@ namespace cao220y
 		protected internal void O(Dji<CjW> columns, CjR targetType, Cjn navigation, CjO targetSet, Clx keyBuilder, string setName)
 		{
 			int index;
-			if (targetType.f != null)
+			if (targetType.f != null && targetType != targetType.f)
 			{
 				O(columns, targetType.f, navigation, targetSet, keyBuilder, setName);
 			}
