@@ -48,10 +48,6 @@ namespace obdevan
 				this.det = base.c.YW("IncludeLinkedColumns", this.det);
 			}
 			bool proceduresAsViews = base.c.YW("StoredProceduresAsViews", false);
-			if (proceduresAsViews)
-			{
-				this.LoadStoredProcedureViews();
-			}
 			gaY table = null;
 			this.deo = base.c.YW("NavigationPropertiesAsViews", this.deo);
 			this.der = base.c.YW("SupportsExpand", this.der);
@@ -159,6 +155,10 @@ namespace obdevan
 			}
 			catch (Exception)
 			{
+			}
+			if (proceduresAsViews)
+			{
+				this.LoadStoredProcedureViews();
 			}
 			deY model = schemaReader.t();
 			// With no type and no set filter, every entity set is emitted; a navigation table with
@@ -508,7 +508,7 @@ namespace obdevan
 		/// </summary>
 		protected internal virtual void s(deY model, Uqm context, string entitySetName, deL entityType, dsg schema, deN entitySet, string entityTypeName)
 		{
-			bool hasBaseType = entityType.G != null;
+			bool hasBaseType = entityType.G != null && entityType != entityType.G;
 			if (hasBaseType)
 			{
 				this.s(model, context, entitySetName, entityType.G, schema, entitySet, entityTypeName);
@@ -737,7 +737,7 @@ namespace obdevan
 		/// </summary>
 		protected internal virtual void h(deY model, string parentSetName, deL targetType, string viewName, geN<deq> columns, deL parentType)
 		{
-			bool hasBaseType = parentType.G != null;
+			bool hasBaseType = parentType.G != null && parentType != parentType.G;
 			if (hasBaseType)
 			{
 				this.h(model, parentSetName, targetType, viewName, columns, parentType.G);
@@ -860,7 +860,7 @@ namespace obdevan
 		/// </summary>
 		protected internal void J(geN<deq> columns, deL targetType, deb navigation, deN targetSet, Uhg builder, string entitySetName)
 		{
-			bool hasBaseType = targetType.G != null;
+			bool hasBaseType = targetType.G != null && targetType != targetType.G;
 			if (hasBaseType)
 			{
 				this.J(columns, targetType.G, navigation, targetSet, builder, entitySetName);
