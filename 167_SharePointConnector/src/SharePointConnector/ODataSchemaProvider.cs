@@ -58,10 +58,6 @@ namespace SharePointConnector {
 
       bool proceduresAsViews = base.Connection.GetBool("StoredProceduresAsViews", false);
 
-      if (proceduresAsViews) {
-        AddProcedureViews();
-      }
-
       BatchRequest table = null;
 
       this.navigationPropertiesAsViews = base.Connection.GetBool("NavigationPropertiesAsViews", this.navigationPropertiesAsViews);
@@ -164,6 +160,10 @@ namespace SharePointConnector {
           }
         }
       } catch (System.Exception ex) {
+      }
+
+      if (proceduresAsViews) {
+        AddProcedureViews();
       }
 
       EdmModel model = command.GetModel();
@@ -516,7 +516,7 @@ namespace SharePointConnector {
     /// </summary>
     protected internal virtual void AddParentColumns(EdmModel model, string setName, EntityType target, string viewName, ColumnList<KeyValueEntry> columns, EntityType parentType) {
 
-      if (parentType.BaseType != null) {
+      if (parentType.BaseType != null && (object)parentType != (object)parentType.BaseType) {
         this.AddParentColumns(model, setName, target, viewName, columns, parentType.BaseType);
       }
 
@@ -603,7 +603,7 @@ namespace SharePointConnector {
     /// </summary>
     protected internal void AddNavigationKeyColumns(ColumnList<KeyValueEntry> columns, EntityType target, NavigationProperty navigation, EntitySet targetSet, TextBuffer keyBuffer, string setName) {
 
-      if (target.BaseType != null) {
+      if (target.BaseType != null && (object)target != (object)target.BaseType) {
         this.AddNavigationKeyColumns(columns, target.BaseType, navigation, targetSet, keyBuffer, setName);
       }
 
