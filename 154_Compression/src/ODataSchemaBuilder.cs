@@ -42,9 +42,6 @@ namespace Compression {
         IncludeLinkedColumns = Connection.VO("IncludeLinkedColumns", IncludeLinkedColumns);
       }
       bool proceduresAsViews = Connection.VO("StoredProceduresAsViews", false);
-      if (proceduresAsViews) {
-        AddProcedureColumns();
-      }
       ODataRequest table = null;
       UseNavigationViews = Connection.VO("NavigationPropertiesAsViews", UseNavigationViews);
       SupportsExpand = Connection.VO("SupportsExpand", SupportsExpand);
@@ -119,6 +116,9 @@ namespace Compression {
           }
         }
       } catch (System.Exception) {
+      }
+      if (proceduresAsViews) {
+        AddProcedureColumns();
       }
       RecordEntry schema = procedure.GetCurrentConnection();
       // With no parent, all entity sets are written. With both a parent table and a parent set,
@@ -419,7 +419,7 @@ namespace Compression {
     /// columns are turned on, and they are not keys.
     /// </summary>
     protected internal virtual void AddNavigationParentColumns(RecordEntry schema, string setName, SchemaElement targetType, string viewName, RowList<EdmPropertyInfo> columns, SchemaElement parentType) {
-      if (parentType.Parent != null) {
+      if (parentType.Parent != null && (object)parentType != (object)parentType.Parent) {
         AddNavigationParentColumns(schema, setName, targetType, viewName, columns, parentType.Parent);
       }
       foreach (SortableEntry property in parentType.Properties) {
@@ -488,7 +488,7 @@ namespace Compression {
     /// "Customer_ID". These names do not go through MakeUniqueName.
     /// </summary>
     protected internal void AddNavigationKeyColumns(RowList<EdmPropertyInfo> columns, SchemaElement entityType, SortableEntry2 binding, CaseInsensitiveNameComparer targetSet, DecimalBuilder keyBuilder, string setName) {
-      if (entityType.Parent != null) {
+      if (entityType.Parent != null && (object)entityType != (object)entityType.Parent) {
         AddNavigationKeyColumns(columns, entityType.Parent, binding, targetSet, keyBuilder, setName);
       }
       for (int index = 0; entityType != null && index < entityType.Properties.l(); index++) {
