@@ -44,10 +44,6 @@ namespace cjo240E
 			dtn = drh.Km("IncludeDerivedColumns", dtn);
 			dti = drh.Km("IncludeLinkedColumns", dti);
 			bool proceduresAsViews = drh.Km("StoredProceduresAsViews", false);
-			if (proceduresAsViews)
-			{
-				this.AddStoredProcedureParameters();
-			}
 			
 			dEt table = null;
 			dtg = drh.Km("NavigationPropertiesAsViews", dtg);
@@ -182,6 +178,10 @@ namespace cjo240E
 			}
 			catch (Exception)
 			{
+			}
+			if (proceduresAsViews)
+			{
+				this.AddStoredProcedureParameters();
 			}
 			
 			Uwk model = modelBuilder.H();
@@ -643,7 +643,7 @@ namespace cjo240E
 		/// </summary>
 		protected internal virtual void G(Uwk model, string parentTable, UAN targetType, string viewName, QEt<Uwl> columns, UAN parentType)
 		{
-			if (parentType.K != null)
+			if (parentType.K != null && (object) parentType != (object) parentType.K)
 			{
 				this.G(model, parentTable, targetType, viewName, columns, parentType.K);
 			}
@@ -736,7 +736,7 @@ namespace cjo240E
 		/// </summary>
 		protected internal void h(QEt<Uwl> columns, UAN targetType, UwQ navigation, UAb targetSet, UIU builder, string tableName)
 		{
-			if (targetType.K != null)
+			if (targetType.K != null && (object) targetType != (object) targetType.K)
 			{
 				this.h(columns, targetType.K, navigation, targetSet, builder, tableName);
 			}
