@@ -1090,6 +1090,8 @@ namespace frp200W
                 text = builder.H();
             }
             connection.IX("BEGIN");
+            try
+            {
             PHR sql = new PHR("DECLARE __cdataschemaonly CURSOR FOR (");
             sql.vR(text).vR(")");
             connection.IX(sql.ToString());
@@ -1100,6 +1102,12 @@ namespace frp200W
             connection.IX("COMMIT");
             TE result = schema;
             return result;
+            }
+            catch
+            {
+            connection.IX("ROLLBACK");
+            throw;
+            }
         }
     }
 }
