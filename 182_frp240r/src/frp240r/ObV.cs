@@ -30,6 +30,8 @@ namespace frp240r
                 query = writer.I();
             }
             connection.z("BEGIN");
+            try
+            {
             OKc sql = new OKc("DECLARE __cdataschemaonly CURSOR FOR (");
             sql.NH(query).NH(")");
             connection.z(sql.ToString());
@@ -39,9 +41,14 @@ namespace frp240r
             sql.NH(" FROM __cdataschemaonly;");
             query = sql.ToString();
             El result = connection.x(connection, statement, query, new TOV(), mode, true);
-            // Skipped if the fetch throws, which leaves the opened transaction to the caller.
             connection.z("COMMIT");
             return result;
+            }
+            catch
+            {
+            connection.z("ROLLBACK");
+            throw;
+            }
         }
     }
 }
