@@ -20,7 +20,7 @@ namespace frp240r {
 			try {
 				while (fieldIterator.MoveNext())
 				{
-					JbG f = fieldIterator.get_Current();
+					JbG f = fieldIterator.Current;
 					if (first) sql.NH(",");
 					// Each key column name is passed through OlS.P and wrapped in double quotes.
 					sql.NH('"').NH(OlS.P(f.I())).NH('"');
