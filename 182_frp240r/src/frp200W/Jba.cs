@@ -35,7 +35,7 @@ namespace frp200W
 			{
 				while (enumerator.MoveNext())
 				{
-					Uoo column = enumerator.get_Current();
+					Uoo column = enumerator.Current;
 					if (hasPrevious)
 					{
 						builder.vR(",");
