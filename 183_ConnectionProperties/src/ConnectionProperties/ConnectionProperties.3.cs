@@ -31,7 +31,7 @@ private Hl7Node ReadLoop(Hl7Node a,XmlElement h){Hl7Group o=new Hl7Group();o.Set
 /// </summary>
 private ComplexElement ReadSegment(Hl7Node a,XmlElement h){ComplexElement o=new ComplexElement();o.SetTag(GetAttribute(h,"name"));o.SetMinOccurs(GetMinOccurs(h));o.SetMaxOccurs(GetMaxOccurs(h));o.SetText(GetNotes(h));XmlElement p=h.SelectElement("complexType/sequence");for(XmlElement q=p.GetFirstChild();q!=null;q=q.GetNextSibling()){if(q.GetLocalName().Equals("element")){o.AddElement(ReadElement(q));}}ReadSegmentRules(o,h);a.AddChild(o);return o;}
 private void ReadSegmentRules(ComplexElement a,XmlElement h){XmlElement o=GetRecordInfo(h);if(o==null){return;}for(XmlElement p=o.GetFirstChild();p!=null;p=p.GetNextSibling()){if(p.GetLocalName().Equals("Rule")){a.AddRule(ReadRule(p));}}}
-private XmlElement GetRecordInfo(XmlElement a){HeaderParser h=new HeaderParser("annotation/appInfo/recordInfo","/");XmlElement o=a.SelectElement(h);return o;}
+private XmlElement GetRecordInfo(XmlElement a){HeaderParser h=new HeaderParser("annotation/appinfo/recordInfo","/");XmlElement o=a.SelectElement(h);return o;}
 /// <summary>
 /// The qualifier attribute is added as the first subject, ahead of any nested Subject names.
 /// </summary>
