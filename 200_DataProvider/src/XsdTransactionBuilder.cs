@@ -177,7 +177,7 @@ namespace DataProvider
 
 		private ElementDefinition FindRecordInfo(ElementDefinition element)
 		{
-			PathSegment expression = new PathSegment("annotation/appInfo/recordInfo", "/");
+			PathSegment expression = new PathSegment("annotation/appinfo/recordInfo", "/");
 			return element.q(expression);
 		}
 
