@@ -180,8 +180,7 @@ namespace ConnectionProperties
 		}
 		private ElementNode get_appinfo_recordInfo(ElementNode T)
 		{
-			// This path is spelled "appInfo", while notes() and DataAtom look under "appinfo".
-			StatusLineReader ath_xp = new StatusLineReader("annotation/appInfo/recordInfo", "/");
+			StatusLineReader ath_xp = new StatusLineReader("annotation/appinfo/recordInfo", "/");
 			ElementNode t = T.F(ath_xp);
 			return t;
 		}
