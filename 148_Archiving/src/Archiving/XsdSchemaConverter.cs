@@ -157,11 +157,10 @@ namespace Archiving {
         }
 
         /// <summary>
-        /// Rules live under annotation/appInfo/recordInfo (capital I); GetNotes looks under appinfo
-        /// (lower case), so the two paths are matched separately.
+        /// Rules live under annotation/appinfo/recordInfo, the same path GetNotes uses.
         /// </summary>
         private FeedNode FindRecordInfo(FeedNode node) {
-            PathSegment path = new PathSegment("annotation/appInfo/recordInfo", "/");
+            PathSegment path = new PathSegment("annotation/appinfo/recordInfo", "/");
             FeedNode recordInfo = node.n(path);
             return recordInfo;
         }
