@@ -70,14 +70,17 @@ namespace QueryEngine
                 bigBlock = new byte[2048];
 
 
+                // The bytes are collected first and decoded together so no multi-byte character is split.
+                System.IO.MemoryStream collected = new System.IO.MemoryStream();
                 while ((numOfBytesRead = inputStream.QO(bigBlock)) != -1)
                 {
 
-                    string encodedBytes = ByteConverter.i(bigBlock, 0, numOfBytesRead);
-
-                    parser.U(encodedBytes);
+                    collected.Write(bigBlock, 0, numOfBytesRead);
 
                 }
+                byte[] allBytes = collected.ToArray();
+                string encodedBytes = ByteConverter.i(allBytes, 0, allBytes.Length);
+                parser.U(encodedBytes);
 
                 if (parser.t() != null)
                 {
