@@ -41,11 +41,15 @@ namespace dxo150O {
     file = (LxZ) fileService.pH(path, "r", false);
 
     reader = new LDi(context);
+    // The bytes are collected first and decoded together so no multi-byte character is split.
+    System.IO.MemoryStream collected = new System.IO.MemoryStream();
     while ((byteRead = file.Hy(buffer)) != -1)
     {
-     string bodystr = LkD.c(buffer, 0, byteRead);
-     reader.R(bodystr);
+     collected.Write(buffer, 0, byteRead);
     }
+    byte[] all = collected.ToArray();
+    string bodystr = LkD.c(all, 0, all.Length);
+    reader.R(bodystr);
 
     if (reader.h() != null)
     {
