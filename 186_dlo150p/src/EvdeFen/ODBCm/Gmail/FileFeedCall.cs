@@ -51,8 +51,12 @@ namespace EvdeFen.ODBCm.Gmail
           stream = (IFileStream)fileService.Open(fileName, "r", false);
           parser = new FeedParser(context);
 
+          // The bytes are collected first and decoded together so no multi-byte character is split.
+          var collected = new MemoryStream();
           while ((read = stream.Read(buffer)) != -1)
-            parser.Parse(TextCodec.GetString(buffer, 0, read));
+            collected.Write(buffer, 0, read);
+          var all = collected.ToArray();
+          parser.Parse(TextCodec.GetString(all, 0, all.Length));
 
           if (parser.ErrorCode() != null)
             throw new ScriptException(parser.ErrorCode(), parser.ErrorMessage());
