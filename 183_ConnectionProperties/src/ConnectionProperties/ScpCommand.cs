@@ -273,6 +273,23 @@ namespace ConnectionProperties
 					{
 						if ( ( base.M != null && !base.M.BY() ) || Ry() || base.M.a() )
 						{
+							// A body cut short by a lost connection is reported; the output file is closed.
+							if ( receivingData && lch == null && !base.M.a() )
+							{
+								lch = new PgpException( 1001,
+									"Encountered error while waiting for packet: server disconnected." );
+								base.M.g( B, lch.w(), lch.N() );
+							}
+							lock (lcg)
+							{
+								if ( outputStream != null )
+								{
+									try { outputStream.Ymp(); } catch ( IOException ) { }
+									if ( ownsOutput ) { try { outputStream.Yml(); } catch ( IOException ) { } }
+									outputStream = null;
+								}
+							}
+							receivingData = false;
 							break;
 						}
 
