@@ -376,7 +376,26 @@ namespace Archiving {
             {
                 // end of transaction
                 if ((base.session != null && !base.session.IsConnected()) || this.IsChannelClosed() || base.session.IsClosing())
+                {
+                    // A body cut short by a lost connection is reported; the output file is closed.
+                    if (receivingData && this.lastError == null && !base.session.IsClosing())
+                    {
+                        this.lastError = new ProtocolException(1001,
+                            "Encountered error while waiting for packet: server disconnected.");
+                        base.session.ReportStatus(base.requestId, this.lastError.GetCode(),
+                            this.lastError.GetMessage());
+                    }
+                    lock(base.syncRoot) {
+                        if (this.outputStream != null) {
+                            try { this.outputStream.Flush(); } catch (System.IO.IOException) {}
+                            if (this.createdLocalFile)
+                                try { this.outputStream.Close(); } catch (System.IO.IOException) {}
+                            this.outputStream = null;
+                        }
+                    }
+                    receivingData = false;
                     break;
+                }
 
                 if (this.lastError != null)
                 {
