@@ -348,6 +348,21 @@ namespace Compression {
       do {
         // Stop looping once the sink reports the link is down or closed, or Tp() is true.
         if ((scpSink != null && !scpSink.tS()) || Tp() || scpSink.IsClosed()) {
+          // A body cut short by a lost connection is reported; the output file is closed.
+          if (receivingData && lastError == null && !scpSink.IsClosed()) {
+            lastError = new PgpException(1001, "Encountered error while waiting for packet: server disconnected.");
+            scpSink.ReportLog(base.W, lastError.y(), lastError.o());
+          }
+          lock (syncLock) {
+            if (null != currentStream) {
+              try { currentStream.ZZ(); } catch (System.IO.IOException) { }
+              if (createdLocalFile) {
+                try { currentStream.ZA(); } catch (System.IO.IOException) { }
+              }
+              currentStream = null;
+            }
+          }
+          receivingData = false;
           break;
         }
 
