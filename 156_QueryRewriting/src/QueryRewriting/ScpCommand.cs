@@ -254,6 +254,26 @@ namespace QueryRewriting
 			{
 				if ((c != null && !c.Bj()) || BE() || c.A())
 				{
+					// A body cut short by a lost connection is reported; the output file is closed.
+					if (receivingData && lox == null && !c.A())
+					{
+						lox = new PgpException(1001,
+							"Encountered error while waiting for packet: server disconnected.");
+						c.I(L, lox.D(), lox.I());
+					}
+					lock (d)
+					{
+						if (outputStream != null)
+						{
+							try { outputStream.djs(); } catch (System.IO.IOException) { }
+							if (createdLocalFile)
+							{
+								try { outputStream.djr(); } catch (System.IO.IOException) { }
+							}
+							outputStream = null;
+						}
+					}
+					receivingData = false;
 					break;
 				}
 				if (lox != null)
