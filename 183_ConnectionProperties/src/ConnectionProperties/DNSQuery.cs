@@ -1274,6 +1274,7 @@ namespace ConnectionProperties
         private DnsQueryClient _connection;
         private int _length_total;
         private int _length_received;
+        private ByteBuffer _pending = new ByteBuffer();
 
         public DnsTcpReader(object syncRoot, DnsQueryClient connection)
             : base((object)null, syncRoot)
@@ -1287,6 +1288,7 @@ namespace ConnectionProperties
         {
             _length_total = 0;
             _length_received = 0;
+            _pending.Reset();
 
             ByteBuffer writer = new ByteBuffer();
             writer.AppendByte((byte)((data.Length >> 8) & 0xff));
@@ -1328,9 +1330,16 @@ namespace ConnectionProperties
                     aData = offset_data;
                 }
 
-                _connection.HandleResponse(aData, GetRemoteHost(), GetRemotePort());
-
+                _pending.Append(aData);
                 _length_total -= aData.Length;
+                if (_length_total > 0)
+                {
+                    return;
+                }
+                aData = _pending.ToArray();
+                _pending.Reset();
+
+                _connection.HandleResponse(aData, GetRemoteHost(), GetRemotePort());
 
                 if (_length_total <= 0)
                 {
