@@ -236,8 +236,8 @@ namespace QueryEngine
 
 			if (stop == -1)
 			{
-				// With no comma the value runs to the end, apart from its last character.
-				stop = header.Length - 1;
+				// With no comma the value runs to the end, less a closing quote.
+				stop = header[start - 1] == '"' ? header.Length - 1 : header.Length;
 			}
 
 			return AsciiBytes.rN(header, start, stop);
