@@ -310,7 +310,7 @@ namespace DataProvider {
                             contents = GetImage(i).W();     // file contents
                             if (contents != null && contents.Length > 0) {
                                 outer.SetPartBytes(partIndex, ((EmbeddedImage)images[i]).W());
-                                outer.SetPartEncoding(partIndex, "image/bmp");
+                                outer.SetPartEncoding(partIndex, GetImage(i).IsEnabled());
                             } else {
                                 EnsureFileExists(location);
                                 outer.SetPartFileName(partIndex, location);
