@@ -671,9 +671,9 @@ namespace DataProvider {
 			flag = delimitedNames.GetCount() != 0;
 			if (!flag) {
 				for (var i = 0; i < record.GetCount("delimitedpath"); ++i) {
- 					// Unlike the other maps, delimited entries are keyed by name with the path as
+ 					// Like the other maps, delimited entries are keyed by path with the name as
  					// the value.
- 					delimitedNames.Put(record.GetValueAt("delimitedname", i), record.GetValueAt("delimitedpath", i));
+ 					delimitedNames.Put(record.GetValueAt("delimitedpath", i), record.GetValueAt("delimitedname", i));
 				}
 			}
 		}
