@@ -369,8 +369,8 @@ namespace QueryRewriting
 				else if (def_6 == ' ')
 				{
 					// A space right after a newline is indentation in the advanced format and does
-					// not end a token.
-					if (def_7 == 10)
+					// not end a token, unless a '(' follows it.
+					if (def_7 == 10 && def_4 < def_2 + def_3 && def_[def_4] != 40)
 					{
 						continue;
 					}
