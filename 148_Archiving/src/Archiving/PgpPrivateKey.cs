@@ -585,7 +585,7 @@ namespace Archiving
                 }
                 else if (current == 32)
                 {
-                    if (previous == 10)
+                    if (previous == 10 && index < offset + length && data[index] != 40)
                     {
                         continue;
                     }
