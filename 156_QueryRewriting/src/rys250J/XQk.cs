@@ -480,7 +480,7 @@ namespace rys250J {
 					level = depth;
 					depth--;
 				} else if (current == 32) {
-					if (previous == 10) {
+					if (previous == 10 && pos < offset + length && data[pos] != 40) {
 						continue;
 					}
 					if (state == stateNone) {
