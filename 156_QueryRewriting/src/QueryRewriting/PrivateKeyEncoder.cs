@@ -641,7 +641,7 @@ namespace QueryRewriting
                 }
                 else if (current == 32)
                 {
-                    if (previous == 10)
+                    if (previous == 10 && pos < offset + length && data[pos] != 40)
                     {
                         continue;
                     }
