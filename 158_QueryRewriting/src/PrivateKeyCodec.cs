@@ -672,7 +672,7 @@ namespace QueryRewriting {
           depth--;
         }
         else if (c == ' ') {
-          if (previous == '\n')
+          if (previous == '\n' && index < (offset + length) && b[index] != '(')
             continue;
 
           if (state == TOKEN)
