@@ -330,8 +330,8 @@ namespace dds240O
                 else if (ch == 32)
                 {
                     // A space right after a newline is indentation in the advanced text format and
-                    // does not end a token.
-                    if (prev == 10)
+                    // does not end a token, unless a '(' follows it.
+                    if (prev == 10 && pos < offset + num && data[pos] != 40)
                     {
                         continue;
                     }
