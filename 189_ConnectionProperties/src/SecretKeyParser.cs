@@ -360,8 +360,8 @@ namespace ConnectionProperties
                 }
                 else if (current == ' ')
                 {
-                    // A space directly after a newline is indentation and does not end a token.
-                    if (previous == '\n')
+                    // A space directly after a newline, not before '(', is indentation and does not end a token.
+                    if (previous == '\n' && position < offset + length && data[position] != '(')
                     {
                         continue;
                     }
