@@ -395,7 +395,7 @@ namespace DataProvider {
 				GetHandleAttributes(handle, name, entries[i], status);
 				names[i] = name[0];
 				longNames[i] = longName;
-				if (status[0] == 1) {
+				if (status[0] == 1 || status[0] == 9) {
 					count = i;
 					break;
 				}
@@ -1097,6 +1097,8 @@ namespace DataProvider {
 					} catch (IOException e) {
 						string message = "Can't read from file \"" + file.GetPath() + "\": " + ArchiveException.Describe(e);
 						OnError(305, message);
+						status[0] = 4;
+						SetErrorMessage(message);
 					}
 				}
 				byte[] previous = transferData;
