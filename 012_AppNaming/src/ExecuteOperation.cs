@@ -109,6 +109,8 @@ namespace App.Naming
       if(!y){
         throw (new ExchangeException("ExchangeError","ItemdChangeKey is required to send an item."));
       }
+      V.Gq("itemid",context.tU("ItemId"));
+      V.Gq("itemchangekey",context.tU("ItemChangeKey"));
     } else {
       y = !a.Equals("ewsCreateFolder");
       if(!y){
