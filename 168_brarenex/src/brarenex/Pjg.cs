@@ -72,6 +72,9 @@ namespace brarenex {
         if (PgY.rj(cursor.vt("ItemChangeKey"))) {
           throw new PVQ("ExchangeError", "ItemdChangeKey is required to send an item.");
         }
+
+        o.of("itemid", cursor.vt("ItemId"));
+        o.of("itemchangekey", cursor.vt("ItemChangeKey"));
       } else if (operation.Equals("ewsCreateFolder")) {
         string table = query.IU("table");
         PUQ lookup = cursor.vb();
