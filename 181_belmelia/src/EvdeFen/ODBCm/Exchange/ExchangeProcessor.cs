@@ -93,6 +93,9 @@ namespace EvdeFen.ODBCm.Exchange {
 
         if (Validate.IsBlank(m_rsbContext.GetAttributeString("ItemChangeKey")))
           throw new RsbException("ExchangeError", "ItemdChangeKey is required to send an item.");
+
+        requestNode.SetAttr("itemid", m_rsbContext.GetAttributeString("ItemId"));
+        requestNode.SetAttr("itemchangekey", m_rsbContext.GetAttributeString("ItemChangeKey"));
       }
       else if (operationName.Equals("ewsCreateFolder"))
       {
