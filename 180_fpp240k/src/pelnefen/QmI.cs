@@ -18,10 +18,10 @@ internal abstract class QmI : QIj
 
         if (!hP.ul(table.m()))
         {
-            name.fs('"').fs(table.m()).fs("\".");
+            name.fs('"').fs(table.m().Replace("\"", "\"\"")).fs("\".");
         }
 
-        name.fs('"').fs(table.C()).fs('"');
+        name.fs('"').fs(table.C().Replace("\"", "\"\"")).fs('"');
 
         string tableName = name.ToString();
         string sql = this.kL(data, suffix, tableName, columns, connection).ToString();
