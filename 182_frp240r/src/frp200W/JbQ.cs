@@ -27,9 +27,9 @@ namespace frp200W
 			// The schema prefix is written only when a schema name is present.
 			if (!bV.yb(tableName.r()))
 			{
-				builder.vR('"').vR(tableName.r()).vR("\".");
+				builder.vR('"').vR(tableName.r().Replace("\"", "\"\"")).vR("\".");
 			}
-			builder.vR('"').vR(tableName.V()).vR('"');
+			builder.vR('"').vR(tableName.V().Replace("\"", "\"\"")).vR('"');
 			string quotedName = builder.ToString();
 			return this.iA(rows, quotedName, columns, connection).ToString();
 		}
