@@ -15,6 +15,7 @@ namespace DataProvider {
 		private int
 		messageLength = 0,
 		headerBytesRead = 0;
+		private ByteBuffer pending = new ByteBuffer();
 		
         public TcpDnsTransport(object owner, DnsResolver dnsResolver)
 			: base(null,owner) {
@@ -24,6 +25,7 @@ namespace DataProvider {
         public void SendMessage(byte[] message) {
 			this.messageLength = 0;
 			headerBytesRead = 0;
+			pending = new ByteBuffer();
 			ByteBuffer buffer = new ByteBuffer();
 			buffer.AppendByte((byte) (message.Length >> 8 & 0xff));
 			buffer.AppendByte((byte) (message.Length & 0xff));
@@ -51,8 +53,14 @@ namespace DataProvider {
 					SystemUtils.CopyBytes(data, offset, rest, 0, rest.Length);
 					data = rest;
 				}
-				this.resolver.ForwardData(data, Su(), Nz());
+				pending.Append(data);
 				messageLength -= data.Length;
+				if (messageLength > 0) {
+					return;
+				}
+				data = pending.ToArray();
+				pending = new ByteBuffer();
+				this.resolver.ForwardData(data, Su(), Nz());
 				if (messageLength <= 0) {
 					try { yZ(false, false); } catch (ArchiveException) { }
 				}
