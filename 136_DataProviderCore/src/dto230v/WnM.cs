@@ -6,6 +6,7 @@ namespace dto230v
 		private WnA dns;
 		private int remainingLength;
 		private int lengthBytesRead;
+		private tLb pending = new tLb();
 		public WnM(object lockObject, WnA owner) : base(null, lockObject)
 		{
 			dns = owner;
@@ -16,6 +17,7 @@ namespace dto230v
 		{
 			remainingLength = 0;
 			lengthBytesRead = 0;
+			pending = new tLb();
 			tLb framed = new tLb();
 			framed.i((byte)((packet.Length >> 8) & 255));
 			framed.i((byte)(packet.Length & 255));
@@ -48,8 +50,15 @@ namespace dto230v
 					tLg.B(data, offset, payload, 0, payload.Length);
 					data = payload;
 				}
-				dns.bj(data, qE(), ph());
+				pending.A(data);
 				remainingLength -= data.Length;
+				if (remainingLength > 0)
+				{
+					return;
+				}
+				data = pending.f();
+				pending = new tLb();
+				dns.bj(data, qE(), ph());
 				if (remainingLength <= 0)
 				{
 					try
