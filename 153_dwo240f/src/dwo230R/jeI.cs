@@ -154,11 +154,10 @@ namespace dwo230R
 			skip = !(delimited.J() == 0);
 			if (!skip)
 			{
-				// The delimited map is keyed by name, unlike the element and aggregate maps, which
-				// are keyed by path.
+				// Like the element and aggregate maps, the delimited map is keyed by path.
 				for (int index = 0; index < item.GetAttrCount("delimitedpath"); index++)
 				{
-					delimited.rB(item.GetAttr("delimitedname", index), item.GetAttr("delimitedpath", index));
+					delimited.rB(item.GetAttr("delimitedpath", index), item.GetAttr("delimitedname", index));
 				}
 			}
 		}
