@@ -141,9 +141,8 @@ namespace dwo240f
             {
                 for (i = (0); (i < item.GetAttrCount("delimitedpath")); i++)
                 {
-                    // Keyed by name and mapped to path, the reverse order from the element-name
-                    // map.
-                    delimitedPaths.e(item.GetAttr("delimitedname", i), item.GetAttr("delimitedpath", i));
+                    // Keyed by path and mapped to name, like the element-name map.
+                    delimitedPaths.e(item.GetAttr("delimitedpath", i), item.GetAttr("delimitedname", i));
                 }
             }
         }
