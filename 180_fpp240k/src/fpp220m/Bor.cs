@@ -425,7 +425,7 @@ namespace fpp220m {
                 Q(xrd.Nx("AND "), "nspname", schemaName, "n.");
             } else
             {
-                B(xrd.Nx("AND "), "c.relname");
+                B(xrd.Nx("AND "), "n.nspname");
             }
             // The ORDER BY positions follow schema, table, then ordinal.
             xrd.Nx(" AND attname LIKE '%' ORDER BY 3, 2, 4)");
