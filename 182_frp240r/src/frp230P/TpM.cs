@@ -528,14 +528,14 @@ namespace frp230P
             + "(SELECT sq.relname AS sqname, dps.objid as depobj  FROM pg_depend dps JOIN pg_catalog.pg_class sq on (dps.refobjid = sq.oid and sq.relkind = 'S')) AS sqs ON sqs.depobj = def.oid\n"
             + "WHERE a.attnum > 0 AND NOT a.attisdropped ");
 
-            // With no schema filter, Tpd.r is applied to the relation name instead.
+            // With no schema filter, Tpd.r excludes other sessions' temp and TOAST schemas.
             if (!NW.CL(schema))
             {
                 Tpd.J(query.tA("AND "), "nspname", schema,"n.");
             }
             else
             {
-                Tpd.r(query.tA("AND "), "c.relname");
+                Tpd.r(query.tA("AND "), "n.nspname");
             }
             // The LIKE '%' keeps only rows whose attname is not null. The ORDER BY sorts by
             // schema, table, then ordinal.
