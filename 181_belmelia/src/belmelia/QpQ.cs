@@ -662,7 +662,7 @@ namespace belmelia {
                {
                   // Pseudo or non-selectable columns of the main table still count as named, so
                   // they do not cause a star fallback.
-                  if (table.M().Equals(query.Y()))
+                  if (table == null || table.M().Equals(query.Y()))
                   {
                      string name = QpQ.wF(column.c(), this.dwh);
                      if (columnNames.Contains(name))
@@ -1618,25 +1618,25 @@ namespace belmelia {
                                        left = swap;
                                        if (operatorName.Equals("gt"))
                                        {
-                                          operatorName = "le";
+                                          operatorName = "lt";
                                        }
                                        else
                                        {
                                           if (operatorName.Equals("ge"))
                                           {
-                                             operatorName = "lt";
+                                             operatorName = "le";
                                           }
                                           else
                                           {
                                              if (operatorName.Equals("lt"))
                                              {
-                                                operatorName = "ge";
+                                                operatorName = "gt";
                                              }
                                              else
                                              {
                                                 if (operatorName.Equals("le"))
                                                 {
-                                                   operatorName = "gt";
+                                                   operatorName = "ge";
                                                 }
                                              }
                                           }
