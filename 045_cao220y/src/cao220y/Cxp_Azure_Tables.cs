@@ -872,10 +872,10 @@ namespace cao220y {
                                     rightOperand = leftOperand;
                                     leftOperand = swap;
                                     // Gotta switch operator direction if switching before and after
-                                    if (operatorName.Equals("gt")) operatorName = "le";
-                                    else if (operatorName.Equals("ge")) operatorName = "lt";
-                                    else if (operatorName.Equals("lt")) operatorName = "ge";
-                                    else if (operatorName.Equals("le")) operatorName = "gt";
+                                    if (operatorName.Equals("gt")) operatorName = "lt";
+                                    else if (operatorName.Equals("ge")) operatorName = "le";
+                                    else if (operatorName.Equals("lt")) operatorName = "gt";
+                                    else if (operatorName.Equals("le")) operatorName = "ge";
                                 }
                                 // Inside a collection lambda, LIKE becomes an equality with one
                                 // leading and one trailing % removed. For example, '%red%' becomes
