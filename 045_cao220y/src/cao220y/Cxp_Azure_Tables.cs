@@ -267,7 +267,7 @@ namespace cao220y {
                         }
                     }
                 } else {
-                    if (table.J().Equals(query.N())) {
+                    if (table == null || table.J().Equals(query.N())) {
                         string name = HB(column.k(), w);
                         if (unselected.Contains(name)) {
                             unselected.Remove(name);
