@@ -34,7 +34,7 @@ namespace DataProvider
 				}
 				// The current smallest value is replaced only when the comparison is true; a null
 				// comparison leaves it as it is.
-				object obj3 = ushq.Compare(obj2, obj1, ComparisonKind.Gt);
+				object obj3 = ushq.Compare(obj1, obj2, ComparisonKind.Gt);
 				if (obj3 != null && (bool)obj3)
 				{
 					obj1 = obj2;
