@@ -132,7 +132,7 @@ namespace belmelia
 		{
 			i.k("folders", "ParentFolderId,parentfoldername");
 			// The keys are matched against the lower-cased table name, so mixed-case keys such as
-			// "SentItems" only match if i compares without regard to case.
+			// "SentItems" also have a lower-cased entry.
 			i.k("calendar", "ItemId");
 			i.k("inbox", "parentfolderid,itemid");
 			i.k("outbox", "itemid");
@@ -140,6 +140,10 @@ namespace belmelia
 			i.k("DeletedItems", "parentfolderid,itemid");
 			i.k("Drafts", "parentfolderid,itemid");
 			i.k("JunkEmail", "parentfolderid,itemid");
+			i.k("sentitems", "parentfolderid,itemid");
+			i.k("deleteditems", "parentfolderid,itemid");
+			i.k("drafts", "parentfolderid,itemid");
+			i.k("junkemail", "parentfolderid,itemid");
 			i.k("contacts", "itemid");
 			i.k("tasks", "itemid");
 		}
