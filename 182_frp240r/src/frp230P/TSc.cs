@@ -505,10 +505,14 @@ namespace frp230P
 				case xeT.Execute:
 				case xeT.Call:
 				case xeT.Function:
-					// EXECUTE is replaced before EXEC. In the reverse order, "EXECUTE" would
-					// become " UTE".
-					operationText = operationText
-						.Replace("EXECUTE", " ").Replace("EXEC", " ").Replace("CALL", " ");
+					// Only a leading EXECUTE, EXEC or CALL is removed; EXECUTE is tested before EXEC.
+					string head = operationText.TrimStart();
+					if (head.StartsWith("EXECUTE"))
+						operationText = " " + head.Substring(7);
+					else if (head.StartsWith("EXEC"))
+						operationText = " " + head.Substring(4);
+					else if (head.StartsWith("CALL"))
+						operationText = " " + head.Substring(4);
 					operationText = callPrefix + operationText;
 					return new TJS(openConnection, operationText);
 				}
