@@ -481,12 +481,15 @@ namespace pelnefen
 					case Anr.AsT:
 					case Anr.Ato:
 						{
-							// Replace CALL, EXECUTE and EXEC and prefix the statement
+							// Remove a leading CALL, EXECUTE or EXEC and prefix the statement
 							// with CALL for back ends of version 11 or greater
-							sql = sql.Replace("EXECUTE", " ");
-							sql = sql.Replace("EXEC", " ");
-
-							sql = sql.Replace("CALL", " ");
+							string head = sql.TrimStart();
+							if (head.StartsWith("EXECUTE"))
+								sql = " " + head.Substring(7);
+							else if (head.StartsWith("EXEC"))
+								sql = " " + head.Substring(4);
+							else if (head.StartsWith("CALL"))
+								sql = " " + head.Substring(4);
 							sql = sel + sql;
 
 							QPc cm = new QPc(this.nativeCon, sql);
