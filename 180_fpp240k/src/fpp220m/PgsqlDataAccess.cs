@@ -631,11 +631,15 @@ namespace fpp220m
 					case Juz.Call:
 					case Juz.Exec:
 					case Juz.Execute:
-						// The keywords are replaced anywhere in the text, not only at the start,
-						// before the chosen prefix is added.
-						sql = sql.Replace("EXECUTE", " ");
-						sql = sql.Replace("EXEC", " ");
-						sql = sql.Replace("CALL", " ");
+						// Only a leading EXECUTE, EXEC or CALL is removed before the chosen prefix
+						// is added.
+						string head = sql.TrimStart();
+						if (head.StartsWith("EXECUTE"))
+							sql = " " + head.Substring(7);
+						else if (head.StartsWith("EXEC"))
+							sql = " " + head.Substring(4);
+						else if (head.StartsWith("CALL"))
+							sql = " " + head.Substring(4);
 						sql = sqlBefore + sql;
 						return new BuB(m_pgsql, sql);
 				}
