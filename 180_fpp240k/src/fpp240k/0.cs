@@ -273,7 +273,7 @@ namespace fpp240k {
             int iteration = 0;
             BatchSizeLimiter limiter = new BatchSizeLimiter(limit, connection.Oh());
             // Statements are joined with ';'. A statement is taken off the queue only after it
-            // fits, and the overflowing one is cut and left queued.
+            // fits or is the first one, and the overflowing one is cut and left queued.
             while (statements.V() > 0) {
                 limit = limiter.GetLimit(script, iteration++);
                 string statement = statements.O();
@@ -282,13 +282,12 @@ namespace fpp240k {
                 }
 
                 script.bY(statement);
-                if (script.E() > limit) {
+                if (script.E() > limit && hasStatements) {
                     script.y(lastLength);
                     break;
                 }
 
-                // Set only after the size check, so an overflowing first statement does not cause
-                // a leading ';' on the next attempt.
+                // Set only after the size check, so a first statement over the limit is still taken.
                 hasStatements = true;
                 statements.E();
                 lastLength = script.E();
