@@ -852,7 +852,10 @@ namespace DataProvider
 					if ((pingSentTime == 0L && now - lastReceiveTime > GetKeepAliveInterval() * 1000) || now - lastSendTime > GetKeepAliveInterval() * 1000)
 					{
 						Send(new MqttPacket(12));
-						pingSentTime = now;
+						if (pingSentTime == 0L)
+						{
+							pingSentTime = now;
+						}
 					}
 					// A ping still unanswered after a full interval drops the connection and
 					// raises 201. PINGRESP (type 13) resets pingSentTime to 0.
