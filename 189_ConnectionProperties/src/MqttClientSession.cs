@@ -645,7 +645,9 @@ namespace ConnectionProperties {
 						// example, a 30 s interval means 30000 ms of silence triggers it.
 						if((this.pingSentTime==0L&&now-this.lastReceiveTime>this.GetKeepAliveInterval()*1000)||now-this.lastSendTime>this.GetKeepAliveInterval()*1000) {
 							this.SendPacket(new MqttPacket(12));
-							this.pingSentTime=now;
+							if(this.pingSentTime==0L) {
+								this.pingSentTime=now;
+							}
 						}
 						// If no PINGRESP arrives within one interval after the ping, the session
 						// is closed and an error is raised.
