@@ -754,10 +754,8 @@ namespace DataProvider {
             if (this.TryReadField(@"QualityOfServiceSpecification", false))
             {
                 this.qualityOfService.Clear();
-                // The string concatenation here runs left to right, so with Count 0 the path
-                // becomes "QualityOfServiceElement[01]". Only one element is read, because this is
-                // an if and not a loop.
-                if (this.TryReadField(@"QualityOfServiceElement[" + this.qualityOfService.Count + 1 + @"]", false))
+                // Indexes start at 1; elements are read until the first missing index.
+                while (this.TryReadField(@"QualityOfServiceElement[" + (this.qualityOfService.Count + 1) + @"]", false))
                 {
                     TextBuilder code = new TextBuilder();
                     TextBuilder value = new TextBuilder();
