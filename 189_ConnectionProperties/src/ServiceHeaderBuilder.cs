@@ -621,10 +621,8 @@ namespace ConnectionProperties {
 				WriteFieldWithPath(pipVersion, "../../pipVersion/VersionIdentifier", "../..", true);
 				if (TryReadField("QualityOfServiceSpecification", false)) {
 					qualityOfService.Clear();
-					// The index expression concatenates strings, so an empty list gives
-					// "QualityOfServiceElement[01]". Only a single element is read here; the code
-					// does not loop.
-					if (TryReadField("QualityOfServiceElement[" + qualityOfService.Count + 1 + "]", false)) {
+					// Indexes start at 1; elements are read until the first missing index.
+					while (TryReadField("QualityOfServiceElement[" + (qualityOfService.Count + 1) + "]", false)) {
 						TextBuilder qosClass = new TextBuilder();
 						TextBuilder qosValue = new TextBuilder();
 						WriteFieldValue(qosClass, "QualityOfServiceClassificationCode", true);
