@@ -292,9 +292,12 @@ internal sealed partial class GoogleStorageFileSystem: GoogleStorageProvider
         SelectRemotePath(bucket);
         if (key.K() == 0)
         {
-            cL();
-            for (int i = 0; i < GetItemList().Count; i++)
-                bl(((ObjectItem)GetItemList()[i]).w());
+            do
+            {
+                cL();
+                for (int i = 0; i < GetItemList().Count; i++)
+                    bl(((ObjectItem)GetItemList()[i]).w());
+            } while (((StringUtil)this).T(b()) > 0);
             this.ch();
         }
         else
