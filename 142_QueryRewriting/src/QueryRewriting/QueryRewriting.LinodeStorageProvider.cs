@@ -215,9 +215,12 @@ internal sealed partial class LinodeStorageFileSystem: LinodeStorageProvider
         SelectRemotePath(bucket);
         if (key.K() == 0)
         {
-            cL();
-            for (int i = 0; i < GetItemList().Count; i++)
-                bl(((ObjectItem)GetItemList()[i]).w());
+            do
+            {
+                cL();
+                for (int i = 0; i < GetItemList().Count; i++)
+                    bl(((ObjectItem)GetItemList()[i]).w());
+            } while (T(b()) > 0);
             this.ch();
         }
         else
