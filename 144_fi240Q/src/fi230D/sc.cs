@@ -1282,11 +1282,14 @@ namespace fi230D
             // With no directory part, every entry YU lists is passed to WO before YP.
             if (directory.D() == 0)
             {
-                this.YU();
-                for (int i = 0; i < this.Zt().Count; i++)
+                do
                 {
-                    this.WO(((siE)this.Zt()[i]).O());
-                }
+                    this.YU();
+                    for (int i = 0; i < this.Zt().Count; i++)
+                    {
+                        this.WO(((siE)this.Zt()[i]).O());
+                    }
+                } while (((CiM)this).G(YY()) > 0);
                 this.YP();
                 return;
             }
@@ -1538,11 +1541,14 @@ namespace fi230D
             // With no directory part, every entry YU lists is passed to WO before YP.
             if (directory.D() == 0)
             {
-                YU();
-                for (int i = 0; i < Zt().Count; i++)
+                do
                 {
-                    WO(((siE)Zt()[i]).O());
-                }
+                    YU();
+                    for (int i = 0; i < Zt().Count; i++)
+                    {
+                        WO(((siE)Zt()[i]).O());
+                    }
+                } while (((CiM)this).G(YY()) > 0);
                 YP();
                 return;
             }
