@@ -528,16 +528,20 @@ namespace Archiving
             BlobClientCore.M(path, bucket, key, true);
             SetRemotePath(bucket);
             int i;
-            // With no key, every object in the secondary buffer from one listing is deleted, and
+            // With no key, every object of every listing page is deleted, and
             // then the bucket. With a key, only the single "/" object is removed, not the objects
             // under it.
             if (key.j() == 0)
             {
-                Ug();
-                for (i = 0; i < GetSecondaryBuffer().Count; i++)
+                do
                 {
-                    nj(((ObjectInfo) GetSecondaryBuffer()[i]).ContentLanguage());
+                    Ug();
+                    for (i = 0; i < GetSecondaryBuffer().Count; i++)
+                    {
+                        nj(((ObjectInfo) GetSecondaryBuffer()[i]).ContentLanguage());
+                    }
                 }
+                while (((AuthenticatorBase)this).b(e()) > 0);
                 UK();
             }
             else
@@ -789,11 +793,15 @@ namespace Archiving
             int i;
             if (key.j() == 0)
             {
-                Ug();
-                for (i = 0; i < GetSecondaryBuffer().Count; i++)
+                do
                 {
-                    nj(((ObjectInfo) GetSecondaryBuffer()[i]).ContentLanguage());
+                    Ug();
+                    for (i = 0; i < GetSecondaryBuffer().Count; i++)
+                    {
+                        nj(((ObjectInfo) GetSecondaryBuffer()[i]).ContentLanguage());
+                    }
                 }
+                while (((AuthenticatorBase)this).b(e()) > 0);
                 UK();
             }
             else
@@ -1033,11 +1041,15 @@ namespace Archiving
             int i;
             if (key.j() == 0)
             {
-                Ug();
-                for (i = 0; i < GetSecondaryBuffer().Count; i++)
+                do
                 {
-                    nj(((ObjectInfo) GetSecondaryBuffer()[i]).ContentLanguage());
+                    Ug();
+                    for (i = 0; i < GetSecondaryBuffer().Count; i++)
+                    {
+                        nj(((ObjectInfo) GetSecondaryBuffer()[i]).ContentLanguage());
+                    }
                 }
+                while (((AuthenticatorBase)this).b(e()) > 0);
                 UK();
             }
             else
