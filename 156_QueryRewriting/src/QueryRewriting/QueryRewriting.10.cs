@@ -220,18 +220,22 @@ namespace QueryRewriting
 
             int bf;
 
-            // When clearing the top level, every child entry from one ck pass is deleted by its
-            // GetRegion value, then SZ runs; entries not in that pass are not touched here.
+            // When clearing the top level, every child entry of every ck page is deleted by its
+            // GetRegion value, then SZ runs.
             bool bg = !(be.S() == 0);
 
             if (!bg)
             {
-                ck();
-
-                for (bf = 0; bf < GetChildEntries().Count; bf++)
+                do
                 {
-                    qh(((RequestSettings2)GetChildEntries()[bf]).GetRegion());
+                    ck();
+
+                    for (bf = 0; bf < GetChildEntries().Count; bf++)
+                    {
+                        qh(((RequestSettings2)GetChildEntries()[bf]).GetRegion());
+                    }
                 }
+                while (W(Si()) > 0);
 
                 SZ();
             }
@@ -605,12 +609,16 @@ namespace QueryRewriting
 
             if (!bg)
             {
-                ck();
-
-                for (bf = 0; bf < GetChildEntries().Count; bf++)
+                do
                 {
-                    qh(((RequestSettings2)GetChildEntries()[bf]).GetRegion());
+                    ck();
+
+                    for (bf = 0; bf < GetChildEntries().Count; bf++)
+                    {
+                        qh(((RequestSettings2)GetChildEntries()[bf]).GetRegion());
+                    }
                 }
+                while (W(Si()) > 0);
 
                 SZ();
             }
@@ -977,12 +985,16 @@ namespace QueryRewriting
 
             if (!bg)
             {
-                ck();
-
-                for (bf = 0; bf < GetChildEntries().Count; bf++)
+                do
                 {
-                    qh(((RequestSettings2)GetChildEntries()[bf]).GetRegion());
+                    ck();
+
+                    for (bf = 0; bf < GetChildEntries().Count; bf++)
+                    {
+                        qh(((RequestSettings2)GetChildEntries()[bf]).GetRegion());
+                    }
                 }
+                while (W(Si()) > 0);
 
                 SZ();
             }
