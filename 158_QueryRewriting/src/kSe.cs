@@ -495,11 +495,14 @@ namespace QueryRewriting
             // is made.
             if (ah.q() == 0) 
             {
-                En();
-                for (ak = 0; ak < GetOptions().Count; ak++) 
+                do
                 {
-                    iZ(((ObjectProperties)GetOptions()[ak]).GetEtag());
-                }
+                    En();
+                    for (ak = 0; ak < GetOptions().Count; ak++) 
+                    {
+                        iZ(((ObjectProperties)GetOptions()[ak]).GetEtag());
+                    }
+                } while (((EmptyArrays)this).A(fE()) > 0);
                 Ex();
             } 
             else 
@@ -809,11 +812,14 @@ namespace QueryRewriting
             int ak;
             if (ah.q() == 0) 
             {
-                En();
-                for (ak = 0; ak < GetOptions().Count; ak++) 
+                do
                 {
-                    iZ(((ObjectProperties)GetOptions()[ak]).GetEtag());
-                }
+                    En();
+                    for (ak = 0; ak < GetOptions().Count; ak++) 
+                    {
+                        iZ(((ObjectProperties)GetOptions()[ak]).GetEtag());
+                    }
+                } while (((EmptyArrays)this).A(fE()) > 0);
                 Ex();
             } 
             else 
@@ -1115,11 +1121,14 @@ namespace QueryRewriting
             int ak;
             if (ah.q() == 0) 
             {
-                En();
-                for (ak = 0; ak < GetOptions().Count; ak++) 
+                do
                 {
-                    iZ(((ObjectProperties)GetOptions()[ak]).GetEtag());
-                }
+                    En();
+                    for (ak = 0; ak < GetOptions().Count; ak++) 
+                    {
+                        iZ(((ObjectProperties)GetOptions()[ak]).GetEtag());
+                    }
+                } while (((EmptyArrays)this).A(fE()) > 0);
                 Ex();
             } 
             else 
