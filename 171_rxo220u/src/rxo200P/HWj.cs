@@ -103,10 +103,12 @@ namespace rxo200P
             int index;
             bool condition = !( folder.h() == 0 );
             if ( !condition ) {
-                lX();
-                for ( index = 0; index < HfM().I(); index++ ) {
-                    gv( ( (HeF)HfM().g( index ) ).c() );
-                }
+                do {
+                    lX();
+                    for ( index = 0; index < HfM().I(); index++ ) {
+                        gv( ( (HeF)HfM().g( index ) ).c() );
+                    }
+                } while( base.o( Y() ) > 0 );
                 lj();
             }
             else {
