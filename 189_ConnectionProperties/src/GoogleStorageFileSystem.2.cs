@@ -112,8 +112,7 @@ namespace ConnectionProperties {
         }
 
         /// <summary>
-        /// With no key, the objects from a single listing are deleted before the bucket. Objects
-        /// past the first page are not included.
+        /// With no key, the objects from every listing page are deleted before the bucket.
         /// </summary>
         public void DeleteAll(string path) {
             var bucket = new TextBuilder();
@@ -122,10 +121,12 @@ namespace ConnectionProperties {
             this.SelectBucket(bucket);
             var me = key.GetLength() == 0;
             if (me) {
-                this.ListObjects();
-                for (int i = 0; i < this.GetActiveList().Count; i++) {
-                    this.DeleteObject(((CopyResponse)this.GetActiveList()[i]).GetName());
-                }
+                do {
+                    this.ListObjects();
+                    for (int i = 0; i < this.GetActiveList().Count; i++) {
+                        this.DeleteObject(((CopyResponse)this.GetActiveList()[i]).GetName());
+                    }
+                } while (base.ListNextPage(this.GetMarker()) > 0);
                 this.DeleteBucket();
             } else {
                 // With a key, only the folder-marker object "key/" is removed, not its contents.
