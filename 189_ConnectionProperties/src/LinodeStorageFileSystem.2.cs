@@ -108,7 +108,7 @@ namespace ConnectionProperties {
         }
 
         /// <summary>
-        /// The bucket is emptied from one listing page before it is deleted. With a key, only the
+        /// The bucket is emptied page by page before it is deleted. With a key, only the
         /// "key/" marker is deleted.
         /// </summary>
         public void DeleteAll(string path) {
@@ -118,10 +118,12 @@ namespace ConnectionProperties {
             this.SelectBucket(bucket);
             var me = key.GetLength() == 0;
             if (me) {
-                this.ListObjects();
-                for (int i = 0; i < this.GetActiveList().Count; i++) {
-                    this.DeleteObject(((CopyResponse)this.GetActiveList()[i]).GetName());
-                }
+                do {
+                    this.ListObjects();
+                    for (int i = 0; i < this.GetActiveList().Count; i++) {
+                        this.DeleteObject(((CopyResponse)this.GetActiveList()[i]).GetName());
+                    }
+                } while (base.ListNextPage(this.GetMarker()) > 0);
                 this.DeleteBucket();
             } else {
                 me = key.EndsWith("/");
