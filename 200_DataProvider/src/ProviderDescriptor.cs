@@ -491,6 +491,12 @@ namespace DataProvider
 				{
 					if (index >= GetActiveQueue().Count)
 					{
+						if (((ByteConstants)this).m(nK()) > 0)
+						{
+							nS();
+							index = 0;
+							continue;
+						}
 						break;
 					}
 					KI(((ObjectOptions)GetActiveQueue()[index]).GetContentType());
@@ -789,6 +795,12 @@ namespace DataProvider
 				{
 					if (index >= GetActiveQueue().Count)
 					{
+						if (((ByteConstants)this).m(nK()) > 0)
+						{
+							nS();
+							index = 0;
+							continue;
+						}
 						break;
 					}
 					KI(((ObjectOptions)GetActiveQueue()[index]).GetContentType());
@@ -1071,6 +1083,12 @@ namespace DataProvider
 				{
 					if (index >= GetActiveQueue().Count)
 					{
+						if (((ByteConstants)this).m(nK()) > 0)
+						{
+							nS();
+							index = 0;
+							continue;
+						}
 						break;
 					}
 					KI(((ObjectOptions)GetActiveQueue()[index]).GetContentType());
