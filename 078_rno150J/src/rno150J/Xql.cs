@@ -386,9 +386,12 @@ namespace rno150J {
             try {		                 
                 fw = (XqT)fs.aB(fKey,"r", false);          		
                 int l;
+                System.IO.MemoryStream all = new System.IO.MemoryStream();
                 while((l = fw.Bs(bb))!=-1) {
-                    ccc.H(XTK.pE(bb,0,l));
+                    all.Write(bb, 0, l);
                 }
+                // Decoded once, so no multibyte character is split at a chunk boundary.
+                ccc.H(XTK.pE(all.ToArray(), 0, (int)all.Length));
                 handled=true;
                 return;
             }
