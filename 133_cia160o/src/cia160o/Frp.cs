@@ -386,12 +386,13 @@ namespace cia160o
                 var buffer = new byte[2048];
                 input = (Fri)files.U(this.cacheFile, "r", false);
                 int read;
+                var all = new System.IO.MemoryStream();
                 while ((read = input.od(buffer)) != -1)
                 {
-                    // Each chunk is decoded separately, so a multibyte character split across a
-                    // 2048-byte boundary relies on how FXr.g handles it.
-                    parser.s(FXr.g(buffer, 0, read));
+                    all.Write(buffer, 0, read);
                 }
+                // Decoded once, so no multibyte character is split at a chunk boundary.
+                parser.s(FXr.g(all.ToArray(), 0, (int)all.Length));
                 this.served = true;
             }
             catch (Exception)
