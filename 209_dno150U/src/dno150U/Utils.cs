@@ -348,11 +348,13 @@ namespace dno150U{
 				byte[] buffer = new byte[2048];
 				stream = (Pnn)fileService.J(this.cacheFile, "r", false);
 				int read;
+				System.IO.MemoryStream all = new System.IO.MemoryStream();
 				while ((read = stream.Gu(buffer)) != -1) {
-                    // Each chunk is decoded and fed to the reader, which rebuilds the cached feed
-                    // items.
-                    reader.X(PLe.U(buffer, 0, read));
+					all.Write(buffer, 0, read);
 				}
+                // The bytes are decoded once and fed to the reader, which rebuilds the cached feed
+                // items; no multibyte character is split at a chunk boundary.
+                reader.X(PLe.U(all.ToArray(), 0, (int)all.Length));
 				this.servedFromCache = true;
 			} 
 			catch (System.Exception ) {}
