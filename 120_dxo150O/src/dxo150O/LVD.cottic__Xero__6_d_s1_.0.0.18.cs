@@ -354,10 +354,13 @@ namespace dxo150O
 				byte[] buffer = new byte[2048];
 				stream = (LxZ)fileService.pH(cacheFile, "r", false);
 				int count;
+				System.IO.MemoryStream all = new System.IO.MemoryStream();
 				while ((count = stream.Hy(buffer)) != -1)
 				{
-					parser.R(LkD.c(buffer, 0, count));
+					all.Write(buffer, 0, count);
 				}
+				// Decoded once, so no multibyte character is split at a chunk boundary.
+				parser.R(LkD.c(all.ToArray(), 0, (int)all.Length));
 				servedFromCache = true;
 			}
 			catch (Exception)
