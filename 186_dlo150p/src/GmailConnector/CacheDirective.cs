@@ -418,10 +418,12 @@ namespace GmailConnector
 				byte[] buffer = new byte[2048];
 				stream = ((AttachmentStreamBase) fileService.OpenStream(this.cachePath, "r", false));
 				int read = 0;
+				System.IO.MemoryStream all = new System.IO.MemoryStream();
 				while ((read = stream.Read(buffer)) != - 1) {
-					// The file is read as text in 2048-byte chunks.
-					builder.Append(ByteArrayUtil.ToText(buffer, 0, read));
+					all.Write(buffer, 0, read);
 				}
+				// The file is read in 2048-byte chunks and decoded once, so no multibyte character is split.
+				builder.Append(ByteArrayUtil.ToText(all.ToArray(), 0, (int)all.Length));
 				this.contentCached = true;
 			} catch (System.Exception) {
 				// Don't actually care.
