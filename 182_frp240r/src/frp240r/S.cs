@@ -1408,10 +1408,9 @@ namespace frp240r {
                         e[1330] = "Timeout";
                         e[1331] = "Timeout";
                         e[1332] = "int";
-                        // The default is 10 while the help text says 60, so the two do not agree.
                         e[1333] = "10";
                         e[1334] = "";
-                        e[1335] = "Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 60 seconds. Set to 0 to disable the timeout.";
+                        e[1335] = "Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 10 seconds. Set to 0 to disable the timeout.";
                         e[1336] = "false";
                         e[1337] = "";
                         e[1338] = "true";
