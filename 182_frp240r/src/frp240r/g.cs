@@ -932,7 +932,7 @@ internal sealed class G : W
 			items[838] = "int";
 			items[839] = "10";
 			items[840] = "";
-			items[841] = "Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 60 seconds. Set to 0 to disable the timeout.";
+			items[841] = "Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 10 seconds. Set to 0 to disable the timeout.";
 			items[842] = "false";
 			items[843] = "";
 			items[844] = "true";
