@@ -1566,7 +1566,7 @@ namespace frp240r {
 					"int",
 					"10",
 					"",
-					"Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 60 seconds. Set to 0 to disable the timeout.",
+					"Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 10 seconds. Set to 0 to disable the timeout.",
 					"false",
 					"",
 					"true",
