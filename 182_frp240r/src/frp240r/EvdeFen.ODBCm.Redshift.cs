@@ -1872,7 +1872,7 @@ namespace frp240r
                             rows[1769] = "int";
                             rows[1770] = "10";
                             rows[1771] = "";
-                            rows[1772] = "Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 60 seconds. Set to 0 to disable the timeout.";
+                            rows[1772] = "Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 10 seconds. Set to 0 to disable the timeout.";
                             rows[1773] = "false";
                             rows[1774] = "";
                             rows[1775] = "true";
