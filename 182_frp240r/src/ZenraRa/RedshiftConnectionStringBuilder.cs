@@ -2076,10 +2076,10 @@ namespace ZenraRa
 
 
     /// <summary>
-    /// The DefaultValue attribute here is 10, which differs from the 60 seconds given in the
+    /// The DefaultValue attribute here is 10, the same as the default given in the
     /// description.
     /// </summary>
-    [System.ComponentModel.Description("Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 60 seconds. Set to 0 to disable the timeout.")]
+    [System.ComponentModel.Description("Specifies the maximum time, in seconds, that the provider waits for a server response before throwing a timeout error. The default is 10 seconds. Set to 0 to disable the timeout.")]
     [DisplayName("Timeout")]
     [DefaultValue(10)]
     [Category("")]
