@@ -1023,7 +1023,7 @@ namespace ConnectionProperties
 		/// <param name="p">The password to derive the key from.</param>
 		/// <param name="q">The data encryption algorithm.</param>
 		/// <param name="r">The IV.</param>
-		/// <param name="u">Indiciates whether to use an AES IV instead of an RC2 IV, in OpenSSL encryption.</param>
+		/// <param name="u">True to use an 8-byte zero IV instead of r; DES and RC2 derive their IV.</param>
 		/// <returns>The decrypted data.</returns>
 		public static byte[] DecryptKeyBlob(byte[] o, string p, string q, byte[] r, bool u)
 		{
@@ -1125,8 +1125,8 @@ namespace ConnectionProperties
 						bg.U(bf);
 						bg.y(z, aq, null, u);
 					}
-					// When u is set, the IV is the 8-byte buffer filled by the deriver; otherwise
-					// it is r itself. A non-empty ah always overrides both.
+					// When u is set, the IV is the 8-byte zero array at, which the deriver never
+					// fills; otherwise it is r itself. A non-empty ah overrides both.
 					byte[] bh = (u ? at : r);
 					if ((ah != null) && (ah.Length > 0))
 					{
@@ -1181,7 +1181,7 @@ namespace ConnectionProperties
 		/// <param name="p">The password to derive the encryption key from.</param>
 		/// <param name="q">The data encryption algorithm.</param>
 		/// <param name="r">The IV.</param>
-		/// <param name="u">Indiciates whether to use an AES IV instead of an RC2 IV, in OpenSSL encryption.</param>
+		/// <param name="u">True to use an 8-byte zero IV instead of r.</param>
 		/// <returns>The encrypted data.</returns>
 		public static byte[] EncryptWithPassword(byte[] o, string p, string q, byte[] r, bool u, string w, int z, byte[] ah)
 		{
