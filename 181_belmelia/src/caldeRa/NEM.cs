@@ -155,7 +155,7 @@ namespace caldeRa {
       return __RSBResult;
     }
 
-    /* If the query has the form of field/subfield, return subfield */
+    /* Returns OtherXPath from attributePath + "/" on (all of it if absent), cut at "[" if otherIndex is empty */
     public String d(String attributePath, String OtherXPath, String otherIndex) {
       int index = OtherXPath.IndexOf(attributePath + "/");
       String xpath = index < 0 ? OtherXPath : ROR.X(OtherXPath, index);
