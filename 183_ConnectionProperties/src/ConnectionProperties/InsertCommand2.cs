@@ -239,7 +239,7 @@ namespace ConnectionProperties {
 
     protected internal override void CheckInsertable() {
       base.CheckInsertable();
-      // When feature checks are on, an INSERT with a source query needs the InsertSelect feature.
+      // When feature checks are on, any INSERT needs Feature.InsertSelect, the provider's insert feature.
       bool allowed = !this.CheckFeatures || Connection.Supports(Feature.InsertSelect) || base.Request.GetInsertQuery() == null;
       if (!allowed) {
         throw this.CreateNotSupportedException("InsertStatement", "INSERT");
