@@ -63,7 +63,8 @@ namespace dwo230R
 		/// </summary>
 		public virtual void k(MelmeTro.RSBException error)
 		{
-			string descriptionParameter = KK.Rx(this.y.EM().GetInput("errorDescriptionParameterName"), "error_description");
+			string descriptionParameter = KK.Rx(this.y.EM().GetInput("errorDescriptionParameterName"),
+				"error_description");
 			string errorCode = (string)this.y.Dv().S("error");
 			bool skip = KK.aG(errorCode) || !KK.aG(this.y.Q());
 			if (!skip)
