@@ -64,7 +64,8 @@ namespace dwo240f
             dwo240f.JAC responseParams = this.N.Xd();
             // The name of the error-description field can be overridden by input; it falls back to
             // "error_description".
-            string descriptionParam = dwo240f.LA.LU(this.N.QL().GetInput("errorDescriptionParameterName"), "error_description");
+            string descriptionParam = dwo240f.LA.LU(this.N.QL().GetInput("errorDescriptionParameterName"),
+                "error_description");
             string error = ((string)(responseParams.S("error")));
             bool isDefaultServer = dwo240f.LA.NL(this.N.XX(), "https://oauth.evdefen.com/oauth/");
             string description;
