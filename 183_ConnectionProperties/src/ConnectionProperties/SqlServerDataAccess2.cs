@@ -793,7 +793,7 @@ namespace ConnectionProperties
         public override void EnsureTable(TableName table, bool recreate)
         {
             // If the base call throws, the table is created with a direct CREATE TABLE instead.
-            // Errors from that attempt are swallowed too, so this method never reports failure.
+            // Errors from that attempt are passed on to the caller.
             bool created = false;
             try
             {
@@ -817,6 +817,7 @@ namespace ConnectionProperties
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
 
