@@ -187,6 +187,7 @@ namespace ConnectionProperties
 					{
 						break;
 					}
+					continue;
 				}
 				if (ch <= charm && sSplitChars.IndexOf(ch) >= 0)
 				{
