@@ -182,7 +182,7 @@ namespace ConnectionProperties {
     public void SetTypeCode(int value) {
       typeCode = value;
       if (value == 1) {
-        isLink = false;
+        isLink = true;
       }
       if (value == 2) {
         isLink = true;
