@@ -136,7 +136,13 @@ namespace ConnectionProperties {
 				error = ex;
 			}
 			// Runs even after a failure so a file opened by this writer is not left open.
-			this.CloseOutput();
+			try {
+				this.CloseOutput();
+			} catch (PgpException ex) {
+				if (error == null) {
+					error = ex;
+				}
+			}
 			this.elements.N();
 			this.lastAction = 0;
 			this.depth = 0;
@@ -571,14 +577,19 @@ namespace ConnectionProperties {
 
 		private void CloseOutput() {
 			bool close = this.closeActiveStream && this.activeStream != null;
+			System.IO.IOException closeError = null;
 			if (close) {
 				try {
 					this.activeStream.Yml();
-				} catch (System.IO.IOException) {
+				} catch (System.IO.IOException ex) {
+					closeError = ex;
 				}
 			}
 			this.outputStream = (this.activeStream = null);
 			this.hasOutput = false;
+			if (closeError != null) {
+				throw new PgpException(closeError);
+			}
 		}
 
 		private String Escape(String text) {
