@@ -99,9 +99,15 @@ namespace ConnectionProperties
 				request.SetAttribute("requesttype", "GET");
 				request.SetAttribute("repeatElementXpath", queryDefinition.HasLinkedEntity() ? "/json" : "/json/items");
 				
+				canonicalUrl = null;
 				context.RunEach(new RequestExecutor(), request, this);
 
 				url = canonicalUrl;
+				if (url == null)
+				{
+					isSelectForUpdate = false;
+					throw ErrorMessages2.CreateError("500", "No canonical link was found for the record to update.");
+				}
 			}
 			else
 			{
