@@ -168,11 +168,11 @@ namespace ConnectionProperties
 			// then depends on AttributeNames.g applied to the stored value.
 			if (isValid && !AttributeNames.g(attrName))
 			{
-				if (isValid && item.GetAttrCount(attrName) > 0)
+				if (item.GetAttrCount(attrName) == 0)
 				{
 					isValid = false;
 				}
-				if (!isValid)
+				else
 				{
 					//the parent object has the attribute.
 					isValid = !AttributeNames.g(item.GetAttr(attrName));
