@@ -176,10 +176,10 @@ namespace ConnectionProperties
 						// Hands the socket over from HTTP response parsing to raw frame reception.
 						configureTransfer(false, getBytesReceived());
 						raiseHeaderEvent("Websocket connection complete.", 0, "OK", "");
-						NotifyConnected(0, "OK");
 						// State must become 1 before receiveData so that bytes kept during the
 						// handshake are parsed as frames.
 						state = 1;
+						NotifyConnected(0, "OK");
 						// Replays bytes stored in receiveBuffer while the response was still being
 						// read.
 						receiveData(ConfigurableBase.EmptyBytes, false);
@@ -367,6 +367,8 @@ namespace ConnectionProperties
 							}
 						}
 
+						// Bytes already sent of the current message; zero marks its first frame.
+						int queued = messageLength > 0 ? messageBytesQueued : bytesSent;
 						WebSocketFrame webSocketFrame = null;
 
 						if (deflateEnabled)
@@ -387,12 +389,12 @@ namespace ConnectionProperties
 
 							// Only the first frame of a message carries the opcode; later ones are
 							// continuations (opcode 0).
-							webSocketFrame = new WebSocketFrame(13, (messageBytesQueued > 0) ? 0 : num, true, src, 0, src.Length, -1);
-							webSocketFrame.SetRsv1(messageBytesQueued == 0);
+							webSocketFrame = new WebSocketFrame(13, (queued > 0) ? 0 : num, true, src, 0, src.Length, -1);
+							webSocketFrame.SetRsv1(queued == 0);
 						}
 						else
 						{
-							webSocketFrame = new WebSocketFrame(13, (messageBytesQueued > 0) ? 0 : num, true, message, bytesSent + offset, num2, -1);
+							webSocketFrame = new WebSocketFrame(13, (queued > 0) ? 0 : num, true, message, bytesSent + offset, num2, -1);
 						}
 
 						bytesSent += num2;
@@ -411,6 +413,10 @@ namespace ConnectionProperties
 								messageBytesQueued %= messageLength;
 								webSocketFrame.SetLastFlag(true);
 							}
+						}
+						else
+						{
+							webSocketFrame.SetLastFlag(length == 0);
 						}
 
 						byte[] message2 = webSocketFrame.Encode();
