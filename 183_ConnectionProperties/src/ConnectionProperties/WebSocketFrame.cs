@@ -292,19 +292,17 @@ namespace ConnectionProperties
                 {
                     return offset;
                 }
-                value = data[offset++];
                 fPayloadLength = 0L;
-                if (value != 0)
                 {
                     int position = offset;
                     do
                     {
-                        fPayloadLength = fPayloadLength * 128L + (value & 127);
                         if (position >= data.Length)
                         {
                             return offset;
                         }
                         value = data[position++];
+                        fPayloadLength = fPayloadLength * 128L + (value & 127);
                     } while (IsBitSet(value, 7));
                     if (fPayloadLength < 0L || fPayloadLength > int.MaxValue)
                     {
