@@ -479,6 +479,7 @@ namespace ConnectionProperties
 					}
 					string bestServer = "";
 					int bestPreference = 65535;
+					bool found = false;
 					for (i = 0; i < answerCount; i++)
 					{
 						TextBuilder owner = new TextBuilder();
@@ -504,6 +505,7 @@ namespace ConnectionProperties
 						if (recordType == 15 && recordClass == 1 && dataLength >= 2)
 						{
 							int preference = StringUtil.ReadInt(data, offset, 2);
+							found = true;
 							TextBuilder exchange = new TextBuilder();
 							ReadName(data, offset + 2, exchange);
 							// A lower preference wins; ties keep the first seen. Starting at 65535
@@ -518,7 +520,11 @@ namespace ConnectionProperties
 						offset += dataLength;
 					}
 					mailServer = bestServer;
-					status = "OK";
+					status = found ? "OK" : "No mail servers were found.";
+					if (!found)
+					{
+						NotifyResult(id, question.GetText(), "", 0, 0, 100, status, moreData);
+					}
 				}
 			}
 		}
