@@ -372,6 +372,7 @@ namespace ConnectionProperties
 					}
 					catch (Exception)
 					{
+						break;
 					}
 				}
 			}
@@ -699,9 +700,8 @@ namespace ConnectionProperties
 				dotstuffed.Append(dot).Append(dot);
 				n = 1;
 			}
-			// A match at offset 0 is also treated as the end of the loop, because the test is ">
-			// 0".
-			while ((end = buff.IndexOfFrom(crLFdot, n)) > 0)
+			// A match at offset 0 is also stuffed, because the test is ">= 0".
+			while ((end = buff.IndexOfFrom(crLFdot, n)) >= 0)
 			{
 				dotstuffed.Append(buff.Slice(n, end)).Append(crLFdot).Append(dot);
 				// n moves past "\n." so the copy resumes after the dot that has already been
