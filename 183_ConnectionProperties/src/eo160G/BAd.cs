@@ -212,6 +212,8 @@ namespace eo160G {
       try {
         while (tableIt.MoveNext()) {
           BHp table = tableIt.Current;
+          selected.Clear();
+          selected.I(columns);
           int index = 0;
           gYX<BAg> nodes = selected.N();
           try {
