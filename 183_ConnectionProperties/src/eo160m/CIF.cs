@@ -128,7 +128,7 @@ internal class CIF
             {
               sb.da(".");
             }
-            sb.da(System.String.Format(mODBCLiteral, parts[i]));
+            sb.da("*".Equals(parts[i]) ? parts[i] : System.String.Format(mODBCLiteral, parts[i]));
           }
         }
         rv = sb.ToString();
