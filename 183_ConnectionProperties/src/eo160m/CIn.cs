@@ -32,12 +32,12 @@ namespace eo160m {
         /// </summary>
         private int FCurRow = -1;
         /// <summary>
-        /// Returns false only at row 0, and the cursor stays there.
+        /// Returns false at row 0 or before the first row, and the cursor stays there.
         /// </summary>
         public bool id ()
         {
             bool rv;
-            if (FCurRow == 0)
+            if (FCurRow <= 0)
             {
                 rv = false;
             }
