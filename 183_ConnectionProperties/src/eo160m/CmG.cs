@@ -999,7 +999,7 @@ namespace eo160m
                     // The subquery is given the current parameter count so that its anonymous
                     // parameters continue the numbering. Its parameters are then appended here to
                     // keep the outer list in order.
-                    CJS select = m(parser, tcontext.R(), tcontext.N().e());
+                    CJS select = m(parser, tcontext.R(), tcontext.b() + tcontext.N().e());
                     addParameters(tcontext.N(), select.N());
                     expr = new CmU(select);
                 }
@@ -1365,7 +1365,7 @@ namespace eo160m
                 parser.c("(");
                 // EXISTS, IN and quantified subqueries all pass the running parameter count and
                 // copy the collected parameters back, for the same numbering reason.
-                CJS select = m(parser, tcontext.R(), tcontext.N().e());
+                CJS select = m(parser, tcontext.R(), tcontext.b() + tcontext.N().e());
                 parser.c(")");
                 addParameters(tcontext.N(), select.N());
                 expr = new CoW(select);
@@ -1438,7 +1438,7 @@ namespace eo160m
                         parser.c("(");
                         if (t(parser))
                         {
-                            CJS select = m(parser, tcontext.R(), tcontext.N().e());
+                            CJS select = m(parser, tcontext.R(), tcontext.b() + tcontext.N().e());
                             expr = new CoX(expr, select, false, CIG.Equal);
                             addParameters(tcontext.N(), select.N());
                         }
@@ -1525,7 +1525,7 @@ namespace eo160m
                         {
                             parser.g();
                             parser.c("(");
-                            CJS select = m(parser, tcontext.R(), tcontext.N().e());
+                            CJS select = m(parser, tcontext.R(), tcontext.b() + tcontext.N().e());
                             addParameters(tcontext.N(), select.N());
                             expr = new CoX(expr, select, modifiedAll, opID);
                             parser.c(")");
@@ -1972,7 +1972,7 @@ namespace eo160m
                 // names append the parser position so that each one is distinct.
                 if (t(parser))
                 {
-                    CJS subquery = m(parser, ((CoC)select).R(), select.N().e());
+                    CJS subquery = m(parser, ((CoC)select).R(), ((CoC)select).b() + select.N().e());
                     addParameters(select.N(), subquery.N());
                     qualifiedName = "NESTED_QUERY" + parser.m();
                     result = new CmI(subquery, qualifiedName, (string)null);
