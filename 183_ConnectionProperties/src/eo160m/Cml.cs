@@ -1158,13 +1158,16 @@ namespace eo160m {
                 // already rebuilt right entry as its join target. For A-B-C the entry for B is
                 // relinked to C first, then A is relinked to the new B. The result is the rebuilt
                 // entry for A.
+                CmI linked = tables.N(tables.m() - 1);
+
                 for (int i = tables.m() - 1; i >= 1; --i) {
-                    CmI right = tables.N(i);
+                    CmI right = linked;
                     CmI left = tables.N(i - 1);
                     CJd leftJoin = left.b();
 
                     left = new CmI(left.e(), left.l(), left.x(), left.Y(), new CJd(leftJoin.x(), right, leftJoin.g(), leftJoin.O(), leftJoin.e()), left.g(), left.S(), left.j());
 
+                    linked = left;
                     result = left;
                 }
             }
@@ -2078,6 +2081,8 @@ namespace eo160m {
                     filterRef[0] = leftRef[0];
                 } else if (rightRef[0] != null) {
                     filterRef[0] = rightRef[0];
+                } else {
+                    filterRef[0] = null;
                 }
             }
         }
@@ -2553,7 +2558,9 @@ namespace eo160m {
                     }
 
                 } else {
-                    result = right;
+                    CmI joined = new CmI(right.e(), right.l(), right.x(), right.Y(), (CJd)null, right.g(), right.S(), right.j());
+
+                    result = AppendJoin(result, joined, join.x(), join.g());
                 }
 
                 join = right.b();
