@@ -742,6 +742,7 @@ namespace eo160m {
                     queryStatsColumns.Add(CEp.G(catalog, schemaName, tableName, "START_TIME", "255", ii++, "timestamp", false, true, null, "", "", "", false, null, false));
                     queryStatsColumns.Add(CEp.G(catalog, schemaName, tableName, "IS_RUNNING", "3", ii++, "boolean", false, false, null, "", "", "", false, null, false));
                     queryStatsColumns.Add(CEp.G(catalog, schemaName, tableName, "AFFECTED_ROWS", "255", ii++, "long", false, false, null, "", "", "", false, null, false));
+                    queryStatsColumns.Add(CEp.G(catalog, schemaName, tableName, "CONNECTION_ID", "255", ii++, "string", false, true, null, "", "", "", false, null, false));
                 }
             }
             return new ZW(queryStatsColumns.e(typeof(CAI)));
