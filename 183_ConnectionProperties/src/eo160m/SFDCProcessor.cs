@@ -163,13 +163,13 @@ namespace eo160m
 
         /// <summary>
         /// The cache is used only online, with a cache present, when p is not flagged, and when the
-        /// statement has no Eo() entries.
+        /// statement has a P() part with no Eo() entries.
         /// </summary>
         protected internal bool W()
         {
             bool offline = this.d.H("offline", false);
             FK provider = this.d.FF();
-            bool usable = provider.bgc != null && !offline && !Zp.g(this.p) && !(k.P().Eo().e() > 0);
+            bool usable = provider.bgc != null && !offline && !Zp.g(this.p) && k.P() != null && !(k.P().Eo().e() > 0);
             return usable;
         }
 
