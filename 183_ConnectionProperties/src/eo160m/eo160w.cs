@@ -1012,8 +1012,8 @@ namespace eo160m
         }
 
         /// <summary>
-        /// True for a matching column name, and also for any entry whose kind is not 1, so a single
-        /// such entry makes this true for every column.
+        /// True for a matching column name whose entry is not dash-marked (kind 1), and for any
+        /// entry of kind 2, which covers every column.
         /// </summary>
         public static bool e(CGr<CEd> scanFailureColumns, string columnName)
         {
@@ -1023,7 +1023,7 @@ namespace eo160m
                 while (enumerator.MoveNext())
                 {
                     CEd p = enumerator.Current;
-                    if (WI.FF(p.w, columnName) || (p.i != (CEB) 1) || (p.i == (CEB) 2))
+                    if ((WI.FF(p.w, columnName) && (p.i != (CEB) 1)) || (p.i == (CEB) 2))
                     {
                         return true;
                     }
