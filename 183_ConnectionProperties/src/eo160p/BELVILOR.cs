@@ -274,17 +274,17 @@ namespace eo160p {
                 return Bqv.WA;
             case BTc.Binary:
                 size = 0;
-                // With size 0, binary always lands at the base address no matter the row index;
-                // BqM.j receives elementSize and the indicator pointer.
+                // Size stays 0 so the fixed-size indicator write is skipped; rows are spaced by
+                // elementSize, and BqM.j receives elementSize and the indicator pointer.
                 byte[] bytes = Truncate(SP(value, targetCodePage), targetCodePage) as byte[];
-                dataPosition += (ulong)(dataOffset > -1 ? dataOffset : rowIndex * size);
+                dataPosition += (ulong)(dataOffset > -1 ? dataOffset : rowIndex * elementSize);
                 dataPointer = ToPointer(AddressOf(dataBuffer) + dataPosition);
                 result = BqM.j(bytes, dataPointer, 0, elementSize, indicatorPointer, 0);
                 break;
             }
             // The length is written only when the type-specific write returned null and the type
             // has a fixed size; text and binary set their own.
-            if (result == null && size > 0 && indicatorPointer != IntPtr.Zero) {
+            if (result == null && size > 0 && indicatorBuffer != IntPtr.Zero) {
                 result = BqM.gS(size, indicatorPointer, 0);
             }
             return result;
@@ -538,7 +538,7 @@ namespace eo160p {
                 result = new BTr {
                     L = (ushort)((an)value).H(),
                     M = (ushort)((an)value).K(),
-                    a = (ushort)((an)value).w()
+                    a = (ushort)((an)value).A()
                 };
             } else {
                 result = default(BTr);
@@ -568,8 +568,8 @@ namespace eo160p {
         }
 
         /// <summary>
-        /// Builds the numeric struct from a double. Example: 12.345 with scale 2 gives
-        /// Floor(1234.5) = 1234, stored as bytes {0xD2,0x04}.
+        /// Builds the numeric struct from a double. Example: 12.34 with scale 2 rounds to
+        /// 1234, stored as bytes {0xD2,0x04}.
         /// </summary>
         private static BTx ToNumericStruct(object value, short precision, short scale) {
             double number;
@@ -582,12 +582,11 @@ namespace eo160p {
             BTx result;
             try {
                 number = Convert.ToDouble(value);
-                // Floor rounds negative values away from zero, so -1.239 at scale 2 gives -124.
-                scaled = (long)Math.Floor(number * Math.Pow(10, scale));
-                digits = string.Format("{0:d}", scaled);
-                // Keeping the first precision characters drops low-order digits, not high ones,
-                // and the minus sign counts as one: 123456 at precision 4 becomes 1234.
-                digits = digits.Substring(0, Math.Min(digits.Length, precision));
+                // Rounding is to the nearest integer, halves away from zero, so -1.239 at scale 2
+                // gives -124.
+                scaled = (long)Math.Round(number * Math.Pow(10, scale), MidpointRounding.AwayFromZero);
+                digits = string.Format("{0:d}", Math.Abs(scaled));
+                // All digits are kept, so the magnitude is not changed; the sign is not a digit.
                 scaled = Int64.Parse(digits);
                 numeric = new BTx {
                     B = (byte)precision,
@@ -595,8 +594,8 @@ namespace eo160p {
                     A = (byte)(number >= 0 ? 1 : 0),
                     m = new byte[16]
                 };
-                // A negative value keeps its two's-complement bytes here, while the sign byte says
-                // negative; bytes 8 to 15 repeat the sign extension.
+                // The mantissa holds the magnitude and the sign byte carries the sign; bytes 8 to
+                // 15 stay zero.
                 remaining = scaled;
                 index = 0;
                 while (index < 16) {
