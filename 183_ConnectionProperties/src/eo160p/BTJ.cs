@@ -141,7 +141,8 @@ int dbType;switch(sqlType){case-10:case-9:case-8:
 case-4:case-3:case-2:case-1:
 case 1:case 2:case 3:
 case 12:dbType=16;break;
-case-7:case-6:dbType=3;
+case-7:dbType=3;
+break;case-6:dbType=2;
 break;case 4:case 5:dbType=11;break;
 case-5:dbType=12;break;case 6:case 7:
 case 8:dbType=8;break;case 9:case 10:
