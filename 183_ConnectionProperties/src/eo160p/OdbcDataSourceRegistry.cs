@@ -37,20 +37,19 @@ namespace eo160p
 			short configMode = 0;
 			OdbcDataSourceRegistry.NativeMethods.SQLGetConfigMode(ref configMode);
 			BOJ result = default(BOJ);
-			// In a 64-bit process the 32-bit flags are chosen, and in a 32-bit process the native
-			// ones.
+			// In a 64-bit process and in a 32-bit process the native flags are chosen.
 			if (IntPtr.Size == 8)
 			{
 				switch (configMode)
 				{
 				case 0:
-					result = User32BitView | System32BitView;
+					result = UserNativeView | SystemNativeView;
 					break;
 				case 1:
-					result = User32BitView;
+					result = UserNativeView;
 					break;
 				case 2:
-					result = System32BitView;
+					result = SystemNativeView;
 					break;
 				}
 			}
