@@ -127,8 +127,8 @@ namespace eo160p
                     while (enumerator.MoveNext())
                     {
                         BvS row = enumerator.Current;
-                        // This cast requires position 3 to hold an int on every pending row.
-                        if ((int)row.Q(3) == 0)
+                        // This cast requires position 3 to hold an int or null on every pending row.
+                        if ((row.Q(3) != null) && ((int)row.Q(3) == 0))
                         {
                             row.A(null, 3);
                             row.A(null, 5);
