@@ -622,7 +622,7 @@ namespace eo160w
 			case -7:
 				return 3;
 			case -6:
-				return 3;
+				return 2;
 			case 5:
 				return 11;
 			case 4:
