@@ -109,7 +109,7 @@ namespace eo230H
 				}
 			}
 
-			if (markedColumn != null && !Kv.Qy(row.Dv(markedColumn)))
+			if (markedColumn == null || !Kv.Qy(row.Dv(markedColumn)))
 			{
 				dsb.Bg();
 			}
