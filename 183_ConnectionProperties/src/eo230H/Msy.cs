@@ -50,6 +50,9 @@ namespace eo230H
 
 		public void Xs() {
 			l();
+			for (uint index = 0; index < hashHeadsSize; index++) {
+				hashHeads[index] = 0;
+			}
 			cyclicIndex = 0;
 			b(-1);
 		}
