@@ -290,7 +290,7 @@ namespace eo230H {
                     item.dtf = literal.m;
                     // Path columns go to dsw once each and become part of the resource path; all
                     // other values are returned as body values.
-                    if (Kv.sU(item.d.Li(MFh.R),false) && !dsw.Contains(item)) {
+                    if (Kv.sU(item.d.Li(MFh.R),false) && !IsInPath(item.d)) {
                         dsw.Add(item);
                     }
                     else {
@@ -504,7 +504,8 @@ namespace eo230H {
                         if (!singleItem) {
                             // Once an equality on the table's key column makes the request a
                             // single-item read, it stays so for later conditions.
-                            singleItem = column.S.Gk() && Kv.sy(column.S.H(),tableInfo.Li(MFh.E));
+                            singleItem = comparisonOperator == UpC.Equal && column.S.Gk()
+                                && Kv.sy(column.S.H(),tableInfo.Li(MFh.E));
                         }
                         if (Kv.sU(column.S.Li(MFh.R),false)) {
                             // A path column can take only one equality; a second condition on it
@@ -558,6 +559,14 @@ namespace eo230H {
                 }
             }
             dte.Add(new Mbn(condition,qdh.Unsupported));
+            return false;
+        }
+        private bool IsInPath (UZj column) {
+            foreach (MFp.oM existing in dsw) {
+                if (existing.d.H().Equals(column.H())) {
+                    return true;
+                }
+            }
             return false;
         }
         private bool WasSeen (string key) {
