@@ -689,14 +689,14 @@ namespace eo230H {
 
     public void NX(qir mBackend) {
       ExecuteCommon(mBackend);
-      // The statement runs before its type is checked.
-      this.A();
+      // The statement type is checked before the statement runs.
 
       if (query.A() != UXb.Delete) {
         string exp = "500";
         string message = "The SQL statement '{0}' is not supported.";
         throw MFC.d(exp, message, new object[] { query.W() });
       }
+      this.A();
     }
 
     public void A() {
@@ -1066,7 +1066,7 @@ namespace eo230H {
                 found = true; // Mark that we found some tables information.
                 // Names are recorded only in this case, because that is the only case in which
                 // these names must block duplicates coming from the service description.
-                if (!creatingSchema && !includeCustomFields) {
+                if (creatingSchema || includeCustomFields) {
                   columnNames.Add(definition.Dv("info:name"));
                 }
                 //  Save all the information into variables.
