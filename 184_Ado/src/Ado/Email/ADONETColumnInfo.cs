@@ -15,7 +15,11 @@ namespace Ado.Email
         /// RANK, ROW_NUMBER and NTILE pass 12.
         /// </summary>
         protected AggregateFunction(string name, int dataType) : base (name, dataType, 1, 1)
-        { }
+        { fixedDataType = dataType; }
+
+        private readonly int fixedDataType = -99;
+
+        private readonly int maxArgCount = 1;
 
         /// <summary>
         /// Passes -99 in place of a fixed data type. Subclasses built this way report their type
@@ -25,15 +29,16 @@ namespace Ado.Email
         { }
 
         protected AggregateFunction(string name, int minArgs, int maxArgs) : base(name, -99, minArgs, maxArgs)
-        { }
+        { maxArgCount = maxArgs; }
 
         protected virtual QueryExpression BuildResultType(QueryExpression[] parameters)
         {
             ColumnInfo column = parameters[0].GetColumnInfo();
-            // The result column copies the argument's SQL type and size under the function's own
+            // The result column takes the fixed type if one was given, else the argument's SQL type,
+            // and copies the argument's size under the function's own
             // name. It returns null when the argument has no column info, which makes Evaluate
             // fall back to the argument's data type.
-            return (column == null) ? null : new ScalarExpression(new ColumnDescriptor2(-1, "", "", "", "", GetFunctionName(), GetFunctionName(), column.GetSqlType(), 0, column.GetColumnSize(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
+            return (column == null) ? null : new ScalarExpression(new ColumnDescriptor2(-1, "", "", "", "", GetFunctionName(), GetFunctionName(), (fixedDataType != -99) ? fixedDataType : column.GetSqlType(), 0, column.GetColumnSize(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
         }
 
         public override bool IsAggregate()
@@ -58,12 +63,12 @@ namespace Ado.Email
         }
 
         /// <summary>
-        /// Only one argument is accepted. LagFunction declares 1 to 3 arguments, but it still runs
-        /// through this check unless it is overridden.
+        /// From one argument up to the declared maximum are accepted. LagFunction declares 1 to 3
+        /// arguments.
         /// </summary>
         public override QueryExpression Evaluate(QueryExpression[] parameters)
         {
-            if (parameters.Length != 1)
+            if (parameters.Length < 1 || parameters.Length > maxArgCount)
             {
                 throw new System.Exception("Wrong list of parameters in the aggregate function " + GetFunctionName());
             }
