@@ -342,7 +342,7 @@ namespace Ado.Email {
 			char[] chars = text.ToCharArray();
 			SqlBuilder builder = new SqlBuilder();
 			for(int index = 0; index < chars.Length; index++) {
-				if(chars[index] == ' ' && builder.K(builder.C() - 1) == ' ') {
+				if(chars[index] == ' ' && builder.C() > 0 && builder.K(builder.C() - 1) == ' ') {
 					continue;
 				}
 				builder.Ra(chars[index]);
