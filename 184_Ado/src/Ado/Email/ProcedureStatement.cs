@@ -636,11 +636,12 @@ namespace Ado.Email
          // matches, the call throws.
          if (overloads.hG() > 1)
          {
-            var values = bzo.b().g();
+            var metadata = bzo != null ? bzo.b() : null;
+            int count = metadata == null ? 0 : metadata.g().v();
             for (int i = 0; i < overloads.hG(); i++)
             {
                var overload = overloads.VB(i);
-               if (values.v() == overload.hG())
+               if (count == overload.hG())
                {
                   return new ProcedureInfo(overload.K());
                }
