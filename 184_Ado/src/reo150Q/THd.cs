@@ -35,8 +35,8 @@ namespace reo150Q {
                     TkV columns = Tqg.Cz(query.GetAttr("orderby"));
                     string sortCriteria = "";
                     for (int n = 0; n < columns.Q(); n++) {
-                        // Inside the loop the column is always read at index 0, not at n.
-                        Tme column = (Tme)columns.s(0);
+                        // Inside the loop the column is read at index n.
+                        Tme column = (Tme)columns.s(n);
                         string columnName = column.h();
                         if (!TRn.m(columnName, "date") && !TRn.m(columnName, "to") && !TRn.m(columnName, "from") && !TRn.m(columnName, "cc") && !TRn.m(columnName, "subject") && !TRn.m(columnName, "size")) {
                             throw Tbx.D("emailadoQuery", "You cannot ORDER BY the {0} column with IMAP. Only Date, To, From, CC, Subject, and Size are available for ORDER BY.", new object[] { columnName });
