@@ -64,7 +64,7 @@ namespace reo150Q {
 				if (o.Equals("Get")) {
 					A.Bq("Id", "Inbox");
 					A.Bq("Mailbox", "Inbox");
-					A.Bq("MessageCount", "0");
+					A.Bq("MessagesCount", "0");
 					A.Bq("RecentMessagesCount", "0");
 
 					A.dx();
