@@ -162,7 +162,11 @@ namespace reo220Q
 					return this.R() + "";
 				}
 				// Only the first character of the given value is kept.
-				this.f(attribute.c()[0]);
+				string quoteText = attribute.c();
+				if (quoteText.Length > 0)
+				{
+					this.f(quoteText[0]);
+				}
 			}
 			else
 			{
