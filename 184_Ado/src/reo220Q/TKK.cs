@@ -557,6 +557,10 @@ namespace reo220Q
 					if (flag6)
 					{
 						num4 = gS.WA(base.j.dq("startpageindex")) * gS.WA(base.j.dq("itemsperpage"));
+						if (num == 0)
+						{
+							num = num3;
+						}
 						num -= num4;
 						this.nextPageIndex = gS.WA(base.j.dq("startpageindex")) + 1;
 					}
@@ -717,7 +721,7 @@ namespace reo220Q
 				subFolder = index + "/";
 			}
 			bool overwrite = gS.sb(base.j.dq("Overwrite"), false);
-			bool flag7 = this.downloadAttachments && !gS.Wp(emlFolder);
+			bool flag7 = this.downloadAttachments && !gS.Wp(emlFolder) && gS.Wp(partPrefix);
 			if (flag7)
 			{
 				bool flag8 = !overwrite;
@@ -793,7 +797,7 @@ namespace reo220Q
 				bool flag13 = mime.j(i).ToLower().StartsWith("multipart");
 				if (flag13)
 				{
-					this.c(item, index, mime.R(i), gS.Ng(mime.o(i)), (i + 1).ToString() + ".");
+					this.c(item, index, mime.R(i), gS.Ng(mime.o(i)), partPrefix + (i + 1).ToString() + ".");
 				}
 				else
 				{
@@ -840,7 +844,7 @@ namespace reo220Q
 								bool flag20 = overwrite;
 								if (flag20)
 								{
-									item.Hd("Attachments#", mime.w(i));
+									text7 = mime.w(i);
 								}
 								else
 								{
@@ -944,7 +948,7 @@ namespace reo220Q
 				}
 			}
 			// When no part qualified as the body, the whole undecoded message text is used.
-			bool flag31 = !bodyFound;
+			bool flag31 = !bodyFound && gS.Wp(partPrefix) && item.dp("body") == 0;
 			if (flag31)
 			{
 				item.Hd("body", messageText);
@@ -958,6 +962,8 @@ namespace reo220Q
 		/// </summary>
 		public void JB()
 		{
+			try
+			{
 			this.Connect();
 			bool flag = gS.Wp(base.j.dq("id"));
 			if (flag)
@@ -999,6 +1005,11 @@ namespace reo220Q
 				throw TKO.T("POP Core", "The requested attachment part or file could not be found.", new object[0]);
 			}
 			base.j.UJ();
+			}
+			finally
+			{
+				this.Disconnect();
+			}
 		}
 
 		public void c(NmI item)
