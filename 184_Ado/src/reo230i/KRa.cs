@@ -432,6 +432,8 @@ namespace reo230i
                                               {
                                                       throw KRt.N("MailMessages", "You must specify both the the Message Id of the message you want to move.", new object[0]);
                                               }
+                                              d.ql("destination", uo.o(this.f, d.nZ("destination"), true).Wn("other:FullTableName"));
+                                              d.ql("Mailbox", uo.o(this.f, d.nZ("Mailbox"), true).Wn("other:FullTableName"));
                                       }
                                       else
                                       {
