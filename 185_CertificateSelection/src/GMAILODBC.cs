@@ -62,9 +62,8 @@ namespace CertificateSelection {
         if (!ValueUtilities.UH(a0.EK("Id")))         {
           if (ValueUtilities.UH(s0.gm("messagestolist")))           {
             String sV3 = a0.EK("Id");
-            // Expands colon ranges into a comma list. The upper bound is not included because the
-            // loop stops before it, so "3,5:8" becomes "3,5,6,7". A range whose end is not above
-            // its start adds nothing.
+            // Expands colon ranges into a comma list. The upper bound is included, so "3,5:8"
+            // becomes "3,5,6,7,8". A range whose end is below its start adds nothing.
             if (sV3.Contains(":"))             {
               String[] ranges = sV3.Split(',');
               String renderedRanges = "";
@@ -73,7 +72,7 @@ namespace CertificateSelection {
                 if (ranges[i].Contains(":")) {
                   String[] aRange = ranges[i].Split(':');
                   int aV0 = ValueUtilities.Ue(aRange[0]);
-                  while (aV0 < ValueUtilities.Ue(aRange[1])) {
+                  while (aV0 <= ValueUtilities.Ue(aRange[1])) {
                     if (renderedRanges.Length > 0) {
                       renderedRanges += sV5; }
                     renderedRanges += aV0; aV0++; }
