@@ -33,8 +33,10 @@ namespace GmailConnector
             }
             name = context.tE("name");
             type = context.tE("type");
-            // The descriptor's default for type is not applied here, so a missing type is an
-            // error.
+            // The descriptor's default for type is applied here when no type is given.
+            if (OperationHelper.Bh(type)) {
+                type = "Document";
+            }
             if (OperationHelper.Bh(name) || OperationHelper.Bh(type)) {
                 throw ErrorFactory.r("DocsCreateException", "The name and the type of document must be specified.", new object[0]);
             }
