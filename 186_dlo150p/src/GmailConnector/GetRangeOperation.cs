@@ -105,6 +105,7 @@ namespace GmailConnector
 				if(OperationHelper.i(maxrow, 0) > OperationHelper.i(this.P, 0))
 				{
 					maxrow = this.P;
+					this.MaxRow = OperationHelper.i(maxrow, -1);
 				}
 				// The query parameters are added with "?", so url must not already carry a query
 				// string.
