@@ -117,32 +117,29 @@ namespace GmailConnector
         // When OR is used, a grouping by parenthesis must be used
         if (logicalOperator == LogicalOperator.Or)
         {
+          // Both sides are built first; the group is left out unless each side produced criteria.
+          DescriptionBuilder left = new DescriptionBuilder();
+          DescriptionBuilder right = new DescriptionBuilder();
+          GmailSearchQueryBuilder.AppendSearchCriteria(compound.boq, left, parameters, true);
+          GmailSearchQueryBuilder.AppendSearchCriteria(compound.v, right, parameters, true);
+          if (left.K() <= 0 || right.K() <= 0)
+          {
+            return;
+          }
+
           // When is the first logical expression being grouped after = MailMessagesSearchCriteria
           if (builder.K() > 0)
           {
             builder.Dt(" ");
           }
 
-          builder.Dt("OR (");
+          builder.Dt("OR (" + left.ToString() + ") (" + right.ToString() + ")");
+          return;
         }
 
-        // Left is written before right; swapping the two calls would put the operands in the wrong
-        // parentheses for OR.
+        // AND: left is written before right.
         GmailSearchQueryBuilder.AppendSearchCriteria(compound.boq, builder, parameters, false);
-
-        // close the grouping by parenthesis
-        if (logicalOperator == LogicalOperator.Or)
-        {
-          builder.Dt(") (");
-        }
-
         GmailSearchQueryBuilder.AppendSearchCriteria(compound.v, builder, parameters, false);
-
-        // close the grouping by parenthesis
-        if (logicalOperator == LogicalOperator.Or)
-        {
-          builder.Dt(")");
-        }
       }
       else
       {
