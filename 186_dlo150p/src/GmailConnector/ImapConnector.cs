@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace GmailConnector
 {
@@ -113,7 +114,7 @@ namespace GmailConnector
                 for(int index=1;clientPool.ContainsKey(key);index++){
                     ImapClient pooled=(ImapClient) clientPool.g(key);
                     string idle=pooled.US("Idle");
-                    if(StringHelper.V(idle,"true")){
+                    if(StringHelper.V(idle,"true")&&!clientsInUse.Contains(pooled)){
                         pooled.U(this);
                         pooled.LO();
                         clientPool.K(key);
@@ -137,9 +138,10 @@ namespace GmailConnector
             for(int index=1;clientPool.ContainsKey(key);index++){
                 ImapClient pooled=(ImapClient) clientPool.g(key);
                 string idle=pooled.US("Idle");
-                if(StringHelper.V(idle,"true")){
+                if(StringHelper.V(idle,"true")&&!clientsInUse.Contains(pooled)){
                     if(client==null){
                         client=pooled;
+                        clientsInUse.Add(client);
                         client.U(this);
                     }else{
                         if(pooled.y()){
@@ -163,6 +165,7 @@ namespace GmailConnector
         {
             client=new ImapClient(this);
             clientPool.g(key,client);
+            clientsInUse.Add(client);
         }
 
         private void ReleaseClient()
@@ -171,6 +174,11 @@ namespace GmailConnector
             // the field is cleared either way.
             if(client!=null&&!keepAlive&&client.y()){
                 client.LO();
+            }
+            if(client!=null&&keepAlive){
+                lock(poolLock){
+                    clientsInUse.Remove(client);
+                }
             }
             client=null;
         }
@@ -1747,6 +1755,7 @@ namespace GmailConnector
         public void OnFetchProgress(int direction,long bytes,int percent,string text){}
 
         static JsonObject clientPool=new JsonObject();
+        static HashSet<ImapClient> clientsInUse=new HashSet<ImapClient>();
         static object poolLock=new object();
     }
 }
