@@ -91,7 +91,7 @@ namespace GmailConnector
                                 if(splitIds[y].Contains(":")) {
                                     //this is a range
                                     string [] toFrom = splitIds[y].Split(new char[]{':'});
-                                    for(long x =  OperationHelper.BM(toFrom[0]); x < OperationHelper.BM(toFrom[1]); x++) {
+                                    for(long x =  OperationHelper.BM(toFrom[0]); x <= OperationHelper.BM(toFrom[1]); x++) {
                                         if(listStr.Length > 0) listStr += strSep; 
                                         listStr += x;
                                     }
