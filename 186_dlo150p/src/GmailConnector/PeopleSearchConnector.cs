@@ -76,8 +76,8 @@ namespace GmailConnector
                 fieldName = this.W.N(fieldIndex);
                 fieldValue = this.W.g(fieldIndex);
                 // name and image are objects. Each child is written under the parent name followed
-                // by the child name, e.g. "name" + "givenName" gives "namegivenName", with
-                // fieldValue placed in front of the child's value.
+                // by the child name, e.g. "name" + "givenName" gives "namegivenName", holding
+                // the child's own value.
                 if (fieldName.Equals("name") || fieldName.Equals("image"))
                 {
                     this.W.K("./" + fieldName);
@@ -86,7 +86,7 @@ namespace GmailConnector
                     {
                         subName = this.W.N(subIndex);
                         subValue = this.W.g(subIndex);
-                        sDParams.ps(fieldName + subName, fieldValue + subValue);
+                        sDParams.ps(fieldName + subName, subValue);
                         subIndex++;
                     }
                     this.W.K("..");
@@ -104,7 +104,7 @@ namespace GmailConnector
                         {
                             subName = this.W.N(i);
                             subValue = this.W.g(i);
-                            sDParams.ps(fieldName + subName + "#", fieldValue + subValue);
+                            sDParams.ps(fieldName + subName + "#", subValue);
                         }
                         this.W.K("..");
                         entryIndex++;
