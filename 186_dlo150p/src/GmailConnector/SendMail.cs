@@ -198,9 +198,9 @@ namespace GmailConnector
 						attachdata = request.GetRSBInput("attachmentdata", attCnt);
 						strFile = false;
 					}
-					if(!OperationHelper.IsNullOrWhiteSpace(request.GetRSBInput("attachments", attCnt)))
+					if(!OperationHelper.IsNullOrWhiteSpace(request.GetRSBInput("attachment", attCnt)))
 					{
-						attachments = request.GetRSBInput("attachments", attCnt);
+						attachments = request.GetRSBInput("attachment", attCnt);
 					}
 					try
 					{
