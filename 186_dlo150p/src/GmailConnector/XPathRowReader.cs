@@ -724,9 +724,8 @@ namespace GmailConnector
                 
                 if (pathstr.EndsWith("/"))
                 {
-                    // This drops two characters, the slash and the one before it. For example
-                    // "/x[1]/" becomes "/x[1".
-                    pathstr = StringHelper.U(pathstr, 0, pathstr.Length - 2);
+                    // This drops the trailing slash. For example "/x[1]/" becomes "/x[1]".
+                    pathstr = StringHelper.U(pathstr, 0, pathstr.Length - 1);
                 }
                 
                 // strip off any leading / of the column
@@ -765,9 +764,8 @@ namespace GmailConnector
                     // browse through the document one last time
                     SetXPath((String) old_paths.P(j));
                     
-                    // When no attribute matches on a sub path, value keeps its earlier content. It
-                    // is null on the first sub path, and a stale value after that, and it is still
-                    // written below.
+                    // When no attribute matches on a sub path, nothing is written for it.
+                    value = null;
                     if (isexplicit)
                     {
                         int sacvi = GetRowCount();
@@ -798,6 +796,10 @@ namespace GmailConnector
                         {
                             value = this.GetCurrentRaw();
                         }
+                    }
+                    if (isexplicit && value == null)
+                    {
+                        continue;
                     }
                     // By default the column is named after the whole column string without its
                     // leading marker, passed through Bn. For example "/a/@id" is keyed from
