@@ -489,7 +489,6 @@ namespace GmailConnector
                         namePathBuffer.j(0);
                         namePathStarts.Clear();
                         namePathStarts.U(pathStarts);
-                        namePathStarts.Add(pathBuffer.K());
                         namePathBuffer.Dt(wildcardPath);
                         currentPath = plainPath;
                         inRepeat = true;
