@@ -73,9 +73,12 @@ internal class EntryInsertOperation : EntryOperationBase, IOperation {
             }
             xml.Dt("</author>");
         }
-        // contenttype is lower-cased when content is present, so content given without contenttype
-        // fails on the null.
+        // contenttype is lower-cased when content is present, and content given without contenttype
+        // uses the default text type.
         if (OperationHelper.Bh(content) == false) {
+            if (OperationHelper.Bh(contentType)) {
+                contentType = "TEXT";
+            }
             xml.Dt("<content type='" + OperationHelper.Bq(contentType.ToLower()) + "'>" + OperationHelper.Bq(content) + "</content>");
         }
         xml.Dt("</entry>");
