@@ -24,6 +24,7 @@ info.Xp ("<input  name=oldName  desc=\'The old name of the worksheet.\' required
 info.Xp ("<input  name=newName  desc=\'The new name for the worksheet.\' required=true/>");
 info.Xp (SNM.G); 
 info.Xp ("<output name=success    desc=\'Whether the operation was successful or not.\' />");
+info.Xp ("</rsb:info>");
 string  result;
 result = info.ToString (); 
 return result; 
