@@ -86,9 +86,9 @@ namespace dlo150T {
 		internal protected string buildDocUpdateEntry(String etag, string title) {
 			StringBuilder sb = new StringBuilder();
 			sb.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
-			// The gd prefix is bound to the docs namespace URI, not to the gd field, so gd:etag
+			// The gd prefix is bound to the gd namespace URI, so gd:etag
 			// sits in that namespace. etag is inserted without escaping.
-			sb.Append("<entry xmlns='" + atomNS + "' xmlns:docs='" + docs + "' xmlns:gd='" + docs + "' gd:etag='" + etag + "'>");
+			sb.Append("<entry xmlns='" + atomNS + "' xmlns:docs='" + docs + "' xmlns:gd='" + gd + "' gd:etag='" + etag + "'>");
 			sb.Append("<title>" + Utils.escape(title) + "</title>");
 			sb.Append("</entry>");
 			return sb.ToString();
