@@ -58,15 +58,15 @@ namespace dlo150T {
                         // old text is empty, the first "</tag>" match gets the new value placed
                         // before it.
                         if(!Utils.isNullOrWhitespace(doc.prop("content")))   
-                            ret = ret.Replace(xmlParser.GetTextData(tmpIndex)+"</content>", doc.prop ("content")+"</content>");
+                            ret = ret.Replace(xmlEscape(xmlParser.GetTextData(tmpIndex))+"</content>", xmlEscape(doc.prop ("content"))+"</content>");
                     }
                     else if(xmlParser.GetType(tmpIndex).ToLower().Equals("title")) {
                         if(!Utils.isNullOrWhitespace(doc.prop("title")))
-                            ret = ret.Replace(xmlParser.GetTextData(tmpIndex)+"</title>", doc.prop("title")+"</title>");
+                            ret = ret.Replace(xmlEscape(xmlParser.GetTextData(tmpIndex))+"</title>", xmlEscape(doc.prop("title"))+"</title>");
                     }
                     else if(xmlParser.GetType(tmpIndex).ToLower().Equals("subtitle")) {
                         if(!Utils.isNullOrWhitespace(doc.prop("subtitle")))
-                            ret = ret.Replace(xmlParser.GetTextData(tmpIndex)+"</subtitle>", doc.prop("subtitle")+"</subtitle>");
+                            ret = ret.Replace(xmlEscape(xmlParser.GetTextData(tmpIndex))+"</subtitle>", xmlEscape(doc.prop("subtitle"))+"</subtitle>");
                     }
                 }
                 // When no field matched, or none was given, the fetched entry is posted back
@@ -89,6 +89,12 @@ namespace dlo150T {
             doc.addProp("success", "true");
             
             genericRespond(doc, "Entry updated", null, ret);
+        }
+        
+        private static string xmlEscape(string s) {
+            if(s == null)
+                return s;
+            return s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
         }
         
         public string getInfo() {
