@@ -287,7 +287,7 @@ namespace dlo150T
                     smtp.uw(plainText);
                 }
                 // The loop count comes from the attachment input, while attachmentdata and
-                // attachments are read at the same index i.
+                // attachment are read at the same index i.
                 for (int i = 0; i < item.pW("attachment"); i++)
                 {
                     Stream stream = null;
@@ -301,10 +301,10 @@ namespace dlo150T
                         attachmentData = item.EI("attachmentdata", i);
                         fromFile = false;
                     }
-                    flag = !SKh.KO(item.EI("attachments", i));
+                    flag = !SKh.KO(item.EI("attachment", i));
                     if (flag)
                     {
-                        fileName = item.EI("attachments", i);
+                        fileName = item.EI("attachment", i);
                     }
                     try
                     {
@@ -316,7 +316,7 @@ namespace dlo150T
                         else
                         {
                             // The base64 data is decoded and attached under the name from
-                            // attachments at the same index, which may be empty.
+                            // attachment at the same index, which may be empty.
                             stream = new SIh(SKh.xC(attachmentData));
                             smtp.a(fileName, stream);
                         }
