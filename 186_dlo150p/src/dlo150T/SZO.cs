@@ -58,11 +58,11 @@ namespace dlo150T
 		public static SZO e(string type)
 		{
 			// l() and m() both return the same name, so matching is a case-insensitive comparison
-			// against that name alone. The advertised value HOMEPAGE does not match "home-page"
-			// and so becomes a custom type.
+			// against that name alone. The advertised value HOMEPAGE is also accepted for
+			// "home-page".
 			string lowerType = type.ToLower();
 
-			if (K.l().ToLower().Equals(lowerType) || K.m().ToLower().Equals(lowerType))
+			if (K.l().ToLower().Equals(lowerType) || K.m().ToLower().Equals(lowerType) || "homepage".Equals(lowerType))
 			{
 				return K;
 			}
