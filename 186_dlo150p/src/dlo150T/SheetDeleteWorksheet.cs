@@ -11,7 +11,7 @@ namespace dlo150T
     /// </summary>
     internal class SheetDeleteWorksheet : dlo150T.GoogleSheetOps,dlo150T.yU { 
 
-  public static string m_op = "sheetaddworksheet";
+  public static string m_op = "sheetdeleteworksheet";
 
   public string DonNot()
   {
@@ -54,8 +54,8 @@ namespace dlo150T
     string id = broker.GetAttr("id");
     string name = broker.GetAttr("name");
 
-    // Only name is checked here. getWorksheetFeedLink also reads feedlink and sheetname.
-    if (!String.IsNullOrEmpty(name))
+    // Name, feedlink or id is checked here. getWorksheetFeedLink also reads feedlink and sheetname.
+    if (!String.IsNullOrEmpty(name) || !String.IsNullOrEmpty(worksheetfeedlink) || !String.IsNullOrEmpty(id))
     {
       feedlink = getWorksheetFeedLink(broker, version, true);                        
       if (String.IsNullOrEmpty(feedlink))
