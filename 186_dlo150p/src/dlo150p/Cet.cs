@@ -89,9 +89,9 @@ namespace dlo150p
 			string[] splitIt;
 			string sp = "\r\n";
 
-			// Lines are split on CRLF, so a body using only LF stays one line and fails unless it
-			// holds one definition.
-			splitIt = Cru.RB(cmt.script, sp);
+			// Lines are split on CRLF; LF-only line endings are first turned into CRLF.
+			string body = cmt.script == null ? null : cmt.script.Replace("\r\n", "\n").Replace("\n", sp);
+			splitIt = Cru.RB(body, sp);
 
 			if (splitIt != null)
 			{
