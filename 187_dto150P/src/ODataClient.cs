@@ -94,9 +94,9 @@ namespace dto150P
 			{
 				BaseUrl = this.Component.Ip("baseurl");
 			}
-			// BaseUrl is given a trailing slash before the reader resolves relative links against
-			// it; this throws if BaseUrl is null, which the empty-string default avoids.
-			if (!BaseUrl.EndsWith("/"))
+			// A non-empty BaseUrl is given a trailing slash before the reader resolves relative
+			// links against it; an empty or null BaseUrl is left as it is.
+			if (!ytj.NX(BaseUrl) && !BaseUrl.EndsWith("/"))
 			{
 				BaseUrl = BaseUrl + "/";
 			}
@@ -406,6 +406,7 @@ namespace dto150P
 			{
 				throw new ytV("You must specify the id in order to perform an update operation.");
 			}
+			string entityId = url;
 			if (!ytj.NX(this.Component.Ip("customurlparams")))
 			{
 				url = url + "?" + this.Component.Ip("customurlparams");
@@ -492,7 +493,7 @@ namespace dto150P
 				}
 				body = "<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>\r\n<entry xmlns:d=\"" + xmlNamespace
 					+ "\"\r\n  xmlns:m=\"" + xmlNamespace
-					+ "metadata\"\r\n  xmlns=\"http://www.w3.org/2005/Atom\">\r\n  <id>" + url
+					+ "metadata\"\r\n  xmlns=\"http://www.w3.org/2005/Atom\">\r\n  <id>" + ytj.NM(entityId)
 					+ "</id>\r\n  <category scheme=\"" + xmlNamespace
 					+ "scheme\" term=\"" + ytj.NM(this.Component.Ip("schemanamespace") + "." + this.Component.Ip("entityname"))
 					+ "\" />\r\n"
@@ -505,7 +506,7 @@ namespace dto150P
 			{
 				request.R("application/json");
 				string properties = "  \"@odata.type\": " + ytj.NH("#" + this.Component.Ip("schemanamespace") + "." + this.Component.Ip("entityname"));
-				properties = properties + ",\r\n  \"@odata.id\": " + ytj.NH(url);
+				properties = properties + ",\r\n  \"@odata.id\": " + ytj.NH(entityId);
 				yrj iterator = PrimitiveProperties.T();
 				while (iterator.Iz())
 				{
@@ -1209,6 +1210,8 @@ namespace dto150P
 		/// </summary>
 		protected internal void ParseProperties()
 		{
+			PrimitiveProperties = new yrf();
+			ComplexProperties = new yrf();
 			int nameCount = this.Component.IA("propertyname");
 			int valueCount = this.Component.IA("propertyvalue");
 			int typeCount = this.Component.IA("propertytype");
@@ -1273,7 +1276,7 @@ namespace dto150P
 						// A non-Edm type with no dotted name is stored whole as its own complex
 						// entry, and its value is written verbatim into the body, so it must
 						// already be valid XML or JSON for the chosen format.
-						property.D = yqw.R(type, 0, type.IndexOf(".Edm."));
+						property.D = type.IndexOf(".Edm.") > -1 ? yqw.R(type, 0, type.IndexOf(".Edm.")) : type;
 						this.ComplexProperties.v(property.y, property);
 					}
 					else
@@ -1464,11 +1467,11 @@ namespace dto150P
 		}
 		public void SetDataFormat(string format)
 		{
-			// Only JSON or ATOM in any case is accepted, but the value is stored as given, and
-			// later exact checks against "JSON" or "ATOM" fail for "json".
+			// Only JSON or ATOM in any case is accepted, and the value is stored in upper case so
+			// later exact checks against "JSON" or "ATOM" match.
 			if (format.ToUpper().Equals("JSON") || format.ToUpper().Equals("ATOM"))
 			{
-				DataFormat = format;
+				DataFormat = format.ToUpper();
 			}
 		}
 		private void AddCustomHeaders(wyZ request)
