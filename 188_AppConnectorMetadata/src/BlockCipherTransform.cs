@@ -247,9 +247,10 @@ internal abstract class BlockCipherTransform : CipherTransformBase
 					flag = (this.Padding != PaddingMode.None);
 					if (flag)
 					{
-						// A whole-block input still gets a full pad block, e.g. 32 bytes with
-						// PKCS7 become 48 ending in sixteen bytes of 16.
-						int padLength = this.BlockBytes - remainder;
+						// A whole-block input still gets a full pad block unless padding is Zeros,
+						// e.g. 32 bytes with PKCS7 become 48 ending in sixteen bytes of 16.
+						int padLength = (this.Padding == PaddingMode.Zeros && remainder == 0)
+							? 0 : this.BlockBytes - remainder;
 						flag = (padLength > 0);
 						if (flag)
 						{
