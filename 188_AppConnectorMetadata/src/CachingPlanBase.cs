@@ -243,7 +243,7 @@ namespace App.Connector.Metadata
 									// The base column name comes from the selected column's own
 									// source when it has one. Otherwise the original column name
 									// is used.
-									string baseName = (selectedColumn.Kq() == null) ? originalColumn.J() : selectedColumn.Kq().N();
+									string baseName = (selectedColumn.Kq() == null) ? originalColumn.r() : selectedColumn.Kq().N();
 									mappedColumns[i] = ColumnMapping.V(i, originalColumn.J(), baseName, selectedColumn.s(), label, originalColumn);
 								}
 							}
