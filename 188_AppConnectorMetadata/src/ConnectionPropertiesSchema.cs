@@ -101,9 +101,11 @@ internal sealed class ConnectionPropertiesSchema : SchemaRowsBase {
                     continue;
                 }
                 string value;
-                // Session properties always show their value; others are masked when sensitive or
-                // secret.
-                if ( isSessionProperty || ( !connection.IsSensitiveProperty( propertyName ) && !connection.IsSecretProperty( propertyName ) ) ) {
+                // Session properties show their value only when the connection allows revealing
+                // values; others are masked when sensitive or secret.
+                if ( isSessionProperty ? connection.CanRevealValues()
+                        : ( !connection.IsSensitiveProperty( propertyName )
+                            && !connection.IsSecretProperty( propertyName ) ) ) {
                     value = connection.GetPropertyValue( propertyName );
                 }
                 else {
