@@ -63,8 +63,7 @@ internal sealed class ForeignKeysSchema : SchemaRowsBase {
         ResultList<AuthParameters> rows = new ResultList<AuthParameters>();
         for ( int index = 0;  index < foreignKeys.Length;  ++index ) {
             ForeignKeyRecord foreignKey = foreignKeys[ index ];
-            // Only catalog and schema patterns are checked here; a table pattern is not applied
-            // after the fetch.
+            // Catalog, schema and table patterns are checked here after the fetch.
             if ( catalog.Pattern != null ) {
                 if ( !StringHelper.MatchesLike( catalog.Pattern, foreignKey.GetCatalogName() ) ) {
                     continue;
@@ -73,6 +72,12 @@ internal sealed class ForeignKeysSchema : SchemaRowsBase {
             // Rows with a null schema are kept whatever the schema pattern.
             if ( schema.Pattern != null && foreignKey.GetSchemaName() != null ) {
                 if ( !StringHelper.MatchesLike( schema.Pattern, foreignKey.GetSchemaName() ) ) {
+                    continue;
+                }
+            }
+            if ( table.Pattern != null ) {
+                string tableName = keyType == 2 ? foreignKey.GetReferencedTableName() : foreignKey.GetTableName();
+                if ( !StringHelper.MatchesLike( table.Pattern, tableName ) ) {
                     continue;
                 }
             }
