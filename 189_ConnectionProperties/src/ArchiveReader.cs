@@ -103,6 +103,12 @@ namespace ConnectionProperties
 
 		public void Write(byte[] buffer, int offset, int count)
 		{
+			if (offset != 0)
+			{
+				byte[] slice = new byte[count];
+				Array.Copy(buffer, offset, slice, 0, count);
+				buffer = slice;
+			}
 			this.N(buffer, count, jen, jel);
 		}
 
