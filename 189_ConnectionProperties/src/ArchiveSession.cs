@@ -64,7 +64,7 @@ internal sealed class ArchiveSession {
         }
         else if(i!=null){
             l.ContentLength=(long)(i.Zs());
-            if(l.ContentLength>0L){
+            if(l.ContentLength<0L){
                 l.ContentLength=j;
             }
         }
