@@ -558,7 +558,7 @@ internal sealed class ArchiveWriter{
     {
         int d=0;
         for(int f=0;f<b.Q();++f){
-            if(!b.k(f)){
+            if(b.k(f)){
                 ++d;
             }
         }
@@ -575,7 +575,7 @@ internal sealed class ArchiveWriter{
             WriteBoolVector(b);
         }
         for(int f=0;f<c.Q();++f){
-            if(!b.k(f)){
+            if(b.k(f)){
                 WriteUInt32((int)(c.a(f)));
             }
         }
@@ -620,7 +620,7 @@ internal sealed class ArchiveWriter{
         }
         WritePropertyHeader(f,d,c,8);
         for(int g=0;g<f.Q();++g){
-            if(!f.k(g)){
+            if(f.k(g)){
                 WriteUInt64((long)(b.N(g)));
             }
         }
