@@ -27,6 +27,7 @@ namespace ConnectionProperties
 		{
 			ReadIndex = 0;
 			WriteIndex = 0;
+			BitAccumulator = 0;
 			BitCount = 0;
 		}
 
