@@ -82,6 +82,7 @@ namespace ConnectionProperties
 				}
 				catch (System.Exception)
 				{
+					throw;
 				}
 			}
 			ProcessedBytes += count;
