@@ -28,7 +28,7 @@ namespace ConnectionProperties
 			if (!skip)
 			{
 				// Type 1 is reported as a directory; length is passed as the size.
-				sink.m(name, type == 1, length, source.FormatTimestamp(modificationTime), "");
+				sink.m(name, type == 1, length, source != null ? source.FormatTimestamp(modificationTime) : "", "");
 			}
 		}
 	}
