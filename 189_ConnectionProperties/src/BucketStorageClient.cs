@@ -374,7 +374,7 @@ namespace ConnectionProperties
 			do
 			{
 				ListFileNamesInBucket(sourceBucket.w());
-				check = V(GetAllowedCapabilities()) > 0;
+				check = V(GetPaginationKey()) > 0;
 			}
 			while (check);
 			SpanState file = null;
