@@ -45,9 +45,9 @@ namespace ConnectionProperties {
 		public bool IsOpen() {
 			long prep_stat = Clock.a();
 
-			// Keeps reading pages while the buffer is not empty; the first call always reads,
+			// Keeps reading pages while the buffer is empty; the first call always reads,
 			// later ones only while the source has more pages.
-			while (!buffer.IsEmpty()) {
+			while (buffer.IsEmpty()) {
 				if (!(first || dest.IsOpen())) {
 					return false;
 				}
