@@ -383,6 +383,7 @@ internal sealed class CmsEncryptingStream : ByteStream
 						pending = StringUtil.V(block, length, keep);
 						if (length == 0)
 						{
+							FillBuffer();
 							break;
 						}
 						byte[] encrypted = new byte[length];
