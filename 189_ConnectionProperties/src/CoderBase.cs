@@ -100,7 +100,7 @@ namespace ConnectionProperties
 		internal int ReadInputByte()
 		{
 			int value;
-			bool empty = IsInputEmpty();
+			bool empty = InputStart == InputEnd;
 			if (!empty)
 			{
 				value = InputBuffer[InputStart++] & 255;
