@@ -21,7 +21,13 @@ namespace ConnectionProperties
 
 		public void WriteData(byte[] data, int offset, int count)
 		{
-			this.N(data, count, jen, jel);
+			byte[] slice = data;
+			if (offset != 0)
+			{
+				slice = new byte[count];
+				System.Buffer.BlockCopy(data, offset, slice, 0, count);
+			}
+			this.N(slice, count, jen, jel);
 		}
 
 		public void SetComment(string value)
