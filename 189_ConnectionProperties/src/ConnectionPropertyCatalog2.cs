@@ -14,6 +14,11 @@ namespace ConnectionProperties
 		private String[] propertyRows = null;
 
 		/// <summary>
+		/// Guards the one-time build of the catalog.
+		/// </summary>
+		private readonly Object propertyRowsLock = new Object();
+
+		/// <summary>
 		/// Returns the whole catalog as one flat array. The array holds 165 records of 19 strings
 		/// each, in a fixed field order, so 165 × 19 = 3135 entries. Record k starts at index 19 ×
 		/// k. For example, AuthScheme is record 1 and starts at 19, and WebServerTimeout is record
@@ -25,6 +30,8 @@ namespace ConnectionProperties
 			String[] result;
 
 			// Check if the array already initialized
+			lock (propertyRowsLock)
+			{
 			if (propertyRows == null)
 			{
 
@@ -3222,6 +3229,7 @@ namespace ConnectionProperties
 				propertyRows[3132] = "";
 				propertyRows[3133] = "";
 				propertyRows[3134] = "";
+			}
 			}
 
 			// The cached array itself is returned rather than a copy.
