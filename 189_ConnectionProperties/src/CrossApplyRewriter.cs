@@ -25,10 +25,17 @@ namespace ConnectionProperties {
 				CommandHandle innerCommand = JZ(innerRequest);
 				RewriteResult innerResult = base.RewriteQuery(innerCommand);
 				QueryResult source = new QueryPlanner((BaseConnection)connection, null).u(innerResult.k(), null).V();
-				IFilterState[] functions = this.CreateTableFunctions(query, sourceColumnCount[0], source);
-				IContextReader[] readers = this.CreateColumnReaders(bindings, functions, source);
-				RowSetBuilder builder = new RowSetBuilder(source, (BaseConnection)connection, readers, functions);
-				rs = new RewriteResult(ResultFactory2.j(builder.qc()), null);
+				try {
+					IFilterState[] functions = this.CreateTableFunctions(query, sourceColumnCount[0], source);
+					IContextReader[] readers = this.CreateColumnReaders(bindings, functions, source);
+					RowSetBuilder builder = new RowSetBuilder(source, (BaseConnection)connection, readers, functions);
+					rs = new RewriteResult(ResultFactory2.j(builder.qc()), null);
+				}
+				finally {
+					if (source != null) {
+						source.qE();
+					}
+				}
 			}
 			else {
 				rs = base.RewriteQuery(command);
@@ -462,9 +469,9 @@ namespace ConnectionProperties {
 					else {
 						lower = qs(binary.u());
 						upper = qs(binary.S());
-						// A range test on an applied column is dropped whole. The upper bound is
-						// not checked here.
-						if (left == null || lower == null) {
+						// A range test on an applied column is dropped whole. Both bounds are
+						// checked here.
+						if (left == null || lower == null || (upper == null && binary.S() != null)) {
 							return null;
 						}
 						if (left != binary.G() || lower != binary.u() || upper != binary.S()) {
