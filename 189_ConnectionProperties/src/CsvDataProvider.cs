@@ -50,9 +50,8 @@ namespace ConnectionProperties
 
         public override ColumnInfo[] GetColumns(string catalog, string schema, string table, string column)
         {
-            // The column filter is not passed on; the accessor is always asked for all columns of
-            // the table.
-            return accessor.GetColumns(catalog, schema, table, null);
+            // The column filter is passed on to the accessor together with the table.
+            return accessor.GetColumns(catalog, schema, table, column);
         }
 
         public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int keyKind)
