@@ -186,9 +186,8 @@ namespace Data.Driver
 			
 			if (dbConn != null)
 			{
-				// Indexes are requested with no restrictions, so the table arguments do not narrow
-				// the query.
-				DataTable indTable = dbConn.GetSchema("Indexes", new String[0]);
+				// Indexes are requested for the given schema and table.
+				DataTable indTable = dbConn.GetSchema("Indexes", new String[2] { schema, table });
 
 				columns = MetadataProcessor.GetIndexes(indTable, this.catalog, this.schema);
 			}
@@ -465,9 +464,9 @@ namespace Data.Driver
 			internalData.Clear();
 			adapter.InsertCommand.CommandText = null;
 			adapter.InsertCommand.Parameters.Clear();
-			// Only the bound values and the insert command are reset; columns added to
-			// internalData by earlier binds stay, so the next first bind adds the same column
-			// names again.
+			// The bound values, the insert command and the columns added to internalData by
+			// earlier binds are all reset, so the next first bind builds them again.
+			internalData.Columns.Clear();
 			internalRowCount = 0;
 			internalBoundResult = null;
 		}
@@ -547,7 +546,7 @@ namespace Data.Driver
 			{
 				p.Value = new System.TimeSpan(((DomainDateTime)parameter.GetValue()).GetTime());
 			}
-			else if (DbType.DateTime == p.DbType)
+			else if (DbType.DateTime == p.DbType && (parameter.GetValue() is DomainDateTime))
 			{
 				p.Value = ((DomainDateTime)parameter.GetValue()).ToDateTime();
 			}
@@ -568,7 +567,10 @@ namespace Data.Driver
 				ComparisonExpression comparison = (ComparisonExpression)expression;
 				ConstantValue constant = (ConstantValue)comparison.GetValue();
 				DbParameter parameter = cmd.CreateParameter();
-				parameter.SourceColumn = comparison.GetColumnName();
+				string sourceColumn = comparison.GetColumnName();
+				for (int suffix = 1; columns.Contains(sourceColumn); suffix++)
+					sourceColumn = comparison.GetColumnName() + "_" + suffix;
+				parameter.SourceColumn = sourceColumn;
 				parameter.ParameterName = constant.GetName();
 				parameter.Value = constant.GetValue();
 				parameter.DbType = (DbType)constant.GetDbType();
