@@ -63,13 +63,12 @@ namespace ConnectionProperties {
         }
 
         /// <summary>
-        /// This forwards to RollbackToken, not to a depth query, and then always throws, so calling
-        /// it still rolls back the target's token state.
+        /// This forwards to the target's depth query, and throws when no target is set.
         /// </summary>
         public int GetDepth() {
             var me = this.target == null;
             if (!me) {
-               this.target.RollbackToken();
+               return this.target.GetDepth();
             }
             throw new ProviderException("", Resources2.GetString("Feature is not supported."));
         }
