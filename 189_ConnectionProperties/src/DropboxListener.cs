@@ -34,7 +34,7 @@ namespace ConnectionProperties
 		{
 			string normalizedName;
 			// Rows arriving during a probe are dropped.
-			bool skip = sink == null || source.Probing;
+			bool skip = sink == null || source == null || source.Probing;
 			if (!skip)
 			{
 				// Reads the property for the last entry (Count - 1), so it relies on the current
