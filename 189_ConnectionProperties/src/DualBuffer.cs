@@ -34,7 +34,12 @@ namespace ConnectionProperties
 
 		public object Clone()
 		{
-			return MemberwiseClone();
+			DualBuffer copy = (DualBuffer)MemberwiseClone();
+			copy.first = new TextBuilder();
+			copy.first.B(first.w());
+			copy.second = new TextBuilder();
+			copy.second.B(second.w());
+			return copy;
 		}
 
 		private TextBuilder first = new TextBuilder();
