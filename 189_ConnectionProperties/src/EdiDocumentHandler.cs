@@ -33,6 +33,12 @@ internal sealed class EdiDocumentHandler : AtomXmlWriter {
 	/// </summary>
 	private SchemaNode2  previous = null;
 
+	/// <summary>
+	/// Parent references saved when a data or composite element starts, restored when it ends.
+	/// </summary>
+	private System.Collections.Generic.Stack<SchemaNode2> parentStack =
+		new System.Collections.Generic.Stack<SchemaNode2>();
+
 
 	/// <summary>
 	/// Creates a new handler that hands the parsed definitions to the specified schema context.
@@ -184,12 +190,14 @@ internal sealed class EdiDocumentHandler : AtomXmlWriter {
 
 		if (elementType.Equals("data")) {
 			// The current element becomes the parent that EndElement reattaches this element to.
+			this.parentStack.Push(this.previous);
 			this.previous = this.element;
 			this.element = new SchemaNode2();
 			PushState(1);
 			ParseAttributes();
 
 		} else if (elementType.Equals("composite")) {
+			this.parentStack.Push(this.previous);
 			this.previous = this.element;
 			this.element = new SchemaNode2();
 			PushState(2);
@@ -218,8 +226,8 @@ internal sealed class EdiDocumentHandler : AtomXmlWriter {
 	/// <param name="qname"></param>
 	/// <param name="attr"></param>
 	public override void EndElement(string uri, string localName, string qname, bool attr) {
-		// End tags are matched on qname, while StartElement matches on localName.
-		string elementType = EdiStrings.ToLower(qname);
+		// End tags are matched on localName, like StartElement.
+		string elementType = EdiStrings.ToLower(localName);
 
 		if (elementType.Equals("data")) {
 			// A null element means no matching start was recorded, so the end tag is skipped and
@@ -236,6 +244,7 @@ internal sealed class EdiDocumentHandler : AtomXmlWriter {
 				// Restores the enclosing element as current so that its later children and its end
 				// tag find it.
 				this.element = this.previous;
+				this.previous = this.parentStack.Pop();
 				PopState();
 			}
 
@@ -250,6 +259,7 @@ internal sealed class EdiDocumentHandler : AtomXmlWriter {
 					this.previous.AddChild(this.element);
 				}
 				this.element = this.previous;
+				this.previous = this.parentStack.Pop();
 				PopState();
 			}
 
