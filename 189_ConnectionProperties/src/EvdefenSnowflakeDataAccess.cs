@@ -484,7 +484,7 @@ namespace ConnectionProperties
             {
                 try
                 {
-                    this.e(new CommandRequest(new ResultMetadata(StringUtil2.oc("DROP TABLE IF EXISTS {0}", Tw(quotedTemp)), 
+                    this.e(new CommandRequest(new ResultMetadata(StringUtil2.oc("DROP TABLE IF EXISTS {0}", quotedTemp), 
                                             null, ColumnKind.Nb), 1), null, 0);
                 }
                 catch (System.Exception dropError)
