@@ -463,11 +463,38 @@ namespace ConnectionProperties
 			if (!StringUtil.Gp(path))
 			{
 				path = RootFolder + path;
-				return IsPathPrefix(RootFolder, path);
+				return IsInsideFolder(RootFolder, path);
 			}
 			else
 			{
 				return true;
+			}
+		}
+		
+		private static bool IsInsideFolder(string b, string q)
+		{
+			try
+			{
+				string root = new FileLocator(b).S();
+				string full = new FileLocator(q).S();
+				if (IsCaseInsensitiveOs())
+				{
+					root = root.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+					full = full.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+				}
+				if (full.Equals(root))
+				{
+					return true;
+				}
+				if (root.Length > 0 && root[root.Length - 1] != ArchiveBase.jei && root[root.Length - 1] != '/')
+				{
+					root = root + ArchiveBase.jei;
+				}
+				return full.StartsWith(root, System.StringComparison.Ordinal);
+			}
+			catch (System.IO.IOException)
+			{
+				return false;
 			}
 		}
 		
