@@ -449,18 +449,13 @@ namespace ConnectionProperties
         {
             EnsureShare();
             V(path, "FilePath must be specified when calling this method.", true);
-            TextBuilder url = new TextBuilder();
-            BuildUrl(shareName.w(), path, url);
-            S(url.w(), 6, "");
+            ReadProperties(path, 0);
         }
         public void GetDirectoryProperties(string path)
         {
             EnsureShare();
             V(path, "FilePath must be specified when calling this method.", true);
-            TextBuilder url = new TextBuilder();
-            BuildUrl(shareName.w(), path, url);
-            DG("restype", "directory");
-            S(url.w(), 6, "");
+            ReadProperties(path, 1);
         }
         public void DeleteShare()
         {
@@ -512,8 +507,9 @@ namespace ConnectionProperties
         {
             EnsureShare();
             V(path, "FilePath must be specified when calling this method.", true);
-            // Type 0 means file in ReadProperties; that request is sent with method code 3.
-            ReadProperties(path, 0);
+            TextBuilder url = new TextBuilder();
+            BuildUrl(shareName.w(), path, url);
+            S(url.w(), 6, "");
         }
         public void ListDirectory(string path)
         {
