@@ -582,6 +582,9 @@ internal class HttpRequestEngine {
 		request.Dh("ReduceMemoryAllocation=" + (fieldEmitter != null));
 	}
 	private void ApplyPlatformOptions(IRequestOptions options) {
+		if (options.B() == null) {
+			return;
+		}
 		foreach (string option in options.B()) {
 			if (StringUtil2.gM(option, "UsePlatformHTTPClient=true")) {
 				request.Dh("UsePlatformHTTPClient=true");
@@ -687,6 +690,11 @@ internal class HttpRequestEngine {
 		}
 	}
 	private void Send(string method) {
+		pendingError = null;
+		fatalError = null;
+		errorText = null;
+		hasErrorBuilder = false;
+		errorBuilder = null;
 		// The alternate client path builds its own body, prepares on every call and returns early.
 		// It never runs the native dispatch below.
 		if (alternateClient != null) {
@@ -739,6 +747,10 @@ internal class HttpRequestEngine {
 						// more send is made while fewer than 2 401 answers have been counted.
 						if ((request.t() == 4 || request.t() == 5) && authAttempts < 2) {
 							alternateClient.G(timeoutTracker, method, body);
+							if (StringUtil2.Ak(errorText) && statusCode > 0 && statusCode / 100 != 2
+									&& statusCode != 101) {
+								errorText = "HTTP protocol error. " + statusCode;
+							}
 						}
 						else {
 							errorText = "HTTP protocol error. " + statusCode;
