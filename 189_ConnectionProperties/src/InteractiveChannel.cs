@@ -152,9 +152,9 @@ namespace ConnectionProperties {
             extraPassword = other.extraPassword;
             shellPrompt = other.shellPrompt;
             shellPromptExpression = other.shellPromptExpression;
-            // The receive buffer is shared with the source, so both channels match prompts against
-            // the same data.
-            lastReceived = other.lastReceived;
+            // The receive buffer is not shared with the source, so each channel matches prompts
+            // against its own data.
+            lastReceived = new ByteBuffer2();
             transform = other.transform;
             base.OnSubChannel(source);
         }
