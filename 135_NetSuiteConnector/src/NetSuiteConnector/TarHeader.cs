@@ -142,7 +142,7 @@ namespace NetSuiteConnector {
 		public void SetTypeFlag(int value) {
 			typeFlag = value;
 			if (value == 1) {
-				isLink = false;
+				isLink = true;
 			}
 			if (value == 2) {
 				isLink = true;
