@@ -598,7 +598,7 @@ namespace Archiving
       typeFlag = value;
       if (value == 1)
       {
-        isLink = false;
+        isLink = true;
       }
       if (value == 2)
       {
