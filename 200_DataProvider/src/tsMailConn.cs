@@ -478,6 +478,7 @@ namespace DataProvider
 			}
 			string host = "";
 			int n5 = 65535;
+			bool found = false;
 			for (int i = 0; i < n2; i++)
 			{
 				TextBuilder2 ukn2 = new TextBuilder2();
@@ -506,6 +507,7 @@ namespace DataProvider
 				if (qType == 15 && n8 == 1 && n9 >= 2)
 				{
 					int test = StringHelper.ya(data, n1, 2);
+					found = true;
 					TextBuilder2 ukn3 = new TextBuilder2();
 					ReadName(data, n1+2, ukn3);
 					if (test < n5)
@@ -518,7 +520,11 @@ namespace DataProvider
 				n1 += n9;
 			}
 			mailServer = host;
-			resultText = "OK";
+			resultText = found ? "OK" : "No mail servers were found.";
+			if (!found)
+			{
+				ReportResult(n, ukn.d(), "", 0, 0, 100, resultText, b);
+			}
 		}
 		
 		public virtual int GetPreambleLength()
