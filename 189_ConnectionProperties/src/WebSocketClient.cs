@@ -91,8 +91,8 @@ namespace ConnectionProperties
                     {
                         a(false, SE());
                         NotifyStatus("Websocket connection complete.", 0, "OK", "");
-                        NotifyConnected(0, "OK");
                         readyState = 1;
+                        NotifyConnected(0, "OK");
                         // An empty receive call processes frames that arrived together with the
                         // handshake response.
                         ReceiveData(EmptyBytes.f, false);
