@@ -250,6 +250,8 @@ namespace ConnectionProperties
                                 chunk = remaining;
                             }
                         }
+                        // Bytes already sent of the current message; zero marks its first frame.
+                        int queued = messageLength > 0 ? messageOffset : bytesSent;
                         WebSocketFrame frame;
                         if (deflateEnabled)
                         {
@@ -265,12 +267,12 @@ namespace ConnectionProperties
                             }
                             // Only the first frame of a message carries the opcode; the frames
                             // after it use 0 (continuation).
-                            frame = new WebSocketFrame(13, messageOffset > 0 ? 0 : opcode, true, compressed, 0, compressed.Length, -1);
-                            frame.D(messageOffset == 0);
+                            frame = new WebSocketFrame(13, queued > 0 ? 0 : opcode, true, compressed, 0, compressed.Length, -1);
+                            frame.D(queued == 0);
                         }
                         else
                         {
-                            frame = new WebSocketFrame(13, messageOffset > 0 ? 0 : opcode, true, data, bytesSent + offset, chunk, -1);
+                            frame = new WebSocketFrame(13, queued > 0 ? 0 : opcode, true, data, bytesSent + offset, chunk, -1);
                         }
                         bytesSent += chunk;
                         length -= chunk;
@@ -285,6 +287,10 @@ namespace ConnectionProperties
                                 messageOffset %= messageLength;
                                 frame.G(true);
                             }
+                        }
+                        else
+                        {
+                            frame.G(length == 0);
                         }
                         byte[] packet = frame.Aw();
                         WriteQueued(packet, 0, packet.Length);
