@@ -233,10 +233,10 @@ namespace DataProvider {
                         OI(false, tj());
                         
                         ReportStatus("Websocket connection complete.", 0, "OK", "");
-                        OnConnected(0, "OK");
                         // The state must be connected before the leftover data is processed, since
                         // OnDataReceived parses frames only when connected or closing.
                         ReadyState = STATE_CONNECTED; // Successfully connected.
+                        OnConnected(0, "OK");
                         
                         // Process any data that arrived together with the handshake.
                         OnDataReceived(ByteConstants.DefaultKey, false);
