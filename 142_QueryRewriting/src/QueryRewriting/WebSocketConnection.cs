@@ -154,11 +154,11 @@ namespace QueryRewriting
                     {
                         S(false, Ng());
                         OnStatus("Websocket connection complete.", 0, "OK", "");
-                        OnConnectComplete(0, "OK");
                         // State becomes 1 before the empty ReceiveData call. That call then parses
                         // any frame bytes that arrived together with the handshake response and
                         // were buffered in state 0.
                         ReadyState = 1;
+                        OnConnectComplete(0, "OK");
                         ReceiveData(StringUtil.E, false);
                         lp(true);
                         // Sends anything that was queued during the handshake and raises the ready
