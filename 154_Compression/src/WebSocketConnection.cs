@@ -223,10 +223,10 @@ namespace Compression
                         y(false, pa());
                         NotifyStatus("Websocket connection complete.", 0, "OK", "");
 
+                        state = 1;
+
                         // Notify that the websocket handshake was complete.
                         OnConnected(0, "OK");
-
-                        state = 1;
                         // Frames that arrived in the same read as the handshake response are
                         // already buffered; an empty call runs them through the frame parser now
                         // that the state is open.
