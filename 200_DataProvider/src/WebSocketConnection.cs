@@ -410,6 +410,8 @@ namespace DataProvider {
                             }
                         }
 
+                        // Bytes already sent of the current message; zero marks its first frame.
+                        int queued = m_nMaxPacketSize > 0 ? m_nMessageBytesWritten : m_nBytesWritten;
                         cPacket = null;
 
                         if (m_bUseCompression) {
@@ -428,19 +430,19 @@ namespace DataProvider {
 
                             cPacket = new WebSocketFrame(
                                     PROTOCOL_VERSION,
-                                    m_nMessageBytesWritten > 0 ? OPCODE_CONTINUATION : packetType, // Use continuation frames after the first fragment.
+                                    queued > 0 ? OPCODE_CONTINUATION : packetType, // Use continuation frames after the first fragment.
                                     true,
                                     baPackage, 
                                     0,
                                     baPackage.Length,
                                     -1
                             );
-                            cPacket.SetRsv1(m_nMessageBytesWritten == 0);
+                            cPacket.SetRsv1(queued == 0);
                         } else {
                             // Create a packet for the chunk that we are writing.
                             cPacket = new WebSocketFrame(
                                 PROTOCOL_VERSION,
-                                m_nMessageBytesWritten > 0 ? OPCODE_CONTINUATION : packetType, // Use continuation frames after the first fragment.
+                                queued > 0 ? OPCODE_CONTINUATION : packetType, // Use continuation frames after the first fragment.
                                 true,
                                 pBaData,
                                 m_nBytesWritten + pnOffset, // Start after the previously written data.
@@ -468,6 +470,8 @@ namespace DataProvider {
 
                                 cPacket.SetFinalFlag(true); // Specify that the message has reached its length.
                             }
+                        } else {
+                            cPacket.SetFinalFlag(pnLength == 0);
                         }
 
                         // Queue the packet for writing.
