@@ -317,6 +317,8 @@ namespace QueryRewriting
                             if (remaining < chunk)
                                 chunk = remaining;
                         }
+                        // Bytes already sent of the current message; zero marks its first frame.
+                        int queued = messageLength > 0 ? messageOffset : bytesSent;
                         WebSocketFrame outFrame = null;
                         if (useDeflate)
                         {
@@ -327,12 +329,12 @@ namespace QueryRewriting
                             if (clientNoContextTakeover) //client_no_context_takeover
                                 deflater = null;
                             // Every chunk after the start of a message uses continuation opcode 0.
-                            outFrame = new WebSocketFrame(13, (messageOffset > 0) ? 0 : opcode, true, compressed, 0, compressed.Length, -1);
-                            outFrame.m(messageOffset == 0);
+                            outFrame = new WebSocketFrame(13, (queued > 0) ? 0 : opcode, true, compressed, 0, compressed.Length, -1);
+                            outFrame.m(queued == 0);
                         }
                         else
                         {
-                            outFrame = new WebSocketFrame(13, (messageOffset > 0) ? 0 : opcode, true, data, bytesSent + offset, chunk, -1);
+                            outFrame = new WebSocketFrame(13, (queued > 0) ? 0 : opcode, true, data, bytesSent + offset, chunk, -1);
                         }
                         bytesSent += chunk;
                         length -= chunk;
@@ -348,6 +350,10 @@ namespace QueryRewriting
                                 messageOffset %= messageLength;
                                 outFrame.T(true);
                             }
+                        }
+                        else
+                        {
+                            outFrame.T(length == 0);
                         }
                         byte[] packet = outFrame.w();
                         SendRaw(packet, 0, packet.Length);
