@@ -427,6 +427,8 @@ namespace Compression
                             if (rem < pLength) { pLength = rem; }
                         }
 
+						// Bytes already sent of the current message; zero marks its first frame.
+						int queued = messageLength > 0 ? messageCount : lastDataSize;
 						WebSocketFrame packet = null;
 						if (compressionActive)
 						{
@@ -446,12 +448,12 @@ namespace Compression
 
 							// Only a message's first frame carries the data opcode; continuation
 							// frames use opcode 0.
-							packet = new WebSocketFrame(13, messageCount > 0 ? 0 : t, true, compressedBytes, 0, compressedBytes.Length, -1);
-							packet.P(messageCount == 0);
+							packet = new WebSocketFrame(13, queued > 0 ? 0 : t, true, compressedBytes, 0, compressedBytes.Length, -1);
+							packet.P(queued == 0);
 						}
 						else
 						{
-							packet = new WebSocketFrame(13, messageCount > 0 ? 0 : t, true, a, lastDataSize + b, pLength, -1);
+							packet = new WebSocketFrame(13, queued > 0 ? 0 : t, true, a, lastDataSize + b, pLength, -1);
 						}
 						lastDataSize += pLength;
 						c -= pLength;
@@ -470,6 +472,10 @@ namespace Compression
                                 messageCount %= messageLength;
                                 packet.X(true);
 							}
+						}
+						else
+						{
+							packet.X(c == 0);
 						}
 
 						byte[] packetData = packet.D();
