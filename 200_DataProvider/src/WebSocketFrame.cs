@@ -249,21 +249,20 @@ namespace DataProvider {
                     return offset;
                 }
 
-                byte current = data[offset++];
+                byte current;
                 payloadLength = 0L;
-                if (current != 0) {
+                {
                     int position = offset;
                     do {
-                        payloadLength = payloadLength * 128L + (current & 127);
-                        if (payloadLength > int.MaxValue) {
-                            throw new ArchiveException(4003, "Invalid data packet.");
-                        }
-
                         if (position >= data.Length) {
                             return offset;
                         }
 
                         current = data[position++];
+                        payloadLength = payloadLength * 128L + (current & 127);
+                        if (payloadLength > int.MaxValue) {
+                            throw new ArchiveException(4003, "Invalid data packet.");
+                        }
                     } while (IsBitSet(current, 7));
                     offset = position;
                 }
