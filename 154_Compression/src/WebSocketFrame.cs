@@ -333,15 +333,11 @@ if(!flag){
 // <summary>Not enough input</summary>
 return offset;
 }
-value = data[offset++];
 this.payloadLength = 0L;
-flag=value == 0;
-if(!flag){
+{
 position = offset;
 do
 {
-// <summary>Build the size from the continuation bytes</summary>
-this.payloadLength = this.payloadLength * 128L + (value & 127);
 flag=position >= data.Length;
 if(!flag){
 value = data[position++];
@@ -349,6 +345,8 @@ value = data[position++];
 // <summary>Not enough input</summary>
 return offset;
 }
+// <summary>Build the size from the continuation bytes</summary>
+this.payloadLength = this.payloadLength * 128L + (value & 127);
 flag=IsBitSet(value, 7);
 } while (flag);
 offset = position;
