@@ -1915,13 +1915,15 @@ namespace DataProvider {
                 rightRef[0] = (JoinBase)right;
                 ConvertSubQueryCriteria(columns, tableRef, leftRef);
                 ConvertSubQueryCriteria(columns, tableRef, rightRef);
-                // When both sides end up null, where[0] keeps the original condition.
+                // When both sides end up null, where[0] becomes null.
                 if (!(leftRef[0] == null || rightRef[0] == null)) {
                     where[0] = new LogicalExpression(leftRef[0], logical.GetOperator(), rightRef[0]);
                 } else if (leftRef[0] != null) {
                     where[0] = leftRef[0];
                 } else if (rightRef[0] != null) {
                     where[0] = rightRef[0];
+                } else {
+                    where[0] = null;
                 }
             }
         }
@@ -2373,9 +2375,9 @@ namespace DataProvider {
                         ThrowNotSupported("normalizeTableExprWithQuery", statement);
                     }
                 } else {
-                    // A non-subquery join table replaces the chain built so far instead of being
-                    // appended to it.
-                    result = joined;
+                    TableRef single = new TableRef(joined.GetCatalog(), joined.GetSchema(), joined.GetName(),
+                        joined.GetAlias(), null, joined.GetNested(), joined.GetQuery(), joined.GetFunction());
+                    result = AppendJoin(result, single, join.GetKind(), join.GetCondition());
                 }
                 join = joined.GetJoin();
             }
