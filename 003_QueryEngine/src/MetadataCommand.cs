@@ -818,6 +818,8 @@ namespace QueryEngine
 					queryStatsSchema.Add(SchemaHelper.CreateFormulaColumnDef(catalog, schema, table, "START_TIME", "255", position++, "timestamp", false, true, null, "", "", "", false, null, false));
 					queryStatsSchema.Add(SchemaHelper.CreateFormulaColumnDef(catalog, schema, table, "IS_RUNNING", "3", position++, "boolean", false, false, null, "", "", "", false, null, false));
 					queryStatsSchema.Add(SchemaHelper.CreateFormulaColumnDef(catalog, schema, table, "AFFECTED_ROWS", "255", position++, "long", false, false, null, "", "", "", false, null, false));
+					queryStatsSchema.Add(SchemaHelper.CreateFormulaColumnDef(catalog, schema, table, "CONNECTION_ID",
+						"255", position++, "string", false, true, null, "", "", "", false, null, false));
 				}
 			}
 			return new DescriptorCollection(queryStatsSchema.ToArray(typeof(ColumnInfo)));
