@@ -1466,13 +1466,14 @@ namespace TwitterConnector
 				{
 					MetadataSchemaProvider.queryStatsColumns = new List2<ColumnDefinition>();
 					int num = 0;
-					// ID is the only column in this layout passing true in that position. Query
-					// stats rows also set CONNECTION_ID, which has no column here.
+					// ID is the only column in this layout passing true in that position.
 					MetadataSchemaProvider.queryStatsColumns.Add(ColumnDefinitionFactory.j(catalog, schema, table, "ID", "255", num++, "string", true, true, null, "", "", "", false, null, false));
 					MetadataSchemaProvider.queryStatsColumns.Add(ColumnDefinitionFactory.j(catalog, schema, table, "SQL", "255", num++, "string", false, true, null, "", "", "", false, null, false));
 					MetadataSchemaProvider.queryStatsColumns.Add(ColumnDefinitionFactory.j(catalog, schema, table, "START_TIME", "255", num++, "timestamp", false, true, null, "", "", "", false, null, false));
 					MetadataSchemaProvider.queryStatsColumns.Add(ColumnDefinitionFactory.j(catalog, schema, table, "IS_RUNNING", "3", num++, "boolean", false, false, null, "", "", "", false, null, false));
 					MetadataSchemaProvider.queryStatsColumns.Add(ColumnDefinitionFactory.j(catalog, schema, table, "AFFECTED_ROWS", "255", num++, "long", false, false, null, "", "", "", false, null, false));
+					MetadataSchemaProvider.queryStatsColumns.Add(ColumnDefinitionFactory.j(catalog, schema, table,
+						"CONNECTION_ID", "255", num++, "string", false, true, null, "", "", "", false, null, false));
 				}
 			}
 			finally
