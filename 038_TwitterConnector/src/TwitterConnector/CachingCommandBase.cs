@@ -316,7 +316,7 @@ namespace TwitterConnector
     {
       bool e = Context.GetBooleanProperty("offline", false);
       ISchemaCache r = Context.GetSchemaCache();
-      return r.bqz != null && !e && !CacheFlags.HasBitTwo(Level) && !(Query.i().Hs().R() > 0);
+      return r.bqz != null && !e && !CacheFlags.HasBitTwo(Level) && Query.i() != null && !(Query.i().Hs().R() > 0);
     }
 
     protected internal bool CacheEnabled = true;
