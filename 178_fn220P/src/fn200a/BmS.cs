@@ -489,8 +489,9 @@ namespace fn200a
                 case 12:
                     return 16;
                 case -7:
-                case -6:
                     return 3;
+                case -6:
+                    return 2;
                 case 4:
                 case 5:
                     return 11;
