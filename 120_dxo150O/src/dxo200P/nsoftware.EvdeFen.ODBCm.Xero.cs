@@ -750,10 +750,9 @@ namespace dxo200P
                     {
                         Rla row = enumerator.Current;
 
-                        // This cast assumes index 3 holds a boxed Int32. A null there, including
-                        // one set by an earlier call to this method, would make the unboxing
-                        // throw.
-                        if (((System.Int32)row.Q(3)) == 0)
+                        // This cast assumes index 3 holds a boxed Int32 or null; a null there,
+                        // including one set by an earlier call to this method, is skipped.
+                        if (null != row.Q(3) && ((System.Int32)row.Q(3)) == 0)
                         {
                             row.Q(null, 3);
                             row.Q(null, 5);
