@@ -563,7 +563,8 @@ namespace QueryEngine
                 while (cursor.MoveNext())
                 {
                     MetaRecord record = cursor.Current;
-                    bool skip = !StringUtil.SameText(record.Name, columnName) && record.Owner == MetaOwner.Exclude && !(record.Owner == MetaOwner.All);
+                    bool skip = !(StringUtil.SameText(record.Name, columnName) && record.Owner != MetaOwner.Exclude)
+                        && !(record.Owner == MetaOwner.All);
                     if (!skip)
                     {
                         return true;
