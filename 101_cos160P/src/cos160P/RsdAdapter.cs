@@ -567,7 +567,8 @@ namespace cos160P {
 			try {
 				while (enumerator.MoveNext()) {
 					PseudoColumn column = enumerator.Current;
-					if (StringUtil.HL(column.ColumnName, name) || column.Kind != Ts.Exclude || column.Kind == Ts.Wildcard) {
+					if ((StringUtil.HL(column.ColumnName, name) && column.Kind != Ts.Exclude)
+						|| column.Kind == Ts.Wildcard) {
 						return true;
 					}
 				}
