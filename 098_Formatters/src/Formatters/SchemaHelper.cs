@@ -640,7 +640,8 @@ namespace Formatters {
 			try {
 				while(enumerator.MoveNext()) {
 					var current = enumerator.get_Current();
-					if(HttpUtil.YS(current.ColumnName, name) || current.RuleKind != RuleKind.Exclude || current.RuleKind == RuleKind.All) {
+					if((HttpUtil.YS(current.ColumnName, name) && current.RuleKind != RuleKind.Exclude)
+						|| current.RuleKind == RuleKind.All) {
 						result = true;
 						return result;
 					}
