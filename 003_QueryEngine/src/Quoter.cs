@@ -124,7 +124,8 @@ namespace QueryEngine
                     if (index > 0) {
                         builder.Append(".");
                     }
-                    builder.Append(string.Format(identifierFormat, parts[index]));
+                    builder.Append("*".Equals(parts[index]) ? parts[index]
+                        : string.Format(identifierFormat, parts[index]));
                 }
             }
 
