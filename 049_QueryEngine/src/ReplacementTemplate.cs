@@ -160,7 +160,7 @@ namespace QueryEngine {
 			String[] toks = token.Split('.');
 			for (int i = 0; i < toks.Length; i++) {
 				if (i > 0) sb.NV(".");
-				sb.NV(String.Format(format, toks[i]));
+				sb.NV("*".Equals(toks[i]) ? toks[i] : String.Format(format, toks[i]));
 			}
 			return sb.ToString();
 		}
