@@ -176,8 +176,9 @@ namespace CacheProvider {
 			bool offline = this.N.c("offline", false);
 			CacheSession session = this.N.xF();
 			// The cache is used only with a store present, not offline, no HasFlagValue2 flag on
-			// B, and no GG() entries on the select part.
-			bool available = session.bko != null && !offline && !CacheFlagHelper.HasFlagValue2(this.B) && !(this.c.M().GG().t() > 0);
+			// B, and a select part with no GG() entries.
+			bool available = session.bko != null && !offline && !CacheFlagHelper.HasFlagValue2(this.B)
+				&& this.c.M() != null && !(this.c.M().GG().t() > 0);
 			return available;
 		}
 	}
