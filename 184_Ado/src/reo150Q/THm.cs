@@ -139,15 +139,15 @@ namespace reo150Q {
                 else if (!Tqg.Tb(this.A.Se("Id"))) {
                     if (Tqg.Tb(input.GetAttr("messagestolist"))) {
                         string ids = this.A.Se("Id");
-                        // Ranges are expanded with an exclusive upper bound. For example, "3:6,9"
-                        // becomes "3,4,5,9". A part that is not a number is parsed by Tqg.Td as
+                        // Ranges are expanded with an inclusive upper bound. For example, "3:6,9"
+                        // becomes "3,4,5,6,9". A part that is not a number is parsed by Tqg.Td as
                         // written.
                         if (ids.Contains(":")) {
                             string list = "";
                             foreach (string part in ids.Split(',')) {
                                 if (part.Contains(":")) {
                                     string[] bounds = part.Split(':');
-                                    for (int id = Tqg.Td(bounds[0]); id < Tqg.Td(bounds[1]); id++) {
+                                    for (int id = Tqg.Td(bounds[0]); id <= Tqg.Td(bounds[1]); id++) {
                                         if (list.Length > 0) {
                                             list += ",";
                                         }
