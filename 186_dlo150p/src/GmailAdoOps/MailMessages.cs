@@ -136,8 +136,8 @@ namespace GmailAdoOps
                     if (input.GetAttr("messagestolist").Equals(""))
                     {
 						string id = so.Get("Id");
-						// Ranges are half-open: "5:8" expands to 5,6,7, and "5:8,20" gives
-						// "5,6,7,20". A range whose end is not above its start adds nothing.
+						// Ranges include both ends: "5:8" expands to 5,6,7,8, and "5:8,20" gives
+						// "5,6,7,8,20". A range whose end is below its start adds nothing.
 						if (id.Contains(":"))
 						{
 							string[] ids = id.Split(',');
@@ -148,7 +148,7 @@ namespace GmailAdoOps
 								if (ids[i].Contains(":"))
 								{
 									string[] range = ids[i].Split(':');
-									for (int j = Global.ToNumeric(range[0]); j < Global.ToNumeric(range[1]); j++)
+									for (int j = Global.ToNumeric(range[0]); j <= Global.ToNumeric(range[1]); j++)
 									{
 										if (messages_to_list.Length > 0)
 											messages_to_list += delim;
