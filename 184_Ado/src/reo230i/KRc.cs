@@ -47,7 +47,7 @@ namespace reo230i
                     // produced locally rather than asked of the server.
                     f.Gv("Id", "Inbox");
                     f.Gv("Mailbox", "Inbox");
-                    f.Gv("MessageCount", "0");
+                    f.Gv("MessagesCount", "0");
                     f.Gv("RecentMessagesCount", "0");
                     f.fq();
                 }
