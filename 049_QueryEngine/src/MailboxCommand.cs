@@ -43,7 +43,7 @@ namespace QueryEngine
                 // Without IMAP, the only mailbox reported is a fixed Inbox row with zero counts.
                 request.HA("Id", "Inbox");
                 request.HA("Mailbox", "Inbox");
-                request.HA("MessageCount", "0");
+                request.HA("MessagesCount", "0");
                 request.HA("RecentMessagesCount", "0");
                 request.Nb();
             }
