@@ -74,7 +74,7 @@ namespace dlo220N
                 {
                     w.iK("Id", "Inbox");
                     w.iK("Mailbox", "Inbox");
-                    w.iK("MessageCount", "0");
+                    w.iK("MessagesCount", "0");
                     w.iK("RecentMessagesCount", "0");
                     w.MC();
                 }
