@@ -18,7 +18,7 @@ namespace Ado.Email {
 				// before the operation runs. Any other statement kind fails with the error below.
 				dbCommand.Vl("Id", "Inbox");
 				dbCommand.Vl("Mailbox", "Inbox");
-				dbCommand.Vl("MessageCount", "0");
+				dbCommand.Vl("MessagesCount", "0");
 				dbCommand.Vl("RecentMessagesCount", "0");
 				dbCommand.QG();
 			}
