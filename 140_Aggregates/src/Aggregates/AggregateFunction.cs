@@ -10,7 +10,12 @@ namespace Aggregates
 	{
 		protected AggregateFunction(string name, int returnType) : base(name, returnType, 1, 1)
 		{
+			fixedReturnType = returnType;
 		}
+
+		private readonly int fixedReturnType = -99;
+
+		private readonly int maxArgumentCount = 1;
 
 		/// <summary>
 		/// Passes -99 as the return type, so the result type comes from the argument in
@@ -22,6 +27,7 @@ namespace Aggregates
 
 		protected AggregateFunction(string name, int minArguments, int maxArguments) : base(name, -99, minArguments, maxArguments)
 		{
+			maxArgumentCount = maxArguments;
 		}
 
 		/// <summary>
@@ -39,9 +45,10 @@ namespace Aggregates
 			}
 			else
 			{
-				// Copies the argument's type code and the value from L(), naming the column after
-				// the function.
-				result = new ExpressionRecord(new ColumnDefinition(-1, "", "", "", "", this.on(), this.on(), columnInfo.x(), 0, columnInfo.L(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
+				// Takes the fixed type code if one was given, else the argument's, and the value from
+				// L(), naming the column after the function.
+				int typeCode = (fixedReturnType != -99) ? fixedReturnType : columnInfo.x();
+				result = new ExpressionRecord(new ColumnDefinition(-1, "", "", "", "", this.on(), this.on(), typeCode, 0, columnInfo.L(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
 			}
 			return result;
 		}
@@ -72,9 +79,8 @@ namespace Aggregates
 
 		public override IExpression ComputeAggregate(IExpression[] arguments)
 		{
-			// Throws for any count other than one, even for subclasses built with a wider argument
-			// range.
-			bool flag = arguments.Length != 1;
+			// Throws for no argument or for more than the declared maximum.
+			bool flag = arguments.Length < 1 || arguments.Length > maxArgumentCount;
 			if (flag)
 			{
 				throw new System.Exception("Wrong list of parameters in the aggregate function " + this.on());
