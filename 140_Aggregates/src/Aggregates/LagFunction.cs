@@ -3,7 +3,7 @@ namespace Aggregates
 	internal sealed class LagFunction : AggregateFunction
 	{
 		/// <summary>
-		/// Declared to take one to three arguments, though ComputeAggregate accepts exactly one.
+		/// Declared to take one to three arguments, which ComputeAggregate accepts.
 		/// </summary>
 		public LagFunction() : base(AggregateFunction.Lag, 1, 3)
 		{
