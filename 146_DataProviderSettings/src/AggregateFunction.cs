@@ -10,7 +10,10 @@ namespace DataProviderSettings
     {
         protected AggregateFunction(string name, int kind) : base(name, kind, 1, 1)
         {
+            fixedKind = kind;
         }
+
+        private readonly int fixedKind = -99;
 
         /// <summary>
         /// Kind -99 is used when no specific kind is given.
@@ -23,8 +26,8 @@ namespace DataProviderSettings
         {
             ColumnInfo column = arguments[0].GetColumn();
             // Returns null when the argument has no column, so Evaluate falls back to a mapping
-            // binding.
-            return ((column == null) ? null : new ColumnBinding(new ColumnDescriptor2(-1, "", "", "", "", this.YF(), this.YF(), column.b(), 0, column.L(), 0, 0, false, false, false, true, true, false, false, null, null, null), null));
+            // binding. A fixed kind, when given, replaces the argument's type.
+            return ((column == null) ? null : new ColumnBinding(new ColumnDescriptor2(-1, "", "", "", "", this.YF(), this.YF(), (fixedKind != -99) ? fixedKind : column.b(), 0, column.L(), 0, 0, false, false, false, true, true, false, false, null, null, null), null));
         }
 
         public override bool IsAggregate()
