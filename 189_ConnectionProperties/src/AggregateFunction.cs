@@ -6,7 +6,9 @@ namespace ConnectionProperties
 	internal abstract class AggregateFunction: crL {
 
 		// protected constructor 1/3
-		protected AggregateFunction(string name, int code): base( name, code, 1, 1 ) {}
+		protected AggregateFunction(string name, int code): base( name, code, 1, 1 ) { fixedCode = code; }
+
+		private readonly int fixedCode = -99;
 
 		// protected constructor 2/3
 		protected AggregateFunction( string name ): base( name, -99, 1, 1 ) {}
@@ -17,9 +19,10 @@ namespace ConnectionProperties
 
 		protected virtual IExpressionNode BuildColumnPlaceholder( IExpressionNode[] arguments ) {
 			ColumnInfo column = arguments[0].GetValue();
-			// A column argument gives a result column named after the function with the argument's
-			// type; without a column the caller falls back to the argument's expression type.
-			IExpressionNode result = ( column == null ) ? null : new crx( new ColumnDefinition(-1,"","","","",fW(),fW(),column.p(),0,column.t(),0,0,false,false,false,true,true,false,false,null,null,null), null );
+			// A column argument gives a result column named after the function with the fixed type
+			// if one was given, else the argument's type; without a column the caller falls back to
+			// the argument's expression type.
+			IExpressionNode result = ( column == null ) ? null : new crx( new ColumnDefinition(-1,"","","","",fW(),fW(),( fixedCode != -99 ) ? fixedCode : column.p(),0,column.t(),0,0,false,false,false,true,true,false,false,null,null,null), null );
 			return result;
 		}
 
