@@ -430,7 +430,11 @@ namespace ConnectionProperties
                 }
                 else
                 {
-                    fWriter.SetQuoteChar(props.GetValue()[0]);
+                    string quoteText = props.GetValue();
+                    if (quoteText.Length > 0)
+                    {
+                        fWriter.SetQuoteChar(quoteText[0]);
+                    }
                 }
             }
             else if (props.MatchesKey("EOL"))
