@@ -347,7 +347,10 @@ namespace DataProvider {
                     return string.Concat(this.writer.GetQuoteChar());
                 }
 
-                this.writer.SetQuoteChar(entry.GetValue()[0]);
+                string quoteText = entry.GetValue();
+                if (quoteText.Length > 0) {
+                    this.writer.SetQuoteChar(quoteText[0]);
+                }
                 return "";
             }
 
