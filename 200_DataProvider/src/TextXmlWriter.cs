@@ -145,7 +145,9 @@ namespace DataProvider
 				if (prop.IsBareKey())
 					return "" + GetQuoteChar();
 				// Only the first character of the value is used as the quote character.
-				SetQuoteChar(prop.GetValue()[0]);
+				string quoteText = prop.GetValue();
+				if (quoteText.Length > 0)
+					SetQuoteChar(quoteText[0]);
 			}
 			else {
 				return base.GetSetting(prop);
