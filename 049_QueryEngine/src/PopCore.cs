@@ -433,6 +433,10 @@ namespace QueryEngine
 						if (StringUtil.IsNullOrEmpty(settings.GetInput("startpageindex")) == false)
 						{
 							pageindex = StringUtil.ConvertStringToInt(settings.GetInput("startpageindex")) * StringUtil.ConvertStringToInt(settings.GetInput("itemsperpage"));
+							if (id == 0)
+							{
+								id = nMaxItems;
+							}
 							id = id - (pageindex);
 							nextpageindex = StringUtil.ConvertStringToInt(settings.GetInput("startpageindex")) + 1;
 						}
@@ -575,7 +579,7 @@ namespace QueryEngine
 			}
 
 			bool overwrite = StringUtil.ConvertToBool(settings.GetInput("Overwrite"), false);
-			if (m_bSaveToFile == true && !(StringUtil.IsNullOrEmpty(strEMLFolder)))
+			if (m_bSaveToFile == true && !(StringUtil.IsNullOrEmpty(strEMLFolder)) && StringUtil.IsNullOrEmpty(prefix))
 			{
 				if (overwrite == true || StringUtil.FileExists(strEMLFolder + fileString + msgIndex + ".eml") == false)
 				{
@@ -615,7 +619,8 @@ namespace QueryEngine
                 // Render content of recursive MIME parts
 				if (mimeMsg.GetContentType(i).ToLower().StartsWith("multipart"))
 				{
-					WriteMessageParts(o, msgIndex, mimeMsg.GetHeaders(i), StringUtil.DecodeQuotedPrintable(mimeMsg.GetMessageBody(i)), (i + 1) + ".");
+					WriteMessageParts(o, msgIndex, mimeMsg.GetHeaders(i),
+						StringUtil.DecodeQuotedPrintable(mimeMsg.GetMessageBody(i)), prefix + (i + 1) + ".");
 					continue;
 				}
 
@@ -668,7 +673,7 @@ namespace QueryEngine
                         // Save file and existing local path or create path in download and save it 
                         if (overwrite == true)
                         {
-							o.SetValue("Attachments#", mimeMsg.GetFilename(i));
+							fileName = mimeMsg.GetFilename(i);
 						}
 						else
                         {
@@ -760,7 +765,8 @@ namespace QueryEngine
 				o.SetValue("part:size#", StringUtil.ConvertIntToString(mimeMsg.GetDecodedAttachmentLength(i)));
 			}
 
-			if (setBodyIfNoTextPlainOrAttachmentExists == false)
+			if (setBodyIfNoTextPlainOrAttachmentExists == false && StringUtil.IsNullOrEmpty(prefix)
+				&& o.GetValueCount("body") == 0)
 			{
 				o.SetValue("body", strBody);
 			}
@@ -779,6 +785,8 @@ namespace QueryEngine
 
 		public void FetchAttachmentPart()
 		{
+			try
+			{
 			Logon();
 			if (StringUtil.IsNullOrEmpty(settings.GetInput("id")))
 			{
@@ -818,6 +826,11 @@ namespace QueryEngine
 				throw PopErrorCatalog.CreateException("POP Core", "The requested attachment part or file could not be found.");
 			}
 			settings.SaveAfterExecute();
+			}
+			finally
+			{
+				DisconnectInternal();
+			}
 		}
 
 		public void WriteNextPageIndex(ColumnSpec2 o)
