@@ -255,6 +255,9 @@ internal class POPConnection : BaseConnection, IConnection {
         if (!DataFunctions.isEmpty(connectionProps.getProp("startpageindex"))) {
           // use the page within the range
           startPageIndex = ConvertExtension.ToInt32(connectionProps.getProp("startpageindex")) * ConvertExtension.ToInt32(connectionProps.getProp("itemsperpage"));
+          if (pageStartIndex == 0) {
+            pageStartIndex = pageEndIndex;
+          }
           pageStartIndex = pageStartIndex - startPageIndex;
           nextPageIndex = ConvertExtension.ToInt32(connectionProps.getProp("startpageindex")) + 1;
         } else {
@@ -357,7 +360,7 @@ internal class POPConnection : BaseConnection, IConnection {
     }
 
     bool overwrite = ConvertExtension.ToBoolean(connectionProps.getProp("Overwrite"), false);
-    if (downloadAttachments && !DataFunctions.isEmpty(emlFolder)) {
+    if (downloadAttachments && !DataFunctions.isEmpty(emlFolder) && DataFunctions.isEmpty(parentNum)) {
       if (overwrite || !System.IO.File.Exists(emlFolder + parentPath + id + ".eml")) {
         Common.WriteTextToFile(connectionProps, message, emlFolder + parentPath + id + ".eml");
         Common.WriteBufferToFile(connectionProps, messageBuf, emlFolder + parentPath + id + ".eml", true);
@@ -390,7 +393,8 @@ internal class POPConnection : BaseConnection, IConnection {
 
     for (int i = 0; i < mm.getContentSize(); i++) {
       if (mm.getContentType(i).ToLower().StartsWith("multipart")) {
-        this.decodeAttachment(row, id, mm.getData(i), MimeMessage.decodeBase64(mm.getDataBuf(i)), (i + 1) + ".");
+        this.decodeAttachment(row, id, mm.getData(i), MimeMessage.decodeBase64(mm.getDataBuf(i)),
+            parentNum + (i + 1) + ".");
       } else {
         String contentType = mm.getContentType(i);
         if ((row.getInt("body") == 0) && mm.getFileName(i).Equals("") && (contentType.Equals("text/plain") || contentType.Equals("text/html")) && !hasBody) {
@@ -459,7 +463,7 @@ internal class POPConnection : BaseConnection, IConnection {
       }
     }
     //if no body set the entire message
-    if (!hasBody) {
+    if (!hasBody && DataFunctions.isEmpty(parentNum) && row.getInt("body") == 0) {
       row.set("body", messageBuf);
     }
   }
@@ -474,6 +478,7 @@ internal class POPConnection : BaseConnection, IConnection {
   }
 
   public void getAttachment() {
+    try {
     openConnection();
     String id = connectionProps.getProp("id");
     if (DataFunctions.isEmpty(id)) {
@@ -506,6 +511,9 @@ internal class POPConnection : BaseConnection, IConnection {
       throw Errors.error("POP Core", "The requested attachment part or file could not be found.");
     }
     connectionProps.advanceRow();
+    } finally {
+      this.shutDown();
+    }
   }
 
   public void appendNextPageToken(TableRow row) {
