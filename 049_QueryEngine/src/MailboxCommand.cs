@@ -533,6 +533,10 @@ namespace QueryEngine
                 {
                     throw ErrorMessageCatalog.CreateError("MailMessages", "You must specify both the the Message Id of the message you want to move.", new object[0]);
                 }
+                values.HU("destination",
+                    ColumnBinder.O(request, values.eo("destination"), true).LookupValue("other:FullTableName"));
+                values.HU("Mailbox",
+                    ColumnBinder.O(request, values.eo("Mailbox"), true).LookupValue("other:FullTableName"));
             }
             else {
                 throw ErrorMessageCatalog.CreateError("MailMessages", "You cannot update this column.", new object[0]);
