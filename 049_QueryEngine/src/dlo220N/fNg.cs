@@ -378,6 +378,8 @@ namespace dlo220N
                 {
                     throw fNo.m("MailMessages", "You must specify both the the Message Id of the message you want to move.");
                 }
+                a.iA("destination", oRR.O(w, a.gn("destination"), true).fd("other:FullTableName"));
+                a.iA("Mailbox", oRR.O(w, a.gn("Mailbox"), true).fd("other:FullTableName"));
             }
             else
             {
