@@ -231,8 +231,8 @@ namespace reo150d
 					if (JCC.Jq(par.GetAttr("messagestolist")))
 					{
 						string ids = base.W.mp("Id");
-						// Expands ranges in the Id list. The upper bound is exclusive, so "1:4,9"
-						// becomes "1,2,3,9". A reversed range adds nothing.
+						// Expands ranges in the Id list. The upper bound is included, so "1:4,9"
+						// becomes "1,2,3,4,9". A reversed range adds nothing.
 						if (ids.Contains(":"))
 						{
 							string[] items = ids.Split(',');
@@ -243,7 +243,7 @@ namespace reo150d
 								if (items[k].Contains(":"))
 								{
 									string[] range = items[k].Split(':');
-									for (int id = JCC.JN(range[0]); id < JCC.JN(range[1]); id++)
+									for (int id = JCC.JN(range[0]); id <= JCC.JN(range[1]); id++)
 									{
 										if (list.Length > 0)
 										{
