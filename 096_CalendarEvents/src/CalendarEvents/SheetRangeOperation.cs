@@ -118,6 +118,7 @@ namespace CalendarEvents {
         // A maxrow above the value in base.t is replaced by it before building the query.
         if (StringUtil2.Nv(maxRow, 0) > StringUtil2.Nv(base.t, 0)) {
           maxRow = base.t;
+          MaxRow = StringUtil2.Nv(maxRow, -1);
         }
 
         if (StringUtil2.LC(minRow) == false &&
