@@ -313,22 +313,24 @@ namespace reo150R
 				@as kind = junction.e;
 				if (kind == @as.R)
 				{
+					// Both sides are built first; the group is left out unless each side produced keys.
+					WIt left = new WIt();
+					WIt right = new WIt();
+					AppendCriteria(junction.R, left, parameters, true);
+					AppendCriteria(junction.t, right, parameters, true);
+					if (left.m() <= 0 || right.m() <= 0)
+					{
+						return;
+					}
 					if (builder.m() > 0)
 					{
 						builder.MX(" ");
 					}
-					builder.MX("OR (");
+					builder.MX("OR (" + left.ToString() + ") (" + right.ToString() + ")");
+					return;
 				}
 				AppendCriteria(junction.R, builder, parameters, false);
-				if (kind == @as.R)
-				{
-					builder.MX(") (");
-				}
 				AppendCriteria(junction.t, builder, parameters, false);
-				if (kind == @as.R)
-				{
-					builder.MX(")");
-				}
 			}
 		}
 
