@@ -97,25 +97,26 @@ namespace reo150Q {
 				ek bjj = (ek)expr;
 				eb op = bjj.S;
 				if (op == eb.bjD) {
+					// Both sides are built first; the group is left out unless each side produced criteria.
+					TRj left = new TRj();
+					TRj right = new TRj();
+					BuildSearchCriteria(bjj.Q, left, getExpandedCriteria, true);
+					BuildSearchCriteria(bjj.Y, right, getExpandedCriteria, true);
+					if (left.o() <= 0 || right.o() <= 0) {
+						return;
+					}
 					// A space goes before OR only when criteria are already present, so a leading
 					// OR has no space before it.
 					if (where.o() > 0) {
 						where.Oy(" ");
 					}
-					where.Oy("OR (");
+					where.Oy("OR (" + left.ToString() + ") (" + right.ToString() + ")");
+					return;
 				}
 				// Operands are built with isFirst false, so later spacing depends only on what the
 				// buffer ends with.
 				BuildSearchCriteria(bjj.Q, where, getExpandedCriteria, false);
-				//separator between the operands of OR
-				if (op == eb.bjD) {
-					where.Oy(") (");
-				}
 				BuildSearchCriteria(bjj.Y, where, getExpandedCriteria, false);
-				//end of OR
-				if (op == eb.bjD) {
-					where.Oy(")");
-				}
 			} else {
 				ef comp = (ef)expr;
 				string filterOut = "";
