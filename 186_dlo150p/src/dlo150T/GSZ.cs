@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Web;
 
 namespace dlo150T {
@@ -27,6 +28,7 @@ namespace dlo150T {
 
 		// cache of reusable connections
 		private static SJC connectionCache = new SJC();
+		private static HashSet<pq> clientsInUse = new HashSet<pq>();
 		private static object connectionLock = new Object();
 
 		private string partId = null;
@@ -130,7 +132,7 @@ namespace dlo150T {
 				while (connectionCache.ContainsKey(key)) {
 					pq cached = ((pq)connectionCache.i(key));
 					string idle = cached.Ph("Idle");
-					if (SIR.c(idle, "true")) {
+					if (SIR.c(idle, "true") && !clientsInUse.Contains(cached)) {
 						cached.U(this);
 						cached.Nf();
 						connectionCache.g(key);
@@ -150,9 +152,10 @@ namespace dlo150T {
 			while (connectionCache.ContainsKey(key)) {
 				pq cached = ((pq)connectionCache.i(key));
 				string idle = cached.Ph("Idle");
-				if (SIR.c(idle, "true")) {
+				if (SIR.c(idle, "true") && !clientsInUse.Contains(cached)) {
 					if (client == null) {
 						client = cached;
+						clientsInUse.Add(client);
 						client.U(this);
 					}
 					else {
@@ -174,12 +177,18 @@ namespace dlo150T {
 		private void CreateCachedClient(string key) {
 			client = new pq(this);
 			connectionCache.e(key, client);
+			clientsInUse.Add(client);
 		}
 
 		// release open connection
 		private void ReleaseClient() {
 			if (client != null && !keepAlive && client.m()) {
 				client.Nf();
+			}
+			if (client != null && keepAlive) {
+				lock (connectionLock) {
+					clientsInUse.Remove(client);
+				}
 			}
 			client = null;
 		}
