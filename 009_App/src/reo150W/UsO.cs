@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using reo150W;
 
 namespace reo150W
@@ -34,6 +35,7 @@ namespace reo150W
 		private UVW parts = new UVW();
 		private bool pageWisePush = false;
 		private static object poolLock = new Object();
+		private static HashSet<Fq> connectionsInUse = new HashSet<Fq>();
 		private Fq imap = null;
 		private int sslStartMode = -1;
 		private String defaultServer = "";
@@ -117,7 +119,7 @@ namespace reo150W
 				while (connectionPool.ContainsKey(poolKey)) {
 					Fq connection = (Fq)connectionPool.a(poolKey);
 					String idle = connection.gn("Idle");
-					bool busy = !UGd.y(idle, "true");
+					bool busy = !UGd.y(idle, "true") || connectionsInUse.Contains(connection);
 					if (!busy) {
 						connection.c(this);
 						connection.Ve();
@@ -149,11 +151,12 @@ namespace reo150W
 			while (connectionPool.ContainsKey(poolKey)) {
 				Fq connection = (Fq)connectionPool.a(poolKey);
 				String idle = connection.gn("Idle");
-				skip = !UGd.y(idle, "true");
+				skip = !UGd.y(idle, "true") || connectionsInUse.Contains(connection);
 				if (!skip) {
 					skip = !(imap == null);
 					if (!skip) {
 						imap = connection;
+						connectionsInUse.Add(imap);
 						imap.c(this);
 					} else {
 						skip = !connection.N();
@@ -177,6 +180,7 @@ namespace reo150W
 		{
 			imap = new Fq(this);
 			connectionPool.D(key, imap);
+			connectionsInUse.Add(imap);
 		}
 
 		private void ReleaseConnection()
@@ -184,6 +188,11 @@ namespace reo150W
 			bool skip = imap == null || keepAlive || !imap.N();
 			if (!skip) {
 				imap.Ve();
+			}
+			if (imap != null && keepAlive) {
+				lock (poolLock) {
+					connectionsInUse.Remove(imap);
+				}
 			}
 
 			imap = null;
