@@ -140,7 +140,7 @@ vD connection=(vD)connectionPool.S(current);
 String idle=connection.Wk("Idle");
 // Only idle connections are closed; a connection still busy for another caller is left in the
 // pool.
-Boolean skip=!Wcz.q(idle,"true");
+Boolean skip=!Wcz.q(idle,"true")||busyConnections.Contains(connection);
 if(!skip)
 {
 connection.G(this);
