@@ -382,6 +382,9 @@ namespace App.Messaging {
             }
             name = context.GetInput("name");
             type = context.GetInput("type");
+            if (FormatHelpers.IsNullOrEmpty(type)) {
+                type = "Document";
+            }
             // Name and type are checked only after the folder lookup, so a folder-name lookup can
             // run even when the call then fails on these inputs.
             if (FormatHelpers.IsNullOrEmpty(name) || FormatHelpers.IsNullOrEmpty(type)) {
