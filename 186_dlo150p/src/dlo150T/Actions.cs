@@ -89,7 +89,10 @@ namespace dlo150T {
 			if(useRowLimits) { // minrow, maxrow
 				// maxrow is capped at D when it is larger. Non-numeric values count as 0 in this
 				// comparison.
-				if(SKh.N(maxRow,0) > SKh.N(this.D,0)) maxRow = this.D;
+				if(SKh.N(maxRow,0) > SKh.N(this.D,0)) {
+					maxRow = this.D;
+					this.lastRow = SKh.N(maxRow,-1);
+				}
 				if(SKh.KO(minRow) == false && SKh.KO(maxRow) == false) {
 					url = url + "?min-row="+minRow+"&max-row="+maxRow;
 				} else if(SKh.KO(minRow) == false) {
@@ -233,7 +236,7 @@ namespace dlo150T {
 			info.Xp("<input name=range       desc='The cell range you want to get (i.e. &apos;A1:C4&apos;, &apos;A1&apos). If the range is not specified, all cells will be returned.' />");
 			info.Xp("<input name=minrow      desc='Specifies a minumum row number to return.'/>");
 			info.Xp("<input name=maxrow      desc='Specifies a maximum row number to return.'/>");
-			info.Xp("<input name=showformula desc='Whether to return the formula in a cell, or the cell&apos;s value.' ");
+			info.Xp("<input name=showformula desc='Whether to return the formula in a cell, or the cell&apos;s value.' />");
 			info.Xp(SNM.G);
 			info.Xp("<output name=*          desc='Values of the cells within the specified range. Names of the output parameters will be the columns (i.e. a,b,c...aa,ab,ab...).' />");
 			info.Xp("</rsb:info>");
