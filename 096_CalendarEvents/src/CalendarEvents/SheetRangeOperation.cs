@@ -310,7 +310,7 @@ namespace CalendarEvents {
       builder.XG("<input name=range       desc='The cell range you want to get (i.e. &apos;A1:C4&apos;, &apos;A1&apos). If the range is not specified, all cells will be returned.' />");
       builder.XG("<input name=minrow      desc='Specifies a minumum row number to return.'/>");
       builder.XG("<input name=maxrow      desc='Specifies a maximum row number to return.'/>");
-      builder.XG("<input name=showformula desc='Whether to return the formula in a cell, or the cell&apos;s value.' ");
+      builder.XG("<input name=showformula desc='Whether to return the formula in a cell, or the cell&apos;s value.' />");
       builder.XG(GoogleServiceBase.ShareAuthTokenInputDesc);
       builder.XG("<output name=*          desc='Values of the cells within the specified range. Names of the output parameters will be the columns (i.e. a,b,c...aa,ab,ab...).' />");
       builder.XG("</rsb:info>");
