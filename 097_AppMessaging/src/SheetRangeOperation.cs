@@ -324,7 +324,7 @@ namespace App.Messaging
 			_builder.wN("<input name=range       desc='The cell range you want to get (i.e. &apos;A1:C4&apos;, &apos;A1&apos). If the range is not specified, all cells will be returned.' />");
 			_builder.wN("<input name=minrow      desc='Specifies a minumum row number to return.'/>");
 			_builder.wN("<input name=maxrow      desc='Specifies a maximum row number to return.'/>");
-			_builder.wN("<input name=showformula desc='Whether to return the formula in a cell, or the cell&apos;s value.' Values='TRUE,FALSE' default='FALSE'");
+			_builder.wN("<input name=showformula desc='Whether to return the formula in a cell, or the cell&apos;s value.' Values='TRUE,FALSE' default='FALSE' />");
 			_builder.wN(ConnectorBase.X);
 			_builder.wN("<output name=*          desc='Values of the cells within the specified range. Names of the output parameters will be the columns (i.e. a,b,c...aa,ab,ab...).' />");
 			_builder.wN("</rsb:info>");
