@@ -40,7 +40,8 @@ namespace QueryEngine
 			WebsiteType oType;
 
 			sComparison = sType.ToLower();
-			if (HomePage.GetName().ToLower().Equals(sComparison) || HomePage.GetValue().ToLower().Equals(sComparison))
+			if (HomePage.GetName().ToLower().Equals(sComparison) || HomePage.GetValue().ToLower().Equals(sComparison)
+				|| "homepage".Equals(sComparison))
 			{
 				oType = HomePage;
 			}
