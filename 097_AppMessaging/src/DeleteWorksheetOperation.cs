@@ -34,8 +34,8 @@ string worksheetUrl = "";
 string feedLink = context.we("feedlink");
 string id = context.we("id");
 string name = context.we("name");
-// Only a non-empty name starts the lookup; feedlink and id are not used on their own here.
-flag = FormatHelpers.jY(name);
+// A non-empty name, feedlink or id starts the lookup.
+flag = FormatHelpers.jY(name) && FormatHelpers.jY(feedLink) && FormatHelpers.jY(id);
 if (!flag) {
  // The worksheet entry id is asked for rather than its content link.
  worksheetUrl = FindWorksheetEntryUrl(context, authToken, true);
@@ -68,6 +68,6 @@ if (flag) {
  throw new ConnectorException(response);
 }
 }
-public static String OperationName = "sheetaddworksheet";
+public static String OperationName = "sheetdeleteworksheet";
 }
 }
