@@ -298,7 +298,8 @@ namespace dlo150H
 		public static void l(AWC setter,Apq context)
 		{
 			string newLine="\r\n";
-			string[] lines=AsH.pW(setter.code,newLine);
+			string body=setter.code==null ? null : setter.code.Replace("\r\n","\n").Replace("\n",newLine);
+			string[] lines=AsH.pW(body,newLine);
 			if (lines!=null)
 			{
 				string line;
