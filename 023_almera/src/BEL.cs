@@ -80,7 +80,9 @@ namespace almera
 		public static void SetMultiInternal(BEL update_node, BdX ec)
 		{
 			System.String separator = "\r\n";
-			System.String[] tokens = BfG.BF(update_node.m, separator);
+			System.String body = update_node.m == null ? null
+				: update_node.m.Replace("\r\n", "\n").Replace("\n", separator);
+			System.String[] tokens = BfG.BF(body, separator);
 			if (tokens != null)
 			{
 				for (int i = 0; i < tokens.Length; i++)
