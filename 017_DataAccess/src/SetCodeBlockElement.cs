@@ -55,9 +55,9 @@ namespace DataAccess
         public static void ExecuteSetCode(SetCodeBlockElement element, ScriptContext context)
         {
             string newLine = "\r\n";
-            // Lines are split on CRLF only, so a block with bare LF line breaks is read as one
-            // line.
-            string[] lines = StringHelper2.Split(element.code, newLine);
+            // Lines are split on CRLF; bare LF line breaks are first turned into CRLF.
+            string body = element.code == null ? null : element.code.Replace("\r\n", "\n").Replace("\n", newLine);
+            string[] lines = StringHelper2.Split(body, newLine);
             if (lines != null)
             {
                 for (int index = 0; index < lines.Length; index++)
