@@ -63,7 +63,8 @@ namespace dxo150O
 		public static void M(LCs setter, LOW context)
 		{
 			string newLine = "\r\n";
-			string[] lines = LmJ.ME(setter.code, newLine);
+			string body = setter.code == null ? null : setter.code.Replace("\r\n", "\n").Replace("\n", newLine);
+			string[] lines = LmJ.ME(body, newLine);
 			if (lines != null)
 			{
 				for (int index = 0; index < lines.Length; index++)
