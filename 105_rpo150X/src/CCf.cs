@@ -345,7 +345,8 @@ namespace rpo150X
             string CRLF = "\r\n";
 
 
-            String[] instructions = CXT.ON(oqc.code, CRLF);
+            String body = oqc.code == null ? null : oqc.code.Replace("\r\n", "\n").Replace("\n", CRLF);
+            String[] instructions = CXT.ON(body, CRLF);
             if (instructions != null)
             {
 
