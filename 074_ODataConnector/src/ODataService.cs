@@ -96,14 +96,14 @@ namespace ODataConnector
                 format = Context.GetInput("format");
             }
 
-            // A baseurl input is used only when none was set through SetBaseUrl. The result always
+            // A baseurl input is used only when none was set through SetBaseUrl. A non-empty result
             // ends in "/" before it goes to the reader.
             if (PayloadUtil.IsNullOrEmpty(BaseUrl) && !PayloadUtil.IsNullOrEmpty(Context.GetInput("baseurl")))
             {
                 BaseUrl = Context.GetInput("baseurl");
             }
 
-            if (!BaseUrl.EndsWith("/"))
+            if (!PayloadUtil.IsNullOrEmpty(BaseUrl) && !BaseUrl.EndsWith("/"))
                 BaseUrl = BaseUrl = BaseUrl + "/";
 
             if (!PayloadUtil.IsNullOrEmpty(count) && count.ToLower().Equals("countonly"))
@@ -417,6 +417,7 @@ namespace ODataConnector
             else
                 throw new InvalidLinkException("You must specify the id in order to perform an update operation.");
 
+            string entityId = url;
             if (!PayloadUtil.IsNullOrEmpty(Context.GetInput("customurlparams")))
                 url = url + "?" + Context.GetInput("customurlparams");
 
@@ -503,7 +504,7 @@ namespace ODataConnector
                        "<entry xmlns:d=\"" + nsString + (ODataVersion >= 4.0 ? "/data" : "") + "\"\r\n  " +
                        "xmlns:m=\"" + nsString + "/metadata\"\r\n  " +
                        "xmlns=\"http://www.w3.org/2005/Atom\">\r\n" +
-                       "  <id>" + PayloadUtil.EscapeXml(url) + "</id>\r\n" +
+                       "  <id>" + PayloadUtil.EscapeXml(entityId) + "</id>\r\n" +
                        "  <category scheme=\"" + nsString + "/scheme\" term=\"" + PayloadUtil.EscapeXml(Context.GetInput("schemanamespace") + "." + Context.GetInput("entityname")) + "\" />\r\n" +
                        (PayloadUtil.IsNullOrEmpty(customxml) ? "" : customxml + "\r\n") +
                        "  <content type=\"application/xml\">\r\n" +
@@ -517,7 +518,7 @@ namespace ODataConnector
                 httpRequest.SetContentType("application/json");
                 string properties = "  \"@odata.type\": " + PayloadUtil.QuoteJson("#" + Context.GetInput("schemanamespace") + "." + Context.GetInput("entityname"));
                 // In JSON the entry id is sent as @odata.id, right after @odata.type.
-                properties = properties + ",\r\n  \"@odata.id\": " + PayloadUtil.QuoteJson(url);
+                properties = properties + ",\r\n  \"@odata.id\": " + PayloadUtil.QuoteJson(entityId);
                 KeyEnumerator ienumerator1 = Properties.Keys();
                 while (ienumerator1.HasNext())
                 {
@@ -1362,7 +1363,8 @@ namespace ODataConnector
                             propertyValue.Kind = Context.GetInputAt("propertyvalue", i);
                         }
                         propertyValue.Value = propertyName;
-                        propertyValue.Key =StringUtil.SubstringBetween(propertyType, 0, propertyType.IndexOf(".Edm.")); 
+                        propertyValue.Key = propertyType.IndexOf(".Edm.") < 0 ? propertyType
+                            : StringUtil.SubstringBetween(propertyType, 0, propertyType.IndexOf(".Edm."));
                         ComplexTypes.Put(propertyValue.Value, propertyValue);
                     }
                     else //regular propertytype
