@@ -108,13 +108,13 @@ namespace AttributeFormatters
 				format = request.GetContentType();
 			}
 			// Falls back to "baseurl" only while serviceUrl is still empty. The reader then
-			// resolves relative links against a base that always ends in "/".
+			// resolves relative links against a base that ends in "/" when it is not empty.
 			check = !ParseHelper.IsNullOrEmpty(serviceUrl) || ParseHelper.IsNullOrEmpty(context.GetInput("baseurl"));
 			if (!check)
 			{
 				serviceUrl = context.GetInput("baseurl");
 			}
-			check = serviceUrl.EndsWith("/");
+			check = ParseHelper.IsNullOrEmpty(serviceUrl) || serviceUrl.EndsWith("/");
 			if (!check)
 			{
 				serviceUrl = serviceUrl + "/";
@@ -517,6 +517,7 @@ namespace AttributeFormatters
 			{
 				throw new ServiceException("You must specify the id in order to perform an update operation.");
 			}
+			string entityId = url;
 			check = ParseHelper.IsNullOrEmpty(context.GetInput("customurlparams"));
 			if (!check)
 			{
@@ -618,14 +619,14 @@ namespace AttributeFormatters
 				}
 				// Unlike Insert, the ATOM entry carries an <id> with the target url, and the JSON
 				// body carries @odata.id.
-				entry = "<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>\r\n<entry xmlns:d=\"" + ns + "\"\r\n  xmlns:m=\"" + ns + "metadata\"\r\n  xmlns=\"http://www.w3.org/2005/Atom\">\r\n  <id>" + url + "</id>\r\n  <category scheme=\"" + ns + "scheme\" term=\"" + ParseHelper.XmlEncode(context.GetInput("schemanamespace") + "." + context.GetInput("entityname")) + "\" />\r\n" + (ParseHelper.IsNullOrEmpty(links) ? "" : (links + "\r\n")) + "  <content type=\"application/xml\">\r\n    <m:properties>\r\n" + fragment + "    </m:properties>\r\n  </content>\r\n</entry>";
+				entry = "<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>\r\n<entry xmlns:d=\"" + ns + "\"\r\n  xmlns:m=\"" + ns + "metadata\"\r\n  xmlns=\"http://www.w3.org/2005/Atom\">\r\n  <id>" + ParseHelper.XmlEncode(entityId) + "</id>\r\n  <category scheme=\"" + ns + "scheme\" term=\"" + ParseHelper.XmlEncode(context.GetInput("schemanamespace") + "." + context.GetInput("entityname")) + "\" />\r\n" + (ParseHelper.IsNullOrEmpty(links) ? "" : (links + "\r\n")) + "  <content type=\"application/xml\">\r\n    <m:properties>\r\n" + fragment + "    </m:properties>\r\n  </content>\r\n</entry>";
 				body = entry;
 			}
 			else
 			{
 				request.SetContentType("application/json");
 				fragment = "  \"@odata.type\": " + ParseHelper.JsonQuote("#" + context.GetInput("schemanamespace") + "." + context.GetInput("entityname"));
-				fragment = fragment + ",\r\n  \"@odata.id\": " + ParseHelper.JsonQuote(url);
+				fragment = fragment + ",\r\n  \"@odata.id\": " + ParseHelper.JsonQuote(entityId);
 				keys = properties.Keys();
 				while (keys.MoveNext())
 				{
@@ -1594,7 +1595,8 @@ namespace AttributeFormatters
 								property.Namespace = context.GetInputAt("propertyvalue", i);
 							}
 							property.Prefix = name;
-							property.Value = NameMatcher.Substring(type, 0, type.IndexOf(".Edm."));
+							property.Value = type.IndexOf(".Edm.") > -1
+								? NameMatcher.Substring(type, 0, type.IndexOf(".Edm.")) : type;
 							this.complexTypes.Put(property.Prefix, property);
 						}
 						else
