@@ -125,9 +125,8 @@ namespace belmelia
                 y = N.OO("baseurl");
             }
 
-            // Runs after the base url fallback, so y always ends with "/" afterwards, even when it
-            // was empty.
-            if (!y.EndsWith("/"))
+            // Runs after the base url fallback, so a non-empty y ends with "/" afterwards.
+            if (!rH.Le(y) && !y.EndsWith("/"))
             {
                 y = y += "/";
             }
