@@ -75,7 +75,7 @@ namespace Compression {
             if (!skip) {
                 ServiceUrl = Context.xx("baseurl");
             }
-            skip = ServiceUrl.EndsWith("/");
+            skip = StringUtil.Ts(ServiceUrl) || ServiceUrl.EndsWith("/");
             if (!skip) {
                 ServiceUrl = ServiceUrl = ServiceUrl + "/";
             }
