@@ -73,8 +73,8 @@ namespace CalendarEvents
 					string fieldName = this.ResponseText.y(field);
 					string fieldValue = this.ResponseText.i(field);
 					// Object fields are flattened one level. Each child becomes a column named
-					// parent plus child, so "name" and "givenName" give "namegivenName", and its
-					// value is prefixed with the parent's own value.
+					// parent plus child, so "name" and "givenName" give "namegivenName", holding
+					// the child's own value.
 					if(fieldName.Equals("name") || fieldName.Equals("image"))
 					{
 						this.ResponseText.Q("./" + fieldName);
@@ -82,7 +82,7 @@ namespace CalendarEvents
 						{
 							string childName = this.ResponseText.y(child);
 							string childValue = this.ResponseText.i(child);
-							rsRequest.tD(fieldName + childName, fieldValue + childValue);
+							rsRequest.tD(fieldName + childName, childValue);
 						}
 						// Back up to the item; without this the next y(field) would read from the
 						// child object instead.
@@ -102,7 +102,7 @@ namespace CalendarEvents
 							{
 								string childName = this.ResponseText.y(sub);
 								string childValue = this.ResponseText.i(sub);
-								rsRequest.tD(fieldName + childName + "#", fieldValue + childValue);
+								rsRequest.tD(fieldName + childName + "#", childValue);
 							}
 							this.ResponseText.Q("..");
 						}
