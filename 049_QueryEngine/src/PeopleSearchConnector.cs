@@ -63,9 +63,9 @@ namespace QueryEngine
                         {
                             string childName = this.jsonReader.n(i);
                             string childValue = this.jsonReader.v(i);
-                            // As in the single-person lookup, the value written is the parent
-                            // value concatenated with the child value.
-                            context.HA(fieldName + childName, fieldValue + childValue);
+                            // As in the single-person lookup, the value written is the child
+                            // value alone.
+                            context.HA(fieldName + childName, childValue);
                         }
                         this.jsonReader.f("..");
                     }
@@ -79,7 +79,7 @@ namespace QueryEngine
                             {
                                 string childName = this.jsonReader.n(k);
                                 string childValue = this.jsonReader.v(k);
-                                context.HA(fieldName + childName + "#", fieldValue + childValue);
+                                context.HA(fieldName + childName + "#", childValue);
                             }
                             this.jsonReader.f("..");
                         }
