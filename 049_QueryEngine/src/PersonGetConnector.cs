@@ -61,9 +61,8 @@ namespace QueryEngine
                     {
                         string childName = this.jsonReader.n(j);
                         string childValue = this.jsonReader.v(j);
-                        // The column value is the parent value concatenated with the child value,
-                        // not the child value alone.
-                        context.HA(fieldName + childName, fieldValue + childValue);
+                        // The column value is the child value alone.
+                        context.HA(fieldName + childName, childValue);
                     }
                     this.jsonReader.f("..");
                 }
@@ -79,7 +78,7 @@ namespace QueryEngine
                             string childValue = this.jsonReader.v(m);
                             // Array-valued fields are read 1-based, and each column gets "#" so
                             // that every element adds another value.
-                            context.HA(fieldName + childName + "#", fieldValue + childValue);
+                            context.HA(fieldName + childName + "#", childValue);
                         }
                         this.jsonReader.f("..");
                     }
