@@ -56,9 +56,9 @@ namespace rgo150m {
                 for(int k=0;k<Q.I();k++) {
                     string k_n=Q.u(k);
                     string k_v=Q.R(k);
-                    // The parent value v is prefixed to each child value; the column name is the
-                    // joined key path, e.g. "name"+"givenName".
-                    item.JO(""+n+k_n,""+v+k_v);
+                    // The column name is the joined key path, e.g. "name"+"givenName", and the
+                    // value is the child's own.
+                    item.JO(""+n+k_n,k_v);
                 }
                 Q.N("..");
             } else {
@@ -70,7 +70,7 @@ namespace rgo150m {
                         for(int l=0;l<Q.I();l++) {
                             string k_n=Q.u(l);
                             string k_v=Q.R(l);
-                            item.JO(""+n+k_n+"#",""+v+k_v);
+                            item.JO(""+n+k_n+"#",k_v);
                         }
                         Q.N("..");
                     }
