@@ -62,14 +62,14 @@ namespace bl160i {
 
 					// name and image objects are flattened one level. The output key joins the
 					// parent and child names, for example "name"+"givenName" gives
-					// "namegivenName", and the value joins both values.
+					// "namegivenName", and the value is the child's own.
 					if (name.Equals("name")|| name.Equals("image")) {
 						E.y("./"+name);
 
 						for (int k=0;k<E.T();k++) {
 							string name2=E.I(k);
 							string val2=E.r(k);
-							a.Gi(name+name2,val+val2);								
+							a.Gi(name+name2,val2);								
 						}
 
 						// Every move into a child must be matched by "..", or the next position j
@@ -85,7 +85,7 @@ namespace bl160i {
 							for (int l=0;l<E.T();l++) {
 								string name2=E.I(l);
 								string val2=E.r(l);
-								a.Gi(name+name2+"#",val+val2);								
+								a.Gi(name+name2+"#",val2);								
 							}
 							
 							// Climbs from the array element back to the array; the next ".." after
