@@ -600,9 +600,9 @@ namespace rgo150m
             else
                isAttribute = false;
 
-            // Two characters are removed from a path that ends in "/".
+            // The trailing "/" is removed from a path that ends in "/".
             if (rowNode.EndsWith("/"))
-               rowNode = Tup.x(rowNode, 0, rowNode.Length - 2);
+               rowNode = Tup.x(rowNode, 0, rowNode.Length - 1);
             if (tempXpath.StartsWith("/"))
                tempXpath = Tup.L(tempXpath, 1);
             string newpath = rowNode + "/" + tempXpath;
@@ -637,6 +637,7 @@ namespace rgo150m
             {
                // Now, go grab the attribute from the row nodes we found
                rv((string) nodeList.H(n));
+               fieldValue = null;
                if (isAttribute)
                { // getatt
                   for (int r = 0; r < o(); r++)
@@ -664,6 +665,8 @@ namespace rgo150m
                   if (excludeHasXPath)
                      fieldValue = W();
                }
+               if (isAttribute && fieldValue == null)
+                  continue;
 
                // The column key defaults to the requested path without its leading "@" or "/".
                string new_key = TIw.OF(StripPrefix(xpath));
