@@ -1385,7 +1385,7 @@ namespace App.Connector.Metadata
 
                             // Keys are listed in one ';'-separated string, and each value is read
                             // separately from the "ODBC" section.
-                            if (SecretProtector.IsProtected(key)) { value = ResolveValue(value); }
+                            if (SecretProtector.IsProtected(value)) { value = ResolveValue(value); }
 
                             if (!String.IsNullOrEmpty(value)) values.Add(displayName, value);
                         }
