@@ -194,9 +194,9 @@ namespace Ciphers
 
                 if (Padding != PaddingMode.None)
                 {
-                    // When rem is 0 this yields a whole extra block of padding, so padded input
-                    // always ends in a padding byte.
-                    int pad = BlockBytes - rem;
+                    // When rem is 0 this yields a whole extra block of padding, except with Zeros
+                    // padding, which adds nothing to whole blocks.
+                    int pad = (Padding == PaddingMode.Zeros && rem == 0) ? 0 : BlockBytes - rem;
                     if (pad > 0)
                     {
                         byte[] padded = new byte[inputCount + pad];
