@@ -64,7 +64,7 @@ namespace DataProvider {
     new AlgorithmTable("DES", "1.3.14.3.2.7"),
     new AlgorithmTable("3DES", "1.2.840.113549.3.7"),
     new AlgorithmTable("DESCBC", "1.3.14.3.2.7"),
-    new AlgorithmTable("3DESCBC", "1.3.14.3.2.7"),
+    new AlgorithmTable("3DESCBC", "1.2.840.113549.3.7"),
     new AlgorithmTable("DES_EDE3_CBC", "1.2.840.113549.3.7"),
     new AlgorithmTable("AES", "2.16.840.1.101.3.4.1.2"),
     new AlgorithmTable("AESCBC128", "2.16.840.1.101.3.4.1.2"),
