@@ -444,9 +444,8 @@ namespace ConnectionProperties {
                 if (extensionColumns != null) {
                     ColumnInfo lastColumn = columns.k(columns.w() - 1);
                     // Ordinals continue from the last real column. If that column has ordinal 7,
-                    // the first appended extension column gets 7, since the postfix increment
-                    // returns the old value, and the next one gets 8.
-                    int ordinal = lastColumn.e();
+                    // the first appended extension column gets 8, and the next one gets 9.
+                    int ordinal = lastColumn.e() + 1;
                     for (int index = 0; index < extensionColumns.w(); index++) {
                         ColumnInfo extension = extensionColumns.k(index);
                         // An extension column with an empty m() applies to every table; otherwise
