@@ -914,7 +914,7 @@ namespace QueryRewriting
 
 		public void HandleNormalized(string id, string name, string path, string parentId, int type, string created, string owner, string modified, long size, bool isShared)
 		{
-			bool skip = callbacks == null || client.isBusy;
+			bool skip = callbacks == null || client == null || client.isBusy;
 			if (!skip)
 			{
 				// Takes the normalized name at the last index of m(), so the newest entry is
