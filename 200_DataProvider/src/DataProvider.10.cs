@@ -769,7 +769,7 @@ class FtpHost : TransferEventRelay, IFileRecordLog, IBoxApiSession, IChunkSink {
     }
 
     public void OnListEntry(String text1, String name, String text2, String text3, int type, String text4, String text5, String modified, long size, bool flag) {
-        if ((this.client != null) && !this.cache.inTransaction) {
+        if ((this.client != null) && (this.cache != null) && !this.cache.inTransaction) {
             // Uses the normalized name of the last entry in the directory list, which is taken to
             // be the entry being reported now.
             String normalizedName = this.cache.GetConfig("NormalizedFileName[" + (this.cache.GetDirectoryList().Count - 1) + "]");
