@@ -1270,8 +1270,15 @@ namespace ConnectionProperties
 				{
 					tablesTab.Controls.Add(explorerControl);
 				}
-				GetConnection(true);
-				UpdateExplorerFeatures();
+				try
+				{
+					GetConnection(true);
+					UpdateExplorerFeatures();
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show(ex.Message, "ODBC " + ResourceManagerInstance().GetString(TitleText));
+				}
 				explorerControl.Focus();
 			}
 		}
