@@ -1148,8 +1148,12 @@ namespace Compression {
           this.tablesTabPage.Controls.Add(this.metadataExplorer);
         }
 
-        this.GetConnection(true);
-        this.UpdateExplorerPermissions();
+        try {
+          this.GetConnection(true);
+          this.UpdateExplorerPermissions();
+        } catch (Exception e) {
+          MessageBox.Show(e.Message, "ODBC " + GetResources().GetString(TitleKey));
+        }
         this.metadataExplorer.Focus();
       }
     }
