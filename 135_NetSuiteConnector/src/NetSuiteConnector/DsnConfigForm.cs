@@ -1224,8 +1224,13 @@ namespace NetSuiteConnector
 				otherTab=this.tabTables.Controls.Contains(this.metadataExplorer);
 				if(!otherTab)
 					this.tabTables.Controls.Add(this.metadataExplorer);
-				this.GetSession(true);
-				this.UpdateExplorerState();
+				try{
+					this.GetSession(true);
+					this.UpdateExplorerState();
+				}
+				catch(Exception ex){
+					MessageBox.Show(ex.Message,"ODBC "+GetResources().GetString(Title2Key));
+				}
 				this.metadataExplorer.Focus();
 			}
 		}
