@@ -15,6 +15,8 @@ namespace DataProvider
 		private ItemList stateStack = new ItemList();
 		private SchemaNode curEntity = null;
 		private SchemaNode parentEntity = null;
+		private System.Collections.Generic.Stack<SchemaNode> parentStack =
+			new System.Collections.Generic.Stack<SchemaNode>();
 
 		public SchemaBuilder(SchemaRegistry registry) : base(null, new Object())
 		{
@@ -153,6 +155,7 @@ namespace DataProvider
 			// current state.
 			if (name.Equals("data"))
 			{
+				parentStack.Push(parentEntity);
 				parentEntity = curEntity;
 				curEntity = new SchemaNode();
 				PushState(1);
@@ -160,6 +163,7 @@ namespace DataProvider
 			}
 				else if (name.Equals("composite"))
 			{
+				parentStack.Push(parentEntity);
 				parentEntity = curEntity;
 				curEntity = new SchemaNode();
 				PushState(2);
@@ -186,7 +190,7 @@ namespace DataProvider
 		/// </summary>
 		public override void OnEndElementTag(String prefix, String localName, String qualifiedName, bool empty)
 		{
-			String name = EdiHelpers.ToLowerInvariant(qualifiedName);
+			String name = EdiHelpers.ToLowerInvariant(localName);
 
 			if (name.Equals("data"))
 			{
@@ -202,6 +206,7 @@ namespace DataProvider
 					}
 
 					curEntity = parentEntity;
+					parentEntity = parentStack.Pop();
 					GetResolveXPathOnSet();
 				}
 			}
@@ -219,6 +224,7 @@ namespace DataProvider
 					}
 
 					curEntity = parentEntity;
+					parentEntity = parentStack.Pop();
 					GetResolveXPathOnSet();
 				}
 			}
