@@ -60,6 +60,11 @@ namespace dds240O {
 		private WkX parentFormat= null;	
 
 		/// <summary>
+		/// Parent references saved when a data or composite tag opens, restored when it closes.
+		/// </summary>
+		private Stack<WkX> parentStack= new Stack<WkX>();
+
+		/// <summary>
 		/// Constructs a ResponseHandlerState that passes its format nodes
 		/// to the given handler.
 		/// </summary>
@@ -154,11 +159,13 @@ namespace dds240O {
 			int currentContext= this.Y();
 			String tagName= WXH.o(localName);
 			if (tagName.Equals(WkB.DATA)) {
+				this.parentStack.Push(this.parentFormat);
 				this.parentFormat= this.currentFormat;
 				this.currentFormat= new WkX();
 				this.d(WkB.DATA_CONTEXT);
 				this.addFormatInfo();
 			} else if (tagName.Equals(WkB.COMPOSITE)) {
+				this.parentStack.Push(this.parentFormat);
 				this.parentFormat= this.currentFormat;
 				this.currentFormat= new WkX();
 				this.d(WkB.COMPOSITE_CONTEXT);
@@ -186,6 +193,7 @@ namespace dds240O {
 						this.parentFormat.SR(this.currentFormat);
 					}
 					this.currentFormat= this.parentFormat;
+					this.parentFormat= this.parentStack.Pop();
 					this.d();
 				}
 			} else if (tagName.Equals(WkB.COMPOSITE)) {
@@ -196,6 +204,7 @@ namespace dds240O {
 						this.parentFormat.SR(this.currentFormat);
 					}
 					this.currentFormat= this.parentFormat;
+					this.parentFormat= this.parentStack.Pop();
 					this.d();
 				}
 			} else if (tagName.Equals(WkB.SEGMENT)) {
