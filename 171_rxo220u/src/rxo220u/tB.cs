@@ -3813,7 +3813,7 @@ namespace rxo220u
 				if (extra != null)
 				{
 					JOl last = columns.j(columns.S() - 1);
-					int ordinal = last.R();
+					int ordinal = last.R() + 1;
 					for (int k = 0; k < extra.S(); k++)
 					{
 						JOl column = extra.j(k);
