@@ -2404,15 +2404,14 @@ namespace QueryEngine {
             }
             columns.ApplyFilters(filters);
             // API-call columns are appended after filtering, with ordinals continuing from the
-            // last column. If the last ordinal is 7, the added columns get 7, 8 and so on, because
-            // ordinal++ uses the value before it is incremented. They take the catalog, schema and
-            // table of that last column. Nothing is appended when the result is empty, since there
-            // is no last column to copy from.
+            // last column. If the last ordinal is 7, the added columns get 8, 9 and so on. They
+            // take the catalog, schema and table of that last column. Nothing is appended when the
+            // result is empty, since there is no last column to copy from.
             if (options.IncludeApiColumns && columns.Count() > 0) {
                 ColumnSet apiColumns = GetApiCallColumns();
                 if (apiColumns != null) {
                     ColumnDefinition last = columns.GetAt(columns.Count() - 1);
-                    int ordinal = last.GetOrdinal();
+                    int ordinal = last.GetOrdinal() + 1;
                     for (int i = 0; i < apiColumns.Count(); i++) {
                         ColumnDefinition apiColumn = apiColumns.GetAt(i);
                         // An extension column with no table is added to every result. One with a
