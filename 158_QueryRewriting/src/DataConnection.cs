@@ -4292,7 +4292,7 @@ namespace QueryRewriting
         if (extraColumns != null)
         {
           ColumnDescriptor last = columns.GetAt(columns.GetCount() - 1);
-          int ordinal = last.GetOrdinal();
+          int ordinal = last.GetOrdinal() + 1;
           for (int index = 0; index < extraColumns.GetCount(); index++)
           {
             ColumnDescriptor extra = extraColumns.GetAt(index);
