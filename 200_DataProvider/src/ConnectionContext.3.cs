@@ -577,7 +577,7 @@ namespace DataProvider {
         ColumnInfoCollection extraColumns = GetExtensionColumns();
         if (extraColumns != null) {
           ConnectionSettings5 lastColumn = output.GetRow(output.GetCount() - 1);
-          int ordinal = lastColumn.GetId();
+          int ordinal = lastColumn.GetId() + 1;
           for (int key = 0; key < extraColumns.GetCount(); key++) {
             ConnectionSettings5 extra = extraColumns.GetRow(key);
             if (StringUtil.IsNullOrEmpty(extra.GetUsername()) || (!StringUtil.IsNullOrEmpty(table) && StringUtil.EqualsIgnoreCase(table, extra.GetUsername()))) {
