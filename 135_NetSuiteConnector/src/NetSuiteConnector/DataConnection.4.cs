@@ -606,7 +606,7 @@ namespace NetSuiteConnector {
                 flag = apiColumns != null;
                 if (flag) {
                     ColumnDescriptor last = columns.O(columns.C() - 1);
-                    int ordinal = last.d();
+                    int ordinal = last.d() + 1;
                     int num6 = 0;
                     while (num6 < apiColumns.C()) {
                         ColumnDescriptor apiColumn = apiColumns.O(num6);
