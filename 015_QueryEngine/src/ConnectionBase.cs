@@ -2416,8 +2416,8 @@ namespace QueryEngine {
                         ColumnDefinition apiColumn = apiColumns.GetAt(i);
                         // An extension column with no table is added to every result. One with a
                         // table is matched by comparing the requested table to the extension
-                        // column's name, not to its table.
-                        if (StringHelper.IsNullOrEmpty(apiColumn.GetTable()) || (!StringHelper.IsNullOrEmpty(table) && StringHelper.EqualsIgnoreCase(table, apiColumn.GetName()))) {
+                        // column's table.
+                        if (StringHelper.IsNullOrEmpty(apiColumn.GetTable()) || (!StringHelper.IsNullOrEmpty(table) && StringHelper.EqualsIgnoreCase(table, apiColumn.GetTable()))) {
                             columns.Add(ColumnDefinition.Copy(apiColumn, ordinal++, last.GetCatalog(), last.GetSchema(), last.GetTable(), last.GetBaseTable(), apiColumn.GetName(), apiColumn.GetBaseName(), apiColumn.GetDataType(), apiColumn.GetColumnSize(), apiColumn.GetPrecision(), apiColumn.GetScale(), apiColumn.GetDescription(), apiColumn.IsAutoIncrement(), apiColumn.IsReadOnly(), apiColumn.IsUnique(), apiColumn.IsNullable(), apiColumn.IsHidden(), apiColumn.IsKey(), apiColumn.IsGenerated(), apiColumn.GetExtra(), apiColumn.GetReference()));
                         }
                     }
