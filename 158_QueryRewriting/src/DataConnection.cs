@@ -4296,7 +4296,7 @@ namespace QueryRewriting
           for (int index = 0; index < extraColumns.GetCount(); index++)
           {
             ColumnDescriptor extra = extraColumns.GetAt(index);
-            if (StringUtil.IsNullOrEmpty(extra.GetSchemaName()) || (!StringUtil.IsNullOrEmpty(table) && StringUtil.EqualsIgnoreCase(table, extra.GetNativeTypeName())))
+            if (StringUtil.IsNullOrEmpty(extra.GetSchemaName()) || (!StringUtil.IsNullOrEmpty(table) && StringUtil.EqualsIgnoreCase(table, extra.GetSchemaName())))
             {
               columns.Add(ColumnDescriptor.CreateWithFlags(extra, ordinal++, last.GetColumnName(), last.GetTableName(), last.GetSchemaName(), last.GetBaseSchemaName(), extra.GetNativeTypeName(), extra.GetBaseColumnName(), extra.GetColumnSize(), extra.GetPrecision(), extra.GetScale(), extra.GetFlags(), extra.GetOffset(), extra.IsUnique(), extra.IsAutoIncrement(), extra.IsReadOnly(), extra.IsHidden(), extra.IsExpression(), extra.IsSigned(), extra.IsNullable(), extra.GetBaseTableName(), extra.GetCatalogName()));
             }
