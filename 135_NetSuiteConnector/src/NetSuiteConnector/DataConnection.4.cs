@@ -611,8 +611,8 @@ namespace NetSuiteConnector {
                     while (num6 < apiColumns.C()) {
                         ColumnDescriptor apiColumn = apiColumns.O(num6);
                         // An API column is added when its G() is empty, or when a table is named
-                        // and equals its M(). Otherwise it is skipped.
-                        flag = !StringUtil.Ot(apiColumn.G()) && (StringUtil.Ot(table) || !StringUtil.yW(table, apiColumn.M()));
+                        // and equals its G(). Otherwise it is skipped.
+                        flag = !StringUtil.Ot(apiColumn.G()) && (StringUtil.Ot(table) || !StringUtil.yW(table, apiColumn.G()));
                         if (!flag) {
                             columns.jD(ColumnDescriptor.s(apiColumn, ordinal++, last.p(), last.O(), last.G(), last.vR(), apiColumn.M(), apiColumn.vq(), apiColumn.s(), apiColumn.N(), apiColumn.w(), apiColumn.i(), apiColumn.r(), apiColumn.dL(), apiColumn.dd(), apiColumn.dE(), apiColumn.dj(), apiColumn.dY(), apiColumn.dk(), apiColumn.dp(), apiColumn.dU(), apiColumn.dt()));
                         }
