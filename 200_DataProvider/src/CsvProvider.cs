@@ -67,9 +67,8 @@ namespace DataProvider
 		/// <include file='dal.xml' path='/DbDataAdapter/getColumns/*'/>
 		public override ConnectionSettings5[] GetColumns(string catalog, string schemaPattern, string tableNamePattern, string colNamePattern)
 		{
-			// The column name pattern is not forwarded, so all columns of the matching tables are
-			// returned.
-			ConnectionSettings5[] columns = connection.GetColumns(catalog, schemaPattern, tableNamePattern, null);
+			// The column name pattern is forwarded together with the table pattern.
+			ConnectionSettings5[] columns = connection.GetColumns(catalog, schemaPattern, tableNamePattern, colNamePattern);
 			return columns;
 		}
 
