@@ -1231,6 +1231,7 @@ namespace ConnectionProperties {
 					writer.WriteElement(field, name);
 				}
 				catch (Exception) {
+					throw;
 				}
 			}
 		}
