@@ -961,8 +961,8 @@ namespace Compression {
 		}
 
 		/// <summary>
-		/// Any exception while writing an element is discarded, so one bad element is skipped
-		/// without stopping the rest of that segment or the translation.
+		/// Any exception while writing an element is rethrown, so the translation stops instead
+		/// of silently skipping the element.
 		/// </summary>
 		private void WriteElements(EdiSegmentData segment) {
 			int count = segment.m();
@@ -974,6 +974,7 @@ namespace Compression {
 						writer.WriteSegmentElements(field, name);
 					}
 				} catch (Exception) {
+					throw;
 				}
 			}
 		}
