@@ -1553,8 +1553,7 @@ namespace Archiving {
     /// </summary>
     private void WriteElements(EdiSegment segment)
     {
-      // Errors while writing a single element are swallowed so that one bad element does not stop
-      // the rest of the segment or the run.
+      // An error while writing a single element stops the run, so no output is silently lost.
       int count = segment.GetElementCount();
       for (int i = 0; i < count; i++) {
         try {
@@ -1564,7 +1563,7 @@ namespace Archiving {
             writer.WriteElement(element, name);
           }
         }
-        catch (Exception) { }
+        catch (Exception) { throw; }
       }
     }
 
