@@ -875,7 +875,7 @@ internal sealed class JsonParseState
 			{
 				ret.state = 16;
 			}
-			else if (owner.CreateChildDialect().IsSixthTag(name))
+			else if (owner.CreateChildDialect() != null && owner.CreateChildDialect().IsSixthTag(name))
 			{
 				ret.state = 28;
 				ret.segment = new ControlNode();
@@ -928,7 +928,7 @@ internal sealed class JsonParseState
 			{
 				ret.state = 11;
 			}
-			else if (owner.CreateChildDialect().IsFifthTag(name))
+			else if (owner.CreateChildDialect() != null && owner.CreateChildDialect().IsFifthTag(name))
 			{
 				ret.state = 28;
 				ret.segment = new ControlNode();
@@ -963,7 +963,7 @@ internal sealed class JsonParseState
 			{
 				ret.state = 16;
 			}
-			else if (owner.CreateChildDialect().IsFourthTag(name))
+			else if (owner.CreateChildDialect() != null && owner.CreateChildDialect().IsFourthTag(name))
 			{
 				ret.state = 28;
 				ret.segment = new ControlNode();
