@@ -9,7 +9,7 @@ namespace ConnectionProperties {
 			// Map type 2 turns the virtual key into its unshifted character, or 0 when the key has
 			// none, so arrow and function keys pass through.
 			int mapped = MapVirtualKey((uint)e.KeyCode, 2);
-			char c = Convert.ToChar(mapped);
+			char c = Convert.ToChar(mapped & 0xFFFF);
 			bool printable = char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || char.IsSeparator(c) || char.IsPunctuation(c) || char.IsSymbol(c);
 			if (printable) {
 				// Any key that would produce a character is swallowed, so the list can only be
@@ -25,7 +25,7 @@ namespace ConnectionProperties {
 			Cursor = Cursors.Arrow;
 		}
 		/// <summary>
-		/// Returns an int; a mapped value outside the char range would make Convert.ToChar throw.
+		/// Returns an int; a dead key sets the high bit, so the caller masks it to the char range.
 		/// </summary>
 		[DllImport("user32.dll")]
 		private static extern int MapVirtualKey(uint uCode, uint uMapType);
