@@ -16,7 +16,7 @@ namespace TorreDex
             // Map type 2 turns the virtual key into its unshifted character; non-character keys
             // give 0 and are not suppressed.
             int ret = MapVirtualKey((uint)e.KeyCode, 2);
-            char character = Convert.ToChar(ret);
+            char character = Convert.ToChar(ret & 0xFFFF);
             if (Char.IsLetterOrDigit(character) || Char.IsWhiteSpace(character) || Char.IsSeparator(character) || Char.IsPunctuation(character) || Char.IsSymbol(character))
                 e.SuppressKeyPress = true;
             base.OnKeyDown(e);
