@@ -16,7 +16,7 @@ namespace rxo220u
 		protected override void OnKeyDown(KeyEventArgs e)
 		{
 			int mappedKey = MapVirtualKey((uint)e.KeyCode, 2);
-			char keyChar = Convert.ToChar(mappedKey);
+			char keyChar = Convert.ToChar(mappedKey & 0xFFFF);
 			bool isNonPrintable = !Char.IsLetterOrDigit(keyChar) && !Char.IsWhiteSpace(keyChar)
 				&& !Char.IsSeparator(keyChar) && !Char.IsPunctuation(keyChar)
 				&& !Char.IsSymbol(keyChar);
