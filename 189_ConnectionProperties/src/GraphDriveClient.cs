@@ -93,6 +93,8 @@ namespace ConnectionProperties
 			uploadUrl.a();
 			searchNextLink.a();
 			siteId.a();
+			userId.a();
+			specialFolder.a();
 			clientCreatedTime.a();
 			clientModifiedTime.a();
 			uploadExpDate.a();
@@ -644,7 +646,7 @@ namespace ConnectionProperties
 			else if (specialFolder.H() > 0)
 			{
 				url.k("/special/%s", new object[] { specialFolder.w() });
-				AppendRelativePath(itemPath, url);
+				AppendRelativePath(relative, url);
 			}
 			else
 			{
@@ -977,7 +979,7 @@ namespace ConnectionProperties
 				((ParameterizedRequest)this).N("$top", maxResults);
 			}
 			// A next page or delta link is already an absolute URL with its own query, so it must
-			// not get the base URL again, and its query must be parsed back into parameters.
+			// not get the base URL again, and it is used as given.
 			urlIsAbsolute = parseQuery = isNextPage;
 			S(url.w(), 1, "");
 			// Items are kept only when eeb is set, the same list type is repeated and this request
@@ -1461,10 +1463,10 @@ namespace ConnectionProperties
 		}
 		/// <summary>
 		/// Builds the final request URL. Unless urlIsAbsolute is set, the path is prefixed with the
-		/// base URL and "/v1.0", so a page link from the server is used as given. When parseQuery
-		/// is set, any query string already in the URL is split into name/value pairs and added
-		/// again through DG, and the query is rebuilt from base.O. For example,
-		/// "...?$skiptoken=X&amp;$top=5" becomes the pairs ("$skiptoken","X") and ("$top","5").
+		/// base URL and "/v1.0". When parseQuery is set, a page link from the server is used as
+		/// given. Otherwise any query string already in the URL is split into name/value pairs and
+		/// added again through DG, and the query is rebuilt from base.O. For example,
+		/// "...?a=X&amp;b=5" becomes the pairs ("a","X") and ("b","5").
 		/// </summary>
 		private void BuildRequestUrl(string path, TextBuilder url)
 		{
@@ -1475,7 +1477,7 @@ namespace ConnectionProperties
 			}
 			url.G(path);
 			url.u();
-			if (!parseQuery)
+			if (parseQuery)
 			{
 				return;
 			}
