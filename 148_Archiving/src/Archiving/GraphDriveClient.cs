@@ -57,6 +57,8 @@ internal class GraphDriveClient : JsonXPathWriter, IClientForwarder, IBlobReques
 		resumeUrl.D();
 		searchMarker.D();
 		siteId.D();
+		userId.D();
+		specialFolder.D();
 		clientCreatedTime.D();
 		clientModifiedTime.D();
 		uploadExpDate.D();
@@ -1137,7 +1139,7 @@ internal class GraphDriveClient : JsonXPathWriter, IClientForwarder, IBlobReques
 		else if (specialFolder.j() > 0)
 		{
 			path.f("/special/%s", new object[] { specialFolder.y() });
-			AppendRelativePath(itemPath, path);
+			AppendRelativePath(relative, path);
 		}
 		else
 		{
