@@ -62,6 +62,8 @@ namespace QueryRewriting {
       uploadUrl.i();
       searchNextLink.i();
       siteId.i();
+      userId.i();
+      specialFolder.i();
       clientCreatedTime.i();
       clientModifiedTime.i();
       uploadExpDate.i();
@@ -569,8 +571,8 @@ namespace QueryRewriting {
     }
 
     /// <summary>
-    /// An id takes precedence over a path. A relative path is appended only in the id case. The
-    /// special folder is used only when both id and path are empty.
+    /// An id takes precedence over a path. A relative path is appended in the id and special
+    /// folder cases. The special folder is used only when both id and path are empty.
     /// </summary>
     private void BuildUrl(string suffix, string itemId, string itemPath, string relative, string extraPath, TextBuffer url) {
       AppendDriveRoot(url);
@@ -588,7 +590,7 @@ namespace QueryRewriting {
           bool hasSpecial = (specialFolder.K() > 0);
           if (hasSpecial) {
             url.e("/special/%s", new object[] { specialFolder.L() });
-            AppendPath(itemPath, url);
+            AppendPath(relative, url);
           } else {
             url.L("/root");
           }
