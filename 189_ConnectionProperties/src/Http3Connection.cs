@@ -233,7 +233,6 @@ namespace ConnectionProperties
 				byte[] array = null;
 				// The body is read in 5 MiB chunks, and each chunk becomes one DATA frame.
 				array = new byte[5242880];
-				bool ended = false;
 				while ((num = body.MU(array, 0, array.Length)) > 0)
 				{
 					if (this.owner.EI() >= 3)
@@ -244,17 +243,13 @@ namespace ConnectionProperties
 					// A full buffer is passed directly. A short read is copied, so the frame
 					// carries exactly num bytes.
 					dataFrame.SetData((num == array.Length) ? array : StringUtil.V(array, 0, num));
-					// A read shorter than the buffer ends the stream. A body whose length is an
-					// exact multiple of 5 MiB (or is empty) is ended after the loop.
-					ended = num < array.Length;
-					this.SendFrame(streamId, dataFrame, -1, ended);
+					// A short read does not end the stream; the end flag goes on an empty DATA frame
+					// sent after the last read, so every body length, including zero, ends it.
+					this.SendFrame(streamId, dataFrame, -1, false);
 				}
-				if (!ended)
-				{
-					DataFrame endFrame = new DataFrame();
-					endFrame.SetData(new byte[0]);
-					this.SendFrame(streamId, endFrame, -1, true);
-				}
+				DataFrame endFrame = new DataFrame();
+				endFrame.SetData(new byte[0]);
+				this.SendFrame(streamId, endFrame, -1, true);
 			}
 			catch (Exception ex)
 			{
@@ -608,10 +603,9 @@ namespace ConnectionProperties
 						}
 						else
 						{
-							// An unknown stream type closes the connection with code 202, and its
-							// data is never buffered.
-							this.CloseConnectionWithError(202, "Unknown Server Initiated Unidirectional Stream: " + streamId + ", ignore the data: " + StringUtil.kQ(data));
-							return;
+							// An unknown stream type is logged and its data is ignored.
+							this.Log(3, "Unknown Server Initiated Unidirectional Stream: " + streamId
+								+ ", ignore the data: " + StringUtil.kQ(data), "Info");
 						}
 						offset++;
 						count--;
