@@ -106,6 +106,8 @@ namespace QueryRewriting {
             resumeUrl.v();
             searchLink.v();
             siteId.v();
+            userId.v();
+            specialFolder.v();
             clientCreatedTime.v();
             clientModifiedTime.v();
             uploadExpDate.v();
@@ -951,7 +953,7 @@ namespace QueryRewriting {
                 AppendPath(itemPath, url);
             } else if (specialFolder.q() > 0) {
                 url.s("/special/%s", specialFolder.L());
-                AppendPath(itemPath, url);
+                AppendPath(subPath, url);
             } else {
                 url.B("/root");
             }
