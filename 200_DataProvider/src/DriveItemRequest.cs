@@ -66,6 +66,8 @@ internal class DriveItemRequest : JsonElementWriter, IRecordLog, IBoxApiSession,
         uploadUrl.s();
         searchLink.s();
         siteId.s();
+        userId.s();
+        specialFolder.s();
         clientCreatedTime.s();
         clientModifiedTime.s();
         uploadExpDate.s();
@@ -287,7 +289,7 @@ internal class DriveItemRequest : JsonElementWriter, IRecordLog, IBoxApiSession,
         // The item is addressed in precedence order: remote id, then remote path under root, then
         // the special folder, then the bare root. With an id, the relative path is resolved below
         // that item.
-        ah.pA(ab);AppendRelativePath(ae,ah);} else {ai=(m(ac)<=0); if(!ai) {ah.q("/root");AppendRelativePath(ac,ah);} else {ai=(specialFolder.x()<=0); if(!ai) {ah.U("/special/%s",specialFolder.E());AppendRelativePath(ac,ah);} else {ah.q("/root");}}}
+        ah.pA(ab);AppendRelativePath(ae,ah);} else {ai=(m(ac)<=0); if(!ai) {ah.q("/root");AppendRelativePath(ac,ah);} else {ai=(specialFolder.x()<=0); if(!ai) {ah.U("/special/%s",specialFolder.E());AppendRelativePath(ae,ah);} else {ah.q("/root");}}}
         // When the URL already uses path syntax (contains ':'), a trailing slash is replaced by
         // ':' so the action reads like "root:/a/b:/children". Otherwise a '/' separator is used.
         AppendRelativePath(ag,ah);ai=(m(aa)<=0); if(!ai) {ai=!ah.Gl(":"); if(!ai) {ai=!ah.Nl("/");
