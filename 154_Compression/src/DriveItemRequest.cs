@@ -107,6 +107,8 @@ namespace Compression
 			uploadUrl.D();
 			searchQuery.D();
 			siteId.D();
+			userId.D();
+			specialFolder.D();
 			clientCreatedTime.D();
 			clientModifiedTime.D();
 			uploadExpirationDate.D();
@@ -933,7 +935,7 @@ namespace Compression
 					if (!flag)
 					{
 						url.G("/special/%s", new object[] { specialFolder.e() });
-						AppendPath(path, url);
+						AppendPath(relative, url);
 					}
 					else
 					{
