@@ -126,6 +126,8 @@ namespace dds240O
             uploadUrl.h();
             searchNextLink.h();
             siteId.h();
+            userId.h();
+            specialFolder.h();
             clientCreatedTime.h();
             this.clientModifiedTime.h();
             uploadExpDate.h();
@@ -992,7 +994,7 @@ namespace dds240O
           args[0] = this.specialFolder.R();
 
           target.T(format, args);
-          AppendPath(path, url);
+          AppendPath(subPath, url);
         }
         else
         {
