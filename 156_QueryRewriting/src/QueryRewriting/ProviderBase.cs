@@ -104,6 +104,8 @@ namespace QueryRewriting
 			this.resumeUrl.c();
 			this.searchNextLink.c();
 			this.siteId.c();
+			this.userId.c();
+			this.specialFolder.c();
 			this.clientCreatedTime.c();
 			this.clientModifiedTime.c();
 			this.uploadExpDate.c();
@@ -1182,8 +1184,8 @@ namespace QueryRewriting
 		private void BuildUrl(string action, string id, string path, string itemPath, string extraPath, TextBuilder2 url)
 		{
 			this.BuildDriveUrl(url);
-			// Addressing by id wins over path. RelativePath is applied only under an id. Without
-			// an id or a path, the special folder is used if set, otherwise the root.
+			// Addressing by id wins over path. RelativePath is applied under an id or the special
+			// folder. Without an id or a path, the special folder is used if set, otherwise the root.
 			if (((CryptoSettings)this).W(id) > 0)
 			{
 				url.R("/items/");
@@ -1205,7 +1207,7 @@ namespace QueryRewriting
 						{
 							this.specialFolder.b()
 						});
-						this.AppendPath(path, url);
+						this.AppendPath(itemPath, url);
 					}
 					else
 					{
