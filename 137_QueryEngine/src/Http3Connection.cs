@@ -213,11 +213,9 @@ namespace QueryEngine
 				{
 					this.owner.k("Sending Body", "Info");
 					int count = 0;
-					// Reads up to 5 MiB at a time; a short read marks the last DATA frame with
-					// EOF. A body that is empty or an exact multiple of 5 MiB is ended after the
-					// loop.
+					// Reads up to 5 MiB at a time; an empty DATA frame after the loop carries EOF,
+					// so every body length, including zero, ends the stream.
 					byte[] buffer = new byte[5242880];
-					bool ended = false;
 					while ((count = body.b(buffer, 0, buffer.Length)) > 0)
 					{
 						if (this.owner.E() >= 3)
@@ -229,15 +227,11 @@ namespace QueryEngine
 						// bytes.
 						frame.SetPayload(count == buffer.Length ? buffer : ByteStringHelper.p(buffer, 0, count));
 						// seq -1 writes no stream type byte before the frame.
-						ended = count < buffer.Length;
-						this.SendFrame(id, frame, -1, ended);
+						this.SendFrame(id, frame, -1, false);
 					}
-					if (!ended)
-					{
-						DataFrame endFrame = new DataFrame();
-						endFrame.SetPayload(new byte[0]);
-						this.SendFrame(id, endFrame, -1, true);
-					}
+					DataFrame endFrame = new DataFrame();
+					endFrame.SetPayload(new byte[0]);
+					this.SendFrame(id, endFrame, -1, true);
 				}
 				catch (Exception ex)
 				{
@@ -646,16 +640,14 @@ namespace QueryEngine
 									}
 									else
 									{
-										this.LogError(202, string.Concat(new object[]
+										this.Log(3, string.Concat(new object[]
 										{
 											"Unknown Server Initiated Unidirectional Stream: ",
 											id,
 											", ignore the data: ",
 											ByteStringHelper.As(buf)
-										}));
-										// Unknown stream types are dropped without a buffer, so
-										// the next chunk is classified again from its first byte.
-										return;
+										}), "Info");
+										// An unknown stream type is logged and its data is ignored.
 									}
 								}
 							}
