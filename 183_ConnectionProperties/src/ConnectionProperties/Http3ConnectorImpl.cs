@@ -231,7 +231,6 @@ byte[] rb = null;
 
 // Each read fills at most 5 MiB (5242880 bytes), and each read is sent as one DATA frame.
 rb = new byte[5242880];
-bool ended = false;
 while((r = bodyStream.pm(rb, 0, rb.Length)) > 0)
 {
 
@@ -243,18 +242,13 @@ client.logRequest(StringUtil.ny(StringUtil.K(8, rb, 0, r, true)), "RequestBody")
 DataFrame bodyFrame = new DataFrame();
 // A full buffer is sent as it is; a short read is copied down to exactly r bytes.
 bodyFrame.SetData(r == rb.Length ? rb : StringUtil.w(rb, 0, r));
-// A read shorter than the buffer marks the last frame on the stream. For example, reads of 5242880
-// and then 100 bytes send the second frame as final. A body that is empty or a multiple of 5 MiB
-// is ended after the loop.
-ended = r < rb.Length;
-SendFrame(streamId, bodyFrame, -1, ended);
+// A short read does not end the stream; the end flag goes on an empty DATA frame sent after the
+// last read, so every body length, including zero, ends it.
+SendFrame(streamId, bodyFrame, -1, false);
 }
-if (!ended)
-{
 DataFrame endFrame = new DataFrame();
 endFrame.SetData(new byte[0]);
 SendFrame(streamId, endFrame, -1, true);
-}
 
 }
 catch (Exception e)
@@ -585,10 +579,9 @@ peerDecoderStreamId = id;
 }
 else
 {
-// Returning before a buffer is created means later data on this stream is again treated as its
-// first chunk.
-OnProtocolError(202, "Unknown Server Initiated Unidirectional Stream: " + id + ", ignore the data: " +  StringUtil.ni(buffer));
-return;
+// An unknown stream type is logged and its data is ignored.
+Log(3, "Unknown Server Initiated Unidirectional Stream: " + id + ", ignore the data: " +  StringUtil.ni(buffer),
+"Info");
 }
 ofst ++;
 len --;
