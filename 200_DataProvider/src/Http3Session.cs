@@ -266,7 +266,6 @@ namespace DataProvider
                 // Body data is sent in chunks of up to 5 MiB, one DATA frame per read.
                 buff = new byte[5 * 1024 * 1024];
 
-                bool ended = false;
                 while ((len = body.ReadInto(buff, 0, buff.Length)) > 0)
                 {
                     if (transport.GetLogLevel() >= 3)
@@ -278,18 +277,13 @@ namespace DataProvider
                     // length equals the bytes read. SetPayload copies the bytes, so reusing buff
                     // for the next read is fine.
                     dataFrame.SetData(len == buff.Length ? buff : StringHelper.SubBytes(buff, 0, len));
-                    // Fin is set on the first read that returns fewer bytes than the buffer size;
-                    // that chunk is treated as the last one. A body that is empty or a multiple of
-                    // the buffer size is ended after the loop.
-                    ended = len < buff.Length;
-                    WriteToStreamAndLog(id, dataFrame, -1, ended);
+                    // A short read does not end the stream; fin goes on an empty DATA frame sent
+                    // after the last read, so every body length, including zero, ends it.
+                    WriteToStreamAndLog(id, dataFrame, -1, false);
                 }
-                if (!ended)
-                {
-                    DataFrame endFrame = new DataFrame();
-                    endFrame.SetData(new byte[0]);
-                    WriteToStreamAndLog(id, endFrame, -1, true);
-                }
+                DataFrame endFrame = new DataFrame();
+                endFrame.SetData(new byte[0]);
+                WriteToStreamAndLog(id, endFrame, -1, true);
             }
             catch (System.Exception ex)
             {
@@ -670,10 +664,8 @@ namespace DataProvider
                         {
                             // future extensions
                             // may be the 0x54 stream or some other for grease
-                            this.SendConnectionError(202, "Unknown Server Initiated Unidirectional Stream: " + streamId + ", ignore the data: " + StringHelper.BytesToString(data));
-                            // No buffer is created for an unknown type, so the next chunk on this
-                            // stream is again read as starting with a type byte.
-                            return;
+                            Log(3, "Unknown Server Initiated Unidirectional Stream: " + streamId
+                                + ", ignore the data: " + StringHelper.BytesToString(data), "Info");
                         }
                         offset++;
                         lenData--;
