@@ -265,11 +265,10 @@ namespace QueryRewriting
                 int count = 0;
                 byte[] chunk;
 
-                    // A chunk that exactly fills the buffer never sets endStream, so a body whose
-                    // size is a multiple of 5 MB (or is empty) ends the stream after the loop.
+                    // No chunk sets endStream; an empty DATA frame after the loop ends the stream,
+                    // so every body size, including zero, ends it.
                     chunk = new byte[5 * 1024 * 1024];  // 5 MB per chunk
                     count = 0;
-                    bool ended = false;
                     while ((count = body.uy(chunk, 0, chunk.Length)) > 0)
                     {
                         if (connection.aP() >= 3) connection.Tn(StringHelper2.aH(StringHelper2.R(8, chunk, 0, count, true)), "RequestBody");
@@ -277,20 +276,13 @@ namespace QueryRewriting
                         DataFrame frame = new DataFrame();
                         frame.SetBody(count == chunk.Length ? chunk : StringHelper2.W(chunk, 0, count));
 
-                        // A chunk shorter than the buffer is the last one and ends the stream
-                        bool last = (count < chunk.Length) ? true : false;
-                        ended = last;
-
                         // Passing -1 means no stream-type prefix, because request streams are
                         // bidirectional.
-                        SendFrame(streamId, frame, -1, last);
+                        SendFrame(streamId, frame, -1, false);
                     }
-                    if (!ended)
-                    {
-                        DataFrame endFrame = new DataFrame();
-                        endFrame.SetBody(new byte[0]);
-                        SendFrame(streamId, endFrame, -1, true);
-                    }
+                    DataFrame endFrame = new DataFrame();
+                    endFrame.SetBody(new byte[0]);
+                    SendFrame(streamId, endFrame, -1, true);
             }
             catch (Exception ex)
             {
@@ -660,10 +652,9 @@ namespace QueryRewriting
                             }
                             else
                             {
-                                // An unknown stream type is reported as a protocol error, and no
-                                // buffer is created for the stream.
-                                this.OnProtocolError(202, "Unknown Server Initiated Unidirectional Stream: " + streamId + ", ignore the data: " + StringHelper2.Ux(data));
-                                return;
+                                // An unknown stream type is logged and its data is ignored.
+                                Log(3, "Unknown Server Initiated Unidirectional Stream: " + streamId
+                                    + ", ignore the data: " + StringHelper2.Ux(data), "Info");
                             }
 
                             // Consume another byte, as the stream type is never part of the application stream data
