@@ -838,6 +838,9 @@ namespace QueryRewriting {
     /// UsePlatformHTTPClient also turns on keep-alive there.
     /// </summary>
     private void ApplySecurityOptions(ServerSettings settings) {
+      if (settings.k() == null) {
+        return;
+      }
       foreach (string option in settings.k()) {
         if (StringUtil.nk(option, "UsePlatformHTTPClient=true")) {
           this.client.qW("UsePlatformHTTPClient=true");
@@ -945,6 +948,11 @@ namespace QueryRewriting {
     }
 
     private void SendRequest(string method) {
+      this.pendingError = null;
+      this.statusError = null;
+      this.errorMessage = null;
+      this.hasErrorHandler = false;
+      this.errorHandler = null;
       if (this.offlineClient != null) {
         try {
           this.Initialize(this.settings);
@@ -999,6 +1007,11 @@ namespace QueryRewriting {
               // except 101 becomes the protocol error message.
               if (((this.client.c() == 4) || (this.client.c() == 5)) && (this.authAttempts < 2)) {
                 this.offlineClient.i(this.sink, method, payload);
+                if (StringUtil.uu(this.errorMessage) && this.httpStatus > 0 && (this.httpStatus / 100) != 2
+                    && this.httpStatus != 101) {
+                  this.errorMessage = "HTTP protocol error. " + this.httpStatus
+                      + (StringUtil.uu(this.reasonPhrase) ? "" : " " + this.reasonPhrase);
+                }
               }
               else {
                 this.errorMessage = "HTTP protocol error. " + this.httpStatus + (StringUtil.uu(this.reasonPhrase) ? "" : " " + this.reasonPhrase);
