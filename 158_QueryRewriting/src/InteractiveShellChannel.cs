@@ -143,7 +143,7 @@ namespace QueryRewriting
             extraPassword = ((InteractiveShellChannel)other).extraPassword;
             shellPrompt = ((InteractiveShellChannel)other).shellPrompt;
             shellPromptExpression = ((InteractiveShellChannel)other).shellPromptExpression;
-            receiveBuffer = ((InteractiveShellChannel)other).receiveBuffer;
+            receiveBuffer = new BufferUtils();
             dataFilter = ((InteractiveShellChannel)other).dataFilter;
             base.OnChildClosed(other);
         }
