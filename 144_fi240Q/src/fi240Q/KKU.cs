@@ -205,7 +205,7 @@ namespace fi240Q
             password = ((KKU) other).password;
             shellPrompt = ((KKU) other).shellPrompt;
             shellPromptExpression = ((KKU) other).shellPromptExpression;
-            outputBuffer = ((KKU) other).outputBuffer;
+            outputBuffer = new KWx();
             session = ((KKU) other).session;
             base.
 
