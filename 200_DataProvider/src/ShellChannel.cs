@@ -146,8 +146,8 @@ namespace DataProvider {
       this.passwordReply = ((ShellChannel)aa).passwordReply;
       this.shellPrompt = ((ShellChannel)aa).shellPrompt;
       this.shellPromptExpression = ((ShellChannel)aa).shellPromptExpression;
-      // The match buffer is shared with the peer by reference, not copied.
-      this.matchBuffer = ((ShellChannel)aa).matchBuffer;
+      // The match buffer is not shared with the peer; each channel matches its own data.
+      this.matchBuffer = new ByteBuffer();
       this.dataFilter = ((ShellChannel)aa).dataFilter;
       base.OnPeerChannel(aa);
     }
