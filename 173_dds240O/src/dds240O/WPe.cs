@@ -131,8 +131,8 @@ namespace dds240O
             extraPassword = ((WPe)other).extraPassword;
             shellPrompt = ((WPe)other).shellPrompt;
             shellPromptExpression = ((WPe)other).shellPromptExpression;
-            // The buffer object is shared with the other instance, not copied.
-            receivedData = ((WPe)other).receivedData;
+            // Each instance keeps its own buffer, so prompts are matched against its own data.
+            receivedData = new IId();
             dataFilter = ((WPe)other).dataFilter;
             base.Vj(other);
         }
