@@ -115,7 +115,8 @@ namespace SecureStorage
 							{
 								builder.U(".");
 							}
-							builder.U(string.Format(nameFormat, parts[index]));
+							builder.U("*".Equals(parts[index]) ? parts[index]
+								: string.Format(nameFormat, parts[index]));
 						}
 					}
 					result = builder.ToString();
