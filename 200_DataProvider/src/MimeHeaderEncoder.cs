@@ -261,13 +261,12 @@ internal sealed class MimeHeaderEncoder : StringHelper
           if (next < text.Length)
             encoded.AppendRange(EnvironmentInfo.fhy, 0, EnvironmentInfo.fhy.Length);
           
-          // An exception in the try is swallowed without moving pos, so the same chunk is tried
-          // again.
+          // An exception in the try ends the loop instead of retrying the same chunk.
           lineLength = AppendFolded(buffer, encoded.ToArray(), lineLength, maxLength);
           pos    = next;
           encoded.AssignBytes(EnvironmentInfo.m);
         }
-        catch (Exception) {}
+        catch (Exception) { break; }
       }
     }
   }
@@ -503,8 +502,7 @@ internal sealed class MimeHeaderEncoder : StringHelper
 
   /// <summary>
   /// Doubles a dot at the start of the data and after every LF, as dot stuffing requires.
-  /// IndexOfFrom &gt; 0 stops the loop at a match at position 0, which the first check already
-  /// covers.
+  /// IndexOfFrom &gt;= 0 also stuffs a match at position 0, such as data starting with LF and a dot.
   /// </summary>
   internal static ByteBuffer DotStuff (ByteBuffer data)
   {
@@ -519,7 +517,7 @@ internal sealed class MimeHeaderEncoder : StringHelper
       output.Append(dot).Append(dot);
       pos = 1;
     }
-    for (int found;(found = data.IndexOfFrom(lineDot, pos)) > 0; pos = found + 2)
+    for (int found;(found = data.IndexOfFrom(lineDot, pos)) >= 0; pos = found + 2)
       output.Append(data.Slice(pos, found)).Append(lineDot).Append(dot);
     result = output.Append(data.Slice(pos, data.Length()));
 
