@@ -256,9 +256,10 @@ namespace DataProvider
 		{
 			bool offline = this.Session.GetBoolSetting("offline", false);
 			DatabaseCache cache = this.Session.GetCacheDatabase();
-			// The query cache is skipped when offline, for schema-only requests, and for GROUP BY
-			// queries.
-			bool result = cache.queryCache != null && !offline && !HandleFactory.IsSchemaOnly(this.Offset) && this.Request.GetSelect().GetGroupBy().Size() <= 0;
+			// The query cache is skipped when offline, for schema-only requests, for statements with no
+			// select part, and for GROUP BY queries.
+			bool result = cache.queryCache != null && !offline && !HandleFactory.IsSchemaOnly(this.Offset)
+				&& this.Request.GetSelect() != null && this.Request.GetSelect().GetGroupBy().Size() <= 0;
 			return result;
 		}
 	}
