@@ -62,6 +62,10 @@ namespace fu230w
 		public void XW()
 		{
 			this.A();
+			for (uint index = 0u; index < this.hashSizeSum; index++)
+			{
+				this.hash[index] = 0u;
+			}
 			this.cyclicBufferPos = 0u;
 			this.r(-1);
 		}
