@@ -343,8 +343,8 @@ namespace ConnectionProperties
 							{
 								this.columnsFound = true;
 
-								if(!this.creatingSchema
-									&& !this.includeCustomFields)
+								if(this.creatingSchema
+									|| this.includeCustomFields)
 									this.knownColumns
 										.Add(
 											item.Sm("info:name"));
