@@ -30,7 +30,12 @@ namespace DataProvider {
 		
 		protected AggregateFunction3(string name, int resultType)
 			: base(name, resultType, 1, 1) {
+			fixedResultType = resultType;
 		}
+		
+		private readonly int fixedResultType = -99;
+		
+		private readonly int maxArgCount = 1;
 		
 		/// <summary>
 		/// A result type of -99 leaves the type to CreateResult, which takes it from the argument
@@ -45,11 +50,13 @@ namespace DataProvider {
 		/// </summary>
 		protected AggregateFunction3(string name, int minArgs, int maxArgs)
 			: base(name, -99, minArgs, maxArgs) {
+			maxArgCount = maxArgs;
 		}
 		
 		/// <summary>
 		/// Returns null when the argument has no expression, so BuildAggregate falls back to the
-		/// argument's value source. The result keeps the argument's type code and retry count.
+		/// argument's value source. The result takes the fixed result type if one was given, else the
+		/// argument's type code, and keeps the argument's retry count.
 		/// </summary>
 		protected virtual IBinding CreateResult(IBinding[] args) {
 			ConnectionSettings5 settings = args[0].GetExpression();
@@ -58,7 +65,7 @@ namespace DataProvider {
 				result = null;
 			}
 			else {
-				result = new FunctionNode(new ExtendedSettings(-1, "", "", "", "", GetName(), GetName(), settings.GetPort(), 0, settings.GetRetryCount(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
+				result = new FunctionNode(new ExtendedSettings(-1, "", "", "", "", GetName(), GetName(), (fixedResultType != -99) ? fixedResultType : settings.GetPort(), 0, settings.GetRetryCount(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
 			}
 			return result;
 		}
@@ -80,9 +87,8 @@ namespace DataProvider {
 		}
 		
 		public override IBinding BuildAggregate(IBinding[] args) {
-			// Only a single argument is accepted here, whatever min and max counts the constructor
-			// was given.
-			if ((args.Length != 1)) {
+			// From one argument up to the maximum the constructor was given are accepted.
+			if ((args.Length < 1 || args.Length > maxArgCount)) {
 				throw new Exception("Wrong list of parameters in the aggregate function " + GetName());
 			}
 			IBinding result = this.CreateResult(args);
