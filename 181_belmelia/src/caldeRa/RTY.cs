@@ -154,7 +154,10 @@ namespace caldeRa
 		protected RTL(String aFuncName, int funcId)
             : base(aFuncName, funcId, 1, 1)
 		{
+			fixedId = funcId;
 		}
+
+		private readonly int fixedId = -99;
 
 		/// <summary>
 		/// Functions built without an id get -99.
@@ -174,7 +177,7 @@ namespace caldeRa
       }
       else
       {
-        result = new ksT(new khN(-1, "", "", "", "", at(), at(), d.R(), 0, d.I(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
+        result = new ksT(new khN(-1, "", "", "", "", at(), at(), (fixedId != -99) ? fixedId : d.R(), 0, d.I(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
       }
       return result;
 		}
