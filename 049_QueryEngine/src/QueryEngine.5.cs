@@ -160,11 +160,14 @@ private int position = -1;
 
 internal abstract class AggregateFunction : FunctionBase {
 protected AggregateFunction(string name, int functionId) : base(name, functionId, 1, 1) {
+fixedId = functionId;
 }
+private readonly int fixedId = -99;
 protected AggregateFunction(string name) : base(name, -99, 1, 1) {
 }
 /// <summary>
-/// Builds the result column from the argument's column metadata, keeping its type and length;
+/// Builds the result column from the argument's column metadata, keeping its length and its type
+/// unless a fixed type was given;
 /// returns null when the argument has no column metadata, and Bind then falls back to the
 /// argument's handle.
 /// </summary>
@@ -175,7 +178,7 @@ bool known = !(column == null);
 if (!known) {
 result = null;
 } else {
-result = new ConnectionContext(new ExtendedDescriptor(-1, "", "", "", "", GetFunctionName(), GetFunctionName(), column.GetPrecision(), 0, column.GetMaxLength(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
+result = new ConnectionContext(new ExtendedDescriptor(-1, "", "", "", "", GetFunctionName(), GetFunctionName(), (fixedId != -99) ? fixedId : column.GetPrecision(), 0, column.GetMaxLength(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
 }
 return result;
 }
