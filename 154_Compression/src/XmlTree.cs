@@ -471,7 +471,10 @@ result = "";
 if(property.X()){
 result = writer.j() + "";
 }else{
-writer.u(property.m()[0]);
+string quoteText = property.m();
+if(quoteText.Length > 0){
+writer.u(quoteText[0]);
+}
 result = "";
 }
 }else if(property.a("EOL")){
