@@ -192,7 +192,11 @@ namespace QueryRewriting
                 {
                     return ("" + this.GetQuoteChar());
                 }
-                this.SetQuoteChar(setting.GetValue()[0]);
+                string quoteText = setting.GetValue();
+                if (quoteText.Length > 0)
+                {
+                    this.SetQuoteChar(quoteText[0]);
+                }
             }
             return "";
         }
