@@ -374,7 +374,7 @@ namespace App.Records {
 
 						string strEntityName2 = _DOM.GetChildName(j);
 						string strValue2 = _DOM.GetChildValue(j);
-						_incomingQuery.Put(strEntityName + strEntityName2, strValue + strValue2);
+						_incomingQuery.Put(strEntityName + strEntityName2, strValue2);
 
 					}
 					this._DOM.MoveToPath("..");
@@ -390,7 +390,7 @@ namespace App.Records {
 
 							string strEntityName2 = _DOM.GetChildName(k);
 							string strValue2 = _DOM.GetChildValue(k);
-							_incomingQuery.Put(strEntityName + strEntityName2 + "#", strValue + strValue2);
+							_incomingQuery.Put(strEntityName + strEntityName2 + "#", strValue2);
 							
 						}
 						this._DOM.MoveToPath("..");
@@ -489,7 +489,7 @@ namespace App.Records {
 
 							string strEntityName2 = _DOM.GetChildName(k);
 							string strValue2 = _DOM.GetChildValue(k);
-							_incomingQuery.Put(strEntityName + strEntityName2, strValue + strValue2);
+							_incomingQuery.Put(strEntityName + strEntityName2, strValue2);
 
 						}
 						this._DOM.MoveToPath("..");
@@ -505,7 +505,7 @@ namespace App.Records {
 
 								string strEntityName2 = _DOM.GetChildName(l);
 								string strValue2 = _DOM.GetChildValue(l);
-								_incomingQuery.Put(strEntityName + strEntityName2 + "#", strValue + strValue2);
+								_incomingQuery.Put(strEntityName + strEntityName2 + "#", strValue2);
 							
 							}
 							this._DOM.MoveToPath("..");
