@@ -433,10 +433,11 @@ namespace DataProvider
                     int held = remainder == 0 ? transform.InputBlockSize : remainder;
                     outputLength -= held;
                     pendingBytes = StringHelper.yV(chunk, outputLength, held);
-                    // If everything was held back, nothing is emitted this round. The caller sees
-                    // outputLength 0 as end of stream even though data remains.
+                    // If everything was held back, nothing is emitted this round, so the next
+                    // chunk is read at once.
                     if (outputLength == 0)
                     {
+                        FillBuffer();
                         break;
                     }
                     byte[] encrypted = new byte[outputLength];
