@@ -156,9 +156,8 @@ namespace ConnectionProperties
     public ColumnInfo2[] GetTokensQuad(string catalog, string schema, string table) {
       ColumnInfo2[] indexes = new ColumnInfo2[0];
       if (connection != null) {
-        // Indexes are requested with no restrictions, so the schema and table arguments do not
-        // narrow this query.
-        DataTable indexTable = connection.GetSchema("Indexes", new string[0]);
+        // Indexes are requested for the given schema and table.
+        DataTable indexTable = connection.GetSchema("Indexes", new string[] { schema, table });
         indexes = SchemaMetadataReader.GetIndexes(indexTable, catalogName, schemaName);
       }
       return indexes;
@@ -413,14 +412,15 @@ namespace ConnectionProperties
     }
 
     /// <summary>
-    /// Clears the queued rows, the command text and the parameters together, so the next RunWith
-    /// builds a new insert command.
+    /// Clears the queued rows, the command text, the parameters and the columns together, so the
+    /// next RunWith builds a new insert command.
     /// </summary>
     public void Reset() {
       changes.Clear();
 
       adapter.InsertCommand.CommandText = null;
       adapter.InsertCommand.Parameters.Clear();
+      changes.Columns.Clear();
 
       batchCount = 0;
       results = null;
@@ -487,11 +487,11 @@ namespace ConnectionProperties
       parameter.DbType = (System.Data.DbType)item.u();
       parameter.Direction = direction;
 
-      // The value is converted to a TimeSpan only when the type is Time and the value is a
-      // DecimalRange. The DateTime branch casts to DecimalRange without that check.
+      // The value is converted only when the type is Time or DateTime and the value is a
+      // DecimalRange.
       if (DbType.Time == parameter.DbType && item.t() is DecimalRange)
         parameter.Value = new TimeSpan(((DecimalRange)(item.t())).B());
-      else if (DbType.DateTime == parameter.DbType)
+      else if (DbType.DateTime == parameter.DbType && item.t() is DecimalRange)
         parameter.Value = ((DecimalRange)(item.t())).cF();
       else
         parameter.Value = item.t();
@@ -504,14 +504,18 @@ namespace ConnectionProperties
 
     /// <summary>
     /// Walks a binary expression tree depth-first, left side before right. Each BinaryExpression2
-    /// leaf adds one parameter and one column of the same name. Other node types add nothing.
+    /// leaf adds one parameter and one column of the same name, with a number suffix when the name
+    /// is taken. Other node types add nothing.
     /// </summary>
     private static void AddIdentityParameters(DbCommand insertCommand, DataColumnCollection columns, IParameterValue value) {
       if (value is BinaryExpression2) {
         BinaryExpression2 expression = (BinaryExpression2)value;
         ColumnSpec spec = (ColumnSpec)expression.u();
         DbParameter parameter = insertCommand.CreateParameter();
-        parameter.SourceColumn = expression.t();
+        string sourceColumn = expression.t();
+        for (int suffix = 1; columns.Contains(sourceColumn); suffix++)
+          sourceColumn = expression.t() + "_" + suffix;
+        parameter.SourceColumn = sourceColumn;
         parameter.ParameterName = spec.Q();
         parameter.Value = spec.G();
         parameter.DbType = (System.Data.DbType)spec.i();
