@@ -257,9 +257,8 @@ namespace oto200d
 
             if (conn != null)
             {
-                // No restrictions are passed, so every index is fetched whatever schema or table
-                // pattern is given.
-                DataTable table = conn.GetSchema("Indexes", new string[0]);
+                // Indexes are requested for the given schema and table patterns.
+                DataTable table = conn.GetSchema("Indexes", new string[] { aSchemaPattern, aTableNamePattern });
 
                 retVal = AIs.n(table, DbCatalog, DbOwner);
             }
@@ -556,13 +555,13 @@ namespace oto200d
 
         public void VJ()
         {
-            // Clear removes rows but keeps insertTable's columns. The next Vo adds its columns
-            // again on top of them.
+            // Clear removes rows; the columns are removed below, so the next Vo adds them anew.
             insertTable.Clear();
             // Clearing the command text and parameters makes the next Vo rebuild both, along with
             // the columns, from its sentence.
             adapter.InsertCommand.CommandText = null;
             adapter.InsertCommand.Parameters.Clear();
+            insertTable.Columns.Clear();
             sumOfAffectedRows = 0;
         }
 
@@ -636,7 +635,10 @@ namespace oto200d
                 mPA value = (mPA)leafParameter.C();
 
                 DbParameter para = command.CreateParameter();
-                para.SourceColumn = leafParameter.l();
+                string sourceColumn = leafParameter.l();
+                for (int suffix = 1; columns.Contains(sourceColumn); suffix++)
+                    sourceColumn = leafParameter.l() + "_" + suffix;
+                para.SourceColumn = sourceColumn;
                 para.ParameterName = value.W();
                 para.Value = value.j();
                 command.Parameters.Add(para);
