@@ -46,6 +46,11 @@ internal class TarArchive : ExtractorBase, IArchiveWriter, IArchiveReader, IArch
   }
 
   public void WriteBytes(byte[] data, int offset, int count) {
+    if (offset != 0) {
+      byte[] slice = new byte[count];
+      Array.Copy(data, offset, slice, 0, count);
+      data = slice;
+    }
     this.N(data, count, jen, jel);
   }
 
