@@ -32,11 +32,16 @@ namespace ConnectionProperties
 		}
 
 		/// <summary>
-		/// Shallow copy: the key and value builders are shared with the clone.
+		/// The clone gets its own key and value builders.
 		/// </summary>
 		public object Clone()
 		{
-			return MemberwiseClone();
+			TextPair copy = (TextPair)MemberwiseClone();
+			copy.key = new TextBuilder();
+			copy.key.B(key.w());
+			copy.value = new TextBuilder();
+			copy.value.B(value.w());
+			return copy;
 		}
 
 		private TextBuilder key = new TextBuilder();
