@@ -1050,7 +1050,7 @@ using System.ComponentModel;
                         this.writer.WriteElementData(ac, ae);
                     }
                 }
-                catch (Exception) { }
+                catch (Exception) { throw; }
             }
         }
 
