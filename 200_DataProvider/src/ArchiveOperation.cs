@@ -349,9 +349,30 @@ internal abstract class ArchiveOperation : ArchiveComponentCore {
         string path = entry.GetArchiveName();
         if (!StringHelper.yC(path)) {
             path = RootFolder + path;
-            return IsUnderFolder(RootFolder, path);
+            return IsInsideFolder(RootFolder, path);
         }
         return true;
+    }
+    
+    private static bool IsInsideFolder(string folder, string path) {
+        try {
+            string root = new FileHandle(folder).rc();
+            string full = new FileHandle(path).rc();
+            if (IsGlobalBusy()) {
+                root = root.ToLower(CultureInfo.InvariantCulture);
+                full = full.ToLower(CultureInfo.InvariantCulture);
+            }
+            if (full.Equals(root)) {
+                return true;
+            }
+            if (root.Length > 0 && root[root.Length - 1] != jia && root[root.Length - 1] != '/') {
+                root = root + jia;
+            }
+            return full.StartsWith(root, StringComparison.Ordinal);
+        }
+        catch (System.IO.IOException) {
+            return false;
+        }
     }
     
     protected internal bool IsInCurrentFolder(int index) {
