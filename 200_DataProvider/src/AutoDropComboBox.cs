@@ -16,7 +16,7 @@ internal class AutoDropComboBox : ComboBox
         // Map type 2 turns the virtual key into its unshifted character; a key with no character
         // maps to 0.
         int c = MapVirtualKey((uint)a.KeyCode, 2);
-        char d = Convert.ToChar(c);
+        char d = Convert.ToChar(c & 0xFFFF);
         bool f = !char.IsLetterOrDigit(d) && !char.IsWhiteSpace(d) && !char.IsSeparator(d) && !char.IsPunctuation(d) && !char.IsSymbol(d);
         // Any key that yields a letter, digit, space, punctuation or symbol is swallowed; arrows,
         // Tab and other keys with no character still reach the base class.
