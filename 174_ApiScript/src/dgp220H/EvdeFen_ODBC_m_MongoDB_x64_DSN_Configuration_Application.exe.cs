@@ -12,7 +12,7 @@ namespace dgp220H
 			// when the key yields no character. Only KeyCode is passed, without the modifier bits,
 			// so a chord such as Shift+A gives the same character as A.
 			int num = DropDownComboBox.MapVirtualKey((uint)b.KeyCode, 2u);
-			char c = System.Convert.ToChar(num);
+			char c = System.Convert.ToChar(num & 0xFFFF);
 			// The flag is true for keys that do not produce a visible or typed character. Such
 			// keys, like arrows and Enter, still reach the base handler.
 			bool flag = !char.IsLetterOrDigit(c) && !char.IsWhiteSpace(c) && !char.IsSeparator(c) && !char.IsPunctuation(c) && !char.IsSymbol(c);
