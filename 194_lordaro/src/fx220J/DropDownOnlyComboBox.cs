@@ -19,7 +19,7 @@ namespace fx220J
             // keys with no character, so navigation keys such as arrows and Enter still reach the
             // base class.
             int value = DropDownOnlyComboBox.MapVirtualKey((uint)a.KeyCode, 2u);
-            char c = Convert.ToChar(value);
+            char c = Convert.ToChar(value & 0xFFFF);
             bool flag = char.IsLetterOrDigit(c) || char.IsWhiteSpace(c) || char.IsSeparator(c) || char.IsPunctuation(c) || char.IsSymbol(c);
             if (flag)
             {
