@@ -915,6 +915,10 @@ namespace Archiving
 
     private void ApplySecurityOptions(ResponseSettings options)
     {
+      if (options.n() == null)
+      {
+        return;
+      }
       foreach (String p in options.n())
       {
         if (StringUtil.Nu(p, "UsePlatformHTTPClient=true"))
@@ -1073,6 +1077,11 @@ namespace Archiving
 
     private void PerformRequest(String method)
     {
+      this.pendingError = null;
+      this.statusError = null;
+      this.errorMessage = null;
+      this.hasErrorResponse = false;
+      this.responseHandler = null;
       if (this.offlineHandler != null)
       {
         try
@@ -1161,6 +1170,10 @@ namespace Archiving
                 if ((client.V() == 4 || client.V() == 5) && authRetries < 2)
                 {
                   this.offlineHandler.HandleRequest(this.writer, method, body);
+                  if (StringUtil.lS(errorMessage) && statusCode > 0 && !(statusCode / 100 == 2 || statusCode == 101))
+                  {
+                    errorMessage = "HTTP protocol error. " + statusCode;
+                  }
                 }
                 else
                 {
