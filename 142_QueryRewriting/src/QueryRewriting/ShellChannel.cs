@@ -164,8 +164,8 @@ namespace QueryRewriting
 			this.password = ((ShellChannel)source).password;
 			this.shellPrompt = ((ShellChannel)source).shellPrompt;
 			this.shellPromptPattern = ((ShellChannel)source).shellPromptPattern;
-			// The output buffer object is shared with the source, not copied.
-			this.outputBuffer = ((ShellChannel)source).outputBuffer;
+			// Each channel keeps its own output buffer, so prompts are matched against its own data.
+			this.outputBuffer = new ByteAccumulator();
 			this.outputTransform = ((ShellChannel)source).outputTransform;
 			base.CopyFrom(source);
 		}
