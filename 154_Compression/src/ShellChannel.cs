@@ -140,8 +140,8 @@ namespace Compression {
 			extraPassword = ((ShellChannel) other).extraPassword;
 			shellPrompt = ((ShellChannel) other).shellPrompt;
 			promptExpression = ((ShellChannel) other).promptExpression;
-			// The output buffer and filter are shared with other, not copied.
-			outputBuffer = ((ShellChannel) other).outputBuffer;
+			// Each channel keeps its own output buffer; the filter is shared with other, not copied.
+			outputBuffer = new ResultBuffer();
 			outputFilter = ((ShellChannel) other).outputFilter;
 			base.CopyFrom(other);
 		}
