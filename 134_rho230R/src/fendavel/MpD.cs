@@ -87,7 +87,7 @@ namespace fendavel
 					{
 						child.state = 16;
 					}
-					else if (owner.uXJ().U(b))
+					else if (owner.uXJ() != null && owner.uXJ().U(b))
 					{
 						child.state = 28;
 						child.segment = new Msi();
@@ -158,7 +158,7 @@ namespace fendavel
 					{
 						child.state = 11;
 					}
-					else if (owner.uXJ().l(b))
+					else if (owner.uXJ() != null && owner.uXJ().l(b))
 					{
 						child.state = 28;
 						child.segment = new Msi();
@@ -196,7 +196,7 @@ namespace fendavel
 					{
 						child.state = 16;
 					}
-					else if (owner.uXJ().Y(b))
+					else if (owner.uXJ() != null && owner.uXJ().Y(b))
 					{
 						child.state = 28;
 						child.segment = new Msi();
