@@ -101,7 +101,7 @@ namespace NetSuiteConnector {
                     {
                         next.state = 16;
                     }
-                    else if (writer.GetInner().G(name))
+                    else if (writer.GetInner() != null && writer.GetInner().G(name))
                     {
                         // An inline envelope object at interchange level is a trailer. It is given
                         // the closing name so the reader emits an end-of-interchange node.
@@ -169,7 +169,7 @@ namespace NetSuiteConnector {
                     {
                         next.state = 11;
                     }
-                    else if (writer.GetInner().b(name))
+                    else if (writer.GetInner() != null && writer.GetInner().b(name))
                     {
                         next.state = 28;
                         next.node = new EdiNode();
@@ -204,7 +204,7 @@ namespace NetSuiteConnector {
                     {
                         next.state = 16;
                     }
-                    else if (writer.GetInner().w(name))
+                    else if (writer.GetInner() != null && writer.GetInner().w(name))
                     {
                         next.state = 28;
                         next.node = new EdiNode();
