@@ -871,7 +871,7 @@ namespace QueryRewriting
                     {
                         next.state = 16;
                     }
-                    else if (owner.GetHandler().F(token))
+                    else if (owner.GetHandler() != null && owner.GetHandler().F(token))
                     {
                         // A handler envelope key at interchange level is read as a segment whose
                         // record is tagged as the interchange end.
@@ -941,7 +941,7 @@ namespace QueryRewriting
                     {
                         next.state = 11;
                     }
-                    else if (owner.GetHandler().R(token))
+                    else if (owner.GetHandler() != null && owner.GetHandler().R(token))
                     {
                         next.state = 28;
                         next.document = new DocumentWriter();
@@ -976,7 +976,7 @@ namespace QueryRewriting
                     {
                         next.state = 16;
                     }
-                    else if (owner.GetHandler().T(token))
+                    else if (owner.GetHandler() != null && owner.GetHandler().T(token))
                     {
                         next.state = 28;
                         next.document = new DocumentWriter();
