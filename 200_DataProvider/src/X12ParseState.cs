@@ -91,7 +91,8 @@ namespace DataProvider
                     {
                         child.kind = 16;
                     }
-                    else if (document.CreateNestedSchema().IsSixthSegmentCode(name))
+                    else if (document.CreateNestedSchema() != null
+                        && document.CreateNestedSchema().IsSixthSegmentCode(name))
                     {
                         child.kind = 28;
                         child.loop = new EdiLoop();
@@ -158,7 +159,8 @@ namespace DataProvider
                     {
                         child.kind = 11;
                     }
-                    else if (document.CreateNestedSchema().IsFifthSegmentCode(name))
+                    else if (document.CreateNestedSchema() != null
+                        && document.CreateNestedSchema().IsFifthSegmentCode(name))
                     {
                         child.kind = 28;
                         child.loop = new EdiLoop();
@@ -193,7 +195,8 @@ namespace DataProvider
                     {
                         child.kind = 16;
                     }
-                    else if (document.CreateNestedSchema().IsFourthSegmentCode(name))
+                    else if (document.CreateNestedSchema() != null
+                        && document.CreateNestedSchema().IsFourthSegmentCode(name))
                     {
                         child.kind = 28;
                         child.loop = new EdiLoop();
