@@ -174,7 +174,7 @@ namespace ConnectionProperties
 			passwordResponse = ((ShellChannel) fromObject).passwordResponse;
 			expectedPrompt = ((ShellChannel) fromObject).expectedPrompt;
 			expectedText = ((ShellChannel) fromObject).expectedText;
-			outputBuffer = ((ShellChannel) fromObject).outputBuffer;
+			outputBuffer = new ByteBuffer();
 			outputFilter = ((ShellChannel) fromObject).outputFilter;
 			base.CopyFrom(fromObject);
 		}
