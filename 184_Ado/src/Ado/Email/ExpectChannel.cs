@@ -245,8 +245,8 @@ namespace Ado.Email
             this.extraPassword = ((ExpectChannel)c).extraPassword;
             this.promptExpression = ((ExpectChannel)c).promptExpression;
             this.promptText = ((ExpectChannel)c).promptText;
-            // Shares the buffer object itself, so both channels add to and clear the same data.
-            this.outputBuffer = ((ExpectChannel)c).outputBuffer;
+            // Each channel keeps its own buffer, so prompts are matched against its own data.
+            this.outputBuffer = new ByteAccumulator();
             this.outputFilter = ((ExpectChannel)c).outputFilter;
             // The base copy runs last and uses the same casts, so the source must be an
             // ExpectChannel.
