@@ -954,7 +954,7 @@ namespace QueryRewriting
 			bool skip = callbacks == null;
 			if (!skip)
 			{
-				callbacks.g(name, type == 1, size, client.FormatTimestamp(modifiedTime), "");
+				callbacks.g(name, type == 1, size, client != null ? client.FormatTimestamp(modifiedTime) : "", "");
 			}
 		}
 	}
