@@ -800,7 +800,8 @@ class GoogleCloudHost : TransferEventRelay, IItemLog, IBoxApiSession, IChunkSink
     
     public void ReportStatus(String path, String text1, int type, long modifiedTime, long number1, long size, String text2, String text3, String text4, int number2) {
         if (this.client != null) {
-            this.client.QueueFile(path, type == 1, size, this.fileSystem.FormatTimestamp(modifiedTime), "");
+            this.client.QueueFile(path, type == 1, size,
+                this.fileSystem != null ? this.fileSystem.FormatTimestamp(modifiedTime) : "", "");
         }
     }
 }
