@@ -1117,8 +1117,10 @@ namespace Compression {
             } catch {
             }
           }
-        } catch (Exception) {
-          return;
+        } catch (Exception e) {
+          test_result.Succeeded = false;
+          test_result.ErrorMessage = e.Message;
+          this.testDialog.DialogResult = DialogResult.OK;
         }
       } finally {
         // The temporary client is released on every path, including abort and error.
