@@ -35,9 +35,9 @@ namespace Ado.Email
         {
             ColumnInfo column = parameters[0].GetColumnInfo();
             // The result column takes the fixed type if one was given, else the argument's SQL type,
-            // and copies the argument's size under the function's own
-            // name. It returns null when the argument has no column info, which makes Evaluate
-            // fall back to the argument's data type.
+            // and copies the argument's size under the function's own name. It returns null when
+            // the argument has no column info, which makes Evaluate fall back to the argument's data
+            // type.
             return (column == null) ? null : new ScalarExpression(new ColumnDescriptor2(-1, "", "", "", "", GetFunctionName(), GetFunctionName(), (fixedDataType != -99) ? fixedDataType : column.GetSqlType(), 0, column.GetColumnSize(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
         }
 
