@@ -506,7 +506,7 @@ namespace ConnectionProperties
 			if (!StringUtil.Gp(name))
 			{
 				name = "./" + name;
-				return IsPathPrefix(".", name);
+				return IsInsideFolder(".", name);
 			}
 			else
 			{
