@@ -382,7 +382,7 @@ internal abstract class ArchiveOperation : ArchiveComponentCore {
             // A "./" prefix is put before the source name so it can be checked against "." the
             // same way archive names are checked against RootFolder.
             path = "./" + path;
-            return IsUnderFolder(".", path);
+            return IsInsideFolder(".", path);
         }
         return true;
     }
