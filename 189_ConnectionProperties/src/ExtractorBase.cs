@@ -463,38 +463,11 @@ namespace ConnectionProperties
 			if (!StringUtil.Gp(path))
 			{
 				path = RootFolder + path;
-				return IsInsideFolder(RootFolder, path);
+				return IsPathPrefix(RootFolder, path);
 			}
 			else
 			{
 				return true;
-			}
-		}
-		
-		private static bool IsInsideFolder(string b, string q)
-		{
-			try
-			{
-				string root = new FileLocator(b).S();
-				string full = new FileLocator(q).S();
-				if (IsCaseInsensitiveOs())
-				{
-					root = root.ToLower(System.Globalization.CultureInfo.InvariantCulture);
-					full = full.ToLower(System.Globalization.CultureInfo.InvariantCulture);
-				}
-				if (full.Equals(root))
-				{
-					return true;
-				}
-				if (root.Length > 0 && root[root.Length - 1] != ArchiveBase.jei && root[root.Length - 1] != '/')
-				{
-					root = root + ArchiveBase.jei;
-				}
-				return full.StartsWith(root, System.StringComparison.Ordinal);
-			}
-			catch (System.IO.IOException)
-			{
-				return false;
 			}
 		}
 		
@@ -506,7 +479,7 @@ namespace ConnectionProperties
 			if (!StringUtil.Gp(name))
 			{
 				name = "./" + name;
-				return IsInsideFolder(".", name);
+				return IsPathPrefix(".", name);
 			}
 			else
 			{
@@ -527,14 +500,20 @@ namespace ConnectionProperties
 			
 			try
 			{
+				string root = bs.S();
+				string full = rk.S();
 				if (IsCaseInsensitiveOs())
 				{
-					return rk.S().ToLower(System.Globalization.CultureInfo.InvariantCulture).StartsWith(bs.S().ToLower(System.Globalization.CultureInfo.InvariantCulture), System.StringComparison.Ordinal);
+					root = root.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+					full = full.ToLower(System.Globalization.CultureInfo.InvariantCulture);
 				}
-				else
+				// A separator must follow the folder, so a sibling such as "root2" is not inside "root".
+				if (!full.Equals(root) && root.Length > 0 && root[root.Length - 1] != ArchiveBase.jei
+					&& root[root.Length - 1] != '/')
 				{
-					return rk.S().StartsWith(bs.S(), System.StringComparison.Ordinal);
+					root = root + ArchiveBase.jei;
 				}
+				return full.StartsWith(root, System.StringComparison.Ordinal);
 			}
 			catch (System.IO.IOException)
 			{
