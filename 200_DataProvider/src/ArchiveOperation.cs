@@ -349,30 +349,9 @@ internal abstract class ArchiveOperation : ArchiveComponentCore {
         string path = entry.GetArchiveName();
         if (!StringHelper.yC(path)) {
             path = RootFolder + path;
-            return IsInsideFolder(RootFolder, path);
+            return IsUnderFolder(RootFolder, path);
         }
         return true;
-    }
-    
-    private static bool IsInsideFolder(string folder, string path) {
-        try {
-            string root = new FileHandle(folder).rc();
-            string full = new FileHandle(path).rc();
-            if (IsGlobalBusy()) {
-                root = root.ToLower(CultureInfo.InvariantCulture);
-                full = full.ToLower(CultureInfo.InvariantCulture);
-            }
-            if (full.Equals(root)) {
-                return true;
-            }
-            if (root.Length > 0 && root[root.Length - 1] != jia && root[root.Length - 1] != '/') {
-                root = root + jia;
-            }
-            return full.StartsWith(root, StringComparison.Ordinal);
-        }
-        catch (System.IO.IOException) {
-            return false;
-        }
     }
     
     protected internal bool IsInCurrentFolder(int index) {
@@ -382,7 +361,7 @@ internal abstract class ArchiveOperation : ArchiveComponentCore {
             // A "./" prefix is put before the source name so it can be checked against "." the
             // same way archive names are checked against RootFolder.
             path = "./" + path;
-            return IsInsideFolder(".", path);
+            return IsUnderFolder(".", path);
         }
         return true;
     }
@@ -397,14 +376,18 @@ internal abstract class ArchiveOperation : ArchiveComponentCore {
         try {
             // When IsGlobalBusy is true the prefix test ignores case; otherwise it is ordinal and
             // case-sensitive. A path that cannot be resolved counts as outside.
+            string root = folderHandle.rc();
+            string full = pathHandle.rc();
             if (IsGlobalBusy()) {
-                // This is a plain prefix test, so "C:\\root2\\x" counts as inside "C:\\root"
-                // because no separator is required after the folder.
-                return pathHandle.rc().ToLower(CultureInfo.InvariantCulture).StartsWith(folderHandle.rc().ToLower(CultureInfo.InvariantCulture), StringComparison.Ordinal);
+                root = root.ToLower(CultureInfo.InvariantCulture);
+                full = full.ToLower(CultureInfo.InvariantCulture);
             }
-            else {
-                return pathHandle.rc().StartsWith(folderHandle.rc(), StringComparison.Ordinal);
+            // A separator must follow the folder, so "C:\\root2\\x" is not inside "C:\\root".
+            if (!full.Equals(root) && root.Length > 0 && root[root.Length - 1] != jia
+                && root[root.Length - 1] != '/') {
+                root = root + jia;
             }
+            return full.StartsWith(root, StringComparison.Ordinal);
         }
         catch (System.IO.IOException) {
             return false;
