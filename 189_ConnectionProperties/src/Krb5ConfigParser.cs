@@ -310,6 +310,7 @@ namespace ConnectionProperties
                                 }
                                 else
                                 {
+                                    buffer.i(0);
                                     OnEndSection();
                                     state = ParserState.SectionBody;
                                 }
