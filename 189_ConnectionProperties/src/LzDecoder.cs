@@ -126,7 +126,11 @@ namespace ConnectionProperties
 					{
 						return false;
 					}
-					source.Read(input, 0, input.Length);
+					available = source.Read(input, 0, input.Length);
+					if (available <= 0)
+					{
+						return false;
+					}
 					inputPosition = 0;
 					inputEnd = inputPosition + available;
 				}
