@@ -69,9 +69,8 @@ namespace ConnectionProperties
     private QueryResult ExecuteWithMetaTables() {
       IDbSession session = bzt.GetTransport().m().G();
       try {
-        PopulateMetaTables(session);
-        
         if (session != null) {
+          PopulateMetaTables(session);
           bzv = session.AdvanceToken(new CommandRequest(new ResultMetadata(metaQuery, null, ColumnKind.Query), 1, null));
           bzv.MU(true);
           return session.GetTokenRange(bzv, bzs, 0);
