@@ -146,7 +146,7 @@ namespace ConnectionProperties
                                 else
                                 {
                                     this.server.p(this.D());
-                                    flag = this.GetOutputFileName().Length <= 0;
+                                    flag = this.GetOutputStream() != null || this.GetOutputFileName().Length <= 0;
                                     if (!flag)
                                     {
                                         this.fileStream = new FileOutputStream(this.GetOutputFileName());
@@ -288,6 +288,7 @@ namespace ConnectionProperties
                             catch (Exception closeError)
                             {
                                 error = closeError;
+                                throw error;
                             }
                             finally
                             {
