@@ -1097,8 +1097,8 @@ namespace ConnectionProperties {
 				throw new EdiException(135,"Operation would block.");
 			}
 			byte[] data=this.pendingSendBuffer.X();
-			// The buffer is emptied before sending, and on a partial send only the unsent tail is
-			// put back.
+			// The buffer is emptied before sending, and on would-block the unsent bytes are put
+			// back.
 			this.pendingSendBuffer.y();
 			try {
 				this.TransportSend(data);
@@ -1107,6 +1107,9 @@ namespace ConnectionProperties {
 				if(ex.G()==135&&this.GetTransportBytesSent()>0) {
 					this.pendingSendBuffer.V(data,this.GetTransportBytesSent(),data.Length-this.GetTransportBytesSent());
 					this.LogInfo("Successfully sent "+this.GetTransportBytesSent()+" leftover bytes; "+this.pendingSendBuffer.V()+" bytes still remain.");
+					this.sendBlockState=1;
+				}else if(ex.G()==135) {
+					this.pendingSendBuffer.V(data,0,data.Length);
 					this.sendBlockState=1;
 				}
 				// The exception is rethrown even after the tail is saved, so callers see that the
