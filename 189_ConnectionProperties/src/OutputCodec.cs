@@ -124,7 +124,7 @@ namespace ConnectionProperties
 			bool nothing = count <= 0;
 			if (!nothing)
 			{
-				Output.fP(chunk, 0, count);
+				WriteChunk(chunk, count);
 			}
 			Output.YIc();
 		}
