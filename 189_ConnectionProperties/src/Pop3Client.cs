@@ -330,6 +330,10 @@ namespace ConnectionProperties {
 								string digestResponse = digest.sL(userName, password, authorizationIdentity);
 								SendCommand(digestResponse.Replace("\r\n", ""));
 
+								if (base.s.StartsWith("+ ", StringComparison.Ordinal)) {
+									SendCommand("");
+								}
+
 								break;
 							}
 							case 6: {
@@ -561,12 +565,14 @@ namespace ConnectionProperties {
 
 		private void ReadGreeting() {
 			SendCommand(null);
-			// The APOP timestamp runs from the first "<" to the end of the greeting line. If there
-			// is no "<", the timestamp stays null and APOP is refused.
+			// The APOP timestamp runs from the first "<" to the following ">", or to the end of
+			// the greeting line if there is none. If there is no "<", the timestamp stays null and
+			// APOP is refused.
 			int start = base.s.IndexOf("<", StringComparison.Ordinal);
 			
 			if (start > -1) {
-				apopTimestamp = StringUtil.AF(base.s, start);
+				int end = base.s.IndexOf(">", start, StringComparison.Ordinal);
+				apopTimestamp = end > -1 ? StringUtil.k(base.s, start, end + 1) : StringUtil.AF(base.s, start);
 			}
 		}
 
