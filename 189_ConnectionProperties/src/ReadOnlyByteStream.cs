@@ -83,7 +83,7 @@ namespace ConnectionProperties
 				bool gotByte = !(value == -1);
 				if (!gotByte)
 				{
-					result = -1;
+					result = 0;
 				}
 				else
 				{
