@@ -81,6 +81,9 @@ internal sealed class RecordsTokenizer : CertificateItemBase {
 			}
 
 			SkipWhitespace();
+			if (EOF) {
+				return null;
+			}
 			// Skip all whitespace; reach either the quote or first char.
 
 			char c = ReadChar();
