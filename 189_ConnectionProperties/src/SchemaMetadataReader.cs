@@ -134,12 +134,11 @@ namespace ConnectionProperties
 				});
 				int typeCode = SchemaMetadataReader.GetDataTypeCode(dataTypeName);
 				string typeName = ExtensionColumnFactory.KI(typeCode);
-				// The character length is discarded. Length becomes the precision only when length
-				// is null; otherwise it becomes null, so only numeric precision reaches the size
-				// calculation.
-				length = ((length == null && precision != null) ? precision : null);
-				string lengthText = (length != null) ? length.ToString() : null;
-				string scaleText = (scale != null) ? scale.ToString() : null;
+				// Length becomes the precision only when length is empty; otherwise the character
+				// length is kept and reaches the size calculation.
+				length = ((length == null || length == DBNull.Value) ? precision : length);
+				string lengthText = (length != null && length != DBNull.Value) ? length.ToString() : null;
+				string scaleText = (scale != null && scale != DBNull.Value) ? scale.ToString() : null;
 				// The returned array holds size, precision and scale in that order.
 				int[] sizes = TypeHelper.j(typeCode, lengthText, scaleText);
 				int size = sizes[0];
@@ -245,9 +244,9 @@ namespace ConnectionProperties
 				});
 				int typeCode = SchemaMetadataReader.GetDataTypeCode(dataTypeName);
 				string typeName = ExtensionColumnFactory.KI(typeCode);
-				length = ((length == null && precision != null) ? precision : null);
-				string lengthText = (length != null) ? length.ToString() : null;
-				string scaleText = (scale != null) ? scale.ToString() : null;
+				length = ((length == null || length == DBNull.Value) ? precision : length);
+				string lengthText = (length != null && length != DBNull.Value) ? length.ToString() : null;
+				string scaleText = (scale != null && scale != DBNull.Value) ? scale.ToString() : null;
 				int[] sizes = TypeHelper.j(typeCode, lengthText, scaleText);
 				int size = sizes[0];
 				int precisionValue = sizes[1];
