@@ -1323,12 +1323,19 @@ namespace ConnectionProperties
                 this.eccKey = new EcKeyPair();
                 SecretKeyParser.CopyEcc(from.eccKey, ref this.eccKey);
             }
-            // Curve, flags, file name and protected-at are copied for every key type. Extra
-            // attributes are not copied.
+            // Curve, flags, file name, protected-at and extra attributes are copied for every key
+            // type.
             this.curveName.Gr(from.curveName);
             this.eccFlags.Gr(from.eccFlags);
             this.keyFileName.Gr(from.keyFileName);
             this.protectedAt.Gr(from.protectedAt);
+            this.extraNames.m();
+            this.extraValues.m();
+            for (int index = 0; index < from.extraNames.w(); index++)
+            {
+                this.extraNames.a(from.extraNames.X(index));
+                this.extraValues.a(from.extraValues.X(index));
+            }
             this.protectionParams.Clear();
             for (int index = 0; index < from.protectionParams.Count; index++)
             {
