@@ -42,13 +42,13 @@ namespace ConnectionProperties
         public override int Read(byte[] buf, int ofs, int len)
         {
             // Caps a read at the bytes left in the range; once the range is used up, Read returns
-            // -1 instead of the usual 0 for end of stream.
+            // 0 for end of stream.
             if (len > (this.end - this.position))
             {
                 len = (int)(this.end - this.position);
                 if (len == 0)
                 {
-                    return -1;
+                    return 0;
                 }
             }
 
