@@ -11,7 +11,7 @@ namespace ConnectionProperties
 		private long maxFieldSectionSize = -1L;
 		private long qpackMaxTableCapacity = 0L;
 		/// <summary>
-		/// The default of 10 also applies when the peer omits setting 7.
+		/// The default of 10 applies to frames built locally; a received frame that omits setting 7 reads as 0.
 		/// </summary>
 		private long qpackBlockedStreams = 10L;
 		public SettingsFrame()
@@ -73,6 +73,7 @@ namespace ConnectionProperties
 		protected internal override void DeserializePayload()
 		{
 			FrameBuffer iee = new FrameBuffer(payload);
+			qpackBlockedStreams = 0L;
 			while (iee.D() > 0)
 			{
 				long num = iee.ReadVarInt();
