@@ -436,6 +436,7 @@ namespace ConnectionProperties {
 					if ( firstResult != null ) {
 						RegisterResult( queries.Kf(0), firstResult );
 						results.Add( firstResult );
+						firstResult = null;
 					}
 					else {
 						if ( parallel ) ExecuteParallel();	//  execute threaded..
