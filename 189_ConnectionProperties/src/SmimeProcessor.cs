@@ -358,6 +358,7 @@ namespace ConnectionProperties {
 		private byte[] EncryptContent(byte[] inputq) {
 			SMIMECryptProv cryptProv = new SMIMECryptProv(CreatedByq.signatureScheme);
 			IntPtr[] recipients = new IntPtr[CreatedByq.recipientCertificates.CurrentCount()];
+			try {
 			for (int i = 0; i < CreatedByq.recipientCertificates.CurrentCount(); i++) {
 				if (((CertificateEntry)CreatedByq.recipientCertificates.GetItem(i)).X() != null && ((CertificateEntry)CreatedByq.recipientCertificates.GetItem(i)).X().Length > 0) {
 					byte[] pbEncoded = ((CertificateEntry)CreatedByq.recipientCertificates.GetItem(i)).X();
@@ -385,6 +386,14 @@ namespace ConnectionProperties {
 			byte[] temp = SystemCrypto.EncryptData(StringUtil.kt(CreatedByq.encryptionAlgorithmOid), inputq, recipients, CreatedByq.keySize, cryptProv);
 
 			return temp;
+			} finally {
+				cryptProv.Release();
+				for (int i = 0; i < recipients.Length; i++) {
+					if (recipients[i] != IntPtr.Zero) {
+						WinSSL.CertFreeCertificateContext(recipients[i]);
+					}
+				}
+			}
 		}
 
 		// Decrypts a message.
