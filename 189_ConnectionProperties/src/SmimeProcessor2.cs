@@ -1640,7 +1640,7 @@ namespace ConnectionProperties
 				decoder.Al(this.recipientCertificateFile);
 				decoder.Aj(this.getVerificationCertificates());
 				decoder.Ak(this.verifyCertChain);
-				decoder.w(this.joinHeadersInterface(this.signedContentHeaders), this.inputStream);
+				decoder.w(this.getContentHeaders(), this.inputStream);
 				this.setSignedHeaders(decoder.C());
 				this.signingCertificate = decoder.Xf();
 				this.verifiedCertificates = decoder.Xq();
