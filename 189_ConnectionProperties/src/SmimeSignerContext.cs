@@ -36,7 +36,7 @@ namespace ConnectionProperties {
 				this.inner.getCapabilityText(request);
 				result=base.GetValue(request);
 			} else {
-				if ((!request.u("UseCryptoAPI") && (!request.u("UseInternalSecurityAPI") && (!request.u("UsePSS") && (!request.u("UseOAEP") && (!request.u("RequirePSS") && (!request.u("RequireOAEP") && (!request.u("SMIMECapabilities") && (!request.u("OAEPRSAHashAlgorithm") && (!request.u("OAEPMGF1HashAlgorithm") && !request.u("OAEPParams"))))))))))) {
+				if ((!request.u("UseCryptoAPI") && (!request.u("UseInternalSecurityAPI") && (!request.u("UsePSS") && (!request.u("UseOAEP") && (!request.u("RequirePSS") && (!request.u("RequireOAEP") && (!request.u("SMIMECapabilities") && (!request.u("OAEPRSAHashAlgorithm") && (!request.u("OAEPMGF1HashAlgorithm") && !request.u("OAEPParams") && !request.u("UseTempFile"))))))))))) {
 					result=this.inner.getCapabilityText(request);
 				} else {
 					// UseTempFile is stored here. Setting it returns an empty string, and reading
