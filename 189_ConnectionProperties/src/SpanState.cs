@@ -123,12 +123,27 @@ namespace ConnectionProperties
 		}
 
 		/// <summary>
-		/// Shallow copy: the three indexes are copied, but all seven text builders stay shared with
-		/// the source.
+		/// Copy: the three indexes are copied, and each of the seven text builders is a new builder
+		/// holding the source's text.
 		/// </summary>
 		public object Clone()
 		{
-			return MemberwiseClone();
+			SpanState copy = (SpanState)MemberwiseClone();
+			copy.name = CopyOf(name);
+			copy.value = CopyOf(value);
+			copy.kind = CopyOf(kind);
+			copy.text = CopyOf(text);
+			copy.tag = CopyOf(tag);
+			copy.label = CopyOf(label);
+			copy.extra = CopyOf(extra);
+			return copy;
+		}
+
+		private static TextBuilder CopyOf(TextBuilder source)
+		{
+			TextBuilder copy = new TextBuilder();
+			copy.B(source.w());
+			return copy;
 		}
 
 		private long startIndex;
