@@ -81,7 +81,7 @@ namespace ConnectionProperties
                 // Placeholders are numbered by position in the mapping, not by the count of
                 // columns emitted, so skipped (-1) entries leave gaps: with map {0,-1,2} the
                 // values are @p1,@p3.
-                destColValues.Append(new ColumnSpec("@p" + (i + 1)).Render(format));
+                destColValues.Append(new ColumnSpec("@p" + (i + 1)).Render(GetParameterFormat()));
             }
             string quotedDestTbl = QuoteName(destTbl);
             // REPLACE INTO deletes a row that conflicts on a unique or primary key and inserts the
