@@ -165,9 +165,10 @@ namespace ConnectionProperties
 					for (int mapIndex = 0; mapIndex < colMap.Length; mapIndex++)
 					{
 						// Compares from the second character, skipping the parameter prefix, so
-						// "@p3" matches colMap value 3. The prefix compare alone can also match
-						// "@p31" against 3 when that entry comes first.
-						if (StringUtil2.RegionMatches(parameterName, 1, "p" + colMap[mapIndex], 0))
+						// "@p3" matches colMap value 3. The lengths must also agree, so "@p31"
+						// does not match 3.
+						if (parameterName.Length == ("p" + colMap[mapIndex]).Length + 1
+							&& StringUtil2.RegionMatches(parameterName, 1, "p" + colMap[mapIndex], 0))
 						{
 							parameterMap[index] = mapIndex;
 							break;
@@ -212,7 +213,7 @@ namespace ConnectionProperties
 											value = source.GetValue(sourceIndex);
 										}
 										parameter.SetValue(value);
-										parameter.SetDataType(columns[parameterMap[index]].GetDataType());
+										parameter.SetDataType(columns[colMap[parameterMap[index]]].GetDataType());
 
 										if (Logger != null)
 										{
