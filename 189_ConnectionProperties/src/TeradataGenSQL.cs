@@ -238,8 +238,8 @@ namespace ConnectionProperties {
 			bsi[IsReadOnlyColumn] = y(IsReadOnlyColumn, "IsReadOnly");
 			bsi[IsKeyColumn] = y(IsKeyColumn, "IsKey");
 			bsi[NumericPrecisionColumn] = this.H(NumericPrecisionColumn, "NumericPrecision");
-			bsi[IsHiddenColumn] = y(IsKeyColumn, "IsHidden");
-			bsi[IsArrayColumn] = y(IsKeyColumn, "IsArray");
+			bsi[IsHiddenColumn] = y(IsHiddenColumn, "IsHidden");
+			bsi[IsArrayColumn] = y(IsArrayColumn, "IsArray");
 			bsi[IsPseudoColumnColumn] = m(IsPseudoColumnColumn, "IsPseudoColumn", true);
 			bsi[ColumnDefaultColumn] = k(ColumnDefaultColumn, "ColumnDefault", 1024);
 			bsi[IsOdbcTypeCodeColumn] = m(IsOdbcTypeCodeColumn, "IsOdbcTypeCode", true);
@@ -701,6 +701,10 @@ namespace ConnectionProperties {
 				if (schemaMatch.J != null) {
 					string keySchema = (keyKind == 2) ? foreignKey.p() : foreignKey.Q();
 					if (keySchema != null && !StringUtil2.Qo(schemaMatch.J, keySchema)) continue;
+				}
+				if (tableMatch.J != null) {
+					string keyTable = (keyKind == 2) ? foreignKey.V() : foreignKey.o();
+					if (keyTable != null && !StringUtil2.Qo(tableMatch.J, keyTable)) continue;
 				}
 				ColumnTypeMappings row = new ColumnTypeMappings(columns.Length);
 				row.p(columns.Length);
