@@ -337,7 +337,7 @@ namespace oto220r
 			{
 				return;
 			}
-			if (JKt.j(from.Q()))
+			if (from == null || JKt.j(from.Q()))
 			{
 				return;
 			}
@@ -400,7 +400,7 @@ namespace oto220r
 				result = items.v(0);
 				for (int i = items.r() - 1; i >= 1; i--)
 				{
-					JCF right = items.v(i);
+					JCF right = (i == items.r() - 1) ? items.v(i) : result;
 					JCF left = items.v(i - 1);
 					JFS leftJoin = left.Q();
 					left = new JCF(left.A(), left.j(), left.t(), left.e(), new JFS(leftJoin.H(), right, leftJoin.I(), leftJoin.v(), leftJoin.y()), left.O(), left.l(), left.v(), left.y(), left.Z());
