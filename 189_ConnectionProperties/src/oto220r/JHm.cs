@@ -119,10 +119,9 @@ namespace oto220r
 						result = new Joq(comparison);
 						break;
 					case Jim.NOT_IN_CLOB_VALUELIST:
-						// This case rebuilds the comparison with its own operator, so the negation
-						// is dropped. An operator not listed in this switch leaves the condition
-						// unnegated.
-						result = new JoE(comparison.N(), comparison.H(), comparison.l());
+						// The negation stays wrapped around this comparison. An operator not listed
+						// in this switch leaves the condition unnegated.
+						result = new Joq(comparison);
 						break;
 				}
 			}
