@@ -599,8 +599,14 @@ namespace ConnectionProperties
                 }
                 // Handle the answer... tell our delegate...
                 flo = true;
-                NotifyResult(base.w, lb, Y, c, false);
-                flo = false;
+                try
+                {
+                    NotifyResult(base.w, lb, Y, c, false);
+                }
+                finally
+                {
+                    flo = false;
+                }
             }
             else
             {
@@ -1078,6 +1084,7 @@ namespace ConnectionProperties
             // from scratch.
             this.e = 0; // We do not have any length yet...
             this.P = 0;    // We are now reading from 0
+            fr = new ByteBuffer2();
             ByteBuffer2 io = new ByteBuffer2();
             // TCP DNS messages carry a two-byte big-endian length first; a 300-byte query goes out
             // as 0x01,0x2C followed by the query, and lengths above 65535 lose their high bits.
@@ -1111,15 +1118,15 @@ namespace ConnectionProperties
                     CollectionUtil.D(ac, ag, ai, 0, ai.Length);
                     ac = ai;
                 }
-                // Only the bytes after the prefix are passed on, and each chunk is handed to
-                // OnResponse as soon as it arrives, so a reply split across reads reaches it in
-                // several pieces.
-                T.OnResponse(ac, cx(), hP());
+                // Only the bytes after the prefix are kept, and chunks are collected until the
+                // whole reply has arrived, so a reply split across reads reaches OnResponse once.
+                fr.m(ac);
                 // e counts the payload bytes still expected; once it reaches zero or below, the
-                // TCP connection is closed.
+                // reply is delivered and the TCP connection is closed.
                 this.e -= ac.Length;
                 if (this.e <= 0)
                 {
+                    T.OnResponse(fr.X(), cx(), hP());
                     try
                     {
                         G(false, false);
@@ -1142,5 +1149,6 @@ namespace ConnectionProperties
         private DnsQueryClient T;
         private int e;
         private int P;
+        private ByteBuffer2 fr = new ByteBuffer2();
     }
 }
