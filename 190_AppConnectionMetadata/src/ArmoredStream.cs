@@ -919,12 +919,12 @@ internal sealed class ArmoredStream : ArmorBaseStream, IArmorReader, IArmorWrite
 							throw new PgpException(101, PgpUtilities.GetErrorMessage(101));
 						line.RemoveLeading(PgpUtilities.GetLength("-----BEGIN "));
 						this.armorType=0;
-						// Titles are tried in order from 0 to 6. A title that is a prefix of
-						// another one must never come before it, or the longer one could not be
-						// matched.
+						// Titles are tried in order from 0 to 6. Type 0 is a prefix of the part
+						// title, so it is skipped when the line carries the part title.
 						while (this.armorType<0x00000007)
 							{
-							flag = (line.StartsWith(GetArmorTitle(this.armorType)));
+							flag = (line.StartsWith(GetArmorTitle(this.armorType)) &&
+								!((this.armorType==0x00000000) && line.StartsWith(GetArmorTitle(0x00000003))));
 							if (flag == true)
 								{
 								flag = ((this.armorType==0x00000003)||(this.armorType==0x00000004));
