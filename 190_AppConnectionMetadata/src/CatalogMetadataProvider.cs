@@ -460,14 +460,14 @@ namespace App.ConnectionMetadata {
 					}
 				}
 
-				// Input filters are applied only when no schema was resolved. A resolved schema
-				// has already narrowed the list.
-				if (bd == null) {
+				// The schema input filter is applied only when no schema was resolved. A resolved
+				// schema has already narrowed the list.
+				{
 					/* Add input query metadata if defined */
 					HeaderList<IdentifierFilter> br = new HeaderList<IdentifierFilter>();
 					if (ba.Kind != 0)
 						br.Add(ba);   // Add input CATALOG_NAME to metadata.
-					if (bb.Kind != 0)
+					if (bd == null && bb.Kind != 0)
 						br.Add(bb);   // Add input SCHEMA_NAME to metadata.
 					if (br.GetCount() > 0) {
 						bg.ApplyFilters(br);                              // Add input query metadata if applicable.
