@@ -133,7 +133,7 @@ namespace App.ConnectionMetadata
                     kPair = keyPair.Split(new char[] { '=' }, 2);
                     // The value is everything after the first "=", so "a=b=c" stores "b=c";
                     // repeated keys collect in one list.
-                    AddParameter(kPair[0], kPair[1]);
+                    AddParameter(kPair[0], _doEncoding ? Uri.UnescapeDataString(kPair[1]) : kPair[1]);
                 }
                 return url;
             }
