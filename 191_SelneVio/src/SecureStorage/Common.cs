@@ -300,6 +300,31 @@ namespace SecureStorage
 				}
 			}
 
+			if (this.aliasExpressions != null) {
+				copy.aliasExpressions = new AliasMap<string, Token>();
+				RecordCursor cursor = this.aliasExpressions.R();
+				while (cursor.K()) {
+					string key = (string) cursor.F();
+					copy.aliasExpressions.g(key, this.aliasExpressions.B(key));
+				}
+			}
+
+			Enumerator2<string> groupEnumerator = this.groupColumns.H();
+			try {
+				while (groupEnumerator.MoveNext()) {
+					copy.groupColumns.Add(groupEnumerator.Current);
+				}
+			} finally {
+				if (groupEnumerator != null) {
+					((System.IDisposable) groupEnumerator).Dispose();
+				}
+			}
+
+			if (this.havingCondition != null) {
+				copy.havingCondition = this.havingCondition.U();
+			}
+
+			copy.hasFunctionItem = this.hasFunctionItem;
 			copy.isDistinct = this.isDistinct;
 			copy.isAggregate = this.isAggregate;
 			copy.topCount = this.topCount;
@@ -879,6 +904,7 @@ namespace SecureStorage
 						value = tokenizer.ReadToken();
 						subquery = null;
 						valueList = null;
+						int depth = 0;
 						// The first token inside the parentheses decides the form: SELECT starts a
 						// subquery that is copied back as text, and anything else is a value list
 						// with the commas left out.
@@ -887,7 +913,7 @@ namespace SecureStorage
 						} else {
 							valueList = new ValueList();
 						}
-						while (!value.IsEmpty() && !value.Equals(")")) {
+						while (!value.IsEmpty() && !(value.Equals(")") && depth == 0)) {
 							if (valueList != null) {
 								// Each placeholder gets the next numbered parameter name, e.g.
 								// with parameterCounter at 3 it becomes "@3" and the counter moves
@@ -911,6 +937,11 @@ namespace SecureStorage
 									subquery.U("'").U(value.Text).U("'");
 								} else {
 									subquery.U(value.Text);
+									if (value.Equals("(")) {
+										depth++;
+									} else if (value.Equals(")")) {
+										depth--;
+									}
 								}
 							}
 							value = tokenizer.ReadToken();
