@@ -91,7 +91,7 @@ namespace SecureStorage {
                         // other quoted tokens in double quotes.
                         if (token.Kind == TokenKind.String)
                         {
-                            builder.Append("'" + token.Text + "'");
+                            builder.Append("'" + token.Text.Replace("'", "''") + "'");
                         }
                         else if (token.Kind == TokenKind.Number)
                         {
