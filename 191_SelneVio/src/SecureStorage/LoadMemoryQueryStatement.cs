@@ -31,7 +31,7 @@ namespace SecureStorage {
 
         protected internal override QueryBuilder CreateEmpty()
         {
-            QueryBuilder statement = new MetaQueryStatement();
+            QueryBuilder statement = new LoadMemoryQueryStatement();
             return statement;
         }
     }
