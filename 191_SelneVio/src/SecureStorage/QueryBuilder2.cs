@@ -76,6 +76,11 @@ namespace SecureStorage
 				if (q.CurrentToken().Equals("HAVING"))
 				{
 					parseHavingClause(q);
+					if (q.CurrentToken().Equals("ORDER") && !(orderByParsed))
+					{
+						ParseOrderBy(q, isSubselect);
+						orderByParsed = true;
+					}
 				}
 				if (q.CurrentToken().Equals("LIMIT"))
 				{
