@@ -534,8 +534,8 @@ namespace SecureStorage
 				string value = sb.ToString();
 
 				// Parsing only validates the text; the token keeps the original text. Hex is
-				// detected by a lowercase "0x" prefix only, and decimal parsing uses the current
-				// culture, so "1,5" and "1.5" may differ by locale.
+				// detected by a lowercase "0x" prefix only, and decimal parsing uses the invariant
+				// culture, so a dot is the decimal separator regardless of locale.
 				try
 				{
 					if (value.StartsWith("0x"))
@@ -543,7 +543,7 @@ namespace SecureStorage
 						ValueHelpers.ParseHex(StringHelper.Substring(value, 2));
 					}
 					else {
-						ValueHelpers.ParseDouble(value, 0d, CultureInfo.CurrentCulture);
+						ValueHelpers.ParseDouble(value, 0d, CultureInfo.InvariantCulture);
 					}
 
 					result = new Token(value, TokenKind.NumericConstant);
@@ -984,10 +984,10 @@ namespace SecureStorage
 					sb.Append(",");
 				}
 
-				// Quoted items are wrapped in single quotes without escaping embedded quotes.
+				// Quoted items are wrapped in single quotes, doubling embedded backslashes and quotes.
 				if (token.Quoted)
 				{
-					sb.Append("'").Append(token.Text).Append("'");
+					sb.Append("'").Append(token.Text.Replace("\\", "\\\\").Replace("'", "''")).Append("'");
 				}
 				else
 				{
