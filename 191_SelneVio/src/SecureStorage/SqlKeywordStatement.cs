@@ -57,7 +57,11 @@ namespace SecureStorage {
             }
             else
             {
-                ReadValueList(tokenizer);
+                if (!isDistinct)
+                {
+                    ReadValueList(tokenizer);
+                }
+
                 CollectGroupColumns(tokenizer);
             }
         }
