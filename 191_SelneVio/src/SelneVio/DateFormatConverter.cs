@@ -171,7 +171,7 @@ namespace SelneVio {
                     case DateTimeTokenType.Constant:
                         // Quoted literals are quoted again so the spreadsheet shows them as text;
                         // the tokenizer has already removed the original quotes.
-                        v = ("'" + token.Value + "'");
+                        v = ("\"" + token.Value + "\"");
                         break;
                     default:
                         v = token.Value;
