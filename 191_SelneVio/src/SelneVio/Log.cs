@@ -364,7 +364,7 @@ namespace SelneVio
                         Match match = regex.Match(line);
                         if (match.Success)
                         {
-                            string key = regex.Replace(line, keyReplace).ToUpper();
+                            string key = regex.Replace(line, keyReplace).Trim().ToUpper();
                             string value = regex.Replace(line, valueReplace);
                             // Hashtable.Add throws on a repeated key. The catch then returns only
                             // the entries read before the duplicate.
@@ -426,7 +426,7 @@ namespace SelneVio
                             Match match = regex.Match(line);
                             if (match.Success)
                             {
-                                string key = regex.Replace(line, keyReplace).ToUpper();
+                                string key = regex.Replace(line, keyReplace).Trim().ToUpper();
                                 string value = regex.Replace(line, valueReplace);
 
                                 // Table keys must be upper case to match, because file keys are
