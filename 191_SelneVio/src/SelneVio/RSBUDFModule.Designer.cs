@@ -986,7 +986,7 @@ namespace SelneVio
                         return config;
                     }
                     config = ConnectionConfiguration.GetConnection(ExcelAdapter.GetConnectionNameFromNameRange(nameRange));
-                    if (connection == null)
+                    if (config == null)
                     {
                         Log.Error("XLLContainer.GetConnectionConfiguration  ERROR:" + TextResource.NotSetConnection);
                         errorMessage = TextResource.NotSetConnection;
@@ -1140,7 +1140,7 @@ namespace SelneVio
                         displayValue[i, j] = GetDisplayValue(table.Rows[i][j]);
                     }
                 }
-                IRange range = ExcelAdapter.GetRangeByAddress(worksheet, rowIndex + 1, columnIndex + 1, rowIndex + rows, columnIndex + columns);
+                IRange range = ExcelAdapter.GetRangeByAddress(worksheet, rowIndex + 1, columnIndex, rowIndex + rows, columnIndex + columns - 1);
                 ExcelAdapter.ApplyFormatToRange(worksheet, columnNameArray, columnTypeArray, range);
                 FillMutilRow(workbook, worksheet, rowIndex + 1, columnIndex, rowIndex + 1, displayValue);
             }
