@@ -69,9 +69,15 @@ namespace SelneVio
         /// </summary>
         private void StatusForm_FormClosed(object sender, FormClosedEventArgs e)
         {
-            // Only the error is cleared on close; the warning stays stored for the life of this
-            // instance and is shown again on its next use.
+            // The error and the warning are both cleared on close, and the count labels are shown
+            // again, so the next use of this instance starts from the counting view.
             _errorMessage = string.Empty;
+            _warningMessage = string.Empty;
+            this.errorLabel.Visible = false;
+            this.totalCountLable.Visible = true;
+            this.currentCountLable.Visible = true;
+            this.totalTitleLabel.Visible = true;
+            this.currentTitleLabel.Visible = true;
         }
 
         private void StatusForm_Load(object sender, EventArgs e)
