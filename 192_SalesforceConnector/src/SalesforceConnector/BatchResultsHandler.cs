@@ -125,7 +125,7 @@ namespace SalesforceConnector
             {
                 string state = batches[0].RP("state");
                 string id = batches[0].RP("id");
-                l = (DataUtils.AM(id, batchId) || !DataUtils.AM(state, "FAILED")) && !DataUtils.AM(state, "NOTPROCESSED") && !(DataUtils.Ae(batches[0].RP("numberrecordsfailed"), 0) > 0);
+                l = (DataUtils.AM(id, batchId) && !DataUtils.AM(state, "FAILED")) && !DataUtils.AM(state, "NOTPROCESSED") && !(DataUtils.Ae(batches[0].RP("numberrecordsfailed"), 0) > 0);
                 if (!l)
                 {
                     this.ReportError("Query Batch", "Batch failed with state: " + state + ". State message:" + batches[0].RP("StateMessage"));
@@ -218,7 +218,7 @@ namespace SalesforceConnector
                     s = !(l == 0);
                     if (!s)
                     {
-                        resultId = z[0];
+                        resultId = DataUtils.Sc(z[1], ",")[0];
                         this.requestSettings.FZ("resultid", resultId);
                         this.requestSettings.FZ("jobid", parts[0]);
                         // The batch id is recovered by removing the "Results" prefix from the key.
@@ -226,7 +226,7 @@ namespace SalesforceConnector
                     }
                     else
                     {
-                        builder.Rb(builder.X() == 0 ? "Results" + resultsKey + "|" + z[l] : "," + z[l]);
+                        builder.Rb(builder.X() == 0 ? "Results" + resultsKey + "|" + DataUtils.Sc(z[1], ",")[l] : "," + DataUtils.Sc(z[1], ",")[l]);
                     }
                     l++;
                 }
@@ -300,6 +300,7 @@ namespace SalesforceConnector
                 // "J|BatchesB;COMPLETED" followed by the results section "ResultsB;r2,r3".
                 string batchState = batchId + ";" + state;
                 tokenBuilder.Rb(tokenBuilder.X() == 0 ? jobId + "|Batches" + batchState : "," + batchState);
+                tokenBuilder.Rb("|");
                 tokenBuilder.Rb(resultsBuilder);
                 s = tokenBuilder.ToString();
             }
