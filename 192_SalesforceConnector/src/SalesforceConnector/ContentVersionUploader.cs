@@ -126,7 +126,7 @@ namespace SalesforceConnector
                             {
                                 // With no title supplied, the file name minus its extension
                                 // becomes the title; for example "report.pdf" gives "report".
-                                arg = StringHelper.J(arg, 0, arg.LastIndexOf("."));
+                                arg = arg.LastIndexOf(".") < 0 ? arg : StringHelper.J(arg, 0, arg.LastIndexOf("."));
                             }
                             else
                             {
