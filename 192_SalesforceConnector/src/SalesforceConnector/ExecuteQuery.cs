@@ -626,6 +626,7 @@ public string GetLabel()
 	{
 		Initialize(context);
 		var numInVars = 0;
+		var batchNum = 0;
 		var resultsToBatch = new ObjectList<UploadEntry>();
 		// Inputs are read by index until the first index without an ObjectId, so a gap ends the
 		// list.
@@ -665,13 +666,14 @@ for (; expandedFileCounter < expandedFilePaths.NF(); expandedFileCounter++)
     newResult.FZ("FullPath", expandedFilePaths.FT(expandedFileCounter)[1]);
 
 	
-	// Each file is uploaded separately. All files from one input share that input's index in the
-	// batch, so they are grouped under the same record number.
+	// Each file is uploaded separately. Each file gets its own record number in the batch, so
+	// files from one input become separate records.
 	IResultRow[] results = context.FP(new DocumentAttachmentUploader(), newResult);
-	this.AddUploadEntry(resultsToBatch, "Name", results[0].RP("Filename"), numInVars);
-	this.AddUploadEntry(resultsToBatch, "Parentid", results[0].RP("ObjectId"), numInVars);
-	this.AddUploadEntry(resultsToBatch, "Body", results[0].RP("Body"), numInVars);
-	this.AddUploadEntry(resultsToBatch, "Contenttype", results[0].RP("ContentType"), numInVars);
+	this.AddUploadEntry(resultsToBatch, "Name", results[0].RP("Filename"), batchNum);
+	this.AddUploadEntry(resultsToBatch, "Parentid", results[0].RP("ObjectId"), batchNum);
+	this.AddUploadEntry(resultsToBatch, "Body", results[0].RP("Body"), batchNum);
+	this.AddUploadEntry(resultsToBatch, "Contenttype", results[0].RP("ContentType"), batchNum);
+	batchNum++;
 
 }
 numInVars++;
