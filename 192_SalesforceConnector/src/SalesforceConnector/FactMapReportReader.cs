@@ -164,12 +164,13 @@ namespace SalesforceConnector {
 		}
 
 		/// <summary>
-		/// Returns everything after the '!', so for "/json/factMap/0_1!2/" the result is "2/" with
-		/// the trailing slash kept.
+		/// Returns everything after the '!', so for "/json/factMap/0_1!2/" the result is "2" with
+		/// the trailing slash dropped.
 		/// </summary>
 		private string getAcrossKey(string p) {
 			if (p != null && p.StartsWith("/json/factMap/")) {
-				return StringHelper.H(p, p.IndexOf("!") + 1);
+				int end = p.EndsWith("/") ? p.Length - 1 : p.Length;
+				return StringHelper.J(p, p.IndexOf("!") + 1, end);
 			}
 			return null;
 		}
