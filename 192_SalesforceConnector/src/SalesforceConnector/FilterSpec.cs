@@ -144,7 +144,7 @@ namespace SalesforceConnector
         /// <returns>cloned condition with the not filtered flag updated</returns>
         public static FilterSpec CloneWithNegation(FilterSpec obj, bool notFiltered)
         {
-            FilterSpec cloned = new FilterSpec(obj.GetValue(), notFiltered, obj.IsWrapped(), obj.addDeletionThresholds, obj.add2ndDeletionThreshold, obj.IsNullable(), obj.RequiresIdField());
+            FilterSpec cloned = new FilterSpec(obj.GetValue(), obj.GetIndex(), notFiltered, obj.IsWrapped(), obj.addDeletionThresholds, obj.add2ndDeletionThreshold, obj.IsNullable(), obj.RequiresIdField());
             return cloned;
         }
 
