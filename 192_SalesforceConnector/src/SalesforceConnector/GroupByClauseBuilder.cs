@@ -206,9 +206,8 @@ namespace SalesforceConnector
 						// check whether the source column is grouping
 						colref = (AllDayEventField)selection_expr;
 						source = QueryHelpers.ResolveTable(colref, this.query.hh());
-						// A ColumnRefExpression selection is always rejected, even if its column
-						// is grouped.
-						if (selection_expr is ColumnRefExpression || !grouping_metadata.Contains(BuildQualifiedColumnName(source, colref).ToLower()))
+						// A selected column is rejected unless its column is grouped.
+						if (!grouping_metadata.Contains(BuildQualifiedColumnName(source, colref).ToLower()))
 						{
 							return false;
 						}
