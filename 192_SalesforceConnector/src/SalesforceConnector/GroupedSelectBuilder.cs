@@ -168,9 +168,9 @@ namespace SalesforceConnector
 			{
                 BatchList<Expression> groupBy = base.definition.MP();
                 FieldTable currentMeta = null;
-                // Throws if MP() returns null; the Id columns are added only when there is no
+                // A null MP() means no grouping; the Id columns are added only when there is no
                 // grouping.
-                bool isStarWReq = (groupBy.L() == 0);
+                bool isStarWReq = (groupBy == null || groupBy.L() == 0);
                 string currentEntity = "";
                 BatchEnumerator<ColumnEntry> enumerator = server_proj.k();
 				try
