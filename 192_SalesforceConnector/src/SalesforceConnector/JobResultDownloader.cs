@@ -32,6 +32,7 @@ using System.IO;
             FileStore fileStore;
             HttpCall call;
             string data;
+            bool ownsStream = false;
             if (DataUtils.sg(jobId)) {
                 throw ErrorMessages.CreateException("300", "The attribute {0} is required by {1}.", new Object[] {"GetJob"});
             }
@@ -78,6 +79,7 @@ using System.IO;
                     // The file is opened for writing and then treated like a caller stream.
                     // Switching the state lets the check below attach it to the request.
                     stream = (ContentStream)fileStore.Kx(fullPath, "frw", false);
+                    ownsStream = true;
                     state = ResultState.eao;
                 } catch (IOException e) {
                     throw new SoapFaultException("500", DataUtils.vg(e));
@@ -102,6 +104,9 @@ using System.IO;
             } finally {
                 // The call is released whether the download succeeds or throws.
                 call.u();
+                if (ownsStream) {
+                    stream.Close();
+                }
             }
         }
     }
