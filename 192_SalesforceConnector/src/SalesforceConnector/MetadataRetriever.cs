@@ -78,6 +78,7 @@ namespace SalesforceConnector
                         {
                             throw ErrorMessages.CreateException("", "When setting 'SpecificFiles' parameter, 'PackageNames' must be set to null and 'SinglePackage' must be set to true.");                        
                         }
+                        retrieve.Rb("<specificFiles>").Rb(row.RP("specificFiles")).Rb("</specificFiles>");
                     }
 
                     retrieve.Rb(BuildManifestXml(GetManifestEntries(row.RP("ManifestLocation")), conn.wP("apiversion")));
