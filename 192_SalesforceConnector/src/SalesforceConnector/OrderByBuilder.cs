@@ -45,13 +45,13 @@ namespace SalesforceConnector
 						while (enumerator.MoveNext())
 						{
 							Literal sort_expr = enumerator.get_Current();
+							int lengthBefore = result.X();
 							AppendOrderByItem(sort_expr, result);
 
-							if (sort_expr.W())
+							if (sort_expr.W() && result.X() > lengthBefore)
 							{
-								// The NULLS clause is added even if AppendOrderByItem wrote
-								// nothing for this key, which leaves it with no expression in
-								// front.
+								// The NULLS clause is added only when AppendOrderByItem wrote
+								// an expression for this key.
 								result.Rb(" NULLS ").Rb(sort_expr.J() ? "FIRST" : "LAST");
 							}
 						}
