@@ -39,6 +39,7 @@ namespace SalesforceConnector {
         try {
 			pr.gS();
         } catch (Exception) {
+			throw;
         }
 
 		//Create the DetailRows..
@@ -51,6 +52,7 @@ namespace SalesforceConnector {
         try {
 			p2.gS();
 		} catch (Exception) {
+			throw;
 		}
 	}
 
@@ -106,12 +108,13 @@ namespace SalesforceConnector {
 		public void WriteRow(IStatementContext context) {
 			IResultRow rd = context.xo();
 
-			// Assumes the count of colMap reaches the highest mapped index; a sparse map whose
-			// count is lower than its largest key would leave trailing columns unwritten.
-			for (int i = 0; i < colMap.q(); i++) {
+			// Walks positions until every mapped index has been visited, so a sparse map whose
+			// count is lower than its largest key still has all its columns written.
+			for (int i = 0, found = 0; found < colMap.q(); i++) {
 	            if (!colMap.ContainsKey(i)) {
 					continue;
 	            }
+				found++;
 				var q = colMap.t(i);
 				var type = q.H();
 				var value = rd.RP("datacells." + i + ".value");
