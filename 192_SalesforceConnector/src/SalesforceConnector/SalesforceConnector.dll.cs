@@ -314,7 +314,8 @@ namespace SalesforceConnector
                             remainder = EncodingHelper.r(data, outCount, kept);
                             if (outCount == 0)
                             {
-                                break;
+                                FillBuffer();
+                                return;
                             }
                             byte[] encrypted = new byte[outCount];
                             try
