@@ -251,19 +251,23 @@ namespace SalesforceConnector {
               break;
             }
             // For a non-child route, a lookup label or nested path already used by an earlier
-            // route marks the join unresolved. That break leaves only the inner loop, so the route
-            // is still added below.
+            // route marks the join unresolved, and processing stops without adding the route.
             if (routes.NF() > 0 && !route.MatchesRequestedTarget()) {
+              bool duplicate = false;
               using (IFieldEnumerator<RequestRoute> existing = routes.A()) {
                 while (existing.MoveNext()) {
                   RequestRoute other = existing.Current;
                   bool sameLabel = !other.MatchesRequestedTarget() && !DataUtils.sg(other.label) && DataUtils.AM(other.label, route.label);
                   bool samePath = !DataUtils.sg(other.Y) && DataUtils.AM(other.Y, route.Y);
                   if (sameLabel || samePath) {
-                    unresolved.Add(join);
+                    duplicate = true;
                     break;
                   }
                 }
+              }
+              if (duplicate) {
+                unresolved.Add(join);
+                break;
               }
             }
             routes.Add(route);
