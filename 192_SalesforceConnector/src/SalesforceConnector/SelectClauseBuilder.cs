@@ -81,7 +81,17 @@ namespace SalesforceConnector
                 {
                     strBuilder.Rb(inputNode.n())
                               .Rb("(");
-                    AppendAggregate(knode, (FunctionExpression)inputNode, strBuilder);
+                    ExpressionList<Expression> innerInputs = ((FunctionExpression)inputNode).C();
+                    for (int ix = 0; ix < innerInputs.L(); ix++)
+                    {
+                        if (ix > 0)
+                        {
+                            strBuilder.Rb(",");
+                        }
+
+                        AppendInput(innerInputs.O(ix), strBuilder);
+                    }
+
                     strBuilder.Rb(")");
                 }
                 else
@@ -153,8 +163,15 @@ namespace SalesforceConnector
                     functionBuilder.Rb(", ");
                 }
 
+                int lengthBefore = functionBuilder.X();
                 AppendInput(function.C()
                         .O(jx), functionBuilder);
+                if (function.C().O(jx) is FunctionExpression && functionBuilder.X() == lengthBefore)
+                {
+                    // The nested function is not supported on server side
+                    return string.Empty;
+                }
+
                 ++jx;
             }
 
@@ -172,17 +189,19 @@ namespace SalesforceConnector
         {
             if (node is FunctionExpression)
             {
-                builder.Rb(BuildFunctionExpression((FunctionExpression)node));
-                if (builder.X() == 0 && allowFunction)
+                string innerFunction = BuildFunctionExpression((FunctionExpression)node);
+                if (innerFunction.Length == 0 && allowFunction)
                 {
                     // The function is not supported on server side
                     return;
                 }
 
-                if (builder.X() == 0)
+                if (innerFunction.Length == 0)
                 {
                     throw ErrorMessages.CreateException("500", "Unsupported function (" + ((FunctionExpression)node).n() + ").");
                 }
+
+                builder.Rb(innerFunction);
             }
             else if (node is FieldExpression)
             {
