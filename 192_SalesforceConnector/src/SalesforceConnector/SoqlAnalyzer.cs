@@ -219,7 +219,7 @@ namespace SalesforceConnector
         else if (token.F == TokenKind.Identifier || token.F == TokenKind.Keyword)
         {
           string name = token.S;
-          if (name.Equals("TYPEOF"))
+          if (token.U("TYPEOF"))
           {
             SoqlToken fieldToken = tokenizer.p();
             if (!this.IsNameToken(fieldToken))
@@ -1048,13 +1048,13 @@ namespace SalesforceConnector
           break;
         }
       }
-      if (current != null && current.S.Equals("WHEN"))
+      if (current != null && current.U("WHEN"))
       {
         this.ParseTypeOfWhen(tokenizer, expression);
       }
-      else if (current != null && current.S.Equals("ELSE"))
+      else if (current != null && current.U("ELSE"))
       {
-        while (!tokenizer.O() && !(current = tokenizer.p()).S.Equals("END"))
+        while (!tokenizer.O() && !(current = tokenizer.p()).U("END"))
         {
           if (this.IsNameToken(current))
           {
