@@ -416,7 +416,7 @@ namespace SalesforceConnector {
 	protected internal void AddColumnName(IResultRow field, string pFieldName) {
 		// Labels are made unique against earlier names; usedColumnNames stores lower-case names,
 		// so clashes are found without regard to case.
-		if (!useDisplayNames) {
+		if (useDisplayNames) {
 			string cn = SalesforceDataLoader.MakeUniqueName(this.usedColumnNames, field.RP("label"));
 			statement.Fj("columnname", cn);
 			this.usedColumnNames.Add(cn.ToLower());
