@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using Microsoft.VisualBasic;
 using rsbCom;
 using rsbParse;
@@ -115,32 +116,32 @@ namespace rfo150J
             // ownerId, sendNotificationEmail.
             q = new Fields.AppendFields();
             q.Append("<convertedStatus>");
-            q.Append(d.SA("convertedstatus"));
+            q.Append(SecurityElement.Escape(d.SA("convertedstatus")));
             q.Append("</convertedStatus>");
             q.Append("<doNotCreateOpportunity>");
-            q.Append(d.SA("donotcreateopportunity"));
+            q.Append(SecurityElement.Escape(d.SA("donotcreateopportunity")));
             q.Append("</doNotCreateOpportunity>");
             q.Append("<overwriteLeadSource>");
-            q.Append(d.SA("overwriteLeadSource"));
+            q.Append(SecurityElement.Escape(d.SA("overwriteLeadSource")));
             q.Append("</overwriteLeadSource>");
             // opportunityName is written only when it has a value. An empty input leaves the
             // element out instead of sending an empty name.
             if (Util.IsValid(d.SA("opportunityName")))
             {
                 q.Append("<opportunityName>");
-                q.Append(d.SA("opportunityName"));
+                q.Append(SecurityElement.Escape(d.SA("opportunityName")));
                 q.Append("</opportunityName>");
             }
             q.Append("<leadId>");
-            q.Append(d.SA("leadid"));
+            q.Append(SecurityElement.Escape(d.SA("leadid")));
             q.Append("</leadId>");
             q.Append("<ownerId>");
-            q.Append(d.SA("ownerid"));
+            q.Append(SecurityElement.Escape(d.SA("ownerid")));
             q.Append("</ownerId>");
             q.Append("<sendNotificationEmail>");
             // Only this flag is lowercased, so an input of "TRUE" is sent as "true". The other
             // flags are sent exactly as given.
-            q.Append(d.SA("sendnotificationemail").ToLower());
+            q.Append(SecurityElement.Escape(d.SA("sendnotificationemail").ToLower()));
             q.Append("</sendNotificationEmail>");
             m_sfSoap.WriteNode("leadConverts", q.ToString());
             // The output path picks the result element of convertLeadResponse. It must be set
