@@ -153,7 +153,7 @@ namespace rfo150J
                                 // <name>.
                                 q.Append("    <" + Strings.Mid(newName, 5).ToLower()+ ">");
                                 
-                                q.Append(Util.NN(newValue) ?? "");
+                                q.Append(System.Security.SecurityElement.Escape(Util.NN(newValue) ?? ""));
                                 q.Append("</" + Strings.Mid(newName, 5).ToLower() + ">\r\n");
                                 }
                             }
