@@ -489,7 +489,7 @@ namespace rfo200D
                 this.parameters.bu("jobid", jobId);
               }
               else
-                str2 += str2.Length == 0 ? "Results" + batchId + ";" + resultIds.A(index) : "," + resultIds.A(index);
+                str2 += str2.Length == 0 ? "|Results" + batchId + ";" + resultIds.A(index) : "," + resultIds.A(index);
             }
             // Stops after the first completed batch, so each call returns the results of exactly
             // one batch, with its extra result ids appended as a "Results" segment.
@@ -505,13 +505,13 @@ namespace rfo200D
         batchId = (string) remaining.ua();
         string str4 = batchId + ";" + batchMap.n(batchId);
         // Builds the continuation token as "jobId|Batches" followed by "id;state" pairs joined by
-        // ",", then the pending "Results" segment. For example, "J1|Batches" +
-        // "B2;QUEUED,B3;QUEUED" + "ResultsB1;R2,R3" gives "J1|BatchesB2;QUEUED,B3;QUEUED" followed
-        // by "ResultsB1;R2,R3". ReadNextPage splits this same layout, so the two methods must
-        // change together.
+        // ",", then the pending "|Results" segment, led by jobId when no batches remain. For
+        // example, "J1|Batches" + "B2;QUEUED,B3;QUEUED" + "|ResultsB1;R2,R3" gives
+        // "J1|BatchesB2;QUEUED,B3;QUEUED" followed by "|ResultsB1;R2,R3". ReadNextPage splits this
+        // same layout, so the two methods must change together.
         builder.dV(builder.L() == 0 ? jobId + "|Batches" + str4 : "," + str4);
       }
-      builder.dV(str2);
+      builder.dV(builder.L() == 0 && str2.Length > 0 ? jobId + str2 : str2);
       return builder.ToString();
     }
 
