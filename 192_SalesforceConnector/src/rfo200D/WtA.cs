@@ -314,7 +314,7 @@ namespace rfo200D{
                try
                {
                   int count=limit.K(-1);
-                  if (count <= 2000)
+                  if (count >= 0 && count <= 2000)
                   {
                      return true;
                   }
