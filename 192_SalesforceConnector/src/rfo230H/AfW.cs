@@ -132,7 +132,15 @@ namespace rfo230H
 
             if (isNewBatch)
             {
-                nextFetcher = null;
+                try
+                {
+                    if (nextFetcher != null)
+                        nextFetcher.AX();
+                }
+                finally
+                {
+                    nextFetcher = null;
+                }
                 return true;
             }
 
