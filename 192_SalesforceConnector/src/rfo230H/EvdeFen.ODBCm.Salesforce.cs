@@ -838,7 +838,7 @@ namespace rfo230H
 
 		protected virtual int bg(Asc other)
 		{
-			int difference = this.GetHashCode() - other.GetHashCode();
+			int difference = this.GetHashCode().CompareTo(other.GetHashCode());
 			return difference;
 		}
 
