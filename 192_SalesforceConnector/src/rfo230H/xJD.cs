@@ -130,7 +130,7 @@ namespace rfo230H
             {
               // Without a supplied title, the file name minus its extension is used, so
               // "Report.PDF" gives "Report".
-              title = xxQ.V(title, 0, title.LastIndexOf("."));
+              title = xxQ.V(title, 0, title.LastIndexOf(".") < 0 ? title.Length : title.LastIndexOf("."));
             }
             else
             {
