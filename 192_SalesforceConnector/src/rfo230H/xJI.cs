@@ -30,11 +30,12 @@ namespace rfo230H {
 					using (IQo<IfE> enumerator = orderBy.n()) {
 						while (enumerator.MoveNext()) {
 							IfE order = enumerator.get_Current();
+							int lengthBefore = builder.k();
 							this.p(order, builder);
 
-							// NULLS FIRST or LAST is appended after each item, only when the order
+							// NULLS FIRST or LAST is appended after each written item, only when the order
 							// asks for it.
-							if (order.O()) {
+							if (order.O() && builder.k() > lengthBefore) {
 								builder.im(" NULLS ").im(order.D() ? "FIRST" : "LAST");
 							}
 						}
