@@ -63,9 +63,9 @@ sealed class xfQ : xWV, VI, IIH {
     if (batches != null && batches.Length == 1) {
       string state = batches[0].wK("state");
       string id = batches[0].wK("id");
-      // A batch is treated as failed when it is NOTPROCESSED or has failed records. FAILED counts
-      // only when the returned id differs from the one requested.
-      if ((!Ec.IC(id, batch) && Ec.IC(state, "FAILED")) || Ec.IC(state, "NOTPROCESSED") || Ec.Ik(batches[0].wK("numberrecordsfailed"), 0) > 0) {
+      // A batch is treated as failed when the returned id differs from the one requested, or it is
+      // FAILED, NOTPROCESSED or has failed records.
+      if (!Ec.IC(id, batch) || Ec.IC(state, "FAILED") || Ec.IC(state, "NOTPROCESSED") || Ec.Ik(batches[0].wK("numberrecordsfailed"), 0) > 0) {
         this.ReportError("Query Batch", "Batch failed with state: " + state + ". State message:" + batches[0].wK("StateMessage"));
       }
 
@@ -118,18 +118,18 @@ sealed class xfQ : xWV, VI, IIH {
     string batchKey = results[0];
     for (int i = 0; i < Ec.eA(results[1], ",").Length; i++) {
       if (i == 0) {
-        resultId = results[0];
+        resultId = Ec.eA(results[1], ",")[0];
         dic.lK("resultid", resultId);
         dic.lK("jobid", parts[0]);
         dic.lK("batchid", Ec.Mf(batchKey, "Results", ""));
       } else {
-        remaining.im((remaining.k() == 0) ? ("Results" + batchKey + "|" + results[i]) : ("," + results[i]));
+        remaining.im((remaining.k() == 0) ? ("Results" + batchKey + "|" + Ec.eA(results[1], ",")[i])
+          : ("," + Ec.eA(results[1], ",")[i]));
       }
     }
 
     // The consumed result id is removed so that the next call starts at the following result.
-    string consumed = (remaining.k() <= 0) ? ("Results" + batchKey + "|" + resultId) : (resultId + ",");
-    return Ec.Mf(nextPage, consumed, "");
+    return (remaining.k() <= 0) ? null : Ec.Mf(nextPage, resultId + ",", "");
   }
 
   private string WaitForResults(string resultId, string state, string batch, string job) {
@@ -163,6 +163,7 @@ sealed class xfQ : xWV, VI, IIH {
     xxg token = new xxg();
     string batchState = batch + ";" + state;
     token.im((token.k() == 0) ? (job + "|Batches" + batchState) : ("," + batchState));
+    token.im("|");
     token.im(pending);
     return token.ToString();
   }
