@@ -39,6 +39,7 @@ class xfR : xWV, VI {
     }
     catch (Exception)
     {
+      throw;
     }
 
     Bf bf0 = new Bf(context);
@@ -53,6 +54,7 @@ class xfR : xWV, VI {
     }
     catch (Exception)
     {
+      throw;
     }
 
   }
@@ -66,8 +68,10 @@ class xfR : xWV, VI {
 
     public void NQ(AVM context) {
       xRV row = context.iK();
-      for (int j = 0; j < this.columns.Y(); j++) {
+      int found = 0;
+      for (int j = 0; found < this.columns.Y(); j++) {
         if (this.columns.ContainsKey(j)) {
+          found++;
           IZf column = this.columns.W(j);
           int type = column.F();
           string value = row.wK("datacells." + j + ".value");
