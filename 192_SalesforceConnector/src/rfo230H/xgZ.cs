@@ -112,6 +112,10 @@ namespace rfo230H {
 					}
 
 					this.AppendArgument(function.x().Y(index), builder);
+
+					if (builder.k() == 0 && this.lenient) {
+						return;
+					}
 				}
 
 				builder.im(")");
