@@ -320,9 +320,9 @@ namespace App.Ciphers {
 					}
 					result = bytesRead;
 				} else {
-					// This returns -1 when the source is already at its end before any byte is
+					// This returns 0 when the source is already at its end before any byte is
 					// copied.
-					result = -1;
+					result = 0;
 				}
 			} else {
 				result = 0;
