@@ -650,9 +650,9 @@ namespace App.CertificateSelection
             }
             finally
             {
-                FreeObject(ref algorithmIdPtr);
-                FreeObject(ref partyUInfoPtr);
-                FreeObject(ref partyVInfoPtr);
+                if (algorithmIdPtr != IntPtr.Zero) { Marshal.FreeHGlobal(algorithmIdPtr); }
+                if (partyUInfoPtr != IntPtr.Zero) { Marshal.FreeHGlobal(partyUInfoPtr); }
+                if (partyVInfoPtr != IntPtr.Zero) { Marshal.FreeHGlobal(partyVInfoPtr); }
                 if (suppPubInfoPtr != IntPtr.Zero) { Marshal.FreeHGlobal(suppPubInfoPtr); }
                 if (suppPrivInfoPtr != IntPtr.Zero) { Marshal.FreeHGlobal(suppPrivInfoPtr); }
                 if (pinned.IsAllocated) { pinned.Free(); }
@@ -1053,7 +1053,7 @@ namespace App.CertificateSelection
             FieldElement.f(hash, 0, hash.Length, hashValue);
             FieldElement.f(privateData, 0, privateData.Length, privateValue);
 
-            if (!rawSignature)
+            if (rawSignature)
             {
                 if (FieldElement.x(order, hashValue)) { FieldElement.w(hashValue, order, ref temp); FieldElement.f(ref hashValue, temp); }
             }
@@ -1142,14 +1142,14 @@ namespace App.CertificateSelection
             }
             else
             {
-                rData = new byte[hash.Length];
-                Utilities.CopyArray(signature, 0, rData, 0, hash.Length);
+                rData = new byte[signature.Length / 2];
+                Utilities.CopyArray(signature, 0, rData, 0, rData.Length);
 
-                int sLength = signature.Length - hash.Length;
+                int sLength = signature.Length - rData.Length;
                 if (sLength <= 0) { return false; }
 
                 sData = new byte[sLength];
-                Utilities.CopyArray(signature, hash.Length, sData, 0, signature.Length - hash.Length);
+                Utilities.CopyArray(signature, rData.Length, sData, 0, sLength);
             }
 
             byte[] orderData = curve.E;
@@ -1689,6 +1689,8 @@ namespace App.CertificateSelection
                     Utilities.CopyArray(ephemeralKey, 1, senderX, 0, coordinateLength);
                     Utilities.CopyArray(ephemeralKey, 1 + coordinateLength, senderY, 0, coordinateLength);
 
+                    if (!CngEcdsa.IsValidPoint(curve, null, senderX, senderY)) { throw new CryptographicException("The key is invalid"); }
+
                     EcKeyParameters sender = new EcKeyParameters();
                     sender.w = senderX;
                     sender.x = senderY;
@@ -1739,14 +1741,18 @@ namespace App.CertificateSelection
             {
                 int transformed;
 
-                try { transformed = cipherTransform.TransformBlock(input, inputOffset, output.Length, output, position); }
+                int requested = blocks * blockSize;
+
+                try { transformed = cipherTransform.TransformBlock(input, inputOffset, requested, output, position); }
                 catch (System.Exception ex) { throw new CryptographicException(ex.Message); }
 
                 position += transformed;
-                inputOffset += transformed;
-                remaining -= transformed;
+                inputOffset += requested;
+                remaining -= requested;
                 blocks = (remaining / blockSize) - 1;
             }
+
+            if (position < output.Length) { Array.Resize(ref output, position); }
 
             remaining += macSize;
             pendingData = new byte[remaining];
@@ -1913,7 +1919,7 @@ namespace App.CertificateSelection
 
                 byte[] digest = CryptoFactory.e(hasher);
 
-                if (counter == lastCounter) { Utilities.CopyArray(digest, 0, output, position, length % hashSize); }
+                if (counter == lastCounter) { Utilities.CopyArray(digest, 0, output, position, length - position); }
                 else { Utilities.CopyArray(digest, 0, output, position, hashSize); }
 
                 position += hashSize;
