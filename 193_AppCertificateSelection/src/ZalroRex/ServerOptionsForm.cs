@@ -278,7 +278,15 @@ namespace ZalroRex
 				// Settings load after argument handling so a --runasservice flag or an imported
 				// file written above shows in the form.
 				LoadSettings();
-				LoadAuthenticationFromWebConfig();
+				_settingLoading = true;
+				try
+				{
+					LoadAuthenticationFromWebConfig();
+				}
+				finally
+				{
+					_settingLoading = false;
+				}
 			}
 			catch (Exception exc)
 			{
@@ -3279,9 +3287,9 @@ namespace ZalroRex
 						sb.Append(" ").Append(keyGroup.Captures[i].Value);
 						if (valGroup.Captures.Count > i)
 						{
-							// Captured values exclude their quotes, so they are written back
-							// without them.
-							sb.Append("=").Append(valGroup.Captures[i].Value);
+							// Captured values exclude their quotes, so the quotes are added
+							// back here.
+							sb.Append("=\"").Append(valGroup.Captures[i].Value).Append("\"");
 						}
 					}
 				}
