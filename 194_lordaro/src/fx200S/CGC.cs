@@ -209,6 +209,9 @@ namespace fx200S {
         /// Lower-cases the column letters for the Graph address, e.g. "Range(address='b2:d9')".
         /// </summary>
         public String q() {
+            if (o() == null) {
+                return "Range(address='" + U().ToLower() + k() + "')";
+            }
             return "Range(address='" + U().ToLower() + k() + ':' + o().ToLower() + G() + "')";
         }
 
