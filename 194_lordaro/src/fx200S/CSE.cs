@@ -43,7 +43,7 @@ namespace fx200S
                 GetWorkbooks(wsmeta, false);
                 // When ctk is set, shared workbooks are listed as well and appended to the same
                 // list.
-                if (ctk)
+                if (ctk && lQ.my(csz.mQ("WorkBookID")))
                 {
                     e.dy("url", CSX.O + "me/drive/sharedWithMe");
                     GetWorkbooks(wsmeta, true);
@@ -142,6 +142,7 @@ namespace fx200S
         private dKw<djC> RetrieveWorkbooks(bool shared)
         {
             string defineWorkbook = csz.mQ("Workbook");
+            RESULTINT = new dKw<djC>();
             //Paging Logic.
             csx.mN(new CSZ(), e, this);
             // Follows next links until none is returned or the same link comes back twice, which
@@ -209,10 +210,11 @@ namespace fx200S
 
                     foreach (WorksheetInfo worksheet in meta)
                     {
-                        if (lQ.xj(def.TableName, worksheet.FileName + "_" + worksheet.WorksheetName) || lQ.xj(def.TableName, worksheet.RowKey + "_" + worksheet.WorksheetName))
+                        if (def != null && (lQ.xj(def.TableName, worksheet.FileName + "_" + worksheet.WorksheetName) || lQ.xj(def.TableName, worksheet.RowKey + "_" + worksheet.WorksheetName)))
                         {
                             REDEF = true;
                             WorksheetInfo row = new WorksheetInfo(file, worksheet.RowKey, worksheet.FileName, worksheet.WorksheetName, worksheet.WorksheetId, def.Range, true);
+                            row.DriveId = worksheet.DriveId;
                             SetBufer(has_def, row);
                             break;
                         }
