@@ -116,7 +116,7 @@ namespace fx200S
                     }
                     else if (offset > 0)
                     {
-                        Boundary = offset + csy.Cd("other:RowCount");
+                        Boundary = offset + ":" + csy.Cd("other:RowCount");
                     }
                     else if (limit > 0)
                     {
