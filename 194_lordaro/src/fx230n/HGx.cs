@@ -377,9 +377,13 @@ namespace fx230n
                         D.SU("BaseSchemaName", uniqueName);
 
                     }
-                    else if (OO.Bg(D.fw().Aj("BaseSchemaName")))
+                    else
                     {
-                        D.SU("BaseSchemaName", schemaName);
+                        schemaNames.i(schemaName, 0);
+                        if (OO.Bg(D.fw().Aj("BaseSchemaName")))
+                        {
+                            D.SU("BaseSchemaName", schemaName);
+                        }
                     }
                 }
 
