@@ -68,6 +68,10 @@ namespace lordaro
           if (reader.XA("id") > -1)
           {
             int num = dN.mR(reader.XT(reader.XA("id")));
+            if (this.W() && num < 2)
+              throw VpI.t("500", "[Id] column must be an integer value greater than [{0}] when header connection property is set to true.", new object[] { "2" });
+            if (num < 1)
+              throw VpI.t("500", "[Id] column must be an integer value greater than [{0}] when header connection property is set to false.", new object[] { "1" });
             ids.Add(num);
           }
         }
@@ -79,6 +83,11 @@ namespace lordaro
         int index = 0;
         while (index < ids.g())
         {
+          if (index > 0 && ids.b(index) == ids.b(index - 1))
+          {
+            ++index;
+            continue;
+          }
           block.Add(ids.b(index));
           // A block closes at the last id or where the next id is not one less, e.g. 9,8,7,4 gives
           // blocks 9..7 and 4..4.
