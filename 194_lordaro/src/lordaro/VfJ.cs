@@ -132,7 +132,7 @@ namespace lordaro
                     }
                     else if (offset > 0)
                     {
-                        range = offset + f.yH("other:RowCount");
+                        range = offset + ":" + f.yH("other:RowCount");
                     }
                     else if (rowCount > 0)
                     {
