@@ -244,6 +244,7 @@ namespace lordaro {
 					if (dN.mo(dyr.Vm().of("BaseSchemaName"))) {
 						dyr.Jf("BaseSchemaName", schemaName);
 					}
+					schemaNameCounts.g(schemaName, 0);
 				}
 			}
 			if (workbookFromConnection) {
