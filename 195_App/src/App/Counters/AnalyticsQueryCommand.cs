@@ -362,13 +362,15 @@ namespace App.Counters {
           sourceTable = insertSource.GetTable();
         else if (deleteSource != null)
           sourceTable = deleteSource.GetTable();
-        // Only a temp-table source is read into rows. A failure to open it is ignored, and
-        // sourceRows then stays null.
-        if (TempTableRules.IsTempTable(sourceTable.GetName()))
+        // Only a temp-table source is read into rows. A failure to open it is reported as a
+        // ComparisonException.
+        if (sourceTable != null && TempTableRules.IsTempTable(sourceTable.GetName()))
           try {
             sourceRows = scanner.OpenTable(sourceTable);
           }
-          catch(System.Exception) {
+          catch(System.Exception ex) {
+            throw new ComparisonException("Couchbase",
+              "Could not open source table: " + KeywordValidator.GetMessage(ex), ex);
           }
       }
       if (KeywordValidator.EqualsIgnoreCase(options.keyspace, "analytics"))
