@@ -119,7 +119,7 @@ namespace App.Counters {
 					// Unparseable numbers fall back to 0 and unparseable booleans to false, rather
 					// than failing.
 					double d = KeywordValidator.tl(s, 0d);
-					s = "" + d;
+					s = d.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					break;
 
 				case 4:
@@ -278,7 +278,7 @@ namespace App.Counters {
 				int sourceIndex = _mutation.k[i];
 				// Only positions the cursor reports through dU get a name. The others stay null,
 				// and BuildTranslatedRow turns them into null values.
-				if (_context.dU(i)) {
+				if (_context.dU(sourceIndex)) {
 					names[i] = _context.dn(sourceIndex);
 				}
 			}
