@@ -399,7 +399,7 @@ namespace ConnectionProperties
       for (i = 0; i < insertCommand.Parameters.Count; i++) {
         if (DbType.Time == insertCommand.Parameters[i].DbType && parameters.r(i).t() is DecimalRange) {
           row[insertCommand.Parameters[i].SourceColumn] = new TimeSpan(((DecimalRange)(parameters.r(i).t())).B());
-        } else if (DbType.DateTime == insertCommand.Parameters[i].DbType) {
+        } else if (DbType.DateTime == insertCommand.Parameters[i].DbType && parameters.r(i).t() is DecimalRange) {
           row[insertCommand.Parameters[i].SourceColumn] = ((DecimalRange)(parameters.r(i).t())).cF();
         } else {
           row[insertCommand.Parameters[i].SourceColumn] = parameters.r(i).t();
