@@ -445,7 +445,7 @@ namespace Data.Driver
 				{
 					datarow[sqlcmd.Parameters[index].SourceColumn] = new System.TimeSpan(((DomainDateTime)parameterInfo.GetAt(index).GetValue()).GetTime());
 				}
-				else if (DbType.DateTime == sqlcmd.Parameters[index].DbType)
+				else if (DbType.DateTime == sqlcmd.Parameters[index].DbType && (parameterInfo.GetAt(index).GetValue() is DomainDateTime))
 				{
 					datarow[sqlcmd.Parameters[index].SourceColumn] = ((DomainDateTime)parameterInfo.GetAt(index).GetValue()).ToDateTime();
 				}
