@@ -118,7 +118,7 @@ namespace SalesforceConnector
                 // gives "pdf".
                 type = ColumnPathHelper.d(title, title.LastIndexOf('.') + 1, title.Length).ToLower();
                 if (SafeStringUtil.Pd(attsInput.Gk("title")))
-                    title = ColumnPathHelper.d(title, 0, title.LastIndexOf("."));
+                    title = title.LastIndexOf(".") < 0 ? title : ColumnPathHelper.d(title, 0, title.LastIndexOf("."));
                 else
                     title = attsInput.Gk("title");
 
