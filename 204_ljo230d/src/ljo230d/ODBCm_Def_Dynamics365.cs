@@ -252,8 +252,8 @@ namespace ljo230d {
             O[IsReadOnlyIndex] = this.V(IsReadOnlyIndex, "IsReadOnly");
             O[IsKeyIndex] = this.V(IsKeyIndex, "IsKey");
             O[NumericPrecisionIndex] = this.c(NumericPrecisionIndex, "NumericPrecision");
-            O[IsHiddenIndex] = this.V(IsKeyIndex, "IsHidden");
-            O[IsArrayIndex] = this.V(IsKeyIndex, "IsArray");
+            O[IsHiddenIndex] = this.V(IsHiddenIndex, "IsHidden");
+            O[IsArrayIndex] = this.V(IsArrayIndex, "IsArray");
             O[IsPseudoColumnIndex] = this.Y(IsPseudoColumnIndex, "IsPseudoColumn", true);
             O[IsOdbcTypeCodeIndex] = this.Y(IsOdbcTypeCodeIndex, "IsOdbcTypeCode", true);
             base.kh();
