@@ -80,9 +80,9 @@ namespace dxo220r
             // PrecisionNumeric
             x[ColNumericPrecision] = Dx(ColNumericPrecision, "NumericPrecision");
             // IsHidden
-            x[ColIsHidden] = DP(ColIsKey, "IsHidden");
+            x[ColIsHidden] = DP(ColIsHidden, "IsHidden");
             // IsArray
-            x[ColIsArray] = DP(ColIsKey, "IsArray");
+            x[ColIsArray] = DP(ColIsArray, "IsArray");
             // IsPseudoColumn
             x[ColIsPseudoColumn] = d(ColIsPseudoColumn, "IsPseudoColumn", true);
             // IsOdbcType
