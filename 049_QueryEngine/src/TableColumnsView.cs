@@ -78,8 +78,8 @@ namespace QueryEngine
 			this.Columns[IsKeyIndex] = this.CreateDefaultColumn(IsKeyIndex, "IsKey");
 			this.Columns[NumericPrecisionIndex] = this.CreateIntegerColumn(NumericPrecisionIndex, "NumericPrecision");
 
-			this.Columns[IsHiddenIndex] = this.CreateDefaultColumn(IsKeyIndex, "IsHidden");
-			this.Columns[IsArrayIndex] = this.CreateDefaultColumn(IsKeyIndex, "IsArray");
+			this.Columns[IsHiddenIndex] = this.CreateDefaultColumn(IsHiddenIndex, "IsHidden");
+			this.Columns[IsArrayIndex] = this.CreateDefaultColumn(IsArrayIndex, "IsArray");
 
 			// Pseudocolumn
 			this.Columns[IsPseudoColumnIndex] = this.CreateColumn(IsPseudoColumnIndex, "IsPseudoColumn", true);
