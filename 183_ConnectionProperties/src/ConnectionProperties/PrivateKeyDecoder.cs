@@ -1265,7 +1265,7 @@ namespace ConnectionProperties
 
 		/// <summary>
 		/// Deep-copies the key parameters and the protection parameters into separate arrays.
-		/// extraNames and extraValues are not copied.
+		/// extraNames and extraValues are copied too.
 		/// </summary>
 		public void CopyFrom(PrivateKeyDecoder source)
 		{
@@ -1298,6 +1298,13 @@ namespace ConnectionProperties
 			this.eccFlags.DW(source.eccFlags);
 			this.keyFileName.DW(source.keyFileName);
 			this.protectedAt.DW(source.protectedAt);
+			this.extraNames.Clear();
+			this.extraValues.Clear();
+			for (int i = 0; i < source.extraNames.Count(); i++)
+			{
+				this.extraNames.Add(source.extraNames.GetItem(i));
+				this.extraValues.Add(source.extraValues.GetItem(i));
+			}
 			this.protectionParameters.Clear();
 			for (int i = 0; i < source.protectionParameters.Count; i++)
 			{
