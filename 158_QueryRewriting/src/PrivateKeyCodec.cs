@@ -1786,6 +1786,12 @@ namespace QueryRewriting {
       flags.IE(rhs.flags);
       keyFileName.IE(rhs.keyFileName);
       protectedAt.IE(rhs.protectedAt);
+      commentNames.B();
+      commentValues.B();
+      for (index = 0; index < rhs.commentNames.k(); index++) {
+        commentNames.j(rhs.commentNames.E(index));
+        commentValues.j(rhs.commentValues.E(index));
+      }
       protectionParameters.Clear();
       for (index = 0; index < rhs.protectionParameters.Count; index++) {
         byte[] data = rhs.protectionParameters[index];
