@@ -1393,6 +1393,13 @@ namespace QueryRewriting
 			_eccFlags.rD(a1._eccFlags);
 			_privateKeyFile.rD(a1._privateKeyFile);
 			_protectedAt.rD(a1._protectedAt);
+			_protectedKeys.m();
+			_protectedValues.m();
+			for (int def_3 = 0; def_3 < a1._protectedKeys.L(); def_3++)
+			{
+				_protectedKeys.L(a1._protectedKeys.D(def_3));
+				_protectedValues.L(a1._protectedValues.D(def_3));
+			}
 			_openPGPProps.Clear();
 			int def_ = 0;
 			byte[] def_2 = null;
