@@ -1292,8 +1292,7 @@ namespace dds240O
 
         /// <summary>
         /// Copies another key into this object. In FIPS mode an ElGamal source throws before
-        /// anything besides keyType is changed. Extra names and values are not copied, so a rebuilt
-        /// expression loses them.
+        /// anything besides keyType is changed. Extra names and values are copied too.
         /// </summary>
         public void Q(WnB Source)
         {
@@ -1326,6 +1325,13 @@ namespace dds240O
             this.eccFlags.TG(Source.eccFlags);
             this.keyFileName.TG(Source.keyFileName);
             this.protectedAt.TG(Source.protectedAt);
+            this.extraNames.a();
+            this.extraValues.a();
+            for (int i = 0; i < Source.extraNames.x(); i++)
+            {
+                this.extraNames.v(Source.extraNames.Y(i));
+                this.extraValues.v(Source.extraValues.Y(i));
+            }
             this.protectionParams.Clear();
             for (int i = 0; i < Source.protectionParams.Count; i++)
             {
