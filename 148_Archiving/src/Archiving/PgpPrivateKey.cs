@@ -1803,6 +1803,13 @@ namespace Archiving
             curveFlags.CopyFrom(source.curveFlags);
             keyFile.CopyFrom(source.keyFile);
             protectedAt.CopyFrom(source.protectedAt);
+            attributeNames.Clear();
+            attributeValues.Clear();
+            for (int index = 0; index < source.attributeNames.GetCount(); index++)
+            {
+                attributeNames.Add(source.attributeNames.Get(index));
+                attributeValues.Add(source.attributeValues.Get(index));
+            }
             protectionParameters.Clear();
             int i;
             for (i = 0; i < source.protectionParameters.Count; i++)
