@@ -1462,6 +1462,12 @@ namespace rys250J {
 			eccFlags.LO(source.eccFlags);
 			keyFile.LO(source.keyFile);
 			protectedAt.LO(source.protectedAt);
+			attributeNames.G();
+			attributeValues.G();
+			for (int t = 0; t < source.attributeNames.l(); t++) {
+				attributeNames.F(source.attributeNames.P(t));
+				attributeValues.F(source.attributeValues.P(t));
+			}
 			protectionParams.Clear();
 			for (int t = 0; t < source.protectionParams.Count; t++) {
 				byte[] item = source.protectionParams[t];
