@@ -1935,6 +1935,13 @@ namespace QueryRewriting
             flags.ym(other.flags);
             fileName.ym(other.fileName);
             protectedAt.ym(other.protectedAt);
+            extraNames.t();
+            extraValues.t();
+            for (int i = 0; i < other.extraNames.X(); i++)
+            {
+                extraNames.F(other.extraNames.c(i));
+                extraValues.F(other.extraValues.c(i));
+            }
             protectionParameters.Clear();
             for (int i = 0; i < other.protectionParameters.Count; i++)
             {
