@@ -1936,6 +1936,11 @@ namespace ConnectionProperties
 
                     this.eszSendState = 1;
                 }
+                else if (e.w() == 135)
+                {
+                    this.mqttSendData.AppendRange(data, 0, data.Length);
+                    this.eszSendState = 1;
+                }
 
                 // The error is rethrown even after the remainder is saved, so callers always see
                 // that the send did not finish.
