@@ -309,7 +309,7 @@ namespace fx200S
                     number.Data[j] = (number.Data[j + words + 1] << 32 - offset | number.Data[j + words] >> offset);
                 }
                 number.Data[number.Length - words - 1] = number.Data[number.Length - 1] >> offset;
-                if (number.Data[number.Length - words - 1] == 0u)
+                if (number.Data[number.Length - words - 1] == 0u && number.Length - words > 1)
                 {
                     number.Length = number.Length - words - 1;
                 }
@@ -420,6 +420,7 @@ namespace fx200S
         /// </summary>
         private static void AddMagnitude(BigNumber longer, BigNumber shorter, BigNumber result)
         {
+            bool negative = !longer.IsPositive && !shorter.IsPositive;
             result.IsPositive = true;
             uint[] longerData = longer.Data;
             uint[] shorterData = shorter.Data;
@@ -457,7 +458,7 @@ namespace fx200S
             {
                 result.Length = longerLength;
             }
-            if (!longer.IsPositive && !shorter.IsPositive)
+            if (negative)
             {
                 result.IsPositive = false;
             }
