@@ -317,7 +317,7 @@ namespace QueryRewriting
 				}
 				a.Digits[a.Length - words - 1] = a.Digits[a.Length - 1] >> bits;
 
-				if (a.Digits[a.Length - words - 1] == 0u)
+				if (a.Digits[a.Length - words - 1] == 0u && a.Length - words > 1)
 				{
 					a.Length -= words + 1;
 				}
@@ -426,6 +426,7 @@ namespace QueryRewriting
 
 		private static void AddMagnitudes(BigNumber a, BigNumber b, BigNumber c)
 		{
+			bool bothNegative = !a.IsNegative && !b.IsNegative;
 			c.IsNegative = true;
 			uint[] digitsA = a.Digits;
 			uint[] digitsB = b.Digits;
@@ -462,7 +463,7 @@ namespace QueryRewriting
 			{
 				c.Length = lengthA;
 			}
-			if (!a.IsNegative && !b.IsNegative)
+			if (bothNegative)
 			{
 				c.IsNegative = false;
 			}
