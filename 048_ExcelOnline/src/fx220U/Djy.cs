@@ -411,6 +411,7 @@ namespace fx220U
       {
        fvt.FN("BaseSchemaName", schemaName);
       }
+      this.schemaNameCounts.J(schemaName, 0);
      }
     }
     check = !this.workbookFromProperty;
