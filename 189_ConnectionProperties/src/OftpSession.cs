@@ -1948,7 +1948,7 @@ namespace ConnectionProperties
                 }
                 return;
             }
-            if (!(receiveStream != null || !(receiveTarget == null)) && !(!(receiveFileNames[0] != "") || (!(resumeTransfer || receiveFileNames[0].Length <= 0 || !(new FileLocator(receiveFileNames[0]).o())))))
+            if (!(receiveStream != null || !(receiveTarget == null)) && !(!(receiveFileNames[0] != "") || !(!(resumeTransfer || receiveFileNames[0].Length <= 0 || !(new FileLocator(receiveFileNames[0]).o())))))
             {
                 throw new EdiException(681, "Local file exists and overwrite is set to false.");
             }
