@@ -110,6 +110,7 @@ namespace Pkcs11 {
       // second thread and a stop with no thread does not dereference null.
       if (m == IsMonitoringSlots()) return;
       if (m) {
+        CheckDllPath();
         monitorThread = new System.Threading.Thread(new System.Threading.ThreadStart(this.MonitorSlots));
         monitorThread.IsBackground = true;
         monitorThread.Start();
@@ -289,8 +290,8 @@ namespace Pkcs11 {
           string tokenLabel = tokenInfo.Label == null ? "" : Util.TrimEnd(Util.GetAscii(tokenInfo.Label), new char[] { ' ' });
           string tokenModel = tokenInfo.Model == null ? "" : Util.TrimEnd(Util.GetAscii(tokenInfo.Model), new char[] { ' ' });
           string serialNumber = tokenInfo.SerialNumber == null ? "" : Util.TrimEnd(Util.GetAscii(tokenInfo.SerialNumber), new char[] { ' ' });
-          // Bit 0x2 of the slot flags is the standard CKF_TOKEN_PRESENT.
-          bool tokenPresent = (flags & 0x00000002L) != 0x00000000L;
+          // Bit 0x1 of the slot flags is the standard CKF_TOKEN_PRESENT.
+          bool tokenPresent = (flags & 0x00000001L) != 0x00000000L;
           FireSlot((int)slotIds[i], slotDesc, manufacturerId, tokenPresent, tokenLabel, tokenModel, serialNumber);
           slots.Add(new SlotInfo((int)slotIds[i], slotDesc, manufacturerId, tokenPresent, tokenLabel, tokenModel, serialNumber));
         } finally {
