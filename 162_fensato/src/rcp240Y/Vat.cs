@@ -445,8 +445,8 @@ namespace rcp240Y
                     String label = tokenInfo.Label != null ? eaC.yZ(eaC.DKH(tokenInfo.Label), ' ') : "";
                     String model = tokenInfo.Model != null ? eaC.yZ(eaC.DKH(tokenInfo.Model), ' ') : "";
                     String serial = tokenInfo.SerialNumber != null ? eaC.yZ(eaC.DKH(tokenInfo.SerialNumber), ' ') : "";
-                    // Bit 0x2 of the slot flags is CKF_TOKEN_PRESENT.
-                    Boolean tokenPresent = (flags & 0x2) > 0;
+                    // Bit 0x1 of the slot flags is CKF_TOKEN_PRESENT.
+                    Boolean tokenPresent = (flags & 0x1) > 0;
 
                     d((int)slotIds[index], descr, mfId, tokenPresent, label, model, serial);
 
