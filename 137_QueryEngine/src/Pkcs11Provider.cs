@@ -562,8 +562,8 @@ namespace QueryEngine
                     string label = TrimText(token.Label);
                     string model = TrimText(token.Model);
                     string serialNumber = TrimText(token.SerialNumber);
-                    // Bit value 2 of the slot flags is what is reported as present.
-                    bool present = (flags & 2L) != 0L;
+                    // Bit value 1 of the slot flags (CKF_TOKEN_PRESENT) is what is reported as present.
+                    bool present = (flags & 1L) != 0L;
                     OnSlotFound((int)slots[i], description, manufacturer, present, label, model, serialNumber);
                     devices.Add(new DeviceInfo((int)slots[i], description, manufacturer, present, label, model, serialNumber));
                 }
