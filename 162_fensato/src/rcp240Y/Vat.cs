@@ -164,6 +164,7 @@ namespace rcp240Y
 
             if(enable)
             {
+                CheckDllPath();
                 monitorThread = new System.Threading.Thread(this.MonitorSlots);
                 monitorThread.IsBackground = true;
                 monitorThread.Start();
