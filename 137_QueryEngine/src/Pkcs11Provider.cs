@@ -330,6 +330,7 @@ namespace QueryEngine
             }
             if (enable)
             {
+                EnsureLibraryPath();
                 pollingThread = new Thread(new ThreadStart(PollSlotEvents));
                 pollingThread.IsBackground = true;
                 pollingThread.Start();
