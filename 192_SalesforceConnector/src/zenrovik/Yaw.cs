@@ -724,6 +724,7 @@ namespace zenrovik {
           }
         }catch (Exception ex) {
           dllPath = "";
+          finalizeFunc = null;
           y = !(libraryHandle != IntPtr.Zero);
           if (!y) {
             FreeLibrary(libraryHandle);
