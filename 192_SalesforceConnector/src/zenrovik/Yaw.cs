@@ -158,6 +158,7 @@ namespace zenrovik {
       }else {
         m = !enabled;
         if (!m) {
+          EnsureDllPath();
           slotEventThread = new Thread(new ThreadStart(WatchSlotEvents));
           slotEventThread.IsBackground = true;
           slotEventThread.Start();
