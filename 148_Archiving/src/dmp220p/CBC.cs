@@ -207,6 +207,7 @@ namespace dmp220p
             }
             if (monitor)
             {
+                CheckDllPath();
                 monitorThread = new Thread(MonitorSlots);
                 monitorThread.IsBackground = true;
                 monitorThread.Start();
