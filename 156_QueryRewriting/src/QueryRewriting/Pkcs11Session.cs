@@ -356,6 +356,7 @@ namespace QueryRewriting
             }
             if (enabled)
             {
+                this.EnsureDllPath();
                 this.pollingThread = new Thread(new ThreadStart(this.WatchSlotEvents));
                 // The background flag keeps the watcher thread from holding the process open at
                 // exit.
