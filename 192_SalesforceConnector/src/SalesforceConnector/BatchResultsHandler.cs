@@ -226,14 +226,14 @@ namespace SalesforceConnector
                     }
                     else
                     {
-                        builder.Rb(builder.X() == 0 ? "Results" + resultsKey + "|" + DataUtils.Sc(z[1], ",")[l] : "," + DataUtils.Sc(z[1], ",")[l]);
+                        builder.Rb(builder.X() == 0 ? "Results" + resultsKey + "|" + DataUtils.Sc(z[1], ",")[l]
+                            : "," + DataUtils.Sc(z[1], ",")[l]);
                     }
                     l++;
                 }
                 // Cuts the consumed id out of the token. When entries remain, only "id," is
-                // removed. When none remain, the whole "Results<key>|id" section is removed.
-                string consumed = builder.X() > 0 ? resultId + "," : "Results" + resultsKey + "|" + resultId;
-                remaining = DataUtils.FS(nextResultId, consumed, "");
+                // removed. When none remain, no token is left.
+                remaining = builder.X() > 0 ? DataUtils.FS(nextResultId, resultId + ",", "") : null;
             }
             else
             {
