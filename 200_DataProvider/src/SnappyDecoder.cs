@@ -111,7 +111,11 @@ using System;
           {
             return false;
           }
-          this.source.ReadInto(this.input, 0, this.input.Length);
+          available = this.source.ReadInto(this.input, 0, this.input.Length);
+          if (available <= 0)
+          {
+            return false;
+          }
           this.position = 0;
           this.end = this.position + available;
         }
