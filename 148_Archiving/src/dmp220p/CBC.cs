@@ -931,6 +931,7 @@ namespace dmp220p
                 // On any failure the path is cleared so CheckDllPath rejects later calls, and the
                 // half-loaded module is released before the error is rethrown.
                 dllPath = "";
+                finalize = null;
                 if (module != IntPtr.Zero)
                 {
                     FreeLibrary(module);
