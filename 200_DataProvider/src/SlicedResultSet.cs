@@ -587,6 +587,7 @@ namespace DataProvider
             {
               RegisterResult(slices.GetAt(0) /* first slice in sequence */, this.firstResult);
               this.results.Add(this.firstResult);
+              this.firstResult = null;
             }
             else if (!this.runAsync)
             {
