@@ -534,6 +534,7 @@ namespace Compression {
           if (firstResult != null) {
               RegisterResult (queries.pM (0), firstResult);
               results.Add (firstResult);
+              firstResult = null;
           } else if (asynchronous) {
               // use a bunch of threads to do these queries
               LoadParallel ();
