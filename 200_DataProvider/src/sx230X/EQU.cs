@@ -123,7 +123,7 @@ namespace sx230X
 				// the next copied node instead of the old one.
 				for (int index = rebuilt.m() - 1; index >= 1; index--)
 				{
-					ERR next = rebuilt.W(index);
+					ERR next = index == rebuilt.m() - 1 ? rebuilt.W(index) : result;
 					ERR previous = rebuilt.W(index - 1);
 					Ega previousJoin = previous.L();
 					previous = new ERR(previous.m(), previous.r(), previous.s(), previous.E(), new Ega(previousJoin.P(), next, previousJoin.Y(), previousJoin.W(), previousJoin.h()), previous.o(), previous.Q(), previous.P(), previous.Ax(), previous.AA());
