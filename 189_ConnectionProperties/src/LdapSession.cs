@@ -892,7 +892,7 @@ namespace ConnectionProperties
 
 		public void SetAttributesOnly(bool value)
 		{
-			retrieveValues = value;
+			retrieveValues = !value;
 		}
 
 		public void SetScope(int value)
