@@ -1118,7 +1118,7 @@ namespace Compression
 
 		public void SetAttributesOnly(bool flag)
 		{
-			this.retrieveValues = flag;
+			this.retrieveValues = !flag;
 		}
 
 		public void SetSearchScope(int scope)
