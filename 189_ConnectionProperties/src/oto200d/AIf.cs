@@ -146,6 +146,7 @@ namespace oto200d
             if (ts != null)
             {
                 ts.Commit();
+                ts = null;
             }
         }
 
@@ -158,6 +159,7 @@ namespace oto200d
             if (ts != null)
             {
                 ts.Rollback();
+                ts = null;
             }
         }
 
@@ -327,6 +329,7 @@ namespace oto200d
             DbCommand statement;
 
             statement = conn.CreateCommand();
+            statement.Transaction = ts as DbTransaction;
             mPr operation = aSentence.B().O();
 
             string sql;
@@ -453,11 +456,12 @@ namespace oto200d
                 conn.Close();
             }
 
-            // The transaction is disposed after the connection is closed, but ts keeps its
-            // reference, so Vb or Vp can still reach it afterwards.
+            // The transaction is disposed after the connection is closed, and ts is cleared so
+            // Vb or Vp cannot reach it afterwards.
             if (ts != null)
             {
                 ts.Dispose();
+                ts = null;
             }
         }
 
