@@ -1178,11 +1178,11 @@ namespace ConnectionProperties
 					try
 					{
 						verifyResult = CryptoFactory.VerifyCertificateChain(this.serverHostKey, new NodeList(), "", "", 0, "", "", chainError, chainInfo);
+						accept[0] = verifyResult == 0;
 					}
 					catch (System.Exception)
 					{
 					}
-					accept[0] = verifyResult == 0;
 
 					if (!StringUtil.IsNullOrEmpty(chainInfo[0]))
 					{
@@ -2474,7 +2474,7 @@ namespace ConnectionProperties
 				byte[] caModulus = caReader.ReadBlob(); // CAKey Modulus
 
 				long now = StringUtil.CurrentUnixTime();
-				if (!(now >= validAfter && now <= validBefore))
+				if (!((ulong)now >= (ulong)validAfter && (ulong)now <= (ulong)validBefore))
 				{
 					CollectionUtil.Put(result, "Result", "False");
 					LogInfo("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
@@ -2490,7 +2490,9 @@ namespace ConnectionProperties
 					string signatureType = caReader.ReadString();
 					byte[] signature = caReader.ReadBlob();
 
-					byte[] digest = RsaCipher.Hash("SHA1", signedData);
+					string hashName = StringUtil.EqualsIgnoreCase(signatureType, "rsa-sha2-512") ? "SHA512" :
+						(StringUtil.EqualsIgnoreCase(signatureType, "rsa-sha2-256") ? "SHA256" : "SHA1");
+					byte[] digest = RsaCipher.Hash(hashName, signedData);
 					System.Security.Cryptography.RSAParameters parameters = new System.Security.Cryptography.RSAParameters
 					{
 						Exponent = caExponent,
@@ -2498,7 +2500,7 @@ namespace ConnectionProperties
 					};
 					RsaCipher verifier = new RsaCipher();
 					verifier.ImportParameters(parameters);
-					if (!verifier.VerifyHash(signature, digest, "SHA1"))
+					if (!verifier.VerifyHash(signature, digest, hashName))
 					{
 						LogInfo("Failed to verify signed host key.");
 						CollectionUtil.Put(result, "Result", "False");
