@@ -545,17 +545,18 @@ namespace galdavo
 					}
 				}
 
-				// Only a table that passes blE.c is read up front; a read failure leaves rs null,
-				// and RunQuery then skips the nested row setup.
-				ok = blE.c(table.A());
+				// Only a table that passes blE.c is read up front; a read failure is reported as an
+				// Fm error.
+				ok = table != null && blE.c(table.A());
 				if (ok)
 				{
 					try
 					{
 						rs = storage.M(table);
 					}
-					catch (System.Exception)
+					catch (System.Exception e)
 					{
+						throw new Fm("Couchbase", "Could not open source table: " + xF.Pi(e), e);
 					}
 				}
 			}
