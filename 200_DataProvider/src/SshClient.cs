@@ -2217,7 +2217,7 @@ namespace DataProvider
         String caKeyType = caReader.ReadString();
         byte[] caExponent = caReader.ReadBlock(), caModulus = caReader.ReadBlock();
         long now = StringHelper.d();
-        if (now < validAfter || now > validBefore)
+        if ((ulong)now < (ulong)validAfter || (ulong)now > (ulong)validBefore)
         {
           LogInfo("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
           SystemUtils.SyncSet(result, "Result", "False");
@@ -2232,13 +2232,14 @@ namespace DataProvider
           byte[] signatureBlob = reader.ReadBlock();
           caReader = new PacketBuffer(signatureBlob);
           String signatureType = caReader.ReadString();
-          byte[] signature = caReader.ReadBlock(), hash = CryptoFacade.ComputeHashOneShot("SHA1", signedData);
+          String hashName = "rsa-sha2-512".Equals(signatureType) ? "SHA512" : ("rsa-sha2-256".Equals(signatureType) ? "SHA256" : "SHA1");
+          byte[] signature = caReader.ReadBlock(), hash = CryptoFacade.ComputeHashOneShot(hashName, signedData);
           RSAParameters parameters = new RSAParameters();
           parameters.Exponent = caExponent;
           parameters.Modulus = caModulus;
           CryptoFacade crypto = new CryptoFacade();
           crypto.ImportRsaParameters(parameters);
-          if (!crypto.RsaVerifyHash(signature, hash, "SHA1"))
+          if (!crypto.RsaVerifyHash(signature, hash, hashName))
           {
             LogInfo("Failed to verify signed host key.");
             SystemUtils.SyncSet(result, "Result", "False");
