@@ -2902,7 +2902,7 @@ namespace ConnectionProperties {
 				now = StringUtil.P();
 				// A certificate outside its validity window is marked invalid, and its signature
 				// is not checked.
-				if (now < validAfter || now > validBefore)
+				if ((ulong)now < (ulong)validAfter || (ulong)now > (ulong)validBefore)
 				{
 					LogInfo("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
 					SystemUtil.SyncSet(result, "Result", "False");
@@ -2915,12 +2915,14 @@ namespace ConnectionProperties {
 					byte[] signedData = packet.tx(signedLength);
 					byte[] signatureBlob = packet.R();
 					caPacket = new SshPacket(signatureBlob);
-					caPacket.w();
+					string signatureType = caPacket.w();
 					byte[] signature = caPacket.R();
 					byte[] digest;
-					// The CA signature is checked as an SHA1 RSA signature over the certificate
-					// bytes before the signature field.
-					digest = CipherEngine.c("SHA1", signedData);
+					// The CA signature is checked as an RSA signature over the certificate bytes before
+					// the signature field, with the hash its type names (SHA1, SHA256 or SHA512).
+					string hashName = "rsa-sha2-512".Equals(signatureType) ? "SHA512" :
+						("rsa-sha2-256".Equals(signatureType) ? "SHA256" : "SHA1");
+					digest = CipherEngine.c(hashName, signedData);
 					
 					System.Security.Cryptography.RSAParameters parameters = new System.Security.Cryptography.RSAParameters();
 					parameters.Exponent = caExponent;
@@ -2928,7 +2930,7 @@ namespace ConnectionProperties {
 					CipherEngine verifier = new CipherEngine();
 					verifier.R(parameters);
 					bool valid;
-					valid = verifier.c(signature, digest, "SHA1");
+					valid = verifier.c(signature, digest, hashName);
 					if (!valid)
 					{
 						LogInfo("Failed to verify signed host key.");
