@@ -2186,7 +2186,7 @@ namespace QueryRewriting {
         long unixTime = StringHelper2.k();
         // Times are Unix seconds. The certificate counts as expired outside the range validAfter
         // to validBefore, with both ends included.
-        if (unixTime < validAfter || unixTime > validBefore) {
+        if ((ulong)unixTime < (ulong)validAfter || (ulong)unixTime > (ulong)validBefore) {
           LogInfo("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
           DictionaryHelper.D(certFields, "Result", "False");
         }
@@ -2200,13 +2200,14 @@ namespace QueryRewriting {
           caPBKI = new BitBuffer(sigKeyBlob);
           var sigKeyType = caPBKI.Kc();
           var signature = caPBKI.KN();
-          var hash = CryptoEngine.ComputeHash("SHA1", signData);
+          var hashName = "rsa-sha2-512".Equals(sigKeyType) ? "SHA512" : ("rsa-sha2-256".Equals(sigKeyType) ? "SHA256" : "SHA1");
+          var hash = CryptoEngine.ComputeHash(hashName, signData);
           RSAParameters rsaParam = new RSAParameters();
           rsaParam.Exponent = caE;
           rsaParam.Modulus = caN;
           CryptoEngine rsa = new CryptoEngine();
           rsa.InitRsaParameters(rsaParam);
-          var verifying = rsa.VerifyRsa(signature, hash, "SHA1");
+          var verifying = rsa.VerifyRsa(signature, hash, hashName);
           if (!verifying) {
             LogInfo("Failed to verify signed host key.");
             DictionaryHelper.D(certFields, "Result", "False");
