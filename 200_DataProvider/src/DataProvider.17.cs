@@ -533,6 +533,7 @@ namespace DataProvider {
       IntPtr[] phRecip = new IntPtr[processor.EncryptionCertificates.GetCount()];
       int nCerts = 0;
 
+      try {
       for (int i = 0; i < processor.EncryptionCertificates.GetCount(); i++) {
         // Empty certificate entries are skipped and leave a zero handle in their slot, so phRecip
         // keeps the same indexes as the list.
@@ -577,6 +578,15 @@ namespace DataProvider {
         nsoftware.Sys.Internal.Public.SystemCrypto.EncryptData(StringHelper.wr(processor.CipherAlgorithmName), data, phRecip, processor.KeySize, smimeCryptProv);
 
       return encrypted;
+      }
+      finally {
+        smimeCryptProv.Release();
+        for (int i = 0; i < phRecip.Length; i++) {
+          if (phRecip[i] != IntPtr.Zero) {
+            nsoftware.Sys.Internal.Public.WinSSL.CertFreeCertificateContext(phRecip[i]);
+          }
+        }
+      }
     }
 
     private void DecryptContent(byte[] encrypted, System.IO.Stream output) {
