@@ -667,7 +667,7 @@ namespace SalesforceConnector
 
         /// <summary>
         /// state is passed through as the explicit table name. NULLS FIRST or NULLS LAST is
-        /// appended after each item, even an item that wrote nothing.
+        /// appended after each item that wrote something.
         /// </summary>
         public string BuildOrderBy(string state)
         {
@@ -680,8 +680,9 @@ namespace SalesforceConnector
                 {
                     foreach (IReportSortItem item in orderByAPItem)
                     {
+                        int lengthBefore = orderByList.GetLength();
                         WriteOrderItem(item, orderByList, state);
-                        if (item.HasNullsOrder())
+                        if (item.HasNullsOrder() && orderByList.GetLength() > lengthBefore)
                         {
                             orderByList.Append(" NULLS ").Append(item.IsNullsFirst() ? "FIRST" : "LAST");
                         }
