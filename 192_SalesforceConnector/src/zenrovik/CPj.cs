@@ -1582,8 +1582,9 @@ namespace zenrovik
 						while (orderEnumerator.MoveNext())
 						{
 							hLT order = orderEnumerator.Current;
+							int lengthBefore = builder.R();
 							this.b(order, builder, table);
-							if (order.m())
+							if (order.m() && builder.R() > lengthBefore)
 							{
 								builder.yk(" NULLS " + (order.Q() ? "FIRST" : "LAST"));
 							}
