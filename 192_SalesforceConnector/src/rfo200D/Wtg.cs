@@ -1089,8 +1089,9 @@ namespace rfo200D {
 					XUp<Xtp> pa = cg.Sx();
 					foreach (Xtp ss in pa.s()) {
 						XAX co = (XAX) ss.A();
+						int lengthBefore = wqf.L();
 						E(ss, wqf, uc);
-						if (ss.h()) {
+						if (ss.h() && wqf.L() > lengthBefore) {
 							wqf.dV(" NULLS " + (ss.X() ? "FIRST" : "LAST"));
 						}
 					}
