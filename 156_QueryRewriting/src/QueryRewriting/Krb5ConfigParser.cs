@@ -169,6 +169,7 @@ namespace QueryRewriting
 							this.inVariable = false; 
 							break; 
 						} 
+						this.buffer.k(0); 
 						this.EndSection(); 
 						this.state = 2; 
 						break; 
