@@ -312,6 +312,7 @@ namespace InProcessKB
                         }
                         else
                         {
+                            bufferObj.v(0);
                             OnEndOfSection(); // End of a block.
                             state = 2;
                         }
