@@ -190,6 +190,7 @@ internal sealed class ProfileParser : ICharWriter {
             buffer.NM(ch);
             inTemplate = false;
           } else {
+            buffer.W(0);
             OnSectionEnd();
             state = 2;
           }
