@@ -100,7 +100,7 @@ namespace QueryRewriting
                                 break;
                             }
                             host.K(S());
-                            if (GetFileName().Length > 0)
+                            if (GetOutputStream() == null && GetFileName().Length > 0)
                             {
                                 fileOutput = new FileOutput(GetFileName());
                             }
