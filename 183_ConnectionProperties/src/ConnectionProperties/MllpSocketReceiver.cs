@@ -141,7 +141,7 @@ public  override void receiveData(byte[] data, bool last)
                     else
                     {
                         this.host.g(base.R());
-                        ok = this.GetFileName().Length > 0;
+                        ok = this.GetOutputStream() == null && this.GetFileName().Length > 0;
                         if(ok)
                         {
                             this.fileSink  = new FileOutputSink(this.GetFileName() );
