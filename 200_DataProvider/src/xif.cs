@@ -628,7 +628,7 @@ namespace DataProvider {
 							pos = pos + 4;
 						} else {
 							NotifyBlockEnd();
-							if (GetFileName().Length > 0) {
+							if (GetOutputStream() == null && GetFileName().Length > 0) {
 								fileStream = new FileWriteStream(GetFileName());
 							}
 							pos += 1;
@@ -929,7 +929,7 @@ namespace DataProvider {
 							pos = pos + 4;
 						} else {
 							server.NotifyPeerGone(base.GetName());
-							if (GetFileName().Length > 0) {
+							if (GetName() == null && GetFileName().Length > 0) {
 								fileStream = new FileWriteStream(GetFileName());
 							}
 							pos += 1;
