@@ -997,6 +997,7 @@ StorePayload(output.M());
 protected internal override void DecodeFields()
 {
 VarIntBuffer inO = new VarIntBuffer(payload);
+qpackMaxBlockedStreams = 0;
 int pos = 0;
 while (pos < payload.Length)
 {
