@@ -305,8 +305,9 @@ namespace DataProvider
         protected internal override void ParsePayload()
         {
             PacketBuffer3 stream = new PacketBuffer3(this.payload);
+            this.qpackBlockedStreams = 0;
             // Every identifier and value pair is read. Fields for settings that are absent keep
-            // their defaults.
+            // their defaults, except blocked streams, which reads as 0.
             while (stream.RemainingCount() > 0)
             {
             long first = stream.ReadVarInt();
