@@ -67,11 +67,12 @@ namespace QueryEngine
 
 		/// <summary>
 		/// Every identifier/value pair in the payload is read; settings that are absent keep
-		/// their defaults.
+		/// their defaults, except blocked streams, which reads as 0.
 		/// </summary>
 		protected internal override void ReadPayload()
 		{
 			QuicBuffer kz = new QuicBuffer(this.payload);
+			this.qpackMaxBlockedStreams = 0L;
 			int pos = 0;
 			while (pos < this.payload.Length)
 			{
