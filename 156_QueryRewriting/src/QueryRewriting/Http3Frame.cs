@@ -344,6 +344,7 @@ namespace QueryRewriting
         protected internal override void DecodeBody()
         {
             PacketWriter src = new PacketWriter(this.PayloadBytes);
+            this.qpackBlockedStreams = 0;
 
             // Parse every setting in the frame
             while (((BitBuffer)src).F() > 0)
