@@ -74,7 +74,7 @@ namespace EvdeFen.Raldebex.ExcelOnline {
 						limit = ClampRowCount(limit + offset);
 						rowRange = offset + ":" + limit;
 					} else if (offset > 0) {
-						rowRange = offset + tableInfo.GetProperty("other:RowCount");
+						rowRange = offset + ":" + tableInfo.GetProperty("other:RowCount");
 					} else if (limit > 0) {
 						rowRange = "A" + headerIndex + ":" + column.GetProperty("other:lastcolumn") + ClampRowCount(headerIndex + limit);
 					}
