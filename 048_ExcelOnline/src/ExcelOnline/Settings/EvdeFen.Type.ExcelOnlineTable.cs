@@ -87,7 +87,7 @@ namespace ExcelOnline.Settings {
             range = offsetLen + ":" + rangeLen;
           }
           else if (offsetLen > 0) {
-            range = "" + offsetLen + Sheet.GetProperty("other:RowCount");
+            range = "" + offsetLen + ":" + Sheet.GetProperty("other:RowCount");
           }
           else if (rangeLen > 0) {
             range = "A" + HeaderRowIndex + ":" + table.GetProperty("other:lastcolumn") + GetMaxRange(HeaderRowIndex + rangeLen);
