@@ -233,7 +233,7 @@ namespace ks230A {
             return true;
         }
         protected virtual int Ah(XMP other) {
-            int result = GetHashCode() - other.GetHashCode();
+            int result = GetHashCode().CompareTo(other.GetHashCode());
             return result;
         }
         public virtual int rO(XMP other, Xoe context) {
