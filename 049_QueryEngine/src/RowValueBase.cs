@@ -304,8 +304,7 @@ namespace QueryEngine
 
 		protected virtual int CompareHash(IValue other)
 		{
-			// Integer subtraction can overflow for far-apart hash codes and flip the sign.
-			return GetHashCode() - other.GetHashCode();
+			return GetHashCode().CompareTo(other.GetHashCode());
 		}
 
 		/// <summary>
