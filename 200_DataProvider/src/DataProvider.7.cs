@@ -239,9 +239,7 @@ internal abstract class ExprListNode : ValueSequence, IBaseNode, IExpression, IM
         return a;
     }
     protected virtual int CompareHash(IElement a) {
-    	// Subtracting two hash codes can overflow and wrap, so only whether the result is zero is
-    	// dependable here, not its sign.
-    	return this.GetHashCode() - a.GetHashCode();
+    	return this.GetHashCode().CompareTo(a.GetHashCode());
     }
     public virtual int CompareTo(IElement a, ICompilationContext c) {
         int ab;
