@@ -433,13 +433,13 @@ namespace rfo200D
         {
           if (index == 0)
           {
-            resultId = strArray2[0];
+            resultId = Dz.hl(strArray2[1], ",")[0];
             this.parameters.bu("resultid", resultId);
             this.parameters.bu("jobid", strArray1[0]);
             this.parameters.bu("batchid", Dz.gv(str1, "Results", ""));
           }
           else
-            str2 += str2.Length == 0 ? "Results" + str1 + "|" + strArray2[index] : "," + strArray2[index];
+            str2 += str2.Length == 0 ? "Results" + str1 + "|" + Dz.hl(strArray2[1], ",")[index] : "," + Dz.hl(strArray2[1], ",")[index];
         }
         // The text removed from the token is either the leading id plus a comma, when more ids
         // follow, or the whole "Results<batch>|<id>" segment when this was the last id.
