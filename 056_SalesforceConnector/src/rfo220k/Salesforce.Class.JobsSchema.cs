@@ -881,14 +881,14 @@ namespace rfo220k {
 				string[] resultIds = Htv.oX(results[1], ",");
 				for (i = 0; i < resultIds.Length; i++) {
 					if (i == 0) {
-						resultId = results[0];
+						resultId = resultIds[0];
 						this.parameters.dE("resultid", resultId);
 						this.parameters.dE("jobid", parts[0]);
 						this.parameters.dE("batchid", Htv.vJ(resultsKey, "Results", ""));
 						continue;
 					}
 
-					remaining += (remaining.Length == 0 ? "Results" + resultsKey + "|" + results[i] : "," + results[i]);
+					remaining += (remaining.Length == 0 ? "Results" + resultsKey + "|" + resultIds[i] : "," + resultIds[i]);
 				}
 				consumed = remaining.Length > 0 ? resultId + "," : "Results" + resultsKey + "|" + resultId;
 				nextPage = Htv.vJ(nextPage, consumed, "");
@@ -932,7 +932,7 @@ namespace rfo220k {
 							continue;
 						}
 
-						remaining += (remaining.Length == 0 ? "Results" + batchId + ";" + results.T(i) : "," + results.T(i));
+						remaining += (remaining.Length == 0 ? "|Results" + batchId + ";" + results.T(i) : "," + results.T(i));
 					}
 					break;
 				}
@@ -947,7 +947,7 @@ namespace rfo220k {
 				// pending, then appends the unused result ids.
 				builder.IG(builder.e() == 0 ? jobId + "|Batches" + entry : "," + entry);
 			}
-			builder.IG(remaining);
+			builder.IG(builder.e() == 0 && remaining.Length > 0 ? jobId + remaining : remaining);
 			return builder.ToString();
 		}
 		
