@@ -35,7 +35,7 @@ namespace SelneVio {
                         v = this._context.GetXlTimeSeparator() ?? "";
                         break;
                     case DateTimeTokenType.Constant:
-                        v = ("'" + token.Value + "'");
+                        v = ("\"" + token.Value + "\"");
                         break;
                     default:
                         v = token.Value;
