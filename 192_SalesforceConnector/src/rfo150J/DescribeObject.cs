@@ -200,10 +200,10 @@ namespace rfo150J
         
         public void DataBuilderRun(RunData d)
         {
-            // Fields are filtered only when a fieldname list is given. The match is on a substring
-            // of the whole list, without regard to case, so "Name" also matches a list holding
-            // "AccountName".
-            if (Util.IsValid(this.fields) && !Strings.UCase(this.fields).Contains(Strings.UCase(d.St().GetAttr("name"))))
+            // Fields are filtered only when a fieldname list is given. Each name in the comma list
+            // is compared whole, without regard to case, so "Name" does not match "AccountName".
+            if (Util.IsValid(this.fields) && !Array.Exists(this.fields.Split(','),
+                f => string.Equals(f.Trim(), d.St().GetAttr("name"), StringComparison.OrdinalIgnoreCase)))
             {
                 return;
             }
