@@ -475,6 +475,10 @@ namespace QueryRewriting
                                         string digestChallenge = digestClient.pS(this.userName, this.password, this.authorizationIdentity);
                                         digestChallenge = digestChallenge.Replace("\r\n", "");
                                         this.SendCommand(digestChallenge);
+                                        if (this.H.StartsWith("+ ", StringComparison.Ordinal))
+                                        {
+                                            this.SendCommand("");
+                                        }
                                         break;
                                     }
                                     case 6:
@@ -754,10 +758,15 @@ namespace QueryRewriting
         private void ReadGreeting()
         {
             this.SendCommand(null);
-            // The APOP timestamp is everything from the first "<" in the greeting. null means none
-            // was offered.
+            // The APOP timestamp runs from the first "<" in the greeting to the following ">", or to
+            // the end if there is none. null means none was offered.
             int openBracket = this.H.IndexOf("<", StringComparison.Ordinal);
+            int closeBracket = openBracket > -1 ? this.H.IndexOf(">", openBracket, StringComparison.Ordinal) : -1;
             if (openBracket > -1) { this.apopTimestamp = StringHelper.SD(this.H, openBracket); }
+            if (closeBracket > -1)
+            {
+                this.apopTimestamp = this.H.Substring(openBracket, closeBracket - openBracket + 1);
+            }
         }
         private string ComputeApopDigest()
         {
