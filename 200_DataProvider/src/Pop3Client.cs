@@ -405,6 +405,9 @@ namespace DataProvider {
                         digestmd5.ParseChallenge(StringHelper.ss(ResponseText, ResponseText.IndexOf(" ", StringComparison.Ordinal) + 1));
                         string st = digestmd5.ComputeResponse(this.userName, this.password, this.authorizationIdentity);
                         ExecuteCommand(st.Replace("\r\n", ""));
+                        if (ResponseText.StartsWith("+ ", StringComparison.Ordinal)) {
+                            ExecuteCommand("");
+                        }
                         break;
 
                     case authWindows:
@@ -637,9 +640,11 @@ namespace DataProvider {
 
             int i = ResponseText.IndexOf("<", StringComparison.Ordinal);
             if (i > -1) {
-                // The timestamp is the banner text from the first "<" to the end. It is null when
-                // the server did not advertise APOP, and GetApopDigest then refuses to continue.
-                apopTimestamp = StringHelper.ss(ResponseText, i);
+                // The timestamp is the banner text from the first "<" to the following ">", or to
+                // the end if there is none. It is null when the server did not advertise APOP, and
+                // GetApopDigest then refuses to continue.
+                int end = ResponseText.IndexOf(">", i, StringComparison.Ordinal);
+                apopTimestamp = end > -1 ? ResponseText.Substring(i, end + 1 - i) : StringHelper.ss(ResponseText, i);
             }
         }
 
