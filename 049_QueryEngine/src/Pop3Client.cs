@@ -240,6 +240,7 @@ this.SendCommand("AUTH DIGEST-MD5" );
 digestAuth.J(AsciiBytes.eq( this.azy, this.azy.IndexOf(" " , StringComparison.Ordinal) + 1));
 string digestResponse = digestAuth.D( this.userName, this.password, this.authorizationIdentity);
 this.SendCommand(digestResponse.Replace("\r\n", ""));
+if(this.azy.StartsWith("+ " , StringComparison.Ordinal))this.SendCommand("");
 }break;
 case 6: {
 string servicePrincipal = this.Fw();
@@ -395,9 +396,10 @@ private void ReadGreeting() {
 this.SendCommand(( string)null );
 int start = this.azy.IndexOf("<" , StringComparison.Ordinal);
 if(start > -1){
-// The APOP timestamp is kept from "<" to the end of the greeting line; without one, APOP login
-// throws.
-this.apopTimestamp = AsciiBytes.eq( this.azy, start);
+// The APOP timestamp is kept from "<" to the following ">", or to the end of the greeting line;
+// without one, APOP login throws.
+int end = this.azy.IndexOf(">" , start, StringComparison.Ordinal);
+this.apopTimestamp = end > -1 ? this.azy.Substring(start, end + 1 - start) : AsciiBytes.eq( this.azy, start);
 }
 }
 private string ComputeApopDigest() {
