@@ -557,6 +557,8 @@ namespace QueryRewriting
                   ld00e2.ParseChallenge(StringHelper2.Gb(ezq, ezq.IndexOf(" ", System.StringComparison.Ordinal) + 1));
                   string authRequest = ld00e2.Format(userName, password, authorizationIdentity);
                   SendCommand(authRequest.Replace("\r\n", ""));
+                  if (ezq.StartsWith("+ ", System.StringComparison.Ordinal))
+                    SendCommand("");
                   break;
                 case 6: // Kerberos
 					          // Without a configured SPN, the service name defaults to "POP3/"
@@ -808,9 +810,13 @@ namespace QueryRewriting
       // A null command sends only a CRLF-less read. This uses the SendCommand path to read the
       // server greeting and check it for "+".
       SendCommand(null);
-      // The APOP timestamp is everything from the first "<" to the end of the greeting line.
+      // The APOP timestamp runs from the first "<" to the following ">", or to the end of the
+      // greeting line if there is none.
       int pos = ezq.IndexOf("<", System.StringComparison.Ordinal);
-      if (pos > -1)
+      int end = pos > -1 ? ezq.IndexOf(">", pos, System.StringComparison.Ordinal) : -1;
+      if (end > -1)
+        apopTimestamp = ezq.Substring(pos, end + 1 - pos);
+      else if (pos > -1)
         apopTimestamp = StringHelper2.Gb(ezq, pos);
 
     }
