@@ -384,6 +384,10 @@ namespace ConnectionProperties
 									digestAuth.F(StringUtil.DB(est, est.IndexOf(" ", StringComparison.Ordinal) + 1));
 									digestResponse = digestAuth.pC(user, password, authorizationIdentity);
 									SendCommand(digestResponse.Replace("\r\n", ""));
+									if (est.StartsWith("+ ", StringComparison.Ordinal))
+									{
+										SendCommand("");
+									}
 									break;
 								case 6:  //KERBEROS (GSSAPI/Negotiate)
 									servicePrincipal = JS();
@@ -622,12 +626,14 @@ namespace ConnectionProperties
 		private void ReadGreeting()
 		{
 			SendCommand((string) null);
-			// The APOP timestamp starts at the first "<" of the greeting and runs to the end of
-			// the line. If there is no "<", it stays null and APOP throws.
+			// The APOP timestamp starts at the first "<" of the greeting and runs to the following
+			// ">", or to the end of the line if there is none. If there is no "<", it stays null
+			// and APOP throws.
 			int start = est.IndexOf("<", System.StringComparison.Ordinal);
 			if (start > -1)
 			{
-				apopTimestamp = StringUtil.DB(est, start);
+				int end = est.IndexOf(">", start, System.StringComparison.Ordinal);
+				apopTimestamp = end > -1 ? est.Substring(start, end + 1 - start) : StringUtil.DB(est, start);
 			}
 		}
 
