@@ -38,6 +38,7 @@ namespace SalesforceConnector {
                         if (!(SafeStringUtil.Pd(eClient.Gk("packageNames")) && !SafeStringUtil.yH(eClient.Gk("SinglePackage"), false))) {
                             throw ErrorMessages.CreateException("", "When setting 'SpecificFiles' parameter, 'PackageNames' must be set to null and 'SinglePackage' must be set to true.", new object[0]);
                         }
+                        sbMessage.GD("<specificFiles>").GD(eClient.Gk("specificFiles")).GD("</specificFiles>");
                     }
 
                     sbMessage.GD(BuildUnpackagedXml(ReadManifestTypes(eClient.Gk("ManifestLocation")), connection.sG("apiversion")));
