@@ -165,8 +165,9 @@ class xWZ : xWV, VI {
 
     private string GetAcrossKey(string repeatPath) {
       if (repeatPath != null && repeatPath.StartsWith("/json/factMap/")) {
-        // Takes the text after "!". For example, "/json/factMap/0_1!2" gives "2".
-        return xxQ.S(repeatPath, repeatPath.IndexOf("!") + 1);
+        // Takes the text after "!" without a trailing slash. For example, "/json/factMap/0_1!2/" gives "2".
+        int end = repeatPath.EndsWith("/") ? repeatPath.Length - 1 : repeatPath.Length;
+        return xxQ.V(repeatPath, repeatPath.IndexOf("!") + 1, end);
       }
 
       return null;
