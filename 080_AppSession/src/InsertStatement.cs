@@ -52,8 +52,9 @@ namespace	App.Session
 			}
 			else
 			{
-				// Get value list.
-				ParseValues( parser );
+				// Get value list; DEFAULT VALUES has none.
+				if ( !bdl )
+					ParseValues( parser );
 				// A VALUES form must end after the closing parenthesis.
 				Q( parser );
 			}
