@@ -397,6 +397,7 @@ namespace ConnectionProperties {
 				return;
 			}
 
+			bool acquired = false;
 			try {
 				// Serializes preparations so slot indices are handed out in order.
 				lock (threads) {
@@ -410,6 +411,7 @@ namespace ConnectionProperties {
 							return;
 						}
 					}
+					acquired = true;
 
 					// Wait until the slot is free
 					while (t.State == 1) {
@@ -443,6 +445,9 @@ namespace ConnectionProperties {
 				}
 			} catch (Exception e) {
 				HandleException(e);
+				if (acquired) {
+					semaphore.Release(1);
+				}
 				throw new ProviderException("", ExceptionHelper.u(e), e);
 			}
 		}
