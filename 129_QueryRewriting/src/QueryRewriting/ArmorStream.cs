@@ -728,11 +728,12 @@ namespace QueryRewriting
 						}
 						kuText.z(Len.DR("-----BEGIN "));
 						armorType = 0;
-						// The loop stops at the first title the line starts with. Index 3 and 4
-						// share the "PART " title, so both land on 3 here and are split just
-						// below. If nothing matches, armorType reaches 7 and the header is
-						// rejected.
-						while (armorType < 7 && !kuText.Di(GetArmorTitle(armorType)))
+						// The loop stops at the first title the line starts with, passing over 0
+						// when the line has the "PART " title. Index 3 and 4 share that title, so
+						// both land on 3 here and are split just below. If nothing matches,
+						// armorType reaches 7 and the header is rejected.
+						while (armorType < 7 && (!kuText.Di(GetArmorTitle(armorType)) ||
+							(armorType == 0 && kuText.Di(GetArmorTitle(3)))))
 						{
 							armorType++;
 						}
