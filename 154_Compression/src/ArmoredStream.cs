@@ -919,7 +919,7 @@ namespace Compression
                     blockKind = 0;
                     while (blockKind < 7)
                     {
-                        flag = !line.X(GetBlockTitle(blockKind));
+                        flag = !line.X(GetBlockTitle(blockKind)) || (blockKind == 0 && line.X(GetBlockTitle(3)));
                         if (!flag)
                         {
                             // "PART " has two kinds. A title that contains "/" after the prefix is
