@@ -1501,7 +1501,8 @@ namespace DataProvider
 							for (m_type = 0; m_type < 7; m_type++)
 							{
 
-								isNull = !(head.NC(GetBlockName(m_type)));
+								isNull = !(head.NC(GetBlockName(m_type))) ||
+									(m_type == ArmorMessage && head.NC(GetBlockName(ArmorMessagePartOf)));
 
 
 								if (!isNull)
