@@ -476,6 +476,7 @@ namespace QueryEngine
         private void StartPage(System.String msg)
         {
             if (StringUtil.IsNullOrEmpty(msg)) return;
+            bool acquired = false;
             try
             {
                 // Locking on slots serialises StartPage calls, so writeIndex and slot claims stay
@@ -489,6 +490,7 @@ namespace QueryEngine
                     {
                         if (closing) return;
                     }
+                    acquired = true;
                     while (resource.state == 1)
                     {
                         lock (resource)
@@ -515,6 +517,7 @@ namespace QueryEngine
             catch (Exception e)
             {
                 LogError(e);
+                if (acquired) semaphore.Release(1);
                 // Every failure is rethrown as a CdcException with an empty code. RunWorker
                 // catches it and stops the worker.
                 throw new CdcException("", ExceptionFormatter.GetMessage(e), e);
