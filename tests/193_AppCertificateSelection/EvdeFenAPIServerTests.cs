@@ -118,6 +118,23 @@ namespace Backend.Tests.EvdeFenAPIServerProgram
             again.Dispose();
         }
 
+        // Saving the authentication rewrites each restrict tag of api.rsc; its other attributes
+        // keep their quotes, so the next save finds the tag again.
+        [Fact]
+        public void SavingRewritesTheRestrictTagsOfApiRsc()
+        {
+            string rsc = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(rsc, "<rsb:restrict user=\"old\" methods=\"GET,POST\" role=\"r\"/>");
+                for (int save = 0; save < 2; save++)
+                    Call(typeof(ServerOptionsForm), null, "UpdateApiRsc",
+                        rsc, new List<string> { "bob" }, new List<string>(), false);
+                Assert.Equal("<rsb:restrict user=\"bob\" methods=\"GET,POST\" role=\"melmetro_admin\"/>", File.ReadAllText(rsc));
+            }
+            finally { File.Delete(rsc); }
+        }
+
         // A lone .2qb file given to the window (as the restart hands it on) is imported once the
         // user agrees: the gateway is enabled with the file's SSH settings.
         [Fact]
