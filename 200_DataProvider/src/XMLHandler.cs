@@ -1504,6 +1504,11 @@ namespace DataProvider
 
 				SkipWhitespace();
 
+				if (IsEnd())
+				{
+					return null;
+				}
+
 				char c = ReadChar();
 
 				if (c == '\'')
