@@ -1425,6 +1425,11 @@ namespace DataProvider
 					LogInfo("Successfully sent " + BytesSent() + " leftover bytes; " + pendingBytes.Length() + " bytes still remain.");
 					writeState = 1;
 				}
+				else if (ex.U() == 135)
+				{
+					pendingBytes.AppendRange(data, 0, data.Length);
+					writeState = 1;
+				}
 				throw;
 			}
 		}
