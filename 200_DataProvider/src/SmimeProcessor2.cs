@@ -1512,7 +1512,7 @@ namespace DataProvider {
 				decoder.SetSignerCertificates(BuildCertificateList());
 				decoder.SetCheckRevocation(this.verifyCertChain);
 				
-				decoder.ProcessMimeStream(FormatSettingsLines(InternalHeaders), inputStream);
+				decoder.ProcessMimeStream(this.GetHeaders(), inputStream);
 				SetInternalHeaders(decoder.GetOriginalHeaders());
 				SignerCertificate = decoder.GetVerifierCertificate();
 				VerifiedCertificates = decoder.GetSignerCertList();
