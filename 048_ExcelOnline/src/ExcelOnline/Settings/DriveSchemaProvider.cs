@@ -221,6 +221,7 @@ namespace ExcelOnline.Settings {
                     if (ValueHelper.kV(Context.UZ().lB("BaseSchemaName"))) {
                         Context.Dr("BaseSchemaName", basename);
                     }
+                    schemaNameCounts.n(basename, 0);
                 }
             }
 
