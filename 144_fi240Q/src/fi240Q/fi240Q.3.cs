@@ -494,6 +494,7 @@ namespace fi240Q
 						{
 							AttachResult(queries.US(0), metadataResult);
 							this.results.Add(metadataResult);
+							metadataResult = null;
 						}
 						else
 						{
