@@ -96,6 +96,11 @@ namespace SapConnector
 			if (tokens.p().Equals("HAVING"))
 			{
 				ParseHaving(tokens);
+				if (tokens.p().Equals("ORDER") && !orderBy)
+				{
+					ParseOrderBy(tokens, subquery);
+					orderBy = true;
+				}
 			}
 			if (tokens.p().Equals("LIMIT"))
 			{
