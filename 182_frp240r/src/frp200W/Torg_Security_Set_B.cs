@@ -1031,6 +1031,7 @@ internal sealed class JTk : lV
                     }
                     if ('}' == ch)
                     {
+                        this.buffer.t(0);
                         this.OnSectionEnd();
                         this.state = 2;
                         break;
