@@ -142,7 +142,7 @@ namespace QueryEngine
 				// field. The chain field only replaces the original binding target.
 				for (var w = chain.Count() - 1; w >= 1; w--)
 				{
-					var next = chain.Get(w);
+					var next = w == chain.Count() - 1 ? chain.Get(w) : result;
 					var previous = chain.Get(w - 1);
 					var link = previous.GetTableRef();
 					previous = new QueryField(previous.GetSchemaName(), previous.GetTableName(), previous.GetColumnName(), previous.GetAlias(), new Binding(link.GetJoinType(), next, link.GetCondition(), link.IsNatural(), link.IsLateral()), previous.GetParentField(), previous.GetNestedQuery(), previous.GetGroupSpec(), previous.GetAggregateSpec(), previous.GetSortSpec());
