@@ -605,15 +605,17 @@ namespace sybeLio
 				}
 
 				// Metadata is looked up only when the target table passes hCD.a. Lookup failures
-				// are ignored, which leaves tableMetadata null and skips the column mapping later.
-				if (hCD.a(targetTable.V()))
+				// are reported as ODBCException.
+				if (targetTable != null && hCD.a(targetTable.V()))
 				{
 					try
 					{
 						tableMetadata = metadata.a(targetTable);
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						throw new ODBCException("Couchbase",
+							"Could not open source table: " + InternalUtils.vB(ex), ex);
 					}
 				}
 			}
