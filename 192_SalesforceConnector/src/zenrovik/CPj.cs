@@ -2393,6 +2393,10 @@ namespace zenrovik
 						builder.yk(", ");
 					}
 					this.BuildFunctionArgument(function.t().Y(index), builder);
+					if (builder.R() == 0 && this.dhs)
+					{
+						return;
+					}
 				}
 				builder.yk(")");
 			}
