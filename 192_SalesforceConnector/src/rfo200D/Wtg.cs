@@ -1704,6 +1704,9 @@ namespace rfo200D {
 						sg15.dV(", ");
 					}
 					AppendFunctionArgument(js.E().U(i), sg15);
+					if (sg15.L() == 0 && M) {
+						return;
+					}
 				}
 				sg15.dV(")");
 			}
