@@ -472,6 +472,10 @@ namespace SalesforceConnector
                     strBuilder.Append(", ");
                 }
                 this.WriteArgument(funcExpr.GetArguments().Get(i), strBuilder);
+                if (strBuilder.GetLength() == 0 && isSelectStatement)
+                {
+                    return;
+                }
             }
 
             strBuilder.Append(")");
