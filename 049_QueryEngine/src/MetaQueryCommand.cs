@@ -91,9 +91,9 @@ namespace QueryEngine
 			ConnectionOptions2 session = this.j.HU().C().L();
 			try
 			{
-				this.EnsureMetaTables(session);
 				if (session != null)
 				{
+					this.EnsureMetaTables(session);
 					this.Q = session.Pj(new SessionContext(new SqlText(this.resolvedQuery, null, CommandKind.Select), 1, null));
 					return session.yj(this.Q, this.epo, 0);
 				}
