@@ -65,16 +65,16 @@ namespace QueryEngine
 
 		private DataReader ExecuteOnLocalStore()
 		{
-			// The session may be null; in that case the metadata is still populated and an empty
-			// result is returned.
+			// The session may be null; in that case nothing is populated and an empty result is
+			// returned.
 			DbSession b = Connection.GetConnectionInfo().j().e();
 			bool z;
 			try
 			{
-				this.PopulateMetadata(b);
 				z = b == null;
 				if (!z)
 				{
+					this.PopulateMetadata(b);
 					// The rewritten query runs against the local catalog tables filled just above.
 					base.Statement = b.oG(new DbRequest(new CommandParameter(this.resolvedQuery, null, OperationType.Select), 1, null));
 					base.Statement.SetAtEnd(true);
