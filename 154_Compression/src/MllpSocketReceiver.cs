@@ -123,7 +123,7 @@ namespace Compression
                         }
 
                         server.OnTextSent(w());
-                        if (GetOutputFileName().Length > 0)
+                        if (GetOutputStream() == null && GetOutputFileName().Length > 0)
                         {
                             fileStream = new FileOutputStream(GetOutputFileName());
                         }
