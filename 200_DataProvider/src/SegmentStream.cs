@@ -37,11 +37,11 @@ namespace DataProvider
         }
         public override int Read(byte[] buffer, int offset, int count) {
             // Clamps the request to the bytes left in the segment. At the end of the segment this
-            // returns -1, not the usual 0 of Stream.Read.
+            // returns 0 for end of stream.
             if (count > EndPosition - Position2) {
                 count = (int)(EndPosition - Position2);
                 if (count == 0) {
-                    return -1;
+                    return 0;
                 }
             }
             try {
