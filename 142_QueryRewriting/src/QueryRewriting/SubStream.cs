@@ -39,13 +39,13 @@ SkipSeek = value;
 /// <exception cref="System.IO.IOException"/>
 public override int Read(byte[] buffer, int offset, int count)
 {
-// Reads are clipped at End; an exhausted range returns -1, not 0.
+// Reads are clipped at End; an exhausted range returns 0 for end of stream.
 if (count > End - CurrentPosition)
 {
 count = (int)(End - CurrentPosition);
 if (count == 0)
 {
-return -1;
+return 0;
 }
 }
 
