@@ -84,7 +84,7 @@ using System;
       flag = (num == -1);
       if ((flag))
       {
-        result = -1;
+        result = 0;
         return result;
       }
       buffer[offset] = (byte) num;
