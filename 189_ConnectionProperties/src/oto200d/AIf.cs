@@ -540,10 +540,8 @@ namespace oto200d
                 {
                     row[para.SourceColumn] = new TimeSpan(((Be)value).G());
                 }
-                else if (DbType.DateTime == para.DbType)
+                else if (DbType.DateTime == para.DbType && value is Be)
                 {
-                    // This branch casts without a type check, so a DateTime parameter whose value
-                    // is not a Be throws here.
                     row[para.SourceColumn] = ((Be)value).DG();
                 }
                 else
