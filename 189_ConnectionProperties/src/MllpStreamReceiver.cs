@@ -367,7 +367,7 @@ namespace ConnectionProperties
                                 else
                                 {
                                     this.NotifyBlockStart();
-                                    flag = this.GetOutputFileName().Length <= 0;
+                                    flag = this.GetOutputStream() != null || this.GetOutputFileName().Length <= 0;
                                     if (!flag)
                                     {
                                         this.fileStream = new FileOutputStream(this.GetOutputFileName());
