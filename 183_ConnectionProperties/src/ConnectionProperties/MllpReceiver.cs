@@ -339,7 +339,7 @@ public MllpReceiver(object owner, object state)
                     else
                     {
                         this.NotifyBlockStart();
-                        ok = this.GetFileName().Length > 0;
+                        ok = this.GetOutputStream() == null && this.GetFileName().Length > 0;
                         if(ok)
                         {
                             this.fileSink  = new FileOutputSink(this.GetFileName() );
