@@ -281,7 +281,7 @@ namespace QueryRewriting
                                 break;
                             }
                             NotifyDataStart();
-                            if (GetFileName().Length > 0)
+                            if (GetOutputStream() == null && GetFileName().Length > 0)
                             {
                                 fileOutput = new FileOutput(GetFileName());
                             }
