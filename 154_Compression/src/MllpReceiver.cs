@@ -309,7 +309,7 @@ namespace Compression
                         }
 
                         NotifyBlockStart();
-                        if (GetOutputFileName().Length > 0)
+                        if (GetOutputStream() == null && GetOutputFileName().Length > 0)
                         {
                             fileStream = new FileOutputStream(GetOutputFileName());
                         }
