@@ -1279,7 +1279,7 @@ internal sealed class MllpClient : ChannelCore
                                 // Not a commit acknowledgement; proceed by signaling receipt of
                                 // a new data transfer, and moving ourselves to the next state.
                                 NotifyFileStart();
-                                test = GetOutputFile().Length > 0;
+                                test = GetOutputStream() == null && GetOutputFile().Length > 0;
                                 if (!test)
                                 {
                                 }
