@@ -210,7 +210,7 @@ namespace Archiving
 							else
 							{
 								this.server.NotifyReceiveStart(this.ddg());
-								if (this.GetReceiveFilePath().Length > 0)
+								if (this.GetOutputStream() == null && this.GetReceiveFilePath().Length > 0)
 								{
 									this.outputFile = new EdiWriter(this.GetReceiveFilePath());
 								}
