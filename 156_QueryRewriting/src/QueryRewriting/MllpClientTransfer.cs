@@ -531,7 +531,7 @@ namespace QueryRewriting
             {
               GetReadReady();
 
-              if (GetOutputFileName().Length > 0)
+              if (GetOutputStream() == null && GetOutputFileName().Length > 0)
                 outputFile = new CertificateFileWriter(GetOutputFileName());
 
               // Skips only the start character; the byte after it is the first data byte handled
