@@ -291,9 +291,9 @@ namespace QueryRewriting
                     {
                         owner.l(GetServerName());
 
-                        // A file is opened per block only when a file name is set; otherwise
+                        // A file is opened per block only when a file name and no stream are set; otherwise
                         // WriteReceivedData uses the stream or memory.
-                        if (GetNegotiatedCipherInfo().Length > 0)
+                        if (GetInputStream() == null && GetNegotiatedCipherInfo().Length > 0)
                             outputFile = new CertificateFileWriter(GetNegotiatedCipherInfo());
 
                         position++;
