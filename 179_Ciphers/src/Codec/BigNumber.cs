@@ -202,7 +202,7 @@ namespace Codec
 				for (index = 0; index < number.Length - wordShift - 1; index++)
 					number.Words[index] = ((number.Words[index + wordShift + 1] << (32 - bitShift)) | (number.Words[index + wordShift] >> bitShift));
 				number.Words[number.Length - wordShift - 1] = number.Words[number.Length - 1] >> bitShift;
-				if (number.Words[number.Length - wordShift - 1] != 0)
+				if (number.Words[number.Length - wordShift - 1] != 0 || number.Length - wordShift == 1)
 					number.Length -= wordShift;
 				else
 					number.Length = number.Length - wordShift - 1;
@@ -284,6 +284,7 @@ namespace Codec
 				return;
 			}
 			carry = 0;
+			bool bothNegative = !left.IsNegative && !right.IsNegative;
 			target.IsNegative = true;
 			for (index = 0; index < right.Length; index++)
 			{
@@ -326,7 +327,7 @@ namespace Codec
 				target.Words[left.Length] = 1;
 				target.Length = left.Length + 1;
 			}
-			if (!left.IsNegative && !right.IsNegative)
+			if (bothNegative)
 				target.IsNegative = false;
 		}
 
