@@ -246,9 +246,9 @@ namespace QuickBooksAdapter
 							number.Words[i] = (number.Words[i + num + 1] << 32 - num2 | number.Words[i + num] >> num2);
 						}
 						// The top word has no higher neighbour to borrow bits from. Length shrinks
-						// by one more word if it becomes zero.
+						// by one more word if it becomes zero, unless it is the last word left.
 						number.Words[number.Length - num - 1] = number.Words[number.Length - 1] >> num2;
-						flag = (number.Words[number.Length - num - 1] == 0U);
+						flag = (number.Words[number.Length - num - 1] == 0U && number.Length - num > 1);
 						if (flag)
 						{
 							number.Length = number.Length - num - 1;
@@ -313,6 +313,7 @@ namespace QuickBooksAdapter
 						// The result starts out flagged non-negative and is flipped only when both
 						// inputs are negative. This relies on IsNegative true meaning
 						// non-negative.
+						bool bothNegative = !left.IsNegative && !right.IsNegative;
 						largeNumber.IsNegative = true;
 						for (int i = 0; i < right.Length; i++)
 						{
@@ -361,7 +362,7 @@ namespace QuickBooksAdapter
 						{
 							largeNumber.Length = left.Length;
 						}
-						flag = (left.IsNegative || right.IsNegative);
+						flag = !bothNegative;
 						if (!flag)
 						{
 							largeNumber.IsNegative = false;
