@@ -269,15 +269,23 @@ namespace rho230R
     public override bool lU() => this.reader != null;
 
     /// <summary>
-    /// Without reset, reports whether more pages remain. With reset, drops the reader so the next
-    /// load starts over.
+    /// Without reset, reports whether more pages remain. With reset, closes and drops the reader so
+    /// the next load starts over.
     /// </summary>
     public bool u(bool reset)
     {
       this.loaded = false;
       if (!reset)
         return this.lU();
-      this.reader = (yt) null;
+      try
+      {
+        if (this.reader != null)
+          this.reader.bX();
+      }
+      finally
+      {
+        this.reader = (yt) null;
+      }
       return true;
     }
 
