@@ -612,9 +612,15 @@ namespace ks230A {
 		}
 		public bool a(bool restart) {
 			fetched = false;
-			// restart drops the pending cursor, so the next fetch starts over from a fresh cursor.
+			// restart closes the pending cursor, so the next fetch starts over from a fresh cursor.
 			if (restart) {
-				this.pendingCursor = null;
+				try {
+					if (this.pendingCursor != null) {
+						this.pendingCursor.xI();
+					}
+				} finally {
+					this.pendingCursor = null;
+				}
 				return true;
 			}
 			return DJ();
