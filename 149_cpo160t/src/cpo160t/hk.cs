@@ -871,6 +871,7 @@ namespace cpo160t
 					right = parser.A();
 					IGh subquery  =  null;
 					Xo items  =  null;
+					int depth  =  0;
 					if (right.Equals("SELECT"))
 					{
 						subquery = new IGh();
@@ -879,7 +880,7 @@ namespace cpo160t
 					{
 						items = new Xo();
 					}
-					while (!right.m() && !right.Equals(")"))
+					while (!right.m() && !(right.Equals(")") && depth == 0))
 					{
 						if (items != null)
 						{
@@ -908,6 +909,14 @@ namespace cpo160t
 							else
 							{
 								subquery.cb(right.Q);
+								if (right.Equals("("))
+								{
+									depth++;
+								}
+								else if (right.Equals(")"))
+								{
+									depth--;
+								}
 							}
 						}
 						right = parser.A();
