@@ -439,11 +439,14 @@ namespace rfo200D
             this.parameters.bu("batchid", Dz.gv(str1, "Results", ""));
           }
           else
-            str2 += str2.Length == 0 ? "Results" + str1 + "|" + Dz.hl(strArray2[1], ",")[index] : "," + Dz.hl(strArray2[1], ",")[index];
+            str2 += str2.Length == 0 ? "Results" + str1 + "|" + Dz.hl(strArray2[1], ",")[index]
+              : "," + Dz.hl(strArray2[1], ",")[index];
         }
         // The text removed from the token is either the leading id plus a comma, when more ids
-        // follow, or the whole "Results<batch>|<id>" segment when this was the last id.
-        str3 = str2.Length > 0 ? resultId + "," : "Results" + str1 + "|" + resultId;
+        // follow, or the whole "|Results<batch>;<id>" segment when this was the last id, led by the
+        // job id when no batches remain.
+        str3 = str2.Length > 0 ? resultId + ","
+          : (strArray1.Length == 3 ? "" : strArray1[0]) + "|" + str1 + ";" + resultId;
         nextPage = Dz.gv(nextPage, str3, "");
       }
       else
