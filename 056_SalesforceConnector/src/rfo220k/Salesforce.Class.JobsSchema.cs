@@ -890,7 +890,8 @@ namespace rfo220k {
 
 					remaining += (remaining.Length == 0 ? "Results" + resultsKey + "|" + resultIds[i] : "," + resultIds[i]);
 				}
-				consumed = remaining.Length > 0 ? resultId + "," : "Results" + resultsKey + "|" + resultId;
+				consumed = remaining.Length > 0 ? resultId + "," :
+					(parts.Length == 3 ? "" : parts[0]) + "|" + resultsKey + ";" + resultId;
 				nextPage = Htv.vJ(nextPage, consumed, "");
 			} else {
 				string[] batchList = Htv.oX(Htv.vJ(parts[1], "Batches", ""), ",");
