@@ -410,16 +410,18 @@ private string  ContinueFromPage( string resultId,  string  nextPage) {
 				batchIdPrefix= results[ 0];
 				for( int i = 0; i < SafeStringUtil.kf( results[ 1], ",").Length; ++ i) {
 						if ( i == 0) {
-							resultId=  results[ 0];
+							resultId=  SafeStringUtil.kf( results[ 1], ",")[ 0];
 							jobParameters.Ts( "resultid", resultId);
 							jobParameters.Ts( "jobid", split[ 0]);
 							jobParameters.Ts( "batchid",    SafeStringUtil.ym( batchIdPrefix,  "Results", ""));
 						} else {
-							pendingResults+=(pendingResults.Length == 0 ?   "Results"+batchIdPrefix+ "|"+ results[ i]: ","+
-									results[ i]);
+							pendingResults+=(pendingResults.Length == 0 ?   "Results"+batchIdPrefix+ "|"+
+									SafeStringUtil.kf( results[ 1], ",")[ i]: ","+
+									SafeStringUtil.kf( results[ 1], ",")[ i]);
 									}
 							}
-								consumed= (pendingResults.Length > 0 ? resultId  +  "," :  "Results"+batchIdPrefix+ "|"+   resultId);
+								consumed= (pendingResults.Length > 0 ? resultId  +  "," :
+										(split.Length == 3? "": split[ 0])+ "|"+ batchIdPrefix+ ";"+   resultId);
 								// The consumed result id is removed from the token, so the next
 								// call moves on to the following result.
 								nextPage=   SafeStringUtil.ym( nextPage, consumed, "");
@@ -486,7 +488,7 @@ private string  ContinueFromPage( string resultId,  string  nextPage) {
 				jobParameters.Ts( "batchid",  batchId);
 				jobParameters.Ts( "jobid",  jobId);
 			} else {
-				pendingResults+=(pendingResults.Length == 0?   "Results"+batchId+ ";"+  resultIds.f( i): ","+
+				pendingResults+=(pendingResults.Length == 0?   "|Results"+batchId+ ";"+  resultIds.f( i): ","+
 						resultIds.f( i));
 						}
 			}
@@ -509,7 +511,7 @@ private string  ContinueFromPage( string resultId,  string  nextPage) {
 		}
 		/* * Append what's left
 			 */
-		builder.GD(pendingResults);
+		builder.GD(builder.p() == 0&& pendingResults.Length > 0? jobId+ pendingResults: pendingResults);
 	
 		string result=builder.ToString();
 		return result;
