@@ -139,6 +139,13 @@ namespace QueryEngine
 						continue;
 				}
 
+				if (tableFilter.Pattern != null)
+				{
+					string tableName = sequenceType == 2 ? foreignKey.GetColumnName() : foreignKey.GetAlias();
+					if (!(tableName == null || StringUtil.IsLike(tableFilter.Pattern, tableName)))
+						continue;
+				}
+
 				CellBatch cells = new CellBatch(this.Columns.Length);
 				cells.SetLength(this.Columns.Length);
 				cells.Set(CatalogNameIndex, foreignKey.GetCollation());
