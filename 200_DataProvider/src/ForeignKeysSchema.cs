@@ -105,6 +105,14 @@ namespace DataProvider
                         continue;
                     }
                 }
+                if (tablePattern.Pattern != null)
+                {
+                    string tableName = (direction == 2) ? foreignKey.GetSchemaName() : foreignKey.GetFormat();
+                    if (tableName != null && !StringUtil.MatchesPattern(tablePattern.Pattern, tableName))
+                    {
+                        continue;
+                    }
+                }
                 TypeMappingList values = new TypeMappingList(columns.Length);
                 values.EnsureSize(columns.Length);
                 values.SetValue(CatalogColumn, foreignKey.GetDefaultValue());
