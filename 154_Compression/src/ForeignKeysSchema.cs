@@ -97,8 +97,7 @@ namespace Compression
             for (int index = 0; index < foreignKeys.Length; index++)
             {
                 IndexInfo foreignKey = foreignKeys[index];
-                // Rows with a null catalog or schema pass the filter instead of being dropped. No
-                // post-filter is applied to the table name.
+                // Rows with a null catalog, schema or table pass the filter instead of being dropped.
                 if (catalogFilter.Escaped != null)
                 {
                     string keyCatalog = direction == ExportedKeys ? foreignKey.GetReferencedCatalog() : foreignKey.GetCatalog();
@@ -111,6 +110,14 @@ namespace Compression
                 {
                     string keySchema = direction == ExportedKeys ? foreignKey.GetReferencedSchema() : foreignKey.GetSchema();
                     if (keySchema != null && !StringUtil.MatchesPattern(schemaFilter.Escaped, keySchema))
+                    {
+                        continue;
+                    }
+                }
+                if (tableFilter.Escaped != null)
+                {
+                    string keyTable = direction == ExportedKeys ? foreignKey.GetReferencedTable() : foreignKey.GetTable();
+                    if (keyTable != null && !StringUtil.MatchesPattern(tableFilter.Escaped, keyTable))
                     {
                         continue;
                     }
