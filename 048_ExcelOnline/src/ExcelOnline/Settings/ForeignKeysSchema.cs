@@ -109,8 +109,8 @@ namespace ExcelOnline.Settings
 					ForeignKeyInfo foreignKey = foreignKeys[index];
 					flag = catalogFilter.Pattern == null;
 					if (!flag) {
-						// Rows with a null catalog or schema pass a pattern filter rather than
-						// being dropped. No table pattern is applied here.
+						// Rows with a null catalog, schema or table pass a pattern filter rather
+						// than being dropped.
 						String catalogName = direction == 2 ? foreignKey.GetReferencedCatalog () : foreignKey.GetCatalog ();
 						flag = catalogName == null || ValueHelper.MatchesPattern (catalogFilter.Pattern, catalogName);
 						if (!flag) {
@@ -121,6 +121,14 @@ namespace ExcelOnline.Settings
 					if (!flag) {
 						String schemaName = direction == 2 ? foreignKey.GetReferencedSchema () : foreignKey.GetSchema ();
 						flag = schemaName == null || ValueHelper.MatchesPattern (schemaFilter.Pattern, schemaName);
+						if (!flag) {
+							continue;
+						}
+					}
+					flag = tableFilter.Pattern == null;
+					if (!flag) {
+						String tableName = direction == 2 ? foreignKey.GetReferencedTable () : foreignKey.GetTable ();
+						flag = tableName == null || ValueHelper.MatchesPattern (tableFilter.Pattern, tableName);
 						if (!flag) {
 							continue;
 						}
