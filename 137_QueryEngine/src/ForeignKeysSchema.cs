@@ -94,6 +94,8 @@ namespace QueryEngine{
                 if (catalogName.Name != null && catalogValue != null && !StringUtil.MS(catalogName.Name, catalogValue)) { continue; }
                 string schemaValue = (keyType == 2) ? foreignKey.M() : foreignKey.d();
                 if (schemaName.Name != null && schemaValue != null && !StringUtil.MS(schemaName.Name, schemaValue)) { continue; }
+                string tableValue = (keyType == 2) ? foreignKey.I() : foreignKey.H();
+                if (tableName.Name != null && tableValue != null && !StringUtil.MS(tableName.Name, tableValue)) { continue; }
                 var values = new JsonArray(this.Columns.Length);
                 values.C(this.Columns.Length);
                 values.F(ForeignKeysSchema.CatalogNameIndex, foreignKey.x());
