@@ -87,6 +87,12 @@ public override fQU<wjj> us(UnB connection, fBh criteria, fYz context)
 					if(schemaName != null && !UnV.In(schemaFilter.M, schemaName))
 						continue;
 				}
+
+				if(tableFilter.M != null) {
+					string tableName = (keyKind == 2) ? foreignKey.n() : foreignKey.K();
+					if(tableName != null && !UnV.In(tableFilter.M, tableName))
+						continue;
+				}
 				wzz row = new wzz(eli.Length);
 				row.C(eli.Length);
 				row.q(CatalogNameIndex, foreignKey.J());
