@@ -172,8 +172,7 @@ namespace QueryRewriting
             ColumnIndex
                 columns =
                     BuildColumnIndex(colzOdbc);
-            // Table restrictions go to the fetch call only; catalog and schema patterns are
-            // checked again here against each returned key.
+            // Catalog, schema and table patterns are checked again here against each returned key.
             for(int i = 0; i < list.Length; i++)
             {
                 ConnectionOptions2
@@ -202,6 +201,15 @@ namespace QueryRewriting
                             (findPulseType == 2) ? key.GetDatabase() : key.GetSchema();
                     // As with the catalog, a null schema name passes the filter.
                     if(schName != null && StringUtil2.MatchesPattern(masterSchema.Pattern, schName) == false)
+                        continue;
+                }
+                /* check the table */
+                if(masterTable.Pattern != null)
+                {
+                    string
+                        tblName =
+                            (findPulseType == 2) ? key.GetUserName() : key.GetCharset();
+                    if(tblName != null && StringUtil2.MatchesPattern(masterTable.Pattern, tblName) == false)
                         continue;
                 }
                 /*
