@@ -857,6 +857,13 @@ namespace ljo230d {
                         }
                     }
 
+                    if (tableFilter.O != null) {
+                        string tableName = ((keyType == 2) ? foreignKey.U() : foreignKey.c());
+                        if ((tableName != null) && !vE.yq(tableFilter.O, tableName)) {
+                            continue;
+                        }
+                    }
+
                     IIv row = new IIv(this.O.Length);
                     row.P(this.O.Length);
                     row.e(CatalogNameIndex, foreignKey.Q());
