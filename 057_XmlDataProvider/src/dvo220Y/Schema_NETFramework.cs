@@ -671,7 +671,7 @@ namespace dvo220Y
 			try
 			{
 				// Only the u part of each filter goes to the data source; the H part is applied to
-				// the results below, and no table check on H is made in that loop.
+				// the results below.
 				foreignKeys = cp.e(catalogFilter.u,schemaFilter.u,tableFilter.u,keyDirection);
 			}
 			catch (System.Exception pEx)
@@ -706,6 +706,14 @@ namespace dvo220Y
 					{
 						string schemaName = (keyDirection != 2) ? foreignKey.d() : foreignKey.P();
 						if (schemaName != null && !Jve.TJ(schemaFilter.H,schemaName))
+						{
+							continue;
+						}
+					}
+					if (tableFilter.H != null)
+					{
+						string tableName = (keyDirection != 2) ? foreignKey.b() : foreignKey.c();
+						if (tableName != null && !Jve.TJ(tableFilter.H,tableName))
 						{
 							continue;
 						}
