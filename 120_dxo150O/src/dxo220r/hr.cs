@@ -821,6 +821,17 @@ namespace dxo220r
                     }
                 }
 
+                string table = keyType == 2 ? foreignKey.tq() : foreignKey.ef();
+                flag = table != null && tableFilter.q != null;
+                if (flag)
+                {
+                    flag = nG.BM(tableFilter.q, table);
+                    if (!flag)
+                    {
+                        continue;
+                    }
+                }
+
                 XvO values = new XvO(x.Length);
                 values.nZ(x.Length);
                 values.Gm(ColCatalogName, foreignKey.tZ());
