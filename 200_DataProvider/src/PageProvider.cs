@@ -370,6 +370,7 @@ namespace DataProvider {
             if (StringUtil.vO(token)) {
                 return;
             }
+            bool acquired = false;
             try {
                 // Locking the worker array serialises dispatch, so slot choice and semaphore
                 // acquisition happen in order.
@@ -381,6 +382,7 @@ namespace DataProvider {
                             return;
                         }
                     }
+                    acquired = true;
                     while (worker.state == 1) {
                         lock (worker) {
                             ThreadHelper.U(worker, 20);
@@ -406,6 +408,9 @@ namespace DataProvider {
                 }
             } catch (Exception ex) {
                 LogError(ex);
+                if (acquired) {
+                    workerSlots.Release(1);
+                }
                 // Wrapped and rethrown. DispatchLoop catches this, sets closing, and stops further
                 // dispatch.
                 throw new DetailedException("", ExceptionFormatter.T(ex), ex);
