@@ -365,6 +365,7 @@ namespace dds240O {
             if (jd.tP(token)) {
                 return;
             }
+            bool acquired = false;
             try {
                 // Locking the slot array serializes FetchPage calls, so slot assignment happens in
                 // token order.
@@ -376,6 +377,7 @@ namespace dds240O {
                             return;
                         }
                     }
+                    acquired = true;
                     // Waits for the reader to consume the previous page in this slot before
                     // overwriting it.
                     while (page.G == 1) {
@@ -404,6 +406,9 @@ namespace dds240O {
                 }
             } catch (System.Exception error) {
                 LogError(error);
+                if (acquired) {
+                    fetchSlots.Release(1);
+                }
                 // Failures are rethrown wrapped in kR. FetchLoop catches this, stops paging and
                 // logs it.
                 throw new kR(
