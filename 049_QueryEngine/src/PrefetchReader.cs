@@ -417,6 +417,7 @@ namespace QueryEngine
             if (StringUtil.yv(pt))
                 return;
 
+            bool acquired = false;
             try
             {
                 PageSlot task;
@@ -434,6 +435,7 @@ namespace QueryEngine
                         if (this.stopping)
                             return;
                     }
+                    acquired = true;
 
                     // Get free resource. Blocks if all busy.
                     while (task.State == 1)
@@ -471,6 +473,8 @@ namespace QueryEngine
             catch (Exception err)
             {
                 this.ReportError(err);
+                if (acquired)
+                    this.throttle.Release(1);
                 // Every failure is reported and rethrown as SinkException. Run catches it and
                 // stops dispatching.
                 throw new SinkException("", ExceptionFormatter.R(err), err);
