@@ -142,6 +142,7 @@ namespace DataProvider
         /// </summary>
         private void DispatchNextPage(PageWorker previous)
         {
+            bool acquired = false;
             try
             {
                 // Locking the worker array keeps dispatchIndex increments and slot waits from
@@ -153,6 +154,7 @@ namespace DataProvider
                     // Blocks until a running page frees a slot, so at most maxThreads pages are in
                     // flight.
                     while (!workerSlots.WaitOne(200)) { if (finished) { return; } }
+                    acquired = true;
                     lock (next)
                     {
                         // Get Next Page
@@ -168,7 +170,7 @@ namespace DataProvider
                     }
                 }
             }
-            catch (System.Exception error) { this.LogError(error); throw new DataAccessException("", ErrorMessages2.Wrap(error)); }
+            catch (System.Exception error) { this.LogError(error); if (acquired) { workerSlots.Release(); } throw new DataAccessException("", ErrorMessages2.Wrap(error)); }
         }
 
         /// <summary>
