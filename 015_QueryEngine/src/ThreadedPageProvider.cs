@@ -418,6 +418,7 @@ namespace QueryEngine {
         /// ignored.
         /// </summary>
         private void StartPage(string a) {
+            var acquired = false;
             try {
                 var c = 0;
                 PageWorker d;
@@ -433,6 +434,7 @@ namespace QueryEngine {
                             if (this.stopping)
                                 return;
                         }
+                        acquired = true;
 
                         // A worker is not reused while its current cursor is still running.
                         while (d.State == 1) {
@@ -466,6 +468,8 @@ namespace QueryEngine {
                 }
             } catch (SysTraceException s) {
                 this.LogError(s);
+                if (acquired)
+                    this.slots.Release(1);
                 // Failures are rethrown as a ConnectionException. The dispatcher catches it and
                 // stops.
                 throw new ConnectionException("", CryptoException.e(s), s);
