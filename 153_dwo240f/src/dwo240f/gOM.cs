@@ -515,6 +515,7 @@ namespace dwo240f
 			{
 				return;
 			}
+			bool acquired = false;
 			try
 			{
 				gOM.PageBuffer[] allBuffers = this.buffers;
@@ -535,6 +536,7 @@ namespace dwo240f
 							return;
 						}
 					}
+					acquired = true;
 					object syncRoot = buffer;
 					// Waits until the reader has consumed the previous page held in this slot.
 					while (buffer.State == 1)
@@ -593,6 +595,10 @@ namespace dwo240f
 			catch (global::System.Exception e)
 			{
 				this.LogError(e);
+				if (acquired)
+				{
+					this.slots.Release(1);
+				}
 				throw new MelmeTro.RSBException(global::System.String.Empty, JED.d(e), e);
 			}
 		}
