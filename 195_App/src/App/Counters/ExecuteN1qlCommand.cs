@@ -189,6 +189,13 @@ namespace App.Counters {
 			if(queryError != null) {
 				throw new ComparisonException("Couchbase", "Error receiving data: " + KeywordValidator.Mq(queryError), queryError);
 			}
+			if(PendingError != null) {
+				if(PendingError is ComparisonException) {
+					throw (ComparisonException)(PendingError);
+				} else {
+					throw new ComparisonException("Couchbase", "Error receiving data: " + KeywordValidator.Mq(PendingError), PendingError);
+				}
+			}
 			// Emits schema and child_table messages to the output buffer
 			if(rowScanDepth > 0) {
 				if(includeSchema) {
@@ -221,12 +228,12 @@ namespace App.Counters {
 					// -99 marks a column without a type override, so the detected type is
 					// reported.
 					if(column.Length == -99) {
-						ColumnInfo info = infos.r(column.QualifiedName());
+						ColumnInfo info = infos.r(RegistryKey(column));
 						string dataType = info == null ? null : info.W();
 						string fieldPath = info == null ? "" : info.C();
 						EmitSchemaRow(session, tableName, column.Name, dataType, fieldPath);
 					} else {
-						ColumnInfo info = infos.r(column.QualifiedName());
+						ColumnInfo info = infos.r(RegistryKey(column));
 						string fieldPath = info == null ? "" : info.C();
 						EmitSchemaRow(session, tableName, column.Name, DataTypeMapper.m(column.Length), fieldPath);
 					}
@@ -241,6 +248,15 @@ namespace App.Counters {
 					EmitSchemaRow(session, "", name, dataType, name);
 				}
 			}
+		}
+
+		// Returns the key under which ProcessRow registers the column
+		private string RegistryKey(QualifiedIdentifier column){
+			string key = column.QualifiedName();
+			if (joinIndexNames != null && joinIndexNames.ContainsKey(key)) {
+				return joinIndexNames.r(key);
+			}
+			return key.ToLower();
 		}
 
 		// Emits a schema line
@@ -276,6 +292,9 @@ namespace App.Counters {
 
 		// Method for sending child table info to the output buffer
 		private void EmitChildTables(ProcedureSession session){
+			if(childParser == null) {
+				return;
+			}
 			KeyValueMap<string, ChildPathInfo> tables = childParser.GetChildTables();
 			foreach(string key  in KeywordValidator.ii<ChildPathInfo>(tables)) {
 				ChildPathInfo info = tables.r(key);
