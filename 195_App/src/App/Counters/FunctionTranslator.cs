@@ -635,17 +635,13 @@ namespace App.Counters
       {
         if (args.m() == 2)
         {
-          // The suffix test compares the first match's index with LENGTH(s) - LENGTH(suffix). For
-          // ENDSWITH('hello', 'lo'), POSITION is 3 and 5 - 2 = 3, so it matches.
-          sb.Ti("(POSITION(");
+          // The suffix test reverses both strings and is true only when the reversed suffix is
+          // found at index 0 of the reversed string.
+          sb.Ti("(POSITION(REVERSE(");
           this.AppendString(sb, args.I(0));
-          sb.Ti(",");
+          sb.Ti("),REVERSE(");
           this.AppendString(sb, args.I(1));
-          sb.Ti(") = LENGTH(");
-          this.AppendString(sb, args.I(0));
-          sb.Ti(") - LENGTH(");
-          this.AppendString(sb, args.I(1));
-          sb.Ti("))");
+          sb.Ti(")) = 0)");
         }
         else
         {
