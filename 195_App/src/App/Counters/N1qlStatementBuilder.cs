@@ -725,10 +725,10 @@ namespace App.Counters
                     }
                     parentArrayReference = NestedPathHelper.BuildIndexedPath(columnEntries, tablePrefixAndKeyField, CouchbaseContext.QuoteIdentifier(tableName), false);
                 }
-                else
-                {
-                    filterCondition = (Condition)filter.source;
-                }
+            }
+            else
+            {
+                filterCondition = (Condition)filter.source;
             }
 
             string unnestClauses = null;
@@ -789,14 +789,18 @@ namespace App.Counters
             }
             queryBuilder.Ti(")");
 
-            // The FOR/WHEN/END suffix is added only for condition filters. For the direct-path
-            // case it has to stay absent, because no FOR clauses were built.
-            if (filterCondition != null)
+            // The FOR/END suffix is added whenever FOR clauses were built, with WHEN only for
+            // condition filters. For the direct-path case it has to stay absent, because no FOR
+            // clauses were built.
+            if (unnestClauses != null)
             {
                 queryBuilder.Ti(unnestClauses);
                 try
                 {
-                    queryBuilder.Ti(" WHEN ").Ti(provider.RT(filterCondition));
+                    if (filterCondition != null)
+                    {
+                        queryBuilder.Ti(" WHEN ").Ti(provider.RT(filterCondition));
+                    }
                 }
                 catch (CouchbaseException)
                 {
