@@ -102,7 +102,7 @@ namespace App.Counters {
         /// adds 1 gets the start of that array's kind/name pair.
         /// </summary>
         public static int FindLastArrayMarker(string[] markers) {
-            for (int index = markers.Length - 2; index >= 0; index--) {
+            for (int index = markers.Length - 2; index >= 0; index -= 2) {
                 if (markers[index].Equals("a")) {
                     return index - 1;
                 }
