@@ -139,6 +139,9 @@ namespace App.Counters {
         /// example, 42 is checked as [42].
         /// </summary>
         private void ValidateJson(string name, string value) {
+            if (json == null) {
+                json = new JsonNavigator();
+            }
             json.p();
             json.T(false);
             json.q(false);
@@ -268,6 +271,8 @@ namespace App.Counters {
                     if (next != '`') {
                         break;
                     }
+                    builder.Ti(next);
+                    position++;
                 }
             }
         }
