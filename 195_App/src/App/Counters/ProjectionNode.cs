@@ -100,7 +100,7 @@ namespace App.Counters {
             if (isBounded && other.isBounded && position == other.position) {
                 string[] current = GetNames();
                 foreach (string name in current) {
-                    if (!other.names.ContainsKey((object) name)) {
+                    if (other.names == null || !other.names.ContainsKey((object) name)) {
                         names.y(name);
                     }
                 }
