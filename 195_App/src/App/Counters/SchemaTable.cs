@@ -661,6 +661,7 @@ namespace App.Counters
 				}
 				catch (Exception)
 				{
+					throw;
 				}
 			}
 		}
