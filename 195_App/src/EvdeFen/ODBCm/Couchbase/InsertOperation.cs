@@ -302,7 +302,7 @@ namespace EvdeFen.ODBCm.Couchbase {
       string[] values = new string[map.Columns.Length];
       for (int i = 0; i < map.Columns.Length; i++) {
         int ordinal = map.Ordinals[i];
-        if (reader.HasValue(i)) {
+        if (reader.HasValue(ordinal)) {
           values[i] = reader.GetString(ordinal);
         }
       }
