@@ -114,7 +114,7 @@ namespace System.Data.CData.Couchbase {
 			} else if (Util.IsEq (transactionDurability, "majority")) {
 				param.Property ("TransactionDurability", "majority");
 			} else if (Util.IsEq (transactionDurability, "majorityandpersistactive")) {
-				param.Property ("TransactionDurability", "majorityaAndPersistActive");
+				param.Property ("TransactionDurability", "majorityAndPersistActive");
 			} else if (Util.IsEq (transactionDurability, "persisttomajority")) {
 				param.Property ("TransactionDurability", "persistToMajority");
 			} else {
