@@ -483,11 +483,11 @@ namespace ck150y {
             {
                 if ( !tokens.i || ( vals.Q() < tokens.t ) )
                 {
-                    count = 1;
+                    count = vals.Q();
                 }
                 else
                 {
-                    count = vals.Q();
+                    count = 1;
                 }
             }
 
