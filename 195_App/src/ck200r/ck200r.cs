@@ -104,6 +104,7 @@ namespace ck200r
                     if (parameter.h() == null)
                     {
                         this.output.DA("null");
+                        return;
                     }
                     switch (parameter.q())
                     {
@@ -464,7 +465,7 @@ namespace ck200r
                         // State 2 is entered straight away when the body is empty or has already
                         // arrived in full. Without this, an empty-body reply would wait for data
                         // that never comes.
-                        if (this.bodyLength == 0 || this.buffer.XK() == this.bodyLength)
+                        if (this.bodyLength == 0 || this.buffer.XK() >= this.bodyLength)
                         {
                             this.b();
                         }
