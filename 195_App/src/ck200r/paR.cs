@@ -542,7 +542,15 @@ namespace ck200r
                 if (insertedRowCount == -1)
                 {
                     request.GX("@isnonquery", "true");
-                    request.GX("AffectedRows", "" + insertedKeys.QX());
+                    int createdCount = 0;
+                    for (int index = 0; index < insertedKeys.QX(); index++)
+                    {
+                        if (createdKeys.ContainsKey(insertedKeys.SN(index)))
+                        {
+                            createdCount++;
+                        }
+                    }
+                    request.GX("AffectedRows", "" + createdCount);
                     request.DT();
                     RJh<string> keys = insertedKeys.b();
                     try
