@@ -295,10 +295,11 @@ namespace galdavo {
                     if (s.Equals("}")) {
                         if (IsColumnLevel()) {
                             string columnName = dEF.M(path, this.periodsSeparator);
-                            // Skips the name when the last added column already begins with it,
-                            // which happens after a nested child was added; this is a prefix test,
-                            // so a sibling like "ab" before "a" also suppresses "a".
-                            bool alreadyAdded = columnNames.ty() > 0 && columnNames.lG(columnNames.ty() - 1).StartsWith(columnName);
+                            // Skips the name when the last added column already is it or begins with
+                            // it followed by the separator, which happens after a nested child was
+                            // added; a sibling like "ab" before "a" does not suppress "a".
+                            string lastAdded = columnNames.ty() > 0 ? columnNames.lG(columnNames.ty() - 1) : null;
+                            bool alreadyAdded = lastAdded != null && (lastAdded.Equals(columnName) || lastAdded.StartsWith(columnName + this.periodsSeparator));
                             if (!alreadyAdded) {
                                 this.columnNames.Add(columnName);
                                 this.collectedPaths.d(columnName, GetPathShape());
