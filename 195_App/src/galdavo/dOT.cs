@@ -78,7 +78,7 @@ namespace galdavo
 				}
 				knownDocTypes.d(text, text);
 				bool flag2 = docTypeFieldType == 16 || docTypeFieldType == 1 || docTypeFieldType == 6 || docTypeFieldType == 17 || docTypeFieldType == 5;
-				string value = (!flag2) ? (dOu.Q(docTypeField) + " = " + text) : (dOu.Q(docTypeField) + " = '" + text + "'");
+				string value = (!flag2) ? (dOu.Q(docTypeField) + " = " + text) : (dOu.Q(docTypeField) + " = '" + text.Replace("\\", "\\\\").Replace("'", "''") + "'");
 				dck.xl(dOu.dcv, dEF.L(value));
 				dck.xl(dOu.b, text);
 				dck.ss();
