@@ -464,7 +464,7 @@ namespace galdavo
 				}
 				sql.sF(" USING ").sF(indexType);
 			}
-			dco.lr("CocuhbaseService", "N1QL");
+			dco.lr("CouchbaseService", "N1QL");
 			dco.lr("mode", "data");
 			dco.lr("query", sql.ToString());
 			dco.lr("pushsuccess", "true");
