@@ -726,8 +726,14 @@ namespace galdavo {
 								}
 							}
 							rowIndex++;
+							string batchValue = BuildBatchRowValue(parentKey);
+							{
+								if ((batchValue == null)) {
+									continue;
+								}
+							}
 							this.affectedCount++;
-							builder.sF(", ").sF((BuildBatchRowValue(parentKey)));
+							builder.sF(", ").sF(batchValue);
 						} while (batchRows.rD());
 					} else {
 						for (int rowIndex = 0; rowIndex < this.insertRows.M(); rowIndex++) {
