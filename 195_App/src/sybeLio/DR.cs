@@ -361,7 +361,8 @@ namespace sybeLio {
                         // An object whose last recorded column already starts with its own name
                         // has had child columns added. In that case the object itself is not added
                         // as a separate column.
-                        bool known = columnNames.xs() > 0 && columnNames.DR(columnNames.xs() - 1).StartsWith(name);
+                        bool known = columnNames.xs() > 0 && (columnNames.DR(columnNames.xs() - 1).Equals(name)
+                            || columnNames.DR(columnNames.xs() - 1).StartsWith(name + separator));
 
                         if (!known) {
                             columnNames.Add(name);
