@@ -344,6 +344,10 @@ internal class sWC : sWs, JK, sq, lP, VV
 
 	private void WriteChildTables(lbI context)
 	{
+		if (this.jsonParser == null)
+		{
+			return;
+		}
 		lqD<string, sWl> tables = this.jsonParser.w();
 		string[] names = YK.ny<sWl>(tables);
 		for (int i = 0; i < names.Length; i++)
