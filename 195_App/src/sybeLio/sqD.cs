@@ -711,8 +711,12 @@ namespace sybeLio
 					this.affectedCount = 0;
 					do
 					{
-						this.affectedCount++;
-						query.Ty(", ").Ty(this.BuildBatchInsertRow(key));
+						string batchRowJson = this.BuildBatchInsertRow(key);
+						if (batchRowJson != null)
+						{
+							this.affectedCount++;
+							query.Ty(", ").Ty(batchRowJson);
+						}
 					}
 					while (this.batchReader.jE());
 				}
@@ -762,7 +766,7 @@ namespace sybeLio
 			// Scalar arrays are rebuilt element by element; matching elements are replaced and the
 			// rest are kept through the ELSE branch. Object arrays instead set the fields of every
 			// element that the FOR...WHEN clause matches.
-			if (this.X())
+			if (!this.X())
 			{
 				string valuePath = this.schema.Xg(this.tableName);
 				string keyAlias = this.KeyAlias(valuePath);
@@ -977,11 +981,11 @@ namespace sybeLio
 				query.Ty(forClauses);
 				query.Ty(" END");
 			}
+			query.Ty(this.ExpirationClause());
 			if (!YK.ng(whereClause))
 			{
 				query.Ty(" WHERE ").Ty(whereClause);
 			}
-			query.Ty(this.ExpirationClause());
 		}
 
 		public string e()
