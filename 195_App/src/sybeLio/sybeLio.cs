@@ -306,7 +306,7 @@ namespace sybeLio {
 
         /// <summary>
         /// Accepts one, two or three name parts. Two parts must start with default, giving
-        /// default:f; any other count reaches the three-part form, default:b.s.f.
+        /// default:f; one part f also gives default:f, and three parts give default:b.s.f.
         /// </summary>
         protected internal override string nI(string[] h) {
             if ((h.Length == 2) && !YK.PY(h[0], "default")) {
@@ -314,6 +314,9 @@ namespace sybeLio {
             }
             if (h.Length > 3) {
                 throw new Na("Couchbase", "Scoped user-defined function names must be of the form `bucket" + this.R + "scope" + this.R + "function`");
+            }
+            if (h.Length == 1) {
+                return ("default:" + sGF.B(h[0]));
             }
             if (h.Length == 2) {
                 return ("default:" + sGF.B(h[1]));
