@@ -431,14 +431,14 @@ namespace App.Networking
 		}
 
 		/// <summary>
-		/// Disconnects but keeps the cached object, so a later GetDatabase reuses it instead of
-		/// reopening.
+		/// Disconnects and clears the cached object, so a later GetDatabase opens it again.
 		/// </summary>
 		public void CloseSession()
 		{
 			if (m_cConnection != null)
 			{
 				m_cConnection.Disconnect();
+				m_cConnection = null;
 			}
 		}
 
