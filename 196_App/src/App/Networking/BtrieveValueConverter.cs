@@ -122,7 +122,7 @@ namespace App.Networking
                     case 19:
                         // Currency keeps four implied decimal places, e.g. 12.5 becomes 125000.
                         // The cast truncates, so 0.00005 becomes 0.
-                        writer.WriteInt64((long)(double.Parse(value.ToString()) * Math.Pow(10d, 4d)));
+                        writer.WriteInt64((long)((decimal)double.Parse(value.ToString()) * 10000m));
                         break;
                     case 8:
                         WriteNumeric(writer, value, length, scale);
@@ -233,9 +233,9 @@ namespace App.Networking
         /// </summary>
         private static void WritePackedDecimal(ByteStreamWriter writer, object value, int length, int scale)
         {
-            // Scaling goes through double and truncates toward zero, so digits past the scale are
+            // Scaling truncates toward zero, so digits past the scale are
             // dropped rather than rounded.
-            long scaled = (long)(double.Parse(value.ToString()) * Math.Pow(10d, (double)scale));
+            long scaled = (long)((decimal)double.Parse(value.ToString()) * (decimal)Math.Pow(10d, (double)scale));
             string digits = string.Format("{0}", (object)Math.Abs(scaled));
 
             digits += scaled >= 0L ? "+" : "-";
@@ -294,7 +294,7 @@ namespace App.Networking
         /// </summary>
         private static void WriteNumeric(ByteStreamWriter writer, object value, int length, int scale)
         {
-            long scaled = (long)(double.Parse(value.ToString()) * Math.Pow(10d, (double)scale));
+            long scaled = (long)((decimal)double.Parse(value.ToString()) * (decimal)Math.Pow(10d, (double)scale));
             string digits = string.Format("{0}", (object)Math.Abs(scaled));
             char last = digits[digits.Length - 1];
             bool positive = scaled >= 0L;
