@@ -89,14 +89,14 @@ namespace App.Networking
 		}
 	/// <summary>
 	/// Inverse of the A decoding. A positive value keeps the plain digit, and a negative one turns
-	/// 1-9 into 'A'-'I' and 0 into '{'. The negative output therefore decodes back as positive in
-	/// MarkValidCharA, which treats 'A'-'I' and '{' as positive. A non-digit input gives '0' in
+	/// 1-9 into 'J'-'R' and 0 into '}'. The negative output therefore decodes back as negative in
+	/// MarkValidCharA, which treats 'J'-'R' and '}' as negative. A non-digit input gives '0' in
 	/// both branches.
 	/// </summary>
 	public static char EncodeCharA (bool a, char c)
 		{
 			char rg;
-			if (a) { if (c == '1') { rg = '1'; } else if (c == '2') { rg = '2'; } else if (c == '3') { rg = '3'; } else if (c == '4') { rg = '4'; } else if (c == '5') { rg = '5'; } else if (c == '6') { rg = '6'; } else if (c == '7') { rg = '7'; } else if (c == '8') { rg = '8'; } else if (c == '9') { rg = '9'; } else if (c == '0') { rg = '0'; } else { rg = '0'; } } else { if (c == '1') { rg = 'A'; } else if (c == '2') { rg = 'B'; } else if (c == '3') { rg = 'C'; } else if (c == '4') { rg = 'D'; } else if (c == '5') { rg = 'E'; } else if (c == '6') { rg = 'F'; } else if (c == '7') { rg = 'G'; } else if (c == '8') { rg = 'H'; } else if (c == '9') { rg = 'I'; } else if (c == '0') { rg = '{'; } else { rg = '0'; } }
+			if (a) { if (c == '1') { rg = '1'; } else if (c == '2') { rg = '2'; } else if (c == '3') { rg = '3'; } else if (c == '4') { rg = '4'; } else if (c == '5') { rg = '5'; } else if (c == '6') { rg = '6'; } else if (c == '7') { rg = '7'; } else if (c == '8') { rg = '8'; } else if (c == '9') { rg = '9'; } else if (c == '0') { rg = '0'; } else { rg = '0'; } } else { if (c == '1') { rg = 'J'; } else if (c == '2') { rg = 'K'; } else if (c == '3') { rg = 'L'; } else if (c == '4') { rg = 'M'; } else if (c == '5') { rg = 'N'; } else if (c == '6') { rg = 'O'; } else if (c == '7') { rg = 'P'; } else if (c == '8') { rg = 'Q'; } else if (c == '9') { rg = 'R'; } else if (c == '0') { rg = '}'; } else { rg = '0'; } }
 			return rg;
 		}
 	/// <summary>
@@ -302,8 +302,8 @@ namespace App.Networking
 			return rg;
 		}
 	/// <summary>
-	/// Writes exactly b bytes of space-padded ASCII. A value longer than b overflows the copy into
-	/// the padding array.
+	/// Writes exactly b bytes of space-padded ASCII. A value longer than b is cut to fit the
+	/// padding array.
 	/// </summary>
 	public void WritePaddedAscii (string a, int b)
 		{
@@ -312,7 +312,7 @@ namespace App.Networking
 			py.CV (" ");
 			byte[] ba = ByteStreamWriter.GetEncodedBytes (py.ToString (), ByteStreamWriter.AsciiEncoding);
 			byte[] ba2 = ByteStreamWriter.GetEncodedBytes (a, ByteStreamWriter.AsciiEncoding);
-			ArrayCopier.V (ba2, 0, ba, 0, ba2.Length);
+			ArrayCopier.V (ba2, 0, ba, 0, Math.Min (ba2.Length, ba.Length));
 			this.WriteBytes (ba);
 		}
 	public void WriteAscii (string a)
@@ -330,7 +330,7 @@ namespace App.Networking
 			py.CV (" ");
 			byte[] ba = ByteStreamWriter.GetEncodedBytes (py.ToString (), ByteStreamWriter.UnicodeEncoding);
 			byte[] ba2 = ByteStreamWriter.GetEncodedBytes (a, ByteStreamWriter.UnicodeEncoding);
-			ArrayCopier.V (ba2, 0, ba, 0, ba2.Length);
+			ArrayCopier.V (ba2, 0, ba, 0, Math.Min (ba2.Length, ba.Length));
 			this.WriteBytes (ba);
 		}
 	public void WriteUnicode (string a)
