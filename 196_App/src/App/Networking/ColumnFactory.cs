@@ -15,6 +15,10 @@ namespace App.Networking
 			object[] resultFromDataType = MapDataType(a_objColoumn.Flags, a_objColoumn.KeyAttributes, a_objColoumn.Length, a_objColoumn.Segment, a_objFormatter);
 			int iDataType = (int)resultFromDataType[0];
 			TypeMapping objFormat = (TypeMapping)resultFromDataType[1];
+			if (objFormat == null)
+			{
+				objFormat = a_objFormatter.e(iDataType, null, null, null);
+			}
 			string sTypeName = DataTypeNames.x(iDataType);
 			PropertyBag objAttrs = new PropertyBag();
 			objAttrs.p("SystemDataType", sTypeName);
