@@ -346,8 +346,12 @@ namespace App.Networking
                 // decimal
                 switch (column.DataType)
                 {
-                    case 5:
                     case 6:
+                        // Money is read as double, so it is converted here.
+                        result = Convert.ToDecimal(origObject);
+                        break;
+
+                    case 5:
                     case 8:
                     case 17:
                     case 18:
