@@ -218,7 +218,12 @@ namespace App.CertificateSelection
 					Expression pathM = result.H().S;
 					if (pathM != null)
 					{
-						phases.rT(this.BuildHavingAggregates(pathM, dims, alias));
+						String having = this.BuildHavingAggregates(pathM, dims, alias);
+						if (!MongoHelper.PX(having) && !having.StartsWith(","))
+						{
+							having = ", " + having;
+						}
+						phases.rT(having);
 					}
 				}
 				ResultList<SortItem> elements = result.H().bhs;
@@ -1124,7 +1129,7 @@ namespace App.CertificateSelection
 				// ISODate(..).
 				DateTimeFormatter date = DateTimeFormatter.l(value);
 				value = date.e("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", false);
-				return "ISODate(" + value + ")";
+				return "ISODate(\"" + value + "\")";
 			}
 			else if (StringUtil.n(type, "string"))
 			{
