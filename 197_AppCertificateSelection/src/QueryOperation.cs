@@ -290,9 +290,9 @@ namespace App.CertificateSelection
 					else
 					{
 						this.AddFlattenedValue(rowIndex, sampling, columns, descriptors, row, element, name, elementType, strictMode);
-						// Arrays are expanded only when nested inside another array; top-level
-						// array fields stay as one value.
-						if ((elementType == 4) && (document.GetBsonType() == 4))
+						// Array fields are kept as one value and also expanded into their elements,
+						// up to the array limits, unless nested directly inside another array.
+						if ((elementType == 4) && (document.GetBsonType() != 4))
 						{
 							this.FlattenDocument((BsonDocument)element.GetValue(), rowIndex, sampling, columns, descriptors, row, name, arrayLimit, arrayOptions, useJsonExtract, strictMode);
 						}
