@@ -47,7 +47,7 @@ namespace App.CertificateSelection
 						throw new OperationException("file:Receive", "File contents must be specified.");
 					}
 
-					byte[] bData = Encoding.ASCII.GetBytes(data);
+					byte[] bData = Encoding.UTF8.GetBytes(data);
 					string encoding = dataContext.Of("encoding");
 					if (encoding != null && encoding.ToLower().Equals("base64"))
 					{
