@@ -149,7 +149,7 @@ namespace App.CertificateSelection {
                             else {
                                 // HAVING is merged into the selector, so the distinct counts also
                                 // respect it.
-                                selector = selector + ", " + having;
+                                selector = "{$and: [" + selector + ", " + having + "]}";
                             }
                         }
                         // The loop runs by key count and indexes the column list in parallel, so
@@ -275,10 +275,10 @@ namespace App.CertificateSelection {
                                 document = (BsonDocument)parsedDocuments.k(path[0]);
                             }
                             else {
-                                char first = value[0];
+                                char first = value.Length > 0 ? value[0] : '\0';
                                 // Scalar values are quoted so the wrapper parses as JSON. Arrays
-                                // and objects are already valid JSON. An empty value would fail on
-                                // value[0].
+                                // and objects are already valid JSON. An empty value is quoted
+                                // like a scalar.
                                 if (first != '[' && first != '{') {
                                     value = "\"" + value + "\"";
                                 }
