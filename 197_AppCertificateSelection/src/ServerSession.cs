@@ -13,6 +13,7 @@ namespace App.CertificateSelection
         private ElementList authenticatedDatabases;
         private ExecutionContext options;
         private int wireVersion;
+        private bool serverSignatureRejected;
         public ServerSession(string host, int port, string database)
         {
             this.host = host;
@@ -74,13 +75,15 @@ namespace App.CertificateSelection
         /// <summary>
         /// SCRAM is tried only when the wire version is 3 or higher. The constructor sets it to 2,
         /// so SCRAM runs only after SetWireVersion raises it. If SCRAM throws or returns false, the
-        /// challenge-response scheme is tried next. When both fail, the SCRAM exception is rethrown
+        /// challenge-response scheme is tried next, unless the server signature did not match. When
+        /// both fail, the SCRAM exception is rethrown
         /// if there was one, otherwise a generic failure is thrown.
         /// </summary>
         public void Authenticate(string database)
         {
             bool authenticated = false;
             OperationException failure = null;
+            this.serverSignatureRejected = false;
             bool skipScram = this.wireVersion < 3;
             if (!skipScram)
             {
@@ -94,7 +97,7 @@ namespace App.CertificateSelection
                     authenticated = false;
                 }
             }
-            if (!authenticated)
+            if (!authenticated && !this.serverSignatureRejected)
             {
                 authenticated = this.AuthenticateMongoCr(database);
             }
@@ -150,8 +153,9 @@ namespace App.CertificateSelection
         /// <summary>
         /// SCRAM-SHA-1 exchange. saslStart sends client-first. The first saslContinue sends
         /// client-final with the proof and checks the server signature. A last empty saslContinue
-        /// must report done. Any mismatch or a missing done returns false rather than throwing, so
-        /// Authenticate falls back to the challenge-response scheme.
+        /// must report done. Any mismatch or a missing done returns false rather than throwing.
+        /// Authenticate then falls back to the challenge-response scheme, except when the server
+        /// signature did not match.
         /// </summary>
         public bool AuthenticateScram(string database)
         {
@@ -208,6 +212,7 @@ namespace App.CertificateSelection
                 // The server signature is compared before the session is marked authenticated. A
                 // mismatch skips the final step and falls through to return false.
                 bool signatureMismatch = !AuthCommands.SecureEquals(reply, serverSignature);
+                this.serverSignatureRejected = signatureMismatch;
                 if (!signatureMismatch)
                 {
                     OpRequest finalRequest = AuthCommands.SaslContinueCommand(database, AuthCommands.GetConversationId(reply), new byte[0]);
