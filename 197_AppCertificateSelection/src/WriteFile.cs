@@ -50,7 +50,7 @@ namespace App.CertificateSelection
 
 			bool force = BoolParser.F(context.Of("force"));
 			string data = context.Of("data");
-			string e = context.Of("encoding").ToUpper();
+			string e = (context.Of("encoding") ?? "UTF-8").ToUpper();
 
 			string options = "w";
 			if (append)
