@@ -354,13 +354,14 @@ namespace SapHanaConnector
                 case TypeTimestamp:
                     {
                         // A timestamp is 9 bytes: a 5-byte date followed by a 4-byte time. Each
-                        // part is copied into its own buffer and decoded through the TypeDate and
-                        // TypeTime cases at position 0. That works because the recursive call
-                        // skips the first byte as its leading byte, as it does for every value.
-                        shortBuff = new byte[5];
-                        byte[] shortBuff1 = new byte[4];
-                        BufferHelper.G(variantBuffer, variantPos, shortBuff, 0, 5);
-                        BufferHelper.G(variantBuffer, variantPos + 5, shortBuff1, 0, 4);
+                        // part is copied into its own buffer after a one-byte placeholder and
+                        // decoded through the TypeDate and TypeTime cases at position 0, because
+                        // the recursive call skips the first byte as its leading byte, as it does
+                        // for every value.
+                        shortBuff = new byte[6];
+                        byte[] shortBuff1 = new byte[5];
+                        BufferHelper.G(variantBuffer, variantPos, shortBuff, 1, 5);
+                        BufferHelper.G(variantBuffer, variantPos + 5, shortBuff1, 1, 4);
 
                         BsonTime timeValue = (BsonTime)ReadValue(TypeDate, shortBuff, 0, 0, nullable);
                         BsonTime timeTZValue = (BsonTime)ReadValue(TypeTime, shortBuff1, 0, 0, nullable);
@@ -1279,8 +1280,8 @@ namespace SapHanaConnector
         /// </summary>
         public static int GetValueSize(int datatype, object nData, BsonWriter message)
         {
-            // Every null takes 1 byte here. WriteValue writes 5 bytes for a null SecondTime.
-            if (nData == null)
+            // Every null takes 1 byte here, except SecondTime, for which WriteValue writes 5 bytes.
+            if (nData == null && datatype != TypeSecondTime)
             {
                 return 1;
             }
