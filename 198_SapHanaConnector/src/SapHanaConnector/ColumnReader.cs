@@ -95,6 +95,7 @@ namespace SapHanaConnector {
                     byte[] combined = new byte[value.GetFirstValue() + rest.Length];
                     // Inline bytes come first, then the fetched tail, capped at what the server
                     // returned.
+                    stream.WaitForRange(value.GetSecondValue(), value.GetFirstValue());
                     BufferHelper.G(stream.GetBuffer(), value.GetSecondValue() + 1, combined, 0, value.GetFirstValue());
                     int copyLength = value.GetThirdValue() - value.GetFirstValue();
                     if (rest.Length < copyLength) {
