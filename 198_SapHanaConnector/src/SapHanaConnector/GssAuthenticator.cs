@@ -139,6 +139,10 @@ internal sealed class GssAuthenticator : AuthMethod
 			if (fieldType == 6)
 			{
 				int tokenLength = stream.ReadByte();
+				if (tokenLength == byte.MaxValue)
+				{
+					tokenLength = (stream.ReadByte() << 8) | stream.ReadByte();
+				}
 				serverToken = stream.ReadBytes(tokenLength);
 			}
 			if (fieldType == 7)
