@@ -277,8 +277,8 @@ namespace SapHanaConnector {
         // Key membership is decided by column name only, through the primary key map built for the
         // same catalog, schema and table.
         bool isKey = pkMap.ContainsKey(columnName);
-        // Compared as text, so only the exact value "YES" marks a column as auto-increment.
-        bool isAutoIncrement = "YES".Equals(reader.GetTypedValue(autoIncrementColumn, 16));
+        // Read as a boolean, so only a true value marks a column as auto-increment.
+        bool isAutoIncrement = true.Equals(reader.GetTypedValue(autoIncrementColumn, 3));
         string comments = (string) reader.GetTypedValue(commentsColumn, 16);
         string name = (string) reader.GetTypedValue(columnNameColumn, 16);
         ResultList<string> extraInfo = new ResultList<string>();
@@ -307,7 +307,7 @@ namespace SapHanaConnector {
       this.ReadColumns(catalog == null ? (string) (object) null : catalog.ToUpper(), schema, table, MetaDataProvider.ColumnsQuery, retColumns, pkMap);
       // Synonym columns are read only when system objects are included. They are appended after
       // the table and view columns, so the result is not sorted as a whole.
-      if (this.environment.IncludeSystemObjects)
+      if (this.ShowSystemObjects())
         this.ReadColumns(catalog == null ? (string) (object) null : catalog.ToUpper(), schema, table, MetaDataProvider.SynonymColumnsQuery, retColumns, pkMap);
       ColumnInfo[] columns = retColumns.ToArray();
       return columns;
@@ -513,7 +513,7 @@ namespace SapHanaConnector {
     /// </summary>
     private string GetViewType(string baseReturnType) {
       string viewType;
-      if (this.environment.IncludeTableTypes)
+      if (this.environment != null && this.environment.IncludeTableTypes)
         viewType = baseReturnType;
       else
         viewType = "VIEW";
@@ -570,7 +570,7 @@ namespace SapHanaConnector {
     /// </summary>
     private string GetTableType(string baseReturnType) {
       string tableType;
-      if (this.environment.IncludeTableTypes)
+      if (this.environment != null && this.environment.IncludeTableTypes)
         tableType = baseReturnType;
       else
         tableType = "TABLE";
