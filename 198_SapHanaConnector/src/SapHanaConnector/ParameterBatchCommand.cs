@@ -130,14 +130,15 @@ namespace SapHanaConnector
 					}
 					// Sends the rows collected so far, then retries this row in a fresh message.
 					Execute();
+					buffer.Dispose();
 					buffer = null;
 					ExecuteRows(parameters, row);
 				}
 			}
 			finally
 			{
-				// Buffers are disposed here only once Execute has run at least once.
-				if (buffer != null && executed)
+				// Buffers are disposed here only once Execute has run and no message is still open.
+				if (buffer != null && executed && message == null)
 				{
 					buffer.Dispose();
 				}
