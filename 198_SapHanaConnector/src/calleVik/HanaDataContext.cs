@@ -387,7 +387,7 @@ namespace calleVik
                 cnj authenticator = new cnj(testConnection, config);
                 authenticator.cw();
 
-                this.GetServerVersion();
+                this.GetServerVersion(testConnection);
             }
             catch (Exception error)
             {
@@ -411,13 +411,18 @@ namespace calleVik
         /// </summary>
         private string GetServerVersion()
         {
+            return this.GetServerVersion(this.connection);
+        }
+
+        private string GetServerVersion(cng target)
+        {
             string version = null;
 
             dt reader = null;
 
             try
             {
-                cni command = new cnS("SELECT VERSION FROM SYS.M_DATABASE;", this.connection, this.commandOptions);
+                cni command = new cnS("SELECT VERSION FROM SYS.M_DATABASE;", target, this.commandOptions);
                 reader = command.cf();
 
                 if (reader.rT())
