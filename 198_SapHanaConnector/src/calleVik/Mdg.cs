@@ -488,7 +488,7 @@ rightTicks -= rightTicks % TicksPerDay;
 return leftTicks == rightTicks ? 0 : leftTicks > rightTicks ? 1 : -1;
 }
 public override object Subtract(Mdy left, Mdy right, MFU options) {
-object result = CompareDates((gh)left.Au(), (gh)right.Au(), options.Vw());
+object result = Compare(left, right, options);
 
 return result;
 }
