@@ -274,10 +274,10 @@ namespace calleVik {
                             // The timestamp is a 9-byte date followed by a time. Each half is
                             // decoded again through this method, and offset 0 in each copy is its
                             // marker byte.
-                            byte[] dateBytes = new byte[5];
-                            byte[] timeBytes = new byte[4];
-                            cMh.p(buffer, offset, dateBytes, 0, 5);
-                            cMh.p(buffer, offset + 5, timeBytes, 0, 4);
+                            byte[] dateBytes = new byte[6];
+                            byte[] timeBytes = new byte[5];
+                            cMh.p(buffer, offset, dateBytes, 1, 5);
+                            cMh.p(buffer, offset + 5, timeBytes, 1, 4);
                             gh datePart = (gh)a(14, dateBytes, 0, 0, zeroIsNull);
                             gh timePart = (gh)a(15, timeBytes, 0, 0, zeroIsNull);
                             // When only one half is present, that half is returned alone instead
@@ -595,11 +595,10 @@ namespace calleVik {
                             int blobCharLength = (int)cFx.U(reader);
                             int blobByteLength = (int)cFx.U(reader);
                             byte[] blobLocatorId = reader.yh(8);
-                            // Here the start position is taken before the chunk length is read,
-                            // unlike in case 51/53. The stored start therefore points at the
-                            // chunk-length field.
-                            parameter.I(reader.Q());
+                            // The start position is taken after the chunk length is read, as in
+                            // case 51/53, so the stored start points at the chunk data.
                             int blobChunkLength = cFx.Y(reader);
+                            parameter.I(reader.Q());
                             parameter.H(blobChunkLength);
                             parameter.d(blobByteLength);
                             parameter.k(blobLocatorId);
@@ -1043,10 +1042,8 @@ namespace calleVik {
             }
 
             private static long DateTimeToSecondDate(gh dateTime) {
-                // This divides ticks by 1000, which gives units of 100 µs and not seconds. A
-                // maintainer should compare it with the decoder's scale before changing either
-                // one.
-                long secondDate = (dateTime.tS().Ticks - Epoch.Ticks) / 1000L + 1L + SecondDateOffsetMillis / 1000L;
+                // This divides ticks by 10000000 to get seconds, the same scale the decoder uses.
+                long secondDate = (dateTime.tS().Ticks - Epoch.Ticks) / 10000000L + 1L + SecondDateOffsetMillis / 1000L;
                 long result = secondDate;
                 return result;
             }
@@ -1241,9 +1238,9 @@ namespace calleVik {
                     long low = 0;
                     long exponent = 0;
                     int[] bits = decimal.GetBits(value);
-                    low = bits[0];
+                    low = (uint)bits[0];
                     low |= ((long)bits[1] << 32);
-                    high = bits[2];
+                    high = (uint)bits[2];
                     // Decimal scale sits in bits 16 to 23 of the flags word, and a scale s means
                     // an exponent of -s. For example, 1.25 has scale 2, exponent -2, biased 6174.
                     exponent = -((bits[3] >> 16) & 255);
