@@ -176,6 +176,7 @@ namespace dorlatix
 		public WeekdayFunction() : 
 				base()
 		{
+			FunctionName = Weekday;
 		}
 		private static readonly string Weekday = "WEEKDAY";
 	}
@@ -630,7 +631,12 @@ namespace dorlatix
 			
 			login.xU();
 			// The connection object returned by the login replaces the one opened above.
+			mkv opened = connection;
 			connection = login.xQ();
+			if (opened != null && !object.ReferenceEquals(opened, connection))
+			{
+				opened.X();
+			}
 		}
 		public void Px()
 		{
