@@ -778,9 +778,9 @@ namespace dorlatix {
             bool check = !this.encodeKey;
             if(!check) {
                 copy = new dmO();
-                copy.q(this.key.M(), this.key.q());
-                this.key.S();
-                dPl.b(copy.M(), copy.q(), this.key);
+                dPl.b(this.key.M(), this.key.q(), copy);
+                result = copy.M();
+                return result;
             }
             result = this.key.M();
             return result;
