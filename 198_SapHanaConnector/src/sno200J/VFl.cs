@@ -113,7 +113,7 @@ namespace sno200J {
    *  @param value 字符串
    */
   public static int h(VVm buffer, String value) {
-   buffer.IY( value.Length );
+   buffer.IY( x.GetByteCount(value) );
    int count = 2;
    count += buffer.gF(value, x );
    return count;
