@@ -195,7 +195,7 @@ namespace sno200J
 				formatter.dp(VVR.G);
 				sql = formatter.dl(com.f().S());
 			}
-			else if(pl != null && pl.get_Count() > 0)
+			else if(pl != null && pl.get_Count() > 0 && com.f().S() != null)
 			{
 				uNl formatter = uNl.v(VVR.b);
 				formatter.dp(VVR.D);
@@ -1113,9 +1113,9 @@ namespace sno200J
 			
 			this.rows = null;
 			// The close request is sent only while the connection is open and the last part does
-			// not report the cursor as already closed. lastPart is dereferenced here, so this
-			// assumes at least one fetch has set it.
-			if(this.connection.lN() && !lastPart.P())
+			// not report the cursor as already closed. Before any fetch has set lastPart, the
+			// close request is always sent.
+			if(this.connection.lN() && (lastPart == null || !lastPart.P()))
 			{
 				CloseResultSet();
 			}
