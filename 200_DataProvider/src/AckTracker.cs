@@ -216,11 +216,15 @@ namespace DataProvider
 				long[] u = new long[P * 2];
 				long[] s = new long[d.Length - 2 * P];
 				IoUtil.CopyRange(d, 0, u, 0, P * 2);
-				// Ranges beyond the limit are dropped for good, and s[1] is the highest of the
-				// dropped numbers.
-				IoUtil.CopyRange(d, P * 2, s, 0, d.Length - P * 2);
+				// Ranges beyond the limit are dropped for good, and the last element of s is the
+				// highest of the dropped numbers.
+				for (int i = 0; i < s.Length; i += 2)
+				{
+					s[i] = d[d.Length - 2 - i];
+					s[i + 1] = d[d.Length - 1 - i];
+				}
 				this.receivedRanges.RemoveRanges(s);
-				this.receiveManager.LogMessage("The number of Ack ranges are too large, drop the Ack ranges below " + s[1]);
+				this.receiveManager.LogMessage("The number of Ack ranges are too large, drop the Ack ranges below " + s[s.Length - 1]);
 				return u;
 			}
 			return new long[0];
