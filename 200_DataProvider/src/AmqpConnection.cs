@@ -1087,13 +1087,21 @@ namespace DataProvider
             try
             {
                 Monitor.Enter(syncRoot, ref locked);
-                while (this.sending || this.pendingBuffer.Length() > 0)
+                while (this.sending)
                 {
                     SystemUtils.WaitMonitor(SyncRoot, 20);
                 }
                 this.sending = true;
 
-                this.FlushPending(); // Send all pending data.
+                try
+                {
+                    this.FlushPending(); // Send all pending data.
+                }
+                catch (ArchiveException)
+                {
+                    this.sending = false;
+                    throw;
+                }
 
                 try
                 {
@@ -1165,7 +1173,7 @@ namespace DataProvider
             }
             catch (ArchiveException exception)
             {
-                if (exception.ErrorCode() == 135 && this.BytesSent() > 0)
+                if (exception.ErrorCode() == 135)
                 { // partially sent, saving.
                     this.pendingBuffer.AppendRange(bytes, this.BytesSent(), bytes.Length - this.BytesSent());
 
@@ -1461,6 +1469,7 @@ namespace DataProvider
                                 }
 
                                 this.HandleLinkFrame(session, message.Link(), frame);
+                                break; // the link handles the whole range
                             }
                         }
                         else if (code == 20 /*TRANSFER*/)
