@@ -9,6 +9,7 @@ namespace DataProvider
   internal sealed class AnonymousAliasRewriter : RewriteStage
   {
     private static readonly string AnonymousAliasPrefix = "ANONYMOUSALIAS__";
+    private int anonymousAliasCount;
 
     public AnonymousAliasRewriter(RewriteStage previous, RecordList2<Exception> errors) : base(previous, errors)
     {
@@ -48,18 +49,18 @@ namespace DataProvider
     private QualifiedName ApplyAnonymousAlias(QualifiedName table)
     {
       QualifiedName result;
-      // The prefix is joined to the existing alias, which has no text here, so the result is
-      // essentially the prefix alone; an alias that is already set is never touched.
+      // The prefix is joined to a running count, so each generated alias is distinct; an alias
+      // that is already set is never touched.
       if (table.HasSource() && !NameRules.HasText(table.GetAlias()))
       {
         // Catalog, schema, options, ordering and hint are dropped; only name, alias, condition and
         // source are kept.
-        table = QualifiedName.BeginWithParts(null, null, table.GetName()).WithAlias(AnonymousAliasPrefix + table.GetAlias()).WithCondition(table.GetCondition()).WithParent(null).WithSource(table.GetSource()).WithOptions(null).WithOrdering(null).WithHint(null).Build();
+        table = QualifiedName.BeginWithParts(null, null, table.GetName()).WithAlias(AnonymousAliasPrefix + (++anonymousAliasCount)).WithCondition(table.GetCondition()).WithParent(null).WithSource(table.GetSource()).WithOptions(null).WithOrdering(null).WithHint(null).Build();
       }
       // Checked after the source case, so a table already aliased above is skipped here.
       if (table.HasParent() && !NameRules.HasText(table.GetAlias()))
       {
-        table = QualifiedName.BeginWithParts(null, null, table.GetName()).WithAlias(AnonymousAliasPrefix + table.GetAlias()).WithCondition(table.GetCondition()).WithParent(table.GetParent()).WithSource(null).WithOptions(null).WithOrdering(null).WithHint(null).Build();
+        table = QualifiedName.BeginWithParts(null, null, table.GetName()).WithAlias(AnonymousAliasPrefix + (++anonymousAliasCount)).WithCondition(table.GetCondition()).WithParent(table.GetParent()).WithSource(null).WithOptions(null).WithOrdering(null).WithHint(null).Build();
       }
       result = table;
       return result;
