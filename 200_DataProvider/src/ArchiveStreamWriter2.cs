@@ -117,7 +117,14 @@ namespace DataProvider
 
         public void WriteData(byte[] data, int offset, int length)
         {
-            this.x(data, length, jid, O);
+            byte[] slice = data;
+            if (offset != 0)
+            {
+                slice = new byte[length];
+                Array.Copy(data, offset, slice, 0, length);
+            }
+
+            this.x(slice, length, jid, O);
         }
 
         private bool EndsWithSeparator(string value)
