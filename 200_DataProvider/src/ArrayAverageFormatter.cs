@@ -24,8 +24,8 @@ namespace DataProvider {
       for( int i = 0; i < strTvs.Length; i++) {
         sum = sum.F(DecimalHelper.ParseDecimal(strTvs[i], NumericValue.Q));
       }
-      // An empty attribute array means dividing by zero elements.
-      NumericValue average = sum.E(NumericValue.Dg(strTvs.Length));
+      // An empty attribute array has no elements to divide by, so it yields NumericValue.Q.
+      NumericValue average = strTvs.Length == 0 ? NumericValue.Q : sum.E(NumericValue.Dg(strTvs.Length));
       string ret = DecimalHelper.FormatDecimal(average);
       return ret;        
     }
