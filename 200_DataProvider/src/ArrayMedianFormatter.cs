@@ -33,7 +33,7 @@ namespace DataProvider {
       if(((values.Length % 2) == 1)) {
         middle = ((values.Length - 1) / 2);
         median = values[middle];
-      } else {
+      } else if (values.Length > 0) {
         // Even count: the mean of the two middle values. For example, 4 values sorted as 9,7,3,1
         // give (7+3)/2 = 5.
         middle = (values.Length / 2);
