@@ -411,7 +411,7 @@ namespace DataProvider {
       return;
     }
     public void SetUseResponseEnd(bool value) {
-      usePss = value;
+      useResponseEnd = value;
       return;
     }
     protected internal virtual bool ShouldDeferMdn() {
@@ -1719,7 +1719,9 @@ namespace DataProvider {
           String message = "Unable to write incoming data.";
           throw new ArchiveException(774, message);
         }
-        new FileHandle(fileName).Delete();
+        if (processMimeHeaders && isMultipartRelated && payloadPart.GetTrailer() == null) {
+          new FileHandle(fileName).Delete();
+        }
       }
     }
     private String GetETag() {
@@ -1856,7 +1858,7 @@ namespace DataProvider {
             }
           }
         }
-        if (StringHelper.IsNullOrEmpty(signedReceiptProtocol) || signedReceiptProtocol.ToLower(System.Globalization.CultureInfo.InvariantCulture).IndexOf("pkcs7-signature", StringComparison.Ordinal) == -1) {
+        if (!StringHelper.IsNullOrEmpty(signedReceiptProtocol) && signedReceiptProtocol.ToLower(System.Globalization.CultureInfo.InvariantCulture).IndexOf("pkcs7-signature", StringComparison.Ordinal) == -1) {
           processingErrors |= 16;
           if ((errorProcessingFlags & 16) == 0) {
             String message = "Unsupported signature protocol " + signedReceiptProtocol + " requested.";
@@ -1942,6 +1944,7 @@ namespace DataProvider {
                     }
                   }
                   catch (Exception) {
+                    throw;
                   }
                 }
                 catch (Exception ex) {
@@ -2282,7 +2285,7 @@ namespace DataProvider {
         return "sha1";
       }
       if (mdnMicAlgorithm == 9) {
-        return "sha256";
+        return "sha-256";
       }
       return "";
     }
