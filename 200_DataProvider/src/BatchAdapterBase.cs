@@ -18,6 +18,7 @@ namespace DataProvider
 
         private int _batchSize;
         private IDbCommand _currentCommand;
+        private System.Collections.ArrayList _commands = new System.Collections.ArrayList();
 
         protected abstract AdoConnectionBase GetConnection();
         protected abstract System.Data.Common.DbException CreateDbException(string message, System.Exception ex);
@@ -33,11 +34,12 @@ namespace DataProvider
         /// </summary>
         internal void SetBatchSize(int value) { if (0 > value) { throw new System.ArgumentOutOfRangeException("value"); } batchSizeSet = true; this.updateBatchSize = value; }
 
-        protected override void InitializeBatching() { _batchSize = 0; _currentCommand = null; }
+        protected override void InitializeBatching() { _batchSize = 0; _currentCommand = null; _commands.Clear(); }
 
         protected override int AddToBatch(IDbCommand command)
         {
             _currentCommand = command;
+            _commands.Add(command);
             CommandBase result = (CommandBase)command;
             ParsedStatement sp = result.GetSqlParser(command.CommandText);
 
@@ -64,7 +66,7 @@ namespace DataProvider
             return _batchSize++;
         }
 
-        protected override void ClearBatch() { _batchSize = 0; _currentCommand = null; if (_batch != null) { _batch.ClearBatch(); } }
+        protected override void ClearBatch() { _batchSize = 0; _currentCommand = null; _commands.Clear(); if (_batch != null) { _batch.ClearBatch(); } }
         protected override int ExecuteBatch()
         {
             int recordsEffected = 0;
@@ -117,19 +119,19 @@ namespace DataProvider
             // command.
             if (_batch != null) { _batch.ClearBatch(); _batch = null; }
 
-            firstBatchQuery = true; _batchSize = 0; _currentCommand = null;
+            firstBatchQuery = true; _batchSize = 0; _currentCommand = null; _commands.Clear();
         }
         protected override System.Data.IDataParameter GetBatchedParameter(int commandIdentifier, int parameterIndex)
         {
             this.ValidateCommandIdentifier(commandIdentifier);
-            // Parameters come from the most recently added command, not the one the identifier
-            // names.
-            int paramCount = (this._currentCommand == null || this._currentCommand.Parameters == null) ? 0 : this._currentCommand.Parameters.Count;
+            // Parameters come from the command the identifier names.
+            IDbCommand cmd = (commandIdentifier < this._commands.Count) ? (IDbCommand)this._commands[commandIdentifier] : null;
+            int paramCount = (cmd == null || cmd.Parameters == null) ? 0 : cmd.Parameters.Count;
             if ((0 > parameterIndex) || (parameterIndex >= paramCount))
             {
                 throw new System.ArgumentOutOfRangeException("parameterIndex");
             }
-            return (IDataParameter)this._currentCommand.Parameters[parameterIndex];
+            return (IDataParameter)cmd.Parameters[parameterIndex];
         }
         protected override bool GetBatchedRecordsAffected(int commandIdentifier, out int recordsAffected, out System.Exception error)
         {
