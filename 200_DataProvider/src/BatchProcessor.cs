@@ -620,9 +620,8 @@ namespace DataProvider
 							result.Xe(0);
 						}
 						// When there is no result table, every operation of this target gets zero
-						// affected rows and the method returns. Targets for later operation types
-						// in the same call are not run.
-						return;
+						// affected rows and processing moves on to the next target.
+						continue;
 					}
 
 					//Analyze result.
