@@ -93,6 +93,7 @@ namespace DataProvider
 		public void Reset()
 		{
 			inner.Reset();
+			position = 0;
 		}
 		public ConnectionSettings5[] GetColumns()
 		{
