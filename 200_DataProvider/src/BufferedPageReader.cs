@@ -30,7 +30,7 @@ namespace DataProvider {
         private bool firstFetch;
         private ITransactionScope pageQueue;
         private SequentialPageReader reader;
-        private int timeoutMillis;
+        private int timeoutMillis = - 1;
         private IRowSet currentRows;
         private ConnectionContext connection;
         private NamedItem item;
