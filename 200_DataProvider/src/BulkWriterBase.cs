@@ -482,6 +482,9 @@ namespace DataProvider {
 						// interval is at least the batch size, buffered rows are normally flushed
 						// before or together with the commit.
 						if(options.Enabled && commitInterval > 0 && rowCount % commitInterval == 0) {
+							if(options.Strict && dataTable.Rows.Count > 0) {
+								result.Append(this.CommitAdapter(adapter, transaction, dataTable));
+							}
 							CommitTransaction(ref transaction);
 							if(LogWriter != null && LogLevel >= DataAccessBase.LogLevelVerbose) {
 								LogWriter.Log(DataAccessBase.LogLevelVerbose, LogEntry.SqlBulkLog.WithPrefix(Connection.GetLogPrefix()), ResourceMessages.Format("Ended transaction", new object[0]), new object[0]);
