@@ -162,7 +162,7 @@ namespace DataProvider {
                 // skipped and only the insert runs.
                 if (updateSet.I() > 0) {
                     SqlBuilder update = new SqlBuilder();
-                    update.NM("MERGE INTO ").NM(targetName).NM(" AS ").NM(targetAlias).NM(" USING ").NM(" ").NM(sourceName).NM(" AS ").NM(sourceAlias).NM(" ON (").NM(joinCondition).NM(")").NM(" WHEN MATCHED THEN").NM(" UPDATE SET ").NM(updateSet);
+                    update.NM("MERGE INTO ").NM(targetName).NM(" AS ").NM(targetAlias).NM(" USING ").NM(" ").NM(sourceName).NM(" AS ").NM(sourceAlias).NM(" ON (").NM(joinCondition).NM(")").NM(" WHEN MATCHED THEN").NM(" UPDATE SET ").NM(updateSet).NM(";");
                     NamedItem updateCommand = new NamedItem(ParsedStatement.ParseSingle(update.ToString()), 1);
                     this.v(updateCommand, (TypedValueList)null, 0);
                 }
