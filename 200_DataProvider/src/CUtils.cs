@@ -734,7 +734,6 @@ namespace DataProvider {
 
         public override void Encode(BerWriter writer) {
             BerWriter content = new BerWriter();
-            content.ApplyTag(Tag);
             // NameType follows the tag, so setting Tag before encoding selects the form; only 1,
             // 2, 6 and 7 can be encoded.
             NameType = Tag & 15;
@@ -760,6 +759,7 @@ namespace DataProvider {
             default:
                 throw new ArchiveException("SubjectAltName:" + Tag + " not supported.");
             }
+            content.ApplyTag(Tag);
             writer.Append(content.ToArray());
         }
 
