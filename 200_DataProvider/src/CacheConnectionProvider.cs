@@ -143,8 +143,8 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// The order is: the local path derived from Location, then a probe next to the assembly,
-		/// then the ApplicationData folder. The gpath result is computed but discarded.
+		/// The order is: the local path derived from Location, then the global path derived from
+		/// Location, then a probe next to the assembly, then the ApplicationData folder.
 		/// </summary>
 		public string ResolveDatabasePath()
 		{
@@ -159,7 +159,7 @@ namespace DataProvider
 			}
 
 			if (!StringUtil.vO(gpath)) {
-				StringUtil.F(gpath, DatabaseFileName);
+				return StringUtil.F(gpath, DatabaseFileName);
 			}
 
 			// The lock is shared through ConnectionContext.SharedState, so probes from different
