@@ -49,9 +49,8 @@ internal class CachedResultSet : ColumnFilteringAccessor {
 		{
 			bool bRet;
 
-			// Stops once the cursor reaches 0; from -1 it keeps going to -2 and below without
-			// stopping.
-			if (0 == cursor)
+			// Stops once the cursor reaches 0 or is below it.
+			if (cursor <= 0)
 			{
 				bRet = false;
 			}
@@ -85,8 +84,12 @@ internal class CachedResultSet : ColumnFilteringAccessor {
 
 		public override bool Seek(int inRow)
 		{
-			// Only rows before the current cursor count as valid, and the cursor does not move.
-			bool valid = (inRow >= 0 && inRow < cursor);
+			// Rows within the result list count as valid, and the cursor moves to the row.
+			bool valid = (lstResults != null && inRow >= 0 && inRow < lstResults.d());
+			if (valid)
+			{
+				cursor = inRow;
+			}
 
 			return valid;
 		}
