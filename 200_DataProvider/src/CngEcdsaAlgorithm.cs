@@ -122,7 +122,7 @@ namespace DataProvider {
 			else if (keySpec == 2 || keySpec == 1)
 			{
 				// Converts the older provider handle into a native key handle, then releases the
-				// acquired handle on the next call, since only the translated key is kept.
+				// acquired handle when the caller owns it, since only the translated key is kept.
 				status = NCryptNative.T(ref providerHandle, ref keyHandle, acquiredHandle, IntPtr.Zero, keySpec, 0);
 
 				check = status == 0;
@@ -131,7 +131,9 @@ namespace DataProvider {
 					CheckStatus(status);
 				}
 
-				BCryptKeyNative.q(acquiredHandle, 0);
+				if (callerFree) {
+					BCryptKeyNative.q(acquiredHandle, 0);
+				}
 			}
 			else
 			{
