@@ -231,9 +231,9 @@ namespace DataProvider
 				if (!(node is ColumnExpression)) return false;
 				var column = (ColumnExpression)node;
 				if (column.GetQualifier() != null) return false;
-				// Outside select and where, every unqualified column is resolved, even when it
+				// Outside group by and order by, every unqualified column is resolved, even when it
 				// matches a select alias.
-				if (mode != RewriteMode.Select && mode != RewriteMode.Where) return true;
+				if (mode != RewriteMode.GroupBy && mode != RewriteMode.OrderBy) return true;
 				if (rows == null || rows.GetCount() == 0) return true;
 				foreach (var row in rows)
 				{
