@@ -30,7 +30,13 @@ namespace DataProvider
 		}
 		public void WriteBlock(byte[] z, int aa, int ab)
 		{
-			x(z, ab, jid, O);
+			byte[] ac = z;
+			if (aa != 0)
+			{
+				ac = new byte[ab];
+				Array.Copy(z, aa, ac, 0, ab);
+			}
+			x(ac, ab, jid, O);
 		}
 		public void SetOutputPath(string z)
 		{
@@ -483,7 +489,7 @@ namespace DataProvider
 			{
 				o(125, "Component is busy.");
 			}
-			ab = !jid.Equals("") || inputBuffer != null && inputBuffer.Length > 0;
+			ab = c != null || !jid.Equals("") || inputBuffer != null && inputBuffer.Length > 0;
 			if (!ab)
 			{
 				o(119, "A valid archive filename must be specified.");
