@@ -462,7 +462,7 @@ namespace DataProvider
 				{
 					StringUtil.xB(ex)
 				});
-				this.identity.bV(2, LogEntry.InfoLog, ex);
+				if (this.identity != null) this.identity.bV(2, LogEntry.InfoLog, ex);
 				// A DetailedException is rethrown as is. Any other error is wrapped so callers see
 				// one exception type.
 				if (ex is DetailedException)
@@ -491,7 +491,7 @@ namespace DataProvider
 				{
 					StringUtil.xB(ex)
 				});
-				this.identity.bV(2, LogEntry.InfoLog, ex);
+				if (this.identity != null) this.identity.bV(2, LogEntry.InfoLog, ex);
 				// Disconnect errors are logged and never rethrown, so closing always completes for
 				// the caller.
 				return;
