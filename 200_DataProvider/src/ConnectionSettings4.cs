@@ -232,10 +232,10 @@ namespace DataProvider
             if (uriParts.ContainsKey("remotepath")) this.remotePath += uriParts.j("remotepath");
             if (uriParts.ContainsKey("remotefile")) this.remotePath += uriParts.j("remotefile");
             bool isFile = PathUtils.IsFilePath(this.remotePath);
-            // For a file path on any kind other than local or S3-compatible, the first character
-            // is dropped, so "/dir/a.csv" becomes "dir/a.csv". Object-store keys are kept as
-            // given.
-            if (entryKind != EntryKind.local && !ConnectorFactory.IsS3Compatible(entryKind) && isFile) this.remotePath = StringSlicer.j(this.remotePath, 1);
+            // For a file path on any kind other than local, http, https or S3-compatible, the first
+            // character is dropped, so "/dir/a.csv" becomes "dir/a.csv". Object-store keys and
+            // HTTP addresses are kept as given.
+            if (entryKind != EntryKind.local && entryKind != EntryKind.http && entryKind != EntryKind.https && !ConnectorFactory.IsS3Compatible(entryKind) && isFile) this.remotePath = StringSlicer.j(this.remotePath, 1);
         }
         public void SetProperty(string name, string value) {
             settings.XP(name, value);
