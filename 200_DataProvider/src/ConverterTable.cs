@@ -1,15 +1,15 @@
 namespace DataProvider
 {
     /// <summary>
-    /// A flat table of converters keyed by column ordinal and type slot, 19 slots per column.
+    /// A flat table of converters keyed by column ordinal and type slot, 20 slots per column.
     /// </summary>
     internal sealed class ConverterTable
     {
-        private static int SlotCount = 19;
+        private static int SlotCount = 20;
 
         public ValueConverter Get(int ordinal, int dataType)
         {
-            // For example, ordinal 2 with type 16 reads index 2 * 19 + 14 = 52.
+            // For example, ordinal 2 with type 16 reads index 2 * 20 + 14 = 54.
             ValueConverter converter = converters[ordinal * SlotCount + GetSlot(dataType)];
 
             return converter;
@@ -30,8 +30,7 @@ namespace DataProvider
         private int GetSlot(int dataType)
         {
             int slot;
-            // Slot 19 for -99 lies past the 19 slots of a column, so it lands in the next column's
-            // slot 0 or past the array end for the last column.
+            // Type -99 uses slot 19, the last of the 20 slots of a column.
             if (dataType != -99)
             {
                 switch (dataType)
