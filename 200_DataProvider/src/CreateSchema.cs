@@ -510,7 +510,7 @@ namespace DataProvider{
     }
 
     protected internal virtual ConnectionSettings5[] GetColumns(string catalog,string schema,string table){
-      ConnectionSettings5[] ret=ConnectionHelper.ListColumnsCore((IDatabase)this.connection,null,schema,table);
+      ConnectionSettings5[] ret=ConnectionHelper.ListColumnsCore((IDatabase)this.connection,catalog,schema,table);
       return ret;
     }
 
