@@ -727,7 +727,7 @@ this.overwriteOutput = false;
 
 private void LoadSigningKey() {
 bool hasCertificate = this.senderCertificate != null;
-if (!hasCertificate && this.senderKey.s()) {
+if (!hasCertificate && this.senderKey.m()) {
 throw new ArchiveException(102, "No Key specified.");
 }
 
