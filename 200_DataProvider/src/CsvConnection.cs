@@ -345,8 +345,8 @@ namespace DataProvider
 
         /// <summary>
         /// Reads the header line for the column names, then sends the rest of the file through the
-        /// parser in 4096-character chunks. The rows are taken before the parser's final call, so a
-        /// last row that the parser completes only in that call is not included.
+        /// parser in 4096-character chunks. The rows are taken after the parser's final call, so a
+        /// last row that the parser completes only in that call is included.
         /// </summary>
         private ResultSet ReadAll()
         {
@@ -372,8 +372,8 @@ namespace DataProvider
                 {
                     s.be(v, 0, w);
                 }
-                i = r.GetRows();
                 s.bu();
+                i = r.GetRows();
             }
             finally
             {
