@@ -1423,6 +1423,7 @@ class BackblazeTransfer : StorageClient2 {
         TextBuilder targetName = new TextBuilder();
         source = this.NormalizePath(source);
         TransferBase.SplitLastSegment(source, sourceBucket, sourceName, true);
+        target = this.NormalizePath(target);
         TransferBase.SplitLastSegment(target, targetBucket, targetName, true);
         // The target bucket is resolved first, then the source bucket. A missing bucket on either
         // side throws before any listing is done.
@@ -1430,7 +1431,7 @@ class BackblazeTransfer : StorageClient2 {
         this.ResolveBucketId(sourceBucket.GetText(), sourceBucket);
         do {
             this.ListFileNames(sourceBucket.GetText());
-        } while (this.StringLength(this.HasEncryptionData()) > 0);
+        } while (this.StringLength(this.IsTrue()) > 0);
         
         ExtendedState version = null;
         // Walks the listing from the end and stops at the first entry whose name matches. If a
