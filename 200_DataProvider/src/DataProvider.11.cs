@@ -528,10 +528,17 @@ namespace DataProvider {
         }
 
         /// <summary>
-        /// Output is not filtered, so zero bytes can still appear despite the method name.
+        /// Zero bytes in the output are replaced by freshly generated nonzero bytes.
         /// </summary>
         public override void GetNonZeroBytes(byte[] data) {
             GetBytes(data);
+            byte[] single = new byte[1];
+            for (int index = 0; index < data.Length; index++) {
+                while (data[index] == 0) {
+                    GetBytes(single);
+                    data[index] = single[0];
+                }
+            }
         }
 
         public override void GetBytes(byte[] data) {
