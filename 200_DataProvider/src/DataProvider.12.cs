@@ -195,8 +195,8 @@ namespace DataProvider
 				if (proxyResult.EntryCount != 0u)
 				{
 					WinHttpProxyResolver.ProxyResultEntry entry = (WinHttpProxyResolver.ProxyResultEntry)Marshal.PtrToStructure(proxyResult.Entries, typeof(WinHttpProxyResolver.ProxyResultEntry));
-					// Scheme 0 leaves resolvedProxy untouched, so the caller gets whatever value
-					// that field already held.
+					// Scheme 0 leaves resolvedProxy untouched, so the caller gets the empty value
+					// set before the lookup started.
 					int scheme = (int)entry.Scheme;
 					switch (scheme)
 					{
@@ -283,7 +283,7 @@ namespace DataProvider
 					options.AutoConfigUrl = text;
 					options.AutoDetectFlags = 0u;
 					options.AutoLogonIfChallenged = false;
-					options.ReservedValue = 0u;
+					options.ReservedValue = IntPtr.Zero;
 					options.ReservedFlags = 0u;
 				}
 				else
@@ -298,7 +298,7 @@ namespace DataProvider
 					options.AutoConfigUrl = "";
 					options.AutoDetectFlags = 3u;
 					options.AutoLogonIfChallenged = true;
-					options.ReservedValue = 0u;
+					options.ReservedValue = IntPtr.Zero;
 					options.ReservedFlags = 0u;
 				}
 				if (session != IntPtr.Zero)
@@ -317,11 +317,12 @@ namespace DataProvider
 						// The flag is cleared before the lookup starts so that a value left over
 						// from an earlier call cannot end the wait early.
 						WinHttpProxyResolver.callbackCompleted = false;
+						WinHttpProxyResolver.resolvedProxy = "";
 						if (WinHttpProxyResolver.GetProxyForUrlEx(resolver, url, ref options, IntPtr.Zero))
 						{
 							// The thread polls every 10 ms for at most five seconds. After a
-							// timeout the method still returns resolvedProxy, which may hold a
-							// value from an earlier call.
+							// timeout the method still returns resolvedProxy, which was cleared
+							// before the lookup started.
 							DateTime deadline = DateTime.Now.AddSeconds(5.0);
 							while (!WinHttpProxyResolver.callbackCompleted && DateTime.Now < deadline)
 							{
@@ -415,7 +416,7 @@ namespace DataProvider
 			[MarshalAs(UnmanagedType.LPWStr)]
 			public string AutoConfigUrl;
 
-			public uint ReservedValue;
+			public IntPtr ReservedValue;
 
 			public uint ReservedFlags;
 
