@@ -153,6 +153,10 @@ namespace ck200r
         /// </summary>
         private void ValidateJson(string name, string value)
         {
+            if (this.jsonReader == null)
+            {
+                this.jsonReader = new RR();
+            }
             this.jsonReader.T();
             this.jsonReader.L(false);
             this.jsonReader.g(false);
@@ -311,6 +315,11 @@ namespace ck200r
                 if (c == '`' && this.position < this.query.Length && this.query[this.position] != '`')
                 {
                     break;
+                }
+                else if (c == '`' && this.position < this.query.Length)
+                {
+                    this.output.DA('`');
+                    this.position++;
                 }
             }
         }
