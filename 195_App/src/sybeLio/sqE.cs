@@ -126,6 +126,9 @@ namespace sybeLio {
         }
 
         private void ParseParamValue(string parameterName, string paramValue) {
+            if (this.jsonUtils == null) {
+                this.jsonUtils = new ll();
+            }
             this.jsonUtils.a();
             this.jsonUtils.g(false);
             this.jsonUtils.p(false);
@@ -258,6 +261,8 @@ namespace sybeLio {
                    char nextChar = this.fullQuery[this.curPos];
 
                    if (nextChar == '`') {
+                       this.result.Ty(nextChar);
+                       this.curPos++;
                        continue;
                    } else {
                        break;
