@@ -81,7 +81,7 @@ namespace App.Counters
                         }
                         state = 2;
                         
-                        if((bodyLength == 0) || (buffer.nP() == bodyLength))
+                        if((bodyLength == 0) || (buffer.nP() >= bodyLength))
                         {
                             Parse();
                         }
