@@ -78,7 +78,7 @@ namespace sybeLio {
                 }
                 this.state = 2;
         
-                if (this.bodyLength == 0 || this.packetBuffer.gs() == this.bodyLength) {
+                if (this.bodyLength == 0 || this.packetBuffer.gs() >= this.bodyLength) {
                     this.r();
                 }
                 break;
