@@ -58,7 +58,7 @@ if(header.Length>24) {
 buffer.vb(header,24,header.Length-24);
 }
 state=2;
-proceed=bodyLength!=0&&!(buffer.@in()==bodyLength);if(!proceed) {
+proceed=bodyLength!=0&&!(buffer.@in()>=bodyLength);if(!proceed) {
 w();}
 break;case 2:
 proceed=buffer.@in()>=bodyLength;if(!proceed) {break;}
