@@ -852,7 +852,15 @@ namespace sybeLio
 				if (affectedRows == -1)
 				{
 					command.bj("@isnonquery", "true");
-					command.bj("AffectedRows", "" + documentKeys.xs());
+					int createdCount = 0;
+					for (int index = 0; index < documentKeys.xs(); index++)
+					{
+						if (processedKeys.ContainsKey(documentKeys.DR(index)))
+						{
+							createdCount++;
+						}
+					}
+					command.bj("AffectedRows", "" + createdCount);
 					command.nb();
 
 					using (lOX<string> keys = documentKeys.K())
