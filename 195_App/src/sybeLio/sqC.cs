@@ -253,7 +253,7 @@ namespace sybeLio {
                     string[] cols = this.N();
 
                     foreach (string col in cols) {
-                        if (!other.outputColumns.ContainsKey(col)) {
+                        if (other.outputColumns == null || !other.outputColumns.ContainsKey(col)) {
                             this.outputColumns.C(col);
                         }
                     }
