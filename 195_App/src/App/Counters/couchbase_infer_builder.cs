@@ -374,12 +374,14 @@ namespace App.Counters
                         {
                             string fieldPath = RestRequestBase.JoinWithSeparator(path, this.periodsSeparator);
 
-                            // A field is skipped if the last recorded path starts with it. This
-                            // prevents adding a parent object again after its children were
-                            // recorded. Because the match is a plain prefix check, "ab" also
-                            // counts as covered by "a".
-                            bool covered = ((fieldPaths.GetCount() > 0)
-                                && (fieldPaths.ItemAt(fieldPaths.GetCount() - 1)).StartsWith(fieldPath));
+                            // A field is skipped if the last recorded path is it or starts with it
+                            // and the separator. This prevents adding a parent object again after
+                            // its children were recorded; "ab" does not count as covering "a".
+                            string lastPath = (fieldPaths.GetCount() > 0)
+                                ? fieldPaths.ItemAt(fieldPaths.GetCount() - 1) : null;
+                            bool covered = ((lastPath != null)
+                                && (lastPath.Equals(fieldPath)
+                                    || lastPath.StartsWith(fieldPath + this.periodsSeparator)));
                             if (!covered)
                             {
                                 fieldPaths.Add(fieldPath);
