@@ -390,7 +390,11 @@ namespace App.Counters
 
             string name;
 
-            if (U.Length == 2)
+            if (U.Length == 1)
+            {
+                name = "default:" + CouchbaseContext.QuoteIdentifier(U[0]);
+            }
+            else if (U.Length == 2)
             {
                 name = "default:" + CouchbaseContext.QuoteIdentifier(U[1]);
             }
