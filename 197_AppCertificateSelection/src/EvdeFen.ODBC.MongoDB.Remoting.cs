@@ -444,9 +444,9 @@ namespace App.CertificateSelection
                         {
                             if (!parsed)
                             {
-                                // double.Parse follows the current culture, so the decimal
-                                // separator depends on the thread's culture.
-                                value = double.Parse(text);
+                                // double.Parse uses the invariant culture, so the decimal
+                                // separator is always '.'.
+                                value = double.Parse(text, CultureInfo.InvariantCulture);
                                 type = 1;
                                 parsed = true;
                             }
@@ -537,12 +537,7 @@ namespace App.CertificateSelection
 
         public static BsonBinary Create(int subtype, string text)
         {
-            byte[] data = null;
-            // Only subtypes 0 and 2 decode base64 text. Any other subtype leaves the data null.
-            if (subtype == 0 || subtype == 2)
-            {
-                data = BsonValue.DecodeBase64(text);
-            }
+            byte[] data = BsonValue.DecodeBase64(text);
             BsonBinary result = new BsonBinary(subtype, data);
             return result;
         }
@@ -1346,12 +1341,12 @@ namespace App.CertificateSelection
             try
             {
                 BsonObjectId.counter++;
+                value = BsonObjectId.counter;
             }
             finally
             {
                 Monitor.Exit(lockObject);
             }
-            value = BsonObjectId.counter;
             return value;
         }
     }
