@@ -172,7 +172,7 @@ namespace dgp150m {
                 // Document#
                 @"<input name='documents#' desc='One or more documents to insert into the collection.' required='true' />" +
                 // Continueonerror
-                @"<input name='continueonerror' desc='If set 'true', the database will not stop processing a bulk insert if one fails' default='false' />" +
+                @"<input name='continueonerror' desc='If set &quot;true&quot;, the database will not stop processing a bulk insert if one fails' default='false' />" +
                 myf.A("Insert") +
                 // </FN3Util></FN>
                 @"</rsb:info>";
