@@ -561,7 +561,7 @@ namespace taldeza
                     {
                         throw new MSt("file:Receive", "File contents must be specified.");
                     }
-                    byte[] bytes = Encoding.ASCII.GetBytes(data);
+                    byte[] bytes = Encoding.UTF8.GetBytes(data);
                     string transferEncoding = item.OL("encoding");
                     if (transferEncoding != null && MyN.K(transferEncoding, "base64"))
                     {
