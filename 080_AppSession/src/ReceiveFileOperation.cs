@@ -32,7 +32,7 @@ namespace App.Session
 						if (fdata == null || fdata.Length == 0) {
 							throw new ConnectorException("file:Receive", "File contents must be specified.");
 						}
-						byte[] bytes = System.Text.Encoding.ASCII.GetBytes(fdata);
+						byte[] bytes = System.Text.Encoding.UTF8.GetBytes(fdata);
 						string fencoding = request.HJ("encoding");
 						if (fencoding != null && global::StringUtil.U(fencoding, "base64")) {
 							bytes = ConnectorKeys.gy(bytes);
