@@ -624,7 +624,7 @@ namespace rgo150m
             throw new TpY("file:Receive", "File contents must be specified.");
           }
           byte[] bytes;
-          bytes = System.Text.Encoding.ASCII.GetBytes(data);
+          bytes = System.Text.Encoding.UTF8.GetBytes(data);
           string encoding = context.qC("encoding");
           if ((encoding != null) && Tup.G(encoding, "base64"))
           {
