@@ -47,7 +47,7 @@ internal class ReceiveFile : ServiceOperation
 				if (data == null || data.Length==0)
 					throw new OperationException("file:Receive", "File contents must be specified.");
 				
-				byte[] contents=Encoding.ASCII.GetBytes(data);
+				byte[] contents=Encoding.UTF8.GetBytes(data);
 				
 				String encoding = context.np("encoding");
 				if (encoding != null && StringOps.P(encoding, "base64"))
