@@ -63,7 +63,7 @@ namespace OfxRequests
 					{
 						throw new OfxException("file:Receive", "File contents must be specified.");
 					}
-					byte[] bData = Encoding.ASCII.GetBytes(strData);
+					byte[] bData = Encoding.UTF8.GetBytes(strData);
 
 					string transferEncoding = context.JK("encoding");
 					if ((transferEncoding != null) && TextUtil.v(transferEncoding, "base64"))
