@@ -53,7 +53,7 @@ namespace calneRen
           if (FileData == null || FileData.Length == 0)
             throw new TdG("file:Receive", "File contents must be specified.");
       
-          byte[] contents = System.Text.Encoding.ASCII.GetBytes(FileData);
+          byte[] contents = System.Text.Encoding.UTF8.GetBytes(FileData);
              
           string encoding = appinst.Ck("encoding");
           if (encoding != null && TNN.B(encoding, "base64"))
