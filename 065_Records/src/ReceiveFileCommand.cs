@@ -48,7 +48,7 @@ namespace Records
                     if (value_data == null || value_data.Length == 0) {
                         throw new ActivityException("file:Receive", "File contents must be specified.");
                     }
-                    Byte[] enc = System.Text.Encoding.ASCII.GetBytes(value_data);
+                    Byte[] enc = System.Text.Encoding.UTF8.GetBytes(value_data);
                     string value_encoding = rw_transaction.OW("encoding");
                     if (value_encoding != null && StringHelper.i(value_encoding, "base64"))
                     {
