@@ -29,7 +29,7 @@ namespace brarenex {
           string text = context.vt("data");
           if(text==null||text.Length==0)
             throw new PVQ("file:Receive", "File contents must be specified.");
-          byte[] data = System.Text.Encoding.ASCII.GetBytes(text);
+          byte[] data = System.Text.Encoding.UTF8.GetBytes(text);
           string encoding = context.vt("encoding");
           if(encoding!=null && PHI.j(encoding, "base64"))
             data = PPV.Dx(data);          
