@@ -47,7 +47,7 @@ namespace App.Web
 						throw new ConnectorException("file:Receive", "File contents must be specified.");
 					}
 					
-					byte[] contents = System.Text.Encoding.ASCII.GetBytes(data);
+					byte[] contents = System.Text.Encoding.UTF8.GetBytes(data);
 					string encoding = context.LR("encoding");
 					if(encoding != null && StringHelper.p(encoding, "base64"))
 					{
