@@ -32,7 +32,7 @@ namespace App.Records {
 					if (content == null || content.Length == 0)  {
 						throw new FileOperationException("file:Receive", "File contents must be specified.");
 					}
-					byte[] bytes = Encoding.ASCII.GetBytes(content);
+					byte[] bytes = Encoding.UTF8.GetBytes(content);
 					
 					string encoding = context.Ks("encoding");
 					if (encoding != null && OperationMatcher.k(encoding, "base64")) {
