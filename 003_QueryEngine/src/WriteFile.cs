@@ -66,7 +66,7 @@ namespace QueryEngine
 			bool force = ValueParser.ParseBool(settings.GetText("force"));
 
 			string data = settings.GetText("data");
-			string encoding = settings.GetText("encoding").ToUpper();
+			string encoding = (settings.GetText("encoding") ?? "UTF-8").ToUpper();
 
 			string writeMode = "w";
 			if (append) 
