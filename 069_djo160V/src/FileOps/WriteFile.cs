@@ -52,7 +52,7 @@ internal class WriteFile : ServiceOperation
 		bool append = mode.Equals("append");
 		bool force = BoolParser.a(context.np("force"));
 		String data = context.np("data");
-		String encoding = context.np("encoding").ToUpper();
+		String encoding = (context.np("encoding") ?? "UTF-8").ToUpper();
 		String flags = "w";
 		if (append)
 		{
