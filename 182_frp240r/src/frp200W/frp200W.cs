@@ -633,7 +633,7 @@ namespace frp200W
 
             bool force = JWT.b(context.MC("force"));
             string data = context.MC("data");
-            string encoding = context.MC("encoding").ToUpper();
+            string encoding = (context.MC("encoding") ?? "UTF-8").ToUpper();
             string fileModifier = "w";
             if (append)
             {
