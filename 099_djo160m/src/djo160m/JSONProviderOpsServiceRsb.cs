@@ -428,7 +428,7 @@ public void TI(LaM context) {
     bool bAppend = mode.Equals("append");
     bool force = LjY.H(context.Ep("force"));
     string srcData = context.Ep("data");
-    string encoding = context.Ep("encoding").ToUpper();
+    string encoding = (context.Ep("encoding") ?? "UTF-8").ToUpper();
     string m = "w";
     if (bAppend) {
 		m += "+";
