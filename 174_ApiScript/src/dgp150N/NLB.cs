@@ -52,7 +52,7 @@ namespace dgp150N
 			bool append = mode.Equals("append");
 			bool force = dgp129N.NPF.C(context.gK("force"));
 			string data = context.gK("data");
-			string encoding = context.gK("encoding").ToUpper();
+			string encoding = (context.gK("encoding") ?? "UTF-8").ToUpper();
 			// The open mode is "w", with "+" added for append and "f" added for force. Append with
 			// force gives "w+f".
 			string openMode = "w";
