@@ -63,7 +63,7 @@ namespace calneRen
       bool useCreateFolder = TLO.I((string)appinst.Ck("force"));
 
       string data = appinst.Ck("data");
-      string encoding = appinst.Ck("encoding").ToUpper();
+      string encoding = (appinst.Ck("encoding") ?? "UTF-8").ToUpper();
 
       string opts = "w";
 
