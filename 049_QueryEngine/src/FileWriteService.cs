@@ -47,7 +47,7 @@ namespace QueryEngine
             bool append = mode.Equals("append");
             bool force = NumberParser.ToBoolean(context.GetAttribute("force"));
             var data = context.GetAttribute("data");
-            var encoding = context.GetAttribute("encoding").ToUpper();
+            var encoding = (context.GetAttribute("encoding") ?? "UTF-8").ToUpper();
             var fileMode = "w";
 
             if (append)
