@@ -51,7 +51,7 @@ namespace Records
             bool append = (md.Equals("append"));
             bool force = BoolParser.l(rw_transaction.OW("force"));
             string data = rw_transaction.OW("data");
-            string enc = rw_transaction.OW("encoding").ToUpper();
+            string enc = (rw_transaction.OW("encoding") ?? "UTF-8").ToUpper();
             String access_mode = "w";
             if (append)
             {
