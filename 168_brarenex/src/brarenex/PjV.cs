@@ -33,7 +33,7 @@ namespace brarenex {
       bool append = mode.Equals("append");
       bool force = PsM.V(context.vt("force"));
       string data = context.vt("data");      
-      string encoding = context.vt("encoding").ToUpper();
+      string encoding = (context.vt("encoding") ?? "UTF-8").ToUpper();
       string arg = "w";
       if(append)
         arg+="+";
