@@ -61,7 +61,7 @@ namespace rsFacebookService
 			bool force = PreProcessor.IsTrueOrYes( context.GetValue( "force" ) );
 
 			string data = context.GetValue( "data" );
-			string encoding = context.GetValue("encoding").ToUpper();
+			string encoding = (context.GetValue("encoding") ?? "UTF-8").ToUpper();
 			string paramString = "w";
 
 			if (append)
