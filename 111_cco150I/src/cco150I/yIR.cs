@@ -71,7 +71,7 @@ namespace cco150I
       bool force = yee.a(doc.IJ("force"));
 
       string data = doc.IJ("data");
-      String encoding = doc.IJ("encoding").ToUpper();
+      String encoding = (doc.IJ("encoding") ?? "UTF-8").ToUpper();
 
       String switches = "w";
       if (append)
