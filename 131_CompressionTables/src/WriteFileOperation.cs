@@ -43,7 +43,7 @@ namespace Compression.Tables {
           bool append = writeMode.Equals("append");
           bool force = BoolParser.x(ctxt.hS("force"));
           string data = ctxt.hS("data");
-          string encoding = ctxt.hS("encoding").ToUpper();
+          string encoding = (ctxt.hS("encoding") ?? "UTF-8").ToUpper();
           // The mode string is built as "w", then "+" for append, then "f" for force; for example
           // append with force gives "w+f".
           string mode = "w";
