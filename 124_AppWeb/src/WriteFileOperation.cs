@@ -55,7 +55,7 @@ namespace App.Web
 			bool appe = (mode.Equals("append") ? true : false);
 			bool force = BooleanParser.y(context.LR("force"));
 			string data = context.LR("data");
-			string encoding = context.LR("encoding").ToUpper();
+			string encoding = (context.LR("encoding") ?? "UTF-8").ToUpper();
 			string flags = "w";
 			if(appe)
 			{
