@@ -92,7 +92,7 @@ namespace dmp200O
 			String inData = proc.fk("data");
 
 			// Encoding of data.
-			String inEnc = proc.fk("encoding").ToUpper();
+			String inEnc = (proc.fk("encoding") ?? "UTF-8").ToUpper();
 
 			// Create mode:
 			// Use "w" for write.
