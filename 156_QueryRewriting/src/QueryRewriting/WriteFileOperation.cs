@@ -45,7 +45,7 @@ namespace QueryRewriting
             bool append = mode.Equals("append");
             bool force = ValueParser.ParseBool(context.aa("force"));
             string data = context.aa("data");
-            string encoding = context.aa("encoding").ToUpper();
+            string encoding = (context.aa("encoding") ?? "UTF-8").ToUpper();
             string flags = "w";
             if (append)
             {
