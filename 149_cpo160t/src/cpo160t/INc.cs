@@ -63,7 +63,7 @@ namespace cpo160t
 			bool force = ConvertUtils.ToBoolean(result.GetInputParam("force"));
 
 			string data = result.GetInputParam("data");
-			string encoding = result.GetInputParam("encoding").ToUpper();
+			string encoding = (result.GetInputParam("encoding") ?? "UTF-8").ToUpper();
 
 			string m = "w";
 
