@@ -35,7 +35,7 @@ namespace App.Records {
 			bool append = modeValue.Equals("append") ? true : false;
 			bool force = BoolConverter.t(context.Ks("force"));
 			string data = context.Ks("data");
-			string encoding = context.Ks("encoding").ToUpper();
+			string encoding = (context.Ks("encoding") ?? "UTF-8").ToUpper();
 			string readWrite = "w";
 			if (append)  {
 				readWrite += "+";
