@@ -556,7 +556,7 @@ namespace dorlatix
 				mkT testing;
 				testing = new mkT(connectionPool, builder);
 				testing.xU();
-				QueryServerVersion();
+				QueryServerVersion(connectionPool);
 			}
 			catch (Exception ex)
 			{
@@ -572,12 +572,16 @@ namespace dorlatix
 		}
 		private string QueryServerVersion()
 		{
+			return QueryServerVersion(connection);
+		}
+		private string QueryServerVersion(mkv target)
+		{
 			Pq analysis;
 			analysis = null;
 			try
 			{
 				mkB analysisCommand;
-				analysisCommand = new mkc("SELECT VERSION FROM SYS.M_DATABASE;", connection, serverKind);
+				analysisCommand = new mkc("SELECT VERSION FROM SYS.M_DATABASE;", target, serverKind);
 				analysis = analysisCommand.xn();
 				
 				if (analysis.Ux())
