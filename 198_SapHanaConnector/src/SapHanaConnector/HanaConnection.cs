@@ -391,7 +391,7 @@ public DataReader ExecuteQuery(QueryEngine engine, SqlParameterCollection parame
       SqlFormatter formatter;
       if (skipTranslation || expression == null) {
          if (parameters != null) {
-            if (parameters.Count > 0) {
+            if (parameters.Count > 0 && expression != null) {
                formatter = SqlFormatter.f(IdentifierDialect.Instance);
                formatter.yw(IdentifierDialect.PlainFormat);
                sql = formatter.ya(request.t().d());
@@ -494,7 +494,7 @@ public void TestConnection() {
          authenticator = new SessionAuthenticator(testConnection, options);
          authenticator.Start();
 
-         GetServerVersion();
+         GetServerVersion(testConnection);
       } catch (System.Exception error) {
          throw new System.Exception("Test connection failed, error: " + SettingMatcher.qv(error));
       } finally {
@@ -514,11 +514,14 @@ public void TestConnection() {
    /// Execute version query to get hana server version.
    ///  </summary>
 private string GetServerVersion() {
+      return GetServerVersion(connection);
+   }
+private string GetServerVersion(HanaConnection2 target) {
       DataReader reader = null;
 
       CommandBase command;
       try {
-         command = new SqlCommand("SELECT VERSION FROM SYS.M_DATABASE;",connection,this.settings);
+         command = new SqlCommand("SELECT VERSION FROM SYS.M_DATABASE;",target,this.settings);
          reader = command.Execute();
 
          if (reader.HasRows()) {
@@ -574,7 +577,11 @@ public void Connect() {
       }
 
       session.Start();
+      HanaConnection2 opened = connection;
       connection = session.GetConnection();
+      if (opened != null && !object.ReferenceEquals(opened, connection)) {
+         opened.Close();
+      }
 
       check = SettingMatcher.yr(options.Schema);
       if (!check) {
