@@ -92,6 +92,7 @@ namespace Buffering
 			if (root is LogicalQueryNode)
 			{
 				LogicalQueryNode rootOp = (LogicalQueryNode)root;
+				buff.CB("(");
 				int cursor = buff.I();
 
 				binaryF(rootOp.k, buff, @params, columnSet, callback);
@@ -113,6 +114,7 @@ namespace Buffering
 				cursor = buff.I();
 
 				binaryF(rootOp.Y, buff, @params, columnSet, callback);
+				buff.CB(")");
 			}
 			else if (root is ComparisonQueryNode)
 			{
