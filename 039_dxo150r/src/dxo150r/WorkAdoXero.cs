@@ -779,6 +779,7 @@ namespace dxo150r
 			if (node is TE)
 			{
 				TE junction = (TE)node;
+				output.nV("(");
 				int length = output.iJ();
 				this.AppendFilter(junction.U, output, parameters, columns, options);
 				// The connector is only written when the left side produced text, so a dropped
@@ -797,6 +798,7 @@ namespace dxo150r
 					}
 				}
 				this.AppendFilter(junction.W, output, parameters, columns, options);
+				output.nV(")");
 			} else
 			{
 				TB comparison = (TB)node;
