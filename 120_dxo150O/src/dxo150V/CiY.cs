@@ -871,6 +871,7 @@ namespace dxo150V
       if (!b)
       {
         pair = (Yn)node;
+        filter.nv("(");
         length = filter.j();
         this.BuildFilter(pair.G, filter, parameters, columns, options);
         // The joining AND or OR is written only when the left side added text. This avoids a
@@ -888,6 +889,7 @@ namespace dxo150V
           }
         }
         this.BuildFilter(pair.N, filter, parameters, columns, options);
+        filter.nv(")");
       }
       else
       {
