@@ -66,6 +66,7 @@ namespace dxo150O {
 			}
 			if (node is hq) {
 				hq group = (hq) node;
+				output.nD("(");
 				// Remembers the output length so the joining AND/OR is written only when the left
 				// side produced text; an empty left side leaves no dangling operator.
 				int length = output.t();
@@ -81,6 +82,7 @@ namespace dxo150O {
 					}
 				}
 				AppendFilter(group.V, output, parameters, columns, options);
+				output.nD(")");
 				return;
 			}
 			// Any node that is not a group is treated as a single comparison.
