@@ -636,7 +636,7 @@ namespace rvp220Y
 
       public override object Subtract(Stm left, Stm right, SmG context)
       {
-        return CompareDates((System.DateTime)left.PV(), (System.DateTime)right.PV());
+        return Compare(left, right, context);
       }
 
       /// <summary>
