@@ -458,7 +458,7 @@ namespace ks230A {
 			}
 
 			public override object Subtract(XMP left, XMP right, Xoe options) {
-				return CompareDates((uS) left.wL(), (uS) right.wL(), options.fM());
+				return Compare(left, right, options);
 			}
 
 			/// <summary>
