@@ -477,7 +477,7 @@ namespace rfo230H
 			public override object Subtract(Asc left, Asc right, AQu context) {
 				// For two dates, subtraction yields only the ordering sign from CompareDates, not
 				// a duration.
-				return this.CompareDates((oc)left.rf(), (oc)right.rf(), context.wK());
+				return this.Compare(left, right, context);
 			}
 			protected oc ParseDate(Asc value, int sqlType, AQu context) {
 				string text = System.Convert.ToString(value.rf());
