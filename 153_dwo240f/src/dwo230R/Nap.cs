@@ -1124,7 +1124,7 @@ namespace dwo230R
 
             public override object eK(Nax d, Nax e, NFF f)
             {
-                object h = L((dK)d.me(), (dK)e.me(), f.ui());
+                object h = eu(d, e, f);
                 return h;
             }
 
