@@ -531,7 +531,7 @@ namespace QueryEngine
             /// </summary>
             public override object Subtract(IValue left, IValue right, ComparerSource source)
             {
-                object result = CompareDateTimes((DateTime)left.GetValue(), (DateTime)right.GetValue());
+                object result = Compare(left, right, source);
                 return result;
             }
 
