@@ -10,7 +10,7 @@ namespace ApiScript.Translation
             int[] h = decimal.GetBits(c);
             e = (uint)h[0];
             e |= (long)h[1] << 32;
-            d = (long)h[2];
+            d = (uint)h[2];
             g = -(long)(h[3] >> 16 & 255);
             long i = g + 6176L;
             d |= i << 49;
