@@ -481,7 +481,12 @@ namespace calleVik
             authenticator.cw();
             // The authenticator returns the session to use from now on, which can be a different
             // object from the one created above.
+            cng opened = this.connection;
             this.connection = authenticator.cT();
+            if (opened != null && !object.ReferenceEquals(opened, this.connection))
+            {
+                opened.I();
+            }
 
             if (!Sh.EW(config.c))
             {
@@ -1278,6 +1283,7 @@ namespace calleVik
                     if (remainder != null)
                     {
                         byte[] combined = new byte[entry.R() + remainder.Length];
+                        this.reader.U(entry.Q(), entry.R());
                         cMh.p(this.reader.R(), entry.Q() + 1, combined, 0, entry.R());
                         int copyLength = entry.g() - entry.R();
 
