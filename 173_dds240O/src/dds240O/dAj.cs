@@ -165,9 +165,13 @@ namespace dds240O {
 			long[] kept = new long[count * 2];
 			long[] dropped = new long[all.Length - 2 * count];
 			IIX.F(all, 0, kept, 0, count * 2);
-			IIX.F(all, count * 2, dropped, 0, all.Length - count * 2);
+			for (int i = 0; i < dropped.Length; i += 2)
+			{
+				dropped[i] = all[all.Length - 2 - i];
+				dropped[i + 1] = all[all.Length - 1 - i];
+			}
 			v.x(dropped);
-			receiveManager.Q("The number of Ack ranges are too large, drop the Ack ranges below " + dropped[1]);
+			receiveManager.Q("The number of Ack ranges are too large, drop the Ack ranges below " + dropped[dropped.Length - 1]);
 			return kept;
 		}
 		private void Log(string prefix)
