@@ -204,9 +204,14 @@ namespace QueryEngine
             var ackRanges = new long[firstRangeSize * 2];
             var remainedRange = new long[firstRanges.Length - 2 * firstRangeSize];
             ArrayCopy.r(firstRanges, 0, ackRanges, 0, firstRangeSize * 2);
-            ArrayCopy.r(firstRanges, firstRangeSize * 2, remainedRange, 0, firstRanges.Length - firstRangeSize * 2);
+            for (var i = 0; i < remainedRange.Length; i += 2)
+            {
+                remainedRange[i] = firstRanges[firstRanges.Length - 2 - i];
+                remainedRange[i + 1] = firstRanges[firstRanges.Length - 1 - i];
+            }
             ReceivedRanges.SubtractRanges(remainedRange);
-            ackManager.LogInfo("The number of Ack ranges are too large, drop the Ack ranges below " + remainedRange[1]);
+            ackManager.LogInfo("The number of Ack ranges are too large, drop the Ack ranges below "
+                + remainedRange[remainedRange.Length - 1]);
             return ackRanges;
         }
 
