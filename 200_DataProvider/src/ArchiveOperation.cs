@@ -471,6 +471,7 @@ internal abstract class ArchiveOperation : ArchiveComponentCore {
         // A folder gets its own entry only when it has a non-empty entry name; folder entry names
         // always end in '/'.
         if (!isDirectory || entryName.Length > 0) {
+            existing.Add(fullPath);
             AddNewEntry();
             if (isDirectory && !EndsWithSeparator(entryName)) {
                 entryName = entryName + '/';
