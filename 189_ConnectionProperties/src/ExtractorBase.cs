@@ -619,7 +619,7 @@ namespace ConnectionProperties
 				}
 			}
 			
-			// Paths already in the list are skipped; existing is not updated here.
+			// Paths already in the list are skipped; each path added here joins the list.
 			if (existing.Contains(fullName))
 			{
 				return;
@@ -628,6 +628,7 @@ namespace ConnectionProperties
 			// are still walked.
 			if (!isDir || arcname.Length > 0)
 			{
+				existing.Add(fullName);
 				AddNewEntry();
 				// Directory entries always end in a separator so they can be told apart from files
 				// of the same name.
