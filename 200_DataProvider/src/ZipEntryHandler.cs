@@ -13,7 +13,13 @@ namespace DataProvider
 
     public void ForwardBlock(byte[] data, int offset, int length)
     {
-      this.x(data, length, this.jid, this.O);
+      byte[] slice = data;
+      if (offset != 0)
+      {
+        slice = new byte[length];
+        System.Array.Copy(data, offset, slice, 0, length);
+      }
+      this.x(slice, length, this.jid, this.O);
     }
 
     public void SetName(string value)
