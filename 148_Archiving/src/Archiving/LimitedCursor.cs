@@ -48,6 +48,7 @@ namespace Archiving {
 
         public void Reset() {
             inner.Reset();
+            position = 0;
         }
 
         public ColumnDefinition[] GetColumns() {
