@@ -231,6 +231,7 @@ namespace QueryRewriting
                     }
                     if (options.UseTransactions && commitInterval > 0 && ((rowCount % commitInterval) == 0))
                     {
+                        if (options.UseBatch && table.Rows.Count > 0) result.Add(CommitBatch(adapter, transaction, table));
                         CommitTransaction(ref transaction);
                         if (logDebug) Logger.Log(RealDbDataAccess.LogDebugLevel, category, MessageFormatter.Format("Ended transaction"));
                     }
