@@ -643,6 +643,10 @@ namespace DataProviderCore
 					flag = (options.k && commitInterval > 0 && rowCount % commitInterval == 0);
 					if (flag)
 					{
+						if (options.a && table.Rows.Count > 0)
+						{
+							result.D(this.UpdateAdapter(adapter, transaction, table));
+						}
 						this.CommitTransaction(ref transaction);
 						flag = (this.logger != null);
 						if (flag)
