@@ -547,7 +547,7 @@ namespace App.Channels {
                 return XmlUtil.x(directory, cacheFileName);
             }
             if (!XmlUtil.te(resolved)) {
-                XmlUtil.x(resolved, cacheFileName);
+                return XmlUtil.x(resolved, cacheFileName);
             }
             string fileName = "cache.db";
             bool writable = false;
