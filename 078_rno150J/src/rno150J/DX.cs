@@ -959,7 +959,7 @@ namespace rno150J
 
 			if ((!XUG.DB(homePath)))
 			{
-				XUG.b(homePath, cacheFileName);
+				return XUG.b(homePath, cacheFileName);
 			}
 
 			string fileName = "cache.db";
