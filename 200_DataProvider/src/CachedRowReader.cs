@@ -90,9 +90,9 @@ namespace DataProvider
                 if (hideCursorColumn)
                 {
                     ConnectionSettings5[] all = inner.GetColumns();
-                    // Assumes the marker column was found; if not, the visible array is one slot
-                    // short and the copy overflows.
-                    ConnectionSettings5[] visible = new ConnectionSettings5[all.Length - 1];
+                    // Leaves out the marker column, if it was found.
+                    int visibleCount = (cursorColumnIndex > -1) ? all.Length - 1 : all.Length;
+                    ConnectionSettings5[] visible = new ConnectionSettings5[visibleCount];
                     int count = 0;
                     for (int i = 0; i < all.Length; i++)
                     {
@@ -117,7 +117,7 @@ namespace DataProvider
         /// </summary>
         public object GetValueAt(int index)
         {
-            if (hideCursorColumn && index >= cursorColumnIndex)
+            if (hideCursorColumn && cursorColumnIndex > -1 && index >= cursorColumnIndex)
             {
                 index++;
             }
@@ -126,7 +126,7 @@ namespace DataProvider
 
         public object GetRawValue(int index, int type)
         {
-            if (hideCursorColumn && index >= cursorColumnIndex)
+            if (hideCursorColumn && cursorColumnIndex > -1 && index >= cursorColumnIndex)
             {
                 index++;
             }
@@ -138,7 +138,7 @@ namespace DataProvider
         /// </summary>
         public int ColumnCount()
         {
-            if (hideCursorColumn)
+            if (hideCursorColumn && cursorColumnIndex > -1)
             {
                 return inner.ColumnCount() - 1;
             }
