@@ -140,9 +140,8 @@ namespace QueryEngine
 				if (excludeSequence)
 				{
 					sourceColumns = source.GetColumns();
-					// Assumes the sequence column was found. Without it, the last write
-					// overruns the array.
-					reduced = new IColumnInfo[sourceColumns.Length - 1];
+					// Leaves out the sequence column, if it was found.
+					reduced = new IColumnInfo[(sequenceIndex > -1) ? sourceColumns.Length - 1 : sourceColumns.Length];
 					index = 0;
 					position = 0;
 					for (; index < sourceColumns.Length; index++)
@@ -169,7 +168,7 @@ namespace QueryEngine
 			object result;
 			// Indexes at or past the hidden column shift up by one. With 4 source columns and the
 			// sequence at 1, index 1 reads source column 2.
-			if (excludeSequence && index >= sequenceIndex)
+			if (excludeSequence && sequenceIndex > -1 && index >= sequenceIndex)
 			{
 				index++;
 			}
@@ -180,7 +179,7 @@ namespace QueryEngine
 		public object GetMappedValue(int index, int type)
 		{
 			object result;
-			if (excludeSequence && index >= sequenceIndex)
+			if (excludeSequence && sequenceIndex > -1 && index >= sequenceIndex)
 			{
 				index++;
 			}
@@ -191,7 +190,7 @@ namespace QueryEngine
 		public int FieldCount()
 		{
 			int result = source.FieldCount();
-			if (excludeSequence)
+			if (excludeSequence && sequenceIndex > -1)
 			{
 				result--;
 			}
