@@ -543,6 +543,13 @@ namespace DataProvider
 							Monitor.Exit(sync2);
 						}
 					}
+					// After a fetch-all, the stored data covers every object. The ones this caller
+					// wants are read back from the cache.
+					flag = this.CanFetchAll(columnTypes);
+					if (flag)
+					{
+						array3 = store.GetColumnList(catalogName, schemaName, tableName, array2);
+					}
 					// A fresh live result is narrowed the same way as a cached one, so the caller
 					// always receives only the types it asked for.
 					flag = (array2 != columnTypes && array3 != null);
@@ -1920,6 +1927,9 @@ namespace DataProvider
 			{
 				bool flag5 = this.HasSetting("Columns");
 				bool flag6 = flag5;
+				string requestedCatalog = catalogName;
+				string requestedSchema = schemaName;
+				string requestedTable = tableName;
 				if (flag6)
 				{
 					catalogName = null;
@@ -1957,8 +1967,12 @@ namespace DataProvider
 							Monitor.Exit(sync3);
 						}
 					}
-					// After a fetch-all, the full list has been stored, and only the returned copy
-					// is narrowed to the column.
+					// After a fetch-all, the full list has been stored. The requested table is read
+					// back from the cache, and only the returned copy is narrowed to the column.
+					if (flag5)
+					{
+						array3 = store.GetIndexList(requestedCatalog, requestedSchema, requestedTable);
+					}
 					bool flag11 = flag5 && !StringUtil.vO(columnName);
 					if (flag11)
 					{
