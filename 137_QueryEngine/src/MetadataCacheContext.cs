@@ -299,6 +299,9 @@ namespace QueryEngine {
                         new object[] { (table == null) ? "<NULL>" : table, (requestedParentTables == null) ? "<NULL>" : requestedParentTables[0], (tableSchema == null) ? 0 : tableSchema.Length }), 2, "META", "Schema");
                 }
                 
+                if (this.RequestsAllObjects(types)) {
+                    tableSchema = cache.GetIndexList(catalog, schema, table, requestedParentTables);
+                }
                 // The server result was requested unfiltered, so it is narrowed here exactly as on
                 // the cache-hit paths.
                 if (requestedParentTables != types && tableSchema != null) {
