@@ -568,6 +568,11 @@ namespace ruo220N
 									Monitor.Exit(writeLock);
 								}
 							}
+							condition = this.CanCacheAllTables(tableTypes);
+							if (condition)
+							{
+								tables = cache.Qp(catalogName, schemaName, tableName, queryTypes);
+							}
 							condition = (queryTypes != tableTypes && tables != null);
 							if (condition)
 							{
