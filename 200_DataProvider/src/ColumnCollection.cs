@@ -18,11 +18,11 @@ namespace DataProvider
 
     public ColumnDescriptor GetOrCreate(int f, bool z)
     {
-      if (f > count)
+      if (f >= items.Count)
       {
-        // Pads with nulls so index f exists. Example: count 2, f 5 adds 3 slots. Starting from
-        // count -1, f 0 pads by 1.
-        items.AddRange(new object[f - count]);
+        // Pads with nulls so index f exists. Example: 3 slots, f 5 adds 3 slots. Starting from
+        // an empty list, f 0 pads by 1.
+        items.AddRange(new object[f - items.Count + 1]);
         InvalidateEnumerator();
       }
       
