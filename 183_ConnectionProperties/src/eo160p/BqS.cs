@@ -18,9 +18,9 @@ namespace eo160p
         public Bqc g(int index, bool create)
         {
             Bqc entry = null;
-            if (index > maxIndex)
+            if (index >= items.Count)
             {
-                items.AddRange(new object[index - maxIndex]);
+                items.AddRange(new object[index - items.Count + 1]);
             }
             entry = items[index] as Bqc;
             if (entry == null && create)
