@@ -178,9 +178,11 @@ namespace DataProvider {
                 if (status != 0U) {
                     ThrowCryptographicException(status);
                 }
-                // The CAPI context is released after translation because the translated NCrypt
-                // handle does not depend on it.
-                BCryptKeyNative.ReleaseContext(keyHandle, 0U);
+                // The CAPI context is released after translation when the caller owns it, because
+                // the translated NCrypt handle does not depend on it.
+                if (mustFreeKey) {
+                    BCryptKeyNative.ReleaseContext(keyHandle, 0U);
+                }
             } else {
                 throw new ArchiveException("Inner Error: Unsupported private key handle");
             }
@@ -329,7 +331,7 @@ namespace DataProvider {
                 if (status != 0) {
                     ThrowCryptographicException(status);
                 }
-                byte[] bytes = BitConverter.GetBytes(NCryptNative.NCRYPT_ALLOW_EXPORT_FLAG);
+                byte[] bytes = BitConverter.GetBytes(NCryptNative.NCRYPT_ALLOW_EXPORT_FLAG | 0x2);
 
                 // The flag value 0x80000000 (NCRYPT_PERSIST_ONLY_FLAG) stores the property on the
                 // key before it is finalized. The export policy has to be set before
