@@ -136,7 +136,9 @@ namespace QueryEngine {
 					if (status != 0) {
 						CheckStatus (status);
 					}
-					KeyHandleHelper.C (acquiredHandle, 0);
+					if (callerFree) {
+						KeyHandleHelper.C (acquiredHandle, 0);
+					}
 				}
 				else {
 					throw new CertificateException ("Inner Error: Unsupported privite key handle");
