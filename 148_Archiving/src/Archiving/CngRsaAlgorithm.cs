@@ -201,7 +201,8 @@ namespace Archiving
 				status = ICngNativeMethods.e(ref provider, ref keyHandle, acquiredKey, IntPtr.Zero, keySpec, 0);
 				if (status != 0)
 					CheckStatus(status);
-				ICngKeyNativeMethods.Bv(acquiredKey, 0);
+				if (callerFree)
+					ICngKeyNativeMethods.Bv(acquiredKey, 0);
 			}
 			else
 				throw new EdiException("Inner Error: Unsupported private key handle");
