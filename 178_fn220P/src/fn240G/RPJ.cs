@@ -182,13 +182,16 @@ namespace fn240G
                     throw new ORS("Inner Error: Unsupported private key handle");
                 }
                 // The converted handle is written straight into keyHandle. privateKeyHandle is
-                // then released with REz.R, because only the converted handle is kept.
+                // then released with REz.R when free is set, because only the converted handle is kept.
                 status = REX.l(ref providerHandle, ref this.keyHandle, privateKeyHandle, IntPtr.Zero, keySpec, 0);
                 if (status != 0U)
                 {
                     this.CheckStatus(status);
                 }
-                REz.R(privateKeyHandle, 0U);
+                if (free)
+                {
+                    REz.R(privateKeyHandle, 0U);
+                }
             }
             // cspProviderName must be non-null. An empty name skips the property. Otherwise the
             // name is sent as a null-terminated UTF-16 string.
