@@ -151,7 +151,9 @@ namespace Archiving {
 					
 					// The temporary handle is no longer needed once hKey has been produced from
 					// it.
-					CNM.Bv(hECCKey, 0);
+					if (bWasPersisted) {
+						CNM.Bv(hECCKey, 0);
+					}
 				} else {
 					throw new EdiException("Inner Error: Unsupported private key handle");
 				}
