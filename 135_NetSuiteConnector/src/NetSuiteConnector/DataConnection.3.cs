@@ -310,7 +310,7 @@ namespace NetSuiteConnector
 				ActiveConnection.Connect();
 			} catch (Exception ex) {
 				Log(1, LogCategory.Info, "Executed connect: Error: {0}", StringUtil.GetMessage(ex));
-				LogWriter.Log(2, LogCategory.Exception, ex);
+				if (LogWriter != null) LogWriter.Log(2, LogCategory.Exception, ex);
 				if (ex is ConnectorException2) {
 					throw;
 				}
@@ -328,7 +328,7 @@ namespace NetSuiteConnector
 				driver.Disconnect();
 			} catch (Exception ex) {
 				Log(1, LogCategory.Info, "Executed sys_disconnect: Error: {0}", StringUtil.GetMessage(ex));
-				LogWriter.Log(2, LogCategory.Exception, ex);
+				if (LogWriter != null) LogWriter.Log(2, LogCategory.Exception, ex);
 				return;
 			}
 			
