@@ -318,7 +318,7 @@ namespace Archiving {
                 Connection.Flush();
             } catch (Exception h) {
                 WriteLog(1, LogEntry.InfoConnection, "Executed connect: Error: {0}", StringUtil.GetExceptionMessage(h));
-                Logger.LogError(2, LogEntry.InfoGeneral, h);
+                if (Logger != null) Logger.LogError(2, LogEntry.InfoGeneral, h);
                 if (h is LogException) {
                     throw;
                 }
@@ -336,7 +336,7 @@ namespace Archiving {
                 h.Reset();
             } catch (Exception i) {
                 WriteLog(1, LogEntry.InfoConnection, "Executed sys_disconnect: Error: {0}", StringUtil.GetExceptionMessage(i));
-                Logger.LogError(2, LogEntry.InfoGeneral, i);
+                if (Logger != null) Logger.LogError(2, LogEntry.InfoGeneral, i);
                 return;
             }
             long j = Clock.NowMillis();
