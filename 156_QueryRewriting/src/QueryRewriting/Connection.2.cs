@@ -533,7 +533,7 @@ namespace QueryRewriting
 			catch (Exception ex)
 			{
 				this.LogMessage(1, LogCategory.InfoConnect, "Executed connect: Error: {0}", StringUtil2.xq(ex));
-				this.ClientIdentity.Log(2, LogCategory.InfoGeneral, ex);
+				if (this.ClientIdentity != null) this.ClientIdentity.Log(2, LogCategory.InfoGeneral, ex);
 				if (ex is LogException)
 				{
 					throw;
@@ -556,7 +556,7 @@ namespace QueryRewriting
 			catch (Exception ex)
 			{
 				this.LogMessage(1, LogCategory.InfoConnect, "Executed sys_disconnect: Error: {0}", StringUtil2.xq(ex));
-				this.ClientIdentity.Log(2, LogCategory.InfoGeneral, ex);
+				if (this.ClientIdentity != null) this.ClientIdentity.Log(2, LogCategory.InfoGeneral, ex);
 				return;
 			}
 			long finished = ArrayCopier.E();
