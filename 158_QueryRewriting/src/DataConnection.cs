@@ -2930,7 +2930,7 @@ namespace QueryRewriting
       catch (Exception ex)
       {
         Log(1, LogCategory.InfoConnect, "Executed connect: Error: {0}", StringUtil.GetErrorMessage(ex));
-        logger.Report(2, LogCategory.Info, ex);
+        if (logger != null) logger.Report(2, LogCategory.Info, ex);
         if (ex is CodedException)
         {
           throw;
@@ -2951,7 +2951,7 @@ namespace QueryRewriting
       catch (Exception ex)
       {
         Log(1, LogCategory.InfoConnect, "Executed sys_disconnect: Error: {0}", StringUtil.GetErrorMessage(ex));
-        logger.Report(2, LogCategory.Info, ex);
+        if (logger != null) logger.Report(2, LogCategory.Info, ex);
         return;
       }
       long finished = ArrayUtil.GetTimestamp();
