@@ -396,7 +396,7 @@ namespace ConnectionProperties
 				{
 					StringUtil2.IY(ex)
 				});
-				this.LogWriter.WriteException(2, LogCategory.G, ex);
+				if (this.LogWriter != null) this.LogWriter.WriteException(2, LogCategory.G, ex);
 				if (ex is ProviderException)
 				{
 					throw;
@@ -425,7 +425,7 @@ namespace ConnectionProperties
 				{
 					StringUtil2.IY(ex)
 				});
-				this.LogWriter.WriteException(2, LogCategory.G, ex);
+				if (this.LogWriter != null) this.LogWriter.WriteException(2, LogCategory.G, ex);
 				return;
 			}
 			long finished = Clock.a();
