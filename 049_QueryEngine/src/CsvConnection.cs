@@ -431,9 +431,8 @@ namespace QueryEngine
 				{
 					formatter.Tx(cbuf, 0, cnt);
 				}
-				content = collector.GetRows();
-				// The rows are captured before ll() runs on the formatter.
 				formatter.ll();
+				content = collector.GetRows();
 			}
 			finally
 			{
