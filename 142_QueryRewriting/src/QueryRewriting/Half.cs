@@ -1746,9 +1746,9 @@ namespace QueryRewriting
 			TextBuffer sourceName = new TextBuffer();
 			TextBuffer targetBucket = new TextBuffer();
 			TextBuffer targetName = new TextBuffer();
-			// Only source is normalized; target is split as given.
 			source = NormalizePath(source);
 			ChunkedUploadBase.K(source, sourceBucket, sourceName, true);
+			target = NormalizePath(target);
 			ChunkedUploadBase.K(target, targetBucket, targetName, true);
 			// Target is resolved before source, so a missing target bucket throws before any
 			// listing of the source.
@@ -1758,7 +1758,7 @@ namespace QueryRewriting
 			do
 			{
 				ListFileNames(sourceBucket.L());
-				check = ((StringUtil)this).T(GetContinuationToken()) > 0;
+				check = ((StringUtil)this).T(GetNextFileCursor()) > 0;
 			}
 			while (check);
 			// Searches from the end for the record whose h() compares equal to the source name. On
