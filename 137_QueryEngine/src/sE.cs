@@ -178,8 +178,8 @@ internal sealed class WinHttpProxyResolver
                 scheme = (int)entry.Scheme;
                 switch (scheme)
                 {
-                    // Scheme 0 leaves resolvedProxy unchanged, so it still holds whatever an
-                    // earlier call stored.
+                    // Scheme 0 leaves resolvedProxy unchanged, so it keeps the empty value set
+                    // before the lookup started.
                     case 0:
                         break;
                     case 1:
@@ -247,7 +247,7 @@ internal sealed class WinHttpProxyResolver
                 options.AutoConfigUrl = autoConfigUrl;
                 options.AutoDetectFlags = 0u;
                 options.AutoLogonIfChallenged = false;
-                options.ReservedPointer = 0u;
+                options.ReservedPointer = System.IntPtr.Zero;
                 options.ReservedValue = 0u;
             }
             else
@@ -257,7 +257,7 @@ internal sealed class WinHttpProxyResolver
                 options.AutoConfigUrl = "";
                 options.AutoDetectFlags = 3u;
                 options.AutoLogonIfChallenged = true;
-                options.ReservedPointer = 0u;
+                options.ReservedPointer = System.IntPtr.Zero;
                 options.ReservedValue = 0u;
             }
             if (session != System.IntPtr.Zero)
@@ -275,11 +275,11 @@ internal sealed class WinHttpProxyResolver
                     // Must be reset before the request starts, since the callback can fire as soon
                     // as GetProxyForUrlEx is called.
                     completed = false;
+                    resolvedProxy = "";
                     if (GetProxyForUrlEx(resolver, url, ref options, System.IntPtr.Zero))
                     {
                         // The wait is capped at five seconds, polled every 10 ms; after a timeout
-                        // this returns whatever resolvedProxy already held, possibly from an
-                        // earlier call.
+                        // this returns resolvedProxy, which was cleared before the lookup started.
                         deadline = System.DateTime.Now.AddSeconds(5);
                         while (!completed && System.DateTime.Now < deadline)
                         {
@@ -346,7 +346,7 @@ internal sealed class WinHttpProxyResolver
         public uint AutoDetectFlags;
         [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)]
         public string AutoConfigUrl;
-        public uint ReservedPointer;
+        public System.IntPtr ReservedPointer;
         public uint ReservedValue;
         public bool AutoLogonIfChallenged;
     }
