@@ -246,6 +246,9 @@ namespace DataProvider {
                         else if (separator == ch || ch == '\0') {
                             break;
                         }
+                        else if (char.IsWhiteSpace(ch)) {
+                            rc.Label = ""; // a blank value gives ""; a value that follows replaces it
+                        }
                         else {
                             state = 5;
                             buffer.NM(ch);
