@@ -194,6 +194,11 @@ namespace QueryEngine
 						{
 							break;
 						}
+						if (char.IsWhiteSpace(ch))
+						{
+							entry.Value = ""; // a blank value gives ""; a value that follows replaces it
+							continue;
+						}
 						state = 5;
 						buffer.eW(ch);
 					}
