@@ -252,8 +252,15 @@ namespace QueryEngine
           }
           else if(separator != ch && '\0' != ch)
           {
-            state = 5;
-            this.buffer.NV(ch);
+            if(!char.IsWhiteSpace(ch))
+            {
+              state = 5;
+              this.buffer.NV(ch);
+            }
+            else
+            {
+              pair.Description = ""; // a blank value gives ""; a value that follows replaces it
+            }
           }
           else
           {
