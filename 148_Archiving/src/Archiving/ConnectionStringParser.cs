@@ -276,8 +276,15 @@ namespace Archiving {
                         {
                             break;
                         }
-                        state = 5;
-                        buffer.pF(current);
+                        if (!char.IsWhiteSpace(current))
+                        {
+                            state = 5;
+                            buffer.pF(current);
+                        }
+                        else
+                        {
+                            token.NextToken = ""; // a blank value gives ""; a value that follows replaces it
+                        }
                     }
                 }
                 else if (state == 10 || state == 12)
