@@ -495,8 +495,13 @@ namespace QueryRewriting {
 						if(!(this.separator != c && c != 0)) {
 							break;
 						}
-						state = 5;
-						this.buffer.Append(c);
+						if(!char.IsWhiteSpace(c)) {
+							state = 5;
+							this.buffer.Append(c);
+						}
+						else {
+							pair.nextToken = ""; // a blank value gives ""; a value that follows replaces it
+						}
 					}
 				}
 				else if(state == 10 || state == 12) {
