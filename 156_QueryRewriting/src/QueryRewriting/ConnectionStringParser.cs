@@ -243,8 +243,12 @@ namespace QueryRewriting
 						// gets no RawValue.
 						if((keySeparator == ch) || (ch == '\0'))
 							break /*out of parsing state machine*/;
-						state = 5;
-						buffer.Md(ch);
+						if(!char.IsWhiteSpace(ch)) {
+							state = 5;
+							buffer.Md(ch);
+						}
+						else
+							pair.RawValue = ""; // a blank value gives ""; a value that follows replaces it
 					}
 				}
 				else if((state == 10) || (state == 12)) /*output states*/{
