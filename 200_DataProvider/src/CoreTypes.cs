@@ -482,6 +482,14 @@ namespace DataProvider
                 AckRanges[range * 2] = smallest;
                 AckRanges[range * 2 + 1] = largest;
             }
+
+            if (FrameType == 3)
+            {
+                // ECT(0), ECT(1) and ECN-CE counts
+                buffer.ReadVarInt();
+                buffer.ReadVarInt();
+                buffer.ReadVarInt();
+            }
         }
 
         public override void WriteTo(PacketBuffer3 buffer)
