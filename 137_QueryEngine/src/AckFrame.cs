@@ -59,6 +59,13 @@ namespace QueryEngine
                 AckRanges[i * 2] = start;
                 AckRanges[i * 2 + 1] = largest;
             }
+            if (this.frameType == 3)
+            {
+                // ECT(0), ECT(1) and ECN-CE counts
+                buffer.ReadVarInt();
+                buffer.ReadVarInt();
+                buffer.ReadVarInt();
+            }
         }
 
         /// <summary>
