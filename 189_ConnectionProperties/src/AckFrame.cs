@@ -54,6 +54,14 @@ namespace ConnectionProperties
                 this.AckRanges[i * 2] = temp;
                 this.AckRanges[i * 2 + 1] = value;
             }
+
+            if (this.FrameType == 0x03)
+            {
+                // ECT(0), ECT(1) and ECN-CE counts
+                buffer.ReadVarInt();
+                buffer.ReadVarInt();
+                buffer.ReadVarInt();
+            }
         }
 
         public override void WriteTo(FrameBuffer buffer)
