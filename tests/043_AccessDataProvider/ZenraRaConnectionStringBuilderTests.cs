@@ -108,6 +108,16 @@ namespace Backend.Tests.ZenraRaBuilders12
         }
 
         [Theory]
+        [InlineData(typeof(GmailConnectionStringBuilder))]
+        [InlineData(typeof(AmazonS3ConnectionStringBuilder))]
+        public void ReadsAQuotedValueAfterSpaces(Type type)
+        {
+            var property = Settings(type).First(p => p.PropertyType == typeof(string));
+            var read = Create(type, property.DisplayName + "=  'a;b' ");
+            Assert.Equal("a;b", property.GetValue(read));
+        }
+
+        [Theory]
         [MemberData(nameof(Builders))]
         public void RefusesAKeyItDoesNotKnow(Type type)
         {
