@@ -70,7 +70,7 @@ namespace galdavo
         }
 
         public static int u(string[] segments) {
-            for(int index=segments.Length-2;index>=0;index--)
+            for(int index=segments.Length-2;index>=0;index-=2)
             {
                 if(segments[index].Equals("a")) {
                     return index-1;
