@@ -691,10 +691,10 @@ namespace galdavo {
 								}
 							}
 							parentPath = dcE.Q(pathParts, parsed, (dOu.Q(tableName)), false);
-						} else {
-							condition = (bTS)(object)(keys.a);
 						}
 					}
+				} else {
+					condition = (bTS)(object)(keys.a);
 				}
 			}
 			string forClauses = null;
@@ -755,10 +755,12 @@ namespace galdavo {
 			{
 				// A non-literal key is applied per document as WHEN condition inside the FOR
 				// clauses.
-				if ((condition != null)) {
+				if ((forClauses != null)) {
 					builder.sF(forClauses);
 					try {
-						builder.sF(" WHEN ").sF((generator.Gi(condition)));
+						if ((condition != null)) {
+							builder.sF(" WHEN ").sF((generator.Gi(condition)));
+						}
 					} catch (Fm) {
 						throw;
 					} catch (Exception ex) {
