@@ -761,8 +761,12 @@ namespace App.Counters
                         // still advances rowIndex.
                         if (rowIndex % firstRow == numRows)
                         {
-                            numRowsInserted++;
-                            queryBuilder.Ti(", ").Ti(constructValueForRowTable(primaryKey));
+                            string rowValue = constructValueForRowTable(primaryKey);
+                            if (rowValue != null)
+                            {
+                                numRowsInserted++;
+                                queryBuilder.Ti(", ").Ti(rowValue);
+                            }
                         }
                         rowIndex++;
                     } while (rowData.dz());
