@@ -221,6 +221,14 @@ internal class sWC : sWs, JK, sq, lP, VV
 		{
 			throw new Na("Couchbase", "Error receiving data: " + YK.vB(error), error);
 		}
+		if (this.C != null)
+		{
+			if (this.C is Na)
+			{
+				throw (Na)this.C;
+			}
+			throw new Na("Couchbase", "Error receiving data: " + YK.vB(this.C), this.C);
+		}
 		if (this.rowScanDepth > 0)
 		{
 			if (this.schemaMode)
@@ -259,16 +267,25 @@ internal class sWC : sWs, JK, sq, lP, VV
 				{
 					sWP column = columns.get_Current();
 					string tableName = YK.Po(column.L, "");
+					string key = column.X();
+					if (this.joinColumnMap != null && this.joinColumnMap.ContainsKey(key))
+					{
+						key = this.joinColumnMap.t(key);
+					}
+					else
+					{
+						key = key.ToLower();
+					}
 					if (column.T == -99)
 					{
-						VC detected = detectedTypes.t(column.X());
+						VC detected = detectedTypes.t(key);
 						string dataType = (detected == null) ? null : detected.V();
 						string description = (detected == null) ? "" : detected.t();
 						this.AddSchemaRow(context, tableName, column.N, dataType, description);
 					}
 					else
 					{
-						VC detected = detectedTypes.t(column.X());
+						VC detected = detectedTypes.t(key);
 						string description = (detected == null) ? "" : detected.t();
 						this.AddSchemaRow(context, tableName, column.N, hFZ.Y(column.T), description);
 					}
