@@ -298,13 +298,13 @@ namespace dgp150N {
                         skip = NSQ.Pa(having);
                         if (!skip) {
                             // When only having is set it replaces the empty select, and when both
-                            // are set they are joined with ", " into a single selector string used
-                            // by every distinct-count request.
+                            // are set they are combined with $and into a single selector string
+                            // used by every distinct-count request.
                             skip = !NSQ.Pa(select);
                             if (!skip) {
                                 select = having;
                             } else {
-                                select = select + ", " + having;
+                                select = "{$and: [" + select + ", " + having + "]}";
                             }
                         }
 
