@@ -14,6 +14,7 @@ namespace dgp150m {
         private mjB settings;
 
         private int protocolVersion;
+        private bool serverSignatureRejected;
 
         // Constructors
         public mDf(string serverName, int serverPort, string databaseName) {
@@ -77,8 +78,10 @@ namespace dgp150m {
             mjo lastException = null;
 
             // From protocol 3 on, challenge-response login (e) is tried first. Any failure falls
-            // back to the nonce login (i). If both fail, the first exception is rethrown, or a
-            // generic authentication error if there was none.
+            // back to the nonce login (i), unless the server signature did not match. If both
+            // fail, the first exception is rethrown, or a generic authentication error if there
+            // was none.
+            serverSignatureRejected = false;
             if (3 <= protocolVersion) {
                 try {
                     loggedIn = this.e(aDatabase);
@@ -88,7 +91,7 @@ namespace dgp150m {
                 }
             }
 
-            if (!loggedIn)
+            if (!loggedIn && !serverSignatureRejected)
                 loggedIn = this.i(aDatabase);
 
             if (!loggedIn) {
@@ -168,7 +171,8 @@ namespace dgp150m {
                 mr = mDV.d(aDatabase, mDV.f(response1), respond);
                 mlm response2 = V(mr, true);
 
-                if (mDV.d(response2, serverSignature)) {
+                serverSignatureRejected = !mDV.d(response2, serverSignature);
+                if (!serverSignatureRejected) {
                     mlg jr2 = mDV.d(aDatabase, mDV.f(response2), new byte[0]);
                     mlm response3 = V(jr2, true);
 
