@@ -172,12 +172,11 @@ namespace SapHanaConnector
         }
 
         /// <summary>
-        /// The 2 counted covers the length prefix, which holds the character count of the string
-        /// rather than its byte count.
+        /// The 2 counted covers the length prefix, which holds the UTF-8 byte count of the string.
         /// </summary>
         public static int WriteStringElement(BsonWriter p, string szWide)
         {
-            p.iy(szWide.Length);
+            p.iy(BsonConverter.Utf8Encoding.GetByteCount(szWide));
 
             int nBytesWritten = 2;
             nBytesWritten += p.PD(szWide, BsonConverter.Utf8Encoding);
@@ -1691,9 +1690,9 @@ namespace SapHanaConnector
                 long num2 = 0L;
                 long num3 = 0L;
                 int[] bits = decimal.GetBits(dVal);
-                num2 = (long)bits[0];
+                num2 = (long)(uint)bits[0];
                 num2 |= (long)bits[1] << 32;
-                num = (long)bits[2];
+                num = (long)(uint)bits[2];
                 // Bits 16 to 23 of the flags word hold the scale (0 to 28). Negating it gives the
                 // power-of-ten exponent, so scale 2 becomes exponent -2.
                 num3 = (long)(-(long)(bits[3] >> 16 & 255));
