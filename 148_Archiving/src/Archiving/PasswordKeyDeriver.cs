@@ -155,14 +155,12 @@ namespace Archiving
 		/// <summary> Gets the derived key as byte array.</summary>
         public byte[] GetDerivedKey()
         {
-            // Once derived is set, each call replaces the stored key with its hash, so repeated
-            // calls give different results.
+            // Once derived is set, an encoded copy is returned and the stored key is kept.
             if (derived)
             {
                 TextBuffer buffer = new TextBuffer();
-                buffer.w(derivedKey.P(), derivedKey.j());
-                derivedKey.D();
-                JoseEncodingHelper.AppendHash(buffer.P(), buffer.j(), derivedKey);
+                JoseEncodingHelper.AppendHash(derivedKey.P(), derivedKey.j(), buffer);
+                return buffer.P();
             }
             byte[] kh = derivedKey.P();
             return kh;
