@@ -310,6 +310,9 @@ namespace ConnectionProperties {
 						if (request.UseTransaction &&
 							maxCommitedRows > 0 &&
 							(rowsTransferred % maxCommitedRows) == 0) {
+							if (request.CacheAll && dataTable.Rows.Count > 0) {
+								result.Merge(CommitBatch(adapter, trans, dataTable));
+							}
 							CommitTransaction(ref trans);
 							if (Logger != null && TraceLevel >= DatabaseMetaDataBase.TraceInfo) {
 								Logger.WriteLog(DatabaseMetaDataBase.TraceInfo, LogCategory.Write.WithContext(Session.GetLogContext()), ErrorFactory.Format("Ended transaction", new Object[0]), new Object[0]);
