@@ -311,6 +311,9 @@ namespace Compression {
                     }
 
                     if (options.bfh && commitSize > 0 && rowCount % commitSize == 0) {
+                        if (options.bfj && table.Rows.Count > 0) {
+                            result.X(CommitRows(adapter, transaction, table));
+                        }
                         CommitTransaction(ref transaction);
                         if (Tracer != null && this.Level >= DbProvider.axx) {
                             Tracer.b(DbProvider.axx, LogCategory.F.Kx(Provider.KH()), MessageFormatter.l("Ended transaction", new object[0]));
