@@ -439,6 +439,10 @@ namespace QueryEngine
                     // included in it. The next row then opens a new transaction.
                     if (writeProperty.y && internalBatchSize > 0 && numWritten % internalBatchSize == 0)
                     {
+                        if (writeProperty.d && dataTable.Rows.Count > 0)
+                        {
+                            returnValue.O(UpdateTable(dataAdapter, dbTransaction, dataTable));
+                        }
                         CommitTransaction(ref dbTransaction);
                         if (Log != null && LogLevel >= RealDbConnectionBase.InfoLogLevel)
                         {
