@@ -35,8 +35,8 @@ namespace QueryEngine {
 
 		public override bool MovePrevious() {
 			bool moved;
-			// Only position 0 is blocked, so calling this at -1 moves to -2.
-			if (position == 0) {
+			// Stops at position 0 or below it.
+			if (position <= 0) {
 				moved = false;
 			} else {
 				position--;
@@ -61,9 +61,11 @@ namespace QueryEngine {
 		}
 
 		public override bool SeekRow(int row) {
-			// Only checks that the row lies before the current position and never moves the
-			// cursor.
-			bool valid = row >= 0 && row < position;
+			// Rows within the cached rows count as valid, and the cursor moves to the row.
+			bool valid = rows != null && row >= 0 && row < rows.GetCount();
+			if (valid) {
+				position = row;
+			}
 			return valid;
 		}
 
