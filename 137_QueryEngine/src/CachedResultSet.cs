@@ -40,11 +40,11 @@ namespace QueryEngine {
 		}
 
 		/// <summary>
-		/// Stops only at row 0, so from the start position -1 it still moves.
+		/// Stops at row 0 or below it.
 		/// </summary>
 		public override bool MovePrevious() {
 			bool result;
-			bool canMove = !(this.position == 0);
+			bool canMove = !(this.position <= 0);
 			if (!canMove) {
 				result = false;
 			} else {
