@@ -14,6 +14,7 @@ namespace QueryEngine
         IBatchExecutor batchExecutor;
         int commandCount = 0;
         IDbCommand lastCommand = null;
+        List<IDbCommand> commands = new List<IDbCommand>();
 
         protected abstract ConnectionBase GetConnectionWrapper();
         protected abstract DbException CreateException (string message, Exception inner);
@@ -58,11 +59,13 @@ namespace QueryEngine
         {
             commandCount = 0;
             lastCommand = null;
+            commands.Clear();
         }
 
         protected override int AddToBatch(IDbCommand command)
         {
             lastCommand = command;
+            commands.Add(command);
 
             DataCommandBase raw = (DataCommandBase) command;
             CommandParameter rs = raw.CreateParameter(command.CommandText);
@@ -90,6 +93,7 @@ namespace QueryEngine
         {
             commandCount = 0;
             lastCommand = null;
+            commands.Clear();
 
             if ( batchExecutor != null )
             {
@@ -158,24 +162,24 @@ namespace QueryEngine
             isFirstExecution = true;
             commandCount = 0;
             lastCommand = null;
+            commands.Clear();
         }
 
         protected override IDataParameter GetBatchedParameter(int commandIdentifier, int parameterIndex)
         {
             this.CheckCommandIdentifier (commandIdentifier);
 
-            // A null last command or a null parameter list counts as zero parameters, so any index
-            // is rejected before lastCommand is dereferenced.
-            var pc = (lastCommand == null || lastCommand.Parameters == null) ? 0 : lastCommand.Parameters.Count;
+            // A null command or a null parameter list counts as zero parameters, so any index
+            // is rejected before the command is dereferenced.
+            var cmd = (commandIdentifier < commands.Count) ? commands[commandIdentifier] : null;
+            var pc = (cmd == null || cmd.Parameters == null) ? 0 : cmd.Parameters.Count;
             if (parameterIndex < 0 || parameterIndex >= pc)
             {
                 throw new ArgumentOutOfRangeException(nameof(parameterIndex));
             }
 
-            // GetBatchedParameter reads only the most recently added command, so every batched
-            // command identifier resolves to that command's parameters. The identifier is still
-            // checked against the executor's command count first.
-            var rz = (IDataParameter)lastCommand.Parameters[parameterIndex];
+            // The parameters come from the command the identifier names.
+            var rz = (IDataParameter)cmd.Parameters[parameterIndex];
             return rz;
         }
 
