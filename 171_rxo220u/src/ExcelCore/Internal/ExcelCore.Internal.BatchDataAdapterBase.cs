@@ -23,6 +23,7 @@ namespace ExcelCore.Internal
         private int batchCount;
 
         private IDbCommand batchCommand;
+        private System.Collections.ArrayList batchCommands = new System.Collections.ArrayList();
 
         protected abstract ConnectionBase GetConnection();
 
@@ -84,6 +85,7 @@ namespace ExcelCore.Internal
         {
             batchCount = 0;
             batchCommand = null;
+            batchCommands.Clear();
         }
 
         /// <summary>
@@ -94,6 +96,7 @@ namespace ExcelCore.Internal
         protected override int AddToBatch(IDbCommand command)
         {
             batchCommand = command;
+            batchCommands.Add(command);
             DbCommandBase dbCommand = (DbCommandBase)command;
             SqlParser sqlParser = dbCommand.GetSqlParser(command.CommandText);
             int result;
@@ -112,6 +115,7 @@ namespace ExcelCore.Internal
         {
             batchCount = 0;
             batchCommand = null;
+            batchCommands.Clear();
             if (batchContext != null)
             {
                 batchContext.Ws();
@@ -167,21 +171,22 @@ namespace ExcelCore.Internal
             firstBatch = true;
             batchCount = 0;
             batchCommand = null;
+            batchCommands.Clear();
         }
 
         /// <summary>
-        /// Only the parameters of the most recently added command can be reached. The identifier is
-        /// range-checked but does not pick the command.
+        /// The parameters come from the command the identifier names.
         /// </summary>
         protected override IDataParameter GetBatchedParameter(int commandIdentifier, int parameterIndex)
         {
             ValidateCommandIdentifier(commandIdentifier);
-            int num = ((batchCommand == null || batchCommand.Parameters == null) ? 0 : batchCommand.Parameters.Count);
+            IDbCommand cmd = (commandIdentifier < batchCommands.Count) ? (IDbCommand)batchCommands[commandIdentifier] : null;
+            int num = ((cmd == null || cmd.Parameters == null) ? 0 : cmd.Parameters.Count);
             if (parameterIndex < 0 || parameterIndex >= num)
             {
                 throw new ArgumentOutOfRangeException("parameterIndex");
             }
-            return (IDataParameter)batchCommand.Parameters[parameterIndex];
+            return (IDataParameter)cmd.Parameters[parameterIndex];
         }
 
         protected override bool GetBatchedRecordsAffected(int commandIdentifier, out int recordsAffected, out Exception error)
