@@ -24,7 +24,12 @@ namespace ConnectionProperties {
     }
 
     public void WriteBytes(byte[] buffer, int offset, int count) {
-      K(buffer, count, kii, kig);
+      byte[] data = buffer;
+      if (offset != 0) {
+        data = new byte[count];
+        Array.Copy(buffer, offset, data, 0, count);
+      }
+      K(data, count, kii, kig);
     }
 
     public void SetOutputPath(string value) {
@@ -349,7 +354,7 @@ namespace ConnectionProperties {
       if (this.a()) {
         this.O(125, "Component is busy.");
       }
-      if (!(!kii.Equals("") || inputBytes != null && inputBytes.Length > 0)) {
+      if (!(this.f != null || !kii.Equals("") || inputBytes != null && inputBytes.Length > 0)) {
         this.O(119, "A valid archive filename must be specified.");
       }
       if (kht != 1) {
