@@ -22,7 +22,12 @@ namespace NetSuiteConnector {
 			}
 		}
 		public void ProcessBlock(byte[] data, int offset, int length) {
-			V(data, length, o, jhs);
+			byte[] block = data;
+			if (offset != 0) {
+				block = new byte[length];
+				Array.Copy(data, offset, block, 0, length);
+			}
+			V(block, length, o, jhs);
 		}
 		public void SetOutputFileName(string name) {
 			if (u()) {
@@ -328,7 +333,7 @@ namespace NetSuiteConnector {
 				O(125, "Component is busy.");
 			}
 
-			if (this.o.Equals("") && ((archiveBytes == null) || (archiveBytes.Length <= 0))) {
+			if ((jhl == null) && this.o.Equals("") && ((archiveBytes == null) || (archiveBytes.Length <= 0))) {
 				O(119, "A valid archive filename must be specified.");
 			}
 
