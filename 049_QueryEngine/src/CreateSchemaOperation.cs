@@ -89,7 +89,7 @@ return z;
             tbl = this.ApplyFileNameOverride(tbl, qblock.Qz("FileName"));
 
             // We need the x-ref information for masters/details, so grab it here.
-            xrefinfo = ColumnBinder.S(comm, (String) null,
+            xrefinfo = ColumnBinder.S(comm, catalog,
                                    schema, tablename);
           }
           finally
