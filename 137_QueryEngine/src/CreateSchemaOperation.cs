@@ -79,7 +79,7 @@ namespace QueryEngine {
     }
     protected internal virtual IColumnInfo[] LoadColumns(string a,string b,string e)
     {
-      IColumnInfo[] columns=DbUtilities.ListColumns((IResultSource)Connection,(string)null,b,e);
+      IColumnInfo[] columns=DbUtilities.ListColumns((IResultSource)Connection,a,b,e);
       return columns;
     }
     protected internal virtual ITableEntry OpenTable(string a,string b,string e)
