@@ -52,9 +52,7 @@ namespace DataProviderSettings
 				tableInfo = ConnectionParser.GetTableInfo(connection, catalog, schema, table, true, false);
 				// The table name in the schema follows the target file name, not the TableName input.
 				tableInfo = ApplyNameOverride(tableInfo, entries.GetString("FileName"));
-				// Catalog is passed as null here, unlike the table lookup above, which uses the
-				// CatalogName input.
-				columns = ConnectionParser.GetColumns(connection, (string)null, schema, table);
+				columns = ConnectionParser.GetColumns(connection, catalog, schema, table);
 			}
 			finally
 			{
