@@ -530,8 +530,7 @@ namespace dwo240f
 
 		protected internal virtual DDW[] JD(string catalogName, string schemaName, string tableName)
 		{
-			// The catalog is not passed to the column lookup, unlike the table lookup.
-			return IO.t((kE)E, (string)null, schemaName, tableName);
+			return IO.t((kE)E, catalogName, schemaName, tableName);
 		}
 
 		protected internal virtual DJf JJ(string catalogName, string schemaName, string tableName)
