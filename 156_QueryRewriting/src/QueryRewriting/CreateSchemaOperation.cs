@@ -479,7 +479,7 @@ namespace QueryRewriting {
     }
 
     protected internal virtual ColumnInfo2[] GetColumns(string catalogName, string schemaName, string tableName) {
-      ColumnInfo2[] columns = ColumnMapRewriter.l(Connection, null, schemaName, tableName);
+      ColumnInfo2[] columns = ColumnMapRewriter.l(Connection, catalogName, schemaName, tableName);
       return columns;
     }
 
