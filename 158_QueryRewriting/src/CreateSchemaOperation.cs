@@ -714,7 +714,7 @@ namespace QueryRewriting
 		/// <returns>the columns of the table</returns>
 		protected internal virtual ColumnDescriptor[] GetColumns(string catalogName, string schemaName, string tableName)
 		{
-			ColumnDescriptor[] rows = DataTypeConverter.Vc(Connection, null, schemaName, tableName);
+			ColumnDescriptor[] rows = DataTypeConverter.Vc(Connection, catalogName, schemaName, tableName);
 			return rows;
 		}
 
