@@ -683,10 +683,10 @@ namespace sybeLio
 					}
 					parentPath = sqa.G(this.pathSegments, parentKeyParts, sGF.B(this.tableName), false);
 				}
-				else
-				{
-					keyCondition = (haX)this.keyFilter.B;
-				}
+			}
+			else
+			{
+				keyCondition = (haX)this.keyFilter.B;
 			}
 			string forClauses = null;
 			string arrayPath;
@@ -741,12 +741,15 @@ namespace sybeLio
 				throw new Na("Couchbase", "Could not build row for child INSERT: " + YK.vB(ex), ex);
 			}
 			query.Ty(")");
-			if (keyCondition != null)
+			if (forClauses != null)
 			{
 				query.Ty(forClauses);
 				try
 				{
-					query.Ty(" WHEN ").Ty(this.queryBuilder.Am(keyCondition));
+					if (keyCondition != null)
+					{
+						query.Ty(" WHEN ").Ty(this.queryBuilder.Am(keyCondition));
+					}
 				}
 				catch (Na)
 				{
