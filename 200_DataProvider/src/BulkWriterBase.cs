@@ -478,9 +478,8 @@ namespace DataProvider {
 							nextTime = 0L;
 							processTime = 0L;
 						}
-						// Periodic commits are independent of adapter flushes. Because the
-						// interval is at least the batch size, buffered rows are normally flushed
-						// before or together with the commit.
+						// Rows still buffered in the adapter are flushed before each periodic
+						// commit, so the commit includes them.
 						if(options.Enabled && commitInterval > 0 && rowCount % commitInterval == 0) {
 							if(options.Strict && dataTable.Rows.Count > 0) {
 								result.Append(this.CommitAdapter(adapter, transaction, dataTable));
