@@ -358,9 +358,9 @@ namespace sybeLio {
                 if (token.Equals("}")) {
                     if (this.h()) {
                         string name = sWs.O(path, separator);
-                        // An object whose last recorded column already starts with its own name
-                        // has had child columns added. In that case the object itself is not added
-                        // as a separate column.
+                        // An object whose last recorded column is its own name, or starts with it
+                        // and the separator, has had child columns added. In that case the object
+                        // itself is not added as a separate column.
                         bool known = columnNames.xs() > 0 && (columnNames.DR(columnNames.xs() - 1).Equals(name)
                             || columnNames.DR(columnNames.xs() - 1).StartsWith(name + separator));
 
