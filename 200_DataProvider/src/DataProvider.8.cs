@@ -448,7 +448,7 @@ namespace DataProvider
 					if (flag2)
 					{
 						// A short read means the end of the stream. The buffer is trimmed to the
-						// bytes actually read, and this job is the only one sent with close set.
+						// bytes actually read, and this job is sent with close set.
 						bool flag3 = read != chunkBytes;
 						if (flag3)
 						{
@@ -464,6 +464,14 @@ namespace DataProvider
 					}
 					else
 					{
+						// When the stream ended on a chunk boundary, no job has set close yet, so
+						// an empty final append closes the session.
+						bool flag7 = offset % (long)chunkBytes == 0L;
+						if (flag7)
+						{
+							pool.Enqueue(new UploadAppendJob(++jobCount, sessionId, new byte[0], offset, true,
+								this.settings));
+						}
 						bool lockTaken;
 						// This loop polls until every queued job has reported back, pausing
 						// briefly under the shared lock between checks. Failed jobs are counted as
@@ -562,7 +570,7 @@ namespace DataProvider
 
 		/// <summary>
 		/// Sends one chunk to append_v2 at its own offset. The close field is only added for the
-		/// final, short chunk.
+		/// final chunk.
 		/// </summary>
 		public void Run(IValueHolder state)
 		{
