@@ -212,7 +212,7 @@ namespace DataProvider {
               Session.WriteLog(1, LogEntry.SqlMessageLog, "Query Failed: [{0}]. Error: {1}", new object[]{ ar, ExceptionFormatter.Format(ak)});
               foreach(var al in StringUtil.GetCallStack(6))
                 Session.WriteLog(5, LogEntry.SqlMessageLog, al, new object[0]);
-              Database.GetEventLog().WriteLog(2, LogEntry.ExecLog, ak);
+              Database.GetEventLog()?.WriteLog(2, LogEntry.ExecLog, ak);
               // Errors that are already DetailedException keep their type; any other error is
               // wrapped with its formatted message and kept as the inner cause.
               if (ak is DetailedException)
@@ -243,7 +243,7 @@ namespace DataProvider {
           OnBeforeExecute();
           InitializeParameters();
           NamedItem f = new NamedItem(Query, Options, null, null);
-          PreparedCommand = a.CreateTableHandle(f);
+          PreparedCommand = CreateCommand(a, f);
           PreparedCommand.SetParameters(GetParameters());
           CommandHandle = a.BeginScope(PreparedCommand);
         }
