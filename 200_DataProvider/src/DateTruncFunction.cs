@@ -89,7 +89,7 @@ namespace DataProvider {
             // Years 0 to 99 map to year 1 start as given; later years start at the ...01 year,
             // e.g. 2024 gives 2001-01-01 and 2000 gives 1901-01-01.
             if (year > 99) {
-              int cents = year / 100;
+              int cents = (year - 1) / 100;
               year = cents * 100 + 1;
             }
             return new DateValue(year, 1, 1, 0, 0, 0);
@@ -109,13 +109,13 @@ namespace DataProvider {
             DateValue dWithWeek = new DateValue(date.getYear(), 1, 1, 0, 0, 0);
             // Moves to the same weekday as January 1 of that year, so weeks are counted from the
             // year's first day rather than a fixed weekday.
-            date.adjustDays(dWithWeek.getDayOfWeek() - date.getDayOfWeek());
+            date.adjustDays(-((date.getDayOfWeek() - dWithWeek.getDayOfWeek() + 7) % 7));
             return new DateValue(date.getYear(), date.getMonth(), date.getDay(), 0, 0, 0);
           }
         case DatePart.WEEKOFMONTH: {
             DateValue dWithWeek = new DateValue(date.getYear(), date.getMonth(), 1, 0, 0, 0);
             // Same as above but anchored to the weekday of the month's first day.
-            date.adjustDays(dWithWeek.getDayOfWeek() - date.getDayOfWeek());
+            date.adjustDays(-((date.getDayOfWeek() - dWithWeek.getDayOfWeek() + 7) % 7));
             return new DateValue(date.getYear(), date.getMonth(), date.getDay(), 0, 0, 0);
           }
         case DatePart.DAY: {
