@@ -627,9 +627,12 @@ namespace DataProvider
 				ae = !(aa == 9);
 				if (!ae)
 				{
-					// With code 9, a null w throws here, because ToString is called before any
-					// null check.
-					ac = w.ToString();
+					// With code 9, a null w goes to the base conversion instead of ToString.
+					ae = w == null;
+					if (!ae)
+					{
+						ac = w.ToString();
+					}
 				}
 				else
 				{
