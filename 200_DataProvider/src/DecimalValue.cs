@@ -82,7 +82,7 @@ namespace DataProvider {
 								fractionPart = StringSlicer.g(v, n, p);
 						}
 						string value = ((!IsNegative()) ? "-" : "") + integerPart + "." + fractionPart;
-						return decimal.Parse(value);
+						return decimal.Parse(value, CultureInfo.InvariantCulture);
 				}
 
 				public string Format(int format) {
