@@ -420,8 +420,8 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// "aes" and "rijndael" create different objects. "aes-gcm", "aes-ccm" and "aes-ocb" must
-		/// be spelled with the hyphen to match.
+		/// "aes" and "rijndael" create different objects. "aes-ccm" and "aes-ocb" must be spelled
+		/// with the hyphen to match. "aes-gcm" also matches when spelled "aesgcm".
 		/// </summary>
 		public override SymmetricAlgorithm CreateSymmetric(string name)
 		{
@@ -522,7 +522,8 @@ namespace DataProvider
 															}
 															else
 															{
-																bool flag14 = text.Equals("aes-gcm");
+																bool flag14 = text.Equals("aes-gcm") ||
+																	text.Equals("aesgcm");
 																if (flag14)
 																{
 																	result = new global::AesGcmCipher();
