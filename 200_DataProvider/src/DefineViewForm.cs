@@ -242,7 +242,7 @@ namespace DataProvider
             {
                 // Runs on the worker thread. Invoke blocks it until the UI thread has applied the
                 // waiting state.
-                lock (syncRoot) BeginRequest();
+                BeginRequest();
                 // Raise the event.
                 ViewRequestEventArgs e = value as ViewRequestEventArgs;
                 if (completed != null)
@@ -251,10 +251,9 @@ namespace DataProvider
                     // inside them has to be marshalled.
                     completed.Invoke(syncRoot, e);
                 }
-                lock (syncRoot)
                 {
                     // Check to see if it was handled.
-                    if (!e.IsHandled())
+                    if (e.IsHandled())
                     {
                         ShowFinished();
                     }
