@@ -1,7 +1,7 @@
 namespace DataProvider {
     /// <summary>
     /// A list of alternatives (OR) over one column; each FragmentList is one alternative, and
-    /// within ToSql its fragments are joined with OR while the lists are joined with AND.
+    /// within ToSql its fragments are joined with AND while the lists are joined with OR.
     /// </summary>
     internal class Disjunction : RecordList2<FragmentList> {
         public Endpoint Column;
@@ -217,16 +217,16 @@ namespace DataProvider {
 
                             current = new ComparePredicate(column, fragment.GetValue(), value);
                             if (alternatives == null) { alternatives = current; }
-                            else { current = new BinaryPredicate(alternatives, CompareOperator.OR, current); alternatives = current; }
+                            else { current = new BinaryPredicate(alternatives, CompareOperator.AND, current); alternatives = current; }
                         }} finally { if (fragmentEnumerator != null) ((System.IDisposable) fragmentEnumerator).Dispose(); }
                     }
                     if (current == null) { break; }
                     if (combined == null) { combined = current; }
-                    else { current = new BinaryPredicate(combined, CompareOperator.AND, current); combined = current; }
+                    else { current = new BinaryPredicate(combined, CompareOperator.OR, current); combined = current; }
                 }} finally { if (enumerator != null) ((System.IDisposable) enumerator).Dispose(); }
             }
 
-            // Only current is rendered, which after a complete run holds the last combined AND
+            // Only current is rendered, which after a complete run holds the last combined OR
             // node.
             string sql = current == null ? null : IdentifierFormatter.I().AA(current);
             return sql;
