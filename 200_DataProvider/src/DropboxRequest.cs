@@ -52,10 +52,11 @@ namespace DataProvider {
        {
             string operationName = Context.La("operationname");
 
-            // Link deletion under the delete operation always uses the JSON row writer, whatever
+            // Link deletion under the delete operation always uses the raw writer, whatever
             // the operation name.
             bool pass = StringUtil.tX(Context.La("isDeleteLinks"), false) && StringUtil.tA(Context.La("_op"), "dropboxadoDelete");
-            if (!pass && (StringUtil.vO(operationName) || StringUtil.tX(Context.La("isTeamNamespaceCall"), false) || !StringUtil.tA(operationName, "downloadfile") && !StringUtil.tA(operationName, "deletepermanently")))
+            if (pass || !StringUtil.vO(operationName) && !StringUtil.tX(Context.La("isTeamNamespaceCall"), false)
+                && (StringUtil.tA(operationName, "downloadfile") || StringUtil.tA(operationName, "deletepermanently")))
             {
                 return new RawResponseWriter(Context);
             }
