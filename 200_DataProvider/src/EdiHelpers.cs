@@ -500,7 +500,8 @@ namespace DataProvider
 				{
 					f1.Append(c);
 				}
-				f1.Append(g);
+				o = !IsLetter(g) && !IsDigitChar(g) && g != '-' && g != '_' && !(g == '.');
+				f1.Append(o ? '_' : g);
 				i = a.Length;
 				l = 1;
 				while (l < i)
