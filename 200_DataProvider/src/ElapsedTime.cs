@@ -84,7 +84,7 @@ namespace DataProvider
       int absSeconds = Math.Abs(totalSeconds);
       int absNanos;
       string text;
-      bool flag = (totalSeconds >= 0);
+      bool flag = (totalSeconds >= 0 && nanoseconds >= 0);
       if (!flag)
       {
         builder.NM("-");
