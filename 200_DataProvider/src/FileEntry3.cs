@@ -99,13 +99,25 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// MemberwiseClone copies size and ticks by value but shares the five TextBuilder fields. A
-		/// later Set call on either copy changes the text seen by both.
+		/// MemberwiseClone copies size and ticks by value; the five TextBuilder fields are given
+		/// their own copies. A later Set call on either copy does not change the other.
 		/// </summary>
 		public object Clone()
 		{
-		   object o = MemberwiseClone();
+		   FileEntry3 o = (FileEntry3)MemberwiseClone();
+		   o.filePath = CopyText(filePath);
+		   o.fileName = CopyText(fileName);
+		   o.fileType = CopyText(fileType);
+		   o.fileHash = CopyText(fileHash);
+		   o.fileOwner = CopyText(fileOwner);
 		   return o;
+		}
+
+		private static TextBuilder CopyText(TextBuilder src)
+		{
+		   TextBuilder t = new TextBuilder();
+		   t.C(src.E());
+		   return t;
 		}
 	}
 }
