@@ -75,8 +75,9 @@ namespace DataProvider
          {
             return true;
          }
-         // Plain prefix test: "/data2" starts with "/data" and so counts as inside.
-         return !path.StartsWith(directory, StringComparison.Ordinal);
+         // Prefix test on whole segments: "/data2" does not count as inside "/data".
+         return !(path.StartsWith(directory, StringComparison.Ordinal) && (path.Length == directory.Length
+            || directory.EndsWith("/", StringComparison.Ordinal) || path[directory.Length] == '/'));
       }
 
       public static bool IsRootedPath(string path)
@@ -580,7 +581,7 @@ namespace DataProvider
 
       /// <summary>
       /// Keeps list ordered by the int at offset 1 of each packet. Priority 2 always goes to the
-      /// end. Otherwise the packet is placed after the last item with a lower value, so equal
+      /// end. Otherwise the packet is placed after the last item with a lower or equal value, so equal
       /// values keep arrival order.
       /// </summary>
       public static void InsertSorted(PacketBuffer packet, ItemList list)
@@ -597,7 +598,7 @@ namespace DataProvider
             return;
          }
          PacketBuffer last = (PacketBuffer)StackUtil.q(list);
-         if (last.GetInt32At(1) < priority)
+         if (last.GetInt32At(1) <= priority)
          {
             list.Add(packet);
             return;
@@ -605,7 +606,7 @@ namespace DataProvider
          for (int index = list.Count - 2; index >= 0; index--)
          {
             PacketBuffer item = (PacketBuffer)list[index];
-            if (item.GetInt32At(1) < priority)
+            if (item.GetInt32At(1) <= priority)
             {
                list.InsertItem(packet, index + 1);
                return;
@@ -764,8 +765,8 @@ namespace DataProvider
 
       /// <summary>
       /// In text mode with differing newlines the data is converted first, and the packet length is
-      /// the converted length. Conversion reads from index 0 for count bytes, while the write still
-      /// starts at start.
+      /// the converted length. Conversion reads count bytes from start, and the converted bytes are
+      /// written whole.
       /// </summary>
       public static PacketBuffer CreateEncoded(byte[] handle, long offset, byte[] data, int start, int count, int transferMode, byte[] localNewline, byte[] remoteNewline)
       {
@@ -774,9 +775,11 @@ namespace DataProvider
          packet.WriteInt64(offset);
          if (transferMode == 1 && HasNonMatchingBytes(localNewline, remoteNewline))
          {
-            byte[] converted = ReplaceAllBytes(data, localNewline, remoteNewline, count);
+            byte[] slice = new byte[count];
+            Array.Copy(data, start, slice, 0, count);
+            byte[] converted = ReplaceAllBytes(slice, localNewline, remoteNewline, count);
             count = converted.Length;
-            packet.WriteLengthPrefixed(converted, start, count);
+            packet.WriteLengthPrefixed(converted, 0, count);
          }
          else
          {
