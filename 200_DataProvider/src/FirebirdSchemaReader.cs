@@ -155,7 +155,7 @@ internal class FirebirdSchemaReader : DialectProviderE
 		}
 
 		// A column counts as a primary key only when its name is in primaryKeys.
-		ConnectionSettings5 column = new ConnectionSettings5(reader.GetInt("ORDINAL_POSITION"), tableCatalog, tableSchema, tableName, columnName, typeCode, 0, columnSize, reader.GetIntOr("NUMERIC_PRECISION", 0), reader.GetIntOr("NUMERIC_SCALE", 0), false, true, false, reader.GetInt("IS_NULLABLE") != 1, reader.GetInt("IS_READONLY") == 1, primaryKeys.Contains(columnName), isIdentity, StringUtil.IA(reader.GetString("DESCRIPTION")), null, properties);
+		ConnectionSettings5 column = new ConnectionSettings5(reader.GetInt("ORDINAL_POSITION"), tableCatalog, tableSchema, tableName, columnName, typeCode, 0, columnSize, reader.GetIntOr("NUMERIC_PRECISION", 0), reader.GetIntOr("NUMERIC_SCALE", 0), false, true, false, reader.GetInt("COLUMN_NULLABLE") != 1, reader.GetInt("IS_READONLY") == 1, primaryKeys.Contains(columnName), isIdentity, StringUtil.IA(reader.GetString("DESCRIPTION")), null, properties);
 		return column;
 	}
 
