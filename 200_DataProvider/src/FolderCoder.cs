@@ -143,6 +143,7 @@ namespace DataProvider
             bindInfos.W();
             order.W();
             packSizes.W();
+            outputs = new SinkList();
         }
 
         /// <summary>
