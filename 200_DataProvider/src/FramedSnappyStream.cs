@@ -127,7 +127,7 @@ namespace DataProvider
       }
       else
       {
-        flag = (num < 128 || num > 253);
+        flag = (num < 128 || num > 254);
         if ((!flag))
         {
           this.source.SeekRelative(num2);
