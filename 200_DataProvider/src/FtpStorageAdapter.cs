@@ -191,9 +191,8 @@ namespace DataProvider
 							+ ((path.EndsWith("/") == true) ? "" : "/"))));
 			 string existing = this.FindExistingParent(fullPath);
 			 if ((StringUtil.IsNullOrEmpty(existing) == false)) {
-				 // Every occurrence of the existing prefix is removed from the path, not just the
-				 // leading one.
-				 fullPath = StringUtil.Replace(fullPath, existing, "");
+				 // Only the leading existing prefix is removed from the path.
+				 fullPath = StringSlicer.SubstringFrom(fullPath, existing.Length);
 				 if ((StringUtil.IsNullOrEmpty(fullPath) == true)) {
 
 					 return;
