@@ -8,16 +8,19 @@ namespace DataProvider {
     /// </summary>
     private static OrderedMap<string, IDataNode> theHash;
 
+    private static readonly object SyncRoot = new object();
+
 
     /// <summary>
-    /// The null check is not locked, so two threads starting at once may each build a table; each
-    /// call returns whichever was stored last.
+    /// The null check and the build run under a lock, so the table is built once and only
+    /// returned when it is complete.
     /// </summary>
     public static OrderedMap<string, IDataNode> GetFunctions() {
+      lock (SyncRoot)
       if (theHash == null) {
-        // Names match case-insensitively by the current culture, so "abs" and "ABS" find the same
+        // Names match case-insensitively by the invariant culture, so "abs" and "ABS" find the same
         // entry.
-        theHash = new OrderedMap<string, IDataNode>((IComparer<string>)StringComparer.CurrentCultureIgnoreCase);
+        theHash = new OrderedMap<string, IDataNode>((IComparer<string>)StringComparer.InvariantCultureIgnoreCase);
 
         theHash.Put22("ABS", new AbsFunction());
         theHash.Put22("EXPR", new ExpressionFunction());
