@@ -83,9 +83,8 @@ namespace DataProvider {
       } else {
         isTeamDrive = StringUtil.tX(settings.x("IncludeItemsFromAllDrives"), false);
         drives = isTeamDrive ? GetDrives(rootId) : new RecordList2<GoogleDriveResourceProvider.DriveNode>();
-        // A driveId already set by ResolveRootDrive takes the place of the one looked up from the
-        // path's first segment.
-        driveId = StringUtil.tQ(driveId, GetDriveIdForPath(path, drives));
+        // The drive id is looked up from the path's first segment on every call.
+        driveId = GetDriveIdForPath(path, drives);
         // This adds a virtual "SharedWithMe" node as a child of the root, in both the all-drives
         // and the user-only case. Shared items that have no parent get hung under it.
         drives.Add(new GoogleDriveResourceProvider.DriveNode("SharedWithMe", "SharedWithMe", new string[]{rootId}));
@@ -187,7 +186,7 @@ namespace DataProvider {
       try {
         while (items.MoveNext()) {
           record = items.Current;
-          result.Add(new GoogleDriveResourceProvider.DriveNode(record.Lf("Id"), record.Lf("Name"), new string[]{parentId}));
+          result.Add(new GoogleDriveResourceProvider.DriveNode(record.Lf("id"), record.Lf("name"), new string[]{parentId}));
         }
       }
       finally {
