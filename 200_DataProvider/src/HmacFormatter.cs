@@ -35,11 +35,11 @@ namespace DataProvider
 			    bool isBase64Encoded = false; 
 			    byte[] keyBytes, valueBytes, result;
 
-                // The optional flags are read before the key check. Both are parsed with true as
-                // their default.
+                // The optional flags are read before the key check. isBase64Encoded defaults to
+                // false and toBase64 to true.
                 if (args.Length > 2)
                 {
-                    isBase64Encoded = StringUtil.ToBool(args[2], true);
+                    isBase64Encoded = StringUtil.ToBool(args[2], false);
                 }
 
                 if (args.Length > 1)
