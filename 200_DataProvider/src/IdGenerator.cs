@@ -5,9 +5,9 @@ namespace DataProvider
     {
         public static string CreateUniqueId()
         {
-            // The id is the hash of a new Guid in hex. It is only 32 bits, so uniqueness is not
-            // guaranteed.
-            return Guid.NewGuid().GetHashCode().ToString("x");
+            // The id is a new Guid in hex, using all 128 bits so that ids do not collide in
+            // practice.
+            return Guid.NewGuid().ToString("N");
         }
     }
 }
