@@ -4,8 +4,8 @@ namespace DataProvider
     internal sealed class IntBuffer
     {
         /// <summary>
-        /// Capacity is fixed when the array is allocated in the constructor; changing this field
-        /// later does not resize buf_.
+        /// The array is allocated in the constructor; SetCapacity grows buf_ when a larger
+        /// capacity is set.
         /// </summary>
         private int MAX_BUFFERSIZE = 128;
         private int[] buf_ = null;
@@ -86,6 +86,10 @@ namespace DataProvider
         
         internal int SetCapacity(int i)
         {
+            if(i > buf_.Length)
+            {
+                System.Array.Resize(ref buf_, i);
+            }
             MAX_BUFFERSIZE = i;
             return 0;
         }
