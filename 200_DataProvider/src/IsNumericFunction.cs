@@ -11,9 +11,9 @@ namespace DataProvider {
             ValidateArguments(args);
             string s = Functions.VN(args[0], null);
 
-            // Text starting with '0' is rejected, so "0" and "0.5" give 0. A leading '-' is not
-            // checked for this, so "-0" gives 1.
-            if (s == null || s.Length == 0 || s.StartsWith("0")) {
+            // Null or empty text gives 0. Leading zeros are allowed, so "0", "0.5" and "-0"
+            // give 1.
+            if (s == null || s.Length == 0) {
                 return 0;
             }
 
