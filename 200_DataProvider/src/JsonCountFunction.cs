@@ -35,8 +35,8 @@ namespace DataProvider
 
             if (jsonObj != null)
             {
-                // A parsed object given as the only argument leaves paths[1] null, and
-                // NormalizePath then throws outside the try block.
+                // A parsed object given as the only argument has no path and gives null.
+                if (paths.Length < 2) return null;
                 String path = paths[1];
                 path = NormalizePath(path);
                 try
