@@ -35,13 +35,13 @@ namespace DataProvider
 			object result;
 			if (jPObject != null)
 			{
-				string path = array[1];
-				// The reader branch reads the path from the second argument, so it relies on two
-				// arguments being passed.
-				path = JsonCountFunction.NormalizePath(path);
-
 				try
 				{
+					string path = array.Length > 1 ? array[1] : null;
+					// The reader branch reads the path from the second argument; without one, the path is
+					// null and the call gives null.
+					path = JsonCountFunction.NormalizePath(path);
+
 					result = GetMaxValue(jPObject, path);
 				}
 				catch (Exception ex)
