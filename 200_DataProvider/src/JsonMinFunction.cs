@@ -32,11 +32,10 @@ namespace DataProvider
 			object result;
 			if (jPObject != null)
 			{
-				string path = array[1];
-				path = JsonCountFunction.NormalizePath(path);
-
 				try
 				{
+					string path = array.Length > 1 ? array[1] : null;
+					path = JsonCountFunction.NormalizePath(path);
 					result = GetMinValue(jPObject, path);
 				}
 				catch (Exception ex)
