@@ -196,13 +196,23 @@ namespace DataProvider
                             items.NM(",");
                         }
 
-                        items.NM(RenderValue(data, xpath + "[" + i + "]"));
+                        string item_xpath = xpath + "[" + i + "]";
+                        string item = RenderValue(data, item_xpath);
+                        data.l(item_xpath);
+                        if (data.r() == 2)
+                        {
+                            items.NM("\"").NM(item).NM("\"");
+                        }
+                        else
+                        {
+                            items.NM(item);
+                        }
                     }
                     items.NM("]");
 
                     return items.ToString();
                 // Type 2 values are escaped but returned without quotes; the quotes are added only
-                // by the object branch.
+                // by the object and array branches.
                 case 2:
                     return StringUtil.UE(data.o(), true);
                 default:
