@@ -127,7 +127,7 @@ internal class JsonbDecoder
 					throw new Exception("JSON wrapper: Invalid JSONB uint32 length.");
 				}
 
-				value = new en(eG.UInt, (long)reader.j());
+				value = new en(eG.UInt, (long)(uint)reader.j());
 				break;
 			case 10:
 				if (length < 8)
