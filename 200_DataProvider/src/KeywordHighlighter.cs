@@ -29,7 +29,7 @@ namespace DataProvider
 			// With an empty keyword the value comes back unchanged.
 			if (StringUtil.HasValue(args[0]))
 			{
-				replacement = "<span style='background-color:#FFFF00'>" + args[0] + "</span>";
+				replacement = "<span style='background-color:#FFFF00'>" + StringUtil.HtmlEncode(args[0]) + "</span>";
 				// The keyword is HTML-encoded before it is escaped, so it matches text that has
 				// already been encoded. The \b anchors restrict matches to whole words.
 				pattern = "\\b" + Regex.Escape(StringUtil.HtmlEncode(args[0]))+ "\\b";
