@@ -269,7 +269,7 @@ namespace DataProvider
                     condition = new ComparePredicate((Expression)null, ComparisonKind.AlwaysFalse, (Expression)null);
                 }
             }
-            else if (!(condition is Predicate))
+            if (!(condition is Predicate))
             {
                 condition = new ComparePredicate(condition, ComparisonKind.PredictTrue, "PREDICT TRUE", new ValueExpression(SqlValue.GetTrueValue()));
             }
