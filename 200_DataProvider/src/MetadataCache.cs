@@ -616,6 +616,9 @@ namespace DataProvider {
       // The walk begins at the last character of both strings. A zero in the key is passed over
       // without consuming a character of the name.
       while (position >= 0) {
+        if (keyPosition < 0) {
+          return true;
+        }
         char current = lastKey[keyPosition];
         if (current == 0) {
           keyPosition--;
@@ -638,6 +641,9 @@ namespace DataProvider {
       } else {
         position = schema.Length - 1;
         while (position >= 0) {
+          if (keyPosition < 0) {
+            return true;
+          }
           char current = lastKey[keyPosition];
           if (current == 0) {
             keyPosition--;
@@ -656,6 +662,9 @@ namespace DataProvider {
         } else {
           position = catalog.Length - 1;
           while (position >= 0) {
+            if (keyPosition < 0) {
+              return true;
+            }
             char current = lastKey[keyPosition];
             if (current == 0) {
               keyPosition--;
