@@ -97,6 +97,7 @@ namespace DataProvider
 					table.GetSchema(),
 					table.GetName());
 				bool found = false;
+				bool ambiguous = false;
 				// Every fetched entry is cached, even when its key differs from the one sought, so
 				// later lookups for other columns of the same table skip the query.
 				for (int index = 0; index < entries.Length; index++)
@@ -113,11 +114,16 @@ namespace DataProvider
 						{
 							// Two entries with the same key are ambiguous, so no match is
 							// returned.
-							return null;
+							ambiguous = true;
 						}
 						match = entry;
 						found = true;
 					}
+				}
+				if (ambiguous)
+				{
+					match = null;
+					cache.I(key, match);
 				}
 			}
 			return match;
