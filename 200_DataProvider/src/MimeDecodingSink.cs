@@ -107,16 +107,33 @@ namespace DataProvider
             inflater.E(data, offset, count);
             int inflated = 0;
             byte[] output = new byte[65536];
+            byte[] held = null;
+            int heldLength = 0;
             while ((inflated = inflater.F(output, 0, output.Length)) > 0)
             {
-                if (useAlternateOutput)
+                if (held != null)
                 {
-                    host.wM(output, 0, inflated, last);
+                    Emit(held, heldLength, false);
                 }
-                else
-                {
-                    host.wt(output, 0, inflated, last);
-                }
+                held = output;
+                heldLength = inflated;
+                output = new byte[65536];
+            }
+            if (held != null || last)
+            {
+                Emit(held ?? output, heldLength, last);
+            }
+        }
+
+        private void Emit(byte[] output, int length, bool last)
+        {
+            if (useAlternateOutput)
+            {
+                host.wM(output, 0, length, last);
+            }
+            else
+            {
+                host.wt(output, 0, length, last);
             }
         }
 
@@ -130,6 +147,10 @@ namespace DataProvider
             if (pendingLength > 0)
             {
                 Inflate(pending, 0, pendingLength, true);
+            }
+            else
+            {
+                Emit(new byte[0], 0, true);
             }
             // The message is treated as truncated if the decoder never completed the structure.
             if (!decoder.fsk)
