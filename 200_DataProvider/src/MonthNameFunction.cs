@@ -35,7 +35,7 @@ namespace DataProvider {
                 }
                 // Subtracting one turns the 1-based month into a 0-based array index, e.g. month 3
                 // reads MonthNames[2], "March".
-                result = MonthNames[(date.l() - 1)];
+                result = (date == null) ? null : MonthNames[(date.l() - 1)];
             }
             return result;
         }
