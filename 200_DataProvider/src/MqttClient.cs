@@ -1906,7 +1906,7 @@ namespace DataProvider
 						break;
 					case 33:
 						names.Add("ReceiveMaximum");
-						values.AddInt(input.ReadInt16());
+						values.AddInt(input.ReadInt16() & 0xFFFF);
 						break;
 					case 34:
 						names.Add("TopicAliasMaximum");
