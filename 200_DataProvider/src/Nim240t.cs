@@ -589,11 +589,11 @@ namespace DataProvider
 		}
 		public void RemoveRange(int offset, int count)
 		{
-			if (offset + count > data.Length)
+			if (offset + count > length)
 			{
 				throw new ArchiveException("");
 			}
-			byte[] array = new byte[data.Length - count];
+			byte[] array = new byte[length - count];
 			if (offset > 0)
 			{
 				IoUtil.CopyRange(data, 0, array, 0, offset);
@@ -756,17 +756,14 @@ namespace DataProvider
 		{
 			byte[] array = StringHelper.rZ(text);
 			int num = 0;
-			// Only the bytes before any embedded zero are written. A terminator is appended only
-			// when none was found, so exactly one zero always ends the field.
+			// Only the bytes before any embedded zero are written. A terminator is always
+			// appended, so exactly one zero always ends the field.
 			while (num < array.Length && array[num] != 0)
 			{
 				num++;
 			}
 			AppendRange(array, 0, num);
-			if (num == array.Length)
-			{
-				WriteByteValue(0);
-			}
+			WriteByteValue(0);
 		}
 		public void WriteBool(bool value)
 		{
