@@ -209,6 +209,7 @@ namespace DataProvider {
         /// </summary>
         /// <param name="config">The list of properties for this transform.</param>
         public override void OnInitialize(RequestContext config) {
+            tableName = config.La("tablename");
             ConnectionSettings5[] columns = ConnectionHelper.ListColumns(config, tableName);
             foreach (ConnectionSettings5 column in columns) {
                 // Only columns whose iscurrency property reads as true are collected for cleaning.
