@@ -463,9 +463,9 @@ namespace DataProvider
                 return ZenraRa.OdbcEncoding.GetCharCountUCS4(p) * 4;
             }
             else if (encoding == -4) {
-                // Code -4 multiplies the count by 6, the largest byte length allowed for one UTF-8
-                // character, so 5 characters allow 30 bytes.
-                return ZenraRa.OdbcEncoding.GetCharCountUTF8(p, -3) * 6;
+                // Code -4 counts single bytes up to the terminator, since UTF-8 has no zero byte
+                // inside a character.
+                return ZenraRa.OdbcEncoding.GetCharCountA(p);
             }
             else {
                 // Any other code counts single bytes.
