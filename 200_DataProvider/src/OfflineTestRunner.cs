@@ -698,30 +698,31 @@ namespace DataProvider {
             int childCount = expected.P();
             for (int i = 0; i < childCount; i++) {
                 string path = expected.g();
+                string actualPath = actual.g();
                 expected.l(path + "/[" + (i + 1) + "]");
-                actual.l(path + "/[" + (i + 1) + "]");
+                actual.l(actualPath + "/[" + (i + 1) + "]");
                 // With ignoreorder, a child stays in place only when its name matches and it is
                 // not an unnamed value with a different content.
                 bool inPlace = !ignoreOrder || NodeComparer.j(actual.U(), expected.U()) && (!actual.U().Equals("") || !expected.U().Equals("") || StringUtil.tA(actual.o(), expected.o()));
                 if (!inPlace) {
-                    actual.l(path);
+                    actual.l(actualPath);
                     int actualCount = actual.P();
                     // The search looks for a sibling with the same name and value. A same-named
                     // sibling with a different value fails at once unless it is skipped.
                     for (int j = 0; j < actualCount; j++) {
-                        actual.l(path + "/[" + (j + 1) + "]");
+                        actual.l(actualPath + "/[" + (j + 1) + "]");
                         if (NodeComparer.j(actual.U(), expected.U())) {
                             if (IsSkipped(skipped, expected.U()) || StringUtil.tA(actual.o(), expected.o())) {
                                 break;
                             }
                             ErrorHandler.GetInstance().Fail("Element values do not match. Expected element " + expected.U() + " to have value " + expected.o() + ", but instead found " + actual.o() + ".");
                         }
-                        actual.l(path);
+                        actual.l(actualPath);
                     }
                 }
                 CompareJson(actual, expected, caseSensitive, ignoreOrder, skipped);
                 expected.l(path);
-                actual.l(path);
+                actual.l(actualPath);
             }
         }
 
