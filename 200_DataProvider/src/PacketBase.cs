@@ -238,7 +238,7 @@ namespace DataProvider
 
             // A null or empty array is rejected. The length must also fit in one byte, because
             // WriteNumber keeps only the low byte.
-            Q = c != null && c.Length != 0;
+            Q = c != null && c.Length != 0 && c.Length <= 255;
             if (!Q)
             {
                 throw new ArchiveException(106, PgpUtility.GetErrorMessage(106));
