@@ -87,14 +87,13 @@ namespace DataProvider
 					}
 					return true;
 				}
-				// The number is below every range, so it becomes the new head, yet the method
-				// returns false here.
+				// The number is below every range, so it becomes the new head.
 				r = new PacketNumberRange(a);
 				C = this.head;
 				r.Next = C;
 				C.Previous = r;
 				this.head = r;
-				d = false;
+				d = true;
 			}
 			return d;
 		}
