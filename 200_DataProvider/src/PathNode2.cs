@@ -81,10 +81,10 @@ namespace DataProvider
 
         public string GetText()
         {
-            // With frames, the text comes from the first frame, not the newest.
+            // With frames, the text comes from the newest frame.
             if (frameIndex >= 0)
             {
-                return frames.K(0).ToString();
+                return frames.K(frameIndex).ToString();
             }
             return values.Xy(0);
         }
@@ -234,6 +234,8 @@ namespace DataProvider
             }
 
             frames = null;
+            frameIndex = -1;
+            frameItemCount = 0;
 
             parent = null;
 
