@@ -37,7 +37,8 @@ namespace DataProvider
 
         public bool IsNullAt(int ordinal)
         {
-            bool result = inner.IsNullAt(ordinal);
+            int sourceOrdinal = this.ordinals[ordinal];
+            bool result = inner.IsNullAt(sourceOrdinal);
             return result;
         }
 
