@@ -158,6 +158,7 @@ namespace DataProvider
 			bool ui_byte = sessionKey.HasBytes(a, n);
 			if (!ui_byte)
 			{
+				sessionKey = new TextBuffer();
 				sessionKey.AppendPrefix(a, n);
 				base.BeginWrite();
 			}
