@@ -519,12 +519,17 @@ namespace DataProvider
             return result;
         }
         /// <summary>
-        /// The hash is the default reference hash, so two keys equal under Equals may hash
-        /// differently and do not match as dictionary or hash-set keys.
+        /// The hash combines catalog, schema and table without regard to case, matching Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            int result = base.GetHashCode();
+            int result = 17;
+            unchecked
+            {
+                result = result * 31 + (catalog == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(catalog));
+                result = result * 31 + (schema == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(schema));
+                result = result * 31 + (table == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(table));
+            }
             return result;
         }
     }
