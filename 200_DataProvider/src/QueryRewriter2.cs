@@ -145,8 +145,8 @@ namespace DataProvider {
                     if ((!StringHelper2.EqualsIgnoreCase(firstValue.GetName(), secondValue.GetName()))) {
                         return false;
                     }
-                    // A null on the first side with a non-null second side reaches Equals on null.
-                    return ((((firstValue.GetRawValueObject() == null)) && ((secondValue.GetRawValueObject() == null))) || (firstValue.GetRawValueObject().Equals(secondValue.GetRawValueObject())));
+                    // Equals is called only when the first raw value is non-null.
+                    return ((((firstValue.GetRawValueObject() == null)) && ((secondValue.GetRawValueObject() == null))) || ((firstValue.GetRawValueObject() != null) && firstValue.GetRawValueObject().Equals(secondValue.GetRawValueObject())));
                 }
                 SqlValue firstRaw = firstValue.GetValue();
                 SqlValue secondRaw = secondValue.GetValue();
@@ -244,6 +244,8 @@ namespace DataProvider {
                         ItemList2<Expression> arguments = new ItemList2<Expression>();
                         arguments.Add(column);
                         replacement = new FunctionCall(functionName, call.l(), arguments);
+                        if ((addColumn))
+                            columns.Add(replacement);
                         mapped = true;
                         addColumn = false;
                     }
