@@ -671,8 +671,7 @@ namespace DataProvider
 
 		/// <summary>
 		/// The result is cached; without rebuild the lists are only built when the primary text is
-		/// empty. The loop starts at 1, so userIds[0] is only picked as primary when there is a
-		/// single user id.
+		/// empty. The loop starts at 0, so userIds[0] is also considered as primary.
 		/// </summary>
 		private void BuildUserIdLists(bool rebuild)
 		{
@@ -1045,7 +1044,7 @@ namespace DataProvider
 				// one so the loop increment lands on it and state 0 starts a new ring there.
 				if (collectErrors && error.Length() > 0)
 				{
-					for (index++; index < packets.Count; index++)
+					for (index += ((state == 0) ? 1 : 0); index < packets.Count; index++)
 					{
 						PacketBase nextPacket = (PacketBase)packets[index];
 						if (nextPacket.GetText() == 6 || nextPacket.GetText() == 5)
