@@ -340,7 +340,7 @@ namespace DataProvider {
               // A statement handle is bound to the server it was created on, so before retrying
               // these methods the old handle is closed and a fresh one is built from its
               // definition on the new server.
-              if (StringUtil.EqualsIgnoreCase(m, "prepareQuery") || StringUtil.EqualsIgnoreCase(m, "executeQuery")) {
+              if (StringUtil.EqualsIgnoreCase(m, "BeginScope") || StringUtil.EqualsIgnoreCase(m, "CreateTable")) {
                 if (p[0] is EvdeFenStatement) {
                   // A failure to close the stale handle is only logged at level 3, so that it
                   // cannot stop the retry.
