@@ -40,6 +40,12 @@ namespace rxo220u
 					// completed, then rethrows a job error, if any, before finishing.
 					if (num <= 0)
 					{
+						// When the input ended on a chunk boundary, no job has set close yet, so an
+						// empty final append closes the session.
+						if (offset % (long)chunkBytes == 0L)
+						{
+							pool.q(new Sth(++jobCount, sessionId, new byte[0], offset, true, this.config));
+						}
 						do
 						{
 							lock (StX.syncRoot)
