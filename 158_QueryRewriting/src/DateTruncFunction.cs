@@ -58,7 +58,7 @@ namespace QueryRewriting {
                 case DatePart.CenturyStart: {
                     int year = date.GetYear();
                     if (year > 99) {
-                        int century = year / 100;
+                        int century = (year - 1) / 100;
                         year = (century * 100) + 1;
                     }
                     result = new DateTimeParameterValue(year, 1, 1, 0, 0, 0);
@@ -80,14 +80,14 @@ namespace QueryRewriting {
                 case DatePart.WeekOfYear: {
                     date = (DateTimeParameterValue) date.Clone();
                     DateTimeParameterValue firstOfYear = new DateTimeParameterValue(date.GetYear (), 1, 1, 0, 0, 0);
-                    date.AddDays(firstOfYear.GetDayOfWeek() - date.GetDayOfWeek());
+                    date.AddDays(-((date.GetDayOfWeek() - firstOfYear.GetDayOfWeek() + 7) % 7));
                     result = new DateTimeParameterValue(date.GetYear(), date.GetMonth(), date.GetDay(), 0, 0, 0);
                     break;
                 }
                 case DatePart.WeekOfMonth: {
                     date = (DateTimeParameterValue) date.Clone();
                     DateTimeParameterValue firstOfMonth = new DateTimeParameterValue(date.GetYear (), date.GetMonth(), 1, 0, 0, 0);
-                    date.AddDays(firstOfMonth.GetDayOfWeek() - date.GetDayOfWeek());
+                    date.AddDays(-((date.GetDayOfWeek() - firstOfMonth.GetDayOfWeek() + 7) % 7));
                     result = new DateTimeParameterValue(date.GetYear(), date.GetMonth(), date.GetDay(), 0, 0, 0);
                     break;
                 }
