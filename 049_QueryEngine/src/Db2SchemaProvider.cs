@@ -510,7 +510,7 @@ namespace QueryEngine
                     return (bool)val ? 1 : 0;
                 }
             }
-            else if (apiType == 9)
+            else if (apiType == 9 && val != null)
             {
                 return val.ToString();
             }
