@@ -1709,7 +1709,7 @@ namespace Archiving
 				// (tag 6 or 5), so the loop's own increment resumes parsing there.
 				if (skipInvalid && error.GetLength() > 0)
 				{
-					i++;
+					i += (state == 0) ? 1 : 0;
 					while (i < packets.Count)
 					{
 						packet = (Packet)packets[i];
