@@ -916,7 +916,7 @@ namespace Compression
 				// reported only when such a packet was found. If the scan hits the end of the
 				// stream, the partial ring is left for the final check.
 				if ( skipInvalid && error.a() > 0 ) {
-					index = index + 1;
+					index = index + ( ( state == 0 ) ? 1 : 0 );
 					while ( index < packets.Count ) {
 						packet = ( Packet )packets[ index ];
 						if ( packet.GetTag() == 6 || packet.GetTag() == 5 ) {
