@@ -1472,7 +1472,7 @@ namespace QueryRewriting {
                 // broken ring is kept for the final completeness check instead of being reported
                 // here.
                 if (lenient && error.Length() > 0) {
-                    i++;
+                    i += (state == 0) ? 1 : 0;
                     while (i < packets.Count) {
                         packet = (Packet)packets[i];
                         if (packet.GetTag() == 6 || packet.GetTag() == 5) {
