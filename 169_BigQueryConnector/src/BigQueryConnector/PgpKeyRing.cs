@@ -1013,7 +1013,7 @@ namespace BigQueryConnector
 				// that packet is read in state 0.
 				if (ignoreErrors && error.p() > 0)
 				{
-					index++;
+					index += (state == 0) ? 1 : 0;
 					while (index < packets.Count)
 					{
 						packet = (PgpPacketBase)packets[index];
