@@ -86,8 +86,7 @@ internal class DefineViewForm : Form
 			bool lockTaken = false;
 			try
 			{
-				// Taken under the same lock the worker uses around its state changes, so the abort
-				// cannot interleave with SetRunning or the final SetFinished/SetFailed.
+				// The worker does not take this lock, as it waits in Invoke for this UI thread.
 				Monitor.Enter(syncRoot, ref lockTaken);
 				try
 				{
@@ -145,53 +144,29 @@ internal class DefineViewForm : Form
 		}
 
 		/// <summary>
-		/// Worker-thread body. The handler runs outside the lock so a long call does not block
-		/// Cancel, which needs the lock to abort.
+		/// Worker-thread body. It takes no lock, so a long call does not block Cancel, which needs
+		/// the lock to abort.
 		/// </summary>
 		private void Execute(object argument)
 		{
 			ViewRequestEventArgs viewRequest = argument as ViewRequestEventArgs;
-			bool lockTaken = false;
-			try
-			{
-				Monitor.Enter(syncRoot, ref lockTaken);
-				SetRunning();
-			}
-			finally
-			{
-				if (lockTaken)
-				{
-					Monitor.Exit(syncRoot);
-				}
-			}
+			SetRunning();
 			if (executeHandler != null)
 			{
 				// syncRoot is passed as the sender; a handler that locks it would wait on any
 				// abort in progress.
 				executeHandler(syncRoot, viewRequest);
 			}
-			bool lockTaken2 = false;
-			try
+			// Success is read from the request itself: the handler reports by changing its
+			// accepted flag and error message.
+			if (viewRequest.Accepted())
 			{
-				Monitor.Enter(syncRoot, ref lockTaken2);
-				// Success is read from the request itself: the handler reports by changing its
-				// accepted flag and error message.
-				if (viewRequest.Accepted())
-				{
-					SetFinished();
-				}
-				else
-				{
-					errorMessage = viewRequest.ErrorMessage();
-					SetFailed();
-				}
+				SetFinished();
 			}
-			finally
+			else
 			{
-				if (lockTaken2)
-				{
-					Monitor.Exit(syncRoot);
-				}
+				errorMessage = viewRequest.ErrorMessage();
+				SetFailed();
 			}
 		}
 
