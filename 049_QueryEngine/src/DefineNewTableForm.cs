@@ -522,8 +522,7 @@ namespace QueryEngine
             }
             private void AbortProcess()
             {
-                // The same lock as the worker thread, so the status change and the thread handling
-                // cannot interleave with the worker setting its result.
+                // The worker thread does not take this lock, as it waits in Invoke for this thread.
                 lock (obj)
                 {
                     try
@@ -561,15 +560,13 @@ namespace QueryEngine
             private void ProcessThread(object arg)
             {
                 ExecutionEventArgs oQue;
-                // The status is changed under the lock shared with AbortProcess. UpdateStatus uses
-                // Invoke from this thread to reach the controls on the UI thread.
-                lock(obj){SetWaiting();}
+                // No lock is taken here: UpdateStatus uses Invoke from this thread to reach the
+                // controls on the UI thread, which may be waiting on the lock in AbortProcess.
+                SetWaiting();
                 oQue = arg as ExecutionEventArgs;
                 if(_CallBack != null)
                     _CallBack(obj, oQue);
-                // The result is read and the final status set under the lock, so a cancel cannot
-                // land between them.
-                lock(obj){
+                {
                     if(oQue.Succeeded())
                         SetFinished();
                     else
