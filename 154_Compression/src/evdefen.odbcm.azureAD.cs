@@ -717,7 +717,7 @@ namespace Compression
 						// Statement-bound calls hold a statement from the old server. The old
 						// statement is closed, a new one is obtained from the options returned by
 						// CC(), and it replaces args[0] before the retry.
-						if (StringUtil.HV(name, "prepareQuery") || StringUtil.HV(name, "executeQuery"))
+						if (StringUtil.HV(name, "CloseStatement") || StringUtil.HV(name, "OpenSession"))
 						{
 							if (!(args[0] is IStatement))
 							{
