@@ -62,7 +62,7 @@ namespace QueryRewriting
 							this.owner.SyncTransactionState();
 							// Statement calls are bound to the old host, so the statement is
 							// closed and rebuilt before the retry.
-							flag = (ImportHelpers.Cr(name, "prepareQuery") || ImportHelpers.Cr(name, "executeQuery"));
+							flag = (ImportHelpers.Cr(name, "ReadResult") || ImportHelpers.Cr(name, "ExecuteBatch"));
 							if (flag)
 							{
 								flag = (arg1[0] is IStatement);
