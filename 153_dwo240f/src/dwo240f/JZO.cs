@@ -66,9 +66,10 @@ namespace dwo240f
 			
 			bool isDeleteLinks = LA.LS(((JYE)this).O.GetInput("isDeleteLinks"), false) && LA.NL(((JYE)this).O.GetInput("_op"), "dropboxadoDelete");
 			
-            // Most calls get the plain response reader; the paged reader is used only for
-            // downloads, permanent deletes and link deletion.
-            if (!isDeleteLinks && (LA.Gh(funcName) || LA.LS(((JYE)this).O.GetInput("isTeamNamespaceCall"), false) || (!LA.NL(funcName, "downloadfile") && !LA.NL(funcName, "deletepermanently"))))
+            // Downloads, permanent deletes and link deletion get the plain response reader; all
+            // other calls use the paged reader.
+            if (isDeleteLinks || !LA.Gh(funcName) && !LA.LS(((JYE)this).O.GetInput("isTeamNamespaceCall"), false)
+                && (LA.NL(funcName, "downloadfile") || LA.NL(funcName, "deletepermanently")))
             {
 				return new JYh(((JYE)this).O);
 			} else
