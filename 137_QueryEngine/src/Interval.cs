@@ -90,7 +90,7 @@ namespace QueryEngine
 		{
 			SqlBuilder tm = new SqlBuilder(23);
 			int sec = System.Math.Abs(seconds);
-			if (seconds < 0)
+			if (seconds < 0 || nanos < 0)
 			{
 				tm.Py("-");
 			}
