@@ -65,7 +65,7 @@ public override string Format(TimeInterval.FormatOptions options) {
 HtmlWriter builder = new HtmlWriter(23);
 int total = System.Math.Abs(seconds);
 int hours;
-if (seconds < 0) {
+if (seconds < 0 || nanoseconds < 0) {
 builder.Append("-");
 }
 
