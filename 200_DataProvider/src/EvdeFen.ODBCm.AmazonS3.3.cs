@@ -529,7 +529,7 @@ internal partial class ConnectionContext: IDatabaseEx , IDatabase, IOptionWriter
 		// Unused default; the method always returns a path.
 		string schema = "";
         string path;
-        bool check = !GetBoolSetting(ConnectionOption.SchemaSubfolders);
+        bool check = GetBoolSetting(ConnectionOption.SchemaSubfolders);
         if(!check) {
         path = GetLocation2();
         }
