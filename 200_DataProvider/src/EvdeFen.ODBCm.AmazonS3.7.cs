@@ -257,6 +257,10 @@ namespace DataProvider
                 {
                     string connectionId = (string)enumerator.Current;
                     MllpSocketReceiver connection = (MllpSocketReceiver)SystemUtils.SyncGet(base.GetConnections(), connectionId);
+                    if (connection == null)
+                    {
+                        continue;
+                    }
                     // Connections whose deadline is zero or negative have no transfer in progress
                     // and are skipped; otherwise the deadline is compared as an absolute UTC time
                     // in milliseconds.
