@@ -188,6 +188,10 @@ namespace Archiving
 				{
 					String id = (String)ids.Current;
 					MllpConnection connection = (MllpConnection)CollectionUtil.s((IDictionary)this.Sj(), id);
+					if (connection == null)
+					{
+						continue;
+					}
 
 					if (connection.GetTimeoutDeadline() > 0 && Tab.H() > connection.GetTimeoutDeadline())
 					{
