@@ -192,6 +192,9 @@ namespace Compression {
 			while (keys.MoveNext()) {
 				string connectionId = (string) keys.Current;
 				MllpSocketReceiver receiver = (MllpSocketReceiver) EdiHashLookup.Get(base.GetConnections(), connectionId);
+				if (receiver == null) {
+					continue;
+				}
 				// A deadline of zero or less means no block is in progress for this receiver, so
 				// only receivers with a pending deadline that has passed are treated as expired.
 				bool expired = receiver.GetReceiveDeadline() > 0 && ArrayCopier.CurrentTimeMillis() > receiver.GetReceiveDeadline();
