@@ -54,9 +54,7 @@ internal class FirebirdSchemaProvider : OdbcSchemaProvider {
       hashSet2.Add("isSearchable");
       hashSet2.Add(text);
       if( num == 3 ) num2 = 1;
-      // Nullability reads IS_NULLABLE, which the query never selects; the query returns
-      // COLUMN_NULLABLE.
-      return new ColumnMetadata(reader.GetInt("ORDINAL_POSITION"), str4, str5, str6, str7, num, 0, num2, reader.GetIntOrDefault("NUMERIC_PRECISION", 0), reader.GetIntOrDefault("NUMERIC_SCALE", 0), false, true, false, reader.GetInt("IS_NULLABLE") != 1, reader.GetInt("IS_READONLY") == 1, hashSet.Contains(str7), flag, StringUtil.TrimValue(reader.GetString("DESCRIPTION")), null, (IList<String>)hashSet2);
+      return new ColumnMetadata(reader.GetInt("ORDINAL_POSITION"), str4, str5, str6, str7, num, 0, num2, reader.GetIntOrDefault("NUMERIC_PRECISION", 0), reader.GetIntOrDefault("NUMERIC_SCALE", 0), false, true, false, reader.GetInt("COLUMN_NULLABLE") != 1, reader.GetInt("IS_READONLY") == 1, hashSet.Contains(str7), flag, StringUtil.TrimValue(reader.GetString("DESCRIPTION")), null, (IList<String>)hashSet2);
    }
    protected internal override String GetProviderName() {
       return "FireBird";
