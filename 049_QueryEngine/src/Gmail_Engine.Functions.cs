@@ -96,14 +96,15 @@ namespace QueryEngine
 	internal class FunctionRegistry
 	{
     private static ComparableOrderedMap<string, FunctionDefinition> functions;
+    private static readonly object SyncRoot = new object();
 
     public static ComparableOrderedMap<string, FunctionDefinition> GetFunctions() {
-	    // Lazily built on first call with no locking. Concurrent first calls may each build a map,
-	    // and only the last assignment is kept. Keys compare case-insensitively in the current
-	    // culture.
+	    // Lazily built on first call under a lock, so callers only see the complete map. Keys
+	    // compare case-insensitively in the invariant culture.
+	    lock (SyncRoot)
 	    if (functions == null)
 	    {
-	      functions = new ComparableOrderedMap<string, FunctionDefinition>(StringComparer.CurrentCultureIgnoreCase);
+	      functions = new ComparableOrderedMap<string, FunctionDefinition>(StringComparer.InvariantCultureIgnoreCase);
 
 	      functions.SetValue("ABS", new AbsFunction2());            
 	      functions.SetValue("EXPR", new ExprFunction());            
