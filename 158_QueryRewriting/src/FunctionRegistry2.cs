@@ -3,9 +3,11 @@ using System;
 namespace QueryRewriting {
     internal class FunctionRegistry2 {
         static KeyMapBase<string, ConnectionFunction> registry;
+        static readonly object SyncRoot = new object();
         public static KeyMapBase<string, ConnectionFunction> GetRegistry() {
+            lock (SyncRoot)
             if (registry == null) {
-                registry = new KeyMapBase<string, ConnectionFunction>(StringComparer.CurrentCultureIgnoreCase);
+                registry = new KeyMapBase<string, ConnectionFunction>(StringComparer.InvariantCultureIgnoreCase);
                 registry.Add("ABS", new AbsFunction());
                 registry.Add("EXPR", new ExpressionFunction());
                 registry.Add("SUBSTRING", new SubstringFunction());
