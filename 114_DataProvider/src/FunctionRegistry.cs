@@ -5,8 +5,10 @@ namespace DataProvider
     class FunctionRegistry
     {
         private static TypedHashtable<string, IRowStatus> functions;
+        private static readonly object SyncRoot = new object();
         public static TypedHashtable<string, IRowStatus> GetFunctions()
         {
+            lock (SyncRoot)
             if (FunctionRegistry.functions == null) {
                 FunctionRegistry.functions = new TypedHashtable<string, IRowStatus>();
                 FunctionRegistry.functions.Replace("ABS", new AbsFunction());
