@@ -392,7 +392,7 @@ namespace AmazonS3Metadata
             {
                 // Only the segments below the deepest existing folder are created. For example,
                 // "/a/b/c/" with "/a" existing leaves "/b/c/".
-                folder = ResponseDecoder.VD(folder, existing, "");
+                folder = folder.Substring(existing.Length);
                 if (ResponseDecoder.JJ(folder))
                 {
                     return;
