@@ -230,7 +230,7 @@ namespace rxo220u
 			{
 				// Removes the existing part so only missing folders are created, one level at a
 				// time below it.
-				dir = pO.fM(dir, existing, "");
+				dir = dir.Substring(existing.Length);
 				if (pO.YF(dir))
 					return;
 			}
