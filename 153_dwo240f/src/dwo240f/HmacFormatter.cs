@@ -67,9 +67,9 @@ namespace dwo240f {
             // throws first when args is null.
             if (args.Length > 2)
 			{
-				// With true as LA.LS's fallback, a third argument that is present but unreadable
-				// counts as true.
-				isBase64 = LA.LS(args[2], true);
+				// With false as LA.LS's fallback, a third argument that is present but unreadable
+				// counts as false.
+				isBase64 = LA.LS(args[2], false);
 			}
 			if (args.Length > 1)
 			{
