@@ -21,8 +21,8 @@ namespace QueryRewriting
 
             bool flag;
 
-            // Any value that starts with "0" gives 0, so "0" and "0.5" both return 0.
-            if (value == null || value.Length == 0 || value.StartsWith("0"))
+            // Null or empty text gives 0. Leading zeros are allowed, so "0" and "0.5" give 1.
+            if (value == null || value.Length == 0)
             {
                 return 0;
             }
