@@ -14,8 +14,8 @@ namespace ue240u
             n(args);
 
             String value = K.SM(args[0], null);
-            // Any value with a leading zero is rejected, so "0" and "0.5" both return 0.
-            if (value == null || value.Length == 0 || value.StartsWith("0"))
+            // Null or empty text gives 0. Leading zeros are allowed, so "0" and "0.5" give 1.
+            if (value == null || value.Length == 0)
             {
                 return 0;
             }
