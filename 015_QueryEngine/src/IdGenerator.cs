@@ -3,8 +3,8 @@ namespace QueryEngine {
 
     internal class IdGenerator {
         public static string NewId() {
-            // Only 32 bits of the GUID survive the hash, so ids are short and can collide.
-            string id = Guid.NewGuid().GetHashCode().ToString("x");
+            // All 128 bits of the GUID are kept, so ids do not collide in practice.
+            string id = Guid.NewGuid().ToString("N");
             return id;
         }
     }
