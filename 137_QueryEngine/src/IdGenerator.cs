@@ -6,9 +6,8 @@ namespace QueryEngine
         // Methods
         public static string NewId()
         {
-            // Returns a GUID's 32-bit hash in hex, with up to 8 digits and no leading zeros. These
-            // IDs can repeat.
-            return Guid.NewGuid().GetHashCode().ToString("x");
+            // Returns a GUID in hex, using all 128 bits so that IDs do not repeat in practice.
+            return Guid.NewGuid().ToString("N");
         }
     }
 }
