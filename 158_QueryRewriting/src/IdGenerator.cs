@@ -7,9 +7,9 @@ namespace QueryRewriting
     {
         public static string GenerateId()
         {
-            // The id is the hex form of a 32-bit hash of a new GUID, so it is short but not
-            // guaranteed unique.
-            string id = System.Guid.NewGuid().GetHashCode().ToString("x");
+            // The id is the hex form of a new GUID, using all 128 bits so that ids do not collide
+            // in practice.
+            string id = System.Guid.NewGuid().ToString("N");
             return id;
         }
     }
