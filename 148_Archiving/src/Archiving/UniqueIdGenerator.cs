@@ -5,12 +5,11 @@ namespace Archiving
 	internal class UniqueIdGenerator
 	{
 		/// <summary>
-		/// Hex of a 32-bit GUID hash, e.g. "1a2b3c4d". The result is short but not guaranteed
-		/// unique.
+		/// Hex of a new GUID, using all 128 bits so that ids do not collide in practice.
 		/// </summary>
 		public static string CreateHexId()
 		{
-			string result = Guid.NewGuid().GetHashCode().ToString("x");
+			string result = Guid.NewGuid().ToString("N");
 			return result;
 		}
 	}
