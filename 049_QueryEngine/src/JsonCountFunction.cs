@@ -29,7 +29,10 @@ namespace QueryEngine
 			}
 
 			if(e != null) {
-				// When a row is given, only the second argument is used as the path.
+				// When a row is given, only the second argument is used as the path; without one, null.
+				if (xpath.Length < 2) {
+					return null;
+				}
 				string path = xpath[1];
 				path = NormalizePath( path );
 				try {
