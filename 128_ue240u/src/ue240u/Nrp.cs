@@ -37,8 +37,8 @@ namespace ue240u
 
             if (json != null)
             {
-                // Assumes a second argument; with only one, args2[1] is out of range and throws
-                // outside the try block.
+                // A JSON object given as the only argument has no path and gives null.
+                if (args2.Length < 2) return null;
                 string path = args2[1];
                 path = X(path);
                 try
