@@ -36,13 +36,11 @@ namespace Evdefen.CSharp.Expression.Functions
             // A JToken first argument is walked directly; anything else is handed as text to
             // JsonSum.Parse.
             if (lExp != null) {
-                // Reads index 1 without checking the length, so this branch depends on a path
-                // argument being passed.
-                lString = lParameters[1];
-                lString = JsonPath.Prefix(lString);
                 // Any failure while walking the token is written to the log and the call yields
-                // null, so no error reaches the query.
+                // null, so no error reaches the query. Without a path argument the path is null.
                 try {
+                    lString = lParameters.Length > 1 ? lParameters[1] : null;
+                    lString = JsonPath.Prefix(lString);
                     lValue = Get(lExp, lString);
                 } catch (Exception e) {
                     Logger lLogger = context.GetLogger();
