@@ -115,6 +115,10 @@ namespace DataProvider
 			
 			string nodeName, nodeNameNoAnnot;
 			
+			PendingNodes = new ObjectList();
+			RepeatPaths = new ObjectList();
+			PathCache = new CookieJar();
+			
 			// With no paths given, the whole "/json" root becomes the single row element.
 			if (paths.Length() == 0)
 			{
