@@ -1611,11 +1611,11 @@ namespace DataProvider
 
                     // With IgnoreUnidentifiedPackets on, a message is dropped when a request is
                     // pending and either its id differs from the pending message id or that
-                    // request has already completed. The return leaves the loop, so any messages
-                    // still buffered behind it stay unprocessed until more data arrives.
+                    // request has already completed. The loop then moves on to any messages still
+                    // buffered behind it.
                     if (ignoreUnidentifiedPackets && ekq != null && (ekq.GetNumber() != id || ekq.GetFlag()))
                     {
-                        return;
+                        continue;
                     }
 
                     BerWriter response = message.C(1);
