@@ -2402,7 +2402,7 @@ namespace Archiving
 		            int messageId = response.dgC( 0 );
 					if( ignoreUnidentifiedPackets && eeq != null && ( eeq.q() != messageId || eeq.w() ) )
 					{
-						return;
+						continue;
 					}
 
 		            BerEncoder op = response.dgu( 1 );
