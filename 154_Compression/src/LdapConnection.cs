@@ -1590,11 +1590,11 @@ namespace Compression
 					BerEncoder message = this.receiveBuffer.G();
 					int id = message.T(0);
 					// With IgnoreUnidentifiedPackets set, a message whose id does not match the
-					// pending request, or that arrives after that request finished, stops
-					// processing of the rest of the buffer.
+					// pending request, or that arrives after that request finished, is skipped and
+					// the rest of the buffer is still processed.
 					if (this.ignoreUnidentifiedPackets && (this.G != null) && ((this.G.i() != id) || this.G.T()))
 					{
-						return;
+						continue;
 					}
 					BerEncoder response = message.a(1);
 					int responseType = response.D();
