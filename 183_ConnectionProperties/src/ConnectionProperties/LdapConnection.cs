@@ -1269,11 +1269,10 @@ namespace ConnectionProperties {
      Asn1Stream message = this.incomingBuffer.ReadMessage();
      int responseId = message.GetInteger(0);
      // When IgnoreUnidentifiedPackets is on, a message whose id differs from the pending request's
-     // id, or that arrives after that request has finished, stops processing for this call. Note
-     // that this is a return, not a skip, so any later messages stay in the buffer until the next
-     // call.
+     // id, or that arrives after that request has finished, is skipped, and the later messages in
+     // the buffer are still processed.
      if (this.ignoreUnidentifiedPackets && this.CurrentRequest != null && (this.CurrentRequest.GetMessageId() != responseId || this.CurrentRequest.IsComplete())) {
-      return;
+      continue;
      }
 
      Asn1Stream response = message.GetElement(1);
