@@ -1284,10 +1284,11 @@ namespace ConnectionProperties
 					BerWriter message = receiveBuffer.p();
 					int messageId = message.m(0);
 					// With the option on, a reply whose id differs from the awaited request, or
-					// one arriving after that request completed, stops processing of the buffer.
+					// one arriving after that request completed, is skipped; the rest of the buffer is
+					// still processed.
 					if(ignoreUnidentifiedPackets && ((FtpSocketBase)this).g!=null && (((FtpSocketBase)this).g.G()!=messageId || ((FtpSocketBase)this).g.D()))
 					{
-						return;
+						continue;
 					}
 					BerWriter operation = message.i(1);
 					int responseType = operation.i();
