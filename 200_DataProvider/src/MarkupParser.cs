@@ -426,6 +426,7 @@ namespace DataProvider {
 			entityStart = 0;
 			entityEnd = 0;
 			elementStack.Clear();
+			elementInfoStack.Clear();
 			namespaceScope.d();
 			rootNode = null;
 			currentNode = null;
@@ -1666,6 +1667,7 @@ namespace DataProvider {
 						valueBuilder.byu(GetSubstring(markStart, markEnd));
 					}
 					valueBuilder.byu(text);
+					markStart = markEnd = entityEnd;
 					state = 7;
 					if (c != ';') {
 						position--;
