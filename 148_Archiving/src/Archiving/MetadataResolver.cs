@@ -48,15 +48,19 @@ namespace Archiving {
                 logger.TE("Querying meta-data of table '" + t.H() + "'", LogLevel.Trace);
                 ColumnDefinition[] mds = connection.WQ(t.V(), t.n(), t.H());
                 bool mc = false;
+                bool ambiguous = false;
                 foreach (ColumnDefinition md in mds) {
                     String cid = BuildColumnKey(md, t.V(), t.n());
                     cache.e(cid, md);
                     if (!NameUtil.O(cid, tid)) continue;
-                    // Null is returned when two columns match the table key. Columns cached before
-                    // that point stay in the cache.
-                    if (mc) return null;
+                    // Null is returned, and cached under the key, when two columns match the key.
+                    if (mc) ambiguous = true;
                     w = md;
                     mc = true;
+                }
+                if (ambiguous) {
+                    w = null;
+                    cache.e(tid, w);
                 }
             }
             return w;
