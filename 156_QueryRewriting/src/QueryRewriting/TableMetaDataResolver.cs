@@ -52,23 +52,27 @@ namespace QueryRewriting {
 
                 // see if we had the column we were looking for in the table
                 var ff = false;
+                var ambiguous = false;
                 foreach (var tc in ts) {
                     var cn = BuildKey(tc, source.GetCatalog(), source.GetSchema());
-                    // All columns are cached before the ambiguity check, so an early null return
-                    // still leaves earlier columns cached.
+                    // All columns are cached; an ambiguous key is cached as null after the loop.
                     cache.Set(cn, tc);
                     var match = StringUtil.NamesEqual(cn, tn);
 
-                    // if the column is ambiguous then bail out
+                    // if the column is ambiguous then no column is returned
                     if (match) {
                         // A second match means the key names more than one column, and null is
                         // returned instead of choosing one.
                         if (ff) 
-                            return null;
+                            ambiguous = true;
 
                         result = tc;
                         ff = true;
                     }
+                }
+                if (ambiguous) {
+                    result = null;
+                    cache.Set(tn, result);
                 }
             }
 
