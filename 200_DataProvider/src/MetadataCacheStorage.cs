@@ -1910,7 +1910,7 @@ namespace DataProvider
 					{
 						command.ReleaseResources();
 					}
-					if (parameters.Length == 0)
+					if (parameters != null && parameters.Length == 0)
 					{
 						if (shared)
 						{
@@ -2906,7 +2906,7 @@ namespace DataProvider
 			{
 				command.ReleaseResources();
 			}
-			if (parameters.Length == 0)
+			if (parameters != null && parameters.Length == 0)
 			{
 				if (shared)
 				{
