@@ -190,10 +190,10 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
         switch (sqlType.GetMajor()) {
             case 9:
             case 10:
-                implRecord.SetTypeInfo(cType.GetMajor(), (short)sqlType.GetValue(), sqlType.GetMinor());
+                implRecord.SetTypeInfo(sqlType.GetMajor(), (short)sqlType.GetValue(), sqlType.GetMinor());
                 break;
             default:
-                implRecord.SetTypeInfo(cType.GetMajor(), (short)sqlType.GetValue(), 0);
+                implRecord.SetTypeInfo(sqlType.GetMajor(), (short)sqlType.GetValue(), 0);
                 break;
         }
 
@@ -1499,7 +1499,7 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
             Tracer().Log(OdbcLogger.Debug, null, "pcpar: {0}", parameterCount);
         }
 
-        return this.Complete(HandleOps.WriteInt(parameterCount, parameterCountPtr));
+        return this.Complete(HandleOps.WriteShort((short)parameterCount, parameterCountPtr));
     }
 
     public int ParamData(IntPtr valuePtr) {
@@ -1682,7 +1682,7 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
 
     public int Procedures(IntPtr catalogName, short catalogLength, IntPtr schemaName, short schemaLength, IntPtr procedureName, short procedureLength, int codePage) {
         OdbcErrorInfo error;
-        string catalog, schema;
+        string catalog, schema, procedure;
         ProceduresRowset rowset;
         bool catalogSupported, schemaSupported;
         ResultSet procedures;
@@ -1706,6 +1706,13 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
             return this.Complete(error);
         }
 
+        procedure = null;
+
+        if ((procedureName != IntPtr.Zero)
+                && ((error = HandleOps.ReadString(procedureName, procedureLength, out procedure, codePage)) != null)) {
+            return this.Complete(error);
+        }
+
         if (this.Connection().ReadIsOpen() == false) {
             return this.Complete(ReturnCodes.ConnectionClosed);
         }
@@ -1717,7 +1724,8 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
         catalogSupported = (this.Connection().GetCatalogSupport() & 2) > 0;
         schemaSupported = (this.Connection().GetSchemaSupport() & 2) > 0;
 
-        procedures = this.QueryProcedures(catalogSupported ? catalog : null, schemaSupported ? schema : null, null);
+        procedures = this.QueryProcedures(catalogSupported ? catalog : null, schemaSupported ? schema : null,
+            procedure);
 
         while (procedures.MoveNext()) {
             row = new TypeMappingList();
@@ -2497,7 +2505,7 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
                     } catch {
                     }
 
-                    nullMatch |= isNullable;
+                    nullMatch |= !isNullable;
                 } else {
                     nullMatch = true;
                 }
@@ -2597,7 +2605,8 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
                     rowset.AddRow(row);
                 }
             }
-        } catch {
+        } catch (Exception ex) {
+            error = ReturnCodes.GeneralError.WithMessage(ex.Message);
         }
 
         resultSet = rowset.Execute(connection.GetProviderConnection());
@@ -2973,6 +2982,24 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
 
         if (appRowDesc != null) {
             appRowDesc.SetOwner(null);
+        }
+
+        if (statement != null) {
+            try {
+                statement.Release();
+            } catch {
+            } finally {
+                statement = null;
+            }
+        }
+
+        if (preparedStatement != null) {
+            try {
+                preparedStatement.Release();
+            } catch {
+            } finally {
+                preparedStatement = null;
+            }
         }
 
         return base.ReleaseResources();
@@ -3519,6 +3546,15 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
         }
 
         this.ClearDataAtExecBuffers();
+
+        if (statement != null) {
+            try {
+                statement.Release();
+            } catch {
+            } finally {
+                statement = null;
+            }
+        }
 
         // A statement prepared on the server is used once and then handed over to `statement`, so
         // a second execute builds a new one from the text.
