@@ -75,6 +75,7 @@ namespace DataProvider {
         private bool allowTerminationOctet = false;
         private IRecordWriter eventSink = null;
         private bool populateMessageText = true;
+        private bool maskNextCommand = false;
 
         public Pop3Client(object _externalConn, object _externalTrans) : base(_externalConn, _externalTrans) {
 
@@ -214,7 +215,8 @@ namespace DataProvider {
         private void ExecuteCommand(string command) {
             if (command != null) {
                 lock (((ByteConstants)this).P) {
-                    OnStatus(0, MaskCredentials(command));
+                    OnStatus(0, maskNextCommand ? "********" : MaskCredentials(command));
+                    maskNextCommand = false;
                 }
             }
             // A null command sends nothing and only reads the next server reply. ReadGreeting uses
@@ -435,8 +437,10 @@ namespace DataProvider {
                             ExecuteCommand(authLine);
 
                             // Send OAuth2 token if the response from the server is expected
-                            if (ResponseText.StartsWith("+ ", StringComparison.Ordinal))
+                            if (ResponseText.StartsWith("+ ", StringComparison.Ordinal)) {
+                                maskNextCommand = true;
                                 ExecuteCommand(oAuth2Token);
+                            }
                         } else {
                             // Single command is supported
                             ExecuteCommand(authLine + " " + oAuth2Token);
@@ -1005,9 +1009,10 @@ namespace DataProvider {
 
         public virtual void AddHeader(string n, string v, string originalValue) {
             // A nameless continuation is added only while the header cap allows it. The `<=` lets
-            // it join the last stored header once the list is full, unless a header was dropped.
-            if (n.Length == 0
-                && (maxHeaders == -1 || (headers.Count <= maxHeaders && lastHeaderIndex == headers.Count - 1))) {
+            // it join the last stored header once the list is full, unless a header was dropped or
+            // none was stored.
+            if (n.Length == 0 && (maxHeaders == -1
+                || (headers.Count <= maxHeaders && lastHeaderIndex > -1 && lastHeaderIndex == headers.Count - 1))) {
                 FtpCommand lastHeader = (FtpCommand)StackUtil.q(this.headers);
 
                 originalValue = originalValue.Trim();
