@@ -51,6 +51,7 @@ namespace ConnectionProperties
 
 		private IPop3Listener listener = null;
 		private bool populateMessageText = true;
+		private bool maskNextCommand = false;
 
 		public Pop3Session(object owner, object context)
 		    : base(owner, context)
@@ -206,7 +207,8 @@ namespace ConnectionProperties
 			{
 				lock (SyncRoot)
 				{
-					OnLogMessage(0, command);
+					OnLogMessage(0, maskNextCommand ? "********" : command);
+					maskNextCommand = false;
 				}
 			}
 			U(command, "\r\n");
@@ -412,6 +414,7 @@ namespace ConnectionProperties
 										SendCommand(oauthCommand);									
 										if(est.StartsWith("+ ", StringComparison.Ordinal))
 										{
+											maskNextCommand = true;
 											SendCommand(oauthToken);
 										}
 									}
@@ -1051,7 +1054,8 @@ namespace ConnectionProperties
 			// equals maxHeaders, so the last allowed header keeps its folded lines; those of a
 			// dropped header are dropped too. A new header is accepted only while Count < maxHeaders.
 			if (name.Length == 0
-				&& (maxHeaders == -1 || (headers.Count <= maxHeaders && lastHeaderIndex == headers.Count - 1)))
+				&& (maxHeaders == -1
+					|| (headers.Count <= maxHeaders && lastHeaderIndex > -1 && lastHeaderIndex == headers.Count - 1)))
 			{
 				field = (HeaderField) ListHelper.a(headers);
 				rawValue = rawValue.Trim();
