@@ -903,7 +903,8 @@ namespace ConnectionProperties {
 			// followed by "=?") are joined without the separating whitespace. New headers stop
 			// once maxHeaders is reached; -1 means no limit.
 			if (name.Length == 0
-			    && (maxHeaders == -1 || (headers.Count <= maxHeaders && lastHeaderIndex == headers.Count - 1))) {
+			    && (maxHeaders == -1
+			        || (headers.Count <= maxHeaders && lastHeaderIndex > -1 && lastHeaderIndex == headers.Count - 1))) {
 				ElementPair header = (ElementPair) global::CollectionUtil.i(headers);
 				rawValue = rawValue.Trim();
 				
