@@ -194,12 +194,10 @@ namespace DataProviderSettings
 			{
 			case 9:
 			case 10:
-				// The implementation record takes the verbose type from the C type info, while the
-				// concise type and subcode come from the SQL type.
-				impRecord.SetTypes(cTypeInfo.GetVerboseType(), (short)sqlTypeInfo.GetConciseType(), (short)sqlTypeInfo.GetSubcode());
+				impRecord.SetTypes(sqlTypeInfo.GetVerboseType(), (short)sqlTypeInfo.GetConciseType(), (short)sqlTypeInfo.GetSubcode());
 				break;
 			default:
-				impRecord.SetTypes(cTypeInfo.GetVerboseType(), (short)sqlTypeInfo.GetConciseType(), 0);
+				impRecord.SetTypes(sqlTypeInfo.GetVerboseType(), (short)sqlTypeInfo.GetConciseType(), 0);
 				break;
 			}
 			// For character and binary SQL types (the negative wide and long codes, SQL_CHAR 1 and
@@ -2001,9 +1999,8 @@ namespace DataProviderSettings
 		}
 
 		/// <summary>
-		/// SQLProcedures: lists procedures matching the catalog and schema. The procedure name
-		/// argument is not read. The counts and remarks are returned empty, and PROCEDURE_TYPE is 1
-		/// (SQL_PT_PROCEDURE).
+		/// SQLProcedures: lists procedures matching the catalog, schema and procedure name. The
+		/// counts and remarks are returned empty, and PROCEDURE_TYPE is 1 (SQL_PT_PROCEDURE).
 		/// </summary>
 		public int Procedures(IntPtr szCatalogName, short cbCatalogName, IntPtr szSchemaName, short cbSchemaName, IntPtr szProcName, short cbProcName, int codepage)
 		{
@@ -2021,12 +2018,18 @@ namespace DataProviderSettings
 			this.ResetStatement();
 			string catalog = null;
 			string schemaName = null;
+			string procName = null;
 			DiagnosticRecord record = null;
 			if (szCatalogName != IntPtr.Zero && (record = HandleInvoker.ReadString(szCatalogName, (int)cbCatalogName, out catalog, codepage)) != null)
 			{
 				return this.RecordReturnCode(record);
 			}
 			if (szSchemaName != IntPtr.Zero && (record = HandleInvoker.ReadString(szSchemaName, (int)cbSchemaName, out schemaName, codepage)) != null)
+			{
+				return this.RecordReturnCode(record);
+			}
+			if (szProcName != IntPtr.Zero
+				&& (record = HandleInvoker.ReadString(szProcName, (int)cbProcName, out procName, codepage)) != null)
 			{
 				return this.RecordReturnCode(record);
 			}
@@ -2041,7 +2044,7 @@ namespace DataProviderSettings
 			// controls table metadata.
 			bool flag = (this.ClearDiagnostics().GetReturnCatalogMode() & 2) > 0;
 			bool flag2 = (this.ClearDiagnostics().GetReturnSchemaMode() & 2) > 0;
-			IRowSet procedures = this.QueryProcedures(flag ? catalog : null, flag2 ? schemaName : null, null);
+			IRowSet procedures = this.QueryProcedures(flag ? catalog : null, flag2 ? schemaName : null, procName);
 			while (procedures.MoveNext())
 			{
 				RowValues row = new RowValues();
@@ -2867,8 +2870,8 @@ namespace DataProviderSettings
 					{
 						include = true;
 					}
-					// A nullable argument of 0 (SQL_NO_NULLS) is folded in by OR with the column's
-					// nullable flag, and a missing flag counts as nullable. Any other value
+					// A nullable argument of 0 (SQL_NO_NULLS) keeps only columns that are not
+					// nullable, and a missing flag counts as nullable. Any other value
 					// accepts every column.
 					if (nullable == 0)
 					{
@@ -2880,7 +2883,7 @@ namespace DataProviderSettings
 						catch
 						{
 						}
-						nullableMatch |= val;
+						nullableMatch |= !val;
 					}
 					else
 					{
@@ -2987,8 +2990,9 @@ namespace DataProviderSettings
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				record = OdbcErrors.GeneralError.WithMessage(ex.Message);
 			}
 			this.resultSet = builder.Build(this.connection.GetSession());
 			this.DescribeColumns(this.resultSet.GetColumns());
@@ -3414,6 +3418,34 @@ namespace DataProviderSettings
 			if (this.appRowDesc != null)
 			{
 				this.appRowDesc.SetObserver(null);
+			}
+			if (this.statement != null)
+			{
+				try
+				{
+					this.statement.Reset();
+				}
+				catch
+				{
+				}
+				finally
+				{
+					this.statement = null;
+				}
+			}
+			if (this.preparedStatement != null)
+			{
+				try
+				{
+					this.preparedStatement.Reset();
+				}
+				catch
+				{
+				}
+				finally
+				{
+					this.preparedStatement = null;
+				}
 			}
 			return base.ReleaseHandle();
 		}
@@ -3979,6 +4011,16 @@ namespace DataProviderSettings
 			// PutData buffers are cleared once the parameters are built, so a later run asks for
 			// data again.
 			this.ClearPutDataBuffers();
+			if (this.statement != null)
+			{
+				try
+				{
+					this.statement.Reset();
+				}
+				catch
+				{
+				}
+			}
 			if (this.preparedStatement == null)
 			{
 				IParser parser = this.ClearDiagnostics().GetSession().CreateDatabaseAccess();
