@@ -201,16 +201,14 @@ namespace QueryRewriting
 
       implRecord = ipd.c(parameterNumber, true);
       implRecord.q = inputOutputType;
-      // Note that the IPD record is given the C type with the SQL concise type and subcode,
-      // matching how the APD record is built.
       switch (sqlTypeInfo.A())
       {
         case 9:
         case 10:
-          implRecord.R(cType.A(), (short)(int)sqlTypeInfo.J(), sqlTypeInfo.N());
+          implRecord.R(sqlTypeInfo.A(), (short)(int)sqlTypeInfo.J(), sqlTypeInfo.N());
           break;
         default:
-          implRecord.R(cType.A(), (short)(int)sqlTypeInfo.J(), (short)0);
+          implRecord.R(sqlTypeInfo.A(), (short)(int)sqlTypeInfo.J(), (short)0);
           break;
       }
       // Character and binary SQL types take columnSize as a length. Numeric types take it as a
@@ -1569,7 +1567,7 @@ namespace QueryRewriting
         return S(ReturnCodes.K);
       }
 
-      return S(NativeMemory.p(count, parameterCount));
+      return S(NativeMemory.U((short)count, parameterCount));
     }
 
     /// <summary>
@@ -1745,12 +1743,12 @@ namespace QueryRewriting
 
     /// <summary>
     /// Lists procedures. Bit 2 of the capability masks applies to procedure calls, unlike bit 1
-    /// used by table functions. The procedure name argument is not used as a filter.
+    /// used by table functions. The procedure name argument is used as a filter.
     /// </summary>
     public int SQLProcedures(IntPtr catalogName, short catalogLength, IntPtr schemaName, short schemaLength, IntPtr procName, short procLength, int codepage)
     {
       OdbcResult error;
-      string catalog, schema;
+      string catalog, schema, procedure;
       MQP builder;
       bool catalogs, schemas;
       IItemCollection rows;
@@ -1764,9 +1762,12 @@ namespace QueryRewriting
 
       catalog = null;
       schema = null;
+      procedure = null;
       if (catalogName != IntPtr.Zero && (error = NativeMemory.X(catalogName, catalogLength, out catalog, codepage)) != null)
         return S(error);
       if (schemaName != IntPtr.Zero && (error = NativeMemory.X(schemaName, schemaLength, out schema, codepage)) != null)
+        return S(error);
+      if (procName != IntPtr.Zero && (error = NativeMemory.X(procName, procLength, out procedure, codepage)) != null)
         return S(error);
 
       if (!Connection().S())
@@ -1780,7 +1781,7 @@ namespace QueryRewriting
       catalogs = (Connection().Sn() & 2) > 0;
       schemas = (Connection().Sm() & 2) > 0;
 
-      for (rows = QueryProcedures(catalogs ? catalog : null, schemas ? schema : null, null); rows.IsReadOnly(); )
+      for (rows = QueryProcedures(catalogs ? catalog : null, schemas ? schema : null, procedure); rows.IsReadOnly(); )
       {
         row = new RowValues();
         row.Add(catalogs ? rows.GetItemAt(0) : null);
@@ -2583,7 +2584,7 @@ namespace QueryRewriting
             }
 
             // For SQL_NO_NULLS (0), the IsNullable value is read and defaults to true when
-            // unreadable, which keeps the column.
+            // unreadable; only columns that are not nullable are kept.
             if (nullable == 0)
             {
               isNullable = true;
@@ -2594,7 +2595,7 @@ namespace QueryRewriting
               catch
               {
               }
-              nullableOk |= isNullable;
+              nullableOk |= !isNullable;
             }
             else
             {
@@ -2706,8 +2707,9 @@ namespace QueryRewriting
             builder.I(row);
           }
         }
-        catch
+        catch (Exception ex)
         {
+          error = ReturnCodes.C.p(ex.ToString());
         }
 
         resultSet = builder.A(connection.c());
@@ -3094,6 +3096,34 @@ namespace QueryRewriting
         ird.D((IHandleTable)null);
       if (ard != null)
         ard.D((IHandleTable)null);
+      if (executor != null)
+      {
+        try
+        {
+          executor.ReleaseNode();
+        }
+        catch
+        {
+        }
+        finally
+        {
+          executor = null;
+        }
+      }
+      if (preparedExecutor != null)
+      {
+        try
+        {
+          preparedExecutor.ReleaseNode();
+        }
+        catch
+        {
+        }
+        finally
+        {
+          preparedExecutor = null;
+        }
+      }
 
       int result;
       result = base.FreeStatement();
@@ -3774,6 +3804,21 @@ namespace QueryRewriting
       }
       // Collected chunks are no longer needed once they have been converted into parameters.
       ClearParameterData();
+
+      if (executor != null)
+      {
+        try
+        {
+          executor.ReleaseNode();
+        }
+        catch
+        {
+        }
+        finally
+        {
+          executor = null;
+        }
+      }
 
       if (preparedExecutor == null)
       {
