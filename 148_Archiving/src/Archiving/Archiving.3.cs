@@ -682,7 +682,8 @@ namespace Archiving {
    return hasRow;
   }
   public bool IsNull(int index) {
-   bool isNull = source.IsNull(index);
+   int ordinal = ordinalMap[index];
+   bool isNull = source.IsNull(ordinal);
    return isNull;
   }
   public void Close() {
