@@ -346,7 +346,7 @@ namespace DataProvider
 				{
 					string alias = result.GetAlias();
 					QualifiedName reference = QualifiedName.Begin(alias).U();
-					sourceColumns.Add(new ColumnExpression(reference, column.l()));
+					sourceColumns.Add(new ColumnExpression(reference, (column.l() != null) ? column.l() : column.q()));
 				}
 				tableNames.Add(key);
 				tableColumns.I(key, sourceColumns);
