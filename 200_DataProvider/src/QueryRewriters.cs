@@ -578,8 +578,8 @@ internal sealed class CachedMetadataProvider : ILookupProvider
 			{
 				return keys;
 			}
-			// This method and GetTertiaryRows share keyCache under the same key, so whichever runs
-			// first for a table fills the entry both read.
+			// GetTertiaryRows keeps its own cache, so the two lookups never read each other's
+			// entries.
 			keyCache.I(key, new TableCatalog(keys));
 		}
 		// A new array is returned on each call, so callers cannot change the cached collection
@@ -589,7 +589,7 @@ internal sealed class CachedMetadataProvider : ILookupProvider
 	public ColumnKey[] GetTertiaryRows(string catalog, string schema, string table)
 	{
 		string key = SchemaCache2.BuildKey(catalog, schema, table);
-		if (!keyCache.ContainsKey((object)key))
+		if (!tertiaryCache.ContainsKey((object)key))
 		{
 			ColumnKey[] keys;
 			if ((object)database is ConnectionContext)
@@ -608,9 +608,9 @@ internal sealed class CachedMetadataProvider : ILookupProvider
 			{
 				return keys;
 			}
-			keyCache.I(key, new TableCatalog(keys));
+			tertiaryCache.I(key, new TableCatalog(keys));
 		}
-		return keyCache.j(key).ToArray();
+		return tertiaryCache.j(key).ToArray();
 	}
 	public ColumnInfo2[] GetQuaternaryRows(string catalog, string schema, string table)
 	{
@@ -637,6 +637,7 @@ internal sealed class CachedMetadataProvider : ILookupProvider
 	public void ClearCache()
 	{
 		keyCache.Clear();
+		tertiaryCache.Clear();
 		columnCache.Clear();
 		// The names are reset as well, so both are fetched again after a clear.
 		serverName = null;
@@ -644,6 +645,7 @@ internal sealed class CachedMetadataProvider : ILookupProvider
 	}
 	private ConnectionProperties<string, ColumnInfoCollection> columnCache = new ConnectionProperties<string, ColumnInfoCollection>();
 	private ConnectionProperties<string, TableCatalog> keyCache = new ConnectionProperties<string, TableCatalog>();
+	private ConnectionProperties<string, TableCatalog> tertiaryCache = new ConnectionProperties<string, TableCatalog>();
 	public CachedMetadataProvider(IDatabase database)
 	{
 		this.database = database;
