@@ -783,7 +783,7 @@ namespace DataProvider
 				bool isValueList = predicate.C() is ExpressionGroup;
 				// Slicing is attempted only with a single collected predicate, no custom slicing
 				// setting, at most 10 listed values, and no overlap with recorded Where blockers.
-				bool eligible = this.aggregateColumns.Length() <= 1 && this.schemaProvider.GetSettingValue(ConnectionOption.CustomSlicing) == null && (!isValueList || ((ExpressionGroup)predicate.C()).q().Length <= 10) && !this.HasBlockedFormula(predicate);
+				bool eligible = this.aggregateColumns.Length() <= 1 && this.schemaProvider.GetSettingValue(ConnectionOption.CustomSlicing) == null && (!isValueList || ((ExpressionGroup)predicate.C()).q().Length <= 10) && this.HasBlockedFormula(predicate);
 				if (!eligible)
 				{
 					return null;
@@ -998,8 +998,8 @@ namespace DataProvider
 		
 		/// <summary>
 		/// Despite its name, this returns false when the predicate is among recorded Where failures
-		/// or blockers, and true when it is clean. The eligibility test above negates it
-		/// accordingly.
+		/// or blockers, and true when it is clean. The eligibility test above requires it
+		/// to be true.
 		/// </summary>
 		protected internal virtual bool HasBlockedFormula(ComparePredicate predicate)
 		{
