@@ -112,17 +112,34 @@ internal sealed class ContentDecoder : IContentDecoder2
 	{
 		inflater.i(data, offset, count);
 		byte[] inflated = new byte[65536];
+		byte[] held = null;
+		int heldLength = 0;
 		int read;
 		while ((read = inflater.m(inflated, 0, inflated.Length)) > 0)
 		{
-			if (useAlternateWrite)
+			if (held != null)
 			{
-				output.sM(inflated, 0, read, flush);
+				Emit(held, heldLength, false);
 			}
-			else
-			{
-				output.sx(inflated, 0, read, flush);
-			}
+			held = inflated;
+			heldLength = read;
+			inflated = new byte[65536];
+		}
+		if (held != null || flush)
+		{
+			Emit(held ?? inflated, heldLength, flush);
+		}
+	}
+
+	private void Emit(byte[] data, int length, bool flush)
+	{
+		if (useAlternateWrite)
+		{
+			output.sM(data, 0, length, flush);
+		}
+		else
+		{
+			output.sx(data, 0, length, flush);
 		}
 	}
 
@@ -140,6 +157,10 @@ internal sealed class ContentDecoder : IContentDecoder2
 		if (bufferedCount > 0)
 		{
 			Inflate(chunkBuffer, 0, bufferedCount, flush: true);
+		}
+		else
+		{
+			Emit(new byte[0], 0, true);
 		}
 		if (!document.C)
 		{
