@@ -889,13 +889,26 @@ namespace SalesforceConnector
             decompressor.X(data, offset, length);
             int read = 0;
             byte[] output = new byte[65536];
+            byte[] held = null;
+            int heldLength = 0;
             while ((read = decompressor.e(output, 0, output.Length)) > 0)
             {
-                if (writeDirect)
-                    sink.PP(output, 0, read, final);
-                else
-                    sink.PK(output, 0, read, final);
+                if (held != null)
+                    Emit(held, heldLength, false);
+                held = output;
+                heldLength = read;
+                output = new byte[65536];
             }
+            if (held != null || final)
+                Emit(held ?? output, heldLength, final);
+        }
+
+        private void Emit(byte[] output, int length, bool final)
+        {
+            if (writeDirect)
+                sink.PP(output, 0, length, final);
+            else
+                sink.PK(output, 0, length, final);
         }
 
         public void Finish()
@@ -905,6 +918,8 @@ namespace SalesforceConnector
                 Write(rest, 0, rest.Length);
             if (bufferedCount > 0 )
                 Decompress(buffer, 0, bufferedCount, true);
+            else
+                Emit(new byte[0], 0, true);
 
             if (!cms.E)
                 throw new DecodingException(447, "No more data.");
