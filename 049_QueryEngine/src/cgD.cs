@@ -714,7 +714,7 @@ namespace QueryEngine
                 }
                 // Month 1 to 12 is mapped to the 0-based array; a month outside that range would
                 // index out of bounds.
-                result = MonthNameFunction.MonthNames[(date.B() - 1)];
+                result = (date == null) ? null : MonthNameFunction.MonthNames[(date.B() - 1)];
             }
             return result;
         }
