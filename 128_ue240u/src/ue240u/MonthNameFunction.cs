@@ -29,7 +29,8 @@ namespace ue240u
             }
             else
             {
-                value = _months[Clr.K.Yp(b[0], null).v() - 1];
+                FH date = Clr.K.Yp(b[0], null);
+                value = (date == null) ? null : _months[date.v() - 1];
             }
 
             return value;
