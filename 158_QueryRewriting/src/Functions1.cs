@@ -327,7 +327,7 @@ namespace QueryRewriting
       }
 
       // Month 1 to 12 maps to the zero-based name table.
-      return MonthNames[date.v() - 1];
+      return (date == null) ? null : MonthNames[date.v() - 1];
     }
   }
 
