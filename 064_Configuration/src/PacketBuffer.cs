@@ -217,13 +217,9 @@ namespace Configuration
             }
 
             AppendRaw(bytes, 0, count);
-            bool hasTerminator = !(count == bytes.Length);
 
-            // A zero terminator is appended only when the encoded string contained no zero byte.
-            if (!hasTerminator)
-            {
-                this.WriteByteValue(0);
-            }
+            // A zero terminator is always appended, so exactly one zero ends the field.
+            this.WriteByteValue(0);
         }
 
         public void WriteByteValue(int value)
