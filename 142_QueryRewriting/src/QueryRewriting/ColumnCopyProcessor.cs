@@ -12,7 +12,7 @@ namespace QueryRewriting
 
         public override void Start(ImportRequest request)
         {
-            // Uses tableName as it stands; it is not assigned in this class.
+            tableName = request.WG("tablename");
             currencyColumns = new ItemList<string>();
             ProcedureInfo[] columns = DbTypeConverter.U(request, tableName);
             foreach (ProcedureInfo column in columns)
