@@ -213,7 +213,7 @@ namespace dwo240f {
         private string tableName;
         public override void TO(MelmeTro.RSBContext context)
         {
-            // tableName is never assigned in the shown code, so the schema lookup receives null.
+            this.tableName = context.GetInput("tablename");
             DDW[] schema = IO.U(context, this.tableName);
             for (int i = 0; i < schema.Length; ++i)
             {
