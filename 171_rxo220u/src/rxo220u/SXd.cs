@@ -6,6 +6,7 @@ namespace rxo220u
 	{
 		public override void FW(cef context)
 		{
+			this.tableName = context.kc("tablename");
 			foreach (JOl jol in IV.Y(context, this.tableName))
 			{
 				// Only columns whose iscurrency property is true are collected.
