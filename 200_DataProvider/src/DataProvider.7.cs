@@ -554,11 +554,11 @@ internal class RowSetExpr : ExprListNode, IEntryList {
         if (!this.IsAbstract()) {
             l = !(a) ? null : this;
         } else {
-            if (!a) {
+            if (a) {
                 this.currentIndex = 0;
             }
-            // Returns null once every window position has been consumed; passing false rewinds
-            // currentIndex to 0 first, so a false call restarts the sequence from the beginning.
+            // Returns null once every window position has been consumed; passing true rewinds
+            // currentIndex to 0 first, so a true call restarts the sequence from the beginning.
             if (this.currentIndex >= this.derivedCount) {
                 l = null;
             } else {
