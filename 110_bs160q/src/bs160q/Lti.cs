@@ -1049,24 +1049,25 @@ namespace bs160q {
 			}
 			for (int i = 0; i < expected.D(); i++) {
 				string parent = expected.l();
+				string actualParent = actual.l();
 				expected.w(parent + "/[" + (i + 1) + "]");
-				actual.w(parent + "/[" + (i + 1) + "]");
+				actual.w(actualParent + "/[" + (i + 1) + "]");
 				// With ignoreOrder, looks for the first actual child of the same name. If none is
 				// found, the position is left at the parent and the recursion reports the
 				// mismatch.
 				if (ignoreOrder && !LrY.A(actual.Y(), expected.Y())) {
-					actual.w(parent);
+					actual.w(actualParent);
 					for (int k = 0; k < actual.D(); k++) {
-						actual.w(parent + "/[" + (k + 1) + "]");
+						actual.w(actualParent + "/[" + (k + 1) + "]");
 						if (LrY.A(actual.Y(), expected.Y())) {
 							break;
 						}
-						actual.w(parent);
+						actual.w(actualParent);
 					}
 				}
 				CompareXml(actual, expected, caseSensitive, ignoreOrder);
 				expected.w(parent);
-				actual.w(parent);
+				actual.w(actualParent);
 			}
 		}
 
@@ -1085,21 +1086,22 @@ namespace bs160q {
 			}
 			for (int i = 0; i < expected.A(); i++) {
 				string parent = expected.O();
+				string actualParent = actual.O();
 				expected.e(parent + "/[" + (i + 1) + "]");
-				actual.e(parent + "/[" + (i + 1) + "]");
+				actual.e(actualParent + "/[" + (i + 1) + "]");
 				if (ignoreOrder && !LrY.A(actual.X(), expected.X())) {
-					actual.e(parent);
+					actual.e(actualParent);
 					for (int k = 0; k < actual.A(); k++) {
-						actual.e(parent + "/[" + (k + 1) + "]");
+						actual.e(actualParent + "/[" + (k + 1) + "]");
 						if (LrY.A(actual.X(), expected.X())) {
 							break;
 						}
-						actual.e(parent);
+						actual.e(actualParent);
 					}
 				}
 				CompareJson(actual, expected, caseSensitive, ignoreOrder);
 				expected.e(parent);
-				actual.e(parent);
+				actual.e(actualParent);
 			}
 		}
 
