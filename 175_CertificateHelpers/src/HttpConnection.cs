@@ -1322,27 +1322,28 @@ namespace CertificateHelpers
 			for (int i = 0; i < expected.GetChildCount(); i++)
 			{
 				string path = expected.GetXPath();
+				string actualPath = actual.GetXPath();
 				expected.SetXPath(path + "/[" + (i + 1) + "]");
-				actual.SetXPath(path + "/[" + (i + 1) + "]");
+				actual.SetXPath(actualPath + "/[" + (i + 1) + "]");
 				// With ignoreOrder, the actual child with the same name is searched for among all
 				// children. The first match is used, so repeated names still pair by position.
 				if (ignoreOrder && OutputWriter.NamesMatch(actual.GetElementName(), expected.GetElementName()) == false)
 				{
-					actual.SetXPath(path);
+					actual.SetXPath(actualPath);
 					for (int j = 0; j < actual.GetChildCount(); j++)
 					{
-						actual.SetXPath(path + "/[" + (j + 1) + "]");
+						actual.SetXPath(actualPath + "/[" + (j + 1) + "]");
 						if (OutputWriter.NamesMatch(actual.GetElementName(), expected.GetElementName()))
 						{ break; }
 						else
-						{ actual.SetXPath(path); }
+						{ actual.SetXPath(actualPath); }
 					}
 				}
 				CompareXml(actual, expected, caseSensitive, ignoreOrder);
 				// Both readers go back to the parent path, so the next sibling is addressed from
 				// the same place.
 				expected.SetXPath(path);
-				actual.SetXPath(path);
+				actual.SetXPath(actualPath);
 			}
 		}
 
@@ -1369,23 +1370,24 @@ namespace CertificateHelpers
 			for (int i = 0; i < expected.GetChildCount(); i++)
 			{
 				string path = expected.GetXPath();
+				string actualPath = actual.GetXPath();
 				expected.SetXPath(path + "/[" + (i + 1) + "]");
-				actual.SetXPath(path + "/[" + (i + 1) + "]");
+				actual.SetXPath(actualPath + "/[" + (i + 1) + "]");
 				if (ignoreOrder && OutputWriter.NamesMatch(actual.GetElementName(), expected.GetElementName()) == false)
 				{
-					actual.SetXPath(path);
+					actual.SetXPath(actualPath);
 					for (int j = 0; j < actual.GetChildCount(); j++)
 					{
-						actual.SetXPath(path + "/[" + (j + 1) + "]");
+						actual.SetXPath(actualPath + "/[" + (j + 1) + "]");
 						if (OutputWriter.NamesMatch(actual.GetElementName(), expected.GetElementName()))
 						{ break; }
 						else
-						{ actual.SetXPath(path); }
+						{ actual.SetXPath(actualPath); }
 					}
 				}
 				CompareJson(actual, expected, caseSensitive, ignoreOrder);
 				expected.SetXPath(path);
-				actual.SetXPath(path);
+				actual.SetXPath(actualPath);
 			}
 		}
 
