@@ -1138,27 +1138,28 @@ internal class UkS
             // so the next sibling is found from the same parent.
             for(int j=0; j<data.f(); j++){
                 string datapath=data.W();
+                string mockpath=mock.W();
                 data.l(datapath+"/["+(j+1)+"]");
-                mock.l(datapath+"/["+(j+1)+"]");
+                mock.l(mockpath+"/["+(j+1)+"]");
 
                 // With ignore order, a child that differs by name is looked for among all children
                 // of the same parent; if none matches, the compare goes on with the last one
                 // tried.
                 if(ignoreorder && !Uiz.M(mock.l(),data.l())){
-                    mock.l(datapath);
+                    mock.l(mockpath);
                     for(int i=0; i<mock.f();i++){
-                        mock.l(datapath+"/["+(i+1)+"]");
+                        mock.l(mockpath+"/["+(i+1)+"]");
                         if(Uiz.M(mock.l(),data.l())){
                             break;//found a match!
                         }else{
-                            mock.l(datapath);
+                            mock.l(mockpath);
                         }//end isMatch
                     }//end for
                 }//end if orderisnottransparent
                 //now mock should point to a match
                 CompareXml(mock, data, caseinsensitive, ignoreorder);
                 data.l(datapath);
-                mock.l(datapath);
+                mock.l(mockpath);
             }//end for
         }
 
@@ -1179,24 +1180,25 @@ internal class UkS
 
             for(int j=0; j<data.g(); j++){
                 string datapath=data.y();
+                string mockpath=mock.y();
                 data.g(datapath+"/["+(j+1)+"]");
-                mock.g(datapath+"/["+(j+1)+"]");
+                mock.g(mockpath+"/["+(j+1)+"]");
 
                 if(ignoreorder && !Uiz.M(mock.M(),data.M())){
-                    mock.g(datapath);
+                    mock.g(mockpath);
                     for(int i=0; i<mock.g();i++){
-                        mock.g(datapath+"/["+(i+1)+"]");
+                        mock.g(mockpath+"/["+(i+1)+"]");
                         if(Uiz.M(mock.M(),data.M())){
                             break;//found a match!
                         }else{
-                            mock.g(datapath);
+                            mock.g(mockpath);
                         }//end isMatch
                     }//end for
                 }//end if orderisnottransparent
                 //now mock should point to a match
                 CompareJson(mock, data, caseinsensitive, ignoreorder);
                 data.g(datapath);
-                mock.g(datapath);
+                mock.g(mockpath);
             }//end for
 
         }
