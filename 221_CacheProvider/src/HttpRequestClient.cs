@@ -1437,19 +1437,20 @@ namespace CacheProvider
 
 			for (int chiPos = 0; chiPos < expected.GetChildrenCount(); chiPos++) {
 				string pathToChild = expected.GetPath();
+				string foundPathToChild = found.GetPath();
 				expected.SetPos(pathToChild + "/[" + (chiPos + 1) + "]");
-				found.SetPos(pathToChild + "/[" + (chiPos + 1) + "]");
+				found.SetPos(foundPathToChild + "/[" + (chiPos + 1) + "]");
 
 				if (ignoreOrder && !NodeNameComparer.NamesEqual(found.GetName(), expected.GetName())) {
-					found.SetPos(pathToChild);
+					found.SetPos(foundPathToChild);
 
 					for (int schPos = 0; schPos < found.GetChildrenCount(); schPos++) {
-						found.SetPos(pathToChild + "/[" + (schPos + 1) + "]");
+						found.SetPos(foundPathToChild + "/[" + (schPos + 1) + "]");
 						if (NodeNameComparer.NamesEqual(found.GetName(), expected.GetName())) {
 							break;
 						}
 						else {
-							found.SetPos(pathToChild);
+							found.SetPos(foundPathToChild);
 						}
 					}
 				}
@@ -1458,7 +1459,7 @@ namespace CacheProvider
 
 
 				expected.SetPos(pathToChild);
-				found.SetPos(pathToChild);
+				found.SetPos(foundPathToChild);
 			}
 		}
 
@@ -1477,19 +1478,20 @@ namespace CacheProvider
 
 			for (int chiPos = 0; chiPos < expected.GetChildrenCount(); chiPos++) {
 				string pathToChild = expected.GetPath();
+				string foundPathToChild = found.GetPath();
 				expected.SetPos(pathToChild + "/[" + (chiPos + 1) + "]");
-				found.SetPos(pathToChild + "/[" + (chiPos + 1) + "]");
+				found.SetPos(foundPathToChild + "/[" + (chiPos + 1) + "]");
 
 				if (ignoreOrder && !NodeNameComparer.NamesEqual(found.GetName(), expected.GetName())) {
-					found.SetPos(pathToChild);
+					found.SetPos(foundPathToChild);
 
 					for (int schPos = 0; schPos < found.GetChildrenCount(); schPos++) {
-						found.SetPos(pathToChild + "/[" + (schPos + 1) + "]");
+						found.SetPos(foundPathToChild + "/[" + (schPos + 1) + "]");
 						if (NodeNameComparer.NamesEqual(found.GetName(), expected.GetName())) {
 							break;
 						}
 						else {
-							found.SetPos(pathToChild);
+							found.SetPos(foundPathToChild);
 						}
 					}
 				}
@@ -1497,7 +1499,7 @@ namespace CacheProvider
 				validateNodes(found, expected, caseSensitive, ignoreOrder);
 
 				expected.SetPos(pathToChild);
-				found.SetPos(pathToChild);
+				found.SetPos(foundPathToChild);
 			}
 		}
 
