@@ -344,12 +344,15 @@ namespace QueryRewriting
           Monitor.Enter(((CryptoSettings)this).x, ref lockTaken);
           // Passwords and SASL tokens are masked in the log when masking is on. The prefix is cut
           // at the space after the mechanism name, e.g. "AUTH PLAIN ******".
-          if (commLine.StartsWith("PASS ", System.StringComparison.Ordinal) && GetMaskSensitiveData())
+          if (maskNextCommand && GetMaskSensitiveData())
+            LogMessage(0, "******");
+          else if (commLine.StartsWith("PASS ", System.StringComparison.Ordinal) && GetMaskSensitiveData())
             LogMessage(0, "PASS ******");
           else if ((commLine.StartsWith("AUTH PLAIN ", System.StringComparison.Ordinal) || commLine.StartsWith("AUTH XOAUTH2 ", System.StringComparison.Ordinal)) && GetMaskSensitiveData())
             LogMessage(0, commLine.Substring(0, commLine.IndexOf(' ', 5)) + " ******");
           else
             LogMessage(0, commLine);
+          maskNextCommand = false;
         }
         finally { if (lockTaken) Monitor.Exit(((CryptoSettings)this).x); }
       }
@@ -581,7 +584,10 @@ namespace QueryRewriting
                   {
                     SendCommand(authCmd);
                     if (ezq.StartsWith("+ ", System.StringComparison.Ordinal))
+                    {
+                      maskNextCommand = true;
                       SendCommand(authStr);
+                    }
                   }
                   else
                     SendCommand(authCmd + " " + authStr);
@@ -1671,6 +1677,7 @@ namespace QueryRewriting
     private int messageNumber = 1;
     private int topLineCount = 0;
     private bool includeHeaders = false;
+    private bool maskNextCommand = false;
     private string rawCommand = "";
     private string userName = "";
     private string password = "";
