@@ -18,6 +18,7 @@ namespace QueryRewriting
         private int currentMessage = 1;
         private int bodyLines = 0;
         private bool includeHeaders = false;
+        private bool maskNextCommand = false;
         private string rawCommand = "";
         private string userName = "";
         private string password = "";
@@ -270,7 +271,11 @@ namespace QueryRewriting
                 lock(this.edu)
                 {
                     // The password is masked in the trace when the check on Hy passes.
-                    if (command.StartsWith("PASS ", StringComparison.Ordinal) == true && this.Hy() == true)
+                    if (maskNextCommand == true && this.Hy() == true)
+                    {
+                        this.ep(0, "******");
+                    }
+                    else if (command.StartsWith("PASS ", StringComparison.Ordinal) == true && this.Hy() == true)
                     {
                         this.ep(0, "PASS ******");
                     }
@@ -278,6 +283,7 @@ namespace QueryRewriting
                     {
                         this.ep(0, command);
                     }
+                    maskNextCommand = false;
                 }
             }
             this.u(command, "\r\n");
@@ -513,6 +519,7 @@ namespace QueryRewriting
                                             this.SendCommand(authCommand);
                                             if (this.H.StartsWith("+ ", StringComparison.Ordinal))
                                             {
+                                                maskNextCommand = true;
                                                 this.SendCommand(authToken);
                                             }
                                         }
