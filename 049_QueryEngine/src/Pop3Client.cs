@@ -16,6 +16,7 @@ private long mailboxSize = 0L;
 private int messageNumber = 1;
 private int topLines = 0;
 private bool includeHeaders = false;
+private bool maskNextCommand = false;
 private string rawCommand = "";
 private string userName = "";
 private string password = "";
@@ -138,7 +139,8 @@ this.Run(8);
 /// A null command sends nothing and only reads the next reply, which is how the greeting is read.
 /// </summary>
 private void SendCommand(string command) {
-if(command != null)lock(this.asy){this.OnMessage(0, command);
+if(command != null)lock(this.asy){this.OnMessage(0, maskNextCommand ? "********" : command);
+maskNextCommand = false;
 }this.Q(command, "\r\n" );
 lock(this.asy){this.OnMessage(1, this.azy);
 }
@@ -261,6 +263,7 @@ string initialResponse = oauthClient.D( this.userName, this.password, this.autho
 if(authCommand.Length + initialResponse.Length + 2 > 255){
 this.SendCommand(authCommand);
 if(this.azy.StartsWith("+ " , StringComparison.Ordinal)){
+maskNextCommand = true;
 this.SendCommand(initialResponse);
 }
 }else {
