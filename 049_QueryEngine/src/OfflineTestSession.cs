@@ -1032,19 +1032,20 @@ namespace QueryEngine
 			for (int i = 0; i < cnt; i++)
 			{
 				string path = expected.GetCurrentPath();
+				string rp = actual.GetCurrentPath();
 				expected.GoToPath(path + "/[" + (i + 1) + "]");
-				actual.GoToPath(path + "/[" + (i + 1) + "]");
+				actual.GoToPath(rp + "/[" + (i + 1) + "]");
 
 				// Unnamed elements, such as array items, count as the same element only when their
 				// values match, ignoring case.
 				bool sameElement = NameMatcher.Matches(actual.GetElementName(), expected.GetElementName()) && (!actual.GetElementName().Equals("") || !expected.GetElementName().Equals("") || StringUtil.EqualsIgnoreCase(actual.GetElementValue(), expected.GetElementValue()));
 				if (ignoreOrder && !sameElement)
 				{
-					actual.GoToPath(path);
+					actual.GoToPath(rp);
 					int rcc = actual.GetChildCount();
 					for (int j = 0; j < rcc; j++)
 					{
-						actual.GoToPath(path + "/[" + (j + 1) + "]");
+						actual.GoToPath(rp + "/[" + (j + 1) + "]");
 						if (NameMatcher.Matches(actual.GetElementName(), expected.GetElementName()))
 						{
 							// The first sibling with a matching name decides the result. A value
@@ -1053,13 +1054,13 @@ namespace QueryEngine
 								break;
 							throw new TimeParseException("Element values do not match. Expected element " + expected.GetElementName() + " to have value " + expected.GetElementValue() + ", but instead found " + actual.GetElementValue() + ".");
 						}
-						actual.GoToPath(path);
+						actual.GoToPath(rp);
 					}
 				}
 
 				validateJson(actual, expected, caseSensitive, ignoreOrder, skipTags);
 				expected.GoToPath(path);
-				actual.GoToPath(path);
+				actual.GoToPath(rp);
 			}
 		}
 
