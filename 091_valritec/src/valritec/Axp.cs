@@ -1273,19 +1273,20 @@ namespace valritec
             for (int j = 0; j < cPost.B(); j++)
             {
                 String xPathString = cPost.t();
+                String sPath = sPost.t();
                 cPost.kk(xPathString + "/[" + (j + 1) + "]");
-                sPost.kk(xPathString + "/[" + (j + 1) + "]");
+                sPost.kk(sPath + "/[" + (j + 1) + "]");
 
                 if (ignoreSequence && !AkF.HH(sPost.Y(), cPost.Y()))
                 {
-                    sPost.kk(xPathString);
+                    sPost.kk(sPath);
                     int k = 0;
                     while (true)
                     {
-                        sPost.kk(xPathString + "/[" + (k + 1) + "]");
+                        sPost.kk(sPath + "/[" + (k + 1) + "]");
                         if (AkF.HH(sPost.Y(), cPost.Y()))
                             break;
-                        sPost.kk(xPathString);
+                        sPost.kk(sPath);
                         k++;
                         if (k >= sPost.B())
                             break;
@@ -1295,7 +1296,7 @@ namespace valritec
                 validateXML(sPost, cPost, ignoreCase, ignoreSequence);
 
                 cPost.kk(xPathString);
-                sPost.kk(xPathString);
+                sPost.kk(sPath);
             }
         }
 
@@ -1315,19 +1316,20 @@ namespace valritec
             for (int j = 0; j < cPost.o(); j++)
             {
                 string xPathString = cPost.v();
+                string sPath = sPost.v();
                 cPost.v(xPathString + "/[" + (j + 1) + "]");
-                sPost.v(xPathString + "/[" + (j + 1) + "]");
+                sPost.v(sPath + "/[" + (j + 1) + "]");
 
                 if (ignoreSequence && !AkF.HH(sPost.s(), cPost.s()))
                 {
-                    sPost.v(xPathString);
+                    sPost.v(sPath);
                     int k = 0;
                     while (true)
                     {
-                        sPost.v(xPathString + "/[" + (k + 1) + "]");
+                        sPost.v(sPath + "/[" + (k + 1) + "]");
                         if (AkF.HH(sPost.s(), cPost.s()))
                             break;
-                        sPost.v(xPathString);
+                        sPost.v(sPath);
                         k++;
                         if (k >= sPost.o())
                             break;
@@ -1337,7 +1339,7 @@ namespace valritec
                 validateJson(sPost, cPost, ignoreCase, ignoreSequence);
 
                 cPost.v(xPathString);
-                sPost.v(xPathString);
+                sPost.v(sPath);
             }
         }
 
