@@ -1453,24 +1453,25 @@ namespace Formatters
             for (num = 0; num < k.Y(); num++)
             {
                 string text = k.R();
+                string text2 = d.R();
                 k.A(text + "/[" + (num + 1) + "]");
-                d.A(text + "/[" + (num + 1) + "]");
+                d.A(text2 + "/[" + (num + 1) + "]");
                 // With ignore-order, the submitted side is searched for the first sibling whose
                 // name matches. Repeated names therefore pair every expected element with that
                 // same first match.
                 if (o && !NameMatcher.t(d.L(), k.L()))
                 {
-                    d.A(text);
+                    d.A(text2);
                     num2 = 0;
                     while (num2 < d.Y())
                     {
-                        d.A(text + "/[" + (num2 + 1) + "]");
+                        d.A(text2 + "/[" + (num2 + 1) + "]");
                         if (NameMatcher.t(d.L(), k.L()))
                         {
                             break;
                         }
 
-                        d.A(text);
+                        d.A(text2);
                         num2++;
                     }
                 }
@@ -1479,7 +1480,7 @@ namespace Formatters
                 // next child index is resolved from the same place.
                 CompareXml(d, k, m, o);
                 k.A(text);
-                d.A(text);
+                d.A(text2);
             }
         }
 
@@ -1515,28 +1516,29 @@ namespace Formatters
             for (num = 0; num < k.L(); num++)
             {
                 string text = k.G();
+                string text2 = d.G();
                 k.D(text + "/[" + (num + 1) + "]");
-                d.D(text + "/[" + (num + 1) + "]");
+                d.D(text2 + "/[" + (num + 1) + "]");
                 if (o && !NameMatcher.t(d.Y(), k.Y()))
                 {
-                    d.D(text);
+                    d.D(text2);
                     int num2 = 0;
                     while (num2 < d.L())
                     {
-                        d.D(text + "/[" + (num2 + 1) + "]");
+                        d.D(text2 + "/[" + (num2 + 1) + "]");
                         if (NameMatcher.t(d.Y(), k.Y()))
                         {
                             break;
                         }
 
-                        d.D(text);
+                        d.D(text2);
                         num2++;
                     }
                 }
 
                 CompareJson(d, k, m, o);
                 k.D(text);
-                d.D(text);
+                d.D(text2);
             }
         }
 
