@@ -7,14 +7,17 @@ namespace ue240u {
 	/// </summary>
 	class NMw {
         private static NqZ<string, ClI> functions;
+        private static readonly object syncRoot = new object();
         /// <summary>
-        /// Builds the table on first call and returns the same instance afterwards. Lookups ignore
-        /// case using the current culture, so "abs" and "ABS" resolve to the same entry.
+        /// Builds the table once under a lock and returns the same instance afterwards. Lookups ignore
+        /// case using the invariant culture, so "abs" and "ABS" resolve to the same entry.
         /// </summary>
         public static NqZ<string, ClI> e() {
+            lock (syncRoot) {
             bool flag = !(functions == null);
             if (!flag) {
-                functions = new NqZ<string, ClI>((System.Collections.Generic.IComparer<string>)System.StringComparer.CurrentCultureIgnoreCase);
+                functions = new NqZ<string, ClI>(
+                    (System.Collections.Generic.IComparer<string>)System.StringComparer.InvariantCultureIgnoreCase);
                 functions.bQ("ABS", new Nkk());
                 functions.bQ("EXPR", new NMA());
                 functions.bQ("SUBSTRING", new NeD());
@@ -154,6 +157,7 @@ namespace ue240u {
                 functions.bQ("MAKEDATE", new NFj());
                 functions.bQ("SPLIT", new New());
                 functions.bQ("STRING_COMPARE", new NeA());
+            }
             }
             return functions;
         }
@@ -620,7 +624,7 @@ namespace ue240u {
                         int year = result.K();
                         flag = year > 99;
                         if (flag) {
-                            int century = year / 100;
+                            int century = (year - 1) / 100;
                             year = century * 100 + 1;
                         }
 
@@ -643,11 +647,11 @@ namespace ue240u {
                         ret = new FH(result.K(), result.v(), 1, 0, 0, 0);
                         break;
                     case NMM.WEEK_OF_YEAR: {
-                        // Shifts the date by the difference in B() between Jan 1 and the date, so
-                        // the result falls on the same weekday as Jan 1. The difference can be
-                        // positive, which moves the date forward.
+                        // Goes back to the latest day, on or before the date, that falls on the same
+                        // weekday as Jan 1. The shift is never positive, so the date never moves
+                        // forward.
                         FH firstDayOfTheYear = new FH(result.K(), 1, 1, 0, 0, 0);
-                        int diff = firstDayOfTheYear.B() - result.B();
+                        int diff = -((result.B() - firstDayOfTheYear.B() + 7) % 7);
                         result.m(diff);
                         ret = new FH(result.K(), result.v(), result.j(), 0, 0, 0);
                         break;
@@ -657,7 +661,7 @@ namespace ue240u {
                         // Same alignment as the week-of-year case, but measured against the
                         // weekday of the 1st of the month.
                         FH firstDayOfTheMonth = new FH(result.K(), result.v(), 1, 0, 0, 0);
-                        int diff = firstDayOfTheMonth.B() - result.B();
+                        int diff = -((result.B() - firstDayOfTheMonth.B() + 7) % 7);
                         result.m(diff);
                         ret = new FH(result.K(), result.v(), result.j(), 0, 0, 0);
                         break;
