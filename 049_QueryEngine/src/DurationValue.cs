@@ -41,7 +41,7 @@ namespace QueryEngine {
 			TextBuilder builder = new TextBuilder(23);
 			int days;
 			int hours;
-			if (seconds < 0) {
+			if (seconds < 0 || nanos < 0) {
 				builder.NV("-");
 			}
 
