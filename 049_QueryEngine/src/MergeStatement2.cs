@@ -251,8 +251,8 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// A false boolean literal becomes a False leaf, while a true literal is kept. Any other
-		/// non-Expression is wrapped as a predicate compared with true.
+		/// A false boolean literal becomes a False leaf. A true literal, like any other
+		/// non-Expression, is wrapped as a predicate compared with true.
 		/// </summary>
 		private static Expression ParseOnCondition(TokenReader reader, IQueryNode node)
 		{
@@ -264,7 +264,7 @@ namespace QueryEngine
 					expression = new LeafExpression(null, AtomKind.False, null);
 				}
 			}
-			else if (!(expression is Expression))
+			if (!(expression is Expression))
 			{
 				expression = new LeafExpression(expression, AtomKind.Predicate, "PREDICT TRUE", new ColumnRef(ColumnMeta.GetTrue()));
 			}
