@@ -83,7 +83,7 @@ namespace DataProvider
 
             private EventHandler<ViewRequestEventArgs> completed;
             /// <summary>
-            /// Guards state changes made by the worker and UI threads. It is also passed as the
+            /// Guards the abort on the UI thread; the worker does not take it. It is also passed as the
             /// sender to the completed handlers.
             /// </summary>
             private object syncRoot = new object();
