@@ -497,7 +497,7 @@ namespace QueryEngine
         protected internal override object ConvertValue(object val, int apiType, int jdbcType)
         {
             // Dates go through the GMT-aware conversion first. Booleans for API type 3 become 1 or
-            // 0, API type 9 values become strings, and a null for binary type 1 becomes the DB2
+            // 0, non-null API type 9 values become strings, and a null for binary type 1 becomes the DB2
             // BLOB null.
             if (val is DateTimeValue)
             {
