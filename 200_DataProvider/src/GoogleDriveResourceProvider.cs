@@ -18,7 +18,7 @@ namespace DataProvider {
       string folderId;
       bool ownedByMe;
       AttributeCollection2 info;
-      // This resolves only once per instance. Later calls reuse rootId, driveId and scope.
+      // This resolves only once per instance. Later calls reuse rootId and scope, and the driveId of a set FolderId.
       if (rootId != null) return;
       // Get the root id.
       rootId = GetFileMetadata("root", "id").Lf("id");
