@@ -18,8 +18,8 @@ namespace DataProvider {
 		public RecordForwarder(RecordHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if the engine constructor throws an ArchiveException. In that case Query
-		/// throws NullReferenceException rather than AbortException.
+		/// Set in the constructor. If the engine constructor throws an ArchiveException, the
+		/// forwarder constructor throws AbortException.
 		/// </summary>
 		private GisbSenderDefaults component = null;
 		private RecordHandler handler = null;
@@ -34,13 +34,15 @@ namespace DataProvider {
 				// With no owner given, the forwarder passes itself as owner, so the engine always
 				// receives a non-null owner.
 				component = new GisbSenderDefaults(this, owner == null ? this : owner);
-				// Defaults are applied one by one. If one setter throws, the settings after it are
-				// left unset, and the partly configured engine is still kept.
+				// Defaults are applied one by one. If one setter throws, the partly configured
+				// engine is released and construction fails.
 				component.SetVersion(0);
 				component.SetSenderId("");
 				component.SetRetries(0);
 				component.SetReceiverId("");
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				Dispose();
+				throw new AbortException(ex);
 			}
 		}
 
