@@ -279,6 +279,7 @@ namespace DataProvider
                 }
                 else
                 {
+                    candidate.Close();
                     this.database = this.Database.OpenDatabase(false);
                 }
             }
