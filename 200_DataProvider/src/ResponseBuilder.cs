@@ -528,7 +528,7 @@ namespace DataProvider
             for (int index = 0; index < secondaryEntries.d(); index++)
             {
                 string entry = secondaryEntries.K(index);
-                if (xml.AO(entry))
+                if (!StringUtil.vO(entry))
                 {
                     string path = entry;
                     string attribute = null;
@@ -560,10 +560,22 @@ namespace DataProvider
                 }
             }
 
-            // The XML branch returns the matching rule object itself, with no code or collected
-            // message text attached, unlike the JSON branch.
-            ParseErrorDetails result = match;
-            return result;
+            // A fault is returned only when a rule matched, and the collected codes and messages
+            // just fill its text.
+            if (match != null)
+            {
+                string code = this.lastError;
+                if (StringUtil.vO(code))
+                {
+                    code = ((DetailedException)match).GetCode();
+                }
+
+                ParseErrorDetails fault = new ParseErrorDetails(code, errors.ToString());
+                fault.CopyFrom(match);
+                return fault;
+            }
+
+            return null;
         }
 
         /// <summary>
