@@ -18,8 +18,8 @@ namespace DataProvider {
 		public ResultForwarder(ResultHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if the constructor's ArchiveException is swallowed. Lookup would then fail
-		/// with NullReferenceException instead of AbortException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private GisbSenderTimer component = null;
 		private ResultHandler handler = null;
@@ -37,7 +37,10 @@ namespace DataProvider {
 				component.SetEnabled(false);
 				component.SetInterval(0);
 				component.SetAutoReset(false);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(component == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
