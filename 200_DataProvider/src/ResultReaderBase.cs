@@ -287,9 +287,8 @@ namespace DataProvider
 
         public override long GetChars(int i, long dataOffset, char[] buffer, int bufferOffset, int length)
         {
-            if (buffer == null) throw new System.ArgumentNullException(ErrorFactory5.q("DataReader buffer is null."));
-
             string data = GetString(i);
+            if (buffer == null) { return data == null ? 0L : (long)data.Length; }
             if (string.IsNullOrEmpty(data)) { return 0L; }
 
             int dataLen = data.Length;
