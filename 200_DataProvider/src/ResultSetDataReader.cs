@@ -41,7 +41,8 @@ namespace DataProvider {
 								try {
 										return this.resultSet.Ri();
 								}
-								catch (System.Exception) {
+								catch (System.Exception ex) {
+										throw new DetailedException(null, StringUtil.xB(ex), ex);
 								}
 						return false;
 				}
