@@ -3,8 +3,7 @@ namespace DataProvider
     /// <summary>
     /// Wraps an inner statement builder. Most calls authenticate first. If a call throws a
     /// ConnectorException while InitiateOAuth mode is nonzero, the wrapper requests a token refresh
-    /// and retries through recursion. There is no retry limit, so a call keeps retrying as long as
-    /// the refresh is followed by the same failure.
+    /// and retries the call once. A second failure is thrown to the caller.
     /// </summary>
     internal sealed class RetryingContext : OAuthTokenManager, IStatementBuilder, IConnectionHandler, IDictionaryStore
     {
@@ -55,7 +54,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return IsRoot();
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.IsRoot();
                 }
 
                 throw;
@@ -81,7 +81,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    SetAutoCommit(autoCommit);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    inner.SetAutoCommit(autoCommit);
                 }
                 else
                 {
@@ -105,7 +106,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    BeginTransaction();
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    inner.BeginTransaction();
                 }
                 else
                 {
@@ -129,7 +131,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    Commit();
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    inner.Commit();
                 }
                 else
                 {
@@ -153,7 +156,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    Rollback();
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    inner.Rollback();
                 }
                 else
                 {
@@ -174,7 +178,7 @@ namespace DataProvider
             {
                 if (inner != null)
                 {
-                    inner.Rollback();
+                    return inner.GetTransactionDepth();
                 }
             }
             catch (DetailedException ex)
@@ -182,7 +186,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetTransactionDepth();
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetTransactionDepth();
                 }
 
                 throw;
@@ -206,7 +211,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    SetTimeout(timeout);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    inner.SetTimeout(timeout);
                 }
                 else
                 {
@@ -242,7 +248,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetDatabases();
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetDatabases();
                 }
 
                 throw;
@@ -266,7 +273,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetSchemas(catalog);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetSchemas(catalog);
                 }
 
                 throw;
@@ -290,7 +298,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetTables(catalog, schema, table, types);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetTables(catalog, schema, table, types);
                 }
 
                 throw;
@@ -314,7 +323,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetColumns(catalog, schema, table, column);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetColumns(catalog, schema, table, column);
                 }
 
                 throw;
@@ -362,7 +372,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetKeys(catalog, schema, table);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetKeys(catalog, schema, table);
                 }
 
                 throw;
@@ -386,7 +397,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetSequences(catalog, schema, table);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetSequences(catalog, schema, table);
                 }
 
                 throw;
@@ -410,7 +422,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetConstraints(catalog, schema, table);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetConstraints(catalog, schema, table);
                 }
 
                 throw;
@@ -434,7 +447,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetTriggers(catalog, schema, table);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetTriggers(catalog, schema, table);
                 }
 
                 throw;
@@ -458,7 +472,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return GetUniqueKeys(catalog, schema, table);
+                    AuthenticateWithMode(AccessMode.Metadata);
+                    return inner.GetUniqueKeys(catalog, schema, table);
                 }
 
                 throw;
@@ -511,7 +526,14 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    return CreateTable(statement, parameters, behavior);
+                    AuthenticateWithMode(AccessMode.Query);
+                    ResultSet retried = inner.CreateTable(statement, parameters, behavior);
+                    if (retried != null)
+                    {
+                        retried.VD(this);
+                    }
+
+                    return retried;
                 }
 
                 throw;
@@ -535,7 +557,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    Open();
+                    AuthenticateWithMode(AccessMode.Query);
+                    inner.Open();
                 }
                 else
                 {
@@ -560,7 +583,8 @@ namespace DataProvider
                 if (StringUtil.CU(ex, typeof(ConnectorException)) && GetInitiateOAuthMode() != 0)
                 {
                     RequestRefresh();
-                    Initialize();
+                    AuthenticateIfRequired();
+                    inner.Initialize();
                 }
                 else
                 {
