@@ -59,13 +59,15 @@ namespace DataProvider
             // source row is loaded and its first combination taken.
             bool d = AdvanceLines();
             needsNewRow = !d;
-            if (needsNewRow)
+            while (needsNewRow)
             {
                 d = StartRow();
-                if (d)
+                if (!d)
                 {
-                    AdvanceLines();
+                    break;
                 }
+                d = AdvanceLines();
+                needsNewRow = !d;
             }
             if (d)
             {
@@ -85,6 +87,10 @@ namespace DataProvider
             {
                 source.Rewind();
                 base.Rewind();
+                needsNewRow = true;
+                rowIndex = -1;
+                pending.U();
+                active.U();
             }
         }
 
@@ -226,7 +232,11 @@ namespace DataProvider
                 {
                     a.Reset(false);
                     pending.U(a);
-                    return Backtrack();
+                    if (!Backtrack())
+                    {
+                        return false;
+                    }
+                    continue;
                 }
                 active.U(a);
             }
