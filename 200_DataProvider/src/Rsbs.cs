@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Net.Security;
+using System.Security;
 using System.Threading;
 using System.Web;
 using System.Xml.Serialization;
@@ -542,7 +543,7 @@ namespace DataProvider
     protected internal void WriteSimpleElement(TextBuilder output, string tag, string attributes, string content, int indent)
     {
       this.WriteStartElementWithAttribute(output, tag, attributes, indent, false);
-      output.Append(content);
+      output.Append(SecurityElement.Escape(content));
       this.WriteEndTag(output, tag, 0, true);
     }
 
@@ -1180,8 +1181,8 @@ namespace DataProvider
 
     public void RemoveAt(int index)
     {
-      this.names.Resize(index);
-      this.values.Resize(index);
+      this.names.RemoveAtIndex(index);
+      this.values.RemoveAtIndex(index);
     }
 
     public string GetName(int index)
