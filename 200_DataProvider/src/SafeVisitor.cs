@@ -36,6 +36,7 @@ namespace DataProvider {
 				QualifiedName source = statement.GX();
 				if(source != null && !SqlTypeMapper.IsHashPrefixed(source.GetName()) && !source.HasOptions()) {
 
+					Context = new ColumnInfoCollection();
 					ConnectionProperties<string, ColumnInfoCollection> cache = ((ConnectionContext)schemaProvider).LoadCache((ColumnSchemaRow)statement, PseudoColumnFilter.Parse("*=*"));
 					ConnectionStringEnumerator keys = cache.Y();
 					while(keys.ie()) {
@@ -51,7 +52,8 @@ namespace DataProvider {
 					Processor.SetRequest(statement);
 				}
 			}
-			catch(Exception) {
+			catch(Exception ex) {
+				PendingError = ex;
 			}
 			return base.ValidateStatement(statement);
 		}
