@@ -34,6 +34,7 @@ namespace DataProvider {
 			SetupState(this.input, key, iv, block, variant);
 			this.variant = variant;
 			this.rounds = rounds;
+			this.position = 0;
 		}
 
 		/// <summary>
