@@ -77,7 +77,7 @@ internal sealed class SchemaWalkingResultSet: ColumnFilteringAccessor,ResultCurs
         }
 
         RecordList2<AttributeCollection2> nextPage;
-        while ( queryState.WaitForNextRows () ) {
+        while ( position >= page.Length () && queryState.WaitForNextRows () ) {
             nextPage = queryState.ReadPage ();
             if ( nextPage.Length () > 0 ) {
                 this.ResetPage ( nextPage );
