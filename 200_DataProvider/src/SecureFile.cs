@@ -278,6 +278,10 @@ namespace DataProvider {
 			}
 			return total;
 		}
+		public override void Close() {
+			this.source.Close();
+			base.Close();
+		}
 	}
 	internal sealed class EncryptingStream : Stream {
 		private SslKeyProvider cipher;
