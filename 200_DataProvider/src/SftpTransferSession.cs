@@ -1433,9 +1433,9 @@ namespace DataProvider
 
               // "." or an empty path keeps the current remote path; other relative paths are
               // joined to it before being canonicalized.
-              if (!(remotePath == null || remotePath.Length <= 0 || path.Equals(".")))
+              if (!(remotePath == null || remotePath.Length <= 0))
               {
-                path = FileOps.ToVirtualPath(allowBackslashInName, remotePath, path);
+                path = path.Equals(".") ? remotePath : FileOps.ToVirtualPath(allowBackslashInName, remotePath, path);
               }
 
               if (this.Sb() && realPathEnabled)
@@ -2791,8 +2791,8 @@ namespace DataProvider
         }
         finally
         {
-          CheckInterrupted();
           CloseTransfers(transfers);
+          CheckInterrupted();
         }
       }
     }
@@ -3556,8 +3556,8 @@ namespace DataProvider
         }
         finally
         {
-          CheckInterrupted();
           CloseTransfers(transfers);
+          CheckInterrupted();
         }
       }
     }
@@ -4156,10 +4156,12 @@ namespace DataProvider
         remaining -= count;
         if (packetBytesRead == packetLength)
         {
-          // The packet is built over the shared buffer, then the type byte is consumed so readers
-          // start at the request id. It is filed in sorted order so responses can be matched by
-          // lowest id.
-          PacketBuffer packet = new PacketBuffer(packetBuffer, 0, packetLength);
+          // The packet is built over a copy of the shared buffer, then the type byte is consumed so
+          // readers start at the request id. It is filed in sorted order so responses can be matched
+          // by lowest id.
+          byte[] packetData = new byte[packetLength];
+          Array.Copy(packetBuffer, 0, packetData, 0, packetLength);
+          PacketBuffer packet = new PacketBuffer(packetData, 0, packetLength);
           packet.ReadByte();
           FileOps.InsertSorted(packet, receivedPackets);
           lengthBytesRead = 0;
