@@ -23,6 +23,8 @@ namespace DataProvider
                 // async job in progress, keep checking the status until it's complete
                 for(int retryCount = 0; retryCount < 20; retryCount++)
                 {
+                    // give the job time to progress before checking its status again
+                    System.Threading.Thread.Sleep(1000);
                     // Each poll builds a fresh request and parser, since both are used for a
                     // single call.
                     json = new JsonBody();
