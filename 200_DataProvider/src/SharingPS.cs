@@ -36,7 +36,7 @@ namespace DataProvider {
                 json.U("/json/viewer_info_policy", viewerInfoPolicy.ToLower(), JsonFieldNames<JsonNode>.ags);
             }
 
-            json.U("/json/force_async", StringUtil.vI(forceAsync), JsonFieldNames<JsonNode>.u);
+            json.U("/json/force_async", StringUtil.vI(forceAsync).ToLower(), JsonFieldNames<JsonNode>.u);
             PostAndWaitForJob(ctx, "https://api.dropboxapi.com/2/sharing/share_folder", json);
         }
 
