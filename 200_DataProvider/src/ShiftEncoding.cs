@@ -73,6 +73,7 @@ namespace DataProvider
         {
             int this_originalByteIndex = this_byteIndex;
             int this_maxCharIndex = this_charIndex + this_charCount;
+            int this_shiftState = 0;
             while (this_charIndex < this_maxCharIndex)
             {
                 char this_ch = this_chars[this_charIndex++];
@@ -84,6 +85,11 @@ namespace DataProvider
                     if (CodePageData.q(this_ch) && (this_charIndex < this_maxCharIndex && CodePageData.l(this_chars[this_charIndex])))
                     {
                         this_charIndex++;
+                    }
+                    if (this_shiftState == 1)
+                    {
+                        this_shiftState = 0;
+                        SetByte(this_bytes, this_byteIndex++, 15);
                     }
                     SetByte(this_bytes, this_byteIndex++, replacementBytes[0]);
                     // The replacement may be one or two bytes; only the first two are ever
@@ -97,9 +103,9 @@ namespace DataProvider
                 {
                     // Byte 14 switches the stream into double-byte mode. It is written only on the
                     // transition, so consecutive double-byte chars share one shift-out.
-                    if (this.ShiftState == 0)
+                    if (this_shiftState == 0)
                     {
-                        this.ShiftState = 1;
+                        this_shiftState = 1;
                         SetByte(this_bytes, this_byteIndex++, 14);
                     }
                     // The code is written high byte first, then low byte.
@@ -109,19 +115,19 @@ namespace DataProvider
                 else
                 {
                     // Byte 15 returns to single-byte mode before any single-byte value.
-                    if (this.ShiftState == 1)
+                    if (this_shiftState == 1)
                     {
-                        this.ShiftState = 0;
+                        this_shiftState = 0;
                         SetByte(this_bytes, this_byteIndex++, 15);
                     }
                     SetByte(this_bytes, this_byteIndex++, (byte)this_code);
                 }
             }
             // Output always ends in single-byte mode, so each call's bytes decode on their own.
-            // This also leaves ShiftState at 0 after GetByteCount.
-            if (this.ShiftState == 1)
+            // The shift state is local to each call.
+            if (this_shiftState == 1)
             {
-                this.ShiftState = 0;
+                this_shiftState = 0;
                 SetByte(this_bytes, this_byteIndex++, 15);
             }
             int this_written = this_byteIndex - this_originalByteIndex;
@@ -149,9 +155,8 @@ namespace DataProvider
         {
             int this_originalCharIndex = this_charIndex;
             int this_maxByteIndex = this_byteIndex + this_byteCount;
-            // Decoding always starts in single-byte mode, whatever state an earlier GetBytes left
-            // behind.
-            this.ShiftState = 0;
+            // Decoding always starts in single-byte mode, with a shift state local to this call.
+            int this_shiftState = 0;
             char this_replacement = '\uFFFD';
             while (this_byteIndex < this_maxByteIndex)
             {
@@ -160,29 +165,29 @@ namespace DataProvider
                 {
                     // A shift-out while already shifted is not a mode change; it becomes a
                     // replacement char instead.
-                    if (this.ShiftState != 0)
+                    if (this_shiftState != 0)
                     {
                         SetChar(this_chars, this_charIndex++, this_replacement);
                         continue;
                     }
-                    this.ShiftState = 1;
+                    this_shiftState = 1;
                 }
                 else if (this_lead == 15)
                 {
                     // A shift-in outside double-byte mode also becomes a replacement. A valid one
                     // produces no char.
-                    if (this.ShiftState != 1)
+                    if (this_shiftState != 1)
                     {
                         SetChar(this_chars, this_charIndex++, this_replacement);
                         continue;
                     }
-                    this.ShiftState = 0;
+                    this_shiftState = 0;
                     continue;
                 }
                 else
                 {
                     char this_result = CodePageData.y;
-                    if (this.ShiftState == 0)
+                    if (this_shiftState == 0)
                     {
                         this_result = this.SingleByteTable[this_lead];
                         if (this_result == CodePageData.y)
