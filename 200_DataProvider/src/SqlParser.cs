@@ -173,8 +173,8 @@ namespace DataProvider
             }
             if (value is DateValue)
             {
-                // DateValue is formatted with the time-only slot, not the date slot.
-                return ((DateValue)value).ToFormattedString(ChoosePattern(formats, formats == null ? null : formats.timeOnlyFormat));
+                // DateValue is formatted with the date slot.
+                return ((DateValue)value).ToFormattedString(ChoosePattern(formats, formats == null ? null : formats.dateFormat));
             }
             if (value is TimeOfDay)
             {
