@@ -119,6 +119,7 @@ namespace DataProvider
                 // Records whether the last forwarded chunk ended at a delimiter or was a size
                 // flush.
                 match_ = index >= 0;
+                index = -1;
                 packet.Reset();
                 packet.WriteBytesPrefixed(data);
                 packet.Rewind();
