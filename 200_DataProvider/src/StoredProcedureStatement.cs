@@ -596,6 +596,7 @@ internal class StoredProcedureStatement : DataStatement {
                 TypedValue h = f.Current;
                 if (h == null) continue;
                 string i = h.GetText();
+                if (i == null) continue;
                 d.Put(i.ToLower(), new ValueExpression(i));
             }
         }
