@@ -43,8 +43,8 @@ namespace DataProvider {
         QualifiedName leftChain = BuildJoinChain(table.GetSourceTable(), joins, ColumnKind.Left);
         QualifiedName rightChain = BuildJoinChain(table.GetSourceTable(), joins, ColumnKind.Right);
 
-        // Both branches copy the columns, filters, grouping, limit, offset and annotations of the
-        // original query. The outer query then keeps only the wildcard over the union.
+        // Both branches copy the columns, filters, grouping and annotations of the original query.
+        // The outer query then keeps only the wildcard over the union, plus the limit and offset.
         CompoundSource union = new CompoundSource(CreateBranch(leftChain, table), node.GetDialect());
         union.SetTableRef(TableReference.Union);
         union.SetRight(CreateBranch(rightChain, table));
@@ -56,14 +56,12 @@ namespace DataProvider {
         columns.Add(wildcard);
         table.SetColumns(columns);
         table.SetSourceTable(derived);
-        // Filters, grouping, limit and offset are already applied inside each branch. They are
-        // cleared here so they are not applied a second time.
+        // Filters and grouping are already applied inside each branch. They are cleared here so
+        // they are not applied a second time. Limit and offset stay on the outer query.
         table.SetHaving(null);
         table.SetGroupBy(new ItemList2<Expression>(), false);
         table.SetWhere(null);
         table.SetAnnotations(new ItemList2<AliasedExpression>());
-        table.SetLimit(null);
-        table.SetOffset((Expression)null);
       }
     }
     private QualifiedName BuildJoinChain(QualifiedName source, ItemList2<Projection> joins, ColumnKind kind) {
@@ -82,8 +80,8 @@ namespace DataProvider {
       branch.SetHaving(template.GetHaving());
       branch.SetGroupBy(template.GetGroupBy(), template.GetGroupByFlag());
       branch.SetWhere(template.GetWhere());
-      branch.SetLimit(template.GetLimit());
-      branch.SetOffset(template.GetOffset());
+      branch.SetLimit(null);
+      branch.SetOffset((Expression)null);
       branch.SetAnnotations(template.GetAnnotations());
       return branch;
     }
