@@ -406,8 +406,9 @@ public override void Refresh()
   {
   lock(this.syncRoot)
     {
-    // Only the index cache is cleared; column entries survive a refresh.
+    // Both the index and column caches are cleared.
     this.indexCache.Clear();
+    this.columnCache.Clear();
     if(source is SchemaLoaderBase)
       {
       ((SchemaLoaderBase)source).Refresh();
