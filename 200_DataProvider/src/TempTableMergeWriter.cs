@@ -827,7 +827,7 @@ namespace DataProvider
 			ResultBuffer n = null;
 			string c = a.Template;
 			bool c0 = !StringUtil.HasText(c);
-			if (!c0)
+			if (c0)
 			{
 				c = "evdefen_d_temp";
 			}
@@ -835,7 +835,7 @@ namespace DataProvider
 			d0 = null;
 			string i0;
 			bool j = !StringUtil.HasText(v.GetSchema());
-			if (!j)
+			if (j)
 			{
 				i0 = v.GetName() + "_" + c;
 			}
