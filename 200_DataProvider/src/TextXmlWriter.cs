@@ -186,7 +186,13 @@ namespace DataProvider
 			catch (ArchiveException e) {
 				ex = e;
 			}
-			closeOutput();
+			try {
+				closeOutput();
+			}
+			catch (ArchiveException e) {
+				if (ex == null)
+					ex = e;
+			}
 			m_items.Clear();
 			m_currWriteState = 0;
 			m_indent = 0;
@@ -638,16 +644,21 @@ namespace DataProvider
 
 		private void closeOutput()
 		{
+			IOException closeErr = null;
 			if (m_fHaveBytes && m_outputFile != null) {
 				try {
 					m_outputFile.CloseStream();
 				}
-				catch (IOException ) {}	//ignore this error
+				catch (IOException e) {
+					closeErr = e;
+				}
 			}
 			// The supplied stream is dropped as well, so a new one must be set through SetOutput
 			// before the next document.
 			m_output = m_outputFile = null;
 			m_fHaveChars = false;
+			if (closeErr != null)
+				throw new ArchiveException(closeErr);
 		}
 
 		/**
