@@ -414,7 +414,10 @@ namespace DataProvider
                     }
             }
 
-            keys.lastPacketNumber = packetNumber;
+            if (keys != null)
+            {
+                keys.lastPacketNumber = packetNumber;
+            }
         }
 
         public bool HasClientHandshakeSecrets()
