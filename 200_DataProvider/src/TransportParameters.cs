@@ -223,6 +223,9 @@ namespace DataProvider
 					case 14:
 						this.ActiveConnectionIdLimit = ReadIntValue(d);
 						break;
+					case 15:
+						this.InitialSourceConnectionId = d.WC(ReadLength(d));
+						break;
 					default:
 						d.WC(ReadLength(d));
 						break;
