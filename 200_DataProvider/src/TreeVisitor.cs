@@ -81,16 +81,25 @@ namespace DataProvider {
 			// afterwards.
 			state = VisitState.Argument;
 
+			bool argumentChanged = false;
+
 			foreach (Expression argument in function.GetArguments()) {
 				Expression visited = VisitExpr(argument);
+				if (visited != argument) {
+					argumentChanged = true;
+				}
 				arguments.Add(visited);
 			}
 
 			state = previous;
 			SqlNode rebuilt;
 
-			// Functions are always rebuilt, even when no argument changed, so Apply reports any
-			// tree containing a function as changed.
+			// Functions are rebuilt only when an argument changed; otherwise the same instance
+			// is returned.
+			if (!argumentChanged) {
+				return function;
+			}
+
 			if (function is NamedColumn) {
 				rebuilt = new NamedColumn(function.GetName(), function.GetAlias(), arguments, function.HasAlias(), function.GetQualifier(), ((NamedColumn)function).GetOwner());
 			} else {
