@@ -300,7 +300,8 @@ namespace DataProvider {
                     result = inner.CreateTableHandle(valFactory);
                 }
                 catch (System.Exception valFactoryError) {
-                    if ((owner.ShouldFailover(valFactoryError, inner) == true)) {
+                    if (((owner != null) 
+                                && (owner.ShouldFailover(valFactoryError, inner) == true))) {
                         inner.Close();
                         inner.Initialize();
                         result = inner.CreateTableHandle(valFactory);
@@ -1080,12 +1081,12 @@ namespace DataProvider {
     internal sealed class BestResponseSwitchStrategy : SwitchStrategy {
         /// <summary>
         /// Picks the usable channel with the lowest non-negative last run time. If none has a
-        /// non-negative time, bestIdx stays 0 even when channel 0 is not usable.
+        /// non-negative time, the first usable channel is picked.
         /// </summary>
         public override BackoffScheduler SelectNextChannel(BackoffScheduler[] channels, BackoffScheduler current) {
             this.ValidateChannels(channels);
             long minCost = long.MaxValue;
-            int bestIdx = 0;
+            int bestIdx = -1;
             for (int i = 0; (i < channels.Length); i = (i + 1)) {
                 if (((channels[i].IsWaiting() == false) 
                             && (channels[i].IsReady() == false))) {
@@ -1095,6 +1096,9 @@ namespace DataProvider {
                 if (((cost >= 0) 
                             && (cost < minCost))) {
                     minCost = cost;
+                    bestIdx = i;
+                }
+                else if ((bestIdx < 0)) {
                     bestIdx = i;
                 }
             }
