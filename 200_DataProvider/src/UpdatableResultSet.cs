@@ -156,45 +156,51 @@ using System;
 
             // create a prepared statement
             DataStatement stmtInsert = new StatementFactory().CreateStatement(conn, 1, sql);
-
-            // setup the prepared statement with entries from the insert row.
-
-            TypedValueList insertParms = getUpdateParms(rowCache, cols, stmt.Rc());
-
-            // The parameters follow the placeholder order: first the set columns in result-set
-            // order, then the key columns in index order.
-            ResultSet preparedStmt = stmtInsert.Execute(insertParms);
-
-            // execute the update
-            if (preparedStmt != null && preparedStmt.RS() > 0)
-            {
-                // Refresh the cached row, then clear the insert row
-                FetchRow(query, rowCache);
-                // The insert row is kept when no row was affected, so the caller can inspect or
-                // retry the pending values.
-                ClearPendingRow();
-            }
-
-            // Cleanup failures are swallowed so they cannot mask the outcome of the update.
+            ResultSet preparedStmt = null;
             try
             {
-                if (preparedStmt != null)
+
+                // setup the prepared statement with entries from the insert row.
+
+                TypedValueList insertParms = getUpdateParms(rowCache, cols, stmt.Rc());
+
+                // The parameters follow the placeholder order: first the set columns in result-set
+                // order, then the key columns in index order.
+                preparedStmt = stmtInsert.Execute(insertParms);
+
+                // execute the update
+                if (preparedStmt != null && preparedStmt.RS() > 0)
                 {
-                    preparedStmt.RP();
+                    // Refresh the cached row, then clear the insert row
+                    FetchRow(query, rowCache);
+                    // The insert row is kept when no row was affected, so the caller can inspect or
+                    // retry the pending values.
+                    ClearPendingRow();
                 }
             }
-            catch (System.Exception e1)
+            finally
             {
-            }
-            try
-            {
-                if (stmtInsert != null)
+                // Cleanup failures are swallowed so they cannot mask the outcome of the update.
+                try
                 {
-                    stmtInsert.Release();
+                    if (preparedStmt != null)
+                    {
+                        preparedStmt.RP();
+                    }
                 }
-            }
-            catch (System.Exception e1)
-            {
+                catch (System.Exception e1)
+                {
+                }
+                try
+                {
+                    if (stmtInsert != null)
+                    {
+                        stmtInsert.Release();
+                    }
+                }
+                catch (System.Exception e1)
+                {
+                }
             }
         }
 
@@ -220,11 +226,12 @@ using System;
 
             // create a prepared statement
             DataStatement stmtUpdate = new StatementFactory().CreateStatement(conn, 1, sql);
-            TypedValueList updateParms = getInsertParms(cachedRow, cols, mdColumns);
-            ResultSet stmtPrepared = stmtUpdate.Execute(updateParms);
+            ResultSet stmtPrepared = null;
 
             try
             {
+                TypedValueList updateParms = getInsertParms(cachedRow, cols, mdColumns);
+                stmtPrepared = stmtUpdate.Execute(updateParms);
                 // A row that no longer matches its keys is dropped from the cache at the cursor,
                 // and later reads fall back to the result set.
                 if (stmtPrepared.Ri())
