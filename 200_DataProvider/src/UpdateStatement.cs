@@ -619,6 +619,10 @@ namespace DataProvider
                 ColumnInfoCollection columns = columnsByTable.j(statement.F().ToLower());
                 if (statement.Gy() != null)
                 {
+                    if (columns == null)
+                    {
+                        return;
+                    }
                     int count = 0;
                     bool allFound = true;
                     for (int j = 0; j < columns.U(); j++)
