@@ -55,7 +55,14 @@ namespace DataProvider
 						logger.a(1, LogEntry.CoreLog, "[UserDefinedViewWriter] Closing the user defined view failed. Error: {0}", StringUtil.xB(wr));
 					}
 
-					// The write lock has still not been released on this path.
+					// The write lock is released before the error is passed on.
+					try
+					{
+						GetView().ExitWrite();
+					}
+					catch (DetailedException)
+					{
+					}
 					throw;
 				}
 
