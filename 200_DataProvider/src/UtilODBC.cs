@@ -139,9 +139,11 @@ case 2:
 AppendNumber (output, (month), (Min (count, 2)), '0');
 break;
 case 3: 
+if (month > 0)
 output.q (shortMonthNames [(month) - 1]);
 break;
 default: 
+if (month > 0)
 output.q (monthNames [(month) - 1]);
 break;
 }
