@@ -320,8 +320,8 @@ namespace DataProvider
 
     /// <summary>
     /// A DateTimeParser input is rebuilt from p(), l() and d() rather than returned as is. Other
-    /// input needs a converter supplied to the constructor, because this path does not fall back to
-    /// the default.
+    /// input is parsed by the converter supplied to the constructor, or by the default when none was
+    /// supplied.
     /// </summary>
     public DateTimeParser ToDateCopy(object value, DateTimeParser defaultValue)
     {
@@ -334,7 +334,7 @@ namespace DataProvider
         DateTimeParser dt = (DateTimeParser) value;
         return new DateTimeParser(dt.p(), dt.l(), dt.d());
       }
-      return this.converter.ParseDateTrimmed(value.ToString());
+      return GetConverter().ParseDateTrimmed(value.ToString());
     }
 
     /// <summary>
