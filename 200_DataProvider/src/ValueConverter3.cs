@@ -1598,10 +1598,17 @@ namespace DataProvider {
 				result.j((hours / 24));
 				// adjust for time zone
 				if (applyZone && !StringUtil.vO(zone)) {
-					// "pm" adds 12 hours, "am" changes nothing, and "z" is read as a zero offset.
+					// "pm" adds 12 hours except at hour 12, "am" takes 12 hours off hour 12 only,
+					// and "z" is read as a zero offset.
 					if (StringUtil.tA("pm", zone)) {
-						result.n(12);
-					} else if (!StringUtil.tA("am", zone)) {
+						if (hourOfDay != 12) {
+							result.n(12);
+						}
+					} else if (StringUtil.tA("am", zone)) {
+						if (hourOfDay == 12) {
+							result.n(-12);
+						}
+					} else {
 						if (StringUtil.tA("z", zone)) {
 							zone = "0000";
 						}
