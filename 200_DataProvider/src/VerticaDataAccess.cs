@@ -309,12 +309,12 @@ namespace DataProvider
                     condition.NM(" WHERE ");
                 }
 
-                // With keyType 2 the schema filter applies to the foreign key side. Any other
-                // value applies it to the primary key side.
+                // With keyType 2 the schema filter applies to the primary key side. Any other
+                // value applies it to the foreign key side.
                 if (keyType == 2)
-                    condition.NM("foreign_keys.table_schema=").NM("@schema");
-                else
                     condition.NM("primary_keys.table_schema=").NM("@schema");
+                else
+                    condition.NM("foreign_keys.table_schema=").NM("@schema");
 
                 parameters.Add(new TypedValue("schema", schema));
             }
@@ -328,7 +328,7 @@ namespace DataProvider
                 {
                     condition.NM(" WHERE ");
                 }
-                // The table filter uses the opposite side from the schema filter. Key type 2
+                // The table filter uses the same side as the schema filter. Key type 2
                 // matches the referenced (primary key) table, and any other value matches the
                 // referencing (foreign key) table.
                 if (keyType == 2)
@@ -424,9 +424,16 @@ namespace DataProvider
             statement.Append(sb.ToString());
 
             ResultSetReader columns = W(statement.ToString(), parameters);
-            while (columns.Read())
+            try
             {
-                output.Add(columns.GetString("column_name"));
+                while (columns.Read())
+                {
+                    output.Add(columns.GetString("column_name"));
+                }
+            }
+            finally
+            {
+                columns.Close();
             }
             return output;
         }
