@@ -267,11 +267,12 @@ namespace DataProvider {
                     offset = position;
                 }
 
-                state = 4;
+                opcode = payloadLength == 0L ? 8 : opcode;
+                state = opcode == 8 ? 6 : 4;
             }
 
             if (state == 4) {
-                if (payloadLength > 0L) {
+                if (!final) {
                     if (data.Length - offset < payloadLength) {
                         return offset;
                     }
