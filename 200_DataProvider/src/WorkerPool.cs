@@ -127,9 +127,9 @@ namespace DataProvider
 					return null;
 				}
 
-				// A single wait, not a loop: a wakeup that finds the queue empty returns null, and
-				// that worker's thread ends.
-				if (queue.Length() <= 0)
+				// Waits until a job is queued or the pool shuts down; a wakeup that finds the queue
+				// empty waits again, so only shutdown returns null here.
+				while (queue.Length() <= 0 && !shutdown_complete)
 				{
 					if (IsLogging())
 					{
@@ -174,8 +174,7 @@ namespace DataProvider
 
 				workers.Add(worker);
 
-				// Workers are never removed or counted down before Shutdown, so a worker that
-				// exits on an empty wakeup still counts toward the limit.
+				// Workers are never removed or counted down before Shutdown.
 				current_workers++;
 
 				worker.Start();
