@@ -101,15 +101,14 @@ namespace ZenraRa
                             names.Add(attrKey);
                         }
 
-                        string value = ReadAttrs(attributes, names);
                         try
                         {
-                            // ReadAttrs joins pairs with ';', so a value that itself holds '=' or
-                            // ';' splits wrongly and the pair is dropped or cut short.
-                            foreach (string nameValue in value.Split(';'))
+                            // Pairs are read from the NUL-separated list and split at the first
+                            // '=', so a value may itself hold '=' or ';'.
+                            foreach (string nameValue in attributes.Split('\0'))
                             {
-                                string[] kvp = nameValue.Split('=');
-                                if (kvp.Length != 2 || StringUtil.IsBlank(kvp[0]))
+                                string[] kvp = nameValue.Split(new char[] { '=' }, 2);
+                                if (kvp.Length != 2 || StringUtil.IsBlank(kvp[0]) || !names.Contains(kvp[0].Trim()))
                                     continue;
                                 DataSourceRegistry.SetDataSourceValue(DataSourceRegistry.GetCurrentScope(), dsn, kvp[0].Trim(), kvp[1].Trim());
                             }
@@ -157,9 +156,10 @@ namespace ZenraRa
             else if (fRequest == ODBC_REMOVE_DSN)
             {
                 DataSourceRegistry.RemoveDataSource(DataSourceRegistry.GetCurrentScope(), ReadAttr(attributes, "DSN"));
+                return true;
             }
 
-            // Removal also returns false, as does a cancelled dialog.
+            // A cancelled dialog returns false.
             return false;
         }
 
