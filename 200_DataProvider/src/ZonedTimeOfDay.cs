@@ -79,15 +79,14 @@ namespace DataProvider
 
     public override bool IsNegative()
     {
-      bool result = true;
+      bool result = false;
       return result;
     }
 
     public override TimeSpan ToTimeSpan()
     {
-      // Uses the machine's current zone offset rather than the stored one, so the result depends
-      // on where and when this runs.
-      TimeSpan localOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+      // Uses the stored zone offset, so the result is the local time as it was given.
+      TimeSpan localOffset = TimeSpan.FromSeconds(GetOffsetSeconds());
       TimeSpan result = TimeSpan.FromTicks(utcSeconds * TimeSpan.TicksPerSecond + nanoseconds / 100).Add(localOffset);
 
       return result;
@@ -157,10 +156,10 @@ namespace DataProvider
       bool flag = !(other is ZonedTimeOfDay);
       if (!flag)
       {
-        // Compares local seconds, not utcSeconds, so 10:00+0100 and 09:00+0000 are ordered by
-        // their local clock values.
-        ownSeconds = utcSeconds + GetOffsetSeconds();
-        otherSeconds = ((ZonedTimeOfDay)other).utcSeconds + ((ZonedTimeOfDay)other).GetOffsetSeconds();
+        // Compares utcSeconds, so 10:00+0100 and 09:00+0000 are the same instant and compare
+        // equal.
+        ownSeconds = utcSeconds;
+        otherSeconds = ((ZonedTimeOfDay)other).utcSeconds;
         flag = ownSeconds <= otherSeconds;
         if (!flag)
         {
