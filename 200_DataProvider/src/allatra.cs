@@ -1293,7 +1293,7 @@ namespace DataProvider {
         shareInfo.SetCount(r());
 
         shares.Add(shareInfo);
-        this.OnCommand(shareInfo.GetNote(), shareInfo.GetLabel(), shareInfo.GetName(), shareInfo.GetCount());
+        this.OnCommand(shareInfo.GetNote(), shareInfo.GetName(), shareInfo.GetLabel(), shareInfo.GetCount());
       }
     }
     /// <summary>
