@@ -112,7 +112,8 @@ namespace DataProvider
 			{
 				if (operations != null)
 				{
-					operations.Add(new ParamPair(operation, currentText.ToString(), operationType));
+					string text = currentText == null ? "" : currentText.ToString();
+					operations.Add(new ParamPair(operation, text, operationType));
 				}
 			}
 			else if (StringSlicer.I(localName, "after"))
