@@ -62,9 +62,10 @@ namespace DataProvider
                 string cookieDomain = HeaderParameter.GetParamValue(parameters, "domain");
                 string cookiePath = HeaderParameter.GetParamValue(parameters, "path");
                 // An attribute written without a value, such as a bare secure flag, never enters
-                // the parsed list because the parser only keeps items with an equals sign, so this
-                // check does not see it.
-                bool isSecure = HeaderParameter.ContainsName(parameters, "secure");
+                // the parsed list because the parser only keeps items with an equals sign, so the
+                // raw header segments are checked for it as well.
+                bool isSecure = HeaderParameter.ContainsName(parameters, "secure")
+                    || HasBareAttribute(header, "secure");
                 // A parsed cookie gets false for the version flag, while the no-argument
                 // constructor sets it to true.
                 Cookie cookie = new Cookie(cookieName, cookieValue, cookieExpires, cookieDomain, cookiePath, isSecure, false);
@@ -73,6 +74,26 @@ namespace DataProvider
 
             // A header without any name=value pair gives null rather than an empty cookie.
             return null;
+        }
+
+        /// <summary>
+        /// Check the attribute segments of a cookie header for a name written without a value.
+        /// </summary>
+        /// <returns>True if a segment after the first equals the attribute name.</returns>
+        /// <param name="header">The cookie header received from an http response.</param>
+        /// <param name="attributeName">The attribute name to look for.</param>
+        private static bool HasBareAttribute(string header, string attributeName)
+        {
+            string[] segments = header.Split(';');
+            for (int index = 1; index < segments.Length; index++)
+            {
+                if (string.Equals(segments[index].Trim(), attributeName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         /// <summary>
