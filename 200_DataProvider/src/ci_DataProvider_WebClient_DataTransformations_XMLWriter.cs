@@ -372,7 +372,8 @@ namespace DataProvider
                         {
                             currentElement.AddAttribute(atributo, valor);
                         }
-                        else if (rowMode && repetido > 0 && currentElement.GetChild(0).GetElementName().Equals("Row"))
+                        else if (rowMode && repetido > 0 && currentElement.GetChildren().U() > 0
+                            && currentElement.GetChild(0).GetElementName().Equals("Row"))
                         {
                             XmlElement xml_node = new XmlElement("Row", valor, atributo, null, evdefenVal);
                             currentElement.AddChild(xml_node);
