@@ -141,7 +141,7 @@ namespace DataProvider
             // RequestAccessToken did not throw.
             parameters.SetRefreshToken(this.GetRefreshToken());
             parameters.SetAccessToken(this.GetOAuthAccessToken());
-            parameters.SetExpiresIn(base.HasValidToken());
+            parameters.SetExpiresIn(this.GetExpiresIn().ToString());
         }
 
         /// <summary>
