@@ -1735,7 +1735,7 @@ object value = operand.GetValue(context, resultSet);
 
 if (value == null)
 {
-return false;
+return null;
 
 }
 
