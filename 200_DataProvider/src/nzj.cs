@@ -1090,7 +1090,7 @@ namespace DataProvider
 			}
 		
 			// Walks the join chain, visiting each operand in turn.
-			for(; query.HasCondition(); )
+			if(query.HasCondition())
 			{
 				join = query.GetCondition();
 				VisitQuery(join.g());
