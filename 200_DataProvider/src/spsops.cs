@@ -173,6 +173,7 @@ namespace DataProvider {
 			RequestDispatcher.B(a, sps);
 
 			string listName;
+			bool created = false;
 
 			if(StringUtil.g())
 			{
@@ -184,6 +185,7 @@ namespace DataProvider {
 
 			try {
 				sps.CreateList(listName, a.La("description"), (int)IntParser.n(RequestDispatcher.o(RequestDispatcher.Y("template", a, "GenericList"))));
+				created = true;
 
 				// With no columns, the list is reported as created and the method returns. The
 				// second block only runs when columns were supplied.
@@ -197,7 +199,9 @@ namespace DataProvider {
 				// On failure the new list is removed again. internalProcedureCall is set so the
 				// deleter does not write a row of its own, leaving one Success row from this
 				// class.
-				this.deleteMtable(a);
+				if (created) {
+					this.deleteMtable(a);
+				}
 				RequestDispatcher.F(a, sps, ex);
 				RequestDispatcher.F(a, ex);
 				spsUpdateList(a, false);
@@ -843,7 +847,7 @@ namespace DataProvider {
 					pj2.ThirdPart = p2;
 				}
 
-				spsApi.SetSiteUrl(pj.ThirdPart);
+				spsApi.SetSiteUrl(pj.FirstPart);
 				spsApi.SetLibrary(pj.SecondPart);
 				// Different sites cannot copy directly. The file is downloaded to a uniquely named
 				// temp file and uploaded to the destination, and the temp file is removed in every
