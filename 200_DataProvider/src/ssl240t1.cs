@@ -276,6 +276,7 @@ namespace DataProvider
 						}
 						catch (Exception)
 						{
+							throw;
 						}
 					}
 				}
@@ -303,6 +304,7 @@ namespace DataProvider
 					}
 					catch (Exception)
 					{
+						throw;
 					}
 				}
 
