@@ -77,7 +77,7 @@ namespace sx230X
 		public override void BZ(EIx visitor)
 		{
 			visitor.SA((EII)this);
-			using (EvE<EvW> enumerator = this.columns.t())
+			using (EvE<EvW> enumerator = this.lK().t())
 			{
 				while (enumerator.MoveNext())
 				{
