@@ -137,9 +137,9 @@ namespace sx230X
             for (int i = 0; i < baseColumns.Length; i++)
             {
                 EZo columnInfo = baseColumns[i];
-                // Hints are read by column position, so each column i needs a hint at the same
-                // index.
-                string colNameAlias = hints.BM(i).MA("BaseColumnName");
+                // Hints are read by column position; a column with no hint at its index has no
+                // alias.
+                string colNameAlias = i < hints.lD() ? hints.BM(i).MA("BaseColumnName") : null;
                 // Without an alias there is no base column name; use the column name instead.
                 if (colNameAlias == null)
                     colNameAlias = columnInfo.X();
