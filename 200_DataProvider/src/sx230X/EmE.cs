@@ -470,7 +470,7 @@ namespace sx230X
          // An outer query with TT items needs an inner query with no WHERE and no limit.
          bool attlc = (1 > q1.TT().a())
                || ((null == ((ERF)q2).lc())
-                     && (null == ((ERF)q2).i()));
+                     && (null == ((ERh)q2).i()));
 
          return (attlc)
                && (false == csf)
