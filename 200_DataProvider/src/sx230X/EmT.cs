@@ -106,7 +106,7 @@ namespace sx230X
 
          // Visits each joined table in chain order, recursing into derived tables and set
          // operations.
-         while(tseq.AE())
+         if(tseq.AE())
          {
             Ega eg = tseq.L();
 
