@@ -13,9 +13,9 @@ namespace AmazonSimpleDbProvider
 		public void Execute(RequestContext c)
 		{
 			Initialize(c);
-			// The record counter is static and shared by every instance. Here it is reset only
-			// when its string form tests empty, so it carries over between calls.
-			bool _m = RequestHelper.Us(Convert.ToString(recordCount));
+			// The record counter is static and shared by every instance. Here it is reset
+			// when no continuation token is given, so each new select starts counting anew.
+			bool _m = RequestHelper.Us(c.kZ("rows@next"));
 			if (_m)
 			{
 				recordCount = 0;
