@@ -155,6 +155,7 @@ internal sealed class SimpleDbDomainClient : SimpleDbClientBase
     maxDomains.E(maxNumberOfDomains);
     this.W.G("MaxNumberOfDomains", maxDomains.P());
     this.q();
+    this.nextToken.O();
     this.E.ee("/ListDomainsResponse/ListDomainsResult");
     StringBuffer path = new StringBuffer();
     // The name list is emptied before parsing, so it holds only this page's domains.
@@ -426,6 +427,7 @@ internal sealed class SimpleDbDomainClient : SimpleDbClientBase
       this.W.G("NextToken", this.nextToken.P());
     }
     this.q();
+    this.nextToken.O();
     StringBuffer path = new StringBuffer();
     this.E.ee("/SelectResponse/SelectResult");
     int  count = this.E.pm();
