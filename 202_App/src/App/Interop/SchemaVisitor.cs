@@ -98,9 +98,8 @@ namespace App.Interop
 				{
 					if (!(item is ColumnEntry))
 					{
-						// Non-column GROUP BY items count as matched and do not block removal.
-						matched++;
-						continue;
+						// Non-column GROUP BY items are not in the select list, so DISTINCT stays.
+						break;
 					}
 
 					bool contained = false;
