@@ -104,7 +104,8 @@ namespace App.Interop
 		{
 			// applyVendorEntries columns other than vendorPaymentId get a prefix so their names
 			// stay unique.
-			if (StringHelper.xA(column.y, "applyVendorEntries") && !StringHelper.xA(column.j, ("vendorPaymentId")))
+			if (this.phase == VendorEntriesTable.LoadPhase.applyvendor
+				&& StringHelper.xA(column.y, "applyVendorEntries") && !StringHelper.xA(column.j, ("vendorPaymentId")))
 			{
 				column.q = "applyvendorentries_" + column.q;
 			}
