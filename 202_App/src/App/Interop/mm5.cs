@@ -78,12 +78,13 @@ namespace App.Interop {
                     return new ComparisonNode(((ComparisonExpr)comparison).GetLeft(), comparison.GetValue(), false, NodeKind.IsNull);
                 }
 
-                // A negated NotEqual is read as a positive equality. It becomes NOT (x IS NULL)
-                // here, with the negation as an outer NegationNode and not as a flag.
+                // A negated NotEqual is read as a positive equality. It becomes x IS NULL here,
+                // the same as a plain equality.
                 skip = !((comparison.GetOperator() == NodeKind.NotEqual) && comparison.IsNegated());
 
                 if (!skip) {
-                    return new NegationNode(new ComparisonNode(((ComparisonExpr)comparison).GetLeft(), comparison.GetValue(), false, NodeKind.IsNull));
+                    return new ComparisonNode(((ComparisonExpr)comparison).GetLeft(), comparison.GetValue(), false,
+                        NodeKind.IsNull);
                 }
             }
 
@@ -765,10 +766,10 @@ namespace App.Interop {
                                     // they stay wrapped in an explicit NegationNode.
                                     case NodeKind.AlwaysFalse:
                                     case NodeKind.In:
+                                    default:
                                         result = new NegationNode(comparison);
                                         break;
                                     // Rebuilt from the left side, the modifier and the right side.
-                                    // Operators not listed return the node un-negated.
                                     case NodeKind.Custom:
                                         result = new ComparisonExpr(comparison.GetLeft(), comparison.GetModifier(), comparison.GetRight());
                                         break;
