@@ -142,13 +142,13 @@ namespace rto150g {
 				// The id is the date, " | ", then the running count. For example, the third topic
 				// gets "<date> | 3".
 				twitter.ku ("id", twitter.EH().GetAttr ("date") + " | " + topicCount);
-				Y.ku ("search_terms", twitter.EH().GetAttr ("query"));
-				Y.ku ("topic", twitter.EH().GetAttr ("name"));
-				Y.ku ("country", country);
-				Y.ku ("countryCode", countryCode);
-				Y.ku ("latitude", latitude);
-				Y.ku ("longitude", longitude);
-				Y.ku ("woeid", woeid);
+				twitter.ku ("search_terms", twitter.EH().GetAttr ("query"));
+				twitter.ku ("topic", twitter.EH().GetAttr ("name"));
+				twitter.ku ("country", country);
+				twitter.ku ("countryCode", countryCode);
+				twitter.ku ("latitude", latitude);
+				twitter.ku ("longitude", longitude);
+				twitter.ku ("woeid", woeid);
 
 				twitter.Ex ();
 			}
