@@ -57,7 +57,11 @@ namespace rto200H
 					leftLeaf = ((ECJ)(object)leftLeaf).N();
 				}
 				String leftColumn = "";
-				if (((ECK)(object)leftLeaf).p() is Eqv)
+				if (leftLeaf is ECq)
+				{
+					return false;
+				}
+				else if (((ECK)(object)leftLeaf).p() is Eqv)
 				{
 					leftColumn = ((ECK)(object)leftLeaf).E();
 				}
@@ -238,10 +242,14 @@ namespace rto200H
 					{
 						String filterName = table.Cq(table.a(columnName), "other:filterName");
 						String operators = table.Cq(table.a(columnName), "other:supportedoperators");
-						// An operator the column does not list returns false without clearing
-						// fullyHandled.
+						// An operator the column does not list returns false and is left for
+						// client-side evaluation when enhanced SQL is on.
 						if (!hu.XU(operators, comparison.c()))
 						{
+							if (supportEnhancedSql)
+							{
+								fullyHandled = false;
+							}
 							return false;
 						}
 						// A filterable column with no filter name counts as handled but sends no
@@ -383,6 +391,7 @@ namespace rto200H
 				}
 				else if (supportEnhancedSql)
 				{
+					fullyHandled = false;
 					return;
 				}
 				else
