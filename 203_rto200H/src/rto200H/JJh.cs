@@ -158,7 +158,8 @@ namespace rto200H
 				// failure is rethrown.
 				if (oA.ah(error).ToLower().Contains(@"timeout"))
 				{
-					stream.dH();
+					if (stream != null)
+						stream.dH();
 					stream = null;
 				}
 				else
@@ -276,7 +277,8 @@ namespace rto200H
 				{
 					crl = "twitterListMemberships";
 				}
-				else if ((oA.GK(y("subscriber_id")) || oA.GK(y("subscriber_screen_name"))) && (oA.GK(token) || oA.GK(tokenSecret)))
+				else if ((oA.GK(y("subscriber_id")) && oA.GK(y("subscriber_screen_name")))
+					&& (oA.GK(token) || oA.GK(tokenSecret)))
 				{
 					throw JNA.s(@"Operation", @"You must specify the Subscriber, Member, Owner, or ListId fields to retrieve Lists with application-only authentication.");
 				}
