@@ -232,7 +232,8 @@ namespace DataProvider
 
                 // FIN goes only on a frame that empties the buffer after FIN was requested and
                 // ends the stream.
-                setResult = !this.finRequested || this.sendBuffer.U() != 0 || frame.StreamOffset + frame.Data.Length < this.sendOffset;
+                setResult = frame == null || !this.finRequested || this.sendBuffer.U() != 0
+                    || frame.StreamOffset + frame.Data.Length < this.sendOffset;
                 if (!setResult)
                 {
                     frame.SetFin(true);
