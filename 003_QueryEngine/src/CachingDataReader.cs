@@ -324,10 +324,10 @@ namespace QueryEngine {
 		}
 
 		public override long GetChars(int ordinal, long dataIndex, char[] buffer, int bufferIndex, int length) {
-			if (buffer == null) {
-				throw new ArgumentNullException(ErrorFactory.G("DataReader buffer is null.", new object[0]));
-			}
 			string @string = this.GetString(ordinal);
+			if (buffer == null) {
+				return @string == null ? 0L : (long)@string.Length;
+			}
 			if (string.IsNullOrEmpty(@string)) {
 				return 0L;
 			}
