@@ -796,11 +796,11 @@ namespace QueryEngine
 
         public override long GetChars (int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
         {
+            string value = this.GetString(ordinal);
             if(buffer == null)
             {
-                throw new ArgumentNullException (ErrorFactory2.FormatMessage ("DataReader buffer is null.", new object[0]));
+                return value == null ? 0 : value.Length;
             }
-            string value = this.GetString(ordinal);
             
             if (string.IsNullOrEmpty(value))
             {
