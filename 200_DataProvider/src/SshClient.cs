@@ -2217,7 +2217,12 @@ namespace DataProvider
         String caKeyType = caReader.ReadString();
         byte[] caExponent = caReader.ReadBlock(), caModulus = caReader.ReadBlock();
         long now = StringHelper.d();
-        if ((ulong)now < (ulong)validAfter || (ulong)now > (ulong)validBefore)
+        if (certType != 2 || !CertificateHasPrincipal(principals, base.GetRemoteIdentity()))
+        {
+          LogInfo("The server host key certificate is not a host certificate for this host.");
+          SystemUtils.SyncSet(result, "Result", "False");
+        }
+        else if ((ulong)now < (ulong)validAfter || (ulong)now > (ulong)validBefore)
         {
           LogInfo("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
           SystemUtils.SyncSet(result, "Result", "False");
@@ -2258,6 +2263,19 @@ namespace DataProvider
         SystemUtils.SyncSet(result, "Result", "False");
       }
       return result;
+    }
+
+    private bool CertificateHasPrincipal(byte[] principals, String host)
+    {
+      if (principals == null || principals.Length == 0)
+        return true;
+      PacketBuffer reader = new PacketBuffer(principals);
+      while (reader.GetPosition() < principals.Length)
+      {
+        if (StringHelper.sj(reader.ReadString(), host))
+          return true;
+      }
+      return false;
     }
 
     private bool ProcessKeyExchangeMessage(PacketBuffer packet)
