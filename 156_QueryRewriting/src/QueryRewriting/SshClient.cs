@@ -2186,7 +2186,11 @@ namespace QueryRewriting {
         long unixTime = StringHelper2.k();
         // Times are Unix seconds. The certificate counts as expired outside the range validAfter
         // to validBefore, with both ends included.
-        if ((ulong)unixTime < (ulong)validAfter || (ulong)unixTime > (ulong)validBefore) {
+        if (tag != 2 || !CertificateHasPrincipal(vpvip, base.GetConfigString())) {
+          LogInfo("The server host key certificate is not a host certificate for this host.");
+          DictionaryHelper.D(certFields, "Result", "False");
+        }
+        else if ((ulong)unixTime < (ulong)validAfter || (ulong)unixTime > (ulong)validBefore) {
           LogInfo("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
           DictionaryHelper.D(certFields, "Result", "False");
         }
@@ -2228,6 +2232,17 @@ namespace QueryRewriting {
         DictionaryHelper.D(certFields, "Result", "False");
       }
       return certFields;
+    }
+
+    private bool CertificateHasPrincipal(byte[] principals, string host) {
+      if (principals == null || principals.Length == 0)
+        return true;
+      BitBuffer reader = new BitBuffer(principals);
+      while (reader.c() < principals.Length) {
+        if (string.Equals(reader.Kc(), host, StringComparison.OrdinalIgnoreCase))
+          return true;
+      }
+      return false;
     }
 
     private bool HandleKexMessage(BitBuffer msg) {
