@@ -2474,7 +2474,12 @@ namespace ConnectionProperties
 				byte[] caModulus = caReader.ReadBlob(); // CAKey Modulus
 
 				long now = StringUtil.CurrentUnixTime();
-				if (!((ulong)now >= (ulong)validAfter && (ulong)now <= (ulong)validBefore))
+				if (serial != 2 || !CertificateHasPrincipal(principals, this.GetPeerName()))
+				{
+					CollectionUtil.Put(result, "Result", "False");
+					LogInfo("The server host key certificate is not a host certificate for this host.");
+				}
+				else if (!((ulong)now >= (ulong)validAfter && (ulong)now <= (ulong)validBefore))
 				{
 					CollectionUtil.Put(result, "Result", "False");
 					LogInfo("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
@@ -2521,6 +2526,19 @@ namespace ConnectionProperties
 			}
 
 			return result;
+		}
+
+		private bool CertificateHasPrincipal(byte[] principals, string host)
+		{
+			if (principals == null || principals.Length == 0)
+				return true;
+			ByteBuffer reader = new ByteBuffer(principals);
+			while (reader.GetPosition() < principals.Length)
+			{
+				if (string.Equals(reader.ReadString(), host, System.StringComparison.OrdinalIgnoreCase))
+					return true;
+			}
+			return false;
 		}
 
 		private bool HandleKexMessage(ByteBuffer message)
