@@ -2885,9 +2885,9 @@ namespace ConnectionProperties {
 				exponent = packet.R();
 				modulus = packet.R();
 				packet.tx(8);
-				packet.H();
+				int certType = packet.H();
 				packet.w();
-				packet.R();
+				byte[] principals = packet.R();
 				validAfter = packet.c();
 				validBefore = packet.c();
 				packet.R();
@@ -2902,7 +2902,12 @@ namespace ConnectionProperties {
 				now = StringUtil.P();
 				// A certificate outside its validity window is marked invalid, and its signature
 				// is not checked.
-				if ((ulong)now < (ulong)validAfter || (ulong)now > (ulong)validBefore)
+				if (certType != 2 || !CertificateHasPrincipal(principals, GetBanner()))
+				{
+					LogInfo("The server host key certificate is not a host certificate for this host.");
+					SystemUtil.SyncSet(result, "Result", "False");
+				}
+				else if ((ulong)now < (ulong)validAfter || (ulong)now > (ulong)validBefore)
 				{
 					LogInfo("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
 					SystemUtil.SyncSet(result, "Result", "False");
@@ -2954,6 +2959,19 @@ namespace ConnectionProperties {
 			}
 			
 			return result;
+		}
+
+		private bool CertificateHasPrincipal(byte[] principals, string host)
+		{
+			if (principals == null || principals.Length == 0)
+				return true;
+			SshPacket reader = new SshPacket(principals);
+			while (reader.D() < principals.Length)
+			{
+				if (string.Equals(reader.w(), host, System.StringComparison.OrdinalIgnoreCase))
+					return true;
+			}
+			return false;
 		}
 
 		private bool ProcessKexMessage(SshPacket packet)
