@@ -285,11 +285,11 @@ namespace QueryEngine
 				}
 				if (direction == 2)
 				{
-					filter.Append("foreign_keys.table_schema=@table_schema");
+					filter.Append("primary_keys.table_schema=@table_schema");
 				}
 				else
 				{
-					filter.Append("primary_keys.table_schema=@table_schema");
+					filter.Append("foreign_keys.table_schema=@table_schema");
 				}
 				parameters.Add(new DataValue("table_schema", (object)schema));
 			}
@@ -397,9 +397,16 @@ namespace QueryEngine
 				sql.Append(" ON sv.schema_name = pk.table_schema ");
 				sql.Append(filter.ToString());
 				reader = this.ExecuteSimpleQuery(sql.ToString(), parameters);
-				while (reader.Read())
+				try
 				{
-					keyColumns.Add(reader.GetString("column_name"));
+					while (reader.Read())
+					{
+						keyColumns.Add(reader.GetString("column_name"));
+					}
+				}
+				finally
+				{
+					reader.Dispose();
 				}
 				result = keyColumns;
 			}
