@@ -147,10 +147,11 @@ namespace TorreDex
                 if (OdbcConfig.SQL_DRIVER_NAME.Equals(driverName, StringComparison.InvariantCultureIgnoreCase))
                 {
                     OdbcInstaller.SQLRemoveDSNFromIni(ReadAttr(attributes, "DSN"));
+                    return true;
                 }
             }
 
-            // A cancelled dialog, a remove, or an unknown request code all end here with false.
+            // A cancelled dialog or an unknown request code ends here with false.
             return false;
         }
 
@@ -211,7 +212,7 @@ namespace TorreDex
                     string[] attrs = attributes.Split(new char[] { '\0' });
                     foreach (string attr in attrs)
                     {
-                        string[] oneAttr = attr.Split(new char[] { '=' });
+                        string[] oneAttr = attr.Split(new char[] { '=' }, 2);
                         if (null != oneAttr && oneAttr.Length == 2)
                         {
                             string key = oneAttr[0];
