@@ -71,7 +71,7 @@ namespace AmazonSimpleDbProvider
 			tmpOut.le("<rsb:info                     desc='Executes a stored procedure.'>");
 			tmpOut.le("<input name='*'               desc='Inputs may vary for various operations.' />");
 			tmpOut.le("<output name='domain'         desc='The name of the domain.' />");
-			tmpOut.le("<output name='nexttoken'      desc='The next token for the list of domains. Returned only in the last item if the number of domains exceeds 'maxdomains'. Can be passed into subsequents calls to 'amazonDbListDomains' to retrieve more results.' />");
+			tmpOut.le("<output name='nexttoken'      desc='The next token for the list of domains. Returned only in the last item if the number of domains exceeds \"maxdomains\". Can be passed into subsequents calls to \"amazonDbListDomains\" to retrieve more results.' />");
 			tmpOut.le("</rsb:info>");
 			return tmpOut.ToString();
 		}
