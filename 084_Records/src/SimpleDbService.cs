@@ -170,7 +170,7 @@ namespace Records
         
         /// <summary>
         /// nextToken is sent if set and replaced by the token in the response, so repeated calls
-        /// move through the pages. A response without a token leaves the old one in place.
+        /// move through the pages. A response without a token clears it.
         /// </summary>
         public int ListDomains()
         {
@@ -186,6 +186,7 @@ namespace Records
             maxText.L(this.maxDomains);
             this.ain.R("MaxNumberOfDomains",maxText.L());
             this.M();
+            this.nextToken.I();
             this.p.y("/ListDomainsResponse/ListDomainsResult");
             TextBuffer path = new TextBuffer();
             // Results from an earlier call are dropped before this page is read.
@@ -472,6 +473,7 @@ namespace Records
                 this.ain.R("NextToken",this.nextToken.L());
             }
             this.M();
+            this.nextToken.I();
             TextBuffer path = new TextBuffer();
             this.p.y("/SelectResponse/SelectResult");
             int count = this.p.oN();
