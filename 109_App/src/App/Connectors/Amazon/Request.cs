@@ -361,6 +361,7 @@ namespace App.Connectors.Amazon
 			maxDomains.O(maxNumberOfDomains);
 			akb.y("MaxNumberOfDomains", maxDomains.M());
 			D();
+			nextToken.q();
 			ajv.hM("/ListDomainsResponse/ListDomainsResult");
 			TextBuffer path = new TextBuffer();
 			AllocateDomainNames(0);
@@ -604,6 +605,7 @@ namespace App.Connectors.Amazon
 				akb.y("NextToken", nextToken.M());
 			}
 			D();
+			nextToken.q();
 			TextBuffer path = new TextBuffer();
 			ajv.hM("/SelectResponse/SelectResult");
 			int count = ajv.oK();
