@@ -1350,9 +1350,9 @@ namespace QueryRewriting
 							path = ".";
 						}
 						
-						if (!(remotePath == null || remotePath.Length <= 0 || path.Equals(".")))
+						if (!(remotePath == null || remotePath.Length <= 0))
 						{
-							path = PacketFactory.L(allowBackslash, remotePath, path);
+							path = path.Equals(".") ? remotePath : PacketFactory.L(allowBackslash, remotePath, path);
 						}
 						
 						if (Cv() && resolveRemotePath)
@@ -2652,8 +2652,8 @@ namespace QueryRewriting
 				}
 				finally
 				{
-					CheckInterrupt();
 					CloseTransfers(transfers);
+					CheckInterrupt();
 				}
 			}
 		}
@@ -3441,8 +3441,8 @@ namespace QueryRewriting
 				}
 				finally
 				{
-					CheckInterrupt();
 					CloseTransfers(transfers);
+					CheckInterrupt();
 				}
 			}
 		}
