@@ -1689,10 +1689,10 @@ namespace fendavel
                             path = ".";
                         }
 
-                        disregard = remotePath == null || remotePath.Length <= 0 || path.Equals(".");
+                        disregard = remotePath == null || remotePath.Length <= 0;
                         if (!disregard)
                         {
-                            path = Gtl.T(allowBackslash, remotePath, path);
+                            path = path.Equals(".") ? remotePath : Gtl.T(allowBackslash, remotePath, path);
                         }
 
                         disregard = !tA() || !useRealPath;
@@ -3186,8 +3186,8 @@ namespace fendavel
                 }
                 finally
                 {
-                    CheckInterrupted();
                     CloseTransfers(transfers);
+                    CheckInterrupted();
                 }
             }
         }
@@ -4065,8 +4065,8 @@ namespace fendavel
                 }
                 finally
                 {
-                    CheckInterrupted();
                     CloseTransfers(transfers);
+                    CheckInterrupted();
                 }
             }
         }
