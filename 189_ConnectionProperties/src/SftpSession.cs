@@ -1338,9 +1338,10 @@ namespace ConnectionProperties
                             {
                                 str = ".";
                             }
-                            if (((this.remotePath != null) && (this.remotePath.Length > 0)) && !str.Equals("."))
+                            if ((this.remotePath != null) && (this.remotePath.Length > 0))
                             {
-                                str = DateFormatter.y(this.allowBackslashInName, this.remotePath, str);
+                                str = str.Equals(".") ? this.remotePath
+                                    : DateFormatter.y(this.allowBackslashInName, this.remotePath, str);
                             }
                             if (this.cq() && this.realPathEnabled)
                             {
@@ -2556,8 +2557,8 @@ namespace ConnectionProperties
                 }
                 finally
                 {
-                    this.CheckInterrupted();
                     this.CloseTransfers(list);
+                    this.CheckInterrupted();
                 }
             }
         }
@@ -3282,8 +3283,8 @@ namespace ConnectionProperties
                 }
                 finally
                 {
-                    this.CheckInterrupted();
                     this.CloseTransfers(list);
+                    this.CheckInterrupted();
                 }
             }
         }
