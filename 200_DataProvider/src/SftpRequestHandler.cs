@@ -1149,14 +1149,14 @@ namespace DataProvider {
 			} else if (target == null) {
 				DenyOutsideHome(requestedTarget, status);
 			} else {
+				NotifyRename(GetHostKeyList(), GetAuthMessage(), source, target, flags, true, status);
+				if (status[0] != 0) {
+					return;
+				}
 				if (GetEncryptionList()) {
 					try {
 						string localSource = GetRootedPath(source);
 						string localTarget = GetRootedPath(target);
-						NotifyRename(GetHostKeyList(), GetAuthMessage(), localSource, localTarget, flags, true, status);
-						if (status[0] != 0) {
-							return;
-						}
 						FileHandle sourceFile = new FileHandle(localSource);
 						if (!sourceFile.RenameTo(new FileHandle(localTarget))) {
 							status[0] = 4;
