@@ -1437,14 +1437,14 @@ internal sealed class SftpSession : SshServerConnection, ISftpHandler {
 			if (newPath == null) {
 				RejectOutsideHome(requestedNew, status);
 			} else {
+				NotifyFileTransfer(GetConnectionId(), GetMacAlgorithms(), oldPath, newPath, flags, true, status);
+				if (status[0] != 0) {
+					return;
+				}
 				if (GetSignatureAlgorithms()) {
 					try {
 						string localOld = ResolveFullPath(oldPath);
 						string localNew = ResolveFullPath(newPath);
-						NotifyFileTransfer(GetConnectionId(), GetMacAlgorithms(), localOld, localNew, flags, true, status);
-						if (status[0] != 0) {
-							return;
-						}
 						FilePath file = new FilePath(localOld);
 						if (!file.E(new FilePath(localNew))) {
 							status[0] = 4;
