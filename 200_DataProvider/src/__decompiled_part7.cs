@@ -1081,7 +1081,7 @@ namespace DataProvider
 				return Key.GetPublicKey();
 			}
 			// Certificates are searched only when no key was loaded; with no match
-			// found.Certificate throws.
+			// null is returned.
 			CertificateEntry found = null;
 			for (int num = 0; num < Certificates.Count; num++)
 			{
@@ -1103,7 +1103,7 @@ namespace DataProvider
 					found = entry;
 				}
 			}
-			return GetPublicKeyFromCert(found.Certificate);
+			return (found != null) ? GetPublicKeyFromCert(found.Certificate) : null;
 		}
 
 		protected internal KeyIdentity GetPublicKeyFromCert(ExtendedCertificateOrCertificate cert)
