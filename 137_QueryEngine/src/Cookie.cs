@@ -30,7 +30,8 @@ namespace QueryEngine
                 string scl = ParameterPair.GetValueByName(eml, "expires");
                 string s2 = ParameterPair.GetValueByName(eml, "domain");
                 string sip = ParameterPair.GetValueByName(eml, "path");
-                bool sky = ParameterPair.HasName(eml, "secure");
+                bool sky = ParameterPair.HasName(eml, "secure") || Array.Exists(elb.Split(';'),
+                    s => string.Equals(s.Trim(), "secure", StringComparison.OrdinalIgnoreCase));
                 // Parsed cookies are never session cookies.
                 return new Cookie(s7, s5, scl, s2, sip, sky, false);
             }
