@@ -555,7 +555,8 @@ namespace Archiving {
                 string cookieExpires = CookieParser.GetCookieValue(parts, "expires");
                 string cookieDomain = CookieParser.GetCookieValue(parts, "domain");
                 string cookiePath = CookieParser.GetCookieValue(parts, "path");
-                bool cookieSecure = CookieParser.HasCookie(parts, "secure");
+                bool cookieSecure = CookieParser.HasCookie(parts, "secure") || Array.Exists(header.Split(';'),
+                    s => string.Equals(s.Trim(), "secure", StringComparison.OrdinalIgnoreCase));
                 // initializing a Cookie instance
                 cookie = new Cookie(cookieName, cookieValue, cookieExpires, cookieDomain, cookiePath, cookieSecure, false);
             }
