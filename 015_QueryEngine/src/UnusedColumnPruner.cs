@@ -128,7 +128,7 @@ namespace QueryEngine
             }
 
             // DISTINCT is also redundant when every GROUP BY term matches a select-list item by
-            // name. Non-node terms count as covered.
+            // name. A non-node term is not in the select list, so DISTINCT stays.
             switch (group.F() && group.Pw().H() > 0)
             {
                 case true:
@@ -142,8 +142,7 @@ namespace QueryEngine
                             var term = termEnumerator.Current;
                             if (!(term is INode))
                             {
-                                covered += 1;
-                                continue;
+                                break;
                             }
 
                             var found = false;
