@@ -440,14 +440,13 @@ namespace QueryEngine {
 					}
 
 					// DISTINCT is also dropped when every GROUP BY item matches a select-list
-					// alias. Non-Expression items count as covered. The first item that is not
+					// alias. A non-Expression item keeps DISTINCT. The first item that is not
 					// matched stops the scan.
 					if (statement.IsDistinct() && (statement.GetGroupBy().GetCount() > 0)) {
 						var coveredCount = 0;
 						foreach (var item in statement.GetGroupBy()) {
 							if (!(item is Expression)) {
-								coveredCount += 1;
-								continue;
+								break;
 							}
 
 							bool found = false;
