@@ -681,7 +681,7 @@ namespace ks230A
                 query.t(false);
 
             // When every grouped column also appears in the select list, grouping already makes
-            // rows distinct, so DISTINCT is dropped. Non-column groupings count as covered.
+            // rows distinct, so DISTINCT is dropped. A non-column grouping keeps DISTINCT.
             if (query.b() && query.TA().y() > 0)
             {
                 covered = 0;
@@ -689,8 +689,7 @@ namespace ks230A
                 {
                     if (!(item is Por))
                     {
-                        covered++;
-                        continue;
+                        break;
                     }
 
                     found = false;
