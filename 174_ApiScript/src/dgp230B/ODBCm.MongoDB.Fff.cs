@@ -462,10 +462,9 @@ namespace dgp230B {
 				try {
 					while ( groupItems.MoveNext() ) {
 						PTX groupItem = groupItems.get_Current();
-						// Grouping items that are not columns count as covered.
+						// A grouping item that is not a column keeps DISTINCT.
 						if ( !( groupItem is PTG ) ) {
-							selectedCount++;
-							continue;
+							break;
 						}
 						bool found = false;
 						PTG groupColumn = (PTG)groupItem;
