@@ -117,7 +117,7 @@ namespace DataProvider
             Expression groupItem;
 
             // Second test: DISTINCT is redundant when every GROUP BY item also appears by label in
-            // the select list. Items that are not SqlNode count as covered.
+            // the select list. An item that is not SqlNode keeps DISTINCT.
             if (table.IsDistinct() && 0 < table.GetGroupBy().GetCount())
             {
                 int coveredCount = 0;
@@ -126,8 +126,7 @@ namespace DataProvider
                 {
                     if (!(item is SqlNode))
                     {
-                        coveredCount++;
-                        continue;
+                        break;
                     }
 
                     bool found = false;
