@@ -50,9 +50,8 @@ namespace DataProvider
                 }
                 int num = Source.U(buffer, offset, count);
                 if (num > 0) {
-                    // Advances by the requested count, not by num. A short read therefore moves
-                    // Position2 past bytes that were never returned.
-                    Position2 += count;
+                    // Advances by the number of bytes actually returned.
+                    Position2 += num;
                 }
                 return num;
             } catch (IOException innerException) {
@@ -97,34 +96,33 @@ namespace DataProvider
             }
         }
         /// <summary>
-        /// Get and set work on the absolute source offset, while Length is relative. So Position
-        /// equals Length only when StartPosition is zero.
+        /// Get and set work relative to StartPosition, like Length. So Position equals Length at
+        /// the end of the segment.
         /// </summary>
         public override long Position {
             get {
-                long position = Position2;
+                long position = Position2 - StartPosition;
                 return position;
             }
             set {
-                Position2 = value;
+                Position2 = StartPosition + value;
             }
         }
         public override long Seek(long offset, SeekOrigin origin) {
             switch (origin) {
                 case SeekOrigin.Begin:
-                    Position2 = offset;
+                    Position2 = StartPosition + offset;
                     break;
                 case SeekOrigin.Current:
                     Position2 = Position2 + offset;
                     break;
                 case SeekOrigin.End:
                     // SeekOrigin.End is relative to the absolute EndPosition. Begin takes offset
-                    // as an absolute value, not as one relative to StartPosition, and no bounds
-                    // check applies.
+                    // as one relative to StartPosition, and no bounds check applies.
                     Position2 = EndPosition + offset;
                     break;
             }
-            long position = Position2;
+            long position = Position2 - StartPosition;
             return position;
         }
         public override void SetLength(long value) {
