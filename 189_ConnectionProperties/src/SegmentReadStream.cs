@@ -3,7 +3,7 @@ using System;
 namespace ConnectionProperties
 {
     /// <summary>
-    /// Read-only view of the range [start, end) of an ArchiveStream; Position holds an absolute
+    /// Read-only view of the range [start, end) of an ArchiveStream; position holds an absolute
     /// archive offset, not one relative to start.
     /// </summary>
     internal sealed class SegmentReadStream : System.IO.Stream, CoderInfo
@@ -63,9 +63,8 @@ namespace ConnectionProperties
                 int n = source.o(buf, ofs, len);
                 if (n > 0)
                 {
-                    // Advances by the requested len, not by n, so a short read from the source
-                    // leaves position ahead of the bytes actually returned.
-                    this.position = position + len;
+                    // Advances by the n bytes actually returned.
+                    this.position = position + n;
                 }
                 return n;
             }
@@ -134,11 +133,11 @@ namespace ConnectionProperties
         {
             get
             {
-                return this.position;
+                return this.position - this.start;
             }
             set
             {
-                this.position = value;
+                this.position = this.start + value;
             }
         }
         public override long Seek(long offset, System.IO.SeekOrigin origin)
@@ -147,7 +146,7 @@ namespace ConnectionProperties
             {
                 case System.IO.SeekOrigin.Begin:
                     {
-                        this.position = offset;
+                        this.position = this.start + offset;
                         break;
                     }
                 case System.IO.SeekOrigin.Current:
@@ -163,7 +162,7 @@ namespace ConnectionProperties
                         break;
                     }
             }
-            long s = this.position;
+            long s = this.position - this.start;
             return s;
         }
 
