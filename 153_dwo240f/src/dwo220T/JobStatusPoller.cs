@@ -25,6 +25,7 @@ namespace dwo220T {
 			
 			if (Wv.wq(status, "async_job_id") && !Wv.gm(jobId)) {
 				for (int i = 0; i < 20; i++) {
+					System.Threading.Thread.Sleep(1000);
 					body = new Pkl();
 					body.hA("{\"async_job_id\":\"").hA(jobId).hA("\"}");
 					q.dih.s(body.ToString());
