@@ -25,12 +25,12 @@ namespace dwo240f
 			r.ux(this);
             r.gP(result, "/json");
 
-			// An async reply starts polling, with at most 20 status checks and no delay between
-			// them.
+			// An async reply starts polling, with at most 20 status checks a second apart.
 			if (LA.NL(this.status, "async_job_id") && !LA.Gh(asyncJobId))
 			{
 				for (int i = 0; (i < 20); i++)
 				{
+                    System.Threading.Thread.Sleep(1000);
                     json = new OD();
                     json.v("/json/async_job_id", asyncJobId, Wr<WP>.c);
 
