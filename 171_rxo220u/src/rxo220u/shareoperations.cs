@@ -23,10 +23,11 @@ namespace rxo220u
 
             if (pO.QN(sStatus, "async_job_id") && !pO.YF(sJobId))
             {
-                // Polls at most 20 times with no delay between attempts. If the job is not yet
+                // Polls at most 20 times, a second apart. If the job is not yet
                 // "complete", the last status seen is still reported.
                 for (int attempt = 0; attempt < 20; attempt++)
                 {
+                    System.Threading.Thread.Sleep(1000);
                     var body = new ckS();
                     body.Mg("{\"async_job_id\":\"").Mg(sJobId).Mg("\"}");
                     sf.dfl.f(body.ToString());
