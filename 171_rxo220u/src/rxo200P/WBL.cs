@@ -12,10 +12,11 @@ internal class WBL : WV {
         Wg parser = new Wg(context);
         parser.F((WV)this);
         parser.F(response, "/json");
-        // Polling is capped at 20 attempts with no delay; after that the last seen status is
+        // Polling is capped at 20 attempts a second apart; after that the last seen status is
         // reported even if not complete.
         if (LF.CY(status, "async_job_id") && !LF.Sk(asyncJobId)) {
             for (int attempt = 0; attempt < 20; attempt++) {
+                System.Threading.Thread.Sleep(1000);
                 iPT checkBody = new iPT();
                 checkBody.bz("{\"async_job_id\":\"").bz(asyncJobId).bz("\"}");
                 // The same request object is reused, so body and URL are replaced before each
