@@ -89,7 +89,9 @@ namespace EvdeFen.Ddo.DynamicsNA
 
         private void PrepareColumn(ColumnInfo column)
         {
-            if(Tools.IsEqual(column.TableName, "applyVendorEntries") && !Tools.IsEqual(column.ColumnName, "vendorPaymentId"))
+            if(Tools.IsEqual(column.TableName, "applyVendorEntries")
+                && !Tools.IsEqual(column.ColumnName, "vendorPaymentId")
+                && !Tools.StartsWith(column.RealName, "applyvendorentries_", false))
                 column.RealName = "applyvendorentries_" + column.RealName;
 
             if(Tools.StartsWith(column.EdmType, "NAV.ComplexTypes", true))
