@@ -148,8 +148,9 @@ namespace QueryEngine
 						// so the negation is dropped.
 						result = new LeafExpression(Comparison.L(), Comparison.u(), Comparison.M());
 						break;
-					// Other comparison kinds come back without the negation.
+					// Other comparison kinds stay wrapped in a negation.
 					default:
+						result = new ConditionWrapper(Comparison);
 						break;
 				}
 			}
