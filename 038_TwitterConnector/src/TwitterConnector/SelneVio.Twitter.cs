@@ -110,7 +110,8 @@ namespace TwitterConnector {
                 // A timeout ends the stream quietly and drops the cached connection. Any other
                 // connection error is rethrown.
                 if (StringUtil.bS(ex).ToLower().Contains("timeout")) {
-                    Connection2.CH();
+                    if (Connection2 != null)
+                        Connection2.CH();
                     Connection2 = null;
                 } else {
                     throw ex;
@@ -651,7 +652,9 @@ namespace TwitterConnector {
                             throw new ConnectionException("", DataException.h(ex));
                         }
                         filters.l(columnName, value);
-                    } else if (!supportEnhancedSql) {
+                    } else if (supportEnhancedSql) {
+                        pushedDown = false;
+                    } else {
                         throw new ConnectionException("TwitterAttributeBuilder", "The " + columnName + " column does not support the " + op + " operator unless the SupportEnhancedSql option is enabled.");
                     }
                 }
