@@ -72,7 +72,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    this.SetAutoCommit(autoCommit);
+                    this.CheckState(AccessMode.Read);
+                    this.parent.SetAutoCommit(autoCommit);
                 }
                 else
                     throw;
@@ -91,7 +92,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    this.BeginTransaction();
+                    this.CheckState(AccessMode.Read);
+                    this.parent.BeginTransaction();
                 }
                 else
                     throw;
@@ -110,7 +112,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    this.Commit();
+                    this.CheckState(AccessMode.Read);
+                    this.parent.Commit();
                 }
                 else
                     throw;
@@ -129,7 +132,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    this.Rollback();
+                    this.CheckState(AccessMode.Read);
+                    this.parent.Rollback();
                 }
                 else
                     throw;
@@ -148,7 +152,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return this.GetTransactionDepth();
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.GetTransactionDepth();
                 }
                 else
                     throw;
@@ -169,7 +174,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    this.SetTimeout(timeout);
+                    this.CheckState(AccessMode.Read);
+                    this.parent.SetTimeout(timeout);
                 }
                 else
                     throw;
@@ -210,7 +216,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return this.GetTables(catalog, schema, table, types);
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.GetTables(catalog, schema, table, types);
                 }
                 throw;
             }
@@ -229,7 +236,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return this.GetColumns(catalog, schema, table, column);
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.GetColumns(catalog, schema, table, column);
                 }
                 throw;
             }
@@ -268,7 +276,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return this.GetKeys(catalog, schema, table);
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.GetKeys(catalog, schema, table);
                 }
                 throw;
             }
@@ -287,7 +296,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return GetSequences(catalog, schema, table);
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.GetSequences(catalog, schema, table);
                 }
                 throw;
             }
@@ -306,7 +316,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return GetConstraints(catalog, schema, table);
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.GetConstraints(catalog, schema, table);
                 }
                 throw;
             }
@@ -325,7 +336,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return this.GetTriggers(catalog, schema, table);
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.GetTriggers(catalog, schema, table);
                 }
                 throw;
             }
@@ -344,7 +356,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return this.GetUniqueKeys(catalog, schema, table);
+                    this.CheckState(AccessMode.Read);
+                    return this.parent.GetUniqueKeys(catalog, schema, table);
                 }
                 throw;
             }
@@ -368,7 +381,10 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    return this.CreateTable(statement, parameters, maxRows);
+                    this.CheckState(AccessMode.Write);
+                    ResultSet retried = this.parent.CreateTable(statement, parameters, maxRows);
+                    retried.Accept(this);
+                    return retried;
                 }
                 throw;
             }
@@ -388,7 +404,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    this.Open();
+                    this.CheckState(AccessMode.Write);
+                    this.parent.Open();
                 }
                 else
                     throw;
@@ -410,7 +427,8 @@ namespace DataProvider {
                 if (StringUtil.CU(ex, typeof(WL)) && this.authProvider.SupportsAuthMethod(this.activeConnection))
                 {
                     this.activeConnection.SetConnectionProperty("credentialsexpiresin", "1");
-                    this.Initialize();
+                    this.RefreshIfNeeded();
+                    this.parent.Initialize();
                 }
                 else
                     throw;
