@@ -49,8 +49,8 @@ namespace DataProvider
 					int capturedColumnsIndex = columns.FindOrdinal("captured_column_list", null);
 
 					// Only the first row returned by the procedure is read, and mapping is cached
-					// only when that row exists. Otherwise nothing is cached, and the lookup at
-					// the end of the method returns whatever the cache holds for this key.
+					// only when that row exists. Otherwise nothing is cached, and the end of the
+					// method reports the feature disabled.
 					if (result.IsEmpty()) {
 						mapping.SetIsActive(true);
 
@@ -97,6 +97,9 @@ namespace DataProvider
 				}
 			}
 
+			if (!captureInfoCache.ContainsKey(key)) {
+				throw new DetailedException("SQLServerCDC", "The CDC feature is disabled");
+			}
 			return (TableMapping)captureInfoCache.Y(key);
 		}
 
@@ -152,9 +155,7 @@ namespace DataProvider
 							}
 							else
 							{
-								// The name is taken from q() even when the name check used l()
-								// because q() was null.
-								selectedColumns.Add(column.q());
+								selectedColumns.Add(name);
 							}
 						}
 					}
@@ -752,7 +753,7 @@ namespace DataProvider
 
 					ConnectionSettings5[] tableColumns = dataSource.GetColumns(tableName.GetCatalog(), tableName.GetSchema(), tableName.GetName(), null);
 					// Each explicitly named column is matched to table metadata by name. A name
-					// that matches nothing leaves a null slot here.
+					// that matches nothing is reported as an error.
 					ConnectionSettings5[] selected = new ConnectionSettings5[columns.GetCount()];
 
 					for (int i = 0; i < columns.GetCount(); i++)
@@ -770,6 +771,10 @@ namespace DataProvider
 								if (StringUtil.tA(k.GetPassword(), column.q())) {
 									selected[i] = k;
 								}
+							}
+							if (selected[i] == null) {
+								throw new DetailedException("SQLServerChangeTracking", "The `" + column.q()
+									+ "` column does not exist in the table " + tableName.GetQualifiedName() + ".");
 							}
 						}
 					}
@@ -825,7 +830,7 @@ namespace DataProvider
 			return flag;
 		}
 
-		public bool UsesCommitTime()
+		public virtual bool UsesCommitTime()
 		{
 			bool flag = false;
 
@@ -1081,6 +1086,13 @@ namespace DataProvider
 		{
 			trackHistory = history;
 			trackVersions = versions;
+		}
+
+		public override bool UsesCommitTime()
+		{
+			bool flag = true;
+
+			return flag;
 		}
 
 		public override ResultSet ReadChanges(EvdeFenStatement statement, TypedValueList parameters)
