@@ -63,6 +63,7 @@ namespace DataProvider
               }
               else
               {
+                cursor.ReleaseAll();
                 offset = offset + cursor.GetBufferedCount(); //compute base offset
                 cursor = new SliceCursor(builder, factory, commandBehavior, emitContext, offset, executeDirect, true);
               }
@@ -609,7 +610,8 @@ namespace DataProvider
           }
         }
 
-        this.exhausted = !(LoadRows(unique));
+        LoadRows(unique);
+        this.exhausted = true;
       }
 
       //proceed one query after previous one has finished
