@@ -114,6 +114,9 @@ namespace QueryEngine
 				case 14:
 					this.ActiveConnectionIdLimit = (int)reader.ReadSizedVarInt();
 					break;
+				case 15:
+					this.InitialSourceConnectionId = reader.ReadBytes((int)reader.ReadVarInt());
+					break;
 				default:
 					reader.ReadBytes((int)reader.ReadVarInt());
 					break;
