@@ -134,6 +134,9 @@ namespace dds240O {
 				case 14:
 					s = (int)reader.d();
 					break;
+				case 15:
+					gic = ReadValue(reader);
+					break;
 				default:
 					ReadValue(reader);
 					break;
