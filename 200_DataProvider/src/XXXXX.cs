@@ -427,9 +427,9 @@ namespace DataProvider {
 			this.RepeatElementPaths.AddAll(SubRepeatElementPaths);
 		}
 		public override void AttachTarget(Object target) {
-			// The guard tests IPageLoader but the target is cast to IOutputSink, so a target must
-			// implement both.
-			bool skip = target == null || !(target is IPageLoader);
+			// Only IOutputSink targets are attached; anything else, including null, leaves the
+			// writer without a sink.
+			bool skip = target == null || !(target is IOutputSink);
 			if (!skip) {
 				this.Writer.SetSink((IOutputSink) target);
 			}
