@@ -893,6 +893,12 @@ namespace Archiving
 
 			return num;
 		}
+
+		public override void Close()
+		{
+			source.Close();
+			base.Close();
+		}
 	}
 
 	/// <summary>
