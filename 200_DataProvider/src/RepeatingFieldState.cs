@@ -383,11 +383,10 @@ namespace DataProvider {
 
     /// <summary>
     /// Only the last repetition is removed; current_ steps back only when it was on it. At count 1
-    /// this leaves an empty list and a current_ of -1, and the constructor's rule of one entry no
-    /// longer holds.
+    /// nothing is removed, so the constructor's rule of one entry still holds.
     /// </summary>
     public void RemoveRepetition() {
-      if (repeatNum_ > 0) {
+      if (repeatNum_ > 1) {
         sfields_.RemoveAtIndex(sfields_.Count - 1);
         values_.RemoveAt(values_.Count - 1);
         /* update count */
