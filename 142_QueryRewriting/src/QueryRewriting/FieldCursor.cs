@@ -471,10 +471,8 @@ namespace QueryRewriting
 		public void RemoveRepetition()
 		{
 			// Drops the last repetition and moves the current index back by one only when it
-			// pointed at the dropped repetition. With a single repetition, repeatCount becomes 0 and
-			// currentIndex becomes -1, so calls that go through CurrentIndex() will index outside
-			// the lists until a repetition is added.
-			if(repeatCount>0)
+			// pointed at the dropped repetition. A single repetition is kept.
+			if(repeatCount>1)
 			{
 				groups.Jd(groups.Count-1);
 				values.RemoveAt(values.Count-1);
