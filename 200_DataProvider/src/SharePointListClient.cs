@@ -896,9 +896,6 @@ namespace DataProvider {
 					resolved.SetText(targetLibrary);
 				}
 				newUrl.SetText(resolved.GetText());
-				// After this line the cached library path points at the target library, so later
-				// operations on this client use the target rather than the current library.
-				libraryPath = resolved;
 			}
 			EscapeBrackets(targetName, escapedTarget);
 			newUrl.Append("/");
