@@ -884,7 +884,6 @@ namespace SharePointConnector
                     resolved.M(targetLibrary);
                 }
                 newUrl.M(resolved.t());
-                libraryUrl = resolved;
             }
             EscapeBrackets(newName, escapedTarget);
             newUrl.p("/");
