@@ -310,11 +310,12 @@ namespace ConnectionProperties
                     }
                     offset = position;
                 }
-                fState = 4;
+                fOpcode = fPayloadLength == 0L ? 8 : fOpcode;
+                fState = fOpcode == 8 ? 6 : 4;
             }
             if (fState == 4)
             {
-                if (fPayloadLength > 0L)
+                if (!fFin)
                 {
                     if (data.Length - offset < fPayloadLength)
                     {
