@@ -351,11 +351,12 @@ flag=IsBitSet(value, 7);
 } while (flag);
 offset = position;
 }
-state = 4;
+opcode = this.payloadLength == 0L ? 8 : opcode;
+state = opcode == 8 ? 6 : 4;
 }
 flag=!(state == 4);
 if(!flag){
-flag=this.payloadLength > 0L;
+flag=!isFinal;
 if(!flag){
 // <summary>Buffer user data until the end marker</summary>
 buffer = new ResultBuffer();
