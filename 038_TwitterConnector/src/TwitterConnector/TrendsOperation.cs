@@ -117,13 +117,13 @@ namespace TwitterConnector
                 {
                     counter += 1;
                     response.AI("id", response.BJ().BH("date") + " | " + counter);
-                    context.AI("search_terms", response.BJ().BH("query"));
-                    context.AI("topic", response.BJ().BH("name"));
-                    context.AI("country", country);
-                    context.AI("countryCode", countryCode);
-                    context.AI("latitude", latitude);
-                    context.AI("longitude", longitude);
-                    context.AI("woeid", woeid);
+                    response.AI("search_terms", response.BJ().BH("query"));
+                    response.AI("topic", response.BJ().BH("name"));
+                    response.AI("country", country);
+                    response.AI("countryCode", countryCode);
+                    response.AI("latitude", latitude);
+                    response.AI("longitude", longitude);
+                    response.AI("woeid", woeid);
                     response.Bo();
                 }
             }
