@@ -609,7 +609,9 @@ namespace App.Drivers
 				{
 					OperationName = "twitterListMemberships";
 				}
-				else if ((ApiHelpers.bK(request.dH("subscriber_id")) || ApiHelpers.bK(request.dH("subscriber_screen_name"))) && (ApiHelpers.bK(accessToken) || ApiHelpers.bK(accessTokenSecret)))
+				else if ((ApiHelpers.bK(request.dH("subscriber_id"))
+					&& ApiHelpers.bK(request.dH("subscriber_screen_name")))
+					&& (ApiHelpers.bK(accessToken) || ApiHelpers.bK(accessTokenSecret)))
 				{
 					// Error only if user authentication is not available.
 					throw ErrorHelper.F("Operation", "You must specify the Subscriber, Member, Owner, or ListId fields to retrieve Lists with application-only authentication.", new object[0]);
