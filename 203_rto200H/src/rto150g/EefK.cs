@@ -477,7 +477,8 @@ namespace rto150g {
                     this.OperationName = "twitterListShow";
                 } else if (!EKj.yU(context.Er("member_id")) || !EKj.yU(context.Er("member_screen_name"))) {
                     this.OperationName = "twitterListMemberships";
-                } else if ((EKj.yU(context.Er("subscriber_id")) || EKj.yU(context.Er("subscriber_screen_name"))) && (EKj.yU(accessToken) || EKj.yU(accessTokenSecret))) {
+                } else if ((EKj.yU(context.Er("subscriber_id")) && EKj.yU(context.Er("subscriber_screen_name")))
+                        && (EKj.yU(accessToken) || EKj.yU(accessTokenSecret))) {
                     throw EBA.B("Operation", "You must specify the Subscriber, Member, Owner, or ListId fields to retrieve Lists with application-only authentication.", new Object[0]);
                 }
             } else if (operation.Equals("twitterUserFollowers") || (operation.Equals("twitterUserFollowing") || operation.Equals("twitterUserFollow"))) {
