@@ -584,7 +584,7 @@ namespace DataProvider
 			bool flag = this.close;
 			if (flag)
 			{
-				body.U("/json/close", StringUtil.vI(this.close), JsonFieldNames<JsonNode>.u);
+				body.U("/json/close", StringUtil.vI(this.close).ToLower(), JsonFieldNames<JsonNode>.u);
 			}
 			request.SetHeader("Dropbox-API-Arg", body.ToString());
 			HttpRequest httpRequest = new HttpRequest(request);
@@ -705,7 +705,7 @@ namespace DataProvider
 				else
 				{
 					body.U("/json/path", path, JsonFieldNames<JsonNode>.ags);
-					body.U("/json/recursive", StringUtil.vI(recursive), JsonFieldNames<JsonNode>.u);
+					body.U("/json/recursive", StringUtil.vI(recursive).ToLower(), JsonFieldNames<JsonNode>.u);
 				}
 				request.SetUrl(text);
 				JsonStream stream = new JsonStream(settings.bq());
