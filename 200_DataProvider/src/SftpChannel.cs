@@ -1920,6 +1920,7 @@ internal sealed class SftpChannel: SessionChannel {
 			        request.PopPending();
 			        request.DequeueItem();
 			        if(request.Options != null) { // try querying the available space instead
+				        request.Options = null;
 				        request.Mode = 3;
 				        goto case 3;
 			        }
@@ -2146,7 +2147,8 @@ internal sealed class SftpChannel: SessionChannel {
                                 {
                                     output.Write(data);
                                 }
-							} catch(System.IO.IOException) {
+							} catch(System.IO.IOException error) {
+								throw new ArchiveException(304, "Cannot write LocalFile: " + ArchiveException.A(error));
 							}
 						}
 						int percent = request.SeekCounter == 0 ? -1 : (int) ((double) request.Window / (double) request.SeekCounter * 100);
@@ -2351,7 +2353,8 @@ internal sealed class SftpChannel: SessionChannel {
 							request.PushPending(id);
 							request.WriteCounter += count;
 							request.ErrorCounter += count;
-						} catch(System.IO.IOException) {
+						} catch(System.IO.IOException error) {
+							throw new ArchiveException(305, "Cannot read LocalFile: " + ArchiveException.A(error));
 						}
 					}
 					request.Mode = 6;
