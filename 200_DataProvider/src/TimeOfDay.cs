@@ -454,6 +454,10 @@ namespace DataProvider
 							pos.State = FieldFraction;
 						else if (ch == ':')
 							pos.State = FieldSeconds;
+						else if (isZoneStart(ch))
+							pos.State = FieldZone;
+						else if (isMeridiemStart(ch))
+							pos.State = FieldMeridiem;
 						else if (ch != '\0')
 							throw genTimeFormatException(input);
 						break;
