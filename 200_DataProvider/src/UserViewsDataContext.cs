@@ -171,10 +171,12 @@ namespace DataProvider
                             UserViewHandler s = handlers.GetAt(q);
                             string[] u = s.GetObjectNames(UserViewHandler.ViewType);
                             bool v = database.GetBatchInfo().Qt();
+                            string x = n;
+                            string y = p;
                             if (v)
                             {
-                                n = StringUtil.vM(n);
-                                p = StringUtil.vM(p);
+                                x = StringUtil.vM(n);
+                                y = StringUtil.vM(p);
                             }
                             foreach (string w in u)
                             {
@@ -185,7 +187,7 @@ namespace DataProvider
                                     {
                                         z = StringUtil.vM(z);
                                     }
-                                    l.r(new ColumnKey(n, p, z, "VIEW", null, null, false, null));
+                                    l.r(new ColumnKey(x, y, z, "VIEW", null, null, false, null));
                                 }
                             }
                         }
