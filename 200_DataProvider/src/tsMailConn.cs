@@ -479,6 +479,8 @@ namespace DataProvider
 			string host = "";
 			int n5 = 65535;
 			bool found = false;
+			lock (P)
+			{
 			for (int i = 0; i < n2; i++)
 			{
 				TextBuilder2 ukn2 = new TextBuilder2();
@@ -525,6 +527,7 @@ namespace DataProvider
 			{
 				ReportResult(n, ukn.d(), "", 0, 0, 100, resultText, b);
 			}
+			}
 		}
 		
 		public virtual int GetPreambleLength()
@@ -549,7 +552,11 @@ namespace DataProvider
 		
 		public override void ReportError(int code, string description)
 		{
-			pendingId = 0;
+			lock (P)
+			{
+				pendingId = 0;
+				SystemUtils.PulseAll(P);
+			}
 			if (callback != null)
 			{
 				callback.K(code, description);
