@@ -480,6 +480,8 @@ namespace ConnectionProperties
 					string bestServer = "";
 					int bestPreference = 65535;
 					bool found = false;
+					lock (SyncRoot)
+					{
 					for (i = 0; i < answerCount; i++)
 					{
 						TextBuilder owner = new TextBuilder();
@@ -525,6 +527,7 @@ namespace ConnectionProperties
 					{
 						NotifyResult(id, question.GetText(), "", 0, 0, 100, status, moreData);
 					}
+					}
 				}
 			}
 		}
@@ -552,8 +555,12 @@ namespace ConnectionProperties
 
 		public override void ReportError(int code, string description)
 		{
-			// Clearing pendingId ends the Query wait loop on its next check.
-			pendingId = 0;
+			// Clearing pendingId and pulsing ends the Query wait loop at once.
+			lock (SyncRoot)
+			{
+				pendingId = 0;
+				SystemUtil.PulseAll(SyncRoot);
+			}
 			if (resolverSink != null)
 			{
 				resolverSink.OnResolveError(code, description);
