@@ -29,7 +29,7 @@ namespace rxo220u
 			if (this.isLast)
 			{
 				// close is sent only on the last chunk, since no further appends may follow it.
-				body.f("/json/close", pO.Wk(this.isLast), Sk<WY>.u);
+				body.f("/json/close", pO.Wk(this.isLast).ToLower(), Sk<WY>.u);
 			}
 			request.q("Dropbox-API-Arg", body.ToString());
 			ct call = new ct(request);
