@@ -33,7 +33,7 @@ namespace rxo220u
 				else
 				{
 					body.f("/json/path", str, Sk<WY>.B);
-					body.f("/json/recursive", pO.Wk(flag), Sk<WY>.u);
+					body.f("/json/recursive", pO.Wk(flag).ToLower(), Sk<WY>.u);
 				}
 				request.lx(url);
 				Wc parser = new Wc(config.x());
