@@ -40,8 +40,8 @@ namespace dwo240f
 			{
                 json.v("/json/viewer_info_policy", viewerInfoPolicy.ToLower(), Wr<WP>.c);
 			}
-            // Sent in "True"/"False" form, without the lower-casing the other operations apply.
-            json.v("/json/force_async", LA.Gi(forceAsync), Wr<WP>.V);
+            // Lower-cased to "true" or "false", so it is sent as a JSON boolean.
+            json.v("/json/force_async", LA.Gi(forceAsync).ToLower(), Wr<WP>.V);
 
             n(context, "https://api.dropboxapi.com/2/sharing/share_folder", json);
 		}
