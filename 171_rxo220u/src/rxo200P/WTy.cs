@@ -32,7 +32,7 @@ namespace rxo200P
                     body.t("/json/cursor", cursor, WR<Wc>.Y);
                 } else {
                     body.t("/json/path", path, WR<Wc>.Y);
-                    body.t("/json/recursive", LF.oC(recursive), WR<Wc>.ajd);
+                    body.t("/json/recursive", LF.oC(recursive).ToLower(), WR<Wc>.ajd);
                 }
 
                 http.Av(url);
