@@ -172,11 +172,16 @@ namespace DataProvider {
     public RecordList2<AttributeCollection2> ExecuteQueryWithRetry() {
       bool executed = false;
       RecordList2<AttributeCollection2> result = null;
+      bool rerunInner = false;
 
       while (!IsRetryLimitReached()) {
         ParseErrorDetails e = null;
 
         try {
+          if (rerunInner) {
+            ExecuteInner();
+            rerunInner = false;
+          }
           result = request.ExecuteQueryWithRetry();
           executed = true;
 
@@ -205,7 +210,7 @@ namespace DataProvider {
             }
             // After a connection fault the inner request is run again before the next query
             // attempt, so the query reads from a fresh execution.
-            ExecuteInner();
+            rerunInner = true;
           } else {
             e = FindParseError(wr);
 
@@ -234,7 +239,7 @@ namespace DataProvider {
           NotifyRetry(e);
           // The inner request is run again after each retried parse error so the following query
           // has results to read.
-          ExecuteInner();
+          rerunInner = true;
         }
       }
 
