@@ -877,9 +877,9 @@ namespace DataProvider
                             // last T line; it does nothing when the output is a caller's stream.
                             UpdateFileTime(currentLocalPath, false); // Preserve file time
 
-                            // Code 201, or any error in a single-file download, aborts the whole
-                            // download after the file is closed.
-                            if (ekk != null && (ekk.U() == 201 || !multipleFiles))
+                            // Code 201, a disconnect (1001), an interrupt (301), or any error in a
+                            // single-file download, aborts the whole download after the file is closed.
+                            if (ekk != null && (ekk.U() == 201 || ekk.U() == 1001 || ekk.U() == 301 || !multipleFiles))
                                 throw ekk;
                         }
                     }
