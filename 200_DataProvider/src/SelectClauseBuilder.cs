@@ -980,7 +980,7 @@ namespace DataProvider
         {
             if ((groupItems == null || groupItems.GetCount() == 0) && (sortItems == null || sortItems.GetCount() == 0))
             {
-                return false;
+                return hasWindow;
             }
             RecordList2<ITypeNode> sortColumns = null;
             WindowOperator sortOperator = null;
