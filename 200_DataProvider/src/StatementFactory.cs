@@ -98,8 +98,9 @@ namespace DataProvider {
                 throw ErrorFactory5.CreateError("EvdeFenStatement", "Invalid statement for the command type specified. " + commandText, new object[0]);
             }
             // Parse errors are raised only when neither caching nor pass-through is on and the
-            // node is not raw. parsed is dereferenced here before its null check.
-            if (!cachingEnabled && !connection.IsPassthroughEnabled() && !(parsed.GetNode() is RawStatement)) {
+            // node is not raw. parsed is checked for null before it is dereferenced.
+            if (!cachingEnabled && !connection.IsPassthroughEnabled() && parsed != null
+                && !(parsed.GetNode() is RawStatement)) {
                 if (parsed != null && parsed.GetError() != null && parsed.GetKind() != CommandKind.StoredProcedure) {
                     throw parsed.GetError();
                 }
