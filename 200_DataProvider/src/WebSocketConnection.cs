@@ -197,6 +197,9 @@ namespace DataProvider {
                 }
                 
                 m_nBytesWritten = 0; // Reset the byte counts.
+                // Drop any partial frame left over from a previous connection.
+                m_EventBuffer.Reset();
+                m_DefragBuffer.ResetCapacity();
                 ReadyState = STATE_UNCONNECTED;
                 m_Compressor = null;
                 m_Decompressor = null;
