@@ -18,8 +18,8 @@ namespace DataProvider {
 		public ListForwarder(IBitmapWriter handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if construction throws. Every member except Dispose then fails with
-		/// NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private ManifestArchive component = null;
 		private IBitmapWriter handler = null;
@@ -41,7 +41,10 @@ namespace DataProvider {
 				component.SetManifestContent("");
 				((ArchiveOperation)component).SetPersistent(true);
 				component.SetRecurseSubfolders(true);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(component == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
