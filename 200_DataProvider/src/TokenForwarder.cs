@@ -17,8 +17,8 @@ namespace DataProvider {
 		public TokenForwarder(TokenHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if the constructor swallows an ArchiveException. Read would then throw
-		/// NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private JwtSettings component = null;
 		private TokenHandler handler = null;
@@ -47,7 +47,10 @@ namespace DataProvider {
 				component.SetHeaderValue("");
 				component.SetInputMessage("");
 				component.SetSigningMode(0);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(component == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
