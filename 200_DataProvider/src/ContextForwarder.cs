@@ -17,8 +17,8 @@ namespace DataProvider {
 		public ContextForwarder(ContextHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Null if construction throws an ArchiveException. Resolve would then throw
-		/// NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private KeyEditor component = null;
 		private ContextHandler handler = null;
@@ -31,7 +31,10 @@ namespace DataProvider {
 				// With no owner given, this forwarder is passed as the owner. Unlike the other
 				// adapters, no defaults are applied after construction.
 				component = new KeyEditor(this, owner == null ? this : owner);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(component == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
