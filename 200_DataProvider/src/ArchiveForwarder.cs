@@ -17,8 +17,8 @@ namespace DataProvider {
 		public ArchiveForwarder(ArchiveHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Remains null if construction throws. Every member except Dispose would then fail with
-		/// NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private LdapSession session = null;
 		private ArchiveHandler handler = null;
@@ -47,7 +47,10 @@ namespace DataProvider {
 				this.session.SetSecurityMode(0);
 				this.session.SetLdapVersion(3);
 				this.session.SetTimeout(60);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(this.session == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
