@@ -17,8 +17,8 @@ namespace DataProvider {
 		public BufferForwarder(BufferHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Remains null if construction throws. Fetch then throws NullReferenceException, not
-		/// AbortException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private GisbSenderOptions component = null;
 		private BufferHandler handler = null;
@@ -34,7 +34,10 @@ namespace DataProvider {
 				this.component.SetMode(0);
 				this.component.SetIdentifier("");
 				this.component.SetLevel(0);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(this.component == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
