@@ -17,8 +17,8 @@ namespace DataProvider {
 		public StreamForwarder(StreamHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if the constructor swallows an ArchiveException. Lookup, Delete and
-		/// DeleteEntry would then throw NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private MqttClient client = null;
 		private StreamHandler handler = null;
@@ -36,7 +36,10 @@ namespace DataProvider {
 				this.client.SetServerUri("");
 				this.client.SetSecurityMode(0);
 				this.client.SetTimeout(60);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(this.client == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
