@@ -17,8 +17,8 @@ namespace DataProvider {
 		public ExportForwarder(ExportHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if the constructor swallows an ArchiveException. Every member except Dispose
-		/// would then throw NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private OftpSession2 session = null;
 		private ExportHandler handler = null;
@@ -47,7 +47,10 @@ namespace DataProvider {
 				this.session.SetTimeout(60);
 				this.session.SetProtocolVersionValue(3);
 				this.session.SetDateFormat("");
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(this.session == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
