@@ -18,8 +18,8 @@ namespace DataProvider {
 		public PackageForwarder(PackageHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Remains null if construction throws. Every member would then fail with
-		/// NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private BerBuffer buffer = null;
 		private PackageHandler handler = null;
@@ -40,7 +40,10 @@ namespace DataProvider {
 				buffer.SetPermissions("0755");
 				buffer.SetReadOnly(false);
 				buffer.SetFormat(1);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(buffer == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
