@@ -17,8 +17,8 @@ namespace DataProvider {
 		public PageForwarder(IRowCounter handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if construction throws. Evaluate would then fail with NullReferenceException
-		/// instead of AbortException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private AuthComponent component = null;
 		private IRowCounter handler = null;
@@ -40,7 +40,10 @@ namespace DataProvider {
 				component.SetTimeout(60);
 				component.SetServicePrincipal("");
 				component.SetUseTcp(false);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(component == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
