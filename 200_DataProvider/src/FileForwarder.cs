@@ -17,8 +17,8 @@ namespace DataProvider {
 		public FileForwarder(FileHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Null if the constructor's ArchiveException is swallowed. Lookup and the certificate
-		/// methods would then throw NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private MllpReceiver receiver = null;
 		private FileHandler handler = null;
@@ -37,7 +37,10 @@ namespace DataProvider {
 				receiver.SetLocalHost("");
 				receiver.SetRemotePort(0);
 				receiver.SetTimeout(60);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(receiver == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
