@@ -17,7 +17,8 @@ namespace DataProvider {
 		public TableForwarder(TableHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if construction throws. Find then throws NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private TransferServer server = null;
 		private TableHandler handler = null;
@@ -35,7 +36,10 @@ namespace DataProvider {
 				server.SetSslEnabled(false);
 				server.SetLocalPort(0);
 				server.SetActive(false);
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(server == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
