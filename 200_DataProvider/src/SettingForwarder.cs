@@ -17,7 +17,8 @@ namespace DataProvider {
 		public SettingForwarder(SettingHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if construction throws. Query then fails with NullReferenceException.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private SettingComponent component = null;
 		private SettingHandler handler = null;
@@ -34,7 +35,10 @@ namespace DataProvider {
 				component.SetFormat(1);
 				component.SetKey("");
 				component.SetValue("");
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(component == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
