@@ -17,8 +17,8 @@ namespace DataProvider {
 		public FolderForwarder(FolderHandler handler):this(handler, null) {
 		}
 		/// <summary>
-		/// Stays null if construction throws. Count then fails with NullReferenceException and the
-		/// other members behave the same way.
+		/// If the engine cannot be built, the constructor throws AbortException instead of leaving
+		/// this null.
 		/// </summary>
 		private MimeDocument document = null;
 		private FolderHandler handler = null;
@@ -36,7 +36,10 @@ namespace DataProvider {
 				document.SetContentType("");
 				document.SetContentEncoding("");
 				document.SetRootName("");
-			} catch(ArchiveException) {
+			} catch(ArchiveException ex) {
+				if(document == null) {
+					throw new AbortException(ex);
+				}
 			}
 		}
 
