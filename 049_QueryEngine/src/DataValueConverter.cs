@@ -1632,13 +1632,23 @@ namespace QueryEngine
 				date.t(hours / 24);
 				if (applyZone && !StringUtil.yv(zone))
 				{
-					// "pm" adds 12 hours, and "am" changes nothing. Any other text is treated as a
-					// numeric offset, with "z" standing for zero.
+					// "pm" adds 12 hours except at hour 12, and "am" takes 12 hours off hour 12 only.
+					// Any other text is treated as a numeric offset, with "z" standing for zero.
 					if (StringUtil.Qn("pm", zone))
 					{
-						date.p(12);
+						if (hourOfDay != 12)
+						{
+							date.p(12);
+						}
 					}
-					else if (!StringUtil.Qn("am", zone))
+					else if (StringUtil.Qn("am", zone))
+					{
+						if (hourOfDay == 12)
+						{
+							date.p(-12);
+						}
+					}
+					else
 					{
 						if (StringUtil.Qn("z", zone))
 						{
