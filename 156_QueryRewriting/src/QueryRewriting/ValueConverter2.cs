@@ -1844,13 +1844,23 @@ namespace QueryRewriting
 				date.AddDays(totalHours / 24);
 				if (applyTimeZone && !StringUtil2.IsNullOrEmpty(timeZone))
 				{
-					// The "pm" suffix only adds 12 hours and "am" changes nothing. Neither is
-					// checked against the hour value.
+					// The "pm" suffix adds 12 hours except at hour 12, and "am" takes 12 hours off
+					// hour 12 only.
 					if (StringUtil2.EqualsIgnoreCase("pm", timeZone))
 					{
-						date.AddHours(12);
+						if (hours != 12)
+						{
+							date.AddHours(12);
+						}
 					}
-					else if (!StringUtil2.EqualsIgnoreCase("am", timeZone))
+					else if (StringUtil2.EqualsIgnoreCase("am", timeZone))
+					{
+						if (hours == 12)
+						{
+							date.AddHours(-12);
+						}
+					}
+					else
 					{
 						if (StringUtil2.EqualsIgnoreCase("z", timeZone))
 						{
