@@ -1830,8 +1830,16 @@ namespace QueryRewriting
 				if (System.Convert.ToBoolean(k && !StringUtil.uu(at)))
 				{
 					if (System.Convert.ToBoolean(StringUtil.nk("pm", at)))
-						bn.u(12);
-					else if (System.Convert.ToBoolean(!StringUtil.nk("am", at)))
+					{
+						if (bl != 12)
+							bn.u(12);
+					}
+					else if (System.Convert.ToBoolean(StringUtil.nk("am", at)))
+					{
+						if (bl == 12)
+							bn.u(-12);
+					}
+					else
 					{
 						// "z" is read as a zero offset. Colons are then removed, so "+01:30"
 						// becomes "0130" and "+1" is padded to "1000".
