@@ -978,12 +978,14 @@ namespace ConnectionProperties
                             // Applies the time from the last "T" line to the file; it is skipped
                             // when the output is a stream.
                             UpdateFileTime(currentLocalPath, false);
-                            // Code 201, or any error in a single-file download, stored during the
-                            // file is rethrown after cleanup, ending the whole download.
-                            if (((ConfigurableBase)this).PendingError != null
-                                && (((ConfigurableBase)this).PendingError.w() == 201 || !multipleFiles))
+                            // Code 201, a disconnect (1001), an interrupt (301), or any error in a
+                            // single-file download, stored during the file is rethrown after cleanup,
+                            // ending the whole download.
+                            PgpException pending = ((ConfigurableBase)this).PendingError;
+                            if (pending != null
+                                && (pending.w() == 201 || pending.w() == 1001 || pending.w() == 301 || !multipleFiles))
                             {
-                                throw ((ConfigurableBase)this).PendingError;
+                                throw pending;
                             }
                         }
                     }
