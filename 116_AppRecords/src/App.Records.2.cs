@@ -92,9 +92,13 @@ namespace App.Records {
 			* 
 			*/
 			bool ok = false;
+			bool rerunInner = false;
 			while (!this.IsMaxed()) {
 				try {
-					
+					if (rerunInner) {
+						this.ExecuteInner();
+						rerunInner = false;
+					}
 					ret = inner.FetchResults();
 					ok = true;
 				
@@ -105,7 +109,7 @@ namespace App.Records {
 					RecordRetry(ex);
 						
 					/* Execute the request again. */				
-					this.ExecuteInner();
+					rerunInner = true;
 					
 					continue;
 				}
