@@ -52,11 +52,17 @@ namespace TwitterConnector {
 		public List2<IInfoRow> ExecuteAndFetch() {
 
 				List2<IInfoRow> rows = null;
+                bool rerunInner = false;
                 while (!IsDone())
                 {
                     bool needsToRetry = false;
                     try
                     {
+                        if (rerunInner)
+                        {
+                            this.ExecuteInner();
+                            rerunInner = false;
+                        }
                         rows = inner.ExecuteAndFetch();
                         break;
                     }
@@ -66,9 +72,8 @@ namespace TwitterConnector {
                         Thread.Sleep(retryWait);
                         needsToRetry = true;
                         RecordError(error);
-                        // A failed fetch re-runs the request before fetching again. A
-                        // TransientException thrown here is not caught and leaves this method.
-                        this.ExecuteInner();
+                        // A failed fetch re-runs the request before fetching again, inside the try.
+                        rerunInner = true;
                     }
                     if (!needsToRetry) break;
                 }
