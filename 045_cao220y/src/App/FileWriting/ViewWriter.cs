@@ -38,8 +38,8 @@ namespace App.FileWriting
 				}
 				try
 				{
-					// If this write throws, the error is logged and rethrown, so the session close
-					// below is skipped and Buffer keeps its text.
+					// If this write throws, the error is logged, the session closed and the error
+					// rethrown; Buffer keeps its text.
 					ViewProcessor.A(ViewOperation.u, this.Buffer.ToString(), base.i, 2, false);
 				}
 				catch (WriterException ex)
@@ -51,6 +51,13 @@ namespace App.FileWriting
 						{
 							RangeMath.tM(ex)
 						});
+					}
+					try
+					{
+						this.P().P();
+					}
+					catch (WriterException)
+					{
 					}
 					throw ex;
 				}
