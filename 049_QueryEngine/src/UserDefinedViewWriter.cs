@@ -58,6 +58,14 @@ namespace QueryEngine
 								StringUtil.vb(ex)
 							});
 						}
+						// The write lock is released before the error is passed on.
+						try
+						{
+							this.GetFileCache().ReleaseWrite();
+						}
+						catch (SinkException)
+						{
+						}
 						throw ex;
 					}
 					this.writer.f(0);
