@@ -58,7 +58,14 @@ namespace AmazonS3Metadata
 						args[0] = ResponseDecoder.yp(error);
 						logger.Av(level, source, message, args);
 					}
-					// The error is logged first, then passed on to the caller.
+					// The error is logged and the write lock released, then the error is passed on.
+					try
+					{
+						S().ExitWrite();
+					}
+					catch (FlattenException)
+					{
+					}
 					throw error;
 				}
 				this.Output.V(0);
