@@ -106,27 +106,30 @@ namespace QueryEngine {
 				string sql = BuildUpdateStatement(field.GetColumnName(), resultSet.GetColumns(), this.GetUpdateRow());
 				StatementBase statement = new CommandFactory().CreateStatement(connection, 1, sql);
 				DataValueCollection parameters = BuildUpdateParameters(newValues, primaryKeys, resultSet.GetColumns());
-				DbConnection2 result = statement.Execute(parameters);
-				// The update row is cleared and the row re-read only when the statement returns a
-				// row count above zero; otherwise pending values stay for a retry.
-				if (result != null && result.GetRowCount() > 0) {
-					ExecuteUpdate(field, newValues);
-					ClearCurrentRow();
-				}
-
-				// Close failures are swallowed so cleanup never hides the outcome of the update.
+				DbConnection2 result = null;
 				try {
-					if (result != null) {
-						result.Close();
+					result = statement.Execute(parameters);
+					// The update row is cleared and the row re-read only when the statement returns a
+					// row count above zero; otherwise pending values stay for a retry.
+					if (result != null && result.GetRowCount() > 0) {
+						ExecuteUpdate(field, newValues);
+						ClearCurrentRow();
 					}
-				} catch (Exception) {
-				}
+				} finally {
+					// Close failures are swallowed so cleanup never hides the outcome of the update.
+					try {
+						if (result != null) {
+							result.Close();
+						}
+					} catch (Exception) {
+					}
 
-				try {
-					if (statement != null) {
-						statement.Close();
+					try {
+						if (statement != null) {
+							statement.Close();
+						}
+					} catch (Exception) {
 					}
-				} catch (Exception) {
 				}
 			}
 		}
@@ -144,8 +147,9 @@ namespace QueryEngine {
 				string sql = BuildSelectStatement(field.GetColumnName(), columns);
 				StatementBase statement = new CommandFactory().CreateStatement(connection, 1, sql);
 				DataValueCollection parameters = BuildSelectParameters(newValues, primaryKeys, columns);
-				DbConnection2 result = statement.Execute(parameters);
+				DbConnection2 result = null;
 				try {
+					result = statement.Execute(parameters);
 					// If the row no longer matches its keys, the cached copy for this cursor is
 					// removed instead of stored.
 					if (result.MoveNext()) {
