@@ -199,6 +199,9 @@ namespace Compression
 
 				// Connect
 				lastDataSize = 0;
+				// Drop any partial frame left over from a previous connection.
+				inputFrame.s();
+				socketInputBuffer.m();
 				state = 0;
 				webSocketCompressor = null;
 				webSocketDecompressor = null;
