@@ -141,6 +141,9 @@ namespace ConnectionProperties
 				}
 
 				bytesSent = 0;
+				// Drop any partial frame left over from a previous connection.
+				frame.Reset();
+				receiveBuffer.Reset();
 				state = 0;
 				encoder = null;
 				decoder = null;
