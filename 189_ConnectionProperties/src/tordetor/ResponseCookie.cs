@@ -21,7 +21,8 @@ namespace tordetor {
 			string cookieExpires = BKd.D(parts, "expires");
 			string cookieDomain = BKd.D(parts, "domain");
 			string cookiePath = BKd.D(parts, "path");
-			bool cookieSecure = BKd.p(parts, "secure");
+			bool cookieSecure = BKd.p(parts, "secure") || System.Array.Exists(header.Split(';'),
+				s => string.Equals(s.Trim(), "secure", System.StringComparison.OrdinalIgnoreCase));
 			return new ResponseCookie(cookieName, cookieValue, cookieExpires, cookieDomain, cookiePath, cookieSecure, false);
 		}
 
