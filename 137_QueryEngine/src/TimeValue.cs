@@ -179,6 +179,16 @@ namespace QueryEngine
                             // second.
                             res.State = 8;
                         }
+                        else if (@ch == '+' || @ch == '-' || @ch == 'z' || @ch == 'Z')
+                        {
+                            // gmt
+                            res.State = 32;
+                        }
+                        else if (@ch == 'a' || @ch == 'A' || @ch == 'p' || @ch == 'P')
+                        {
+                            // meridien
+                            res.State = 64;
+                        }
                         else if (@ch != '\0')
                         {
                             throw TimeValue.ParseError(ts);
