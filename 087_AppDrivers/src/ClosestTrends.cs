@@ -165,15 +165,15 @@ namespace App.Drivers
                 
                 // Map and set each top level input column. These correlate
                 // to the input parameters of this API procedure.
-                Context.YN("search_terms", requestContext.dC().Ea("query"));
-                Context.YN("topic", requestContext.dC().Ea("name"));
+                requestContext.YN("search_terms", requestContext.dC().Ea("query"));
+                requestContext.YN("topic", requestContext.dC().Ea("name"));
                 // These values come from the closest phase or from the inputs. They repeat
                 // unchanged on every trend row.
-                Context.YN("country", country);
-                Context.YN("countryCode",countryCode);
-                Context.YN("latitude", latitude);
-                Context.YN("longitude", longitude);
-                Context.YN("woeid", woeid);
+                requestContext.YN("country", country);
+                requestContext.YN("countryCode",countryCode);
+                requestContext.YN("latitude", latitude);
+                requestContext.YN("longitude", longitude);
+                requestContext.YN("woeid", woeid);
 
 
                 // Send the completed row back for processing.
