@@ -86,13 +86,13 @@ internal class JNF : JJi, TK, JC
 					// id is the date plus a running count, e.g. "2024-01-01 | 3", which makes it
 					// unique within one call.
 					context.TS("id", context.dY().IB("date") + " | " + this.rowCount);
-					this.C.TS("search_terms", context.dY().IB("query"));
-					this.C.TS("topic", context.dY().IB("name"));
-					this.C.TS("country", this.country);
-					this.C.TS("countryCode", this.countryCode);
-					this.C.TS("latitude", this.latitude);
-					this.C.TS("longitude", this.longitude);
-					this.C.TS("woeid", this.woeid);
+					context.TS("search_terms", context.dY().IB("query"));
+					context.TS("topic", context.dY().IB("name"));
+					context.TS("country", this.country);
+					context.TS("countryCode", this.countryCode);
+					context.TS("latitude", this.latitude);
+					context.TS("longitude", this.longitude);
+					context.TS("woeid", this.woeid);
 					context.du();
 				}
 			}
