@@ -40,7 +40,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					SetEnabled(enabled);
+					CheckMode(AccessMode.Metadata);
+					InnerManager.SetEnabled(enabled);
 				} else {
 					throw;
 				}
@@ -55,7 +56,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					Reconnect();
+					CheckMode(AccessMode.Metadata);
+					InnerManager.Reconnect();
 				} else {
 					throw;
 				}
@@ -70,7 +72,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					Disconnect();
+					CheckMode(AccessMode.Metadata);
+					InnerManager.Disconnect();
 				} else {
 					throw;
 				}
@@ -85,26 +88,24 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					Close();
+					CheckMode(AccessMode.Metadata);
+					InnerManager.Close();
 				} else {
 					throw;
 				}
 			}
 		}
-		/// <summary>
-		/// This returns -1 unless an auth retry happens; the inner call made here is Close, not a
-		/// session id lookup.
-		/// </summary>
 		public override int GetSessionId() {
 			CheckMode(AccessMode.Metadata);
 			try {
 				if (InnerManager != null) {
-					InnerManager.Close();
+					return InnerManager.GetSessionId();
 				}
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					return GetSessionId();
+					CheckMode(AccessMode.Metadata);
+					return InnerManager.GetSessionId();
 				}
 				throw;
 			}
@@ -119,7 +120,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					SetTimeout(timeout);
+					CheckMode(AccessMode.Metadata);
+					InnerManager.SetTimeout(timeout);
 				} else {
 					throw;
 				}
@@ -156,7 +158,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					return GetProcedures(s, text, text2, array);
+					CheckMode(AccessMode.Metadata);
+					return InnerManager.GetProcedures(s, text, text2, array);
 				}
 				throw;
 			}
@@ -173,7 +176,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					return GetIndexes(s, text, text2);
+					CheckMode(AccessMode.Metadata);
+					return InnerManager.GetIndexes(s, text, text2);
 				}
 				throw;
 			}
@@ -212,7 +216,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					return GetViews(s, text, text2);
+					CheckMode(AccessMode.Metadata);
+					return InnerManager.GetViews(s, text, text2);
 				}
 				throw;
 			}
@@ -229,7 +234,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					return GetFunctions(s, text, text2);
+					CheckMode(AccessMode.Metadata);
+					return InnerManager.GetFunctions(s, text, text2);
 				}
 				throw;
 			}
@@ -246,7 +252,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					return GetTypes(s, text, text2);
+					CheckMode(AccessMode.Metadata);
+					return InnerManager.GetTypes(s, text, text2);
 				}
 				throw;
 			}
@@ -267,7 +274,10 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					return CreateStatement(connection, values, num);
+					CheckMode(AccessMode.Execute);
+					DbConnection2 retried = InnerManager.CreateStatement(connection, values, num);
+					retried.HH((IStateSink)this);
+					return retried;
 				}
 				throw;
 			}
@@ -284,7 +294,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					BeginTransaction();
+					CheckMode(AccessMode.Execute);
+					InnerManager.BeginTransaction();
 				} else {
 					throw;
 				}
@@ -303,7 +314,8 @@ namespace QueryEngine
 			} catch (SinkException ex) {
 				if (StringUtil.HO(ex, typeof(AuthException)) && SessionHelper.u(U)) {
 					U.S("credentialsexpiresin", "1");
-					EnsureOpen();
+					SyncCredentials();
+					InnerManager.EnsureOpen();
 				} else {
 					throw;
 				}
