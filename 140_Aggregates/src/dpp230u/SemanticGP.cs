@@ -439,9 +439,9 @@ namespace dpp230u {
             if (CountDistinctNames(matched) == keyColumns.oP() && keyColumns.oP() > 0) {
                 select.V(false);
             }
-            // DISTINCT is also dropped when every GROUP BY item is either a non-column expression
-            // or names a selected column, as grouping then already yields distinct rows. Counting
-            // stops at the first group column not in the select list.
+            // DISTINCT is also dropped when every GROUP BY item names a selected column, as grouping
+            // then already yields distinct rows. Counting stops at the first group item that is not
+            // a selected column.
             if (select.V() && select.Po().B() > 0) {
                 int covered = 0;
                 GOE<GOF> groupEnumerator = select.Po().T();
@@ -449,8 +449,7 @@ namespace dpp230u {
                     while (groupEnumerator.MoveNext()) {
                         GOF item = groupEnumerator.Current;
                         if (!(item is GOT)) {
-                            covered++;
-                            continue;
+                            break;
                         }
                         GOT groupColumn = (GOT)item;
                         bool found = false;
