@@ -436,17 +436,16 @@ namespace QueryEngine {
             if (CountDistinctNames(k) == h.CountItems() && h.CountItems() > 0) {
                 c.k(false);
             }
-            // The flag is also turned off when every join entry is either a non-column expression
-            // or names a column in the select list. A single unmatched column stops the scan, and
-            // l then falls short of the count.
+            // The flag is also turned off when every join entry names a column in the select list.
+            // A non-column entry or a single unmatched column stops the scan, and l then falls short
+            // of the count.
             if (c.n() && c.GetJoinList().C() > 0) {
                 int l = 0;
                 using (ItemSequence<ExpressionBase> ab = c.GetJoinList().n()) {
                     while (ab.MoveNext()) {
                         ExpressionBase m = ab.Current;
                         if (!(m is ColumnBase)) {
-                            l++;
-                            continue;
+                            break;
                         }
                         bool o = false;
                         ColumnBase p = (ColumnBase)m;
