@@ -87,9 +87,9 @@ namespace SalesforceConnector
 			}
 			if ( ((ICommand) entry).m() && entry.MP().L() > 0 ) 
 			{
-				// k counts grouping items that are covered. Non-column items always count, and a
-				// column that is not among the selected columns stops the loop, so k can reach the
-				// list length only if every column was found.
+				// k counts grouping items that are covered. A non-column item, or a column that is not
+				// among the selected columns, stops the loop, so k can reach the list length only if
+				// every item was a column that was found.
 				int k = 0;
 				using (BatchEnumerator<Expression> iter=entry.MP().k())
 				{
@@ -123,7 +123,7 @@ namespace SalesforceConnector
 						}
 						else 
 						{
-							k++;
+							break;
 						}
 					}
 				}
