@@ -652,6 +652,10 @@ namespace QueryRewriting
             FieldSource fields = tables.c(statement.GetTableName().ToLower());
             if (statement.GetForeignKey() != null)
             {
+                if (fields == null)
+                {
+                    return;
+                }
                 int keyCount = 0;
                 bool allPresent = true;
                 int i = 0;
