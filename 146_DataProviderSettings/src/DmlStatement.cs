@@ -412,6 +412,10 @@ namespace DataProviderSettings
                         // one on a table with no key column, or where a key name lookup fails.
                         if (statement.sQ() != null)
                         {
+                            if (columns == null)
+                            {
+                                return;
+                            }
                             int keyCount;
                             bool allPresent;
                             keyCount = 0;
