@@ -105,9 +105,9 @@ namespace ljo230d {
       uNu[] result = new uNu[baseColumns.Length];
       for (int j = 0; j < baseColumns.Length; j++) {
         uNu baseColumn =  baseColumns[j];
-        // When BaseColumnName is missing, the base column's own c() value is used instead, so
-        // every result has a base name.
-        string baseColumnName =  columnInfos.lO(j).OC("BaseColumnName");
+        // When BaseColumnName is missing, or no hint exists at this index, the base column's own
+        // c() value is used instead, so every result has a base name.
+        string baseColumnName =  j < columnInfos.WM() ? columnInfos.lO(j).OC("BaseColumnName") : null;
         skip = !(baseColumnName == null);
         if (!skip) {
           baseColumnName =  baseColumn.c();
