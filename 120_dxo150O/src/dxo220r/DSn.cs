@@ -151,9 +151,9 @@ namespace dxo220r
 			for (int i = 0; i < baseColumns.Length; i++)
 			{
 				DAO meta = baseColumns[i];
-				// Metadata entry i is assumed to line up with base column i; md must have at least
-				// as many entries as the columns returned.
-				string baseName = md.Ge(i).nS("BaseColumnName");
+				// Metadata entry i lines up with base column i; a column with no entry at its index
+				// has no base name.
+				string baseName = i < md.Ck() ? md.Ge(i).nS("BaseColumnName") : null;
 				if (baseName == null)
 				{   // no name specified, use column
 					baseName = meta.tI();
