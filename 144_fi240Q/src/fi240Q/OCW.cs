@@ -102,7 +102,7 @@ namespace fi240Q
 			for (int j = 0; j < described.Length; j++)
 			{
 				FFt column = described[j];
-				string baseColumnName = schemaRows.US(j).OU("BaseColumnName");
+				string baseColumnName = j < schemaRows.fU() ? schemaRows.US(j).OU("BaseColumnName") : null;
 				if (baseColumnName == null)
 				{
 					baseColumnName = column.D();
