@@ -40,9 +40,9 @@ namespace QueryEngine {
                 for (int index = 0; index < columns.Length; index++) {
                     ColumnDefinition column = columns[index];
                     // The schema rows are indexed in the same order as the built columns, so each
-                    // BaseColumnName row matches the column at the same index; when it is missing,
-                    // the column's own name is used.
-                    string baseName = schemaRows.PQ(index).hA("BaseColumnName");
+                    // BaseColumnName row matches the column at the same index; when it or its row
+                    // is missing, the column's own name is used.
+                    string baseName = index < schemaRows.S() ? schemaRows.PQ(index).hA("BaseColumnName") : null;
                     if (baseName == null) {
                         baseName = column.H();
                     }
