@@ -457,9 +457,9 @@ namespace DataProvider
 				for (int o = 0; o < built.Length; ++o)
 				{
 					ColumnInfo column = built[o];
-					// Row o of schemaRows must describe built column o. The row's BaseColumnName
-					// wins over the built column's X().
-					string baseColumnName = schemaRows.iJ(o).cg("BaseColumnName");
+					// Row o of schemaRows describes built column o. The row's BaseColumnName, when
+					// there is such a row, wins over the built column's X().
+					string baseColumnName = o < schemaRows.G() ? schemaRows.iJ(o).cg("BaseColumnName") : null;
 					if (baseColumnName == null)
 					{
 						baseColumnName = column.X();
