@@ -82,9 +82,9 @@ internal sealed class Pyj : LO {
             jWj[] result = new jWj[resolved.Length];
             for (int n = 0; n < resolved.Length; n++) {
                   jWj column = resolved[n];
-                  // A row without "BaseColumnName" uses the resolved column's a() value. This
-                  // relies on resolver.m returning one column per schema row, in the same order.
-                  string baseName = schemaRows.xg(n).PH("BaseColumnName");
+                  // A column without a row, or whose row has no "BaseColumnName", uses the resolved
+                  // column's a() value. Rows and resolved columns are matched by position.
+                  string baseName = n < schemaRows.Ar() ? schemaRows.xg(n).PH("BaseColumnName") : null;
                   if (baseName == null) {
                         baseName = column.a();
                   }
