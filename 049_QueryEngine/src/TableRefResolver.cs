@@ -133,9 +133,10 @@ namespace QueryEngine
 			for (int index = 0; index < baseColumns.Length; index++)
 			{
 				ColumnMetadata column = baseColumns[index];
-				// Rows are indexed in parallel with baseColumns, so the provider must return one
-				// column per row in order.
-				string baseColumnName = rows.GetAt(index).GetString("BaseColumnName");
+				// Rows are indexed in parallel with baseColumns; a column with no row at its index
+				// has no base column name.
+				string baseColumnName =
+					index < rows.CountItems() ? rows.GetAt(index).GetString("BaseColumnName") : null;
 				if (baseColumnName == null)
 				{
 					baseColumnName = column.GetDisplayName();
