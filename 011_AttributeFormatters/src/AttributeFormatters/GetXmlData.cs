@@ -40,7 +40,7 @@ namespace AttributeFormatters
         "<input name=pushprefix               desc='The prefix to be prepended to each item attr that is pushed.'  default=''/>" +
         "<input name=outputprefix             desc='Specifies whether the prefix should be output with each attr of an item pushed.' default='FALSE' values='TRUE, FALSE'/>" +
         "<input name=resultcodexpath          desc='XPath of the result code element in the response.'/>" +
-        "<input name=resultsuccesscode        desc='Success code of the value located at 'resultcodexpath' that is used to verify and identify the request as being successful.'/>" +
+        "<input name=resultsuccesscode        desc='Success code of the value located at \"resultcodexpath\" that is used to verify and identify the request as being successful.'/>" +
         "<input name=errormsgxpath            desc='XPath of the error message returned in the response.'/>" +
         "<input name=usevectoritems           desc='Specifies whether to use vector items instead of hash items.'  default='FALSE' values='TRUE, FALSE'/>" +
         "<output name='*'                     desc='The elements and the attributes found within each item element.' /></rsb:info>";
