@@ -131,10 +131,10 @@ namespace rgo150X
 			info.fS("<output name=updated                   desc='Last modification time of the color palette (as a RFC 3339 timestamp).'/>");
 			info.fS("<output name=calendarcolid#            desc='A calendar color definition.'/>");
 			info.fS("<output name=calendarcolbackground#    desc='The background color associated with this color definition.'/>");
-			info.fS("<output name=calendarcolforeground#    desc='The foreground color that can be used to write on top of a background with 'background' color.'/>");
+			info.fS("<output name=calendarcolforeground#    desc='The foreground color that can be used to write on top of a background with \"background\" color.'/>");
 			info.fS("<output name=eventcolid#               desc='An event color definition.'/>");
 			info.fS("<output name=eventcolbackground#       desc='The background color associated with this color definition.'/>");
-			info.fS("<output name=eventcolforeground#       desc='The foreground color that can be used to write on top of a background with 'background' color.'/>");
+			info.fS("<output name=eventcolforeground#       desc='The foreground color that can be used to write on top of a background with \"background\" color.'/>");
 			info.fS("</rsb:info>");
 			return info.ToString();
 		}
