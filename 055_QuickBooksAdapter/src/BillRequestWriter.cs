@@ -55,7 +55,7 @@ namespace QuickBooksAdapter
 			builder.Append("<input name=accountspayableid  desc='Reference to the Accounts Payable account.'/>");
 			builder.Append("<input name=includelinkedtxns  desc='Boolean indicating whether to include linked transactions in the response.' />");
 			builder.Append("<input name=linktotxnid        desc='The LinkToTxnId property allows you to link to an entire transaction, pulling in all of its line items.'/>");
-			builder.Append("<input name=exchangerate       desc='Exchange Rate is the market price for which this currency can be exchanged for the currency used by the QuickBooks company file as the 'home' currency.'/>");
+			builder.Append("<input name=exchangerate       desc='Exchange Rate is the market price for which this currency can be exchanged for the currency used by the QuickBooks company file as the \"home\" currency.'/>");
 			builder.Append("<input name=istaxincluded      desc='Determines if tax is included in the transaction amount. Only available in international editions of QuickBooks.'/>");
 			builder.Append("<input name=memo               desc='Memo of transaction.'/>");
 			builder.Append("<input name=customFieldMode    desc='What format custom fields should be in. Specify either XML or JSON.' default='XML'/>");
