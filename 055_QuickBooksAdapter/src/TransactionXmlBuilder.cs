@@ -111,7 +111,7 @@ namespace QuickBooksAdapter
   "<input name=date " +
   "                      desc='The date of the transaction. The standard formatting for dates is YYYY-MM-DD; i.e., September 2, 2002 is formatted as 2002-09-02.' />" +
   "<input name=exchangerate " +
-  "             desc='Exchange Rate is the market price for which this currency can be exchanged for the currency used by the QuickBooks company file as the 'home' currency.'/>" +
+  "             desc='Exchange Rate is the market price for which this currency can be exchanged for the currency used by the QuickBooks company file as the \"home\" currency.'/>" +
   "<input name=istaxincluded " +
   "             desc='Determines if tax is included in the transaction amount. Only available in international editions of QuickBooks.'/>" +
   BaseRequestBuilder.gim + ExpenseInputFields() + ItemInputFields();
@@ -1127,7 +1127,7 @@ namespace QuickBooksAdapter
 "<output name=amount " +
 "                      desc='The amount of transaction.'/>" +
 "<output name=exchangerate " +
-"                desc='Exchange Rate is the market price for which this currency can be exchanged for the currency used by the QuickBooks company file as the 'home' currency.'/>" +
+"                desc='Exchange Rate is the market price for which this currency can be exchanged for the currency used by the QuickBooks company file as the \"home\" currency.'/>" +
 "<output name=istaxincluded " +
 "               desc='Determines if tax is included in the transaction amount. Only available in international editions of QuickBooks.'/>" +
 "<output name=timemodified " +
