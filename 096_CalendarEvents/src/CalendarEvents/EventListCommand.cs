@@ -276,7 +276,7 @@ namespace CalendarEvents{
 			info.XG("<input name=orderby                         desc='The order of the events returned in the result. Acceptable values are: startTime, updated' values='startTime,updated' />"); 
 			info.XG("<input name=pagetoken                       desc='Token specifying which result page to return.' />"); 
 			info.XG("<input name=query                           desc='Free text search terms to find events that match these terms in any field, except for extended properties. ' />"); 
-			info.XG("<input name=showdeleted                     desc='Whether to include deleted events (with 'eventStatus' equals 'cancelled') in the result. The default is False.'/>"); 
+			info.XG("<input name=showdeleted                     desc='Whether to include deleted events (with \"eventStatus\" equals \"cancelled\") in the result. The default is False.'/>"); 
 			info.XG("<input name=showhiddeninvitations           desc='Whether to include hidden invitations in the result. The default is False.' />"); 
 			info.XG("<input name=singleevents                    desc='Whether to expand recurring events into instances and only return single one-off events and instances of recurring events, but not the underlying recurring events themselves. The default is False.' />"); 
 			info.XG("<input name=timemax                         desc='Upper bound (exclusive) for an event&apos;s start time to filter by.' />"); 
