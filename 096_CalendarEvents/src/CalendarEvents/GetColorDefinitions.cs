@@ -103,10 +103,10 @@ namespace CalendarEvents
             sb.XG( "<output name=updated                   desc='Last modification time of the color palette (as a RFC 3339 timestamp).'/>" );
             sb.XG( "<output name=calendarcolid#            desc='A calendar color definition.'/>" );
             sb.XG( "<output name=calendarcolbackground#    desc='The background color associated with this color definition.'/>" );
-            sb.XG( "<output name=calendarcolforeground#    desc='The foreground color that can be used to write on top of a background with 'background' color.'/>" );
+            sb.XG( "<output name=calendarcolforeground#    desc='The foreground color that can be used to write on top of a background with \"background\" color.'/>" );
             sb.XG( "<output name=eventcolid#               desc='An event color definition.'/>" );
             sb.XG( "<output name=eventcolbackground#       desc='The background color associated with this color definition.'/>" );
-            sb.XG( "<output name=eventcolforeground#       desc='The foreground color that can be used to write on top of a background with 'background' color.'/>" );
+            sb.XG( "<output name=eventcolforeground#       desc='The foreground color that can be used to write on top of a background with \"background\" color.'/>" );
             sb.XG("</rsb:info>");
             String result = sb.ToString();
             return result;
