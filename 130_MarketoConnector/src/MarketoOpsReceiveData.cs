@@ -25,7 +25,7 @@ namespace MarketoConnector
 			info.fD("<input name='ResponseJSON'               desc='The response JSON from a previous request, skips the request, and parses this as the response.' />");
 			info.fD("<input name='UseBulk'                    desc='Determines whether the bulk API should be used.' values='TRUE,FALSE' default='FALSE'  />");
 			info.fD("<input name='SaveDataFile'               desc='The file and path used to save downloaded data to.'  />");
-			info.fD("<input name='ParseResponse'              desc='Specifies whether to parse the response.  If the response is not parse, a 'ResponseData' attr will be returned with the raw response data.' values='TRUE,FALSE' default='TRUE' />");
+			info.fD("<input name='ParseResponse'              desc='Specifies whether to parse the response.  If the response is not parse, a \"ResponseData\" attr will be returned with the raw response data.' values='TRUE,FALSE' default='TRUE' />");
 			info.fD("<output name='MoreResults'               desc='Identifies whether more results are available.' />");
 			info.fD("<output name='NextPageToken'             desc='The request token to be used to retrieve the next page.' />");
 			info.fD("<output name='*'                         desc='Entities may be returned with many values.' />");
