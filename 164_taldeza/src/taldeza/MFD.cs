@@ -43,7 +43,7 @@ namespace taldeza {
 			+ "<input name=primitivecollectionmode  desc='Specifies the collection mode for primitive types.' values='pusheachentry, pushasdelimited' default='pusheachentry'/>"
 			+ "<input name=pushprefix               desc='The prefix to be prepended to each item attr that is pushed.'  default=''/>"
 			+ "<input name=resultcodexpath          desc='XPath of the result code element in the response.'/>"
-			+ "<input name=resultsuccesscode        desc='Success code of the value located at 'resultcodexpath' that is used to verify and identify the request as being successful.'/>"
+			+ "<input name=resultsuccesscode        desc='Success code of the value located at \"resultcodexpath\" that is used to verify and identify the request as being successful.'/>"
 			+ "<input name=errormsgxpath            desc='XPath of the error message returned in the response.'/>"			
 			+ "<input name=usevectoritems           desc='Specifies whether to use vector items instead of hash items.'  default='FALSE' values='TRUE, FALSE'/>"
 			+ "<output name='*'                     desc='Objects found.' />"
