@@ -24,7 +24,7 @@ namespace dgp150m {
                 // added pseudo inputs
                 myf.P("Delete", "") +
                 // Single remove in collection
-                @"<input name='singleremove' desc='If set 'true', the database will remove only the first matching document in the collection. Otherwise all matching documents will be removed' default='false' />" +
+                @"<input name='singleremove' desc='If set ""true"", the database will remove only the first matching document in the collection. Otherwise all matching documents will be removed' default='false' />" +
                 myf.A("Delete") +
                 // </FN3Util></FN>
                 @"</rsb:info>";
