@@ -26,7 +26,7 @@ namespace CertificateHelpers
             i.mN("<input name='ResponseJSON'               desc='The response JSON from a previous request, skips the request, and parses this as the response.' />");
             i.mN("<input name='UseBulk'                    desc='Determines whether the bulk API should be used.' values='TRUE,FALSE' default='FALSE'  />");
             i.mN("<input name='SaveDataFile'               desc='The file and path used to save downloaded data to.'  />");
-            i.mN("<input name='ParseResponse'              desc='Specifies whether to parse the response.  If the response is not parse, a 'ResponseData' attr will be returned with the raw response data.' values='TRUE,FALSE' default='TRUE' />");
+            i.mN("<input name='ParseResponse'              desc='Specifies whether to parse the response.  If the response is not parse, a \"ResponseData\" attr will be returned with the raw response data.' values='TRUE,FALSE' default='TRUE' />");
             i.mN("<output name='MoreResults'               desc='Identifies whether more results are available.' />");
             i.mN("<output name='NextPageToken'             desc='The request token to be used to retrieve the next page.' />");
             i.mN("<output name='*'                         desc='Entities may be returned with many values.' />");
