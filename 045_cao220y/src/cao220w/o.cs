@@ -933,14 +933,24 @@ namespace cao220w {
             // While function arguments are visited, the mode is a, and the previous mode is
             // restored afterwards.
             p = PO.a;
+            bool changed = false;
             foreach (PeD argument in function.n().K())
             {
                 PeD visited = bT(argument);
                 arguments.Add(visited);
+                if (visited != argument)
+                {
+                    changed = true;
+                }
             }
 
             p = previous;
-            // Function calls are always rebuilt, and the F field is carried over.
+            // Function calls are rebuilt only when an argument changed, and the F field is carried
+            // over; otherwise the same call is returned.
+            if (!changed)
+            {
+                return function;
+            }
             Pei result = new PVP(function.r(), function.t(), arguments, function.Ju(), function.F());
             return result;
         }
