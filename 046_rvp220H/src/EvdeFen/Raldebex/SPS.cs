@@ -124,8 +124,9 @@ namespace EvdeFen.Raldebex
             IdF <IdL> parameters = new IdF <IdL>();
             SPS.yV referenceStyle = this.f;
             // While parameters are converted the style is set to 2, then the previous style is
-            // restored. The function is always rebuilt, even when no parameter changed.
+            // restored. The function is rebuilt only when a parameter changed.
             this.f = (SPS.yV)2;
+            bool changed = false;
             IdS <IdL> enumerator = functionRef.p().sR();
             try
             {
@@ -133,6 +134,10 @@ namespace EvdeFen.Raldebex
                 {
                     IdL idjParameter = enumerator.get_Current();
                     IdL providedParameter = this.se(idjParameter);
+                    if ((object)providedParameter != (object)idjParameter)
+                    {
+                        changed = true;
+                    }
                     parameters.Add(providedParameter);
                 }
             }
@@ -145,6 +150,10 @@ namespace EvdeFen.Raldebex
                 }
             }
             this.f = referenceStyle;
+            if (!changed)
+            {
+                return functionRef;
+            }
             Idj a = new IGP(functionRef.F(), functionRef.E(), parameters, functionRef.sf(), functionRef.d());
             Idj result = a;
             return result;
