@@ -703,6 +703,7 @@ namespace eg220n
             // The position is saved and restored so nested arguments report FunctionArgument and
             // the caller's position comes back afterwards.
             position = ExpressionRewriter.oB.FunctionArgument;
+            bool changed = false;
             EIS<EID> items = function.Y().Q();
             try
             {
@@ -710,6 +711,7 @@ namespace eg220n
                 {
                     EID argument = items.get_Current();
                     EID rewritten = Rewrite(argument);
+                    if (rewritten != argument) changed = true;
                     arguments.Add(rewritten);
                 }
             }
@@ -718,8 +720,9 @@ namespace eg220n
                 if (items != null) ((System.IDisposable)items).Dispose();
             }
             position = previous;
-            // Functions are always rebuilt, and the original's last component (its window
-            // clause) is carried over.
+            // Functions are rebuilt only when an argument changed, and the original's last
+            // component (its window clause) is carried over.
+            if (!changed) return function;
             return new EoX(((EIJ)function).K(), function.V(), arguments, function.PT(), function.K());
         }
 
