@@ -756,8 +756,7 @@ namespace ks230A
         {
             this.b = c;
             this.converted = this.IQ(this.b);
-            // Reports a change by reference. Since functions are always rebuilt, any input holding
-            // a function reports true.
+            // Reports a change by reference.
             return this.converted != this.b;
         }
 
@@ -826,18 +825,27 @@ namespace ks230A
             PoN<Pot> pon = new PoN<Pot>();
             Pgi.rP value = this.a;
             this.a = Pgi.rP.U;
+            bool changed = false;
             using (Pow<Pot> pow = c.X().F())
             {
                 while (pow.MoveNext())
                 {
                     Pot c2 = pow.Current;
                     Pot item = this.IQ(c2);
+                    if (item != c2)
+                    {
+                        changed = true;
+                    }
                     pon.Add(item);
                 }
             }
             this.a = value;
-            // A new function is built even when no argument changed, and the last constructor
+            // A new function is built only when an argument changed, and the last constructor
             // argument carries over the original function's own extra part.
+            if (!changed)
+            {
+                return c;
+            }
             Por result = new PQw(((Por)c).X(), ((Por)c).k(), pon, c.Tr(), c.k());
             return result;
         }
