@@ -98,6 +98,7 @@ namespace dpp230u
 			// Arguments are visited in the Argument context, and the previous context is put back
 			// afterwards.
 			x = GJG.UR.Argument;
+			bool changed = false;
 			GOE<GOF> enumerator = function.J().T();
 			try
 			{
@@ -105,6 +106,10 @@ namespace dpp230u
 				{
 					GOF argument = enumerator.Current;
 					GOF rewrittenArgument = Do(argument);
+					if (rewrittenArgument != argument)
+					{
+						changed = true;
+					}
 					arguments.Add(rewrittenArgument);
 				}
 			}
@@ -116,7 +121,12 @@ namespace dpp230u
 				}
 			}
 			x = previous;
-			// The function is always rebuilt, which means Y reports a change for every function.
+			// The function is rebuilt only when an argument changed; otherwise the same instance is
+			// returned.
+			if (!changed)
+			{
+				return function;
+			}
 			GOT result = new GFE(function.i(), function.W(), arguments, function.PC(), (GTX)null);
 			return result;
 		}
