@@ -761,14 +761,23 @@ namespace dgp230B
             // Arguments are visited in function-argument context, and the previous context is
             // restored afterwards, so siblings after the function see the outer context again.
             this.ckl = YM.Ar;
+            bool changed = false;
             foreach (PTX argument in node.y().o())
             {
                 PTX transformedArgument = this.Tl(argument);
+                if (transformedArgument != argument)
+                {
+                    changed = true;
+                }
                 arguments.Add(transformedArgument);
             }
             this.ckl = previousContext;
-            // The function is always rebuilt, even when no argument changed, and the rebuilt node
-            // passes null for the last constructor argument.
+            // The function is rebuilt only when an argument changed, and the rebuilt node passes
+            // null for the last constructor argument.
+            if (!changed)
+            {
+                return node;
+            }
             PLb function = new PLb(node.U(), node.X(), arguments, node.sj(), (MeldaNix)null);
             return function;
         }
