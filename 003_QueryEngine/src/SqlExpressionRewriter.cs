@@ -94,6 +94,7 @@ namespace QueryEngine
 			// function calls differently; the outer state is restored afterwards.
 			VisitState savedState = State;
 			State = VisitState.Argument;
+			bool changed = false;
 			ListEnumerator<SqlExpression> iter = node.GetArguments().CreateEnumerator();
 			try
 			{
@@ -101,6 +102,10 @@ namespace QueryEngine
 				{
 					SqlExpression arg = iter.Current;
 					SqlExpression rewrittenArg = VisitNode(arg);
+					if (rewrittenArg != arg)
+					{
+						changed = true;
+					}
 					args.Add(rewrittenArg);
 				}
 			}
@@ -112,8 +117,12 @@ namespace QueryEngine
 				}
 			}
 			State = savedState;
-			// A new FunctionCall2 is always built, so reference comparison in Apply reports a
-			// change for any function call.
+			// A new FunctionCall2 is built only when an argument changed, so reference comparison in
+			// Apply reports a change only then.
+			if (!changed)
+			{
+				return node;
+			}
 			FunctionCall2 rewritten = new FunctionCall2(node.Name(), node.Alias(), args);
 			return rewritten;
 		}
