@@ -633,11 +633,19 @@ namespace QueryRewriting {
 			// so nested calls see their own context.
 			ExpressionVisitor.VisitMode previousMode = this.mode;
 			this.mode = ExpressionVisitor.VisitMode.Argument;
+			bool changed = false;
 			foreach (Expression argument in call.I()) {
 				Expression transformed = this.Transform(argument);
+				if (transformed != argument) {
+					changed = true;
+				}
 				arguments.Add(transformed);
 			}
 			this.mode = previousMode;
+			// The call is rebuilt only when an argument changed.
+			if (!changed) {
+				return call;
+			}
 			ColumnReference2 output;
 			if (call is NamedDerivedTable) {
 				output = new NamedDerivedTable(((ColumnReference2)call).GetName(), call.GetAlias(), arguments, call.IsNullable(), call.n(), ((NamedDerivedTable)call).d());
