@@ -367,7 +367,7 @@ namespace ConnectionProperties
         /// </summary>
         public void RemoveRepeat()
         {
-            if (this.repeatCount <= 0)
+            if (this.repeatCount <= 1)
                 return;
             --this.repeatCount;
             if (this.repeatIndex >= this.repeatCount)
