@@ -414,7 +414,7 @@ namespace BigQueryConnector {
         /// Remove the last repetition
         /// </summary>
         public void RemoveRepeat() {
-            if (repeatCount > 0) {
+            if (repeatCount > 1) {
                 groups.ZC(groups.Count - 1);
                 repeatValues.RemoveAt(repeatValues.Count - 1);
                 repeatCount--;
