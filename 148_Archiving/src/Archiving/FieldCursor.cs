@@ -718,13 +718,13 @@ namespace Archiving
 		}
 
 		/// <summary>
-		/// Removes the last repetition from the list of repetitions, if there is any.
+		/// Removes the last repetition from the list of repetitions, unless it is the only one.
 		/// </summary>
 		public void RemoveRepeat()
 		{
 			// Removing moves the current repetition back only when it pointed at the removed one;
-			// removing the only repetition leaves the index at -1 until it is set again.
-			bool flag = this.repeatCount <= 0;
+			// the only repetition is kept.
+			bool flag = this.repeatCount <= 1;
 			if (!flag)
 			{
 				this.repeats.RemoveItemAt(this.repeats.Count - 1);
