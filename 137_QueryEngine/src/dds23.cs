@@ -55,8 +55,7 @@ namespace QueryEngine {
 					int indexColumnsIndex = columns.IndexOfColumnByName("index_column_list", null);
 
 					// Only the first row of the help procedure is read; when it returns no rows
-					// nothing is cached and the lookup below returns whatever the cache holds for
-					// the key.
+					// nothing is cached and the lookup below reports the feature disabled.
 					if(reader.HasRows()) {
 						info.g(true);
 
@@ -94,6 +93,9 @@ namespace QueryEngine {
 
 			// The result is read from the cache rather than from the local object, so a cached
 			// entry from an earlier call wins.
+			if(!captureInfoCache.ContainsKey(key)) {
+				throw new CdcException("SQLServerCDC", "The CDC feature is disabled");
+			}
 			CdcInfo result = (CdcInfo) captureInfoCache.U(key);
 
 			return result;
@@ -657,11 +659,14 @@ namespace QueryEngine {
 							IColumnInfo[] candidates = available;
 							for(int j = 0; j < candidates.Length; j++) {
 								IColumnInfo candidate = candidates[j];
-								// A requested name matching no table column leaves a null entry in
-								// the selection.
+								// A requested name matching no table column is reported as an error.
 								if(StringUtil.Ay(candidate.mf(), column.e())) {
 									selected[i] = candidate;
 								}
+							}
+							if(selected[i] == null) {
+								throw new CdcException("SQLServerChangeTracking", "The `" + column.e()
+									+ "` column does not exist in the table " + table.g() + ".");
 							}
 						}
 					}
