@@ -124,9 +124,9 @@ namespace rho230R {
                         // NN is rebuilt with its Q() value in place of the operator.
                         result = new LBF(comparison.H(), comparison.Q(), comparison.I());
                         break;
-                    // Any other operator returns the comparison unchanged, so the negation is
-                    // removed without being replaced.
+                    // Any other operator stays wrapped in a negation.
                     default:
+                        result = new LBA(comparison);
                         break;
                 }
             }
