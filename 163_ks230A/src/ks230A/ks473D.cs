@@ -778,8 +778,7 @@ namespace ks230A
                 PQi comparison = (PQi)condition;
                 // Each comparison operator is swapped for its opposite, in pairs. Operators c and
                 // h have no opposite here and stay wrapped in a NOT. Operator l rebuilds the node
-                // with the operator from d(). Any other operator leaves the condition unchanged,
-                // without a NOT.
+                // with the operator from d(). Any other operator stays wrapped in a NOT.
                 switch (comparison.b()) {
                     case Pbk.B:
                         result = new PQi(comparison.X(), Pbk.d, comparison.k());
@@ -819,6 +818,7 @@ namespace ks230A
                         result = new PQi(comparison.X(), comparison.d(), comparison.k());
                         break;
                     default:
+                        result = new PQy(comparison);
                         break;
                 }
             }
