@@ -924,6 +924,7 @@ namespace QueryRewriting
                                     break;
 
                                 default:
+                                    result = new Unary (binary);
                                     break;
 
                                 }
