@@ -613,7 +613,7 @@ namespace ConnectionProperties
 			else if (origFactor is BinaryExpression2) {
 				BinaryExpression2 sqlfunc = (BinaryExpression2)origFactor;
 				// The operands are swapped (G first, u second) as well as the operator being
-				// inverted. Any operator not listed leaves the condition un-negated.
+				// inverted. Any operator not listed stays wrapped in NOT.
 				switch (sqlfunc.p()) {
 					case BinaryOperator.Equal:
 						result = new BinaryExpression2(sqlfunc.G(), BinaryOperator.NotEqual, sqlfunc.u());
@@ -655,6 +655,9 @@ namespace ConnectionProperties
 						break;
 					case BinaryOperator.Negated:
 						result = new BinaryExpression2(sqlfunc.G(), sqlfunc.Q(), sqlfunc.u());
+						break;
+					default:
+						result = new NotExpression(sqlfunc);
 						break;
 				}
 			}
