@@ -2202,8 +2202,9 @@ namespace QueryEngine
 					result = new NotCondition(comparison);
 					break;
 				case ToggleFlag.Custom:
-					// A custom operator has no known complement, so it keeps an explicit NOT; any
-					// operator not listed leaves the condition unnegated.
+					// A custom operator has no known complement, so it keeps an explicit NOT, as does
+					// any operator not listed.
+				default:
 					result = new NotCondition(comparison);
 					break;
 				}
