@@ -118,6 +118,9 @@ namespace eg220n
 				case Enc.Not:
 					result = new EIu(comparison.e(), comparison.g(), comparison.s());
 					break;
+				default:
+					result = new EIy(comparison);
+					break;
 				}
 			}
 			return result;
