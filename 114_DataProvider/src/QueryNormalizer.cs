@@ -1608,7 +1608,7 @@ namespace DataProvider {
         /// cancels, and comparison operators are inverted: for example, NOT (a &lt; 5) becomes a
         /// &gt;= 5. The OuterJoin and InnerJoin node types, and the False, IN and EXISTS operators,
         /// have no inverse here and stay wrapped in NOT. A Custom operator uses the inverse stored
-        /// on the node. Any other operator is returned unnegated.
+        /// on the node. Any other operator stays wrapped in NOT.
         /// </summary>
         private static JoinBase Negate(JoinBase condition) {
             JoinBase result = condition;
@@ -1665,6 +1665,9 @@ namespace DataProvider {
                     break;
                 case OperatorKind.Custom:
                     result = new global::BinaryExpression(comparison.GetLeft(), comparison.GetInverse(), comparison.GetRight());
+                    break;
+                default:
+                    result = new NotExpression(comparison);
                     break;
                 }
             }
