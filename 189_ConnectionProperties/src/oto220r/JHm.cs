@@ -119,8 +119,9 @@ namespace oto220r
 						result = new Joq(comparison);
 						break;
 					case Jim.NOT_IN_CLOB_VALUELIST:
-						// The negation stays wrapped around this comparison. An operator not listed
-						// in this switch leaves the condition unnegated.
+						// The negation stays wrapped around this comparison, as it does for an
+						// operator not listed in this switch.
+					default:
 						result = new Joq(comparison);
 						break;
 				}
