@@ -129,6 +129,9 @@ internal sealed class NormalFormRewriter : QueryRewriterBase
 			case ComparisonKind.Custom:
 				result = new ComparePredicate(comparison.r(), comparison.A(), comparison.C());
 				break;
+			default:
+				result = new PredicateWrapper2(comparison);
+				break;
 			}
 		}
 		negated = result;
