@@ -845,8 +845,8 @@ namespace SharePointConnector
         }
         /// <summary>
         /// Moves or copies a document within the library or into another one. An empty target
-        /// library keeps the current library. When names are resolved, the resolved target replaces
-        /// the cached libraryUrl, so later calls act on the target library.
+        /// library keeps the current library. A resolved target goes into the request only; the
+        /// cached libraryUrl stays on the current library.
         /// </summary>
         private void MoveDocument(string sourceName, string targetLibrary, string newName, bool copy)
         {
