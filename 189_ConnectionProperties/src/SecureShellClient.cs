@@ -2458,7 +2458,7 @@ namespace ConnectionProperties
 				byte[] exponent = reader.ReadBlob(); // Exponent
 				byte[] modulus = reader.ReadBlob(); // Modulus
 				byte[] nonce = reader.ReadRaw(8); // nonce
-				int serial = reader.ReadInt32(); // Serial
+				int serial = reader.ReadInt32(); // Certificate type
 				string keyId = reader.ReadString(); // Key ID
 				byte[] principals = reader.ReadBlob(); // SshPrincipals
 				long validAfter = reader.ReadInt64(); // ValidAfter
