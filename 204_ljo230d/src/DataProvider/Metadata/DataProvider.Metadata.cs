@@ -281,7 +281,7 @@ val = v.AsBool(true);
 } else if (type == ParameterKind.DATE) {
 val = v.GetCachedText(null);
 } else if (type == ParameterKind.NULL) {
-val = DbValue.NullValue();
+val = null;
 } else {
 val = v.GetRawValue();
 }
@@ -561,7 +561,7 @@ return d.vI (sdf.P != null ? sdf.P : sdf.k);
 } else if (type == 2) {
 return d.vI (sdf.t != null ? sdf.t : sdf.k);
 }
-} else if (c is Rp && !KeywordValidator.Xp(sdf.t)) {
+} else if (c is Rp && KeywordValidator.Xp(sdf.t)) {
 var lo = new Rp.wE();
 lo.A = sdf.t;
 return ((Rp)c).vG(lo);
