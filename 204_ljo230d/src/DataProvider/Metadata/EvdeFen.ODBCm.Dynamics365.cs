@@ -412,12 +412,13 @@ internal sealed class DateLiteralResolver {
 	DateLiteral literal = Literals.Ta(i);
 	if (KeywordValidator.Mh(name, literal.GetKeyword())) {
 	ColumnList<IExpression> arguments = function.c();
-	// A keyword with no arguments keeps whatever amount the shared object last held.
+	// A keyword with no arguments returns the shared object, whose amount is never set.
 	if (arguments.F() > 0) {
 	DbValue value = arguments.S(0).GetValue();
 	// The only argument allowed is one value with type code 11 that is greater than zero. More
 	// arguments, another type or zero and below are all rejected.
 	if (arguments.F() == 1 && value.GetTypeCode() == 11 && value.AsInt(0) > 0) {
+	literal = (DateLiteral)System.Activator.CreateInstance(literal.GetType(), literal.Context);
 	literal.SetAmount(value.AsInt(1));
 	}
 	else
@@ -425,7 +426,7 @@ internal sealed class DateLiteralResolver {
 	throw new System.Exception(string.Format(UbK.A("Invalid parameter in literal '{0}'", new object[0]), function.K()));
 	}
 	}
-	// The same instance is shared by all queries, so the amount set here stays for later lookups.
+	// With an argument, a separate instance carries the amount; without one, the shared instance is returned.
 	return literal;
 	}
 	}
