@@ -179,6 +179,9 @@ namespace DataProvider.Metadata {
             if (errorParser != null && errorParser.b() != null) {
                 throw errorParser.b();
             }
+            if (parseError != null) {
+                throw parseError;
+            }
             if (jsonAggregator != null) {
                 jsonAggregator.K();
                 // When the aggregator produced no rows, a header-only row may still be pushed and
