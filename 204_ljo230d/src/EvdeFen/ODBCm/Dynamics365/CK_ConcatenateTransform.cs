@@ -58,7 +58,7 @@ namespace EvdeFen.ODBCm.Dynamics365 {
 		/// </summary>
 		private bool IsConcatenation(QueryNode node, QueryList<QueryNode> operands) {
 			ArithmeticExpression expression;
-			if (node is ExpressionColumn) {
+			if (node is ExpressionColumn && ((ExpressionColumn)node).GetExpression() is ArithmeticExpression) {
 				expression = (ArithmeticExpression)((ExpressionColumn)node).GetExpression();
 			} else if (node is ArithmeticExpression) {
 				expression = (ArithmeticExpression)node;
