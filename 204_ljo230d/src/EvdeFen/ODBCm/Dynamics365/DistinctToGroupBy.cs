@@ -29,7 +29,8 @@ namespace EvdeFen.ODBCm.Dynamics365
 			}
 
 			// Aggregates and DISTINCT cannot simply share one GROUP BY, so the original select
-			// becomes a derived table and the outer query groups by the alias of each column.
+			// becomes a derived table and the outer query groups by each column's alias, or by the
+			// column itself when it has none.
 			if (select.IsDistinct() && QueryInspector.HasAggregates(select.GetColumns()))
 			{
 				QueryList<SelectColumn> outerColumns = new QueryList<SelectColumn>();
@@ -37,9 +38,10 @@ namespace EvdeFen.ODBCm.Dynamics365
 				foreach (SelectColumn column in select.GetColumns())
 				{
 					innerColumns.Add(column);
-					// Relies on every aggregate column having an alias; a column without one
-					// yields a reference with no name.
-					outerColumns.Add(new ColumnReference(column.GetAlias()));
+					// A column with an alias is referenced by that alias, and one without is
+					// referenced by its own expression.
+					string alias = column.GetAlias();
+					outerColumns.Add(!string.IsNullOrEmpty(alias) ? new ColumnReference(alias) : column);
 				}
 				QueryList<QueryNode> groupBy = new QueryList<QueryNode>();
 				foreach (SelectColumn column in outerColumns)
