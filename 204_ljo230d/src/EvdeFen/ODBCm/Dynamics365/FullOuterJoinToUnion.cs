@@ -26,8 +26,8 @@ namespace EvdeFen.ODBCm.Dynamics365
 				return;
 			}
 
-			SelectStatement select = (SelectStatement)statement;
-			if (select.GetTable() == null)
+			SelectStatement select = statement as SelectStatement;
+			if (select == null || select.GetTable() == null)
 			{
 				return;
 			}
