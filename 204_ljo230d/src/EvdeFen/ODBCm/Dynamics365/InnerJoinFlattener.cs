@@ -51,7 +51,7 @@ namespace EvdeFen.ODBCm.Dynamics365
 				}
 			}
 			// Nothing is done when the first table has no join.
-			if (!allInner || QueryInspector.HasNoJoin(table.GetJoin()))
+			if (!allInner || table == null || QueryInspector.HasNoJoin(table.GetJoin()))
 			{
 				return;
 			}
@@ -138,7 +138,7 @@ namespace EvdeFen.ODBCm.Dynamics365
 		/// </summary>
 		private static void ExtractConditions(ref Condition condition, ref Condition where)
 		{
-			if (condition is CompoundCondition)
+			if (condition is CompoundCondition && ((CompoundCondition)condition).GetOperator() == LogicalOperator.And)
 			{
 				CompoundCondition compound = (CompoundCondition)condition;
 				Condition left = (Condition)compound.GetLeft();
