@@ -512,8 +512,11 @@ namespace ZenraRa {
 		{
 			Logger.Info("SQLError");
 			ODBCEnvironment tmpEnv = BridgeMemory.GetHandleManagedObject(environmentHandle) as ODBCEnvironment;
+			// The statement's diagnostics come first, then the connection's, then the environment's.
+			bool hasStmt = BridgeMemory.GetHandleManagedObject(statementHandle) is ODBCStatement;
+			bool hasCon = BridgeMemory.GetHandleManagedObject(connectionHandle) is ODBCConnection;
 			int ret;
-			if(tmpEnv != null)
+			if(tmpEnv != null && !hasCon && !hasStmt)
 			{
 				try
 				{
@@ -528,7 +531,7 @@ namespace ZenraRa {
 			else
 			{
 				ODBCConnection tmpCon = BridgeMemory.GetHandleManagedObject(connectionHandle) as ODBCConnection;
-				if (null != tmpCon)
+				if (null != tmpCon && !hasStmt)
 				{
 					try
 					{
@@ -2411,7 +2414,7 @@ namespace ZenraRa {
 			{
 				try
 				{
-					// The same environment, connection, statement lookup order as SQLError.
+					// Looks up the environment, then the connection, then the statement.
 					ret = tmpEnv.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, unicode);
 				} 
 				catch (Exception e) 
