@@ -237,9 +237,9 @@ namespace ljo230d
 
             // HAVINGs.
             parts.Having = (CQz)CBG.K((CQt)parts.Having, (CQt)null, outerReplacer);
-            // The subquery's HAVING is appended as is, without the inner rewrite applied to its
+            // The subquery's HAVING is appended after the same inner rewrite applied to its
             // filter.
-            parts.Having = (CQz)CBG.P((CQt)parts.Having, (CQt)((CoI)subquery).g());
+            parts.Having = (CQz)CBG.P((CQt)parts.Having, CBG.K((CQt)((CoI)subquery).g(), (CQt)null, innerReplacer));
 
             // ORDER BYs.
             for (int index = 0; index < parts.OrderBys.B(); index++)
