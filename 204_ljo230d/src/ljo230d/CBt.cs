@@ -49,11 +49,10 @@ namespace ljo230d
             }
 
             // Visits each joined table in the chain.
-            while (table.eo())
+            if (table.eo())
             {
                 Ctz join = table.o();
                 kC(join.e());
-                table = join.e();
             }
         }
 
@@ -104,15 +103,16 @@ namespace ljo230d
             else if (filter is Ctu)
             {
                 Ctu comparison = (Ctu)filter;
-                // Failures in comparison operands are discarded instead of recorded.
+                // Failures in comparison operands are recorded.
                 if (comparison.P() is CoF)
                 {
                     try
                     {
                         normalizer.tv(((CoF)comparison.P()).L(), context);
                     }
-                    catch (Exception)
+                    catch (Exception error)
                     {
+                        errors.Add(error);
                     }
                 }
 
@@ -122,8 +122,9 @@ namespace ljo230d
                     {
                         normalizer.tv(((CoF)comparison.K()).L(), context);
                     }
-                    catch (Exception)
+                    catch (Exception error)
                     {
+                        errors.Add(error);
                     }
                 }
             }
