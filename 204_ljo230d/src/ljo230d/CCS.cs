@@ -167,11 +167,11 @@ namespace ljo230d
 			{
 				// The parent answers whenever no view matched, including a named view that is not
 				// found.
-				result = this.y.X(catalog, schema, table, column);
+				result = this.y != null ? this.y.X(catalog, schema, table, column) : new uNu[0];
 			}
 			else
 			{
-				uNu[] parentColumns = this.y.X(catalog, schema, table, column);
+				uNu[] parentColumns = this.y != null ? this.y.X(catalog, schema, table, column) : new uNu[0];
 				columns.e(parentColumns);
 				result = columns.o();
 			}
