@@ -220,9 +220,13 @@ namespace ljo230d {
                     if (num == (-1)) {
                         throw CNC.P("", CNC.P("The Result Set is not updatable. The result must be created with ResultSet.CONCUR_UPDATABLE. The primary keys are required and the query must contains only one table without functions and must select all primary keys from that table."));
                     }
+                }
+            }
+            for (int x = 0; x < columns.Length; x++) {
+                if (columns[x].hA()) {
                     // Key values come from the current (pre-edit) value, so the WHERE clause finds
                     // the row as it was before this update.
-                    cns.Add(new uNz("@" + (desiredColumnLen++), col.r(), GetCurrentValue(num, -99)));
+                    cns.Add(new uNz("@" + (desiredColumnLen++), columns[x].r(), GetCurrentValue(x, -99)));
                 }
             }
             return cns;
@@ -238,13 +242,17 @@ namespace ljo230d {
                     if (num == (-1)) {
                         throw CNC.P("", CNC.P("The Result Set is not updatable. The result must be created with ResultSet.CONCUR_UPDATABLE. The primary keys are required and the query must contains only one table without functions and must select all primary keys from that table."));
                     }
+                }
+            }
+            for (int x = 0; x < columns.Length; x++) {
+                if (columns[x].hA()) {
                     object pk;
-                    if ((currentRow != null) && currentRow.c(num)) {
-                        pk = currentRow.c(num, -99);
+                    if ((currentRow != null) && currentRow.c(x)) {
+                        pk = currentRow.c(x, -99);
                     } else {
-                        pk = GetCurrentValue(num, -99);
+                        pk = GetCurrentValue(x, -99);
                     }
-                    val.Add(new uNz("@" + (desiredColumnLen++), col.r(), pk));
+                    val.Add(new uNz("@" + (desiredColumnLen++), columns[x].r(), pk));
                 }
             }
             return val;
