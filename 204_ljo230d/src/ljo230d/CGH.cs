@@ -1428,6 +1428,7 @@ namespace ljo230d {
               Start = entry.owner.GetConfiguredStartDate(entry);
             }
             if (Start == null) {
+              StartOperator = CEF.GreaterThanOrEqual;
               Start = entry.owner.GetInitialStartTime(entry);
             }
             if (Start != null) {
