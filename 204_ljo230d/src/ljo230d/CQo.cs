@@ -113,7 +113,7 @@ namespace ljo230d
 		}
 
 		/// <summary>
-		/// Field-by-field copy; u is not carried over and stays null in the copy.
+		/// Field-by-field copy of every field.
 		/// </summary>
 		public object WO()
 		{
@@ -128,6 +128,7 @@ namespace ljo230d
 			cQo.s = s;
 			cQo.cme = cme;
 			cQo.t = t;
+			cQo.u = u;
 			object result = cQo;
 			return result;
 		}
