@@ -445,7 +445,7 @@ namespace ljo230d
 		{
 			Col treeTableNameParam = createTableStatement.Wn();
 			// Creating an existing table throws unless J() is set on the statement, and in that
-			// case a second entry is still added with the same name.
+			// case the existing table is kept and nothing is added.
 			if (this.entityCache.T(treeTableNameParam))
 			{
 				if (!createTableStatement.J())
@@ -455,6 +455,7 @@ namespace ljo230d
 						treeTableNameParam.U()
 					});
 				}
+				return;
 			}
 			Car<uNu> virFieldList = new Car<uNu>();
 			// Column ordinals start at 0 in declaration order.
