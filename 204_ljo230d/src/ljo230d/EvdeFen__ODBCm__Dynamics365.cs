@@ -644,7 +644,7 @@ namespace ljo230d
                 return false;
             }
             Car<urm> children = condition.Ml();
-            if (children != null)
+            if (children != null && children.WM() != 0)
             {
                 bool result = true;
                 IIx<urm> enumerator = children.x();
