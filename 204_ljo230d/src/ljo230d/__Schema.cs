@@ -134,7 +134,7 @@ namespace ljo230d  {
     public override Car<ICF> CX(PG connection, CoN schemaOptions, uCN resultOptions) {
       oC oCon = (oC)((CFx)connection).qp();
       CYl oCmd = oCon.tp();
-      Car<ICF> data = oCmd.m();
+      Car<ICF> data = oCmd == null ? null : oCmd.m();
       // A command with no stored rows yields an empty table rather than null.
       if(data == null) {
         return new Car<ICF>();
