@@ -897,7 +897,7 @@ namespace ljo230d
 						}
 					}
 				}
-				else
+				else if (rows != null)
 				{
 					IIx<ICF> _ice_iter = rows.x();
 					try
