@@ -284,7 +284,7 @@ namespace App.DateFormatting {
 					// Comparisons whose left side is a function call compare the function's
 					// result. LIKE becomes eq here because no wildcard handling applies.
 					if(!fragment.Equals("")) {
-						if(translated_operator.Equals("LIKE")) {
+						if(translated_operator.ToUpper().Equals("LIKE")) {
 							translated_operator = "eq";
 						}
 						
@@ -332,7 +332,7 @@ namespace App.DateFormatting {
 				}
 
 				string col_name = column.Name;
-				string value = column.Value.Text;
+				string value = column.Value.IsParameter() ? "" : column.Value.Text;
 				string data_type = "Edm.String";
 	
 				if(column.Value.IsParameter() && parameters != null) {
@@ -561,7 +561,7 @@ namespace App.DateFormatting {
 			} else if(functionType.Equals("round") || functionType.Equals("floor") || functionType.Equals("ceiling")) {
 				result = new string[] { "edm.double" };
 			} else if(functionType.Equals("isof")) {
-				result = new string[] { "expression, type" };
+				result = new string[] { "expression", "type" };
 			}
 
 			return result;
@@ -577,7 +577,7 @@ namespace App.DateFormatting {
 			string odataDataType = "edm.string";
 
 			if(
-				functionType.Equals("substring") 
+				functionType.Equals("substringof") 
 					|| functionType.Equals("endswith")
 					|| functionType.Equals("startswith") 
 					|| functionType.Equals("isof")
