@@ -25,8 +25,8 @@ namespace App.DateFormatting {
 
 			IOperation executor;
 			string operation = op.GetProperty("operation");
-			// table takes precedence over tableName, but only table is written to the attributes
-			// below.
+			// table takes precedence over tableName, and the chosen value is written to the
+			// attributes below.
 			string table = StringHelper.IsNullOrEmpty(op.GetProperty("table")) ? op.GetProperty("tableName") : op.GetProperty("table");
 			string partition_key = op.GetProperty("partitionkey");
 			string row_key = op.GetProperty("rowkey");
@@ -41,9 +41,9 @@ namespace App.DateFormatting {
 			if(StringHelper.IsNullOrEmpty(table)) {
 				throw new OperationException("Azure Error", "No table specified.");
 			} else {
-				outputAttributes.SetAttr("tablename", op.GetProperty("table"));
+				outputAttributes.SetAttr("tablename", table);
 				outputAttributes.SetAttr("connectionobject", connection.GetAttr("connectionobject"));
-				outputAttributes.SetAttr("query:table", op.GetProperty("table"));
+				outputAttributes.SetAttr("query:table", table);
 			}
 
 			if(operation.Equals("azurev2TableQuery")) {
@@ -148,7 +148,7 @@ namespace App.DateFormatting {
 			}
 
 			// Stops without a request once the rows already returned meet the limit.
-			if(rows_left > 0 && returned_rows >= rows_left) {
+			if(rows_left + returned_rows > 0 && rows_left <= 0) {
 				// Terminate on this request.
 				return;
 			}
