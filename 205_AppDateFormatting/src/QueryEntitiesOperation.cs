@@ -24,7 +24,7 @@ namespace App.DateFormatting
 		}
 
 		/// <summary>
-		/// Runs in two modes: normal queries write each property's name and type per entity, while
+		/// Runs in two modes: normal queries write each property's name, type and value per entity, while
 		/// metadata queries write each entity's values as a schema row.
 		/// </summary>
 		public void Execute(OperationContext ctx)
@@ -76,6 +76,7 @@ namespace App.DateFormatting
 
 							ctx.XA("propertyname_" + propertyIndex, propertyName);
 							ctx.XA("propertytype_" + propertyIndex, propertyType);
+							ctx.XA(propertyName, propertyValue);
 						}
 
 						ctx.PL();
