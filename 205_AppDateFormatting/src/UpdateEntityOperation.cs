@@ -59,11 +59,11 @@ namespace App.DateFormatting
 					throw AzureOpsErrors.CreateError("Table Update", "The property count doesn't match.");
 				}
 
-				// Each property needs a delete flag, so the delete list must have the same length
-				// as the name list.
+				// Delete flags are optional; when they are given, the delete list must have the
+				// same length as the name list.
 				int deleteCount = ctx.PJ("propertydelete");
 
-				if (nameCount != deleteCount) {
+				if (deleteCount != 0 && nameCount != deleteCount) {
 					throw AzureOpsErrors.CreateError("Table Update", "The property count doesn't match.");
 				}
 
@@ -75,7 +75,8 @@ namespace App.DateFormatting
 					String name = ctx.XW("propertyname", propertyIndex);
 					String dataType = ctx.XW("propertydatatype", propertyIndex);
 					String value = ctx.XW("propertyvalue", propertyIndex);
-					bool deleteProperty = StringHelper.a(ctx.XW("propertydelete", propertyIndex), false);
+					bool deleteProperty = propertyIndex < deleteCount
+						&& StringHelper.a(ctx.XW("propertydelete", propertyIndex), false);
 
 					bool found = false;
 
