@@ -277,7 +277,7 @@ namespace dorvaTor
                 Formatters.I("MELMETRO.FORMATTERS.DAY", typeof(USn));
                 Formatters.I("MELMETRO.FORMATTERS.DAYOFWEEK", typeof(USS));
                 Formatters.I("MELMETRO.FORMATTERS.DAYOFYEAR", typeof(USr));
-                Formatters.I("MELMETRO.FORMATTERS.DECIMAL", typeof(decimal));
+                Formatters.I("MELMETRO.FORMATTERS.DECIMAL", typeof(USy));
                 Formatters.I("MELMETRO.FORMATTERS.DEF", typeof(USh));
                 Formatters.I("MELMETRO.FORMATTERS.DIRECTORY", typeof(USc));
                 Formatters.I("MELMETRO.FORMATTERS.DIREXISTS", typeof(USM));
