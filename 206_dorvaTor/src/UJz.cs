@@ -17,9 +17,8 @@ namespace dorvaTor {
             }
 
             string result;
-            // A null argument gives "0000". An empty string is not handled here, so indexing its
-            // first character throws.
-            if (values[0] == null) {
+            // A null or empty argument gives "0000".
+            if (values[0] == null || values[0].Length == 0) {
                 result = "0000";
             } else {
                 values[0] = values[0].ToUpper();
