@@ -24,8 +24,8 @@ internal class USz : Unr, Al {
 		char toescape  = args[0][0];
 		char escapewith   = args[1][0];
 
-		// A doubled toescape is treated as already escaped, so only one copy is written and the
-		// pair is skipped; "a''b" with ' stays "a'b".
+		// A doubled toescape is treated as already escaped and the pair is skipped. One copy is
+		// written, or both when escapewith is toescape, so "a''b" with ' and ' stays "a''b".
 		for (int i = 0; i < value.Length; i++) {
 			//our char?
 			if (value[i] == toescape) {
@@ -37,6 +37,9 @@ internal class USz : Unr, Al {
 						retvalue += value[i];
 					} else {
 						retvalue += value[i];
+						if (escapewith == toescape) {
+							retvalue += value[i+1];
+						}
 						i++;
 					}
 				} else {
