@@ -1,5 +1,6 @@
 using System;
 using System.Web;
+using System.Text.RegularExpressions;
 
 namespace dorvaTor {
   class UcM : Al {
@@ -31,6 +32,9 @@ namespace dorvaTor {
 
       if (args.Length > 0) {
         id = args[0];
+        if (!Regex.IsMatch(id ?? "", @"^[\p{L}\p{Nd}_$]*\z")) {
+          throw new UgQ(Uni.fM(this), "YuiSplitButton Formatter requires a valid Id parameter.");
+        }
       }
 
       if (args.Length > 1) {
