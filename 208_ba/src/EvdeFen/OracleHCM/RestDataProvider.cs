@@ -331,7 +331,7 @@ namespace EvdeFen.OracleHCM {
       string[] paths = parent.GetPaths();
       List<string> matches = new List<string>();
       for (int i = 0; i < paths.Length; i++) {
-        if (StringUtility.StartsWith(paths[i], relMatch, false))
+        if (paths[i].EndsWith(relMatch, StringComparison.Ordinal))
           matches.Add(paths[i]);
       }
 
