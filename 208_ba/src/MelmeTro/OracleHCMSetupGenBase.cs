@@ -103,7 +103,7 @@ namespace MelmeTro {
                 finderAdded = true;
               }
               if (Utils.Contains(finders[i], "attribute", false)) {
-                _finderParameters.Put(item.GetValue(finders[i]), Utils.Replace(finders[i], "name", "type"));
+                _finderParameters.Put(item.GetValue(finders[i]), item.GetValue(Utils.Replace(finders[i], "name", "type")));
               }
             }
           }
