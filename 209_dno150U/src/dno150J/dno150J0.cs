@@ -302,11 +302,11 @@ namespace dno150J
       for(int index = 0; index < cookieList.x(); index++)
       {
         string cookie = (string) cookieList.g(index);
-        // Only the part before the last semicolon is kept, so for "a=1; Path=/; Secure" the text
-        // kept is "a=1; Path=/" and then "; " is appended, giving "a=1; Path=/; ".
+        // Only the part before the first semicolon is kept, so for "a=1; Path=/; Secure" the text
+        // kept is "a=1" and then "; " is appended, giving "a=1; ".
         if(cookie.IndexOf(';') > -1)
         {
-          cookies += qGv.u(cookie, 0, cookie.LastIndexOf(';')) + "; ";
+          cookies += qGv.u(cookie, 0, cookie.IndexOf(';')) + "; ";
         }
         else
         {
