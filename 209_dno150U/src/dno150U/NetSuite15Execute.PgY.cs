@@ -227,6 +227,7 @@ namespace dno150U
 				input.ii("DeptAccessListAggregate", record.Gz("DeptAccessList"));
 				input.ii("ItemsListAggregate", record.Gz("ItemsList"));
 				input.ii("RoleAccessListAggregate", record.Gz("RoleAccessList"));
+				input.ii("SubAccessListAggregate", record.Gz("SubAccessList"));
 				input.ii("TranslationsListAggregate", record.Gz("TranslationsList"));
 				input.Gi();
 			}
