@@ -226,11 +226,10 @@ namespace dno150U
 								group.Add(current);
 								rowGroups.v(current.Gz("internalid"), group);
 							}
-							// This runs once per row, not once after the loop. The rows a group
-							// holds so far are merged again each time, and the offset keeps
-							// growing as they are.
-							MergeGroups(recordGroups, rowGroups, changedFields);
 						}
+						// This runs once after the loop, so the rows of each group are
+						// merged a single time.
+						MergeGroups(recordGroups, rowGroups, changedFields);
 					}
 				}
 				Per enumerator = recordGroups.e();
@@ -369,16 +368,21 @@ namespace dno150U
 				{
 					PbT groupRow = ((PbT)(groupRows.W(rowIndex)));
 					string[] names = groupRow.Ga();
+					int rowWidth = 1;
 					for (int nameIndex = 0; nameIndex < names.Length; nameIndex++)
 					{
 						if ((listFields.Contains(names[nameIndex].ToLower()) == true))
 						{
+							if ((groupRow.aV(names[nameIndex]) > rowWidth))
+							{
+								rowWidth = groupRow.aV(names[nameIndex]);
+							}
 							for (int valueIndex = 0; valueIndex < groupRow.aV(names[nameIndex]); valueIndex++)
 							{
-								// The index is offset plus row plus value index. When a row
-								// carries more than one value for a field, the positions of
-								// neighbouring rows overlap.
-								merged.bK(names[nameIndex], groupRow.iJ(names[nameIndex], valueIndex), (offset + rowIndex) + valueIndex);
+								// The index is offset plus value index. The offset advances past
+								// the widest list field of each row, so neighbouring rows do not
+								// overlap.
+								merged.bK(names[nameIndex], groupRow.iJ(names[nameIndex], valueIndex), offset + valueIndex);
 							}
 						}
 						else if ((groupRow.Gz(names[nameIndex]).Equals(merged.Gz(names[nameIndex])) == false))
@@ -386,6 +390,7 @@ namespace dno150U
 							merged.@is(names[nameIndex], groupRow.Gz(names[nameIndex]));
 						}
 					}
+					offset += rowWidth;
 				}
 			}
 		}
