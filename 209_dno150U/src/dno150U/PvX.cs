@@ -78,7 +78,7 @@ namespace dno150U {
       this.v();
 
       w.L(this.T());
-      w.j("detach");
+      w.j("attach");
       // The namespace is derived from the version input. For example, version 2013_1 gives
       // urn:messages_2013_1.platform.webservices.netsuite.com. It has to match the namespace of
       // the attach element below, which is built from the same version.
