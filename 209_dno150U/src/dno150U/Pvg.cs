@@ -44,8 +44,8 @@ namespace dno150U {
       Pej schemas=(new PrX(a, a.GE("version"), Pcg.L(a.GE("usesandbox"), false)).X());
       Pej searchRecords=new Pej();
       Pej searchRows=new Pej();
-      // The type enumerator is taken under the shared lock held by PrX, so it is not obtained
-      // while another caller is changing the shared schema set.
+      // The type enumerator is taken and walked under the shared lock held by PrX, so the shared
+      // schema set is not read while another caller is changing it.
       string lockObject=PrX.cbe;
       bool lockTaken=false;
       Per types;
@@ -54,12 +54,6 @@ namespace dno150U {
         // exits a lock that was not entered.
         Monitor.Enter(lockObject, ref lockTaken);
         types=schemas.e();
-      }
-      finally {
-        if (lockTaken) {
-          Monitor.Exit(lockObject);
-        }
-      }
 
       while (types.Gl()) {
         string typeName=((string)types.GF());
@@ -78,6 +72,12 @@ namespace dno150U {
         }
         else if (((type.J != null) && type.J.B.StartsWith("SearchRowBasic")) || type.B.EndsWith("SearchRowBasic")) {
           searchRows.v(type.B, type);
+        }
+      }
+      }
+      finally {
+        if (lockTaken) {
+          Monitor.Exit(lockObject);
         }
       }
 
