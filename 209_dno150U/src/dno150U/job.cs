@@ -24,6 +24,7 @@ namespace dno150U {
       target.B = B;
       target.V = V;
       target.n = this.n;
+      target.D = this.D;
       target.P = this.P;
       target.I = I;
       target.g = g;
