@@ -361,18 +361,21 @@ namespace GoogleDrive.Metadata
             return key;
         }
 
-        // Put the identifier in double quotes if it contains upper case letters
+        // Put the identifier in double quotes if it contains anything other than lower case letters,
+        // underscores, or digits after the first character
         private string QuoteIdentifier(string identifier) {
-            bool hasUpperCase = false;
+            bool needsQuotes = false;
             byte[] bytes = ConnectionStringUtil.nt(identifier);
-            foreach (byte value in bytes) {
-                if (value >= 65 && value <= 90) {
-                    hasUpperCase = true;
+            for (int i = 0; i < bytes.Length; i++) {
+                byte value = bytes[i];
+                bool safe = (value >= 97 && value <= 122) || value == 95 || (i > 0 && value >= 48 && value <= 57);
+                if (!safe) {
+                    needsQuotes = true;
                     break;
                 }
             }
 
-            string result = hasUpperCase ? "\"" + identifier + "\"" : identifier;
+            string result = needsQuotes ? "\"" + identifier + "\"" : identifier;
             return result;
         }
 
