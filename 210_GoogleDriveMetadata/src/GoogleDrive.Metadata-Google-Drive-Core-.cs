@@ -278,8 +278,8 @@ namespace GoogleDrive.Metadata
     
     /// <summary>
     /// Copies the resource at the given index of the last list result into the current output row.
-    /// Child listing issues extra requests, which replace the client's list state, so all fields of
-    /// the parent are read before that loop starts.
+    /// Child listing issues extra requests on a separate client, and all fields of the parent are
+    /// read before that loop starts.
     /// </summary>
     protected internal void SetResourceFields(Int32 index)
     {
@@ -288,6 +288,7 @@ namespace GoogleDrive.Metadata
       String id = (Request.UF (index));
       // A type code of 1 marks a folder. Only folders trigger the child listing below.
       Boolean isFolder = (Request.ov (index) == 1);
+      String mimeType = (Request.Uq (index));
       u.hz ("Id", id);
       u.hz ("Name", 
               Request.UP (index));
@@ -316,6 +317,10 @@ namespace GoogleDrive.Metadata
       if ((isFolder && !ConnectionStringUtil.cG (u.GJ ("skipChildren"), false)))
       {
         String pageToken;
+        HttpRequestClient parentRequest = this.Request;
+        try
+        {
+        Configure(u);
         // Follows page tokens until an empty one is returned. Ids and links from every page
         // accumulate in the same buffers.
         do
@@ -324,7 +329,7 @@ namespace GoogleDrive.Metadata
           // filter and scope are added again.
           this.Request.q ();
           this.Request.Io ("q", ("mimeType=\'" 
-                              + (Request.Uq (index) + "\'")));
+                              + (mimeType + "\'")));
           SetDriveScope();
           try
           {
@@ -341,10 +346,10 @@ namespace GoogleDrive.Metadata
             {
               // The ";" separator goes before every entry except the first. For example, ids a, b,
               // c become "a;b;c".
-              childIds.da (((childIndex > 0) 
+              childIds.da (((childIds.T () > 0) 
                           ? (";" + Request.W (childIndex)) : 
                           Request.W (childIndex)));
-              childLinks.da (((childIndex > 0) 
+              childLinks.da (((childLinks.T () > 0) 
                           ? (";" + Request.m (childIndex)) : 
                           Request.m (childIndex)));
             }
@@ -352,6 +357,11 @@ namespace GoogleDrive.Metadata
           pageToken = Request.A ();
         }
         while (!ConnectionStringUtil.BU (pageToken));
+        }
+        finally
+        {
+          this.Request = parentRequest;
+        }
       }
       // An empty buffer is stored as null rather than an empty string.
       u.hz ("ChildIds", 
@@ -879,16 +889,18 @@ namespace GoogleDrive.Metadata
       {
         LogResponse();
       }
-      // FileData is only filled when bytes were kept in memory. An Encoding other than NONE or
-      // BASE64 leaves it unset, and Success is still TRUE.
+      // FileData is only filled when bytes were kept in memory. An absent Encoding counts as its
+      // declared default BASE64; an Encoding other than NONE or BASE64 leaves FileData unset, and
+      // Success is still TRUE.
       if ((Request.D ().Length > 0))
       {
-        if (context.GJ ("Encoding").Equals ("NONE"))
+        String encoding = (ConnectionStringUtil.cP (context.GJ ("Encoding"), "BASE64"));
+        if (TextComparer.N (encoding, "NONE"))
         {
           context.hz ("FileData", (ConnectionStringUtil.nS (Request.D ())));
         }
         else {
-          if (context.GJ ("Encoding").Equals ("BASE64"))
+          if (TextComparer.N (encoding, "BASE64"))
           {
             context.hz ("FileData", (ConnectionStringUtil.ne (Request.D ())));
           }
