@@ -23,6 +23,7 @@ namespace GoogleDrive.Metadata
 			{
 				// wL may return a different name, which is then used for the row copy.
 				backupTable = this.provider.wL(table, backupTable, true, null);
+				createdBackupTable = backupTable;
 			}
 			catch (System.Exception error)
 			{
@@ -66,7 +67,7 @@ namespace GoogleDrive.Metadata
 				}
 				throw;
 			}
-			QualifiedName backupTable = BackupStrategy.GetBackupTableName(table);
+			QualifiedName backupTable = createdBackupTable ?? BackupStrategy.GetBackupTableName(table);
 			try
 			{
 				SqlCommandHelper.CreateIndex(provider, backupTable, table);
