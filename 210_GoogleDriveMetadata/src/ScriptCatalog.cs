@@ -627,7 +627,7 @@ namespace GoogleDrive.Metadata
 			x.Append("<rsb:script xmlns:rsb=\"http://www.melmetro.com/ns/rsbscript/2\">");
 			x.Append("  <rsb:info title=\"SubscribeToFileChanges\"          description=\"Sets up a notification channel to start watching for changes to a single File resource.\">");
 			x.Append("    <input  name=\"FileId\"     required=\"true\"       desc=\"Required. The file id to subscribe changes to.\" />");
-			x.Append("    <input  name=\"SupportsAllDrives\"                desc=\"Whether the requesting application supports both My Drives and shared drives.\" xs:type=\"boolean\" values=\"true,false\" default=\"false\" \"/>");
+			x.Append("    <input  name=\"SupportsAllDrives\"                desc=\"Whether the requesting application supports both My Drives and shared drives.\" xs:type=\"boolean\" values=\"true,false\" default=\"false\" />");
 			x.Append("    <input  name=\"Id\"         required=\"true\"       desc=\"A required property string that uniquely identifies this new notification channel within your project.\"  />");
 			x.Append("    <input  name=\"Address\"    required=\"true\"       desc=\"A required property string set to the URL that listens and responds to notifications for this notification channel.\"/>");
 			x.Append("    <input  name=\"ChannelToken\"                     desc=\"An optional token property that specifies an arbitrary string value to use as a channel token.\" />");
