@@ -22,8 +22,8 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
         protected override SqlExpression VisitIn(InExpression inExpression, bool allowOptimizedExpansion, out bool nullable)
         {
             var item = Visit(inExpression.Item, out var itemNullable);
-            // Subquery forms, and all forms when relational null semantics are on, are left to the
-            // base processor.
+            // Subquery forms are left to the base processor, and so, below, is a list holding NULL
+            // when relational null semantics are on.
             if (inExpression.Subquery != null
                         && (UseRelationalNulls
                             || (!(inExpression.Values is SqlConstantExpression)
@@ -35,6 +35,12 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
             var (inValues, hasNullValue) = GetInExpressionValueList(inExpression);
             if (inValues.Count == 0)
             {
+                // With relational null semantics a NULL in the list keeps its SQL meaning.
+                if (hasNullValue && UseRelationalNulls)
+                {
+                    return base.VisitIn(inExpression, allowOptimizedExpansion, out nullable);
+                }
+
                 // a IN () -> false
                 // non_nullable_a IN (NULL) -> false
                 // non_nullable_a NOT IN () -> true
