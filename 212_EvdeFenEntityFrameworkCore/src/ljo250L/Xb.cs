@@ -100,6 +100,12 @@ public abstract class Xb : AffectedCountModificationCommandBatch
 					{
 						// The DataTable cannot hold null, so null becomes DBNull.Value.
 						dataRow[num2] = ((!(columnModification.Value == null)) ? columnModification.Value : DBNull.Value);
+						if (columnModification.Property.IsConcurrencyToken
+							&& columnModification.UseOriginalValueParameter)
+						{
+							dataRow[num2 + 1] = ((!(columnModification.OriginalValue == null))
+								? columnModification.OriginalValue : DBNull.Value);
+						}
 					}
 					else
 					{
@@ -210,14 +216,17 @@ public abstract class Xb : AffectedCountModificationCommandBatch
 	/// </summary>
 	private int PropagateRow(IRelationalConnection connection, DbCommand cmd, DbDataReader reader, IReadOnlyModificationCommand command)
 	{
-		if (!reader.Read())
+		using (reader)
 		{
-			return 0;
+			if (!reader.Read())
+			{
+				return 0;
+			}
+			RelationalDataReader val = new RelationalDataReader();
+			val.Initialize(connection, cmd, reader, Guid.Empty, null);
+			command.PropagateResults(val);
+			return 1;
 		}
-		RelationalDataReader val = new RelationalDataReader();
-		val.Initialize(connection, cmd, reader, Guid.Empty, null);
-		command.PropagateResults(val);
-		return 1;
 	}
 
 	private int ReadBackResults(IRelationalConnection connection, List<IReadOnlyModificationCommand> cmdlist)
@@ -342,6 +351,7 @@ public abstract class Xb : AffectedCountModificationCommandBatch
 				}
 			}
 		}
+		val?.Dispose();
 		return num;
 	}
 
@@ -419,7 +429,8 @@ public abstract class Xb : AffectedCountModificationCommandBatch
 						{
 							val2.Value = ((!(columnModification.OriginalValue == null)) ? columnModification.OriginalValue : DBNull.Value);
 						}
-						val2.SourceColumn = columnModification.ColumnName;
+						val2.SourceColumn = (columnModification.UseCurrentValueParameter
+							? columnModification.OriginalParameterName : columnModification.ColumnName);
 						dbCommand.Parameters.Add(val2);
 					}
 				}
@@ -446,7 +457,7 @@ public abstract class Xb : AffectedCountModificationCommandBatch
 					dbCommand.Parameters.Add(val3);
 				}
 				array[i] = num;
-				num++;
+				num = dbCommand.Parameters.Count;
 			}
 			else
 			{
