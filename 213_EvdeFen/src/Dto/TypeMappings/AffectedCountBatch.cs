@@ -123,6 +123,11 @@ public abstract class AffectedCountBatch
                         {
                             // Null becomes DBNull.Value because a DataRow cannot hold a CLR null.
                             dataRow[num2] = columnModification.Value ?? DBNull.Value;
+                            if (columnModification.Property.IsConcurrencyToken
+                                && columnModification.UseOriginalValueParameter)
+                            {
+                                dataRow[num2 + 1] = columnModification.OriginalValue ?? DBNull.Value;
+                            }
                         }
                         else
                         {
@@ -181,7 +186,12 @@ public abstract class AffectedCountBatch
         // This holds the count for the most recently added command only, not a running total.
         this.parameterCount = CountParameters(c);
         commands.Add(c);
-        return base.TryAddCommand(c);
+        if (!base.TryAddCommand(c))
+        {
+            commands.RemoveAt(commands.Count - 1);
+            return false;
+        }
+        return true;
     }
 
     /// <summary>
@@ -341,6 +351,8 @@ public abstract class AffectedCountBatch
                     }
                 }
             }
+            dbDataReader.Dispose();
+            dbCommand.Dispose();
             var sb = new StringBuilder();
             ((ScopedIdentityUpdateSqlGenerator)UpdateSqlGenerator).AppendSelectStatement(sb, c);
 
@@ -376,7 +388,11 @@ public abstract class AffectedCountBatch
                 dbCommand.Parameters.Add(dbParameter);
             }
 
-            num = this.ReadResultRow(b, dbCommand, dbCommand.ExecuteReader(), c);
+            using (var dbDataReader2 = dbCommand.ExecuteReader())
+            {
+                num = this.ReadResultRow(b, dbCommand, dbDataReader2, c);
+            }
+            dbCommand.Dispose();
 
             // When the key-based select finds nothing and the command has key columns, a second
             // attempt uses an ordered select bound to every written column.
@@ -406,7 +422,11 @@ public abstract class AffectedCountBatch
                     dbCommand.Parameters.Add(dbParameter2);
                 }
                 dbCommand.CommandText = sb2.ToString();
-                num = this.ReadResultRow(b, dbCommand, dbCommand.ExecuteReader(), c);
+                using (var dbDataReader3 = dbCommand.ExecuteReader())
+                {
+                    num = this.ReadResultRow(b, dbCommand, dbDataReader3, c);
+                }
+                dbCommand.Dispose();
             }
             #pragma warning restore CA1416
         }
@@ -466,8 +486,8 @@ public abstract class AffectedCountBatch
     private int[] AddParameters(IReadOnlyModificationCommand c,
         DbCommand d, bool f)
     {
-        // Each entry is either the parameter ordinal for that column modification or -1. The
-        // ordinal increases once per column even when a concurrency token adds two parameters.
+        // Each entry is either the parameter ordinal for that column modification or -1. When a
+        // concurrency token adds two parameters, the entry is the first and the original follows.
         var array = new int[c.ColumnModifications.Count];
         var num = 0;
         for (var i = 0; i < c.ColumnModifications.Count; i++)
@@ -508,7 +528,7 @@ public abstract class AffectedCountBatch
                                     ? DBNull.Value : ((object)columnModification
                                     .OriginalValue));
                         }
-                        dbParameter.SourceColumn = columnModification.ColumnName;
+                        dbParameter.SourceColumn = columnModification.OriginalParameterName;
                         d.Parameters.Add(dbParameter);
                     }
                 }
@@ -541,7 +561,7 @@ public abstract class AffectedCountBatch
                     d.Parameters.Add(dbParameter2);
                 }
                 array[i] = num;
-                num++;
+                num = d.Parameters.Count;
             }
             else
             {
