@@ -37,11 +37,15 @@ namespace Dto.TypeMappings
 			String dialect = null;
 			try
 			{
-				DbCommand sysinfoCmd = dbConn.CreateCommand();
-				sysinfoCmd.CommandText = "SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'";
-				DbDataReader sysinfoReader = sysinfoCmd.ExecuteReader();
-				if (sysinfoReader.Read()) {
-					dialect = sysinfoReader.GetString(1);
+				using (DbCommand sysinfoCmd = dbConn.CreateCommand())
+				{
+					sysinfoCmd.CommandText = "SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'";
+					using (DbDataReader sysinfoReader = sysinfoCmd.ExecuteReader())
+					{
+						if (sysinfoReader.Read()) {
+							dialect = sysinfoReader.GetString(1);
+						}
+					}
 				}
 			}
 			catch (Exception e) {
