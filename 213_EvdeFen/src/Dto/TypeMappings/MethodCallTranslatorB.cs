@@ -46,13 +46,15 @@ namespace Dto.TypeMappings
         {
             // Only the single-string overload matches. Overloads taking a StringComparison or a
             // culture return null.
-            if (Equals(method, StartsWithMethodInfo))
+            if (Equals(method, StartsWithMethodInfo) && args[0] is SqlConstantExpression it)
             {
                 // The argument must be a SqlConstantExpression. A column or parameter argument
-                // throws InvalidCastException, and a null constant throws on Value.
-                var it = (SqlConstantExpression)args[0];
-                // StartsWith("Inv") becomes LIKE 'Inv%'.
-                string pattern = $"{it.Value.ToString()}%";
+                // returns null, and a null constant throws on Value.
+                // StartsWith("Inv") becomes LIKE 'Inv%'. The engine's LIKE escapes with a backslash, and
+                // its string literals take a backslash as an escape too, so a literal % is written \\% here.
+                string value = it.Value.ToString().Replace("\\", "\\\\\\\\")
+                    .Replace("%", "\\\\%").Replace("_", "\\\\_");
+                string pattern = $"{value}%";
                 return _sqlExpressionFactory.Like(instance, _sqlExpressionFactory.Constant(pattern));
             }
 
