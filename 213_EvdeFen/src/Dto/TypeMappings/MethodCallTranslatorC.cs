@@ -49,10 +49,12 @@ namespace Dto.TypeMappings
             if (Equals(method, EndsWithMethodInfo))
             {
                 // The argument must be a SqlConstantExpression. A column or parameter argument
-                // throws InvalidCastException, and a null constant throws on Value.
-                var it = (SqlConstantExpression)args[0];
-                string pattern = $"%{it.Value.ToString()}";
-                return _sqlExpressionFactory.Like(instance, _sqlExpressionFactory.Constant(pattern));
+                // is not translated here, and a null constant throws on Value.
+                if (args[0] is SqlConstantExpression it)
+                {
+                    string pattern = $"%{it.Value.ToString()}";
+                    return _sqlExpressionFactory.Like(instance, _sqlExpressionFactory.Constant(pattern));
+                }
             }
 
             // Null lets the query pipeline try the remaining translators.
