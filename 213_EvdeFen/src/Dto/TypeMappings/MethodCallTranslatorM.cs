@@ -49,8 +49,9 @@ namespace Dto.TypeMappings
             if (Equals(method, SubstringMethodInfo))
             {
 				const string functionName = "SUBSTRING";
-				// Argument order is source, start index, length.
-				var arguments = new[] { instance }.Concat(args);
+				// Argument order is source, start index, length. SQL counts from one, so the start gets 1 added.
+				var arguments = new[] { instance,
+					sqlExpressionFactory.Add(args[0], sqlExpressionFactory.Constant(1)), args[1] };
                 // Sized to the argument count, three here, because the factory needs one
                 // nullability flag per argument.
                 var argumentsPropagateNullability = ConfigHelper.CreateTrueArray(arguments.Count());
