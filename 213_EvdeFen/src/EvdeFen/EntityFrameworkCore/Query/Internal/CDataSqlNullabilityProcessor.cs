@@ -101,9 +101,10 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
                 {
                     foreach (var value in inExpression.Values)
                     {
-                        // Non-constant items are skipped, so the list holds constants only.
+                        // Non-constant items are kept as expressions, so the list is not empty.
                         if (value is not SqlConstantExpression sqlConstantExpression)
                         {
+                            inValues.Add(value);
                             continue;
                         }
 
