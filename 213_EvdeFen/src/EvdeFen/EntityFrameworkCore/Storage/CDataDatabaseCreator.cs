@@ -52,6 +52,7 @@ namespace EvdeFen.EntityFrameworkCore.Storage
 			if (!multiCatalog) {
 				// A single-catalog source always counts as existing, without reading the catalog
 				// list.
+				command.Dispose();
 				return true;
 			}
 
@@ -77,6 +78,8 @@ namespace EvdeFen.EntityFrameworkCore.Storage
 			}
 
 			// Return the result
+			reader.Dispose();
+			command.Dispose();
 			return result;
         }
 
