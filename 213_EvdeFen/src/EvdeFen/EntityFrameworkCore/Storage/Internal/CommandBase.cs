@@ -13,12 +13,6 @@ namespace EvdeFen.EntityFrameworkCore.Storage.Internal
     /// </summary>
     public abstract class CommandBase : RelationalCommand
     {
-		/// <summary>
-		/// Static, so it is shared by all derived commands and connections. It is set from the
-		/// first connection that builds a query and never refreshed.
-		/// </summary>
-		private static string Dialect;
-		
 		// Base class abstracts GetDialect calls provider-specific static GetDialect(Connection) implementations
 		protected abstract string GetDialect(DbConnection connection);
 
@@ -44,11 +38,7 @@ namespace EvdeFen.EntityFrameworkCore.Storage.Internal
 			if (statement != null)
 			{
 				// Determine the provider dialect from the connection
-				if (Dialect == null)
-				{
-					Dialect = GetDialect(connection);
-				}
-				SqlBuilder builder = SqlBuilder.CreateBuilder(Dialect);
+				SqlBuilder builder = SqlBuilder.CreateBuilder(GetDialect(connection));
 				builder.SetStatement(statement);
 				sql = builder.Build();
 			}
