@@ -112,7 +112,7 @@ namespace Annotations {
 				case "Date":
 					return factory.Function ("DATE_TRUNC", new SqlExpression[] { instance }, returnType);
 				case "Today":
-					return factory.Function ("CURRENT_DATE", new SqlExpression[] { instance }, returnType);
+					return factory.Function ("CURRENT_DATE", Array.Empty<SqlExpression> (), returnType);
 				default:
 					return null;
 			}
