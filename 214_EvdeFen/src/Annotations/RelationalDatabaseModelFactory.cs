@@ -205,16 +205,20 @@ namespace Annotations {
 							?? referencedTable.Columns.FirstOrDefault<DatabaseColumn> ((DatabaseColumn x) => x.Name.Equals (referencedColumnName, StringComparison.OrdinalIgnoreCase));
 						DatabaseColumn column = t.Columns.FirstOrDefault<DatabaseColumn> ((DatabaseColumn x) => x.Name == columnName)
 							?? t.Columns.FirstOrDefault<DatabaseColumn> ((DatabaseColumn x) => x.Name.Equals (columnName, StringComparison.OrdinalIgnoreCase));
-						// Each row adds its own single-column foreign key. The row is skipped
+						// Rows sharing a foreign key name add their columns to one key in row order. The row is skipped
 						// unless both ends resolve to loaded columns.
 						if (column != null && referencedColumn != null) {
-							var foreignKey = new DatabaseForeignKey ();
-							foreignKey.Table = t;
-							foreignKey.PrincipalTable = referencedTable;
-							foreignKey.Name = dataReader.GetString (dataReader.GetOrdinal ("ForeignKeyName"));
+							string foreignKeyName = dataReader.GetString (dataReader.GetOrdinal ("ForeignKeyName"));
+							var foreignKey = t.ForeignKeys.FirstOrDefault<DatabaseForeignKey> ((DatabaseForeignKey x) => x.Name == foreignKeyName && x.PrincipalTable == referencedTable);
+							if (foreignKey == null) {
+								foreignKey = new DatabaseForeignKey ();
+								foreignKey.Table = t;
+								foreignKey.PrincipalTable = referencedTable;
+								foreignKey.Name = foreignKeyName;
+								t.ForeignKeys.Add (foreignKey);
+							}
 							foreignKey.Columns.Add (column);
 							foreignKey.PrincipalColumns.Add (referencedColumn);
-							t.ForeignKeys.Add (foreignKey);
 						}
 					}
 				}
