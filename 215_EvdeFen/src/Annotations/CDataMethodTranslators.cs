@@ -15,7 +15,7 @@ namespace Annotations
 
     /// <summary>
     /// Turns string.StartsWith(string) into LIKE with a trailing wildcard: "ab" becomes 'ab%'. The
-    /// argument must arrive as a SQL constant for the cast to succeed.
+    /// argument is translated here only when it arrives as a SQL constant.
     /// </summary>
     internal class MethodCallTranslator03 : IMethodCallTranslator
     {
@@ -37,8 +37,14 @@ namespace Annotations
         {
             if (Equals(_methodInfo, method))
             {
-                SqlConstantExpression p = (SqlConstantExpression)arguments[0];
-                string e = string.Format("{0}%", p.Value.ToString());
+                if (!(arguments[0] is SqlConstantExpression p))
+                {
+                    return null;
+                }
+                // The engine's LIKE escapes with a backslash, and its string literals take a backslash
+                // as an escape too, so a literal % is written \\% in the SQL text.
+                string v = p.Value.ToString().Replace("\\", "\\\\\\\\").Replace("%", "\\\\%").Replace("_", "\\\\_");
+                string e = string.Format("{0}%", v);
                 // No escape character is given to LIKE.
                 return _sqlExpressionFactory.Like(
                     instance,
@@ -56,7 +62,7 @@ namespace Annotations
 
     /// <summary>
     /// Turns string.EndsWith(string) into LIKE with a leading wildcard: "ab" becomes '%ab'. As with
-    /// StartsWith, the argument must be a SQL constant.
+    /// StartsWith, only a SQL constant argument is translated here.
     /// </summary>
     internal class MethodCallTranslator04 : IMethodCallTranslator
     {
@@ -78,8 +84,12 @@ namespace Annotations
         {
             if (Equals(_methodInfo, method))
             {
-                SqlConstantExpression p = (SqlConstantExpression)arguments[0];
-                string e = string.Format("%{0}", p.Value.ToString());
+                if (!(arguments[0] is SqlConstantExpression p))
+                {
+                    return null;
+                }
+                string v = p.Value.ToString().Replace("\\", "\\\\\\\\").Replace("%", "\\\\%").Replace("_", "\\\\_");
+                string e = string.Format("%{0}", v);
                 return _sqlExpressionFactory.Like(
                     instance,
                     (SqlExpression)_sqlExpressionFactory.Constant(e),
