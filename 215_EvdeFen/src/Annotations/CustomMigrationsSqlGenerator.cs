@@ -544,18 +544,18 @@ namespace Annotations
         /// <param name="builder"> The command builder to use to build the commands. </param>
         protected override void Generate(Microsoft.EntityFrameworkCore.Migrations.Operations.AlterColumnOperation operation, IModel? model, MigrationCommandListBuilder builder)
         {
-            // The ALTER COLUMN prefix is written before the computed-column check.
+            // For a computed column the method returns before anything is written, so no
+            // statement is produced.
+            if (operation.ComputedColumnSql != null)
+            {
+                return;
+            }
+            // The ALTER COLUMN prefix is written after the computed-column check.
             builder
                 .Append("ALTER TABLE ")
                 .Append(Dependencies.SqlGenerationHelper.DelimitIdentifier(operation.Table, operation.Schema))
                 .Append(" ALTER COLUMN ");
 
-            // For a computed column the method returns with the prefix already in the builder and
-            // no terminator or EndCommand, so that text stays in the builder unterminated.
-            if (operation.ComputedColumnSql != null)
-            {
-                return;
-            }
             var type = operation.ColumnType ?? GetColumnType(operation.Schema, operation.Table, operation.Name, operation, model);
             builder
                 .Append(Dependencies.SqlGenerationHelper.DelimitIdentifier(operation.Name))
@@ -612,7 +612,7 @@ namespace Annotations
         {
             // Only columns are written inside CREATE TABLE; foreign keys are added afterwards by
             // the MigrationOperation dispatcher, and unique and primary keys are written inline
-            // per column.
+            // per column, or as table-level clauses when they span several columns.
             builder
                 .Append("CREATE TABLE ")
                 .Append(Dependencies.SqlGenerationHelper.DelimitIdentifier(operation.Name, operation.Schema))
@@ -685,11 +685,11 @@ namespace Annotations
         /// <param name="builder"> The command builder to use to build the commands. </param>
         protected override void Generate(Microsoft.EntityFrameworkCore.Migrations.Operations.RenameColumnOperation operation, IModel? model, MigrationCommandListBuilder builder)
         {
-            // Renaming a column writes "ALTER TABLE t COLUMN old TO new", with no RENAME keyword.
+            // Renaming a column writes "ALTER TABLE t RENAME COLUMN old TO new".
             builder
                 .Append("ALTER TABLE ")
                 .Append(Dependencies.SqlGenerationHelper.DelimitIdentifier(operation.Table, operation.Schema))
-                .Append(" COLUMN ")
+                .Append(" RENAME COLUMN ")
                 .Append(Dependencies.SqlGenerationHelper.DelimitIdentifier(operation.Name))
                 .Append(" TO ")
                 .Append(Dependencies.SqlGenerationHelper.DelimitIdentifier(operation.NewName))
@@ -754,6 +754,11 @@ namespace Annotations
                 if (column.ComputedColumnSql != null)
                 {
                     base.ColumnDefinition(column, model, builder);
+                    if (i + 1 < operation.Columns.Count)
+                    {
+                        builder.Append(", ");
+                    }
+                    builder.AppendLine();
                     continue;
                 }
 
@@ -787,18 +792,20 @@ namespace Annotations
                 {
                     builder.Append(" NOT NULL");
                 }
-                // A column named in any unique constraint gets a column-level UNIQUE, so a
-                // constraint over two columns becomes two separate single-column UNIQUE markers.
+                // A column named in a single-column unique constraint gets a column-level UNIQUE;
+                // constraints over several columns are written as table-level clauses after the columns.
                 if (operation.UniqueConstraints != null && UniqueConstraint(column, operation.UniqueConstraints))
                 {
                     builder.Append(" UNIQUE");
                 }
-                // Every column in the primary key is marked PRIMARY KEY on its own line, so a
-                // two-column key yields two inline PRIMARY KEY markers rather than one composite
-                // key.
+                // A single-column primary key is marked PRIMARY KEY inline; a composite key is
+                // written as one table-level PRIMARY KEY clause after the columns.
                 if (operation.PrimaryKey != null && PrimaryKey(column, operation.PrimaryKey))
                 {
-                    builder.Append(" PRIMARY KEY");
+                    if (operation.PrimaryKey.Columns.Length == 1)
+                    {
+                        builder.Append(" PRIMARY KEY");
+                    }
 
                     // AUTO_INCREMENT is added only when the column's "Autoincrement" annotation is
                     // exactly true; a missing or non-bool annotation leaves it off.
@@ -817,6 +824,20 @@ namespace Annotations
                     builder.Append(", ");
                 }
                 builder.AppendLine();
+            }
+            if (operation.PrimaryKey != null && operation.PrimaryKey.Columns.Length > 1)
+            {
+                builder.Append(", PRIMARY KEY (").Append(ColumnList(operation.PrimaryKey.Columns)).AppendLine(")");
+            }
+            if (operation.UniqueConstraints != null)
+            {
+                foreach (var constraint in operation.UniqueConstraints)
+                {
+                    if (constraint.Columns.Length > 1)
+                    {
+                        builder.Append(", UNIQUE (").Append(ColumnList(constraint.Columns)).AppendLine(")");
+                    }
+                }
             }
 
         }
@@ -852,7 +873,7 @@ namespace Annotations
         }
 
         /// <summary>
-        /// Returns true if the column appears in any of the unique constraints; the inner break
+        /// Returns true if the column appears in any single-column unique constraint; the inner break
         /// leaves only the current constraint, and the outer loop keeps scanning the rest.
         /// </summary>
         private bool UniqueConstraint(Microsoft.EntityFrameworkCore.Migrations.Operations.AddColumnOperation column, List<Microsoft.EntityFrameworkCore.Migrations.Operations.AddUniqueConstraintOperation> ops)
@@ -862,7 +883,7 @@ namespace Annotations
             {
                 for (var j = 0; j < ops[i].Columns.Length; j++)
                 {
-                    if (column.Name.Equals(ops[i].Columns[j]))
+                    if (ops[i].Columns.Length == 1 && column.Name.Equals(ops[i].Columns[j]))
                     {
                         found = true;
                         break;
