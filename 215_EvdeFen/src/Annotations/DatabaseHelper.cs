@@ -25,12 +25,16 @@ namespace Annotations
 
         try
         {
-            DbCommand cmd = k.CreateCommand();
-            cmd.CommandText = "SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'";
-            DbDataReader dr = cmd.ExecuteReader();
-            if ( dr.Read() )
+            using (DbCommand cmd = k.CreateCommand())
             {
-                buf = dr.GetString(1);
+                cmd.CommandText = "SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'";
+                using (DbDataReader dr = cmd.ExecuteReader())
+                {
+                    if ( dr.Read() )
+                    {
+                        buf = dr.GetString(1);
+                    }
+                }
             }
         }
         catch (Exception)
