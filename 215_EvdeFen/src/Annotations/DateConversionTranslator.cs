@@ -43,7 +43,9 @@ internal sealed class DateConversionTranslator : IMemberTranslator
                             instance
                         },
                         returnType,
-                        instance?.TypeMapping);
+                        instance.Type == typeof(DateTimeOffset)
+                            ? _sqlExpressionFactory.FindMapping(returnType)
+                            : instance.TypeMapping);
             }
         }
 
