@@ -58,7 +58,7 @@ internal sealed class DateTimePartTranslator : IMemberTranslator
             case nameof(DateTime.Date):
                 return _sqlExpressionFactory.Function("DATE_TRUNC", new[] { instance }, returnType, null);
             case nameof(DateTime.Today):
-                return _sqlExpressionFactory.Function("CURRENT_DATE", new[] { instance }, returnType, null);
+                return _sqlExpressionFactory.Function("CURRENT_DATE", Array.Empty<SqlExpression>(), returnType, null);
             default:
                 return null;
         }
