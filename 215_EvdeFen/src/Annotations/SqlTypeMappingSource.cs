@@ -286,8 +286,12 @@ namespace Annotations
 					}
 					return result;
 				}
-				// Any unrecognised store type is treated as a string column, and no CLR type check
-				// is made on this path.
+				// Any unrecognised store type is treated as a string column, unless a non-string CLR
+				// type was requested.
+				if (clrType != null && clrType != typeof(string))
+				{
+					return null;
+				}
 				return new StringTypeMapping(text, DbType.String, false, null);
 			}
 			// Only reached when no store type name was given. The lookup is by exact CLR type, so
