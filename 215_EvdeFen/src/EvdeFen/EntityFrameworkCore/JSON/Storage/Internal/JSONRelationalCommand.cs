@@ -173,11 +173,14 @@ namespace EvdeFen.EntityFrameworkCore.JSON.Storage.Internal
 
             try
             {
-                // The reader and command created here are not disposed in the shown code.
-                JSONDataReader reader = new JSONCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (JSONConnection)connection).ExecuteReader();
-                if (reader.Read())
+                // The reader and command created here are disposed once the query completes.
+                using (JSONCommand command = new JSONCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (JSONConnection)connection))
+                using (JSONDataReader reader = command.ExecuteReader())
                 {
-                    value = reader.GetString("VALUE");
+                    if (reader.Read())
+                    {
+                        value = reader.GetString("VALUE");
+                    }
                 }
             }
             catch (Exception)
