@@ -72,6 +72,7 @@ namespace EvdeFen.EntityFrameworkCore.Storage
                     break;
                 }
             }
+            reader.Close();
             return exists;
         }
 
