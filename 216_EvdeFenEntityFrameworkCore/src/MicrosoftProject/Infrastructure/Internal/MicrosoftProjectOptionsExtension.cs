@@ -126,7 +126,8 @@ public class MicrosoftProjectOptionsExtension : RelationalOptionsExtension
                         // Multiplying by 397 before XOR spreads the base hash so it is not
                         // cancelled by the flag's hash; null, false and true each hash
                         // differently.
-                        _hashCode = (base.GetServiceProviderHashCode() * 397) ^ (_supportEnhancedSql.GetHashCode());
+                        _hashCode = (base.GetServiceProviderHashCode() * 397)
+                            ^ (_supportEnhancedSql == null ? 2 : _supportEnhancedSql.Value ? 1 : 0);
                     
                 }
 
