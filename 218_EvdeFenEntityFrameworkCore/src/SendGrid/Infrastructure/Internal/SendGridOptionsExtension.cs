@@ -75,8 +75,8 @@ namespace EvdeFen.EntityFrameworkCore.SendGrid.Infrastructure.Internal
                 {
                     // Folds the switch into the key, so contexts with different settings get
                     // separate internal service providers. The multiplier 397 is an odd prime for
-                    // spreading bits; null adds 0.
-                    _hashCode = base.GetServiceProviderHashCode() * 397 ^ (_supportEnhancedSql?.GetHashCode() ?? 0); 
+                    // spreading bits; null counts as true.
+                    _hashCode = base.GetServiceProviderHashCode() * 397 ^ (_supportEnhancedSql ?? true).GetHashCode(); 
                 }
 
                 return _hashCode.Value;
