@@ -30,12 +30,13 @@ internal sealed class DateConvertTranslator : IMemberTranslator
                 if (member.Name == "Date")
                 {
                     // "date" is a raw SQL fragment rather than a parameter. The result keeps the
-                    // instance's type mapping.
+                    // instance's type mapping when the types match, otherwise it uses the DateTime mapping.
                     return _sqlExpressionFactory.Function("CONVERT", new Microsoft.EntityFrameworkCore.Query.SqlExpressions.SqlExpression[2]
                     {
                         _sqlExpressionFactory.Fragment("date"),
                         instance
-                    }, returnType, instance?.TypeMapping);
+                    }, returnType, instance.Type == returnType
+                        ? instance.TypeMapping : _sqlExpressionFactory.FindMapping(returnType));
                 }
             }
         }
