@@ -138,12 +138,13 @@ namespace ScaffoldingBase
                 // match, ignoring case.
                 if (schemaName == null)
                 {
-                    if (!tableFilter.Contains(tableName))
+                    if (tableFilter.Any() && !tableFilter.Contains(tableName))
                         continue;
                 }
                 else
                 {
-                    if (!schemaName.Equals(schema, StringComparison.OrdinalIgnoreCase) || !tableFilter.Contains(tableName))
+                    if (!schemaName.Equals(schema, StringComparison.OrdinalIgnoreCase)
+                        || (tableFilter.Any() && !tableFilter.Contains(tableName)))
                         continue;
                 }
 
