@@ -33,14 +33,26 @@ namespace CacheProvider {
         }
         // The choice is made on the original text, not the normalized SQL.
         if (SqlStatement.V(this.c.Q())) {
-          System.Data.IDataReader reader = this.ExecuteReader(connection, sql, this.B);
-          CommandResult result = this.WrapReader(connection, this.c.Y().W(), reader);
+          CommandResult result;
+          try {
+            System.Data.IDataReader reader = this.ExecuteReader(connection, sql, this.B);
+            result = this.WrapReader(connection, this.c.Y().W(), reader);
+          }
+          catch {
+            connection.n();
+            throw;
+          }
           return result;
         }
         else {
-          int affected = connection.u(sql, this.e);
-          // Non-query statements release the connection at once, because no reader holds it open.
-          connection.n();
+          int affected;
+          try {
+            affected = connection.u(sql, this.e);
+          }
+          finally {
+            // Non-query statements release the connection at once, because no reader holds it open.
+            connection.n();
+          }
           CommandResult countResult = new RowCountResult(affected);
           return countResult;
         }
