@@ -126,6 +126,8 @@ namespace CacheProvider
 				{
 					result.Reset();
 				}
+				this.currentIndex = 0;
+				this.rowIndex = -1;
 			}
 			catch (Exception ex)
 			{
