@@ -44,7 +44,11 @@ namespace CacheProvider
 
 		public bool MoveToRow(int row)
 		{
-			bool result = row >= 0 && row < this.rowIndex;
+			bool result = row >= 0 && row < this.rows.d();
+			if (result)
+			{
+				this.rowIndex = row;
+			}
 			return result;
 		}
 
