@@ -48,7 +48,7 @@ namespace CacheProvider {
 			table = builder.SG(this.t);
 			// Values for the key list and the result columns are taken from the rows held in the
 			// "<table>#TEMP" table.
-			writer.Cl("UPDATE ").Cl(table).Cl(" (").Cl(list).Cl(") (SELECT ").Cl(list).Cl(" FROM ").Cl(this.t.u() + "#TEMP").Cl(")");
+			writer.Cl("UPDATE ").Cl(table).Cl(" (").Cl(list).Cl(") (SELECT ").Cl(list).Cl(" FROM ").Cl(this.t.L() + "#TEMP").Cl(")");
 			sql = writer.ToString();
 			return sql;
 		}
