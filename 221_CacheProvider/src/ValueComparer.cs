@@ -102,7 +102,7 @@ namespace CacheProvider
 				}
 				CacheKeyFactory leftValue = Converter.x(left, null);
 				CacheKeyFactory rightValue = Converter.x(right, null);
-				if (rightValue == null)
+				if (leftValue == null || rightValue == null)
 				{
 					return false;
 				}
@@ -153,7 +153,7 @@ namespace CacheProvider
 				// caught by the null check after conversion.
 				CacheKeyFactory leftValue = Converter.x(left, null);
 				CacheKeyFactory rightValue = Converter.x(right, null);
-				if (rightValue == null)
+				if (leftValue == null || rightValue == null)
 				{
 					return false;
 				}
@@ -201,7 +201,7 @@ namespace CacheProvider
 			{
 				CacheKeyFactory leftValue = Converter.x(left, null);
 				CacheKeyFactory rightValue = Converter.x(right, null);
-				if (rightValue == null)
+				if (leftValue == null || rightValue == null)
 				{
 					return false;
 				}
