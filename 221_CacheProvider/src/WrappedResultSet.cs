@@ -105,6 +105,7 @@ namespace CacheProvider
 			try
 			{
 				this.Inner.Reset();
+				this.RowIndex = -1;
 			}
 			catch (Exception ex)
 			{
