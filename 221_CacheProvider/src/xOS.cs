@@ -83,7 +83,7 @@ namespace CacheProvider {
                                      "  <rsb:info title=\"Sys_Tables\" description=\"This is a system table that provides a list of tables.\">"+
                                      "    <attr name=\"Id\" desc=\"The id of the column.\" />"+
                                      "    <attr name=\"SchemaName\" desc=\"The name of the Schema.\" />"+
-                                     "    <attr name=\"CatalogName\"desc=\"The name of the Catalogue.\" />"+
+                                     "    <attr name=\"CatalogName\" desc=\"The name of the Catalogue.\" />"+
                                      "    <attr name=\"Type\" desc=\"type of columns\"  />"+
                                      "  "+
                                      ""+
