@@ -1,6 +1,7 @@
 namespace System.Data.CData.MongoDB {
   using System;
   using System.ComponentModel;
+  using System.Globalization;
 
   /// <summary>
   /// Provides a type converter to convert MongoDBConnectionStringBuilderPropertySorter expandable object to and from various other representations.
@@ -20,6 +21,27 @@ namespace System.Data.CData.MongoDB {
         return true;
       }
       return base.CanConvertFrom(context, sourceType);
+    }
+
+    /// <summary>
+    /// Converts the given value to the type of this converter, using the specified context and culture information.
+    /// </summary>
+    /// <param name="context">An ITypeDescriptorContext object that provides a format context.</param>
+    /// <param name="culture">The CultureInfo to use as the current culture.</param>
+    /// <param name="value">The object to convert.</param>
+    /// <returns>An object that represents the converted value.</returns>
+    public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value) {
+      string s = value as string;
+      if (s != null && context != null && context.PropertyDescriptor != null) {
+        // The typed builder is needed: its ConnectionString hides the base one and parses the string.
+        MongoDBConnectionStringBuilder builder =
+          context.PropertyDescriptor.GetValue(context.Instance) as MongoDBConnectionStringBuilder;
+        if (builder != null) {
+          builder.ConnectionString = s;
+          return builder;
+        }
+      }
+      return base.ConvertFrom(context, culture, value);
     }
   }
 
