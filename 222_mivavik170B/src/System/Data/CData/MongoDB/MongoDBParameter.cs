@@ -144,13 +144,22 @@ namespace System.Data.CData.MongoDB
 		/// </summary>
 		/// <returns>An object that is a clone of this object.</returns>
 		public virtual MongoDBParameter Clone() {
-		  // Copies the name and value through the constructor, then the type and direction. Size,
-		  // source column, nullability and source version are not copied.
+		  // Copies the name and value through the constructor, then the type and direction, followed by
+		  // size, source column, nullability and source version.
 		  MongoDBParameter ret = new MongoDBParameter(this.ParameterName,this.Value);
 		  // Sets the type after the value, so a value given to the constructor cannot override the
 		  // type copied from this parameter.
 		  ret.u(this.DbType, ajr);
 		  ret.Direction = this.Direction;
+		  // Size may fall back to the value's length when none was set, so it is copied only where it
+		  // differs from the clone's; an inferred size must not become a fixed one.
+		  if (ret.Size != this.Size) {
+		    ret.Size = this.Size;
+		  }
+		  ret.SourceColumn = this.SourceColumn;
+		  ret.IsNullable = this.IsNullable;
+		  ret.SourceColumnNullMapping = this.SourceColumnNullMapping;
+		  ret.SourceVersion = this.SourceVersion;
 		  return ret;
 		}
 		object ICloneable.Clone() {
