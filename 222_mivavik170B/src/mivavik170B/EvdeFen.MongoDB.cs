@@ -821,6 +821,7 @@ namespace mivavik170B
 			}
 			catch (Exception)
 			{
+				return base.tj(statement);
 			}
 			return new mivavik170B.TB.Wo(ResultInfo.Complete);
 		}
