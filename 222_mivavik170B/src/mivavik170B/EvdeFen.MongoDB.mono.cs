@@ -499,6 +499,7 @@ namespace mivavik170B
 				}
 			}
 			wuw options = new wuw();
+			defaultSchema = null;
 			// Checks run in a fixed order and the first handler that accepts the provider name
 			// wins. Any name that matches none of them and lacks the System.Data.CData. prefix
 			// goes to DV, which is given the name itself.
