@@ -71,9 +71,10 @@ namespace DataProvider
                         {
                             SqlValue value = arguments.Get(0).GetValue();
                             // Only one integer-typed argument is accepted, otherwise an error is
-                            // thrown. The offset is stored on the shared literal instance.
+                            // thrown. The offset is stored on a new instance, not the shared one.
                             if (arguments.Count() == 1 && value.GetTypeCode() == 11 && value.GetInt(0) > 0)
                             {
+                                literal = (DateLiteral)Activator.CreateInstance(literal.GetType(), literal.host);
                                 literal.SetOffset(value.GetInt(1));
                                 return literal;
                             }
