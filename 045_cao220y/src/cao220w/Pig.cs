@@ -108,8 +108,10 @@ namespace cao220w {
                 value=arguments.j(0).Jv();
                 // Exactly one argument is accepted, and it must pass the type-code 11 check and
                 // the positive-value test. Any other argument throws.
-                if(arguments.V()==1&&value.q()==11&&value.n(0)>0)
+                if(arguments.V()==1&&value.q()==11&&value.n(0)>0) {
+                  literal=(Pil)Activator.CreateInstance(literal.GetType(),literal.connection);
                   literal.SetCount(value.n(1));
+                }
                   else
                   throw new Exception(string.Format(PJB.x("Invalid parameter in literal '{0}'",new object[] { }),function.r()));
               }
