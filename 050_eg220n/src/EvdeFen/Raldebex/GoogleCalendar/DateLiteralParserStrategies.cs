@@ -104,15 +104,15 @@ namespace EvdeFen.Raldebex.GoogleCalendar {
             DateLiteralModifier dlm = modifiers[i];
             if (StringUtility.Equals(s, dlm.GetLiteral())) {
               IList<IExpression> Parameters = fe.Parameters;
-              // The shared modifier instance is returned. SetParameter writes N into that
-              // instance, so concurrent queries that use the same literal with different N values
-              // share a single field.
+              // Without a parameter the shared modifier instance is returned. With one, a new
+              // instance of the same modifier carries N, so concurrent queries do not share it.
               if(Parameters.Count > 0) {
                 EqD parameter = Parameters[0].Pl();
                 // A parameter is accepted only when there is exactly one, its kind code is 11, and
                 // c(0) > 0. The value passed to SetParameter is c(1). Anything else throws, and so
                 // does adding a parameter to a literal that takes none.
                 if (Parameters.Count == 1 && parameter.c() == 11 && parameter.c(0) > 0) {// literal has 1 parameter. ex. NEXT_N_DAYS(7).
+                  dlm = (DateLiteralModifier)Activator.CreateInstance(dlm.GetType(), dlm.connection);
                   dlm.SetParameter(parameter.c(1));
                 }
                 else {
@@ -138,7 +138,7 @@ namespace EvdeFen.Raldebex.GoogleCalendar {
 
     protected internal IProviderConnection connection;
     /// <summary>
-    /// N defaults to 0 and keeps its last value, because the modifier instances are shared.
+    /// N defaults to 0; it is set only on a modifier made for a literal with a parameter.
     /// </summary>
     protected internal int N;                 //this number is integer value argument which literal needs.
 
