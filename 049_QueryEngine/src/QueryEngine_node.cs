@@ -319,13 +319,14 @@ namespace QueryEngine {
 							// with "Invalid parameter".
 							if (arguments.C() > 0) {
 								ColumnMeta meta = arguments.t(0).EvaluateNull();
-								if (arguments.C() == 1 && meta.X() == 11 && meta.a(0) > 0)
+								if (arguments.C() == 1 && meta.X() == 11 && meta.a(0) > 0) {
+									range = (DateRange)Activator.CreateInstance(range.GetType(), range.Context);
 									range.SetAmount(meta.a(1));
-								else
+								} else
 									throw new Exception(string.Format(ErrorFactory2.h("Invalid parameter in literal '{0}'", new object[0]), routine.h()));
 							}
-							// The returned instance is the shared one from Ranges, and its Amount
-							// is the value set by this call.
+							// With an argument, a new instance carries the Amount set by this call;
+							// without one, the shared instance from Ranges is returned.
 							return range;
 						}
 					}
