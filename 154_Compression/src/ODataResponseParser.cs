@@ -12,7 +12,7 @@ namespace Compression
     {
         /// <summary>
         /// The first failure in ReadString or ReadChars is stored here. After that, input is
-        /// ignored; nothing shown rethrows it.
+        /// ignored; CompletePaging rethrows it.
         /// </summary>
         private System.Exception error = null;
 
@@ -270,6 +270,10 @@ namespace Compression
             if (errorParser != null && errorParser.j() != null)
             {
                 throw errorParser.j();
+            }
+            if (error != null)
+            {
+                throw error;
             }
 
             if (nextPageHandler != null)
