@@ -540,6 +540,10 @@ namespace belmelia
       {
         throw errorParser.h();
       }
+      if (error != null)
+      {
+        throw error;
+      }
 
       if (jsonHandler != null)
       {
