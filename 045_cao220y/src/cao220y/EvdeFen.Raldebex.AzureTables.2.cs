@@ -405,6 +405,10 @@ namespace cao220y
             {
                 throw errorParser.W();
             }
+            if (error != null)
+            {
+                throw error;
+            }
             if (pushParser != null)
             {
                 pushParser.g();
