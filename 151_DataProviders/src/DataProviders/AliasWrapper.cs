@@ -22,8 +22,8 @@ namespace DataProviders
                 this.Visit(setOperation.GetOuter(), state);
                 return;
             }
-            QueryScope scope = (QueryScope)node;
-            if (scope.GetPrimaryItem() == null)
+            QueryScope scope = node as QueryScope;
+            if (scope == null || scope.GetPrimaryItem() == null)
             {
                 return;
             }
