@@ -13,8 +13,8 @@ namespace QueryRewriting {
 				Visit(((ColumnPair) statement).GetRight(), context);
 				return;
 			}
-			Builder select = (Builder) statement;
-			if (select.GetTable() == null) {
+			Builder select = statement as Builder;
+			if (select == null || select.GetTable() == null) {
 				return;
 			}
 			ChildRewriter rewriter = new ChildRewriter(this, errors, context);
