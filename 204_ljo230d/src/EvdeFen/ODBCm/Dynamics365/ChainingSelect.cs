@@ -17,9 +17,9 @@ namespace EvdeFen.ODBCm.Dynamics365 {
 				return;
 			}
 
-			SelectStatement select = (SelectStatement)statement;
+			SelectStatement select = statement as SelectStatement;
 			// Selects without a FROM clause have no joins to chain.
-			if (select.GetTable() == null) {
+			if (select == null || select.GetTable() == null) {
 				return;
 			}
 			select.Accept(new SubqueryRewriter(this, Exceptions, context));
