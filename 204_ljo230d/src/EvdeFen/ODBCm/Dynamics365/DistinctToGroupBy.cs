@@ -22,8 +22,8 @@ namespace EvdeFen.ODBCm.Dynamics365
 			}
 
 			statement.Accept(new SubqueryRewriter(this, Exceptions, context));
-			SelectStatement select = (SelectStatement)statement;
-			if (select.GetTable() == null)
+			SelectStatement select = statement as SelectStatement;
+			if (select == null || select.GetTable() == null)
 			{
 				return;
 			}
