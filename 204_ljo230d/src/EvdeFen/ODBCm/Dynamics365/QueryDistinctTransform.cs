@@ -35,10 +35,10 @@ namespace EvdeFen.ODBCm.Dynamics365
             }
 
             statement.Accept(new SubqueryRewriter(this, Exceptions, context));
-            SelectStatement select = (SelectStatement)statement;
+            SelectStatement select = statement as SelectStatement;
             // Selects without a FROM clause are left alone, so this rewriter must run before any
             // rewriter that adds a placeholder table.
-            if (select.GetTable() == null)
+            if (select == null || select.GetTable() == null)
             {
                 return;
             }
