@@ -432,7 +432,7 @@ namespace oto220r
 			Job remaining = conditionHolder[0];
 			Job originalWhere = whereHolder[0];
 			Job where = whereHolder[0];
-			if (condition is JoY)
+			if (condition is JoY && ((JoY)condition).v() == (JFE)1)
 			{
 				JoY logical = (JoY)conditionHolder[0];
 				Job left = (Job)logical.f();
