@@ -1088,15 +1088,15 @@ namespace DataProvider {
         /// <summary>
         /// Splits a condition into join parts, left in conditions[0], and other comparisons,
         /// appended with AND to extracted[0]. When every part moves, conditions[0] becomes null.
-        /// The remaining parts keep the original operator, so splitting under OR changes meaning;
-        /// this path relies on IsJoinCondition for that.
+        /// Only AND nodes are split; an OR node is left whole, since splitting it would change its
+        /// meaning.
         /// </summary>
         private static void SplitCondition(JoinBase[] conditions, JoinBase[] extracted) {
             JoinBase condition = conditions[0];
             JoinBase remaining = conditions[0];
             JoinBase moved = extracted[0];
             JoinBase result = extracted[0];
-            if (condition is LogicalExpression) {
+            if (condition is LogicalExpression && ((LogicalExpression)condition).GetOperator() == LogicalKind.And) {
                 LogicalExpression logical = (LogicalExpression)conditions[0];
                 JoinBase left = (JoinBase)logical.GetLeft();
                 JoinBase[] leftRef = new JoinBase[1];
