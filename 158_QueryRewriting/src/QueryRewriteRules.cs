@@ -886,7 +886,7 @@ namespace QueryRewriting
 			TableRef remaining = conditions[0];
 			TableRef originalLifted = lifted[0];
 			TableRef liftedResult = lifted[0];
-			if (condition is LogicalExpression)
+			if (condition is LogicalExpression && ((LogicalExpression)condition).GetOperator() == LogicalOperator.And)
 				{
 				LogicalExpression logical = (LogicalExpression) conditions[0];
 				TableRef left = (TableRef) logical.GetLeft();
