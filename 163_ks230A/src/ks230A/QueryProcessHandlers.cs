@@ -516,7 +516,7 @@ namespace ks230A
             PQl originalExtracted = extracted[0];
             PQl newExtracted = extracted[0];
 
-            if (condition is PQC)
+            if (condition is PQC && ((PQC)condition).C() == PNy.ben)
             {
                 PQC binary = (PQC)parts[0];
 
