@@ -1195,7 +1195,7 @@ namespace eo160m {
             Cor originalFilter = filterRef[0];
             Cor filter = filterRef[0];
 
-            if (criteria is CoH) {
+            if (criteria is CoH && ((CoH)criteria).m() == CJK.And) {
                 CoH logical = (CoH)criteriaRef[0];
                 Cor left = (Cor)logical.l();
                 Cor[] leftRef = new Cor[1];
