@@ -155,7 +155,7 @@ namespace sx230X
 			Eva remaining = conditionHolder[0];
 			Eva originalWhere = whereHolder[0];
 			Eva where = whereHolder[0];
-			if (condition is Evh)
+			if (condition is Evh && ((Evh)condition).i() == EgJ.UNION)
 			{
 				Evh combined = (Evh)conditionHolder[0];
 				Eva left = (Eva)combined.d();
