@@ -143,7 +143,7 @@ namespace DataProvider
       Predicate result = remaining[0];
       Predicate pending = extracted[0];
       Predicate result2 = extracted[0];
-      if (condition is BinaryPredicate)
+      if (condition is BinaryPredicate && ((BinaryPredicate)condition).GetOperator() == CompareOperator.And)
       {
         BinaryPredicate binary = (BinaryPredicate)remaining[0];
         Predicate left = (Predicate)binary.GetLeft();
