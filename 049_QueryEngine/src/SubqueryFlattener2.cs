@@ -176,7 +176,7 @@ namespace QueryEngine
 			Expression remaining = source[0];
 			Expression previous = extracted[0];
 			Expression collected = extracted[0];
-			if (original is BinaryExpression)
+			if (original is BinaryExpression && ((BinaryExpression)original).GetConnective() == Connective.And)
 			{
 				BinaryExpression binary = (BinaryExpression)source[0];
 				var left = (Expression)binary.GetLeft();
@@ -205,8 +205,8 @@ namespace QueryEngine
 				{
 					if (leftHolder[0] != null && rightHolder[0] != null)
 					{
-						// The original connective is kept, so an OR joins whatever remains on both
-						// sides.
+						// The original AND connective joins whatever remains on both sides; an OR
+						// node is never split.
 						remaining = new BinaryExpression(leftHolder[0], binary.GetConnective(), rightHolder[0]);
 						collected = extracted[0];
 					}
