@@ -737,7 +737,7 @@ namespace DataProvider {
                 return statement;
             }
             // A simple join chain has nothing to move, and the statement is returned unchanged.
-            if (NormalizeHelper.IsSimpleJoin(table.GetJoin())) {
+            if (table == null || NormalizeHelper.IsSimpleJoin(table.GetJoin())) {
                 return statement;
             }
             TableRef[] tableRef = new TableRef[1];
