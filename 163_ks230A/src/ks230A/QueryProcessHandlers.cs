@@ -394,7 +394,7 @@ namespace ks230A
             }
 
             // The rewrite also stops when the PgS.P test on the first table's join passes.
-            if (PgS.P(table.U()) == true)
+            if (table == null || PgS.P(table.U()) == true)
             {
                 return;
             }
