@@ -741,7 +741,7 @@ namespace eo160m {
 
             // The query is left unchanged unless all joins are inner and CmZ.b accepts the main
             // table's join.
-            if (!CmZ.b(mainTable.b())) {
+            if (mainTable == null || !CmZ.b(mainTable.b())) {
                 return query;
             }
 
