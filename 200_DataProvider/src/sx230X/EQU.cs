@@ -61,7 +61,7 @@ namespace sx230X
 					}
 				}
 			}
-			if (allMatch && !EKI.k(table.L()))
+			if (allMatch && table != null && !EKI.k(table.L()))
 			{
 				// One-element arrays act as out parameters, because the helpers replace both the
 				// table and the condition.
