@@ -64,7 +64,7 @@ namespace QueryEngine
 				}
 
 				// A source already rooted at a plain table is left alone.
-				if (QueryShapeChecker.IsRootedAtTable(primary.GetTableRef()))
+				if (primary == null || QueryShapeChecker.IsRootedAtTable(primary.GetTableRef()))
 				{
 					return;
 				}
