@@ -1039,7 +1039,7 @@ namespace QueryEngine
 				{
 					result = query;
 				}
-				else if (QueryShapeHelpers.AllConditionsSupported(firstSource.GetJoinClause()))
+				else if (firstSource == null || QueryShapeHelpers.AllConditionsSupported(firstSource.GetJoinClause()))
 				{
 					result = query;
 				}
