@@ -2409,12 +2409,14 @@ namespace ZenraRa {
 		{
 			Logger.Info("SQLErrorW");
 			ODBCEnvironment tmpEnv = BridgeMemory.GetHandleManagedObject(environmentHandle) as ODBCEnvironment;
+			// The statement's diagnostics come first, then the connection's, then the environment's.
+			bool hasStmt = BridgeMemory.GetHandleManagedObject(statementHandle) is ODBCStatement;
+			bool hasCon = BridgeMemory.GetHandleManagedObject(connectionHandle) is ODBCConnection;
 			int ret;
-			if (null != tmpEnv)
+			if (null != tmpEnv && !hasCon && !hasStmt)
 			{
 				try
 				{
-					// Looks up the environment, then the connection, then the statement.
 					ret = tmpEnv.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, unicode);
 				} 
 				catch (Exception e) 
@@ -2426,7 +2428,7 @@ namespace ZenraRa {
 			else
 			{
 				ODBCConnection tmpCon = BridgeMemory.GetHandleManagedObject(connectionHandle) as ODBCConnection;
-				if (null != tmpCon)
+				if (null != tmpCon && !hasStmt)
 				{
 					try
 					{
