@@ -283,27 +283,26 @@ namespace TorreDex
         }
 
         /// <summary>
-        /// The first handle that resolves is used, checked in the order environment, connection,
-        /// statement. If an environment resolves, the connection and statement arguments are never
-        /// looked at. Returns SQL_ERROR when none resolves.
+        /// The first handle that resolves is used, checked in the order statement, connection,
+        /// environment. Returns SQL_ERROR when none resolves.
         /// </summary>
         public int SQLError(IntPtr environmentHandle, IntPtr connectionHandle, IntPtr statementHandle, IntPtr sqlstate, IntPtr nativeError, IntPtr messageText, Int16 bufferLength, IntPtr textLength)
         {
             ODBCLogger.Log("SQLError");
-            OdbcEnvHandle envObject = OdbcMarshal.PtrToObject(environmentHandle) as OdbcEnvHandle;
-            if (envObject != null)
+            OdbcStmtHandle stmtObject = OdbcMarshal.PtrToObject(statementHandle) as OdbcStmtHandle;
+            if (stmtObject != null)
             {
-                return envObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
+                return stmtObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
             }
             OdbcConnHandle connObject = OdbcMarshal.PtrToObject(connectionHandle) as OdbcConnHandle;
             if (connObject != null)
             {
                 return connObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
             }
-            OdbcStmtHandle stmtObject = OdbcMarshal.PtrToObject(statementHandle) as OdbcStmtHandle;
-            if (stmtObject != null)
+            OdbcEnvHandle envObject = OdbcMarshal.PtrToObject(environmentHandle) as OdbcEnvHandle;
+            if (envObject != null)
             {
-                return stmtObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
+                return envObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
             }
             return ((int)OdbcReturn.SQL_ERROR);
         }
@@ -1173,26 +1172,26 @@ namespace TorreDex
         }
 
         /// <summary>
-        /// Uses the same resolution order as SQLError (environment, then connection, then
-        /// statement), but passes -1 in the codepage position.
+        /// Uses the same resolution order as SQLError (statement, then connection, then
+        /// environment), but passes -1 in the codepage position.
         /// </summary>
         public int SQLErrorW(IntPtr environmentHandle, IntPtr connectionHandle, IntPtr statementHandle, IntPtr sqlstate, IntPtr nativeError, IntPtr messageText, Int16 bufferLength, IntPtr textLength)
         {
             ODBCLogger.Log("SQLErrorW");
-            OdbcEnvHandle envObject = OdbcMarshal.PtrToObject(environmentHandle) as OdbcEnvHandle;
-            if (envObject != null)
+            OdbcStmtHandle stmtObject = OdbcMarshal.PtrToObject(statementHandle) as OdbcStmtHandle;
+            if (stmtObject != null)
             {
-                return envObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, -1);
+                return stmtObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, -1);
             }
             OdbcConnHandle connObject = OdbcMarshal.PtrToObject(connectionHandle) as OdbcConnHandle;
             if (connObject != null)
             {
                 return connObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, -1);
             }
-            OdbcStmtHandle stmtObject = OdbcMarshal.PtrToObject(statementHandle) as OdbcStmtHandle;
-            if (stmtObject != null)
+            OdbcEnvHandle envObject = OdbcMarshal.PtrToObject(environmentHandle) as OdbcEnvHandle;
+            if (envObject != null)
             {
-                return stmtObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, -1);
+                return envObject.SQLError(sqlstate, nativeError, messageText, bufferLength, textLength, -1);
             }
             return ((int)OdbcReturn.SQL_ERROR);
         }
