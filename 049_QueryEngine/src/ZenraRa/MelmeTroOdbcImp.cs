@@ -391,18 +391,19 @@ namespace ZenraRa
       {
          LogHelper.Trace("SQLError");
          // The older error call passes three handles and is answered from the first one that
-         // resolves, in environment, connection, statement order. A caller that passes more than
-         // one valid handle only sees the environment's errors.
-         EnvironmentHandle environment = NativeMarshal.ResolveHandle(environmentHandle) as EnvironmentHandle;
-         if (environment != null)
+         // resolves, in statement, connection, environment order.
+         OdbcStatement statement = NativeMarshal.ResolveHandle(statementHandle) as OdbcStatement;
+         if (statement != null)
          {
             try {
-               return environment.ReadError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
+               // The cast selects the DiagnosticsBase overload of ReadError for the statement.
+               return ((DiagnosticsBase)statement).ReadError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
             }
             catch (Exception exception) {
-               environment.PostRecord((ErrorCatalog.GeneralError).WithMessage(exception.Message));
+               statement.PostRecord((ErrorCatalog.GeneralError).WithMessage(exception.Message));
                return -1;
             }
+            
          }
          OdbcConnection connection = NativeMarshal.ResolveHandle(connectionHandle) as OdbcConnection;
          if (connection != null)
@@ -417,18 +418,16 @@ namespace ZenraRa
             }
             
          }
-         OdbcStatement statement = NativeMarshal.ResolveHandle(statementHandle) as OdbcStatement;
-         if (statement != null)
+         EnvironmentHandle environment = NativeMarshal.ResolveHandle(environmentHandle) as EnvironmentHandle;
+         if (environment != null)
          {
             try {
-               // The cast selects the DiagnosticsBase overload of ReadError for the statement.
-               return ((DiagnosticsBase)statement).ReadError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
+               return environment.ReadError(sqlstate, nativeError, messageText, bufferLength, textLength, codepage);
             }
             catch (Exception exception) {
-               statement.PostRecord((ErrorCatalog.GeneralError).WithMessage(exception.Message));
+               environment.PostRecord((ErrorCatalog.GeneralError).WithMessage(exception.Message));
                return -1;
             }
-            
          }
          // No handle resolved, so the result is -1 rather than -2 and no record is posted.
          return -1;
@@ -1696,18 +1695,19 @@ namespace ZenraRa
       public int SQLErrorW(IntPtr environmentHandle,IntPtr connectionHandle,IntPtr statementHandle,IntPtr sqlstate,IntPtr nativeError,IntPtr messageText,Int16 bufferLength,IntPtr textLength)
       {
          LogHelper.Trace("SQLErrorW");
-         // Uses the same first-match order as SQLError, environment then connection then
-         // statement, but with the wide encoding.
-         EnvironmentHandle environment = NativeMarshal.ResolveHandle(environmentHandle) as EnvironmentHandle;
-         if (environment != null)
+         // Uses the same first-match order as SQLError, statement then connection then
+         // environment, but with the wide encoding.
+         OdbcStatement statement = NativeMarshal.ResolveHandle(statementHandle) as OdbcStatement;
+         if (statement != null)
          {
             try {
-               return environment.ReadError(sqlstate, nativeError, messageText, bufferLength, textLength, unicode);
+               return ((DiagnosticsBase)statement).ReadError(sqlstate, nativeError, messageText, bufferLength, textLength, unicode);
             }
             catch (Exception exception) {
-               environment.PostRecord((ErrorCatalog.GeneralError).WithMessage(exception.Message));
+               statement.PostRecord((ErrorCatalog.GeneralError).WithMessage(exception.Message));
                return -1;
             }
+            
          }
          OdbcConnection connection = NativeMarshal.ResolveHandle(connectionHandle) as OdbcConnection;
          if (connection != null)
@@ -1721,17 +1721,16 @@ namespace ZenraRa
             }
             
          }
-         OdbcStatement statement = NativeMarshal.ResolveHandle(statementHandle) as OdbcStatement;
-         if (statement != null)
+         EnvironmentHandle environment = NativeMarshal.ResolveHandle(environmentHandle) as EnvironmentHandle;
+         if (environment != null)
          {
             try {
-               return ((DiagnosticsBase)statement).ReadError(sqlstate, nativeError, messageText, bufferLength, textLength, unicode);
+               return environment.ReadError(sqlstate, nativeError, messageText, bufferLength, textLength, unicode);
             }
             catch (Exception exception) {
-               statement.PostRecord((ErrorCatalog.GeneralError).WithMessage(exception.Message));
+               environment.PostRecord((ErrorCatalog.GeneralError).WithMessage(exception.Message));
                return -1;
             }
-            
          }
          // None of the three handles resolved.
          return -1;
