@@ -275,8 +275,12 @@ namespace QueryEngine {
 					if (position == -1) {
 						throw ErrorFactory.Create("", ErrorFactory.Format("The Result Set is not updatable. The result must be created with ResultSet.CONCUR_UPDATABLE. The primary keys are required and the query must contains only one table without functions and must select all primary keys from that table.", new object[0]), new object[0]);
 					}
+				}
+			}
 
-					parameters.Add(new DataValue("@" + (index++), key.GetPrecision(), GetValue(position, -99)));
+			for (int i = 0; i < columns.Length; i++) {
+				if (columns[i].IsHidden()) {
+					parameters.Add(new DataValue("@" + (index++), columns[i].GetPrecision(), GetValue(i, -99)));
 				}
 			}
 
@@ -301,17 +305,21 @@ namespace QueryEngine {
 					if (position == -1) {
 						throw ErrorFactory.Create("", ErrorFactory.Format("The Result Set is not updatable. The result must be created with ResultSet.CONCUR_UPDATABLE. The primary keys are required and the query must contains only one table without functions and must select all primary keys from that table.", new object[0]), new object[0]);
 					}
+				}
+			}
 
+			for (int i = 0; i < columns.Length; i++) {
+				if (columns[i].IsHidden()) {
 					object value;
 					// Prefers a newly set key value, so a row whose key was just changed is found
 					// under the new key.
-					if (newValues != null && newValues.IsValueSet(position)) {
-						value = newValues.GetValueAs(position, -99);
+					if (newValues != null && newValues.IsValueSet(i)) {
+						value = newValues.GetValueAs(i, -99);
 					} else {
-						value = GetValue(position, -99);
+						value = GetValue(i, -99);
 					}
 
-					parameters.Add(new DataValue("@" + (index++), key.GetPrecision(), value));
+					parameters.Add(new DataValue("@" + (index++), columns[i].GetPrecision(), value));
 				}
 			}
 
@@ -342,8 +350,7 @@ namespace QueryEngine {
 
 			TextBuilder whereClause = new TextBuilder();
 			foreach (ColumnMetadata column in columns) {
-				// Hidden columns form the WHERE clause; they must line up one to one with the
-				// hidden primary keys bound in BuildUpdateParameters.
+				// Hidden columns form the WHERE clause, bound in the same order in BuildUpdateParameters.
 				if (column.IsHidden()) {
 					if (whereClause.GetLength() > 0) {
 						whereClause.Append(" AND ");
