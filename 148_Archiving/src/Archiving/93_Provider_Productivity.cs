@@ -472,9 +472,7 @@ namespace Archiving {
 							names.Add(cName);
 						}
 					}
-				} else {
-					// optCols is only null-checked in the branch above, so a null list reaching
-					// this loop throws.
+				} else if (optCols != null) {
 					foreach (IConfigSource curOptRow in optCols) {
 						string[] ns = curOptRow.YY();
 						for (int i = 0; i < ns.Length; ++i) {
