@@ -788,7 +788,7 @@ namespace DataProvider
           }
 
         }
-        else
+        else if (rows != null)
         {
           ItemEnumerator<AttributeCollection2> ens = rows.CreateEnumerator();
           try
