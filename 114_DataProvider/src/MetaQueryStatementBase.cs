@@ -388,11 +388,9 @@ namespace DataProvider
                     }
                 }
             }
-            else
+            else if (args != null)
             {
 
-                // args must not be null on this path. The branch is reached whenever no field
-                // table was found, including when args is null.
                 using (Cursor<IPropertyBag> enm = args.u())
                 {
                     while (enm.MoveNext())
