@@ -635,7 +635,7 @@ namespace dxo220r
 		  }
 
 	  }
-	  else
+	  else if (rows != null)
 	  {
 
 		  XvM<XAX> enumerator = rows.N();
