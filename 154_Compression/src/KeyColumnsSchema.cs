@@ -141,12 +141,22 @@ namespace Compression
             {
                 try
                 {
-                    // Foreign keys ignore the ColumnName filter. The direction argument 1 matches
-                    // ImportedKeys in the foreign keys table.
+                    // The direction argument 1 matches ImportedKeys in the foreign keys table.
                     IndexInfo[] foreignKeys = connection.GetForeignKeys(catalog, schema, table, 1);
                     for (int index = 0; foreignKeys != null && index < foreignKeys.Length; index++)
                     {
                         IndexInfo foreignKey = foreignKeys[index];
+                        if (columnFilter.Escaped != null)
+                        {
+                            if (!StringUtil.MatchesPattern(columnFilter.Escaped, foreignKey.GetColumn()))
+                            {
+                                continue;
+                            }
+                        }
+                        else if (columnFilter.Pattern != null && !StringUtil.EqualsIgnoreCase(columnFilter.Pattern, foreignKey.GetColumn()))
+                        {
+                            continue;
+                        }
                         BatchPartList values = new BatchPartList(columns.Length);
                         values.SetCount(columns.Length);
                         values.SetValue(KeyCatalogIndex, foreignKey.GetCatalog());
