@@ -522,6 +522,27 @@ namespace dxo220r
                     for (i = 0; foreignKeys != null && i < foreignKeys.Length; i++)
                     {
                         DAk foreignKey = foreignKeys[i];
+                        flag = columnFilter.q == null;
+                        if (!flag)
+                        {
+                            flag = nG.BM(columnFilter.q, foreignKey.eu());
+                            if (!flag)
+                            {
+                                continue;
+                            }
+                        }
+                        else
+                        {
+                            flag = columnFilter.F == null;
+                            if (!flag)
+                            {
+                                flag = nG.FI(columnFilter.F, foreignKey.eu());
+                                if (!flag)
+                                {
+                                    continue;
+                                }
+                            }
+                        }
     
                         XvO values = new XvO(x.Length);
                         values.nZ(x.Length);
