@@ -517,6 +517,10 @@ namespace ConnectionProperties {
 					// The null check sits in the loop condition, so a null array adds nothing.
 					for (int index = 0; foreignKeys != null && index < foreignKeys.Length; index++) {
 						ForeignKeyInfo foreignKey = foreignKeys[index]; 
+						if (columnMatch.J != null) {
+							if (!StringUtil2.Qo(columnMatch.J, foreignKey.S())) continue;
+						}
+						else if (columnMatch.G != null && !StringUtil2.gM(columnMatch.G, foreignKey.S())) continue;
 						ColumnTypeMappings row = new ColumnTypeMappings(columns.Length);
 						row.p(columns.Length);
 						row.j(CatalogNameColumn, foreignKey.C());
