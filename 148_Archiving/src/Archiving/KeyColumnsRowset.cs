@@ -159,12 +159,21 @@ namespace Archiving
             {
                 try
                 {
-                    // The ColumnNameColumn filter is not applied to foreign-key rows; only
-                    // catalog, schema and table narrow them.
                     ColumnMetadata2[] foreignKeys = connection.GetForeignKeys(catalogName, schemaName, tableName, 1);
                     for (int index = 0; index < (foreignKeys != null ? foreignKeys.Length : 0); index = index + 1)
                     {
                         ColumnMetadata2 foreignKey = foreignKeys[index];
+                        if (columnLookup.Pattern != null && !StringUtil.MatchesPattern(columnLookup.Pattern, foreignKey.GetDefaultValue()))
+                        {
+                            continue;
+                        }
+                        else
+                        {
+                            if (columnLookup.Values != null && !StringUtil.ContainsItem(columnLookup.Values, foreignKey.GetDefaultValue()))
+                            {
+                                continue;
+                            }
+                        }
                         var values = new CookieCollection(resultColumns.Length);
                         values.Resize(resultColumns.Length);
                         values.SetValue(CatalogNameColumn, foreignKey.GetSchema());
