@@ -239,7 +239,7 @@ namespace dorvaTor
                     skip = !inNested;
                     if (!skip) {
                         cnd.Add((object)nestedPath.j());
-                        nestedPath.SU("/").SU(a ? e + ":" : "").SU(localName);
+                        nestedPath.SU("/").SU(a && !Uni.MB(e) ? e + ":" : "").SU(localName);
                     }
                     plainPath = cmg.ToString();
                     // Repeat indices are tracked only when cmu is set or inside a nested block. K
@@ -290,7 +290,7 @@ namespace dorvaTor
                             nestedPath.d(0);
                             cnd.Clear();
                             cnd.Add((object)nestedPath.j());
-                            nestedPath.SU("/").SU(a ? e + ":" : "").SU(localName);
+                            nestedPath.SU("/").SU(a && !Uni.MB(e) ? e + ":" : "").SU(localName);
                             if (!cmu) {
                                 UpdateRepeatIndex(localName);
                             } else if (cmp >= 1) {
@@ -490,12 +490,12 @@ namespace dorvaTor
                                 } else {
                                     skip = !cms || !cmq;
                                     if (!skip) {
-                                        // Auto-naming for text. When there is text and the element
-                                        // repeats, the trailing separator and index are cut, so
-                                        // "item_price_1" becomes "item_price" and every repeat
-                                        // shares one column.
+                                        // Auto-naming for text. When there is text, repeat indices
+                                        // are on and the element repeats, the trailing separator and
+                                        // index are cut, so "item_price_1" becomes "item_price" and
+                                        // every repeat shares one column.
                                         column = BuildColumnName("/");
-                                        skip = cmt.j() <= 0;
+                                        skip = cmt.j() <= 0 || !cmu;
                                         if (!skip) {
                                             suffix = string.Concat("_", Uni.MT(cmp));
                                             skip = cmp <= 0;
