@@ -253,7 +253,8 @@ namespace SapConnector {
 
                 if (this.capturing) {
                     arrayPathLengths.Add(capturePath.f());
-                    capturePath.VJ("/").VJ(this.namespacesEnabled ? namespacePrefix + ":" : "").VJ(name);
+                    capturePath.VJ("/").VJ(this.namespacesEnabled && !CommonHelpers.IsNullOrEmpty(namespacePrefix)
+                        ? namespacePrefix + ":" : "").VJ(name);
                 }
 
                 if (this.indexRepeats || capturing) {
@@ -293,7 +294,8 @@ namespace SapConnector {
                         capturePath.R(0);
                         arrayPathLengths.Clear();
                         arrayPathLengths.Add(capturePath.f());
-                        capturePath.VJ("/").VJ(this.namespacesEnabled ? namespacePrefix + ":" : "").VJ(name);
+                        capturePath.VJ("/").VJ(this.namespacesEnabled && !CommonHelpers.IsNullOrEmpty(namespacePrefix)
+                            ? namespacePrefix + ":" : "").VJ(name);
                         
                         // TrackRepeat runs here to index the captured root unless it already ran
                         // above. It moves depth too, which the end-element handler undoes while capturing.
@@ -458,10 +460,11 @@ namespace SapConnector {
                         column = (string)pathKeys.H((object)basePath);
                     } else if (this.prefixAttributes && this.wildcardMatched) {
                         // In a column name built from an indexed path, the trailing repeat index
-                        // is stripped when the element has text, so repeats fall under one column:
-                        // "a_b_2" becomes "a_b". This assumes the separator is a single character.
+                        // is stripped when the element has text and repeats are indexed, so repeats
+                        // fall under one column: "a_b_2" becomes "a_b". This assumes the separator
+                        // is a single character.
                         column = BuildColumnName("/"); //remove the leading and trailing slashes
-                        if (textBuffer.f() > 0) {
+                        if (textBuffer.f() > 0 && this.indexRepeats) {
                             string suffix = "_" + CommonHelpers.IntToString(this.repeatIndex);
                             if (this.repeatIndex > 0) {
                                 column = StringSlicer.p(column, 0, column.Length - suffix.Length);
