@@ -526,7 +526,7 @@ namespace dyo150R
                 if (inIncludePath)
                 {
                     I.Add(includePathBuffer.B());
-                    includePathBuffer.Tk("/").Tk(ciy ? cis + ":" : "").Tk(name);
+                    includePathBuffer.Tk("/").Tk(ciy && !yIA.nG(cis) ? cis + ":" : "").Tk(name);
                 }
                 if (cja || inIncludePath)
                 {
@@ -568,7 +568,7 @@ namespace dyo150R
                         includePathBuffer.A(0);
                         I.Clear();
                         I.Add(includePathBuffer.B());
-                        includePathBuffer.Tk("/").Tk(ciy ? cis + ":" : "").Tk(name);
+                        includePathBuffer.Tk("/").Tk(ciy && !yIA.nG(cis) ? cis + ":" : "").Tk(name);
                         // Counted here only when it was not counted above; otherwise the index
                         // found above is added to the include buffer.
                         if (!cja)
@@ -786,11 +786,11 @@ namespace dyo150R
                 }
                 else if (ciw && civ)
                 {
-                    // When the element has text and a repeat index, the trailing "_n" suffix is
-                    // removed so every repeat uses the same field name; for example "Item_2" with
-                    // index 2 becomes "Item".
+                    // When the element has text and a repeat index and repeats are indexed, the
+                    // trailing "_n" suffix is removed so every repeat uses the same field name; for
+                    // example "Item_2" with index 2 becomes "Item".
                     fieldName = BuildFieldName("/");
-                    if (cix.B() > 0)
+                    if (cix.B() > 0 && cja)
                     {
                         suffix = "_" + yIA.nv(ciu);
                         if (ciu > 0)
