@@ -513,7 +513,7 @@ namespace rno150J
                 if (inAggregate)
                 {
                     aggregatePathLen.Add(aggregatePath.j());
-                    aggregatePath.CB("/").CB(keepPrefixes ? curPrefix + ":" : "").CB(localName);
+                    aggregatePath.CB("/").CB(keepPrefixes && !XUG.DB(curPrefix) ? curPrefix + ":" : "").CB(localName);
                 }
 
                 // Counting happens after the path is extended, so any index goes right after this
@@ -554,7 +554,8 @@ namespace rno150J
                         aggregatePath.m(0);
                         aggregatePathLen.Clear();
                         aggregatePathLen.Add(aggregatePath.j());
-                        aggregatePath.CB("/").CB(keepPrefixes ? curPrefix + ":" : "").CB(localName);
+                        aggregatePath.CB("/").CB(keepPrefixes && !XUG.DB(curPrefix) ? curPrefix + ":" : "")
+                            .CB(localName);
                         // The start element is counted here only when it was not counted above;
                         // otherwise the index found above is added to the fragment path.
                         if (!indexRepeats)
@@ -693,9 +694,10 @@ namespace rno150J
                 else if (d && inRow)
                 {
                     ci5 = buildColumnName("/");
-                    // A non-empty element drops its own index suffix, so for example "item_2" is
-                    // reported as "item", and its position is kept in xml:repeatElementOrder.
-                    if (this.text.j() > 0)
+                    // With repeats indexed, a non-empty element drops its own index suffix, so for
+                    // example "item_2" is reported as "item", and its position is kept in
+                    // xml:repeatElementOrder.
+                    if (this.text.j() > 0 && indexRepeats)
                     {
                         string suffix = "_" + XUG.DQ(siblingIndex);
                         if (siblingIndex > 0)
