@@ -282,7 +282,7 @@ namespace bs160q
 				if (this.aggregating)
 				{
 					this.cjy.Add(this.aggregatePath.X());
-					this.aggregatePath.GW("/").GW(this.cjt ? this.u + ":" : "").GW(localName);
+					this.aggregatePath.GW("/").GW(this.cjt && !LBL.BH(this.u) ? this.u + ":" : "").GW(localName);
 				}
 				string elementPath = this.cjo.ToString();
 				if (this.cju || this.aggregating)
@@ -326,7 +326,7 @@ namespace bs160q
 						this.aggregatePath.I(0);
 						this.cjy.Clear();
 						this.cjy.Add(this.aggregatePath.X());
-						this.aggregatePath.GW("/").GW(this.cjt ? this.u + ":" : "").GW(localName);
+						this.aggregatePath.GW("/").GW(this.cjt && !LBL.BH(this.u) ? this.u + ":" : "").GW(localName);
 						if (!this.cju)
 						{
 							this.TrackElement(localName);
@@ -535,9 +535,9 @@ namespace bs160q
 				else if (this.i && this.w)
 				{
 					column = this.BuildColumnName("/");
-					// With text present and a repeat index, the "_n" suffix is cut, so "item_2"
-					// becomes "item".
-					if (this.cjs.X() > 0)
+					// With text present, repeats indexed and a repeat index, the "_n" suffix is cut,
+					// so "item_2" becomes "item".
+					if (this.cjs.X() > 0 && this.cju)
 					{
 						string suffix = "_" + LBL.BJ(this.I);
 						if (this.I > 0)
