@@ -239,7 +239,7 @@ namespace bs160y
 			    if (this.inNestedElement)
 			    {
 					this.r.Add(this.nestedPath.G());
-					this.nestedPath.Ab("/").Ab(this.K ? this.W + ":" : "").Ab(localName);
+					this.nestedPath.Ab("/").Ab(this.K && !JRu.QG(this.W) ? this.W + ":" : "").Ab(localName);
 				}
 			        
 			    // The path is captured before the repeat index is added, so attribute lookups in
@@ -288,7 +288,7 @@ namespace bs160y
 					   this.nestedPath.D(0);
 					   this.r.Clear();
 					   this.r.Add(this.nestedPath.G());
-					   this.nestedPath.Ab("/").Ab(this.K ? this.W + ":" : "").Ab(localName);
+					   this.nestedPath.Ab("/").Ab(this.K && !JRu.QG(this.W) ? this.W + ":" : "").Ab(localName);
 					   if (!this.X)
 					   {
 						   this.AppendRepeatIndex(localName);
@@ -529,10 +529,10 @@ namespace bs160y
 				{
 					 columnName = this.BuildColumnName("/");
 					 
-					 // This removes the trailing "_n" that BuildColumnName added from the repeat
-					 // index, so repeated text maps back to the base column. Attributes keep the
-					 // index.
-					 if (cgo.G() > 0)
+					 // With repeats indexed, this removes the trailing "_n" that BuildColumnName
+					 // added from the repeat index, so repeated text maps back to the base column.
+					 // Attributes keep the index.
+					 if (cgo.G() > 0 && this.X)
 					 {
 						 string suffix = "_" + JRu.QP(this.n);
 						 
