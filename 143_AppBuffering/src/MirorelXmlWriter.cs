@@ -267,7 +267,8 @@ namespace App.Buffering
 				if (ce)
 				{
 					this.RowIndexes.Add(this.structuredPath.U());
-					this.structuredPath.ui("/").ui(this.HasNamespace ? this.NamespacePrefix + ":" : "").ui(localName);
+					this.structuredPath.ui("/").ui(this.HasNamespace && !ValueHelper.tq(this.NamespacePrefix)
+						? this.NamespacePrefix + ":" : "").ui(localName);
 				}
 				string plainPath = this.CurrentPath.ToString();
 				// Sibling indexing costs work on every element, so it runs only when indexed paths
@@ -325,7 +326,8 @@ namespace App.Buffering
 						this.structuredPath.d(0);
 						this.RowIndexes.Clear();
 						this.RowIndexes.Add(this.structuredPath.U());
-						this.structuredPath.ui("/").ui(this.HasNamespace ? this.NamespacePrefix + ":" : "").ui(localName);
+						this.structuredPath.ui("/").ui(this.HasNamespace && !ValueHelper.tq(this.NamespacePrefix)
+							? this.NamespacePrefix + ":" : "").ui(localName);
 						// The captured subtree gets its own sibling counting, so its paths carry
 						// the indexes that XPathBuilder needs to place repeated children. The
 						// element is counted here only when it was not counted above.
@@ -555,12 +557,12 @@ namespace App.Buffering
 				else if (this.UseRelativePath && this.InRepeat)
 				{
 					column = this.BuildAutoName("/");
-					cc = this.ValueBuffer.U() <= 0;
+					cc = this.ValueBuffer.U() <= 0 || !this.WriteIndexes;
 					if (!cc)
 					{
-						// A non-empty value with a positive sibling index has the suffix length
-						// trimmed from the end of the generated name. For index 2 the two
-						// characters of "_2" are removed.
+						// With indexes written, a non-empty value with a positive sibling index has
+						// the suffix length trimmed from the end of the generated name. For index 2
+						// the two characters of "_2" are removed.
 						string suffix = "_" + ValueHelper.GX(this.ElementIndex);
 						cc = this.ElementIndex <= 0;
 						if (!cc)
