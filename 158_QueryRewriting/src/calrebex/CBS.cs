@@ -237,7 +237,7 @@ namespace calrebex
 				// Support the original format
 				if (inOriginal) {
 					crd.Add(originalPath.S());
-					originalPath.yF("/").yF((y ? cqs+":" : "")).yF(localName);
+					originalPath.yF("/").yF((y && !calrebex.CnO.XP(cqs) ? cqs+":" : "")).yF(localName);
 				}
 				
 				// Count the repeating elements
@@ -273,7 +273,7 @@ namespace calrebex
 						originalPath.f(0);
 						crd.Clear();
 						crd.Add(originalPath.S());
-						originalPath.yF("/").yF((y ? cqs+":" : "")).yF(localName);
+						originalPath.yF("/").yF((y && !calrebex.CnO.XP(cqs) ? cqs+":" : "")).yF(localName);
 						if (!cqv) {
 							CountRepeat(localName);
 						} else if (cqt>0) {
@@ -432,8 +432,8 @@ namespace calrebex
 					column=BuildColumnName("/");
 					
 					// If the current path didn't have any element
-					// and attribute values we need to adjust
-					if (O.S()>0) {
+					// and attribute values we need to adjust (only indexed repeats carry a suffix)
+					if (O.S()>0 && cqv) {
 						string suffix=("_"+calrebex.CnO.Xs(cqt));
 						if (cqt>0) {
 							column=calrebex.CDS.A(column,0,column.Length-suffix.Length);
