@@ -471,7 +471,8 @@ namespace GmailConnector
                 if (capturing)
                 {
                     structStarts.Add(capturePath.K());
-                    capturePath.Dt("/").Dt(useNamespaces ? namespacePrefix + ":" : "").Dt(name);
+                    capturePath.Dt("/").Dt(useNamespaces && !OperationHelper.Bh(namespacePrefix)
+                        ? namespacePrefix + ":" : "").Dt(name);
                 }
                 if (repeatOrderEnabled || capturing)
                 {
@@ -511,7 +512,8 @@ namespace GmailConnector
                         capturePath.j(0);
                         structStarts.Clear();
                         structStarts.Add(capturePath.K());
-                        capturePath.Dt("/").Dt(useNamespaces ? namespacePrefix + ":" : "").Dt(name);
+                        capturePath.Dt("/").Dt(useNamespaces && !OperationHelper.Bh(namespacePrefix)
+                            ? namespacePrefix + ":" : "").Dt(name);
                         if (!repeatOrderEnabled)
                         {
                             TrackRepeat(name);
@@ -725,7 +727,7 @@ namespace GmailConnector
                 else if (keepNamespaces && inRepeat)
                 {
                     column = BuildColumnName("/");
-                    if (textBuffer.K() > 0)
+                    if (textBuffer.K() > 0 && repeatOrderEnabled)
                     {
                         // For repeated leaf elements that have text, the "_n" index suffix is cut
                         // so that all occurrences share one column. This assumes the column ends
