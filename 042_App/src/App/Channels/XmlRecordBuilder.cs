@@ -479,7 +479,8 @@ namespace App.Channels
 					if (flag)
 					{
 						this.ScopeLengths.Add(this.aliasPathBuilder.b());
-						this.aliasPathBuilder.TX("/").TX(this.NamespaceEnabled ? (this.NamespacePrefix + ":") : "").TX(name);
+						this.aliasPathBuilder.TX("/").TX(this.NamespaceEnabled && !XmlUtil.te(this.NamespacePrefix)
+							? (this.NamespacePrefix + ":") : "").TX(name);
 					}
 					flag = (!this.TrackRepeats && !this.inAliasScope);
 					if (!flag)
@@ -531,7 +532,8 @@ namespace App.Channels
 							this.aliasPathBuilder.G(0);
 							this.ScopeLengths.Clear();
 							this.ScopeLengths.Add(this.aliasPathBuilder.b());
-							this.aliasPathBuilder.TX("/").TX(this.NamespaceEnabled ? (this.NamespacePrefix + ":") : "").TX(name);
+							this.aliasPathBuilder.TX("/").TX(this.NamespaceEnabled && !XmlUtil.te(this.NamespacePrefix)
+								? (this.NamespacePrefix + ":") : "").TX(name);
 							// The alias path starts fresh at this element, so its repeat index has
 							// to be computed here when it was not computed above; otherwise the
 							// index computed above is added to the alias path.
@@ -814,12 +816,12 @@ namespace App.Channels
 									if (!flag)
 									{
 										columnName = this.BuildColumnName("/");
-										flag = this.TextContent.b() > 0;
+										flag = this.TextContent.b() > 0 && this.TrackRepeats;
 										if (flag)
 										{
-											// The "_n" suffix is removed from element columns that
-											// carry text, so a repeated element's text goes under
-											// the base column name.
+											// With repeats tracked, the "_n" suffix is removed from
+											// element columns that carry text, so a repeated
+											// element's text goes under the base column name.
 											string suffix = "_" + XmlUtil.ts(this.RepeatIndex);
 											flag = this.RepeatIndex > 0;
 											if (flag)
