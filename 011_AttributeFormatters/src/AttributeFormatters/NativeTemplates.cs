@@ -774,7 +774,7 @@ namespace AttributeFormatters {
 			return syntax;
 		}
 		/// <summary>Escapes the specified character in the attribute. If the specified character occurs twice in a row
-		/// it is written once and not escaped.</summary>
+		/// it is written once and not escaped, or twice when it is also the escape character.</summary>
 		///<param name="a">The string to escape characters in.</param>
 		///<param name="b">String 1: Character to escape, String 2: Character used to escape.</param>
 		public override string Format(string a, string[] b) {
@@ -792,17 +792,20 @@ namespace AttributeFormatters {
 			char to_escape = b[0][0];
 			char to_escape_with = b[1][0];
 
-			// A run of two escape characters is written as one character and not escaped. A single
-			// one gets the escape character in front. With ' and \, "a'b" becomes "a\'b" and
-			// "a''b" becomes "a'b".
+			// A run of two escape characters is written as one character and not escaped, or as both
+			// when the escape character is the same. A single one gets the escape character in front.
+			// With ' and \, "a'b" becomes "a\'b" and "a''b" becomes "a'b"; with ' and ', "a''b" stays.
 			for (int x = 0; x < a.Length; x++) {
 				if (a[x] == to_escape && (x + 1) < a.Length) {
 					if (a[x + 1] != to_escape) {
 						oTo += to_escape_with;
 						oTo += a[x];
 					} else {
-						//Only append it once.
+						//Only append it once, unless it is its own escape character.
 						oTo += a[x];
+						if (to_escape_with == to_escape) {
+							oTo += a[x + 1];
+						}
 						// The second character of the pair is consumed here, so the loop does not
 						// look at it again.
 						x += 1;
