@@ -772,7 +772,8 @@ namespace App.Messaging {
 
 			for( int i = 0; i < value.Length; i ++ ) {
 				// A doubled toEscape character is treated as already escaped: both are skipped
-				// past and only one is copied, so "a''b" with toEscape ' becomes "a'b".
+				// past and only one is copied, or both when escapeWith is toEscape, so "a''b" with
+				// toEscape ' becomes "a'b", or stays "a''b" when escapeWith is ' too.
 				if (value[i] == toEscape) {
 					// A lone toEscape character, including one at the very end of the value, gets
 					// escapeWith placed before it.
@@ -782,6 +783,9 @@ namespace App.Messaging {
 							escaped += value[i];
 						} else {
 							escaped+=value[i];
+							if (escapeWith == toEscape) {
+								escaped+=value[i + 1];
+							}
 							i++;
 						}
 					} else {
