@@ -39,9 +39,13 @@ namespace bs160q {
                             str += substChar;
                             str += value[i];
                         } else {
-                            // A doubled escape character collapses to one and is not prefixed.
-                            // With '"' and '\', "a""b" becomes a"b.
+                            // A doubled escape character collapses to one and is not prefixed,
+                            // unless it is its own substitute: with '"' and '\', "a""b" becomes
+                            // a"b, while with '"' and '"' it stays a""b.
                             str += value[i];
+                            if (substChar == escapeChar) {
+                                str += value[i + 1];
+                            }
                             i++;
                         }
                     } else {
