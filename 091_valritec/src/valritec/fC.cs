@@ -728,8 +728,8 @@
 					
 					for(int i=0; i < val.Length; i++) {
 					  // Two escape characters in a row count as already escaped. The first one is
-					  // copied, the second is skipped and nothing is inserted. Example: toescape
-					  // '"', escapewith '\', a"b"" gives a\"b".
+					  // copied, the second is skipped (or copied too when escapewith is toescape) and
+					  // nothing is inserted. Example: toescape '"', escapewith '\', a"b"" gives a\"b".
 					  if (val[i] == toescape) {
 					    if (i+1 < val.Length) {
 					      if (val[i+1] != toescape) {
@@ -738,6 +738,9 @@
 						  }
 						  else {
 					        newStr    = newStr + val[i];
+						    if (escapewith == toescape) {
+						      newStr    = newStr + val[i+1];
+						    }
 						    i++;
 						  }
 					    }
