@@ -39,13 +39,17 @@ namespace rjo150g
             for (int ii = 0; ii < value.Length; ii++) {
                 if (value[ii] == toEscape) {
                     // A doubled escape character is treated as already escaped and passed through
-                    // as one copy, e.g. with "'" and "\", "a''b" becomes "a'b".
+                    // as one copy, e.g. with "'" and "\", "a''b" becomes "a'b"; with "'" and "'"
+                    // both copies are kept.
                     if (ii + 1 < value.Length) {
                         if (value[ii + 1] != toEscape) {
                             result += escapeWith;
                             result += value[ii];
                         } else {
                             result += value[ii];
+                            if (escapeWith == toEscape) {
+                                result += value[ii + 1];
+                            }
                             ii++;
                         }
                     } else {
