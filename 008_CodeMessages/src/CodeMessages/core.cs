@@ -225,7 +225,11 @@ internal class EscapeCharacterFormatter : AttributeFormatterBase, IFormatter {
       if(value[i]!=toEscape){
         result=result+value[i];
       }else if(i+1<value.Length && value[i+1]==toEscape){
+        // An already escaped pair: one copy, or both when escapeWith is toEscape.
         result=result+value[i];
+        if(escapeWith==toEscape){
+          result=result+value[i];
+        }
         ++i;
       }else{
         // escapeWith goes in front of the character being escaped. With toescape ' and escapewith
