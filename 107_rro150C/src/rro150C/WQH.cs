@@ -22,8 +22,9 @@ namespace rro150C {
 			char escapewith = p[1][0];
 
 			for (int i=0; i<attrValue.Length; i++) {
-				// A doubled toescape is read as already escaped and kept as one character. A lone
-				// one, including a trailing one, gets escapewith in front of it.
+				// A doubled toescape is read as already escaped and kept as one character, or as two
+				// when escapewith is toescape. A lone one, including a trailing one, gets escapewith
+				// in front of it.
 				if (attrValue[i] == toescape) {
 					if (i+1 < attrValue.Length) {
 						if(attrValue[i+1] != toescape) {
@@ -31,6 +32,9 @@ namespace rro150C {
 							ret+=attrValue[i];
 						} else {
 							ret+=attrValue[i];
+							if (escapewith == toescape) {
+								ret+=attrValue[i+1];
+							}
 							i++;
 						} // end if
 					} else { // end if
