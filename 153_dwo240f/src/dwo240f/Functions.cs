@@ -239,9 +239,13 @@ internal class EscapeCharacterFormatter : JEP, MelmeTro.RSBFormatter {
 	for(int i = 0; i < s.Length; i++) {
 	if(s[i] == toEscape) {
 		// A doubled toEscape is treated as already escaped: one copy is emitted and the second
-		// skipped, so "a''b" with ' and \ gives "a'b", while "a'b" gives "a\'b".
+		// skipped (or emitted too when escapeWith is toEscape), so "a''b" with ' and \ gives
+		// "a'b", while "a'b" gives "a\'b".
 		if(i + 1 < s.Length && s[i + 1] == toEscape) {
 		result += s[i];
+		if(escapeWith == toEscape) {
+		result += s[i];
+		}
 		i++;
 		} else {
 		result += escapeWith;
