@@ -553,14 +553,17 @@ namespace Formatters {
             // both parameters have at least one character.
             char toEscape = parameters[0][0];
             char escapeWith = parameters[1][0];
-            // A doubled toEscape is collapsed to a single copy and left unescaped. A lone one is
-            // prefixed with escapeWith. For example, with ' and \, the value a'b''c becomes
-            // a\'b'c.
+            // A doubled toEscape is collapsed to a single copy and left unescaped, unless escapeWith
+            // is toEscape, when both copies stay. A lone one is prefixed with escapeWith. For
+            // example, with ' and \, the value a'b''c becomes a\'b'c.
             for (int i = 0; i < value.Length; i++) {
                 char current = value[i];
                 if (current == toEscape) {
                     if (i + 1 < value.Length && value[i + 1] == toEscape) {
                         result.Append(current);
+                        if (escapeWith == toEscape) {
+                            result.Append(current);
+                        }
                         i++;
                     } else {
                         result.Append(escapeWith);
