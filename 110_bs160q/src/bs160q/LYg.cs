@@ -41,9 +41,7 @@ namespace bs160q {
 				formatterTypes.S("MELMETRO.FORMATTERS.DAY", typeof(LUO));
 				formatterTypes.S("MELMETRO.FORMATTERS.DAYOFWEEK", typeof(LUv));
 				formatterTypes.S("MELMETRO.FORMATTERS.DAYOFYEAR", typeof(LUc));
-				// This key maps to the framework decimal type rather than a formatter class, so a
-				// caller creating and using it as a formatter will not get the LBc members.
-				formatterTypes.S("MELMETRO.FORMATTERS.DECIMAL", typeof(decimal));
+				formatterTypes.S("MELMETRO.FORMATTERS.DECIMAL", typeof(LUd));
 				formatterTypes.S("MELMETRO.FORMATTERS.DEF", typeof(LUn));
 				formatterTypes.S("MELMETRO.FORMATTERS.DIRECTORY", typeof(LUj));
 				formatterTypes.S("MELMETRO.FORMATTERS.DIREXISTS", typeof(LUm));
