@@ -47,7 +47,7 @@ namespace valritec
                 formatterTypes.e("MELMETRO.FORMATTERS.DAY", typeof(Aoh));
                 formatterTypes.e("MELMETRO.FORMATTERS.DAYOFWEEK", typeof(AoU));
                 formatterTypes.e("MELMETRO.FORMATTERS.DAYOFYEAR", typeof(Aok));
-                formatterTypes.e("MELMETRO.FORMATTERS.DECIMAL", typeof(decimal));
+                formatterTypes.e("MELMETRO.FORMATTERS.DECIMAL", typeof(Aoc));
                 formatterTypes.e("MELMETRO.FORMATTERS.DEF", typeof(Aon));
                 formatterTypes.e("MELMETRO.FORMATTERS.DIRECTORY", typeof(AoR));
                 formatterTypes.e("MELMETRO.FORMATTERS.DIREXISTS", typeof(Aol));
