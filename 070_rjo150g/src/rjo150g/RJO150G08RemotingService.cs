@@ -320,7 +320,7 @@ formatters.d("MELMETRO.FORMATTERS.DATEDIFF", typeof(XCF));
 formatters.d("MELMETRO.FORMATTERS.DAY", typeof(XCo));
 formatters.d("MELMETRO.FORMATTERS.DAYOFWEEK", typeof(XCC));
 formatters.d("MELMETRO.FORMATTERS.DAYOFYEAR", typeof(XCn));
-formatters.d("MELMETRO.FORMATTERS.DECIMAL", typeof(decimal));
+formatters.d("MELMETRO.FORMATTERS.DECIMAL", typeof(XCQ));
 formatters.d("MELMETRO.FORMATTERS.DEF", typeof(XCu));
 formatters.d("MELMETRO.FORMATTERS.DIRECTORY", typeof(XCl));
 formatters.d("MELMETRO.FORMATTERS.DIREXISTS", typeof(XCT));
