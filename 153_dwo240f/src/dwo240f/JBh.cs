@@ -63,8 +63,7 @@ namespace dwo240f
 						ht.e("MELMETRO.FORMATTERS.DAY", typeof(JLZ));
 						ht.e("MELMETRO.FORMATTERS.DAYOFWEEK", typeof(JMs));
 						ht.e("MELMETRO.FORMATTERS.DAYOFYEAR", typeof(JMg));
-						// This key maps to System.Decimal rather than to a formatter class.
-						ht.e("MELMETRO.FORMATTERS.DECIMAL", typeof(Decimal));
+						ht.e("MELMETRO.FORMATTERS.DECIMAL", typeof(DecimalFormatter));
 						ht.e("MELMETRO.FORMATTERS.DEF", typeof(JMJ));
 						ht.e("MELMETRO.FORMATTERS.DIRECTORY", typeof(JMW));
 						ht.e("MELMETRO.FORMATTERS.DIREXISTS", typeof(JMO));
