@@ -53,7 +53,7 @@ namespace Formatters
 				formatterTypes.h("MELMETRO.FORMATTERS.DAY", typeof(DayOfMonthFormatter));
 				formatterTypes.h("MELMETRO.FORMATTERS.DAYOFWEEK", typeof(DayOfWeekFormatter2));
 				formatterTypes.h("MELMETRO.FORMATTERS.DAYOFYEAR", typeof(DayOfYearFormatter));
-				formatterTypes.h("MELMETRO.FORMATTERS.DECIMAL", typeof(decimal));
+				formatterTypes.h("MELMETRO.FORMATTERS.DECIMAL", typeof(DecimalFormatter));
 				formatterTypes.h("MELMETRO.FORMATTERS.DEF", typeof(DefaultFormatter));
 				formatterTypes.h("MELMETRO.FORMATTERS.DIRECTORY", typeof(DirectoryFormatter));
 				formatterTypes.h("MELMETRO.FORMATTERS.DIREXISTS", typeof(DirectoryExistsFormatter));
