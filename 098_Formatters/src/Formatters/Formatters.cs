@@ -51,10 +51,9 @@ return new ValueNormalizer(year, month, day, hour, minute, 0).sT("yyyy-MM-dd HH:
 		/// W, Y and other characters are skipped because no case matches them. Adjacent equal digits
 		/// are merged (H and W do not separate them) and the first letter's own digit is dropped,
 		/// so "BBB" gives "B". Stops once four characters are built and pads with
-		/// zeros to four, so "A" gives "A000". A null input returns "0000". An empty string fails
-		/// when its first character is read.
+		/// zeros to four, so "A" gives "A000". A null or empty input returns "0000".
 		/// </summary>
-		public override string Evaluate(string[] args) { if(!(args.Length == 1)){throw ErrorFactory.L((HttpUtil.pL(this)),"You must set one parameter.");} if(args[0]==null) return "0000"; args[0] = args[0].ToUpper(); string code = ""+args[0][0]; string prev = ""; for(int i = 0;i<args[0].Length;i++) { if(code.Length>=4) break; int len = code.Length; switch(args[0][i]) {
+		public override string Evaluate(string[] args) { if(!(args.Length == 1)){throw ErrorFactory.L((HttpUtil.pL(this)),"You must set one parameter.");} if(args[0]==null||args[0].Length==0) return "0000"; args[0] = args[0].ToUpper(); string code = ""+args[0][0]; string prev = ""; for(int i = 0;i<args[0].Length;i++) { if(code.Length>=4) break; int len = code.Length; switch(args[0][i]) {
 			case 'B':
 			case 'F':
 			case 'P':
