@@ -910,6 +910,10 @@ namespace valritec
 			if(parameters.Length > 0)
 			{
 				id = parameters[0];
+				if(!System.Text.RegularExpressions.Regex.IsMatch(id ?? "", @"^[\p{L}\p{Nd}_$]*\z"))
+				{
+					throw new Amy(Any.Ql(this), "YuiSplitButton Formatter requires a valid Id parameter.");
+				}
 			}
 			if(parameters.Length > 1)
 			{
