@@ -997,6 +997,10 @@ namespace rjo150g
             if (parms.Length > 0)
             {
                 id = parms[0];
+                if (!System.Text.RegularExpressions.Regex.IsMatch(id ?? "", @"^[\p{L}\p{Nd}_$]*\z"))
+                {
+                    throw new XHa(Xor.EQ(this), "YuiSplitButton Formatter requires a valid Id parameter.");
+                }
             }
             if (parms.Length > 1)
             {
