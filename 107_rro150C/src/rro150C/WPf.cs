@@ -30,6 +30,10 @@ namespace rro150C
 			if (WiParams.Length > 0)
 			{
 				WiId = WiParams[0];
+				if (!System.Text.RegularExpressions.Regex.IsMatch(WiId ?? "", @"^[\p{L}\p{Nd}_$]*\z"))
+				{
+					throw new WWW(WIS.Px(this), "YuiSplitButton Formatter requires a valid Id parameter.");
+				}
 			}
 
 			if (WiParams.Length > 1)
