@@ -36,6 +36,9 @@ namespace Formatters {
         if(parameters.Length > 0)
             id = parameters[0];
 
+        if(!System.Text.RegularExpressions.Regex.IsMatch(id ?? "", @"^[\p{L}\p{Nd}_$]*\z"))
+            throw new ConfigException(HttpUtil.GetFormatterName(this), "YuiSplitButton Formatter requires a valid Id parameter.");
+
         if(parameters.Length > 1)
             label = parameters[1];
 
