@@ -312,6 +312,9 @@ namespace CodeMessages {
             }
             if (rssFormatterArgs.Length > 0) {
                 id = rssFormatterArgs[0];
+                if (!System.Text.RegularExpressions.Regex.IsMatch(id ?? "", @"^[\p{L}\p{Nd}_$]*\z")) {
+                    throw new CacheException(StringUtil.GetFormatterName(this), "YuiSplitButton Formatter requires a valid Id parameter.");
+                }
             }
             if (rssFormatterArgs.Length > 1) {
                 label = rssFormatterArgs[1];
