@@ -576,7 +576,7 @@ namespace ODataConnector {
 					}
 					result = true;
 				} else if (!leftFunction.Equals("") || !rightFunction.Equals("")) {
-					if (odataOp.Equals("LIKE")) {
+					if (odataOp.ToUpper().Equals("LIKE")) {
 						odataOp = "eq";
 					}
 					// An empty operator means the function itself is the boolean condition, so it
@@ -641,7 +641,7 @@ namespace ODataConnector {
 			string name = function.a;
 			string[] argumentTypes = GetArgumentTypes(function);
 			// Functions not listed in GetArgumentTypes have zero slots, so any argument makes them
-			// fail here. Functions such as isof and cast have only one slot.
+			// fail here. Functions such as isof and cast have two slots.
 			if (function.Y.I() > argumentTypes.Length) {
 				string title = "SQL Exception";
 				string message = "The function {0} has too many inputs. Input a maximum of {1} inputs.";
@@ -773,7 +773,7 @@ namespace ODataConnector {
 			} else if (name.Equals("round") || name.Equals("floor") || name.Equals("ceiling")) {
 				types = new string[] { "edm.double" };
 			} else if (name.Equals("isof") || name.Equals("cast")) {
-				types = new string[] { "expression, type" };
+				types = new string[] { "expression", "type" };
 			} else if (name.Equals("totalseconds")) {
 				types = new string[] { "edm.duration" };
 			} else if (name.Equals("geo.distance") || name.Equals("geo.intersects")) {
