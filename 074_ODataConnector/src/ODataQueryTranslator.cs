@@ -848,7 +848,7 @@ namespace ODataConnector
 					// function is involved. The literal is then typed by the function's return
 					// type. An empty operator emits the bare function call without parentheses.
 					if (! leftFunction.Equals("") || ! rightFunction.Equals("")) {
-						if (odataOp.Equals("LIKE")) {
+						if (odataOp.ToUpper().Equals("LIKE")) {
 							odataOp = "eq";
 						}
 						if (! ValueConverter.IB(odataOp)) {
@@ -1089,7 +1089,7 @@ namespace ODataConnector
 										types = new string[]{"edm.double"};
 									} else {
 										if (name.Equals("isof")||name.Equals("cast")) {
-											types = new string[]{"expression, type"};
+											types = new string[]{"expression","type"};
 										} else {
 											if (name.Equals("totalseconds")) {
 												types = new string[]{"edm.duration"};
