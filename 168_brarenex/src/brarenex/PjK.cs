@@ -827,7 +827,7 @@ internal class PjK : jj {
     }
     else if (function_name.Equals("isof")) {
       //special function: expression, type
-      String[] func_newstack = { "expression, type" };
+      String[] func_newstack = { "expression", "type" };
       args = func_newstack;
     }
 
