@@ -527,7 +527,7 @@ namespace App.Catalog
 				{
 					// A LIKE against a function result cannot use the wildcard forms, so it is
 					// reduced to equality.
-					if (odataOperator.Equals("LIKE"))
+					if (odataOperator.ToUpper().Equals("LIKE"))
 					{
 						odataOperator = "eq";
 					}
@@ -775,9 +775,9 @@ namespace App.Catalog
 			}
             else if (name.Equals("isof"))
             {
-                // This is a single placeholder entry, so isof accepts only one argument and that
-                // argument is not quoted.
-                types = new string[] { "expression, type" };
+                // These are two placeholder entries, so isof accepts a value and a type name, and
+                // neither argument is quoted.
+                types = new string[] { "expression", "type" };
             }
 
 			return types;
@@ -790,7 +790,7 @@ namespace App.Catalog
             
             string dataType = "edm.string";
 
-			if (name.Equals("substring") || name.Equals("endswith") ||
+			if (name.Equals("substringof") || name.Equals("endswith") ||
 			    name.Equals("startswith") || name.Equals("isof"))
 			{
 				dataType = "edm.boolean";
