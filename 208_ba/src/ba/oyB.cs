@@ -216,6 +216,7 @@ public override bool Ot(rkt ex, rEB<oyr> metas, bool preSuccess)
         if(logicaloperator == (rlP)1 || logicaloperator == (rlP)2) {
             string v = null;
             int startLength = fields.i();
+            int whereStart = where.i();
             childCheck = Ot(expression.m(), params_, preSuccess);
             if(childCheck) {
                 v = logicaloperator == (rlP)1 ? "and" : "or";
@@ -235,6 +236,7 @@ public override bool Ot(rkt ex, rEB<oyr> metas, bool preSuccess)
             if(logicaloperator == (rlP)2 && !(childCheck && result))
             {
                 fields.e(startLength);
+                where.e(whereStart);
             }
 
         }
