@@ -188,6 +188,7 @@ namespace App.Buffers {
 			if (kind == YuZ.And || kind == YuZ.Or) {
 				string joiner = null;
 				int startLength = whereBuilder.S();
+				int finderStart = finderBuilder.S();
 				leftHandled = BuildFilter(logical.F(), leftColumns, negated);
 				if (leftHandled) {
 					joiner = kind == YuZ.And ? "and" : "or";
@@ -202,6 +203,9 @@ namespace App.Buffers {
 				}
 				if (kind == YuZ.Or && !(leftHandled && rightHandled) && whereBuilder.S() > startLength) {
 					whereBuilder.v(startLength);
+				}
+				if (kind == YuZ.Or && !(leftHandled && rightHandled)) {
+					finderBuilder.v(finderStart);
 				}
 			}
 			return rightHandled && leftHandled;
