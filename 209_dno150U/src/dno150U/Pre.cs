@@ -94,12 +94,11 @@ namespace dno150U
             for (int i = 0; i < cookieList.e(); i++)
             {
                 String cookie = (String)cookieList.W(i);
-                // Only the part before the last ';' is kept, so for "JSESSIONID=abc; Path=/" the
-                // string gets "JSESSIONID=abc; ". A cookie with several attributes keeps
-                // everything up to its final ';'.
+                // Only the part before the first ';' is kept, so for "JSESSIONID=abc; Path=/" the
+                // string gets "JSESSIONID=abc; ". A cookie's attributes are all dropped.
                 if (cookie.IndexOf(';') > -1)
                 {
-                    cookies = cookies + cookie.Substring(0, cookie.LastIndexOf(';')) + "; ";
+                    cookies = cookies + cookie.Substring(0, cookie.IndexOf(';')) + "; ";
                 }
                 else
                 {
