@@ -234,6 +234,7 @@ namespace NetSuiteConnector
                 Context.qY("DeptAccessListAggregate", row.Fa("DeptAccessList"));
                 Context.qY("ItemsListAggregate", row.Fa("ItemsList"));
                 Context.qY("RoleAccessListAggregate", row.Fa("RoleAccessList"));
+                Context.qY("SubAccessListAggregate", row.Fa("SubAccessList"));
                 Context.qY("TranslationsListAggregate", row.Fa("TranslationsList"));
 
                 Context.Pc();
