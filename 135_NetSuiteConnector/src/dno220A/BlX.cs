@@ -231,6 +231,7 @@ namespace dno220A {
         this.q.ne("DeptAccessListAggregate", row.JD("DeptAccessList"));
         this.q.ne("ItemsListAggregate", row.JD("ItemsList"));
         this.q.ne("RoleAccessListAggregate", row.JD("RoleAccessList"));
+        this.q.ne("SubAccessListAggregate", row.JD("SubAccessList"));
         this.q.ne("TranslationsListAggregate", row.JD("TranslationsList"));
         this.q.Fx();
       }
