@@ -202,6 +202,7 @@ namespace dno150L
 				input.tt("DeptAccessListAggregate", row.GetAttr("DeptAccessList"));
 				input.tt("ItemsListAggregate", row.GetAttr("ItemsList"));
 				input.tt("RoleAccessListAggregate", row.GetAttr("RoleAccessList"));
+				input.tt("SubAccessListAggregate", row.GetAttr("SubAccessList"));
 				input.tt("TranslationsListAggregate", row.GetAttr("TranslationsList"));
 				input.qt();
 			}
