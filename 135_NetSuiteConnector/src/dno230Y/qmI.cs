@@ -253,6 +253,7 @@ namespace dno230Y {
 				c.NB("DeptAccessListAggregate", row.jQ("DeptAccessList"));
 				c.NB("ItemsListAggregate", row.jQ("ItemsList"));
 				c.NB("RoleAccessListAggregate", row.jQ("RoleAccessList"));
+				c.NB("SubAccessListAggregate", row.jQ("SubAccessList"));
 				c.NB("TranslationsListAggregate", row.jQ("TranslationsList"));
 				c.yK();
 			}
