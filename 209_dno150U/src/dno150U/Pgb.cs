@@ -870,12 +870,12 @@ namespace dno150U
           PvY attribute = (PvY)structure.r.W(i);
           if (!Pcg.IY(attribute.g))
           {
-            // When the model's prefix is already mapped, T returns "" and the prefix is still
+            // When the attribute's prefix is not yet mapped, T declares it and the prefix is
             // recorded for removal. The attribute itself always uses its own prefix.
-            if (namespaces.ContainsKey(model.V))
+            if (!namespaces.ContainsKey(attribute.V))
             {
               output.ac(this.T(attribute, namespaces));
-              prefixes.Add(model.V);
+              prefixes.Add(attribute.V);
             }
             output.ac(" " + attribute.V + ":" + attribute.B + "=\"" + SecurityElement.Escape(attribute.g) + "\"");
           }
@@ -1214,9 +1214,9 @@ namespace dno150U
           {
             if (isName)
             {
-              // For multi-select, the name goes into the option's T, while a single select stores
+              // For multi-select, the name goes into the option's X, as a single select stores
               // it in X. o() writes options through T(PHU,...), which reads X.
-              cDstCFValue.byw.C(i).T = (string)mValues.W(i);
+              cDstCFValue.byw.C(i).X = (string)mValues.W(i);
             }
             else if (isType)
             {
