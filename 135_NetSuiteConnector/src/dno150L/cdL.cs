@@ -747,11 +747,11 @@ namespace dno150L {
           cuY attribute = (cuY)complex.X.T(i);
 
           if (cwv.cb(attribute.R) == false) {
-            // The declaration is attempted only when the element's prefix is already mapped. The
-            // prefix is then queued for removal even if no new declaration was written.
-            if (namespaces.ContainsKey(element.y) == true) {
+            // The attribute's prefix is declared and queued for removal only when it is not yet
+            // mapped.
+            if (namespaces.ContainsKey(attribute.y) == false) {
               output.eG(GetNamespaceDeclaration(attribute, namespaces));
-              addedPrefixes.Add(element.y);
+              addedPrefixes.Add(attribute.y);
             }
 
             output.eG(" " + attribute.y + ":" + attribute.U + "=\"" + attribute.R + "\"");
