@@ -876,11 +876,11 @@ namespace dno150b
 
 					if (kJe.kx(attribute.D) == false)
 					{
-						if (namespaces.ContainsKey(model.r) == true)
+						if (namespaces.ContainsKey(attribute.r) == false)
 						{
 							output.Kl(GetNamespaceDeclaration(attribute, namespaces));
 
-							addedPrefixes.Add(model.r);
+							addedPrefixes.Add(attribute.r);
 						}
 
 						output.Kl(((((((" " + attribute.r) + ":") + attribute.c) + "=\"") + SecurityElement.Escape(attribute.D)) + "\""));
