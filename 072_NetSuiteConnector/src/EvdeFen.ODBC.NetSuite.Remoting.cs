@@ -491,9 +491,9 @@ namespace NetSuiteConnector {
                 for (int index = 0; index < listNode.HeaderMap.I(); index++) {
                     ConfigNode attribute = (ConfigNode)listNode.HeaderMap.P(index);
                     if (!ValueHelper.sR(attribute.Limit)) {
-                        if (namespaces.ContainsKey(node.Width)) {
+                        if (!namespaces.ContainsKey(attribute.Width)) {
                             builder.Gu(GetNamespaceDeclaration(attribute, namespaces));
-                            addedPrefixes.Add(node.Width);
+                            addedPrefixes.Add(attribute.Width);
                         }
                         builder.Gu(" " + attribute.Width + ":" + attribute.Qualifier + "=\"" + EscapeAttribute(attribute.Limit) + "\"");
                     }
