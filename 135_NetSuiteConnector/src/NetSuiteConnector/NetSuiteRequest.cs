@@ -1021,10 +1021,10 @@ namespace NetSuiteConnector
 					QueryNode attribute = branch.Children.C(i);
 					if (!StringUtil.Ot(attribute.Expression))
 					{
-						if (ns2PrefixMappings.ContainsKey(node.Target))
+						if (!ns2PrefixMappings.ContainsKey(attribute.Target))
 						{
 							buffer.FX(this.GetNamespaceDeclaration(attribute, ns2PrefixMappings));
-							usedPrefixes.Add(node.Target);
+							usedPrefixes.Add(attribute.Target);
 						}
 						buffer.FX(" ").FX(attribute.Target).FX(":").FX(attribute.Prefix).FX("=\"").FX(StringUtil.Oi(attribute.Expression)).FX("\"");
 					}
@@ -1351,7 +1351,7 @@ namespace NetSuiteConnector
 					{
 						if (isName)
 						{
-							group.Children.C(j).Title = (string)items.T(j);
+							group.Children.C(j).Description = (string)items.T(j);
 						}
 						else if (isType)
 						{
