@@ -1259,7 +1259,7 @@ namespace dno150b
 					{
 						if (isName == true)
 						{
-							reference.k.S(i).A = (string)values.W(i);
+							reference.k.S(i).e = (string)values.W(i);
 						}
 						else
 						{
