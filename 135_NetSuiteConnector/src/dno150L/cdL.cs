@@ -1041,7 +1041,7 @@ namespace dno150L {
 
           for (int i = 0; i < count; i++) {
             if (isName == true) {
-              field.a.a(i).q = (string)rows.T(i);
+              field.a.a(i).i = (string)rows.T(i);
             } else if (isType == true) {
               field.a.a(i).M = (string)rows.T(i);
             } else if (isExternalId == true) {
