@@ -219,10 +219,10 @@ namespace NetSuiteConnector
                             values.Add(row);
                             childRows.Y(row.nQ("internalid"), values);
                         }
-                        // The merge runs once per row over all child rows gathered so far, so
-                        // earlier child rows are merged again on later passes.
-                        this.MergeChildRows(existingRows, childRows, childColumns);
                     }
+                    // The merge runs once after the loop, so each child row is merged a single
+                    // time.
+                    this.MergeChildRows(existingRows, childRows, childColumns);
                 }
             }
             // Every existing row, whether found by the search or created during the merge, is sent
@@ -362,17 +362,22 @@ namespace NetSuiteConnector
             {
                 SearchRecord child = (SearchRecord)children.P(row);
                 string[] names = child.np();
+                int rowWidth = 1;
                 for (int i = 0; i < names.Length; i++)
                 {
                     // Names are compared in lowercase, so childColumns must hold lowercase names
                     // for sublist values to be appended rather than overwritten.
                     if (childColumns.Contains(names[i].ToLower()))
                     {
+                        if (child.nF(names[i]) > rowWidth)
+                        {
+                            rowWidth = child.nF(names[i]);
+                        }
                         for (int v = 0; v < child.nF(names[i]); v++)
                         {
-                            // The index adds the row number to the value number, so a child
-                            // carrying several values per column overlaps the next child's slots.
-                            target.ui(names[i], child.bd(names[i], v), offset + row + v);
+                            // The offset advances past the widest child column of each child, so
+                            // a child carrying several values per column does not overlap the next.
+                            target.ui(names[i], child.bd(names[i], v), offset + v);
                         }
                     }
                     else if (!child.nQ(names[i]).Equals(target.nQ(names[i])))
@@ -380,6 +385,7 @@ namespace NetSuiteConnector
                         target.bu(names[i], child.nQ(names[i]));
                     }
                 }
+                offset += rowWidth;
             }
         }
     }
