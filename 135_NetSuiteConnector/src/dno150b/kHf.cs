@@ -263,10 +263,10 @@ namespace dno150b
 									rowsByParent.p(row.GetAttr("internalid"), parentRows);
 								}
 							}
-							// Merging runs inside the loop after each row, so the list entries of
-							// every parent are appended to its existing record.
-							this.MergeListRows(mergedRecords, rowsByParent, listColumns);
 						}
+						// Merging runs once after the loop, so the list entries of every parent
+						// are appended to its existing record a single time.
+						this.MergeListRows(mergedRecords, rowsByParent, listColumns);
 					}
 				}
 				kBH iterator = mergedRecords.i();
@@ -424,17 +424,22 @@ namespace dno150b
 				{
 					koe row = (koe)rows.W(j);
 					string[] attrNames = row.ListAttrs();
+					int rowWidth = 1;
 					for (int i = 0; i < attrNames.Length; i++)
 					{
 						condition = listColumns.Contains(attrNames[i].ToLower());
 						if (condition)
 						{
+							if (row.GetAttrCount(attrNames[i]) > rowWidth)
+							{
+								rowWidth = row.GetAttrCount(attrNames[i]);
+							}
 							for (int k = 0; k < row.GetAttrCount(attrNames[i]); k++)
 							{
-								// The index is offset plus j plus k. For example, with offset 2
-								// and the second row (j=1) holding one value, the value is written
-								// at index 3.
-								record.SetAttr(attrNames[i], row.GetAttr(attrNames[i], k), offset + j + k);
+								// The index is offset plus k; the offset advances past the widest
+								// list column of each row. For example, with offset 2 and the
+								// first row holding one value, the second row writes at index 3.
+								record.SetAttr(attrNames[i], row.GetAttr(attrNames[i], k), offset + k);
 							}
 						}
 						else
@@ -446,6 +451,7 @@ namespace dno150b
 							}
 						}
 					}
+					offset += rowWidth;
 				}
 			}
 		}
