@@ -328,6 +328,7 @@ namespace NetSuiteConnector
                 for (int g = 0; g < group.Size(); g++)
                 {
                     SearchRow row = group.Get(g);
+                    int rowWidth = 1;
                     if (names == null)
                     {
                         names = row.GetNames();
@@ -340,9 +341,13 @@ namespace NetSuiteConnector
                     {
                         if (childColumns.Contains(names[i].ToLower()))
                         {
+                            if (row.CountOf(names[i]) > rowWidth)
+                            {
+                                rowWidth = row.CountOf(names[i]);
+                            }
                             for (int j = 0; j < row.CountOf(names[i]); j++)
                             {
-                                target.SetAt(names[i], row.GetAt(names[i], j), offset + g + j);
+                                target.SetAt(names[i], row.GetAt(names[i], j), offset + j);
                             }
                             continue;
                         }
@@ -351,6 +356,7 @@ namespace NetSuiteConnector
                             target.Set(names[i], row.Get(names[i]));
                         }
                     }
+                    offset += rowWidth;
                 }
             }
         }
