@@ -567,7 +567,7 @@ namespace dno150U {
                     attributes = (attributes + " " 
                                 + (Pcg.IY(prefix) ? "" : (prefix + ":")) 
                                 + key + "=\"" 
-                                + value + "\"");
+                                + Pcg.IS(value) + "\"");
                 }
             }
             string tagPrefix = (Pcg.IY(node.q) ? "" : (node.q + ":"));
@@ -700,7 +700,7 @@ namespace dno150U {
                 string value = node.L.Q(key);
                 output.ac((" " 
                                 + this.A(key) + "=\"" 
-                                + value + "\""));
+                                + Pcg.IS(value) + "\""));
             }
             output.ac(">");
             int count = node.N.T();
@@ -837,8 +837,9 @@ namespace dno150U {
             if (indexes.ContainsKey(parent)) {
                 index = ((int)(indexes.H(parent)));
             }
-            if (indexes.ContainsKey((parent + ("_" + name)))) {
-                int next = ((int)(indexes.H((parent + ("_" + name))))) + 1;
+            string key = (parent.Equals("") ? name : (parent + ("_" + name)));
+            if (indexes.ContainsKey(key)) {
+                int next = ((int)(indexes.H(key))) + 1;
                 if ((next > index)) {
                     index = next;
                 }
