@@ -551,7 +551,7 @@ namespace dno150V {
                     string key = (string)keys.gp();
                     string value = node.b.d(key);
                     string ns = node.Q.d(key);
-                    attributes = attributes + " " + (pfz.Lp(ns) ? "" : ns + ":") + key + "=\"" + value + "\"";
+                    attributes = attributes + " " + (pfz.Lp(ns) ? "" : ns + ":") + key + "=\"" + pfz.LX(value) + "\"";
                 }
             }
             string prefix = pfz.Lp(node.f) ? "" : node.f + ":";
@@ -650,7 +650,7 @@ namespace dno150V {
             while (keys.gn()) {
                 string key = (string)keys.gp();
                 string value = node.b.d(key);
-                output.Es(" " + C(key) + "=\"" + value + "\"");
+                output.Es(" " + C(key) + "=\"" + pfz.LX(value) + "\"");
             }
             output.Es(">");
             int childCount = node.s.N();
@@ -765,8 +765,9 @@ namespace dno150V {
             }
             // Repeated names get the next index after the last use, never below the parent's
             // index. Example: parent at 2, name last at 3, gives 4.
-            if (indexes.ContainsKey(prefix + "_" + name)) {
-                int next = (int)indexes.i(prefix + "_" + name) + 1;
+            string key = prefix.Equals("") ? name : prefix + "_" + name;
+            if (indexes.ContainsKey(key)) {
+                int next = (int)indexes.i(key) + 1;
                 if (next > index) {
                     index = next;
                 }
