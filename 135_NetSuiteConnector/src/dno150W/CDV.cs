@@ -482,7 +482,7 @@ namespace dno150W
 					string attributeName = (string)attributeNames.iX ();
 					string value = node.b.d (attributeName);
 					string attributePrefix = node.n.d (attributeName);
-					attributes = attributes + " " + (CEu.rD (attributePrefix) ? "" : attributePrefix + ":") + attributeName + "=\"" + value + "\"";
+					attributes = attributes + " " + (CEu.rD (attributePrefix) ? "" : attributePrefix + ":") + attributeName + "=\"" + CEu.rE (value) + "\"";
 				}
 			}
 			string elementPrefix = CEu.rD (node.F) ? "" : node.F + ":";
@@ -581,7 +581,7 @@ namespace dno150W
 			while (attributeNames.iL ()) {
 				string attributeName = (string)attributeNames.iX ();
 				string value = node.b.d (attributeName);
-				xml.wh (" " + YY (attributeName) + "=\"" + value + "\"");
+				xml.wh (" " + YY (attributeName) + "=\"" + CEu.rE (value) + "\"");
 			}
 			xml.wh (">");
 			int count = node.j.F ();
@@ -692,8 +692,9 @@ namespace dno150W
 			if (counters.ContainsKey (prefix)) {
 				index = (int)counters.F (prefix);
 			}
-			if (counters.ContainsKey (prefix + "_" + name)) {
-				int next = (int)counters.F (prefix + "_" + name) + 1;
+			string key = prefix.Equals ("") ? name : prefix + "_" + name;
+			if (counters.ContainsKey (key)) {
+				int next = (int)counters.F (key) + 1;
 				if (next > index) {
 					index = next;
 				}
