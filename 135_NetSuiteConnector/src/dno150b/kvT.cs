@@ -714,7 +714,7 @@ namespace dno150b
 					parts[2] = (kJe.kx(attrPrefix) ? "" : (attrPrefix + ":"));
 					parts[3] = attrName;
 					parts[4] = "=\"";
-					parts[5] = attrValue;
+					parts[5] = kJe.kZ(attrValue);
 					parts[6] = "\"";
 					attributeText = string.Concat(parts);
 				}
@@ -875,7 +875,7 @@ namespace dno150b
 				parts[0] = " ";
 				parts[1] = this.H(attrName);
 				parts[2] = "=\"";
-				parts[3] = attrValue;
+				parts[3] = kJe.kZ(attrValue);
 				parts[4] = "\"";
 				attributeXml.Kl(string.Concat(parts));
 			}
@@ -1091,10 +1091,11 @@ namespace dno150b
 			{
 				index = (int)indexes.M(parent);
 			}
-			skip = !indexes.ContainsKey(parent + "_" + name);
+			string key = parent.Equals("") ? name : parent + "_" + name;
+			skip = !indexes.ContainsKey(key);
 			if (!skip)
 			{
-				int next = (int)indexes.M(parent + "_" + name) + 1;
+				int next = (int)indexes.M(key) + 1;
 				skip = (next <= index);
 				if (!skip)
 				{
