@@ -865,7 +865,7 @@ namespace dno220A
                     string attributeName = (string)attributeNames.FD();
                     string attributeValue = node.O.E(attributeName);
                     string attributePrefix = node.u.E(attributeName);
-                    attributes = attributes + " " + (omitPrefix || ap.uW(attributePrefix) ? "" : (attributePrefix + ":"))+ attributeName + "=\"" + attributeValue + "\"";
+                    attributes = attributes + " " + (omitPrefix || ap.uW(attributePrefix) ? "" : (attributePrefix + ":"))+ attributeName + "=\"" + ap.Vg(attributeValue) + "\"";
                 }
             }
             if (type != null && type.G.Equals("xsd"))
@@ -1016,7 +1016,7 @@ namespace dno220A
             {
                 string attributeName = (string)attributeNames.FD();
                 string attributeValue = node.O.E(attributeName);
-                output.cw(" " + Capitalize(attributeName) + "=\"" + attributeValue + "\"");
+                output.cw(" " + Capitalize(attributeName) + "=\"" + ap.Vg(attributeValue) + "\"");
             }
             output.cw(">");
 
