@@ -529,7 +529,7 @@ namespace NetSuiteConnector {
 						(omitPrefixes || NetSuiteConnector.StringUtil.Ot(text4)) ? "" : (text4 + ":"),
 						text2,
 						"=\"",
-						text3,
+						NetSuiteConnector.StringUtil.Oi(text3),
 						"\""
 					});
 				}
@@ -665,7 +665,7 @@ namespace NetSuiteConnector {
 				array[0] = " ";
 				array[1] = this.Capitalize(text2);
 				array[2] = "=\"";
-				array[3] = text3;
+				array[3] = NetSuiteConnector.StringUtil.Oi(text3);
 				array[4] = "\"";
 				output.FX(string.Concat(array));
 			}
