@@ -38,8 +38,12 @@ namespace dorvaTor
       for (int i = 0; i < a.Length; i++)
       {
         res += "<img src='";
-        // The value is URL-encoded into the chl query parameter.
-        res += "http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=qr&chl=" + System.Uri.EscapeDataString(a[i] ?? "").Replace("'", "%27") + "&choe=" + charset;
+        // The value and the parameters are URL-encoded into the query string.
+        res += "http://chart.apis.google.com/chart?chs=" +
+          System.Uri.EscapeDataString(width ?? "").Replace("'", "%27") + "x" +
+          System.Uri.EscapeDataString(height ?? "").Replace("'", "%27") + "&cht=qr&chl=" +
+          System.Uri.EscapeDataString(a[i] ?? "").Replace("'", "%27") + "&choe=" +
+          System.Uri.EscapeDataString(charset ?? "").Replace("'", "%27");
         res += "'>";
       }
       return res;
