@@ -40,8 +40,12 @@ namespace dorvaTor
           label = b[0];
 
         res += "<img src='";
-        // Values and label are URL-encoded into the query string.
-        res += "http://chart.apis.google.com/chart?chs=" + width + "x" + height + "&cht=gom&chd=t:" + System.Uri.EscapeDataString(a[i] ?? "").Replace("'", "%27") + "&chl=" + System.Uri.EscapeDataString(label ?? "").Replace("'", "%27");
+        // Values, label and size are URL-encoded into the query string.
+        res += "http://chart.apis.google.com/chart?chs=" +
+          System.Uri.EscapeDataString(width ?? "").Replace("'", "%27") + "x" +
+          System.Uri.EscapeDataString(height ?? "").Replace("'", "%27") + "&cht=gom&chd=t:" +
+          System.Uri.EscapeDataString(a[i] ?? "").Replace("'", "%27") + "&chl=" +
+          System.Uri.EscapeDataString(label ?? "").Replace("'", "%27");
         res += "'>";
       }
       return res;
