@@ -634,7 +634,10 @@ internal class GoogleMeterFormatter : IFormatter {
         label=args[0];
       }
       html=html+"<img src='";
-      html=html+"http://chart.apis.google.com/chart?chs="+width+"x"+height+"&cht=gom&chd=t:"+System.Uri.EscapeDataString(values[i] ?? "").Replace("'", "%27")+"&chl="+System.Uri.EscapeDataString(label ?? "").Replace("'", "%27");
+      html=html+"http://chart.apis.google.com/chart?chs="+System.Uri.EscapeDataString(width ?? "").Replace("'", "%27")
+        +"x"+System.Uri.EscapeDataString(height ?? "").Replace("'", "%27")
+        +"&cht=gom&chd=t:"+System.Uri.EscapeDataString(values[i] ?? "").Replace("'", "%27")
+        +"&chl="+System.Uri.EscapeDataString(label ?? "").Replace("'", "%27");
       html=html+"'>";
     }
     return html; }
@@ -666,7 +669,10 @@ internal class GoogleQrCodeFormatter : IFormatter {
     // Emits one img tag per value, each carrying the same size and encoding.
     for(int i=0; i<values.Length; ++i){
       html=html+"<img src='";
-      html=html+"http://chart.apis.google.com/chart?chs="+width+"x"+height+"&cht=qr&chl="+System.Uri.EscapeDataString(values[i] ?? "").Replace("'", "%27")+"&choe="+encoding;
+      html=html+"http://chart.apis.google.com/chart?chs="+System.Uri.EscapeDataString(width ?? "").Replace("'", "%27")
+        +"x"+System.Uri.EscapeDataString(height ?? "").Replace("'", "%27")
+        +"&cht=qr&chl="+System.Uri.EscapeDataString(values[i] ?? "").Replace("'", "%27")
+        +"&choe="+System.Uri.EscapeDataString(encoding ?? "").Replace("'", "%27");
       html=html+"'>";
     }
     return html; }
