@@ -140,12 +140,11 @@ namespace dno150U
 
       PvY found = null;
       Per enumerator;
-      // Only getting the enumerator is done under the PrX.cbe lock. The walk that follows runs
-      // outside the lock.
+      // The enumerator is taken and walked under the PrX.cbe lock, so the shared schema set is not
+      // read while another caller is changing it.
       lock (PrX.cbe)
       {
         enumerator = tables.e();
-      }
 
       while (enumerator.Gl())
       {
@@ -164,6 +163,7 @@ namespace dno150U
             }
           }
         }
+      }
       }
 
       if (found == null)
