@@ -94,10 +94,10 @@ namespace dno150V {
       //Get the columns for the table.
       plG e;
       String lockObj;
-      // The enumerator over the shared schema map is taken under the static lock pid.L, but the
-      // walk that follows and the lookups with i(key) run after the lock is released.
+      // The enumerator over the shared schema map is taken and walked under the static lock
+      // pid.L, so the map is not read while another caller is changing it.
       System.Threading.Monitor.Enter(lockObj = pid.L);
-      try { e = searchrowcolumns.i(); } finally { System.Threading.Monitor.Exit(lockObj); }
+      try { e = searchrowcolumns.i();
       for (; e.gn(); )
       {
         String key = (String)e.gp();
@@ -116,6 +116,7 @@ namespace dno150V {
         else if ((ele.y != null && ele.y.t.StartsWith("SearchRowBasic")) || ele.t.EndsWith("SearchRowBasic"))
           searchcriterias.d(ele.t, ele); //Criteria
       }
+      } finally { System.Threading.Monitor.Exit(lockObj); }
       //Generate tables.
       for (int j = 0; j < columns.C(); j++)
       {
