@@ -3,7 +3,7 @@ namespace dno150L {
 	    /// <summary>
 	    /// Copies this node's values onto target and recurses down the N chain. When target has no
 	    /// N but this one does, a new node of the same concrete type (cuc, cNc or plain cuY) is
-	    /// created first, so the copy continues to the end of the chain. Field d is not copied.
+	    /// created first, so the copy continues to the end of the chain.
 	    /// </summary>
 	    public void p( cuY target ) {
 			if ( target.N == null && this.N != null ) {
@@ -27,6 +27,7 @@ namespace dno150L {
 			target.U = this.U;
 			target.y = this.y;
 			target.Q = this.Q;
+			target.d = this.d;
 			target.G = this.G;
 			target.clm = this.clm;
 			target.R = this.R;
