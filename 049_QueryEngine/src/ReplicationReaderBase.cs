@@ -467,7 +467,7 @@ namespace QueryEngine
         }
         protected internal string QuoteIdentifier(string name)
         {
-            bool hasUpperCase = false;
+            bool needsQuotes = false;
             byte[] bytes = StringUtil.vO(name);
             byte[] buffer = bytes;
             {
@@ -475,16 +475,17 @@ namespace QueryEngine
                 while (index < buffer.Length)
                 {
                     byte current = buffer[index];
-                    bool isUpper = (current >= 65) && (current <= 90);
-                    if (isUpper)
+                    bool safe = (current >= 97 && current <= 122) || current == 95
+                        || (index > 0 && current >= 48 && current <= 57);
+                    if (!safe)
                     {
-                        hasUpperCase = true;
+                        needsQuotes = true;
                         break;
                     }
                     index++;
                 }
             }
-            string result = hasUpperCase ? "\"" + name + "\"" : name;
+            string result = needsQuotes ? "\"" + name + "\"" : name;
             return result;
         }
         protected internal string EscapeLiteral(string value)
