@@ -490,24 +490,24 @@ namespace rxo220u
 		}
 
 		/// <summary>
-		/// Only ASCII A–Z triggers quoting, because PostgreSQL folds unquoted identifiers to
-		/// lowercase. A name that is already lowercase stays unquoted.
+		/// Anything but ASCII lower-case letters, underscores and, after the first character,
+		/// digits triggers quoting, as test_decoding quotes such names.
 		/// </summary>
 		private string QuoteIdentifier(string name)
 		{
-			bool hasUpperCase = false;
+			bool needsQuotes = false;
 			byte[] bytes = pO.FE(name);
 			byte[] chars = bytes;
 			for (int i = 0; i < chars.Length; i++)
 			{
 				byte b = chars[i];
-				if (b >= 65 && b <= 90)
+				if (!((b >= 97 && b <= 122) || b == 95 || (i > 0 && b >= 48 && b <= 57)))
 				{
-					hasUpperCase = true;
+					needsQuotes = true;
 					break;
 				}
 			}
-			string result = hasUpperCase ? ("\"" + name + "\"") : name;
+			string result = needsQuotes ? ("\"" + name + "\"") : name;
 			return result;
 		}
 
