@@ -321,8 +321,8 @@ namespace rxo220u
 					}
 				}
 			}
-			// The prefix length is passed to XY to skip the text in front of each row. Upper-case
-			// names are quoted, matching test_decoding output.
+			// The prefix length is passed to XY to skip the text in front of each row. Names are
+			// quoted as test_decoding quotes them.
 			tablePrefix = "table " + QuoteIdentifier(tableRef.A()) + "." + QuoteIdentifier(tableRef.G()) + ": ";
 			changesSql = null;
 			decoder = null;
@@ -485,24 +485,24 @@ namespace rxo220u
 		}
 
 		/// <summary>
-		/// Quotes names containing ASCII upper-case letters, because PostgreSQL folds unquoted
-		/// names to lowercase.
+		/// Quotes names containing anything but ASCII lower-case letters, underscores and, after
+		/// the first character, digits, as test_decoding quotes such names.
 		/// </summary>
 		private string QuoteIdentifier(string name)
 		{
-			bool hasUpperCase = false;
+			bool needsQuotes = false;
 			byte[] bytes = pO.FE(name);
 			byte[] chars = bytes;
 			for (int k = 0; k < chars.Length; k++)
 			{
 				byte b = chars[k];
-				if (b >= 65 && b <= 90)
+				if (!((b >= 97 && b <= 122) || b == 95 || (k > 0 && b >= 48 && b <= 57)))
 				{
-					hasUpperCase = true;
+					needsQuotes = true;
 					break;
 				}
 			}
-			string result = hasUpperCase ? ("\"" + name + "\"") : name;
+			string result = needsQuotes ? ("\"" + name + "\"") : name;
 			return result;
 		}
 
