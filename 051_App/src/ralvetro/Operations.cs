@@ -323,12 +323,14 @@ namespace ralvetro {
 				LogResponse();
 			}
 			// FileData is set only when the content is held in memory and Encoding is NONE or
-			// BASE64. With any other Encoding the field is left unset.
+			// BASE64, in any case; an absent Encoding counts as its declared default BASE64. With
+			// any other Encoding the field is left unset.
 			if(drive.Y().Length>0) {
-				if(input.md("Encoding").Equals("NONE")) {
+				string encoding=input.md("Encoding") ?? "BASE64";
+				if(string.Equals(encoding,"NONE",System.StringComparison.OrdinalIgnoreCase)) {
 					input.NN("FileData",UnV.we(drive.Y()));
 				}
-				else if(input.md("Encoding").Equals("BASE64")) {
+				else if(string.Equals(encoding,"BASE64",System.StringComparison.OrdinalIgnoreCase)) {
 					input.NN("FileData",UnV.wn(drive.Y()));
 				}
 			}
