@@ -873,14 +873,16 @@ namespace App.Records
             skip = Connection.ResourceData().Length <= 0;
             if (!skip)
             {
-                skip = !(context.GetInput("Encoding") == "NONE");
+                // An absent Encoding counts as its declared default BASE64; case is ignored.
+                string encoding = context.GetInput("Encoding") ?? "BASE64";
+                skip = !string.Equals(encoding, "NONE", StringComparison.OrdinalIgnoreCase);
                 if (!skip)
                 {
                     context.SetOutput("FileData", StringUtil.BytesToString(Connection.ResourceData()));
                 }
                 else
                 {
-                    skip = !(context.GetInput("Encoding") == "BASE64");
+                    skip = !string.Equals(encoding, "BASE64", StringComparison.OrdinalIgnoreCase);
                     if (!skip)
                     {
                         context.SetOutput("FileData", StringUtil.ToBase64(Connection.ResourceData()));
