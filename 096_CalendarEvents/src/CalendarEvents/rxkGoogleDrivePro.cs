@@ -122,7 +122,9 @@ namespace CalendarEvents
 			if (condition)
 			{
 
-				condition = request.kJ("Encoding").Equals("NONE");
+				// An absent Encoding counts as its declared default BASE64; case is ignored.
+				string encoding = request.kJ("Encoding") ?? "BASE64";
+				condition = string.Equals(encoding, "NONE", StringComparison.OrdinalIgnoreCase);
 				if (condition)
 				{
 
@@ -133,7 +135,7 @@ namespace CalendarEvents
 				else
 				{
 
-					condition = request.kJ("Encoding").Equals("BASE64");
+					condition = string.Equals(encoding, "BASE64", StringComparison.OrdinalIgnoreCase);
 					if (condition)
 					{
 
