@@ -16,6 +16,10 @@ namespace GoogleDrive.Metadata
 		protected internal DatabaseSession provider;
 		protected internal TransferLogger logger;
 
+		// The name a backup table was created under, when the strategy creates one; null uses the
+		// name from GetBackupTableName.
+		protected internal QualifiedName createdBackupTable;
+
 		public BackupStrategy(DatabaseSession session, TransferLogger logger) {
 			provider = session;
 			this.logger = logger;
@@ -33,7 +37,7 @@ namespace GoogleDrive.Metadata
 			{
 				return;
 			}
-			QualifiedName backupTable = BackupStrategy.GetBackupTableName(table);
+			QualifiedName backupTable = createdBackupTable ?? BackupStrategy.GetBackupTableName(table);
 			try
 			{
 				SqlCommandHelper.DropTable(provider, backupTable);
