@@ -9,6 +9,9 @@ namespace DataProvider
 		protected internal SchemaProviderBase database;
 		protected internal ILogger logger;
 		protected internal int activeFlags;
+		// The name a backup table was created under, when the subclass creates one; null uses the
+		// name from GetBackupTableName.
+		protected internal TableRef createdBackupTable;
 
 		public static readonly int FlagBackup = 1;
 		public static readonly int FlagRestore = 2;
@@ -30,7 +33,7 @@ namespace DataProvider
 			{
 				return;
 			}
-			TableRef backupName = GetBackupTableName(tableName);
+			TableRef backupName = this.createdBackupTable ?? GetBackupTableName(tableName);
 			try
 			{
 				SqlTableHelper.DropTable(this.database, backupName);
