@@ -419,6 +419,7 @@ namespace DataProvider
                 // The backup table is created from the original's structure. If creation fails,
                 // the method returns and the flags stay unchanged, so no restore is attempted.
                 backupTable = database.CreateTempTable(originalTable, backupTable, true);
+                createdBackupTable = backupTable;
             }
             catch (System.Exception exception)
             {
@@ -460,7 +461,7 @@ namespace DataProvider
                 return;
             }
 
-            TableRef backupTable = BackupCleanerBase.GetBackupTableName(originalTable);
+            TableRef backupTable = createdBackupTable ?? BackupCleanerBase.GetBackupTableName(originalTable);
             try
             {
                 SqlTableHelper.CopyTableRows(database, backupTable, originalTable);
