@@ -22,8 +22,8 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
             bool itemNullable;
             var item = Visit(inExpression.Item, out itemNullable);
 
-            // Under relational nulls, or when the values are neither a constant nor a parameter,
-            // the base class handles the expression.
+            // A subquery is handled by the base class; so, below, is a list holding NULL under
+            // relational nulls.
             if (inExpression.Subquery != null && (UseRelationalNulls //NULL != NULL
                                                     || !(inExpression.Values is SqlConstantExpression)
                                                     && !(inExpression.Values is SqlParameterExpression)))
@@ -33,6 +33,10 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
 
             //Cannot optimize the query here, so passing through as is
             if (inValues.Count != 0)
+                return base.VisitIn(inExpression, allowOptimizedExpansion, out nullable);
+
+            // With relational null semantics a NULL in the list keeps its SQL meaning.
+            if (hasNullValue && UseRelationalNulls)
                 return base.VisitIn(inExpression, allowOptimizedExpansion, out nullable);
 
             // Every rewrite below yields an expression that can never be null.
