@@ -34,6 +34,12 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
                 // Only a list that is empty after its nulls are removed is rewritten here.
                 if (inValuesList.Count == 0)
                 {
+                    // With relational null semantics a NULL in the list keeps its SQL meaning.
+                    if (hasNullValue && UseRelationalNulls)
+                    {
+                        return base.VisitIn(inExpression, allowOptimizedExpansion, out nullable);
+                    }
+
                     nullable = false;
 
                     // x IN () never matches. IsNegated is false here, so this emits FALSE = TRUE.
