@@ -69,6 +69,10 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal {
         // Examples: x IN () becomes FALSE as 0 = 1; x NOT IN () becomes TRUE; x IN (NULL) with x
         // nullable becomes x IS NULL.
         if (values.Count == 0) {
+          // With relational null semantics a NULL in the list keeps its SQL meaning.
+          if (hasNullValue && UseRelationalNulls) {
+            return base.VisitIn(inExpression, allowOptimizedExpansion, out nullable);
+          }
           nullable = false;
           bool negated = inExpression.IsNegated;
           var negatedConstant = _sqlExpressionFactory.Constant(negated, inExpression.TypeMapping);
