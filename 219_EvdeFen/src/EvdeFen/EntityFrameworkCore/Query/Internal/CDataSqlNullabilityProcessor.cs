@@ -38,6 +38,11 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
                 // IS NULL, and x NOT IN (NULL) is x IS NOT NULL, or true when x cannot be null.
                 if (inValues.Count == 0)
                 {
+                    // With relational null semantics a NULL in the list keeps its SQL meaning.
+                    if (hasNullValue && UseRelationalNulls)
+                    {
+                        return base.VisitIn(inExpression, allowOptimizedExpansion, out nullable);
+                    }
                     nullable = false;
                     if (hasNullValue == false && inExpression.IsNegated == false)
                     {
