@@ -39,6 +39,12 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
                 // resulting in "false".
                 if (inValues.Count == 0)
                 {
+                    // With relational null semantics a NULL in the list keeps its SQL meaning.
+                    if (hasNullValue && UseRelationalNulls)
+                    {
+                        return base.VisitIn(inExpression, allowOptimizedExpansion, out nullable);
+                    }
+
                     nullable = false;
 
                     // With no values at all, the result is the constant comparison false = true.
