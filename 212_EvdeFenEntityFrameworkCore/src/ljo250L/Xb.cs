@@ -161,7 +161,12 @@ public abstract class Xb : AffectedCountModificationCommandBatch
 		}
 		_parameterCount = CountParameters(command);
 		_commands.Add(command);
-		return base.TryAddCommand(command);
+		if (!base.TryAddCommand(command))
+		{
+			_commands.RemoveAt(_commands.Count - 1);
+			return false;
+		}
+		return true;
 	}
 
 	protected override int MaxBatchSize => _maxBatchSize;
