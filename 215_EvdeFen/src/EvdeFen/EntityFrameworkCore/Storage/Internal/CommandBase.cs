@@ -12,7 +12,6 @@ namespace EvdeFen.EntityFrameworkCore.Storage.Internal
     public abstract class CommandBase : RelationalCommand
     {
         private CommandBase _command;
-        private static String Dialect;
 
         protected abstract string GetDialect(System.Data.Common.DbConnection connection);
 
@@ -21,19 +20,15 @@ namespace EvdeFen.EntityFrameworkCore.Storage.Internal
         }
 
         /// <summary>
-        /// Text that yields no parsed statement is sent unchanged. The dialect comes from the first
-        /// connection that reaches here and, being static, is then reused for every connection and
-        /// subclass.
+        /// Text that yields no parsed statement is sent unchanged. The dialect is read from the given
+        /// connection on each call.
         /// </summary>
         protected string BuildNativeQuery(System.Data.Common.DbConnection connection)
         {
             String sql = CommandText;
             SqlStatement stmt = SqlParser.Parse(CommandText).GetStatement();
             if (stmt != null) {
-                if (Dialect == null) {
-                    Dialect = GetDialect(connection);
-                }
-                SqlBuilder sqlBuilder = SqlBuilder.CreateBuilder(Dialect);
+                SqlBuilder sqlBuilder = SqlBuilder.CreateBuilder(GetDialect(connection));
                 sqlBuilder.SetStatement(stmt);
                 sql = sqlBuilder.Build();
             }
