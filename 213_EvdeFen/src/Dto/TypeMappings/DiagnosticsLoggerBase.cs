@@ -234,17 +234,20 @@ namespace Dto.TypeMappings {
 					                       ?? referencedTable.Columns.FirstOrDefault(column => String.Equals(column.Name, referencedColumnName, StringComparison.OrdinalIgnoreCase));
 					var column = b.Columns.FirstOrDefault(column => column.Name == columnName)
 					             ?? b.Columns.FirstOrDefault(column => String.Equals(column.Name, columnName, StringComparison.OrdinalIgnoreCase));
-					// Each row becomes its own single-column foreign key. Rows that share a
-					// ForeignKeyName are not merged.
+					// Rows sharing a ForeignKeyName add their columns to one foreign key in row
+					// order.
 					if (column != null && referencedColumn != null) {
 						var foreignKeyName = reader.GetString(reader.GetOrdinal("ForeignKeyName"));
-						var foreignKey = new DatabaseForeignKey();
-						foreignKey.Table = b;
-						foreignKey.PrincipalTable = referencedTable;
-						foreignKey.Name = foreignKeyName;
+						var foreignKey = b.ForeignKeys.FirstOrDefault(x => x.Name == foreignKeyName && x.PrincipalTable == referencedTable);
+						if (foreignKey == null) {
+							foreignKey = new DatabaseForeignKey();
+							foreignKey.Table = b;
+							foreignKey.PrincipalTable = referencedTable;
+							foreignKey.Name = foreignKeyName;
+							b.ForeignKeys.Add(foreignKey);
+						}
 						foreignKey.Columns.Add(column);
 						foreignKey.PrincipalColumns.Add(referencedColumn);
-						b.ForeignKeys.Add(foreignKey);
 					}
 				}
 			}
