@@ -277,16 +277,20 @@ namespace Annotations
                     if (null == column || null == principalColumn)
                         continue;
 
-                    // Each row becomes its own foreign key with one column and one principal
-                    // column.
-                    JsonMetaModel.DatabaseForeignKey fk = new JsonMetaModel.DatabaseForeignKey();
-                    fk.Table = table;
-                    fk.PrincipalTable = principalTable;
-                    fk.Name = reader.GetString(reader.GetOrdinal("ForeignKeyName"));
+                    // Rows sharing a foreign key name add their columns to one foreign key in row
+                    // order.
+                    string fkName = reader.GetString(reader.GetOrdinal("ForeignKeyName"));
+                    JsonMetaModel.DatabaseForeignKey fk = table.ForeignKeys.FirstOrDefault(f => f.Name == fkName && f.PrincipalTable == principalTable);
+                    if (null == fk)
+                    {
+                        fk = new JsonMetaModel.DatabaseForeignKey();
+                        fk.Table = table;
+                        fk.PrincipalTable = principalTable;
+                        fk.Name = fkName;
+                        table.ForeignKeys.Add(fk);
+                    }
                     fk.Columns.Add(column);
                     fk.PrincipalColumns.Add(principalColumn);
-
-                    table.ForeignKeys.Add(fk);
                 }
             }
         }
