@@ -266,8 +266,7 @@ namespace ScaffoldingBase
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters["SchemaName"] = table.Schema;
             parameters["TableName"] = table.Name;
-            // Each row adds its own single-column foreign key. Rows that share a ForeignKeyName
-            // are not merged.
+            // Rows sharing a ForeignKeyName add their columns to one foreign key in row order.
             using (DbDataReader _ = CreateCommand("sys_foreignkeys", parameters).ExecuteReader())
             {
                 while (_.Read())
@@ -287,13 +286,18 @@ namespace ScaffoldingBase
                         var foreignKeyColumn = table.Columns.FirstOrDefault(c => c.Name == columnName) ?? table.Columns.FirstOrDefault(c => c.Name.Equals(columnName, StringComparison.OrdinalIgnoreCase));
                         if (foreignKeyColumn != null && referencedColumn != null)
                         {
-                            var foreignKey = new DatabaseForeignKey();
-                            foreignKey.Table = table;
-                            foreignKey.PrincipalTable = principalTable;
-                            foreignKey.Name = _.GetString(_.GetOrdinal("ForeignKeyName"));
+                            var foreignKeyName = _.GetString(_.GetOrdinal("ForeignKeyName"));
+                            var foreignKey = table.ForeignKeys.FirstOrDefault(k => k.Name == foreignKeyName && k.PrincipalTable == principalTable);
+                            if (foreignKey == null)
+                            {
+                                foreignKey = new DatabaseForeignKey();
+                                foreignKey.Table = table;
+                                foreignKey.PrincipalTable = principalTable;
+                                foreignKey.Name = foreignKeyName;
+                                table.ForeignKeys.Add(foreignKey);
+                            }
                             foreignKey.Columns.Add(foreignKeyColumn);
                             foreignKey.PrincipalColumns.Add(referencedColumn);
-                            table.ForeignKeys.Add(foreignKey);
                         }
                     }
                 }
