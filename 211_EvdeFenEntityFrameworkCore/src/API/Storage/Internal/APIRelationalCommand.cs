@@ -205,13 +205,16 @@ namespace EvdeFen.EntityFrameworkCore.API.Storage.Internal
 
             try
             {
-                APIDataReader sqlInfo =
+                using (APICommand sqlInfoCommand =
                     new APICommand(
                         "SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'",
-                        (APIConnection) connection).ExecuteReader();
-                if (sqlInfo.Read())
+                        (APIConnection) connection))
+                using (APIDataReader sqlInfo = sqlInfoCommand.ExecuteReader())
                 {
-                    dialect = sqlInfo.GetString("VALUE");
+                    if (sqlInfo.Read())
+                    {
+                        dialect = sqlInfo.GetString("VALUE");
+                    }
                 }
             }
             catch (Exception)
