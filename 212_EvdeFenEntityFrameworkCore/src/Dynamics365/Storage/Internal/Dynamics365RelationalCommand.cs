@@ -177,12 +177,14 @@ namespace EvdeFen.EntityFrameworkCore.Dynamics365.Storage.Internal
             string dialect = null;
             try
             {
-                var cmd = new Dynamics365Command("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (Dynamics365Connection)connection);
-                var reader = cmd.ExecuteReader();
-                if (reader.Read())
+                using (var cmd = new Dynamics365Command("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (Dynamics365Connection)connection))
+                using (var reader = cmd.ExecuteReader())
                 {
-                    // Only the first row's VALUE column is read.
-                    dialect = reader.GetString("VALUE");
+                    if (reader.Read())
+                    {
+                        // Only the first row's VALUE column is read.
+                        dialect = reader.GetString("VALUE");
+                    }
                 }
             }
             catch (System.Exception e)
