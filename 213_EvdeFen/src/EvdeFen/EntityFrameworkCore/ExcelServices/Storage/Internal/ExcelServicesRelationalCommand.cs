@@ -215,11 +215,13 @@ namespace EvdeFen.EntityFrameworkCore.ExcelServices.Storage.Internal
             string? dialect = null;
             try
             {
-                ExcelServicesCommand cmd = new ExcelServicesCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", ((ExcelServicesConnection)connection));
-                ExcelServicesDataReader rdr = cmd.ExecuteReader();
-                if (rdr.Read())
+                using (ExcelServicesCommand cmd = new ExcelServicesCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", ((ExcelServicesConnection)connection)))
+                using (ExcelServicesDataReader rdr = cmd.ExecuteReader())
                 {
-                    dialect = rdr.GetString("VALUE");
+                    if (rdr.Read())
+                    {
+                        dialect = rdr.GetString("VALUE");
+                    }
                 }
             }
             catch (Exception)
