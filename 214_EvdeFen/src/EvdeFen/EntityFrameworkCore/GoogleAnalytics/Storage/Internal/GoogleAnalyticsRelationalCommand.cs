@@ -190,10 +190,13 @@ namespace EvdeFen.EntityFrameworkCore.GoogleAnalytics.Storage.Internal
       {
         // An empty string is returned when the dialect row is missing or the query throws, so
         // callers never receive null.
-        GoogleAnalyticsDataReader dialectSupportDataReader = new GoogleAnalyticsCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (GoogleAnalyticsConnection)connection).ExecuteReader();
-        if (dialectSupportDataReader.Read())
+        using (GoogleAnalyticsCommand dialectCommand = new GoogleAnalyticsCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (GoogleAnalyticsConnection)connection))
+        using (GoogleAnalyticsDataReader dialectSupportDataReader = dialectCommand.ExecuteReader())
         {
-          dialect = dialectSupportDataReader.GetString("VALUE");
+          if (dialectSupportDataReader.Read())
+          {
+            dialect = dialectSupportDataReader.GetString("VALUE");
+          }
         }
       } 
       catch (Exception)
