@@ -179,11 +179,13 @@ namespace EvdeFen.EntityFrameworkCore.MicrosoftProject.Storage.Internal
 
             try
             {
-                MicrosoftProjectCommand cmd = new MicrosoftProjectCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (MicrosoftProjectConnection)connection);
-                MicrosoftProjectDataReader r = cmd.ExecuteReader();
-                if (r.Read())
+                using (MicrosoftProjectCommand cmd = new MicrosoftProjectCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (MicrosoftProjectConnection)connection))
+                using (MicrosoftProjectDataReader r = cmd.ExecuteReader())
                 {
-                    dialect = r.GetString("VALUE");
+                    if (r.Read())
+                    {
+                        dialect = r.GetString("VALUE");
+                    }
                 }
             }
             catch (Exception)
