@@ -183,9 +183,11 @@ namespace EvdeFen.EntityFrameworkCore.PostgreSQL.Storage.Internal
         protected override string GetDialect(DbConnection connection) {
             string dialect = null;
             try {
-                PostgreSQLDataReader dialectReader = new PostgreSQLCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (PostgreSQLConnection)connection).ExecuteReader();
-                if (dialectReader.Read()) {
-                    dialect = dialectReader.GetString("VALUE");
+                using (PostgreSQLCommand dialectCommand = new PostgreSQLCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (PostgreSQLConnection)connection))
+                using (PostgreSQLDataReader dialectReader = dialectCommand.ExecuteReader()) {
+                    if (dialectReader.Read()) {
+                        dialect = dialectReader.GetString("VALUE");
+                    }
                 }
             }
             catch (Exception) {
