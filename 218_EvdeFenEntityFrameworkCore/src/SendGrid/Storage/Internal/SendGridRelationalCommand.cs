@@ -176,10 +176,11 @@ namespace EvdeFen.EntityFrameworkCore.SendGrid.Storage.Internal {
     protected override string GetDialect(DbConnection connection) {
       string dialect = null;
       try {
-        SendGridCommand cmd = new SendGridCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (SendGridConnection)connection);
-        SendGridDataReader rdr = cmd.ExecuteReader();
-        if (rdr.Read()) {
-          dialect = rdr.GetString("VALUE");
+        using (SendGridCommand cmd = new SendGridCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (SendGridConnection)connection))
+        using (SendGridDataReader rdr = cmd.ExecuteReader()) {
+          if (rdr.Read()) {
+            dialect = rdr.GetString("VALUE");
+          }
         }
       } catch (Exception) {
         dialect = null;
