@@ -178,11 +178,13 @@ namespace EvdeFen.EntityFrameworkCore.Square.Storage.Internal
 			string _dialect = null;
 			try
 			{
-				var cmd = new SquareCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (SquareConnection)connection);
-				var dr = cmd.ExecuteReader();
-				if (dr.Read())
+				using (var cmd = new SquareCommand("SELECT * FROM sys_sqlinfo WHERE NAME='DIALECT'", (SquareConnection)connection))
+				using (var dr = cmd.ExecuteReader())
 				{
-					_dialect = dr.GetString("VALUE");
+					if (dr.Read())
+					{
+						_dialect = dr.GetString("VALUE");
+					}
 				}
 			}
 			catch (Exception ex)
