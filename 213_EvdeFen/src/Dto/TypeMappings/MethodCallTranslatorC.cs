@@ -52,7 +52,11 @@ namespace Dto.TypeMappings
                 // is not translated here, and a null constant throws on Value.
                 if (args[0] is SqlConstantExpression it)
                 {
-                    string pattern = $"%{it.Value.ToString()}";
+                    // The engine's LIKE escapes with a backslash, and its string literals take a backslash
+                    // as an escape too, so a literal % is written \\% here.
+                    string value = it.Value.ToString().Replace("\\", "\\\\\\\\")
+                        .Replace("%", "\\\\%").Replace("_", "\\\\_");
+                    string pattern = $"%{value}";
                     return _sqlExpressionFactory.Like(instance, _sqlExpressionFactory.Constant(pattern));
                 }
             }
