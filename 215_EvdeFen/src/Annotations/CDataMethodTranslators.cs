@@ -211,8 +211,8 @@ namespace Annotations
     }
 
     /// <summary>
-    /// Turns string.Substring(int, int) into SUBSTRING(instance, start, length), with the start and
-    /// length passed exactly as given. A null in any of the three gives null.
+    /// Turns string.Substring(int, int) into SUBSTRING(instance, start + 1, length), since SQL
+    /// SUBSTRING counts from one. A null in any of the three gives null.
     /// </summary>
     internal class MethodCallTranslator08 : IMethodCallTranslator
     {
@@ -235,7 +235,12 @@ namespace Annotations
             {
                 return _sqlExpressionFactory.Function(
                     "SUBSTRING",
-                    new[] { instance }.Concat(arguments),
+                    new[]
+                    {
+                        instance,
+                        _sqlExpressionFactory.Add(arguments[0], _sqlExpressionFactory.Constant(1)),
+                        arguments[1]
+                    },
                     true,
                     new[] { true, true, true },
                     method.ReturnType);
