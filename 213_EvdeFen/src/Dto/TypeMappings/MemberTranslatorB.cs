@@ -15,8 +15,9 @@ namespace Dto.TypeMappings {
 			this.sqlExpressionFactory = sqlExpressionFactory;
 		}
 		/// <summary>
-		/// Date becomes CONVERT(date, instance) and keeps the instance's type mapping. Static
-		/// access (null instance) returns null.
+		/// Date becomes CONVERT(date, instance) and keeps the instance's type mapping, except that a
+		/// DateTimeOffset instance gives the mapping of the DateTime result. Static access (null
+		/// instance) returns null.
 		/// </summary>
 		public SqlExpression Translate(SqlExpression instance, MemberInfo member, Type returnType, IDiagnosticsLogger<DbLoggerCategory.Query> logger) {
 			if (instance != null) {
@@ -25,7 +26,9 @@ namespace Dto.TypeMappings {
 						// "date" is a raw fragment, so it is emitted as a type name rather than as
 						// a quoted string constant.
 						var args = new[] {sqlExpressionFactory.Fragment("date"), instance};
-						return sqlExpressionFactory.Function("CONVERT", args, true, ConfigHelper.CreateTrueArray(args.Count()), returnType, instance?.TypeMapping);
+						var typeMapping = ((Expression)instance).Type == typeof(DateTimeOffset)
+							? sqlExpressionFactory.FindMapping(returnType) : instance.TypeMapping;
+						return sqlExpressionFactory.Function("CONVERT", args, true, ConfigHelper.CreateTrueArray(args.Count()), returnType, typeMapping);
 					}
 				}
 			}
