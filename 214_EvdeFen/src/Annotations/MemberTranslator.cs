@@ -9,7 +9,8 @@ using System.Reflection;
 namespace Annotations {
     /// <summary>
     /// Rewrites instance.Date on DateTime or DateTimeOffset as CONVERT(date, x) and keeps the
-    /// instance's type mapping. A null return leaves the member to other translators.
+    /// instance's type mapping, except that a DateTimeOffset gives the mapping of the DateTime
+    /// result. A null return leaves the member to other translators.
     /// </summary>
     internal sealed class DateOnlyTranslator : IMemberTranslator {
 
@@ -25,7 +26,8 @@ namespace Annotations {
 						return factory.Function ("CONVERT", new SqlExpression[] {
 							factory.Fragment ("date"),
 							instance
-						}, returnType, instance?.TypeMapping);
+						}, returnType, instance.Type == typeof (DateTimeOffset)
+							? factory.FindMapping (returnType) : instance.TypeMapping);
 					}
 				}
 			}
