@@ -270,9 +270,10 @@ namespace Dto.TypeMappings
                         return (RelationalTypeMapping)null;
                     return relationalTypeMapping;
                 }
-                // An unknown store type becomes a string mapping that keeps the declared name.
-                // This path does not compare against a requested CLR type, so a column of an
-                // unlisted type maps to text even when the property is numeric.
+                // An unknown store type becomes a string mapping that keeps the declared name,
+                // unless a non-string CLR type was requested.
+                if (!(clrType == (Type)null) && !(clrType == typeof(string)))
+                    return (RelationalTypeMapping)null;
                 return (RelationalTypeMapping)new StringTypeMapping(storeTypeName, DbType.String);
             }
             // This path is reached only when no store type name was given. The CLR type must be an
