@@ -75,14 +75,14 @@ namespace EvdeFen.EntityFrameworkCore.API.Infrastructure.Internal
 
             /// <summary>
             /// Folds enhanced SQL into the hash, so contexts that differ in it get separate
-            /// internal service providers. Example: null adds 0; true adds true.GetHashCode().
+            /// internal service providers. Example: null counts as true and adds true.GetHashCode().
             /// </summary>
             public override int GetServiceProviderHashCode()
             {
                 if (_hashCode == null)
                 {
                     _hashCode = (base.GetServiceProviderHashCode() * 397)
-                        ^ (_supportEnhancedSql == null ? 0 : _supportEnhancedSql.GetHashCode());
+                        ^ (_supportEnhancedSql ?? true).GetHashCode();
                 }
 
                 return _hashCode.Value;
