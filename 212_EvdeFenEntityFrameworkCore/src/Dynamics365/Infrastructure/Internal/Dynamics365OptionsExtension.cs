@@ -112,8 +112,8 @@ namespace EvdeFen.EntityFrameworkCore.Dynamics365.Infrastructure.Internal
                 if (_hashCode == null)
                 {
                     // Contexts whose enhanced SQL setting differs get different hashes and
-                    // therefore separate internal service providers; an unset flag adds 0.
-                    _hashCode = (base.GetServiceProviderHashCode() * 397) ^ (_supportEnhancedSql?.GetHashCode() ?? 0);
+                    // therefore separate internal service providers; an unset flag counts as true.
+                    _hashCode = (base.GetServiceProviderHashCode() * 397) ^ (_supportEnhancedSql ?? true).GetHashCode();
                 }
                 return _hashCode.Value;
             }
