@@ -76,14 +76,14 @@ namespace EvdeFen.EntityFrameworkCore.ExcelServices.Infrastructure.Internal
 
             /// <summary>
             /// Contexts whose enhanced-SQL setting differs get separate internal service providers,
-            /// because the singleton options would otherwise fail Validate. Null contributes 0.
+            /// because the singleton options would otherwise fail Validate. Null counts as true.
             /// </summary>
             public override int GetServiceProviderHashCode()
             {
                 if (!_hashCode.HasValue)
                 {
                     _hashCode = (base.GetServiceProviderHashCode() * 397)
-                                ^ (_supportEnhancedSql?.GetHashCode() ?? 0);
+                                ^ (_supportEnhancedSql ?? true).GetHashCode();
                 }
                 return _hashCode.Value;
             }
