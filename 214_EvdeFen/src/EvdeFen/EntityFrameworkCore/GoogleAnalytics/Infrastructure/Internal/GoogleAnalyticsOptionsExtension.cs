@@ -164,7 +164,7 @@ namespace EvdeFen.EntityFrameworkCore.GoogleAnalytics.Infrastructure.Internal
                     // 397 is used as a multiplier to mix the hashes. The enhanced-SQL setting is
                     // part of the hash, so contexts with different values get separate service
                     // providers.
-                    _hashCode = (base.GetServiceProviderHashCode() * 397) ^ _supportEnhancedSql.GetHashCode();
+                    _hashCode = (base.GetServiceProviderHashCode() * 397) ^ (_supportEnhancedSql ?? true).GetHashCode();
                 }
 
                 return _hashCode.Value;
