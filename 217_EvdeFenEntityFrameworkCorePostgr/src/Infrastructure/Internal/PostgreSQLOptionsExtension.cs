@@ -107,8 +107,8 @@ namespace EvdeFen.EntityFrameworkCore.PostgreSQL.Infrastructure.Internal
                 {
                     var hashCode = base.GetServiceProviderHashCode();
                     // 397 is an odd multiplier used to spread the base hash before XOR; an unset
-                    // flag adds 0.
-                    hashCode = (hashCode * 397) ^ (_supportEnhancedSql.HasValue ? _supportEnhancedSql.Value.GetHashCode() : 0);
+                    // flag counts as true.
+                    hashCode = (hashCode * 397) ^ (_supportEnhancedSql ?? true).GetHashCode();
                     _hashCode = hashCode;
                 }
                 return _hashCode ?? 0;
