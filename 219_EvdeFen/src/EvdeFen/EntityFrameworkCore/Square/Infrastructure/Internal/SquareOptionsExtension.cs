@@ -77,11 +77,11 @@ namespace EvdeFen.EntityFrameworkCore.Square.Infrastructure.Internal
 
             /// <summary>
             /// Any change to the flag gives a different hash, so contexts with different enhanced
-            /// SQL settings get separate internal service providers. Null contributes 0 to the
+            /// SQL settings get separate internal service providers. Null counts as true in the
             /// hash.
             /// </summary>
             public override int GetServiceProviderHashCode()
-                => _hashCode ??= base.GetServiceProviderHashCode() * 397 ^ (_supportEnhancedSql == null ? 0 : _supportEnhancedSql.GetHashCode());
+                => _hashCode ??= base.GetServiceProviderHashCode() * 397 ^ (_supportEnhancedSql ?? true).GetHashCode();
 
             public override void PopulateDebugInfo(IDictionary<string, string> debugInfo)
             {
