@@ -77,14 +77,14 @@ namespace EvdeFen.EntityFrameworkCore.XML.Infrastructure.Internal
             /// <summary>
             /// The flag is part of the hash, so contexts with different enhanced-SQL settings get
             /// separate internal service providers. Multiplying by 397 spreads the base hash before
-            /// the XOR. A null flag contributes 0.
+            /// the XOR. A null flag counts as true.
             /// </summary>
             public override int GetServiceProviderHashCode()
             {
                 if (_hashCode is null)
                 {
                     var hashCode = base.GetServiceProviderHashCode() * 397;
-                    hashCode ^= _supportEnhancedSql?.GetHashCode() ?? 0;
+                    hashCode ^= (_supportEnhancedSql ?? true).GetHashCode();
                     _hashCode = hashCode;
                 }
 
