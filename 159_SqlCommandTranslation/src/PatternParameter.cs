@@ -51,6 +51,15 @@ namespace SqlCommandTranslation
       var instance = new PatternParameter(this.ParameterName, this.Value);
       instance.DbType = this.DbType;
       instance.Direction = this.Direction;
+      // As in MongoDBParameter.Clone: size, source column, nullability and source version too.
+      if (instance.Size != this.Size)
+      {
+        instance.Size = this.Size;
+      }
+      instance.SourceColumn = this.SourceColumn;
+      instance.IsNullable = this.IsNullable;
+      instance.SourceColumnNullMapping = this.SourceColumnNullMapping;
+      instance.SourceVersion = this.SourceVersion;
       instance.SetValuePattern(GetValuePattern());
       return instance;
     }
