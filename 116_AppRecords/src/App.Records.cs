@@ -49,6 +49,7 @@ internal class RealDbDataAccessProxy : DataAccessBase, IDataAccessor {
             }
         }
         ConnectionSettings settings = new ConnectionSettings();
+        defaultSchema = null;
         // The first backend whose Handles accepts the provider name wins, so the order of these
         // checks matters. Each branch also sets whether that backend has catalogs and schemas, and
         // those flags later decide which metadata is stripped or skipped.
