@@ -181,18 +181,22 @@ namespace mivavik170B {
 			if (!flag){
 				result = false;
 			} else{
-				// Moves on only while the current cursor id is not 0; a next page that has not
-				// been read yet is read first.
+				// Moves on only while the current cursor id is not 0 and a next page was requested;
+				// a next page that has not been read yet is read first.
 				hasMore = cursorId != 0L;
 				if (hasMore){
 					int requestId = currentPage.RequestId;
 					gDB.Page next = pages.y(string.Concat((object)(requestId + 1)));
-					if (null == next.Batch){
-						ReadPage(next);
+					// No getMore is sent once the limit has been reached, so there is no next page.
+					hasMore = next != null;
+					if (hasMore){
+						if (null == next.Batch){
+							ReadPage(next);
+						}
+						currentPage = next;
+						cursorId = next.CursorId;
+						rowIndex = -1;
 					}
-					currentPage = next;
-					cursorId = next.CursorId;
-					rowIndex = -1;
 				}
 				result = hasMore;
 			}
@@ -294,8 +298,8 @@ namespace mivavik170B {
 
 			object[] errRow = errorBatch.oa(0);
 
-			// This cast fails if the server sends the code as a number rather than a string.
-			string code = (string)errRow[0];
+			// The server may send the code as a number or as a string.
+			string code = System.Convert.ToString(errRow[0]);
 
 			string errMessage = (string)errRow[1];
 			bool flag = !VD.vQ(errMessage);
