@@ -196,12 +196,16 @@ namespace ApiScript.Translation {
                 if (hasMore) {
                     int nextRequestId = current.NextRequestId;
                     FetchState state = states.U(nextRequestId + "");
-                    if (null == state.Messages) {
-                        this.ReadNextBatch(state);
+                    // No batch is requested once the limit has been used up, so there is none to move to.
+                    hasMore = state != null;
+                    if (hasMore) {
+                        if (null == state.Messages) {
+                            this.ReadNextBatch(state);
+                        }
+                        current = state;
+                        this.cursorId = state.CursorId;
+                        position = -1;
                     }
-                    current = state;
-                    this.cursorId = state.CursorId;
-                    position = -1;
                 }
                 return hasMore;
             } else {
