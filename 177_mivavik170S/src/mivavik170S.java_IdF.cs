@@ -130,13 +130,19 @@ namespace mivavik170S
 					// The next page is stored in batches under request id + 1 and is read here if
 					// its reply has not been parsed yet.
 					IdF.ReplyBatch next = batches.a("" + (requestId + 1));
-					if(null == next.Rows)
+					// No request for more rows is sent once the limit has been reached, so there
+					// is no next page.
+					hasNext = next != null;
+					if(hasNext)
 					{
-						ReadBatch(next);
+						if(null == next.Rows)
+						{
+							ReadBatch(next);
+						}
+						currentBatch = next;
+						this.cursorId = next.CursorId;
+						rowIndex = -1;
 					}
-					currentBatch = next;
-					this.cursorId = next.CursorId;
-					rowIndex = -1;
 				}
 				return hasNext;
 			}
@@ -219,7 +225,8 @@ namespace mivavik170S
 			IOI parser = new IOI(connection.o(), rows, nodes);
 			this.ParseReply(reader, parser);
 			object[] values = rows.gU(0);
-			string code = (string)values[0];
+			// The server may send the code as a number or as a string.
+			string code = System.Convert.ToString(values[0]);
 			string message = (string)values[1];
 			// Falls back to errmsg when $err is blank.
 			if(Rz.bp(message))
