@@ -155,13 +155,18 @@ namespace DataProvider
             {
                 PageEntry       crspndItem2Nxt;
                 crspndItem2Nxt  = mIndx2FeightItem.Lookup((this.mCurrItem.PageNumber + 1) + "");
+                // No GetMore is sent once the limit has been reached, so there is no next page.
+                bHasMore        = null != crspndItem2Nxt;
                 // This switches to the page after the current one, parsing its reply first if
                 // that has not happened yet, and takes over its cursor.
-                if (null == crspndItem2Nxt.Rows)
-                    readPage(crspndItem2Nxt);
-                this.mCurrItem  = crspndItem2Nxt;
-                this.mCursrID   = crspndItem2Nxt.Cursor;
-                this.mCurrPos   = (-1);
+                if (bHasMore)
+                {
+                    if (null == crspndItem2Nxt.Rows)
+                        readPage(crspndItem2Nxt);
+                    this.mCurrItem  = crspndItem2Nxt;
+                    this.mCursrID   = crspndItem2Nxt.Cursor;
+                    this.mCurrPos   = (-1);
+                }
             }
             return bHasMore;
         }
@@ -325,7 +330,8 @@ namespace DataProvider
             this.writetoParser(mixedStmBufr, docWrtr);
 
             object[]            itmsRead            = rsltQueue.GetMessage(0);
-            string              errCode             = (string)itmsRead[0];
+            // The server may send the code as a number or as a string.
+            string              errCode             = System.Convert.ToString(itmsRead[0]);
             string              errMsgFrmSvr        = (string)itmsRead[1];
             // The message comes from $err; errmsg is used instead when NameUtil.qp holds for it.
             if (NameUtil.qp(errMsgFrmSvr))
