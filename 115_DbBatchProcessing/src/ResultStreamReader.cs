@@ -178,11 +178,22 @@ namespace DbBatchProcessing
             {
                 var chunkId = this.currentChunk.chunkId;
                 var next = this.chunkCache.M((chunkId + 1).ToString());
-                this.currentChunk = next;
-                // The cursor id is taken from the chunk, so the stop test matches the chunk now
-                // current.
-                this.cursorId = next.offset;
-                this.rowIndex = -1;
+                // No get-more is sent once the row limit is used up, so there is no next chunk.
+                hasMore = null != next;
+                if (hasMore)
+                {
+                    // A chunk whose reply has not been parsed yet is parsed here first.
+                    if (null == next.rowBuffer)
+                    {
+                        this.HandleGetMoreReply(next);
+                    }
+
+                    this.currentChunk = next;
+                    // The cursor id is taken from the chunk, so the stop test matches the chunk now
+                    // current.
+                    this.cursorId = next.offset;
+                    this.rowIndex = -1;
+                }
             }
 
             return hasMore;
@@ -292,7 +303,8 @@ namespace DbBatchProcessing
             this.FeedParser(packet, parser);
 
             var row = buffer.mA(0);
-            string code = (string)row[0];
+            // The server may send the code as a number or as a string.
+            string code = Convert.ToString(row[0]);
             string message = (string)row[1];
             // When Yh holds for the $err text, the errmsg column is used as the message instead.
             if (QueryHelpers.Yh(message))
