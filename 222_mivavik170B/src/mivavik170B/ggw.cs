@@ -120,8 +120,8 @@ namespace mivavik170B {
         }
 
         /// <summary>
-        /// Stage order matters: WHERE match, group, HAVING match, sort, project, then limit and
-        /// skip. Stages are keyed 0, 1, 2... in the order written, so an absent stage leaves no
+        /// Stage order matters: WHERE match, group, HAVING match, sort, project, then skip and
+        /// limit. Stages are keyed 0, 1, 2... in the order written, so an absent stage leaves no
         /// gap.
         /// </summary>
         private void AppendPipeline(gwu writer) {
@@ -193,19 +193,19 @@ namespace mivavik170B {
                 this.AppendProject(writer, base.a);
                 writer.T();
             }
-            // -1 means no limit; likewise -1 means no skip below.
-            if (base.W != -1) {
-                num++;
-                writer.n(num.ToString(), 3);
-                // Limit comes before skip, so the skip applies only to rows that are already
-                // limited.
-                this.AppendLimit(writer, base.W);
-                writer.T();
-            }
+            // -1 means no skip; likewise -1 means no limit below.
             if (base.e != -1) {
                 num++;
                 writer.n(num.ToString(), 3);
+                // Skip comes before limit, so the limit applies only to rows left after the
+                // skip.
                 this.AppendSkip(writer, base.e);
+                writer.T();
+            }
+            if (base.W != -1) {
+                num++;
+                writer.n(num.ToString(), 3);
+                this.AppendLimit(writer, base.W);
                 writer.T();
             }
         }
