@@ -112,7 +112,7 @@ namespace DbBatchProcessing {
             // Pipeline elements are keyed "0", "1", ... in stage order. Every written stage
             // advances the index first, so starting at -1 gives the first stage "0".
             int stageIndex = -1;
-            // Stage order is: match on n, group, match on r, sort, project, limit, skip. Moving a
+            // Stage order is: match on n, group, match on r, sort, project, skip, limit. Moving a
             // stage changes which field names it can see.
             if (n != null) {
                 stage = 2;
@@ -180,17 +180,18 @@ namespace DbBatchProcessing {
                 WriteProject(writer, ((CommandBase)this).r);
                 writer.G();
             }
-            // -1 means unset for both limit and skip, so a zero count is still written.
-            if (bvm != -1) {
-                stageIndex++;
-                writer.H(stageIndex + "", 3);
-                WriteLimit(writer, bvm);
-                writer.G();
-            }
+            // -1 means unset for both skip and limit, so a zero count is still written. Skip comes
+            // first, so the limit applies only to rows left after the skip.
             if (c != -1) {
                 stageIndex++;
                 writer.H(stageIndex + "", 3);
                 this.WriteSkip(writer, c);
+                writer.G();
+            }
+            if (bvm != -1) {
+                stageIndex++;
+                writer.H(stageIndex + "", 3);
+                WriteLimit(writer, bvm);
                 writer.G();
             }
         }
