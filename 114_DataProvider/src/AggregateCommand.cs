@@ -150,7 +150,7 @@ namespace DataProvider
 
         /// <summary>
         /// Stage order matters: the Options match, then group, then the LimitInfo match (which sees
-        /// g names), then sort, project, limit and skip.
+        /// g names), then sort, project, skip and limit.
         /// </summary>
         private void WritePipeline(BsonDocumentWriter document)
         {
@@ -228,21 +228,21 @@ namespace DataProvider
                 document.EndElement();
             }
 
-            // -1 means no limit and no skip. $limit comes before $skip, so Depth 10 with LastIndex
-            // 5 returns documents 6 to 10, at most 5.
-            if (Depth != -1)
-            {
-                stage++;
-                document.BeginElement(stage.ToString(), 3);
-                WriteLimitStage(document, Depth);
-                document.EndElement();
-            }
-
+            // -1 means no skip and no limit. $skip comes before $limit, so Depth 10 with LastIndex
+            // 5 returns documents 6 to 15, at most 10.
             if (LastIndex != -1)
             {
                 stage++;
                 document.BeginElement(stage.ToString(), 3);
                 WriteSkipStage(document, LastIndex);
+                document.EndElement();
+            }
+
+            if (Depth != -1)
+            {
+                stage++;
+                document.BeginElement(stage.ToString(), 3);
+                WriteLimitStage(document, Depth);
                 document.EndElement();
             }
         }
