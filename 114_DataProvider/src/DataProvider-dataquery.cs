@@ -431,7 +431,7 @@ namespace DataProvider
             // The update reads its values from the "#TEMP" table filled by UpdateViaTempTable, so
             // the column list must match the columns that table was created with: the updated
             // non-key columns first, then the key columns returned by the key query.
-            text.Append("UPDATE ").Append(tableName).Append(" (").Append(columnList).Append(") (SELECT ").Append(columnList).Append(" FROM ").Append("[").Append(CacheKey.GetBaseName() + "#TEMP").Append("]").Append(")");
+            text.Append("UPDATE ").Append(tableName).Append(" (").Append(columnList).Append(") (SELECT ").Append(columnList).Append(" FROM ").Append("[").Append(CacheKey.GetName() + "#TEMP").Append("]").Append(")");
             return text.ToString();
         }
 
