@@ -117,8 +117,8 @@ namespace QueryRewriting {
 					return;
 				}
 				// Moves the original select into a derived table under the same alias, and the
-				// outer query groups by every alias. A DISTINCT over unsupported items thus
-				// becomes grouping on plain references.
+				// outer query groups by every alias, or by the column itself when it has none. A
+				// DISTINCT over unsupported items thus becomes grouping on plain references.
 				if (select.GetTableName() && QueryShapeChecks.ContainsUnsupportedItem(select.GetColumns())) {
 					ItemList<AliasedExpression> orderBy = select.GetOrderBy();
 					if (orderBy != null && orderBy.Size() > 0) {
@@ -145,7 +145,8 @@ namespace QueryRewriting {
 					ItemList<ColumnReference2> innerColumns = new ItemList<ColumnReference2>();
 					foreach (ColumnReference2 column in select.GetColumns()) {
 						innerColumns.Add(column);
-						references.Add(new ColumnReference(column.GetAlias()));
+						string alias = column.GetAlias();
+						references.Add(!string.IsNullOrEmpty(alias) ? new ColumnReference(alias) : column);
 					}
 					ItemList<Expression> groupBy = new ItemList<Expression>();
 					foreach (ColumnReference2 reference in references) {
