@@ -48,9 +48,10 @@ namespace QueryEngine
 					foreach (ColumnBase column in query.GetTableSources())
 					{
 						innerColumns.Add(column);
-						// Outer columns refer to the inner ones by alias, so each inner column
-						// needs a usable alias.
-						outerColumns.Add(new ResultColumn(column.GetAlias()));
+						// Outer columns refer to the inner ones by alias; a column without one is
+						// referred to by its own expression.
+						string alias = column.GetAlias();
+						outerColumns.Add(!string.IsNullOrEmpty(alias) ? new ResultColumn(alias) : column);
 					}
 
 					var grouping = new ColumnList<ExpressionBase>();
