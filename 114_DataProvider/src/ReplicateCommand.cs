@@ -273,13 +273,12 @@ namespace DataProvider {
             OperatorKind lowerOperator = OperatorKind.GreaterThanOrEqual;
             if (SupportsIncremental()) {
                // The first run has no saved time: it starts at ReplicateStartDate, or failing that
-               // at the source minimum of the key column. The minimum uses a strict ">" lower
-               // bound while the other starts use ">=".
+               // at the source minimum of the key column. Both use ">=", so the earliest rows are
+               // read.
                if (lastModified == null) {
                   rangeStart = owner.GetStartDate(this);
                   if (rangeStart == null) {
                      rangeStart = owner.GetMinimumTime(this);
-                     lowerOperator = OperatorKind.GreaterThan;
                   }
                }
                else {
