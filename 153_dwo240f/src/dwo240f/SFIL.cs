@@ -178,7 +178,7 @@ namespace dwo240f
 		{
 			fk connection = (fk)((gVC)d).Af();
 			gJX lastResult = connection.WP();
-			gEA<RSBItem> rows = lastResult.p();
+			gEA<RSBItem> rows = lastResult == null ? null : lastResult.p();
 			// When the last result has no rows, an empty set is returned instead of null.
 			bool flag = rows == null;
 			gEA<RSBItem> result;
