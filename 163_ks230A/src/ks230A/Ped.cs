@@ -170,9 +170,9 @@ namespace ks230A
 			parts.Where = (PQl)Peo.t(parts.Where, null, columnRewriter);
 			parts.Where = (PQl)Peo.E(parts.Where, Peo.t(inner.AY(), null, asteriskRewriter));
 			parts.Having = (PQl)Peo.t(parts.Having, null, columnRewriter);
-			// The inner HAVING is appended without a rewrite because it already refers to the
-			// inner tables.
-			parts.Having = (PQl)Peo.E(parts.Having, ((Pdu)inner).s());
+			// The inner HAVING is appended after the same rewrite as the inner filters, because the
+			// inner table is renamed to the alias.
+			parts.Having = (PQl)Peo.E(parts.Having, Peo.t(((Pdu)inner).s(), null, asteriskRewriter));
 			for (int index = 0; index < parts.OrderBy.y(); index++)
 			{
 				PNt sort = parts.OrderBy.v(index);
