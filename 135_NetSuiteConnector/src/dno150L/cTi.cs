@@ -195,10 +195,10 @@ namespace dno150L {
                                     recordLines.N(row.GetAttr("internalid"), valueList);
                                 }
                             }
-                            // Runs once per input row, so lines gathered so far are merged again
-                            // on each pass.
-                            MergeLines(lineMap, recordLines, keysAvailable);
                         }
+                        // Runs once after the loop, so the lines of each record are merged a
+                        // single time.
+                        MergeLines(lineMap, recordLines, keysAvailable);
                     }
                 }
                 ckk dependent = lineMap.s();
@@ -313,14 +313,18 @@ namespace dno150L {
                 for (int k = 0; k < schemaLines.g(); ++k) {
                     cPv localLine = (cPv)schemaLines.T(k);
                     string[] attrNames = localLine.ListAttrs();
+                    int lineWidth = 1;
                     for (int field = 0; field < attrNames.Length; ++field) {
                         // Key attribute names are compared in lower case, so keysAvailable has to
                         // hold lower-case names.
                         if (keysAvailable.Contains((object)attrNames[field].ToLower())) {
+                            if (localLine.GetAttrCount(attrNames[field]) > lineWidth) {
+                                lineWidth = localLine.GetAttrCount(attrNames[field]);
+                            }
                             for (int i = 0; i < localLine.GetAttrCount(attrNames[field]); ++i) {
-                                // Index maxAttrCount + k + i places line k's values one after
-                                // another, e.g. with 2 existing values line 0 writes at index 2.
-                                lineRecord.SetAttr(attrNames[field], localLine.GetAttr(attrNames[field], i), maxAttrCount + k + i);
+                                // Index maxAttrCount + i; maxAttrCount advances past the widest key
+                                // field of each line, e.g. with 2 existing values line 0 writes at 2.
+                                lineRecord.SetAttr(attrNames[field], localLine.GetAttr(attrNames[field], i), maxAttrCount + i);
                             }
                         } else {
                             // Non-key attributes are single-valued; a differing later value
@@ -331,6 +335,7 @@ namespace dno150L {
                             }
                         }
                     }
+                    maxAttrCount += lineWidth;
                 }
             }
         }
