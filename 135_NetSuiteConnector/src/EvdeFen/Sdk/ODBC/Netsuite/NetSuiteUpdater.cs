@@ -372,6 +372,7 @@ namespace EvdeFen.Sdk.ODBC.Netsuite
 				for (int i = 0; i < rows.C(); i++)
 				{
 					qeR retRow = rows.f(i);
+					int rowWidth = 1;
 					if (columns == null)
 					{
 						columns = retRow.yy();
@@ -384,9 +385,13 @@ namespace EvdeFen.Sdk.ODBC.Netsuite
 					{
 						if (searchAbleList.Contains(columns[j].ToLower()))
 						{
+							if (retRow.jh(columns[j]) > rowWidth)
+							{
+								rowWidth = retRow.jh(columns[j]);
+							}
 							for (int k = 0; k < retRow.jh(columns[j]); k++)
 							{
-								record.oE(columns[j], retRow.PN(columns[j], k), (maxChildCount + i + k));
+								record.oE(columns[j], retRow.PN(columns[j], k), (maxChildCount + k));
 							}
 						}
 						else
@@ -400,6 +405,7 @@ namespace EvdeFen.Sdk.ODBC.Netsuite
 							}
 						}
 					}
+					maxChildCount += rowWidth;
 				}
 			}
 		}
