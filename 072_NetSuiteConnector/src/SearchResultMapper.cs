@@ -589,7 +589,7 @@ namespace NetSuiteConnector {
 				string key = (string)keys.Next();
 				string value = node.CustomFieldParams.Get(key);
 				string prefix = node.Attributes.Get(key);
-				attributes = attributes + " " + (ValueHelper.IsNullOrEmpty(prefix) ? "" : prefix + ":") + key + "=\"" + value + "\"";
+				attributes = attributes + " " + (ValueHelper.IsNullOrEmpty(prefix) ? "" : prefix + ":") + key + "=\"" + ValueHelper.EscapeXml(value) + "\"";
                 }
 			string namePrefix = (ValueHelper.IsNullOrEmpty(node.Description) ? "" : node.Description + ":");
 			bool skip = !writeTag;
@@ -700,7 +700,7 @@ namespace NetSuiteConnector {
 			while (keys.HasNext()) {
 				string key = (string)keys.Next();
 				string value = node.CustomFieldParams.Get(key);
-				output.Append(" " + Capitalize(key) + "=\"" + value + "\"");
+				output.Append(" " + Capitalize(key) + "=\"" + ValueHelper.EscapeXml(value) + "\"");
 				}
 			output.Append(">");
 			int count = node.Children.Size();
@@ -833,9 +833,10 @@ namespace NetSuiteConnector {
 			if (!skip) {
 				result = (int) indexes.Get(prefix);
 				}
-			skip = !indexes.ContainsKey(prefix + "_" + name);
+			string key = prefix.Equals("") ? name : prefix + "_" + name;
+			skip = !indexes.ContainsKey(key);
 			if (!skip) {
-				int next = (int) indexes.Get(prefix + "_" + name) + 1;
+				int next = (int) indexes.Get(key) + 1;
 				skip = next <= result;
 				if (!skip) {
 					result = next;
