@@ -65,8 +65,8 @@ namespace NetSuiteConnector {
         }
         /// <summary>
         /// Finds the list definition whose child is a Record and whose name matches tableName, and
-        /// throws when there is none. The enumerator is taken under TypeDefinitionLock because the
-        /// definitions are shared.
+        /// throws when there is none. The enumerator is taken and walked under TypeDefinitionLock
+        /// because the definitions are shared.
         /// </summary>
         protected internal ConfigNode LoadTable(string tableName) {
             ColumnMap definitions = new SchemaImporter(Session, ConnectionSettings.nQ("version"), ValueHelper.I(ConnectionSettings.nQ("usesandbox"), false)).GetPortUrl();
@@ -74,7 +74,6 @@ namespace NetSuiteConnector {
             IEnumerator2 keys;
             lock (SchemaImporter.TypeDefinitionLock) {
                 keys = definitions.I();
-            }
             while (keys.nl()) {
                 string key = (string)keys.nc();
                 ConfigNode node = (ConfigNode)definitions.e(key);
@@ -86,6 +85,7 @@ namespace NetSuiteConnector {
                         }
                     }
                 }
+            }
             }
             if (table == null) {
                 throw ErrorFactory.I("Core", "The {0} table is not defined.", tableName);
