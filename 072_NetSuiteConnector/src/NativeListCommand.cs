@@ -35,15 +35,11 @@ namespace NetSuiteConnector {
         var searchRows = new ColumnMap();
         
         IEnumerator2 keys;
-        // The lock covers only getting the key enumerator; the loop below runs after the lock has
-        // been released.
+        // The lock covers getting the key enumerator and the loop over the keys, so the shared
+        // definitions are not read while another caller is changing them.
         Monitor.Enter(SchemaImporter.TypeDefinitionLock);
         try {
           keys = types.Keys();
-        }
-        finally {
-          Monitor.Exit(SchemaImporter.TypeDefinitionLock);
-        }
         while(keys.HasNext()) {
           String key = (String)keys.Next();
           ConfigNode node = ((ConfigNode)types.Get(key));
@@ -63,6 +59,10 @@ namespace NetSuiteConnector {
           } else if ((node.Child != null && node.Child.Qualifier.StartsWith("SearchRowBasic")) || node.Qualifier.EndsWith("SearchRowBasic")) { 
             searchRows.Put(node.Qualifier, node);
           }
+        }
+        }
+        finally {
+          Monitor.Exit(SchemaImporter.TypeDefinitionLock);
         }
         
         for(var n = 0; n < tables.Count(); n++){
