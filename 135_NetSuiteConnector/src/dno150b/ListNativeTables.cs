@@ -85,11 +85,10 @@ internal class ListNativeTables: kWg, IConnectionMethod {
     kBc oSearchRowBasicFieldTypes = new kBc();
 
     kBH iter;
-    // The iterator is taken under the lock shared with the schema loader, so the key set is
-    // captured while no other thread is filling the cache.
+    // The iterator is taken and walked under the lock shared with the schema loader, so the key
+    // set is not read while another thread is filling the cache.
     lock(kva.V) {
       iter = oSchemaFileRecords.i();
-    }
 
     while(iter.NP()) {
       string sKey = (string)iter.Nr();
@@ -108,6 +107,7 @@ internal class ListNativeTables: kWg, IConnectionMethod {
       else if((oField.w != null && oField.w.c.StartsWith("SearchRowBasic")) || oField.c.EndsWith("SearchRowBasic")) {
         oSearchRowBasicFieldTypes.p(oField.c, oField);
       }
+    }
     }
 
     // Tables arrive here already in case-insensitive name order, so both the table rows and their
