@@ -119,8 +119,8 @@ namespace dno150b
 		 */
 		protected internal kWJ GetTableModel(string tableName)
 		{
-			// The lock below covers only reading the keys. The loop over the keys runs outside the
-			// lock.
+			// The lock below covers reading the keys and the loop over them, so the shared models are
+			// not read while another caller is changing them.
 			kBc models = new kva(Session, this.ConnectionProps.GetAttr("version"), kJe.b(this.ConnectionProps.GetAttr("usesandbox"), false)).X();
 			kWJ table = null;
 			kBH keys;
@@ -128,7 +128,6 @@ namespace dno150b
 			lock (kva.V)
 			{
 				keys = models.i();
-			}
 
 			while (keys.NP())
 			{
@@ -148,6 +147,7 @@ namespace dno150b
 						}
 					}
 				}
+			}
 			}
 
 			// An unknown table name is an error, not a null result.
