@@ -123,10 +123,9 @@ namespace dno150L {
       cuY table = null;
 
       ckk enumerator;
-      // The lock covers only getting the enumerator, not the walk over the entries.
+      // The lock covers getting the enumerator and the walk over the entries.
       lock (cuE.E) {
         enumerator = metadata.s();
-      }
 
       while (enumerator.qn()) {
         string key = (string)enumerator.qr();
@@ -143,6 +142,7 @@ namespace dno150L {
             break;
           }
         }
+      }
       }
       if (table == null) {
         throw cuN.F("Core", "The {0} table is not defined.", tableName);
