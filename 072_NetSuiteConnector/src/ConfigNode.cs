@@ -51,6 +51,7 @@ namespace NetSuiteConnector
 			target.Qualifier = this.Qualifier;
 			target.Width = this.Width;
 			target.Header = this.Header;
+			target.Footer = this.Footer;
 			target.Suffix = this.Suffix;
 			target.CustomFieldName = this.CustomFieldName;
 			target.Limit = this.Limit;
@@ -73,9 +74,6 @@ namespace NetSuiteConnector
 
 		public string Header = "";
 
-		/// <summary>
-		/// Footer is not copied by CopyTo.
-		/// </summary>
 		public string Footer = "";
 
 		public string Suffix = "";
