@@ -49,7 +49,7 @@ namespace NetSuiteConnector
         Child.CopyTo(target.Child);
       }
 
-      // Label is not copied, and BranchNode and MapNode lists are not copied either.
+      // BranchNode and MapNode lists are not copied.
       target.Catalog = Catalog;
       target.Table = Table;
       target.Column = Column;
@@ -59,6 +59,7 @@ namespace NetSuiteConnector
       target.Prefix = Prefix;
       target.Target = Target;
       target.Source = Source;
+      target.Label = Label;
       target.Function = Function;
       target.Parent = Parent;
       target.Expression = Expression;
