@@ -87,7 +87,7 @@ namespace EvdeFen.EntityFrameworkCore.JSON.Infrastructure.Internal
 			{
 				if (_hashCode == null)
 				{
-					_hashCode = (base.GetServiceProviderHashCode() * 397) ^ (_supportEnhancedSql == null ? 0 : _supportEnhancedSql.GetHashCode());
+					_hashCode = (base.GetServiceProviderHashCode() * 397) ^ (_supportEnhancedSql ?? true).GetHashCode();
 				}
 
 				return _hashCode.Value;
