@@ -685,7 +685,7 @@ namespace NetSuiteConnector {
 
 		/// <summary>
 		/// Writes a node as XML with capitalized tags and attribute names. Tags for aggregate paths
-		/// get aggregatePostfix added, and text is escaped but attribute values are not.
+		/// get aggregatePostfix added, and both text and attribute values are escaped.
 		/// </summary>
 		private void WriteXml(ConfigTreeNode node, XmlStringBuilder output, string indent, string prefix, ColumnMap indexes, bool topLevel) {
 			string tag = Capitalize(LocalName(node.Value));
