@@ -347,7 +347,8 @@ namespace QueryEngine {
 		public abstract ColumnRef GetStartValue();
 		public abstract ColumnRef GetEndValue();
 		/// <summary>
-		/// The amount is stored on the instance and kept until the next call sets it again.
+		/// Set once, on the new instance FindRange makes for a keyword called with an argument;
+		/// the shared instances in Ranges keep 0.
 		/// </summary>
 		protected internal void SetAmount(int amount) { this.Amount = amount; }
 	}
