@@ -167,8 +167,8 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Splits source[0] in place. Non-equality leaves move into extracted[0] joined with AND,
-		/// and source[0] keeps the rest or becomes null when nothing remains.
+		/// Splits source[0] in place. Non-equality leaves under AND nodes move into extracted[0] joined with AND; an OR
+		/// node stays whole. source[0] keeps the rest or becomes null when nothing remains.
 		/// </summary>
 		private static void ExtractConditions(Expression[] source, Expression[] extracted)
 		{
