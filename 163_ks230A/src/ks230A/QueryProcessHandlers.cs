@@ -504,8 +504,8 @@ namespace ks230A
         }
 
         /// <summary>
-        /// Recursively divides a condition. Comparisons that fail Peo.t are moved into
-        /// extracted[0], ANDed together in the order they are met. What stays is written to
+        /// Recursively divides a condition through its AND nodes; an OR node is kept whole. Comparisons that fail Peo.t
+        /// are moved into extracted[0], ANDed together in the order they are met. What stays is written to
         /// parts[0], and this becomes null when nothing remains.
         /// </summary>
         private static void SplitCondition(PQl[] parts, PQl[] extracted)
