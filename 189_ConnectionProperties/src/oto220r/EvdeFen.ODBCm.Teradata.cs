@@ -423,8 +423,8 @@ namespace oto220r
 			}
 		}
 		/// <summary>
-		/// Splits a condition in two. Comparisons that fail JHo.t go to WHERE and the rest stays in
-		/// ON. A logical node whose two sides both move leaves a null ON condition.
+		/// Splits a condition in two through its AND nodes. Comparisons that fail JHo.t go to WHERE; the rest,
+		/// including any OR node, stays in ON. A logical node whose two sides both move leaves a null ON condition.
 		/// </summary>
 		private static void ExtractConditions(Job[] conditionHolder, Job[] whereHolder)
 		{
