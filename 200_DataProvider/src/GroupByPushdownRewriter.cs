@@ -134,8 +134,9 @@ namespace DataProvider
     }
 
     /// <summary>
-    /// Splits a condition into parts that stay in the join (remaining) and non-equality comparisons
-    /// that move out (extracted, joined with AND). Null in remaining means nothing is left.
+    /// Splits a condition through its AND nodes into parts that stay in the join (remaining), including any
+    /// OR node, and non-equality comparisons that move out (extracted, joined with AND). Null in remaining
+    /// means nothing is left.
     /// </summary>
     private static void ExtractConditions(Predicate[] remaining, Predicate[] extracted)
     {
