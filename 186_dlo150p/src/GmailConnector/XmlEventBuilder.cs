@@ -729,9 +729,9 @@ namespace GmailConnector
                     column = BuildColumnName("/");
                     if (textBuffer.K() > 0 && repeatOrderEnabled)
                     {
-                        // For repeated leaf elements that have text, the "_n" index suffix is cut
-                        // so that all occurrences share one column. This assumes the column ends
-                        // in that suffix.
+                        // With repeat indexing on, the "_n" index suffix of a repeated leaf element
+                        // that has text is cut so that all occurrences share one column. This assumes
+                        // the column ends in that suffix.
                         string suffix = string.Concat("_", OperationHelper.Bj(repeatIndex));
                         if (repeatIndex > 0)
                         {
