@@ -266,8 +266,8 @@ namespace QueryEngine {
 				}
 			}
 
-			// Key parameters follow the SET parameters, matching the WHERE clause that comes after
-			// SET.
+			// Every hidden key must be in the select list. The hidden columns are then bound after the SET
+			// parameters, in column order, matching the WHERE clause built by BuildUpdateStatement.
 			for (int i = 0; i < primaryKeys.Length; i++) {
 				ColumnMetadata key = primaryKeys[i];
 				if (key.IsHidden()) {
