@@ -145,9 +145,9 @@ namespace sx230X
 		}
 
 		/// <summary>
-		/// Splits a condition tree. Comparisons that EQs.o rejects are moved to WHERE, and whatever
-		/// is left stays on the join. If both sides of a combined node are removed, the result is
-		/// null.
+		/// Splits EgJ.UNION (AND) nodes of a condition tree: comparisons that EQs.o rejects move to WHERE, the rest
+		/// stays on the join. A node with any other operator stays whole. If both sides of a split node are removed,
+		/// the result is null.
 		/// </summary>
 		private static void ExtractConditions(Eva[] conditionHolder, Eva[] whereHolder)
 		{
