@@ -133,8 +133,8 @@ namespace EvdeFen.ODBCm.Dynamics365
 		}
 
 		/// <summary>
-		/// Moves non-join comparisons into where and leaves the rest in condition, which becomes
-		/// null when nothing is left.
+		/// Splits AND compounds, moving their non-join comparisons into where; any other compound stays whole in
+		/// condition, which becomes null when nothing is left.
 		/// </summary>
 		private static void ExtractConditions(ref Condition condition, ref Condition where)
 		{
