@@ -512,7 +512,8 @@ namespace ZenraRa {
 		{
 			Logger.Info("SQLError");
 			ODBCEnvironment tmpEnv = BridgeMemory.GetHandleManagedObject(environmentHandle) as ODBCEnvironment;
-			// The statement's diagnostics come first, then the connection's, then the environment's.
+			// Only the most specific valid handle is read: the statement if valid, else the connection,
+			// else the environment.
 			bool hasStmt = BridgeMemory.GetHandleManagedObject(statementHandle) is ODBCStatement;
 			bool hasCon = BridgeMemory.GetHandleManagedObject(connectionHandle) is ODBCConnection;
 			int ret;
@@ -2409,7 +2410,8 @@ namespace ZenraRa {
 		{
 			Logger.Info("SQLErrorW");
 			ODBCEnvironment tmpEnv = BridgeMemory.GetHandleManagedObject(environmentHandle) as ODBCEnvironment;
-			// The statement's diagnostics come first, then the connection's, then the environment's.
+			// Only the most specific valid handle is read: the statement if valid, else the connection,
+			// else the environment.
 			bool hasStmt = BridgeMemory.GetHandleManagedObject(statementHandle) is ODBCStatement;
 			bool hasCon = BridgeMemory.GetHandleManagedObject(connectionHandle) is ODBCConnection;
 			int ret;
