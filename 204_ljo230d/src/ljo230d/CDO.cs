@@ -213,8 +213,8 @@ namespace ljo230d {
             //Pk columns must be set
             for (int x = 0; x < keys.Length; x++) {
                 uNu col = keys[x];
-                // Only key columns are bound; every key must appear in the selected columns or the
-                // update is refused.
+                // Every key must appear in the selected columns or the update is refused; the next loop binds
+                // the key values in column order, matching the WHERE clause of BuildUpdateSql.
                 if (col.hA()) {
                     int num = FindColumn(columns, col.c());
                     if (num == (-1)) {
