@@ -353,9 +353,9 @@ namespace dno150U
 					merged.@is("internalid", key);
 					results.v(key, merged);
 				}
-				// Start writing after the longest list field already on the merged record, so rows
-				// merged in a later call go after those stored earlier. For example, with 3 values
-				// already present, row 0 writes at index 3 and row 1 at index 4.
+				// Start after the longest list field already on the merged record, so merged rows follow the
+				// stored values. With 3 values present, row 0 writes from index 3 and each next row starts
+				// past the previous row's widest list.
 				int offset = 0;
 				for (int fieldIndex = 0; fieldIndex < listFields.e(); fieldIndex++)
 				{
