@@ -325,8 +325,8 @@ namespace GoogleDrive.Metadata
         // accumulate in the same buffers.
         do
         {
-          // Resets the query parameters from the previous page or the previous call before the
-          // filter and scope are added again.
+          // Resets the query parameters left by the previous page before the filter and scope are
+          // added again.
           this.Request.q ();
           this.Request.Io ("q", ("mimeType=\'" 
                               + (mimeType + "\'")));
