@@ -18,8 +18,8 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
         }
 
         /// <summary>
-        /// Handles only IN lists whose non-null values are empty; all other cases go to the base
-        /// class.
+        /// Handles only IN lists whose non-null values are empty; a NULL-only list under relational
+        /// nulls and all other cases go to the base class.
         /// </summary>
         protected override SqlExpression VisitIn(
             InExpression inExpression,
@@ -35,8 +35,8 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
             {
                 var (inValues, hasNullValue) = GetInExpressionValueList(inExpression);
 
-                // Regardless of whether we have nulls within in the values, results table or not, existence is nulls are ignored,
-                // resulting in "false".
+                // The list is empty once NULLs are removed. Under relational nulls a NULL-only list goes to the base;
+                // otherwise the result is false, or an IS NULL test for a nullable item against an all-NULL list.
                 if (inValues.Count == 0)
                 {
                     // With relational null semantics a NULL in the list keeps its SQL meaning.
