@@ -14,8 +14,8 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
         }
 
         /// <summary>
-        /// Rewrites an IN whose list has no non-null values into a constant comparison or a NULL
-        /// test, and every other IN is left to the base class.
+        /// Rewrites an IN whose list has no non-null values into a constant comparison or a NULL test,
+        /// except a NULL-only list under relational nulls; every other IN is left to the base class.
         /// </summary>
         protected override SqlExpression VisitIn(InExpression inExpression, bool allowOptimizedExpansion, out bool nullable)
         {
