@@ -7,7 +7,7 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
 {
     /// <summary>
     /// Rewrites IN lists that are empty once nulls are removed into constant comparisons or null
-    /// checks; all other cases go to the base.
+    /// checks; a NULL-only list under relational nulls and all other cases go to the base.
     /// </summary>
     sealed class CDataSqlNullabilityProcessor : SqlNullabilityProcessor
     {
