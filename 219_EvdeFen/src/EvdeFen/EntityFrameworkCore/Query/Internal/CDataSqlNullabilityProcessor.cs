@@ -6,8 +6,8 @@ using System.Collections.Generic;
 namespace EvdeFen.EntityFrameworkCore.Query.Internal
 {
     /// <summary>
-    /// Replaces IN lists that are empty once nulls are removed with a constant predicate or a null
-    /// test.
+    /// Replaces IN lists that are empty once nulls are removed with a constant predicate or a null test, except a
+    /// NULL-only list under relational nulls, which goes to the base.
     /// </summary>
     internal sealed class CDataSqlNullabilityProcessor : SqlNullabilityProcessor
     {
@@ -34,8 +34,8 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
                         || inExpression.Values is SqlParameterExpression)))
             {
                 var (inValues, hasNullValue) = GetInExpressionValueList(inExpression);
-                // After nulls are removed: x IN () is false, x NOT IN () is true, x IN (NULL) is x
-                // IS NULL, and x NOT IN (NULL) is x IS NOT NULL, or true when x cannot be null.
+                // After nulls are removed: x IN () is false, x NOT IN () is true; without relational nulls
+                // x IN (NULL) is x IS NULL and x NOT IN (NULL) is x IS NOT NULL, or true when x cannot be null.
                 if (inValues.Count == 0)
                 {
                     // With relational null semantics a NULL in the list keeps its SQL meaning.
