@@ -45,7 +45,7 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal {
 
   /// <summary>
   /// Rewrites IN lists that become empty after nulls are removed, which cannot be sent as an empty
-  /// IN ().
+  /// IN (); under relational nulls a NULL-only list goes to the base.
   /// </summary>
   internal sealed class CDataSqlNullabilityProcessor : SqlNullabilityProcessor {
     private readonly ISqlExpressionFactory _sqlExpressionFactory;
@@ -66,8 +66,8 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal {
         || !UseRelationalNulls && (inExpression.Values is SqlConstantExpression || inExpression.Values is SqlParameterExpression)) {
         var (values, hasNullValue) = GetInExpressionValueList(inExpression, extractNullValues: true);
 
-        // Examples: x IN () becomes FALSE as 0 = 1; x NOT IN () becomes TRUE; x IN (NULL) with x
-        // nullable becomes x IS NULL.
+        // Examples: x IN () becomes FALSE as 0 = 1; x NOT IN () becomes TRUE; without relational nulls,
+        // x IN (NULL) with x nullable becomes x IS NULL.
         if (values.Count == 0) {
           // With relational null semantics a NULL in the list keeps its SQL meaning.
           if (hasNullValue && UseRelationalNulls) {
