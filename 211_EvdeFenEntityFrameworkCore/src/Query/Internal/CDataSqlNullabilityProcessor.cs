@@ -7,7 +7,7 @@ namespace EvdeFen.EntityFrameworkCore.Query.Internal
 {
     /// <summary>
     /// Rewrites IN over a constant or parameter list whose values, once nulls are removed, are
-    /// empty, so the SQL never contains an empty IN list.
+    /// empty (a NULL-only list under relational nulls goes to the base), so the SQL never contains an empty IN list.
     /// </summary>
     sealed class CDataSqlNullabilityProcessor : SqlNullabilityProcessor
     {
