@@ -16,9 +16,8 @@ namespace AmazonS3Metadata
 			{
 				((S3Connection)context.pr("connection")).u(ReportLevel.Y, context.pk("operationName"));
 			}
-			// The body goes to the file or stream instead of being returned as Output. A sink kept
-			// from an earlier call also counts as file output.
-			bool flag = !ResponseDecoder.JJ(this.builder.GetWriteToFile()) || fileSink != null;
+			// The body goes to the file or stream instead of being returned as Output.
+			bool flag = !ResponseDecoder.JJ(this.builder.GetWriteToFile());
 			HdfsHttpClient client;
 			if (flag)
 			{
