@@ -41,34 +41,35 @@ namespace cao220w {
           System.Threading.Monitor.Enter(Pig.syncRoot,ref lockTaken);
           if(Pig.H==null) {
             if(YTT.aR("All",setting)) {
-              Pig.H=new PfU<Pil>();
-              Pig.H.Add(new PiU(connection));
-              Pig.H.Add(new PiM(connection));
-              Pig.H.Add(new PiD(connection));
-              Pig.H.Add(new Pii(connection));
-              Pig.H.Add(new PiT(connection));
-              Pig.H.Add(new Pis(connection));
-              Pig.H.Add(new PiR(connection));
-              Pig.H.Add(new Pif(connection));
-              Pig.H.Add(new Pih(connection));
-              Pig.H.Add(new PiA(connection));
-              Pig.H.Add(new PiO(connection));
-              Pig.H.Add(new Pin(connection));
-              Pig.H.Add(new PiW(connection));
-              Pig.H.Add(new Pie(connection));
-              Pig.H.Add(new PiV(connection));
-              Pig.H.Add(new Pix(connection));
-              Pig.H.Add(new PiJ(connection));
-              Pig.H.Add(new PiQ(connection));
-              Pig.H.Add(new PiC(connection));
-              Pig.H.Add(new PiZ(connection));
-              Pig.H.Add(new PiB(connection));
-              Pig.H.Add(new PTY(connection));
-              Pig.H.Add(new PTK(connection));
-              Pig.H.Add(new PTg(connection));
-              Pig.H.Add(new PTP(connection));
-              Pig.H.Add(new PTM(connection));
-              Pig.H.Add(new PTl(connection));
+              PfU<Pil> handlers=new PfU<Pil>();
+              handlers.Add(new PiU(connection));
+              handlers.Add(new PiM(connection));
+              handlers.Add(new PiD(connection));
+              handlers.Add(new Pii(connection));
+              handlers.Add(new PiT(connection));
+              handlers.Add(new Pis(connection));
+              handlers.Add(new PiR(connection));
+              handlers.Add(new Pif(connection));
+              handlers.Add(new Pih(connection));
+              handlers.Add(new PiA(connection));
+              handlers.Add(new PiO(connection));
+              handlers.Add(new Pin(connection));
+              handlers.Add(new PiW(connection));
+              handlers.Add(new Pie(connection));
+              handlers.Add(new PiV(connection));
+              handlers.Add(new Pix(connection));
+              handlers.Add(new PiJ(connection));
+              handlers.Add(new PiQ(connection));
+              handlers.Add(new PiC(connection));
+              handlers.Add(new PiZ(connection));
+              handlers.Add(new PiB(connection));
+              handlers.Add(new PTY(connection));
+              handlers.Add(new PTK(connection));
+              handlers.Add(new PTg(connection));
+              handlers.Add(new PTP(connection));
+              handlers.Add(new PTM(connection));
+              handlers.Add(new PTl(connection));
+              System.Threading.Volatile.Write(ref Pig.H,handlers);
             }
           }
         }
