@@ -56,9 +56,10 @@ namespace cao220y{
 				}
 				else{
 					SchemaCache idx = GetSchema(schemaName);
-					// GetSchema returns null for an unknown name, so this call needs the schema to
-					// exist.
-					idx.Remove(insertType, objectName);
+					// GetSchema returns null for an unknown name, which leaves nothing to
+					// remove.
+					if (idx != null)
+						idx.Remove(insertType, objectName);
 				}
 			}
 		}
