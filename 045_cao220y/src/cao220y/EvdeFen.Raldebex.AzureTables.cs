@@ -148,6 +148,10 @@ namespace cao220y
 					{
 						num3 = num / num2;
 					}
+					else if (DiO.BitwiseAnd == op)
+					{
+						num3 = (double)((long)num & (long)num2);
+					}
 					else
 					{
 						num3 = 0.0;
