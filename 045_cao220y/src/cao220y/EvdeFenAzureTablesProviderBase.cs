@@ -284,7 +284,7 @@ namespace cao220y
 				string restCallResults = "";
 
 				//set next start values for continuation from previous call
-				string nextUrl = !tEv.Un(nextPartitionKey) && !tEv.Un(nextRowKey) ? "&NextPartitionKey=" + tEv.UU(nextPartitionKey) + "&NextRowKey=" + nextRowKey : "";
+				string nextUrl = !tEv.Un(nextPartitionKey) && !tEv.Un(nextRowKey) ? "&NextPartitionKey=" + tEv.UU(nextPartitionKey) + "&NextRowKey=" + tEv.UU(nextRowKey) : "";
 
 				//build full request
 				string queryString = "?$top=" + (rowScanDepth - rowCount < 1000 ? rowScanDepth - rowCount : nmaxResults);
@@ -426,7 +426,7 @@ namespace cao220y
 					sb.mp(CRx.x(property, "", 2d));
 				}
 			}
-			sb.mp(sb.k() > 0 ? "," : "");
+			sb.mp(sb.k() > 0 ? "," : "{");
 			// PartitionKey and RowKey always come last and are always quoted strings.
 			sb.mp(tEv.UR("PartitionKey") + ":" + tEv.UR(partitionKey));
 			sb.mp(",");
