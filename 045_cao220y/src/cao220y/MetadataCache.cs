@@ -55,9 +55,11 @@ namespace cao220y{
 				}
 				else{
 					CatalogCache catalog = GetCatalog(catalogName);
-					// GetCatalog returns null for an unknown name, so this call needs the catalog
-					// to exist.
-					catalog.Remove(insertType, schemaName, objectName);
+					// GetCatalog returns null for an unknown name, in which case there is nothing
+					// to remove.
+					if (catalog != null){
+						catalog.Remove(insertType, schemaName, objectName);
+					}
 				}
 			}
 		}
