@@ -109,7 +109,7 @@ namespace Compression
 			StateRef copy = new StateRef();
 			copy.Symbol = Symbol;
 			copy.Freq = Freq;
-			copy.Successor = Successor.Copy();
+			copy.Successor = Successor == null ? null : Successor.Copy();
 			return copy;
 		}
 	}
@@ -284,6 +284,7 @@ namespace Compression
 		public override void IncAddress(int count)
 		{
 			Address += count * 6;
+			state.Address = Address;
 		}
 
 		public StatePointer Duplicate()
@@ -579,7 +580,7 @@ namespace Compression
 					if (!tooSmall)
 					{
 						UnitsStart.IncAddress(-current);
-						return UnitsStart;
+						return UnitsStart.Copy();
 					}
 					return null;
 				}
@@ -792,7 +793,7 @@ namespace Compression
 			Pointer result;
 			// Move only if the block lies within 16384 bytes above UnitsStart and the first free
 			// block of its class is at the same or a higher address.
-			bool movable = oldPtr.Address <= UnitsStart.Address + 16384 && !(oldPtr.Address > FreeList[index].GetNext().Address);
+			bool movable = oldPtr.Address <= UnitsStart.Address + 16384 && FreeList[index].IsAvailable() && !(oldPtr.Address > FreeList[index].GetNext().Address);
 			if (!movable)
 			{
 				result = oldPtr;
