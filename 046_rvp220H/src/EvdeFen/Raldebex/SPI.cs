@@ -227,13 +227,13 @@ namespace EvdeFen.Raldebex
                         return result;
                     }
                     // Functions accepted by SPj.d whose single argument is not a NEGATE call go
-                    // through the base traversal. Other nodes are returned without being traversed
-                    // further.
+                    // through the base traversal. Other nodes also go through the base
+                    // traversal.
                     result = base.Rf(idj);
                     return result;
                 }
             }
-            result = idj;
+            result = base.Rf(idj);
             return result;
         }
         protected override IdL Rf(IdL idjIdQualifiedName)
