@@ -82,9 +82,9 @@ namespace rvp220H
 
 		public MethodInfo r(string typeName, string methodName, string[] parameterTypes, IlQ context)
 		{
-			// The key holds only the parameter count, not the types. Overloads with the same
-			// number of parameters share one cache entry, and the first one resolved is returned.
-			string key = typeName + "." + methodName + ":" + (parameterTypes == null ? 0 : parameterTypes.Length);
+			// The key holds the parameter count and the parameter types, so each overload has
+			// its own cache entry.
+			string key = typeName + "." + methodName + ":" + (parameterTypes == null ? "0" : parameterTypes.Length + ":" + string.Join(",", parameterTypes));
 			lock (syncRoot) {
 				if (methodCache.ContainsKey(key)) {
 					return (MethodInfo)methodCache[key];
