@@ -87,7 +87,15 @@ namespace rvp220H {
                 }
             }
 
-            this.A(req, props);
+            try
+            {
+                this.A(req, props);
+            }
+            catch
+            {
+                this.writer.C();
+                throw;
+            }
 
             bool written = false;
             try
