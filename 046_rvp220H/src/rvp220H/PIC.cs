@@ -353,6 +353,11 @@ namespace rvp220H
 			catch (Exception e)
 			{
 				err = e;
+				// An output close error is kept in M too, unless an earlier error is already there.
+				if (M == null)
+				{
+					M = new SFC("300", ShP.YR(e));
+				}
 			}
 		}
 
