@@ -80,9 +80,9 @@ namespace rvp220H
       dbCommand.CommandText = text;
       dbCommand.UpdatedRowSource = System.Data.UpdateRowSource.None;
       parameterTable = new System.Data.DataTable();
-      // This loop bounds i by columns.Length but indexes columnIndexes[i], so columnIndexes needs
-      // at least columns.Length entries. An entry of -1 skips that position in both loops.
-      for (int i = 0; i < columns.Length; i++)
+      // This loop bounds i by columnIndexes.Length, as the first loop does. An entry of -1 skips
+      // that position in both loops.
+      for (int i = 0; i < columnIndexes.Length; i++)
       {
         bool flag = columnIndexes[i] != -1;
         if (flag)
@@ -681,8 +681,8 @@ namespace rvp220H
         return result;
       }
       /// <summary>
-      /// When this.P.duh is false, the result of base.hG is thrown away, and a copy of the
-      /// untranslated expression with collation NOCASE is returned instead.
+      /// When this.P.duh is false, a copy of the result of base.hG with collation NOCASE is
+      /// returned instead.
       /// </summary>
       protected override eQP hG(eQP expression)
       {
@@ -693,7 +693,7 @@ namespace rvp220H
         {
           // The expression is copied before its collation is set, so the caller's expression tree
           // is left unchanged.
-          eQP copy = (eQP)expression.BL();
+          eQP copy = (eQP)converted.BL();
           copy.X = "NOCASE";
           result = copy;
         }
