@@ -624,10 +624,10 @@ namespace rvp220H
                 // other values, including a long 1, become false.
                 result = (value.Equals(1));
             }
-            else if (dataType == 9)
+            else if (value != null && dataType == 9)
             {
                 // Type 9 maps to the UUID entry, which is stored as varchar(36), so values are
-                // passed as text; a null value throws here.
+                // passed as text; a null value is left to the base conversion.
                 result = (value.ToString());
             }
             else
