@@ -259,8 +259,8 @@ internal class Sdo : Svt{
 		.sw(" USING ")
 		.sw(" ").sw(must_be_srcTablebut_other).sw(" AS ").sw(ALIAS_OF_MERGE_SRC)
 		.sw(" ON (").sw(cdt_match_term.A() > 0 ? cdt_match_term : match_term).sw(")")
-		.sw(" WHEN MATCHED THEN")
-		.sw(" UPDATE SET ").sw(update_items)
+		.sw(update_items.A() > 0 ? " WHEN MATCHED THEN" : "")
+		.sw(update_items.A() > 0 ? " UPDATE SET " : "").sw(update_items)
 		.sw(" WHEN NOT MATCHED THEN")
 		.sw(" INSERT (").sw(insert_names).sw(")")
 		.sw(" VALUES (").sw(insert_values).sw(");");
