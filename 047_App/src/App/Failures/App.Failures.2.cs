@@ -102,7 +102,7 @@ internal sealed class GroupByRewriter : QueryRewriterBase {
 				if (joins.GB() > 0) {
 					condition = joins.Gr(0);
 					for (index = 1; index < joins.GB(); index++) {
-						condition = new BinaryExpr((SqlExpression)condition, BinaryOperator.Equal, (SqlExpression)joins.Gr(index));
+						condition = new BinaryExpr((SqlExpression)condition, BinaryOperator.And, (SqlExpression)joins.Gr(index));
 					}
 				}
 				partitions.Add(partition);
