@@ -167,9 +167,9 @@ namespace App.Failures
                     }
                 }
 
-                // When an append touched the sheet's last column, that column is written again
+                // When an append did not touch the sheet's last column, that column is written
                 // with a null value. The update and delete paths never add this entry.
-                bool addLastColumn = includeValues && lastColumnUsed;
+                bool addLastColumn = includeValues && !lastColumnUsed;
                 if (addLastColumn)
                 {
                     string lastCellName = lastColumn.GetName();
@@ -605,6 +605,10 @@ namespace App.Failures
                 XmlBuilder columnTypes = new XmlBuilder();
                 ExpressionList<ColumnExpression> columns = this.Query.GetSelectStatement().GetColumns();
                 ColumnInfo[] tableColumns = QueryHelper.GetTableColumns((IBaseContext)this.Connection, tableName);
+                if (tableColumns == null)
+                {
+                    return;
+                }
                 int length = tableColumns.Length;
                 for (int i = 0; i < length; i++)
                 {
