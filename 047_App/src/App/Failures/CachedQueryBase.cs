@@ -431,8 +431,8 @@ namespace App.Failures
 					}
 					else
 					{
-						string text = current.V();
-						string text2 = current.V();
+						string text = current.s();
+						string text2 = current.CG() ? current.V() : current.s();
 						bool flag3 = false;
 						for (int j = 0; j < procedure.h(); j++)
 						{
