@@ -616,18 +616,17 @@ namespace App.Failures
 					this.context.of("ishidden", StringUtil2.TK(list[i].T));
 					this.context.of("TableType", "TABLE");
 					this.context.By();
-					// The table headers are fetched and emitted inside the sheet loop, right after
-					// each sheet's row.
-					KeyValueMap<string, string> tables = listSheets.GetTableHeaders();
-					CellEnumerator tableEntries = tables.R();
-					while (tableEntries.Zm())
-					{
-						string name = (string)tableEntries.BZ();
-						this.context.of("sheet", name);
-						this.context.of("value", tables.x(name));
-						this.context.of("TableType", "TABLE");
-						this.context.By();
-					}
+				}
+				// The table headers are fetched and emitted once, after all sheets.
+				KeyValueMap<string, string> tables = listSheets.GetTableHeaders();
+				CellEnumerator tableEntries = tables.R();
+				while (tableEntries.Zm())
+				{
+					string name = (string)tableEntries.BZ();
+					this.context.of("sheet", name);
+					this.context.of("value", tables.x(name));
+					this.context.of("TableType", "TABLE");
+					this.context.By();
 				}
 				// Custom names are listed only when requested, and they are emitted after all
 				// sheets.
@@ -1157,6 +1156,12 @@ namespace App.Failures
 		{
 			base.ExtendBoundsOnNumber(value);
 			this.inner.ExtendBoundsOnNumber(value);
+			this.atEnd = false;
+		}
+		public override void ExtendBoundsOnBool(string value)
+		{
+			base.ExtendBoundsOnBool(value);
+			this.inner.ExtendBoundsOnBool(value);
 			this.atEnd = false;
 		}
 		public override void WriteCellA(int row, int column)
