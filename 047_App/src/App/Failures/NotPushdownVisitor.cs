@@ -124,7 +124,7 @@ namespace App.Failures
         /// </summary>
         private static bool ContainsNot(Expr a)
         {
-            if (a == null || !a.jw())
+            if (a == null || !a.jw() && !a.jj())
             {
                 return false;
             }
