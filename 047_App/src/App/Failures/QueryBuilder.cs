@@ -325,7 +325,7 @@ namespace App.Failures
         int  insertAt;
         int  added;
         // Each source is tried in turn against the node at the current position. After a
-        // replacement, later sources see the first inserted column.
+        // replacement, the remaining sources are skipped.
         foreach (Expr  source in sources) {
           expanded = ExpandNode(copyInfo, qualified, infosByName, infos, node, source, offset);
           if (expanded != null && expanded.GetCount() > 0) {
@@ -340,6 +340,7 @@ namespace App.Failures
             added = -1 + expanded.GetCount();
             position += added;
             resultCount += added;
+            break;
           }
         }
         position ++;
