@@ -719,11 +719,13 @@ namespace App.Failures
 						}
 					}
 				}
+				
+				return new RangeReference(firstDeleted ? first : resolvedFirst, lastDeleted ? last : resolvedLast, base.context, allowOpenRange);
 			}
 			
 			
-			// The new node is built from the original sides, so the changes to the corner axes
-			// above do not reach it.
+			// When either side is not a cell reference, the new node is built from the original
+			// sides.
 			result = new RangeReference(GetLeft(), GetRight(), base.context, allowOpenRange);
 
 			return result;
