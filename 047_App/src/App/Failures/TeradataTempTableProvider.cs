@@ -354,8 +354,13 @@ namespace App.Failures
 
 			XmlBuilder sql = new XmlBuilder();
 			// When no key columns exist, the ON clause falls back to matching on all non-key
-			// columns. If every column is a key, the UPDATE SET list stays empty.
-			sql.Bn("MERGE INTO ").Bn(tgtTable).Bn(" AS ").Bn(tgtTableAlias).Bn(" USING ").Bn(" ").Bn(srcTable).Bn(" AS ").Bn(srcTableAlias).Bn(" ON (").Bn((matchSql.L() > 0 ? matchSql : unMatchSql)).Bn(")").Bn(" WHEN MATCHED THEN").Bn(" UPDATE SET ").Bn(upateSql).Bn(" WHEN NOT MATCHED THEN").Bn(" INSERT (").Bn(insertSql).Bn(")").Bn(" VALUES (").Bn(valueSql).Bn(");");
+			// columns. If every column is a key, the WHEN MATCHED clause is left out.
+			sql.Bn("MERGE INTO ").Bn(tgtTable).Bn(" AS ").Bn(tgtTableAlias).Bn(" USING ").Bn(" ").Bn(srcTable).Bn(" AS ").Bn(srcTableAlias).Bn(" ON (").Bn((matchSql.L() > 0 ? matchSql : unMatchSql)).Bn(")");
+			if (upateSql.L() > 0)
+			{
+				sql.Bn(" WHEN MATCHED THEN").Bn(" UPDATE SET ").Bn(upateSql);
+			}
+			sql.Bn(" WHEN NOT MATCHED THEN").Bn(" INSERT (").Bn(insertSql).Bn(")").Bn(" VALUES (").Bn(valueSql).Bn(");");
 			DbCommandRequest stmtExecParams = new DbCommandRequest(NativeCommand.M(sql.ToString()), 1);
 			ISessionContext execContext = null;
 			IQueryResult result = null;
