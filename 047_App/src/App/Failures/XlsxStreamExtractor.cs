@@ -854,19 +854,40 @@ namespace App.Failures
 					}
 					return;
 				case 5:
-					DateTime localDateTime = SheetReader2.SerialDates.ToDateTime(double.Parse((string) paramObject, NumberFormatInfo.InvariantInfo), date1904);
-					object dateValue = DateSerializer.j(localDateTime);
-					SetValue(paramInt2, dateValue);
+					try
+					{
+						DateTime localDateTime = SheetReader2.SerialDates.ToDateTime(double.Parse((string) paramObject, NumberFormatInfo.InvariantInfo), date1904);
+						object dateValue = DateSerializer.j(localDateTime);
+						SetValue(paramInt2, dateValue);
+					}
+					catch (System.Exception localException5)
+					{
+						SetValue(paramInt2, paramObject);
+					}
 					return;
 				case 17:
-					TimeSpan localTimeSpan = SheetReader2.SerialDates.ToTimeSpan(double.Parse((string) paramObject, NumberFormatInfo.InvariantInfo), date1904);
-					object timeValue = TimeSpanSerializer.j(localTimeSpan);
-					SetValue(paramInt2, timeValue);
+					try
+					{
+						TimeSpan localTimeSpan = SheetReader2.SerialDates.ToTimeSpan(double.Parse((string) paramObject, NumberFormatInfo.InvariantInfo), date1904);
+						object timeValue = TimeSpanSerializer.j(localTimeSpan);
+						SetValue(paramInt2, timeValue);
+					}
+					catch (System.Exception localException6)
+					{
+						SetValue(paramInt2, paramObject);
+					}
 					return;
 				case 6:
-					DateTime localDateTime2 = SheetReader2.SerialDates.ToDateTime(double.Parse((string) paramObject, NumberFormatInfo.InvariantInfo), date1904);
-					object dateTimeValue = new DateTimeCell(localDateTime2);
-					SetValue(paramInt2, dateTimeValue);
+					try
+					{
+						DateTime localDateTime2 = SheetReader2.SerialDates.ToDateTime(double.Parse((string) paramObject, NumberFormatInfo.InvariantInfo), date1904);
+						object dateTimeValue = new DateTimeCell(localDateTime2);
+						SetValue(paramInt2, dateTimeValue);
+					}
+					catch (System.Exception localException7)
+					{
+						SetValue(paramInt2, paramObject);
+					}
 					return;
 				case 16:
 					SetValue(paramInt2, paramObject);
