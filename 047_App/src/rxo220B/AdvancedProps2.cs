@@ -46,8 +46,9 @@ namespace rxo220B
           arg.nE("ishidden", pEG.rk(sheetnames[i].t));
           arg.nE("TableType", "TABLE");
           arg.dp();
+        }
 
-          // The extra names are emitted again after each worksheet, so they repeat once per sheet.
+          // The extra names are emitted once, after all worksheets.
           oVC<string, string> extraSheetnames = wb.l();
           Rox _sheetnames = extraSheetnames.e();
 
@@ -60,7 +61,6 @@ namespace rxo220B
             arg.nE("TableType", "TABLE");
             arg.dp();
           }
-        }
 
         if (name_option)
         {
@@ -758,6 +758,13 @@ namespace rxo220B
     {
       base.JJB(o);
       inner.JJB(o);
+      noDataRows = false;
+    }
+
+    public override void JJV(string o)
+    {
+      base.JJV(o);
+      inner.JJV(o);
       noDataRows = false;
     }
 
