@@ -88,9 +88,8 @@ namespace rxo220B {
 			double result = double.NaN;
 			if (values != null && values.Length > 1) {
 				int size = values.Length;
-				// Sample variance divided by n, then square rooted. The int product size*(size-1)
-				// can overflow for very large arrays.
-				result = Math.Sqrt(Math.Max(0, P(values) / (size * (size - 1))));
+				// Sample variance divided by n, then square rooted.
+				result = Math.Sqrt(Math.Max(0, P(values) / ((double)size * (size - 1)) / size));
 			}
 			return result;
 		}
@@ -107,7 +106,7 @@ namespace rxo220B {
 				int n = values.Length;
 				// Divides by n*n, which is the population standard deviation, yet it needs at
 				// least two values.
-				result = Math.Sqrt(Math.Max(0, P(values) / (n * n)));
+				result = Math.Sqrt(Math.Max(0, P(values) / ((double)n * n)));
 			}
 			return result;
 		}
@@ -145,7 +144,7 @@ namespace rxo220B {
 			if (values != null && values.Length > 1) {
 				int size = values.Length;
 				// Clamping to 0 absorbs negative rounding error from the subtraction in P.
-				result = Math.Max(0, P(values) / (size * (size - 1)));
+				result = Math.Max(0, P(values) / ((double)size * (size - 1)));
 			}
 			return result;
 		}
@@ -160,7 +159,7 @@ namespace rxo220B {
 			double result = double.NaN;
 			if (values != null && values.Length > 0) {
 				int size = values.Length;
-				result = Math.Max(0, P(values) / (size * size));
+				result = Math.Max(0, P(values) / ((double)size * size));
 			}
 			return result;
 		}
