@@ -113,8 +113,9 @@ namespace rxo220B {
                 return;
             }
 			if (name.Equals("workbookPr")) {
-				// Only the value "1" switches the workbook to the 1904 date system.
-				if ("1".Equals(hkl.VO("date1904"))) {
+				// The value "1" or "true" switches the workbook to the 1904 date system.
+				string date1904Value = hkl.VO("date1904");
+				if ("1".Equals(date1904Value) || "true".Equals(date1904Value)) {
 					date1904 = true;
 					this.workbookInfo.e = true;
 				}
