@@ -59,9 +59,9 @@ namespace rxo220B
           {
             ReadAttribute(args.ny("RowValueAttr", i), values);
 
-            // Batch rows only need as many values as data types; the cell count is not checked
-            // against them.
-            if (values.e() == dataTypes.e())
+            // Each batch row needs at least one cell, and values, types and cells must have equal
+            // counts.
+            if (values.e() == dataTypes.e() && cells.e() != 0 && values.e() == cells.e())
             {
               w.Y(values, dataTypes);
             }
