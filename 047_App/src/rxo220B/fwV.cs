@@ -902,15 +902,13 @@ namespace rxo220B
                         else if (ch == '>')
                         {
                             // A name followed straight by '>' becomes an attribute with an empty
-                            // value. Its begin-element event is raised only here, after the
-                            // attribute event.
+                            // value. The element was already begun, so only "/>" ends it here.
                             tokenEnd = cursor - 1;
                             EndAttrName();
                             tokenEnd = cursor - 1;
                             EndAttrValue();
                             textStart = cursor;
-                            if (docModel[cursor - 2] == '/') EmitEmptyElement();
-                            else BeginElement(false);
+                            if (docModel[cursor - 2] == '/') EndElement(true);
                             parserState = ID_AFTER_TAG;
                         }
                         else if (ch == '/')
@@ -938,8 +936,7 @@ namespace rxo220B
                                 markPos = cursor;
                                 tokenEnd = cursor - 1;
                                 EndAttrValue();
-                                if (docModel[cursor - 2] == '/') EmitEmptyElement();
-                                else BeginElement(false);
+                                if (docModel[cursor - 2] == '/') EndElement(true);
                                 parserState = ID_AFTER_TAG;
                                 break;
                             default:
@@ -970,8 +967,7 @@ namespace rxo220B
                                 markPos = cursor;
                                 tokenEnd = cursor - 1;
                                 EndAttrValue();
-                                if (docModel[cursor - 2] == '/') EmitEmptyElement();
-                                else BeginElement(false);
+                                if (docModel[cursor - 2] == '/') EndElement(true);
                                 parserState = ID_AFTER_TAG;
                                 break;
                             case '&':
@@ -996,6 +992,12 @@ namespace rxo220B
                         }
                         if (ch == '&')
                         {
+                            if (!tokenHasReplacements)
+                            {
+                                tokenHasReplacements = true;
+                                tokenReplacement.Y(0);
+                            }
+                            tokenEnd = cursor - 1;
                             parserState = ID_ATTR_VALUE_ENTITY;
                             entityStart = cursor;
                         }
@@ -1013,8 +1015,7 @@ namespace rxo220B
                             if (isClose)
                             {
                                 textStart = cursor;
-                                if (selfClosing) EmitEmptyElement();
-                                else BeginElement(false);
+                                if (selfClosing) EndElement(true);
                                 parserState = ID_AFTER_TAG;
                             }
                             else
@@ -1229,7 +1230,7 @@ namespace rxo220B
                         entityEnd = cursor - 1;
                         FlushText(0);
                         replacement = ResolveEntity(ch);
-                        textEnd = cursor;
+                        textEnd = ch == ';' ? cursor : cursor - 1;
                         EmitReplacement(replacement);
                         parserState = ID_INITIAL;
                         // A name not ended by ';' leaves its terminator to be read again as text.
