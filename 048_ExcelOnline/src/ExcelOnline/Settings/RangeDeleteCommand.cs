@@ -85,8 +85,19 @@ namespace ExcelOnline.Settings
 						ids.Add(num);
 					}
 				}
-				// Ids are taken in reverse so deleting a block never shifts rows still waiting to
-				// be deleted; this works when ids are listed in ascending order.
+				// Ids are put in ascending order and then taken in reverse so deleting a block never
+				// shifts rows still waiting to be deleted.
+				int[] sortedIds = new int[ids.n()];
+				for (int k = 0; k < sortedIds.Length; k++)
+				{
+					sortedIds[k] = ids.n(k);
+				}
+				Array.Sort(sortedIds);
+				ids.Clear();
+				foreach (int sortedId in sortedIds)
+				{
+					ids.Add(sortedId);
+				}
 				ids.Reverse();
 				RowList<int> group = new RowList<int>();
 				for (int i = 0; i < ids.n(); i++)
