@@ -13,7 +13,7 @@ namespace ExcelOnline.Settings
         /// </summary>
         internal ColumnIndexMap<IssueKind, IssueList<object>> issuesByKind = new ColumnIndexMap<IssueKind, IssueList<Object>>();
 
-        private PlanStatus state = PlanStatus.C;
+        private PlanStatus state = PlanStatus.c;
 
         ///<summary> 
         ///<para> 
@@ -90,7 +90,7 @@ namespace ExcelOnline.Settings
         ///</param>
         private void Analyze(QueryRequest request) {
             ExpressionWrapper select = request != null ? request.X() : null;
-            // A null request leaves the state at C with no issues recorded.
+            // A null request leaves the state at c with no issues recorded.
             if (request != null && select.o() != null) {
                 QueryNode from = select.o();
                 if (from is IDefinition) {
