@@ -184,9 +184,9 @@ namespace ExcelOnline.Settings
 						this.TranslateCondition(((IBinaryExpression)b).k(), c);
 						this.TranslateCondition(((IBinaryExpression)b).R(), c);
 					}
-					// This runs after the AND split as well, so turning off unsupported operators
-					// rejects every binary expression, AND included.
-					flag = !this.allowUnsupported;
+					// This runs only when the AND split did not apply, so turning off unsupported
+					// operators rejects the binary expressions left unhandled.
+					flag = !flag && !this.allowUnsupported;
 					if (flag)
 					{
 						throw new ConnectorException("500", binary.L().ToString() + "operator is not supported in the WHERE clause");
