@@ -1513,7 +1513,13 @@ namespace QueryEngine
 		}
 		public override int GetHashCode()
 		{
-			int result = base.GetHashCode();
+			int result = 17;
+			unchecked
+			{
+				result = result * 31 + (schema == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(schema));
+				result = result * 31 + (table == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(table));
+				result = result * 31 + (column == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(column));
+			}
 			return result;
 		}
 		
