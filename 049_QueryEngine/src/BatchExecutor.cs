@@ -113,6 +113,8 @@ namespace QueryEngine
 
       if (plan == null)
       {
+        BatchRules.ValidateFilter(query, connection);
+
         plan = GetPlan(query);
 
         if (log != null)
