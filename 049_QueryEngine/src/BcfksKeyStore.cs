@@ -822,9 +822,9 @@ namespace QueryEngine
                 throw new CodecException(280, d);
             }
 
-            if (this.PrivateValue == null)
+            if (this.PublicValue == null)
             {
-                this.PrivateValue = this.Generator.N(this.PublicValue, this.Prime);
+                this.PublicValue = this.Generator.N(this.PrivateValue, this.Prime);
             }
 
             try
@@ -904,13 +904,13 @@ namespace QueryEngine
             int b;
             if (this.PrivateParameters != null)
             {
-                b = ((EdPrivateKey)this.PrivateParameters).GetKeyLength();
+                b = ((EdPrivateKey)this.PrivateParameters).GetKeyLength() * 8;
             }
             else
             {
                 if (this.PublicParameters != null)
                 {
-                    b = ((EdPublicKey)this.PublicParameters).GetKeyLength();
+                    b = ((EdPublicKey)this.PublicParameters).GetKeyLength() * 8;
                 }
                 else
                 {
