@@ -80,38 +80,38 @@ namespace QueryEngine
 
         public void WriteInt16BigEndian(int value)
         {
-            buffer[0] = (byte) (((int) value) & 0xff);
-            buffer[1] = (byte) ((((int) value) >> 8) & 0xff);
+            buffer[1] = (byte) (((int) value) & 0xff);
+            buffer[0] = (byte) ((((int) value) >> 8) & 0xff);
             WriteRaw(buffer, 0, 2);
         }
 
         public void WriteInt24BigEndian(int value)
         {
-            buffer[0] = (byte) (((int) value) & 0xff);
+            buffer[2] = (byte) (((int) value) & 0xff);
             buffer[1] = (byte) ((((int) value) >> 8) & 0xff);
-            buffer[2] = (byte) ((((int) value) >> 16) & 0xff);
+            buffer[0] = (byte) ((((int) value) >> 16) & 0xff);
             WriteRaw(buffer, 0, 3);
         }
 
         public void WriteInt32BigEndian(int value)
         {
-            buffer[0] = (byte) (((int) value) & 0xff);
-            buffer[1] = (byte) ((((int) value) >> 8) & 0xff);
-            buffer[2] = (byte) ((((int) value) >> 16) & 0xff);
-            buffer[3] = (byte) ((((int) value) >> 24) & 0xff);
+            buffer[3] = (byte) (((int) value) & 0xff);
+            buffer[2] = (byte) ((((int) value) >> 8) & 0xff);
+            buffer[1] = (byte) ((((int) value) >> 16) & 0xff);
+            buffer[0] = (byte) ((((int) value) >> 24) & 0xff);
             WriteRaw(buffer, 0, 4);
         }
 
         public void WriteInt64BigEndian(long value)
         {
-            buffer[0] = (byte) (((long) value) & 0xff);
-            buffer[1] = (byte) ((((long) value) >> 8) & 0xff);
-            buffer[2] = (byte) ((((long) value) >> 16) & 0xff);
-            buffer[3] = (byte) ((((long) value) >> 24) & 0xff);
-            buffer[4] = (byte) ((((long) value) >> 32) & 0xff);
-            buffer[5] = (byte) ((((long) value) >> 40) & 0xff);
-            buffer[6] = (byte) ((((long) value) >> 48) & 0xff);
-            buffer[7] = (byte) ((((long) value) >> 56) & 0xff);
+            buffer[7] = (byte) (((long) value) & 0xff);
+            buffer[6] = (byte) ((((long) value) >> 8) & 0xff);
+            buffer[5] = (byte) ((((long) value) >> 16) & 0xff);
+            buffer[4] = (byte) ((((long) value) >> 24) & 0xff);
+            buffer[3] = (byte) ((((long) value) >> 32) & 0xff);
+            buffer[2] = (byte) ((((long) value) >> 40) & 0xff);
+            buffer[1] = (byte) ((((long) value) >> 48) & 0xff);
+            buffer[0] = (byte) ((((long) value) >> 56) & 0xff);
             WriteRaw(buffer, 0, 8);
         }
 
