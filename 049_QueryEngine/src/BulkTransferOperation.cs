@@ -117,9 +117,9 @@ namespace QueryEngine
 		protected internal virtual AlterResult TransferBatch(DbConnection2 source, QueryField table, AlterOptions options)
 		{
 			int writeMode = EffectiveWriteMode();
-			// Truncation is skipped in mode 4 and for a table created in this pass, because such a
-			// table is already empty.
-			if (writeMode != 4 && options.n(1) && State.TableExists && !State.TableCreated)
+			// Truncation is skipped in mode 4, for a table created in this pass and for a table an
+			// earlier batch already truncated, so rows written by earlier batches are kept.
+			if (writeMode != 4 && options.n(1) && State.TableExists && !State.TableCreated && !State.Truncated)
 			{
 				TruncateTable(State, table, options);
 			}
@@ -417,10 +417,18 @@ namespace QueryEngine
 				ColumnDefinition2 definition = TableHelper.ReadColumnInfo(column);
 				definition.fez = true;
 				// Type 16 columns get their length scaled by options.s; for example, 50 with s = 4
-				// gives 200. CompareColumnSize divides by the same factor.
+				// gives 200, while -1 (unbounded) gives int.MaxValue. CompareColumnSize divides by
+				// the same factor.
 				if (columns[i].GetPrecision() == 16)
 				{
-					definition.o = (columns[i].GetMaxLength() * options.s).ToString();
+					if (columns[i].GetMaxLength() == -1)
+					{
+						definition.o = int.MaxValue.ToString();
+					}
+					else
+					{
+						definition.o = (columns[i].GetMaxLength() * options.s).ToString();
+					}
 				}
 				// Unsigned source columns either keep an unsigned type name (when Trace is on) or
 				// move to a promoted type code with no explicit size.
