@@ -182,7 +182,7 @@ namespace QueryEngine
 				// Takes the last quoted string in the buffer, walking back past escaped opening
 				// quotes.
 				int last = this.FindLast(34), first = FindBackward(34, last - 1);
-				while (buffer[first - 1] == 92)
+				while (first != 0 && buffer[first - 1] == 92)
 				{
 					first = FindBackward(34, first - 1);
 				}
