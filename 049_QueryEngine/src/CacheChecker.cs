@@ -123,8 +123,7 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// Reads rows into a map keyed by the key values joined with no separator. Keys that
-        /// collide after joining, such as "1","23" and "12","3", keep only the last row read. If
+        /// Reads rows into a map keyed by the key values, each prefixed with its length. If
         /// there is a sync column, it must be the last selected field.
         /// </summary>
         private SynchronizedTable<string, CacheRecord> QueryRecords(BaseProvider provider, IQueryNode query, string syncColumn, ExpressionBase lowerBound, ExpressionBase upperBound)
@@ -221,7 +220,7 @@ namespace QueryEngine
                         else
                         {
                             record.KeyValues[index] = (string) reader.VD(index, 16);
-                            key += record.KeyValues[index];
+                            key += (record.KeyValues[index] ?? "").Length + ":" + record.KeyValues[index];
                         }
                     }
 
