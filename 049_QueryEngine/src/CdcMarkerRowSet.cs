@@ -20,11 +20,11 @@ namespace QueryEngine
 		/// </summary>
 		public string FindFirstRegularName()
 		{
-			if (columns == null)
-			{
-				columns = inner.GetColumns();
-			}
 			ColumnMetadata[] current = columns;
+			if (current == null)
+			{
+				current = inner.GetColumns();
+			}
 			for (int i = 0; i < current.Length; i++)
 			{
 				if (current[i].IsHidden())
