@@ -93,6 +93,11 @@ namespace QueryEngine
                 if (handle != null) handle.Release();
              }
 
+            // No cached entry means the help procedure returned no row: capture is not enabled.
+            if (!cdcInfoCache.ContainsKey(key))
+            {
+                throw new SinkException("SQLServerCDC", "The CDC feature is disabled");
+            }
             return (ProviderOptions)cdcInfoCache.Get(key);
         }
         // get Data Records
