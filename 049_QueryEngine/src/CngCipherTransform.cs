@@ -796,6 +796,17 @@ internal sealed class CngCipherTransform
 
                 case PaddingMode.PKCS7:
                     padLength = buffer[offset + count - 1];
+                    if (padLength == 0 || padLength > 16 || padLength > count)
+                    {
+                        throw new CodecException( 1002 , "Invalid padding. This may be an indication that the key is incorrect.");
+                    }
+                    for (int i = 1; i <= padLength; i++)
+                    {
+                        if (buffer[offset + count - i] != padLength)
+                        {
+                            throw new CodecException( 1002 , "Invalid padding. This may be an indication that the key is incorrect.");
+                        }
+                    }
                     break;
 
                 case PaddingMode.Zeros:
