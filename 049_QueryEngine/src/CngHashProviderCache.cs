@@ -66,9 +66,9 @@ namespace QueryEngine
         {
             if (sha1Provider == IntPtr.Zero)
             {
-                // Every provider is opened in HMAC mode, so these handles serve both plain hashing
-                // and HMAC.
-                OpenProvider(BCryptNative.Sha1Algorithm, true, out sha1Provider);
+                // Every provider is opened in plain hashing mode, so these handles compute unkeyed
+                // digests.
+                OpenProvider(BCryptNative.Sha1Algorithm, false, out sha1Provider);
             }
             provider = sha1Provider;
         }
@@ -76,7 +76,7 @@ namespace QueryEngine
         {
             if (sha256Provider == IntPtr.Zero)
             {
-                OpenProvider(BCryptNative.Sha256Algorithm, true, out sha256Provider);
+                OpenProvider(BCryptNative.Sha256Algorithm, false, out sha256Provider);
             }
             provider = sha256Provider;
         }
@@ -84,7 +84,7 @@ namespace QueryEngine
         {
             if (sha384Provider == IntPtr.Zero)
             {
-                OpenProvider(BCryptNative.Sha384Algorithm, true, out sha384Provider);
+                OpenProvider(BCryptNative.Sha384Algorithm, false, out sha384Provider);
             }
             provider = sha384Provider;
         }
@@ -92,7 +92,7 @@ namespace QueryEngine
         {
             if (sha512Provider == IntPtr.Zero)
             {
-                OpenProvider(BCryptNative.Sha512Algorithm, true, out sha512Provider);
+                OpenProvider(BCryptNative.Sha512Algorithm, false, out sha512Provider);
             }
             provider = sha512Provider;
         }
