@@ -411,6 +411,7 @@ namespace QueryEngine
 			clone.collationName = this.collationName;
 			clone.sortOrder = this.sortOrder;
 			clone.bindMode = this.bindMode;
+			clone.optionalScale = this.optionalScale;
 			return clone;
 		}
 			
