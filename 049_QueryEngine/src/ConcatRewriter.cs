@@ -19,7 +19,7 @@ namespace QueryEngine
 		{
 			global::BinaryExpression binary = null;
 
-			if (expression is SchemaNode)
+			if (expression is SchemaNode && ((SchemaNode) expression).GetTarget() is global::BinaryExpression)
 			{
 				binary = (global::BinaryExpression) ((SchemaNode) expression).GetTarget();
 			}
