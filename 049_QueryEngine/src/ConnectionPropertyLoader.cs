@@ -159,9 +159,10 @@ internal sealed class ConnectionPropertyLoader
       {
         reader.f(groupPath);
         string category = "";
-        // The member count is re-read each pass, and it changes after moving into "properties", so
-        // keys after that one are read from the wrong node.
-        for (int index = 0; index < reader.R(); ++index)
+        // The member count is read once, and the group node is restored after "properties", so
+        // keys after that one are read from the group.
+        int memberCount = reader.R();
+        for (int index = 0; index < memberCount; ++index)
         {
           string key = this.Unquote(reader.n(index));
           if (string.Equals("name", key, System.StringComparison.OrdinalIgnoreCase))
@@ -184,6 +185,7 @@ internal sealed class ConnectionPropertyLoader
                 this.ParseProperty(reader, category, 0, false, ref sortIndex, null, null);
               }
             }
+            reader.f(groupPath);
           }
         }
       }
