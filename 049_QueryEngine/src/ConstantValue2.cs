@@ -62,6 +62,6 @@ namespace QueryEngine
 
         public static ConstantValue2 ZeroInt = new ConstantValue2((object)0, "0", 11, false);
 
-        public static ConstantValue2 ZeroLong = new ConstantValue2((object)0, "0", 12, false);
+        public static ConstantValue2 ZeroLong = new ConstantValue2((object)0L, "0", 12, false);
     }
 }
