@@ -698,8 +698,8 @@ namespace QueryEngine
 					columnDescParams = connection.Kj(query.B());
 					TextBuilder deleteByKeys = new TextBuilder();
 					// If catalog_log is null at this point, because the reader was an
-					// ExtendedRowSource with no error, this dereference throws.
-					if (catalog_log.CountItems() > 0)
+					// ExtendedRowSource with no error, no keys are read.
+					if (catalog_log != null && catalog_log.CountItems() > 0)
 					{
 						string deleteBy = catalog_log.GetAt(0).eo("DELETEBY");
 						if (!StringUtil.yv(deleteBy))
