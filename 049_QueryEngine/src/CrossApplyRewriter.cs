@@ -68,11 +68,10 @@ namespace QueryEngine {
                 int[] outerColumns = new int[1];
                 SessionContext newStatementCache = TableFunctionHelper.CreateSimplifiedBlock( statementCache.Ke(), outerColumns );
                 CrossApplyRewriter.ColumnBinding[] bindings = this.BuildBindings( originalQuery, newStatementCache );
-                // The session of the caller's handle is replaced with the simplified query before
-                // the base cursor opens; the original text was already read at the top of the
-                // method.
-                statementCache.Ke().SetSession( newStatementCache.GetSession() );
-                DbConnection2 baseProcessor = base.OpenCursor( statementCache, parameters, delta );
+                // The base cursor opens on a separate handle for the simplified query; the
+                // caller's handle keeps the original text read at the top of the method.
+                ConnectionHandle handle = this.Pj( newStatementCache );
+                DbConnection2 baseProcessor = base.OpenCursor( handle, parameters, delta );
 
                 // Once the base cursor is open, any failure while building the apply nodes must
                 // dispose it before rethrowing, or it would stay open.
