@@ -146,7 +146,7 @@ namespace QueryEngine
                 {
                     this.jsonRequest.C(response, "/json/error/errors");
                 }
-                else if (!StringUtil.Qn(context.Qz("isbyid"), "true"))
+                else if (StringUtil.Qn(context.Qz("isbyid"), "true"))
                 {
                     this.jsonRequest.g(response, this.BuildElementMap(context, context.Qz("xpathbyid")), context.Qz("xpathbyid"), true);
                 }
