@@ -196,15 +196,15 @@ namespace QueryEngine
                         }
                         else
                         {
-                            // The sync columns are matched against the write position i, not the
-                            // record index.
+                            // The sync columns are matched against the record index, not the
+                            // write position i.
                             if (writeProperty.f)
                             {
-                                if (i == syn_active)
+                                if (inRRecColumnsIdxs[correspondence[i]] == syn_active)
                                 {
                                     value = (writeProperty.e && writeProperty.fjx) ? wRecords.VD(inRRecColumnsIdxs[correspondence[i]], rRecordColumn.GetPrecision()) : true;
                                 }
-                                else if (i == syn_start)
+                                else if (inRRecColumnsIdxs[correspondence[i]] == syn_start)
                                 {
                                     if (writeProperty.e)
                                     {
@@ -215,7 +215,7 @@ namespace QueryEngine
                                         value = wRecords.VD(syn_syn, rRecordColumn.GetPrecision());
                                     }
                                 }
-                                else if (i == syn_end)
+                                else if (inRRecColumnsIdxs[correspondence[i]] == syn_end)
                                 {
                                     // SET endTime will be ignored
                                     value = null;
@@ -302,7 +302,7 @@ namespace QueryEngine
                             {
                                 ColumnMetadata readColumn = readColumns[correspondence[i]];
                                 byte[] binValue = (byte[])value;
-                                if (binValue.Length > readColumn.GetMaxLength())
+                                if (readColumn.GetMaxLength() != -1 && binValue.Length > readColumn.GetMaxLength())
                                 {
                                     if (Log != null)
                                     {
