@@ -194,5 +194,9 @@ namespace QueryEngine {
         output.b(formatted);
       }
     }
+
+    public override void LogListDetail(int level, string prefix, string message, string[] args, string tag, string category) {
+      LogList(level, prefix, message, args);
+    }
   }
 }
