@@ -372,9 +372,9 @@ namespace QueryEngine
 					precision = this.MaxPrecision;
 				}
 				// Scale is capped by the same MaxPrecision used for precision. With MaxPrecision
-				// 28, a reported scale of 30 becomes 28. When MaxPrecision is -1 the condition
-				// "scale > -1" holds for any non-negative scale, so the scale becomes -1.
-				if (scale > this.GetPrecisionLimit(dataType))
+				// 28, a reported scale of 30 becomes 28. When MaxPrecision is -1 the scale is
+				// left uncapped.
+				if (this.MaxPrecision != -1 && scale > this.GetPrecisionLimit(dataType))
 				{
 					scale = this.GetPrecisionLimit(dataType);
 				}
@@ -921,9 +921,9 @@ namespace QueryEngine
 				{
 					precision = this.MaxPrecision;
 				}
-				// The same scale cap as the strict resolver. A MaxPrecision of -1 makes every
-				// non-negative scale collapse to -1.
-				if (scale > this.GetPrecisionLimit(dataType))
+				// The same scale cap as the strict resolver. A MaxPrecision of -1 leaves the
+				// scale uncapped.
+				if (this.MaxPrecision != -1 && scale > this.GetPrecisionLimit(dataType))
 				{
 					scale = this.GetPrecisionLimit(dataType);
 				}
@@ -978,6 +978,28 @@ namespace QueryEngine
 				else
 				{
 					result = new ColumnMapping(dataType, columnSize, precision, 0);
+				}
+				break;
+			case 9:
+				if (this.ignoreUuid)
+				{
+					result = new ColumnMapping(16, 32, 0, 0);
+				}
+				else
+				{
+					if (columnSize == -1)
+					{
+						columnSize = this.GetDefaultColumnSize(dataType);
+					}
+					if (precision == -1)
+					{
+						precision = this.GetDefaultPrecision(dataType);
+					}
+					if (scale == -1)
+					{
+						scale = this.GetDefaultScale(dataType);
+					}
+					result = new ColumnMapping(dataType, columnSize, precision, scale);
 				}
 				break;
 			case 10:
