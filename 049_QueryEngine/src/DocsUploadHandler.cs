@@ -23,7 +23,7 @@ namespace QueryEngine {
                 if (folderId.Contains("/")) {
                     // Only the part after the last slash is kept, so a full folder path or link
                     // can be passed in place of a bare id.
-                    folderId = StringUtil2.Substring(folderId, folderId.LastIndexOf("/"));
+                    folderId = StringUtil2.Substring(folderId, folderId.LastIndexOf("/") + 1);
                 }
                 url = url + "/" + folderId + "/contents";
             } else if (!StringUtil.IsNullOrEmpty(folderName)) {
