@@ -37,7 +37,7 @@ namespace QueryEngine
                 length = this.ReadProfileString(section, key, defaultValue, out value, fileName, bufferSize);
                 // A result within two characters of the buffer size is taken as possibly cut
                 // short, so the read is repeated with a doubled buffer.
-                if ((bufferSize - length) <= 2)
+                if ((bufferSize - length) > 2)
                 {
                     break;
                 }
