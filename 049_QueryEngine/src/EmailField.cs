@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Security;
 using System.Windows.Forms;
 
 namespace QueryEngine
@@ -36,9 +37,9 @@ namespace QueryEngine
 				return string.Concat(new[]
 				{
 					"<gd:email label='",
-					type.GetName(),
+					SecurityElement.Escape(type.GetName()),
 					"' address='",
-					address,
+					SecurityElement.Escape(address),
 					"' ",
 					primary ? "primary='true'" : "",
 					"/>"
@@ -49,7 +50,7 @@ namespace QueryEngine
 				"<gd:email rel='",
 				type.GetFullName(),
 				"' address='",
-				address,
+				SecurityElement.Escape(address),
 				"' ",
 				primary ? "primary='true'" : "",
 				"/>"
