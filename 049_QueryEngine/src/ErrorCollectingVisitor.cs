@@ -46,9 +46,9 @@ internal sealed class ErrorCollectingVisitor : IVisitor
 		}
         // Recurses into each join target in turn, so nested and parent fields down the whole chain
         // are visited too.
-        for (QueryField current = b; current.HasTableRef(); current = current.GetTableRef().GetTarget())
+        if (b.HasTableRef())
         {
-            VisitRequest(current.GetTableRef().GetTarget());
+            VisitRequest(b.GetTableRef().GetTarget());
         }
     }
 
@@ -109,14 +109,15 @@ internal sealed class ErrorCollectingVisitor : IVisitor
                     matches = leaf.GetLeft() is SubqueryClause;
                     if (matches)
                     {
-                        // Failures in subqueries on either side of a leaf expression are dropped
-                        // and not recorded.
+                        // Failures in subqueries on either side of a leaf expression are recorded
+                        // in the shared list.
                         try
                         {
                             visitor.Visit(((SubqueryClause)leaf.GetLeft()).GetInnerExpression(), context);
                         }
-                        catch (System.Exception)
+                        catch (System.Exception error)
                         {
+                            this.errors.Add(error);
                         }
                     }
                     matches = leaf.GetRight() is SubqueryClause;
@@ -126,8 +127,9 @@ internal sealed class ErrorCollectingVisitor : IVisitor
                         {
                             visitor.Visit(((SubqueryClause)leaf.GetRight()).GetInnerExpression(), context);
                         }
-                        catch (System.Exception)
+                        catch (System.Exception error)
                         {
+                            this.errors.Add(error);
                         }
                     }
                 }
