@@ -188,11 +188,11 @@ namespace QueryEngine
 						}
 						else if (simplifiedLeft != null)
 						{
-							result = simplifiedLeft;
+							result = null;
 						}
 						else if (simplifiedRight != null)
 						{
-							result = simplifiedRight;
+							result = null;
 						}
 						else
 						{
