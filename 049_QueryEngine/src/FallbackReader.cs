@@ -54,7 +54,7 @@ namespace QueryEngine
 			// Null or empty pages are skipped while HasMorePages can still switch sessions. The
 			// last page is returned even if it is empty.
 			while( (page == null || page.CountItems() == 0) && this.HasMorePages())		// Data conditioning may result in empty set.
-				page = this.current.NextPage();
+				page = this.NextPage();
 
 			return page;
 		}	
