@@ -36,11 +36,11 @@ namespace QueryEngine
 			return C;
 		}
 		/// <summary>
-		/// This calls Stop on the inner provider and then always throws, whether or not C is set.
+		/// This returns the inner provider's count, and throws when C is not set.
 		/// </summary>
 		public int GetCount() {
 			if (C != null) {
-				C.Stop();
+				return C.GetCount();
 			}
 			throw new SinkException("", ErrorFactory.R("Feature is not supported.", new object[0]));
 		}
