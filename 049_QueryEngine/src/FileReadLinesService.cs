@@ -45,7 +45,7 @@ namespace QueryEngine
                 fileName = fileSvc.GetFileName(file);
                 f = (IByteStream) fileSvc.OpenRead(file, "r", false);
                 lineNumber = 1;
-                reader = Helpers.CreateReader(f, context.GetAttribute("encoding").ToUpper());
+                reader = Helpers.CreateReader(f, StringUtil.IfEmpty(context.GetAttribute("encoding"), "UTF-8").ToUpper());
                 if ((StringUtil.AreEqual("\n", separator) || StringUtil.AreEqual("\r", separator) || StringUtil.AreEqual("\r\n", separator)))
                     while ((eachLine = reader.ReadLine()) != null)
                         FileReadLinesService.PushLine(context, eachLine, lineNumber++, fileName);
