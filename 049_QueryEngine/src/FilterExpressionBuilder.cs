@@ -628,6 +628,7 @@ namespace QueryEngine {
             {
                 Record constantSide = null;
                 Record columnSide = null;
+                AtomKind rangeKind = operatorKind;
                 if ((J() is Record) && (i() is Record))
                 {
                     Record left = (Record) J();
@@ -643,15 +644,16 @@ namespace QueryEngine {
                         {
                             columnSide = right;
                             constantSide = left;
+                            rangeKind = MirrorOperator(operatorKind);
                         }
                     }
                 }
 
                 if (constantSide != null)
                 {
-                    // The operator is kept as written even when the constant is on the left, so a
-                    // reversed operand order is not mirrored.
-                    Atom atom = new Atom(new SortKey(constantSide, comparer.es()), operatorKind, MergeMode.EXACT);
+                    // When the constant is on the left, the ordering operator is mirrored so the
+                    // range applies to the column side.
+                    Atom atom = new Atom(new SortKey(constantSide, comparer.es()), rangeKind, MergeMode.EXACT);
                     Conjunction conjunction = new Conjunction();
                     conjunction.Add(atom);
                     // The range is keyed on the remapped column when a mapping exists.
@@ -665,6 +667,19 @@ namespace QueryEngine {
 
                 return null;
             }
+        }
+
+        private static AtomKind MirrorOperator(AtomKind kind)
+        {
+            if (kind == AtomKind.GT)
+                return AtomKind.LT;
+            if (kind == AtomKind.GTE)
+                return AtomKind.LTE;
+            if (kind == AtomKind.LT)
+                return AtomKind.GT;
+            if (kind == AtomKind.LTE)
+                return AtomKind.GTE;
+            return kind;
         }
 
         protected override IValue CompareOperands(IValue left, IValue right)
