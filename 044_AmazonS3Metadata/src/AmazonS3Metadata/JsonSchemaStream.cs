@@ -211,6 +211,7 @@ namespace AmazonS3Metadata
 						if (!w)
 						{
 							dependentRequired.dC(d, arrayValues);
+							arrayValues = null;
 						}
 					}
 				}
@@ -433,6 +434,7 @@ namespace AmazonS3Metadata
 						// A "type" whose value is empty takes the collected array, so "type":
 						// ["string","null"] keeps both entries.
 						currentNode.S = arrayValues != null && arrayValues.S() > 0 ? arrayValues : null;
+						arrayValues = null;
 					}
 					else
 					{
@@ -511,6 +513,7 @@ namespace AmazonS3Metadata
 						if (t)
 						{
 							wrapperStack.e().Node.S = arrayValues != null && arrayValues.S() > 0 ? arrayValues : null;
+							arrayValues = null;
 						}
 						else
 						{
