@@ -178,6 +178,7 @@ namespace QueryEngine
 				else if (NodePath.EndsWith(CurrentKeyword + "/" + name))
 				{
 					DependentValues.Swap(name, ArrayValues);
+					ArrayValues = null;
 				}
 			}
 			else if (KeywordKind == KindSchemaRoot)
@@ -312,6 +313,7 @@ namespace QueryEngine
 						// An empty value means "type" was given as an array, so the collected
 						// array values become the tags.
 						CurrentNode.Tags = ArrayValues != null && ArrayValues.k() > 0 ? ArrayValues : null;
+						ArrayValues = null;
 					}
 					else
 					{
@@ -356,6 +358,7 @@ namespace QueryEngine
 					if (StringUtil.yv(CurrentValue))
 					{
 						FrameStack.a().Node.Tags = ArrayValues != null && ArrayValues.k() > 0 ? ArrayValues : null;
+						ArrayValues = null;
 					}
 					else
 					{
