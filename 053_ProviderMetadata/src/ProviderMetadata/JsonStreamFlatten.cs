@@ -223,9 +223,10 @@ namespace ProviderMetadata
 				}
 				else if (CurrentPathText.EndsWith(CurrentLevel + "/" + characters))
 				{//store the value list of this key
-					// Stores the array gathered for this key; ArrayValues is not cleared here, so
-					// the next key adds to the same list unless something else clears it.
+					// Stores the array gathered for this key; ArrayValues is then cleared, so
+					// the next key starts its own list.
 					References.Put(characters, ArrayValues);
+					ArrayValues = null;
 				}
 			}
 			else
@@ -366,6 +367,7 @@ namespace ProviderMetadata
 						// the type list; a single string is added to Types, which must already
 						// exist.
 						CurrentNode.Types = (ArrayValues != null && ArrayValues.Size() > 0) ? ArrayValues : null;
+						ArrayValues = null;
 					}
 					else {
 						CurrentNode.Types.Add(CurrentValue);
@@ -409,6 +411,7 @@ namespace ProviderMetadata
 					if (StringHelper.IsNullOrEmpty(CurrentValue))
 					{
 						LevelStack.Peek().Node.Types = (ArrayValues != null && ArrayValues.Size() > 0) ? ArrayValues : null;
+						ArrayValues = null;
 					}
 					else {
 						LevelStack.Peek().Node.Types.Add(CurrentValue);
