@@ -103,7 +103,7 @@ namespace AmazonS3Metadata {
 					isUnknown = false;
 				} else {
 					isTime = false;
-					if (isInteger || isLong || isDouble || isBoolean || isCurrency) {
+					if (isInteger || isLong || isDouble || isBoolean || isCurrency || isDecimal) {
 						for (int index = 0; index < text.Length; index++) {
 							char ch = text[index];
 							if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z')) {
@@ -136,7 +136,7 @@ namespace AmazonS3Metadata {
 								}
 							} else {
 								isBoolean = false;
-								if (isCurrency || isInteger || isLong || isDouble) {
+								if (isCurrency || isInteger || isLong || isDouble || isDecimal) {
 									if (ch < '0' || ch > '9') {
 										if (ch == decimalSeparator) {
 											isInteger = false;
