@@ -131,7 +131,7 @@ namespace QueryEngine {
 					isUnknown = false;
 				} else {
 					isTime = false;
-					flag = isInteger || this.isLong || isDouble || isBoolean || isCurrency;
+					flag = isInteger || this.isLong || isDouble || isBoolean || isCurrency || isDecimal;
 					if (flag) {
 						// One pass over the characters clears candidates; letters stop the scan
 						// except a single exponent marker after digits.
@@ -176,7 +176,7 @@ namespace QueryEngine {
 								}
 							} else {
 								isBoolean = false;
-								flag = isCurrency || isInteger || this.isLong || isDouble;
+								flag = isCurrency || isInteger || this.isLong || isDouble || isDecimal;
 								if (flag) {
 									flag = c>='0' && c<='9';
 									if (!flag) {
