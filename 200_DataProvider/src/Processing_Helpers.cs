@@ -121,7 +121,7 @@ namespace DataProvider
 				bool hasExponentDigits = false;
 				int spaceCount = 0;
 				int digitCount = 0;
-				if (this.isInteger || this.isLong || this.isDouble || this.isBoolean || this.isCurrency)
+				if (this.isInteger || this.isLong || this.isDouble || this.isBoolean || this.isCurrency || this.isDecimal)
 				{
 					for (int index = 0; index < value.Length; index++)
 					{
@@ -176,7 +176,7 @@ namespace DataProvider
 						else
 						{
 							this.isBoolean = false;
-							if ((this.isCurrency || this.isInteger || this.isLong || this.isDouble))
+							if ((this.isCurrency || this.isInteger || this.isLong || this.isDouble || this.isDecimal))
 							{
 								if (!(ch >= '0' && ch <= '9'))
 								{
