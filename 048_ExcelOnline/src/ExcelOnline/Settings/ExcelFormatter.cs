@@ -390,7 +390,7 @@ namespace ExcelOnline.Settings
                 if (ExcelFormatter.TryParseCurrencyPattern(formatCode, style, decimals))
                 {
                     number = ExcelFormatter.RoundTo(number, decimals[0]);
-                    formatted = string.Format("{0:N}", number);
+                    formatted = string.Format("{0:N" + decimals[0] + "}", number);
                     // Style 1 is the accounting form, in which negatives appear as "($1,234.00)".
                     // Style 0 writes "-$1,234.00".
                     if (style[0] == 1)
@@ -407,7 +407,7 @@ namespace ExcelOnline.Settings
                     {
                         return positive ? (formatted + " ¥") : (formatted + "- ¥");
                     }
-                    return formatted + "- ¥";
+                    return positive ? (formatted + " ¥") : (formatted + "- ¥");
                 }
                 else
                 {
@@ -560,7 +560,7 @@ namespace ExcelOnline.Settings
             }
             // Fractions are built from the unsigned text value. The whole part is written first
             // and then, where the fractional part is nonzero, the closest numerator/denominator
-            // pair is appended. Example: 2.75 with "# ?/?" gives "23/4".
+            // pair is appended after a space. Example: 2.75 with "# ?/?" gives "2 3/4".
             if (formatType.Equals(ExcelFormatter.FormatTypeNames.FractionType))
             {
                 int[] denominator = new int[1];
@@ -595,7 +595,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -617,7 +617,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -639,7 +639,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -664,7 +664,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -686,7 +686,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -708,7 +708,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -730,7 +730,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -752,7 +752,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -774,7 +774,7 @@ namespace ExcelOnline.Settings
                         }
                         return string.Concat(new object[]
                         {
-                            formatted,
+                            (wholePart > 0) ? (formatted + " ") : formatted,
                             numerator[0],
                             "/",
                             denominator[0]
@@ -1272,7 +1272,7 @@ namespace ExcelOnline.Settings
                     " ",
                     day,
                     ", ",
-                    shortYear
+                    year
                 });
             }
             if (formatCode.Equals("[$-409]mmmmm;@"))
