@@ -799,7 +799,7 @@ namespace rxo220u
             if (j(format, style, digits))
             {
                number = l(number, digits[0]);
-               result = string.Format("{0:N}", number);
+               result = string.Format("{0:N" + digits[0] + "}", number);
                if (style[0] == 1)
                   return positive ? "$" + result : "($" + result + ")";
                return positive ? "$" + result : "-$" + result;
@@ -811,7 +811,7 @@ namespace rxo220u
                result = string.Format("{0:N}", number);
                if (format.Equals("#,##0_-\\ &quot;\\&quot;;#,##0\\-\\ &quot;\\&quot;"))
                   return positive ? result + " ¥" : result + "- ¥";
-               return result + "- ¥";
+               return positive ? result + " ¥" : result + "- ¥";
             }
 
             // Any currency code not matched above is rounded to two decimals. If it still matches
