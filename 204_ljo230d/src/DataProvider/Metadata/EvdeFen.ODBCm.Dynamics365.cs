@@ -359,34 +359,35 @@ internal sealed class DateLiteralResolver {
 		// Only the value "All" fills the list. Any other non-empty value leaves Literals null, and
 		// it is checked again on every call.
 		if (KeywordValidator.Mh("All", setting)) {
-		Literals = new ConditionList<DateLiteral>();
-		Literals.Add(new YesterdayLiteral(context));
-		Literals.Add(new TodayLiteral(context));
-		Literals.Add(new TomorrowLiteral(context));
-		Literals.Add(new LastWeekLiteral(context));
-		Literals.Add(new ThisWeekLiteral(context));
-		Literals.Add(new NextWeekLiteral(context));
-		Literals.Add(new LastMonthLiteral(context));
-		Literals.Add(new ThisMonthLiteral(context));
-		Literals.Add(new NextMonthLiteral(context));
-		Literals.Add(new LastQuarterLiteral(context));
-		Literals.Add(new ThisQuarterLiteral(context));
-		Literals.Add(new NextQuarterLiteral(context));
-		Literals.Add(new LastYearLiteral(context));
-		Literals.Add(new ThisYearLiteral(context));
-		Literals.Add(new NextYearLiteral(context));
-		Literals.Add(new Last90DaysLiteral(context));
-		Literals.Add(new Next90DaysLiteral(context));
-		Literals.Add(new LastNDaysLiteral(context));
-		Literals.Add(new NextNDaysLiteral(context));
-		Literals.Add(new LastNWeeksLiteral(context));
-		Literals.Add(new NextNWeeksLiteral(context));
-		Literals.Add(new LastNMonthsLiteral(context));
-		Literals.Add(new NextNMonthsLiteral(context));
-		Literals.Add(new LastNQuartersLiteral(context));
-		Literals.Add(new NextNQuartersLiteral(context));
-		Literals.Add(new LastNYearsLiteral(context));
-		Literals.Add (new NextNYearsLiteral(context));
+		ConditionList<DateLiteral> literals = new ConditionList<DateLiteral>();
+		literals.Add(new YesterdayLiteral(context));
+		literals.Add(new TodayLiteral(context));
+		literals.Add(new TomorrowLiteral(context));
+		literals.Add(new LastWeekLiteral(context));
+		literals.Add(new ThisWeekLiteral(context));
+		literals.Add(new NextWeekLiteral(context));
+		literals.Add(new LastMonthLiteral(context));
+		literals.Add(new ThisMonthLiteral(context));
+		literals.Add(new NextMonthLiteral(context));
+		literals.Add(new LastQuarterLiteral(context));
+		literals.Add(new ThisQuarterLiteral(context));
+		literals.Add(new NextQuarterLiteral(context));
+		literals.Add(new LastYearLiteral(context));
+		literals.Add(new ThisYearLiteral(context));
+		literals.Add(new NextYearLiteral(context));
+		literals.Add(new Last90DaysLiteral(context));
+		literals.Add(new Next90DaysLiteral(context));
+		literals.Add(new LastNDaysLiteral(context));
+		literals.Add(new NextNDaysLiteral(context));
+		literals.Add(new LastNWeeksLiteral(context));
+		literals.Add(new NextNWeeksLiteral(context));
+		literals.Add(new LastNMonthsLiteral(context));
+		literals.Add(new NextNMonthsLiteral(context));
+		literals.Add(new LastNQuartersLiteral(context));
+		literals.Add(new NextNQuartersLiteral(context));
+		literals.Add(new LastNYearsLiteral(context));
+		literals.Add (new NextNYearsLiteral(context));
+		System.Threading.Volatile.Write(ref Literals, literals);
 		}
 		}
 	}
