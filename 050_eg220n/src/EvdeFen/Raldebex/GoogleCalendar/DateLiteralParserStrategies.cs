@@ -43,34 +43,35 @@ namespace EvdeFen.Raldebex.GoogleCalendar {
       lock(lockObject) {
         if(modifiers == null) {
           if(StringUtility.Equals("All", CONFIG)) {
-            modifiers = new List<DateLiteralModifier>();
-            modifiers.Add(new YesterdayModifier(connection));
-            modifiers.Add(new TodayModifier(connection));
-            modifiers.Add(new TomorrowModifier(connection));
-            modifiers.Add(new LastWeekModifier(connection));
-            modifiers.Add(new ThisWeekModifier(connection));
-            modifiers.Add(new NextWeekModifier(connection));
-            modifiers.Add(new LastMonthModifier(connection));
-            modifiers.Add(new ThisMonthModifier(connection));
-            modifiers.Add(new NextMonthModifier(connection));
-            modifiers.Add(new LastQuarterModifier(connection));
-            modifiers.Add(new ThisQuarterModifier(connection));
-            modifiers.Add(new NextQuarterModifier(connection));
-            modifiers.Add(new LastYearModifier(connection));
-            modifiers.Add(new ThisYearModifier(connection));
-            modifiers.Add(new NextYearModifier(connection));
-            modifiers.Add(new Last90DaysModifier(connection));
-            modifiers.Add(new Next90DaysModifier(connection));
-            modifiers.Add(new LastNDaysModifier(connection));
-            modifiers.Add(new NextNDaysModifier(connection));
-            modifiers.Add(new LastNWeeksModifier(connection));
-            modifiers.Add(new NextNWeeksModifier(connection));
-            modifiers.Add(new LastNMonthsModifier(connection));
-            modifiers.Add(new NextNMonthsModifier(connection));
-            modifiers.Add(new LastNQuartersModifier(connection));
-            modifiers.Add(new NextNQuartersModifier(connection));
-            modifiers.Add(new LastNYearsModifier(connection));
-            modifiers.Add(new NextNYearsModifier(connection));
+            List<DateLiteralModifier> list = new List<DateLiteralModifier>();
+            list.Add(new YesterdayModifier(connection));
+            list.Add(new TodayModifier(connection));
+            list.Add(new TomorrowModifier(connection));
+            list.Add(new LastWeekModifier(connection));
+            list.Add(new ThisWeekModifier(connection));
+            list.Add(new NextWeekModifier(connection));
+            list.Add(new LastMonthModifier(connection));
+            list.Add(new ThisMonthModifier(connection));
+            list.Add(new NextMonthModifier(connection));
+            list.Add(new LastQuarterModifier(connection));
+            list.Add(new ThisQuarterModifier(connection));
+            list.Add(new NextQuarterModifier(connection));
+            list.Add(new LastYearModifier(connection));
+            list.Add(new ThisYearModifier(connection));
+            list.Add(new NextYearModifier(connection));
+            list.Add(new Last90DaysModifier(connection));
+            list.Add(new Next90DaysModifier(connection));
+            list.Add(new LastNDaysModifier(connection));
+            list.Add(new NextNDaysModifier(connection));
+            list.Add(new LastNWeeksModifier(connection));
+            list.Add(new NextNWeeksModifier(connection));
+            list.Add(new LastNMonthsModifier(connection));
+            list.Add(new NextNMonthsModifier(connection));
+            list.Add(new LastNQuartersModifier(connection));
+            list.Add(new NextNQuartersModifier(connection));
+            list.Add(new LastNYearsModifier(connection));
+            list.Add(new NextNYearsModifier(connection));
+            System.Threading.Volatile.Write(ref modifiers, list);
           }
         }
       }
