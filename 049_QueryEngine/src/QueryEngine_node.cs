@@ -264,34 +264,35 @@ namespace QueryEngine {
 					// Any setting other than "All" also leaves Ranges null, so no keyword is
 					// matched.
 					if (StringUtil.Qn("All", setting)) {
-						Ranges = new TypedList<DateRange>();
-						Ranges.Add(new YesterdayRange(context));
-						Ranges.Add(new TodayRange(context));
-						Ranges.Add(new TomorrowRange(context));
-						Ranges.Add(new LastWeekRange(context));
-						Ranges.Add(new ThisWeekRange(context));
-						Ranges.Add(new NextWeekRange(context));
-						Ranges.Add(new LastMonthRange(context));
-						Ranges.Add(new ThisMonthRange(context));
-						Ranges.Add(new NextMonthRange(context));
-						Ranges.Add(new LastQuarterRange(context));
-						Ranges.Add(new ThisQuarterRange(context));
-						Ranges.Add(new NextQuarterRange(context));
-						Ranges.Add(new LastYearRange(context));
-						Ranges.Add(new ThisYearRange(context));
-						Ranges.Add(new NextYearRange(context));
-						Ranges.Add(new Last90DaysRange(context));
-						Ranges.Add(new Next90DaysRange(context));
-						Ranges.Add(new LastNDaysRange(context));
-						Ranges.Add(new NextNDaysRange(context));
-						Ranges.Add(new LastNWeeksRange(context));
-						Ranges.Add(new NextNWeeksRange(context));
-						Ranges.Add(new LastNMonthsRange(context));
-						Ranges.Add(new NextNMonthsRange(context));
-						Ranges.Add(new LastNQuartersRange(context));
-						Ranges.Add(new NextNQuartersRange(context));
-						Ranges.Add(new LastNYearsRange(context));
-						Ranges.Add(new NextNYearsRange(context));
+						TypedList<DateRange> ranges = new TypedList<DateRange>();
+						ranges.Add(new YesterdayRange(context));
+						ranges.Add(new TodayRange(context));
+						ranges.Add(new TomorrowRange(context));
+						ranges.Add(new LastWeekRange(context));
+						ranges.Add(new ThisWeekRange(context));
+						ranges.Add(new NextWeekRange(context));
+						ranges.Add(new LastMonthRange(context));
+						ranges.Add(new ThisMonthRange(context));
+						ranges.Add(new NextMonthRange(context));
+						ranges.Add(new LastQuarterRange(context));
+						ranges.Add(new ThisQuarterRange(context));
+						ranges.Add(new NextQuarterRange(context));
+						ranges.Add(new LastYearRange(context));
+						ranges.Add(new ThisYearRange(context));
+						ranges.Add(new NextYearRange(context));
+						ranges.Add(new Last90DaysRange(context));
+						ranges.Add(new Next90DaysRange(context));
+						ranges.Add(new LastNDaysRange(context));
+						ranges.Add(new NextNDaysRange(context));
+						ranges.Add(new LastNWeeksRange(context));
+						ranges.Add(new NextNWeeksRange(context));
+						ranges.Add(new LastNMonthsRange(context));
+						ranges.Add(new NextNMonthsRange(context));
+						ranges.Add(new LastNQuartersRange(context));
+						ranges.Add(new NextNQuartersRange(context));
+						ranges.Add(new LastNYearsRange(context));
+						ranges.Add(new NextNYearsRange(context));
+						System.Threading.Volatile.Write(ref Ranges, ranges);
 					}
 				}
 			}
