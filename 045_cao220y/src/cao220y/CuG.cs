@@ -756,7 +756,7 @@ namespace cao220y
 				buffer.mp(property.L.O).mp(".").mp(property.L.x);
 				complexKey = BuildString(buffer);
 
-				if (expand && !visited.ContainsKey(complexKey))
+				if (expand && !(visited.ContainsKey(complexKey) && visited.v(complexKey)))
 				{
 					visited.W(complexKey, true);
 
@@ -785,6 +785,8 @@ namespace cao220y
 						placeholder.fjk = true;
 						d(columns, model, setName, entityType, placeholder, childPrefix, childTypePrefix, expand, tableName, visited, typeName);
 					}
+
+					visited.W(complexKey, false);
 				}
 			}
 			else
