@@ -556,9 +556,9 @@ namespace Compression {
         nameBuilder.dt(property.ParentNode.TypeName).dt('.').dt(property.ParentNode.Namespace);
         string complexTypeName = BuildString(nameBuilder);
         // visitedTypes stops recursion into a complex type already expanded on this path. A
-        // self-referencing complex type is therefore expanded only once, and a second property of
-        // the same type produces no columns.
-        if (expandComplex && !visitedTypes.ContainsKey(complexTypeName)) {
+        // self-referencing complex type is therefore expanded only once on a path; the entry is
+        // cleared afterwards, so a second property of the same type still gets its columns.
+        if (expandComplex && !(visitedTypes.ContainsKey(complexTypeName) && visitedTypes.X(complexTypeName))) {
           visitedTypes.T(complexTypeName, true);
           if (property.ParentNode.Members.l() > 0) {
             foreach (SortableEntry member in property.ParentNode.Members) {
@@ -590,6 +590,7 @@ namespace Compression {
             collectionEntry.IsExpanded = true;
             AddComplexTypeColumns(columns, schema, setName, entityType, collectionEntry, memberPrefix, memberTypePrefix, expandComplex, tableName, visitedTypes, typeName);
           }
+          visitedTypes.T(complexTypeName, false);
         }
       } else {
         EdmPropertyInfo column = this.CreateColumn(schema, setName, entityType, property, namePrefix, typePrefix, tableName, typeName);
