@@ -671,7 +671,7 @@ namespace belmelia {
     ///<summary>This subroutine generates the columns for the given property, expanding complex types.</summary>
     public virtual void d(HBv<QzU> columns, QGc model, String entitySetName, QGW entityType, QzJ property, String prefix, String typePrefix, bool expand, String tableName, vJd<String, Boolean> visited, String typeName) {
       // A property with a non-enumeration complex type is expanded into sub-columns. The visited
-      // map keeps each complex type to one expansion per property walk, which stops recursion on
+      // map keeps each complex type to one expansion on the current path, which stops recursion on
       // self-referencing types.
       if (!(property.H == null || property.N || property.H is QGK)) {
         QTT complexBuilder = new QTT();
@@ -679,7 +679,7 @@ namespace belmelia {
         complexBuilder.BK(property.H.y).BK('.').BK(property.H.B);
         String complexName = BuildString(complexBuilder);
 
-        if (expand && !visited.ContainsKey(complexName)) {
+        if (expand && !(visited.ContainsKey(complexName) && visited.b(complexName))) {
           visited.k(complexName, true);
 
           if (property.H.b.F() > 0) {
@@ -718,6 +718,7 @@ namespace belmelia {
 
             this.d(columns, model, entitySetName, entityType, placeholder, subPrefix, subTypePrefix, expand, tableName, visited, typeName);
           }
+          visited.k(complexName, false);
         }
       } else {
         //Use convenience function to build the QzU column
