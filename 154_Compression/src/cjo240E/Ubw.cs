@@ -821,7 +821,7 @@ namespace cjo240E
 				string complexTypeName = this.BuildString(this.nameBuilder);
 				// visitedTypes stops a complex type from being expanded twice along one path,
 				// which prevents endless recursion on types that contain themselves.
-				if (expandComplex && !visitedTypes.ContainsKey(complexTypeName))
+				if (expandComplex && !(visitedTypes.ContainsKey(complexTypeName) && visitedTypes.U(complexTypeName)))
 				{
 					visitedTypes.U(complexTypeName, true);
 					if (property.n.dxr.j() > 0)
@@ -870,6 +870,7 @@ namespace cjo240E
 						
 					}
 					
+					visitedTypes.U(complexTypeName, false);
 				}
 				
 			}
