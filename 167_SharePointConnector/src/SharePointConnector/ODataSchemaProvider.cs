@@ -686,7 +686,7 @@ namespace SharePointConnector {
 
         string complexName=this.Intern(this.buffer);
 
-        if (expand && !visited.ContainsKey(complexName)) {
+        if (expand && !(visited.ContainsKey(complexName) && visited.Get(complexName))) {
           visited.Set(complexName, true);
 
           if (property.ComplexType.Properties.Count() > 0) {
@@ -736,6 +736,7 @@ namespace SharePointConnector {
               AddPropertyColumns(columns, model, setName, type, dynamicProperty, memberPrefix, memberTypePrefix, expand, viewName, visited, typeName);
             }
           }
+          visited.Set(complexName, false);
         }
 
       }else {
