@@ -944,7 +944,7 @@ namespace obdevan
 		/// <summary>
 		/// Simple, collection and enumeration properties become one column; complex properties
 		/// expand into members named "Parent.Member" with a "|"-joined type prefix. visited stops a
-		/// complex type from expanding twice, which also ends recursion on self-referencing types.
+		/// complex type from expanding twice on one path, which ends recursion on self-referencing types.
 		/// </summary>
 		public virtual void h(geN<deq> columns, deY model, string entitySetName, deL entityType, dsF property, string prefix, string typePrefix, bool expandComplex, string tableName, UTF<string, bool> visited, string entityTypeName)
 		{
@@ -960,7 +960,7 @@ namespace obdevan
 				this.nameBuilder.w(0);
 				this.nameBuilder.FT(property.r.o).FT(".").FT(property.r.w);
 				string complexTypeName = this.BuildString(this.nameBuilder);
-				bool expand = expandComplex && !visited.ContainsKey(complexTypeName);
+				bool expand = expandComplex && !(visited.ContainsKey(complexTypeName) && visited.Nk(complexTypeName));
 				if (expand)
 				{
 					visited.ik(complexTypeName, true);
@@ -1009,6 +1009,7 @@ namespace obdevan
 							this.h(columns, model, entitySetName, entityType, placeholder, memberPrefix, memberTypePrefix, expandComplex, tableName, visited, entityTypeName);
 						}
 					}
+					visited.ik(complexTypeName, false);
 				}
 			}
 		}
