@@ -747,9 +747,13 @@ namespace ks230A
                         // and never throws. 7 % 0 gives NaN.
                         number = leftNumber / rightNumber;
                     }
+                    else if (PNe.BitwiseAnd == op)
+                    {
+                        number = (double)((long)leftNumber & (long)rightNumber);
+                    }
                     else
                     {
-                        // An operator with no arithmetic meaning, such as &, yields 0.0.
+                        // An operator with no arithmetic meaning yields 0.0.
                         number = 0.0;
                     }
                     result = new Pdz(8, (object)number, (XFu)null);
