@@ -180,10 +180,14 @@ namespace DataProviderSettings
                                             {
                                                 number = leftNumber / rightNumber;
                                             }
+                                            else if (ArithmeticOperator.BitwiseAnd == op)
+                                            {
+                                                number = (double)((long)leftNumber & (long)rightNumber);
+                                            }
                                             else
                                             {
-                                                // Operators without an arithmetic case here, such as
-                                                // BitwiseAnd, evaluate to 0.0.
+                                                // Operators without an arithmetic case here
+                                                // evaluate to 0.0.
                                                 number = 0.0;
                                             }
                                         }
