@@ -142,6 +142,10 @@ namespace DataProvider
                 // A zero divisor gives infinity or NaN: 1 / 0 is +Infinity.
                 result = leftNumber / rightNumber;
             }
+            else if (kind == OperatorKind.BitwiseAnd)
+            {
+                result = (double)((long)leftNumber & (long)rightNumber);
+            }
             else
             {
                 result = 0d;
