@@ -1,7 +1,5 @@
 using System;
 
-using system;
-
 namespace QueryEngine
 {
     internal class ConstantFolder : SqlTreeRewriter
