@@ -615,7 +615,7 @@ namespace rho230R
                 }
                 else
                 {
-                    return node;
+                    return base.pn(node);
                 }
             }
             return result;
