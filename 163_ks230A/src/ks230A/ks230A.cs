@@ -720,7 +720,7 @@ namespace ks230A
                         return base.SZ(b);
                     }
                 }
-                result = b;
+                result = base.SZ(b);
             }
             return result;
         }
