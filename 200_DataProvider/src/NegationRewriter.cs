@@ -166,7 +166,7 @@ namespace DataProvider {
 				}
 			}
 
-			return node;
+			return base.RewriteSelectItem(node);
 		}
 
 		protected override Expression RewriteValueExpression(Expression expression) {
