@@ -973,10 +973,10 @@ namespace QueryEngine
                 }
                 else
                 {
-                    result = column;
+                    result = null;
                     // When IsSimpleExpression holds, the column is treated as a routine reference;
-                    // the cast throws if it is any other type. Columns that fail the check are
-                    // returned without the base rewrite.
+                    // the cast throws if it is any other type. Columns that fail the check go
+                    // through the base rewrite at the end.
                     if (QueryShapeChecker.IsSimpleExpression(column) == true)
                     {
                         routine = (RoutineReference) column;
@@ -1022,10 +1022,14 @@ namespace QueryEngine
                             {
                                 // Single-argument routines whose argument is not a NEGATE go
                                 // through the base rewrite. Those with several arguments, or a
-                                // non-routine argument, are returned unchanged.
+                                // non-routine argument, go through it at the end.
                                 result = base.Rewrite(column);
                             }
                         }
+                    }
+                    if (result == null)
+                    {
+                        result = base.Rewrite(column);
                     }
                 }
             }
