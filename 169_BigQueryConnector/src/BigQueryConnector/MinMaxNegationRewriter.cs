@@ -188,7 +188,7 @@ namespace BigQueryConnector
 					return base.Rewrite(d);
 				}
 			}
-			return d;
+			return base.Rewrite(d);
 		}
 		protected override ConditionOperand Rewrite(ConditionOperand d)
 		{
