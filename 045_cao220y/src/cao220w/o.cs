@@ -764,7 +764,7 @@ namespace cao220w {
                 PVP user = (PVP)expression;
                 // The rewrite applies only when the call has exactly one argument and that
                 // argument is itself a function call. Calls with more arguments, or a non-call
-                // argument, are returned untouched.
+                // argument, go to the base walker below.
                 if (user.n().V() == 1 && user.n().j(0) is PVP)
                 {
                     PVP negation = (PVP)user.n().j(0);
@@ -806,7 +806,7 @@ namespace cao220w {
                 }
             }
 
-            return expression;
+            return base.lf(expression);
         }
 
         protected override PeD lf(PeD expression)
