@@ -206,7 +206,7 @@ namespace ixberia
 							return result;
 						}
 					}
-					result = gFB;
+					result = base.Bf(gFB);
 				}
 			}
 			return result;
