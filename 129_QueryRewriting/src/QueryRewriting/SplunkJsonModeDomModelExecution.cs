@@ -539,12 +539,11 @@ namespace QueryRewriting {
 							}
 							ColumnReference2 rewritten = base.RewriteTableSource(term);
 							// A call matching the unsupported-call check whose single argument is
-							// not a NEGATE call goes to the base rewrite; any other shape falls
-							// through unchanged.
+							// not a NEGATE call goes to the base rewrite; so does any other shape.
 							return rewritten;
 						}
 					}
-					return term;
+					return base.RewriteTableSource(term);
 				}
 			}
 		}
