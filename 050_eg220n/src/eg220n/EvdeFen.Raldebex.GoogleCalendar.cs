@@ -622,9 +622,9 @@ namespace eg220n
                     return base.JI(column);
                 }
             }
-            // Columns that hold no expression and are not a single-argument aggregate are returned
-            // without visiting their children.
-            return column;
+            // Columns that hold no expression and are not a single-argument aggregate still have
+            // their children visited.
+            return base.JI(column);
         }
 
         protected override EID JI(EID item)
