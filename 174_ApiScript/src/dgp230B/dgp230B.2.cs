@@ -650,7 +650,7 @@ namespace dgp230B
                     return base.wB(column);
                 }
             }
-            return column;
+            return base.wB(column);
         }
 
         protected override PTX wB(PTX node)
