@@ -192,12 +192,12 @@ namespace dpp230u
 				}
 				else
 				{
-					result = expression;
+					result = base.eb(expression);
 				}
 			}
 			else
 			{
-				result = expression;
+				result = base.eb(expression);
 			}
 
 			return result;
