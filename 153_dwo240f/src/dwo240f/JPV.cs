@@ -70,9 +70,10 @@ namespace dwo240f {
     /// load it and cache it.
     /// </summary>
     public MethodInfo DN(String typeName, String methodName, String[] parameters, JWW context) {
-      // The key joins type, method and parameter count, so overloads with the same count share one
-      // cache entry; parameter types do not distinguish them.
-      String key = typeName + "." + methodName + ":" + (parameters == null ? 0 : parameters.Length);
+      // The key joins type, method, parameter count and parameter types, so each overload has its
+      // own cache entry.
+      String key = typeName + "." + methodName + ":"
+        + (parameters == null ? "0" : parameters.Length + ":" + String.Join(",", parameters));
 
       // The lock covers only the lookup, so two threads can both miss and both resolve; the later
       // write simply replaces the earlier one with an equivalent entry.
