@@ -78,7 +78,15 @@ namespace dwo240f
 			{
 				rsbItem.SetAttr("OutputStreamURI", IO.QQ(statement.uY() + "_target"));
 			}
-			U(rsbContext, rsbItem);
+			try
+			{
+				U(rsbContext, rsbItem);
+			}
+			catch
+			{
+				writer.Ih();
+				throw;
+			}
 			bool written = false;
 			try
 			{
