@@ -65,9 +65,8 @@ namespace QueryEngine {
 			command.CommandText = sql;
 			command.UpdatedRowSource = UpdateRowSource.None;
 			parameterTable = new System.Data.DataTable();
-			// This loop is bounded by columns.Length but indexes columnMap, so it relies on both
-			// arrays having the same length.
-			for (int index = 0; index<columns.Length; index++) {
+			// This loop is bounded by columnMap.Length, as the first loop is.
+			for (int index = 0; index<columnMap.Length; index++) {
 				
 				if (columnMap[index] == -1) {
 					continue;
