@@ -282,11 +282,11 @@ namespace ConnectionProperties
 		    protected override CollateExpression RewriteCollation(CollateExpression k)
 		    {
 		        var retVal= base.RewriteCollation(k);
-		        // When the connection is not case sensitive, the base rewrite is discarded and the
-		        // original clause is cloned with NOCASE, so comparisons ignore ASCII case.
+		        // When the connection is not case sensitive, the base rewrite's result is cloned with
+		        // NOCASE, so comparisons ignore ASCII case.
 		        if (!Options.CaseSensitive)
 		        {
-			        retVal= (CollateExpression)k.Clone();
+			        retVal= (CollateExpression)retVal.Clone();
 			        retVal.Collation= "NOCASE";
 		        }
 		        return retVal;
