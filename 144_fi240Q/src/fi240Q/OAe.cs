@@ -225,6 +225,7 @@ namespace fi240Q
 
 					Fhs command = new Fhs(P, bxv, null, null);
 					bxs = connection.JZ(command);
+					bxs.dV(bxw);
 					bxs.dO(j());
 					bxt = connection.qc(bxs);
 				}
