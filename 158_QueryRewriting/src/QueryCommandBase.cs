@@ -242,6 +242,7 @@ namespace QueryRewriting
 					PrepareForExecution();
 					IOptions options = new IOptions(CurrentQuery, Timeout, null, null);
 					CurrentStatement = factory.nZ(options);
+					CurrentStatement.ll(FetchSize);
 					CurrentStatement.le(GetParameters());
 					Cursor = factory.gT(CurrentStatement);
 				}
