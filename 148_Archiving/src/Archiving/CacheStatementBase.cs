@@ -214,6 +214,7 @@ namespace Archiving
                     this.Prepare();
                     PlanOwner g = new PlanOwner(this.statement, this.commandType, (string)null, (string)null);
                     this.request = a.Ra(g);
+                    this.request.SB(this.timeout);
                     this.request.SE(this.GetParameters());
                     this.result = a.RF(this.request);
                 }
