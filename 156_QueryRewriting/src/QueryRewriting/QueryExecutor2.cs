@@ -346,6 +346,7 @@ namespace QueryRewriting
                     this.PrepareExecution();
                     ConnectionSource request = new ConnectionSource(query, timeout, (string)null, (string)null);
                     this.preparedStatement = source.GetItem(request);
+                    this.preparedStatement.SetWorkspaceSize(this.fetchSize);
                     this.preparedStatement.SetWorkspaceState(GetParameters());
                     this.cursor = source.GetItemInfo(this.preparedStatement);
                 }
