@@ -927,8 +927,8 @@ namespace ConnectionProperties
 			}
 
 			// Provider type 9 maps to UUID stored as VARCHAR2(36), so the value is sent as its
-			// string form. A null value throws here.
-			if (providerType == 9)
+			// string form. A null value is left to the base conversion.
+			if (value != null && providerType == 9)
 			{
 				return value.ToString();
 			}
