@@ -745,7 +745,7 @@ namespace DataProvider{
 				// A boolean is sent as 1 or 0 for target type 3.
 				result = ((bool) value) ? 1 : 0;
 			}
-			else if (targetType == 9)
+			else if (value != null && targetType == 9)
 			{
                 result = value.ToString();
 			}
