@@ -885,10 +885,10 @@ namespace ConnectionProperties
             }
             else
             {
-                flag = (sqlType == 9);
+                flag = (value != null && sqlType == 9);
                 if (flag)
                 {
-                    // A null value throws here.
+                    // A null value is left to the base conversion.
                     result = value.ToString();
                     return result;
                 }
