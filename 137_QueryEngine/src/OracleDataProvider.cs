@@ -699,11 +699,11 @@ namespace QueryEngine {
 
     public override object ConvertValue(object value, int targetType, int sourceType) {
       // Type 3 receives booleans as 1 or 0. Type 9 receives the value's text, and a null value
-      // throws here.
+      // goes to the base conversion.
       if ( targetType == 3 && ( value is bool ) ) {
         return (bool)value ? 1 : 0;
       }
-      else if ( targetType == 9 ) {
+      else if ( value != null && targetType == 9 ) {
         return value.ToString();
       }
       return base.ConvertValue(value, targetType, sourceType);
