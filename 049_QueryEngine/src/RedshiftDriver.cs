@@ -779,9 +779,9 @@ namespace QueryEngine
                     // string "1" yields false.
                     return pdbvalue.Equals((Int32) 1);
                 }
-                else if ( dbtype == 9 )
+                else if ( pdbvalue != null && dbtype == 9 )
                 {
-                    // Type 9 values are always returned as their string form.
+                    // Non-null type 9 values are returned as their string form.
                     return pdbvalue.ToString();
                 }
                 else
