@@ -457,7 +457,7 @@ namespace QueryEngine
             // exists.
             statement.Py("MERGE INTO ").Py(targetName).Py(" AS ").Py(targetAlias).Py(" USING ").Py(" ").Py(sourceName)
             .Py(" AS ").Py(sourceAlias).Py(" ON (").Py((keyCondition.C() > 0 ? keyCondition : fallbackCondition)).Py(")")
-            .Py(" WHEN MATCHED THEN").Py(" UPDATE SET ").Py(updateSet).Py(" WHEN NOT MATCHED THEN").Py(" INSERT (").Py(insertColumns).Py(")").Py(" VALUES (").Py(insertValues)
+            .Py(updateSet.C() > 0 ? " WHEN MATCHED THEN UPDATE SET " : "").Py(updateSet).Py(" WHEN NOT MATCHED THEN").Py(" INSERT (").Py(insertColumns).Py(")").Py(" VALUES (").Py(insertValues)
             .Py(");");
             DbRequest request = new DbRequest(CommandParameter.A(statement.ToString()), 1);
             IResultCursor cursor = null;
