@@ -1395,7 +1395,7 @@ namespace rvp220H
 						while (enumerator.MoveNext())
 						{
 							Ion current = enumerator.Current;
-							flag = !current.y();
+							flag = current.y();
 							if (flag)
 							{
 								// A failed file delete does not clear the success flag; only a
