@@ -63,7 +63,7 @@ namespace Archiving {
     </wst:RequestSecurityToken>
   </soap:Body>
 </soap:Envelope>";
-			string body = string.Format(template, live ? timestamps[0] : "1970-01-01T00:00:00.000", live ? timestamps[1] : "1970-01-01T00:05:00.000", userName, password, endpoint, live ? StringUtil.NewGuid2() : "00000000-0000-0000-0000-000000000000", endpoint, tokenType);
+			string body = string.Format(template, live ? timestamps[0] : "1970-01-01T00:00:00.000", live ? timestamps[1] : "1970-01-01T00:05:00.000", System.Security.SecurityElement.Escape(userName), System.Security.SecurityElement.Escape(password), endpoint, live ? StringUtil.NewGuid2() : "00000000-0000-0000-0000-000000000000", endpoint, tokenType);
 			ResponseSettings connection = ConnectionFactory3.eb((EvdeFenConnection)settings.GetStore());
 			connection.aY(idpUrl);
 			connection.Pj("application/soap+xml");
