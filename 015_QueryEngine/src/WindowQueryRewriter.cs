@@ -163,7 +163,7 @@ namespace QueryEngine
                         expr = cols.PQ(0);
                         for (int i = 1; i < cols.S(); i++)
                         {
-                            expr = new ISpanTerm((ITerm)expr, ColumnCategory.Equal, (ITerm)cols.PQ(i));
+                            expr = new IPairTerm(expr, FilterOperator2.And, cols.PQ(i));
                         }
                     }
                     tableList.Add(sq);
