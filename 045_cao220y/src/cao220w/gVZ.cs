@@ -91,7 +91,7 @@ namespace cao220w
                     {
                         condition = conditions.DM(0);
                         for (int i = 1; i < conditions.pS(); i++)
-                            condition = new PeV((PeD)condition, PhC.Equal, conditions.DM(i));
+                            condition = new PeW(condition, PVV.AND, conditions.DM(i));
                     }
                     partitionTables.Add(partitionTable);
                     joinConditions.Add(condition); 
