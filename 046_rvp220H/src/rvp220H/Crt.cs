@@ -159,7 +159,7 @@ namespace rvp220H
                         joinCondition = conditions.GL(0);
                         for (int index = 1; index < conditions.Gs(); index++)
                         {
-                            joinCondition = new eQn((eQC)joinCondition, (egY)1, (eQC)conditions.GL(index));
+                            joinCondition = new eQM((eQC)joinCondition, ern.And, (eQC)conditions.GL(index));
                         }
                     }
 
