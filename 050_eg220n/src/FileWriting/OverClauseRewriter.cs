@@ -157,7 +157,7 @@ namespace FileWriting {
             cond = subExps.Wb(0);
             for (int ix = 1; ix < subExps.Xb(); ix++)
             {
-              cond = new EIu((ExpressionNode)cond, Enc.Equal, (ExpressionNode)subExps.Wb(ix));
+              cond = new EIl((ExpressionNode)cond, Eou.And, (ExpressionNode)subExps.Wb(ix));
             }
           }
 
