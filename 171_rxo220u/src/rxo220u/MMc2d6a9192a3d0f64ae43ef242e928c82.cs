@@ -544,8 +544,8 @@ namespace rxo220u
                         condition = matches.Nu(0);
                         for (int index = 1; index < matches.oc(); index++)
                         {
-                            // Key matches are chained with Equal instead of a logical AND.
-                            condition = new Jhf((JhV)condition, JXY.Equal, (JhV)matches.Nu(index));
+                            // Key matches are chained with a logical AND.
+                            condition = new Jhe(condition, Jnf.And, matches.Nu(index));
                         }
                     }
                     partitions.Add(partition);
