@@ -477,6 +477,9 @@ namespace rxo200P{
 				iPT columnTypes=new iPT();
 				kLU<ksF> values=dkp.o().Eu();
 				kPO[] columns=Mc.e(Q,tableName);
+				if(columns==null) {
+					return;
+				}
 				int columnCount=columns.Length;
 				for(int columnIndex=0; columnIndex<columnCount; columnIndex++){
 					if(LF.CY(WAg.h,columns[columnIndex].Ea("internalcolumnname"))) {
