@@ -576,6 +576,10 @@ internal class WXk : WXl, fV
 			ckS columnTypes = new ckS();
 			Jhp<JhX> values = dzz.E().oX();
 			JOl[] columns = IV.A(dzy, tableName);
+			if (columns == null)
+			{
+				return;
+			}
 			int columnCount = columns.Length;
 			for (int index = 0; index < columnCount; index++)
 			{
