@@ -29,17 +29,16 @@ namespace rxo220u {
                     context.aa("ishidden", pO.Wk(sheets[index].e));
                     context.aa("TableType", "TABLE");
                     context.FL();
-                    // Named ranges are fetched and emitted inside the sheet loop, so the whole
-                    // list repeats after every sheet.
-                    clp<string, string> names = workbook.K();
-                    cuV nameEnumerator = names.U();
-                    while (nameEnumerator.Ft()) {
-                        string name = (string)nameEnumerator.FB();
-                        context.aa("sheet", name);
-                        context.aa("value", names.m(name));
-                        context.aa("TableType", "TABLE");
-                        context.FL();
-                    }
+                }
+                // Named ranges are fetched and emitted once, after all sheets.
+                clp<string, string> names = workbook.K();
+                cuV nameEnumerator = names.U();
+                while (nameEnumerator.Ft()) {
+                    string name = (string)nameEnumerator.FB();
+                    context.aa("sheet", name);
+                    context.aa("value", names.m(name));
+                    context.aa("TableType", "TABLE");
+                    context.FL();
                 }
                 if (includeCustomNames) {
                     clp<string, string> customNames = workbook.C();
