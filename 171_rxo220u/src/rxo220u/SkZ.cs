@@ -76,6 +76,12 @@ namespace rxo220u {
             this.isNewRow = false;
         }
 
+        public override void Bg(string value) {
+            base.Bg(value);
+            inner.Bg(value);
+            this.isNewRow = false;
+        }
+
         public override void eQ(int start, int count) {
             inner.eQ(start, count);
         }
