@@ -370,6 +370,7 @@ namespace QueryEngine {
                             int added = -1 + columns.CountItems();
                             i += added;
                             this.nodeCount += added;
+                            break;
                         }
                     }
                 }
