@@ -393,6 +393,7 @@ namespace fn200a
                         Int32 added = -1 + expanded.ts();
                         index += added;
                         columnCount += added;
+                        break;
                     }
                 }
             }
