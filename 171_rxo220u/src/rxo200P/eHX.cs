@@ -304,9 +304,10 @@ namespace rxo200P
 						}
 					}
 				}
+				return new eHX(firstInvalid ? first : movedFirst, secondInvalid ? second : movedSecond,
+					base.l, adjustFlag);
 			}
-			// The copy returned wraps the original ends, so the adjustments above only take effect
-			// if those ends share their row and column objects with the ones changed here.
+			// When either end is not a cell reference, the copy returned wraps the original ends.
 			return new eHX(g(), d(), base.l, adjustFlag);
 		}
 
