@@ -459,10 +459,10 @@ namespace ralvetro
             // WHEN NOT MATCHED THEN INSERT ...
             mXR mergeSql = new mXR();
             // With no key conditions the match uses every non-key column. If every column is a
-            // key, UPDATE SET is empty.
+            // key, the WHEN MATCHED clause is left out.
             mergeSql.fV("MERGE INTO ").fV(odbsTarget).fV(" AS ").fV(T).fV(" USING ").fV(" ")
                 .fV(odbsSource).fV(" AS ").fV(S).fV(" ON (").fV((keyConditions.G() > 0) ? keyConditions : allConditions).fV(")")
-                .fV(" WHEN MATCHED THEN").fV(" UPDATE SET ").fV(updateSets)
+                .fV(updateSets.G() > 0 ? " WHEN MATCHED THEN UPDATE SET " + updateSets : "")
                 .fV(" WHEN NOT MATCHED THEN").fV(" INSERT (").fV(insertColumns).fV(")").fV(" VALUES (").fV(insertValues).fV(");");
 
             fzV mergeStatement = new fzV(fBf.U(mergeSql.ToString()), 1);
