@@ -473,7 +473,7 @@ namespace QueryEngine {
         string corcName = sdd.quoteColumn( corc.getBaseName() );
         string ctacName = sdd.quoteColumn( ctac.getBaseName() );
         // Join columns are left out of UPDATE SET because they already match. If every column is a
-        // criterion, the SET list is empty.
+        // criterion, the SET list is empty and the WHEN MATCHED clause is left out.
         if ( !CU_NameMatchOneOf( criteria, corc ) ) {
           if ( sbUpd.length() > 0 ) {
             sbUpd.append( ", " );
@@ -498,8 +498,7 @@ namespace QueryEngine {
       query.append( "MERGE INTO " ).append( tgt )
         .append( " AS " ).append( Talias ).append( " USING " ).append( src )
         .append( " AS " ).append( Salias ).append( " ON (" ).append( sbON ).append( ")" )
-        .append( " WHEN MATCHED THEN" )
-        .append( " UPDATE SET " ).append( sbUpd )
+        .append( sbUpd.length() > 0 ? " WHEN MATCHED THEN UPDATE SET " + sbUpd : "" )
         .append( " WHEN NOT MATCHED THEN" )
         .append( " INSERT (" ).append( sbInsCName ).append( ")" )
         .append( " VALUES (" ).append( sbInsCValue ).append( ");" );
