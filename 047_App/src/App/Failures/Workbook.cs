@@ -728,7 +728,7 @@ namespace App.Failures
       Worksheet sheet = this.FindSheetById(this.FindSheetIndex(parts[0]));
       CellRange2 range = new CellRange2(0, 0);
       CellRange2.ParseInto(parts[1], range);
-      if (range.IsSingleCell())
+      if (sheet != null && range.IsSingleCell())
         sheet.CopyDrawingRange(this.GetCurrentSheet(), this.selection, range);
     }
 
@@ -1488,13 +1488,12 @@ this.BuildSheetTitlesXml() + "    </vt:vector>\r\n" +
           pivotCache.SetAuthor(this.j("id"));
           this.workbook.pivotCaches.Add(pivotCache);
         }
-        // Workbook-level elements in this list are handled by the branches above or dropped. Every
-        // other element is handed to the base handler on start and recorded with its XML on end,
-        // so ToXml can write it back in its original order.
-        if (!name.Equals("fileVersion") && !name.Equals("fileSharing") && !name.Equals("workbookPr") && !name.Equals("workbookProtection") && !name.Equals("bookViews")
-          && !name.Equals("sheets") && !name.Equals("functionGroups") && !name.Equals("externalReferences") && !name.Equals("definedNames") && !name.Equals("calcPr")
-          && !name.Equals("oleSize") && !name.Equals("customWorkbookViews") && !name.Equals("pivotCaches") && !name.Equals("smartTagPr") && !name.Equals("smartTagTypes")
-          && !name.Equals("webPublishing") && !name.Equals("fileRecoveryPr") && !name.Equals("webPublishObjects"))   
+        // Workbook-level elements in this list are handed to the base handler on start and
+        // recorded with their XML on end, so ToXml can write them back in their original order.
+        if (name.Equals("fileVersion") || name.Equals("fileSharing") || name.Equals("workbookPr") || name.Equals("workbookProtection") || name.Equals("bookViews")
+          || name.Equals("sheets") || name.Equals("functionGroups") || name.Equals("externalReferences") || name.Equals("definedNames") || name.Equals("calcPr")
+          || name.Equals("oleSize") || name.Equals("customWorkbookViews") || name.Equals("pivotCaches") || name.Equals("smartTagPr") || name.Equals("smartTagTypes")
+          || name.Equals("webPublishing") || name.Equals("fileRecoveryPr") || name.Equals("webPublishObjects"))   
           base.b();
       }
 
@@ -1509,10 +1508,10 @@ this.BuildSheetTitlesXml() + "    </vt:vector>\r\n" +
         }
         else if (name.Equals("creator"))
           this.workbook.creator = this.h();
-        if (!name.Equals("fileVersion") && !name.Equals("fileSharing") && !name.Equals("workbookPr") && !name.Equals("workbookProtection") && !name.Equals("bookViews")
-          && !name.Equals("sheets") && !name.Equals("functionGroups") && !name.Equals("externalReferences") && !name.Equals("definedNames") && !name.Equals("calcPr")
-          && !name.Equals("oleSize") && !name.Equals("customWorkbookViews") && !name.Equals("pivotCaches") && !name.Equals("smartTagPr") && !name.Equals("smartTagTypes")
-          && !name.Equals("webPublishing") && !name.Equals("fileRecoveryPr") && !name.Equals("webPublishObjects"))
+        if (name.Equals("fileVersion") || name.Equals("fileSharing") || name.Equals("workbookPr") || name.Equals("workbookProtection") || name.Equals("bookViews")
+          || name.Equals("sheets") || name.Equals("functionGroups") || name.Equals("externalReferences") || name.Equals("definedNames") || name.Equals("calcPr")
+          || name.Equals("oleSize") || name.Equals("customWorkbookViews") || name.Equals("pivotCaches") || name.Equals("smartTagPr") || name.Equals("smartTagTypes")
+          || name.Equals("webPublishing") || name.Equals("fileRecoveryPr") || name.Equals("webPublishObjects"))
         {
           this.elementNames.Add(name);
           this.elementXml.Add(this.g());
