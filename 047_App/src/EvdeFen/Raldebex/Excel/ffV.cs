@@ -380,16 +380,28 @@ namespace EvdeFen.Raldebex.Excel
                                     this.SetValue(column, value);
                                     return;
                                 case 5:
-                                    DateTime date = ffV.ExcelDate.ToDateTime(double.Parse((string)value, NumberFormatInfo.InvariantInfo), this.isDate1904);
-                                    this.SetValue(column, pCn.F(date));
+                                    try
+                                    {
+                                        DateTime date = ffV.ExcelDate.ToDateTime(double.Parse((string)value, NumberFormatInfo.InvariantInfo), this.isDate1904);
+                                        this.SetValue(column, pCn.F(date));
+                                    }
+                                    catch (Exception) { this.SetValue(column, value); }
                                     return;
                                 case 17:
-                                    TimeSpan time = ffV.ExcelDate.ToTimeSpan(double.Parse((string)value, NumberFormatInfo.InvariantInfo), this.isDate1904);
-                                    this.SetValue(column, pER.F(time));
+                                    try
+                                    {
+                                        TimeSpan time = ffV.ExcelDate.ToTimeSpan(double.Parse((string)value, NumberFormatInfo.InvariantInfo), this.isDate1904);
+                                        this.SetValue(column, pER.F(time));
+                                    }
+                                    catch (Exception) { this.SetValue(column, value); }
                                     return;
                                 case 6:
-                                    DateTime dateTime = ffV.ExcelDate.ToDateTime(double.Parse((string)value, NumberFormatInfo.InvariantInfo), this.isDate1904);
-                                    this.SetValue(column, new pqG(dateTime));
+                                    try
+                                    {
+                                        DateTime dateTime = ffV.ExcelDate.ToDateTime(double.Parse((string)value, NumberFormatInfo.InvariantInfo), this.isDate1904);
+                                        this.SetValue(column, new pqG(dateTime));
+                                    }
+                                    catch (Exception) { this.SetValue(column, value); }
                                     return;
                             }
                         }
