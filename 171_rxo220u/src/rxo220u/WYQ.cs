@@ -361,26 +361,47 @@ namespace rxo220u
                         }
                         case 5:
                         {
-                            DateTime date = ExcelDateConverter.ToDateTime(
-                                double.Parse((string) value, NumberFormatInfo.InvariantInfo), this.date1904);
-                            cellValue = BZ.w(date);
-                            this.SetCellValue(column, cellValue);
+                            try
+                            {
+                                DateTime date = ExcelDateConverter.ToDateTime(
+                                    double.Parse((string) value, NumberFormatInfo.InvariantInfo), this.date1904);
+                                cellValue = BZ.w(date);
+                                this.SetCellValue(column, cellValue);
+                            }
+                            catch (Exception)
+                            {
+                                this.SetCellValue(column, value);
+                            }
                             return;
                         }
                         case 17:
                         {
-                            TimeSpan time = ExcelDateConverter.ToTimeSpan(
-                                double.Parse((string) value, NumberFormatInfo.InvariantInfo), this.date1904);
-                            cellValue = pd.K(time);
-                            this.SetCellValue(column, cellValue);
+                            try
+                            {
+                                TimeSpan time = ExcelDateConverter.ToTimeSpan(
+                                    double.Parse((string) value, NumberFormatInfo.InvariantInfo), this.date1904);
+                                cellValue = pd.K(time);
+                                this.SetCellValue(column, cellValue);
+                            }
+                            catch (Exception)
+                            {
+                                this.SetCellValue(column, value);
+                            }
                             return;
                         }
                         case 6:
                         {
-                            DateTime dateTime = ExcelDateConverter.ToDateTime(
-                                double.Parse((string) value, NumberFormatInfo.InvariantInfo), this.date1904);
-                            cellValue = new AG(dateTime);
-                            this.SetCellValue(column, cellValue);
+                            try
+                            {
+                                DateTime dateTime = ExcelDateConverter.ToDateTime(
+                                    double.Parse((string) value, NumberFormatInfo.InvariantInfo), this.date1904);
+                                cellValue = new AG(dateTime);
+                                this.SetCellValue(column, cellValue);
+                            }
+                            catch (Exception)
+                            {
+                                this.SetCellValue(column, value);
+                            }
                             return;
                         }
                         case 16:
