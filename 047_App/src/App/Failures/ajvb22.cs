@@ -182,10 +182,10 @@ namespace App.Failures
 					}
 					else
 					{
-						// With nothing pending, the chunk is used as it is. When count is less
-						// than 4096, its tail still holds zeros, and TagReader sees the whole
-						// array.
-						data = chunk;
+						// With nothing pending, only the bytes read are passed on, so TagReader
+						// never sees the unused tail of the chunk.
+						data = new byte[count];
+						ArrayHelpers.j(chunk, 0, data, 0, count);
 					}
 				}
 				// The stream is closed only when a read returns nothing and no bytes are pending.
@@ -480,9 +480,9 @@ namespace App.Failures
 				// last character, it is skipped and Empty is returned.
 				if (c == '\\')
 				{
+					this.ReadChar();
 					if (!this.IsAtEnd())
 					{
-						this.ReadChar();
 						this.current = new FormatToken2(2, string.Concat(this.ReadChar()));
 					}
 				}
