@@ -90,7 +90,8 @@ namespace App.Failures
 				}
 				else
 				{
-					arrayOfByte2 = arrayOfByte1;
+					arrayOfByte2 = new byte[num];
+					ArrayHelpers.j(arrayOfByte1, 0, arrayOfByte2, 0, num);
 				}
 
 			}
