@@ -866,7 +866,8 @@ internal sealed class WYA : WYS {
 				cuW.n(chunk, 0, data, H.Length, read);
 				H = null;
 			} else {
-				data = chunk;
+				data = new byte[read];
+				cuW.n(chunk, 0, data, 0, read);
 			}
 		}
 
