@@ -1281,9 +1281,9 @@ namespace App.Failures
 			// A backslash escapes the next character as literal text, with kind 2.
 			if( c == '\\' )
 			{
+				Read();
 				if( !AtEnd() )
 				{
-					Read();
 					current = new FormatToken(2, Convert.ToString(Read()));
 				}
 			}
