@@ -58,9 +58,9 @@ namespace ExcelOnline.Settings
                     // without the backslash.
                     if (c == '\\')
                     {
+                        this.Next();
                         if (!this.IsAtEnd())
                         {
-                            this.Next();
                             this.current = new ExcelFormatter.FormatToken(2, this.Next().ToString());
                         }
                     }
