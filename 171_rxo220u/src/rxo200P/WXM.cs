@@ -42,11 +42,10 @@ namespace rxo200P
                 this.current = WXT.J;
                 if (ch == '\\')
                 {
-                    // A trailing backslash yields the empty token and leaves the position
-                    // unchanged.
+                    // A trailing backslash is consumed and yields the empty token.
+                    Next();
                     if (!U())
                     {
-                        Next();
                         this.current = new WXT(2, Next().ToString());
                     }
                 }
