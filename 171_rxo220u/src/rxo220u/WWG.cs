@@ -29,8 +29,8 @@ namespace rxo220u
 			current = WWO.G;
 			// A trailing backslash yields the empty token.
 			if (rc == '\\') {
+				A();
 				if (!w()) {
-					A();
 					current = new WWO(2, "" + A());
 				}
 			}
