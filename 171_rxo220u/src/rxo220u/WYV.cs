@@ -31,9 +31,9 @@ namespace rxo220u
             this.current = WYX.X;
             if (ch == '\\')
             {
+                this.ReadChar();
                 if (!this.d())
                 {
-                    this.ReadChar();
                     this.current = new WYX(2, this.ReadChar().ToString());
                 }
             }
