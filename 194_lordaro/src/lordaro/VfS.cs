@@ -817,9 +817,9 @@ namespace lordaro
 					this.current = VfS.QF.D;
 					if (c == '\\')
 					{
+						this.Next();
 						if (!this.C())
 						{
-							this.Next();
 							this.current = new VfS.QF(2, this.Next().ToString());
 						}
 					}
