@@ -699,7 +699,7 @@ namespace App.Failures
             }
             else if (name.Equals("workbookPr"))
             {
-                if ("1".Equals(base.context.jB("date1904")))
+                if ("1".Equals(base.context.jB("date1904")) || "true".Equals(base.context.jB("date1904")))
                 {
                     this.date1904 = true;
                     // Also suspends the formula engine when the 1904 date system is on.
