@@ -1454,9 +1454,9 @@ this.BuildSheetTitlesXml() + "    </vt:vector>\r\n" +
         {
           bool isDate1904 = false;
           var date1904 = this.j("date1904");
-          // Only the exact value "1" turns on the 1904 date system. BuildWorkbookXml writes
+          // The value "1" or "true" turns on the 1904 date system. BuildWorkbookXml writes
           // date1904="1" back from the same flag.
-          if (PathUtil.w(date1904, "1"))
+          if (PathUtil.w(date1904, "1") || PathUtil.w(date1904, "true"))
           {
             isDate1904 = true;
           }
