@@ -69,7 +69,7 @@ namespace App.Failures {
 
 				sheets.Add(sheet);
 			} else if(name.Equals("workbookPr")) {
-				if("1".Equals(h.jB("date1904"))) {
+				if("1".Equals(h.jB("date1904")) || "true".Equals(h.jB("date1904"))) {
 					this.date1904 = true;
 				}
 			} else if(name.Equals("definedName")) {
