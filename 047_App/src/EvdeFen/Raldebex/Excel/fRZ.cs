@@ -88,7 +88,7 @@ namespace EvdeFen.Raldebex.Excel
             }
             else if (elementName.Equals("workbookPr"))
             {
-                if ("1".Equals(this.m.VO("date1904")))
+                if ("1".Equals(this.m.VO("date1904")) || "true".Equals(this.m.VO("date1904")))
                 {
                     this.isDate1904 = true;
                 }
