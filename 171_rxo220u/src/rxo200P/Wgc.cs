@@ -58,7 +58,7 @@ namespace rxo200P
 			}
 			else if (name.Equals("workbookPr"))	//<workbookPr> //[not sheet]
 			{
-				if ("1".Equals(dir.Ge("date1904"))) {
+				if ("1".Equals(dir.Ge("date1904")) || "true".Equals(dir.Ge("date1904"))) {
 					this.date1904 = true;
 				}
 			}
