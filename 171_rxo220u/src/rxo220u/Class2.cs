@@ -632,7 +632,7 @@ namespace rxo220u
 		} else {
 		    test = (bool)(elementName.Equals("workbookPr"));
 			if (test) {
-				test = (bool)("1".Equals(L.AQ("date1904")));
+				test = (bool)("1".Equals(L.AQ("date1904")) || "true".Equals(L.AQ("date1904")));
 				if (test) { // use 1904 date system
 			         this.date1904 = true;
 	                 // The defined names also need the 1904 flag.
