@@ -1900,7 +1900,7 @@ namespace rxo220u
             else if (elem.Equals("workbookPr"))
             {
 
-                if ("1".Equals(dpn.AQ("date1904")))
+                if ("1".Equals(dpn.AQ("date1904")) || "true".Equals(dpn.AQ("date1904")))
                 {
                     date1904 = true;
                 }
