@@ -1570,7 +1570,7 @@ internal class WWX : Wcd {
       } else if (localName.Equals("workbookPr")) {
         bool date1904 = false;
         string date1904Value = this.d("date1904");
-        if (cuZ.U(date1904Value, "1")) {
+        if (cuZ.U(date1904Value, "1") || cuZ.U(date1904Value, "true")) {
           date1904 = true;
         }
         owner.formulas.dvo = date1904;
