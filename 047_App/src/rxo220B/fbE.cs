@@ -704,7 +704,7 @@ namespace rxo220B
                     {
                         return positive ? (text + " ¥") : (text + "- ¥");
                     }
-                    return text + "- ¥";
+                    return positive ? (text + " ¥") : (text + "- ¥");
                 }
                 value = Y(value, 2);
                 text = string.Format("{0:N}", value);
@@ -873,7 +873,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
@@ -886,7 +886,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
@@ -899,7 +899,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
@@ -912,7 +912,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
@@ -925,7 +925,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
@@ -938,7 +938,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
@@ -951,7 +951,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
@@ -964,7 +964,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
@@ -977,7 +977,7 @@ namespace rxo220B
                         {
                             return text.Equals("") ? "0" : text;
                         }
-                        return text + numerators[0] + "/" + denominators[0];
+                        return text + (whole > 0 ? " " : "") + numerators[0] + "/" + denominators[0];
                     }
                     return text.Equals("") ? "0" : text;
                 }
