@@ -497,9 +497,9 @@ namespace App.Failures
 					for (int k = 0; k < rowCount; k++)
 					{
 						this.ReadValues(context.oC("RowValueAttr", k), rowValues);
-						// Every batch row must have exactly as many values as there are data
-						// types. Otherwise the whole batch fails.
-						if (rowValues.O() == dataTypes.O())
+						// Every batch row needs at least one cell and exactly as many values as
+						// there are data types and cells. Otherwise the whole batch fails.
+						if (rowValues.O() == dataTypes.O() && cells.O() != 0 && rowValues.O() == cells.O())
 						{
 							writeManager.WriteRow(rowValues, dataTypes);
 						}
