@@ -38,9 +38,9 @@ namespace rxo220u {
                     writer.f();
                     for (int index = 0; index < rowCount; index++) {
                         this.ReadList(this.context.ay("RowValueAttr", index), this.values);
-                        // Unlike the single-row path, the batch check compares values only with
-                        // data types, not with cells.
-                        if (this.values.w() == dataTypes.w()) {
+                        // As in the single-row path, an empty cell list is rejected, and values,
+                        // types and cells must all have the same count.
+                        if (this.values.w() == dataTypes.w() && cells.w() != 0 && this.values.w() == cells.w()) {
                             writer.G(this.values, dataTypes);
                         } else {
                             throw new Af("FastInsert", "The cells and values must match.");
