@@ -1055,11 +1055,7 @@ namespace rxo220u
 						this.textStart = this.position;
 						if (this.a[this.position - 2] == '/')
 						{
-							this.EmptyElement();
-						}
-						else
-						{
-							this.StartElement(false);
+							this.EndElement(true);
 						}
 						this.state = 8;
 					}
@@ -1093,11 +1089,7 @@ namespace rxo220u
 						this.EndAttribute();
 						if (this.a[this.position - 2] == '/')
 						{
-							this.EmptyElement();
-						}
-						else
-						{
-							this.StartElement(false);
+							this.EndElement(true);
 						}
 						this.state = 8;
 						break;
@@ -1134,11 +1126,7 @@ namespace rxo220u
 						this.EndAttribute();
 						if (this.a[this.position - 2] == '/')
 						{
-							this.EmptyElement();
-						}
-						else
-						{
-							this.StartElement(false);
+							this.EndElement(true);
 						}
 						this.state = 8;
 						break;
@@ -1189,11 +1177,7 @@ namespace rxo220u
 								this.textStart = this.position;
 								if (selfClosing)
 								{
-									this.EmptyElement();
-								}
-								else
-								{
-									this.StartElement(false);
+									this.EndElement(true);
 								}
 								this.state = 8;
 							}
