@@ -477,6 +477,9 @@ namespace QueryEngine {
       if(this.hiddenColumns==null&&this.statements.CountItems() > 0) {
         SqlText b = this.statements.GetAt(0);
         QueryField c = b.B().bs();
+        if(c==null) {
+          return null;
+        }
 
         ColumnCollection2 d = new ColumnCollection2();
 
