@@ -1254,6 +1254,14 @@ namespace NetSuiteConnector
 
             ColumnCollection keyColumns = new ColumnCollection();
 
+            if (table == null)
+
+            {
+
+                return keyColumns;
+
+            }
+
             ColumnCollection columns = connection.K(table.d(), table.s(), table.O());
 
             for (int i = 0; i < columns.C(); i++)
