@@ -148,6 +148,7 @@ namespace QueryEngine
             TextBuilder message;
             if (plan == null)
             {
+                FilterValidator.p(command, connection);
                 plan = this.GetPlan(command);
                 if (logger != null)
                 {
