@@ -211,7 +211,7 @@ namespace QueryEngine
             {
                 // Replication mode 1 clears an existing table before writing. A table created in
                 // this same run is skipped because it is already empty. Mode 4 never truncates.
-                if (options.IsReplicationMode(1) && this.State.TableExists && !this.State.TableCreated)
+                if (options.IsReplicationMode(1) && this.State.TableExists && !this.State.TableCreated && !this.State.TableTruncated)
                 {
                     this.TruncateTable(this.State, table, options);
                 }
