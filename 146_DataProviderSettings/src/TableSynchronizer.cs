@@ -92,7 +92,7 @@ namespace DataProviderSettings
 			// already empty.
 			if (4 != mode)
 			{
-				if (options.G(1) && this.State.TableExists && !this.State.TableCreated)
+				if (options.G(1) && this.State.TableExists && !this.State.TableCreated && !this.State.TableTruncated)
 				{
 					this.TruncateTable(this.State, table, options);
 				}
