@@ -129,7 +129,7 @@ namespace QueryEngine
 			// already had a layout, and that table was not created during this sync.
 			if (4 != num)
 			{
-				flag = (!options.C(1) || !this.Context.HasChanges || this.Context.TableCreated);
+				flag = (!options.C(1) || !this.Context.HasChanges || this.Context.TableCreated || this.Context.Truncated);
 				if (!flag)
 				{
 					this.TruncateTable(this.Context, table, options);
