@@ -166,7 +166,7 @@ namespace QueryRewriting
 
             // Truncation only happens outside mode 4, when option bit 1 is set, and when the table
             // already existed with changes; a table created in this run is never truncated.
-            if (4 != bulkMode && rOption.h(1) && this.State.HasChanges && !this.State.IsNewTable)
+            if (4 != bulkMode && rOption.h(1) && this.State.HasChanges && !this.State.IsNewTable && !this.State.Truncated)
                 this.TruncateTable(this.State, destProvider, rOption);
 
             try
@@ -541,10 +541,17 @@ namespace QueryRewriting
                 ColumnSpec col = jXe.N(columnIn);
                 col.T = true;
                 // For column size codes 16 and 23 the length is the scale times option D. For
-                // example, scale 50 with D 3 gives "150".
+                // example, scale 50 with D 3 gives "150"; a scale of -1 gives int.MaxValue.
                 if (cacheColumns[i].GetColumnSize() == 16 || cacheColumns[i].GetColumnSize() == 23)
                 {
-                    col.g = (cacheColumns[i].GetScale() * poution.D) + "";
+                    if (cacheColumns[i].GetScale() == -1)
+                    {
+                        col.g = int.MaxValue + "";
+                    }
+                    else
+                    {
+                        col.g = (cacheColumns[i].GetScale() * poution.D) + "";
+                    }
                 }
                 /* If the table is for staging. */
                 if (poution.bfc == 1)
