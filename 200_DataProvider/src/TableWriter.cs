@@ -134,7 +134,7 @@ namespace DataProvider
 			// existed and was not created in this run.
 			if (4 != currentAction)
 			{
-				if (options.HasReadFlag(1) && SyncState.TableCreated && !SyncState.TableAltered)
+				if (options.HasReadFlag(1) && SyncState.TableCreated && !SyncState.TableAltered && !SyncState.TableTruncated)
 				{
 					TruncateTable(SyncState, table, options);
 				}
@@ -449,8 +449,15 @@ namespace DataProvider
 				if (columns[index].GetPort() == 16 || columns[index].GetPort() == 23)
 				{
 					// Types 16 and 23 store the source size multiplied by options.Step, so a size
-					// of 50 with Step 3 creates width 150.
-					spec.Alias = (columns[index].GetRetryCount() * options.Step).ToString();
+					// of 50 with Step 3 creates width 150; a size of -1 gives int.MaxValue.
+					if (columns[index].GetRetryCount() == -1)
+					{
+						spec.Alias = int.MaxValue.ToString();
+					}
+					else
+					{
+						spec.Alias = (columns[index].GetRetryCount() * options.Step).ToString();
+					}
 				}
 				if (options.Depth == 1)
 				{
