@@ -205,7 +205,7 @@ namespace ConnectionProperties
 				{
 					int num = this.LastIndexOf(34);
 					int num2 = this.LastIndexOf(34, num - 1);
-					while (this.data[num2 - 1] == 92)
+					while (num2 != 0 && this.data[num2 - 1] == 92)
 					{
 						num2 = this.LastIndexOf(34, num2 - 1);
 					}
