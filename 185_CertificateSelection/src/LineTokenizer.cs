@@ -166,7 +166,7 @@ namespace CertificateSelection {
         last = text.LastIndexOf('\"');
         first = text.LastIndexOf('\"', last - 1);
 
-        while (text[first - 1] == '\\') {
+        while (first != 0 && text[first - 1] == '\\') {
           first = text.LastIndexOf('\"', first - 1);
         }
 
