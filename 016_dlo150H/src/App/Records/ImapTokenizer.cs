@@ -193,7 +193,7 @@ namespace App.Records
                     while (true)
                     {
                         // Walks back past escaped quotes to reach the opening one.
-                        a = (this.text[d - 1] != '\\');
+                        a = (d == 0 || this.text[d - 1] != '\\');
                         if (!a)
                         {
                             d = this.text.LastIndexOf('"', d - 1);
