@@ -278,9 +278,9 @@ namespace DataProvider
 						else
 						{
 							rowInfo.Keys[i] = (string)results.GetTypedValue(i, StringType);
-							// Key values are joined with no separator, so "a"+"bc" and "ab"+"c"
-							// give the same hash and one row replaces the other.
-							hashKey += rowInfo.Keys[i];
+							// Each key value is prefixed with its length, so "a"+"bc" and "ab"+"c"
+							// give different hashes.
+							hashKey += (rowInfo.Keys[i] ?? "").Length + ":" + rowInfo.Keys[i];
 						}
 					}
 					rows.Replace(hashKey, rowInfo);
