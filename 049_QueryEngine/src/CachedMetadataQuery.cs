@@ -717,12 +717,12 @@ namespace QueryEngine {
 				tablePos--;
 				catPos--;
 			}
-			if (StringUtil.IsEmpty(schema)) {
+			if (StringUtil.IsEmpty(schema) && StringUtil.IsEmpty(catalog)) {
 				if (catPos <= 0 || this.lastKey[catPos] == '\0') {
 					return false;
 				}
 			} else {
-				int schemaPos = schema.Length - 1;
+				int schemaPos = StringUtil.IsEmpty(schema) ? -1 : schema.Length - 1;
 				while(schemaPos >= 0) {
 					if (catPos < 0) {
 						return true;
