@@ -895,9 +895,9 @@ namespace DataProviderSettings
                 nameIndex--;
                 keyIndex--;
             }
-            // With no schema given, any remaining non-zero key character before position 0 means
-            // the key belongs to a more qualified table.
-            if (KeywordHelper.Qk(schemaName))
+            // With no schema and no catalog given, any remaining non-zero key character before
+            // position 0 means the key belongs to a more qualified table.
+            if (KeywordHelper.Qk(schemaName) && KeywordHelper.Qk(catalogName))
             {
                 // No constraint specified, this cache expects to have the full set of columns for the table.
                 if (keyIndex > 0 && this.lastTableKey[keyIndex] != (char)0)
@@ -908,7 +908,7 @@ namespace DataProviderSettings
             }
             else
             {
-                nameIndex = schemaName.Length - 1;
+                nameIndex = KeywordHelper.Qk(schemaName) ? -1 : schemaName.Length - 1;
                 while (nameIndex >= 0)
                 {
                     if (keyIndex < 0)
