@@ -598,14 +598,14 @@ namespace DataProviderSettings
                 keyIndex--;
             }
 
-            // With no schema, the key still counts as a different table if characters other than
-            // '\0' remain before the table part.
-            if (KeywordHelper.Qk(schema))
+            // With no schema and no catalog, the key still counts as a different table if
+            // characters other than '\0' remain before the table part.
+            if (KeywordHelper.Qk(schema) && KeywordHelper.Qk(catalog))
             {
                 return keyIndex > 0 && this.lastTableKey[keyIndex] != '\0';
             }
 
-            nameIndex = schema.Length - 1;
+            nameIndex = KeywordHelper.Qk(schema) ? -1 : schema.Length - 1;
             while (nameIndex >= 0)
             {
                 if (keyIndex < 0)
