@@ -1158,6 +1158,10 @@ namespace QueryEngine
 				int index = lastColumnKey.Length - 1;
 				while (num >= 0)
 				{
+					if (index < 0)
+					{
+						return true;
+					}
 					char c2 = lastColumnKey[index];
 					if (c2 != 0)
 					{
@@ -1171,7 +1175,7 @@ namespace QueryEngine
 					}
 					index--;
 				}
-				if (StringHelper.Ev(schema))
+				if (StringHelper.Ev(schema) && StringHelper.Ev(catalog))
 				{
 					if (index > 0 && lastColumnKey[index] != 0)
 					{
@@ -1180,9 +1184,13 @@ namespace QueryEngine
 				}
 				else
 				{
-					num = schema.Length - 1;
+					num = StringHelper.Ev(schema) ? -1 : schema.Length - 1;
 					while (num >= 0)
 					{
+						if (index < 0)
+						{
+							return true;
+						}
 						char c3 = lastColumnKey[index];
 						if (c3 != 0)
 						{
@@ -1208,6 +1216,10 @@ namespace QueryEngine
 						num = catalog.Length - 1;
 						while (num >= 0)
 						{
+							if (index < 0)
+							{
+								return true;
+							}
 							char c4 = lastColumnKey[index];
 							if (c4 != 0)
 							{
