@@ -695,16 +695,16 @@ namespace QueryEngine
                     --position;
                 }
             }
-            // With no schema, any non-separator character left in lastKey means the key has more
-            // parts than this column, so the tables differ.
-            if (StringUtil.yv(schema))
+            // With no schema and no catalog, any non-separator character left in lastKey means the
+            // key has more parts than this column, so the tables differ.
+            if (StringUtil.yv(schema) && StringUtil.yv(catalog))
             {
                 if (position > 0 && this.lastKey[position] != '\0')
                     return true;
             }
             else
             {
-                index = schema.Length - 1;
+                index = StringUtil.yv(schema) ? -1 : schema.Length - 1;
                 while (index >= 0)
                 {
                     if (position < 0)
