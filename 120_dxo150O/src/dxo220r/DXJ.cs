@@ -559,11 +559,11 @@ namespace dxo220r {
 				}
 			}
 
-			if (nG.FR(schema)) {
+			if (nG.FR(schema) && nG.FR(catalog)) {
 				return keyIndex > 0 && lastTableKey[keyIndex] != '\u0000';
 			}
 
-			nameIndex = schema.Length - 1;
+			nameIndex = nG.FR(schema) ? -1 : schema.Length - 1;
 			while (nameIndex >= 0) {
 				if (keyIndex < 0) {
 					return true;
