@@ -711,7 +711,7 @@ namespace dxo220r {
         }
       }
 
-      if (nG.FR(schema)) {
+      if (nG.FR(schema) && nG.FR(catalog)) {
         if (keyPos > 0 && lastTableKey[keyPos] != '\0') {
           return true;
         } else {
@@ -719,7 +719,7 @@ namespace dxo220r {
         }
       }
 
-      pos = schema.Length - 1;
+      pos = nG.FR(schema) ? -1 : schema.Length - 1;
       while (pos >= 0) {
         if (keyPos < 0) {
           return true;
