@@ -983,13 +983,13 @@ namespace ruo230f
 					position--;
 				}
 			}
-			if (qr.Oz(schema))
+			if (qr.Oz(schema) && qr.Oz(catalog))
 			{
 				return position > 0 && lastTableKey[position] != 0;
 			}
 			else
 			{
-				index = schema.Length - 1;
+				index = qr.Oz(schema) ? -1 : schema.Length - 1;
 				for (; index >= 0; )
 				{
 					if (position < 0)
