@@ -865,13 +865,13 @@ namespace dwo230R
           q--;
         }
       }
-      if (KK.aG(schema))
+      if (KK.aG(schema) && KK.aG(catalog))
       {
-        // When the schema is blank, any non-separator character left beyond position 0 means the
-        // previous name had more parts, so the table counts as different.
+        // When the schema and catalog are blank, any non-separator character left beyond
+        // position 0 means the previous name had more parts, so the table counts as different.
         return q > 0 && this.qualifiedName[q] != '\0' ? true : false;
       }
-      iter = schema.Length - 1;
+      iter = KK.aG(schema) ? -1 : schema.Length - 1;
       while (iter >= 0)
       {
         if (q < 0)
