@@ -630,16 +630,16 @@ namespace DataProvider {
           keyPosition--;
         }
       }
-      // With no schema, any non-zero character left before the matched table means the previous
-      // key carried more parts than this column, so the key changed.
-      if (StringUtil.IsNullOrEmpty(schema)) {
+      // With no schema and no catalog, any non-zero character left before the matched table means
+      // the previous key carried more parts than this column, so the key changed.
+      if (StringUtil.IsNullOrEmpty(schema) && StringUtil.IsNullOrEmpty(catalog)) {
         // The check stops at position 0, so a leftover character at index 0 alone is not counted
         // as a change.
         if (keyPosition > 0 && lastKey[keyPosition] != 0) {
           return true;
         }
       } else {
-        position = schema.Length - 1;
+        position = StringUtil.IsNullOrEmpty(schema) ? -1 : schema.Length - 1;
         while (position >= 0) {
           if (keyPosition < 0) {
             return true;
