@@ -419,6 +419,7 @@ namespace QueryEngine
                 }
                 this.Clear();
                 this.entryCount = 0;
+                this.currentGroup = null;
             }
 
             public int GetEntryCount()
