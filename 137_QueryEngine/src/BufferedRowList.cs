@@ -465,6 +465,7 @@ namespace QueryEngine
 
                 Clear();
                 rowCount = 0;
+                currentBucket = null;
             }
 
             public int GetCapacity()
