@@ -244,6 +244,7 @@ namespace ks230A {
 				}
 				Clear();
 				rowCount = 0;
+				current = null;
 			}
 			public int fY() {
 				return rowCount;
