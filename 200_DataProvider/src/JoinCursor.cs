@@ -402,6 +402,7 @@ namespace DataProvider
                 }
                 this.Clear();
                 rowCount=0;
+                current=null;
             }
             public int GetLinkDepth()
             {
