@@ -392,6 +392,7 @@ namespace rfo230H
 
                 Clear();
                 count = 0;
+                current = null;
             }
 
             public int wE()
