@@ -408,6 +408,7 @@ namespace QueryRewriting
 
                 this.Clear();
                 this.revisionCount = 0;
+                this.current = null;
             }
 
             /// <summary>Gets the number of rows currently stored.</summary>
