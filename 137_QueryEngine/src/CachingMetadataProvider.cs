@@ -303,9 +303,8 @@ namespace QueryEngine
 			long stamp;
 			if (source is SchemaReaderBase2)
 			{
-				((SchemaReaderBase2)source).GetCacheStamp();
+				return ((SchemaReaderBase2)source).GetCacheStamp();
 			}
-			// The source's stamp is discarded, so this always returns 0.
 			stamp = 0L;
 			return stamp;
 		}
