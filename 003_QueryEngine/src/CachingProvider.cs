@@ -246,14 +246,14 @@ namespace QueryEngine
 		{
 			TableReference2 table = createStatement.Qb();
 			string key = table.GetTableName().ToLower();
-			// With IF NOT EXISTS an existing table is replaced by an empty one with the new
-			// columns, not kept.
+			// With IF NOT EXISTS an existing table is kept as it is.
 			if (tableList.ContainsKey(key))
 			{
 				if (! createStatement.IsIfNotExists())
 				{
 					throw ErrorFactory.w("ExecuteException", "The table [{0}] already exists.", table.GetTableName());
 				}
+				return;
 			}
 
 			ResultList<ColumnInfo> columns = new ResultList<ColumnInfo>();
