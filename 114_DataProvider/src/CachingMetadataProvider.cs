@@ -242,7 +242,7 @@ namespace DataProvider
 
 		/// <summary>
 		/// Throws if the table exists and the statement's B() flag is false; otherwise an existing
-		/// entry is replaced, rows included.
+		/// entry is kept as it is.
 		/// </summary>
 		private void CreateTable(CreateStatement statement)
 		{
@@ -257,6 +257,10 @@ namespace DataProvider
 				object[] array = new object[1];
 				array[0] = tableName.A();
 				throw CacheErrors.W(errorCode, message, array);
+			}
+			if (flag)
+			{
+				return;
 			}
 			columns = new ItemList<ColumnInfo>();
 			// Ordinal position of each column, counting from 0 in declaration order.
