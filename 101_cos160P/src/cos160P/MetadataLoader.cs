@@ -67,11 +67,14 @@ namespace cos160P
         {
             string name = ctStmt.l.ToLower();
 
-            // An existing table is silently replaced when the statement allows it; otherwise
-            // creating it again throws.
+            // An existing table is kept when the statement allows it; otherwise creating it
+            // again throws.
             if (tables.ContainsKey(name))
+            {
                 if (ctStmt.I == false)
                     throw ErrorFactory2.u("ExecuteException", "The table [{0}] already exists.", new object[] { ctStmt.l });
+                return;
+            }
 
             RowList<HOT> cols = new RowList<HOT>();
             int order = 0;
