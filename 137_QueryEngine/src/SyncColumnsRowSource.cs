@@ -63,11 +63,11 @@ namespace QueryEngine
 			IColumnInfo[] current;
 			int index;
 			string result;
-			if (columns == null)
-			{
-				columns = source.GetColumns();
-			}
 			current = columns;
+			if (current == null)
+			{
+				current = source.GetColumns();
+			}
 			for (index = 0; index < current.Length; index++)
 			{
 				if (current[index].Xy())
