@@ -29,7 +29,7 @@ namespace rxo220u{
 		string key = this.BuildKey(catalog, schema, table);
 		try{
 			// Only a cache miss queries the server; a table without capture enabled is never
-			// cached, so the final lookup returns whatever the cache holds for that key.
+			// cached, so the final lookup reports the feature disabled.
 			if (!this.cache.ContainsKey(key)){
 				JGM[] tables = this.connection.y(catalog, schema, table, new string[]{
 					"table"
@@ -87,6 +87,9 @@ namespace rxo220u{
 			if (command != null){
 				command.HN();
 			}
+		}
+		if (!this.cache.ContainsKey(key)){
+			throw new Af("SQLServerCDC", "The CDC feature is disabled");
 		}
 		return	(QX)this.cache.U(key);
 	}
