@@ -164,8 +164,8 @@ namespace DataProvider
 
 		/// <summary>
 		/// Reads the pad length from the last byte, or counts trailing zeros for Zeros mode. A
-		/// count of 0 returns an empty array. The pad bytes themselves are not checked, only that
-		/// the length fits.
+		/// count of 0 returns an empty array. PKCS7 pad bytes must all equal a non-zero length; for
+		/// the other modes only the length is checked.
 		/// </summary>
 		public static byte[] RemovePadding(byte[] buffer, int offset, int count, PaddingMode paddingMode) {
 			int padLength = 0;
@@ -193,6 +193,17 @@ namespace DataProvider
 
 					case PaddingMode.PKCS7:
 						padLength = buffer[offset + count - 1];
+						if (padLength == 0 || padLength > count)
+						{
+							throw new ArchiveException(1002, "Invalid padding. This may be an indication that the key is incorrect.");
+						}
+						for (int i = 1; i <= padLength; i++)
+						{
+							if (buffer[offset + count - i] != padLength)
+							{
+								throw new ArchiveException(1002, "Invalid padding. This may be an indication that the key is incorrect.");
+							}
+						}
 						break;
 				}
 				if (padLength > count)
