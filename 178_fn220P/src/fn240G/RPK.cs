@@ -183,8 +183,9 @@ namespace fn240G
         }
 
         /// <summary>
-        /// Returns a copy of the first size bytes with the padding removed. Only the last byte is
-        /// checked, not the other padding bytes. An unlisted mode removes nothing.
+        /// Returns a copy of the first size bytes with the padding removed. PKCS7 pad bytes must all
+        /// equal a non-zero length; other modes check only the last byte. An unlisted mode removes
+        /// nothing.
         /// </summary>
         public static byte[] l(byte[] buff, int offset, int size, PaddingMode padding)
         {
@@ -210,6 +211,17 @@ namespace fn240G
                         break;
                     case PaddingMode.PKCS7:
                         num = buff[offset + size - 1];
+                        if (num == 0 || num > size)
+                        {
+                            throw new ORS(1002, "Invalid padding. This may be an indication that the key is incorrect.");
+                        }
+                        for (int i = 1; i <= num; i++)
+                        {
+                            if (buff[offset + size - i] != num)
+                            {
+                                throw new ORS(1002, "Invalid padding. This may be an indication that the key is incorrect.");
+                            }
+                        }
                         break;
                 }
 
