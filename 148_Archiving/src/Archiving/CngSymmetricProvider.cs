@@ -151,6 +151,11 @@ namespace Archiving
 				case PaddingMode.PKCS7:
 					{
 						paddingLength = buffer[offset + count - 1];
+						if (paddingLength == 0 || paddingLength > count)
+							throw new EdiException(1002, "Invalid padding. This may be an indication that the key is incorrect.");
+						for (int i = 1; i <= paddingLength; i++)
+							if (buffer[offset + count - i] != paddingLength)
+								throw new EdiException(1002, "Invalid padding. This may be an indication that the key is incorrect.");
 						break;
 					}
                 case PaddingMode.None:
@@ -158,8 +163,8 @@ namespace Archiving
                 default:
                     break;
 				}
-				// A length byte larger than the data is taken as a wrong key; the pad bytes
-				// themselves are not otherwise checked.
+				// A length byte larger than the data is taken as a wrong key; only PKCS7 also checks
+				// the pad bytes themselves.
 				if (paddingLength > count)
 					throw new EdiException(1002, "Invalid padding. This may be an indication that the key is incorrect.");
 			}
