@@ -850,7 +850,7 @@ namespace QueryRewriting {
 			Join localBinOp2 = null;
 			bool localResult, t;
 
-			if (a is Aliased) {
+			if (a is Aliased && ((Aliased)a).GetChild() is Join) {
 				localBinOp2 = (Join)((Aliased)a).GetChild();
 			}
 			else if (a is Join) {
