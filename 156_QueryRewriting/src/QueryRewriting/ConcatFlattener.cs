@@ -28,7 +28,7 @@ namespace QueryRewriting
         {
             BinaryOperator _mCB7 = null;
 
-            if (d is ColumnAliasNode)
+            if (d is ColumnAliasNode && ((ColumnAliasNode)d).Ld() is BinaryOperator)
             {
                 _mCB7 = (BinaryOperator)((ColumnAliasNode)d).Ld();
             }
