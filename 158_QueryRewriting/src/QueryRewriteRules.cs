@@ -284,7 +284,7 @@ namespace QueryRewriting
 		private bool CollectOperands(SchemaNode node, ColumnCollection<SchemaNode> operands)
 		{
 			ColumnPair pair = null;
-			if (node is ExprWrapper)
+			if (node is ExprWrapper && ((ExprWrapper) node).GetParentNode() is ColumnPair)
 				pair = (ColumnPair) ((ExprWrapper) node).GetParentNode();
 			else if (node is ColumnPair)
 				pair = (ColumnPair) node;
