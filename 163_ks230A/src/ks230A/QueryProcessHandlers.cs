@@ -157,7 +157,7 @@ namespace ks230A
             PNw binary = null;
             // A column that wraps a binary expression is unwrapped so that the whole select item
             // can be tested as a chain.
-            if (expression is PNd)
+            if (expression is PNd && ((PNd)expression).Tx() is PNw)
             {
                 binary = (PNw)((PNd)expression).Tx();
             }
