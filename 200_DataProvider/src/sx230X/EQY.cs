@@ -21,7 +21,7 @@ namespace sx230X
 		private bool CollectChainOperands(EvT expression, EIZ<EvT> operands)
 		{
 			ERE binary = null;
-			if (expression is ERx)
+			if (expression is ERx && ((ERx)expression).Ty() is ERE)
 			{
 				binary = (ERE)((ERx)expression).Ty();
 			}
