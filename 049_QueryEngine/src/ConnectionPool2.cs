@@ -209,7 +209,13 @@ namespace QueryEngine
             }
             else
             {
-              ReturnConnection(ecd);
+              // Requeued directly, so the expiry stamp set when it was returned is kept.
+              lock (waitQueue)
+              {
+                waitQueue.Enqueue(ecd);
+                System.Threading.Interlocked.Increment(ref available);
+              }
+              permits.Release();
             }
           }
         }
