@@ -12,7 +12,7 @@ namespace JiraConnector
 
         public static LiteralValue ZeroPrecision11 = new LiteralValue(0, "0", 11, false);
 
-        public static LiteralValue ZeroPrecision12 = new LiteralValue(0, "0", 12, false);
+        public static LiteralValue ZeroPrecision12 = new LiteralValue(0L, "0", 12, false);
 
         private string text;
 
