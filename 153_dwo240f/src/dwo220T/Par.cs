@@ -6,7 +6,7 @@ internal class Par : PWv {
   public static Par l = new Par((Object)1, "1");
   public static Par O = new Par((Object)null, "<null>");
   public static Par n = new Par((Object)0, "0", 11, false);
-  public static Par f = new Par((Object)0, "0", 12, false);
+  public static Par f = new Par((Object)0L, "0", 12, false);
   public virtual PWl gi() { PWl result = new Par(this.BX(), this.text, this.BP(), false); return result; }
   /// <summary>
   /// Constants ignore Pu so shared instances such as l and n cannot be changed through it; Pl
