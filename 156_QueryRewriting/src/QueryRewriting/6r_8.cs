@@ -306,7 +306,7 @@ namespace QueryRewriting {
 
 		public static Literal ZeroSmall = new Literal((object)0, "0", 11, false);
 
-		public static Literal ZeroLarge = new Literal((object)0, "0", 12, false);
+		public static Literal ZeroLarge = new Literal((object)0L, "0", 12, false);
 	}
 
 	internal class ThreeValuedBoolean : Literal
