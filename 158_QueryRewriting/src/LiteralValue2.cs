@@ -26,6 +26,6 @@ return result;
 public static LiteralValue2 One = new LiteralValue2(1, "1");
 public static LiteralValue2 Null = new LiteralValue2(null, "<null>");
 public static LiteralValue2 ZeroLow = new LiteralValue2(0, "0", 11, false);
-public static LiteralValue2 ZeroHigh = new LiteralValue2(0, "0", 12, false);
+public static LiteralValue2 ZeroHigh = new LiteralValue2(0L, "0", 12, false);
 }
 }
