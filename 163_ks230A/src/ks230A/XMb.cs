@@ -33,7 +33,7 @@ namespace ks230A {
         public static XMb v = new XMb((object)1, "1");
         public static XMb q = new XMb((object)null, "<null>");
         public static XMb D = new XMb((object)0, "0", 11, false);
-        public static XMb e = new XMb((object)0, "0", 12, false);
+        public static XMb e = new XMb((object)0L, "0", 12, false);
     }
     internal class XMo : XMb {
         /// <summary>
