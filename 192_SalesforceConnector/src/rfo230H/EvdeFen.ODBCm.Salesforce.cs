@@ -289,7 +289,7 @@ namespace rfo230H
 			AMA.A = new AMA(1, "1");
 			AMA.c = new AMA(null, "<null>");
 			AMA.k = new AMA(0, "0", 11, false);
-			AMA.T = new AMA(0, "0", 12, false);
+			AMA.T = new AMA(0L, "0", 12, false);
 		}
 
 		public AMA(object value, string text) : this(value, text, -99, false)
