@@ -1675,7 +1675,7 @@ namespace DataProvider {
       a=this.text==null?NullLiteral.ToString():this.text;
       return a;
     }
-    public static  LiteralValue One=new LiteralValue(1, "1"), NullLiteral=new LiteralValue(null, "<null>"), ZeroPrecision11=new LiteralValue(0, "0", 11, false), ZeroPrecision12=new LiteralValue(0, "0", 12, false);
+    public static  LiteralValue One=new LiteralValue(1, "1"), NullLiteral=new LiteralValue(null, "<null>"), ZeroPrecision11=new LiteralValue(0, "0", 11, false), ZeroPrecision12=new LiteralValue(0L, "0", 12, false);
     
       ///
       /// The representation as a string.
