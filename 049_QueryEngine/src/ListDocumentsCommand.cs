@@ -41,7 +41,7 @@ namespace QueryEngine
             {
                 if (parentFolderId.Contains("/"))
                 {
-                    parentFolderId = parentFolderId.Substring(parentFolderId.LastIndexOf("/"));
+                    parentFolderId = parentFolderId.Substring(parentFolderId.LastIndexOf("/") + 1);
                 }
                 feedUrl = feedUrl + "/" + parentFolderId + "/contents";
             }
