@@ -31,9 +31,9 @@ namespace App.Records {
             {
                 if (folderId.Contains("/"))
                 {
-                    // A full folder URL is cut down from its last "/" onward before it is appended
+                    // A full folder URL is cut down to the part after its last "/" before it is appended
                     // to the URL.
-                    folderId = TextHelper.K(folderId, folderId.LastIndexOf("/"));
+                    folderId = TextHelper.K(folderId, folderId.LastIndexOf("/") + 1);
                 }
                 
                 url += "/" + folderId + "/contents";
