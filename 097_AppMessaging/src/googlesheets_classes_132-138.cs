@@ -376,7 +376,7 @@ namespace App.Messaging {
                 }
             } else {
                 if (folderId.Contains("/")) {
-                    folderId = StringHelper.Substring(folderId, folderId.LastIndexOf("/"));
+                    folderId = StringHelper.Substring(folderId, folderId.LastIndexOf("/") + 1);
                 }
                 url += "/" + folderId + "/contents";
             }
