@@ -51,10 +51,8 @@ namespace ConnectionProperties {
 				int[] sourceColumnCount = new int[1];
 				CommandRequest innerRequest = TableFunctionHelper.WrapApplySource(command.ss(), sourceColumnCount);
 				ApplyBinding[] bindings = this.BuildBindings(query, innerRequest);
-				// The command is changed in place to run the source query, so the base cursor sees
-				// the inner query.
-				command.ss().N(innerRequest.o());
-				QueryResult source = base.OpenCursor(command, parameters, options);
+				// The source query runs on its own command; the caller's command keeps its query.
+				QueryResult source = base.OpenCursor(JZ(innerRequest), parameters, options);
 				try {
 					IFilterState[] functions = this.CreateTableFunctions(query, sourceColumnCount[0], source);
 					IContextReader[] readers = this.CreateColumnReaders(bindings, functions, source);
