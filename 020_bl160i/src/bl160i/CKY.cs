@@ -157,9 +157,9 @@ namespace bl160i {
 			  handler.e=true;
 
 			  int index=1;
-			  // When isbyid is not "true", only xpathbyid is used; otherwise the numbered XPaths
+			  // When isbyid is "true", only xpathbyid is used; otherwise the numbered XPaths
 			  // entries are processed from 1 until the first empty one.
-			  if (!Lg.m((a.ln("isbyid")),"true")) {
+			  if (Lg.m((a.ln("isbyid")),"true")) {
 				  handler.j(res, mappings, a.ln("xpathbyid"), true);
 			  }else {
 				  while (!(Lg.Qe (a.ln("XPaths"+index)))) {
