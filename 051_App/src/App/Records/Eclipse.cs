@@ -670,7 +670,7 @@ namespace App.Records {
 					_er.ReadJson(webResponse, "/json/error/errors");
 				} else {
 					int iUploadCount = 1;
-					if (!StringUtil.IsEqual(pqr.GetValue("isbyid"), "true"))
+					if (StringUtil.IsEqual(pqr.GetValue("isbyid"), "true"))
 						_er.ReadJson(webResponse, GetMappedElementPath(pqr, pqr.GetValue("xpathbyid")), pqr.GetValue("xpathbyid"), true);
 					else {
 
