@@ -871,8 +871,7 @@ namespace DataProvider
         }
         /// <summary>
         /// Lenient resolver. It uses the same defaults and limits as ResolveDescriptorCore, but it
-        /// fills missing fields instead of throwing. It does not apply MaxBinarySize or the
-        /// UUID-as-text option, and unlike the strict path it has no special case for type 9.
+        /// fills missing fields instead of throwing. It does not apply MaxBinarySize.
         /// </summary>
         public ColumnDescriptor2 ResolveDescriptorByValues(int typeCode, object columnSize, object precision, object scale, bool isKey)
         {
@@ -1497,6 +1496,9 @@ namespace DataProvider
                         }
                         result = ((binaryDescriptor.ColumnSize != firstValue) ? new ColumnDescriptor2(typeCode, firstValue, 0, 0) : binaryDescriptor);
                     }
+                    break;
+                case 9:
+                    result = ((!ignoreUniqueIdentifier) ? new ColumnDescriptor2(typeCode, (firstValue != -1) ? firstValue : GetDefaultSize(typeCode), (secondValue != -1) ? secondValue : GetDefaultPrecision(typeCode), (thirdValue != -1) ? thirdValue : GetDefaultScale(typeCode)) : new ColumnDescriptor2(16, 32, 0, 0));
                     break;
                 default:
                     result = new ColumnDescriptor2(typeCode, (firstValue != -1) ? firstValue : GetDefaultSize(typeCode), (secondValue != -1) ? secondValue : GetDefaultPrecision(typeCode), (thirdValue != -1) ? thirdValue : GetDefaultScale(typeCode));
