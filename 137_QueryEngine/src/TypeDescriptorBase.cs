@@ -1009,6 +1009,11 @@ namespace QueryEngine {
             if (this.binaryDescriptor.x == columnSize) {
               return this.binaryDescriptor;
             }return new ColumnDescriptor(dataType, columnSize, 0, 0);
+          case 9:
+            if (this.ignoreUuidType) {
+              return new ColumnDescriptor(16, 32, 0, 0);
+            }
+            goto default;
           default:
             if (columnSize == -1) {
               columnSize = this.GetFixedSize(dataType);
