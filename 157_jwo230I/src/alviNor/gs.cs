@@ -1710,6 +1710,12 @@ namespace alviNor
           return binaryType;
         }
         return new RLP(type, columnSize, 0, 0);
+      case 9:
+        if (mapGuidToString)
+        {
+          return new RLP(16, 32, 0, 0);
+        }
+        goto default;
       default:
         if (columnSize == -1)
         {
