@@ -402,8 +402,8 @@ namespace rxo220u
                         precision = this.maxPrecision;
                     }
                     // Scale is capped at maxPrecision for type 7 (see GetMaxScale). With
-                    // maxPrecision at -1, any positive scale becomes -1.
-                    if (scale > this.GetMaxScale(dbType))
+                    // maxPrecision at -1, the scale is left uncapped.
+                    if (this.maxPrecision != -1 && scale > this.GetMaxScale(dbType))
                     {
                         scale = this.GetMaxScale(dbType);
                     }
@@ -724,8 +724,7 @@ namespace rxo220u
         /// <summary>
         /// Lenient counterpart of CreateTypeDescriptor: a missing size, precision or scale is
         /// filled from the type defaults instead of throwing. String and binary sizes are not
-        /// validated, and type 9 has no ignore-UUID handling here, so it falls to the default
-        /// branch.
+        /// validated.
         /// </summary>
         public JXO GetTypeDescriptorWithDefaults(int dbType, object columnSize, object precision, object scale, bool isKey)
         {
@@ -971,7 +970,7 @@ namespace rxo220u
                     {
                         prec = this.maxPrecision;
                     }
-                    if (scl > this.GetMaxScale(dbType))
+                    if (this.maxPrecision != -1 && scl > this.GetMaxScale(dbType))
                     {
                         scl = this.GetMaxScale(dbType);
                     }
@@ -1236,6 +1235,13 @@ namespace rxo220u
                         }
                     }
                     break;
+                case 9:
+                    if (this.ignoreUuid)
+                    {
+                        descriptor = new JXO(16, 32, 0, 0);
+                        break;
+                    }
+                    goto default;
                 default:
                     if (size == -1)
                     {
