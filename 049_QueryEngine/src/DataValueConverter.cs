@@ -1973,8 +1973,9 @@ namespace QueryEngine
 					}
 				}
 				// The cut is made at the last Z, z, '+' or '-' found scanning from the end, and
-				// everything from there on is dropped.
-				if ('Z' == ch || 'z' == ch || '+' == ch || '-' == ch)
+				// everything from there on is dropped. A '-' counts only after a colon, so the
+				// dashes of the date part are kept.
+				if ('Z' == ch || 'z' == ch || '+' == ch || ('-' == ch && value.LastIndexOf(':', index) > -1))
 				{
 					zoneIndex = index;
 					break;
