@@ -1865,9 +1865,9 @@ namespace DataProvider {
 				}
 			}
 
-			// The last '-' also counts, so a value with no zone, such as "2020-01-02", is cut at
-			// its final date dash.
-			if (('Z' == ch || 'z' == ch || '+' == ch || ('-' == ch))) {
+			// A '-' counts only after a colon, so the dashes of a date such as "2020-01-02" are
+			// kept.
+			if (('Z' == ch || 'z' == ch || '+' == ch || ('-' == ch && value.LastIndexOf(':', index) > -1))) {
 				cut = index;
 				break;
 			}
