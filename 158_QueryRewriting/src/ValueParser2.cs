@@ -2116,7 +2116,7 @@ namespace QueryRewriting
 						}
 					}
 				}
-				else if (System.Convert.ToBoolean(l == 'Z' || l == 'z' || l == '+' || l == '-'))
+				else if (System.Convert.ToBoolean(l == 'Z' || l == 'z' || l == '+' || (l == '-' && a.LastIndexOf(':', k) > -1)))
 				{
 					b = k;
 					break;
