@@ -2123,7 +2123,7 @@ namespace QueryRewriting
 
 		/// <summary>
 		/// Removes the text from the last "gmt", 'Z', '+' or '-' onward, scanning from the end. A
-		/// '-' inside a date is also a cut point, so the scan stops at the rightmost match.
+		/// '-' counts only after a colon, so the dashes of the date part are kept.
 		/// </summary>
 		private static string StripTimeZone(string text)
 		{
@@ -2136,7 +2136,7 @@ namespace QueryRewriting
 					cutIndex = i - 2;
 					break;
 				}
-				if ('Z' == c || 'z' == c || '+' == c || '-' == c)
+				if ('Z' == c || 'z' == c || '+' == c || ('-' == c && text.LastIndexOf(':', i) > -1))
 				{
 					cutIndex = i;
 					break;
