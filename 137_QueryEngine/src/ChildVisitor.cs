@@ -51,7 +51,7 @@ namespace QueryEngine
 				}
 			}
 			// Each joined source in the chain is visited in order.
-			while (table.ID())
+			if (table.ID())
 			{
 				ProjectionItem join = table.R();
 				Traverse(join.U());
@@ -108,16 +108,17 @@ namespace QueryEngine
 			else if (filter is ComparisonNode)
 			{
 				ComparisonNode comparison = (ComparisonNode) filter;
-				// Errors from subqueries on either side of a comparison are discarded, not
-				// recorded.
+				// Errors from subqueries on either side of a comparison are recorded in the shared
+				// list.
 				if (comparison.H() is GroupingNode)
 				{
 					try
 					{
 						normalizer.Visit(((GroupingNode) comparison.H()).M(), source);
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						errors.Add(ex);
 					}
 				}
 				if (comparison.I() is GroupingNode)
@@ -126,8 +127,9 @@ namespace QueryEngine
 					{
 						normalizer.Visit(((GroupingNode) comparison.I()).M(), source);
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						errors.Add(ex);
 					}
 				}
 			}
