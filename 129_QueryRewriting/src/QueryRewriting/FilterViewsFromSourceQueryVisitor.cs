@@ -278,8 +278,8 @@ namespace QueryRewriting
                 }
             }
 
-            // Follows the join chain iteratively, walking each joined table in turn.
-            while (table.HasJoin())
+            // Follows the join chain recursively, walking each joined table in turn.
+            if (table.HasJoin())
             {
                 SqlJoin join = table.GetJoin();
                 Walk(join.GetTable());
@@ -333,16 +333,16 @@ namespace QueryRewriting
             else if (condition is Binary)
             {
                 Binary binary = (Binary)condition;
-                // Exceptions from subqueries on either side of a comparison are dropped rather
-                // than collected.
+                // Exceptions from subqueries on either side of a comparison are collected too.
                 if (binary.GetLeft() is GroupExpression)
                 {
                     try
                     {
                         visitor.Visit(((GroupExpression)binary.GetLeft()).GetQuery(), context);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        errors.Add(ex);
                     }
                 }
                 if (binary.GetRight() is GroupExpression)
@@ -351,8 +351,9 @@ namespace QueryRewriting
                     {
                         visitor.Visit(((GroupExpression)binary.GetRight()).GetQuery(), context);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        errors.Add(ex);
                     }
                 }
             }
