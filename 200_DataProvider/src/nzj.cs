@@ -1155,8 +1155,8 @@ namespace DataProvider
 			else if (predicate is ComparePredicate)
 			{
 				comparison = (ComparePredicate)predicate;
-				// Errors raised by subqueries on either side of a comparison are caught and not
-				// added to the error list.
+				// Errors raised by subqueries on either side of a comparison are caught and added
+				// to the error list.
 				if(comparison.r() is SourceExpression)
 				{
 					try
@@ -1166,6 +1166,7 @@ namespace DataProvider
 					catch(System.Exception leftError)
 					{
 						error = leftError;
+						errors.Add(error);
 					}
 				}
 				
@@ -1178,6 +1179,7 @@ namespace DataProvider
 					catch(System.Exception rightError)
 					{
 						error = rightError;
+						errors.Add(error);
 					}
 				}
 			}
