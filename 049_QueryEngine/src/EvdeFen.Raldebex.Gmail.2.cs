@@ -880,7 +880,7 @@ namespace QueryEngine
 
 		private BinlogEvent SkipEvent()
 		{
-			bool flag = this.binlogVersion < 1;
+			bool flag = this.binlogVersion <= 1;
 			if (flag)
 			{
 				throw new System.Exception("This binlog version does not support skipping event " + this.eventType);
