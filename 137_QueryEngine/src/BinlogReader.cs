@@ -601,7 +601,7 @@ internal class BinlogReader  {
 		return result;
 	}
 	private BinlogEvent SkipEvent(){
-		bool unsupported=(binlogVersion < 1);
+		bool unsupported=(binlogVersion <= 1);
 		if (unsupported){
 			throw new Exception("This binlog version does not support skipping event "+eventType);
 		}
