@@ -667,7 +667,7 @@ namespace Compression {
         /// correctly.
         /// </summary>
         private BinlogEvent SkipEvent() {
-            if (binlogVersion < 1) {
+            if (binlogVersion <= 1) {
                 throw new Exception("This binlog version does not support skipping event " + eventType);
             }
             BinlogEvent evt = new BinlogEvent(eventType);
