@@ -700,7 +700,7 @@ namespace QueryRewriting {
         }
 
         private BinlogEvent SkipEvent() {
-            if (binlogVersion < 1) {
+            if (binlogVersion <= 1) {
                 throw new Exception("This binlog version does not support skipping event " + eventType);
             }
 
