@@ -999,7 +999,7 @@ namespace DataProvider
 
         private BinlogEvent SkipEvent()
         {
-            bool flag = (this.binlogVersion < 1);
+            bool flag = (this.binlogVersion <= 1);
             if (flag == true)
             {
                 throw new Exception("This binlog version does not support skipping event " + this.eventType);
