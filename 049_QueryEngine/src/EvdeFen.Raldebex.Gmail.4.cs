@@ -269,6 +269,11 @@ return null;
 // The deferred bottom query only had its schema fetched in OpenState, so it runs now with the
 // context's real schema flags and then rewinds to before the first row.
 int iSchemaOnly = context.co().eI();
+if (rightReader != null)
+{
+rightReader.Dispose();
+rightReader = null;
+}
 rightReader = ExecuteQuery(rightQuery, context, currentRow, iSchemaOnly, "bottom"); //Execute the deferred bottom query.
 bottomQueryNext();
 bottomDeferred = false;
@@ -772,14 +777,18 @@ public void DefaultValueFor(int iOutType, ComparerSource comparer)
 {
 // The collected values are reduced to one result, then cleared so the holder can be reused. The
 // result is stored through the base class, because this class's override only collects values.
+if (values.CountItems() == 0)
+{
+return;
+}
 IValue result = new MedianAggregate(comparer).Percentile(values, iOutType);
 values.Clear();
 base.ReplaceValue(result.GetValue());
 }
 public override bool IsNull()
 {
-// The holder counts as null while no values are waiting to be reduced.
-bool rtn = values.CountItems() == 0;
+// The holder counts as null while no values are waiting to be reduced and no result is held.
+bool rtn = values.CountItems() == 0 && base.IsNull();
 return rtn;
 }
 public override void ReplaceValue(object oDecimalAdd)
