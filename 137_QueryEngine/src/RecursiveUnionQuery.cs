@@ -275,6 +275,10 @@ namespace QueryEngine
 					return null;
 				}
 				int mode = this.documentModel.GetContext().GetDepth();
+				if (this.bottomReader != null)
+				{
+					this.bottomReader.Close();
+				}
 				this.bottomReader = this.ExecuteBranch(this.recursionCursor, this.bottomQuery, this.documentModel, this.currentRow, mode, this.HasRecursionCursor() ? "recursive" : "bottom");
 				this.ResetBottom();
 				this.deferBottom = false;
