@@ -530,6 +530,10 @@ namespace dxo220r
 				if (bottomDeferred)
 				{
 					int mode = queryContext.Or().nO();
+					if (bottomResult != null)
+					{
+						bottomResult.PA();
+					}
                     bottomResult = ExecuteQuery(bottomQuery, queryContext, queryParameters, mode, "bottom");
 					ResetBottom();
 					bottomDeferred = false;
