@@ -309,6 +309,9 @@ namespace QueryRewriting {
                     return null;
                 }
                 int options = this.plan.by().GetOptions();
+                if (this.bottomResult != null) {
+                    this.bottomResult.Flush();
+                }
                 this.bottomResult = this.ExecutePart(recursionWriter, bottomQuery, this.plan, this.parentRow, options, HasRecursionWriter() ? "recursive" : "bottom");
                 PrepareBottom();
                 this.deferBottom = false;
