@@ -382,6 +382,10 @@ namespace ConnectionProperties
 				// Runs the deferred or recursive bottom part once, then clears the flag so it is
 				// not run again.
 				int mode = this.session.df().Ud();
+				if (this.bottomResult != null)
+				{
+					this.bottomResult.qE();
+				}
 				this.bottomResult = this.ExecutePart(this.recursion, this.bottomCommand, this.session, this.parameters, mode, this.HasRecursion() ? "recursive" : "bottom");
 				this.ResetBottom();
 				this.deferBottom = false;
