@@ -404,6 +404,10 @@ namespace DataProvider
 
 				int flags = emitContext.GetContext().GetFlags();
 
+				if (null != bottomResult)
+				{
+					bottomResult.Close();
+				}
 				bottomResult = ExecuteBranch(rootContainer, bottomStatement, emitContext, pendingRow, flags, (HasRoot() ? "recursive" : "bottom"));
 
 				ResetBottom();
