@@ -15,6 +15,10 @@ namespace QueryEngine
 		{
 			// The collected list is evaluated as a whole and then emptied, so the next batch
 			// starts fresh.
+			if (this.values.CountItems() == 0)
+			{
+				return;
+			}
 			IValueNode result = new ListEvaluator(context).L(this.values, mode);
 			this.values.Clear();
 			base.SetValue(result.GetValue());
@@ -46,7 +50,7 @@ namespace QueryEngine
 		}
 		public override bool HasValue()
 		{
-			return this.values.CountItems() == 0;
+			return this.values.CountItems() == 0 && base.HasValue();
 		}
 		public override void SetValue(object value)
 		{
