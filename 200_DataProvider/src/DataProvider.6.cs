@@ -122,8 +122,9 @@ namespace DataProvider {
       IElement f;
     
       
-      // The items are cleared after the result is computed, so calling Finish a second time works
-      // on an empty list.
+      // The items are cleared after the result is computed, so calling Finish a second time finds
+      // no items and keeps the result.
+      if (this.items.Length()==0) return;
       f=new MedianCalculator(c).ComputeScaled(this.items, a);
       this.items.Clear();
       // The base setter is called here because this class's own SetValue override would add the
@@ -146,11 +147,11 @@ namespace DataProvider {
       base.SetValue(null);
     }
     /// 
-    ///  States whether no values were collected.
+    ///  States whether no values were collected and no result is held.
     /// 
     public override bool IsEmpty() {
       bool a;
-      a = this.items.Length()==0;
+      a = this.items.Length()==0 && base.IsEmpty();
       return a;
     }
     public override void SetValue(Object a) {
