@@ -18,6 +18,10 @@ namespace JiraConnector
         /// </summary>
         public void FlushAggregate(int mode, IEvalContext context)
         {
+            if (items.Size() == 0)
+            {
+                return;
+            }
             IValue result = new ValueAggregator(context).Aggregate(items, mode);
             items.Clear();
             // The base setter is called because the override below appends to the list instead of
@@ -46,11 +50,11 @@ namespace JiraConnector
         }
 
         /// <summary>
-        /// Counts as null while no item is collected, even after a flush has stored a result.
+        /// Counts as null while no item is collected and no flush has stored a result.
         /// </summary>
         public override bool IsNull()
         {
-            return items.Size() == 0;
+            return items.Size() == 0 && base.IsNull();
         }
 
         /// <summary>
