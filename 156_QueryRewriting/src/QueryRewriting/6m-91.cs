@@ -132,6 +132,8 @@ namespace QueryRewriting {
         /// buffer.
         /// </summary>
         public void Accumulate(int scale, IWriterCursor cursor) {
+            if (this.values.Size() == 0)
+                return;
             IObjectHolder2 result = new MedianCalculator(cursor).ScaledMedian(this.values, scale);
             this.values.Clear();
             // base.SetHeldObject is called because this class's own override would append to the
@@ -155,10 +157,10 @@ namespace QueryRewriting {
         }
 
         /// <summary>
-        /// Emptiness means no buffered values, not a null held object.
+        /// Emptiness means no buffered values and no held result.
         /// </summary>
         public override bool IsHeldObjectEmpty() {
-            bool result = this.values.Size() == 0;
+            bool result = this.values.Size() == 0 && base.IsHeldObjectEmpty();
             return result;
         }
 
