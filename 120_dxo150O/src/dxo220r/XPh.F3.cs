@@ -1011,6 +1011,10 @@ namespace dxo220r
 
 		public void h(int kind, XYq context)
 		{
+			if (values.Ck() == 0)
+			{
+				return;
+			}
 			Xnf result = new XuO(context).N(values, kind);
 			values.Clear();
 			// The collected values are reduced to one result by the given kind and cleared, so the
@@ -1021,7 +1025,7 @@ namespace dxo220r
 
 		public override bool el()
 		{
-			bool empty = values.Ck() == 0;
+			bool empty = values.Ck() == 0 && base.el();
 			return empty;
 		}
 
