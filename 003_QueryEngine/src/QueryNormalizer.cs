@@ -1983,11 +1983,11 @@ namespace QueryEngine
 						}
 						else if (newLeft != null)
 						{
-							result = newLeft;
+							result = null;
 						}
 						else if (newRight != null)
 						{
-							result = newRight;
+							result = null;
 						}
 						else
 						{
