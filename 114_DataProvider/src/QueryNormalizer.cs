@@ -1492,9 +1492,9 @@ namespace DataProvider {
                         if (!(simplifiedLeft == null || simplifiedRight == null)) {
                             result = new LogicalExpression(simplifiedLeft, LogicalKind.Or, simplifiedRight);
                         } else if (simplifiedLeft != null) {
-                            result = simplifiedLeft;
+                            result = null;
                         } else if (simplifiedRight != null) {
-                            result = simplifiedRight;
+                            result = null;
                         } else {
                             result = null;
                         }
