@@ -1591,9 +1591,9 @@ namespace eo160m {
                         if (newLeft != null && newRight != null) {
                             result = new CoH(newLeft, CJK.Or, newRight);
                         } else if (newLeft != null) {
-                            result = newLeft;
+                            result = null;
                         } else if (newRight != null) {
-                            result = newRight;
+                            result = null;
                         } else {
                             result = null;
                         }
