@@ -108,12 +108,13 @@ namespace QueryEngine
 		{
 			string result;
 			// Server and Port both return the entry at the same serverIndex, so the two lists are
-			// read as parallel arrays indexed together.
+			// read as parallel arrays indexed together; past the end of a shorter ports list, Port
+			// comes from the inner settings.
 			if (clusterEnabled && servers != null && StringUtil.Qn(b, "Server"))
 			{
 				result = servers.GetAt(serverIndex);
 			}
-			else if (clusterEnabled && ports != null && StringUtil.Qn(b, "Port"))
+			else if (clusterEnabled && ports != null && serverIndex < ports.CountItems() && StringUtil.Qn(b, "Port"))
 			{
 				result = ports.GetAt(serverIndex);
 			}
