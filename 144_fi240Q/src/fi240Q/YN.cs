@@ -104,7 +104,7 @@ namespace fi240Q {
       // rather than the full comma-separated list.
       if (clusterEnabled && servers != null && jF.on(name, "Server"))
         return servers.US(serverIndex);
-      else if (clusterEnabled && ports != null && jF.on(name, "Port"))
+      else if (clusterEnabled && ports != null && serverIndex < ports.fU() && jF.on(name, "Port"))
         return ports.US(serverIndex);
       else
 #endregion
