@@ -641,7 +641,8 @@ namespace DataProvider {
       if (this.multiServer && this.servers != null && StringUtil.EqualsIgnoreCase(p0, "Server")) {
         return this.servers.GetAt(this.serverIndex);
       }
-      else if (this.multiServer && this.ports != null && StringUtil.EqualsIgnoreCase(p0, "Port")) {
+      else if (this.multiServer && this.ports != null && this.serverIndex < this.ports.Length()
+               && StringUtil.EqualsIgnoreCase(p0, "Port")) {
         return this.ports.GetAt(this.serverIndex);
       }
       else {
@@ -910,8 +911,8 @@ namespace DataProvider {
         switched = true;
 
         String s = servers.GetAt(serverIndex);
-        // Ports are read with the same index as servers, so both lists need an entry for every
-        // index used.
+        // Ports are read with the same index as servers; past the end of a shorter ports list the
+        // inner Port setting is used.
         String p = GetConnectionOption("Port");
 
         Logger logger = inner.GetEventLog();
