@@ -854,7 +854,7 @@ namespace Compression
 			{
 				result = servers.pM(this.serverIndex);
 			}
-			else if (clusterEnabled && ports != null && StringUtil.HV(name, "Port"))
+			else if (clusterEnabled && ports != null && this.serverIndex < ports.bC() && StringUtil.HV(name, "Port"))
 			{
 				result = ports.pM(this.serverIndex);
 			}
