@@ -100,8 +100,8 @@ namespace QueryRewriting
 			return result;
 		}
 		/// <summary>
-		/// Server and Port take the entry at hostIndex, so servers and ports are expected to have
-		/// matching lengths.
+		/// Server and Port take the entry at hostIndex; past the end of a shorter ports list, Port
+		/// comes from the inner settings.
 		/// </summary>
 		public string GetSetting(string arg0)
 		{
@@ -112,7 +112,8 @@ namespace QueryRewriting
 			}
 			else
 			{
-				if (this.clusterEnabled && this.ports != null && ImportHelpers.Cr(arg0, "Port"))
+				if (this.clusterEnabled && this.ports != null && this.hostIndex < this.ports.sC()
+					&& ImportHelpers.Cr(arg0, "Port"))
 				{
 					result = this.ports.tk(this.hostIndex);
 				}
@@ -428,7 +429,7 @@ namespace QueryRewriting
 				}
 				switched = true;
 				string server = this.servers.tk(this.hostIndex);
-				// Assumes a port at every server index; a shorter ports list would fail here.
+				// A ports list shorter than the servers list gives the inner Port setting here.
 				string port = this.GetSetting("Port");
 				ILogger logger = this.inner.GetLogger();
 				if (logger != null)
