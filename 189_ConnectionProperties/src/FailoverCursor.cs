@@ -58,7 +58,7 @@ namespace ConnectionProperties {
 
 			// Always try to find at least one row.
 			while ((rowResult == null || rowResult.fs() == 0) && this.IsOpen()) {
-				rowResult = _valueManager.GetRows();
+				rowResult = GetRows();
 			}
 			return rowResult;
 		}
