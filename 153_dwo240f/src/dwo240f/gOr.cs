@@ -73,7 +73,7 @@ namespace dwo240f
 			// exhausted.
 			while ((result == null || result.Lq() == 0) && this.ED())
 			{
-				result = this.current.EV();
+				result = this.EV();
 			}
 			return result;
 		}
