@@ -49,12 +49,11 @@ namespace Archiving {
         }
 
         /// <summary>
-        /// The wrapped connection is closed before the NotSupported error is thrown, so after this
-        /// call the target can no longer be used.
+        /// This returns the wrapped connection's value, and throws NotSupported when v is not set.
         /// </summary>
         public int FailNotSupported() {
             if (this.v != null) {
-                this.v.Close();
+                return this.v.FailNotSupported();
             }
             throw ErrorFactory3.I(ErrorCode.NotSupported, "Feature is not supported.", new object[0]);
         }
