@@ -52,9 +52,9 @@ namespace App.Records
             try
             {
                 resolvedPath = service.xg(path);
-                // The encoding name is upper-cased here, so a missing encoding input would fail
-                // before the file is opened.
-                str2 = context.Pe("encoding").ToUpper();
+                // The encoding name is upper-cased here; a missing encoding input means UTF-8, the
+                // descriptor's default.
+                str2 = (context.Pe("encoding") ?? "UTF-8").ToUpper();
                 IFileStream stream = (IFileStream)service.O(path, "r", false);
                 byte[] buffer = new byte[0];
                 byte[] chunk = new byte[0x7fe];
