@@ -90,7 +90,7 @@ namespace App.Records
                 resolvedPath = service.xg(path);
                 stream = (IFileStream)service.O(path, "r", false);
                 str = context.Pe("separator");
-                str2 = context.Pe("encoding").ToUpper();
+                str2 = (context.Pe("encoding") ?? "UTF-8").ToUpper();
                 int num;
                 int num2 = 1;
                 byte[] n = new byte[1];
