@@ -41,7 +41,7 @@ namespace QueryEngine
 			{
 				fileName = fileService.GetFileName(path);
 
-				encoding = settings.GetText("encoding").ToUpper();
+				encoding = (settings.GetText("encoding") ?? "UTF-8").ToUpper();
 				IFileStream fileReader = (IFileStream)fileService.OpenRead(path, "r", false);
 				int bytesRead;
 				byte[] result = new byte[0];
