@@ -47,7 +47,7 @@ namespace QueryEngine
 
 				sep = settings.GetText("separator");
 
-				encoding = settings.GetText("encoding").ToUpper();
+				encoding = (settings.GetText("encoding") ?? "UTF-8").ToUpper();
 
 				int line = 1;
 				int bytesRead;
