@@ -245,7 +245,7 @@ namespace DataAccess
       {
         file = fileService.vH( relFile );
 
-        encoding = req.vD("encoding").ToUpper();
+        encoding = (req.vD("encoding") ?? "UTF-8").ToUpper();
 
         IFileStream reader = (IFileStream) fileService.Hv( relFile, "r", false );
         int len;
