@@ -57,7 +57,7 @@ namespace DataAccess
         reader = (IFileStream) fileService.Hv( relFile, "r", false );
 
         separator = req.vD("separator");
-        encoding = req.vD("encoding").ToUpper();
+        encoding = (req.vD("encoding") ?? "UTF-8").ToUpper();
 
         int len;
         int line = 1;
