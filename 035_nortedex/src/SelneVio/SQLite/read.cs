@@ -29,9 +29,9 @@ namespace SelneVio.SQLite {
             rsb_stream r = null;
             try {
                 nm = service.getAbsolutePath(f);
-                // The encoding name is upper-cased before use; a missing encoding input makes this
-                // call fail.
-                charset = rs.getString("encoding").ToUpper();
+                // The encoding name is upper-cased before use; a missing encoding input means UTF-8,
+                // the descriptor's default.
+                charset = (rs.getString("encoding") ?? "UTF-8").ToUpper();
                 r = (rsb_stream) service.readFile(f, "r", false);
                 byte[] outData = new byte[0];
                 byte[] readData = new byte[2046];
