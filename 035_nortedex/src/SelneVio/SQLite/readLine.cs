@@ -33,7 +33,7 @@ namespace SelneVio.SQLite {
                 nm = service.getAbsolutePath(f);
                 r = (rsb_stream) service.readFile(f, "r", false);
                 separator = rs.getString("separator");
-                charset = rs.getString("encoding").ToUpper();
+                charset = (rs.getString("encoding") ?? "UTF-8").ToUpper();
                 int nBytesRead;
                 int line = 1;
                 // One byte is read at a time so a separator is detected as soon as its last byte
