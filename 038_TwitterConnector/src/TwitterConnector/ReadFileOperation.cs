@@ -29,7 +29,7 @@ namespace TwitterConnector
             try
             {
                 text3 = fileSvc.canonical(text);
-                encoding = intSvc.getArgument("encoding").ToUpper();
+                encoding = (intSvc.getArgument("encoding") ?? "UTF-8").ToUpper();
                 FileHandle fileInputStream = (FileHandle)fileSvc.getInputStream(text, "r", false);
                 int num;
                 byte[] array = new byte[0];
