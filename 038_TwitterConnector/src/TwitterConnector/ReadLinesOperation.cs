@@ -33,7 +33,7 @@ namespace TwitterConnector
                 text2 = fileSvc.canonical(text);
                 fileInputStream = (FileHandle)fileSvc.getInputStream(text, "r", false);
                 text3 = intSvc.getArgument("separator");
-                encoding = intSvc.getArgument("encoding").ToUpper();
+                encoding = (intSvc.getArgument("encoding") ?? "UTF-8").ToUpper();
                 int num = 1;
                 byte[] array = new byte[1];
                 byte[] array2 = new byte[0];
