@@ -41,7 +41,7 @@ namespace calneRen
       try
       {
         abspath = fops.NM(filename);
-        encoding = appinst.Ck("encoding").ToUpper();
+        encoding = (appinst.Ck("encoding") ?? "UTF-8").ToUpper();
         TJq inst = (TJq)fops.X(filename, "r", false);
         int read;
         byte[] buffer = new byte[0];
