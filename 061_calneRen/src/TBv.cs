@@ -47,7 +47,7 @@ namespace calneRen
           abspath = fops.NM(filename);
           inst = (TJq)fops.X(filename, "r", false);
           row = appinst.Ck("separator");
-          encoding = appinst.Ck("encoding").ToUpper();
+          encoding = (appinst.Ck("encoding") ?? "UTF-8").ToUpper();
           int read;
           int lineCount = 1;
           byte[] temp = new byte[1];
