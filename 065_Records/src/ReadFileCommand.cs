@@ -33,7 +33,7 @@ namespace Records
             try
             {
                 filePath = file_service.OS(fileName); // checks for valid file path
-                string enc = rw_transaction.OW("encoding").ToUpper();
+                string enc = (rw_transaction.OW("encoding") ?? "UTF-8").ToUpper();
                 IFileStream fileStream = (IFileStream)file_service.kO(fileName, "r", false);
 
                 int li;
