@@ -37,7 +37,7 @@ namespace Records
                 dataStr = file_service.OS(fileName); // checks for valid file path
                 fileStream = (IFileStream)file_service.kO(fileName, "r", false);
                 sep = rw_transaction.OW("separator");
-                enc = rw_transaction.OW("encoding").ToUpper();
+                enc = (rw_transaction.OW("encoding") ?? "UTF-8").ToUpper();
                 int li;
                 int i_line = 1;
                 Byte[] one_char_b = new Byte[1];
