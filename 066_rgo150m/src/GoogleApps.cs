@@ -420,7 +420,7 @@ namespace rgo150m
       try
       {
         fileName = fileService.Vl(path);
-        encoding = context.qC("encoding").ToUpper();
+        encoding = (context.qC("encoding") ?? "UTF-8").ToUpper();
         TeH stream = (TeH) fileService.wO(path, "r", false);
         byte[] content = new byte[0];
         byte[] buffer = new byte[2046];
@@ -492,7 +492,7 @@ namespace rgo150m
         fileName = fileService.Vl(path);
         stream = (TeH)fileService.wO(path, "r", false);
         separator = context.qC("separator");
-        encoding = context.qC("encoding").ToUpper();
+        encoding = (context.qC("encoding") ?? "UTF-8").ToUpper();
         int bytesRead;
         int lineNumber = 1;
         byte[] buffer = new byte[1];
