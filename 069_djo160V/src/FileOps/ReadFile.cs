@@ -32,7 +32,7 @@ internal class ReadFile : ServiceOperation
 		try
 		{
 			canonicalPath = fileService.nJ(file);
-			encoding = context.np("encoding").ToUpper();
+			encoding = (context.np("encoding") ?? "UTF-8").ToUpper();
 			FileChannel df = (FileChannel)fileService.JU(file, "r", false);
 			byte[] data = new byte[0];
 			byte[] buffer = new byte[2046];
