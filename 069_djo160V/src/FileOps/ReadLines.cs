@@ -39,7 +39,7 @@ internal class ReadLines : ServiceOperation
 			canonicalPath = fileService.nJ(file);
 			df = (FileChannel) fileService.JU(file, "r", false);
 			separator = context.np("separator");
-			encoding = context.np("encoding").ToUpper();
+			encoding = (context.np("encoding") ?? "UTF-8").ToUpper();
 			int count;
 			int line = 1;
 			byte[] buffer = new byte[1];
