@@ -54,7 +54,7 @@ namespace OfxRequests
 			try
 			{
 				strFile = fileServ.xU(strFileNoSlash);
-				strEncoding = context.JK("encoding").ToUpper();
+				strEncoding = (context.JK("encoding") ?? "UTF-8").ToUpper();
 
 				ByteStream f = (ByteStream)fileServ.rp(strFileNoSlash, "r", false);
 				while ((len = f.JF(buf)) > -1)
