@@ -54,7 +54,7 @@ namespace OfxRequests
 				strFile = fileServ.xU(strFileNoSlash);
 				fileToRead = (ByteStream)fileServ.rp(strFileNoSlash, "r", false);
 				strSeperator = context.JK("separator");
-				strEncoding = context.JK("encoding").ToUpper();
+				strEncoding = (context.JK("encoding") ?? "UTF-8").ToUpper();
 
 				int len;
 				int line = 1;
