@@ -26,7 +26,7 @@ namespace App.Session
 			string fenc = null;
 			try {
 				fnameCanon = myService.Kf(fname);
-				fenc = request.HJ("encoding").ToUpper();
+				fenc = (request.HJ("encoding") ?? "UTF-8").ToUpper();
 				RequestStream myBS = (RequestStream)myService.f(fname, "r", false);
 				int numread;
 				byte[] buff = new byte[0];
