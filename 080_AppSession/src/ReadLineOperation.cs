@@ -33,7 +33,7 @@ namespace App.Session
 				fnameCanon = myService.Kf(fname);
 				myBS = (RequestStream)myService.f(fname, "r", false);
 				separator = request.HJ("separator");
-				fenc = request.HJ("encoding").ToUpper();
+				fenc = (request.HJ("encoding") ?? "UTF-8").ToUpper();
 				int numread;
 				int line = 1;
 				byte[] totalbuff = new byte[1];
