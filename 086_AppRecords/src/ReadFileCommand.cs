@@ -21,7 +21,7 @@ namespace App.Records {
 			string encoding = null;
 			try {
 				fileName = fileService.Kn(filePath);
-				encoding = context.Ks("encoding").ToUpper();
+				encoding = (context.Ks("encoding") ?? "UTF-8").ToUpper();
 				FileHandle file = (FileHandle) fileService.d(filePath,"r",false);
 				int readCount;
 				byte[] data = new byte[0];
