@@ -26,7 +26,7 @@ internal class ReadLineCommand:ICommand {
 			fileName = fileService.Kn(filePath);
 			file = (FileHandle) fileService.d(filePath,"r",false);
 			separator = context.Ks("separator");
-			encoding = context.Ks("encoding").ToUpper();
+			encoding = (context.Ks("encoding") ?? "UTF-8").ToUpper();
 			int readCount;
 			int lineNumber = 1;
 			byte[] tmpData = new byte[1];
