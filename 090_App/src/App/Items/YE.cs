@@ -386,7 +386,7 @@ namespace App.Items
       try
       {
         sFullPath = service.PW(sFile);
-        encoding = broker.RN("encoding").ToUpper();
+        encoding = (broker.RN("encoding") ?? "UTF-8").ToUpper();
 
         ByteStream stream = (ByteStream)service.K(sFile, "r", false);
 
@@ -457,7 +457,7 @@ namespace App.Items
         sFullPath = service.PW(sFile);
         stream = (ByteStream)service.K(sFile, "r", false);
         separator = broker.RN("separator");
-        encoding = broker.RN("encoding").ToUpper();
+        encoding = (broker.RN("encoding") ?? "UTF-8").ToUpper();
 
         int bytesReaded;
         int line = 1;
