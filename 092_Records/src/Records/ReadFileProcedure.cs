@@ -34,9 +34,9 @@ namespace Records
 			try
 			{
 				_file = service.Sd(file);
-				// The encoding input is upper-cased before lookup. It is read without a null
-				// check, so its schema default is what keeps it from being null.
-				encoding = connection.ST("encoding").ToUpper();
+				// The encoding input is upper-cased before lookup. A missing input means UTF-8,
+				// its schema default.
+				encoding = (connection.ST("encoding") ?? "UTF-8").ToUpper();
 				FileHandle fis = (FileHandle)service.V(file, "r", false);
 				int nRead;
 				byte[] cnt = new byte[0];
