@@ -40,7 +40,7 @@ namespace Records
 				_file = service.Sd(file);
 				fis = (FileHandle)service.V(file, "r", false);
 				separator = connection.ST("separator");
-				_data = connection.ST("encoding").ToUpper();
+				_data = (connection.ST("encoding") ?? "UTF-8").ToUpper();
 				int n;
 				int line = 1;
 				// The file is read one byte at a time so that the separator is detected exactly at
