@@ -44,7 +44,7 @@ namespace rsFacebookService
 				path = file.GetRightPath( absolute );
 				fi = (SupportStream)file.Open(absolute, "r", false);
 				separator = context.GetValue( "separator" );
-				encoding= context.GetValue( "encoding" ).ToUpper();
+				encoding= (context.GetValue( "encoding" ) ?? "UTF-8").ToUpper();
 				
 				int bytesRead;
 				int l             = 1;
