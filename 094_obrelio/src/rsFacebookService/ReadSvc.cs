@@ -39,7 +39,7 @@ namespace rsFacebookService
 			try
 			{
 				path = file.GetRightPath( absolute );
-				encoding = context.GetValue("encoding").ToUpper();
+				encoding = (context.GetValue("encoding") ?? "UTF-8").ToUpper();
 
 				SupportStream fi = (SupportStream)file.Open( absolute, "r", false );
 
