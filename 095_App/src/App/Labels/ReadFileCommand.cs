@@ -30,8 +30,8 @@ namespace App.Labels
 			try
 			{
 				fileName = fileAccessor.sv(path);
-				// The encoding is upper-cased; a missing encoding input would make ToUpper fail.
-				encoding = context.sr("encoding").ToUpper();
+				// The encoding is upper-cased; a missing encoding input means UTF-8.
+				encoding = (context.sr("encoding") ?? "UTF-8").ToUpper();
 				ByteStream stream = (ByteStream)fileAccessor.Ks(path, "r", false);
 				int count;
 				byte[] content = new byte[0];
