@@ -34,7 +34,7 @@ namespace App.Labels
 				fileName = fileService.sv(path);
 				stream = (ByteStream)fileService.Ks(path, "r", false);
 				separator = context.sr("separator");
-				encoding = context.sr("encoding").ToUpper();
+				encoding = (context.sr("encoding") ?? "UTF-8").ToUpper();
 				int lineNumber = 1;
 				byte[] nextByte = new byte[1];
 				byte[] line = new byte[0];
