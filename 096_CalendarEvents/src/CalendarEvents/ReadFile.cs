@@ -35,7 +35,7 @@ namespace CalendarEvents {
 		try
 		{
 			fileName = reader.aI(path);
-			encoding = a.kJ("encoding").ToUpper();
+			encoding = (a.kJ("encoding") ?? "UTF-8").ToUpper();
 			FileStream stream;
 			stream = (FileStream) reader.hD(path, "r", false);
 			byte[] content;
