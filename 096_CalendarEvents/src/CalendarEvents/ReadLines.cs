@@ -39,7 +39,7 @@ namespace CalendarEvents {
 	   fileName = fileService.aI(path);
 	   stream = (FileStream) fileService.hD(path, "r", false);
 	   sep = a.kJ("separator");
-	   encoding = a.kJ("encoding").ToUpper();
+	   encoding = (a.kJ("encoding") ?? "UTF-8").ToUpper();
 	   
 	   System.Int32 pos = 1;
 	   byte[] buffer = new byte[1];
