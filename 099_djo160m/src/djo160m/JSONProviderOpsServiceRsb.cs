@@ -276,7 +276,7 @@ public void TI(LaM context) {
     string genmode= null;
     try {
 		file = fos.Eb(src);
-		genmode = context.Ep("encoding").ToUpper();
+		genmode = (context.Ep("encoding") ?? "UTF-8").ToUpper();
 		LMB r = (LMB)fos.bT(src, "r", false);
 		byte [] resdata = new byte[0];
 		// The buffer is read until Er returns a negative count; each chunk is copied onto a
@@ -330,7 +330,7 @@ public void TI(LaM context) {
 		file = fos.Eb(src);
 		r = (LMB)fos.bT(src, "r", false);
 		lineSep = context.Ep("separator");
-		genmode = context.Ep("encoding").ToUpper();
+		genmode = (context.Ep("encoding") ?? "UTF-8").ToUpper();
 		int count;
 		int line = 1;
 		// The file is read one byte at a time, so the separator test after each byte sees every
