@@ -25,9 +25,9 @@ internal class ReadFileOperation : OperationBase {
     try {
       name = fss.Kq(file);
 
-      // The encoding input is upper-cased, and a missing value would throw here before the file is
-      // opened.
-      encoding = req.Rc("encoding").ToUpper();
+      // The encoding input is upper-cased, and a missing value means UTF-8, the descriptor's
+      // default.
+      encoding = (req.Rc("encoding") ?? "UTF-8").ToUpper();
 
       FileChannel stream = (FileChannel)fss.sw(file, "r", false);
 
