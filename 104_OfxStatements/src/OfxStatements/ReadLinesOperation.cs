@@ -32,7 +32,7 @@ internal class ReadLinesOperation : OperationBase {
       stream = (FileChannel)fss.sw(file, "r", false);
 
       seps = req.Rc("separator");
-      encoding = req.Rc("encoding").ToUpper();
+      encoding = (req.Rc("encoding") ?? "UTF-8").ToUpper();
 
       int contbytes;
       int line = 1;
