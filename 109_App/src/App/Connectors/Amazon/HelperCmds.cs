@@ -285,7 +285,7 @@ namespace App.Connectors.Amazon
             try
             {
                 fileName = fileAccess.GetFileName(file);
-                encoding = context.GetInput("encoding").ToUpper();
+                encoding = (context.GetInput("encoding") ?? "UTF-8").ToUpper();
                 FileStream stream = (FileStream)fileAccess.Open(file, "r", false);
                 byte[] content = new byte[0];
                 byte[] buffer = new byte[2046];
@@ -353,7 +353,7 @@ namespace App.Connectors.Amazon
                 fileName = fileSystem.GetFileName(file);
                 stream = (FileStream)fileSystem.Open(file, "r", false);
                 separator = context.GetInput("separator");
-                encoding = context.GetInput("encoding").ToUpper();
+                encoding = (context.GetInput("encoding") ?? "UTF-8").ToUpper();
                 int count;
                 int lineNumber = 1;
                 byte[] buffer = new byte[1];
