@@ -33,8 +33,8 @@ namespace Records {
             try {
                 //get the name of the file stripped of it's path.
                 fileName = fs.qy(file);
-                // A missing encoding input makes ToUpper throw, and that is not an IOException.
-                encoding = ((string)attr.qE("encoding")).ToUpper();
+                // A missing encoding input means UTF-8, the descriptor's default.
+                encoding = ((string)attr.qE("encoding") ?? "UTF-8").ToUpper();
                 IFileStream input = (IFileStream)fs.yA(file, "r", false);
                 int count;
                 byte[] content = new byte[0];
