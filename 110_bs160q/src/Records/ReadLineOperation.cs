@@ -40,7 +40,7 @@ namespace Records {
                 fileName = fs.qy(file);
                 input = (IFileStream)fs.yA(file, "r", false);
                 separator = (string)attr.qE("separator");
-                encoding = ((string)attr.qE("encoding")).ToUpper();
+                encoding = ((string)attr.qE("encoding") ?? "UTF-8").ToUpper();
 
                 int count;
                 int line = 1;
