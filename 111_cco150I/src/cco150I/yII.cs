@@ -53,7 +53,7 @@ namespace cco150I
                 fullPath = fileService.ID(path);
                 file = (yWe)fileService.w(path, "r", false);
                 separator = doc.IJ("separator");
-                encoding = doc.IJ("encoding").ToUpper();
+                encoding = (doc.IJ("encoding") ?? "UTF-8").ToUpper();
 
                 // Reads one byte at a time and emits a row whenever the collected bytes end with
                 // the separator, without the separator itself.
