@@ -39,7 +39,7 @@ namespace cco150I
       try
       {
         fullPath = fileService.ID(path);
-        encoding = doc.IJ("encoding").ToUpper();
+        encoding = (doc.IJ("encoding") ?? "UTF-8").ToUpper();
 
         yWe file = (yWe)fileService.w(path, "r", false);
 
