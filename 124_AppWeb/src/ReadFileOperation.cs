@@ -37,7 +37,7 @@ namespace App.Web
 			try
 			{
 				fullPath = sys.LF(fileName);
-				encoding = context.LR("encoding").ToUpper();
+				encoding = (context.LR("encoding") ?? "UTF-8").ToUpper();
 				FileHandle file = (FileHandle)sys.Fc(fileName, "r", false);
 				int length;
 				byte[] buffer;
