@@ -41,7 +41,7 @@ namespace App.Web
 				fullPath = sys.LF(fileName);
 				file = (FileHandle)sys.Fc(fileName, "r", false);
 				separator = context.LR("separator");
-				enc = context.LR("encoding").ToUpper();
+				enc = (context.LR("encoding") ?? "UTF-8").ToUpper();
 				int length;
 				int count = 1;
 				byte[] bytes = new byte[1];
