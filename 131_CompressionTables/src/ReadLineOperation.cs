@@ -32,7 +32,7 @@ namespace Compression.Tables {
             name = fileService.wv(filePath);
             stream = (IFileStream) fileService.v(filePath, "r", false);
             sep = ctxt.hS("separator");
-            encoding = ctxt.hS("encoding").ToUpper();
+            encoding = (ctxt.hS("encoding") ?? "UTF-8").ToUpper();
             int read;
             int lineNumber = 1;
             // Reading one byte at a time lets the separator be detected as soon as its last byte
