@@ -29,9 +29,8 @@ namespace Compression.Tables {
           try
           {
             name = fileService.wv(filePath);
-            // Calling ToUpper throws if no encoding input is given; the description's default is
-            // then expected to supply the value.
-            encoding = ctxt.hS("encoding").ToUpper();
+            // If no encoding input is given, the description's default UTF-8 is used.
+            encoding = (ctxt.hS("encoding") ?? "UTF-8").ToUpper();
             IFileStream stream = (IFileStream) fileService.v(filePath, "r", false);
             byte[] content = new byte[0];
             byte[] buffer = new byte[2046];
