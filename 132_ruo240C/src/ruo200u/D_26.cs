@@ -172,7 +172,7 @@ namespace ruo200u
 			try
 			{
 				fileType = iFileService.BJ(fullName);
-				context.sr("data", FRM.M(context, fullName, context.fo("encoding").ToUpper()));
+				context.sr("data", FRM.M(context, fullName, (context.fo("encoding") ?? "UTF-8").ToUpper()));
 			}
 			catch (System.IO.IOException ex)
 			{
@@ -213,7 +213,7 @@ namespace ruo200u
 				fileType = iFileService.BJ(fxyFileKey);
 				iFileStream = (Fin)iFileService.CC(fxyFileKey, "r", false);
 				int lineNo = 1;
-				System.IO.TextReader rd = FRM.x(iFileStream, context.fo("encoding").ToUpper());
+				System.IO.TextReader rd = FRM.x(iFileStream, (context.fo("encoding") ?? "UTF-8").ToUpper());
 				if (Xz.vD("\n", separator) || Xz.vD("\r", separator) || Xz.vD("\r\n", separator))
 				{
 					string line = null;
