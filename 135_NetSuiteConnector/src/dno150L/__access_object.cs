@@ -180,7 +180,7 @@ namespace dno150L {
       string data = "", filename, encoding = null;
       try {
         filename = fileService.Dh(file);
-        encoding = ctx.qy("encoding").ToUpper();
+        encoding = (ctx.qy("encoding") ?? "UTF-8").ToUpper();
         ciX geekFile = (ciX)fileService.h(file, "r", false);
         int p;
         byte[] d0 = new byte[0], p2 = new byte[2046];
@@ -249,7 +249,7 @@ namespace dno150L {
         filename = fileService.Dh(file);
         reader = (ciX)fileService.h(file, "r", false);
         separator = ctx.qy("separator");
-        ecnoding = ctx.qy("encoding").ToUpper();
+        ecnoding = (ctx.qy("encoding") ?? "UTF-8").ToUpper();
         int c;
         int li = 1;
         byte[] co = new byte[1];
