@@ -404,7 +404,7 @@ namespace Caching
 			{
 				path = fs.GetFullPath(file);
 				
-				encoding = com.GetInput("encoding").ToUpper();
+				encoding = (com.GetInput("encoding") ?? "UTF-8").ToUpper();
 
 				FileHandle nbs = (FileHandle)fs.Open(file, "r", false);
 				int bytes;
@@ -479,7 +479,7 @@ namespace Caching
 				data = fs.GetFullPath(file);
 				nbs = (FileHandle)fs.Open(file, "r", false);
 				separator = com.GetInput("separator");
-				encoding = com.GetInput("encoding").ToUpper();
+				encoding = (com.GetInput("encoding") ?? "UTF-8").ToUpper();
 				int bytes;
 				int line = 1;
 				byte[] b = new byte[1];
