@@ -53,8 +53,8 @@ namespace dmp200O
 				// RJ is only used for the message text; reading still uses the unresolved path.
 				outFileName = fileService.RJ(path);
 
-				// If no encoding input is given, fk may return null and ToUpper would then throw.
-				proc.iu("data", IQO.F(proc, path, proc.fk("encoding").ToUpper()));
+				// If no encoding input is given, fk may return null and UTF-8 is then used.
+				proc.iu("data", IQO.F(proc, path, (proc.fk("encoding") ?? "UTF-8").ToUpper()));
 			}
 			catch (System.IO.IOException fileE)
 			{
