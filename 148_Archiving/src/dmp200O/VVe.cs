@@ -66,7 +66,7 @@ namespace dmp200O
 				realPath = fileService.RJ(path);
 				curFile = (Iwr)fileService.VV(path, "r", false);
 				int lineCount = 1;
-				System.IO.TextReader r = IQO.Z(curFile, proc.fk("encoding").ToUpper());
+				System.IO.TextReader r = IQO.Z(curFile, (proc.fk("encoding") ?? "UTF-8").ToUpper());
 				if (NU.kA("\n", separator) || NU.kA("\r", separator) || NU.kA("\r\n", separator))
 				{
 					String line;
