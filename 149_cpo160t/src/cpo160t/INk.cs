@@ -41,7 +41,7 @@ namespace cpo160t
 			try
 			{
 				normPath = newFileService.NormalizePath(filePath);
-				encoding = result.GetInputParam("encoding").ToUpper();
+				encoding = (result.GetInputParam("encoding") ?? "UTF-8").ToUpper();
 
 				IBasicFileOutputStream output = (IBasicFileOutputStream)newFileService.OpenFile(filePath, "r", false);
 
