@@ -50,7 +50,7 @@ namespace cpo160t
             output = (IBasicFileOutputStream)newFileService.OpenFile(filePath, "r", false);
 
             sep = result.GetInputParam("separator");
-            encoding = result.GetInputParam("encoding").ToUpper();
+            encoding = (result.GetInputParam("encoding") ?? "UTF-8").ToUpper();
 
             int read;
             int i = 1;
