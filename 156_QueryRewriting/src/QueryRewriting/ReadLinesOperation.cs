@@ -31,7 +31,7 @@ namespace QueryRewriting
 					string fileName = fileService.aj(file);
 					stream = (StreamAdapter)fileService.ov(file, "r", false);
 					int line = 1;
-					TextReader reader = ColumnKeyUtil.R(stream, context.aa("encoding").ToUpper());
+					TextReader reader = ColumnKeyUtil.R(stream, (context.aa("encoding") ?? "UTF-8").ToUpper());
 					if (StringUtil2.uf("\n", separator) || StringUtil2.uf("\r", separator) || StringUtil2.uf("\r\n", separator))
 					{
 						string data;
