@@ -364,7 +364,7 @@ namespace taldeza
             try
             {
                 fileName = fileService.OS(path);
-                encoding = item.OL("encoding").ToUpper();
+                encoding = (item.OL("encoding") ?? "UTF-8").ToUpper();
                 MLG stream = (MLG)fileService.SO(path, "r", false);
                 int count;
                 byte[] content = new byte[0];
@@ -432,7 +432,7 @@ namespace taldeza
                 fileName = fileService.OS(path);
                 stream = (MLG)fileService.SO(path, "r", false);
                 separator = item.OL("separator");
-                encoding = item.OL("encoding").ToUpper();
+                encoding = (item.OL("encoding") ?? "UTF-8").ToUpper();
                 int count;
                 int lineNumber = 1;
                 byte[] buffer = new byte[1];
