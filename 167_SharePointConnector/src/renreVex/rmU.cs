@@ -27,7 +27,7 @@ namespace renreVex {
 				fullPath = fileService.jp(path);
 				stream = (pQs)fileService.Mz(path, "r", false);
 				int lineNumber = 1;
-				System.IO.TextReader reader = pKH.I(stream, context.iB("encoding").ToUpper());
+				System.IO.TextReader reader = pKH.I(stream, (context.iB("encoding") ?? "UTF-8").ToUpper());
 				if(bw.YF("\n", separator) || bw.YF("\r", separator) || bw.YF("\r\n", separator)) {
 					string line;
 					while((line = reader.ReadLine()) != null) {
