@@ -25,7 +25,7 @@ namespace brarenex {
         fileName = fileService.kD(paths);
         s = (PLs)fileService.D(paths, "r", false);
         separator = context.vt("separator");
-        encoding = context.vt("encoding").ToUpper();
+        encoding = (context.vt("encoding") ?? "UTF-8").ToUpper();
         int c = 0;
         int line = 1;
         byte[] buffer = new byte[1]; // buffer size
