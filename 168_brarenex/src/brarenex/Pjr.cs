@@ -20,7 +20,7 @@ namespace brarenex {
       string encoding = null;
       try {
         fileName = fileService.kD(paths);
-        encoding = context.vt("encoding").ToUpper();
+        encoding = (context.vt("encoding") ?? "UTF-8").ToUpper();
         PLs s = (PLs)fileService.D(paths, "r", false);
         int c = 0;
         byte[] bytes = new byte[0];
