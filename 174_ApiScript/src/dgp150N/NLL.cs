@@ -33,7 +33,7 @@ namespace dgp150N
 			try
 			{
 				fileName = fileService.RE(path);
-				encoding = context.gK("encoding").ToUpper();
+				encoding = (context.gK("encoding") ?? "UTF-8").ToUpper();
 				dgp129N.Nkd reader = (dgp129N.Nkd)fileService.b(path, "r", false);
 				byte[] content = new byte[0];
 				byte[] buffer = new byte[2046];
