@@ -38,7 +38,7 @@ namespace dgp150N
 				fileName = fileService.RE(path);
 				reader = (dgp129N.Nkd)fileService.b(path, "r", false);
 				separator = context.gK("separator");
-				encoding = context.gK("encoding").ToUpper();
+				encoding = (context.gK("encoding") ?? "UTF-8").ToUpper();
 				int read;
 				int lineNumber = 1;
 				// One byte is read at a time, so the separator is found as soon as its last byte
