@@ -33,7 +33,7 @@ namespace CertificateHelpers
 				name = fileAccess.pC(path);
 				// The encoding name is upper-cased before it is used, so "utf-8" and "UTF-8" are
 				// treated the same.
-				encoding = context.pJ("encoding").ToUpper();
+				encoding = (context.pJ("encoding") ?? "UTF-8").ToUpper();
 				FileHandle handle = (FileHandle)fileAccess.Cp(path, "r", false);
 				byte[] content = new byte[0];
 				byte[] buffer = new byte[2046];
