@@ -36,7 +36,7 @@ namespace CertificateHelpers
 				name = fileService.pC(path);
 				handle = (FileHandle)fileService.Cp(path, "r", false);
 				separator = context.pJ("separator");
-				encoding = context.pJ("encoding").ToUpper();
+				encoding = (context.pJ("encoding") ?? "UTF-8").ToUpper();
 				int count;
 				int lineNumber = 1;
 				// The file is read one byte at a time so that the separator check can run after
