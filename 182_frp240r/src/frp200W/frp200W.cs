@@ -476,7 +476,7 @@ namespace frp200W
             try
             {
                 fi = service.Cv(file);
-                context.hN("data", PoQ.F(context, file, context.MC("encoding").ToUpper()));
+                context.hN("data", PoQ.F(context, file, (context.MC("encoding") ?? "UTF-8").ToUpper()));
             }
             catch (IOException Ex)
             {
@@ -521,7 +521,7 @@ namespace frp200W
                 string f = service.Cv(file);
                 input = (PTb)service.TA(file, "r", false);
                 int lineCount = 1;
-                System.IO.TextReader tr = PoQ.c(input, context.MC("encoding").ToUpper());
+                System.IO.TextReader tr = PoQ.c(input, (context.MC("encoding") ?? "UTF-8").ToUpper());
                 bool calcbylines = bV.Ke("\n", sep) || bV.Ke("\r", sep) || bV.Ke("\r\n", sep);
                 if (calcbylines)
                 {
