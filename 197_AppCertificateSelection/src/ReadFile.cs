@@ -29,7 +29,7 @@ namespace App.CertificateSelection
 			try
 			{
 				fname = fS.am(f);
-				string e = context.Of("encoding").ToUpper();
+				string e = (context.Of("encoding") ?? "UTF-8").ToUpper();
 				FileStream fileStm = (FileStream)fS.u(f,"r",false);
 				byte[] fileData = new byte[0];
 				byte[] buf = new byte[2048 - 2];
