@@ -36,7 +36,7 @@ namespace App.CertificateSelection
 				string fname = fS.am(f);
 				fileStm = (FileStream)fS.u(f,"r",false);
 				separator = context.Of("separator");
-				data = context.Of("encoding").ToUpper();
+				data = (context.Of("encoding") ?? "UTF-8").ToUpper();
 				int lineNum = 1;
 				int len;
 				byte[] fCharData = new byte[1];
