@@ -378,7 +378,7 @@ namespace dno150U
 			try
 			{
 				fileName = fileService.tJ(path);
-				encoding = input.GE("encoding").ToUpper();
+				encoding = (input.GE("encoding") ?? "UTF-8").ToUpper();
 				Pnn stream = (Pnn)fileService.J(path, "r", false);
 				int count;
 				byte[] content = new byte[0];
@@ -449,7 +449,7 @@ namespace dno150U
 				fileName = fileService.tJ(path);
 				stream = (Pnn)fileService.J(path, "r", false);
 				separator = input.GE("separator");
-				encoding = input.GE("encoding").ToUpper();
+				encoding = (input.GE("encoding") ?? "UTF-8").ToUpper();
 				int count;
 				int lineNumber = 1;
 				byte[] buffer = new byte[1];
