@@ -21,7 +21,7 @@ try {
 string fileName = fileSystem.lG(path);
 reader = (IByteSource)fileSystem.vJ(path, "r", false);
 separator = eventInfo.qD("separator");
-encoding = eventInfo.qD("encoding").ToUpper();
+encoding = (eventInfo.qD("encoding") ?? "UTF-8").ToUpper();
 byte[] singleByte = new byte[(1)];
 byte[] lineBytes = new byte[0];
 int lineNumber = 1;
