@@ -19,7 +19,7 @@ string data = "";
 string encoding = null;
 try {
 fileName = fileSystem.lG(path);
-encoding = eventInfo.qD("encoding").ToUpper();
+encoding = (eventInfo.qD("encoding") ?? "UTF-8").ToUpper();
 IByteSource reader = (IByteSource)fileSystem.vJ(path, "r", false);
 int count;
 byte[] content = new byte[(0)];
