@@ -500,6 +500,7 @@ namespace DataProvider {
 			if (context.GetOptions().v()) {
 				ITypeNode valueNode = null;
 				ITypeNode column = null;
+				ComparisonKind kind = operatorKind;
 
 				if (F() is ITypeNode && x() is ITypeNode) {
 					ITypeNode left = (ITypeNode)F();
@@ -510,13 +511,29 @@ namespace DataProvider {
 					} else if (left.IsLiteral() && !(left is SubQueryOperatorBase)) {
 						column = right;
 						valueNode = left;
+						// With the literal on the left, an ordering operator is mirrored so the
+						// range applies to the column side.
+						kind = MirrorKind(operatorKind);
 					}
 				}
 
-				return valueNode == null ? null : BuildCorrelationPair(column, valueNode, correlations, context, operatorKind);
+				return valueNode == null ? null : BuildCorrelationPair(column, valueNode, correlations, context, kind);
 			}
 
 			return null;
+		}
+
+		private static ComparisonKind MirrorKind(ComparisonKind kind) {
+			if (kind == ComparisonKind.bc) {
+				return ComparisonKind.e;
+			} else if (kind == ComparisonKind.b) {
+				return ComparisonKind.c;
+			} else if (kind == ComparisonKind.e) {
+				return ComparisonKind.bc;
+			} else if (kind == ComparisonKind.c) {
+				return ComparisonKind.b;
+			}
+			return kind;
 		}
 
 		public static Disjunction BuildCorrelationPair(ITypeNode column, ITypeNode valueNode, CorrelationMap correlations, ICompilationContext context, ComparisonKind kind) {
