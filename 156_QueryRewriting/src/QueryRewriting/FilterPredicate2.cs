@@ -444,8 +444,9 @@ namespace QueryRewriting {
             }
             ColumnExpression2 constant = null;
             ColumnExpression2 column = null;
+            ConditionOperator kind = GetKind();
             // Only column-to-constant comparisons qualify, with the constant on either side;
-            // subquery constants are excluded.
+            // subquery constants are excluded. A constant on the left mirrors the operator.
             if (I() is ColumnExpression2 && base.S() is ColumnExpression2) {
                 ColumnExpression2 left = (ColumnExpression2)I();
                 ColumnExpression2 right = (ColumnExpression2)base.S();
@@ -455,6 +456,7 @@ namespace QueryRewriting {
                 } else if (left.IsRoot() && !(left is SubqueryConditionBase)) {
                     column = right;
                     constant = left;
+                    kind = MirrorOperator(kind);
                 }
             }
             if (constant == null) {
@@ -462,8 +464,15 @@ namespace QueryRewriting {
             }
             // Only range operators on the slicer's start or end column of the query's own alias
             // get a time slicer.
-            TimeSpanSlicer slicer = IsRangeOperator(GetKind()) ? this.FindTimeSlicer(GetKind(), query, column, constant, cursor) : null;
-            return BuildColumnCondition(column, constant, columnMap, cursor, GetKind(), slicer);
+            TimeSpanSlicer slicer = IsRangeOperator(kind) ? this.FindTimeSlicer(kind, query, column, constant, cursor) : null;
+            return BuildColumnCondition(column, constant, columnMap, cursor, kind, slicer);
+        }
+        private static ConditionOperator MirrorOperator(ConditionOperator op) {
+            if (op == ConditionOperator.Greater) return ConditionOperator.Less;
+            if (op == ConditionOperator.GreaterOrEqual) return ConditionOperator.LessOrEqual;
+            if (op == ConditionOperator.Less) return ConditionOperator.Greater;
+            if (op == ConditionOperator.LessOrEqual) return ConditionOperator.GreaterOrEqual;
+            return op;
         }
         private NodeSet BuildKeyCondition(SelectQuery query, ColumnExpression2[] keyColumns, ColumnExpression2[] values, OrderedColumnMap columnMap, IWriterCursor cursor) {
             if (keyColumns == null || keyColumns.Length == 0) {
