@@ -608,6 +608,7 @@ namespace rfo230H
 
 			AMJ swapColumn = null;
 			AMJ keepColumn = null;
+			IPV rangeOperator = compareOperator;
 
 			if (UQ() is AMJ && UT() is AMJ)
 			{
@@ -625,12 +626,15 @@ namespace rfo230H
 				{
 					keepColumn = right;
 					swapColumn = left;
+					// With the fixed value on the left, an ordering operator is mirrored so the
+					// range applies to the kept column.
+					rangeOperator = MirrorOperator(compareOperator);
 				}
 			}
 
 			if (swapColumn != null)
 			{
-				AWo argItem = new AWo(new AWB(swapColumn, pAqu.wH()), compareOperator, AWI.a);
+				AWo argItem = new AWo(new AWB(swapColumn, pAqu.wH()), rangeOperator, AWI.a);
 
 				AWu argVSwaps = new AWu();
 				argVSwaps.Add(argItem);
@@ -644,6 +648,19 @@ namespace rfo230H
 			}
 
 			return null;
+		}
+
+		private static IPV MirrorOperator(IPV op)
+		{
+			if (op.Equals(IPV.gt))
+				return IPV.lt;
+			if (op.Equals(IPV.gteq))
+				return IPV.lteq;
+			if (op.Equals(IPV.lt))
+				return IPV.gt;
+			if (op.Equals(IPV.lteq))
+				return IPV.gteq;
+			return op;
 		}
 
 		protected override Asc Pg(Asc pLd, Asc prd)
