@@ -155,8 +155,8 @@ namespace QueryEngine {
             if (((node is BinaryExpression) 
                         && (((BinaryExpression)(node)).a() == Connective.And))) {
                 BinaryExpression xop = ((BinaryExpression)(node));
-                string leftString = BuildSubCondition(xop.v(), tableAliasList);
-                string rightString = BuildSubCondition(xop.t(), tableAliasList);
+                string leftString = BuildCondition(xop.v(), tableAliasList, namedAliases);
+                string rightString = BuildCondition(xop.t(), tableAliasList, namedAliases);
                 if ((!(StringUtil.yv(leftString)) 
                             && !(StringUtil.yv(rightString)))) {
                     // Both sides are kept only when neither is empty, so an AND is never left with
@@ -196,8 +196,7 @@ namespace QueryEngine {
         }
         
         private string BuildSubCondition(ExpressionBase node, string[] tableAliasList) {
-            // Nested calls pass no alias map, so only the top-level leaf resolves names through
-            // the spec's column map.
+            // Passes no alias map, so names are not resolved through the spec's column map.
             string strNode = BuildCondition(node, tableAliasList, null);
             return strNode;
         }
