@@ -145,8 +145,8 @@ namespace App.Records
 			if (filter is CompoundFilter && ((CompoundFilter)filter).q() == LogicalOperator.And)
 			{
 				CompoundFilter compound = (CompoundFilter)filter;
-				string left = BuildPlainCondition(compound.m(), columnNames);
-				string right = BuildPlainCondition(compound.e(), columnNames);
+				string left = BuildCondition(compound.m(), columnNames, aliases);
+				string right = BuildCondition(compound.e(), columnNames, aliases);
 				if (!PropertyChecker.XE(left) && !PropertyChecker.XE(right))
 				{
 					text.ka("(").ka(left).ka(" ").ka(compound.q()).ka(" ").ka(right).ka(")");
