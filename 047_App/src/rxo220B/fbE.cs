@@ -689,7 +689,7 @@ namespace rxo220B
                 if (t(format, negativeStyle, decimals))
                 {
                     value = Y(value, decimals[0]);
-                    text = string.Format("{0:N}", value);
+                    text = string.Format("{0:N" + decimals[0] + "}", value);
                     if (negativeStyle[0] == 1)
                     {
                         return positive ? ("$" + text) : ("($" + text + ")");
