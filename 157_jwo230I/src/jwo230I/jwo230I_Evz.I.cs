@@ -623,14 +623,14 @@ keyIndex--;
 }
 }
 
-if(Hw.Fe(schema)){
-// With an empty schema, a non-zero character still left in the key means the key carried a schema,
-// so the column belongs to another table.
+if(Hw.Fe(schema) && Hw.Fe(catalog)){
+// With an empty schema and catalog, a non-zero character still left in the key means the key carried
+// a schema, so the column belongs to another table.
 if(keyIndex > 0 && this.currentTableKey[keyIndex] != 0){
 return true;
 }
 }else{
-i = schema.Length - 1;
+i = Hw.Fe(schema) ? -1 : schema.Length - 1;
 
 while(i >= 0){
 if(keyIndex < 0){
