@@ -752,7 +752,7 @@ namespace rxo220u
                     keyIndex--;
                 }
             }
-            if (pO.YF(schema))
+            if (pO.YF(schema) && pO.YF(catalog))
             {
                 if (keyIndex > 0 && this.lastKey[keyIndex] != '\0')
                 {
@@ -761,7 +761,7 @@ namespace rxo220u
             }
             else
             {
-                index = schema.Length - 1;
+                index = pO.YF(schema) ? -1 : schema.Length - 1;
                 while (index >= 0)
                 {
                     if (keyIndex < 0)
