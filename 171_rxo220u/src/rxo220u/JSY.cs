@@ -509,13 +509,13 @@ namespace rxo220u {
                     keyIndex--;
                 }
             }
-            // With no schema, the names match only if nothing but '\0' (or the first character) is
-            // left in the key. Any other character still ahead means the key holds a schema that
-            // this column lacks.
-            if (pO.YF(schema)) {
+            // With no schema and no catalog, the names match only if nothing but '\0' (or the first
+            // character) is left in the key. Any other character still ahead means the key holds a
+            // schema that this column lacks.
+            if (pO.YF(schema) && pO.YF(catalog)) {
                 return keyIndex > 0 && this.currentKey[keyIndex] != '\0';
             }
-            nameIndex = schema.Length - 1;
+            nameIndex = pO.YF(schema) ? -1 : schema.Length - 1;
             while (nameIndex >= 0) {
                 if (keyIndex < 0) {
                     return true;
