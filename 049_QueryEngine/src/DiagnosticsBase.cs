@@ -277,7 +277,7 @@ namespace QueryEngine
 							}
 							int byteLength;
 							DiagnosticRecord truncation = this.TruncateMessage(ref message, available, encodingCode, out byteLength);
-							NativeMarshal.e(record.GetMessage(), messageText, byteLength, textLength, typeof(short), false, encodingCode);
+							NativeMarshal.e(message, messageText, byteLength, textLength, typeof(short), false, encodingCode);
 							if (textLength != IntPtr.Zero)
 							{
 								// The length written back is that of the possibly shortened text.
