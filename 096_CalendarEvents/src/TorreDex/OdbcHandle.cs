@@ -203,7 +203,7 @@ namespace TorreDex
                             if (strByteCount > bufferLength)
                                 bufferByteCount = bufferLength - encoding.GetByteCount("\0");
                             OdbcError truncated = TryTruncateStr(ref str, bufferByteCount, codepage, out bufferByteCount);
-                            OdbcMarshal.WriteMemory(error.Message, messageText, bufferByteCount, textLength, typeof(short), false, codepage);
+                            OdbcMarshal.WriteMemory(str, messageText, bufferByteCount, textLength, typeof(short), false, codepage);
                             if (textLength != IntPtr.Zero)
                                 OdbcMarshal.WriteMemory_short((short)str.Length, textLength, 0);
                             // Truncation is reported with SQL_SUCCESS_WITH_INFO, as TryTruncateStr
