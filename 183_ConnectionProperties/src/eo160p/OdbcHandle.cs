@@ -223,7 +223,7 @@ namespace eo160p
 							}
 							int writtenLength;
 							BOz truncation = this.TruncateToBuffer(ref text, available, encoding, out writtenLength);
-							BqM.y(record.V(), messageText, writtenLength, textLength, typeof(short), false, encoding);
+							BqM.y(text, messageText, writtenLength, textLength, typeof(short), false, encoding);
 							flag2 = (textLength != IntPtr.Zero);
 							if (flag2)
 							{
