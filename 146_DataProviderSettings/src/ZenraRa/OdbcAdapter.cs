@@ -257,7 +257,7 @@ namespace DataProviderSettings {
 
                             // trims the string buffer length to receive truly.
                             DiagnosticRecord last = this.TruncateForBuffer(ref input, length, encodingType, out length);
-                            HandleInvoker.G(data.Message(), messageText, length, textLength, typeof(System.Int16), false, encodingType);
+                            HandleInvoker.G(input, messageText, length, textLength, typeof(System.Int16), false, encodingType);
 
                             if (textLength != System.IntPtr.Zero) {
                                 // The length reported is that of the full message, not the
