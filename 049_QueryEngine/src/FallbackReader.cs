@@ -2,7 +2,6 @@ using System;
 
 using dlj;
 using dlx;
-using system;
 
 namespace QueryEngine
 {
