@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using dlj;
 using dlx;
-using system;
 
 namespace QueryEngine
 {
