@@ -1146,8 +1146,8 @@ namespace QueryEngine
 		/// <summary>
 		/// Compares a catalog, schema and table against lastColumnKey from the last character
 		/// backwards, matching the upper-cased input. Zero characters in the stored key are skipped
-		/// as separators. Returns true at the first mismatch, or when stored characters remain
-		/// before an empty schema or catalog part.
+		/// as separators. Returns true at the first mismatch, when the stored key runs out, or when
+		/// stored characters remain after the last non-empty part.
 		/// </summary>
 		private bool KeyChanged(string catalog, string schema, string table)
 		{
