@@ -126,7 +126,7 @@ namespace QueryEngine
 			int num = this.GetMode();
 			bool flag;
 			// Mode 4 never truncates. Other modes truncate only when C(1) is set, the table
-			// already had a layout, and that table was not created during this sync.
+			// already had a layout, and that table was neither created nor truncated during this sync.
 			if (4 != num)
 			{
 				flag = (!options.C(1) || !this.Context.HasChanges || this.Context.TableCreated || this.Context.Truncated);
