@@ -954,8 +954,9 @@ namespace ruo230f
 		/// <summary>
 		/// Compares the given names with lastTableKey from the end: table first, then schema, then
 		/// catalog. Each name is upper-cased before comparing, and zero characters in the key are
-		/// skipped as separators. It returns true at the first mismatch. When a name is empty, it
-		/// returns true only if the key still has a non-zero character before the current position.
+		/// skipped as separators. It returns true at the first mismatch. An empty schema is skipped
+		/// when a catalog is given; when the names left are all empty, it returns true only if the key
+		/// still has a non-zero character before the current position.
 		/// </summary>
 		private bool IsOtherTable(string catalog, string schema, string table)
 		{
