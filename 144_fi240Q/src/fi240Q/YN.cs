@@ -179,8 +179,8 @@ namespace fi240Q {
 #region Cluster
       if (jF.on(name, "Server")) {
         string[] arr = jF.bF(trimmedValue, true, ",");
-        // The new list is built without checking the other list's length. If the server and port
-        // lists differ in size, a lookup by serverIndex can run past the shorter one.
+        // The new list is built without checking the other list's length. If the ports list is
+        // shorter, a Port lookup past its end falls back to inner.
         if (arr.Length > 1) {
           servers = new OGI<string>();
           for (int i = 0; i < arr.Length; i++) {
