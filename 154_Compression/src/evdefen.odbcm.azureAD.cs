@@ -1210,8 +1210,8 @@ namespace Compression
 				}
 				flag = true;
 				string serverName = this.servers.pM(this.serverIndex);
-				// Ports are read with the same index as servers, so the two lists are expected to
-				// line up position by position.
+				// Ports are read with the same index as servers; past the end of a shorter ports list
+				// the source's Port setting is used.
 				string portNumber = this.GetSetting("Port");
 				ProviderLog log = this.source.GetLogSink();
 				if (log != null)
