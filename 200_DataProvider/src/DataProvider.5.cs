@@ -637,7 +637,7 @@ namespace DataProvider {
 
     public String GetConnectionOption(String p0) {
       // After a comma-separated list has been set, Server and Port come from the list entry at the
-      // current index and not from the inner connection.
+      // current index; past the end of a shorter ports list, Port comes from the inner connection.
       if (this.multiServer && this.servers != null && StringUtil.EqualsIgnoreCase(p0, "Server")) {
         return this.servers.GetAt(this.serverIndex);
       }
