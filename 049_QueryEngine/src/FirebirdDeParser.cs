@@ -160,7 +160,7 @@ namespace QueryEngine
         public override void Accept(IVisitor visitor)
         {
             visitor.VisitHint(this);
-            using (ItemSequence<ColumnBase> sources = this.tableSources.n())
+            using (ItemSequence<ColumnBase> sources = this.GetTableSources().n())
             {
                 while (sources.MoveNext())
                 {
