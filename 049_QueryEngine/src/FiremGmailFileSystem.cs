@@ -257,14 +257,13 @@ namespace QueryEngine
 			}
 
 			bool changed = false;
-			// An upload is needed only when the remote copy has content and either nothing
-			// non-empty is cached or the MD5 differs from the cached one. An empty remote copy
-			// never counts as a change.
-			if (remote.HasContent() && !cached.HasContent())
+			// No upload is needed only when the remote copy has content, its MD5 matches the
+			// cached one and the new content equals it.
+			if (!remote.HasContent())
 			{
 				changed = true;
 			}
-			else if (remote.HasContent() && cached.HasContent() && !remote.Md5Hash.Equals(cached.Md5Hash))
+			else if (!cached.HasContent() || !remote.Md5Hash.Equals(cached.Md5Hash) || !remote.Content.Equals(content.Content))
 			{
 				changed = true;
 			}
