@@ -271,7 +271,7 @@ namespace QueryEngine
 						tempPath = NormalizePath(StringUtil2.S(curPath, slashPos + 1), pathSeparator) + pathSeparator + name;
 						if (caseInsensitive)
 						{
-							name = name.ToLower();
+							tempPath = tempPath.ToLower();
 						} // *** end isCaseIns
 					}
 					if (isAttr && tempPath.StartsWith("."))
@@ -281,15 +281,18 @@ namespace QueryEngine
 
 					name = tempPath;
 					// A new column takes the next free index, equal to the current column count.
-					ndx = columnMap.M();
-					// cache as key
-					if (ndx > pathIndexes.GetCount() && columnMap.ContainsKey(tempPath))
+					lock (columnMap)
 					{
-						ndx = (int)columnMap.M(tempPath);
-					}
-					CachePathIndex(path, ndx);
+						ndx = columnMap.M();
+						// cache as key
+						if (ndx > pathIndexes.GetCount() && columnMap.ContainsKey(tempPath))
+						{
+							ndx = (int)columnMap.M(tempPath);
+						}
+						CachePathIndex(path, ndx);
 
-					RegisterColumn(name, ndx);
+						RegisterColumn(name, ndx);
+					}
 				}
 
 				// The column count is checked against the same limit used for rows.
