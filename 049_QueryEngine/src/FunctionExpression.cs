@@ -187,6 +187,9 @@ namespace QueryEngine {
             // non-null and constant; an empty argument list counts as constant.
             if (ownerFunction == null) {
                 bool constant = true;
+                if (argumentExpressions == null) {
+                    return constant;
+                }
                 using (var cursor = argumentExpressions.CreateEnumerator()) {
                     while (cursor.MoveNext()) {
                         var argument = cursor.Current;
