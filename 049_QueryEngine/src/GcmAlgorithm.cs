@@ -26,10 +26,10 @@ namespace QueryEngine {
 		}
 
 		/// <summary>
-		/// Only 64-bit and 96-bit tags are accepted.
+		/// Only 128-bit tags are accepted.
 		/// </summary>
 		protected override bool IsValidTagSize(int bits) {
-			return bits == 64 || bits == 96;
+			return bits == 128;
 		}
 
 		public override void GenerateKey() {
