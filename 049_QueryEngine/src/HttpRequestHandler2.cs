@@ -864,6 +864,11 @@ namespace QueryEngine
 				// The discard flag is cleared for each call, and the listeners and connection are
 				// always released afterwards, even when ExecuteCore throws.
 				discardConnection = false;
+				parseError = null;
+				authError = null;
+				parseErrors = false;
+				responseParser = null;
+				errorMessage = null;
 				ExecuteCore(method);
 				long end = Clock.O();
 				if (!StringUtil.yv(request.ax()))
