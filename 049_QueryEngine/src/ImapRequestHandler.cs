@@ -1881,7 +1881,7 @@ namespace QueryEngine
                             {
                                 string[] pair = StringUtil.FV(line, false, ":");
                                 string name = pair[0];
-                                string value = pair[1];
+                                string value = pair.Length > 1 ? pair[1] : "";
                                 if (name.Equals("Content-ID"))
                                 {
                                     string contentId = StringUtil2.C(value, value.IndexOf("<") + 1, value.IndexOf(">"));
@@ -1904,6 +1904,7 @@ namespace QueryEngine
                         RequestMessage current = (RequestMessage)messages.k(index);
                         current.SetSettings(new ConnectionOptions3(body, headers, attachmentHeaders.ToString(), contentIds));
                     }
+                    idsOnly = false;
                 }
                 // With pagewisepush, rows go out in fetch order; otherwise they go out in reverse.
                 // Either way, isLast marks the final row pushed, so that only that row carries
@@ -2459,19 +2460,19 @@ namespace QueryEngine
             {
                 connection.J();
                 connection.d(context.Qz("firewall_server"));
-                if (context.Qz("firewall_type").ToLower().Equals("none"))
+                if (StringUtil.Qs(context.Qz("firewall_type"), "").ToLower().Equals("none"))
                 {
                     connection.q(0);
                 }
-                else if (context.Qz("firewall_type").ToLower().Equals("tunnel"))
+                else if (StringUtil.Qs(context.Qz("firewall_type"), "").ToLower().Equals("tunnel"))
                 {
                     connection.q(1);
                 }
-                else if (context.Qz("firewall_type").ToLower().Equals("socks4"))
+                else if (StringUtil.Qs(context.Qz("firewall_type"), "").ToLower().Equals("socks4"))
                 {
                     connection.q(2);
                 }
-                else if (context.Qz("firewall_type").ToLower().Equals("socks5"))
+                else if (StringUtil.Qs(context.Qz("firewall_type"), "").ToLower().Equals("socks5"))
                 {
                     connection.q(3);
                 }
