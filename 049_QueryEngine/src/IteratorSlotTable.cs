@@ -109,8 +109,7 @@ namespace QueryEngine
             try
             {
                 System.Threading.Monitor.Enter(obj = syncRoot, ref flag);
-                // An index outside the list, such as one from before ClearSlots, throws instead of
-                // growing the list.
+                // An index outside the list throws instead of growing the list.
                 var flag2 = paramInt < 0 || paramInt >= slots.CountItems();
                 if (flag2)
                 {
@@ -160,8 +159,8 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// Dropping the list resets indexing to 0, while earlier holders may still release their
-        /// old indexes.
+        /// Drops free and reserved slots, while slots still in use keep their indexes until their
+        /// holders release them; indexing restarts at 0 once no slot is in use.
         /// </summary>
         public void ClearSlots()
         {
@@ -170,7 +169,26 @@ namespace QueryEngine
             try
             {
                 System.Threading.Monitor.Enter(obj = syncRoot, ref flag);
+                var old = slots;
+                var last = -1;
+                var num = 0;
+                while (num < old.CountItems())
+                {
+                    if (old.GetAt(num) == InUse)
+                    {
+                        last = num;
+                    }
+
+                    num++;
+                }
+
                 slots = new TypedList<int>();
+                num = 0;
+                while (num <= last)
+                {
+                    slots.Add(old.GetAt(num) == InUse ? InUse : Free);
+                    num++;
+                }
             }
             finally
             {
