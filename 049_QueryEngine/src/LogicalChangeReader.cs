@@ -68,6 +68,11 @@ namespace QueryEngine {
 		/// Index of the data column
 		/// </summary>
 		private		int dataIndex = -1; 
+
+		/// <summary>
+		/// <c>true</c> if the client already holds a row that Advance has not handed out yet
+		/// </summary>
+		private		bool pendingRow = false;
 		
 		/// <summary>
 		/// Data converter
@@ -136,7 +141,8 @@ namespace QueryEngine {
 			bool b;
 			while (true) {
 			if (this.client == null) b = false;
-			else if (this.client.Advance() == true) {
+			else if (this.pendingRow == true || this.client.Advance() == true) {
+				this.pendingRow = false;
 				// The xid and data column indexes are looked up once, on the first row read.
 				if (this.xidIndex < 0 || this.dataIndex < 0) {
 					ColumnCollection2 h0 = new ColumnCollection2(this.client.GetColumns());
@@ -334,12 +340,16 @@ namespace QueryEngine {
 
 			if(this.decoder is TestDecodingDecoder) {
 				// For test_decoding, the commit arrives as the next stream row. That row is
-				// consumed here and parsed only when its xid matches the current transaction.
-				this.client.Advance();
-				this.lsn = (string) this.client.GetValue(this.xidIndex);
-				if(StringUtil.EqualsIgnoreCase(this.lsn, this.transactionId)) {
-					string dataRow = (string) this.client.GetValue(this.dataIndex);
-					this.ParseCommitTime(dataRow);
+				// consumed and parsed here only when its xid matches the current transaction;
+				// otherwise it is kept for the next Advance.
+				this.commitTime = null;
+				if(this.client.Advance() == true) {
+					this.lsn = (string) this.client.GetValue(this.xidIndex);
+					if(StringUtil.EqualsIgnoreCase(this.lsn, this.transactionId)) {
+						string dataRow = (string) this.client.GetValue(this.dataIndex);
+						this.ParseCommitTime(dataRow);
+					}
+					else this.pendingRow = true;
 				}
 			}
 		}
