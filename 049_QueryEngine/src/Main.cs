@@ -1010,6 +1010,7 @@ namespace QueryEngine {
         hF info;
         TypedList<TreeNode2> children;
         internal TreeNode2() {
+            children = new TypedList<TreeNode2>();
         }
         public virtual int ChildCount() {
             int b = children.CountItems();
@@ -1566,7 +1567,7 @@ namespace QueryEngine {
     sealed class LeastFunction : FunctionExpression {
         ColumnMapping typeInfo = null;
         public LeastFunction(RoutineReference c, TypedList<Expression2> d)
-            : base(c, "GREATEST", d) {
+            : base(c, "LEAST", d) {
         }
         public override object Evaluate(EvaluationContext c, DbConnection2 d) {
             object pn_i = base.Evaluate(c, d);
