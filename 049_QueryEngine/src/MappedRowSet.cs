@@ -151,6 +151,7 @@ namespace QueryEngine
 
 		public object GetValue(int index)
 		{
+			GetColumns();
 			if (converters != null)
 			{
 				ColumnMetadata[] current = GetColumns();
