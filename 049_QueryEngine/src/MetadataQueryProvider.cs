@@ -1,8 +1,8 @@
 namespace QueryEngine
 {
     /// <summary>
-    /// Serves the built-in system tables. The table objects and their factory are static, so every
-    /// provider instance in the process shares them.
+    /// Serves the built-in system tables. The factory is static and shared by every provider
+    /// instance in the process; the table objects are cached per provider instance.
     /// </summary>
     internal class MetadataQueryProvider : MetadataProviderBase, IScopeProvider
     {
@@ -166,7 +166,7 @@ namespace QueryEngine
             return factory;
         }
 
-        private static SystemTableBase FindTable(string b, string d, string e, MetadataOptions f)
+        private SystemTableBase FindTable(string b, string d, string e, MetadataOptions f)
         {
             SystemTableBase h = null;
             // A lock-free fast path. Its result is overwritten by the locked search below, which
@@ -197,8 +197,8 @@ namespace QueryEngine
                 }
                 if ((h is null is true))
                 {
-                    // The first lookup's options are kept for the cached table. Later calls with
-                    // different options reuse the same instance.
+                    // The table keeps this provider's options object and is cached for this
+                    // provider only.
                     h = GetFactory().CreateTable(b, d, e, f);
                     tables.Add(h);
                 }
@@ -221,7 +221,7 @@ namespace QueryEngine
 
         private static object syncRoot = new object();
 
-        private static TypedList<SystemTableBase> tables = new TypedList<SystemTableBase>();
+        private TypedList<SystemTableBase> tables = new TypedList<SystemTableBase>();
     }
 
     /// <summary>
