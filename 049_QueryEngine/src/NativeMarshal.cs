@@ -933,7 +933,7 @@ namespace QueryEngine
         {
             if (!string.IsNullOrEmpty(text))
             {
-                int index = text.IndexOf("\0");
+                int index = text.IndexOf('\0');
                 if (index > -1)
                 {
                     return text.Substring(0, index);
