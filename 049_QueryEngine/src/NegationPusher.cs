@@ -96,7 +96,14 @@ namespace QueryEngine
 			else if (InnerCondition is ConditionWrapper)
 			{
 				// A double negation cancels out, and the inner condition is normalized afterwards.
-				return NormalizeCondition((Expression)((ConditionWrapper)InnerCondition).GetInner());
+				ExpressionBase Inner = ((ConditionWrapper)InnerCondition).GetInner();
+				if (Inner is Expression)
+				{
+					return NormalizeCondition((Expression)Inner);
+				}
+
+				// Keep the negation around an operand that is not an Expression.
+				result = new ConditionWrapper(InnerCondition);
 			}
 
 			// Invert comparisons
@@ -144,8 +151,8 @@ namespace QueryEngine
 						result = new ConditionWrapper(Comparison);
 						break;
 					case AtomKind.FullOuterJoinOracle:
-						// This kind keeps its operator from u() and is rebuilt without a wrapper,
-						// so the negation is dropped.
+						// This kind carries its inverse operator in u(), so it is rebuilt with
+						// that operator and needs no wrapper.
 						result = new LeafExpression(Comparison.L(), Comparison.u(), Comparison.M());
 						break;
 					// Other comparison kinds stay wrapped in a negation.
