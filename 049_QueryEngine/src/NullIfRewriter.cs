@@ -3,7 +3,7 @@ namespace QueryEngine {
 
 
     /// <summary>
-    /// Rewrites NULLIF(a, b) as CASE WHEN a &lt;&gt; b THEN a ELSE NULL END.
+    /// Rewrites NULLIF(a, b) as CASE WHEN a = b THEN NULL ELSE a END.
     /// </summary>
     internal sealed class NullIfRewriter : IRouteMatcher {
         public ExpressionBase Resolve(ColumnBase column) {
@@ -14,11 +14,11 @@ namespace QueryEngine {
             ColumnList<ExpressionBase> caseItems = new ColumnList<ExpressionBase>();
             // The leading null slot marks a searched CASE with no operand.
             caseItems.Add(null);
-            LeafExpression condition = new LeafExpression(routine.GetArguments().ItemAt(0), AtomKind.NotEqual, routine.GetArguments().ItemAt(1));
+            LeafExpression condition = new LeafExpression(routine.GetArguments().ItemAt(0), AtomKind.Equal, routine.GetArguments().ItemAt(1));
             caseItems.Add(condition);
-            caseItems.Add(routine.GetArguments().ItemAt(0));
-            // Condition and result pairs follow, with the ELSE value last.
             caseItems.Add(new ColumnRef(ColumnMeta.NullValue()));
+            // Condition and result pairs follow, with the ELSE value last.
+            caseItems.Add(routine.GetArguments().ItemAt(0));
             if (column.HasExplicitAlias()) {
                 return new RoutineReference("CASE", routine.GetAlias(), caseItems);
             } else {
