@@ -98,16 +98,15 @@ internal class OdbcSchemaProvider : RealDbConnectionBase {
       String str3 = reader.GetStringOrDefault("PROCEDURE_SCHEM", str2);
       if( StringUtil.EqualsIgnoreCase("sys", str3) ) return null;
       String str4 = reader.GetString("PROCEDURE_NAME");
-      // The last two characters of the name are cut off. The length comes from the untrimmed name,
-      // so with padding the cut lands in a different place, and a name shorter than two characters
-      // throws.
-      return new ModuleDescriptor(str1, str3, str4.Trim().Substring(0, str4.Length - 2), (String)null, (String)null, (IList<String>)null);
+      // The last two characters of the name are cut off. The length comes from the trimmed name,
+      // and a name shorter than two characters throws.
+      return new ModuleDescriptor(str1, str3, str4.Trim().Substring(0, str4.Trim().Length - 2), (String)null, (String)null, (IList<String>)null);
    }
    protected internal override ScanSettings CreateProcedureParameterInfo(DataReaderWrapper reader, String str1, String str2, String str3) {
       String str4 = reader.GetString("PROCEDURE_NAME");
       // Same two-character cut as in CreateProcedureInfo, so parameter rows match their procedure
       // names.
-      str4 = str4.Trim().Substring(0, str4.Length - 2);
+      str4 = str4.Trim().Substring(0, str4.Trim().Length - 2);
       String str5 = reader.GetStringOrDefault("PROCEDURE_SCHEM", str2);
       if( StringUtil.EqualsIgnoreCase("sys", str5) ) return null;
       String str6 = reader.GetString("COLUMN_NAME");
@@ -445,7 +444,7 @@ internal class OdbcSchemaProvider : RealDbConnectionBase {
    /// </summary>
    protected internal override int GetTypeCode(String str) {
       if( StringUtil.StartsWith(str, "varchar", true) ) return 16;
-      if( StringUtil.EqualsIgnoreCase("decimal", str) ) return 8;
+      if( StringUtil.EqualsIgnoreCase("decimal", str) ) return 7;
       if( StringUtil.EqualsIgnoreCase("date", str) ) return 5;
       if( StringUtil.EqualsIgnoreCase("time", str) ) return 17;
       if( StringUtil.EqualsIgnoreCase("timestamp", str) ) return 6;
