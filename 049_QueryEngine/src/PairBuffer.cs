@@ -27,8 +27,10 @@ bool result = pendingState == 0;
 return result;
 }
 internal void Add(string name, string value) {
+lock(this.syncRoot){
 pendingState = 1;
 names.Add((object)name );
 values.Add((object)value );
+}
 }
 }}
