@@ -39,7 +39,7 @@ namespace QueryEngine {
 			
 			// Each top-level entry must be name = value. An empty name or a missing value stops
 			// parsing without error, but a missing "=" throws through Expect.
-			while((id = tok.NextToken()) != null) {
+			while((id = tok.NextToken()) != null && id.Length > 0) {
 				this.Expect(tok, "=");
 				object val = ReadValue(tok);
 				if(id != null && id.Length > 0 && val != null) {
