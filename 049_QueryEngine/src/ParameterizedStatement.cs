@@ -150,15 +150,16 @@ namespace QueryEngine {
           int valueIndex = 0;
           // Columns are expanded for every source row, so "*" is resolved again on each pass.
           ColumnList<ColumnBase> columns = ExpandColumns(query);
+          ColumnList<ColumnBase> targets = insert.GetTableSources();
           CellBatch row = new CellBatch(index.GetCount());
           row.SetSize(index.GetCount());
           for (int i = 0; i < columns.GetCount(); i++) {
-            ColumnBase column = columns.GetAt(i);
+            ColumnBase column = i < targets.GetCount() ? targets.GetAt(i) : columns.GetAt(i);
             int position = index.IndexOf(column.GetName());
             // Values are read as strings in query order and placed by name into the index
             // positions.
             string value = (string)results.GetScaledValue(valueIndex++, 16);
-            row.SetCell(position, value);
+            row.SetCell(position, value == null ? SpecialValues.NullMarker : value);
           }
           index.AddFilter(row);
         }
