@@ -182,13 +182,13 @@ namespace QueryEngine
 			{
 				// A key end that arrives while the path is no deeper than the scope is appended
 				// first, so the path stays one level deep for the restore that follows.
-				if (StringUtil.yv(resolved) && CurrentPath2.GetLength() <= dxo.h().Length)
+				if (!(StringUtil.yv(resolved)) && CurrentPath2.GetLength() <= dxo.h().Length)
 				{
 					AppendPathSegment(resolved, false, false);
 				}
 				base.HandleEnd(name);
-				// Only container ends (empty resolved name) pop a level; key ends leave the path
-				// as it is.
+				// Only key ends (non-empty resolved name) pop a level; container ends leave the
+				// path as it is.
 				if (!(StringUtil.yv(resolved)))
 				{
 					CurrentPath2.RestoreLevel();
@@ -464,7 +464,7 @@ namespace QueryEngine
 			int length;
 			string keyColumnPath, idPath, alias, parentPath;
 			int slot, previous;
-			if (!(this.AutoFlush) || ContainerState == 0)
+			if (ContainerState == 0)
 			{
 				return;
 			}
