@@ -1062,7 +1062,7 @@ namespace QueryEngine
                         // The metadata fallback runs only when nothing at all is selected and the
                         // evaluator cannot resolve the query; it prefers hidden columns, then the
                         // first column not flagged as a pseudo-column, then the first column.
-                        if (selectsNoColumns && (expressions.CountItems() == 0) && !IsResolvable(query))
+                        if (selectsNoColumns && (expressions.CountItems() == 0) && !IsResolvable(query) && (selectExpressionFragment != null))
                         {
                             ColumnMetadata[] selectedColumns = selectExpressionFragment.yN(selectColumn.GetSchemaName(), selectColumn.GetTableName(), selectColumn.GetColumnName());
 
