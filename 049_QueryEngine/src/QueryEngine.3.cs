@@ -579,7 +579,7 @@ namespace QueryEngine {
 			return value;
 		}
 		public int GetColumnCount() {
-			int count = this.rows.GetAt(this.position).Length;
+			int count = this.columns.Length;
 			return count;
 		}
 		public int GetDepth() {
