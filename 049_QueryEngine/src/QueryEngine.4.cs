@@ -456,7 +456,7 @@ namespace QueryEngine
                                     ((IDisposable) candidates).Dispose();
                                 }
                             }
-                            if (match is ResultColumn)
+                            if (match is ResultColumn && (match is ColumnProjection) == false)
                             {
                                 // A matched result column takes the match's name h(), keeping this
                                 // column's table when it has one and using the match's bN()
@@ -1161,8 +1161,8 @@ namespace QueryEngine
         }
         protected internal virtual ColumnBase Transform(RoutineReference routine)
         {
-            // Unlike the other overloads, this always builds a new routine and passes null
-            // options, so arguments are rebuilt and options dropped even when nothing changed.
+            // Unlike the other overloads, this always builds a new routine, so arguments are
+            // rebuilt even when nothing changed; the routine's options are kept.
             ColumnList<ExpressionBase> arguments = new ColumnList<ExpressionBase>();
             RewriteScope previous = this.state;
             this.state = RewriteScope.FunctionArguments;
@@ -1185,7 +1185,7 @@ namespace QueryEngine
             // The previous scope is restored after the arguments, so nesting returns to the
             // caller's scope. It is not restored if a transform throws.
             this.state = previous;
-            ColumnBase result = new RoutineReference(routine.h(), routine.n(), arguments, routine.HasExplicitName(), (ArgumentOptions) null);
+            ColumnBase result = new RoutineReference(routine.h(), routine.n(), arguments, routine.HasExplicitName(), routine.GetOptions());
             return result;
         }
         protected internal virtual ColumnBase Transform(SchemaNode node)
