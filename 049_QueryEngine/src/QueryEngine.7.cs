@@ -364,7 +364,7 @@ namespace QueryEngine
             var json = new TextBuilder();
             json.Append("{");
             // A null or empty collection serializes to "{}".
-            var flag = !(values == null || !(values.Count() > 0));
+            var flag = values == null || !(values.Count() > 0);
             if (!flag)
             {
                 var keys = values.Keys();
