@@ -380,8 +380,12 @@ namespace QueryEngine
                     // The stored query text is rendered from a clone with its context items
                     // cleared, so the _id and ReplicateId values never appear in the Query column.
                     // This matches the text that ComputeCommandHash hashes.
-                    SqlCommand commandCopy = (SqlCommand)command.Clone();
-                    commandCopy.g(new ColumnList<IContextItem>());
+                    SqlCommand commandCopy = command == null ? null : (SqlCommand)command.Clone();
+                    if (commandCopy != null)
+                    {
+                        commandCopy.g(new ColumnList<IContextItem>());
+                    }
+
                     string key = null;
                     string replicateId = null;
                     if (command != null)
