@@ -222,11 +222,16 @@ namespace QueryEngine {
                         NameWithAliases datatypeDefinition = ColumnTypeFormatter.M(tokenIterator, COLUMN_TYPES);
                         alterDefinition.fey = datatypeDefinition.GetName();
 
-                        // The first alias, when present, holds the length or precision. Scale is
-                        // not carried over for ALTER, unlike ToJoin.
+                        // The first alias, when present, holds the length or precision; the
+                        // second holds the scale, as in ToJoin.
                         if (datatypeDefinition.GetAliases().Length >= 1)
                         {
                             alterDefinition.o = datatypeDefinition.GetAliases()[0];
+                        }
+
+                        if (datatypeDefinition.GetAliases().Length >= 2)
+                        {
+                            alterDefinition.i = datatypeDefinition.GetAliases()[1];
                         }
 
                         alterColumns.Add(alterDefinition);
