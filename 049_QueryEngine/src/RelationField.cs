@@ -32,7 +32,7 @@ namespace QueryEngine
 				return string.Concat(new[]
 				{
 					"<gContact:relation label='",
-					type.GetValue(),
+					System.Security.SecurityElement.Escape(type.GetValue()),
 					"'>",
 					StringUtil.yJ(name),
 					"</gContact:relation>"
