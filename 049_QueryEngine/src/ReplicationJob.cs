@@ -1475,7 +1475,7 @@ namespace QueryEngine
 				{
 					return null;
 				}
-				if (!this.Options.SkipDeleted && !StringUtil.EqualsIgnoreCase(this.Options.DeleteMode, "SkipDelete") && !this.Options.DropTable && !this.Options.TruncateTable)
+				if (this.Options.SkipDeleted || StringUtil.EqualsIgnoreCase(this.Options.DeleteMode, "SkipDelete") || this.Options.DropTable || this.Options.TruncateTable)
 				{
 					if ((this.Options.SkipDeleted || StringUtil.EqualsIgnoreCase(this.Options.DeleteMode, "SkipDelete")) && this.Log != null)
 					{
