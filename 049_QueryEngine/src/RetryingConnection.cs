@@ -292,8 +292,8 @@ namespace QueryEngine
 		public ConnectionHandle CreateStatement(SessionContext b)
 		{
 			ConnectionHandle result;
-			// This is guarded by inner rather than failover, so the catch block assumes failover
-			// is set. When inner is null, the result is null.
+			// This is guarded by inner rather than failover, so the catch block also checks
+			// failover. When inner is null, the result is null.
 			if (inner != null)
 			{
 				try
@@ -302,7 +302,7 @@ namespace QueryEngine
 				}
 				catch (Exception ee)
 				{
-					if (failover.ShouldFailover(ee, inner))
+					if (failover != null && failover.ShouldFailover(ee, inner))
 					{
 						inner.Disconnect();
 						inner.Connect();
@@ -453,7 +453,7 @@ namespace QueryEngine
 
 		public void Release()
 		{
-			// Without failover configured, Release does nothing at all.
+			// Without failover configured, the inner provider is released directly.
 			if (failover != null)
 			{
 				try
@@ -474,6 +474,10 @@ namespace QueryEngine
 					}
 					throw ee;
 				}
+			}
+			else if (inner != null)
+			{
+				inner.Release();
 			}
 		}
 
