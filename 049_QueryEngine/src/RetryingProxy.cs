@@ -162,8 +162,7 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// With no inner provider this returns -1. Even when the inner call succeeds, this method
-        /// returns -1.
+        /// With no inner provider this returns -1.
         /// </summary>
         public int Position()
         {
@@ -172,7 +171,7 @@ namespace QueryEngine
             {
                 if (this.inner != null)
                 {
-                    this.inner.Rollback();
+                    return this.inner.Position();
                 }
             }
             catch (SinkException ex)
