@@ -18,6 +18,7 @@ namespace QueryEngine
 
 		public bool MovePrevious()
 		{
+			this.rowNumber--;
 			return inner.MovePrevious();
 		}
 
@@ -30,6 +31,7 @@ namespace QueryEngine
 
 		public bool SeekRow(int row)
 		{
+			this.rowNumber = row + 1;
 			return inner.SeekRow(row);
 		}
 
