@@ -356,7 +356,7 @@ namespace QueryEngine
 			{
 				return 0;
 			}
-			for (int index = 0; index < CountItems(); index++)
+			for (int index = 0; index < CountItems() && index < other.GetCount(); index++)
 			{
 				IValue left = GetAt(index);
 				IValue right = other.GetAt(index);
