@@ -738,7 +738,7 @@ namespace QueryEngine
 				"    <rsb:push item=\"toout\" />" +
 				"  </rsb:call>" +
 				"\t</rsb:script>");
-			// This call names no out item, unlike the other procedures that push "toout".
+			// This call names the out item "toout", like the other procedures that push it.
 			dictDSPMAP.Swap("SENDMAILMESSAGE.RSB", "<rsb:script xmlns:rsb=\"http://www.melmetro.com/ns/rsbscript/2\">" +
 				"\t<rsb:info title=\"SendMailMessage\" description=\"Sends the message specified to the specified recipient.\">" +
 				"\t\t  " +
@@ -753,7 +753,7 @@ namespace QueryEngine
 				"\t</rsb:info>" +
 				"\t<rsb:set attr=\"operationname\"     value=\"sendmailmessage\" />" +
 				"    <rsb:set attr=\"constraintType\"    value=\"insert\" />" +
-				"  <rsb:call op=\"gmailrestadoProviderOperationCaller\">" +
+				"  <rsb:call op=\"gmailrestadoProviderOperationCaller\" out=\"toout\">" +
 				"    <rsb:push item=\"toout\"/>" +
 				"  </rsb:call>" +
 				"  </rsb:script>");
