@@ -626,7 +626,7 @@ namespace QueryEngine {
                     }
                 }
                 object verificationKey = null;
-                if (KeyParser.SI(certificate.cmx.l.i).Contains("ECDSA")) {
+                if (certificate.k.h.n.l.i.Equals("1.2.840.10045.2.1")) {
                     EcDomainWriter ecKey = new EcDomainWriter();
                     ecKey.u(((AlgorithmParameters)certificate.k.h.n.Y).i);
                     ecKey.L(publicKey.C);
