@@ -191,7 +191,9 @@ namespace QueryEngine
 			    // The filters are passed as parameters, not concatenated, so the names are never
 			    // spliced into the SQL text.
 			    CacheKey[] tableRows = this.QueryTables("SELECT * FROM sys_tables " + where, this.tableTypes, parameters);
-				var viewRows = this.QueryTables("SELECT * FROM sys_tables " + where, this.viewTypes, parameters);
+				var viewRows = (this.tableTypes == null && this.viewTypes == null)
+					? new CacheKey[0]
+					: this.QueryTables("SELECT * FROM sys_tables " + where, this.viewTypes, parameters);
 				 
 				tables = this.ConcatTables(tableRows, viewRows);
             }
