@@ -59,14 +59,12 @@ namespace QueryEngine
 
 						query.SetTableSources(columns);
 						query.SetPrimaryField(source);
-						// Filters, grouping, order, limit and offset already sit in both union
-						// branches, so the outer query clears them to avoid applying them twice.
+						// Filters and grouping already sit in both union branches, so the outer
+						// query clears them to avoid applying them twice. Order, limit and offset
+						// stay on the outer query so they apply once to the whole union.
 						query.SetWhereCondition(null);
 						query.SetJoins(new ColumnList<ExpressionBase>(), false);
 						query.SetHavingCondition(null);
-						query.SetSelectItems(new ColumnList<OrderItem>());
-						query.SetLimit(null);
-						query.SetOffset(null);
 					}
 				}
 			}
@@ -98,9 +96,9 @@ namespace QueryEngine
 			copy.SetWhereCondition(original.GetWhereCondition());
 			copy.SetJoins(original.GetJoinList(), original.IsAggregate());
 			copy.SetHavingCondition(original.GetHavingCondition());
-			copy.SetLimit(original.GetLimit());
-			copy.SetOffset(original.GetOffset());
-			copy.SetSelectItems(original.GetSelectItems());
+			copy.SetLimit(null);
+			copy.SetOffset(null);
+			copy.SetSelectItems(new ColumnList<OrderItem>());
 			return copy;
 		}
 	#endregion
