@@ -87,11 +87,11 @@ namespace QueryEngine {
         public override int GetChars(byte[] bytes, int byteIndex, int byteCount, char[] chars, int charIndex)
         {
             // Output is capped at the room in chars.
-            if (byteCount > chars.Length)
-                byteCount = chars.Length;
+            if (byteCount > chars.Length - charIndex)
+                byteCount = chars.Length - charIndex;
 
-            var position = 0;
-            for (; position < byteCount;)
+            var position = charIndex;
+            for (; position < charIndex + byteCount;)
             {
                 chars[position] = DecodeChar(bytes[byteIndex++]);
                 // EncodingTables.f marks a byte with no mapping.
