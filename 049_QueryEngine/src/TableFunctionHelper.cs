@@ -198,9 +198,9 @@ namespace QueryEngine {
                     } else {
                         ExpressionBase lower = this.Rewrite( leaf.M() );
                         ExpressionBase upper = this.Rewrite( leaf.h() );
-                        // A range with a removed operand or lower bound is dropped; an upper bound
-                        // that became null is passed along as null.
-                        if( operand == null || lower == null ) {
+                        // A range with a removed operand, lower bound or upper bound is dropped; a
+                        // comparison that never had an upper bound keeps it null.
+                        if( operand == null || lower == null || ( upper == null && leaf.h() != null ) ) {
                             return null;
                         }
                         if( operand != leaf.L() || lower != leaf.M() || upper != leaf.h() ) {
