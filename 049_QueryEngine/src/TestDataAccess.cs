@@ -40,7 +40,7 @@ internal class TestDataAccess : RealDbConnectionBase
 	}
 
 	public static TestDataAccess Create(AdapterOptions con) {
-		String lName = getConnName(con).ToLower();
+		String lName = (getConnName(con) ?? String.Empty).ToLower();
 		TestDataAccess addon = QuoteIdentifier(lName);
 		if(addon == null) {
 			addon = new TestDataAccess(con);
