@@ -90,8 +90,14 @@ namespace QueryEngine {
 
 					if(ch == '\'') {
 						if(cl2 == false) {
-							cl1 = !cl1;
-							if(!i6 && cl1) i9 = true;
+							if(cl1 && (i + 1) < this.rawText.Length && this.rawText[i + 1] == '\'') {
+								if(cl3 == false) this.AppendChar(i6, '\'', sb1, sb2);
+								i++;
+							}
+							else {
+								cl1 = !cl1;
+								if(!i6 && cl1) i9 = true;
+							}
 						}
 						else {
 							if(cl3 == false) this.AppendChar(i6, '\'', sb1, sb2);
