@@ -101,6 +101,10 @@ namespace QueryEngine
                 {
                     case 2:
                         hours = ReadNumber(text, cursor);
+                        if (hours < 0)
+                        {
+                            throw ParseError(text);
+                        }
                         parts |= 2;
                         ch = ReadSeparator(text, cursor);
                         if (ch == '.')
@@ -119,6 +123,10 @@ namespace QueryEngine
 
                     case 4:
                         minutes = ReadNumber(text, cursor);
+                        if (minutes < 0)
+                        {
+                            throw ParseError(text);
+                        }
                         parts |= 4;
                         ch = ReadSeparator(text, cursor);
                         if (ch == '.')
@@ -137,6 +145,10 @@ namespace QueryEngine
 
                     case 8:
                         seconds = ReadNumber(text, cursor);
+                        if (seconds < 0)
+                        {
+                            throw ParseError(text);
+                        }
                         parts |= 8;
                         ch = ReadSeparator(text, cursor);
                         switch (ch)
@@ -165,6 +177,10 @@ namespace QueryEngine
 
                     case 0x10:
                         fraction = ReadNumber(text, cursor);
+                        if (fraction < 0)
+                        {
+                            throw ParseError(text);
+                        }
                         // Keep the digit count so the fraction can be scaled: "5" is 5 tenths,
                         // while "005" is 5 thousandths.
                         fractionDigits = cursor.Count;
