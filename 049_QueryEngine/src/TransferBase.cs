@@ -463,8 +463,8 @@ namespace QueryEngine
 			else
 			{
 				DebugWriter key = new DebugWriter(), iv = new DebugWriter();
-				EncryptKeyValue(EncryptionIV.L(), key);
-				EncryptKeyValue(EncryptionKey.L(), iv);
+				EncryptKeyValue(EncryptionKey.L(), key);
+				EncryptKeyValue(EncryptionIV.L(), iv);
 				cr.R(key.L());
 				cr.J(iv.L());
 			}
