@@ -28,14 +28,14 @@ namespace QueryEngine
             var block = (QueryBlock)node;
             var columns = new ColumnList<ColumnBase>();
             int i = 0;
-            // Columns keep their original order. Only routine references with an explicit name are
+            // Columns keep their original order. Only routine references without an explicit name are
             // renamed.
             using (ItemSequence<ColumnBase> items = block.GetTableSources().n())
             {
                 while (items.MoveNext())
                 {
                     var column = items.Current;
-                    if (!column.HasExplicitName())
+                    if (column.HasExplicitName())
                     {
                         columns.Add(column);
                     }
