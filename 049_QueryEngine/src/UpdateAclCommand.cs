@@ -68,7 +68,7 @@ namespace QueryEngine
                 throw GoogleErrorMessages.CreateError("DocsACLUpdateException",
                     "The specified Id of the ACL entry cannot be found.", new object[0]);
             }
-            role = StringUtil.DefaultIfEmpty(callbackObject.GetInput("role"), "reader");
+            role = callbackObject.GetInput("role");
             if (!StringUtil.IsNullOrEmpty(role))
             {
                 if (!StringUtil.EqualsIgnoreCase(role, "owner") && !StringUtil.EqualsIgnoreCase(role, "writer")
