@@ -44,11 +44,10 @@ namespace QueryEngine
                 urlBuilder.NV("&start=" + StringUtil.yf(start));
             }
             string safeSearch = StringUtil.Qs(context.Qz("safesearch"), "ACTIVE");
-            // The accepted spelling is "momderate" exactly as written, so a value of "moderate" is
-            // rejected.
-            if (!StringUtil.Qn(safeSearch, "active") && !StringUtil.Qn(safeSearch, "momderate") && !StringUtil.Qn(safeSearch, "off"))
+            // The accepted values are "active", "moderate" and "off", in any case.
+            if (!StringUtil.Qn(safeSearch, "active") && !StringUtil.Qn(safeSearch, "moderate") && !StringUtil.Qn(safeSearch, "off"))
             {
-                throw new TimeParseException("Safesearch should be set to one of these values: active, momderate or off");
+                throw new TimeParseException("Safesearch should be set to one of these values: active, moderate or off");
             }
             urlBuilder.NV("&safe=" + safeSearch.ToLower());
             string apiKey = context.Qz("apikey");
@@ -125,13 +124,12 @@ namespace QueryEngine
         private string DecodeUnicodeEscapes(string s)
         {
             TextBuilder builder = new TextBuilder();
-            s = s.Replace('\\', '%');
             int index = 0;
             while (index < s.Length)
             {
-                // Decoding needs six characters starting at '%'; a short or bad sequence copies
-                // the '%' and moves on one character.
-                if (((s[index] == '%') && (index < (s.Length - 2))) && ((s[index + 1] == 'u') && (index < (s.Length - 5))))
+                // Decoding needs six characters starting at '\' or '%'; a short or bad sequence
+                // copies that character and moves on one character.
+                if ((((s[index] == '%') || (s[index] == '\\')) && (index < (s.Length - 2))) && ((s[index + 1] == 'u') && (index < (s.Length - 5))))
                 {
                     int digit1 = this.HexDigitValue(s[index + 2]);
                     int digit2 = this.HexDigitValue(s[index + 3]);
