@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Runtime.CompilerServices;
+using System.Security;
 using System.Windows.Forms;
 
 namespace QueryEngine
@@ -35,16 +36,16 @@ namespace QueryEngine
 				return string.Concat(new[]
 				{
 					"<gContact:website href='",
-					url,
+					SecurityElement.Escape(url),
 					"' label='",
-					type.GetValue(),
+					SecurityElement.Escape(type.GetValue()),
 					"' />"
 				});
 			}
 			return string.Concat(new[]
 			{
 				"<gContact:website href='",
-				url,
+				SecurityElement.Escape(url),
 				"' rel='",
 				type.GetName(),
 				"' />"
