@@ -68,9 +68,8 @@ namespace QueryEngine
 
         public override TimeSpan ToTimeSpan()
         {
-            // Adds this machine's current UTC offset rather than the value's own offset, so the
-            // result depends on the host zone.
-            TimeSpan utcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+            // Adds the value's own offset, so the result is the local time as parsed.
+            TimeSpan utcOffset = TimeSpan.FromSeconds((double) this.GetZoneSeconds());
             return TimeSpan.FromMilliseconds((double) ((this.seconds * 0x3e8) + (this.nanoseconds / 0xf4240))).Add(utcOffset);
         }
 
@@ -129,9 +128,9 @@ namespace QueryEngine
             bool flag = other is ZonedTimeValue;
             if (flag)
             {
-                // Compares local seconds (UTC plus this value's offset), then nanoseconds.
-                int num = this.seconds + this.GetZoneSeconds();
-                int num2 = ((ZonedTimeValue) other).seconds + ((ZonedTimeValue) other).GetZoneSeconds();
+                // Compares UTC seconds, then nanoseconds.
+                int num = this.seconds;
+                int num2 = ((ZonedTimeValue) other).seconds;
                 flag = num > num2;
                 if (flag)
                 {
