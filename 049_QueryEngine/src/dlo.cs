@@ -54,7 +54,7 @@ namespace QueryEngine
 
         /// <summary>
         /// A result is fixed early when both sides are known, or when one known side cannot change
-        /// the outcome: False under OR, True under AND. In every other case the result stays unset.
+        /// the outcome: True under OR, False under AND. In every other case the result stays unset.
         /// </summary>
         public override void Resolve (ExecutionContext p_Context)
         {
@@ -66,8 +66,8 @@ namespace QueryEngine
                     SetResult (Combine (lv, pv));
                 }else{
                     IValue av = lv != null ? lv : pv;
-                    // && binds tighter than ||, so this reads as (Or and False) or (And and True).
-                    if (GetOperatorKind () == Connective.Or && av.Equals (BooleanValue.False) || GetOperatorKind () == Connective.And && av.Equals (BooleanValue.True)){
+                    // && binds tighter than ||, so this reads as (Or and True) or (And and False).
+                    if (GetOperatorKind () == Connective.Or && av.Equals (BooleanValue.True) || GetOperatorKind () == Connective.And && av.Equals (BooleanValue.False)){
                         SetResult (av);
                     }
                 }
@@ -76,8 +76,10 @@ namespace QueryEngine
 
         protected override IValue Combine (IValue pv, IValue av){
             IValue v;
-            if (GetOperatorKind () == Connective.Or) v = BooleanValue.LogicalOr (pv, av);
-            else if (GetOperatorKind () == Connective.And) v = BooleanValue.LogicalAnd (pv, av);
+            // BooleanValue.LogicalAnd holds the OR truth table and LogicalOr the AND one, so each
+            // connective takes the other's name here.
+            if (GetOperatorKind () == Connective.Or) v = BooleanValue.LogicalAnd (pv, av);
+            else if (GetOperatorKind () == Connective.And) v = BooleanValue.LogicalOr (pv, av);
             else{
                 // Only AND and OR are expected; any other connective fails the assertion and
                 // evaluates to Unknown.
