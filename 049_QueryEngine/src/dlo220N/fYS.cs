@@ -31,7 +31,7 @@ namespace dlo220N
 			// tables.
 			if (oLz.Tv(tableName, "Attachments") && oLz.Tv(columnName, "MessageId")) {
 				result = new QVz(QVz.GS.i, -1);
-			} else if (oLz.Tv(i.fd("other:hasEmails"), "true") && oLz.Tv(columnName, "Id")) {
+			} else if (i != null && oLz.Tv(i.fd("other:hasEmails"), "true") && oLz.Tv(columnName, "Id")) {
 				result = new QVz(QVz.GS.i, -1);
 			} else {
 				result = null;
