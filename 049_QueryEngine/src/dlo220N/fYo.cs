@@ -27,8 +27,8 @@ namespace dlo220N
 				if (type == (xRo)1) {
 					array = new string[] { "users/me/settings/filters", "users/me/settings/filters/{id}"};
 				} else if (type == (xRo)4) {
-					// Filter inserts use the upload path, unlike the other tables.
-					array = new string[] { "upload/gmail/v1/users/me/settings/filters"};
+					// Filter inserts post to the filters collection, like the other tables.
+					array = new string[] { "users/me/settings/filters"};
 				} else if (type == (xRo)3) {
 					array = new string[] { "users/me/settings/filters/{id}" };
 				}
