@@ -94,6 +94,7 @@ namespace QueryEngine {
             TextBuilder where = new TextBuilder();
             this.AppendCondition(where, parameters, "catalogname", catalog);
             this.AppendCondition(where, parameters, "schemaname", schema);
+            this.AppendCondition(where, parameters, "tablename", tableName);
             this.AppendInCondition(where, parameters, "tabletype", tableTypes);
             DbConnection2 reader = this.QueryCacheTable(session, "sys_tables", where.ToString(), parameters);
             if (reader != null) {
@@ -115,6 +116,7 @@ namespace QueryEngine {
                 // and schema is stored at once. Later calls that filter by a different type can
                 // then be answered from the cache.
                 tables = this.inner.GetTables(catalog, schema, tableName, null);
+                this.ClearTableCache("sys_tables", catalog, schema, tableName);
                 this.StoreInCache(session, "sys_tables", mapper, tables);
                 // The provider result was not filtered by tableTypes, so the cache is read again
                 // to apply that filter. If the provider returned nothing, nothing was stored and
@@ -148,6 +150,7 @@ namespace QueryEngine {
                 // the requested table's columns are fetched and stored.
                 if (StringUtil.Qg((string[])this.connection.HD((SettingKey)93), "Columns") > -1) {
                     columns = this.inner.GetColumns(null, null, null);
+                    this.ClearTableCache("sys_tablecolumns", null, null, null);
                     columns = this.CacheColumnsAndFilter(session, mapper, columns, catalog, schema, tableName);
                 } else {
                     columns = this.inner.GetColumns(catalog, schema, tableName);
@@ -333,7 +336,16 @@ namespace QueryEngine {
                     reader = session.ExecuteReader(statement, parameters, 0);
                 }
             } catch (System.Exception) {
-                // The reader and statement are closed here only on failure.
+                if (this.logSink != null) {
+                    ILogSink sink = this.logSink;
+                    int level = 5;
+                    string category = "[ |Q-Id]\t[META|Cache ] DbMetaCacheContext";
+                    string format = "Resetting cache failed. TableName:{0}";
+                    string[] arguments = new string[1]{tableName};
+                    sink.LogDetail(level, category, StringUtil.FormatMessage(format, arguments), "META", "Cache ");
+                }
+            } finally {
+                // The reader and statement are closed on success and on failure.
                 if (reader != null) {
                     try {
                         reader.HH();
@@ -343,14 +355,6 @@ namespace QueryEngine {
                     try {
                         statement.KU();
                     } catch (System.Exception) {}
-                }
-                if (this.logSink != null) {
-                    ILogSink sink = this.logSink;
-                    int level = 5;
-                    string category = "[ |Q-Id]\t[META|Cache ] DbMetaCacheContext";
-                    string format = "Resetting cache failed. TableName:{0}";
-                    string[] arguments = new string[1]{tableName};
-                    sink.LogDetail(level, category, StringUtil.FormatMessage(format, arguments), "META", "Cache ");
                 }
             }
         }
@@ -555,6 +559,16 @@ namespace QueryEngine {
                     }
                 }
             } catch (System.Exception) {
+                // If caching stops part way, the requested columns are still taken from the full
+                // provider list.
+                result = new ColumnCollection2();
+                foreach (ColumnMetadata column in allColumns) {
+                    if ((StringUtil.yv(catalog) || StringUtil.Qn(catalog, column.GetName()))
+                        && (StringUtil.yv(schema) || StringUtil.Qn(schema, column.GetQualifier()))
+                        && (StringUtil.yv(tableName) || StringUtil.Qn(tableName, column.GetSchemaName()))) {
+                        result.M(column);
+                    }
+                }
                 if (session != null) {
                     try {
                         TableHelper.DropTable(session, table);
