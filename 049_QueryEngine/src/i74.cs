@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 
 namespace QueryEngine
@@ -362,6 +363,7 @@ namespace QueryEngine
         protected internal FlattenedTableBuilder writer;
         protected internal TextBuilder valueBuffer;
         protected internal string pendingValue;
+        private Stack<string> outerPendingValues = new Stack<string>();
         protected internal bool skipValue;
         protected internal PathBuilder pathBuilder;
         protected internal XmlStreamBase.AttributeStore attributeStore;
@@ -609,6 +611,10 @@ namespace QueryEngine
                     switch (valueBuffer.k() > 0)
                     {
                         case true:
+                            if (pendingValue != null)
+                            {
+                                outerPendingValues.Push(pendingValue);
+                            }
                             pendingValue = valueBuffer.ToString();
                             valueBuffer.f(0);
                             skipValue = false;
@@ -906,7 +912,7 @@ namespace QueryEngine
                     {
                         case false:
                             valueBuffer.NV(pendingValue);
-                            pendingValue = null;
+                            pendingValue = outerPendingValues.Count > 0 ? outerPendingValues.Pop() : null;
                             break;
                     }
                     // The pop order must mirror OpenElement: name stack, attribute entry, then
