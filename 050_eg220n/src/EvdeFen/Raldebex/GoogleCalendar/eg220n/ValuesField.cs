@@ -38,7 +38,7 @@ internal sealed class ValuesField : EIJ,EnX {
   /// <summary>Evaluates constant expressions.</summary>
   public override EqD Pl() {
     EqD result;
-    if (Po()) {
+    if (inner != null) {
       result = inner.Pl();
     }
     else {
