@@ -69,6 +69,7 @@ namespace evdefen.vendors.googlecal {
 					urlString += "?pageToken=" + split[1];
 				}
 				b.fz("url", urlString);
+				nextPageToken = "";
 				this.f.yi((JBg) new MQg(), this.b, (JZI) this);
 				hasMorePages = !JhI.JF(nextPageToken);
 			}
