@@ -44,8 +44,8 @@ internal class FirebirdSchemaProvider : OdbcSchemaProvider {
       String str7 = StringUtil.TrimValue(reader.GetString("COLUMN_NAME"));
       String str8 = StringUtil.TrimValue(reader.GetString("FIELD_TYPE"));
       int num = GetTypeCode(str8);
-      // Only IDENTITY_TYPE 1 counts as an identity column.
-      bool flag = reader.GetInt("IDENTITY_TYPE") == 1;
+      // IDENTITY_TYPE is 0 (ALWAYS) or 1 (BY DEFAULT) for identity columns, null (read as -1) otherwise.
+      bool flag = reader.GetInt("IDENTITY_TYPE") >= 0;
       int num2 = reader.GetIntOrDefault("COLUMN_SIZE", 2000);
       String text = "true";
       TypedList<String> hashSet2 = new TypedList<String>();
