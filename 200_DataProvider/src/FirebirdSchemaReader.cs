@@ -136,7 +136,8 @@ internal class FirebirdSchemaReader : DialectProviderE
 		string columnName = StringUtil.IA(reader.GetString("COLUMN_NAME"));
 		string fieldType = StringUtil.IA(reader.GetString("FIELD_TYPE"));
 		int typeCode = GetDbTypeCode(fieldType);
-		bool isIdentity = (reader.GetInt("IDENTITY_TYPE") == 1);
+		// IDENTITY_TYPE is 0 (ALWAYS) or 1 (BY DEFAULT) for identity columns, null (read as -1) otherwise.
+		bool isIdentity = (reader.GetInt("IDENTITY_TYPE") >= 0);
 		// 2000 is used as the size when the row has no COLUMN_SIZE value.
 		int columnSize = reader.GetIntOr("COLUMN_SIZE", 2000);
 		string searchable = "true";
