@@ -259,16 +259,15 @@ namespace DataProvider {
         }
 
         /// <summary>
-        /// Writes only when the new value has content and either nothing with content is cached or
-        /// the MD5 differs. Empty values are never written. The value argument is not consulted;
-        /// comparison uses current against the cache.
+        /// Skips the write only when current has content, its MD5 matches the cache and the value
+        /// equals it.
         /// </summary>
         private bool ShouldWrite(ConnectionProperties<string, CacheValue> hashtable, string storageKey, CacheValue value, CacheValue current) {
             CacheValue oldValue = CacheValue.Empty;
             if (hashtable.ContainsKey(storageKey)) oldValue = hashtable.j(storageKey);
             bool write = false;
-            if (current.HasContent() && !oldValue.HasContent()) write = true;
-            else if (current.HasContent() && oldValue.HasContent() && !current.Md5Hash.Equals(oldValue.Md5Hash)) write = true;
+            if (!current.HasContent()) write = true;
+            else if (!oldValue.HasContent() || !current.Md5Hash.Equals(oldValue.Md5Hash) || !current.Text.Equals(value.Text)) write = true;
             if (write) return true;
             else return false;
         }
@@ -289,9 +288,7 @@ namespace DataProvider {
                 else throw;
             }
             CacheValue newValue = CacheValue.FromBytes(StringUtil.rk(value, "utf-8"));
-            // The freshly read remote content is what gets compared against the cache, not the new
-            // value. The cache is then updated either way, to the written value or to the remote
-            // one.
+            // The cache is updated either way, to the written value or to the remote one.
             bool write = ShouldWrite(cache, storageKey, newValue, current);
             if (write) {
                 Client.SetPayload(StringUtil.rk(value, "utf-8"));
