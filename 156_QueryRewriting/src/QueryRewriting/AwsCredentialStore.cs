@@ -443,11 +443,11 @@ protected internal static bool ec2RoleEnabled = false;
 			cachedValue = cache.Y(key);
 		}
 		bool changed = false;
-		if (remoteValue.IsEmpty() && !cachedValue.IsEmpty())
+		if (!remoteValue.IsEmpty())
 		{
 			changed = true;
 		}
-		else if (remoteValue.IsEmpty() && cachedValue.IsEmpty() && !remoteValue.hash.Equals(cachedValue.hash))
+		else if (!cachedValue.IsEmpty() || !remoteValue.hash.Equals(cachedValue.hash) || !remoteValue.content.Equals(newValue.content))
 		{
 			changed = true;
 		}
