@@ -1542,7 +1542,7 @@ namespace Ado.Email
 							}
 							string[] fields = StringUtil.Dy(line, false, ":");
 							string fieldName = fields[0];
-							string fieldValue = fields[1];
+							string fieldValue = fields.Length > 1 ? fields[1] : "";
 							string contentId = "";
 							if (fieldName.Equals("Content-ID"))
 							{
@@ -1565,6 +1565,7 @@ namespace Ado.Email
 						MailMessage current = (MailMessage)messages.X(index);
 						current.w(new MessageBodyData(text, bodyText != null ? bodyText : text, headers, attachmentHeaders.ToString(), contentIds));
 					}
+					fetchingContent = false;
 				}
 				else
 				{
@@ -2072,25 +2073,25 @@ namespace Ado.Email
 			{
 				imapClient.t();
 				imapClient.C(context.aW("firewall_server"));
-				if (context.aW("firewall_type").ToLower().Equals("none"))
+				if (StringUtil.Dn(context.aW("firewall_type"), "").ToLower().Equals("none"))
 				{
 					imapClient.r(0);
 				}
 				else
 				{
-					if (context.aW("firewall_type").ToLower().Equals("tunnel"))
+					if (StringUtil.Dn(context.aW("firewall_type"), "").ToLower().Equals("tunnel"))
 					{
 						imapClient.r(1);
 					}
 					else
 					{
-						if (context.aW("firewall_type").ToLower().Equals("socks4"))
+						if (StringUtil.Dn(context.aW("firewall_type"), "").ToLower().Equals("socks4"))
 						{
 							imapClient.r(2);
 						}
 						else
 						{
-							if (context.aW("firewall_type").ToLower().Equals("socks5"))
+							if (StringUtil.Dn(context.aW("firewall_type"), "").ToLower().Equals("socks5"))
 							{
 								imapClient.r(3);
 							}
