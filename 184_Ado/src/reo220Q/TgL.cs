@@ -1507,7 +1507,7 @@ namespace reo220Q {
 							skip = !( inHeader && !found);
 							if (!skip) {
 								string[] header = gS.Jh(headerLine, false, ":");
-								string headerName = header[0], headerValue = header[1], contentId = "";
+								string headerName = header[0], headerValue = header.Length > 1 ? header[1] : "", contentId = "";
 								skip = !( headerName.Equals("Content-ID"));
 								if (!skip) {
 									contentId = NRJ.n(headerValue, headerValue.IndexOf("<") + 1, headerValue.IndexOf(">"));
@@ -1528,6 +1528,7 @@ namespace reo220Q {
 						TgR fetched = (TgR)messages.h(index);
 						fetched.n(new TKU(body, headers, attachmentHeaders.ToString(), contentIdList));
 					}
+					skipMessageInfo = false;
 				}
 				pageWisePush = ( gS.sb(j.dq("pagewisepush"), false));
 				if (pageWisePush) {
@@ -2029,19 +2030,19 @@ namespace reo220Q {
 			if (!skip) {
 				component.k();
 				component.T(query.dq("firewall_server"));
-				skip = !( query.dq("firewall_type").ToLower().Equals("none"));
+				skip = !( gS.sx(query.dq("firewall_type"), "").ToLower().Equals("none"));
 				if (!skip) {
 					component.v(0);
 				} else {
-					skip = !( query.dq("firewall_type").ToLower().Equals("tunnel"));
+					skip = !( gS.sx(query.dq("firewall_type"), "").ToLower().Equals("tunnel"));
 					if (!skip) {
 						component.v(1);
 					} else {
-						skip = !( query.dq("firewall_type").ToLower().Equals("socks4"));
+						skip = !( gS.sx(query.dq("firewall_type"), "").ToLower().Equals("socks4"));
 						if (!skip) {
 							component.v(2);
 						} else {
-							skip = !( query.dq("firewall_type").ToLower().Equals("socks5"));
+							skip = !( gS.sx(query.dq("firewall_type"), "").ToLower().Equals("socks5"));
 							if (!skip) {
 								component.v(3);
 							}
