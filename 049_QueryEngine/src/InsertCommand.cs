@@ -456,19 +456,26 @@ namespace QueryEngine
             Diagnostics2 diagnostics = j.Ks();
             ResultReader reader = diagnostics.E(Diagnostics2.y);
             int affectedRows = 0;
-            int successIndex = reader.oo("Success");
-            int affectedIndex = reader.oo("AffectedRows");
-            // Only rows marked successful are counted; a missing or non-positive AffectedRows
-            // value still counts as one row. For example, results of (true, 3), (false, 2) and
-            // (true, 0) give 3 + 1 = 4.
-            while (reader.oQ())
+            try
             {
-                int count = StringUtil.Qj(reader.os(affectedIndex), 1);
-                bool success = StringUtil.QX(reader.os(successIndex), false);
-                if (success)
+                int successIndex = reader.oo("Success");
+                int affectedIndex = reader.oo("AffectedRows");
+                // Only rows marked successful are counted; a missing or non-positive AffectedRows
+                // value still counts as one row. For example, results of (true, 3), (false, 2) and
+                // (true, 0) give 3 + 1 = 4.
+                while (reader.oQ())
                 {
-                    affectedRows += count > 0 ? count : 1;
+                    int count = StringUtil.Qj(reader.os(affectedIndex), 1);
+                    bool success = StringUtil.QX(reader.os(successIndex), false);
+                    if (success)
+                    {
+                        affectedRows += count > 0 ? count : 1;
+                    }
                 }
+            }
+            finally
+            {
+                reader.HH();
             }
             return new ResultSetBuilder(j, null).ApplyLimit(affectedRows).GetResultSet();
         }
