@@ -166,9 +166,8 @@ namespace QueryRewriting {
         }
         
         protected override Boolean IsValidTagSize(Int32 frameTagSizeInBits) {
-            // Only 64- and 96-bit tags pass this check, although the entry in ffz spans 128 bits
-            // in steps of 64.
-            bool legalTag = (64 == frameTagSizeInBits) || (96 == frameTagSizeInBits);
+            // Only 128-bit tags pass this check, the one size the entry in ffz declares.
+            bool legalTag = (128 == frameTagSizeInBits);
             return legalTag;
         }
 
