@@ -35,11 +35,11 @@ namespace ruo200u
             }
         }
         /// <summary>
-        /// Only sizes 64 and 96 pass this check; every other value, including zero, is rejected.
+        /// Only size 128 passes this check; every other value, including zero, is rejected.
         /// </summary>
         protected override bool tA(int size)
         {
-            bool flag = (size == 0x40) || (size == 0x60);
+            bool flag = size == 0x80;
             return flag;
         }
 
