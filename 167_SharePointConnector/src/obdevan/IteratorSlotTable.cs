@@ -69,8 +69,7 @@ namespace obdevan
 		{
 			lock (sync)
 			{
-				// An index outside the table means a slot from before a Reset or from another
-				// table.
+				// An index outside the table means a slot from another table.
 				if (slotIndex < 0 || slotIndex >= states.DE())
 				{
 					throw aR.e("MIRORELIterator", "Should not happen.");
@@ -97,7 +96,22 @@ namespace obdevan
 		{
 			lock (sync)
 			{
+				// Slots still in use keep their numbers until released, so a later Release of an
+				// old number cannot free a slot handed out after the reset.
+				geN<int> old = states;
+				int last = -1;
+				for (int i = 0; i < old.DE(); i++)
+				{
+					if (old.oH(i) == InUse)
+					{
+						last = i;
+					}
+				}
 				states = new geN<int>();
+				for (int i = 0; i <= last; i++)
+				{
+					states.Add(old.oH(i) == InUse ? InUse : Free);
+				}
 			}
 		}
 	}
