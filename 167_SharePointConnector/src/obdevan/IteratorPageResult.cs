@@ -266,8 +266,8 @@ namespace obdevan
 						continue;
 					}
 					IteratorSlotTable slotTable = slotTables.Nk(text2);
-					// Reset clears all slot states, so later Release calls for slots taken before
-					// the reset throw.
+					// Reset drops free and collected slots; slots still in use keep their numbers
+					// until released.
 					slotTable.Reset();
 				}
 			}
