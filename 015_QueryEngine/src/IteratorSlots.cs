@@ -78,8 +78,8 @@ namespace QueryEngine
             {
                 if (itNb < 0 || itNb >= iterators.Count())
                 {
-                    // The index must be one that Claim returned; after Reset the list is empty, so
-                    // releasing an old number throws here.
+                    // The index must be one that Claim returned; after Reset only slots still in
+                    // use keep their numbers, so releasing another old number may throw here.
                     throw new ConnectionException("RSBIterator", "Should not happen.");
                 }
                 iterators.Set(itNb, AVAILABLE);
@@ -104,7 +104,22 @@ namespace QueryEngine
         {
             lock (myLock)
             {
+                // Slots still in use keep their numbers until released, so a later Release of an
+                // old number cannot free a slot handed out after the reset.
+                ValueList<int> old = iterators;
+                int last = -1;
+                for (int i = 0; i < old.Count(); i++)
+                {
+                    if (old.Get(i) == USED)
+                    {
+                        last = i;
+                    }
+                }
                 iterators = new ValueList<int>();
+                for (int i = 0; i <= last; i++)
+                {
+                    iterators.Add(old.Get(i) == USED ? USED : AVAILABLE);
+                }
             }
         }
     }
