@@ -1448,8 +1448,22 @@ namespace DataProviderSettings
 		{
 			lock (this.sync)
 			{
-				// Drops every slot, so the next AcquireIndex starts again from index 0.
+				// Slots still in use keep their numbers until released, so a later Release of an
+				// old number cannot free a slot handed out after the reset.
+				RowList<int> old = this.states;
+				int last = -1;
+				for (int num = 0; num < old.sB(); num++)
+				{
+					if (old.Nx(num) == IteratorSlots.InUse)
+					{
+						last = num;
+					}
+				}
 				this.states = new RowList<int>();
+				for (int num = 0; num <= last; num++)
+				{
+					this.states.Add(old.Nx(num) == IteratorSlots.InUse ? IteratorSlots.InUse : IteratorSlots.Free);
+				}
 			}
 		}
 	}
