@@ -299,7 +299,7 @@ namespace EvdeFen.D365 {
 
     public void ReleaseKey(int key) {
       lock(syncLock) {
-        // A key outside the list, for example after Clear, throws instead of growing the list.
+        // A key outside the list throws instead of growing the list.
         if (key < 0 || key >= stats.Count) {
           throw EvdeFen.Sys.Error.Create("RSBIterator", "Should not happen.");
         }
@@ -319,7 +319,19 @@ namespace EvdeFen.D365 {
 
     public void Clear() {
       lock(syncLock) {
+        // Keys still in use keep their numbers until released, so a later ReleaseKey of an old
+        // number cannot free a key handed out after the clear.
+        EvdeFen.Collections.List<int> old = stats;
+        int last = -1;
+        for(int i = 0; i < old.Count; i++) {
+          if (old.Get(i) == AVAILABLE) {
+            last = i;
+          }
+        }
         stats = new EvdeFen.Collections.List<int>();
+        for(int i = 0; i <= last; i++) {
+          stats.Add(old.Get(i) == AVAILABLE ? AVAILABLE : CLOSED);
+        }
       }
     }
   }
