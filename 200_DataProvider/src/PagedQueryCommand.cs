@@ -257,8 +257,7 @@ namespace DataProvider {
           /** Return the id */
           IteratorSlotTable bh = Iterators.j(userConnection);
 
-          // An id outside the table, for example after Reset, throws here and the semaphore is
-          // then not released.
+          // An id outside the table throws here and the semaphore is then not released.
           bh.ReleaseSlot(id);
         }
       }
@@ -457,7 +456,19 @@ namespace DataProvider {
     /// </summary>
     public void Reset() {
       lock (syncRoot) {
+        // Slots still in use keep their numbers until released, so a later ReleaseSlot of an old
+        // number cannot free a slot handed out after the reset.
+        RecordList2<int> old = slots;
+        int last = -1;
+        for (int i = 0; i < old.Length(); i++) {
+          if (old.GetAt(i) == InUse) {
+            last = i;
+          }
+        }
         slots = new RecordList2<int>();
+        for (int i = 0; i <= last; i++) {
+          slots.Add(old.GetAt(i) == InUse ? InUse : Available);
+        }
       } /** lock */
     }
   }
