@@ -4,6 +4,7 @@ namespace QueryEngine
 	{
 		internal ExpressionNode3()
 		{
+			this.children = new ItemList<ExpressionNode3>();
 		}
 
 		public virtual int ChildCount()
