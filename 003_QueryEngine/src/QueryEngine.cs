@@ -60,6 +60,7 @@ namespace QueryEngine
 
 		internal ExprNode() : base()
 		{
+			this.children = new ResultList<ExprNode>();
 		}
 
 		public virtual int GetChildCount()
