@@ -1132,26 +1132,38 @@ namespace QueryEngine
         }
 
         /// <summary>
-        /// Reads and writes parameter entries without taking any read, root or write lock, unlike
-        /// the other Load methods.
+        /// Reads and writes parameter entries under read, root and write locks, like the other
+        /// Load methods.
         /// </summary>
         private ScanSettings[] LoadProcedureParameters(string catalog, string schema, string procedure)
         {
             SchemaReaderBase reader = cache;
             try
             {
-                ScanSettings[] result = reader.GetConstraints(catalog, schema, procedure);
-                if (result != null)
+                object readLock = reader.ExecuteQuery("PARAMETERS", catalog, schema, procedure);
+                lock (readLock)
                 {
-                    return result;
+                    ScanSettings[] result = reader.GetConstraints(catalog, schema, procedure);
+                    if (result != null)
+                    {
+                        return result;
+                    }
                 }
             }
             catch (PairItem)
             {
-                ScanSettings[] result = source.GetProcedureParameters(catalog, schema, procedure);
-                reader.QueryObjects(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
-                reader.SetConstraints(catalog, schema, procedure, result);
-                return result;
+                object rootLock = reader.ExecuteQuery("ROOT", null, null, null);
+                lock (rootLock)
+                {
+                    ScanSettings[] result = source.GetProcedureParameters(catalog, schema, procedure);
+                    object writeLock = reader.ExecuteCommand("PARAMETERS", catalog, schema, procedure);
+                    lock (writeLock)
+                    {
+                        reader.QueryObjects(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
+                        reader.SetConstraints(catalog, schema, procedure, result);
+                    }
+                    return result;
+                }
             }
             return null;
         }
