@@ -1051,22 +1051,29 @@ namespace QueryEngine {
         }
 
         /// <summary>
-        /// Unlike the other fetch helpers, this one takes no cache locks around its read or store.
+        /// Like the other fetch helpers, this one takes the cache locks around its read and store.
         /// </summary>
         private IProcedureParameter[] FetchParameters(string catalog, string schema, string procedure) {
             SchemaReaderBase2 c = metaCache;
             IProcedureParameter[] v;
             
             try {
-                v = c.GetConstraintList(catalog, schema, procedure);
-                if (v != null) {
-                    return v;
+                lock (c.ReadProperty("PARAMETERS", catalog, schema, procedure)) {
+                    v = c.GetConstraintList(catalog, schema, procedure);
+                    if (v != null) {
+                        return v;
+                    }
                 }
             } catch (MetadataException u) {
-                v = this.source.GetSequences(catalog, schema, procedure);
-                c.LoadObjects(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
-                c.SaveConstraints(catalog, schema, procedure, v);
-                return v;
+                lock (c.ReadProperty("ROOT", null, null, null)) {
+                    v = this.source.GetSequences(catalog, schema, procedure);
+                    lock (c.ReadSetting("PARAMETERS", catalog, schema, procedure)) {
+                        c.LoadObjects(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
+                        c.SaveConstraints(catalog, schema, procedure, v);
+                    }
+                    
+                    return v;
+                }
             }
             
             return null;
