@@ -1969,8 +1969,9 @@ namespace ruo220N
 		}
 
 		/// <summary>
-		/// Loads parameters for the RUO.R path. No locks are taken here: the cache is read, and on
-		/// RUk the parameters are fetched, linked under PROCEDURE and inserted.
+		/// Loads parameters for the RUO.R path. The cache is read under the read lock, and on RUk
+		/// the parameters are fetched under ROOT, then linked under PROCEDURE and inserted under the
+		/// write lock.
 		/// </summary>
 		private RbM[] LoadProcedureParameters(string catalogName, string schemaName, string procedureName)
 		{
@@ -1978,21 +1979,30 @@ namespace ruo220N
 			RbM[] result;
 			try
 			{
-				RbM[] cached = cache.pF(catalogName, schemaName, procedureName);
-				bool found = cached != null;
-				if (found)
+				lock (cache.Qn("PARAMETERS", catalogName, schemaName, procedureName))
 				{
-					result = cached;
-					return result;
+					RbM[] cached = cache.pF(catalogName, schemaName, procedureName);
+					bool found = cached != null;
+					if (found)
+					{
+						result = cached;
+						return result;
+					}
 				}
 			}
 			catch (RUk)
 			{
-				RbM[] loaded = this.sourceContext.Qp(catalogName, schemaName, procedureName);
-				cache.b(catalogName, schemaName, procedureName, "PROCEDURE", "PARAMETERS");
-				cache.QA(catalogName, schemaName, procedureName, loaded);
-				result = loaded;
-				return result;
+				lock (cache.Qn("ROOT", null, null, null))
+				{
+					RbM[] loaded = this.sourceContext.Qp(catalogName, schemaName, procedureName);
+					lock (cache.QS("PARAMETERS", catalogName, schemaName, procedureName))
+					{
+						cache.b(catalogName, schemaName, procedureName, "PROCEDURE", "PARAMETERS");
+						cache.QA(catalogName, schemaName, procedureName, loaded);
+					}
+					result = loaded;
+					return result;
+				}
 			}
 			result = null;
 			return result;
