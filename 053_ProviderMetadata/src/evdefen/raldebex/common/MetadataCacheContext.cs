@@ -1102,25 +1102,33 @@ namespace evdefen.raldebex.common
         }
 
         /// <summary>
-        /// Takes no node, ROOT or insert lock. Both the cache read and the live fetch run under
-        /// whatever lock the caller holds.
+        /// Same as LoadProcedures, keyed by catalog, schema and name.
         /// </summary>
         private IProcedureParameterSchema[] LoadProcedureParams(string catalog, string schema, string name)
         {
             IProcedureParameterSchema[] parameters;
             try
             {
-                parameters = metaCache.getProcedureParams(catalog, schema, name);
-                if (parameters != null)
+                lock (metaCache.getNodeLockObject("PARAMETERS", catalog, schema, name))
                 {
-                    return parameters;
+                    parameters = metaCache.getProcedureParams(catalog, schema, name);
+                    if (parameters != null)
+                    {
+                        return parameters;
+                    }
                 }
             }
             catch (MetaCacheMissException)
             {
-                parameters = source.GetProcedureParams(catalog, schema, name);
-                metaCache.removeFromNotAuthoritative(catalog, schema, name, "PROCEDURE", "PARAMETERS");
-                metaCache.setProcedureParams(catalog, schema, name, parameters);
+                lock (metaCache.getNodeLockObject("ROOT", null, null, null))
+                {
+                    parameters = source.GetProcedureParams(catalog, schema, name);
+                    lock (metaCache.getNodeInsertLockObject("PARAMETERS", catalog, schema, name))
+                    {
+                        metaCache.removeFromNotAuthoritative(catalog, schema, name, "PROCEDURE", "PARAMETERS");
+                        metaCache.setProcedureParams(catalog, schema, name, parameters);
+                    }
+                }
                 return parameters;
             }
             return null;
