@@ -1908,17 +1908,20 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// Rebuild for procedure parameters. Unlike the other loaders, it takes no locks here.
+		/// Rebuild for procedure parameters, under the same locks as the other loaders.
 		/// </summary>
 		private ParameterInfo2[] LoadProcedureParameters(string catalog, string schema, string procedure)
 		{
 			SchemaReaderBase reader = cache;
 			try
 			{
-				ParameterInfo2[] array = reader.GetForeignKeys(catalog, schema, procedure);
-				if (array != null)
+				lock (reader.ExecuteQuery("PARAMETERS", catalog, schema, procedure))
 				{
-					return array;
+					ParameterInfo2[] array = reader.GetForeignKeys(catalog, schema, procedure);
+					if (array != null)
+					{
+						return array;
+					}
 				}
 			}
 			catch (CodedException ex)
@@ -1927,10 +1930,16 @@ namespace QueryRewriting
 				{
 					throw;
 				}
-				ParameterInfo2[] array2 = source.GetTriggers(catalog, schema, procedure);
-				reader.LoadObjects(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
-				reader.SaveForeignKeys(catalog, schema, procedure, array2);
-				return array2;
+				lock (reader.ExecuteQuery("ROOT", null, null, null))
+				{
+					ParameterInfo2[] array2 = source.GetTriggers(catalog, schema, procedure);
+					lock (reader.ExecuteScalar("PARAMETERS", catalog, schema, procedure))
+					{
+						reader.LoadObjects(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
+						reader.SaveForeignKeys(catalog, schema, procedure, array2);
+					}
+					return array2;
+				}
 			}
 			return null;
 		}
@@ -2002,7 +2011,7 @@ namespace QueryRewriting
 		}
 
 		/// <summary>
-		/// Rebuild for function parameters. Like LoadProcedureParameters, it takes no locks here.
+		/// Rebuild for function parameters. Unlike the other loaders, it takes no locks here.
 		/// </summary>
 		private ParameterInfo2[] LoadFunctionParameters(string catalog, string schema, string function)
 		{
