@@ -2226,21 +2226,30 @@ namespace DataProvider
 			ColumnInfo2[] result;
 			try
 			{
-				ColumnInfo2[] array = store.GetProcedureList(catalogName, schemaName, procedureName);
-				bool flag = array != null;
-				if (flag)
+				lock (store.ReadTableRow("PARAMETERS", catalogName, schemaName, procedureName))
 				{
-					result = array;
-					return result;
+					ColumnInfo2[] array = store.GetProcedureList(catalogName, schemaName, procedureName);
+					bool flag = array != null;
+					if (flag)
+					{
+						result = array;
+						return result;
+					}
 				}
 			}
 			catch (CacheExpiredException)
 			{
-				ColumnInfo2[] array2 = this.source.GetConstraints(catalogName, schemaName, procedureName);
-				store.LoadSchema(catalogName, schemaName, procedureName, "PROCEDURE", "PARAMETERS");
-				store.SetProcedures(catalogName, schemaName, procedureName, array2);
-				result = array2;
-				return result;
+				lock (store.ReadTableRow("ROOT", null, null, null))
+				{
+					ColumnInfo2[] array2 = this.source.GetConstraints(catalogName, schemaName, procedureName);
+					lock (store.ReadViewRow("PARAMETERS", catalogName, schemaName, procedureName))
+					{
+						store.LoadSchema(catalogName, schemaName, procedureName, "PROCEDURE", "PARAMETERS");
+						store.SetProcedures(catalogName, schemaName, procedureName, array2);
+					}
+					result = array2;
+					return result;
+				}
 			}
 			result = null;
 			return result;
