@@ -1448,7 +1448,8 @@ namespace Compression
             return null;
         }
         /// <summary>
-        /// Unlike the other loaders, this one reads, fetches and stores without taking any lock.
+        /// Like the other loaders, this one reads, fetches and stores under the read, root and
+        /// write locks.
         /// </summary>
         private ParameterInfo[] LoadProcedureParameters(string catalog, string schema, string procedure)
         {
@@ -1456,18 +1457,30 @@ namespace Compression
             ParameterInfo[] items;
             try
             {
-                items = cache.GetProcedureParameters(catalog, schema, procedure);
-                if (items != null)
+                object readLock = cache.GetReadLock("PARAMETERS", catalog, schema, procedure);
+                lock (readLock)
                 {
-                    return items;
+                    items = cache.GetProcedureParameters(catalog, schema, procedure);
+                    if (items != null)
+                    {
+                        return items;
+                    }
                 }
             }
             catch (MetaCacheMissException)
             {
-                items = this.source.GetPrivileges(catalog, schema, procedure);
-                cache.EnsureParent(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
-                cache.PutProcedureParameters(catalog, schema, procedure, items);
-                return items;
+                object rootLock = cache.GetReadLock("ROOT", null, null, null);
+                lock (rootLock)
+                {
+                    items = this.source.GetPrivileges(catalog, schema, procedure);
+                    object writeLock = cache.GetWriteLock("PARAMETERS", catalog, schema, procedure);
+                    lock (writeLock)
+                    {
+                        cache.EnsureParent(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
+                        cache.PutProcedureParameters(catalog, schema, procedure, items);
+                    }
+                    return items;
+                }
             }
             return null;
         }
@@ -1504,7 +1517,7 @@ namespace Compression
             return null;
         }
         /// <summary>
-        /// Takes no locks, like LoadProcedureParameters.
+        /// Takes no locks, unlike LoadProcedureParameters and the other loaders.
         /// </summary>
         private ParameterInfo[] LoadFunctionParameters(string catalog, string schema, string function)
         {
