@@ -997,14 +997,26 @@ namespace CosmosDb.Metadata {
             ICacheStore store = this.cache;
 
             try {
-                ProcedureParameterInfo[] cached = store.Qo(catalog, schema, procedure);
-                if (cached != null) {
-                    return cached;
+                object keyLock = store.hJ("PARAMETERS", catalog, schema, procedure);
+                lock (keyLock) {
+                    ProcedureParameterInfo[] cached = store.Qo(catalog, schema, procedure);
+                    if (cached != null) {
+                        return cached;
+                    }
                 }
             } catch (CacheException) {
-                ProcedureParameterInfo[] result = source.hQ(catalog, schema, procedure);
-                store.a(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
-                store.hN(catalog, schema, procedure, result);
+                ProcedureParameterInfo[] result;
+                object rootLock = store.hJ("ROOT", null, null, null);
+                lock (rootLock) {
+                    result = source.hQ(catalog, schema, procedure);
+                    object insertLock = store.hC("PARAMETERS", catalog, schema, procedure);
+
+                    lock (insertLock) {
+                        store.a(catalog, schema, procedure, "PROCEDURE", "PARAMETERS");
+                        store.hN(catalog, schema, procedure, result);
+                    }
+                }
+
                 return result;
             }
 
