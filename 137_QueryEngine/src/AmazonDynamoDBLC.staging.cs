@@ -26,8 +26,8 @@ namespace QueryEngine {
     internal class ProviderMarker {
     }
     /// <summary>
-    /// Serves the built-in sys_ tables over a data connection. Table instances are kept in a static
-    /// cache shared by every connection.
+    /// Serves the built-in sys_ tables over a data connection. Table instances are kept in a cache
+    /// per instance.
     /// </summary>
     internal class SysTableConnection : ForwardingBase, ITransactionScope {
         /// <summary>
@@ -187,14 +187,13 @@ namespace QueryEngine {
         /// scanned again, so a table that another thread added in the meantime is found and not
         /// created twice.
         /// </summary>
-        private static SysTable FindOrCreateTable (string catalog, string schema, string tableName, ConnectionOptions3 tableOptions) {
+        private SysTable FindOrCreateTable (string catalog, string schema, string tableName, ConnectionOptions3 tableOptions) {
             SysTable found = null;
             for (int i = 0; i < tableCache.CountItems (); i++)
             {
                 SysTable candidate = tableCache.GetAt (i);
-                // Tables are matched by name only; catalog and schema are not compared. A table
-                // therefore keeps the options and extra columns it was built with on first
-                // request, even when a later connection has different settings.
+                // Tables are matched by name only; catalog and schema are not compared. The cache
+                // belongs to this provider, so a table keeps this provider's options object.
                 if (candidate != null && StringUtil.Ay (candidate.TableName, tableName))
                 {
                     found = candidate;
@@ -222,7 +221,7 @@ namespace QueryEngine {
             return found;
         }
         private static object factoryLock = new object();
-        private static ItemList<SysTable> tableCache = new ItemList<SysTable> ();
+        private ItemList<SysTable> tableCache = new ItemList<SysTable> ();
     }
     /// <summary>
     /// Maps a system table name to its implementation and builds its columns. Options are set
