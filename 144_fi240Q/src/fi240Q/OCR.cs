@@ -38,7 +38,7 @@ namespace fi240Q
 		{
 			// Column lookup depends only on the table name. The catalog and schema pick out a
 			// handler only when a new one is created.
-			OCe handler = OCR.GetTable(catalog, schema, tableName, this.options);
+			OCe handler = this.GetTable(catalog, schema, tableName, this.options);
 			return handler.UE(this);
 		}
 		public override PY MU(RA query, FhU context, int behavior)
@@ -74,7 +74,7 @@ namespace fi240Q
 			}
 			else
 			{
-				OCe handler = OCR.GetTable(table.e(), table.j(), table.u(), this.options);
+				OCe handler = this.GetTable(table.e(), table.j(), table.u(), this.options);
 				OGI<hIA> rows = handler.qd(this, select, context);
 				Ote filled = new Ote(this.connection, select, rows);
 				filled.Ub(tableColumns);
@@ -127,26 +127,26 @@ namespace fi240Q
 		}
 		/// <summary>
 		/// The unlocked scan is repeated under the lock, so a handler added meanwhile is found
-		/// before another is created. Handlers are cached for the life of the process, and the
-		/// first options used for a table stick.
+		/// before another is created. Handlers are cached per provider and keep this provider's
+		/// options object.
 		/// </summary>
-		private static OCe GetTable(string catalog, string schema, string tableName, OCA options)
+		private OCe GetTable(string catalog, string schema, string tableName, OCA options)
 		{
 			OCe handler = null;
-			for (int i = 0; i < OCR.tables.fU(); i++)
+			for (int i = 0; i < this.tables.fU(); i++)
 			{
-				OCe candidate = OCR.tables.US(i);
+				OCe candidate = this.tables.US(i);
 				if (candidate != null && jF.on(candidate.w, tableName))
 				{
 					handler = candidate;
 					break;
 				}
 			}
-			lock (OCR.tables)
+			lock (this.tables)
 			{
-				for (int i = 0; i < OCR.tables.fU(); i++)
+				for (int i = 0; i < this.tables.fU(); i++)
 				{
-					OCe candidate = OCR.tables.US(i);
+					OCe candidate = this.tables.US(i);
 					if (candidate != null && jF.on(candidate.w, tableName))
 					{
 						handler = candidate;
@@ -156,12 +156,12 @@ namespace fi240Q
 				if (handler == null)
 				{
 					handler = OCR.GetFactory().B(catalog, schema, tableName, options);
-					OCR.tables.Add(handler);
+					this.tables.Add(handler);
 				}
 			}
 			return handler;
 		}
 		private static object syncRoot = new object();
-		private static OGI<OCe> tables = new OGI<OCe>();
+		private OGI<OCe> tables = new OGI<OCe>();
 	}
 }
