@@ -126,7 +126,7 @@ namespace dxo220r
 
         public override DAO[] I(string catalog, string schema, string tableName)
         {
-            DSW table = DSP.GetTable(catalog, schema, tableName, this.settings);
+            DSW table = this.GetTable(catalog, schema, tableName, this.settings);
             DAO[] result = table.c();
             return result;
         }
@@ -208,7 +208,7 @@ namespace dxo220r
             }
             else
             {
-                DSW systemTable = DSP.GetTable(table.h(), table.X(), table.i(), this.settings);
+                DSW systemTable = this.GetTable(table.h(), table.X(), table.i(), this.settings);
                 DCO<XAX> rows = systemTable.uq(this, select, parameters);
                 DiG reader = new DiG(this.connection, select, rows);
                 reader.GG(columnsByAlias);
@@ -222,15 +222,14 @@ namespace dxo220r
         /// scan is a fast path; the scan is repeated under the cache lock so two threads asking for
         /// the same name do not both build and add a table.
         /// </summary>
-        private static DSW GetTable(string catalog, string schema, string tableName, DSG settings)
+        private DSW GetTable(string catalog, string schema, string tableName, DSG settings)
         {
             DSW table = null;
-            for (int index = 0; index < DSP.tableCache.Ck(); index++)
+            for (int index = 0; index < this.tableCache.Ck(); index++)
             {
-                DSW candidate = DSP.tableCache.Ge(index);
+                DSW candidate = this.tableCache.Ge(index);
                 // Matching is on table name only; catalog and schema are ignored, so one instance
-                // serves every catalog and schema, and the settings passed on first build stay
-                // with it.
+                // serves every catalog and schema of this provider, with this provider's settings.
                 if (candidate != null && nG.FI(candidate.a, tableName))
                 {
                     table = candidate;
@@ -241,10 +240,10 @@ namespace dxo220r
             bool lockTaken = false;
             try
             {
-                Monitor.Enter(cache = DSP.tableCache, ref lockTaken);
-                for (int index = 0; index < DSP.tableCache.Ck(); index++)
+                Monitor.Enter(cache = this.tableCache, ref lockTaken);
+                for (int index = 0; index < this.tableCache.Ck(); index++)
                 {
-                    DSW candidate = DSP.tableCache.Ge(index);
+                    DSW candidate = this.tableCache.Ge(index);
                     if (candidate != null && nG.FI(candidate.a, tableName))
                     {
                         table = candidate;
@@ -256,7 +255,7 @@ namespace dxo220r
                     // The factory throws for unknown names, so nothing is added to the cache for a
                     // table that does not exist.
                     table = DSP.GetFactory().W(catalog, schema, tableName, settings);
-                    DSP.tableCache.Add(table);
+                    this.tableCache.Add(table);
                 }
             }
             finally
@@ -277,7 +276,7 @@ namespace dxo220r
 
         private static object factoryLock = new object();
 
-        private static DCO<DSW> tableCache = new DCO<DSW>();
+        private DCO<DSW> tableCache = new DCO<DSW>();
     }
 
     internal sealed class DSL
