@@ -720,9 +720,14 @@ namespace App.Interop {
                     else {
                         skip = !(node is NegationNode);
                         if (!skip) {
-                            // A double negation cancels. The inner operand is cast to BoolNode, so
-                            // a non-BoolNode operand throws an InvalidCastException here.
-                            result = PushDown((BoolNode)((NegationNode)node).GetOperand());
+                            // A double negation cancels. An inner operand that is not a BoolNode
+                            // keeps the negation around it.
+                            if (((NegationNode)node).GetOperand() is BoolNode) {
+                                result = PushDown((BoolNode)((NegationNode)node).GetOperand());
+                            }
+                            else {
+                                result = new NegationNode(node);
+                            }
                         }
                         else {
                             skip = !(node is ComparisonExpr);
