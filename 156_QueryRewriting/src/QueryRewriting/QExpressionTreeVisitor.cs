@@ -451,8 +451,13 @@ namespace QueryRewriting
 								// each new NOT.
 								result = Push (new LogicalCondition (new WrapperNode (left), kind, new WrapperNode (right)));
 						} else if (node is WrapperNode) {
-								// Double negation cancels: NOT NOT x becomes x, still pushed.
-								result = Push ((PredicateNode)((WrapperNode)node).E ());
+								// Double negation cancels: NOT NOT x becomes x, still pushed. An x that
+								// is not a PredicateNode keeps the negation around it.
+								if (((WrapperNode)node).E () is PredicateNode) {
+										result = Push ((PredicateNode)((WrapperNode)node).E ());
+								} else {
+										result = new WrapperNode (node);
+								}
 						} else if (node is BinaryExpression) {
 								BinaryExpression comparison = (BinaryExpression)node;
 								switch (comparison.G ()) {
