@@ -850,11 +850,14 @@ namespace QueryRewriting
                     {
 
                         // A double negation cancels: NOT NOT x gives x, which is then normalized
-                        // itself.
+                        // itself. An x that is not a Condition keeps the negation around it.
                         if((object)condition is Unary)
                         {
 
-                            result = PushNegations ((Condition)(object)((Unary)(object)condition).d ());
+                            if((object)((Unary)(object)condition).d () is Condition)
+                                result = PushNegations ((Condition)(object)((Unary)(object)condition).d ());
+                            else
+                                result = new Unary (condition);
 
                         }
                         else
