@@ -1630,7 +1630,12 @@ namespace DataProvider {
                 // again.
                 result = PushDownNot(new LogicalExpression(new NotExpression(left), kind, new NotExpression(right)));
             } else if (condition is NotExpression) {
-                result = PushDownNot((JoinBase)((NotExpression)condition).GetOperand());
+                // A double negation cancels; an operand that is not a JoinBase keeps the NOT.
+                if (((NotExpression)condition).GetOperand() is JoinBase) {
+                    result = PushDownNot((JoinBase)((NotExpression)condition).GetOperand());
+                } else {
+                    result = new NotExpression(condition);
+                }
             } else if (condition is global::BinaryExpression) {
                 global::BinaryExpression comparison = (global::BinaryExpression)condition;
                 switch (comparison.GetOperator()) {
