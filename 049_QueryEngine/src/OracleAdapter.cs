@@ -368,7 +368,7 @@ namespace QueryEngine
 				// quotes are doubled. If both names are empty, the query ends in a bare WHERE and
 				// fails, which the catch below only logs.
 				if (!StringUtil.IsNullOrEmpty (c.GetTableName ())) {
-					m.Append (" i.INDEX_OWNER='").Append (c.GetTableName ().Replace ("'", "''")).Append ("'");
+					m.Append (" i.TABLE_OWNER='").Append (c.GetTableName ().Replace ("'", "''")).Append ("'");
 				}
 
 				if (!StringUtil.IsNullOrEmpty (c.GetColumnName ()) && m.Length () > 0) {
