@@ -466,7 +466,7 @@ namespace QueryEngine {
       // The WHERE clause is built from whichever of owner and table name are present. " AND " is
       // added only when the owner condition already exists.
       if ( !StringUtil.wF(v1.V()) ) {
-        v2.Py(" i.INDEX_OWNER=?");
+        v2.Py(" i.TABLE_OWNER=?");
         queryParams.Add(new IParameterItem("@1", v1.V()));
       }
       if ( StringUtil.wF(v1.A()) == false && v2.C() > 0 ) {
