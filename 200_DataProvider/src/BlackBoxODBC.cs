@@ -25,7 +25,7 @@ namespace DataProvider {
             entries = new ConnectionProperties<string, ParameterEntry>();
             ParameterParser.Tokenizer tokenizer = new ParameterParser.Tokenizer(input);
             string key;
-            while ((key = tokenizer.NextToken()) != null) {
+            while ((key = tokenizer.NextToken()) != null && key.Length > 0) {
                 this.Expect(tokenizer, "=");
                 object value = this.ReadValue(tokenizer);
                 // An empty or missing value stops parsing silently; the pairs read before it are
