@@ -439,6 +439,11 @@ namespace QueryEngine
                     // Get free resource. Blocks if all busy.
                     while (task.State == 1)
                     {
+                        if (this.stopping)
+                        {
+                            this.throttle.Release(1);
+                            return;
+                        }
                         lock(task)
                         {
                             ckQ.h(task, 20);
