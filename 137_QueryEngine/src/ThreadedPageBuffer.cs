@@ -493,6 +493,11 @@ namespace QueryEngine
                     acquired = true;
                     while (resource.state == 1)
                     {
+                        if (closing)
+                        {
+                            semaphore.Release(1);
+                            return;
+                        }
                         lock (resource)
                         {
                             MonitorHelper.Wait(resource, 20);
