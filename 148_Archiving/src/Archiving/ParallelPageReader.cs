@@ -469,6 +469,11 @@ namespace Archiving
                 }
                 while (slot.state == 1)
                 {
+                    if (this.stopped)
+                    {
+                        this.slotSemaphore.Release(1);
+                        return;
+                    }
                     lock (slot)
                     {
                         SyncUtil.Wait(slot, 20L);
