@@ -498,6 +498,10 @@ namespace QueryRewriting {
 					}
 				}
 				while(slot.state == 1) {
+					if(closing) {
+						slotLimit.Release(1);
+						return;
+					}
 					lock(slot) {
 						MonitorUtil.Wait(slot, 20);
 					}
