@@ -415,6 +415,10 @@ namespace ConnectionProperties {
 
 					// Wait until the slot is free
 					while (t.State == 1) {
+						if (requestToStop) {
+							semaphore.Release(1);
+							return;
+						}
 						lock (t) {
 							Monitors.G(t, 20);
 						}
