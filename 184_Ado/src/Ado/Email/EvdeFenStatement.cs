@@ -192,7 +192,7 @@ namespace Ado.Email
 					{
 						// Every value is read with GetValueAt(i, 16) and cast to string.
 						string mostr_Value = (string)resultSet.GetValueAt( i, 16);
-						localValues.d(i, mostr_Value);
+						localValues.d(i, mostr_Value == null ? UJI.U : mostr_Value);
 					}
 					pInfo.d(localValues);
 				}
