@@ -201,7 +201,8 @@ namespace dgp230B
 					for (int i = 0; i < fields.m(); i++)
 					{
 						// Values are read by position, so query column i fills table column i.
-						row.S(i, (string)rs.ur(i, 16));
+						string fstr = (string)rs.ur(i, 16);
+						row.S(i, fstr == null ? vOP.Q : fstr);
 					}
 					coll.i(row);
 				}
