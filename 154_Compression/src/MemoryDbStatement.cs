@@ -216,7 +216,7 @@ index=0;
 while(index<columns.Size()) {
 // Values are read as type 16 and cast to string.
 value=(string)sourceRows.GetValue(index, 16);
-row.SetValue(index, value);
+row.SetValue(index, ((value==null) ? NullValue.Instance : value));
 index+=1;
 }
 table.AddRow(row);
