@@ -128,10 +128,10 @@ namespace QueryEngine {
 		}
 		
 		/// <summary>
-		/// Returns the value count of the current row, not the number of rows.
+		/// Returns the column count, not the number of rows.
 		/// </summary>
 		public int GetRowCount () {
-			int count = this.rows.PQ(position).Length;
+			int count = this.columns.Length;
 			return count;
 		}
 
