@@ -93,14 +93,8 @@ namespace QueryEngine {
 		}
 
 		public override int GetColumnCount() {
-			int count;
-			if (rows == null) {
-				count = 0;
-			} else {
-				// Reads the current row, so calling before MoveNext indexes -1.
-				count = rows.Get(position).GetCellCount();
-			}
-
+			// Uses the column metadata, so no current row is needed; none is left after Dispose.
+			int count = Columns != null ? Columns.Length : 0;
 			return count;
 		}
 
