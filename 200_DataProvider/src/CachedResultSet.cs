@@ -125,17 +125,8 @@ internal class CachedResultSet : ColumnFilteringAccessor {
 
 		public override int GetColumnCount ()
 		{
-			int iRow;
-
-			if (lstResults == null)
-			{
-				iRow = 0;
-			}
-			else
-			{
-				iRow = lstResults.K(cursor).U();
-			}
-			return iRow;
+			// Uses the column metadata, so no current row is needed; none is left after a rewind.
+			return base.columns != null ? base.columns.Length : 0;
 		}
 
 		public override int GetCurrentIndex ()
