@@ -545,7 +545,7 @@ namespace QueryEngine
 						while (arguments.MoveNext())
 						{
 							ExpressionBase argument = arguments.Current;
-							if (argument is RoutineReference && !IsPredicateAllowed(argument))
+							if (argument is RoutineReference && !IsFunctionAllowed(argument))
 							{
 								return false;
 							}
