@@ -446,9 +446,9 @@ namespace QueryEngine
                     if (colList.k() > 0)
                         colList.NV(",");
                     
-                    // Column names take the opposite conversion from the table names above:
-                    // StringUtil.cI when identifierCase.C() is true, StringUtil.cH otherwise.
-                    var colName = identifierCase.M(identifierCase.C() ? StringUtil.cI(col.GetDisplayName()) : StringUtil.cH(col.GetDisplayName()));
+                    // Column names take the same conversion as the table names above:
+                    // StringUtil.cH when identifierCase.C() is true, StringUtil.cI otherwise.
+                    var colName = identifierCase.M(identifierCase.C() ? StringUtil.cH(col.GetDisplayName()) : StringUtil.cI(col.GetDisplayName()));
                     colList.NV(colName);
 
                     if (SqlStatements.IsKeyColumn(col, td))
