@@ -415,7 +415,7 @@ namespace DataProvider {
         }
 
         /// <summary>
-        /// Without an owner, this method does nothing at all.
+        /// Without an owner, the inner connection is reset directly.
         /// </summary>
         public void Reset3() {
             if ((owner != null)) {
@@ -433,6 +433,9 @@ namespace DataProvider {
                         throw;
                     }
                 }
+            }
+            else if ((inner != null)) {
+                inner.Reset3();
             }
         }
 
