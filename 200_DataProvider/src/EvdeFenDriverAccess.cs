@@ -125,10 +125,12 @@ namespace DataProvider {
 
 			// A null type list runs the query twice, once with the cached table names and once
 			// with the view names, and joins the results. If LoadTableTypes found nothing, both
-			// cached arrays stay null, and ReadTables then applies no type filter.
+			// cached arrays stay null, the first query lists every row, and the view query is skipped.
 			if (tableTypes == null) {
 				ColumnKey[] tables = QueryTables("SELECT * FROM sys_tables " + filter, this.tableTypeNames, properties);
-				ColumnKey[] views = QueryTables("SELECT * FROM sys_tables " + filter, this.viewTypeNames, properties);
+				ColumnKey[] views = (this.tableTypeNames == null && this.viewTypeNames == null)
+					? new ColumnKey[0]
+					: QueryTables("SELECT * FROM sys_tables " + filter, this.viewTypeNames, properties);
 
 				ColumnKey[] all = A(tables, views);
 
