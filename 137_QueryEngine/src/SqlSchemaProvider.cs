@@ -108,10 +108,11 @@ namespace QueryEngine {
       if ( types == null ) {
         // With no type filter, tables and views are fetched by two identical queries, each
         // filtered by the table-type names read from sys_tabletypes. If that read failed or
-        // returned nothing, both name arrays stay null, no row is filtered out, and every row
-        // appears twice in the combined result.
+        // returned nothing, both name arrays stay null, the first query keeps every row, and
+        // the view query is skipped so no row appears twice.
         ITableEntry[] table = initAllCapabilities( "SELECT * FROM sys_tables " + cond, tableNames, param );
-        ITableEntry[] view = initAllCapabilities( "SELECT * FROM sys_tables " + cond, viewNames, param );
+        ITableEntry[] view = ( tableNames == null && viewNames == null ) ? new ITableEntry[0]
+          : initAllCapabilities( "SELECT * FROM sys_tables " + cond, viewNames, param );
         ret = combine( table, view );
       } else{
         ret = initAllCapabilities( "SELECT * FROM sys_tables " + cond, types, param );
