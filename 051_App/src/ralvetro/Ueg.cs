@@ -107,10 +107,12 @@ namespace ralvetro {
 			}
 
 			// With no types given, tables and views are queried separately using the names read
-			// from sys_tabletypes. When those arrays are null, readTables applies no type filter.
+			// from sys_tabletypes. When those arrays are null, readTables applies no type filter,
+			// so the view query is skipped to avoid listing every table twice.
 			if ( pTypes == null ) {
 				fzh[] tables = this.queryTables("SELECT * FROM sys_tables " + qb, this.tableTypeNames, sqlArgs);
-				fzh[] views = this.queryTables("SELECT * FROM sys_tables " + qb, this.viewTypeNames, sqlArgs);
+				fzh[] views = (this.tableTypeNames == null && this.viewTypeNames == null) ? new fzh[0]
+					: this.queryTables("SELECT * FROM sys_tables " + qb, this.viewTypeNames, sqlArgs);
 				return this.v(tables, views);
 			} else {
 				return this.queryTables("SELECT * FROM sys_tables " + qb, pTypes, sqlArgs);
