@@ -57,14 +57,11 @@ namespace EvdeFen.ODBCm.Dynamics365
 			columns.Add(allColumns);
 			select.SetColumns(columns);
 			select.SetTable(derived);
-			// TOP, GROUP BY, WHERE, ORDER BY, LIMIT and OFFSET were copied into each branch, so
-			// they are cleared here to avoid applying them twice.
-			select.SetTop(null);
+			// GROUP BY and WHERE were copied into each branch, so they are cleared here to avoid
+			// applying them twice. TOP, ORDER BY, LIMIT and OFFSET stay here so they apply once to
+			// the whole union.
 			select.SetGroupBy(new QueryList<QueryNode>(), false);
 			select.SetWhere(null);
-			select.SetOrderBy(new QueryList<OrderItem>());
-			select.SetLimit(null);
-			((QueryExpression)select).SetOffset(null);
 		}
 
 		private TableReference JoinAll(TableReference table, QueryList<Join> joins, JoinType joinType)
@@ -79,17 +76,17 @@ namespace EvdeFen.ODBCm.Dynamics365
 
 		private SelectStatement CopySelect(TableReference table, SelectStatement source)
 		{
-			// Both branches share the source's column, GROUP BY and ORDER BY lists instead of
-			// getting copies of them.
+			// Both branches share the source's column and GROUP BY lists instead of getting copies
+			// of them.
 			SelectStatement copy = new SelectStatement((ParseContext)null);
 			copy.SetColumns(source.GetColumns());
 			copy.SetTable(table);
-			copy.SetTop(source.GetTop());
+			copy.SetTop(null);
 			copy.SetGroupBy(source.GetGroupBy(), source.HasRollup());
 			copy.SetWhere(source.GetWhere());
-			copy.SetLimit(source.GetLimit());
-			((QueryExpression)copy).SetOffset(source.GetOffset());
-			copy.SetOrderBy(source.GetOrderBy());
+			copy.SetLimit(null);
+			((QueryExpression)copy).SetOffset(null);
+			copy.SetOrderBy(new QueryList<OrderItem>());
 			return copy;
 		}
 	}
