@@ -42,8 +42,9 @@ namespace DataProviders
             // within the lifetime of this visitor.
             Mid wrapped = Mid.ForNestedQuery(union).WithAlias("q" + aliasCounter++).Build();
             string alias = wrapped.GetSchemaName();
-            // The outer query selects one pseudo column for the alias, and every other clause is
-            // cleared because both branches already apply them.
+            // The outer query selects one pseudo column for the alias. Filters and grouping are
+            // cleared because both branches already apply them; order, limit and offset stay so
+            // they apply once to the whole union.
             PseudoColumnNode column = new PseudoColumnNode(Mid.ForName(alias).i());
             ExprList<ExprNode> sources = new ExprList<ExprNode>();
             sources.Add(column);
@@ -52,9 +53,6 @@ namespace DataProviders
             scope.SetWhere(null);
             scope.SetFilters(new ExprList<SqlExpr>(), false);
             scope.SetCondition(null);
-            scope.SetJoins(new ExprList<OrderItem>());
-            scope.X(null);
-            scope.O(null);
         }
 
         private Mid BuildJoinedTable(Mid table, ExprList<JoinNode> joins, MergeMode mode)
@@ -79,9 +77,9 @@ namespace DataProviders
             scope.SetCondition(template.GetCondition());
             // Each branch gets the template's clauses by reference, so both branches share the
             // same list objects.
-            scope.X(template.F());
-            scope.O(template.G());
-            scope.SetJoins(template.GetJoins());
+            scope.X(null);
+            scope.O(null);
+            scope.SetJoins(new ExprList<OrderItem>());
             return scope;
         }
     }
