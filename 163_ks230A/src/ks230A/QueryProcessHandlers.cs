@@ -1107,16 +1107,13 @@ namespace ks230A
 
             select.IL(columns);
             select.Ix(subquery);
-            // The outer query now only selects * from the union, so the clauses that the copies
-            // already carry are cleared here.
+            // The outer query now only selects * from the union, so the filters and grouping that
+            // the copies already carry are cleared here. Order, limit and offset stay here so they
+            // apply once to the whole union.
             select.b(null);
 
             select.g(new PoN<Pot>(), false);
             select.Ic(null);
-
-            select.IG(new PoN<PNt>());
-            select.y(null);
-            select.F((Pot)null);
         }
 
         private PdM BuildJoinedTable(PdM table, PoN<PNl> joins, Pbw joinType)
@@ -1144,9 +1141,9 @@ namespace ks230A
             copy.b(source.s());
             copy.g(source.TA(), source.TT());
             copy.Ic(source.AY());
-            copy.y(source.g());
-            copy.F(source.l());
-            copy.IG(source.TV());
+            copy.y(null);
+            copy.F((Pot)null);
+            copy.IG(new PoN<PNt>());
 
             return copy;
         }
