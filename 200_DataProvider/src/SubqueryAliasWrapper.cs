@@ -43,8 +43,8 @@ namespace DataProvider {
         QualifiedName leftChain = BuildJoinChain(table.GetSourceTable(), joins, ColumnKind.Left);
         QualifiedName rightChain = BuildJoinChain(table.GetSourceTable(), joins, ColumnKind.Right);
 
-        // Both branches copy the columns, filters, grouping and annotations of the original query.
-        // The outer query then keeps only the wildcard over the union, plus the limit and offset.
+        // Both branches copy the columns, filters and grouping of the original query. The outer
+        // query then keeps only the wildcard over the union, plus the order, limit and offset.
         CompoundSource union = new CompoundSource(CreateBranch(leftChain, table), node.GetDialect());
         union.SetTableRef(TableReference.Union);
         union.SetRight(CreateBranch(rightChain, table));
@@ -57,11 +57,10 @@ namespace DataProvider {
         table.SetColumns(columns);
         table.SetSourceTable(derived);
         // Filters and grouping are already applied inside each branch. They are cleared here so
-        // they are not applied a second time. Limit and offset stay on the outer query.
+        // they are not applied a second time. Order, limit and offset stay on the outer query.
         table.SetHaving(null);
         table.SetGroupBy(new ItemList2<Expression>(), false);
         table.SetWhere(null);
-        table.SetAnnotations(new ItemList2<AliasedExpression>());
       }
     }
     private QualifiedName BuildJoinChain(QualifiedName source, ItemList2<Projection> joins, ColumnKind kind) {
@@ -82,7 +81,7 @@ namespace DataProvider {
       branch.SetWhere(template.GetWhere());
       branch.SetLimit(null);
       branch.SetOffset((Expression)null);
-      branch.SetAnnotations(template.GetAnnotations());
+      branch.SetAnnotations(new ItemList2<AliasedExpression>());
       return branch;
     }
   }
