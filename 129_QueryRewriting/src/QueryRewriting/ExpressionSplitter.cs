@@ -40,15 +40,12 @@ namespace QueryRewriting {
 			columns.Add(allColumns);
 			select.SetColumns(columns);
 			select.SetTable(table);
-			// The outer query only selects all columns of the union; filter, grouping, ordering,
-			// limit and offset were already copied into both branches, so they are cleared here to
-			// avoid applying them twice.
+			// The outer query only selects all columns of the union; filter and grouping were
+			// already copied into both branches, so they are cleared here to avoid applying them
+			// twice. Ordering, limit and offset stay here so they apply once to the whole union.
 			select.GetQualifiedName(null);
 			select.SetGroupBy(new ItemList<Expression>(), false);
 			select.ApplyForeignKey(null);
-			select.SetOrderBy(new ItemList<AliasedExpression>());
-			select.SetLimit((Literal) null);
-			select.SetOffset((Literal) null);
 		}
 
 		private SqlTable BuildJoinChain(SqlTable table, ItemList<SqlJoin> joins, JoinKind kind) {
@@ -69,9 +66,9 @@ namespace QueryRewriting {
 			copy.GetQualifiedName(source.GetQualifier());
 			copy.SetGroupBy(source.GetGroupBy(), source.HasRollup());
 			copy.ApplyForeignKey(source.GetForeignKey());
-			copy.SetLimit(source.GetLimit());
-			copy.SetOffset(source.GetOffset());
-			copy.SetOrderBy(source.GetOrderBy());
+			copy.SetLimit((Literal) null);
+			copy.SetOffset((Literal) null);
+			copy.SetOrderBy(new ItemList<AliasedExpression>());
 			return copy;
 		}
 	}
