@@ -46,7 +46,7 @@ namespace QueryEngine
 			{ function = ResolveFunction((RoutineReference)expression, resolver);
 			// A function the source cannot evaluate is never collected whole, but its arguments
 			// still may be.
-			if (! function.oF())
+			if (function == null || ! function.oF())
 				{ matchable = false; } }
 		// A matchable column is collected as a unit and its subtree is not entered, so nested
 		// columns of an accepted expression are not added separately.
