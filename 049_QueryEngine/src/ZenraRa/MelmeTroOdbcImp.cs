@@ -1192,8 +1192,8 @@ namespace ZenraRa
          LogHelper.Trace("SQLTransact");
          EnvironmentHandle environment = NativeMarshal.ResolveHandle(environmentHandle) as EnvironmentHandle;
          OdbcConnection connection = NativeMarshal.ResolveHandle(connectionHandle) as OdbcConnection;
-         // Exactly one of the two handles has to resolve. The environment is used when only it
-         // resolves, and the connection when only it does. Both or neither give -1.
+         // At least one of the two handles has to resolve. The environment is used when only it
+         // resolves, and the connection whenever it does. Neither gives -1.
          if (environment != null && connection == null)
          {
             try {
@@ -1208,7 +1208,7 @@ namespace ZenraRa
             }
             
          }
-         if (environment == null && connection != null)
+         if (connection != null)
          {
             try {
                // The same narrowing applies as on the environment path.
@@ -1410,10 +1410,10 @@ namespace ZenraRa
             return -1;
          try {
             // 22 and 21 are the standard ODBC statement attributes for the parameter-set size and
-            // the processed-rows pointer. The size is set first. Any positive result, including
-            // success with info (1), is returned at once and skips setting the pointer. Negative
-            // results fall through, so the pointer is still set.
-            if ((iResult = statement.SetStatementAttribute(22, new System.IntPtr((Int64)crow), 0, codepage)) > 0)
+            // the processed-rows pointer. The size is set first. Any nonzero result, including
+            // success with info (1) or an error, is returned at once and skips setting the
+            // pointer.
+            if ((iResult = statement.SetStatementAttribute(22, new System.IntPtr((Int64)crow), 0, codepage)) != 0)
             {
                return iResult;
             }
@@ -1423,7 +1423,7 @@ namespace ZenraRa
             return -1;
          }
          try {
-            if ((iResult = statement.SetStatementAttribute(21, pirow, 0, codepage)) > 0)
+            if ((iResult = statement.SetStatementAttribute(21, pirow, 0, codepage)) != 0)
             {
                return iResult;
             }
@@ -1432,8 +1432,7 @@ namespace ZenraRa
             statement.PostRecord((ErrorCatalog.GeneralError).WithMessage(ex.Message));
             return -1;
          }
-         // Reached when neither attribute call returned a positive value. This means zero is
-         // reported even if a call returned a negative value.
+         // Reached when both attribute calls returned zero.
          return 0;
       }
       
