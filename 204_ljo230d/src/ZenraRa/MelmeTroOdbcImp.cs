@@ -1672,8 +1672,8 @@ namespace ZenraRa {
 		///</summary>
 		public int SQLTransact(IntPtr environmentHandle, IntPtr connectionHandle, UInt16 completionType)
 		{
-			// The older transaction entry point. Exactly one of the two handles must resolve; if
-			// both resolve or neither does, the result is SQL_ERROR.
+			// The older transaction entry point. The connection is used whenever it resolves, the
+			// environment only when it alone does; if neither does, the result is SQL_ERROR.
 			Logger.Info("SQLTransact");
 			ODBCEnvironment tmpEnv = BridgeMemory.GetHandleManagedObject(environmentHandle) as ODBCEnvironment;
 			ODBCConnection tmpCon = BridgeMemory.GetHandleManagedObject(connectionHandle) as ODBCConnection;
@@ -1692,7 +1692,7 @@ namespace ZenraRa {
 					ret = ODBC_RESULT.SQL_ERROR;
 				}
 			}
-			else if((null == tmpEnv) && (null != tmpCon))
+			else if(null != tmpCon)
 			{
 				try
 				{
@@ -1992,9 +1992,9 @@ namespace ZenraRa {
 				try
 				{
 					ret = tmp.SQLSetStmtAttr(22, new IntPtr((long)crow), 0, codepage);
-					// Any positive return code from the first write returns at once, so pirow is
+					// Any nonzero return code from the first write returns at once, so pirow is
 					// not set.
-					if (ret > 0)
+					if (ret != 0)
 						return ret;
 				} 
 				catch (Exception e) 
@@ -2006,7 +2006,7 @@ namespace ZenraRa {
 				{
 					ret = tmp.SQLSetStmtAttr(21, pirow, 0, codepage);
 					// The same early return applies after the second write.
-					if (ret > 0)
+					if (ret != 0)
 						return ret;
 				} 
 				catch (Exception e) 
@@ -2014,8 +2014,8 @@ namespace ZenraRa {
 					tmp.PostError(SqlError.GetGenericError(e.Message) );
 					return ODBC_RESULT.SQL_ERROR;
 				}
-				// Reached only when both writes returned zero or a negative code; the result is
-				// then reported as SQL_SUCCESS.
+				// Reached only when both writes returned zero; the result is then reported as
+				// SQL_SUCCESS.
 				ret = 0;
 			}
 			return ret;
