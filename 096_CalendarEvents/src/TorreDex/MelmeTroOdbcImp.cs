@@ -822,9 +822,9 @@ namespace TorreDex
         }
 
         /// <summary>
-        /// Exactly one of the two handles must resolve. If only the environment resolves, the
-        /// environment ends the transaction, and if only the connection resolves, the connection
-        /// does. If both resolve, or neither does, the call returns SQL_ERROR.
+        /// At least one of the two handles must resolve. If only the environment resolves, the
+        /// environment ends the transaction; if the connection resolves, the connection does. If
+        /// neither does, the call returns SQL_ERROR.
         /// </summary>
         public int SQLTransact(IntPtr environmentHandle, IntPtr connectionHandle, UInt16 completionType)
         {
@@ -837,7 +837,7 @@ namespace TorreDex
                 // parameter.
                 return envObject.SQLEndTran((short)(completionType));
             }
-            else if ((envObject == null) && (connObject != null))
+            else if (connObject != null)
             {
                 return connObject.SQLEndTran((short)(completionType));
             }
@@ -968,7 +968,7 @@ namespace TorreDex
         /// <summary>
         /// Maps this call onto two statement attributes, set in order: SQL_ATTR_PARAMSET_SIZE from
         /// crow, then SQL_ATTR_PARAMS_PROCESSED_PTR from pirow. The second is attempted only if the
-        /// first returned a value not above 0.
+        /// first returned 0.
         /// </summary>
         public int SQLParamOptions(IntPtr hstmt, ulong crow, IntPtr pirow)
         {
@@ -981,17 +981,17 @@ namespace TorreDex
             } 
             // crow is carried in the pointer value itself, not as an address. For example, crow =
             // 10 becomes an IntPtr holding 10.
-            if ((value = stmtObject.SQLSetStmtAttr(OdbcStatementAttribute.SQL_ATTR_PARAMSET_SIZE, new IntPtr((long)crow), 0, codepage)) > 0)
+            if ((value = stmtObject.SQLSetStmtAttr(OdbcStatementAttribute.SQL_ATTR_PARAMSET_SIZE, new IntPtr((long)crow), 0, codepage)) != 0)
             {
-                // A positive result from the first attribute is returned straight away, and pirow
+                // A nonzero result from the first attribute is returned straight away, and pirow
                 // is then never set.
                 return value;
             } 
-            if ((value = stmtObject.SQLSetStmtAttr(OdbcStatementAttribute.SQL_ATTR_PARAMS_PROCESSED_PTR, pirow, 0, codepage)) > 0)
+            if ((value = stmtObject.SQLSetStmtAttr(OdbcStatementAttribute.SQL_ATTR_PARAMS_PROCESSED_PTR, pirow, 0, codepage)) != 0)
             {
                 return value; 
             }
-            // Both attributes returned a value of 0 or below, and the call reports 0.
+            // Both attributes returned 0, and the call reports 0.
             return 0;
         }
 
