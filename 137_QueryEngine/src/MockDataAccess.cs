@@ -44,7 +44,7 @@ namespace QueryEngine
     /// <returns>An instance of the test data access object.</returns>
     public static MockDataAccess GetInstance(IResultSource source)
     {
-      string name = GetMockName(source).ToLower();
+      string name = (GetMockName(source) ?? string.Empty).ToLower();
 
       MockDataAccess instance = GetInstanceByName(name);
       // GetInstanceByName never returns null, so this branch is not reached; the source is
