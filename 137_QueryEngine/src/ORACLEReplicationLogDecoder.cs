@@ -121,6 +121,12 @@ namespace QueryEngine
               {
                 if (inType && !inSingleQuote)
                   typeBuf.Py(ch);
+                else if (inSingleQuote && pos + 1 < str.Length && str[pos + 1] == '\'')
+                {
+                  // A doubled quote inside a quoted value is one literal quote.
+                  AppendTo(readingName, '\'', nameBuf, valueBuf);
+                  pos++;
+                }
                 else
                   inSingleQuote = !inSingleQuote;
                 // Marks quoted values, so a quoted 'null' stays the text null and only a bare null
