@@ -67,10 +67,15 @@ namespace dds210p {
                 char ch = index < I.Length ? I[index] : ' ';
                 bool flag = ch == '\'';
                 if (flag) {
-                    // A single quote inside a double-quoted run is kept as text; otherwise it only
-                    // toggles quoting and is not stored.
+                    // A single quote inside a double-quoted run is kept as text, and so is a doubled
+                    // quote inside a single-quoted run; otherwise it only toggles quoting.
                     flag = inDoubleQuote;
                     if (!flag) {
+                        if (inSingleQuote && index + 1 < I.Length && I[index + 1] == '\'') {
+                            if (!inBrackets) Append(readingName, '\'', name, value);
+                            index++;
+                            continue;
+                        }
                         inSingleQuote = !inSingleQuote;
                         if (readingName) { if (name == null) name = new gyS(); } else if (value == null) { value = new gyS(); }
                     } else {
