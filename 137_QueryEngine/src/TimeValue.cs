@@ -147,6 +147,10 @@ namespace QueryEngine
                 {
                     case 2:
                         hr = TimeValue.ReadNumber(ts, res);
+                        if (hr < 0)
+                        {
+                            throw TimeValue.ParseError(ts);
+                        }
                         flags |= 2;
                         @ch = TimeValue.ReadSeparator(ts, res);
                         if (@ch == '.')
@@ -167,6 +171,10 @@ namespace QueryEngine
 
                     case 4:
                         min = TimeValue.ReadNumber(ts, res);
+                        if (min < 0)
+                        {
+                            throw TimeValue.ParseError(ts);
+                        }
                         flags |= 4;
                         @ch = TimeValue.ReadSeparator(ts, res);
                         if (@ch == '.')
@@ -197,6 +205,10 @@ namespace QueryEngine
 
                     case 8:
                         sec = TimeValue.ReadNumber(ts, res);
+                        if (sec < 0)
+                        {
+                            throw TimeValue.ParseError(ts);
+                        }
                         flags |= 8;
                         @ch = TimeValue.ReadSeparator(ts, res);
                         if (@ch == '.')
@@ -224,6 +236,10 @@ namespace QueryEngine
                         // Consumed holds how many digits were read, so ".5" and ".500" both scale
                         // to the same fraction later.
                         nsec = TimeValue.ReadNumber(ts, res);
+                        if (nsec < 0)
+                        {
+                            throw TimeValue.ParseError(ts);
+                        }
                         digits = res.Consumed;
                         flags |= 16;
                         @ch = TimeValue.ReadSeparator(ts, res);
@@ -598,8 +614,7 @@ namespace QueryEngine
         /// <param name="ts"> string </param>
         private static int ReadNumber(string ts, TimeValue.ParseCursor res)
         {
-            // Returns -1 and ends the machine at end of input, so a missing component parses as
-            // -1.
+            // Returns -1 and ends the machine at end of input.
             res.Consumed = 0;
             TimeValue.SkipSpaces(ts, res);
             int vl = 0;
