@@ -436,6 +436,8 @@ namespace DataProvider
 				{
 					case FieldHours:
 						hours = parseNumber(input, pos);
+						if (hours < 0)
+							throw genTimeFormatException(input);
 						fields |= FieldHours;
 						ch = peek(input, pos);
 						if (ch == '.')
@@ -448,6 +450,8 @@ namespace DataProvider
 
 					case FieldMinutes:
 						minutes = parseNumber(input, pos);
+						if (minutes < 0)
+							throw genTimeFormatException(input);
 						fields |= FieldMinutes;
 						ch = peek(input, pos);
 						if (ch == '.')
@@ -464,6 +468,8 @@ namespace DataProvider
 
 					case FieldSeconds:
 						seconds = parseNumber(input, pos);
+						if (seconds < 0)
+							throw genTimeFormatException(input);
 						fields |= FieldSeconds;
 						ch = peek(input, pos);
 						if (ch == '.')
@@ -478,6 +484,8 @@ namespace DataProvider
 
 					case FieldFraction:
 						fraction = parseNumber(input, pos);
+						if (fraction < 0)
+							throw genTimeFormatException(input);
 						fractionDigits = pos.DigitCount;
 						fields |= FieldFraction;
 						ch = peek(input, pos);
