@@ -106,10 +106,9 @@ namespace App.Records {
 
             // Validate the input 
 
-            string role = StringUtil.mC(context.mg("role"), "reader"); // New role
+            string role = context.mg("role"); // New role
 
-            // The role defaults to "reader", so an entry whose role is not given is downgraded to
-            // reader rather than left as it was.
+            // Without a role input the entry keeps its current role.
             if (!StringUtil.SM(role))
             {
                 if (!StringUtil.mK(role, "owner") &&
