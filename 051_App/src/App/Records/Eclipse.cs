@@ -822,8 +822,8 @@ namespace App.Records {
 				intW.Append("&start=" + StringUtil.UrlEncode(strStart));
 
 			string strSafeSearch = StringUtil.Nvl(_incomingQuery.GetValue("safesearch"), "ACTIVE");
-			if (!StringUtil.IsEqual(strSafeSearch, "active") && !StringUtil.IsEqual(strSafeSearch, "momderate") && !StringUtil.IsEqual(strSafeSearch, "off")) {
-				throw new DocsCommandException("Safesearch should be set to one of these values: active, momderate or off");
+			if (!StringUtil.IsEqual(strSafeSearch, "active") && !StringUtil.IsEqual(strSafeSearch, "moderate") && !StringUtil.IsEqual(strSafeSearch, "off")) {
+				throw new DocsCommandException("Safesearch should be set to one of these values: active, moderate or off");
 			}
 			intW.Append("&safe=" + strSafeSearch.ToLower());
 
@@ -922,10 +922,9 @@ namespace App.Records {
 
 		private string fixUnicodeText(string s) {
 			TextBuffer2 sb = new TextBuffer2();
-			s = s.Replace('\\', '%');
 			// Omit extraneous characters
 			for (int t = 0; t < s.Length; t++) {
-				if (s[t] == '%' && t < (s.Length - 2) && s[t + 1] == 'u' && t < (s.Length - 5)) {
+				if ((s[t] == '%' || s[t] == '\\') && t < (s.Length - 2) && s[t + 1] == 'u' && t < (s.Length - 5)) {
 					int v1, v2, v3, v4;
 
 					// Obtain the hex substrings
