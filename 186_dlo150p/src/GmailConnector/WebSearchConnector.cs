@@ -138,18 +138,16 @@ namespace GmailConnector
         return result;
     }
     /// <summary>
-    /// Backslashes become '%' first. A '%' followed by 'u' and four valid hex digits is then
-    /// decoded to one character; anything else is copied as-is, so other backslash escapes keep '%'
-    /// in place of the backslash.
+    /// A '\' or '%' followed by 'u' and four valid hex digits is decoded to one character;
+    /// anything else is copied as-is.
     /// </summary>
     private string Unescape(string s)
     {
         DescriptionBuilder output = new DescriptionBuilder();
-        s = s.Replace('\\', '%');
         int index = 0;
         while (index < s.Length)
         {
-            if (s[index] == '%' && index < s.Length - 2 && s[index + 1] == 'u' && index < s.Length - 5)
+            if ((s[index] == '%' || s[index] == '\\') && index < s.Length - 2 && s[index + 1] == 'u' && index < s.Length - 5)
             {
                 int digit1 = this.HexDigitValue(s[index + 2]);
                 int digit2 = this.HexDigitValue(s[index + 3]);
