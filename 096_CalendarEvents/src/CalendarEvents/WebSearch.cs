@@ -152,10 +152,9 @@ namespace CalendarEvents
 			// Decodes four-hex-digit escapes into single characters and copies everything else
 			// unchanged.
 			XmlBuilder result = new XmlBuilder();
-            text = text.Replace('\\', '%');
             for (int i = 0; i < text.Length; i++)
             {
-                if (text[i] == '%' && i < text.Length - 2)
+                if ((text[i] == '%' || text[i] == '\\') && i < text.Length - 2)
                 {
                     // i < Length - 5 guarantees that text[i + 5] exists. For example, "%u0026"
                     // gives (2 << 4) | 6 = 38, the '&' character.
@@ -166,7 +165,7 @@ namespace CalendarEvents
                         int d3 = HexValue(text[i + 4]);
                         int d4 = HexValue(text[i + 5]);
 
-                        // If any of the four digits is not hex, the '%' is copied as is and
+                        // If any of the four digits is not hex, the '%' or '\' is copied as is and
                         // scanning resumes at the next character.
                         if (d1 >= 0 && d2 >= 0 && d3 >= 0 && d4 >= 0)
                         {
