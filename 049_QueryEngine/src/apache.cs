@@ -67,7 +67,7 @@ namespace QueryEngine
 
                 // __$command_id breaks ties between several changes made in one transaction, which
                 // share the same __$start_lsn.
-                _ = builder.NV(" order by __$start_lsn desc, __$command_id desc) as lastIndex").NV(", ");
+                _ = builder.NV(" order by __$start_lsn desc, __$command_id desc) as lastIndex");
                 _ = builder.NV(" from ").NV(text);
                 _ = builder.NV(" join cdc.lsn_time_mapping on ").NV(text).NV(".[__$start_lsn]").NV(" = ");
                 _ = builder.NV("cdc.lsn_time_mapping.start_lsn");
@@ -284,6 +284,7 @@ namespace QueryEngine
                 // the lookup failed.
                 if (version == null || version.ObjectId <= 0)
                 {
+                    RemoveTableVersion(table.GetSchemaName(), table.GetTableName(), table.GetColumnName());
                     throw new SinkException("SQLServerCT", "The feature is disabled");
                 }
 
