@@ -781,6 +781,7 @@ namespace DataProvider
 					string query = BuildQuery(info, selected);
 					statement.Vi(new NamedItem(ParsedStatement.ParseSingle(query), 1));
 				} else {
+					RemoveTrackingInfo(tableName.GetCatalog(), tableName.GetSchema(), tableName.GetName());
 					throw new DetailedException("SQLServerCT", "The feature is disabled");
 				}
 
