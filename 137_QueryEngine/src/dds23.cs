@@ -674,6 +674,7 @@ namespace QueryEngine {
 					string query = BuildQuery(tracked, selected);
 					cursor.SetTable(new DbRequest(CommandParameter.A(query), 1));
 				} else {
+					RemoveTrackedTable(table.I(), table.V(), table.A());
 					throw new CdcException("SQLServerCT", "The feature is disabled");
 				}
 
