@@ -92,6 +92,7 @@ namespace rxo220u{
 				string query = this.BuildQuery(info, array2);
 				command.II(new JGh(JMV.R(query), 1));
 			}else{
+				this.RemoveTableInfo(tableName.f(), tableName.A(), tableName.G());
 				throw new Af("SQLServerCT", "The feature is disabled");
 			}
 			result = this.connection.sD(command, null, 0);
