@@ -61,11 +61,11 @@ namespace QueryEngine
             }
             else
             {
-                // The first argument is taken without the null check applied to later ones, so a
-                // null in the first position is not caught by that check.
+                // The scan starts at the first argument, so the null check below covers every
+                // position, the first one included.
                 object least = args[0];
                 IValueComparer comparer = context.GetComparer();
-                int index = 1;
+                int index = 0;
                 for (
                 ; (index < args.Length); 
                 index = (index + 1))
@@ -882,7 +882,8 @@ namespace QueryEngine
             this.L(args);
             object result;
             if ((this.g(args[0]) 
-                        || (FunctionBase.ValueCast.ll(args[0], null).Length <= 0)))
+                        || (FunctionBase.ValueCast.ll(args[0], null).Length <= 0)
+                        || (args.Length < 2) || this.g(args[1])))
             {
                 result = null;
             }
