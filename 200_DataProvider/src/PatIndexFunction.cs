@@ -28,7 +28,8 @@ namespace DataProvider {
             Match match;
             object result;
             bool check = ((IsTrueValue(args[0]) == false) 
-                        && (ScalarFunction.Functions.VN(args[0], null).Length > 0));
+                        && (ScalarFunction.Functions.VN(args[0], null).Length > 0)
+                        && (args.Length > 1) && (IsTrueValue(args[1]) == false));
             if ((check == false)) {
                 result = null;
             }
