@@ -19,7 +19,7 @@ namespace ue240u
         {
             n(b);
             object value;
-            if (X(b[0]) || Clr.K.SM(b[0], null).Length <= 0)
+            if (X(b[0]) || Clr.K.SM(b[0], null).Length <= 0 || b.Length < 2 || X(b[1]))
             {
                 value = null;
             }
