@@ -455,7 +455,8 @@ namespace QueryRewriting
     {
       ValidateArgumentCount(parametros);
 
-      if (IsValidArgument(parametros[0]) || ScalarFunctionBase.ValueConverter.pn(parametros[0], null).Length == 0)
+      if (IsValidArgument(parametros[0]) || ScalarFunctionBase.ValueConverter.pn(parametros[0], null).Length == 0
+        || parametros.Length < 2 || IsValidArgument(parametros[1]))
       {
         return null;
       }
