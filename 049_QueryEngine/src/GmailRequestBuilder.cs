@@ -536,7 +536,7 @@ namespace QueryEngine {
 	internal class GmailRequestFactory : GuardedFilterHandler {
 		/// <summary>
 		/// This holds the table settings resolved in CreateHandler. It stays null if resolution
-		/// throws a SinkException, which is swallowed, and LookupFunction reads it without a check.
+		/// throws a SinkException, which is swallowed, and LookupFunction checks it for null.
 		/// </summary>
 		internal CacheKey connectionSettings;
 
@@ -595,7 +595,7 @@ namespace QueryEngine {
 			if(StringUtil.EqualsIgnoreCase(table, "Attachments") && StringUtil.EqualsIgnoreCase(column, "MessageId")) {
 				return new PlanCardinality(PlanCardinality.Kind.Empty, -1);
 
-			} else if(StringUtil.EqualsIgnoreCase(this.connectionSettings.LookupValue("other:hasEmails"), "true") && StringUtil.EqualsIgnoreCase(column, "Id")) {
+			} else if(this.connectionSettings != null && StringUtil.EqualsIgnoreCase(this.connectionSettings.LookupValue("other:hasEmails"), "true") && StringUtil.EqualsIgnoreCase(column, "Id")) {
 				return new PlanCardinality(PlanCardinality.Kind.Empty, -1);
 
 			} else {
