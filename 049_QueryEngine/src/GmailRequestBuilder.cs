@@ -640,7 +640,7 @@ namespace QueryEngine {
 				case CommandKind.Select:
 					return new string[] {"users/me/settings/filters", "users/me/settings/filters/{id}"};
 				case CommandKind.Insert:
-					return new string[] {"upload/gmail/v1/users/me/settings/filters"};
+					return new string[] {"users/me/settings/filters"};
 				case CommandKind.Delete:
 					return new string[] {"users/me/settings/filters/{id}"};
 				}
