@@ -821,8 +821,13 @@ bool d;
 if(this.fileInfo == null && this.pathError != null) {
 throw this.pathError;
 }
-// A null fileInfo with a null pathError means the long-path branch; this line then throws
-// NullReferenceException.
+if(this.entry != null) {
+if(this.entry.Exists) {
+return false;
+}
+this.entry.q("rw").Close();
+return true;
+}
 if(this.fileInfo.Exists) {
 d = false;
 } else {
