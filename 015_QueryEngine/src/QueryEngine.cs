@@ -166,9 +166,8 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Looks up tables in the "sys_tables" cache filtered by catalog and schema; e is passed
-		/// only to the live call, so the cache key ignores it. On a miss the live result is cached
-		/// before being returned.
+		/// Looks up tables in the "sys_tables" cache filtered by catalog, schema and table name e.
+		/// On a miss the live result is cached before being returned.
 		/// </summary>
 		public MetadataRecord[] GetIndexList(string c, string d, string e)
 		{
@@ -179,6 +178,7 @@ namespace QueryEngine
 			TextBuilder r = new TextBuilder();
 			AppendCondition(r, parameters, "catalogname", c);
 			AppendCondition(r, parameters, "schemaname", d);
+			AppendCondition(r, parameters, "tablename", e);
 			IResultSet r2 = QueryCache(cache, "sys_tables", r.ToString(), parameters);
 			bool r3 = r2 != null;
 			if (r3 != false)
@@ -204,8 +204,7 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Same pattern as GetIndexList but against "sys_views"; again e is not part of the cache
-		/// filter.
+		/// Same pattern as GetIndexList but against "sys_views".
 		/// </summary>
 		public MetadataRecord[] GetKeyList(string c, string d, string e)
 		{
@@ -216,6 +215,7 @@ namespace QueryEngine
 			TextBuilder r = new TextBuilder();
 			AppendCondition(r, parameters, "catalogname", c);
 			AppendCondition(r, parameters, "schemaname", d);
+			AppendCondition(r, parameters, "tablename", e);
 			IResultSet r2 = QueryCache(cache, "sys_views", r.ToString(), parameters);
 			bool r3 = r2 != null;
 			if (r3 != false)
