@@ -22,6 +22,7 @@ namespace DataProvider {
 		protected internal JsonBuffer xmlWriter = new JsonBuffer();
 		protected internal SqlBuilder valueBuffer = new SqlBuilder();
 		protected internal string savedText = null;
+		private System.Collections.Generic.Stack<string> outerSavedTexts = new System.Collections.Generic.Stack<string>();
 		protected internal bool emptyValue = false;
 		protected internal XmlStreamBase.RepeatTable repeatTable = new XmlStreamBase.RepeatTable();
 		protected internal bool hasPathMap = false;
@@ -253,6 +254,9 @@ namespace DataProvider {
 				// is saved here and put back in EndElement so the parent keeps its own value.
 				skip = valueBuffer.I() <= 0;
 				if (! skip) {
+					if (savedText != null) {
+						outerSavedTexts.Push(savedText);
+					}
 					savedText = valueBuffer.ToString();
 					valueBuffer.W(0);
 				}
@@ -483,7 +487,7 @@ namespace DataProvider {
 				skip = savedText == null;
 				if (! skip) {
 					valueBuffer.NM(savedText);
-					savedText = null;
+					savedText = outerSavedTexts.Count > 0 ? outerSavedTexts.Pop() : null;
 				}
 				elementStack.q();
 				skip = ! hasAttributeRepeats || ! attributeMap.ContainsKey(path);
