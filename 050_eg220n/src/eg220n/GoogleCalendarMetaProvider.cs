@@ -204,6 +204,7 @@ internal class GoogleTableEnumerator : awu, cVw, cZn {
 					url = url + "?pageToken=" + parts[1];
 				}
 				this.S.Jz("url", url);
+				this.nextPage = "";
 				this.X.ol((cVw) new aSw(), this.S, (cZn) this);
 				more = !cwn.sH(this.nextPage);
 			}
