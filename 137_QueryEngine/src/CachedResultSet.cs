@@ -113,15 +113,8 @@ namespace QueryEngine {
 		}
 
 		public override int GetCurrentColumnCount() {
-			int result;
-			bool hasRows = !(this.rows == null);
-			if (!hasRows) {
-				result = 0;
-			} else {
-				// Reads the row at the current position, so the cursor must be on a row.
-				result = this.rows.GetItem(this.position).Size();
-			}
-
+			// Uses the column metadata, so no current row is needed.
+			int result = this.columnInfos != null ? this.columnInfos.Length : 0;
 			return result;
 		}
 
