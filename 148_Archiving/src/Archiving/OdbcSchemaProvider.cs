@@ -168,7 +168,7 @@ namespace Archiving
             ProcedureInfo procedure = new ProcedureInfo(
                 catalog,
                 schemaName,
-                procedureName.Trim().Substring(0, procedureName.Length - 2),
+                procedureName.Trim().Substring(0, procedureName.Trim().Length - 2),
                 null,
                 null,
                 null)
@@ -184,7 +184,7 @@ namespace Archiving
             // The routine name is cut the same way as in ReadProcedure, so parameters carry the
             // same routine name as their procedure.
             routineName =
-                routineName.Trim().Substring(0, routineName.Length - 2);
+                routineName.Trim().Substring(0, routineName.Trim().Length - 2);
             // Filter system procedures
             string schemaName =
                 row.GetString("PROCEDURE_SCHEM", schema);
@@ -770,7 +770,7 @@ namespace Archiving
             {
                 if (StringUtil.ContainsItem("decimal", typeName))
                 {
-                    ts = (8);
+                    ts = (7);
                 }
                 else
                 {
