@@ -121,7 +121,7 @@ namespace App.Records {
 			this.C(CallFlags.Read);
 			try {
 				if ((this.inner != null)) {
-					this.inner.Close();
+					return this.inner.Peek();
 				}
 			} catch (MailChimpException ex1) {
 				if ((PropertyChecker.gI(ex1, typeof(RetryableException)) && (this.H() != 0))) {
@@ -131,7 +131,7 @@ namespace App.Records {
 					throw;
 				}
 			}
-			// With no inner set, and after a successful inner call, Peek returns -1.
+			// With no inner set, Peek returns -1.
 			return -1;
 		}
 
