@@ -2076,19 +2076,19 @@ namespace reo150W
 			if (!skip) {
 				connection.L();
 				connection.D(settings.At("firewall_server"));
-				skip = !settings.At("firewall_type").ToLower().Equals("none");
+				skip = !UWT.B(settings.At("firewall_type"), "").ToLower().Equals("none");
 				if (!skip) {
 					connection.k(0);
 				} else {
-					skip = !settings.At("firewall_type").ToLower().Equals("tunnel");
+					skip = !UWT.B(settings.At("firewall_type"), "").ToLower().Equals("tunnel");
 					if (!skip) {
 						connection.k(1);
 					} else {
-						skip = !settings.At("firewall_type").ToLower().Equals("socks4");
+						skip = !UWT.B(settings.At("firewall_type"), "").ToLower().Equals("socks4");
 						if (!skip) {
 							connection.k(2);
 						} else {
-							skip = !settings.At("firewall_type").ToLower().Equals("socks5");
+							skip = !UWT.B(settings.At("firewall_type"), "").ToLower().Equals("socks5");
 							if (!skip) {
 								connection.k(3);
 							}
