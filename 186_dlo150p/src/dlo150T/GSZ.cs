@@ -1542,16 +1542,16 @@ namespace dlo150T {
 				imap.N();
 				imap.q(request.ph("firewall_server"));
 
-				if (request.ph("firewall_type").ToLower().Equals("none")) {
+				if (SKh.Fq(request.ph("firewall_type"), "").ToLower().Equals("none")) {
 					imap.v(0);
 				}
-				else if (request.ph("firewall_type").ToLower().Equals("tunnel")) {
+				else if (SKh.Fq(request.ph("firewall_type"), "").ToLower().Equals("tunnel")) {
 					imap.v(1);
 				}
-				else if (request.ph("firewall_type").ToLower().Equals("socks4")) {
+				else if (SKh.Fq(request.ph("firewall_type"), "").ToLower().Equals("socks4")) {
 					imap.v(2);
 				}
-				else if (request.ph("firewall_type").ToLower().Equals("socks5")) {
+				else if (SKh.Fq(request.ph("firewall_type"), "").ToLower().Equals("socks5")) {
 					imap.v(3);
 				}
 
