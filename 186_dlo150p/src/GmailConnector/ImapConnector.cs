@@ -1644,19 +1644,19 @@ namespace GmailConnector
             if(flag){
                 imap.L();
                 imap.K(context.tE("firewall_server"));
-                flag=context.tE("firewall_type").ToLower().Equals("none")==true;
+                flag=OperationHelper.a(context.tE("firewall_type"),"").ToLower().Equals("none")==true;
                 if(flag){
                     imap.L(0);
                 }else{
-                    flag=context.tE("firewall_type").ToLower().Equals("tunnel")==true;
+                    flag=OperationHelper.a(context.tE("firewall_type"),"").ToLower().Equals("tunnel")==true;
                     if(flag){
                         imap.L(1);
                     }else{
-                        flag=context.tE("firewall_type").ToLower().Equals("socks4")==true;
+                        flag=OperationHelper.a(context.tE("firewall_type"),"").ToLower().Equals("socks4")==true;
                         if(flag){
                             imap.L(2);
                         }else{
-                            flag=context.tE("firewall_type").ToLower().Equals("socks5")==true;
+                            flag=OperationHelper.a(context.tE("firewall_type"),"").ToLower().Equals("socks5")==true;
                             if(flag){
                                 imap.L(3);
                             }
