@@ -16,7 +16,7 @@ namespace Archiving
     /// <param name="provInfo">The sql source where the function is declared.</param>
     /// <param name="parameters">The parameters.</param>
     public LeastFunction(FunctionCall provInfo, ItemList2<ColumnAccessor> parameters)
-      : base(provInfo, "GREATEST", parameters)
+      : base(provInfo, "LEAST", parameters)
     { }
 
     /// <summary>
