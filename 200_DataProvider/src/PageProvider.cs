@@ -384,6 +384,10 @@ namespace DataProvider {
                     }
                     acquired = true;
                     while (worker.state == 1) {
+                        if (closing) {
+                            workerSlots.Release(1);
+                            return;
+                        }
                         lock (worker) {
                             ThreadHelper.U(worker, 20);
                         }
