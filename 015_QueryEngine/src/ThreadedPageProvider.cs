@@ -438,6 +438,10 @@ namespace QueryEngine {
 
                         // A worker is not reused while its current cursor is still running.
                         while (d.State == 1) {
+                            if (this.stopping) {
+                                this.slots.Release(1);
+                                return;
+                            }
                             var g = false;
 
                             try {
