@@ -541,6 +541,11 @@ namespace dwo240f
 					// Waits until the reader has consumed the previous page held in this slot.
 					while (buffer.State == 1)
 					{
+						if (this.closed)
+						{
+							this.slots.Release(1);
+							return;
+						}
 						bool flag = false;
 						try
 						{
