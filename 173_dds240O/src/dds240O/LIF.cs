@@ -381,6 +381,10 @@ namespace dds240O {
                     // Waits for the reader to consume the previous page in this slot before
                     // overwriting it.
                     while (page.G == 1) {
+                        if (this.stopped) {
+                            fetchSlots.Release(1);
+                            return;
+                        }
                         lock (page) {
                             OCI.v((object)(page), 20);
                         }
