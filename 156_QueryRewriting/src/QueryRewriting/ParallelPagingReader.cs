@@ -402,6 +402,10 @@ namespace QueryRewriting {
 
                 // wait until the slot's previous page is no longer being fetched
                 while (threadEntry.state == 1) {
+                    if (this.stopping) {
+                        this.slotSemaphore.Release(1);
+                        return;
+                    }
                     lock (threadEntry) {
                         FbQ.U(threadEntry, 20);
                     }
