@@ -146,10 +146,8 @@ namespace bl160i {
 		string unescapeUnicode(String val) {
 			CJU b=new CJU();
 
-			val=val.Replace('\\','%');
-
 			for (int i=0;i<val.Length;i++) {
-				if (val[i]=='%' && i<(val.Length-2)) {
+				if ((val[i]=='%' || val[i]=='\\') && i<(val.Length-2)) {
 					// Four hex digits must follow the 'u', and i<Length-5 keeps index i+5 in
 					// range. For example "%u0041" decodes to 'A' and moves i past the sequence.
 					if (val[i+1]=='u' && i<(val.Length-5)) {
@@ -157,8 +155,8 @@ namespace bl160i {
 						int b2=getHexValue(val[i+3]);
 						int b3=getHexValue(val[i+4]);
 						int b4=getHexValue(val[i+5]);
-						// If any digit is not hex, nothing is decoded and the % is copied through
-						// as a plain character.
+						// If any digit is not hex, nothing is decoded and the % or \ is copied
+						// through as a plain character.
 						if (b1>=0 &&  b2>=0 && b3>=0 && b4>=0) {
 							b.eZ((char)( (b1<<12) | (b2<<8) | (b3<<4) | (b4) ));
 							i+=5;
