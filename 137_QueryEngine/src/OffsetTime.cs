@@ -93,9 +93,8 @@ namespace QueryEngine
 
 		public override System.TimeSpan AsTimeSpan()
 		{
-			// Adds the machine's current UTC offset, so the result depends on where and when it
-			// runs.
-			System.TimeSpan lc = System.TimeZone.CurrentTimeZone.GetUtcOffset(System.DateTime.Now);
+			// Adds the stored offset, so the result is the local time as parsed.
+			System.TimeSpan lc = System.TimeSpan.FromSeconds(OffsetSeconds());
 			System.TimeSpan ts = System.TimeSpan.FromMilliseconds(seconds * 1000 + (this.nanos / 1000000)).Add(lc);
 			return ts;
 		}
