@@ -75,8 +75,8 @@ namespace DataProviders
             scope.SetWhere(template.GetWhere());
             scope.SetFilters(template.GetFilters(), template.IsGrouped());
             scope.SetCondition(template.GetCondition());
-            // Each branch gets the template's clauses by reference, so both branches share the
-            // same list objects.
+            // Each branch shares the template's filters and grouping by reference; order, limit
+            // and offset stay empty, since the outer query applies them once.
             scope.X(null);
             scope.O(null);
             scope.SetJoins(new ExprList<OrderItem>());
