@@ -1444,7 +1444,7 @@ namespace DataProviderSettings
 				}
 			}
 		}
-		public void Reset() // clear all slots
+		public void Reset() // free all slots not in use
 		{
 			lock (this.sync)
 			{
