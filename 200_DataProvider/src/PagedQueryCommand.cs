@@ -452,7 +452,7 @@ namespace DataProvider {
     }
 
     /// <summary>
-    /// Closes all page data.
+    /// Frees all slots not in use; slots in use keep their numbers until released.
     /// </summary>
     public void Reset() {
       lock (syncRoot) {
