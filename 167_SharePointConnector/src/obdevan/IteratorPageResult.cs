@@ -266,7 +266,7 @@ namespace obdevan
 						continue;
 					}
 					IteratorSlotTable slotTable = slotTables.Nk(text2);
-					// Reset drops free and collected slots; slots still in use keep their numbers
+					// Reset frees every slot not in use; slots still in use keep their numbers
 					// until released.
 					slotTable.Reset();
 				}
