@@ -321,8 +321,8 @@ namespace QueryEngine
 
 		private void RegisterColumn(string path, int ndx)
 		{
-			// A shared map may be written by several builders, so writes are locked; a private map
-			// is not.
+			// The caller holds the columnMap lock for the index read and this write; a shared map
+			// takes it here again.
 			if (sharedColumnMap)
 			{
 				lock (columnMap)
