@@ -89,7 +89,8 @@ namespace QueryEngine
 
 		private QueryBlock CopyQuery(QueryField source, QueryBlock original)
 		{
-			// Both branches share the original clause objects rather than copies.
+			// Both branches share the original source, filter and grouping clause objects rather
+			// than copies; order, limit and offset stay on the outer query.
 			QueryBlock copy = new QueryBlock((SqlDialect2)null);
 			copy.SetTableSources(original.GetTableSources());
 			copy.SetPrimaryField(source);
