@@ -196,8 +196,8 @@ namespace QueryEngine {
 
                 // Parse column name to alter
                 nextToken = tokenIterator.ReadToken();
-				// For ALTER and DROP only the column name is read; type, nullability and key flags
-				// stay at their defaults.
+				// For ALTER only the name and the SET DATA TYPE type, length and scale are read, and
+				// for DROP only the name; nullability and key flags stay at their defaults.
 				ColumnDefinition2 alterDefinition = new ColumnDefinition2();
                 alterDefinition.u = ColumnTypeFormatter.C(nextToken, this);
 
