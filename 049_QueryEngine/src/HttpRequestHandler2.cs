@@ -861,8 +861,9 @@ namespace QueryEngine
 			try
 			{
 				long start = Clock.O();
-				// The discard flag is cleared for each call, and the listeners and connection are
-				// always released afterwards, even when ExecuteCore throws.
+				// The discard flag and the previous call's error and parser state are cleared for
+				// each call, and the listeners and connection are always released afterwards, even
+				// when ExecuteCore throws.
 				discardConnection = false;
 				parseError = null;
 				authError = null;
