@@ -156,8 +156,9 @@ namespace QueryEngine {
           for (int i = 0; i < columns.GetCount(); i++) {
             ColumnBase column = i < targets.GetCount() ? targets.GetAt(i) : columns.GetAt(i);
             int position = index.IndexOf(column.GetName());
-            // Values are read as strings in query order and placed by name into the index
-            // positions.
+            // Values are read as strings in query order and placed by the INSERT column's name
+            // (the source column's past that list) into the index positions; a null is stored as
+            // the null marker.
             string value = (string)results.GetScaledValue(valueIndex++, 16);
             row.SetCell(position, value == null ? SpecialValues.NullMarker : value);
           }
