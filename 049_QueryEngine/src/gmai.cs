@@ -112,9 +112,9 @@ namespace QueryEngine {
             // A null here means the cache table is missing, unreadable or matched no rows. All
             // three are treated as a miss and sent to the inner provider.
             if (tables == null) {
-                // The provider is asked with no type filter, so every table type for this catalog
-                // and schema is stored at once. Later calls that filter by a different type can
-                // then be answered from the cache.
+                // The provider is asked with no type filter, so every table type for this catalog,
+                // schema and table name is stored at once. Later calls that filter by a different
+                // type can then be answered from the cache.
                 tables = this.inner.GetTables(catalog, schema, tableName, null);
                 this.ClearTableCache("sys_tables", catalog, schema, tableName);
                 this.StoreInCache(session, "sys_tables", mapper, tables);
