@@ -300,7 +300,10 @@ internal sealed class SchemaEntry {
    if (tableTypes.Contains(type)) {
     entry = (TableTypeEntry)tableTypes.Get(type);
    }
-   // A type the provider did not report leaves entry null here.
+   else {
+    // A type the provider did not report is rejected rather than given a bucket.
+    throw new ArgumentException("The table type '" + type + "' is not supported!");
+   }
    entry.Put(name, value);
   }
   else if (kind == EPE.Procedures) {
