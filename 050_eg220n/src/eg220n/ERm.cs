@@ -59,7 +59,7 @@ namespace eg220n
 		public override void vn(Enw visitor)
 		{
 			visitor.vu((EnZ)this);
-			EIS<EIJ> columnEnumerator = columns.Q();
+			EIS<EIJ> columnEnumerator = Xz().Q();
 			try
 			{
 				while (columnEnumerator.MoveNext())
