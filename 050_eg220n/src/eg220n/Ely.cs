@@ -364,9 +364,9 @@ namespace eg220n
 		}
 		/// <summary>
 		/// Splits an AND tree into equality joins between two qualified columns and all other
-		/// comparisons.
+		/// comparisons and OR nodes.
 		/// </summary>
-		public static void V(EID condition, EIT<EIu> joinConditions, EIT<EIu> otherConditions)
+		public static void V(EID condition, EIT<EIu> joinConditions, EIT<EIq> otherConditions)
 		{
 			if (condition is EIl)
 			{
@@ -378,9 +378,9 @@ namespace eg220n
 				}
 				else
 				{
-					// An OR anywhere clears the join list, since its comparisons cannot serve as
+					// An OR goes whole to the other list, since its comparisons cannot serve as
 					// join conditions alone.
-					joinConditions.Clear();
+					otherConditions.Add(logical);
 				}
 			}
 			if (condition is EIu)
