@@ -46,9 +46,9 @@ namespace eg220n
 				EVT visitor = new EVT(mappings);
 				ERD tree = new ERD(statement);
 				visitor.JJ(tree);
-				// The cast makes a non-ERV, non-ERm statement throw here, after the visitor has
-				// already run. The error is recorded.
-				result = (ERm)statement;
+				// Any non-ERV statement is returned as it is, after the visitor has
+				// already run.
+				result = statement;
 			}
 			else
 			{
