@@ -11,7 +11,7 @@ namespace eg220n
 		public TResult Cr(bDG<TContext> node, TContext context)
 		{
 			TResult result;
-			if (node.dS() == null)
+			if (node != null && node.dS() == null)
 			{
 				result = this.BuildSpecific((boh<TContext>)node, context);
 			}
