@@ -171,10 +171,10 @@ internal partial class RelationalDataSource : cqX {
 		bool isAnd = expression is EIl && ((EIl) expression).c() == Eou.And;
 		if (isAnd) {
 			EIl logical = (EIl) expression;
-			// The recursive calls pass no column map, so the map is applied only to a comparison
-			// that sits at the top of the expression.
-			string left = this.BuildFilter(logical.N(), columns);
-			string right = this.BuildFilter(logical.Y(), columns);
+			// The recursive calls pass the column map on, so it is applied to comparisons at every
+			// depth of the expression.
+			string left = this.BuildFilter(logical.N(), columns, columnMap);
+			string right = this.BuildFilter(logical.Y(), columns, columnMap);
 			bool oneSided = cwn.sH(left) || cwn.sH(right);
 			if (!oneSided) {
 				builder.Ey("(").Ey(left).Ey(" ").Ey(logical.c()).Ey(" ").Ey(right).Ey(")");
