@@ -129,8 +129,7 @@ namespace App.Records {
 					queue.Shutdown();
 				}
 
-				// Numbering needs at least one batch; with no rows keys is empty and AssignIds
-				// fails.
+				// With no rows keys is empty and AssignIds writes an empty result.
 				this.AssignIds(connection);
 			} else {
 				//get table name
@@ -151,9 +150,21 @@ namespace App.Records {
 		private void AssignIds(ServiceConnection connection) {
 			string[] keys = StringUtil.GetKeys(this.batchResults);
 
-			// Ids continue from the first id of the batch listed first, one per row across all
-			// batches in key order.
-			int id = int.Parse(((ResultList<HttpRequest>)this.batchResults.Get(keys[0])).Get(0).GetValue("Id"));
+			// Ids are sequential, one per row across all batches in key order, counted from the
+			// first row that returned an id.
+			int id = 0;
+			bool found = false;
+			int before = 0;
+			foreach (string key in keys) {
+				foreach (HttpRequest source in (ResultList<HttpRequest>)this.batchResults.Get(key)) {
+					string value = source.GetValue("Id");
+					if (!found && !StringUtil.IsNullOrEmpty(value)) {
+						id = int.Parse(value) - before;
+						found = true;
+					}
+					before++;
+				}
+			}
 			ResultList<HttpRequest> rows = new ResultList<HttpRequest>();
 
             try {
@@ -162,7 +173,9 @@ namespace App.Records {
 						HttpRequest row = RowFactory.Create();
                         row.SetDirty(true);
                         StringUtil.CopyValues(source, row, false);
-                        row.SetValue("Id", StringUtil.IntToString(id++));
+                        if (found) {
+                            row.SetValue("Id", StringUtil.IntToString(id++));
+                        }
                         rows.Add(row);
                     }
                 }
