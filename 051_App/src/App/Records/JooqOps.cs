@@ -65,10 +65,10 @@ namespace App.Records {
 			// prefix, so the concatenations below must keep its trailing "AND ".
 			driveQuery = StringUtil.mQ(this.Settings.mx("ShowTrashedFiles"), false) ? "" : "trashed=false AND ";
 			check = StringUtil.SM(this.Settings.mx("APIKey"));
-			// API key access cannot search Drive, so the Spreadsheet setting must be present and
-			// must hold ids only.
+			// API key access cannot search Drive, so SpreadsheetId or the Spreadsheet setting must be
+			// present, and the Spreadsheet setting must hold ids only.
 			if (!check) {
-				check = !StringUtil.SM(this.spreadsheetSetting);
+				check = !StringUtil.SM(this.spreadsheetSetting) || !StringUtil.SM(Connection.Sp("SpreadsheetId"));
 				if (!check) {
 					throw ErrorMessages2.CreateException("500", "You must specify at least one Spreadsheet Id while using the APIKey authentication.");
 				}
@@ -249,9 +249,9 @@ namespace App.Records {
 								parents.It(condition);
 							} else {
 								driveQuery = queryPrefix + parents.ToString() + "('" + folderIds.bL(index) + "' in parents))";
-								// Only the recursive path sends each batch as it closes. Otherwise
-								// the final driveQuery is sent once below.
-								check = !this.recurseFolders;
+								// The recursive path sends each batch as it closes. Otherwise
+								// only the last batch's driveQuery is left to be sent once below.
+								check = !this.recurseFolders && index == folderIds.nF() - 1;
 								if (!check) {
 									this.Settings.uQ("query", this.driveQuery);
 									QueryDriveFiles();
@@ -541,7 +541,7 @@ namespace App.Records {
 								sheet.IsUserDefined = true;
 								sheet.Range = definition.Range;
 								ApplySheetSettings(useSimpleNames, sheet);
-								skip = !StringUtil.SM(definition.Range);
+								skip = StringUtil.SM(definition.Range);
 								if (!skip) {
 									// The ranged sheet is remembered so the second pass does not
 									// also publish it as a whole-sheet table. A definition without
