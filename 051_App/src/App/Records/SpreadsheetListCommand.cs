@@ -102,9 +102,9 @@ namespace App.Records {
                         this.Session.ExecuteRequest(new BatchRequestHandler(this.columnOrdinals), this.Settings);
                     } catch (System.Exception e) {
                         if (e is ConnectorAbortException) {
-                            // Aborted requests are retried once through FetchWithRetry; other
+                            // Aborted requests are retried once; other
                             // errors become a 500 CommandException.
-                            new SheetsDataSource().FetchWithRetry(this.Settings, this.Session);
+                            this.Session.ExecuteRequest(new BatchRequestHandler(this.columnOrdinals), this.Settings);
                         } else {
                             throw new CommandException("500", StringUtil.GetMessage(e));
                         }
