@@ -18,7 +18,7 @@ namespace App.Records {
 			// Output follows the order of tableTypes; a repeated type adds its entries again, and
 			// an empty array gives an empty result.
 			while (i < tableTypes.Length) {
-				if (StringUtil.mK(tableTypes[i], "views")) {
+				if (StringUtil.mK(tableTypes[i], "view")) {
 					result = this.Concat(result, ViewEntries);
 				} else if (StringUtil.mK(tableTypes[i], "table")) {
 					result = this.Concat(result, TableEntries);
