@@ -252,11 +252,15 @@ namespace ralvetro {
 			if(isFolder&&!UnV.pH(this.k.md("skipChildren"),false)&&!UnV.QF(id)) {
 				string mimeType=drive.UR(index);
 				// Requests child pages until the service returns no next-page token. Each pass
-				// resets the query, so the loop ends only when the last page has an empty token.
+				// resets the query and sends back the token from the previous page.
+				string nextPageToken=null;
 				while(true) {
 					drive.L();
 					drive.ul("q","mimeType='"+mimeType+"'");
 					ApplyDriveScope();
+					if(!UnV.QF(nextPageToken)) {
+						drive.ul("pageToken",nextPageToken);
+					}
 					try {
 						LogRequest("ListChildrenResources");
 						drive.fl(id);
@@ -264,17 +268,16 @@ namespace ralvetro {
 					finally {
 						LogResponse();
 					}
-					string nextPageToken=drive.n();
+					// Children of each page are joined as the page arrives. Ids and links are
+					// separated by ";" with no trailing separator.
+					for(int n=0;n<drive.G();n++) {
+						childIds.fV(childIds.G()>0?";"+drive.D(n):drive.D(n));
+						childLinks.fV(childLinks.G()>0?";"+drive.h(n):drive.h(n));
+					}
+					nextPageToken=drive.n();
 					if(UnV.QF(nextPageToken)) {
 						break;
 					}
-				}
-				// Children are read only after the loop ends, so only the items held by the client
-				// at that point are joined. Ids and links are separated by ";" with no trailing
-				// separator.
-				for(int n=0;n<drive.G();n++) {
-					childIds.fV(n>0?";"+drive.D(n):drive.D(n));
-					childLinks.fV(n>0?";"+drive.h(n):drive.h(n));
 				}
 			}
 			// An empty join is stored as null rather than "", so a non-folder and a folder with no
