@@ -173,6 +173,8 @@ namespace ralvetro {
             // Keys are normalized with keepTrailingIndex true, so a mapping such as "a[0]" at the
             // end of a path keeps its index.
             columnMappings = M (columns, true, (mXh)null, useRawRows && lowerCaseMappings);
+            repeatPaths = new mXc ();
+            this.wildcardRepeatPaths = new mXc ();
             // With no repeat paths, the root "/json" is the single repeat, so the whole document
             // becomes one row.
             flag = ! (paths.gc () == 0);
@@ -203,6 +205,10 @@ namespace ralvetro {
             dae.Clear ();
             daf.Clear ();
             dcb = null;
+            sharedValues.Clear ();
+            dax.Clear ();
+            dad = new mXh ();
+            columnIndexes = new mXh ();
             sharedValuesApplied = false;
             dbv.X ("FireEventsOnBrackets=True");
             // These presence flags are cached once so the per-event callbacks can skip dictionary
