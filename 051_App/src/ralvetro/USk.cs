@@ -861,6 +861,10 @@ namespace ralvetro
                         failed = true;
                     }
                 }
+                catch (Exception ex)
+                {
+                    failed = !(ex is ThreadAbortException);
+                }
                 finally
                 {
                     try
@@ -1186,7 +1190,7 @@ namespace ralvetro
                         rootNode.ImageIndex = this.viewImageIndex;
                         rootNode.SelectedImageIndex = this.viewImageIndex;
                     }
-                    rootNode.Tag = new UST(null, null, table.X(), table.U());
+                    rootNode.Tag = new UST(null, table.L(), table.X(), table.U());
                 }
             }
             finally
@@ -1357,6 +1361,10 @@ namespace ralvetro
                     {
                         failed = true;
                     }
+                }
+                catch (Exception ex)
+                {
+                    failed = !(ex is ThreadAbortException);
                 }
                 finally
                 {
