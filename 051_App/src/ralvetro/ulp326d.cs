@@ -78,6 +78,7 @@ private bool hasFragmentMappings=false;
 private bool hasAggregateMappings=false;
 private bool hasAttributeFilters=false;
 private bool pendingValuesApplied=false;
+private int pendingValuesFrom=0;
 private mXh columnIndexes=new mXh();
 internal fQU<wjj>dif=null;
 internal mXX<int>dig=new mXX<int>();
@@ -96,7 +97,7 @@ path=items.get_Current();check=!path.EndsWith("/*");if(!check){this.wildcardRowP
 finally{check=items==null;if(!check){((System.IDisposable)items).Dispose();}}}
 // These flags are cached once so the per-element handlers can skip dictionary lookups when a kind
 // of mapping is not configured.
-dgq.Clear();dgr.Clear();dif=null;pendingValuesApplied=false;hasNestedRows=nestedRowPaths.Y()>0;hasWildcardRows=this.wildcardRowPaths.Y()>0;hasColumnMappings=columnMappings!=null&&columnMappings.e()>0;hasExtraMappings=extraMappings!=null&&extraMappings.e()>0;hasFragmentMappings=fragmentMappings!=null&&fragmentMappings.e()>0;hasAggregateMappings=aggregateMappings!=null&&aggregateMappings.e()>0;}
+dgq.Clear();dgr.Clear();dif=null;pendingValuesApplied=false;pendingValuesFrom=0;hasNestedRows=nestedRowPaths.Y()>0;hasWildcardRows=this.wildcardRowPaths.Y()>0;hasColumnMappings=columnMappings!=null&&columnMappings.e()>0;hasExtraMappings=extraMappings!=null&&extraMappings.e()>0;hasFragmentMappings=fragmentMappings!=null&&fragmentMappings.e()>0;hasAggregateMappings=aggregateMappings!=null&&aggregateMappings.e()>0;}
 /// <summary>
 /// Any declared content type that does not mention xml is rejected before parsing. Parser messages
 /// containing "Invalid XML" are rethrown with a note that an XML response was expected.
@@ -169,10 +170,11 @@ check=columnIndexes.ContainsKey(name);if(!check){columnIndexes.M(name,index);}}
 result=columnIndexes;return result;}
 /// <summary>
 /// Values seen outside any row (X) and document-level aggregates (dhh) are copied into every
-/// buffered row. The flag stops a second pass over the same rows until a batch clears the buffer.
+/// buffered row, except a row held back by the last batch, which already has them. The flag stops
+/// a second pass over the same rows until a batch clears the buffer.
 /// </summary>
 private void ApplyPendingValues(){int row;mXw keys;string column;bool check=!pendingValuesApplied;if(!check){return;}
-row=0;while(row<dgq.U()){
+row=pendingValuesFrom;pendingValuesFrom=0;while(row<dgq.U()){
 dig.Clear();keys=X.p();while(keys.El()){
 column=(string)keys.Ey();foreach(string value in X.F(column)){
 this.SetValue((wzz)dgq.X(row),column,value);}}
@@ -203,7 +205,7 @@ check=columns.e()<=x.e();if(!check){columnKeys=columns.C();while(columnKeys.El()
 column=(string)columnKeys.Ey();check=columns.K(column)==null;if(!check){index=(int)columns.K(column);check=index<x.e();if(!check){x.M(column,index);}}}}
 // With batching, flushed rows are dropped and the pending values must be applied again to the next
 // set.
-check=batchSize<=0;if(!check){dgq.Clear();pendingValuesApplied=false;check=!keepLast;if(!check){dgq.Add(lastRow);}}}
+check=batchSize<=0;if(!check){dgq.Clear();pendingValuesApplied=false;check=!keepLast;if(!check){dgq.Add(lastRow);pendingValuesFrom=1;}}}
 public int Y(){int count=dgq.U();return count;}
 /// <summary>
 /// dho keeps one name-count map per nesting level. Levels deeper than the current one are cleared,
@@ -218,9 +220,10 @@ count=0;counts=dho.Ql(dhp-1);check=!counts.ContainsKey(name);if(!check){count=(i
 dhr=count;check=dhr<1;if(!check){check=!this.indexRepeats;if(!check){dgv.fV("[").fV(dhr).fV("]");}
 check=!this.capturingFragment;if(!check){fragmentPath.fV("[").fV(dhr).fV("]");}}}}
 /// <summary>
-/// Builds an automatic column name relative to the current row or nested row root. '/' and '['
-/// become nameSeparator, and '.' and ']' are dropped, unless keepBrackets keeps the brackets. With
-/// row "/items" and path "/items/item[1]/name", this gives "item_1_name".
+/// Builds an automatic column name relative to the current row root, also inside a nested row,
+/// so nested columns keep their path below the row. '/' and '[' become nameSeparator, and '.'
+/// and ']' are dropped, unless keepBrackets keeps the brackets. With row "/items" and path
+/// "/items/item[1]/name", this gives "item_1_name".
 /// </summary>
 private string BuildColumnName(string path){int rootLength;char[]chars;int length,i;char ch;string result;bool check=!dhg;if(!check){check=this.k.Length>dgw.G();if(!check){path=dgu.U(dgw,dhe.Length+1);}}
 else{check=!this.V;if(!check){rootLength=dhe.Length;check=rootLength!=1||!dhe.Equals("/");if(!check){path=dgu.U(this.indexRepeats?dgv:dgw,rootLength);}
@@ -306,7 +309,7 @@ nestedIndex=0;while(nestedIndex<dgr.U()){
 merged=new wzz();nested=(wzz)dgr.X(nestedIndex);merged.e(dgs);size=nested.U();check=size<=dgs.U();if(!check){merged.C(size);}
 i=0;while(i<size){
 check=!(merged.X(i)==null);if(!check){merged.U(nested.X(i),i);}
-else{check=nested.X(i)==null;if(!check){existing=merged.X(i);check=!(existing is wzz);if(!check){check=!(nested.X(i) is wzz);if(!check){((wzz)existing).e((wzz)nested.X(i));}
+else{check=nested.X(i)==null;if(!check){existing=merged.X(i);check=!(existing is wzz);if(!check){combined=new wzz();combined.e((wzz)existing);merged.U(combined,i);existing=combined;check=!(nested.X(i) is wzz);if(!check){((wzz)existing).e((wzz)nested.X(i));}
 else{((wzz)existing).Add((string)nested.X(i));}}
 else{combined=new wzz();combined.Add((string)existing);check=!(nested.X(i) is wzz);if(!check){combined.e((wzz)nested.X(i));}else{combined.Add((string)nested.X(i));}merged.U(combined,i);}}}
 i++;}
