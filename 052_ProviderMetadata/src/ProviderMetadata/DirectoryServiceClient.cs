@@ -441,7 +441,7 @@ namespace ProviderMetadata
             B();
             roles.Clear();
             B("GetRolesAndPermissionsForSite", "directory/", responsePath);
-            D(v.K(), responsePath.K() + "/Roles/*/");
+            D(v.K(), responsePath.K() + "/GetRolesAndPermissionsForSite/Roles/*/");
         }
 
         public void LoadUserCollection()
