@@ -47,7 +47,8 @@ this.Translator.SetQueryType(QueryKind.SELECT);
 this.Translator.SetTableName(payload.n());
 this.Translator.SetCommand(payload);
 }
-catch (System.Exception) {
+catch (System.Exception ex) {
+this.PendingException = ex;
 }
 xxi result = base.YN(payload);
 return result;
