@@ -23,7 +23,7 @@ namespace ProviderMetadata
 
             if (StringHelper.hJ(h, "getOrganizationFollowerCount"))
             {
-                b.FH(new SelectOperation(), RequestContextValue);
+                b.FH(new FollowerCountOperation(), RequestContextValue);
             }
             else if (StringHelper.hJ(h, "GetOAuthAccessToken"))
             {
@@ -627,7 +627,7 @@ namespace ProviderMetadata
                 int num = StringHelper.hC(a, -1);
                 if (num <= 0)
                 {
-                    num = 1;
+                    num = pageSize;
                 }
                 else if (num > 100)
                 {
@@ -1009,6 +1009,7 @@ namespace ProviderMetadata
 				}
 				else
 				{
+					this.ApplyExtraValues(b);
 					base.Context.Jo();
 				}
 			}
@@ -1053,6 +1054,7 @@ namespace ProviderMetadata
 			// A row is emitted only when it carries an organic follower count.
 			if (b.ar("followercounts_organicfollowercount") != null)
 			{
+                this.ApplyExtraValues(b);
                 base.Context.Jo();
 			}
 		}
