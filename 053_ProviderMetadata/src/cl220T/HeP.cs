@@ -32,9 +32,9 @@ namespace cl220T
 			}
 			else
 			{
-				// With a reader, the 64-bit offset sits 8 bytes into the entry; otherwise it lives
+				// With a reader, the 64-bit offset sits 4 bytes into the entry; otherwise it lives
 				// only in cmq.
-				return this.HeV.ReadInt64(Position + 8);
+				return this.HeV.ReadInt64(Position + 4);
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace cl220T
 			}
 			else
 			{
-				this.HeV.WriteInt64(Position + 8, value);
+				this.HeV.WriteInt64(Position + 4, value);
 			}
 		}
 
