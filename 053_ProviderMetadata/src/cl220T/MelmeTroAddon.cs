@@ -10,7 +10,7 @@ namespace cl220T {
 		this.XX(context);
 		string _tableNameValue = context.NR("operationName");
 		if (HaW.Qx(_tableNameValue, "getOrganizationFollowerCount")) {
-		context.hO(new VbX(), fxh);
+		context.hO(new Vbl(), fxh);
 		}
 		else {
 		if (HaW.Qx(_tableNameValue, "GetOAuthAccessToken")) {
@@ -986,11 +986,11 @@ namespace cl220T {
 		}
 		else
 		{
+		CopyOutputValues(record);
 		a.XR();
 		}
 		}
-		// Output values are copied after the row may already have been written, so they affect
-		// only later use of the record.
+		// Output values are also copied here so the record keeps them for any later use.
 		CopyOutputValues(record);
 		}
 		
@@ -1019,6 +1019,7 @@ namespace cl220T {
 		
 		if ((record.Nv("followercounts_organicfollowercount") != null))
 		{
+		CopyOutputValues(record);
 		a.XR();
 		}
 		}
