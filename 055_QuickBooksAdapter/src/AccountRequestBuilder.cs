@@ -166,9 +166,8 @@ namespace QuickBooksAdapter {
 				aV.yw("parentid", adapter.d());
 				aV.yw("parentname", adapter.u());
 			}
-			// The guid is always written and is built from the account name, so two accounts with
-			// the same name get the same guid.
-			aV.yw("rss:guid", "QuickBoooks Account: " + adapter.g());
+			// The guid is always written and is built from the account's unique list id.
+			aV.yw("rss:guid", "QuickBoooks Account: " + adapter.O());
 			// Created and modified times are written only when they are non-empty, so an empty
 			// value never produces an empty output field.
 			if ((count == 0 || fields.Contains("TimeCreated")) && StringHelper2.No(adapter.wj("TimeCreated")) == false) {
@@ -236,7 +235,7 @@ namespace QuickBooksAdapter {
 
 			}
 			if ((count == 0 || fields.Contains("SpecialAccountType"))) {
-				aV.yw("specialtype", adapter.wj("SpecialAccountType"));
+				aV.yw("specialaccounttype", adapter.wj("SpecialAccountType"));
 			}
 			if ((count == 0 || fields.Contains("CashFlowClassification"))) {
 				aV.yw("cashflowclassification", adapter.wj("CashFlowClassification"));
