@@ -69,7 +69,7 @@ namespace QuickBooksAdapter
 					// Only bare content is wrapped. Mode 0 uses the plain tags and any other mode
 					// uses the modify tags.
 					if(!attr.StartsWith(tempStringVal.GetOpenTag()) &&
-					   !attr.StartsWith(tempStringVal.ModCloseTag()))
+					   !attr.StartsWith(tempStringVal.ModOpenTag()))
 					{
 					   attr = 	(Mode == 0 ? tempStringVal.GetOpenTag() : tempStringVal.ModOpenTag()) +
 					   			attr + 
