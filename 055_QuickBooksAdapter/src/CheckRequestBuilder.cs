@@ -574,8 +574,8 @@ namespace QuickBooksAdapter
 		  int itemCount = 0;
 		  if (this.VF() == 1)
 		  {
-			// Line ids are captured before any change. Matching is done against this snapshot, so
-			// indexes refer to the lines as they were loaded.
+			// Line ids are captured before any change, for the deleteabsentlines pass. Request ids
+			// are looked up in the lines as they currently stand, since deletes shift positions.
 			origLineItemIds = new string[xfieldHandler.E()];
 			for (int i=0; i<xfieldHandler.E(); i++)
 			{
@@ -678,18 +678,18 @@ namespace QuickBooksAdapter
 				// id is absent from this list may be deleted when "deleteabsentlines" asks for it.
 				updatedLineItemIds = updatedLineItemIds + lineItemId + ",";
 				int j = 0;
-				for (; j < origLineItemIds.Length; j++)
+				for (; j < xfieldHandler.E(); j++)
 				{
-				  if (origLineItemIds[j].Equals(lineItemId))
+				  if (lineItemId.Equals(xfieldHandler.va(j)))
 				  {
 					curLineItemIndex = j;
 					break;
 				  }
 				}
-				// j only reaches the array length when the loop ran to the end without a match. An
-				// id that is not among the original lines is therefore rejected instead of being
+				// j only reaches the line count when the loop ran to the end without a match. An
+				// id that is not among the current lines is therefore rejected instead of being
 				// applied to a wrong index.
-				if (j == origLineItemIds.Length)
+				if (j == xfieldHandler.E())
 				{
 				  throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", new Object[]{lineItemId});
 				}
@@ -929,9 +929,8 @@ namespace QuickBooksAdapter
 				  for(int i=0; i<origLineItemIds.Length; i++)
 				  {
 					String curLineItemId = origLineItemIds[i];
-					// The test is a substring search over the comma-joined list, not an exact
-					// match against each entry.
-					if (updatedLineItemIds.IndexOf(curLineItemId) == -1)
+					// The test searches the comma-joined list for the whole entry.
+					if (("," + updatedLineItemIds).IndexOf("," + curLineItemId + ",") == -1)
 					{
 					  //remove the line with lineId.
 					  for (int j=0; j<xfieldHandler.E(); j++)
@@ -966,8 +965,8 @@ namespace QuickBooksAdapter
 		  int itemCount = 0;
 		  if (this.VF() == 1)
 		  {
-			// Expense line ids are captured before any change, so ids from the request are matched
-			// against the lines as loaded.
+			// Expense line ids are captured before any change, for the deleteabsentlines pass. Ids
+			// from the request are matched against the lines as they currently stand.
 			origLineItemIds = new string[xfieldHandler.P()];
 			for (int i=0; i<xfieldHandler.P(); i++)
 			{
@@ -1035,16 +1034,16 @@ namespace QuickBooksAdapter
 				// Collected ids feed the "deleteabsentlines" handling after the loop.
 				updatedLineItemIds = updatedLineItemIds + lineItemId + ",";
 				int j = 0;
-				for (; j < origLineItemIds.Length; j++)
+				for (; j < xfieldHandler.P(); j++)
 				{
-				  if (origLineItemIds[j].Equals(lineItemId))
+				  if (lineItemId.Equals(xfieldHandler.vw(j)))
 				  {
 					curLineItemIndex = j;
 					break;
 				  }
 				}
-				// Reaching the array length means no original expense line has this id.
-				if (j == origLineItemIds.Length)
+				// Reaching the line count means no current expense line has this id.
+				if (j == xfieldHandler.P())
 				{
 				  throw QueryErrorFactory.CreateBadRequest("500", "The expense item of lineid {0} can not be found.", new Object[]{lineItemId});
 				}
@@ -1146,8 +1145,8 @@ namespace QuickBooksAdapter
 				for(int i=0; i<origLineItemIds.Length; i++)
 			  {
 				String curLineItemId = origLineItemIds[i];
-				// The match is a substring search over the comma-joined list of mentioned ids.
-				if (updatedLineItemIds.IndexOf(curLineItemId) == -1)
+				// The match looks for the whole id in the comma-joined list of mentioned ids.
+				if (("," + updatedLineItemIds).IndexOf("," + curLineItemId + ",") == -1)
 				{
 				  //remove the line with lineId.
 				  for (int j=0; j<xfieldHandler.P(); j++)
