@@ -261,8 +261,8 @@ namespace QuickBooksAdapter
 
             if (base.VF() == 1)
             {
-                // Line ids are captured before any change, so lookups by id and the absent-line
-                // pass compare against the lines as they arrived. Lines with a non-empty wp value
+                // Line ids are captured before any change, so the absent-line pass compares
+                // against the lines as they arrived. Lines with a non-empty wp value
                 // are also copied into savedGroups so they can be written back after the loop.
                 existingLineIds = new string[txn.A()];
                 for (int index = 0; index < txn.A(); index++)
@@ -366,9 +366,9 @@ namespace QuickBooksAdapter
 
                             // find the existing line by its line id
                             int position;
-                            for (position = 0; position < existingLineIds.Length; position++)
+                            for (position = 0; position < txn.A(); position++)
                             {
-                                if (existingLineIds[position].Equals(lineId))
+                                if (lineId.Equals(txn.wu(position)))
                                 {
                                     target = position;
                                     break;
@@ -376,8 +376,8 @@ namespace QuickBooksAdapter
                             }
 
                             // The search ran to the end without a match, so the id is not among
-                            // the lines that existed before this request.
-                            if (position == existingLineIds.Length) { throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", lineId); }
+                            // the lines currently on the transaction.
+                            if (position == txn.A()) { throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", lineId); }
                         }
                         else { throw QueryErrorFactory.CreateBadRequest("500", "The {0} must be specified for update or delete line items.", "itemlineid"); }
                     }
@@ -578,7 +578,7 @@ namespace QuickBooksAdapter
                             // Only lines that existed before the request and were never named by
                             // id are removed. Removal looks each one up by id in the current list,
                             // because earlier removals shift positions.
-                            if (processedLineIds.IndexOf(existingId) == -1)
+                            if (("," + processedLineIds).IndexOf("," + existingId + ",") == -1)
                             {
                                 int position;
                                 for (position = 0; position < txn.A(); position++)
@@ -681,18 +681,18 @@ namespace QuickBooksAdapter
 
                             // find the existing line by its line id
                             int position;
-                            for (position = 0; position < existingLineIds.Length; position++)
+                            for (position = 0; position < txn.P(); position++)
                             {
-                                if (existingLineIds[position].Equals(lineId))
+                                if (lineId.Equals(txn.wb(position)))
                                 {
                                     target = position;
                                     break;
                                 }
                             }
 
-                            // The id was not among the expense lines that existed before this
-                            // request.
-                            if (position == existingLineIds.Length) { throw QueryErrorFactory.CreateBadRequest("500", "The expense item of lineid {0} can not be found.", lineId); }
+                            // The id was not among the expense lines currently on the
+                            // transaction.
+                            if (position == txn.P()) { throw QueryErrorFactory.CreateBadRequest("500", "The expense item of lineid {0} can not be found.", lineId); }
                         }
                         else { throw QueryErrorFactory.CreateBadRequest("500", "The {0} must be specified for update or delete line items.", "expenselineid"); }
                     }
@@ -751,7 +751,7 @@ namespace QuickBooksAdapter
                         string existingId = existingLineIds[index];
                         // Expense lines that existed before and were never named by id are removed
                         // here, looked up again by id because positions shift as lines go.
-                        if (processedLineIds.IndexOf(existingId) == -1)
+                        if (("," + processedLineIds).IndexOf("," + existingId + ",") == -1)
                         {
                             int position;
                             for (position = 0; position < txn.P(); position++)
