@@ -536,10 +536,10 @@ namespace QuickBooksAdapter {
 							if (!skip) {
 								addedCount++;
 								// The counter is incremented before this line, so the first added
-								// note lands at existingCount + 1. With 3 existing notes, the
-								// first ADD writes index 4 and sets the count to 5, and the second
-								// writes index 5 and sets the count to 6.
-								int position = existingCount + addedCount;
+								// note lands at existingCount. With 3 existing notes, the
+								// first ADD writes index 3 and sets the count to 4, and the second
+								// writes index 4 and sets the count to 5.
+								int position = existingCount + addedCount - 1;
 								query.Ys("AdditionalNotesCount=" + (position + 1));
 								query.Ys("AdditionalNotesAggregate[" + position + "]=<NoteID>" + position + "</NoteID><Note>" + StringHelper2.hN(context.yb("note", i)) + "</Note>");
 							} else {
@@ -788,6 +788,9 @@ namespace QuickBooksAdapter {
 
 										row++;
 									}
+
+									addresses.u(position);
+									continue;
 								}
 
 								position++;
@@ -1024,7 +1027,7 @@ namespace QuickBooksAdapter {
 								this.ReadNotes(context, query, false, nextRows, includedColumns);
 							}
 
-							skip = (includedColumns.l() != 0 && !includedColumns.Contains("Contact"));
+							skip = (includedColumns.l() != 0 && !includedColumns.Contains("ContactsRet"));
 							if (!skip) {
 								this.ReadContacts(context, query, false, nextRows, includedColumns);
 							}
