@@ -176,15 +176,15 @@ namespace QuickBooksAdapter
 						// substring later, when absent lines are removed.
 						lineIdString += itemLineId + ",";
 						int j;
-						for (j = 0; j < existedLineItemIds.Length; j++)
+						for (j = 0; j < bt.E(); j++)
 						{
-							if (existedLineItemIds[j].Equals(itemLineId))
+							if (itemLineId.Equals(bt.wI(j)))
 							{
 								itemIndex = j;
 								break;
 							}
 						}
-						if (j == existedLineItemIds.Length)
+						if (j == bt.E())
 						{
 							throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", itemLineId);
 						}
@@ -195,9 +195,9 @@ namespace QuickBooksAdapter
 					}
 					if (itemBehavior.ToUpper().Equals("DELETE"))
 					{
-						// Once a line is deleted, the later indexes shift down. Matching by id
-						// instead of index keeps later UPDATEs correct because existedLineItemIds
-						// holds the indexes from before the change.
+						// Once a line is deleted, the later indexes shift down. Each line is found
+						// again by id among the current lines, so later UPDATEs and DELETEs stay
+						// correct.
 						bt.f(itemIndex);
 						continue;
 					}
@@ -275,7 +275,7 @@ namespace QuickBooksAdapter
 						{
 							for (int j = 0; j < bt.E(); j++)
 							{
-								if (missingId.Equals(bt.wM(j)))
+								if (missingId.Equals(bt.wI(j)))
 								{
 									bt.f(j);
 									break;
