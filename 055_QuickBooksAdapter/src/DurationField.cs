@@ -31,10 +31,10 @@ namespace QuickBooksAdapter
             }
             else
             {
-                // A plain integer is stored without setting isSet, so IsModified stays false for
-                // that path.
+                // A plain integer is stored as minutes and marks the field as set.
                 if (int.TryParse(text, out base.value))
                 {
+                    this.isSet = true;
                     return;
                 }
                 try
