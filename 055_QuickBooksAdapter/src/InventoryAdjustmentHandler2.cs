@@ -61,7 +61,7 @@ namespace QuickBooksAdapter {
                 this.v(param, (string)null, ser.q());
             }
 
-            this.v(param, "InventoryAdjustmentMod", (string)null);
+            this.Y(param, "InventoryAdjustmentMod", ser.l());
             this.WriteAllItems(param, ser);
         }
 
