@@ -436,7 +436,7 @@ namespace QuickBooksAdapter
 																	{
 																		// SetCreditAggregate is write-only; a get is passed
 																		// on to the base class.
-																		flag = (request.i("SetCreditAggregate") && !request.m());
+																		flag = (request.i("SetCreditAggregate") && request.m());
 																		if (flag)
 																		{
 																			this.CreditAggregate.SetLimitedValue(request.d());
