@@ -82,10 +82,10 @@ namespace QuickBooksAdapter
                 }
             }
             // A match at the very end picks up a padding space, so the length is capped at the
-            // real text length.
-            if ((length > 0) && (length > text.Length))
+            // real text length left after the start.
+            if ((length > 0) && (length > (text.Length - start)))
             {
-                length = text.Length;
+                length = text.Length - start;
             }
             return length;
         }
