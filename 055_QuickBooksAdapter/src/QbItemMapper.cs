@@ -1024,9 +1024,9 @@ namespace QuickBooksAdapter
             context.yw("class", builder.Ys("ClassRefName"));
             context.yw("classid", builder.Ys("ClassRefId"));
 
-            int itemCount = builder.kq();
-            // The itemcount column always counts the list that kq reports, even for a code 11
-            // item.
+            int itemCount = builder.f() == 11 ? builder.di() : builder.kq();
+            // The itemcount column counts the list that matches the item's type, so a code 11
+            // item uses di.
             context.yw("itemcount", itemCount.ToString());
 
             A(context, builder.ds());
