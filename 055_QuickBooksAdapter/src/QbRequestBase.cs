@@ -360,6 +360,11 @@ namespace QuickBooksAdapter
 				var num = data.IndexOf("<AcctSync-Export");
 				var num2 = data.IndexOf("<", num + 1);
 				var num3 = data.IndexOf("</AcctSync-Export>");
+				var flag0 = num2 == -1 || num3 < num2 || !string.Concat(Checksum.ComputeChecksum(StringUtil.g(data, num2, num3))).Equals(text2);
+				if (flag0)
+				{
+					throw new RequestException(500, "Invalid data for import.");
+				}
 				var nodes = parser.ui();
 				var num4 = 0;
 				for (var i = 0; i < nodes.v(); i++)
@@ -950,7 +955,7 @@ namespace QuickBooksAdapter
 				}
 				else
 				{
-					flag = text2.EndsWith("Id");
+					flag = (text2.EndsWith("Id") && !text2.Equals("TransactionId") && !text2.Equals("LineId"));
 					if (flag)
 					{
 						text2 = StringUtil.g(text2, 0, text2.Length - 2);
