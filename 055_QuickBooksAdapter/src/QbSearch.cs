@@ -1767,7 +1767,7 @@ namespace QuickBooksAdapter
 
             if (IsTransactionQuery())
             {
-                if (!base.HasSessionTickets() && this.GetIncludeLineItems())
+                if ((this.QueryType != 42) && !base.HasSessionTickets() && this.GetIncludeLineItems())
                 {
                     localstring += "<IncludeLineItems>true</IncludeLineItems>";
                 }
@@ -2283,6 +2283,7 @@ namespace QuickBooksAdapter
 
                 // Pops the stack on every end tag, so the stack always mirrors the open elements.
                 elementStack.u(elementStack.v() - 1);
+                depth--;
             }
 
             public void HandleComment(string aa)
