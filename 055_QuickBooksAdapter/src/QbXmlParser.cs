@@ -199,26 +199,30 @@ namespace QuickBooksAdapter
 		}
 
 		/// <summary>
-		/// When ConvertEncoding is set, text that has no characters in 0x7F–0x9F is re-read as
-		/// Windows-1252 from its Latin-1 bytes. Text that already holds such characters is returned
-		/// as is.
+		/// When ConvertEncoding is set, text that holds characters in 0x7F–0x9F and none above 0xFF
+		/// is re-read as Windows-1252 from its Latin-1 bytes. Other text is returned as is.
 		/// </summary>
 		public string GetEncodedText(XmlNode node)
 		{
 			if (this.ConvertEncoding)
 			{
 				bool hasControlChars = false;
+				bool hasWideChars = false;
 				int length = node.J().Length;
 				for (int index = 0; index < length; index++)
 				{
 					char ch = node.J()[index];
+					if (ch > '\u00ff')
+					{
+						hasWideChars = true;
+						break;
+					}
 					if (ch >= '\u007f' && ch <= '\u009f')
 					{
 						hasControlChars = true;
-						break;
 					}
 				}
-				if (!hasControlChars)
+				if (hasControlChars && !hasWideChars)
 				{
 					return Encoding.GetEncoding("Windows-1252").GetString(Encoding.GetEncoding("iso-8859-1").GetBytes(node.J()));
 				}
