@@ -101,8 +101,8 @@ namespace QuickBooksAdapter
 
             if (kind == 1)
             {
-                // Records the existing ref ids before any edits, so the later lookups and the
-                // absent-line pass compare against the lines as they were loaded.
+                // Records the existing ref ids before any edits, so the absent-line pass compares
+                // against the lines as they were loaded.
                 ala = new string[builder.l()];
 
                 int i = 0;
@@ -153,19 +153,19 @@ namespace QuickBooksAdapter
                     else
                     {
                         // For UPDATE and DELETE the ref id is recorded so the absent-line pass
-                        // keeps that line. A ref id with no existing line gets a new line appended
-                        // at index ala.Length.
+                        // keeps that line. A ref id with no current line gets a new line appended
+                        // at the end.
                         delIds += refid + ",";
                         int i;
-                        for (i = 0; i < ala.Length; i++)
+                        for (i = 0; i < builder.l(); i++)
                         {
-                            if (ala[i].Equals(refid))
+                            if (string.Equals(builder.aV(i), refid))
                             {
                                 lnId = i;
                                 break;
                             }
                         }
-                        if (i == ala.Length) {
+                        if (i == builder.l()) {
                             lnId = i;
                             builder.B();
                         }
@@ -247,7 +247,7 @@ namespace QuickBooksAdapter
 
             // At version level 1, removing every existing line is rejected; deleting the whole
             // transaction is the intended route instead.
-            if (GetVersionLevel() == 1 && builder.l() == 0 && ala.Length > 0) {
+            if (GetVersionLevel() == 1 && builder.l() == 0 && ala != null && ala.Length > 0) {
                 throw QueryErrorFactory.CreateBadRequest("500", "You may not delete the last Line Item in a Transaction. If you need to delete the transaction, perform a delete using the Transaction Id.", new object[0]);
             }
         }
