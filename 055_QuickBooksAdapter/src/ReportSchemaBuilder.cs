@@ -889,9 +889,9 @@ namespace QuickBooksAdapter
             script.wX("</api:script>\r\n");
             script.wX("\r\n");
             script.wX("</api:script>");
-            // The script is written under the bare file name; schemaPath is only reported back in
-            // the result.
-            StringHelper2.B(context, script.ToString(), schemaFileName, false);
+            // The script is written to schemaPath in the Location folder, and schemaPath is also
+            // reported back in the result.
+            StringHelper2.B(context, script.ToString(), schemaPath, false);
             context.yw("result", "success");
             context.yw("schemafile", schemaPath);
             // The count is one more than the number of report columns, whether or not RowType was
