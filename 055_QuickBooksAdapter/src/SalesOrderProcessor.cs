@@ -51,6 +51,7 @@ namespace QuickBooksAdapter
 				{
 					customerQuery.Ym(text);
 					order.ae(text);
+					f(customerQuery);
 				}
 				else
 				{
