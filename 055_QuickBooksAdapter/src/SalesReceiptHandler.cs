@@ -656,8 +656,7 @@ namespace QuickBooksAdapter
             int existing_lenght = response.getLinesCount();
             if (GetQbxmlVersion() == 1)
             {
-                // Keeps a snapshot of the original line ids. Later lookups for update and delete,
-                // and the `deleteabsentlines` pass, all use this snapshot.
+                // Keeps a snapshot of the original line ids for the `deleteabsentlines` pass.
                 lineIds = new string[response.getLinesCount()];
                 for (int u = 0; u < response.getLinesCount(); u++)
                 {
@@ -781,17 +780,18 @@ namespace QuickBooksAdapter
                             // those lines.
                             deleteId = deleteId + LineId + ",";
                             int u;
-                            for(u = 0; u < lineIds.Length; u++)
+                            for(u = 0; u < response.getLinesCount(); u++)
                             {
-                                if(lineIds[u].Equals(LineId))
+                                if(LineId.Equals(response.getItemLineId(u)))
                                 {
                                     updateIndex = u;
                                     break;
                                 }
                             }
-                            // Reaching the end of the snapshot means no original line has this id,
+                            // Earlier deletions shift positions, so the line is looked up among the
+                            // current lines. Reaching the end means no current line has this id,
                             // so the request fails and is not applied to some other line.
-                            if(u == lineIds.Length)
+                            if(u == response.getLinesCount())
                             {
                                 throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", new object[] { LineId });
                             }
