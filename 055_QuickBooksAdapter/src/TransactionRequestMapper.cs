@@ -59,8 +59,8 @@ namespace QuickBooksAdapter
             int num = 0;
             int num2 = request.O();
             int num4;
-            // Snapshot of the existing line ids, taken before any edits, so later lookups and the
-            // absent-line pass see the original lines.
+            // Snapshot of the existing line ids, taken before any edits, so the absent-line pass
+            // sees the original lines.
             if ((GetApiVersion() == 1))
             {
                 strArray = new string[request.O()];
@@ -131,16 +131,16 @@ namespace QuickBooksAdapter
                         // id also counts as listed.
                         str = str + str2 + ",";
                         int num3 = 0;
-                        while (num3 < strArray.Length)
+                        while (num3 < request.O())
                         {
-                            if (strArray[num3].Equals(str2))
+                            if (str2.Equals(request.t(num3)))
                             {
                                 num5 = num3;
                                 break;
                             }
                             num3++;
                         }
-                        if ((num3 == strArray.Length))
+                        if ((num3 == request.O()))
                         {
                             string str17 = "500";
                             string str18 = "The line item of lineid {0} can not be found.";
@@ -157,9 +157,8 @@ namespace QuickBooksAdapter
                     }
                     if (str14.ToUpper().Equals("DELETE"))
                     {
-                        // A deleted line shifts later indexes down, but num5 values come from the
-                        // snapshot taken at the start, so a delete before a later edit in the same
-                        // request can land on a different line.
+                        // A deleted line shifts later indexes down, so num5 is taken from the
+                        // current lines rather than the snapshot taken at the start.
                         request.g(num5);
                         continue;
                     }
@@ -237,7 +236,7 @@ namespace QuickBooksAdapter
                 }
                 if (this.d(str12))
                 {
-                    request.wO(string.Concat(new object[] { "Adjustments[", num5, "].InventorySiteLocationName =", str12 }));
+                    request.wO(string.Concat(new object[] { "Adjustments[", num5, "].InventorySiteLocationName=", str12 }));
                 }
             }
             // Only applies when "deleteabsentlines" names "invoicelineitems", in any case. Lines
