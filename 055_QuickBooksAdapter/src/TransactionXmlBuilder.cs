@@ -189,8 +189,8 @@ namespace QuickBooksAdapter
 
       if (VF() == 1)
       {
-        // Snapshot of the line ids as they stand before any row is applied. Update and delete rows
-        // look up their position here, and the delete-absent-lines pass compares against it.
+        // Snapshot of the line ids as they stand before any row is applied. The
+        // delete-absent-lines pass compares against it.
         lineIds = new string[request.wS()];
 
         for (int index = 0; index < request.wS(); index++)
@@ -293,18 +293,18 @@ namespace QuickBooksAdapter
               handledIds = handledIds + lineId + ",";
 
               int position;
-              // Linear search of the snapshot. If the loop runs to the end, position equals the
-              // array length and the next check throws.
-              for (position = 0; position < lineIds.Length; position++)
+              // Linear search of the current lines, because earlier deletes shift positions. If the
+              // loop runs to the end, position equals the line count and the next check throws.
+              for (position = 0; position < request.wS(); position++)
               {
-                if (lineIds[position].Equals(lineId))
+                if (lineId.Equals(request.Sw(position)))
                 {
                   lineIndex = position;
                   break;
                 }
               }
 
-              if (position == lineIds.Length)
+              if (position == request.wS())
                 throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", new object[] { lineId });
             }
             else
@@ -485,7 +485,7 @@ namespace QuickBooksAdapter
             for (int index = 0; index < lineIds.Length; index++)
             {
               string existingId = lineIds[index];
-              if (handledIds.IndexOf(existingId) == -1)
+              if (("," + handledIds).IndexOf("," + existingId + ",") == -1)
               {
                 for (int position = 0; position < request.wS(); position++)
                 {
@@ -520,8 +520,8 @@ namespace QuickBooksAdapter
 
       if (VF() == 1)
       {
-        // Snapshot of the expense line ids before any change, used for lookups and for the
-        // delete-absent-lines pass.
+        // Snapshot of the expense line ids before any change, used for the delete-absent-lines
+        // pass.
         lineIds = new string[request.t()];
 
         for (int index = 0; index < request.t(); index++)
@@ -588,18 +588,19 @@ namespace QuickBooksAdapter
               handledIds = handledIds + lineId + ",";
 
               int position;
-              for (position = 0; position < lineIds.Length; position++)
+              // Linear search of the current lines, because earlier deletes shift positions.
+              for (position = 0; position < request.t(); position++)
               {
-                if (lineIds[position].Equals(lineId))
+                if (lineId.Equals(request.l(position)))
                 {
                   lineIndex = position;
                   break;
                 }
               }
 
-              // The search reached the end of the snapshot without a match, so the line id is
-              // unknown.
-              if (position == lineIds.Length)
+              // The search reached the end of the current lines without a match, so the line id
+              // is unknown.
+              if (position == request.t())
                 throw QueryErrorFactory.CreateBadRequest("500", "The expense item of lineid {0} can not be found.", new object[] { lineId });
             }
             else
@@ -670,7 +671,7 @@ namespace QuickBooksAdapter
           for (int index = 0; index < lineIds.Length; index++)
           {
             string existingId = lineIds[index];
-            if (handledIds.IndexOf(existingId) == -1)
+            if (("," + handledIds).IndexOf("," + existingId + ",") == -1)
             {
               for (int position = 0; position < request.t(); position++)
               {
