@@ -72,7 +72,7 @@ namespace SalesforceConnector
         return;
     }
 
-    if (SafeStringUtil.Pd("objectid"))
+    if (SafeStringUtil.Pd(atts.Gk("objectid")))
     {
         throw new SalesforceJobException("The attribute ObjectId is required.");
     }
