@@ -63,7 +63,7 @@ namespace SalesforceConnector
             return;
         }
 
-        if (SafeStringUtil.Pd("folderid"))
+        if (SafeStringUtil.Pd(atts.Gk("folderid")))
         {
             throw new SalesforceJobException("The attribute FolderId is required.");
         }
