@@ -114,9 +114,8 @@ public    string GetName() {
                 parseRow.Ts( "CatalogName", connection.TY());
                 parseRow.Ts( "SchemaName", connection.TN());
                 parseRow.Ts( "TableName", "OrderItemsREST");
-                // The name is read from the current row, which is not necessarily the parseRow
-                // just filled when sorting is on.
-                string columnName=  batch.IN().Gk( "ColumnName");
+                // The name is read from the parseRow just filled.
+                string columnName=  parseRow.Gk( "ColumnName");
 
                 // Item fields that already start with Order are dropped, because the Order table
                 // supplies the same column under the same name.
