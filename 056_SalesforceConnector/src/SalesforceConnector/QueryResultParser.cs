@@ -93,6 +93,18 @@ namespace SalesforceConnector
         public void SetBindings(ColumnDictionary bindings)
         {
             this.columnIndexes = bindings;
+            if (bindings != null)
+            {
+                DictionaryCursor cursor = SafeStringUtil.GetCursor(bindings);
+                while (cursor.MoveNext())
+                {
+                    object value = bindings.Get(cursor.CurrentKey());
+                    if (value is int && (int)value >= this.nextColumnIndex)
+                    {
+                        this.nextColumnIndex = (int)value + 1;
+                    }
+                }
+            }
         }
         /// <summary>
         /// A trailing slash is trimmed so that path matching against the element path works;
