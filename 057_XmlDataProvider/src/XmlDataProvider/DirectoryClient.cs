@@ -559,7 +559,22 @@ namespace XmlDataProvider
     /// <summary>
     /// Возвращает копию объекта
     /// </summary>
-    public object Clone() { object result = MemberwiseClone(); return result; }
+    public object Clone()
+    {
+      QueryOptions result = (QueryOptions)MemberwiseClone();
+      result.name = CopyBuilder(name);
+      result.title = CopyBuilder(title);
+      result.filter = CopyBuilder(filter);
+      result.notes = CopyBuilder(notes);
+      result.description = CopyBuilder(description);
+      return result;
+    }
+    private static XmlBuilder CopyBuilder(XmlBuilder source)
+    {
+      XmlBuilder copy = new XmlBuilder();
+      copy.w(source.P());
+      return copy;
+    }
   }
 
 
