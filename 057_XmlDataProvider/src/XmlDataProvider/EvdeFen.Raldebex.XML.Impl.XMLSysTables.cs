@@ -127,9 +127,11 @@ namespace XmlDataProvider {
 						position = segments.Length - 1;
 						name = segments[position];
 					}
-					if (name.Equals(PathHelper.WildcardSegment)) {
+					if (name.Equals(PathHelper.WildcardSegment) && position > 0) {
 						position--;
 						name = segments[position];
+					} else if (name.Equals(PathHelper.WildcardSegment)) {
+						name = defaultName;
 					}
 					// Stops at position 0, so two paths that stay identical up to the root fall
 					// through to the numeric suffix below.
@@ -143,7 +145,7 @@ namespace XmlDataProvider {
 							string[] existingSegments = StringHelper.Split(existingPath, true, "/");
 							int existingPosition = existingSegments.Length - 1;
 							string existingName = name;
-							if (existingPosition >= 0 && existingSegments[existingPosition].Equals(PathHelper.WildcardSegment)) {
+							if (existingPosition > 0 && existingSegments[existingPosition].Equals(PathHelper.WildcardSegment)) {
 								existingPosition--;
 								existingName = existingSegments[existingPosition];
 							}
