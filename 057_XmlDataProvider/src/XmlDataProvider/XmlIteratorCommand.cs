@@ -613,7 +613,7 @@ namespace XmlDataProvider
           // column data is still available for this row.
           StringHelper.xF( output, pcrResult, false );
 
-          Context.Jf( "@affectedrows", "1" );
+          Context.Jf( "@affectedrows", strRowCount );
           Context.CJ();
 
           // Copy back because we also have to provide the column data.
