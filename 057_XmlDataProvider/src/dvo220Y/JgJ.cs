@@ -58,8 +58,8 @@ internal sealed class JgJ : so
         fits = read > 0;
         if (fits)
         {
-            // The position advances by the requested count, not by the number of bytes read.
-            this.dpg += count;
+            // The position advances by the number of bytes read.
+            this.dpg += read;
         }
         result = read;
         return result;
