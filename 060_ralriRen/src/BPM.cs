@@ -58,7 +58,7 @@ namespace ralriRen {
         base.p(element, text, content, isEnd);
       } catch (Exception exception)
       {
-        if (!BYn.kj(this.cjd))
+        if (BYn.kj(this.cjd))
         {
           this.cjd = BYn.SJ("The XML could not be parsed: {0}", new string[] { BYn.On(exception) });
         }
@@ -605,7 +605,7 @@ namespace ralriRen {
         this.R(this.h.ToString(), this.cjg, this.cjf.ToString());
         base.p(element, text, content, isEnd);
       } catch (Exception exception) {
-        if (!BYn.kj(this.cjd)) {
+        if (BYn.kj(this.cjd)) {
           this.cjd = BYn.SJ("The XML could not be parsed: {0}", new string[] { BYn.On(exception) });
         }
       }
@@ -716,7 +716,7 @@ namespace ralriRen {
             }
             catch (Exception exception)
             {
-                if (!BYn.kj(this.cjd))
+                if (BYn.kj(this.cjd))
                 {
                     this.cjd = BYn.SJ("The XML could not be parsed: {0}", new string[]
 					{
@@ -738,6 +738,7 @@ namespace ralriRen {
             else if (path.ToLower().Equals(BPZ.WQ) && !this.added)
         {
                 this.request.mu("success", "false");
+                this.request.YG();
         }
         }
         private bool added = false;
