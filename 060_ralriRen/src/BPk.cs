@@ -260,7 +260,7 @@ namespace ralriRen
 			}
 			string[] resolved = ResolveValue(name, type, escapedValue, escapedLogicalName);
 			string xml;
-			if (!BYn.kj(escapedValue))	{
+			if (BYn.kj(escapedValue))	{
 				xml = string.Format(KeyValuePairTemplate, resolved[0], NilValueTemplate);
 			} else {
 				xml = string.Format(KeyValuePairTemplate, resolved[0], string.Format(TypedValueTemplate, resolved[1], resolved[2], resolved[3]));
@@ -289,7 +289,7 @@ namespace ralriRen
 				}
 				if (!paramType.ToLower().Equals("rawxml"))
 				{
-					string[] resolved = ResolveValue(paramName, paramType, paramValue, logicalName);
+					string[] resolved = ResolveValue(paramName, paramType, BYn.kj(paramValue) ? paramValue : BYn.kt(paramValue), BYn.kj(logicalName) ? logicalName : BYn.kt(logicalName));
 					// The indent assignments run left to right inside the concatenation: +2, +2,
 					// +2, -2, -2. Together with the trim on the next line, indent ends where it
 					// began.
