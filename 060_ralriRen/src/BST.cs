@@ -1792,7 +1792,7 @@ namespace ralriRen {
               while ((index < list.q())) {
                 item = list.B(index);
                 builder.tD((indent + BYn.SJ("<value>{0}</value>\r\n", new String[] {
-                  item.c
+                  ((item.c == null) ? (item.c) : (item.c.Replace("&", "&amp;").Replace("\"", "&quot;").Replace("<", "&lt;").Replace(">", "&gt;")))
                 })));
                 index += 1;
               }
