@@ -691,11 +691,11 @@ namespace ralriRen {
                     // first passed through wH.i together with that value.
                     if (BYn.kj(w))
                     {
-                        BYn.d(i, string.Format(CredentialsTemplate, r, s), t);
+                        BYn.d(i, string.Format(CredentialsTemplate, System.Security.SecurityElement.Escape(r), System.Security.SecurityElement.Escape(s)), t);
                     }
                     else
                     {
-                        BYn.d(i, string.Format(CredentialsTemplate, r, wH.i(w, BYn.Oj(s))), t);
+                        BYn.d(i, string.Format(CredentialsTemplate, System.Security.SecurityElement.Escape(r), System.Security.SecurityElement.Escape(wH.i(w, BYn.Oj(s)))), t);
                     }
                 }
                 catch (Exception ex)
@@ -849,8 +849,8 @@ namespace ralriRen {
         }
 
         /// <summary>
-        /// {0} is the user name and {1} is the password, or its transformed form. Neither value is
-        /// XML-escaped.
+        /// {0} is the user name and {1} is the password, or its transformed form. Both values are
+        /// XML-escaped by the caller.
         /// </summary>
         private static string CredentialsTemplate = "<?xml version=\"1.0\"?>\n" + "<Data version=\"1\">\n" +
                                   "  <User username=\"{0}\" type=\"Logical\">\n" +
