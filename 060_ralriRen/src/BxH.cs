@@ -295,7 +295,7 @@ namespace ralriRen {
 					// store b keyed by logical name instead of being emitted directly.
 					if(validForRead.Equals("true"))
 					{
-						if(!BYn.kj(attributeOf))
+						if(BYn.kj(attributeOf))
 						{
 							j(entityLogicalName,readOnly,logicalName,schemaName,attributeType,description, displayName, numericPrecision,scale,maxLength,options.ToString(), targetsDescription, primaryIdAttribute);
 						}
