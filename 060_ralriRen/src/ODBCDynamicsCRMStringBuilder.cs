@@ -818,11 +818,16 @@ namespace ralriRen
 			}
 			set
 			{
-				bool isSupported = this.TryGetValue(keyword, out value);
-				if (!isSupported)
+				foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(GetType()))
 				{
-					throw this.GetKeywordNotSupportedException(keyword);
+					if (pd.ComponentType == typeof(ODBCDynamicsCRMStringBuilder) && !pd.IsReadOnly
+						&& this.comparer.Compare(pd.DisplayName, keyword) == 0)
+					{
+						pd.SetValue(this, pd.PropertyType == typeof(bool) ? (object)Convert.ToBoolean(value) : Convert.ToString(value));
+						return;
+					}
 				}
+				throw this.GetKeywordNotSupportedException(keyword);
 			}
 		}
 
