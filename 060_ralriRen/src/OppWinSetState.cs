@@ -268,7 +268,7 @@ namespace ralriRen
 
 			for (int i = 0; i < values.Length; i++)
 			{
-				if (("setstate" + entityName + "request").Equals(values[i].ToLower()))
+				if (("setstate" + entityName.ToLower() + "request").Equals(values[i].ToLower()))
 				{
 					setStateString = values[i];
 					// Skips the 8-character "SetState" prefix and takes as many characters as the
