@@ -194,7 +194,6 @@ namespace ralriRen
                 {
                     int len = octets[0];
                     asnData = new fTr(BoE.d(octets, 1, octets.Length - 1));
-                    asnData.P();
                     octets = asnData.Qk();
                 }
 
