@@ -107,9 +107,9 @@ namespace ralriRen
                 mess = "Cannot change Firewall Password while connected.";
                 throw new Boo(211, mess);
             }
-            // A null password is stored as it is, unlike the other string setters.
-            // UpdateAuthorization would then fail when it reads the length.
-            password = fPasswd;
+            // A null password is stored as "", like the other string setters.
+            // UpdateAuthorization can then read the length safely.
+            password = fPasswd != null ? fPasswd : "";
             UpdateAuthorization(); // authentication determined through the passwd/user
         }
 
