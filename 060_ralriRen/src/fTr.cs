@@ -157,6 +157,17 @@ namespace ralriRen
 						result = dcd + h - 1 < H.Length;
 					else
 						result = dcd + h - 1 < dcf;
+					if (dck != null)
+					{
+						try
+						{
+							dck.bl(posStart - dcd);
+						}
+						catch (Exception ex)
+						{
+							throw new Boo(ex);
+						}
+					}
 				}
 				else
 				{
