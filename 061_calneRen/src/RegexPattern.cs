@@ -10,8 +10,8 @@ namespace calneRen {
 			if (!unset) {
 				options |= System.Text.RegularExpressions.RegexOptions.Singleline;
 			}
-			else {
-				// Multiline applies only when bit 1 is clear, so flags 3 gives Singleline alone.
+			{
+				// Multiline applies whenever bit 2 is set, so flags 3 gives Singleline and Multiline.
 				unset= !((flags & 2) == 2);
 				if (!unset) {
 					options |= System.Text.RegularExpressions.RegexOptions.Multiline;
