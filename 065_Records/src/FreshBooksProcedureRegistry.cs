@@ -166,6 +166,7 @@ namespace Records
         private bool hasLimit = false;
         private KeyValueMap<string, string> columnMap = new KeyValueMap<string, string>();
         private bool groupByDate = false;
+        private int rowCount = 0;
         public string GetCommandText()
         {
             string text = "";
@@ -282,6 +283,10 @@ namespace Records
                 {
                     record.RR(columnMap.r(name).ToString(), record.Im(name));
                 }
+            }
+            if (hasLimit && ++rowCount > limit)
+            {
+                return;
             }
             request.OQ();
         }
@@ -678,7 +683,7 @@ namespace Records
                     builder.QQ("<" + elementName + ">");
                     for (int i = 0; i < fields.Length; i++)
                     {
-                        builder.QQ("<" + fields[i] + ">" + record.Im(tableName + suffix + "_" + fields[i]) + "</" + fields[i] + ">");
+                        builder.QQ("<" + fields[i] + ">" + SecurityElement.Escape(record.Im(tableName + suffix + "_" + fields[i])) + "</" + fields[i] + ">");
                     }
                     builder.QQ("</" + elementName + ">");
                 }
