@@ -5,8 +5,8 @@ using System.Web;
 
 namespace rgo150m {
     /// <summary>
-    /// Table listing the comments on one activity: one row per comment, with actor fields flattened
-    /// and the inReplyTo array written as repeating columns.
+    /// Table listing the comments on one activity: one row per comment, with actor and object
+    /// fields flattened and the inReplyTo array written as repeating columns.
     /// </summary>
     class DTH:DTq,az {
         public void tn(Tpp item) {
@@ -63,12 +63,12 @@ namespace rgo150m {
                 string n=Q.u(j);
                 string v=Q.R(j);
                 //...OBJECT
-                if(n.Equals("actor")) {
+                if(n.Equals("actor")||n.Equals("object")) {
                     Q.N("./"+n);
                     for(int k=0;k<Q.I();k++) {
                         string _n=Q.u(k);
                         string _v=Q.R(k);
-                        // Only actor.image is entered a second level, giving columns such as
+                        // Only an image member is entered a second level, giving columns such as
                         // actorimageurl.
                         if(_n.Equals("image")) {
                             Q.N("./"+_n);
