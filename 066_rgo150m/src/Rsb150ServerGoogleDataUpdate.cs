@@ -84,14 +84,14 @@ namespace rgo150m
                         if (!lBoolean) {
                             lBoolean = Utilities.isNullOrEmpty(iApiParams.getStringParam("title"));
                             if (!lBoolean) {
-                                lString = lString.Replace(lXPath.getNode(i) + "</title>", iApiParams.getStringParam("title") + "</title>");
+                                lString = lString.Replace(lXPath.getNode(i) + "</title>", System.Security.SecurityElement.Escape(iApiParams.getStringParam("title")) + "</title>");
                             }
                         } else {
                             lBoolean = !lXPath.getName(i).ToLower().Equals("subtitle");
                             if (!lBoolean) {
                                 lBoolean = Utilities.isNullOrEmpty(iApiParams.getStringParam("subtitle"));
                                 if (!lBoolean) {
-                                    lString = lString.Replace(lXPath.getNode(i) + "</subtitle>", iApiParams.getStringParam("subtitle") + "</subtitle>");
+                                    lString = lString.Replace(lXPath.getNode(i) + "</subtitle>", System.Security.SecurityElement.Escape(iApiParams.getStringParam("subtitle")) + "</subtitle>");
                                 }
                             }
                         }
