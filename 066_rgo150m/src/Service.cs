@@ -110,10 +110,12 @@ namespace rgo150m {
                 j(input);
               } else {
                 // Otherwise any of Description, Location, Summary or Timezone updates the calendar
-                // itself. If neither set has a value, operation keeps whatever it held before.
+                // itself. If neither set has a value, the request fails.
                 if (!(TIw.Ou(context.qC("Description")) && TIw.Ou(context.qC("Location")) && TIw.Ou(context.qC("Summary")) && TIw.Ou(context.qC("Timezone")))) {
                   operationName = "googlecalUpdate";
                   operation = operation = new DKK();
+                } else {
+                  throw DTg.k("CalendarsException", "You can update only either one of the following combinations, used to perform different operations: (a) ColorId, Hidden, Selected SummaryOverride, and Reminders or (b) Description, Location, Summary, and Timezone. ", new object[0]);
                 }
               }
             } else {
@@ -552,7 +554,11 @@ namespace rgo150m {
                 if ((types[column].Equals(""))) {
                   // For custom columns, the type at the same position in the matching
                   // Custom...Types column is paired with each value.
-                  string[] customTypes = input.Yf(("Custom" + (attributes[column] + "Types"))).Split(';');
+                  string customTypesValue = input.Yf(("Custom" + (attributes[column] + "Types")));
+                  string[] customTypes = (customTypesValue == null) ? new string[0] : customTypesValue.Split(';');
+                  if ((customTypes.Length < values.Length)) {
+                    throw DTg.k("ContactsException", "You must specify the same number of values for both {0} and {1}.", new object[] {("Custom" + (attributes[column] + "Types")),columns[column]});
+                  }
                   input.wB((attributes[column] + "type"), customTypes[index].Trim(), input.Yh((attributes[column] + "type")));
                   input.wB(attributes[column], values[index].Trim(), input.Yh(attributes[column]));
                 } else {
