@@ -743,6 +743,11 @@ namespace rgo150m
                         operation = new DKw();
                     }
                 }
+                else
+                {
+                    throw DTg.k("GDriveException", "Only the Trashed value of a resource can be updated.",
+                        new object[0]);
+                }
 
             }
             else if (action.Equals("Delete"))
