@@ -354,8 +354,8 @@ namespace cao220y{
 			if (insertType == DpE.Table)
 			{
 				TableTypeCache vT = null;
-				// A table without a type is filed under TABLE. The type must be one of the types
-				// registered in the constructor, because vT stays null otherwise.
+				// A table without a type is filed under TABLE. A type not registered in the
+				// constructor is rejected.
 				string keyIndex = ((DWQ)inputObj).L();
 				if (keyIndex == null){
 					keyIndex = "TABLE";
@@ -365,6 +365,9 @@ namespace cao220y{
 				}
 				if (indexingTables.ContainsKey(keyIndex)){
 					vT = (TableTypeCache)indexingTables.Get(keyIndex);
+				}
+				else{
+					throw new ArgumentException("The table type '" + keyIndex + "' is not supported!");
 				}
 
 				vT.Add(dbName, inputObj);
