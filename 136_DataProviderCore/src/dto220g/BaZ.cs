@@ -190,7 +190,11 @@ namespace dto220g
 				{
 					type = ((Bvq)(this.tableTypes.get(typeName)));
 				}
-				// A type name not among this schema's table types leaves type null, so set throws.
+				else
+				{
+					// A type name not among this schema's table types is rejected.
+					throw new ArgumentException("The table type '" + typeName + "' is not supported!");
+				}
 				type.set(name, value);
 			}
 			else if (objectType == BaO.Procedure)
