@@ -193,8 +193,11 @@ namespace dds220b
                 {
                     list = (CBL)tableTypes.D(type);
                 }
-                // list stays null when the type is not among the provider's types, and this call
-                // then throws.
+                else
+                {
+                    // A type that is not among the provider's types is rejected.
+                    throw new ArgumentException("The table type '" + type + "' is not supported!");
+                }
                 list.S(name, item);
             }
             else if (kind == CBi.n)
