@@ -586,8 +586,7 @@ namespace ks230A
 
         /// <summary>
         /// Splits an AND chain into column-equals-column comparisons that both name a table, and
-        /// everything else. Any OR empties the join list gathered so far, but the collected other
-        /// conditions are kept.
+        /// everything else. An OR goes whole to the other conditions.
         /// </summary>
         public static void i(Pot condition, PoN<PQi> joinConditions, PoN<PQl> otherConditions)
         {
@@ -597,7 +596,7 @@ namespace ks230A
                     i(binary.v(), joinConditions, otherConditions);
                     i(binary.q(), joinConditions, otherConditions);
                 } else {
-                    joinConditions.Clear();
+                    otherConditions.Add(binary);
                 }
             } else if (condition is PQi) {
                 PQi comparison = (PQi)condition;
