@@ -16,9 +16,8 @@ namespace dto200R {
         public TResult cx(mUI<TArgs> src, TArgs compilerArgs) {
             TResult result;
 
-            // Qp() is called before src is checked for null, so a null src throws here and the
-            // default branch is never reached.
-            if (src.Qp() == null) {
+            // A null src skips both calls and gets the default result.
+            if (src != null && src.Qp() == null) {
                 result = TransformBooleanNode((mBw<TArgs>)src, compilerArgs);
             }
             else if (src != null) {
