@@ -53,10 +53,9 @@ namespace QueryEngine
 		public TResult Map2222(IHandlerSet<TContext> handlers, TContext context)
 		{
 			TResult result;
-			// A handler with no successor is treated as a select builder and cast to it. This
-			// dereferences handlers before the null branch below, so null input throws rather than
-			// returning default.
-			if (handlers.GetNext() == null)
+			// A handler with no successor is treated as a select builder and cast to it. Null
+			// input returns default.
+			if (handlers != null && handlers.GetNext() == null)
 			{
 				result = TryExpr((SelectBuilderBase<TContext>)handlers, context);
 			}
