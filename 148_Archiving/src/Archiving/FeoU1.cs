@@ -814,7 +814,7 @@ namespace Archiving
       {
          TResult RetVal;
          // A node without a CF() value is treated as a source plan node and cast to PlanNode.
-         if (Node.CF() == null)
+         if (Node != null && Node.CF() == null)
          {
             RetVal = InvokeSource((PlanNode<TArgs>)Node, Args);
          }
