@@ -50,9 +50,9 @@ namespace eg220n
             if ((object)expression is EoX)
             {
                 var info = M((EoX)expression, context);
-                // A function the catalog does not mark as supported is never taken whole; only its
-                // arguments can be collected.
-                if (!info.Tk())
+                // A function the catalog does not know or does not mark as supported is never
+                // taken whole; only its arguments can be collected.
+                if (info == null || !info.Tk())
                 {
                     isColumn = false;
                 }
