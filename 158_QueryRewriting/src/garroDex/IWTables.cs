@@ -718,8 +718,8 @@ namespace garroDex
         /// <summary>
         /// Collects into parts the largest subexpressions that can be handed on as-is. An
         /// expression is unusable when it contains one of items, which is only tested when check is
-        /// true, or when it is a function whose info rejects it via EG(). Unusable expressions are
-        /// split and their children examined.
+        /// true, or when it is a function whose info is missing or rejects it via EG(). Unusable
+        /// expressions are split and their children examined.
         /// </summary>
         protected static void c(gXv expression, gYD<object> items, gXD<gXi> parts, DTO analysis, bool check)
         {
@@ -743,7 +743,7 @@ namespace garroDex
             if (expression is gTn)
             {
                 SX info = T((gTn)expression, analysis);
-                if (!info.EG())
+                if (info == null || !info.EG())
                 {
                     usable = false;
                 }
