@@ -92,7 +92,7 @@ namespace DataProvider
 				if (expression is FunctionCall)
 				{
 					IDataNode seiAgg = ResolveNode((FunctionCall)expression, cur);
-					if (!seiAgg.IsAggregate())
+					if (seiAgg == null || !seiAgg.IsAggregate())
 					{
 						flag = false;
 					}
