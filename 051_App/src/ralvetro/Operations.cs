@@ -140,7 +140,7 @@ namespace ralvetro {
 				drive.ul("ocrLanguage",input.md("OCRLanguage"));
 			}
 			if(!UnV.QF(input.md("SupportsAllDrives"))) {
-				drive.ul("SupportsAllDrives",UnV.QH(input.md("SupportsAllDrives")).ToLower());
+				drive.ul("supportsAllDrives",UnV.QH(input.md("SupportsAllDrives")).ToLower());
 			}
 			try {
 				LogRequest("CopyFile");
