@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace ralvetro {
@@ -155,6 +156,7 @@ namespace ralvetro {
             if(!flag) { ycu().M(mam.i, "SQLExecute", ""); }
 
             base.K();
+            cancelled = false;
             int status = this.R(RunStatement());
             return status;
         }
@@ -2040,10 +2042,10 @@ namespace ralvetro {
                 return this.R(maU.Ua);
             }
 
-            // Only SQL_REFRESH (2) does any work. Updates and deletes (1, 3) give an error, and
+            // Only SQL_REFRESH (1) does any work. Updates and deletes (2, 3) give an error, and
             // other options are reported as not supported.
             switch((short)fOption) {
-                case 2:
+                case 1:
                     return this.R(PositionCursor(irow, fOption));
 
                 case 0:
@@ -2053,7 +2055,7 @@ namespace ralvetro {
                     }
                     return this.R(maU.X);
 
-                case 1:
+                case 2:
                 case 3:
                     return this.R(maU.X);
             }
@@ -2353,10 +2355,16 @@ namespace ralvetro {
                 return this.R(maU.UU);
             }
 
-            flag = (status = connection.q(infoType, info, 0, IntPtr.Zero, 0)) <= 0;
-            if(!flag) { return status; }
+            info = Marshal.AllocHGlobal(4);
+            try {
+                Marshal.WriteInt32(info, 0);
+                flag = (status = connection.q(infoType, info, 0, IntPtr.Zero, 0)) >= 0;
+                if(!flag) { return status; }
 
-            supported = (ushort)info.ToInt32();
+                supported = (ushort)Marshal.ReadInt32(info);
+            } finally {
+                Marshal.FreeHGlobal(info);
+            }
             // Concurrency values 1 to 4 must have bits 1, 2, 4 and 8 set in the reported
             // attributes. Any other value is invalid.
             if(fConcurrency == 1) {
@@ -2381,28 +2389,28 @@ namespace ralvetro {
 
             // Set the cursor type.
             if(keysetSize == 0) {
-                flag = (status = this.e(6, new IntPtr(0), 0, cp)) <= 0;
+                flag = (status = this.e(6, new IntPtr(0), 0, cp)) >= 0;
                 if(!flag) { return status; }
             } else if(keysetSize == -3) {
-                flag = (status = this.e(6, new IntPtr(-3), 0, cp)) <= 0;
+                flag = (status = this.e(6, new IntPtr(-3), 0, cp)) >= 0;
                 if(!flag) { return status; }
             } else if(keysetSize == -1) {
-                flag = (status = this.e(6, new IntPtr(1), 0, cp)) <= 0;
+                flag = (status = this.e(6, new IntPtr(1), 0, cp)) >= 0;
                 if(!flag) { return status; }
             } else if(keysetSize == -2) {
-                flag = (status = this.e(6, new IntPtr(2), 0, cp)) <= 0;
+                flag = (status = this.e(6, new IntPtr(2), 0, cp)) >= 0;
                 if(!flag) { return status; }
             } else if(crowKeyset > (long)crowRowset) {
-                flag = (status = this.e(6, new IntPtr(1), 0, cp)) <= 0;
+                flag = (status = this.e(6, new IntPtr(1), 0, cp)) >= 0;
                 if(!flag) { return status; }
             }
 
             // SQL_ATTR_CONCURRENCY, SQL_ATTR_KEYSET_SIZE and SQL_ROWSET_SIZE.
-            flag = (status = this.e(7, new IntPtr((int)fConcurrency), 0, cp)) <= 0;
+            flag = (status = this.e(7, new IntPtr((int)fConcurrency), 0, cp)) >= 0;
             if(!flag) { return status; }
-            flag = (status = this.e(8, new IntPtr(keysetSize), 0, cp)) <= 0;
+            flag = (status = this.e(8, new IntPtr(keysetSize), 0, cp)) >= 0;
             if(!flag) { return status; }
-            flag = (status = this.e(9, new IntPtr((int)crowRowset), 0, cp)) <= 0;
+            flag = (status = this.e(9, new IntPtr((int)crowRowset), 0, cp)) >= 0;
             if(!flag) { return status; }
 
             return 0;
@@ -2489,7 +2497,7 @@ namespace ralvetro {
                                 isNullable = Convert.ToBoolean(columns.NH(ordinals.R("IsNullable", (string)null)));
                             }
                             catch { }
-                            nullableAllowed |= isNullable;
+                            nullableAllowed |= !isNullable;
                         } else {
                             nullableAllowed = true;
                         }
@@ -4059,6 +4067,8 @@ namespace ralvetro {
                                             mah.Wj(length, (byte*)descriptor.p().ToPointer() + bindOffset, row * (bindType > 0 ? bindType : IntPtr.Size));
                                         } catch {
                                             columnError = maU.w.EN("The memory of strLen_or_Ind can't be written");
+                                            this.C(columnError);
+                                            fatalError = columnError;
                                             break;
                                         }
                                     }
