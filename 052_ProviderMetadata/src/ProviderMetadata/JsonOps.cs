@@ -443,7 +443,7 @@ namespace ProviderMetadata {
   }
   public void ExecuteJson( ActionContext action, object schemaObject, HttpRequest props, ISchemaHandler handler)
   {
-   ExecuteJsonRows( action,null,schemaObject,props,null);
+   ExecuteJsonRows( action,null,schemaObject,props,handler);
   }
   public void ExecuteJsonRows( ActionContext action, IndexedList<string> extraColumns, object schemaObject, HttpRequest props, ISchemaHandler handler)
   {
