@@ -332,6 +332,7 @@ public virtual void BeginPaths(ItemList<string> ignoreList)
 				if (characters.Equals("{"))
 				{
 					IsObjectStart = true;
+					PendingValue = true;
 				}
 				else if (characters.Equals("["))
 				{
