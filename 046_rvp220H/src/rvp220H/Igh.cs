@@ -12,7 +12,7 @@ internal partial class Igh : StW {
         // Each matching entry in f appends its list again, so a kind named twice appears twice in
         // the result; an empty f yields an empty array.
         while (i < f.Length) {
-            if (ShP.yW(f[i], "views")) {
+            if (ShP.yW(f[i], "view")) {
                 g = this.Combine(g, u);
             } else if (ShP.yW(f[i], "table")) {
                 g = this.Combine(g, j);
