@@ -16,7 +16,7 @@ namespace rvp220Y
             // unmatched entries add nothing, and an empty array yields an empty result.
             for (var i = 0; i < additionalParams.Length; i++)
             {
-                if (FtU.Pg(additionalParams[i], "views"))
+                if (FtU.Pg(additionalParams[i], "view"))
                 {
                     arrList = appendArrList(arrList, arrListViews);
                 }
