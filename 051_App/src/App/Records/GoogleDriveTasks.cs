@@ -309,11 +309,16 @@ namespace App.Records
             if (!skip)
             {
                 mimeType = Connection.GetResourceMimeType(index);
+                nextPageToken = null;
                 do
                 {
                     Connection.ResetQuery();
                     Connection.AddQueryParam("q", "mimeType='" + mimeType + "'");
                     ApplyListFilters();
+                    if (!StringUtil.IsEmpty(nextPageToken))
+                    {
+                        Connection.AddQueryParam("pageToken", nextPageToken);
+                    }
                     try
                     {
                         LogRequest("ListChildrenResources");
@@ -323,14 +328,14 @@ namespace App.Records
                     {
                         LogResponse();
                     }
+                    for (int i = 0; i < Connection.ChildCount(); i++)
+                    {
+                        childIds.Append(childIds.Length() > 0 ? ";" + Connection.GetChildId(i) : Connection.GetChildId(i));
+                        childLinks.Append(childLinks.Length() > 0 ? ";" + Connection.GetChildLink(i) : Connection.GetChildLink(i));
+                    }
                     nextPageToken = Connection.ChildrenNextPageToken();
                 }
                 while (!StringUtil.IsEmpty(nextPageToken));
-                for (int i = 0; i < Connection.ChildCount(); i++)
-                {
-                    childIds.Append(i > 0 ? ";" + Connection.GetChildId(i) : Connection.GetChildId(i));
-                    childLinks.Append(i > 0 ? ";" + Connection.GetChildLink(i) : Connection.GetChildLink(i));
-                }
             }
             Context.SetOutput("ChildIds", StringUtil.IsEmpty(childIds.ToString()) ? null : childIds.ToString());
             Context.SetOutput("ChildLinks", StringUtil.IsEmpty(childLinks.ToString()) ? null : childLinks.ToString());
