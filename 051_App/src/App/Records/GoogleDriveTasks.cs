@@ -645,7 +645,7 @@ namespace App.Records
             skip = StringUtil.IsEmpty(context.GetInput("SupportsAllDrives"));
             if (!skip)
             {
-                Connection.AddQueryParam("SupportsAllDrives", StringUtil.ToBoolString(context.GetInput("SupportsAllDrives")).ToLower());
+                Connection.AddQueryParam("supportsAllDrives", StringUtil.ToBoolString(context.GetInput("SupportsAllDrives")).ToLower());
             }
             try
             {
