@@ -316,7 +316,7 @@ namespace GoogleDrive.Metadata
       // ChildLinks are then stored as null.
       if ((isFolder && !ConnectionStringUtil.cG (u.GJ ("skipChildren"), false)))
       {
-        String pageToken;
+        String pageToken = null;
         HttpRequestClient parentRequest = this.Request;
         try
         {
@@ -331,6 +331,10 @@ namespace GoogleDrive.Metadata
           this.Request.Io ("q", ("mimeType=\'" 
                               + (mimeType + "\'")));
           SetDriveScope();
+          if (!ConnectionStringUtil.BU (pageToken))
+          {
+            this.Request.Io ("pageToken", pageToken);
+          }
           try
           {
             this.LogRequest ("ListChildrenResources");
