@@ -680,7 +680,7 @@ namespace ProviderMetadata
         /// Groups each table under catalog and schema nodes according to which of the two names are
         /// present: both names give catalog, then schema, then table; a catalog alone puts the
         /// table directly under the catalog; no catalog puts the table at the root. A table with a
-        /// schema but no catalog falls into this last case, and its schema is dropped.
+        /// schema but no catalog falls into this last case, and its schema is kept on the node.
         /// </summary>
         private void FillTablesTree(object tables, EventArgs e)
         {
@@ -742,7 +742,7 @@ namespace ProviderMetadata
                             treeNode6.SelectedImageIndex = viewImageIndex;
                         }
 
-                        treeNode6.Tag = new TableInfo2(null, null, item.O(), item.i());
+                        treeNode6.Tag = new TableInfo2(null, item.A(), item.O(), item.i());
                     }
                 }
             }
