@@ -891,7 +891,7 @@ namespace QueryEngine
 							uxTableNode.SelectedImageIndex = viewImageIndex;
 						}
 
-						uxTableNode.Tag = new GridEntry(null, null, uxTable.GetCategory(), uxTable.GetTooltip());
+						uxTableNode.Tag = new GridEntry(null, uxTable.GetTitle(), uxTable.GetCategory(), uxTable.GetTooltip());
 					}
 				}
 			}
