@@ -654,7 +654,7 @@ namespace rxo220u
                             node.SelectedImageIndex = ViewImageIndex;
                         }
 
-                        node.Tag = new nB(null, null, table.Y(), table.h());
+                        node.Tag = new nB(null, table.j(), table.Y(), table.h());
                     }
                 }
             }
