@@ -280,6 +280,11 @@ namespace QueryEngine
                     }
                 }
 
+                catch (Exception ex)
+                {
+                    failed = !(ex is ThreadAbortException);
+                }
+
                 finally
                 {
                     try
@@ -641,7 +646,7 @@ namespace QueryEngine
                         tableNode.ImageIndex = (string.Equals(entry.Caption(), "TABLE")) ? tableNode.ImageIndex = tableImageIndex : tableNode.ImageIndex = viewImageIndex;
                         tableNode.SelectedImageIndex = (string.Equals(entry.Caption(), "TABLE")) ? tableNode.SelectedImageIndex = tableImageIndex : tableNode.SelectedImageIndex = viewImageIndex;
                     
-                        tableNode.Tag = new EntryRecord(null, null, entry.Title(), entry.Caption());
+                        tableNode.Tag = new EntryRecord(null, entry.Path(), entry.Title(), entry.Caption());
                     }
                 }
             }
@@ -850,6 +855,11 @@ namespace QueryEngine
                     {
                         view.Items(args.Selected());
                     }
+                }
+
+                catch (Exception ex)
+                {
+                    failed = !(ex is ThreadAbortException);
                 }
 
                 finally
