@@ -489,6 +489,9 @@ namespace NetSuiteConnector {
                     }
                     tableItem.SetColumns(tTableDefinitionRequest.GetResults());
                 }
+                catch (Exception ex) {
+                    busy = !(ex is ThreadAbortException);
+                }
                 finally {
                     try {
                         Invoke(new SetVisibleHandler(SetControlVisible), lbLoadingColumns, false);
@@ -810,6 +813,9 @@ namespace NetSuiteConnector {
                     }
                     udvNode.SetColumns(udvdRequest.GetResults());
                 }
+                catch (Exception ex) {
+                    busy = !(ex is ThreadAbortException);
+                }
                 finally {
                     try {
                         Invoke(new SetVisibleHandler(SetControlVisible), lbLoadingView, false);
@@ -1015,7 +1021,7 @@ namespace NetSuiteConnector {
                 foreach (TableItem tableDefinition in (IList<TableItem>)sender) {
                     // The loader's items take one of three shapes: catalog and schema, catalog
                     // only, or neither. An item with a schema but no catalog falls into the last
-                    // branch and is placed at the root, without its schema.
+                    // branch and is placed at the root; its schema is kept on the node's Tag.
                     if (tableDefinition.GetCatalog() != null && tableDefinition.GetSchema() != null) {
                         TreeNode cn = FindOrAddNode(null, tableDefinition.GetCatalog());
                         TreeNode sn = FindOrAddNode(cn, tableDefinition.GetSchema());
@@ -1058,7 +1064,7 @@ namespace NetSuiteConnector {
                             node.ImageIndex = viewImageIndex;
                             node.SelectedImageIndex = viewImageIndex;
                         }
-                        node.Tag = new TableItem(null, null, tableDefinition.GetTableName(), tableDefinition.GetTableType());
+                        node.Tag = new TableItem(null, tableDefinition.GetSchema(), tableDefinition.GetTableName(), tableDefinition.GetTableType());
                     }
                 }
             }
