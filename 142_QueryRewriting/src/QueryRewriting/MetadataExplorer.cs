@@ -529,6 +529,10 @@ namespace QueryRewriting
 						m.m(columnsArgs.i());
 					}
 				}
+				catch (Exception ex)
+				{
+					showError = !(ex is ThreadAbortException);
+				}
 				finally
 				{
 					try
@@ -891,7 +895,7 @@ namespace QueryRewriting
 								node.ImageIndex = VIEW;
 								node.SelectedImageIndex = VIEW;
 							}
-							node.Tag = new SchemaItem(null, null, td.i(), td.K());
+							node.Tag = new SchemaItem(null, td.m(), td.i(), td.K());
 						}
 					}
 				}
@@ -1050,6 +1054,10 @@ namespace QueryRewriting
 					{
 						viewDef.K(columnArgs.i());
 					}
+				}
+				catch (Exception ex)
+				{
+					showError = !(ex is ThreadAbortException);
 				}
 				finally
 				{
