@@ -485,6 +485,10 @@ namespace ConnectionProperties
                     // the cached path in tableViewSelected.
                     derivedMetadata.K(iMChangeProperty.K());
                 }
+                catch (Exception ex)
+                {
+                    refreshFailed = !(ex is ThreadAbortException);
+                }
                 finally
                 {
                     // The loading label is hidden whether the handler succeeded, failed or threw.
@@ -866,7 +870,7 @@ namespace ConnectionProperties
                             tableNode.ImageIndex = (int)MetadataImage.View;
                             tableNode.SelectedImageIndex = (int)MetadataImage.View;
                         }
-                        tableNode.Tag = new TableNode(null, null, metadataMembers.y(), metadataMembers.F());
+                        tableNode.Tag = new TableNode(null, metadataMembers.R(), metadataMembers.y(), metadataMembers.F());
                     }
                 }
             }
@@ -1025,6 +1029,10 @@ namespace ConnectionProperties
 
                     // Caching the columns on the ViewInfo lets later selections skip the handler.
                     udv.U(iMChangeProperty.K());
+                }
+                catch (Exception ex)
+                {
+                    refreshFailed = !(ex is ThreadAbortException);
                 }
                 finally
                 {
