@@ -528,6 +528,10 @@ namespace DataProvider
                         table.U(request.p());
                     }
                 }
+                catch(Exception ex)
+                {
+                    failed=!(ex is ThreadAbortException);
+                }
                 finally
                 {
                     try
@@ -885,7 +889,7 @@ namespace DataProvider
                                 tableNode.ImageIndex=this.viewImageIndex;
                                 tableNode.SelectedImageIndex=this.viewImageIndex;
                             }
-                            tableNode.Tag=new CatalogRow(null,null,table.x(),table.p());
+                            tableNode.Tag=new CatalogRow(null,table.q(),table.x(),table.p());
                         }
                     }
                 }
@@ -1047,6 +1051,10 @@ namespace DataProvider
                     {
                         view.q(request.p());
                     }
+                }
+                catch(Exception ex)
+                {
+                    failed=!(ex is ThreadAbortException);
                 }
                 finally
                 {
