@@ -466,6 +466,8 @@ namespace Compression {
           } else {
             failed = true;
           }
+        } catch (Exception ex) {
+          failed = !(ex is ThreadAbortException);
         } finally {
           //hide loading indicator
           try {
@@ -730,7 +732,7 @@ namespace Compression {
                 node.SelectedImageIndex = imgView;
               }
 
-              node.Tag = new TableTag(null, null, table.k(), table.i());
+              node.Tag = new TableTag(null, table.P(), table.k(), table.i());
             }
           }
         }
@@ -848,6 +850,8 @@ namespace Compression {
           } else {
             failed = true;
           }
+        } catch (Exception ex) {
+          failed = !(ex is ThreadAbortException);
         } finally {
           //hide loading indicator
           try {
