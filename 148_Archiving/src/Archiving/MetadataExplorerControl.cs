@@ -648,6 +648,8 @@ namespace Archiving
 					} else {
 						table.e(request.t());
 					}
+				}catch (Exception ex) {
+					failed = !(ex is System.Threading.ThreadAbortException);
 				}finally {
 					SetVisible(columnsLoadingLabel, false);
 					test = !failed;
@@ -1039,7 +1041,7 @@ namespace Archiving
 								tableNode.SelectedImageIndex = viewImage;
 							}
 
-							tableNode.Tag = new TableInfo2(null, null, table.H(), table.X(), table.U());
+							tableNode.Tag = new TableInfo2(null, table.n(), table.H(), table.X(), table.U());
 						}
 					}
 				}
@@ -1183,6 +1185,8 @@ namespace Archiving
 					} else {
 						view.U(request.t());
 					}
+				}catch (Exception ex) {
+					failed = !(ex is System.Threading.ThreadAbortException);
 				}finally {
 					SetVisible(viewColumnsLoadingLabel, false);
 					test = !failed;
