@@ -597,6 +597,10 @@ namespace QueryRewriting
                     else
                         table.SetColumns(args.GetResults());
                 }
+                catch (Exception ex)
+                {
+                    retError = !(ex is ThreadAbortException);
+                }
                 finally
                 {
                     ShowHideMethod(lbLoadingColumns, false);
@@ -981,7 +985,8 @@ namespace QueryRewriting
         /// <summary>
         /// Each entry lands in one of three shapes: catalog and schema, catalog only, or at the
         /// root. An entry with a schema but no catalog falls into the root branch, and its schema
-        /// is dropped. Table nodes are never deduplicated, so a repeated entry appears twice.
+        /// is kept on the node's tag. Table nodes are never deduplicated, so a repeated entry
+        /// appears twice.
         /// </summary>
         private void FillCatalogTree(object sender, EventArgs e)
         {
@@ -1060,7 +1065,7 @@ namespace QueryRewriting
                         }
                         tableNode.Tag = new TableNode(
                             null,
-                            null,
+                            columnInfo.GetSchema(),
                             columnInfo.GetName(),
                             columnInfo.GetTableType(),
                             columnInfo.GetDescription()
@@ -1205,6 +1210,10 @@ namespace QueryRewriting
                         retError = true;
                     else
                         view.SetColumns(args.GetResults());
+                }
+                catch (Exception ex)
+                {
+                    retError = !(ex is ThreadAbortException);
                 }
                 finally
                 {
