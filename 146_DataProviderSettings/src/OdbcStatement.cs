@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace DataProviderSettings
@@ -85,6 +86,7 @@ namespace DataProviderSettings
 		{
 			this.WriteLog(OdbcHandle.LogApiCall, "SQLExecute", "", new object[0]);
 			base.ClearDiagnostics();
+			this.canceled = false;
 			return this.RecordReturnCode(this.RunStatement());
 		}
 
@@ -2347,8 +2349,8 @@ namespace DataProviderSettings
 		}
 
 		/// <summary>
-		/// SQLSetPos: only positioning (option 2, SQL_UPDATE) is carried out, and only on a
-		/// forward-only cursor. Positioning, refresh and delete options report "not implemented".
+		/// SQLSetPos: only refresh (option 1, SQL_REFRESH) is carried out, and only on a
+		/// forward-only cursor. Positioning, update and delete options report "not implemented".
 		/// </summary>
 		public int SetPos(ulong irow, ushort fOption, ushort fLock)
 		{
@@ -2369,10 +2371,10 @@ namespace DataProviderSettings
 			}
 			switch ((short)fOption)
 			{
-			case 2:
+			case 1:
 				return this.RecordReturnCode(this.PositionRow(irow, fOption));
 			case 0:
-			case 1:
+			case 2:
 			case 3:
 				return this.RecordReturnCode(OdbcErrors.FeatureNotImplemented);
 			}
@@ -2694,13 +2696,22 @@ namespace DataProviderSettings
 				item = 151;
 			}
 			int num;
-			if ((num = this.connection.GetInfo(item, intPtr, 0, IntPtr.Zero, 0)) > 0)
+			ushort intValue;
+			// The capability mask is read from a 4-byte buffer that GetInfo fills.
+			intPtr = Marshal.AllocHGlobal(4);
+			try
 			{
-				return num;
+				Marshal.WriteInt32(intPtr, 0);
+				if ((num = this.connection.GetInfo(item, intPtr, 0, IntPtr.Zero, 0)) < 0)
+				{
+					return num;
+				}
+				intValue = (ushort)Marshal.ReadInt32(intPtr);
 			}
-			// The capability mask is read from intPtr, which holds whatever GetInfo was given as a
-			// pointer; no buffer is passed.
-			ushort intValue = (ushort)intPtr.ToInt32();
+			finally
+			{
+				Marshal.FreeHGlobal(intPtr);
+			}
 			// Concurrency values 1 to 4 must each have bit 1, 2, 4 or 8 set in the capability
 			// mask. Anything else is out of range.
 			if (fConcurrency == 1)
@@ -2735,49 +2746,49 @@ namespace DataProviderSettings
 			{
 				return this.RecordReturnCode(OdbcErrors.ConcurrencyOutOfRange);
 			}
-			// The cursor type is chosen from the stored keysetSize, not from crowKeyset. A
-			// positive return from SetStmtAttr aborts with that code.
+			// The cursor type is chosen from the stored keysetSize, not from crowKeyset. An error
+			// (negative) return from SetStmtAttr aborts with that code.
 			if (this.keysetSize == 0)
 			{
-				if ((num = this.SetStmtAttr(6, new IntPtr(0), 0, codepage)) > 0)
+				if ((num = this.SetStmtAttr(6, new IntPtr(0), 0, codepage)) < 0)
 				{
 					return num;
 				}
 			}
 			else if (this.keysetSize == -3)
 			{
-				if ((num = this.SetStmtAttr(6, new IntPtr(-3), 0, codepage)) > 0)
+				if ((num = this.SetStmtAttr(6, new IntPtr(-3), 0, codepage)) < 0)
 				{
 					return num;
 				}
 			}
 			else if (this.keysetSize == -1)
 			{
-				if ((num = this.SetStmtAttr(6, new IntPtr(1), 0, codepage)) > 0)
+				if ((num = this.SetStmtAttr(6, new IntPtr(1), 0, codepage)) < 0)
 				{
 					return num;
 				}
 			}
 			else if (this.keysetSize == -2)
 			{
-				if ((num = this.SetStmtAttr(6, new IntPtr(2), 0, codepage)) > 0)
+				if ((num = this.SetStmtAttr(6, new IntPtr(2), 0, codepage)) < 0)
 				{
 					return num;
 				}
 			}
-			else if (crowKeyset > (long)((ulong)crowRowset) && (num = this.SetStmtAttr(6, new IntPtr(1), 0, codepage)) > 0)
+			else if (crowKeyset > (long)((ulong)crowRowset) && (num = this.SetStmtAttr(6, new IntPtr(1), 0, codepage)) < 0)
 			{
 				return num;
 			}
-			if ((num = this.SetStmtAttr(7, new IntPtr((int)fConcurrency), 0, codepage)) > 0)
+			if ((num = this.SetStmtAttr(7, new IntPtr((int)fConcurrency), 0, codepage)) < 0)
 			{
 				return num;
 			}
-			if ((num = this.SetStmtAttr(8, new IntPtr(this.keysetSize), 0, codepage)) > 0)
+			if ((num = this.SetStmtAttr(8, new IntPtr(this.keysetSize), 0, codepage)) < 0)
 			{
 				return num;
 			}
-			if ((num = this.SetStmtAttr(9, new IntPtr((int)crowRowset), 0, codepage)) > 0)
+			if ((num = this.SetStmtAttr(9, new IntPtr((int)crowRowset), 0, codepage)) < 0)
 			{
 				return num;
 			}
@@ -4543,6 +4554,8 @@ namespace DataProviderSettings
 											catch
 											{
 												columnResult = OdbcErrors.MemoryWriteError.WithMessage("The memory of strLen_or_Ind can't be written");
+												this.AddDiagnosticRecord(columnResult);
+												fatal = columnResult;
 												break;
 											}
 										}
