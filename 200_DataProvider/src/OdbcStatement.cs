@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace DataProvider {
@@ -110,6 +111,7 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
         }
 
         base.ClearDiagnostics();
+        cancelled = false;
         return this.Complete(this.ExecutePrepared());
     }
 
@@ -2005,7 +2007,7 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
         }
 
         switch ((short)operation) {
-            case 2:
+            case 1:
                 return this.Complete(PositionRow(row, operation));
 
             case 0:
@@ -2016,7 +2018,7 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
 
                 return this.Complete(ReturnCodes.InvalidRowOperation);
 
-            case 1:
+            case 2:
             case 3:
                 return this.Complete(ReturnCodes.InvalidRowOperation);
         }
@@ -2354,13 +2356,19 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
             return this.Complete(ReturnCodes.RowOutOfRange);
         }
 
-        // A positive GetInfo result is passed back unchanged. The capability mask is then read
-        // from `info`, which is IntPtr.Zero here, so every check below sees 0.
-        if ((result = connection.GetInfo(infoType, info, 0, IntPtr.Zero, 0)) > 0) {
-            return result;
-        }
+        // An error GetInfo result is passed back unchanged. The capability mask is then read
+        // from the 4-byte buffer that GetInfo fills.
+        info = Marshal.AllocHGlobal(4);
+        try {
+            Marshal.WriteInt32(info, 0);
+            if ((result = connection.GetInfo(infoType, info, 0, IntPtr.Zero, 0)) < 0) {
+                return result;
+            }
 
-        capabilities = (ushort)info.ToInt32();
+            capabilities = (ushort)Marshal.ReadInt32(info);
+        } finally {
+            Marshal.FreeHGlobal(info);
+        }
 
         if (concurrencyOption == 1) {
             if ((capabilities & 1) == 0) {
@@ -2385,36 +2393,36 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
         // The cursor type is chosen from the stored keysetSize, not from the keysetOption just
         // passed in.
         if (keysetSize == 0) {
-            if ((result = this.SetStmtAttr(6, new IntPtr(0), 0, codePage)) > 0) {
+            if ((result = this.SetStmtAttr(6, new IntPtr(0), 0, codePage)) < 0) {
                 return result;
             }
         } else if (keysetSize == -3) {
-            if ((result = this.SetStmtAttr(6, new IntPtr(-3), 0, codePage)) > 0) {
+            if ((result = this.SetStmtAttr(6, new IntPtr(-3), 0, codePage)) < 0) {
                 return result;
             }
         } else if (keysetSize == -1) {
-            if ((result = this.SetStmtAttr(6, new IntPtr(1), 0, codePage)) > 0) {
+            if ((result = this.SetStmtAttr(6, new IntPtr(1), 0, codePage)) < 0) {
                 return result;
             }
         } else if (keysetSize == -2) {
-            if ((result = this.SetStmtAttr(6, new IntPtr(2), 0, codePage)) > 0) {
+            if ((result = this.SetStmtAttr(6, new IntPtr(2), 0, codePage)) < 0) {
                 return result;
             }
         } else if (keysetOption > rowsetOption) {
-            if ((result = this.SetStmtAttr(6, new IntPtr(1), 0, codePage)) > 0) {
+            if ((result = this.SetStmtAttr(6, new IntPtr(1), 0, codePage)) < 0) {
                 return result;
             }
         }
 
-        if ((result = this.SetStmtAttr(7, new IntPtr((int)concurrencyOption), 0, codePage)) > 0) {
+        if ((result = this.SetStmtAttr(7, new IntPtr((int)concurrencyOption), 0, codePage)) < 0) {
             return result;
         }
 
-        if ((result = this.SetStmtAttr(8, new IntPtr(keysetSize), 0, codePage)) > 0) {
+        if ((result = this.SetStmtAttr(8, new IntPtr(keysetSize), 0, codePage)) < 0) {
             return result;
         }
 
-        if ((result = this.SetStmtAttr(9, new IntPtr((int)rowsetOption), 0, codePage)) > 0) {
+        if ((result = this.SetStmtAttr(9, new IntPtr((int)rowsetOption), 0, codePage)) < 0) {
             return result;
         }
 
@@ -4191,6 +4199,8 @@ internal sealed class OdbcStatement : OdbcHandleBase, IColumnCache {
                                     catch
                                     {
                                         columnError = ReturnCodes.MemoryError.WithMessage("The memory of strLen_or_Ind can't be written");
+                                        this.AddDiagnostic(columnError);
+                                        columnFailure = columnError;
                                         break;
                                     }
                                 }
