@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace QueryRewriting
@@ -118,6 +119,7 @@ namespace QueryRewriting
 
       if (connection.dQL() != null) connection.dQL().S(LogLevel.mnm, "SQLExecute", "Handler: {0}", I());
       V();
+      cancelled = false;
 
       result = S(Execute());
       return result;
@@ -2052,8 +2054,8 @@ namespace QueryRewriting
     }
 
     /// <summary>
-    /// Positioned operations. Only SQL_REFRESH (2), SQL_POSITION (0) on row 1, and forward-only
-    /// cursors are handled. Update (1) and delete (3) are rejected.
+    /// Positioned operations. Only SQL_REFRESH (1), SQL_POSITION (0) on row 1, and forward-only
+    /// cursors are handled. Update (2) and delete (3) are rejected.
     /// </summary>
     public int SQLSetPos(ulong rowNumber, ushort operation, ushort lockType)
     {
@@ -2071,7 +2073,7 @@ namespace QueryRewriting
 
       switch ((short)operation)
       {
-        case 2:
+        case 1:
           return S(PositionCursor(rowNumber, operation));
         case 0:
           if (rowNumber == 1)
@@ -2079,7 +2081,7 @@ namespace QueryRewriting
             return S((OdbcResult)null);
           }
           return S(ReturnCodes.X);
-        case 1:
+        case 2:
         case 3:
           return S(ReturnCodes.X);
       }
@@ -2401,12 +2403,22 @@ namespace QueryRewriting
         return S(ReturnCodes.CC);
       }
 
-      // A positive result from GetInfo is an error, and it is passed through unchanged.
-      if ((result = connection.N(infoType, info, (short)0, IntPtr.Zero, 0)) > 0)
+      // A negative result from GetInfo is an error, and it is passed through unchanged. The
+      // capability mask is read from the 4-byte buffer that GetInfo fills.
+      info = Marshal.AllocHGlobal(4);
+      try
       {
-        return result;
+        Marshal.WriteInt32(info, 0);
+        if ((result = connection.N(infoType, info, (short)0, IntPtr.Zero, 0)) < 0)
+        {
+          return result;
+        }
+        options = (ushort)Marshal.ReadInt32(info);
       }
-      options = (ushort)info.ToInt32();
+      finally
+      {
+        Marshal.FreeHGlobal(info);
+      }
 
       // Each concurrency option (1 to 4) requires its matching capability bit (1, 2, 4, 8).
       if (concurrencyOption == 1)
@@ -2445,49 +2457,49 @@ namespace QueryRewriting
       // Note that the cursor type is chosen from the stored keysetSize field, not from keysetRows.
       if (keysetSize == 0)
       {
-        if ((result = SQLSetStmtAttr(6, new IntPtr(0), 0, codepage)) > 0)
+        if ((result = SQLSetStmtAttr(6, new IntPtr(0), 0, codepage)) < 0)
         {
           return result;
         }
       }
       else if (keysetSize == -3)
       {
-        if ((result = SQLSetStmtAttr(6, new IntPtr(-3), 0, codepage)) > 0)
+        if ((result = SQLSetStmtAttr(6, new IntPtr(-3), 0, codepage)) < 0)
         {
           return result;
         }
       }
       else if (keysetSize == -1)
       {
-        if ((result = SQLSetStmtAttr(6, new IntPtr(1), 0, codepage)) > 0)
+        if ((result = SQLSetStmtAttr(6, new IntPtr(1), 0, codepage)) < 0)
         {
           return result;
         }
       }
       else if (keysetSize == -2)
       {
-        if ((result = SQLSetStmtAttr(6, new IntPtr(2), 0, codepage)) > 0)
+        if ((result = SQLSetStmtAttr(6, new IntPtr(2), 0, codepage)) < 0)
         {
           return result;
         }
       }
       else if (keysetRows > rowsetRows)
       {
-        if ((result = SQLSetStmtAttr(6, new IntPtr(1), 0, codepage)) > 0)
+        if ((result = SQLSetStmtAttr(6, new IntPtr(1), 0, codepage)) < 0)
         {
           return result;
         }
       }
 
-      if ((result = SQLSetStmtAttr(7, new IntPtr((int)concurrencyOption), 0, codepage)) > 0)
+      if ((result = SQLSetStmtAttr(7, new IntPtr((int)concurrencyOption), 0, codepage)) < 0)
       {
         return result;
       }
-      if ((result = SQLSetStmtAttr(8, new IntPtr(keysetSize), 0, codepage)) > 0)
+      if ((result = SQLSetStmtAttr(8, new IntPtr(keysetSize), 0, codepage)) < 0)
       {
         return result;
       }
-      if ((result = SQLSetStmtAttr(9, new IntPtr((int)rowsetRows), 0, codepage)) > 0)
+      if ((result = SQLSetStmtAttr(9, new IntPtr((int)rowsetRows), 0, codepage)) < 0)
       {
         return result;
       }
@@ -4524,6 +4536,8 @@ namespace QueryRewriting
                     catch
                     {
                       columnError = ReturnCodes.E.p("The memory of strLen_or_Ind can't be written");
+                      Y(columnError);
+                      rowError = columnError;
                       break;
                     }
                   }
