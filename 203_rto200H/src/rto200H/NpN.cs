@@ -3,6 +3,7 @@ using System.Data;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Runtime.InteropServices;
 
 namespace rto200H {
   internal sealed class NpN : NCJ,
@@ -85,6 +86,7 @@ namespace rto200H {
     public int x() {
       a(NCJ.D, "SQLExecute", "", new object[0]);
       U();
+      cancelled = false;
       int ret = E(Execute());
       return ret;
     }
@@ -1447,11 +1449,11 @@ namespace rto200H {
       // Positioned operations are supported only on the forward-only cursor type 0.
       if (cursorType != 0) { result = E(NCT.vN); return result; }
       switch ((short)fOption) {
-        // Only option 2 (SQL_REFRESH) is carried out. Options 0, 1 and 3 return NCT.O, and
+        // Only option 1 (SQL_REFRESH) is carried out. Options 0, 2 and 3 return NCT.O, and
         // anything else is reported as not implemented.
-        case 2: result = E(RefreshRow(rowNumber, fOption)); return result;
+        case 1: result = E(RefreshRow(rowNumber, fOption)); return result;
         case 0:
-        case 1:
+        case 2:
         case 3: result = E(NCT.O); return result;
         default: result = E(NCT.vN); return result;
       }
@@ -1624,8 +1626,14 @@ namespace rto200H {
         result = E(NCT.vO);
         return result;
       }
-      if ((ret = connection.c(infoType, value, (short)0, IntPtr.Zero, 0)) > 0) { result = ret; return result; }
-      concurValues = (ushort)value.ToInt32();
+      value = Marshal.AllocHGlobal(4);
+      try {
+        Marshal.WriteInt32(value, 0);
+        if ((ret = connection.c(infoType, value, (short)0, IntPtr.Zero, 0)) < 0) { result = ret; return result; }
+        concurValues = (ushort)Marshal.ReadInt32(value);
+      } finally {
+        Marshal.FreeHGlobal(value);
+      }
       // Each concurrency value 1 to 4 must have its bit (1, 2, 4 or 8) set in the returned mask.
       if (concurrency == 1) {
         if ((concurValues & 1) == 0) { result = E(NCT.vq); return result; }
@@ -1642,19 +1650,19 @@ namespace rto200H {
       // The cursor type is chosen from the stored keysetSize, not the keyset argument. The final
       // keyset attribute is also written from keysetSize.
       if (keysetSize == 0) {
-        if ((ret = f(6, new System.IntPtr(0), 0, codepage)) > 0) { result = ret; return result; }
+        if ((ret = f(6, new System.IntPtr(0), 0, codepage)) < 0) { result = ret; return result; }
       } else if (keysetSize == -3) {
-        if ((ret = f(6, new System.IntPtr(-3), 0, codepage)) > 0) { result = ret; return result; }
+        if ((ret = f(6, new System.IntPtr(-3), 0, codepage)) < 0) { result = ret; return result; }
       } else if (keysetSize == -1) {
-        if ((ret = f(6, new System.IntPtr(1), 0, codepage)) > 0) { result = ret; return result; }
+        if ((ret = f(6, new System.IntPtr(1), 0, codepage)) < 0) { result = ret; return result; }
       } else if (keysetSize == -2) {
-        if ((ret = f(6, new System.IntPtr(2), 0, codepage)) > 0) { result = ret; return result; }
+        if ((ret = f(6, new System.IntPtr(2), 0, codepage)) < 0) { result = ret; return result; }
       } else if (keyset > (long)((ulong)rowset)) {
-        if ((ret = f(6, new System.IntPtr(1), 0, codepage)) > 0) { result = ret; return result; }
+        if ((ret = f(6, new System.IntPtr(1), 0, codepage)) < 0) { result = ret; return result; }
       }
-      if ((ret = f(7, new System.IntPtr((int)concurrency), 0, codepage)) > 0) { result = ret; return result; }
-      if ((ret = f(8, new System.IntPtr(keysetSize), 0, codepage)) > 0) { result = ret; return result; }
-      if ((ret = f(9, new System.IntPtr((int)rowset), 0, codepage)) > 0) { result = ret; return result; }
+      if ((ret = f(7, new System.IntPtr((int)concurrency), 0, codepage)) < 0) { result = ret; return result; }
+      if ((ret = f(8, new System.IntPtr(keysetSize), 0, codepage)) < 0) { result = ret; return result; }
+      if ((ret = f(9, new System.IntPtr((int)rowset), 0, codepage)) < 0) { result = ret; return result; }
       return 0;
     }
 
@@ -1699,14 +1707,14 @@ namespace rto200H {
             } else {
               identifies = true;
             }
-            // Nullable 0 (SQL_NO_NULLS) keeps only nullable rows, and a value that cannot be read
-            // counts as nullable. Any other value keeps every row.
+            // Nullable 0 (SQL_NO_NULLS) keeps only non-nullable rows, and a value that cannot be
+            // read counts as nullable. Any other value keeps every row.
             if (nullable == 0) {
               bool isNullable = true;
               try {
                 isNullable = System.Convert.ToBoolean(tableColumns.Bk(index.N("IsNullable", null)));
               } catch { }
-              nullableMatches |= isNullable;
+              nullableMatches |= !isNullable;
             } else {
               nullableMatches = true;
             }
@@ -2603,6 +2611,8 @@ namespace rto200H {
                       NCu.c(length, (byte*)(void*)column.E() + bindOffset, row * (bindType > 0 ? bindType : System.IntPtr.Size));
                     } catch {
                       error = NCT.u.U("The memory of strLen_or_Ind can't be written");
+                      Q(error);
+                      columnError = error;
                       break; } } } } }
             if (error != null) {
               Q(error);
