@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace EvdeFen.ODBCm.SQL
@@ -118,6 +119,7 @@ namespace EvdeFen.ODBCm.SQL
                 this.QQX().m(XVM.G, "SQLExecute", "");
             }
             base.j();
+            this.cancelled = false;
             result = this.L(this.Execute());
             return result;
         }
@@ -366,8 +368,8 @@ namespace EvdeFen.ODBCm.SQL
                 this.QQX().m(XVM.G, "SQLCancel", "");
             }
             base.j();
-            // The cancel flag stays set until the next reset and makes later fetches and
-            // SQLPutData fail.
+            // The cancel flag stays set until the next reset or SQLExecute and makes later
+            // fetches and SQLPutData fail.
             this.cancelled = true;
             if (this.command != null)
             {
@@ -2243,7 +2245,7 @@ namespace EvdeFen.ODBCm.SQL
             }
             switch ((short)operation)
             {
-                case 2:
+                case 1:
                     return this.L(this.PositionRow(rowNumber, operation));
                 case 0:
                     // SQL_POSITION is a no-op, valid only for row 1.
@@ -2252,7 +2254,7 @@ namespace EvdeFen.ODBCm.SQL
                         return this.L(XVS.J);
                     }
                     return base.L((XVQ)null);
-                case 1:
+                case 2:
                 case 3:
                     return this.L(XVS.J);
                 default:
@@ -2577,12 +2579,23 @@ namespace EvdeFen.ODBCm.SQL
                     return this.L(XVS.BB);
                 }
             }
-            int returnCode = this.connection.B(infoType, infoValue, (short)0, IntPtr.Zero, 0);
-            if (returnCode > 0)
+            int returnCode;
+            ushort supported;
+            infoValue = Marshal.AllocHGlobal(4);
+            try
             {
-                return returnCode;
+                Marshal.WriteInt32(infoValue, 0);
+                returnCode = this.connection.B(infoType, infoValue, (short)0, IntPtr.Zero, 0);
+                if (returnCode < 0)
+                {
+                    return returnCode;
+                }
+                supported = (ushort)Marshal.ReadInt32(infoValue);
             }
-            ushort supported = (ushort)infoValue.ToInt32();
+            finally
+            {
+                Marshal.FreeHGlobal(infoValue);
+            }
             // Each concurrency option needs its own bit in the returned mask: 1, 2, 4 and 8 for
             // options 1 to 4.
             if (concurrencyOption == 1)
@@ -2622,7 +2635,7 @@ namespace EvdeFen.ODBCm.SQL
                 // The cursor type follows the stored keyset size. Any failure from the nested
                 // SQLSetStmtAttr is returned as is.
                 returnCode = this.C(6, new IntPtr(0), 0, codepage);
-                if (returnCode > 0)
+                if (returnCode < 0)
                 {
                     return returnCode;
                 }
@@ -2630,7 +2643,7 @@ namespace EvdeFen.ODBCm.SQL
             else if (this.keysetSize == -3)
             {
                 returnCode = this.C(6, new IntPtr(-3), 0, codepage);
-                if (returnCode > 0)
+                if (returnCode < 0)
                 {
                     return returnCode;
                 }
@@ -2638,7 +2651,7 @@ namespace EvdeFen.ODBCm.SQL
             else if (this.keysetSize == -1)
             {
                 returnCode = this.C(6, new IntPtr(1), 0, codepage);
-                if (returnCode > 0)
+                if (returnCode < 0)
                 {
                     return returnCode;
                 }
@@ -2646,7 +2659,7 @@ namespace EvdeFen.ODBCm.SQL
             else if (this.keysetSize == -2)
             {
                 returnCode = this.C(6, new IntPtr(2), 0, codepage);
-                if (returnCode > 0)
+                if (returnCode < 0)
                 {
                     return returnCode;
                 }
@@ -2654,23 +2667,23 @@ namespace EvdeFen.ODBCm.SQL
             else if (keysetOption > (long)((ulong)rowsetOption))
             {
                 returnCode = this.C(6, new IntPtr(1), 0, codepage);
-                if (returnCode > 0)
+                if (returnCode < 0)
                 {
                     return returnCode;
                 }
             }
             returnCode = this.C(7, new IntPtr((int)concurrencyOption), 0, codepage);
-            if (returnCode > 0)
+            if (returnCode < 0)
             {
                 return returnCode;
             }
             returnCode = this.C(8, new IntPtr(this.keysetSize), 0, codepage);
-            if (returnCode > 0)
+            if (returnCode < 0)
             {
                 return returnCode;
             }
             returnCode = this.C(9, new IntPtr((int)rowsetOption), 0, codepage);
-            if (returnCode > 0)
+            if (returnCode < 0)
             {
                 return returnCode;
             }
@@ -2756,8 +2769,8 @@ namespace EvdeFen.ODBCm.SQL
                         {
                             identifierMatches = true;
                         }
-                        // A nullable argument of 0 keeps only nullable columns. If the column's
-                        // nullability cannot be read, it is treated as nullable.
+                        // A nullable argument of 0 keeps only non-nullable columns. If the
+                        // column's nullability cannot be read, it is treated as nullable.
                         if (nullable == 0)
                         {
                             bool isNullable = true;
@@ -2768,7 +2781,7 @@ namespace EvdeFen.ODBCm.SQL
                             catch
                             {
                             }
-                            nullableMatches |= isNullable;
+                            nullableMatches |= !isNullable;
                         }
                         else
                         {
@@ -4505,6 +4518,9 @@ namespace EvdeFen.ODBCm.SQL
                                         }
                                         catch
                                         {
+                                            error = XVS.u.N("The memory of strLen_or_Ind can't be written");
+                                            this.P(error);
+                                            columnError = error;
                                             break;
                                         }
                                     }
