@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Data;
 using CalendarEvents;
@@ -107,6 +108,7 @@ namespace TorreDex
         {
             Log(LOG_LEVEL_FUNCTION, "SQLExecute", "");
             ClearError();
+            cancel = false;
 
             return Result(ExecuteStatement());
         }
@@ -2059,11 +2061,21 @@ namespace TorreDex
                 return Result(OdbcErrors.S1107);
             }
 
-            if ((ret = conn.SQLGetInfo(option, value, 0, IntPtr.Zero, 0)) > 0)
+            UInt16 attribute;
+            value = Marshal.AllocHGlobal(4);
+            try
             {
-                return ret;
+                Marshal.WriteInt32(value, 0);
+                if ((ret = conn.SQLGetInfo(option, value, 0, IntPtr.Zero, 0)) < 0)
+                {
+                    return ret;
+                }
+                attribute = (UInt16)Marshal.ReadInt32(value);
             }
-            UInt16 attribute = (UInt16)value.ToInt32();
+            finally
+            {
+                Marshal.FreeHGlobal(value);
+            }
 
             if (fConcurrency == SqlNative.SQL_CONCUR_READ_ONLY)
             {
@@ -2100,28 +2112,28 @@ namespace TorreDex
 
             if (keysetSize == 0)
             {
-                if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(SqlNative.SQL_CURSOR_FORWARD_ONLY), 0, codepage)) > 0)
+                if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(SqlNative.SQL_CURSOR_FORWARD_ONLY), 0, codepage)) < 0)
                 {
                     return ret;
                 }
             }
             else if (keysetSize == -3)
             {
-                if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(-3), 0, codepage)) > 0)
+                if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(-3), 0, codepage)) < 0)
                 {
                     return ret;
                 }
             }
             else if (keysetSize == -1)
             {
-                if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(SqlNative.SQL_CURSOR_KEYSET_DRIVEN), 0, codepage)) > 0)
+                if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(SqlNative.SQL_CURSOR_KEYSET_DRIVEN), 0, codepage)) < 0)
                 {
                     return ret;
                 }
             }
             else if (keysetSize == -2)
             {
-                if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(SqlNative.SQL_CURSOR_DYNAMIC), 0, codepage)) > 0)
+                if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(SqlNative.SQL_CURSOR_DYNAMIC), 0, codepage)) < 0)
                 {
                     return ret;
                 }
@@ -2130,22 +2142,22 @@ namespace TorreDex
             {
                 if (crowKeyset > (Int64)crowRowset)
                 {
-                    if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(SqlNative.SQL_CURSOR_KEYSET_DRIVEN), 0, codepage)) > 0)
+                    if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CURSOR_TYPE, new IntPtr(SqlNative.SQL_CURSOR_KEYSET_DRIVEN), 0, codepage)) < 0)
                     {
                         return ret;
                     }
                 }
             }
 
-            if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CONCURRENCY, new IntPtr(fConcurrency), 0, codepage)) > 0)
+            if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_CONCURRENCY, new IntPtr(fConcurrency), 0, codepage)) < 0)
             {
                 return ret;
             }
-            if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_KEYSET_SIZE, new IntPtr(keysetSize), 0, codepage)) > 0)
+            if ((ret = SQLSetStmtAttr(SqlNative.SQL_ATTR_KEYSET_SIZE, new IntPtr(keysetSize), 0, codepage)) < 0)
             {
                 return ret;
             }
-            if ((ret = SQLSetStmtAttr(SqlNative.SQL_ROWSET_SIZE, new IntPtr(crowRowset), 0, codepage)) > 0)
+            if ((ret = SQLSetStmtAttr(SqlNative.SQL_ROWSET_SIZE, new IntPtr(crowRowset), 0, codepage)) < 0)
             {
                 return ret;
             }
