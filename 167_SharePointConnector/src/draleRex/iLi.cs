@@ -312,8 +312,7 @@ namespace draleRex
             Y("GetRolesAndPermissionsForSite", "directory/", path);
             p(W.J());
             xpath.p(path.J());
-            // Unlike the other list calls, this path omits the method name segment.
-            xpath.H("/Roles/");
+            xpath.H("/GetRolesAndPermissionsForSite/Roles/");
             u(xpath.J());
             int count = base.t();
             int index;
@@ -321,7 +320,7 @@ namespace draleRex
             for (index = 0; index < count; ++index)
             {
                 xpath.p(path.J());
-                xpath.H("/Roles/[");
+                xpath.H("/GetRolesAndPermissionsForSite/Roles/[");
                 xpath.Y(index + 1);
                 xpath.H("]");
                 u(xpath.J());
