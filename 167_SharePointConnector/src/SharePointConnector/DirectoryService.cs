@@ -316,7 +316,7 @@ namespace SharePointConnector {
          this.t();
          roles.Clear();
          this.G("GetRolesAndPermissionsForSite", "directory/", path);
-         this.d(this.V.t(), path.t() + "/Roles/*/");
+         this.d(this.V.t(), path.t() + "/GetRolesAndPermissionsForSite/Roles/*/");
          return;
       }
     
