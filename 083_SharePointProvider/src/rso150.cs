@@ -462,8 +462,7 @@ namespace SharePointProvider
             this.l(ajj.S());
            
             oErrorMessage.v(oOwnerType.S());
-            // The role path has no method-name segment, unlike the group and user paths.
-            oErrorMessage.B("/Roles/");
+            oErrorMessage.B("/GetRolesAndPermissionsForSite/Roles/");
             Q(oErrorMessage.S());
 
             int iNumRoles = E();
@@ -471,7 +470,7 @@ namespace SharePointProvider
             for (int i = 0; i < iNumRoles; i++)
             {
                 oErrorMessage.v(oOwnerType.S());
-                oErrorMessage.B("/Roles/[");
+                oErrorMessage.B("/GetRolesAndPermissionsForSite/Roles/[");
                 oErrorMessage.a(i + 1);
                 oErrorMessage.B("]");
 
