@@ -590,7 +590,7 @@ namespace AmazonS3Metadata
 			base.N();
 			this.roles.Clear();
 			base.H("GetRolesAndPermissionsForSite", "directory/", path);
-			base.V(this.A.x(), path.x() + "/Roles/*/");
+			base.V(this.A.x(), path.x() + "/GetRolesAndPermissionsForSite/Roles/*/");
 		}
 
 		/// <summary>
