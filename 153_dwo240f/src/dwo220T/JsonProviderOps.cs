@@ -387,7 +387,7 @@ namespace dwo220T
 		}
 		
 		public void M(MelmeTro.RSBContext ctx, object schema, MelmeTro.RSBItem item, MelmeTro.RSBCallback callback) {
-			D(ctx, null, schema, item, null);
+			D(ctx, null, schema, item, callback);
 		}
 
 		public void D(MelmeTro.RSBContext ctx, Puu<string> columnNames, object schema, MelmeTro.RSBItem item, MelmeTro.RSBCallback callback) {
