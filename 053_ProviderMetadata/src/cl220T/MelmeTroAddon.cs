@@ -590,8 +590,8 @@ namespace cl220T {
 		}
 		
 		/// <summary>
-		/// Limits the page size to 1..100: zero, negative or unparsable input gives 1, and 500
-		/// gives 100.
+		/// Limits the page size to 1..100: zero, negative or unparsable input keeps the default,
+		/// and 500 gives 100.
 		/// </summary>
 		public void T(string pagesize) {
 		
@@ -602,7 +602,7 @@ namespace cl220T {
 		
 		if ((size <= 0))
 		{
-		size = 1;
+		size = pageSize;
 		}
 		else
 		{
