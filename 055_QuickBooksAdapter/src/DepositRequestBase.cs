@@ -172,8 +172,8 @@ namespace QuickBooksAdapter
 					}
 					else if (!StringHelper2.No(itemLineId))
 					{
-						// Collects the ids that are kept or deleted. The list is searched by
-						// substring later, when absent lines are removed.
+						// Collects the ids that are kept or deleted. The list is searched for
+						// whole ids later, when absent lines are removed.
 						lineIdString += itemLineId + ",";
 						int j;
 						for (j = 0; j < bt.E(); j++)
@@ -271,7 +271,7 @@ namespace QuickBooksAdapter
 					for (int i = 0; i < existedLineItemIds.Length; i++)
 					{
 						string missingId = existedLineItemIds[i];
-						if (lineIdString.IndexOf(missingId) == -1)
+						if (("," + lineIdString).IndexOf("," + missingId + ",") == -1)
 						{
 							for (int j = 0; j < bt.E(); j++)
 							{
