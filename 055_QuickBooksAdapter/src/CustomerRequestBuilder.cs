@@ -769,10 +769,9 @@ namespace QuickBooksAdapter {
 							while (position < addresses.VX()) {
 								address = (AddressBuilder)addresses.O(position);
 								string addressName = address.R("Name");
-								// The check is a substring search on the comma list. A name that
-								// is part of a listed name, such as "Main" inside "MainOffice,",
-								// also counts as kept.
-								skip = updatedNames.IndexOf(addressName) != -1;
+								// The check looks for the whole name between commas, so "Main" is
+								// not kept by a listed "MainOffice,".
+								skip = ("," + updatedNames).IndexOf("," + addressName + ",") != -1;
 								if (!skip) {
 									int row = 0;
 									// The count is re-read from the query on every pass. A missing
