@@ -197,7 +197,7 @@ namespace rno150J {
 			schema.CB("\r\n");
 			schema.CB("</rsb:script>");
 
-			XUG.p(request, schema.ToString(), fileName, false);
+			XUG.p(request, schema.ToString(), location, false);
 			request.nh("result", "success");
 			request.nh("schemafile", location);
 			request.nh("columns", results[0].LY("columnname").ToString());
