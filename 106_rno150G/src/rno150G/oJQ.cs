@@ -364,7 +364,7 @@ namespace rno150G
       schema.kh("</rsb:script>\r\n");
       schema.kh("\r\n");
       schema.kh("</rsb:script>");
-      oYG.R(context, schema.ToString(), schemaFileName, false);
+      oYG.R(context, schema.ToString(), schemaPath, false);
       context.Lg("result", "success");
       context.Lg("schemafile", schemaPath);
       context.Lg("columns", (columnInfo[0].GetAttrCount("columnname") + ""));
