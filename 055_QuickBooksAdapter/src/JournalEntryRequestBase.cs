@@ -309,13 +309,18 @@ namespace QuickBooksAdapter
 						outWrapper.AddLine();
 					} else {
 						if (!StringHelper2.IsEmpty(lineid)) {
-							for (int j=0; j<arLines.Length; j++)
+							int j;
+							for (j=0; j<outWrapper.GetLineCount(); j++)
 							{
-								if (arLines[j].Equals(lineid))
+								if (lineid.Equals(outWrapper.GetLineId(j)))
 								{
 									foundindex = j;
 									break;
 								}
+							}
+							if (j == outWrapper.GetLineCount())
+							{
+								throw QueryErrorFactory.CreateBadRequest("500","The line item of lineid {0} can not be found.", lineid);
 							}
 						}
 					}
