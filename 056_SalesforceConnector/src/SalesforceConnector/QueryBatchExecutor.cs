@@ -448,18 +448,20 @@ private string  ContinueFromPage( string resultId,  string  nextPage) {
 
 
 	/// <summary>
-	/// Loops until one batch has completed. It returns a token made of the remaining batch states
-	/// and the unread result ids.
+	/// Loops until one batch has completed, or until no batch is still pending because the rest
+	/// failed or none is left. It returns a token made of the remaining batch states and the
+	/// unread result ids.
 	/// </summary>
 	private string PollBatches(string resultId, ConnectorTypeMap<string, string> batchStates, string jobId) {
 		string batchId="";
 		string state="";
 		string pendingResults="";
 		bool once=false;
+		bool pending=false;
 		
 		do {
 		
-		
+		pending=false;
 		DictionaryCursor cursor = batchStates.v();
 		while( cursor.oJ()) {
 		
@@ -495,10 +497,13 @@ private string  ContinueFromPage( string resultId,  string  nextPage) {
 			// Only one completed batch is handled per call. The rest are carried in the token.
 			break;
 		}
+		if ( ! SafeStringUtil.yA( state, "FAILED")&& ! SafeStringUtil.yA( state, "NOTPROCESSED")) {
+			pending=true;
+		}
 		}
 		 once=true;
 		}
-		while( ! SafeStringUtil.yA( state, "COMPLETED"));
+		while( ! SafeStringUtil.yA( state, "COMPLETED")&& pending);
 	
 		QueryTextBuilder builder=new QueryTextBuilder();
 		DictionaryCursor remaining = batchStates.v();
