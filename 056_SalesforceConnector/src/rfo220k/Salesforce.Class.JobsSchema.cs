@@ -104,10 +104,9 @@ namespace rfo220k {
 				target.dE("TableName", "OrderItemsREST");
 				
 				
-				// The name is read from the current row, not from target. When sorting is on,
-				// target is a separate row, so this read depends on what the current row holds at
-				// that point.
-				string columnName = context.pr().Iy("ColumnName");
+				// The name is read from target, which holds the copied column values whether or
+				// not sorting is on.
+				string columnName = target.Iy("ColumnName");
 				bool hasOrderPrefix = columnName.StartsWith("Order");
 				bool include;
 				if (isOrderColumns) {
@@ -557,8 +556,8 @@ namespace rfo220k {
 			
 			HPU parser = new HPU(context);
 			Sge<string> paths = new Sge<string>();
-			paths.Add("/picklistFieldValues/*");
-			paths.Add("/picklistFieldValues/*/values");
+			paths.Add("/json/picklistFieldValues/*");
+			paths.Add("/json/picklistFieldValues/*/values");
 			parser.oK(paths);
 			
 			RzD mapping = new RzD();
