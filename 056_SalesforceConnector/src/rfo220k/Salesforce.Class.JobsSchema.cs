@@ -907,10 +907,12 @@ namespace rfo220k {
 			string state = "";
 			string remaining = "";
 			bool retried = false;
-			// Passes over the batches until one reaches COMPLETED. The first pass uses cached
-			// states, and later passes query each batch. Only one batch's results are consumed per
-			// call.
-			while (!Htv.MD(state, "COMPLETED")) {
+			bool pending = true;
+			// Passes over the batches until one reaches COMPLETED, or until none is still pending
+			// because the rest failed or none is left. The first pass uses cached states, and later
+			// passes query each batch. Only one batch's results are consumed per call.
+			while (!Htv.MD(state, "COMPLETED") && pending) {
+				pending = false;
 				RzK iterator = batches.f();
 				while (iterator.aC()) {
 					batchId = (string)iterator.au();
@@ -919,6 +921,7 @@ namespace rfo220k {
 						state = this.GetBatches(jobId, batchId).h(batchId);
 					}
 					if (!Htv.MD(state, "COMPLETED")) {
+						pending = pending || !(Htv.MD(state, "FAILED") || Htv.MD(state, "NOTPROCESSED"));
 						continue;
 					}
 
