@@ -466,12 +466,14 @@ namespace rfo200D
       string s = "";
       string str2 = "";
       bool flag = false;
-      // Loops until a pass finds one batch in the "COMPLETED" state; only that one batch's results
-      // are read per call, and the rest are left for later pages. On the first pass the stored
-      // states are trusted, and each later pass re-reads a batch's state from the service before
-      // testing it.
-      while (!Dz.ly(s, "COMPLETED"))
+      bool pending = true;
+      // Loops until a pass finds one batch in the "COMPLETED" state, or until no batch is still
+      // pending because the rest failed or none is left; only that one batch's results are read
+      // per call, and the rest are left for later pages. On the first pass the stored states are
+      // trusted, and each later pass re-reads a batch's state from the service before testing it.
+      while (!Dz.ly(s, "COMPLETED") && pending)
       {
+        pending = false;
         fLp batchIds = batchMap.X();
         while (batchIds.uq())
         {
@@ -498,6 +500,7 @@ namespace rfo200D
             // one batch, with its extra result ids appended as a "Results" segment.
             break;
           }
+          pending = pending || !(Dz.ly(s, "FAILED") || Dz.ly(s, "NOTPROCESSED"));
         }
         flag = true;
       }
