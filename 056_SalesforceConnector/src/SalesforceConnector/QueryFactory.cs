@@ -143,7 +143,7 @@ namespace SalesforceConnector
             // stays null and ResolveFieldName gets no metadata.
             if (UseDisplayNames)
             {
-                child = column.GetTableName();
+                child = processInfo.EntityName;
                 // Only a table name the schema recognises is turned through ResolveAlias; any
                 // other name is used as written.
                 if (Schema != null && Schema.FindEntity(child) != null)
@@ -286,6 +286,7 @@ namespace SalesforceConnector
         /// </summary>
         public void WriteAggregate(IQueryObject query, ColumnRef function, QueryTextBuilder buffer, bool addAlias)
         {
+            int startLength = buffer.GetLength();
             if (buffer.GetLength() > 0)
             {
                 buffer.Append(",");
@@ -382,7 +383,7 @@ namespace SalesforceConnector
                 }
             }
 
-            // Only the first plain argument opens "NAME("; later ones are separated by commas.
+            // Only the first argument opens "NAME("; later ones are separated by commas.
             // MINDATE is written as MIN. The closing ") " and the aggregate alias come after the
             // loop.
             bool First = true;
@@ -411,11 +412,18 @@ namespace SalesforceConnector
 
                 if (field is ColumnRef)
                 {
-                    // A nested function recurses and writes its own opening and closing
-                    // parentheses around the recursive output.
-                    buffer.Append(field.GetName()).Append("(");
-                    WriteAggregate(query, (ColumnRef)field, buffer, addAlias);
-                    buffer.Append(")");
+                    // A nested function is written through WriteFunction, after the opening
+                    // "NAME(" or the separator; a rejected one drops this aggregate.
+                    QueryTextBuilder nestedBuffer = new QueryTextBuilder();
+                    WriteFunction(nestedBuffer, (ColumnRef)field);
+                    if (nestedBuffer.GetLength() == 0)
+                    {
+                        buffer.SetLength(startLength);
+                        return;
+                    }
+                    buffer.Append(!First ? "," : (SafeStringUtil.EqualsIgnoreCase(cellValue, "MINDATE") ? "MIN" : cellValue) + "(");
+                    buffer.Append(nestedBuffer.ToString());
+                    First = false;
                 }
                 else
                 {
@@ -1103,9 +1111,10 @@ namespace SalesforceConnector
                     this.childFields.Add(selElement);
                 }
             }
-            // Adds the group alias after the rendered text. This is appended even when rendered is
-            // null or empty, and it throws when GROUP BY is combined with joins.
-            ostr = rendered + GetGroupFieldAlias(selElement.GetTableName(), selElement.GetName());
+            // Adds the group alias after the rendered text. The alias is always computed, and it
+            // throws when GROUP BY is combined with joins, but it is appended only to non-empty text.
+            ostr = GetGroupFieldAlias(selElement.GetTableName(), selElement.GetName());
+            ostr = SafeStringUtil.IsNullOrEmpty(rendered) ? rendered : rendered + ostr;
             return ostr;
         }
 
@@ -1129,8 +1138,8 @@ namespace SalesforceConnector
         }
 
         /// <summary>
-        /// When there is a GROUP BY, or when no aggregate or COUNT(*) appears, every source's Id is
-        /// added. groupClause is dereferenced here without a null check.
+        /// When the GROUP BY is empty and no aggregate or COUNT(*) appears, every source's Id is
+        /// added. A null groupClause counts as an empty GROUP BY.
         /// </summary>
         public override ItemList<FieldDescriptor> FilterSelectFields(EnumerableList<FieldDescriptor> selectClause)
         {
@@ -1140,7 +1149,7 @@ namespace SalesforceConnector
             {
                 // Starts true only when the GROUP BY is empty. Any function accepted by
                 // HasExcludedName, or a COUNT(*), turns it off.
-                bool hasAggregateFields = groupClause.Size() == 0;
+                bool hasAggregateFields = groupClause == null || groupClause.Size() == 0;
                 string lastTableName = "";
                 foreach (FieldDescriptor element in selectClause)
                 {
