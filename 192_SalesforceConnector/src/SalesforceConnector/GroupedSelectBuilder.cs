@@ -130,9 +130,10 @@ namespace SalesforceConnector
                     this.childColumns.Add(b);
                 }
             }
-            // Throws when a GROUP BY is combined with joins, and adds a group-field alias
-            // otherwise.
-            return xResult + this.GetGroupingSuffix(b.G(), b.n());
+            // Throws when a GROUP BY is combined with joins, and otherwise adds a group-field alias
+            // to non-empty output only.
+            string suffix = this.GetGroupingSuffix(b.G(), b.n());
+            return DataUtils.sg(xResult) ? xResult : xResult + suffix;
         }
 
 
