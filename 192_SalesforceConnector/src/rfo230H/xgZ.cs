@@ -23,6 +23,7 @@ namespace rfo230H {
 				return;
 			}
 
+			int start = builder.k();
 			if (builder.k() > 0) {
 				builder.im(",");
 			}
@@ -56,9 +57,17 @@ namespace rfo230H {
 						}
 
 						if (column is IWo) {
-							builder.im(column.B()).im("(");
-							this.F(query, (IWo)column, builder);
-							builder.im(")");
+							// A nested function is written through C, after the opening "NAME(" or
+							// the separator; a rejected one drops this formula.
+							xxg nested = new xxg();
+							this.C(nested, (IWo)column);
+							if (nested.k() == 0) {
+								builder.p(start);
+								return;
+							}
+							builder.im(!first ? "," : (Ec.IC(name, "MINDATE") ? "MIN" : name) + "(");
+							builder.im(nested.ToString());
+							first = false;
 						} else {
 							string fieldName = this.columnResolver.Qc(column).I;
 
