@@ -1754,6 +1754,7 @@ namespace zenrovik
 		}
 		public void Oh(haZ query, hPf function, XQC builder, bool keepArguments)
 		{
+			int start = builder.R();
 			if (builder.R() > 0)
 			{
 				builder.yk(",");
@@ -1859,9 +1860,18 @@ namespace zenrovik
 					}
 					if (column is hPf)
 					{
-						builder.yk(column.C() + "(");
-						this.Oh(query, (hPf)column, builder, keepArguments);
-						builder.yk(")");
+						// A nested function is written through BuildFunction, after the opening
+						// "NAME(" or the separator; a rejected one drops this aggregate.
+						XQC nested = new XQC();
+						this.BuildFunction(nested, (hPf)column);
+						if (nested.R() == 0)
+						{
+							builder.F(start);
+							return;
+						}
+						builder.yk(!first ? "," : (XbZ.Q(name, "MINDATE") ? "MIN" : name) + "(");
+						builder.yk(nested.ToString());
+						first = false;
 					}
 					else
 					{
