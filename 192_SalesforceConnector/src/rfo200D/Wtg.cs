@@ -1229,6 +1229,7 @@ namespace rfo200D {
 		}
 
 		public void J(XUv gr, XAB sm, fjL sb, bool aggreZero) {
+			int start = sb.L();
 			if (sb.L() > 0) {
 				sb.dV(",");
 			}
@@ -1284,9 +1285,17 @@ namespace rfo200D {
 					}
 				}
 				if (rr is XAB) {
-					sb.dV(rr.v() + "(");
-					J(gr, (XAB) rr, sb, aggreZero);
-					sb.dV(")");
+					// A nested function is written through AppendFunction, after the opening
+					// "NAME(" or the separator; a rejected one drops this aggregate.
+					fjL nested = new fjL();
+					AppendFunction(nested, (XAB) rr);
+					if (nested.L() == 0) {
+						sb.K(start);
+						return;
+					}
+					sb.dV(!qwe ? "," : (fjR.K(xt, "MINDATE") ? "MIN" : xt) + "(");
+					sb.dV(nested.ToString());
+					qwe = false;
 				}
 				else{
 					String column = rr.v();
