@@ -120,7 +120,7 @@ namespace SalesforceConnector
             ChildRelationshipList table = null;
             if (base.UseApiNames)
             {
-                string realTableName = node.G();
+                string realTableName = results.RelationshipName;
                 if (Relationship != null && Relationship.Io(realTableName) != null)
                 {
                     realTableName = Relationship.O(realTableName);
