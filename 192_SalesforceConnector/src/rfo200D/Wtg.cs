@@ -793,7 +793,7 @@ namespace rfo200D {
 			}
 			jz fs = null;
 			if(mapNames) {
-				String ntag = sch.p();
+				String ntag = rs.d;
 				if(statement != null && statement.kw(ntag) != null) {
 					ntag = statement.Q(ntag);
 				}
