@@ -1145,7 +1145,7 @@ namespace zenrovik
 			VX metadata = null;
 			if (this.translateNames)
 			{
-				string table = column.Y();
+				string table = reference.n;
 				if (this.statement != null && this.statement.ay(table) != null)
 				{
 					table = this.statement.p(table);
