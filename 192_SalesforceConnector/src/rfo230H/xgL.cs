@@ -48,7 +48,7 @@ namespace rfo230H {
 
 			// Metadata is fetched only when names are mapped; otherwise null is passed on.
 			if (this.X) {
-				string tableName = column.V();
+				string tableName = mapping.B;
 
 				if (base.C != null && base.C.Xo(tableName) != null) {
 					tableName = base.C.M(tableName);
