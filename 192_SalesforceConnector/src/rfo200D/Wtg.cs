@@ -70,7 +70,7 @@ namespace rfo200D {
 			XUp<XAq> sd = ((XRD) statement).Sd();
 			Xki<XAX> selected = new Xki<XAX>();
 			if(xq != null) {
-				bool addIds = sd.U() == 0;
+				bool addIds = sd == null || sd.U() == 0;
 				ffW<string, string> aliasKeys = new ffW<string, string>();
 				foreach(XAX sq in xq.s()) {
 					selected.Add(sq);
