@@ -149,7 +149,7 @@ namespace zenrovik
 			VX metadata = this.isJoin ? null : OP.W(this.connection, this.statement.p());
 			if (columns != null)
 			{
-				bool addIds = groupBy.e() == 0;
+				bool addIds = groupBy == null || groupBy.e() == 0;
 				string currentTable = this.isJoin ? "" : this.statement.p();
 				using (huk<huu> columnEnumerator = columns.F())
 				{
