@@ -42,7 +42,17 @@ namespace SalesforceConnector
 
 		public void SetFixedValues(ResultList value) { this.fixedValues = value; }
 
-		public void SetHeaders(PropertyCollection value) { this.columnIndexes = value;}
+		public void SetHeaders(PropertyCollection value) {
+			this.columnIndexes = value;
+			if (value != null) {
+				IKeyEnumerator keys = DataUtils.vY(value);
+				while (keys.Tw()) {
+					object index = value.s(keys.TK());
+					if (index is int && (int)index >= this.nextColumnIndex)
+						this.nextColumnIndex = (int)index + 1;
+				}
+			}
+		}
 
 		public void SetPathPrefix(string prefix) {
 			this.pathPrefix = prefix;
