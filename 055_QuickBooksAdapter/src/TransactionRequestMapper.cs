@@ -127,8 +127,7 @@ namespace QuickBooksAdapter
                     else if (!StringHelper2.No(str2))
                     {
                         // Matched ids are gathered into a comma list. The delete-absent pass
-                        // checks against it by substring, so an id that is contained in a listed
-                        // id also counts as listed.
+                        // checks against it by whole id.
                         str = str + str2 + ",";
                         int num3 = 0;
                         while (num3 < request.O())
@@ -250,7 +249,7 @@ namespace QuickBooksAdapter
                     while (num4 < strArray.Length)
                     {
                         string str22 = strArray[num4];
-                        if ((str.IndexOf(str22) == -1))
+                        if ((("," + str).IndexOf("," + str22 + ",") == -1))
                         {
                             for (int i = 0; (i < request.O()); i++)
                             {
