@@ -353,7 +353,7 @@ namespace QuickBooksAdapter
                     }
                     if (!d(inventorySiteLocationName))
                     {
-                        message.eA("LineItems[" + position + "].InventorySiteLocationName =" + inventorySiteLocationName);
+                        message.eA("LineItems[" + position + "].InventorySiteLocationName=" + inventorySiteLocationName);
                     }
                     if (!d(inventorySiteId))
                     {
