@@ -60,7 +60,7 @@ namespace SalesforceConnector {
                 target.FZ("CatalogName", connectionInfo.KZ());
                 target.FZ("SchemaName", connectionInfo.wS());
                 target.FZ("TableName", "OrderItemsREST");
-                string columnName = context.xo().RP("ColumnName");
+                string columnName = target.RP("ColumnName");
                 bool hasOrderPrefix = columnName.StartsWith("Order");
                 bool include;
                 if (fromOrder) {
