@@ -53,8 +53,8 @@ internal class PicklistValueReader : ColumnMetadataReader, IResponseHandler {
 					new JsonReader(batch);
 
 			ItemList<string> paths = new ItemList<string>();
-    paths.Add( "/picklistFieldValues/*");
-    paths.Add( "/picklistFieldValues/*/values");
+    paths.Add( "/json/picklistFieldValues/*");
+    paths.Add( "/json/picklistFieldValues/*/values");
 			reader.hl( paths);
 
 			ColumnDictionary ro= new ColumnDictionary();
