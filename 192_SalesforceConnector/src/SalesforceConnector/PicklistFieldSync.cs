@@ -42,8 +42,8 @@ namespace SalesforceConnector
                 var parser = new RecordParser(cmd);
                 // The first path makes one row per picklist field and the second expands its
                 // values. The "%" in the column map copies each field key into column_name.
-                var paths = new ObjectList<string>(); paths.Add("/picklistFieldValues/*");
-                paths.Add("/picklistFieldValues/*/values"); parser.gv(paths);
+                var paths = new ObjectList<string>(); paths.Add("/json/picklistFieldValues/*");
+                paths.Add("/json/picklistFieldValues/*/values"); parser.gv(paths);
                 var columnMap = new PropertyCollection(); columnMap.B("/json/picklistFieldValues/%", "column_name");
                 parser.r(columnMap);
                 parser.H(this);
