@@ -456,11 +456,15 @@ namespace dwo240f
                             name = parts[partIndex];
                         }
                         // A path ending in OC.k takes its name from the step before it; if that is
-                        // the only step, partIndex becomes -1 and the lookup fails.
-                        if (name.Equals(OC.k))
+                        // the only step, the default table name is used.
+                        if (name.Equals(OC.k) && partIndex > 0)
                         {
                             partIndex--;
                             name = parts[partIndex];
+                        }
+                        else if (name.Equals(OC.k))
+                        {
+                            name = defaultTableName;
                         }
                         // When a name is already taken, both colliding tables get longer names by
                         // prefixing earlier path steps joined with the separator. For example,
@@ -478,7 +482,7 @@ namespace dwo240f
                                 string[] otherParts = LA.oj(otherXPath, true, "/");
                                 int otherIndex = otherParts.Length - 1;
                                 string otherName = name;
-                                if (otherIndex >= 0 && otherParts[otherIndex].Equals(OC.k))
+                                if (otherIndex > 0 && otherParts[otherIndex].Equals(OC.k))
                                 {
                                     otherIndex--;
                                     otherName = otherParts[otherIndex];
