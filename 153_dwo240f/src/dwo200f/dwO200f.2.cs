@@ -482,11 +482,15 @@ namespace dwo200f
 					}
 
 					// A path ending in the element marker takes its name from the segment before
-					// it. This requires at least two segments.
-					if (name.Equals(jl.J))
+					// it. A path of only the marker keeps the name "xml".
+					if (name.Equals(jl.J) && index > 0)
 					{
 						index--;
 						name = parts[index];
+					}
+					else if (name.Equals(jl.J))
+					{
+						name = "xml";
 					}
 
 					// Disambiguates a clashing leaf name by walking up the path and joining
@@ -512,7 +516,7 @@ namespace dwo200f
 							if (otherName.Equals(jl.J))
 							{
 								otherIndex--;
-								otherName = otherParts[otherIndex];
+								otherName = otherIndex < 0 ? name : otherParts[otherIndex];
 							}
 
 							// The earlier table is lengthened until its name is longer than the
