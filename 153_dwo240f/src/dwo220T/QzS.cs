@@ -578,8 +578,8 @@ namespace dwo220T
             if (!this.affectedRowsHandled)
             {
                 // Only the first row is checked, since affectedRowsHandled is set after it. When
-                // it carries "@affectedrows", its attributes are kept aside, a count item of "1"
-                // is pushed, and the row is put back as the next output.
+                // it carries "@affectedrows", its attributes are kept aside, a count item with that
+                // count is pushed, and the row is put back as the next output.
                 string affectedrows =  c.GetAttr("@affectedrows");
                 if (!Wv.gm(affectedrows))
                 {
@@ -589,7 +589,7 @@ namespace dwo220T
                         item.UseVectorItem(true);
                     }
                     Wv.OA(c, item, false);
-                    duc.SetOutput("@affectedrows", "1");
+                    duc.SetOutput("@affectedrows", affectedrows);
                     duc.PushItem();
                     Wv.OA(item, duc.GetOutputItem(), false);
                 }
