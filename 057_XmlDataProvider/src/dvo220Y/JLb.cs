@@ -1496,6 +1496,7 @@ namespace dvo220Y
 				aggregatePath = ejd.vB(trackIndexes ? eje : ejf);
 			}
 			ejm = "";
+			attributeFilter = "";
 			r = false;
 			ejc.X(0);
 		}
