@@ -427,8 +427,13 @@ namespace App.Core
       {
         writer = new LogFileWriter(path, maxSize, queue);
       }
+      if (writerThread != null && writerThread.IsAlive && writer.idleExit)
+      {
+        writerThread.Join();
+      }
       if (writerThread == null || !(writerThread.IsAlive))
       {
+        writer.idleExit = false;
         writerThread = new System.Threading.Thread(writer.Run);
         writerThread.Start();
       }
@@ -448,6 +453,7 @@ namespace App.Core
     private long fileSize;
     private long pending;
     private bool stopRequested;
+    internal bool idleExit;
 
     public LogFileWriter(string path, long maxSize, ResultRows queue)
     {
@@ -487,13 +493,17 @@ namespace App.Core
             // by file I/O.
             rows = (ResultRows)queue.Clone();
             queue.Clear();
+            if (rows.Q() == 0 && CurrentMillis() > deadline)
+            {
+              idleExit = true;
+            }
           }
           finally
           {
             System.Threading.Monitor.Exit(queue);
           }
           int count = rows.Q();
-          if (CurrentMillis() > deadline && count == 0)
+          if (idleExit)
           {
             break;
           }
@@ -706,6 +716,7 @@ namespace App.Core
               int top = -1;
               while ((top = PopInt(operators)) > 10)
               {
+                lastOp = top;
                 ApplyOperator(operands, top, flags);
               }
             }
