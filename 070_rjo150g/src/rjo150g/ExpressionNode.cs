@@ -79,6 +79,7 @@ namespace rjo150g
 							// code 1 is not above 10.
 							while ((top = ExpressionNode.PopInt(operators)) > 10)
 							{
+								lastOperator = top;
 								ExpressionNode.ApplyOperator(operands, top, options);
 							}
 						}
