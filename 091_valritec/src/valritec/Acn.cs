@@ -110,6 +110,7 @@ namespace valritec {
               else if (current == 2) {
                 // A closing bracket reduces down to the "(" (code 1), which is popped and dropped.
                 while ((top = Expression.PopInt(operators)) > 10) { 
+                  lastOperator = top;
                   Expression.Reduce(operands, top, options);
                 }
               }
