@@ -739,6 +739,7 @@ namespace QueryRewriting
                                   // with no "(", the bottom marker.
                                   while((top=PopInt(operators)) > 10)
                                   {
+                                      lastOperator=top;
                                       ApplyOperator(operands,top,flags);
                                   }
                               }
