@@ -87,6 +87,7 @@ namespace QueryRewriting
 										// bracket, which is popped and dropped.
 										while ((top = PopInt(operators)) > 10)
 										{
+											lastOperator = top;
 											ExpressionNode.ApplyOperator(operands, top, options);
 										}
 									}
