@@ -470,7 +470,11 @@ namespace QueryRewriting {
           sink = new RollingFileTarget(this.label, target, interval, limit, queue);
         }
       }
+      if(worker != null && worker.IsAlive && sink.idleExit) {
+        worker.Join();
+      }
       if(worker == null || !worker.IsAlive) {
+        sink.idleExit = false;
         worker = new System.Threading.Thread(new System.Threading.ThreadStart(sink.Run));
         worker.Start();
       }
@@ -1105,6 +1109,7 @@ namespace QueryRewriting {
     protected internal String Destination;
     RowValues queue;
     bool stopRequested;
+    internal bool idleExit;
     String label;
     protected internal abstract void OnStart();
     protected internal abstract void WriteEntry(int level, String message, bool isLast);
@@ -1147,11 +1152,14 @@ namespace QueryRewriting {
             // Enqueue are blocked only for the copy, not for the writes.
             batch = (RowValues)queue.Clone();
             queue.Clear();
+            if(batch.p() == 0 && CurrentMillis() > deadline) {
+              idleExit = true;
+            }
           }
           int count = batch.p();
           // Exit happens only when the queue is empty and the deadline has passed, so queued
           // entries are written before the thread idles out.
-          if(CurrentMillis() > deadline && count == 0) {
+          if(idleExit) {
             break;
           }
           for(int index = 0; index < count; index++) {
