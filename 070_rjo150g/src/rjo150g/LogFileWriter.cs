@@ -52,9 +52,13 @@ namespace rjo150g
 								// outside it and producers are not blocked.
 								batch = (Xms)this.pending.Clone();
 								this.pending.Clear();
+								if (batch.f() == 0 && LogFileWriter.CurrentTimeMillis() > deadline)
+								{
+									this.idleExit = true;
+								}
 							}
 							int count = batch.f();
-							if (LogFileWriter.CurrentTimeMillis() > deadline && count == 0)
+							if (this.idleExit)
 							{
 								break;
 							}
@@ -199,6 +203,8 @@ namespace rjo150g
 		private long unflushedBytes;
 
 		private bool stopRequested;
+
+		internal bool idleExit;
 
 		private TextWriter stream = null;
 
