@@ -242,9 +242,14 @@ namespace rjo150g
 			{
 				this.writer = new LogFileWriter(this.path, this.maxFileSize, this.pending);
 			}
+			if (this.writerThread != null && this.writerThread.IsAlive && this.writer.idleExit)
+			{
+				this.writerThread.Join();
+			}
 			flag = (this.writerThread == null || !this.writerThread.IsAlive);
 			if (flag)
 			{
+				this.writer.idleExit = false;
 				this.writerThread = new Thread(new ThreadStart(this.writer.Run));
 				this.writerThread.Start();
 			}
