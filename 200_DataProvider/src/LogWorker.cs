@@ -16,6 +16,7 @@ namespace DataProvider
 		protected internal string TargetPath;
 		private TypeMappingList queue;
 		private bool stopRequested;
+		internal bool idleExit;
 		private string sourceName;
 
 		protected internal abstract void OpenTarget();
@@ -58,9 +59,13 @@ namespace DataProvider
 					{
 						batch = (TypeMappingList)queue.Clone();
 						queue.Clear();
+						if (batch.Count() == 0 && CurrentMillis() > idleDeadline)
+						{
+							idleExit = true;
+						}
 					}
 					int count = batch.Count();
-					if (CurrentMillis() > idleDeadline && count == 0)
+					if (idleExit)
 					{
 						break;
 					}
