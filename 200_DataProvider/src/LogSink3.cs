@@ -241,8 +241,13 @@ namespace DataProvider
 					worker = new FileLogWorker(sourceName, targetPath, maxSize, maxFiles, queue);
 				}
 			}
+			if (workerThread != null && workerThread.IsAlive && worker.idleExit)
+			{
+				workerThread.Join();
+			}
 			if (!(workerThread != null && workerThread.IsAlive))
 			{
+				worker.idleExit = false;
 				workerThread = new Thread(new ThreadStart(worker.Run));
 				workerThread.Start();
 			}
