@@ -23,6 +23,8 @@ namespace valritec {
     private long unflushed;
     // shutdown.
     private bool stopping;
+    // ended on idle.
+    internal bool idleExit;
 
     /// <summary>
     /// Creates a writer.
@@ -73,6 +75,7 @@ namespace valritec {
             // so loggers are not blocked by file I/O.
             lines = (AhD) this.queue.Clone();
             this.queue.Clear();
+            if (lines.Y() == 0 && NowMillis() > idleUntil) { this.idleExit = true; }
           } finally {
             if (lockTaken) {
               System.Threading.Monitor.Exit((object)queueLock);
@@ -80,7 +83,7 @@ namespace valritec {
           }
 
           count = lines.Y();
-          if (NowMillis() > idleUntil && count == 0) {
+          if (this.idleExit) {
             break;
           }
           for (index = 0; index < count; index++) {
