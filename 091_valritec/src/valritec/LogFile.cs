@@ -344,7 +344,11 @@ namespace valritec {
         this.writer = new LogWriter(this.path, this.maxSize, this.pending);
       }
 
+      if (this.writerThread != null && this.writerThread.IsAlive && this.writer.idleExit) {
+        this.writerThread.Join();
+      }
       if ((this.writerThread == null || !this.writerThread.IsAlive)) {
+        this.writer.idleExit = false;
         this.writerThread = new Thread(new ThreadStart(this.writer.Run));
         this.writerThread.Start();
       }
