@@ -91,6 +91,7 @@ namespace ralriRen {
                 request.YG ();
             } else if (path.ToLower ().Equals (BPZ.WQ) && !succeeded) {
                 request.mu ("success", "false");
+                request.YG ();
             }
         }
         private bool succeeded = false;
