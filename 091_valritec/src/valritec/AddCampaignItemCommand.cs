@@ -192,8 +192,9 @@ namespace valritec {
         In.AddRow();
       } else if (localName.ToLower().Equals(
           InputNames.FaultPath) && !executed) {
-        // A fault sets success to false but adds no row, unlike the success branch.
+        // A fault sets success to false and adds a row, like the success branch.
         In.SetResult("success", "false");
+        In.AddRow();
       }
     }
     #endregion
