@@ -115,7 +115,10 @@ namespace valritec
                 entityMessage.Nb();
             }
             else if (path.ToLower().Equals(AFi.YN) && !executed)
+            {
                 entityMessage.Mu("success", "false");
+                entityMessage.Nb();
+            }
         }
         /// <summary>
         /// Ids are typed as guid and the entity name as string, so non-GUID ids are rejected by the
