@@ -426,7 +426,7 @@ namespace valritec
 				// indentation. Its text must already be a complete, well-formed c:value element.
 				if (!paramType.ToLower().Equals("rawxml"))
 				{
-					string[] resolved = valritec.AeT.ResolveType(paramName, paramType, paramValue, paramLogicalName);
+					string[] resolved = valritec.AeT.ResolveType(paramName, paramType, valritec.Any.Rx(paramValue) ? paramValue : valritec.Any.Ru(paramValue), valritec.Any.Rx(paramLogicalName) ? paramLogicalName : valritec.Any.Ru(paramLogicalName));
 
 					indent = indent + "  ";
 					xml = xml + indent + "<b:KeyValuePairOfstringanyType>\r\n";
