@@ -175,7 +175,7 @@ namespace ralriRen
 
   private string BuildPageInfo(string count, string page, string cookie)
   {
-   string pageInfo = string.Format(PageInfoTemplate, count, page, cookie);
+   string pageInfo = string.Format(PageInfoTemplate, count, page, System.Security.SecurityElement.Escape(cookie));
    return pageInfo;
   }
 
