@@ -285,7 +285,7 @@ namespace ralriRen {
 							maxLength=BPd.W;
 						}
 
-						if(!BYn.kj(attributeOf))
+						if(BYn.kj(attributeOf))
 						{
 							j(this.entityLogicalName,this.readOnly,this.logicalName,schemaName,this.attributeType,description, this.displayName, numericPrecision,scale,maxLength,options.ToString(), targetsDescription, primaryKey);
 						}
