@@ -150,12 +150,12 @@ namespace ralriRen {
                 xml64 = text;
             }
             if (opName.Equals(XPath_resultResult)) {
-                // Fires once per result element, at its text. When more records exist,
-                // resultsReturned grows only here, so with morerecords=0 the cap is never reached.
+                // Fires once per result element, at its text. resultsReturned grows for every
+                // emitted row; rows@next is added only when more records exist.
                 // Example: with a cap of 3 and 3 already returned, no row is emitted.
                 if ((maxResults == -1) || (maxResults > resultsReturned)) {
+                    resultsReturned++;
                     if (crm_more_values) {
-                        resultsReturned++;
                         actionItem.mu("rows@next", "" + resultsReturned + "\r\n" + (pageCount + 1) + "\r\n" + cookieString);
                     }
                     actionItem.YG();
