@@ -144,11 +144,11 @@ namespace CrmConnector {
 			if(TAG.Equals(ResultValuePath)) {
 				resultXml = data;
 			} else if(TAG.Equals(ResultPath)) {
-				// A row counts toward the limit only when more records exist. On the last page
-				// rowsReturned is not incremented, and no rows@next output is written.
+				// Every emitted row counts toward the limit. On the last page no rows@next output
+				// is written.
 				if (rowLimit == -1 || rowLimit > rowsReturned) {
+					rowsReturned++;
 					if (moreRecords) {
-						rowsReturned++;
 						// The packed string is, for example, "51\r\n3\r\n<cookie>" after row 51 on
 						// page 2.
 						context.aR("rows@next", "" + rowsReturned + "\r\n" + (pageNumber+1) + "\r\n" + pagingCookie);
