@@ -157,10 +157,10 @@ namespace CrmConnector
 					return;
 				}
 				
+				this.resultsReturned=this.resultsReturned+1;
 				// more pages exist, send the cursor for the next page
 				if (this.moreRecords)
 				{
-					this.resultsReturned=this.resultsReturned+1;
 					this.context.AddOutput("rows@next",this.resultsReturned + "\r\n" + (this.pageNumber+1) + "\r\n" + this.pagingCookie);
 				}
 				
