@@ -80,8 +80,8 @@ namespace CrmConnector {
                 fetchCount = "" + SoapHelper.t;
             }
 
-            // A value of -1 means skip no rows. When the attribute is set, the rows counted up to
-            // that number are suppressed, which lets a caller resume in the middle of a page.
+            // A value of -1 means no limit. When the attribute is set, rows are output only while
+            // the running count, which starts from resultsreturned, is below that number.
             string xmlResultsToIgnore = m_request.yJ(AttributeName.ay);
             b = AttributeHelper.dG(xmlResultsToIgnore);
             if (!b)
@@ -197,21 +197,20 @@ namespace CrmConnector {
             else if (tmpElement.Equals(f_resultString))
             {
 
-                // A row is emitted only when skipping is off or when the skip count is below the
-                // running count. The same test, together with m_resultCount, decides whether the
-                // row is output.
+                // A row is emitted only when the limit is off (-1) or still above the running
+                // count, so once m_resultCount reaches the limit no further row is output.
                 bool b = m_resultstoIgnore != -1 && !(m_resultstoIgnore > m_resultCount);
                 if (!b)
                 {
 
 
-                    // The count goes up only while morerecords is "1". When there are no more rows
-                    // the count is frozen, and rows@next stays at the last value or is never set,
+                    // Every emitted row is counted. rows@next is set only while morerecords is
+                    // "1"; when there are no more rows it stays at the last value or is never set,
                     // which tells the caller there is no next page.
+                    m_resultCount++;
                     b = !m_moreRecords;
                     if (!b)
                     {
-                        m_resultCount++;
 
                         // The value has three parts separated by CRLF: the count, the next page
                         // and the cookie. For example, with 50 rows on page 1 it is
@@ -220,7 +219,7 @@ namespace CrmConnector {
 
                     }
 
-                    // Each /result element ends one output row, including rows that were skipped.
+                    // Each emitted /result element ends one output row.
                     m_request.UN();
                 }
             }
