@@ -146,8 +146,8 @@ namespace valritec {
 
 			if (testPath.Equals(ROW_XMLPATH)) {
 				if (_appliedPCount == -1 || _appliedPCount > _pagecount) {
+					_pagecount++;
 					if (FetchMoreRecords) {
-						_pagecount++;
 						_response.Mu("rows@next", "" + (_pagecount) + "\r\n" + (FetchPageCount + 1)  + "\r\n" + FetchPagingCookie);
 					}
 					
