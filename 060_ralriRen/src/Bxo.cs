@@ -216,12 +216,10 @@ namespace ralriRen
                     if( maxRows == -1 || maxRows > this.rowsReturned )
                     {
 
+                        this.rowsReturned++;
                         // If the server said there are more records, query for next page
                         if (hasMoreRecords)
                         {
-                            // New cursor
-                            this.rowsReturned++;
-
                             // Rebuild query.
                             request.mu("rows@next", this.rowsReturned + "\r\n" + (pageNumber+1) + "\r\n" + pagingCookie);
 
