@@ -215,10 +215,8 @@ namespace CrmConnector {
 			bool found = false;
 			for (int i = 0; i < requestNames.Length; i++)
 			{
-				// The comparison is case-insensitive only because the input is expected in lower
-				// case. Mixed-case input such as "Account" builds "setstateAccountrequest" and
-				// never matches.
-				if (("setstate" + entityName + "request").Equals(requestNames[i].ToLower()))
+				// Both sides are lowercased, so the comparison is case-insensitive.
+				if (("setstate" + entityName.ToLower() + "request").Equals(requestNames[i].ToLower()))
 				{
 					requestName = requestNames[i];
 					// Substring(8, ...) skips the eight characters of "SetState" and keeps the
