@@ -113,6 +113,17 @@ namespace rro150C
                     {
                         result = position + length - 1 < limit;
                     }
+                    if (this.stream != null)
+                    {
+                        try
+                        {
+                            this.stream.me(oldPosition - position);
+                        }
+                        catch (Exception ex)
+                        {
+                            throw new WSH(ex);
+                        }
+                    }
                 }
             }
             catch (WSH ex)
