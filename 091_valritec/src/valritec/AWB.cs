@@ -46,10 +46,10 @@ if(!skip)
 string key=item.Vf(AFi.YY);
 try{skip=!Any.Rx(key);
 if(!skip)
-{Any.U(item,string.Format(DeviceTemplate,name,password),path);}
+{Any.U(item,string.Format(DeviceTemplate,System.Security.SecurityElement.Escape(name),System.Security.SecurityElement.Escape(password)),path);}
 else
 {
-Any.U(item,string.Format(DeviceTemplate,name,Ti.s(key,Any.Qx(password))),path);}
+Any.U(item,string.Format(DeviceTemplate,System.Security.SecurityElement.Escape(name),System.Security.SecurityElement.Escape(Ti.s(key,Any.Qx(password)))),path);}
 }
 catch(System.Exception ex)
 {throw AWp.a("CoreException","The device name and password could not be saved: {0}",Any.Qa(ex));}
