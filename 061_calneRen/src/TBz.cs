@@ -27,6 +27,7 @@ namespace calneRen {
             private TcS criteriaIndexes;
             private string keyValue;
             private string subKeyValue;
+            private TNF<Wd> criteriaParameters;
             
             
             #endregion Private fields
@@ -94,6 +95,7 @@ namespace calneRen {
                             Lm whereClause = operation.B().H;
                             criteriaXml = new TcS();
                             criteriaIndexes = new TcS();
+                            criteriaParameters = context.s;
 
                             BuildCriteria(whereClause);
 
@@ -894,7 +896,7 @@ namespace calneRen {
                                             throw new TSG(column + "Currency and " + column + " must be specified.");
                                         }
                                         currency = "<b:Currency>" + currency + "</b:Currency>";
-                                        contents.Add(String.Format(itemTemplate, formatted, currency, strMoney));
+                                        contents.Add(String.Format(itemTemplate, writeoffType, currency, strMoney));
                                     }
                                     else
                                     {
@@ -1562,7 +1564,7 @@ namespace calneRen {
                         }
                     }
 
-                    string value = simple.w.l;
+                    string value = ResolveParameter(simple.w.l, criteriaParameters);
                     string oper = simple.L;
                     string restriction = "<a:" + criterion + " xmlns:b=\"http://schemas.datacontract.org/2004/07/Microsoft.Dynamics.Common\">\n"
                                 + BuildOperator(oper, value) + "</a:" + criterion + ">\n";
