@@ -22,6 +22,7 @@ namespace dpp150E
         private ytg criteriaIndexes;
         private string recordId;
         private string subId;
+        private ytE<PH> criteriaParameters;
 
         public void N(ytE<ycq> columnList)
         {
@@ -59,6 +60,7 @@ namespace dpp150E
                         DU where = ((Da) statement.C()).B;
                         this.criteriaXml = new ytg();
                         this.criteriaIndexes = new ytg();
+                        this.criteriaParameters = context.b;
                         this.CollectCriteria(where);
                         string s = "";
                         // Writes the criteria in the order of the searchable list, not the order
@@ -1497,7 +1499,7 @@ namespace dpp150E
                             ((IDisposable) enumerator).Dispose();
                         }
                     }
-                    string value = comparison.bbl.a;
+                    string value = ResolveParameter(comparison.bbl.a, this.criteriaParameters);
                     string comparisonOperator = comparison.f;
                     // The element name is the column's other:criterion attribute, or its column
                     // name when that is empty. A column not in the table leaves the name empty,
