@@ -93,11 +93,16 @@ namespace dfo150w {
 				}
 			}
 
+			if (this.hasLimit && ++this.rowCount > this.limit) {
+				return;
+			}
+
 			this.context.xI();
 		}
 
 		private int limit = 0;
 		private bool hasLimit = false;
+		private int rowCount = 0;
 		private Nbb<string, string> columnMap = new Nbb<string, string>();
 		private bool groupByDate = false;
 	}
