@@ -126,11 +126,16 @@ namespace App.Labels
 					row.SetAttr(xpathColumns.c(name).ToString(), row.GetAttr(name));
 				}
 			}
+			if (hasLimit && ++rowCount > limit)
+			{
+				return;
+			}
 			this.connectorContext.sM();
 		}
 
 		private int limit = 0;
 		private bool hasLimit = false;
+		private int rowCount = 0;
 		private TypedMap<string, string> xpathColumns = new TypedMap<string, string>();
 		private bool groupByDate = false;
 	}
