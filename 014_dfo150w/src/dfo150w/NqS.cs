@@ -74,7 +74,7 @@ namespace dfo150w {
 				} else {
 					result.Ly(string.Concat("<", elementName, ">"));
 					for (int field = 0; field < fields.Length; field++) {
-						result.Ly("<" + fields[field] + ">" + row.Lx(string.Concat(prefix, suffix, "_", fields[field])) + "</" + fields[field] + ">");
+						result.Ly("<" + fields[field] + ">" + System.Security.SecurityElement.Escape(row.Lx(string.Concat(prefix, suffix, "_", fields[field]))) + "</" + fields[field] + ">");
 					}
 
 					result.Ly(string.Concat("</", elementName, ">"));
