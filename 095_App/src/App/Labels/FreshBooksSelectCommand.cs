@@ -118,7 +118,7 @@ namespace App.Labels
 					builder.ot("<" + element + ">");
 					for (int column = 0; column < columns.Length; column++)
 					{
-						builder.ot("<" + columns[column] + ">" + row.GetAttr(prefix + suffix + "_" + columns[column]) + "</" + columns[column] + ">");
+						builder.ot("<" + columns[column] + ">" + SecurityElement.Escape(row.GetAttr(prefix + suffix + "_" + columns[column])) + "</" + columns[column] + ">");
 					}
 					builder.ot("</" + element + ">");
 				}
