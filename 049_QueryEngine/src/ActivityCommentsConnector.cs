@@ -74,9 +74,9 @@ namespace QueryEngine
                 {
                     string fieldName = this.jsonReader.n(fieldIdx);
                     string fieldValue = this.jsonReader.v(fieldIdx);
-                    // Only "actor" and "inReplyTo" are nested; actor.image is flattened one level
-                    // further, e.g. "actorimageurl".
-                    if (fieldName.Equals("actor"))
+                    // "actor", "object" and "inReplyTo" are nested; actor.image is flattened one
+                    // level further, e.g. "actorimageurl".
+                    if (fieldName.Equals("actor") || fieldName.Equals("object"))
                     {
                         this.jsonReader.f("./" + fieldName);
                         for (int childIdx = 0; childIdx < this.jsonReader.R(); childIdx++)
