@@ -1013,14 +1013,14 @@ namespace QueryEngine
 					{
 						if (!StringUtil.yv(gcWorkItem.Qz("title")))
 						{			
-							responseData=responseData.Replace(docToManipulate.Gu(i) + "</title>",gcWorkItem.Qz("title") + "</title>");
+							responseData=responseData.Replace(docToManipulate.Gu(i) + "</title>",System.Security.SecurityElement.Escape(gcWorkItem.Qz("title")) + "</title>");
 						}
 					} 
 					else if (docToManipulate.B(i).ToLower().Equals("subtitle")) 
 					{
 						if (!StringUtil.yv(gcWorkItem.Qz("subtitle")))
 						{
-							responseData=responseData.Replace(docToManipulate.Gu(i) + "</subtitle>",gcWorkItem.Qz("subtitle") + "</subtitle>");
+							responseData=responseData.Replace(docToManipulate.Gu(i) + "</subtitle>",System.Security.SecurityElement.Escape(gcWorkItem.Qz("subtitle")) + "</subtitle>");
 						}
 					}			
 				}		
