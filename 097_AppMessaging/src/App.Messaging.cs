@@ -34,12 +34,12 @@ kpw=kpw.Replace(oow.l(ckd)+"</content>",sl4wm.we("content")+"</content>");
 }else if(oow.D(ckd).ToLower().Equals("title"))
 {
   if(!FormatHelpers.jY(sl4wm.we("title")))
-kpw=kpw.Replace(oow.l(ckd)+"</title>",sl4wm.we("title")+"</title>");
+kpw=kpw.Replace(oow.l(ckd)+"</title>",System.Security.SecurityElement.Escape(sl4wm.we("title"))+"</title>");
 }
 else if(oow.D(ckd).ToLower().Equals("subtitle"))
 {
   if(!FormatHelpers.jY(sl4wm.we("subtitle")))
-kpw=kpw.Replace(oow.l(ckd)+"</subtitle>",sl4wm.we("subtitle")+"</subtitle>");
+kpw=kpw.Replace(oow.l(ckd)+"</subtitle>",System.Security.SecurityElement.Escape(sl4wm.we("subtitle"))+"</subtitle>");
 }
 }
   kow=kpw;
