@@ -112,6 +112,8 @@ namespace CalendarEvents {
               flag = ValueHelper.LC(request.kJ("Description")) && ValueHelper.LC(request.kJ("Location")) && ValueHelper.LC(request.kJ("Summary")) && ValueHelper.LC(request.kJ("Timezone"));
               if (flag == false) {
                 this.OperationName = "googlecalUpdate"; this.Operation = this.Operation = new UpdateCalendarCommand();
+              } else {
+                throw ErrorFactory4.A("CalendarsException", "You can update only either one of the following combinations, used to perform different operations: (a) ColorId, Hidden, Selected SummaryOverride, and Reminders or (b) Description, Location, Summary, and Timezone. ", new object[0]);
               }
             }
           } else {
@@ -619,7 +621,11 @@ namespace CalendarEvents {
             } else if (labels[index].Equals("")) {
               // The custom type is read at the same position as the value, so that type list needs
               // at least as many entries as the values.
-              string[] customTypes = bag.GetAttr("Custom" + categories[index] + "Types").Split(new char[] { ';' });
+              string customTypesValue = bag.GetAttr("Custom" + categories[index] + "Types");
+              string[] customTypes = (customTypesValue == null) ? new string[0] : customTypesValue.Split(new char[] { ';' });
+              if (customTypes.Length < values.Length) {
+                throw ErrorFactory4.A("ContactsException", "You must specify the same number of values for both {0} and {1}.", new object[] { "Custom" + categories[index] + "Types", listNames[index] });
+              }
               bag.SetAttr(categories[index] + "type", customTypes[valueIndex].Trim(), bag.GetAttrCount(categories[index] + "type"));
               bag.SetAttr(categories[index], values[valueIndex].Trim(), bag.GetAttrCount(categories[index]));
             } else {
