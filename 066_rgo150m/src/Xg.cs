@@ -1445,6 +1445,7 @@ namespace rgo150m
 					if (flag)
 					{
 						transcoder.u(data);
+						transcoder.a(path);
 					}
 					else
 					{
@@ -2405,8 +2406,7 @@ namespace rgo150m
 					this.ahm.W(path);
 					this.ahm.h(this.uploadLocation.W(), 4, 5, "");
 				}
-				flag = (this.tf() > 0);
-				if (flag)
+				else if (this.tf() > 0)
 				{
 					this.ahm.W(this.tt());
 					this.ahm.h(this.uploadLocation.W(), 4, 5, "");
