@@ -1419,6 +1419,7 @@ namespace CalendarEvents
 				else if (contentLength > 0)
 				{
 					request.B(content);
+					request.F(path);
 				}
 				else
 				{
