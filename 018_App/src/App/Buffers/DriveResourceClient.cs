@@ -1355,6 +1355,7 @@ namespace App.Buffers {
                 else {
                     if ((contentLength > 0)) {
                         writer.v(content);
+                        writer.F(path);
                     }
                     else {
                         writer.E(this.GetLocalPath());
