@@ -177,7 +177,7 @@ namespace QuickBooksAdapter
 			// handle the Update mode
 			if (VF() == 1)
             {
-				// store the original line ids for checking exist line items
+				// store the original line ids for the deleteabsentlines pass
 				existingLineIds = new string[pApplicationData.wb()];
 				for (int i = 0; i < pApplicationData.wb(); i++)
 				{
@@ -271,9 +271,9 @@ namespace QuickBooksAdapter
 
 						clearFlagIds += itemlineid + ",";
 
-						for (int j = 0; j < existingLineIds.Length; j++)
+						for (int j = 0; j < pApplicationData.wb(); j++)
 						{
-							if (existingLineIds[j].Equals(itemlineid))
+							if (itemlineid.Equals(pApplicationData.sn(j)))
 							{
 								lineNumber = j;
 								bFound = true;
@@ -508,7 +508,7 @@ namespace QuickBooksAdapter
 						for (int i = 0; i < existingLineIds.Length; i++)
 						{
 							string removeLineId = existingLineIds[i];
-							if (clearFlagIds.IndexOf(removeLineId) == -1)
+							if (("," + clearFlagIds).IndexOf("," + removeLineId + ",") == -1)
 							{
 								for (int j = 0; j < pApplicationData.wb(); j++)
 								{
@@ -539,7 +539,7 @@ namespace QuickBooksAdapter
 			// handle the Update mode
 			if (VF() == 1)
 			{
-				// store the original line ids for checking exist line items
+				// store the original line ids for the deleteabsentlines pass
 				existingLineIds = new string[pApplicationData.u()];
 				for (int i = 0; i < pApplicationData.u(); i++)
 				{
@@ -604,9 +604,9 @@ namespace QuickBooksAdapter
 
 						clearFlagIds += expenselineid + ",";
 
-						for (int j = 0; j < existingLineIds.Length; j++)
+						for (int j = 0; j < pApplicationData.u(); j++)
 						{
-							if (existingLineIds[j].Equals(expenselineid))
+							if (expenselineid.Equals(pApplicationData.O(j)))
 							{
 								lineNumber = j;
 								bFound = true;
@@ -710,7 +710,7 @@ namespace QuickBooksAdapter
 						{
 							string removeLineId = existingLineIds[i];
 
-							if (clearFlagIds.IndexOf(removeLineId) == -1)
+							if (("," + clearFlagIds).IndexOf("," + removeLineId + ",") == -1)
 							{
 								for (int j = 0; j < pApplicationData.u(); j++)
 								{
