@@ -490,16 +490,16 @@ internal class CreditMemoMapper:BaseRequestBuilder
 					if (!skip)
 					{
 						updatedLineIds = updatedLineIds + lineId + ",";
-						for (position = 0; position < existingLineIds.Length; position++)
+						for (position = 0; position < request.O(); position++)
 						{
-							skip = !existingLineIds[position].Equals(lineId);
+							skip = !lineId.Equals(request.wO(position));
 							if (!skip)
 							{
 								lineIndex = position;
 								break;
 							}
 						}
-						skip = !(position == existingLineIds.Length);
+						skip = !(position == request.O());
 						if (!skip)
 						{
 							throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", new object[] { lineId });
