@@ -257,15 +257,15 @@ else if (!StringHelper2.No(lineId))
 {
 updatedLineIds = updatedLineIds + lineId + ",";
 int lookup;
-for (lookup = 0 ; lookup < existingLineIds.Length ; lookup++)
+for (lookup = 0 ; lookup < c.wl() ; lookup++)
 {
-if (existingLineIds[lookup].Equals(lineId))
+if (lineId.Equals(c.yj(lookup)))
 {
 position = lookup;
 break;
 }
 }
-if (lookup == existingLineIds.Length)
+if (lookup == c.wl())
 throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", lineId);
 }
 else
@@ -452,7 +452,7 @@ if (deleteAbsent.Contains("estimatelineitems"))
 for (int i = 0 ; i < existingLineIds.Length ; i++)
 {
 string existingId = existingLineIds[i];
-if (updatedLineIds.IndexOf(existingId) == -1)
+if (("," + updatedLineIds).IndexOf("," + existingId + ",") == -1)
 {
 for (int k = 0 ; k < c.wl() ; k++)
 {
