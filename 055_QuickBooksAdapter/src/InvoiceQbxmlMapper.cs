@@ -366,15 +366,15 @@ namespace QuickBooksAdapter
                     {
                         processedLineIds = processedLineIds + itemLineId + ",";
                         int j;
-                        for (j = 0; j < existingLineIds.Length; j++)
+                        for (j = 0; j < message.mU(); j++)
                         {
-                            if (existingLineIds[j].Equals(itemLineId))
+                            if (itemLineId.Equals(message.nl(j)))
                             {
                                 lineIndex = j;
                                 break;
                             }
                         }
-                        if (j == existingLineIds.Length)
+                        if (j == message.mU())
                         {
                             throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", new object[] { itemLineId });
                         }
@@ -630,7 +630,7 @@ namespace QuickBooksAdapter
                         for (int i = 0; i < existingLineIds.Length; i++)
                         {
                             string existingLineId = existingLineIds[i];
-                            if (processedLineIds.IndexOf(existingLineId) == -1)
+                            if (("," + processedLineIds).IndexOf("," + existingLineId + ",") == -1)
                             {
                                 for (int j = 0; j < message.mU(); j++)
                                 {
