@@ -195,15 +195,15 @@ namespace QuickBooksAdapter
                         {
                             updatedLineIds = updatedLineIds + lineId + ",";
                             int match;
-                            for (match = 0; match < existingLineIds.Length; match++)
+                            for (match = 0; match < message.v(); match++)
                             {
-                                if (existingLineIds[match].Equals(lineId))
+                                if (lineId.Equals(message.sk(match)))
                                 {
                                     position = match;
                                     break;
                                 }
                             }
-                            if (match == existingLineIds.Length)
+                            if (match == message.v())
                             {
                                 throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", new object[] { lineId });
                             }
@@ -426,7 +426,7 @@ namespace QuickBooksAdapter
                         for (index = 0; index < existingLineIds.Length; index++)
                         {
                             string existingId = existingLineIds[index];
-                            if (updatedLineIds.IndexOf(existingId) == -1)
+                            if (("," + updatedLineIds).IndexOf("," + existingId + ",") == -1)
                             {
                                 for (int match = 0; match < message.v(); match++)
                                 {
@@ -516,15 +516,15 @@ namespace QuickBooksAdapter
                         if (!StringHelper2.No(lineId))
                         {
                             updatedLineIds = updatedLineIds + lineId + ",";
-                            for (match = 0; match < existingLineIds.Length; match++)
+                            for (match = 0; match < message.Y(); match++)
                             {
-                                if (existingLineIds[match].Equals(lineId))
+                                if (lineId.Equals(message.n(match)))
                                 {
                                     position = match;
                                     break;
                                 }
                             }
-                            if (match == existingLineIds.Length)
+                            if (match == message.Y())
                             {
                                 throw QueryErrorFactory.CreateBadRequest("500", "The expense item of lineid {0} can not be found.", new object[] { lineId });
                             }
@@ -606,7 +606,7 @@ namespace QuickBooksAdapter
                     while (index < existingLineIds.Length)
                     {
                         string item = existingLineIds[index];
-                        if (updatedLineIds.IndexOf(item) == -1)
+                        if (("," + updatedLineIds).IndexOf("," + item + ",") == -1)
                         {
                             match = 0;
                             while (match < message.Y())
