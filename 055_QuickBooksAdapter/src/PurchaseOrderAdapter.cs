@@ -480,15 +480,15 @@ namespace QuickBooksAdapter
 
                         //set orig_item_count
                         int j;
-                        for (j = 0; j < orig_tags.Length; j++)
+                        for (j = 0; j < row.d(); j++)
                         {
-                            if(orig_tags[j].Equals(itemlineid_))
+                            if(itemlineid_.Equals(row.wA(j)))
                             {
                                 orig_item_count = j;
                                 break;
                             }
                         }
-                        if(j==orig_tags.Length)
+                        if(j==row.d())
                         {
                             throw QueryErrorFactory.CreateBadRequest("500","The line item of lineid {0} can not be found.",new object[] {itemlineid_});
                         }
@@ -676,7 +676,7 @@ namespace QuickBooksAdapter
                 		{
                 			string orig_tag = orig_tags[i];
 
-                			if(ids_s.IndexOf(orig_tag)==-1)
+                			if(("," + ids_s).IndexOf("," + orig_tag + ",")==-1)
                 			{
                 				for(int j = 0;j<row.d();j++)
                 				{
