@@ -79,9 +79,9 @@ protected internal virtual string GetInputSchema()
 			// never read.
 			var count = context.DV("appliedtorefid");
 			string[] existingRefIds = null;
-			// In mode 1 the existing ref ids are copied first so later lookups see the lines as
-			// they were before this request; in mode 0 the existing lines are cleared before new
-			// ones are added.
+			// In mode 1 the existing ref ids are copied first so the deleteabsentlines pass sees
+			// the lines as they were before this request; in mode 0 the existing lines are cleared
+			// before new ones are added.
 			if(GetOperationMode()==1)
 			{
 				existingRefIds = new string[payment.x()];
@@ -112,24 +112,24 @@ protected internal virtual string GetInputSchema()
 					if(StringHelper2.No(behavior))
 						throw QueryErrorFactory.CreateBadRequest("500", "The {0} must be specified for Update items.", new object[]{"appliedto_behavior"});
 					// ADD lines keep the loop position j as their index; UPDATE and DELETE instead
-					// look up the position of their refid in the snapshot taken before any change.
+					// look up the position of their refid among the current lines.
 					if(behavior.ToUpper().Equals("ADD"))
 					{
 						payment.c();
 					}else{
 						updatedRefIds += refId + ",";
 						int i;
-						for(i=0; i<existingRefIds.Length; i++)
+						for(i=0; i<payment.x(); i++)
 						{
-							if(existingRefIds[i].Equals(refId))
+							if(payment.wl(i).Equals(refId))
 							{
 								index = i;
 								break;
 							}
 						}
-						// The loop only finishes without a break when no snapshot entry matched,
+						// The loop only finishes without a break when no current line matched,
 						// so the refid is unknown and the request is rejected.
-						if(i == existingRefIds.Length)
+						if(i == payment.x())
 							throw QueryErrorFactory.CreateBadRequest("500", "The appliedto item of refid {0} can not be found.", new object[]{refId});
 					}
 
@@ -173,10 +173,10 @@ protected internal virtual string GetInputSchema()
 					for(var j=0; j<existingRefIds.Length; j++)
 					{	
 						var refId = existingRefIds[j];						
-						// updatedRefIds is a comma-joined string, so the membership test is a
-						// substring search; for example, after "A1,B2," the ref id "B2" is found
-						// at index 3 and kept.
-						if(updatedRefIds.IndexOf(refId) == -1)
+						// updatedRefIds is a comma-joined string, so the whole ref id is searched
+						// between commas; for example, after "A1,B2," the ref id "B2" is found
+						// and kept, but "2" is not.
+						if(("," + updatedRefIds).IndexOf("," + refId + ",") == -1)
 						{
 							// The search runs against the current lines rather than the snapshot,
 							// because earlier removals in this loop shift the positions.
