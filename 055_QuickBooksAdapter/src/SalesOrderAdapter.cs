@@ -741,15 +741,15 @@ namespace QuickBooksAdapter
                     {
                         itemLineIdSet = ((itemLineIdSet + itemlineid) + ",");
                         int i;
-                        for (i = ((int)(0)); (i < pastcontents.Length); i = (i + 1))
+                        for (i = ((int)(0)); (i < rq.z()); i = (i + 1))
                         {
-                            if (pastcontents[i].Equals(itemlineid))
+                            if (itemlineid.Equals(rq.ya(i)))
                             {
                                 tempIndex = i;
                                 break;
                             }
                         }
-                        if ((i == pastcontents.Length))
+                        if ((i == rq.z()))
                         {
                             throw QueryErrorFactory.CreateBadRequest(("500"), ("The line item of lineid {0} can not be found."), new object[] {itemlineid});
                         }
@@ -959,7 +959,7 @@ namespace QuickBooksAdapter
                         {
                             string itemLinedIdValue;
                             itemLinedIdValue = pastcontents[iIndex];
-                            if ((itemLineIdSet.IndexOf(itemLinedIdValue) == ((int)(-1))))
+                            if ((("," + itemLineIdSet).IndexOf("," + itemLinedIdValue + ",") == ((int)(-1))))
                             {
                                 for (int i = ((int)(0)); (i < rq.z()); i = (i + 1))
                                 {
