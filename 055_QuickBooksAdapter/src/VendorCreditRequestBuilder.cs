@@ -182,15 +182,15 @@ namespace QuickBooksAdapter
 						{
 							delLineId = delLineId + itemELineId + ",";
 							int ii;
-							for (ii = 0; ii < expenseIdList.Length; ii++)
+							for (ii = 0; ii < request.Y(); ii++)
 							{
-								if (expenseIdList[ii].Equals(itemELineId))
+								if (itemELineId.Equals(request.l(ii)))
 								{
 									curIndex = ii;
 									break;
 								}
 							}
-							if (ii == expenseIdList.Length)
+							if (ii == request.Y())
 							{
 								throw QueryErrorFactory.CreateBadRequest("500", "The expense item of lineid {0} can not be found.", itemELineId);
 							}
@@ -281,7 +281,7 @@ namespace QuickBooksAdapter
 						for (int i = 0; i < expenseIdList.Length; i++)
 						{
 							String delId = expenseIdList[i];
-							if (delLineId.IndexOf(delId) == -1)
+							if (("," + delLineId).IndexOf("," + delId + ",") == -1)
 							{
 								for (int j = 0; j < request.Y(); j++)
 								{
@@ -391,15 +391,15 @@ namespace QuickBooksAdapter
 						{
 							delLineId = delLineId + itemLineId + ",";
 							int ii;
-							for (ii = 0; ii < itemIdList.Length; ii++)
+							for (ii = 0; ii < request.u(); ii++)
 							{
-								if (itemIdList[ii].Equals(itemLineId))
+								if (itemLineId.Equals(request.SV(ii)))
 								{
 									curIndex = ii;
 									break;
 								}
 							}
-							if (ii == itemIdList.Length)
+							if (ii == request.u())
 							{
 								throw QueryErrorFactory.CreateBadRequest("500", "The line item of lineid {0} can not be found.", itemLineId);
 							}
@@ -605,7 +605,7 @@ namespace QuickBooksAdapter
 						for (int i = 0; i < itemIdList.Length; i++)
 						{
 							String delId = itemIdList[i];
-							if (delLineId.IndexOf(delId) == -1)
+							if (("," + delLineId).IndexOf("," + delId + ",") == -1)
 							{
 								for (int j = 0; j < request.u(); j++)
 								{
