@@ -1034,7 +1034,7 @@ namespace QuickBooksAdapter
                         for(int u = 0; u < lineIds.Length; u++)
                         {
                             string item_line_id = lineIds[u];
-                            if(deleteId.IndexOf(item_line_id) == -1)
+                            if(("," + deleteId).IndexOf("," + item_line_id + ",") == -1)
                             {
                                 for(int k = 0; k < response.getLinesCount(); k++)
                                 {
