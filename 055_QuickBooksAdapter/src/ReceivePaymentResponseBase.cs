@@ -227,10 +227,9 @@ namespace QuickBooksAdapter
                     for (int i = 0; i < ala.Length; i++)
                     {
                         string temp = ala[i];
-                        // This is a substring test on the comma-joined id list, so an id that
-                        // occurs inside another id in the list counts as present. For example,
-                        // with delIds "120," an existing id "12" is kept.
-                        if (delIds.IndexOf(temp) == -1)
+                        // The whole id is searched between commas in the comma-joined id list.
+                        // For example, with delIds "120," an existing id "12" is removed.
+                        if (("," + delIds).IndexOf("," + temp + ",") == -1)
                         {
                             for (int k = 0; k < builder.l(); k++)
                             {
