@@ -799,7 +799,7 @@ string aa=z.BuildXml();
 if(currentContext==1&&aa.IndexOf("<NoteID>")<0){
 aa=z.MarkDirty()+aa;
 }
-if(!aa.StartsWith(z.OpenTag())&&!aa.StartsWith(z.CloseModTag())){
+if(!aa.StartsWith(z.OpenTag())&&!aa.StartsWith(z.OpenModTag())){
 aa=(currentContext==0?z.OpenTag():z.OpenModTag())+aa+
 (currentContext==0?z.CloseTag():z.CloseModTag());
 }
