@@ -260,7 +260,7 @@ namespace rno150y {
 
 
 			schema.cT("</rsb:script>");
-			pon.H(request, schema.ToString(), fileName, false);
+			pon.H(request, schema.ToString(), schemaFile, false);
 
 			request.Xd("result", "success");
 			request.Xd("schemafile", schemaFile);
