@@ -130,8 +130,8 @@ namespace SalesforceConnector
                 {
                     this.ReportError("Query Batch", "Batch failed with state: " + state + ". State message:" + batches[0].RP("StateMessage"));
                 }
-                // The state is returned even after a skipped error, so BuildResultToken keeps
-                // polling on it.
+                // The state is returned even after a skipped error; BuildResultToken stops polling
+                // on FAILED or NOTPROCESSED.
                 return state;
             }
             // Chooses between two messages depending on batchId. This throw is not governed by
@@ -246,7 +246,7 @@ namespace SalesforceConnector
         /// @fn BuildResultToken
         /// </summary>
         /// <description>
-        /// Waits until the batch completes, sets the first result and generates the token for the remaining results.
+        /// Waits until the batch completes or fails, sets the first result and generates the token for the remaining results.
         /// </description>
         /// <param name="resultId">resultIds</param>
         /// <param name="state">batch state</param>
@@ -256,9 +256,9 @@ namespace SalesforceConnector
         string BuildResultToken(string resultId, string state, string batchId, string jobId)
         {
             SqlBuilder resultsBuilder = new SqlBuilder();
-            // Polls until the state is COMPLETED. Each poll goes through GetBatchState, which can
-            // throw on a failed or not-processed batch.
-            while (!DataUtils.AM(state, "COMPLETED"))
+            // Polls until the state is COMPLETED, FAILED or NOTPROCESSED. Each poll goes through
+            // GetBatchState, which can throw on a failed or not-processed batch.
+            while (!DataUtils.AM(state, "COMPLETED") && !DataUtils.AM(state, "FAILED") && !DataUtils.AM(state, "NOTPROCESSED"))
             {
                 state = this.GetBatchState(jobId, batchId);
             }
