@@ -134,10 +134,10 @@ sealed class xfQ : xWV, VI, IIH {
 
   private string WaitForResults(string resultId, string state, string batch, string job) {
     xxg pending = new xxg();
-    // Polls without any delay or limit until the batch reports COMPLETED. GetBatchState throws
-    // when the batch cannot be read, and it throws on failure states only when errors are not
-    // skipped.
-    while (!Ec.IC(state, "COMPLETED")) {
+    // Polls without any delay or limit until the batch reports COMPLETED, FAILED or NOTPROCESSED.
+    // GetBatchState throws when the batch cannot be read, and it throws on failure states only
+    // when errors are not skipped.
+    while (!Ec.IC(state, "COMPLETED") && !Ec.IC(state, "FAILED") && !Ec.IC(state, "NOTPROCESSED")) {
       state = this.GetBatchState(job, batch);
     }
 
