@@ -403,9 +403,9 @@ namespace QueryRewriting
                 }
                 else
                 {
-                    // An OR anywhere in the tree clears every join pair collected so far, but the
-                    // pairs in others are kept.
-                    joinPairs.Clear();
+                    // An OR goes whole to others, since its comparisons cannot serve as join
+                    // pairs alone.
+                    others.Add(pair);
                 }
             }
             else if (expression is Binary)
