@@ -385,9 +385,8 @@ namespace DataProvider {
       return simple;
     }
     /// <summary>
-    /// Sorts an AND tree into table-to-table column equalities and other predicates. If an OR
-    /// appears anywhere, the equalities collected so far are cleared, but the other predicates
-    /// already added are kept.
+    /// Sorts an AND tree into table-to-table column equalities and other predicates. An OR goes
+    /// whole to the other predicates.
     /// </summary>
     public static void SplitConditions(Expression expression, ItemList2<ComparePredicate> equalities, ItemList2<Predicate> others) {
       if (expression is BinaryPredicate) {
@@ -397,7 +396,7 @@ namespace DataProvider {
           SplitConditions(binary.GetRight(), equalities, others);
         }
         else {
-          equalities.Clear();
+          others.Add(binary);
         }
       }
       else if (expression is ComparePredicate) {
