@@ -48,8 +48,7 @@ namespace DataProvider {
         }
         ItemList2<ComparePredicate> equalities = new ItemList2<ComparePredicate>();
         ItemList2<Predicate> others = new ItemList2<Predicate>();
-        // If WHERE contains an OR at any level, the list of equalities is emptied. The collapse
-        // then stops at the count check below.
+        // An OR in WHERE is kept whole among the other predicates and goes back into WHERE.
         ExpressionTreeUtil.SplitConditions(node.GetWhere(), equalities, others);
         if ((tables.GetCount() < 2) || (equalities.GetCount() == 0)) {
           return;
