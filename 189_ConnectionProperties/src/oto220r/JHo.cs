@@ -429,7 +429,7 @@ namespace oto220r
 			return valid;
 		}
 
-		public static void Ez(JoJ expression, Jqd<JoE> joins, Jqd<JoE> others)
+		public static void Ez(JoJ expression, Jqd<JoE> joins, Jqd<Job> others)
 		{
 			if (expression is JoY)
 			{
@@ -442,9 +442,9 @@ namespace oto220r
 				}
 				else
 				{
-					// A non-AND junction clears every join collected so far, including joins from
-					// earlier branches.
-					joins.Clear();
+					// A non-AND junction goes whole to others, since its comparisons cannot serve as
+					// joins alone.
+					others.Add(junction);
 				}
 			}
 
