@@ -761,7 +761,7 @@ namespace oto220r
 				return;
 			}
 			Jqd<JoE> joinPredicates = new Jqd<JoE>();
-			Jqd<JoE> otherPredicates = new Jqd<JoE>();
+			Jqd<Job> otherPredicates = new Jqd<Job>();
 			JHo.Ez(statement.LW(), joinPredicates, otherPredicates);
 			// Needs at least two tables and one join predicate. Otherwise the statement is left
 			// unchanged.
@@ -783,13 +783,16 @@ namespace oto220r
 			Job where = null;
 			// Predicates that were not used by any join are ANDed back into WHERE after the other
 			// predicates.
-			otherPredicates.P((System.Collections.Generic.ICollection<JoE>)joinPredicates);
-			JqZ<JoE> predicateIterator = otherPredicates.K();
+			for (int i = 0; i < joinPredicates.H(); i++)
+			{
+				otherPredicates.Add(joinPredicates.m(i));
+			}
+			JqZ<Job> predicateIterator = otherPredicates.K();
 			try
 			{
 				while (predicateIterator.MoveNext())
 				{
-					JoE predicate = predicateIterator.Current;
+					Job predicate = predicateIterator.Current;
 					if (where == null)
 					{
 						where = predicate;
