@@ -45,10 +45,8 @@ namespace QueryEngine
     /// </summary>
     public TResult Bind(VisitorNode<TInput> node, TInput input)
     {
-      if (node.GetInner() == null)
+      if (node != null && node.GetInner() == null)
         return this.InvokeBindWrapped((ExpressionBase2<TInput>) node, input);
-      // GetInner has already been called on node, so a null node fails above and this check never
-      // returns default.
       if (node != null)
         return this.InvokeBindSource(node, input);
       return default (TResult);
