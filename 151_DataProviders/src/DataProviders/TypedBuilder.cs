@@ -29,12 +29,11 @@ namespace DataProviders {
         }
         /// <summary>
         /// When Rf() is null, the source is treated as a TreeNode wrapper; otherwise the
-        /// source-based path is used. Rf() is called on the source before any null check, so a null
-        /// source never reaches the default(TResult) branch.
+        /// source-based path is used. A null source gets default(TResult).
         /// </summary>
         public TResult Create222(IVisitorTarget<TContext> source, TContext context) {
             TResult result;
-            bool hasTarget = !(source.Rf() == null);
+            bool hasTarget = !(source != null && source.Rf() == null);
             if (!hasTarget) {
                 result = CreateFromWrapperCore((TreeNode<TContext>)source, context);
             } else {
