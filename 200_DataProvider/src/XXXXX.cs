@@ -911,9 +911,9 @@ namespace DataProvider {
 			ColumnKey[] result = new ColumnKey[0];
 			ColumnKey[] tables;
 			// Each requested type adds its list again, so a repeated type gives duplicate entries;
-			// types other than "views" and "table" add nothing.
+			// types other than "view" and "table" add nothing.
 			for (var i = 0; i < types.Length; ++i) {
-				bool flag = !StringUtil.EqualsIgnoreCase(types[i], "views");
+				bool flag = !StringUtil.EqualsIgnoreCase(types[i], "view");
 				if (!flag) {
 					result = Concat(result, Views);
 				} else {
