@@ -18,7 +18,7 @@ namespace djo220Y
 			// yields its objects twice; an empty tableTypes returns an empty array.
 			for (int i = 0; i < tableTypes.Length; i++)
 			{
-				bool flag = bsM.Pv(tableTypes[i], "views");
+				bool flag = bsM.Pv(tableTypes[i], "view");
 				if (flag)
 				{
 					oIP = CombineArrays(oIP, views);
