@@ -10,8 +10,8 @@ namespace AmazonS3Metadata {
 			// An empty objectTypes array yields an empty result; a type listed twice appends its
 			// objects twice.
 			for (int index = 0; index < objectTypes.Length; index++) {
-				// Each entry adds at most one set, checked against "views" before "table".
-				if (ResponseDecoder.ks(objectTypes[index], "views")) {
+				// Each entry adds at most one set, checked against "view" before "table".
+				if (ResponseDecoder.ks(objectTypes[index], "view")) {
 					result = Concat(result, ViewObjects);
 				} else if (ResponseDecoder.ks(objectTypes[index], "table")) {
 					result = Concat(result, TableObjects);
