@@ -11,7 +11,7 @@ namespace dvo220Y
 			// an empty result.
 			for (int i = 0; i < tableTypes.Length; i++)
 			{
-				if (Jve.eA(tableTypes[i], "views"))
+				if (Jve.eA(tableTypes[i], "view"))
 				{
 					array = Append(array, Q);
 					continue;
