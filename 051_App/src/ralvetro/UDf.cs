@@ -1984,6 +1984,12 @@ namespace ralvetro {
                                         existing = merged.X (j);
                                         flag = !(existing is wzz);
                                         if (!flag) {
+                                            // The outer list is copied first, so the next inner
+                                            // row does not see this row's values.
+                                            list = new wzz ();
+                                            list.e ((System.Collections.ICollection)(wzz)existing);
+                                            merged.U ((object)list, j);
+                                            existing = list;
                                             flag = !(pending.X (j) is wzz);
                                             if (!flag) {
                                                 ((wzz)existing).e ((System.Collections.ICollection)(wzz)pending.X (j));
