@@ -307,7 +307,7 @@ namespace dwo240f {
             }
         }
         public void l(MelmeTro.RSBContext context, VLB table, MelmeTro.RSBItem item, MelmeTro.RSBCallback callback) {
-            w(context, null, table, item, null);
+            w(context, null, table, item, callback);
         }
         /// <summary>
         /// Like t, but paths are gathered in a map keyed by lowercase column name, so duplicate
