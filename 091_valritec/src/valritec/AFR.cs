@@ -187,11 +187,11 @@ namespace valritec
                     // skips every later row on this page.
                     if (this.maxResults == -1 || this.maxResults > this.resultsReturned)
                     {
-                        // The count and the next-page data are set only when more records exist;
-                        // on the last page rows are pushed with neither.
+                        // Every pushed row is counted; the next-page data is set only when more
+                        // records exist, so on the last page rows are pushed without it.
+                        this.resultsReturned++;
                         if (this.moreRecords)
                         {
-                            this.resultsReturned++;
                             // Three lines: count so far, next page number, and the cookie; e.g.
                             // page 2 after 51 rows gives "51", "3", cookie.
                             input.Mu("rows@next", this.resultsReturned + Environment.NewLine + (this.pageNumber + 1) + Environment.NewLine + this.pagingCookie);
