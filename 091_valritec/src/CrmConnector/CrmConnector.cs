@@ -826,10 +826,10 @@ namespace CrmConnector {
             // over to the next attribute.
             if (validForRead.Equals("true")) {
 
-              // Columns that name a parent through AttributeOf go through n with the target note
-              // and the primary id. All others are stored under their logical name with key flag
-              // "false" and AttributeOf set.
-              if (!AttributeHelper.dG(attributeOf)) {
+              // Columns with no AttributeOf parent go through n with the target note and the
+              // primary id. Those that name a parent through AttributeOf are stored under their
+              // logical name with key flag "false" and AttributeOf set.
+              if (AttributeHelper.dG(attributeOf)) {
 
                 n(entityLogicalName, isReadOnly, logicalName,
 
@@ -1507,7 +1507,7 @@ namespace CrmConnector {
 
               }
 
-              if (!AttributeHelper.dG(attributeOf)) {
+              if (AttributeHelper.dG(attributeOf)) {
 
                 n(entityLogicalName, isReadOnly, logicalName,
 
