@@ -390,7 +390,7 @@ namespace pelnoFen {
 								}
 							}
 
-							if(!sKn.cV(attributeOf)){
+							if(sKn.cV(attributeOf)){
 								L(entityLogicalName,readOnly,logicalName,schemaName,attributeType,description,displayName,columnSize,precision,maxLength,values.ToString(),lookupDescription,primaryKey);
 							}else{
 								snL sL = new snL(entityLogicalName,readOnly,"false",logicalName,schemaName,attributeType,description,displayName,columnSize,precision,maxLength,values.ToString());
