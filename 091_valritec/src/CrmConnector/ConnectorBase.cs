@@ -70,7 +70,7 @@ namespace CrmConnector
 				if (AttributeHelper.dG(text4))
 				{
 					String text5 = CredentialsTemplate;
-					System.Object[] vals = new System.Object[]{text, text2};
+					System.Object[] vals = new System.Object[]{System.Security.SecurityElement.Escape(text), System.Security.SecurityElement.Escape(text2)};
 					System.Object[] args = vals;
 					String fileContents;
 					{
@@ -81,7 +81,7 @@ namespace CrmConnector
 				else
 				{
 					String text6 = CredentialsTemplate;
-					System.Object[] vals2 = new System.Object[]{text, AesCryptoHelper.o(text4, AttributeHelper.hG(text2))};
+					System.Object[] vals2 = new System.Object[]{System.Security.SecurityElement.Escape(text), System.Security.SecurityElement.Escape(AesCryptoHelper.o(text4, AttributeHelper.hG(text2)))};
 					System.Object[] args2 = vals2;
 					String fileContents2;
 					{
