@@ -95,6 +95,7 @@ namespace dvo220Y
 		private bool hasAggregateMap = false;
 		private bool hasAttributeFilters = false;
 		private bool pendingApplied = false;
+		private int pendingFrom = 0;
 		private egt columnIndexes = new egt();
 		internal nRJ<eWP> S = null;
 		internal egW<int> elf = new egW<int>();
@@ -191,6 +192,7 @@ namespace dvo220Y
 			O.Clear();
 			S = null;
 			pendingApplied = false;
+			pendingFrom = 0;
 			hasNestedRows = nestedRowPaths.L() > 0;
 			hasWildcardRows = wildcardRowPaths.L() > 0;
 			hasElementMap = elementMap != null && elementMap.S() > 0;
@@ -605,10 +607,13 @@ namespace dvo220Y
 
 		private void ApplyPendingValues() 
 		{
-			// Pending values from outside any row are applied once per batch, to every queued row.
+			// Pending values from outside any row are applied once per batch, to every queued row
+			// except a row held back by the last batch, which already has them.
 			if (!pendingApplied) 
 			{
-				for (int i = 0; i < eja.Y(); i++) 
+				int first = pendingFrom;
+				pendingFrom = 0;
+				for (int i = first; i < eja.Y(); i++) 
 				{
 					elf.Clear();
 					for (egg keys = H.P(); keys.Zt(); ) 
@@ -749,6 +754,7 @@ namespace dvo220Y
 				if (keepLast) 
 				{
 					eja.Add(last);
+					pendingFrom = 1;
 				}
 			}
 		}
@@ -1387,6 +1393,12 @@ namespace dvo220Y
 									current = row.EI(index);
 									if (current is enZ) 
 									{
+										// The parent list is copied first, so the next nested row
+										// does not see this row's values.
+										merged = new enZ();
+										merged.El((enZ)current);
+										row.va(merged, index);
+										current = merged;
 										if (nested.EI(index) is enZ) 
 										{
 											((enZ)current).El((enZ)nested.EI(index));
