@@ -351,7 +351,7 @@ namespace XmlDataProvider
       ApplyCredentials();
       roles.Clear();
       BuildSoapEnvelope("GetRolesAndPermissionsForSite", "directory/", envelope);
-      CallWebServiceWithUrls(UserGroupEndpoint.P(), envelope.P() + "/Roles/*/");
+      CallWebServiceWithUrls(UserGroupEndpoint.P(), envelope.P() + "/GetRolesAndPermissionsForSite/Roles/*/");
     }
     public void LoadUserCollection()
     {
