@@ -74,7 +74,7 @@ namespace QueryEngine
                 {
                     string fieldName = this.jsonReader.n(fieldIdx);
                     string fieldValue = this.jsonReader.v(fieldIdx);
-                    // "actor", "object" and "inReplyTo" are nested; actor.image is flattened one
+                    // "actor", "object" and "inReplyTo" are nested; an image child is flattened one
                     // level further, e.g. "actorimageurl".
                     if (fieldName.Equals("actor") || fieldName.Equals("object"))
                     {
