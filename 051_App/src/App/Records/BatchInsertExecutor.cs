@@ -142,8 +142,9 @@ namespace App.Records {
 		}
 
 		/*<summary>
-	 	* Assign sequential ids, starting from the first id returned by the inserts, to the
-	 	* rows returned by every batch and write these rows to the result.
+	 	* Assign sequential ids, counted from the first id returned by the inserts, to the
+	 	* rows returned by every batch (none if no insert returned one) and write these rows
+	 	* to the result.
 		* <param name='connection'> the connection </param>
 	 	*</summary>
 		*/
