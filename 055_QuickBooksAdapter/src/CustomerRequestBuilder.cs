@@ -798,8 +798,8 @@ namespace QuickBooksAdapter {
 					}
 
 					// The full address list, after deletions, updates and additions, replaces the
-					// query's aggregates from index 0. This overwrites any slot that was blanked
-					// above.
+					// query's aggregates from index 0. A slot blanked above is overwritten or lies
+					// past the new count.
 					query.Ys("ShipToAddressCount=" + addresses.VX());
 					for (index = 0; index < addresses.VX(); index++) {
 						address = (AddressBuilder)addresses.O(index);
