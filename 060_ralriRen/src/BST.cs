@@ -1760,7 +1760,7 @@ namespace ralriRen {
 
     /// <summary>
     /// Writes one FetchXML condition element. The value is used as given and is not escaped here,
-    /// so the caller must already have escaped it.
+    /// so the caller must already have escaped it; only IN list items are escaped here.
     /// </summary>
     private void AppendFetchCondition(String attribute, String dataType, nZ condition, Boolean converted, String indent, BEA builder, String fetchOperator, String sqlOperator, Boolean mapValues, String values, BET<AJ> parameters, String value) {
       SA list;
