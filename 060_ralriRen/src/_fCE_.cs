@@ -188,8 +188,8 @@ namespace ralriRen
                 s = new fQT(1, asnData2.Qk());
                 t = new fQT(1, asnData2.Qk());
                 octets = asnData.Qk();
-                // With bits 1 and 2 both set, the leading octet is dropped before reparsing, as in
-                // the RSA reader.
+                // With bits 1 and 2 both set, the leading octet is dropped before reparsing; unlike
+                // the RSA reader, the result is a plain integer and is not entered.
                 if ((asnData.k() & 3) == 3)
                 {
                     int len = octets[0];
