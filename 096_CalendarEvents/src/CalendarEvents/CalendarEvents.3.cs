@@ -103,7 +103,7 @@ namespace CalendarEvents {
               throw ErrorFactory4.A("CalendarsException", "You can update only either one of the following combinations, used to perform different operations: (a) ColorId, Hidden, Selected SummaryOverride, and Reminders or (b) Description, Location, Summary, and Timezone. ", new object[0]);
             }
             // When any group (a) field is set, the list-entry update runs; otherwise the calendar
-            // metadata update is chosen if any group (b) field is set.
+            // metadata update runs if any group (b) field is set; with neither set, it throws.
             flag = ValueHelper.LC(request.kJ("ColorId")) && ValueHelper.LC(request.kJ("Hidden")) && ValueHelper.LC(request.kJ("Selected")) && ValueHelper.LC(request.kJ("SummaryOverride")) && ValueHelper.LC(request.kJ("ReminderMethods")) && ValueHelper.LC(request.kJ("ReminderMinutes"));
             if (flag == false) { //user wants to update the visual changes i.e The color, hidden, selected, summaryoverride and reminders
               this.OperationName = "googlecalListUpdate"; this.Operation = this.Operation = new UpdateCalendarListCommand(); //CalendarListUpdate
