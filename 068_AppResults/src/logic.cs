@@ -297,13 +297,13 @@ namespace App.Results
 					base.q.LK("rows@next", rowCount + "|" + a.qC("time-offset"));
 				}
 			}
-			//total_count: total rows available; the next offset advances by pageSize
+			//total_count: total rows available; the next offset advances by pageSize (100 when it is 0)
 			else if (!StringUtil.QJ(a.qC("total_count")))
 			{
 				int totalCount = StringUtil.Z(a.qC("total_count"), 0);
 				if (totalCount > rowCount && !(limit > 0 && limit <= rowCount))
 				{
-					base.q.LK("rows@next", rowCount + "|" + (StringUtil.Z(a.qC("offset"), 0) + pageSize));
+					base.q.LK("rows@next", rowCount + "|" + (StringUtil.Z(a.qC("offset"), 0) + (pageSize == 0 ? 100 : pageSize)));
 				}
 			}
 			KeyEnumerator extraKeys = extraOutputs.D();
