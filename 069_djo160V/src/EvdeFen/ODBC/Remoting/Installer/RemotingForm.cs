@@ -886,9 +886,9 @@ namespace EvdeFen.ODBC.Remoting.Installer
       bool result = ShowMessageBox(this, Resources.GetString("MESSAGE_EXIT"), MessageBoxButtons.YesNo, DialogResult.Yes);
       if (result)
       {
-        // An installed InstalledRemotingService is stopped first, and the form is disposed in
-        // ExitComplete. Otherwise the form is disposed right away.
-        if (this.service is InstalledRemotingService && this.service.IsInstalled())
+        // An installed InstalledRemotingService or EvdeFenRemotingService is stopped first, and the
+        // form is disposed in ExitComplete. Otherwise the form is disposed right away.
+        if ((this.service is InstalledRemotingService || this.service is EvdeFenRemotingService) && this.service.IsInstalled())
         {
           StopService(true);
         }
