@@ -550,7 +550,10 @@ namespace djo160V
 				else if (e.ColumnIndex == 1)
 				{
 					string password = usersGrid.CurrentCell.Value as string;
-					user.B(ConvertPassword(password));
+					if (password != MaskPassword(user.B()))
+					{
+						user.B(ConvertPassword(password));
+					}
 					// The cell is overwritten with asterisks, so re-reading the cell can never
 					// give back the real password.
 					usersGrid.CurrentCell.Value = MaskPassword(password);
@@ -568,6 +571,7 @@ namespace djo160V
 		private void usersGrid_KeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.KeyCode != Keys.Delete) return;
+			e.Handled = true;
 			DeleteSelectedUser();
 		}
 
@@ -679,11 +683,10 @@ namespace djo160V
 				foreach (string name in dataSourceNames)
 				{
 					bool granted = false;
-					// A grant counts as present when the data source is a key, whatever bool it
-					// maps to; a cleared check box still shows as granted on reload.
+					// A grant counts as present when the data source is a key mapped to true.
 					if (user.x().ContainsKey(name))
 					{
-						granted = true;
+						granted = user.x()[name];
 					}
 					permissionsGrid.Rows.Add(name, granted);
 				}
@@ -732,6 +735,7 @@ namespace djo160V
 					if (MessageBox.Show("Are you sure you want to delete the User '" + user.c() + "'?", host.l() + " - " + GetTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
 					{
 						usersGrid.Rows.Remove(row);
+						this.MarkChanged();
 					}
 				}
 			}
