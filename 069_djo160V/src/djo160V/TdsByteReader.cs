@@ -20,7 +20,7 @@ namespace djo160V
         private int mark ;
         public TdsByteReader(  byte[] data)
         {
-            mark = -1;
+            mark = -2;
             position = -1;
             if (data != null)
             {
@@ -40,11 +40,11 @@ namespace djo160V
         }
         public void Reset()
         {
-            if (mark > -1)
+            if (mark > -2)
             {
                 position = mark;
             }
-            mark = -1;
+            mark = -2;
         }
         public void Seek(int offset)
         {
