@@ -43,8 +43,7 @@ namespace djo160V
             }
         }
         /// <summary>
-        /// Writes a two byte length when the value is non-null, but a null value writes only one
-        /// zero byte.
+        /// Writes a two byte length; a null value writes a two byte zero length.
         /// </summary>
         public static void WriteUShortLengthString(QjQ writer, string value)
         {
@@ -55,7 +54,7 @@ namespace djo160V
             }
             else
             {
-                writer.a(0);
+                writer.s(0);
             }
         }
         // Null
