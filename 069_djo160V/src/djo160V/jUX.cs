@@ -228,9 +228,11 @@ namespace djo160V
 				// handshake is pending, so plaintext is not processed during the upgrade.
 				while (NextAsyncCommand() && m_sslState != 1)
 				{
+					long pendingBefore = m_readData.F();
+
 					HandleCommands();
 
-					if (m_queuedData == null)
+					if (m_queuedData != null || m_readData == null || m_readData.F() >= pendingBefore)
 					{
 						break;
 					}
