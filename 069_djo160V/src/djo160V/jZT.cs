@@ -12,8 +12,8 @@ namespace djo160V
 			this.bbs = jZA.V(parser, true);
 			if (this.bbs == null || this.bbs.Equals(""))
 			{
-				// The exception built here is not thrown, so an empty target still parses.
-				jsA.d("sqlSyntaxException", "Syntax error.", new object[0]);
+				// An empty target is rejected with a syntax error.
+				throw jsA.d("sqlSyntaxException", "Syntax error.", new object[0]);
 			}
 		}
 	}
