@@ -1082,7 +1082,7 @@ namespace Ldap.Scripts
             {
                 row.Wk("IS_NULLABLE", "NO");
             }
-            String typeName = ValueConverter.AW(row.Qh("MetadataUtil.COL_DATATYPE"), "");
+            String typeName = ValueConverter.AW(column.Qh("DataType"), "");
             int[] precision = new int[2];
             String dataType = DataTypeMapper.s(typeName, precision);
             row.Wk("DATA_TYPE", dataType);
