@@ -285,18 +285,20 @@ namespace RemotingDaemon {
               server.f(database.Trim(), connectionString.Trim());
             } else if (config != null && databases != null) {
               foreach (string databaseName in databases) {
-                connectionString = config.b(DatabasesSection, databaseName);
+                string databaseConnection = config.b(DatabasesSection, databaseName);
                 // Every configured string is converted, but only the one whose name matches the
-                // requested database is registered; connectionString still ends as the last one
-                // read.
-                connectionString = yDW.y(connectionString);
+                // requested database is registered and kept in connectionString.
+                databaseConnection = yDW.y(databaseConnection);
                 if (Xor.AE(databaseName.Trim(), database.Trim())) {
+                  connectionString = databaseConnection;
                   server.f(databaseName.Trim(), connectionString.Trim());
                 }
               }
             }
             // Upper-cased key to match the lookup done for the test option.
-            connectionStrings.d(database.Trim().ToUpper(), connectionString.Trim());
+            if (!Xor.Xk(connectionString)) {
+              connectionStrings.d(database.Trim().ToUpper(), connectionString.Trim());
+            }
           }
           // Without an access section, the command-line database and user are also granted, even
           // when both are empty strings.
