@@ -37,7 +37,7 @@ namespace rjo150g {
             if (parameters.Length == 1) {
                 fileName = parameters[0];
             }
-            // The bitmap is never disposed here; only the font, the final brush and the graphics
+            // The bitmap is disposed at the end, saved or not; the font, the final brush and the graphics
             // are released below.
             Bitmap bitmap = new Bitmap(imageWidth, imageHeight, PixelFormat.Format32bppArgb);
             Graphics graphics = Graphics.FromImage(bitmap);
@@ -98,6 +98,7 @@ namespace rjo150g {
 
             // Any count of parameters other than exactly one leaves the file name empty, so the
             // image is streamed.
+            try {
             if (fileName.Equals("")) {
                 if (HttpContext.Current != null) {
                     // Streaming writes into the current response and the formatter itself returns
@@ -110,6 +111,9 @@ namespace rjo150g {
             } else {
                 bitmap.Save(fileName, ImageFormat.Jpeg);
                 return "";
+            }
+            } finally {
+                bitmap.Dispose();
             }
         }
     }
