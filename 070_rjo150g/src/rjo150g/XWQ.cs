@@ -267,7 +267,7 @@ check = Xor.Xk(insert.Qh("basedn"));
 if (check) {
 input.Wk("dn", insert.Qh("RDN") + "," + input.Qh("DN"));
 } else {
-input.Wk("dn", insert.Qh("RDN") + "," + insert.Qh("DN"));
+input.Wk("dn", insert.Qh("RDN") + "," + insert.Qh("basedn"));
 }
 AddModifications(input, "ADD");
 operation = new XWy();
@@ -324,6 +324,7 @@ XWW referral = new XWW("ldap" + (secure ? "s" : "") + "://" + server + "/" + dn)
 referral.C(true);
 referrals.Add(referral);
 }
+this.nextReferral = "";
 try {
 context.YJ(operation, input, this);
 } catch (XHa e) {
@@ -515,7 +516,7 @@ check = !Xry.K(column, "ID") && !Xry.K(column, "RDN") && !Xry.K(column, "BaseDN"
 if (!check) {
 continue;
 }
-check = columnSplitPrefixes.Contains(column.ToLower());
+check = this.ContainsColumn(columnSplitPrefixes, column);
 if (check) {
 // A REPLACE on a column-split attribute first loads the stored values, so slots not named in the
 // update keep their values. The lookup runs only the first time the attribute is seen.
@@ -523,7 +524,7 @@ check = splitValues.QB(column) > 0 || !Xry.K(operation, "REPLACE");
 if (!check) {
 Xaa lookup = engine.iD();
 XWo.a(engine, lookup);
-lookup.Wk("dn", input.Qh("Id"));
+lookup.Wk("dn", input.Qh("dn"));
 lookup.Wk("scope", "BASEOBJECT");
 Xaa[] entries = engine.DG(new XWF(), lookup);
 check = entries.Length > 0;
@@ -642,6 +643,9 @@ input.Wk("limitAttributes#", attributes.I((string)keys.Qh()));
         }
 
         private void LoadColumnFormats(Xaa input) {
+rowSplitColumns = new XmT<string>();
+columnSplitPrefixes = new XmT<string>();
+delimitedColumns = new XmT<string>();
 Xaa tableInfo = engine.iD();
 Xyi queryService = (Xyi)engine.iN("language.service");
 Xaa query = queryService.iW("_query");
