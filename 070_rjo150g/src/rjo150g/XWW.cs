@@ -19,11 +19,11 @@ namespace rjo150g {
 		}
 
 		/// <summary>
-		/// Equals compares names but the hash stays reference-based, so two equal instances can
-		/// hash differently in hashed collections.
+		/// The hash is derived from the name, so instances that are equal by name
+		/// hash alike in hashed collections.
 		/// </summary>
 		public override int GetHashCode() {
-			return base.GetHashCode();
+			return K == null ? 0 : K.GetHashCode();
 		}
 
 		public override bool Equals(object other) {
