@@ -554,6 +554,11 @@ namespace rjo150g
 
 				if (!this.entryContent && !this.writeMetadata)
 				{
+					if (isAtom && !this.description.EndsWith("</table>"))
+					{
+						this.description += "</table>";
+					}
+
 					this.writer.pW("<content type='xhtml'>");
 					this.writer.pW("<div xmlns=\"http://www.w3.org/1999/xhtml\">" + this.description + "</div>");
 					this.writer.pW("</content>");
@@ -728,7 +733,7 @@ namespace rjo150g
 
 			if (!handled)
 			{
-				if (nname.StartsWith("category"))
+				if (nname.StartsWith("category") && nname.IndexOf('@') == -1)
 				{
 					string[] attNames = {"domain"};
 					string[] attVals = new string[1];
