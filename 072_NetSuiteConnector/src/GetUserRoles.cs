@@ -68,9 +68,10 @@ namespace NetSuiteConnector {
 
       // The root array is selected first so that GetChildCount counts the role entries under it.
       restResponse.SelectPath("/json");
+      int roleCount = restResponse.GetChildCount();
       // Paths into the array are one-based, so element i is addressed as [i+1]; an empty array
       // commits no rows.
-      for (int i = 0; i < restResponse.GetChildCount(); i ++) {
+      for (int i = 0; i < roleCount; i ++) {
         request.AddOutput("account_internalId", GetJsonValue(restResponse, "/json/[" + (i+1) + "]/account/internalId"));
         request.AddOutput("account_name", GetJsonValue(restResponse, "/json/[" + (i+1) + "]/account/name"));
         request.AddOutput("role_internalId", GetJsonValue(restResponse, "/json/[" + (i+1) + "]/role/internalId"));
