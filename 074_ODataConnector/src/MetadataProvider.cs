@@ -1199,7 +1199,7 @@ namespace ODataConnector
                 row.kg("IS_NULLABLE", "NO");
             }
 
-            string fieldType = PayloadUtil.q(row.WZ("MetadataUtil.COL_DATATYPE"), "");
+            string fieldType = PayloadUtil.q(inrow.WZ("DataType"), "");
             int[] precisionScale = new int[2];
             string typeName = DataTypeMap.P(fieldType, precisionScale);
             
