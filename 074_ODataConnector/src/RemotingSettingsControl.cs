@@ -35,6 +35,7 @@ namespace ODataConnector {
         private bool settingsModified;
         private System.Windows.Forms.Label messageLabel;
         private string unavailableMessage;
+        private object passwordBeforeEdit;
 
         /// <summary>
         /// Default constructor
@@ -261,6 +262,7 @@ namespace ODataConnector {
             usersGrid.RowHeadersWidth = 28;
             usersGrid.Size = new System.Drawing.Size(238, 238);
             usersGrid.TabIndex = 0;
+            usersGrid.CellBeginEdit += new System.Windows.Forms.DataGridViewCellCancelEventHandler(usersGrid_CellBeginEdit);
             usersGrid.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(usersGrid_CellEndEdit);
             usersGrid.KeyDown += new System.Windows.Forms.KeyEventHandler(usersGrid_KeyDown);
             usersGrid.SelectionChanged += new System.EventHandler(usersGrid_SelectionChanged);
@@ -583,6 +585,10 @@ namespace ODataConnector {
             MarkModified();
         }
 
+        private void usersGrid_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e) {
+            passwordBeforeEdit = usersGrid[e.ColumnIndex, e.RowIndex].Value;
+        }
+
         /// <summary>
         /// Rows the user types into have no Tag yet, so a user object is created on first edit.
         /// Column 0 is the name and column 1 the password. The cell is then overwritten with the
@@ -600,7 +606,7 @@ namespace ODataConnector {
                 }
                 if (e.ColumnIndex == 0) {
                     user.E(usersGrid.CurrentCell.Value as string);
-                } else if (e.ColumnIndex == 1) {
+                } else if (e.ColumnIndex == 1 && !Equals(usersGrid.CurrentCell.Value, passwordBeforeEdit)) {
                     string password = usersGrid.CurrentCell.Value as string;
                     user.C(EncodePassword(password));
                     // Setting the cell value here does not fire CellEndEdit again, since no edit
@@ -720,10 +726,10 @@ namespace ODataConnector {
             if (user != null) {
                 foreach (string dsn in dsnNames) {
                     bool granted = false;
-                    // Any dictionary entry shows as checked, even one stored as false by SetGrant,
-                    // so an unchecked grant reappears checked the next time the user is selected.
+                    // A dictionary entry shows with its stored value, so one stored as false by
+                    // SetGrant stays unchecked.
                     if (user != null && user.N().ContainsKey(dsn)) {
-                        granted = true;
+                        granted = user.N()[dsn];
                     }
 
                     grantsGrid.Rows.Add(dsn, granted);
@@ -764,6 +770,7 @@ namespace ODataConnector {
                     if (System.Windows.Forms.MessageBox.Show("Are you sure you want to delete the User '" 
                         + user.a() + "'?", host.P() + " - " + GetTitleSuffix(), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) {
                         usersGrid.Rows.Remove(row);
+                        MarkModified();
                     }
                 }
             }
