@@ -29,7 +29,7 @@ namespace ODataConnector
                 if (limit > 0 && pageIndex + resultsSoFar < limit || limit == -1)
                 {
                     // Reads the next link captured under "__next__#" plus the page index. The link
-                    // is only present for GET requests that set queryById.
+                    // is only present for GET requests that do not set queryById.
                     string nextPath = context.TD().WZ("__next__#" + pageIndex);
                     if (!PayloadUtil.IB(nextPath))
                     {
@@ -107,7 +107,7 @@ namespace ODataConnector
                     }
                     writer.E(tableSchema);
 
-                    if (!PayloadUtil.IB(context.TJ("queryById")))
+                    if (PayloadUtil.IB(context.TJ("queryById")))
                     {
                         // Captures the OData next link so that the next page can be fetched. Rows
                         // are then read from the value array instead of from the root.
