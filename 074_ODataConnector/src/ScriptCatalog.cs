@@ -318,7 +318,7 @@ namespace ODataConnector
 					"      required=\"true\"/>\t\t<input name=\"Comment\" \t\t\t\t  desc=\"BodyContent on top of " +
 					"the original message.\"                 />\t\t<output name=\"Result\"   \t\t\t  desc=\"Email r" +
 					"esult.\"/>\t</rsb:info>    <rsb:set attr=\"operationName\" value=\"forwardMail\"/>  <rsb:cal" +
-					"l op=\"office365adoExecuteOperation\" output=\"out\">    <rsb:push item=\"tout\"/>  </rsb:call" +
+					"l op=\"office365adoExecuteOperation\" output=\"out\">    <rsb:push item=\"out\"/>  </rsb:call" +
 					"></rsb:script>");
 			// AuthMode defaults to APP. CallbackUrl applies only when AuthMode is WEB.
 			d.w("GETOAUTHACCESSTOKEN.RSB", "<rsb:script xmlns:rsb=\"http://www.melmetro.com/ns/rsbscript/2\">\t<rs" +
