@@ -331,8 +331,9 @@ namespace ODataConnector
 				// secure stream. It also stops when no full packet could be built from the buffer.
 				while (HasBufferedData() && sslState != 1)
 				{
+					var before = buffer.q();
 					HandleBuffered();	// Finish this buffer reading
-					if (pendingResponse == null)
+					if (pendingResponse != null || buffer == null || buffer.q() == before)
 					{
 						break;
 					}
