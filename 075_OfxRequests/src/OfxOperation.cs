@@ -128,7 +128,7 @@ namespace OfxRequests
 		public virtual void OnRow(ParameterMap row) {
 
 			if (operationName.Equals("ofxListAccounts")) {
-				if (!StringUtil.UL(row.Sy("id"))) {
+				if (StringUtil.UL(row.Sy("id"))) {
 					row.aW("id",row.Sy("listid"));
 				}
 			} else if (operationName.Equals("ofxListInvPositions") || operationName.Equals("ofxListInvBalances")) {
