@@ -59,7 +59,7 @@ namespace OfxRequests
 
 			string strMode = context.JK("mode");
 			if (strMode == null)
-				strMode = "";
+				strMode = "truncate";
 			bool blTruncate = false;
 
 			if (strMode.Equals("truncate"))
