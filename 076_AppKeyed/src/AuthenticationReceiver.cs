@@ -456,9 +456,9 @@ namespace App.Keyed
             bool result;
             if (last != null)
             {
-                // A packet counts as complete when bit 0 of the last packet's status is clear; a
-                // set bit means more pieces follow. An empty merger always reports false.
-                result = (last.E.x & 1) == 0;
+                // A packet counts as complete when bit 0 of the last packet's status is set; a
+                // clear bit means more pieces follow. An empty merger always reports false.
+                result = (last.E.x & 1) != 0;
             }
             else
             {
@@ -469,19 +469,19 @@ namespace App.Keyed
         }
 
         /// <summary>
-        /// Joins every buffered packet into one: header fields come from the first packet, the
-        /// length fields are summed, the status comes from the last packet, and the buffer is
-        /// emptied afterwards. With no packets it returns null.
+        /// Joins every buffered packet into one, in sequence order: header fields come from the
+        /// first packet, the length fields are summed, the status comes from the last packet, and
+        /// the buffer is emptied afterwards. With no packets it returns null.
         /// </summary>
         public dUQ Merge()
         {
             dUQ merged = null;
             PacketWriter2 writer = new PacketWriter2();
             dUQ lastPacket = null;
-            // The sorted copy is built, but the loop below walks the packets in arrival order, so
-            // the split pieces are joined in the order they were added.
+            // The loop below walks the sorted copy, so the split pieces are joined in sequence
+            // order.
             ItemList<dUQ> sorted = ResultMerger.Sort(packets);
-            foreach (dUQ packet in packets)
+            foreach (dUQ packet in sorted)
             {
                 if (merged == null)
                 {
@@ -509,8 +509,8 @@ namespace App.Keyed
 
             if (lastPacket != null)
             {
-                // Taking the status from the last piece keeps the end-of-message bit that
-                // IsSuccessful tested, so the merged packet reads as complete.
+                // The last piece in sequence order carries the end-of-message bit, so the merged
+                // packet reads as complete.
                 merged.E.x = lastPacket.E.x;
             }
 
@@ -537,6 +537,7 @@ namespace App.Keyed
                     {
                         list.C(second, i);
                         list.C(first, j);
+                        first = second;
                     }
                 }
             }
