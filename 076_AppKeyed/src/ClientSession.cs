@@ -1080,6 +1080,12 @@ namespace App.Keyed
 			for (int i = 0; i < count; i++) {
 				parameters.Add(new Parameter(string.Concat(i + 1), values[i]));
 			}
+            Statement statement = prepared.Statement.GetStatement();
+            if (statement is DmlBuilder || statement is UpdateStatement || statement is DeleteStatement)
+            {
+                int affected = this.ExecuteUpdate(prepared.Statement, parameters);
+                return new VersionInfo(affected, 0, 0, "");
+            }
             ResultSet result = this.ExecuteSelect(prepared.Statement, parameters);
             if (result != null)
             {
@@ -1401,9 +1407,8 @@ namespace App.Keyed
 						row.AddValue("ENGINE", "InnoDB");
 						row.AddValue("COMMENT", "");
 						if (FilterEvaluator.MatchesItem(filter, row, "NAME")) {
-							rows.Add(this.state);
+							rows.Add(row);
 						}
-						rows.Add(row);
 					}
 				}
 				if (procedures != null) {
@@ -1414,9 +1419,8 @@ namespace App.Keyed
 						row.AddValue("ENGINE", "InnoDB");
 						row.AddValue("COMMENT", "");
 						if (FilterEvaluator.MatchesItem(filter, row, "NAME")) {
-							rows.Add(this.state);
+							rows.Add(row);
 						}
-						rows.Add(row);
 					}
 				}
 			}
