@@ -295,15 +295,16 @@ namespace App.Keyed
 						throw new DatabaseException(0, "Invalid parameters of cursor operation update.");
 					}
 
-					// The key state is looked up for the current row. If missing, the row at
-					// current + rowNumber - 1 is loaded; e.g. current row 10 and rowNumber 3 load
+					// The key state is looked up for the row at current + rowNumber - 1. If
+					// missing, that row is loaded; e.g. current row 10 and rowNumber 3 load
 					// row 12.
-					CursorState state = GetRowState();
+					int targetRow = GetCurrentRow() + rowNumber - 1;
+					CursorState state = rowStates.Contains(targetRow) ? rowStates.s(targetRow) : null;
 
 					if (state == null)
 					{
-						LoadRowStates(channel, GetCurrentRow() + rowNumber - 1, 1);
-						state = GetRowState();
+						LoadRowStates(channel, targetRow, 1);
+						state = rowStates.Contains(targetRow) ? rowStates.s(targetRow) : null;
 					}
 
 					if (state == null)
@@ -567,9 +568,9 @@ namespace App.Keyed
 			{
 				try
 				{
-					// Arguments go to BuildPagedQuery's count and offset in reverse order:
-					// startRow is passed as the count and count as the offset.
-					String queryText = BuildPagedQuery((CursorSelectStatement)request.R(), startRow, count);
+					// count is passed as the count and the 1-based startRow is turned into a
+					// 0-based offset, as in SendFetchResult.
+					String queryText = BuildPagedQuery((CursorSelectStatement)request.R(), count, startRow > 0 ? startRow - 1 : startRow);
 					BatchRequest pagedRequest = BatchRequest.j(queryText, TdsServerInstance.Defaults);
 					ConnectionContext context = request.b().Ud();
 					ConnectionInfo connection = channelIn.dQ(context.g());
