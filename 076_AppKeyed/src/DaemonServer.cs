@@ -312,7 +312,10 @@ namespace App.Keyed
                     // Reported as true whenever a certificate is set.
                     return string.Concat((object) !(GetSslCertificate() == null));
                 }
-                this.SetCertificate((CertificateItem) null);
+                if (!setting.GetBoolean())
+                {
+                    this.SetCertificate((CertificateItem) null);
+                }
             }
             else if (setting.NameEquals("EnableGrant"))
             {
