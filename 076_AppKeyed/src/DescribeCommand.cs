@@ -12,7 +12,7 @@ namespace App.Keyed
 			ParserHelper.R(this, parser);
 			this.K = parser.O();
 			if (StringSplitter.lt(this.K)) {
-				ErrorMessages2.CreateException("sqlSyntaxException", "Syntax error.", new Object[0]);
+				throw ErrorMessages2.CreateException("sqlSyntaxException", "Syntax error.", new Object[0]);
 			}
 		}
 		
