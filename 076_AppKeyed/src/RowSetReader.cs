@@ -21,8 +21,8 @@ namespace App.Keyed {
     }//f
 
     public bool Read() {
-      // Any read failure is reported as end of rows instead of an error.
-      try { return handle.ye(); } catch (Exception) { return false; }
+      // Any read failure is reported as a DatabaseException with code 20.
+      try { return handle.ye(); } catch (Exception e) { throw new DatabaseException(20, ExceptionFormatter.u(e)); }
     }
 
     public object GetValue(int index) {
