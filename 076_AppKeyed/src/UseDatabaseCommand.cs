@@ -12,10 +12,9 @@ namespace App.Keyed
 			parser.A("USE");
 			ParserHelper.R(this, parser);
 			this.databaseName = parser.O();
-			// A trailing token or a missing name builds an exception, but it is not thrown, so
-			// parsing continues.
+			// A trailing token or a missing name is a syntax error.
 			if (!parser.On() || databaseName == null) {
-				ErrorMessages2.CreateException("sqlSyntaxException", "Syntax error.", new Object[0]);
+				throw ErrorMessages2.CreateException("sqlSyntaxException", "Syntax error.", new Object[0]);
 			}
 		}
 		
