@@ -160,8 +160,8 @@ namespace App.Keyed{
       }
     }
     /// <summary>
-    /// The length byte selects the width: 1, 2, 4 or 8 bytes. The boxed result keeps the reader's
-    /// own type, so callers cannot count on one numeric type.
+    /// The length byte selects the width: 1, 2, 4 or 8 bytes. The 2-byte value is cast to short;
+    /// the others keep the reader's own type, so callers cannot count on one numeric type.
     /// </summary>
     public static object ReadIntN(ColumnDataReader reader){
       try{
@@ -173,7 +173,7 @@ namespace App.Keyed{
           return(reader.df());
         }
         if(length==2){
-          return(reader.dx());
+          return((short)reader.dx());
         }
         if(length==4){
           return(reader.dw());
@@ -377,10 +377,16 @@ namespace App.Keyed{
           if(isNull){
             return(null);
           }
-          // Only a 4-byte length after the header is read, so one chunk is returned as the whole
-          // value.
-          length=reader.dw();
-          return(reader.ea(length));
+          // The value follows as chunks, each with a 4-byte length; a zero length ends the value.
+          using(System.IO.MemoryStream buffer=new System.IO.MemoryStream()){
+            length=reader.dw();
+            while(length>0){
+              byte[] chunk=reader.ea(length);
+              buffer.Write(chunk,0,chunk.Length);
+              length=reader.dw();
+            }
+            return(buffer.ToArray());
+          }
         }
         length=reader.dx();
         if(length==65535){
@@ -468,15 +474,14 @@ namespace App.Keyed{
     }
     public static object ReadLongText(ColumnDataReader reader,ExecutionOptions options){
       try{
-        // The bytes are consumed before the NULL check, so the stream position moves the same way
-        // for NULL and non-NULL values.
+        // The NULL check comes before the value bytes are read, so a NULL consumes only its length.
         int length=reader.dw();
-        byte[] bytes=reader.ea(length);
         // The mask compares the 32-bit pattern, so a length of -1 (all bits set) is the NULL
         // marker.
         if((length & 4294967295L)==4294967295L){
           return(null);
         }
+        byte[] bytes=reader.ea(length);
         return(options.u(bytes,0,bytes.Length));
       }catch(Exception ex){
         throw new Exception(ExceptionText.vP(ex));
