@@ -47,9 +47,9 @@ namespace rno150J {
         public override void TraceData(TraceEventCache a, string d,
                                               TraceEventType e, int f, params object[] g) {
             StringBuilder sb = new StringBuilder();
-            // The foreach cast to string throws InvalidCastException if any item is not a string.
-            // A null array g throws too.
-            foreach (string s in g) {
+            // Each item is appended in its string form.
+            // A null array g throws.
+            foreach (object s in g) {
                 if (sb.Length > 0) {
                     sb.Append(", ");
                 }
