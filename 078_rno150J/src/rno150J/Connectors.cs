@@ -109,13 +109,21 @@ namespace rno150J
             if (assembly != null) // assembly 
             {
 
-                Type[] types = assembly.GetTypes();
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (System.Reflection.ReflectionTypeLoadException rx)
+                {
+                    types = rx.Types;
+                }
                 for (int i = 0; i < types.Length; i++)
                 {
                     Type t = types[i];
                     // EndsWith is a plain suffix test, so "Foo" also matches "MyFoo"; the order of
                     // GetTypes decides which one is found first.
-                    if (t.FullName.EndsWith(name))
+                    if (t != null && t.FullName.EndsWith(name))
                     {
                         if (t.GetInterface(typeof(vb).FullName) != null && type == 1)
                         {
