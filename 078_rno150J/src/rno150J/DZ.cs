@@ -223,7 +223,7 @@ namespace rno150J
 						}
 						He result = this.ExecuteQuery(MD.b(statement));
 
-						if (bulk)
+						if (!bulk)
 						{
 							if (result.eV() > 0)
 								affected += result.eV();
