@@ -394,15 +394,13 @@ namespace rno150J {
 						}
 					}
 
-					// With no -d, every configured database is registered. A -c connection string,
-					// once set, is reused for all of them, because the ini value is read only
-					// while connectionStr is empty.
+					// With no -d, every configured database is registered. A -c connection string
+					// is reused for all of them; otherwise each database gets its own ini value.
 					if (XUG.DB(database)) {
 						if (iniSettings != null && databases != null) {
+							String cmdConnectionStr = connectionStr;
 							foreach(string dbName in databases) {
-								if(XUG.DB(connectionStr)) {
-									connectionStr = iniSettings.l(SVR_CFG_DATABASES, dbName);
-								}
+								connectionStr = XUG.DB(cmdConnectionStr) ? iniSettings.l(SVR_CFG_DATABASES, dbName) : cmdConnectionStr;
 
 								connectionStr = pbb.y(connectionStr);
 								controller.T(dbName.Trim(), connectionStr.Trim());
@@ -418,18 +416,18 @@ namespace rno150J {
 						} else {
 							if (iniSettings != null && databases != null) {
 								foreach(string dbName in databases) {
-									// connectionStr is overwritten on every loop pass, so after
-									// the loop it holds the last database's string, not the
-									// matched one's. Line 388 stores that value.
-									connectionStr = iniSettings.l(SVR_CFG_DATABASES, dbName);
-									connectionStr = pbb.y(connectionStr);
+									// Only the matched database's string is kept in connectionStr.
 									if (XUG.CX(dbName.Trim(), database.Trim())) {
+										connectionStr = iniSettings.l(SVR_CFG_DATABASES, dbName);
+										connectionStr = pbb.y(connectionStr);
 										controller.T(dbName.Trim(), connectionStr.Trim());
 									}
 								}
 							}
 						}
-						ht.c(database.Trim().ToUpper(), connectionStr.Trim());
+						if (!XUG.DB(connectionStr)) {
+							ht.c(database.Trim().ToUpper(), connectionStr.Trim());
+						}
 					}
 
 					// With no acl section this extra grant runs even when -d and -u are empty,
