@@ -106,7 +106,8 @@ namespace rno150J
 		public static short StatusFlag2                      = 0x2;
 
 		/// <summary>
-		/// Byte lengths of time, datetime2 and datetimeoffset values, indexed by scale minus one.
+		/// Byte lengths of time, datetime2 and datetimeoffset values, indexed by scale minus one,
+		/// with scale 0 reading index 0.
 		/// For example, scale 7 reads index 6 and gives 5 bytes for time.
 		/// </summary>
 		public static byte[] TimeLengthByScale = { 3, 3, 4, 4, 5, 5, 5  };
@@ -692,7 +693,7 @@ namespace rno150J
 					writer.w(userType);
 				}
 
-				writer.b(flags);
+				writer.w(flags);
 				WriteTypeInfo(writer, version, typeInfo);
 				WriteData(writer, version, typeInfo, value);
 			}
@@ -1189,6 +1190,7 @@ namespace rno150J
 				switch (type)
 				{
 					case 31:
+					case 40:
 					case 48:
 					case 50:
 					case 52:
@@ -1203,7 +1205,6 @@ namespace rno150J
 						break;
 					case 36:
 					case 38:
-					case 40:
 					case 104:
 					case 109:
 					case 110:
@@ -1617,22 +1618,23 @@ namespace rno150J
 		{
 			try
 			{
+				int index = scale == 0 ? 0 : scale - 1;
 				switch (type)
 				{
 					case 41:
 					{
-						// A scale of 0 gives index -1, and a scale above 7 runs past the table.
-						// Both raise an exception that the catch below reports as an unsupported
-						// time type.
-						return TimeLengthByScale[scale - 1];
+						// A scale of 0 shares the length of scale 1. A scale above 7 runs past
+						// the table and raises an exception that the catch below reports as an
+						// unsupported time type.
+						return TimeLengthByScale[index];
 					}
 					case 42:
 					{
-						return DateTime2LengthByScale[scale - 1];
+						return DateTime2LengthByScale[index];
 					}
 					case 43:
 					{
-						return DateTimeOffsetLengthByScale[scale - 1];
+						return DateTimeOffsetLengthByScale[index];
 					}
 					default:
 					{
