@@ -100,6 +100,9 @@ internal abstract class XMM : XMY {
 	private void EnsureEntries() {
 		if (a == null) {
 			hT();
+			if (a == null) {
+				return;
+			}
 			a.Sort(new NameComparer());
 			int index;
 			string names = "";
@@ -125,8 +128,9 @@ internal abstract class XMM : XMY {
 			AppendInput(data, false);
 			ProcessInput();
 			while (HasBufferedInput() && (sslState != 1)) {
+				long before = inputBuffer.X();
 				ProcessInput();
-				if (pendingResponse == null) {
+				if (!HasBufferedInput() || (inputBuffer.X() == before)) {
 					break;
 				}
 			}
