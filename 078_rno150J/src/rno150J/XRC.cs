@@ -452,7 +452,7 @@ namespace rno150J
 				}
 				else if (strOperator.Equals("ENDSWITH"))
 				{
-					strOp = "BeginsWith";
+					strOp = "EndsWith";
 				}
 				else if (strOperator.Equals("IN"))
 				{
@@ -619,7 +619,7 @@ namespace rno150J
 				{
 					if (!(((string)strValues.D(0))).StartsWith("%") && !(((string)strValues.D(0))).StartsWith("*"))
 					{
-						strValues.r(0, strValues.D(0) + "%");
+						strValues.r(0, ((string)strValues.D(0)).Insert(1, "%"));
 					}
 					strOp = "LIKE";
 				}
@@ -635,11 +635,11 @@ namespace rno150J
 				{
 					if (!(((string)strValues.D(0))).StartsWith("%") && !(((string)strValues.D(0))).StartsWith("*"))
 					{
-						strValues.r(0, strValues.D(0) + "%");
+						strValues.r(0, ((string)strValues.D(0)).Insert(1, "%"));
 					}
 					if (!(((string)strValues.D(0))).EndsWith("%") && !(((string)strValues.D(0))).EndsWith("*"))
 					{
-						strValues.r(0, strValues.D(0) + "%");
+						strValues.r(0, ((string)strValues.D(0)).Insert(((string)strValues.D(0)).Length - 1, "%"));
 					}
 					strOp = "LIKE";
 				}
