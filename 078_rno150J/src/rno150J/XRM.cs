@@ -11,8 +11,8 @@ namespace rno150J
         public string ea()
         {
             XOW sb = new XOW();
-            // The output names declared here (token, secret_key) differ from the keys that ht
-            // pushes (authtoken, authkey).
+            // The output names declared here (token, secret_key) are the keys that ht
+            // pushes.
             sb.CB("<rsb:info desc='Generate user authorization url. Only available for OAUTH v1.0.'>");
             sb.CB("<input name='timeout'           desc='Timeout, in seconds, for the operation to complete. Zero (0) means no timeout.' default='60' />");
             sb.CB("<input name='proxy_server'      desc='IP Address or host name of the proxy server used for the request.' source='proxy_server' /><input name='proxy_auto'        desc='Whether or not Proxy should be detected from Windows system settings. This takes precedence over other proxy settings and is not available in Java.' source='proxy_auto' value='TRUE,FALSE' default='FALSE' /><input name='proxy_port'        desc='Port number of the proxy server.' source='proxy_port' /><input name='proxy_user'        desc='User ID used to authenticate with the proxy server.' source='proxy_user' /><input name='proxy_password'    desc='Password used to authenticate with the proxy server.' source='proxy_password' /><input name='proxy_authscheme'  desc='The proxy server&apos;s authentication scheme.'  values='BASIC, DIGEST, PROPRIETARY, NONE, NTLM' def='BASIC' /><input name='proxy_authtoken'   desc='The proxy authentication token.' /><input name='proxy_ssltype'     desc='The proxy server&apos;s SSL type.'  values='AUTO, ALWAYS, NEVER, TUNNEL' def='AUTO'/>");
@@ -44,8 +44,8 @@ namespace rno150J
             i.nh("url", url);
             // These values are read after XYF.T runs, so they hold whatever that call left in the
             // token fields.
-            i.nh("authtoken", a.LK());
-            i.nh("authkey", a.Lp());
+            i.nh("token", a.LK());
+            i.nh("secret_key", a.Lp());
             i.BL();
         }
     }
