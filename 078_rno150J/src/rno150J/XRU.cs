@@ -435,10 +435,6 @@ namespace rno150J {
 
 					ReplaceAggregate (includekeys, listKeys, newProperty);
 				}
-				else
-				{
-					newValue = XUG.WY(newValue);
-				}
 
 				
 								
