@@ -74,6 +74,7 @@ namespace rno150J {
 				fs = new XOG(filename_x);
 			}
 			catch (System.IO.FileNotFoundException fnf) {
+				throw;
 			}
 
 			// The buffer is sized from the file length, so its size is what Size reports in the
@@ -83,6 +84,7 @@ namespace rno150J {
 				fs.Bs(Bfs);
 			}
 			catch (System.IO.IOException ioe) {
+				throw;
 			}
 
 			
@@ -99,15 +101,15 @@ namespace rno150J {
 			
 			str += "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>";
 			str += "<Attachable xmlns=\"http://schema.intuit.com/finance/v3\">";
-			// The metadata values are inserted into the XML exactly as given.
-			str += "<FileName>" + filename2 + "</FileName><Size>" + Bfs.Length + "</Size>";
-			str += "<ContentType>" + contentType + "</ContentType>";
-			str += "<Category>" + category + "</Category>";
-			str += "<Lat>" + lat + "</Lat>";
-			str += "<Long>" + lon + "</Long> ";
-			str += "<PlaceName>" + placename + "</PlaceName>";
-			str += "<Note>" + notes + "</Note>";
-			str += "<Tag>" + tags + "</Tag>";
+			// The metadata values below are XML-escaped before they are inserted into the XML.
+			str += "<FileName>" + System.Security.SecurityElement.Escape(filename2) + "</FileName><Size>" + Bfs.Length + "</Size>";
+			str += "<ContentType>" + System.Security.SecurityElement.Escape(contentType) + "</ContentType>";
+			str += "<Category>" + System.Security.SecurityElement.Escape(category) + "</Category>";
+			str += "<Lat>" + System.Security.SecurityElement.Escape(lat) + "</Lat>";
+			str += "<Long>" + System.Security.SecurityElement.Escape(lon) + "</Long> ";
+			str += "<PlaceName>" + System.Security.SecurityElement.Escape(placename) + "</PlaceName>";
+			str += "<Note>" + System.Security.SecurityElement.Escape(notes) + "</Note>";
+			str += "<Tag>" + System.Security.SecurityElement.Escape(tags) + "</Tag>";
 			
 			// The entity link is written only when both the id and the type are given.
 			if (!XUG.DB(objid) && !XUG.DB(objtype))
