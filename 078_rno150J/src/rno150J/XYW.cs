@@ -81,9 +81,11 @@ namespace rno150J {
 				this.hideLineTotals = XUG.Ce(base.d.Bg("hidelinetotals"), false);
 			}
 
-			// This overwrites the "LineId" default, so a blank collectionidname input leaves the
-			// line id written under that blank value.
-			this.collectionIdName = base.d.Bg("collectionidname");
+			// A blank collectionidname input keeps the "LineId" default.
+			if (!XUG.DB(base.d.Bg("collectionidname")))
+			{
+				this.collectionIdName = base.d.Bg("collectionidname");
+			}
 		}
 
 		/// <summary>
