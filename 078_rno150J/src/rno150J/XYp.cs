@@ -50,7 +50,8 @@ namespace rno150J {
             }
             // The record is fetched first by id, because its current fields, SyncToken included,
             // are used to build the update payload.
-            string endPointStr = uriTempStr + "/v3/company/" + XUG.DJ(this.d.Bg("realmid")) + "/" + this.d.Bg("entityname").ToLower() + "/" + XUG.WY(this.d.Bg("id"));
+            string urlEntityStr = XUG.DB(this.d.Bg("urlentity")) ? this.d.Bg("entityname") : this.d.Bg("urlentity");
+            string endPointStr = uriTempStr + "/v3/company/" + XUG.DJ(this.d.Bg("realmid")) + "/" + urlEntityStr.ToLower() + "/" + XUG.WY(this.d.Bg("id"));
 			
 			try {
 				tempStr = o.G(req, "GET", endPointStr, httpParamsTemp, this.d.Bg("qbedition"), "");
@@ -80,7 +81,7 @@ namespace rno150J {
             }
 
             // The update is posted to the entity collection URL without the id.
-            endPointStr = uriTempStr + "/v3/company/" + XUG.DJ(this.d.Bg("realmid")) + "/" + this.d.Bg("entityname").ToLower();
+            endPointStr = uriTempStr + "/v3/company/" + XUG.DJ(this.d.Bg("realmid")) + "/" + urlEntityStr.ToLower();
 			
 			string payload = "<" + this.d.Bg("entityname") + " xmlns=\"http://schema.intuit.com/finance/v3\">\r\n" + c(sEx) + "</" + this.d.Bg("entityname") + ">\r\n";
 			
