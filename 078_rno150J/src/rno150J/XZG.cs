@@ -1048,7 +1048,7 @@ namespace rno150J
 			{
 				retSchemaRow.en("IS_NULLABLE", "NO");
 			}
-			String colType = XUG.Ci(retSchemaRow.LP("MetadataUtil.COL_DATATYPE"), "");
+			String colType = XUG.Ci(row.LP("DataType"), "");
 			Int32[] numericStuff = new Int32[2];
 			String dataType = XSv.E(colType, numericStuff);
 			retSchemaRow.en("DATA_TYPE", dataType);
