@@ -373,7 +373,7 @@ namespace rno150J
 			// ERROR
 			if (showType == -1) 
 			{
-				XSY.K("sqlSyntaxException","Syntax error.");
+				throw XSY.K("sqlSyntaxException","Syntax error.");
 			}
 		}
 
