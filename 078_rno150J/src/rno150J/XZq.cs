@@ -116,8 +116,8 @@ internal abstract class XZq
 	/// <returns>the result of the execution.</returns>
 	public object G(int[] types, object[] values, int charset, int flags)
 	{
-		// A null types or values array skips its length check. The loop below still reads types
-		// for each parameter that has long data.
+		// A null types or values array skips its length check. The loop below takes type 253,
+		// the type given at prepare, for long data when no types are sent.
 		if ( types != null 
 			&& types.Length != parameterCount )
 		{	// throw DataBaseException
@@ -141,7 +141,7 @@ internal abstract class XZq
 
 			if (data != null){	
 				// check if sql type is binary type(BINARY, VARBINARY, BLOB) or string type(CHAR, VARCHAR, CLOB)
-				int sqlType = this.parameterTypes[i];
+				int sqlType = this.parameterTypes != null ? this.parameterTypes[i] : 253;
 				// Long data is merged only for types 15, 253 and 254. For any other type the
 				// buffered bytes are left out of the value.
 				if ( sqlType == 15
