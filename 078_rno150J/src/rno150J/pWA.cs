@@ -55,9 +55,12 @@ namespace rno150J
 			array[14] = (byte)(255 & requestId >> 16);
 			array[13] = (byte)(255 & requestId >> 8);
 			array[12] = (byte)(255 & requestId);
-			// payloadLength bytes are always copied, so it must fit both the payload and the
-			// allocated array.
-			XAY.T(payload, 0, array, (int)pWA.S, payloadLength);
+			// payloadLength bytes are copied when the payload is present, so it must fit both the
+			// payload and the allocated array.
+			if (hasPayload)
+			{
+				XAY.T(payload, 0, array, (int)pWA.S, payloadLength);
+			}
 			byte[] result = array;
 			return result;
 		}
