@@ -49,8 +49,8 @@ namespace rno150J
 
 
 		/// <summary>
-		/// Same as the string writer above but the length goes through the two-byte writer; the
-		/// null case still writes through the one-byte writer.
+		/// Same as the string writer above but the length goes through the two-byte writer, the
+		/// null case included.
 		/// </summary>
 		public static void X(pXK tds, string val)
 		{
@@ -63,7 +63,7 @@ namespace rno150J
 			}
 			else // insert null
 			{
-				tds.H(0);
+				tds.w(0);
 			}
 			return;
 		}
