@@ -11,8 +11,8 @@ namespace rno150J
 			new pXi("SQL_Latin1_General_CP1_CI_AI", 38737543222L),
 			new pXi("Japanese_CI_AS", 73095184384L),
 			new pXi("Japanese_CI_AI", 73097281536L),
-			new pXi("Latin1_General_CI_AS", 38737543168L),
-			new pXi("Latin1_General_CI_AI", 38735446016L)
+			new pXi("Latin1_General_CI_AS", 38735446016L),
+			new pXi("Latin1_General_CI_AI", 38737543168L)
 		};
 
 		/// <summary>
