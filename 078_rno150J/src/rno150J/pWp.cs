@@ -528,7 +528,13 @@ namespace rno150J {
                // bits, so its length is (columns + 7 + 2) / 8; for 7 columns that is 2 bytes, for
                // 6 columns 1 byte.
                nullBitmapLength = (resultSet.l() + 7 + 2) / 8;
-               writer.RM(new byte[nullBitmapLength]);
+               byte[] nullBitmap = new byte[nullBitmapLength];
+               for (int i = 0; i < resultSet.l(); i++) {
+                  if (resultSet.f(-1, i) == null) {
+                     nullBitmap[(i + 2) / 8] |= (byte)(1 << ((i + 2) % 8));
+                  }
+               }
+               writer.RM(nullBitmap);
             }
             for (int i = 0; i < resultSet.l(); i++) {
                column = resultSet.y(i);
@@ -536,7 +542,9 @@ namespace rno150J {
                   // Binary rows read with row index -1, the current cursor row; the rowIndex
                   // argument is used only for text rows.
                   value = resultSet.f(-1, i);
-                  XSv.j(column.f(), writer, charsetId, value);
+                  if (value != null) {
+                     XSv.j(column.f(), writer, charsetId, value);
+                  }
                }else {
                   value = resultSet.f(rowIndex, i);
                   // In text rows a null value gets the null marker from writer.K(), while an empty
