@@ -19,9 +19,7 @@ namespace rno150J
 
 				while (!lexer.Bj())
 				{
-					lexer.A();
-					// token still holds the CASE token read before the loop, so this check never
-					// changes between passes.
+					token = lexer.A();
 					if (token.H())
 					{
 						break;
@@ -71,7 +69,7 @@ namespace rno150J
 					}
 					else
 					{
-						lexer.H("Expected functions in SELECT clause.");
+						throw lexer.H("Expected functions in SELECT clause.");
 					}
 				}
 			}
