@@ -712,10 +712,13 @@ namespace rno150J
 				{
 					string v = gridUsers.CurrentCell.Value as string;
 
-					// The decoded password goes into the user object, and the cell is replaced by
-					// asterisks, so the grid never shows the clear text after editing.
-					ui.o(XmlDecode(v));
-					gridUsers.CurrentCell.Value = GetMaskedPassword(v);
+					// A changed value is decoded into the user object and the cell is replaced by
+					// asterisks, so the grid never shows the clear text; an unchanged mask keeps it.
+					if (v != GetMaskedPassword(ui.K()))
+					{
+						ui.o(XmlDecode(v));
+						gridUsers.CurrentCell.Value = GetMaskedPassword(v);
+					}
 				}
 			}
 			NotifyUserChanges();
@@ -733,6 +736,7 @@ namespace rno150J
 		{
 			if (e.KeyCode == Keys.Delete)
 			{
+				e.Handled = true;
 				DeleteCurrentUser();
 			}
 		}
@@ -861,11 +865,10 @@ namespace rno150J
 				foreach (string dsnName in this.availableDSNs)
 				{
 					Boolean allow = false;
-					// A DSN is shown as granted when the key exists, even if its stored value is
-					// false.
+					// A DSN is shown as granted when the key exists and its stored value is true.
 					if (user.D().ContainsKey(dsnName))
 					{
-						allow = true;
+						allow = user.D()[dsnName];
 					}
 
 					gridPermissions.Rows.Add(dsnName, allow);
@@ -919,6 +922,7 @@ namespace rno150J
 						"'?", owner.h() + " - " + GetProtocol(), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
 					{
 						gridUsers.Rows.Remove(row);
+						NotifyUserChanges();
 					}
 				}
 			}
