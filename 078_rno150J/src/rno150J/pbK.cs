@@ -1139,15 +1139,21 @@ namespace rno150J
 		}
 
 		/// <summary>
-		/// Closing only hides the window and cancels the close, keeping the form alive in the tray.
+		/// Closing only hides the window and cancels the close, keeping the form alive in the tray,
+		/// except when Windows is shutting down or logging off, where the close goes ahead.
 		/// Exiting goes through the Exit command, which disposes the form instead.
 		/// </summary>
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
-			this.Hide();
-			this.ShowInTaskbar = false;
+			FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
 
-			e.Cancel = true;
+			if (closingArgs == null || closingArgs.CloseReason != CloseReason.WindowsShutDown)
+			{
+				this.Hide();
+				this.ShowInTaskbar = false;
+
+				e.Cancel = true;
+			}
 
 			base.OnClosing(e);
 		}
