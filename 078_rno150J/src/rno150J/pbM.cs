@@ -408,8 +408,17 @@ namespace rno150J
             }
             RegistryHelper.CreateKey(UsersKey, user.GetName());
             RegistryHelper.WriteValue($@"{UsersKey}\{user.GetName()}", NameValue, user.GetName());
-            // The password is stored exactly as GetPassword returns it. Nothing here encrypts it.
-            RegistryHelper.WriteValue($@"{UsersKey}\{user.GetName()}", PasswordValue, user.GetPassword());
+            // The password is stored encrypted, which GetUsers decrypts. A null password removes the value.
+            string storedPassword = user.GetPassword();
+            if (storedPassword != null)
+            {
+              if (!EncryptionHelper.Encrypt(storedPassword, out string encPassword))
+              {
+                throw new Exception("Unable to encrypt the password.");
+              }
+              storedPassword = encPassword;
+            }
+            RegistryHelper.WriteValue($@"{UsersKey}\{user.GetName()}", PasswordValue, storedPassword);
           }
         }
 
