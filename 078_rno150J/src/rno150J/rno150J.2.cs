@@ -1018,6 +1018,7 @@ internal abstract class ResultWriter {
 		// The reader has run out during a resumed batch. The pending result is closed with its
 		// done token and then cleared.
 		if (!suspended && pending != null) {
+			pending.AddRows(rowCount);
 			pending.Finish(sink);
 			sink.RF((PendingRows)null);
 		}
