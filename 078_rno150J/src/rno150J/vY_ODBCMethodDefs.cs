@@ -18,7 +18,7 @@ internal partial class vY {
 
       // Keys are matched upper-cased, so callers can pass names in any case.
       name = name.ToUpper();
-      if (methoddefs.ContainsKey(name))
+      if (methoddefs != null && methoddefs.ContainsKey(name))
         val = methoddefs.c(name);
 
       return val;
