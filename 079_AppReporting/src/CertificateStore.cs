@@ -203,7 +203,7 @@ namespace App.Reporting
 		{
 			CertificateRecord record = new CertificateRecord();
 			object keyPair = null;
-			if (key.Q() == 2)
+			if (key.Q() == 1)
 			{
 				keyPair = CryptoHelper.w((NativeRsaKey)key.T(), (NativeRsaPublic)key.y());
 			}
@@ -743,7 +743,16 @@ namespace App.Reporting
 
 		protected internal string FormatNotBefore(CertificateRecord record)
 		{
-			DateTime date = DateHelper.I(record.N.r.c.W.T);
+			string value = record.N.r.c.W.T;
+			if (value.Length == 13)
+			{
+				int year = TextUtil.K(TextUtil.G(value, 0, 2));
+				if (year < 50)
+				{
+					value = "20" + value;
+				}
+			}
+			DateTime date = DateHelper.I(value);
 			string text = DateHelper.f(date, "dd-MMM-yyyy HH:mm:ss");
 			return text;
 		}
