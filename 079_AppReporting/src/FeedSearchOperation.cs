@@ -193,15 +193,15 @@ internal class FeedSearchOperation:FeedOperationBase,IFeedOperation,IFeedItemSin
             c2=c;
             switch (c2)
             {
-                // A space is kept as part of the word when it is inside quotes or when no word has
-                // started yet. For example, "a  b" gives the terms "a" and " b".
+                // A space is kept as part of the word only when it is inside quotes; other spaces
+                // are skipped. For example, a  b (unquoted) gives the terms "a" and "b".
                 case ' ':
                 if (!flag && text.Length>0)
                 {
                     AddTerm(text);
                     text="";
                 }
-                else
+                else if (flag)
                 {
                     text=text+c;
                 }
