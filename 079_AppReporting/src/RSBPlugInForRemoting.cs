@@ -269,7 +269,7 @@ namespace App.Reporting {
       qbV o;
       try {
         o = new qbV(this, this);
-        o.R("<xmlInput>" + p + "<xmlInput>");
+        o.R("<xmlInput>" + p + "</xmlInput>");
       } catch(System.Exception) {
         text = p;
       }
@@ -321,8 +321,8 @@ namespace App.Reporting {
         }
 
         FeedOperationBase.ApplyAuthentication(p);
-        ((IFeedHost)p).I(p.lG("feed"), p.li(), this);
         t = FeedOperationBase.SaveProxySettings(p);
+        ((IFeedHost)p).I(p.lG("feed"), p.li(), this);
 
         ValueList fields = FeedHelpers.n(p.lG("sort"), " ,");
         ValueList types = FeedHelpers.n(p.lG("type"), " ,");
@@ -565,9 +565,9 @@ namespace App.Reporting {
         settings.E = UserName;
         settings.U = Password;
         settings.bfb = FeedUrl;
-        if (AuthScheme.Equals("basic")) {
+        if (AuthScheme.ToLower().Equals("basic")) {
           settings.N = 0;
-        } else if (AuthScheme.Equals("digest")) {
+        } else if (AuthScheme.ToLower().Equals("digest")) {
           settings.N = 1;
         }
 
