@@ -312,7 +312,14 @@ namespace App.Session
 							query.uy(" and ");
 						}
 					}
+					int k = query.N();
 					this.AppendFilter(qw.O, query, records, fields);
+					// If the right side produced no text, the operator written above is removed
+					// again so the filter does not end with a dangling operator.
+					if (flag3 && query.N() == k)
+					{
+						query.E(k - (qw.v == LogicalOperator.Or ? 4 : 5));
+					}
 				}
 				else
 				{
