@@ -667,10 +667,13 @@ namespace App.Session
                 }
                 else if (e.ColumnIndex == 1)
                 {
-                    // The value typed is stored unprotected if possible, then replaced in the cell
-                    // by its mask. For example "abc" shows as "***".
+                    // A changed value is stored unprotected if possible; an unchanged mask keeps the
+                    // stored password. The cell then shows the mask, for example "abc" as "***".
                     String userPwd = gridUsers.CurrentCell.Value as string;
-                    user.i(UnprotectPassword(userPwd));
+                    if (userPwd != MaskPassword(user.h()))
+                    {
+                        user.i(UnprotectPassword(userPwd));
+                    }
                     gridUsers.CurrentCell.Value = MaskPassword(userPwd);
                 }
             }
