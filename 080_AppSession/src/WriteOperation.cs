@@ -31,8 +31,15 @@ namespace App.Session {
             if (context.GetInputCount("RequestFieldXPath") != context.GetInputCount("RequestFieldValue")) {
                 throw new ConnectorException("SageUKOpsSendData", "You must specify a RequestFieldXPath for each RequestFieldValue, and vice versa.");
             }
+            // The response paths and attribute names are paired the same way.
+            if (context.GetInputCount("XMLResponsePath") != context.GetInputCount("XMLResponseAttrName")) {
+                throw new ConnectorException("SageUKOpsSendData", "You must specify an XMLResponsePath for each XMLResponseAttrName, and vice versa.");
+            }
             String response = "";
-            String operation = context.GetInput("Operation");
+            String operation = (context.GetInput("Operation") ?? "").ToUpper();
+            if (!"INSERT".Equals(operation) && !"UPDATE".Equals(operation) && !"DELETE".Equals(operation)) {
+                throw new ConnectorException("SageUKOpsSendData", "Operation must be one of INSERT, UPDATE or DELETE.");
+            }
             // Opened per call and always closed in the finally block, whether the request succeeds
             // or throws.
             ConnectionManager connection = new ConnectionManager(context.GetEnvironment(), SageUkOpsBase.GetUserConnection(context));
@@ -42,9 +49,6 @@ namespace App.Session {
             DiagnosisRequest diagnosis = new DiagnosisRequest(context);
             diagnosis.SetCallback(this);
             try {
-                // Operation matching is case-sensitive; any other value, including lowercase,
-                // sends nothing and falls through with an empty response that is still parsed and
-                // reported as success.
                 if (operation.Equals("INSERT")) {
                     connection.SetRequestBody(BuildEntryXml());
                     response = connection.Post();
@@ -78,11 +82,6 @@ namespace App.Session {
                 }
             }
             PairList mappings = new PairList();
-            // This pairing check runs only after the request has already been sent, so a mismatch
-            // here fails a write that has taken effect.
-            if (context.GetInputCount("XMLResponsePath") != context.GetInputCount("XMLResponseAttrName")) {
-                throw new ConnectorException("SageUKOpsSendData", "You must specify an XMLResponsePath for each XMLResponseAttrName, and vice versa.");
-            }
             for (int index = 0; index < context.GetInputCount("XMLResponsePath"); index++) {
                 mappings.Add(context.GetInputAt("XMLResponsePath", index), context.GetInputAt("XMLResponseAttrName", index));
             }
