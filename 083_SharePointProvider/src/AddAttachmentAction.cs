@@ -60,7 +60,7 @@ namespace SharePointProvider
 
                 siteUrl = siteUrl.EndsWith("/") ? siteUrl : siteUrl + "/";
                 currentContext.LM("url", siteUrl + result.a());
-                currentContext.LM("success", "True");
+                currentContext.LM("result", "True");
                 currentContext.qi();
             }
             catch (Exception ex)
