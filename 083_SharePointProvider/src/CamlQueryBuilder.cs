@@ -60,9 +60,9 @@ namespace SharePointProvider
                 where = PlatformHelper.Mb("<Where>{0}</Where>", new string[] { conditions.ToString() });
             }
 
-            // This dereferences context.M without the null check used for the filter above, so it
-            // assumes M is present.
-            if (context.M.V != null && context.M.V.bli != null)
+            // context.M is null-checked here as for the filter above, since a request may carry
+            // no criteria.
+            if (context.M != null && context.M.V != null && context.M.V.bli != null)
             {
                 ItemList2<SortField> sortFields = context.M.V.bli;
                 if (sortFields.v() > 0)
