@@ -82,9 +82,9 @@ namespace SharePointProvider
             // Update variables.
             SharePointConnector.LogRestExchange(context, client);
             
-            // Success is set only after the delete returned; a client error has already been
+            // The result is set only after the delete returned; a client error has already been
             // rethrown above.
-            mContext.SetParam("Success", "True");
+            mContext.SetParam("result", "True");
             mContext.Term();
         }
 
