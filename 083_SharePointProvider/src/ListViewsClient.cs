@@ -344,7 +344,7 @@ namespace SharePointProvider
                 target.B( " "    );
                 target.B( name   );
                 target.B( "='"   );
-                target.B( value  );
+                target.B( System.Security.SecurityElement.Escape( value ) );
                 target.B( "'"    );
             }
         }
