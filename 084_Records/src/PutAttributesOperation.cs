@@ -78,7 +78,7 @@ namespace Records
 				var curAttribName = attrs[i].Replace("attrs:", "");
 				// Replace matching ignores case, so a replace# value of COLOR marks color for
 				// replacement; duplicates in the list simply set the flag again.
-				for (int j = 0; j < replace.Length; j++)
+				for (int j = 0; replace != null && j < replace.Length; j++)
 				{
 					if (recInfo.RequestOption(replace[j]).ToLower().Equals(curAttribName.ToLower()))
 					{
