@@ -78,7 +78,7 @@ namespace App.Identity {
 
       string url = "";
 
-      string[] selectParts = null;
+      string[] selectParts = StringUtil.Li(K.EK("SMARTSHEET_SELECT"), "|");
 
       string[] nextParts = null;
 
