@@ -676,7 +676,10 @@ namespace dzo150j
 					// The masked text put back below replaces what was typed, so the entered
 					// password stays only in the user object.
 					String pwd = dataGridViewUsers.CurrentCell.Value as string;
-					user.k(TryDecryptText(pwd));
+					if (pwd != GetDisplayPassword(user.s()))
+					{
+						user.k(TryDecryptText(pwd));
+					}
 					this.dataGridViewUsers.CurrentCell.Value = GetDisplayPassword(pwd);
 				}
 			}
@@ -698,6 +701,7 @@ namespace dzo150j
 		{
 			if (e.KeyCode == Keys.Delete)
 			{
+				e.Handled = true;
 				DeleteCurrentRow();
 			}
 		}
@@ -873,6 +877,7 @@ namespace dzo150j
 												m_OdbcSetupForm.i() + " - " + this.GetStoreTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
 				{
 					this.dataGridViewUsers.Rows.Remove(row);
+					SetDirty();
 				}
 			}
 		}
