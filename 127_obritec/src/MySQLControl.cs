@@ -552,7 +552,9 @@ namespace obritec {
                     user.M(this.dgUser.CurrentCell.Value as System.String);
                 } else if (e.ColumnIndex == 1) {
                     System.String password = this.dgUser.CurrentCell.Value as System.String;
-                    user.T(EncryptPassword(password));
+                    if (password != HidePassword(user.l())) {
+                        user.T(EncryptPassword(password));
+                    }
                     // The grid cell is replaced with asterisks of the same length. For example,
                     // "abc" becomes "***". The real value is kept only in the user object.
                     this.dgUser.CurrentCell.Value = HidePassword(password);
@@ -568,6 +570,7 @@ namespace obritec {
 
         void dgUser_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e) {
             if (e.KeyCode == System.Windows.Forms.Keys.Delete) {
+                e.Handled = true;
                 DeleteUser();
             }
         }
@@ -691,6 +694,7 @@ namespace obritec {
                         // The row is removed from the grid only. The change is stored on the next
                         // save.
                         this.dgUser.Rows.Remove(row);
+                        OnChanged();
                     }
                 }
             }
