@@ -3,8 +3,8 @@ using System;
 namespace djo160V
 {
 	/// <summary>
-	/// SHOW statement. showType records the form found, from 0 to 36, and stays -1 when nothing
-	/// matches.
+	/// SHOW statement. showType records the form found, from 0 to 36; a form that matches nothing
+	/// is rejected with a syntax error.
 	/// </summary>
 	internal sealed class jZj : UT, jsF
 	{
@@ -318,11 +318,11 @@ namespace djo160V
 					this.showType = 0;
 				}
 			}
-			// As in DESCRIBE, the built exception is discarded, so an unknown SHOW form gets
-			// through with type -1.
+			// As in DESCRIBE, an unknown SHOW form, left with type -1, is rejected with a syntax
+			// error.
 			if (this.showType == -1)
 			{
-				jsA.d("sqlSyntaxException", "Syntax error.", new object[0]);
+				throw jsA.d("sqlSyntaxException", "Syntax error.", new object[0]);
 			}
 		}
 
