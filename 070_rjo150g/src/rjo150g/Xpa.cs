@@ -70,9 +70,9 @@ namespace rjo150g
             else if (fun.Equals(TimeDiff))
             {
                 // The local UTC offset, for example +09:00 gives "09:00:00". The hh format drops
-                // the sign, so negative offsets print the same as positive ones.
+                // the sign, so a leading "-" is added for negative offsets.
                 TimeSpan diff = System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow);
-                result = String.Format("{0:hh\\:mm\\:ss}", diff);
+                result = (diff < TimeSpan.Zero ? "-" : "") + String.Format("{0:hh\\:mm\\:ss}", diff);
             }
             else if (fun.Equals(Version))
             {
