@@ -32,6 +32,10 @@ namespace rjo150g
 			{
 				throw CExpt.create("Authenticate Exception", "Either AuthUID or AuthDN must be specified.");
 			}
+			if (CUt.isNUF(pairs.getInput("password")))
+			{
+				throw CExpt.create("Authenticate Exception", "You must provide Password.");
+			}
 			if (!CUt.isNUF(authUID) || !CUt.isNUF(authDN) || !CUt.isNUF(pairs.getInput("password")))
 			{
 				if (!CUt.isNUF(authUID) && !CUt.isNUF(authDN)) 
@@ -67,6 +71,7 @@ namespace rjo150g
 			LDP.setDN("");
 			LDP.setPassword("");
 			LDAPBindAttempt();
+			LDP.setDN(pairs.getInput("userbasedn"));
 			LDP.setSearchScope(2);
 			LDP.search("uid=" + escapeFilterValue(authUID));
 			
