@@ -8,7 +8,7 @@ internal class LdapAuthenticateOperation : LdapOperationBase, IPathProvider
 	{
 	public String GetDescription(){String description="";return description;}
 	 	/// <summary>
-	 	/// Exactly one of AuthUID or AuthDN is needed whenever any credential is given, and AuthUID
+	 	/// A password is required, and exactly one of AuthUID or AuthDN; AuthUID
 	 	/// also requires UserBaseDN. A uid is first resolved to a DN, and ConfigureSession then
 	 	/// binds as that DN.
 	 	/// </summary>
@@ -19,6 +19,10 @@ internal class LdapAuthenticateOperation : LdapOperationBase, IPathProvider
 		OperationName= "authenticate";
 		string authDn= StringUtil.na(input.Xa("authdn"), "");
 		string authUid= StringUtil.na(input.Xa("authuid"), "");
+		if (StringUtil.uu(input.Xa("password")))
+		{
+			throw LdapErrorMessages.CreateConnectionError("You must provide Password.", new Object[] {});
+		}
 		if (!StringUtil.uu(authUid) || !StringUtil.uu(authDn) || !StringUtil.uu(input.Xa("password")))
 		{
 			if (!StringUtil.uu(authUid) && !StringUtil.uu(authDn))
@@ -59,6 +63,7 @@ internal class LdapAuthenticateOperation : LdapOperationBase, IPathProvider
 		Session.Y("");
 		Session.sl("");
 		Bind();
+		Session.Y(input.Xa("userbasedn"));
 		Session.KpX(2);
 		try
 		{
