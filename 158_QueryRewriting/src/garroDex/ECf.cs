@@ -13,7 +13,7 @@ namespace garroDex {
 
         /// <summary>
         /// Checks credentials by binding. An AuthUID is first resolved to a DN under UserBaseDN by
-        /// an anonymous search, and exactly one of AuthUID or AuthDN may be given.
+        /// an anonymous search; a password and exactly one of AuthUID or AuthDN must be given.
         /// </summary>
         public void EF(DuC input) {
             ((nR)this).o = input;
@@ -21,8 +21,8 @@ namespace garroDex {
             this.J = "authenticate";
             string authDn = lA.Sh(input.ki("authdn"), "");
             string authUid = lA.Sh(input.ki("authuid"), "");
-            // With no uid, DN or password at all, the checks are skipped and the bind runs with
-            // the configured defaults.
+            if (lA.jw(input.ki("password")))
+                throw EYg.L("Authenticate Exception", "You must provide Password.", new object[0]);
             if (!lA.jw(authUid) || !lA.jw(authDn) || !lA.jw(input.ki("password"))) {
                 if (lA.jw(authUid) && lA.jw(authDn))
                     throw EYg.L("Authenticate Exception", "Either AuthUID or AuthDN must be specified.", new object[0]);
@@ -62,6 +62,7 @@ namespace garroDex {
             this.M.I("");
             this.M.K("");
             this.T();
+            this.M.I(input.ki("userbasedn"));
             // Search scope 2 is passed here.
             this.M.p(2);
             this.M.qf("uid=" + EscapeFilterValue(uid));
