@@ -1029,7 +1029,7 @@ namespace rjo150g
             generatedJS.pW("    YAHOO.util.Event.onDOMReady(function(){\r\n");
             generatedJS.pW("        var " + id + "Button = new YAHOO.widget.Button({\r\n");
             generatedJS.pW("            type: '" + type + "',\r\n");
-            generatedJS.pW("            label: '" + label + "',\r\n");
+            generatedJS.pW("            label: '" + System.Web.HttpUtility.JavaScriptStringEncode(label) + "',\r\n");
             generatedJS.pW("            id: '" + id + "',\r\n");
             generatedJS.pW("            name: '" + id + "',\r\n");
             if (type.ToLower().Equals("link"))
