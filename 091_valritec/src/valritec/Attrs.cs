@@ -937,7 +937,7 @@ namespace valritec
 			script.gE("    YAHOO.util.Event.onDOMReady(function(){\r\n");
 			script.gE("        var " + id + "Button = new YAHOO.widget.Button({\r\n");
 			script.gE("            type: '" + type + "',\r\n");
-			script.gE("            label: '" + label + "',\r\n");
+			script.gE("            label: '" + System.Web.HttpUtility.JavaScriptStringEncode(label) + "',\r\n");
 			script.gE("            id: '" + id + "',\r\n");
 			script.gE("            name: '" + id + "',\r\n");
 			if(type.ToLower().Equals("link"))
