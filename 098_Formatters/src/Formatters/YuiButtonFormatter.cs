@@ -62,7 +62,7 @@ namespace Formatters {
         t.Append("    YAHOO.util.Event.onDOMReady(function(){\r\n");
         t.Append("        var " + id + "Button = new YAHOO.widget.Button({\r\n");
         t.Append("            type: '" + buttonType + "',\r\n");
-        t.Append("            label: '" + label + "',\r\n");
+        t.Append("            label: '" + System.Web.HttpUtility.JavaScriptStringEncode(label) + "',\r\n");
         t.Append("            id: '" + id + "',\r\n");
         t.Append("            name: '" + id + "',\r\n");
         if(buttonType.ToLower().Equals("link")) {
