@@ -123,6 +123,10 @@ namespace NetSuiteConnector
 		public byte[] ExecuteRequest(byte sequence, ByteReader request)
 		{
 			this.currentRequest = request;
+			lock (this)
+			{
+				this.cancelled = false;
+			}
 			Response error = null;
 			int charset = this.GetResultCharsetId();
 			object result = null;
@@ -593,7 +597,10 @@ namespace NetSuiteConnector
 					{
 						if (this.cancelled)
 						{
-							this.cancelled = false;
+							lock (this)
+							{
+								this.cancelled = false;
+							}
 							break;
 						}
 						sink.Ao(this.BuildRowPacket(sequence[0]++, resultSet, -1));
@@ -733,10 +740,18 @@ namespace NetSuiteConnector
 				{
 					writer.C(0);
 					// The binary-row null bitmap has a 2-bit offset, so its length is (columns + 7
-					// + 2) / 8. For example, 10 columns give 19 / 8 = 2 bytes. It is always sent
-					// all zero.
+					// + 2) / 8. For example, 10 columns give 19 / 8 = 2 bytes. A set bit marks a
+					// null column.
 					int bitmapLength = (resultSet.U() + 7 + 2) / 8;
-					writer.Ao(new byte[bitmapLength]);
+					byte[] nullBitmap = new byte[bitmapLength];
+					for (int column = 0; column < resultSet.U(); column++)
+					{
+						if (resultSet.Y(-1, column) == null)
+						{
+							nullBitmap[(column + 2) / 8] |= (byte)(1 << ((column + 2) % 8));
+						}
+					}
+					writer.Ao(nullBitmap);
 				}
 				for (int index = 0; index < resultSet.U(); index++)
 				{
@@ -747,7 +762,10 @@ namespace NetSuiteConnector
 						// Binary rows read the current cursor row (index -1) regardless of
 						// rowIndex.
 						value = resultSet.Y(-1, index);
-						ValueWriter.O(column.e(), writer, charset, value);
+						if (value != null)
+						{
+							ValueWriter.O(column.e(), writer, charset, value);
+						}
 					}
 					else
 					{
