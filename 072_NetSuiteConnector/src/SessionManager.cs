@@ -168,6 +168,7 @@ namespace NetSuiteConnector
                         // ConnectorException, so the caller never gets "" back on this path.
                         skip = !ValueHelper.sR(entry.Token);
                         if (!skip) {
+                            entry.Token = placeholder;
                             throw new ConnectorException("Unable to obtain a valid session from NetSuite.");
                         }
 
