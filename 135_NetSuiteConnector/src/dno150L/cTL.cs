@@ -200,6 +200,7 @@ namespace dno150L
 						session.A = Login(connection, parameters, sessionTimeout);
 						if (cwv.cb(session.A))
 						{
+							session.A = placeholderId;
 							throw new cwc("Unable to obtain a valid session from NetSuite.");
 						}
 
