@@ -187,6 +187,7 @@ namespace dno150U
 						session.r= this.Login(context, input, sessionTimeout);
 						skip= !Pcg.IY(session.r);
 						if (!skip) {
+							session.r= connectionId;
 							throw new PcK("Unable to obtain a valid session from NetSuite.");
 						}
 						// Example: a session timeout of 10 sets the expiration 10 minutes,
