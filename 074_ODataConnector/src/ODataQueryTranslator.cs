@@ -411,7 +411,7 @@ namespace ODataConnector
 				}
 				// Version 3 has no filtered $expand, so the conditions of non-NATURAL joins are
 				// ANDed into the main $filter.
-				if (odataVersion < 4 && ((QueryOptionsNode)context.y.C()).a.d() > 0) {
+				if (odataVersion < 4 && context.y != null && context.y.C() != null && ((QueryOptionsNode)context.y.C()).a.d() > 0) {
 					for (int i = 0; i < ((QueryOptionsNode)context.y.C()).a.d(); i++) {
 						if (!((QueryOptionsNode)context.y.C()).a.H(i).V.Equals("NATURAL")) {
 							TextBuffer joinFilter = new TextBuffer();
