@@ -922,7 +922,7 @@ namespace ODataConnector
                 {
                     string co = Context.GetInput("customqueryoptions");
                     if (co.StartsWith("&"))
-                        co = StringUtil.SubstringBetween(co, 1, co.Length - 1);
+                        co = StringUtil.SubstringBetween(co, 1, co.Length);
                     rooturl += co;
                 }
 
