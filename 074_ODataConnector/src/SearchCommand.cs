@@ -289,7 +289,7 @@ namespace ODataConnector {
             flag = navigateUrl.ToLower().StartsWith("http://") || navigateUrl.ToLower().StartsWith("https://");
             if(!flag) {
               int slashIndex = tableHref.LastIndexOf("/");
-              flag = !(slashIndex == tableHref.Length + 1);
+              flag = !(slashIndex == tableHref.Length - 1);
               if(!flag) {
                 tableHref = StringUtil.H(tableHref, 0, tableHref.Length - 1);
                 slashIndex = tableHref.LastIndexOf("/");
@@ -425,7 +425,9 @@ namespace ODataConnector {
                 flag = !StringUtil.F(tableKey, primaryTable); //Only process the non-primary results
                 if(flag) {
                   ObjectList rows = (ObjectList)inlineRows.r(tableKey);
-                  this.OutputRow(tableKey, (DataRecord)rows.o(0), rowCount);
+                  if(rows.m() > 0) {
+                    this.OutputRow(tableKey, (DataRecord)rows.o(0), rowCount);
+                  }
                 }
               }
               // The limit is checked only after the rows are written, so fields for a row past the
