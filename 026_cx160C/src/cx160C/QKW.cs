@@ -358,7 +358,8 @@ namespace cx160C
                 if (!Quj.i(name, selectedTable))
                 {
                   Qjo otherRows = (Qjo) inlineRows.Y(name);
-                  this.AddEntityValues(name, (QrF) otherRows.W(0), rowNumber);
+                  if (otherRows.u() > 0)
+                    this.AddEntityValues(name, (QrF) otherRows.W(0), rowNumber);
                 }
               }
               // Output is still built for rows past the limit, but it is only emitted while the
