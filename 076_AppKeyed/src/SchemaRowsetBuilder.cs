@@ -357,8 +357,7 @@ namespace App.Keyed
 
         /// <summary>
         /// Lists foreign keys for the sp_foreign_keys_rowset2 form. The required foreign-table name
-        /// is only checked for presence. Keys are fetched with foreignSchema passed in the
-        /// table-name position.
+        /// selects the table whose keys are fetched.
         /// </summary>
         public static IRowsetResult BuildReferencingKeysRowset(ConnectionInfo connection, RestrictionItem[] restrictions, ConnectionContext context)
         {
@@ -400,7 +399,7 @@ namespace App.Keyed
             {
                 ValueList columns = RowsetQueries.GetColumns(RowsetQueries.ForeignKeysSchema, null);
                 ValueList rows = new ValueList();
-                ForeignKeyCollection keys = connection.GetForeignKeys((string)null, (string)null, foreignSchema);
+                ForeignKeyCollection keys = connection.GetForeignKeys((string)null, (string)null, foreignTableName);
                 for (int index = 0; index < keys.Count(); ++index)
                 {
                     ColumnInfo column = keys.Get(index);
