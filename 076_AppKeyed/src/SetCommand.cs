@@ -122,10 +122,10 @@ namespace App.Keyed
 				if (!handled) {
 					ParserHelper.R(this, parser);
 					string op = parser.O();
-					// The syntax exceptions in this method are built but never thrown, so parsing
-					// continues.
+					// Apart from a missing operator, the syntax exceptions in this method are built
+					// but never thrown, so parsing continues.
 					if (op == null) {
-						ErrorMessages2.CreateException("sqlSyntaxException", "Syntax error.", new Object[0]);
+						throw ErrorMessages2.CreateException("sqlSyntaxException", "Syntax error.", new Object[0]);
 					}
 					if (!op.Equals("=")) {
 						ErrorMessages2.CreateException("sqlSyntaxException", "Syntax error.", new Object[0]);
