@@ -19,7 +19,7 @@ namespace rno150J
 			this.O	= XZY.j(scanner, true);
 			if (this.O == null || this.O.Equals("")) 
 			{
-				XSY.K("sqlSyntaxException","Syntax error.");
+				throw XSY.K("sqlSyntaxException","Syntax error.");
 			}
 		}
 	}
