@@ -11,9 +11,9 @@ namespace rno150J {
 		
 		public XZH(MZ sql) {
 			this.keyWord = XZY.j(sql, true);
-			// FLUSH takes exactly one keyword; any further token is a syntax error.
+			// USE takes exactly one database name; a missing name or any further token is a syntax error.
 			if (!sql.Bj() || this.keyWord == null) {
-				XSY.K(
+				throw XSY.K(
 					"sqlSyntaxException", "Syntax error.");
 			}
 		}
