@@ -197,7 +197,7 @@ namespace DataAccess
                         // Goes through ExecuteQuery, so every staged statement is logged and
                         // dispatched like a user query.
                         ResultSet result = this.ExecuteQuery(ParsedQuery.f(sql));
-                        if (isBulk == true && result.BF() > 0) {
+                        if (isBulk == false && result.BF() > 0) {
                             total += result.BF();
                         }
                     }
@@ -231,8 +231,8 @@ namespace DataAccess
             if (errors.m() > 0) {
                 throw LocalizedExceptions.b("ExecutionException", "Updategrams error: {0}", errors.ToString());
             }
-            // The total only includes counts from bulk blocks; single-operation blocks add
-            // nothing.
+            // The total holds each single-operation block's count and, for a bulk block, only the
+            // count of its apply step.
             var output = new RowCountResult(total);
             return output;
         }
