@@ -661,7 +661,7 @@ namespace rno150G {
                 } else if (upperOp.Equals("CONTAINS")) {
                     mappedOp = "Contains" ;
                 } else if (upperOp.Equals("ENDSWITH")) {
-                    mappedOp = "BeginsWith" ;
+                    mappedOp = "EndsWith" ;
                 } else if (upperOp.Equals("IN")) {
                     mappedOp = "IN" ;
                 }
@@ -776,7 +776,7 @@ namespace rno150G {
                 }
                 if (mappedOp.Equals("EndsWith")) {
                     if (!((string)values.i(0)).StartsWith("%") && !((string)values.i(0)).StartsWith("*")) {
-                        values.n(0, (string)values.i(0) + "%") ;
+                        values.n(0, ((string)values.i(0)).Insert(1, "%")) ;
                     }
                     mappedOp = "LIKE" ;
                 } else if (mappedOp.Equals("StartsWith")) {
@@ -786,10 +786,10 @@ namespace rno150G {
                     mappedOp = "LIKE" ;
                 } else if (mappedOp.Equals("Contains")) {
                     if (!((string)values.i(0)).StartsWith("%") && !((string)values.i(0)).StartsWith("*")) {
-                        values.n(0, (string)values.i(0) + "%") ;
+                        values.n(0, ((string)values.i(0)).Insert(1, "%")) ;
                     }
                     if (!((string)values.i(0)).EndsWith("%") && !((string)values.i(0)).EndsWith("*")) {
-                        values.n(0, (string)values.i(0) + "%") ;
+                        values.n(0, ((string)values.i(0)).Insert(((string)values.i(0)).Length - 1, "%")) ;
                     }
                     mappedOp = "LIKE" ;
                 }
