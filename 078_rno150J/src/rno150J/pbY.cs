@@ -214,10 +214,12 @@ namespace rno150J
                 {
                     var text = gridUsers.CurrentCell.Value as string;
                     // The resolved password is kept on pbU, and only asterisks stay in the cell,
-                    // so the grid never shows it. Editing the cell again would resolve the
-                    // asterisks.
-                    currentRow.o(ResolvePassword(text));
-                    gridUsers.CurrentCell.Value = MaskPassword(text);
+                    // so the grid never shows it. An unchanged mask keeps the stored password.
+                    if (text != MaskPassword(currentRow.K()))
+                    {
+                        currentRow.o(ResolvePassword(text));
+                        gridUsers.CurrentCell.Value = MaskPassword(text);
+                    }
                 }
             }
             MarkModified();
