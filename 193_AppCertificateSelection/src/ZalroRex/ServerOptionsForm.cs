@@ -2003,14 +2003,18 @@ namespace ZalroRex
 
 
 		/// <summary>
-		/// Closing only hides the form to the tray. Real exit goes through Dispose from the Exit
-		/// command.
+		/// Closing only hides the form to the tray, except when Windows is shutting down or logging
+		/// off, where the close goes ahead. Real exit goes through Dispose from the Exit command.
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e)
 		{
-			this.Hide();
-			ShowInTaskbar = false;
-			e.Cancel = true;
+			FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+			if (closingArgs == null || closingArgs.CloseReason != CloseReason.WindowsShutDown)
+			{
+				this.Hide();
+				ShowInTaskbar = false;
+				e.Cancel = true;
+			}
 			base.OnClosing(e);
 		}
 
