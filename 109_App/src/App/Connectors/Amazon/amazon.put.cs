@@ -38,7 +38,7 @@ namespace App.Connectors.Amazon
 				string name = attrs[p].Replace("attrs:", "");
 				// Any entry in replace# whose value matches the attribute name, ignoring case,
 				// marks that attribute to overwrite its stored values rather than add to them.
-				for (int r = 0; r < replace.Length; r++)
+				for (int r = 0; replace != null && r < replace.Length; r++)
 				{
 					// Compares the value of each replace# input with the name, not the input's own
 					// name. For example, a replace#1 input set to "color" marks attrs:color.
