@@ -22,9 +22,9 @@ namespace Records
 
       string offset = "0";
       string url = "";
-      string[] selectParts = null;
+      string[] selectParts = AttributeUtil.Ae(query.GetAttr("SMARTSHEET_SELECT"), "|");
       // A stored "rows@next" value means this call continues earlier paging, so the URL comes from
-      // it and the select attribute is not parsed again.
+      // it instead of the select attribute.
       if (!AttributeUtil.Sh(context.qE("rows@next")))
       {
         string[] nextParts = AttributeUtil.Ae(context.qE("rows@next"), "|");
@@ -56,8 +56,6 @@ namespace Records
         }
       }
 
-      // selectParts is only set when there is no "rows@next" value, so this line and the next
-      // assume a first-page request.
       if (selectParts[1].Equals("true"))
       {
         requestAttributes.SetAttr("isById", "true");
