@@ -365,7 +365,7 @@ namespace bs160q
 			}
 			offset = "0";
 			url = "";
-			string[] selectParts = null;
+			string[] selectParts = LBL.xJ(this.Query.GetAttr("SMARTSHEET_SELECT"), "|");
 			blank = LBL.BH(this.Context.Uc("rows@next"));
 			if (!blank)
 			{
@@ -399,8 +399,6 @@ namespace bs160q
 					this.Input.SetAttr("aggregatenames#", columns[index].GetAttr("columnname"));
 				}
 			}
-			// selectParts is only filled when there is no "rows@next" value. When a next-page
-			// token is present, this line dereferences null and throws.
 			blank = !selectParts[1].Equals("true");
 			if (!blank)
 			{
