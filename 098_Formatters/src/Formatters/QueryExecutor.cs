@@ -304,7 +304,7 @@ internal class QueryExecutor : OperationBase, ICommand, IOperationInfo {
         }
       } else {
         // Endpoints without a has-more flag page by total_count. The next offset is the current
-        // offset plus the page size, so offset 0 with maxRows 100 gives "n|100".
+        // offset plus the page size (100 when maxRows is 0), so offset 0 with maxRows 100 gives "n|100".
         if (!HttpUtil.IsUnset(item.GetAttr("total_count")))
         {
           int totalrows = HttpUtil.ToInt(item.GetAttr("total_count"), 0);
@@ -312,7 +312,7 @@ internal class QueryExecutor : OperationBase, ICommand, IOperationInfo {
 
           if (limittotalrow)
           {
-            Context.PushAttribute("rows@next", this.rowNum + "|" + (HttpUtil.ToInt(item.GetAttr("offset"), 0) + this.maxRows));
+            Context.PushAttribute("rows@next", this.rowNum + "|" + (HttpUtil.ToInt(item.GetAttr("offset"), 0) + (this.maxRows == 0 ? 100 : this.maxRows)));
           }
 
         }
