@@ -1144,7 +1144,7 @@ namespace AttributeFormatters
 							{
 								// A leading "&" is dropped because each option already ends with
 								// "&".
-								customOptions = NameMatcher.Substring(customOptions, 1, customOptions.Length - 1);
+								customOptions = NameMatcher.Substring(customOptions, 1, customOptions.Length);
 							}
 							query += customOptions;
 						}
