@@ -944,7 +944,7 @@ namespace Compression {
                             customOptions = Context.xx("customqueryoptions");
                             skip = !customOptions.StartsWith("&");
                             if (!skip) {
-                                customOptions = StringHelper2.G(customOptions, 1, customOptions.Length - 1);
+                                customOptions = StringHelper2.G(customOptions, 1, customOptions.Length);
                             }
                             query += customOptions;
                         }
