@@ -383,7 +383,9 @@ namespace cx160D
 								if (!FDq.b(childName, root)) {
 									FoJ child = (FoJ) inlineRow.a(childName);
 									// Only the first record of each non-root child is written.
-									WriteRow(childName, (FiE) child.I(0), i);
+									if (child.d() > 0) {
+										WriteRow(childName, (FiE) child.I(0), i);
+									}
 								}
 							}
 									
