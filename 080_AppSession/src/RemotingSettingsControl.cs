@@ -695,6 +695,7 @@ namespace App.Session
         {
             if (e.KeyCode == Keys.Delete)
             {
+                e.Handled = true;
                 DeleteSelectedUser();
             }
         }
@@ -820,11 +821,10 @@ namespace App.Session
                 foreach (String dsn in dsnNames)
                 {
                     Boolean grant = false;
-                    // Granted means the key is present, whatever its stored bool, so a source set
-                    // to false by SetGrant is still shown ticked.
+                    // Granted means the key is present and its stored bool is true.
                     if (user != null && user.i().ContainsKey(dsn))
                     {
-                        grant = true;
+                        grant = (Boolean)user.i()[dsn];
                     }
                     gridPermissions.Rows.Add(dsn,grant);
                 }
@@ -870,6 +870,7 @@ namespace App.Session
                         , host.r() + " - " + GetCaption(), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
                     {
                         gridUsers.Rows.Remove(dgvr);
+                        MarkChanged();
                     }
                 }
             }
