@@ -552,13 +552,10 @@ namespace NetSuiteConnector{
 			bool matches = this.namespaces.ContainsValue(targetNamespace) && this.schemaFiles.ContainsKey(targetNamespace) == false;
 			if(matches == true){
 				System.Threading.Monitor.Enter(NamespaceLock);
-				// Only obtaining the enumerator is locked; iterating it happens outside the lock.
+				// The enumerator is obtained and iterated while the lock is held.
 				IEnumerator2 keys;
 				try{
 					keys = this.namespaces.I();
-				}finally{
-					System.Threading.Monitor.Exit(NamespaceLock);
-				}
 				while(keys.nl()){
 					string key = (string)keys.nc();
 					matches = ((string)this.namespaces.e(key)).Equals(targetNamespace);
@@ -569,6 +566,9 @@ namespace NetSuiteConnector{
 							AddSchemaFile(key, fileName);
 						}
 					}
+				}
+				}finally{
+					System.Threading.Monitor.Exit(NamespaceLock);
 				}
 			}
 		}
@@ -632,15 +632,15 @@ namespace NetSuiteConnector{
 							IEnumerator2 keys;
 							try{
 								keys = this.namespaces.I();
-							}finally{
-								System.Threading.Monitor.Exit(NamespaceLock);
-							}
 							while(keys.nl()){
 								string key = (string)keys.nc();
 								flag = ((string)this.namespaces.e(key)).Equals(targetNamespace);
 								if(flag == true){
 									AddSchemaFile(key, fileName);
 								}
+							}
+							}finally{
+								System.Threading.Monitor.Exit(NamespaceLock);
 							}
 						}
 					}else{
@@ -650,9 +650,6 @@ namespace NetSuiteConnector{
 							IEnumerator2 keys;
 							try{
 								keys = this.namespaces.I();
-							}finally{
-								System.Threading.Monitor.Exit(NamespaceLock);
-							}
 							while(keys.nl()){
 								string key = (string)keys.nc();
 								flag = ((string)this.namespaces.e(key)).Equals(targetNamespace);
@@ -662,6 +659,9 @@ namespace NetSuiteConnector{
 										AddSchemaFile(key, fileName);
 									}
 								}
+							}
+							}finally{
+								System.Threading.Monitor.Exit(NamespaceLock);
 							}
 						}
 						// With no cache folder configured, files stays empty, so the schema is
@@ -777,9 +777,6 @@ namespace NetSuiteConnector{
 				System.Threading.Monitor.Enter(SchemaFileLock);
 				try{
 					keys = this.schemaFiles.I();
-				}finally{
-					System.Threading.Monitor.Exit(SchemaFileLock);
-				}
 				while(keys.nl()){
 					string key = (string)keys.nc();
 					string value = (string)this.schemaFiles.e(key);
@@ -788,6 +785,9 @@ namespace NetSuiteConnector{
 						prefix = key;
 						break;
 					}
+				}
+				}finally{
+					System.Threading.Monitor.Exit(SchemaFileLock);
 				}
 			}
 			string result = prefix;
