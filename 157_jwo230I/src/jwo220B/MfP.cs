@@ -783,17 +783,17 @@ namespace jwo220B {
       // namespace is looked up directly among the declared prefixes.
       if (schemaNames.ContainsValue(sc)) {
         Jho enu;
+        string key = "";
         lock (schemaNamesLock) {
           enu = schemaNames.Po();
-        }
 
-        string key = "";
         while (enu.Wb()) {
           key = (string) enu.WG();
           string value = schemaNames.e(key);
           if (value.Equals(sc)) {
             break;
           }
+        }
         }
 
         enu = GetNamespaces().Po();
