@@ -229,8 +229,9 @@ namespace App.Keyed
 				this.AppendInput(data, false);
 				this.ProcessInput();
 				while (this.HasInput() && this.tlsState != 1) {
+					long before = this.inputBuffer.GetLength();
 					this.ProcessInput();
-					if (this.pendingOutput == null) {
+					if (!this.HasInput() || this.inputBuffer.GetLength() == before) {
 						break;
 					}
 				}
