@@ -1538,7 +1538,7 @@ namespace App.Keyed
 			}
 			else if (TextComparer.EqualsIgnoreCase(name, SessionFunctions.TimeDiffName)) {
 				TimeSpan timeSpan = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow);
-				value = string.Format("{0:hh\\:mm\\:ss}", timeSpan);
+				value = (timeSpan < TimeSpan.Zero ? "-" : "") + string.Format("{0:hh\\:mm\\:ss}", timeSpan);
 			}
 			else if (TextComparer.EqualsIgnoreCase(name, SessionFunctions.VersionName)) {
 				value = this.snapshot.GlobalSettings.GetValue(SessionVariables.Version);
