@@ -129,7 +129,7 @@ namespace rno150J {
 				if (!isspecialvariable) {
 					string op = XZY.j(sql, true);
 					if (op == null ) {
-						XSY.K(
+						throw XSY.K(
 							"sqlSyntaxException", "Syntax error.");
 					}
 					// Only a literal "=" is accepted as the assignment operator.
