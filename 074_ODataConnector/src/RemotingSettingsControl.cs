@@ -626,6 +626,7 @@ namespace ODataConnector {
 
         private void usersGrid_KeyDown(object sender, KeyEventArgs e) {
             if (e.KeyCode == Keys.Delete) {
+                e.Handled = true;
                 DeleteSelectedUser();
             }
         }
