@@ -1114,12 +1114,17 @@ namespace App.Identity
     #region Window Event
     protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
     {
-      // Closing the window only hides it and cancels the close, so the application keeps running
-      // in the tray; it ends only through Exit, which disposes the form.
-      this.Hide();
-      ShowInTaskbar = false;
+      // Closing the window hides it and cancels the close, so the application keeps running in the
+      // tray, unless Windows is ending the session; otherwise it ends only through Exit, which
+      // disposes the form.
+      FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+      if (closingArgs == null || closingArgs.CloseReason != CloseReason.WindowsShutDown)
+      {
+        this.Hide();
+        ShowInTaskbar = false;
 
-      e.Cancel = true;
+        e.Cancel = true;
+      }
       base.OnClosing(e);
     }
 
