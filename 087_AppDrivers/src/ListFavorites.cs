@@ -57,9 +57,9 @@ namespace App.Drivers
 			if (!ApiHelpers.bK(Context.dH("user_id")))
 				prp.V("user_id",Context.dH("user_id"));
 			
-			// The value is read from the user_screen_name input and sent under that same name.
-			if (!ApiHelpers.bK(Context.dH("user_screen_name")))
-				prp.V("user_screen_name",Context.dH("user_screen_name"));
+			// The value is read from the screen_name input and sent under that same name.
+			if (!ApiHelpers.bK(Context.dH("screen_name")))
+				prp.V("screen_name",Context.dH("screen_name"));
 			
 			// include_entities is forwarded only when it is exactly "true"; any other value leaves
 			// the service default.
