@@ -45,7 +45,7 @@ namespace App.Drivers
 			string accuracy = Context.dH("accuracy");
 			string max_results = Context.dH("max_results");
 			string contained =  Context.dH("contained_within");
-			// attribute_street_address counts toward the guard but is never forwarded to the
+			// attribute_street_address counts toward the guard and is forwarded to the
 			// request.
 			string attribute =  Context.dH("attribute_street_address");
 			// At least one of the above properties must be specified to call this operation.
@@ -83,6 +83,9 @@ namespace App.Drivers
 			// contained_within limits results to places inside the given place id.
 			if (!ApiHelpers.bK(contained))
 				prp.V("contained_within", contained);
+			
+			if (!ApiHelpers.bK(attribute))
+				prp.V("attribute:street_address", attribute);
 			
 			if (this.TrySend(b, "GET", s2, prp))
 			{
