@@ -199,6 +199,7 @@ namespace CrmConnector {
 						// AppendSelectAttributes. Once all-attributes has been written, no further
 						// attribute elements are added.
 						bool[] allAttributes = new bool[] { false };
+						tableAliases = options.B.D().J;
 						using (ItemEnumerator<QueryNode> selectItems = options.B.D().B.p()) {
 							while (selectItems.MoveNext()) {
 								QueryNode item = selectItems.Current;
