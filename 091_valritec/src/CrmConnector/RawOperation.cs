@@ -111,9 +111,10 @@ namespace CrmConnector
             // request as in the 2011 operation.
             string UniqueName = ConnectorBase.GetOrganizationName(cel.GetAttr(AttributeName.b), cel.GetAttr(AttributeName.l));
 
-            // The user name and password go into the envelope through String.Format with no XML
-            // escaping. Characters such as '<' or '&' in them will break the request.
-            string _Body = SoapHelper.Y(cel, null, GetDiscoveryUrl(cem), String.Format(m_organizationsRequest, pUser, pPassword));
+            // The user name and password are XML-escaped before they go into the envelope
+            // through String.Format.
+            string _Body = SoapHelper.Y(cel, null, GetDiscoveryUrl(cem), String.Format(m_organizationsRequest,
+                SecurityElement.Escape(pUser), SecurityElement.Escape(pPassword)));
 
             string out_name = "/Envelope/Body/ExecuteResponse/Response/OrganizationDetails/OrganizationDetail/OrganizationName";
             string out_id = "/Envelope/Body/ExecuteResponse/Response/OrganizationDetails/OrganizationDetail/OrganizationId";
