@@ -89,9 +89,10 @@ namespace CrmConnector
 		{
 			string func = F(cem);
 
-			// The ids go into the template as they are, with no escaping, so they must already be
-			// valid GUID text.
-			string content = string.Format(RemoveRequestTemplate, campaignId, entityId);
+			// The ids are escaped as XML text before they go into the template; they are expected
+			// to be valid GUID text.
+			string content = string.Format(RemoveRequestTemplate, System.Security.SecurityElement.Escape(campaignId),
+				System.Security.SecurityElement.Escape(entityId));
 			
 			// cen selects between the two envelope builders for the same body content.
 			if (cen)
