@@ -89,7 +89,8 @@ namespace CrmConnector
 			// instead.
 			string func = this.W(cem, "Execute");
 
-			string content = string.Format(RequestTemplate, campaignId, entityId);
+			string content = string.Format(RequestTemplate, System.Security.SecurityElement.Escape(campaignId),
+				System.Security.SecurityElement.Escape(entityId));
 			
 			// This path has a single envelope form, with no cen branch.
 			p(SoapHelper.Y(cel, null, func, this.q(d.yJ(AttributeName.r)) + content));
@@ -137,7 +138,7 @@ namespace CrmConnector
 		}
 
 		/// <summary>
-		/// CampaignId and EntityId are inserted without escaping; the template closes both the Body
+		/// CampaignId and EntityId are inserted XML-escaped; the template closes both the Body
 		/// and the Envelope.
 		/// </summary>
 		private static string RequestTemplate = "\n  <soap:Body>\n      <Execute xmlns=\"http://schemas.microsoft.com/crm/2007/WebServices\">\n         <Request xsi:type=\"RemoveItemCampaignRequest\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">\n            <CampaignId>{0}</CampaignId>\n            <EntityId>{1}</EntityId>\n         </Request>\n      </Execute>\n   </soap:Body>\n</soap:Envelope>";
