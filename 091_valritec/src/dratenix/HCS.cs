@@ -113,9 +113,9 @@ namespace dratenix
             {
                 bool include = true;
                 string value = r.GetAttr(attrNames[i]);
-                if (HQo.H(value, "table") || HQo.H(value, "@x-http-method") ||
-                    HQo.H(value, "querylocator") || HQo.H(value, "externalidcolumn") ||
-                    HQo.H(value, "callerid"))
+                if (HQo.H(attrNames[i], "table") || HQo.H(attrNames[i], "@x-http-method") ||
+                    HQo.H(attrNames[i], "querylocator") || HQo.H(attrNames[i], "externalidcolumn") ||
+                    HQo.H(attrNames[i], "callerid"))
                 {
                     include = false;
                 }
