@@ -216,9 +216,9 @@ namespace pelnoFen
       if (tableName.ToLower().Equals("listmember"))
       {
         operation = operations.fi();
-        // The listmember link columns are read under display names by default, or under the _id
-        // internal names when usedisplaynames is false.
-        if (sKn.dt(k.GetAttr("usedisplaynames"), true))
+        // The listmember link columns are read under display names when usedisplaynames is true,
+        // or under the _id internal names by default.
+        if (sKn.dt(k.GetAttr("usedisplaynames"), false))
         {
           q.SetAttr("entityid", cqh.fv("new:entity"));
           q.SetAttr("listid", cqh.fv("new:marketing_list"));
