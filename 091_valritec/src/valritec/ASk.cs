@@ -366,6 +366,10 @@ namespace valritec
 											{
 												throw AWp.a("QueryItemImplException", "The count of the parameters must be 1.");
 											}
+											if (!(func.r.c(0) is SD))
+											{
+												continue;
+											}
 											SD funcParam = (SD)func.r.c(0);
 											tableAndColumn = DropCollectionFromAttributeName(funcParam.y.ToLower()).ToLower();
 										}
@@ -501,7 +505,7 @@ namespace valritec
 				else if (AUB.m(b, JOIN_TYPE))
 				{
 
-					if (d.o.q != null)
+					if (d.o.q != null && d.o.q.ben != null)
 					{
 						// Only one JOIN, meaning two tables, is allowed. No join returns nothing.
 						if (d.o.q.ben.j() > 1)
