@@ -136,13 +136,13 @@ namespace valritec
             {
                 bool include = true;
                 string attrValue = this.o.GetAttr(names[i]);
-                if (AUB.m(attrValue, "table") || AUB.m(attrValue, "@x-http-method") || AUB.m(attrValue, "querylocator") || AUB.m(attrValue, "externalidcolumn") || AUB.m(attrValue, "callerid"))
+                if (AUB.m(names[i], "table") || AUB.m(names[i], "@x-http-method") || AUB.m(names[i], "querylocator") || AUB.m(names[i], "externalidcolumn") || AUB.m(names[i], "callerid"))
                 {
                     include = false;
                 }
                 if (include)
                 {
-                    this.o.SetAttr(string.Concat("new:", names[i]), attrValue);
+                    this.o.SetAttr(string.Concat("new:", names[i].ToLower()), attrValue);
                 }
             }
             this.results.Clear();
@@ -174,8 +174,8 @@ namespace valritec
                 {
                     columnName = column.n("columnname").ToLower();
                 }
-                // Input is matched by lower-cased name, so attributes stored under mixed-case
-                // names are never found. Columns with no value are skipped silently.
+                // Input is matched by lower-cased name. Columns with no value are skipped
+                // silently.
                 value = this.o.GetAttr(string.Concat("new:", columnName));
                 if (Any.Rx(value))
                 {
