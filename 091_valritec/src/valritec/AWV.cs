@@ -114,8 +114,9 @@ namespace valritec
                 throw AWp.a("SetStateException", "The StateCode is null or empty.", new object[0]);
             }
             string subject = parameters.Vf(AFi.L);
-            // logicalName is passed as it stands here and lands in the LogicalName of a generic
-            // SetState request.
+            this.logicalName = this.entitySet;
+            // logicalName is taken from the entity set name and lands in the LogicalName of a
+            // generic SetState request.
             this.SetState(parameters, this.logicalName, this.entitySet, statusCode, stateCode, subject);
         }
 
