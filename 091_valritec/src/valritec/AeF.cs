@@ -161,7 +161,7 @@ namespace valritec
             string element = name;
             string typeAttribute = "";
 
-            if (lowerType.Equals("datetime"))
+            if (lowerType.Equals("datetime") && !Any.Rx(text))
             {
                 try
                 {
