@@ -54,7 +54,8 @@ namespace valritec
 
             for (int index = 0; index < count; index++)
             {
-                if (entity.Mr("propertyname", index).ToLower().Equals("campaignid_id"))
+                if (entity.Mr("propertyname", index).ToLower().Equals("campaignid_id")
+                    || entity.Mr("propertyname", index).ToLower().Equals("campaignid"))
                     campaignId = entity.Mr("propertyvalue", index);
                 else if (entity.Mr("propertyname", index).ToLower().Equals("entityid"))
                     entityId = entity.Mr("propertyvalue", index);
