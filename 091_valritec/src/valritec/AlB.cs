@@ -26,7 +26,7 @@ namespace valritec
             }
             else
             {
-                replacement = "<span style='background-color:FFFF00'>" + parameters[0] + "</span>";
+                replacement = "<span style='background-color:#FFFF00'>" + parameters[0] + "</span>";
                 pattern = "\\b" + Any.Qb(parameters[0]) + "\\b";
             	result = Regex.Replace(value, pattern, replacement,RegexOptions.IgnoreCase);
             }
