@@ -25,7 +25,11 @@ namespace valritec
             parentPath = new Ahm(parameters[0]);
             try
             {
-            	isChild = childPath.U().StartsWith(parentPath.U());
+            	var childStr = childPath.U();
+            	var parentStr = parentPath.U();
+            	isChild = childStr.StartsWith(parentStr) && (childStr.Length == parentStr.Length
+            		|| parentStr.EndsWith("/") || parentStr.EndsWith("\\")
+            		|| childStr[parentStr.Length] == '/' || childStr[parentStr.Length] == '\\');
             }
             catch (Exception)
             {
