@@ -196,7 +196,9 @@ namespace valritec
 			if (reader == null)
 				throw new InvalidOperationException("No result set is currently available.");
 
-			// Every column is read with GetString, so callers get values as text.
+			// Every non-NULL column is read with GetString, so callers get values as text.
+			if (reader.IsDBNull(index))
+				return null;
 			return reader.GetString(index);
 		}
 
