@@ -89,44 +89,53 @@ namespace Records
 		}
 
 		/// <summary>
-		/// Computes H((K^opad) || H((K^ipad) || data)) with a fixed 64-byte block. The key must
-		/// already be exactly 64 bytes, as returned by PadKey, or a shorter key fails the indexing.
+		/// Computes H((K^opad) || H((K^ipad) || data)) with a 64-byte block, or 128 bytes for
+		/// SHA-384 and SHA-512. The key must already be exactly one block long, as returned by
+		/// PadKey, or a shorter key fails the indexing.
 		/// </summary>
 		internal static byte[] ComputeHmacCore(HashAlgorithm algorithm, byte[] key, byte[] data)
 		{
-			byte[] innerPad = new byte[64];
-			for (int index = 0; index < 64; index++)
+			int blockSize = BlockSize(algorithm);
+			byte[] innerPad = new byte[blockSize];
+			for (int index = 0; index < blockSize; index++)
 			{
 				// 54 is 0x36, the inner pad byte. 92 below is 0x5C, the outer pad byte.
 				innerPad[index] = (byte)(key[index] ^ 54);
 			}
-			byte[] outerPad = new byte[64];
-			for (int index = 0; index < 64; index++)
+			byte[] outerPad = new byte[blockSize];
+			for (int index = 0; index < blockSize; index++)
 			{
 				outerPad[index] = (byte)(key[index] ^ 92);
 			}
-			byte[] innerInput = new byte[64 + data.Length];
-			ArrayHelper.A(innerPad, 0, innerInput, 0, 64);
-			ArrayHelper.A(data, 0, innerInput, 64, data.Length);
+			byte[] innerInput = new byte[blockSize + data.Length];
+			ArrayHelper.A(innerPad, 0, innerInput, 0, blockSize);
+			ArrayHelper.A(data, 0, innerInput, blockSize, data.Length);
 			byte[] innerHash = algorithm.ComputeHash(innerInput);
-			byte[] outerInput = new byte[64 + innerHash.Length];
-			ArrayHelper.A(outerPad, 0, outerInput, 0, 64);
-			ArrayHelper.A(innerHash, 0, outerInput, 64, innerHash.Length);
+			byte[] outerInput = new byte[blockSize + innerHash.Length];
+			ArrayHelper.A(outerPad, 0, outerInput, 0, blockSize);
+			ArrayHelper.A(innerHash, 0, outerInput, blockSize, innerHash.Length);
 			return algorithm.ComputeHash(outerInput);
 		}
 
+		private static int BlockSize(HashAlgorithm algorithm)
+		{
+			return (algorithm is SHA384 || algorithm is SHA512) ? 128 : 64;
+		}
+
 		/// <summary>
-		/// Keys longer than 64 bytes are first hashed. For example, a 100-byte key under SHA-256
-		/// becomes 32 bytes and is then zero-filled to 64. Shorter keys are zero-filled directly.
+		/// Keys longer than the block (64 bytes, or 128 for SHA-384 and SHA-512) are first hashed.
+		/// For example, a 100-byte key under SHA-256 becomes 32 bytes and is then zero-filled to 64.
+		/// Shorter keys are zero-filled directly.
 		/// </summary>
 		internal static byte[] PadKey(HashAlgorithm algorithm, byte[] key)
 		{
-			if (key.Length > 64)
+			int blockSize = BlockSize(algorithm);
+			if (key.Length > blockSize)
 			{
 				key = algorithm.ComputeHash(key);
 			}
-			byte[] padded = new byte[64];
-			ArrayHelper.A(key, 0, padded, 0, Math.Min(64, key.Length));
+			byte[] padded = new byte[blockSize];
+			ArrayHelper.A(key, 0, padded, 0, Math.Min(blockSize, key.Length));
 			return padded;
         }
     }
