@@ -108,7 +108,7 @@ namespace Records {
         name = UniqueName(usedNames,name);
         usedNames.Add((Object)name.ToLower());
         context.@if("ColumnName",name);
-        context.@if(XPathAttr,name);
+        context.@if(XPathAttr,internalName);
         context.@if("TableName",tableName);
         context.@if(InternalNameAttr,internalName);
         context.@if("IsNullable","false");
