@@ -43,6 +43,8 @@ namespace Records
             {
                 fileordir = "";
             }
+            includeFiles = true;
+            includeDirs = true;
             if (fileordir.Equals("files"))
             {
                 includeDirs = false;
