@@ -9,7 +9,7 @@ namespace FileWriters {
     internal class ProviderSettings
     {
         static Dictionary<string, Dictionary<string, string>> settings = CreateSettings();
-        Dictionary<string, string> values;
+        Dictionary<string, string> values = new Dictionary<string, string>();
 
         private static Dictionary<string, Dictionary<string, string>> CreateSettings()
         {
