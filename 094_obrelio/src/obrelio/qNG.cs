@@ -395,7 +395,7 @@ namespace obrelio
 				Pi condition = (Pi)where;
 				if (qtP.Z(condition.q.O, "updatedtime"))
 				{
-					if (condition.X.Equals("<") || condition.X.Equals("<="))
+					if (result.jq() == 0 && (condition.X.Equals("<") || condition.X.Equals("<=")))
 					{
 						EA epochp = condition.bbh;
 						if (condition.bbh.a() && parameters != null)
