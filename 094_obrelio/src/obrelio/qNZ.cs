@@ -30,8 +30,9 @@ namespace obrelio {
 
 			retVal = "";
 			string target = arg.jg("Target");
-			// The address places ID after Target, so both make up the object path.
-			retVal = "https://graph.facebook.com/v" + arg.jg("Version") + "/" + target + "/" + arg.jg("ID") + "/" + "?";
+			// The address places ID after Target, when Target is given, to make up the object path.
+			retVal = "https://graph.facebook.com/v" + arg.jg("Version") + "/" +
+				(string.IsNullOrEmpty(target) ? "" : target + "/") + arg.jg("ID") + "/" + "?";
 			
 
 
