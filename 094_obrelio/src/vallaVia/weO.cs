@@ -32,9 +32,9 @@ namespace vallaVia {
 				url = url + id + "/?";
 			}
 			else {
-				// The base URL already ends in "/", so this gives a double slash before "?ids=".
-				// For "1,2" the result is ".../v{0}//?ids=" followed by the encoded list and "&".
-				url = url + "/?ids=" + wIl.rq(id) + "&";
+				// The base URL already ends in "/", so "?ids=" follows it directly.
+				// For "1,2" the result is ".../v{0}/?ids=" followed by the encoded list and "&".
+				url = url + "?ids=" + wIl.rq(id) + "&";
 				r("/json");
 			}
 			string fields = GetFields(input);
