@@ -31,8 +31,8 @@ namespace CalendarEvents {
 					throw new ConnectorException(rst);
 				HandleError(e);
 			}	
-			// success depends only on whether the response body is non-empty.
-			if (!StringUtil2.isNullOrWhitespace((rst))) {
+			// success depends only on whether the response body is empty.
+			if (StringUtil2.isNullOrWhitespace((rst))) {
 				cmd.addResultColumn("success", "true");			
 			} else {
 				cmd.addResultColumn("success", "false");
