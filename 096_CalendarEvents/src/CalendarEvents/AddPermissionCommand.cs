@@ -13,7 +13,7 @@ namespace CalendarEvents
         info.XG ("<rsb:info desc='Adds a permission to a resource on a user&apos;s Google Drive.' >");
         info.XG(this.InputSchema);
 
-	info.XG ("<input  name=ResourceId     desc='The Id of the resource. required='true' />");
+	info.XG ("<input  name=ResourceId     desc='The Id of the resource.' required='true' />");
 	info.XG ("<input  name=Role           desc='The role specified for the permission.' values='READER,WRITER,OWNER' default='READER' required='true' />");
 	info.XG ("<input  name=Type           desc='Defines a user, group, or domain that the permission role will apply to.' values='USER,GROUP,DOMAIN,ANYONE' default='USER' required='true' />");
 	info.XG ("<input  name=Value          desc='The email address or domain that the permission will apply to. If the Type is ANYONE, leave empty.' required='true' />");
