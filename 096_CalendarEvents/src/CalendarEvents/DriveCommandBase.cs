@@ -135,7 +135,7 @@ namespace CalendarEvents
 			String firewall_user = this.Context.kJ ("firewall_user");
 			if ( !StringUtil2.LC ( firewall_user ) ) {
 				Connection.SI ( firewall_user );
-				Connection.Sq ( this.Context.kJ ("firewall_port"));
+				Connection.Sq ( this.Context.kJ ("firewall_password"));
 			}
 			
 			String fType = this.Context.kJ ("firewall_type");
