@@ -783,11 +783,11 @@ namespace CalendarEvents
 		{
 			if (value)
 			{
-				SetField(name, childName, "True", true);
+				SetField(name, childName, "True", create);
 			}
 			else
 			{
-				SetField(name, childName, "False", true);
+				SetField(name, childName, "False", create);
 			}
 		}
 
