@@ -77,7 +77,9 @@ namespace CalendarEvents {
 					object value = values.get(key);
 					if (value is string) {
 						json.append(StringUtil2.quoteJson((string)value));
-					} else if (value is bool || value is int || value is double) {
+					} else if (value is bool) {
+						json.append((bool)value ? "true" : "false");
+					} else if (value is int || value is double) {
 						json.append(value);
 					} else if (value is ConnectionStringReader) {
 						json.append(SerializeJsonObject((ConnectionStringReader)value));
@@ -88,7 +90,9 @@ namespace CalendarEvents {
 							object item = list.get(i);
 							if (item is string) {
 								json.append(StringUtil2.quoteJson((string)item));
-							} else if (item is bool || item is int || item is double) {
+							} else if (item is bool) {
+								json.append((bool)item ? "true" : "false");
+							} else if (item is int || item is double) {
 								json.append(item);
 							} else if (item is ConnectionStringReader) {
 								json.append(SerializeJsonObject((ConnectionStringReader)item));
