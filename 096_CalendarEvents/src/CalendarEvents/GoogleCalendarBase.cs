@@ -1,4 +1,6 @@
 using System;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace CalendarEvents {
 
@@ -44,8 +46,8 @@ namespace CalendarEvents {
 
 		/// <summary>
 		/// Precedence is an explicit authtoken first, then a cached token if shareauthtoken is true
-		/// and forceNew is false, then a fresh ClientLogin post. The result is cached under service
-		/// plus the email.
+		/// and forceNew is false, then a fresh ClientLogin post. The result is cached under service,
+		/// email and a hash of the password.
 		/// </summary>
 		protected internal string GetAuthToken(ContactWriter context, string service, bool forceNew) {
 			// This writes a static field, so the retry path in ExecuteRequest uses whichever
@@ -268,6 +270,9 @@ namespace CalendarEvents {
 			XmlBuilder key = new XmlBuilder();
 			key.append(service);
 			key.append(email);
+			string password = context.getValue("password");
+			using (SHA256 sha = SHA256.Create())
+				key.append(Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(password ?? ""))));
 			return key.ToString();
 		}
 	}
