@@ -83,9 +83,8 @@ namespace CalendarEvents {
 
       if((OptionMatcher.g(filterName, CalendarEventsTimemax))) {
         builder = new XmlBuilder();
-        // The upper time bound takes only "<", "<=" and "=" on the start or end column. Any other
-        // operator on those columns throws, and other columns are skipped because the strict flag
-        // is false.
+        // The upper time bound takes only "<", "<=" and "=" on the start or end column. Other
+        // operators and other columns are skipped because the strict flag is false.
         if((context.K != null && context.K.j() != null && context.K.j().bre != null)) {
           columns = new string[] { "StartDateTime", "EndDateTime" };
           operators = new string[] { "<", "<=", "=" };
@@ -179,7 +178,7 @@ namespace CalendarEvents {
               builder.XG(separator);
             }
             builder.XG(value);
-          } else {
+          } else if(strict) {
             throw ErrorFactory2.A("QueryItemException", "\'{0}\' is not supported for column \'{1}\' in ProviderGoogle.", comparison.t, comparison.H.s);
           }
         } else if(strict) {
