@@ -1684,7 +1684,7 @@ namespace CalendarEvents
 				}
 				else
 				{
-					string text = fetchOption;
+					string text = Parenthesize(fetchOption);
 					if (text.EndsWith(")"))
 					{
 						text = StringUtil.O(text, 0, text.Length - 1);
