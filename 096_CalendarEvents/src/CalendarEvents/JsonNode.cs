@@ -242,7 +242,18 @@ namespace CalendarEvents
 
 		public object Clone()
 		{
-			object a = MemberwiseClone();
+			JsonNode a = (JsonNode)MemberwiseClone();
+			a.name = new TextBuffer();
+			a.name.F(name.g());
+			a.value = new TextBuffer();
+			a.value.F(value.g());
+			a.path = new TextBuffer();
+			a.path.F(path.g());
+			a.children = new ObjectList();
+			for (int i = 0; i < GetChildCount(); i++)
+			{
+				a.children.Add(GetChild(i).Clone());
+			}
 			return a;
 		}
 
