@@ -132,8 +132,8 @@ namespace CalendarEvents
         	{
         		this.rs.Q(parentNode + curNode);
         		rs = this.rs.L();
-				// Values of two characters or fewer are returned as read, with nothing stripped.
-				if(rs.Length > 2)
+				// Values of two characters or fewer, other than an empty quoted string, are returned as read.
+				if(rs.Length > 2 || rs.Equals("\"\""))
 				{
 					// strip the enclosing quotes
 					rs = OptionMatcher.m(rs, 1, rs.Length - 1);
