@@ -78,9 +78,9 @@ namespace CalendarEvents
       string name = "/";
       if (atRootLevel)
       {
-        if (arrayPath.Length <= indexPathBuilder.L ())
+        if (arrayPath.Length < indexPathBuilder.L ())
         {
-          name = OptionMatcher.F (indexPathBuilder, repeatPath.Length + 1);
+          name = OptionMatcher.F (indexPathBuilder, arrayPath.Length + 1);
         }
       } else
       {
@@ -301,10 +301,10 @@ namespace CalendarEvents
         if (valueBuffer.L () > 0 && (token.Equals ("{") || token.Equals ("[")))
         {
           string name = this.GetRelativeKeyName ();
-          // If the path ends in an index, the trailing "_n" is cut from the name.
+          // If the path ends in an index, the trailing separator and index are cut from the name.
           if (ArrayMode && pathBuilder.u (pathBuilder.L () - 1) == ']')
           {
-            name = OptionMatcher.m (name, 0, name.LastIndexOf ('_'));
+            name = OptionMatcher.m (name, 0, name.LastIndexOf (pathSeparator));
           }
           AddAttribute (name, valueBuffer.ToString ());
         }
