@@ -303,12 +303,12 @@ namespace TorreDex
                         ret = OdbcErrors._07006;
                         break;
                     case C_Type.SQL_C_BINARY:
-                        // valLength stays 0, so the index term is always 0 here and indexed binary
-                        // rows all start at the base address. The length is reported by the binary
-                        // write, not by the fixed-size step below.
+                        // Binary has no fixed stride, so an indexed row advances by valPtrMax bytes.
+                        // The length is reported by the binary write, not by the fixed-size step
+                        // below.
                         valLength = 0;
                         byte[] v = TruncatesValue(ToBinary(value, auxCodepage), auxCodepage) as byte[];
-                        valOffset += (UInt64)(valPtrOffset > -1 ? valPtrOffset : (valPtrIndex * valLength));
+                        valOffset += (UInt64)(valPtrOffset > -1 ? valPtrOffset : (valPtrIndex * valPtrMax));
                         dataValPtr = __IntPtr_New(__IntPtr_ToInt(valPtr) + valOffset);
                         ret = OdbcMarshal.WriteMemory(v, dataValPtr, 0, valPtrMax, lenValPtr);
                         break;
@@ -569,8 +569,8 @@ namespace TorreDex
             return new byte[0];
         }
         /// <summary>
-        /// Reads val as a little-endian magnitude and ignores the sign byte. For example, val
-        /// {0x39,0x30} with scale 2 gives 12345/100 = 123.45.
+        /// Reads val as a little-endian magnitude and negates it when the sign byte is 0. For
+        /// example, val {0x39,0x30} with scale 2 gives 12345/100 = 123.45.
         /// </summary>
         public static double ToDouble(SQL_NUMERIC_STRUCT value, Int16 scale)
         {
@@ -578,6 +578,8 @@ namespace TorreDex
             for (int i = 0; i < value.val.Length; ++i)
                 ret += value.val[i] * Math.Pow(256, i);
             ret /= Math.Pow(10, scale);
+            if (value.sign == 0)
+                ret = -ret;
             return ret;
         }
         /// <summary>
@@ -671,7 +673,7 @@ namespace TorreDex
                     hour = (UInt16)((DateTime)val).Hour,
                     minute = (UInt16)((DateTime)val).Minute,
                     second = (UInt16)((DateTime)val).Second,
-                    fraction = (UInt16)((DateTime)val).Millisecond
+                    fraction = (UInt32)((DateTime)val).Millisecond * 1000000
                 };
             }
             else
