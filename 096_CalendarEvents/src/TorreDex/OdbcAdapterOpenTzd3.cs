@@ -268,11 +268,10 @@ namespace TorreDex {
             } catch {
             }
 
-            if (columnSize == 0) {
+            if (columnSize == 0 && typeIdentity != null) {
                 // A column size of zero, whether reported or left at zero because ColumnSize was
                 // missing or did not convert, is replaced by the default size TypeIdentity gives
-                // for the type's concise C type, so COLUMN_SIZE is never left at zero by that
-                // path.
+                // for the type's concise C type. Without a type entry the size stays at zero.
                 columnSize = TypeIdentity.GetDefaultTypeSize((C_Type)typeIdentity.ConciseType);
             }
 
@@ -534,7 +533,8 @@ namespace TorreDex {
         }
 
         public Int32 GetAttrCount(String attr) {
-            Int32 value = attrs.Count;
+            attr = attr.ToLower();
+            Int32 value = (attrs.ContainsKey(attr) && attrs[attr] != null) ? attrs[attr].Count : 0;
             return value;
         }
 
