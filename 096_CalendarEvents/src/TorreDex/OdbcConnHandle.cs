@@ -993,7 +993,7 @@ namespace TorreDex
             conn.LoadConnAttrsFromCS(csString, false);
             conn.OpenDataConnection();
 
-            if (conn.dataConnection != null)
+            if (conn.dataConnection != null && conn.connected)
             {
                 try
                 {
@@ -1070,6 +1070,10 @@ namespace TorreDex
                     {
                         message = ex.Message;
                         return false;
+                    }
+                    finally
+                    {
+                        conn.CloseDataConnection();
                     }
                 }
                 else
@@ -2052,15 +2056,17 @@ namespace TorreDex
                 }
             }
 
-            // Property values are logged as they stand, decrypted passwords included, whenever a
-            // log file is set.
+            // Property values are logged whenever a log file is set; secret values are masked.
             if (!string.IsNullOrEmpty(logfile) && connAttributes != null)
             {
                 // Log the connection property and value
                 foreach (string propName in connAttributes.Keys)
                 {
                     ConnAttr v = connAttributes[propName];
-                    Log(LOG_LEVEL_DEBUG, null, "Connection Property: {0} = {1}", v.PropName, v.Value);
+                    string shown = (ODBCSecurity.IsSecurityKey(v.DisplayName)
+                        || v.PropName.StartsWith("_persist_", StringComparison.InvariantCultureIgnoreCase))
+                        ? "******" : v.Value;
+                    Log(LOG_LEVEL_DEBUG, null, "Connection Property: {0} = {1}", v.PropName, shown);
                 }
             }
 
@@ -2218,7 +2224,7 @@ namespace TorreDex
 
             for (int r = 0; r < rowCount; r++)
             {
-                AttributeItemBase row = rows == null ? null : rows.get_Item(r);
+                AttributeItemBase row = (rows == null || r >= rows.get_Count()) ? null : rows.get_Item(r);
 
                 StringBuilder rb = new StringBuilder();
                 rb.Append("(");
@@ -2372,6 +2378,7 @@ namespace TorreDex
 				try
 				{
                     dataConnection.tZ();
+                    connected = false;
 				}
 				catch
 				{
