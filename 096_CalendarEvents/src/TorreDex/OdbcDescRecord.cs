@@ -248,10 +248,10 @@ namespace TorreDex
             {
                 switch (Type)
                 {
-                    case (short)C_Type.SQL_C_STINYINT:
-                    case (short)C_Type.SQL_C_SBIGINT:
-                    case (short)C_Type.SQL_C_SLONG:
-                    case (short)C_Type.SQL_C_SSHORT:
+                    case (short)C_Type.SQL_C_UTINYINT:
+                    case (short)C_Type.SQL_C_UBIGINT:
+                    case (short)C_Type.SQL_C_ULONG:
+                    case (short)C_Type.SQL_C_USHORT:
                         return 1;
                     default:
                         return 0;
@@ -440,8 +440,8 @@ namespace TorreDex
                 case (int)SQL_Type.SQL_BIGINT:
                 case (int)SQL_Type.SQL_INTEGER:
                 case (int)SQL_Type.SQL_SMALLINT:
-                    return 10;
                 case (int)SQL_Type.SQL_DECIMAL:
+                    return 10;
                 case (int)SQL_Type.SQL_REAL:
                 case (int)SQL_Type.SQL_DOUBLE:
                     return 2;
