@@ -261,7 +261,7 @@ namespace TorreDex
             {
                 // The return value is the number of characters written, excluding the final
                 // terminator.
-                int strNeeded = OdbcInstallerNative.SQLGetPrivateProfileStringW(nsection, nentry, IntPtr.Zero, nret, bufferSize, nfilen);
+                int strNeeded = OdbcInstallerNative.SQLGetPrivateProfileStringW(nsection, nentry, ndefault, nret, bufferSize, nfilen);
 
                 // The string is read by explicit length, not up to the first null. A listing of
                 // all entries, where the entry is null, is null-separated, and this keeps every
