@@ -629,6 +629,10 @@ namespace TorreDex
                             bytes = new byte[0];
                         }
                     }
+                    else
+                    {
+                        bytes = new byte[0];
+                    }
                 }
                 else
                 {
@@ -798,7 +802,14 @@ namespace TorreDex
             }
             if (lenPtr != (IntPtr)0)
             {
-                WriteMemory_int(num, lenPtr);
+                if (lenPtrType != typeof(short))
+                {
+                    WriteMemory_int(num, lenPtr);
+                }
+                else
+                {
+                    WriteMemory_short((short)num, lenPtr);
+                }
             }
             if (remained != null && remained.Length > 0)
             {
@@ -872,12 +883,12 @@ namespace TorreDex
             {
                 try
                 {
-                    if (codepage == CP_UNICODE && numArray.Length == 1 && numArray[0] == 0)
+                    if (codepage == CP_UNICODE && numArray != null && numArray.Length == 1 && numArray[0] == 0)
                     {
                         numArray = new byte[0];
                     }
                     Encoding encoding = GetEncoding(codepage);
-                    value = encoding.GetString(numArray);
+                    value = numArray == null ? null : encoding.GetString(numArray);
                 }
                 catch
                 {
@@ -917,9 +928,9 @@ namespace TorreDex
             else
             {
                 odbcError = null;
-                // -3 stops at a one-byte NUL, except that UTF-16 reads stop at a pair of zero
-                // bytes. -1003 always waits for a zero pair. An odd count is trimmed so whole code
-                // units remain.
+                // -3 stops at a one-byte NUL, except that UTF-16 reads stop only at a whole zero
+                // code unit (two zero bytes from an even offset). A narrow -1003 read waits for a
+                // zero pair. An odd count is trimmed so whole code units remain.
                 if (indicator == -3 || indicator == -1003)
                 {
                     List<byte> sBuf = new List<byte>();
@@ -933,7 +944,8 @@ namespace TorreDex
                             {
                                 if (codepage == CP_UNICODE || indicator == -1003)
                                 {
-                                    if (sBuf.Count > 0 && sBuf[sBuf.Count - 1] == 0)
+                                    if ((codepage != CP_UNICODE || sBuf.Count % 2 != 0) && sBuf.Count > 0
+                                        && sBuf[sBuf.Count - 1] == 0)
                                     {
                                         if (sBuf.Count % 2 != 0)
                                         {
