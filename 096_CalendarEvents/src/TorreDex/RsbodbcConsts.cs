@@ -683,7 +683,7 @@ namespace TorreDex
 					return (int)C_Type.SQL_C_BIT;
 
 				case SqlType.TinyInt:
-					return (int)C_Type.SQL_C_STINYINT;
+					return (int)C_Type.SQL_C_UTINYINT;
 
 				case SqlType.SmallInt:
 					return (int)C_Type.SQL_C_SSHORT;
