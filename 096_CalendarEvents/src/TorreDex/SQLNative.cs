@@ -1155,7 +1155,7 @@ namespace TorreDex
                     // The body is trimmed of spaces only and split on single spaces, so sa[0] is
                     // the keyword ("fn", "oj", "d", "t", "ts"). String.Split never returns an
                     // empty array, so the Length check always holds; an empty body "{}" gives one
-                    // empty token that matches no keyword and is dropped.
+                    // empty token that matches no keyword and is written back as read.
                     var trimmed = arg.ToString().Trim(' ');
                     var sa = trimmed.Split(' ');
 
@@ -1177,13 +1177,12 @@ namespace TorreDex
                         }
                         else if (CalendarEvents.StringUtil2.NT("oj", token))
                         {
-                            // Here the untrimmed body is used. Substring(2) cuts exactly two
-                            // characters, which removes "oj" only when the keyword sits at the
-                            // very start of the body. With a leading blank, as in "{ oj a LEFT
-                            // OUTER JOIN b ...}", the cut falls inside the keyword. Example: "oj a
+                            // Here the space-trimmed body is used, so the keyword sits at its
+                            // start and Substring(2) cuts exactly "oj", even with a leading blank
+                            // as in "{ oj a LEFT OUTER JOIN b ...}". Example: "oj a
                             // LEFT OUTER JOIN b ON a.x=b.x" gives " a LEFT OUTER JOIN b ON
                             // a.x=b.x". No blanks are added around the result.
-                            var escseq = arg.ToString().Trim('{', '}');
+                            var escseq = trimmed.Trim('{', '}');
                             // A body shorter than two characters cannot reach this point, because
                             // it would not hold the two-letter keyword.
                             ret.Append(escseq.Substring(2));
@@ -1203,13 +1202,14 @@ namespace TorreDex
                             // clause's text would be added after this one's.
                             continue;
                         }                        
+                        else
+                            ret.Append("{").Append(arg.ToString()).Append("}");
                     }
 
                     // Create a new buffer for the next string
                     arg = new StringBuilder();
                     // Every closed clause ends here or just above. A keyword that is not handled,
-                    // such as "call" or "escape", writes nothing, so the whole clause is removed
-                    // from the output.
+                    // such as "call" or "escape", is written back in braces as it was read.
                     continue;
                 }
                 else if (readEvt)
@@ -1218,8 +1218,10 @@ namespace TorreDex
                     ret.Append(ch);
             }
 
-            // If the text ends while a clause is still open, the characters read since the last
-            // '{' stay in arg and are lost; they do not appear in the result.
+            // If the text ends while a clause is still open, the last '{' and the characters read
+            // since it are written back to the result as they were read.
+            if (readEvt)
+                ret.Append('{').Append(arg.ToString());
             return ret.ToString();
     	}
 
