@@ -659,11 +659,11 @@ namespace App.Messaging
                         {
                             string sAlias = (string)tableAliasEnumerator.NextElement();
                             string refedTable = command.Source.TableAliases.Get(sAlias);
-                            // This matches the alias target against the prefix and takes the
-                            // alias, so metadata keyed by the alias is found.
-                            if (StringHelper.EqualsIgnoreCase(refedTable, sTableName))
+                            // This matches the alias against the prefix and takes the alias
+                            // target, so metadata keyed by the table name is found.
+                            if (StringHelper.EqualsIgnoreCase(sAlias, sTableName))
                             {
-                                sTableName = sAlias.ToLower();
+                                sTableName = refedTable.ToLower();
                                 break;
                             }
                         }
