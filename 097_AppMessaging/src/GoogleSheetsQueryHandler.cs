@@ -85,14 +85,15 @@ namespace App.Messaging {
 					commandName = "googleSheetQuery";
 					proxy = new GoogleSheetQuery();
 				} else {
-					// Any range is re-parsed. With no Id it is written back normalized, so "a1:c3"
-					// becomes "A1:C3".
+					// Any range is re-parsed and written back normalized, so "a1:c3" becomes "A1:C3".
+					// An Id narrows it to that one row first.
 					if (!FormatHelpers.IsNullOrEmpty(P.GetAttr("range"))) {
 						CellRange o = new CellRange(P.GetAttr("range"));
 						if (!FormatHelpers.IsNullOrEmpty(P.GetAttr("id"))) {
 							string rid = P.GetAttr("id");
 							o.SetStartRow(FormatHelpers.ToInt(rid));
 							o.SetEndRow(FormatHelpers.ToInt(rid));
+							P.SetAttr("range", o.ToRangeString());
 							P.SetAttr("id", "");
 						}
 						else {
