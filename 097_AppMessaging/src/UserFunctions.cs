@@ -78,10 +78,10 @@ namespace App.Messaging {
 					}
 				}
 
-				// The attribute value is compared with the parameter date; the sign of the result
+				// The parameter date is compared with the attribute value; the sign of the result
 				// comes from DateValue.CompareTo.
 				DateValue date = FormatHelpers.ParseDate(value, DateValue.Now(), inputFormat);
-				string result = FormatHelpers.IntToString(date.CompareTo(compareDate));
+				string result = FormatHelpers.IntToString(compareDate.CompareTo(date));
 				return result;
 			} catch (System.Exception ex) {
 				throw new ConnectorException2(FormatHelpers.GetFormatterName(this), FormatHelpers.GetMessage(ex));
