@@ -257,7 +257,7 @@ namespace App.Messaging {
 		}
 
 		/// <summary>
-		/// The host part is chosen in order: resource if set, then server if it differs from the
+		/// The host part is chosen in order: resource if set, then server if set and it differs from the
 		/// domain, then domain if it differs from the default. For example, user "a", empty
 		/// resource and server, domain "x" and default "y" give "a@x".
 		/// </summary>
@@ -269,7 +269,7 @@ namespace App.Messaging {
 			if (flag) {
 				host = resource;
 			} else {
-				flag = !StringHelper2.nX(server, GetDomain());
+				flag = server.Length > 0 && !StringHelper2.nX(server, GetDomain());
 				if (flag) {
 					host = server;
 				} else {
@@ -847,7 +847,7 @@ namespace App.Messaging {
 				} else if (IsElement("digest") && useDigest) {
 					request.PC("<digest>" + this.ComputeDigest() + "</digest>");
 				} else if (IsElement("password") && !useDigest) {
-					request.PC("<password>" + this.GetPassword() + "</password>");
+					request.PC("<password>" + this.EscapeXml(this.GetPassword() ?? "") + "</password>");
 				} else if (navigator.tI().Length > 0) {
 					string name = navigator.tV();
 					request.PC("<" + name + ">" + navigator.tI() + "</" + name + ">");
@@ -1283,7 +1283,7 @@ namespace App.Messaging {
 			// presenceStatus indexes presenceShowValues and must be 0 to 4.
 			string text = presenceShowValues[presenceStatus];
 			string statusStart = "</show><status>";
-			string text2 = statusText;
+			string text2 = EscapeXml(statusText ?? "");
 			string presenceEnd = "</status></presence>";
 			Send(presenceStart + text + statusStart + text2 + presenceEnd);
 		}
@@ -2235,7 +2235,7 @@ namespace App.Messaging {
 					}
 				} else {
 					// With empty expectation arrays, as passed by SendRequest, an iq counts as the
-					// reply only if its id equals lastId and its type is "result". Any other
+					// reply only if its id equals lastId and its type is "result" or "error". Any other
 					// top-level stanza also ends the wait here, so the reply's content is checked
 					// later.
 					navigator.lU("/");
@@ -2243,7 +2243,8 @@ namespace App.Messaging {
 					if (flag2) {
 						string id = navigator.H("id");
 						string type = navigator.H("type");
-						isResponse = (StringHelper2.nX(id, lastId) && StringHelper2.nX(type, "result"));
+						isResponse = (StringHelper2.nX(id, lastId)
+							&& (StringHelper2.nX(type, "result") || StringHelper2.nX(type, "error")));
 					} else {
 						isResponse = true;
 					}
