@@ -14,6 +14,7 @@ internal class ConnectionTester : OperationBase, ICommand {
       ConnectorAttributes connector = langmgr.GetDefinition("_connection");
 
       string url = "";
+      string repeat = "";
       // Contacts is the default. The value is lowercased, so the service name matches in any case.
       string svc = "contacts";
       if (!HttpUtil.IsUnset(connector.GetAttr("testConnectionService"))) {
@@ -22,19 +23,19 @@ internal class ConnectionTester : OperationBase, ICommand {
 
       if (svc.Equals("contacts")) {
         url = HubSpotEndpoints.urlToUseForType(HubSpotEndpoints.HubSpotObjectType.CONTACTS_RECENTLYCREATED) + "?";
-        Connection.SetAttr("repeateelement", HubSpotEndpoints.xpathFromUrlType(HubSpotEndpoints.HubSpotObjectType.CONTACTS_RECENTLYCREATED));
+        repeat = HubSpotEndpoints.xpathFromUrlType(HubSpotEndpoints.HubSpotObjectType.CONTACTS_RECENTLYCREATED);
         // Asks for a single record, which keeps the test cheap.
         Connection.SetAttr("paramnames#", "count");
         Connection.SetAttr("paramvalues#", "1");
       } else if (svc.Equals("events")) {
         url = HubSpotEndpoints.urlToUseForType(HubSpotEndpoints.HubSpotObjectType.ENGAGGEMENTS_RECENT) + "?";
-        Connection.SetAttr("repeateelement", HubSpotEndpoints.xpathFromUrlType(HubSpotEndpoints.HubSpotObjectType.ENGAGGEMENTS_RECENT));
+        repeat = HubSpotEndpoints.xpathFromUrlType(HubSpotEndpoints.HubSpotObjectType.ENGAGGEMENTS_RECENT);
         Connection.SetAttr("paramnames#", "limit");
         Connection.SetAttr("paramvalues#", "1");
       } else if (svc.Equals("settings"))
             {
                 url = HubSpotEndpoints.urlToUseForType(HubSpotEndpoints.HubSpotObjectType.OWNERS) + "?";
-        Connection.SetAttr("repeateelement", HubSpotEndpoints.xpathFromUrlType(HubSpotEndpoints.HubSpotObjectType.OWNERS));
+        repeat = HubSpotEndpoints.xpathFromUrlType(HubSpotEndpoints.HubSpotObjectType.OWNERS);
              }
 
       // An unrecognised service leaves the URL empty and is rejected here.
@@ -51,7 +52,7 @@ internal class ConnectionTester : OperationBase, ICommand {
 
       Connection.SetAttr("requesttype", "GET");
       Connection.SetAttr("url", url);
-      Connection.SetAttr("repeatelement", "GET");
+      Connection.SetAttr("repeatelement", repeat);
       context.ExecuteRequest(new RequestExecutor(), Connection);
     }
 
