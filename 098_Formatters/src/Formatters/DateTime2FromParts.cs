@@ -104,13 +104,13 @@ namespace Formatters
 			{
 				fraction
 			});
-			// When precision is longer than the fraction, the fraction is right-padded with zeros.
-			// For example, fraction 5 with precision 3 gives "500", so the output ends in ".500".
+			// When precision is longer than the fraction, the fraction is left-padded with zeros.
+			// For example, fraction 5 with precision 3 gives "005", so the output ends in ".005".
 			if (precision > fractionStr.Length)
 			{
 				for (int num = precision - fractionStr.Length; (num > 0); num--)
 				{
-					fractionStr += "0";
+					fractionStr = "0" + fractionStr;
 				}
 			}
 			else if (precision <= 0)
