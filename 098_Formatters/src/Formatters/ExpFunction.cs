@@ -19,10 +19,10 @@ namespace Formatters
 			{
 				throw ErrorFactory.L("EXP", "You must set one parameter.");
 			}
-			// The argument is parsed as a float rather than a double, so it carries single
-			// precision before the power is taken.
-			float[] param = new float[1];
-			bool ok = NumericConverter.v(args[0], param);
+			// The argument is parsed as a double, so it keeps full precision before the power is
+			// taken.
+			double[] param = new double[1];
+			bool ok = NumericConverter.U(args[0], param);
 			if (!ok)
 			{
 				NumericConverter.m("EXP", args[0]);
