@@ -205,7 +205,6 @@ namespace Formatters
 					{
 						rm.setValue("other:isaggregate", "false");
 					}
-					rm.setValue("other:isaggregate", "false");
 					// For Deals only the key column is read-only.
 					rm.setValue("isreadonly", isKey ? "true" : "false");
                     praefixCacheAttribs.Add(dealColumnNames[i].ToLower());
