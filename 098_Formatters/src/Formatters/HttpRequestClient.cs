@@ -1086,6 +1086,8 @@ namespace Formatters
             int responseEnd = -1;
             bool caseSensitive = true;
             bool ignoreOrder = false;
+            string validateUrl = null;
+            string validateMethod = null;
             string[] lines = HttpUtil.Yd(content, lineBreak);
             // If the file has no line break at all, no option line is parsed. All ranges then stay
             // at -1, nothing is validated, and the replayed response is empty.
@@ -1156,21 +1158,13 @@ namespace Formatters
                         }
                         else if (parts[k].ToLower().StartsWith("validateurl="))
                         {
-                            string expectedUrl = parts[k].Substring(12);
                             // The expected URL is compared exactly and case-sensitively with the
                             // URL last given to Get, Post, Delete or SetRequestUrl.
-                            if (!expectedUrl.Equals(url))
-                            {
-                                throw new ConnectorException("The submitted url does not match the expected url.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl);
-                            }
+                            validateUrl = parts[k].Substring(12);
                         }
                         else if (parts[k].ToLower().StartsWith("validatehttpmethod="))
                         {
-                            string expectedMethod = parts[k].Substring(19);
-                            if (!StringUtil.s(expectedMethod, d))
-                            {
-                                throw new ConnectorException("The submitted method does not match the expected method. Submitted " + d + ". Expected " + expectedMethod + ".");
-                            }
+                            validateMethod = parts[k].Substring(19);
                         }
                     }
 
@@ -1194,6 +1188,8 @@ namespace Formatters
                     // 0-based. For example, NextData=12 continues parsing at lines[11].
                     lineIndex = nextData - 1;
                     nextData = -1;
+                    validateUrl = null;
+                    validateMethod = null;
                 }
 
                 // The walk stopped on a block with no NextData, which is the end of the chain, so
@@ -1203,6 +1199,18 @@ namespace Formatters
                 {
                     ResetIndex();
                 }
+            }
+
+            if (validateUrl != null && !validateUrl.Equals(url))
+            {
+                throw new ConnectorException("The submitted url does not match the expected url.\r\nSubmitted " + url +
+                    ".\r\nExpected " + validateUrl);
+            }
+
+            if (validateMethod != null && !StringUtil.s(validateMethod, d))
+            {
+                throw new ConnectorException("The submitted method does not match the expected method. Submitted " + d +
+                    ". Expected " + validateMethod + ".");
             }
 
             string expectedRequest = "";
