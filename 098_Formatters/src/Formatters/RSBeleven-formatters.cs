@@ -246,9 +246,9 @@ namespace Formatters {
                     if (parameters.Length > 2) {
                         inputFormat = parameters[2];
                     }
-                    if (parameters.Length > 1) {
-                        // Unlike the date-compare formatter, this parses parameters[1] even when
-                        // it is empty.
+                    if (parameters.Length > 1 && !HttpUtil.IsNullOrEmpty(parameters[1])) {
+                        // Like the date-compare formatter, an empty parameters[1] keeps the
+                        // comparison against now.
                         other = ValueNormalizer.Parse(parameters[1], inputFormat);
                     }
                 }
@@ -642,6 +642,9 @@ namespace Formatters {
                 return "";
             }
             FileInfo file = new FileInfo(value);
+            if (!HttpUtil.PathExists(value)) {
+                return "";
+            }
             // CreationTime is in local time, and "s" gives the sortable yyyy-MM-ddTHH:mm:ss form.
             ValueNormalizer created = new ValueNormalizer(file.CreationTime);
             return created.Format("s");
@@ -695,6 +698,9 @@ namespace Formatters {
                 return "";
             }
             FileInfo file = new FileInfo(value);
+            if (!HttpUtil.PathExists(value)) {
+                return "";
+            }
             // LastWriteTime is in local time and is formatted the same way as the creation time.
             ValueNormalizer modified = new ValueNormalizer(file.LastWriteTime);
             return modified.Format("s");
