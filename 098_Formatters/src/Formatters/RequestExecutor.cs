@@ -27,13 +27,12 @@ internal class RequestExecutor : ICommand, IRequestHandler2 {
       // it, and either one passes the check below.
       bool requiresauth = !HttpUtil.ToBool(context.Get("requiresauthentication"), true);
       for (int x = 0; x < context.GetAttrCount("paramnames"); x++) {
-        // Adds '?' before the first parameter if the URL has none, and '&' between the parameters
-        // that follow. A URL that already ends in "?" gets no extra separator before the first
-        // parameter.
+        // Adds '?' before the first parameter if the URL has none; otherwise '&' goes before each
+        // parameter, the first included, unless the URL already ends in "?" or "&".
         if (url.IndexOf("?") == -1 && x == 0) {
           url = url + "?";
         } else {
-          if (x != 0 && !url.EndsWith("&")) {
+          if ((x != 0 || !url.EndsWith("?")) && !url.EndsWith("&")) {
             url = url + "&";
           }
         }
