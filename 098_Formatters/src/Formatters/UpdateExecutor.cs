@@ -96,10 +96,10 @@ internal class UpdateExecutor : OperationBase, ICommand, IOperationInfo {
         if (HttpUtil.IsUnset(context.Get("name"))) {
           throw new ConnectorException("A Name must be specified in order to insert a new Setting.");
         }
-        url = HubSpotEndpoints.urlToUseForType(type) + "?name=" + context.Get("name") + "&";
+        url = HubSpotEndpoints.urlToUseForType(type) + "?name=" + Uri.EscapeDataString(context.Get("name")) + "&";
         string value = context.Get("value");
         if (!HttpUtil.IsUnset(value)) {
-          url += "value=" + HttpUtil.Trim(value) + "&";
+          url += "value=" + Uri.EscapeDataString(HttpUtil.Trim(value)) + "&";
         }
         method = "PUT";
       } else if (StringUtil.EqualsIgnoreCase(tableName, "ContactsInList")) {
