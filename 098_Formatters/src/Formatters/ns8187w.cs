@@ -818,9 +818,12 @@ namespace Formatters {
 	    
 	    try {
 	      // The path is counted as a child when the normalized form of the value starts with the
-	      // normalized form of the parameter. This is a plain prefix test, so "C:\\data2" counts
+	      // normalized form of the parameter at a folder boundary, so "C:\\data2" does not count
 	      // as under "C:\\data". Any error from either path gives ifnotchild.
-	      isParent = thisPath.Uo().StartsWith(otherpath.Uo());
+	      string child = thisPath.Uo();
+	      string parent = otherpath.Uo().TrimEnd('\\', '/');
+	      isParent = child.StartsWith(parent)
+	        && (child.Length == parent.Length || child[parent.Length] == '\\' || child[parent.Length] == '/');
 	    } catch (Exception) {
 	      isParent = false;
 	    }
