@@ -254,7 +254,8 @@ namespace dho150f
 			else if(!(vmq.PG(row.GetAttr("total_count")))) {
 				int totalCount = vmq.d(row.GetAttr("total_count"), 0);
 				if((totalCount > this.rowCount && (this.rowLimit <= 0 || this.rowLimit > this.rowCount))) {
-					bzv.Nm("rows@next", "" + this.rowCount + "|" + (vmq.d(row.GetAttr("offset"), 0) + this.pageSize));
+					bzv.Nm("rows@next", "" + this.rowCount + "|"
+						+ (vmq.d(row.GetAttr("offset"), 0) + (this.pageSize == 0 ? 100 : this.pageSize)));
 				}
 			}
 			vXT parameterKeys = this.extraUrlParameters.Sq();
