@@ -409,6 +409,7 @@ namespace melneLix
 				// and the page callback cancels further paging.
 				if (maxResults != 0 && resultCount >= maxResults)
 				{
+					currentEntry = null;
 					return;
 				}
 
