@@ -79,6 +79,9 @@ namespace melneLix
             // Set up the string delimiter.  This splits column values
             // that contain multiple values (i.e., multivalued attributes).
 
+            this.hashColumns = new LCo<string>();
+            this.byColumnColumns = new LCo<string>();
+            this.delimitedColumns = new LCo<string>();
             this.LoadColumnFormats(myConnection);
 
             // Multi-valued inputs are split on this delimiter, which defaults to a semicolon.
@@ -339,7 +342,7 @@ namespace melneLix
                     else
                     {
                         myConnection.SetAttr("dn", queryInfo.GetAttr("RDN") + ","
-                         + queryInfo.GetAttr("DN"));
+                         + queryInfo.GetAttr("basedn"));
                     }
 
                     this.SetModifications(myConnection, "ADD");
@@ -738,7 +741,7 @@ namespace melneLix
                     continue;
                 }
 
-                if (this.byColumnColumns.Contains(rawCol.ToLower()))
+                if (this.ListContains(this.byColumnColumns, rawCol))
                 {
                     // For a replace, the by-column attribute is first filled with the server's
                     // current values, so setting one slot keeps the other values instead of
@@ -750,7 +753,7 @@ namespace melneLix
 
                         Lug myData = this.mlog.Om();
                         Lxw.u(this.mlog, myData);
-                        myData.SetAttr("dn", request.GetAttr("Id"));
+                        myData.SetAttr("dn", request.GetAttr("dn"));
                         myData.SetAttr("scope", "BASEOBJECT");
                         Lug[] results = this.mlog.mp(new Lxv(), myData);
 
