@@ -419,6 +419,7 @@ internal partial class TempTableManager : TableBase, ITableSource
 				RequestContext request = new RequestFactory().e();
 				XmlSource xmlSource = new XmlSource(request);
 				xmlSource.d(this);
+				this.importedRows = new RowList2<HOT>();
 				xmlSource.y(source, "/" + rootName + "/Row");
 				rows = new HOT[this.importedRows.d()];
 				for (int i = 0; i < this.importedRows.d(); i++)
@@ -434,6 +435,7 @@ internal partial class TempTableManager : TableBase, ITableSource
 					RequestContext request = new RequestFactory().e();
 					JsonSource jsonSource = new JsonSource(request);
 					jsonSource.e(this);
+					this.importedRows = new RowList2<HOT>();
 					jsonSource.d(source, "/json");
 					rows = new HOT[this.importedRows.d()];
 					for (int j = 0; j < this.importedRows.d(); j++)
