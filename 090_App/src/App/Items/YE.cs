@@ -800,7 +800,7 @@ namespace App.Items
       string[] queryAtts = rbroker.Re().ListAttrs();
       for (int i = 0; i < queryAtts.Length; i++)
       {
-        String atn = queryAtts[i];
+        String atn = queryAtts[i].ToLower();
         if (searchablecoldict.ContainsKey(atn.ToLower()) && !searchablecoldict.q(atn))
           throw new OperationException("AuthorizeDotNetADO", colmap.q(atn) + " is not a searchable column and thus cannot be specified in a Where clause.");
       }
