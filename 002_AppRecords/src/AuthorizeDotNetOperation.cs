@@ -29,9 +29,9 @@ namespace App.Records
             string[] strArray = this.context.Pd().Ph();
             for (int j = 0; j < strArray.Length; j++)
             {
-                string key = strArray[j];
-                // The column set is keyed in lower case, but the flag and display name are read
-                // with the key as given, so it depends on how ValueMap compares keys.
+                string key = strArray[j].ToLower();
+                // The column set is keyed in lower case, so the flag and display name are read
+                // with the lowered key.
                 if (dictionary.ContainsKey(key.ToLower()) && !dictionary.n(key))
                 {
                     throw new OperationException("AuthorizeDotNetADO", dictionary2.n(key) + " is not a searchable column and thus cannot be specified in a Where clause.");
