@@ -44,8 +44,8 @@ namespace TwitterConnector {
         reqParams.l("user_id", context.Gr("user_id"));
       }
 
-      if (!StringUtil.Pl(context.Gr("user_screen_name"))) {
-        reqParams.l("user_screen_name", context.Gr("user_screen_name"));
+      if (!StringUtil.Pl(context.Gr("screen_name"))) {
+        reqParams.l("screen_name", context.Gr("screen_name"));
       }
       
       if (!StringUtil.Pl(context.Gr("include_entities")) && context.Gr("include_entities").Equals("true")) {
