@@ -55,11 +55,10 @@ namespace rto150g
         parameters.O("user_id", Y.Er("user_id"));
       }
 
-      // The parameter is sent under the name user_screen_name, while HV declares the input as
-      // screen_name.
-      if (!EKj.yU(Y.Er("user_screen_name")))
+      // The parameter is read from the screen_name input that HV declares and sent under that name.
+      if (!EKj.yU(Y.Er("screen_name")))
       {
-        parameters.O("user_screen_name", Y.Er("user_screen_name"));
+        parameters.O("screen_name", Y.Er("screen_name"));
       }
 
       // include_entities is forwarded only when it is exactly "true". The check is case-sensitive,
