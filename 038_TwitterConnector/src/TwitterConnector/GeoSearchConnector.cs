@@ -78,6 +78,10 @@ namespace TwitterConnector {
         reqParams.l("contained_within", cWithin);
       }
 
+      if (!StringUtil.Pl(attrStrAdd)) {
+        reqParams.l("attribute:street_address", attrStrAdd);
+      }
+
       SendRequest(r, "GET", URL, reqParams);
 
       ReadJsonResult(r.h(), "/json/result/places");
