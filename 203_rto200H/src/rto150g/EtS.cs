@@ -42,8 +42,7 @@ namespace rto150g
       string accuracy = Y.Er("accuracy");
       string maxResults = Y.Er("max_results");
       string containedWithin = Y.Er("contained_within");
-      // attribute_street_address only takes part in the check above and is never sent as a request
-      // parameter.
+      // attribute_street_address takes part in the check below and is sent as a request parameter.
       string attributeStreetAddress = Y.Er("attribute_street_address");
 
       // A search is refused only when there is no street address, no IP, no query and not a full
@@ -97,6 +96,11 @@ namespace rto150g
       if (!EKj.yU(containedWithin))
       {
         parameters.O("contained_within", containedWithin);
+      }
+
+      if (!EKj.yU(attributeStreetAddress))
+      {
+        parameters.O("attribute:street_address", attributeStreetAddress);
       }
 
       if (K(client, "GET", apiMethodURL, parameters))
