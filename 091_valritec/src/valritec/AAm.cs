@@ -67,7 +67,7 @@ namespace valritec
 			{
 				return null;
 			}
-			// -1 means no decimals were asked for, so only the integer part is returned.
+			// -1 means no decimals were asked for, so only the rounded integer part is returned.
 			int decimals = -1;
 			if (args.Length > 2)
 			{
@@ -97,10 +97,11 @@ namespace valritec
 				length--;
 			}
 			// A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
-			// the length leaves less room) carries into the integer part. Only the fraction is
-			// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+			// the length leaves less room) carries into the integer part; with no or zero decimals, a
+			// fraction of .5 or more does. Only the fraction is rounded: Math.Round on the whole
+			// number misrounds values such as 123.45 at one place.
 			int shown = Math.Min(decimals, length - Format(Truncate(Math.Floor(number))).Length - 1);
-			if (shown > 0 && RoundFraction(shown, number % 1.0) >= 1.0)
+			if (decimals <= 0 ? number % 1.0 >= 0.5 : shown > 0 && RoundFraction(shown, number % 1.0) >= 1.0)
 			{
 				number = Math.Floor(number) + 1.0;
 			}
