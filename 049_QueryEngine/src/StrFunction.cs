@@ -63,10 +63,11 @@ namespace QueryEngine
 					num2--;
 				}
 				// A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
-				// the length leaves less room) carries into the integer part. Only the fraction is
-				// rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+				// the length leaves less room) carries into the integer part; with no or zero decimals, a
+				// fraction of .5 or more does. Only the fraction is rounded: Math.Round on the whole
+				// number misrounds values such as 123.45 at one place.
 				int num7 = System.Math.Min(num3, num2 - ToText(ToLong(System.Math.Floor(num))).Length - 1);
-				if (num7 > 0 && RoundTo(System.Math.Min(num7, 15), num % 1.0) >= 1.0)
+				if (num3 <= 0 ? num % 1.0 >= 0.5 : num7 > 0 && RoundTo(System.Math.Min(num7, 15), num % 1.0) >= 1.0)
 				{
 					num = System.Math.Floor(num) + 1.0;
 				}
