@@ -70,10 +70,12 @@ namespace DataProvider {
                     length = (length - 1);
                 }
                 // A fraction that rounds up to 1 at the shown decimals (the requested count, or fewer when
-                // the length leaves less room) carries into the integer part. Only the fraction is
-                // rounded: Math.Round on the whole number misrounds values such as 123.45 at one place.
+                // the length leaves less room) carries into the integer part; with no or zero decimals, a
+                // fraction of .5 or more does. Only the fraction is rounded: Math.Round on the whole
+                // number misrounds values such as 123.45 at one place.
                 int shown = System.Math.Min(decimals, length - ToText(Truncate(System.Math.Floor(number))).Length - 1);
-                if (((shown > 0) && (RoundDigits(System.Math.Min(shown, 15), (number % 1)) >= 1.0))) {
+                if (((decimals <= 0) ? ((number % 1) >= 0.5)
+                        : ((shown > 0) && (RoundDigits(System.Math.Min(shown, 15), (number % 1)) >= 1.0)))) {
                     number = (System.Math.Floor(number) + 1.0);
                 }
                 whole = Truncate(System.Math.Floor(number));
