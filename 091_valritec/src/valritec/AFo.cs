@@ -108,9 +108,9 @@ namespace valritec
 
             string describeUrl = this.GetDiscoveryUrl(base.p);
 
-            // User and password go into the template without escaping; a password with '<' or '&'
-            // makes the body invalid XML.
-            string urlService = AeV.k(cgq, null, describeUrl, string.Format(DiscoveryRequestTemplate, user, password));
+            // User and password are XML-escaped before they go into the template.
+            string urlService = AeV.k(cgq, null, describeUrl, string.Format(DiscoveryRequestTemplate,
+                System.Security.SecurityElement.Escape(user), System.Security.SecurityElement.Escape(password)));
 
             string orgNameAttr = "/Envelope/Body/ExecuteResponse/Response/OrganizationDetails/OrganizationDetail/OrganizationName";
             string orgIdAttr = "/Envelope/Body/ExecuteResponse/Response/OrganizationDetails/OrganizationDetail/OrganizationId";
