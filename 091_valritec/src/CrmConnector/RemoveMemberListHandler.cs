@@ -86,8 +86,9 @@ namespace CrmConnector
 		{
 			string func = F(cem);
 
-			// The ids are formatted into the template as GUID values without escaping.
-			string content = string.Format(RemoveRequestTemplate, listId, entityId);
+			// The ids are escaped as XML text before they go into the template.
+			string content = string.Format(RemoveRequestTemplate, System.Security.SecurityElement.Escape(listId),
+				System.Security.SecurityElement.Escape(entityId));
 			
 			// cen selects between the two envelope builders for the same body.
 			if (cen)
