@@ -85,7 +85,8 @@ namespace CrmConnector
 			// The action name goes into W here rather than being built from F.
 			string func = this.W(cem, "Execute");
 
-			string content = string.Format(RequestTemplate, listId, entityId);
+			string content = string.Format(RequestTemplate, System.Security.SecurityElement.Escape(listId),
+				System.Security.SecurityElement.Escape(entityId));
 			
 			// This path has only one envelope form.
 			p(SoapHelper.Y(cel, null, func, this.q(d.yJ(AttributeName.r)) + content));
@@ -133,7 +134,7 @@ namespace CrmConnector
 		}
 
 		/// <summary>
-		/// The ids are inserted without escaping; the template also closes the Envelope.
+		/// The ids are inserted XML-escaped; the template also closes the Envelope.
 		/// </summary>
 		private static string RequestTemplate = "\n  <soap:Body>\n      <Execute xmlns=\"http://schemas.microsoft.com/crm/2007/WebServices\">\n         <Request xsi:type=\"RemoveMemberListRequest\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">\n            <ListId>{0}</ListId>\n            <EntityId>{1}</EntityId>\n         </Request>\n      </Execute>\n   </soap:Body>\n</soap:Envelope>";
 	}
