@@ -796,10 +796,9 @@ namespace ralriRen
             if(table.ToLower().Equals("listmember"))
             {
                 operation=services.tD();
-                // When usedisplaynames is missing, it defaults to true here, whereas the input
-                // loops default it to false. This decides which new: inputs provide the entity and
-                // list ids.
-                if (BYn.Sr(M.tY("usedisplaynames"), true))
+                // When usedisplaynames is missing, it defaults to false here, as in the input
+                // loops. This decides which new: inputs provide the entity and list ids.
+                if (BYn.Sr(M.tY("usedisplaynames"), false))
                 {
                     this.o.NV("entityid", R.bQ("new:entity"));
                     this.o.NV("listid", R.bQ("new:marketing_list"));
