@@ -277,6 +277,7 @@ namespace ralriRen {
           }
           if ((context.m.q().j != null)) {
             allAttributes = new Boolean[1];
+            tableAliases = context.m.q().O;
             fieldEnum = context.m.q().j.x();
             try {
               while (fieldEnum.MoveNext()) {
