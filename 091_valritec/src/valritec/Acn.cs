@@ -77,7 +77,7 @@ namespace valritec {
 
       try {
 
-        while (!Any.Rx(token = tokenizer.Next())) {
+        while (!Any.Rx(token = tokenizer.Next()) || tokenizer.GetTokenType() == 3) {
           switch (tokenizer.GetTokenType()) {
             case 2:
               operands.a((object) new NumberOperand(tokenizer.GetPosition(), token, options));
