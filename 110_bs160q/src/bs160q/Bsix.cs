@@ -416,7 +416,7 @@ namespace bs160q
         throw new Lva(LBL.gV((object) this), "You must set one parameter.");
       if (LBL.BH(tokens[0]))
         return param;
-      string highlighted = "<span style='background-color:FFFF00'>" + System.Net.WebUtility.HtmlEncode(tokens[0]) + "</span>";
+      string highlighted = "<span style='background-color:#FFFF00'>" + System.Net.WebUtility.HtmlEncode(tokens[0]) + "</span>";
       // The replacement is supplied through a lambda rather than a replacement string, so "$"
       // sequences in the keyword are never read as group substitutions. Every match, whatever its
       // casing, is replaced by the keyword as typed, not by the matched text. The \b anchors limit
