@@ -629,7 +629,7 @@ namespace rjo150g
 			} else {
 				// The keyword itself goes into the replacement pattern, so a "$" in it is read as
 				// a substitution token by Regex.Replace.
-				format = @"<span style='background-color:FFFF00'>" + args[0] + @"</span>";
+				format = @"<span style='background-color:#FFFF00'>" + args[0] + @"</span>";
 				// The keyword is passed through Xor.Ef before being placed between \b word
 				// boundaries, and the match ignores case. The replacement text is the keyword as
 				// given, so a match's original casing is not kept.
