@@ -24,7 +24,7 @@ namespace dorvaTor
       if (Uni.MB(b[0])) return a;
       // The replacement uses the keyword as typed, so case differences in the text are replaced by
       // the keyword's own casing.
-      String replacement = "<span style='background-color:FFFF00'>" + b[0] + "</span>";
+      String replacement = "<span style='background-color:#FFFF00'>" + b[0] + "</span>";
       // The escaped keyword is wrapped in word boundaries; a keyword that starts or ends with a
       // non-word character may then match nothing.
       String regexstr = "\\b" + Uni.le(b[0]) + "\\b";
