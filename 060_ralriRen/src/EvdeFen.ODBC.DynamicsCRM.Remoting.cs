@@ -697,10 +697,9 @@ namespace ralriRen
                 }
                 if (include)
                 {
-                    // Inputs are staged under a new: prefix. The metadata loop below looks them up
-                    // by the lowercased column name, so an input whose name is not already
-                    // lowercase is never found.
-                    this.o.NV("new:"+names[index], value);
+                    // Inputs are staged under a new: prefix and a lowercased name, because the
+                    // metadata loop below looks them up by the lowercased column name.
+                    this.o.NV("new:"+names[index].ToLower(), value);
                 }
             }
             results.Clear();
