@@ -295,7 +295,7 @@ namespace ralriRen {
             string text2 = value;
             string text3 = name;
             string text4 = "";
-            if (text.Equals("datetime"))
+            if (text.Equals("datetime") && !BYn.kj(text2))
             {
                 try
                 {
