@@ -664,7 +664,8 @@ namespace ralriRen {
             string text2 = "";
             for (int i = 0; i < num; i++)
         {
-                if (input.mr("propertyname", i).ToLower().Equals("campaignid_id"))
+                if (input.mr("propertyname", i).ToLower().Equals("campaignid_id")
+                    || input.mr("propertyname", i).ToLower().Equals("campaignid"))
         {
                     campaignId = input.mr("propertyvalue", i);
         }
