@@ -522,6 +522,10 @@ namespace ralriRen {
                           {
                             throw Bni.i("QueryItemImplException", "The count of the parameters must be 1.");
                           }
+                          if ((!(function.g.n(0) is nw)))
+                          {
+                            continue;
+                          }
                           argument = ((nw)(function.g.n(0)));
                           fieldName = ResolveAlias(argument.D.ToLower()).ToLower();
                         }
@@ -732,7 +736,7 @@ namespace ralriRen {
           return result;
         }
         else if (BEM.e(key, JoinTypeKey)) {
-          if ((context.m.bfq != null))
+          if ((context.m.bfq != null) && (context.m.bfq.bfj != null))
           {
             // Only a single join is supported; with no joins, nothing is returned.
             if (context.m.bfq.bfj.y() > 1)
