@@ -72,7 +72,7 @@ namespace Records {
         else
           body.NQ(",\r\n");
           
-				body.NQ("    " + EncodingHelper.fS(melmetroObject.ST("attributestoget")));
+				body.NQ("    " + EncodingHelper.fS(melmetroObject.ie("attributestoget", index)));
 				++index;
 			}
 
@@ -96,7 +96,7 @@ namespace Records {
 			    body.NQ("  \"Key\": {\r\n");
 			  else
 			    body.NQ(",\r\n");
-				body.NQ("    " + EncodingHelper.fS(melmetroObject.ST("key_name")) + ": {\r\n");
+				body.NQ("    " + EncodingHelper.fS(melmetroObject.ie("key_name", index)) + ": {\r\n");
 
 				// The type is upper-cased, so "s" and "S" are accepted alike.
 				String valuetype = melmetroObject.ie("key_valuetype", index).ToUpper();
