@@ -115,6 +115,8 @@ namespace App.Records
             {
                 str2 = "";
             }
+            this.includeFiles = true;
+            this.includeDirs = true;
             // Any fileordir value other than "files" or "dirs", including null or "all", keeps
             // both kinds.
             flag = !str2.Equals("files");
