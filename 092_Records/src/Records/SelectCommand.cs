@@ -182,8 +182,8 @@ namespace Records {
               keyIndex.O(columnsByXPath.E(key).ToLower(),(Object)position);
             }
           }
-          // The next-page token goes in an extra last column after the mapped columns.
-          keyIndex.O("rows@next",(Object)keyIndex.n());
+          // The next-page token goes in an extra last column after the row's own columns.
+          keyIndex.O("rows@next",(Object)sourceIndex.n());
           f.SW().SetKeyIndex(keyIndex);
         }
         ValueCollection values = (ValueCollection)(object)row.GetValues();
@@ -200,7 +200,12 @@ namespace Records {
             }
           }
         }
-        values.F(f.SW().GetKeyIndex().Count - 1,nextToken);
+        Int32 nextIndex = (Int32)((ColumnMap)(object)f.SW().GetKeyIndex()).M("rows@next");
+        // The token slot lies past the row's own values, so the list is first grown to reach it.
+        while (values.M() <= nextIndex) {
+          values.Add((Object)null);
+        }
+        values.F(nextIndex,nextToken);
         f.SW().SetValues(values);
         // Rows past the limit are skipped and not emitted.
         if (!(limit >= 1 && limit < offset + index)) {
