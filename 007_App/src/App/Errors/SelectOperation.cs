@@ -218,7 +218,7 @@ namespace App.Errors
                         int position = (int)source.X(key);
                         positions.B(columnsByXPath.w(key).ToLower(), position);
                     }
-                    positions.B("rows@next", positions.C());
+                    positions.B("rows@next", source.C());
                     this.Q.il().xN(positions);
                 }
                 ObjectList values = (ObjectList)(object)row.iN();
@@ -238,8 +238,14 @@ namespace App.Errors
                         }
                     }
                 }
-                // The token, or null, goes in the final slot, which is rows@next.
-                values.a(this.Q.il().ib().Count - 1, next);
+                // The token, or null, goes in the final slot, which is rows@next; it lies past the
+                // row's own values, so the list is first grown to reach it.
+                int nextIndex = (int)((ColumnDictionary)(object)this.Q.il().ib()).X("rows@next");
+                while (values.y() <= nextIndex)
+                {
+                    values.Add(null);
+                }
+                values.a(nextIndex, next);
                 this.Q.il().xV(values);
                 // The check is strict (<), so the row where offset+i equals the limit is still
                 // committed.
