@@ -811,8 +811,8 @@ namespace dds150K
                         }
                     }
                     // An extra trailing column holds the page token; its index is the count of
-                    // mapped columns at that point.
-                    columnIndexes.f("rows@next", columnIndexes.P());
+                    // the row's own columns.
+                    columnIndexes.f("rows@next", sourceIndexes.P());
 
                     bze.ng().pr(columnIndexes);
                 }
@@ -835,9 +835,14 @@ namespace dds150K
                     }
                 }
 
-                // The token is written into the last column slot; rows without a token get null
-                // there.
-                values.H(bze.ng().nv().Count - 1, nextPage);
+                // The token is written into the last column slot, past the row's own values, so
+                // the list is first grown to reach it; rows without a token get null there.
+                int nextIndex = (int)((iEl)bze.ng().nv()).L("rows@next");
+                while (values.H() <= nextIndex)
+                {
+                    values.Add(null);
+                }
+                values.H(nextIndex, nextPage);
 
                 bze.ng().pu(values);
 
