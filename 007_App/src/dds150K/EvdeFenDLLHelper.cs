@@ -292,7 +292,7 @@ namespace dds150K
                 usedNames.Add(columnname.ToLower());
 
                 context.Qv("ColumnName", columnname);
-                context.Qv(M, columnname);
+                context.Qv(M, internalname);
                 context.Qv("TableName", tableName);
                 context.Qv(T, internalname);
                 context.Qv("IsNullable", "false");
