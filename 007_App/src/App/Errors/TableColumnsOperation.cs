@@ -123,7 +123,7 @@ namespace App.Errors
                 name = this.MakeUnique(usedNames, name);
                 usedNames.Add(name.ToLower());
                 context.Eb("ColumnName", name);
-                context.Eb(TableColumnsOperation.XPathKey, name);
+                context.Eb(TableColumnsOperation.XPathKey, internalName);
                 context.Eb("TableName", this.tableName);
                 context.Eb(TableColumnsOperation.InternalNameKey, internalName);
                 context.Eb("IsNullable", "false");
@@ -151,8 +151,8 @@ namespace App.Errors
                 context.Eb("IsReadOnly", "false");
                 context.iE();
             }
-            // These columns take their XPath from the sample, while key columns use their display
-            // name as the XPath.
+            // These columns take their XPath from the sample, while key columns use their stored
+            // attribute name as the XPath.
             for (int i = 0; i < otherColumns.o(); i++)
             {
                 string name = otherColumns.C(i);
