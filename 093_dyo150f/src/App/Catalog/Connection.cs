@@ -270,9 +270,9 @@ namespace App.Catalog
 				DescriptionBuilder right = new DescriptionBuilder ();
 				bool hasRight = BuildFilter (binary.blf, right, parameters, columns, aliases);
 
-				// When only one side of AND/OR can be translated, that side alone is emitted.
-				// Under OR this gives a narrower result than the SQL; under AND it gives a broader
-				// one.
+				// When only one side of AND can be translated, that side alone is emitted, which
+				// gives a broader result than the SQL. Under OR nothing is emitted, so no matching
+				// rows are lost.
 				if (hasLeft && hasRight)
 				{
 					output.Dn ("(");
@@ -306,7 +306,7 @@ namespace App.Catalog
 						single = right;
 					}
 
-					if (single != null)
+					if (single != null && binary.a == FilterOperator.And)
 					{
 						output.Dn (single.ToString());
 						handled = true;
@@ -587,11 +587,9 @@ namespace App.Catalog
                 // The function's argument count is capped by the number of known argument types.
                 // For example, substring accepts three arguments and a fourth raises the error.
                 if(argumentTypes.Length > index) {
-                    if(argumentTypes[index].Equals("edm.string")) {
-				        // Once any argument is typed as a string, quoting stays on for every later
-				        // argument of the same call, because the flag is never reset.
-				        quoted = true;
-                    }
+                    // Quoting follows the type of each argument, so string arguments are quoted
+                    // and numeric ones are not.
+                    quoted = argumentTypes[index].Equals("edm.string");
                 } else {
 					   throw new ConnectorException ("500", "The function " + function.H + " has too many inputs. Please input a maximum of " + argumentTypes.Length + " inputs.");
 				}
@@ -760,7 +758,7 @@ namespace App.Catalog
 			}
 			else if (name.Equals("concat"))
 			{
-				types = new string[] {"edm.string", "edm.int"};
+				types = new string[] {"edm.string", "edm.string"};
 			}
 			else if (name.Equals ("day") || name.Equals ("hour") ||
 			         name.Equals ("minute") || name.Equals ("month") ||
