@@ -330,7 +330,8 @@ internal class PjK : jj {
     bool rest = false;
 
     // A compound node is wrapped in And, Or or Not only when both sides produced a restriction. If
-    // just one side did, that side is emitted alone. For example, "a=1 AND parentfolderid=x"
+    // just one side did, that side is emitted alone, except under Or, where nothing is emitted so
+    // no matching rows are lost. For example, "a=1 AND parentfolderid=x"
     // becomes just the restriction for a. This is because parentfolderid and impersonationuser
     // return false and drop out of the filter.
     if(pi_vwhere is sd)
@@ -377,7 +378,7 @@ internal class PjK : jj {
         PHQ sb_side = null;
         if (right_side) sb_side = sb1;
         if (left_side) sb_side = sb2;
-        if (sb_side != null) {
+        if (sb_side != null && cc_where.P != nr.CC_OR) {
           sb.yf(sb_side.ToString());
           rest = true;
         }
