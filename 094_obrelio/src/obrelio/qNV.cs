@@ -26,9 +26,8 @@ namespace obrelio {
             {
                 url = url + id + "/?";
             } else {
-                // The version URL already ends in "/", so this gives a double slash before
-                // "?ids=".
-                url = url + "/?ids=" + qrM.lw(id) + "&";
+                // The version URL already ends in "/", so "?ids=" follows it directly.
+                url = url + "?ids=" + qrM.lw(id) + "&";
                 O("/json");
             }
             string fields = this.GetFields(input);
