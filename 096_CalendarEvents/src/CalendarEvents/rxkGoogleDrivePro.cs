@@ -11,7 +11,7 @@ namespace CalendarEvents
 		{
 			TextBuilder info = new TextBuilder();
 
-			info.XG("<rsb:info desc='Permanently deletes a permission applied to a resource on the user&apos;s Google Drive.' >"); info.XG(InputSchema); info.XG("<input  name=PermissionId  desc='The Id of the permission to be deleted. required='true\' />"); info.XG("<input  name=ResourceId    desc='The Id of the resource. required='true\' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
+			info.XG("<rsb:info desc='Permanently deletes a permission applied to a resource on the user&apos;s Google Drive.' >"); info.XG(InputSchema); info.XG("<input  name=PermissionId  desc='The Id of the permission to be deleted.' required='true\' />"); info.XG("<input  name=ResourceId    desc='The Id of the resource.' required='true\' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
 		}
 
 		public void Execute(RequestContext request)
@@ -47,7 +47,7 @@ namespace CalendarEvents
 		{
 			TextBuilder info = new TextBuilder();
 
-			info.XG("<rsb:info desc='Permanently deletes a file or folder from the user&apos;s Google Drive. The resource is not moved to trash, and is perminately deleted.' >"); info.XG(InputSchema); info.XG("<input  name=Id            desc='The Id of the resource to be deleted. required='true\' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
+			info.XG("<rsb:info desc='Permanently deletes a file or folder from the user&apos;s Google Drive. The resource is not moved to trash, and is perminately deleted.' >"); info.XG(InputSchema); info.XG("<input  name=Id            desc='The Id of the resource to be deleted.' required='true\' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
 		}
 
 		public void Execute(RequestContext request)
@@ -474,7 +474,7 @@ namespace CalendarEvents
 		{
 			TextBuilder info = new TextBuilder();
 
-			info.XG("<rsb:info desc='Moves a file or folder on the user&apos;s Google Drive to their trash folder.' >"); info.XG(InputSchema); info.XG("<input  name=Id            desc='The Id of the resource to be moved to trash. required='true\' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
+			info.XG("<rsb:info desc='Moves a file or folder on the user&apos;s Google Drive to their trash folder.' >"); info.XG(InputSchema); info.XG("<input  name=Id            desc='The Id of the resource to be moved to trash.' required='true\' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
 		}
 
 		public void Execute(RequestContext request)
@@ -510,7 +510,7 @@ namespace CalendarEvents
 		{
 			TextBuilder info = new TextBuilder();
 
-			info.XG("<rsb:info desc='Restores a file or folder on the user&apos;s Google Drive to their trash folder.' >"); info.XG(InputSchema); info.XG("<input  name=Id            desc='The Id of the resource to be restored from trash. required='true\' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
+			info.XG("<rsb:info desc='Restores a file or folder on the user&apos;s Google Drive to their trash folder.' >"); info.XG(InputSchema); info.XG("<input  name=Id            desc='The Id of the resource to be restored from trash.' required='true\' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
 		}
 
 		public void Execute(RequestContext request)
@@ -546,7 +546,7 @@ namespace CalendarEvents
 		{
 			TextBuilder info = new TextBuilder();
 
-			info.XG("<rsb:info desc='Updates an existing permission for a resource on the user&apos;s Google Drive.' >"); info.XG(InputSchema); info.XG("<input  name=PermissionId   desc='The Id of the permission to be updated. required='true\' />"); info.XG("<input  name=ResourceId     desc='The Id of the resource. required='true\' />"); info.XG("<input  name=Type           desc='Defines a user, group, or domain that the permission role will apply to.' values='USER,GROUP,DOMAIN,ANYONE' default='USER' required='true\' />"); info.XG("<input  name=AdditionalRole desc='Defines additional roles that will apply to the user, group, or domain.  Currently, only COMMENTER is available.' values='COMMENTER' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
+			info.XG("<rsb:info desc='Updates an existing permission for a resource on the user&apos;s Google Drive.' >"); info.XG(InputSchema); info.XG("<input  name=PermissionId   desc='The Id of the permission to be updated.' required='true\' />"); info.XG("<input  name=ResourceId     desc='The Id of the resource.' required='true\' />"); info.XG("<input  name=Type           desc='Defines a user, group, or domain that the permission role will apply to.' values='USER,GROUP,DOMAIN,ANYONE' default='USER' required='true\' />"); info.XG("<input  name=AdditionalRole desc='Defines additional roles that will apply to the user, group, or domain.  Currently, only COMMENTER is available.' values='COMMENTER' />"); info.XG("<output name=Success       desc='Whether the operation was successful or not.' />"); return info.ToString();
 		}
 
 		public void Execute(RequestContext request)
