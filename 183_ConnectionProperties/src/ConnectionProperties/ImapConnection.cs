@@ -2219,7 +2219,7 @@ namespace ConnectionProperties
          {
             return this.fetchOption;
          } 
-         items=this.fetchOption;
+         items=this.Parenthesize(this.fetchOption);
          if (items.EndsWith(")",StringComparison.Ordinal))
          {
             items=StringUtil.wt(items,0,(items.Length - 1));
