@@ -402,7 +402,16 @@ namespace App.Buffers
 		}
 		public object Clone()
 		{
-			object o = MemberwiseClone();
+			JsonNode o = (JsonNode) MemberwiseClone();
+			o.name = new TextBuffer();
+			o.name.A(name.p());
+			o.value = new TextBuffer();
+			o.value.A(value.p());
+			o.path = new TextBuffer();
+			o.path.A(path.p());
+			o.children = new ObjectList();
+			for(int i = 0; i < GetChildCount(); i++)
+				o.children.Add(GetChild(i).Clone());
 			return o;
 		}
 
