@@ -1313,18 +1313,17 @@ namespace App.Buffers
 		}
 
 		/// <summary>
-		/// The create argument is not passed on; the value is always created if missing and stored
-		/// as "True" or "False".
+		/// The value is stored as "True" or "False".
 		/// </summary>
 		protected internal void SetChildBool (string name, string childName, bool value, bool create)
 		{
 			if(value)
 			{
-				SetChildValue (name, childName, "True", true);
+				SetChildValue (name, childName, "True", create);
 			}
 			else
 			{
-				SetChildValue (name, childName, "False", true);
+				SetChildValue (name, childName, "False", create);
 			}
 		}
 
