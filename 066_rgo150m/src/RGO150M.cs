@@ -1383,17 +1383,16 @@ psrRoot.W(newTok);
 }
 
 		/// <summary>
-		/// The add argument is ignored, because values are always written with add set and as
-		/// "True"/"False", which differs in case from the lowercase "true"/"false" produced by
-		/// XO.F(bool).
+		/// Values are written as "True"/"False", which differs in case from the lowercase
+		/// "true"/"false" produced by XO.F(bool).
 		/// </summary>
 		protected internal void g(string name, string childName, bool childValue, bool add) {
 bool flag = !childValue;
 if (!flag) {
-q(name, childName, "True", true);
+q(name, childName, "True", add);
 }
  else {
-q(name, childName, "False", true);
+q(name, childName, "False", add);
 }
 }
 
