@@ -496,11 +496,21 @@ token.F(value);
 W(token);
 }		
 		/// <summary>
-		/// The clone shares its child list and string holders with the original, so changes to
-		/// children show up in both.
+		/// The clone gets its own child list and string holders, so changes to it leave the
+		/// original unchanged.
 		/// </summary>
 		public object Clone() {
-object result = MemberwiseClone();
+XO result = (XO)MemberwiseClone();
+result.tokenName = new Fu();
+result.tokenName.y(tokenName.W());
+result.tokenValue = new Fu();
+result.tokenValue.y(tokenValue.W());
+result.tokenPath = new Fu();
+result.tokenPath.y(tokenPath.W());
+result.children = new JM();
+for (int i = 0; i < o(); i++) {
+result.children.Add(u(i).Clone());
+}
 return result;
 }
 
