@@ -1346,9 +1346,8 @@ namespace TorreDex
         }
 
         /// <summary>
-        /// Wide counterpart of SQLSetConnectOption. It builds the pointer through an Int32 cast
-        /// instead of a long cast, so only the low 32 bits of value are kept. For example,
-        /// 0x1_0000_0005 becomes 5.
+        /// Wide counterpart of SQLSetConnectOption. It builds the pointer through the same long
+        /// cast, so the full 64-bit pattern of value is kept.
         /// </summary>
         public int SQLSetConnectOptionW(IntPtr connectionHandle, UInt16 option, ulong value)
         {
@@ -1358,7 +1357,7 @@ namespace TorreDex
             {
                 return ((int)OdbcReturn.SQL_ERROR);
             } 
-            IntPtr valuePtr = new IntPtr((Int32)value);
+            IntPtr valuePtr = new IntPtr((long)value);
             return connObject.SQLSetConnectAttr(option, valuePtr, 0, -1);
         }
 
