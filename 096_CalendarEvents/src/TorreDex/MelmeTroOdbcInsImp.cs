@@ -53,7 +53,7 @@ namespace TorreDex
             // A codepage of -1 marks the wide-character entry point. Its attribute list is a run
             // of null-terminated UTF-16 pairs that ends in an extra null, so it is read one 2-byte
             // unit at a time.
-            if (codepage == -1)
+            if (codepage == -1 && lpszAttributes != IntPtr.Zero)
             {
                 StringBuilder sbAttrs = new StringBuilder();
 
@@ -116,9 +116,9 @@ namespace TorreDex
                         if (!WriteToRegistry(dsn, attributes, out error))
                         {
                             System.Windows.Forms.MessageBox.Show(error, "Add DSN", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            return false;
                         }
-                        // Once a DSN is named, the add request reports success even when writing
-                        // failed; the error has only been shown to the user.
+                        // Once a DSN is named and written, the add request reports success.
                         return true;
                     }
                 }
