@@ -205,7 +205,7 @@ namespace TorreDex
                             OdbcError truncated = TryTruncateStr(ref str, bufferByteCount, codepage, out bufferByteCount);
                             OdbcMarshal.WriteMemory(str, messageText, bufferByteCount, textLength, typeof(short), false, codepage);
                             if (textLength != IntPtr.Zero)
-                                OdbcMarshal.WriteMemory_short((short)str.Length, textLength, 0);
+                                OdbcMarshal.WriteMemory_short(strByteCount, textLength, 0);
                             // Truncation is reported with SQL_SUCCESS_WITH_INFO, as TryTruncateStr
                             // sets 01004.
                             if (truncated != null) return OdbcReturn.SQL_SUCCESS_WITH_INFO;
