@@ -280,8 +280,8 @@ namespace QueryEngine
 							NativeMarshal.e(message, messageText, byteLength, textLength, typeof(short), false, encodingCode);
 							if (textLength != IntPtr.Zero)
 							{
-								// The length written back is that of the possibly shortened text.
-								NativeMarshal.TryWriteInt16((short)message.Length, textLength, 0);
+								// The length written back is that of the full message.
+								NativeMarshal.TryWriteInt16(messageLength, textLength, 0);
 							}
 							if (truncation != null)
 							{
