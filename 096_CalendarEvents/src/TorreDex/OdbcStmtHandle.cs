@@ -2954,6 +2954,11 @@ namespace TorreDex
             // unbound/unnamed parameters
             if (parsedSPParameters != null)
             {
+                if (parsedStoredProcedureParams == null)
+                {
+                    parsedStoredProcedureParams = sqlParser.h == null ? GetProcedureColumns(sqlParser.V())
+                        : sqlParser.h.s();
+                }
                 // Literal call arguments past the bound ones are sent as input parameters, up to
                 // the shorter of the declared and written argument lists.
                 for (int i = parsedParams.Count; i < Math.Min(parsedStoredProcedureParams.Count, parsedSPParameters.Count); i++)
