@@ -113,7 +113,7 @@ ila.wN(FormatHelpers.jC(sl4wm.we("mode").ToLower()));}else{
 pla="DRIVING";}
 if (!FormatHelpers.jY(sl4wm.we("waypoints"))){
 ila.wN("&waypoints=");
-if (!FormatHelpers.jY(sl4wm.we("waypoints_optimize")) && sl4wm.we("waypoints_optimize").Equals("true")){
+if (!FormatHelpers.jY(sl4wm.we("waypoints_optimize")) && sl4wm.we("waypoints_optimize").ToLower().Equals("true")){
 ila.wN("optimize:true"+"|");}
 ila.wN(FormatHelpers.jC(sl4wm.we("waypoints").ToLower()));}
 if (!FormatHelpers.jY(sl4wm.we("alternatives"))){
