@@ -20,6 +20,7 @@ builder.wN("<input  name=id         desc='The ID of the spreadsheet. This can be
 builder.wN("<input  name=worksheet  desc='The name of the worksheet to be deleted.'/>");
 builder.wN(ConnectorBase.X);
 builder.wN("<output name=success    desc='Whether the operation was successful or not.' />");
+builder.wN("</rsb:info>");
 string info = builder.ToString();
 return info;
 }
