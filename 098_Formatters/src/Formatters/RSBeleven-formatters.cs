@@ -62,7 +62,7 @@ namespace Formatters {
                 // HttpUtil.ParseDate is given now as its fallback value. The same input format is
                 // used for both dates, so they are read consistently.
                 ValueNormalizer date = HttpUtil.ParseDate(value, ValueNormalizer.Now(), inputFormat);
-                return HttpUtil.IntToString(date.CompareTo(other));
+                return HttpUtil.IntToString(other.CompareTo(date));
             } catch (Exception ex) {
                 throw new ConfigException(HttpUtil.GetFormatterName(this), HttpUtil.GetMessage(ex));
             }
