@@ -36,7 +36,7 @@ using System;
                   // If the attribute value is empty or unreadable, the default passed here is the
                   // current time.
                   Lpt date = LBL.D(value, Lpt.Y(), inputFormat);
-                  return LBL.BJ(date.V(compareDate));
+                  return LBL.BJ(compareDate.V(date));
               } catch (Exception ex) {
                   // Any parse or compare failure is rethrown as Lva named after this formatter, so
                   // callers see one exception type.
