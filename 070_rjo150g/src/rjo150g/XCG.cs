@@ -41,7 +41,7 @@ namespace rjo150g {
                 }
                 // The attribute value is parsed with the same input format as the parameter,
                 // falling back to the current time.
-                return Xor.Xl(Xor.C(value, XoH.g(), inputFormat).Z(other));
+                return Xor.Xl(other.Z(Xor.C(value, XoH.g(), inputFormat)));
             } catch (Exception ex) {
                 // Every failure, including parse errors, is rewrapped with this formatter's name.
                 throw new XHa(Xor.EQ(this), Xor.Ek(ex));
