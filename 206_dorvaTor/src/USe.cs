@@ -32,7 +32,7 @@ internal class USe : Unr, Al {
 			Ung dBinValue = Uni.b(value, Ung.l(), format);
 			
 			// The sign of the result follows CH, as described in the output text of YB.
-			return Uni.MT(dBinValue.CH(compareDate));
+			return Uni.MT(compareDate.CH(dBinValue));
 		} catch (System.Exception e) {
 			throw new UgQ(Uni.fM(this), Uni.lP(e));
 		}
