@@ -35,7 +35,7 @@ namespace DataProvider {
 
         // The attribute value is parsed with now as the fallback date, as passed to StringUtil.tt.
         DateTimeParser date = StringUtil.tt(strTv, DateTimeParser.E(), inputFormat);
-        return StringUtil.vx(date.x(compareDate));
+        return StringUtil.vx(compareDate.x(date));
       } catch(Exception e) {
         throw new DetailedException(StringUtil.xf(this), StringUtil.xB(e));
       }
