@@ -338,17 +338,17 @@ namespace App.Results
 			if (serviceName.Equals("contacts")) {
 				// A single-record request is enough to prove the token and endpoint work.
 				url = HubSpotUrls.g(HubSpotUrls.RequestKind.Contacts) + "?";
-				I.AL("repeateelement", HubSpotUrls.f(HubSpotUrls.RequestKind.Contacts));
+				I.AL("repeatelement", HubSpotUrls.f(HubSpotUrls.RequestKind.Contacts));
 				I.AL("paramnames#", "count");
 				I.AL("paramvalues#", "1");
 			} else if (serviceName.Equals("events")) {
 				url = HubSpotUrls.g(HubSpotUrls.RequestKind.Events) + "?";
-				I.AL("repeateelement", HubSpotUrls.f(HubSpotUrls.RequestKind.Events));
+				I.AL("repeatelement", HubSpotUrls.f(HubSpotUrls.RequestKind.Events));
 				I.AL("paramnames#", "limit");
 				I.AL("paramvalues#", "1");
 			} else if (serviceName.Equals("settings")) {
 				url = HubSpotUrls.g(HubSpotUrls.RequestKind.Settings) + "?";
-				I.AL("repeateelement", HubSpotUrls.f(HubSpotUrls.RequestKind.Settings));
+				I.AL("repeatelement", HubSpotUrls.f(HubSpotUrls.RequestKind.Settings));
 			}
 
 			if (StringUtil.QJ(url)) {
@@ -360,7 +360,6 @@ namespace App.Results
 			}
 			I.AL("requesttype", "GET");
 			I.AL("url", url);
-			I.AL("repeatelement", "GET");
 			a.Lx(new HttpRequestCommand(), I);
 		}
 		public string Describe()
