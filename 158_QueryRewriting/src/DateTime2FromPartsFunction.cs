@@ -136,13 +136,14 @@ namespace QueryRewriting
             {
                 for (int i = num2 - text.Length; i > 0; i--)
                 {
-                    text += "0";
+                    text = "0" + text;
                 }
             }
             long num3 = 0L;
             try
             {
-                num3 = ScalarFunctionBase.ValueConverter.py(text, 0);
+                // The first three digits of the fraction are its milliseconds.
+                num3 = ScalarFunctionBase.ValueConverter.py((text + "000").Substring(0, 3), 0);
             }
             catch (Exception ex9)
             {
