@@ -81,7 +81,7 @@ namespace DataProvider {
       if (!ok) {
         padding = (precision - fractionText.Length);
         while (padding > 0) {
-          fractionText += "0";
+          fractionText = "0" + fractionText;
           padding = (padding - 1);
         }
       } else {
@@ -94,7 +94,8 @@ namespace DataProvider {
       }
       fractionValue = 0L;
       try {
-        fractionValue = Functions.ToInt(fractionText, 0);
+        // The first three digits of the fraction are its milliseconds.
+        fractionValue = Functions.ToInt((fractionText + "000").Substring(0, 3), 0);
       }
       catch (Exception) {
       }
