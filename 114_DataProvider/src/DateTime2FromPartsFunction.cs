@@ -68,7 +68,7 @@ namespace DataProvider
             String fractionText = fraction + "";
             while (precision > fractionText.Length) {
                 for (int i = precision - fractionText.Length; i > 0; i--) {
-                    fractionText = fractionText + "0";
+                    fractionText = "0" + fractionText;
                 }
             }
             if (precision <= 0) {
@@ -78,7 +78,8 @@ namespace DataProvider
             }
             Int64 y = 0;
             try {
-                y = Converter.X(fractionText, 0);
+                // The first three digits of the fraction are its milliseconds.
+                y = Converter.X((fractionText + "000").Substring(0, 3), 0);
             } catch (Exception e) {
                 // nothing
             }
