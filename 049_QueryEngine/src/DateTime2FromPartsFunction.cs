@@ -80,7 +80,7 @@ namespace QueryEngine
 			string fractionText = fraction.ToString();
 			if (precision > fractionText.Length)
 			{
-				fractionText = fractionText.PadRight(precision, '0');
+				fractionText = fractionText.PadLeft(precision, '0');
 			}
 			else if (precision > 0)
 			{
@@ -93,7 +93,8 @@ namespace QueryEngine
 			long fractionValue = 0L;
 			try
 			{
-				fractionValue = ValueCast.ToInt(fractionText, 0);
+				// The first three digits of the fraction are its milliseconds.
+				fractionValue = ValueCast.ToInt((fractionText + "000").Substring(0, 3), 0);
 			}
 			catch (Exception)
 			{
