@@ -13,10 +13,9 @@ namespace DataProvider {
         return null;
       }
 
-      float value = Functions.makeFloat(parms[0], 1f);
+      double value = Functions.ReadDouble(parms[0], 1d);
 
-      // The input is read as float first, so large or fine-grained inputs lose precision before
-      // exponentiation.
+      // The input is read as a double, so it keeps full precision before exponentiation.
       return Math.Pow(Math.E, value);
     }
   }
