@@ -343,9 +343,8 @@ namespace QueryEngine
 	    L(args);
 	    if (g(args[0])) { return null; }
 	    
-	    // Reads the exponent as a float, so fractional exponents keep only float precision before
-	    // being widened for Math.Pow.
-	    float exponent = ValueCast.ls(args[0], 1f);
+	    // Reads the exponent as a double, so fractional exponents keep full precision for Math.Pow.
+	    double exponent = ValueCast.lm(args[0], 1d);
 	    
 	    return System.Math.Pow(Math.E, exponent); 
     }
