@@ -350,8 +350,7 @@ namespace ue240u {
     }
 
 	 /// <summary>
-	 /// EXP: the input is converted to float, so precision beyond float is lost before the power is
-	 /// taken.
+	 /// EXP: the input is converted to double, so it keeps full precision before the power is taken.
 	 /// </summary>
 	 class NMq : Clr {
         public NMq() : base("EXP", 8, 1, 1) {
@@ -364,7 +363,7 @@ namespace ue240u {
             if (!flag) {
                 ret = null;
             } else {
-                float quantity = Clr.K.YQ(args[0], 1f);
+                double quantity = Clr.K.SZ(args[0], 1.0);
                 ret = Math.Pow(Math.E, quantity);
             }
 
