@@ -363,9 +363,6 @@ namespace App.Results
 					} else {
 						request.LK("other:isaggregate","false");
 					}
-					// Overwrites the value set just above, so every deal column is reported with
-					// isaggregate false, whatever its XPath.
-					request.LK("other:isaggregate","false");
 					// Only the key column, DealId, is read-only. The other fixed deal columns can
 					// be written.
 					request.LK ("isreadonly", isKey ? "true" : "false");
