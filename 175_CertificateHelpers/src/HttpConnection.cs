@@ -1045,6 +1045,8 @@ namespace CertificateHelpers
 			int responseEnd = -1;
 			bool caseSensitive = true;
 			bool ignoreOrder = false;
+			string validateUrl = null;
+			string validateMethod = null;
 			var lines = Text2.SplitString(content, lineBreak);
 			if (lineBreak.Length > 0)
 			{
@@ -1108,26 +1110,17 @@ namespace CertificateHelpers
 						}
 						else if (settings[i].ToLower().StartsWith("validateurl="))
 						{
-							string expectedUrl = settings[i].Substring(12);
-							if (expectedUrl.Equals(url) == false)
-							{
-								throw new MarketoException("The submitted url does not match the expected url.\r\nSubmitted " + url + ".\r\n" +
-									"Expected " + expectedUrl);
-							}
+							validateUrl = settings[i].Substring(12);
 						}
 						else if (settings[i].ToLower().StartsWith("validatehttpmethod="))
 						{
-							string expectedMethod = settings[i].Substring(19);
-							if (StringHelper.EqualsIgnoreCase(expectedMethod, method) == false)
-							{
-								throw new MarketoException("The submitted method does not match the expected method. Submitted " + method + ". Expected " + expectedMethod + ".");
-							}
+							validateMethod = settings[i].Substring(19);
 						}
 					}
 					// NextData chains settings blocks. Call k stops at the k-th block. For
 					// example, with line 1 "NextData=10", the first call uses line 1 and the
 					// second jumps to line 10. Settings from earlier blocks persist unless a later
-					// block overrides them.
+					// block overrides them; ValidateUrl and ValidateHttpMethod hold only for their own block.
 					if (nextData == -1) { break; }
 					if (iteration == testIteration)
 					{ testIteration++; break; }
@@ -1136,12 +1129,24 @@ namespace CertificateHelpers
 						iteration++;
 						lineIndex = nextData - 1;
 						nextData = -1;
+						validateUrl = null;
+						validateMethod = null;
 					}
 				}
 				// When the chain ends without another NextData, the sequence restarts from the
 				// first block on the next call.
 				if (nextData == -1)
 				{ ResetSequence(); }
+			}
+			if (validateUrl != null && validateUrl.Equals(url) == false)
+			{
+				throw new MarketoException("The submitted url does not match the expected url.\r\nSubmitted " + url +
+					".\r\nExpected " + validateUrl);
+			}
+			if (validateMethod != null && StringHelper.EqualsIgnoreCase(validateMethod, method) == false)
+			{
+				throw new MarketoException("The submitted method does not match the expected method. Submitted " +
+					method + ". Expected " + validateMethod + ".");
 			}
 			string expectedRequest = "";
 			string responseLines = "";
