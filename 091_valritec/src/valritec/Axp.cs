@@ -1005,6 +1005,8 @@ namespace valritec
             int start_requestLine = -1, end_requestLine = -1, start_responseHeaders = -1, end_responseHeaders = -1, start_responseLines = -1, end_responseLines = -1;
             bool ignoreCase = true;
             bool ignoreSequence = false;
+            string tempURL = null;
+            string tempMethod = null;
 
             string[] lines = Any.km(testText, newlineChar);
 
@@ -1069,15 +1071,11 @@ namespace valritec
                     }
                     else if (cd[i].ToLower().StartsWith("validateurl="))
                     {
-                        string tempURL = cd[i].Substring(12);
-                        if(!tempURL.Equals(requestUrl))
-                            throw new Anj("The submitted url does not match the expected url.\r\nSubmitted " + requestUrl + ".\r\nExpected " + tempURL);
+                        tempURL = cd[i].Substring(12);
                     }
                     else if (cd[i].ToLower().StartsWith("validatehttpmethod="))
                     {
-                        string tempMethod = cd[i].Substring(19);
-                        if(!AUB.m(tempMethod, method))
-                            throw new Anj("The submitted method does not match the expected method. Submitted " + method + ". Expected " + tempMethod + ".");
+                        tempMethod = cd[i].Substring(19);
                     }
 
                 }
@@ -1092,12 +1090,20 @@ namespace valritec
                 count++;
                 ind = nextData - 1;
                 nextData = -1;
+                tempURL = null;
+                tempMethod = null;
             }
 
                 if(nextData == -1)
                     o();
 
             }
+            if(tempURL != null && !tempURL.Equals(requestUrl))
+                throw new Anj("The submitted url does not match the expected url.\r\nSubmitted " + requestUrl +
+                    ".\r\nExpected " + tempURL);
+            if(tempMethod != null && !AUB.m(tempMethod, method))
+                throw new Anj("The submitted method does not match the expected method. Submitted " + method +
+                    ". Expected " + tempMethod + ".");
 
             string expectedData = "";
             string responseData = "";
