@@ -899,6 +899,8 @@ internal class UkS
             int responseend=-1;
             bool caseinsensitive=true;
             bool ignoreorder=false;
+            String expectedurl=null;
+            String expectedmethod=null;
 
             string[] bodyarray= Uni.xM(bodymock, newline);
             if(newline.Length>0){
@@ -959,15 +961,9 @@ internal class UkS
                             nextdata=Uni.MS(parameters[i].Substring(9));
 
                         }else if(parameters[i].ToLower().StartsWith("validateurl=")){
-                            String expectedurl=parameters[i].Substring(12);
-                            if(!expectedurl.Equals(this.url)){
-                                throw new UnQ("The submitted url does not match the expected url.\r\nSubmitted "+this.url+".\r\nExpected "+expectedurl);
-                            }
+                            expectedurl=parameters[i].Substring(12);
                         }else if(parameters[i].ToLower().StartsWith("validatehttpmethod=")){
-                            String expectedmethod=parameters[i].Substring(19);
-                            if(!UlQ.N(expectedmethod, method)){
-                                throw new UnQ("The submitted method does not match the expected method. Submitted "+method+". Expected "+expectedmethod+".");
-                            }
+                            expectedmethod=parameters[i].Substring(19);
                         }
 
                     }//end for
@@ -983,6 +979,8 @@ internal class UkS
                     count++;
                     start=nextdata-1;
                     nextdata=-1;
+                    expectedurl=null;
+                    expectedmethod=null;
 
                 }//end
                 // When the last block of the chain is reached, the counter restarts so the next
@@ -992,6 +990,14 @@ internal class UkS
                 }//end restore count
 
             }//end  if(newline.Length>0)
+            if(expectedurl!=null && !expectedurl.Equals(this.url)){
+                throw new UnQ("The submitted url does not match the expected url.\r\nSubmitted "+this.url+
+                    ".\r\nExpected "+expectedurl);
+            }
+            if(expectedmethod!=null && !UlQ.N(expectedmethod, method)){
+                throw new UnQ("The submitted method does not match the expected method. Submitted "+method+
+                    ". Expected "+expectedmethod+".");
+            }
 
 
             //try to gather the request validation element
