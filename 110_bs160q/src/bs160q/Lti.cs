@@ -858,6 +858,8 @@ namespace bs160q {
 			int responseEnd = -1;
 			bool caseSensitive = true;
 			bool ignoreOrder = false;
+			string expectedUrl = null;
+			string expectedMethod = null;
 			string[] lines = LBL.xJ(content, newline);
 			if (newline.Length > 0) {
 				int lineIndex = 0;
@@ -898,15 +900,9 @@ namespace bs160q {
 						} else if (lower.StartsWith("nextdata=")) {
 							nextData = LBL.BI(option.Substring(9));
 						} else if (lower.StartsWith("validateurl=")) {
-							string expectedUrl = option.Substring(12);
-							if (!expectedUrl.Equals(url)) {
-								throw new Lpa("The submitted url does not match the expected url.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl);
-							}
+							expectedUrl = option.Substring(12);
 						} else if (lower.StartsWith("validatehttpmethod=")) {
-							string expectedMethod = option.Substring(19);
-							if (!Lja.w(expectedMethod, method)) {
-								throw new Lpa("The submitted method does not match the expected method. Submitted " + method + ". Expected " + expectedMethod + ".");
-							}
+							expectedMethod = option.Substring(19);
 						}
 					}
 					// With no NextData the current block is used. Otherwise blocks are counted
@@ -922,12 +918,22 @@ namespace bs160q {
 					// NextData is 1-based, so NextData=5 moves to lines[4].
 					lineIndex = nextData - 1;
 					nextData = -1;
+					expectedUrl = null;
+					expectedMethod = null;
 				}
 				// Reaching a block with no NextData starts the next call from the first block
 				// again.
 				if (nextData == -1) {
 					F();
 				}
+			}
+			if (expectedUrl != null && !expectedUrl.Equals(url)) {
+				throw new Lpa("The submitted url does not match the expected url.\r\nSubmitted " + url +
+					".\r\nExpected " + expectedUrl);
+			}
+			if (expectedMethod != null && !Lja.w(expectedMethod, method)) {
+				throw new Lpa("The submitted method does not match the expected method. Submitted " + method +
+					". Expected " + expectedMethod + ".");
 			}
 			string expectedRequest = "";
 			string response = "";
