@@ -17,7 +17,7 @@ using System;
         /// <returns>The last modification time of a file.</returns>
         public override string sQ(string str, string[] args) {
             string ret;
-            if (LBL.BH(str)) {
+            if (LBL.BH(str) || !(System.IO.File.Exists(str) || System.IO.Directory.Exists(str))) {
                 ret = "";
             } else {
                 System.IO.FileInfo fi = new System.IO.FileInfo(str);
