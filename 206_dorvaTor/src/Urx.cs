@@ -14,12 +14,10 @@ internal class Urx : Unr, Al {
 	}
 
 	public override string Ge(string value, string[] args) {
-		if (Uni.MB(value)) {
+		if (Uni.MB(value) || !(System.IO.File.Exists(value) || System.IO.Directory.Exists(value))) {
 			return "";
 		} else {
 			Ung date;
-			// FileInfo for a missing file does not throw here, so the reported creation time is
-			// the FileInfo default.
 			System.IO.FileInfo fi = new System.IO.FileInfo(value); 
 			date = new Ung(fi.CreationTime);
 			return date.Ca("s");
