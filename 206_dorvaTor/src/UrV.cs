@@ -12,7 +12,7 @@ internal class UrV : Unr, Al {
 	}
 
 	public override string Ge(string value, string[] args) {
-		if (Uni.MB(value)) {
+		if (Uni.MB(value) || !(System.IO.File.Exists(value) || System.IO.Directory.Exists(value))) {
 			return "";
 		} else {
 			Ung date;
