@@ -56,12 +56,10 @@ namespace rjo150g
 			XoH dt;
 			System.IO.FileInfo fi;
 			string tmpValue;
-			if (Xor.Xk(value)) {
+			if (Xor.Xk(value) || !(System.IO.File.Exists(value) || System.IO.Directory.Exists(value))) {
 				tmpValue = "";
 			} else {
 				fi = new System.IO.FileInfo(value);
-				// FileInfo.CreationTime does not throw for a missing file; it returns the
-				// platform's default file time, which is then formatted as usual.
 				dt = new XoH(fi.CreationTime);
 				// The "s" format is the sortable date/time pattern, matching the specifiers listed
 				// in the fromfiletime help text.
@@ -132,7 +130,7 @@ namespace rjo150g
 			System.IO.FileInfo fi;
 			string tmpValue;
 
-			if (Xor.Xk(value)) {
+			if (Xor.Xk(value) || !(System.IO.File.Exists(value) || System.IO.Directory.Exists(value))) {
 				tmpValue = "";
 			} else {
 				fi = new System.IO.FileInfo(value);
