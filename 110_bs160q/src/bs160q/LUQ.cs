@@ -30,7 +30,7 @@ using System;
                         inputFormat = args[2];
                     }
                     // Only an explicit second argument replaces "now" as the comparison date.
-                    if (args.Length > 1) {
+                    if (args.Length > 1 && !LBL.BH(args[1])) {
                         date = Lpt.J(args[1], inputFormat);
                     }
                 }
