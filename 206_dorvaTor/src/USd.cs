@@ -30,7 +30,7 @@ internal class USd : Unr, Al {
 				if (args.Length > 2) {
 					format = args[2];
 				}
-				if (args.Length > 1) {
+				if (args.Length > 1 && !Uni.MB(args[1])) {
 					compareDate = Ung.H(args[1], format);
 				}
 			}	
