@@ -33,7 +33,7 @@ namespace DataProvider {
             inputFormat = strParams[2];
           }
           // Without a second parameter, the comparison is against now.
-          if((strParams.Length > 1)) {
+          if((strParams.Length > 1) && (!StringUtil.vO(strParams[1]))) {
             compareDate = DateTimeParser.T(strParams[1], inputFormat);
           }
         }
