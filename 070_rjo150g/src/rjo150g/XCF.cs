@@ -37,7 +37,7 @@ namespace rjo150g {
                     if (args.Length > 2) {
                         inputFormat = args[2];
                     }
-                    if (args.Length > 1) {
+                    if (args.Length > 1 && !Xor.Xk(args[1])) {
                         other = XoH.T(args[1], inputFormat);
                     }
                 }
