@@ -552,11 +552,11 @@ namespace App.Results
 			hasToken = !StringUtil.UU( a.eW("requiresauthentication"), true);
 			
 			for (i = 0; i < a.eN("paramnames"); ++i) {
-				// "?" is added only before the first parameter and only if the URL has none. Later
-				// parameters get "&" unless the URL already ends with one.
+				// "?" is added only before the first parameter and only if the URL has none. Otherwise
+				// "&" is added unless the URL already ends with one, or with "?" before the first one.
 				if (url.IndexOf("?") == -1 && i == 0) {
 					url += "?";
-				} else if (i != 0 && !url.EndsWith("&")) {
+				} else if ((i != 0 || !url.EndsWith("?")) && !url.EndsWith("&")) {
 					url += "&";
 				}
 				
