@@ -74,7 +74,7 @@ namespace Formatters {
         t.Append("});\r\n");
 
         if(!HttpUtil.IsEmpty(callback)) {
-            t.Append(id + "Button.on('click', '" + callback + "');\r\n");
+            t.Append(id + "Button.on('click', " + callback + ");\r\n");
         }
 
         t.Append("});\r\n");
