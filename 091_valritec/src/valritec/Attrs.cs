@@ -952,7 +952,7 @@ namespace valritec
 			script.gE("});\r\n");
 			if(!Any.Rx(callback))
 			{
-				script.gE(id + "Button.on('click', '" + callback + "');\r\n");
+				script.gE(id + "Button.on('click', " + callback + ");\r\n");
 			}
 			script.gE("});\r\n");
 			script.gE("</script>\r\n");
