@@ -1045,7 +1045,7 @@ namespace rjo150g
 
             if (!Xor.Xk(jsCallback))
             {
-                generatedJS.pW(id + "Button.on('click', '" + jsCallback + "');\r\n");
+                generatedJS.pW(id + "Button.on('click', " + jsCallback + ");\r\n");
             }
             generatedJS.pW("});\r\n");
             generatedJS.pW("</script>\r\n");
