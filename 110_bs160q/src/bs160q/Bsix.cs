@@ -615,10 +615,13 @@ namespace bs160q
       bool flag = false;
       try
       {
-        // True when the attribute path begins with the token path. This is a plain string prefix
-        // test on the forms p() returns. Any exception from building or comparing the paths counts
-        // as not a child.
-        flag = path.p().StartsWith(lsPath.p());
+        // True when the attribute path begins with the token path at a folder boundary, on the
+        // forms p() returns. Any exception from building or comparing the paths counts as not a
+        // child.
+        string child = path.p();
+        string parent = lsPath.p().TrimEnd('\\', '/');
+        flag = child.StartsWith(parent)
+          && (child.Length == parent.Length || child[parent.Length] == '\\' || child[parent.Length] == '/');
       }
       catch (Exception)
       {
