@@ -29,8 +29,8 @@ var result = number >= low && number <= high ? ifBetween : ifNotBetween;
 return result;}
 }
 /// <summary>
-/// Child test done as a plain string prefix on the forms returned by XmH.C(). A path compared with
-/// itself also counts as a child, because a string starts with itself.
+/// Child test done as a string prefix ending at a folder boundary on the forms returned by XmH.C().
+/// A path compared with itself also counts as a child, because a string starts with itself.
 /// </summary>
 internal class XQu : Xon, jr {
 public string xM() {
@@ -50,7 +50,11 @@ var isChild = false;
 // passed on to the caller.
 try {
 // string.StartsWith(string) uses the current culture by default, so the comparison is not ordinal.
-isChild = childPath.C().StartsWith(parentPath.C());
+// The parent must end at a folder boundary, so "C:\\dir2" is not a child of "C:\\dir".
+var child = childPath.C();
+var parent = parentPath.C().TrimEnd('\\', '/');
+isChild = child.StartsWith(parent)
+  && (child.Length == parent.Length || child[parent.Length] == '\\' || child[parent.Length] == '/');
 }
 catch (Exception) {
 isChild = false;
