@@ -28,8 +28,11 @@ namespace dorvaTor
       bool isChild = false;
       try
       {
-        // A plain string prefix test, so "C:\\dir2" starts with "C:\\dir" and counts as a child.
-        isChild = p.d().StartsWith(p2.d());
+        // A prefix test that must end at a folder boundary, so "C:\\dir2" is not a child of "C:\\dir".
+        string child = p.d();
+        string parent = p2.d().TrimEnd('\\', '/');
+        isChild = child.StartsWith(parent)
+          && (child.Length == parent.Length || child[parent.Length] == '\\' || child[parent.Length] == '/');
       }
       catch (Exception)
       {
