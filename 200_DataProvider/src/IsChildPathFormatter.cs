@@ -34,9 +34,12 @@ namespace DataProvider
 			bool isChild = false;		
 			try 
 			{
-                // This is a plain prefix test on the normalised paths. Any error while normalising
-                // counts as not a child.
-                isChild = path.GetNormalizedPath().StartsWith(parentPath.GetNormalizedPath());
+                // This is a prefix test on the normalised paths that must end at a folder boundary.
+                // Any error while normalising counts as not a child.
+                string child = path.GetNormalizedPath();
+                string parent = parentPath.GetNormalizedPath().TrimEnd('\\', '/');
+                isChild = child.StartsWith(parent)
+                  && (child.Length == parent.Length || child[parent.Length] == '\\' || child[parent.Length] == '/');
                 
 			} 
 			catch(Exception) 
