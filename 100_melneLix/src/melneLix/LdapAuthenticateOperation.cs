@@ -29,6 +29,10 @@ namespace melneLix
 			{
 				throw Lxr.B("Authenticate Exception", "Either AuthUID or AuthDN must be specified.", new object[0]);
 			}
+			if (Lfg.YB(input.Ol("password")))
+			{
+				throw Lxr.B("Authenticate Exception", "Password must be specified.", new object[0]);
+			}
 			if (!Lfg.YB(authUid) || !Lfg.YB(authDn) || !Lfg.YB(input.Ol("password")))
 			{
 				if (Lfg.YB(authUid) && Lfg.YB(authDn))
