@@ -185,8 +185,8 @@ namespace ODataOperations {
       RequestItem.SetAttr("filter", query.GetAttr("ODataFilter"));
       if (!Util.IsNullOrEmpty(connection.GetAttr("pseudocolumns"))) {
         if (connection.GetAttr("pseudocolumns").Equals("*=*")) {
-          if (!Util.IsNullOrEmpty(RequestItem.GetAttr("Filter"))) {
-            RequestItem.SetAttr("filter", RequestItem.GetAttr("Filter"));
+          if (!Util.IsNullOrEmpty(context.GetInput("Filter"))) {
+            RequestItem.SetAttr("filter", context.GetInput("Filter"));
           }
         }
       }
@@ -328,7 +328,9 @@ namespace ODataOperations {
                 if (!StringUtil.AreEqual(name, joinedTable)) {
                   ObjectList otherRecords = (ObjectList)inlineResults.Get(name);
                   // Non-joined inline data contributes only its first record to each joined row.
-                  AddEntryValues(name, (Record)otherRecords.Get(0), rowIndex);
+                  if (otherRecords.Count() > 0) {
+                    AddEntryValues(name, (Record)otherRecords.Get(0), rowIndex);
+                  }
                 }
               }
               // A limit of 0 means no limit. Rows past the limit are skipped, but the loop still
@@ -362,6 +364,8 @@ namespace ODataOperations {
                 Context.SetOutput("rows@next", string.Concat(rowIndex, "|", nextPage));
               }
               Context.PushRow();
+              CurrentRow.Clear();
+            } else {
               CurrentRow.Clear();
             }
           }
