@@ -194,8 +194,8 @@ namespace ODataConnector
 			Query.Add("filter", qry.Get("ODataFilter"));
 			if(!DelimitedListParser.IsNullOrEmpty(this._connection.Get("pseudocolumns"))){
 				if(this._connection.Get("pseudocolumns").Equals("*=*")){
-					if(!DelimitedListParser.IsNullOrEmpty(Query.Get("Filter"))){
-						Query.Add("filter", Query.Get("Filter"));
+					if(!DelimitedListParser.IsNullOrEmpty(context.GetInput("Filter"))){
+						Query.Add("filter", context.GetInput("Filter"));
 					}
 				}
 			}
