@@ -233,9 +233,9 @@ namespace ODataConnector {
         // Only with pseudocolumns set to "*=*" does a "Filter" input replace ODataFilter.
         flag = !this.connection.WZ("pseudocolumns").Equals("*=*");
         if(!flag) {
-          flag = PayloadUtil.IB(QueryParams.WZ("Filter"));
+          flag = PayloadUtil.IB(context.TJ("Filter"));
           if(!flag) {
-            QueryParams.kg("filter", QueryParams.WZ("Filter"));
+            QueryParams.kg("filter", context.TJ("Filter"));
           }
         }
       }
