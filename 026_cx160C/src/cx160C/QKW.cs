@@ -207,8 +207,8 @@ namespace cx160C
         // ODataFilter value.
         if (this.connection.md("pseudocolumns").Equals("*=*"))
         {
-          if (!Qbb.Pt(this.h.md("Filter")))
-            this.h.AA("filter", this.h.md("Filter"));
+          if (!Qbb.Pt(d.oU("Filter")))
+            this.h.AA("filter", d.oU("Filter"));
         }
       }
       if (!Qbb.Pt(d.oU("QueryOptions")))
