@@ -223,8 +223,8 @@ namespace cx160D
 				// The "*=*" pseudo-column setting lets a Filter input replace the ODataFilter from
 				// the query.
 				if (connection.GetAttr("pseudocolumns").Equals("*=*")) {
-					if (!FKy.Ov(this.n.GetAttr("Filter"))) {
-						this.n.SetAttr("filter", this.n.GetAttr("Filter"));
+					if (!FKy.Ov(f.se("Filter"))) {
+						this.n.SetAttr("filter", f.se("Filter"));
 					}
 				}
 			}
