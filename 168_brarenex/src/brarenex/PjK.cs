@@ -652,8 +652,8 @@ internal class PjK : jj {
 
   /// <summary>
   /// Writes name(arg, ...) in lower case. Nested functions recurse. Columns become service field
-  /// names, and literals are formatted by the declared input type. Once a string-typed input is
-  /// seen, every later literal is quoted too.
+  /// names, and literals are formatted by the declared input type and quoted when that input is
+  /// string-typed.
   /// </summary>
   private static String FormatFunction(PHQ query, sX function, PMb<PUQ> columns, PMb<CP> pmbCP) {
       ValidateFunctionName(function.f);
@@ -671,8 +671,7 @@ internal class PjK : jj {
         if (i > inputs.Length - 1) {throw new PVQ("500", "The function " + function.f + " has too many inputs. Please input a maximum of " + inputs.Length + " inputs.");}
         if (i > 0) query.yf(", ");
 
-        if (inputs[i].Equals("edm.string"))
-          is_str = true;
+        is_str = inputs[i].Equals("edm.string");
 
         if (function.I.yo(i) is sX) {
           query.yf(FormatFunction(new PHQ(), (sX)(function.I.yo(i)), columns, pmbCP));
@@ -813,7 +812,7 @@ internal class PjK : jj {
     }
     else if (function_name.Equals("concat")) {
       //concat
-      String[] func_newstack = { "edm.string", "edm.int" };
+      String[] func_newstack = { "edm.string", "edm.string" };
       args = func_newstack;
     }
     else if (function_name.Equals("day") || function_name.Equals("hour") || function_name.Equals("minute") || function_name.Equals("month") || function_name.Equals("second") || function_name.Equals("year")) {
