@@ -285,8 +285,9 @@ namespace ODataConnector {
 
 		/// <summary>
 		/// Returns true only when text was written. For a binary node, both sides are rendered
-		/// first. If only one side produced text, that side is written alone without parentheses.
-		/// If neither did, nothing is written and false is returned.
+		/// first. If only one side of an AND produced text, that side is written alone without
+		/// parentheses; under OR nothing is written, so no matching rows are lost. If neither did,
+		/// nothing is written and false is returned.
 		/// </summary>
 		private bool AppendFilter(FilterNode node, TextBuilder output, NameList<ColumnMetadata> metadata, LookupOptions options, NameList<PropertyNode> selectedNodes, NameValueList columnMap, string table) {
 			bool result = false;
@@ -319,7 +320,7 @@ namespace ODataConnector {
 					if (hasRight) {
 						single = right;
 					}
-					if (single != null) {
+					if (single != null && binary.n == LogicalOperator.bbz) {
 						output.rQ(single.ToString());
 						result = true;
 					}
