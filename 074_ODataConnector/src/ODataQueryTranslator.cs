@@ -518,8 +518,9 @@ namespace ODataConnector
 				bool hasLeft = BuildFilter(logical.q,left,parameters,context,selectNodes,navigations,currentTable);
 				TextBuffer right = new TextBuffer();
 				bool hasRight = BuildFilter(logical.c,right,parameters,context,selectNodes,navigations,currentTable);
-				// Parentheses are added only when both sides produced text. If only one side did,
-				// it is passed through unwrapped, and if neither did, nothing is written.
+				// Parentheses are added only when both sides produced text. If only one side of an
+				// AND did, it is passed through unwrapped; under OR, or if neither did, nothing is
+				// written, so no matching rows are lost.
 				if (hasLeft && hasRight) {
 					output.gL("(");
 					output.gL(left.ToString());
@@ -544,7 +545,7 @@ namespace ODataConnector
 					if (hasRight) {
 						single = right;
 					}
-					if (single != null) {
+					if (single != null && logical.m == LogicalOperator.And) {
 						output.gL(single.ToString());
 						written = true;
 					}
