@@ -173,7 +173,7 @@ namespace dds200F {
 
 				allnames.Add(colname.ToLower());
 				context.wd("ColumnName", colname);
-				context.wd(PathKey, colname);
+				context.wd(PathKey, colname_nosimple);
 				context.wd("TableName", fullTableName);
 				context.wd("IsNullable", "false");
 				context.wd("Description", "The primary key column " + colname + ".");
