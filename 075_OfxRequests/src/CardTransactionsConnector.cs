@@ -203,7 +203,7 @@ internal class CardTransactionsConnector : CertificateAwareResponse, IProcedure,
 					if (!(StringUtil.UL(firewallUser)))
 					{
 						request.iD(firewallUser);
-						request.ip(context.JK("firewall_port"));
+						request.ip(context.JK("firewall_password"));
 					}
 
                     string firewallType = context.JK("firewall_type");
