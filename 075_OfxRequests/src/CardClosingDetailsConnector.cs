@@ -200,7 +200,7 @@ internal class CardClosingDetailsConnector : CertificateAwareResponse, IProcedur
 					if (!(StringUtil.UL(firewallUser)))
 					{
 						request.iD(firewallUser);
-						request.ip(context.JK("firewall_port"));
+						request.ip(context.JK("firewall_password"));
 					}
 
                     string firewallType = context.JK("firewall_type");
