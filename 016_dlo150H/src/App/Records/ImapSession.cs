@@ -1867,7 +1867,7 @@ namespace App.Records
             }
             else if (fetchItems.IndexOf("UID") == -1)
             {
-                items = fetchItems;
+                items = Parenthesize(fetchItems);
                 // UID is inserted inside the parenthesized item list. For example "(FLAGS
                 // ENVELOPE)" becomes "(FLAGS ENVELOPE UID)".
                 if (items.EndsWith(")"))
