@@ -2282,7 +2282,7 @@ namespace ue240u
 			string result;
 			if (alwaysReturnUids && fetchItems.IndexOf("UID", StringComparison.Ordinal) == -1)
 			{
-				string items = fetchItems;
+				string items = Parenthesize(fetchItems);
 				if (items.EndsWith(")", StringComparison.Ordinal))
 				{
 					items = MFo.ln(items, 0, items.Length - 1);
