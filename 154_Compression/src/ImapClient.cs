@@ -2369,7 +2369,7 @@ namespace Compression
             {
                 return fetchOption;
             }
-            string items = fetchOption;
+            string items = Parenthesize(fetchOption);
             if (items.EndsWith(")", StringComparison.Ordinal))
             {
                 items = ArrayUtilities.SubstringRange(items, 0, items.Length - 1);
