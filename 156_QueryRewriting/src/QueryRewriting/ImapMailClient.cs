@@ -2185,7 +2185,7 @@ namespace QueryRewriting {
       } else if (fetchOption.IndexOf("UID", StringComparison.Ordinal) != -1) {
         ap = fetchOption;
       } else {
-        z = fetchOption;
+        z = Parenthesize(fetchOption);
         if(z.EndsWith(")", StringComparison.Ordinal)) {
           z = StringHelper2.Cg(z, 0, z.Length - 1);
         }
