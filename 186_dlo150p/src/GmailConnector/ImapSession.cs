@@ -1847,7 +1847,7 @@ namespace GmailConnector
 			{
 				return fetchOption;
 			}
-			string items = fetchOption;
+			string items = WrapInParens(fetchOption);
 			if (items.EndsWith(")"))
 			{
 				items = TextUtil.I(items, 0, items.Length - 1);
