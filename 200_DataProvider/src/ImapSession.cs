@@ -1665,7 +1665,7 @@ string GetFetchItems(){
 string res;
 if(alwaysReturnUids){
 if(fetchOption.IndexOf("UID",StringComparison.Ordinal) == -1){
-string text = fetchOption;
+string text = WrapInParentheses(fetchOption);
 if(text.EndsWith(")",System.StringComparison.Ordinal)){
 text = text.Substring(0, text.Length - 1);
 }
