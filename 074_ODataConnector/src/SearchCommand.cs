@@ -465,6 +465,8 @@ namespace ODataConnector {
               }
               this.Engine.Tg();
               this.UsedNames.Clear();
+            } else {
+              this.UsedNames.Clear();
             }
           }
         } else {
