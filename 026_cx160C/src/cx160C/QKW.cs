@@ -398,6 +398,10 @@ namespace cx160C
               this.Q.od();
               this.j.Clear();
             }
+            else
+            {
+              this.j.Clear();
+            }
           }
         }
         else
