@@ -420,6 +420,8 @@ namespace cx160D
 							}
 							cki.sn();
 							this.K.Clear();
+						} else {
+							this.K.Clear();
 						}
 					}
 				} else {
