@@ -183,6 +183,7 @@ namespace valritec
 					if (((Sj)d.o.v()).E != null)
 					{
 						Boolean[] stopFlag = new Boolean[1];
+						metadataLookup = d.o.v().bei;
 						foreach (SD item in ((Sj)d.o.v()).E)
 						{
 							ValidateResultColumns(item, d, queryXml, resultColumns, isCrm4, isDistinct, stopFlag);
