@@ -379,6 +379,9 @@ namespace CrmConnector {
 													if (function.bex.r() != 1) {
 														throw ErrorFactory.j("QueryItemImplException", "The count of the parameters must be 1.", new object[0]);
 													}
+													if (!(function.bex.n(0) is QueryNode)) {
+														continue;
+													}
 													QueryNode argument = (QueryNode) function.bex.n(0);
 													columnName = this.ResolveAliasedName(argument.y.ToLower()).ToLower();
 													fieldName = columnName;
@@ -505,7 +508,7 @@ namespace CrmConnector {
 					}
 					return attributeXml + filterXml + orderXml;
 				} else if (TextHelper.V(marker, JoinTypeMarker)) {
-					if (options.B.B != null) {
+					if ((options.B.B != null) && (options.B.B.bel != null)) {
 						// Only one join (two tables) is supported. Any more is refused here,
 						// before the join type is returned.
 						if (options.B.B.bel.h() > 1) {
