@@ -68,7 +68,8 @@ namespace CrmConnector
 	        {
 	            // Names are compared in lower case, so CampaignId_Id and campaignid_id both match;
 	            // if a name repeats, the last value wins.
-	            if (d.vX("propertyname", i).ToLower().Equals("campaignid_id"))
+	            if (d.vX("propertyname", i).ToLower().Equals("campaignid_id")
+	                || d.vX("propertyname", i).ToLower().Equals("campaignid"))
 	                campaignId  = d.vX("propertyvalue", i);
 	            else if (d.vX("propertyname", i).ToLower().Equals("entityid"))
 	            	entityId        = d.vX("propertyvalue", i);
