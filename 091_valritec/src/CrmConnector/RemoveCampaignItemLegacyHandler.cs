@@ -66,7 +66,8 @@ namespace CrmConnector
 	        string batchTag    = "";
 	        for (int i=0; i<count; i++)
 	        {
-	            if (d.vX("propertyname", i).ToLower().Equals("campaignid_id"))
+	            if (d.vX("propertyname", i).ToLower().Equals("campaignid_id")
+	                || d.vX("propertyname", i).ToLower().Equals("campaignid"))
 	                campaignId        = d.vX("propertyvalue", i);
 	            else if (d.vX("propertyname", i).ToLower().Equals("entityid"))
 	                entityId        = d.vX("propertyvalue", i);
