@@ -517,7 +517,7 @@ namespace Formatters {
 			} else {
 				// The replacement always holds the keyword as the parameter gave it, so a match
 				// with different case is written in the parameter's case.
-				string replaceValue = "<span style='background-color:FFFF00'>" + parameters[0] + "</span>";
+				string replaceValue = "<span style='background-color:#FFFF00'>" + parameters[0] + "</span>";
 				// The keyword goes through HttpUtil.pC before it is put into the pattern, and \b
 				// limits matches to whole words. The search ignores case.
 				string pattern = @"\b" + HttpUtil.pC(parameters[0]) + @"\b";
