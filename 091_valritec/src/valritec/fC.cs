@@ -86,7 +86,7 @@
 						AnB dt = Any.B(val, AnB.a(), dFormat);
 						// The sign of the result comes from G. The meaning of the sign is given in
 						// the output description above.
-						return Any.RT(dt.G(other));
+						return Any.RT(other.G(dt));
 					} catch (System.Exception ex) {
 						throw new Amy(Any.Ql(this), Any.Qa(ex));
 					}
