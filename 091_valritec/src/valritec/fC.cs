@@ -324,7 +324,7 @@
 						if (parms.Length > 2) {
 							dFormat = parms[2];
 						}
-						if (parms.Length > 1) {
+						if (parms.Length > 1 && !Any.Rx(parms[1])) {
 							d = AnB.R(parms[1], dFormat);
 						}
 					}
@@ -842,7 +842,7 @@
 				}
 
 				public override string Jh(string val, string [] parms) {
-					if (Any.Rx(val)) {
+					if (Any.Rx(val) || !Any.H(val)) {
 						return "";
 					}
 					
@@ -918,7 +918,7 @@
 				}
 
 				public override string Jh(string val, string [] parms) {
-					if (Any.Rx(val)) {
+					if (Any.Rx(val) || !Any.H(val)) {
 						return "";
 					}
 					
