@@ -245,7 +245,15 @@ internal class XBM
             flag = !XDz.WB(headers);
             if(!flag)
             {
-                settings.SetAttr("customheaders", "Cookie: " + cookie);
+                flag = XDz.WB(connection.GetAttr("CustomHeaders"));
+                if(!flag)
+                {
+                    settings.SetAttr("customheaders", connection.GetAttr("CustomHeaders") + "\r\nCookie: " + cookie);
+                }
+                else
+                {
+                    settings.SetAttr("customheaders", "Cookie: " + cookie);
+                }
             }
             else
             {
@@ -314,7 +322,7 @@ internal class XBM
                 flag = XDz.WB(cookie);
                 if(!flag)
                 {
-                    connection.SetAttr("_persist_expiresin", "" + j(connection));
+                    connection.SetAttr("_persist_expires", "" + j(connection));
                     connection.SetAttr("_persist_cookie", cookie);
                 }
             }
