@@ -54,11 +54,11 @@ namespace cx160D
 							var values = FKy.Yz(text3,";");
 							String val = "[";
 							foreach(var address in values ) {
-								// Each entry ends with a comma, including the last one, so the
-								// array text is "[{...},{...},]".
+								// Each entry ends with a comma; the last one is trimmed before the
+								// array is closed, so the array text is "[{...},{...}]".
 								val += "{ \"EmailAddress\": { \"Address\" : \"" + JsonEscape(address) + "\" } },";
 							}
-							val += "]";
+							val = val.TrimEnd(',') + "]";
 							text3 = val;
 							
 							// FsH.R puts the built array in as raw JSON, while other fields use
@@ -80,7 +80,7 @@ namespace cx160D
 								" \"Name\": \"" + JsonEscape(parts[0]) + "\", " + 
 								"\"ContentBytes\": \"" + JsonEscape(parts[1]) + "\"},";
 							}
-							val += "]";
+							val = val.TrimEnd(',') + "]";
 							text3 = val;
 							
 							json.g("/json/Message/" + jsonPaths[i], text3, FsH.R, false);
