@@ -13,7 +13,7 @@ namespace cx160D {
       // Switches the sign-in to its refresh step, using the stored refresh token instead of asking
       // the user to sign in again.
       log.c("refresh");
-      log.cP().a("grant_type","refresh");
+      log.cP().a("grant_type","refresh_token");
       log.hI(input.se("oauthrefreshtoken"));
       var parameters = new FoD();
       parameters.a("resource","https://graph.microsoft.com/");
