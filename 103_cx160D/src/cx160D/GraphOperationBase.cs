@@ -155,13 +155,14 @@ namespace cx160D
             if (FKy.Ov (topic))
                 throw FbW.U ("500", "Column {0} is required", new object[] {"Topic"});
 
-            body.jO ("{\n\"topic\": \"" + topic + "\"");
+            body.jO ("{\n\"topic\": \"" + EscapeJsonString (topic) + "\"");
 
             if (!FKy.Ov (content) || !FKy.Ov (participants)) {
                 body.jO (",\n\"threads\": [{\n \"posts\": [{");
 
                 if (!FKy.Ov (content)) {
-                    body.jO ("\n \"body\": {\n  \"content\": \"" + content + "\"\n  },");
+                    body.jO ("\n \"body\": {\n  \"content\": \"" + EscapeJsonString (content) + "\"\n  }" +
+                            (FKy.Ov (participants) ? "" : ","));
                 }
 
                 if (!FKy.Ov (participants)) {
@@ -171,15 +172,16 @@ namespace cx160D
                     // without a comma has no parts[1] and throws.
                     entries = FKy.Yz (participants, ";");
                     foreach (string t in entries) {
+                        if (entry != null)
+                            body.jO (",");
                         entry = t;
                         parts = FKy.Yz (entry, ",");
 
-                        body.jO ("{\n  \"emailAddress\": {\n\t\"name\": \"" + parts [0] + "\", \n\t " +
-                                "\"address\": \"" + parts [1] + "\"\n\t}\n  },");
+                        body.jO ("{\n  \"emailAddress\": {\n\t\"name\": \"" + EscapeJsonString (parts [0]) +
+                                "\", \n\t \"address\": \"" + EscapeJsonString (parts [1]) + "\"\n\t}\n  }");
                     }
 
-                    // Each participant ends with a comma, so the array keeps a trailing comma
-                    // after the last one.
+                    // Participants are separated by commas, with none after the last one.
                     body.jO ("]");
                 }
 
@@ -190,6 +192,13 @@ namespace cx160D
             json = body.ToString ();
 
             return json;
+        }
+
+        private static string EscapeJsonString (string s)
+        {
+            if (s == null)
+                return s;
+            return s.Replace ("\\", "\\\\").Replace ("\"", "\\\"");
         }
 
         /// <summary>
