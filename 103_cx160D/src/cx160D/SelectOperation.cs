@@ -13,8 +13,9 @@ namespace cx160D
         cr
     {
         /// <summary>
-        /// Static and rebuilt on each call, so concurrent selects share and overwrite one list.
+        /// Static per thread and rebuilt on each call, so concurrent selects each keep their own list.
         /// </summary>
+        [ThreadStatic]
         internal static FoG<QueryParam> queryParams;
 
         public sealed class QueryParam
