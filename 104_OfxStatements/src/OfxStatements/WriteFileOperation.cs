@@ -29,9 +29,9 @@ internal class WriteFileOperation : OperationBase {
     string mode = req.Rc("mode");
     if (mode == null) mode = "";
     bool trunc = false;
-    if (mode.Equals("truncate")) trunc = true;
-    // Any mode other than "truncate" or "append" leaves both flags false, and "w" is passed with
-    // no truncation.
+    if (mode.Equals("truncate") || mode.Equals("")) trunc = true;
+    // Any non-empty mode other than "truncate" or "append" leaves both flags false, and "w" is
+    // passed with no truncation.
     bool append = (mode.Equals("append")) ? true : false;
     bool force = BooleanParser.j(req.Rc("force"));
     string data = req.Rc("data");
