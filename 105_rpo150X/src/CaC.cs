@@ -39,6 +39,10 @@ namespace rpo150X {
         return;
       }
 
+      if (fileExpr == null) {
+        throw new Coy ("rsb:includec", "Missing file attribute.", node);
+      }
+
       string filename = fileExpr.Q (c);
 
       try {
