@@ -71,6 +71,9 @@ namespace rpo150X {
 
       Coq include;
 
+      if (file == null) {
+        throw new Coy ("rsb:include", "The file to be included must be specified.", node);
+      }
       include = LoadInclude (k, file.Q (k));
 
       if (include != null) {
