@@ -14,7 +14,7 @@ namespace rno150G
 			// overwritten by them.
 			oYG.Fz(settings, connection);
 		
-			settings.SetAttr("SSLEnabledProtocols","192");
+			settings.SetAttr("SSLEnabledProtocols","3072");
 			
 			bool isEmpty = oYG.ud(connection.GetAttr("oauthclientid"));
 			if (!isEmpty)
