@@ -25,7 +25,7 @@ namespace rno150G
             String tend_duedate = "";
             // reporttype is always copied, even when empty, unlike the optional filters below,
             // which are set only when oYG.ud reports a value.
-            bxy.SetAttr("reporttype", bxx.oD("reporttype"));
+            bxy.SetAttr("reporttype", !oYG.ud(bxx.oD("reportname")) ? bxx.oD("reportname") : bxx.oD("reporttype"));
 
             bool isNotNull = false;
 
@@ -206,8 +206,8 @@ namespace rno150G
         }
 
         /// <summary>
-        /// Describes the inputs and outputs of this action. The reportname input listed here does
-        /// not match the reporttype input that ga reads.
+        /// Describes the inputs and outputs of this action. The reportname input listed here is
+        /// read by ga, which falls back to a reporttype input when reportname is empty.
         /// </summary>
         public string Ym()
         {
