@@ -286,8 +286,9 @@ namespace rno150G
                 {
                     if (cacheconnection != null && cacheconnection.Length > 0)
                     {
-                        // This throws if cachedriver is null while a cache connection is set.
-                        ZF c = new ZF((cachedriver.Length == 0 ? "sqlite" : cachedriver), cacheconnection);
+                        // A missing or empty cachedriver falls back to sqlite.
+                        ZF c = new ZF((cachedriver == null || cachedriver.Length == 0 ? "sqlite" : cachedriver),
+                            cacheconnection);
 
                         try
                         {
