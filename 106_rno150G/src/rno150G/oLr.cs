@@ -176,7 +176,7 @@ namespace rno150G
             // failure, even in rows mode.
             if (xmlnode.l() != null && xmlnode.l().l() > 2)
             {
-                if (!flag)
+                if (flag)
                 {
                     // Rows mode walks the row section recursively and returns without emitting any
                     // column records.
@@ -456,11 +456,11 @@ namespace rno150G
                 throw new oYY("An OAuth Client ID and OAuth Client Secret must be specified.");
             }
 
-            // The values are written under "authtoken" and "authkey", while Ym() declares the
-            // outputs as token and secret_key.
+            // The values are written under token and secret_key, matching the outputs declared
+            // in Ym().
             context.Lg("url", text);
-            context.Lg("authtoken", oauth.Ly());
-            context.Lg("authkey", oauth.LU());
+            context.Lg("token", oauth.Ly());
+            context.Lg("secret_key", oauth.LU());
             context.ok();
         }
     }
