@@ -43,6 +43,10 @@ namespace Addressing {
 				this.writer.Start(session);
 				((ContextAdapter) context).CallFeed(context.GetParameter("feed"), context.CreateItem(), this);
 				context.GetCurrentItem().ClearAttrs("rsb");
+				this.writer.Finish(session);
+				this.writer = null;
+				file.Close();
+				file = null;
 	
 				FileEntry ff2 = new FileEntry(fname);
 				context.SetOutput("file", fname);
