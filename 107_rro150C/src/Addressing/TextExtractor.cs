@@ -6,7 +6,7 @@ namespace Addressing {
 	    	text = "";
 	    	try {
 				XmlEventParser handler = new XmlEventParser(this, this);
-				handler.Parse("<xmlInput>" + xml + "<xmlInput>");
+				handler.Parse("<xmlInput>" + xml + "</xmlInput>");
 	    	} catch (Exception) {
 				text = xml;
 				return text;
