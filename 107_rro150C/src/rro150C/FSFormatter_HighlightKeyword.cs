@@ -20,7 +20,7 @@ namespace rro150C {
         return val;
       }
 
-      string rep = "<span style='background-color:FFFF00'>" + parameters[0] + "</span>";
+      string rep = "<span style='background-color:#FFFF00'>" + parameters[0] + "</span>";
       // The keyword is quoted for the pattern and matched as a whole word, ignoring case.
       string regexPattern = @"\b" + Utils.quoteString(parameters[0]) + @"\b";
       // Each match is replaced with the keyword as typed, so "FOO" highlighted with "foo" shows
