@@ -25,8 +25,13 @@ namespace rro150C {
 
       bool isChild = false;
       try {
-        // This is a plain prefix test on path text, so "C:\ab" counts as a child of "C:\a".
-        isChild = child.getPath().StartsWith(parent.getPath());
+        // This is a prefix test on path text that must end on a path segment boundary.
+        string parentPath = parent.getPath();
+        string childPath = child.getPath();
+        isChild = childPath.StartsWith(parentPath)
+          && (childPath.Length == parentPath.Length
+            || parentPath.EndsWith("\\") || parentPath.EndsWith("/")
+            || childPath[parentPath.Length] == '\\' || childPath[parentPath.Length] == '/');
       } catch (Exception) {
         isChild = false;
       }
