@@ -414,7 +414,7 @@ namespace rro150c
 
 				Xhi parser = new Xhi(this, this);
 
-				parser.r("<xmlInput>" + value + "<xmlInput>");
+				parser.r("<xmlInput>" + value + "</xmlInput>");
 
 
 
@@ -767,11 +767,11 @@ namespace rro150c
 				credentials.l = this.N;
 				credentials.b = this.i;
 				credentials.g = this.G;
-				if (this.C.Equals("basic"))
+				if (this.C.Equals("basic", StringComparison.OrdinalIgnoreCase))
 				{
 					credentials.c = 0;
 				}
-				else if (this.C.Equals("digest"))
+				else if (this.C.Equals("digest", StringComparison.OrdinalIgnoreCase))
 				{
 					credentials.c = 1;
 				}
