@@ -1037,8 +1037,10 @@ namespace SapConnector
 			{
 				content = HttpUtil.s(base.Context, file);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				BodyBytes = ResizeBuffer(BodyBytes, offset);
+				throw new TestFailureException(ex.Message);
 			}
 			offset = BodyBytes.Length;
 			BodyBytes = ResizeBuffer(BodyBytes, BodyBytes.Length + content.Length);
