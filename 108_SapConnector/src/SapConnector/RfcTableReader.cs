@@ -290,10 +290,10 @@ namespace SapConnector {
                 output = currentContext.Hq();
                 output.UseVectorItem(true);
                 ((IOperationRunner) context).jb(new GetTableFunction(), callInput, this);
-                // Another page is fetched only while rowIndex plus rowsReturned stays below
-                // maxRows + offset. Once that bound is reached, the remote connection is closed
-                // and its entry is dropped from the shared guid map.
-                flag = rowIndex + rowsReturned < maxRows + offset;
+                // Another page is fetched only while this page came back full and rowIndex plus
+                // rowsReturned stays below maxRows + offset. Otherwise, the remote connection is
+                // closed and its entry is dropped from the shared guid map.
+                flag = rowsReturned > pageSize && rowIndex + rowsReturned < maxRows + offset;
                 if (!flag) {
                     ((IOperationRunner) context).jb(new ConnectionCloser(), callInput, this);
                     connectionGuids.m(query.GetAttr("_hashcode"));
