@@ -215,7 +215,7 @@ namespace quatedor
 				} 
 				else 
 				{
-					copy.Kz(K, KA(name, includeChildren));
+					copy.Kz(name, KA(name, includeChildren));
 				}					
 			}
 
