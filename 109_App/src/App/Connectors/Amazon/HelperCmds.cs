@@ -290,7 +290,7 @@ namespace App.Connectors.Amazon
                 byte[] content = new byte[0];
                 byte[] buffer = new byte[2046];
                 int count;
-                while ((count = stream.Read(buffer)) > -1)
+                while ((count = stream.Read(buffer)) > 0)
                 {
                     content = this.AppendBytes(content, buffer, count);
                 }
@@ -358,7 +358,7 @@ namespace App.Connectors.Amazon
                 int lineNumber = 1;
                 byte[] buffer = new byte[1];
                 byte[] line = new byte[0];
-                while ((count = stream.Read(buffer)) != -1)
+                while ((count = stream.Read(buffer)) > 0)
                 {
                     line = this.ConcatBytes(line, buffer);
                     int separatorPosition = this.FindSeparator(line, separator, encoding);
