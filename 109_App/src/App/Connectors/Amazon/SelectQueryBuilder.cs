@@ -19,8 +19,8 @@ namespace App.Connectors.Amazon
     }
 
     /// <summary>
-    /// An empty result from BuildSelect means the name was not the query key or building failed,
-    /// and either way the base class decides.
+    /// An empty result from BuildSelect means the name was not the query key, and then the base
+    /// class decides.
     /// </summary>
     public override string GetQueryString (string name, hh data)
     {
@@ -33,8 +33,8 @@ namespace App.Connectors.Amazon
     }
 
     /// <summary>
-    /// Returns an empty string when the name is not the query key, and also when any step throws,
-    /// because the catch swallows every exception.
+    /// Returns an empty string when the name is not the query key; any exception raised while
+    /// building is passed on to the caller.
     /// </summary>
     private string BuildSelect (string name, hh data)
     {
@@ -161,7 +161,7 @@ namespace App.Connectors.Amazon
           result = sql.ToString();
         }
       }
-      catch (Exception) {}
+      catch (Exception) { throw; }
       return result;
     }
 
