@@ -52,12 +52,11 @@ namespace App.Connectors.Amazon
 			value.u(attributeValue);
 		}
 		/// <summary>
-		/// MemberwiseClone copies references, so the clone shares its name and value buffers with
-		/// the original.
+		/// The clone gets its own name and value buffers holding copies of the original's text.
 		/// </summary>
 		public object Clone()
 		{
-			object result = MemberwiseClone();
+			object result = new SdbAttribute(GetName(), GetValue(), replace);
 			return result;
 		}
 	}
