@@ -53,8 +53,8 @@ namespace App.Connectors.Amazon
           if (!column.ToLower().Equals("id"))
           {
             SchemaContext.fN("ColumnName", column);
-            // The internal name is the item's map prefix followed by the column name.
-            SchemaContext.fN("InternalName", item.GetAttr("map:") + column);
+            // The internal name is taken from the item's map entry for the column.
+            SchemaContext.fN("InternalName", item.GetAttr("map:" + column));
             SchemaContext.fN("IsKey", "false");
             SchemaContext.fN("SystemDataType", "string");
             SchemaContext.fN("IsReadOnly", "false");
