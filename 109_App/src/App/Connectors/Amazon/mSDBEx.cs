@@ -467,8 +467,8 @@ namespace App.Connectors.Amazon {
 	{
 
 		/// <summary>
-		/// These counters are static, so they are shared by every ExecuteSelect and every query,
-		/// and they are not reset between calls.
+		/// These counters are static, so they are shared by every ExecuteSelect and every query;
+		/// rowCount is reset only when a call carries no paging token.
 		/// </summary>
 		private static int rowCount;
 		private static int rowLimit = 0;
@@ -477,7 +477,7 @@ namespace App.Connectors.Amazon {
 		{
 			Initialize(cfg);
 
-			if (ConnectorUtil.XE("" + rowCount)) {
+			if (ConnectorUtil.XE((string)(cfg.AZ(@"rows@next")))) {
 				rowCount = 0;
 			}
 			ogL lang = (ogL)(cfg.Ld(@"language.service"));
