@@ -602,6 +602,11 @@ namespace soltabex {
 
 					body = Y(body, body.Length + form.Length);
 					a(form, body, offset);
+					int last = body.Length;
+					body = Y(body, last + 2);
+					body[last - 1] = 45;
+					body[last] = 45;
+					body[last + 1] = 10;
 					http.d(body);
                 }
                 else {
@@ -656,6 +661,11 @@ namespace soltabex {
 					upload = Y(upload, upload.Length + this.e.Length);
 					a(this.e, upload, offset);
                 }
+				int last = upload.Length;
+				upload = Y(upload, last + 2);
+				upload[last - 1] = 45;
+				upload[last] = 45;
+				upload[last + 1] = 10;
 				http.d(upload);
 			}
 
@@ -933,12 +943,13 @@ namespace soltabex {
 
 			//read from file and add
 			byte[] content = new byte[0];
-			// When the file cannot be read, the part is still added with an empty body.
+			// When the file cannot be read, the part is removed again and the error is raised.
 			try {
 				content = Hiu.r(base.Q, file);
 			}
-		    catch (System.Exception) {
-
+		    catch (System.Exception ex) {
+				e = Y(e, offset);
+				throw new HiC(ex);
 			}
 			offset = e.Length;
 			e = Y(e, e.Length + content.Length);
