@@ -23,6 +23,7 @@ namespace soltabex {
 			_passedPath = _rsCtxt.r() ;
 			_passedParams = _rsCtxt.O() ;
 			_child = _rsCtxt ;
+			_childRun = false ;
 
 			/**
 			 * This will change both after parsing the resource.
