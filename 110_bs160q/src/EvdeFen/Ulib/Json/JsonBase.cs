@@ -371,7 +371,7 @@ namespace EvdeFen.Ulib.Json {
         // Unwraps a value and removes the quotations.
         public string Format(string inputVal) {
             string returnVal;
-            if (inputVal[0] == '\"' && inputVal[inputVal.Length - 1] == '\"')
+            if (inputVal.Length > 1 && inputVal[0] == '\"' && inputVal[inputVal.Length - 1] == '\"')
             {
                 returnVal = StringUtils.Substring(inputVal, 1, inputVal.Length - 1);
             }
