@@ -38,8 +38,8 @@ namespace Records
     public static void SaveTokens(IOperationContext context, OAuthConfig config)
     {
       context.wA("OAuthAccessToken", config.AY());
-      // Throws if the token response has no refresh_token value.
-      context.wA("OAuthRefreshToken", config.Av().T("refresh_token").ToString());
+      // Stores an empty value if the token response has no refresh_token value.
+      context.wA("OAuthRefreshToken", string.Concat(config.Av().T("refresh_token")));
       context.wA("ExpiresIn", string.Concat(config.Av().T("expires_in")));
       context.qM();
     }
