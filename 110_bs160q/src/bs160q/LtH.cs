@@ -884,8 +884,10 @@ namespace bs160q
 			{
 				fileBytes = LBL.p(base.q, fileName);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				base.I = H(base.I, offset);
+				throw new Lpa(ex.Message);
 			}
 			offset = base.I.Length;
 			base.I = H(base.I, base.I.Length + fileBytes.Length);
