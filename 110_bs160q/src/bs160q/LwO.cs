@@ -69,7 +69,8 @@ namespace bs160q
 							{
 								this.current.K(attributeName, elementValue);
 							}
-							else if (this.repeatedElementMode && position > 0 && this.current.R(0).F().Equals("Row"))
+							else if (this.repeatedElementMode && position > 0 && this.current.Y().C() > 0
+								&& this.current.R(0).F().Equals("Row"))
 							{
 								LwQ row = new LwQ("Row", elementValue, attributeName, null);
 								this.current.K(row);
