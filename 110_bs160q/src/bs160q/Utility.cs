@@ -85,7 +85,7 @@ namespace bs160q
 		{
 			if (trim)
 			{
-				while (start < chars.Length && LQU.IsWhite(chars[start]))
+				while (start < end && LQU.IsWhite(chars[start]))
 				{
 					start++;
 				}
