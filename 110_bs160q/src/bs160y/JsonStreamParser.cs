@@ -892,7 +892,7 @@ namespace bs160y
 				if (flag2)
 				{
 					int num = this.elementPath.P() - 1;
-					flag2 = this.elementPath.T(num).Equals("[");
+					flag2 = num >= 0 && this.elementPath.T(num).Equals("[");
 					if (flag2)
 					{
 						// A nested container inside an expanded array advances that array's index,
@@ -918,7 +918,7 @@ namespace bs160y
 					if (flag2)
 					{
 						int num = this.elementPath.P() - 1;
-						flag2 = this.elementPath.T(num).Equals("[");
+						flag2 = num >= 0 && this.elementPath.T(num).Equals("[");
 						if (flag2)
 						{
 							int value = this.elementIndexes.T(num) + 1;
