@@ -644,7 +644,8 @@ namespace cco150I
 
             // The body is built as JSON by string formatting; a null client secret becomes an
             // empty string.
-            connection.n("{\r\n" + ynS.eo(requestTemplate, clientId, ynS.eH(clientSecret, ""), user, password) + "}");
+            connection.n("{\r\n" + ynS.eo(requestTemplate, ynS.eS(clientId, false),
+                ynS.eS(ynS.eH(clientSecret, ""), false), ynS.eS(user, false), ynS.eS(password, false)) + "}");
 			connection.O("application/json");
 			connection.r(true);
 			try
