@@ -119,7 +119,7 @@ namespace by160I
 						break;
 					}
 				}
-				String temp = serviceCallKey + "=" + l.P(i).c;
+				String temp = serviceCallKey + "=" + Uri.EscapeDataString(l.P(i).c ?? "");
 
 				if (i == filterCount - 1)
 					baseURLWithFilters += temp;
