@@ -850,7 +850,7 @@ namespace DataProvider
             }
             else
             {
-                g = QuoteColumnName(b.GetAlias(), e);
+                g = g + QuoteColumnName(b.GetAlias(), e);
             }
 
             return g;
