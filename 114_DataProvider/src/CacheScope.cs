@@ -223,8 +223,10 @@ namespace DataProvider
 								}
 								else if (
 									false
-									|| lActualLongName.Equals(lActualTableNameObj.GetTableName())
-									|| lActualLongName.Equals(lActualTableNameObj.GetAlias())
+									|| (null != lActualLongName
+										&& lActualLongName.Equals(lActualTableNameObj.GetTableName()))
+									|| (null != lActualLongName
+										&& lActualLongName.Equals(lActualTableNameObj.GetAlias()))
 									) 
 								{
 									lContinue=true; 
