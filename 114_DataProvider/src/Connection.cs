@@ -957,37 +957,43 @@ namespace DataProvider
     {
       byte[] chunk;
       int length, result;
-      // Returns -1 only when the limit has been reached and at least one chunk has arrived. Before
-      // any data arrives it waits instead.
-      if (position + 1 >= readLimit && chunkCount > 0)
+      object lockObject;
+      Monitor.Enter(lockObject = syncLock);
+      try
       {
-        result = -1;
-      }
-      else
-      {
-        object lockObject;
-        Monitor.Enter(lockObject = syncLock);
-        try
+        // Returns -1 only when the limit has been reached and at least one chunk has arrived. Before
+        // any data arrives it waits instead.
+        if (position + 1 >= readLimit && chunkCount > 0)
+        {
+          result = -1;
+        }
+        else
         {
           if (readIndex + 1 >= chunkCount)
           {
-            // The wait is a single one of up to 10 seconds and is not looped. If nothing arrives
-            // in that time, the lookup below goes past the stored chunks.
             BufferedChannel.WaitOn(syncLock, 10000);
           }
+          if (readIndex + 1 >= chunkCount)
+          {
+            // No chunk arrived within the wait: feed loops read again on 0, a header read fails.
+            result = 0;
+          }
+          else
+          {
+            chunk = chunks.iJ(readIndex + 1);
+            // Copies a whole chunk, so the caller's buffer must be at least as large as the largest
+            // chunk written.
+            Clock.n(chunk, 0, buffer, 0, chunk.Length);
+            position += chunk.Length;
+            readIndex++;
+            length = chunk.Length;
+            result = length;
+          }
         }
-        finally
-        {
-          Monitor.Exit(lockObject);
-        }
-        chunk = chunks.iJ(readIndex + 1);
-        // Copies a whole chunk, so the caller's buffer must be at least as large as the largest
-        // chunk written.
-        Clock.n(chunk, 0, buffer, 0, chunk.Length);
-        position += chunk.Length;
-        readIndex++;
-        length = chunk.Length;
-        result = length;
+      }
+      finally
+      {
+        Monitor.Exit(lockObject);
       }
       return result;
     }
