@@ -10,8 +10,7 @@ namespace DataProvider
 {
     /// <summary>
     /// Loads rows into a temporary copy of the target table, then merges that copy into the target.
-    /// A failure is logged and not rethrown, so callers get an empty BatchTotals rather than an
-    /// exception.
+    /// A failure is logged and rethrown, so callers get the exception.
     /// </summary>
     internal sealed class TempTableMergeStrategy : CacheWriterBase
     {
@@ -71,6 +70,7 @@ namespace DataProvider
             {
                 if (logger != null)
                     logger.Fd(SchemaProviderBase.InfoTraceLevel, "[Temporary Table Mode] ", "Unable to transfer rows. " + StringUtil.Ag(exception));
+                throw;
             }
             finally
             {
@@ -169,7 +169,7 @@ namespace DataProvider
                     BatchOptions optionBulkInsert = optionExecution.Clone();
                     if (optionBulkInsert.MaxLength < 0)
                         optionBulkInsert.MaxLength = 0;
-                    commandResult = CacheRowsInBatches(command, schema, fdpDataSource, fdpColumns, optionExecution);
+                    commandResult = CacheRowsInBatches(command, schema, fdpDataSource, fdpColumns, optionBulkInsert);
                 }
             }
             finally
@@ -229,7 +229,7 @@ namespace DataProvider
                     BatchOptions optionBulkInsert = optionExecution.Clone();
                     if (optionBulkInsert.MaxLength < 0)
                         optionBulkInsert.MaxLength = 0;
-                    commandResult = CacheRowsInBatches(command, schema, fdpDataSource, fdpColumns, optionExecution);
+                    commandResult = CacheRowsInBatches(command, schema, fdpDataSource, fdpColumns, optionBulkInsert);
                 }
             }
             finally
