@@ -773,6 +773,7 @@ namespace DataProvider
             this.dataSource = null;
         }
 
+		[ThreadStatic]
 		static private LockedQueryCache pendingCache = null;
 
 		public virtual void RegisterFunctions(IDataSource functions)
