@@ -1075,6 +1075,10 @@ namespace DataProvider
 		public override void Bind(ITreeContext e)
 		{
 			base.Bind(e);
+			if (e == null)
+			{
+				return;
+			}
 			// columnInfos is only sized when a column list was passed in, but the loop only runs
 			// when correlatedColumns has entries, which can only come from that list.
 			for (int i = 0; i < this.correlatedColumns.G(); i++)
