@@ -287,7 +287,7 @@ namespace DataProvider
 			{
 				// A "*" entry reports every type as string. The compare is case-insensitive
 				// because the list is lower-cased and the type is lowered here.
-				flag = !ignoredTypes.Contains("*") && !ignoredTypes.Contains(typeName.ToLower());
+				flag = !ignoredTypes.Contains("*") && (typeName == null || !ignoredTypes.Contains(typeName.ToLower()));
 				if (!flag)
 				{
 					result = "string";
