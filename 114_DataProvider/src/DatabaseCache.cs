@@ -146,9 +146,9 @@ namespace DataProvider
 						{
 							value = "";
 						}
-						// Row keys are built from internalColumnName, the reader's name, not from
-						// the mapped name.
-						string localCol = NameUtil.qk(internalColumnName[i]);
+						// Row keys are built from localCols, which holds the mapped name when one
+						// applies.
+						string localCol = NameUtil.qk(localCols[i]);
 						string localVal = NameUtil.qh(value);
 
 						// With the Ag setting on (its default is true), dates are written with a
@@ -424,6 +424,7 @@ namespace DataProvider
 			int rowsCached = 0;
 			SqlDialect2 creator = SqlDialect2.CreateDefault();
 			string localQuery = creator.BuildTableReference(values.tt());
+			IRecordCursor openedRes = null;
 
 			TableRef table = values.ic();
 
@@ -431,6 +432,7 @@ namespace DataProvider
 			IRecordCursor localRes;        
 			try {
 				localRes = reader.Execute(args);
+				openedRes = localRes;
 				// The query has already run at this point; a missing target table returns 0
 				// without caching anything.
 				if (!pDatabase.TableExists(table)) {
@@ -456,6 +458,11 @@ namespace DataProvider
 				// kept.
 				pDatabase.EndCache(false);
 				throw ex0;
+			}
+			finally {
+				if (openedRes != null) {
+					openedRes.Close();
+				}
 			}
 			return new CacheResult(rowsCached);
 		}
@@ -1071,11 +1078,14 @@ namespace DataProvider
 			if (values.td() == null || values.td().Length <= 0) {
 				throw CacheErrors.W("ExecutionException", "Transaction Id was missing.", new object[0]);
 			}
-			if (transactions.ContainsKey(values.td().ToUpper())) {
-				throw CacheErrors.W("ExecutionException", "Transaction [{0}] is already open.", new object[]{(values.td())});
+			CacheSession conn;
+			lock (locker) {
+				if (transactions.ContainsKey(values.td().ToUpper())) {
+					throw CacheErrors.W("ExecutionException", "Transaction [{0}] is already open.", new object[]{(values.td())});
+				}
+				conn = cache.CreateCacheDatabase();
+				transactions.Replace(values.td().ToUpper(), conn);
 			}
-			CacheSession conn = cache.CreateCacheDatabase();
-			transactions.Replace(values.td().ToUpper(), conn);
 			conn.skipTransaction = true;
 			conn.Open();
 			conn.GetAdapter().q(false);
@@ -1095,7 +1105,9 @@ namespace DataProvider
 			// throws leaves the transaction registered.
 			temp.Commit();
 			temp.Close();
-			transactions.RemoveKey(values.td().ToUpper());
+			lock (locker) {
+				transactions.RemoveKey(values.td().ToUpper());
+			}
 			return new CacheResult(0);
 		}
 
@@ -1112,7 +1124,9 @@ namespace DataProvider
 			// Same ordering as commit: the id is removed only after Rollback and Close succeed.
 			temp.Rollback();
 			temp.Close();
-			transactions.RemoveKey(values.td().ToUpper());
+			lock (locker) {
+				transactions.RemoveKey(values.td().ToUpper());
+			}
 			return new CacheResult(0);
 		}
 
