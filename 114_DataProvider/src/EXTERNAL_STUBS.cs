@@ -96,7 +96,7 @@ namespace DataProvider
 											    // table ref is rebuilt from the first result
 											    // column's metadata.
 											    tableKey = candidate.iJ().Y().ToLower();
-											    tableColumns = aliasMap.Lookup(tableKey);
+											    tableColumns = (aliasMap.ContainsKey(tableKey)) ? aliasMap.Lookup(tableKey) : new ScriptText();
 											    // If the table has no result columns, the table ref
 											    // from the previous iteration is reused. The loop
 											    // below then adds nothing.
@@ -1177,9 +1177,9 @@ namespace DataProvider
 	    object result;
 	    bool isTrue;
 	    // Only type 3 (boolean) is converted. "1", "y", "yes", "true" and "T" are true, and
-	    // everything else, including "0", is false. A null value would throw on Equals. Every
+	    // everything else, including "0", is false. A null value passes through as null. Every
 	    // other type passes through as the original string.
-	    bool notBoolean = !(dataType == 3);
+	    bool notBoolean = !(dataType == 3 && value != null);
 	    if (!notBoolean)
 	    {
 		    isTrue = ((value.Equals("1") || ColumnDefinitionBuilder.W(value, "y") || ColumnDefinitionBuilder.W(value, "yes") || ColumnDefinitionBuilder.W(value, "true") || ColumnDefinitionBuilder.W(value, "T")));
