@@ -93,8 +93,7 @@ namespace DataProvider {
 
 	/// <summary>
 	/// Resolves the schema name from the schema setting, then from the configured property. Unlike
-	/// the catalog, it can be null after connecting, and upper-casing is applied to it without a
-	/// null check.
+	/// the catalog, it can be null after connecting, in which case upper-casing is skipped.
 	/// </summary>
 	public string GetDatabaseName() {
 		string schema = this.GetSchemaSetting();
@@ -109,7 +108,7 @@ namespace DataProvider {
 		if (!connected && schema == null) {
 			schema = "MongoDB";
 		}
-		if (UpperCaseIdentifiers()) {
+		if (UpperCaseIdentifiers() && schema != null) {
 			schema = schema.ToUpper();
 		}
 		string result = schema;
@@ -464,12 +463,12 @@ namespace DataProvider {
 										schemaName = null;
 									}
 									if (upper) {
-										columnName = ApplyCase(columnName);
+										catalogName = ApplyCase(catalogName);
 										schemaName = ApplyCase(schemaName);
 										tableName = ApplyCase(tableName);
 										columnName = ApplyCase(columnName);
 									}
-									ColumnInfo copy = new ColumnInfo(column.GetOrdinal(), column.GetDataType(), columnName, schemaName, tableName, columnName, column.GetColumnSize(), column.GetPrecision(), column.GetScale(), column.GetRadix(), column.GetNullable(), column.GetDescription(), column.GetDefaultValue(), column.IsHidden(), column.IsAutoIncrement(), column.IsUnique(), column.IsPrimaryKey(), column.IsReadOnly(), column.GetColumnType(), column.GetReference(), column.GetExtendedProperties());
+									ColumnInfo copy = new ColumnInfo(column.GetOrdinal(), column.GetDataType(), catalogName, schemaName, tableName, columnName, column.GetColumnSize(), column.GetPrecision(), column.GetScale(), column.GetRadix(), column.GetNullable(), column.GetDescription(), column.GetDefaultValue(), column.IsHidden(), column.IsAutoIncrement(), column.IsUnique(), column.IsPrimaryKey(), column.IsReadOnly(), column.GetColumnType(), column.GetReference(), column.GetExtendedProperties());
 									converted.Add(copy);
 								}
 								group = converted.ToArray((typeof(ColumnInfo)));
@@ -606,12 +605,12 @@ namespace DataProvider {
 								schemaName = null;
 							}
 							if (upper) {
-								columnName = ApplyCase(columnName);
+								catalogName = ApplyCase(catalogName);
 								schemaName = ApplyCase(schemaName);
 								tableName = ApplyCase(tableName);
 								columnName = ApplyCase(columnName);
 							}
-							IndexInfo copy = new IndexInfo(catalogName, schemaName, tableName, columnName, columnName, index.IsUnique(), index.IsPrimaryKey(), index.GetIndexType(), index.GetSortOrder(""), index.GetOrdinalPosition(), null);
+							IndexInfo copy = new IndexInfo(catalogName, schemaName, tableName, index.GetIndexName(), columnName, index.IsUnique(), index.IsPrimaryKey(), index.GetIndexType(), index.GetSortOrder(""), index.GetOrdinalPosition(), null);
 							converted.Add(copy);
 						}
 						indexes = converted.ToArray((typeof(IndexInfo)));
