@@ -66,8 +66,12 @@ namespace DataProvider
                     string value = dialect.GetStatement();
                     StatementBase statement = new CommandFactory().CreateStatement(connection, 1, value);
                     IRecordCursor cursor = statement.Execute(null);
-                    if (cursor.MoveNext()) { return new ConstantValue(ValueKind.Boolean, "true"); }
-                    else { return new ConstantValue(ValueKind.Boolean, "false"); }
+                    try
+                    {
+                        if (cursor.MoveNext()) { return new ConstantValue(ValueKind.Boolean, "true"); }
+                        else { return new ConstantValue(ValueKind.Boolean, "false"); }
+                    }
+                    finally { cursor.Close(); statement.Release(); }
                 }
             }
             return base.RewriteExpression(expression);
