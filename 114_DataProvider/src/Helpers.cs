@@ -131,8 +131,8 @@ namespace DataProvider {
     }
 
     /// <summary>
-    /// Close marks this connection Expired before the pool sees it. Because of that,
-    /// ReleaseConnection returns early and the connection is never placed back in the idle set.
+    /// A pooled connection is handed back to the pool's idle set without being closed. A connection
+    /// opened without pooling has no pool key, so it is closed instead.
     /// </summary>
     public void Release()
     {
@@ -141,7 +141,10 @@ namespace DataProvider {
         return;
       }
 
-      Close();
+      if (connectionHash == null)
+      {
+        Close();
+      }
 
       try
       {
@@ -591,9 +594,9 @@ namespace DataProvider {
 
     public override object Evaluate(object[] funcParams)
     {
-      // Index 0 is used as the connection, and at least two parameters are required before
+      // Index 0 is used as the connection, and at least one parameter is required before
       // anything is looked up.
-      if (funcParams == null || funcParams.Length < 2)
+      if (funcParams == null || funcParams.Length < 1)
       {
         return(null);
       }
