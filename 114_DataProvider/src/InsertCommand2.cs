@@ -36,7 +36,7 @@ namespace DataProvider
             {
                 docs = QueryNode.Parse(documents.im().K(""));
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
 
             JsonTreeSerializer writer = new JsonTreeSerializer(document);
             writer.Render(docs);
