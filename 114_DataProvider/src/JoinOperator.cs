@@ -268,7 +268,7 @@ namespace DataProvider
         return false;
       }
 
-      fresh = !IsBuffered();
+      fresh = IsBuffered();
       if (!fresh)
       {
         return true;
