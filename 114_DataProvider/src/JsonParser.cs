@@ -247,6 +247,11 @@ namespace DataProvider
 									charClass = ch < 128 ? CharClasses[ch] : 8;
 								}
 								FlushToken(0);
+								if (position > buffer.Length)
+								{
+									position = buffer.Length;
+									tokenStart = position;
+								}
 								state = 13;
 								return;
 							}
@@ -266,6 +271,11 @@ namespace DataProvider
 								if (word.Equals("true") || word.Equals("false") || word.Equals("null"))
 								{
 									FlushToken(0);
+									if (position > buffer.Length)
+									{
+										position = buffer.Length;
+										tokenStart = position;
+									}
 									state = 13;
 								}
 								else
