@@ -396,7 +396,7 @@ namespace DataProvider
 		  else
 		  {
 		    string c = ColumnDefinitionBuilder.W(columnAlias, 0, columnAlias.Length - 1);
-		    int l = maxAliasLength - c.Length;
+		    int l = maxAliasLength > 0 ? maxAliasLength - c.Length : int.MaxValue;
 
 		    // The stem is the alias minus its last character, and l is the room left for a number.
 		    // Smaller numbers are tried first. With a limit of 9 and alias "Cstmrnmbr", this tries
