@@ -198,10 +198,10 @@ namespace DataProvider
                         tName = VIEWinfo.l(i);
                         qName = VIEWinfo.G(i);
                         sName = VIEWinfo.o(i);
-                        // Catalog and schema are passed to GetColumnSpecs in the opposite order
-                        // from the table loop above. The table row itself still stores qName as
+                        // Catalog and schema are passed to GetColumnSpecs in the same order
+                        // as in the table loop above. The table row itself stores qName as
                         // catalog and sName as schema.
-                        oINTable = this.Session.GetColumnSpecs(sName, qName, tName);
+                        oINTable = this.Session.GetColumnSpecs(qName, sName, tName);
                         this.InsertTableMetadata(b, qName, sName, tName, true, oINTable);
                     }
                     VI spInfo = Session
@@ -286,8 +286,8 @@ namespace DataProvider
         }
         /// <summary>
         /// For each key column, writes a constraint row and a constraint-column row. Both share the
-        /// id pk_{table}_{column}, for example pk_orders_id, and the same id is also used as the
-        /// constraint name.
+        /// id pk_{catalog}_{schema}_{table}_{column}, for example pk_c_s_orders_id, and the same id
+        /// is also used as the constraint name.
         /// </summary>
         private void InsertPrimaryKeys(CacheSession b, string k, ScriptText m)
         {
@@ -298,9 +298,9 @@ namespace DataProvider
                     string r = BuildInsert(this.ToTableName(constraintsTable), BuildParameterColumns(constraintFields));
                     string t = m.p(o);
                     QueryParameters v = new QueryParameters();
-                    // The id is built from the table and column names only. Two tables with the
-                    // same name under different schemas would produce the same id.
-                    string w = "pk_" + k + "_" + t;
+                    // The id is built from the catalog, schema, table and column names, so two
+                    // tables with the same name under different schemas produce different ids.
+                    string w = "pk_" + m.W(o) + "_" + m.q(o) + "_" + k + "_" + t;
 
                     v.Add(new QueryParameter("p0", 16, w));
                     v.Add(new QueryParameter("p1", 16, k));
