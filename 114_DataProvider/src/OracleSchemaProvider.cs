@@ -218,7 +218,7 @@ namespace DataProvider
 					catalogName = "EvdeFen";
 					owner = (string)row["OWNER"];
 					procedureName = (string)row["OBJECT_NAME"];
-					string argumentName = (string)row["ARGUMENT_NAME"];
+					string argumentName = row["ARGUMENT_NAME"] as string;
 					dbType = GetDbTypeFromName((string)row["DATA_TYPE"]);
 					// A null DATA_LENGTH is taken as 2000, the same default used for column
 					// lengths.
@@ -1053,17 +1053,24 @@ namespace DataProvider
 			}
 			DataReaderWrapper reader = ExecuteSchemaQuery(query.ToString(), parameters);
 			ItemList<TableInfo> result = new ItemList<TableInfo>();
-			while (reader.u())
+			try
 			{
-				string synonymName = reader.l("SYNONYM_NAME");
-				string owner = reader.l("OWNER");
-				string tableName = reader.l("TABLE_NAME");
-				string tableOwner = reader.l("TABLE_OWNER");
-				ColumnConverter properties = new ColumnConverter();
-				properties.f("SynonymTableName", tableName);
-				properties.f("SynonymTableSchema", tableOwner);
-				TableInfo item = new TableInfo(GetCatalogName(reader), owner, synonymName, "TABLE", null, null, false, properties);
-				result.Add(item);
+				while (reader.u())
+				{
+					string synonymName = reader.l("SYNONYM_NAME");
+					string owner = reader.l("OWNER");
+					string tableName = reader.l("TABLE_NAME");
+					string tableOwner = reader.l("TABLE_OWNER");
+					ColumnConverter properties = new ColumnConverter();
+					properties.f("SynonymTableName", tableName);
+					properties.f("SynonymTableSchema", tableOwner);
+					TableInfo item = new TableInfo(GetCatalogName(reader), owner, synonymName, "TABLE", null, null, false, properties);
+					result.Add(item);
+				}
+			}
+			finally
+			{
+				reader.E();
 			}
 			TableInfo[] result2 = result.M(typeof(TableInfo));
 			return result2;
