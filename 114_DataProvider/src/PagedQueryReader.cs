@@ -15,6 +15,9 @@ namespace DataProvider
         // Done with feed
         private bool finished;
 
+        // Error that stopped the feed
+        private volatile System.Exception dispatchError;
+
         // Index of the next pipeline to run the next page
         private int readIndex;
 
@@ -104,6 +107,10 @@ namespace DataProvider
                 // Moves the reader on to the next worker, matching the dispatch order used by the
                 // feed thread.
                 ++readIndex;
+                if (dispatchError != null && workers[readIndex % workers.Length].state != 1)
+                {
+                    throw new DataAccessException("", ErrorMessages2.Wrap(dispatchError));
+                }
                 ResolvedRows = null;
                 return true;
             }
@@ -239,7 +246,7 @@ namespace DataProvider
         /// </summary>
         private void FeedLoop() // Feed Thread
         { while (true)
-        { try { bool signaled = pendingSignal.WaitOne(200); if (signaled) { DispatchNextPage(workers[dispatchIndex % this.workers.Length]); } else if (finished) { return; } } catch (System.Exception error) { finished = true; this.LogError(error); } } }
+        { try { bool signaled = pendingSignal.WaitOne(200); if (signaled) { DispatchNextPage(workers[dispatchIndex % this.workers.Length]); } else if (finished) { return; } } catch (System.Exception error) { dispatchError = error; finished = true; this.LogError(error); } } }
 
         /// <summary>
         /// One pipeline slot; receives items and state changes for the execution it was given.
