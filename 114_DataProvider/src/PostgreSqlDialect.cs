@@ -229,7 +229,6 @@ namespace DataProvider
         schemaName = null;
         tableName = null;
         columnName = null;
-        input.ReadToken();
         if (input.PeekToken().Equals("COLUMN"))
         {
           input.ReadToken();
