@@ -243,8 +243,10 @@ namespace DataProvider {
 				return true;
 			}
 			// Parameters are recorded while the applicability check runs, under the upper-cased
-			// table name. A node visited more than once therefore adds its parameter each time.
-			if ((node is IColumnPredicate) && ((IColumnPredicate)node).IsSimple()) {
+			// table name. Only columns of the table passed are recorded.
+			if ((node is IColumnPredicate) && ((IColumnPredicate)node).IsSimple()
+				&& global::NameUtil.EqualsIgnoreCase(((IColumnPredicate)node).GetDefinition().GetName(),
+					table.GetName())) {
 				BindingExpression binding = (BindingExpression)(object)((IColumnPredicate)node).GetSource();
 				QueryParameter parameter = new QueryParameter(binding.GetName(), binding.GetValue(), binding.GetDataType());
 				string key = table.GetName().ToUpper();
@@ -377,7 +379,7 @@ namespace DataProvider {
 						// discards everything collected so far, because the set would no longer
 						// describe every filter.
 						if (!this.CollectPredicates(node, tables, false)) {
-							predicates.Clear();
+							predicates = new PredicateCache();
 							break;
 						}
 					}
@@ -405,6 +407,7 @@ namespace DataProvider {
 			// latest call. ApplyConditions also removes order-by nodes from the list passed in and
 			// may reset limit and offset.
 			conditions.Clear();
+			parameters.Clear();
 			ApplyConditions(nodes, tables, conditions, orderClauses);
 
 			TextBuilder builder = new TextBuilder();
