@@ -40,12 +40,15 @@ namespace DataProvider
 
 		public virtual BatchTotals Run(IRecordCursor cursor, TableRef table, BatchOptions options)
 		{
-			// The context is created once and reused by every later Run on this instance, so
-			// Backup, Recreated and Truncated carry over between calls.
+			// The context is created once and reused by every later Run on this instance, while
+			// Backup, Recreated and Truncated are reset for each call.
 			if (this.Context == null)
 			{
 				this.Context = new SchemaProviderFactory.SyncContext();
 			}
+			this.Context.Backup = null;
+			this.Context.Recreated = false;
+			this.Context.Truncated = false;
 			BatchTotals totals = new BatchTotals();
 			if (options.HasLogFlag(1))
 			{
@@ -68,8 +71,7 @@ namespace DataProvider
 		{
 			int action = this.defaultAction;
 			// Truncation is skipped once PrepareColumns has recreated the table, since a new table
-			// is already empty. Recreated is never reset, so later runs on this instance skip it
-			// too.
+			// is already empty. Recreated is reset at the start of each Run.
 			if (options.HasFailFlag(1) && !this.Context.Recreated)
 			{
 				this.TruncateTable(this.Context, table);
@@ -396,6 +398,7 @@ namespace DataProvider
 					try
 					{
 						this.DropColumn(table, column);
+						result = true;
 						if (this.Log2 != null)
 						{
 							this.Log2.n(SchemaProviderBase.InfoTraceLevel, "", "The column [{0}] has been drop from the schema.", new string[]
@@ -596,7 +599,8 @@ namespace DataProvider
 			// A column counts as renamed when its alias differs from the cached name but its plain
 			// name matches it. For example, name "Amt", alias "Amount", cached "Amt" gives flag 4,
 			// and the column is then renamed from Amt to Amount.
-			if (!SqlTableHelper.NamesEqual(alias, cachedName, ignoreCase) && SqlTableHelper.NamesEqual(name, cachedName, ignoreCase))
+			if (!NameUtil.qp(alias) && !SqlTableHelper.NamesEqual(alias, cachedName, ignoreCase)
+				&& SqlTableHelper.NamesEqual(name, cachedName, ignoreCase))
 			{
 				flags |= 4;
 			}
@@ -694,6 +698,10 @@ namespace DataProvider
 				}
 				bool hasKey = false;
 				ColumnInfo[] columns = context.Columns;
+				if (columns == null)
+				{
+					return action;
+				}
 				for (int i = 0; i < columns.Length; i++)
 				{
 					ColumnInfo column = columns[i];
