@@ -464,6 +464,7 @@ namespace DataProvider
         }
         catch (Exception err)
         {
+          connection = null;
           throw new DataAccessException("EnsureConnection", NameUtil.Format("Connection open failed: {0}", err.Message));
         }
       }
@@ -1637,8 +1638,8 @@ namespace DataProvider
     /// <summary>
     /// Rebuilds the caller's parameters into the shape of the procedure's metadata: one entry per
     /// definition, with name, direction and type taken from the definition. The procedure name is
-    /// parsed from the resolved SQL as up to three parts. This reads names[0..2] directly, so the
-    /// parser must return at least three entries.
+    /// parsed from the resolved SQL as up to three parts. A two-part name is read as schema.name
+    /// and one part as the name alone.
     /// </summary>
     private QueryParameters ResolveProcedureParameters(string sql, QueryParameters parameters)
     {
@@ -1647,12 +1648,19 @@ namespace DataProvider
       String name = null;
       String[] names = IdentifierParser.ParseName(new IdentifierInput(sql));
 
-      if (names[0] != null)
+      if (names.Length >= 3)
+      {
         catalog = names[0];
-      if (names[1] != null)
         schema = names[1];
-      if (names[2] != null)
         name = names[2];
+      }
+      else if (names.Length == 2)
+      {
+        schema = names[0];
+        name = names[1];
+      }
+      else
+        name = names[0];
       ParameterInfo2[] definitions = GetProcedureParameters(catalog, schema, name);
       /* declarations */ bool allNoValue = true;
       if (parameters != null)
@@ -1703,7 +1711,7 @@ namespace DataProvider
               // gets index -1, which the range check turns into null.
               index = specificParamPos - 1;
             }
-            value = (index >= 0 && index < parameters.Count()) ? parameters.Get(index) : null;
+            value = (index >= 0 && parameters != null && index < parameters.Count()) ? parameters.Get(index) : null;
           }
           else
           {
@@ -1723,7 +1731,7 @@ namespace DataProvider
 
 
       /* declarations */
-      QueryParameter retParam = FindParameter(parameters, "RETURN_VALUE");
+      QueryParameter retParam = (parameters == null) ? null : FindParameter(parameters, "RETURN_VALUE");
       // A caller-supplied RETURN_VALUE with direction 1 is appended after the definitions.
       // FillProcedureParameters then binds it first as the return-value parameter.
       if ((retParam != null) && (retParam.GetDirection() == 1))
@@ -1969,12 +1977,19 @@ namespace DataProvider
         if (query.GetKind() == 4)
         {
           String[] names = IdentifierParser.ParseName(new IdentifierInput(select.GetText()));
-          if (names[0] != null)
+          if (names.Length >= 3)
+          {
             catalog = names[0];
-          if (names[1] != null)
             schema = names[1];
-          if (names[2] != null)
             name = names[2];
+          }
+          else if (names.Length == 2)
+          {
+            schema = names[0];
+            name = names[1];
+          }
+          else
+            name = names[0];
         }
         else if (query.GetStatement().GetExecuteTarget() != null)
         {
