@@ -107,8 +107,8 @@ namespace DataProvider
                 string prefix = database + ".";
                 while (exchange.Advance()) {
                     string name = (string)exchange.GetValue(NamePath.IndexOf("name"));
-                    // Names ending in ".$_id_" are skipped along with foreign namespaces.
-                    if (!name.EndsWith(".$_id_") && name.StartsWith(prefix)) {
+                    // Index namespaces (those holding ".$") are skipped along with foreign namespaces.
+                    if (!name.Contains(".$") && name.StartsWith(prefix)) {
                         names.Add(ColumnDefinitionBuilder.E(name, name.IndexOf(".") + 1));
                     }
                 }
