@@ -115,8 +115,8 @@ namespace DataProvider
 		}
 
 		/// <summary>
-		/// The table name is not part of the filter, so all tables of the catalog and schema are
-		/// cached and returned together.
+		/// Only the full table list of a catalog and schema is stored in the cache; a lookup by
+		/// table name reads from it but does not store its own result.
 		/// </summary>
 		public TableInfo[] GetTables(string catalog, string schema, string table)
 		{
@@ -130,6 +130,7 @@ namespace DataProvider
 				TextBuilder filter = new TextBuilder();
 				AddFilter(filter, parameters, "catalogname", catalog);
 				AddFilter(filter, parameters, "schemaname", schema);
+				AddFilter(filter, parameters, "tablename", table);
 				// A failed open, a missing cache table, a failed query or zero rows all count as a
 				// miss, so a real empty answer is asked for again on every call.
 				if (QueryCache(adapter, "sys_tables", filter.ToString(), parameters))
@@ -141,7 +142,10 @@ namespace DataProvider
 					array = (inner == null) ? new TableInfo[0] : inner.GetTables(catalog, schema, table);
 					// Called while the query adapter is still open; the same adapter is reused to
 					// write.
-					StoreCache(adapter, "sys_tables", mapper, array);
+					if (table == null)
+					{
+						StoreCache(adapter, "sys_tables", mapper, array);
+					}
 				}
 			}
 			finally
@@ -167,6 +171,7 @@ namespace DataProvider
 				TextBuilder filter = new TextBuilder();
 				AddFilter(filter, parameters, "catalogname", catalog);
 				AddFilter(filter, parameters, "schemaname", schema);
+				AddFilter(filter, parameters, "tablename", view);
 				if (QueryCache(adapter, "sys_views", filter.ToString(), parameters))
 				{
 					array = ReadTables(adapter, mapper);
@@ -174,7 +179,10 @@ namespace DataProvider
 				if (array == null)
 				{
 					array = (inner == null) ? new TableInfo[0] : inner.GetViews(catalog, schema, view);
-					StoreCache(adapter, "sys_views", mapper, array);
+					if (view == null)
+					{
+						StoreCache(adapter, "sys_views", mapper, array);
+					}
 				}
 			}
 			finally
@@ -240,6 +248,7 @@ namespace DataProvider
 				TextBuilder filter = new TextBuilder();
 				AddFilter(filter, parameters, "catalogname", catalog);
 				AddFilter(filter, parameters, "schemaname", schema);
+				AddFilter(filter, parameters, "procedurename", procedure);
 				if (QueryCache(adapter, "sys_sps", filter.ToString(), parameters))
 				{
 					array = ReadProcedures(adapter, mapper);
@@ -247,7 +256,10 @@ namespace DataProvider
 				if (array == null)
 				{
 					array = (inner == null) ? new ProcedureInfo[0] : inner.GetProcedures(catalog, schema, procedure);
-					StoreCache(adapter, "sys_sps", mapper, array);
+					if (procedure == null)
+					{
+						StoreCache(adapter, "sys_sps", mapper, array);
+					}
 				}
 			}
 			finally
