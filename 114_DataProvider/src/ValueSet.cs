@@ -35,10 +35,13 @@ namespace DataProvider
         /// <param name="skk"></param>
         public void Include(IListItem skk)
         {
-            // Only the lookup key is normalized here. The stored key is the item as passed in, so
-            // with normalization on, a value stored in its original form may not match its string
-            // form later.
-            bool ya = Contains(skk);
+            // The key is normalized the same way as in Contains before it is looked up and stored,
+            // so a stored value matches its later lookup.
+            if (normalizeKeys && !skk.IsNull())
+            {
+                skk = new NullValue((object)QueryContext.GetConfig(false).j(skk.GetRawValue()));
+            }
+            bool ya = ContainsKey(skk);
             if (!ya)
             {
                 // Every entry maps to one shared marker, because only the keys carry meaning.
