@@ -19,6 +19,7 @@ namespace DbBatchProcessing {
             try {
                 parser = DocumentParser.u(document.Kp().k(""));
             } catch (System.Exception) {
+                throw;
             }
             DocumentWriter documentWriter = new DocumentWriter(writer);
             documentWriter.mX(parser);
