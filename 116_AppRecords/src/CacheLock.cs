@@ -295,7 +295,7 @@ namespace App.Records
         {
             // A stale table gives null, not an empty list, so the caller can tell "unknown" from
             // "none".
-            if (this.IsStale(timeToLive))
+            if (this.IsStale(timeToLive) || loadState != 3)
             {
                 return null;
             }
