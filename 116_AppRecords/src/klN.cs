@@ -118,9 +118,9 @@ namespace App.Records
 							usedLength--;
 						}
 
-						// Here sign takes the negated word. A magnitude above int.MaxValue would
-						// not survive this cast and negation intact.
-						if (usedLength == 1 && words [0] != 0x0)
+						// Here sign takes the negated word when it fits in an int. A magnitude
+						// above int.MaxValue stays in digits with sign -1.
+						if (usedLength == 1 && words [0] != 0x0 && words [0] <= (uint)int.MaxValue)
 						{
 							// A single non-zero word is kept in sign and the digits array is dropped.
 							this.sign = -1 * (int)words [0];
