@@ -100,16 +100,22 @@ namespace mivavik170g
           {
             aYY.u(this.f, 10000);
           }
+          if (this.readIndex + 1 >= this.count)
+          {
+            result = 0;
+          }
+          else
+          {
+            // This read is inside the lock and happens only once the chunk exists.
+            byte[] chunk = this.chunks.TU(this.readIndex + 1);
+            // The caller's buffer must be at least as long as the chunk.
+            CSH.U(chunk, 0, a, 0, chunk.Length);
+            this.p += chunk.Length;
+            this.readIndex++;
+            int num =  chunk.Length;
+            result = num;
+          }
         }
-        // This read is outside the lock, and after a timed-out wait the chunk may still be
-        // missing, so TU is called on an index that may not exist yet.
-        byte[] chunk = this.chunks.TU(this.readIndex + 1);
-        // The caller's buffer must be at least as long as the chunk.
-        CSH.U(chunk, 0, a, 0, chunk.Length);
-        this.p += chunk.Length;
-        this.readIndex++;
-        int num =  chunk.Length;
-        result = num;
       }
       return result;
     }
