@@ -2673,8 +2673,8 @@ namespace mivavik170g
         #region Nested type: BoolDecimalOp
 
         /// <summary>
-        /// With the bool on the left, this swaps the operands but does not negate, unlike the other
-        /// bool mirrors. As a result, true against 0M gives -1.
+        /// With the bool on the left, this swaps the operands and negates, like the other bool
+        /// mirrors. For example, true against 0M gives 1.
         /// </summary>
         private sealed class BoolDecimalOp : DecimalBoolOp
         {
@@ -2688,7 +2688,7 @@ namespace mivavik170g
 
             public override int Compare(Cfm left, Cfm right)
             {
-                int num = base.Compare(right, left);
+                int num = -base.Compare(right, left);
                 return num;
             }
         }
