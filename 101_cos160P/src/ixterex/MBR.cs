@@ -539,6 +539,10 @@ namespace ixterex
                             B.AR();
                             this.cfx.Clear();
                         }
+                        else
+                        {
+                            this.cfx.Clear();
+                        }
                     }
                 }
                 else
