@@ -492,7 +492,10 @@ namespace ixterex
                                 {
                                     MYY joinedRows = (MYY)inlineResults.a(joinedTable);
                                     // Each other joined table contributes only its first entry.
-                                    this.AddEntry(joinedTable, (MdQ)joinedRows.U(0), rowCount);
+                                    if (joinedRows.d() > 0)
+                                    {
+                                        this.AddEntry(joinedTable, (MdQ)joinedRows.U(0), rowCount);
+                                    }
                                 }
                             }
 
