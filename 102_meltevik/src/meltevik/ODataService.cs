@@ -109,7 +109,7 @@ namespace meltevik
                 }
                 nameStart = navigateUrl.LastIndexOf("/") + 1;
                 position = navigateUrl.LastIndexOf("(");
-                skip = nameStart != (-1) && position != (-1) && !(nameStart < position);
+                skip = nameStart != (-1) && position != (-1) && nameStart < position;
                 if (!skip)
                 {
                     throw Xpv.D("Search", "The Id specified in the NavigateFromUrl was invalid. This value must match the Id of an entity in the OData source.");
@@ -464,7 +464,11 @@ namespace meltevik
                                 if (!skip)
                                 {
                                     XIM results = (XIM)inlineResults.S(resultKey);
-                                    WriteEntity(resultKey, (XjU)results.R(0), rowNumber);
+                                    skip = results.w() <= 0;
+                                    if (!skip)
+                                    {
+                                        WriteEntity(resultKey, (XjU)results.R(0), rowNumber);
+                                    }
                                 }
                             }
                             skip = rowNumber > limit && limit > 0;
