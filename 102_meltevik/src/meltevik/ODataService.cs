@@ -508,6 +508,10 @@ namespace meltevik
                             Y.qp();
                             cnm.Clear();
                         }
+                        else
+                        {
+                            cnm.Clear();
+                        }
                     }
                 }
                 else
