@@ -87,6 +87,10 @@ namespace meltevik {
 					}
 					var entity = (MetadataEntityType) this.entityTypes.K(pending.EntityIndex);
 					var property = (MetadataProperty) entity.Properties.K(pending.PropertyIndex);
+					if ((this.complexTypes.K((int) complexTypeIndexes.S(pending.TypeName)) is MetadataEnumType)) {
+						property.Type += ".Edm.String";
+						continue;
+					}
 					// Flattened members are appended at the end of the entity's property list, so
 					// the pending PropertyIndex values recorded earlier stay valid.
 					ExpandComplexProperty((int) complexTypeIndexes.S(pending.TypeName), property, pending.EntityIndex);
@@ -612,8 +616,8 @@ namespace meltevik {
 							var navigation = new MetadataNavigationProperty();
 							navigation.Name = reader.Em("Name");
 							if ((cmc >= 4d)) {
-								if ((XDz.WB(reader.Em("containstarget")) == false)) {
-									navigation.ContainsTarget = XDz.C(reader.Em("containstarget"), false);
+								if ((XDz.WB(reader.Em("ContainsTarget")) == false)) {
+									navigation.ContainsTarget = XDz.C(reader.Em("ContainsTarget"), false);
 								}
 								navigation.Partner = reader.Em("Partner");
 								navigation.Type = reader.Em("Type");
