@@ -210,7 +210,14 @@ namespace ODataConnector
 
                 if (PayloadUtil.IB(headers)) 
                 {
-                    settings.kg("customheaders", "Cookie: " + cookie);
+                    if (!PayloadUtil.IB(connection.WZ("CustomHeaders"))) 
+                    {
+                        settings.kg("customheaders", connection.WZ("CustomHeaders") + "\r\nCookie: " + cookie);
+                    }
+                    else 
+                    {
+                        settings.kg("customheaders", "Cookie: " + cookie);
+                    }
                 }
                 else 
                 {
@@ -277,7 +284,7 @@ namespace ODataConnector
                     cookie = SharePointCookieRequest.RequestSharePointCookie(user, password, url, settings);
                     if (!PayloadUtil.IB(cookie)) 
                     {
-                        connection.kg("_persist_expiresin", "" + GetCookieExpiryMinutes(connection));
+                        connection.kg("_persist_expires", "" + GetCookieExpiryMinutes(connection));
                         connection.kg("_persist_cookie", cookie);
                     }
                 }
