@@ -46,8 +46,7 @@ namespace ODataConnector
                             {
                                 p += "{ \"EmailAddress\": { \"Address\" : \"" + HttpUtility.JavaScriptStringEncode(s) + "\" } },";
                             }
-                            // The array keeps a trailing comma after its last entry.
-                            p += "]";
+                            p = p.TrimEnd(',') + "]";
                             sb.q("/json/Message/" + messageParams_[i], p, ContentFormat.H, false);
                         }
                         else if (Params_[i].Equals("Attachments"))
@@ -62,7 +61,7 @@ namespace ODataConnector
                                 p += "{ \"@odata.type\": \"#Microsoft.OutlookServices.FileAttachment\"," +
                                 "  \"Name\": \"" + HttpUtility.JavaScriptStringEncode(att[0]) + "\", \"ContentBytes\": \"" + HttpUtility.JavaScriptStringEncode(att[1]) + "\"},";
                             }
-                            p += "]";
+                            p = p.TrimEnd(',') + "]";
 
                             sb.q("/json/Message/" + messageParams_[i], p, ContentFormat.H, false);
                         }
