@@ -11,10 +11,10 @@ namespace ODataConnector
             OAuthClient oauthHandler = OAuthClient.qh(context);
             oauthHandler.qv("Office365 Authorization Successful!");
             oauthHandler.qn("Office365 Authorization Failed!");
-            // The grant type is set to "refresh", and the stored refresh token is passed in before
-            // the request is made.
+            // The grant type is set to "refresh_token", and the stored refresh token is passed in
+            // before the request is made.
             oauthHandler.i("refresh");
-            oauthHandler.Vw().Y("grant_type", "refresh");
+            oauthHandler.Vw().Y("grant_type", "refresh_token");
             oauthHandler.qF(context.TJ("oauthrefreshtoken"));
             NameList Properties_ = new NameList();
             Properties_.Y("resource", "https://graph.microsoft.com/");
