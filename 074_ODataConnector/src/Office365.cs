@@ -56,11 +56,12 @@ public ConnectionTestOperation() {}}
 		object[] p = new object[1];
 		p[0] = "Topic";
 		throw ErrorMessages.CreateException(t,v,p);
-	}a.gL("{\n\"topic\": \""+EscapeJsonString(g)+"\"");o = PayloadUtil.IB(d) && PayloadUtil.IB(f);if (!o) {a.gL(",\n\"threads\": [{\n \"posts\": [{");o = PayloadUtil.IB(d);if (!o) {a.gL("\n \"body\": {\n  \"content\": \""+EscapeJsonString(d)+"\"\n  },");}o = PayloadUtil.IB(f);if (!o) {a.gL("\n \"newParticipants\": [");string[] h = PayloadUtil.Xo(f,";");string[] q = h;
+	}a.gL("{\n\"topic\": \""+EscapeJsonString(g)+"\"");o = PayloadUtil.IB(d) && PayloadUtil.IB(f);if (!o) {a.gL(",\n\"threads\": [{\n \"posts\": [{");o = PayloadUtil.IB(d);if (!o) {a.gL("\n \"body\": {\n  \"content\": \""+EscapeJsonString(d)+"\"\n  }"+(PayloadUtil.IB(f) ? "" : ","));}o = PayloadUtil.IB(f);if (!o) {a.gL("\n \"newParticipants\": [");string[] h = PayloadUtil.Xo(f,";");string[] q = h;
 	for (int r = 0; r<q.Length; r++) {
 			string k = q[r];
 			string[] l = PayloadUtil.Xo(k,",");
-			a.gL("{\n  \"emailAddress\": {\n\t\"name\": \""+EscapeJsonString(l[0])+"\", \n\t \"address\": \""+EscapeJsonString(l[1])+"\"\n\t}\n  },");
+			if (r > 0) {a.gL(",");}
+			a.gL("{\n  \"emailAddress\": {\n\t\"name\": \""+EscapeJsonString(l[0])+"\", \n\t \"address\": \""+EscapeJsonString(l[1])+"\"\n\t}\n  }");
 	}a.gL("]");}a.gL("\n  }]\n }]");}a.gL("\n}");string n = a.ToString();return n;}
  private static string EscapeJsonString(string s) {
 	if (s == null) {return s;}
