@@ -250,22 +250,28 @@ namespace cx160C
 			{
 				throw QMK.O("500", "Column {0} is required", "Topic");
 			}
-			body.mE("{\n\"topic\": \"" + topic + "\"");
+			body.mE("{\n\"topic\": \"" + EscapeJsonString(topic) + "\"");
 			if (!Qbb.Pt(content) || !Qbb.Pt(participants))
 			{
 				body.mE(",\n\"threads\": [{\n \"posts\": [{");
 				if (!Qbb.Pt(content))
 				{
-					body.mE("\n \"body\": {\n  \"content\": \"" + content + "\"\n  },");
+					body.mE("\n \"body\": {\n  \"content\": \"" + EscapeJsonString(content) + "\"\n  }" +
+						(Qbb.Pt(participants) ? "" : ","));
 				}
 				if (!Qbb.Pt(participants))
 				{
 					body.mE("\n \"newParticipants\": [");
 					string[] entries = Qbb.Dq(participants, ";");
-					foreach (string entry in entries)
+					for (int i = 0; i < entries.Length; i++)
 					{
-						string[] parts = Qbb.Dq(entry, ",");
-						body.mE("{\n  \"emailAddress\": {\n\t\"name\": \"" + parts[0] + "\", \n\t \"address\": \"" + parts[1] + "\"\n\t}\n  },");
+						if (i > 0)
+						{
+							body.mE(",");
+						}
+						string[] parts = Qbb.Dq(entries[i], ",");
+						body.mE("{\n  \"emailAddress\": {\n\t\"name\": \"" + EscapeJsonString(parts[0]) + "\", \n\t " +
+							"\"address\": \"" + EscapeJsonString(parts[1]) + "\"\n\t}\n  }");
 					}
 					body.mE("]");
 				}
@@ -273,6 +279,15 @@ namespace cx160C
 			}
 			body.mE("\n}");
 			return body.ToString();
+		}
+
+		private static string EscapeJsonString(string s)
+		{
+			if (s == null)
+			{
+				return s;
+			}
+			return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
 		}
 
 		protected internal string q(string value, string dataType)
