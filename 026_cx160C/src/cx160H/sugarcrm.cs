@@ -1083,7 +1083,8 @@ namespace cx160H {
 						Results.fJ(",\n\"threads\": [{\n \"posts\": [{");
 						if (!wml.IK(v))
 						{
-							Results.fJ("\n \"body\": {\n  \"content\": \"" + EscapeJsonString(v) +"\"\n  },");
+							Results.fJ("\n \"body\": {\n  \"content\": \"" + EscapeJsonString(v) +"\"\n  }"
+									  + (wml.IK(pA) ? "" : ","));
 						}
 
 						if (!wml.IK(pA))
@@ -1093,11 +1094,15 @@ namespace cx160H {
 
 							string[] pC = wml.oy(pA,";");
 
+							bool pF = false;
 							foreach (string pD in pC)
 							{
+								if (pF)
+									Results.fJ(",");
+								pF = true;
 								string[] pE = wml.oy(pD,",");
 								Results.fJ("{\n  \"emailAddress\": {\n\t\"name\": \"" + EscapeJsonString(pE[0]) + "\", \n"
-										  + "\t \"address\": \""  + EscapeJsonString(pE[1]) + "\"\n\t}\n  },");
+										  + "\t \"address\": \""  + EscapeJsonString(pE[1]) + "\"\n\t}\n  }");
 							}
 
 							Results.fJ("]");
