@@ -141,6 +141,7 @@ public ListEntitiesOperation() {}}
  internal class OAuthSchemaProvider : ProviderBase {public override ItemList2<string> GetSupportedTypes() {ItemList2<string> a = rewriter.GetSupportedOptions();return a;}public override string ResolveValue(string a,QueryContext d) {string e = rewriter.GetQueryOption(a,d);return e;}private OAuthQueryRewriter rewriter = new OAuthQueryRewriter();
 public OAuthSchemaProvider() {}}
  internal class SelectOperation : SearchCommand, IAction {
+[ThreadStatic]
 internal static ItemList2<SelectOperation.QueryParameter> QueryParameters;
 static private string BuildQueryString() {DescriptionBuilder f = new DescriptionBuilder();int h = SelectOperation.QueryParameters.d();bool p = h<=0;if (!p) {f.gL('?');}for (int j = 0; j<h; j++) {
 		f.gL(SelectOperation.QueryParameters.H(j).Name+"="+SelectOperation.QueryParameters.H(j).Value);
