@@ -559,6 +559,7 @@ namespace cx160C
 
 	internal class QME : QKW, PW
 	{
+		[ThreadStatic]
 		internal static Qji<UJ> f;
 
 		private static string BuildQueryString()
