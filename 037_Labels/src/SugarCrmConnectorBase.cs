@@ -199,10 +199,10 @@ namespace Labels
                 // an empty string.
                 string template = "\"grant_type\":\"password\",\r\n\"client_id\":\"{0}\",\r\n\"client_secret\":\"{1}\",\r\n\"username\":\"{2}\",\r\n\"password\":\"{3}\",\r\n\"platform\":\"base\"\r\n";
                 http.pS("{\r\n" + knC.rH(template, new string[] {
-                            clientId,
-                            knC.ra(clientSecret, ""),
-                            user,
-                            password
+                            knC.rB(clientId, false),
+                            knC.rB(knC.ra(clientSecret, ""), false),
+                            knC.rB(user, false),
+                            knC.rB(password, false)
                         }) + "}");
                 http.pp("application/json");
                 http.pq(true);
