@@ -783,9 +783,9 @@ namespace AttributeFormatters
                         navigation.Name = Reader.Xd("Name");
                         if (odataVersion >= 4d)
                         {
-                            if (!ParseHelper.ak(Reader.Xd("containstarget")))
+                            if (!ParseHelper.ak(Reader.Xd("ContainsTarget")))
                             {
-                                navigation.ContainsTarget = ParseHelper.Ip(Reader.Xd("containstarget"), false);
+                                navigation.ContainsTarget = ParseHelper.Ip(Reader.Xd("ContainsTarget"), false);
                             }
                             navigation.Partner = Reader.Xd("Partner");
                             navigation.Type = Reader.Xd("Type");
