@@ -824,9 +824,9 @@ namespace ODataConnector
 
 							if (ODataVersion >= 4.0)
 							{
-								if (!PayloadUtil.IB(xmlReader.hp("containstarget")))
+								if (!PayloadUtil.IB(xmlReader.hp("ContainsTarget")))
 								{
-									navProp.containsTarget = PayloadUtil.G(xmlReader.hp("containstarget"), false);
+									navProp.containsTarget = PayloadUtil.G(xmlReader.hp("ContainsTarget"), false);
 								}
 								navProp.partner = xmlReader.hp("Partner");
 								navProp.type = xmlReader.hp("Type");
