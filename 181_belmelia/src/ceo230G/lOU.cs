@@ -1020,9 +1020,9 @@ namespace ceo230G
 							navigation.g = F.yt("Name");
 							if (ere >= 4.0)
 							{
-								if (!qd.Ft(F.yt("containstarget")))
+								if (!qd.Ft(F.yt("ContainsTarget")))
 								{
-									navigation.S = qd.yv(F.yt("containstarget"), false);
+									navigation.S = qd.yv(F.yt("ContainsTarget"), false);
 								}
 
 								navigation.B = F.yt("Partner");
