@@ -84,6 +84,11 @@ namespace AttributeFormatters
                     // all properties declared directly on the entity type.
                     if (complexTypeIndexes.ContainsKey((object)deferred.TypeName))
                     {
+                        if (complexTypes.I((int)complexTypeIndexes.y(deferred.TypeName)) is EnumTypeInfo)
+                        {
+                            property.TypeName += ".Edm.String";
+                            continue;
+                        }
                         ExpandComplexProperty((int)complexTypeIndexes.y(deferred.TypeName), property, deferred.EntityTypeIndex);
                     }
                 }
