@@ -90,6 +90,11 @@ namespace ODataConnector
 					// complex type has an index. A type that was never registered is skipped.
 					if (m_htComplexTypeIndexes.ContainsKey(odataPropertyRef.type))
 					{
+						if (m_oEnumTypes.B((int)m_htComplexTypeIndexes.r(odataPropertyRef.type)) is EnumTypeInfo)
+						{
+							odataComplexProperty.type = odataComplexProperty.type + ".Edm.String";
+							continue;
+						}
 						SetComplexProperties((int)m_htComplexTypeIndexes.r(odataPropertyRef.type), odataComplexProperty, odataPropertyRef.entityTypeIndex);
 					}
 				}
