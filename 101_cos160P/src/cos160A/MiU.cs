@@ -93,6 +93,10 @@ namespace cos160A {
 					// A pending type name that never appeared as a complex or enum type is skipped.
 					test = this.complexTypeLookup.ContainsKey(pending.g);
 					if (test == true) {
+						if (this.complexTypes.H((int)this.complexTypeLookup.Q(pending.g)) is MiH) {
+							property.r = property.r + ".Edm.String";
+							continue;
+						}
 						this.ExpandComplexType((int)this.complexTypeLookup.Q(pending.g), property, pending.w);
 					}
 				}
