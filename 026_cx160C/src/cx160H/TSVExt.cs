@@ -92,6 +92,11 @@ namespace cx160H
 					// property indexes of earlier pending entries remain valid.
 					if (complexTypeIndexes.ContainsKey(pending.TypeName) == true)
 					{
+						if (this.complexTypes.fW((int)complexTypeIndexes.v(pending.TypeName)) is EnumTypeInfo)
+						{
+							property.Type += ".Edm.String";
+							continue;
+						}
 						this.ExpandComplexType((int)complexTypeIndexes.v(pending.TypeName), property, pending.EntityTypeIndex);
 					}
 				}
