@@ -861,9 +861,9 @@ namespace cos160A {
 																							
 																							test = cec >= 4d;
 																							if (test == true) {
-																								test = MEO.Ms(this.cew.EE("containstarget")) == false;
+																								test = MEO.Ms(this.cew.EE("ContainsTarget")) == false;
 																								if (test == true) {
-																									navigation.q = MEO.G(this.cew.EE("containstarget"), false);
+																									navigation.q = MEO.G(this.cew.EE("ContainsTarget"), false);
 																								}
 																								navigation.u = this.cew.EE("Partner");
 																								navigation.n = this.cew.EE("Type");
