@@ -839,9 +839,9 @@ namespace cx160H
 							//it does carry the entitytype in Type
 							if (this.cif >= 4.0)
 							{
-								if (wml.IK(this.a.VI("containstarget")) == false)
+								if (wml.IK(this.a.VI("ContainsTarget")) == false)
 								{
-									navigation.ContainsTarget = wml.j(this.a.VI("containstarget"), false);
+									navigation.ContainsTarget = wml.j(this.a.VI("ContainsTarget"), false);
 								}
 								navigation.Partner = this.a.VI("Partner");
 								navigation.Type = this.a.VI("Type");
