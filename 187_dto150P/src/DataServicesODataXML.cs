@@ -85,6 +85,11 @@ namespace dto150P
 			            // later.
 			            if (typeIndexes.ContainsKey(type.R))
 			            {
+			                if (types.q((int) typeIndexes.R(type.R)) is yIf)
+			                {
+			                    op.B += ".Edm.String";
+			                    continue;
+			                }
 			                AddComplexProperties((int) typeIndexes.R(type.R), op, type.Q);
 			            }
 			        }
