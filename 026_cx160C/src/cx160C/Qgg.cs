@@ -101,6 +101,10 @@ namespace cx160C {
                     EntityTypeInfo owner = (EntityTypeInfo)entityTypes.D(pending.EntityTypeIndex);
                     PropertyInfo pendingProperty = (PropertyInfo)owner.Properties.D(pending.PropertyIndex);
                     if (complexTypeIndexes.ContainsKey(pending.TypeName)) {
+                        if (complexTypes.D((int)complexTypeIndexes.Y(pending.TypeName)) is EnumTypeInfo) {
+                            pendingProperty.Type = pendingProperty.Type + ".Edm.String";
+                            continue;
+                        }
                         ExpandComplexProperty((int)complexTypeIndexes.Y(pending.TypeName), pendingProperty, pending.EntityTypeIndex);
                     }
                 }
