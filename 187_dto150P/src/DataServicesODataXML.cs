@@ -731,9 +731,9 @@ namespace dto150P
 								np.f = Q.LL("Name");
 								if (crb >= 4.0d)
 								{
-                                    if (!ytj.NX(Q.LL("containstarget")))
+                                    if (!ytj.NX(Q.LL("ContainsTarget")))
                                     {
-                                        np.csd = ytj.Z(Q.LL("containstarget"), false);
+                                        np.csd = ytj.Z(Q.LL("ContainsTarget"), false);
                                     }
                                     np.m = Q.LL("Partner");
                                     np.A = Q.LL("Type");
