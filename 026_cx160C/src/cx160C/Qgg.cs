@@ -717,8 +717,8 @@ namespace cx160C {
                                                                                             NavigationPropertyInfo navigationProperty = new NavigationPropertyInfo();
                                                                                             navigationProperty.Name = J.v("Name");
                                                                                             if ((base.Q >= 4d)) {
-                                                                                                if (!Qbb.Pt(J.v("containstarget"))) {
-                                                                                                    navigationProperty.ContainsTarget = Qbb.p(J.v("containstarget"), false);
+                                                                                                if (!Qbb.Pt(J.v("ContainsTarget"))) {
+                                                                                                    navigationProperty.ContainsTarget = Qbb.p(J.v("ContainsTarget"), false);
                                                                                                 }
 
                                                                                                 navigationProperty.Partner = J.v("Partner");
