@@ -175,7 +175,7 @@ namespace rpo150X
                 }
                 else
                 {
-                    result.UZ(bri, UY(name, inherit));
+                    result.UZ(name, UY(name, inherit));
                 }
             }
             Col copy = result;
