@@ -619,7 +619,7 @@ namespace rno150G {
                         conjunction = "AND" ;
                         break ;
                     case eK.Or:
-                        conjunction = "AND" ;
+                        conjunction = "OR" ;
                         break ;
                 }
                 ohP right = new ohP() ;
@@ -657,7 +657,7 @@ namespace rno150G {
                 } else if (upperOp.Equals("LIKE")) {
                     mappedOp = "LIKE" ;
                 } else if (upperOp.Equals("BEGINSWITH")) {
-                    mappedOp = "BeginsWith" ;
+                    mappedOp = "StartsWith" ;
                 } else if (upperOp.Equals("CONTAINS")) {
                     mappedOp = "Contains" ;
                 } else if (upperOp.Equals("ENDSWITH")) {
@@ -781,7 +781,7 @@ namespace rno150G {
                     mappedOp = "LIKE" ;
                 } else if (mappedOp.Equals("StartsWith")) {
                     if (!((string)values.i(0)).EndsWith("%") && !((string)values.i(0)).EndsWith("*")) {
-                        values.n(0, (string)values.i(0) + "%") ;
+                        values.n(0, ((string)values.i(0)).Insert(((string)values.i(0)).Length - 1, "%")) ;
                     }
                     mappedOp = "LIKE" ;
                 } else if (mappedOp.Equals("Contains")) {
