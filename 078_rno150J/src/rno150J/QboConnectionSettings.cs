@@ -8,7 +8,7 @@ namespace rno150J {
 			XGK language = (XGK) input.Bd("language.service");
 			XCW connection = language.BB("_connection");
 			XUG.ii(request, connection);
-			request.en("SSLEnabledProtocols", "192");
+			request.en("SSLEnabledProtocols", "3072");
 			if (!XUG.DB(connection.LP("oauthclientid")))
 				request.en("oauth_client_id", connection.LP("oauthclientid"));
 			if (!XUG.DB(connection.LP("oauthclientsecret")))
