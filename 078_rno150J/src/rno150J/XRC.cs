@@ -444,7 +444,7 @@ namespace rno150J
 				}
 				else if (strOperator.Equals("BEGINSWITH"))
 				{
-					strOp = "BeginsWith";
+					strOp = "StartsWith";
 				}
 				else if (strOperator.Equals("CONTAINS"))
 				{
@@ -627,7 +627,7 @@ namespace rno150J
 				{
 					if (!(((string)strValues.D(0))).EndsWith("%") && !(((string)strValues.D(0))).EndsWith("*"))
 					{
-						strValues.r(0, strValues.D(0) + "%");
+						strValues.r(0, ((string)strValues.D(0)).Insert(((string)strValues.D(0)).Length - 1, "%"));
 					}
 					strOp = "LIKE";
 				}
