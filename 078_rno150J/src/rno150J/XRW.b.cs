@@ -15,7 +15,8 @@ namespace rno150J {
 
       // The report type is always sent, even when empty, while every other filter is sent only
       // when it has a value.
-      this.ccb.en("reporttype", this.P.Bg("reporttype"));
+      this.ccb.en("reporttype", XUG.DB(this.P.Bg("reportname")) == false ? this.P.Bg("reportname")
+        : this.P.Bg("reporttype"));
 
       if(XUG.DB(a.Bg("Account")) == false) {
         this.ccb.en("Account", a.Bg("Account"));
@@ -183,7 +184,7 @@ namespace rno150J {
     public String ea() {
       XOW oa = new XOW();
       oa.CB("<rsb:info                     desc='Searches for an entity in QuickBooks given an object type and entity name.'>");
-      // The advertised input is reportname, but ht() reads reporttype.
+      // ht() reads the advertised reportname input, falling back to reporttype when it is empty.
       oa.CB("<input name='reportname'      desc='The name of the report to execute.' />");
       oa.CB("<input name=\"Account\"                    desc=\"Filters report contents to include information for specified accounts. This is a comma separated list of one or more Item IDs.\"/>");
       oa.CB("<input name=\"AccountType\"                desc=\"Account type from which transactions are included in the report. This is a comma separated list including: Bank, AccountsReceivable, OtherCurrentAsset, FixedAsset, OtherAsset, AccountsPayable, CreditCard, OtherCurrentLiability, LongTermLiability, Equity, Income, CostOfGoodsSold, Expense, OtherIncome, OtherExpense, NonPosting.\"/>");
