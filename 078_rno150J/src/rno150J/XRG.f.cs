@@ -253,7 +253,7 @@ namespace rno150J {
         // empty driver name falls back to sqlite.
         if(XUG.DB(autocache) == false && autocache.ToLower().Equals("true") && XUG.DB(cacheconnection) == false && cacheconnection.Length > 0) {
           // Cleanup
-          SR cm = new SR((cachedriver.Length == 0 ? "sqlite" : cachedriver), cacheconnection);
+          SR cm = new SR((cachedriver == null || cachedriver.Length == 0 ? "sqlite" : cachedriver), cacheconnection);
           try {
             cm.Q();
             List<HK> z = new List<HK>();
