@@ -338,6 +338,10 @@ namespace rro150c
 				this.writer.Ce(this.engine);
 				((XXS)input).t(input.Cf("feed"), input.CA(), this);
 				input.CL().ClearAttrs("rsb");
+				this.writer.CT(this.engine);
+				this.writer = null;
+				output.QR();
+				output = null;
 				Xyu file = new Xyu(fileName);
 				input.TT("file", fileName);
 				input.TT("items", "" + ((this.maxItems != -1L && this.count > this.maxItems) ? this.maxItems : this.count));
