@@ -217,6 +217,10 @@ namespace App.Reporting {
           writer.lo(batch);
           ((IFeedHost)p).I(p.lG("feed"), p.li(), this);
           p.lr().Mk("rsb");
+          writer.lX(batch);
+          writer = null;
+          stream.hs();
+          stream = null;
           qFM s = new qFM(file);
           p.XX("file", file);
           p.XX("items", "" + (maxItems != (-1) && itemCount > maxItems ? maxItems : itemCount));
