@@ -14,9 +14,9 @@ namespace Addressing {
 				sa.User = this.Url;
 				sa.Password = this.Password;
 				sa.Url = this.url;
-				if (this.AuthScheme.Equals("basic")) {
+				if (this.AuthScheme.ToLower().Equals("basic")) {
 					sa.AuthScheme = BasicAuth;
-				} else if (this.AuthScheme.Equals("digest")) {
+				} else if (this.AuthScheme.ToLower().Equals("digest")) {
 					sa.AuthScheme = DigestAuth;
 				}
 				session.AddRequestSettings(sa);
