@@ -91,6 +91,10 @@ namespace QueryEngine
 				return;
 			}
 			
+			if (directive.file == null)
+			{
+				throw new RuleCompileException(directive.GetDisplayName(), "Missing file attribute.", directive.node);
+			}
 			string path = directive.file.Evaluate(execution);
 			try
 			{
