@@ -350,6 +350,10 @@ namespace dlo150H
 			{
 				return;
 			}
+			if (file == null)
+			{
+				throw new Aqo("rsb:includec", "Missing file attribute.", tag);
+			}
 			string path = file.R(a);
 			try
 			{
