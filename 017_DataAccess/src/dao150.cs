@@ -309,6 +309,10 @@ internal sealed class IncludeCodeTag:Directive
 		// evaluated.
 		if(output==null)
 		return;
+		if(this.file==null)
+		{
+			throw new ScriptException("rsb:includec","Missing file attribute.",this.element);
+		}
 		string path = this.file.Evaluate(c);
 		try
 		{
