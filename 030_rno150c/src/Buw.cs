@@ -53,6 +53,10 @@ namespace rno150c
 			{
 				return;
 			}
+			if (fileExpr == null)
+			{
+				throw new BYv("rsb:includec", "Missing file attribute.", tagNode);
+			}
 			string text = fileExpr.p(context);
 			try
 			{
