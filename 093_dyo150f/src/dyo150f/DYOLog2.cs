@@ -275,6 +275,9 @@ namespace dyo150f
       if (output == null) {
         return;
       }
+      if (fileExpr == null) {
+        throw new SrY("rsb:includec", "Missing file attribute.", node);
+      }
       string path = fileExpr.H(context);
       try {
         // An empty or null path writes nothing and throws nothing.
