@@ -560,6 +560,10 @@ namespace djo160m{
       }
    
    
+      if(fileExpression==null)
+      {
+         throw new LaU("rsb:includec","Missing file attribute.",this.element);
+      }
       System.String fileName=fileExpression.X(b);
       try
       {
