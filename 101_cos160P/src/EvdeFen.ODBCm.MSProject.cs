@@ -388,6 +388,10 @@ internal sealed class IncludeContentTag : IExecutable
         if (output == null)
             return;
 
+        if (this.fileAttr == null)
+        {
+            throw new MelmeTroScriptException("rsb:includec", "Missing file attribute.", this.node);
+        }
         //Copy Contents Into Output Stream
         string path = this.fileAttr.i(context);
         try
