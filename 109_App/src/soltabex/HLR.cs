@@ -37,6 +37,10 @@ namespace soltabex
 			// nothing.
 			if(writer == null)
 				return;
+			if(fileExpr == null)
+			{
+				throw new HOM("rsb:includec", "Missing file attribute.", element);
+			}
 			string filename = fileExpr.Y(cd);
 			try
 			{
