@@ -18,6 +18,10 @@ namespace dxo150O
 			// With no output stream there is nowhere to write, so the file is not even opened.
 			if (output == null)
 				return;
+			if (fileExpression == null)
+			{
+				throw new LVE("rsb:includec", "Missing file attribute.", element);
+			}
 			string path = fileExpression.d(context);
 			try
 			{
