@@ -48,6 +48,10 @@ namespace dzo150j
 			// With no writer there is nowhere to copy content, so nothing is read.
 			if (writer == null) return;
 			
+			if (fileName == null)
+			{
+				throw new GpO("rsb:includec","Missing file attribute.",node);
+			}
 			// get file content
 			string name = fileName.j(renv);
 			try 
