@@ -43,6 +43,10 @@ namespace dto150U
 			{
 				return;
 			}
+			if (this.file == null)
+			{
+				throw new MfY("rsb:includec", "Missing file attribute.", node);
+			}
 			string path = this.file.W(context);
 			try
 			{
