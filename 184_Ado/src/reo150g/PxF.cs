@@ -41,6 +41,10 @@ namespace reo150g
 			// Without an output stream nothing is read or written.
 			if(output!=null)
 			{
+				if(this.fileExpression==null)
+				{
+					throw new PFq("rsb:includec","Missing file attribute.",this.element);
+				}
 				String path=this.fileExpression.o(context);
 				try
 				{
