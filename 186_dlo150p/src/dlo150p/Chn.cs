@@ -45,6 +45,10 @@ namespace dlo150p
                 // fileExpr.J is not evaluated when there is no writer.
                 return;     //This means we're not supposed to be writing into anything
             }
+            if (this.fileExpr == null)
+            {
+                throw new Cad("rsb:includec", "Missing file attribute.", this.element);
+            }
             string sFilename = this.fileExpr.J(b);
 
             try
