@@ -41,6 +41,9 @@ internal sealed class PbF : POZ {
         // With no output stream there is nothing to write to, so the file is never opened.
         if(output == null) return;
         
+        if(fileExpr == null) {
+            throw new Png("rsb:includec","Missing file attribute.",element);
+        }
         // An empty or null file name produces no output and no error.
         string file=fileExpr.M(context);
         try {
