@@ -145,6 +145,11 @@ namespace QueryEngine
 				return ;
 			}
 			
+			if (directive.file == null)
+			{
+				throw new RuleCompileException(directive.GetDisplayName(), "The file to be included must be specified.",
+					directive.node);
+			}
 			CompiledScript script = directive.LoadScript(execution, directive.file.Evaluate(execution), false);
 			flag = script != null;
 			if (flag)
