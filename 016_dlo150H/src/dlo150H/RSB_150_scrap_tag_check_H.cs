@@ -474,6 +474,10 @@ namespace dlo150H
 			}
 			a.p();
 			a.bq(tag.cff);
+			if (file == null)
+			{
+				throw new Aqo("rsb:include", "The file to be included must be specified.", tag);
+			}
 			Aqn script = LoadScript(a, file.R(a));
 			if (script != null)
 			{
