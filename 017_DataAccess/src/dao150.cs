@@ -425,6 +425,10 @@ internal sealed class IncludeTag:Directive
 		}
 		c.CheckAbort();
 		c.SetCurrentLine(element.Line);
+		if(file==null)
+		{
+			throw new ScriptException("rsb:include","The file to be included must be specified.",element);
+		}
 		IScriptBlock block = this.ResolveBlock(c, file.Evaluate(c));
 		if(block != null)
 		{
