@@ -225,6 +225,9 @@ namespace almera {
             context.f();
             context.vx(node.bza);
 
+            if (fileAttr == null) {
+                throw new BYr("rsb:include", "The file to be included must be specified.", node);
+            }
             BYf script = y(context, fileAttr.A(context));
             if (script != null) {
                 // More than 200 nested includes on this stack is taken as a circular include and
