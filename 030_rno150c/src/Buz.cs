@@ -91,6 +91,10 @@ namespace rno150c
             {
                 context.F();
                 context.ms(node.W);
+                if (fileExpr == null)
+                {
+                    throw new BYv("rsb:include", "The file to be included must be specified.", node);
+                }
                 BYn script = this.LoadScript(context, fileExpr.p(context));
                 
                 if (script != null)
