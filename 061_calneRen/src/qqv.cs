@@ -441,6 +441,10 @@ namespace calneRen
                 // evaluated, so the file name may depend on it.
                 context.P();
                 context.pj(this.element.cel);
+                if (file == null)
+                {
+                    throw new TdH("rsb:include", "The file to be included must be specified.", this.element);
+                }
                 Tdy script = this.Load(context, file.y(context));
 
                 if (script != null)
