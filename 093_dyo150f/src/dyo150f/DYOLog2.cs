@@ -370,6 +370,9 @@ namespace dyo150f
       }
       context.R();
       context.id(node.cho);
+      if (fileExpr == null) {
+        throw new SrY("rsb:include", "The file to be included must be specified.", node);
+      }
       Srg script = LoadScript(context, fileExpr.H(context));
       if (script != null) {
         // Nesting is capped at 200 scripts on the include stack; a file that includes itself,
