@@ -743,6 +743,10 @@ namespace djo160m{
    
       b.K();
       b.In(this.element.x);
+      if(this.fileExpression==null)
+      {
+         throw new LaU("rsb:include","The file to be included must be specified.",this.element);
+      }
       Lav script=this.LoadScript(b,this.fileExpression.X(b));
       if(!(script==null))
       {
