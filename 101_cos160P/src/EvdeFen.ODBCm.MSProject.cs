@@ -524,6 +524,10 @@ internal sealed class IncludeTag : IExecutable
         context.d();
         context.Hn(this.node.Index);
 
+        if (this.fileAttr == null)
+        {
+            throw new MelmeTroScriptException("rsb:include", "The file to be included must be specified.", this.node);
+        }
         //Load File As Script
         ScriptElement script = this.LoadScript(context, this.fileAttr.i(context));
         if (script == null)
