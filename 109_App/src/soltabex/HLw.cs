@@ -56,6 +56,10 @@ namespace soltabex
 			cd.H();
 			cd.wd(element.cgg);
 
+			if(fileExpr == null)
+			{
+				throw new HOM("rsb:include", "The file to be included must be specified.", element);
+			}
 			HOi script = GetScript(cd, fileExpr.Y(cd));
 			if(script != null)
 			{
