@@ -24,6 +24,10 @@ namespace dxo150O
 
 			context.i();
 			context.Va(element.cbd);
+			if (fileExpression == null)
+			{
+				throw new LVE("rsb:include", "The file to be included must be specified.", element);
+			}
 			LVC script = this.U(context, fileExpression.d(context));
 			if (script != null)
 			{
