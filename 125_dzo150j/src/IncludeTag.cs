@@ -62,6 +62,10 @@ namespace dzo150j
 			renv.j();
 			renv.Jf(node.q);
 			
+			if (fileName == null)
+			{
+				throw new GpO("rsb:include","The file to be included must be specified.",node);
+			}
 			// retrieve file content
 			Gpl seq=retrieveRSequence (renv, fileName.j(renv));
 			if (seq!=null)
