@@ -112,6 +112,10 @@ namespace ue240u
 			{
 				return;
 			}
+			if (include.fileExpression == null)
+			{
+				throw new IIl(include.MQ(), "The file to be included must be specified.", include.element);
+			}
 			IkZ script = include.ResolveScript(context, include.fileExpression.O(context), false);
 			if (script == null)
 			{
