@@ -68,6 +68,10 @@ namespace dto150U
 			}
 			context.a();
 			context.Ai(node.cgm);
+			if (file == null)
+			{
+				throw new MfY("rsb:include", "The file to be included must be specified.", node);
+			}
 			MfI script = this.LoadScript(context, file.W(context));
 			if (script != null)
 			{
