@@ -86,6 +86,9 @@ internal sealed class NOZ : Ney {
         public static void R(NOZ node,  NDN ci){
                         if(node.preincludelanguage != null) return;
 
+                        if(node.preincludefile == null) {
+                            throw new NeA(node.Yh(), "The file to be included must be specified.", node.rsbnode);
+                        }
                         NOv included = node.Precompile(ci, node.preincludefile.J(ci), false);
                         if(included != null){
                              // More than 200 entries on the include stack is treated as circular
