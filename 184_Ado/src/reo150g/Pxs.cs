@@ -67,6 +67,10 @@ namespace reo150g
 
 			context.Q();
 			context.Jv(this.element.L);
+			if(this.fileExpression==null)
+			{
+				throw new PFq("rsb:include","The file to be included must be specified.",this.element);
+			}
 			PFx script=this.LoadScript(context,this.fileExpression.o(context));
 			
 			if(script!=null)
