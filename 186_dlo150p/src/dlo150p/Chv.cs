@@ -77,6 +77,10 @@ namespace dlo150p
             }
             b.D();
             b.@is(element.B);   // Begin writing into the compiler-defined sub-script
+            if (this.fileExpr == null)
+            {
+                throw new Cad("rsb:include", "The file to be included must be specified.", this.element);
+            }
             //Get the Caf
             Caf caf = this.LoadScript(b, this.fileExpr.J(b));
             if (caf != null)
