@@ -100,6 +100,10 @@ namespace oto220r
 			{
 				return;
 			}
+			if (keyword.fileExpression == null)
+			{
+				throw new WHq(keyword.on(), "The file to be included must be specified.", keyword.element);
+			}
 			global::WPZ script = keyword.LoadScript(context, keyword.fileExpression.j(context), false);
 			if (script != null)
 			{
