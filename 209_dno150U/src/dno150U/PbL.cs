@@ -61,6 +61,9 @@ internal sealed class PbL : POZ {
         
         context.A();
         context.NM(this.element.s);
+        if(this.fileExpr == null) {
+            throw new Png("rsb:include","The file to be included must be specified.",this.element);
+        }
         Pnc nodeList=Load(context,""+ this.fileExpr.M(context));
         
         if(nodeList != null) {
