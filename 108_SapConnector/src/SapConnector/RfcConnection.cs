@@ -2533,6 +2533,7 @@ namespace SapConnector {
                                 descriptor.ExtraAddress = System.IntPtr.Zero;
                             } else {
                                 descriptor.ExtraAddress = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(textBytes.Length);
+                                System.Runtime.InteropServices.Marshal.Copy(textBytes, 0, descriptor.ExtraAddress, textBytes.Length);
                             }
                             NativeTypes.NativeStructureValue value = new NativeTypes.NativeStructureValue();
                             value.Data = descriptor.ExtraAddress;
