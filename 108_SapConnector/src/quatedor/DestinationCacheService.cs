@@ -242,9 +242,9 @@ namespace quatedor {
 				resultItem = context.GI();
 				resultItem.UseVectorItem(true);
 				((Tdw)writer).Xc(new TpE(), output, this);
-				// Once the rows reach limit + offset, the closing call runs and the hash entry is
-				// dropped.
-				if (rowIndex + rowNumber >= limit + offset) {
+				// Once a page comes back short or the rows reach limit + offset, the closing call
+				// runs and the hash entry is dropped.
+				if (rowNumber <= pageSize || rowIndex + rowNumber >= limit + offset) {
 					((Tdw)writer).Xc(new Tpi(), output, this);
 					connectionHashes.r(query.GetAttr("_hashcode"));
 				}
