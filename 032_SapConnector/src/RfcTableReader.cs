@@ -319,9 +319,9 @@ internal class RfcTableReader: SapValueConverter, IActionDescriptor, IRecordSink
             this.result_fields = this.ctx.GetFieldList();
             this.result_fields.VS(true);
             ((IExecutionHost) invocation).EK(new TableReader(), info, this);
-            // Once this page reaches limit + offset, the follow-up operation runs and the cached
-            // connection entry is removed.
-            if (this.rows_next + this.blockCount >= this.limit + this.offset) {
+            // Once this page comes back short or reaches limit + offset, the follow-up operation
+            // runs and the cached connection entry is removed.
+            if (this.blockCount <= this.bulkSize || this.rows_next + this.blockCount >= this.limit + this.offset) {
                 ((IExecutionHost) invocation).EK(new dLK(), info, this);
                 cachedcon_map.w(query_properties.Vi("_hashcode"));
             }
