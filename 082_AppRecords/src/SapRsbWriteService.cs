@@ -402,9 +402,10 @@ namespace App.Records
             
                 ((sGY)requestNode).mX(new sEO(), request, this);
 
-                // Once the rows read reach the limit, the follow-up operation runs and the query's
-                // connection entry is dropped. Until then the entry persists for the next page.
-                if (rowIndex + rowCounter >= maxRows + this.offset)
+                // Once a page comes back short or the rows read reach the limit, the follow-up
+                // operation runs and the query's connection entry is dropped. Until then the entry
+                // persists for the next page.
+                if (rowCounter <= pageSize || rowIndex + rowCounter >= maxRows + this.offset)
                 {
                     ((sGY)requestNode).mX(new sxj(), request, this);
 
