@@ -380,10 +380,9 @@ namespace App.Connectors.Amazon
 				}
 				else if (J("DomainName", ajv.oo()) == 0)
 				{
-					// Each name grows the array by one, and the grow step drops earlier entries,
-					// so only the last domain holds its name while earlier slots go back to null.
+					// Each name grows the array by one, keeping the earlier entries.
 					int domainIndex = GetDomainNameCount();
-					AllocateDomainNames(domainIndex + 1);
+					Array.Resize(ref domainNames, domainIndex + 1);
 					SetDomainNameAt(domainIndex, ajv.oF());
 					RaiseDomain(ajv.oF());
 				}
