@@ -124,7 +124,7 @@ namespace AmazonSimpleDbProvider
 		private string getSP_underSQL(string str, IQueryContext io)
 		{
 			// Any exception in this method, including the "SELECT statement was not specified"
-			// error, is swallowed and produces "". The caller then falls back to base.Format.
+			// error, is passed on to the caller. A name other than the query procedure gives "".
 			try
 			{
 				ItemList<IQueryState> lJso_outputs = io.R;
@@ -269,6 +269,7 @@ namespace AmazonSimpleDbProvider
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 
 			return "";
