@@ -70,12 +70,11 @@ internal sealed class ReplaceableAttribute : System.ICloneable
   }
 
   /// <summary>
-  /// MemberwiseClone copies field references, so a clone shares its name and value buffers with the
-  /// original.
+  /// The clone gets its own name and value buffers holding copies of the original's text.
   /// </summary>
   public object Clone()
   {
-    object name = MemberwiseClone();
+    object name = new ReplaceableAttribute(GetName(), GetValue(), replace);
     return name;
   }
 }
