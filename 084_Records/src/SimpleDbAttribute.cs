@@ -68,12 +68,11 @@ namespace Records
         }
         
         /// <summary>
-        /// MemberwiseClone is shallow: the copy shares the name and value buffers, so setting one
-        /// changes both.
+        /// The clone gets its own name and value buffers holding copies of the original's text.
         /// </summary>
         public object Clone()
         {
-            object result = this.MemberwiseClone();
+            object result = new SimpleDbAttribute(this.GetName(), this.GetValue(), this.replace);
             return result;
         }
     }
