@@ -54,8 +54,8 @@ namespace AmazonSimpleDbProvider
 					// is already written.
 					if (name.ToLower().Equals("id")) continue;
 					currentRequest.Ds("ColumnName", name);
-					// The internal name is the item's "map:" value followed by the attribute name.
-					currentRequest.Ds("InternalName", _ljso.lQ("map:") + name);
+					// The internal name is taken from the item's "map:" entry for the attribute.
+					currentRequest.Ds("InternalName", _ljso.lQ("map:" + name));
 					currentRequest.Ds("IsKey", "false");
 					currentRequest.Ds("SystemDataType", "string");
 					currentRequest.Ds("IsReadOnly", "false");
