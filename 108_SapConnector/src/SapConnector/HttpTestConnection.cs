@@ -698,6 +698,11 @@ namespace SapConnector
 						offset = multipart.Length;
 						multipart = ResizeBuffer(multipart, multipart.Length + fields.Length);
 						CopyBytes(fields, multipart, offset);
+						int last = multipart.Length;
+						multipart = ResizeBuffer(multipart, last + 2);
+						multipart[last - 1] = 45;
+						multipart[last] = 45;
+						multipart[last + 1] = 10;
 						request.AO(multipart);
 					}
 					else
@@ -754,6 +759,11 @@ namespace SapConnector
 						upload = ResizeBuffer(upload, upload.Length + BodyBytes.Length);
 						CopyBytes(BodyBytes, upload, offset);
 					}
+					int last = upload.Length;
+					upload = ResizeBuffer(upload, last + 2);
+					upload[last - 1] = 45;
+					upload[last] = 45;
+					upload[last + 1] = 10;
 					request.AO(upload);
 				}
 
