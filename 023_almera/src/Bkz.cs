@@ -773,6 +773,16 @@ namespace almera
 
                   q(formData, body, offset);
 
+                  int last = body.Length;
+
+                  body = G(body, last + 2);
+
+                  body[last - 1] = 45;
+
+                  body[last] = 45;
+
+                  body[last + 1] = 10;
+
                   client.rJ(body);
                }
                else
@@ -841,6 +851,16 @@ namespace almera
 
                   q(W, upload, offset);
                }
+
+               int last = upload.Length;
+
+               upload = G(upload, last + 2);
+
+               upload[last - 1] = 45;
+
+               upload[last] = 45;
+
+               upload[last + 1] = 10;
 
                client.rJ(upload);
             }
@@ -1178,8 +1198,11 @@ namespace almera
          {
             content = BfG.v(p, fileName);
          }
-         catch (System.Exception)
+         catch (System.Exception ex)
          {
+            W = G(W, offset);
+
+            throw new BfN(ex);
          }
 
          offset = W.Length;
