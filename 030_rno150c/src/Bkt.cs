@@ -608,6 +608,11 @@ namespace rno150c
                         offset = body.Length;
                         body = q(body, body.Length + formFields.Length);
                         U(formFields, body, offset);
+                        int last = body.Length;
+                        body = q(body, last + 2);
+                        body[last - 1] = 45;
+                        body[last] = 45;
+                        body[last + 1] = 10;
                         http.KJ(body);
                     }
                     else
@@ -659,6 +664,11 @@ namespace rno150c
                         uploadBody = q(uploadBody, uploadBody.Length + this.D.Length);
                         U(this.D, uploadBody, offset);
                     }
+                    int last = uploadBody.Length;
+                    uploadBody = q(uploadBody, last + 2);
+                    uploadBody[last - 1] = 45;
+                    uploadBody[last] = 45;
+                    uploadBody[last + 1] = 10;
                     http.KJ(uploadBody);
                 }
                 try
@@ -913,8 +923,10 @@ namespace rno150c
             {
                 fileContent = BXm.q(w, fileName);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.D = q(this.D, offset);
+                throw new BXi(ex);
             }
             offset = this.D.Length;
             this.D = q(this.D, this.D.Length + fileContent.Length);
