@@ -529,6 +529,11 @@ namespace rjo150g {
           linesCounted = linesOut1.Length;
           linesOut1 = O(linesOut1, linesOut1.Length + linesOut2.Length);
           a(linesOut2, linesOut1, linesCounted);
+          int last = linesOut1.Length;
+          linesOut1 = O(linesOut1, last + 2);
+          linesOut1[last - 1] = 45;
+          linesOut1[last] = 45;
+          linesOut1[last + 1] = 10;
           con.Ws(linesOut1);
         } else {
           con.Wy("POST");
@@ -569,6 +574,11 @@ namespace rjo150g {
           linesOut = O(linesOut, linesOut.Length + base.n.Length);
           a(base.n, linesOut, linesCounted);
         }
+        int last = linesOut.Length;
+        linesOut = O(linesOut, last + 2);
+        linesOut[last - 1] = 45;
+        linesOut[last] = 45;
+        linesOut[last + 1] = 10;
         con.Ws(linesOut);
       }
 
@@ -789,8 +799,9 @@ namespace rjo150g {
       fileData = new byte[0];
       try {
         fileData = Xor.y(D, file_name);
-      } catch (Exception) {
-        // It's fine if we load a null, we'll just send no output.
+      } catch (Exception ex) {
+        base.n = O(base.n, linesCounted);
+        throw new Xoa(ex);
       }
       linesCounted = base.n.Length;
       base.n = O(base.n, base.n.Length + fileData.Length);
