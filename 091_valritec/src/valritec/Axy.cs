@@ -665,6 +665,11 @@ namespace valritec {
             offset = data.Length;
             data = t(data, data.Length + formData.Length);
             this.k(formData, data, offset);
+            int last = data.Length;
+            data = t(data, last + 2);
+            data[last - 1] = 45;
+            data[last] = 45;
+            data[last + 1] = 10;
 
             http.kV(data);
           } else {
@@ -716,6 +721,11 @@ namespace valritec {
             data = t(data, data.Length + cka.Length);
             this.k(cka, data, offset);
           }
+          int last = data.Length;
+          data = t(data, last + 2);
+          data[last - 1] = 45;
+          data[last] = 45;
+          data[last + 1] = 10;
 
           http.kV(data);
         }
@@ -955,7 +965,7 @@ namespace valritec {
       for (; iterator.VE(); ) {
         string name = (string) iterator.Nz();
         // Form parts use bare line feeds, with a blank line between headers and value. Each part
-        // is followed by the boundary, so the body never needs a separate closing step.
+        // is followed by the boundary.
         string disposition = "Content-Disposition: form-data; name=\"" + name + "\"\n\n";
         // The boundary is created lazily so that B exists before it is appended below.
         if (Any.Rx(base.P)) {
@@ -993,9 +1003,11 @@ namespace valritec {
       
       byte[] content = new byte[0];
       try {
-        // A file that cannot be read is sent as an empty part rather than failing the upload.
+        // A file that cannot be read removes its part again and fails the upload.
         content = Any.m(base.L, file);
-      } catch (System.Exception) {
+      } catch (System.Exception ex) {
+        cka = t(cka, offset);
+        throw new Anj(ex);
       }
       offset = cka.Length;
       cka = t(cka, cka.Length + content.Length);
