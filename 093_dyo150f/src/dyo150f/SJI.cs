@@ -550,6 +550,11 @@ namespace dyo150f {
                         offset = body.Length;
                         body = E(body, body.Length + formData.Length);
                         G(formData, body, offset);
+                        int last = body.Length;
+                        body = E(body, last + 2);
+                        body[last - 1] = (byte)45;
+                        body[last] = (byte)45;
+                        body[last + 1] = (byte)10;
                         
         			    http.fE(body);
                     }
@@ -606,6 +611,11 @@ namespace dyo150f {
         				uploadBody = E(uploadBody, uploadBody.Length + cnt.Length);
         				G(cnt, uploadBody, offset);
                     }
+                    int last = uploadBody.Length;
+                    uploadBody = E(uploadBody, last + 2);
+                    uploadBody[last - 1] = (byte)45;
+                    uploadBody[last] = (byte)45;
+                    uploadBody[last + 1] = (byte)10;
                     http.fE(uploadBody);
         		}
                 try {
@@ -848,10 +858,12 @@ namespace dyo150f {
 			cnt = E(cnt, cnt.Length + header.Length);
 			G(header, cnt, offset);
 			byte[] content = new byte[0];
-			// A file that cannot be read adds an empty part instead of failing the request.
+			// A file that cannot be read removes its part again and fails the request.
 			try {
 				content = Scj.i(base.C, file);
-			} catch (Exception) {
+			} catch (Exception ex) {
+				cnt = E(cnt, offset);
+				throw new ScM(ex);
 			}
 			offset = cnt.Length;
 			cnt = E(cnt, cnt.Length + content.Length);
