@@ -602,6 +602,11 @@ namespace Formatters
                         offset = body.Length;
                         body = ResizeBuffer(body, body.Length + fields.Length);
                         CopyInto(fields, body, offset);
+                        int last = body.Length;
+                        body = ResizeBuffer(body, last + 2);
+                        body[last - 1] = 45;
+                        body[last] = 45;
+                        body[last + 1] = 10;
                         sender.yo(body);
                     }
                     else
@@ -653,6 +658,11 @@ namespace Formatters
                         uploadBody = ResizeBuffer(uploadBody, uploadBody.Length + BinaryBody.Length);
                         CopyInto(BinaryBody, uploadBody, offset);
                     }
+                    int last = uploadBody.Length;
+                    uploadBody = ResizeBuffer(uploadBody, last + 2);
+                    uploadBody[last - 1] = 45;
+                    uploadBody[last] = 45;
+                    uploadBody[last + 1] = 10;
                     sender.yo(uploadBody);
                 }
                 try
@@ -887,8 +897,10 @@ namespace Formatters
             {
                 content = HttpUtil.X(Context, fileName);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                BinaryBody = ResizeBuffer(BinaryBody, offset);
+                throw new ConnectorException(ex);
             }
             offset = BinaryBody.Length;
             BinaryBody = ResizeBuffer(BinaryBody, BinaryBody.Length + content.Length);
