@@ -826,6 +826,11 @@ namespace dorvaTor {
 									num = array.Length;
 									array = W(array, array.Length + array2.Length);
 									H(array2, array, num);
+									int last = array.Length;
+									array = W(array, last + 2);
+									array[last - 1] = 45;
+									array[last] = 45;
+									array[last + 1] = 10;
 									fx.Vd(array);
 								}
 								else
@@ -887,6 +892,11 @@ namespace dorvaTor {
 											array3 = W(array3, array3.Length + coy.Length);
 											H(coy, array3, num);
 										}
+										int last = array3.Length;
+										array3 = W(array3, last + 2);
+										array3[last - 1] = 45;
+										array3[last] = 45;
+										array3[last + 1] = 10;
 										fx.Vd(array3);
 									}
 								}
@@ -1178,8 +1188,8 @@ namespace dorvaTor {
 			return ull.ToString();
 		}
 		/// <summary>
-		/// Appends one file part to coy. The file is read by name, and a read failure leaves the
-		/// part with an empty body instead of failing. The part ends with LF, the boundary, and LF.
+		/// Appends one file part to coy. The file is read by name; when it cannot be read, the part
+		/// is removed again and the error is raised. The part ends with LF, the boundary, and LF.
 		/// </summary>
 		public override void RS(string f, string m)
 		{
@@ -1199,8 +1209,10 @@ namespace dorvaTor {
 			{
 				array2 = Uni.M(base.I, str);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				coy = W(coy, num);
+				throw new UnQ(ex);
 			}
 			num = coy.Length;
 			coy = W(coy, coy.Length + array2.Length);
