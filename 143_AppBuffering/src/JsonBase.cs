@@ -405,12 +405,11 @@ namespace App.Buffering {
             return column;
         }
         /// <summary>
-        /// The value must not be empty, because its first character is read before any length
-        /// check. Only one pair of surrounding double quotes is removed.
+        /// An empty value is returned as it is. Only one pair of surrounding double quotes is removed.
         /// </summary>
         public string UnquoteValue(string value) {
             string result;
-            if (value[0] == '\"' && (value[value.Length - 1] == '\"')) {
+            if (value.Length > 1 && value[0] == '\"' && (value[value.Length - 1] == '\"')) {
                 result = StringComparer.b(value, 1, value.Length - 1);
             } else {
                 result = value;
