@@ -95,9 +95,8 @@ namespace SapConnector {
 
 		public string Unquote(string sValue) {
 			string sNewValue;
-			// Strips one pair of surrounding quotes. An empty string throws here, and the caller
-			// records that in LastError.
-			if (sValue[0] == '\"' && sValue[sValue.Length - 1] == '\"') {
+			// Strips one pair of surrounding quotes. An empty string is left as it is.
+			if (sValue.Length > 1 && sValue[0] == '\"' && sValue[sValue.Length - 1] == '\"') {
 				sNewValue   = StringSlicer.p(sValue, 1, sValue.Length - 1);
 			} else {
 				sNewValue   = sValue;
