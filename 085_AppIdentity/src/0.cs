@@ -900,7 +900,7 @@ namespace App.Identity {
     {
       context.UP("OAuthAccessToken", client.R());
 
-      context.UP("OAuthRefreshToken", client.Z().o("refresh_token").ToString());
+      context.UP("OAuthRefreshToken", string.Concat(client.Z().o("refresh_token")));
 
       context.UP("ExpiresIn", string.Concat(client.Z().o("expires_in")));
 
