@@ -1341,9 +1341,7 @@ namespace bs160q
 		public static void SetOutputs(Lvk context, Ltm oauth)
 		{
 			context.Tf("OAuthAccessToken", oauth.xs());
-			// This throws if the token reply has no refresh_token, because ToString is called on
-			// the lookup result.
-			context.Tf("OAuthRefreshToken", oauth.xN().l("refresh_token").ToString() + "");
+			context.Tf("OAuthRefreshToken", oauth.xN().l("refresh_token") + "");
 			context.Tf("ExpiresIn", oauth.xN().l("expires_in") + "");
 			context.UG();
 		}
