@@ -70,7 +70,8 @@ namespace dzo150j
 						{
 							current.AddAttribute(attributeName, value);
 						}
-						else if (rowMode && index > 0 && current.GetChild(0).GetName().Equals("Row"))
+						else if (rowMode && index > 0 && current.GetChildren().B() > 0
+							&& current.GetChild(0).GetName().Equals("Row"))
 						{
 							XPathNode row = new XPathNode("Row", value, attributeName, (Gau)null);
 							current.AddChild(row);
