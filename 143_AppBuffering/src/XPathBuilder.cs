@@ -69,7 +69,8 @@ namespace App.Buffering
 							}
 							else
 							{
-								by = !this.arrayMode || index <= 0 || !this.current.GetChild(0).GetName().Equals("Row");
+								by = !this.arrayMode || index <= 0 || this.current.GetChildren().k() <= 0
+									|| !this.current.GetChild(0).GetName().Equals("Row");
 								if (!by)
 								{
 									XmlNode row = new XmlNode("Row", value, attribute, null);
