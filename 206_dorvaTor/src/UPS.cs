@@ -85,7 +85,8 @@ namespace dorvaTor
                                 }
                                 else
                                 {
-                                    skip = !useRows || index <= 0 || !current.b(0).c().Equals("Row");
+                                    skip = !useRows || index <= 0 || current.p().v() <= 0
+                                        || !current.b(0).c().Equals("Row");
                                     if (!skip)
                                     {
                                         row = new UPn("Row", value, attributeName, null);
