@@ -807,12 +807,11 @@ namespace App.Records {
 				} else { // if cached
 					pool = slotPools.Get(user);
 				}
-
-				/* the next page to fetch... */
-				page = pool.Acquire();
-				options.Set("iterator@key", "" + page);
-				
 			}
+
+			/* the next page to fetch... */
+			page = pool.Acquire();
+			options.Set("iterator@key", "" + page);
 			
 			/* Wait for the semaphore */
 			try {
@@ -858,9 +857,11 @@ namespace App.Records {
 			}
 			
 			/* Give the page back to the pool */
-			if (slotPools.ContainsKey(user)) {
-				ConnectionSlotPool pool = slotPools.Get(user);
-				pool.Release(page);
+			lock(slotPools) {
+				if (slotPools.ContainsKey(user)) {
+					ConnectionSlotPool pool = slotPools.Get(user);
+					pool.Release(page);
+				}
 			}
 			
 			/* Finish by releasing the semaphores */
