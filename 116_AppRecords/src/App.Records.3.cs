@@ -525,19 +525,19 @@ namespace App.Records
                 return node;
             }
 
-            // These literal checks use the untrimmed value, so " null " with surrounding spaces
-            // falls through to a string node.
-            if (value.Equals(NullLiteral))
+            // These literal checks use the trimmed value, so " null " with surrounding spaces
+            // still becomes a null node.
+            if (trimmed.Equals(NullLiteral))
             {
                 node.I = 10;
                 node.A = NullLiteral;
                 return node;
             }
 
-            if (value.Equals(TrueLiteral) || value.Equals(FalseLiteral))
+            if (trimmed.Equals(TrueLiteral) || trimmed.Equals(FalseLiteral))
             {
                 node.I = 8;
-                node.A = (string)value;
+                node.A = trimmed;
                 return node;
             }
 
