@@ -244,10 +244,10 @@ namespace App.Records
                 else
                 {
                     // The schema is prefixed only when present. For example, schema "dbo" and
-                    // table "Orders" give CACHE WITH TRUNCATE SELECT * FROM [dbo][Orders].
+                    // table "Orders" give CACHE WITH TRUNCATE SELECT * FROM [dbo].[Orders].
                     cacheCommand = CacheCommand.Parse(
                         "CACHE WITH TRUNCATE SELECT * FROM " +
-                        (!DataHelper.IsNullOrEmpty(schema) ? "[" + schema + "]" : "") +
+                        (!DataHelper.IsNullOrEmpty(schema) ? "[" + schema + "]." : "") +
                         "[" + tableName + "]");
                 }
 
