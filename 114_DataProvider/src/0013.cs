@@ -1450,7 +1450,7 @@ namespace DataProvider
 					return true;
 				}
 			}
-			return true;
+			throw new Exception("BSONp: Unexpected BSON type " + this.current.type);
 		}
 
 		/// <summary>
