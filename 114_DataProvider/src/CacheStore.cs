@@ -80,9 +80,11 @@ namespace DataProvider {
 		/// </summary>
 		public string[] GetKeys() {
 			ItemList<string> arr = new ItemList<string>();
-			ItemEnumerator keys = this.entries.KeyList();
-			while (keys.HasNext()) {
-				arr.Add((string) keys.Next());
+			lock (syncRoot) {
+				ItemEnumerator keys = this.entries.KeyList();
+				while (keys.HasNext()) {
+					arr.Add((string) keys.Next());
+				}
 			}
 			return (string[]) arr.ToArray(typeof(string));	
 		}
@@ -161,7 +163,7 @@ namespace DataProvider {
 					arr_7[0] = "CACHE WITH TRUNCATE SELECT * FROM ";
 					// Closing brackets are doubled so that a name containing ']' stays a single
 					// bracketed identifier.
-					arr_7[1] = !NameUtil.IsNullOrEmpty(sDatabase) ? ("[" + sDatabase.Replace("]", "]]") + "]") : "";
+					arr_7[1] = !NameUtil.IsNullOrEmpty(sDatabase) ? ("[" + sDatabase.Replace("]", "]]") + "].") : "";
 					arr_7[2] = "[";
 					arr_7[3] = sTableName.Replace("]", "]]");
 					arr_7[4] = "]";
@@ -252,11 +254,12 @@ namespace DataProvider {
 			{
 				return null;
 			}
+			System.Data.IDataReader rdr = null;
 			try {
 				this.cacheSession.Open();
 				string i = SqlDialect2.ForName("Sqlite").BuildTableReference(srcTable.GetBody());
 				// The statement offset is passed to the reader as its CommandBehavior value.
-				System.Data.IDataReader rdr = this.cacheSession.ExecuteReader(i, (CommandBehavior) inputQuery.GetOffset(), inputQuery.GetArguments());
+				rdr = this.cacheSession.ExecuteReader(i, (CommandBehavior) inputQuery.GetOffset(), inputQuery.GetArguments());
 				ItemList<IPropertyBag> items = DatabaseCache.ReadRows(rdr, props);
 				DataReaderSchema innerSchemaRdr = new DataReaderSchema(props, rdr, tableName);
 				srcTable.GetBody().Accept(innerSchemaRdr);
@@ -271,6 +274,10 @@ namespace DataProvider {
 				this.DropTable(tableName);
 			}
 			finally {
+				if (rdr != null)
+				{
+					rdr.Dispose();
+				}
 				if (this.cacheSession != null)
 				{
 					this.cacheSession.Release();
