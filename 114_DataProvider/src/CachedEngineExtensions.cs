@@ -520,6 +520,7 @@ namespace DataProvider
 				StatementBase select = new CommandFactory().FL(_dataLayer, 1, proxyQuery);
 				IRecordCursor fillRows = select.Execute(parameterLists);
 				rowsProcessed += fillRows.GetResultIndex();
+				fillRows.Close();
 			}
 			return rowsProcessed;
 		}
@@ -551,6 +552,7 @@ namespace DataProvider
 				// When the proxy fills nothing, the row count from the cache is added instead.
 				if (fillRows.GetResultIndex() < 1)
 				{
+					fillRows.Close();
 					try
 					{
 						// Opened and released for each row; the outer CheckCache still holds its
@@ -564,6 +566,7 @@ namespace DataProvider
 					}
 				}
 				rowsProcessed += fillRows.GetResultIndex();
+				fillRows.Close();
 			}
 			return rowsProcessed;
 		}
