@@ -538,7 +538,7 @@ namespace DataProvider
 								result = this.SecondaryState.ConvertLocal(text, dataType, format, false);
 								return result;
 							}
-							if (dataType == 5 || dataType == 6 || typeCode == 17)
+							if (dataType == 5 || dataType == 6)
 							{
 								result = this.SecondaryState.Convert(text, dataType, format);
 								return result;
