@@ -462,11 +462,11 @@ namespace DataProvider
         {
           pool = slotPools.Lookup(s);
         }
-        // Acquire can block while the slotPools lock is held, stalling every other connection
-        // meanwhile.
-        result = pool.Acquire();
-        queryOptions.f("iterator@key", result + "");
       }
+      // Acquire can block until a slot of this connection is free, so it runs outside the
+      // slotPools lock.
+      result = pool.Acquire();
+      queryOptions.f("iterator@key", result + "");
       try
       {
         // Waits up to 120000 ms, two minutes. The timeout exception is caught by the handler below
