@@ -652,7 +652,7 @@ namespace mivavik170S
 					        {
 					            return v.j(cv, nativeDataType, flags, false);
 					        }
-					        else if(nativeDataType == 5 || nativeDataType == 6 || fieldType == 17)
+					        else if(nativeDataType == 5 || nativeDataType == 6)
 					        {
 					            return v.D(cv, nativeDataType, flags);
 					        }
