@@ -176,10 +176,10 @@ namespace TwitterConnector {
 					} else {
 						pool = pools.Y(connectionKey);
 					}
-					slot = pool.Acquire();
-					// The slot number travels to the request in the "iterator@key" header.
-					headers.l("iterator@key", slot.ToString());
 				}
+				slot = pool.Acquire();
+				// The slot number travels to the request in the "iterator@key" header.
+				headers.l("iterator@key", slot.ToString());
 				try {
 					// Waits up to 120000 ms, that is 2 minutes. Any failure here, including the
 					// timeout, surfaces as "semaphore acquire failed."
