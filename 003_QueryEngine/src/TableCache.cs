@@ -98,9 +98,10 @@ namespace QueryEngine {
         /// <returns>A list of strings representing table names.</returns>
         public string[] GetTableNames() {
             ResultList<string> list = new ResultList<string>();
-            // The key list is read without syncRoot, so a removal running at the same time can
-            // change the names returned.
-            ConnectionStringEntries keys = entries.GetKeyList();
+            // The key list is copied under syncRoot, so a fill or removal running at the same time
+            // cannot disturb the copy.
+            ConnectionStringEntries keys;
+            lock (syncRoot) keys = entries.GetKeyList();
             while (keys.cS()) list.Add((string)keys.cY());
             return list.M(typeof(string));
         }
