@@ -351,6 +351,9 @@ namespace QueryEngine {
 
     override public void Resolve(ISchemaTable table) {
       base.Resolve(table);
+      if (table == null) {
+        return;
+      }
       int position = 0;
       // columnInfos is null only when there are no correlated columns, and then this loop does not
       // run. Each column is matched against the table's columns by column name and qualifier.
