@@ -287,7 +287,7 @@ namespace QueryEngine
             check = ignoredTypes.h() > 0;
             if (check)
             {
-                check = ignoredTypes.Contains("*") || ignoredTypes.Contains(type.ToLower());
+                check = ignoredTypes.Contains("*") || (type != null && ignoredTypes.Contains(type.ToLower()));
                 if (check)
                 {
                     result = "string";
