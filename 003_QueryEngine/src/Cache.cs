@@ -362,11 +362,14 @@ namespace QueryEngine {
         string transactionId = statement.P().ToUpper();
         if (statement.D()) {
           // Begin a transaction.
-          if (transactions.ContainsKey(transactionId)) {
-            throw ErrorFactory.w("ExecutionException", "Transaction [{0}] is already open.", statement.P());
+          DatabaseConnection t;
+          lock (transactions) {
+            if (transactions.ContainsKey(transactionId)) {
+              throw ErrorFactory.w("ExecutionException", "Transaction [{0}] is already open.", statement.P());
+            }
+            t = schemaCache.CreateConnection();
+            transactions.Set(transactionId, t);
           }
-          DatabaseConnection t = schemaCache.CreateConnection();
-          transactions.Set(transactionId, t);
           t.O = true;
           t.M();
           t.D().C(false);
@@ -381,14 +384,18 @@ namespace QueryEngine {
           // Commit.
           c.D().T();
           c.G();
-          transactions.Remove(transactionId);
+          lock (transactions) {
+            transactions.Remove(transactionId);
+          }
           return new RowCursor(affected);
         }
         if (statement.f()) {
           // Rollback.
           c.D().B();
           c.G();
-          transactions.Remove(transactionId);
+          lock (transactions) {
+            transactions.Remove(transactionId);
+          }
           return new RowCursor(affected);
         }
       }
