@@ -732,13 +732,16 @@ namespace DataAccess
             }
             if (request.G != null && request.G.Length > 0) {
                 if (request.c) {
-                    if (OpenTransactions.ContainsKey(request.G.ToUpper())) {
-                        throw LocalizedExceptions.b("ExecutionException", "Transaction [{0}] is already open.", request.G);
+                    CacheConnection transaction;
+                    lock (OpenTransactions) {
+                        if (OpenTransactions.ContainsKey(request.G.ToUpper())) {
+                            throw LocalizedExceptions.b("ExecutionException", "Transaction [{0}] is already open.", request.G);
+                        }
+                        transaction = this.Context.XM();
+                        // Registered under the upper-cased id, so later lookups by id are
+                        // case-insensitive.
+                        OpenTransactions.I(request.G.ToUpper(), transaction);
                     }
-                    CacheConnection transaction = this.Context.XM();
-                    // Registered under the upper-cased id, so later lookups by id are
-                    // case-insensitive.
-                    OpenTransactions.I(request.G.ToUpper(), transaction);
                     transaction.p = true;
                     transaction.e();
                     transaction.V().s(false);
@@ -751,13 +754,17 @@ namespace DataAccess
                 if (request.t) {
                     connection.V().y();
                     connection.h();
-                    OpenTransactions.N(request.G.ToUpper());
+                    lock (OpenTransactions) {
+                        OpenTransactions.N(request.G.ToUpper());
+                    }
                     return new RowCountResult();
                 }
                 if (request.r) {
                     connection.V().N();
                     connection.h();
-                    OpenTransactions.N(request.G.ToUpper());
+                    lock (OpenTransactions) {
+                        OpenTransactions.N(request.G.ToUpper());
+                    }
                     return new RowCountResult();
                 }
             }
