@@ -946,15 +946,19 @@ namespace SapConnector
 				{
 					// Transaction names are case-insensitive and held in a static map shared by
 					// all executors. Opening a name that is already in use fails.
-					if (QueryExecutor.openTransactions.ContainsKey(statement.V.ToUpper()))
+					DatabaseCache transaction;
+					lock (QueryExecutor.openTransactions)
 					{
-						throw Localizer.l("ExecutionException", "Transaction [{0}] is already open.", new object[]
+						if (QueryExecutor.openTransactions.ContainsKey(statement.V.ToUpper()))
 						{
-							statement.V
-						});
+							throw Localizer.l("ExecutionException", "Transaction [{0}] is already open.", new object[]
+							{
+								statement.V
+							});
+						}
+						transaction = this.context.CreateCacheDatabase();
+						QueryExecutor.openTransactions.w(statement.V.ToUpper(), transaction);
 					}
-					DatabaseCache transaction = this.context.CreateCacheDatabase();
-					QueryExecutor.openTransactions.w(statement.V.ToUpper(), transaction);
 					// The transaction database keeps its connection open, and the driver's
 					// k(false) call holds writes until a later R or blv statement closes it.
 					transaction.suppressTransaction = true;
@@ -978,14 +982,20 @@ namespace SapConnector
 					{
 						database.GetDriver().p();
 						database.CloseConnection();
-						QueryExecutor.openTransactions.H(statement.V.ToUpper());
+						lock (QueryExecutor.openTransactions)
+						{
+							QueryExecutor.openTransactions.H(statement.V.ToUpper());
+						}
 						return new EmptyResult();
 					}
 					if (statement.blv)
 					{
 						database.GetDriver().N();
 						database.CloseConnection();
-						QueryExecutor.openTransactions.H(statement.V.ToUpper());
+						lock (QueryExecutor.openTransactions)
+						{
+							QueryExecutor.openTransactions.H(statement.V.ToUpper());
+						}
 						return new EmptyResult();
 					}
 				}
