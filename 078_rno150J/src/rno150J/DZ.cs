@@ -792,14 +792,18 @@ namespace rno150J
 			{
 				if (statement.bch)
 				{
-					if (DZ.transactions.ContainsKey(statement.U.ToUpper()))
-						throw DY.j("ExecutionException", "Transaction [{0}] is already open.", statement.U);
+					SR connection;
+					lock (DZ.transactions)
+					{
+						if (DZ.transactions.ContainsKey(statement.U.ToUpper()))
+							throw DY.j("ExecutionException", "Transaction [{0}] is already open.", statement.U);
 				
-					SR connection = ayu.jp();
-					// Open transactions live in a static map shared by every DZ instance, keyed by
-					// the upper-cased transaction id; commit and rollback look them up and remove
-					// them under the same key.
-					DZ.transactions.c(statement.U.ToUpper(), connection);
+						connection = ayu.jp();
+						// Open transactions live in a static map shared by every DZ instance, keyed by
+						// the upper-cased transaction id; commit and rollback look them up and remove
+						// them under the same key.
+						DZ.transactions.c(statement.U.ToUpper(), connection);
+					}
 					connection.bdr = true;
 					connection.Q();
 					// The connection is opened with automatic commit turned off, so later cache
@@ -824,7 +828,10 @@ namespace rno150J
 						// After commit or rollback the connection is closed and dropped from the
 						// map, so the same id can be opened again.
 						cache.T();
-						DZ.transactions.i(statement.U.ToUpper());
+						lock (DZ.transactions)
+						{
+							DZ.transactions.i(statement.U.ToUpper());
+						}
 				
 						return new HJ();
 					}
@@ -833,7 +840,10 @@ namespace rno150J
 						cache.G().i();
 
 						cache.T();
-						DZ.transactions.i(statement.U.ToUpper());
+						lock (DZ.transactions)
+						{
+							DZ.transactions.i(statement.U.ToUpper());
+						}
 
 						return new HJ();
 					}
