@@ -219,9 +219,9 @@ namespace QueryEngine {
       String idColumn;
       ResultList<IRequestParameters> autoKey;
       Object result;
-      // Nothing is computed unless at least two arguments are given, even though the arity is
-      // declared as 0..0; args[0] must be the calling FunctionCall.
-      bool flag = args == null || args.Length < 2;
+      // Nothing is computed unless at least one argument is given; args[0] must be the calling
+      // FunctionCall.
+      bool flag = args == null || args.Length < 1;
       if (flag) {
       }else{
       call = (FunctionCall) args[0];
