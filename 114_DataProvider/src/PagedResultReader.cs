@@ -83,9 +83,9 @@ namespace DataProvider
                 return false; // Current batch is the last batch!
 
             PageEntry           crspndItem2Nxt;
-            // The next page is looked up under PageNumber + 1. It is found only when the GetMore
-            // request id is exactly one above the current page's id.
-            crspndItem2Nxt      = mIndx2FeightItem.Lookup((this.mCurrItem.PageNumber + 1) + "");
+            // The next page is looked up under the request id of the GetMore that was sent when
+            // the current page was read.
+            crspndItem2Nxt      = mIndx2FeightItem.Lookup(this.mCurrItem.NextPage + "");
             // Rows stays null until the page's reply is parsed. readPage parses it and also sends
             // the following GetMore.
             if (null == crspndItem2Nxt.Rows)
@@ -154,7 +154,7 @@ namespace DataProvider
             if (bHasMore)
             {
                 PageEntry       crspndItem2Nxt;
-                crspndItem2Nxt  = mIndx2FeightItem.Lookup((this.mCurrItem.PageNumber + 1) + "");
+                crspndItem2Nxt  = mIndx2FeightItem.Lookup(this.mCurrItem.NextPage + "");
                 // No GetMore is sent once the limit has been reached, so there is no next page.
                 bHasMore        = null != crspndItem2Nxt;
                 // This switches to the page after the current one, parsing its reply first if
@@ -217,13 +217,21 @@ namespace DataProvider
             ResponseHeader      msgHeadRplyItem     = ResponseHeader.ReadHeader(msgReplyItm, requestID);
             if (msgHeadRplyItem.IsResponse())
             {
-                handleErrMsgFrmSvr(msgReplyItm);
+                try
+                {
+                    handleErrMsgFrmSvr(msgReplyItm);
+                }
+                finally
+                {
+                    this.mReplyAsmblr.Unregister(msgHeadRplyItem.GetSource().A());
+                }
             } else
             {
                 // If the limit is zero, each time's return record count is unpredictable...
                 if (mRtrvMsgBdyInf.receivedCount != 0)
                     mRmnInitDct     -= msgHeadRplyItem.GetCount();
                 this.mCursrID       = msgHeadRplyItem.GetRequestId();
+                int                 nextPage            = -1;
                 if (!(mCursrID == 0 || (mRmnInitDct <= 0 && !(0 == mRtrvMsgBdyInf.receivedCount))))
                 {
                     int             retRecCnt_i32;
@@ -235,7 +243,7 @@ namespace DataProvider
                         retRecCnt_i32   = Math.Min(mRmnInitDct, retRecCnt_i32);
 
                     // Send a GetMore command...
-                    this.sendGetMore(mCursrID, retRecCnt_i32);
+                    nextPage        = this.sendGetMore(mCursrID, retRecCnt_i32);
                 }
 
                 PageEntry       crspndItem;
@@ -244,6 +252,7 @@ namespace DataProvider
                 crspndItem.Rows                     = new ResponseBuffer();
                 crspndItem.PageNumber               = requestID;
                 crspndItem.Cursor                   = mCursrID;
+                crspndItem.NextPage                 = nextPage;
                 // Pages are keyed by the decimal text of their request id, and Advance and CanSeek
                 // look them up the same way.
                 this.mIndx2FeightItem.Replace(requestID + "", crspndItem);
@@ -264,7 +273,7 @@ namespace DataProvider
         /// 
         /// The reply is parsed when its batch is needed.
         /// </summary>
-        private void sendGetMore(long mnCrspndRslt_i64, int mnRetrvRecCntInBtch_i32)
+        private int sendGetMore(long mnCrspndRslt_i64, int mnRetrvRecCntInBtch_i32)
         {
             int                 reqID               = this.mCtx.NextRequestId();
             byte[]              reqstMsgBody_SD;
@@ -285,6 +294,7 @@ namespace DataProvider
             crspndItem.Rows                         = null;
             crspndItem.PageNumber                   = reqID;
             mIndx2FeightItem.Replace(reqID + "", crspndItem);
+            return reqID;
         }
 
         private void readPage(PageEntry crspndItem)
@@ -292,7 +302,14 @@ namespace DataProvider
             ResponseHeader      msgHeadRplyItem     = ResponseHeader.ReadHeader(crspndItem.Packet, crspndItem.PageNumber);
             if (msgHeadRplyItem.IsResponse())
             {
-                handleErrMsgFrmSvr(crspndItem.Packet);
+                try
+                {
+                    handleErrMsgFrmSvr(crspndItem.Packet);
+                }
+                finally
+                {
+                    this.mReplyAsmblr.Unregister(msgHeadRplyItem.GetSource().A());
+                }
             } else
             {
                 if (mRtrvMsgBdyInf.receivedCount != 0)
@@ -306,7 +323,7 @@ namespace DataProvider
                         retRecCnt_i32   = Math.Min(mRmnInitDct, retRecCnt_i32);
 
                     // Send a GetMore command...
-                    this.sendGetMore(mCursrID, retRecCnt_i32);
+                    crspndItem.NextPage = this.sendGetMore(mCursrID, retRecCnt_i32);
                 }
 
                 crspndItem.Rows                     = new ResponseBuffer();
@@ -378,6 +395,7 @@ namespace DataProvider
             public IMessageQueue    Rows;
             public int              PageNumber;
             public long             Cursor;
+            public int              NextPage = -1;
         }
     } // PagedResultReader internal sealed class
 } // DataProvider namespace
