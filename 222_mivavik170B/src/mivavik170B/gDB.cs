@@ -106,9 +106,9 @@ namespace mivavik170B {
 				// If end of query, no more to get
 				flag = cursorId == 0L || remaining <= 0 && !(0 == request.h);
 				if (!flag){
-					// Each getMore is sent before the previous reply is parsed, and request ids
-					// are expected to be consecutive, so the next page is stored under id + 1.
-					next = pages.y(string.Concat((object)(currentPage.RequestId + 1)));
+					// Each getMore is sent before the previous reply is parsed; the next page is
+					// stored under the request id of the getMore sent with the current page.
+					next = pages.y(string.Concat((object)currentPage.NextRequestId));
 
 					// A page that has not been read yet has a null batch; reading it also sends
 					// the following getMore.
@@ -185,8 +185,8 @@ namespace mivavik170B {
 				// a next page that has not been read yet is read first.
 				hasMore = cursorId != 0L;
 				if (hasMore){
-					int requestId = currentPage.RequestId;
-					gDB.Page next = pages.y(string.Concat((object)(requestId + 1)));
+					int requestId = currentPage.NextRequestId;
+					gDB.Page next = pages.y(string.Concat((object)requestId));
 					// No getMore is sent once the limit has been reached, so there is no next page.
 					hasMore = next != null;
 					if (hasMore){
@@ -247,7 +247,11 @@ namespace mivavik170B {
 			gDg reply = gDg.O(response, requestId);
 
 			if (reply.F()){
-				ThrowError(response);
+				try{
+					ThrowError(response);
+				} finally{
+					dispatcher.E(reply.m().D());
+				}
 			} else{
 				// Records are counted against the limit only when a limit was given, so remaining
 				// stays at its starting value when the limit is 0.
@@ -256,6 +260,7 @@ namespace mivavik170B {
 				}
 
 				cursorId = reply.E();
+				int nextRequestId = -1;
 
 				// get the subsequent records with getmore message. 
 				if (cursorId != 0L && (remaining > 0 || 0 == request.h)){
@@ -264,7 +269,7 @@ namespace mivavik170B {
 						batchSize = System.Math.Min(remaining, batchSize);
 					}
 
-					SendGetMore(cursorId, batchSize);
+					nextRequestId = SendGetMore(cursorId, batchSize);
 				}
 
 				gDB.Page page = new gDB.Page();
@@ -272,6 +277,7 @@ namespace mivavik170B {
 				page.Batch = new ggA();
 				page.RequestId = requestId;
 				page.CursorId = cursorId;
+				page.NextRequestId = nextRequestId;
 				pages.R(string.Concat((object)requestId), page);
 
 				ggq parser = parserFactory.YI(page.Batch);
@@ -280,9 +286,6 @@ namespace mivavik170B {
 				Feed(response, parser);
 			}
 
-			// The request id is released from the dispatcher even after an error thrown above,
-			// only if the throw happens after this line; when ThrowError throws, this line is not
-			// reached.
 			dispatcher.E(reply.m().D());
 		}
 		/// <summary>
@@ -317,7 +320,7 @@ namespace mivavik170B {
 		/// <summary>
 		/// Sends a request to the server to get more records of a server-side cursor.
 		/// </summary>
-		private void SendGetMore(long cursor, int batchSize){
+		private int SendGetMore(long cursor, int batchSize){
 			// Every getMore gets a new request id; its page is stored with a null batch until oM
 			// reads it.
 			int requestId = this.connection.w();
@@ -333,6 +336,7 @@ namespace mivavik170B {
 			page.Batch = null;
 			page.RequestId = requestId;
 			pages.R(string.Concat((object)requestId), page);
+			return requestId;
 		}
 		/// <summary>
 		/// Reads the reply of a getMore request into its page.
@@ -341,7 +345,11 @@ namespace mivavik170B {
 			gDg reply = gDg.O(page.Response, page.RequestId);
 
 			if (reply.F()){
-				ThrowError(page.Response);
+				try{
+					ThrowError(page.Response);
+				} finally{
+					dispatcher.E(reply.m().D());
+				}
 			} else{
 				if (request.h != 0){
 					remaining -= reply.b();
@@ -358,7 +366,7 @@ namespace mivavik170B {
 						batchSize = System.Math.Min(remaining, batchSize);
 					}
 
-					SendGetMore(cursorId, batchSize);
+					page.NextRequestId = SendGetMore(cursorId, batchSize);
 				}
 
 				page.Batch = new ggA();
@@ -403,6 +411,7 @@ namespace mivavik170B {
 			public ggM Batch;
 			public int RequestId;
 			public long CursorId;
+			public int NextRequestId = -1;
 		}
 	}
 }
