@@ -59,9 +59,9 @@ namespace mivavik170S
 				}
 				if(cursorId != 0L && (remaining > 0 || 0 == query.p))
 				{
-					// Each request for more rows is sent right after the previous reply, so its id
-					// is assumed to be the previous id + 1.
-					IdF.ReplyBatch next = batches.a("" + (currentBatch.RequestId + 1));
+					// Each request for more rows is sent right after the previous reply; its id is
+					// kept with the current batch.
+					IdF.ReplyBatch next = batches.a("" + currentBatch.NextRequestId);
 					// Rows are null until that reply has been read and parsed.
 					if(null == next.Rows)
 					{
@@ -126,10 +126,10 @@ namespace mivavik170S
 				bool hasNext = !(this.cursorId == 0L);
 				if(hasNext)
 				{
-					int requestId = currentBatch.RequestId;
-					// The next page is stored in batches under request id + 1 and is read here if
-					// its reply has not been parsed yet.
-					IdF.ReplyBatch next = batches.a("" + (requestId + 1));
+					int requestId = currentBatch.NextRequestId;
+					// The next page is stored in batches under the id of the request sent with the
+					// current page and is read here if its reply has not been parsed yet.
+					IdF.ReplyBatch next = batches.a("" + requestId);
 					// No request for more rows is sent once the limit has been reached, so there
 					// is no next page.
 					hasNext = next != null;
@@ -183,7 +183,13 @@ namespace mivavik170S
 			IdJ reply = IdJ.i(reader, requestId);
 			if (reply.E())
 			{
-				ThrowReplyError(reader);
+				try
+				{
+					ThrowReplyError(reader);
+				} finally
+				{
+					this.dispatcher.j(reply.o().E());
+				}
 			} else
 			{
 				if (query.p != 0)
@@ -192,6 +198,7 @@ namespace mivavik170S
 					remaining -= reply.L();
 				}
 				cursorId = reply.Y();
+				int nextRequestId = -1;
 				// The request for more rows is sent before this reply is parsed, so the next batch
 				// is already on its way while rows are read.
 				if (cursorId != 0 && (remaining > 0 || 0 == query.p))
@@ -202,13 +209,14 @@ namespace mivavik170S
 						// Example: batch size 500 and 60 remaining asks for only 60.
 						count = System.Math.Min(remaining, count);
 					}
-					SendGetMore(cursorId, count);
+					nextRequestId = SendGetMore(cursorId, count);
 				}
 				IdF.ReplyBatch batch = new IdF.ReplyBatch();
 				batch.Reader = reader;
 				batch.Rows = new IIO();
 				batch.RequestId = requestId;
 				batch.CursorId = cursorId;
+				batch.NextRequestId = nextRequestId;
 				batches.j("" + requestId, batch);
 				IAV parser = parserFactory.BF(batch.Rows);
 				this.currentBatch = batch;
@@ -235,10 +243,9 @@ namespace mivavik170S
 			}
 			throw IIl.n("ReplyResultSet", "Error code: [{0}] - \"{1}\".", code, message);
 		}
-		private void SendGetMore(long cursor, int count)
+		private int SendGetMore(long cursor, int count)
 		{
-			// Each request gets a fresh id from the connection; gl relies on these ids being
-			// consecutive.
+			// Each request gets a fresh id from the connection.
 			int requestId = this.connection.f();
 			byte[] message = IIX.K(requestId, this.query.q, this.query.w, count, cursor);
 			IIR reader = IIR.t(this.query.S);
@@ -250,13 +257,20 @@ namespace mivavik170S
 			batch.Rows = null;
 			batch.RequestId = requestId;
 			batches.j("" + requestId, batch);
+			return requestId;
 		}
 		private void ReadBatch(IdF.ReplyBatch batch)
 		{
 			IdJ reply = IdJ.i(batch.Reader, batch.RequestId);
 			if(reply.E())
 			{
-				ThrowReplyError(batch.Reader);
+				try
+				{
+					ThrowReplyError(batch.Reader);
+				} finally
+				{
+					this.dispatcher.j(reply.o().E());
+				}
 			} else
 			{
 				if(this.query.p != 0)
@@ -271,7 +285,7 @@ namespace mivavik170S
 					{
 						count = System.Math.Min(remaining, count);
 					}
-					SendGetMore(cursorId, count);
+					batch.NextRequestId = SendGetMore(cursorId, count);
 				}
 				batch.Rows = new IIO();
 				batch.CursorId = cursorId;
@@ -307,6 +321,7 @@ namespace mivavik170S
 			public IAz Rows;
 			public int RequestId;
 			public long CursorId;
+			public int NextRequestId = -1;
 		}
 	}
 }
