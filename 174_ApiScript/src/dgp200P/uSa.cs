@@ -32,9 +32,9 @@ namespace dgp200P
 				while (cursor.AX())
 				{
 					string text = (string)cursor.Ar(uSa.nameField.G("name"));
-					// Index entries ending ".$_id_" are skipped; only names in this database are
+					// Index entries (names holding ".$") are skipped; only names in this database are
 					// kept, with the database prefix cut off.
-					bool flag = text.EndsWith(".$_id_");
+					bool flag = text.Contains(".$");
 					if (!flag)
 					{
 						flag = text.StartsWith(prefix);
