@@ -29,9 +29,9 @@ namespace dgp220H {
                 string prefix = database + ".";
                 while (reader.cH()) {
                     string name = (string)reader.Wb(NameColumn.h("name"));
-                    // Entries ending in ".$_id_" name the _id index, not a collection, and names
+                    // Entries holding ".$" name an index, not a collection, and names
                     // from other databases lack the prefix, so both are skipped.
-                    if (!name.EndsWith(".$_id_") && name.StartsWith(prefix)) {
+                    if (!name.Contains(".$") && name.StartsWith(prefix)) {
                         // Drops everything up to the first dot, so "db.orders.items" becomes
                         // "orders.items"; a database name containing a dot would be cut at the
                         // wrong place.
