@@ -43,9 +43,9 @@ namespace ApiScript.Translation {
                 string namespacePrefix = database + ".";
                 while (cursor.MoveNext()) {
                     string name = (string) cursor.GetValue(NameField.GetIndexOf("name"));
-                    // Index namespaces ending in ".$_id_" and names from other databases are
+                    // Index namespaces (those holding ".$") and names from other databases are
                     // skipped.
-                    if (!name.EndsWith(".$_id_") && name.StartsWith(namespacePrefix)) {
+                    if (!name.Contains(".$") && name.StartsWith(namespacePrefix)) {
                         string[] entry = new string[1];
                         // Keeps the text after the first dot; for example, "db.a.b" becomes "a.b".
                         entry[0] = StringUtility.A(name, name.IndexOf(".") + 1);
