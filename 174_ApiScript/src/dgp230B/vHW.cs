@@ -76,7 +76,7 @@ namespace dgp230B
         }
 
         /// <summary>
-        /// Older servers: reads names from "system.namespaces", skips "_id" index entries and
+        /// Older servers: reads names from "system.namespaces", skips index entries and
         /// strips the leading database name.
         /// </summary>
         private void LoadLegacyCollections(string database, Psk<string[]> tables)
@@ -98,7 +98,7 @@ namespace dgp230B
                 while (reader.YC())
                 {
                     string text = (string)reader.gH(vHP.namespaceColumns.E("name"));
-                    if (text.EndsWith(".$_id_") == false)
+                    if (text.Contains(".$") == false)
                     {
                         if (text.StartsWith(prefix))
                         {
