@@ -167,7 +167,7 @@ namespace QueryEngine
 
 		/// <summary>
 		/// Looks up tables in the "sys_tables" cache filtered by catalog, schema and table name e.
-		/// On a miss the live result is cached before being returned.
+		/// On a miss the live result is returned, and cached only when no table name was given.
 		/// </summary>
 		public MetadataRecord[] GetIndexList(string c, string d, string e)
 		{
@@ -198,7 +198,10 @@ namespace QueryEngine
 				// With no inner transaction an empty array is returned, like the pass-through
 				// members.
 				array = inner == null ? new MetadataRecord[0] : inner.GetIndexList(c, d, e);
-				StoreCache(cache, "sys_tables", mapper, array);
+				if (e == null)
+				{
+					StoreCache(cache, "sys_tables", mapper, array);
+				}
 			}
 			return array;
 		}
@@ -233,7 +236,10 @@ namespace QueryEngine
 			if (r3 != false)
 			{
 				array = inner == null ? new MetadataRecord[0] : inner.GetKeyList(c, d, e);
-				StoreCache(cache, "sys_views", mapper, array);
+				if (e == null)
+				{
+					StoreCache(cache, "sys_views", mapper, array);
+				}
 			}
 			return array;
 		}
@@ -289,6 +295,7 @@ namespace QueryEngine
 			TextBuilder r = new TextBuilder();
 			AppendCondition(r, parameters, "catalogname", c);
 			AppendCondition(r, parameters, "schemaname", d);
+			AppendCondition(r, parameters, "procedurename", e);
 			IResultSet r2 = QueryCache(cache, "sys_sps", r.ToString(), parameters);
 			bool r3 = r2 != null;
 			if (r3 != false)
@@ -306,7 +313,10 @@ namespace QueryEngine
 			if (r3 != false)
 			{
 				array = inner == null ? new ProcedureInfo[0] : inner.GetPrivilegeList(c, d, e);
-				StoreCache(cache, "sys_sps", mapper, array);
+				if (e == null)
+				{
+					StoreCache(cache, "sys_sps", mapper, array);
+				}
 			}
 			return array;
 		}
