@@ -117,7 +117,7 @@ namespace YouTubeAnalytics
                         break;
                     }
                 }
-                string parameter = xpath + "=" + this.conditions.c(index).Value;
+                string parameter = xpath + "=" + Uri.EscapeDataString(this.conditions.c(index).Value ?? "");
                 if (index == count - 1)
                 {
                     text += parameter;
