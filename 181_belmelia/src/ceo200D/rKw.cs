@@ -59,7 +59,7 @@ namespace ceo200D
 								string text7 = array4[j];
 								text6 = text6 + "{ \"emailAddress\": { \"address\" : \"" + rKw.EscapeJson(text7) + "\" } },";
 							}
-							text6 += "]";
+							text6 = text6.TrimEnd(',') + "]";
 							text5 = text6;
 							json.c("/json/Message/" + array2[i], text5, ceo200D.ry.y, false);
 						}
@@ -97,7 +97,7 @@ namespace ceo200D
 							text8 += "\"},";
 						}
 					}
-					text8 += "]";
+					text8 = text8.TrimEnd(',') + "]";
 					json.c("/json/Message/Attachments", text8, ceo200D.ry.y, false);
 				}
 				this.h = text + this.o + "sendMail";
