@@ -385,7 +385,7 @@ namespace rno150J
 						strOperation = "AND";
 						break;
 					case MK.com_jnetdirect_jsql_syntax_Fr:
-						strOperation = "AND";
+						strOperation = "OR";
 						break;
 				}
 
