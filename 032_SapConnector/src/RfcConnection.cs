@@ -3261,6 +3261,7 @@ namespace SapConnector
                             else
                             {
                                 nativeParam.s = Marshal.AllocCoTaskMem(data.Length);
+                                Marshal.Copy(data, 0, nativeParam.s, data.Length);
                             }
                             ErrorTypes.Wy xString = new ErrorTypes.Wy();
                             xString.n = nativeParam.s;
