@@ -3030,6 +3030,7 @@ namespace App.Records
                         else
                         {
                             descriptor.ali = Marshal.AllocCoTaskMem(bytes.Length);
+                            Marshal.Copy(bytes, 0, descriptor.ali, bytes.Length);
                         }
                         RfcNative.TableRowData rowData = new RfcNative.TableRowData();
                         rowData.X = descriptor.ali;
