@@ -3704,6 +3704,7 @@ namespace QueryRewriting
 					else
 					{
 						j.emm = Marshal.AllocCoTaskMem(array9.Length);
+						Marshal.Copy(array9, 0, j.emm, array9.Length);
 					}
 					RfcNative.RfcLargeBuffer buffer2 = default(RfcNative.RfcLargeBuffer);
 					buffer2.emo = j.emm;
