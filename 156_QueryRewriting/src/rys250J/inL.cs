@@ -3900,6 +3900,7 @@ namespace rys250J
                         else
                         {
                             target.D = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(data.Length);
+                            System.Runtime.InteropServices.Marshal.Copy(data, 0, target.D, data.Length);
                         }
 
                         rawString = default(iLm.eYn);
