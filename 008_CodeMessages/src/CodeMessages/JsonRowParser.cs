@@ -506,12 +506,12 @@ namespace CodeMessages
 
 
 		/// <summary>
-		/// Expects a non-empty value; an empty string fails on value[0].
+		/// An empty value is returned as it is.
 		/// </summary>
 		public string Unquote(string value)
 		{
 			string result;
-			if (value[0] == '"' && value[value.Length - 1] == '"')
+			if (value.Length > 1 && value[0] == '"' && value[value.Length - 1] == '"')
 			{
 				result = JsonUtil.t(value, 1, value.Length - 1);
 			}
