@@ -385,11 +385,11 @@ namespace rno150J
 			}
 		}
 		/// <summary>
-		/// Strips one pair of surrounding quotes. An empty value throws an index error.
+		/// Strips one pair of surrounding quotes. An empty value is returned as it is.
 		/// </summary>
 		public string o(string value)
 		{
-			bool flag = value[0] == '"' && value[value.Length - 1] == '"';
+			bool flag = value.Length > 1 && value[0] == '"' && value[value.Length - 1] == '"';
 			string result;
 			checked
 			{
