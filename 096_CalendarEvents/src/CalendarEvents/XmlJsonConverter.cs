@@ -121,8 +121,8 @@ namespace CalendarEvents
     public string UnquoteValue (string value)
     {
       string result;
-      // A value of length 0 throws here, and one lone quote is both first and last character.
-      if (value [0] == '\"' && value [value.Length - 1] == '\"')
+      // A value shorter than 2 characters, empty or one lone quote, is returned as it is.
+      if (value.Length > 1 && value [0] == '\"' && value [value.Length - 1] == '\"')
       {
         result = OptionMatcher.m (value, 1, value.Length - 1);
       } else
