@@ -74,7 +74,8 @@ namespace bs160y
 						{
 							this.currentNode.n(attributeName, value);
 						}
-						else if (this.rowMode && index > 0 && this.currentNode.P(0).e().Equals("Row"))
+						else if (this.rowMode && index > 0 && this.currentNode.a().G() > 0
+							&& this.currentNode.P(0).e().Equals("Row"))
 						{
 							Jse row = new Jse("Row", value, attributeName, null);
 							this.currentNode.u(row);
