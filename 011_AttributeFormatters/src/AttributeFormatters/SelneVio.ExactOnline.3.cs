@@ -45,7 +45,8 @@ namespace AttributeFormatters {
 							nodes.Add(currentNode);
 						} else if(!ParseHelper.ak(attribute)) {
 							currentNode.J(attribute, value);
-						} else if(this.rowMode && index > 0 && currentNode.I(0).C().Equals("Row")) {
+						} else if(this.rowMode && index > 0 && currentNode.y().o() > 0
+								&& currentNode.I(0).C().Equals("Row")) {
 							XmlNode row = new XmlNode("Row", value, attribute, (NodeList)null);
 							currentNode.g(row);
 							currentNode = row;
