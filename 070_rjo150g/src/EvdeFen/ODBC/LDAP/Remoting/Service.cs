@@ -296,7 +296,8 @@ namespace EvdeFen.ODBC.LDAP.Remoting
                             {
                                 // In metadata mode, a repeated root whose first child is "Row"
                                 // gets a new "Row" child, and the walk continues from that child.
-                                flag = includeMetadata && index > 0 && current.GetChild(0).GetName().Equals("Row");
+                                flag = includeMetadata && index > 0 && current.GetChildren().f() > 0
+                                    && current.GetChild(0).GetName().Equals("Row");
                                 if (flag)
                                 {
                                     XmlElementNode row = new XmlElementNode("Row", value, attributeName, null);
