@@ -95,9 +95,9 @@ namespace DbBatchProcessing
                 return false;
             }
 
-            // The next chunk is looked up by chunkId + 1, so this relies on each get-more request
-            // id being one above the chunk before it.
-            var next = this.chunkCache.M((this.currentChunk.chunkId + 1).ToString());
+            // The next chunk is looked up under the request id of the get-more that was sent when
+            // the current chunk was read.
+            var next = this.chunkCache.M(this.currentChunk.nextChunkId.ToString());
             // A null row buffer marks a get-more whose reply has not been parsed yet; it is parsed
             // here on first use.
             if (null == next.rowBuffer)
@@ -176,8 +176,8 @@ namespace DbBatchProcessing
             hasMore = !(0L == this.cursorId);
             if (hasMore)
             {
-                var chunkId = this.currentChunk.chunkId;
-                var next = this.chunkCache.M((chunkId + 1).ToString());
+                var chunkId = this.currentChunk.nextChunkId;
+                var next = this.chunkCache.M(chunkId.ToString());
                 // No get-more is sent once the row limit is used up, so there is no next chunk.
                 hasMore = null != next;
                 if (hasMore)
@@ -246,7 +246,14 @@ namespace DbBatchProcessing
             // An error reply throws from HandleErrorResponse, so no chunk is cached for it.
             if (reply.I())//error response
             {
-                this.HandleErrorResponse(packet);
+                try
+                {
+                    this.HandleErrorResponse(packet);
+                }
+                finally
+                {
+                    this.replyRegistry.f(reply.R().H());
+                }
             }
             else
             {
@@ -258,6 +265,7 @@ namespace DbBatchProcessing
                 }
 
                 this.cursorId = reply.a();
+                var nextChunkId = -1;
 
                 // Before this batch is parsed, the next get-more is already sent, so its reply can
                 // arrive while the current rows are read. With remaining 30 and a batch size of
@@ -270,7 +278,7 @@ namespace DbBatchProcessing
                         count = Math.Min(this.remaining, count);
                     }
 
-                    this.SendGetMore(this.cursorId, count);
+                    nextChunkId = this.SendGetMore(this.cursorId, count);
                 }
 
                 var chunk = new ChunkEntry();
@@ -278,6 +286,7 @@ namespace DbBatchProcessing
                 chunk.rowBuffer = new GWx();
                 chunk.chunkId = requestId;
                 chunk.offset = this.cursorId;
+                chunk.nextChunkId = nextChunkId;
 
                 this.chunkCache.M(requestId.ToString(), chunk);
 
@@ -320,7 +329,7 @@ namespace DbBatchProcessing
         /// </summary>
         /// <param name="cursor">Cursor id.</param>
         /// <param name="count">Return column count.</param>
-        private void SendGetMore(long cursor, int count)
+        private int SendGetMore(long cursor, int count)
         {
             var requestId = this.connection.I();
             var h0 = GWB.k(requestId, this.request.N, this.request.P, count, cursor);
@@ -336,6 +345,7 @@ namespace DbBatchProcessing
             chunk.rowBuffer = null;
             chunk.chunkId = requestId;
             this.chunkCache.M(requestId.ToString(), chunk);
+            return requestId;
         }
 
         /// <summary>
@@ -347,7 +357,14 @@ namespace DbBatchProcessing
             var reply = GRW.q(chunk.packet, chunk.chunkId);
             if (reply.I())
             {
-                this.HandleErrorResponse(chunk.packet);
+                try
+                {
+                    this.HandleErrorResponse(chunk.packet);
+                }
+                finally
+                {
+                    this.replyRegistry.f(reply.R().H());
+                }
             }
             else
             {
@@ -366,7 +383,7 @@ namespace DbBatchProcessing
                         count = Math.Min(this.remaining, count);
                     }
 
-                    this.SendGetMore(this.cursorId, count);
+                    chunk.nextChunkId = this.SendGetMore(this.cursorId, count);
                 }
 
                 chunk.rowBuffer = new GWx();
@@ -424,6 +441,7 @@ namespace DbBatchProcessing
             public GsU rowBuffer;
             public int chunkId;
             public long offset;
+            public int nextChunkId = -1;
         }
     }
 }
