@@ -135,11 +135,15 @@ namespace App.Records
         {
             ItemList<string> cached = new ItemList<string>();
             // The keys are lower-case, because every Put goes through ToLower. The names returned
-            // here are therefore lower-case too.
-            ObjectEnumerator keys = this.expiries.GetKeys();
-            while (keys.MoveNext())
+            // here are therefore lower-case too. They are copied under syncRoot, the lock that
+            // every change to the expiries runs under.
+            lock (syncRoot)
             {
-                cached.Add((string)keys.GetCurrent());
+                ObjectEnumerator keys = this.expiries.GetKeys();
+                while (keys.MoveNext())
+                {
+                    cached.Add((string)keys.GetCurrent());
+                }
             }
             return (string[])cached.ToArray(typeof(string));
         }
