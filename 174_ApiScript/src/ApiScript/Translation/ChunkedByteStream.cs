@@ -47,18 +47,24 @@ internal sealed class ChunkedByteStream : ByteStreamBase {
 				if (!flag) {
 					ByteStreamBase.WaitOn(syncLock, ByteStreamBase.DefaultTimeoutMs);
 				}
+				// The chunk is read inside the lock, and only once it exists; otherwise 0 is
+				// returned and the caller reads again.
+				if (readIndex + 1 >= chunkCount) {
+					result = 0;
+				} else {
+					chunk = chunks.Get(readIndex + 1);
+					BufferUtility.Copy(chunk, 0, buffer, 0, chunk.Length);
+					currentOffset += chunk.Length;
+					readIndex++;
+					length = chunk.Length;
+					result = length;
+				}
 			} finally {
 				flag = !lockTaken;
 				if (!flag) {
 					System.Threading.Monitor.Exit(lockObject);
 				}
 			}
-			chunk = chunks.Get(readIndex + 1);
-			BufferUtility.Copy(chunk, 0, buffer, 0, chunk.Length);
-			currentOffset += chunk.Length;
-			readIndex++;
-			length = chunk.Length;
-			result = length;
 		}
 		return result;
 	}
