@@ -49,17 +49,24 @@ namespace dgp230B
                 {
                     vHM.q(this.x, vHM.K);
                 }
+
+                // The chunk is read inside the lock, and only once it exists; otherwise 0 is
+                // returned and the caller reads again.
+                if (this.readIndex + 1 >= this.queued)
+                {
+                    return 0;
+                }
+
+                byte[] array2 = this.data.xg(this.readIndex + 1);
+
+                vvb.q(array2, 0, target, 0, array2.Length);
+
+                this.T += array2.Length;
+                ++readIndex;
+
+                int returns = array2.Length;
+                return returns;
             }
-
-            byte[] array2 = this.data.xg(this.readIndex + 1);
-
-            vvb.q(array2, 0, target, 0, array2.Length);
-
-            this.T += array2.Length;
-            ++readIndex;
-
-            int returns = array2.Length;
-            return returns;
         }
 
         public override void gA(byte[] buffer)
