@@ -208,9 +208,11 @@ namespace TwitterConnector {
 						heldSemaphores.S(connectionKey + ":" + slot);
 					}
 				}
-				if (pools.ContainsKey((object) connectionKey)) {
-					pool = pools.Y(connectionKey);
-					pool.Release(slot);
+				lock (pools) {
+					if (pools.ContainsKey((object) connectionKey)) {
+						pool = pools.Y(connectionKey);
+						pool.Release(slot);
+					}
 				}
 				// The semaphore is released even when no pool is found, so the count matches the
 				// WaitOne in AcquirePage.
