@@ -633,7 +633,7 @@ namespace DataProvider {
 			return null;
 		}
 		internal ItemList<SchemaInfo> GetQueryDefinitions(int expirationMinutes) {
-			if (this.IsOlderThan(expirationMinutes))
+			if (this.IsOlderThan(expirationMinutes) || this.state != 3)
 			{
 				return null;
 			}
