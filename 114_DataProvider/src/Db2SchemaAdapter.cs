@@ -77,7 +77,7 @@ namespace DataProvider {
       LogMessage(NameUtil.aa("Invoking getColumns({0}, {1}, {2})", catalogName, schemaName, tableName), InfoTraceLevel);
       // Stored in a field so CreateColumnInfo can compare each column against it; it has to be set
       // before the columns are collected.
-      identityColumn = GetIdentityColumnName(tableName);
+      identityColumn = GetIdentityColumnName(schemaName, tableName);
       DataReaderWrapper ds = new DataReaderWrapper(connection.GetSchema("Columns",
           new string[] {
               catalogName,
@@ -325,14 +325,21 @@ namespace DataProvider {
       }
     }
 
-    private string GetIdentityColumnName(string tableName) {
+    private string GetIdentityColumnName(string schemaName, string tableName) {
       DataReaderWrapper dataService = null;
+      QueryParameters parameters = new QueryParameters();
+      string schemaFilter = "";
+      if (!NameUtil.qp(schemaName)) {
+        parameters.Add(new QueryParameter("TABLE_SCHEMA", schemaName));
+        schemaFilter = " AND TABSCHEMA = @TABLE_SCHEMA";
+      }
 
       try {
         dataService = ExecuteSchemaQuery(NameUtil.aa(
-            "SELECT COLNAME, IDENTITY FROM SYSCAT.COLUMNS WHERE TABNAME = '{0}' AND IDENTITY = 'Y' ORDER BY COLNO",
-            tableName == null ? null : tableName.Replace("'", "''")
-        ), null);
+            "SELECT COLNAME, IDENTITY FROM SYSCAT.COLUMNS WHERE TABNAME = '{0}'{1} AND IDENTITY = 'Y' ORDER BY COLNO",
+            tableName == null ? null : tableName.Replace("'", "''"),
+            schemaFilter
+        ), parameters);
 
         // Columns are ordered by COLNO, so only the first identity column is returned; null means
         // there is none.
