@@ -4846,7 +4846,7 @@ namespace QueryEngine
 						{
 							num = i - 1;
 						}
-						source = ((num >= 0 && num < parameters.C()) ? parameters.t(num) : null);
+						source = ((num >= 0 && parameters != null && num < parameters.C()) ? parameters.t(num) : null);
 					}
 					else
 					{
@@ -4862,7 +4862,7 @@ namespace QueryEngine
 			bool flag = !hasReturnValue;
 			if (flag)
 			{
-				DataValue returnValue = FindParameter(parameters, "RETURN_VALUE");
+				DataValue returnValue = (parameters == null) ? null : FindParameter(parameters, "RETURN_VALUE");
 				bool flag3 = (returnValue != null && (returnValue.GetScale() == 3 || returnValue.GetScale() == 1));
 				if (flag3)
 				{
