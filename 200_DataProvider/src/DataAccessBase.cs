@@ -2782,7 +2782,7 @@ namespace DataProvider {
                 result.Add(resolved);
             }
             if (!hasReturnValue) {
-                TypedValue returnValue = FindParameter(parameters, "RETURN_VALUE");
+                TypedValue returnValue = (parameters == null) ? null : FindParameter(parameters, "RETURN_VALUE");
                 if (returnValue != null && (returnValue.GetScale() == 3 || returnValue.GetScale() == 1)) {
                     result.Add(returnValue);
                 }
