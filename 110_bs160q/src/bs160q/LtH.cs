@@ -604,6 +604,11 @@ namespace bs160q
 						offset = body.Length;
 						body = H(body, body.Length + formData.Length);
 						F(formData, body, offset);
+						int last = body.Length;
+						body = H(body, last + 2);
+						body[last - 1] = 45;
+						body[last] = 45;
+						body[last + 1] = 10;
 						http.da(body);
 					}
 					else
@@ -655,6 +660,11 @@ namespace bs160q
 						body = H(body, body.Length + base.I.Length);
 						F(base.I, body, offset);
 					}
+					int last = body.Length;
+					body = H(body, last + 2);
+					body[last - 1] = 45;
+					body[last] = 45;
+					body[last + 1] = 10;
 					http.da(body);
 				}
 				try
