@@ -52,7 +52,7 @@ namespace QueryEngine
 
 			if (mode == null)
 			{
-				mode = "";
+				mode = "truncate";
 			}
 
 			bool truncate = false;
