@@ -56,7 +56,7 @@ namespace DataAccess
       string mode = req.vD( "mode" );
 
       if( mode == null )
-        mode = "";
+        mode = "truncate";
 
       bool truncate = false;
 
