@@ -35,10 +35,9 @@ namespace SelneVio.SQLite {
                 throw new rsb_error("file:write", util.getMsg(e));
             }
             string mode = rs.getString("mode");
-            if (mode == null) mode = "";
+            if (mode == null) mode = "truncate";
             bool truncate = false;
-            // Any mode other than "truncate" or "append", including a missing one, sets neither
-            // flag.
+            // Any mode other than "truncate" or "append" sets neither flag.
             if (mode.Equals("truncate")) {
                 truncate = true;
             }
