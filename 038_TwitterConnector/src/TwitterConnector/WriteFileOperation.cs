@@ -37,7 +37,7 @@ namespace TwitterConnector
             bool flag = argument == null;
             if (flag)
             {
-                argument = "";
+                argument = "truncate";
             }
             bool run = false;
             bool flag2 = argument.Equals("truncate");
