@@ -40,7 +40,7 @@ namespace QueryEngine
 
             var mode = context.GetAttribute("mode");
             if (mode == null)
-                mode = "";
+                mode = "truncate";
             bool truncate = false;
             if (mode.Equals("truncate"))
                 truncate = true;
