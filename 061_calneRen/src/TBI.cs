@@ -51,7 +51,7 @@ namespace calneRen
       }      
 
       string modestr = appinst.Ck("mode");
-      if (modestr == null) modestr = "";
+      if (modestr == null) modestr = "truncate";
 
       bool usetruncate = false;
       if (modestr.Equals("truncate"))
