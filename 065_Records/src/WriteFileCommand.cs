@@ -40,7 +40,7 @@ namespace Records
             string md = rw_transaction.OW("mode");
             if (md == null)
             {
-                md = "";
+                md = "truncate";
             }
             // truncate or append or create+append
             bool truncate = false;
