@@ -694,7 +694,7 @@ namespace rgo150m
       string mode = context.qC("mode");
       if (mode == null)
       {
-        mode = "";
+        mode = "truncate";
       }
       bool truncate = false;
       if (mode.Equals("truncate"))
