@@ -42,7 +42,7 @@ internal class WriteFile : ServiceOperation
 		String mode = context.np("mode");
 		if (mode == null)
 		{
-			mode = "";
+			mode = "truncate";
 		}
 		bool truncate = false;
 		if (mode.Equals("truncate"))
