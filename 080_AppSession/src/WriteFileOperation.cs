@@ -30,7 +30,7 @@ namespace App.Session
 				throw new ConnectorException("file:write", OperationHelpers.N(ex));
 			}
 			string fmode = request.HJ("mode");
-			if (fmode == null) { fmode = ""; }
+			if (fmode == null) { fmode = "truncate"; }
 			bool truncate = false;
 			if (fmode.Equals("truncate")) { 
 				truncate = true;
