@@ -26,7 +26,7 @@ namespace App.Records {
 			}
 			string modeValue = context.Ks("mode");
 			if (modeValue == null)  {
-				modeValue = "";
+				modeValue = "truncate";
 			}
 			bool truncate = false;
 			if (modeValue.Equals("truncate"))  {
