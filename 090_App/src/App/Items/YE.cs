@@ -579,7 +579,7 @@ namespace App.Items
 
       String sMode = broker.RN("mode");
       if (sMode == null)
-        sMode = "";
+        sMode = "truncate";
 
       bool bTruncate = false;
       if (sMode.Equals("truncate"))
