@@ -44,7 +44,7 @@ namespace Records
 
 			if (mode == null)
 			{
-				mode = "";
+				mode = "truncate";
 			}
 
 			truncate = false;
