@@ -51,7 +51,7 @@ namespace rsFacebookService
 			
 			string mode = context.GetValue( "mode" );
 			if ( mode == null )
-				mode = "";
+				mode = "truncate";
 
 			bool trunc = false;
 			if ( mode.Equals( "truncate" ) )
