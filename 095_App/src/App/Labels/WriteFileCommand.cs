@@ -33,10 +33,10 @@ namespace App.Labels
 			string mode = context.sr("mode");
 			if (mode == null)
 			{
-				mode = "";
+				mode = "truncate";
 			}
 			bool truncate = false;
-			// Only "truncate" truncates; a null or unknown mode neither truncates nor appends.
+			// Only "truncate" truncates; an unknown mode neither truncates nor appends.
 			if (mode.Equals("truncate"))
 			{
 				truncate = true;
