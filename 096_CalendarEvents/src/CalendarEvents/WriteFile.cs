@@ -54,7 +54,7 @@ namespace CalendarEvents {
 		str2 = a.kJ("mode");
 		if (str2 == null)
 		{
-			str2 = "";
+			str2 = "truncate";
 		}
 		bool flag;
 		flag = false;
