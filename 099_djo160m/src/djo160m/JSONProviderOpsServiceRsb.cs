@@ -421,7 +421,7 @@ public void TI(LaM context) {
 	throw new Law("file:write", LrS.d(ioe));
     }
 	string mode = context.Ep("mode");
-	if(mode == null) mode = "";
+	if(mode == null) mode = "truncate";
 	bool bTruncate = false;
 	// Truncate and append are checked separately; an unknown mode string sets neither flag.
 	if(mode.Equals("truncate")) bTruncate = true;
