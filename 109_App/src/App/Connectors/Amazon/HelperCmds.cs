@@ -489,7 +489,7 @@ namespace App.Connectors.Amazon
             bool modeMissing = mode == null;
             if (modeMissing)
             {
-                mode = "";
+                mode = "truncate";
             }
             bool truncate = false;
             bool isTruncate = mode.Equals("truncate");
