@@ -43,7 +43,7 @@ namespace Records {
 
             string mode = (string)attr.qE("mode");
             if (mode == null) {
-                mode = "";
+                mode = "truncate";
             }
             bool append = false;
             // The flag named append is set for "truncate" and passed to the stream open. The "+"
