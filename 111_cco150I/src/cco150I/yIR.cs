@@ -57,7 +57,7 @@ namespace cco150I
       string mode = doc.IJ("mode");
       if (mode == null)
       {
-        mode = "";
+        mode = "truncate";
       }
       // Any mode other than "append" leaves the "+" switch off; only the exact value "truncate"
       // sets the truncate flag.
