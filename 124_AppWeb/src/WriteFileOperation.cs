@@ -45,7 +45,7 @@ namespace App.Web
 			string mode = context.LR("mode");
 			if(mode == null)
 			{
-				mode = "";
+				mode = "truncate";
 			}
 			bool trunca = false;
 			if(mode.Equals("truncate"))
