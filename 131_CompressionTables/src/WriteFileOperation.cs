@@ -34,7 +34,7 @@ namespace Compression.Tables {
           }
           string writeMode = ctxt.hS("mode");
           if (writeMode == null)
-            writeMode = "";
+            writeMode = "truncate";
           bool truncate = false;
           if (writeMode.Equals("truncate"))
             truncate = true;
