@@ -310,7 +310,7 @@ namespace ruo200u
 			string mode = context.fo("mode");
 			if (mode == null)
 			{
-				mode = "";
+				mode = "truncate";
 			}
 			bool truncate = false;
 			if (mode.Equals("truncate"))
