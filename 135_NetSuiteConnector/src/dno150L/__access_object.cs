@@ -372,7 +372,7 @@ namespace dno150L {
       }
       string mode = ctx.qy("mode");
       if (mode == null) {
-        mode = "";
+        mode = "truncate";
       }
       bool append = false;
       if (mode.Equals("truncate")) {
