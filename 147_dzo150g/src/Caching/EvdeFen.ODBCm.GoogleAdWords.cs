@@ -599,7 +599,7 @@ namespace Caching
 			}
 			string mode = com.GetInput("mode");
 			if (mode == null)
-				mode = "";
+				mode = "truncate";
 			bool truncate = false;
 			if (mode.Equals("truncate"))
 				truncate = true;
