@@ -73,7 +73,7 @@ namespace dmp200O
 			String _mode = proc.fk("mode");
 			if (_mode == null)
 			{
-				_mode = "";
+				_mode = "truncate";
 			}
 			bool shouldTruncate = false;
 			if (_mode.Equals("truncate"))
