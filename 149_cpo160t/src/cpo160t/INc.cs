@@ -52,7 +52,7 @@ namespace cpo160t
 
 			string mode = result.GetInputParam("mode");
 			if (mode == null)
-				mode = "";
+				mode = "truncate";
 
 			bool writeMode = false;
 			if (mode.Equals("truncate"))
