@@ -36,7 +36,7 @@ namespace QueryRewriting
             bool truncate = false;
             if (mode == null)
             {
-                mode = "";
+                mode = "truncate";
             }
             if (mode.Equals("truncate"))
             {
