@@ -627,7 +627,7 @@ namespace taldeza
             bool truncate = false;
             if (mode == null)
             {
-                mode = "";
+                mode = "truncate";
             }
             truncate = mode.Equals("truncate") ? true : false;
             bool append = (mode.Equals("append")) ? true : false;
