@@ -29,7 +29,7 @@ namespace renreVex {
 			}
 			string mode = context.iB("mode");
 			if(mode == null) {
-				mode = "";
+				mode = "truncate";
 			}
 			bool truncate = false;
 			if(mode.Equals("truncate")) {
