@@ -25,7 +25,7 @@ namespace brarenex {
       }
       string mode = context.vt("mode");
       if(mode==null)
-        mode = "";      
+        mode = "truncate";      
       bool truncate=false;
       if(mode.Equals("truncate")) {
         truncate = true;
