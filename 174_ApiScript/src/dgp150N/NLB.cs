@@ -40,9 +40,9 @@ namespace dgp150N
 			bool flag = mode == null;
 			if (flag)
 			{
-				mode = "";
+				mode = "truncate";
 			}
-			// truncate is true only for mode "truncate". A missing or unknown mode passes false.
+			// truncate is true only for mode "truncate". An unknown mode passes false.
 			bool truncate = false;
 			bool flag3 = mode.Equals("truncate");
 			if (flag3)
