@@ -40,11 +40,11 @@ namespace CertificateHelpers
 			string mode = context.pJ("mode");
 			if (mode == null)
 			{
-				mode = "";
+				mode = "truncate";
 			}
 			bool truncate = false;
-			// Only an exact "truncate" sets the truncate flag. Both a missing mode and an unknown
-			// mode leave truncate and append false.
+			// Only an exact "truncate" sets the truncate flag. An unknown mode leaves truncate and
+			// append false.
 			if (mode.Equals("truncate"))
 			{
 				truncate = true;
