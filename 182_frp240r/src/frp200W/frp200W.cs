@@ -625,7 +625,7 @@ namespace frp200W
             }
             string mode = context.MC("mode");
             if (mode == null)
-                mode = "";
+                mode = "truncate";
             bool truncate = false;
             if (mode.Equals("truncate"))
                 truncate = true;
