@@ -39,7 +39,7 @@ namespace App.CertificateSelection
 			string mode = context.Of("mode");
 			if (mode == null)
 			{
-				mode = "";
+				mode = "truncate";
 			}
 			bool truncate = false;
 			if (mode.Equals("truncate"))
