@@ -576,7 +576,7 @@ namespace dno150U
 			string mode = input.GE("mode");
 			if (mode == null)
 			{
-				mode = "";
+				mode = "truncate";
 			}
 			bool truncate = false;
 			if (mode.Equals("truncate"))
