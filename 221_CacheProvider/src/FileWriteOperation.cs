@@ -23,7 +23,7 @@ throw new ConnectorException("file:write", FileUtil.P(ioException));
 }
 string mode = eventInfo.qD("mode");
 if (mode == null) {
-mode = "";
+mode = "truncate";
 }
 bool truncate = false;
 if (mode.Equals("truncate")) {
