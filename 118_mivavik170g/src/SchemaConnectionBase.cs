@@ -210,10 +210,12 @@ namespace mivavik170g
             bool pooled = XE.cm(this.protocol.Dl(YO.T), false);
             if (pooled)
             {
-                // If the pool was never set up, a pooled Close does nothing.
-                if (YO.h != null)
+                // If the pool was never set up, or this instance holds no pooled protocol (never
+                // opened, or already closed), a pooled Close does nothing.
+                if (YO.h != null && this.protocol != defaultProtocol)
                 {
                     YO.h.Dz(this.protocol);
+                    this.protocol = defaultProtocol;
                 }
             }
             else 
@@ -590,17 +592,20 @@ namespace mivavik170g
         {
             this.protocol.Of("ADOConnectionImpl.GetViewColumns(" + ToRestrictionString(restrictions) + ")", 5);
             string CatalogName = null, SchemaName = null, TableName = null, ColumnName = null;
-            // With 1 to 3 restrictions, only the first is used, as the table name. Catalog, schema
-            // and column filters apply only when all 4 are given.
-            if (restrictions.Length < 4)
+            // With fewer than 3 restrictions, only the first is used, as the table name. With 3 or
+            // 4 they are catalog, schema and table, and a fourth is the column.
+            if (restrictions.Length < 3)
             {
                 TableName = restrictions[0];
             }
-            else if (restrictions.Length == 4)
+            else if (restrictions.Length == 3 || restrictions.Length == 4)
             {
                 CatalogName = restrictions[0];
                 SchemaName = restrictions[1];
                 TableName = restrictions[2];
+            }
+            if (restrictions.Length == 4)
+            {
                 ColumnName = restrictions[3];
             }
 
