@@ -183,7 +183,7 @@ l.Add(new string[] { "VIEW", "desc", "Query Budget line items for a Xero organis
 l.Add(new string[] { "VIEW", "desc", "Query Budgets for a Xero organisation", "title", "Budgets", "other:sliceColumn", "BudgetId"  });
 l.Add(new string[] { "VIEW", "desc", "Query a monthly Budget Summary.", "title", "BudgetSummary"  });
 l.Add(new string[] { "VIEW", "desc", "Query CIS settings for contacts in a Xero organisation.", "title", "ContactCISSettings", "other:alwaysSlice", "true", "other:sliceColumn", "ContactId", "other:sliceTemplate", "SELECT ContactId FROM Contacts AS [@slicetemplate]"  });
-l.Add(new string[] { "TABLE", "desc", "Query, insert, update and delete contact groups for a Xero organisation.", "title", "ContactGroups", "other:alwaysSlice", "true", "other:sliceColumn", "ContactGroupId", "other:sliceTemplate", "SELECT ContactGroupId FROM ContactGroups AS [@slicetemplate]"  });
+l.Add(new string[] { "TABLE", "desc", "Query, insert, update and delete contact groups for a Xero organisation.", "title", "ContactGroups", "other:autoSlice", "true", "other:sliceColumn", "ContactGroupId", "other:sliceTemplate", "SELECT ContactGroupId FROM ContactGroups AS [@slicetemplate]"  });
 l.Add(new string[] { "TABLE", "desc", "Query, insert and update contacts for a Xero organisation.", "title", "Contacts", "other:sliceColumn", "ContactId"  });
 l.Add(new string[] { "VIEW", "desc", "Query credit note allocations for a Xero organisation.", "title", "CreditNoteAllocations", "other:sliceColumn", "CreditNoteId"  });
 l.Add(new string[] { "TABLE", "desc", "Query, insert and update credit notes for a Xero organisation.", "title", "CreditNotes", "other:sliceColumn", "CreditNoteId"  });
