@@ -197,7 +197,7 @@ namespace ProviderSettings
 		private static string getSchema(int totalColumns, string trackingCategoryId1, string trackingCategoryId2, int periods, string timeframe, string reportName, string tenantId)
 		{
 			QueryStringBuilder sqlQuery = new QueryStringBuilder("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.evdefen.com/ns/rsbscript/2\" xmlns:other=\"http://apiscript.com/other?v1\">\n" +
-									"  <api:info desc=\"A dynamically generated Profit and Loss report.\" title=\"" + reportName + "\">\n" +
+									"  <api:info desc=\"A dynamically generated Profit and Loss report.\" title=\"" + System.Security.SecurityElement.Escape(reportName) + "\">\n" +
 									"    <attr  name=\"ID\"                  key=\"true\"                  readonly=\"true\"                                    xs:type=\"integer\"                        desc=\"The row number.\" />");
 			for (int k = 1; k <= totalColumns; k++)
 			{
@@ -223,11 +223,11 @@ namespace ProviderSettings
 				"  <api:set attr=\"RowsRepeatElement\" value=\"/Response/Reports/Report/Rows/Row/Rows/Row\" />");
 			if (!NameEncoder.br(trackingCategoryId1))
 			{
-				sqlQuery.UU("\n  <api:set attr=\"TrackingCategoryID\" value=\"" + trackingCategoryId1 + "\" />");
+				sqlQuery.UU("\n  <api:set attr=\"TrackingCategoryID\" value=\"" + System.Security.SecurityElement.Escape(trackingCategoryId1) + "\" />");
 			}
 			if (!NameEncoder.br(trackingCategoryId2))
 			{
-				sqlQuery.UU("\n  <api:set attr=\"TrackingCategoryID2\" value=\"" + trackingCategoryId2 + "\" />");
+				sqlQuery.UU("\n  <api:set attr=\"TrackingCategoryID2\" value=\"" + System.Security.SecurityElement.Escape(trackingCategoryId2) + "\" />");
 			}
 			if (periods > 0)
 			{
@@ -235,11 +235,11 @@ namespace ProviderSettings
 			}
 			if (!NameEncoder.br(timeframe))
 			{
-				sqlQuery.UU("\n  <api:set attr=\"Timeframe\" value=\"" + timeframe + "\" />");
+				sqlQuery.UU("\n  <api:set attr=\"Timeframe\" value=\"" + System.Security.SecurityElement.Escape(timeframe) + "\" />");
 			}
 			if (!NameEncoder.br(tenantId))
 			{
-				sqlQuery.UU("\n  <api:set attr=\"TenantId\" value=\"" + tenantId + "\" />");
+				sqlQuery.UU("\n  <api:set attr=\"TenantId\" value=\"" + System.Security.SecurityElement.Escape(tenantId) + "\" />");
 			}
 			sqlQuery.UU("\n\n  <api:script method=\"GET\">\n" +
 									"    <api:call op=\"xeroadoReports\" out=\"toout\">");
