@@ -187,6 +187,8 @@ namespace ProviderSettings
           // express one branch of an OR.
           if (isDateColumn && !this.hasOr && isSupportedOperator)
           {
+              if (NameEncoder.EqualsIgnoreCase(name, "CreatedDateUTC"))
+                  this.unsupportedFilter = true;
               if (NameEncoder.EqualsIgnoreCase(table, "Journals"))
               {                   
                   parameters.Set("modifiedafter", value);
@@ -326,7 +328,10 @@ namespace ProviderSettings
               // Column-to-column comparisons and non-constant values cannot be expressed in the
               // service filter and are left out of it.
               if (valueExpression is PropertyReference || !valueExpression.IsConstant())
+              {
+                this.unsupportedFilter = true;
                 return;
+              }
                             
               string columnName = property.GetName();
                             
@@ -448,6 +453,9 @@ namespace ProviderSettings
                           }
                       }
                           
+                      if (unsupportedOperator && op != ComparisonOperator.Like)
+                          return;
+
                       // Nested paths cannot be sent in the filter text and need local filtering.
                       if (path.Contains("."))
                       {
