@@ -107,11 +107,11 @@ namespace dxo200P
 			if (list.o() > 0)
 			{
 				// Elements are joined with commas and no spaces, e.g. "[a,b]".
-				builder.Append(list.W(0).ToString());
+				builder.Append(E(0));
 				for (int index = 1; index < list.o(); index++)
 				{
 					builder.Append(",");
-					builder.Append(list.W(index).ToString());
+					builder.Append(E(index));
 				}
 			}
 			builder.Append("]");
