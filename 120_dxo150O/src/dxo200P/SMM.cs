@@ -1141,59 +1141,66 @@ namespace dxo200P
                 string conString = Fe.KJ(query, request.lS("resource"), iDColumnInSSDT, EscapeSqlLiteral(v));
                 wZ x_SchemaTable = csd.SD().OZ(csd, 1, conString);
                 yP selectReader = x_SchemaTable.Me(csf);
-                OlT[] colDetails = selectReader.Mx();
-                while (selectReader.Mv())
+                try
                 {
-                    string arrayId;
-                    for (int i = 0; i < selectReader.Ma(); i++)
+                    OlT[] colDetails = selectReader.Mx();
+                    while (selectReader.Mv())
                     {
-                        if (Fe.hW(colDetails[i].f(), "Id"))
+                        string arrayId;
+                        for (int i = 0; i < selectReader.Ma(); i++)
                         {
-                            arrayId = selectReader.SU(i).ToString();
-                            // The row number before "|" in the Id column marks which sub-row the
-                            // preloaded values belong to. When there are several rows, the last
-                            // one read wins.
-                            if (arrayId.Contains("|"))
+                            if (Fe.hW(colDetails[i].f(), "Id"))
                             {
-                                int arrayRowId = arrayId.IndexOf("|");
-                                repeatElementXpathInLHS = arrayId.Substring(0, arrayRowId);
+                                arrayId = selectReader.SU(i).ToString();
+                                // The row number before "|" in the Id column marks which sub-row the
+                                // preloaded values belong to. When there are several rows, the last
+                                // one read wins.
+                                if (arrayId.Contains("|"))
+                                {
+                                    int arrayRowId = arrayId.IndexOf("|");
+                                    repeatElementXpathInLHS = arrayId.Substring(0, arrayRowId);
+                                }
+                                break;
                             }
-                            break;
+                        }
+                        for (int i = 0; i < selectReader.Ma(); i++)
+                        {
+                            string curColName = colDetails[i].f();
+                            Object curValue = selectReader.SU(i);
+
+                            if (curValue != null && !Fe.Dq(curValue + "") && fieldIndexInSSDT.ContainsKey(curColName.ToLower()))
+                            {
+                                int fd = fieldIndexInSSDT.t(curColName.ToLower());
+                                String xPath = GetRequestXPath(fd, basePath);
+                                if (s.Contains(curColName.ToLower()) && xPath.StartsWith(iDColumnInSSDTPath))
+                                {
+                                    columnNamesFromOperation.Add(curColName.ToLower() + "#" + repeatElementXpathInLHS);
+                                }
+                                else {
+                                    columnNamesFromOperation.Add(curColName.ToLower());
+                                }
+                                if (Fe.hW(this.tableColumns.vU(curColName), "bool"))
+                                {
+                                    columnValuesFromOperation.Add(selectReader.SU(i).ToString().ToLower());
+                                }
+                                else if (Fe.hW(this.tableColumns.vU(curColName), "date"))
+                                {
+                                    // Dates are resent in the service's date-time format. Booleans are
+                                    // sent in lower case.
+                                    columnValuesFromOperation.Add(vy.T(selectReader.SU(i).ToString(), false, true).ON("yyyy-MM-dd'T'HH:mm:ss"));
+                                }
+                                else
+                                {
+                                    columnValuesFromOperation.Add("" + selectReader.SU(i));
+                                }
+
+                            }
                         }
                     }
-                    for (int i = 0; i < selectReader.Ma(); i++)
-                    {
-                        string curColName = colDetails[i].f();
-                        Object curValue = selectReader.SU(i);
-
-                        if (curValue != null && !Fe.Dq(curValue + "") && fieldIndexInSSDT.ContainsKey(curColName.ToLower()))
-                        {
-                            int fd = fieldIndexInSSDT.t(curColName.ToLower());
-                            String xPath = GetRequestXPath(fd, basePath);
-                            if (s.Contains(curColName.ToLower()) && xPath.StartsWith(iDColumnInSSDTPath))
-                            {
-                                columnNamesFromOperation.Add(curColName.ToLower() + "#" + repeatElementXpathInLHS);
-                            }
-                            else {
-                                columnNamesFromOperation.Add(curColName.ToLower());
-                            }
-                            if (Fe.hW(this.tableColumns.vU(curColName), "bool"))
-                            {
-                                columnValuesFromOperation.Add(selectReader.SU(i).ToString().ToLower());
-                            }
-                            else if (Fe.hW(this.tableColumns.vU(curColName), "date"))
-                            {
-                                // Dates are resent in the service's date-time format. Booleans are
-                                // sent in lower case.
-                                columnValuesFromOperation.Add(vy.T(selectReader.SU(i).ToString(), false, true).ON("yyyy-MM-dd'T'HH:mm:ss"));
-                            }
-                            else
-                            {
-                                columnValuesFromOperation.Add("" + selectReader.SU(i));
-                            }
-
-                        }
-                    }
+                }
+                finally
+                {
+                    selectReader.MF();
                 }
                 if (shouldCheckForNullArrayId)
                 {
