@@ -279,7 +279,7 @@ namespace dxo200P
                 // dangling AND or OR.
                 if (rdm.C() > 0)
                 {
-                    c.lb(rdm.ToString());
+                    c.lb("(").lb(rdm.ToString()).lb(")");
                 }
                 if ((rdm.C() > 0) && (rdm2.C() > 0))
                 {
@@ -296,7 +296,7 @@ namespace dxo200P
                 }
                 if (rdm2.C() > 0)
                 {
-                    c.lb(rdm2.ToString());
+                    c.lb("(").lb(rdm2.ToString()).lb(")");
                 }
             }
             else if (a is OxZ)
@@ -494,7 +494,7 @@ namespace dxo200P
         /// </summary>
         private static string BuildStringComparison(string a, OFF c)
         {
-            if (a == null)
+            if ((a == null) || a.Contains("\""))
             {
                 return null;
             }
@@ -530,7 +530,6 @@ namespace dxo200P
             }
             else
             {
-                // Quotes inside the value are not escaped here.
                 a = "\"" + a + "\"";
             }
             return a;
