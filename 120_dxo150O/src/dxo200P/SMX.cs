@@ -88,6 +88,10 @@ namespace dxo200P
                 }
                 for (int i = 0; i < ogoArray.Length; i++)
                 {
+                    if (ogoArray[i] == null)
+                    {
+                        continue;
+                    }
                     string tableName = ogoArray[i].C();
                     bool isFilesAssociation = Fe.hW(a.SM("Schema"), "Files") && Fe.hW(tableName, "Associations");
                     if (Y(a, tableName))
