@@ -132,8 +132,8 @@ namespace dxo200P {
                 if (Fe.hW(row.lS("rowtype"), "Header")) {
                     this.De(row);
                     input.Fb("rowtype", "TitleData");
-                    // The header row is pushed unless SkipReportHeader is exactly "false".
-                    if (!Fe.hW(input.wU("SkipReportHeader"), "false")) {
+                    // The header row is pushed only when SkipReportHeader is exactly "false".
+                    if (Fe.hW(input.wU("SkipReportHeader"), "false")) {
                         input.Fb("pushRow", "true");
                     }
                     System.String copyColumn = input.wU("CopyInputColumn");
