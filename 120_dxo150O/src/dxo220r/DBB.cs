@@ -185,6 +185,9 @@ namespace dxo220r
 
         byte[] data = nG.Su(value);
 
+        this.cipher.M(this.key);
+        this.cipher.T(this.iv);
+
         this.cipher.i(data);
         this.cipher.d();
 
