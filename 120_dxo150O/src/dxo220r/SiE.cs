@@ -707,9 +707,10 @@ namespace dxo220r {
             }
             int lineCount = 0;
             XTO<string, int> pathIndexes = new XTO<string, int>();
-            // Skips the first 9 characters of the sub-repeat element, which is assumed to start
-            // with the response root "/Response" (9 characters).
-            string lineItemPath = XvA.a(this.subRepeatElement, 9);
+            // Skips the same root prefix that BuildRequestPaths removed from the request paths.
+            string root = (j == XS.Accounting && action.Equals("Post")) ? responseRoot + "/" + insertElement
+                : responseRoot;
+            string lineItemPath = XvA.a(this.subRepeatElement, root.Length);
             for (int index = 0; index < request.nG("xmlRequestPath"); index++) {
                 string path = request.Gl("xmlRequestPath", index);
                 if (!path.StartsWith(lineItemPath)) {
@@ -944,48 +945,53 @@ namespace dxo220r {
                 }
                 Wr statement = m.DH().uV(m, 1, sql);
                 TG reader = statement.le(cqh);
-                DAO[] readerColumns = reader.PB();
-                while (reader.Pr()) {
-                    // Only the first Id column is used to find the line number. The loop breaks
-                    // once it is found.
-                    for (index = 0; index < reader.Pj(); index++) {
-                        if (nG.FI(readerColumns[index].tI(), "Id")) {
-                            string rowId = reader.PG(index).ToString();
-                            if (rowId.Contains("|")) {
-                                int separator = rowId.IndexOf("|");
-                                existingLine = XvA.U(rowId, 0, separator);
-                            }
-                            break;
-                        }
-                    }
-                    for (index = 0; index < reader.Pj(); index++) {
-                        string name = readerColumns[index].tI();
-                        object value = reader.PG(index);
-                        // Stored nulls and empty strings are skipped, so they never overwrite or
-                        // add request paths.
-                        bool hasValue = value != null && !nG.FR(value + "");
-                        if (hasValue && columnIndexes.ContainsKey(name.ToLower())) {
-                            int columnIndex = columnIndexes.T(name.ToLower());
-                            string path = this.GetRelativePath(columnIndex, root);
-                            if (lineItemColumns.Contains(name.ToLower()) && path.StartsWith(lineItemPrefix)) {
-                                names.Add(name.ToLower() + "#" + existingLine) ;
-                            }
-                            else {
-                                names.Add(name.ToLower()) ;
-                            }
-                            int dataType = columns.X(name);
-                            if (dataType == 3) {
-                                fieldValues.Add(reader.PG(index).ToString().ToLower()) ;
-                            }
-                            else if (dataType == 5 || dataType == 6) {
-                                BW date = BW.W(reader.PG(index).ToString(), false, true);
-                                fieldValues.Add(date.fY("yyyy-MM-dd'T'HH:mm:ss")) ;
-                            }
-                            else {
-                                fieldValues.Add(reader.PG(index) + "") ;
+                try {
+                    DAO[] readerColumns = reader.PB();
+                    while (reader.Pr()) {
+                        // Only the first Id column is used to find the line number. The loop breaks
+                        // once it is found.
+                        for (index = 0; index < reader.Pj(); index++) {
+                            if (nG.FI(readerColumns[index].tI(), "Id")) {
+                                string rowId = reader.PG(index).ToString();
+                                if (rowId.Contains("|")) {
+                                    int separator = rowId.IndexOf("|");
+                                    existingLine = XvA.U(rowId, 0, separator);
+                                }
+                                break;
                             }
                         }
+                        for (index = 0; index < reader.Pj(); index++) {
+                            string name = readerColumns[index].tI();
+                            object value = reader.PG(index);
+                            // Stored nulls and empty strings are skipped, so they never overwrite or
+                            // add request paths.
+                            bool hasValue = value != null && !nG.FR(value + "");
+                            if (hasValue && columnIndexes.ContainsKey(name.ToLower())) {
+                                int columnIndex = columnIndexes.T(name.ToLower());
+                                string path = this.GetRelativePath(columnIndex, root);
+                                if (lineItemColumns.Contains(name.ToLower()) && path.StartsWith(lineItemPrefix)) {
+                                    names.Add(name.ToLower() + "#" + existingLine) ;
+                                }
+                                else {
+                                    names.Add(name.ToLower()) ;
+                                }
+                                int dataType = columns.X(name);
+                                if (dataType == 3) {
+                                    fieldValues.Add(reader.PG(index).ToString().ToLower()) ;
+                                }
+                                else if (dataType == 5 || dataType == 6) {
+                                    BW date = BW.W(reader.PG(index).ToString(), false, true);
+                                    fieldValues.Add(date.fY("yyyy-MM-dd'T'HH:mm:ss")) ;
+                                }
+                                else {
+                                    fieldValues.Add(reader.PG(index) + "") ;
+                                }
+                            }
+                        }
                     }
+                }
+                finally {
+                    reader.PA();
                 }
                 // Example: existingLine "2" makes subRowIndex "3" and lineOffset 2. A supplied
                 // "LineItem_Quantity#1" then becomes line 3, after the two stored lines.
