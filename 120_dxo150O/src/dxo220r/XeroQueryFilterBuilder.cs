@@ -180,6 +180,9 @@ namespace dxo220r {
 				} else {
 					parameters.GV("updateddateutc", value);
 				}
+				if (nG.FI(name, "CreatedDateUTC")) {
+					this.needsClientFilter = true;
+				}
 				result = true;
 			} else {
 				result = false;
