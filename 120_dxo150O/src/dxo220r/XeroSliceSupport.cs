@@ -76,6 +76,9 @@ namespace dxo220r {
 				tables[i + 1] = joins.W(i).W();
 			}
 			for (int i = 0; i < tables.Length; i++) {
+				if (tables[i] == null) {
+					continue;
+				}
 				string tableName = tables[i].i();
 				bool isFileAssociations = nG.FI(connection.Pk("Schema"), "Files") && nG.FI(tableName, "Associations");
 				if (XeroSliceSupport.h(connection, tableName)) {
