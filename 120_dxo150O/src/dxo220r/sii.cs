@@ -237,7 +237,7 @@ internal class Sii : Snf, Jr, SY{
   }
 
   // Throw an exception if the SQL is invalid
-  if((data.mr("xmlArrayResponsePath"))!= (data.mr("xmlarrayResponseAttrName")))
+  if((data.mr("xmlArrayResponsePath"))!= (data.mr("xmlArrayResponseAttrName")))
   {
 	  throw new BL("XeroOpsReceiveData",
 	    "You must specify an xmlArrayResponsePath for each xmlArrayResponseAttrName, and vice versa.");
