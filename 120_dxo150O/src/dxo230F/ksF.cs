@@ -86,6 +86,9 @@ namespace dxo230F {
 				tables[idx + 1] = joins.x(idx).H();
 			}
 			for (int idx = 0; idx < tables.Length; idx++) {
+				if (tables[idx] == null) {
+					continue;
+				}
 				string table = tables[idx].P();
 				bool fileAssociations = AQ.Hb(connection.gU("Schema"), "Files") && AQ.Hb(table, "Associations");
 				if (!M(connection, table)) {
