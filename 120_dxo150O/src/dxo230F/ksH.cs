@@ -1128,60 +1128,64 @@ namespace dxo230F {
 				}
 				var query = M.gL().Qp(M, 1, sql);
 				var reader = query.kf(base.H);
-				var readerColumns = reader.gh();
-				while (reader.gf()) {
-					rowCount++;
-					for (int col = 0; col < reader.go(); col++) {
-						if (AQ.Hb(readerColumns[col].j(), "Id")) {
-							var rowId = reader.gg(col).ToString();
-							if (rowId.Contains("|")) {
-								var separator = rowId.IndexOf("|");
-								lineNumber = kkx.M(rowId, 0, separator);
-								if ((currentLine != null))
-								{
-									int number = AQ.hI(lineNumber);
-									if ((number > AQ.hI(currentLine)))
+				try {
+					var readerColumns = reader.gh();
+					while (reader.gf()) {
+						rowCount++;
+						for (int col = 0; col < reader.go(); col++) {
+							if (AQ.Hb(readerColumns[col].j(), "Id")) {
+								var rowId = reader.gg(col).ToString();
+								if (rowId.Contains("|")) {
+									var separator = rowId.IndexOf("|");
+									lineNumber = kkx.M(rowId, 0, separator);
+									if ((currentLine != null))
 									{
-										lineNumber = AQ.hG(number - 1);
+										int number = AQ.hI(lineNumber);
+										if ((number > AQ.hI(currentLine)))
+										{
+											lineNumber = AQ.hG(number - 1);
+										}
 									}
 								}
+								break;
 							}
-							break;
+						}
+						for (int col = 0; col < reader.go(); col++) {
+							var name = readerColumns[col].j();
+							var cell = reader.gg(col);
+							if (AQ.Hb(base.K.F().y(), "Quotes") && AQ.Hb(name, "status")) {
+								var status = OH.M(values, "Status");
+								// For Quotes, the stored status is skipped when the new Status
+								// differs, so the old value does not overwrite it.
+								if (!AQ.hL(status) && !AQ.Hb(status, (string)cell)) {
+									continue;
+								}
+							}
+							var hasValue = cell != null && !AQ.hL(cell + "");
+							if ((hasValue && columnIndexes.ContainsKey(name.ToLower()))) {
+								var index = columnIndexes.H(name.ToLower());
+								var path = GetColumnPath(index, basePath);
+								if ((b.Contains(name.ToLower()) && path.StartsWith(subPath))) {
+									names.Add(name.ToLower() + "#" + lineNumber);
+								} else {
+									names.Add(name.ToLower());
+								}
+								var dataType = tableSchema.vj(name);
+								// The data types are handled as 3 lower-cased, 5 and 6 reformatted as
+								// local date-time, and everything else as plain text.
+								if ((dataType == 3)) {
+									fieldValues.Add(reader.gg(col).ToString().ToLower());
+								} else if (dataType == 5 || dataType == 6) {
+									yQ date = yQ.t(reader.gg(col).ToString(), false, true);
+									fieldValues.Add(date.Qo("yyyy-MM-dd'T'HH:mm:ss"));
+								} else {
+									fieldValues.Add("" + reader.gg(col));
+								}
+							}
 						}
 					}
-					for (int col = 0; col < reader.go(); col++) {
-						var name = readerColumns[col].j();
-						var cell = reader.gg(col);
-						if (AQ.Hb(base.K.F().y(), "Quotes") && AQ.Hb(name, "status")) {
-							var status = OH.M(values, "Status");
-							// For Quotes, the stored status is skipped when the new Status
-							// differs, so the old value does not overwrite it.
-							if (!AQ.hL(status) && !AQ.Hb(status, (string)cell)) {
-								continue;
-							}
-						}
-						var hasValue = cell != null && !AQ.hL(cell + "");
-						if ((hasValue && columnIndexes.ContainsKey(name.ToLower()))) {
-							var index = columnIndexes.H(name.ToLower());
-							var path = GetColumnPath(index, basePath);
-							if ((b.Contains(name.ToLower()) && path.StartsWith(subPath))) {
-								names.Add(name.ToLower() + "#" + lineNumber);
-							} else {
-								names.Add(name.ToLower());
-							}
-							var dataType = tableSchema.vj(name);
-							// The data types are handled as 3 lower-cased, 5 and 6 reformatted as
-							// local date-time, and everything else as plain text.
-							if ((dataType == 3)) {
-								fieldValues.Add(reader.gg(col).ToString().ToLower());
-							} else if (dataType == 5 || dataType == 6) {
-								yQ date = yQ.t(reader.gg(col).ToString(), false, true);
-								fieldValues.Add(date.Qo("yyyy-MM-dd'T'HH:mm:ss"));
-							} else {
-								fieldValues.Add("" + reader.gg(col));
-							}
-						}
-					}
+				} finally {
+					reader.gC();
 				}
 				// A new line takes the next number after the last existing one. With no stored
 				// rows it becomes line 1. lineOffset moves numbered input like "x#1" after the
