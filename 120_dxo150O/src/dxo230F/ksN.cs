@@ -116,9 +116,9 @@ internal class ksN : kHj, us {
           url = url + "/" + resourceId + "/" + m;
         } else if (operation.Equals("UPDATE")) {
           string[] array = AQ.WF(resourceId, '/');
-          // A malformed compound id makes the method return with nothing sent and no result set.
+          // A malformed compound id raises an error before anything is sent.
           if (array.Length != 2) {
-            return;
+            throw new yw("XeroOpsSendJsonData", "ResourceId must be in the form projectId/itemId.");
           }
 
           q(array[0]);
