@@ -168,6 +168,17 @@ namespace App.Web
             return text;
         }
 
+        private string BuildUrlQueryString()
+        {
+            string text = "";
+            for (int i = 0; i < this.parameters.o(); i++)
+            {
+                string value = Uri.EscapeDataString(this.parameters.i(i).Value ?? "");
+                text += (i == 0 ? "?" : "&") + this.parameters.i(i).Name + "=" + value;
+            }
+            return text;
+        }
+
         /// <summary>
         /// Fills "{name}" placeholders from the parameters and removes each one used, so it does
         /// not also go in the query string.
@@ -207,7 +218,7 @@ namespace App.Web
             }
             else
             {
-                result = path + this.BuildQueryString();
+                result = path + this.BuildUrlQueryString();
             }
             return result;
         }
@@ -459,7 +470,7 @@ namespace App.Web
                         else
                         {
                             // Tables with no known endpoint use the table name as the path.
-                            result = table + this.BuildQueryString();
+                            result = table + this.BuildUrlQueryString();
                         }
                     }
                 }
@@ -578,7 +589,7 @@ namespace App.Web
                             if (op.Equals("="))
                             {
                                 date = DateHelper.v(value);
-                                this.parameters.Add(new PayPalRequestBuilder.QueryParameter("start_time", StringUtility.oC(date.y().C(format))));
+                                this.parameters.Add(new PayPalRequestBuilder.QueryParameter("start_time", date.y().C(format)));
                                 return;
                             }
                             else
@@ -596,7 +607,7 @@ namespace App.Web
                                 if (op.Equals("="))
                                 {
                                     date = DateHelper.v(value);
-                                    this.parameters.Add(new PayPalRequestBuilder.QueryParameter("end_time", StringUtility.oC(date.y().C(format))));
+                                    this.parameters.Add(new PayPalRequestBuilder.QueryParameter("end_time", date.y().C(format)));
                                     return;
                                 }
                                 else
