@@ -48,7 +48,7 @@ namespace App.Web
                                     // parameters after it, then appends the new start_id.
                                     nextUrl = StringHelper.m(nextUrl, 0, nextUrl.IndexOf("start_id") - 1);
                                 }
-                                nextUrl += "&start_id=" + nextId;
+                                nextUrl += (nextUrl.Contains("?") ? "&" : "?") + "start_id=" + nextId;
                             } else
                             {
                                 nextUrl += "?" + "start_id=" + nextId;
@@ -123,6 +123,7 @@ namespace App.Web
                     {
                         this.httpRequest.E("application/json");
                         this.httpRequest.l(operationContext.LR("postdata"));
+                        this.httpRequest.i("Bearer " + connection.qH("oauthaccesstoken"));
                         this.httpRequest.m(url);
                         response = this.httpRequest.E();
                     }
@@ -130,6 +131,7 @@ namespace App.Web
                     {
                         if (requestType.Equals("DELETE"))
                         {
+                            this.httpRequest.i("Bearer " + connection.qH("oauthaccesstoken"));
                             response = this.httpRequest.A(url);
                         }
                     }
