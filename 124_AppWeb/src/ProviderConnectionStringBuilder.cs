@@ -95,7 +95,7 @@ ConnectionString=connectionString;
 /// <summary>
 /// Every property follows the same pattern. The setter writes the backing field first and then
 /// stores the value under its display-name keyword in the base dictionary. The field and the
-/// dictionary entry must stay in step, because Remove and Clear reset only the fields.
+/// dictionary entry must stay in step, because Remove and Clear reset both the fields and the dictionary.
 /// RefreshProperties.All makes a property grid reread every property after any single edit.
 /// </summary>
 [Category("Caching")]
