@@ -35,7 +35,8 @@ namespace dzo150j
 				// regex symbols in the value are not escaped.
 				string c = CsvUtil.Replace(value, "%", "(.|\n)*");
 				c = CsvUtil.Replace(c, "?", "(.|\n)?");
-				System.Text.RegularExpressions.Regex d = new System.Text.RegularExpressions.Regex("^" + c + "$", System.Text.RegularExpressions.RegexOptions.Multiline);
+				System.Text.RegularExpressions.Regex d = new System.Text.RegularExpressions.Regex("\\A" + c + "\\z",
+					System.Text.RegularExpressions.RegexOptions.Multiline);
 				f = d.Match(cell).Success;
 			}
 			else
