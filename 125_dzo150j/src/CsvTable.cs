@@ -132,7 +132,7 @@ namespace dzo150j
 			}
 			// Bubble sort over the data rows. Sort orders are tried in turn, and the first one
 			// that tells two rows apart decides which goes first.
-			if (c.B() > 2 && sortOrders.B() > 0)
+			if (c.B() > this.GetHeaderRowCount() + 1 && sortOrders.B() > 0)
 			{
 				int o = c.B();
 				// The bound subtracts the header count a second time, which stops the outer pass
