@@ -1070,7 +1070,7 @@ namespace dzo150j
 		{
 			// A self-signed certificate ends the chain. Issuers are matched by exact formatted
 			// name, and the first certificate with that subject is used.
-			if (subject.Equals(issuer))
+			if (subject.Equals(issuer) || chain.B() >= certificates.B())
 			{
 				return;
 			}
@@ -1080,8 +1080,8 @@ namespace dzo150j
 				Dlh entry = (Dlh)certificates.m(index);
 				string entrySubject = this.GetSubject(entry.f);
 				
-				// Two certificates that name each other as issuer without being self-signed would
-				// make this recursion run without end.
+				// Two certificates that name each other as issuer without being self-signed are
+				// stopped by the chain length limit above.
 				if (issuer.Equals(entrySubject))
 				{
 					chain.Add(new Dpf(Gui.o(this.GetEncoded(entry.f), "CERTIFICATE")));
