@@ -194,7 +194,7 @@ namespace dzo150j
 									// becomes "0.000042".
 									if (right6 >= 7)
 									{
-										microValue = Gja.D(value, 0, right6 - 6) + "." + Gja.D(value, right6 - 6, right6 - 1);
+										microValue = Gja.D(value, 0, right6 - 6) + "." + Gja.D(value, right6 - 6, right6);
 									}
 									else
 									{
