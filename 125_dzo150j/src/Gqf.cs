@@ -16,6 +16,11 @@ namespace dzo150j
 		private static string startDateParam = "AdWordsStartDate";
 		private static string endDateParam = "AdWordsEndDate";
 
+		private static string EscapeXml(object value)
+		{
+			return System.Security.SecurityElement.Escape(Convert.ToString(value));
+		}
+
 		//Returns the schema definition of this application extension.
 		public override GjW<string> qw()
 		{
@@ -233,20 +238,20 @@ namespace dzo150j
 
 									if (lit.s != null)
 									{
-										values.dH("<values>" + lit.s + "</values>");
+										values.dH("<values>" + EscapeXml(lit.s) + "</values>");
 									}
 								}
 							}
 							else
 							{
-								values.dH("<values>" + inNode.k(i).V + "</values>");
+								values.dH("<values>" + EscapeXml(inNode.k(i).V) + "</values>");
 							}
 						}
 					}
 					else
 					{
-						// Values are concatenated into the XML without escaping.
-						values.dH("<values>" + compRightStr + "</values>");
+						// Values are escaped before being concatenated into the XML.
+						values.dH("<values>" + EscapeXml(compRightStr) + "</values>");
 					}
 
 					clause.dH("<predicates><field>" + compLeftStr + "</field><operator>" + op + "</operator>" + values.ToString() + "</predicates>");
