@@ -985,11 +985,19 @@ namespace dzo150j
 		}
 
 		/// <summary>
-		/// Closing the window only hides it back to the tray, and the cancel stops the form from
-		/// closing. The application ends only through the Dispose calls in the exit paths.
+		/// Except at Windows shutdown, closing the window only hides it back to the tray, and the
+		/// cancel stops the form from closing. Otherwise the application ends only through the
+		/// Dispose calls in the exit paths.
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e)
 		{
+			FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+			if (closingArgs != null && closingArgs.CloseReason == CloseReason.WindowsShutDown)
+			{
+				base.OnClosing(e);
+				return;
+			}
+
 			this.Hide();
 			this.ShowInTaskbar = false;
 			e.Cancel = true;
