@@ -46,6 +46,8 @@ namespace dzo150j
 
     private bool isItemChanged;
 
+    private string passwordBeforeEdit;
+
     public UserPermissionsPanel()
     {
       // Set before InitializeComponent so grid events raised while the controls are built are
@@ -141,6 +143,7 @@ namespace dzo150j
       this.dgvUsers.RowHeadersWidth = 28;
       this.dgvUsers.Size = new Size(238, 238);
       this.dgvUsers.TabIndex = 0;
+      this.dgvUsers.CellBeginEdit += new DataGridViewCellCancelEventHandler(this.dgvUsers_CellBeginEdit);
       this.dgvUsers.CellEndEdit += new DataGridViewCellEventHandler(this.dgvUsers_CellEndEdit);
       this.dgvUsers.KeyDown += new KeyEventHandler(this.dgvUsers_KeyDown);
       this.dgvUsers.SelectionChanged += new EventHandler(this.dgvUsers_SelectionChanged);
@@ -196,6 +199,11 @@ namespace dzo150j
       return proposedPassword;
     }
 
+    private void dgvUsers_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
+    {
+      passwordBeforeEdit = dgvUsers[e.ColumnIndex, e.RowIndex].Value as string;
+    }
+
     private void dgvUsers_CellEndEdit(object sender, DataGridViewCellEventArgs e)
     {
       // This handler ignores only the loading state; during initialization DataChanged still skips
@@ -220,7 +228,7 @@ namespace dzo150j
         {
           user.Login = (dgvUsers.CurrentCell.Value as string);
         }
-        else if (e.ColumnIndex == 1)
+        else if (e.ColumnIndex == 1 && !object.ReferenceEquals(dgvUsers.CurrentCell.Value, passwordBeforeEdit))
         {
           var pass = dgvUsers.CurrentCell.Value as string;
           // The normalized password is stored in the entry, while the cell shows only one asterisk
@@ -248,7 +256,10 @@ namespace dzo150j
     private void dgvUsers_KeyDown(object sender, KeyEventArgs e)
     {
       if (e.KeyCode == Keys.Delete)
+      {
+        e.Handled = true;
         DeleteSelectedDSN();
+      }
     }
 
     private void contextMenuStrip1_Opening(object sender, CancelEventArgs e)
@@ -346,11 +357,10 @@ namespace dzo150j
         foreach (string str in dsns)
         {
           var isGrant = false;
-          // A data source counts as granted whenever it has a key in the list, even when the
-          // stored value is false.
+          // A data source counts as granted only when it has a key in the list with a true value.
           if ((user != null) && user.PermissionList.ContainsKey(str))
           {
-            isGrant = true;
+            isGrant = user.PermissionList[str];
           }
           this.dgvPermissions.Rows.Add(str, isGrant);
         }
