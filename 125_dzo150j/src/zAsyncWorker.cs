@@ -215,6 +215,9 @@ namespace dzo150j {
     private void LoadAttributes() {
       if (this.cpf == null) {
         this.I();
+        if (this.cpf == null) {
+          return;
+        }
         this.cpf.Sort(new AttributeComparer());
         string names = "";
         for (int index = 0; index < this.cpf.N(); index++) {
@@ -274,8 +277,9 @@ namespace dzo150j {
         this.AppendInput(data, false);
         this.SendPending();
         while (this.HasBufferedInput() && this.sslState != 1) {
+          int remaining = this.inputBuffer.m();
           this.SendPending();
-          if (this.pendingResponse == null) {
+          if (!this.HasBufferedInput() || this.inputBuffer.m() >= remaining) {
             break;
           }
         }
