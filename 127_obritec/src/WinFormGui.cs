@@ -1238,7 +1238,7 @@ namespace obritec
 
         void InitializeServer()
         {
-            bool fRunAsService = false;
+            bool fRunAsService = cbRunAsService.Checked;
             TextServer newServer = null;
             if (fRunAsService)
             {
