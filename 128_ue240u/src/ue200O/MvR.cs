@@ -134,7 +134,7 @@ namespace ue200O
 
 			Muh error = null;
 
-			if (!connected)
+			if (connected)
 			{
 				if (handleType == SqlHandleStmt)
 				{
@@ -750,6 +750,17 @@ namespace ue200O
 					break;
 				case 102:	// SQL_ATTR_AUTOCOMMIT
 					autoCommit = Muf.d(value);
+					if (connected && this.connection != null)
+					{
+						try
+						{
+							this.W().t(autoCommit.Value == 1);
+						}
+						catch (Exception ex)
+						{
+							error = Mul.R.t(ex.Message);
+						}
+					}
 					break;
 				case 1209:	// SQL_ATTR_CONNECTION_DEAD
 					error = Mul.u;
