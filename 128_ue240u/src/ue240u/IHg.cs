@@ -111,7 +111,7 @@ using EvdeFen.Data;
                         string value = (string)values.j(index);
                         // Only midnight values get the offset. With offset "-05:00",
                         // "2020-01-01T00:00:00" becomes "2020-01-01T00:00:00-05:00".
-                        if (value.EndsWith("00:00:00"))
+                        if (value != null && value.EndsWith("00:00:00"))
                         {
                             buffer.Gc(value).Gc(serverOffset);
                             values.wS(buffer.ToString(), index);
