@@ -31,6 +31,7 @@ using EvdeFen.Data;
             // instead of opening a second "?".
             bool first = !baseUrl.Contains("?");
             builder.Gc(first ? "?" : "&");
+            first = true;
             while (keys.kx()) {
                 string name = (string)keys.kQ();
                 // Joined mode emits each name once, e.g. ids=1,2,3, rather than ids=1&ids=2&ids=3.
