@@ -12,7 +12,11 @@ namespace ue240u
         public override Object Sh(CNH context, Object[] args)
         {
             n(args);
-            // A missing value becomes -1, so a null input yields a moment just before the epoch.
+            // A null input yields null.
+            if (X(args[0]))
+            {
+                return null;
+            }
             long t = K.Sk(args[0], -1L);
             bool seconds = true;
             if (args.Length > 1)
