@@ -6,14 +6,13 @@ namespace ue240u
     {
 
         public Nrb()
-            : base("ISALPHABETIC", 11, 1, 1)
+            : base("ISALPHANUMERIC", 11, 1, 1)
         {
         }
 
 
         /// <summary>
-        /// Registers under the same name as Nrl but also accepts digits; returns 1 only for a
-        /// non-empty all-letter-or-digit value.
+        /// Like Nrl but also accepts digits; returns 1 only for a non-empty all-letter-or-digit value.
         /// </summary>
         public override Object Sh(CNH context, Object[] args)
         {
