@@ -431,8 +431,8 @@ date=(FH)value;
 result=new FH(date.K(),date.v(),date.j());
 }
 else {
-// Non-date values are parsed by the converter given at construction, which may be null here.
-result=converter.Oe(value.ToString());
+// Non-date values are parsed by the converter given at construction, or the shared default.
+result=GetConverter().Oe(value.ToString());
 }
 }
 return result;
