@@ -849,9 +849,16 @@ namespace ue240u
 
         public override int GetHashCode()
         {
-            // The hash code is not derived from the compared fields, so two instances that are
-            // equal here can still hash differently.
-            return base.GetHashCode();
+            // The hash code is built from the compared fields, ignoring case, so equal instances
+            // hash alike.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (q() == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(q()));
+                hash = hash * 31 + (t() == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(t()));
+                hash = hash * 31 + (K() == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(K()));
+                return hash;
+            }
         }
     }
     
