@@ -86,9 +86,12 @@ namespace QueryRewriting
             // visitor only when they are column references.
             visitor.Visit(this);
             // selected columns
-            foreach (ColumnReference2 column in columns)
+            if (columns != null)
             {
-                column.Accept(visitor);
+                foreach (ColumnReference2 column in columns)
+                {
+                    column.Accept(visitor);
+                }
             }
             foreach (SqlTable source in tableSources)
             {
