@@ -10,6 +10,7 @@ namespace QueryRewriting
 		private string currentCatalog;
 		private KeyedMap<string, FieldSource> tableCache = new KeyedMap<string, FieldSource>();
 		private KeyedMap<string, CachedArray> columnCache = new KeyedMap<string, CachedArray>();
+		private KeyedMap<string, CachedArray> procedureCache = new KeyedMap<string, CachedArray>();
 
 		public CachingMetadataProvider(ConnectionParams connection)
 		{
@@ -62,9 +63,9 @@ namespace QueryRewriting
 		public SearchResult[] GetProcedures(string catalog, string schema, string procedure)
 		{
 			string key = CacheKeys.Make(catalog, schema, procedure);
-			// Procedures share the column cache and key format, so a procedure and a table with
-			// the same catalog, schema and name share one entry.
-			if (!columnCache.ContainsKey(key))
+			// Procedures use the same key format as columns but are kept in their own cache,
+			// so a procedure and a table with the same catalog, schema and name stay apart.
+			if (!procedureCache.ContainsKey(key))
 			{
 				SearchResult[] results = new SearchResult[0];
 				if (connection is SchemaReader)
@@ -83,9 +84,9 @@ namespace QueryRewriting
 				{
 					return results;
 				}
-				columnCache.Put(key, new CachedArray(results));
+				procedureCache.Put(key, new CachedArray(results));
 			}
-			return columnCache.Get(key).GetItems();
+			return procedureCache.Get(key).GetItems();
 		}
 
 		public ParameterDefinition[] GetTriggers(string catalog, string schema, string table)
@@ -120,6 +121,7 @@ namespace QueryRewriting
 		public void ClearCache()
 		{
 			columnCache.Clear();
+			procedureCache.Clear();
 			tableCache.Clear();
 			currentSchema = null;
 			currentCatalog = null;
