@@ -730,9 +730,9 @@ namespace QueryRewriting
                             try
                             {
                                 SearchResult pB = ((num3 < num) ? array[num3] : array2[num3 - num]);
-                                // The provider is queried with the original arguments, not pB's
-                                // names. Only the column fallback uses pB's names.
-                                IndexInfo[] array3 = provider.oR(catalog, schema, table);
+                                // The provider is queried with pB's names, as is the column
+                                // fallback.
+                                IndexInfo[] array3 = provider.oR(pB.d(), pB.H(), pB.V());
                                 if (array3 != null)
                                 {
                                     indexBuilder.t(array3);
