@@ -1113,11 +1113,11 @@ namespace QueryRewriting {
 				fromExpr = curJoin.V();
 			}
 			if (localStack.s() > 0) {
-				newFrom = localStack.y(0);
+				newFrom = localStack.y(localStack.s() - 1);
 				// The chain is relinked from the back. Each rebuilt table is set as the right side
 				// of its predecessor, so the first stack entry ends up heading the whole chain.
 				for(int i = localStack.s() - 1; i >= 1; i--) {
-					SqlTable righ = localStack.y(i);
+					SqlTable righ = newFrom;
 					SqlTable lef = localStack.y(i - 1);
 					SqlJoin ldto = lef.c();
 					lef = SqlTable.k(lef.d(), lef.H(), lef.V()).W(lef.A()).A(
