@@ -78,7 +78,7 @@ namespace QueryRewriting
                 if (call is NamedDerivedTable)
                     result = new NamedDerivedTable(((ColumnReference2)call).GetName(), call.GetAlias(), arguments, call.IsNullable(), call.n(), ((NamedDerivedTable)call).d());
                 else
-                    result = new Call(((ColumnReference2)call).GetName(), call.GetAlias(), arguments);
+                    result = new Call(((ColumnReference2)call).GetName(), call.GetAlias(), arguments, call.IsNullable(), call.n());
             }
             else if (expression is Pair)
             {
