@@ -52,8 +52,8 @@ namespace QueryRewriting {
 			SqlTable result = SqlTable.Named(table.GetName()).Prefix(table.GetPrefix()).Alias(table.GetAlias()).Join(null).Nested(table.GetNested()).Hints(table.GetHints()).Position(table.GetPosition()).Attributes(table.GetAttributes()).Source(table.GetSource())
 				.Build();
 			foreach (SqlJoin join in joins) {
-				// Every join in the chain is given the same kind, replacing the original kinds.
-				result = ExpressionRewriter.AttachJoinPredicate(result, join.GetTable(), kind, join.IsNatural(), join.IsLateral(), join.GetCondition());
+				// Full joins in the chain are given the requested kind; other joins keep their kind.
+				result = ExpressionRewriter.AttachJoinPredicate(result, join.GetTable(), join.GetKind() == JoinKind.Full ? kind : join.GetKind(), join.IsNatural(), join.IsLateral(), join.GetCondition());
 			}
 			return result;
 		}
