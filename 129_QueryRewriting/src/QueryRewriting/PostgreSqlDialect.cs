@@ -65,17 +65,20 @@ namespace QueryRewriting
 				// Handle leading quote
 				SqlBuilder source = new SqlBuilder();
 				// The COPY source is the raw text between the first two single quotes found from
-				// the current position. If no closing quote follows, indexing past the end of sql
-				// throws IndexOutOfRangeException instead of a parse error.
-				while (sql[position] != '\'')
+				// the current position. If no quoted source follows, a parse error is thrown.
+				while (position < sql.Length && sql[position] != '\'')
 				{
 					position++;
 				}
 				++position;
-				while (sql[position] != '\'')
+				while (position < sql.Length && sql[position] != '\'')
 				{
 					source.XX(sql[position]);
 					position++;
+				}
+				if (position >= sql.Length)
+				{
+					throw s.O(ErrorFactory.O("Expected quoted source but statement ended prematurely.", new object[0]));
 				}
 				++position;
 				// Parsing resumes just after the closing quote, so nothing inside the quoted
@@ -239,8 +242,14 @@ namespace QueryRewriting
       // The existing comments on this method name the keywords that each branch clears.
       if (t.d("ADD"))
       {
+        int start = s.p();
         s.W(); // Clear ADD
         t = s.d();
+        if (t.d("FOREIGN"))
+        {
+          s.c(start);
+          return null;
+        }
 
         // ADD CONSTRAINT takes a name before the constraint. A bare PRIMARY, UNIQUE or CHECK has
         // no name.
@@ -275,6 +284,7 @@ namespace QueryRewriting
       }
       else if (t.d("ALTER"))
       {
+        int start = s.p();
         s.W(); // Clear ALTER
         t = s.W();
         if (t.d("COLUMN"))
@@ -299,6 +309,7 @@ namespace QueryRewriting
           }
           else
           {
+            s.c(start);
             return null;
           }
         }
@@ -319,13 +330,20 @@ namespace QueryRewriting
         }
         else
         {
+          s.c(start);
           action = null;
         }
       }
       else if (t.d("DROP"))
       {
+        int start = s.p();
         s.W(); // Clear DROP
         t = s.W();
+        if (t.d("CONSTRAINT"))
+        {
+          s.c(start);
+          return null;
+        }
         if (t.d("COLUMN"))
         {
           t = s.W();
