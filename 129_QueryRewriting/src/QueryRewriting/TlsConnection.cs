@@ -711,7 +711,7 @@ namespace QueryRewriting
 
         private void WaitForHandshake()
         {
-            if (diagnostics != null)
+            if (eventHandler != null)
             {
                 eventHandler.oPP();
             }
