@@ -223,7 +223,6 @@ namespace QueryRewriting
                         if (operand is ColumnReference || operand is Call)
                         {
                             this.hasComputedAssignments = true;
-                            break;
                         }
 
                         if (operand is GroupExpression)
