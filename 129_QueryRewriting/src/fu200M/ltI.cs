@@ -269,8 +269,8 @@ namespace fu200M
 
         /// <summary>
         /// Collects equality comparisons into apiParameters. Only AND junctions are accepted; an OR
-        /// anywhere makes the whole filter unsupported. Filter nodes of any other kind are accepted
-        /// without adding anything.
+        /// anywhere makes the whole filter unsupported, as does a NOT. Filter nodes of any other
+        /// kind are accepted without adding anything.
         /// </summary>
         private bool CollectApiParameters(NtA filter)
         {
@@ -349,7 +349,7 @@ namespace fu200M
             }
             else
             {
-                returnValue = true;
+                returnValue = !(filter is NRN);
             }
 
             return returnValue;
@@ -388,7 +388,7 @@ namespace fu200M
                 bool rightResult = this.BuildSearchCore(junction.t(), right, negated, rightState, mixedAnd, whereMode);
                 String separator = " ";
 
-                if (junction.s() == NRF.And)
+                if (negated ? junction.s() == NRF.Or : junction.s() == NRF.And)
                 {
                     separator = " AND ";
 
@@ -399,7 +399,7 @@ namespace fu200M
                 }
                 else
                 {
-                    if (junction.s() == NRF.Or)
+                    if (negated ? junction.s() == NRF.And : junction.s() == NRF.Or)
                     {
                         separator = " OR ";
 
@@ -644,6 +644,11 @@ namespace fu200M
                                 mirroredValues.f(columnName, valueText);
                             }
 
+                            if (op.Equals(NKK.In) && value.UT() != null)
+                            {
+                                valueText = this.RenderInValues(value.UT(), columnType);
+                            }
+
                             String condition = this.BuildCondition(columnName, valueText, op, columnType, negated);
                             output.FO(condition);
 
@@ -661,6 +666,47 @@ namespace fu200M
             }
 
             return retBool;
+        }
+
+        /// <summary>
+        /// Renders IN values comma-joined, quoted and formatted the same way as in BuildSearchCore.
+        /// </summary>
+        private String RenderInValues(NQy<String> values, int columnType)
+        {
+            String valueText = "";
+            UyB<String> valueEnumerator = values.B();
+
+            try
+            {
+                while (valueEnumerator.MoveNext())
+                {
+                    String item = valueEnumerator.get_Current();
+
+                    if (columnType == StringColumnType)
+                    {
+                        valueText = valueText + "\"" + EscapeValue(item) + "\",";
+                    }
+                    else if (columnType == DateTimeColumnType || columnType == TimestampColumnType
+                        || columnType == DateColumnType)
+                    {
+                        String formatted = tN.IQ(Wx.P(item, false, true).Ef());
+                        valueText = valueText + UxM.h(formatted,0,10) + "." + UxM.h(formatted,10,13) + ",";
+                    }
+                    else
+                    {
+                        valueText = valueText + FormatLiteral(item) + ",";
+                    }
+                }
+            }
+            finally
+            {
+                if (valueEnumerator != null)
+                {
+                    ((IDisposable)valueEnumerator).Dispose();
+                }
+            }
+
+            return valueText.Length > 0 ? UxM.h(valueText,0,valueText.Length - 1) : valueText;
         }
 
         /// <summary>
@@ -1136,7 +1182,7 @@ namespace fu200M
                                 NtA groupItem = groupEnumerator.get_Current();
                                 String groupName = GetColumnName((NRg)groupItem);
 
-                                if (!tN.FX(pipeline.ToString(), groupName, true))
+                                if (!tN.FX(pipeline.ToString(), "\"" + groupName + "\"", true))
                                 {
                                     pipeline.FO("\"" + groupName + "\" ");
                                 }
