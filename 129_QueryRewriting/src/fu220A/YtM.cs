@@ -200,7 +200,7 @@ namespace fu220A
                 bool leftOk = this.BuildFilterNode(binary.f(), left, negated, leftState, shared, functionsOnly);
                 bool rightOk = this.BuildFilterNode(binary.n(), right, negated, rightState, shared, functionsOnly);
                 string joiner = " ";
-                if (binary.h() == Wfa.And)
+                if (binary.h() == (negated ? Wfa.Or : Wfa.And))
                 {
                     joiner = " AND ";
                     // State L marks a branch that needs a function condition (isnull, isnotnull or
@@ -211,7 +211,7 @@ namespace fu220A
                         shared.L = true;
                     }
                 }
-                else if (binary.h() == Wfa.Or)
+                else if (binary.h() == (negated ? Wfa.And : Wfa.Or))
                 {
                     joiner = " OR ";
                     // An OR cannot be split between the search stage and the where stage, so mixed
@@ -247,9 +247,8 @@ namespace fu220A
             }
             else if (condition is Wgg)
             {
-                // A NOT node passes negation down to its child; a NOT inside a NOT stays negated,
-                // it is not undone.
-                return this.BuildFilterNode(((Wgg)condition).f(), output, true, state, shared, functionsOnly);
+                // A NOT node flips negation for its child, so a NOT inside a NOT is undone.
+                return this.BuildFilterNode(((Wgg)condition).f(), output, !negated, state, shared, functionsOnly);
             }
             else if (condition is Wga)
             {
@@ -374,10 +373,14 @@ namespace fu220A
                 cvk right = new cvk();
                 bool leftOk = this.BuildSavedSearchFilter(binary.f(), left, negated);
                 bool rightOk = this.BuildSavedSearchFilter(binary.n(), right, negated);
+                if ((left.M() != 0 || right.M() != 0) && binary.h() == (negated ? Wfa.And : Wfa.Or))
+                {
+                    return false;
+                }
                 if (left.M() != 0)
                 {
                     // Saved-search terms are joined with a space only, with no AND, OR or
-                    // parentheses, so OR and AND give the same text.
+                    // parentheses, so an OR over saved-search terms is not handled here.
                     output.db(left).db(" ");
                 }
                 if (right.M() != 0)
@@ -388,7 +391,7 @@ namespace fu220A
             }
             else if (condition is Wgg)
             {
-                return this.BuildSavedSearchFilter(((Wgg)condition).f(), output, true);
+                return this.BuildSavedSearchFilter(((Wgg)condition).f(), output, !negated);
             }
             else if (condition is Wga)
             {
@@ -867,10 +870,9 @@ namespace fu220A
                             while (groupIterator.MoveNext())
                             {
                                 string groupName = this.GetFieldName((WgY)groupIterator.Current);
-                                // Adds group fields not already in the pipeline text; the check is
-                                // a text search, so a name contained in a longer field name is
-                                // skipped.
-                                if (!pf.Je(this.pipeline.ToString(), groupName, true))
+                                // Adds group fields not already in the pipeline text; the check
+                                // looks for the quoted field as written in the fields stage.
+                                if (!pf.Je(this.pipeline.ToString(), "\"" + groupName + "\" ", true))
                                 {
                                     this.pipeline.db("\"" + groupName + "\" ");
                                 }
@@ -1310,8 +1312,8 @@ namespace fu220A
                 {
                     Wgv function = (Wgv)operand;
                     string aggregate = this.BuildAggregate(function, true);
-                    // The literal value is read as a string, so a non-string literal throws here.
-                    string value = (string)literal.n();
+                    // The literal value is converted to invariant text.
+                    string value = Convert.ToString(literal.n(), System.Globalization.CultureInfo.InvariantCulture);
                     output.db(this.BuildComparison(aggregate, value, comparison.Wm(), literal.h(), false));
                 }
                 else
