@@ -378,10 +378,18 @@ namespace MarketoConnector
 
 		/// <summary>
 		/// Closing the window only hides it and takes it out of the taskbar; the form stays alive
-		/// behind the tray icon. Exiting goes through btExit_Click instead.
+		/// behind the tray icon. Exiting goes through btExit_Click instead, and a close caused by
+		/// logoff or Windows shutdown is let through.
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e)
 		{
+			FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+			if (closingArgs != null && closingArgs.CloseReason == CloseReason.WindowsShutDown)
+			{
+				base.OnClosing(e);
+				return;
+			}
+
 			this.Hide();
 			this.ShowInTaskbar = false;
 			// Cancel is set before the base call so that handlers raised by the base class already
