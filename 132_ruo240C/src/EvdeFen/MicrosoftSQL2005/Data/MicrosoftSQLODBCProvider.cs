@@ -435,7 +435,7 @@ ORDER BY SPECIFIC_CATALOG , SPECIFIC_SCHEMA , SPECIFIC_NAME , PARAMETER_NAME";
 			    string mode = (string)odbcp.Get("PARAMETER_MODE");
 					
 				// The mode is mapped to a parameter kind: IN is 1, INOUT is 2 and OUT is 4. Any
-				// other mode stays 0. A row whose IS_RESULT is YES is always marked 3, whatever
+				// other mode stays 0. A row whose IS_RESULT is YES is always marked 5, whatever
 				// its mode.
 				int colType = 0;
 				if (ODBCProviderUtils.SimpleCompare("IN", mode))
@@ -454,7 +454,7 @@ ORDER BY SPECIFIC_CATALOG , SPECIFIC_SCHEMA , SPECIFIC_NAME , PARAMETER_NAME";
 				string isReturn = (string)odbcp.Get("IS_RESULT");
 				if (ODBCProviderUtils.SimpleCompare("YES", isReturn))
 				{
-					colType = 3;
+					colType = 5;
 				}
 
 				// The parameter name is passed in the slot named for the data type name, and
@@ -645,7 +645,7 @@ ORDER BY SPECIFIC_CATALOG , SPECIFIC_SCHEMA , SPECIFIC_NAME , PARAMETER_NAME";
                 while (odbcr.Next())
                 {
                     // Fields are read by position in the sp_fkeys result. The foreign key name is
-                    // read from field 12 and the primary key name from field 11, and field 13 is
+                    // read from field 11 and the primary key name from field 12, and field 13 is
                     // parsed into the key type, defaulting to 0.
                     var fkeyRow = new ODBCForeignKey(
                         pkTableCat: Utils.GetStringFromDataRecord(odbcr, 0),
@@ -656,8 +656,8 @@ ORDER BY SPECIFIC_CATALOG , SPECIFIC_SCHEMA , SPECIFIC_NAME , PARAMETER_NAME";
                         fkTableSchem: Utils.GetStringFromDataRecord(odbcr, 5),
                         fkTableName: Utils.GetStringFromDataRecord(odbcr, 6),
                         fkColumnName: Utils.GetStringFromDataRecord(odbcr, 7),
-                        fkName: Utils.GetStringFromDataRecord(odbcr, 12),
-                        pkName: Utils.GetStringFromDataRecord(odbcr, 11),
+                        fkName: Utils.GetStringFromDataRecord(odbcr, 11),
+                        pkName: Utils.GetStringFromDataRecord(odbcr, 12),
                         keyType: Utils.ParseInt(Utils.GetStringFromDataRecord(odbcr, 13), 0),
                         extendedProperties: null
                         );
@@ -902,10 +902,10 @@ WHERE
             int precision = typeInfo.Precision;
             int scale = typeInfo.Scale;
             int columnSize = length;
-            // Flag bits: 1 means nullable, 8 means updatable (so read-only is its absence), and 16
+            // Flag bits: 1 means nullable, 4 means updatable (so read-only is its absence), and 16
             // means identity.
             bool isNullable = (1 & columnMetadata.Flags) > 0;
-            bool isReadOnly = (8 & columnMetadata.Flags) <= 0;
+            bool isReadOnly = (4 & columnMetadata.Flags) <= 0;
             bool isIdentity = (16 & columnMetadata.Flags) > 0;
             bool isSigned = false;
 
