@@ -281,9 +281,9 @@ namespace Protocols.Http
 
 				outputhandle.SetLength( contentlength );
 
-				// The file is presized and the handle placed at contentlength before any writes.
+				// The file is presized and the handle placed at the start before any writes.
 				if ( contentlength > 0L )
-					outputhandle.Seek( contentlength );
+					outputhandle.Seek( 0L );
 			}
 			catch ( IOException )
 			{
