@@ -190,9 +190,11 @@ namespace ruo200u {
 				if (tokenEnumerator != null) ((IDisposable)tokenEnumerator).Dispose();
 			}
 			this.properties.hr("_persist_spn", this.spn);
-			// Substring assumes stsUrl starts with the prefix shown; an empty or shorter URL
-			// throws ArgumentOutOfRangeException.
-			this.properties.hr("_persist_azuretenant", this.stsUrl.Substring("https://login.windows.net/".Length));
+			// The tenant is the part of stsUrl after the prefix shown; it is persisted only when
+			// stsUrl starts with that prefix.
+			if (this.stsUrl.StartsWith("https://login.windows.net/", StringComparison.OrdinalIgnoreCase)) {
+				this.properties.hr("_persist_azuretenant", this.stsUrl.Substring("https://login.windows.net/".Length));
+			}
 			if (Xz.Ho(this.properties.Cw("oauthclientid"))) {
 				this.properties.hr("oauthclientid", "YOUR_OAUTH_CLIENT_ID");
 			}
