@@ -193,7 +193,7 @@ namespace dxo150O {
 
 			/// <summary>
 			/// An unmapped operation throws before any connection settings are copied. The match
-			/// uses LNG.b, not the Equals test used in LAC.
+			/// uses LNG.b, as does the DELETE test in LAC.
 			/// </summary>
 			public void mK(LVW context) {
 					S = "";
