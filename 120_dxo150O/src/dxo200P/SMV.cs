@@ -194,6 +194,10 @@ namespace dxo200P
             string str2 = (gO.f() == OGl.Null) ? null : gO.Y("");
             if (flag && !this.hasOr && flag2)
             {
+                if (Fe.hW(str, "CreatedDateUTC"))
+                {
+                    this.needsClientFilter = true;
+                }
                 if (Fe.hW(e, "Journals"))
                 {
                     f.xI("modifiedafter", str2);
@@ -321,9 +325,10 @@ namespace dxo200P
                     operand = co;
                 }
                 // Column-to-column comparisons and non-literal operands are left out of the server
-                // filter without setting the client flag.
+                // filter and set the client flag.
                 if ((operand is Oac) || !operand.Gj())
                 {
+                    this.needsClientFilter = true;
                     return;
                 }
                 string str = column.s();
@@ -431,6 +436,10 @@ namespace dxo200P
                                 }
                                 return;
                             }
+                        }
+                        if (flag4 && (op != OFF.Like))
+                        {
+                            return;
                         }
                         // Dotted paths (from xPath with "/" replaced) are not sent; the whole
                         // server filter is skipped in favour of client filtering.
