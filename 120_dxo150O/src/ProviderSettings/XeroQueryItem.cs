@@ -285,9 +285,9 @@ namespace ProviderSettings
               AppendFilter(logical.GetRight(), rightBuilder, schema, table, parameters);
 
               // A side that produced no text is dropped along with its operator, so "A AND
-              // unsupported" sends just "A" and leaves the rest to local filtering.
+              // unsupported" sends just "(A)" and leaves the rest to local filtering.
               if (leftBuilder.GetLength() > 0)
-                builder.Append(leftBuilder.ToString());
+                builder.Append("(").Append(leftBuilder.ToString()).Append(")");
               if ((leftBuilder.GetLength() > 0) && (rightBuilder.GetLength() > 0))
               {
                   switch (logical.GetOperator())
@@ -301,7 +301,7 @@ namespace ProviderSettings
                   }
               }
               if (rightBuilder.GetLength() > 0)
-                builder.Append(rightBuilder.ToString());
+                builder.Append("(").Append(rightBuilder.ToString()).Append(")");
                 
               return;
           }
@@ -469,7 +469,7 @@ namespace ProviderSettings
                           if (columnType == 16)
                           {
                               // A null result means the LIKE pattern has no service equivalent, or
-                              // the value was NULL.
+                              // the value was NULL or holds a double quote.
                               String stringFilter = FormatStringValue(value, op);
                               if (stringFilter == null) {
                                   if(supportEnhancedSql)
@@ -521,7 +521,7 @@ namespace ProviderSettings
       /// </summary>
       private static string FormatStringValue(string value, ComparisonOperator op)
       {
-          if (value == null)
+          if (value == null || value.Contains("\""))
               return null;
           
           if (op == ComparisonOperator.Like)
