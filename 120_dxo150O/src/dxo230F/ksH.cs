@@ -857,7 +857,8 @@ namespace dxo230F {
 			}
 			var lineCount = 0;
 			var pathIndexes = new CHH<string, int>();
-			var lineItemsPath = kkx.n(i, 9);
+			var basePath = (dgd == ksA.PN.Accounting && dgf.Equals("Post")) ? rootPath + "/" + dgj : rootPath;
+			var lineItemsPath = kkx.n(i, basePath.Length);
 			for (int pos = 0; pos < request.YN("xmlRequestPath"); pos++) {
 				var path = request.fd("xmlRequestPath", pos);
 				if (!path.StartsWith(lineItemsPath)) {
