@@ -1139,9 +1139,10 @@ namespace ProviderSettings
 			}
 			int maxLineItemIndex = 0;
 			LookupTable<string, int> paths = new LookupTable<string, int>();
-			// Drops the first 9 characters of the sub-repeat element path, so it can be compared
-			// with request paths that are relative to the base path.
-			string comparePath = IdHelpers.K(subRepeatElementName, 9);
+			// Drops the base path used for the request paths, so it can be compared with them.
+			string root = (schemaKind == XeroCommandBase.SchemaKind.Accounting && actionName.Equals("Post"))
+				? basePath + "/" + parentSegment : basePath;
+			string comparePath = IdHelpers.K(subRepeatElementName, root.Length);
 			int i;
 			for (i = 0; i < a.UT("xmlRequestPath"); i++)
 			{
@@ -1506,77 +1507,84 @@ namespace ProviderSettings
 				}
 				EvdeFenStatement stmt = base.connection.FS().OS(base.connection, 1, fq4);
 				ProcessResult rdr = stmt.Gp(base.parameters);
-				MetadataElement[] cols1 = rdr.bv();
-				while (rdr.bi())
+				try
 				{
-					count++;
-					for (int j = 0; j < rdr.bQ(); j++)
+					MetadataElement[] cols1 = rdr.bv();
+					while (rdr.bi())
 					{
-						if (NameEncoder.OT(cols1[j].q(), "Id"))
+						count++;
+						for (int j = 0; j < rdr.bQ(); j++)
 						{
-							string val = rdr.Fc(j).ToString();
-							if (val.Contains("|"))
+							if (NameEncoder.OT(cols1[j].q(), "Id"))
 							{
-								int ip = val.IndexOf("|");
-								lastIndex = IdHelpers.d(val, 0, ip);
-								if (currentIndex != null)
+								string val = rdr.Fc(j).ToString();
+								if (val.Contains("|"))
 								{
-									int cnt = NameEncoder.bc(lastIndex);
-									if (cnt > NameEncoder.bc(currentIndex))
+									int ip = val.IndexOf("|");
+									lastIndex = IdHelpers.d(val, 0, ip);
+									if (currentIndex != null)
 									{
-										lastIndex = NameEncoder.bh(cnt - 1);
+										int cnt = NameEncoder.bc(lastIndex);
+										if (cnt > NameEncoder.bc(currentIndex))
+										{
+											lastIndex = NameEncoder.bh(cnt - 1);
+										}
 									}
 								}
-							}
-							break;
-						}
-					}
-					for (int j = 0; j < rdr.bQ(); j++)
-					{
-						string name = cols1[j].q();
-						object val = rdr.Fc(j);
-						if (NameEncoder.OT(query.Y().H(), "Quotes") && NameEncoder.OT(name, "status"))
-						{
-							string srcStatus = XeroMetadata.d(owner, "Status");
-							// For Quotes, the stored status is resent only when the statement sets
-							// a different status.
-							if (NameEncoder.br(srcStatus) || NameEncoder.OT(srcStatus, (string)val))
-							{
-								continue;
+								break;
 							}
 						}
-						bool hasVal = val != null && !NameEncoder.br(val.ToString());
-						if (hasVal && cols.ContainsKey(name.ToLower()))
+						for (int j = 0; j < rdr.bQ(); j++)
 						{
-							int colIndex = cols.L(name.ToLower());
-							string cPath = GetFieldPath(colIndex, path);
-							if (arrayPathFields.Contains(name.ToLower()) && cPath.StartsWith(subPath))
+							string name = cols1[j].q();
+							object val = rdr.Fc(j);
+							if (NameEncoder.OT(query.Y().H(), "Quotes") && NameEncoder.OT(name, "status"))
 							{
-								levs.Add(name.ToLower() + "#" + lastIndex);
-							}
-							else
-							{
-								levs.Add(name.ToLower());
-							}
-							int fieldType = schema.s(name);
-							if (fieldType == 3)
-							{
-								vals.Add(rdr.Fc(j).ToString().ToLower());
-							}
-							else
-							{
-								if (fieldType == 5 || fieldType == 6)
+								string srcStatus = XeroMetadata.d(owner, "Status");
+								// For Quotes, the stored status is resent only when the statement sets
+								// a different status.
+								if (NameEncoder.br(srcStatus) || NameEncoder.OT(srcStatus, (string)val))
 								{
-									DateTimeParser dt = DateTimeParser.f(rdr.Fc(j).ToString(), false, true);
-									vals.Add(dt.cp("yyyy-MM-dd'T'HH:mm:ss"));
+									continue;
+								}
+							}
+							bool hasVal = val != null && !NameEncoder.br(val.ToString());
+							if (hasVal && cols.ContainsKey(name.ToLower()))
+							{
+								int colIndex = cols.L(name.ToLower());
+								string cPath = GetFieldPath(colIndex, path);
+								if (arrayPathFields.Contains(name.ToLower()) && cPath.StartsWith(subPath))
+								{
+									levs.Add(name.ToLower() + "#" + lastIndex);
 								}
 								else
 								{
-									vals.Add(string.Concat(rdr.Fc(j)));
+									levs.Add(name.ToLower());
+								}
+								int fieldType = schema.s(name);
+								if (fieldType == 3)
+								{
+									vals.Add(rdr.Fc(j).ToString().ToLower());
+								}
+								else
+								{
+									if (fieldType == 5 || fieldType == 6)
+									{
+										DateTimeParser dt = DateTimeParser.f(rdr.Fc(j).ToString(), false, true);
+										vals.Add(dt.cp("yyyy-MM-dd'T'HH:mm:ss"));
+									}
+									else
+									{
+										vals.Add(string.Concat(rdr.Fc(j)));
+									}
 								}
 							}
 						}
 					}
+				}
+				finally
+				{
+					rdr.bk();
 				}
 				if (validJournal)
 				{
