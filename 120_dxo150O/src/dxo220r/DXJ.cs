@@ -4,9 +4,10 @@ namespace dxo220r {
 	internal sealed class DXJ : vE, vq, vv {
 		/// <summary>
 		/// This registry is static, so all connections whose upper-cased connection key is equal
-		/// share one DXv. Every change to the registry locks on the dictionary.
+		/// share one DXv. Every change to the registry locks on cachesLock.
 		/// </summary>
 		private static XTO<string,DXv> caches = new XTO<string,DXv>();
+		private static readonly Object cachesLock = new Object();
 		private int cacheDuration;
 		private String lastTableKey;
 
@@ -26,7 +27,7 @@ namespace dxo220r {
 
 		public override void Gu() {
 			XTO<String,DXv> registry = caches;
-			lock (registry) {
+			lock (cachesLock) {
 				if (caches.ContainsKey(g)) {
 					DXv cache = caches.T(g);
 					cache.T();
@@ -36,7 +37,7 @@ namespace dxo220r {
 
 		public override void GP() {
 			XTO<String,DXv> registry = caches;
-			lock (registry) {
+			lock (cachesLock) {
 				if (caches.ContainsKey(g)) {
 					DXv cache = caches.T(g);
 					cache.o();
@@ -57,7 +58,7 @@ namespace dxo220r {
 			DXv cache = s();
 			if (objectType.Equals("ROOT")) {
 				XTO<String,DXv> registry = caches;
-				lock (registry) {
+				lock (cachesLock) {
 					if (caches.ContainsKey(g)) {
 						caches.c(g);
 					}
@@ -98,7 +99,7 @@ namespace dxo220r {
 
 		public override void Gx() {
 			XTO<String,DXv> registry = caches;
-			lock (registry) {
+			lock (cachesLock) {
 				// The old dictionary is replaced instead of cleared. Code that already holds a DXv
 				// from it keeps using that instance until it calls s() again.
 				caches = new XTO<String,DXv>();
@@ -468,7 +469,7 @@ namespace dxo220r {
 			}
 			else {
 				XTO<String,DXv> registry = caches;
-				lock (registry) {
+				lock (cachesLock) {
 					if (caches.ContainsKey(key)) {
 						result = caches.T(key);
 					}
