@@ -204,7 +204,7 @@ namespace ProviderSettings {
           }
         }
 
-        if (c.GetNumParam("xmlArrayResponsePath") != c.GetNumParam("xmlarrayResponseAttrName")) {
+        if (c.GetNumParam("xmlArrayResponsePath") != c.GetNumParam("xmlArrayResponseAttrName")) {
           throw new XeroException("XeroOpsReceiveData", "You must specify an xmlArrayResponsePath for each xmlArrayResponseAttrName, and vice versa.");
         }
         for (int i = 0 ; i < c.GetNumParam("xmlArrayResponsePath") ; i++) {
