@@ -115,7 +115,7 @@ namespace dxo150r
 			for (int i = 0; i < item.iJ("xmlResponsePath"); i++) {
 				responsePaths.p(item.qi("xmlResponsePath", i), item.qi("xmlResponseAttrName", i));
 			}
-			if (item.iJ("xmlArrayResponsePath") != item.iJ("xmlarrayResponseAttrName")) {
+			if (item.iJ("xmlArrayResponsePath") != item.iJ("xmlArrayResponseAttrName")) {
 				throw new WEW("XeroOpsReceiveData", "You must specify an xmlArrayResponsePath for each xmlArrayResponseAttrName, and vice versa.");
 			}
 			for (int i = 0; i < item.iJ("xmlArrayResponsePath"); i++) {
