@@ -533,7 +533,7 @@ namespace dxo230F
                     aggregatePaths.v(context.dh("xmlResponsePath", index), context.dh("xmlResponseAttrName", index));
                 }
             }
-            if (context.Yd("xmlArrayResponsePath") != context.Yd("xmlarrayResponseAttrName"))
+            if (context.Yd("xmlArrayResponsePath") != context.Yd("xmlArrayResponseAttrName"))
             {
                 throw new yw("XeroOpsReceiveData", "You must specify an xmlArrayResponsePath for each xmlArrayResponseAttrName, and vice versa.");
             }
