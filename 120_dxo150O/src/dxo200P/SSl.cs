@@ -220,7 +220,7 @@ namespace dxo200P {
                     aggregateMap.C(input.Fe("xmlResponsePath", i), input.Fe("xmlResponseAttrName", i));
                 }
             }
-            if (input.wD("xmlArrayResponsePath") != input.wD("xmlarrayResponseAttrName")) {
+            if (input.wD("xmlArrayResponsePath") != input.wD("xmlArrayResponseAttrName")) {
                 throw new vx("XeroOpsReceiveData", "You must specify an xmlArrayResponsePath for each xmlArrayResponseAttrName, and vice versa.");
             }
             for (Int32 i = 0; i < (input.wD(("xmlArrayResponsePath")))
