@@ -100,6 +100,10 @@ namespace ProviderSettings
             }
             for (int partIndex = 0; partIndex < parts.Length; partIndex++)
             {
+                if (parts[partIndex] == null)
+                {
+                    continue;
+                }
                 String table = parts[partIndex].GetTableName();
                 bool isFileAssociations = NameEncoder.EqualsIgnoreCase(connection.GetProperty("Schema"),"Files") && NameEncoder.EqualsIgnoreCase(table,"Associations");
                 if (!HasSliceColumn(connection, table))
