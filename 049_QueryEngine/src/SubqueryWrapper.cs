@@ -72,8 +72,8 @@ namespace QueryEngine
 		}
 
 		/// <summary>
-		/// Builds a fresh chain from the root, forcing every binding to the given join type while
-		/// keeping its condition and flags.
+		/// Builds a fresh chain from the root, giving full-join bindings the given join type; every
+		/// binding keeps its condition and flags, and other bindings keep their join type.
 		/// </summary>
 		private QueryField BuildJoinChain(QueryField root, ColumnList<Binding> bindings, ExecMode joinType)
 		{
@@ -81,7 +81,9 @@ namespace QueryEngine
 
 			foreach (Binding binding in bindings)
 			{
-				chain = TreeRewriter.AppendJoin(chain, binding.GetRightField(), joinType, binding.IsLateral(), binding.IsNatural(), binding.GetCondition());
+				chain = TreeRewriter.AppendJoin(chain, binding.GetRightField(),
+					binding.GetJoinType() == ExecMode.FullOuter ? joinType : binding.GetJoinType(),
+					binding.IsLateral(), binding.IsNatural(), binding.GetCondition());
 			}
 
 			return chain;
