@@ -38,8 +38,8 @@ namespace DataProvider {
           return;
         }
         ItemList2<Projection> joins = table.GetConditions();
-        // Every join in the list is rebuilt with the same kind, left in one chain and right in the
-        // other. Each join keeps its table and condition.
+        // Full joins in the list are rebuilt as left in one chain and right in the other; other
+        // joins keep their kind. Each join keeps its table and condition.
         QualifiedName leftChain = BuildJoinChain(table.GetSourceTable(), joins, ColumnKind.Left);
         QualifiedName rightChain = BuildJoinChain(table.GetSourceTable(), joins, ColumnKind.Right);
 
@@ -66,7 +66,9 @@ namespace DataProvider {
     private QualifiedName BuildJoinChain(QualifiedName source, ItemList2<Projection> joins, ColumnKind kind) {
       QualifiedName chain = (QualifiedName.Begin(source.GetName()).WithParts(source.GetParts()).WithAlias(source.GetAlias()).WithCondition(null).WithParent(source.GetParent()).WithSource(source.GetSource()).WithOptions(source.GetOptions()).WithOrdering(source.GetOrdering()).WithHint(source.GetHint()).Create());
       foreach (Projection join in joins) {
-        chain = ExpressionTreeUtil.AppendOperator(chain, join.GetTable(), kind, join.IsNatural(), join.IsOuter(), join.GetCondition());
+        chain = ExpressionTreeUtil.AppendOperator(chain, join.GetTable(),
+          join.GetJoinKind() == ColumnKind.Full ? kind : join.GetJoinKind(),
+          join.IsNatural(), join.IsOuter(), join.GetCondition());
       }
       return chain;
     }
