@@ -66,7 +66,7 @@ namespace sx230X
 
 		private ERR BuildJoinChain(ERR table, EIZ<Ega> joins, EIE joinType)
 		{
-			// The copy drops the join, so the chain is rebuilt with the single chosen join type.
+			// The copy drops the join, so the chain is rebuilt; joins of type ALL take the chosen type.
 			ERR chain = new ERR(table.d(), table.s(), table.E(), (Ega)null, table.o(), table.Q(), table.P(), table.Ax(), table.AA());
 			EvE<Ega> joinEnumerator = joins.t();
 			try
@@ -74,7 +74,8 @@ namespace sx230X
 				while (joinEnumerator.MoveNext())
 				{
 					Ega join = joinEnumerator.get_Current();
-					chain = EQs.g(chain, join.a(), joinType, join.h(), join.W(), join.Y());
+					chain = EQs.g(chain, join.a(), join.P() == EIE.ALL ? joinType : join.P(),
+						join.h(), join.W(), join.Y());
 				}
 				return chain;
 			}
