@@ -59,12 +59,17 @@ namespace QueryEngine {
 			// FROM '....'
 			TextBuilder fileName = new TextBuilder();
 			// The file name is the text between the next two single quotes after the reader
-			// position. For example, FROM '/tmp/a.csv' gives /tmp/a.csv.
-			while (data[i] != '\'') {
+			// position. For example, FROM '/tmp/a.csv' gives /tmp/a.csv. Without one, a parse error is thrown.
+			while (i < data.Length && data[i] != '\'') {
 				++i;
 			}
-			for (i += 1; data[i] != '\''; ++i) {
+			for (i += 1; i < data.Length && data[i] != '\''; ++i) {
 				fileName.NV(data[i]);
+			}
+			if (i >= data.Length) {
+				throw reader.CreateError(
+					ErrorFactory2.h(@"Expected quoted source but statement ended prematurely.")
+				);
 			}
 			// consume through the ending quote
 			i += 1;
@@ -188,8 +193,13 @@ namespace QueryEngine {
 			SqlToken token = reader.PeekToken();
 			if (token.TextEquals("ADD")) {
 				ColumnList<ColumnDefinition2> columns = new ColumnList<ColumnDefinition2>();
+				int start = reader.GetPosition();
 				reader.ReadToken();
 				token = reader.PeekToken();
+				if (token.TextEquals("FOREIGN")) {
+					reader.SetPosition(start);
+					return null;
+				}
 				// There are three forms: ADD CONSTRAINT with a name, a bare PRIMARY/UNIQUE/CHECK
 				// constraint, or a column with an optional COLUMN keyword.
 				if (token.TextEquals("CONSTRAINT")) {
@@ -211,6 +221,7 @@ namespace QueryEngine {
 					action = new ScanNode(columns, false, false);
 				}
 			} else if (token.TextEquals("ALTER")) {
+				int start = reader.GetPosition();
 				reader.ReadToken();
 				token = reader.ReadToken();
 				if (token.TextEquals("COLUMN")) {
@@ -221,11 +232,12 @@ namespace QueryEngine {
 				column.qualifier = SqlColumnHelper.ResolveColumnName(token, this);
 				token = reader.PeekToken();
 				// Both SET DATA TYPE and TYPE are accepted. SET followed by anything but DATA
-				// returns null, and the tokens read so far stay consumed.
+				// returns null, and the reader goes back to ALTER so the caller can parse it.
 				if (token.TextEquals("SET")) {
 					reader.ReadToken();
 					token = reader.PeekToken();
 					if (!token.TextEquals("DATA")) {
+						reader.SetPosition(start);
 						return null;
 					}
 					reader.ReadToken();
@@ -242,11 +254,17 @@ namespace QueryEngine {
 					columns.Add(column);
 					action = new OrderNode(columns);
 				} else {
+					reader.SetPosition(start);
 					action = null;
 				}
 			} else if (token.TextEquals("DROP")) {
+				int start = reader.GetPosition();
 				reader.ReadToken();
 				token = reader.ReadToken();
+				if (token.TextEquals("CONSTRAINT")) {
+					reader.SetPosition(start);
+					return null;
+				}
 				if (token.TextEquals("COLUMN")) {
 					token = reader.ReadToken();
 				}
