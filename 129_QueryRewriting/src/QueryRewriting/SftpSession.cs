@@ -3417,6 +3417,7 @@ namespace QueryRewriting
 									throw failure;
 								}
 								ReportError(failure.y(), failure.d(), transfer.SH(), transfer.Sd());
+								failure = null;
 							}
 							else if (finished)
 							{
