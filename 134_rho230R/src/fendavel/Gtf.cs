@@ -4037,6 +4037,7 @@ namespace fendavel
                                 }
 
                                 s(failure.v(), failure.H(), transfer.s(), transfer.R());
+                                failure = null;
                             }
                             else
                             {
