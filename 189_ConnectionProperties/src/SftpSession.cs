@@ -3260,6 +3260,7 @@ namespace ConnectionProperties
                                     throw exception4;
                                 }
                                 this.NotifyFileError(exception4.G(), exception4.D(), file.GetDisplayName(), file.GetPath());
+                                exception4 = null;
                             }
                             else if (flag12)
                             {
