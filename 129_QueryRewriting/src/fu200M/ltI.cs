@@ -443,8 +443,9 @@ namespace fu200M
             else if (filter is NRN)
             {
                 // NOT is pushed down as a flag instead of being emitted. Each comparison then
-                // rewrites its own operator, and a nested NOT does not flip the flag back.
-                returnValue = this.BuildSearchCore((NtS)((NRN)filter).o(), output, true, state, mixedAnd, whereMode);
+                // rewrites its own operator, and a nested NOT flips the flag back.
+                returnValue = this.BuildSearchCore((NtS)((NRN)filter).o(), output, !negated, state, mixedAnd,
+                    whereMode);
             }
             else if (filter is NtZ)
             {
@@ -608,7 +609,7 @@ namespace fu200M
             {
                 if (filter is NRN)
                 {
-                    retBool = this.BuildSavedSearchParameters((NtS)((NRN)filter).o(), output, true);
+                    retBool = this.BuildSavedSearchParameters((NtS)((NRN)filter).o(), output, !negated);
                 }
                 else
                 {
