@@ -593,6 +593,13 @@ namespace fu200M
                 bool leftResult = this.BuildSavedSearchParameters(junction.X(), left, negated);
                 bool rightResult = this.BuildSavedSearchParameters(junction.t(), right, negated);
 
+                // Terms are joined with a space only, which the search reads as AND, so an OR
+                // over search-param terms is not handled here.
+                if ((left.w() != 0 || right.w() != 0) && junction.s() == (negated ? NRF.And : NRF.Or))
+                {
+                    return false;
+                }
+
                 if (left.w() != 0)
                 {
                     output.FO(left).FO(" ");
