@@ -182,7 +182,7 @@ namespace fu220A
                     }
                 }
             }
-            return true;
+            return !(condition is Wgg);
         }
         private bool BuildFilter(Wgc condition, cvk output, bool negated, bool functionsOnly)
         {
