@@ -21,7 +21,7 @@ internal class PublicKeyPacket
     private int     version;    // this public key version
     private long    creationTime;   // the packet create time
     /// <summary>
-    /// This field is written only for V3 and read only for V2 or V3; zero means the key never
+    /// This field is written and read only for V2 or V3; zero means the key never
     /// expires.
     /// </summary>
     private int     expirationDays;    // number of days this public key is valid
