@@ -659,7 +659,20 @@ namespace DataProviderSettings
                 case 101: accessMode = HandleInvoker.T(value); break; // SQL_ATTR_ACCESS_MODE
                 case 4: asyncEnable = HandleInvoker.T(value); break; // SQL_ATTR_ASYNC_ENABLE
                 case 10001: result = OdbcErrors.FeatureNotImplemented; break; // SQL_ATTR_AUTO_IPD
-                case 102: autoCommit = HandleInvoker.T(value); break; // SQL_ATTR_AUTOCOMMIT
+                case 102: // SQL_ATTR_AUTOCOMMIT
+                    autoCommit = HandleInvoker.T(value);
+                    if (connected && session != null)
+                    {
+                        try
+                        {
+                            this.GetSession().SetAutoCommit(autoCommit.Value == 1);
+                        }
+                        catch (Exception ex)
+                        {
+                            result = OdbcErrors.GeneralError.WithMessage(ex.Message);
+                        }
+                    }
+                    break;
                 case 1209: result = OdbcErrors.FeatureNotImplemented; break; // SQL_ATTR_CONNECTION_DEAD
                 case 113: connectionTimeout = HandleInvoker.T(value); break; // SQL_ATTR_CONNECTION_TIMEOUT
                 case 10014: result = OdbcErrors.FeatureNotImplemented; break; // SQL_ATTR_METADATA_ID
