@@ -75,6 +75,7 @@ namespace QueryRewriting
                 // starting a new query string.
                 bool first = !baseResource.Contains("?");
                 buffer.pI(first ? "?" : "&");
+                first = true;
                 while (keys.If())
                 {
                     string name = (string) keys.Iq();
