@@ -35,6 +35,7 @@ namespace SharePointConnector
 				Enumerator keys = parameters.U();
 				bool first = !baseUrl.Contains("?");
 				builder.vc(first ? "?" : "&");
+				first = true;
 				while (keys.gu())
 				{
 					var key = (string)keys.gA();
