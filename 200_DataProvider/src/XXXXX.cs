@@ -963,6 +963,7 @@ namespace DataProvider {
 				// parameter.
 				bool first = !baseUrl.Contains("?");
 				builder.Append(first ? "?" : "&");
+				first = true;
 				while (keys.HasNext()) {
 					string name = (string) keys.Next();
 					flag = !joinValues;
