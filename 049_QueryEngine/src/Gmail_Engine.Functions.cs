@@ -807,8 +807,8 @@ namespace QueryEngine
 
     public override object Evaluate(EvaluationContextBase context, object[] args) {
 	    L(args);
-	    // A missing value casts to -1, which in seconds mode becomes -1000 ms, one second before
-	    // the epoch. Null is not mapped to a null result.
+	    // A null input yields null.
+	    if (g(args[0])) { return null; }
 	    long time = ValueCast.lr(args[0], -1L);
         bool inSeconds = true;
         if (args.Length > 1)
