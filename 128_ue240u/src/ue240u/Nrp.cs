@@ -93,7 +93,7 @@ namespace ue240u
         public static string X(string a)
         {
             Ieu sb;
-            // An empty string throws at a[0] here.
+            // An empty string becomes "$".
             if (!a.StartsWith("$") && !a.StartsWith("/json"))
             {
                 sb = null;
@@ -108,7 +108,7 @@ namespace ue240u
                 else
                 {
                     sb = new Ieu("$");
-                    if (a[0] != '.')
+                    if (a.Length > 0 && a[0] != '.')
                     {
                         sb.Gc(".");
                     }
