@@ -73,7 +73,7 @@ namespace QueryEngine
 
 		/// <summary>
 		/// Adds a prefix to any path that starts with neither "$" nor "/json". Example: "a/b"
-		/// becomes "/json/a/b", and "a.b" becomes "$.a.b". An empty path throws at xpath[0].
+		/// becomes "/json/a/b", and "a.b" becomes "$.a.b". An empty path becomes "$".
 		/// </summary>
 		public static string NormalizePath(string xpath) {
 			TextBuilder builder;
@@ -86,7 +86,7 @@ namespace QueryEngine
 					}
 				} else {
 					builder = new TextBuilder("$");
-					if (xpath[0] != '.') {
+					if (xpath.Length > 0 && xpath[0] != '.') {
 						builder.Append( "." );
 					}
 				}
