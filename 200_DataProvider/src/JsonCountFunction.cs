@@ -90,7 +90,7 @@ namespace DataProvider
         public static string NormalizePath(string s)
         {
             SqlBuilder sb;
-            // An empty string passes these checks and then fails on s[0].
+            // An empty string becomes "$".
             if (s.StartsWith("$") || s.StartsWith("/json"))
             {
                 return s;
@@ -103,7 +103,7 @@ namespace DataProvider
             else
             {
                 sb = new SqlBuilder("$");
-                if (s[0] != '.') sb.NM(".");
+                if (s.Length > 0 && s[0] != '.') sb.NM(".");
             }
             sb.NM(s);
             return sb.ToString();
