@@ -37,12 +37,12 @@ namespace Evdefen.CSharp.Expression.Functions
             // as JSON text.
             if (lExp != null)
             {
-                lString = lParameters[1];
-                lString = JsonPath.Prefix(lString);
                 // Any failure while walking the token is written to the log and the call yields
-                // null instead of raising.
+                // null instead of raising. Without a path argument the path is null.
                 try
                 {
+                    lString = lParameters.Length > 1 ? lParameters[1] : null;
+                    lString = JsonPath.Prefix(lString);
                     lValue = Get(lExp, lString);
                 }
                 catch (Exception e)
