@@ -329,7 +329,9 @@ namespace EvdeFen.ODBC.GoogleAdWords
                 {
                     byte[] outBufferData = mPacketBuffer.GetBytes();
 
-                    bool sendthis = SendPacket(mPacketId++, type, outBufferData, usePacketSize, mode, i_fin);
+                    // Only the last packet of a final response carries the end-of-message status.
+                    bool sendthis = SendPacket(mPacketId++, type, outBufferData, usePacketSize,
+                        (mode == SEND_FINAL) ? SEND_FLUSH : mode, i_fin);
                     if (mPacketId == 256)
                     {
                         mPacketId = 1; //0 to 1, and make it is 8 bit uint.
