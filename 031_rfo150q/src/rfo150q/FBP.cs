@@ -38,7 +38,7 @@ namespace rfo150q
 				string expression = FBl.Q(pattern, "%", "(.|\n)*") ;
 				expression = FBl.Q(expression, "?", "(.|\n)?") ;
 
-				Regex regex = new Regex("^" + expression + "$", RegexOptions.Multiline) ;
+				Regex regex = new Regex("\\A" + expression + "\\z", RegexOptions.Multiline) ;
 
 				// Compare the data against the expected value.
 				return regex.Match((string) value).Success ;
