@@ -131,7 +131,7 @@ namespace rfo150q
 			}
 
 			// Sort the rows
-			cond = rows.J() > 2 && sortOrders.J() > 0 ;
+			cond = rows.J() > U() + 1 && sortOrders.J() > 0 ;
 			if (cond)
 			{
 				int count = rows.J();
