@@ -1562,11 +1562,18 @@ internal class RemotingForm : Form
     }
 
     /// <summary>
-    /// Closing only hides the window and cancels the close. The form goes away only through
-    /// Dispose, from Exit or from OnStoppedForExit.
+    /// Except at Windows shutdown, closing only hides the window and cancels the close. The form
+    /// goes away otherwise only through Dispose, from Exit or from OnStoppedForExit.
     /// </summary>
     protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
     {
+        FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+        if (closingArgs != null && closingArgs.CloseReason == CloseReason.WindowsShutDown)
+        {
+            base.OnClosing(e);
+            return;
+        }
+
         this.Hide();
         this.ShowInTaskbar = false;
         e.Cancel = true;
