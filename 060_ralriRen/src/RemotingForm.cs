@@ -986,11 +986,18 @@ namespace ralriRen
     }
 
     /// <summary>
-    /// Closing never ends the program. The window is hidden to the tray and the close is cancelled.
-    /// Disposal happens only through the Exit path.
+    /// Except at Windows shutdown, closing never ends the program. The window is hidden to the tray
+    /// and the close is cancelled. Disposal happens otherwise only through the Exit path.
     /// </summary>
     protected override void OnClosing(CancelEventArgs e)
     {
+      FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+      if (closingArgs != null && closingArgs.CloseReason == CloseReason.WindowsShutDown)
+      {
+        base.OnClosing(e);
+        return;
+      }
+
       Hide();
       ShowInTaskbar = false;
       e.Cancel = true;
