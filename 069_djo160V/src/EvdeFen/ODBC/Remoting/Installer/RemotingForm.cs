@@ -92,11 +92,19 @@ namespace EvdeFen.ODBC.Remoting.Installer
     }
 
     /// <summary>
-    /// Closing the window only hides it to the tray and cancels the close. The form ends only
-    /// through Dispose, from Exit or after the listener stops on exit.
+    /// Except at Windows shutdown, closing the window only hides it to the tray and cancels the
+    /// close. The form ends otherwise only through Dispose, from Exit or after the listener stops
+    /// on exit.
     /// </summary>
     protected override void OnClosing(CancelEventArgs e)
     {
+      FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+      if (closingArgs != null && closingArgs.CloseReason == CloseReason.WindowsShutDown)
+      {
+        base.OnClosing(e);
+        return;
+      }
+
       Hide();
       ShowInTaskbar = false;
       e.Cancel = true;
