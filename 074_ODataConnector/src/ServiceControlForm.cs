@@ -1070,14 +1070,21 @@ namespace ODataConnector
     /// </summary>
     protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
     {
+      FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+      if (closingArgs != null && closingArgs.CloseReason == CloseReason.WindowsShutDown)
+      {
+        base.OnClosing(e);
+        return;
+      }
+
       // Hide the form
       this.Hide();
 
       // Hide from taskbar
       this.ShowInTaskbar = false;
-      // Closing only hides the form and leaves the tray icon alive. Only Exit or a finished
-      // stop-for-exit disposes the form, so removing this line would end the tool through the
-      // window's close box.
+      // Except at Windows shutdown (handled above), closing only hides the form and leaves the tray
+      // icon alive. Only Exit or a finished stop-for-exit disposes the form, so removing this line
+      // would end the tool through the window's close box.
       e.Cancel = true;
 
       base.OnClosing(e);
