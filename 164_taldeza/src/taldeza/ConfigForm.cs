@@ -1075,11 +1075,19 @@ namespace taldeza
         #endregion
         
         /// <summary>
-        /// Closing only hides the window and cancels the close, so the form and its tray icon stay
-        /// alive. Leaving the application goes through Exit_Click, which calls Dispose.
+        /// Except at Windows shutdown, closing only hides the window and cancels the close, so the
+        /// form and its tray icon stay alive. Leaving the application otherwise goes through
+        /// Exit_Click, which calls Dispose.
         /// </summary>
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
+        	FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+        	if (closingArgs != null && closingArgs.CloseReason == CloseReason.WindowsShutDown)
+        	{
+        		base.OnClosing(e);
+        		return;
+        	}
+
         	this.Hide();
         	this.ShowInTaskbar = false;
         	// Without this cancel, closing the window would end the application while the service
