@@ -1917,11 +1917,17 @@ namespace EvdeFen.ODBCm.SQL
             XVQ error = null;
             string catalog = null;
             string schema = null;
+            string procedure = null;
             if (catalogName != IntPtr.Zero && (error = XVY.q(catalogName, (int)catalogLength, out catalog, codepage)) != null)
             {
                 return this.L(error);
             }
             if (schemaName != IntPtr.Zero && (error = XVY.q(schemaName, (int)schemaLength, out schema, codepage)) != null)
+            {
+                return this.L(error);
+            }
+            if (procedureName != IntPtr.Zero
+                && (error = XVY.q(procedureName, (int)procedureLength, out procedure, codepage)) != null)
             {
                 return this.L(error);
             }
@@ -1935,7 +1941,7 @@ namespace EvdeFen.ODBCm.SQL
             // Procedure calls use bit 2 of the usage masks, not bit 1 as the table calls do.
             bool useCatalog = (this.Y().na() & 2) > 0;
             bool useSchema = (this.Y().nv() & 2) > 0;
-            Hc procedures = this.GetProcedures(useCatalog ? catalog : null, useSchema ? schema : null, null);
+            Hc procedures = this.GetProcedures(useCatalog ? catalog : null, useSchema ? schema : null, procedure);
             while (procedures.JO())
             {
                 nVt nvt = new nVt();
@@ -2889,8 +2895,9 @@ namespace EvdeFen.ODBCm.SQL
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    error = XVS.B.N(ex.Message);
                 }
                 this.resultSet = builder.U(this.connection.x());
                 this.DescribeColumns(this.resultSet.JV());
