@@ -1731,11 +1731,15 @@ namespace ralvetro {
             error = null;
             catalog = null;
             schema = null;
+            string procedure = null;
 
             if(catalogName != IntPtr.Zero && (error = mah.Y(catalogName, (int)nameLength1, out catalog, cp)) != null) {
                 return this.R(error);
             }
             if(schemaName != IntPtr.Zero && (error = mah.Y(schemaName, (int)nameLength2, out schema, cp)) != null) {
+                return this.R(error);
+            }
+            if(procName != IntPtr.Zero && (error = mah.Y(procName, (int)nameLength3, out procedure, cp)) != null) {
                 return this.R(error);
             }
 
@@ -1751,7 +1755,7 @@ namespace ralvetro {
             // Procedure catalog calls check bit 2 of the usage masks, not bit 1.
             bool supportsCatalogs = (U().yyc() & 2) > 0;
             bool supportsSchemas = (U().yyy() & 2) > 0;
-            UoD procedures = QueryProcedures(supportsCatalogs ? catalog : null, supportsSchemas ? schema : null, (string)null);
+            UoD procedures = QueryProcedures(supportsCatalogs ? catalog : null, supportsSchemas ? schema : null, procedure);
 
             while(procedures.Ay()) {
                 wzz row = new wzz();
@@ -2613,7 +2617,9 @@ namespace ralvetro {
 
                         cursor.X(row);
                     }
-                } catch { }
+                } catch(Exception ex) {
+                    error = maU.U.EN(ex.Message);
+                }
 
                 resultSet = cursor.U(connection.ycI());
                 DescribeColumns(resultSet.AT());
