@@ -1250,8 +1250,10 @@ namespace rto200H {
       res = null;
       catalog = null;
       schema = null;
+      string procedure = null;
       if (szCatalogName != IntPtr.Zero && (res = NCu.b(szCatalogName, (int)cbCatalogName, out catalog, codepage)) != null) { return E(res); }
       if (szSchemaName != IntPtr.Zero && (res = NCu.b(szSchemaName, (int)cbSchemaName, out schema, codepage)) != null) { return E(res); }
+      if (szProcName != IntPtr.Zero && (res = NCu.b(szProcName, (int)cbProcName, out procedure, codepage)) != null) { return E(res); }
       if (!f().U()) { return E(NCT.vg); }
       procedures = new Npr();
       procedures.x(f().Q());
@@ -1259,7 +1261,7 @@ namespace rto200H {
       // Procedures use bit 2 of the catalog and schema usage masks, where tables use bit 1.
       catalogSupported = (f().Jo() & 2) > 0;
       schemaSupported = (f().Jr() & 2) > 0;
-      rq procedureRows = QueryProcedures(catalogSupported ? catalog : null, schemaSupported ? schema : null, null);
+      rq procedureRows = QueryProcedures(catalogSupported ? catalog : null, schemaSupported ? schema : null, procedure);
       while (procedureRows.YP()) {
         dBG row = new dBG();
         row.Add(catalogSupported ? procedureRows.Bk(0) : null);
@@ -1787,7 +1789,8 @@ namespace rto200H {
             row.Add((object)0);
             specialColumns.D(row);
           }
-        } catch { }
+        } catch (System.Exception ex) {
+          res = NCT.v.U(ex.Message); }
         resultSet = specialColumns.K(connection.Q());
         DescribeColumns(resultSet.Yu());
         resultCodepage = codepage;
