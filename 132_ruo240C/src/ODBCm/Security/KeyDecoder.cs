@@ -223,18 +223,27 @@ namespace ODBCm.Security
 						salt = parameters.D();
 						iterations = parameters.x();
 						hash = "hmacsha1";
-						try
+						// The key length and PRF fields are optional in PBKDF2 parameters, so the PRF
+						// may sit at index 2 or 3; when it is absent HMAC-SHA1 stays as the default.
+						string prfOid = null;
+						for (int prfIndex = 2; prfIndex < 4 && prfOid == null; prfIndex++)
 						{
-							// The PRF field is optional in PBKDF2 parameters; when it is absent or
-							// unreadable the exception is swallowed and HMAC-SHA1 stays as the
-							// default.
-							if (parameters.Y(2).Y().Equals("1.2.840.113549.2.9"))
+							try
 							{
-								hash = "hmacsha256";
+								prfOid = parameters.Y(prfIndex).Y();
+							}
+							catch (Exception)
+							{
 							}
 						}
-						catch (Exception)
+						if (prfOid != null && prfOid.Equals("1.2.840.113549.2.9"))
 						{
+							hash = "hmacsha256";
+						}
+						else if (prfOid != null && !prfOid.Equals("1.2.840.113549.2.7"))
+						{
+							throw new YKM(271,
+								"Failed to decode PKCS8 private key: Unsupported PBKDF2 PRF. (OID: " + prfOid + ")");
 						}
 
 						WQM cipherInfo = encryptedInfo.Y(0).Y(0).Y(1).Y(1);
