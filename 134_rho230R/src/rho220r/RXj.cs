@@ -413,15 +413,21 @@ namespace rho220r {
             kdfParams = asn.j(0).j(0).j(1).j(0).j(1);
             salt = kdfParams.jy();
             iterations = kdfParams.f();
-            // HMAC-SHA1 is the PBKDF2 default when no PRF is given. A missing third element
-            // throws, and that is caught so the default stands.
+            // HMAC-SHA1 is the PBKDF2 default when no PRF is given. The key length is optional
+            // too, so the PRF may sit at index 2 or 3; a missing element throws and is skipped.
             digest = "hmacsha1";
-            try {
-              test = !kdfParams.j(2).jI().Equals("1.2.840.113549.2.9");
-              if (!test) {
-                digest = "hmacsha256";
+            string prfOid = null;
+            for (int prfIndex = 2; prfIndex < 4 && prfOid == null; prfIndex++) {
+              try {
+                prfOid = kdfParams.j(prfIndex).jI();
+              } catch (Exception) {
               }
-            } catch (Exception) {
+            }
+            if (prfOid != null && prfOid.Equals("1.2.840.113549.2.9")) {
+              digest = "hmacsha256";
+            }
+            else if (prfOid != null && !prfOid.Equals("1.2.840.113549.2.7")) {
+              throw new RbQ(271, "Failed to decode PKCS8 private key: Unsupported PBKDF2 PRF. (OID: " + prfOid + ")");
             }
             cipherParams = asn.j(0).j(0).j(1).j(1);
             cipherName = cipherParams.jI();
