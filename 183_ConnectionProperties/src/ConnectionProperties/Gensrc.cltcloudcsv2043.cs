@@ -395,13 +395,20 @@ namespace ConnectionProperties {
                         salt        =  kdfParams.GetBytes();
                         iterations  =  kdfParams.GetInteger();
                         hash        =  "hmacsha1";
-                        // The PRF field is optional, so if reading it throws, the default
-                        // "hmacsha1" stays in place. Only the HMAC-SHA256 OID changes it.
-                        try {
-                            if(kdfParams.Child(2).GetOid().Equals("1.2.840.113549.2.9")) {
-                                hash        =  "hmacsha256";
+                        // The key length and PRF fields are optional, so the PRF may sit at index 2
+                        // or 3; if it is absent the default "hmacsha1" stays in place.
+                        string prfOid = null;
+                        for(int prfIndex = 2; prfIndex < 4 && prfOid == null; prfIndex++) {
+                            try {
+                                prfOid = kdfParams.Child(prfIndex).GetOid();
+                            } catch(Exception) {
                             }
-                        } catch(Exception) {
+                        }
+                        if(prfOid != null && prfOid.Equals("1.2.840.113549.2.9")) {
+                            hash        =  "hmacsha256";
+                        } else if(prfOid != null && !prfOid.Equals("1.2.840.113549.2.7")) {
+                            throw new PgpException  (271,
+                                "Failed to decode PKCS8 private key: Unsupported PBKDF2 PRF. (OID: " + prfOid + ")");
                         }
                         Asn1Stream scheme  =  asn                      .Child(0).Child(0).Child(1).Child(1);
                         cipher                =  scheme.GetOid();
