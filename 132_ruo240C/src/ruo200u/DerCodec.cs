@@ -66,6 +66,7 @@ namespace ruo200u {
 			limit = 0;
 			tag = 0;
 			length = 0;
+			indefiniteOffset = 0;
 			openOffsets.Clear();
 		}
 
@@ -630,9 +631,9 @@ namespace ruo200u {
 			if (data == null) {
 				throw new YKM(445, "Error encoding.");
 			}
-			// A leading 0x00 is added only when there are at least 2 bytes and the first has its
+			// A leading 0x00 is added only when there is at least 1 byte and the first has its
 			// top bit set, which keeps the value non-negative.
-			bool needsPadding = (data.Length > 1 && (data[0] & 255) >= 128 == true) ? true : false;
+			bool needsPadding = (data.Length > 0 && (data[0] & 255) >= 128 == true) ? true : false;
 			try {
 				WriteHeader(output, type, data.Length + (needsPadding ? 1 : 0));
 				if (needsPadding) {
@@ -862,6 +863,9 @@ namespace ruo200u {
 			int valueLength = 0;
 			bool isIndefinite = false;
 			tlvStart[0] = offset;
+			if (end - offset < 2) {
+				return false;
+			}
 			tagOut[0] = data[offset++] & 255;
 			//Decode the length.
 			int lengthByte = data[offset++] & 255;
@@ -881,6 +885,9 @@ namespace ruo200u {
 					isIndefinite = true;
 				}
 				else {
+					if (offset + lengthByte > end) {
+						return false;
+					}
 					for(int i = 0;i < lengthByte;i++) {
 						valueLength = valueLength << 8 | data[offset++] & 255;
 					}
