@@ -592,11 +592,11 @@ namespace ruo200u
         {
             try
             {
-                // The length counts two offset bytes after the date and time, so they are taken
-                // away before checking the date and time width. Each accepted width then reads
-                // those two extra bytes back: 6 + 2, 7 + 2, 8 + 2.
+                // A length of 0 means null. The length counts two offset bytes after the date and
+                // time, so they are taken away before checking the date and time width. Each
+                // accepted width then reads those two extra bytes back: 6 + 2, 7 + 2, 8 + 2.
                 int timeLength = length - 2;
-                if (timeLength == 0)
+                if (length == 0)
                 {
                     return null;
                 }
