@@ -555,8 +555,8 @@ namespace ruo240C
             {
                 int dataLength = length - 2;
                 // The length includes a 2-byte offset that follows the date-time bytes. A raw
-                // length of 2 therefore means null.
-                if (dataLength == 0)
+                // length of 0 means null.
+                if (length == 0)
                 {
                     return null;
                 }
