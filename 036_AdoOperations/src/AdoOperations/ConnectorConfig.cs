@@ -78,7 +78,7 @@ namespace AdoOperations
 		}
 		/// <summary>
 		/// Joins the filters as "?a=1&amp;b=2". It returns an empty string when there are no
-		/// filters. Values are appended as they are, with no encoding.
+		/// filters. Values are appended as they are; AddFilters has already encoded them.
 		/// </summary>
 		private string BuildQueryString() {
 			string query = "";
@@ -285,7 +285,7 @@ namespace AdoOperations
 				}
 			} else {
 				if (op.Equals("=")) {
-					Filters.Add(new FilterEntry(column, value));
+					Filters.Add(new FilterEntry(column, Uri.EscapeDataString(value ?? "")));
 				} else {
 					throw ErrorMessages.CreateException("500", "Operator {0} not supported", op);
 				}
