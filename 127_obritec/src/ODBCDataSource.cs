@@ -363,7 +363,7 @@ internal class gLW:LA
 			text += "?";
 		}
 		// Joins name=value pairs with '&' and adds no separator after the last pair; values are
-		// appended without escaping.
+		// appended as they are, since AddConditions has already escaped them.
 		for (int i = 0; (i < num); i++)
 		{
 			string item2 = x.K(i).u;
@@ -646,7 +646,7 @@ internal class gLW:LA
 			// Other columns are passed through as query parameters, and only with "=".
 			if((s.Equals("=")))
 			{
-				x.Add(new ij(p, text));
+				x.Add(new ij(p, Uri.EscapeDataString(text ?? "")));
 				return;
 			}
 			throw gLe.C("500", "Operator {0} not supported", s);
