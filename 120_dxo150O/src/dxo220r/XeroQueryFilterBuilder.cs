@@ -261,9 +261,9 @@ namespace dxo220r {
 				Xvz right = new Xvz();
 				this.AppendFilter(logical.X(), right, columns, table, parameters);
 				// An empty side leaves no dangling operator. For example, if only the right side
-				// yields text, the output is just that text.
+				// yields text, the output is just that text, in parentheses.
 				if (left.U() > 0) {
-					output.nZ(left.ToString());
+					output.nZ("(").nZ(left.ToString()).nZ(")");
 				}
 				if (left.U() > 0 && right.U() > 0) {
 					DMP logicalOperator = logical.K();
@@ -276,7 +276,7 @@ namespace dxo220r {
 					}
 				}
 				if (right.U() > 0) {
-					output.nZ(right.ToString());
+					output.nZ("(").nZ(right.ToString()).nZ(")");
 					return;
 				}
 			} else {
@@ -297,8 +297,9 @@ namespace dxo220r {
 						operand = leftOperand;
 					}
 					// Only column-versus-constant comparisons are translated. Column-to-column
-					// comparisons are dropped without setting a flag.
+					// comparisons are dropped and flag client filtering.
 					if (operand is DMS || !operand.tu()) {
+						this.needsClientFilter = true;
 						return;
 					}
 					string name = column.d();
@@ -386,6 +387,9 @@ namespace dxo220r {
 								}
 							}
 						}
+						if (unsupportedOperator && op != DYA.kG) {
+							return;
+						}
 						// Dotted paths address nested objects, so the filter is left to the
 						// client.
 						if (path.Contains(".")) {
@@ -430,12 +434,13 @@ namespace dxo220r {
 			}
 		}
 		/// <summary>
-		/// Returns null when a LIKE pattern cannot be mapped. A single leading or trailing % maps
-		/// to endsWith or startsWith, %x% maps to contains, and inner %, _ or [ are rejected.
+		/// Returns null when a LIKE pattern cannot be mapped or the value holds a double quote. A
+		/// single leading or trailing % maps to endsWith or startsWith, %x% maps to contains, and
+		/// inner %, _ or [ are rejected.
 		/// </summary>
 		private static string FormatStringFilter(string value, DYA op) {
 			string result;
-			if (value == null) {
+			if (value == null || value.Contains("\"")) {
 				result = null;
 			} else {
 				if (op == DYA.kG) {
