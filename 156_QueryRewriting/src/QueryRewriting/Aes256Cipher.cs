@@ -48,6 +48,8 @@ return result;
 public override string Decrypt(string value)
 {
 byte[] data = StringUtil2.vl(value);
+this.engine.Y(this.key);
+this.engine.b(this.iv);
 this.engine.I(data);
 this.engine.Uf();
 byte[] decrypted = this.engine.l();
