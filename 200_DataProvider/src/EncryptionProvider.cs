@@ -83,6 +83,8 @@ namespace DataProvider
     
     public override string Decrypt (string text) {
       byte[] input = StringUtil.FromBase64 (text);
+      cipher.SetKey (key);
+      cipher.SetIV (iv);
       cipher.SetInput (input);
       cipher.Decrypt ();
       byte[] output = cipher.GetResult ();
