@@ -12,9 +12,10 @@ namespace rxo220u {
 
         /// <summary>
         /// Static, so every instance whose key is equal, case aside, shares one cache. All changes
-        /// to the dictionary itself happen under a lock on this field.
+        /// to the dictionary itself happen under a lock on cachesLock.
         /// </summary>
         private static clp<string, JSS> caches = new clp<string, JSS>();
+        private static readonly object cachesLock = new object();
 
         public JSY(XV a) : base(a) {
             this.h = (tB)a;
@@ -24,7 +25,7 @@ namespace rxo220u {
         }
 
         public override void NW() {
-            lock (caches) {
+            lock (cachesLock) {
                 if (caches.ContainsKey(this.y)) {
                     JSS cache = caches.m(this.y);
                     cache.b();
@@ -33,7 +34,7 @@ namespace rxo220u {
         }
 
         public override void ND() {
-            lock (caches) {
+            lock (cachesLock) {
                 if (caches.ContainsKey(this.y)) {
                     JSS cache = caches.m(this.y);
                     cache.C();
@@ -50,7 +51,7 @@ namespace rxo220u {
             // ROOT drops this key's entire cache. The cache fetched above stays with this call
             // only and is no longer reachable through the dictionary.
             if (type.Equals("ROOT")) {
-                lock (caches) {
+                lock (cachesLock) {
                     if (caches.ContainsKey(this.y)) {
                         caches.n(this.y);
                     }
@@ -86,7 +87,7 @@ namespace rxo220u {
         /// next time j() runs.
         /// </summary>
         public override void NL() {
-            lock (caches) {
+            lock (cachesLock) {
                 caches = new clp<string, JSS>();
             }
         }
@@ -410,7 +411,7 @@ namespace rxo220u {
             if (cache != null) {
                 return cache;
             }
-            lock (caches) {
+            lock (cachesLock) {
                 if (caches.ContainsKey(key)) {
                     return caches.m(key);
                 }
