@@ -6,6 +6,7 @@ namespace ruo230f
 		private int cacheDuration;
 		private string lastTableKey;
 		private static dYw<string, Xms> storages = new dYw<string, Xms>();
+		private static readonly object storagesLock = new object();
 		private mj logger;
 		protected internal string k;
 		protected internal th bxb;
@@ -24,7 +25,7 @@ namespace ruo230f
 		public override void vb()
 		{
 			Xms storage;
-			lock (storages)
+			lock (storagesLock)
 			{
 				if (storages.ContainsKey(k))
 				{
@@ -37,7 +38,7 @@ namespace ruo230f
 		public override void vY()
 		{
 			Xms storage;
-			lock (storages)
+			lock (storagesLock)
 			{
 				if (storages.ContainsKey(k))
 				{
@@ -62,7 +63,7 @@ namespace ruo230f
 			// clears below run.
 			if (containerType.Equals("ROOT"))
 			{
-				lock (storages)
+				lock (storagesLock)
 				{
 					if (storages.ContainsKey(k))
 					{
@@ -155,7 +156,7 @@ namespace ruo230f
 		/// </summary>
 		public override void vm()
 		{
-			lock (storages)
+			lock (storagesLock)
 			{
 				storages = new dYw<string, Xms>();
 			}
@@ -867,7 +868,7 @@ namespace ruo230f
 			{
 				return storage;
 			}
-			lock (storages)
+			lock (storagesLock)
 			{
 				if (storages.ContainsKey(key))
 				{
