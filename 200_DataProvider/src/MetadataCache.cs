@@ -27,7 +27,7 @@ namespace DataProvider {
     /// it, so the two calls are expected to come in pairs on the same key.
     /// </summary>
     public override void LoadSettings() {
-      lock (containers) {
+      lock (containersLock) {
         if (containers.ContainsKey(ConnectionKey)) {
           SchemaCache2 cache = containers.Get(ConnectionKey);
           cache.Acquire();
@@ -36,7 +36,7 @@ namespace DataProvider {
     }
 
     public override void Refresh() {
-      lock (containers) {
+      lock (containersLock) {
         if (containers.ContainsKey(ConnectionKey)) {
           SchemaCache2 cache = containers.Get(ConnectionKey);
           cache.Release();
@@ -62,7 +62,7 @@ namespace DataProvider {
       // ROOT, CATALOG, SCHEMA and the kind names are matched case-sensitively. TABLE, PROCEDURE
       // and FUNCTION are matched ignoring case.
       if (level.Equals("ROOT")) {
-        lock (containers) {
+        lock (containersLock) {
           if (containers.ContainsKey(ConnectionKey)) {
             SchemaCache2 current = containers.Get(ConnectionKey);
             containers.Put(ConnectionKey, current.ForkSession(Connection, cacheDuration));
@@ -103,7 +103,7 @@ namespace DataProvider {
     /// not just this one.
     /// </summary>
     public override void OnStarted() {
-      lock (containers) {
+      lock (containersLock) {
         containers = new ConnectionProperties<string, SchemaCache2>();
       }
       Log(2, "MemoryMetadataStorage ", "Reset cached objects.");
@@ -544,7 +544,7 @@ namespace DataProvider {
       if (cache != null) {
         result = cache;
       } else {
-        lock (containers) {
+        lock (containersLock) {
           if (containers.ContainsKey(key)) {
             result = containers.Get(key);
           } else {
@@ -695,9 +695,10 @@ namespace DataProvider {
     }
     
     /// <summary>
-    /// A static map shared by every MetadataCache in the process, keyed by connection key. It is
-    /// also the lock object for every change to the set of containers.
+    /// A static map shared by every MetadataCache in the process, keyed by connection key. Every
+    /// change to the set of containers locks on containersLock.
     /// </summary>
     private static ConnectionProperties<string, SchemaCache2> containers = new ConnectionProperties<string, SchemaCache2>();
+    private static readonly object containersLock = new object();
   }
 }
