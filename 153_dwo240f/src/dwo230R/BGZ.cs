@@ -28,6 +28,7 @@ namespace dwo230R
 
     /// <summary>All metadata storages, indexed by connection ID.</summary>
     private static Nmy<string, BTN> storages = new Nmy<string, BTN>();
+    private static readonly object storagesLock = new object();
 
     /// <summary>Initialize an instance of LocalMemoryStorage class.</summary>
     public BGZ(cQ simpleConnection) : base(simpleConnection)
@@ -46,9 +47,9 @@ namespace dwo230R
     /// <summary>Activiate current storage.</summary>
     public override void VZ()
     {
-      // The activate, deactivate and ROOT-reset paths all lock on the shared dictionary, so they
+      // The activate, deactivate and ROOT-reset paths all lock on storagesLock, so they
       // do not race with Y() creating a store for the same ID.
-      lock (storages)
+      lock (storagesLock)
       {
         // If this connection has no store yet, there is nothing to activate. A store is only
         // created lazily by Y().
@@ -63,7 +64,7 @@ namespace dwo230R
     /// <summary>Deactiviate current storage.</summary>
     public override void il()
     {
-      lock (storages)
+      lock (storagesLock)
       {
         // If this connection has no store, deactivation does nothing, and Y() does not create one
         // here.
@@ -98,7 +99,7 @@ namespace dwo230R
       // invalidate single entries in the existing store.
       if (type.Equals("ROOT"))
       {
-        lock (storages)
+        lock (storagesLock)
         {
           if (storages.ContainsKey(this.n))
           {
@@ -163,7 +164,7 @@ namespace dwo230R
     {
       // Replacing the dictionary, rather than clearing it, discards every connection's store at
       // once. Each instance gets a fresh store lazily the next time it calls Y().
-      lock (storages)
+      lock (storagesLock)
       {
         storages = new Nmy<string, BTN>();
       }
@@ -726,7 +727,7 @@ namespace dwo230R
       var storage = storages.b(storageId);
       if (storage != null)
         return storage;
-      lock (storages)
+      lock (storagesLock)
       {
         // The key is checked again under the lock, so two threads missing together still share a
         // single store.
