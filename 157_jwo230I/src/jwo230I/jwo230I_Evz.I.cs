@@ -14,7 +14,7 @@ this.logger = tardis.Aj();
 }
 public override void Fr(){
 ETf cache;
-lock(metadataCaches){
+lock(metadataCachesLock){
 if(metadataCaches.ContainsKey(this.w)){
 cache = metadataCaches.t(this.w);
 
@@ -24,7 +24,7 @@ cache.V();
 }
 public override void Fh(){
 ETf cache;
-lock(metadataCaches){
+lock(metadataCachesLock){
 if(metadataCaches.ContainsKey(this.w)){
 cache = metadataCaches.t(this.w);
 
@@ -74,7 +74,7 @@ metadataCache.R(ETI.CATALOG, (string)null, (string)null, (string)null);
 metadataCache.J();
 }
 }else{
-lock(metadataCaches){
+lock(metadataCachesLock){
 if(metadataCaches.ContainsKey(this.w)){
 ETf cache = metadataCaches.t(this.w);
 
@@ -84,11 +84,10 @@ metadataCaches.xK(this.w, cache.H(this.byz, this.cacheDuration));
 }
 }
 /// <summary>
-/// Replaces the whole dictionary, dropping caches for all data sources, not just this one. Other
-/// code that locked the old instance does not serialise with code locking the new one.
+/// Replaces the whole dictionary, dropping caches for all data sources, not just this one.
 /// </summary>
 public override void FN(){
-lock(metadataCaches){
+lock(metadataCachesLock){
 metadataCaches = new fgH<string, ETf>();
 }
 
@@ -522,7 +521,7 @@ if(metadataCache != null){
 return metadataCache;
 }
 
-lock(metadataCaches){
+lock(metadataCachesLock){
 if(metadataCaches.ContainsKey(user)){
 return metadataCaches.t(user);
 }else{
@@ -701,9 +700,10 @@ protected internal ND byz;
 
 /// <summary>
 /// Static, so caches are shared by every instance in the process and keyed by data source. Every
-/// add, replace or swap of the whole dictionary happens under a lock on it.
+/// add, replace or swap of the whole dictionary happens under a lock on metadataCachesLock.
 /// </summary>
 private static fgH<string, ETf> metadataCaches = new fgH<string, ETf>();
+private static readonly object metadataCachesLock = new object();
 
 private string currentTableKey;
 }//class
