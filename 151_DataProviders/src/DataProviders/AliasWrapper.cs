@@ -60,9 +60,10 @@ namespace DataProviders
             Mid result = Mid.ForName(table.GetTableName()).s(table.GetParts()).i(table.GetSchemaName()).N(null).B(table.GetParent()).K(table.GetSource()).Y(table.GetJoinSpec()).U(table.GetWindow()).G(table.GetOrdering()).i();
             foreach (JoinNode join in joins)
             {
-                // Every join in the list is rebuilt with the same mode, either all LEFT or all
-                // RIGHT outer.
-                result = ConditionBuilder.M(result, join.h(), mode, join.i(), join.U(), join.j());
+                // Full outer joins in the list are rebuilt with the given mode, either LEFT or
+                // RIGHT outer; other joins keep their mode.
+                result = ConditionBuilder.M(result, join.h(), join.e() == MergeMode.FullOuter ? mode : join.e(),
+                    join.i(), join.U(), join.j());
             }
             return result;
         }
