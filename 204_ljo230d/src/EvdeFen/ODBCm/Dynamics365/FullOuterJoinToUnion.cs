@@ -40,8 +40,8 @@ namespace EvdeFen.ODBCm.Dynamics365
 			}
 
 			QueryList<Join> joins = select.GetJoins();
-			// Every join of the chain becomes LEFT in one branch and RIGHT in the other, whatever
-			// its original type.
+			// Every FULL join of the chain becomes LEFT in one branch and RIGHT in the other; other
+			// joins keep their type.
 			TableReference leftJoined = JoinAll(select.GetTable(), joins, JoinType.Left);
 			TableReference rightJoined = JoinAll(select.GetTable(), joins, JoinType.Right);
 			// The default UNION removes the rows that both branches return, namely the matched
@@ -69,7 +69,9 @@ namespace EvdeFen.ODBCm.Dynamics365
 			TableReference result = new TableReference(table.GetQualifiedName(), table.GetTableName(), table.GetAlias(), (Join)null, table.GetParent(), table.GetSubquery(), table.GetColumnAliases(), table.GetIndexHints(), table.GetTableHints());
 			foreach (Join join in joins)
 			{
-				result = QueryRewriteUtil.Join(result, join.GetTable(), joinType, join.IsLateral(), join.IsNatural(), join.GetCondition());
+				result = QueryRewriteUtil.Join(result, join.GetTable(),
+					join.GetJoinType() == JoinType.Full ? joinType : join.GetJoinType(),
+					join.IsLateral(), join.IsNatural(), join.GetCondition());
 			}
 			return result;
 		}
