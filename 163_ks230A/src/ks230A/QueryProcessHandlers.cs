@@ -1089,7 +1089,8 @@ namespace ks230A
             }
 
             PoN<PNl> joins = select.TI();
-            // All joins are rebuilt with one join type, keeping each join's condition and flags.
+            // Joins of type baB are rebuilt with one join type, other joins keep their type; each
+            // join keeps its condition and flags.
             PdM leftJoined = this.BuildJoinedTable(select.Af(), joins, Pbw.baz);
             PdM rightJoined = this.BuildJoinedTable(select.Af(), joins, Pbw.baA);
 
@@ -1126,7 +1127,8 @@ namespace ks230A
                 {
                     PNl join = enumerator.Current;
 
-                    result = Peo.H(result, join.a(), joinType, join.X(), join.l(), join.i());
+                    Pbw kind = join.W() == Pbw.baB ? joinType : join.W();
+                    result = Peo.H(result, join.a(), kind, join.X(), join.l(), join.i());
                 }
             }
 
