@@ -930,7 +930,8 @@ namespace oto220r
 				while (iterator.MoveNext())
 				{
 					JFS join = iterator.Current;
-					result = JHo.g(result, join.Q(), isctType, join.y(), join.v(), join.I());
+					result = JHo.g(result, join.Q(), join.H() == (JiZ)2 ? isctType : join.H(),
+						join.y(), join.v(), join.I());
 				}
 			}
 			finally
