@@ -232,7 +232,7 @@ namespace QueryRewriting {
 					}
 				}
 			}
-			return true;
+			return !(condition is Unary);
 		}
 		
 		private bool IsAllowedInFilter(ComparisonOperator op, Binary binary) {
@@ -259,9 +259,9 @@ namespace QueryRewriting {
 				leftResult=AppendFilter(pair.I(), left, negated, leftNested, whereClause);
 				rightResult=AppendFilter(pair.n(), right, negated, rightNested, whereClause);
 				separator=" ";
-				if(pair.k()==ConditionKind.And) {
+				if(pair.k()==(negated ? ConditionKind.Or : ConditionKind.And)) {
 					separator=" AND ";
-				} else if(pair.k()==ConditionKind.Or) {
+				} else if(pair.k()==(negated ? ConditionKind.And : ConditionKind.Or)) {
 					separator=" OR ";
 				}
 				separator=(left.k()==0 || right.k()==0) ? "" : " " + separator + " ";
@@ -433,6 +433,9 @@ namespace QueryRewriting {
 					} else if(Compare.sm(filterName, "latest")) {
 						arguments.F("latest_time", filterValue);
 					}
+					if(op.Equals(ComparisonOperator.In) && value.Rw()!=null) {
+						filterValue=RenderInValues(value.Rw(), dataType);
+					}
 					string clause;
 					clause=BuildComparison(filterName, filterValue, op, dataType, negated);
 					builder.XX(clause);
@@ -448,6 +451,33 @@ namespace QueryRewriting {
 			return true;
 		}
 		
+		// Renders IN values comma-joined, quoted and formatted the same way as in AppendFilter.
+		private string RenderInValues(CacheList<string> values, int dataType) {
+			string filterValue="";
+			Cursor<string> items;
+			items=values.H();
+			try {
+				while(items.MoveNext()) {
+					string item;
+					item=items.get_Current();
+					if(dataType==16) {
+						filterValue=filterValue+"\"" + EscapeQuotes(item) + "\",";
+					} else if(dataType==6 || dataType==17 || dataType==5) {
+						string digits;
+						digits=Compare.ye(Clock.d(item, false, true).Sq());
+						filterValue=filterValue+StringUtil.r(digits, 0, 10) + "." + StringUtil.r(digits, 10, 13) + ",";
+					} else {
+						filterValue=filterValue+item+",";
+					}
+				}
+			} finally {
+				if(items!=null) {
+					items.Dispose();
+				}
+			}
+			return filterValue.Length>0 ? filterValue.Substring(0, filterValue.Length-1) : filterValue;
+		}
+
 		private string BuildComparison(string name, string value, ComparisonOperator op, int dataType, bool negated) {
 			SqlBuilder builder=new SqlBuilder();
 			// IN values arrive already formatted and joined, so only single values are quoted or
@@ -822,10 +852,10 @@ namespace QueryRewriting {
 								item=groupItems.get_Current();
 								string groupName;
 								groupName=this.GetFieldName((ColumnReference2)item);
-								// Group columns are appended only when their name is not already
-								// in the command text (case ignored). This substring test also
-								// matches names that merely occur inside other text.
-								if(!Compare.oC(searchCommand.ToString(), groupName, true)) {
+								// Group columns are appended only when their quoted name, as
+								// written in the fields stage, is not already in the command text
+								// (case ignored).
+								if(!Compare.oC(searchCommand.ToString(), "\""+groupName+"\"", true)) {
 									searchCommand.XX("\""+groupName+"\" ");
 								}
 							}
