@@ -281,7 +281,7 @@ namespace QueryRewriting {
 				}
 				return leftResult && rightResult;
 			} else if(condition is Unary) {
-				return AppendFilter(((Unary)condition).d(), builder, true, nested, whereClause);
+				return AppendFilter(((Unary)condition).d(), builder, !negated, nested, whereClause);
 			} else if(condition is Binary) {
 				Binary binary;
 				FieldBinding field,value;
@@ -387,6 +387,11 @@ namespace QueryRewriting {
 				right=new SqlBuilder();
 				leftResult=BuildSavedSearchFilter(pair.I(), left, negated);
 				rightResult=BuildSavedSearchFilter(pair.n(), right, negated);
+				// Terms are joined with a space only, which the search reads as AND, so an OR over
+				// saved-search terms is not handled here.
+				if((left.k()!=0 || right.k()!=0) && pair.k()==(negated ? ConditionKind.And : ConditionKind.Or)) {
+					return false;
+				}
 				if(left.k()!=0) {
 					builder.XX(left).XX(" ");
 				}
@@ -395,9 +400,9 @@ namespace QueryRewriting {
 				}
 				return leftResult && rightResult;
 			} else if(condition is Unary) {
-				// A NOT is passed down as a negation flag; the comparison builders invert the
+				// A NOT flips the negation flag passed down; the comparison builders invert the
 				// operator rather than wrap the text.
-				return BuildSavedSearchFilter(((Unary)condition).d(), builder, true);
+				return BuildSavedSearchFilter(((Unary)condition).d(), builder, !negated);
 			} else if(condition is Binary) {
 				Binary binary;
 				FieldBinding field,value;
