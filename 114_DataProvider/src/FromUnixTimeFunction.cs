@@ -12,6 +12,9 @@ namespace DataProvider
         public override object Evaluate(object[] b) {
             ValidateParameters(b);
 
+            if (b[0] == null) {
+                return null;
+            }
             long time = Converter.K(b[0], -1L);
 
             bool inSeconds = true;
