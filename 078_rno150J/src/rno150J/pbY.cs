@@ -238,6 +238,7 @@ namespace rno150J
         {
             if (e.KeyCode == Keys.Delete)
             {
+                e.Handled = true;
                 DeleteSelectedUser();
             }
         }
@@ -324,11 +325,10 @@ namespace rno150J
                     object[] values = new object[2];
                     values[0] = str;
                     bool flag = false;
-                    // A grant shows as ticked whenever the key exists, even if its stored value is
-                    // false.
+                    // A grant shows as ticked only when the key exists with a true value.
                     if ((user != null) && user.D().ContainsKey(str))
                     {
-                        flag = true;
+                        flag = user.D()[str];
                     }
                     values[1] = flag;
                     rows.Add(values);
