@@ -1054,9 +1054,16 @@ namespace obritec
 
         protected override void OnClosing(CancelEventArgs e)
         {
-            // Closing the window only hides it and cancels the close, so the app stays in the tray
-            // and the server keeps running. The app ends only through Dispose, from the exit
-            // handler or OnShutdown.
+            // Except at Windows shutdown, closing the window only hides it and cancels the close, so
+            // the app stays in the tray and the server keeps running. Otherwise the app ends only
+            // through Dispose, from the exit handler or OnShutdown.
+            FormClosingEventArgs closingArgs = e as FormClosingEventArgs;
+            if (closingArgs != null && closingArgs.CloseReason == CloseReason.WindowsShutDown)
+            {
+                base.OnClosing(e);
+                return;
+            }
+
             this.Hide();
             ShowInTaskbar = false;
             e.Cancel = true;
