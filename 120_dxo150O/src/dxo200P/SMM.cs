@@ -851,9 +851,10 @@ namespace dxo200P
             }
             RON<string, int> ss = new RON<string, int>();
             int journalRowCount = 0;
-            // The first nine characters of S are dropped to form the path prefix that the request
-            // paths start with. S must therefore be longer than nine characters.
-            string xpathPrefix = this.S.Substring(9);
+            // The base path that BuildRequestPaths removes is dropped from S to form the path prefix
+            // that the request paths start with.
+            string basePath = (base.v == SMO.Rl.Rm && csg.Equals("Post")) ? rootPath + "/" + F : rootPath;
+            string xpathPrefix = this.S.Substring(basePath.Length);
             for (int i = 0; i < request.lM("xmlRequestPath"); i++) {
                 string xPath = request.xP("xmlRequestPath", i);
                 if (!xPath.StartsWith(xpathPrefix))
