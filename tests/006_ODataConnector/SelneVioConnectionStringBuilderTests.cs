@@ -9,7 +9,7 @@ using Xunit;
 namespace Backend.Tests.SelneVioBuilders
 {
     /// <summary>
-    /// The connection-string builders of issue 11: the SelneVio.* builders and the MongoDB builder
+    /// The SelneVio.* connection-string builders and the MongoDB builder
     /// of 222_mivavik170B, which all take the same path through their own code.
     /// </summary>
     public class SelneVioConnectionStringBuilderTests

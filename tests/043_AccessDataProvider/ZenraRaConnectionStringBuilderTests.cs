@@ -8,10 +8,10 @@ using System.Runtime.ExceptionServices;
 using Xunit;
 using ZenraRa;
 
-namespace Backend.Tests.ZenraRaBuilders12
+namespace Backend.Tests.ZenraRaBuilders
 {
     /// <summary>
-    /// The ZenraRa connection-string builders of parts 043 to 200 (issue 12), each through its own code.
+    /// The ZenraRa connection-string builders of parts 043 to 200, each through its own code.
     /// </summary>
     public class ZenraRaConnectionStringBuilderTests
     {

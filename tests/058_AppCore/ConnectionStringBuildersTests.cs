@@ -7,10 +7,10 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using Xunit;
 
-namespace Backend.Tests.AppBuilders17
+namespace Backend.Tests.AppBuilders
 {
     /// <summary>
-    /// The connection-string builders of issues 17 and 18 that share one path: each is driven
+    /// The connection-string builders that share one path: each is driven
     /// only through its own keywords (Keys), properties and constructors.
     /// </summary>
     public class ConnectionStringBuildersTests

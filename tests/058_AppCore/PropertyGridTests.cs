@@ -3,10 +3,10 @@ using System.ComponentModel;
 using System.Linq;
 using Xunit;
 
-namespace Backend.Tests.AppBuilders17
+namespace Backend.Tests.AppBuilders
 {
     /// <summary>
-    /// What the builders of issues 17 and 18 hand a property grid: their settings in the order of
+    /// What these builders hand a property grid: their settings in the order of
     /// their keyword list, and the choices their value-list attributes name.
     /// </summary>
     public class PropertyGridTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.Obrelio094
 {
     /// <summary>
-    /// Issues 16 and 22: the TorreDex builders in the build (Facebook, JSON, OData, GoogleApps, OFX, Marketo), each through its own code.
+    /// The TorreDex builders in the build (Facebook, JSON, OData, GoogleApps, OFX, Marketo), each through its own code.
     /// </summary>
     public class TorreDexConnectionStringBuildersTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.AzureStorage161
 {
     /// <summary>
-    /// Issue 18: the builders with their own attribute names (Azure storage, e-mail, Excel Services, Xero), each through its own code.
+    /// The builders with their own attribute names (Azure storage, e-mail, Excel Services, Xero), each through its own code.
     /// </summary>
     public class OwnAttributeConnectionStringBuildersTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.ZenraRaBuilders
 {
     /// <summary>
-    /// The checks every ZenraRa connection-string builder of issues 14 and 15 goes through, run on
+    /// The checks every ZenraRa connection-string builder of parts 162 to 204 goes through, run on
     /// the builder's own declared properties.
     /// </summary>
     public static class ZenraRaBuilderChecks

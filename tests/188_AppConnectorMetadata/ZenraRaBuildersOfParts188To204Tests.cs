@@ -4,7 +4,7 @@ using ZenraRa;
 
 namespace Backend.Tests.ZenraRaBuilders
 {
-    public class ZenraRaBuildersIssue15Tests
+    public class ZenraRaBuildersOfParts188To204Tests
     {
         public static TheoryData<Type> Builders = new TheoryData<Type>
         {

@@ -5,7 +5,7 @@ using ZenraRa;
 
 namespace Backend.Tests.ZenraRaBuilders
 {
-    public class ZenraRaBuildersIssue14Tests
+    public class ZenraRaBuildersOfParts162To183Tests
     {
         public static TheoryData<Type> Builders = new TheoryData<Type>
         {
