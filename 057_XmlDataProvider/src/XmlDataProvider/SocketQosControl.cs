@@ -4,20 +4,20 @@ using System.Net.Sockets;
 using System.Security;
 
 namespace XmlDataProvider {
-	using SBM = nsoftware.Sys.Internal.Public.NSSystem;
+	using NSSystem = nsoftware.Sys.Internal.Public.NSSystem;
 
 	internal sealed class SocketQosControl {
 		public static void ApplyQos( Socket socket, Socket boundSocket, ref IntPtr pQOS, short qos, ref int errout, int trafficValue ) {
 			// The update is skipped when both values are zero, so no settings leaves the sockets
 			// untouched.
 			if (qos != 0 || trafficValue != 0) {
-				SBM.UpdateQOS( socket, boundSocket, (EndPoint)null, ref pQOS, qos, ref errout, trafficValue );
+				NSSystem.UpdateQOS( socket, boundSocket, (EndPoint)null, ref pQOS, qos, ref errout, trafficValue );
 			}
 		}
 
 		public static void ReleaseQosHandle( ref IntPtr cQOS ) {
 			if (cQOS != IntPtr.Zero) {
-				SBM.QOSCloseHandle( cQOS );
+				NSSystem.QOSCloseHandle( cQOS );
 				// Zeroing the handle after closing makes repeat calls do nothing, so the same
 				// handle is never closed twice.
 				cQOS = IntPtr.Zero;
