@@ -8,8 +8,6 @@ namespace System.Data.CData.MongoDB {
   using System.Data.CData.MongoDB;
   using System.Drawing.Design;
 
-  using DConDD = System.Data.CData.MongoDB.MongoDBConnectionStringBuilder;
-
   /// <summary>
   /// Provides a drop-down list of candidate values for connection string properties.
   /// </summary>
@@ -71,7 +69,7 @@ namespace System.Data.CData.MongoDB {
     public override bool GetStandardValuesSupported(ITypeDescriptorContext context) {
       // This returns false only for a property whose type is the builder itself, so the builder
       // does not offer a value list for itself.
-      if (context.PropertyDescriptor.PropertyType == typeof(DConDD)) {
+      if (context.PropertyDescriptor.PropertyType == typeof(MongoDBConnectionStringBuilder)) {
         return false;
       }
       else {

@@ -4,18 +4,16 @@ namespace System.Data.CData.MongoDB {
   using System.ComponentModel;
   using System.Resources;
 
-  using DConDD = System.Data.CData.MongoDB.MongoDBConnectionStringBuilder;
-
   /// <summary>
   /// Displays connection string options by dynamically creating PropertyDescriptors at runtime.
   /// </summary>
   class MongoDBConnectionStringBuilderPropertyDescriptor : PropertyDescriptor {
 
-    DConDD _connectionStringBuilder;
+    MongoDBConnectionStringBuilder _connectionStringBuilder;
     String _keyName;
     Type _keyType;
 
-    public MongoDBConnectionStringBuilderPropertyDescriptor(DConDD connectionStringBuilder, String keyName, Type keyType)
+    public MongoDBConnectionStringBuilderPropertyDescriptor(MongoDBConnectionStringBuilder connectionStringBuilder, String keyName, Type keyType)
       : base(keyName, new Attribute[] { })
     {
       _connectionStringBuilder = connectionStringBuilder;
@@ -29,7 +27,7 @@ namespace System.Data.CData.MongoDB {
       return _connectionStringBuilder.ShouldSerialize(_keyName);
     }
 
-    public override Type ComponentType { get { return typeof(DConDD); } }
+    public override Type ComponentType { get { return typeof(MongoDBConnectionStringBuilder); } }
 
     public override bool IsReadOnly { get { return _connectionStringBuilder.IsReadOnly; } }
 
