@@ -1,6 +1,0 @@
-namespace Ciphers
-{
-	internal sealed partial class FeedParser : ConfigurationBase
-	{
-	}
-}
