@@ -3,7 +3,7 @@ namespace elremex
 	/// <summary>
 	/// This type of error is thrown when the error is associated with a node of an XML document.  
 	/// </summary>
-	internal class AGz : AGf
+	internal class AGz : CodedException
 	{
 		/// <summary>
 		/// The node that was being processed when this exception was thrown.  

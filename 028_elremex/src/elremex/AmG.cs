@@ -22,7 +22,7 @@ namespace elremex
 		/// </summary>
 		/// <param name="ci"> The incoming parameter is the context information that the web asset is running under. </param>
 		/// <param name="ti"> Object that represents the item in the item hierarchy. </param>
-		/// <exception cref="AGf"> Thrown if an error is encountered during the processing.  </exception>
+		/// <exception cref="CodedException"> Thrown if an error is encountered during the processing.  </exception>
 		public void tW(Ari ci, Amm ti)
 		{
 			if (rowCount != 0)
@@ -171,7 +171,7 @@ namespace elremex
 			}
 			catch (System.Exception e)
 			{
-				throw new AGf("rsb:console_repsonse", "Unable to write csv/tsv to the response." + "The write failed because of the following error." + ANd.j(e));
+				throw new CodedException("rsb:console_repsonse", "Unable to write csv/tsv to the response." + "The write failed because of the following error." + ANd.j(e));
 			}
 		}
 
@@ -212,7 +212,7 @@ namespace elremex
 		///  </summary>
 		///<param name="ci">  Context information  </param>
 		///<param name="error">  The error to process </param>
-		public void tm(Ari ci, AGf error)
+		public void tm(Ari ci, CodedException error)
 		{
 			if (rowCount != 0)
 			{
@@ -228,7 +228,7 @@ namespace elremex
 		/// Sets the download file name, the separator and the requested columns for the output.
 		/// </summary>
 		///<param name="ci">  Context information  </param>
-		/// <exception cref="AGf"> </exception>
+		/// <exception cref="CodedException"> </exception>
 		public void qJ(Ari ci)
 		{
 			string outputMode = ci.btl.O;

@@ -4,7 +4,7 @@ namespace elremex
 {
     /// <summary>
     /// An item holds one attribute store: hashItem when hashMode is set, vectorItem otherwise. Many
-    /// members meant for one mode throw AGf in the other.
+    /// members meant for one mode throw CodedException in the other.
     /// </summary>
     internal class Amm
     {
@@ -176,7 +176,7 @@ namespace elremex
                 {
                     hashStore.b(source.G());
                 }
-                catch (AGf)
+                catch (CodedException)
                 {
                 }
                 copy = new Amm(source.bsa, hashStore);
@@ -239,7 +239,7 @@ namespace elremex
                 }
                 else
                 {
-                    // Vector items read one value with tI, which throws AGf when the attribute
+                    // Vector items read one value with tI, which throws CodedException when the attribute
                     // holds more than one value.
                     filtered.tZ(attrName, tI(attrName, searchChildren));
                 }
@@ -393,7 +393,7 @@ namespace elremex
 
         /// <summary>
         /// The hash of attributes is available only for hashtable based items.
-        /// If item is vector based then AGf will be thrown.
+        /// If item is vector based then CodedException will be thrown.
         /// </summary>
         /// <returns>the hash of attributes</returns>
         public AyG G ()
@@ -405,7 +405,7 @@ namespace elremex
             }
             else
             {
-                throw new AGf("rsbVectorItem", "The attribute hash is not available for the Vector items.");
+                throw new CodedException("rsbVectorItem", "The attribute hash is not available for the Vector items.");
             }
             return result;
         }
@@ -491,7 +491,7 @@ namespace elremex
 
         /// <summary>
         /// Returns the key index of the named attribute.
-        /// AGf will be thrown if used on hash based items.
+        /// CodedException will be thrown if used on hash based items.
         /// </summary>
         /// <param name="name">name of the attribute</param>
         /// <returns>the key index of the attribute</returns>
@@ -500,7 +500,7 @@ namespace elremex
             int result;
             if (hashMode)
             {
-                throw new AGf("rsbHashItem", "Using a key index is not applicable for a hashtable based item.");
+                throw new CodedException("rsbHashItem", "Using a key index is not applicable for a hashtable based item.");
             }
             result = vectorItem.T(name);
             return result;
@@ -509,7 +509,7 @@ namespace elremex
         /// <summary>
         /// retrieve the value of an attribute whose name is given,
         /// searching the child items too. If the attribute holds
-        /// multiple values AGf will be thrown.
+        /// multiple values CodedException will be thrown.
         /// </summary>
         /// <param name="name">name of the attribute to retrieve from the item</param>
         /// <returns>the value of the attribute</returns>
@@ -522,7 +522,7 @@ namespace elremex
         /// <summary>
         /// retrieve the value of an attribute whose name is given
         /// as a String. If the attribute holds multiple values
-        /// AGf will be thrown.
+        /// CodedException will be thrown.
         /// </summary>
         /// <param name="name">name of the attribute to retrieve from the item</param>
         /// <param name="searchChildren">defines whether or not to search the child items</param>
@@ -607,11 +607,11 @@ namespace elremex
                     }
                     else
                     {
-                        // Without g a single value is required: two or more values throw AGf, one
+                        // Without g a single value is required: two or more values throw CodedException, one
                         // value is returned, and none leaves the result null.
                         if (values.k() > 1)
                         {
-                            throw new AGf("rsb:item", "More than one value is available for the attribute '" + criteria.B + "'. Please be explicit by using a name of the form attrname#1.");
+                            throw new CodedException("rsb:item", "More than one value is available for the attribute '" + criteria.B + "'. Please be explicit by using a name of the form attrname#1.");
                         }
                         if (values.k() == 1)
                         {
@@ -657,7 +657,7 @@ namespace elremex
             // Zero is rejected here.
             if (index == 0)
             {
-                throw new AGf("rsb:item", "Attribute value index cannot be 0. Attribute value index start from 1.");
+                throw new CodedException("rsb:item", "Attribute value index cannot be 0. Attribute value index start from 1.");
             }
             
             value = null;
@@ -670,7 +670,7 @@ namespace elremex
                 // Hash items reject a name that parses to null or that sets g or m.
                 if (criteria == null || criteria.g || criteria.m)
                 {
-                    throw new AGf("rsb:item", "Invalid attribute name: '" + name + "'.");
+                    throw new CodedException("rsb:item", "Invalid attribute name: '" + name + "'.");
                 }
                 if (criteria.T == null)
                 {
@@ -700,7 +700,7 @@ namespace elremex
 
         /// <summary>
         /// retrieve the value of an attribute whose index is a given position.
-        /// And if that attribute has multiple values an AGf is thrown.
+        /// And if that attribute has multiple values an CodedException is thrown.
         /// </summary>
         /// <param name="position">the index of the attribute to retrieve from the item</param>
         /// <returns>the value of the attribute at the position, or null if it does not exist</returns>
@@ -709,7 +709,7 @@ namespace elremex
             string result;
             if (hashMode)
             {
-                throw new AGf("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
+                throw new CodedException("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
             }
             // Positions here are 0-based over the value list, unlike the 1-based value indexes. A
             // position out of range gives null.
@@ -723,7 +723,7 @@ namespace elremex
                 // Only a string or null is returned; any other type throws.
                 if (vectorItem.o(position) is Abt)
                 {
-                    throw new AGf("rsb:item", "More than one value is available for the attribute at index '" + position + "'. Please be explicit by using the getAttr(index, arrayIndex) method.");
+                    throw new CodedException("rsb:item", "More than one value is available for the attribute at index '" + position + "'. Please be explicit by using the getAttr(index, arrayIndex) method.");
                 }
                 if (vectorItem.o(position) is string)
                 {
@@ -737,7 +737,7 @@ namespace elremex
                     }
                     else
                     {
-                        throw new AGf("rsbgetAttrCount", "Object type returned by getValue is not supported:" + vectorItem.o(position).GetType().Name);
+                        throw new CodedException("rsbgetAttrCount", "Object type returned by getValue is not supported:" + vectorItem.o(position).GetType().Name);
                     }
                 }
             }
@@ -755,7 +755,7 @@ namespace elremex
             string result;
             if (hashMode)
             {
-                throw new AGf("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
+                throw new CodedException("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
             }
             result = vectorItem.R(position, valueIndex);
             return result;
@@ -786,11 +786,11 @@ namespace elremex
             bool flag = hashMode ? hashItem.o() : vectorItem.qU();
             Aux criteria = Auc.P(name, flag);
             int result;
-            // Unlike tI, a name that does not parse, or one with m set, throws AGf here instead of
+            // Unlike tI, a name that does not parse, or one with m set, throws CodedException here instead of
             // returning null.
             if (criteria == null || criteria.m)
             {
-                throw new AGf("rsb:item", "Invalid attribute name: '" + name + "'.");
+                throw new CodedException("rsb:item", "Invalid attribute name: '" + name + "'.");
             }
             if (criteria.T == null)
             {
@@ -822,7 +822,7 @@ namespace elremex
 
         /// <summary>
         /// get the number of values of an attribute given its index.
-        /// AGf will be thrown if used on hash based items.
+        /// CodedException will be thrown if used on hash based items.
         /// </summary>
         /// <param name="position">index of the attribute</param>
         /// <returns>the number of values of the attribute at the position</returns>
@@ -831,7 +831,7 @@ namespace elremex
             int result;
             if (hashMode)
             {
-                throw new AGf("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
+                throw new CodedException("rsbHashItem", "Using an index is not applicable for a hashtable based item.");
             }
             if (position < 0 || position >= vectorItem.qO().k())
             {
@@ -840,7 +840,7 @@ namespace elremex
             else
             {
                 // A list counts its elements, a string counts as one value and null as none; any
-                // other type throws AGf.
+                // other type throws CodedException.
                 if (vectorItem.o(position) is Abt)
                 {
                     result = ((Abt)vectorItem.o(position)).k();
@@ -859,7 +859,7 @@ namespace elremex
                         }
                         else
                         {
-                            throw new AGf("rsbgetAttrCount", "Object type returned by getValue is not supported:" + vectorItem.o(position).GetType().Name);
+                            throw new CodedException("rsbgetAttrCount", "Object type returned by getValue is not supported:" + vectorItem.o(position).GetType().Name);
                         }
                     }
                 }
@@ -1066,10 +1066,10 @@ namespace elremex
             bool result;
             try
             {
-                // existingOnly is true here. Any AGf becomes false instead of propagating.
+                // existingOnly is true here. Any CodedException becomes false instead of propagating.
                 result = this.setAttrValue(name, value, true);
             }
-            catch (AGf)
+            catch (CodedException)
             {
                 result = false;
             }
@@ -1099,11 +1099,11 @@ namespace elremex
             if (hashMode)
             {
                 // Hash items parse the name and store the values under criteria.I; a name that
-                // parses to null or sets g or m throws AGf. Vector items use the raw name.
+                // parses to null or sets g or m throws CodedException. Vector items use the raw name.
                 criteria = Auc.P(name, hashItem.o());
                 if (criteria == null || criteria.g || criteria.m)
                 {
-                    throw new AGf("rsb:item", "Invalid attribute name: '" + name + "'.");
+                    throw new CodedException("rsb:item", "Invalid attribute name: '" + name + "'.");
                 }
                 WC(criteria.I, values);
             }
@@ -1202,7 +1202,7 @@ namespace elremex
             }
             else
             {
-                throw new AGf("rsbVectorItem", "Hashes are not supported in vector based items.");
+                throw new CodedException("rsbVectorItem", "Hashes are not supported in vector based items.");
             }
         }
 
@@ -1256,7 +1256,7 @@ namespace elremex
             AyG result;
             if (hashMode)
             {
-                throw new AGf("rsbHashItem", "Getting key index is not applicable for a hashtable based item.");
+                throw new CodedException("rsbHashItem", "Getting key index is not applicable for a hashtable based item.");
             }
             else
             {
@@ -1273,7 +1273,7 @@ namespace elremex
         {
             if (hashMode)
             {
-                throw new AGf("rsbHashItem", "Setting key index is not applicable for a hashtable based item.");
+                throw new CodedException("rsbHashItem", "Setting key index is not applicable for a hashtable based item.");
             }
             else
             {
@@ -1299,7 +1299,7 @@ namespace elremex
             Abt result;
             if (hashMode)
             {
-                throw new AGf("rsbHashItem", "Getting values is not applicable for a hashtable based item.");
+                throw new CodedException("rsbHashItem", "Getting values is not applicable for a hashtable based item.");
             }
             else
             {
@@ -1315,7 +1315,7 @@ namespace elremex
         {
             if (hashMode)
             {
-                throw new AGf("rsbHashItem", "Setting values is not applicable for a hashtable based item.");
+                throw new CodedException("rsbHashItem", "Setting values is not applicable for a hashtable based item.");
             }
             else
             {

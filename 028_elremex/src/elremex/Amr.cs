@@ -8,7 +8,7 @@ namespace elremex
 
 		public override void tN(Amm ti, bool xmlformat)
 		{
-			throw new AGf("rsb:item", "CopyFrom operation is not supported by " + Q);
+			throw new CodedException("rsb:item", "CopyFrom operation is not supported by " + Q);
 		}
 
 		public override string Fl(string attrname, bool all, int index)
@@ -21,7 +21,7 @@ namespace elremex
 			}
 			else
 			{
-				throw new AGf("rsb:item", "Invalid index, there is only a single value for the attribute " + attrname + " in item " + Q);
+				throw new CodedException("rsb:item", "Invalid index, there is only a single value for the attribute " + attrname + " in item " + Q);
 			}
 			return retval;
 		}
@@ -39,7 +39,7 @@ namespace elremex
 
 		public override string tI(string attrname, bool all)
 		{
-			throw new AGf("rsb:item", "getAttr operation is not supported by " + Q);
+			throw new CodedException("rsb:item", "getAttr operation is not supported by " + Q);
 		}
 
 		public override Abt tH(string attrname, bool all)
@@ -120,12 +120,12 @@ namespace elremex
 
 		public override void tZ(string attrname, string attrvalue)
 		{
-			throw new AGf("rsb:item", "setAttr operation is not supported by " + Q);
+			throw new CodedException("rsb:item", "setAttr operation is not supported by " + Q);
 		}
 
 		public override void tO(string attrname, string attrvalue)
 		{
-			throw new AGf("rsb:item", "AppendAttr operation is not supported by " + Q);
+			throw new CodedException("rsb:item", "AppendAttr operation is not supported by " + Q);
 		}
 
 		public override string YB(string refName)
@@ -136,7 +136,7 @@ namespace elremex
 
 		public override void YA(string attrname)
 		{
-			throw new AGf("rsb:item", "ClearAttr operation is not supported by " + Q);
+			throw new CodedException("rsb:item", "ClearAttr operation is not supported by " + Q);
 		}
 
 		public override AyG qe()

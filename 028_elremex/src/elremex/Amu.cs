@@ -4,7 +4,7 @@ namespace elremex
 	/// <summary>
 	/// This type of error is thrown when an item cannot be modified. 
 	/// </summary>
-	internal sealed class Amu : AGf
+	internal sealed class Amu : CodedException
 	{
 		/// <summary>
 		/// Default constructor. 

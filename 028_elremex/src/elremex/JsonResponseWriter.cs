@@ -98,12 +98,12 @@ namespace elremex
 			}
 			catch (System.Exception e)
 			{
-				throw new AGf("rsb:json_repsonse", "Unable to write JSON to the response." +
+				throw new CodedException("rsb:json_repsonse", "Unable to write JSON to the response." +
 					"The write failed because of the following error." + ANd.j(e));
         	}
 		}
 
-		public virtual void WriteError(Ari response, AGf error)
+		public virtual void WriteError(Ari response, CodedException error)
 		{
 			this.buffer.rC(separator + "{");
 

@@ -60,7 +60,7 @@ namespace elremex
 		public void SetCaseSensitive(bool value)
 		{
 			if (value == false && attributes.s() > 0)
-				throw new AGf("RSBItem", "An item that already has attributes " +
+				throw new CodedException("RSBItem", "An item that already has attributes " +
 					"cannot be changed from case-sensitive to case-insensitive.");
 			
 			caseSensitive = value;
@@ -206,7 +206,7 @@ namespace elremex
 				if (quiet)
 					return false;
 				else
-					throw new AGf("rsb:item", "Invalid attribute name: '" + name + "'.");
+					throw new CodedException("rsb:item", "Invalid attribute name: '" + name + "'.");
 			}
 
 			if (attr.m)
@@ -214,7 +214,7 @@ namespace elremex
 				if (quiet)
 					return false;
 				else
-					throw new AGf("rsb:item", "Attribute '" + name + "' is a meta attribute used to find the number of values available. It cannot be set.");
+					throw new CodedException("rsb:item", "Attribute '" + name + "' is a meta attribute used to find the number of values available. It cannot be set.");
 			}
 
 			/* The schema by default can return the columns list as either
@@ -252,7 +252,7 @@ namespace elremex
 							if (quiet)
 								return false;
 							else
-								throw new AGf("rsb:item", "An attribute cannot hold more than 16384 values.");
+								throw new CodedException("rsb:item", "An attribute cannot hold more than 16384 values.");
 						}
 
 						for (int k = iVal.k(); k < attr.e; k++)
@@ -308,10 +308,10 @@ namespace elremex
 
 			Aux attr = Auc.P(name, this.caseSensitive);
 			if (attr == null)
-				throw new AGf("rsb:item", "Invalid attribute name: '" + name + "'.");
+				throw new CodedException("rsb:item", "Invalid attribute name: '" + name + "'.");
 
 			if (attr.m || attr.g)
-				throw new AGf("rsb:item", "Attribute '" + name + "' is a meta attribute used to find the number of values available. It cannot be set.");
+				throw new CodedException("rsb:item", "Attribute '" + name + "' is a meta attribute used to find the number of values available. It cannot be set.");
 
 			/* The schema by default can return the columns list as either
 						 * SchemaName:ColumnName or ColumnName. We need to make sure

@@ -70,7 +70,7 @@ namespace elremex
 		public void SetCaseSensitive(bool value)
 		{
 			if (value == false && columns.s() > 0)
-				throw new AGf("RSBItem", "An item that already has attributes " +
+				throw new CodedException("RSBItem", "An item that already has attributes " +
 					"cannot be changed from case-sensitive to case-insensitive.");
 			
 			caseSensitive = value;

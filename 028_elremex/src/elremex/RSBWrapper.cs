@@ -85,13 +85,13 @@ namespace elremex
 			{
 				/* We cannot copy a foreign item into the current 
 					 * implementation of an RSB item. Just throw the exception. */
-				throw new AGf("rsb:item", "The item specified to copy the values from is not an MelmeTro item.");
+				throw new CodedException("rsb:item", "The item specified to copy the values from is not an MelmeTro item.");
 			}
 
 			Amm other = iVal.GetItem();
 
 			if ((this.item.v() ^ other.v()) != false)
-				throw new AGf("rsb:item", "You can only copy from similar items.");
+				throw new CodedException("rsb:item", "You can only copy from similar items.");
 
 			if (other.v() == true)
 			{

@@ -3,24 +3,24 @@ namespace elremex
 	/// <summary>
 	/// Base error that carries an error code and a detailed description.
 	/// </summary>
-	internal class AGf : System.Exception
+	internal class CodedException : System.Exception
 	{
 		private string errorCode;
 		private string details;
 
-		public AGf(string code, string message) : base(message)
+		public CodedException(string code, string message) : base(message)
 		{
 			errorCode = code;
 			details = (code == null ? "" : code) + " -- " + message;
 		}
 
-		public AGf(string code, string message, System.Exception inner) : base(message, inner)
+		public CodedException(string code, string message, System.Exception inner) : base(message, inner)
 		{
 			errorCode = code;
 			details = (code == null ? "" : code) + " -- " + message;
 		}
 
-		public AGf(string code, string message, string detail) : base(message)
+		public CodedException(string code, string message, string detail) : base(message)
 		{
 			errorCode = code;
 			details = detail;
