@@ -28,7 +28,7 @@ namespace elremex
 		public void SetAttribute(string name, string value)
 		{
 			if (this.writable == false)
-				throw new Amu();
+				throw new ItemReadOnlyException();
 			
 			if (name.IndexOf(':') == -1 && this.schema != null)
 				name = this.schema + ":" + name;
@@ -39,7 +39,7 @@ namespace elremex
 		public void SetAttributeValues(string name, Abt values)
 		{
 			if (this.writable == false)
-				throw new Amu();
+				throw new ItemReadOnlyException();
 			
 			if (name.IndexOf(":") == -1 && this.schema != null)
 				name = this.schema + ":" + name;
@@ -65,7 +65,7 @@ namespace elremex
 		public void RemoveAttribute(string name)
 		{
 			if (this.writable == false)
-				throw new Amu();
+				throw new ItemReadOnlyException();
 			
 			this.item.YA(name);
 		}
@@ -75,7 +75,7 @@ namespace elremex
 			RSBWrapper iVal = null;
 
 			if (this.writable == false)
-				throw new Amu();
+				throw new ItemReadOnlyException();
 			
 			if (source is RSBWrapper)
 			{
@@ -194,7 +194,7 @@ namespace elremex
 		public void AddAttribute(String name, String value)
 		{
 			if (this.writable == false)
-				throw new Amu();
+				throw new ItemReadOnlyException();
 			
 			if (name.IndexOf(':') == -1 && this.schema != null)
 				name = this.schema + ":" + name;
@@ -205,7 +205,7 @@ namespace elremex
 		public void SetAttributeValue(String name, String value, int position)
 		{
 			if (this.writable == false)
-				throw new Amu();
+				throw new ItemReadOnlyException();
 			
 			if (name.IndexOf(':') == -1 && this.schema != null)
 				name = this.schema + ":" + name;
@@ -225,7 +225,7 @@ namespace elremex
 		public void SetMeta(String name, String value)
 		{
 			if (this.writable == false)
-				throw new Amu();
+				throw new ItemReadOnlyException();
 			
 			this.item.WF(name, value);
 		}

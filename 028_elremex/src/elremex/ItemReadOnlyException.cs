@@ -4,12 +4,12 @@ namespace elremex
 	/// <summary>
 	/// This type of error is thrown when an item cannot be modified. 
 	/// </summary>
-	internal sealed class Amu : CodedException
+	internal sealed class ItemReadOnlyException : CodedException
 	{
 		/// <summary>
 		/// Default constructor. 
 		/// </summary>
-		internal Amu() : base("rsb:item", "This item cannot be modified.")
+		internal ItemReadOnlyException() : base("rsb:item", "This item cannot be modified.")
 		{
 		}
 	}
