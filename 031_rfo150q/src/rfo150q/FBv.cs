@@ -142,7 +142,7 @@ namespace rfo150q
 					{
 						for (int orderIndex = 0 ; orderIndex < sortOrders.J() ; orderIndex++)
 						{
-							FBo order = (FBo)sortOrders.k(orderIndex);
+							ColumnSortOrder order = (ColumnSortOrder)sortOrders.k(orderIndex);
 							string current = (string)((FJA)rows.k(index)).k(order.p());
 							string previous = (string)((FJA)rows.k(index - 1)).k(order.p());
 							int comparison = FBl.N(current, previous, cache);

@@ -1,6 +1,6 @@
 namespace rfo150q
 {
-	internal class FBo
+	internal class ColumnSortOrder
 	{
 		private int columnIndex;
 		private bool ascending;
