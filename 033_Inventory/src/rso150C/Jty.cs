@@ -52,7 +52,7 @@ namespace rso150C
 			JiL.f(input, this.client);
 			for(int num = 0; num < this.results.N(); num++)
 			{
-				this.WriteRole((JtA) this.results.s(num));
+				this.WriteRole((RoleInfo) this.results.s(num));
 			}
 		}
 		
@@ -65,7 +65,7 @@ namespace rso150C
 		/// The flag and permission mask are written as their plain text form, such as "True" or a
 		/// number.
 		/// </summary>
-		private void WriteRole(JtA role)
+		private void WriteRole(RoleInfo role)
 		{
 			this.context.tn("ishidden", string.Concat(role.IsHidden));
 			this.context.tn("description", role.Description);
@@ -104,7 +104,7 @@ namespace rso150C
 		/// </summary>
 		public void Q(string description, bool hidden, string id, string name, long permissions, string roleType)
 		{
-			JtA role = new JtA();
+			RoleInfo role = new RoleInfo();
 			role.Description = description;
 			role.Id = id;
 			role.Name = name;

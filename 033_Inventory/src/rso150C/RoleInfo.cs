@@ -6,7 +6,7 @@ namespace rso150C
 	/// <summary>
 	/// Holds one role; permissions stay -1 until the callback sets them.
 	/// </summary>
-	internal sealed class JtA
+	internal sealed class RoleInfo
 	{
 		public bool IsHidden = false;
 
@@ -20,7 +20,7 @@ namespace rso150C
 		
 		public long Permissions = -1L;
 		
-		public JtA()
+		public RoleInfo()
 		{
 		}
 	}
