@@ -62,7 +62,7 @@ namespace rso150C
 			JiL.E(input, this.client);
 			for(element = 0; element < this.results.N(); element++)
 			{
-				this.WriteList((JtL) this.results.s(element));
+				this.WriteList((ListInfo) this.results.s(element));
 			}
 		}
 
@@ -112,7 +112,7 @@ namespace rso150C
 				}
 				// The other list properties are read from the client by name at the time of this
 				// callback, so they belong to the list now being parsed.
-				JtL list = new JtL(title, this.client.Ql(JiL.f("Version")), this.client.Ql(JiL.f("DefaultViewUrl")), description, this.client.Ql(JiL.f("EmailAlias")), id, this.client.Ql(JiL.f("ImageUrl")), string.Concat(itemCount), JiL.O(this.client.Ql(JiL.f("LastDeleted"))), JiL.O(modified), this.client.Ql(JiL.f("SendToLocation")), baseTemplate, JiL.O(created), this.client.Ql(JiL.f("AllowDeletion")), this.client.Ql(JiL.f("AllowMultiResponses")), this.client.Ql(JiL.f("Direction")), this.client.Ql(JiL.f("EnableAssignedToEmail")), this.client.Ql(JiL.f("EnableAttachments")), this.client.Ql(JiL.f("EnableModeration")), this.client.Ql(JiL.f("EnableVersioning")), this.client.Ql(JiL.f("Hidden")), this.client.Ql(JiL.f("MultipleDataList")), this.client.Ql(JiL.f("Ordered")), this.client.Ql(JiL.f("ShowUser")), this.client.Ql(JiL.f("DefaultViewUrl")));
+				ListInfo list = new ListInfo(title, this.client.Ql(JiL.f("Version")), this.client.Ql(JiL.f("DefaultViewUrl")), description, this.client.Ql(JiL.f("EmailAlias")), id, this.client.Ql(JiL.f("ImageUrl")), string.Concat(itemCount), JiL.O(this.client.Ql(JiL.f("LastDeleted"))), JiL.O(modified), this.client.Ql(JiL.f("SendToLocation")), baseTemplate, JiL.O(created), this.client.Ql(JiL.f("AllowDeletion")), this.client.Ql(JiL.f("AllowMultiResponses")), this.client.Ql(JiL.f("Direction")), this.client.Ql(JiL.f("EnableAssignedToEmail")), this.client.Ql(JiL.f("EnableAttachments")), this.client.Ql(JiL.f("EnableModeration")), this.client.Ql(JiL.f("EnableVersioning")), this.client.Ql(JiL.f("Hidden")), this.client.Ql(JiL.f("MultipleDataList")), this.client.Ql(JiL.f("Ordered")), this.client.Ql(JiL.f("ShowUser")), this.client.Ql(JiL.f("DefaultViewUrl")));
 				this.results.Add(list);
 			}
 		}
@@ -129,7 +129,7 @@ namespace rso150C
 		/// Writes one list as a row; the URL is written twice, once as "rss:link", and the title
 		/// and description close the row.
 		/// </summary>
-		private void WriteList(JtL list)
+		private void WriteList(ListInfo list)
 		{
 			if(list == null)
 			{

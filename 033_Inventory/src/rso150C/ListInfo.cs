@@ -9,7 +9,7 @@ namespace rso150C
 	/// Flat holder of one list's properties as strings; every field starts empty, so unset values
 	/// are written as empty output.
 	/// </summary>
-	internal sealed class JtL
+	internal sealed class ListInfo
 	{
 		public string Title = "";
 
@@ -61,7 +61,7 @@ namespace rso150C
 
 		public string DefaultViewUrl = "";
 
-		internal JtL()
+		internal ListInfo()
 		{
 		}
 
@@ -69,7 +69,7 @@ namespace rso150C
 		/// Arguments follow the field order exactly; swapping two string arguments compiles but
 		/// mislabels output columns.
 		/// </summary>
-		internal JtL(string title, string version, string url, string description, string emailAlias, string id, string imageUrl, string itemCount, string itemDeleted, string itemModified, string sendToUrl, string baseTemplate, string created, string allowDeletion, string allowMultiResponses, string direction, string enableAssignedToEmail, string enableAttachments, string enableModeration, string enableVersioning, string hidden, string multipleDataList, string ordered, string showUser, string defaultViewUrl)
+		internal ListInfo(string title, string version, string url, string description, string emailAlias, string id, string imageUrl, string itemCount, string itemDeleted, string itemModified, string sendToUrl, string baseTemplate, string created, string allowDeletion, string allowMultiResponses, string direction, string enableAssignedToEmail, string enableAttachments, string enableModeration, string enableVersioning, string hidden, string multipleDataList, string ordered, string showUser, string defaultViewUrl)
 		{
 			this.Title = title;
 			this.Version = version;
