@@ -46,11 +46,11 @@ namespace dvo160T
         /// </summary>
         /// <param name="data">The data the parse.</param>
         /// <returns>Returns an instance with the found data.</returns>
-        public bUO Parse(string data)
+        public ParseResult Parse(string data)
         {
             // The pattern is only parsed here, so an invalid pattern throws ArgumentException on
             // Parse, not in the constructor.
-            bUO result = new bUO(data, Regex.Matches(data, expression, regexOptions));
+            ParseResult result = new ParseResult(data, Regex.Matches(data, expression, regexOptions));
             return result;
         }
     }

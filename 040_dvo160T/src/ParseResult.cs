@@ -5,12 +5,12 @@ namespace dvo160T
     /// <summary>
     /// The result of a parse: the parsed data and the matches found in it.
     /// </summary>
-    internal sealed class bUO
+    internal sealed class ParseResult
     {
         private string data = "";
         private MatchCollection matches = null;
 
-        public bUO(string data, MatchCollection matches)
+        public ParseResult(string data, MatchCollection matches)
         {
             this.data = data;
             this.matches = matches;
