@@ -15,7 +15,7 @@ namespace EvdeFen.Raldebex.Excel
         private ffo styles;
         private ffu output;
         private object[] rowValues;
-        private ffE range;
+        private CellRange range;
         private bool rangeFromDimension;
         private oVC<string, int> styleTypes;
         private int lastRow;
@@ -156,7 +156,7 @@ namespace EvdeFen.Raldebex.Excel
             if (!pEG.ry(reference))
             {
                 int[] bounds = fwb.Y(reference);
-                this.range = new ffE(bounds[0], bounds[1], bounds[2], bounds[3]);
+                this.range = new CellRange(bounds[0], bounds[1], bounds[2], bounds[3]);
                 this.rangeFromDimension = false;
             }
         }
@@ -234,7 +234,7 @@ namespace EvdeFen.Raldebex.Excel
         {
             if (this.range == null)
             {
-                this.range = new ffE(firstColumn, lastColumn, firstRow, lastRow);
+                this.range = new CellRange(firstColumn, lastColumn, firstRow, lastRow);
                 this.rangeFromDimension = true;
                 this.ApplyRange(this.range);
             }
@@ -557,7 +557,7 @@ namespace EvdeFen.Raldebex.Excel
             }
         }
         
-        private void ApplyRange(ffE bounds)
+        private void ApplyRange(CellRange bounds)
         {
             if (bounds != null)
             {

@@ -1,6 +1,6 @@
 namespace EvdeFen.Raldebex.Excel
 {
-    internal sealed class ffE
+    internal sealed class CellRange
     {
         public readonly int W;
 
@@ -10,7 +10,7 @@ namespace EvdeFen.Raldebex.Excel
 
         public readonly int T;
         
-        public ffE(int firstColumn, int lastColumn, int firstRow, int lastRow)
+        public CellRange(int firstColumn, int lastColumn, int firstRow, int lastRow)
         {
             this.W = firstColumn;
             this.M = lastColumn;
@@ -18,6 +18,6 @@ namespace EvdeFen.Raldebex.Excel
             this.T = lastRow;
         }
         
-        public static ffE b = new ffE(1, 255, 1, 0);
+        public static CellRange b = new CellRange(1, 255, 1, 0);
     }
 }
