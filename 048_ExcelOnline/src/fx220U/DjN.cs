@@ -200,7 +200,7 @@ namespace fx220U
             } else {
                 first = 0;
                 keys = rows[first].Ge("excel:*");
-                aEk.MR(keys, new Djw());
+                aEk.MR(keys, new StringLengthComparer());
                 i = 0;
 
                 while (i < keys.Length) {
@@ -280,7 +280,7 @@ namespace fx220U
                 int formatRow = 0;
                 int valueTypeRow = 3;
                 string[] keys = rows[formulaRow].Ge("excel:*");
-                aEk.MR(keys, new Djw());
+                aEk.MR(keys, new StringLengthComparer());
                 i = 0;
 
                 while (i < keys.Length) {
@@ -364,7 +364,7 @@ namespace fx220U
 
             for (int i = 0; i < rows.Length / 4; ++i) {
                 string[] keys = rows[i].Ge("excel:*");
-                aEk.MR(keys, new Djw());
+                aEk.MR(keys, new StringLengthComparer());
                 string key;
                 string name;
                 string[] sortedKeys = keys;

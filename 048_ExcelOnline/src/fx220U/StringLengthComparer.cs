@@ -1,6 +1,6 @@
 namespace fx220U
 {
-    internal sealed class Djw : System.Collections.IComparer
+    internal sealed class StringLengthComparer : System.Collections.IComparer
     {
         public int Compare(object x, object y)
         {
