@@ -13,56 +13,56 @@ namespace eg220n
 		/// <summary>
 		/// Operands may be null; Po then reports the expression as non-constant.
 		/// </summary>
-		private readonly ERT op;
+		private readonly BinaryOperator op;
 		private readonly EID left;
 
 		private readonly EID right;
 
-		public ERX(ERT op, EID left, EID right)
+		public ERX(BinaryOperator op, EID left, EID right)
 		{
 			this.op = op;
 			this.left = left;
 			this.right = right;
 		}
 
-		public ERT K()
+		public BinaryOperator K()
 		{
 			return op;
 		}
 
 		public string j()
 		{
-			if (ERT.SUM == op)
+			if (BinaryOperator.SUM == op)
 			{
 				return "+";
 			}
 
-			if (ERT.SUBTRACT == op)
+			if (BinaryOperator.SUBTRACT == op)
 			{
 				return "-";
 			}
 
-			if (ERT.MULTIPLY == op)
+			if (BinaryOperator.MULTIPLY == op)
 			{
 				return "*";
 			}
 
-			if (ERT.DIVIDE == op)
+			if (BinaryOperator.DIVIDE == op)
 			{
 				return "/";
 			}
 
-			if (ERT.MODULO == op)
+			if (BinaryOperator.MODULO == op)
 			{
 				return "%";
 			}
 
-			if (ERT.CONCAT == op)
+			if (BinaryOperator.CONCAT == op)
 			{
 				return "||";
 			}
 
-			if (ERT.BITWISE_AND == op)
+			if (BinaryOperator.BITWISE_AND == op)
 			{
 				return "&";
 			}
@@ -82,7 +82,7 @@ namespace eg220n
 			return false;
 		}
 
-		public static EqD O(ERT op, EqD c1, EqD c2)
+		public static EqD O(BinaryOperator op, EqD c1, EqD c2)
 		{
 			// A missing or unknown operand makes the whole result unknown instead of throwing.
 			if ((null == c1) || (Eqn.UNKNOWN == c1.V()))
@@ -98,13 +98,13 @@ namespace eg220n
 			string v1 = c1.i(null);
 			string v2 = c2.i(null);
 
-			if (ERT.CONCAT == op)
+			if (BinaryOperator.CONCAT == op)
 			{
 				return new EqD(Eqn.LITERAL, v1 + v2);
 			}
 
 			// Two literals joined by SUM are concatenated, so "1" + "2" gives "12", not 3.
-			if ((ERT.SUM == op) && (Eqn.LITERAL == c1.V()) && (Eqn.LITERAL == c2.V()))
+			if ((BinaryOperator.SUM == op) && (Eqn.LITERAL == c1.V()) && (Eqn.LITERAL == c2.V()))
 			{
 				return new EqD(Eqn.LITERAL, v1 + v2);
 			}
@@ -132,23 +132,23 @@ namespace eg220n
 
 			double resolve_val;
 
-			if (ERT.SUM == op)
+			if (BinaryOperator.SUM == op)
 			{
 				resolve_val = val_1 + val_2;
 			}
-			else if (ERT.SUBTRACT == op)
+			else if (BinaryOperator.SUBTRACT == op)
 			{
 				resolve_val = val_1 - val_2;
 			}
-			else if (ERT.MODULO == op)
+			else if (BinaryOperator.MODULO == op)
 			{
 				resolve_val = val_1 % val_2;
 			}
-			else if (ERT.MULTIPLY == op)
+			else if (BinaryOperator.MULTIPLY == op)
 			{
 				resolve_val = val_1 * val_2;
 			}
-			else if (ERT.DIVIDE == op)
+			else if (BinaryOperator.DIVIDE == op)
 			{
 				// Double arithmetic never throws here: 10 / 0 gives infinity, and 0 / 0 or 5 % 0
 				// gives NaN.

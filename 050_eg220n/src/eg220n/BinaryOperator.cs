@@ -3,7 +3,7 @@ namespace eg220n
 	/// <summary>
 	/// Operator for binary expressions.
 	/// </summary>
-	internal enum ERT
+	internal enum BinaryOperator
 	{
 		/// <summary>
 		/// Concatenation operator.
