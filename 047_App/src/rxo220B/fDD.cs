@@ -4,7 +4,7 @@ namespace rxo220B {
 	///
 	internal sealed class fDD : fDf {
 
-		private fDR condition;
+		private RelationalOperator condition;
 		private int value;
 
 		///
@@ -13,7 +13,7 @@ namespace rxo220B {
 		/// @param CON relational condition
 		/// @param value the value to which the specified condition is applied.
 		///
-		public fDD(fDR CON, bool value) {
+		public fDD(RelationalOperator CON, bool value) {
 			this.condition = CON;
 			this.value = value ? 1 : 0;
 		}

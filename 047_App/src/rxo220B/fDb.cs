@@ -13,7 +13,7 @@ namespace rxo220B {
 	///
 	internal sealed class fDb : fDf {
 
-		private fDR condition;
+		private RelationalOperator condition;
 		private int errorCode;
 
 		///
@@ -22,7 +22,7 @@ namespace rxo220B {
 		/// @param CON relational condition
 		/// @param value the value to which the specified condition is applied.
 		///
-		public fDb(fDR CON, fwS value) {
+		public fDb(RelationalOperator CON, fwS value) {
 			condition = CON;
 			errorCode = value.D();
 		}

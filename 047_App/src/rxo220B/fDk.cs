@@ -7,13 +7,13 @@ namespace rxo220B {
 	///
 	internal sealed class fDk : fDf {
 
-		private fDR relation;
+		private RelationalOperator relation;
 		private string pattern;
 		private Regex regex;
 		private bool anchorStart;
 		private bool ignoreCase;
 
-		public fDk(fDR relation, string pattern, bool ignoreCase, bool anchorStart) {
+		public fDk(RelationalOperator relation, string pattern, bool ignoreCase, bool anchorStart) {
 			this.relation = relation;
 			this.ignoreCase = ignoreCase;
 			if (ignoreCase) {

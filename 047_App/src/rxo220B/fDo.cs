@@ -11,15 +11,15 @@ namespace rxo220B {
             // Typed inputs match with an implicit equality relation. Only text is searched for an
             // operator prefix.
             if (value is bool) {
-                return new fDD(fDR.hkh, (bool) value);
+                return new fDD(RelationalOperator.hkh, (bool) value);
             } else if (value is double) {
-                return new fDw(fDR.hkh, (double) value, ignoreCase);
+                return new fDw(RelationalOperator.hkh, (double) value, ignoreCase);
             } else if (value is fwS) {
-                return new fDb(fDR.hkh, (fwS) value);
+                return new fDb(RelationalOperator.hkh, (fwS) value);
             } else {
                 string str = fDt.I(value);
-                fDR relation = fDR.A(str);
-                if (relation != fDR.hkh) {
+                RelationalOperator relation = RelationalOperator.A(str);
+                if (relation != RelationalOperator.hkh) {
                     // The operator prefix is cut off before the rest is parsed. For ">=5", "5"
                     // remains.
                     str = RRR.M(str, relation.t().Length);

@@ -5,7 +5,7 @@ namespace rxo220B {
 	internal sealed class fDw : fDf {
 
 		private bool ignoreCase;
-		private fDR condition;
+		private RelationalOperator condition;
 		private double value;
 
 		///
@@ -15,7 +15,7 @@ namespace rxo220B {
 		/// @param value
 		/// @param ignoreCaseSensitive
 		///
-		public fDw(fDR conditionType, double value, bool ignoreCaseSensitive) {
+		public fDw(RelationalOperator conditionType, double value, bool ignoreCaseSensitive) {
 			this.condition = conditionType;
 			this.value = value;
 			ignoreCase = ignoreCaseSensitive;

@@ -12,12 +12,12 @@ namespace rxo220B {
 	/// <LI>GREATE_OR_EQUAL_TO</LI>
 	/// </UL>
 	///
-	internal sealed class fDR {
+	internal sealed class RelationalOperator {
 
 		private int typeId;
 		private string symbol;
 
-		private fDR(int typeId, string name) {
+		private RelationalOperator(int typeId, string name) {
 			this.typeId = typeId;
 			symbol = name;
 		}
@@ -84,7 +84,7 @@ namespace rxo220B {
 		///
 		/// @return a FRelational instance for the specified relational operator.
 		///
-    	public static fDR A(string s) {
+    	public static RelationalOperator A(string s) {
     		int ln = s.Length;
     		if (ln == 0) {
     			return hkh;
@@ -120,13 +120,13 @@ namespace rxo220B {
     	/// <summary>
     	/// These shared instances are compared by reference, as fDo does with hkh.
     	/// </summary>
-    	public static fDR hkh = new fDR(0, "");
-		public static fDR j = new fDR(1, "=");
-    	public static fDR c = new fDR(2, "<>");
-    	public static fDR r = new fDR(3, "<=");
-    	public static fDR P = new fDR(4, "<");
-    	public static fDR Y = new fDR(5, ">");
-    	public static fDR U = new fDR(6, ">=");
+    	public static RelationalOperator hkh = new RelationalOperator(0, "");
+		public static RelationalOperator j = new RelationalOperator(1, "=");
+    	public static RelationalOperator c = new RelationalOperator(2, "<>");
+    	public static RelationalOperator r = new RelationalOperator(3, "<=");
+    	public static RelationalOperator P = new RelationalOperator(4, "<");
+    	public static RelationalOperator Y = new RelationalOperator(5, ">");
+    	public static RelationalOperator U = new RelationalOperator(6, ">=");
 
 	}
 }
