@@ -1,7 +1,7 @@
 using System;
 
 namespace rxo220B {
-	internal sealed class fDl {
+	internal sealed class MathFunctions {
 
 		///
 		/// Determines whether the specified values are equal within a relative tolerance.
