@@ -35,7 +35,7 @@ namespace XmlDataProvider
 		}
 	}
 	
-	internal class XmlWriterHandle : lmO
+	internal class XmlWriterHandle : XmlStreamWriter
 	{
 	}
 }

@@ -7,7 +7,7 @@ namespace XmlDataProvider {
 	/// whole one with its text), x writes an attribute, a ends the open element, T, n, c and V write
 	/// text, CDATA, a comment and raw markup, and G finishes and closes the stream.
 	/// </summary>
-	internal class lmO {
+	internal class XmlStreamWriter {
 		private XmlWriter writer = null;
 
 		public void H(Stream output) {
