@@ -15,7 +15,7 @@ namespace ZenraRa {
 		/// <returns>An ArgumentException to throw to the client application</returns>
 		private Exception InvalidKeyword(string keyword) {
 			// The exception is returned, not thrown, so the caller must throw it.
-			return new ArgumentException(oob.e("Keyword not supported: '{0}'", keyword));
+			return new ArgumentException(StringUtil.e("Keyword not supported: '{0}'", keyword));
 		}
 	#endregion
 
