@@ -109,7 +109,7 @@ nextReferral}));
 return;
 }
 
-XWW current = new XWW(nextReferral);
+LdapReferral current = new LdapReferral(nextReferral);
 // Marks this referral as used before contacting it, so the recursion below cannot pick it again.
 int currentIndex = referrals.IndexOf(current);
 check = currentIndex >= 0;
@@ -320,7 +320,7 @@ check = (Xor.Xk(port) || !port.Equals("636")) && !sslMode.Equals("explicit") && 
 if (!check) {
 secure = true;
 }
-XWW referral = new XWW("ldap" + (secure ? "s" : "") + "://" + server + "/" + dn);
+LdapReferral referral = new LdapReferral("ldap" + (secure ? "s" : "") + "://" + server + "/" + dn);
 referral.C(true);
 referrals.Add(referral);
 }
@@ -496,7 +496,7 @@ nextReferral = "";
         }
 
         private void AddReferral(string url) {
-XWW referral = new XWW(url);
+LdapReferral referral = new LdapReferral(url);
 // Duplicate URLs are skipped, so each referral is contacted at most once.
 bool known = referrals.Contains(referral);
 if (!known) {
@@ -713,7 +713,7 @@ return false;
 
         protected internal Xmn columnEncodings = new Xmn();
 
-        protected internal XmT<XWW> referrals = new XmT<XWW>();
+        protected internal XmT<LdapReferral> referrals = new XmT<LdapReferral>();
 
         protected internal string nextReferral = null;
 

@@ -1,9 +1,9 @@
 using System;
 namespace rjo150g {
-	internal class XWW {
+	internal class LdapReferral {
 		private bool k = false;
 		private string K = "";
-		public XWW(string name) {
+		public LdapReferral(string name) {
 			this.K = name;
 		}
 
@@ -31,10 +31,10 @@ namespace rjo150g {
 				return false;
 			} else if (other == this) {
 				return true;
-			} else if (!(other is XWW)) {
+			} else if (!(other is LdapReferral)) {
 				return false;
 			}
-			XWW item = (XWW) other;
+			LdapReferral item = (LdapReferral) other;
 			// Two instances are equal when their names match exactly; the flag is ignored.
 			if (item.P().Equals(P())) {
 				return true;
