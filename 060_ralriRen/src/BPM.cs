@@ -399,10 +399,10 @@ namespace ralriRen {
                     // savedquery is left unchanged.
                     if (key.EndsWith("name"))
                     {
-                        Bxg nameEntry = (Bxg)names.U(key);
+                        ColumnInfo nameEntry = (ColumnInfo)names.U(key);
                         if (attributes.ContainsKey((object)(nameEntry.h + "_name")))
                         {
-                            Bxg attribute = (Bxg)attributes.U(nameEntry.h + "_name");
+                            ColumnInfo attribute = (ColumnInfo)attributes.U(nameEntry.h + "_name");
                             if ((attribute.v.ToLower().Equals("userquery") || attribute.v.Equals("savedquery")) && attribute.r.ToLower().Equals("returnedtypecode"))
                             {
                                 continue;
@@ -416,7 +416,7 @@ namespace ralriRen {
                 keys = attributes.g();
                 while (keys.tQ())
                 {
-                    Bxg attribute = (Bxg)attributes.U((string)keys.tN());
+                    ColumnInfo attribute = (ColumnInfo)attributes.U((string)keys.tN());
                     BPd.H(result, input, attribute.v, attribute.x, attribute.W, attribute.m, attribute.A, attribute.N, attribute.B, attribute.r, attribute.c, attribute.j, attribute.cjl, attribute.Q);
                 }
             }

@@ -579,9 +579,9 @@ namespace ralriRen
 					// column is raised to at least the source's cjl, so the larger of the two is
 					// kept.
 					if (key.EndsWith("name")) {
-						Bxg column = (Bxg)sourceColumns.U(key);
+						ColumnInfo column = (ColumnInfo)sourceColumns.U(key);
 						if (targetColumns.ContainsKey(column.h + "_name")) {
-							Bxg nameColumn = (Bxg)targetColumns.U(column.h + "_name");
+							ColumnInfo nameColumn = (ColumnInfo)targetColumns.U(column.h + "_name");
 							if (column.cjl > nameColumn.cjl) {
 								nameColumn.cjl = column.cjl;
 							}
@@ -591,7 +591,7 @@ namespace ralriRen
 				enumerator = targetColumns.g();
 				for (; enumerator.tQ();) {
 					string key = (string)enumerator.tN();
-					Bxg entry = (Bxg)targetColumns.U(key);
+					ColumnInfo entry = (ColumnInfo)targetColumns.U(key);
 					BPd.H(columns, request, entry.v, entry.x, entry.W, entry.m, entry.A, entry.N, entry.B, entry.r, entry.c, entry.j, entry.cjl, entry.Q);
 				}
 			} catch (Exception ex) {

@@ -88,7 +88,7 @@ namespace ralriRen {
 					{
 						if(cjq.ContainsKey(this.primaryKey))
 						{
-							Bxg attr=(Bxg)cjq.U(this.primaryKey);
+							ColumnInfo attr=(ColumnInfo)cjq.U(this.primaryKey);
 							attr.W="true"; //assume valid for read, to mark as a forign key
 						}
 					}
@@ -291,7 +291,7 @@ namespace ralriRen {
 						}
 						else
 						{
-							Bxg attribute=new Bxg(this.entityLogicalName,this.readOnly,"false",this.logicalName,schemaName,this.attributeType,description, this.displayName, numericPrecision,scale,maxLength,options.ToString());
+							ColumnInfo attribute=new ColumnInfo(this.entityLogicalName,this.readOnly,"false",this.logicalName,schemaName,this.attributeType,description, this.displayName, numericPrecision,scale,maxLength,options.ToString());
 							attribute.h=attributeOf;
 							((BxB) this).b.q(this.logicalName,attribute);
 						}

@@ -75,7 +75,7 @@ namespace ralriRen {
 
 					if(cjq.ContainsKey(this.primaryIdAttribute))
 					{
-						Bxg attr=(Bxg)cjq.U(this.primaryIdAttribute);
+						ColumnInfo attr=(ColumnInfo)cjq.U(this.primaryIdAttribute);
 						attr.W="true"; //assume valid for read, to mark as a forign key
 					}
 
@@ -301,7 +301,7 @@ namespace ralriRen {
 						}
 						else
 						{
-							Bxg attribute=new Bxg(entityLogicalName, readOnly, "false", logicalName, schemaName, attributeType, description, displayName, numericPrecision,scale,maxLength,options.ToString());
+							ColumnInfo attribute=new ColumnInfo(entityLogicalName, readOnly, "false", logicalName, schemaName, attributeType, description, displayName, numericPrecision,scale,maxLength,options.ToString());
 							attribute.h=attributeOf;
 							((BxB) this).b.q(logicalName,attribute);
 						}

@@ -278,7 +278,7 @@ namespace ralriRen {
     }
 
     /// <summary>   Column Metadata information, not including the Name.  </summary>
-    internal sealed class Bxg {
+    internal sealed class ColumnInfo {
         public String v = "";
         public String x = "";
         public String W = "";
@@ -296,7 +296,7 @@ namespace ralriRen {
         public String Q = "";
         public String h = "";
 
-        public Bxg(String tableName, String tableSchemaName, String isPrimaryKey,
+        public ColumnInfo(String tableName, String tableSchemaName, String isPrimaryKey,
           String columnName, String columnSchemaName, String columnType, String displayName, String description,
           int precision, int scale, int size, String values) {
             v = tableName;

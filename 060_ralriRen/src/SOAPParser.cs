@@ -297,19 +297,19 @@ namespace ralriRen {
 
             if (columnType.Equals("Owner") || columnType.Equals("Lookup") ||
               columnType.Equals("Customer")) {
-                var idColumn = new Bxg(
+                var idColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
                   columnName + BPZ.Wh, columnSchemaName + BPZ.WE,
                   columnType, displayName, description, -1, -1, BPd.Q, "");
                 cjq.q((columnName + BPZ.Wh), idColumn);
 
-                var logicalNameColumn = new Bxg(
+                var logicalNameColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
                   columnName + BPZ.WO, columnSchemaName + BPZ.Wu,
                   columnType, lookupDisplayName, "", -1, -1, BPd.cjb, values);
                 cjq.q((columnName + BPZ.WO), logicalNameColumn);
 
-                var nameColumn = new Bxg(
+                var nameColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
                   columnName + BPZ.Wf, columnSchemaName + BPZ.Wc,
                   columnType,
@@ -322,19 +322,19 @@ namespace ralriRen {
                 cjq.q((columnName + BPZ.Wf), nameColumn);
             }
             else if (columnType.Equals("PartyList")) {
-                var idColumn = new Bxg(
+                var idColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
                   columnName + BPZ.Wi, columnSchemaName + BPZ.WL,
                   columnType, displayName, description, -1, -1, -1, "");
                 cjq.q((columnName + BPZ.Wi), idColumn);
 
-                var logicalNameColumn = new Bxg(
+                var logicalNameColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
                   columnName + BPZ.WY, columnSchemaName + BPZ.WG,
                   columnType, "", "", -1, -1, -1, values);
                 cjq.q((columnName + BPZ.WY), logicalNameColumn);
 
-                var nameColumn = new Bxg(
+                var nameColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
                   columnName + BPZ.Wj, columnSchemaName + BPZ.WT,
                   columnType, "", "", -1, -1, -1, "");
@@ -343,7 +343,7 @@ namespace ralriRen {
             else {
                 // Only plain columns can be the primary key, and the match ignores case. The extra
                 // columns are always "false".
-                var column = new Bxg(
+                var column = new ColumnInfo(
                  tableName, tableSchemaName, columnName.ToLower().Equals(primaryKey.ToLower())
                                   ? "true" : "false",
                  columnName, columnSchemaName, columnType, displayName, description,
