@@ -60,8 +60,8 @@ namespace ralriRen {
          // Each index supplies a request name, and every per-entity attribute is looked up as
          // "attribute:requestName".
          for (int index = start; index < end; ++index) {
-            string requestName = input.mr(BPZ.i, index);
-            string entitySet = input.bQ(BPZ.c + ":" + requestName);
+            string requestName = input.mr(InputNames.i, index);
+            string entitySet = input.bQ(InputNames.c + ":" + requestName);
             // A missing entity set aborts the whole batch before anything is sent, so no partial
             // batch ever reaches the service.
             if (BYn.kj(entitySet)) {
@@ -82,7 +82,7 @@ namespace ralriRen {
             J(BPk.x(((BPd) this).I, url, BPk.U("Execute", false), body));
          }
          else {
-            J(BPd.U(((BPd) this).I, null, url, this.w(input.bQ(BPZ.Q), "Execute", url, false) + body));
+            J(BPd.U(((BPd) this).I, null, url, this.w(input.bQ(InputNames.Q), "Execute", url, false) + body));
          }
       }
       private string BuildUpdateRequest(string entitySet, string properties, string entityId) {

@@ -64,7 +64,7 @@ namespace ralriRen {
          // The URL and header are built without the R branch used by the 2011 operations.
          string url = q(f, "Execute");
          string body = string.Format(requestTemplate, SecurityElement.Escape(listId), SecurityElement.Escape(entityId));
-         this.J(BPd.U(((BPd) this).I, null, url, ((BPd) this).v(input.bQ(BPZ.Q)) + body));
+         this.J(BPd.U(((BPd) this).I, null, url, ((BPd) this).v(input.bQ(InputNames.Q)) + body));
       }
       public override void p(string source, string elementName, string value, bool flag) {
          try {
@@ -82,7 +82,7 @@ namespace ralriRen {
          }
       }
       /// <summary>
-      /// Success sets the flag and flushes. The "false" at BPZ.WQ is written only if no
+      /// Success sets the flag and flushes. The "false" at InputNames.WQ is written only if no
       /// ExecuteResponse closed before it.
       /// </summary>
       protected internal void OnElementEnd(string path, string elementName, string text) {
@@ -92,7 +92,7 @@ namespace ralriRen {
             output.YG();
          }
          else {
-            if (path.ToLower().Equals(BPZ.WQ) && !succeeded) {
+            if (path.ToLower().Equals(InputNames.WQ) && !succeeded) {
                output.mu("success", "false");
             }
          }

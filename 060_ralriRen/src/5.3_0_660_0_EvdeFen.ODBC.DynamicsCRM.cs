@@ -70,7 +70,7 @@ namespace ralriRen {
             this.J(BPk.x(((BPd) this).I, url, BPk.U("Execute", false), body));
          }
          else {
-            this.J(BPd.U(((BPd) this).I, null, url, this.w(input.bQ(BPZ.Q), "Execute", url, false) + body));
+            this.J(BPd.U(((BPd) this).I, null, url, this.w(input.bQ(InputNames.Q), "Execute", url, false) + body));
          }
       }
       /// <summary>
@@ -93,7 +93,7 @@ namespace ralriRen {
       }
 
       /// <summary>
-      /// A closed ExecuteResponse yields a flushed success row. The element at BPZ.WQ yields
+      /// A closed ExecuteResponse yields a flushed success row. The element at InputNames.WQ yields
       /// "false" only when that never happened.
       /// </summary>
       protected internal void OnElementEnd(String path, String elementName, String text) {
@@ -103,7 +103,7 @@ namespace ralriRen {
             output.YG();
             return;
          }
-         if (path.ToLower().Equals(BPZ.WQ) && !succeeded) {
+         if (path.ToLower().Equals(InputNames.WQ) && !succeeded) {
             output.mu("success", "false");
          }
       }

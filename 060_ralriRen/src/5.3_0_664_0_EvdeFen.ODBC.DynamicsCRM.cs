@@ -66,7 +66,7 @@ namespace ralriRen {
          // the URL.
          string url = q(f, "Execute");
          string body = string.Format(requestTemplate, SecurityElement.Escape(campaignId), SecurityElement.Escape(entityId));
-         this.J(BPd.U(((BPd) this).I, null, url, ((BPd) this).v(input.bQ(BPZ.Q)) + body));
+         this.J(BPd.U(((BPd) this).I, null, url, ((BPd) this).v(input.bQ(InputNames.Q)) + body));
       }
       /// <summary>
       /// If an end-tag handler fails, the first parse error is kept and later ones are dropped.
@@ -97,7 +97,7 @@ namespace ralriRen {
             output.YG();
          }
          else {
-            if (path.ToLower().Equals(BPZ.WQ) && !succeeded) {
+            if (path.ToLower().Equals(InputNames.WQ) && !succeeded) {
                output.mu("success", "false");
             }
          }

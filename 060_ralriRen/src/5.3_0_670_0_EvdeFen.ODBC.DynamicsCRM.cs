@@ -73,7 +73,7 @@ namespace ralriRen {
             this.J(BPk.x(((BPd) this).I, url, BPk.U("Execute", false), body));
          }
          else {
-            this.J(BPd.U(((BPd) this).I, null, url, this.w(input.bQ(BPZ.Q), "Execute", url, false) + body));
+            this.J(BPd.U(((BPd) this).I, null, url, this.w(input.bQ(InputNames.Q), "Execute", url, false) + body));
          }
       }
       public override void p(string source, string elementName, string value, bool flag) {
@@ -104,9 +104,9 @@ namespace ralriRen {
             output.YG();
             return;
          }
-         // When the element at path BPZ.WQ ends with no prior ExecuteResponse, "false" is set but
+         // When the element at path InputNames.WQ ends with no prior ExecuteResponse, "false" is set but
          // not flushed here.
-         if (path.ToLower().Equals(BPZ.WQ) && !succeeded) {
+         if (path.ToLower().Equals(InputNames.WQ) && !succeeded) {
             output.mu("success", "false");
          }
       }

@@ -64,7 +64,7 @@ namespace ralriRen {
             var body = string.Format (RequestTemplate, SecurityElement.Escape (campaignId), SecurityElement.Escape (entityId), SecurityElement.Escape (entityType));
             // The template supplies only the Body and the closing Envelope tag, so it must come
             // after the header text built from the input.
-            this.J (BPd.U (((BPd)this).I, null, action, v (input.bQ (BPZ.Q)) + body));
+            this.J (BPd.U (((BPd)this).I, null, action, v (input.bQ (InputNames.Q)) + body));
         }
         /// <summary>
         /// Runs on every element end. Any parse error is caught and only the first message is kept
@@ -89,7 +89,7 @@ namespace ralriRen {
                 succeeded = true;
                 request.mu ("success", "true");
                 request.YG ();
-            } else if (path.ToLower ().Equals (BPZ.WQ) && !succeeded) {
+            } else if (path.ToLower ().Equals (InputNames.WQ) && !succeeded) {
                 request.mu ("success", "false");
                 request.YG ();
             }

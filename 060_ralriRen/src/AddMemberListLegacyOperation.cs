@@ -58,7 +58,7 @@ namespace ralriRen {
             var body = string.Format (RequestTemplate, SecurityElement.Escape (listId), SecurityElement.Escape (entityId));
             // The template ends with the closing Envelope tag, so the header text built from the
             // input must come first.
-            this.J (BPd.U (((BPd)this).I, null, action, v (input.bQ (BPZ.Q)) + body));
+            this.J (BPd.U (((BPd)this).I, null, action, v (input.bQ (InputNames.Q)) + body));
         }
         /// <summary>
         /// Parse failures are caught, and only the first error message survives in cjd.
@@ -80,7 +80,7 @@ namespace ralriRen {
                 succeeded = true;
                 request.mu ("success", "true");
                 request.YG ();
-            } else if (path.ToLower ().Equals (BPZ.WQ) && !succeeded) {
+            } else if (path.ToLower ().Equals (InputNames.WQ) && !succeeded) {
                 request.mu ("success", "false");
             }
         }

@@ -60,7 +60,7 @@ namespace ralriRen {
             if (!((BPd)this).R) {
                 this.J (BPk.x (((BPd)this).I, action, BPk.U ("Execute", false), body));
             } else {
-                this.J (BPd.U (((BPd)this).I, null, action, this.w (input.bQ (BPZ.Q),
+                this.J (BPd.U (((BPd)this).I, null, action, this.w (input.bQ (InputNames.Q),
                 "Execute", action, false) + body));
             }
         }
@@ -84,7 +84,7 @@ namespace ralriRen {
                 succeeded = true;
                 request.mu ("success", "true");
                 request.YG ();
-            } else if (path.ToLower ().Equals (BPZ.WQ) && !succeeded) {
+            } else if (path.ToLower ().Equals (InputNames.WQ) && !succeeded) {
                 this.request.mu ("success", "false");
             }
         }

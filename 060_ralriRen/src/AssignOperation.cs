@@ -36,28 +36,28 @@ namespace ralriRen {
         protected internal void SendRequest(BuM input) {
             // Each required value is checked in order: id, assignee id, then type. The first
             // missing one decides the error message.
-            string id = input.bQ (BPZ.xi);
+            string id = input.bQ (InputNames.xi);
             if (BYn.kj (id)) {
                 throw Bni.i ("CoreException", "The Id attribute is null or empty");
             }
-            string assigneeId = input.bQ (BPZ.xf);
+            string assigneeId = input.bQ (InputNames.xf);
             if (BYn.kj (assigneeId)) {
                 throw Bni.i ("CoreException", "The assignee Id attribute is null or empty");
             }
-            string assigneeType = input.bQ (BPZ.xc);
+            string assigneeType = input.bQ (InputNames.xc);
             if (BYn.kj (assigneeType)) {
                 throw Bni.i ("CoreException", "The assignee type attribute is null or empty");
             }
             var action = BPk.k (((BPd)this).f);
             // The entity set is turned into a logical name by BPd.y and is lowercased in
             // BuildRequestBody before escaping.
-            var body = BuildRequestBody (BPd.y (input.bQ (BPZ.c)), id, assigneeType, assigneeId);
+            var body = BuildRequestBody (BPd.y (input.bQ (InputNames.c)), id, assigneeType, assigneeId);
             // R picks the envelope shape: the Execute action header when it is false, or the
             // header text built from the input when it is true.
             if (!((BPd)this).R) {
                 this.J (BPk.x (((BPd)this).I, action, BPk.U ("Execute", false), body));
             } else {
-                this.J (BPd.U (((BPd)this).I, null, action, this.w (input.bQ (BPZ.Q),
+                this.J (BPd.U (((BPd)this).I, null, action, this.w (input.bQ (InputNames.Q),
                 "Execute", action, false) + body));
             }
         }
@@ -81,7 +81,7 @@ namespace ralriRen {
                 succeeded = true;
                 request.mu ("success", "true");
                 request.YG ();
-            } else if (path.ToLower ().Equals (BPZ.WQ) && !succeeded) {
+            } else if (path.ToLower ().Equals (InputNames.WQ) && !succeeded) {
                 request.mu ("success", "false");
                 request.YG ();
             }

@@ -37,14 +37,14 @@ namespace ralriRen {
         // The body template fills {0} with the entity logical name, {1} with the attribute list
         // from BPk.g and {2} with the record id from BPk.x. It closes the SOAP envelope, so the
         // header must be concatenated before it.
-        string data = String.Format(createTemplate, BPd.y(input.bQ(BPZ.c)), BPk.g(input), BPk.x(input, ""));
+        string data = String.Format(createTemplate, BPd.y(input.bQ(InputNames.c)), BPk.g(input), BPk.x(input, ""));
         // The R flag selects between two envelope builders. When it is set, the body goes to BPk.x
         // with the "Create" action. Otherwise the header from w(...) is prepended to the body by
         // hand.
         if (((BPd)this).R) {
       J(BPk.x(((BPd)this).I, text, BPk.U("Create", false), data));
     } else {
-            J(BPd.U(((BPd)this).I, null, text, w(input.bQ(BPZ.Q), "Create", text, false) + data));
+            J(BPd.U(((BPd)this).I, null, text, w(input.bQ(InputNames.Q), "Create", text, false) + data));
     }
     }
 
@@ -71,9 +71,9 @@ namespace ralriRen {
       if (path.ToLower().Equals("/envelope/body/createresponse/createresult")) {
         this.created = true;
         this.request.mu("success", "true");
-        this.request.mu(BPZ.xi, value);
+        this.request.mu(InputNames.xi, value);
         this.request.YG();
-      } else if (path.ToLower().Equals(BPZ.WQ) && !this.created) {
+      } else if (path.ToLower().Equals(InputNames.WQ) && !this.created) {
         this.request.mu("success", "false");
         this.request.YG();
       }
@@ -102,8 +102,8 @@ namespace ralriRen {
             {
                 callerId = "00000000-0000-0000-0000-000000000000";
             }
-            string ticket = base.I.tY(BPZ.WB);
-            string organization = Bxn.k(base.I.tY(BPZ.m), base.I.tY(BPZ.h));
+            string ticket = base.I.tY(InputNames.WB);
+            string organization = Bxn.k(base.I.tY(InputNames.m), base.I.tY(InputNames.h));
             string header;
             // With a ticket, AuthenticationType is 2 and a CrmTicket element is inserted at {2}.
             // Without a ticket, the type is 0 and {2} is empty, so no ticket element is written.
@@ -131,9 +131,9 @@ namespace ralriRen {
         /// </summary>
         protected internal static string w(BuM input)
         {
-            // The property name, type and value inputs come from the BPZ keys. The result is a
+            // The property name, type and value inputs come from the InputNames keys. The result is a
             // string of attribute elements, ready to place in an entity body.
-            string text = BPl.BuildAttributes(input, BPZ.xE, BPZ.xO, BPZ.xu);
+            string text = BPl.BuildAttributes(input, InputNames.xE, InputNames.xO, InputNames.xu);
             return text;
         }
 
@@ -201,31 +201,31 @@ namespace ralriRen {
         }
                 text5 = "";
                 text6 = input.mr(typeKey, (int)lookupIndexes.n(i)).ToLower();
-                // The attribute name is derived with BPd.d from the first BPZ suffix the property
+                // The attribute name is derived with BPd.d from the first InputNames suffix the property
                 // name ends with. If no suffix matches, the name stays empty.
-                if (text4.EndsWith(BPZ.Wh))
+                if (text4.EndsWith(InputNames.Wh))
         {
-                    text5 = BPd.d(text4, BPZ.Wh);
+                    text5 = BPd.d(text4, InputNames.Wh);
                 }
-                else if (text4.EndsWith(BPZ.WO))
+                else if (text4.EndsWith(InputNames.WO))
         {
-                    text5 = BPd.d(text4, BPZ.WO);
+                    text5 = BPd.d(text4, InputNames.WO);
                 }
-                else if (text4.EndsWith(BPZ.Wf))
+                else if (text4.EndsWith(InputNames.Wf))
         {
-                    text5 = BPd.d(text4, BPZ.Wf);
+                    text5 = BPd.d(text4, InputNames.Wf);
                 }
-                else if (text4.EndsWith(BPZ.Wi))
+                else if (text4.EndsWith(InputNames.Wi))
         {
-                    text5 = BPd.d(text4, BPZ.Wi);
+                    text5 = BPd.d(text4, InputNames.Wi);
                 }
-                else if (text4.EndsWith(BPZ.WY))
+                else if (text4.EndsWith(InputNames.WY))
         {
-                    text5 = BPd.d(text4, BPZ.WY);
+                    text5 = BPd.d(text4, InputNames.WY);
                 }
-                else if (text4.EndsWith(BPZ.Wj))
+                else if (text4.EndsWith(InputNames.Wj))
         {
-                    text5 = BPd.d(text4, BPZ.Wj);
+                    text5 = BPd.d(text4, InputNames.Wj);
                 }
                 // BPd.T picks which helper reads the lookup values. Only the BPd.M path receives
                 // the value key.
@@ -314,13 +314,13 @@ namespace ralriRen {
             }
             else if (text.Equals("partylist"))
             {
-                // A party list splits ids and logical names on the BPZ.W separator. An empty id
+                // A party list splits ids and logical names on the InputNames.W separator. An empty id
                 // list gives empty content, so the element becomes nil.
-                string[] array = BEM.q(value, BPZ.W);
+                string[] array = BEM.q(value, InputNames.W);
                 text2 = "";
                 if (array.Length != 0)
                 {
-                    string[] array2 = BEM.q(logicalName, BPZ.W);
+                    string[] array2 = BEM.q(logicalName, InputNames.W);
                     // Each id needs a logical name at the same position. With 2 ids and 2 names,
                     // two activityparty elements are built; with 2 ids and 1 name, the request is
                     // rejected.
@@ -434,7 +434,7 @@ namespace ralriRen {
             BEB bEB = new BEB();
             // PricingDecimalPrecision is required. It is parsed into the static BPd.b before
             // parsing, so it applies to every later BPd.H call, not only to this request.
-            string precision = input.bQ(BPZ.O);
+            string precision = input.bQ(InputNames.O);
             if (BYn.kj(precision))
             {
                 throw Bni.i("DescribeEntityException", "The PricingDecimalPrecision attribute is null or empty.", new object[0]);
@@ -593,10 +593,10 @@ namespace ralriRen {
       string uO = this.q(this.f, "Create");
       // Here {0} becomes the xsi:type of the entity and {1} the attributes from BPl.w. No record
       // id is sent on this path.
-      string data = String.Format(createTemplate, BPd.y(input.bQ(BPZ.c)), BPl.w(input));
+      string data = String.Format(createTemplate, BPd.y(input.bQ(InputNames.c)), BPl.w(input));
       // The authentication header from v is prepended because createTemplate only holds the Body
       // and the closing Envelope.
-      this.J(BPd.U(((BPd)this).I, null, uO, this.v(input.bQ(BPZ.Q)) + data));
+      this.J(BPd.U(((BPd)this).I, null, uO, this.v(input.bQ(InputNames.Q)) + data));
     }
 
     public override void p(string element, string text, string content, bool isEnd)
@@ -613,15 +613,15 @@ namespace ralriRen {
 
     /// <summary>
     /// This uses the same success logic as the organization-service variant. A CreateResult sets
-    /// success and the id, and the BPZ.WQ path reports failure only if no CreateResult was seen.
+    /// success and the id, and the InputNames.WQ path reports failure only if no CreateResult was seen.
     /// </summary>
     protected internal void R(string path, string text, string value) {
       if (path.ToLower().Equals("/envelope/body/createresponse/createresult")) {
         this.created = true;
         this.request.mu("success", "true");
-        this.request.mu(BPZ.xi, value);
+        this.request.mu(InputNames.xi, value);
         this.request.YG();
-      } else if (path.ToLower().Equals(BPZ.WQ) && !this.created) {
+      } else if (path.ToLower().Equals(InputNames.WQ) && !this.created) {
         this.request.mu("success", "false");
         this.request.YG();
       }
@@ -704,7 +704,7 @@ namespace ralriRen {
             if (((BPd)this).R) {
             J(BPk.x(((BPd)this).I, fs, BPk.U("Execute", false), data));
             } else {
-            J(BPd.U(((BPd)this).I, null, fs, this.w(input.bQ(BPZ.Q), "Execute", fs, false) + data));
+            J(BPd.U(((BPd)this).I, null, fs, this.w(input.bQ(InputNames.Q), "Execute", fs, false) + data));
             }
         }
 
@@ -736,7 +736,7 @@ namespace ralriRen {
                 this.request.mu("success", "true");
                 this.request.YG();
             }
-            else if (path.ToLower().Equals(BPZ.WQ) && !this.added)
+            else if (path.ToLower().Equals(InputNames.WQ) && !this.added)
         {
                 this.request.mu("success", "false");
                 this.request.YG();

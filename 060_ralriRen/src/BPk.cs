@@ -8,17 +8,17 @@ namespace ralriRen
     {
         protected internal static string g(BuM request)
         {
-			string output = BuildProperties(request, BPZ.xE, BPZ.xO, BPZ.xu);
+			string output = BuildProperties(request, InputNames.xE, InputNames.xO, InputNames.xu);
             return output;
         }
 
         /// <summary>
         /// Same as g, but each key gets ":" plus the suffix. For example, suffix "2" reads the name
-        /// key as BPZ.xE + ":2".
+        /// key as InputNames.xE + ":2".
         /// </summary>
         protected internal static string T(BuM request, string suffix)
         {
-            string output = BuildProperties(request, BPZ.xE + ":" + suffix, BPZ.xO + ":" + suffix, BPZ.xu + ":" + suffix);
+            string output = BuildProperties(request, InputNames.xE + ":" + suffix, InputNames.xO + ":" + suffix, InputNames.xu + ":" + suffix);
             return output;
         }
 
@@ -77,18 +77,18 @@ namespace ralriRen
 				deferredType = request.mr(typeKey, (int)deferredIndexes.n(index)).ToLower();
 				// Strips the first matching companion suffix to get the base property name. If no
 				// suffix matches, baseName stays empty.
-				if (deferredName.EndsWith(BPZ.Wh))	{
-					baseName = BPd.d(deferredName, BPZ.Wh);
-				} else if (deferredName.EndsWith(BPZ.WO))	{
-					baseName = BPd.d(deferredName, BPZ.WO);
-				} else if (deferredName.EndsWith(BPZ.Wf))	{
-					baseName = BPd.d(deferredName, BPZ.Wf);
-				} else if (deferredName.EndsWith(BPZ.Wi))	{
-					baseName = BPd.d(deferredName, BPZ.Wi);
-				} else if (deferredName.EndsWith(BPZ.WY))	{
-					baseName = BPd.d(deferredName, BPZ.WY);
-				} else if (deferredName.EndsWith(BPZ.Wj))	{
-					baseName = BPd.d(deferredName, BPZ.Wj);
+				if (deferredName.EndsWith(InputNames.Wh))	{
+					baseName = BPd.d(deferredName, InputNames.Wh);
+				} else if (deferredName.EndsWith(InputNames.WO))	{
+					baseName = BPd.d(deferredName, InputNames.WO);
+				} else if (deferredName.EndsWith(InputNames.Wf))	{
+					baseName = BPd.d(deferredName, InputNames.Wf);
+				} else if (deferredName.EndsWith(InputNames.Wi))	{
+					baseName = BPd.d(deferredName, InputNames.Wi);
+				} else if (deferredName.EndsWith(InputNames.WY))	{
+					baseName = BPd.d(deferredName, InputNames.WY);
+				} else if (deferredName.EndsWith(InputNames.Wj))	{
+					baseName = BPd.d(deferredName, InputNames.Wj);
 				}
 				// BPd.T(request) picks the pairing helper. In both cases pair[0] becomes the value
 				// and pair[1] the logical name.
@@ -179,24 +179,24 @@ namespace ralriRen
 				content = "<d:Value xmlns:d=\"http://schemas.microsoft.com/xrm/2011/Contracts\">" + content + "</d:Value>";
 			} else if (xmlType.Equals("partylist"))	{
 				ns = "";
-				// Ids and logical names are both split on BPZ.W and must give the same count.
+				// Ids and logical names are both split on InputNames.W and must give the same count.
 				// Every id also needs a non-empty logical name.
 				if (value == null || logicalName == null) {
-					throw Bni.i("CoreException", "The array lengths of '{0}' and '{1}' are not equal.", (name + BPZ.Wi), (name + BPZ.WY));
+					throw Bni.i("CoreException", "The array lengths of '{0}' and '{1}' are not equal.", (name + InputNames.Wi), (name + InputNames.WY));
 				}
-				string[] ids = BEM.q(value, BPZ.W);
-				string[] logicalNames = BEM.q(logicalName, BPZ.W);
+				string[] ids = BEM.q(value, InputNames.W);
+				string[] logicalNames = BEM.q(logicalName, InputNames.W);
 				if (ids.Length != logicalNames.Length) {
-					throw Bni.i("CoreException", "The array lengths of '{0}' and '{1}' are not equal.", (name + BPZ.Wi), (name + BPZ.WY));
+					throw Bni.i("CoreException", "The array lengths of '{0}' and '{1}' are not equal.", (name + InputNames.Wi), (name + InputNames.WY));
 				}
 				if (ids.Length != 0) {
 					ns = "http://schemas.microsoft.com/xrm/2011/Contracts";
 					xmlType = "EntityCollection";
 					content = "<d:Entities>";
 					for (int k = 0; k < ids.Length; k += 1) {
-						// Each party becomes an activityparty entity whose BPZ.WS attribute holds
+						// Each party becomes an activityparty entity whose InputNames.WS attribute holds
 						// an EntityReference.
-						content = content + "<d:Entity><d:Attributes><b:KeyValuePairOfstringanyType><c:key>" + BPZ.WS + "</c:key><c:value i:type=\"d:EntityReference\">";
+						content = content + "<d:Entity><d:Attributes><b:KeyValuePairOfstringanyType><c:key>" + InputNames.WS + "</c:key><c:value i:type=\"d:EntityReference\">";
 						content = content + "<b:Id>" + ids[k] + "</b:Id>";
 						if (!BYn.kj(logicalNames[k])) {
 							content = content + "<b:LogicalName>" + logicalNames[k] + "</b:LogicalName>";
@@ -357,9 +357,9 @@ namespace ralriRen
         {
 			// The request is captured for logging before Bxi wraps the body.
 			string loggedRequest = BYn.kE(body);
-			string logFile = connection.tY(BPZ.xK);
-			string connectionId = connection.tY(BPZ.Wv);
-			string tokenInfo = connection.tY(BPZ.Wm);
+			string logFile = connection.tY(InputNames.xK);
+			string connectionId = connection.tY(InputNames.Wv);
+			string tokenInfo = connection.tY(InputNames.Wm);
 			string[] tokenParts = BYn.SO(tokenInfo, ";");
 			string tokenValue = "";
 			string tokenKey = "";
@@ -370,7 +370,7 @@ namespace ralriRen
 				tokenId = tokenParts[2];
 			}
 			bool secure = false;
-			string serviceUrl = BYn.Sd(connection.tY(BPZ.m), "");
+			string serviceUrl = BYn.Sd(connection.tY(InputNames.m), "");
 			if (serviceUrl.StartsWith("https://"))	{
 				secure = true;
 			}
@@ -393,9 +393,9 @@ namespace ralriRen
 				throw ex;
 			} finally {
 				if (!BYn.kj(logFile))	{
-					// Logging happens only when a log file is set and the level under BPZ.xZ is at
+					// Logging happens only when a log file is set and the level under InputNames.xZ is at
 					// least 3. It runs on both success and failure.
-					if (BYn.T(connection.tY(BPZ.xZ), 0) >= 3)	{
+					if (BYn.T(connection.tY(InputNames.xZ), 0) >= 3)	{
 						BYB.d(logFile).q(3, BYn.SJ(requestLogFormat, new string[] {connectionId, loggedRequest}));
 						BYB.d(logFile).q(3, BYn.SJ(responseLogFormat, new string[] {connectionId, response}));
 					}
@@ -414,7 +414,7 @@ namespace ralriRen
 			Hx wsdlReader = null;
 			string importUrl = "";
             string wsdl = "";
-            string url = connection.tY(BPZ.m);
+            string url = connection.tY(InputNames.m);
 			if (BYn.kj(url))	{
 				throw Bni.i("CoreException", "The URL attribute is null or empty.");
 			}
@@ -491,9 +491,9 @@ namespace ralriRen
 				client.c();
 				throw Bni.i("CoreException", BYn.On(ex));
 			}
-			// The response is converted using the connection setting BPZ.K. An empty result counts
+			// The response is converted using the connection setting InputNames.K. An empty result counts
 			// as a failure.
-			content = BYn.Sw(client.o(), connection.tY(BPZ.K));
+			content = BYn.Sw(client.o(), connection.tY(InputNames.K));
 			if (BYn.kj(content)) {
 				client.c();
                 throw Bni.i("CoreException", "Data could not be obtained from {0}", url);
@@ -529,14 +529,14 @@ namespace ralriRen
 				callerId = "00000000-0000-0000-0000-000000000000";
 			}
 			string actionUrl = U(action, discovery);
-			string security = base.I.tY(BPZ.Wm);
+			string security = base.I.tY(InputNames.Wm);
 			// The timestamp carries u:Id "_0", which the SignedInfo Reference URI "#_0" points to.
 			// Changing one requires changing the other.
 			string timestamp = string.Format(u, timestamps[0], timestamps[1]);
-			// A signature is added only when both the key (BPZ.WN) and the assertion id (BPZ.WA)
+			// A signature is added only when both the key (InputNames.WN) and the assertion id (InputNames.WA)
 			// are set. Otherwise the Security header holds only the stored token and the
 			// timestamp.
-			if (!BYn.kj(base.I.tY(BPZ.WN)) && !BYn.kj(base.I.tY(BPZ.WA)))	{
+			if (!BYn.kj(base.I.tY(InputNames.WN)) && !BYn.kj(base.I.tY(InputNames.WA)))	{
 				security = security + BuildSignature(timestamp);
 			}
             string envelope = string.Format(K, timestamp, url, security, System.Guid.NewGuid().ToString(), actionUrl, callerId);
@@ -547,11 +547,11 @@ namespace ralriRen
         {
 			try {
 				// The timestamp is digested first, and the SignedInfo holding that digest is then
-				// signed with the BPZ.WN key. Changing this order would change what is signed.
+				// signed with the InputNames.WN key. Changing this order would change what is signed.
 				string digest = BYn.Og(wH.c(BYn.Oj(timestamp)));
 				string signedInfo = string.Format(I, digest);
-				string signature = BYn.Og(wH.J(BYn.Oj(signedInfo), BYn.OR(base.I.tY(BPZ.WN))));
-				return string.Format(cji, new string[] {signedInfo, signature, base.I.tY(BPZ.WA)});
+				string signature = BYn.Og(wH.J(BYn.Oj(signedInfo), BYn.OR(base.I.tY(InputNames.WN))));
+				return string.Format(cji, new string[] {signedInfo, signature, base.I.tY(InputNames.WA)});
 			} catch (Exception) {
 				throw Bni.i("CoreException", "A security token signature could not be generated.");
 			}
@@ -602,7 +602,7 @@ namespace ralriRen
         protected internal static BEB R(BuM request, string xml)
         {
             BEB columns = new BEB();
-            string precision = request.bQ(BPZ.O);
+            string precision = request.bQ(InputNames.O);
 			if (BYn.kj(precision))	{
 				throw Bni.i("DescribeEntityException", "The PricingDecimalPrecision attribute is null or empty.");
 			}

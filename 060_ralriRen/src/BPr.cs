@@ -7,7 +7,7 @@ namespace ralriRen {
 
         /// <summary>
         /// Returns the procedure's self-description. The input names here must match the keys that
-        /// x reads through BPZ, or required inputs will appear missing at run time.
+        /// x reads through InputNames, or required inputs will appear missing at run time.
         /// </summary>
         public string NV() {
             BEA info = new BEA();
@@ -76,19 +76,19 @@ namespace ralriRen {
         /// </summary>
         protected internal void x(BuM item) {
 
-            String reqId = item.bQ(BPZ.xi);
+            String reqId = item.bQ(InputNames.xi);
 
             if (BYn.kj(reqId)) {
                 throw Bni.i("CoreException", "The Id attribute is null or empty");
             }
 
-            String reqAssignId = item.bQ(BPZ.xf);
+            String reqAssignId = item.bQ(InputNames.xf);
 
             if (BYn.kj(reqAssignId)) {
                 throw Bni.i("CoreException", "The assignee Id attribute is null or empty");
             }
 
-            String assignType = item.bQ(BPZ.xc);
+            String assignType = item.bQ(InputNames.xc);
 
             if (BYn.kj(assignType)) {
                 throw Bni.i("CoreException", "The assignee type attribute is null or empty");
@@ -99,7 +99,7 @@ namespace ralriRen {
             String soapAction = q(f, "Execute");
             // The assignee type is checked inside BuildAssignBody, so an unknown type throws here,
             // after the Id checks and before anything is sent.
-            String soapMessage = BuildAssignBody(BPd.y(item.bQ(BPZ.c)), reqId, assignType, reqAssignId);
+            String soapMessage = BuildAssignBody(BPd.y(item.bQ(InputNames.c)), reqId, assignType, reqAssignId);
             // The value of v(callerid) is placed directly ahead of the body. The format string
             // begins with soap:Body and ends with the closing Envelope tag.
             J(
@@ -107,7 +107,7 @@ namespace ralriRen {
               (this as BPd).I,
               null,
               soapAction,
-              v(item.bQ(BPZ.Q)) + soapMessage
+              v(item.bQ(InputNames.Q)) + soapMessage
             )
             );
         }
@@ -141,7 +141,7 @@ namespace ralriRen {
                 // Emits a single row with success=true as soon as the response element closes.
                 request.mu("success", "true");
                 request.YG();
-            } else if (curr.ToLower().Equals(BPZ.WQ) && !responseFound) {
+            } else if (curr.ToLower().Equals(InputNames.WQ) && !responseFound) {
                 request.mu("success", "false");
                 request.YG();
             }

@@ -104,7 +104,7 @@ namespace ralriRen {
             if (flag)
             {
                 this.J(
-                    BPd.U(base.I, null, value, this.w(rsbBlock.bQ(BPZ.Q), actionName, value, false) + RequestBody));
+                    BPd.U(base.I, null, value, this.w(rsbBlock.bQ(InputNames.Q), actionName, value, false) + RequestBody));
             }
             else
             {
@@ -185,7 +185,7 @@ namespace ralriRen {
 
                 else if (key.Equals(DisplayLabelPath))
                 {
-                    this.block.mu(BPZ.L, xmlValue);
+                    this.block.mu(InputNames.L, xmlValue);
                 }
                 else if (key.Equals(EntityMetadataPath))
                 {
@@ -194,8 +194,8 @@ namespace ralriRen {
                         // The schema name is used when it differs from the logical name only by
                         // case, so its casing is kept; for example "Account" against "account"
                         // writes "Account". Otherwise the logical name is written.
-                        if (this.schemaName.ToLower().Equals(this.logicalName.ToLower())) this.block.mu(BPZ.c, this.schemaName);
-                        else this.block.mu(BPZ.c, this.logicalName);
+                        if (this.schemaName.ToLower().Equals(this.logicalName.ToLower())) this.block.mu(InputNames.c, this.schemaName);
+                        else this.block.mu(InputNames.c, this.logicalName);
 
                         // The names are cleared only after a row is written. For an excluded
                         // entity they stay set until the next entity's child elements overwrite
@@ -206,9 +206,9 @@ namespace ralriRen {
                     }
                 }
             }
-            // When the parse reaches BPZ.WQ and no result pair was ever opened (cku is still
+            // When the parse reaches InputNames.WQ and no result pair was ever opened (cku is still
             // false), the response is marked as failed instead of returning an empty table list.
-            if (key.Equals(BPZ.WQ) && !this.cku) base.cjd = "Parse XML failed.";
+            if (key.Equals(InputNames.WQ) && !this.cku) base.cjd = "Parse XML failed.";
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace ralriRen {
         protected internal new void g(string xPath, string xmlName)
         {
             // cku records that at least one result key/value pair began, and the check against
-            // BPZ.WQ in ParseValue depends on it.
+            // InputNames.WQ in ParseValue depends on it.
             if (xPath.ToLower().Equals(ResultPath)) this.cku = true;
         }
 
@@ -423,7 +423,7 @@ namespace ralriRen {
             // The request header is built for the "ListEntities" action, and the body below is
             // appended after it.
             string b = base.q(f, "ListEntities");
-            base.J(BPd.U(base.I, null, b, v(rsbBlock.bQ(BPZ.Q)) + RequestBody));
+            base.J(BPd.U(base.I, null, b, v(rsbBlock.bQ(InputNames.Q)) + RequestBody));
         }
 
         public override void p(string channel, string msgIn, string msgBlock, bool isXpathEx)
@@ -489,7 +489,7 @@ namespace ralriRen {
             else if (key.Equals(MetadataLogicalNamePath))
                 this.logicalName = xmlValue;
             else if (key.Equals(DisplayLabelPath))
-                this.block.mu(BPZ.L, xmlValue);
+                this.block.mu(InputNames.L, xmlValue);
 
             else if (key.Equals(MetadataPath))
             {
@@ -498,9 +498,9 @@ namespace ralriRen {
                     // The schema name is used when it equals the logical name ignoring case, which
                     // keeps its casing; otherwise the logical name is used.
                     if (this.schemaName.ToLower().Equals(this.logicalName.ToLower()))
-                        this.block.mu(BPZ.c, this.schemaName);
+                        this.block.mu(InputNames.c, this.schemaName);
                     else
-                        this.block.mu(BPZ.c, this.logicalName);
+                        this.block.mu(InputNames.c, this.logicalName);
                     this.block.YG();
                     this.schemaName = "";
                     this.logicalName = "";
@@ -666,13 +666,13 @@ namespace ralriRen {
         }
 
         /// <summary>
-        /// Saves the device user name and password to the file named by BPZ.Wx. With no file set,
+        /// Saves the device user name and password to the file named by InputNames.Wx. With no file set,
         /// nothing is written. If BYn.L reports the file, the save is refused rather than
         /// overwriting it.
         /// </summary>
         protected internal static void L(BuM i, string r, string s)
         {
-            string t = i.bQ(BPZ.Wx);
+            string t = i.bQ(InputNames.Wx);
             string w = "";
             if (BYn.kj(t))
             {
@@ -684,10 +684,10 @@ namespace ralriRen {
             }
             else
             {
-                w = i.bQ(BPZ.WW);
+                w = i.bQ(InputNames.WW);
                 try
                 {
-                    // With no BPZ.WW value, the password is written as given; otherwise it is
+                    // With no InputNames.WW value, the password is written as given; otherwise it is
                     // first passed through wH.i together with that value.
                     if (BYn.kj(w))
                     {
@@ -762,27 +762,27 @@ namespace ralriRen {
         }
 
         /// <summary>
-        /// Turns the version connection property into one of the BPZ version constants. An empty
-        /// value gives BPZ.WK. The input is lower-cased and has its spaces removed before it is
+        /// Turns the version connection property into one of the InputNames version constants. An empty
+        /// value gives InputNames.WK. The input is lower-cased and has its spaces removed before it is
         /// compared.
         /// </summary>
         public static string q(BTA blde)
         {
             string s = blde.tY(
-                            BPZ.G
+                            InputNames.G
                             );
             string v = "";
             // If no connection string version was specified, use the default.
             if (BYn.kj(s))
             {
-                v = BPZ.WK;
+                v = InputNames.WK;
             }
             else
             {
                 s = s.ToLower().Replace(" ", "");
-                if (s.Equals(BPZ.WK.ToLower()))
+                if (s.Equals(InputNames.WK.ToLower()))
                 {
-                    // The BPZ.WK value becomes BPZ.Wd when the "CRM4.0Services" property is true;
+                    // The InputNames.WK value becomes InputNames.Wd when the "CRM4.0Services" property is true;
                     // it defaults to false when missing.
                     if (BYn.Sr(
                             blde.tY(
@@ -790,59 +790,59 @@ namespace ralriRen {
                                 ), false
                             ))
                     {
-                        v = BPZ.Wd;
+                        v = InputNames.Wd;
                     }
                     else
                     {
-                        v = BPZ.WK;
+                        v = InputNames.WK;
                     }
                 }
-                else if (s.Equals(BPZ.mm.ToLower()))
+                else if (s.Equals(InputNames.mm.ToLower()))
                 {
-                    v = BPZ.mm;
+                    v = InputNames.mm;
                 }
-                else if (s.Equals(BPZ.Wd.ToLower()))
+                else if (s.Equals(InputNames.Wd.ToLower()))
                 {
-                    v = BPZ.Wd;
+                    v = InputNames.Wd;
                 }
-                else if (s.Equals(BPZ.WP.ToLower()))
+                else if (s.Equals(InputNames.WP.ToLower()))
                 {
-                    v = BPZ.WP;
+                    v = InputNames.WP;
                 }
-                else if (s.Equals(BPZ.mv.ToLower()))
+                else if (s.Equals(InputNames.mv.ToLower()))
                 {
-                    v = BPZ.mv;
+                    v = InputNames.mv;
                 }
-                else if (s.Equals(BPZ.mx.ToLower()))
+                else if (s.Equals(InputNames.mx.ToLower()))
                 {
-                    v = BPZ.mx;
+                    v = InputNames.mx;
                 }
-                else if (s.Equals(BPZ.mW.ToLower()))
+                else if (s.Equals(InputNames.mW.ToLower()))
                 {
-                    v = BPZ.mW;
+                    v = InputNames.mW;
                 }
-                else if (s.Equals(BPZ.WZ.ToLower()))
+                else if (s.Equals(InputNames.WZ.ToLower()))
                 {
-                    v = BPZ.WZ;
+                    v = InputNames.WZ;
                 }
-                else if (s.Equals(BPZ.mA.ToLower()))
+                else if (s.Equals(InputNames.mA.ToLower()))
                 {
-                    v = BPZ.mA;
+                    v = InputNames.mA;
                 }
-                else if (s.Equals(BPZ.mN.ToLower()))
+                else if (s.Equals(InputNames.mN.ToLower()))
                 {
-                    // BPZ.mN is an alias and resolves to BPZ.mm.
-                    v = BPZ.mm;
+                    // InputNames.mN is an alias and resolves to InputNames.mm.
+                    v = InputNames.mm;
                 }
-                else if (s.Equals(BPZ.mB.ToLower()))
+                else if (s.Equals(InputNames.mB.ToLower()))
                 {
-                    // BPZ.mB is an alias and resolves to BPZ.mA.
-                    v = BPZ.mA;
+                    // InputNames.mB is an alias and resolves to InputNames.mA.
+                    v = InputNames.mA;
                 }
                 else
                 {
                     // An unrecognised version fails here, before any request is built.
-                    throw Bni.i("CoreException", "Set the '{0}' connection string property to one of the following values: CRM 4.0, CRM 4.0 IFD, CRM 2011, CRM 2011IFD, CRM Online.", new object[] { BPZ.G });
+                    throw Bni.i("CoreException", "Set the '{0}' connection string property to one of the following values: CRM 4.0, CRM 4.0 IFD, CRM 2011, CRM 2011IFD, CRM Online.", new object[] { InputNames.G });
                 }
             }
             return v;
@@ -1051,7 +1051,7 @@ namespace ralriRen {
         public void Qh(BuM rsbBlock)
         {
             this.x(rsbBlock);
-            string str = rsbBlock.bQ(BPZ.m);
+            string str = rsbBlock.bQ(InputNames.m);
             if (BYn.kj(str))
             {
                 throw Bni.i("CoreException", "The URL attribute is null or empty.", new object[0]);
@@ -1059,9 +1059,9 @@ namespace ralriRen {
 
             // f becomes the scheme and host plus the organization, resolved from the URL and the
             // optional organization property. GetDiscoveryUrl later builds on it.
-            this.f = Bxn.U(Bxn.k(rsbBlock.bQ(BPZ.m), rsbBlock.bQ(BPZ.h)), str);
-            string username = rsbBlock.bQ(BPZ.A);
-            string password = rsbBlock.bQ(BPZ.N);
+            this.f = Bxn.U(Bxn.k(rsbBlock.bQ(InputNames.m), rsbBlock.bQ(InputNames.h)), str);
+            string username = rsbBlock.bQ(InputNames.A);
+            string password = rsbBlock.bQ(InputNames.N);
             if (BYn.kj(username))
             {
                 throw Bni.i("CoreException", "The user attribute is null or empty", new object[0]);
@@ -1072,16 +1072,16 @@ namespace ralriRen {
                 throw Bni.i("CoreException", "The password attribute is null or empty", new object[0]);
             }
 
-            // Only the second element of BPd.o() is kept, and it is returned in the BPZ.Wr output.
+            // Only the second element of BPd.o() is kept, and it is returned in the InputNames.Wr output.
             string[] b = BPd.o();
             this.l = b[1];
             this.Login(base.I, username, password);
             // All outputs are written to a single row.
-            rsbBlock.mu(BPZ.WB, this.cld);
-            rsbBlock.mu(BPZ.WA, this.G);
-            rsbBlock.mu(BPZ.Wr, this.l);
-            rsbBlock.mu(BPZ.Wm, this.a);
-            rsbBlock.mu(BPZ.WN, this.H);
+            rsbBlock.mu(InputNames.WB, this.cld);
+            rsbBlock.mu(InputNames.WA, this.G);
+            rsbBlock.mu(InputNames.Wr, this.l);
+            rsbBlock.mu(InputNames.Wm, this.a);
+            rsbBlock.mu(InputNames.WN, this.H);
             rsbBlock.YG();
         }
 
@@ -1122,7 +1122,7 @@ namespace ralriRen {
         private void Login(BTA blde, string username, string password)
         {
             this.c = blde.tY(
-                        BPZ.r
+                        InputNames.r
                         );
             // When no address property is set, it is derived from f through BPk.k and BPk.P.
             if (BYn.kj(this.c))

@@ -32,7 +32,7 @@ namespace ralriRen {
       n(response);
     }
     private void Authenticate(BuM connection, string user, string password) {
-      c = connection.bQ(BPZ.r);
+      c = connection.bQ(InputNames.r);
       if (BYn.kj(c)) {
         c = "https://login.microsoftonline.com/RST2.srf";
       }
@@ -50,13 +50,13 @@ namespace ralriRen {
     }
     public void Qh(BuM connection) {
       x(connection);
-      string url = connection.bQ(BPZ.m);
+      string url = connection.bQ(InputNames.m);
       if (BYn.kj(url)) {
         throw Bni.i("CoreException", "The URL attribute is null or empty.");
       }
       f = Bxn.U(null, url);
-      string user = connection.bQ(BPZ.A);
-      string password = connection.bQ(BPZ.N);
+      string user = connection.bQ(InputNames.A);
+      string password = connection.bQ(InputNames.N);
       if (BYn.kj(user)) {
         throw Bni.i("CoreException", "The user attribute is null or empty");
       }
@@ -65,15 +65,15 @@ namespace ralriRen {
       }
       string[] timestamps = BPd.o();
       l = timestamps[1];
-      if (BYn.kj(this.Q) && !BYn.kj(connection.bQ(BPZ.v))) {
-        this.Q = connection.bQ(BPZ.v);
+      if (BYn.kj(this.Q) && !BYn.kj(connection.bQ(InputNames.v))) {
+        this.Q = connection.bQ(InputNames.v);
       }
       Authenticate(connection, user, password);
-      connection.mu(BPZ.WB, cld);
-      connection.mu(BPZ.WA, G);
-      connection.mu(BPZ.Wr, l);
-      connection.mu(BPZ.Wm, a);
-      connection.mu(BPZ.WN, this.H);
+      connection.mu(InputNames.WB, cld);
+      connection.mu(InputNames.WA, G);
+      connection.mu(InputNames.Wr, l);
+      connection.mu(InputNames.Wm, a);
+      connection.mu(InputNames.WN, this.H);
       connection.YG();
     }
   }

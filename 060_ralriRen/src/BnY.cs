@@ -69,28 +69,28 @@ namespace ralriRen
    ((BPd)this).x(a);
    rowsReturned = 0;
    string topValue, pageSize, fetchXml;
-   bool isEmpty = BYn.kj(input.bQ(BPZ.xT));
-   if (!isEmpty) { rowsReturned = BYn.kF(input.bQ(BPZ.xT)); }
-   isEmpty = BYn.kj(input.bQ(BPZ.xj));
-   if (!isEmpty) { pagingCookie = input.bQ(BPZ.xj); }
-   isEmpty = BYn.kj(input.bQ(BPZ.xG));
-   if (!isEmpty) { pageNumber = BYn.kF(input.bQ(BPZ.xG)); }
-   topValue = input.bQ(BPZ.xd);
+   bool isEmpty = BYn.kj(input.bQ(InputNames.xT));
+   if (!isEmpty) { rowsReturned = BYn.kF(input.bQ(InputNames.xT)); }
+   isEmpty = BYn.kj(input.bQ(InputNames.xj));
+   if (!isEmpty) { pagingCookie = input.bQ(InputNames.xj); }
+   isEmpty = BYn.kj(input.bQ(InputNames.xG));
+   if (!isEmpty) { pageNumber = BYn.kF(input.bQ(InputNames.xG)); }
+   topValue = input.bQ(InputNames.xd);
    isEmpty = BYn.kj(topValue);
    // -1 means no row limit, and the row checks in HandleElementEnd test for it.
    if (!isEmpty) { top = BYn.kF(topValue); } else { top = -1; }
-   pageSize = a.bQ(BPZ.xY);
+   pageSize = a.bQ(InputNames.xY);
    // Here the flag is true when a page size was given, so only a missing page size is replaced by
    // the BPd.cja default.
    isEmpty = !BYn.kj(pageSize);
    if (!isEmpty) { pageSize = string.Concat((object)BPd.cja); }
-   fetchXml = a.bQ(BPZ.T);
+   fetchXml = a.bQ(InputNames.T);
    // As above, the flag is true when fetch XML is present. Without fetch XML the entity set search
    // is used; with it, the fetch path is used.
    isEmpty = !BYn.kj(fetchXml);
    if (!isEmpty)
    {
-    entitySet = BPd.y(a.bQ(BPZ.c));
+    entitySet = BPd.y(a.bQ(InputNames.c));
     c(a, entitySet, pageSize, string.Concat((object)pageNumber), pagingCookie);
    }
    else
@@ -107,7 +107,7 @@ namespace ralriRen
   /// </summary>
   private void SearchWithFetchXml(BuM a, string pageSize, string page, string cookie)
   {
-   string fetchXml = a.bQ(BPZ.T);
+   string fetchXml = a.bQ(InputNames.T);
    string body, action;
    bool hasFetch = !BYn.kj(fetchXml);
    if (!hasFetch) { throw Bni.i("CoreException", "The fetchXML is null or empty."); }
@@ -129,7 +129,7 @@ namespace ralriRen
    fetchXml = BYn.kt(fetchXml);
    body = x(fetchXml);
    action = q(f, "Fetch");
-   this.J(BPd.U(((BPd)this).I, null, action, v(a.bQ(BPZ.Q)) + body));
+   this.J(BPd.U(((BPd)this).I, null, action, v(a.bQ(InputNames.Q)) + body));
   }
 
   /// <summary>
@@ -138,9 +138,9 @@ namespace ralriRen
   /// </summary>
   protected internal void c(BuM a, string e, string n, string t, string z)
   {
-   string body = BuildQueryBody(e, BPd.B(a, OrderTemplate), L(a), BuildPageInfo(n, t, z), a.bQ(BPZ.xP));
+   string body = BuildQueryBody(e, BPd.B(a, OrderTemplate), L(a), BuildPageInfo(n, t, z), a.bQ(InputNames.xP));
    string action = q(f, "Search");
-   this.J(BPd.U(((BPd)this).I, null, action, v(a.bQ(BPZ.Q)) + body));
+   this.J(BPd.U(((BPd)this).I, null, action, v(a.bQ(InputNames.Q)) + body));
   }
 
   /// <summary>
@@ -149,7 +149,7 @@ namespace ralriRen
   /// </summary>
   protected internal string L(BuM a)
   {
-   string select = a.bQ(BPZ.xS);
+   string select = a.bQ(InputNames.xS);
    string attributes = "";
    bool allColumns = BYn.kj(select) || select.Equals("*");
    if (!allColumns)
@@ -252,27 +252,27 @@ namespace ralriRen
      {
       string[] parts = BEM.q(relative, "/");
       skip = parts.Length != 3 || !parts[1].ToLower().Equals("activityparty") || !parts[2].ToLower().Equals("partyid");
-      // Party ids, types and names accumulate with the BPZ.W separator so that all parties of one
+      // Party ids, types and names accumulate with the InputNames.W separator so that all parties of one
       // column end up in one output value.
-      if (!skip) { partyIds = partyIds + value + BPZ.W; }
+      if (!skip) { partyIds = partyIds + value + InputNames.W; }
      }
      else
      {
       skip = !inActivityParty;
       if (!skip)
       {
-       input.mu(name + BPZ.Wi, partyIds);
-       input.mu(name + BPZ.WY, partyTypes);
-       input.mu(name + BPZ.Wj, partyNames);
+       input.mu(name + InputNames.Wi, partyIds);
+       input.mu(name + InputNames.WY, partyTypes);
+       input.mu(name + InputNames.Wj, partyNames);
       }
       else
       {
        skip = !this.isLookup;
        if (!skip)
        {
-        input.mu(name + BPZ.Wh, value);
-        input.mu(name + BPZ.Wf, lookupName);
-        input.mu(name + BPZ.WO, lookupType);
+        input.mu(name + InputNames.Wh, value);
+        input.mu(name + InputNames.Wf, lookupName);
+        input.mu(name + InputNames.WO, lookupType);
        }
        else { input.mu(name, value); }
       }
@@ -358,11 +358,11 @@ namespace ralriRen
         for (i = 0; i < count; i++)
         {
          skip = !cje.g(i).ToLower().Equals("type");
-         if (!skip) { partyTypes = partyTypes + cje.H(i) + BPZ.W; }
+         if (!skip) { partyTypes = partyTypes + cje.H(i) + InputNames.W; }
          else
          {
           skip = !cje.g(i).ToLower().Equals("name");
-          if (!skip) { partyNames = partyNames + cje.H(i) + BPZ.W; }
+          if (!skip) { partyNames = partyNames + cje.H(i) + InputNames.W; }
          }
         }
        }
@@ -381,8 +381,8 @@ namespace ralriRen
        skip = !BYn.kj(columnType);
        if (!skip)
        {
-        String cachedValueType = input.bQ("cache:" + name + BPZ.Wh);
-        String cachedIdType = input.bQ("cache:" + name + BPZ.Wi);
+        String cachedValueType = input.bQ("cache:" + name + InputNames.Wh);
+        String cachedIdType = input.bQ("cache:" + name + InputNames.Wi);
         skip = BYn.kj(cachedValueType);
         if (!skip) { columnType = cachedValueType; }
         else

@@ -64,23 +64,23 @@ namespace ralriRen
   {
    input = a;
    this.x(a);
-   entitySet = a.bQ(BPZ.c);
+   entitySet = a.bQ(InputNames.c);
    string status, state, subject;
    bool hasValue = !BYn.kj(entitySet);
    if (!hasValue) { throw Bni.i("SetStateException", "The EntitySet attribute is null or empty"); }
-   status = a.bQ(BPZ.S);
+   status = a.bQ(InputNames.S);
    hasValue = !BYn.kj(status);
    if (!hasValue) { throw Bni.i("SetStateException", "The StateCode is null or empty."); }
-   state = a.bQ(BPZ.d);
+   state = a.bQ(InputNames.d);
    hasValue = !BYn.kj(state);
    if (!hasValue) { throw Bni.i("SetStateException", "The StateCode is null or empty."); }
-   subject = a.bQ(BPZ.P);
+   subject = a.bQ(InputNames.P);
    q(a, emptyValue, entitySet, status, state, subject);
   }
 
   protected internal void q(BuM a, string extra, string entityName, string status, string state, string subject)
   {
-   string id = a.bQ(BPZ.xi);
+   string id = a.bQ(InputNames.xi);
    string action, body;
    bool flag = !BYn.kj(id);
    if (!flag) { throw Bni.i("CoreException", "The Id attribute is null or empty"); }
@@ -94,7 +94,7 @@ namespace ralriRen
    }
    else
    {
-    J(BPd.U(((BPd)this).I, null, action, this.w(a.bQ(BPZ.Q), "Execute", action, false) + body));
+    J(BPd.U(((BPd)this).I, null, action, this.w(a.bQ(InputNames.Q), "Execute", action, false) + body));
    }
   }
 
@@ -151,7 +151,7 @@ namespace ralriRen
 
   /// <summary>
   /// An executeresponse element marks success and emits one row with the input id. Reaching the
-  /// BPZ.WQ path without that element records success=false instead.
+  /// InputNames.WQ path without that element records success=false instead.
   /// </summary>
   protected internal void c(string a, string e, string j)
   {
@@ -159,13 +159,13 @@ namespace ralriRen
    if (!flag)
    {
     succeeded = true;
-    input.mu(BPZ.xi, input.bQ(BPZ.xi));
+    input.mu(InputNames.xi, input.bQ(InputNames.xi));
     input.mu("success", "true");
     input.YG();
    }
    else
    {
-    flag = !a.ToLower().Equals(BPZ.WQ) || succeeded;
+    flag = !a.ToLower().Equals(InputNames.WQ) || succeeded;
     if (!flag) { input.mu("success", "false"); }
    }
   }

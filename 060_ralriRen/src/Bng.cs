@@ -22,13 +22,13 @@ namespace ralriRen {
     }
     public void Qh(BuM connection) {
       x(connection);
-      string url = connection.bQ(BPZ.m);
+      string url = connection.bQ(InputNames.m);
       if (BYn.kj(url)) {
         throw Bni.i("CoreException", "The URL attribute is null or empty.");
       }
       f = Bxn.U(null, url);
-      string user = connection.bQ(BPZ.A);
-      string password = connection.bQ(BPZ.N);
+      string user = connection.bQ(InputNames.A);
+      string password = connection.bQ(InputNames.N);
       if (BYn.kj(user)) {
         throw Bni.i("CoreException", "The user attribute is null or empty");
       }
@@ -37,12 +37,12 @@ namespace ralriRen {
       }
       string[] timestamps = BPd.o();
       l = timestamps[1];
-      RetrieveCrmTicket(user, password, Bxn.k(connection.bQ(BPZ.m), connection.bQ(BPZ.h)));
-      connection.mu(BPZ.WB, cld);
-      connection.mu(BPZ.WA, G);
-      connection.mu(BPZ.Wr, l);
-      connection.mu(BPZ.Wm, a);
-      connection.mu(BPZ.WN, this.H);
+      RetrieveCrmTicket(user, password, Bxn.k(connection.bQ(InputNames.m), connection.bQ(InputNames.h)));
+      connection.mu(InputNames.WB, cld);
+      connection.mu(InputNames.WA, G);
+      connection.mu(InputNames.Wr, l);
+      connection.mu(InputNames.Wm, a);
+      connection.mu(InputNames.WN, this.H);
       connection.YG();
     }
   }

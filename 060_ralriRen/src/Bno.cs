@@ -48,35 +48,35 @@ namespace ralriRen {
         fetchXml;
       bool isEmpty =
         BYn.kj (
-          request.bQ ( BPZ.xT ) );
+          request.bQ ( InputNames.xT ) );
       if ( !isEmpty ) {
         rowCount =
           BYn.kF (
-            request.bQ ( BPZ.xT ) );
+            request.bQ ( InputNames.xT ) );
       }
 
       isEmpty =
         BYn.kj (
-          request.bQ ( BPZ.xj ) );
+          request.bQ ( InputNames.xj ) );
       if ( !isEmpty ) {
         pagingCookie =
           request.bQ (
-            BPZ.xj );
+            InputNames.xj );
       }
 
       isEmpty =
         BYn.kj (
-          request.bQ ( BPZ.xG ) );
+          request.bQ ( InputNames.xG ) );
       if ( !isEmpty ) {
         pageNumber =
           BYn.kF (
-            request.bQ ( BPZ.xG ) );
+            request.bQ ( InputNames.xG ) );
       }
 
 
       top =
         request.bQ (
-          BPZ.xd );
+          InputNames.xd );
       isEmpty =
         BYn.kj (
           top );
@@ -94,7 +94,7 @@ namespace ralriRen {
 
       pageSize =
         input.bQ (
-          BPZ.xY );
+          InputNames.xY );
       isEmpty =
         !BYn.kj (
           pageSize );
@@ -108,12 +108,12 @@ namespace ralriRen {
       useFormattedValues =
         BYn.Sr (
           input.bQ (
-            BPZ.x
+            InputNames.x
           ),
           false );
       fetchXml =
         input.bQ (
-          BPZ.T );
+          InputNames.T );
       // Rows are not counted until the first entity element of this response has closed.
       beforeFirstEntity =
         true;
@@ -126,7 +126,7 @@ namespace ralriRen {
         entityName =
           BPd.y (
             input.bQ (
-              BPZ.c
+              InputNames.c
             )
           );
         SendQueryExpression (
@@ -161,7 +161,7 @@ namespace ralriRen {
     private void SendFetchXml ( BuM input, string count, string page, string cookie ) {
       string fetchXml =
         input.bQ (
-          BPZ.T
+          InputNames.T
         );
       string body,
         serviceUrl;
@@ -268,7 +268,7 @@ namespace ralriRen {
             serviceUrl,
             this.w (
               input.bQ (
-                BPZ.Q
+                InputNames.Q
               ),
               "RetrieveMultiple",
               serviceUrl,
@@ -296,7 +296,7 @@ namespace ralriRen {
             cookie
           ),
           input.bQ (
-            BPZ.xP
+            InputNames.xP
           )
         );
       string serviceUrl =
@@ -338,7 +338,7 @@ namespace ralriRen {
             serviceUrl,
             this.w (
               input.bQ (
-                BPZ.Q
+                InputNames.Q
               ),
               "RetrieveMultiple",
               serviceUrl,
@@ -387,7 +387,7 @@ namespace ralriRen {
     protected internal string BuildColumnSet ( BuM input ) {
       string select =
         input.bQ (
-          BPZ.xS
+          InputNames.xS
         );
       string columnsXml =
         "";
@@ -662,7 +662,7 @@ namespace ralriRen {
                 );
               if ( !skip ) {
                 request.mu (
-                  attributeKey + BPZ.Wh,
+                  attributeKey + InputNames.Wh,
                   text
                 );
               }
@@ -673,7 +673,7 @@ namespace ralriRen {
                   );
                 if ( !skip ) {
                   request.mu (
-                    attributeKey + BPZ.WO,
+                    attributeKey + InputNames.WO,
                     text
                   );
                 }
@@ -684,7 +684,7 @@ namespace ralriRen {
                     );
                   if ( !skip ) {
                     request.mu (
-                      attributeKey + BPZ.Wf,
+                      attributeKey + InputNames.Wf,
                       text
                     );
                   }
@@ -706,12 +706,12 @@ namespace ralriRen {
                     text.ToLower ( );
                 }
 
-                // Collection members are accumulated only for the key matched by BPZ.WS. The
-                // values are joined with the BPZ.W separator and written out when the attribute
+                // Collection members are accumulated only for the key matched by InputNames.WS. The
+                // values are joined with the InputNames.W separator and written out when the attribute
                 // element closes.
                 skip =
                   !collectionKey.Equals (
-                    BPZ.WS
+                    InputNames.WS
                   ) ||
                   !lowerPath.Equals (
                     CollectionIdPath
@@ -720,12 +720,12 @@ namespace ralriRen {
                   this.collectionIds =
                     this.collectionIds +
                     text +
-                    BPZ.W;
+                    InputNames.W;
                 }
                 else {
                   skip =
                     !collectionKey.Equals (
-                      BPZ.WS
+                      InputNames.WS
                     ) ||
                     !lowerPath.Equals (
                       CollectionLogicalNamePath
@@ -734,12 +734,12 @@ namespace ralriRen {
                     this.collectionLogicalNames =
                       this.collectionLogicalNames +
                       text +
-                      BPZ.W;
+                      InputNames.W;
                   }
                   else {
                     skip =
                       !collectionKey.Equals (
-                        BPZ.WS
+                        InputNames.WS
                       ) ||
                       !lowerPath.Equals (
                         CollectionNamePath
@@ -748,7 +748,7 @@ namespace ralriRen {
                       collectionNames =
                         collectionNames +
                         text +
-                        BPZ.W;
+                        InputNames.W;
                     }
                   }
                 }
@@ -841,7 +841,7 @@ namespace ralriRen {
                             );
                           if ( !skip ) {
                             request.mu (
-                              aliasKey + BPZ.Wh,
+                              aliasKey + InputNames.Wh,
                               text
                             );
                           }
@@ -852,7 +852,7 @@ namespace ralriRen {
                               );
                             if ( !skip ) {
                               request.mu (
-                                aliasKey + BPZ.WO,
+                                aliasKey + InputNames.WO,
                                 text
                               );
                             }
@@ -863,7 +863,7 @@ namespace ralriRen {
                                 );
                               if ( !skip ) {
                                 request.mu (
-                                  aliasKey + BPZ.Wf,
+                                  aliasKey + InputNames.Wf,
                                   text
                                 );
                               }
@@ -914,15 +914,15 @@ namespace ralriRen {
               );
             if ( !skip ) {
               request.mu (
-                attributeKey + BPZ.Wi,
+                attributeKey + InputNames.Wi,
                 this.collectionIds
               );
               request.mu (
-                attributeKey + BPZ.WY,
+                attributeKey + InputNames.WY,
                 this.collectionLogicalNames
               );
               request.mu (
-                attributeKey + BPZ.Wj,
+                attributeKey + InputNames.Wj,
                 collectionNames
               );
             }
@@ -978,7 +978,7 @@ namespace ralriRen {
                   // response is treated as unparseable. The first recorded error is kept.
                   skip =
                     !lowerPath.Equals (
-                      BPZ.WQ
+                      InputNames.WQ
                     ) ||
                     entitiesFound;
                   if ( !skip ) {

@@ -69,7 +69,7 @@ namespace ralriRen {
 
         protected internal void L(BuM i, String entityName) {
             string uri = q(base.f, "Organization");
-            this.J(BPd.U(((BPd)this).I, null, uri, v(i.bQ(BPZ.Q)) + BuildRetrieveOrganizationBody(entityName)));
+            this.J(BPd.U(((BPd)this).I, null, uri, v(i.bQ(InputNames.Q)) + BuildRetrieveOrganizationBody(entityName)));
 
         }
 
@@ -88,13 +88,13 @@ namespace ralriRen {
         protected internal void U(BuM i) {
 
             // obtain user name
-            String su = i.bQ(BPZ.A);
+            String su = i.bQ(InputNames.A);
             if (BYn.kj(su)) {
                 throw Bni.i("CoreException", "The user attribute is null or empty");
             }
 
             // obtain password
-            String pass = i.bQ(BPZ.N);
+            String pass = i.bQ(InputNames.N);
             if (BYn.kj(pass)) {
                 throw Bni.i("CoreException", "The password attribute is null or empty");
             }
@@ -114,7 +114,7 @@ namespace ralriRen {
             String org_id = "";
             // Unlike BxV, the name is taken from two connection settings and not from an item
             // input.
-            string orgName = Bxn.k(((BPd)this).I.tY(BPZ.m), ((BPd)this).I.tY(BPZ.h));
+            string orgName = Bxn.k(((BPd)this).I.tY(InputNames.m), ((BPd)this).I.tY(InputNames.h));
 
             String resp = BPd.U(((BPd)this).I, null, GetDiscoveryServiceUrl(base.f), string.Format(discOrgsBodyAuthTemplate, SecurityElement.Escape(su), SecurityElement.Escape(pass)));
 
@@ -150,7 +150,7 @@ namespace ralriRen {
 
 
         private String GetDiscoveryServiceUrl(String baseUrl) {
-            String spla = ((BPd)this).I.tY(BPZ.WB);
+            String spla = ((BPd)this).I.tY(InputNames.WB);
             String serviceUrl;
             // Any non-empty value for the WB setting selects the SPLA endpoint; otherwise the AD
             // endpoint is used.

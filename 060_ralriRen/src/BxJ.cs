@@ -45,26 +45,26 @@ namespace ralriRen {
 
             // The paging inputs are optional. When they are absent, defaults apply: page 1, an
             // empty cookie, and 0 results returned.
-            if (!BYn.kj(actionItem.bQ(BPZ.xT))) {
-                resultsReturned = BYn.kF(actionItem.bQ(BPZ.xT));
+            if (!BYn.kj(actionItem.bQ(InputNames.xT))) {
+                resultsReturned = BYn.kF(actionItem.bQ(InputNames.xT));
             }
 
-            if (!BYn.kj(actionItem.bQ(BPZ.xj))) {
-                cookieString = actionItem.bQ(BPZ.xj);
+            if (!BYn.kj(actionItem.bQ(InputNames.xj))) {
+                cookieString = actionItem.bQ(InputNames.xj);
             }
 
-            if (!BYn.kj(actionItem.bQ(BPZ.xG))) {
-                pageCount = BYn.kF(actionItem.bQ(BPZ.xG));
+            if (!BYn.kj(actionItem.bQ(InputNames.xG))) {
+                pageCount = BYn.kF(actionItem.bQ(InputNames.xG));
             }
 
-            String pageSize = j.bQ(BPZ.xY);
+            String pageSize = j.bQ(InputNames.xY);
             if (BYn.kj(pageSize)) {
                 pageSize = "" + BPd.cja;
             }
 
             // A value of -1 means no row limit. A non-empty value sets the cap that WG compares
             // against resultsReturned.
-            String maxValue = actionItem.bQ(BPZ.xd);
+            String maxValue = actionItem.bQ(InputNames.xd);
             if (!BYn.kj(maxValue)) {
                 maxResults = BYn.kF(maxValue);
             }else{
@@ -84,7 +84,7 @@ namespace ralriRen {
 
         private void ExecuteFetch(BuM item, string pageSize, string pageCount, string cookieString) {
             // Get fetchXML value from the connector
-            String fetchXml = item.bQ(BPZ.T);
+            String fetchXml = item.bQ(InputNames.T);
 
             if (BYn.kj(fetchXml)) {
                 throw Bni.i("CoreException", "The fetchXML is null or empty.");
@@ -109,7 +109,7 @@ namespace ralriRen {
             if (((BPd)this).R)
                 this.J(BPk.x(((BPd)this).I, uri, sOP, req));
             else
-                this.J(BPd.U(((BPd)this).I, null, uri, w(item.bQ(BPZ.Q), "RetrieveMultiple", uri, false) + req));
+                this.J(BPd.U(((BPd)this).I, null, uri, w(item.bQ(InputNames.Q), "RetrieveMultiple", uri, false) + req));
         }
 
 
@@ -173,8 +173,8 @@ namespace ralriRen {
                     if (colNameDB == null) {
                         colType = actionItem.bQ("cache:" + opStrRef);
                         if (BYn.kj(colType)) {
-                            String lookupCached = actionItem.bQ("cache:" + opStrRef + BPZ.Wh);
-                            String otherCached = actionItem.bQ("cache:" + opStrRef + BPZ.Wi);
+                            String lookupCached = actionItem.bQ("cache:" + opStrRef + InputNames.Wh);
+                            String otherCached = actionItem.bQ("cache:" + opStrRef + InputNames.Wi);
                             if (BYn.kj(lookupCached) == false) {
                                 colType = lookupCached.ToLower();
                             } else
@@ -206,7 +206,7 @@ namespace ralriRen {
                 // Lookup, customer and owner columns get the Wh suffix, so their output names
                 // match the cached lookup key.
                 if ((BYn.kj(colType) == false) && (colType.Equals("lookup") || colType.Equals("customer") || colType.Equals("owner"))) {
-                    actionItem.mu("" + opStrRef + BPZ.Wh, text);
+                    actionItem.mu("" + opStrRef + InputNames.Wh, text);
                 }
                 else {
                     actionItem.mu("" + opStrRef, text);

@@ -36,7 +36,7 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 	/// </summary>
 	private string GetOnlineStsUrl (BuM item)
 	{
-		string user = item.bQ(BPZ.A);
+		string user = item.bQ(InputNames.A);
 		// A user name is required because the realm lookup is keyed on the login name.
 		if(BYn.kj(user))
 		{
@@ -93,7 +93,7 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 		string mode = Bxn.q(item.Yu() );
 		string format = "";
 		base.x(item);
-		if(mode.Equals(BPZ.mv) || mode.Equals(BPZ.mW))//Online mode
+		if(mode.Equals(InputNames.mv) || mode.Equals(InputNames.mW))//Online mode
 		{
 			// The realm lookup is optional and defaults to false when getOnlineSTS is missing or
 			// unparsable.
@@ -110,11 +110,11 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 				format="https://login.microsoftonline.com/RST2.srf";
 			}
 		}
-		else if(mode.Equals(BPZ.mx))//Live mode
+		else if(mode.Equals(InputNames.mx))//Live mode
 		{
 			format = "https://login.live.com/extSTS.srf";
 		}
-		else if(mode.Equals(BPZ.WZ) || mode.Equals(BPZ.mA))
+		else if(mode.Equals(InputNames.WZ) || mode.Equals(InputNames.mA))
 		{
 			// For the remaining claim-based modes the address comes from the connection, and may
 			// be empty.
@@ -135,7 +135,7 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 		else
 		{
 			item.mu("success", "true");
-			item.mu(BPZ.r, format );
+			item.mu(InputNames.r, format );
 		}
 
 		item.YG(  ) ;

@@ -81,7 +81,7 @@ namespace ralriRen {
                 this.J(BPk.x(((BPd)this).I, uri, BPk.U("Retrieve", false), reqXml));
             }
             else {
-                this.J(BPd.U(((BPd)this).I, null, uri, w(i.bQ(BPZ.Q), "Retrieve", uri, false) + reqXml));
+                this.J(BPd.U(((BPd)this).I, null, uri, w(i.bQ(InputNames.Q), "Retrieve", uri, false) + reqXml));
             }
         }
 
@@ -116,7 +116,7 @@ namespace ralriRen {
 
             // orgName is compared with each UniqueName through BEM.e, not plain equality; on a
             // match it takes the spelling the server returned.
-            string orgName = Bxn.k(((BPd)this).f, i.bQ(BPZ.h));
+            string orgName = Bxn.k(((BPd)this).f, i.bQ(InputNames.h));
             string uri = this.GetDiscoveryUrl(((BPd)this).f);
 
 
@@ -124,7 +124,7 @@ namespace ralriRen {
 
             // Discovery is always called through BPd.U with a header built for "Execute", whatever
             // R says for the retrieve call.
-            string resp = BPd.U(((BPd)this).I, null, uri, w(i.bQ(BPZ.Q), "Execute", uri, true) + discOrgsBodyTemplate);
+            string resp = BPd.U(((BPd)this).I, null, uri, w(i.bQ(InputNames.Q), "Execute", uri, true) + discOrgsBodyTemplate);
 
 
 
@@ -161,7 +161,7 @@ namespace ralriRen {
 
 
         private string GetDiscoveryUrl(string orgURL) {
-            string authUrl = ((BPd)this).I.tY(BPZ.r);
+            string authUrl = ((BPd)this).I.tY(InputNames.r);
             // A login.live.com authentication URL selects the dev.* discovery hosts; an empty one
             // selects disco.*.
             bool useDev = !BYn.kj(authUrl) && authUrl.StartsWith("https://login.live.com");

@@ -105,7 +105,7 @@ namespace ralriRen
 
 			if (BEM.e(crmSdk, "CRM 4.0")==true)
 			{
-				throw Bni.i("ExecuteRequestException", "Use CRM 2011 requests for {0}. CRM 4.0 requests are not compatible with {0} in this version." , q.bQ(BPZ.G));
+				throw Bni.i("ExecuteRequestException", "Use CRM 2011 requests for {0}. CRM 4.0 requests are not compatible with {0} in this version." , q.bQ(InputNames.G));
 			}
 
 
@@ -202,7 +202,7 @@ namespace ralriRen
 				output = BPd.U(
 					((BPd)this).I,
 					null, serviceURL,
-					this.w(q.bQ(BPZ.Q),
+					this.w(q.bQ(InputNames.Q),
 							"Execute",
 							serviceURL, false) +
 							soapinput);

@@ -105,7 +105,7 @@ namespace ralriRen
 
 			if (BEM.e(crmSdk, "CRM 2011")==true)
 			{
-				throw Bni.i("ExecuteRequestException", "Use CRM 4.0 requests for {0}. CRM 2011 requests are not compatible with {0} in this version." , q.bQ(BPZ.G));
+				throw Bni.i("ExecuteRequestException", "Use CRM 4.0 requests for {0}. CRM 2011 requests are not compatible with {0} in this version." , q.bQ(InputNames.G));
 			}
 
 
@@ -192,7 +192,7 @@ namespace ralriRen
 			string output = "";
 
 			output = BPd.U(((BPd)this).I, null, serviceURL, 
-					v(q.bQ(BPZ.Q)) + soapinput);
+					v(q.bQ(InputNames.Q)) + soapinput);
 
 			// Watch for results
 			if (BYn.kj(q.bQ("entitypath")) == false)

@@ -34,7 +34,7 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 
 		base.x(item);
 
-    string precision = item.bQ(BPZ.O);
+    string precision = item.bQ(InputNames.O);
 		if(BYn.kj(precision))
 		{
 			throw Bni.i("DescribeEntityException", "The PricingDecimalPrecision attribute is null or empty.");
@@ -56,7 +56,7 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 		string requestUrl = ((BPd) this).f + "/XRMServices/2011/Organization.svc";
 		// The entity name is passed through BPd.y before being placed into the envelope's
 		// LogicalName slot.
-		string body = string.Format( RetrieveEntityEnvelope , (object)BPd.y(item.bQ(BPZ.c)));
+		string body = string.Format( RetrieveEntityEnvelope , (object)BPd.y(item.bQ(InputNames.c)));
 
 		string result ;
 		// When R is set the request goes through BPk.x with an Execute action header; otherwise
@@ -67,7 +67,7 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 		}
 		else
 		{
-			result = BPd.U(((BPd) this).I ,null, requestUrl , w(item.bQ(BPZ.Q), "Execute", requestUrl, false) + body);
+			result = BPd.U(((BPd) this).I ,null, requestUrl , w(item.bQ(InputNames.Q), "Execute", requestUrl, false) + body);
 		}
 
 		return result;

@@ -105,20 +105,20 @@ namespace ralriRen
 			// The page size falls back to the default when not given.
 			string recordsPerPage = "";
 
-			if (!BYn.kj(q.bQ(BPZ.xT)))
-				this.rowsReturned = BYn.kF(q.bQ(BPZ.xT));
+			if (!BYn.kj(q.bQ(InputNames.xT)))
+				this.rowsReturned = BYn.kF(q.bQ(InputNames.xT));
 
-			if (!BYn.kj(q.bQ(BPZ.xj)))
-				pagingCookie = q.bQ(BPZ.xj);
+			if (!BYn.kj(q.bQ(InputNames.xj)))
+				pagingCookie = q.bQ(InputNames.xj);
 
-			if (!BYn.kj(q.bQ(BPZ.xG)))
-				pageNumber = BYn.kF(q.bQ(BPZ.xG));
+			if (!BYn.kj(q.bQ(InputNames.xG)))
+				pageNumber = BYn.kF(q.bQ(InputNames.xG));
 
-			recordsPerPage = q.bQ(BPZ.xY);
+			recordsPerPage = q.bQ(InputNames.xY);
 			if (BYn.kj(recordsPerPage) == true)
 				recordsPerPage = "" + BPd.cja;
 
-			string fetchCount = q.bQ(BPZ.xd);
+			string fetchCount = q.bQ(InputNames.xd);
 			if (!BYn.kj(fetchCount))
 				maxRows = BYn.kF(fetchCount);
 			else
@@ -139,7 +139,7 @@ namespace ralriRen
 		private void ExecuteFetch(BuM fetchRequest, string pageSize, string page, string cookie)
 		{
 			// Get fetch XML
-			string fetch = fetchRequest.bQ(BPZ.T);
+			string fetch = fetchRequest.bQ(InputNames.T);
 
 			if (BYn.kj(fetch))
 				throw Bni.i("CoreException", "The fetchXML is null or empty.");
@@ -154,7 +154,7 @@ namespace ralriRen
 			// Now, we do the Execute part.
 			string soapURL = q(base.f, "Fetch");
 
-			string outputsoap = BPd.U(((BPd)this).I, null, soapURL, v(fetchRequest.bQ(BPZ.Q)) + soapreq);
+			string outputsoap = BPd.U(((BPd)this).I, null, soapURL, v(fetchRequest.bQ(InputNames.Q)) + soapreq);
 
 			// Read the response.
 			this.J(outputsoap);
@@ -245,8 +245,8 @@ namespace ralriRen
                         if (BYn.kj(entityName))
                         {
                             // Look for cached attribute types.
-                            string cachedType = request.bQ("cache:" + name + BPZ.Wh);
-                            string cachedAltType =  request.bQ("cache:" + name + BPZ.Wi);
+                            string cachedType = request.bQ("cache:" + name + InputNames.Wh);
+                            string cachedAltType =  request.bQ("cache:" + name + InputNames.Wi);
                         
                             if (!BYn.kj(cachedType))
                             {
@@ -303,7 +303,7 @@ namespace ralriRen
                 // if the node type is lookup or customer or owner, store the value under the type suffix
                 if ( BYn.kj(entityName) == false && (entityName.Equals("lookup") || entityName.Equals("customer") || entityName.Equals("owner")))
                 {
-                    request.mu(name + BPZ.Wh, value);                    
+                    request.mu(name + InputNames.Wh, value);                    
                 }
                 else
                 {

@@ -8,8 +8,8 @@ namespace ralriRen {
       Bri request = null;
       try {
         string serviceUrl = f + "/XRMServices/2011/Organization.svc";
-        string logFile = connection.bQ(BPZ.xK);
-        int verbosity = BYn.T(connection.bQ(BPZ.xZ), 0);
+        string logFile = connection.bQ(InputNames.xK);
+        int verbosity = BYn.T(connection.bQ(InputNames.xZ), 0);
         BTA settings = connection.Ya();
         BYn.CG(connection.Yu(), settings, false);
         settings.NV("user", user);
@@ -52,13 +52,13 @@ namespace ralriRen {
     }
     public void Qh(BuM connection) {
       x(connection);
-      string url = connection.bQ(BPZ.m);
+      string url = connection.bQ(InputNames.m);
       if (BYn.kj(url)) {
         throw Bni.i("CoreException", "The URL attribute is null or empty.");
       }
-      f = Bxn.U(Bxn.k(connection.bQ(BPZ.m), connection.bQ(BPZ.h)), url);
-      string user = connection.bQ(BPZ.A);
-      string password = connection.bQ(BPZ.N);
+      f = Bxn.U(Bxn.k(connection.bQ(InputNames.m), connection.bQ(InputNames.h)), url);
+      string user = connection.bQ(InputNames.A);
+      string password = connection.bQ(InputNames.N);
       if (BYn.kj(user)) {
         throw Bni.i("CoreException", "The user attribute is null or empty");
       }
@@ -68,11 +68,11 @@ namespace ralriRen {
       string[] timestamps = BPd.o();
       l = timestamps[1];
       LoginWithSpnego(connection, user, password);
-      connection.mu(BPZ.WB, cld);
-      connection.mu(BPZ.WA, G);
-      connection.mu(BPZ.Wr, l);
-      connection.mu(BPZ.Wm, a);
-      connection.mu(BPZ.WN, this.H);
+      connection.mu(InputNames.WB, cld);
+      connection.mu(InputNames.WA, G);
+      connection.mu(InputNames.Wr, l);
+      connection.mu(InputNames.Wm, a);
+      connection.mu(InputNames.WN, this.H);
       connection.YG();
     }
   }

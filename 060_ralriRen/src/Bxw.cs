@@ -34,7 +34,7 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 
 		base.x(item);
 
-    string precision = item.bQ(BPZ.O);
+    string precision = item.bQ(InputNames.O);
 		if(BYn.kj(precision))
 		{
 			throw Bni.i("DescribeEntityException", "The PricingDecimalPrecision attribute is null or empty.");
@@ -52,9 +52,9 @@ info.tD("<input name='firewall_server'   desc='IP Address or host name of the fi
 	{
 		string requestUrl = q(f , "DescribeEntity");
 
-		string body = string.Format( RetrieveEntityEnvelope , (object)BPd.y(item.bQ(BPZ.c)));
+		string body = string.Format( RetrieveEntityEnvelope , (object)BPd.y(item.bQ(InputNames.c)));
 
-		string result = BPd.U(((BPd) this).I ,null, requestUrl , v(item.bQ(BPZ.Q)) + body);
+		string result = BPd.U(((BPd) this).I ,null, requestUrl , v(item.bQ(InputNames.Q)) + body);
 		return result;
 	}
 

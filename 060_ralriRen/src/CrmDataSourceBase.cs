@@ -94,91 +94,91 @@ namespace ralriRen
 
 			// An unset authscheme defaults to basic. The version branches below may overwrite this
 			// value.
-			bool skip = !BYn.kj(settings.bQ(BPZ.B));
+			bool skip = !BYn.kj(settings.bQ(InputNames.B));
 			if (!skip)
 			{
 				accessPoint.NV("authscheme", "basic");
 			}
 			else
 			{
-				accessPoint.NV("authscheme", settings.bQ(BPZ.B));
+				accessPoint.NV("authscheme", settings.bQ(InputNames.B));
 			}
 
-			skip = BYn.kj(settings.bQ(BPZ.K));
+			skip = BYn.kj(settings.bQ(InputNames.K));
 			if (!skip)
 			{
-				charset = settings.bQ(BPZ.K);
+				charset = settings.bQ(InputNames.K);
 			}
 
-			string crmVersion = settings.bQ(BPZ.G);
+			string crmVersion = settings.bQ(InputNames.G);
 			// These three versions force basic and build the host from the url setting alone.
-			skip = !crmVersion.Equals(BPZ.mv) && !crmVersion.Equals(BPZ.mx) && !crmVersion.Equals(BPZ.mW);
+			skip = !crmVersion.Equals(InputNames.mv) && !crmVersion.Equals(InputNames.mx) && !crmVersion.Equals(InputNames.mW);
 			if (!skip)
 			{
 				accessPoint.NV("authscheme", "basic");
-				host = Bxn.U(null, settings.bQ(BPZ.m));
+				host = Bxn.U(null, settings.bQ(InputNames.m));
 			}
 			else
 			{
-				// These versions force basic and build the host from both the url and the BPZ.h
+				// These versions force basic and build the host from both the url and the InputNames.h
 				// setting.
-				skip = !crmVersion.Equals(BPZ.WZ) && !crmVersion.Equals(BPZ.mA);
+				skip = !crmVersion.Equals(InputNames.WZ) && !crmVersion.Equals(InputNames.mA);
 				if (!skip)
 				{
 					accessPoint.NV("authscheme", "basic");
-					host = Bxn.U(Bxn.k(settings.bQ(BPZ.m), settings.bQ(BPZ.h)), settings.bQ(BPZ.m));
+					host = Bxn.U(Bxn.k(settings.bQ(InputNames.m), settings.bQ(InputNames.h)), settings.bQ(InputNames.m));
 				}
 				else
 				{
 					// This is the only version that keeps a configured authscheme; every other
 					// version forces basic.
-					skip = !crmVersion.Equals(BPZ.Wd);
+					skip = !crmVersion.Equals(InputNames.Wd);
 					if (!skip)
 					{
-						skip = !BYn.kj(settings.bQ(BPZ.B));
+						skip = !BYn.kj(settings.bQ(InputNames.B));
 						if (!skip)
 						{
 							accessPoint.NV("authscheme", "basic");
 						}
 						else
 						{
-							accessPoint.NV("authscheme", settings.bQ(BPZ.B));
+							accessPoint.NV("authscheme", settings.bQ(InputNames.B));
 						}
-						host = Bxn.U(null, settings.bQ(BPZ.m));
+						host = Bxn.U(null, settings.bQ(InputNames.m));
 					}
 					else
 					{
-						skip = !crmVersion.Equals(BPZ.WP);
+						skip = !crmVersion.Equals(InputNames.WP);
 						if (!skip)
 						{
 							accessPoint.NV("authscheme", "basic");
-							host = Bxn.U(null, settings.bQ(BPZ.m));
+							host = Bxn.U(null, settings.bQ(InputNames.m));
 						}
 						else
 						{
-							skip = !crmVersion.Equals(BPZ.WK);
+							skip = !crmVersion.Equals(InputNames.WK);
 							if (!skip)
 							{
 								accessPoint.NV("authscheme", "basic");
 								// Form authentication is flagged only for this version and the
 								// next one.
 								isFormAuthentication = true;
-								host = Bxn.U(Bxn.k(settings.bQ(BPZ.m), settings.bQ(BPZ.h)), settings.bQ(BPZ.m));
+								host = Bxn.U(Bxn.k(settings.bQ(InputNames.m), settings.bQ(InputNames.h)), settings.bQ(InputNames.m));
 							}
 							else
 							{
-								skip = !crmVersion.Equals(BPZ.mm);
+								skip = !crmVersion.Equals(InputNames.mm);
 								if (!skip)
 								{
 									accessPoint.NV("authscheme", "basic");
 									isFormAuthentication = true;
-									host = Bxn.U(Bxn.k(settings.bQ(BPZ.m), settings.bQ(BPZ.h)), settings.bQ(BPZ.m));
+									host = Bxn.U(Bxn.k(settings.bQ(InputNames.m), settings.bQ(InputNames.h)), settings.bQ(InputNames.m));
 								}
 								else
 								{
 									// Any version not matched above is rejected here, before a
 									// host is set.
-									throw Bni.i("CoreException", "Set the '{0}' connection string property to one of the following values: CRM 4.0, CRM 4.0 IFD, CRM 2011, CRM 2011IFD, CRM Online.", BPZ.G);
+									throw Bni.i("CoreException", "Set the '{0}' connection string property to one of the following values: CRM 4.0, CRM 4.0 IFD, CRM 2011, CRM 2011IFD, CRM Online.", InputNames.G);
 								}
 							}
 						}
@@ -196,7 +196,7 @@ namespace ralriRen
 		protected internal static string BuildOrderBy(BuM settings, string format)
 		{
 			string result = "";
-			string orderBy = settings.bQ(BPZ.xL);
+			string orderBy = settings.bQ(InputNames.xL);
 			bool skip = BYn.kj(orderBy);
 			if (!skip)
 			{
@@ -246,8 +246,8 @@ namespace ralriRen
 		/// <returns>The logical name and uniqueid.</returns>
 		protected internal static string[] GetReferenceValues(BuM settings, string field, BVw names, BVw values, string type)
 		{
-			// This defaults currentType to BPZ.xu.
-			string[] result = GetReferenceValues(settings, field, names, values, type, BPZ.xu);
+			// This defaults currentType to InputNames.xu.
+			string[] result = GetReferenceValues(settings, field, names, values, type, InputNames.xu);
 			return result;
 		}
 		
@@ -270,7 +270,7 @@ namespace ralriRen
 			bool skip = !type.Equals("owner") && !type.Equals("lookup") && !type.Equals("customer");
 			if (!skip)
 			{
-				index = names.IndexOf(field + BPZ.Wh);
+				index = names.IndexOf(field + InputNames.Wh);
 				skip = index == -1;
 				if (!skip)
 				{
@@ -288,7 +288,7 @@ namespace ralriRen
 						throw Bni.i("CoreException", "The {0}_LogicalName and {0}_Id are both required to set {0}.", field);
 					}
 				}
-				index = names.IndexOf(field + BPZ.WO);
+				index = names.IndexOf(field + InputNames.WO);
 				skip = index == -1;
 				if (!skip)
 				{
@@ -304,7 +304,7 @@ namespace ralriRen
 					}
 				}
 				// This companion entry is only blanked, not returned.
-				index = names.IndexOf(field + BPZ.Wf);
+				index = names.IndexOf(field + InputNames.Wf);
 				skip = index == -1;
 				if (!skip)
 				{
@@ -317,21 +317,21 @@ namespace ralriRen
 				// two nulls and leaves names untouched.
 				skip = !type.Equals("partylist") && !type.Equals("calendarrules");
 				if (!skip) {
-					index = names.IndexOf(field + BPZ.Wi);
+					index = names.IndexOf(field + InputNames.Wi);
 					skip = index == -1;
 					if (!skip)
 					{
 						result[0] = settings.mr(currentType, (int)values.n(index));
 						names.w(index, "");
 					}
-					index = names.IndexOf(field + BPZ.WY);
+					index = names.IndexOf(field + InputNames.WY);
 					skip = index == -1;
 					if (!skip)
 					{
 						result[1] = settings.mr(currentType, (int)values.n(index));
 						names.w(index, "");
 					}
-					index = names.IndexOf(field + BPZ.Wj);
+					index = names.IndexOf(field + InputNames.Wj);
 					skip = index == -1;
 					if (!skip)
 					{
@@ -431,35 +431,35 @@ namespace ralriRen
 			}
 			else
 			{
-				settings.mu(BPZ.c, user);
-				settings.mu(BPZ.xm, password);
-				settings.mu(BPZ.Y, url);
-				settings.mu(BPZ.Z, requestUser);
-				settings.mu(BPZ.xv, requestPassword);
-				settings.mu(BPZ.xW, deviceName);
-				settings.mu(BPZ.xN, devicePassword);
-				settings.mu(BPZ.xA, organizationName);
+				settings.mu(InputNames.c, user);
+				settings.mu(InputNames.xm, password);
+				settings.mu(InputNames.Y, url);
+				settings.mu(InputNames.Z, requestUser);
+				settings.mu(InputNames.xv, requestPassword);
+				settings.mu(InputNames.xW, deviceName);
+				settings.mu(InputNames.xN, devicePassword);
+				settings.mu(InputNames.xA, organizationName);
 				// -1 means "not given": that setting is left as it is rather than written.
 				skip = timeout == -1;
 				if (!skip)
 				{
-					settings.mu(BPZ.xB, timeout + "");
+					settings.mu(InputNames.xB, timeout + "");
 				}
 				skip = retries == -1;
 				if (!skip)
 				{
-					settings.mu(BPZ.xr, retries + "");
+					settings.mu(InputNames.xr, retries + "");
 				}
 				skip = packetizedDelay == -1;
 				if (!skip)
 				{
-					settings.mu(BPZ.xQ, packetizedDelay + "");
+					settings.mu(InputNames.xQ, packetizedDelay + "");
 				}
 				// An empty sslCert leaves any existing setting unchanged.
 				skip = BYn.kj(sslCert);
 				if (!skip)
 				{
-					settings.mu(BPZ.xh, sslCert);
+					settings.mu(InputNames.xh, sslCert);
 				}
 				settings.YG();
 			}
@@ -526,8 +526,8 @@ namespace ralriRen
 		protected internal static string PostXml(BTA transport, Bxi credentials, string url, string content, string contentType)
 		{
 			string response = "";
-			string logFile = transport.tY(BPZ.xK);
-			int verbosity = BYn.T(transport.tY(BPZ.xZ), 0);
+			string logFile = transport.tY(InputNames.xK);
+			int verbosity = BYn.T(transport.tY(InputNames.xZ), 0);
 			string message;
 			// The request is logged only when a log file is set, no credentials object is given
 			// and verbosity is 3 or more.
@@ -613,7 +613,7 @@ namespace ralriRen
 				throw Bni.i("CoreException", BYn.On(ex));
 			}
 			// The response bytes are decoded with the transport's charset setting.
-			response = BYn.Sw(request.o(), transport.tY(BPZ.K));
+			response = BYn.Sw(request.o(), transport.tY(InputNames.K));
 			request.c();
 			string result;
 			result = response;
@@ -685,9 +685,9 @@ namespace ralriRen
 		/// <returns>True if the connection is edit otherwise return false.</returns>
 		protected internal static bool IsEditConnection(BuM settings)
 		{
-			// The result is true only when the BPZ.i count is positive; zero or negative counts as
+			// The result is true only when the InputNames.i count is positive; zero or negative counts as
 			// a new connection.
-			int count = settings.bN(BPZ.i);
+			int count = settings.bN(InputNames.i);
 			bool result;
 			bool skip = count <= 0;
 			if (!skip)

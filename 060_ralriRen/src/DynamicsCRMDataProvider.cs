@@ -275,8 +275,8 @@ namespace ralriRen
 			{
 				// The request name at this index is the key suffix for every per-entity input,
 				// such as entityset:name.
-				string requestName = input.mr(BPZ.i, index);
-				string entitySet = input.bQ(BPZ.c + ":" + requestName);
+				string requestName = input.mr(InputNames.i, index);
+				string entitySet = input.bQ(InputNames.c + ":" + requestName);
 
 				// The loop stops at the first entity without an entity set. Nothing has been sent
 				// at that point, because the body is only posted after the loop finishes.
@@ -304,7 +304,7 @@ namespace ralriRen
 			}
 			else
 			{
-				J(BPd.U(((BPd)this).I, null, service, this.w(input.bQ(BPZ.Q), "Execute", service, false) + body));
+				J(BPd.U(((BPd)this).I, null, service, this.w(input.bQ(InputNames.Q), "Execute", service, false) + body));
 			}
 		}
 
@@ -418,7 +418,7 @@ namespace ralriRen
 					// from pushing a second row for the same item.
 					responseFound = true;
 					request.mu("success", "true");
-					request.mu(BPZ.xi, text);
+					request.mu(InputNames.xi, text);
 					request.YG();
 				}
 				else if (name.Equals("ExecuteMultipleResponseItem"))
@@ -519,7 +519,7 @@ namespace ralriRen
 			string requests = "";
 			// A single entity set applies to every id in the batch, unlike the add handler, which
 			// reads one set per request name.
-			string entitySet = input.bQ(BPZ.c);
+			string entitySet = input.bQ(InputNames.c);
 
 			int index = startIndex;
 
@@ -553,7 +553,7 @@ namespace ralriRen
 			}
 			else
 			{
-				J(BPd.U(((BPd)this).I, null, service, w(input.bQ(BPZ.Q), "Execute", service, false) + body));
+				J(BPd.U(((BPd)this).I, null, service, w(input.bQ(InputNames.Q), "Execute", service, false) + body));
 			}
 		}
 

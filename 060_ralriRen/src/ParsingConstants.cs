@@ -4,12 +4,12 @@ namespace ralriRen {
     /// <summary> 
     /// Names of the inputs, values and CRM versions used by the procedures of this driver.
     /// </summary>
-    internal sealed class BPZ {
+    internal sealed class InputNames {
         /// <summary>
         /// Holds only static strings. Input names are matched by these keys, so changing a value
         /// changes the name that callers must supply.
         /// </summary>
-        public BPZ() {
+        public InputNames() {
 
         }
 

@@ -299,19 +299,19 @@ namespace ralriRen {
               columnType.Equals("Customer")) {
                 var idColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
-                  columnName + BPZ.Wh, columnSchemaName + BPZ.WE,
+                  columnName + InputNames.Wh, columnSchemaName + InputNames.WE,
                   columnType, displayName, description, -1, -1, BPd.Q, "");
-                cjq.q((columnName + BPZ.Wh), idColumn);
+                cjq.q((columnName + InputNames.Wh), idColumn);
 
                 var logicalNameColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
-                  columnName + BPZ.WO, columnSchemaName + BPZ.Wu,
+                  columnName + InputNames.WO, columnSchemaName + InputNames.Wu,
                   columnType, lookupDisplayName, "", -1, -1, BPd.cjb, values);
-                cjq.q((columnName + BPZ.WO), logicalNameColumn);
+                cjq.q((columnName + InputNames.WO), logicalNameColumn);
 
                 var nameColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
-                  columnName + BPZ.Wf, columnSchemaName + BPZ.Wc,
+                  columnName + InputNames.Wf, columnSchemaName + InputNames.Wc,
                   columnType,
                   "",
                   "",
@@ -319,26 +319,26 @@ namespace ralriRen {
                   -1,
                   size,
                   "");
-                cjq.q((columnName + BPZ.Wf), nameColumn);
+                cjq.q((columnName + InputNames.Wf), nameColumn);
             }
             else if (columnType.Equals("PartyList")) {
                 var idColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
-                  columnName + BPZ.Wi, columnSchemaName + BPZ.WL,
+                  columnName + InputNames.Wi, columnSchemaName + InputNames.WL,
                   columnType, displayName, description, -1, -1, -1, "");
-                cjq.q((columnName + BPZ.Wi), idColumn);
+                cjq.q((columnName + InputNames.Wi), idColumn);
 
                 var logicalNameColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
-                  columnName + BPZ.WY, columnSchemaName + BPZ.WG,
+                  columnName + InputNames.WY, columnSchemaName + InputNames.WG,
                   columnType, "", "", -1, -1, -1, values);
-                cjq.q((columnName + BPZ.WY), logicalNameColumn);
+                cjq.q((columnName + InputNames.WY), logicalNameColumn);
 
                 var nameColumn = new ColumnInfo(
                   tableName, tableSchemaName, "false",
-                  columnName + BPZ.Wj, columnSchemaName + BPZ.WT,
+                  columnName + InputNames.Wj, columnSchemaName + InputNames.WT,
                   columnType, "", "", -1, -1, -1, "");
-                cjq.q((columnName + BPZ.Wj), nameColumn);
+                cjq.q((columnName + InputNames.Wj), nameColumn);
             }
             else {
                 // Only plain columns can be the primary key, and the match ignores case. The extra

@@ -126,19 +126,19 @@ namespace ralriRen
 
 		protected internal void SubmitDelete(BuM ec)
 		{
-			string text = ec.bQ(BPZ.xi);
+			string text = ec.bQ(InputNames.xi);
 			if (!BYn.kj(text))
 			{
 				throw Bni.i("CoreException", "The Id attribute is null or empty", new object[0]);
 			}
 			string m = BPk.k(base.f);
-			string p = string.Format(BxT.deleteBody, BPd.y(ec.bQ(BPZ.c)), text);
+			string p = string.Format(BxT.deleteBody, BPd.y(ec.bQ(InputNames.c)), text);
 			if (base.R)
 			{
 				this.J(BPk.x(base.I, m, BPk.U("Delete", false), p));
 				return;
 			}
-			this.J(BPd.U(base.I, null, m, this.w(ec.bQ(BPZ.Q), "Delete", m, false) + p));
+			this.J(BPd.U(base.I, null, m, this.w(ec.bQ(InputNames.Q), "Delete", m, false) + p));
 		}
 
 		public override void p(string name, string nameSpace, string tagName, bool isEmptyEntity)
@@ -165,12 +165,12 @@ namespace ralriRen
 			if (nodePath.ToLower().Equals("/envelope/body/deleteresponse"))
 			{
 				this.deleted = true;
-				this.entity.mu(BPZ.xi, this.entity.bQ(BPZ.xi));
+				this.entity.mu(InputNames.xi, this.entity.bQ(InputNames.xi));
 				this.entity.mu("success", "true");
 				this.entity.YG();
 				return;
 			}
-			if (nodePath.ToLower().Equals(BPZ.WQ) && !this.deleted)
+			if (nodePath.ToLower().Equals(InputNames.WQ) && !this.deleted)
 			{
 				this.entity.mu("success", "false");
 				this.entity.YG();
@@ -216,14 +216,14 @@ namespace ralriRen
 
 		protected internal void SubmitDelete(BuM ec)
 		{
-			string text = ec.bQ(BPZ.xi);
+			string text = ec.bQ(InputNames.xi);
 			if (!BYn.kj(text))
 			{
 				throw Bni.i("CoreException", "The Id attribute is null or empty", new object[0]);
 			}
 			string cip = base.q(base.f, "Delete");
-			string p = string.Format(BxC.deleteBody, BPd.y(ec.bQ(BPZ.c)), text);
-			this.J(BPd.U(base.I, null, cip, this.v(ec.bQ(BPZ.Q)) + p));
+			string p = string.Format(BxC.deleteBody, BPd.y(ec.bQ(InputNames.c)), text);
+			this.J(BPd.U(base.I, null, cip, this.v(ec.bQ(InputNames.Q)) + p));
 		}
 
 		public override void p(string name, string nameSpace, string tagName, bool isEmptyEntity)
@@ -250,12 +250,12 @@ namespace ralriRen
 			if (nodePath.ToLower().Equals("/envelope/body/deleteresponse"))
 			{
 				this.deleted = true;
-				this.entity.mu(BPZ.xi, this.entity.bQ(BPZ.xi));
+				this.entity.mu(InputNames.xi, this.entity.bQ(InputNames.xi));
 				this.entity.mu("success", "true");
 				this.entity.YG();
 				return;
 			}
-			if (nodePath.ToLower().Equals(BPZ.WQ) && !this.deleted)
+			if (nodePath.ToLower().Equals(InputNames.WQ) && !this.deleted)
 			{
 				this.entity.mu("success", "false");
 				this.entity.YG();
