@@ -34,7 +34,7 @@ namespace cos160I
     public string AuthCookie { get { string result = authCookie ; return result ; } set { authCookie = value ; SetValue ( "Auth Cookie" , value ) ; } }
     private string authCookie ;
     private string authScheme ;
-    [ DefaultValue ( "SHAREPOINTONLINE" ) , YC , Yv ( "NONE,NTLM,BASIC,DIGEST,NEGOTIATE,SHAREPOINTONLINE" ) , Category ( "Authentication" ) , RefreshProperties ( RefreshProperties . All ) , Description ( "The scheme used for authentication. Accepted entries are NTLM, BASIC, DIGEST, NONE, NEGOTIATE, or SHAREPOINTONLINE." ) , TypeConverter ( typeof ( YX ) ) , DisplayName ( "Auth Scheme" ) ]
+    [ DefaultValue ( "SHAREPOINTONLINE" ) , ConnectionRequiredAttribute , Yv ( "NONE,NTLM,BASIC,DIGEST,NEGOTIATE,SHAREPOINTONLINE" ) , Category ( "Authentication" ) , RefreshProperties ( RefreshProperties . All ) , Description ( "The scheme used for authentication. Accepted entries are NTLM, BASIC, DIGEST, NONE, NEGOTIATE, or SHAREPOINTONLINE." ) , TypeConverter ( typeof ( YX ) ) , DisplayName ( "Auth Scheme" ) ]
     public string AuthScheme { get { string result = authScheme ; return result ; } set { authScheme = value ; SetValue ( "Auth Scheme" , value ) ; } }
     [ Description ( "The AutoCache property controls automatic caching of data." ) , DefaultValue ( false ) , Category ( "Caching" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Auto Cache" ) ]
     public bool AutoCache { get { bool result = autoCache ; return result ; } set { autoCache = value ; SetValue ( "Auto Cache" , value ) ; } }
@@ -142,7 +142,7 @@ namespace cos160I
     [ DefaultValue ( "" ) , Category ( "" ) , Description ( "The other parameters necessary to connect to a data source, such as username and password, when applicable." ) , DisplayName ( "Other" ) , RefreshProperties ( RefreshProperties . All ) ]
     public string Other { get { string result = other ; return result ; } set { other = value ; SetValue ( "Other" , value ) ; } }
     private string password ;
-    [ DefaultValue ( "" ) , YC , Category ( "Authentication" ) , RefreshProperties ( RefreshProperties . All ) , PasswordPropertyText ( true ) , Description ( "The password used to authenticate to the MSProject site." ) , DisplayName ( "Password" ) ]
+    [ DefaultValue ( "" ) , ConnectionRequiredAttribute , Category ( "Authentication" ) , RefreshProperties ( RefreshProperties . All ) , PasswordPropertyText ( true ) , Description ( "The password used to authenticate to the MSProject site." ) , DisplayName ( "Password" ) ]
     public string Password { get { string result = password ; return result ; } set { password = value ; SetValue ( "Password" , value ) ; } }
     private string proxyAuthScheme ;
     [ DefaultValue ( "" ) , TypeConverter ( typeof ( YX ) ) , DisplayName ( "Proxy Auth Scheme" ) , Yv ( "BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY" ) , Description ( "The proxy server authorization scheme (default: BASIC)." ) , Category ( "Proxy" ) , RefreshProperties ( RefreshProperties . All ) ]
@@ -190,7 +190,7 @@ namespace cos160I
     [ Description ( "Report all identifiers in uppercase. This is the default for Oracle databases and thus allows better integration with Oracle tools such as the Oracle Database Gateway." ) , Category ( "" ) , DefaultValue ( false ) , DisplayName ( "Upper Case Identifiers" ) , RefreshProperties ( RefreshProperties . All ) ]
     public bool UpperCaseIdentifiers { get { bool result = upperCaseIdentifiers ; return result ; } set { upperCaseIdentifiers = value ; SetValue ( "Upper Case Identifiers" , value ) ; } }
     private string url ;
-    [ YC , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Url" ) , Category ( "Authentication" ) , Description ( "URL to the Organization root or the MSProject services file. For example, http://MySite/MyOrganization." ) , DefaultValue ( "" ) ]
+    [ ConnectionRequiredAttribute , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Url" ) , Category ( "Authentication" ) , Description ( "URL to the Organization root or the MSProject services file. For example, http://MySite/MyOrganization." ) , DefaultValue ( "" ) ]
     public string Url { get { string result = url ; return result ; } set { url = value ; SetValue ( "Url" , value ) ; } }
     private string useEtags ;
     [ DefaultValue ( "False" ) , Description ( "Whether or  not the OData source uses Etags." ) , DisplayName ( "Use Etags" ) , RefreshProperties ( RefreshProperties . All ) , Category ( "" ) ]
@@ -199,7 +199,7 @@ namespace cos160I
     [ RefreshProperties ( RefreshProperties . All ) , Category ( "" ) , Description ( "Boolean determining if the Id column representing the direct URL to a given entity will be displayed." ) , DisplayName ( "Use Id Url" ) , DefaultValue ( "True" ) ]
     public string UseIdUrl { get { string result = useIdUrl ; return result ; } set { useIdUrl = value ; SetValue ( "Use Id Url" , value ) ; } }
     private string user ;
-    [ DefaultValue ( "" ) , YC , RefreshProperties ( RefreshProperties . All ) , Category ( "Authentication" ) , Description ( "The user who is authenticating to the MSProject site." ) , DisplayName ( "User" ) ]
+    [ DefaultValue ( "" ) , ConnectionRequiredAttribute , RefreshProperties ( RefreshProperties . All ) , Category ( "Authentication" ) , Description ( "The user who is authenticating to the MSProject site." ) , DisplayName ( "User" ) ]
     public string User { get { string result = user ; return result ; } set { user = value ; SetValue ( "User" , value ) ; } }
     private string verbosity ;
     [ Category ( "Logging" ) , DisplayName ( "Verbosity" ) , RefreshProperties ( RefreshProperties . All ) , Description ( "The verbosity level that determines the amount of detail included in the log file." ) , DefaultValue ( "1" ) ]

@@ -5,6 +5,6 @@ namespace cos160I {
     /// Marks a connection setting needed to reach the MS Project site.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
-    internal sealed class YC : Attribute {
+    internal sealed class ConnectionRequiredAttribute : Attribute {
     }
 }
