@@ -94,7 +94,7 @@ namespace cos160I
     [ DefaultValue ( "" ) , Editor ( typeof ( Yb ) , typeof ( UITypeEditor ) ) , RefreshProperties ( RefreshProperties . All ) , Category ( "Schema" ) , Description ( "A path to the directory that contains the schema files defining tables, views, and stored procedures." ) , DisplayName ( "Location" ) ]
     public string Location { get { string result = location ; return result ; } set { location = value ; SetValue ( "Location" , value ) ; } }
     private string logfile ;
-    [ Description ( "A path to the log file." ) , Category ( "Logging" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Logfile" ) , DefaultValue ( "" ) , Editor ( typeof ( YW ) , typeof ( UITypeEditor ) ) ]
+    [ Description ( "A path to the log file." ) , Category ( "Logging" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Logfile" ) , DefaultValue ( "" ) , Editor ( typeof ( FilePathEditor ) , typeof ( UITypeEditor ) ) ]
     public string Logfile { get { string result = logfile ; return result ; } set { logfile = value ; SetValue ( "Logfile" , value ) ; } }
     [ Category ( "" ) , DisplayName ( "Map To Int" ) , DefaultValue ( false ) , Description ( "This property controls whether or not the long type maps to SQL_INTEGER instead of SQL_BIGINT. It is false by default." ) , RefreshProperties ( RefreshProperties . All ) ]
     public bool MapToInt { get { bool result = mapToInt ; return result ; } set { mapToInt = value ; SetValue ( "Map To Int" , value ) ; } }

@@ -2,6 +2,6 @@ namespace cos160I {
     /// <summary>
     /// Editor for settings that hold a file path (the file picker), as App's one.
     /// </summary>
-    internal class YW : App.FilePathEditor {
+    internal class FilePathEditor : App.FilePathEditor {
     }
 }
