@@ -91,7 +91,7 @@ namespace cos160I
     [ Description ( "The maximum length of a primary key column." ) , Category ( "" ) , DefaultValue ( "255" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Limit Key Size" ) ]
     public string LimitKeySize { get { string result = limitKeySize ; return result ; } set { limitKeySize = value ; SetValue ( "Limit Key Size" , value ) ; } }
     private string location ;
-    [ DefaultValue ( "" ) , Editor ( typeof ( Yb ) , typeof ( UITypeEditor ) ) , RefreshProperties ( RefreshProperties . All ) , Category ( "Schema" ) , Description ( "A path to the directory that contains the schema files defining tables, views, and stored procedures." ) , DisplayName ( "Location" ) ]
+    [ DefaultValue ( "" ) , Editor ( typeof ( FolderPathEditor ) , typeof ( UITypeEditor ) ) , RefreshProperties ( RefreshProperties . All ) , Category ( "Schema" ) , Description ( "A path to the directory that contains the schema files defining tables, views, and stored procedures." ) , DisplayName ( "Location" ) ]
     public string Location { get { string result = location ; return result ; } set { location = value ; SetValue ( "Location" , value ) ; } }
     private string logfile ;
     [ Description ( "A path to the log file." ) , Category ( "Logging" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Logfile" ) , DefaultValue ( "" ) , Editor ( typeof ( FilePathEditor ) , typeof ( UITypeEditor ) ) ]

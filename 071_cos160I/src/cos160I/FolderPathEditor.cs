@@ -2,6 +2,6 @@ namespace cos160I {
     /// <summary>
     /// Editor for settings that hold a folder path (the folder picker), as App's one.
     /// </summary>
-    internal class Yb : App.FolderPathEditor {
+    internal class FolderPathEditor : App.FolderPathEditor {
     }
 }
