@@ -2,6 +2,6 @@ namespace cos160I {
     /// <summary>
     /// The drop-down of a setting's value-list choices, as App's ValueListConverter gives it.
     /// </summary>
-    internal class YX : App.ValueListConverter {
+    internal class ValueListConverter : App.ValueListConverter {
     }
 }
