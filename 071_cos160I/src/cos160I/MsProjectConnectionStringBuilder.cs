@@ -34,7 +34,7 @@ namespace cos160I
     public string AuthCookie { get { string result = authCookie ; return result ; } set { authCookie = value ; SetValue ( "Auth Cookie" , value ) ; } }
     private string authCookie ;
     private string authScheme ;
-    [ DefaultValue ( "SHAREPOINTONLINE" ) , ConnectionRequiredAttribute , Yv ( "NONE,NTLM,BASIC,DIGEST,NEGOTIATE,SHAREPOINTONLINE" ) , Category ( "Authentication" ) , RefreshProperties ( RefreshProperties . All ) , Description ( "The scheme used for authentication. Accepted entries are NTLM, BASIC, DIGEST, NONE, NEGOTIATE, or SHAREPOINTONLINE." ) , TypeConverter ( typeof ( ValueListConverter ) ) , DisplayName ( "Auth Scheme" ) ]
+    [ DefaultValue ( "SHAREPOINTONLINE" ) , ConnectionRequiredAttribute , AllowedValuesAttribute ( "NONE,NTLM,BASIC,DIGEST,NEGOTIATE,SHAREPOINTONLINE" ) , Category ( "Authentication" ) , RefreshProperties ( RefreshProperties . All ) , Description ( "The scheme used for authentication. Accepted entries are NTLM, BASIC, DIGEST, NONE, NEGOTIATE, or SHAREPOINTONLINE." ) , TypeConverter ( typeof ( ValueListConverter ) ) , DisplayName ( "Auth Scheme" ) ]
     public string AuthScheme { get { string result = authScheme ; return result ; } set { authScheme = value ; SetValue ( "Auth Scheme" , value ) ; } }
     [ Description ( "The AutoCache property controls automatic caching of data." ) , DefaultValue ( false ) , Category ( "Caching" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Auto Cache" ) ]
     public bool AutoCache { get { bool result = autoCache ; return result ; } set { autoCache = value ; SetValue ( "Auto Cache" , value ) ; } }
@@ -65,7 +65,7 @@ namespace cos160I
     public string CustomUrlParams { get { string result = customUrlParams ; return result ; } set { customUrlParams = value ; SetValue ( "Custom Url Params" , value ) ; } }
     private string dataFormat ;
     private string firewallPassword ;
-    [ RefreshProperties ( RefreshProperties . All ) , DefaultValue ( "" ) , Yv ( "ATOM,JSON" ) , Category ( "Misc" ) , TypeConverter ( typeof ( ValueListConverter ) ) , Description ( "The data format to retrieve data in. Select either ATOM or JSON." ) , DisplayName ( "Data Format" ) ]
+    [ RefreshProperties ( RefreshProperties . All ) , DefaultValue ( "" ) , AllowedValuesAttribute ( "ATOM,JSON" ) , Category ( "Misc" ) , TypeConverter ( typeof ( ValueListConverter ) ) , Description ( "The data format to retrieve data in. Select either ATOM or JSON." ) , DisplayName ( "Data Format" ) ]
     public string DataFormat { get { string result = dataFormat ; return result ; } set { dataFormat = value ; SetValue ( "Data Format" , value ) ; } }
     [ RefreshProperties ( RefreshProperties . All ) , PasswordPropertyText ( true ) , DisplayName ( "Firewall Password" ) , Category ( "Firewall" ) , Description ( "A password, if authentication is required to connect through a firewall." ) , DefaultValue ( "" ) ]
     public string FirewallPassword { get { string result = firewallPassword ; return result ; } set { firewallPassword = value ; SetValue ( "Firewall Password" , value ) ; } }
@@ -76,7 +76,7 @@ namespace cos160I
     [ Description ( "Specify a firewall name or IP address to authenticate requested connections, if necessary." ) , DefaultValue ( "" ) , Category ( "Firewall" ) , DisplayName ( "Firewall Server" ) , RefreshProperties ( RefreshProperties . All ) ]
     public string FirewallServer { get { string result = firewallServer ; return result ; } set { firewallServer = value ; SetValue ( "Firewall Server" , value ) ; } }
     private string firewallType ;
-    [ Description ( "The type of firewall to connect through." ) , DefaultValue ( "NONE" ) , Yv ( "NONE,TUNNEL,SOCKS4,SOCKS5" ) , Category ( "Firewall" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Firewall Type" ) , TypeConverter ( typeof ( ValueListConverter ) ) ]
+    [ Description ( "The type of firewall to connect through." ) , DefaultValue ( "NONE" ) , AllowedValuesAttribute ( "NONE,TUNNEL,SOCKS4,SOCKS5" ) , Category ( "Firewall" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Firewall Type" ) , TypeConverter ( typeof ( ValueListConverter ) ) ]
     public string FirewallType { get { string result = firewallType ; return result ; } set { firewallType = value ; SetValue ( "Firewall Type" , value ) ; } }
     private string firewallUser ;
     [ DisplayName ( "Firewall User" ) , Category ( "Firewall" ) , RefreshProperties ( RefreshProperties . All ) , Description ( "The user name to authenticate with the firewall." ) , DefaultValue ( "" ) ]
@@ -130,10 +130,10 @@ namespace cos160I
     [ Category ( "OAuth" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "OAuth Request Token URL" ) , Description ( "The URL the service provides to retrieve request tokens from. Required in OAuth 1.0." ) , DefaultValue ( "" ) ]
     public string OAuthRequestTokenUrl { get { string result = oauthRequestTokenUrl ; return result ; } set { oauthRequestTokenUrl = value ; SetValue ( "OAuth Request Token URL" , value ) ; } }
     private string oauthVersion ;
-    [ Category ( "OAuth" ) , DefaultValue ( "" ) , DisplayName ( "OAuth Version" ) , Yv ( "1.0,2.0" ) , TypeConverter ( typeof ( ValueListConverter ) ) , RefreshProperties ( RefreshProperties . All ) , Description ( "The version of OAuth being used. Enter 1.0 or 2.0." ) ]
+    [ Category ( "OAuth" ) , DefaultValue ( "" ) , DisplayName ( "OAuth Version" ) , AllowedValuesAttribute ( "1.0,2.0" ) , TypeConverter ( typeof ( ValueListConverter ) ) , RefreshProperties ( RefreshProperties . All ) , Description ( "The version of OAuth being used. Enter 1.0 or 2.0." ) ]
     public string OAuthVersion { get { string result = oauthVersion ; return result ; } set { oauthVersion = value ; SetValue ( "OAuth Version" , value ) ; } }
     private string odataVersion ;
-    [ RefreshProperties ( RefreshProperties . All ) , DisplayName ( "OData Version" ) , Yv ( "" ) , TypeConverter ( typeof ( ValueListConverter ) ) , Description ( "The version of OData to use. By default the provider will attempt to auto detect the version." ) , Category ( "Misc" ) , DefaultValue ( "AUTO" ) ]
+    [ RefreshProperties ( RefreshProperties . All ) , DisplayName ( "OData Version" ) , AllowedValuesAttribute ( "" ) , TypeConverter ( typeof ( ValueListConverter ) ) , Description ( "The version of OData to use. By default the provider will attempt to auto detect the version." ) , Category ( "Misc" ) , DefaultValue ( "AUTO" ) ]
     public string ODataVersion { get { string result = odataVersion ; return result ; } set { odataVersion = value ; SetValue ( "OData Version" , value ) ; } }
     private bool offline ;
     [ DefaultValue ( false ) , RefreshProperties ( RefreshProperties . All ) , Description ( "Use offline mode to get the data from the cache instead of the live source." ) , Category ( "Caching" ) , DisplayName ( "Offline" ) ]
@@ -145,7 +145,7 @@ namespace cos160I
     [ DefaultValue ( "" ) , ConnectionRequiredAttribute , Category ( "Authentication" ) , RefreshProperties ( RefreshProperties . All ) , PasswordPropertyText ( true ) , Description ( "The password used to authenticate to the MSProject site." ) , DisplayName ( "Password" ) ]
     public string Password { get { string result = password ; return result ; } set { password = value ; SetValue ( "Password" , value ) ; } }
     private string proxyAuthScheme ;
-    [ DefaultValue ( "" ) , TypeConverter ( typeof ( ValueListConverter ) ) , DisplayName ( "Proxy Auth Scheme" ) , Yv ( "BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY" ) , Description ( "The proxy server authorization scheme (default: BASIC)." ) , Category ( "Proxy" ) , RefreshProperties ( RefreshProperties . All ) ]
+    [ DefaultValue ( "" ) , TypeConverter ( typeof ( ValueListConverter ) ) , DisplayName ( "Proxy Auth Scheme" ) , AllowedValuesAttribute ( "BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY" ) , Description ( "The proxy server authorization scheme (default: BASIC)." ) , Category ( "Proxy" ) , RefreshProperties ( RefreshProperties . All ) ]
     public string ProxyAuthScheme { get { string result = proxyAuthScheme ; return result ; } set { proxyAuthScheme = value ; SetValue ( "Proxy Auth Scheme" , value ) ; } }
     private bool proxyAutoDetect ;
     [ Category ( "Proxy" ) , RefreshProperties ( RefreshProperties . All ) , DisplayName ( "Proxy Auto Detect" ) , DefaultValue ( true ) , Description ( "This indicates whether to use the default system proxy settings or not. Set ProxyAutoDetect to FALSE to use custom proxy settings. This  takes precedence over other proxy settings." ) ]
@@ -160,7 +160,7 @@ namespace cos160I
     [ Description ( "If a proxy server is given, then the HTTP request is sent to the proxy instead of the specified server." ) , DisplayName ( "Proxy Server" ) , DefaultValue ( "" ) , RefreshProperties ( RefreshProperties . All ) , Category ( "Proxy" ) ]
     public string ProxyServer { get { string result = proxyServer ; return result ; } set { proxyServer = value ; SetValue ( "Proxy Server" , value ) ; } }
     private string proxySslType ;
-    [ Yv ( "AUTO,ALWAYS,NEVER,TUNNEL" ) , Category ( "Proxy" ) , Description ( "The SSL type to use when connecting to the proxy server (default: AUTO)." ) , RefreshProperties ( RefreshProperties . All ) , TypeConverter ( typeof ( ValueListConverter ) ) , DisplayName ( "Proxy SSL Type" ) , DefaultValue ( "" ) ]
+    [ AllowedValuesAttribute ( "AUTO,ALWAYS,NEVER,TUNNEL" ) , Category ( "Proxy" ) , Description ( "The SSL type to use when connecting to the proxy server (default: AUTO)." ) , RefreshProperties ( RefreshProperties . All ) , TypeConverter ( typeof ( ValueListConverter ) ) , DisplayName ( "Proxy SSL Type" ) , DefaultValue ( "" ) ]
     public string ProxySslType { get { string result = proxySslType ; return result ; } set { proxySslType = value ; SetValue ( "Proxy SSL Type" , value ) ; } }
     private string proxyUser ;
     [ DisplayName ( "Proxy User" ) , RefreshProperties ( RefreshProperties . All ) , DefaultValue ( "" ) , Description ( "A user name, if authentication is to be used for the proxy." ) , Category ( "Proxy" ) ]

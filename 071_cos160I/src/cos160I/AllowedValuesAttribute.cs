@@ -5,8 +5,8 @@ namespace cos160I {
     /// The comma-separated choices of a connection setting, read by the value-list converter.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
-    internal sealed class Yv : App.AllowedValuesAttribute {
-        public Yv(string values) : base(values) {
+    internal sealed class AllowedValuesAttribute : App.AllowedValuesAttribute {
+        public AllowedValuesAttribute(string values) : base(values) {
         }
     }
 }
