@@ -8,7 +8,7 @@ using System.Data.Common;
 using System.Drawing.Design;
 namespace cos160I
 {
-  [ DefaultProperty ( "Url" ) , TypeConverter ( typeof ( Yh ) ) ]
+  [ DefaultProperty ( "Url" ) , TypeConverter ( typeof ( ConnectionStringConverter ) ) ]
   internal partial class MsProjectConnectionStringBuilder : DbConnectionStringBuilder
   {
     public MsProjectConnectionStringBuilder () : this ( "" ) { }

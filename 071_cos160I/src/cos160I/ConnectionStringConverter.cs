@@ -3,6 +3,6 @@ namespace cos160I {
     /// Orders the builder's settings in the property grid by its keyword list, as App's
     /// ConnectionStringBuilderConverter does.
     /// </summary>
-    internal class Yh : App.ConnectionStringBuilderConverter {
+    internal class ConnectionStringConverter : App.ConnectionStringBuilderConverter {
     }
 }
