@@ -841,7 +841,7 @@ namespace cos160I
       if ( undocumentedProperties == null )
       {
         undocumentedProperties = CreateUndocumentedProperties () ;
-        string setting = tpQ . W . o ( "UndocumentedProperties" ) ;
+        string setting = SettingsProvider . W . o ( "UndocumentedProperties" ) ;
         if ( string . IsNullOrEmpty ( setting ) == false )
         {
           string [ ] parts = tvC . Q ( setting , true , "," ) ;

@@ -5,8 +5,8 @@ namespace cos160I {
     /// The provider's own settings (such as "UndocumentedProperties"), read from the appSettings
     /// of the running program's configuration file.
     /// </summary>
-    internal sealed class tpQ {
-        public static readonly tpQ W = new tpQ();
+    internal sealed class SettingsProvider {
+        public static readonly SettingsProvider W = new SettingsProvider();
 
         /// <summary>
         /// The setting's text, or null when it is not set.
