@@ -841,7 +841,7 @@ namespace cos160I
       if ( undocumentedProperties == null )
       {
         undocumentedProperties = CreateUndocumentedProperties () ;
-        string setting = SettingsProvider . W . o ( "UndocumentedProperties" ) ;
+        string setting = SettingsProvider . Current . GetValue ( "UndocumentedProperties" ) ;
         if ( string . IsNullOrEmpty ( setting ) == false )
         {
           string [ ] parts = tvC . Q ( setting , true , "," ) ;

@@ -6,12 +6,12 @@ namespace cos160I {
     /// of the running program's configuration file.
     /// </summary>
     internal sealed class SettingsProvider {
-        public static readonly SettingsProvider W = new SettingsProvider();
+        public static readonly SettingsProvider Current = new SettingsProvider();
 
         /// <summary>
         /// The setting's text, or null when it is not set.
         /// </summary>
-        public string o(string name) {
+        public string GetValue(string name) {
             return ConfigurationManager.AppSettings[name];
         }
     }
