@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 namespace cos160I {
-    internal static class tvC {
+    internal static class StringUtil {
         /// <summary>
         /// Splits a list at each separator, trimming the parts when asked; empty parts are dropped.
         /// </summary>
