@@ -844,7 +844,7 @@ namespace cos160I
         string setting = SettingsProvider . Current . GetValue ( "UndocumentedProperties" ) ;
         if ( string . IsNullOrEmpty ( setting ) == false )
         {
-          string [ ] parts = StringUtil . Q ( setting , true , "," ) ;
+          string [ ] parts = StringUtil . Split ( setting , true , "," ) ;
           for ( int index = 0 ;
           index < parts . Length ;
           index ++ )

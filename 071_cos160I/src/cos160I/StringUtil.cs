@@ -6,7 +6,7 @@ namespace cos160I {
         /// <summary>
         /// Splits a list at each separator, trimming the parts when asked; empty parts are dropped.
         /// </summary>
-        public static string[] Q(string list, bool trim, string separator) {
+        public static string[] Split(string list, bool trim, string separator) {
             List<string> parts = new List<string>();
             foreach (string part in list.Split(new string[] { separator }, StringSplitOptions.None)) {
                 string s = trim ? part.Trim() : part;
