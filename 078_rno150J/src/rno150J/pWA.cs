@@ -67,7 +67,7 @@ namespace rno150J
 
 		/// <summary>
 		/// Reads the payload after the header when flag 8 is set; a packet shorter than the
-		/// declared length throws pWO code 1.
+		/// declared length throws ProtocolException code 1.
 		/// </summary>
 		public static void r(pWF header, byte[] packet)
 		{
@@ -82,14 +82,14 @@ namespace rno150J
 					bool complete = packet.Length >= header.y;
 					if (!complete)
 					{
-						throw new pWO(1, pWb.p(length, packet.Length));
+						throw new ProtocolException(1, pWb.p(length, packet.Length));
 					}
 					header.cma = reader.T(length);
 				}
 			}
 			catch (System.Exception ex)
 			{
-				throw new pWO(1, XTv.c(ex));
+				throw new ProtocolException(1, XTv.c(ex));
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace rno150J
 			}
 			catch (System.Exception ex)
 			{
-				throw new pWO(1, XTv.c(ex));
+				throw new ProtocolException(1, XTv.c(ex));
 			}
 			return result;
 		}

@@ -5,11 +5,11 @@ namespace rno150J
 	/// <summary>
 	/// Exception that carries a numeric code alongside its message.
 	/// </summary>
-	internal sealed class pWO : System.Exception
+	internal sealed class ProtocolException : System.Exception
 	{
 		private int code;
 
-		public pWO(int code, string message) : base(message)
+		public ProtocolException(int code, string message) : base(message)
 		{
 			this.code = code;
 		}
