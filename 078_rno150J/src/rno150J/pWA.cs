@@ -82,7 +82,7 @@ namespace rno150J
 					bool complete = packet.Length >= header.y;
 					if (!complete)
 					{
-						throw new ProtocolException(1, pWb.p(length, packet.Length));
+						throw new ProtocolException(1, PacketMessages.p(length, packet.Length));
 					}
 					header.cma = reader.T(length);
 				}

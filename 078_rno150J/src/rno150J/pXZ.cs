@@ -1431,7 +1431,7 @@ namespace rno150J
 						else
 						{
 							Log(1, 0, "The SYN SMP packet is missed ", null, null);
-							throw new ProtocolException(2, pWb.u);
+							throw new ProtocolException(2, PacketMessages.u);
 						}
 					}
 

@@ -1,6 +1,6 @@
 namespace rno150J
 {
-	internal sealed class pWb
+	internal sealed class PacketMessages
 	{
 		public static string u = "Expects SYN packet.";
 
