@@ -130,7 +130,7 @@ namespace rno150J
                         // An exception here clears result, so a listener that throws fails the
                         // start.
                         if (!silently)
-                            pGv.j("Listeners could not be initialized.", exception);
+                            RemotingLog.j("Listeners could not be initialized.", exception);
                         result = false;
                         break;
                     }
@@ -158,7 +158,7 @@ namespace rno150J
                     catch (Exception exception)
                     {
                         result = false;
-                        pGv.j("Listeners could not be stopped.", exception);
+                        RemotingLog.j("Listeners could not be stopped.", exception);
                     }
                 }
             }

@@ -57,7 +57,7 @@ namespace rno150J
         {
             try
             {
-                pGv.v("Starting Remoting Win32 Service...");
+                RemotingLog.v("Starting Remoting Win32 Service...");
                 // The target and the starting status are recorded before the start request, so the
                 // poller can tell a real change from the status it began with.
                 requestedStatus = ServiceControllerStatus.Running;
@@ -77,7 +77,7 @@ namespace rno150J
                     exception1 = exception;
                 }
                 exception = exception1;
-                pGv.j("Failed to start Remoting Win32 Service.", exception);
+                RemotingLog.j("Failed to start Remoting Win32 Service.", exception);
                 return false;
             }
         }
@@ -107,7 +107,7 @@ namespace rno150J
                     exception1 = exception;
                 }
                 exception = exception1;
-                pGv.j("Failed to stop Win32 Remoting Service.", exception);
+                RemotingLog.j("Failed to stop Win32 Remoting Service.", exception);
                 return false;
             }
         }
@@ -124,7 +124,7 @@ namespace rno150J
                     return;
                 }
                 this.requestedStatusPollTimer.Stop();
-                pGv.D("Win32 status did not change within the expected time interval");
+                RemotingLog.D("Win32 status did not change within the expected time interval");
                 // On timeout the opposite event is raised: a failed stop raises start, since the
                 // service is taken to be still running, and a failed start raises stop.
                 if (requestedStatus == ServiceControllerStatus.Stopped)
@@ -157,7 +157,7 @@ namespace rno150J
                     {
                         stop(this, EventArgs.Empty);
                     }
-                    pGv.v("Win32 Remoting Service stopped");
+                    RemotingLog.v("Win32 Remoting Service stopped");
                 }
                 // Polling ends once the requested status is reached; a later request starts the
                 // timer again.

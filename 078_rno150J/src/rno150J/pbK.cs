@@ -1253,7 +1253,7 @@ namespace rno150J
 		{
 			lock (logLock)
 			{
-				pGv.D(String.Format("Error: {0}, {1}", sType, sInfo));
+				RemotingLog.D(String.Format("Error: {0}, {1}", sType, sInfo));
 			}
 		}
 
@@ -1261,7 +1261,7 @@ namespace rno150J
 		{
 			lock (logLock)
 			{
-				pGv.v(info);
+				RemotingLog.v(info);
 			}
 		}
 
@@ -1613,7 +1613,7 @@ namespace rno150J
 				}
 				catch (Exception ex)
 				{
-					pGv.j(Messages.CouldNotStop(), ex);
+					RemotingLog.j(Messages.CouldNotStop(), ex);
 				}
 			}
 
@@ -1626,7 +1626,7 @@ namespace rno150J
 				}
 				catch (Exception ex)
 				{
-					pGv.j(Messages.CouldNotStart(), ex);
+					RemotingLog.j(Messages.CouldNotStart(), ex);
 				}
 			}
 
@@ -1642,13 +1642,13 @@ namespace rno150J
 					}
 					else if (this.undoAction != null)
 					{
-						pGv.D("Could not stop listener.");
+						RemotingLog.D("Could not stop listener.");
 						eventSender.Invoke(this.undoAction, null);
 					}
 				}
 				catch (Exception ex)
 				{
-					pGv.j("Could not stop listener.", ex);
+					RemotingLog.j("Could not stop listener.", ex);
 
 					if (this.undoAction != null)
 					{
@@ -1675,13 +1675,13 @@ namespace rno150J
 					}
 					else if (this.undoAction != null)
 					{
-						pGv.D(Messages.CouldNotStart());
+						RemotingLog.D(Messages.CouldNotStart());
 						eventSender.Invoke(this.undoAction, null);
 					}
 				}
 				catch (Exception ex)
 				{
-					pGv.j(Messages.CouldNotStart(), ex);
+					RemotingLog.j(Messages.CouldNotStart(), ex);
 
 					if (this.undoAction != null)
 					{

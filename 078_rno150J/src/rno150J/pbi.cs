@@ -64,7 +64,7 @@ namespace rno150J
                     if (!silently)
                         MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     else
-                        pGv.j("Listener could not be started.", ex);
+                        RemotingLog.j("Listener could not be started.", ex);
                 }
                 catch (Exception)
                 {
@@ -91,7 +91,7 @@ namespace rno150J
             }
             catch (Exception ex)
             {
-                pGv.j("Listener could not be stopped.", ex);
+                RemotingLog.j("Listener could not be stopped.", ex);
             }
         }
 

@@ -77,7 +77,7 @@ namespace rno150J
             // Removing any earlier listener first stops a repeated initialisation from adding a
             // second one, which would log every entry twice.
             Terminate();
-            pGv.j(TraceLevel.Verbose);
+            RemotingLog.j(TraceLevel.Verbose);
             TraceListener customerTraceListener = new EventLogTraceListener(EvdeFen.ODBC.Remoting.ODBCRemotingConfig.REMOTING_SERVICE_NAME);
             Trace.AutoFlush = true;
             Trace.Listeners.Add(customerTraceListener);

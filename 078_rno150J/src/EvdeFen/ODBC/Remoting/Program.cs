@@ -72,8 +72,8 @@ namespace EvdeFen.ODBC.Remoting
         }
         catch (Exception ex)
         {
-          // A service has no console, so startup failures go through pGv.D instead.
-          rno150J.pGv.D(ex.Message);
+          // A service has no console, so startup failures go through RemotingLog.D instead.
+          rno150J.RemotingLog.D(ex.Message);
         }
       }
     }

@@ -6,7 +6,7 @@ namespace rno150J
     /// <summary>
     /// The remoting service's trace log, written through the Trace listeners.
     /// </summary>
-    internal static class pGv
+    internal static class RemotingLog
     {
         private static TraceSwitch level = new TraceSwitch("Remoting", "Remoting service log", "Error");
 
