@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace rno150J;
 
-internal sealed class ServerHost : pGi
+internal sealed class ServerHost : IListener
 {
 	private static object syncRoot = new object();
 

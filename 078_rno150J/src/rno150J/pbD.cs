@@ -113,7 +113,7 @@ namespace rno150J
             lock (locker)
             {
                 result = true;
-                foreach (pGi listener in listeners)
+                foreach (IListener listener in listeners)
                 {
                     try
                     {
@@ -149,7 +149,7 @@ namespace rno150J
                 result = true;
                 // Every listener is stopped even after one fails; only the result records the
                 // failure.
-                foreach (pGi listener in listeners)
+                foreach (IListener listener in listeners)
                 {
                     try
                     {
@@ -169,7 +169,7 @@ namespace rno150J
         private EventHandler<EventArgs> start;
         private EventHandler<EventArgs> stop;
         private bool isRunning = false;
-        private List<pGi> listeners = new List<pGi>();
+        private List<IListener> listeners = new List<IListener>();
         static object locker = new object();
     }
 }

@@ -8,7 +8,7 @@ namespace rno150J
     /// Listener wrapper whose RZ always reports true, so the service proxy always tries to start it
     /// when it is not already enabled.
     /// </summary>
-    internal sealed class pbi : pGi
+    internal sealed class pbi : IListener
     {
         // Fields
         private dvo160b.Isd listenerHost = new dvo160b.Isd();
