@@ -7,7 +7,7 @@ namespace rno150J
     /// In-process proxy holding one pbi listener; RY starts with visible errors and Rd starts
     /// silently.
     /// </summary>
-    internal sealed class pbD : pGb
+    internal sealed class pbD : IListenerHost
     {
         // Methods
         public pbD(string[] args)

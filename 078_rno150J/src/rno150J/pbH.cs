@@ -8,7 +8,7 @@ namespace rno150J
     /// Controls the service from outside through pGD and polls every 100 ms until the status
     /// changes or 10 seconds pass, then raises start or stop.
     /// </summary>
-    internal sealed class pbH : pGb
+    internal sealed class pbH : IListenerHost
     {
         // Methods
         public pbH(string[] args)

@@ -58,7 +58,7 @@ namespace rno150J
 		private CheckBox			   cbRotateLog;
 		private Timer				  timer1;
 		private ComboBox			   cbLogMode;
-		private pGb					 listenerManager;
+		private IListenerHost					 listenerManager;
 		private ContextMenuStrip		menuStatus;
 		private ToolStripMenuItem	   menuCopyStatus;
 		private ToolStripMenuItem	   menuClearStatus;
@@ -1383,7 +1383,7 @@ namespace rno150J
 		{
 			bool bWcf = false;
 
-			pGb ListenerManager;
+			IListenerHost ListenerManager;
 
 			// bWcf is always false here, so the pbD branch is the only one taken.
 			if (bWcf)
@@ -1594,9 +1594,9 @@ namespace rno150J
 			private MethodInvoker doAction;
 			private MethodInvoker undoAction;
 			private System.ComponentModel.ISynchronizeInvoke eventSender;
-			private pGb listenerManager;
+			private IListenerHost listenerManager;
 
-			public ListenerManagerTask(System.ComponentModel.ISynchronizeInvoke eventSender, MethodInvoker doAction, MethodInvoker undoAction, pGb listenerManager)
+			public ListenerManagerTask(System.ComponentModel.ISynchronizeInvoke eventSender, MethodInvoker doAction, MethodInvoker undoAction, IListenerHost listenerManager)
 			{
 				this.eventSender = eventSender;
 				this.doAction = doAction;

@@ -10,7 +10,7 @@ namespace rno150J
     /// </summary>
     internal sealed class pbv : ServiceBase
     {
-        private pGb host;
+        private IListenerHost host;
 
         public pbv()
         {
