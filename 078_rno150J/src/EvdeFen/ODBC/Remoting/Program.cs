@@ -68,7 +68,7 @@ namespace EvdeFen.ODBC.Remoting
           // Services start with the system directory as their working directory, so relative paths
           // would resolve there. Reset it to the executable's folder before the service runs.
           Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-          ServiceBase.Run(new rno150J.pbv());
+          ServiceBase.Run(new rno150J.RemotingService());
         }
         catch (Exception ex)
         {

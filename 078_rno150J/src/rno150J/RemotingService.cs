@@ -8,11 +8,11 @@ namespace rno150J
     /// Windows service entry point; it drives the listeners through pbD and writes to an event log
     /// trace listener named after the service.
     /// </summary>
-    internal sealed class pbv : ServiceBase
+    internal sealed class RemotingService : ServiceBase
     {
         private IListenerHost host;
 
-        public pbv()
+        public RemotingService()
         {
             InitializeComponent();
         }
