@@ -5,7 +5,7 @@ namespace rno150J
     using System.Timers;
 
     /// <summary>
-    /// Controls the service from outside through pGD and polls every 100 ms until the status
+    /// Controls the service from outside through ServiceManager and polls every 100 ms until the status
     /// changes or 10 seconds pass, then raises start or stop.
     /// </summary>
     internal sealed class pbH : IListenerHost
@@ -48,8 +48,8 @@ namespace rno150J
         [System.Runtime.CompilerServices.SpecialName]
         public bool RP()
         {
-            // Reads the live status from pGD instead of a cached value.
-            bool flag = pGD.v() == ServiceControllerStatus.Running;
+            // Reads the live status from ServiceManager instead of a cached value.
+            bool flag = ServiceManager.v() == ServiceControllerStatus.Running;
             return flag;
         }
 
@@ -61,8 +61,8 @@ namespace rno150J
                 // The target and the starting status are recorded before the start request, so the
                 // poller can tell a real change from the status it began with.
                 requestedStatus = ServiceControllerStatus.Running;
-                currentStatus = pGD.v();
-                pGD.w();
+                currentStatus = ServiceManager.v();
+                ServiceManager.w();
                 statusRequestTime = DateTime.Now;
                 this.requestedStatusPollTimer.Start();
                 return true;
@@ -96,7 +96,7 @@ namespace rno150J
                 statusRequestTime = DateTime.Now;
                 // In this path the timer starts before the stop request, the reverse of RY.
                 this.requestedStatusPollTimer.Start();
-                pGD.Q();
+                ServiceManager.Q();
                 return true;
             }
             catch (Exception exception)
@@ -114,7 +114,7 @@ namespace rno150J
 
         private void OnPollTimerElapsed(object sender, ElapsedEventArgs e)
         {
-            ServiceControllerStatus status = pGD.v();
+            ServiceControllerStatus status = ServiceManager.v();
             // Waits while the status is unchanged or differs from the one requested. After 10000
             // ms, for example a stop still not done after 10.2 s, polling ends.
             if ((status == currentStatus) || (status != requestedStatus))

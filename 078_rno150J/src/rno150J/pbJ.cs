@@ -442,13 +442,13 @@ namespace rno150J
 		{
 			// A service that is not running is started whatever settingsChanged says; a running
 			// one is restarted only when something was edited.
-			if (!(pGD.v() == System.ServiceProcess.ServiceControllerStatus.Running))
+			if (!(ServiceManager.v() == System.ServiceProcess.ServiceControllerStatus.Running))
 			{
-				pGD.w();
+				ServiceManager.w();
 			}
 			else if (this.settingsChanged)
 			{
-				pGD.D();
+				ServiceManager.D();
 			}
 		}
 
@@ -457,9 +457,9 @@ namespace rno150J
 		/// </summary>
 		private void StopService()
 		{
-			if (pGD.v() == System.ServiceProcess.ServiceControllerStatus.Running)
+			if (ServiceManager.v() == System.ServiceProcess.ServiceControllerStatus.Running)
 			{
-				pGD.Q();
+				ServiceManager.Q();
 			}
 		}
 

@@ -80,7 +80,7 @@ namespace EvdeFen.ODBC.Remoting
 
     private static void StartCLI(dvo160b.CommandLine cmd, string[] args)
     {
-      // The tb option always hands pGD.H a protocol argument. It defaults to tj and becomes tR
+      // The tb option always hands ServiceManager.H a protocol argument. It defaults to tj and becomes tR
       // only when tR is requested explicitly.
       if (cmd.HasOption(dvo160b.DaemonCommandLine.InstallServiceLong))
       {
@@ -96,10 +96,10 @@ namespace EvdeFen.ODBC.Remoting
           }
         }
 
-        // pGD.H is called first with no arguments and then with the protocol arguments. Keep that
+        // ServiceManager.H is called first with no arguments and then with the protocol arguments. Keep that
         // order.
-        rno150J.pGD.H();
-        rno150J.pGD.H(aargs);
+        rno150J.ServiceManager.H();
+        rno150J.ServiceManager.H(aargs);
       }
       else if (cmd.HasOption(dvo160b.DaemonCommandLine.UninstallServiceLong))
       {
@@ -111,7 +111,7 @@ namespace EvdeFen.ODBC.Remoting
             ODBCRemotingConfig.PROTOCOL_TYPE = rno150J.pbj.THRIFT_BINARY;
           }
         }
-        rno150J.pGD.H();
+        rno150J.ServiceManager.H();
       }
       else
       {

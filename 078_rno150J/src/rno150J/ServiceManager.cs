@@ -8,7 +8,7 @@ namespace rno150J
     /// <summary>
     /// Installs and removes the remoting Windows service through the service control manager (sc.exe).
     /// </summary>
-    internal static class pGD
+    internal static class ServiceManager
     {
         /// <summary>
         /// Removes the service.
