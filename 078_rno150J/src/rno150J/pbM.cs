@@ -82,19 +82,19 @@ namespace rno150J
       }
       string[] dsns = GetDSNs();
       var grantList = new Dictionary<string, string[]>();
-      // Save the pbT state and switch to mode 2 only if needed. The finally block restores the
+      // Save the OdbcRegistry state and switch to mode 2 only if needed. The finally block restores the
       // saved state, so ODBC.INI reads happen in mode 2 and callers see no change.
-      short dwBackupState = pbT.Q();
+      short dwBackupState = OdbcRegistry.Q();
       try
       {
         if (2 != dwBackupState) {
-          pbT.j(2);
+          OdbcRegistry.j(2);
         }
         foreach (string item in dsns)
         {
           // "empty" is the default returned when no grant value exists. Both it and an empty
           // string mean the DSN has no grants.
-          pbT.v(item, GrantsKey, "empty", out string val, "ODBC.INI");
+          OdbcRegistry.v(item, GrantsKey, "empty", out string val, "ODBC.INI");
           if (!string.IsNullOrEmpty(val) && !"empty".Equals(val))
           {
             AddGrants(grantList, item, ParseGrants(val));
@@ -103,7 +103,7 @@ namespace rno150J
       }
       finally {
         if (2 != dwBackupState) {
-          pbT.j(dwBackupState);
+          OdbcRegistry.j(dwBackupState);
         }
       }
 
@@ -142,13 +142,13 @@ namespace rno150J
     {
       tables = new string[0];
       var sb = new StringBuilder();
-      short dwBackupState = pbT.Q();
+      short dwBackupState = OdbcRegistry.Q();
       try
       {
         if (2 != dwBackupState) {
-          pbT.j(2);
+          OdbcRegistry.j(2);
         }
-        pbT.v(key, null, "", out string value, "ODBC.INI");
+        OdbcRegistry.v(key, null, "", out string value, "ODBC.INI");
         if (string.IsNullOrEmpty(value))
         {
           // A DSN whose section has no value names is treated as missing, and this exception is
@@ -162,7 +162,7 @@ namespace rno150J
           string[] values = value.Split(new char[] { '\0' });
           foreach (string item in values)
           {
-            pbT.v(key, item, "", out string temp, "ODBC.INI");
+            OdbcRegistry.v(key, item, "", out string temp, "ODBC.INI");
             if (item.Equals(GrantsKey, StringComparison.InvariantCultureIgnoreCase))
             {
               tables = ParseGrants(temp);
@@ -196,7 +196,7 @@ namespace rno150J
       }
       finally {
         if (2 != dwBackupState) {
-          pbT.j(dwBackupState);
+          OdbcRegistry.j(dwBackupState);
         }
       }
       return sb.ToString();
@@ -210,19 +210,19 @@ namespace rno150J
     {
       string str = "";
       List<string> names = new List<string>();
-      short dwBackupState = pbT.Q();
+      short dwBackupState = OdbcRegistry.Q();
       try
       {
         if (2 != dwBackupState) {
-          pbT.j(2);
+          OdbcRegistry.j(2);
         }
-        pbT.v("ODBC Data Sources", null, "", out str, "ODBC.INI");
+        OdbcRegistry.v("ODBC Data Sources", null, "", out str, "ODBC.INI");
         if (!string.IsNullOrEmpty(str))
         {
           string[] dsns = str.Split(new char[] { '\0' });
           foreach (string dsn in dsns)
           {
-            pbT.v("ODBC Data Sources", dsn, "", out string driver, "ODBC.INI");
+            OdbcRegistry.v("ODBC Data Sources", dsn, "", out string driver, "ODBC.INI");
             if (ODBCRemotingConfig.SQL_DRIVER_NAME.Equals(driver))
             {
               names.Add(dsn);
@@ -232,7 +232,7 @@ namespace rno150J
       }
       finally {
         if (2 != dwBackupState) {
-          pbT.j(dwBackupState);
+          OdbcRegistry.j(dwBackupState);
         }
       }
       names.Sort();
@@ -441,11 +441,11 @@ namespace rno150J
 
       //reset _remoting_grants_
       string[] dsns = GetDSNs();
-      short dwBackupState = pbT.Q();
+      short dwBackupState = OdbcRegistry.Q();
       try
       {
         if (2 != dwBackupState) {
-          pbT.j(2);
+          OdbcRegistry.j(2);
         }
         // Every DSN gets its grant value rewritten. A DSN nobody is granted gets an empty string,
         // which GetUsers reads as no grants.
@@ -465,12 +465,12 @@ namespace rno150J
               list.Append("'").Append(user.GetName()).Append("'");
             }
           }
-          pbT.r(dsn, GrantsKey, list.ToString(), "ODBC.INI");
+          OdbcRegistry.r(dsn, GrantsKey, list.ToString(), "ODBC.INI");
         }
       }
       finally {
         if (2 != dwBackupState) {
-          pbT.j(dwBackupState);
+          OdbcRegistry.j(dwBackupState);
         }
       }
     }

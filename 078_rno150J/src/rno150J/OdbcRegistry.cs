@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace rno150J
 {
-    static class pbT
+    static class OdbcRegistry
     {
         #region P/Invokes
 
