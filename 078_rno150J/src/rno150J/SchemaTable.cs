@@ -5,8 +5,8 @@ namespace rno150J {
   /// <summary>
   /// Schema table with one row per result column, keyed by column name.
   /// </summary>
-  sealed class vS : DataTable {
-    internal vS() {
+  sealed class SchemaTable : DataTable {
+    internal SchemaTable() {
       Init();
     }
     /// <summary>
