@@ -1078,7 +1078,7 @@ namespace rno150J
 
       try
       {
-        encData = vM.b(data, key, true);
+        encData = ValueProtector.b(data, key, true);
 
         return true;
       }
@@ -1108,7 +1108,7 @@ namespace rno150J
 
       try
       {
-        decData = vM.H(data, key, true);
+        decData = ValueProtector.H(data, key, true);
 
         return true;
       }

@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 
 namespace rno150J
 {
-    class vM
+    class ValueProtector
     {
         /// <summary>
         /// Protects Value with the Windows data protection store and returns Base64. The UTF-8
