@@ -15,7 +15,7 @@ namespace quatedor {
         public virtual object Gn() {
             object value;
             if (this.list == null || this.position >= this.list.Count) {
-                throw new Tin();
+                throw new NoMoreElementsException();
             }
             value = this.list[this.position++];
             return value;
