@@ -1,6 +1,6 @@
 namespace quatedor {
     using System;
-    internal sealed class TiV {
+    internal sealed class SystemUtil {
         internal static long M() {
             long millis = (System.DateTime.UtcNow.Ticks - 621355968000000000L) / 10000L;
             return millis;
