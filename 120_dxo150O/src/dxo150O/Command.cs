@@ -114,7 +114,7 @@ internal sealed class LOU : LOi, LxW, LxN {
   /// An error is written inside the same callback wrapper so the caller still gets a valid callback
   /// call.
   /// </summary>
-  public override void vu(LOW context, LVJ description) {
+  public override void vu(LOW context, CodedException description) {
     A.nD(context.I.X);
     A.nD("(");
     base.vu(context, description);
@@ -491,16 +491,16 @@ internal sealed class LOA : LxT {
         throw (LVE)ex;
       } else if (ex is LVq) {
         throw (LVq)ex;
-      } else if (ex is LVJ) {
+      } else if (ex is CodedException) {
         // A script error with no script name is rethrown under this script's path so the log can
         // point to a file.
-        if (((LVJ)ex).i() == null || ((LVJ)ex).i().Length == 0) {
-          throw new LVJ(LDC.c(scriptPath), ((LVJ)ex).N(), ((LVJ)ex).R());
+        if (((CodedException)ex).i() == null || ((CodedException)ex).i().Length == 0) {
+          throw new CodedException(LDC.c(scriptPath), ((CodedException)ex).N(), ((CodedException)ex).R());
         } else {
-          throw (LVJ)ex;
+          throw (CodedException)ex;
         }
       }
-      throw new LVJ(LDC.c(scriptPath), ex.Message, ex.StackTrace);
+      throw new CodedException(LDC.c(scriptPath), ex.Message, ex.StackTrace);
     } finally {
       // "_path" is cleared in finally, so an error inside the script does not leave it set on the
       // shared meta item.
@@ -751,8 +751,8 @@ internal sealed class LOT {
           LVE reErr = (LVE)error;
 
           message += reErr.i() + ": " + reErr.N() + " \n" + reErr.R();
-        } else if (error is LVJ) {
-          LVJ reE = (LVJ)error;
+        } else if (error is CodedException) {
+          CodedException reE = (CodedException)error;
 
           message += reE.i() + ": " + reE.N();
         } else {

@@ -221,7 +221,7 @@ namespace dxo150O
 							}
 							else
 							{
-								throw(new LVJ("AdoXero","Delete is not currently supported"));
+								throw(new CodedException("AdoXero","Delete is not currently supported"));
 							}
 						}
 						else
@@ -492,7 +492,7 @@ namespace dxo150O
 					pt=input.GetAttrCount(inputName) <= 1;
 					if (!pt)
 					{
-						throw(new LVJ("XeroADO","If you wish to update multiple line items, you must use the hash notation; "
+						throw(new CodedException("XeroADO","If you wish to update multiple line items, you must use the hash notation; "
 + "for example, LineItem_Description#1 or LineItem_Description#2."));
 					}
 					pt=!columnIndex.ContainsKey(name.ToLower());
@@ -582,7 +582,7 @@ namespace dxo150O
 						pt=System.Convert.ToBoolean((names.Contains(requiredColumn.ToLower()))) || System.Convert.ToBoolean((names.Contains((requiredColumn.ToLower() + ("#1"))))) ;
 						if (!pt)
 						{
-							throw(new LVJ("XeroADO","Missing required column: "
+							throw(new CodedException("XeroADO","Missing required column: "
 + requiredColumn));
 						}
 					}

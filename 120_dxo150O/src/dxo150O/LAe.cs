@@ -19,7 +19,7 @@ using dxo150;
 namespace dxo150O {
 	/// <summary>
 	/// Builds the Where and ModifiedAfter request parameters from a query's WHERE tree, throwing
-	/// LVJ for columns or operators that cannot be filtered.
+	/// CodedException for columns or operators that cannot be filtered.
 	/// </summary>
 	internal class LAE : AT {
 		public LAE() : base() {}
@@ -105,7 +105,7 @@ namespace dxo150O {
 						}
 						else if (path.Contains("LineItems/") || path.Contains("JournalLines/")) {
 							// Filters on line-item or journal-line paths are rejected up front.
-							throw new LVJ("XeroQueryItemImpl", "The Xero API does not support filtering results on line items or journal line items.");
+							throw new CodedException("XeroQueryItemImpl", "The Xero API does not support filtering results on line items or journal line items.");
 						}
 						dataType = column.GetAttr("DataType").ToLower();
 						required = LmJ.Y(column.GetAttr("Required"), false);
@@ -136,7 +136,7 @@ namespace dxo150O {
 					condition.nD("!=");
 				}
 				else if (!LNG.b(op, "LIKE")) {
-					throw new LVJ("XeroQueryItemImpl", "Invalid operator (" + op + ") for type String: " + columnName);
+					throw new CodedException("XeroQueryItemImpl", "Invalid operator (" + op + ") for type String: " + columnName);
 				}
 				condition.nD(FormatStringValue(comparison, parameters));
 			}
@@ -160,7 +160,7 @@ namespace dxo150O {
 					condition.nD("<=");
 				}
 				else {
-					throw new LVJ("XeroQueryItemImpl", "Invalid operator (" + op + ") for type Datetime: " + columnName);
+					throw new CodedException("XeroQueryItemImpl", "Invalid operator (" + op + ") for type Datetime: " + columnName);
 				}
 				condition.nD(FormatDateTimeValue(comparison, parameters));
 			}
@@ -184,7 +184,7 @@ namespace dxo150O {
 					condition.nD("<=");
 				}
 				else {
-					throw new LVJ("XeroQueryItemImpl", "Invalid operator (" + op + ") for type " + dataType + ": " + columnName);
+					throw new CodedException("XeroQueryItemImpl", "Invalid operator (" + op + ") for type " + dataType + ": " + columnName);
 				}
 				// Numbers and other types are written unquoted; a quoted literal loses its quotes
 				// in GetValue.
@@ -245,8 +245,8 @@ namespace dxo150O {
 			try {
 				date = LmG.V(value);
 			}
-			catch (LVJ) {
-				throw new LVJ("XeroQueryItemImpl", "Invalid Datetime format specified in WHERE clause (" + value + ")");
+			catch (CodedException) {
+				throw new CodedException("XeroQueryItemImpl", "Invalid Datetime format specified in WHERE clause (" + value + ")");
 			}
 			// For example 2020-03-05 14:07:09 becomes DateTime(2020, 03, 05, 14, 07, 09).
 			return "DateTime(" + date.pw("yyyy, MM, dd, HH, mm, ss") + ")";
@@ -257,8 +257,8 @@ namespace dxo150O {
 			try {
 				date = LmG.V(value);
 			}
-			catch (LVJ) {
-				throw new LVJ("XeroQueryItemImpl", "Invalid Datetime format specified in WHERE clause (" + value + ")");
+			catch (CodedException) {
+				throw new CodedException("XeroQueryItemImpl", "Invalid Datetime format specified in WHERE clause (" + value + ")");
 			}
 			return date.ToString();
 		}
@@ -293,7 +293,7 @@ namespace dxo150O {
 				// Only > and >= fit a "modified since" date; any other operator on UpdatedDateUTC
 				// throws.
 				if (!op.Equals(">=") && !op.Equals(">")) {
-					throw new LVJ("XeroQueryItemImpl", "UpdatedDateUTC only allows searching for files that have been modified since the specified date.");
+					throw new CodedException("XeroQueryItemImpl", "UpdatedDateUTC only allows searching for files that have been modified since the specified date.");
 				}
 				if (modifiedAfter != null) {
 					// Each matching comparison appends its date, so two of them add both to the

@@ -19,7 +19,7 @@ internal sealed class LCC : LVf, Lxs, LxN
 
 	public override void Hl(LOW context)
 	{
-		throw new LVJ("deprecated", "The rsb:pipe keyword has been deprecated. Please " +
+		throw new CodedException("deprecated", "The rsb:pipe keyword has been deprecated. Please " +
 			"change the script to use rsb:call.");
 	}
 }

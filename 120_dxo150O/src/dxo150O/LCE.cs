@@ -183,10 +183,10 @@ namespace dxo150O
             }
             catch (System.Exception ex)
             {
-                throw new LVJ("rsb:rss_repsonse", "Unable to write RSS to the response." + "The write failed because of the following error." + LkV.U(ex));
+                throw new CodedException("rsb:rss_repsonse", "Unable to write RSS to the response." + "The write failed because of the following error." + LkV.U(ex));
             }
         }
-        public void vu(LOW a, LVJ d)
+        public void vu(LOW a, CodedException d)
         {
             string message = "";
             message += d.N();

@@ -152,7 +152,7 @@ internal sealed class LCO : LxW, LxN
 		Flush(context);
 	}
 
-	public void vu(LOW context, LVJ error)
+	public void vu(LOW context, CodedException error)
 	{
 		errors.nD("<div data-role=\"content\" data-theme=\"e\">\n");
 		errors.nD("<h3>Error Code</h3>\n");
@@ -266,7 +266,7 @@ internal sealed class LCO : LxW, LxN
 		}
 		catch (Exception ex)
 		{
-			throw new LVJ("rsb:iphone_repsonse", "Unable to write Phone HTML to the response." +
+			throw new CodedException("rsb:iphone_repsonse", "Unable to write Phone HTML to the response." +
 				"The write failed because of the following error." + LkV.U(ex));
 		}
 	}

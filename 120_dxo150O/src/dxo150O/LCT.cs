@@ -42,13 +42,13 @@ namespace dxo150O
 					}
 				}
 			}
-			catch (LVJ error)
+			catch (CodedException error)
 			{
 				this.HandleError(error, context);
 			}
 			catch (System.Exception ex)
 			{
-				LVJ error = new LVJ("system", LkV.U(ex));
+				CodedException error = new CodedException("system", LkV.U(ex));
 				this.HandleError(error, context);
 			}
 			finally
@@ -64,7 +64,7 @@ namespace dxo150O
 		/// Handlers are tried in registration order; the first one reporting V() stops the search.
 		/// If none does, the error is rethrown after finally runs.
 		/// </summary>
-		private void HandleError(LVJ error, LOW context)
+		private void HandleError(CodedException error, LOW context)
 		{
 			bool handled = false;
 			int index = 0;

@@ -28,7 +28,7 @@ internal sealed class LCV : LCD
 	{
 		LCr library = libraryStore.nq(libraryName);
 
-		if (library == null) throw new LVJ("rsb:import", "Could not find the library '" + libraryName + "'.");
+		if (library == null) throw new CodedException("rsb:import", "Could not find the library '" + libraryName + "'.");
 		libraries.Add(library);
 		if (alias == null) alias = "";
 

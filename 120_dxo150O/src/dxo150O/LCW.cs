@@ -62,12 +62,12 @@ internal sealed class LCW : LxW, LxN
 		}
 		catch (Exception ex)
 		{
-			throw new LVJ("rsb:repsonse", "Unable to write to the response." +
+			throw new CodedException("rsb:repsonse", "Unable to write to the response." +
 				"The write failed because of the following error." + LkV.U(ex));
 		}
 	}
 
-	public void vu(LOW context, LVJ error)
+	public void vu(LOW context, CodedException error)
 	{
 		throw error;
 	}

@@ -16,7 +16,7 @@ namespace dxo150O
     {
         private BU sink = null;
         private bool started = false;
-        private LVJ pendingError = null;
+        private CodedException pendingError = null;
         private LxW formatter = null;
         private LGY collected = null;
         private LOC operation = null;
@@ -337,7 +337,7 @@ namespace dxo150O
                                                                                                                 }
                                                                                                                 else
                                                                                                                 {
-                                                                                                                    this.pendingError = new LVJ("format", "Feed formatter " + format + " could not be found. Using rss to report error.");
+                                                                                                                    this.pendingError = new CodedException("format", "Feed formatter " + format + " could not be found. Using rss to report error.");
                                                                                                                 }
                                                                                                             }
                                                                                                         }
@@ -372,7 +372,7 @@ namespace dxo150O
                 LDC.Fs(context);
             }
         }
-        public void g(LOW context, LVJ error)
+        public void g(LOW context, CodedException error)
         {
             bool skip = this.started;
             if (!skip)

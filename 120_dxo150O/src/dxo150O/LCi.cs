@@ -83,7 +83,7 @@ namespace dxo150O
                 {
                     this.pattern = new System.Text.RegularExpressions.Regex(this.valueExpr.d((LOW)null));
                 }
-                catch (LVJ ex)
+                catch (CodedException ex)
                 {
                     throw new LVE("rsb:case", ex.N(), this.node);
                 }

@@ -20,7 +20,7 @@ internal sealed class LCm : Lxs, LVV, LxN
 	internal LfU p = null;
 	private LGY catchHandlers = new LGY();
 	private string nestingError = null;
-	private LVJ pendingError = null;
+	private CodedException pendingError = null;
 	private LVs inputItem = new LVs("rsb:render input item");
 	private string onError = null;
 	private string[] templateParts = new string[2];
@@ -203,7 +203,7 @@ internal sealed class LCm : Lxs, LVV, LxN
 			catch (LVi)
 			{
 			}
-			catch (LVJ error)
+			catch (CodedException error)
 			{
 				HandleError(context, error);
 			}
@@ -223,7 +223,7 @@ internal sealed class LCm : Lxs, LVV, LxN
 			{
 				if (pendingError != null)
 				{
-					LVJ error = pendingError;
+					CodedException error = pendingError;
 					pendingError = null;
 					throw error;
 				}
@@ -231,7 +231,7 @@ internal sealed class LCm : Lxs, LVV, LxN
 		}
 	}
 
-	private void HandleError(LOW context, LVJ error)
+	private void HandleError(LOW context, CodedException error)
 	{
 		bool handled = false;
 
@@ -251,7 +251,7 @@ internal sealed class LCm : Lxs, LVV, LxN
 				}
 			}
 		}
-		catch (LVJ handlerError)
+		catch (CodedException handlerError)
 		{
 			pendingError = handlerError;
 			handled = true;

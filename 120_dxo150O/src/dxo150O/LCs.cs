@@ -115,7 +115,7 @@ namespace dxo150O
 					{
 						LCB.V(new LCB(setter.itemName, name, value, setter.nsName, null), context);
 					}
-					catch (LVJ error)
+					catch (CodedException error)
 					{
 						throw new LVE("rsb:setm", "Failed to execute set code: \"" + line + "\". Error: " + LmJ.KZ(error), setter.node);
 					}

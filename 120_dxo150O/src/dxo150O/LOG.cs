@@ -19,13 +19,13 @@ internal sealed class LOG : LxW, LxN {
     }
     catch(IOException e)
     {
-      throw new LVJ("rsb:write_response", "The MelmeTro Engine failed to write to the response because of the following error. "+LkV.U(e));
+      throw new CodedException("rsb:write_response", "The MelmeTro Engine failed to write to the response because of the following error. "+LkV.U(e));
     }
     
   }
 
 
-  public void vu(LOW engine, LVJ error) {
+  public void vu(LOW engine, CodedException error) {
     
     try {
       if(engine.bkg!= null && error!=null)
@@ -37,7 +37,7 @@ internal sealed class LOG : LxW, LxN {
     }
     catch(IOException e)
     {
-      throw new LVJ("rsb:write_response", "The MelmeTro Engine failed to write to the response because of the following error. "+LkV.U(e));
+      throw new CodedException("rsb:write_response", "The MelmeTro Engine failed to write to the response because of the following error. "+LkV.U(e));
     }
     
   }

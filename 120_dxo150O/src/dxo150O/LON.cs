@@ -73,7 +73,7 @@ internal sealed class LON : Lxs {
       infoResult.t(infoXml);
       
     }
-    catch(LVJ e) {
+    catch(CodedException e) {
       throw new LVE("rsb:info", e.N(), keyword);
     }
     

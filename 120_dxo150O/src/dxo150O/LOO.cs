@@ -77,7 +77,7 @@ namespace dxo150O
 				{
 					text = LDC.Y(null, fullTemplatePath);
 				}
-				catch (LVJ ex)
+				catch (CodedException ex)
 				{
 					throw new LVE("rsb:include", "Unable to read the file specified in include." + LkV.U(ex), element);
 				}

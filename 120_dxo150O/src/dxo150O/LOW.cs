@@ -166,7 +166,7 @@ internal sealed class LOW {
         item.bik="";
       }
     }
-    catch (LVJ e) {}
+    catch (CodedException e) {}
   }
 
   public void i() {
@@ -227,7 +227,7 @@ internal sealed class LOW {
       }
     
     }catch(Exception e) { 
-      throw new LVJ("rsb:invoke_function", "The function '" + className + "." + functionName + "' could not be found. The error was: " + LkV.U(e));
+      throw new CodedException("rsb:invoke_function", "The function '" + className + "." + functionName + "' could not be found. The error was: " + LkV.U(e));
     }
     
     return retValue;
@@ -244,7 +244,7 @@ internal sealed class LOW {
     LVs r = (LVs) b().x(iName);
     if(r==null) {
       if(iName[0]=='_') {
-        throw new LVJ("rsb:create_item", "Item names starting with the character '_' are reserved for internal items." +
+        throw new CodedException("rsb:create_item", "Item names starting with the character '_' are reserved for internal items." +
                       "Such items cannot be created.");
       }
       r = new LVs();
@@ -276,7 +276,7 @@ internal sealed class LOW {
       string name = LDC.Fx(itemName);
       return (LVs)  b().x(name);
       
-    }catch (LVJ e) {return null;}
+    }catch (CodedException e) {return null;}
   }
 
 

@@ -1,8 +1,8 @@
 namespace dxo150O;
 
-internal sealed class LVB : LVJ
+internal sealed class LVB : CodedException
 {
-  internal LVB(LVJ error)
+  internal LVB(CodedException error)
     : base(error.i(), error.N(), error.R())
   {
   }

@@ -238,13 +238,13 @@ internal class LVC : Lxs, LVV
             catch (LVi)
             {
             }
-            catch (LVJ ex)
+            catch (CodedException ex)
             {
               this.HandleError(ex, context);
             }
             catch (System.Exception ex)
             {
-              LVJ error = new LVJ("system", LkV.U(ex));
+              CodedException error = new CodedException("system", LkV.U(ex));
               this.HandleError(error, context);
             }
           }
@@ -354,7 +354,7 @@ internal class LVC : Lxs, LVV
 
   public virtual string h() => this.element.m.ccg;
 
-  private void HandleError(LVJ error, LOW context)
+  private void HandleError(CodedException error, LOW context)
   {
     bool handled = false;
     for (int index = 0; index < this.errorHandlers.R(); ++index)

@@ -186,7 +186,7 @@ namespace dxo150O
 				string dependencies = dependencyExpr.d(context);
 				if (dependencies.Equals(""))
 				{
-					throw new LVJ("rsb:cache", "The dependency list should not be empty.");
+					throw new CodedException("rsb:cache", "The dependency list should not be empty.");
 				}
 				dependencyModified = GetDependenciesModified(dependencies, fileService);
 				current = dependencyModified;
@@ -295,7 +295,7 @@ namespace dxo150O
 				}
 				catch (Exception ex)
 				{
-					throw new LVJ("rsb:cache", "Could not check the last modified time for the dependency: " + path + ". The error was " + LkV.U(ex));
+					throw new CodedException("rsb:cache", "Could not check the last modified time for the dependency: " + path + ". The error was " + LkV.U(ex));
 				}
 			}
 			return latest;

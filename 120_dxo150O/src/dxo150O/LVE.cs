@@ -1,6 +1,6 @@
 namespace dxo150O;
 
-internal class LVE : LVJ
+internal class LVE : CodedException
 {
   internal Lkm I;
   internal string c = "";

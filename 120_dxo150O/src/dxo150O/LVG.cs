@@ -46,7 +46,7 @@ internal sealed class LVG : LVC, Lxs, LVV
 
   public override void Hl(LOW context)
   {
-    throw new LVJ("rsb:script_connector", "MelmeTro connectors cannot be executed by themselves, execute the operation inside.");
+    throw new CodedException("rsb:script_connector", "MelmeTro connectors cannot be executed by themselves, execute the operation inside.");
   }
 
   public override void He(Lkm child)

@@ -104,7 +104,7 @@ internal sealed class LVN : LxW, LxN
     }
     catch (System.Exception ex)
     {
-      throw new LVJ("rsb:console_repsonse", "Unable to write to the console.The write failed because of the following error." + LkV.U(ex));
+      throw new CodedException("rsb:console_repsonse", "Unable to write to the console.The write failed because of the following error." + LkV.U(ex));
     }
   }
 
@@ -143,7 +143,7 @@ internal sealed class LVN : LxW, LxN
     return padded;
   }
 
-  public void vu(LOW context, LVJ error) => throw error;
+  public void vu(LOW context, CodedException error) => throw error;
 
   public void HG(LOW context)
   {

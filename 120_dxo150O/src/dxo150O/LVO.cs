@@ -10,7 +10,7 @@ namespace dxo150O
 		private string code;
 		private LVs errorItem;
 		private string errorItemName = null;
-		private LVJ error;
+		private CodedException error;
 		private Lkm element;
 		public LVO(Lkm node)
 		{
@@ -107,7 +107,7 @@ namespace dxo150O
 				errorItem.Ha();
 			}
 		}
-		public void M(LVJ exception)
+		public void M(CodedException exception)
 		{
 			// Resets handled so an earlier match does not carry over.
 			handled = false;

@@ -50,7 +50,7 @@ namespace dxo150O
 		protected internal bool f = false;
 		protected internal int A = 0;
 		protected internal bool bhc = false;
-		protected internal LVJ bhd = null;
+		protected internal CodedException bhd = null;
 		public LxT bgx = null;
 		public string b = "_meta";
 		public string bgz = "_out";
@@ -294,7 +294,7 @@ namespace dxo150O
 				}
 				catch (System.IO.IOException ex)
 				{
-					throw new LVJ("rsb:call", "Could not write the formatted output as RSBTemplate response. The write failed becasue of the following error. " + LkV.U(ex));
+					throw new CodedException("rsb:call", "Could not write the formatted output as RSBTemplate response. The write failed becasue of the following error. " + LkV.U(ex));
 				}
 				finally
 				{
@@ -317,7 +317,7 @@ namespace dxo150O
 				}
 				catch (System.IO.IOException)
 				{
-					throw new LVJ("rsb:call", "Unable to write feed formatter output to template stream.");
+					throw new CodedException("rsb:call", "Unable to write feed formatter output to template stream.");
 				}
 			}
 		}
@@ -325,7 +325,7 @@ namespace dxo150O
 		{
 			// Order matters: U sets up state and pushes items, L writes the formatter header, rows
 			// run, N writes the footer, then handlers, caching and the t summary follow.
-			LVJ error;
+			CodedException error;
 			try
 			{
 				this.U(context);
@@ -351,7 +351,7 @@ namespace dxo150O
 				catch (LVi)
 				{
 				}
-				catch (LVJ callError)
+				catch (CodedException callError)
 				{
 					error = callError;
 					if (!(error is LVi))
@@ -390,7 +390,7 @@ namespace dxo150O
 						}
 					}
 				}
-				catch (LVJ handlerError)
+				catch (CodedException handlerError)
 				{
 					error = handlerError;
 					s(context, error);
@@ -492,7 +492,7 @@ namespace dxo150O
 			LGU iterator;
 			Lkm child;
 			Lxs action;
-			LVJ pending;
+			CodedException pending;
 			try
 			{
 				// Get the separator
@@ -540,7 +540,7 @@ namespace dxo150O
 			catch (LVU)
 			{
 			}
-			catch (LVJ childError)
+			catch (CodedException childError)
 			{
 				s(context, childError);
 			}
@@ -586,7 +586,7 @@ namespace dxo150O
 				}
 				catch (System.IO.IOException ex)
 				{
-					throw new LVJ("rsb:call", "Could not write the formatted output as RSBTemplate response. The write failed becasue of the following error. " + LkV.U(ex));
+					throw new CodedException("rsb:call", "Could not write the formatted output as RSBTemplate response. The write failed becasue of the following error. " + LkV.U(ex));
 				}
 			}
 		}
@@ -594,7 +594,7 @@ namespace dxo150O
 		/// Handlers run in order until one reports handled; an error raised inside a handler is
 		/// stored as pending in place of the original.
 		/// </summary>
-		protected internal void s(LOW context, LVJ error)
+		protected internal void s(LOW context, CodedException error)
 		{
 			// Run the error handlers if any exist
 			bool handled = false;
@@ -613,7 +613,7 @@ namespace dxo150O
 					}
 				}
 			}
-			catch (LVJ ex)
+			catch (CodedException ex)
 			{
 				// Unhandled exception raised by the error handler ...
 				bhd = ex;
@@ -652,7 +652,7 @@ namespace dxo150O
 				bgr.vT("_op", operation);
 				bgx = LDC.A(context, bgu.m.cch, operation);
 			}
-			catch (LVJ)
+			catch (CodedException)
 			{
 				throw new LVE("rsb:call", "Unable to load the operation " + operation + ".", bgu);
 			}

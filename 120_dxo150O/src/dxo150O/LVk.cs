@@ -43,14 +43,14 @@ internal sealed class LVk : LVW
   public void A(string operation)
   {
     if (operation == null)
-      throw new LVJ("rsb:call", "The operation must be specified.");
+      throw new CodedException("rsb:call", "The operation must be specified.");
     this.context.V(operation, (LVs) null, (LxN) null, (LVs) null, (LVs) null);
   }
 
   public void HW(UZ feed)
   {
     if (feed == null)
-      throw new LVJ("rsb:call", "The operation must be specified.");
+      throw new CodedException("rsb:call", "The operation must be specified.");
     this.context.d(feed, (LVs) null, (LxN) null, (LVs) null, (LVs) null);
   }
 
@@ -60,13 +60,13 @@ internal sealed class LVk : LVW
   {
     LOE item = (LOE) null;
     if (operation == null && feed == null)
-      throw new LVJ("rsb:call", "The operation must be specified.");
+      throw new CodedException("rsb:call", "The operation must be specified.");
     if (input == null)
       input = (LOJ) new LOE(new LVs());
     if (input is LOE)
       item = (LOE) input;
     else
-      throw new LVJ("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
+      throw new CodedException("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
     if (operation != null)
       this.context.V(operation, item.E(), (LxN) null, (LVs) null, (LVs) null);
     else
@@ -80,13 +80,13 @@ internal sealed class LVk : LVW
     LOE item = (LOE) null;
     LVx writer = (LVx) null;
     if (operation == null && feed == null)
-      throw new LVJ("rsb:call", "The operation must be specified.");
+      throw new CodedException("rsb:call", "The operation must be specified.");
     if (input == null)
       input = (LOJ) new LOE(new LVs());
     if (input is LOE)
       item = (LOE) input;
     else
-      throw new LVJ("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
+      throw new CodedException("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
     writer = new LVx(handler);
     if (operation != null)
       this.context.V(operation, item.E(), (LxN) writer, (LVs) null, (LVs) null);
@@ -101,7 +101,7 @@ internal sealed class LVk : LVW
     LOE inItem = (LOE) null;
     LOE outItem = (LOE) null;
     if (operation == null && feed == null)
-      throw new LVJ("rsb:call", "The operation must be specified.");
+      throw new CodedException("rsb:call", "The operation must be specified.");
     if (input == null)
       input = (LOJ) new LOE(new LVs());
     if (output == null)
@@ -112,13 +112,13 @@ internal sealed class LVk : LVW
     if (input is LOE)
       inItem = (LOE) input;
     else
-      throw new LVJ("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
+      throw new CodedException("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
     if (output is LOE)
       outItem = (LOE) output;
     else
-      throw new LVJ("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
+      throw new CodedException("rsb:call", "The input item used with the call is not a valid MelmeTro item.");
     if (!outItem.N())
-      throw new LVJ("rsb:call", "Input item cannot be used as an output item for another operation.");
+      throw new CodedException("rsb:call", "Input item cannot be used as an output item for another operation.");
     LVx writer = new LVx(handler);
     if (operation != null)
       this.context.V(operation, inItem.E(), (LxN) writer, outItem.E(), (LVs) null);

@@ -57,7 +57,7 @@ namespace dxo150O
 						stream.pC(data, 0, data.Length);
 						stream.Hp();
 					}
-					catch (LVJ ex)
+					catch (CodedException ex)
 					{
 						throw new IOException(ex.N());
 					}

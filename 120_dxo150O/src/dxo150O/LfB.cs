@@ -145,7 +145,7 @@ namespace dxo150O {
    }
    catch (System.Exception e)
    {
-    throw new LVJ("rsb:html_repsonse", "Unable to write HTML to the response." +
+    throw new CodedException("rsb:html_repsonse", "Unable to write HTML to the response." +
       "The write failed because of the following error." +
       LkV.U(e));
    }
@@ -172,7 +172,7 @@ namespace dxo150O {
    return result;
   }
 
-  public void vu(LOW context, LVJ error)
+  public void vu(LOW context, CodedException error)
   {
    String desc = "";
    desc += error.N();

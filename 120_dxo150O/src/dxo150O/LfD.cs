@@ -32,7 +32,7 @@ namespace dxo150O {
 			} else {
 				// Reading or writing without a session throws, while listing names returns an
 				// empty list.
-				throw new LVJ("rsb:session", "An http session is not associated with the current request.");
+				throw new CodedException("rsb:session", "An http session is not associated with the current request.");
 			}
 			string result = value;
 			return result;
@@ -63,7 +63,7 @@ namespace dxo150O {
 			if(httpContext != null && httpContext.o() != null) {
 				httpContext.o().Y(name.ToLower(), value);
 			} else {
-				throw new LVJ("rsb:session", "An http session is not associated with the current request.");
+				throw new CodedException("rsb:session", "An http session is not associated with the current request.");
 			}
 		}
 	}

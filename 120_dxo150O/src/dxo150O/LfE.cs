@@ -53,12 +53,12 @@ namespace dxo150O {
 
     if (reader.h() != null)
     {
-     throw new LVJ(reader.h(), reader.b());
+     throw new CodedException(reader.h(), reader.b());
     }
    }
    catch (System.IO.IOException e)
    {
-    throw new LVJ("rsb:call", "The feed file " + fullPath + "" +
+    throw new CodedException("rsb:call", "The feed file " + fullPath + "" +
       " could not be read because of the following error. " +
       LkV.U(e));
    }
@@ -76,7 +76,7 @@ namespace dxo150O {
 
   public LOC HC(LOW x)
   {
-   throw new LVJ("info_not_available", "Info is not available for file calls.");
+   throw new CodedException("info_not_available", "Info is not available for file calls.");
   }
  }
 }

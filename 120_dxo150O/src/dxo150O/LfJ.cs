@@ -11,7 +11,7 @@ namespace dxo150O {
    if (recs == null || recs.R() == 0) return;
 
    if (file == null)
-    throw new LVJ("rsb:cache", "A file name should be specified to use feed caching.");
+    throw new CodedException("rsb:cache", "A file name should be specified to use feed caching.");
 
    LVs last_rec = (LVs) recs.c(0);
    String nowstr = System.DateTime.Now.ToString("r");
@@ -34,9 +34,9 @@ namespace dxo150O {
    }
    catch (System.IO.IOException e)
    {
-    throw new LVJ("rsb:cache", "Failed to cache the feed due to the following error. " + LkV.U(e));
+    throw new CodedException("rsb:cache", "Failed to cache the feed due to the following error. " + LkV.U(e));
    }
-   catch (LVJ e)
+   catch (CodedException e)
    {
     if (feed != null) feed.vu(null, e);
    }
@@ -279,7 +279,7 @@ namespace dxo150O {
    {
     if (bit == null)
     {
-     throw new LVJ("rsb:cache", "A file name should be specified to use feed caching.");
+     throw new CodedException("rsb:cache", "A file name should be specified to use feed caching.");
     }
 
     LGm filety = new LGm(bit);

@@ -106,7 +106,7 @@ namespace dxo150O {
 							try {
 								httpContext.l().S(value);
 							} catch(System.IO.IOException error) {
-								throw new LVJ("_response.redirect", "Could not redirect." + LkV.U(error));
+								throw new CodedException("_response.redirect", "Could not redirect." + LkV.U(error));
 							}
 						}
 					} else {
@@ -120,7 +120,7 @@ namespace dxo150O {
 								try {
 									httpContext.l().p(path);
 								} catch(System.IO.IOException error) {
-									throw new LVJ("_response.writefile", "Could not write the file to response." + LkV.U(error));
+									throw new CodedException("_response.writefile", "Could not write the file to response." + LkV.U(error));
 								}
 							}
 						} else {

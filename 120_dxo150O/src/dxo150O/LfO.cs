@@ -80,7 +80,7 @@ namespace dxo150O {
 				}
 			} else {
 				// Only the two cache attributes are writable; "script" is read-only.
-				throw new LVJ("rsb", "The attribute " + name + " cannot be set.");
+				throw new CodedException("rsb", "The attribute " + name + " cannot be set.");
 			}
 		}
 

@@ -25,11 +25,11 @@ namespace dxo150O {
 				if(setting.Equals("outputformat")) {
 					scope.I.Q = value;
 				} else {
-					throw new LVJ("rsb:context", "Invalid setting " + name);
+					throw new CodedException("rsb:context", "Invalid setting " + name);
 				}
 				
 			} else {
-				throw new LVJ("rsb:context", "You can only change the settings using the context object.");
+				throw new CodedException("rsb:context", "You can only change the settings using the context object.");
 			}
 			
 		}

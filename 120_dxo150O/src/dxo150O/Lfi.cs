@@ -102,7 +102,7 @@ namespace dxo150O {
     printParent = parent;
     printer = (LCN) printNode.u;
    }
-   catch (LVJ e)
+   catch (CodedException e)
    {
     errors = errors + "Code: " + e.i() + "\nMessage: " + LkV.U(e) + "\n";
    }
@@ -139,7 +139,7 @@ namespace dxo150O {
      printer = null;
     }
    }
-   catch (LVJ e)
+   catch (CodedException e)
    {
     errors = errors + e.i() + " -- " + e.R() + " -- " + LkV.U(e) + "\n";
    }
@@ -178,7 +178,7 @@ namespace dxo150O {
     LOq.R(printNode);
     parent.R(printNode);
    }
-   catch (LVJ e)
+   catch (CodedException e)
    {
     errors = errors + "Code: " + e.i() + "\nMessage: " + LkV.U(e) + "\n";
    }
@@ -201,7 +201,7 @@ namespace dxo150O {
     LOq.R(printNode);
     parent.R(printNode);
    }
-   catch (LVJ e)
+   catch (CodedException e)
    {
     errors = errors + "Code: " + e.i() + "\nMessage: " + LkV.U(e) + "\n";
    }
@@ -229,7 +229,7 @@ namespace dxo150O {
   public void h()
   {
    if (scriptFile == null || scriptFile.Equals(""))
-    throw new LVJ("rsb:parse", "The script filename should be specified.");
+    throw new CodedException("rsb:parse", "The script filename should be specified.");
 
    string fileName = scriptFile;
    LDs fileSystem = new LDh(null);
@@ -240,7 +240,7 @@ namespace dxo150O {
    }
    catch (System.IO.IOException)
    {
-    throw new LVJ("rsb:parse", "The file '" + scriptFile + "' does not exist.");
+    throw new CodedException("rsb:parse", "The file '" + scriptFile + "' does not exist.");
    }
    ParseFile(scriptFile);
   }
@@ -282,16 +282,16 @@ namespace dxo150O {
      parser.Y("</rsb:script>");
 
     if (!errors.Equals(""))
-     throw new LVJ("rsb:parse", "\n" + errors);
+     throw new CodedException("rsb:parse", "\n" + errors);
 
     Finish();
 
     if (S == null)
-     throw new LVJ("rsb:parse", "The RSBScript being parsed is not a well structured XML document.");
+     throw new CodedException("rsb:parse", "The RSBScript being parsed is not a well structured XML document.");
    }
    catch (System.Exception e)
    {
-    throw new LVJ("rsb:parse", "\n" + errors + "\n " + LkV.U(e));
+    throw new CodedException("rsb:parse", "\n" + errors + "\n " + LkV.U(e));
    }
   }
 

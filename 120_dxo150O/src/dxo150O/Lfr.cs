@@ -48,7 +48,7 @@ namespace dxo150O {
 							string body = request.p();
 							return body;
 						} catch(System.IO.IOException error) {
-							throw new LVJ("_request.body", "Could not read request body." + LkV.U(error));
+							throw new CodedException("_request.body", "Could not read request body." + LkV.U(error));
 						}
 					}
 					value = request.H(key);
@@ -160,7 +160,7 @@ namespace dxo150O {
 					this.httpContext.f().C(value);
 				}
 			} else {
-				throw new LVJ("rsb:item", "You cannot set this attribute of the http request.");
+				throw new CodedException("rsb:item", "You cannot set this attribute of the http request.");
 			}
 		}
 

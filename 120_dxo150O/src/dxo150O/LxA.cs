@@ -154,11 +154,11 @@ namespace dxo150O
 			}
 			catch (Exception ex)
 			{
-				throw new LVJ("rsb:atom_repsonse", "Unable to write an ATOM feed to the response stream.The write failed because of the following error." + LkV.U(ex));
+				throw new CodedException("rsb:atom_repsonse", "Unable to write an ATOM feed to the response stream.The write failed because of the following error." + LkV.U(ex));
 			}
 		}
 
-		public void vu(LOW context, LVJ error)
+		public void vu(LOW context, CodedException error)
 		{
 			string text = "";
 			text += error.N();

@@ -64,7 +64,7 @@ namespace dxo150O
 				text = text + Indent2 + "<Schema Namespace=\"Internal" + containerName + "Schema\" xmlns:d=\"" + DataServicesNamespace + "\" xmlns:m=\"" + MetadataNamespace + "\" xmlns=\"" + EdmNamespace + "\">\r\n";
 				output.nD(text);
 			}
-			catch (LVJ ex)
+			catch (CodedException ex)
 			{
 				vu(context, ex);
 			}
@@ -84,7 +84,7 @@ namespace dxo150O
 			Flush(context);
 		}
 
-		public void vu(LOW context, LVJ error)
+		public void vu(LOW context, CodedException error)
 		{
 			LfA handler = LBO.N();
 			try
@@ -267,7 +267,7 @@ namespace dxo150O
 			}
 			catch (Exception ex)
 			{
-				throw new LVJ("rsb:ds_response", "Unable to write an ATOM feed to the response stream.The write failed because of the following error." + LkV.U(ex));
+				throw new CodedException("rsb:ds_response", "Unable to write an ATOM feed to the response stream.The write failed because of the following error." + LkV.U(ex));
 			}
 		}
 	}

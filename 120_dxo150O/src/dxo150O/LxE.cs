@@ -26,7 +26,7 @@ namespace dxo150O {
             this.Flush(context);
         }
 
-        public void vu(LOW context, LVJ error) {
+        public void vu(LOW context, CodedException error) {
             LVs result = null;
             string message = "";
             message = message + error.N();
@@ -139,7 +139,7 @@ namespace dxo150O {
                 this.J = new LNm();
             }
             catch (Exception exception) {
-                throw new LVJ("mirorel:atom_repsonse", string.Concat("Unable to write an ATOM feed to the response stream.The write failed because of the following error.", LkV.U(exception)));
+                throw new CodedException("mirorel:atom_repsonse", string.Concat("Unable to write an ATOM feed to the response stream.The write failed because of the following error.", LkV.U(exception)));
             }
         }
 

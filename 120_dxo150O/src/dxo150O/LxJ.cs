@@ -31,7 +31,7 @@ namespace dxo150O {
             this.entryUri = this.e + this.k;
         }
 
-        protected internal override void vp(LOW context, LVJ error) {
+        protected internal override void vp(LOW context, CodedException error) {
             string code = Lxq.A(error.i());
             string message = Lxq.A(error.N());
             this.bfr.nD("{\r\n");

@@ -34,7 +34,7 @@ namespace dxo150O
 			{
 				if (url.IndexOf("rsbcache://local/disk/") == -1)
 				{
-					throw new LVJ("rsb:saved_feed", "The URL specified '" + url + "', is not a valid MelmeTro saved feed URL.");
+					throw new CodedException("rsb:saved_feed", "The URL specified '" + url + "', is not a valid MelmeTro saved feed URL.");
 				}
 				path = LNG.F(url, "rsbcache://local/disk/".Length);
 				mode = LfJ.F;
@@ -46,7 +46,7 @@ namespace dxo150O
 			}
 			if (items == null)
 			{
-				throw new LVJ("rsb:saved_feed", "The feed '" + url + "' is not one of the saved feeds.");
+				throw new CodedException("rsb:saved_feed", "The feed '" + url + "' is not one of the saved feeds.");
 			}
 			if (items.R() > 0)
 			{
@@ -65,7 +65,7 @@ namespace dxo150O
 
 		public LOC HC(LOW context)
 		{
-			throw new LVJ("info_not_available", "Info is not available for cached calls.");
+			throw new CodedException("info_not_available", "Info is not available for cached calls.");
 		}
 	}
 }

@@ -79,7 +79,7 @@ namespace dxo150O {
             try {
                 this.vK(context, row);
             }
-            catch (LVJ error) {
+            catch (CodedException error) {
                 this.vu(context, error);
             }
         }
@@ -110,7 +110,7 @@ namespace dxo150O {
             this.Hf(context);
         }
 
-        public void vu(LOW context, LVJ error) {
+        public void vu(LOW context, CodedException error) {
             LfA current = LBO.N();
             if (current != null) {
                 try {
@@ -237,7 +237,7 @@ namespace dxo150O {
                 this.bfr.c(0);
             }
             catch (Exception exception) {
-                throw new LVJ("mirorel:ds_response", string.Concat("Unable to write an ATOM feed to the response stream.The write failed because of the following error.", LkV.U(exception)));
+                throw new CodedException("mirorel:ds_response", string.Concat("Unable to write an ATOM feed to the response stream.The write failed because of the following error.", LkV.U(exception)));
             }
         }
 
@@ -248,7 +248,7 @@ namespace dxo150O {
             }
         }
 
-        protected internal virtual void vp(LOW context, LVJ error) {
+        protected internal virtual void vp(LOW context, CodedException error) {
             try {
                 context.N("").vS("Content-Type", "application/xml;charset=utf-8");
                 this.bfr.nD("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
@@ -304,7 +304,7 @@ namespace dxo150O {
                 }
                 else {
                     this.duplicateEntry = true;
-                    throw new LVJ("mirorel:dataservices", "Multiple entries found for key-based query.");
+                    throw new CodedException("mirorel:dataservices", "Multiple entries found for key-based query.");
                 }
             }
             else {

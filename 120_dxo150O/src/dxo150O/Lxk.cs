@@ -18,7 +18,7 @@ namespace dxo150O {
 
         private int pendingRows = 0;
 
-        public void vu(LOW context, LVJ error) {
+        public void vu(LOW context, CodedException error) {
             try {
                 context.N("").vS("Content-Type", "application/xml;charset=utf-8");
                 this.buffer.nD("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
@@ -113,7 +113,7 @@ namespace dxo150O {
                 this.buffer.c(0);
             }
             catch (Exception exception) {
-                throw new LVJ("mirorel:ds_response", string.Concat("Unable to write an ATOM feed to the response stream.The write failed because of the following error.", LkV.U(exception)));
+                throw new CodedException("mirorel:ds_response", string.Concat("Unable to write an ATOM feed to the response stream.The write failed because of the following error.", LkV.U(exception)));
             }
         }
     }

@@ -22,7 +22,7 @@ namespace dxo150O {
 
         private int rowCount = 0;
 
-        public void vu(LOW context, LVJ error) {
+        public void vu(LOW context, CodedException error) {
             string code = Lxq.A(error.i());
             string message = Lxq.A(error.N());
             LNm output = this.buffer;
@@ -118,7 +118,7 @@ namespace dxo150O {
                 this.buffer.c(0);
             }
             catch (Exception exception) {
-                throw new LVJ("mirorel:ds_response", string.Concat("Unable to write an ATOM feed to the response stream.The write failed because of the following error.", LkV.U(exception)));
+                throw new CodedException("mirorel:ds_response", string.Concat("Unable to write an ATOM feed to the response stream.The write failed because of the following error.", LkV.U(exception)));
             }
         }
     }

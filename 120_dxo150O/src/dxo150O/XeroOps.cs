@@ -29,7 +29,7 @@ namespace dxo150O {
             LsO request;
             string response, operation;
             if (LmJ.jW(F)) {
-                throw new LVJ("XeroOpsSendData", "Resource must be set.");
+                throw new CodedException("XeroOpsSendData", "Resource must be set.");
             }
             url = LAL.Q + F;
             builder = new LsJ();
@@ -37,13 +37,13 @@ namespace dxo150O {
             // The two counts must match even for DELETE, which never reads xmlRequestPathValue.
             // Paths and values are paired by index.
             if (context.Hj("xmlRequestPath") != context.Hj("xmlRequestPathValue")) {
-                throw new LVJ("XeroOpsSendData", "You must specify an xmlRequestPath for each xmlRequestPathValue, and vice versa.");
+                throw new CodedException("XeroOpsSendData", "You must specify an xmlRequestPath for each xmlRequestPathValue, and vice versa.");
             }
             if (LNG.b(context.HS("Operation"), "DELETE")) {
                 if (!LmJ.jW(context.HS("ResourceId"))) {
                     url += "/" + context.HS("ResourceId");
                 } else {
-                    throw new LVJ("XeroOpsSendData", "ResourceId must be set.");
+                    throw new CodedException("XeroOpsSendData", "ResourceId must be set.");
                 }
                 for (index = 0; index < context.Hj("xmlRequestPath"); index++) {
                     // DELETE sends only the first path whose text contains "Status", set to
@@ -94,10 +94,10 @@ namespace dxo150O {
                         response = request.V();
                     } else {
                         // This throw sits inside the try, so an unknown operation reaches the
-                        // catch and h like any other LVJ.
-                        throw new LVJ("XeroOpsSendData", "Invalid operation type specified.");
+                        // catch and h like any other CodedException.
+                        throw new CodedException("XeroOpsSendData", "Invalid operation type specified.");
                     }
-            } catch (LVJ ex) {
+            } catch (CodedException ex) {
                 h(context, ex.N(), request.N());
             } finally {
                 // The request is closed here on every path, including after an exception, unless
@@ -214,7 +214,7 @@ namespace dxo150O {
 					} else if (LNG.b(S, "xeroPostAttach")) {
 							this.P = new LAf();
 					} else {
-						throw new LVJ("XeroAdoStoredProcedures", "The operation [" + S + "] has not been mapped.");
+						throw new CodedException("XeroAdoStoredProcedures", "The operation [" + S + "] has not been mapped.");
 					}
 					// Connection settings are merged first, then the nz hook runs, so overrides
 					// see both call inputs and connection values.

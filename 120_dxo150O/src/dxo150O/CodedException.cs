@@ -2,26 +2,26 @@ using System;
 
 namespace dxo150O;
 
-internal class LVJ : System.Exception
+internal class CodedException : System.Exception
 {
   private string code;
   private string detail;
 
-  public LVJ(string code, string message)
+  public CodedException(string code, string message)
     : base(message)
   {
     this.code = code;
     this.detail = (code == null ? "" : code) + " -- " + message;
   }
 
-  public LVJ(string code, string message, System.Exception inner)
+  public CodedException(string code, string message, System.Exception inner)
     : base(message, inner)
   {
     this.code = code;
     this.detail = (code == null ? "" : code) + " -- " + message;
   }
 
-  public LVJ(string code, string message, string detail)
+  public CodedException(string code, string message, string detail)
     : base(message)
   {
     this.code = code;
