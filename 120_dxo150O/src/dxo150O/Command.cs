@@ -489,8 +489,8 @@ internal sealed class LOA : LxT {
     } catch (System.Exception ex) {
       if (ex is LVE) {
         throw (LVE)ex;
-      } else if (ex is LVq) {
-        throw (LVq)ex;
+      } else if (ex is ItemReadOnlyException) {
+        throw (ItemReadOnlyException)ex;
       } else if (ex is CodedException) {
         // A script error with no script name is rethrown under this script's path so the log can
         // point to a file.

@@ -1,0 +1,9 @@
+namespace dxo150O;
+
+internal sealed class ItemReadOnlyException : CodedException
+{
+  internal ItemReadOnlyException()
+    : base("rsb:item", "This item cannot be modified.")
+  {
+  }
+}
