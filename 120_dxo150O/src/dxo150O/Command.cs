@@ -745,8 +745,8 @@ internal sealed class LOT {
         message += text + " \n";
       }
 
-      // Errors of type LVB are never logged.
-      if (!(error is LVB)) {
+      // Errors of type ScriptExecutionException are never logged.
+      if (!(error is ScriptExecutionException)) {
         if (error is LVE) {
           LVE reErr = (LVE)error;
 

@@ -143,7 +143,7 @@ internal class LVC : Lxs, LVV
         if (user.E() == null || !user.X())
         {
           user.l().Y(418, "Access denied. " + deniedMessage);
-          throw new LVB(new LVE("rsb:restrict", "Authentication is required for access to this resource. " + deniedMessage, this.element));
+          throw new ScriptExecutionException(new LVE("rsb:restrict", "Authentication is required for access to this resource. " + deniedMessage, this.element));
         }
         throw new LVE("rsb:restrict", "User [" + (user == null ? "No User" : user.E()) + "] is not allowed to access to this resource. " + deniedMessage, this.element);
       }
