@@ -34,11 +34,11 @@ namespace Backend.Tests.Dvo160b
         {
             CommandLineParser parser = new CommandLineParser();
 
-            KjN unknown = Assert.Throws<KjN>(() => parser.Parse(CreateOptions(), new[] { "-x" }));
+            CommandLineException unknown = Assert.Throws<CommandLineException>(() => parser.Parse(CreateOptions(), new[] { "-x" }));
             Assert.Contains("-x", unknown.Message);
-            KjN missing = Assert.Throws<KjN>(() => parser.Parse(CreateOptions(), new[] { "-P", "-h" }));
+            CommandLineException missing = Assert.Throws<CommandLineException>(() => parser.Parse(CreateOptions(), new[] { "-P", "-h" }));
             Assert.Contains("-P", missing.Message);
-            Assert.Throws<KjN>(() => parser.Parse(CreateOptions(), new[] { "-P" }));
+            Assert.Throws<CommandLineException>(() => parser.Parse(CreateOptions(), new[] { "-P" }));
         }
 
         [Fact]

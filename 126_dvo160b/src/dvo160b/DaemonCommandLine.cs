@@ -374,7 +374,7 @@ namespace dvo160b {
 				try
 				{
 					KlH.o(KcI.V("{0} remoting server is starting.", new object[] { serverName }), server.w());
-				} catch (KjN logError)
+				} catch (CommandLineException logError)
 				{
 					server.Py(KcI.V("The remoting server can't write to the log file at '{0}'. Error: {1}.", new object[] { server.w(), logError.g() }));
 				}

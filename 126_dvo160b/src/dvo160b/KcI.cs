@@ -20,7 +20,7 @@ namespace dvo160b {
 		/// </summary>
 		internal static Exception o(string code, string format, object[] values)
 		{
-			Exception result = new KjN(code, V(format, values));
+			Exception result = new CommandLineException(code, V(format, values));
 			return result;
 		}
 	}

@@ -47,7 +47,7 @@ namespace dvo160b {
 				System.IO.File.AppendAllText(logFile, message + Environment.NewLine);
 			} catch (Exception error)
 			{
-				throw new KjN("KlH", error.Message);
+				throw new CommandLineException("KlH", error.Message);
 			}
 		}
 

@@ -86,7 +86,7 @@ namespace dvo160b {
 			bool hasLongName = !(this.longName == null);
 			if (!hasLongName)
 			{
-				throw new KjN("OptionBuilder", rno150J.ErrorMessages.LongOptionMissing);
+				throw new CommandLineException("OptionBuilder", rno150J.ErrorMessages.LongOptionMissing);
 			}
 			option = this.Create((string)null);
 			return option;
@@ -105,7 +105,7 @@ namespace dvo160b {
 			bool hasName = !KlH.sb(shortName) || !KlH.sb(this.longName);
 			if (!hasName)
 			{
-				throw new KjN("OptionBuilder", rno150J.ErrorMessages.OptionMissing);
+				throw new CommandLineException("OptionBuilder", rno150J.ErrorMessages.OptionMissing);
 			}
 			// The reset happens even if building fails, so a half-configured builder is never
 			// reused.

@@ -4,9 +4,9 @@ namespace dvo160b {
 	/// <summary>
 	/// Error raised by the command-line classes; the source names the class that raised it.
 	/// </summary>
-	internal class KjN : Exception
+	internal class CommandLineException : Exception
 	{
-		internal KjN(string source, string message) : base(message)
+		internal CommandLineException(string source, string message) : base(message)
 		{
 			Source = source;
 		}
