@@ -4,7 +4,7 @@ namespace dvo160b {
 	/// <summary>
 	/// Messages and errors of the remoting daemon.
 	/// </summary>
-	internal sealed class KcI
+	internal sealed class DaemonMessages
 	{
 		/// <summary>
 		/// Fills the {0}, {1}, ... placeholders of a message with the given values.
