@@ -198,7 +198,7 @@ namespace dvo160b {
 				{
 					using (TcpClient client = running.AcceptTcpClient())
 					{
-						q(DaemonMessages.V("{0}: connection from {1} closed; no protocol is served.", new object[] { serverName, client.Client.RemoteEndPoint }));
+						q(DaemonMessages.Format("{0}: connection from {1} closed; no protocol is served.", new object[] { serverName, client.Client.RemoteEndPoint }));
 					}
 				}
 			} catch (SocketException)

@@ -373,18 +373,18 @@ namespace dvo160b {
 
 				try
 				{
-					KlH.o(DaemonMessages.V("{0} remoting server is starting.", new object[] { serverName }), server.w());
+					KlH.o(DaemonMessages.Format("{0} remoting server is starting.", new object[] { serverName }), server.w());
 				} catch (CommandLineException logError)
 				{
-					server.Py(DaemonMessages.V("The remoting server can't write to the log file at '{0}'. Error: {1}.", new object[] { server.w(), logError.g() }));
+					server.Py(DaemonMessages.Format("The remoting server can't write to the log file at '{0}'. Error: {1}.", new object[] { server.w(), logError.g() }));
 				}
 				if (KlH.sb(connectionString))
 				{
-					throw DaemonMessages.o("", "The connection string cannot be empty.", new object[0]);
+					throw DaemonMessages.CreateException("", "The connection string cannot be empty.", new object[0]);
 				}
 				// Passwords, secrets and tokens are masked before the connection string is written
 				// to the log.
-				server.q(DaemonMessages.V("The connection string is {0}.", new object[] { MaskConnectionString(connectionString) }));
+				server.q(DaemonMessages.Format("The connection string is {0}.", new object[] { MaskConnectionString(connectionString) }));
 				// A --test database name that is unknown falls back to the default connection
 				// string instead of failing.
 				if (commandLine.HasOption(TestLong))
@@ -403,16 +403,16 @@ namespace dvo160b {
 				}
 				// Port, connection limit, timeout and startup are applied only after the test
 				// connection succeeds, so a failed test never opens the listener.
-				server.q(DaemonMessages.V("Test connection successful.", new object[0]));
+				server.q(DaemonMessages.Format("Test connection successful.", new object[0]));
 				server.T(port);
 				server.a(maxConnections);
 				server.w(sessionTimeout);
 				server.H(serverName);
-				server.q(DaemonMessages.V("{0} remoting server starts.", new object[] { serverName }));
-				server.q(DaemonMessages.V("Local port: {0}.", new object[] { Convert.ToString((object)port) }));
+				server.q(DaemonMessages.Format("{0} remoting server starts.", new object[] { serverName }));
+				server.q(DaemonMessages.Format("Local port: {0}.", new object[] { Convert.ToString((object)port) }));
 			} catch (System.Exception error)
 			{
-				server.Py(DaemonMessages.V("Error: {0}", new object[] { KlH.xq(error) }));
+				server.Py(DaemonMessages.Format("Error: {0}", new object[] { KlH.xq(error) }));
 				helpPrinter.k(serverName, options);
 				if (server != null)
 				{
@@ -424,7 +424,7 @@ namespace dvo160b {
 						//do nothing
 					}
 				}
-				throw DaemonMessages.o("RemotingException", "The remoting daemon can not be started.", new object[0]);
+				throw DaemonMessages.CreateException("RemotingException", "The remoting daemon can not be started.", new object[0]);
 			}
 		}
 
@@ -459,24 +459,24 @@ namespace dvo160b {
 		internal static OptionSet CreateOptions()
 		{
 			OptionSet options = new OptionSet();
-			AddFlag(options, HelpLong, HelpShort, DaemonMessages.V("Display this help and exit.", new object[0]));
-			AddOption(options, DatabaseLong, DatabaseShort, DaemonMessages.V("The database that clients will use to connect. If multiple databases are specified in the config file, connections are allowed to only the database specified on the command line.", new object[0]), true);
-			AddOption(options, UserLong, UserShort, DaemonMessages.V("The user allowed to connect. Use a configuration file to configure multiple users. If a user is specified on the command line, then only that user is given access.", new object[0]), true);
-			AddOption(options, PasswordLong, PasswordShort, DaemonMessages.V("The user allowed to connect. Use a configuration file to configure multiple users. If a user is specified on the command line, then only that user is given access.", new object[0]), true);
-			AddOption(options, ConnectionLong, ConnectionShort, DaemonMessages.V("The connection string used to connect to the data source being surfaced.  If no connection string is specified on the command line, the connection string is read from the config file.", new object[0]), true);
-			AddOption(options, PortLong, PortShort, DaemonMessages.V("The port number to use to listen for TCP/IP connections. The default is 3306.", new object[0]), true);
-			AddOption(options, MaxConnectionsLong, MaxConnectionsShort, DaemonMessages.V("The maximum number of allowed TCP/IP connections. The default value is 25 connections.", new object[0]), true);
-			AddOption(options, SessionTimeoutLong, null, DaemonMessages.V("The session timeout time in seconds. The default is 20.", new object[0]), true);
-			AddOption(options, ConfigFileLong, ConfigFileShort, DaemonMessages.V("The path of configuration file for the daemon.", new object[0]), true);
-			AddOption(options, ProtocolLong, ProtocolShort, DaemonMessages.V("The protocol used for remoting. The options are: MYSQL or TDS. The default value is MYSQL.", new object[0]), true);
-			AddOption(options, LogFileLong, LogFileShort, DaemonMessages.V("The path of the logfile.", new object[0]), true);
-			AddOption(options, VerbosityLong, VerbosityShort, DaemonMessages.V("The verbosity of the log. The options are 1 (errors only), 2 (informational). The default is 1.", new object[0]), true);
+			AddFlag(options, HelpLong, HelpShort, DaemonMessages.Format("Display this help and exit.", new object[0]));
+			AddOption(options, DatabaseLong, DatabaseShort, DaemonMessages.Format("The database that clients will use to connect. If multiple databases are specified in the config file, connections are allowed to only the database specified on the command line.", new object[0]), true);
+			AddOption(options, UserLong, UserShort, DaemonMessages.Format("The user allowed to connect. Use a configuration file to configure multiple users. If a user is specified on the command line, then only that user is given access.", new object[0]), true);
+			AddOption(options, PasswordLong, PasswordShort, DaemonMessages.Format("The user allowed to connect. Use a configuration file to configure multiple users. If a user is specified on the command line, then only that user is given access.", new object[0]), true);
+			AddOption(options, ConnectionLong, ConnectionShort, DaemonMessages.Format("The connection string used to connect to the data source being surfaced.  If no connection string is specified on the command line, the connection string is read from the config file.", new object[0]), true);
+			AddOption(options, PortLong, PortShort, DaemonMessages.Format("The port number to use to listen for TCP/IP connections. The default is 3306.", new object[0]), true);
+			AddOption(options, MaxConnectionsLong, MaxConnectionsShort, DaemonMessages.Format("The maximum number of allowed TCP/IP connections. The default value is 25 connections.", new object[0]), true);
+			AddOption(options, SessionTimeoutLong, null, DaemonMessages.Format("The session timeout time in seconds. The default is 20.", new object[0]), true);
+			AddOption(options, ConfigFileLong, ConfigFileShort, DaemonMessages.Format("The path of configuration file for the daemon.", new object[0]), true);
+			AddOption(options, ProtocolLong, ProtocolShort, DaemonMessages.Format("The protocol used for remoting. The options are: MYSQL or TDS. The default value is MYSQL.", new object[0]), true);
+			AddOption(options, LogFileLong, LogFileShort, DaemonMessages.Format("The path of the logfile.", new object[0]), true);
+			AddOption(options, VerbosityLong, VerbosityShort, DaemonMessages.Format("The verbosity of the log. The options are 1 (errors only), 2 (informational). The default is 1.", new object[0]), true);
 			// The --test option is long-only and takes an optional database value, so "--test"
 			// with nothing after it still tests the default database.
-			AddOptionalValueOption(options, TestLong, "", DaemonMessages.V("The database to test the connection with. If this property is not specified, the default database is used.", new object[0]), "Database");
-			AddOption(options, InstallServiceLong, null, DaemonMessages.V("Install remoting service.", new object[0]), false);
-			AddOption(options, UninstallServiceLong, null, DaemonMessages.V("Uninstall remoting service.", new object[0]), false);
-			AddFlag(options, VersionLong, null, DaemonMessages.V("Displays the version of the driver.", new object[0]));
+			AddOptionalValueOption(options, TestLong, "", DaemonMessages.Format("The database to test the connection with. If this property is not specified, the default database is used.", new object[0]), "Database");
+			AddOption(options, InstallServiceLong, null, DaemonMessages.Format("Install remoting service.", new object[0]), false);
+			AddOption(options, UninstallServiceLong, null, DaemonMessages.Format("Uninstall remoting service.", new object[0]), false);
+			AddFlag(options, VersionLong, null, DaemonMessages.Format("Displays the version of the driver.", new object[0]));
 			OptionSet result = options;
 			return result;
 		}

@@ -9,7 +9,7 @@ namespace dvo160b {
 		/// <summary>
 		/// Fills the {0}, {1}, ... placeholders of a message with the given values.
 		/// </summary>
-		internal static string V(string format, object[] values)
+		internal static string Format(string format, object[] values)
 		{
 			string result = String.Format(format, values);
 			return result;
@@ -18,9 +18,9 @@ namespace dvo160b {
 		/// <summary>
 		/// Builds the error to throw; the code names the kind of error.
 		/// </summary>
-		internal static Exception o(string code, string format, object[] values)
+		internal static Exception CreateException(string code, string format, object[] values)
 		{
-			Exception result = new CommandLineException(code, V(format, values));
+			Exception result = new CommandLineException(code, Format(format, values));
 			return result;
 		}
 	}
