@@ -237,13 +237,13 @@ namespace reo150R {
     }
 
     /// <summary>
-    /// The allowed values are listed in the sI attribute. The setter does not check them, so any
+    /// The allowed values are listed in the AllowedValues attribute. The setter does not check them, so any
     /// string is stored as given.
     /// </summary>
     [DefaultValue("NONE")]
     [TypeConverter(typeof(sx))]
     [Description("The type of firewall to connect through.")]
-    [sI("NONE,TUNNEL,SOCKS4,SOCKS5")]
+    [AllowedValuesAttribute("NONE,TUNNEL,SOCKS4,SOCKS5")]
     [DisplayName("Firewall Type")]
     [Category("Firewall")]
     [RefreshProperties(RefreshProperties.All)]
@@ -327,7 +327,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     [Category("Other")]
     [Description("Whether to list all mailboxes or just the subscribed IMAP mailboxes. IMAP Only.")]
-    [sI("All,Subscribed")]
+    [AllowedValuesAttribute("All,Subscribed")]
     [DisplayName("List Mailboxes")]
     public string ListMailboxes {
       get {
@@ -527,7 +527,7 @@ namespace reo150R {
 
     [DefaultValue("IMAP")]
     [DisplayName("Protocol")]
-    [sI("IMAP,POP")]
+    [AllowedValuesAttribute("IMAP,POP")]
     [TypeConverter(typeof(sx))]
     [RefreshProperties(RefreshProperties.All)]
     [Description("The type of email server to connect to.")]
@@ -545,7 +545,7 @@ namespace reo150R {
     }
 
     [TypeConverter(typeof(sx))]
-    [sI("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
+    [AllowedValuesAttribute("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
     [RefreshProperties(RefreshProperties.All)]
     [Description("The proxy server authorization scheme (default: BASIC).")]
     [Category("Proxy")]
@@ -636,7 +636,7 @@ namespace reo150R {
     [Category("Proxy")]
     [DisplayName("Proxy SSL Type")]
     [Description("The SSL type to use when connecting to the proxy server (default: AUTO).")]
-    [sI("AUTO,ALWAYS,NEVER,TUNNEL")]
+    [AllowedValuesAttribute("AUTO,ALWAYS,NEVER,TUNNEL")]
     [DefaultValue("")]
     public string ProxySSLType {
       get {

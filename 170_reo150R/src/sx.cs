@@ -5,7 +5,7 @@ using System.Globalization;
 namespace reo150R {
   /// <summary>
   /// Type converter for connection settings that are plain strings, offering a drop-down of the
-  /// choices the property's sI names.
+  /// choices the property's AllowedValuesAttribute names.
   /// </summary>
   internal class sx : TypeConverter {
     public override bool CanConvertTo(ITypeDescriptorContext context, Type destType) {
@@ -29,7 +29,7 @@ namespace reo150R {
     }
 
     public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context) {
-      sI attr = (sI)context.PropertyDescriptor.Attributes[typeof(sI)];
+      AllowedValuesAttribute attr = (AllowedValuesAttribute)context.PropertyDescriptor.Attributes[typeof(AllowedValuesAttribute)];
       if (attr != null) {
         return new StandardValuesCollection(attr.Value.Split(','));
       }

@@ -5,10 +5,10 @@ namespace reo150R {
   /// The comma-separated choices a connection setting offers in a property grid (read by sx).
   /// </summary>
   [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
-  internal sealed class sI : Attribute {
+  internal sealed class AllowedValuesAttribute : Attribute {
     private string value;
 
-    public sI(string value) {
+    public AllowedValuesAttribute(string value) {
       this.value = value;
     }
 
