@@ -487,11 +487,11 @@ namespace reo150R {
     }
 
     /// <summary>
-    /// Password, Port, Protocol, Server, SMTP Port, SMTP Server and User carry the sl attribute. No
+    /// Password, Port, Protocol, Server, SMTP Port, SMTP Server and User carry the ConnectionSetting attribute. No
     /// other property does.
     /// </summary>
     [RefreshProperties(RefreshProperties.All)]
-    [sl]
+    [ConnectionSettingAttribute]
     [PasswordPropertyText(true)]
     [Category("Authentication")]
     [DefaultValue("")]
@@ -511,7 +511,7 @@ namespace reo150R {
     [DefaultValue("")]
     [Category("Authentication")]
     [DisplayName("Port")]
-    [sl]
+    [ConnectionSettingAttribute]
     [RefreshProperties(RefreshProperties.All)]
     [Description("The port of the mail server. The default value is 143 for IMAP and 110 for POP.")]
     public string Port {
@@ -532,7 +532,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     [Description("The type of email server to connect to.")]
     [Category("Authentication")]
-    [sl]
+    [ConnectionSettingAttribute]
     public string Protocol {
       get {
         string result = protocol;
@@ -734,7 +734,7 @@ namespace reo150R {
     [Description("The name or address of the mail server.")]
     [RefreshProperties(RefreshProperties.All)]
     [DisplayName("Server")]
-    [sl]
+    [ConnectionSettingAttribute]
     public string Server {
       get {
         string result = server;
@@ -751,7 +751,7 @@ namespace reo150R {
     [DefaultValue("25")]
     [RefreshProperties(RefreshProperties.All)]
     [DisplayName("SMTP Port")]
-    [sl]
+    [ConnectionSettingAttribute]
     public string SMTPPort {
       get {
         string result = smtpPort;
@@ -768,7 +768,7 @@ namespace reo150R {
     [RefreshProperties(RefreshProperties.All)]
     [Description("The name or address of the mail server (SMTP server).")]
     [DefaultValue("")]
-    [sl]
+    [ConnectionSettingAttribute]
     public string SMTPServer {
       get {
         string result = smtpServer;
@@ -866,7 +866,7 @@ namespace reo150R {
     [DisplayName("User")]
     [Description("The user of the Email account used to authenticate.")]
     [Category("Authentication")]
-    [sl]
+    [ConnectionSettingAttribute]
     public string User {
       get {
         string result = user;

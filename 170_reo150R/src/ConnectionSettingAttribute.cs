@@ -5,6 +5,6 @@ namespace reo150R {
   /// Marks the connection settings that name the mail account and server to connect to.
   /// </summary>
   [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
-  internal sealed class sl : Attribute {
+  internal sealed class ConnectionSettingAttribute : Attribute {
   }
 }
