@@ -241,7 +241,7 @@ namespace reo150R {
     /// string is stored as given.
     /// </summary>
     [DefaultValue("NONE")]
-    [TypeConverter(typeof(sx))]
+    [TypeConverter(typeof(StringListConverter))]
     [Description("The type of firewall to connect through.")]
     [AllowedValuesAttribute("NONE,TUNNEL,SOCKS4,SOCKS5")]
     [DisplayName("Firewall Type")]
@@ -322,7 +322,7 @@ namespace reo150R {
       }
     }
 
-    [TypeConverter(typeof(sx))]
+    [TypeConverter(typeof(StringListConverter))]
     [DefaultValue("All")]
     [RefreshProperties(RefreshProperties.All)]
     [Category("Other")]
@@ -528,7 +528,7 @@ namespace reo150R {
     [DefaultValue("IMAP")]
     [DisplayName("Protocol")]
     [AllowedValuesAttribute("IMAP,POP")]
-    [TypeConverter(typeof(sx))]
+    [TypeConverter(typeof(StringListConverter))]
     [RefreshProperties(RefreshProperties.All)]
     [Description("The type of email server to connect to.")]
     [Category("Authentication")]
@@ -544,7 +544,7 @@ namespace reo150R {
       }
     }
 
-    [TypeConverter(typeof(sx))]
+    [TypeConverter(typeof(StringListConverter))]
     [AllowedValuesAttribute("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
     [RefreshProperties(RefreshProperties.All)]
     [Description("The proxy server authorization scheme (default: BASIC).")]
@@ -631,7 +631,7 @@ namespace reo150R {
       }
     }
 
-    [TypeConverter(typeof(sx))]
+    [TypeConverter(typeof(StringListConverter))]
     [RefreshProperties(RefreshProperties.All)]
     [Category("Proxy")]
     [DisplayName("Proxy SSL Type")]
