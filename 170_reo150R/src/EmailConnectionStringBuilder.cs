@@ -358,7 +358,7 @@ namespace reo150R {
     }
 
     [DefaultValue("")]
-    [Editor(typeof(sU),typeof(UITypeEditor))]
+    [Editor(typeof(FilePathEditor),typeof(UITypeEditor))]
     [DisplayName("Logfile")]
     [Description("A path to the log file.")]
     [RefreshProperties(RefreshProperties.All)]
