@@ -340,7 +340,7 @@ namespace reo150R {
       }
     }
 
-    [Editor(typeof(sc),typeof(UITypeEditor))]
+    [Editor(typeof(FolderPathEditor),typeof(UITypeEditor))]
     [RefreshProperties(RefreshProperties.All)]
     [DisplayName("Location")]
     [Description("A path to the directory that contains the schema files defining tables, views, and stored procedures.")]
