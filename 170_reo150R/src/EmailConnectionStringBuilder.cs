@@ -9,7 +9,7 @@ using System.Drawing.Design;
 using System.Text.RegularExpressions;
 
 namespace reo150R {
-  [TypeConverter(typeof(sh))]
+  [TypeConverter(typeof(EmailConnectionStringBuilderPropertySorter))]
   [DefaultProperty("Protocol")]
   internal partial class EmailConnectionStringBuilder : DbConnectionStringBuilder {
     private bool autoCache;

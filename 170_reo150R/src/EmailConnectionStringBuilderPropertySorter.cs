@@ -6,7 +6,7 @@ namespace reo150R {
   /// Orders the connection settings in a property grid by category, as the builder's properties
   /// declare them, unless the grid is sorted alphabetically.
   /// </summary>
-  internal class sh : ExpandableObjectConverter {
+  internal class EmailConnectionStringBuilderPropertySorter : ExpandableObjectConverter {
     public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
       return true;
     }
