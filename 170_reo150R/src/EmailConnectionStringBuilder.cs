@@ -1127,7 +1127,7 @@ namespace reo150R {
       Exception result;
       object[] args = new object[1];
       args[0] = keyword;
-      result = new ArgumentException(kz.d(format, args));
+      result = new ArgumentException(MessageFormatter.d(format, args));
       return result;
     }
 
