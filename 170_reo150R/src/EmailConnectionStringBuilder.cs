@@ -1163,7 +1163,7 @@ namespace reo150R {
       get {
         if (undocumentedProperties == null) {
           undocumentedProperties = GetDefaultUndocumentedProperties();
-          string configured = WMp.p.f("UndocumentedProperties");
+          string configured = AppSettings.p.f("UndocumentedProperties");
           if (!string.IsNullOrEmpty(configured)) {
             string[] names = WRo.c(configured,true,",");
             for (int index = 0; index < names.Length; index++) {

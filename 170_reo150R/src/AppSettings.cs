@@ -6,8 +6,8 @@ namespace reo150R {
   /// The provider's own settings (such as "UndocumentedProperties"), read from the appSettings of
   /// the running program's configuration file.
   /// </summary>
-  internal sealed class WMp {
-    public static readonly WMp p = new WMp();
+  internal sealed class AppSettings {
+    public static readonly AppSettings p = new AppSettings();
 
     /// <summary>
     /// The setting's text, or null when it is not set.
