@@ -2,11 +2,11 @@ using System;
 
 namespace reo150R
 {
-    internal sealed class GWx : Exception
+    internal sealed class CodedException : Exception
     {
         private int code;
 
-        public GWx(int code, string message) : base(message)
+        public CodedException(int code, string message) : base(message)
         {
             this.code = code;
         }
