@@ -7,7 +7,7 @@ namespace owo240q {
 /// </summary>
 internal class Rvp {
   // Constructors
-  private Rvp(epX<Rvu> layouts) {
+  private Rvp(epX<BufferLayout> layouts) {
     bufferLayouts = layouts;
   }
 
@@ -15,12 +15,12 @@ internal class Rvp {
   public static Rvp T(RTp type) {
     // This type gets no buffers at all, not even a validity buffer.
     if (type is Rvm) {
-      return new Rvp(new epX<Rvu>());
+      return new Rvp(new epX<BufferLayout>());
     } else if (type is RTh) {
       RTh intType = (RTh) type;
 
-      // The integer bit width must be 8, 16, 32, 64 or 128, or Rvu.u throws.
-      return FixedWidth(Rvu.u(intType.v()));
+      // The integer bit width must be 8, 16, 32, 64 or 128, or BufferLayout.u throws.
+      return FixedWidth(BufferLayout.u(intType.v()));
     } else if (type is RTW) {
       RTW floatType = (RTW) type;
       int bits = 0;
@@ -52,15 +52,15 @@ internal class Rvp {
         }
 
       }
-      return FixedWidth(Rvu.u(bits));
+      return FixedWidth(BufferLayout.u(bits));
     } else if (type is RTJ || type is Rvf) {
       // Variable width types use three buffers: validity, 32-bit offsets, then 8-bit data.
       return VariableWidth();
     } else if (type is RTk) {
-      return FixedWidth(Rvu.E());
+      return FixedWidth(BufferLayout.E());
     } else if (type is RTQ) {
-      // This type always uses 128-bit values, the widest width Rvu.u allows.
-      return FixedWidth(Rvu.u(128));
+      // This type always uses 128-bit values, the widest width BufferLayout.u allows.
+      return FixedWidth(BufferLayout.u(128));
     } else if (type is RTa) {
       RTa dateType = (RTa) type;
       int dateUnit = dateType.yA();
@@ -68,12 +68,12 @@ internal class Rvp {
       switch (dateUnit) {
         case (short) xd.efL:
         {
-          return FixedWidth(Rvu.u(32));
+          return FixedWidth(BufferLayout.u(32));
         }
 
         case (short) xd.eft:
         {
-          return FixedWidth(Rvu.u(64));
+          return FixedWidth(BufferLayout.u(64));
         }
 
         default:
@@ -87,25 +87,25 @@ internal class Rvp {
       RvN timeType = (RvN) type;
 
       // The time bit width is read from the field and defaults to 32 when absent.
-      return FixedWidth(Rvu.u(timeType.R()));
+      return FixedWidth(BufferLayout.u(timeType.R()));
     } else if (type is RvG || type is RTs) {
-      return FixedWidth(Rvu.u(64));
+      return FixedWidth(BufferLayout.u(64));
     } else if (type is RTc) {
       RTc intervalType = (RTc) type;
       switch (intervalType.P()) {
         case (short) Iu.efL:
         {
-          return FixedWidth(Rvu.u(32));
+          return FixedWidth(BufferLayout.u(32));
         }
 
         case (short) Iu.eft:
         {
-          return FixedWidth(Rvu.u(64));
+          return FixedWidth(BufferLayout.u(64));
         }
 
         case (short) Iu.q:
         {
-          return FixedWidth(Rvu.u(128));
+          return FixedWidth(BufferLayout.u(128));
         }
 
         default:
@@ -117,25 +117,25 @@ internal class Rvp {
       }
     } else if (type is RvB || type is Rve || type is RTL) {
       // These nested list types carry only validity and offsets; values live in child vectors.
-      epX<Rvu> layouts = new epX<Rvu>();
-      layouts.Add(Rvu.D());
-      layouts.Add(Rvu.b());
+      epX<BufferLayout> layouts = new epX<BufferLayout>();
+      layouts.Add(BufferLayout.D());
+      layouts.Add(BufferLayout.b());
 
       return new Rvp(layouts);
     } else if (type is RvR || type is RTT) {
-      epX<Rvu> layouts = new epX<Rvu>();
+      epX<BufferLayout> layouts = new epX<BufferLayout>();
       // These types have validity only; their values live in child vectors.
-      layouts.Add(Rvu.D());
+      layouts.Add(BufferLayout.D());
 
       return new Rvp(layouts);
     } else if (type is RvO) {
       RvO unionType = (RvO) type;
-      epX<Rvu> layouts = new epX<Rvu>();
+      epX<BufferLayout> layouts = new epX<BufferLayout>();
       // The buffer list depends on the union mode and, for the second mode, on the schema version.
       switch (unionType.u()) {
         case (short) Iw.efL:
         {
-          layouts.Add(Rvu.P());
+          layouts.Add(BufferLayout.P());
           break;
         }
 
@@ -145,14 +145,14 @@ internal class Rvp {
           // version 2 has type ids only, and any other version gets no buffers.
           int version = type.i.L();
           if (version == 4) {
-            layouts.Add(Rvu.P());
-            layouts.Add(Rvu.b());
+            layouts.Add(BufferLayout.P());
+            layouts.Add(BufferLayout.b());
           } else if (version == 3) {
-            layouts.Add(Rvu.D());
-            layouts.Add(Rvu.P());
-            layouts.Add(Rvu.b());
+            layouts.Add(BufferLayout.D());
+            layouts.Add(BufferLayout.P());
+            layouts.Add(BufferLayout.b());
           } else if (version == 2) {
-            layouts.Add(Rvu.P());
+            layouts.Add(BufferLayout.P());
           }
           break;
         }
@@ -169,7 +169,7 @@ internal class Rvp {
       RTD binaryType = (RTD) type;
       // The width is given in bytes, so it is multiplied by 8 for bits; 16 bytes gives 128 bits,
       // and only widths of 1, 2, 4, 8 or 16 bytes are accepted.
-      return FixedWidth(new Rvu(1, binaryType.u() * 8));
+      return FixedWidth(new BufferLayout(1, binaryType.u() * 8));
     } else if (type is RTz || type is RTY) {
       return VariableWidth();
     } else {
@@ -186,10 +186,10 @@ internal class Rvp {
   }
 
   private static Rvp VariableWidth() {
-    epX<Rvu> layouts = new epX<Rvu>();
-    layouts.Add(Rvu.D());
-    layouts.Add(Rvu.b());
-    layouts.Add(Rvu.v());
+    epX<BufferLayout> layouts = new epX<BufferLayout>();
+    layouts.Add(BufferLayout.D());
+    layouts.Add(BufferLayout.b());
+    layouts.Add(BufferLayout.v());
 
     return new Rvp(layouts);
   }
@@ -197,14 +197,14 @@ internal class Rvp {
   /// <summary>
   /// Fixed width types use two buffers: validity, then the values.
   /// </summary>
-  private static Rvp FixedWidth(Rvu dataLayout) {
-    epX<Rvu> layouts = new epX<Rvu>();
-    layouts.Add(Rvu.D());
+  private static Rvp FixedWidth(BufferLayout dataLayout) {
+    epX<BufferLayout> layouts = new epX<BufferLayout>();
+    layouts.Add(BufferLayout.D());
     layouts.Add(dataLayout);
 
     return new Rvp(layouts);
   }
 
-  private epX<Rvu> bufferLayouts;
+  private epX<BufferLayout> bufferLayouts;
 }
 }

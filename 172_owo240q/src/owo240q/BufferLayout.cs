@@ -4,15 +4,15 @@ namespace owo240q {
 /// <summary>
 /// One buffer description: a buffer type code and an element width in bits.
 /// </summary>
-internal class Rvu {
+internal class BufferLayout {
   // Constructors
-  public Rvu(int type, int width) {
+  public BufferLayout(int type, int width) {
     bufferType = type;
     bitWidth = width;
   }
 
   // Methods
-  public static Rvu u(int bits) {
+  public static BufferLayout u(int bits) {
     // Shared instances are returned, so callers must not change them; any width other than these
     // five throws.
     switch (bits) {
@@ -26,26 +26,26 @@ internal class Rvu {
     }
   }
 
-  public static Rvu P() {
+  public static BufferLayout P() {
     return typeId;
   }
 
-  public static Rvu b() {
+  public static BufferLayout b() {
     return offset;
   }
 
-  public static Rvu D() {
+  public static BufferLayout D() {
     return validity;
   }
 
-  public static Rvu E() {
+  public static BufferLayout E() {
     return bit;
   }
 
   /// <summary>
   /// The same 8-bit data layout as u(8).
   /// </summary>
-  public static Rvu v() {
+  public static BufferLayout v() {
     return u(8);
   }
 
@@ -54,14 +54,14 @@ internal class Rvu {
   /// <summary>
   /// Validity and bit layouts are 1 bit per row, offsets and type ids 32 bits per row.
   /// </summary>
-  private static Rvu validity = new Rvu(3, 1);
-  private static Rvu offset = new Rvu(2, 32);
-  private static Rvu typeId = new Rvu(4, 32);
-  private static Rvu bit = new Rvu(1, 1);
-  private static Rvu data128 = new Rvu(1, 128);
-  private static Rvu data64 = new Rvu(1, 64);
-  private static Rvu data32 = new Rvu(1, 32);
-  private static Rvu data16 = new Rvu(1, 16);
-  private static Rvu data8 = new Rvu(1, 8);
+  private static BufferLayout validity = new BufferLayout(3, 1);
+  private static BufferLayout offset = new BufferLayout(2, 32);
+  private static BufferLayout typeId = new BufferLayout(4, 32);
+  private static BufferLayout bit = new BufferLayout(1, 1);
+  private static BufferLayout data128 = new BufferLayout(1, 128);
+  private static BufferLayout data64 = new BufferLayout(1, 64);
+  private static BufferLayout data32 = new BufferLayout(1, 32);
+  private static BufferLayout data16 = new BufferLayout(1, 16);
+  private static BufferLayout data8 = new BufferLayout(1, 8);
 }
 }
