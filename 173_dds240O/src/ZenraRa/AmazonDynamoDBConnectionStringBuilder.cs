@@ -21,7 +21,7 @@ namespace ZenraRa
 		/// Created on first use through PropertyManagerInternal and replaced whenever a non-empty
 		/// connection string is assigned. Every typed property reads and writes its value here.
 		/// </summary>
-		private dds240O.Lq _platPropertyManager;
+		private dds240O.PropertyManager _platPropertyManager;
 		/// <summary>
 		/// Holds values for keys in ProviderUndocumentedPropertyList, stored as strings under their
 		/// lower-case, space-free names. It is created on first use and dropped by Clear.
@@ -37,7 +37,7 @@ namespace ZenraRa
 		/// Hidden from property grids because it is plumbing, not a connection setting.
 		/// </summary>
 		[Browsable(false)]
-		internal dds240O.Lq PropertyManagerInternal
+		internal dds240O.PropertyManager PropertyManagerInternal
 		{
 			get
 			{
@@ -46,7 +46,7 @@ namespace ZenraRa
 				// platform instead.
 				if(_platPropertyManager == null)
 				{
-					_platPropertyManager = dds240O.Lq.G(null);
+					_platPropertyManager = dds240O.PropertyManager.G(null);
 				}
 				return _platPropertyManager;
 			}
@@ -134,7 +134,7 @@ namespace ZenraRa
 					// manager are not carried over. The platform is read from the raw string, e.g.
 					// "EvdeFenApp=excel;..." gives "excel", and it falls back to "odbc" when that
 					// key is absent.
-					_platPropertyManager = dds240O.Lq.G(GetPlatform(value));
+					_platPropertyManager = dds240O.PropertyManager.G(GetPlatform(value));
 					// The parser yields one key/value pair per call and null when the input is
 					// exhausted.
 					XmlDataProvider.ConnectionStringReader cp = new XmlDataProvider.ConnectionStringReader(value);

@@ -7,7 +7,7 @@ namespace dds240O
     /// The settings behind AmazonDynamoDBConnectionStringBuilder, one field a setting, each
     /// starting at the default the builder declares.
     /// </summary>
-    internal sealed class Lq : EvdeFen.BuilderSettings
+    internal sealed class PropertyManager : EvdeFen.BuilderSettings
     {
         internal bool ph, m, J, uk, vj, i, vk, vt, vy, wk, zh, zo, zv, zx, u, aaa, aab, R;
         internal int sc, b, Y, vq, v, xn, xw, zi, e, n, zw;
@@ -42,14 +42,14 @@ namespace dds240O
             "CS=Verbosity", "Cm=Views"
         };
 
-        private Lq() : base(typeof(ZenraRa.AmazonDynamoDBConnectionStringBuilder), settings)
+        private PropertyManager() : base(typeof(ZenraRa.AmazonDynamoDBConnectionStringBuilder), settings)
         {
         }
 
         /// <summary>
         /// The platform name is not used: every platform has the same settings.
         /// </summary>
-        public static Lq G(string platform) { return new Lq(); }
+        public static PropertyManager G(string platform) { return new PropertyManager(); }
 
         public void S() { ResetAll(); }
 
