@@ -22,7 +22,7 @@ namespace ZenraRa {
         /// Replaced on every non-empty connection-string assignment. Clear resets its values but
         /// keeps this instance.
         /// </summary>
-        private iw _platPropertyManager;
+        private PropertyManager _platPropertyManager;
 
         /// <summary>
         /// Keys are normalized: whitespace removed, lower case. Values are stored as strings.
@@ -62,12 +62,12 @@ namespace ZenraRa {
         }
 
         [System.ComponentModel.Browsable(false)]
-        internal iw PropertyManagerInternal {
+        internal PropertyManager PropertyManagerInternal {
             // Lazy creation with a null platform. This covers builders that were never given a
             // non-empty connection string.
             get {
                 if ((this._platPropertyManager == null)) {
-                    this._platPropertyManager = iw.U(null);
+                    this._platPropertyManager = PropertyManager.U(null);
                 }
                 return this._platPropertyManager;
             }
@@ -113,7 +113,7 @@ namespace ZenraRa {
 
                 // The platform has to be known before parsing, because the new manager decides
                 // which keywords exist and how they are validated.
-                this._platPropertyManager = fn240G.iw.U(GetPlatform(value));
+                this._platPropertyManager = fn240G.PropertyManager.U(GetPlatform(value));
 
                 XmlDataProvider.ConnectionStringReader a = new XmlDataProvider.ConnectionStringReader(value);
                 

@@ -7,7 +7,7 @@ namespace fn240G
     /// The settings behind SAPConcurConnectionStringBuilder, one field a setting, each starting at
     /// the default the builder declares.
     /// </summary>
-    internal sealed class iw : EvdeFen.BuilderSettings
+    internal sealed class PropertyManager : EvdeFen.BuilderSettings
     {
         internal bool E, v, A, c, ts, ua, u, uj, uk, ul, X, T;
         internal int e, qo, q, d, p, ue, uf, Y, W, um;
@@ -35,14 +35,14 @@ namespace fn240G
             "at=Username", "T=Use Sandbox", "aN=Verbosity", "aI=Views"
         };
 
-        private iw() : base(typeof(ZenraRa.SAPConcurConnectionStringBuilder), settings)
+        private PropertyManager() : base(typeof(ZenraRa.SAPConcurConnectionStringBuilder), settings)
         {
         }
 
         /// <summary>
         /// The platform name is not used: every platform has the same settings.
         /// </summary>
-        public static iw U(string platform) { return new iw(); }
+        public static PropertyManager U(string platform) { return new PropertyManager(); }
 
         public void P() { ResetAll(); }
 
