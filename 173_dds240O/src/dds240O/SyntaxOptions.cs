@@ -5,7 +5,7 @@ namespace dds240O
 /// <summary>
 ///  Formatting for nstring literals
 /// </summary>
-public abstract class gts
+public abstract class SyntaxOptions
 {
     /// <summary>
     /// Escape character used in string literals; defaults to a backslash.
@@ -49,14 +49,14 @@ public abstract class gts
         return result;
     }
 
-    protected gts()
+    protected SyntaxOptions()
     {
     }
 
     // Default singleton instance
-    public static gts cfb = new CP();
+    public static SyntaxOptions cfb = new CP();
 
-    private sealed class CP : gts
+    private sealed class CP : SyntaxOptions
     {
     }
 }
