@@ -54,9 +54,9 @@ public abstract class SyntaxOptions
     }
 
     // Default singleton instance
-    public static SyntaxOptions cfb = new CP();
+    public static SyntaxOptions Default = new DefaultOptions();
 
-    private sealed class CP : SyntaxOptions
+    private sealed class DefaultOptions : SyntaxOptions
     {
     }
 }
