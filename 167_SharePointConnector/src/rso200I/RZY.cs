@@ -192,7 +192,7 @@ namespace rso200I
 				stringLength
 			});
 			base.t();
-			RZN error = null;
+			DiagnosticRecord error = null;
 			Rst fieldValue = null;
 			RZf record = C(recNumber, true);
 			switch (fieldIdentifier)
@@ -365,7 +365,7 @@ namespace rso200I
 				nullable
 			});
 			base.t();
-			RZN error = null;
+			DiagnosticRecord error = null;
 			RZf record = C(recNumber, true);
 			int result;
 			if ((error = RZD.l(record.gpk, name, bufferLength, stringLength, typeof(int), true, iliOemType)) != null)
@@ -436,7 +436,7 @@ namespace rso200I
 				bufferLength
 			});
 			base.t();
-			RZN error = null;
+			DiagnosticRecord error = null;
 			RZf record = C(recNumber, true);
 			switch (fieldIdentifier)
 			{

@@ -67,7 +67,7 @@ namespace rso200I
 				bufferLength2,
 				nameLength2
 			});
-			RZN error = null;
+			DiagnosticRecord error = null;
 			RZE registry = new RZE();
 			// Directions 2, 31 and 32 select which registry scope to list from and restart at the
 			// first entry; direction 1 continues from the last name returned.
@@ -140,7 +140,7 @@ namespace rso200I
 				cbDrvrAttrMax,
 				pcbDrvrAttr
 			});
-			RZN error = null;
+			DiagnosticRecord error = null;
 			// Only directions 1 and 2 are accepted. Both read the same registry scope; direction 2
 			// restarts at the first driver.
 			switch (direction)
@@ -253,7 +253,7 @@ namespace rso200I
 				value,
 				stringLength
 			});
-			RZN error = null;
+			DiagnosticRecord error = null;
 			// Pooling, pooling-match and output-NTS attributes are rejected as unsupported. Only
 			// the version attribute is stored, and it is read from the low 32 bits of the pointer
 			// value.
@@ -284,7 +284,7 @@ namespace rso200I
 				bufferLength,
 				stringLength
 			});
-			RZN error = null;
+			DiagnosticRecord error = null;
 			Rst attributeValue = null;
 			switch (attribute)
 			{
@@ -449,9 +449,9 @@ namespace rso200I
 		/// and return the no-data error. If the remembered name is gone, IndexOf returns -1, so the
 		/// next name is the first key.
 		/// </summary>
-		private static RZN NextKey(string[] keys, ref string dsnName, ushort direction)
+		private static DiagnosticRecord NextKey(string[] keys, ref string dsnName, ushort direction)
 		{
-			RZN result;
+			DiagnosticRecord result;
 			if (keys.Length == 0)
 			{
 				dsnName = null;

@@ -6,7 +6,7 @@ namespace rso200I
 	/// Diagnostic record. It is immutable: message and subclass origin are set only on copies made
 	/// by N, and g keeps them.
 	/// </summary>
-	internal sealed class RZN
+	internal sealed class DiagnosticRecord
 	{
 		private int code;
 
@@ -132,34 +132,34 @@ namespace rso200I
 		/// Returns a copy carrying the message and subclass origin, with null turned into an empty
 		/// string. This record stays unchanged, so shared error constants can be reused.
 		/// </summary>
-		public RZN N(string errorMessage, string subclassOriginValue)
+		public DiagnosticRecord N(string errorMessage, string subclassOriginValue)
 		{
-			RZN copy = new RZN(this);
+			DiagnosticRecord copy = new DiagnosticRecord(this);
 			copy.subclassOrigin = ((subclassOriginValue != null) ? subclassOriginValue : string.Empty);
 			copy.errorMessage = ((errorMessage != null) ? errorMessage : string.Empty);
-			RZN result = copy;
+			DiagnosticRecord result = copy;
 			return result;
 		}
 
 		/// <summary>
 		/// The copy keeps this record's message and subclass origin.
 		/// </summary>
-		public RZN g(string nativeError)
+		public DiagnosticRecord g(string nativeError)
 		{
-			RZN result = new RZN(code, sqlState, nativeError);
+			DiagnosticRecord result = new DiagnosticRecord(code, sqlState, nativeError);
 			result.subclassOrigin = subclassOrigin;
 			result.errorMessage = errorMessage;
 			return result;
 		}
 
-		public RZN(int code, string sqlState, string nativeError)
+		public DiagnosticRecord(int code, string sqlState, string nativeError)
 		{
 			this.code = code;
 			this.sqlState = sqlState;
 			this.nativeError = nativeError;
 		}
 
-		private RZN(RZN source)
+		private DiagnosticRecord(DiagnosticRecord source)
 		{
 			code = source.code;
 			sqlState = source.sqlState;
