@@ -132,7 +132,7 @@ namespace taldeza {
                             columnNames = MGL.h(selectColumns.Replace("`", ""), true, ',');
                             for (int index = 0; (index 
                                         < columnNames.Length); index = (index + 1)) {
-                                this.columns.Add(new Mbt(this.ToColumnName(columnNames[index]), ""));
+                                this.columns.Add(new NameValuePair(this.ToColumnName(columnNames[index]), ""));
                             }
                         }
                         else {
@@ -322,7 +322,7 @@ namespace taldeza {
                     }
                 }
                 else {
-                    this.columns.x(new Mbt(columnName, sample));
+                    this.columns.x(new NameValuePair(columnName, sample));
                 }
                 string arrayPath = MGL.n(columnName, ".[\\d]+.", ".0.");
                 if ((arrayPath.Equals(columnName) 

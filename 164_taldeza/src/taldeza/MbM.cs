@@ -277,9 +277,9 @@ namespace taldeza
 			foreach (String name in added)
 			{
 				if (i < columns.y()) {
-					columns.l(i, new Mbt(name, name));
+					columns.l(i, new NameValuePair(name, name));
 				} else {
-					columns.x(new Mbt(name, name));
+					columns.x(new NameValuePair(name, name));
 				}
 			}
 		}
@@ -327,9 +327,9 @@ namespace taldeza
 			foreach (String name in added)
 			{
 				if (k < columns.y()) {
-					columns.l(k, new Mbt(name, name));
+					columns.l(k, new NameValuePair(name, name));
 				} else {
-					columns.x(new Mbt(name, name));
+					columns.x(new NameValuePair(name, name));
 				}
 			}
 		}

@@ -2,7 +2,7 @@ using System;
 
 namespace taldeza
 {
-	internal class MbW:Myo<Mbt>
+	internal class MbW:Myo<NameValuePair>
 	{
 		public MbW():base()
 		{
@@ -13,24 +13,24 @@ namespace taldeza
 			return this.l();
 		}
 
-		public bool l(int index, Mbt item)
+		public bool l(int index, NameValuePair item)
 		{
 			this.c(index, item);
 			return true;
 		}
 
-		public bool x(Mbt item)
+		public bool x(NameValuePair item)
 		{
 			this.Add(item);
 			return true;
 		}
 
-		public Mbt v(int index)
+		public NameValuePair v(int index)
 		{
 			return this.l(index);
 		}
 
-		public Mbt l(String name)
+		public NameValuePair l(String name)
 		{
 			return this.v(this.e(name));
 		}

@@ -2,12 +2,12 @@ using System;
 
 namespace taldeza
 {
-	internal class Mbt
+	internal class NameValuePair
 	{
 		private String name;
 		private String value;
 
-		public Mbt(String name, String value)
+		public NameValuePair(String name, String value)
 		{
 			this.name = name;
 			this.value = value;
