@@ -5,9 +5,9 @@ namespace ck150I
 	/// <summary>
 	/// Column names used when reading schema tables.
 	/// </summary>
-	sealed class Onq
+	sealed class SchemaTableColumns
 	{
-		public Onq()
+		public SchemaTableColumns()
 		{
 		}
 
