@@ -11,27 +11,27 @@ namespace ck150I
 		{
 		}
 
-		public static string q = "SchemaName";
+		public static string SchemaName = "SchemaName";
 
-		public static string o = "TableName";
+		public static string TableName = "TableName";
 
-		public static string g = "Type";
+		public static string Type = "Type";
 
-		public static string K = "BaseSchemaName";
+		public static string BaseSchemaName = "BaseSchemaName";
 
 		/// <summary>
-		/// Same text as o, so both keys read the same column.
+		/// Same text as TableName, so both keys read the same column.
 		/// </summary>
 		public static string y = "TableName";
 
-		public static string T = "ColumnName";
+		public static string ColumnName = "ColumnName";
 
-		public static string p = "ORDINAL_POSITION";
+		public static string OrdinalPosition = "ORDINAL_POSITION";
 
-		public static string H = "AllowDBNull";
+		public static string AllowDBNull = "AllowDBNull";
 
-		public static string S = "ISREADONLY";
+		public static string IsReadOnly = "ISREADONLY";
 
-		public static string m = "DataType";
+		public static string DataType = "DataType";
 	}
 }
