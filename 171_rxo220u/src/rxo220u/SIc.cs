@@ -20,7 +20,7 @@ namespace rxo220u
             {
                 this.basePath = string.Concat(this.basePath, "/");
             }
-            context.x().Is(new SMY(Sne.Pk.Json), settings, this);
+            context.x().Is(new SMY(OperationNames.WebHdfsOperation.Json), settings, this);
             return this.entries;
         }
 

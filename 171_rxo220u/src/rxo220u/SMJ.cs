@@ -18,7 +18,7 @@ namespace rxo220u {
 		private cef savedContext;
 		
 		public void HQ(cef context) {
-			parameters.d(context, Sne.Pk.TRUNCATE);
+			parameters.d(context, OperationNames.WebHdfsOperation.TRUNCATE);
 			parameters.q(new string[]{"NewLength", "user.name"}, new string[]{parameters.h(), parameters.nm()});
 			savedContext=context;
 			cOA request=context.JZ();

@@ -26,7 +26,7 @@ public static Sec[] E() {
      }
 public void Fr(SeS file) {
       SnO url = new SnO();
-      url.d(connection.x(),(Sne.Pk)0);
+      url.d(connection.x(),(OperationNames.WebHdfsOperation)0);
       url.f(this.baseUrl);
       url.x(file.S());
       url.q(new String[0],new String[0]);

@@ -10,11 +10,11 @@ namespace rxo220u {
 	/// </summary>
 	internal class SMY:fV {						
 
-		private Sne.Pk operation;
+		private OperationNames.WebHdfsOperation operation;
 		private bool ignorePath;
 		private SnO parameters=new SnO();
 
-		public SMY(Sne.Pk operation) {						
+		public SMY(OperationNames.WebHdfsOperation operation) {						
 			this.operation=operation;
 		}
 

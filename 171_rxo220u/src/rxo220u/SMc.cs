@@ -26,7 +26,7 @@ namespace rxo220u {
 		public void HQ(cef context) {
 			// ChunkSize is in megabytes, default 64, which gives 67108864 bytes.
 			int chunkSize=pO.Qw(context.kc("ChunkSize"), 64)*1024*1024;
-			parameters.d(context, Sne.Pk.CREATE);
+			parameters.d(context, OperationNames.WebHdfsOperation.CREATE);
 			parameters.q(new string[]{"Overwrite", "BlockSize", "Permission", "user.name"}, new string[]{parameters.R(), parameters.x(), parameters.G(), parameters.nm()});
 			if(!pO.YF(parameters.V())) {						
 				((tB) context.kX("connection")).A(On.s, context.kc("operationName"));

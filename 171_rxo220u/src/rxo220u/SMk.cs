@@ -39,7 +39,7 @@ namespace rxo220u
 		{
 			string account = this.connection.K("account");
 			SnO urlBuilder = new SnO();
-			urlBuilder.d(this.connection.x(), default(Sne.Pk));
+			urlBuilder.d(this.connection.x(), default(OperationNames.WebHdfsOperation));
 			urlBuilder.f(this.baseUrl);
 			urlBuilder.x(entry.S());
 			// Empty query parameter lists are added.

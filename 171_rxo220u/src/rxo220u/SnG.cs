@@ -18,7 +18,7 @@ namespace rxo220u {
 		private cef savedContext;
 		
 		public void HQ(cef context) {
-			parameters.d(context, Sne.Pk.RENAME);
+			parameters.d(context, OperationNames.WebHdfsOperation.RENAME);
 			parameters.q(new string[]{"Destination", "user.name"}, new string[]{parameters.f(), parameters.nm()});
 			savedContext=context;
 			cOA request=context.JZ();

@@ -17,7 +17,7 @@ namespace rxo220u {
 		private SMS outputStream;					
 
 		public void HQ(cef context) {
-			parameters.d(context, Sne.Pk.OPEN);
+			parameters.d(context, OperationNames.WebHdfsOperation.OPEN);
 			parameters.q(new string[0],new string[0]);
 			if(!pO.YF(parameters.nq())) {						
 				((tB) context.kX("connection")).A(On.s, context.kc("operationName"));

@@ -18,7 +18,7 @@ namespace rxo220u {
 	/// </summary>
 	internal class SnO {   
 
-		internal Sne.Pk E;
+		internal OperationNames.WebHdfsOperation E;
 		private cIZ stream;
 		private cIZ fileStream;
 		private string baseUrl;
@@ -44,7 +44,7 @@ namespace rxo220u {
 		/// <summary>
 		/// Overwrites every field on each call; missing Encoding defaults to "NONE".
 		/// </summary>
-		public void d(cef context, Sne.Pk operation) {
+		public void d(cef context, OperationNames.WebHdfsOperation operation) {
 			E=operation;
 			e=new JQl<pR>();
 			this.baseUrl=context.kc("baseurl");
@@ -111,7 +111,7 @@ namespace rxo220u {
 		/// same length.
 		/// </summary>
 		public void q(string[] names, string[] values) {
-			h(e, "op", Sne.h(E));					  
+			h(e, "op", OperationNames.h(E));					  
 			for(int index=0; index<names.Length; index++) {
 				h(e, names[index], values[index]);
 			}

@@ -14,7 +14,7 @@ namespace rxo220u {
 		private SnO parameters=new SnO();
 
 		public void HQ(cef context) {
-			this.parameters.d(context, Sne.Pk.CONCAT);
+			this.parameters.d(context, OperationNames.WebHdfsOperation.CONCAT);
 			// Empty values are left out of the query, so unset parameters are not sent.
 			this.parameters.q(new string[]{"Sources", "user.name"}, new string[]{this.parameters.nn(), this.parameters.nm()});
 			Snt request=new Snt(context);

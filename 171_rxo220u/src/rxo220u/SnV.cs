@@ -11,7 +11,7 @@ namespace rxo220u {
 	internal class SnV:fV {						
 
 		public void HQ(cef context) {
-			parameters.d(context, Sne.Pk.CREATESNAPSHOT);
+			parameters.d(context, OperationNames.WebHdfsOperation.CREATESNAPSHOT);
 			parameters.q(new string[]{"SnapshotName", "user.name"}, new string[]{parameters.nu(), parameters.nm()});
 			Snt request=new Snt(context);
 			request.K("", parameters.n());

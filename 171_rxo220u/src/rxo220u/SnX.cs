@@ -13,7 +13,7 @@ namespace rxo220u {
 		private SnO parameters=new SnO();
 
 		public void HQ(cef context) {
-			this.parameters.d(context, Sne.Pk.CREATESYMLINK);
+			this.parameters.d(context, OperationNames.WebHdfsOperation.CREATESYMLINK);
 			// CreateParent is sent only when set; otherwise the server default applies.
 			this.parameters.q(new string[]{"Destination", "CreateParent", "user.name"}, new string[]{this.parameters.f(), this.parameters.w(), this.parameters.nm()});
 			Snt request=new Snt(context);

@@ -13,7 +13,7 @@ namespace rxo220u {
 		private SnO parameters=new SnO();
 
 		public void HQ(cef context) {
-			this.parameters.d(context, Sne.Pk.SETPERMISSION);
+			this.parameters.d(context, OperationNames.WebHdfsOperation.SETPERMISSION);
 			// An empty Permission is omitted from the query.
 			this.parameters.q(new string[]{"Permission", "user.name"}, new string[]{this.parameters.G(), this.parameters.nm()});
 			Snt request=new Snt(context);

@@ -19,7 +19,7 @@ namespace rxo220u {
 		private cef savedContext;
 		  
 		public void HQ(cef context) {
-			parameters.d(context, Sne.Pk.MKDIRS);
+			parameters.d(context, OperationNames.WebHdfsOperation.MKDIRS);
 			parameters.q(new string[]{"Permission", "user.name"}, new string[]{parameters.G(), parameters.nm()});			
 			savedContext=context;
 			cOA request=context.JZ();

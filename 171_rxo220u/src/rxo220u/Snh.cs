@@ -18,7 +18,7 @@ namespace rxo220u {
 		private cef savedContext;
 		  
 		public void HQ(cef context) {
-			parameters.d(context, Sne.Pk.DELETE);
+			parameters.d(context, OperationNames.WebHdfsOperation.DELETE);
 			parameters.q(new string[]{"Recursive", "user.name"}, new string[]{parameters.T(), parameters.nm()});				
 			cOA request=context.JZ();
 			pO.KK(context.JQ(), request, true);

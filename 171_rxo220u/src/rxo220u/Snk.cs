@@ -13,7 +13,7 @@ namespace rxo220u {
 		private SnO parameters=new SnO();
 
 		public void HQ(cef context) {
-			this.parameters.d(context, Sne.Pk.SETOWNER);
+			this.parameters.d(context, OperationNames.WebHdfsOperation.SETOWNER);
 			// Owner or Group may be empty; whichever is empty is omitted.
 			this.parameters.q(new string[]{"Owner", "Group", "user.name"}, new string[]{this.parameters.A(), this.parameters.l(), this.parameters.nm()});
 			Snt request=new Snt(context);

@@ -29,7 +29,7 @@ namespace rxo220u {
 			// ChunkSize is given in megabytes and defaults to 64, so the default chunk is
 			// 64*1024*1024 = 67108864 bytes.
 			int chunkSize=pO.Qw(context.kc("ChunkSize"), 64)*1024*1024;				
-			parameters.d(context, Sne.Pk.APPEND);
+			parameters.d(context, OperationNames.WebHdfsOperation.APPEND);
 			parameters.q(new string[]{"user.name"}, new string[]{parameters.nm()});
 			if(!pO.YF(parameters.V())) {						
 				((tB) context.kX("connection")).A(On.s, context.kc("operationName"));

@@ -13,7 +13,7 @@ namespace rxo220u {
 		private SnO parameters=new SnO();
 
 		public void HQ(cef context) {
-			parameters.d(context, Sne.Pk.DELETESNAPSHOT);
+			parameters.d(context, OperationNames.WebHdfsOperation.DELETESNAPSHOT);
 			parameters.q(new string[]{"SnapshotName", "user.name"}, new string[]{parameters.nu(), parameters.nm()});
 			Snt request=new Snt(context);
 			request.K("", parameters.n());

@@ -13,7 +13,7 @@ namespace rxo220u {
 		private SnO parameters=new SnO();
 
 		public void HQ(cef context) {
-			parameters.d(context, Sne.Pk.RENAMESNAPSHOT);
+			parameters.d(context, OperationNames.WebHdfsOperation.RENAMESNAPSHOT);
 			// Both snapshot names go in the query; an empty one is left out.
 			parameters.q(new string[]{"SnapshotName", "OldSnapshotName", "user.name"}, new string[]{parameters.nu(), parameters.S(), parameters.nm()});
 			Snt request=new Snt(context);

@@ -3,13 +3,13 @@ namespace rxo220u {
 	/// <summary>
 	/// Operation codes and their query names as sent in the "op" parameter.
 	/// </summary>
-	internal class Sne {						 
+	internal class OperationNames {						 
 
 		/// <summary>
 		/// Values are explicit and not in declaration order; OPEN, GETFILESTATUS and LISTSTATUS are
 		/// 0 to 2.
 		/// </summary>
-		public enum Pk {				 
+		public enum WebHdfsOperation {				 
 
 			OPEN,
 			GETFILESTATUS,
@@ -37,68 +37,68 @@ namespace rxo220u {
 		/// Returns the op name for an operation; an unlisted value gives an empty string, and SnO.h
 		/// then drops the op parameter.
 		/// </summary>
-		public static string h(Pk operation) {
-			Pk value=operation;
+		public static string h(WebHdfsOperation operation) {
+			WebHdfsOperation value=operation;
 			string name;
 			switch(value) {
-				case Pk.OPEN:
+				case WebHdfsOperation.OPEN:
 					name="OPEN";
 					break;
-				case Pk.GETFILESTATUS:
+				case WebHdfsOperation.GETFILESTATUS:
 					name="GETFILESTATUS";
 					break;
-				case Pk.LISTSTATUS:
+				case WebHdfsOperation.LISTSTATUS:
 					name="LISTSTATUS";
 					break;
-				case Pk.GETHOMEDIRECTORY:
+				case WebHdfsOperation.GETHOMEDIRECTORY:
 					name="GETHOMEDIRECTORY";
 					break;
-				case Pk.GETTRASHROOT:
+				case WebHdfsOperation.GETTRASHROOT:
 					name="GETTRASHROOT";
 					break;
-				case Pk.GETFILECHECKSUM:
+				case WebHdfsOperation.GETFILECHECKSUM:
 					name="GETFILECHECKSUM";
 					break;
-				case Pk.GETCONTENTSUMMARY:
+				case WebHdfsOperation.GETCONTENTSUMMARY:
 					name="GETCONTENTSUMMARY";
 					break;
-				case Pk.CONCAT:
+				case WebHdfsOperation.CONCAT:
 					name="CONCAT";
 					break;
-				case Pk.TRUNCATE:
+				case WebHdfsOperation.TRUNCATE:
 					name="TRUNCATE";
 					break;
-				case Pk.APPEND:
+				case WebHdfsOperation.APPEND:
 					name="APPEND";
 					break;
-				case Pk.CREATE:
+				case WebHdfsOperation.CREATE:
 					name="CREATE";
 					break;
-				case Pk.SETPERMISSION:
+				case WebHdfsOperation.SETPERMISSION:
 					name="SETPERMISSION";
 					break;
-				case Pk.SETOWNER:
+				case WebHdfsOperation.SETOWNER:
 					name="SETOWNER";
 					break;
-				case Pk.RENAME:
+				case WebHdfsOperation.RENAME:
 					name="RENAME";
 					break;
-				case Pk.MKDIRS:
+				case WebHdfsOperation.MKDIRS:
 					name="MKDIRS";
 					break;
-				case Pk.CREATESYMLINK:
+				case WebHdfsOperation.CREATESYMLINK:
 					name="CREATESYMLINK";
 					break;
-				case Pk.CREATESNAPSHOT:
+				case WebHdfsOperation.CREATESNAPSHOT:
 					name="CREATESNAPSHOT";
 					break;
-				case Pk.RENAMESNAPSHOT:
+				case WebHdfsOperation.RENAMESNAPSHOT:
 					name="RENAMESNAPSHOT";
 					break;
-				case Pk.DELETESNAPSHOT:
+				case WebHdfsOperation.DELETESNAPSHOT:
 					name="DELETESNAPSHOT";
 					break;
-				case Pk.DELETE:
+				case WebHdfsOperation.DELETE:
 					name="DELETE";
 					break;
 			default:
