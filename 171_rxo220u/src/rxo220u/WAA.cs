@@ -36,7 +36,7 @@ namespace  rxo220u
 		/// <summary>
 		/// An absent target evaluates to null.
 		/// </summary>
-		protected internal override object WQ (int row, int column, int sheet, WAQ tracker)
+		protected internal override object WQ (int row, int column, int sheet, CalculationEnvironment tracker)
 		{
 			object result;
 			if (target == null)

@@ -32,7 +32,7 @@ namespace rxo220u
 		/// <summary>
 		/// Evaluates the operation to the spanned range.
 		/// </summary>
-		protected internal override object WQ (int row, int column, int sheet, WAQ environment)
+		protected internal override object WQ (int row, int column, int sheet, CalculationEnvironment environment)
 		{
 			// Resolves both operands to one rectangle first; the sentinel WSW.H means they could
 			// not form a valid range.

@@ -14,7 +14,7 @@ namespace rxo220u
 		/// <summary>
 		/// Evaluates to the stored error, which callers pass upward.
 		/// </summary>
-		protected internal override object WQ(int row, int column, int sheet, WAQ tracker) {
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment tracker) {
 			return (object) this.error;
 		}
 		public override string Ha(int row, int column, int sheet) {

@@ -16,7 +16,7 @@ namespace rxo220u
 			this.args = args;
 			this.R = context;
 		}
-		protected internal override object WQ(int row, int column, int sheet, WAQ tracker) {
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment tracker) {
 			tracker.V(this.function.j());
 			tracker.K(this.function.PH());
 			object[] values = new object[this.args.Length];

@@ -11,7 +11,7 @@ namespace rxo220u
 			this.inner = inner;
 			this.R = context;
 		}
-		protected internal override object WQ(int row, int column, int sheet, WAQ tracker) {
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment tracker) {
 			object result = this.inner.WQ(row, column, sheet, tracker);
 			return result;
 		}

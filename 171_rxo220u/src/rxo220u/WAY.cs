@@ -14,7 +14,7 @@ namespace rxo220u
 		/// <summary>
 		/// Returns the boxed bool.
 		/// </summary>
-		protected internal override object WQ(int row, int column, int sheet, WAQ tracker) { return I; }
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment tracker) { return I; }
 		public override string Ha(int row, int column, int sheet) {
 			// Uses bool.ToString, so the text is "True" or "False".
 			return "" + I;

@@ -11,7 +11,7 @@ namespace rxo220u
 			e = value;
 			this.R = context;
 		}
-		protected internal override object WQ(int row, int column, int sheet, WAQ tracker) { return e; }
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment tracker) { return e; }
 		/// <summary>
 		/// Uses the default double formatting of the invariant culture.
 		/// </summary>

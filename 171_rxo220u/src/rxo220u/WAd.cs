@@ -24,7 +24,7 @@ namespace rxo220u
 		/// <summary>
 		/// Returns the constant text.
 		/// </summary>
-		protected internal override object WQ(int row, int column, int sheet, WAQ environment)
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment environment)
 		{
 			object result=text;
 			return result;

@@ -29,7 +29,7 @@ namespace rxo220u
 		/// <summary>
 		/// Returns the array wrapped as a value.
 		/// </summary>
-		protected internal override object WQ(int row, int column, int sheet, WAQ environment)
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment environment)
 		{
 			object result=new WJI(rows);
 			return result;

@@ -32,7 +32,7 @@ namespace rxo220u
 		/// <summary>
 		/// Evaluates the reference either to the cell value or to its range.
 		/// </summary>
-		protected internal override object WQ (int row, int column, int sheet, WAQ environment)
+		protected internal override object WQ (int row, int column, int sheet, CalculationEnvironment environment)
 		{
 			// A reference without its own sheet resolves against the evaluating cell's sheet.
 			int targetSheet=sheetNumber;

@@ -24,7 +24,7 @@ namespace rxo220u
 		public WWu C() {
 			return right;
 		}
-		protected internal override object WQ(int row, int column, int sheet, WAQ tracker) {
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment tracker) {
 			if (left == null || right == null) {
 				this.R.q(new WJf(WJe.a, "Argument is null."));
 				return WJR.g;

@@ -26,13 +26,13 @@ namespace rxo220u
 		/// Starts each evaluation with a new tracker.
 		/// </summary>
 		public virtual object S(int row, int column, int sheet) {
-			return this.WQ(row, column, sheet, new WAQ());
+			return this.WQ(row, column, sheet, new CalculationEnvironment());
 		}
 		public static object E = new object();
 		/// <summary>
 		/// Leaf and operator types override this; the base throws.
 		/// </summary>
-		protected internal virtual object WQ(int row, int column, int sheet, WAQ tracker) {
+		protected internal virtual object WQ(int row, int column, int sheet, CalculationEnvironment tracker) {
 			throw new NotSupportedException();
 		}
 		public virtual string Ha(int row, int column, int sheet) {
@@ -62,7 +62,7 @@ namespace rxo220u
 			this.op = op;
 			this.R = context;
 		}
-		protected internal override object WQ(int row, int column, int sheet, WAQ tracker) {
+		protected internal override object WQ(int row, int column, int sheet, CalculationEnvironment tracker) {
 			tracker.V(op.j());
 			tracker.K(op.PH());
 			object[] values = (new object[]{operand.WQ(row, column, sheet, tracker)});

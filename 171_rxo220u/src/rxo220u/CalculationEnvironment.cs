@@ -3,7 +3,7 @@ namespace rxo220u
 	/// <summary>
 	/// This class defines the calculation environment that may be changed.
 	/// </summary>
-	internal class WAQ
+	internal class CalculationEnvironment
 	{
 		/// <summary>
 		/// true if references are evaluated to the values of their cells,
