@@ -10,7 +10,7 @@ namespace mivavik170S {
 
         protected internal override IResultSet gx() {
             Q = new IAU(o, G);
-            h = new Idk(y, IIX.R, G.w);
+            h = new QueryRequest(y, IIX.R, G.w);
             h.p = -1;
             IOJ source;
             // The reply shape depends on the server version values: below 3.5 the rows are read

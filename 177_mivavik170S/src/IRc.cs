@@ -101,7 +101,7 @@ internal sealed class IRq : IRR
     {
         Q = new IAP(o, G);
         Q.gF(x);
-        h = new Idk(y, x.GetTableName(), G.w);
+        h = new QueryRequest(y, x.GetTableName(), G.w);
         h.bpg = Q.gv();
         h.H = Q.gN();
         h.p = -1;

@@ -17,7 +17,7 @@ namespace mivavik170S {
             IAI cmd = new IOA(I, o.GetCatalogName(), _QUERY_FILTER);
             EvdeFen.Sql.ColumnInfo[] metadata = cmd.mJ(y, _QUERY_FILTER);
             SqlTable t = new SqlTable(_QUERY_FILTER.o().mR(0));
-            Idk request = new Idk(y, t.GetName(), G.w);
+            QueryRequest request = new QueryRequest(y, t.GetName(), G.w);
             SqlStatement s = IRU.c(metadata, t);
             // Fields are read by their dotted path, so nested document values are addressed as
             // "a.b".
@@ -84,7 +84,7 @@ namespace mivavik170S {
             EvdeFen.Sql.ColumnInfo[] metadata = cmd.mJ(y, _QUERY_FILTER);
             SqlTable st = IRU.h(_QUERY_FILTER.o(), G.K);
             IOJ table = IOJ.L(st);
-            Idk request = new Idk(y, table.l, G.w);
+            QueryRequest request = new QueryRequest(y, table.l, G.w);
             IOH fields = IOH.M(IRU.c(metadata, st));
             d = new Idy(G, table.B, fields.x, fields.h);
             request.bpg = Q.gv();
@@ -127,7 +127,7 @@ namespace mivavik170S {
             }
             Q = new IAJ(o, G, new AHA[0]);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -174,7 +174,7 @@ namespace mivavik170S {
             }
             Q = new IAE(o, G, new AHA[] { o1 });
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -221,7 +221,7 @@ namespace mivavik170S {
             }
             Q = new IAJ(o, G, resultInfo);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -257,7 +257,7 @@ namespace mivavik170S {
             AHA[] resultInfo = _results.u(tableName);
             Q = new IAE(o, G, resultInfo);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -283,7 +283,7 @@ namespace mivavik170S {
         protected internal override IResultSet gx() {
             Q = new IAH(o, G, new AHA[0]);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -313,7 +313,7 @@ namespace mivavik170S {
             AHA[] metadata = _results.u(stmt.GetSelect().GetTableName());
             Q = new IAH(o, G, metadata);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -339,7 +339,7 @@ namespace mivavik170S {
 
             Q = new IAW(o, G, new AHA[0]);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -377,7 +377,7 @@ namespace mivavik170S {
             AHA[] resultInfo = _results.u(stmt.GetSelect().GetTableName());
             Q = new IAW(o, G, resultInfo);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -398,7 +398,7 @@ namespace mivavik170S {
         protected internal override IResultSet gx() {
             Q = new IAb(o, G);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -431,7 +431,7 @@ namespace mivavik170S {
             stmt.SetColumns(c1);
             stmt.SetTable(L);
             Q.gF(stmt);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();
@@ -450,7 +450,7 @@ namespace mivavik170S {
         protected internal override IResultSet gx() {
             Q = new IAF(o, G);
             Q.gF(x);
-            Idk request = new Idk(y, IIX.R, G.w);
+            QueryRequest request = new QueryRequest(y, IIX.R, G.w);
             request.p = -1;
             request.bpg = Q.gv();
             request.H = Q.gN();

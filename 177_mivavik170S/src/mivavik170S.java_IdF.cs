@@ -13,7 +13,7 @@ namespace mivavik170S
 		private readonly IIU connection;
 		private IdF.ReplyBatch currentBatch;
 		private readonly IRs settings;
-		private readonly Idk query;
+		private readonly QueryRequest query;
 		private readonly AAz<string, IdF.ReplyBatch> batches = new AAz<string, IdF.ReplyBatch>();
 		private readonly Idg dispatcher;
 		private readonly Idl parserFactory;
@@ -21,10 +21,10 @@ namespace mivavik170S
 		private readonly int firstRequestId;
 		private readonly bool pageMode;
 		private int remaining;
-		public IdF(IIU connection, Idk query, Idl parserFactory):this(connection, query, parserFactory, false)
+		public IdF(IIU connection, QueryRequest query, Idl parserFactory):this(connection, query, parserFactory, false)
 		{
 		}
-		public IdF(IIU connection, Idk query, Idl parserFactory, bool pageMode)
+		public IdF(IIU connection, QueryRequest query, Idl parserFactory, bool pageMode)
 		{
 			// -1 marks that no reply has been read yet; 0 from the server means the cursor is
 			// exhausted.

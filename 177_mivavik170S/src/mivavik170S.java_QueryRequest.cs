@@ -3,7 +3,7 @@ namespace mivavik170S
 	/// <summary>
 	/// Query description: database, collection, skip, limit, selector and field bytes.
 	/// </summary>
-	internal sealed class Idk
+	internal sealed class QueryRequest
     {
 		public readonly string q;
 		public readonly string w;
@@ -17,7 +17,7 @@ namespace mivavik170S
 		public byte[] H = new byte[0];
 		public readonly int S;
 
-		protected internal Idk(string databaseName, string collectionName, bool option)
+		protected internal QueryRequest(string databaseName, string collectionName, bool option)
 		{
 			q = databaseName;
 			w = collectionName;
