@@ -1,10 +1,10 @@
 using System;
 
 namespace owo230N {
-    internal sealed class hZK {
+    internal sealed class Crc32Calculator {
         public static readonly uint[] dou = new uint[256];
 
-        static hZK() {
+        static Crc32Calculator() {
             {
                 for (uint index = 0; index < 256; index++) {
                     var value = index;
