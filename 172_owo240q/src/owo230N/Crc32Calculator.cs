@@ -2,7 +2,7 @@ using System;
 
 namespace owo230N {
     internal sealed class Crc32Calculator {
-        public static readonly uint[] dou = new uint[256];
+        public static readonly uint[] Table = new uint[256];
 
         static Crc32Calculator() {
             {
@@ -19,32 +19,32 @@ namespace owo230N {
                         }
                     }
 
-                    dou[index] = value;
+                    Table[index] = value;
                 }
             }
         }
 
-        public void W() {
+        public void Reset() {
             crc = UInt32.MaxValue;
         }
 
-        public void W(byte[] data, uint offset, uint count) {
+        public void Update(byte[] data, uint offset, uint count) {
             {
                 for (uint e = 0; e < count; e++) {
-                    crc = dou[(byte)(crc) ^ data[offset + e]] ^ (crc >> 8);
+                    crc = Table[(byte)(crc) ^ data[offset + e]] ^ (crc >> 8);
                 }
             }
         }
 
-        public void A(byte[] data, int offset, int count) {
+        public void Update(byte[] data, int offset, int count) {
             {
                 for (uint e = 0; e < count; e++) {
-                    crc = dou[(byte)(crc) ^ data[offset + e]] ^ (crc >> 8);
+                    crc = Table[(byte)(crc) ^ data[offset + e]] ^ (crc >> 8);
                 }
             }
         }
 
-        public uint A() {
+        public uint GetValue() {
             uint result = crc ^ UInt32.MaxValue;
             return result;
         }
