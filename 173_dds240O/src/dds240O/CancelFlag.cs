@@ -3,7 +3,7 @@ namespace dds240O
 	/// <summary>
 	/// The flag is volatile so that a cancel set on one thread is seen on others.
 	/// </summary>
-	internal class OyO
+	internal class CancelFlag
 	{
 		private volatile bool cancelled = false;
 
