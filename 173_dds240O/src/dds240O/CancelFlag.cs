@@ -8,7 +8,7 @@ namespace dds240O
 		private volatile bool cancelled = false;
 
 
-		public void U()
+		public void Cancel()
 		{
 			cancelled = true;
 		}
