@@ -1,5 +1,5 @@
 namespace owo230N {
-    internal class hZN {
+    internal class CancelFlag {
         public void S() {
             cancelled = true;
         }
