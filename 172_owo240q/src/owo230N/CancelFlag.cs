@@ -1,6 +1,6 @@
 namespace owo230N {
     internal class CancelFlag {
-        public void S() {
+        public void Cancel() {
             cancelled = true;
         }
         private volatile bool cancelled = false;
