@@ -3,7 +3,7 @@ namespace fn230e
   /// <summary>
   /// Carries a stop flag that can be set from another thread.
   /// </summary>
-  internal class nuI
+  internal class StopFlag
   {
     public void B
     (
