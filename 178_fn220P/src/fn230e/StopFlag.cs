@@ -5,7 +5,7 @@ namespace fn230e
   /// </summary>
   internal class StopFlag
   {
-    public void B
+    public void Stop
     (
     )
     {
