@@ -3,7 +3,7 @@ using System.Net.Sockets;
 
 namespace owo230N
 {
-	internal sealed class NTw
+	internal sealed class QosHelper
 	{
 		public static void R(Socket socket, Socket peerSocket, ref IntPtr qosHandle, short priority, ref int flowId, int trafficValue)
 		{
