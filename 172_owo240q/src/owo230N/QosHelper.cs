@@ -5,7 +5,7 @@ namespace owo230N
 {
 	internal sealed class QosHelper
 	{
-		public static void R(Socket socket, Socket peerSocket, ref IntPtr qosHandle, short priority, ref int flowId, int trafficValue)
+		public static void UpdateQos(Socket socket, Socket peerSocket, ref IntPtr qosHandle, short priority, ref int flowId, int trafficValue)
 		{
 			// Zero priority and zero traffic value together mean no quality-of-service request, so
 			// the update call is skipped and both ref arguments stay unchanged.
@@ -15,7 +15,7 @@ namespace owo230N
 			}
 		}
 
-		public static void c(ref IntPtr qosHandle)
+		public static void CloseQosHandle(ref IntPtr qosHandle)
 		{
 			if (qosHandle != IntPtr.Zero)
 			{
