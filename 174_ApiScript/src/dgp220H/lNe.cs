@@ -52,7 +52,7 @@ namespace dgp220H {
 
         public lmK p(string key, lNy readPreference) {
             lNl entry = this.Q(key);
-            lNX member = this.ResolveMember(entry, readPreference);
+            HostAndPort member = this.ResolveMember(entry, readPreference);
 
             if (entry.p != null) {
                 bool changed = false;
@@ -130,14 +130,14 @@ namespace dgp220H {
             return null;
         }
 
-        private lNX ResolveMember(lNl entry, lNy readPreference) {
+        private HostAndPort ResolveMember(lNl entry, lNy readPreference) {
             lastError = null;
             // With a single member there is nothing to probe.
             if (1 == entry.l.bc()) {
-                return new lNX(entry.l.Ay(0).e.h, entry.l.Ay(0).e.f);
+                return new HostAndPort(entry.l.Ay(0).e.h, entry.l.Ay(0).e.f);
             }
 
-            lNX selected = null;
+            HostAndPort selected = null;
 
             lNO fallback;
 
@@ -206,7 +206,7 @@ namespace dgp220H {
 
             if (isSrv && (index < entry.l.bc())) {
                 connection.G();
-                return new lNX(entry.l.Ay(index).e.h, entry.l.Ay(index).e.f);
+                return new HostAndPort(entry.l.Ay(index).e.h, entry.l.Ay(index).e.f);
             }
 
             // If every member failed, index is past the end; reset it to 0 so it can be used
@@ -219,10 +219,10 @@ namespace dgp220H {
             // other modes to the first member.
             if (null == reader) {
                 if (lNy.Primary == readPreference) {
-                    return new lNX(entry.w.h, entry.w.f);
+                    return new HostAndPort(entry.w.h, entry.w.f);
                 }
                 else {
-                    return new lNX(entry.l.Ay(index).e.h, entry.l.Ay(index).e.f);
+                    return new HostAndPort(entry.l.Ay(index).e.h, entry.l.Ay(index).e.f);
                 }
             }
 
@@ -269,7 +269,7 @@ namespace dgp220H {
                     fallback = entry.l.Ay(index).e;
                 }
 
-                selected = new lNX(fallback.h, fallback.f);
+                selected = new HostAndPort(fallback.h, fallback.f);
             }
             else {
                 connection.Al(lNg.I("Replica selected member, {0}:{1}.",
@@ -283,8 +283,8 @@ namespace dgp220H {
             return selected;
         }
 
-        private static lNX SelectMember(Xma<lNT> members, lNy readPreference) {
-            lNX result = null;
+        private static HostAndPort SelectMember(Xma<lNT> members, lNy readPreference) {
+            HostAndPort result = null;
 
             switch (readPreference) {
                 case lNy.Primary: {
@@ -324,9 +324,9 @@ namespace dgp220H {
             return result;
         }
 
-        private static lNX FindMember(Xma<lNT> members,
+        private static HostAndPort FindMember(Xma<lNT> members,
             lNw role) {
-            lNX result = null;
+            HostAndPort result = null;
 
             aPO<lNT> iterator = members.n();
             try {
@@ -337,7 +337,7 @@ namespace dgp220H {
                         // with an index error.
                         string[] parts = yh.gV(member.W, ":");
 
-                        result = new lNX(parts[0],
+                        result = new HostAndPort(parts[0],
                             yh.oV(parts[1], 27017));
 
                         break;

@@ -2,7 +2,7 @@ namespace dgp220H {
     /*
      * The host and port.
      */
-    internal sealed class lNX {
+    internal sealed class HostAndPort {
         /// <summary>
         /// Host name.
         /// </summary>
@@ -12,7 +12,7 @@ namespace dgp220H {
         /// </summary>
         public readonly int T;
 
-        public lNX(string host, int port) {
+        public HostAndPort(string host, int port) {
             this.V = host;
             this.T = port;
         }
