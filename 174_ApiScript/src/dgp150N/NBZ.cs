@@ -70,7 +70,7 @@ namespace dgp150N
 			}
 			else
 			{
-				throw new NSF(Ndo.Y); // "The reply message is invalid."
+				throw new NSF(ErrorMessages.Y); // "The reply message is invalid."
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace dgp150N
 		{
 			if (this.header == null)
 			{
-				throw new NSF(Ndo.Y); // "The reply message is invalid."
+				throw new NSF(ErrorMessages.Y); // "The reply message is invalid."
 			}
 
 			this.documents = new NYd<NxC>();

@@ -3,7 +3,7 @@ namespace dgp150N
 	/// <summary>
 	/// Error messages.
 	/// </summary>
-	internal sealed class Ndo
+	internal sealed class ErrorMessages
 	{
 		public static string L = "This feature has not yet been implemented.";
 		public static string h = "The message header is invalid.";
