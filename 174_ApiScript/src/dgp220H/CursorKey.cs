@@ -3,12 +3,12 @@ namespace dgp220H {
     /// A cursor key made from a long and two ints; when the flag is set a mode suffix is appended,
     /// e.g. 12:3:4:CursorMode.
     /// </summary>
-    internal sealed class lmT {
+    internal sealed class CursorKey {
         public bool h;
         public readonly long a;
         public readonly int E;
         public readonly int F;
-        public lmT(long b, int c, int d) {
+        public CursorKey(long b, int c, int d) {
             h = false;
             this.a = b;
             E = c;
