@@ -755,7 +755,7 @@ namespace fn200a
                     return System.Runtime.InteropServices.Marshal.SizeOf(typeof(Bat));
                 case BmW.Date:
                 case BmW.TypeDate:
-                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(Bay));
+                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(DateStruct));
                 case BmW.Time:
                 case BmW.TypeTime:
                     return System.Runtime.InteropServices.Marshal.SizeOf(typeof(BaO));

@@ -1,7 +1,7 @@
 namespace fn200a
 {
     /// <summary>Maps date.</summary>
-    internal struct Bay
+    internal struct DateStruct
     {
         /// <summary>Year.</summary>
         public short n;
