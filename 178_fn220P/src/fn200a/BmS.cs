@@ -758,7 +758,7 @@ namespace fn200a
                     return System.Runtime.InteropServices.Marshal.SizeOf(typeof(DateStruct));
                 case BmW.Time:
                 case BmW.TypeTime:
-                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(BaO));
+                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(TimeStruct));
                 case BmW.Timestamp:
                 case BmW.TypeTimestamp:
                     return System.Runtime.InteropServices.Marshal.SizeOf(typeof(BaI));

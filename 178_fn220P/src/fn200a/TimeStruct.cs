@@ -1,7 +1,7 @@
 namespace fn200a
 {
     /// <summary>Maps time.</summary>
-    internal struct BaO
+    internal struct TimeStruct
     {
         /// <summary>Hour.</summary>
         public ushort n;
