@@ -761,7 +761,7 @@ namespace fn200a
                     return System.Runtime.InteropServices.Marshal.SizeOf(typeof(TimeStruct));
                 case BmW.Timestamp:
                 case BmW.TypeTimestamp:
-                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(BaI));
+                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(TimestampStruct));
                 case BmW.Guid:
                     return System.Runtime.InteropServices.Marshal.SizeOf(typeof(BaR));
             }

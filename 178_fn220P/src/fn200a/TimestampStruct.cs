@@ -3,7 +3,7 @@ using System;
 namespace fn200a
 {
     /// <summary>Maps timestamp.</summary>
-    internal struct BaI
+    internal struct TimestampStruct
     {
         /// <summary>Year.</summary>
         public short n;
