@@ -750,9 +750,9 @@ namespace fn200a
                 case BmW.UBigInt:
                     return 8;
                 case BmW.Numeric:
-                    // Struct sizes come from the marshalled layout; Bat is 3 bytes plus a 16-byte
+                    // Struct sizes come from the marshalled layout; NumericStruct is 3 bytes plus a 16-byte
                     // array, so 19 with byte packing.
-                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(Bat));
+                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(NumericStruct));
                 case BmW.Date:
                 case BmW.TypeDate:
                     return System.Runtime.InteropServices.Marshal.SizeOf(typeof(DateStruct));

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace fn200a
 {
     /// <summary>Maps numeric structure.</summary>
-    internal struct Bat
+    internal struct NumericStruct
     {
         /// <summary>Precision.</summary>
         public byte g;
