@@ -763,7 +763,7 @@ namespace fn200a
                 case BmW.TypeTimestamp:
                     return System.Runtime.InteropServices.Marshal.SizeOf(typeof(TimestampStruct));
                 case BmW.Guid:
-                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(BaR));
+                    return System.Runtime.InteropServices.Marshal.SizeOf(typeof(GuidStruct));
             }
             // -1 covers interval C types, which are registered in cTypes but have no size here.
             return -1;

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace fn200a
 {
     /// <summary>Maps GUID value.</summary>
-    internal struct BaR
+    internal struct GuidStruct
     {
         /// <summary>First part.</summary>
         public UInt32 d;
