@@ -98,147 +98,147 @@ namespace fn200a
         {
             // Full descriptors feed SQLGetTypeInfo rows; the prefix and suffix "'" quote literals
             // of that type.
-            AddSqlType(Bmp.Char, new BmF
+            AddSqlType(Bmp.Char, new DataTypeInfo
             {
                 m = "char", U = 1, N = 2000, h = 3, v = "'", J = "'",
                 p = "length", D = null, t = 1, r = "char"
             });
-            AddSqlType(Bmp.VarChar, new BmF
+            AddSqlType(Bmp.VarChar, new DataTypeInfo
             {
                 m = "varchar", U = 12, N = 2000, h = 3, v = "'", J = "'",
                 p = "length", D = null, t = 12, r = "varchar"
             });
             // With searchable 1, long text is usable only with LIKE, unlike the value 3 on
             // fixed-length strings.
-            AddSqlType(Bmp.LongVarChar, new BmF
+            AddSqlType(Bmp.LongVarChar, new DataTypeInfo
             {
                 m = "text", U = -1, h = 1, v = "'", J = "'",
                 N = int.MaxValue, D = null, t = -1, r = "text"
             });
-            AddSqlType(Bmp.WChar, new BmF
+            AddSqlType(Bmp.WChar, new DataTypeInfo
             {
                 m = "nchar", U = -8, N = 4000, h = 3, v = "'", J = "'",
                 p = "length", D = null, t = -8, r = "nchar"
             });
-            AddSqlType(Bmp.WVarChar, new BmF
+            AddSqlType(Bmp.WVarChar, new DataTypeInfo
             {
                 m = "nvarchar", U = -9, N = 4000, h = 3, v = "'", J = "'",
                 p = "length", D = null, t = -9, r = "nvarchar"
             });
             // 1073741823 is int.MaxValue / 2, the largest character count whose UTF-16 byte length
             // still fits in an int.
-            AddSqlType(Bmp.WLongVarChar, new BmF
+            AddSqlType(Bmp.WLongVarChar, new DataTypeInfo
             {
                 m = "ntext", U = -10, h = 1, v = "'", J = "'",
                 N = 1073741823, D = null, t = -10, r = "ntext"
             });
-            AddSqlType(Bmp.SmallInt, new BmF
+            AddSqlType(Bmp.SmallInt, new DataTypeInfo
             {
                 m = "smallint", U = 5, N = 5, i = 0, D = 0,
                 t = 5, r = "smallint", x = 0, fuc = 0
             });
             // tinyint is the only integer marked unsigned (1); the other integers are signed (0).
-            AddSqlType(Bmp.TinyInt, new BmF
+            AddSqlType(Bmp.TinyInt, new DataTypeInfo
             {
                 m = "tinyint", U = -6, N = 3, i = 1, D = 0,
                 t = -6, r = "tinyint", x = 0, fuc = 0
             });
-            AddSqlType(Bmp.Integer, new BmF
+            AddSqlType(Bmp.Integer, new DataTypeInfo
             {
                 m = "int", U = 4, N = 10, i = 0, D = 0,
                 t = 4, r = "int", x = 0, fuc = 0
             });
-            AddSqlType(Bmp.BigInt, new BmF
+            AddSqlType(Bmp.BigInt, new DataTypeInfo
             {
                 m = "bigint", U = -5, N = 19, i = 0, D = 0,
                 t = -5, r = "bigint", x = 0, fuc = 0
             });
-            AddSqlType(Bmp.Real, new BmF
+            AddSqlType(Bmp.Real, new DataTypeInfo
             {
                 m = "real", U = 7, N = 24, i = 0, a = 10, t = 7, r = "real"
             });
-            AddSqlType(Bmp.Float, new BmF
+            AddSqlType(Bmp.Float, new DataTypeInfo
             {
                 m = "float", U = 6, N = 53, i = 0, a = 10, t = 6, r = "float"
             });
-            AddSqlType(Bmp.Decimal, new BmF
+            AddSqlType(Bmp.Decimal, new DataTypeInfo
             {
                 m = "decimal", U = 3, h = 2, p = "precision,scale", N = 38, i = 0,
                 fuc = 0, x = 38, a = 10, t = 3, r = "decimal"
             });
-            AddSqlType(Bmp.Double, new BmF
+            AddSqlType(Bmp.Double, new DataTypeInfo
             {
                 m = "double", U = 8, N = 53, i = 0, a = 10, t = 8, r = "double"
             });
-            AddSqlType(Bmp.Bit, new BmF
+            AddSqlType(Bmp.Bit, new DataTypeInfo
             {
                 m = "bit", U = -7, N = 1, D = null, t = -7, r = "bit", x = 0, fuc = 0
             });
             // Binary literals take the "0x" prefix and no suffix, and searchable 0 excludes them
             // from WHERE clauses.
-            AddSqlType(Bmp.Binary, new BmF
+            AddSqlType(Bmp.Binary, new DataTypeInfo
             {
                 m = "binary", U = -2, N = 2000, h = 0, v = "0x",
                 p = "length", D = null, t = -2, r = "binary"
             });
-            AddSqlType(Bmp.VarBinary, new BmF
+            AddSqlType(Bmp.VarBinary, new DataTypeInfo
             {
                 m = "varbinary", U = -3, N = 2000, h = 0, v = "0x",
                 p = "length", D = null, t = -3, r = "varbinary"
             });
             // Local name "varbinary" deliberately differs from the type name "long varbinary".
-            AddSqlType(Bmp.LongVarBinary, new BmF
+            AddSqlType(Bmp.LongVarBinary, new DataTypeInfo
             {
                 m = "long varbinary", U = -4, N = int.MaxValue, h = 0, v = "0x",
                 D = null, t = -4, r = "varbinary"
             });
-            AddSqlType(Bmp.Numeric, new BmF
+            AddSqlType(Bmp.Numeric, new DataTypeInfo
             {
                 m = "numeric", U = 2, h = 2, p = "precision,scale", N = 38, i = 0,
                 fuc = 0, x = 38, a = 10, t = 2, r = "numeric"
             });
-            AddSqlType(Bmp.Guid, new BmF
+            AddSqlType(Bmp.Guid, new DataTypeInfo
             {
                 m = "uniqueidentifier", U = -11, h = 2, v = "'", J = "'",
                 N = 36, t = -11, D = null, r = "uniqueidentifier"
             });
             // The ODBC 3 codes 91, 92 and 93 share verbose type 9, and the subcode tells them
             // apart.
-            AddSqlType(Bmp.TypeDate, new BmF
+            AddSqlType(Bmp.TypeDate, new DataTypeInfo
             {
                 m = "date", U = 91, h = 3, N = 10, v = "'", J = "'",
                 t = 9, H = 1, r = "date"
             });
-            AddSqlType(Bmp.TypeTime, new BmF
+            AddSqlType(Bmp.TypeTime, new DataTypeInfo
             {
                 m = "time", U = 92, h = 3, N = 16, v = "'", J = "'",
                 t = 9, H = 2, r = "time"
             });
-            AddSqlType(Bmp.TypeTimestamp, new BmF
+            AddSqlType(Bmp.TypeTimestamp, new DataTypeInfo
             {
                 m = "datetime", U = 93, h = 3, N = 23, v = "'", J = "'",
                 fuc = 3, x = 3, fud = 12, t = 9, H = 3, D = null, r = "datetime"
             });
             // The ODBC 2 codes 9, 10 and 11 reuse the ODBC 3 names so that both versions report
             // the same type names.
-            AddSqlType(Bmp.Date, new BmF
+            AddSqlType(Bmp.Date, new DataTypeInfo
             {
                 m = "date", U = 9, h = 3, N = 10, v = "'", J = "'",
                 t = 9, H = 1, r = "date"
             });
-            AddSqlType(Bmp.Time, new BmF
+            AddSqlType(Bmp.Time, new DataTypeInfo
             {
                 m = "time", U = 10, h = 3, N = 8, v = "'", J = "'",
                 t = 9, H = 2, r = "time"
             });
             // Unlike TypeTimestamp it sets no D, so the constructor default (0) is used in place
             // of null.
-            AddSqlType(Bmp.Timestamp, new BmF
+            AddSqlType(Bmp.Timestamp, new DataTypeInfo
             {
                 m = "datetime", U = 11, h = 3, N = 23, v = "'", J = "'",
                 fuc = 3, x = 3, fud = 12, t = 9, H = 3, r = "datetime"
             });
-            // Intervals get only verbose type and subcode, with no BmF, so G leaves the type name
+            // Intervals get only verbose type and subcode, with no DataTypeInfo, so G leaves the type name
             // unchanged for them.
             AddSqlType(Bmp.IntervalMonth,          10, 2);
             AddSqlType(Bmp.IntervalYear,           10, 1);
@@ -290,7 +290,7 @@ namespace fn200a
         /// <summary>Registers SQL type descriptor.</summary>
         /// <param name="sqlType">SQL type.</param>
         /// <param name="info">Type information descriptor.</param>
-        static void AddSqlType(Bmp sqlType, BmF info)
+        static void AddSqlType(Bmp sqlType, DataTypeInfo info)
         {
             if (sqlTypes == null)
             {
@@ -550,7 +550,7 @@ namespace fn200a
             // left as it was.
             type = N(type, odbcVersion, useUnicode, mapInt64ToInt32);
             BmB<Bmp> descriptor = J((Bmp)type);
-            // Interval descriptors carry no BmF, so v() can be null even when the descriptor
+            // Interval descriptors carry no DataTypeInfo, so v() can be null even when the descriptor
             // exists.
             if (descriptor != null && descriptor.v() != null)
             {
@@ -671,7 +671,7 @@ namespace fn200a
         /// <returns>Column size or -1.</returns>
         public static int f(Bmp sqlType)
         {
-            // These are display-style precisions, different from BmF.N: BigInt gives 20 here
+            // These are display-style precisions, different from DataTypeInfo.N: BigInt gives 20 here
             // against 19 there, and Float 15 against 53.
             switch (sqlType)
             {

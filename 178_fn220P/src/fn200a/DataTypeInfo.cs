@@ -2,10 +2,10 @@ using System;
 namespace fn200a
 {
     /// <summary>Data type descriptor, as returned by SQLGetTypeInfo.</summary>
-    internal sealed class BmF
+    internal sealed class DataTypeInfo
     {
         /// <summary>Constructs object.</summary>
-        public BmF()
+        public DataTypeInfo()
         {
             // Defaults apply to any field an initializer leaves unset: nullable (1),
             // case-insensitive (0), searchable (2), everything else zero or null.
