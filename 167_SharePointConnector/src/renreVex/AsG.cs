@@ -1,6 +1,6 @@
 namespace renreVex
 {
-	internal sealed class AsG : AsI
+	internal sealed class AsG : IntegerByteConverter
 	{
 		/// <summary>
 		/// Delegates to Als.C; LF must use the matching Als.Ij, or values will not round-trip.

@@ -22,9 +22,9 @@ namespace renreVex
 		/// Each call returns a new AsV, so this buffer always reads and writes through the AsV
 		/// variant rather than AsG.
 		/// </summary>
-		protected internal override AsI qw()
+		protected internal override IntegerByteConverter qw()
 		{
-			AsI converter = new AsV();
+			IntegerByteConverter converter = new AsV();
 			return converter;
 		}
 	}

@@ -1,6 +1,6 @@
 namespace renreVex
 {
-	internal sealed class AsV : AsI
+	internal sealed class AsV : IntegerByteConverter
 	{
 		/// <summary>
 		/// Writes through Als.T and reads back through Als.Iv; keep this pair matched.

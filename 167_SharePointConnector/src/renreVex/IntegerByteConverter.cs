@@ -4,7 +4,7 @@ namespace renreVex
 	/// The two byte-order variants share this contract: Md writes count bytes of value at offset,
 	/// and LF reads them back.
 	/// </summary>
-	internal abstract class AsI
+	internal abstract class IntegerByteConverter
 	{
 		public abstract void Md(long value, byte[] buffer, int offset, int count);
 
