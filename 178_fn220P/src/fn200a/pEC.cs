@@ -17,9 +17,9 @@ namespace fn200a
 		internal pEC(byte []buffer) : this(buffer, 0, buffer.Length)
 		{
 		}
-		protected internal override pEg Vz()
+		protected internal override IntegerByteConverter Vz()
 		{
-			pEg converter = new pEu();
+			IntegerByteConverter converter = new pEu();
 			return converter;
 		}
 	}

@@ -4,7 +4,7 @@ namespace fn200a
 	/// <summary>
 	/// Delegates both directions to pOp.aH and pOp.Wl; pair only with data written by this class.
 	/// </summary>
-	internal sealed class pEE : pEg
+	internal sealed class pEE : IntegerByteConverter
 	{
 		public override void dV(long value, byte []buffer, int offset, int length)
 		{

@@ -4,7 +4,7 @@ namespace fn200a
 	/// <summary>
 	/// Delegates to pOp.an and pOp.Wj; reading with pEE instead would give different values.
 	/// </summary>
-	internal sealed class pEu : pEg
+	internal sealed class pEu : IntegerByteConverter
 	{
 		public override void dV(long value, byte []buffer, int offset, int length)
 		{
