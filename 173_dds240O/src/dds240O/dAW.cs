@@ -1,12 +1,12 @@
 namespace dds240O {
 	internal sealed class dAW {
-		private dAI lowest = null;
-		private dAI highest = null;
+		private PacketRange lowest = null;
+		private PacketRange highest = null;
 		public bool F()
 		{
 			return lowest == null;
 		}
-		public dAI a()
+		public PacketRange a()
 		{
 			if (F())
 			{
@@ -17,7 +17,7 @@ namespace dds240O {
 		public dRs n()
 		{
 			dRs ranges = new dRs();
-			for (dAI range = lowest; range != null; range = range.K)
+			for (PacketRange range = lowest; range != null; range = range.K)
 			{
 				ranges.Add(range);
 			}
@@ -27,11 +27,11 @@ namespace dds240O {
 		{
 			if (highest == null)
 			{
-				highest = new dAI(packetNumber);
+				highest = new PacketRange(packetNumber);
 				lowest = highest;
 				return true;
 			}
-			dAI range = highest;
+			PacketRange range = highest;
 			while (range != null)
 			{
 				if (packetNumber < range.Q - 1L)
@@ -55,8 +55,8 @@ namespace dds240O {
 					MergeWithHigher(range);
 					return true;
 				}
-				dAI added = new dAI(packetNumber);
-				dAI higher = range.K;
+				PacketRange added = new PacketRange(packetNumber);
+				PacketRange higher = range.K;
 				added.F = range;
 				added.K = higher;
 				range.K = added;
@@ -70,7 +70,7 @@ namespace dds240O {
 				}
 				return true;
 			}
-			dAI below = new dAI(packetNumber);
+			PacketRange below = new PacketRange(packetNumber);
 			below.K = lowest;
 			lowest.F = below;
 			lowest = below;
@@ -79,7 +79,7 @@ namespace dds240O {
 		public dRs x(long[] ranges)
 		{
 			dRs removed = new dRs();
-			dAI range = lowest;
+			PacketRange range = lowest;
 			int index = 0;
 			while (range != null && index + 1 < ranges.Length)
 			{
@@ -102,7 +102,7 @@ namespace dds240O {
 					{
 						removed.Add(range.Q);
 						removed.Add(range.x);
-						dAI gone = range;
+						PacketRange gone = range;
 						range = range.K;
 						Remove(gone);
 					}
@@ -122,7 +122,7 @@ namespace dds240O {
 						{
 							removed.Add(low);
 							removed.Add(high);
-							dAI lower = new dAI(range.Q, low - 1L);
+							PacketRange lower = new PacketRange(range.Q, low - 1L);
 							range.Q = high + 1L;
 							InsertBefore(range, lower);
 							index += 2;
@@ -132,7 +132,7 @@ namespace dds240O {
 					{
 						removed.Add(range.Q);
 						removed.Add(range.x);
-						dAI gone = range;
+						PacketRange gone = range;
 						range = range.K;
 						Remove(gone);
 					}
@@ -151,7 +151,7 @@ namespace dds240O {
 			}
 			return removed;
 		}
-		private void Remove(dAI range)
+		private void Remove(PacketRange range)
 		{
 			if ((object)lowest == (object)range)
 			{
@@ -172,7 +172,7 @@ namespace dds240O {
 			range.F = null;
 			range.K = null;
 		}
-		private void InsertBefore(dAI range, dAI added)
+		private void InsertBefore(PacketRange range, PacketRange added)
 		{
 			if ((object)lowest == (object)range)
 			{
@@ -186,7 +186,7 @@ namespace dds240O {
 			}
 			range.F = added;
 		}
-		private void MergeWithLower(dAI range)
+		private void MergeWithLower(PacketRange range)
 		{
 			if (range.F != null && range.F.x + 1L == range.Q)
 			{
@@ -194,7 +194,7 @@ namespace dds240O {
 				Remove(range);
 			}
 		}
-		private void MergeWithHigher(dAI range)
+		private void MergeWithHigher(PacketRange range)
 		{
 			if (range.K != null && range.x + 1L == range.K.Q)
 			{

@@ -139,7 +139,7 @@ namespace dds240O {
 			{
 				return false;
 			}
-			dAI highest = v.a();
+			PacketRange highest = v.a();
 			return highest != null && highest.Q > j.w() + 1L && highest.T() == 1L;
 		}
 		private long[] BuildAckRanges(long ackDelay)
@@ -153,7 +153,7 @@ namespace dds240O {
 			int position = 0;
 			for (int index = ranges.Count - 1; index >= 0; index--)
 			{
-				dAI range = (dAI)ranges[index];
+				PacketRange range = (PacketRange)ranges[index];
 				all[position++] = range.Q;
 				all[position++] = range.x;
 			}
@@ -191,7 +191,7 @@ namespace dds240O {
 			dRs ranges = v.n();
 			for (int index = 0; index < ranges.Count; index++)
 			{
-				dAI range = (dAI)ranges[index];
+				PacketRange range = (PacketRange)ranges[index];
 				text.Append("[" + range.Q + ", " + range.x + "]");
 			}
 			text.Append(",");

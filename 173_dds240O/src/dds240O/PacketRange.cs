@@ -1,15 +1,15 @@
 namespace dds240O {
-	internal sealed class dAI {
+	internal sealed class PacketRange {
 		public long Q = -1L;
 		public long x = -1L;
-		public dAI F = null;
-		public dAI K = null;
-		public dAI(long packetNumber)
+		public PacketRange F = null;
+		public PacketRange K = null;
+		public PacketRange(long packetNumber)
 		{
 			Q = packetNumber;
 			x = packetNumber;
 		}
-		public dAI(long low, long high)
+		public PacketRange(long low, long high)
 		{
 			Q = low;
 			x = high;
