@@ -265,7 +265,7 @@ namespace dto150P {
     [Category("Schema")]
     [DisplayName("Location")]
     [RefreshProperties(RefreshProperties.All)]
-    [Editor(typeof(BE), typeof(System.Drawing.Design.UITypeEditor))]
+    [Editor(typeof(FolderPathEditor), typeof(System.Drawing.Design.UITypeEditor))]
     public string Location 
       {
       get { var value = location; return value; }

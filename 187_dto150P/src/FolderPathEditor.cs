@@ -7,7 +7,7 @@ namespace dto150P {
   /// <summary>
   /// Modal editor that fills a setting with a folder path chosen in a folder dialog.
   /// </summary>
-  internal class BE : UITypeEditor {
+  internal class FolderPathEditor : UITypeEditor {
     public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) {
       return UITypeEditorEditStyle.Modal;
     }
