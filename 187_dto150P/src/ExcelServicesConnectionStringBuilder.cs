@@ -275,7 +275,7 @@ namespace dto150P {
     [Category("Logging")]
     [Description("A path to the log file.")]
     [RefreshProperties(RefreshProperties.All)]
-    [Editor(typeof(Bq), typeof(System.Drawing.Design.UITypeEditor))]
+    [Editor(typeof(FilePathEditor), typeof(System.Drawing.Design.UITypeEditor))]
     [DefaultValue("")]
     public string Logfile 
       {

@@ -7,7 +7,7 @@ namespace dto150P {
   /// <summary>
   /// Modal editor that fills a setting with a file path from an open-file dialog.
   /// </summary>
-  internal class Bq : UITypeEditor {
+  internal class FilePathEditor : UITypeEditor {
     public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) {
       return UITypeEditorEditStyle.Modal;
     }
