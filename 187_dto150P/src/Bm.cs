@@ -5,7 +5,7 @@ using System.Globalization;
 namespace dto150P {
   /// <summary>
   /// Type converter for connection settings that are plain strings, offering a drop-down of the
-  /// choices the property's Bf names.
+  /// choices the property's AllowedValuesAttribute names.
   /// </summary>
   internal class Bm : TypeConverter {
     public override bool CanConvertTo(ITypeDescriptorContext context, Type destType) {
@@ -29,7 +29,7 @@ namespace dto150P {
     }
 
     public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context) {
-      Bf attr = (Bf)context.PropertyDescriptor.Attributes[typeof(Bf)];
+      AllowedValuesAttribute attr = (AllowedValuesAttribute)context.PropertyDescriptor.Attributes[typeof(AllowedValuesAttribute)];
       if (attr != null) {
         return new StandardValuesCollection(attr.Value.Split(','));
       }

@@ -106,7 +106,7 @@ namespace dto150P {
     [DefaultValue("NTLM")]
     [RefreshProperties(RefreshProperties.All)]
     [DisplayName("Auth Scheme")]
-    [Bf("NTLM,BASIC,DIGEST,FORMS,NONE,NEGOTIATE,KERBEROSDELEGATION")]
+    [AllowedValuesAttribute("NTLM,BASIC,DIGEST,FORMS,NONE,NEGOTIATE,KERBEROSDELEGATION")]
     public string AuthScheme 
       {
       get { var value = authScheme; return value; }
@@ -203,7 +203,7 @@ namespace dto150P {
     [DisplayName("Firewall Type")]
     [Category("Firewall")]
     [Description("The type of firewall to connect through.")]
-    [Bf("NONE,TUNNEL,SOCKS4,SOCKS5")]
+    [AllowedValuesAttribute("NONE,TUNNEL,SOCKS4,SOCKS5")]
     [DefaultValue("NONE")]
     public string FirewallType 
       {
@@ -364,7 +364,7 @@ namespace dto150P {
       get { var value = password; return value; }
       set { password = value; SetBaseValue("Password", value);}
     }
-    [Bf("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
+    [AllowedValuesAttribute("BASIC,DIGEST,NONE,NEGOTIATE,NTLM,PROPRIETARY")]
     [RefreshProperties(RefreshProperties.All)]
     [DisplayName("Proxy Auth Scheme")]
     [Category("Proxy")]
@@ -420,7 +420,7 @@ namespace dto150P {
     [Category("Proxy")]
     [TypeConverter(typeof(Bm))]
     [Description("The SSL type to use when connecting to the proxy server (default: AUTO).")]
-    [Bf("AUTO,ALWAYS,NEVER,TUNNEL")]
+    [AllowedValuesAttribute("AUTO,ALWAYS,NEVER,TUNNEL")]
     [DisplayName("Proxy SSL Type")]
     [RefreshProperties(RefreshProperties.All)]
     [DefaultValue("")]
@@ -482,7 +482,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     [Description("The edition of SharePoint being used. Set either SharePoint Online or SharePoint On-Premise.")]
     [Category("Authentication")]
-    [Bf("SharePoint Online,SharePoint OnPremise")]
+    [AllowedValuesAttribute("SharePoint Online,SharePoint OnPremise")]
     [DefaultValue("SharePoint Online")]
     [DisplayName("Share Point Edition")]
     [TypeConverter(typeof(Bm))]

@@ -5,10 +5,10 @@ namespace dto150P {
   /// The comma-separated choices a connection setting offers in a property grid (read by Bm).
   /// </summary>
   [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
-  internal sealed class Bf : Attribute {
+  internal sealed class AllowedValuesAttribute : Attribute {
     private string value;
 
-    public Bf(string value) {
+    public AllowedValuesAttribute(string value) {
       this.value = value;
     }
 
