@@ -2,7 +2,7 @@ using System;
 
 namespace dto150P {
   /// <summary>
-  /// The comma-separated choices a connection setting offers in a property grid (read by Bm).
+  /// The comma-separated choices a connection setting offers in a property grid (read by StringListConverter).
   /// </summary>
   [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
   internal sealed class AllowedValuesAttribute : Attribute {

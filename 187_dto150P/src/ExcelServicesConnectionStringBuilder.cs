@@ -100,7 +100,7 @@ namespace dto150P {
         this.ConnectionString = connectionString;
       }
     }
-    [TypeConverter(typeof(Bm))]
+    [TypeConverter(typeof(StringListConverter))]
     [Category("Authentication")]
     [Description("The scheme used for authentication. Accepted entries are NTLM, BASIC, DIGEST, FORMS, NONE, NEGOTIATE, and KERBEROSDELEGATION.")]
     [DefaultValue("NTLM")]
@@ -198,7 +198,7 @@ namespace dto150P {
       get { var value = firewallServer; return value; }
       set { firewallServer = value; SetBaseValue("Firewall Server", value);}
     }
-    [TypeConverter(typeof(Bm))]
+    [TypeConverter(typeof(StringListConverter))]
     [RefreshProperties(RefreshProperties.All)]
     [DisplayName("Firewall Type")]
     [Category("Firewall")]
@@ -368,7 +368,7 @@ namespace dto150P {
     [RefreshProperties(RefreshProperties.All)]
     [DisplayName("Proxy Auth Scheme")]
     [Category("Proxy")]
-    [TypeConverter(typeof(Bm))]
+    [TypeConverter(typeof(StringListConverter))]
     [DefaultValue("")]
     [Description("The proxy server authorization scheme (default: BASIC).")]
     public string ProxyAuthScheme 
@@ -418,7 +418,7 @@ namespace dto150P {
       set { proxyServer = value; SetBaseValue("Proxy Server", value);}
     }
     [Category("Proxy")]
-    [TypeConverter(typeof(Bm))]
+    [TypeConverter(typeof(StringListConverter))]
     [Description("The SSL type to use when connecting to the proxy server (default: AUTO).")]
     [AllowedValuesAttribute("AUTO,ALWAYS,NEVER,TUNNEL")]
     [DisplayName("Proxy SSL Type")]
@@ -485,7 +485,7 @@ namespace dto150P {
     [AllowedValuesAttribute("SharePoint Online,SharePoint OnPremise")]
     [DefaultValue("SharePoint Online")]
     [DisplayName("Share Point Edition")]
-    [TypeConverter(typeof(Bm))]
+    [TypeConverter(typeof(StringListConverter))]
     [Bt]
     public string SharePointEdition 
       {

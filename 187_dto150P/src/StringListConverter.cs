@@ -7,7 +7,7 @@ namespace dto150P {
   /// Type converter for connection settings that are plain strings, offering a drop-down of the
   /// choices the property's AllowedValuesAttribute names.
   /// </summary>
-  internal class Bm : TypeConverter {
+  internal class StringListConverter : TypeConverter {
     public override bool CanConvertTo(ITypeDescriptorContext context, Type destType) {
       return true;
     }
