@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using dto150P;
 namespace dto150P {
   [DefaultProperty("URL")]
-  [TypeConverter(typeof(Br))]
+  [TypeConverter(typeof(ConnectionStringConverter))]
   internal partial class ExcelServicesConnectionStringBuilder : DbConnectionStringBuilder {
     private string authScheme; // Auth Scheme
     private bool autoCache; // Auto Cache

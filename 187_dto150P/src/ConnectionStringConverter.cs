@@ -6,7 +6,7 @@ namespace dto150P {
   /// Orders the connection settings in a property grid by category, as the builder's properties
   /// declare them, unless the grid is sorted alphabetically.
   /// </summary>
-  internal class Br : ExpandableObjectConverter {
+  internal class ConnectionStringConverter : ExpandableObjectConverter {
     public override bool GetPropertiesSupported(ITypeDescriptorContext context) {
       return true;
     }
