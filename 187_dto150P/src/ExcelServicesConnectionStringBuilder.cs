@@ -881,7 +881,7 @@ namespace dto150P {
       return false;
     }
     private Exception KeywordNotSupported(string keyword) {
-      return new ArgumentException(hw.s("Keyword not supported: \'{0}\'", new object[] { keyword }));
+      return new ArgumentException(MessageFormatter.s("Keyword not supported: \'{0}\'", new object[] { keyword }));
     }
     /// <summary>
     /// Every typed setter funnels through here, so the field and the base dictionary always receive
