@@ -906,7 +906,7 @@ namespace dto150P {
     }
     /// <summary>
     /// Returns the built-in names plus any listed under the "UndocumentedProperties" setting read
-    /// through wyn.f.i. The lookup happens only on the first call.
+    /// through AppSettings.f.i. The lookup happens only on the first call.
     /// </summary>
     private List<string> GetUndocumentedProperties () {
       if (undocumentedProperties == null) {
@@ -915,7 +915,7 @@ namespace dto150P {
         undocumentedProperties = GetDefaultUndocumentedProperties();
         var configured = "";
         // An empty or missing setting leaves just the built-in names.
-        configured = wyn.f.i("UndocumentedProperties");
+        configured = AppSettings.f.i("UndocumentedProperties");
         if (!string.IsNullOrEmpty(configured)) {
           // The setting is a comma-separated list split by ytj.e.
           var names = ytj.e(configured, true, ",");

@@ -6,8 +6,8 @@ namespace dto150P {
   /// The provider's own settings (such as "UndocumentedProperties"), read from the appSettings of
   /// the running program's configuration file.
   /// </summary>
-  internal sealed class wyn {
-    public static readonly wyn f = new wyn();
+  internal sealed class AppSettings {
+    public static readonly AppSettings f = new AppSettings();
 
     /// <summary>
     /// The setting's text, or null when it is not set.
