@@ -150,7 +150,7 @@ namespace ZenraRa {
         // "odbc" when none is named. Values set before this point are discarded along with the old
         // manager.
         _platPropertyManager = UK.y(GetPlatform(value));
-        fK temp = new fK(value);
+        ConnectionStringReader temp = new ConnectionStringReader(value);
         fR sb = new fR();
         fO prop;
         // Each parsed pair is copied into a fresh builder, so the base class receives

@@ -6,11 +6,11 @@ namespace lordaro {
   /// <summary>
   /// Reads a connection string pair by pair, in the order written; b returns null at the end.
   /// </summary>
-  internal sealed class fK {
+  internal sealed class ConnectionStringReader {
     private readonly List<fO> _pairs = new List<fO>();
     private int _next;
 
-    public fK(string connectionString) {
+    public ConnectionStringReader(string connectionString) {
       // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
       DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
       parsed.ConnectionString = connectionString;
