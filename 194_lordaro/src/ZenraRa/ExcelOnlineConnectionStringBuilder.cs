@@ -152,7 +152,7 @@ namespace ZenraRa {
         _platPropertyManager = UK.y(GetPlatform(value));
         ConnectionStringReader temp = new ConnectionStringReader(value);
         fR sb = new fR();
-        fO prop;
+        ConnectionStringPair prop;
         // Each parsed pair is copied into a fresh builder, so the base class receives
         // re-serialized text rather than the caller's raw string.
         for (; (prop = temp.b()) != null; )

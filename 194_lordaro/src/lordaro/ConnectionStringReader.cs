@@ -7,7 +7,7 @@ namespace lordaro {
   /// Reads a connection string pair by pair, in the order written; b returns null at the end.
   /// </summary>
   internal sealed class ConnectionStringReader {
-    private readonly List<fO> _pairs = new List<fO>();
+    private readonly List<ConnectionStringPair> _pairs = new List<ConnectionStringPair>();
     private int _next;
 
     public ConnectionStringReader(string connectionString) {
@@ -15,11 +15,11 @@ namespace lordaro {
       DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
       parsed.ConnectionString = connectionString;
       foreach (string key in parsed.Keys) {
-        _pairs.Add(new fO(key, Convert.ToString(parsed[key])));
+        _pairs.Add(new ConnectionStringPair(key, Convert.ToString(parsed[key])));
       }
     }
 
-    public fO b() {
+    public ConnectionStringPair b() {
       return _next < _pairs.Count ? _pairs[_next++] : null;
     }
   }
