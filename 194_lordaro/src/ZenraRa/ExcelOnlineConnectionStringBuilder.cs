@@ -102,7 +102,7 @@ namespace ZenraRa {
       get
       {
         String tempString;
-        fR builder = new fR();
+        ConnectionStringWriter builder = new ConnectionStringWriter();
 
         // Keys is computed once and cached, so the documented part of the output always follows
         // that cached order.
@@ -151,7 +151,7 @@ namespace ZenraRa {
         // manager.
         _platPropertyManager = UK.y(GetPlatform(value));
         ConnectionStringReader temp = new ConnectionStringReader(value);
-        fR sb = new fR();
+        ConnectionStringWriter sb = new ConnectionStringWriter();
         ConnectionStringPair prop;
         // Each parsed pair is copied into a fresh builder, so the base class receives
         // re-serialized text rather than the caller's raw string.

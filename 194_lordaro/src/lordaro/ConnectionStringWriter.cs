@@ -6,7 +6,7 @@ namespace lordaro {
   /// Writes keyword/value pairs as one connection string, quoting values the way
   /// DbConnectionStringBuilder reads them back.
   /// </summary>
-  internal sealed class fR {
+  internal sealed class ConnectionStringWriter {
     private readonly StringBuilder _builder = new StringBuilder();
 
     public void g(string key, string value) {
