@@ -2621,7 +2621,7 @@ namespace ZenraRa {
     {
       // The message matches the wording DbConnectionStringBuilder uses for unsupported keywords,
       // so callers see a familiar ArgumentException.
-      return new ArgumentException(pe.h("Keyword not supported: '{0}'", new object[] { keyword }));
+      return new ArgumentException(MessageFormatter.h("Keyword not supported: '{0}'", new object[] { keyword }));
     }
 
     private void SetValue(string key, object value)

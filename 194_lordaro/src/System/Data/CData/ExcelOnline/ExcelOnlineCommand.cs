@@ -310,7 +310,7 @@ namespace System.Data.CData.ExcelOnline
           throw;
         }
 
-        throw lordaro.I.L(500, lordaro.pe.h("Could not execute the specified command: {0}", exception.Message), exception);
+        throw lordaro.I.L(500, lordaro.MessageFormatter.h("Could not execute the specified command: {0}", exception.Message), exception);
       }
     }
 
@@ -367,7 +367,7 @@ namespace System.Data.CData.ExcelOnline
           throw;
         }
 
-        throw lordaro.I.L(500, lordaro.pe.h("Could not execute the specified command: {0}", exception.Message), exception);
+        throw lordaro.I.L(500, lordaro.MessageFormatter.h("Could not execute the specified command: {0}", exception.Message), exception);
       }
       finally
       {
@@ -396,7 +396,7 @@ namespace System.Data.CData.ExcelOnline
         // happen under one lock, so two callers cannot both start.
         if (_pendingAsyncRequest)
         {
-          throw lordaro.I.v(500, lordaro.pe.h("The command execution cannot proceed due to a pending asynchronous operation already in progress.", ""));
+          throw lordaro.I.v(500, lordaro.MessageFormatter.h("The command execution cannot proceed due to a pending asynchronous operation already in progress.", ""));
         }
 
         _pendingAsyncRequest = true;
@@ -453,7 +453,7 @@ namespace System.Data.CData.ExcelOnline
 
         if (_pendingAsyncRequest)
         {
-          throw lordaro.I.v(500, lordaro.pe.h("The command execution cannot proceed due to a pending asynchronous operation already in progress.", ""));
+          throw lordaro.I.v(500, lordaro.MessageFormatter.h("The command execution cannot proceed due to a pending asynchronous operation already in progress.", ""));
         }
 
         _pendingAsyncRequest = true;
@@ -590,7 +590,7 @@ namespace System.Data.CData.ExcelOnline
     {
       string commandText = CommandText;
       if (string.IsNullOrEmpty(commandText))
-        throw lordaro.I.v(500, lordaro.pe.h("{0} property has not been initialized", "CommandText"));
+        throw lordaro.I.v(500, lordaro.MessageFormatter.h("{0} property has not been initialized", "CommandText"));
 
       try
       {

@@ -4,7 +4,7 @@ namespace lordaro {
   /// <summary>
   /// Fills the numbered placeholders of a message with the given arguments.
   /// </summary>
-  internal static class pe {
+  internal static class MessageFormatter {
     public static string h(string format, params object[] args) {
       return string.Format(CultureInfo.InvariantCulture, format, args);
     }
