@@ -271,7 +271,7 @@ namespace fx200S
 			else
 			{
 				string[] names = rows[0].KR("excel:*");
-				lQ.Hc(names, new CSj());
+				lQ.Hc(names, new ColumnNameComparer());
 				foreach (string text3 in names)
 				{
 					string text2 = text3.ToUpper().Substring(6);
@@ -383,7 +383,7 @@ namespace fx200S
 				int formatRow = 0;
 				int typeRow = 3;
 				string[] names = rows[formulaRow].KR("excel:*");
-				lQ.Hc(names, new CSj());
+				lQ.Hc(names, new ColumnNameComparer());
 				for (int num2 = 0; num2 < names.Length; num2++)
 				{
 					string text2 = names[num2].ToUpper().Substring(6);
@@ -474,7 +474,7 @@ namespace fx200S
 			for (int num = 0; num < rows.Length / 4; num++)
 			{
 				string[] names = rows[num].KR("excel:*");
-				lQ.Hc(names, new CSj());
+				lQ.Hc(names, new ColumnNameComparer());
 				for (int num2 = 0; num2 < names.Length; num2++)
 				{
 					string text2 = names[num2].ToUpper().Substring(6);

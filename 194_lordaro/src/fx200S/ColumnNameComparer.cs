@@ -4,7 +4,7 @@ namespace fx200S
 	/// Comparer for ordering the columns in proper alphanumeric order regardless of names. For example, the column named
 	/// "BB" will not be sorted above the column named "C".
 	/// </summary>
-	internal sealed class CSj : System.Collections.IComparer
+	internal sealed class ColumnNameComparer : System.Collections.IComparer
 	{
 		public int Compare(object x, object y)
 		{
