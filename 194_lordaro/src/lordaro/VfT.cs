@@ -269,7 +269,7 @@ namespace lordaro
 			{
 				int i = 0;
 				string[] refs = data[i].on("excel:*");
-				dN.TT(refs, new VfH());
+				dN.TT(refs, new ColumnNameComparer());
 				foreach (string reference in refs)
 				{
 					// Substring(6) strips the "EXCEL:" prefix that ToUpper produces, so "excel:b"
@@ -371,7 +371,7 @@ namespace lordaro
 				int colname = 0;
 				int numval = 3;
 				string[] refs = data[rowIndex].on("excel:*");
-				dN.TT(refs, new VfH());
+				dN.TT(refs, new ColumnNameComparer());
 				for (int index = 0; index < refs.Length; index++)
 				{
 					string reference = refs[index];
@@ -470,7 +470,7 @@ namespace lordaro
 			for (int i = 0; i < data.Length / 4; i++)
 			{
 				string[] names = data[i].on("excel:*");
-				dN.TT(names, new VfH());
+				dN.TT(names, new ColumnNameComparer());
 				foreach (string reference in names)
 				{
 					string name = reference.ToUpper().Substring(6);

@@ -9,7 +9,7 @@ namespace lordaro
 	/// Orders column references by length and then alphabetically, so "excel:z" sorts before
 	/// "excel:aa".
 	/// </summary>
-	internal sealed class VfH : System.Collections.IComparer
+	internal sealed class ColumnNameComparer : System.Collections.IComparer
 	{
 		public int Compare(object a, object b)
 		{
