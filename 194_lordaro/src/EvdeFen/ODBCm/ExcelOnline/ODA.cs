@@ -188,7 +188,7 @@ namespace EvdeFen.ODBCm.ExcelOnline
 
 				String[] keys = rows[firstRow].hh("excel:*");
 				
-				Ts.Lf(keys, new ODy());
+				Ts.Lf(keys, new ColumnNameComparer());
 				foreach (string key in keys) {
 					String name = key.ToUpper().Substring(6);
 					if (("_".Equals(name))) {
@@ -251,7 +251,7 @@ namespace EvdeFen.ODBCm.ExcelOnline
 
 				String[] keys = rows[keyRow].hh("excel:*");
 				
-				Ts.Lf(keys, new ODy());
+				Ts.Lf(keys, new ColumnNameComparer());
 				string key;
 				for (int p = 0;p < keys.Length;p++) {
 					key = keys[p];
@@ -320,7 +320,7 @@ namespace EvdeFen.ODBCm.ExcelOnline
 			headerRow += sections.V(OWp.T(dcp));
 			for (int r = 0;r < rows.Length / 4;r++) {
 				string[] keys = rows[r].hh("excel:*");
-				Ts.Lf(keys, new ODy());
+				Ts.Lf(keys, new ColumnNameComparer());
 				foreach (string key in keys) {
 					AddColumn(columns, key.ToUpper().Substring(6));
 				}

@@ -6,7 +6,7 @@ namespace EvdeFen.ODBCm.ExcelOnline
 	///<summary>
 	///   String comparator.
 	///</summary>
-	sealed class ODy : IComparer {			
+	sealed class ColumnNameComparer : IComparer {			
 		
 		public int Compare ( object left , object right ) {
 			string x = ( string ) left;
