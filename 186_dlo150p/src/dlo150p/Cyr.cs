@@ -29,7 +29,7 @@ namespace dlo150p
 
 			if (this.values == null || ((t_ndx) >= this.values.Count))
 			{
-				throw new Cyx();
+				throw new NoMoreElementsException();
 			}
 	
 			ret = this.values[t_ndx++];
