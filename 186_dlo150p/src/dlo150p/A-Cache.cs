@@ -48,7 +48,7 @@ internal sealed class CaS : Cot {
 
       ChG.S(body.t());
       if  (!body.t().F().Equals("script")) {throw new Cad("rsb:cache", "Only results of a script can be cached, rsb:cache cannot be a child of " + body.t().S() + ".", body);}
-      for (Cyr enu = body.cpf.L(); enu.jW(); ) {
+      for (ListEnumerator enu = body.cpf.L(); enu.jW(); ) {
          Cxh current = (Cxh)enu.ji();
          String name = current.r();
          String value = current.X();

@@ -68,7 +68,7 @@ namespace dlo150p
    node = element;
    int count = 0;
    ChG.S(node.t());
-   Cyr attributes = node.cpf.L();
+   ListEnumerator attributes = node.cpf.L();
    while (attributes.jW())
    {
     Cxh attribute = (Cxh)attributes.ji();

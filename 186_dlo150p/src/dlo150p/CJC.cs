@@ -111,7 +111,7 @@ namespace dlo150p
 			{
             }
 
-            Cyr enumObject = profileValues.A();
+            ListEnumerator enumObject = profileValues.A();
             while (enumObject.jW())
             {
                 string tmp = (string)enumObject.ji();

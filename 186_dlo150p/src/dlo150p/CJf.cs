@@ -39,7 +39,7 @@ namespace dlo150p
 			uriThread.D();
 			uriThread.@is(element.B);
             Cyy childrenList = (Cyy)element.w();
-            Cyr enumObject = childrenList.L();
+            ListEnumerator enumObject = childrenList.L();
             while (enumObject.jW())
             {
                 Cxe tmp = (Cxe)enumObject.ji();

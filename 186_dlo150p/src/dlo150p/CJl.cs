@@ -20,7 +20,7 @@ namespace dlo150p
             this.bxi = b;
             this.B = null;
             //Process attributes
-            Cyr cyrEnum = this.bxi.cpf.L();
+            ListEnumerator cyrEnum = this.bxi.cpf.L();
             while (cyrEnum.jW())
             {
                 Cxh cxh = (Cxh)cyrEnum.ji();
@@ -84,7 +84,7 @@ namespace dlo150p
                 if (!setName.Equals("") && !Cuo.S(setName, "false"))
                 {
                     Cyy m_dsc = this.bxi.w();
-                    Cyr stmtsEnum = m_dsc.L();
+                    ListEnumerator stmtsEnum = m_dsc.L();
 
                     while (stmtsEnum.jW())
                     {

@@ -104,7 +104,7 @@ namespace dlo150p
 				pattern = "*";
 			Cyy toReturn = new Cyy();
 
-			Cyr enumObject = thread.K().A();
+			ListEnumerator enumObject = thread.K().A();
             while (enumObject.jW())
             {
                 string attribute = (string)enumObject.ji();

@@ -21,7 +21,7 @@ namespace dlo150p
             this.bxi = b;
             this.B = null;
             //Process attributes
-            Cyr cyrEnum = this.bxi.cpf.L();
+            ListEnumerator cyrEnum = this.bxi.cpf.L();
             while (cyrEnum.jW())
             {
                 Cxh cxh = (Cxh)cyrEnum.ji();

@@ -34,7 +34,7 @@ namespace dlo150p
                 }
             }
 
-            Cyr attributes = this.element.cpf.L();
+            ListEnumerator attributes = this.element.cpf.L();
             while (attributes.jW())
             {
                 Cxh attribute = (Cxh) attributes.ji();
@@ -110,7 +110,7 @@ namespace dlo150p
             bool allowed = this.restrictions.t() <= 0;
             bool fileAccessible = true;
             string denialMessage = "";
-            Cyr enumerator = this.restrictions.L();
+            ListEnumerator enumerator = this.restrictions.L();
             while (enumerator.jW())
             {
                 Ceu restriction = (Ceu) enumerator.ji();
@@ -248,7 +248,7 @@ namespace dlo150p
                 {
                     try
                     {
-                        Cyr statements = this.element.w().L();
+                        ListEnumerator statements = this.element.w().L();
                         while (statements.jW())
                         {
                             Cxe child = (Cxe) statements.ji();
@@ -287,7 +287,7 @@ namespace dlo150p
                     }
                     else
                     {
-                        Cyr statements = this.element.w().L();
+                        ListEnumerator statements = this.element.w().L();
                         while (statements.jW())
                         {
                             Cxe child = (Cxe) statements.ji();

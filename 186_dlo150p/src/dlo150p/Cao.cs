@@ -16,7 +16,7 @@ namespace dlo150p
                 throw new Cad("rsb:connector", "rsb:connector should be the root CXMLElement.", this.connectorElement);
             }
 
-            Cyr attributes = this.connectorElement.cpf.L();
+            ListEnumerator attributes = this.connectorElement.cpf.L();
             while (attributes.jW())
             {
                 Cxh attribute = (Cxh) attributes.ji();

@@ -49,7 +49,7 @@ namespace dlo150p {
 			}
 			flag= source.properties == null;
 			if(!flag){
-				Cyr keys = Cff.cL(source.properties);
+				ListEnumerator keys = Cff.cL(source.properties);
 				while (keys.jW()) {
 					string key = (string)keys.ji();
 					copy.OM(key, (string)source.properties.D(key));
@@ -504,7 +504,7 @@ namespace dlo150p {
 				result = new Cyy();
 				} else {this.collect(attr, matches, inherit);
 				Cyy names = new Cyy();
-				Cyr keys = Cff.cL(matches);
+				ListEnumerator keys = Cff.cL(matches);
 				while (keys.jW()) {
 					names.Add(keys.ji());
 				}

@@ -12,7 +12,7 @@ namespace dlo150p
 		public CeG(Cxe node)
 		{
 			element = node;
-			Cyr attrs = element.cpf.L();
+			ListEnumerator attrs = element.cpf.L();
 			while ( attrs.jW() )
 			{
 				Cxh attr = (Cxh) attrs.ji();
@@ -74,7 +74,7 @@ namespace dlo150p
 				if ( selected != null )
 				{
 					Cyy children = element.w();
-					Cyr items = children.L();
+					ListEnumerator items = children.L();
 					while ( items.jW() )
 					{
 						Cxe child = (Cxe) items.ji();

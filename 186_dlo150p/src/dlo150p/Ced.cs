@@ -74,7 +74,7 @@ namespace dlo150p
 			{
 				this.s.OG("rss:generator", Cff.Y("MelmeTro - http://www.melmetro.com"));
 				CyB declared = this.s.jO();
-				Cyr prefixes = Cff.cL(declared);
+				ListEnumerator prefixes = Cff.cL(declared);
 				while ( prefixes.jW() )
 				{
 					String prefix = (String) prefixes.ji();

@@ -55,7 +55,7 @@ namespace dlo150p
 			string nsValue = null;
 			string cpValue = null;
 			int i = 0; 
-			Cyr iterator = this.r.cpf.L();
+			ListEnumerator iterator = this.r.cpf.L();
 			// Attribute names are matched case-sensitively and exactly; a repeated attribute
 			// overwrites the earlier value, so the last one wins.
 			for (; iterator.jW(); i++)
@@ -293,7 +293,7 @@ namespace dlo150p
 					oldrwc = cxt.Vr();     // switch to char-data accepting context
 					cxt.ig(rwc);         // send output to local (sb) output context
 					Cyy codeTree = this.r.w();	//Gets the nodes inside the tag
-					Cyr codeItr = codeTree.L();	//Iterator to acces each item inside the tag
+					ListEnumerator codeItr = codeTree.L();	//Iterator to acces each item inside the tag
 
 
 					//This for iterates in each tag inside the tag

@@ -35,7 +35,7 @@ namespace dlo150p
 			this.node = pp;
 
 			int i = 0; 
-			Cyr iterator = this.node.cpf.L();
+			ListEnumerator iterator = this.node.cpf.L();
 			for (; iterator.jW(); i++)
 			{
 				Cxh attr = (Cxh)iterator.ji();

@@ -39,7 +39,7 @@ namespace dlo150p
 		{
 			this.I = pp;
 
-			Cyr iterator = this.I.cpf.L();
+			ListEnumerator iterator = this.I.cpf.L();
 			for (; iterator.jW(); )
 			{
 				Cxh attr = (Cxh)iterator.ji();

@@ -46,7 +46,7 @@ namespace dlo150p
 			this.node = pp;
 			int i = 0; 
 			// Unlike rsb:set, names are compared through Cuo.S.
-			Cyr iterator = this.node.cpf.L();
+			ListEnumerator iterator = this.node.cpf.L();
 			for (; iterator.jW(); i++)
 			{
 				Cxh attr = (Cxh)iterator.ji();

@@ -21,7 +21,7 @@ namespace dlo150p
 			context.D();
 			context.@is(element.B);
 			Cyy children = element.w();
-			Cyr items = children.L();
+			ListEnumerator items = children.L();
 			while ( items.jW() )
 			{
 				Cxe child = (Cxe) items.ji();

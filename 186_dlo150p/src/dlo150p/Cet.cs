@@ -26,7 +26,7 @@ namespace dlo150p
 			string nsValue = null;
 			int i = 0; 
 			
-			Cyr iterator = this.node.cpf.L();
+			ListEnumerator iterator = this.node.cpf.L();
 			for (; iterator.jW(); i++)
 			{
 				Cxh attr = (Cxh)iterator.ji();

@@ -35,7 +35,7 @@ namespace dlo150p
 					throw new Cad("rsb:restrict", "rsb:restrict can only appear at the top of the script.", node);
 				}
 			}
-			Cyr attrs = node.cpf.L();
+			ListEnumerator attrs = node.cpf.L();
 			while ( attrs.jW() )
 			{
 				Cxh attr = (Cxh) attrs.ji();
@@ -80,7 +80,7 @@ namespace dlo150p
 				if ( S(context) )
 				{
 					Cyy children = element.w();
-					Cyr items = children.L();
+					ListEnumerator items = children.L();
 					while ( items.jW() )
 					{
 						Cxe child = (Cxe) items.ji();

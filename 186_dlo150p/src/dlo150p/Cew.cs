@@ -51,7 +51,7 @@ namespace dlo150p
 				// Iterates over each command inside rsb:try and execute them all
 
 				Cyy cmdTree = this.node.w();
-				Cyr cmdItr = cmdTree.L();
+				ListEnumerator cmdItr = cmdTree.L();
 
 				//This for iterates in each tag inside rsb:try
 				for (; cmdItr.jW(); )

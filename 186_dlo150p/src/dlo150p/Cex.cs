@@ -20,7 +20,7 @@ namespace dlo150p
 			{
 				throw new Cad("rsb:case", "rsb:case cannot be within " + element.t().S() + ".", element);
 			}
-			Cyr attrs = element.cpf.L();
+			ListEnumerator attrs = element.cpf.L();
 			while ( attrs.jW() )
 			{
 				Cxh attr = (Cxh) attrs.ji();
@@ -85,7 +85,7 @@ namespace dlo150p
 			context.D();
 			context.@is(element.B);
 			Cyy children = element.w();
-			Cyr items = children.L();
+			ListEnumerator items = children.L();
 			while ( items.jW() )
 			{
 				Cxe child = (Cxe) items.ji();

@@ -19,7 +19,7 @@ namespace dlo150p
          // rejected.
          ChG.S(b.t());
 
-         Cyr cyrEnum = this.Y.cpf.L();
+         ListEnumerator cyrEnum = this.Y.cpf.L();
          while (cyrEnum.jW())
          {
             Cxh cxh = (Cxh)cyrEnum.ji();

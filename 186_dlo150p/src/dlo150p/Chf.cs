@@ -535,7 +535,7 @@ internal sealed class Chf: ZC
 					else
 						b.Ob("info:default", null);
 
-					Cyr abc = item.R.A();
+					ListEnumerator abc = item.R.A();
 
 					while(abc.jW())
 					{
@@ -577,7 +577,7 @@ internal sealed class Chf: ZC
 					else
 						b.Ob("info:default", null);
 
-					Cyr abc = item.R.A();
+					ListEnumerator abc = item.R.A();
 
 					while(abc.jW())
 					{
@@ -657,7 +657,7 @@ internal sealed class Chf: ZC
 								b.Ob("info:ns", "http://www.melmetro.com/ns?RsbOps/v2/anonymous/");
 						}
 
-						Cyr abc = item.R.A();
+						ListEnumerator abc = item.R.A();
 
 						while(abc.jW())
 						{

@@ -15,7 +15,7 @@ namespace dlo150p
         public Chn(Cxe b)
         {
             this.element = b;
-            Cyr eEnum = this.element.cpf.L();
+            ListEnumerator eEnum = this.element.cpf.L();
             while (eEnum.jW())
             {
                 Cxh cxh = (Cxh)eEnum.ji();

@@ -29,7 +29,7 @@ namespace dlo150p {
 	{
 	  attributes.OG("rss:generator" , Cff.Y("MelmeTro - http://www.melmetro.com"));
 	  CyB iter = attributes.jO() ;
-	  Cyr keys = Cff.cL(iter);
+	  ListEnumerator keys = Cff.cL(iter);
 	  while (keys.jW() != false)
 	    {
 	      String arg = (String)keys.ji() ; String value = (String)iter.D(arg);

@@ -429,7 +429,7 @@ namespace dlo150p
             }
             this.entryBuffer.Mj("<content type=\"application/xml\">\n").Mj("\t\t<m:properties>\n");
             
-            Cyr e = this.bts.A();
+            ListEnumerator e = this.bts.A();
             while (e.jW())
             {
                 String field = (String)e.ji();
@@ -703,7 +703,7 @@ namespace dlo150p
             }
             base.C.Mj("\r\n{");
             this.WriteMetadata(this.entryUri, this.typeName);
-            Cyr e = this.bts.A();
+            ListEnumerator e = this.bts.A();
             while (e.jW())
             {
                 String field = (String)e.ji();

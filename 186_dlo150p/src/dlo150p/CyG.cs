@@ -5,7 +5,7 @@ namespace dlo150p
 	/// <summary>
 	/// Summary description for StringTokenizerEnumerator.
 	/// </summary>
-	internal sealed class CyG : Cyr
+	internal sealed class CyG : ListEnumerator
 	{
 		private int pos;
 		private int maxPos;

@@ -188,7 +188,7 @@ namespace dlo150p
 				link.A (query);
 
 				CyB nsMap = curRow.jO ();
-				Cyr rows = Cff.cL (nsMap);
+				ListEnumerator rows = Cff.cL (nsMap);
 
 				while (rows.jW()) {
 					string pre = (string)rows.ji ();

@@ -97,9 +97,9 @@ namespace dlo150p
 			RemoveAt (i);
 		}
 
-		public Cyr L()
+		public ListEnumerator L()
 		{
-			Cyr rv = new Cyr (this);
+			ListEnumerator rv = new ListEnumerator (this);
 			return rv;
 		}
 

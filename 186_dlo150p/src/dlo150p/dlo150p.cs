@@ -76,7 +76,7 @@ namespace dlo150p
       B = new Cyy();
       bvc = new CJa("_meta", bve);
 
-      Cyr attrs = element.cpf.L();
+      ListEnumerator attrs = element.cpf.L();
       while (attrs.jW())
       {
         Cxh attr = (Cxh)attrs.ji();
@@ -521,7 +521,7 @@ namespace dlo150p
 
         bva.Oj("_separator", separator);
         Cyy children = bve.w();
-        Cyr childIter = children.L();
+        ListEnumerator childIter = children.L();
         while (childIter.jW())
         {
           Cxe child = (Cxe)childIter.ji();
@@ -1081,7 +1081,7 @@ namespace dlo150p
       }
 
       codeAttr = new CJa("*", element);
-      Cyr attrs = element.cpf.L();
+      ListEnumerator attrs = element.cpf.L();
       while (attrs.jW())
       {
         Cxh attr = (Cxh)attrs.ji();
@@ -1146,7 +1146,7 @@ namespace dlo150p
           try
           {
             Cyy children = element.w();
-            Cyr childIter = children.L();
+            ListEnumerator childIter = children.L();
             while (childIter.jW())
             {
               Cxe child = (Cxe)childIter.ji();

@@ -714,7 +714,7 @@ namespace dlo150p {
 		{
 			this.element = element;
 			int count = 0;
-			Cyr attributes = this.element.cpf.L ();
+			ListEnumerator attributes = this.element.cpf.L ();
 			bool invalid;
 
 			while (attributes.jW ()) {
@@ -798,7 +798,7 @@ namespace dlo150p {
 				this.enumItem.Oj ("_separator", sep);
 
 				Cyy children = element.w ();
-				Cyr iterator = children.L ();
+				ListEnumerator iterator = children.L ();
 
 				while (iterator.jW ()) {
 					Cxe child = (Cxe) iterator.ji ();

@@ -6,18 +6,18 @@ namespace dlo150p
 	/// <summary>
 	/// A Minimal Stateful Typeless Enumerator.
 	/// </summary>
-	internal class Cyr
+	internal class ListEnumerator
 	{
 		private int t_ndx;
 		private System.Collections.ArrayList values;
 
-		internal Cyr()
+		internal ListEnumerator()
 		{
 			t_ndx = 0;
 			this.values = null;
 		}
 
-		internal Cyr (System.Collections.ArrayList values)
+		internal ListEnumerator (System.Collections.ArrayList values)
 		{
 			t_ndx = 0;
 			this.values = values;
