@@ -5,7 +5,7 @@ namespace dlo150p
 	/// <summary>
 	/// Summary description for StringTokenizerEnumerator.
 	/// </summary>
-	internal sealed class CyG : ListEnumerator
+	internal sealed class StringTokenizer : ListEnumerator
 	{
 		private int pos;
 		private int maxPos;
@@ -42,7 +42,7 @@ namespace dlo150p
 			delChar = c;
 		}
 
-		internal CyG (string str, string dels, bool returnDels) {
+		internal StringTokenizer (string str, string dels, bool returnDels) {
 			pos = 0;
 			maxPos = -1;
 			retDelsSet = false;
@@ -59,7 +59,7 @@ namespace dlo150p
 			compute_max_delimiter();
 		}
 
-		internal CyG (string str, string dels) : this(str, dels, false) {}
+		internal StringTokenizer (string str, string dels) : this(str, dels, false) {}
 
 		private int skip_delimiters(int startPos)
 		{
