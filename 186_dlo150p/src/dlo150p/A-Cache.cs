@@ -82,7 +82,7 @@ internal sealed class CaS : Cot {
    }
    
    // Writes the restored results to the cache file.
-   public void g(ChJ request, Cyy restored) {
+   public void g(ChJ request, ObjectList restored) {
       // When the results were served from the cache there is nothing new to store, so the file is
       // not rewritten with its own contents.
       if  (cached || outl == null && keyname == null) {return;}
@@ -233,7 +233,7 @@ internal sealed class CaS : Cot {
       long modified = 0;
       // The list is split on commas. The result is the newest modification time across all
       // entries, or 0 if there are none.
-      Cyy buffer = Cff.Iy(deps, ",");
+      ObjectList buffer = Cff.Iy(deps, ",");
       for (int i = 0; i < buffer.t(); ++i) {
          string depend = (string)buffer.u(i);
          try {

@@ -110,7 +110,7 @@ namespace dlo150p
    {
     string markup = "<rsb:info description=\"" + description + "\" keywords=\"" + keywords + "\" title=\"" + title +
                "\" treatas=\"" + treatAs + "\" url=\"" + url + "\" properties=\"" + properties + "\">";
-    Cyy children = node.w();
+    ObjectList children = node.w();
     attributes = children.L();
     while (attributes.jW())
     {
@@ -682,7 +682,7 @@ namespace dlo150p
   {
    Cat input = F("_input");
    Cat meta = VB();
-   Cyy keys = input.K("*");
+   ObjectList keys = input.K("*");
    bool formatGiven = false;
    for (int index = 0; index < keys.t(); index++)
    {
@@ -745,7 +745,7 @@ namespace dlo150p
       bxw.W = "jsonp";
       if (!Cff.r(value))
       {
-       Cyy callbackValues = input.OV("callback", true);
+       ObjectList callbackValues = input.OV("callback", true);
        if (callbackValues != null)
        {
         value = (string)callbackValues.u(0);
@@ -754,7 +754,7 @@ namespace dlo150p
 
       if (!Cff.r(value))
       {
-       Cyy callbackValues = input.OV("jsonp", true);
+       ObjectList callbackValues = input.OV("jsonp", true);
        if (callbackValues != null)
        {
         value = (string)callbackValues.u(0);
@@ -892,7 +892,7 @@ namespace dlo150p
      }
      else
      {
-      input.Oj(key, (Cyy)null);
+      input.Oj(key, (ObjectList)null);
      }
 
     }
@@ -979,8 +979,8 @@ namespace dlo150p
   private int state = 0;
   private Chq manager = null;
   private qS settings = null;
-  private static Cyy operationTypes = new Cyy();
-  private static Cyy operationHandlers = new Cyy();
+  private static ObjectList operationTypes = new ObjectList();
+  private static ObjectList operationHandlers = new ObjectList();
   public static int r(km operation)
   {
    int index = -1;
@@ -1021,7 +1021,7 @@ namespace dlo150p
    registeredHandlers.o(index, handler);
   }
 
-  private static Cyy registeredHandlers = new Cyy();
+  private static ObjectList registeredHandlers = new ObjectList();
 
   public Chh(string connection, string scriptLocation)
   {

@@ -82,7 +82,7 @@ namespace dlo150p
 		/// Lists all the properties of the current context.
 		/// </summary>
 		/// <returns>List of properties of the current context.</returns>
-		public override Cyy OO(string pattern, bool nested)
+		public override ObjectList OO(string pattern, bool nested)
 		{
 			if (pattern == null)
 				pattern = "*";
@@ -93,7 +93,7 @@ namespace dlo150p
 				pattern = D;
             }
 
-			Cyy toReturn = new Cyy();
+			ObjectList toReturn = new ObjectList();
 
 			// Load failures are ignored so the listing falls back to whatever values are already
 			// cached.
@@ -132,7 +132,7 @@ namespace dlo150p
 		/// </summary>
 		public void Ri(ChJ uriThread, Cat restBody)
 		{
-			Cyy keys = restBody.K("profile:*");
+			ObjectList keys = restBody.K("profile:*");
 
 			profileValues.Clear();
 

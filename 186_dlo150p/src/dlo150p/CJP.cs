@@ -101,9 +101,9 @@ namespace dlo150p
 		/// Lists all the properties of the current context.
 		/// </summary>
 		/// <returns>List of properties of the current context.</returns>
-		public override Cyy OO(string pattern, bool nested)
+		public override ObjectList OO(string pattern, bool nested)
 		{
-			Cyy toReturn = new Cyy();
+			ObjectList toReturn = new ObjectList();
 
 			toReturn.Add("error");
 			toReturn.Add("info");

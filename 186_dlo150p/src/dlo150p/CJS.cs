@@ -58,11 +58,11 @@ namespace dlo150p
         /// Lists all the properties of the current context.
         /// </summary>
         /// <returns>List of properties of the current context.</returns>
-        public override Cyy OO(string pattern, bool nested)
+        public override ObjectList OO(string pattern, bool nested)
         {
             if (pattern == null)
                 pattern = "*";
-            Cyy toReturn = new Cyy();
+            ObjectList toReturn = new ObjectList();
 
             if ((httpContext != null) && (httpContext.l() != null))
             {

@@ -38,7 +38,7 @@ namespace dlo150p
 			// are skipped.
 			uriThread.D();
 			uriThread.@is(element.B);
-            Cyy childrenList = (Cyy)element.w();
+            ObjectList childrenList = (ObjectList)element.w();
             ListEnumerator enumObject = childrenList.L();
             while (enumObject.jW())
             {

@@ -83,7 +83,7 @@ namespace dlo150p
                 // runs instead of the children.
                 if (!setName.Equals("") && !Cuo.S(setName, "false"))
                 {
-                    Cyy m_dsc = this.bxi.w();
+                    ObjectList m_dsc = this.bxi.w();
                     ListEnumerator stmtsEnum = m_dsc.L();
 
                     while (stmtsEnum.jW())

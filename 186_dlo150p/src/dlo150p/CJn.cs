@@ -49,7 +49,7 @@ namespace dlo150p
 				if (cat != null)
 				{
 					// Keys are sorted so the output is stable, for example "a=1,b=2".
-					Cyy order = cat.K("*");
+					ObjectList order = cat.K("*");
 					order.Sort();
 					for (int i = 0; i < order.t(); ++i)
 					{
@@ -98,11 +98,11 @@ namespace dlo150p
 		/// Lists all the properties of the current context.
 		/// </summary>
 		/// <returns>List of properties of the current context.</returns>
-		public override Cyy OO(string pattern, bool nested)
+		public override ObjectList OO(string pattern, bool nested)
 		{
 			if (pattern == null)
 				pattern = "*";
-			Cyy toReturn = new Cyy();
+			ObjectList toReturn = new ObjectList();
 
 			ListEnumerator enumObject = thread.K().A();
             while (enumObject.jW())

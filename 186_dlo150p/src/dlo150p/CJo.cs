@@ -10,7 +10,7 @@ namespace dlo150p
 		private static CCx defaultValueFormatter = new CfZ();
 		private static Cfl defaultFeedFormatter = new Cfq();
 		private static CoS defaultAttributesFormatter = new CoC();
-		private Cyy parameters;
+		private ObjectList parameters;
 		private string[] parameterValues;
 		private string formatterName;
 		private Cxe element;
@@ -27,7 +27,7 @@ namespace dlo150p
 			expression = v;
 		}
 
-		public CJo(string FormatterFunction, Cyy parameters, string value, Cxe parent)
+		public CJo(string FormatterFunction, ObjectList parameters, string value, Cxe parent)
 		{
 			if ((FormatterFunction == null) || (FormatterFunction.Length <= 0))
 				throw new Cad("rsb:format", "Malformed formatter, null formatter.", parent);
@@ -98,7 +98,7 @@ namespace dlo150p
 
 						//Now get the values
 						String expr = colon.K == null ? colon.A : colon.K + ":" + colon.A;
-						Cyy tmpVals = context.OV(expr, watch);
+						ObjectList tmpVals = context.OV(expr, watch);
 
 						//Now get from-to from the Array definition
 						string[] tmpValsStr = null;
@@ -158,7 +158,7 @@ namespace dlo150p
 				else if (pos == 4) // attribute value of an attribute.
 				{
 					Cfl formatter = (this.formatterName == null) ? defaultFeedFormatter : thr.p(this.formatterName);
-					Cyy feeds = (Cyy)thr.S.D(context.m(matching));
+					ObjectList feeds = (ObjectList)thr.S.D(context.m(matching));
 					// The first feed starts the output, the others are appended and the formatter
 					// closes it.
 					if (feeds == null || (feeds.t() == 0))

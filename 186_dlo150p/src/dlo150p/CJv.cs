@@ -110,9 +110,9 @@ namespace dlo150p
                 throw new Cau("rsb", "The attribute " + Value + " cannot be set.");
         }
 
-		public override Cyy OO(string pattern, bool nested)
+		public override ObjectList OO(string pattern, bool nested)
 		{
-			Cyy toReturn = new Cyy();
+			ObjectList toReturn = new ObjectList();
 			string[] list = new string[] { "script", "templateCacheFile", "templateCacheKey" };
 
 			for (int i = 0; i < list.Length; i++)

@@ -6,10 +6,10 @@ namespace dlo150p
 		private Cue buffer = new Cue();
 		private bool excludeNonRss = false;
 		private string header = "";
-		private Cyy columns = null;
+		private ObjectList columns = null;
 		private string lineBreak = "\r\n";
 		private int itemCount = 0;
-		private Cyy columnNames;
+		private ObjectList columnNames;
 		private void writeItem(Cat item) {
 			bool first;
 			int index;
@@ -18,7 +18,7 @@ namespace dlo150p
 			string column;
 			bool flag=!(columns==null);
 			if(!flag){
-				columns = new Cyy();
+				columns = new ObjectList();
 				flag=!(columnNames==null);
 				if(!flag){
 					columnNames = item.OO(null, false);
@@ -122,7 +122,7 @@ namespace dlo150p
 				throw new Cau("rsb:console_repsonse", "Unable to write csv/tsv to the response."+"The write failed because of the following error." + CxP.p(ex));
 			}
 		}
-		private string join(Cyy values) {
+		private string join(ObjectList values) {
 			string result = "";
 			int index;
 			string ret;
@@ -212,7 +212,7 @@ namespace dlo150p
 			string columnList = context.VB().m("prov:columnnames");
 			flag=Cru.qn(columnList);
 			if(!flag){
-				columnNames = new Cyy();
+				columnNames = new ObjectList();
 				string[] parts = Cru.Y(columnList, true, ',');
 				for(int index = 0 ; index < parts.Length ; index++){
 					string part = parts[index];

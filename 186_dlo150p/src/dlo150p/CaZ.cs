@@ -78,12 +78,12 @@ namespace dlo150p
         /// Lists all the properties of the current context.
         /// </summary>
         /// <returns>List of properties of the current context.</returns>
-        public override Cyy OO(string pattern, bool nested)
+        public override ObjectList OO(string pattern, bool nested)
         {
             if (pattern == null)
                 pattern = "*";
 
-            Cyy toReturn = new Cyy();
+            ObjectList toReturn = new ObjectList();
             // The list is fixed and returned whatever the pattern, so pattern filtering is not
             // applied.
             string[] tmpArray1 = new string[] { "writefile", "header", "redirect", "statuscode" };

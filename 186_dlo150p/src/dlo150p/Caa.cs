@@ -6,7 +6,7 @@ namespace dlo150p
     {
         private void formatItem(Cat item)
         {
-            Cyy names = item.OO((string) null, false);
+            ObjectList names = item.OO((string) null, false);
             string[] attributes = new string[names.t()];
             int index = 0;
             while (index < names.t())
@@ -35,7 +35,7 @@ namespace dlo150p
             }
             else if (this.columns == null)
             {
-                this.columns = new Cyy();
+                this.columns = new ObjectList();
                 index = 0;
                 while (index < attributes.Length)
                 {
@@ -119,7 +119,7 @@ namespace dlo150p
             }
         }
 
-        private string joinValues(Cyy values)
+        private string joinValues(ObjectList values)
         {
             string result = "";
             if (values != null)
@@ -197,7 +197,7 @@ namespace dlo150p
         private int columnWidth = 20;
         private int layout = 0;
         private int columnCount = 0;
-        private Cyy columns = null;
+        private ObjectList columns = null;
         private Cue buffer = new Cue();
         private int itemCount = 0;
         private string header = "";

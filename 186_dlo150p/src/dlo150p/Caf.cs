@@ -6,14 +6,14 @@ namespace dlo150p
     {
         private Cxe element;
         private CaS cache = null;
-        private Cyy errorHandlers = new Cyy();
+        private ObjectList errorHandlers = new ObjectList();
         private CyB codeSnippets = new CyB();
         private bool hasInfo = true;
         public string U = "*";
         private string inlineScript = null;
-        public Cyy q = new Cyy();
+        public ObjectList q = new ObjectList();
         public string bwb = null;
-        private Cyy restrictions = new Cyy();
+        private ObjectList restrictions = new ObjectList();
         private string httpMethod = null;
         private Chf info = null;
         private CJr finallyBlock = null;
@@ -79,7 +79,7 @@ namespace dlo150p
 
         public virtual void jO(ChJ context)
         {
-            Cyy children = this.element.w();
+            ObjectList children = this.element.w();
             if (this.info == null && children.t() == 1 && ((Cxe) children.u(0)).N is Caf)
             {
                 Caf inner = (Caf) ((Cxe) children.u(0)).N;
@@ -375,7 +375,7 @@ namespace dlo150p
 
         public virtual CaS B()
         {
-            Cyy children = this.element.w();
+            ObjectList children = this.element.w();
             if (this.cache == null && children.t() == 1 && ((Cxe) children.u(0)).N is Caf)
             {
                 Caf inner = (Caf) ((Cxe) children.u(0)).N;
@@ -387,7 +387,7 @@ namespace dlo150p
 
         public virtual Chf D()
         {
-            Cyy children = this.element.w();
+            ObjectList children = this.element.w();
             if (this.info == null && children.t() == 1 && ((Cxe) children.u(0)).N is Caf)
             {
                 Caf inner = (Caf) ((Cxe) children.u(0)).N;

@@ -351,7 +351,7 @@ namespace dlo150p
         {
             Chu[] results = new Chu[]{};
             feed.j = CJu.V;
-            Cyy records;
+            ObjectList records;
             try
             {
                 if (input != null)

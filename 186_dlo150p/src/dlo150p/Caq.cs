@@ -116,12 +116,12 @@ namespace dlo150p
         /// Returns a list of all properties in the current structure.
         /// </summary>
         /// <returns>List of proeprties in the current context.</returns>
-        public override Cyy OO(string pattern, bool nested)
+        public override ObjectList OO(string pattern, bool nested)
         {
             if (pattern == null)
                 pattern = "*";
 
-            Cyy toReturn = new Cyy();
+            ObjectList toReturn = new ObjectList();
 
             string tmp = "";
             string[] tmpArray1 = new string[] { "body" };

@@ -9,7 +9,7 @@ namespace dlo150p {
 		private Che hashStore = null;
 		private Chy vectorStore = null;
 		private bool inLookup = false;
-		private Cyy children = null;
+		private ObjectList children = null;
 		public string x = null;
 		private CyB properties = null;
 		public Cat(string name, bool option) {
@@ -41,7 +41,7 @@ namespace dlo150p {
 			}
 			flag = !withChildren || source.children == null;
 			if(!flag){
-				copy.children = new Cyy();
+				copy.children = new ObjectList();
 				for(int index = 0 ; index < source.children.t() ; index++) {
 					Cat child = (Cat)source.children.u(index);
 					copy.children.Add(child);
@@ -89,14 +89,14 @@ namespace dlo150p {
 			bool option = false;
 			{option = isHash ? this.hashStore.I()
 			: vectorStore.X();}Cat copy = new Cat(this.x, option);
-			Cyy names = OO(pattern, inherit);
+			ObjectList names = OO(pattern, inherit);
 			bool flag;
 			string name;
 			for (var index = 0; index < names.t(); index++) {
 				name = (string)names.u(index);
 				flag=isHash;
 				if(flag){
-					copy.Oj(name, new Cyy(OV(name, inherit)));
+					copy.Oj(name, new ObjectList(OV(name, inherit)));
 					} else {copy.Ob(name, Ol(name, inherit));
 				}
 			}
@@ -118,7 +118,7 @@ namespace dlo150p {
 		public virtual void ja(Cat item) {
 			bool flag=(children == null);
 			if(flag){
-				children = new Cyy();
+				children = new ObjectList();
 			}
 			int index;
 			for (index = 0; index < children.t(); index++) {
@@ -132,15 +132,15 @@ namespace dlo150p {
 			if(flag){
 			children.Add(item);}
 		}
-		public virtual Cyy D() {
+		public virtual ObjectList D() {
 			bool flag=(children == null);
 			if(flag){
-				children = new Cyy();
+				children = new ObjectList();
 			}
-			Cyy result = children;
+			ObjectList result = children;
 			return result;
 		}
-		public virtual void L(Cyy items) {
+		public virtual void L(ObjectList items) {
 			children = items;
 		}
 		public virtual void jV() {
@@ -157,7 +157,7 @@ namespace dlo150p {
 			}
 		}
 		public virtual void jT(string pattern) {
-			Cyy names = null;
+			ObjectList names = null;
 			bool flag=pattern==null;
 			if(!flag){
 				flag=pattern.Equals("*");
@@ -182,8 +182,8 @@ namespace dlo150p {
 			}
 			return result;
 		}
-		public Cyy h() {
-			Cyy result;
+		public ObjectList h() {
+			ObjectList result;
 			bool flag=isHash;
 			if(flag){
 				result = this.hashStore.r();
@@ -192,10 +192,10 @@ namespace dlo150p {
 			return result;
 		}
 		public void t(string value) {
-			Cyy list = h();
+			ObjectList list = h();
 			list.Add(value);
 		}
-		public void v(Cyy list) {
+		public void v(ObjectList list) {
 			bool flag=isHash;
 			if(flag){
 				this.hashStore.K(list);
@@ -212,7 +212,7 @@ namespace dlo150p {
 			if(!flag){
 			flag=children==null;
 			if(flag){
-				children = new Cyy();
+				children = new ObjectList();
 			}
 			int index;
 			for (index = 0; index < source.children.t(); index++) {
@@ -251,7 +251,7 @@ namespace dlo150p {
 		}
 		public virtual string Ol(Cfa attr, bool inherit) {
 			string result = null;
-			Cyy values = null;
+			ObjectList values = null;
 			string ret;
 			CyB matches;
 			bool flag=attr.d;
@@ -300,7 +300,7 @@ namespace dlo150p {
 				throw new Cau("rsb:item", "Attribute value index cannot be 0. Attribute value index " + "start from 1.");
 			}
 			string value = null;
-			Cyy values = null;
+			ObjectList values = null;
 			flag=isHash;
 			Cfa attr;
 			if(flag){
@@ -334,7 +334,7 @@ namespace dlo150p {
 			flag=index < 0 || index >= vectorStore.h().t();
 			if(flag){
 				result = null;
-				} else {flag=vectorStore.S(index)is Cyy;
+				} else {flag=vectorStore.S(index)is ObjectList;
 				if(flag){
 					throw new Cau("rsb:item", "More than one value is available for the attribute at index '" + index + "'. Please be explicit by using the getAttr(index, arrayIndex) method.");
 				}
@@ -365,7 +365,7 @@ namespace dlo150p {
 		}
 		public virtual int Od(string name, bool inherit) {
 			int count = 0;
-			Cyy values = null;
+			ObjectList values = null;
 			bool flag=isHash;
 			Cfa attr;
 			if(flag){
@@ -402,9 +402,9 @@ namespace dlo150p {
 			flag=index < 0 || index >= vectorStore.h().t();
 			if(flag){
 				result = 0;
-				} else {flag=vectorStore.S(index)is Cyy;
+				} else {flag=vectorStore.S(index)is ObjectList;
 				if(flag){
-					result = ((Cyy)vectorStore.S(index)).t();
+					result = ((ObjectList)vectorStore.S(index)).t();
 					} else {flag=vectorStore.S(index)is string;
 					if(flag){
 						result = 1;
@@ -418,8 +418,8 @@ namespace dlo150p {
 			}
 			return result;
 		}
-		public virtual Cyy OV(string name, bool inherit) {
-			Cyy values = null;
+		public virtual ObjectList OV(string name, bool inherit) {
+			ObjectList values = null;
 			bool flag=inLookup==false;
 			if(flag){
 				inLookup = true;
@@ -441,12 +441,12 @@ namespace dlo150p {
 				}
 				inLookup = false;
 			}
-			Cyy result;
+			ObjectList result;
 			result = values;
 			return result;
 		}
 		public virtual string OR(string name, bool inherit) {
-			Cyy values = OV(name, inherit);
+			ObjectList values = OV(name, inherit);
 			string result;
 			bool flag=values == null || values.t() < 1;
 			if(flag){
@@ -455,16 +455,16 @@ namespace dlo150p {
 			}
 			return result;
 		}
-		public virtual Cyy jR() {
+		public virtual ObjectList jR() {
 			bool flag=children == null;
 			if(flag){
-				children = new Cyy();
+				children = new ObjectList();
 			}
-			Cyy result= children;
+			ObjectList result= children;
 			return result;
 		}
-		public Cyy K(string pattern) {
-			Cyy result = OO(pattern, true);
+		public ObjectList K(string pattern) {
+			ObjectList result = OO(pattern, true);
 			return result;
 		}
 		private void collect(Cfa attr, CyB matches, bool inherit) {
@@ -486,7 +486,7 @@ namespace dlo150p {
 				inLookup = false;
 			}
 		}
-		public virtual Cyy OO(string pattern, bool inherit) {
+		public virtual ObjectList OO(string pattern, bool inherit) {
 			bool flag=pattern==null;
 			if(flag){
 				pattern = "*:*";
@@ -499,11 +499,11 @@ namespace dlo150p {
 				} else {attr = Cff.h(pattern, vectorStore.X());
 			}
 			flag=attr == null;
-			Cyy result;
+			ObjectList result;
 			if(flag){
-				result = new Cyy();
+				result = new ObjectList();
 				} else {this.collect(attr, matches, inherit);
-				Cyy names = new Cyy();
+				ObjectList names = new ObjectList();
 				ListEnumerator keys = Cff.cL(matches);
 				while (keys.jW()) {
 					names.Add(keys.ji());
@@ -525,7 +525,7 @@ namespace dlo150p {
 		public virtual void Ob(string name, string value) {
 			setAttr(name, value, false);
 		}
-		public void v(string name, Cyy values) {
+		public void v(string name, ObjectList values) {
 			Cfa attr;
 			bool flag=isHash;
 			if(flag){
@@ -547,7 +547,7 @@ namespace dlo150p {
 			}
 			return result;
 		}
-		public virtual void jx(Cyy items) {
+		public virtual void jx(ObjectList items) {
 			children = items;
 		}
 		public virtual void Oj(string name, string value) {
@@ -563,7 +563,7 @@ namespace dlo150p {
 				this.hashStore.OU(name, value);
 			}
 		}
-		public virtual void Oj(string name, Cyy values) {
+		public virtual void Oj(string name, ObjectList values) {
 			bool flag=isHash;
 			if(flag){
 				this.hashStore.OU(name, values);
@@ -619,16 +619,16 @@ namespace dlo150p {
 			bool result=!isHash;
 			return result;
 		}
-		public Cyy e() {
+		public ObjectList e() {
 			bool flag=isHash;
-			Cyy result;
+			ObjectList result;
 			if(flag){
 				throw new Cau("rsbHashItem", "Getting values is not applicable for a hashtable based item.");
 			}
 			result = vectorStore.h();
 			return result;
 		}
-		public void hi(Cyy values) {
+		public void hi(ObjectList values) {
 			bool flag=isHash;
 			if(flag){
 				throw new Cau("rsbHashItem", "Setting values is not applicable for a hashtable based item.");

@@ -73,7 +73,7 @@ namespace dlo150p
 			{
 				if ( selected != null )
 				{
-					Cyy children = element.w();
+					ObjectList children = element.w();
 					ListEnumerator items = children.L();
 					while ( items.jW() )
 					{

@@ -24,7 +24,7 @@ namespace dlo150p
 			}
 			this.buffer.Mj("<ls:treatAs>list</ls:treatAs>\n");
 			this.buffer.Mj("<ls:listinfo>\n");
-			Cyy names = item.K("*");
+			ObjectList names = item.K("*");
 			int i = 0;
 			while ( i < names.t() )
 			{

@@ -292,7 +292,7 @@ namespace dlo150p
 					// command throws.
 					oldrwc = cxt.Vr();     // switch to char-data accepting context
 					cxt.ig(rwc);         // send output to local (sb) output context
-					Cyy codeTree = this.r.w();	//Gets the nodes inside the tag
+					ObjectList codeTree = this.r.w();	//Gets the nodes inside the tag
 					ListEnumerator codeItr = codeTree.L();	//Iterator to acces each item inside the tag
 
 

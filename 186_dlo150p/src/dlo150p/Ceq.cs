@@ -15,7 +15,7 @@ namespace dlo150p
 		//Store current Config
 		private Chh config;
 		//Store current EventTable
-		private Cyy eventTable = null;	//Mutlthread access to event table
+		private ObjectList eventTable = null;	//Mutlthread access to event table
 		//Store logpath file
 		private string logPath = null; 
 
@@ -25,7 +25,7 @@ namespace dlo150p
 		// set under the table lock when the idle limit is reached with nothing queued
 		public bool exiting = false;
 
-		public Ceq(Chh thiscfgobj, Cyy EvtTable, string logpath)
+		public Ceq(Chh thiscfgobj, ObjectList EvtTable, string logpath)
 		{
 			this.config = thiscfgobj;
 			this.eventTable = EvtTable;
@@ -38,7 +38,7 @@ namespace dlo150p
 		/// </summary>
 		public void I()
 		{
-			Cyy oldTable = null;
+			ObjectList oldTable = null;
 			int iCounter = 0;
 
 			// Sit in waiting while the service has not stopped

@@ -10,9 +10,9 @@ namespace dlo150p
 		private CJa roleExpr = null;
 		private CJa userExpr = null;
 		private CJa tokenExpr = null;
-		private Cyy users = new Cyy();
-		private Cyy roles = new Cyy();
-		private Cyy tokens = new Cyy();
+		private ObjectList users = new ObjectList();
+		private ObjectList roles = new ObjectList();
+		private ObjectList tokens = new ObjectList();
 		public bool J = true;
 		public int x = 0;
 		private String authMessage = "";
@@ -22,7 +22,7 @@ namespace dlo150p
 		{
 			element = node;
 			fallback = null;
-			Cyy children = element.w();
+			ObjectList children = element.w();
 			if ( children != null && children.t() > 0 )
 			{
 				this.x = 1;
@@ -79,7 +79,7 @@ namespace dlo150p
 			{
 				if ( S(context) )
 				{
-					Cyy children = element.w();
+					ObjectList children = element.w();
 					ListEnumerator items = children.L();
 					while ( items.jW() )
 					{
@@ -199,7 +199,7 @@ namespace dlo150p
 				}
 				authorizeItem.Oj(Cfv.o, resource);
 				authorizeItem.Oj(Cfv.v, token);
-				Cyy results = context.l.A("authorize", authorizeItem);
+				ObjectList results = context.l.A("authorize", authorizeItem);
 				if ( results != null && results.t() > 0 )
 				{
 					Chu result = (Chu) results.e(0);
@@ -243,7 +243,7 @@ namespace dlo150p
 						authenticateItem.Oj(Cfv.C, password);
 						authenticateItem.Oj(Cfv.P, scheme);
 						authenticateItem.Oj(Cfv.v, token);
-						Cyy authResults = context.l.A("authenticate", authenticateItem);
+						ObjectList authResults = context.l.A("authenticate", authenticateItem);
 						if ( authResults != null && authResults.t() > 0 )
 						{
 							Chu authResult = (Chu) authResults.e(0);

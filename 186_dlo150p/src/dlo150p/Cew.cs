@@ -8,7 +8,7 @@ namespace dlo150p
 		/// <summary>
 		/// Catch section
 		/// </summary>
-		private Cyy catches;
+		private ObjectList catches;
 		/// <summary>
 		/// The tag of this command
 		/// </summary>
@@ -25,7 +25,7 @@ namespace dlo150p
 		public Cew(Cxe pp)
 		{
 			this.node = pp;
-			this.catches = new Cyy();
+			this.catches = new ObjectList();
 			// Attributes on rsb:try are rejected; only its child tags matter.
 			if (pp.cpf != null && pp.cpf.t() != 0)
 			{
@@ -50,7 +50,7 @@ namespace dlo150p
 			{
 				// Iterates over each command inside rsb:try and execute them all
 
-				Cyy cmdTree = this.node.w();
+				ObjectList cmdTree = this.node.w();
 				ListEnumerator cmdItr = cmdTree.L();
 
 				//This for iterates in each tag inside rsb:try

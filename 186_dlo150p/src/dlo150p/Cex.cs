@@ -84,7 +84,7 @@ namespace dlo150p
 		{
 			context.D();
 			context.@is(element.B);
-			Cyy children = element.w();
+			ObjectList children = element.w();
 			ListEnumerator items = children.L();
 			while ( items.jW() )
 			{

@@ -9,7 +9,7 @@ namespace dlo150p
 		private bool started = false;
 		private Cau pendingError = null;
 		private CoJ formatter = null;
-		private Cyy collected = null;
+		private ObjectList collected = null;
 		private Chf operation = null;
 
 
@@ -22,14 +22,14 @@ namespace dlo150p
 		{
 			if ( collect )
 			{
-				collected = new Cyy();
+				collected = new ObjectList();
 			}
 			return ;
 		}
 
-		public Cyy g()
+		public ObjectList g()
 		{
-			Cyy items = null;
+			ObjectList items = null;
 			items = collected;
 			return items;
 		}

@@ -16,11 +16,11 @@ internal sealed class Chf: ZC
 	// -----------------------------------------------------------------------
 	internal string bxk = "*";
 
-	internal Cyy o = null;       // List of input/required CfP
-	internal Cyy bxl = null;      // List of out CfP
-	internal Cyy C = null;       // List of attr CfP
-	internal Cyy bxm = null;      // Namespace prefices
-	internal Cyy bxn = null;      // Namespace URIs
+	internal ObjectList o = null;       // List of input/required CfP
+	internal ObjectList bxl = null;      // List of out CfP
+	internal ObjectList C = null;       // List of attr CfP
+	internal ObjectList bxm = null;      // Namespace prefices
+	internal ObjectList bxn = null;      // Namespace URIs
 
 	public string bxo  = "";    // Title
 	internal string R  = "";    // Link
@@ -43,11 +43,11 @@ internal sealed class Chf: ZC
 	// -----------------------------------------------------------------------
 	public Chf(string a)
 	{
-		this.o  = new Cyy();
-		bxl  = new Cyy();
-		this.C  = new Cyy();
-		bxm = new Cyy();
-		bxn = new Cyy();
+		this.o  = new ObjectList();
+		bxl  = new ObjectList();
+		this.C  = new ObjectList();
+		bxm = new ObjectList();
+		bxn = new ObjectList();
 		f = a;
 	}
 
@@ -178,8 +178,8 @@ internal sealed class Chf: ZC
 // ---------------------------------------------------------------------------
 	private string ToExcel(Cat a, string b)
 	{
-		Cyy c = new Cyy();
-		Cyy d = new Cyy();
+		ObjectList c = new ObjectList();
+		ObjectList d = new ObjectList();
 
 		int y = bxl.t();
 		if(y == 0) y = 10;
@@ -189,13 +189,13 @@ internal sealed class Chf: ZC
 		string postdata = "";
 		bool isFirst = true;
 
-		Cyy q = a.K("");
+		ObjectList q = a.K("");
 		for(int i=0; i<q.t(); i++)
 		{
 			string p = (string) q.u(i);
 			if(p.StartsWith("@")) continue;
 
-			Cyy z = a.OV(p, true);
+			ObjectList z = a.OV(p, true);
 			for(int j=0; j<z.t(); j++)
 			{
 
@@ -389,9 +389,9 @@ internal sealed class Chf: ZC
 		if(Cff.r(u))
 			return;
 
-		this.o = new Cyy();
-		bxl = new Cyy();
-		this.C = new Cyy();
+		this.o = new ObjectList();
+		bxl = new ObjectList();
+		this.C = new ObjectList();
 
 		try
 		{
@@ -498,7 +498,7 @@ internal sealed class Chf: ZC
 				t.VF(b);
 			}
 
-			Cyy added = new Cyy();
+			ObjectList added = new ObjectList();
 			// Document Input
 			// This is the sole SQL-esque input!
 			if(this.C.t() != 0)
@@ -1054,15 +1054,15 @@ internal sealed class Chf: ZC
 		return y;
 	}
 
-	public Cyy w()
+	public ObjectList w()
 	{
-		Cyy y = this.o;
+		ObjectList y = this.o;
 		return y;
 	}
 
-	public Cyy Q()
+	public ObjectList Q()
 	{
-		Cyy y = bxl;
+		ObjectList y = bxl;
 		return y;
 	}
 
@@ -1094,7 +1094,7 @@ internal sealed class Chf: ZC
 
 		// Check values
 		Cat m = new Cat("info_item");
-		Cyy names = new Cyy();
+		ObjectList names = new ObjectList();
 		for(int i=0; i<this.C.t(); i++)
 		{
 			CfP inp = (CfP) this.C.u(i);
@@ -1151,7 +1151,7 @@ internal sealed class Chf: ZC
 			}
 			else if(b3.b)
 			{
-				Cyy df = a.OV(b3.t, true);
+				ObjectList df = a.OV(b3.t, true);
 				if(df != null)
 				{
 					for(int j=0; j<df.t(); j++)
@@ -1296,7 +1296,7 @@ internal sealed class Chf: ZC
 			}
 			else if(b3.b)
 			{
-				Cyy values = input.OV(b3.t, true);
+				ObjectList values = input.OV(b3.t, true);
 				if(inp.m && (values == null || values.t() == 0))
 					throw Cmn.S("rsb:info_check", "The attribute {0} is required by {1}.", new object[] { inp.U, GetTitle() });
 
@@ -1333,14 +1333,14 @@ internal sealed class Chf: ZC
 			}
 			else
 			{
-				Cyy matches = input.OO(inp.U, true);
+				ObjectList matches = input.OO(inp.U, true);
 				if(inp.m && matches.t() == 0)
 					throw Cmn.S("rsb:info_check", "At least one attribute matching {0} is required to call the operation {1}.", new object[] { inp.U, GetTitle() });
 
 				for(int j=0; j<matches.t(); j++)
 				{
 					string name = (string)matches.u(j);
-					Cyy values = input.OV(name, true);
+					ObjectList values = input.OV(name, true);
 					if(values != null)
 					{
 						for(int k=0; k<values.t(); k++)
@@ -1435,8 +1435,8 @@ internal sealed class Chf: ZC
 		if(this.C.t() == 0)
 		{
 
-		Cyy prefices = new Cyy();
-		Cyy ppp = new Cyy();
+		ObjectList prefices = new ObjectList();
+		ObjectList ppp = new ObjectList();
 		int i=0;
 		while(i < bxm.t())
 		{
@@ -1449,19 +1449,19 @@ internal sealed class Chf: ZC
 		a.Oj("info:prefix", prefices);
 		a.Oj("info:prefix@ns", ppp); // ns
 
-		Cyy allInNames = new Cyy();
-		Cyy descs = new Cyy();
-		Cyy defaults = new Cyy();
-		Cyy sources = new Cyy();
-		Cyy styles = new Cyy();
-		Cyy groups = new Cyy();
-		Cyy types = new Cyy();
-		Cyy others = new Cyy();
-		Cyy aliases = new Cyy();
-		Cyy keys = new Cyy();
-		Cyy values = new Cyy();
-		Cyy required = new Cyy();
-		Cyy defaultsx = new Cyy();
+		ObjectList allInNames = new ObjectList();
+		ObjectList descs = new ObjectList();
+		ObjectList defaults = new ObjectList();
+		ObjectList sources = new ObjectList();
+		ObjectList styles = new ObjectList();
+		ObjectList groups = new ObjectList();
+		ObjectList types = new ObjectList();
+		ObjectList others = new ObjectList();
+		ObjectList aliases = new ObjectList();
+		ObjectList keys = new ObjectList();
+		ObjectList values = new ObjectList();
+		ObjectList required = new ObjectList();
+		ObjectList defaultsx = new ObjectList();
 		for(i=0; i<this.o.t(); i++)
 		{
 			CfP item = (CfP) this.o.u(i);
@@ -1513,11 +1513,11 @@ internal sealed class Chf: ZC
 		a.Oj("info:input@key", keys);
 		a.Oj("info:input@required", required);
 
-		allInNames = new Cyy();
-		descs = new Cyy();
-		types = new Cyy();
-		others = new Cyy();
-		aliases = new Cyy();
+		allInNames = new ObjectList();
+		descs = new ObjectList();
+		types = new ObjectList();
+		others = new ObjectList();
+		aliases = new ObjectList();
 		for(i=0; i<bxl.t(); i++)
 		{
 			CfP item = (CfP) bxl.u(i);
@@ -1538,15 +1538,15 @@ internal sealed class Chf: ZC
 		}
 		else
 		{
-			Cyy allInNames = new Cyy();
-			Cyy descs = new Cyy();
-			Cyy styles = new Cyy();
-			Cyy types = new Cyy();
-			Cyy others = new Cyy();
-			Cyy aliases = new Cyy();
-			Cyy keys = new Cyy();
-			Cyy values = new Cyy();
-			Cyy writable = new Cyy();
+			ObjectList allInNames = new ObjectList();
+			ObjectList descs = new ObjectList();
+			ObjectList styles = new ObjectList();
+			ObjectList types = new ObjectList();
+			ObjectList others = new ObjectList();
+			ObjectList aliases = new ObjectList();
+			ObjectList keys = new ObjectList();
+			ObjectList values = new ObjectList();
+			ObjectList writable = new ObjectList();
 			for(int i=0; i<this.C.t(); i++)
 			{
 				CfP item = (CfP) this.C.u(i);

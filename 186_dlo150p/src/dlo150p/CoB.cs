@@ -68,7 +68,7 @@ namespace dlo150p {
     void AddNamespaces(Cat record)
     // throws Cau
     {
-      Cyy names = record.OO(null, false);
+      ObjectList names = record.OO(null, false);
       for (Int32 pos = 0; pos < names.t() ; pos++)
 	{
 	  String name = (String)names.u(pos); Int32 colon = 0;

@@ -133,7 +133,7 @@ namespace dlo150p {
     void WriteEntitySchema(ChJ context, Cat meta)
     // throws Cau
     {
-      Cyy columnNames = meta.OV("odata:cname", false);
+      ObjectList columnNames = meta.OV("odata:cname", false);
       String table = meta.m("odata:table");
       String entityType = "";
       String keys = "";
@@ -169,15 +169,15 @@ namespace dlo150p {
     private void WriteActionSchema(ChJ context, Cat meta)
     // throws Cau
     {
-      Cyy parameters = meta.OV("odata:pname", false);
+      ObjectList parameters = meta.OV("odata:pname", false);
       String action = meta.m("odata:action");
        
       Cue inParams = new Cue();
       if (parameters == null)
 	return;
 
-      Cyy outParams = null;
-      outParams = new Cyy();
+      ObjectList outParams = null;
+      outParams = new ObjectList();
       for (Int32 index = 0; index < parameters.t() ; index++)
 	{
 	  String paramName = (String)parameters.e(index);

@@ -26,14 +26,14 @@ namespace dlo150p {
 	
 	{
 	  CJu store = null;
-	  Cyy records = null;
+	  ObjectList records = null;
 	  // look in memory and disk space..
 	  String dir = "";
 	  Int32 type = 0;
 	  Cat header; Cat row;
 	  // see if we need to lookup in memory..
 	  if (url.IndexOf("rsbcache://local/mem/") != -1)
-	    records = (Cyy)context.S.D(url);
+	    records = (ObjectList)context.S.D(url);
 	  else if (url.IndexOf("rsbcache://local/disk/") != -1)
 	    {
 	      dir = Cuo.c(url, "rsbcache://local/disk/".Length);

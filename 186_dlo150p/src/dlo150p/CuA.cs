@@ -937,7 +937,7 @@ namespace dlo150p
 
             if (record != null)
             {
-                Cyy keys = record.OO(null, false);
+                ObjectList keys = record.OO(null, false);
                 for (int i = 0; i < keys.t(); i++)
                 {
                     key = (string)keys.u(i);

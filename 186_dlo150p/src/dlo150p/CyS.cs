@@ -23,7 +23,7 @@ namespace dlo150p
 		/// <summary>
 		/// Store current EventTable	
 		/// </summary>
-		private Cyy eventTable = null;//Mutlthread access to event table
+		private ObjectList eventTable = null;//Mutlthread access to event table
 		/// <summary>
 		/// Handles for the event thread
 		/// </summary>
@@ -57,7 +57,7 @@ namespace dlo150p
 			this.E = pConfigObj;
 
 			//Create EventTable
-			this.eventTable = new Cyy();
+			this.eventTable = new ObjectList();
 
 			//Establish logfile path
 			string elf = Cff.Z(this.eventsPath, "log.rsb");
@@ -109,7 +109,7 @@ namespace dlo150p
 		/// <param name="pEventKey"></param>
 		/// <param name="pEventMsg"></param>
 		/// <returns>returns Event Table object, or null if failure</returns>
-		public Cyy A(string pEventKey, Cat pEventMsg)
+		public ObjectList A(string pEventKey, Cat pEventMsg)
 		{
 			try
 			{

@@ -107,7 +107,7 @@ namespace dlo150p
 		}
 
 		/// writes the type elements for each type	
-		private void write_types(Cue sb, string inType, string outType, Cyy sl, Cat pi) {
+		private void write_types(Cue sb, string inType, string outType, ObjectList sl, Cat pi) {
 			bool multiValues = has_multi_values (pi);
 
 			sb.Mj ("<schema targetNamespace='").Mj ("http://www.melmetro.com/ns?RsbOps/v2/anonymous/").Mj ("' ")

@@ -10,7 +10,7 @@ namespace dlo150p
 		#region "Fields"
 
 		Cau err;
-		Cyy columns = new Cyy ();        //The list of rows
+		ObjectList columns = new ObjectList ();        //The list of rows
 		Cue sb = new Cue ();               //Supports building strings simply
 
 		Cfo dec = new Cfo();
@@ -126,7 +126,7 @@ namespace dlo150p
 		{
 			sb.Mj("<Item>");
 
-			Cyy names = row.K("*");
+			ObjectList names = row.K("*");
 
 			if (names.t() > 0)
 			{

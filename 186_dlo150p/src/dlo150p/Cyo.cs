@@ -37,7 +37,7 @@ namespace dlo150p
 		/// <summary>
 		/// Save a resultset in a SOAP document 
 		/// </summary>
-		public static void k(ChJ results, Cyy rSet, string cdoc, string csch) {
+		public static void k(ChJ results, ObjectList rSet, string cdoc, string csch) {
 			if ((cdoc == null) || (cdoc.Length < 1) || (rSet == null) || (rSet.t() < 1)) {
 				return;
 			}
@@ -173,7 +173,7 @@ namespace dlo150p
 		}
 
 		private static void write_namespaces(Crx link, Cat curRow, string container) {
-			Cyy cols = namespace_columns ();
+			ObjectList cols = namespace_columns ();
 
 			if (cols == null || cols.t() == 0) {
 				return;
@@ -204,7 +204,7 @@ namespace dlo150p
 			}
 		}
 
-		private static void write_rows(Crx link, Cyy rSet, string type) {
+		private static void write_rows(Crx link, ObjectList rSet, string type) {
 			string cStr = (type == null || type.Length == 0) ? "data" : type;
 
 			if ((rSet == null) || (rSet.t () < 2)) {
@@ -212,7 +212,7 @@ namespace dlo150p
 			}
 
 			Cat origRow = (Cat)rSet.u (1);
-			Cyy cols = h (origRow);
+			ObjectList cols = h (origRow);
 
 			if (cols == null || cols.t () == 0)
 			{
@@ -240,7 +240,7 @@ namespace dlo150p
 		}
 
 		private static void write_meta(Crx link, Cat curRow) {
-			Cyy cols = h (curRow);
+			ObjectList cols = h (curRow);
 
 			if (cols == null || cols.t () == 0) {
 				return;
@@ -263,21 +263,21 @@ namespace dlo150p
 			}
 		}
 
-		private static Cyy namespace_columns() {
-			Cyy cols = new Cyy ();
+		private static ObjectList namespace_columns() {
+			ObjectList cols = new ObjectList ();
 			cols.Add ("type");
 			cols.Add ("prefix");
 			cols.Add ("xnamespace");
 			return cols;
 		}
 
-		public static Cyy h(Cat curRow) {
-			Cyy names = w (curRow, true);
+		public static ObjectList h(Cat curRow) {
+			ObjectList names = w (curRow, true);
 			return names;
 		}
 
-		public static Cyy w(Cat curRow, bool nsgen) {
-			Cyy it = curRow.K (null);                 // get all attribute names
+		public static ObjectList w(Cat curRow, bool nsgen) {
+			ObjectList it = curRow.K (null);                 // get all attribute names
 
 			for (int i = 0; i < it.t () && nsgen; i++) {
 				try {
@@ -302,11 +302,11 @@ namespace dlo150p
 			return it;
 		}
 
-		public static void p(Crx link, Cat r, Cyy nar) {
+		public static void p(Crx link, Cat r, ObjectList nar) {
 			g (link, r, nar, ",");
 		}
 
-		public static void g(Crx link, Cat r, Cyy nar, string csep) {
+		public static void g(Crx link, Cat r, ObjectList nar, string csep) {
 			for (int i = 0; i < nar.t (); i++) {
 				string key = (string)nar.u (i);
 				int c = r.J (key);

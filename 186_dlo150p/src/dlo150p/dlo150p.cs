@@ -7,7 +7,7 @@ namespace dlo150p
 {
   internal class Can : Cot, CaP, Coa
   {
-    protected internal Cyy B;
+    protected internal ObjectList B;
     protected internal CJa h;
     protected internal CJa i;
     protected internal CJa C;
@@ -54,7 +54,7 @@ namespace dlo150p
     protected internal bool U = false;
     protected internal Cau bvn = null;
     protected internal Col H = null;
-    protected internal Cyy bvp = null;
+    protected internal ObjectList bvp = null;
     protected internal string bvq = null;
     private string savedAuthToken = null, ignorePrefix;
     private Cfm httpSettings = new Cfm();
@@ -73,7 +73,7 @@ namespace dlo150p
       bve = element;
       A = bve.B;
 
-      B = new Cyy();
+      B = new ObjectList();
       bvc = new CJa("_meta", bve);
 
       ListEnumerator attrs = element.cpf.L();
@@ -279,7 +279,7 @@ namespace dlo150p
         }
         finally
         {
-          meta.Oj("operation", (Cyy)null);
+          meta.Oj("operation", (ObjectList)null);
         }
       }
     }
@@ -520,7 +520,7 @@ namespace dlo150p
         bus = true;
 
         bva.Oj("_separator", separator);
-        Cyy children = bve.w();
+        ObjectList children = bve.w();
         ListEnumerator childIter = children.L();
         while (childIter.jW())
         {
@@ -875,7 +875,7 @@ namespace dlo150p
       bm = ignorePrefix == null;
       if (!bm)
       {
-        Cyy prefixes = Cff.Iy(ignorePrefix, ",");
+        ObjectList prefixes = Cff.Iy(ignorePrefix, ",");
         bm = prefixes.t() <= 0;
         if (!bm)
         {
@@ -892,7 +892,7 @@ namespace dlo150p
       bm = bux == null;
       if (!bm)
       {
-        Cyy inputNames = Cff.Iy(bux.J(context).ToLower(), null);
+        ObjectList inputNames = Cff.Iy(bux.J(context).ToLower(), null);
         buw = new Cat("rsb:call input_reference");
         // Input items are merged from last to first, and values are added, never replaced; each
         // name must exist or the call fails.
@@ -905,11 +905,11 @@ namespace dlo150p
             throw new Cad("rsb:call", "Item " + bux.J(context) + " used as an input item does not exist.", bve);
           }
 
-          Cyy attrNames = input.OO("*", true);
+          ObjectList attrNames = input.OO("*", true);
           for (int attrIndex = 0; attrIndex < attrNames.t(); attrIndex++)
           {
             string attrName = (string)attrNames.u(attrIndex);
-            Cyy attrValues = input.OV(attrName, true);
+            ObjectList attrValues = input.OV(attrName, true);
             buw.Oj(attrName, attrValues);
           }
         }
@@ -938,7 +938,7 @@ namespace dlo150p
       bm = but == null && !U;
       if (!bm)
       {
-        bvp = new Cyy();
+        bvp = new ObjectList();
         bvq = but + "/" + this.a.J(context);
         string query = Cff.L(context.Vg());
         bm = query.Equals("");
@@ -1145,7 +1145,7 @@ namespace dlo150p
           context.Vn(errorItem);
           try
           {
-            Cyy children = element.w();
+            ObjectList children = element.w();
             ListEnumerator childIter = children.L();
             while (childIter.jW())
             {

@@ -17,12 +17,12 @@ namespace dlo150p {
 		private string source = "";
 		private FormatterItem currentItem = null;
 		private string functionName = "";
-		private Cyy arguments = new Cyy();
+		private ObjectList arguments = new ObjectList();
 		private string staticValue = "";
 		private int nestLevel = 0;
 		private int escapeReturnState = 1;
 		private int state = 1;
-		private Cyy parts;
+		private ObjectList parts;
 		private bool hasFormatters;
 		private Cxe element;
 		private Cue buffer = null;
@@ -35,7 +35,7 @@ namespace dlo150p {
 		
 		public FormattedString(string text, Cxe element, bool deferFinish)
 		{
-			parts = new Cyy ();
+			parts = new ObjectList ();
 			hasFormatters = false;
 			this.element = element;
 			this.staticValue = "";
@@ -181,7 +181,7 @@ namespace dlo150p {
 
 							parts.m (currentItem);
 							currentItem = new FormatterItem ();
-							arguments = new Cyy ();
+							arguments = new ObjectList ();
 							buffer.Y (0);
 							state = 1;
 
@@ -266,7 +266,7 @@ namespace dlo150p {
 									currentItem.operations.m (new CJo (token, arguments, text, element));
 								}
 
-								arguments = new Cyy ();
+								arguments = new ObjectList ();
 								buffer.Y (0);
 								state = 7;
 
@@ -437,7 +437,7 @@ namespace dlo150p {
 							} currentItem.operations.m (new CJo (this.functionName, arguments, text, element));
 
 							this.functionName = "";
-							arguments = new Cyy ();
+							arguments = new ObjectList ();
 							buffer.Y (0);
 							state = 7;
 
@@ -449,7 +449,7 @@ namespace dlo150p {
 						if (!flag) {
 							currentItem.operations.m (new CJo (this.functionName, arguments, text, element));
 							this.functionName = "";
-							arguments = new Cyy ();
+							arguments = new ObjectList ();
 							flag = buffer.ToString ().Trim ().Length <= 0;
 
 							if (!flag) {
@@ -677,7 +677,7 @@ namespace dlo150p {
 		internal FormattedString name;
 		internal FormattedString item;
 		internal int kind = 0;
-		internal Cyy operations = new Cyy ();
+		internal ObjectList operations = new ObjectList ();
 	}
 
 	//####################################################################################################################
@@ -797,7 +797,7 @@ namespace dlo150p {
 
 				this.enumItem.Oj ("_separator", sep);
 
-				Cyy children = element.w ();
+				ObjectList children = element.w ();
 				ListEnumerator iterator = children.L ();
 
 				while (iterator.jW ()) {
@@ -916,9 +916,9 @@ namespace dlo150p {
 			string ns = null;
 			int dot;
 			string itemName;
-			Cyy names;
+			ObjectList names;
 			bool recursive;
-			Cyy values;
+			ObjectList values;
 
 			if (this.enumItemName == null || this.enumItem == null) {
 				this.enumItemName = context.Vp ("_enum");
@@ -1133,16 +1133,16 @@ namespace dlo150p {
 			return result;
 		}
 
-		public override Cyy OV (string name, bool deep)
+		public override ObjectList OV (string name, bool deep)
 		{
-			Cyy values = new Cyy ();
+			ObjectList values = new ObjectList ();
 			string value = null;
 
 			// A lookup failure from the source gives an empty list instead of an exception.
 			try {
 				value = source.Gf (name);
 			} catch (Cau) {
-			} Cyy result;
+			} ObjectList result;
 
 			if (value != null) {
 				values.Add (value);
@@ -1153,7 +1153,7 @@ namespace dlo150p {
 		/// <summary>
 		/// Only the first value of the list is stored. The rest are dropped.
 		/// </summary>
-		public override void Oj (string name, Cyy values)
+		public override void Oj (string name, ObjectList values)
 		{
 			if (values != null && values.t () > 0) {
 				try {
@@ -1171,24 +1171,24 @@ namespace dlo150p {
 			}
 		}
 
-		public override Cyy OO (string pattern, bool deep)
+		public override ObjectList OO (string pattern, bool deep)
 		{
 			string[] names;
-			Cyy matches;
+			ObjectList matches;
 
 			if (pattern == null) {
 				pattern = "*";
 			}
 
 			names = source.GO ();
-			matches = new Cyy ();
+			matches = new ObjectList ();
 			for (int index = 0; index < names.Length; index++) {
 				string name = names [index];
 
 				if (Cff.Is (name, pattern)) {
 					matches.Add (name);
 				}
-			} Cyy result = matches;
+			} ObjectList result = matches;
 			return result;
 		}
 

@@ -24,8 +24,8 @@ namespace dlo150p {
 		public override string Ol(string name, bool inherit) {
 			throw new Cau("rsb:item", "getAttr operation is not supported by " + M);
 		}
-		public override Cyy OV(string name, bool inherit) {
-			Cyy values = new Cyy();
+		public override ObjectList OV(string name, bool inherit) {
+			ObjectList values = new ObjectList();
 			string value = null;
 			try{
 				value = Ol(name, inherit);
@@ -36,11 +36,11 @@ namespace dlo150p {
 				values.Add(value);
 				} else {values = null;
 			}
-			Cyy result;
+			ObjectList result;
 			result = values;
 			return result;
 		}
-		public override void Oj(string name, Cyy values) {
+		public override void Oj(string name, ObjectList values) {
 			bool flag=values != null && values.t() > 0;
 			if(flag){
 				try {
@@ -55,8 +55,8 @@ namespace dlo150p {
 				} catch (System.Exception) {
 			}
 		}
-		public override Cyy OO(string pattern, bool inherit) {
-			Cyy result = new Cyy();
+		public override ObjectList OO(string pattern, bool inherit) {
+			ObjectList result = new ObjectList();
 			return result;
 		}
 		public override void OM(string name, string value) {
@@ -115,12 +115,12 @@ namespace dlo150p {
 			}
 			return result;
 		}
-		public override Cyy OO(string pattern, bool inherit) {
+		public override ObjectList OO(string pattern, bool inherit) {
 			bool flag=pattern == null;
 			if(flag){
 				pattern = "*";
 			}
-			Cyy names = new Cyy();
+			ObjectList names = new ObjectList();
 			flag=request != null;
 			if(flag){
 				string[] headers = request.w().x();
@@ -132,7 +132,7 @@ namespace dlo150p {
 					}
 				}
 			}
-			Cyy result;
+			ObjectList result;
 			result = names;
 			return result;
 		}
@@ -149,7 +149,7 @@ namespace dlo150p {
 	}
 	internal sealed class Cam : Cak {
 		public string G = "*";
-		internal Cyy p = new Cyy();
+		internal ObjectList p = new ObjectList();
 		private ChJ context = null;
 		public Cam(ChJ ctx) {
 			M = "_about";
@@ -193,12 +193,12 @@ namespace dlo150p {
 			}
 			return result;
 		}
-		public override Cyy OO(string pattern, bool inherit) {
+		public override ObjectList OO(string pattern, bool inherit) {
 			bool flag=pattern == null;
 			if(flag){
 				pattern = "*";
 			}
-			Cyy result=p;
+			ObjectList result=p;
 			return result;
 		}
 		public override void Ob(string name, string value) {
@@ -240,13 +240,13 @@ namespace dlo150p {
 			result = value;
 			return result;
 		}
-		public override Cyy OO(string pattern, bool inherit) {
+		public override ObjectList OO(string pattern, bool inherit) {
 			bool flag=pattern == null;
 			if(flag){
 				pattern = "*";
 			}
-			Cyy names = new Cyy();
-			Cyy result;
+			ObjectList names = new ObjectList();
+			ObjectList result;
 			result = names;
 			return result;
 		}

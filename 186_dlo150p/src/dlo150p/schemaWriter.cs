@@ -447,8 +447,8 @@ internal sealed class Cor : CoJ, Coa
 
             private void WriteFieldParameters(Cat schema,string szType)
             {
-            Cyy szNames = schema.OV("odata:cname" ,false);
-            Cyy szDataTypes = schema.OV("odata:cdatatype",false);
+            ObjectList szNames = schema.OV("odata:cname" ,false);
+            ObjectList szDataTypes = schema.OV("odata:cdatatype",false);
             string szName = "";
             string szDataType = "";
             string szNewDataType = "";
@@ -481,8 +481,8 @@ internal sealed class Cor : CoJ, Coa
 
         private void WriteTypeDescriptors(Cat schema)
         {
-            Cyy szNames = schema.OV("odata:cname" ,false);
-            Cyy szDataTypes = schema.OV("odata:cdatatype",false);
+            ObjectList szNames = schema.OV("odata:cname" ,false);
+            ObjectList szDataTypes = schema.OV("odata:cdatatype",false);
             string szName = "";
             string szDataType = "";
             string szNewDataType = "";

@@ -6,15 +6,15 @@ namespace dlo150p
 	/// <summary>
 	/// Summary description for Vector.
 	/// </summary>
-	internal class Cyy : System.Collections.ArrayList
+	internal class ObjectList : System.Collections.ArrayList
 	{
-		public Cyy() {
+		public ObjectList() {
 		}
 
-		public Cyy(ICollection c) : base (c) {
+		public ObjectList(ICollection c) : base (c) {
 		}
 
-		public Cyy(int capacity): base (capacity) {
+		public ObjectList(int capacity): base (capacity) {
 		}
 
 		internal int t() {
@@ -127,7 +127,7 @@ namespace dlo150p
 
 		public override System.Object Clone()
 		{
-			object rVect = new Cyy(this);
+			object rVect = new ObjectList(this);
 			return rVect;
 		}
 	}
