@@ -6,17 +6,17 @@ namespace dlo150p
 	/// <summary>
 	/// A Minimal Homogenous Typed Enumerator Supporting an Index.
 	/// </summary>
-	internal class Cyu<Cyd> : System.Collections.ArrayList
+	internal class TypedList<T> : System.Collections.ArrayList
 	{
-		public Cyu()
+		public TypedList()
 		{
 		}
 
-		public Cyu(ICollection c) : base(c)
+		public TypedList(ICollection c) : base(c)
 		{
 		}
 
-		public Cyu (int capacity) : base(capacity)
+		public TypedList (int capacity) : base(capacity)
 		{
 		}
 
@@ -25,11 +25,11 @@ namespace dlo150p
 			return t;
 		}
 
-		internal virtual void B(Cyd val, int ind) {
+		internal virtual void B(T val, int ind) {
 			Insert (ind, val);
 		}
 
-		internal virtual void n(Cyd val) {
+		internal virtual void n(T val) {
 			Add (val);
 		}
 
@@ -37,25 +37,25 @@ namespace dlo150p
 			AddRange (c);
 		}
 
-		internal virtual void X(int ind, Cyd val) {
+		internal virtual void X(int ind, T val) {
 			B (val, ind);
 		}
 
-		internal virtual void K(Cyd val, int ind) {
+		internal virtual void K(T val, int ind) {
 			this[ind] = val;
 		}
 
-		internal Cyd p(int i) {
-			Cyd ans = (Cyd)this[i];
+		internal T p(int i) {
+			T ans = (T)this[i];
 			return (ans);
 		}
 
-		internal Cyd S(int i) {
-			Cyd ans = (Cyd)this[i];
+		internal T S(int i) {
+			T ans = (T)this[i];
 			return (ans);
 		}
 
-		internal virtual bool u(Cyd val) {
+		internal virtual bool u(T val) {
 			int i = IndexOf (val);
 			bool found = i != -1;
 
@@ -94,15 +94,15 @@ namespace dlo150p
 
 		public override System.Object Clone()
 		{
-			object rVect = new Cyu<Cyd>(this);
+			object rVect = new TypedList<T>(this);
 			return rVect;
 		}
 
-		public Cyd B(int idx)
+		public T B(int idx)
 		{
-			Cyd t = S(idx);
+			T t = S(idx);
 			Y(idx);
-			Cyd ret = t;
+			T ret = t;
 			return ret;
 		}
 	}
