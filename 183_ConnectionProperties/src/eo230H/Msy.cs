@@ -143,11 +143,11 @@ namespace eo230H
 			uint hash3 = 0;
 			uint mainHash;
 			if (multiHash) {
-				uint temp = Msq.p[this.y[current]] ^ this.y[current + 1];
+				uint temp = Crc32Calculator.p[this.y[current]] ^ this.y[current + 1];
 				hash2 = temp & 1023;
 				temp ^= (uint)this.y[current + 2] << 8;
 				hash3 = temp & 65535;
-				mainHash = ((temp) ^ (Msq.p[this.y[current + 3]] << 5)) & hashMask;
+				mainHash = ((temp) ^ (Crc32Calculator.p[this.y[current + 3]] << 5)) & hashMask;
 			}
 			else {
 				mainHash = (uint)(this.y[current] ^ (this.y[current + 1] << 8));
@@ -272,13 +272,13 @@ namespace eo230H
 				uint current = O + T;
 				uint mainHash;
 				if (multiHash) {
-					uint temp = Msq.p[this.y[current]] ^ this.y[current + 1];
+					uint temp = Crc32Calculator.p[this.y[current]] ^ this.y[current + 1];
 					uint hash2 = temp & 1023;
 					hashHeads[hash2] = T;
 					temp ^= (uint)this.y[current + 2] << 8;
 					uint hash3 = temp & 65535;
 					hashHeads[1024 + hash3] = T;
-					mainHash = (temp ^ (Msq.p[this.y[current + 3]] << 5)) & hashMask;
+					mainHash = (temp ^ (Crc32Calculator.p[this.y[current + 3]] << 5)) & hashMask;
 				}
 				else {
 					mainHash = (uint)(this.y[current] ^ (this.y[current + 1] << 8));

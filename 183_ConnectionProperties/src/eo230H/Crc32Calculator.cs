@@ -1,13 +1,13 @@
 namespace eo230H
 {
-	 sealed internal class Msq
+	 sealed internal class Crc32Calculator
 	{
 		public static readonly uint[] p;
 		/// <summary>
 		/// Builds the 256-entry table for a reflected, low-bit-first CRC: shift right, and XOR in
 		/// the constant when the low bit is set.
 		/// </summary>
-		static Msq() {
+		static Crc32Calculator() {
 			p = new uint[256];
 			for (uint i = 0; i < 256; i++) {
 				uint entry = i;
