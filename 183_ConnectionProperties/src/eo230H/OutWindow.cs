@@ -6,7 +6,7 @@ namespace eo230H
 	 /// Circular output window. Bytes are written at position and flushed to the stream each time
 	 /// the window fills, so earlier output stays available for back-references.
 	 /// </summary>
-	 sealed internal class MsG
+	 sealed internal class OutWindow
 	{
 		private byte[] buffer = null;
 		private uint size = 0;
