@@ -4,10 +4,10 @@ using System.IO;
 namespace eo230H
 {
 	 /// <summary>
-	 /// Binary-tree match finder over the Mso buffer. Hash heads hold the latest position per hash,
+	 /// Binary-tree match finder over the LzInWindow buffer. Hash heads hold the latest position per hash,
 	 /// and links hold left and right children per cyclic slot, ordered by the bytes that follow.
 	 /// </summary>
-	 internal sealed class Msy : Mso, MsW, MsM
+	 internal sealed class Msy : LzInWindow, MsW, MsM
 	{
 		private uint cyclicIndex = 0;
 		private uint cyclicSize = 0;

@@ -4,7 +4,7 @@ namespace eo230H
 	 /// Sliding input buffer. O + T is the current byte, E counts bytes loaded past O, and
 	 /// readLimit marks where a refill is next needed.
 	 /// </summary>
-	 internal class Mso
+	 internal class LzInWindow
 	{
 		public byte[] y = null;
 		private System.IO.Stream stream;
