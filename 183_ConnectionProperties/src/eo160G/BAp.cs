@@ -28,7 +28,7 @@ namespace eo160G {
       } else if (logicalNode.H() == BHg.Or) {
         result = BAR.A(left, right);
       } else {
-        BAL.b(false, string.Concat("Not expected logical operator ", logicalNode.H()));
+        AssertHelper.b(false, string.Concat("Not expected logical operator ", logicalNode.H()));
         result = BAR.i;
       }
       return result;

@@ -1,5 +1,5 @@
 namespace eo160G {
-  internal class BAL {
+  internal class AssertHelper {
     public static void l(bool condition) {
       b(condition, null);
     }
