@@ -216,7 +216,7 @@ namespace rfo230H
 
                 // Target and boundary keys must pair up one to one; the type arrays below are
                 // indexed by the same position.
-                AcJ.L(origKeys.Count == newKeys.Count);
+                AssertHelper.L(origKeys.Count == newKeys.Count);
 
                 int nc = origKeys.Count;
 
@@ -271,7 +271,7 @@ namespace rfo230H
                         foreach (AWo tem in w)
                         {
                             AMJ bunds = tem.R().D();
-                            AcJ.M(bunds != null && (bunds.rU() || bunds.@or() >= 0), "Incorrect boundaries");
+                            AssertHelper.M(bunds != null && (bunds.rU() || bunds.@or() >= 0), "Incorrect boundaries");
 
                             Asc k = bunds.Ky(keys);
 
@@ -302,7 +302,7 @@ namespace rfo230H
                 foreach (AWB key in this.keyList)
                 {
                     AMJ bunds = key.D();
-                    AcJ.M(bunds != null && bunds.@or() >= 0, "Incorrect keys");
+                    AssertHelper.M(bunds != null && bunds.@or() >= 0, "Incorrect keys");
 
                     Asc k = key.D().Ky(keys);
 
@@ -424,7 +424,7 @@ namespace rfo230H
                         foreach (AWo tem in w)
                         {
                             AMJ bunds = tem.R().D();
-                            AcJ.M(bunds != null && (bunds.rU() || bunds.@or() >= 0), "Incorrect boundaries");
+                            AssertHelper.M(bunds != null && (bunds.rU() || bunds.@or() >= 0), "Incorrect boundaries");
                             if (bunds.rU())
                                 break;
 

@@ -423,7 +423,7 @@ return result;
 }
 
 public override void Ko(AQu context) {
-AcJ.L(this.argument != null);
+AssertHelper.L(this.argument != null);
 
 this.argument.Ko(context);
 

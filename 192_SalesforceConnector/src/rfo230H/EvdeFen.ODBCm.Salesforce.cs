@@ -255,14 +255,14 @@ namespace rfo230H
 		protected override Asc bd(AsZ row)
 		{
 			// Both operands must be set before evaluation.
-			AcJ.L(this.left != null && this.right != null);
+			AssertHelper.L(this.left != null && this.right != null);
 			Asc result = this.Pg(this.left.Ky(row), this.right.Ky(row));
 			return result;
 		}
 
 		public override Asc Kw(AsZ row)
 		{
-			AcJ.L(this.left != null && this.right != null);
+			AssertHelper.L(this.left != null && this.right != null);
 			Asc result = this.PH(this.left.Kw(row), this.right.Kw(row));
 			return result;
 		}

@@ -3,7 +3,7 @@ namespace rfo230H
 	/// <summary>
 	/// Apply Assertions in codes.
 	/// </summary>
-	internal class AcJ
+	internal class AssertHelper
 	{
 		/// <summary>
 		/// Assertions the specified assert.
