@@ -1,6 +1,6 @@
 namespace rfo200D
 {
-	internal sealed class BigEBitConverter : Whp
+	internal sealed class BigEBitConverter : EndianBitConverter
 	{
 		/// <summary>
 		/// This only forwards to kqA. L writes what Ye reads, so keep the two paired.

@@ -3,7 +3,7 @@ namespace rfo200D
 	/// <summary>
 	/// This only forwards to kqA. o writes what YP reads, so keep the two paired.
 	/// </summary>
-	internal sealed class HBitConverter : Whp
+	internal sealed class HBitConverter : EndianBitConverter
 	{
 		public override void NG(long value, byte[] buffer, int offset, int count)
 		{

@@ -14,9 +14,9 @@ namespace rfo200D
 		/// <summary>
 		/// Each call returns a new HBitConverter, which fixes the byte order this buffer uses.
 		/// </summary>
-		protected internal override Whp cM()
+		protected internal override EndianBitConverter cM()
 		{
-			Whp e2 = new HBitConverter();
+			EndianBitConverter e2 = new HBitConverter();
 			return e2;
 		}
 	}

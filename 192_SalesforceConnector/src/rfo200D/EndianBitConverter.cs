@@ -1,6 +1,6 @@
 namespace rfo200D
 {
-	internal abstract class Whp
+	internal abstract class EndianBitConverter
 	{
 		/// <summary>
 		/// Each subclass supplies one byte order: NG writes and fk reads count bytes at offset.
