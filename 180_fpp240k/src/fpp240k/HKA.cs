@@ -10,7 +10,7 @@ namespace fpp240k
             t = b == 83;
         }
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.r;
         }

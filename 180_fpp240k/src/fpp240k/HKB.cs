@@ -18,7 +18,7 @@ namespace fpp240k
             return str != null && str.Equals("57014");
         }
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.T;
         }

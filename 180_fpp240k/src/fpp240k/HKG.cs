@@ -8,7 +8,7 @@ namespace fpp240k
         private int processId;
         private int secretKey;
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.E;
         }

@@ -8,7 +8,7 @@ namespace fpp240k
         private string name;
         private string value;
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.i;
         }

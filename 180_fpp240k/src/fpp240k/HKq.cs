@@ -12,7 +12,7 @@ namespace fpp240k
         private int authType;
         private byte[] payload;
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.x;
         }

@@ -13,7 +13,7 @@ namespace fpp240k
 
         private long[] lengths;
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.m;
         }

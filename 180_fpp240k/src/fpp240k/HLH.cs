@@ -9,7 +9,7 @@ namespace fpp240k
 
         private string[] buffer = new string[] { "", "" };
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.g;
         }

@@ -6,7 +6,7 @@ namespace fpp240k
     internal sealed class HLJ : HKy
     {
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.k;
         }

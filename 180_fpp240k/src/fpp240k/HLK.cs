@@ -14,7 +14,7 @@ namespace fpp240k
         /// </summary>
         private string status;
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.Q;
         }

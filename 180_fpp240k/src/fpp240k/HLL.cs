@@ -7,7 +7,7 @@ namespace fpp240k
     {
         private string message;
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.F;
         }

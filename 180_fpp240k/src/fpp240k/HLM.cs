@@ -8,7 +8,7 @@ namespace fpp240k
     {
 
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.l;
         }

@@ -3,7 +3,7 @@ namespace fpp240k
     internal sealed class HLN : HKy
     {
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.Y;
         }

@@ -11,7 +11,7 @@ namespace fpp240k
             emptyHoldsNull = b;
         }
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.u;
         }

@@ -12,7 +12,7 @@ namespace fpp240k
         private eNA[] fields;
         private short[] formatCodes;
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.H;
         }

@@ -5,7 +5,7 @@ namespace fpp240k
     /// </summary>
     internal sealed class HLp : HKy
     {
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.p;
         }

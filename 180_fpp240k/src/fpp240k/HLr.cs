@@ -9,7 +9,7 @@ namespace fpp240k
         private int[] actualLengths;
         private int objLength;
 
-        public override NZc Qj()
+        public override MessageType Qj()
         {
             return NZT.O;
         }

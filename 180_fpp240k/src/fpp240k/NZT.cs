@@ -1,7 +1,7 @@
 using System;
 
 namespace fpp240k {
-	internal sealed class NZT : NZc {
+	internal sealed class NZT : MessageType {
 
 		NZT(String s) : base(s) {
 		}
@@ -10,7 +10,7 @@ namespace fpp240k {
 		}
 
 		public override String ToString() {
-			String s = NZc.H[1][f()];
+			String s = MessageType.H[1][f()];
 			return s;
 		}
 

@@ -1,7 +1,7 @@
 using System;
 
 namespace fpp240k {
-	internal class NZs : NZc {
+	internal class NZs : MessageType {
 
 		NZs(String s) : base(s) {
 		}

@@ -1,7 +1,7 @@
 using System;
 
 namespace fpp240k {
-	internal abstract class NZc : IComparable<NZc> {
+	internal abstract class MessageType : IComparable<MessageType> {
 		/// <summary>
 		/// Message codes are the first UTF-8 byte of a one-character string, so every code used
 		/// here is a single ASCII byte.
@@ -35,15 +35,15 @@ namespace fpp240k {
 			}
 		}
 
-		protected internal NZc(String s) {
+		protected internal MessageType(String s) {
 			code = FirstByte(s);
 		}
 
-		protected internal NZc(byte c) {
+		protected internal MessageType(byte c) {
 			code = c;
 		}
 
-		static NZc() {
+		static MessageType() {
 
 			// frontend
 			H[0][FirstByte("0")] = "(->) Nop(dummy)";
@@ -89,13 +89,13 @@ namespace fpp240k {
 			H[1][1] = "(<-) SSLNegotiation";
 		}
 
-		public int CompareTo(NZc other) {
+		public int CompareTo(MessageType other) {
 			// Bytes are unsigned, so the difference stays within -255..255 and cannot overflow.
 			int difference = code - other.code;
 			return difference;
 		}
 
-		public bool Fr(NZc other) {
+		public bool Fr(MessageType other) {
 			bool equal = CompareTo(other) == 0;
 			return equal;
 		}
