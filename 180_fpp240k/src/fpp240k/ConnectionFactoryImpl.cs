@@ -85,9 +85,9 @@ namespace fpp240k
                 while (enumerator.MoveNext())
                 {
                     NAJ message = enumerator.Current;
-                    // Messages of kind NZs.r are skipped and never written. This lets NAJ.g act as
+                    // Messages of kind FrontendMessageType.r are skipped and never written. This lets NAJ.g act as
                     // a read-only step.
-                    if (message.Qj().Fr(NZs.r))
+                    if (message.Qj().Fr(FrontendMessageType.r))
                     {
                         continue;
                     }
@@ -688,8 +688,8 @@ namespace fpp240k
         protected internal override NAJ GetFollowUp(Hev statement, NAJ sent)
         {
             NAJ next;
-            // A close message of kind NZs.m is followed by NAT in the same write.
-            if (sent.Qj().Fr(NZs.m))
+            // A close message of kind FrontendMessageType.m is followed by NAT in the same write.
+            if (sent.Qj().Fr(FrontendMessageType.m))
             {
                 next = new NAT();
             }

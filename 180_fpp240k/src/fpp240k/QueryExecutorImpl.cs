@@ -85,45 +85,45 @@ namespace fpp240k
         {
             if (query.T().SC())
             {
-                if (sent.Qj().Fr(NZs.B))
+                if (sent.Qj().Fr(FrontendMessageType.B))
                 {
                     return new NAA(false, query.I());
                 }
-                if (sent.Qj().Fr(NZs.g))
+                if (sent.Qj().Fr(FrontendMessageType.g))
                 {
                     return new NAT();
                 }
-                if (sent.Qj().Fr(NZs.K))
+                if (sent.Qj().Fr(FrontendMessageType.K))
                 {
                     return new NAG(query.X());
                 }
-                if (sent.Qj().Fr(NZs.U))
+                if (sent.Qj().Fr(FrontendMessageType.U))
                 {
                     return new NAT();
                 }
             }
             else
             {
-                if (sent.Qj().Fr(NZs.B))
+                if (sent.Qj().Fr(FrontendMessageType.B))
                 {
                     return new NAq(query.X(), query.I(), query.B());
                 }
-                if (sent.Qj().Fr(NZs.K))
+                if (sent.Qj().Fr(FrontendMessageType.K))
                 {
                     return new NAA(true, query.X());
                 }
-                if (sent.Qj().Fr(NZs.g))
+                if (sent.Qj().Fr(FrontendMessageType.g))
                 {
                     return new NAG(query.X());
                 }
-                if (sent.Qj().Fr(NZs.U))
+                if (sent.Qj().Fr(FrontendMessageType.U))
                 {
                     return new NAT();
                 }
             }
 
             NAJ next;
-            if (sent.Qj().Fr(NZs.m))
+            if (sent.Qj().Fr(FrontendMessageType.m))
             {
                 next = new NAT();
             }
@@ -188,9 +188,9 @@ namespace fpp240k
         protected internal override NAJ GetFollowUp(HeM query, NAJ sent)
         {
             NAJ next;
-            // After the parse message (NZs.B), NAA is chained when J() or SC() is set. Otherwise
+            // After the parse message (FrontendMessageType.B), NAA is chained when J() or SC() is set. Otherwise
             // NAT follows directly.
-            if (sent.Qj().Fr(NZs.B))
+            if (sent.Qj().Fr(FrontendMessageType.B))
             {
                 if (query.J() || query.T().SC())
                 {
@@ -201,7 +201,7 @@ namespace fpp240k
                     next = new NAT();
                 }
             }
-            else if (sent.Qj().Fr(NZs.g))
+            else if (sent.Qj().Fr(FrontendMessageType.g))
             {
                 next = new NAT();
             }
@@ -365,9 +365,9 @@ namespace fpp240k
 
         protected internal override NAJ GetFollowUp(Hei query, NAJ sent)
         {
-            // Chunks are chained until an NZs.n message is queued, and then the flow waits for the
+            // Chunks are chained until an FrontendMessageType.n message is queued, and then the flow waits for the
             // server. A later NZT.O response asks for the next chunk.
-            NAJ next = sent.Qj().Fr(NZs.n) ? null : NextChunk(query);
+            NAJ next = sent.Qj().Fr(FrontendMessageType.n) ? null : NextChunk(query);
             return next;
         }
 
@@ -430,7 +430,7 @@ namespace fpp240k
 
         protected internal override NAJ GetFollowUp(Hew query, NAJ sent)
         {
-            NAJ next = sent.Qj().Fr(NZs.n) ? null : NextChunk(query);
+            NAJ next = sent.Qj().Fr(FrontendMessageType.n) ? null : NextChunk(query);
             return next;
         }
 
