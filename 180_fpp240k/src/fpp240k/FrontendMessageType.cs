@@ -26,7 +26,7 @@ namespace fpp240k {
 		/// <summary>
 		/// A subclass so ToString gives its own name instead of the StartUp entry at code 0.
 		/// </summary>
-		public static FrontendMessageType L = new Jt();
+		public static FrontendMessageType L = new SslHandshakeType();
 		public static FrontendMessageType F = new FrontendMessageType("S");
 		public static FrontendMessageType s = new FrontendMessageType("H");
 		public static FrontendMessageType K = new FrontendMessageType("B");
@@ -41,9 +41,9 @@ namespace fpp240k {
 		// Indicator of the "AzureADTokenResponse" message.
 		public static FrontendMessageType E = new FrontendMessageType("i");
 
-		sealed class Jt : FrontendMessageType {
+		sealed class SslHandshakeType : FrontendMessageType {
 
-			public Jt() : base((byte)0) {
+			public SslHandshakeType() : base((byte)0) {
 			}
 
 			public override string ToString() {
@@ -52,11 +52,11 @@ namespace fpp240k {
 			}
 		}
 
-		public static FrontendMessageType h = new Jb();
+		public static FrontendMessageType h = new CancelRequestType();
 
-		sealed class Jb : FrontendMessageType {
+		sealed class CancelRequestType : FrontendMessageType {
 
-			public Jb() : base((byte)0) {
+			public CancelRequestType() : base((byte)0) {
 			}
 
 			public override String ToString() {
