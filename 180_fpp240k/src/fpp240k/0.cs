@@ -1154,7 +1154,7 @@ namespace fpp240k {
                 // re-delivered through ax(). This keeps the tuner's average from counting one
                 // packet twice.
                 if (pending == null) {
-                    c.n(length, message.Qj().Fr(NZT.Q));
+                    c.n(length, message.Qj().Fr(BackendMessageType.Q));
                 }
 
                 bool parsed = false;
@@ -1166,7 +1166,7 @@ namespace fpp240k {
                 }
                 finally {
                     if (Heu.m) {
-                        if (Heu.J || !message.Qj().Fr(NZT.k)) {
+                        if (Heu.J || !message.Qj().Fr(BackendMessageType.k)) {
                             int level = 6;
                             NBq connection = a.T();
                             string format = "Server (" + (parsed ? "Ok) :" : "Failed) :") + " {0}";
@@ -1214,55 +1214,55 @@ namespace fpp240k {
 
         private static PgServerMessage CreateMessage(byte a) {
             PgServerMessage c = null;
-            if (NZT.k.FQ(a)) {
+            if (BackendMessageType.k.FQ(a)) {
                 c = new HLJ();
             }
-            else if (NZT.H.FQ(a)) {
+            else if (BackendMessageType.H.FQ(a)) {
                 c = new HLe();
             }
-            else if (NZT.F.FQ(a)) {
+            else if (BackendMessageType.F.FQ(a)) {
                 c = new HLL();
             }
-            else if (NZT.Q.FQ(a)) {
+            else if (BackendMessageType.Q.FQ(a)) {
                 c = new HLK();
             }
-            else if (NZT.W.FQ(a)) {
+            else if (BackendMessageType.W.FQ(a)) {
                 c = new HLf();
             }
-            else if (NZT.p.FQ(a)) {
+            else if (BackendMessageType.p.FQ(a)) {
                 c = new HLp();
             }
-            else if (NZT.i.FQ(a)) {
+            else if (BackendMessageType.i.FQ(a)) {
                 c = new HKZ();
             }
-            else if (NZT.m.FQ(a)) {
+            else if (BackendMessageType.m.FQ(a)) {
                 c = new HLD();
             }
-            else if (NZT.x.FQ(a) || NZT.C.FQ(a)) {
+            else if (BackendMessageType.x.FQ(a) || BackendMessageType.C.FQ(a)) {
                 c = new HKq();
             }
-            else if (NZT.E.FQ(a)) {
+            else if (BackendMessageType.E.FQ(a)) {
                 c = new HKG();
             }
-            else if (NZT.Y.FQ(a)) {
+            else if (BackendMessageType.Y.FQ(a)) {
                 c = new HLN();
             }
-            else if (NZT.T.FQ(a)) {
+            else if (BackendMessageType.T.FQ(a)) {
                 c = new HKB();
             }
-            else if (NZT.V.FQ(a)) {
+            else if (BackendMessageType.V.FQ(a)) {
                 c = new HLv();
             }
-            else if (NZT.l.FQ(a)) {
+            else if (BackendMessageType.l.FQ(a)) {
                 c = new HLM();
             }
-            else if (NZT.O.FQ(a)) {
+            else if (BackendMessageType.O.FQ(a)) {
                 c = new HLr();
             }
-            else if (NZT.g.FQ(a)) {
+            else if (BackendMessageType.g.FQ(a)) {
                 c = new HLH();
             }
-            else if (NZT.u.FQ(a)) {
+            else if (BackendMessageType.u.FQ(a)) {
                 c = new HLO(true);
             }
 

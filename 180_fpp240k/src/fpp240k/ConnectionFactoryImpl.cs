@@ -253,7 +253,7 @@ namespace fpp240k
 
         protected internal override NAJ HandleResponse(HeO context, NAJ sent, HKy response)
         {
-            if (response.Qj().Fr(NZT.x))
+            if (response.Qj().Fr(BackendMessageType.x))
             {
                 HKq authentication = (HKq)response;
                 // When K() is true the authentication is complete, and the loop just keeps
@@ -306,7 +306,7 @@ namespace fpp240k
                     }
                 }
             }
-            else if (response.Qj().Fr(NZT.E))
+            else if (response.Qj().Fr(BackendMessageType.E))
             {
                 HKG keyData = (HKG)response;
                 this.processId = keyData.T();
@@ -314,7 +314,7 @@ namespace fpp240k
                 context.n(this.processId);
                 context.B(this.secretKey);
             }
-            else if (response.Qj().Fr(NZT.i))
+            else if (response.Qj().Fr(BackendMessageType.i))
             {
                 HKZ status = (HKZ)response;
                 string name = status.V();
@@ -326,9 +326,9 @@ namespace fpp240k
                 }
                 parameters.Add(new string[] { name, value });
             }
-            else if (response.Qj().Fr(NZT.Q))
+            else if (response.Qj().Fr(BackendMessageType.Q))
             {
-                // NZT.Q ends the handshake by returning null.
+                // BackendMessageType.Q ends the handshake by returning null.
                 return null;
             }
 
@@ -482,7 +482,7 @@ namespace fpp240k
                 {
                     // Any of these response kinds means more messages follow before ReadyForQuery,
                     // so the flow keeps reading.
-                    keepReading = response.Qj().Fr(NZT.k) || response.Qj().Fr(NZT.H) || response.Qj().Fr(NZT.m) || response.Qj().Fr(NZT.i) || response.Qj().Fr(NZT.Y) || response.Qj().Fr(NZT.g) || response.Qj().Fr(NZT.T) || response.Qj().Fr(NZT.F) || response.Qj().Fr(NZT.u);
+                    keepReading = response.Qj().Fr(BackendMessageType.k) || response.Qj().Fr(BackendMessageType.H) || response.Qj().Fr(BackendMessageType.m) || response.Qj().Fr(BackendMessageType.i) || response.Qj().Fr(BackendMessageType.Y) || response.Qj().Fr(BackendMessageType.g) || response.Qj().Fr(BackendMessageType.T) || response.Qj().Fr(BackendMessageType.F) || response.Qj().Fr(BackendMessageType.u);
                 }
                 next = keepReading ? NAJ.g : null;
             }
@@ -491,20 +491,20 @@ namespace fpp240k
 
         protected internal override bool OnResponse(TQuery query, HKy response)
         {
-            if (response.Qj().Fr(NZT.F))
+            if (response.Qj().Fr(BackendMessageType.F))
             {
                 query.E().B(((HLL)response).p(), (string)null, false);
                 this.commandCompleted = true;
                 return true;
             }
 
-            if (response.Qj().Fr(NZT.l))
+            if (response.Qj().Fr(BackendMessageType.l))
             {
                 query.E().B("Suspended", (string)null, false);
                 return true;
             }
 
-            if (response.Qj().Fr(NZT.T))
+            if (response.Qj().Fr(BackendMessageType.T))
             {
                 HKB error = (HKB)response;
                 string message = error.H();
@@ -517,17 +517,17 @@ namespace fpp240k
                 return false;
             }
 
-            if (response.Qj().Fr(NZT.Q))
+            if (response.Qj().Fr(BackendMessageType.Q))
             {
                 this.commandCompleted = false;
                 NGO status = ((HLK)response).R();
                 ((HeH)query).T().bH(status);
-                // At NZT.Q the return value is true only when no error response came in during
+                // At BackendMessageType.Q the return value is true only when no error response came in during
                 // this exchange.
                 return !this.hasError;
             }
 
-            if (response.Qj().Fr(NZT.k))
+            if (response.Qj().Fr(BackendMessageType.k))
             {
                 if (query.J())
                 {
@@ -576,13 +576,13 @@ namespace fpp240k
                 return true;
             }
 
-            if (response.Qj().Fr(NZT.g))
+            if (response.Qj().Fr(BackendMessageType.g))
             {
                 string[] notice = ((HLH)response).S();
                 NpD text = new NpD("(").bY(notice[0]).bY(") ").bY(notice[1]);
                 Heu.T(4, ((HeH)query).T(), "Server notice {0}:", new object[] { text.ToString() });
             }
-            else if (response.Qj().Fr(NZT.H))
+            else if (response.Qj().Fr(BackendMessageType.H))
             {
                 HLe description = (HLe)response;
                 eNA[] fields = description.K();
@@ -605,7 +605,7 @@ namespace fpp240k
                 }
                 this.rowCount = 0;
             }
-            else if (response.Qj().Fr(NZT.m))
+            else if (response.Qj().Fr(BackendMessageType.m))
             {
                 long[] values = ((HLD)response).p();
                 query.E().I(values);
@@ -668,13 +668,13 @@ namespace fpp240k
         }
 
         /// <summary>
-        /// After the close-complete response (NZT.V), reading continues until the end of the
+        /// After the close-complete response (BackendMessageType.V), reading continues until the end of the
         /// exchange.
         /// </summary>
         protected internal override NAJ HandleResponse(Hev statement, NAJ sent, HKy response)
         {
             NAJ next;
-            if (response.Qj().Fr(NZT.V))
+            if (response.Qj().Fr(BackendMessageType.V))
             {
                 next = NAJ.g;
             }

@@ -12,7 +12,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.r;
+            return BackendMessageType.r;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

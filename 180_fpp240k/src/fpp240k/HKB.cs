@@ -20,7 +20,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.T;
+            return BackendMessageType.T;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -10,7 +10,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.E;
+            return BackendMessageType.E;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -10,7 +10,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.i;
+            return BackendMessageType.i;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH d)

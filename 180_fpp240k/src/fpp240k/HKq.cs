@@ -14,7 +14,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.x;
+            return BackendMessageType.x;
         }
 
         public byte[] f()

@@ -15,7 +15,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.m;
+            return BackendMessageType.m;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -11,7 +11,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.g;
+            return BackendMessageType.g;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -8,7 +8,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.k;
+            return BackendMessageType.k;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

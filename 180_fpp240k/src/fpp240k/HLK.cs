@@ -16,7 +16,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.Q;
+            return BackendMessageType.Q;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -9,7 +9,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.F;
+            return BackendMessageType.F;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH d)

@@ -10,7 +10,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.l;
+            return BackendMessageType.l;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -5,7 +5,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.Y;
+            return BackendMessageType.Y;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -13,7 +13,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.u;
+            return BackendMessageType.u;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -14,7 +14,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.H;
+            return BackendMessageType.H;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -8,7 +8,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.W;
+            return BackendMessageType.W;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

@@ -7,7 +7,7 @@ namespace fpp240k
     {
         public override MessageType Qj()
         {
-            return NZT.p;
+            return BackendMessageType.p;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

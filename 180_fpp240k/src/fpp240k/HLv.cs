@@ -8,7 +8,7 @@ namespace fpp240k
 
         public override MessageType Qj()
         {
-            return NZT.V;
+            return BackendMessageType.V;
         }
 
         protected internal override byte[] PQ(byte[] data, HeH connection)

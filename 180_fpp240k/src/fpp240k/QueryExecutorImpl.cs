@@ -58,11 +58,11 @@ namespace fpp240k
             // after parse-complete and the next ReadyForQuery, which makes two round trips.
             if (query.T().SC())
             {
-                if (response.Qj().Fr(NZT.W))
+                if (response.Qj().Fr(BackendMessageType.W))
                 {
                     parseCompleted = true;
                 }
-                else if (response.Qj().Fr(NZT.Q) && parseCompleted)
+                else if (response.Qj().Fr(BackendMessageType.Q) && parseCompleted)
                 {
                     parseCompleted = false;
                     return new NAq(query.X(), query.I(), query.B());
@@ -71,13 +71,13 @@ namespace fpp240k
 
             // The portal is closed only after ReadyForQuery, and only when it was not suspended,
             // because a suspended portal must stay open to fetch more rows.
-            if (response.Qj().Fr(NZT.Q) && closePortal && !this.portalSuspended)
+            if (response.Qj().Fr(BackendMessageType.Q) && closePortal && !this.portalSuspended)
             {
                 closePortal = false;
                 return new NAZ(true, query.X());
             }
 
-            bool keepReading = response.Qj().Fr(NZT.W) || response.Qj().Fr(NZT.p) || response.Qj().Fr(NZT.l) || response.Qj().Fr(NZT.V);
+            bool keepReading = response.Qj().Fr(BackendMessageType.W) || response.Qj().Fr(BackendMessageType.p) || response.Qj().Fr(BackendMessageType.l) || response.Qj().Fr(BackendMessageType.V);
             return keepReading ? NAJ.g : base.HandleResponse(query, sent, response);
         }
 
@@ -136,7 +136,7 @@ namespace fpp240k
 
         protected internal override bool OnResponse(HeM query, HKy response)
         {
-            if (response.Qj().Fr(NZT.l))
+            if (response.Qj().Fr(BackendMessageType.l))
             {
                 // Suspension is kept only for a named portal when Ov() returns 0. Otherwise
                 // handling falls through to the base class.
@@ -174,7 +174,7 @@ namespace fpp240k
         protected internal override NAJ HandleResponse(HeM query, NAJ sent, HKy response)
         {
             NAJ next;
-            if (response.Qj().Fr(NZT.W))
+            if (response.Qj().Fr(BackendMessageType.W))
             {
                 next = NAJ.g;
             }
@@ -366,14 +366,14 @@ namespace fpp240k
         protected internal override NAJ GetFollowUp(Hei query, NAJ sent)
         {
             // Chunks are chained until an FrontendMessageType.n message is queued, and then the flow waits for the
-            // server. A later NZT.O response asks for the next chunk.
+            // server. A later BackendMessageType.O response asks for the next chunk.
             NAJ next = sent.Qj().Fr(FrontendMessageType.n) ? null : NextChunk(query);
             return next;
         }
 
         protected internal override NAJ HandleResponse(Hei query, NAJ sent, HKy response)
         {
-            NAJ next = response.Qj().Fr(NZT.O) ? NextChunk(query) : base.HandleResponse(query, sent, response);
+            NAJ next = response.Qj().Fr(BackendMessageType.O) ? NextChunk(query) : base.HandleResponse(query, sent, response);
             return next;
         }
 
@@ -436,7 +436,7 @@ namespace fpp240k
 
         protected internal override NAJ HandleResponse(Hew query, NAJ sent, HKy response)
         {
-            NAJ next = response.Qj().Fr(NZT.O) ? NextChunk(query) : base.HandleResponse(query, sent, response);
+            NAJ next = response.Qj().Fr(BackendMessageType.O) ? NextChunk(query) : base.HandleResponse(query, sent, response);
             return next;
         }
 
