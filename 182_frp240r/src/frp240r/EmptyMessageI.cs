@@ -3,8 +3,8 @@ namespace frp240r {
 /// Message with an empty body; only its kind, Ozi.i, is sent.
 /// </summary>
 internal sealed class EmptyMessageI : OFH {
-public override OGK AK() {
-OGK kind = Ozi.i;
+public override MessageType AK() {
+MessageType kind = Ozi.i;
 return kind;
 }
 protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {

@@ -3,8 +3,8 @@ namespace frp240r {
 /// Message with an empty body; only its kind, Ozi.m, is sent.
 /// </summary>
 internal sealed class EmptyMessageM : OFH {
-public override OGK AK() {
-OGK kind = Ozi.m;
+public override MessageType AK() {
+MessageType kind = Ozi.m;
 return kind;
 }
 protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {

@@ -3,8 +3,8 @@ namespace frp240r {
 /// Message with an empty body; only its kind, Ozi.o, is sent.
 /// </summary>
 internal sealed class EmptyMessageO : OFH {
-public override OGK AK() {
-OGK kind = Ozi.o;
+public override MessageType AK() {
+MessageType kind = Ozi.o;
 return kind;
 }
 protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {

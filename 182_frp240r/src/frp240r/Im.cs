@@ -7,7 +7,7 @@ namespace frp240r {
 
 		private string value;
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.G;
 		}
 
@@ -43,7 +43,7 @@ namespace frp240r {
 	internal sealed class Ydl : OGr {
 		private string status;
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.b;
 		}
 
@@ -74,7 +74,7 @@ namespace frp240r {
 	internal sealed class YdG : OGr {
 		private string tag;
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.T;
 		}
 
@@ -95,7 +95,7 @@ namespace frp240r {
 
 		private short[] formatCodes;
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.y;
 		}
 
@@ -223,7 +223,7 @@ namespace frp240r {
 	}
 
 	internal sealed class YdF : OGr {
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.J;
 		}
 
@@ -238,7 +238,7 @@ namespace frp240r {
 			""
 		};
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.F;
 		}
 
@@ -269,7 +269,7 @@ namespace frp240r {
 			isEmpty = emptyQuery;
 		}
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.Q;
 		}
 
@@ -285,7 +285,7 @@ namespace frp240r {
 	internal sealed class YJd : OGr {
 		private long[] parameterTypes;
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.i;
 		}
 
@@ -312,7 +312,7 @@ namespace frp240r {
 	}
 
 	internal sealed class YJJ : OGr {
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.X;
 		}
 
@@ -382,7 +382,7 @@ namespace frp240r {
 	}
 
 	internal sealed class YJT : OGr {
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.C;
 		}
 
@@ -393,7 +393,7 @@ namespace frp240r {
 
 	internal sealed class YJO : OGr {
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.m;
 		}
 
@@ -403,7 +403,7 @@ namespace frp240r {
 	}
 
 	internal sealed class YJY : OGr {
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.U;
 		}
 
@@ -414,7 +414,7 @@ namespace frp240r {
 
 	internal sealed class YJu : OGr {
 
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.o;
 		}
 
@@ -430,7 +430,7 @@ namespace frp240r {
 		private int[] columnFormats;
 
 		private int columnCount;
-		public override OGK AK() {
+		public override MessageType AK() {
 			return Ozq.S;
 		}
 

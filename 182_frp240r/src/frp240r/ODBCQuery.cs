@@ -541,9 +541,9 @@ namespace frp240r
         protected internal OFK()
         {
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.K;
+            MessageType type = Ozi.K;
             return type;
         }
         protected internal override byte[] TH(byte[] buffer, YJS command)
@@ -560,9 +560,9 @@ namespace frp240r
 
     internal sealed class OFM : OFH
     {
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.F;
+            MessageType type = Ozi.F;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -582,9 +582,9 @@ namespace frp240r
         {
             this.protocolVersion = protocolVersion;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.r;
+            MessageType type = Ozi.r;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -658,9 +658,9 @@ namespace frp240r
             this.processId = processId;
             this.secretKey = secretKey;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.w;
+            MessageType type = Ozi.w;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -680,9 +680,9 @@ namespace frp240r
             byte[] password = q(command.n().Aw());
             return password;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.J;
+            MessageType type = Ozi.J;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -732,9 +732,9 @@ namespace frp240r
                 this.serverNonce[index] = data[offset++];
             }
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.C;
+            MessageType type = Ozi.C;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -783,9 +783,9 @@ namespace frp240r
         {
             this.n = data;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.J;
+            MessageType type = Ozi.J;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -837,9 +837,9 @@ namespace frp240r
         {
             this.data = data;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.J;
+            MessageType type = Ozi.J;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -852,9 +852,9 @@ namespace frp240r
 
     internal sealed class OFP : OFH
     {
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.S;
+            MessageType type = Ozi.S;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -868,9 +868,9 @@ namespace frp240r
 
     internal sealed class OFW : OFH
     {
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.Q;
+            MessageType type = Ozi.Q;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -887,9 +887,9 @@ namespace frp240r
         {
             this.query = query;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.G;
+            MessageType type = Ozi.G;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -920,9 +920,9 @@ namespace frp240r
             this.statementName = statementName;
             this.parameters = parameters;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.l;
+            MessageType type = Ozi.l;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -1149,9 +1149,9 @@ namespace frp240r
             this.statementName = statementName;
             this.parameters = parameters;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.y;
+            MessageType type = Ozi.y;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -1240,9 +1240,9 @@ namespace frp240r
             this.isPortal = isPortal;
             this.name = name;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.X;
+            MessageType type = Ozi.X;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -1268,9 +1268,9 @@ namespace frp240r
         {
             this.portalName = portalName;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.T;
+            MessageType type = Ozi.T;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -1294,9 +1294,9 @@ namespace frp240r
         public OFz(bool isPortal, string name) : base(isPortal, name)
         {
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.b;
+            MessageType type = Ozi.b;
             return type;
         }
     }
@@ -1308,9 +1308,9 @@ namespace frp240r
         {
             this.data = data;
         }
-        public override OGK AK()
+        public override MessageType AK()
         {
-            OGK type = Ozi.C;
+            MessageType type = Ozi.C;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)

@@ -13,7 +13,7 @@ namespace frp240r
     private byte[] payload;
     private string encodingName;
 
-    public abstract OGK AK();
+    public abstract MessageType AK();
 
     protected internal abstract string Dy(YJS connection);
 

@@ -1,6 +1,6 @@
 namespace frp240r
 {
-internal class Ozi : frp240r.OGK
+internal class Ozi : frp240r.MessageType
 {
 	/// <summary>
 	/// Codes are given as one-character strings; r and the nested commands use a byte 0 because
@@ -40,7 +40,7 @@ internal class Ozi : frp240r.OGK
 	{
 		// The name is looked up in table 0 of dsv by the code value, so each code must be in range
 		// there.
-		string name = OGK.dsv[0][(int)d()];
+		string name = MessageType.dsv[0][(int)d()];
 		return name;
 	}
 

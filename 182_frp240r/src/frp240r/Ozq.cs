@@ -1,7 +1,7 @@
 namespace frp240r
 {
 //messages
-internal sealed class Ozq : frp240r.OGK
+internal sealed class Ozq : frp240r.MessageType
 {
 	private Ozq(string c) : base(c)
 	{
@@ -14,7 +14,7 @@ internal sealed class Ozq : frp240r.OGK
 	public override string ToString()
 	{
 		// Server message names come from table 1 of dsv, indexed by the code value.
-		string name = OGK.dsv[1][(int)d()];
+		string name = MessageType.dsv[1][(int)d()];
 		return name;
 	}
 

@@ -6,8 +6,8 @@ internal sealed class TextMessage : OFH {
 public TextMessage(string text) {
 this.text = text;
 }
-public override OGK AK() {
-OGK kind = Ozi.C;
+public override MessageType AK() {
+MessageType kind = Ozi.C;
 return kind;
 }
 protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {

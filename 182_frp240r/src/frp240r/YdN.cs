@@ -16,8 +16,8 @@ namespace frp240r {
 		}
 
 		// Methods
-		public override OGK AK() {
-			OGK a = Ozq.N;
+		public override MessageType AK() {
+			MessageType a = Ozq.N;
 			return a;
 		}
 

@@ -6,8 +6,8 @@ namespace frp240r {
 		int secondValue;
 		
 		// Methods
-		public override OGK AK() {
-			OGK a = Ozq.l;
+		public override MessageType AK() {
+			MessageType a = Ozq.l;
 			return a;		
 		}
 

@@ -13,8 +13,8 @@ namespace frp240r {
 			return statementCancelResultCode;
 		}
 
-		public override OGK AK() {
-			OGK a = Ozq.K;
+		public override MessageType AK() {
+			MessageType a = Ozq.K;
 			return a;
 		}
 

@@ -6,8 +6,8 @@ namespace frp240r {
 		byte[] authData;
 
 		// Methods
-		public override OGK AK() {
-			OGK a = Ozq.r;
+		public override MessageType AK() {
+			MessageType a = Ozq.r;
 			return a;
 		}
 
