@@ -1,10 +1,10 @@
 namespace frp240r {
 /// <summary>
-/// Message with an empty body; only its kind, Ozi.i, is sent.
+/// Message with an empty body; only its kind, FrontendMessageType.i, is sent.
 /// </summary>
 internal sealed class EmptyMessageI : OFH {
 public override MessageType AK() {
-MessageType kind = Ozi.i;
+MessageType kind = FrontendMessageType.i;
 return kind;
 }
 protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {

@@ -1,10 +1,10 @@
 namespace frp240r {
 /// <summary>
-/// Message with an empty body; only its kind, Ozi.m, is sent.
+/// Message with an empty body; only its kind, FrontendMessageType.m, is sent.
 /// </summary>
 internal sealed class EmptyMessageM : OFH {
 public override MessageType AK() {
-MessageType kind = Ozi.m;
+MessageType kind = FrontendMessageType.m;
 return kind;
 }
 protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {

@@ -26,7 +26,7 @@ namespace frp240r
         protected internal override OFH Tp(YTu command, OFH sent)
         {
             OFH next;
-            if (sent.AK().W(Ozi.l))
+            if (sent.AK().W(FrontendMessageType.l))
             {
                 if (command.a() || command.n().ew())
                 {
@@ -37,7 +37,7 @@ namespace frp240r
                     next = new OFW();
                 }
             }
-            else if (sent.AK().W(Ozi.X))
+            else if (sent.AK().W(FrontendMessageType.X))
             {
                 next = new OFW();
             }
@@ -178,7 +178,7 @@ namespace frp240r
         }
         protected internal override OFH Tp(YTK command, OFH sent)
         {
-            OFH next = (sent.AK().W(Ozi.G) ? null : NextMessage(command));
+            OFH next = (sent.AK().W(FrontendMessageType.G) ? null : NextMessage(command));
             return next;
         }
         protected internal override OFH Fo(YTK command, OFH sent, OGr received)
@@ -237,7 +237,7 @@ namespace frp240r
         }
         protected internal override OFH Tp(YTM command, OFH sent)
         {
-            OFH next = (sent.AK().W(Ozi.G) ? null : NextMessage(command));
+            OFH next = (sent.AK().W(FrontendMessageType.G) ? null : NextMessage(command));
             return next;
         }
         protected internal override OFH Fo(YTM command, OFH sent, OGr received)
@@ -543,7 +543,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.K;
+            MessageType type = FrontendMessageType.K;
             return type;
         }
         protected internal override byte[] TH(byte[] buffer, YJS command)
@@ -562,7 +562,7 @@ namespace frp240r
     {
         public override MessageType AK()
         {
-            MessageType type = Ozi.F;
+            MessageType type = FrontendMessageType.F;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -584,7 +584,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.r;
+            MessageType type = FrontendMessageType.r;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -660,7 +660,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.w;
+            MessageType type = FrontendMessageType.w;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -682,7 +682,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.J;
+            MessageType type = FrontendMessageType.J;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -734,7 +734,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.C;
+            MessageType type = FrontendMessageType.C;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -785,7 +785,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.J;
+            MessageType type = FrontendMessageType.J;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -839,7 +839,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.J;
+            MessageType type = FrontendMessageType.J;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -854,7 +854,7 @@ namespace frp240r
     {
         public override MessageType AK()
         {
-            MessageType type = Ozi.S;
+            MessageType type = FrontendMessageType.S;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -870,7 +870,7 @@ namespace frp240r
     {
         public override MessageType AK()
         {
-            MessageType type = Ozi.Q;
+            MessageType type = FrontendMessageType.Q;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -889,7 +889,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.G;
+            MessageType type = FrontendMessageType.G;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -922,7 +922,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.l;
+            MessageType type = FrontendMessageType.l;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -1151,7 +1151,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.y;
+            MessageType type = FrontendMessageType.y;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -1242,7 +1242,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.X;
+            MessageType type = FrontendMessageType.X;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -1270,7 +1270,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.T;
+            MessageType type = FrontendMessageType.T;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)
@@ -1296,7 +1296,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.b;
+            MessageType type = FrontendMessageType.b;
             return type;
         }
     }
@@ -1310,7 +1310,7 @@ namespace frp240r
         }
         public override MessageType AK()
         {
-            MessageType type = Ozi.C;
+            MessageType type = FrontendMessageType.C;
             return type;
         }
         protected internal override int bK(JMJ<byte[]> parts, YJS command)

@@ -85,7 +85,7 @@ namespace frp240r
                 {
                     OFH message = items.Current;
                     // Messages of kind K are placeholders and are never written to the wire.
-                    if (message.AK().W(Ozi.K))
+                    if (message.AK().W(FrontendMessageType.K))
                     {
                         continue;
                     }

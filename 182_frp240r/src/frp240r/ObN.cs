@@ -89,43 +89,43 @@ namespace frp240r
         {
             if (command.n().ew())
             {
-                if (request.AK().W(Ozi.l))
+                if (request.AK().W(FrontendMessageType.l))
                 {
                     return new OFF(false, command.O());
                 }
-                if (request.AK().W(Ozi.X))
+                if (request.AK().W(FrontendMessageType.X))
                 {
                     return new OFW();
                 }
-                if (request.AK().W(Ozi.y))
+                if (request.AK().W(FrontendMessageType.y))
                 {
                     return new OFS(command.I());
                 }
-                if (request.AK().W(Ozi.T))
+                if (request.AK().W(FrontendMessageType.T))
                 {
                     return new OFW();
                 }
             }
             else
             {
-                if (request.AK().W(Ozi.l))
+                if (request.AK().W(FrontendMessageType.l))
                 {
                     return new OFb(command.I(), command.O(), command.h());
                 }
-                if (request.AK().W(Ozi.y))
+                if (request.AK().W(FrontendMessageType.y))
                 {
                     return new OFF(true, command.I());
                 }
-                if (request.AK().W(Ozi.X))
+                if (request.AK().W(FrontendMessageType.X))
                 {
                     return new OFS(command.I());
                 }
-                if (request.AK().W(Ozi.T))
+                if (request.AK().W(FrontendMessageType.T))
                 {
                     return new OFW();
                 }
             }
-            if (request.AK().W(Ozi.b))
+            if (request.AK().W(FrontendMessageType.b))
             {
                 return new OFW();
             }

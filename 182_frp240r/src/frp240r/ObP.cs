@@ -42,7 +42,7 @@ namespace frp240r
         protected internal override OFH Tp(YTY command, OFH request)
         {
             OFH next;
-            if (request.AK().W(Ozi.b))
+            if (request.AK().W(FrontendMessageType.b))
             {
                 next = new OFW();
             }

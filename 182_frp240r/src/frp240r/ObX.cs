@@ -18,9 +18,9 @@ namespace frp240r
 
         protected internal override OFH Tp(YTT owner, OFH previous)
         {
-            // Only a previous result equal to Ozi.i moves on to an OFW step; anything else yields
+            // Only a previous result equal to FrontendMessageType.i moves on to an OFW step; anything else yields
             // null.
-            return previous.AK().W(Ozi.i) ? ((OFH)new OFW()) : null;
+            return previous.AK().W(FrontendMessageType.i) ? ((OFH)new OFW()) : null;
         }
 
         protected internal override OFH Dm(YTT owner)

@@ -1,13 +1,13 @@
 namespace frp240r {
 /// <summary>
-/// Message whose body is only the given text; the kind comes from Ozi.C.
+/// Message whose body is only the given text; the kind comes from FrontendMessageType.C.
 /// </summary>
 internal sealed class TextMessage : OFH {
 public TextMessage(string text) {
 this.text = text;
 }
 public override MessageType AK() {
-MessageType kind = Ozi.C;
+MessageType kind = FrontendMessageType.C;
 return kind;
 }
 protected internal override int bK(JMJ<byte[]> buffer, YJS statement) {
