@@ -8,7 +8,7 @@ namespace frp240r {
 		private string value;
 
 		public override MessageType AK() {
-			return Ozq.G;
+			return BackendMessageType.G;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -44,7 +44,7 @@ namespace frp240r {
 		private string status;
 
 		public override MessageType AK() {
-			return Ozq.b;
+			return BackendMessageType.b;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -75,7 +75,7 @@ namespace frp240r {
 		private string tag;
 
 		public override MessageType AK() {
-			return Ozq.T;
+			return BackendMessageType.T;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -96,7 +96,7 @@ namespace frp240r {
 		private short[] formatCodes;
 
 		public override MessageType AK() {
-			return Ozq.y;
+			return BackendMessageType.y;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -224,7 +224,7 @@ namespace frp240r {
 
 	internal sealed class YdF : OGr {
 		public override MessageType AK() {
-			return Ozq.J;
+			return BackendMessageType.J;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -239,7 +239,7 @@ namespace frp240r {
 		};
 
 		public override MessageType AK() {
-			return Ozq.F;
+			return BackendMessageType.F;
 		}
 
 
@@ -270,7 +270,7 @@ namespace frp240r {
 		}
 
 		public override MessageType AK() {
-			return Ozq.Q;
+			return BackendMessageType.Q;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -286,7 +286,7 @@ namespace frp240r {
 		private long[] parameterTypes;
 
 		public override MessageType AK() {
-			return Ozq.i;
+			return BackendMessageType.i;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -313,7 +313,7 @@ namespace frp240r {
 
 	internal sealed class YJJ : OGr {
 		public override MessageType AK() {
-			return Ozq.X;
+			return BackendMessageType.X;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -383,7 +383,7 @@ namespace frp240r {
 
 	internal sealed class YJT : OGr {
 		public override MessageType AK() {
-			return Ozq.C;
+			return BackendMessageType.C;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -394,7 +394,7 @@ namespace frp240r {
 	internal sealed class YJO : OGr {
 
 		public override MessageType AK() {
-			return Ozq.m;
+			return BackendMessageType.m;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -404,7 +404,7 @@ namespace frp240r {
 
 	internal sealed class YJY : OGr {
 		public override MessageType AK() {
-			return Ozq.U;
+			return BackendMessageType.U;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {
@@ -415,7 +415,7 @@ namespace frp240r {
 	internal sealed class YJu : OGr {
 
 		public override MessageType AK() {
-			return Ozq.o;
+			return BackendMessageType.o;
 		}
 
 
@@ -431,7 +431,7 @@ namespace frp240r {
 
 		private int columnCount;
 		public override MessageType AK() {
-			return Ozq.S;
+			return BackendMessageType.S;
 		}
 
 		protected internal override byte[] TH(byte[] data, YJS statement) {

@@ -13,7 +13,7 @@ namespace frp240r
         protected internal override OFH Fo(YTu command, OFH sent, OGr received)
         {
             OFH next;
-            if (received.AK().W(Ozq.C))
+            if (received.AK().W(BackendMessageType.C))
             {
                 next = OFH.R;
             }
@@ -183,7 +183,7 @@ namespace frp240r
         }
         protected internal override OFH Fo(YTK command, OFH sent, OGr received)
         {
-            OFH next = (received.AK().W(Ozq.S) ? NextMessage(command) : base.Fo(command, sent, received));
+            OFH next = (received.AK().W(BackendMessageType.S) ? NextMessage(command) : base.Fo(command, sent, received));
             return next;
         }
         public override string ToString()
@@ -242,7 +242,7 @@ namespace frp240r
         }
         protected internal override OFH Fo(YTM command, OFH sent, OGr received)
         {
-            OFH next = (received.AK().W(Ozq.S) ? NextMessage(command) : base.Fo(command, sent, received));
+            OFH next = (received.AK().W(BackendMessageType.S) ? NextMessage(command) : base.Fo(command, sent, received));
             return next;
         }
         public override string ToString()

@@ -38,7 +38,7 @@ namespace frp240r
         // The reader is told about consumed bytes only for packets it delivered itself, not for
         // pending ones.
         if (pending == null)
-          reader.d(num, oGr.AK().W(Ozq.b));
+          reader.d(num, oGr.AK().W(BackendMessageType.b));
         bool isSuccessfulPacketInterpreted = false;
         try
         {
@@ -50,7 +50,7 @@ namespace frp240r
         }
         finally
         {
-          if (YTc.K && (YTc.r || !oGr.AK().W(Ozq.X)))
+          if (YTc.K && (YTc.r || !oGr.AK().W(BackendMessageType.X)))
             YTc.t(6, connection.n(), "Server (" + (isSuccessfulPacketInterpreted ? "Ok) :" : "Failed) :") + " {0}", (object) ("connection(" + (object) connection.n().AJ() + ") [" + tag + "]" + (object) oGr));
         }
         return oGr;
@@ -65,39 +65,39 @@ namespace frp240r
     private static OGr CreatePacket(byte code)
     {
       OGr ap = (OGr) null;
-      if (Ozq.X.f(code))
+      if (BackendMessageType.X.f(code))
         ap = (OGr) new YJJ();
-      else if (Ozq.y.f(code))
+      else if (BackendMessageType.y.f(code))
         ap = (OGr) new Ydb();
-      else if (Ozq.T.f(code))
+      else if (BackendMessageType.T.f(code))
         ap = (OGr) new YdG();
-      else if (Ozq.b.f(code))
+      else if (BackendMessageType.b.f(code))
         ap = (OGr) new Ydl();
-      else if (Ozq.C.f(code))
+      else if (BackendMessageType.C.f(code))
         ap = (OGr) new YJT();
-      else if (Ozq.m.f(code))
+      else if (BackendMessageType.m.f(code))
         ap = (OGr) new YJO();
-      else if (Ozq.G.f(code))
+      else if (BackendMessageType.G.f(code))
         ap = (OGr) new YdW();
-      else if (Ozq.i.f(code))
+      else if (BackendMessageType.i.f(code))
         ap = (OGr) new YJd();
-      else if (Ozq.r.f(code) || Ozq.w.f(code))
+      else if (BackendMessageType.r.f(code) || BackendMessageType.w.f(code))
         ap = (OGr) new Ydq();
-      else if (Ozq.l.f(code))
+      else if (BackendMessageType.l.f(code))
         ap = (OGr) new YdP();
-      else if (Ozq.J.f(code))
+      else if (BackendMessageType.J.f(code))
         ap = (OGr) new YdF();
-      else if (Ozq.K.f(code))
+      else if (BackendMessageType.K.f(code))
         ap = (OGr) new Ydi();
-      else if (Ozq.U.f(code))
+      else if (BackendMessageType.U.f(code))
         ap = (OGr) new YJY();
-      else if (Ozq.o.f(code))
+      else if (BackendMessageType.o.f(code))
         ap = (OGr) new YJu();
-      else if (Ozq.S.f(code))
+      else if (BackendMessageType.S.f(code))
         ap = (OGr) new YJV();
-      else if (Ozq.F.f(code))
+      else if (BackendMessageType.F.f(code))
         ap = (OGr) new YdS();
-      else if (Ozq.Q.f(code))
+      else if (BackendMessageType.Q.f(code))
         ap = (OGr) new Ydz(true);
       if (ap == null)
         throw new Exception(string.Format("Unknown packet {0}", (object) code));

@@ -61,23 +61,23 @@ namespace frp240r
             // ready reply.
             if (command.n().ew())
             {
-                if (response.AK().W(Ozq.C))
+                if (response.AK().W(BackendMessageType.C))
                 {
                     parsed = true;
                 }
-                else if (response.AK().W(Ozq.b) && parsed)
+                else if (response.AK().W(BackendMessageType.b) && parsed)
                 {
                     parsed = false;
                     return new OFb(command.I(), command.O(), command.h());
                 }
             }
             // When the query ends and the portal is not suspended, the named portal is closed.
-            if (response.AK().W(Ozq.b) && hasPortal && !suspended)
+            if (response.AK().W(BackendMessageType.b) && hasPortal && !suspended)
             {
                 hasPortal = false;
                 return new OFz(true, command.I());
             }
-            bool handled = response.AK().W(Ozq.C) || response.AK().W(Ozq.m) || response.AK().W(Ozq.o) || response.AK().W(Ozq.U);
+            bool handled = response.AK().W(BackendMessageType.C) || response.AK().W(BackendMessageType.m) || response.AK().W(BackendMessageType.o) || response.AK().W(BackendMessageType.U);
             return handled ? OFH.R : base.Fo(command, request, response);
         }
 
@@ -134,7 +134,7 @@ namespace frp240r
 
         protected internal override bool Te(YTu command, OGr response)
         {
-            if (response.AK().W(Ozq.o))
+            if (response.AK().W(BackendMessageType.o))
             {
                 // Suspension only counts for a named portal with no transaction status set.
                 suspended = !cJ.vm(command.I()) && (command.n().el() == default(OSu));

@@ -28,7 +28,7 @@ namespace frp240r
         {
             OFH next;
             // The close acknowledgement keeps the loop reading until the ready message arrives.
-            if (response.AK().W(Ozq.U))
+            if (response.AK().W(BackendMessageType.U))
             {
                 next = OFH.R;
             }

@@ -2,14 +2,14 @@ namespace frp240r
 {
     /// <summary>
     /// Connection step that keeps asking for more input while the last message still differs from
-    /// Ozq.b, up to a fixed cap.
+    /// BackendMessageType.b, up to a fixed cap.
     /// </summary>
     internal sealed class ObX : ObM<YTT>
     {
         protected internal override OFH Fo(YTT owner, OFH previous, OGr message)
         {
-            // Pending stays true until a message equal to Ozq.b arrives.
-            bool pending = !message.AK().W(Ozq.b);
+            // Pending stays true until a message equal to BackendMessageType.b arrives.
+            bool pending = !message.AK().W(BackendMessageType.b);
             p++;
             // After 101 calls p exceeds 100 and null is returned, so the loop ends even if
             // messages keep coming.

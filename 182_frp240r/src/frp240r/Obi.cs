@@ -80,15 +80,15 @@ namespace frp240r
             bool handled = command.n().Di(response);
             if (!handled)
             {
-                handled = response.AK().W(Ozq.X) ||
-                  response.AK().W(Ozq.y) ||
-                  response.AK().W(Ozq.i) ||
-                  response.AK().W(Ozq.G) ||
-                  response.AK().W(Ozq.J) ||
-                  response.AK().W(Ozq.F) ||
-                  response.AK().W(Ozq.K) ||
-                  response.AK().W(Ozq.T) ||
-                  response.AK().W(Ozq.Q);
+                handled = response.AK().W(BackendMessageType.X) ||
+                  response.AK().W(BackendMessageType.y) ||
+                  response.AK().W(BackendMessageType.i) ||
+                  response.AK().W(BackendMessageType.G) ||
+                  response.AK().W(BackendMessageType.J) ||
+                  response.AK().W(BackendMessageType.F) ||
+                  response.AK().W(BackendMessageType.K) ||
+                  response.AK().W(BackendMessageType.T) ||
+                  response.AK().W(BackendMessageType.Q);
             }
             // Known response kinds keep the read loop going; anything else ends the exchange.
             return handled ? OFH.R : null;
@@ -96,18 +96,18 @@ namespace frp240r
 
         protected internal override bool Te(TCommand command, OGr response)
         {
-            if (response.AK().W(Ozq.T))
+            if (response.AK().W(BackendMessageType.T))
             {
                 ((YJS)command).P().u(((YdG)response).a(), null, false);
                 completed = true;
                 return true;
             }
-            if (response.AK().W(Ozq.o))
+            if (response.AK().W(BackendMessageType.o))
             {
                 ((YJS)command).P().u("Suspended", null, false);
                 return true;
             }
-            if (response.AK().W(Ozq.K))
+            if (response.AK().W(BackendMessageType.K))
             {
                 string message = ((Ydi)response).W();
                 ((YJS)command).P().u(null, message, ((Ydi)response).x());
@@ -120,7 +120,7 @@ namespace frp240r
                 failed = true;
                 return false;
             }
-            if (response.AK().W(Ozq.b))
+            if (response.AK().W(BackendMessageType.b))
             {
                 // The ready message ends the query and clears completed so the next result starts
                 // fresh.
@@ -129,7 +129,7 @@ namespace frp240r
                 command.n().Pl(status);
                 return !failed;
             }
-            if (response.AK().W(Ozq.X))
+            if (response.AK().W(BackendMessageType.X))
             {
                 if (!command.a())
                 {
@@ -174,7 +174,7 @@ namespace frp240r
                 q(rowCount % 1000 == 0);
                 return true;
             }
-            if (response.AK().W(Ozq.F))
+            if (response.AK().W(BackendMessageType.F))
             {
                 string[] notice = ((YdS)response).n();
                 OKc text = new OKc("(").NH(notice[0]).NH(") ").NH(notice[1]);
@@ -182,7 +182,7 @@ namespace frp240r
                 arguments[0] = text.ToString();
                 YTc.t(4, command.n(), "Server notice {0}:", arguments);
             }
-            else if (response.AK().W(Ozq.y))
+            else if (response.AK().W(BackendMessageType.y))
             {
                 TTz[] columns = ((Ydb)response).h();
                 OlF.up layout = OlF.s(columns, false);
@@ -205,7 +205,7 @@ namespace frp240r
                 // The row counter restarts for each column layout.
                 rowCount = 0;
             }
-            else if (response.AK().W(Ozq.i))
+            else if (response.AK().W(BackendMessageType.i))
             {
                 long[] values = ((YJd)response).x();
                 ((YJS)command).P().V(values);

@@ -36,7 +36,7 @@ namespace frp240r
         /// </summary>
         protected internal override OFH Fo(YJz command, OFH request, OGr response)
         {
-            if (response.AK().W(Ozq.r))
+            if (response.AK().W(BackendMessageType.r))
             {
                 if (!((Ydq)response).E())
                 {
@@ -89,14 +89,14 @@ namespace frp240r
                     }
                 }
             }
-            else if (response.AK().W(Ozq.l))
+            else if (response.AK().W(BackendMessageType.l))
             {
                 processId = ((YdP)response).d();
                 secretKey = ((YdP)response).O();
                 command.L(processId);
                 command.E(secretKey);
             }
-            else if (response.AK().W(Ozq.G))
+            else if (response.AK().W(BackendMessageType.G))
             {
                 string name = ((YdW)response).eT();
                 string value = ((YdW)response).eb();
@@ -111,7 +111,7 @@ namespace frp240r
                 pair[1] = value;
                 serverParameters.Add(pair);
             }
-            else if (response.AK().W(Ozq.b))
+            else if (response.AK().W(BackendMessageType.b))
             {
                 // Response kind b ends the handshake.
                 return null;

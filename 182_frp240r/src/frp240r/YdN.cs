@@ -17,7 +17,7 @@ namespace frp240r {
 
 		// Methods
 		public override MessageType AK() {
-			MessageType a = Ozq.N;
+			MessageType a = BackendMessageType.N;
 			return a;
 		}
 

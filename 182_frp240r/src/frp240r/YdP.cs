@@ -7,7 +7,7 @@ namespace frp240r {
 		
 		// Methods
 		public override MessageType AK() {
-			MessageType a = Ozq.l;
+			MessageType a = BackendMessageType.l;
 			return a;		
 		}
 

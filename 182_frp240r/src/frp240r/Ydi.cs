@@ -14,7 +14,7 @@ namespace frp240r {
 		}
 
 		public override MessageType AK() {
-			MessageType a = Ozq.K;
+			MessageType a = BackendMessageType.K;
 			return a;
 		}
 

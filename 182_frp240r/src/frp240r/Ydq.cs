@@ -7,7 +7,7 @@ namespace frp240r {
 
 		// Methods
 		public override MessageType AK() {
-			MessageType a = Ozq.r;
+			MessageType a = BackendMessageType.r;
 			return a;
 		}
 
