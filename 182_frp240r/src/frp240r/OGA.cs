@@ -8,7 +8,7 @@ namespace frp240r
   /// </summary>
   internal sealed class OGA : OGr
   {
-    public override MessageType AK() => (MessageType) OGM.r;
+    public override MessageType AK() => (MessageType) RedshiftMessageType.r;
 
     protected internal override byte[] TH(byte[] data, YJS connection)
     {

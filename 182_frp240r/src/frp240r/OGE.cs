@@ -7,7 +7,7 @@ namespace frp240r
   /// </summary>
   internal sealed class OGE : OGr
   {
-    public override MessageType AK() => (MessageType) OGM.K;
+    public override MessageType AK() => (MessageType) RedshiftMessageType.K;
 
     protected internal override byte[] TH(byte[] data, YJS connection) => (byte[]) null;
   }

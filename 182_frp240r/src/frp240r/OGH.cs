@@ -83,16 +83,16 @@ namespace frp240r
     {
       // The two compression messages get their own packet types; every other code goes to the base
       // mapping.
-      if (OGM.K.f(code))
+      if (RedshiftMessageType.K.f(code))
         return (OGr) new OGE();
-      return OGM.r.f(code) ? (OGr) new OGA() : base.DQ(code);
+      return RedshiftMessageType.r.f(code) ? (OGr) new OGA() : base.DQ(code);
     }
 
     /// <summary>
     /// Marks compression-method and compressed-data packets as ones this connection handles
     /// specially.
     /// </summary>
-    public override bool Di(OGr packet) => packet.AK().W(OGM.r) || packet.AK().W(OGM.K);
+    public override bool Di(OGr packet) => packet.AK().W(RedshiftMessageType.r) || packet.AK().W(RedshiftMessageType.K);
 
     /// <summary>
     /// This connection's stream splitter decompresses its input before splitting it into packets.

@@ -3,12 +3,12 @@ namespace frp240r
   /// <summary>
   /// Server message codes that only this connection variant recognises.
   /// </summary>
-  internal sealed class OGM : MessageType
+  internal sealed class RedshiftMessageType : MessageType
   {
-    public static OGM K = new OGM("k");
-    public static OGM r = new OGM("m");
+    public static RedshiftMessageType K = new RedshiftMessageType("k");
+    public static RedshiftMessageType r = new RedshiftMessageType("m");
 
-    private OGM(string value)
+    private RedshiftMessageType(string value)
       : base(value)
     {
     }
