@@ -601,15 +601,15 @@ namespace fpp240k {
             string message;
             if (remaining <= 0) {
                 message = string.Format("{0} [{1}]", "Timeout has been expired. Connection will be closed.", timeoutCounter++);
-                Fail(new Hes(message));
+                Fail(new CommunicationBrokenException(message));
             }
         }
 
         private void Fail(Exception a) {
             failure = a;
-            string b = Hes.K(a == null ? null : a.Message);
+            string b = CommunicationBrokenException.K(a == null ? null : a.Message);
             Heu.O(1, connection, b);
-            throw new Hes(b);
+            throw new CommunicationBrokenException(b);
         }
 
         /// <summary>
@@ -708,7 +708,7 @@ namespace fpp240k {
                             remaining--;
                         }
                         catch (Exception) {
-                            Fail(new Hes("Communication thread interrupted. Connection will be closed."));
+                            Fail(new CommunicationBrokenException("Communication thread interrupted. Connection will be closed."));
                         }
                     }
 

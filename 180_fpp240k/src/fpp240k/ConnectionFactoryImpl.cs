@@ -550,7 +550,7 @@ namespace fpp240k
                 {
                     if (query.E().C() == null)
                     {
-                        throw new Hes("Lost server packets");
+                        throw new CommunicationBrokenException("Lost server packets");
                     }
                     object[] row = ((HLJ)response).K(query.u(), query.E().va(), query.E().C());
                     query.E().W(row);
@@ -567,7 +567,7 @@ namespace fpp240k
                         string threadId = Thread.CurrentThread.ManagedThreadId.ToString();
                         message = "[" + threadId + "]:" + message;
                     }
-                    throw new Hes(message);
+                    throw new CommunicationBrokenException(message);
                 }
 
                 // Every 1000th row, for example rows 1000 and 2000, creates a pending message that

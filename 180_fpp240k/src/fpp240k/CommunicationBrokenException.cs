@@ -2,9 +2,9 @@ using System;
 
 namespace fpp240k
 {
-    internal sealed class Hes : Exception
+    internal sealed class CommunicationBrokenException : Exception
     {
-        public Hes(string message) : base(K(message))
+        public CommunicationBrokenException(string message) : base(K(message))
         {
         }
 
