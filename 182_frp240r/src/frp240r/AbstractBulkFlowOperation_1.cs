@@ -76,7 +76,7 @@ namespace frp240r {
 						step = this.NextStep(step);
 					}
 				}
-				catch (YTE eTE) {
+				catch (CommunicationBrokenException eTE) {
 					this.context.q(eTE.Message);
 					failed = true;
 				}

@@ -151,7 +151,7 @@ namespace frp240r
                     // arrived.
                     if (((YJS)command).P().s() == null)
                     {
-                        throw new YTE("Lost server packets");
+                        throw new CommunicationBrokenException("Lost server packets");
                     }
                     object[] row = ((YJJ)response).B(command.B(), ((YJS)command).P().Je(), ((YJS)command).P().s());
                     ((YJS)command).P().I(row);
@@ -168,7 +168,7 @@ namespace frp240r
                         string threadId = System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
                         message = "[" + threadId + "]:" + message;
                     }
-                    throw new YTE(message);
+                    throw new CommunicationBrokenException(message);
                 }
                 // A flush is requested every 1000 rows, for example at rows 1000 and 2000.
                 q(rowCount % 1000 == 0);

@@ -45,7 +45,7 @@ namespace frp240r {
 
 			if (timeoutParam <= 0) {
 				errMessage = String.Format("{0} [{1}]", "Timeout has been expired. Connection will be closed.", timeoutCounter++);
-				this.raiseError(new YTE(errMessage));
+				this.raiseError(new CommunicationBrokenException(errMessage));
 			}
 		}
 
@@ -56,10 +56,10 @@ namespace frp240r {
 		private void raiseError(Exception exceptionParam)
 		{
 			this.lastError = exceptionParam;
-			string initialMessage = YTE.d(exceptionParam == null ? null :
+			string initialMessage = CommunicationBrokenException.d(exceptionParam == null ? null :
 				exceptionParam.Message);
 			YTc.n(1, ownerConnection, initialMessage);
-			throw new YTE(initialMessage);
+			throw new CommunicationBrokenException(initialMessage);
 		}
 
 		protected internal override int DX(bool canSkipParam) {
@@ -146,7 +146,7 @@ namespace frp240r {
 								i--;
 
 							} catch (Exception) {
-								raiseError(new YTE("Communication thread interrupted. Connection will be closed."));
+								raiseError(new CommunicationBrokenException("Communication thread interrupted. Connection will be closed."));
 							}
 						}
 						// If the countdown reached zero, this throws a timeout error and closes

@@ -2,9 +2,9 @@ using System;
 
 namespace frp240r
 {
-    sealed class YTE : Exception
+    sealed class CommunicationBrokenException : Exception
     {
-        public YTE(string message) : base(d(message))
+        public CommunicationBrokenException(string message) : base(d(message))
         {
         }
 
