@@ -2,10 +2,10 @@ using System;
 
 namespace reo150g
 {
-   class Pll
+   class UriParts
    {
        System.Uri uri;
-       public Pll(string uriString)
+       public UriParts(string uriString)
        {
 // System.Uri throws on a null or unparsable string here, so a bad address fails at construction
 // rather than in the getters.
