@@ -9,7 +9,7 @@ namespace reo220Q
 	/// 128-bit block cipher with 128, 192 or 256-bit keys, defaulting to 256-bit CBC with no
 	/// padding. Inputs must therefore be whole 16-byte blocks unless padding is changed.
 	/// </summary>
-	internal class TKf : TKq
+	internal class TKf : SymmetricCipherBase
 	{
 		public TKf()
 		{

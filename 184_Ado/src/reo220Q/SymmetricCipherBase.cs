@@ -8,7 +8,7 @@ namespace reo220Q
 	/// Accessors on SymmetricAlgorithm. The IV and key setters store copies, so later changes to
 	/// the caller's array have no effect.
 	/// </summary>
-	internal abstract class TKq : SymmetricAlgorithm
+	internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 	{
 		public virtual int Q()
 		{
@@ -85,7 +85,7 @@ namespace reo220Q
 			}
 		}
 
-		protected TKq()
+		protected SymmetricCipherBase()
 		{
 		}
 	}
