@@ -12,7 +12,7 @@ namespace dno150U
 	/// Contains all logic for managing NetSuite sessions.
 	/// </summary>
 	internal class Pvb {
-		private static PeT<PvA> sessions = new PeT<PvA>();
+		private static PeT<SessionInfo> sessions = new PeT<SessionInfo>();
 		/// <summary>
 		/// Every method that reads or changes the pool locks on this one shared string instance, so
 		/// all instances of this class share one lock.
@@ -42,7 +42,7 @@ namespace dno150U
 			bool lockTaken= false;
 			try {
 				System.Threading.Monitor.Enter(lockObject= syncRoot, ref lockTaken);
-				PvA session= null;
+				SessionInfo session= null;
 				int index= 0;
 				// Only the first idle entry matching user and account is removed; entries in use
 				// are never removed here.
@@ -143,7 +143,7 @@ namespace dno150U
 			// The hash code of the connection stands in as the entry id until a real login returns
 			// cookies, so an entry whose id still equals it has never logged in.
 			string connectionId= System.Convert.ToString(connection.GetHashCode());
-			PvA session= null;
+			SessionInfo session= null;
 			bool skip;
 			// Without "usesessions" set to true no pooling happens and an empty string is
 			// returned.
@@ -227,12 +227,12 @@ namespace dno150U
 			return result;
 		}
 		
-		/// <summary>Returns the active <c>PvA</c> object that is configured to connect to the specified user and account. If all existing connections are in use or if no connection exists, a new one is generated.</summary>
+		/// <summary>Returns the active <c>SessionInfo</c> object that is configured to connect to the specified user and account. If all existing connections are in use or if no connection exists, a new one is generated.</summary>
 		/// <param name="context"> - The connection object.</param>
 		/// <param name="connectionId"> - A unique identifier for this connection. This is generally only used when a connection is not configured to use sessions.</param>
 		/// <param name="timeout"> - If a connection is not currently available, this is the number of seconds to wait for one before timing out. A value of -1 is used to wait indefinitely.</param>
 		/// <returns>An active connection to NetSuite using the requested account and user.</returns>
-		private static PvA AcquireSession(PnY context, string connectionId, int timeout) {
+		private static SessionInfo AcquireSession(PnY context, string connectionId, int timeout) {
 			string lockObject= null;
 			long expirationTime= -1;
 			if (timeout > 0) {
@@ -240,7 +240,7 @@ namespace dno150U
 				// PeY.Y(); zero or negative timeouts wait without limit.
 				expirationTime= PeY.Y() + timeout * 1000;
 			}
-			PvA session= null;
+			SessionInfo session= null;
 			while (true) {
 				if (expirationTime > -1 && expirationTime < PeY.Y()) {
 					throw new PcK("The connection has timed out attempting to find a valid connection to NetSuite.");
@@ -277,11 +277,11 @@ namespace dno150U
 			return session;
 		}
 		
-		/// <summary>Returns the next non-busy <c>PvA</c> object, or a new one if all existing connections are busy.</summary>
+		/// <summary>Returns the next non-busy <c>SessionInfo</c> object, or a new one if all existing connections are busy.</summary>
 		/// <param name="context">The connection object.</param>
 		/// <param name="connectionId">A unique identifier for this connection. This is generally only used when a connection is not configured to use sessions.</param>
 		/// <returns>The session entry to use.</returns>
-		private static PvA FindSession(PnY context, string connectionId) {
+		private static SessionInfo FindSession(PnY context, string connectionId) {
 			POH languageService = (POH)context.Gx("language.service");
 			PbT connection= languageService.Gb("_connection");
 			string user= connection.Gz("user");
@@ -296,7 +296,7 @@ namespace dno150U
 			}
 
 			int count = 0;
-			PvA session = null;
+			SessionInfo session = null;
 			int index = 0;
 
 			while (index < sessions.T()) {
@@ -324,7 +324,7 @@ namespace dno150U
 			skip= !(session==null);
 			if (!skip) {
 				//create another session entry
-				session = new PvA(connectionId, user, accountId, -1, true);
+				session = new SessionInfo(connectionId, user, accountId, -1, true);
 				sessions.Add(session);
 			}
 			return session;
@@ -356,7 +356,7 @@ namespace dno150U
 					int index= 0;
 					lock (syncRoot) {
 						while (index < sessions.T()) {
-							PvA session= sessions.C(index);
+							SessionInfo session= sessions.C(index);
 							skip= !cookies.Equals(session.r);
 							if (!skip) {
 								found= true;

@@ -5,7 +5,7 @@ namespace dno150U
 	using System.Xml.Schema;
 
     /// <summary>Session Information</summary>
-	internal sealed class PvA {
+	internal sealed class SessionInfo {
 		/// <summary>
 		/// Session id: the connection hash before login, the login cookies afterwards.
 		/// </summary>
@@ -27,7 +27,7 @@ namespace dno150U
         /// <param name="accountId">The Account ID.</param>
         /// <param name="expiration">The session expiration time in ticks.</param>
         /// <param name="inUse">Indicates if the session is in use.</param>
-		public PvA(string sessionId, string user, string accountId, int expiration, bool inUse) {
+		public SessionInfo(string sessionId, string user, string accountId, int expiration, bool inUse) {
 			r = sessionId;
 			F = user.ToLower();
 			s = accountId;
