@@ -24,7 +24,7 @@ namespace ZenraRa
 	[System.ComponentModel.TypeConverter(typeof(PostgreSQLConnectionStringBuilderPropertySorter))]
 	public class PostgreSQLConnectionStringBuilder : DbConnectionStringBuilder
 	{
-		private fpp240k.LA _platPropertyManager;
+		private fpp240k.PropertyManager _platPropertyManager;
 		private Dictionary<string, string> _undocumentedProperties;
 		private fpp240k.NfT _userInputProperties;
 		private List<string> _providerUndocumentedPropertyList;
@@ -59,14 +59,14 @@ namespace ZenraRa
 		/// ConnectionString setter replaces it whenever a non-empty string is assigned.
 		/// </summary>
 		[System.ComponentModel.Browsable(false)]
-		internal fpp240k.LA PropertyManagerInternal
+		internal fpp240k.PropertyManager PropertyManagerInternal
 		{
 			get
 			{
-				fpp240k.LA _returnValue;
+				fpp240k.PropertyManager _returnValue;
 				if (_platPropertyManager == null)
 				{
-					_platPropertyManager = fpp240k.LA.P(null);
+					_platPropertyManager = fpp240k.PropertyManager.P(null);
 				}
 				
 				_returnValue = _platPropertyManager;
@@ -128,7 +128,7 @@ namespace ZenraRa
 					// The property manager is rebuilt for the platform named in this string before
 					// the pairs reach base. Every key parsed below is then stored against that
 					// platform, not against one left over from an earlier string.
-					_platPropertyManager = fpp240k.LA.P(GetPlatform(value));
+					_platPropertyManager = fpp240k.PropertyManager.P(GetPlatform(value));
 
 					var item = new XmlDataProvider.ConnectionStringReader(value);
 					XmlDataProvider.ConnectionStringPair pair;

@@ -7,7 +7,7 @@ namespace fpp240k
     /// The settings behind PostgreSQLConnectionStringBuilder, one field a setting, each starting at
     /// the default the builder declares.
     /// </summary>
-    internal sealed class LA : EvdeFen.BuilderSettings
+    internal sealed class PropertyManager : EvdeFen.BuilderSettings
     {
         internal bool zx, zy, b, aab, a, aad, D, aaf, aaj, G, Y, aal, N, E, aan, aao, S;
         internal int X, I, O, aai, aak, q, B, aam;
@@ -45,14 +45,14 @@ namespace fpp240k
             "gr=Views", "gb=Visibility"
         };
 
-        private LA() : base(typeof(ZenraRa.PostgreSQLConnectionStringBuilder), settings)
+        private PropertyManager() : base(typeof(ZenraRa.PostgreSQLConnectionStringBuilder), settings)
         {
         }
 
         /// <summary>
         /// The platform name is not used: every platform has the same settings.
         /// </summary>
-        public static LA P(string platform) { return new LA(); }
+        public static PropertyManager P(string platform) { return new PropertyManager(); }
 
         public void k() { ResetAll(); }
 
