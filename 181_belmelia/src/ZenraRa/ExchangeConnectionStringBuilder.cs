@@ -19,7 +19,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 	/// Created lazily by PropertyManagerInternal. A non-empty ConnectionString assignment replaces
 	/// it.
 	/// </summary>
-	private belmelia.Hx _platPropertyManager;
+	private belmelia.PropertyManager _platPropertyManager;
 	/// <summary>
 	/// Values for keys in ProviderUndocumentedPropertyList, stored as strings under their
 	/// lowercase, whitespace-free names. Clear sets this to null, and the next read creates an
@@ -69,7 +69,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 	/// a setting of its own.
 	/// </summary>
 	[System.ComponentModel.Browsable(false)]
-	internal belmelia.Hx PropertyManagerInternal
+	internal belmelia.PropertyManager PropertyManagerInternal
 	{
 		// Built on first access with a null argument when neither the constructor nor a
 		// ConnectionString assignment has supplied a platform.
@@ -77,7 +77,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 		{
 			if ((_platPropertyManager == null))
 			{
-				_platPropertyManager = belmelia.Hx.w(null);
+				_platPropertyManager = belmelia.PropertyManager.w(null);
 			}
 			return (_platPropertyManager);
 		}
@@ -140,7 +140,7 @@ public class ExchangeConnectionStringBuilder : System.Data.Common.DbConnectionSt
 			}
 			// Replacing the store discards every typed value set earlier on this instance. Values
 			// do not carry over between assignments.
-			this._platPropertyManager = belmelia.Hx.w(ExchangeConnectionStringBuilder.GetPlatform(value));
+			this._platPropertyManager = belmelia.PropertyManager.w(ExchangeConnectionStringBuilder.GetPlatform(value));
 			XmlDataProvider.ConnectionStringReader parsedProperties = new XmlDataProvider.ConnectionStringReader(value);
 			XmlDataProvider.ConnectionStringComposer builder = new XmlDataProvider.ConnectionStringComposer();
 			XmlDataProvider.ConnectionStringPair parsedProperty;

@@ -7,7 +7,7 @@ namespace belmelia
     /// The settings behind ExchangeConnectionStringBuilder, one field a setting, each starting at
     /// the default the builder declares.
     /// </summary>
-    internal sealed class Hx : EvdeFen.BuilderSettings
+    internal sealed class PropertyManager : EvdeFen.BuilderSettings
     {
         internal bool t, L, aar, aau, aav, aay, aaz, abc, abd, abe, abg, abh, abj, abk, abl;
         internal int j, A, aaw, abb, abf, g, l, M, abi, h;
@@ -42,14 +42,14 @@ namespace belmelia
             "PQ=User Id", "Pc=Verbosity", "PD=Views"
         };
 
-        private Hx() : base(typeof(ZenraRa.ExchangeConnectionStringBuilder), settings)
+        private PropertyManager() : base(typeof(ZenraRa.ExchangeConnectionStringBuilder), settings)
         {
         }
 
         /// <summary>
         /// The platform name is not used: every platform has the same settings.
         /// </summary>
-        public static Hx w(string platform) { return new Hx(); }
+        public static PropertyManager w(string platform) { return new PropertyManager(); }
 
         public void P() { ResetAll(); }
 
