@@ -24,7 +24,7 @@ namespace ZenraRa
 	]
 	public class D365BusinessCentralConnectionStringBuilder : DbConnectionStringBuilder
 	{
-		private Ja _platPropertyManager = null;
+		private PropertyManager _platPropertyManager = null;
 		private Dictionary<string, string> _undocumentedProperties = null;
 		private tSm _userInputProperties = null; 
 		private List<string> _providerUndocumentedPropertyList = null;
@@ -60,13 +60,13 @@ namespace ZenraRa
 		/// has supplied a platform yet.
 		/// </summary>
 		[Browsable(false)] 
-		internal Ja PropertyManagerInternal
+		internal PropertyManager PropertyManagerInternal
 		{
 			get
 			{
 				if(_platPropertyManager == null)
 				{
-					_platPropertyManager = Ja.m(null);
+					_platPropertyManager = PropertyManager.m(null);
 				}
 				return _platPropertyManager;
 			}
@@ -121,7 +121,7 @@ namespace ZenraRa
 					// The platform must be read from the raw text before parsing, because it
 					// decides how the fresh settings object is set up. Any values set earlier on
 					// this instance are dropped with the old object.
-					_platPropertyManager = Ja.m(GetPlatform(value));
+					_platPropertyManager = PropertyManager.m(GetPlatform(value));
 					XmlDataProvider.ConnectionStringReader valueParser = new XmlDataProvider.ConnectionStringReader(value);
 					XmlDataProvider.ConnectionStringComposer builder = new XmlDataProvider.ConnectionStringComposer();
 					XmlDataProvider.ConnectionStringPair currVal;

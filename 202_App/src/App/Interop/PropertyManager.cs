@@ -7,7 +7,7 @@ namespace App.Interop
     /// The settings behind D365BusinessCentralConnectionStringBuilder, one field a setting, each
     /// starting at the default the builder declares.
     /// </summary>
-    internal sealed class Ja : EvdeFen.BuilderSettings
+    internal sealed class PropertyManager : EvdeFen.BuilderSettings
     {
         internal bool w, C, Y, g, qw, S, wq, F, T, i, zn, E, aab, l, a;
         internal int om, J, oy, wj, wx, xl, xq, yj, yo, N, aaa;
@@ -40,14 +40,14 @@ namespace App.Interop
             "l=Use Sandbox", "a=Use Simple Names", "dh=Verbosity", "dX=Views"
         };
 
-        private Ja() : base(typeof(ZenraRa.D365BusinessCentralConnectionStringBuilder), settings)
+        private PropertyManager() : base(typeof(ZenraRa.D365BusinessCentralConnectionStringBuilder), settings)
         {
         }
 
         /// <summary>
         /// The platform name is not used: every platform has the same settings.
         /// </summary>
-        public static Ja m(string platform) { return new Ja(); }
+        public static PropertyManager m(string platform) { return new PropertyManager(); }
 
         public void A() { ResetAll(); }
 
