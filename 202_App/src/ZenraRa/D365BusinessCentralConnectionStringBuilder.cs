@@ -26,7 +26,7 @@ namespace ZenraRa
 	{
 		private PropertyManager _platPropertyManager = null;
 		private Dictionary<string, string> _undocumentedProperties = null;
-		private tSm _userInputProperties = null; 
+		private UserInputStore _userInputProperties = null; 
 		private List<string> _providerUndocumentedPropertyList = null;
 		/// <summary>
 		/// Matches any run of whitespace. Used to strip all spaces from keys, for example "Max Log
@@ -2008,13 +2008,13 @@ namespace ZenraRa
 			}
 		}
 		
-		internal tSm UserInputProperties
+		internal UserInputStore UserInputProperties
 		{
 			get
 			{
 				if(_userInputProperties == null)
 				{
-					_userInputProperties = new tSm();
+					_userInputProperties = new UserInputStore();
 				}
 				return _userInputProperties;
 			}
