@@ -26,7 +26,7 @@ namespace ZenraRa
 	{
 		private fpp240k.PropertyManager _platPropertyManager;
 		private Dictionary<string, string> _undocumentedProperties;
-		private fpp240k.NfT _userInputProperties;
+		private fpp240k.UserInputStore _userInputProperties;
 		private List<string> _providerUndocumentedPropertyList;
 
 		public PostgreSQLConnectionStringBuilder() : this("")
@@ -2325,13 +2325,13 @@ namespace ZenraRa
 		/// Created on first use. Holds the values typed setters have received, keyed by normalized
 		/// name.
 		/// </summary>
-		internal fpp240k.NfT UserInputProperties
+		internal fpp240k.UserInputStore UserInputProperties
 		{
 			get 
 			{
 				if (this._userInputProperties == null)
                 {
-					this._userInputProperties = new fpp240k.NfT();
+					this._userInputProperties = new fpp240k.UserInputStore();
 				}
 				return this._userInputProperties;
 			}

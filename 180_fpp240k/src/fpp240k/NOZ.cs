@@ -9,7 +9,7 @@ internal sealed class NOZ : Ney {
         private NHr rsbnode;
         private NON preincludefile;
         private string tagname = null;
-        private NfT includecache = new NfT();
+        private UserInputStore includecache = new UserInputStore();
         private string preincludelanguage = null;
         private string workingdir = null;
 

@@ -5,7 +5,7 @@ namespace fpp240k
     /// <summary>
     /// The values a user gave a connection builder's settings, by setting name.
     /// </summary>
-    internal sealed class NfT : Dictionary<string, object>
+    internal sealed class UserInputStore : Dictionary<string, object>
     {
         /// <summary>
         /// Sets the value under the name, replacing one already there: a setting may be given more
