@@ -164,7 +164,7 @@ namespace belmelia {
       if(this.N) {
         body = this.aE(contentType, reader, columnMap);
       }
-      HBv<QYK> headers = X(index, contentType, batchset.b() + keyPath);
+      HBv<HttpHeader> headers = X(index, contentType, batchset.b() + keyPath);
       if(this.dss) {
         if(index == 0) {
           if(reader.Uy("etag") > -1) {
@@ -176,27 +176,27 @@ namespace belmelia {
           etag = reader.UK(this.etagIndex);
         }
         etag = HL(etag);
-        headers.Add(new QYK("If-Match", !rH.Le(etag) ? etag : "*"));
+        headers.Add(new HttpHeader("If-Match", !rH.Le(etag) ? etag : "*"));
       }
       batchset.q(index, body, url, headers);
     }
-    protected internal virtual HBv<QYK> X(int index, string contentType, string host) {
-      HBv<QYK> headers = new HBv<QYK>();
-      headers.Add(new QYK("Host", host));
-      headers.Add(new QYK("Accept-Encoding", "gzip, deflate"));
+    protected internal virtual HBv<HttpHeader> X(int index, string contentType, string host) {
+      HBv<HttpHeader> headers = new HBv<HttpHeader>();
+      headers.Add(new HttpHeader("Host", host));
+      headers.Add(new HttpHeader("Accept-Encoding", "gzip, deflate"));
       if(this.N) {
-        headers.Add(new QYK("Content-Type", contentType));
+        headers.Add(new HttpHeader("Content-Type", contentType));
       }
-      headers.Add(new QYK("Content-ID", rH.px(index + 1)));
+      headers.Add(new HttpHeader("Content-ID", rH.px(index + 1)));
       if(this.T) {
-        headers.Add(new QYK("Cookie", this.dsu.aI("_sapcookie")));
-        headers.Add(new QYK("X-CSRF-Token", this.dsu.aI("")));
+        headers.Add(new HttpHeader("Cookie", this.dsu.aI("_sapcookie")));
+        headers.Add(new HttpHeader("X-CSRF-Token", this.dsu.aI("")));
       }
       if(this.N) {
         if(contentType.Equals("application/atom+xml")) {
-          headers.Add(new QYK("accept", "application/atom+xml,application/atomsvc+xml,application/xml"));
+          headers.Add(new HttpHeader("accept", "application/atom+xml,application/atomsvc+xml,application/xml"));
         } else {
-          headers.Add(new QYK("accept", "application/json"));
+          headers.Add(new HttpHeader("accept", "application/json"));
         }
       }
       return headers;

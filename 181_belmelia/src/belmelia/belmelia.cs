@@ -438,11 +438,11 @@ namespace belmelia {
       string result = batchId;
       return result;
     }
-    public void q(int position,string content,string url,HBv<QYK> headers){
+    public void q(int position,string content,string url,HBv<HttpHeader> headers){
       String currentChangeset = fixedIds && !this.sharedChangeset ?"guid_"+(position+1):changesetId;
       bool check = rH.Le(content);
       if(!check){
-        QYK lengthHeader = new QYK("Content-Length","0");
+        HttpHeader lengthHeader = new HttpHeader("Content-Length","0");
         try{
           lengthHeader.yE(rH.px(rH.sQ(content).Length));
         }catch(Bd){
@@ -458,7 +458,7 @@ namespace belmelia {
       body.BK("Content-Type: application/http").BK(dvo);
       body.BK("Content-Transfer-Encoding: binary").BK(dvo).BK(dvo);
       body.BK(method).BK(" ").BK(url).BK(" HTTP/1.1").BK(dvo);
-      foreach(QYK header in headers){
+      foreach(HttpHeader header in headers){
         body.BK(header.b()).BK(dvo);
       }
       body.BK(dvo).BK(content).BK(dvo);

@@ -1,14 +1,14 @@
 namespace belmelia
 {
 	/// <summary>Contains a header definition.</summary>
-	internal class QYK
+	internal class HttpHeader
 	{
 		private string headerName;
 		private string headerValue;
 		/// <summary>Constructor.</summary>
 		/// <param name="name">The header name.</param>
 		/// <param name="value">The header value.</param>
-		public QYK(string name, string value)
+		public HttpHeader(string name, string value)
 		{
 			headerName = name;
 			headerValue = value;
