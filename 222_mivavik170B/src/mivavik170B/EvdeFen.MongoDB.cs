@@ -936,7 +936,7 @@ namespace mivavik170B
 		protected internal readonly string G;
 		protected internal readonly SqlTable bqc;
 		protected internal mivavik170B.gwC g;
-		protected internal mivavik170B.gDk K;
+		protected internal mivavik170B.QueryRequest K;
 		protected internal mivavik170B.gwI h;
 		protected internal mivavik170B.gDo V;
 
@@ -977,7 +977,7 @@ namespace mivavik170B
 		protected internal override IResultSet oB() {
 			SqlQueryStatement query = (SqlQueryStatement)B;
 			h = new mivavik170B.gwA(o, c);
-			K = new mivavik170B.gDk(G, bqc.GetName(), c.v);
+			K = new mivavik170B.QueryRequest(G, bqc.GetName(), c.v);
 			// -1 means no limit or offset, so the query defaults are left in place.
 			if (query.GetLimit() != -1)
 			{
@@ -1029,7 +1029,7 @@ namespace mivavik170B
 			mivavik170B.gLg join = mivavik170B.gLg.P(bqc);
 			h = new mivavik170B.gwz(o, c, join);
 			g = new mivavik170B.gLw(R, o.GetCatalogName());
-			K = new mivavik170B.gDk(G, join.L, c.v);
+			K = new mivavik170B.QueryRequest(G, join.L, c.v);
 			if (query.GetLimit() != -1)
 			{
 				K.h = query.GetLimit();

@@ -124,7 +124,7 @@ namespace mivavik170B {
     protected internal override EvdeFen.Sql.IResultSet oB() {
             h = new ggE(this.o, c);
             h.oI(B);
-            K = new gDk(G, B.GetTableName(), c.v);
+            K = new QueryRequest(G, B.GetTableName(), c.v);
             K.S = h.oN();
             K.Q = h.od();
             K.h = -1;

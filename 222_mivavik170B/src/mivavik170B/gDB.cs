@@ -29,7 +29,7 @@ namespace mivavik170B {
 		/// <summary>
 		/// The state of the request sent to the server.
 		/// </summary>
-		private readonly gDk request;
+		private readonly QueryRequest request;
 		/// <summary>
 		/// Routes the replies of the server to the requests.
 		/// </summary>
@@ -53,7 +53,7 @@ namespace mivavik170B {
 		/// <summary>
 		/// Defaults to the non-paged form, which releases each batch once it has been read.
 		/// </summary>
-		public gDB(gHw connection, gDk request, gDo parserFactory) : this(connection, request, parserFactory, false){
+		public gDB(gHw connection, QueryRequest request, gDo parserFactory) : this(connection, request, parserFactory, false){
 		}
 		/// <summary>
 		/// Maps a string representation of a request id to its page.
@@ -64,7 +64,7 @@ namespace mivavik170B {
 		/// </summary>
 		private readonly byte[] readBuffer = new byte[4096];
 
-		public gDB(gHw connection, gDk request, gDo parserFactory, bool paged){
+		public gDB(gHw connection, QueryRequest request, gDo parserFactory, bool paged){
 			cursorId = -1L;
 			rowIndex = -1;
 			currentPage = null;

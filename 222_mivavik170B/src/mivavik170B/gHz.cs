@@ -15,7 +15,7 @@ namespace mivavik170B
         protected internal override IResultSet oB()
         {
             h = new ggw(this.o, c);
-            K = new gDk(G, gHu.C, c.v);
+            K = new QueryRequest(G, gHu.C, c.v);
             // Set to -1 here as in every command sent by these executors.
             K.h = -1;
             gLg resultPath;

@@ -40,7 +40,7 @@ namespace mivavik170B
             }
             h = new ggg(this.o, c, new wxs[0]);
             h.oI(B);
-            gDk request = new gDk(G, gHu.C, c.v);
+            QueryRequest request = new QueryRequest(G, gHu.C, c.v);
             request.h = -1;
             request.S = h.oN();
             request.Q = h.od();

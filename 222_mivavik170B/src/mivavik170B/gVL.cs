@@ -25,7 +25,7 @@ namespace mivavik170B
             // Unlike the batch insert, no _id values are generated for these rows.
             h = new ggD(this.o, c, rows);
             h.oI(B);
-            gDk request = new gDk(G, gHu.C, c.v);
+            QueryRequest request = new QueryRequest(G, gHu.C, c.v);
             request.h = -1;
             request.S = h.oN();
             request.Q = h.od();

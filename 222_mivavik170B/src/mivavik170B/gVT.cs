@@ -30,7 +30,7 @@ namespace mivavik170B
             // The insert is aimed at bqc and not at the CREATE statement's own table object.
             insert.SetTable(bqc);
             h.oI(insert);
-            gDk request = new gDk(G, gHu.C, c.v);
+            QueryRequest request = new QueryRequest(G, gHu.C, c.v);
             request.h = -1;
             request.S = h.oN();
             request.Q = h.od();

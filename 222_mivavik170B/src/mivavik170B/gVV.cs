@@ -27,7 +27,7 @@ namespace mivavik170B
             }
             h = new ggD(this.o, c, new wxs[] { row });
             h.oI(B);
-            gDk request = new gDk(G, gHu.C, c.v);
+            QueryRequest request = new QueryRequest(G, gHu.C, c.v);
             request.h = -1;
             request.S = h.oN();
             request.Q = h.od();

@@ -20,11 +20,11 @@ namespace mivavik170B
             h = new ggR(this.o, c, R, query);
             gwC metadata = new gDs(R, this.o.GetCatalogName(), query);
             ColumnInfo[] columns = metadata.fp(G, query);
-            gDk request;
+            QueryRequest request;
             // The separator is the whole c.bpw string, while gHz uses only its first character.
             SqlTable table = gVw.E(query.y(), c.bpw);
             gLg path = gLg.P(table);
-            request = new gDk(G, path.L, c.v);
+            request = new QueryRequest(G, path.L, c.v);
             gLH selectInfo = gLH.v(gVw.s(columns, table));
             this.V = new gDY(c, path.S, selectInfo.g, selectInfo.R);
             request.S = h.oN();

@@ -22,7 +22,7 @@ namespace mivavik170B
             wxs[] rows = store.F(delete.GetSelect().GetTableName());
             h = new ggH(this.o, c, rows);
             h.oI(B);
-            gDk request = new gDk(G, gHu.C, c.v);
+            QueryRequest request = new QueryRequest(G, gHu.C, c.v);
             request.h = -1;
             request.S = h.oN();
             request.Q = h.od();

@@ -20,10 +20,10 @@ namespace mivavik170B
             h = new ggR(this.o, c, R, query);
             gwC metadata = new gDs(R, this.o.GetCatalogName(), query);
             ColumnInfo[] columns = metadata.fp(G, query);
-            gDk request;
+            QueryRequest request;
             // Only the first collection name in the query is used as the table.
             SqlTable table = new SqlTable(query.y().fe(0));
-            request = new gDk(G, table.GetName(), c.v);
+            request = new QueryRequest(G, table.GetName(), c.v);
             SqlStatement select = gVw.s(columns, table);
             this.V = new gDT(c, gDw.P(select.GetColumns(), "."[0]));
             request.S = h.oN();

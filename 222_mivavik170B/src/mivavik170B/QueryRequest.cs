@@ -2,7 +2,7 @@ namespace mivavik170B {
 	/// <summary>
 	/// A class that aids the tracking of the state of a request sent to the server.
 	/// </summary>
-	internal sealed class gDk {
+	internal sealed class QueryRequest {
 		public readonly string H;
 		public readonly string w;
 		public readonly bool N;
@@ -31,7 +31,7 @@ namespace mivavik170B {
 		/// The batch size and the limit both start at 0, which means no cap on the batch and no
 		/// limit on records.
 		/// </summary>
-		protected internal gDk(string database, string collection, bool option){
+		protected internal QueryRequest(string database, string collection, bool option){
 			H = database;
 			this.w = collection;
 			d = 1;
