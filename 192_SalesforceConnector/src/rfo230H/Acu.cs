@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace rfo230H
 {
-	class Acu<TKey, TValue> : AcB<TKey, TValue>
+	class Acu<TKey, TValue> : SortedMap<TKey, TValue>
 	{
 		public Acu() : base()
 		{

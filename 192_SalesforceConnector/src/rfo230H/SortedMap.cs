@@ -2,13 +2,13 @@ using System.Collections.Generic;
 
 namespace rfo230H
 {
-	class AcB<TKey, TValue> : SortedDictionary<TKey, TValue>
+	class SortedMap<TKey, TValue> : SortedDictionary<TKey, TValue>
 	{
-		public AcB() : base()
+		public SortedMap() : base()
 		{
 		}
 
-		public AcB(IComparer<TKey> pComparer)
+		public SortedMap(IComparer<TKey> pComparer)
 			: base(pComparer)
 		{
 		}
