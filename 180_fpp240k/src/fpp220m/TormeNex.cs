@@ -26,7 +26,7 @@ namespace fpp220m
         private int packetLength;
         private int waitLimit;
         private Bdn connection;
-        private BCF bufferSizer;
+        private ReceiveBufferTuner bufferSizer;
         private long queuedBytes;
         private long queueLimit = 51200L;
         private static int timeoutCount = 1;
@@ -39,7 +39,7 @@ namespace fpp220m
             headerLength = 0;
             packetLength = -1;
             this.connection = connection;
-            bufferSizer = new BCF(connection.yR());
+            bufferSizer = new ReceiveBufferTuner(connection.yR());
         }
         private int GetPacketLength()
         {

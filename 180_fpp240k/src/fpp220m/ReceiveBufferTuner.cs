@@ -5,7 +5,7 @@ namespace fpp220m
     /// Tunes the packet queue limit from read throughput. A positive configured size in megabytes
     /// disables tuning and always returns that size.
     /// </summary>
-    internal sealed class BCF
+    internal sealed class ReceiveBufferTuner
     {
         private static bool debug = false;
         private double delta;
@@ -22,7 +22,7 @@ namespace fpp220m
         //average size of the packet
         private long averagePacketSize = 0;
 
-        public BCF(int megabytes)
+        public ReceiveBufferTuner(int megabytes)
         {
             fixedSize = megabytes * 1024 * 1024;
         }
