@@ -32,7 +32,7 @@ namespace fpp230T
 
         private bool packetArrived;
 
-        private eQA bufferCounter;
+        private ReceiveBufferTuner bufferCounter;
 
         private bool throttled = false;
 
@@ -41,7 +41,7 @@ namespace fpp230T
         private System.Exception failure = null;
 
         /// <summary>
-        /// Starts near 50 KB and is retuned by eQA each time the queue drains after throttling.
+        /// Starts near 50 KB and is retuned by ReceiveBufferTuner each time the queue drains after throttling.
         /// </summary>
         private long queueLimit = 51200L;
 
@@ -54,7 +54,7 @@ namespace fpp230T
             this.headerLength = 0x00;
             this.packetLength = -0x01;
             this.connection = connection;
-            this.bufferCounter = new eQA(connection.QO());
+            this.bufferCounter = new ReceiveBufferTuner(connection.QO());
             return;
         }
 

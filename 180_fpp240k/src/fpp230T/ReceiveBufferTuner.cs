@@ -5,7 +5,7 @@ namespace fpp230T
     /// Tunes the queue size limit from read speed. A positive fixed size in MB turns all tuning
     /// off.
     /// </summary>
-    internal sealed class eQA
+    internal sealed class ReceiveBufferTuner
     {
         private long startTicks;
 
@@ -26,7 +26,7 @@ namespace fpp230T
 
         private long averagePacketSize = 0x00L;
 
-        public eQA(int megabytes)
+        public ReceiveBufferTuner(int megabytes)
         {
             this.fixedSize = megabytes * 0x0400 * 0x0400;
             return;
