@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 
 namespace pelnefen
 {
-	internal class Qrn : Qrs
+	internal class Qrn : SymmetricCipherBase
 	{
 		public Qrn()
 		{

@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 
 namespace pelnefen
 {
-	internal abstract class Qrs : SymmetricAlgorithm
+	internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 	{
 		public virtual int r()
 		{
@@ -76,7 +76,7 @@ namespace pelnefen
 			}
 		}
 
-		protected Qrs()
+		protected SymmetricCipherBase()
 		{
 		}
 	}
