@@ -9,14 +9,14 @@ namespace dlo150T
 	internal sealed class SZF
 	{
 		private string date = "";
-		private SZD eventType = SZD.F;
+		private ExtendedContactEventType eventType = ExtendedContactEventType.F;
 
 		/// <summary>
 		/// Constructs a new ExtendedContactEvent.
 		/// </summary>
 		/// <param name="when">The time that represents the event.</param>
 		/// <param name="eventType">The label associated with the event.</param>
-		public SZF(string when, SZD eventType)
+		public SZF(string when, ExtendedContactEventType eventType)
 		{
 			// If the value cannot be parsed and reformatted as yyyy-MM-dd, the raw input is kept
 			// so the event is still sent rather than dropped.
@@ -63,7 +63,7 @@ namespace dlo150T
 		/// Returns the type of the event it represents.
 		/// </summary>
 		/// <returns></returns>
-		public SZD e()
+		public ExtendedContactEventType e()
 		{
 			return this.eventType;
 		}

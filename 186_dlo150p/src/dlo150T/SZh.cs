@@ -59,7 +59,7 @@ namespace dlo150T
 					throw GFM.e("Contact Create", "You must specify an equal number of Event Types and Event Values");
 				}
 
-				SZD eventType = SZD.a(output.ph("eventtype#" + (i + 1)));
+				ExtendedContactEventType eventType = ExtendedContactEventType.a(output.ph("eventtype#" + (i + 1)));
 
 				contact.K(eventValue, eventType);
 			}

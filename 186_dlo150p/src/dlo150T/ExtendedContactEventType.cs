@@ -5,22 +5,22 @@ namespace dlo150T
 	/// <summary>
 	/// Represents the type of an <see cref="SZF"/> event.
 	/// </summary>
-	internal sealed class SZD
+	internal sealed class ExtendedContactEventType
 	{
 		/// <summary>
 		/// Anniversary is the only built-in event type; every other event type is custom.
 		/// </summary>
-		public static readonly SZD F = new SZD("anniversary");
+		public static readonly ExtendedContactEventType F = new ExtendedContactEventType("anniversary");
 
 		private string typeName;
 		private bool isCustom = false;
 
-		private SZD(string typeName)
+		private ExtendedContactEventType(string typeName)
 		{
 			this.typeName = typeName;
 		}
 
-		private SZD(string typeName, bool isCustom)
+		private ExtendedContactEventType(string typeName, bool isCustom)
 		{
 			this.typeName = typeName;
 			this.isCustom = isCustom;
@@ -58,7 +58,7 @@ namespace dlo150T
 		/// </summary>
 		/// <param name="eventType"></param>
 		/// <returns></returns>
-		public static SZD a(string eventType)
+		public static ExtendedContactEventType a(string eventType)
 		{
 			// Only "anniversary" in any case matches. Any other text becomes a custom event type
 			// that keeps its original casing.
@@ -70,7 +70,7 @@ namespace dlo150T
 			}
 			else
 			{
-				return new SZD(eventType, true);
+				return new ExtendedContactEventType(eventType, true);
 			}
 		}
 	}
