@@ -152,7 +152,7 @@ namespace dlo150T
 					throw GFM.e("Contact Create", "You must specify an equal number of Website Types and Website Values");
 				}
 
-				SZO websiteType = SZO.e(output.ph("websitetype#" + (i + 1)));
+				ExtendedContactWebsiteType websiteType = ExtendedContactWebsiteType.e(output.ph("websitetype#" + (i + 1)));
 				contact.g(website, websiteType, i == 0);
 
 			}

@@ -5,28 +5,28 @@ namespace dlo150T
 	/// <summary>
 	/// Represents the various ExtendedContactWebsite types.
 	/// </summary>
-	internal sealed class SZO
+	internal sealed class ExtendedContactWebsiteType
 	{
 		/// <summary>
 		/// Unlike the other type classes, website types have no schema URI prefix; both the type
 		/// and the custom name are the bare string.
 		/// </summary>
-		public static readonly SZO K = new SZO("home-page");
-		public static readonly SZO Q = new SZO("blog");
-		public static readonly SZO g = new SZO("profile");
-		public static readonly SZO R = new SZO("home");
-		public static readonly SZO cuh = new SZO("work");
-		public static readonly SZO F = new SZO("ftp");
+		public static readonly ExtendedContactWebsiteType K = new ExtendedContactWebsiteType("home-page");
+		public static readonly ExtendedContactWebsiteType Q = new ExtendedContactWebsiteType("blog");
+		public static readonly ExtendedContactWebsiteType g = new ExtendedContactWebsiteType("profile");
+		public static readonly ExtendedContactWebsiteType R = new ExtendedContactWebsiteType("home");
+		public static readonly ExtendedContactWebsiteType cuh = new ExtendedContactWebsiteType("work");
+		public static readonly ExtendedContactWebsiteType F = new ExtendedContactWebsiteType("ftp");
 
 		private string typeName = "";
 		private bool isCustom = false;
 
-		private SZO(string typeName)
+		private ExtendedContactWebsiteType(string typeName)
 		{
 			this.typeName = typeName;
 		}
 
-		private SZO(string typeName, bool isCustom)
+		private ExtendedContactWebsiteType(string typeName, bool isCustom)
 		{
 			this.typeName = typeName;
 			this.isCustom = isCustom;
@@ -55,7 +55,7 @@ namespace dlo150T
 		/// </summary>
 		/// <param name="type"></param>
 		/// <returns></returns>
-		public static SZO e(string type)
+		public static ExtendedContactWebsiteType e(string type)
 		{
 			// l() and m() both return the same name, so matching is a case-insensitive comparison
 			// against that name alone. The advertised value HOMEPAGE is also accepted for
@@ -88,7 +88,7 @@ namespace dlo150T
 			}
 			else
 			{
-				return new SZO(type, true);
+				return new ExtendedContactWebsiteType(type, true);
 			}
 		}
 
