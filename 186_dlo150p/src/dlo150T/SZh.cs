@@ -135,7 +135,7 @@ namespace dlo150T
 					throw GFM.e("Contact Create", "You must specify an equal number of Relation Types and Relation Values");
 				}
 
-				SZa relationType = SZa.t(output.ph("relationtype#" + (i + 1)));
+				ExtendedContactRelationType relationType = ExtendedContactRelationType.t(output.ph("relationtype#" + (i + 1)));
 
 				contact.N(relationValue, relationType);
 			}

@@ -5,32 +5,32 @@ namespace dlo150T
 	/// <summary>
 	/// Represents the various ExtendedContactRelation types.
 	/// </summary>
-	internal sealed class SZa
+	internal sealed class ExtendedContactRelationType
 	{
-		public static readonly SZa U = new SZa("assistant");
-		public static readonly SZa P = new SZa("brother");
-		public static readonly SZa g = new SZa("child");
-		public static readonly SZa Y = new SZa("domestic-partner");
-		public static readonly SZa F = new SZa("father");
-		public static readonly SZa a = new SZa("friend");
-		public static readonly SZa k = new SZa("manager");
-		public static readonly SZa v = new SZa("mother");
-		public static readonly SZa M = new SZa("parent");
-		public static readonly SZa q = new SZa("partner");
-		public static readonly SZa i = new SZa("referred-by");
-		public static readonly SZa c = new SZa("relative");
-		public static readonly SZa W = new SZa("sister");
-		public static readonly SZa R = new SZa("spouse");
+		public static readonly ExtendedContactRelationType U = new ExtendedContactRelationType("assistant");
+		public static readonly ExtendedContactRelationType P = new ExtendedContactRelationType("brother");
+		public static readonly ExtendedContactRelationType g = new ExtendedContactRelationType("child");
+		public static readonly ExtendedContactRelationType Y = new ExtendedContactRelationType("domestic-partner");
+		public static readonly ExtendedContactRelationType F = new ExtendedContactRelationType("father");
+		public static readonly ExtendedContactRelationType a = new ExtendedContactRelationType("friend");
+		public static readonly ExtendedContactRelationType k = new ExtendedContactRelationType("manager");
+		public static readonly ExtendedContactRelationType v = new ExtendedContactRelationType("mother");
+		public static readonly ExtendedContactRelationType M = new ExtendedContactRelationType("parent");
+		public static readonly ExtendedContactRelationType q = new ExtendedContactRelationType("partner");
+		public static readonly ExtendedContactRelationType i = new ExtendedContactRelationType("referred-by");
+		public static readonly ExtendedContactRelationType c = new ExtendedContactRelationType("relative");
+		public static readonly ExtendedContactRelationType W = new ExtendedContactRelationType("sister");
+		public static readonly ExtendedContactRelationType R = new ExtendedContactRelationType("spouse");
 
 		private string typeName;
 		private bool isCustom = false;
 
-		private SZa(string typeName)
+		private ExtendedContactRelationType(string typeName)
 		{
 			this.typeName = typeName;
 		}
 
-		private SZa(string typeName, bool isCustom)
+		private ExtendedContactRelationType(string typeName, bool isCustom)
 		{
 			this.typeName = typeName;
 			this.isCustom = isCustom;
@@ -59,7 +59,7 @@ namespace dlo150T
 		/// </summary>
 		/// <param name="type"></param>
 		/// <returns></returns>
-		public static SZa t(string type)
+		public static ExtendedContactRelationType t(string type)
 		{
 			string lowerType = type.ToLower();
 
@@ -123,7 +123,7 @@ namespace dlo150T
 			}
 			else
 			{
-				return new SZa(type, true);
+				return new ExtendedContactRelationType(type, true);
 			}
 		}
 
