@@ -8,7 +8,7 @@ namespace reo220Q
 	/// often in a table.
 	/// Also used for the column type names.
 	/// </summary>
-	internal sealed class SCP
+	internal sealed class StringCache
 	{
 		/// <summary>
 		/// One chain node per cached string: J is the string, A its full hash, and P the next entry
@@ -35,7 +35,7 @@ namespace reo220Q
 		/// <summary>
 		/// Constructs a new string hash table.
 		/// </summary>
-		public SCP() 
+		public StringCache() 
 		{
 			// The mask is always the table length minus one, and the length stays a power of two,
 			// so hash & mask picks a bucket. The table starts with 32 buckets.
