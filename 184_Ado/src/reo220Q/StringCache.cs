@@ -14,13 +14,13 @@ namespace reo220Q
 		/// One chain node per cached string: J is the string, A its full hash, and P the next entry
 		/// in the same bucket.
 		/// </summary>
-		internal sealed class SW
+		internal sealed class Entry
 		{
 			public string     J;
 			public int        A;
-			public SW         P;
+			public Entry      P;
 
-			public SW(string text, int hash, SW next)
+			public Entry(string text, int hash, Entry next)
 			{
 				this.J = text;
 				this.A = hash;
@@ -28,7 +28,7 @@ namespace reo220Q
 			}
 		}
 		private int seed;
-		private SW[] table;
+		private Entry[] table;
 		private int count;
 		private int mask;
 	
@@ -40,7 +40,7 @@ namespace reo220Q
 			// The mask is always the table length minus one, and the length stays a power of two,
 			// so hash & mask picks a bucket. The table starts with 32 buckets.
 			mask = 31;
-			table = new SW[mask + 1];
+			table = new Entry[mask + 1];
 			// The seed comes from the tick count, so the same text gets a different hash in each
 			// instance.
 			seed = System.Environment.TickCount;
@@ -64,7 +64,7 @@ namespace reo220Q
 				hash -= hash >> 11;
 				hash -= hash >> 5;
 				// The hash can be negative, but & mask still yields an index from 0 to mask.
-				SW entry = table[hash & mask];
+				Entry entry = table[hash & mask];
 				while (entry != null) 
 				{
 					// The stored hash is compared first, so the character-by-character check runs
@@ -86,7 +86,7 @@ namespace reo220Q
 		private string Add(string text, int hash)
 		{
 			int index = hash & mask;
-			SW entry = new SW(text, hash, table[index]);
+			Entry entry = new Entry(text, hash, table[index]);
 			table[index] = entry;
 			// The count is compared before it is incremented. With 32 buckets, the 32nd add
 			// triggers the rehash, which doubles the table to 64.
@@ -104,17 +104,17 @@ namespace reo220Q
 		{
 			// For example, a mask of 31 becomes 63 and the new table holds 64 buckets.
 			int newCapacity = (mask << 1) + 1;
-			SW[] newTable = new SW[newCapacity + 1];
-			SW[] src      = table;
+			Entry[] newTable = new Entry[newCapacity + 1];
+			Entry[] src      = table;
 			for (int j = 0 ; j < src.Length ; j++) 
 			{
-				SW entry = src[j];
+				Entry entry = src[j];
 				while (entry != null) 
 				{
 					// The full hash kept in A avoids rehashing the text. Relinking reverses the
 					// order of entries within a bucket, which lookups do not depend on.
 					int index = entry.A & newCapacity;
-					SW next = entry.P;
+					Entry next = entry.P;
 					entry.P = newTable[index];
 					newTable[index] = entry;
 					entry = next;
