@@ -1,6 +1,6 @@
 namespace fu230w
 {
-	internal abstract class wvY
+	internal abstract class LzmaCoderBase
 	{
 		public struct bl
 		{
