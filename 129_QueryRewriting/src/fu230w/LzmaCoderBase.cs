@@ -2,7 +2,7 @@ namespace fu230w
 {
 	internal abstract class LzmaCoderBase
 	{
-		public struct bl
+		public struct State
 		{
 			public uint b;
 
