@@ -4,57 +4,57 @@ namespace fu230w
 	{
 		public struct State
 		{
-			public uint b;
+			public uint Index;
 
-			public void P()
+			public void Init()
 			{
-				this.b = 0u;
+				this.Index = 0u;
 			}
 
 			/// <summary>
 			/// Literal step: states 0-3 go to 0, 4-9 drop by 3, and 10-11 drop by 6.
 			/// </summary>
-			public void V()
+			public void UpdateChar()
 			{
-				if (this.b < 4u)
+				if (this.Index < 4u)
 				{
-					this.b = 0u;
+					this.Index = 0u;
 				}
 				else
 				{
-					if (this.b < 10u)
+					if (this.Index < 10u)
 					{
-						this.b -= 3u;
+						this.Index -= 3u;
 					}
 					else
 					{
-						this.b -= 6u;
+						this.Index -= 6u;
 					}
 				}
 			}
 
-			public void o()
+			public void UpdateMatch()
 			{
-				this.b = (uint)((this.b < 7u) ? 7 : 10);
+				this.Index = (uint)((this.Index < 7u) ? 7 : 10);
 			}
 
-			public void L()
+			public void UpdateRep()
 			{
-				this.b = (uint)((this.b < 7u) ? 8 : 11);
+				this.Index = (uint)((this.Index < 7u) ? 8 : 11);
 			}
 
-			public void u()
+			public void UpdateShortRep()
 			{
-				this.b = (uint)((this.b < 7u) ? 9 : 11);
+				this.Index = (uint)((this.Index < 7u) ? 9 : 11);
 			}
 
 			/// <summary>
 			/// True for states 0-6. Every transition above maps those to 7-9 and higher states to
 			/// 10-11.
 			/// </summary>
-			public bool I()
+			public bool IsCharState()
 			{
-				return this.b < 7u;
+				return this.Index < 7u;
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace fu230w
 		/// Lengths 2-5 give 0-3, and longer lengths give 3. Below 2, the uint wraps and also gives
 		/// 3.
 		/// </summary>
-		public static uint s(uint len)
+		public static uint GetLenToPosState(uint len)
 		{
 			len -= 2u;
 			uint result;
