@@ -109,7 +109,7 @@ namespace ZenraRa {
 					_platPropertyManager = ruo240C.vi.H(GetPlatform(value));
 					ruo240C.sC tempConnectionStrBuilder = new ruo240C.sC(value);
 					ruo240C.sx tempBuilder = new ruo240C.sx();
-					ruo240C.sE item;
+					ruo240C.ConnectionStringPair item;
 
 					// Each parsed entry is copied into a fresh builder and that builder's output
 					// is handed to the base, so the base parses a re-serialised form rather than

@@ -7,7 +7,7 @@ namespace ruo240C {
   /// Reads a connection string pair by pair, in the order written; I returns null at the end.
   /// </summary>
   internal sealed class sC {
-    private readonly List<sE> _pairs = new List<sE>();
+    private readonly List<ConnectionStringPair> _pairs = new List<ConnectionStringPair>();
     private int _next;
 
     public sC(string connectionString) {
@@ -15,11 +15,11 @@ namespace ruo240C {
       DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
       parsed.ConnectionString = connectionString;
       foreach (string key in parsed.Keys) {
-        _pairs.Add(new sE(key, Convert.ToString(parsed[key])));
+        _pairs.Add(new ConnectionStringPair(key, Convert.ToString(parsed[key])));
       }
     }
 
-    public sE I() {
+    public ConnectionStringPair I() {
       return _next < _pairs.Count ? _pairs[_next++] : null;
     }
   }

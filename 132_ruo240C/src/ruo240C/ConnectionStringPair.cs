@@ -2,11 +2,11 @@ namespace ruo240C {
   /// <summary>
   /// One keyword (s) and its value (P) read from a connection string.
   /// </summary>
-  internal sealed class sE {
+  internal sealed class ConnectionStringPair {
     public readonly string s;
     public readonly string P;
 
-    public sE(string key, string value) {
+    public ConnectionStringPair(string key, string value) {
       s = key;
       P = value;
     }
