@@ -107,7 +107,7 @@ namespace ZenraRa {
 					// the base assignment goes through this class's indexer and TrySetValue, which
 					// consult PropertyManagerInternal.
 					_platPropertyManager = ruo240C.vi.H(GetPlatform(value));
-					ruo240C.sC tempConnectionStrBuilder = new ruo240C.sC(value);
+					ruo240C.ConnectionStringReader tempConnectionStrBuilder = new ruo240C.ConnectionStringReader(value);
 					ruo240C.sx tempBuilder = new ruo240C.sx();
 					ruo240C.ConnectionStringPair item;
 

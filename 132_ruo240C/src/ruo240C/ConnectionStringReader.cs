@@ -6,11 +6,11 @@ namespace ruo240C {
   /// <summary>
   /// Reads a connection string pair by pair, in the order written; I returns null at the end.
   /// </summary>
-  internal sealed class sC {
+  internal sealed class ConnectionStringReader {
     private readonly List<ConnectionStringPair> _pairs = new List<ConnectionStringPair>();
     private int _next;
 
-    public sC(string connectionString) {
+    public ConnectionStringReader(string connectionString) {
       // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
       DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
       parsed.ConnectionString = connectionString;
