@@ -70,7 +70,7 @@ namespace ZenraRa {
 		/// </summary>
 		public new string ConnectionString {
 			get {
-				ruo240C.sx tempConnectionStringBuilder = new ruo240C.sx();
+				ruo240C.ConnectionStringWriter tempConnectionStringBuilder = new ruo240C.ConnectionStringWriter();
 
 				foreach (var temp in this.Keys) {
 					string key = (string)temp;
@@ -108,7 +108,7 @@ namespace ZenraRa {
 					// consult PropertyManagerInternal.
 					_platPropertyManager = ruo240C.vi.H(GetPlatform(value));
 					ruo240C.ConnectionStringReader tempConnectionStrBuilder = new ruo240C.ConnectionStringReader(value);
-					ruo240C.sx tempBuilder = new ruo240C.sx();
+					ruo240C.ConnectionStringWriter tempBuilder = new ruo240C.ConnectionStringWriter();
 					ruo240C.ConnectionStringPair item;
 
 					// Each parsed entry is copied into a fresh builder and that builder's output

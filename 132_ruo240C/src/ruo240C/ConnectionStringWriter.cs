@@ -6,7 +6,7 @@ namespace ruo240C {
   /// Writes keyword/value pairs as one connection string, quoting values the way
   /// DbConnectionStringBuilder reads them back.
   /// </summary>
-  internal sealed class sx {
+  internal sealed class ConnectionStringWriter {
     private readonly StringBuilder _builder = new StringBuilder();
 
     public void t(string key, string value) {
