@@ -7,7 +7,7 @@ namespace ruo220N {
     /// </summary>
     internal sealed class Uei : Uec, Uep {
         private Uea assembler;
-        private Ueb<USa> queue;
+        private SimpleQueue<USa> queue;
         private int packetSize;
         private long cancelValue;
         private Uln tunnel;
@@ -35,10 +35,10 @@ namespace ruo220N {
         }
         public void Y() {
             this.assembler = new Uea(this, this.packetSize);
-            this.queue = new Ueb<USa>();
+            this.queue = new SimpleQueue<USa>();
         }
         public void P() {
-            this.queue = new Ueb<USa>();
+            this.queue = new SimpleQueue<USa>();
         }
         public USa f() {
             lock (this.syncRoot) {

@@ -4,7 +4,7 @@ namespace ruo220N {
     /// <summary>
     /// Thin FIFO wrapper; callers provide their own locking.
     /// </summary>
-    internal sealed class Ueb<T> {
+    internal sealed class SimpleQueue<T> {
         private Queue<T> items = new Queue<T>();
 
         public int m() {
