@@ -42,12 +42,12 @@ namespace ruo240C
             // Each request gets a new assembler and an empty queue, which discards any partly
             // assembled packet.
             this.assembler = new Kdm(this, this.packetSize);
-            this.queue = new KdJ<KWH>();
+            this.queue = new SimpleQueue<KWH>();
         }
 
         public void S()
         {
-            queue = new KdJ<KWH>();
+            queue = new SimpleQueue<KWH>();
         }
 
         public KWH x()
@@ -184,7 +184,7 @@ namespace ruo240C
 
         private Kdm assembler;
 
-        private KdJ<KWH> queue;
+        private SimpleQueue<KWH> queue;
 
         private int packetSize;
 

@@ -5,7 +5,7 @@ namespace ruo240C
     /// <summary>
     /// Not thread-safe by itself; KdU only accesses it under its lock.
     /// </summary>
-    internal sealed class KdJ<T>
+    internal sealed class SimpleQueue<T>
 	{
 		public int v()
 		{
