@@ -16,11 +16,11 @@ namespace fi240Q
 
 		private readonly object syncRoot = new object();
 
-		private hAG<hAV> smallBuffers = new hAG<hAV>();
+		private SimpleQueue<hAV> smallBuffers = new SimpleQueue<hAV>();
 
-		private hAG<hAV> mediumBuffers = new hAG<hAV>();
+		private SimpleQueue<hAV> mediumBuffers = new SimpleQueue<hAV>();
 
-		private hAG<hAV> largeBuffers = new hAG<hAV>();
+		private SimpleQueue<hAV> largeBuffers = new SimpleQueue<hAV>();
 
 		private OGI<hAV> otherBuffers = new OGI<hAV>();
 

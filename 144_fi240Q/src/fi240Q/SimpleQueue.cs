@@ -7,7 +7,7 @@ namespace fi240Q
 	/// FIFO store behind the pool's size classes; it has no locking of its own and relies on the
 	/// caller's lock.
 	/// </summary>
-	internal sealed class hAG<T>
+	internal sealed class SimpleQueue<T>
 	{
 		private Queue<T> items = new Queue<T>();
 
