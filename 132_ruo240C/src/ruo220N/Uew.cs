@@ -142,7 +142,7 @@ namespace  ruo220N
 			// Option 6 with a first byte of 1 means the server supports federated authentication;
 			// a missing option or an empty value counts as unsupported and throws.
 			bool federatedAuthentication = false;
-			foreach (Ule opt in request.R())
+			foreach (PreloginOption opt in request.R())
 			{
 				byte[] buffer;
 				if (opt.m == 6)

@@ -30,12 +30,12 @@ namespace ruo220N
 		/// </summary>
 		protected internal virtual void De(UlM preLogin, UHn settings)
 		{
-			nVO<Ule> options = preLogin.R().h();
+			nVO<PreloginOption> options = preLogin.R().h();
 			try
 			{
 				while (options.MoveNext())
 				{
-					Ule rr = options.Current;
+					PreloginOption rr = options.Current;
 					if (((byte)1) != rr.m)
 					{
 						continue;

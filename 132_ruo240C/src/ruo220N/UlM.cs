@@ -7,33 +7,33 @@ namespace ruo220N
 	/// </summary>
 	internal sealed class UlM
 	{
-		private RMS<Ule> options;
+		private RMS<PreloginOption> options;
 
 		protected internal UlM(USe stream)
 		{
-			this.options = new RMS<Ule>();
-			Ule x = null;
+			this.options = new RMS<PreloginOption>();
+			PreloginOption x = null;
 			int tok;
 
 			while (255 != (tok = stream.FV())) /// 0xFF
 			{
-				x = new Ule(tok);
+				x = new PreloginOption(tok);
 				x.k = stream.rp();
 				x.C = stream.rp();
 				options.Add(x);
 			}
 			// The 255 terminator is stored as an option with no data.
-			x = new Ule(tok);
+			x = new PreloginOption(tok);
 			x.C = 0;
 			x.k = 0;
 			options.Add(x);
 
-			nVO<Ule> items = options.h();
+			nVO<PreloginOption> items = options.h();
 			try
 			{
 				while (items.MoveNext())
 				{
-					Ule xp = items.Current;
+					PreloginOption xp = items.Current;
 					if (xp.C > 0)
 					{
 						// Data is read in sequence and stated offsets are ignored, so data must
@@ -52,9 +52,9 @@ namespace ruo220N
 			}
 		}
 
-		public RMS<Ule> R()
+		public RMS<PreloginOption> R()
 		{
-			RMS<Ule> t = this.options;
+			RMS<PreloginOption> t = this.options;
 			return t;
 		}
 	}
