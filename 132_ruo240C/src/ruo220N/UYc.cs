@@ -9,16 +9,16 @@ using System.Xml.Serialization;
 
 
 internal class UYc {
-    public UYp U;
+    public PacketHeader U;
     public byte[] k;
 
-    public UYc() : this(new UYp()) {
+    public UYc() : this(new PacketHeader()) {
     }
 
     /// <summary>
-    /// Keeps the given UYp reference without copying; the default constructor supplies a fresh one.
+    /// Keeps the given PacketHeader reference without copying; the default constructor supplies a fresh one.
     /// </summary>
-    public UYc(UYp private_ds) {
+    public UYc(PacketHeader private_ds) {
         U = private_ds;
     }
 }

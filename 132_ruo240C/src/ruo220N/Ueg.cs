@@ -13,7 +13,7 @@ namespace ruo220N {
         private USa packet;
         private int position;
         private int limit;
-        private UYp header;
+        private PacketHeader header;
         private byte[] scratch;
         private RMS<USa> consumed = new RMS<USa>();
 
@@ -22,7 +22,7 @@ namespace ruo220N {
             // limit starts at -1 so any read before a packet loads takes the slow path through gX
             // instead of indexing a null buffer.
             this.limit = -1;
-            this.header = new UYp();
+            this.header = new PacketHeader();
             this.position = 0;
             // Scratch holds multi-byte values and short strings split across packets; 256 bytes
             // covers every fixed-width read, and Dr falls back to yO for longer strings.

@@ -5,7 +5,7 @@ using System.Data.Common;
 /// <summary>
 /// Plain holder of protocol fields; all default to zero.
 /// </summary>
-internal class UYp {
+internal class PacketHeader {
     public short r;
     public short d;
     public int E;
@@ -13,7 +13,7 @@ internal class UYp {
     public short Q;
     public byte A;
 
-    public UYp() {
+    public PacketHeader() {
     }
 }
 }
