@@ -88,11 +88,11 @@ namespace  ruo220N
 					{
 						Uwp enVar = (Uwp) token;
 						// An environment change of type 0x14 carries federated-authentication
-						// routing details and is raised as UlY.
+						// routing details and is raised as RoutingException.
 						if (enVar.K == 0x14)
 						{
 							UFz prelFedAuth = (UFz) enVar.J;
-							throw new UlY(prelFedAuth.j, prelFedAuth.b, prelFedAuth.f);
+							throw new RoutingException(prelFedAuth.j, prelFedAuth.b, prelFedAuth.f);
 						}
 					}
 				}

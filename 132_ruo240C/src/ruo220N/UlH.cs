@@ -83,7 +83,7 @@ namespace ruo220N
 
 		/// <summary>
 		/// Any error token makes the login fail, with the messages joined and the last error's N
-		/// field as the name. Change type 20 raises UlY.
+		/// field as the name. Change type 20 raises RoutingException.
 		/// </summary>
 		protected internal void q(UOn response, UHn settings)
 		{
@@ -151,7 +151,7 @@ namespace ruo220N
 					else if (sw.K == 20)
 					{
 						UFz qw = (UFz)sw.J;
-						throw new UlY(qw.j, qw.b, qw.f);
+						throw new RoutingException(qw.j, qw.b, qw.f);
 					}
 				}
 			}

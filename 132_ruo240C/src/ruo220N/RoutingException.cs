@@ -6,7 +6,7 @@ namespace ruo220N
 	/// Thrown when the server sends change type 20 during login, carrying a protocol, port and
 	/// server.
 	/// </summary>
-	internal sealed class UlY : System.Exception
+	internal sealed class RoutingException : System.Exception
 	{
 		private readonly byte protocol;
 
@@ -14,7 +14,7 @@ namespace ruo220N
 
 		private readonly string server;
 
-		public UlY(byte protocol, int port, string server)
+		public RoutingException(byte protocol, int port, string server)
 		{
 			this.protocol = protocol;
 			this.port = port;
