@@ -2,7 +2,7 @@ using System;
 
 namespace ruo200u
 {
-  internal sealed class YXY
+  internal sealed class UnixTimeConverter
   {
     private static long epochOffset;
 
@@ -27,12 +27,12 @@ namespace ruo200u
       return result;
     }
 
-    static YXY()
+    static UnixTimeConverter()
     {
       DateTime epoch = new DateTime(1970, 1, 1);
       DateTime start = new DateTime(1, 1, 1);
       // The number of milliseconds from year 1 to 1970, used by both conversions.
-      YXY.epochOffset = (epoch - start).Ticks / 10000L;
+      UnixTimeConverter.epochOffset = (epoch - start).Ticks / 10000L;
     }
 
   }
