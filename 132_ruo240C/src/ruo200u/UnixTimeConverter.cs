@@ -9,7 +9,7 @@ namespace ruo200u
     /// <summary>
     /// Converts local ticks to Unix milliseconds.
     /// </summary>
-    public static long O(long ticks)
+    public static long LocalTicksToUnixMilliseconds(long ticks)
     {
       DateTime time = new DateTime((long)ticks);
       time = time.ToUniversalTime();
@@ -17,7 +17,7 @@ namespace ruo200u
       return result;
     }
 
-    public static long K(long milliseconds)
+    public static long UnixMillisecondsToLocalTicks(long milliseconds)
     {
 
       // The inverse: Unix milliseconds to local ticks.
