@@ -5,7 +5,7 @@ namespace ruo200u
     /// Wildcard matching: '*' matches any run, '?' one character, [..] a set or range, and '\'
     /// escapes the next character.
     /// </summary>
-    internal sealed class YSK
+    internal sealed class WildcardMatcher
     {
         public static bool T(string text, string pattern)
         {
