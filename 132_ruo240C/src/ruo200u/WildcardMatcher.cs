@@ -7,23 +7,23 @@ namespace ruo200u
     /// </summary>
     internal sealed class WildcardMatcher
     {
-        public static bool T(string text, string pattern)
+        public static bool Match(string text, string pattern)
         {
             // Null text or pattern throws, because ToCharArray is called on them directly.
-            bool matches = M(text.ToCharArray(), 0, pattern.ToCharArray(), 0);
+            bool matches = Match(text.ToCharArray(), 0, pattern.ToCharArray(), 0);
             return matches;
         }
-        public static bool v(string text, string pattern, bool ignoreCase)
+        public static bool Match(string text, string pattern, bool ignoreCase)
         {
-            bool matches = M(text.ToCharArray(), 0, pattern.ToCharArray(), 0, ignoreCase);
+            bool matches = Match(text.ToCharArray(), 0, pattern.ToCharArray(), 0, ignoreCase);
             return matches;
         }
-        public static bool M(char[] text, int textPos, char[] pattern, int patternPos)
+        public static bool Match(char[] text, int textPos, char[] pattern, int patternPos)
         {
-            bool matches = M(text, textPos, pattern, patternPos, false);
+            bool matches = Match(text, textPos, pattern, patternPos, false);
             return matches;
         }
-        public static bool M(char[] text, int textPos, char[] pattern, int patternPos, bool ignoreCase)
+        public static bool Match(char[] text, int textPos, char[] pattern, int patternPos, bool ignoreCase)
         {
             while (true)
             {
@@ -52,7 +52,7 @@ namespace ruo200u
                     // be exponential for many stars.
                     while (true)
                     {
-                        if (M(text, textPos, pattern, patternPos, ignoreCase))
+                        if (Match(text, textPos, pattern, patternPos, ignoreCase))
                         {
                             return true;
                         }
