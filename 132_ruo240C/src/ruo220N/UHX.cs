@@ -867,7 +867,7 @@ namespace ruo220N
 			switch (Param.dfb)
 			{
 			case 31:
-				throw new Exception(UYO.j("NULLTYPE"));
+				throw new Exception(ErrorMessages.j("NULLTYPE"));
 			case 34:
 			case 37:
 			case 45:
@@ -945,7 +945,7 @@ namespace ruo220N
 				break;
 			case 55:
 			case 63:
-				throw new Exception(UYO.j("DECIMALTYPE"));
+				throw new Exception(ErrorMessages.j("DECIMALTYPE"));
 			case 56:
 				alienSID = 11;
 				cLength = -1;
@@ -1051,7 +1051,7 @@ namespace ruo220N
 				break;
 			default:
 				// Unknown type codes raise an error naming the code.
-				throw new Exception(UYO.j(string.Concat(Param.dfb)));
+				throw new Exception(ErrorMessages.j(string.Concat(Param.dfb)));
 			}
 			RMS<string> extended = new RMS<string>();
 			extended.Add("IsUnsigned");

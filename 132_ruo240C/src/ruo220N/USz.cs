@@ -210,7 +210,7 @@ namespace ruo220N
 			}
 			else
 			{
-				throw new System.IO.IOException(UYO.RR);
+				throw new System.IO.IOException(ErrorMessages.RR);
 			}
 		}
 		private static Encoding asciiEncoding = Encoding.ASCII;

@@ -142,7 +142,7 @@ namespace ruo220N {
                 if (length == 16)
                     return this.DX(length, column);
 
-                throw new UYz(20, UYO.R(length, "GUIDTYPE"));
+                throw new UYz(20, ErrorMessages.R(length, "GUIDTYPE"));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -172,7 +172,7 @@ namespace ruo220N {
                     if (size == 8)
                         return value;
 
-                    throw new UYz(1, UYO.j("INT(" + size + ")"));
+                    throw new UYz(1, ErrorMessages.j("INT(" + size + ")"));
                 }
 
                 int length = this.FV();
@@ -196,7 +196,7 @@ namespace ruo220N {
                     return (version < UYa.k) ? ru() : this.Fz();
                 }
 
-                throw new UYz(1, UYO.j("INT(" + length + ")"));
+                throw new UYz(1, ErrorMessages.j("INT(" + length + ")"));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -204,7 +204,7 @@ namespace ruo220N {
 
         public object P() {
             try {
-                throw new UYz(20, UYO.j("DECIMALTYPE and NUMERICTYPE"));
+                throw new UYz(20, ErrorMessages.j("DECIMALTYPE and NUMERICTYPE"));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -230,7 +230,7 @@ namespace ruo220N {
                     return (1 & this.FV()) > 0;
                 }
 
-                throw new UYz(1, UYO.j("BIT(" + length + ")"));
+                throw new UYz(1, ErrorMessages.j("BIT(" + length + ")"));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -341,7 +341,7 @@ namespace ruo220N {
                 }                    
             }
 
-            throw new UYz(1, UYO.j("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
+            throw new UYz(1, ErrorMessages.j("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
         }
 
         public object pg(long version, int length, short precision, short scale) {
@@ -431,7 +431,7 @@ namespace ruo220N {
                 }
             }
 
-            throw new UYz(1, UYO.j("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
+            throw new UYz(1, ErrorMessages.j("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
         }
 
         public object E(UFb column, byte[] key, long version) {
@@ -452,7 +452,7 @@ namespace ruo220N {
                     if (size == 8)
                         return (version < UYa.k) ? (double)USF.j(decrypted) : (double)USF.x(decrypted);
 
-                    throw new UYz(1, UYO.j("FLTN() VARLEN: " + size));
+                    throw new UYz(1, ErrorMessages.j("FLTN() VARLEN: " + size));
                 }
 
                 int length = this.FV();
@@ -468,7 +468,7 @@ namespace ruo220N {
                     return (version < UYa.k) ? (double)rW() : (double)rQ();
                 }
 
-                throw new UYz(1, UYO.j("FLTN() VARLEN: " + length));
+                throw new UYz(1, ErrorMessages.j("FLTN() VARLEN: " + length));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -513,7 +513,7 @@ namespace ruo220N {
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
-            throw new UYz(1, UYO.j("MONEY()VARLEN: " + length));
+            throw new UYz(1, ErrorMessages.j("MONEY()VARLEN: " + length));
         }
 
         private object ReadMoney(long version, int length) {
@@ -542,7 +542,7 @@ namespace ruo220N {
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
-            throw new UYz(1, UYO.j("MONEY()VARLEN: " + length));
+            throw new UYz(1, ErrorMessages.j("MONEY()VARLEN: " + length));
         }
 
         public object R(UFb column, byte[] key) {
@@ -570,7 +570,7 @@ namespace ruo220N {
                     return data;
                 }
 
-                throw new UYz(1, UYO.j("DATETIMN(" + length + ")"));
+                throw new UYz(1, ErrorMessages.j("DATETIMN(" + length + ")"));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -600,7 +600,7 @@ namespace ruo220N {
                     data = this.DX(3, column);
                 } else {
                     if (length != 4) {
-                        throw new UYz(1, UYO.j("DATENTYPE() VARLEN: " + length));
+                        throw new UYz(1, ErrorMessages.j("DATENTYPE() VARLEN: " + length));
                     }
 
                     data = this.DX(4, column);
@@ -638,7 +638,7 @@ namespace ruo220N {
                     data = this.DX(4, column);
                 } else {
                     if (length != 5) {
-                        throw new UYz(1, UYO.j("TIMENTYPE(" + scale + ") VARLEN: " + length));
+                        throw new UYz(1, ErrorMessages.j("TIMENTYPE(" + scale + ") VARLEN: " + length));
                     }
 
                     data = this.DX(5, column);
@@ -668,7 +668,7 @@ namespace ruo220N {
                     data = this.DX(7, column);
                 } else {
                     if (length != 8) {
-                        throw new UYz(1, UYO.j("TIMENTYPE(" + scale + ") VARLEN: " + length));
+                        throw new UYz(1, ErrorMessages.j("TIMENTYPE(" + scale + ") VARLEN: " + length));
                     }
 
                     data = this.DX(8, column);
@@ -707,7 +707,7 @@ namespace ruo220N {
                     data = this.DX(9, column);
                 } else {
                     if (timeLength != 8) {
-                        throw new UYz(1, UYO.j("DATETIMEOFFSETN(" + scale + ") VARLEN: " + timeLength));
+                        throw new UYz(1, ErrorMessages.j("DATETIMEOFFSETN(" + scale + ") VARLEN: " + timeLength));
                     }
 
                     data = this.DX(10, column);
@@ -722,7 +722,7 @@ namespace ruo220N {
         public object d(UFb column, long version) {
             try {
                 if (version >= UYa.k)
-                    throw new UYz(1, UYO.j("CHAR"));
+                    throw new UYz(1, ErrorMessages.j("CHAR"));
 
                 int length = this.FV();
                 return this.DX(length, column);
@@ -734,7 +734,7 @@ namespace ruo220N {
         public object v(UFb column, long version) {
             try {
                 if (version >= UYa.k)
-                    throw new UYz(1, UYO.j("VARCHAR"));
+                    throw new UYz(1, ErrorMessages.j("VARCHAR"));
 
                 int length = this.FV();
                 return this.DX(length, column);
@@ -746,7 +746,7 @@ namespace ruo220N {
         public object d(long version) {
             try {
                 if (version >= UYa.k)
-                    throw new UYz(1, UYO.j("BINARY"));
+                    throw new UYz(1, ErrorMessages.j("BINARY"));
 
                 int length = this.FV();
                 return yO(length);
@@ -758,7 +758,7 @@ namespace ruo220N {
         public object m(long version) {
             try {
                 if (version >= UYa.k)
-                    throw new UYz(1, UYO.j("VARBINARY"));
+                    throw new UYz(1, ErrorMessages.j("VARBINARY"));
 
                 int length = this.FV();
                 return yO(length);
@@ -925,7 +925,7 @@ namespace ruo220N {
 
         public object q() {
             try {
-                throw new UYz(1, UYO.j("XMLTYPE"));
+                throw new UYz(1, ErrorMessages.j("XMLTYPE"));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -933,7 +933,7 @@ namespace ruo220N {
 
         public object d() {
             try {
-                throw new UYz(1, UYO.j("UDTTYPE"));
+                throw new UYz(1, ErrorMessages.j("UDTTYPE"));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -991,7 +991,7 @@ namespace ruo220N {
         public object L(UFb column, long version) {
             try {
                 if (version < UYa.k) {
-                    throw new UYz(1, UYO.j("SSVARIANTTYPE"));
+                    throw new UYz(1, ErrorMessages.j("SSVARIANTTYPE"));
                 }
 
                 int totalLength = this.FM();
@@ -1109,7 +1109,7 @@ namespace ruo220N {
                     }
                 }
 
-                throw new UYz(1, UYO.U(baseType, propertyLength));
+                throw new UYz(1, ErrorMessages.U(baseType, propertyLength));
             } catch (System.Exception ex) {
                 throw new System.Exception(Sc.jH(ex));
             }
@@ -1129,7 +1129,7 @@ namespace ruo220N {
                 chunks = new USO();
             } else {
                 if (totalLength > (ulong)int.MaxValue) {
-                    throw new UYz(1, UYO.j("PLP VARLEN: " + totalLength));
+                    throw new UYz(1, ErrorMessages.j("PLP VARLEN: " + totalLength));
                 }
 
                 result = new byte[(int)totalLength];
@@ -1142,7 +1142,7 @@ namespace ruo220N {
                     break;
 
                 if (chunkLength > (long)((chunks != null) ? int.MaxValue - offset : result.Length - offset)) {
-                    throw new UYz(1, UYO.j("PLP CHUNK VARLEN: " + chunkLength));
+                    throw new UYz(1, ErrorMessages.j("PLP CHUNK VARLEN: " + chunkLength));
                 }
 
                 byte[] chunk = yO((int)chunkLength);
@@ -1175,7 +1175,7 @@ namespace ruo220N {
                 chunks = new USO();
             } else {
                 if (totalLength > (ulong)int.MaxValue) {
-                    throw new UYz(1, UYO.j("PLP VARLEN: " + totalLength));
+                    throw new UYz(1, ErrorMessages.j("PLP VARLEN: " + totalLength));
                 }
 
                 if (column.u == null) {
@@ -1197,7 +1197,7 @@ namespace ruo220N {
                 }
 
                 if (chunkLength > (long)((chunks != null) ? int.MaxValue - offset : (int)totalLength - offset)) {
-                    throw new UYz(1, UYO.j("PLP CHUNK VARLEN: " + chunkLength));
+                    throw new UYz(1, ErrorMessages.j("PLP CHUNK VARLEN: " + chunkLength));
                 }
 
                 if (chunks != null) {

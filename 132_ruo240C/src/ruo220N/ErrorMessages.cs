@@ -19,7 +19,7 @@ using System.Xml.Serialization;
 /// <summary>
 /// Fixed English message texts and formatting helpers for driver errors and diagnostics.
 /// </summary>
-internal class UYO {
+internal class ErrorMessages {
     public static string b = "Unknown command.";
 
     public static string M = "The connection is not opened.";
