@@ -182,7 +182,7 @@ namespace ruo200u
                 {
                     return this.PP(length, buffer);
                 }
-                throw new WRj(20, WRv.N(length, "GUIDTYPE"));
+                throw new WRj(20, ErrorMessages.N(length, "GUIDTYPE"));
             }
             catch (Exception exception)
             {
@@ -227,7 +227,7 @@ namespace ruo200u
                     }
                     return this.tk();
                 }
-                throw new WRj(1, WRv.v("INT(" + typelen + ")"));
+                throw new WRj(1, ErrorMessages.v("INT(" + typelen + ")"));
             }
             catch (Exception exception)
             {
@@ -239,7 +239,7 @@ namespace ruo200u
         {
             try
             {
-                throw new WRj(20, WRv.v("DECIMALTYPE and NUMERICTYPE"));
+                throw new WRj(20, ErrorMessages.v("DECIMALTYPE and NUMERICTYPE"));
             }
             catch (Exception exception)
             {
@@ -260,7 +260,7 @@ namespace ruo200u
                 {
                     return ((this.oQ() & 1) > 0);
                 }
-                throw new WRj(1, WRv.v("BIT(" + typelen + ")"));
+                throw new WRj(1, ErrorMessages.v("BIT(" + typelen + ")"));
             }
             catch (Exception exception)
             {
@@ -372,7 +372,7 @@ namespace ruo200u
                 }
                 return result;
             }
-            throw new WRj(1, WRv.v("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
+            throw new WRj(1, ErrorMessages.v("DECIMALN(" + precision + ", " + scale + ")VARLEN: " + length));
         }
 
         public object ii(long tdsVersion)
@@ -400,7 +400,7 @@ namespace ruo200u
                     }
                     return (double)this.ty();
                 }
-                throw new WRj(1, WRv.v("FLTN() VARLEN: " + typlen));
+                throw new WRj(1, ErrorMessages.v("FLTN() VARLEN: " + typlen));
             }
             catch (Exception exception)
             {
@@ -454,7 +454,7 @@ namespace ruo200u
             {
                 throw new Exception(Xz.eP(exception));
             }
-            throw new WRj(1, WRv.v("MONEY()VARLEN: " + length));
+            throw new WRj(1, ErrorMessages.v("MONEY()VARLEN: " + length));
         }
 
         public object iH(WXg buffer)
@@ -476,7 +476,7 @@ namespace ruo200u
                     byte[] longValue = this.PP(8, buffer);
                     return longValue;
                 }
-                throw new WRj(1, WRv.v("DATETIMN(" + datalen + ")"));
+                throw new WRj(1, ErrorMessages.v("DATETIMN(" + datalen + ")"));
             }
             catch (Exception exception)
             {
@@ -506,7 +506,7 @@ namespace ruo200u
                 {
                     return this.PP(4, buffer);
                 }
-                throw new WRj(1, WRv.v("DATENTYPE() VARLEN: " + length));
+                throw new WRj(1, ErrorMessages.v("DATENTYPE() VARLEN: " + length));
             }
             catch (Exception exception)
             {
@@ -540,7 +540,7 @@ namespace ruo200u
                 {
                     return this.PP(5, buffer);
                 }
-                throw new WRj(1, WRv.v("TIMENTYPE(" + scale + ") VARLEN: " + length));
+                throw new WRj(1, ErrorMessages.v("TIMENTYPE(" + scale + ") VARLEN: " + length));
             }
             catch (Exception exception)
             {
@@ -574,7 +574,7 @@ namespace ruo200u
                 {
                     return this.PP(8, buffer);
                 }
-                throw new WRj(1, WRv.v("TIMENTYPE(" + scale + ") VARLEN: " + length));
+                throw new WRj(1, ErrorMessages.v("TIMENTYPE(" + scale + ") VARLEN: " + length));
             }
             catch (Exception exception)
             {
@@ -612,7 +612,7 @@ namespace ruo200u
                 {
                     return this.PP(10, buffer);
                 }
-                throw new WRj(1, WRv.v("DATETIMEOFFSETN(" + scale + ") VARLEN: " + timeLength));
+                throw new WRj(1, ErrorMessages.v("DATETIMEOFFSETN(" + scale + ") VARLEN: " + timeLength));
             }
             catch (Exception exception)
             {
@@ -626,7 +626,7 @@ namespace ruo200u
             {
                 if (tdsVersion >= WRl.dmf)
                 {
-                    throw new WRj(1, WRv.v("CHAR"));
+                    throw new WRj(1, ErrorMessages.v("CHAR"));
                 }
                 int length = this.oQ();
                 return this.PP(length, buffer);
@@ -643,7 +643,7 @@ namespace ruo200u
             {
                 if (tdsVersion >= WRl.dmf)
                 {
-                    throw new WRj(1, WRv.v("VARCHAR"));
+                    throw new WRj(1, ErrorMessages.v("VARCHAR"));
                 }
                 int length = this.oQ();
                 return this.PP(length, buffer);
@@ -660,7 +660,7 @@ namespace ruo200u
             {
                 if (tdsVersion >= WRl.dmf)
                 {
-                    throw new WRj(1, WRv.v("BINARY"));
+                    throw new WRj(1, ErrorMessages.v("BINARY"));
                 }
                 int length = this.oQ();
                 return this.XX(length);
@@ -677,7 +677,7 @@ namespace ruo200u
             {
                 if (tdsVersion >= WRl.dmf)
                 {
-                    throw new WRj(1, WRv.v("VARBINARY"));
+                    throw new WRj(1, ErrorMessages.v("VARBINARY"));
                 }
                 int length = this.oQ();
                 return this.XX(length);
@@ -835,7 +835,7 @@ namespace ruo200u
         {
             try
             {
-                throw new WRj(1, WRv.v("XMLTYPE"));
+                throw new WRj(1, ErrorMessages.v("XMLTYPE"));
             }
             catch (Exception exception)
             {
@@ -847,7 +847,7 @@ namespace ruo200u
         {
             try
             {
-                throw new WRj(1, WRv.v("UDTTYPE"));
+                throw new WRj(1, ErrorMessages.v("UDTTYPE"));
             }
             catch (Exception exception)
             {
@@ -1057,9 +1057,9 @@ namespace ruo200u
                     }
                     // A base type that does not match the property length of any branch ends up
                     // here.
-                    throw new WRj(1, WRv.D(baseType, propertyLength));
+                    throw new WRj(1, ErrorMessages.D(baseType, propertyLength));
                 }
-                throw new WRj(1, WRv.v("SSVARIANTTYPE"));
+                throw new WRj(1, ErrorMessages.v("SSVARIANTTYPE"));
             }
             catch (Exception exception)
             {
@@ -1094,7 +1094,7 @@ namespace ruo200u
                 // refused before any allocation.
                 if (dataLen > (ulong)int.MaxValue)
                 {
-                    throw new WRj(1, WRv.v("PLP VARLEN: " + dataLen));
+                    throw new WRj(1, ErrorMessages.v("PLP VARLEN: " + dataLen));
                 }
                 buf = new byte[(int)dataLen];
             }
@@ -1112,7 +1112,7 @@ namespace ruo200u
                 if ((chunkLen > int.MaxValue)
                         || ((cBuffer == null) && (chunkLen > (long)(buf.Length - offset))))
                 {
-                    throw new WRj(1, WRv.v("PLP CHUNK VARLEN: " + chunkLen));
+                    throw new WRj(1, ErrorMessages.v("PLP CHUNK VARLEN: " + chunkLen));
                 }
                 byte[] chunk = this.XX((int)chunkLen);
                 if (cBuffer != null)

@@ -205,7 +205,7 @@ namespace ruo200u
         private void RaiseIOException(Exception e)
         {
             if (e is null)
-                throw new IOException(WRv.pp);
+                throw new IOException(ErrorMessages.pp);
 
             string msg = "";
             msg = e.Message;

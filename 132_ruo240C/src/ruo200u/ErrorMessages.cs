@@ -5,7 +5,7 @@ namespace ruo200u
     /// <summary>
     /// Fixed English error message texts plus helpers that build messages from values.
     /// </summary>
-    internal class WRv
+    internal class ErrorMessages
     {
         public static string S = "Unknown command.";
 
