@@ -111,7 +111,7 @@ namespace ZenraRa {
 				// discarded here.
 				_platPropertyManager = Ux.P(GetPlatform(value));
  				fendavel.lf parser = new fendavel.lf(value);
-				fendavel.lR pair = null;
+				fendavel.ConnectionStringPair pair = null;
 				fendavel.lh builder = new fendavel.lh();
 
 				// Each parsed pair is copied as it stands. Values go into the base dictionary

@@ -7,7 +7,7 @@ namespace fendavel {
     /// Reads a connection string pair by pair, in the order written; k returns null at the end.
     /// </summary>
     internal sealed class lf {
-        private readonly List<lR> pairs = new List<lR>();
+        private readonly List<ConnectionStringPair> pairs = new List<ConnectionStringPair>();
         private int next;
 
         public lf(string connectionString) {
@@ -15,11 +15,11 @@ namespace fendavel {
             DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
             parsed.ConnectionString = connectionString;
             foreach (string key in parsed.Keys) {
-                pairs.Add(new lR(key, Convert.ToString(parsed[key])));
+                pairs.Add(new ConnectionStringPair(key, Convert.ToString(parsed[key])));
             }
         }
 
-        public lR k() {
+        public ConnectionStringPair k() {
             return next < pairs.Count ? pairs[next++] : null;
         }
     }

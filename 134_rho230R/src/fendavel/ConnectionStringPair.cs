@@ -2,11 +2,11 @@ namespace fendavel {
     /// <summary>
     /// One keyword and its value, as read from a connection string.
     /// </summary>
-    internal sealed class lR {
+    internal sealed class ConnectionStringPair {
         public readonly string R;
         public readonly string C;
 
-        public lR(string key, string value) {
+        public ConnectionStringPair(string key, string value) {
             R = key;
             C = value;
         }
