@@ -110,7 +110,7 @@ namespace ZenraRa {
 				// which properties the new manager accepts. The old manager and its values are
 				// discarded here.
 				_platPropertyManager = Ux.P(GetPlatform(value));
- 				fendavel.lf parser = new fendavel.lf(value);
+ 				fendavel.ConnectionStringReader parser = new fendavel.ConnectionStringReader(value);
 				fendavel.ConnectionStringPair pair = null;
 				fendavel.lh builder = new fendavel.lh();
 
