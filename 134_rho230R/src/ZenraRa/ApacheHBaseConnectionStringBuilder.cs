@@ -76,7 +76,7 @@ namespace ZenraRa {
 		/// </summary>
 		public string ConnectionString {
 			get {
-				lh builder = new lh();
+				ConnectionStringWriter builder = new ConnectionStringWriter();
 				foreach (string key in this.Keys) {
 					string lowerKey = key.ToLowerInvariant();
 					// TryGetValue is called again with the same key here. Only keys that pass
@@ -112,7 +112,7 @@ namespace ZenraRa {
 				_platPropertyManager = Ux.P(GetPlatform(value));
  				fendavel.ConnectionStringReader parser = new fendavel.ConnectionStringReader(value);
 				fendavel.ConnectionStringPair pair = null;
-				fendavel.lh builder = new fendavel.lh();
+				fendavel.ConnectionStringWriter builder = new fendavel.ConnectionStringWriter();
 
 				// Each parsed pair is copied as it stands. Values go into the base dictionary
 				// only, not into the platform manager.

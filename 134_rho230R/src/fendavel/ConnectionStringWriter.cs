@@ -6,7 +6,7 @@ namespace fendavel {
     /// Writes keyword/value pairs as one connection string, quoting values the way
     /// DbConnectionStringBuilder reads them back.
     /// </summary>
-    internal sealed class lh {
+    internal sealed class ConnectionStringWriter {
         private readonly StringBuilder text = new StringBuilder();
 
         public void O(string key, string value) {
