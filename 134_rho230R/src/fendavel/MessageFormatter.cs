@@ -4,7 +4,7 @@ namespace fendavel {
     /// <summary>
     /// Builds the provider's message texts.
     /// </summary>
-    internal static class ll {
+    internal static class MessageFormatter {
         /// <summary>
         /// Fills the message's {0}, {1}... with args, with the invariant culture.
         /// </summary>
