@@ -1527,7 +1527,7 @@ namespace ZenraRa {
 		}
 
 		private Exception InvalidKeyword(string keyword) {
-			return new ArgumentException(MessageFormatter.e("Keyword not supported: '{0}'", new object[] { keyword }));
+			return new ArgumentException(MessageFormatter.Format("Keyword not supported: '{0}'", new object[] { keyword }));
 		}
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace fendavel {
         /// <summary>
         /// Fills the message's {0}, {1}... with args, with the invariant culture.
         /// </summary>
-        public static string e(string message, params object[] args) {
+        public static string Format(string message, params object[] args) {
             return string.Format(CultureInfo.InvariantCulture, message, args);
         }
     }
