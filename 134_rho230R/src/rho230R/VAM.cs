@@ -140,7 +140,7 @@ namespace rho230R
 				log.I(VAU.F, "SQLGetDescField", "recNumber: {0}, fieldIdentifier: {1}, value: {2}, bufferLength: {3}, stringLength: {4}", recNumber, fieldIdentifier, value, bufferLength, stringLength);
 			}
 			base.M();
-			VAO error = null;
+			OdbcDiagnostic error = null;
 			VAt field = null;
 			// The record is fetched with create set to true, so reading any field, even a header
 			// field, makes sure record recNumber exists.
@@ -300,7 +300,7 @@ namespace rho230R
 				log.B(VAU.F, "SQLGetDescRec", "recNumber: {0}, name: {1}, bufferLength: {2}, stringLength: {3}, type: {4}, subType: {5}, length: {6}, precision: {7}, scale: {8}, nullable: {9}", recNumber, name, bufferLength, stringLength, type, subType, length, precision, scale, nullable);
 			}
 			base.M();
-			VAO error = null;
+			OdbcDiagnostic error = null;
 			VML record = this.H((int)recNumber, true);
 			// Each output is written in turn, and the first failure returns at once, so outputs
 			// after the failing one stay untouched.
@@ -349,7 +349,7 @@ namespace rho230R
 				log.CC(VAU.F, "SQLSetDescField", "recNumber: {0}, fieldIdentifier: {1}, value: {2}, bufferLength: {3}", recNumber, fieldIdentifier, value, bufferLength);
 			}
 			base.M();
-			VAO error = null;
+			OdbcDiagnostic error = null;
 			VML record = this.H((int)recNumber, true);
 			switch(fieldIdentifier)
 			{

@@ -34,7 +34,7 @@ namespace rho230R
 		{
 			base.g(VAU.F, "SQLAllocHandle", "handleType: SQL_HANDLE_DBC(2), outputHandle: {0}", new object[] { outputHandle });
 			VAS connection = this.I();
-			VAO value = VAj.M(connection, outputHandle);
+			OdbcDiagnostic value = VAj.M(connection, outputHandle);
 			return base.w(value);
 		}
 		public int N(ushort direction, IntPtr serverName, short bufferLength1, IntPtr nameLength1, IntPtr description, short bufferLength2, IntPtr nameLength2, int encoding)
@@ -44,7 +44,7 @@ namespace rho230R
 			{
 				log.P(VAU.F, "SQLDataSources", "direction: {0}, serverName: {1}, bufferLength1: {2}, nameLength1: {3}, description: {4}, bufferLength2: {5}, nameLength2: {6}", direction, serverName, bufferLength1, nameLength1, description, bufferLength2, nameLength2);
 			}
-			VAO error = null;
+			OdbcDiagnostic error = null;
 			VAQ sources = new VAQ();
 			switch(direction)
 			{
@@ -103,7 +103,7 @@ namespace rho230R
 			{
 				log.P(VAU.F, "SQLDrivers", "fDirection: {0}, szDriverDesc: {1}, cbDriverDescMax: {2}, pcbDriverDesc: {3}, szDriverAttributes: {4}, cbDrvrAttrMax: {5}, pcbDrvrAttr: {6}", direction, driverDescription, driverDescriptionMax, driverDescriptionLength, driverAttributes, driverAttributesMax, driverAttributesLength);
 			}
-			VAO error = null;
+			OdbcDiagnostic error = null;
 			ushort num = direction;
 			if(num != 1 && num != 2)
 			{
@@ -193,7 +193,7 @@ namespace rho230R
 					// because those connections would be left without their environment.
 					if(connection.s() || connection.H() != IntPtr.Zero)
 					{
-						VAO error = VAB.b;
+						OdbcDiagnostic error = VAB.b;
 						int result = base.w(error);
 						return result;
 					}
@@ -208,7 +208,7 @@ namespace rho230R
 			{
 				log.A(VAU.F, "SQLSetEnvAttr", "attribute: {0}, value: {1}, stringLength: {2}", attribute, value, stringLength);
 			}
-			VAO error = null;
+			OdbcDiagnostic error = null;
 			switch(attribute)
 			{
 			case 200L:
@@ -235,7 +235,7 @@ namespace rho230R
 			{
 				log.CC(VAU.F, "SQLGetEnvAttr", "attribute: {0}, value: {1}, bufferLength: {2}, stringLength: {3}", attribute, value, bufferLength, stringLength);
 			}
-			VAO error = null;
+			OdbcDiagnostic error = null;
 			VAt field = null;
 			switch(attribute)
 			{
@@ -421,10 +421,10 @@ namespace rho230R
 		/// cursor is already at the last entry. A current value missing from the list gives an
 		/// index of -1, which restarts at entries[0].
 		/// </summary>
-		private static VAO NextEntry(string[] entries, ref string current, ushort direction)
+		private static OdbcDiagnostic NextEntry(string[] entries, ref string current, ushort direction)
 		{
 			bool flag = entries.Length == 0;
-			VAO result;
+			OdbcDiagnostic result;
 			if (flag)
 			{
 				current = null;

@@ -6,14 +6,14 @@ namespace rho230R
 	/// Diagnostic record with native error, state code and message. Copies made with server and
 	/// connection names carry origin details.
 	/// </summary>
-	internal sealed class VAO
+	internal sealed class OdbcDiagnostic
 	{
 		private int nativeError;
 		private string sqlState;
 		private string message;
 		private string connectionName = null;
 		private string serverName = null;
-		public VAO(int nativeError, string sqlState, string message)
+		public OdbcDiagnostic(int nativeError, string sqlState, string message)
 		{
 			this.nativeError = nativeError;
 			this.sqlState = sqlState;
@@ -22,7 +22,7 @@ namespace rho230R
 		/// <summary>
 		/// Copies only the code, state and message; the caller sets the origin names.
 		/// </summary>
-		private VAO(VAO other)
+		private OdbcDiagnostic(OdbcDiagnostic other)
 		{
 			this.nativeError = other.nativeError;
 			this.sqlState = other.sqlState;
@@ -118,19 +118,19 @@ namespace rho230R
 			};
 			return (Array.IndexOf<string>(array, this.sqlState) > -1) ? "ODBC 3.0" : "ISO 9075";
 		}
-		public VAO N(string server, string connection)
+		public OdbcDiagnostic N(string server, string connection)
 		{
-			VAO result = new VAO(this)
+			OdbcDiagnostic result = new OdbcDiagnostic(this)
 			{
 				connectionName = ((connection == null) ? string.Empty : connection),
 				serverName = ((server == null) ? string.Empty : server)
 			};
 			return result;
 		}
-		public VAO r(string newMessage)
+		public OdbcDiagnostic r(string newMessage)
 		{
 			// The new record keeps the connection and server names.
-			VAO result = new VAO(this.nativeError, this.sqlState, newMessage);
+			OdbcDiagnostic result = new OdbcDiagnostic(this.nativeError, this.sqlState, newMessage);
 			result.connectionName = this.connectionName;
 			result.serverName = this.serverName;
 			return result;
