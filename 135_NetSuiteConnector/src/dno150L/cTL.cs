@@ -9,7 +9,7 @@ namespace dno150L
 	/// </summary>
 	internal class cTL
 	{
-		private static ckv<cTh> sessions = new ckv<cTh>();
+		private static ckv<PooledSession> sessions = new ckv<PooledSession>();
 		private static string syncRoot = "";
 
 		private static int defaultSessionTimeout = 10;
@@ -39,7 +39,7 @@ namespace dno150L
             {
                 Monitor.Enter(syncRoot, ref lockTaken);
 
-                cTh session = null;
+                PooledSession session = null;
 
                 for (int i = 0; i < sessions.qr(); i++)
                 {
@@ -164,7 +164,7 @@ namespace dno150L
 					timeout = cwv.cA(connectionProps.GetAttr("timeout"));
 				}
 
-				cTh session = AcquireSession(connection, placeholderId, timeout);
+				PooledSession session = AcquireSession(connection, placeholderId, timeout);
 				try
 				{
 					int sessionTimeout = defaultSessionTimeout;
@@ -250,7 +250,7 @@ namespace dno150L
 		/// Polls every 500 ms until a session for this user and account is free or below the limit.
 		/// A timeout of 5 seconds gives a deadline 5000 ms past the ckc.W() value at entry.
 		/// </summary>
-		private static cTh AcquireSession(cQc connection, string placeholderId, int timeout) 
+		private static PooledSession AcquireSession(cQc connection, string placeholderId, int timeout) 
 		{
 			long deadline = -1L;
 			if (timeout > 0)
@@ -258,7 +258,7 @@ namespace dno150L
 				deadline = ckc.W() + timeout * 1000;
 			}
 
-			cTh session = null;
+			PooledSession session = null;
 			while (true)
 			{
 				if (deadline > -1 && !(deadline >= ckc.W()))
@@ -298,7 +298,7 @@ namespace dno150L
 				}
 			}
 
-			cTh result = session;
+			PooledSession result = session;
 			return result;
 		}
 
@@ -308,7 +308,7 @@ namespace dno150L
 		/// that busy session is returned, making the caller wait. With the default limit of 0, the
 		/// first busy match stops the search. With no match, a new busy placeholder entry is added.
 		/// </summary>
-		private static cTh FindSession(cQc connection, string placeholderId) 
+		private static PooledSession FindSession(cQc connection, string placeholderId) 
 		{
 			cAu languageService = (cAu)connection.qj("language.service");
 			cPv connectionProps = languageService.qu("_connection");
@@ -321,11 +321,11 @@ namespace dno150L
 			}
 
 			int busyCount = 0;
-			cTh session = null;
+			PooledSession session = null;
 
 			for (int i = 0; i < sessions.qr(); i++)
 			{
-				// User is compared lowercased because cTh stores it lowercased.
+				// User is compared lowercased because PooledSession stores it lowercased.
 				if (!sessions.a(i).I.Equals(accountId) || !sessions.a(i).q.Equals(user.ToLower()))
 				{
 					continue;
@@ -347,11 +347,11 @@ namespace dno150L
 
 			if (session == null)
 			{
-				session = new cTh(placeholderId, user, accountId, -1, true);
+				session = new PooledSession(placeholderId, user, accountId, -1, true);
 				sessions.Add(session);
 			}
 
-			cTh result = session;
+			PooledSession result = session;
 			return result;
 		}
 

@@ -1,6 +1,6 @@
 namespace dno150L
 {
-	internal sealed class cTh
+	internal sealed class PooledSession
 	{
 		public string A;
 
@@ -12,7 +12,7 @@ namespace dno150L
 
 		public bool d;
 
-		public cTh(string sessionId, string user, string accountId, int expires, bool inUse)
+		public PooledSession(string sessionId, string user, string accountId, int expires, bool inUse)
 		{
 			this.A = sessionId;
 			q = user.ToLower();
