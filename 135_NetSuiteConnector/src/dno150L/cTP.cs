@@ -90,7 +90,7 @@ namespace dno150L {
 						// Each "#" attribute is appended once per custom table, so the lookup
 						// results come back in the same order as the custom tables in the list.
 						for (int i = 0; i < tables.g(); i++) {
-							cTM table = (cTM)tables.T(i);
+							TableInfo table = (TableInfo)tables.T(i);
 							if (!table.v) { continue; }
 							g.SetAttr("basereftype#", "CustomizationRef");
 							g.SetAttr("type#", "customRecordType");
@@ -104,7 +104,7 @@ namespace dno150L {
 							// Results are consumed from the front of cjp, one per custom table,
 							// and the loop stops early if fewer rows than tables come back.
 							for (int i = 0; i < tables.g() && cjp.g() > 0; i++) {
-								cTM table = (cTM)tables.T(i);
+								TableInfo table = (TableInfo)tables.T(i);
 								if (!table.v) { continue; }
 								table.J = cwv.cx(((cPv)cjp.T(0)).GetAttr("scriptid"));
 								table.w = ((cPv)cjp.T(0)).GetAttr("scriptid");
@@ -122,7 +122,7 @@ namespace dno150L {
 							// Removing an entry shifts the later ones down, so i is stepped back
 							// to avoid skipping the next table.
 							for (int i = 0; i < tables.g(); i++) {
-								cTM table = (cTM)tables.T(i);
+								TableInfo table = (TableInfo)tables.T(i);
 								if (!(cwv.cb(tableFilter) || tableFilter.ToLower().Equals(table.J.ToLower()))) {
 									tables.d(i);
 									i--;
@@ -142,7 +142,7 @@ namespace dno150L {
 								// this relies on the filter leaving a single table at the front.
 								if (cjp.g() > 0) {
 									cPv row = (cPv)cjp.T(0);
-									cTM table = (cTM)tables.T(0);
+									TableInfo table = (TableInfo)tables.T(0);
 									table.w = row.GetAttr("scriptid");
 								}
 							}
@@ -173,7 +173,7 @@ namespace dno150L {
 		private void AddStandardTables(cPv[] standardTables) {
 			for (int i = 0; i < standardTables.Length; i++) {
 				cPv customRecordType = standardTables[i];
-				cTM table = new cTM();
+				TableInfo table = new TableInfo();
 
 				table.J = customRecordType.GetAttr("tablename");
 				if (table.J.Equals("CustomRecord") || table.J.Equals("InventoryDetail") || table.J.StartsWith("InventoryDetail_") || table.J.EndsWith("_customFieldList")) { continue; }
@@ -293,7 +293,7 @@ namespace dno150L {
 
 			for (int i = 0; i < cjp.g(); i++) {
 				cPv customRecordType = (cPv)cjp.T(i);
-				cTM table = new cTM();
+				TableInfo table = new TableInfo();
 				if (useSimpleNames) {
 					table.J = cwv.cH(customRecordType.GetAttr("name"));
 				}
@@ -328,7 +328,7 @@ namespace dno150L {
 
 			for (int i = 0; i < cjp.g(); i++) {
 				cPv customRecordType = (cPv)cjp.T(i);
-				cTM table = new cTM();
+				TableInfo table = new TableInfo();
 				if (useSimpleNames) {
 					table.J = cwv.cH(customRecordType.GetAttr("name"));
 				}
@@ -350,12 +350,12 @@ namespace dno150L {
 		/// renamed with a numeric suffix, as in Foo, Foo2, Foo3, and i is stepped back so the new
 		/// name is compared again at the same spot.
 		/// </summary>
-		private void InsertTable(cTM table) {
+		private void InsertTable(TableInfo table) {
 			bool inserted = false;
 			int suffix = 2;
 			string orig = table.J;
 			for (int i = 0; i < tables.g(); i++) {
-				cTM temp = (cTM)tables.T(i);
+				TableInfo temp = (TableInfo)tables.T(i);
 				int comparison = temp.J.CompareTo(table.J);
 				if (comparison > 0) {
 					tables.b(table, i);
@@ -374,7 +374,7 @@ namespace dno150L {
 
 		private void PushTables() {
 			for (int i = 0; i < tables.g(); i++) {
-				cTM table = (cTM)tables.T(i);
+				TableInfo table = (TableInfo)tables.T(i);
 				// The filter match ignores case. An empty filter pushes every table.
 				if (!(cwv.cb(tableFilter) || tableFilter.ToLower().Equals(table.J.ToLower()))) { continue; }
 

@@ -4,7 +4,7 @@ namespace dno150L {
 	/// fields can be set to null from attributes, which is why PushTables falls back to empty
 	/// strings for them.
 	/// </summary>
-	internal sealed class cTM {
+	internal sealed class TableInfo {
 		public string J = "";
 		public string V = "";
 		public string w = "";
