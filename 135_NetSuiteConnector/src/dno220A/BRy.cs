@@ -11,7 +11,7 @@ namespace dno220A
   internal class BRy : BMq, Wl, Gi
   {
     private string tableName = "";
-    private UGl<BRU> recordTypes = new UGl<BRU>();
+    private UGl<TableInfo> recordTypes = new UGl<TableInfo>();
 
     private UEM<string, string> searchTypes = new UEM<string, string>();
     private UEM<string, string> deletedTypes = new UEM<string, string>();
@@ -127,7 +127,7 @@ namespace dno220A
 
               for (int idx = 0; idx < this.recordTypes.E(); idx++)
               {
-                BRU recordType = this.recordTypes.K(idx);
+                TableInfo recordType = this.recordTypes.K(idx);
 
                 if (recordType.M)
                 {
@@ -148,7 +148,7 @@ namespace dno220A
                 // each one is used once and removed, and the loop stops when they run out.
                 for (int idx = 0; idx < this.recordTypes.E() && dhu.E() > 0; idx++)
                 {
-                  BRU recordType = this.recordTypes.K(idx);
+                  TableInfo recordType = this.recordTypes.K(idx);
 
                   if (recordType.M)
                   {
@@ -173,7 +173,7 @@ namespace dno220A
               // being skipped after removal.
               for (int idx = 0; idx < this.recordTypes.E(); idx++)
               {
-                BRU recordType = this.recordTypes.K(idx);
+                TableInfo recordType = this.recordTypes.K(idx);
 
                 if (ap.uW(tableName) || tableName.ToLower().Equals(recordType.s.ToLower()))
                 {
@@ -200,7 +200,7 @@ namespace dno220A
                 if (dhu.E() > 0)
                 {
                   UHE row = dhu.K(0);
-                  BRU recordType = this.recordTypes.K(0);
+                  TableInfo recordType = this.recordTypes.K(0);
 
                   recordType.J = row.JD("scriptid");
                 }
@@ -236,7 +236,7 @@ namespace dno220A
       for (int h = 0; h < rows.Length; h++)
       {
         UHE row = rows[h];
-        BRU recordType = new BRU();
+        TableInfo recordType = new TableInfo();
 
         recordType.s = row.JD("tablename");
 
@@ -408,7 +408,7 @@ namespace dno220A
       for (int index = 0; index < dhu.E(); index++)
       {
         UHE row = dhu.K(index);
-        BRU recordType = new BRU();
+        TableInfo recordType = new TableInfo();
 
         if (altNaming)
           recordType.s = ap.VP(row.JD("name"));
@@ -454,7 +454,7 @@ namespace dno220A
       for (int index = 0; index < dhu.E(); index++)
       {
         UHE row = dhu.K(index);
-        BRU recordType = new BRU();
+        TableInfo recordType = new TableInfo();
 
         if (useScriptIds)
           recordType.s = row.JD("customizationref_scriptid");
@@ -476,7 +476,7 @@ namespace dno220A
     }
 
     // Sorting list of record types (for duplicate table names)
-    private void AddRecordType(BRU recordType)
+    private void AddRecordType(TableInfo recordType)
     {
       // Keeps recordTypes sorted by lowercase name and renames clashing names with a number.
       bool inserted = false;
@@ -488,7 +488,7 @@ namespace dno220A
 
       for (int index = 0; index < this.recordTypes.E(); index++)
       {
-        BRU existing = this.recordTypes.K(index);
+        TableInfo existing = this.recordTypes.K(index);
         // On a clash the display name gets one suffix and the key the next, e.g. "Foo" becomes
         // "Foo2" with key "foo3"; index-- rechecks the same entry against the new key.
         bool duplicate = ap.IO(existing.P, recordType.P);
@@ -519,7 +519,7 @@ namespace dno220A
     {
       for (int index = 0; index < this.recordTypes.E(); index++)
       {
-        BRU recordType = this.recordTypes.K(index);
+        TableInfo recordType = this.recordTypes.K(index);
 
         // With a tablename filter only the matching table, by case-insensitive name, is written
         // out.

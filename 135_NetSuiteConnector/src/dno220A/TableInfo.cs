@@ -7,7 +7,7 @@ namespace dno220A
   /// One table entry: s is the table name and P its lowercase sort key; M marks custom records and
   /// lists and F deleted record support.
   /// </summary>
-  sealed class BRU
+  sealed class TableInfo
   {
     public string s = "";
     public string P = "";
