@@ -102,7 +102,7 @@ namespace dno230Y {
 						// Options ending in "#" appear to add one entry per custom table, in table
 						// order.
 						for (int index = 0; index < tables.C(); index++) {
-							qJP table = tables.f(index);
+							TableInfo table = tables.f(index);
 							flag = !table.N;
 							if (!flag) {
 								dhh.PP("basereftype#", "CustomizationRef");
@@ -120,7 +120,7 @@ namespace dno230Y {
 							// tables were listed; each is consumed from the front, and the loop
 							// stops when results run out.
 							for (int index = 0; index < tables.C() && C.C() > 0; index++) {
-								qJP table = tables.f(index);
+								TableInfo table = tables.f(index);
 								flag = !table.N;
 								if (!flag) {
 									table.j = wn.UU(C.f(0).jQ("scriptid"));
@@ -141,7 +141,7 @@ namespace dno230Y {
 						// Tables not matching the filter are removed, and index is stepped back so
 						// the shifted next table is not skipped.
 						for (int index = 0; index < tables.C(); index++) {
-							qJP table = tables.f(index);
+							TableInfo table = tables.f(index);
 							flag = wn.sT(tableNameFilter) || tableNameFilter.ToLower().Equals(table.j.ToLower());
 							if (!flag) {
 								tables.H(index);
@@ -164,7 +164,7 @@ namespace dno230Y {
 							flag = C.C() <= 0;
 							if (!flag) {
 								qeR row = C.f(0);
-								qJP table = tables.f(0);
+								TableInfo table = tables.f(0);
 								table.Q = row.jQ("scriptid");
 							}
 						}
@@ -198,7 +198,7 @@ namespace dno230Y {
 		{
 			for (int index = 0; index < rows.Length; index++) {
 				qeR row = rows[index];
-				qJP table = new qJP();
+				TableInfo table = new TableInfo();
 				table.j = row.jQ("tablename");
 				bool flag = !table.j.Equals("CustomRecord") && !table.j.StartsWith("CustomRecord_") && !table.j.Equals("InventoryDetail") && !table.j.StartsWith("InventoryDetail_") && !table.j.EndsWith("_customFieldList");
 				if (!flag) {
@@ -355,7 +355,7 @@ namespace dno230Y {
 			bool usedScriptId = false;
 			for (int index = 0; index < C.C(); index++) {
 				qeR row = C.f(index);
-				qJP table = new qJP();
+				TableInfo table = new TableInfo();
 				flag = !useLowerCase;
 				if (!flag) {
 					table.j = wn.Ug(row.jQ("name"));
@@ -394,7 +394,7 @@ namespace dno230Y {
 			useLowerCase = N.iA(qyP.aI, useLowerCase);
 			for (int index = 0; index < C.C(); index++) {
 				qeR row = C.f(index);
-				qJP table = new qJP();
+				TableInfo table = new TableInfo();
 				bool flag = !useScriptIds;
 				if (!flag) {
 					table.j = row.jQ("customizationref_scriptid");
@@ -421,14 +421,14 @@ namespace dno230Y {
 		/// Keeps tables sorted by lower-case name and unique: a clash appends 2, 3 and so on and
 		/// rechecks from the same position, e.g. "Item" then "Item" becomes "Item2".
 		/// </summary>
-		private void InsertTable(qJP table)
+		private void InsertTable(TableInfo table)
 		{
 			bool inserted = false;
 			string name = table.j;
 			table.X = name.ToLower();
 			int suffix = 2;
 			for (int index = 0; index < this.tables.C(); index++) {
-				qJP existing = this.tables.f(index);
+				TableInfo existing = this.tables.f(index);
 				bool sameName = wn.er(existing.X, table.X);
 				int order = existing.X.CompareTo(table.X);
 				bool flag = !sameName;
@@ -463,7 +463,7 @@ namespace dno230Y {
 		private void WriteRows()
 		{
 			for (int index = 0; index < this.tables.C(); index++) {
-				qJP table = this.tables.f(index);
+				TableInfo table = this.tables.f(index);
 				bool flag = wn.sT(tableNameFilter) || tableNameFilter.ToLower().Equals(table.j.ToLower());
 				if (!flag) {
 					continue;
@@ -496,7 +496,7 @@ namespace dno230Y {
 
 		private string tableNameFilter = "";
 
-		private qhu<qJP> tables = new qhu<qJP>();
+		private qhu<TableInfo> tables = new qhu<TableInfo>();
 
 		private hXJ<string, string> recordTypes = new hXJ<string, string>();
 

@@ -5,7 +5,7 @@ namespace dno230Y {
 	/// One catalogue table: j is the shown name, X its lower-case form used for ordering and
 	/// uniqueness.
 	/// </summary>
-	internal sealed class qJP
+	internal sealed class TableInfo
 	{
 		public string j = "";
 
