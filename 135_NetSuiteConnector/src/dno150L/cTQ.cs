@@ -230,7 +230,7 @@ namespace dno150L {
                 // A sublist table gets a synthetic ListId key. It has no criteria type and is not
                 // nullable, and it is added unsorted to the key list.
                 if (!cwv.cb(table.GetAttr("listname"))) {
-                    cTv listIdColumn = CreateColumn("ListId", "");
+                    ColumnInfo listIdColumn = CreateColumn("ListId", "");
                     listIdColumn.E = "";
                     listIdColumn.V = true;
                     listIdColumn.J = false;
@@ -466,7 +466,7 @@ namespace dno150L {
                 } else {
                     dataType = "string";
                 }
-                cTv column = new cTv();
+                ColumnInfo column = new ColumnInfo();
                 column.m = normalized;
                 column.c = hidden;
                 column.H = path;
@@ -520,7 +520,7 @@ namespace dno150L {
                 // none, the shared mapping is tried. Type, size and name are never changed by
                 // either.
                 if (tableFieldMap.ContainsKey(column.H)) {
-                    cTv mapped = (cTv)tableFieldMap.o(column.H);
+                    ColumnInfo mapped = (ColumnInfo)tableFieldMap.o(column.H);
                     column.f = mapped.f;
                     column.a = mapped.a;
                     column.E = mapped.E;
@@ -540,23 +540,23 @@ namespace dno150L {
         /// name.
         /// </summary>
         private void AddCustomListColumns() {
-            cTv valueId = CreateColumn("valueId", "valueId");
+            ColumnInfo valueId = CreateColumn("valueId", "valueId");
             valueId.l = "int";
             valueId.S = "int";
             valueId.H = "customValueList,customValue,valueId";
             valueId.V = true;
             primaryColumns.Add(valueId);
-            cTv value = CreateColumn("value", "value");
+            ColumnInfo value = CreateColumn("value", "value");
             value.l = "string";
             value.S = "string";
             value.H = "customValueList,customValue,value";
             InsertSorted(otherColumns, value);
-            cTv isInactive = CreateColumn("isInactive", "isinactive");
+            ColumnInfo isInactive = CreateColumn("isInactive", "isinactive");
             isInactive.l = "boolean";
             isInactive.S = "boolean";
             isInactive.H = "customValueList,customValue,isInactive";
             InsertSorted(otherColumns, isInactive);
-            cTv abbreviation = CreateColumn("Abbreviation", "abbreviation");
+            ColumnInfo abbreviation = CreateColumn("Abbreviation", "abbreviation");
             abbreviation.l = "string";
             abbreviation.S = "string";
             abbreviation.H = "customValueList,customValue,abbreviation";
@@ -636,7 +636,7 @@ namespace dno150L {
                     }
                 }
                 if (applies) {
-                    cTv column = new cTv();
+                    ColumnInfo column = new ColumnInfo();
                     column.X = field.GetAttr("record_internalid");
                     column.T = field.GetAttr("scriptid");
                     column.H = field.GetAttr("record_internalid");
@@ -683,7 +683,7 @@ namespace dno150L {
             cPv record = (cPv)results.T(0);
             int count = record.GetAttrCount("customfieldlist_customfield_internalid");
             for (int index = 0; index < count; index++) {
-                cTv column = new cTv();
+                ColumnInfo column = new ColumnInfo();
                 column.T = record.GetAttr("customfieldlist_customfield_scriptid", index);
                 column.X = record.GetAttr("customfieldlist_customfield_internalid", index);
                 // The path is the script id for schema versions after 2013, or the internal id for
@@ -714,7 +714,7 @@ namespace dno150L {
         /// and inline HTML fields are never reported. Every custom field is non-key, custom and
         /// nullable.
         /// </summary>
-        private void AddCustomFieldColumn(cTv column) {
+        private void AddCustomFieldColumn(ColumnInfo column) {
             bool include = true;
             column.V = false;
             column.i = true;
@@ -764,9 +764,9 @@ namespace dno150L {
                 } else {
                     column.ckq = "2000";
                 }
-                cTv internalIdColumn = new cTv();
-                cTv externalIdColumn = new cTv();
-                cTv typeColumn = new cTv();
+                ColumnInfo internalIdColumn = new ColumnInfo();
+                ColumnInfo externalIdColumn = new ColumnInfo();
+                ColumnInfo typeColumn = new ColumnInfo();
                 column.R(internalIdColumn);
                 column.R(externalIdColumn);
                 column.R(typeColumn);
@@ -815,7 +815,7 @@ namespace dno150L {
             string candidate = name;
             ckQ existingNames = new ckQ();
             for (int i = 0; i < columns.g(); i++) {
-                cTv existing = (cTv)columns.T(i);
+                ColumnInfo existing = (ColumnInfo)columns.T(i);
                 existingNames.Add(existing.b.ToLower());
             }
             int suffix = 1;
@@ -829,9 +829,9 @@ namespace dno150L {
         /// Keeps columns ordered by case-insensitive name. A name clash renames the new column and
         /// retries, so names in one list are always unique, ignoring case.
         /// </summary>
-        private void InsertSorted(ckQ columns, cTv column) {
+        private void InsertSorted(ckQ columns, ColumnInfo column) {
             for (int i = 0; i < columns.g(); i++) {
-                cTv existing = (cTv)columns.T(i);
+                ColumnInfo existing = (ColumnInfo)columns.T(i);
                 int comparison = existing.b.ToLower().CompareTo(column.b.ToLower());
                 if (comparison > 0) {
                     columns.b(column, i);
@@ -852,23 +852,23 @@ namespace dno150L {
         /// </summary>
         private void AddCustomRecordColumns() {
             cPv record = (cPv)results.T(0);
-            cTv internalId = CreateColumn("internalId", "internalId");
+            ColumnInfo internalId = CreateColumn("internalId", "internalId");
             internalId.V = true;
             internalId.E = "SearchMultiSelectField";
             internalId.K = "SearchColumnSelectField";
             internalId.J = false;
             InsertSorted(primaryColumns, internalId);
-            cTv externalId = CreateColumn("externalId", "externalId");
+            ColumnInfo externalId = CreateColumn("externalId", "externalId");
             externalId.E = "SearchMultiSelectField";
             externalId.K = "SearchColumnSelectField";
             InsertSorted(otherColumns, externalId);
-            cTv isInactive = CreateColumn("isInactive", "isInactive");
+            ColumnInfo isInactive = CreateColumn("isInactive", "isInactive");
             isInactive.l = "boolean";
             isInactive.S = "boolean";
             isInactive.E = "SearchBooleanField";
             isInactive.K = "SearchColumnBooleanField";
             InsertSorted(otherColumns, isInactive);
-            cTv column, owner;
+            ColumnInfo column, owner;
             if (cwv.T(record.GetAttr("includeName"), false)) {
                 column = CreateColumn("name", "name");
                 InsertSorted(otherColumns, column);
@@ -944,8 +944,8 @@ namespace dno150L {
         /// Defaults for a synthetic column: a non-key, nullable, normalized string column with
         /// standard string search names. Its size is defaultColumnSize or 250.
         /// </summary>
-        private cTv CreateColumn(string name, string internalName) {
-            cTv column = new cTv();
+        private ColumnInfo CreateColumn(string name, string internalName) {
+            ColumnInfo column = new ColumnInfo();
             column.H = internalName;
             column.b = name;
             column.f = internalName;
@@ -974,7 +974,7 @@ namespace dno150L {
         /// </summary>
         private void ReportColumns(ckQ columns) {
             for (int i = 0; i < columns.g(); i++) {
-                cTv column = (cTv)columns.T(i);
+                ColumnInfo column = (ColumnInfo)columns.T(i);
                 string displayName = FormatColumnName(column.b);
                 context.tt("internalcolumnname", column.H);
                 context.tt("internaltype", column.S);
@@ -1080,7 +1080,7 @@ namespace dno150L {
         /// </summary>
         private void AddFieldMappings(string[] mappings) {
             for (int i = 0; i < mappings.Length; i += 5) {
-                cTv mapped = new cTv();
+                ColumnInfo mapped = new ColumnInfo();
                 mapped.f = mappings[i + 1];
                 mapped.a = mappings[i + 2];
                 mapped.E = mappings[i + 3];
@@ -1092,7 +1092,7 @@ namespace dno150L {
         /// Shared mapping rows are ordered as key, then the values for a, f, E and K. Note that the
         /// second and third entries are taken in the reverse order from per-table rows.
         /// </summary>
-        private void ApplyCommonMapping(cTv column) {
+        private void ApplyCommonMapping(ColumnInfo column) {
             if (CommonFieldLookup.Contains(column.H)) {
                 string[] mapping = CommonFieldLookup.c(column.H);
                 column.a = mapping[1];

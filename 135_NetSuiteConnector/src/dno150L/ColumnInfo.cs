@@ -1,5 +1,5 @@
 namespace dno150L {
-	internal sealed class cTv {
+	internal sealed class ColumnInfo {
 		public string b = "";
 		public string H = "";
 		public string I = "";
@@ -25,7 +25,7 @@ namespace dno150L {
 		/// Copies every field, including the flags, onto d; fields of d not listed here keep their
 		/// old values. A field added to the class must also be added here or it will not be copied.
 		/// </summary>
-		public void R(cTv d) {
+		public void R(ColumnInfo d) {
 			d.b = this.b;
 			d.X = this.X;
 			d.I = this.I;
