@@ -13,14 +13,14 @@ namespace dto220g
 		private BvB settings;
 		private BdB catalog;
 		private Nq connection;
-		private Bva schemas;
+		private SyncOrderedMap schemas;
 		public BaX(BdB host, Nq connection, BvB connInfo)
 		{
 			this.catalog = host;
 			this.settings = connInfo;
 			this.connection = connection;
 			this.State = Bad.Unknown;
-			this.schemas = new Bva();
+			this.schemas = new SyncOrderedMap();
 		}
 
 		public BdB host()
@@ -36,7 +36,7 @@ namespace dto220g
 				if (propertyName == null)
 				{
 					// Null drops every schema; the list becomes unknown rather than incomplete.
-					this.schemas = new Bva();
+					this.schemas = new SyncOrderedMap();
 					this.State = Bad.Unknown;
 				}
 				else
@@ -45,7 +45,7 @@ namespace dto220g
 					if (this.schemas.containsKey(fullNodeName))
 					{
 						// Copy and swap so snapshots from getEnumerator stay intact.
-						Bva newNodes = this.schemas.copy();
+						SyncOrderedMap newNodes = this.schemas.copy();
 						newNodes.removeKey(fullNodeName);
 						this.schemas = newNodes;
 						this.State = Bad.Incomplete;

@@ -12,16 +12,16 @@ namespace dto220g
 		private Bad proceduresState;
 		private Bwa schema;
 		private BvB settings;
-		private Bva procedures;
-		private Bva tableTypes;
+		private SyncOrderedMap procedures;
+		private SyncOrderedMap tableTypes;
 		private Nq connection;
 		internal BaZ(Bwa table, Nq cxn, BvB connInfo)
 		{
 			schema = table;
 			settings = connInfo;
 			proceduresState = Bad.Unknown;
-			procedures = new Bva();
-			this.tableTypes = new Bva();
+			procedures = new SyncOrderedMap();
+			this.tableTypes = new SyncOrderedMap();
 			connection = cxn;
 			// Table-type keys are uppercased type names taken from the connection metadata; a type
 			// seen twice makes put throw, since OrderedDictionary.Add rejects duplicates.
@@ -42,7 +42,7 @@ namespace dto220g
 			}
 		}
 
-		private static BSa<object> getInfo(Bad colValue, string name, Bva propMap)
+		private static BSa<object> getInfo(Bad colValue, string name, SyncOrderedMap propMap)
 		{
 			BSa<object> result = new BSa<object>();
 			if (name == null)
@@ -123,14 +123,14 @@ namespace dto220g
 					string fullPropName = Baw.D(propertyName);
 					// Copy and swap, marking procedures incomplete, so a list taken earlier keeps
 					// its entries.
-					Bva newInfoMap = procedures.copy();
+					SyncOrderedMap newInfoMap = procedures.copy();
 					newInfoMap.removeKey(fullPropName);
 					procedures = newInfoMap;
 					proceduresState = Bad.Incomplete;
 				}
 				else
 				{
-					procedures = new Bva();
+					procedures = new SyncOrderedMap();
 					proceduresState = Bad.Unknown;
 				}
 			}
@@ -227,7 +227,7 @@ namespace dto220g
 
 		private BSa<Bvq> getTableTypes(string[] names)
 		{
-			Bva n = default(Bva);
+			SyncOrderedMap n = default(SyncOrderedMap);
 			BSa<Bvq> propTypes = new BSa<Bvq>();
 			// Null or a null first entry means all types; a named type that does not exist is
 			// skipped.
@@ -277,7 +277,7 @@ namespace dto220g
 
 		private BSa<object> getTableInfo(string name, string[] propValues)
 		{
-			Bva n = default(Bva);
+			SyncOrderedMap n = default(SyncOrderedMap);
 			BSa<object> result = new BSa<object>();
 			BSa<string> names = new BSa<string>();
 			// Unknown requested types are skipped; any known type without the data makes the

@@ -12,7 +12,7 @@ namespace dto220g
 		private long startTime;
 		private BvB settings;
 		private Nq connection;
-		private Bva catalogs;
+		private SyncOrderedMap catalogs;
 		public Bad State;
 		public Baj(Nq connection, BvB connInfo)
 		{
@@ -22,7 +22,7 @@ namespace dto220g
 			// A negative start time means nothing has been stored since creation or
 			// clearExpiration, so isExpired reports false.
 			this.startTime = -1L;
-			this.catalogs = new Bva();
+			this.catalogs = new SyncOrderedMap();
 		}
 
 		public void invalidate(BaO objectType, string nodeName, string schemaName, string name)
@@ -36,7 +36,7 @@ namespace dto220g
 					{
 						// Removal goes into a copy that is then swapped in, so a list already
 						// taken from the old map is not changed under it.
-						Bva newNodes = this.catalogs.copy();
+						SyncOrderedMap newNodes = this.catalogs.copy();
 						newNodes.removeKey(fullNodeName);
 						this.catalogs = newNodes;
 						// One catalog dropped means the catalog list can no longer be served from
@@ -49,7 +49,7 @@ namespace dto220g
 					// A null node name drops every catalog and replaces the settings object, so
 					// nodes created after this get fresh settings.
 					this.settings = new BvB();
-					this.catalogs = new Bva();
+					this.catalogs = new SyncOrderedMap();
 					this.State = Bad.Unknown;
 				}
 			}
@@ -102,7 +102,7 @@ namespace dto220g
 
 		public BSa<BaX> getNodes()
 		{
-			// Locks the map itself, the same object Bva locks in its own methods, so the snapshot
+			// Locks the map itself, the same object SyncOrderedMap locks in its own methods, so the snapshot
 			// does not interleave with put or removeKey.
 			Object syncLock = this.catalogs;
 			bool lockTaken = false;

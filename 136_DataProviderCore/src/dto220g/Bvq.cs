@@ -10,11 +10,11 @@ namespace dto220g
 		public Bad State;
 		private string typeName;
 		private BvB settings;
-		private Bva tables;
+		private SyncOrderedMap tables;
 		public Bvq(string typeName, BvB connInfo)
 		{
 			this.typeName = typeName;
-			tables = new Bva();
+			tables = new SyncOrderedMap();
 			settings = connInfo;
 			State = Bad.Unknown;
 		}
@@ -22,7 +22,7 @@ namespace dto220g
 		public void set(string name, object value)
 		{
 			string fullName = Baw.D(name);
-			Bva omems = tables;
+			SyncOrderedMap omems = tables;
 			lock (omems)
 			{
 				if (omems.containsKey(fullName))
@@ -39,7 +39,7 @@ namespace dto220g
 
 		public BSa<object> getPropertyInfo(string name)
 		{
-			Bva omems = default(Bva);
+			SyncOrderedMap omems = default(SyncOrderedMap);
 			BSa<object> infoValues = new BSa<object>();
 			if (name == null)
 			{
@@ -88,14 +88,14 @@ namespace dto220g
 		{
 			if (propertyName == null)
 			{
-				tables = new Bva();
+				tables = new SyncOrderedMap();
 				this.State = Bad.Unknown;
 			}
 			else
 			{
 				string fullName = Baw.D(propertyName);
 				// Copy and swap, then incomplete, so existing snapshots keep their entries.
-				Bva omems = tables.copy();
+				SyncOrderedMap omems = tables.copy();
 				omems.removeKey(fullName);
 				tables = omems;
 				State = Bad.Incomplete;

@@ -8,15 +8,15 @@ namespace dto220g
 	/// Insertion-ordered map whose get, put, containsKey and removeKey all lock the map object
 	/// itself.
 	/// </summary>
-	internal sealed class Bva
+	internal sealed class SyncOrderedMap
 	{
 		private OrderedDictionary entries;
-		public Bva()
+		public SyncOrderedMap()
 		{
 			entries = new OrderedDictionary();
 		}
 
-		public Bva(OrderedDictionary entries)
+		public SyncOrderedMap(OrderedDictionary entries)
 		{
 			this.entries = entries;
 		}
@@ -61,7 +61,7 @@ namespace dto220g
 			return result;
 		}
 
-		public Bva copy()
+		public SyncOrderedMap copy()
 		{
 			// Shallow copy: values are shared, only the key set is new.
 			lock (this)
@@ -72,7 +72,7 @@ namespace dto220g
 				{
 					newEntries.Add(iter.Key, iter.Value);
 				}
-				return new Bva(newEntries);
+				return new SyncOrderedMap(newEntries);
 			}
 		}
 	}
