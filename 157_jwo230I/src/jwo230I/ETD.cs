@@ -13,7 +13,7 @@ namespace jwo230I
 
     private long createdTime;
     private ETw options;
-    private ETq catalogs;
+    private SyncOrderedMap catalogs;
     public ETE K;
 
     // Constructors
@@ -25,7 +25,7 @@ namespace jwo230I
       // A negative time means nothing has been cached yet, so f reports no expiry until the first
       // store sets it.
       this.createdTime = -1;
-      this.catalogs = new ETq();
+      this.catalogs = new SyncOrderedMap();
     }
 
     // Methods
@@ -33,7 +33,7 @@ namespace jwo230I
     public void a(ETI feature, string catalog, string schema, string name)
     {
       string key;
-      ETq copy;
+      SyncOrderedMap copy;
       ETY entry;
       if (feature == ETI.Catalog)
       {
@@ -42,7 +42,7 @@ namespace jwo230I
           // Dropping every catalog also resets the shared per-feature states held in options, so
           // no feature still claims to be Complete.
           options.J();
-          this.catalogs = new ETq();
+          this.catalogs = new SyncOrderedMap();
           this.K = ETE.Empty;
         }
         else
@@ -118,7 +118,7 @@ namespace jwo230I
     /// </summary>
     public Egx<ETY> Q()
     {
-      ETq lockObject = null;
+      SyncOrderedMap lockObject = null;
       bool lockTaken = false;
       Egx<ETY> collection = new Egx<ETY>();
       try

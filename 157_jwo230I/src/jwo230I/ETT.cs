@@ -13,14 +13,14 @@ namespace jwo230I
     public ETE s;
     private string name;
     private ETw options;
-    private ETq collection;
+    private SyncOrderedMap collection;
 
     // Constructors
 
     public ETT(string name, ETw options)
     {
       this.name = name;
-      this.collection = new ETq();
+      this.collection = new SyncOrderedMap();
       this.options = options;
       this.s = ETE.Empty;
     }
@@ -30,7 +30,7 @@ namespace jwo230I
     public void U(string name, object value)
     {
       string key = ETf.M(name);
-      ETq querySchema = this.collection;
+      SyncOrderedMap querySchema = this.collection;
       lock (querySchema)
       {
         if (querySchema.b(key))
@@ -49,7 +49,7 @@ namespace jwo230I
     public Egx<object> H(string name)
     {
       Egx<object> collection = new Egx<object>();
-      ETq querySchema = null;
+      SyncOrderedMap querySchema = null;
       bool lockTaken = false;
       if (name == null)
       {
@@ -99,10 +99,10 @@ namespace jwo230I
     public void a(string others)
     {
       string key;
-      ETq querySchema;
+      SyncOrderedMap querySchema;
       if (others == null)
       {
-        collection = new ETq();
+        collection = new SyncOrderedMap();
         s = ETE.Empty;
       }
       else

@@ -13,7 +13,7 @@ namespace jwo230I
     public ETE d;
     private ETw options;
     private EzE catalog;
-    private ETq schemas;
+    private SyncOrderedMap schemas;
 
     // Constructors
 
@@ -22,7 +22,7 @@ namespace jwo230I
       this.catalog = catalog;
       this.options = options;
       this.d = ETE.Empty;
-      this.schemas = new ETq();
+      this.schemas = new SyncOrderedMap();
     }
 
     // Methods
@@ -36,7 +36,7 @@ namespace jwo230I
     public void X(ETI feature, string schema, string name)
     {
       string key;
-      ETq copy;
+      SyncOrderedMap copy;
       ETv entry;
       if (feature == ETI.Schema)
       {
@@ -44,7 +44,7 @@ namespace jwo230I
         {
           // Dropping all schemas replaces the dictionary instead of clearing it, so snapshots
           // already handed out stay intact.
-          schemas = new ETq();
+          schemas = new SyncOrderedMap();
           this.d = ETE.Empty;
         }
         else
@@ -110,7 +110,7 @@ namespace jwo230I
     /// </summary>
     private Egx<ETv> GetSchemas()
     {
-      ETq lockObject = null;
+      SyncOrderedMap lockObject = null;
       bool lockTaken = false;
       Egx<ETv> collection = new Egx<ETv>();
       try

@@ -14,8 +14,8 @@ namespace jwo230I
     private ETE procedureState;
     private fIf schema;
     private ETw options;
-    private ETq procedures;
-    private ETq tableTypes;
+    private SyncOrderedMap procedures;
+    private SyncOrderedMap tableTypes;
 
     // Constructors
 
@@ -24,8 +24,8 @@ namespace jwo230I
       this.schema = schema;
       this.options = options;
       this.procedureState = ETE.Empty;
-      this.procedures = new ETq();
-      this.tableTypes = new ETq();
+      this.procedures = new SyncOrderedMap();
+      this.tableTypes = new SyncOrderedMap();
       // Table-type buckets are created up front from both name lists in options and keyed in upper
       // case. Only these types can ever hold tables; see U.
       Egl typeNames = this.options.s;
@@ -45,9 +45,9 @@ namespace jwo230I
 
     // Methods
 
-    private static Egx<object> Select(ETE state, string name, ETq items)
+    private static Egx<object> Select(ETE state, string name, SyncOrderedMap items)
     {
-      ETq lockObject = null;
+      SyncOrderedMap lockObject = null;
       Egx<object> collection = new Egx<object>();
       if (name == null)
       {
@@ -101,7 +101,7 @@ namespace jwo230I
     {
       ETT tableType;
       string key;
-      ETq copy;
+      SyncOrderedMap copy;
       if (feature == ETI.Table)
       {
         // Invalidation only reaches the TABLE and VIEW buckets. Other table types keep their
@@ -134,7 +134,7 @@ namespace jwo230I
         }
         else
         {
-          procedures = new ETq();
+          procedures = new SyncOrderedMap();
           procedureState = ETE.Empty;
         }
       }
@@ -208,7 +208,7 @@ namespace jwo230I
       else if (feature == ETI.Procedure)
       {
         key = ETf.M(name);
-        ETq locked = procedures;
+        SyncOrderedMap locked = procedures;
         lock (locked)
         {
           if (locked.b(key))
@@ -245,7 +245,7 @@ namespace jwo230I
 
     private Egx<ETT> GetTableTypes(string[] types)
     {
-      ETq lockObject = null;
+      SyncOrderedMap lockObject = null;
       Egx<ETT> collection = new Egx<ETT>();
       // A types array whose first element is null is treated like no filter and selects every
       // bucket.
@@ -293,7 +293,7 @@ namespace jwo230I
 
     private Egx<object> GetTables(string name, string[] types)
     {
-      ETq lockObject = null;
+      SyncOrderedMap lockObject = null;
       Egx<object> collection = new Egx<object>();
       Egx<string> keys = new Egx<string>();
       // As in GetTableTypes, a types array starting with a null element is treated as all

@@ -5,9 +5,9 @@ namespace jwo230I
 {
   /// <summary>
   /// OrderedDictionary wrapper. Single operations lock the wrapper itself, and removers
-  /// replace the whole ETq instead of mutating one being enumerated.
+  /// replace the whole SyncOrderedMap instead of mutating one being enumerated.
   /// </summary>
-  sealed internal class ETq
+  sealed internal class SyncOrderedMap
   {
     
     // Fields
@@ -16,12 +16,12 @@ namespace jwo230I
 
     // Constructors
 
-    public ETq()
+    public SyncOrderedMap()
     {
       collection = new OrderedDictionary();
     }
 
-    public ETq(OrderedDictionary collection)
+    public SyncOrderedMap(OrderedDictionary collection)
     {
       this.collection = collection;
     }
@@ -102,7 +102,7 @@ namespace jwo230I
     }
 
     /// <summary>
-    /// Returns an unlocked enumerator. Callers must hold a lock on this ETq while iterating,
+    /// Returns an unlocked enumerator. Callers must hold a lock on this SyncOrderedMap while iterating,
     /// the same lock that the other methods take.
     /// </summary>
     public IDictionaryEnumerator b()
@@ -115,7 +115,7 @@ namespace jwo230I
     /// Shallow copy that keeps insertion order. Values are shared, not cloned, and the copy is
     /// taken under the lock.
     /// </summary>
-    public ETq n()
+    public SyncOrderedMap n()
     {
       lock (this)
       {
@@ -125,7 +125,7 @@ namespace jwo230I
         {
           collection.Add(enumerator.Key, enumerator.Value);
         }
-        ETq querySchema = new ETq(collection);
+        SyncOrderedMap querySchema = new SyncOrderedMap(collection);
         return querySchema;
       }
     }
