@@ -4,15 +4,15 @@ namespace bj220M
   /// <summary>
   /// No more channels is stated in the message and the supplied root cause.
   /// </summary>
-  sealed class QOQ : QOi
+  sealed class NoMoreChannelsException : QOi
   {
     /// <summary>
-    /// Initializes a new instance of the <see cref="QOQ"/> class.
+    /// Initializes a new instance of the <see cref="NoMoreChannelsException"/> class.
     /// </summary>
     /// <param name="a">
     /// The root cause.
     /// </param>
-    public QOQ(System.Exception a) : base("Cluster", "No more channels.", a)
+    public NoMoreChannelsException(System.Exception a) : base("Cluster", "No more channels.", a)
     {
     }
   }
