@@ -4,7 +4,7 @@ namespace bj220M
   /// <summary>
   /// No more channels is stated in the message and the supplied root cause.
   /// </summary>
-  sealed class NoMoreChannelsException : QOi
+  sealed class NoMoreChannelsException : ClusterException
   {
     /// <summary>
     /// Initializes a new instance of the <see cref="NoMoreChannelsException"/> class.

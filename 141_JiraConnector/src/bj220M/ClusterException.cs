@@ -4,10 +4,10 @@ namespace bj220M
   /// <summary>
   /// Base class for all kinds of cluster-related exceptions, connection closed etc.
   /// </summary>
-  class QOi : System.Exception
+  class ClusterException : System.Exception
   {
     /// <summary>
-    /// Initializes a new instance of the <see cref="QOi"/> class.
+    /// Initializes a new instance of the <see cref="ClusterException"/> class.
     /// </summary>
     /// <param name="detail">
     /// The detail for this exception.
@@ -15,7 +15,7 @@ namespace bj220M
     /// <param name="message">
     /// The static message for this exception.
     /// </param>
-    public QOi(string detail, string message) : base(message)
+    public ClusterException(string detail, string message) : base(message)
     {
       this.detail = detail;
       // A null detail becomes an empty string, giving " -- message" rather than "null -- message".
@@ -23,7 +23,7 @@ namespace bj220M
     }
     
     /// <summary>
-    /// Initializes a new instance of the <see cref="QOi"/> class.
+    /// Initializes a new instance of the <see cref="ClusterException"/> class.
     /// </summary>
     /// <param name="detail">
     /// The detail for this exception.
@@ -34,7 +34,7 @@ namespace bj220M
     /// <param name="cause">
     /// The original exception before exception chaining.
     /// </param>
-    public QOi(string detail, string message, System.Exception cause) : base(message, cause)
+    public ClusterException(string detail, string message, System.Exception cause) : base(message, cause)
     {
       this.detail = detail;
       fullMessage = (null == detail ? "" : detail) + " -- " + message;
