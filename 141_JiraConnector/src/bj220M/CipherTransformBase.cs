@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 namespace bj220M {
-	internal abstract class pcJ : ICryptoTransform, IDisposable {
+	internal abstract class CipherTransformBase : ICryptoTransform, IDisposable {
 		protected bool djg = false;
 
 		protected bool djh = false;
@@ -34,7 +34,7 @@ namespace bj220M {
 
 		private bool disposed = false;
 
-		protected pcJ(byte[] key, int inputBlockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize) {
+		protected CipherTransformBase(byte[] key, int inputBlockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize) {
 			dji = inputBlockSize;
 			djj = outputBlockSize;
 			djk = feedbackSize;
@@ -101,7 +101,7 @@ namespace bj220M {
 			}
 		}
 
-		~pcJ() {
+		~CipherTransformBase() {
 			h(false);
 		}
 
