@@ -6,107 +6,107 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace bj220M {
 	internal abstract class CipherTransformBase : ICryptoTransform, IDisposable {
-		protected bool djg = false;
+		protected bool reusable = false;
 
-		protected bool djh = false;
+		protected bool multiBlock = false;
 
-		protected int dji = 0;
+		protected int blockBytes = 0;
 
-		protected int djj = 0;
+		protected int outputBlockBytes = 0;
 
-		protected int djk = 0;
+		protected int feedbackBits = 0;
 
-		protected byte[] djl = null;
+		protected byte[] chainBuffer = null;
 
-		protected byte[] djm = null;
+		protected byte[] initialIv = null;
 
-		protected CipherMode djn = CipherMode.ECB;
+		protected CipherMode chainMode = CipherMode.ECB;
 
-		protected PaddingMode djo = PaddingMode.None;
+		protected PaddingMode paddingMode = PaddingMode.None;
 
-		protected bool djp = false;
+		protected bool directMode = false;
 
-		protected byte[] djq = null;
+		protected byte[] pendingInput = null;
 
-		protected int djr = 0;
+		protected int pendingLength = 0;
 
-		protected int djs = 0;
+		protected int partialLength = 0;
 
 		private bool disposed = false;
 
 		protected CipherTransformBase(byte[] key, int inputBlockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize) {
-			dji = inputBlockSize;
-			djj = outputBlockSize;
-			djk = feedbackSize;
-			djn = mode;
-			djo = padding;
-			djm = key != null ? (byte[])key.Clone() : null;
-			djl = new byte[dji];
-			djq = new byte[dji * 2];
-			djr = 0;
-			djs = 0;
+			blockBytes = inputBlockSize;
+			outputBlockBytes = outputBlockSize;
+			feedbackBits = feedbackSize;
+			chainMode = mode;
+			paddingMode = padding;
+			initialIv = key != null ? (byte[])key.Clone() : null;
+			chainBuffer = new byte[blockBytes];
+			pendingInput = new byte[blockBytes * 2];
+			pendingLength = 0;
+			partialLength = 0;
 		}
 
-		public virtual bool O() {
-			bool result = djg;
+		public virtual bool IsReusable() {
+			bool result = reusable;
 			return result;
 		}
 
-		public virtual bool R() {
-			bool result = djh;
+		public virtual bool AllowsMultipleBlocks() {
+			bool result = multiBlock;
 			return result;
 		}
 
-		public virtual int l() {
-			int result = dji;
+		public virtual int GetInputBlockSize() {
+			int result = blockBytes;
 			return result;
 		}
 
-		public virtual int S() {
-			int result = djj;
+		public virtual int GetOutputBlockSize() {
+			int result = outputBlockBytes;
 			return result;
 		}
 
 		public virtual bool CanReuseTransform {
 			get {
-				bool result = this.O();
+				bool result = this.IsReusable();
 				return result;
 			}
 		}
 
 		public virtual bool CanTransformMultipleBlocks {
 			get {
-				bool result = R();
+				bool result = AllowsMultipleBlocks();
 				return result;
 			}
 		}
 
 		public virtual int InputBlockSize {
 			get {
-				int result = l();
+				int result = GetInputBlockSize();
 				return result;
 			}
 		}
 
 		public virtual int OutputBlockSize {
 			get {
-				int result = S();
+				int result = GetOutputBlockSize();
 				return result;
 			}
 		}
 
-		protected virtual void h(bool disposing) {
+		protected virtual void DisposeResources(bool disposing) {
 			if (!disposed) {
 				disposed = true;
 			}
 		}
 
 		~CipherTransformBase() {
-			h(false);
+			DisposeResources(false);
 		}
 
 		public void Dispose() {
-			h(true);
+			DisposeResources(true);
 		}
 
 		public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
@@ -117,84 +117,84 @@ namespace bj220M {
 			if (outputOffset + inputCount > outputBuffer.Length) {
 				throw new Exception("Output offset and length combination goes beyond bounds of array.");
 			}
-			if (djp) {
-				this.cJ(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			if (directMode) {
+				this.DirectBlocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
 				written = inputCount;
 			} else {
-				bool streamMode = djn == CipherMode.CFB || djn == CipherMode.OFB || (djn == (CipherMode)6 && djo == PaddingMode.None);
+				bool streamMode = chainMode == CipherMode.CFB || chainMode == CipherMode.OFB || (chainMode == (CipherMode)6 && paddingMode == PaddingMode.None);
 				if (!streamMode) {
-					inputCount = inputCount / dji * dji;
+					inputCount = inputCount / blockBytes * blockBytes;
 				}
-				written = a(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+				written = ProcessBlocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
 			}
 			return written;
 		}
 
 		public abstract byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount);
 
-		public int a(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
-			if (djn == CipherMode.ECB) {
-				Q(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
-			} else if (djn == CipherMode.CBC) {
-				this.y(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
-			} else if (djn == CipherMode.OFB) {
-				if (djk == 8) {
-					this.K(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+		public int ProcessBlocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
+			if (chainMode == CipherMode.ECB) {
+				EcbBlocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			} else if (chainMode == CipherMode.CBC) {
+				this.CbcBlocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			} else if (chainMode == CipherMode.OFB) {
+				if (feedbackBits == 8) {
+					this.Ofb8Blocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
 				} else {
-					v(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+					OfbBlocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
 				}
-			} else if (djn == CipherMode.CFB) {
-				if (djk == 8) {
-					Z(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			} else if (chainMode == CipherMode.CFB) {
+				if (feedbackBits == 8) {
+					Cfb8Blocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
 				} else {
-					W(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+					CfbBlocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
 				}
-			} else if (djn == CipherMode.CTS) {
-				return R(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
-			} else if (djn == (CipherMode)6) {
-				this.cc(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			} else if (chainMode == CipherMode.CTS) {
+				return BufferAndTransform(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			} else if (chainMode == (CipherMode)6) {
+				this.StreamPartialBlocks(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
 			}
 			return inputCount;
 		}
 
-		protected int R(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
+		protected int BufferAndTransform(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
 			int processed = 0;
-			while (djr + inputCount - processed > 2 * dji) {
-				processed += dji;
+			while (pendingLength + inputCount - processed > 2 * blockBytes) {
+				processed += blockBytes;
 			}
 			if (processed > 0) {
-				byte[] combined = new byte[djr + inputCount];
-				Array.Copy((Array)djq, 0, (Array)combined, 0, djr);
-				Array.Copy((Array)inputBuffer, inputOffset, (Array)combined, djr, inputCount);
-				this.y(combined, 0, processed, outputBuffer, outputOffset);
-				djr = combined.Length - processed;
-				Array.Copy((Array)combined, processed, (Array)djq, 0, djr);
+				byte[] combined = new byte[pendingLength + inputCount];
+				Array.Copy((Array)pendingInput, 0, (Array)combined, 0, pendingLength);
+				Array.Copy((Array)inputBuffer, inputOffset, (Array)combined, pendingLength, inputCount);
+				this.CbcBlocks(combined, 0, processed, outputBuffer, outputOffset);
+				pendingLength = combined.Length - processed;
+				Array.Copy((Array)combined, processed, (Array)pendingInput, 0, pendingLength);
 			} else {
-				Array.Copy((Array)inputBuffer, inputOffset, (Array)djq, djr, inputCount);
-				djr += inputCount;
+				Array.Copy((Array)inputBuffer, inputOffset, (Array)pendingInput, pendingLength, inputCount);
+				pendingLength += inputCount;
 			}
 			return processed;
 		}
 
-		protected abstract void Q(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+		protected abstract void EcbBlocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-		protected abstract void y(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+		protected abstract void CbcBlocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-		protected abstract void v(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+		protected abstract void OfbBlocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-		protected abstract void K(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+		protected abstract void Ofb8Blocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-		protected abstract void W(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+		protected abstract void CfbBlocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-		protected abstract void Z(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+		protected abstract void Cfb8Blocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-		protected abstract void cJ(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+		protected abstract void DirectBlocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-		protected abstract byte[] FD(byte[] inputBuffer, int inputOffset, int inputCount);
+		protected abstract byte[] CtsFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount);
 
-		protected abstract void cc(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+		protected abstract void StreamPartialBlocks(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-		protected void S(byte[] counter) {
+		protected void IncrementCounter(byte[] counter) {
 			int index = counter.Length - 1;
 			while (index >= 0) {
 				counter[index] = (byte)(counter[index] + 1 & 255);
