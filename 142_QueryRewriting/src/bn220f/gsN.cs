@@ -31,8 +31,8 @@ namespace bn220f
     }
 
     FetchMode fetchMode = FetchMode.Dictionary;
-    private readonly fYq<string, qIg<gsA>> columnsByTable = new fYq<
-      string, qIg<gsA>> ();
+    private readonly fYq<string, qIg<ColumnInfo>> columnsByTable = new fYq<
+      string, qIg<ColumnInfo>> ();
 
     private readonly fYq<string, qIg<gsd>> labelsByTable = new fYq<
       string, qIg<gsd>> ();
@@ -469,7 +469,7 @@ namespace bn220f
               size :
               null;
 
-        gsA column = new gsA(
+        ColumnInfo column = new ColumnInfo(
           element,
           dataType,
           tableName,
@@ -497,7 +497,7 @@ namespace bn220f
             referencedTable +
             "].[sys_id]";
 
-          var linkColumn = new gsA(
+          var linkColumn = new ColumnInfo(
             column.N + "_link",
             "string",
             column.B,
@@ -518,7 +518,7 @@ namespace bn220f
 
         if (base.V == fT.fO)
         {
-          var displayColumn = new gsA(
+          var displayColumn = new ColumnInfo(
             column.N + "_display_value",
             "string",
             column.B,
@@ -538,9 +538,9 @@ namespace bn220f
       }
     }
 
-    private void AddColumn(gsA column)
+    private void AddColumn(ColumnInfo column)
     {
-      qIg<gsA> columns;
+      qIg<ColumnInfo> columns;
 
       if (columnsByTable.ContainsKey(UO.wm(column.B)))
       {
@@ -549,7 +549,7 @@ namespace bn220f
       else
       {
         columns = new qIg<
-          gsA> ();
+          ColumnInfo> ();
       }
 
       columns.Add(column);
@@ -598,7 +598,7 @@ namespace bn220f
 
     private void EmitTableColumns(string tableName)
     {
-      using (fAV<gsA> columnIt = GetTableColumns(tableName).s())
+      using (fAV<ColumnInfo> columnIt = GetTableColumns(tableName).s())
       {
         while (columnIt.MoveNext())
         {
@@ -609,9 +609,9 @@ namespace bn220f
       }
     }
 
-    private qIg<gsA> GetTableColumns(string tableName)
+    private qIg<ColumnInfo> GetTableColumns(string tableName)
     {
-      var columns = new qIg<gsA> ();
+      var columns = new qIg<ColumnInfo> ();
       var seen = new System.Collections.Generic.HashSet<string>();
       var names = new qIg<string>();
 
@@ -627,11 +627,11 @@ namespace bn220f
 
           if (columnsByTable.ContainsKey(name))
           {
-            using (fAV<gsA> columnIt = columnsByTable.d(name).s())
+            using (fAV<ColumnInfo> columnIt = columnsByTable.d(name).s())
             {
               while (columnIt.MoveNext())
               {
-                gsA copy = columnIt.Current.d();
+                ColumnInfo copy = columnIt.Current.d();
 
                 if (!(seen.Contains(copy.N)))
                 {
@@ -662,8 +662,8 @@ namespace bn220f
       }
       else
       {
-        columns.Add(new gsA("sys_tags", "varchar", tables.Nr(tableName, "other:internalname"), false, "varchar", "", false, false, null, "System Tags", "System Tags", null, false));
-        UO.rl<gsA>(columns, new gsZ());
+        columns.Add(new ColumnInfo("sys_tags", "varchar", tables.Nr(tableName, "other:internalname"), false, "varchar", "", false, false, null, "System Tags", "System Tags", null, false));
+        UO.rl<ColumnInfo>(columns, new gsZ());
       }
 
       return columns;
@@ -717,7 +717,7 @@ namespace bn220f
       gsp viewTable,
       string internalName)
     {
-      qIg<gsA> columns = GetTableColumns(viewTable.N);
+      qIg<ColumnInfo> columns = GetTableColumns(viewTable.N);
 
       string prefix = UO.Ow(viewTable.m) ?
           "" :
@@ -725,11 +725,11 @@ namespace bn220f
 
       bool found = false;
 
-      using (fAV<gsA> columnIt = columns.s())
+      using (fAV<ColumnInfo> columnIt = columns.s())
       {
         while (columnIt.MoveNext())
         {
-          gsA column = columnIt.Current;
+          ColumnInfo column = columnIt.Current;
 
           if (!IsFieldExcluded(column.N, column.v, viewTable.H))
           {
@@ -780,7 +780,7 @@ namespace bn220f
 
         foreach (qNg schemaColumn in schema.q())
         {
-          gsA column = ToColumn(schemaColumn);
+          ColumnInfo column = ToColumn(schemaColumn);
 
           if (!IsFieldExcluded(column.N, column.v, viewTable.H))
           {
@@ -798,7 +798,7 @@ namespace bn220f
     }
 
     private void EmitViewColumn(
-      gsA column,
+      ColumnInfo column,
       string view,
       string prefix,
       string internalName)
@@ -913,7 +913,7 @@ namespace bn220f
 
 
     private void EmitColumn(
-      gsA column,
+      ColumnInfo column,
       string tableName)
     {
       dah.uf().pL("*");
@@ -1054,13 +1054,13 @@ namespace bn220f
       return numeric;
     }
 
-    private gsA ToColumn(qNg schemaColumn)
+    private ColumnInfo ToColumn(qNg schemaColumn)
     {
       string dataType = qhO.M(
         schemaColumn.e());
 
 
-      var column = new gsA(
+      var column = new ColumnInfo(
         schemaColumn.BZ(
           "other:internalname"),
         dataType,
@@ -1241,7 +1241,7 @@ namespace bn220f
       }
     }
 
-    public void P(gsA column, qIg<string> tableNames)
+    public void P(ColumnInfo column, qIg<string> tableNames)
     {
       using (fAV<string> nameIt = tableNames.s())
       {

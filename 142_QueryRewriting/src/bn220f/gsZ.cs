@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace bn220f
 {
   class gsZ
-    : System.Collections.Generic.IComparer<gsA>
+    : System.Collections.Generic.IComparer<ColumnInfo>
   {
-    public int Compare(gsA left, gsA right)
+    public int Compare(ColumnInfo left, ColumnInfo right)
     {
       string leftName = left.N;
       string rightName = right.N;

@@ -1,6 +1,6 @@
 namespace bn220f
 {
-  class gsA
+  class ColumnInfo
   {
     public string N;
     public string daq;
@@ -16,7 +16,7 @@ namespace bn220f
     public string v;
     public bool L = false;
 
-    public gsA(
+    public ColumnInfo(
       string name,
       string dataType,
       string tableName,
@@ -40,7 +40,7 @@ namespace bn220f
       this.L = isResourceId;
     }
 
-    public gsA(
+    public ColumnInfo(
       string name,
       string dataType,
       string tableName,
@@ -70,9 +70,9 @@ namespace bn220f
       this.L = isResourceId;
     }
 
-    public gsA d()
+    public ColumnInfo d()
     {
-      var copy = new gsA(
+      var copy = new ColumnInfo(
         N,
         daq,
         B,
