@@ -663,7 +663,7 @@ namespace bn220f
       else
       {
         columns.Add(new ColumnInfo("sys_tags", "varchar", tables.Nr(tableName, "other:internalname"), false, "varchar", "", false, false, null, "System Tags", "System Tags", null, false));
-        UO.rl<ColumnInfo>(columns, new gsZ());
+        UO.rl<ColumnInfo>(columns, new ColumnComparer());
       }
 
       return columns;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 namespace bn220f
 {
-  class gsZ
+  class ColumnComparer
     : System.Collections.Generic.IComparer<ColumnInfo>
   {
     public int Compare(ColumnInfo left, ColumnInfo right)
