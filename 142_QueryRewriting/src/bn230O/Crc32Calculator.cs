@@ -4,11 +4,11 @@ using System.Security.Cryptography;
 using bn230O;
 namespace bn230O
 {
-	internal sealed class haD
+	internal sealed class Crc32Calculator
 	{
-		static haD()
+		static Crc32Calculator()
 		{
-			haD.F = new uint[256];
+			Crc32Calculator.F = new uint[256];
 			uint index = 0u;
 			while (index < 256u)
 			{
@@ -26,12 +26,12 @@ namespace bn230O
 					}
 					bit++;
 				}
-				haD.F[index] = entry;
+				Crc32Calculator.F[index] = entry;
 				index += 1u;
 			}
 		}
 
-		public haD()
+		public Crc32Calculator()
 		{
 		}
 
@@ -45,7 +45,7 @@ namespace bn230O
 			uint num = 0u;
 			while (num < count)
 			{
-				this.crc = (haD.F[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
+				this.crc = (Crc32Calculator.F[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
 				num += 1u;
 			}
 		}
@@ -55,7 +55,7 @@ namespace bn230O
 			uint num = 0u;
 			while (num < count)
 			{
-				this.crc = (haD.F[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
+				this.crc = (Crc32Calculator.F[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
 				num += 1u;
 			}
 		}
