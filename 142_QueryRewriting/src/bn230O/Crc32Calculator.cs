@@ -8,7 +8,7 @@ namespace bn230O
 	{
 		static Crc32Calculator()
 		{
-			Crc32Calculator.F = new uint[256];
+			Crc32Calculator.Table = new uint[256];
 			uint index = 0u;
 			while (index < 256u)
 			{
@@ -26,7 +26,7 @@ namespace bn230O
 					}
 					bit++;
 				}
-				Crc32Calculator.F[index] = entry;
+				Crc32Calculator.Table[index] = entry;
 				index += 1u;
 			}
 		}
@@ -35,38 +35,38 @@ namespace bn230O
 		{
 		}
 
-		public void v()
+		public void Reset()
 		{
 			this.crc = uint.MaxValue;
 		}
 
-		public void w(byte[] data, uint offset, uint count)
+		public void Update(byte[] data, uint offset, uint count)
 		{
 			uint num = 0u;
 			while (num < count)
 			{
-				this.crc = (Crc32Calculator.F[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
+				this.crc = (Crc32Calculator.Table[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
 				num += 1u;
 			}
 		}
 
-		public void y(byte[] data, int offset, int count)
+		public void Update(byte[] data, int offset, int count)
 		{
 			uint num = 0u;
 			while (num < count)
 			{
-				this.crc = (Crc32Calculator.F[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
+				this.crc = (Crc32Calculator.Table[(byte)this.crc ^ data[offset + num]] ^ this.crc >> 8);
 				num += 1u;
 			}
 		}
 
-		public uint H()
+		public uint Finish()
 		{
 			uint result = this.crc ^ uint.MaxValue;
 			return result;
 		}
 
-		public static readonly uint[] F;
+		public static readonly uint[] Table;
 
 		private uint crc = uint.MaxValue;
 	}
