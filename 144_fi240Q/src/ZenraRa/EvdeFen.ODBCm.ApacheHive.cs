@@ -98,7 +98,7 @@ namespace ZenraRa {
         // form of the input, not the raw text.
         Ls parser = new Ls(value);
         Le lst = new Le();
-        LU pair;
+        ConnectionStringPair pair;
         while ((pair = parser.e()) != null) {
           lst.WM(pair.t, pair.W);
         }

@@ -7,7 +7,7 @@ namespace fi240Q {
     /// Reads a connection string pair by pair, in the order written; e returns null at the end.
     /// </summary>
     internal sealed class Ls {
-        private readonly List<LU> pairs = new List<LU>();
+        private readonly List<ConnectionStringPair> pairs = new List<ConnectionStringPair>();
         private int next;
 
         public Ls(string connectionString) {
@@ -15,11 +15,11 @@ namespace fi240Q {
             DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
             parsed.ConnectionString = connectionString;
             foreach (string key in parsed.Keys) {
-                pairs.Add(new LU(key, Convert.ToString(parsed[key])));
+                pairs.Add(new ConnectionStringPair(key, Convert.ToString(parsed[key])));
             }
         }
 
-        public LU e() {
+        public ConnectionStringPair e() {
             return next < pairs.Count ? pairs[next++] : null;
         }
     }

@@ -2,11 +2,11 @@ namespace fi240Q {
     /// <summary>
     /// One keyword and its value, as read from a connection string.
     /// </summary>
-    internal sealed class LU {
+    internal sealed class ConnectionStringPair {
         public readonly string t;
         public readonly string W;
 
-        public LU(string key, string value) {
+        public ConnectionStringPair(string key, string value) {
             t = key;
             W = value;
         }
