@@ -96,7 +96,7 @@ namespace ZenraRa {
 
         // Each parsed pair is written back through Le, so the string handed to the base is Le's
         // form of the input, not the raw text.
-        Ls parser = new Ls(value);
+        ConnectionStringReader parser = new ConnectionStringReader(value);
         Le lst = new Le();
         ConnectionStringPair pair;
         while ((pair = parser.e()) != null) {
