@@ -60,7 +60,7 @@ namespace ZenraRa {
       // Every key is lower-cased. Values are formatted with the invariant culture, so numbers and
       // booleans do not change with the machine's locale.
       get {
-        Le lst = new Le();
+        ConnectionStringWriter lst = new ConnectionStringWriter();
 
         foreach (string key in Keys) {
           string lowerKey = key.ToLowerInvariant();
@@ -94,10 +94,10 @@ namespace ZenraRa {
         } 
         _platPropertyManager = OA.F(GetPlatform(value));
 
-        // Each parsed pair is written back through Le, so the string handed to the base is Le's
+        // Each parsed pair is written back through ConnectionStringWriter, so the string handed to the base is ConnectionStringWriter's
         // form of the input, not the raw text.
         ConnectionStringReader parser = new ConnectionStringReader(value);
-        Le lst = new Le();
+        ConnectionStringWriter lst = new ConnectionStringWriter();
         ConnectionStringPair pair;
         while ((pair = parser.e()) != null) {
           lst.WM(pair.t, pair.W);

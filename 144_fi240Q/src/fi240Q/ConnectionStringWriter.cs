@@ -6,7 +6,7 @@ namespace fi240Q {
     /// Writes keyword/value pairs as one connection string, quoting values the way
     /// DbConnectionStringBuilder reads them back.
     /// </summary>
-    internal sealed class Le {
+    internal sealed class ConnectionStringWriter {
         private readonly StringBuilder text = new StringBuilder();
 
         public void WM(string key, string value) {
