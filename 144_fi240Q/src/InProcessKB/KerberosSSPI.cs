@@ -197,13 +197,13 @@ namespace InProcessKB
             if (debugX != null)
                 debugX.f(2, dW.D, dbgOutput.ToString()); // Small debug info
 
-            OGI<CQ> intKDC = kdcConfig.UT();
+            OGI<RealmRoute> intKDC = kdcConfig.UT();
             if (intKDC != null && intKDC.fU() > 0)
             {
                 ini.s("IntermediateTGSCount=" + intKDC.fU());
                 for (int i = 0; i < intKDC.fU(); i++)
                 {
-                    CQ rm = intKDC.US(i);
+                    RealmRoute rm = intKDC.US(i);
                     ini.s("IntermediateTGSRealms[" + i + "]=" + rm.E);
                     ini.s("IntermediateTGSKDCHosts[" + i + "]=" + rm.M);
                     ini.s("IntermediateTGSKDCPorts[" + i + "]=" + rm.u);

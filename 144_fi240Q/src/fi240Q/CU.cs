@@ -28,7 +28,7 @@ namespace fi240Q
         private string server;
         private tj logger;
         private bool usePlatformApi;
-        private OGI<CQ> intermediateRealms;
+        private OGI<RealmRoute> intermediateRealms;
         public static CU x(RI connectionProperties)
         {
             CU settings;
@@ -165,12 +165,12 @@ namespace fi240Q
         /// Merges explicit intermediate realms with every realm in the krb5 [realms] section, keyed
         /// by realm name. A krb5 entry replaces a property entry for the same key.
         /// </summary>
-        private static OGI<CQ> BuildRealmRoutes(RI connectionProperties, CU settings)
+        private static OGI<RealmRoute> BuildRealmRoutes(RI connectionProperties, CU settings)
         {
-            OGI<CQ> routes;
-            routes = new OGI<CQ>();
-            FMP<string, CQ> routesByRealm;
-            routesByRealm = new FMP<string, CQ>();
+            OGI<RealmRoute> routes;
+            routes = new OGI<RealmRoute>();
+            FMP<string, RealmRoute> routesByRealm;
+            routesByRealm = new FMP<string, RealmRoute>();
             string realmsValue = connectionProperties.dJ("KerberosIntermediateRealms");
             string hostsValue = connectionProperties.dJ("KerberosIntermediateKDCHosts");
             string portsValue = connectionProperties.dJ("KerberosIntermediateKDCPorts");
@@ -190,7 +190,7 @@ namespace fi240Q
                     string realmName = realms[index];
                     string host = hosts[index];
                     int port = ports == null || index >= ports.Length || ports[index] == null ? 88 : ports[index].oX(88);
-                    routesByRealm.T(realmName.td(), new CQ(realmName, host, port));
+                    routesByRealm.T(realmName.td(), new RealmRoute(realmName, host, port));
                 }
             }
             OGI<string> configuredRealms = settings.Ua();
@@ -209,11 +209,11 @@ namespace fi240Q
                     string[] kdcParts = kdcs.US(0).bF(true, ":");
                     if (kdcParts.Length == 2)
                     {
-                        routesByRealm.T(realmName.td(), new CQ(realmName, kdcParts[0], kdcParts[1].oX(88)));
+                        routesByRealm.T(realmName.td(), new RealmRoute(realmName, kdcParts[0], kdcParts[1].oX(88)));
                     }
                     else
                     {
-                        routesByRealm.T(realmName.td(), new CQ(realmName, kdcParts[0], 88));
+                        routesByRealm.T(realmName.td(), new RealmRoute(realmName, kdcParts[0], 88));
                     }
                 }
             }
@@ -312,9 +312,9 @@ namespace fi240Q
             a = this.usePlatformApi;
             return a;
         }
-        public OGI<CQ> UT()
+        public OGI<RealmRoute> UT()
         {
-            OGI<CQ> a;
+            OGI<RealmRoute> a;
             a = this.intermediateRealms;
             return a;
         }

@@ -3,12 +3,12 @@ namespace fi240Q
     /// <summary>
     /// One cross-realm route: realm E, KDC host M, port u.
     /// </summary>
-    internal class CQ
+    internal class RealmRoute
     {
         public string E;
         public string M;
         public int u;
-        public CQ(string realm, string host, int port)
+        public RealmRoute(string realm, string host, int port)
         {
             this.E = realm;
             this.M = host;
