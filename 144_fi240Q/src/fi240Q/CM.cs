@@ -6,12 +6,12 @@ namespace fi240Q
     internal sealed class CM
     {
         private string name;
-        private OGI<CA> entries;
+        private OGI<ConfigEntry> entries;
         private OGI<CM> children;
         public CM(string sectionName)
         {
             this.name = sectionName;
-            this.entries = new OGI<CA>();
+            this.entries = new OGI<ConfigEntry>();
             this.children = new OGI<CM>();
         }
         public string u()
@@ -26,9 +26,9 @@ namespace fi240Q
             a = this.children;
             return a;
         }
-        public OGI<CA> g()
+        public OGI<ConfigEntry> g()
         {
-            OGI<CA> a;
+            OGI<ConfigEntry> a;
             a = this.entries;
             return a;
         }
@@ -47,7 +47,7 @@ namespace fi240Q
         }
         public void A(string key, string value)
         {
-            CA entry = new CA(key, value);
+            ConfigEntry entry = new ConfigEntry(key, value);
             this.entries.Add(entry);
         }
         public void C(CM child)
@@ -86,9 +86,9 @@ namespace fi240Q
                 }
             }
         }
-        private static void CollectValues(OGI<CA> sectionEntries, string key, OGI<string> values)
+        private static void CollectValues(OGI<ConfigEntry> sectionEntries, string key, OGI<string> values)
         {
-            CA entry = null;
+            ConfigEntry entry = null;
             for (int index = 0; index < sectionEntries.fU(); index++)
             {
                 entry = sectionEntries.US(index);

@@ -337,12 +337,12 @@ namespace fi240Q
                     CM libDefaults = config.o("libdefaults");
                     if (libDefaults != null)
                     {
-                        OGI<CA> entries = libDefaults.g();
-                        using (hdC<CA> entryEnumerator = entries.w())
+                        OGI<ConfigEntry> entries = libDefaults.g();
+                        using (hdC<ConfigEntry> entryEnumerator = entries.w())
                         {
                             while (entryEnumerator.MoveNext())
                             {
-                                CA entry = entryEnumerator.Current;
+                                ConfigEntry entry = entryEnumerator.Current;
                                 if (entry.B().on("default_realm"))
                                 {
                                     defaultRealm = entry.F();
@@ -420,12 +420,12 @@ namespace fi240Q
                     CM libDefaults = config.o("libdefaults");
                     if (libDefaults != null)
                     {
-                        OGI<CA> entries = libDefaults.g();
-                        using (hdC<CA> entryEnumerator = entries.w())
+                        OGI<ConfigEntry> entries = libDefaults.g();
+                        using (hdC<ConfigEntry> entryEnumerator = entries.w())
                         {
                             while (entryEnumerator.MoveNext())
                             {
-                                CA entry = entryEnumerator.Current;
+                                ConfigEntry entry = entryEnumerator.Current;
                                 if (entry.B().on("default_tgs_enctypes") || entry.B().on("default_tkt_enctypes") || entry.B().on("permitted_enctypes"))
                                 {
                                     // Types are space-separated in krb5 files. Unsupported names

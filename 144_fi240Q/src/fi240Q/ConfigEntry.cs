@@ -3,11 +3,11 @@ namespace fi240Q
     /// <summary>
     /// One key/value line from a krb5 configuration section.
     /// </summary>
-    internal sealed class CA
+    internal sealed class ConfigEntry
     {
         private string key;
         private string value;
-        public CA(string entryKey, string entryValue)
+        public ConfigEntry(string entryKey, string entryValue)
         {
             this.key = entryKey;
             this.value = entryValue;
