@@ -6,7 +6,7 @@ namespace fi240Q
 		/// Maps a system table name to its handler. Both connection-properties names map to the
 		/// same handler. Unknown names throw.
 		/// </summary>
-		public virtual OCe B(string catalog, string schema, string tableName, OCA options)
+		public virtual OCe B(string catalog, string schema, string tableName, MetadataOptions options)
 		{
 			OCe table;
 			if (jF.on("sys_catalogs", tableName))

@@ -5,7 +5,7 @@ namespace fi240Q
 	{
 		private static OCM factory;
 		private sV connection;
-		private OCA options = new OCA();
+		private MetadataOptions options = new MetadataOptions();
 		public OCR(RI connection) : base(connection, null)
 		{
 			if (connection is RK)
@@ -130,7 +130,7 @@ namespace fi240Q
 		/// before another is created. Handlers are cached per provider and keep this provider's
 		/// options object.
 		/// </summary>
-		private OCe GetTable(string catalog, string schema, string tableName, OCA options)
+		private OCe GetTable(string catalog, string schema, string tableName, MetadataOptions options)
 		{
 			OCe handler = null;
 			for (int i = 0; i < this.tables.fU(); i++)

@@ -4,11 +4,11 @@ namespace fi240Q
 	/// Per-connection metadata settings. C is read from ReportMetadataExceptions, and R from
 	/// UpperCaseIdentifiers.
 	/// </summary>
-	internal class OCA
+	internal class MetadataOptions
 	{
 		public bool C = false;
 		public bool R = false;
-		public OCA()
+		public MetadataOptions()
 		{
 		}
 	}
