@@ -7,7 +7,7 @@ namespace fi220i
     /// Class defining a Buffer to hold Bytes of Unlimited size.
     /// </summary>
 
-    internal sealed class Qda
+    internal sealed class GrowableBuffer
     {
         protected byte[] buffer;
         private int length;
@@ -16,12 +16,12 @@ namespace fi220i
         /// <summary>
         /// Create a Buffer with 32 bytes of size.
         /// </summary>
-        public Qda() : this(32) { }
+        public GrowableBuffer() : this(32) { }
         /// <summary>
         /// Construct the buffer with the given size.
         /// </summary>
         /// <param name="capacity"></param>
-        public Qda(int capacity) { if(capacity > 0) { buffer = new byte[capacity]; } else { throw new System.ArgumentException(); } }
+        public GrowableBuffer(int capacity) { if(capacity > 0) { buffer = new byte[capacity]; } else { throw new System.ArgumentException(); } }
         /// <summary>
         /// Push the byte of data as many as the length specified in bytes starting from the start position into the buffer.
         /// If the size is insufficient, increase the size of the buffer based on the required size.
