@@ -29,7 +29,7 @@ namespace fi220i
         /// <param name="data">byte data</param>
         /// <param name="offset">Start position</param>
         /// <param name="count">length</param>
-        public void Y(byte[] data, int offset, int count) {
+        public void Write(byte[] data, int offset, int count) {
             // The checks reject negative and overflowing ranges; offset + count < 0 catches int
             // overflow.
             int size; byte[] grown; if(offset < 0 || offset > data.Length || count < 0 || offset + count > data.Length || offset + count < 0) { throw new System.IndexOutOfRangeException(); } if(count == 0) { return; }
@@ -40,17 +40,17 @@ namespace fi220i
         /// <summary>
         /// Resets the position of buffer data to 0.
         /// </summary>
-        public void l() { Length = 0; }
+        public void Reset() { Length = 0; }
         /// <summary>
         /// Returns byte data arrays pushed into the buffer.
         /// </summary>
         /// <returns>byte[]</returns>
-        public byte[] j() { byte[] copy = new byte[Length]; System.Array.Copy(buffer, 0, copy, 0, Length); byte[] result = copy; return result; }
+        public byte[] ToArray() { byte[] copy = new byte[Length]; System.Array.Copy(buffer, 0, copy, 0, Length); byte[] result = copy; return result; }
         /// <summary>
         /// Returns the length of data pushed in the buffer in bytes.
         /// </summary>
         /// <returns></returns>
-        public int U() { int result = Length; return result; }
+        public int Count() { int result = Length; return result; }
         #endregion
     }
 }
