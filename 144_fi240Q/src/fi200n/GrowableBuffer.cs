@@ -5,7 +5,7 @@ namespace fi200n
 	/// Growable byte buffer. Its capacity doubles, or grows to the exact needed length if that is
 	/// larger, and only the first GetLength bytes are valid.
 	/// </summary>
-	internal sealed class WbG
+	internal sealed class GrowableBuffer
 	{
 		protected byte[] buffer;
 		private int length;
@@ -20,10 +20,10 @@ namespace fi200n
 		{
 			this.length = value;
 		}
-		public WbG() : this(32)
+		public GrowableBuffer() : this(32)
 		{
 		}
-		public WbG(int capacity)
+		public GrowableBuffer(int capacity)
 		{
 			// A capacity of 0 would make doubling stay at 0, so a positive capacity is required.
 			if (capacity > 0)
