@@ -35,7 +35,7 @@ namespace fi200n
 				throw new System.ArgumentException();
 			}
 		}
-		public void H(byte[] data, int offset, int count)
+		public void Write(byte[] data, int offset, int count)
 		{
 			// The check offset + count < 0 catches int overflow of the sum.
 			if (offset < 0 || offset > data.Length || count < 0 || offset + count > data.Length || offset + count < 0)
@@ -57,7 +57,7 @@ namespace fi200n
 			this.SetLength(newLength);
 		}
 
-		public void I()
+		public void Reset()
 		{
 			// Resetting the length keeps the allocated buffer for reuse.
 			this.SetLength(0);
@@ -65,14 +65,14 @@ namespace fi200n
 		/// <summary>
 		/// Returns a copy trimmed to the valid length, so later appends do not change it.
 		/// </summary>
-		public byte[] v()
+		public byte[] ToArray()
 		{
 			byte[] copy = new byte[this.GetLength()];
 			System.Array.Copy(this.buffer, 0, copy, 0, this.GetLength());
 			byte[] result = copy;
 			return result;
 		}
-		public int E()
+		public int Count()
 		{
 			int result = this.GetLength();
 			return result;
