@@ -10,7 +10,7 @@ namespace fi240Q
         private bool isOpen = false;
         private bool shouldWrap = false;
         private Che readBuffer = new Che();
-        private readonly ChP writeBuffer = new ChP(1024);
+        private readonly GrowableBuffer writeBuffer = new GrowableBuffer(1024);
         private readonly byte[] messageHeader = new byte[5];
 
         public ChN(hYe trans, CFZ client)

@@ -4,7 +4,7 @@ namespace fi240Q {
     /// <summary>
     /// A growable byte buffer that writes at the end.
     /// </summary>
-    internal sealed class ChP {
+    internal sealed class GrowableBuffer {
         protected byte[] buffer;
         private int position;
 
@@ -22,12 +22,12 @@ namespace fi240Q {
         }
 
         /// <summary> Constructor for the Buffer object </summary>
-        public ChP() : this(32) {
+        public GrowableBuffer() : this(32) {
         }
 
         /// <summary> Constructor for the Buffer object </summary>
         /// <param name="capacity"></param>
-        public ChP(int capacity) {
+        public GrowableBuffer(int capacity) {
             bool invalid = capacity <= 0;
             if (!invalid) {
                 this.buffer = new byte[capacity];
