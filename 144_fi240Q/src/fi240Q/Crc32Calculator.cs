@@ -1,10 +1,10 @@
 namespace fi240Q
 {
-	internal sealed class CIB
+	internal sealed class Crc32Calculator
 	{
-		static CIB()
+		static Crc32Calculator()
 		{
-			CIB.D = new uint[256];
+			Crc32Calculator.D = new uint[256];
 			for (uint entry = 0U; entry < 256U; entry += 1U)
 			{
 				uint value = entry;
@@ -19,7 +19,7 @@ namespace fi240Q
 						value >>= 1;
 					}
 				}
-				CIB.D[(int)entry] = value;
+				Crc32Calculator.D[(int)entry] = value;
 			}
 		}
 
@@ -33,7 +33,7 @@ namespace fi240Q
 			uint index = 0U;
 			while (index < count)
 			{
-				this.crc = CIB.D[(byte)this.crc ^ data[offset + index]] ^ this.crc >> 8;
+				this.crc = Crc32Calculator.D[(byte)this.crc ^ data[offset + index]] ^ this.crc >> 8;
 				index += 1U;
 			}
 		}
@@ -43,7 +43,7 @@ namespace fi240Q
 			uint index = 0U;
 			while ((long)index < (long)count)
 			{
-				this.crc = CIB.D[(byte)this.crc ^ data[(long)offset + (long)index]] ^ this.crc >> 8;
+				this.crc = Crc32Calculator.D[(byte)this.crc ^ data[(long)offset + (long)index]] ^ this.crc >> 8;
 				index += 1U;
 			}
 		}
