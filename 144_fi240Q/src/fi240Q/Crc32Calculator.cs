@@ -4,7 +4,7 @@ namespace fi240Q
 	{
 		static Crc32Calculator()
 		{
-			Crc32Calculator.D = new uint[256];
+			Crc32Calculator.Table = new uint[256];
 			for (uint entry = 0U; entry < 256U; entry += 1U)
 			{
 				uint value = entry;
@@ -19,42 +19,42 @@ namespace fi240Q
 						value >>= 1;
 					}
 				}
-				Crc32Calculator.D[(int)entry] = value;
+				Crc32Calculator.Table[(int)entry] = value;
 			}
 		}
 
-		public void I()
+		public void Reset()
 		{
 			this.crc = uint.MaxValue;
 		}
 
-		public void e(byte[] data, uint offset, uint count)
+		public void Update(byte[] data, uint offset, uint count)
 		{
 			uint index = 0U;
 			while (index < count)
 			{
-				this.crc = Crc32Calculator.D[(byte)this.crc ^ data[offset + index]] ^ this.crc >> 8;
+				this.crc = Crc32Calculator.Table[(byte)this.crc ^ data[offset + index]] ^ this.crc >> 8;
 				index += 1U;
 			}
 		}
 
-		public void j(byte[] data, int offset, int count)
+		public void Update(byte[] data, int offset, int count)
 		{
 			uint index = 0U;
 			while ((long)index < (long)count)
 			{
-				this.crc = Crc32Calculator.D[(byte)this.crc ^ data[(long)offset + (long)index]] ^ this.crc >> 8;
+				this.crc = Crc32Calculator.Table[(byte)this.crc ^ data[(long)offset + (long)index]] ^ this.crc >> 8;
 				index += 1U;
 			}
 		}
 
-		public uint r()
+		public uint Finish()
 		{
 			uint result = this.crc ^ uint.MaxValue;
 			return result;
 		}
 
-		public static readonly uint[] D;
+		public static readonly uint[] Table;
 
 		private uint crc = uint.MaxValue;
 	}
