@@ -7,7 +7,7 @@ namespace esp230y
     /// A growable byte buffer. Capacity doubles, or grows to the exact size needed if that is
     /// larger. For example, capacity 32 plus 40 bytes grows to 72.
     /// </summary>
-    internal sealed class LGZ
+    internal sealed class GrowableBuffer
     {
         protected byte[] buffer;
         private int size;
@@ -18,11 +18,11 @@ namespace esp230y
             size = value;
         }
 
-        public LGZ() : this(32)
+        public GrowableBuffer() : this(32)
         {
         }
 
-        public LGZ(int capacity)
+        public GrowableBuffer(int capacity)
         {
             if (capacity > 0)
             {
