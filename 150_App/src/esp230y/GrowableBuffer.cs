@@ -34,7 +34,7 @@ namespace esp230y
             }
         }
 
-        public void X(byte[] data, int offset, int count)
+        public void Write(byte[] data, int offset, int count)
         {
             int newSize;
             byte[] grown;
@@ -64,7 +64,7 @@ namespace esp230y
         /// <summary>
         /// Only the logical size is reset. The old bytes and the capacity are kept.
         /// </summary>
-        public void D()
+        public void Reset()
         {
             this.SetSize(0);
         }
@@ -73,7 +73,7 @@ namespace esp230y
         /// Returns a copy trimmed to the bytes written so far, so the caller's array is never the
         /// internal buffer.
         /// </summary>
-        public byte[] X()
+        public byte[] ToArray()
         {
             byte[] copy = new byte[this.GetSize()];
             System.Array.Copy((System.Array)this.buffer, 0, (System.Array)copy, 0, this.GetSize());
@@ -81,7 +81,7 @@ namespace esp230y
             return result;
         }
 
-        public int G()
+        public int Count()
         {
             int result = this.GetSize();
             return result;
