@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace esp220t
 {
-internal abstract class jXk : ICryptoTransform, IDisposable
+internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 {
   public abstract byte[] TransformFinalBlock (byte[] inputBuffer, int inputOffset, int inputCount);
 
@@ -180,7 +180,7 @@ internal abstract class jXk : ICryptoTransform, IDisposable
     return;
   }
 
-  ~jXk ()
+  ~CipherTransformBase ()
   {
     this.V (false);
   }
@@ -191,7 +191,7 @@ internal abstract class jXk : ICryptoTransform, IDisposable
     return;
   }
 
-  protected jXk (byte[] key, int inputBlockSize, int outputBlockSize, System.Security.Cryptography.CipherMode mode, PaddingMode padding, int feedbackSize)
+  protected CipherTransformBase (byte[] key, int inputBlockSize, int outputBlockSize, System.Security.Cryptography.CipherMode mode, PaddingMode padding, int feedbackSize)
   {
     this.dvu = inputBlockSize;
     this.dvv = outputBlockSize;
