@@ -16,85 +16,85 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
     if (outputOffset + inputCount > outputBuffer.Length)
       throw new Exception ("Output offset and length combination goes beyond bounds of array.");
 
-    if (this.dwb)
+    if (this.directMode)
       {
-      this.Cb (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+      this.DirectBlocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
       result = inputCount;
       return result;
       }
 
-    if (this.dvz != System.Security.Cryptography.CipherMode.CFB && this.dvz != System.Security.Cryptography.CipherMode.OFB && (this.dvz != (System.Security.Cryptography.CipherMode) 6 || this.dwa != PaddingMode.None))
-      inputCount = inputCount / this.dvu * this.dvu;
+    if (this.chainMode != System.Security.Cryptography.CipherMode.CFB && this.chainMode != System.Security.Cryptography.CipherMode.OFB && (this.chainMode != (System.Security.Cryptography.CipherMode) 6 || this.paddingMode != PaddingMode.None))
+      inputCount = inputCount / this.blockBytes * this.blockBytes;
 
-    result = this.t (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+    result = this.ProcessBlocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
     return result;
   }
 
-  public int t (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
+  public int ProcessBlocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
   {
     int result;
-    if (this.dvz == System.Security.Cryptography.CipherMode.ECB)
+    if (this.chainMode == System.Security.Cryptography.CipherMode.ECB)
       {
-      this.p (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+      this.EcbBlocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
       }
-    else if (this.dvz == System.Security.Cryptography.CipherMode.CBC)
+    else if (this.chainMode == System.Security.Cryptography.CipherMode.CBC)
       {
-      this.R (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+      this.CbcBlocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
       }
-    else if (this.dvz == System.Security.Cryptography.CipherMode.OFB)
+    else if (this.chainMode == System.Security.Cryptography.CipherMode.OFB)
       {
-      if (this.dvw == 8)
-        this.Cg (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+      if (this.feedbackBits == 8)
+        this.Ofb8Blocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
       else
-        this.z (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+        this.OfbBlocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
       }
-    else if (this.dvz == System.Security.Cryptography.CipherMode.CFB)
+    else if (this.chainMode == System.Security.Cryptography.CipherMode.CFB)
       {
-      if (this.dvw == 8)
-        this.Cy (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+      if (this.feedbackBits == 8)
+        this.Cfb8Blocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
       else
-        this.CC (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+        this.CfbBlocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
       }
-    else if (this.dvz == CipherMode.CTS)
+    else if (this.chainMode == CipherMode.CTS)
       {
-      result = this.H (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+      result = this.BufferAndTransform (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
       return result;
       }
-    else if (this.dvz == (CipherMode) 6)
-      this.Ck (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+    else if (this.chainMode == (CipherMode) 6)
+      this.StreamPartialBlocks (inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
 
     result = inputCount;
     return result;
   }
 
-  protected int H (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
+  protected int BufferAndTransform (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
   {
     int processed = 0;
-    while (this.dwc + inputCount - processed > 2 * this.dvu)
-      processed += this.dvu;
+    while (this.pendingLength + inputCount - processed > 2 * this.blockBytes)
+      processed += this.blockBytes;
 
     byte[] combined;
     int result;
     if (processed > 0)
       {
-      combined = new byte[this.dwc + inputCount];
-      Array.Copy (this.k, 0, combined, 0, this.dwc);
-      Array.Copy (inputBuffer, inputOffset, combined, this.dwc, inputCount);
-      this.R (combined, 0, processed, outputBuffer, outputOffset);
-      this.dwc = combined.Length - processed;
-      Array.Copy (combined, processed, this.k, 0, this.dwc);
+      combined = new byte[this.pendingLength + inputCount];
+      Array.Copy (this.pendingInput, 0, combined, 0, this.pendingLength);
+      Array.Copy (inputBuffer, inputOffset, combined, this.pendingLength, inputCount);
+      this.CbcBlocks (combined, 0, processed, outputBuffer, outputOffset);
+      this.pendingLength = combined.Length - processed;
+      Array.Copy (combined, processed, this.pendingInput, 0, this.pendingLength);
       }
     else
       {
-      Array.Copy (inputBuffer, inputOffset, this.k, this.dwc, inputCount);
-      this.dwc += inputCount;
+      Array.Copy (inputBuffer, inputOffset, this.pendingInput, this.pendingLength, inputCount);
+      this.pendingLength += inputCount;
       }
 
     result = processed;
     return result;
   }
 
-  protected void m (byte[] counter)
+  protected void IncrementCounter (byte[] counter)
   {
     var index = counter.Length - 1;
     while (index >= 0)
@@ -111,27 +111,27 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
       }
   }
 
-  public virtual bool E ()
+  public virtual bool IsReusable ()
   {
-    var result = this.dvs;
+    var result = this.reusable;
     return result;
   }
 
-  public virtual bool Q ()
+  public virtual bool AllowsMultipleBlocks ()
   {
-    var result = this.dvt;
+    var result = this.multiBlock;
     return result;
   }
 
-  public virtual int U ()
+  public virtual int GetInputBlockSize ()
   {
-    var result = this.dvu;
+    var result = this.blockBytes;
     return result;
   }
 
-  public virtual int N ()
+  public virtual int GetOutputBlockSize ()
   {
-    var result = this.dvv;
+    var result = this.outputBlockBytes;
     return result;
   }
 
@@ -139,7 +139,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
   {
     get
       {
-      var result = this.E ();
+      var result = this.IsReusable ();
       return result;
       }
   }
@@ -148,7 +148,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
   {
     get
       {
-      var result = this.Q ();
+      var result = this.AllowsMultipleBlocks ();
       return result;
       }
   }
@@ -157,7 +157,7 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
   {
     get
       {
-      var result = this.U ();
+      var result = this.GetInputBlockSize ();
       return result;
       }
   }
@@ -166,12 +166,12 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
   {
     get
       {
-      var result = this.N ();
+      var result = this.GetOutputBlockSize ();
       return result;
       }
   }
 
-  protected virtual void V (bool disposing)
+  protected virtual void DisposeResources (bool disposing)
   {
     if (this.disposed)
       return;
@@ -182,73 +182,73 @@ internal abstract class CipherTransformBase : ICryptoTransform, IDisposable
 
   ~CipherTransformBase ()
   {
-    this.V (false);
+    this.DisposeResources (false);
   }
 
   public void Dispose ()
   {
-    this.V (true);
+    this.DisposeResources (true);
     return;
   }
 
   protected CipherTransformBase (byte[] key, int inputBlockSize, int outputBlockSize, System.Security.Cryptography.CipherMode mode, PaddingMode padding, int feedbackSize)
   {
-    this.dvu = inputBlockSize;
-    this.dvv = outputBlockSize;
-    this.dvw = feedbackSize;
-    this.dvz = mode;
-    this.dwa = padding;
-    this.dvy = (key != null) ? (byte[]) key.Clone () : null;
-    this.dvx = new byte[this.dvu];
-    this.k = new byte[this.dvu * 2];
-    this.dwc = 0;
-    this.dwd = 0;
+    this.blockBytes = inputBlockSize;
+    this.outputBlockBytes = outputBlockSize;
+    this.feedbackBits = feedbackSize;
+    this.chainMode = mode;
+    this.paddingMode = padding;
+    this.initialIv = (key != null) ? (byte[]) key.Clone () : null;
+    this.chainBuffer = new byte[this.blockBytes];
+    this.pendingInput = new byte[this.blockBytes * 2];
+    this.pendingLength = 0;
+    this.partialLength = 0;
     return;
   }
 
-  protected abstract void p (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+  protected abstract void EcbBlocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-  protected abstract void R (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+  protected abstract void CbcBlocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-  protected abstract void z (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+  protected abstract void OfbBlocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-  protected abstract void Cg (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+  protected abstract void Ofb8Blocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-  protected abstract void CC (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+  protected abstract void CfbBlocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-  protected abstract void Cy (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+  protected abstract void Cfb8Blocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-  protected abstract void Cb (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+  protected abstract void DirectBlocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-  protected abstract byte[] kp (byte[] inputBuffer, int inputOffset, int inputCount);
+  protected abstract byte[] CtsFinalBlock (byte[] inputBuffer, int inputOffset, int inputCount);
 
-  protected abstract void Ck (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+  protected abstract void StreamPartialBlocks (byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
 
-  protected bool dvs = false;
+  protected bool reusable = false;
 
-  protected bool dvt = false;
+  protected bool multiBlock = false;
 
-  protected int dvu = 0;
+  protected int blockBytes = 0;
 
-  protected int dvv = 0;
+  protected int outputBlockBytes = 0;
 
-  protected int dvw = 0;
+  protected int feedbackBits = 0;
 
-  protected byte[] dvx = null;
+  protected byte[] chainBuffer = null;
 
-  protected byte[] dvy = null;
+  protected byte[] initialIv = null;
 
-  protected System.Security.Cryptography.CipherMode dvz = System.Security.Cryptography.CipherMode.ECB;
+  protected System.Security.Cryptography.CipherMode chainMode = System.Security.Cryptography.CipherMode.ECB;
 
-  protected PaddingMode dwa = PaddingMode.None;
+  protected PaddingMode paddingMode = PaddingMode.None;
 
-  protected bool dwb = false;
+  protected bool directMode = false;
 
-  protected byte[] k = null;
+  protected byte[] pendingInput = null;
 
-  protected int dwc = 0;
+  protected int pendingLength = 0;
 
-  protected int dwd = 0;
+  protected int partialLength = 0;
 
   private bool disposed = false;
 }
