@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 
 namespace esp220t
 {
-internal class jXL : jXA
+internal class jXL : SymmetricCipherBase
 {
   public jXL ()
   {

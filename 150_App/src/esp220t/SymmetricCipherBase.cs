@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 
 namespace esp220t
 {
-internal abstract class jXA : SymmetricAlgorithm
+internal abstract class SymmetricCipherBase : SymmetricAlgorithm
 {
   public virtual int J ()
   {
@@ -80,7 +80,7 @@ internal abstract class jXA : SymmetricAlgorithm
       }
   }
 
-  protected jXA ()
+  protected SymmetricCipherBase ()
   {
     return;
   }
