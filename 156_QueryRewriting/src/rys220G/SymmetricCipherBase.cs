@@ -5,7 +5,7 @@ namespace rys220G
     /// <summary>
     /// Wraps SymmetricAlgorithm properties as virtual accessors.
     /// </summary>
-    abstract class HiZ : SymmetricAlgorithm
+    abstract class SymmetricCipherBase : SymmetricAlgorithm
     {
         public virtual int T()
         {
