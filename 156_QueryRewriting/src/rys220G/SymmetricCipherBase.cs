@@ -7,58 +7,58 @@ namespace rys220G
     /// </summary>
     abstract class SymmetricCipherBase : SymmetricAlgorithm
     {
-        public virtual int T()
+        public virtual int GetKeySize()
         {
             int size = this.KeySize;
             return size;
         }
 
-        public virtual void I(int size)
+        public virtual void SetKeySize(int size)
         {
             this.KeySize = size;
         }
 
-        public virtual int r()
+        public virtual int GetBlockSize()
         {
             int size = this.BlockSize;
             return size;
         }
 
-        public virtual void q(int size)
+        public virtual void SetBlockSize(int size)
         {
             this.BlockSize = size;
         }
 
-        public virtual int f()
+        public virtual int GetFeedbackSize()
         {
             int size = this.FeedbackSize;
             return size;
         }
 
-        public virtual void C(int size)
+        public virtual void SetFeedbackSize(int size)
         {
             this.FeedbackSize = size;
         }
 
-        public virtual byte[] gE()
+        public virtual byte[] GetIV()
         {
             byte[] iv = this.IV;
             return iv;
         }
 
-        public virtual void QB(byte[] iv)
+        public virtual void SetIV(byte[] iv)
         {
             // The IV is cloned, so later changes to the caller's array do not affect the cipher.
             this.IV = (byte[])iv.Clone();
         }
 
-        public virtual byte[] X()
+        public virtual byte[] GetKey()
         {
             byte[] key = this.Key;
             return key;
         }
 
-        public virtual void Qs(byte[] key)
+        public virtual void SetKey(byte[] key)
         {
             // The key is cloned, so later changes to the caller's array do not affect the cipher.
             this.Key = (byte[])key.Clone();
