@@ -230,15 +230,15 @@ namespace ehp200V
 		/**
 		 * Compare and merge elements' attributes
 		 */
-		public static void x(gYp<SlW> rAtts, gYp<SlW> eAtt, bool bJson)
+		public static void x(gYp<ElementAttribute> rAtts, gYp<ElementAttribute> eAtt, bool bJson)
 		{
 			for (int idx = 0; idx < eAtt.L(); idx++)
 			{
 				bool cFound = false;
-				SlW fEle = eAtt.I(idx);
+				ElementAttribute fEle = eAtt.I(idx);
 				for (int jdx = 0; jdx < rAtts.L(); jdx++)
 				{
-					SlW sEle = rAtts.I(jdx); /* compared element */
+					ElementAttribute sEle = rAtts.I(jdx); /* compared element */
 					bool isEqual = (bJson && dZ.Ik(fEle.T, sEle.T)) || (!bJson && fEle.T.Equals(sEle.T));
 					if (isEqual)
 					{
@@ -275,7 +275,7 @@ namespace ehp200V
 							bool attrNameExists = false;
 							for (int q = 0; q < tEle.R.L() && !attrNameExists; q++)
 							{
-								SlW tAtt = tEle.R.D(q);
+								ElementAttribute tAtt = tEle.R.D(q);
 								if (tAtt.T.Equals(attrNames[j]))
 								{
 									attrNameExists = true;
@@ -381,7 +381,7 @@ namespace ehp200V
 						vIndexer = CountOccurrences(j, tEle.X);
 					}
 					/* push element attributes - these won't have elements in it */
-					foreach (SlW att in tEle.R)
+					foreach (ElementAttribute att in tEle.R)
 					{
 						jS.Y(NormalizeKey(tEle.X) + vIndexer + "@" + att.T, att.B);
 					}

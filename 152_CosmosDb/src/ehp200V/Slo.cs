@@ -232,7 +232,7 @@ namespace ehp200V
 			{
 				for (int i = 0; i < sWriter.E(); i++)
 				{
-					SlW att = new SlW();
+					ElementAttribute att = new ElementAttribute();
 					att.U = this.sWriter.k(i);
 					att.T = this.sWriter.p(i);
 					att.B = this.sWriter.L(i);

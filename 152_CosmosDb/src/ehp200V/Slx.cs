@@ -12,7 +12,7 @@ namespace ehp200V
 		public gYp<Slx> O = new gYp<Slx>();
 
 		// List of attributes
-		public gYp<SlW> R = new gYp<SlW>();
+		public gYp<ElementAttribute> R = new gYp<ElementAttribute>();
 
 		// Name of node
 		public String U = "";

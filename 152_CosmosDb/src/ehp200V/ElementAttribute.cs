@@ -5,7 +5,7 @@ namespace ehp200V
 	/**
 	 * Attribute of an element.
 	 */
-	class SlW
+	class ElementAttribute
 	{
 		/// <summary>
 		/// Prefix of the attribute, set from the reader's first attribute field.
@@ -22,14 +22,14 @@ namespace ehp200V
 
 		public bool w = false;
 
-		public SlW()
+		public ElementAttribute()
 		{
 		}
 
 		/// <summary>
 		/// The last two flags are copied as given; nothing in this class reads them.
 		/// </summary>
-		public SlW(String prefix, String name, String value, bool firstFlag, bool secondFlag)
+		public ElementAttribute(String prefix, String name, String value, bool firstFlag, bool secondFlag)
 		{
 			this.U = prefix;
 			this.T = name;
@@ -41,9 +41,9 @@ namespace ehp200V
 		/// <summary>
 		/// Shallow copy; all fields are strings or bools.
 		/// </summary>
-		public SlW I()
+		public ElementAttribute I()
 		{
-			return new SlW(U, T, B, c, w);
+			return new ElementAttribute(U, T, B, c, w);
 		}
 	}
 }
