@@ -120,7 +120,7 @@ namespace ZenraRa {
 				// raw input.
 				XZ p = new XZ(value) ; 
 				Xh q = new Xh() ; 
-				XT xt ; 
+				ConnectionStringPair xt ; 
 				while ((xt = p.a()) != null) q.o(xt.B, xt.S);
 				// Only the rebuilt text reaches the base class. Formatting of the original input,
 				// such as spacing and quoting, is not kept as typed.

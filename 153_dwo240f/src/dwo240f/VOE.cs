@@ -124,7 +124,7 @@ namespace dwo240f
       try
       {
         XZ properties = new XZ(ssoProps);
-        XT current = properties.a();
+        ConnectionStringPair current = properties.a();
         while (current != null)
         {
           if (LA.NL("URNAddress", current.B) || LA.NL("RelyingParty", current.B))

@@ -7,7 +7,7 @@ namespace dwo240f {
     /// Reads a connection string pair by pair, in the order written; a returns null at the end.
     /// </summary>
     internal sealed class XZ {
-        private readonly List<XT> pairs = new List<XT>();
+        private readonly List<ConnectionStringPair> pairs = new List<ConnectionStringPair>();
         private int next;
 
         public XZ(string connectionString) {
@@ -15,11 +15,11 @@ namespace dwo240f {
             DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
             parsed.ConnectionString = connectionString;
             foreach (string key in parsed.Keys) {
-                pairs.Add(new XT(key, Convert.ToString(parsed[key])));
+                pairs.Add(new ConnectionStringPair(key, Convert.ToString(parsed[key])));
             }
         }
 
-        public XT a() {
+        public ConnectionStringPair a() {
             return next < pairs.Count ? pairs[next++] : null;
         }
     }
