@@ -118,7 +118,7 @@ namespace ZenraRa {
 				// Reads the string pair by pair until a.() returns null. Each pair is then written
 				// into a fresh builder, so the base class receives a rebuilt string instead of the
 				// raw input.
-				XZ p = new XZ(value) ; 
+				ConnectionStringReader p = new ConnectionStringReader(value) ; 
 				Xh q = new Xh() ; 
 				ConnectionStringPair xt ; 
 				while ((xt = p.a()) != null) q.o(xt.B, xt.S);

@@ -143,7 +143,7 @@ namespace dwo240f {
 
     public static JAC K(string value, bool store_nested_values) {
       JAC ht = new JAC();
-      XZ st = new XZ(value);
+      ConnectionStringReader st = new ConnectionStringReader(value);
 
       for (XT item = st.a(); item != null; item = st.a()) {
         if (store_nested_values && LA.NL("other", item.B) && !LA.Gh(item.S)) {
@@ -1927,7 +1927,7 @@ namespace dwo240f {
     // conversion to a usable replication list based upon the rules above
     public static gEA<string> X(string columnNames, string catalog, string schema, string tableName, char separator) {
       // Determines a set of column names for the top level table.
-      XZ tl = new XZ(columnNames);
+      ConnectionStringReader tl = new ConnectionStringReader(columnNames);
       tl.w(true);
       tl.H(separator);
 

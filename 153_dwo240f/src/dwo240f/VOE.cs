@@ -123,7 +123,7 @@ namespace dwo240f
       String relyingParty = null;
       try
       {
-        XZ properties = new XZ(ssoProps);
+        ConnectionStringReader properties = new ConnectionStringReader(ssoProps);
         ConnectionStringPair current = properties.a();
         while (current != null)
         {

@@ -6,11 +6,11 @@ namespace dwo240f {
     /// <summary>
     /// Reads a connection string pair by pair, in the order written; a returns null at the end.
     /// </summary>
-    internal sealed class XZ {
+    internal sealed class ConnectionStringReader {
         private readonly List<ConnectionStringPair> pairs = new List<ConnectionStringPair>();
         private int next;
 
-        public XZ(string connectionString) {
+        public ConnectionStringReader(string connectionString) {
             // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
             DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
             parsed.ConnectionString = connectionString;
