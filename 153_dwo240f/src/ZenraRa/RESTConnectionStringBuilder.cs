@@ -69,7 +69,7 @@ namespace ZenraRa {
 			// that hold a value.
 			get
 			{
-				Xh builder = new dwo240f.Xh();
+				ConnectionStringWriter builder = new dwo240f.ConnectionStringWriter();
 				foreach (string keyword in Keys)
 				{
 					// Keys are lowercased so lookups match the normalized names that TryGetValue
@@ -119,7 +119,7 @@ namespace ZenraRa {
 				// into a fresh builder, so the base class receives a rebuilt string instead of the
 				// raw input.
 				ConnectionStringReader p = new ConnectionStringReader(value) ; 
-				Xh q = new Xh() ; 
+				ConnectionStringWriter q = new ConnectionStringWriter() ; 
 				ConnectionStringPair xt ; 
 				while ((xt = p.a()) != null) q.o(xt.B, xt.S);
 				// Only the rebuilt text reaches the base class. Formatting of the original input,

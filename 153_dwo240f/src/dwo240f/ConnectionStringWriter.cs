@@ -6,7 +6,7 @@ namespace dwo240f {
     /// Writes keyword/value pairs as one connection string, quoting values the way
     /// DbConnectionStringBuilder reads them back.
     /// </summary>
-    internal sealed class Xh {
+    internal sealed class ConnectionStringWriter {
         private readonly StringBuilder text = new StringBuilder();
 
         public void o(string key, string value) {
