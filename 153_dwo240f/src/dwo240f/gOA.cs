@@ -12,12 +12,12 @@ namespace dwo240f
         /// <summary>
         /// Fill state: 1 means holding a page, 0 means free.
         /// </summary>
-        public gOE bpo;
+        public AtomicCounter bpo;
         public gEA<T> bpp;
         public gOA(int state)
         {
             y = 0;
-            bpo = new gOE(state);
+            bpo = new AtomicCounter(state);
         }
     }
 }

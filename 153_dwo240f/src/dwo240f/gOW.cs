@@ -11,9 +11,9 @@ namespace dwo240f
 
         private int bankCount;
 
-        private gOE readIndex;
+        private AtomicCounter readIndex;
 
-        private gOE writeIndex;
+        private AtomicCounter writeIndex;
 
         private gOA<T>[] banks;
 
@@ -25,8 +25,8 @@ namespace dwo240f
             bankCount = count;
             connection = logger;
 
-            readIndex = new gOE(0);
-            writeIndex = new gOE(0);
+            readIndex = new AtomicCounter(0);
+            writeIndex = new AtomicCounter(0);
             banks = new gOA<T>[bankCount];
             for (int index = 0; index < bankCount; index++)
             {

@@ -5,16 +5,16 @@ namespace dwo240f
     /// <summary>
     /// <para>Controls page provider</para>
     /// </summary>
-    internal sealed class gOE
+    internal sealed class AtomicCounter
     {
         private int value;
 
-        public gOE(int initial)
+        public AtomicCounter(int initial)
         {
             value = initial;
         }
 
-        public gOE() : this(0)
+        public AtomicCounter() : this(0)
         {
         }
 
