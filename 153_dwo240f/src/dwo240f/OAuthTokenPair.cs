@@ -3,7 +3,7 @@ namespace dwo240f
 	/// <summary>
 	/// This class holds a pair of OAuth tokens and whether or not they are expired.
 	/// </summary>
-	internal class JfI
+	internal class OAuthTokenPair
 	{
 		private string primaryToken;
 
@@ -14,7 +14,7 @@ namespace dwo240f
 		/// <summary>
 		/// The default constructor for this class.
 		/// </summary>
-		public JfI() : this("", "", true)
+		public OAuthTokenPair() : this("", "", true)
 		{
 		}
 
@@ -23,7 +23,7 @@ namespace dwo240f
 		/// </summary>
 		/// <param name="ptoken">The primary token.</param>
 		/// <param name="stoken">The secondary token.</param>
-		public JfI(string ptoken, string stoken) : this(ptoken, stoken, true)
+		public OAuthTokenPair(string ptoken, string stoken) : this(ptoken, stoken, true)
 		{
 		}
 
@@ -33,7 +33,7 @@ namespace dwo240f
 		/// <param name="ptoken">The primary OAuth token.</param>
 		/// <param name="stoken">The secondary OAuth token.</param>
 		/// <param name="expired">Whether or not the tokens are expired.</param>
-		public JfI(string ptoken, string stoken, bool expired)
+		public OAuthTokenPair(string ptoken, string stoken, bool expired)
 		{
 			this.primaryToken = ptoken;
 			this.secondaryToken = stoken;
