@@ -44,7 +44,7 @@ namespace dwo240f
 		/// Returns the primary OAuth token.
 		/// </summary>
 		/// <returns>The primary OAuth token.</returns>
-		public string S()
+		public string GetPrimaryToken()
 		{
 			string ptoken = this.primaryToken;
 			return ptoken;
@@ -54,7 +54,7 @@ namespace dwo240f
 		/// Returns the secondary OAuth token.
 		/// </summary>
 		/// <returns>The secondary OAuth token.</returns>
-		public string Q()
+		public string GetSecondaryToken()
 		{
 			string stoke = this.secondaryToken;
 			return stoke;
@@ -64,7 +64,7 @@ namespace dwo240f
 		/// Returns whether or not the OAuth tokens are expired.
 		/// </summary>
 		/// <returns>Whether or not the OAuth tokens are expired.</returns>
-		public bool R()
+		public bool IsExpired()
 		{
 			bool expired = this.expired;
 			return expired;
@@ -74,7 +74,7 @@ namespace dwo240f
 		/// This method will set the secondary token.
 		/// </summary>
 		/// <param name="value">The new token of which to set.</param>
-		public void e(string value)
+		public void SetSecondaryToken(string value)
 		{
 			this.secondaryToken = value;
 		}
