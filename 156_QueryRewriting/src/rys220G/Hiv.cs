@@ -43,7 +43,7 @@ namespace rys220G
 		    return this.whereClause;
 	    }
 
-	    public Fgc<Hid> e() {
+	    public Fgc<FilterOption> e() {
 		    return this.filters;
 	    }
 
@@ -445,7 +445,7 @@ namespace rys220G
 	    String BuildFilterOptions(FxK query, bool addAll) {
 		    PbZ options = new PbZ();
 		    if(query.Ht() != null) {
-			    Hid filter = this.BuildFilterOption(false, query.Ht(), addAll);
+			    FilterOption filter = this.BuildFilterOption(false, query.Ht(), addAll);
 			    if(filter != null) {
 				    this.filters.Add(filter);
 			    }
@@ -458,15 +458,15 @@ namespace rys220G
         /// Only AND branches add their sides to the list, or OR branches too when addAll is set. A
         /// single top-level comparison is returned for the caller to add.
         /// </summary>
-        Hid BuildFilterOption(bool negate, Fql criteria, bool addAll)
+        FilterOption BuildFilterOption(bool negate, Fql criteria, bool addAll)
         {
-            Hid filter = null;
+            FilterOption filter = null;
             bool skipped = false;
             if (criteria is FqZ)
             {
                 FqZ binary = (FqZ)criteria;
-                Hid leftFilter = this.BuildFilterOption(negate, binary.h(), addAll);
-                Hid rightFilter = this.BuildFilterOption(negate, binary.U(), addAll);
+                FilterOption leftFilter = this.BuildFilterOption(negate, binary.h(), addAll);
+                FilterOption rightFilter = this.BuildFilterOption(negate, binary.U(), addAll);
                 if (leftFilter != null && ((binary.D() == FxF.And) || addAll))
                 {
                     this.filters.Add(leftFilter);
@@ -547,11 +547,11 @@ namespace rys220G
                     if (comparison.U() is Fvy && comparison.j() is Fcx)
                     {
                         // Both bounds get the same literal, so low and high are equal.
-                        filter = new Hid(Hex.D(column), option, left.b, left.b, inputIndex);
+                        filter = new FilterOption(Hex.D(column), option, left.b, left.b, inputIndex);
                     }
                     else
                     {
-                        filter = new Hid(Hex.D(column), option, right.b, right.b, inputIndex);
+                        filter = new FilterOption(Hex.D(column), option, right.b, right.b, inputIndex);
                     }
                     // LIKE wildcards: "%" is replaced with "*" for the CP pattern option.
                     if (comparison.M() == FiW.Like)
@@ -561,7 +561,7 @@ namespace rys220G
                     }
                 }
             }
-            Hid result = filter;
+            FilterOption result = filter;
             return result;
         }
 
@@ -701,7 +701,7 @@ namespace rys220G
         NT dateParser = new NT();
         TN table = null;
         Fgc<String> selectedColumns = new Fgc<String>();
-        Fgc<Hid> filters = new Fgc<Hid>();
+        Fgc<FilterOption> filters = new Fgc<FilterOption>();
         NG countMode = NG.None;
         String readTableFunction = "RFC_READ_TABLE";
         String columnList = "";

@@ -6,7 +6,7 @@ namespace rys220G
     /// One filter option for the read-table call: column name, option code, low and high bound, and
     /// input index (-1 when unset).
     /// </summary>
-    class Hid
+    class FilterOption
     {
         public String I = "";
         public String K = "";
@@ -14,8 +14,8 @@ namespace rys220G
         public String b = "";
         public int dol = -1;
 
-        public Hid() { }
+        public FilterOption() { }
 
-        public Hid(String name, String option, String low, String high, int index) { this.I = name; this.K = option; this.g = low; this.b = high; this.dol = index; }
+        public FilterOption(String name, String option, String low, String high, int index) { this.I = name; this.K = option; this.g = low; this.b = high; this.dol = index; }
     }
 }
