@@ -212,7 +212,7 @@ namespace rys220G
 	    /// </summary>
 	    String BuildWhereClause(FxK query) {
 		    PbZ clause = new PbZ();
-		    Pdb<String,Hil> dateRanges = new Pdb<String,Hil>();
+		    Pdb<String,DateRange> dateRanges = new Pdb<String,DateRange>();
 		    if(query.Ht() != null) {
 			    AppendCriteria(query, clause, query.Ht(), dateRanges);
 		    }
@@ -220,7 +220,7 @@ namespace rys220G
             while (keys.Wt())
             {
                 String name = (String)keys.Wy();
-                Hil range = dateRanges.f(name);
+                DateRange range = dateRanges.f(name);
                 if (range.Y && !range.T)
                 {
 					    clause.vE(" AND ").vE(name).vE(" <= '99991231'");
@@ -238,7 +238,7 @@ namespace rys220G
 	    /// Returns true when this criterion cannot be expressed and was left out. A group is then
 	    /// written only if its combination still holds.
 	    /// </summary>
-	    bool AppendCriteria(FxK query, PbZ output, Fql criteria, Pdb<String,Hil> dateRanges) {
+	    bool AppendCriteria(FxK query, PbZ output, Fql criteria, Pdb<String,DateRange> dateRanges) {
 		    bool skipped = false;
 		    if(criteria is FqZ) {
 			    FqZ binary = (FqZ)criteria;
@@ -421,13 +421,13 @@ namespace rys220G
 	    /// Y marks a lower bound and T an upper bound. The operator meaning flips when the column
 	    /// is on the right, so "5 &lt; col" counts as a lower bound.
 	    /// </summary>
-	    void TrackDateRange(Pdb<String,Hil> dateRanges, String name, String op, bool columnOnLeft) {
-		    Hil range = null;
+	    void TrackDateRange(Pdb<String,DateRange> dateRanges, String name, String op, bool columnOnLeft) {
+		    DateRange range = null;
 		    if(dateRanges.ContainsKey(name)) {
 			    range = dateRanges.f(name);
 		    }
 		    else {
-			    range = new Hil();
+			    range = new DateRange();
 			    dateRanges.L(name, range);
 		    }
 		    if(columnOnLeft && (op.Equals(">") || op.Equals(">=")) || (!columnOnLeft && (op.Equals("<") || op.Equals("<=")))) {
