@@ -44,7 +44,7 @@ namespace rys250J
         long priorInflight = 0;
         long packetsLost = 0;
 
-        Xic rateSample = new Xic();
+        RateSample rateSample = new RateSample();
 
         int state = 0;
 
@@ -349,7 +349,7 @@ namespace rys250J
 
         private void ResetRateSample()
         {
-            rateSample = new Xic();
+            rateSample = new RateSample();
         }
 
         private bool GenerateRateSample(Xio packet)

@@ -6,7 +6,7 @@ namespace rys250J
     /// This is one delivery-rate sample: rate D, app-limited flag T, interval V, delivered delta
     /// lcw, prior delivered s, prior delivery time r, send elapsed n and ack elapsed Q.
     /// </summary>
-    sealed class Xic
+    sealed class RateSample
     {
         public double D;
         public bool T;
