@@ -124,7 +124,7 @@ namespace ZenraRa
 				_platPropertyManager = alviNor.Rj.T(GetPlatform(value));
 				alviNor.ig parser = new alviNor.ig(value);
 				alviNor.iB builder = new alviNor.iB();
-				alviNor.iO pair;
+				alviNor.ConnectionStringPair pair;
 				// Every parsed pair is copied across, and the rebuilt text is what the base class
 				// stores.
 				while ((pair = parser.e()) != null)

@@ -7,7 +7,7 @@ namespace alviNor {
     /// Reads a connection string pair by pair, in the order written; e returns null at the end.
     /// </summary>
     internal sealed class ig {
-        private readonly List<iO> pairs = new List<iO>();
+        private readonly List<ConnectionStringPair> pairs = new List<ConnectionStringPair>();
         private int next;
 
         public ig(string connectionString) {
@@ -15,11 +15,11 @@ namespace alviNor {
             DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
             parsed.ConnectionString = connectionString;
             foreach (string key in parsed.Keys) {
-                pairs.Add(new iO(key, Convert.ToString(parsed[key])));
+                pairs.Add(new ConnectionStringPair(key, Convert.ToString(parsed[key])));
             }
         }
 
-        public iO e() {
+        public ConnectionStringPair e() {
             return next < pairs.Count ? pairs[next++] : null;
         }
     }

@@ -2,11 +2,11 @@ namespace alviNor {
     /// <summary>
     /// One keyword and its value, as read from a connection string.
     /// </summary>
-    internal sealed class iO {
+    internal sealed class ConnectionStringPair {
         public readonly string t;
         public readonly string R;
 
-        public iO(string key, string value) {
+        public ConnectionStringPair(string key, string value) {
             t = key;
             R = value;
         }
