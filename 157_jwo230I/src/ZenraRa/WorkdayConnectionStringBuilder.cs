@@ -122,7 +122,7 @@ namespace ZenraRa
 				// manager for that platform is in place before any pair is read. Every assignment
 				// replaces the manager, which drops all typed values set earlier.
 				_platPropertyManager = alviNor.Rj.T(GetPlatform(value));
-				alviNor.ig parser = new alviNor.ig(value);
+				alviNor.ConnectionStringReader parser = new alviNor.ConnectionStringReader(value);
 				alviNor.iB builder = new alviNor.iB();
 				alviNor.ConnectionStringPair pair;
 				// Every parsed pair is copied across, and the rebuilt text is what the base class

@@ -6,11 +6,11 @@ namespace alviNor {
     /// <summary>
     /// Reads a connection string pair by pair, in the order written; e returns null at the end.
     /// </summary>
-    internal sealed class ig {
+    internal sealed class ConnectionStringReader {
         private readonly List<ConnectionStringPair> pairs = new List<ConnectionStringPair>();
         private int next;
 
-        public ig(string connectionString) {
+        public ConnectionStringReader(string connectionString) {
             // The plain builder knows no keywords, so it parses any key and keeps its quoting rules.
             DbConnectionStringBuilder parsed = new DbConnectionStringBuilder();
             parsed.ConnectionString = connectionString;
