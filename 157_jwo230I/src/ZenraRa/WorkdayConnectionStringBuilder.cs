@@ -82,7 +82,7 @@ namespace ZenraRa
 			{
 				// The string is rebuilt on every read rather than taken from the base class, so it
 				// reflects the typed values held by the property manager.
-				alviNor.iB builder = new alviNor.iB();
+				alviNor.ConnectionStringWriter builder = new alviNor.ConnectionStringWriter();
 				foreach (string key in Keys)
 				{
 					// Keys are lowercased because TryGetValue and the indexer look them up in
@@ -123,7 +123,7 @@ namespace ZenraRa
 				// replaces the manager, which drops all typed values set earlier.
 				_platPropertyManager = alviNor.Rj.T(GetPlatform(value));
 				alviNor.ConnectionStringReader parser = new alviNor.ConnectionStringReader(value);
-				alviNor.iB builder = new alviNor.iB();
+				alviNor.ConnectionStringWriter builder = new alviNor.ConnectionStringWriter();
 				alviNor.ConnectionStringPair pair;
 				// Every parsed pair is copied across, and the rebuilt text is what the base class
 				// stores.

@@ -6,7 +6,7 @@ namespace alviNor {
     /// Writes keyword/value pairs as one connection string, quoting values the way
     /// DbConnectionStringBuilder reads them back.
     /// </summary>
-    internal sealed class iB {
+    internal sealed class ConnectionStringWriter {
         private readonly StringBuilder text = new StringBuilder();
 
         public void h(string key, string value) {
