@@ -2061,7 +2061,7 @@ namespace ZenraRa
 		/// </summary>
 		private Exception InvalidKeyword(string keyword)
 		{
-			return new ArgumentException(alviNor.ke.V("Keyword not supported: '{0}'", new object[]
+			return new ArgumentException(alviNor.ErrorFactory.V("Keyword not supported: '{0}'", new object[]
 			{
 				keyword
 			}));

@@ -1960,7 +1960,7 @@ namespace alviNor
           {
             // A parse failure is rethrown with the original exception attached, so the caller sees
             // which input was bad.
-            throw ke.I("DataTypeDescriptor", "The input columnSize, precison or scale can't be convert to Integer value.", ex);
+            throw ErrorFactory.I("DataTypeDescriptor", "The input columnSize, precison or scale can't be convert to Integer value.", ex);
           }
           return result;
         }
@@ -1972,7 +1972,7 @@ namespace alviNor
         {
           return (byte)value;
         }
-        throw ke.j("DataTypeDescriptor", "The input columnSize, precison or scale can't be convert to Integer value.");
+        throw ErrorFactory.j("DataTypeDescriptor", "The input columnSize, precison or scale can't be convert to Integer value.");
       }
       return -1;
     }
@@ -1983,32 +1983,32 @@ namespace alviNor
     {
       if (columnSize == -1)
       {
-        throw ke.j("", "The provider doesn't specify the columnsize value for type '{0}'", RFv.D(type));
+        throw ErrorFactory.j("", "The provider doesn't specify the columnsize value for type '{0}'", RFv.D(type));
       }
     }
     private static void RequirePrecision(int precision, int type)
     {
       if (precision == -1)
       {
-        throw ke.j("", "The provider doesn't specify the precision value for type '{0}'", RFv.D(type));
+        throw ErrorFactory.j("", "The provider doesn't specify the precision value for type '{0}'", RFv.D(type));
       }
     }
     private static void RequireScale(int scale, int type)
     {
       if (scale == -1)
       {
-        throw ke.j("", "The provider doesn't specify the scale value for type '{0}'", RFv.D(type));
+        throw ErrorFactory.j("", "The provider doesn't specify the scale value for type '{0}'", RFv.D(type));
       }
     }
     private static void RequirePrecisionAndScale(int precision, int scale, int type)
     {
       if (precision == -1)
       {
-        throw ke.j("", "The provider doesn't specify the precision value for type '{0}'", RFv.D(type));
+        throw ErrorFactory.j("", "The provider doesn't specify the precision value for type '{0}'", RFv.D(type));
       }
       if (scale == -1)
       {
-        throw ke.j("", "The provider doesn't specify the scale value for type '{0}'", RFv.D(type));
+        throw ErrorFactory.j("", "The provider doesn't specify the scale value for type '{0}'", RFv.D(type));
       }
     }
     /// <summary>

@@ -4,7 +4,7 @@ namespace alviNor {
     /// <summary>
     /// Builds the provider's message texts.
     /// </summary>
-    internal static class ke {
+    internal static class ErrorFactory {
         /// <summary>
         /// Fills the message's {0}, {1}... with args, with the invariant culture.
         /// </summary>
