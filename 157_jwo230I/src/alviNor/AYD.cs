@@ -6,7 +6,7 @@ namespace alviNor
 	/*
 	 * Reads the prompts and calculations of batches of fields.
 	 */
-	sealed class AYD : FY, AYu<AYB>
+	sealed class AYD : FY, AYu<RequestBatch>
 	{
 		/// <summary>
 		/// Only aliases returned by the query are present; AYv treats a missing alias according to
@@ -14,14 +14,14 @@ namespace alviNor
 		/// </summary>
 		public xjF<string, bool> U = new xjF<string, bool>(); //True when the field has neither prompts nor a calculation
 
-		public void iF(WFQ e, AYB workdayRequestBatch)
+		public void iF(WFQ e, RequestBatch workdayRequestBatch)
 		{
 			e.tH("URL", workdayRequestBatch.T);
 			// The batch's query is sent as the POST body to the data URL.
 			e.tH("PostData", AYz.e(workdayRequestBatch.I));
 		}
 
-		public void iH(WFQ e, AYB workdayRequestBatch)
+		public void iH(WFQ e, RequestBatch workdayRequestBatch)
 		{
 			string alias = e.Wy("alias"); //Require this
 			// A field counts as true only when the reply lists neither prompts nor a calculation.

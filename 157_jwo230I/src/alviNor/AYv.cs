@@ -235,9 +235,9 @@ namespace alviNor
 
 		void addWorkdayTableIDs(WWY otherTablesMetaData)
 		{
-			AYe<AYB> multiThreader = new AYe<AYB>(threadCount, timeoutSeconds, 50);
+			AYe<RequestBatch> multiThreader = new AYe<RequestBatch>(threadCount, timeoutSeconds, 50);
 			AYD getSecondSchemaData = new AYD();
-            RCR<AYB> pageIterator = this.generateSecondRequestPaging(requestOptions);
+            RCR<RequestBatch> pageIterator = this.generateSecondRequestPaging(requestOptions);
             
             // Fills getSecondSchemaData.U with one flag per alias before the filtering below.
             multiThreader.f(otherTablesMetaData, dmz, getSecondSchemaData, pageIterator);
@@ -291,11 +291,11 @@ namespace alviNor
 		/// Splits the field IDs into groups of up to 50 per query so each request stays at most one
 		/// result page.
 		/// </summary>
-		RCR<AYB> generateSecondRequestPaging(int options) 
+		RCR<RequestBatch> generateSecondRequestPaging(int options) 
 		{
 			int iterations = 0;
 			Wee getIDsStringBuilder = new Wee();
-			RCR<AYB> pageIterator = new RCR<AYB>();
+			RCR<RequestBatch> pageIterator = new RCR<RequestBatch>();
             WFQ column;
             string columnName;
 
@@ -314,7 +314,7 @@ namespace alviNor
                             "SELECT WQLAlias, built_InPrompts, calculatedFieldFunction FROM allFields WHERE field in ({0})" :
                             "SELECT WQLAlias, built_InPrompts FROM allFields WHERE field in ({0})";
 					    string query = sR.kx(allFields, getIDsStringBuilder.ToString());
-					    pageIterator.Add(new AYB(n() + "/data?limit=" + 50, query));
+					    pageIterator.Add(new RequestBatch(n() + "/data?limit=" + 50, query));
 					    getIDsStringBuilder.L(0); //Delete string
 					    iterations = 0;
 				    }
@@ -339,7 +339,7 @@ namespace alviNor
                     "SELECT WQLAlias, built_InPrompts, calculatedFieldFunction FROM allFields WHERE field in ({0})" :
                     "SELECT WQLAlias, built_InPrompts FROM allFields WHERE field in ({0})";
                 string query = sR.kx(allFields, getIDsStringBuilder.ToString());
-                pageIterator.Add(new AYB(n() + "/data?limit=" + 50, query));
+                pageIterator.Add(new RequestBatch(n() + "/data?limit=" + 50, query));
 			}
 
 			return pageIterator;

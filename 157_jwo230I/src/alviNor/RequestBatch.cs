@@ -3,9 +3,9 @@ namespace alviNor
 	/*
 	 * A simple data structure 
 	 */
-	sealed class AYB
+	sealed class RequestBatch
 	{
-	    internal AYB(string a, string b) {
+	    internal RequestBatch(string a, string b) {
 			T = a;
 			I = b;
 	    }
