@@ -1,6 +1,6 @@
 namespace garroDex
 {
-  internal sealed class EYH
+  internal sealed class Crc32Calculator
   {
     /// <summary>
     /// Lookup table for the reflected CRC-32 polynomial 0xEDB88320, with one entry per byte value.
@@ -12,7 +12,7 @@ namespace garroDex
     /// </summary>
     private uint crc = 0xFFFFFFFF;
 
-    static EYH()
+    static Crc32Calculator()
     {
       r = new uint[256];
 
