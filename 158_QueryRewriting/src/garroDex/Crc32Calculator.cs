@@ -5,16 +5,16 @@ namespace garroDex
     /// <summary>
     /// Lookup table for the reflected CRC-32 polynomial 0xEDB88320, with one entry per byte value.
     /// </summary>
-    public static readonly uint[] r;
+    public static readonly uint[] Table;
     /// <summary>
-    /// The register starts at all ones and e() inverts it, which is the standard CRC-32 framing;
-    /// p() restores the start state.
+    /// The register starts at all ones and Finish() inverts it, which is the standard CRC-32 framing;
+    /// Reset() restores the start state.
     /// </summary>
     private uint crc = 0xFFFFFFFF;
 
     static Crc32Calculator()
     {
-      r = new uint[256];
+      Table = new uint[256];
 
       for (uint index = 0; index < 256; index++)
       {
@@ -31,34 +31,34 @@ namespace garroDex
           }
         }
 
-        r[index] = value;
+        Table[index] = value;
       }
     }
 
-    public void p()
+    public void Reset()
     {
       crc = 0xFFFFFFFF;
     }
 
-    public void g(byte[] data, uint offset, uint count)
+    public void Update(byte[] data, uint offset, uint count)
     {
       for (uint i = 0; i < count; i++)
       {
         // Processes one byte per step: the low byte of the register XORed with the input byte
         // selects the table entry. offset + count must stay within data.
-        crc = r[((byte) crc) ^ data[offset + i]] ^ (crc >> 8);
+        crc = Table[((byte) crc) ^ data[offset + i]] ^ (crc >> 8);
       }
     }
 
-    public void w(byte[] data, int offset, int count)
+    public void Update(byte[] data, int offset, int count)
     {
       for (uint i = 0; i < count; i++)
       {
-        crc = r[((byte) crc) ^ data[offset + i]] ^ (crc >> 8);
+        crc = Table[((byte) crc) ^ data[offset + i]] ^ (crc >> 8);
       }
     }
 
-    public uint e()
+    public uint Finish()
     {
       uint result = crc ^ 0xFFFFFFFF;
       return result;
