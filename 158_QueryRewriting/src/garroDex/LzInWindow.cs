@@ -2,7 +2,7 @@ using System.IO;
 
 namespace garroDex
 {
-  internal class EYu
+  internal class LzInWindow
   {
 
     public byte[] dhq = null;
