@@ -5,43 +5,43 @@ namespace garroDex
   internal class LzInWindow
   {
 
-    public byte[] dhq = null;
+    public byte[] Buffer = null;
 
     private Stream stream = null;
     private uint positionLimit;
     private bool streamEnded;
 
     private uint lastSafePosition;
-    public uint m = 0u;
-    public uint b;
-    public uint j;
+    public uint BlockStart = 0u;
+    public uint WindowSize;
+    public uint CursorPos;
     private uint keepBefore;
     private uint keepAfter;
-    public uint dhu;
+    public uint StreamPos;
 
-    public void Q()
+    public void MoveBlock()
     {
       // Slides the window so the oldest byte still needed (keepBefore behind the cursor, plus one
-      // more when possible) moves to index 0; the buffer base m shrinks by the same offset so
+      // more when possible) moves to index 0; the buffer base BlockStart shrinks by the same offset so
       // absolute cursor positions stay valid.
-      uint offset = m + this.j - keepBefore;
+      uint offset = BlockStart + this.CursorPos - keepBefore;
       if (offset != 0)
       {
         offset--;
       }
 
-      uint count = (m + dhu) - offset;
+      uint count = (BlockStart + StreamPos) - offset;
       uint i = 0;
 
       for (; i < count; i++)
       {
-        dhq[i] = dhq[offset + i];
+        Buffer[i] = Buffer[offset + i];
       }
 
-      m -= offset;
+      BlockStart -= offset;
     }
 
-    public virtual void X()
+    public virtual void ReadBlock()
     {
       if (streamEnded)
       {
@@ -50,50 +50,50 @@ namespace garroDex
 
       while (true)
       {
-        // Free space left in the buffer after the bytes already loaded: b - (m + dhu). The loop
+        // Free space left in the buffer after the bytes already loaded: WindowSize - (BlockStart + StreamPos). The loop
         // keeps reading until this reaches zero or the stream ends.
-        int size = ((0 - (int) m) + (int) this.b) - (int) dhu;
+        int size = ((0 - (int) BlockStart) + (int) this.WindowSize) - (int) StreamPos;
 
         if (size == 0)
         {
           break;
         }
 
-        int read = stream.Read(dhq, (int) (m + dhu), size);
+        int read = stream.Read(Buffer, (int) (BlockStart + StreamPos), size);
 
         if (read == 0)
         {
           // At end of input every loaded byte may be consumed, but never past lastSafePosition, so
           // the keepAfter tail is not overrun.
-          positionLimit = dhu;
+          positionLimit = StreamPos;
 
-          uint end = m + positionLimit;
+          uint end = BlockStart + positionLimit;
           if (end > lastSafePosition)
           {
-            positionLimit = lastSafePosition - m;
+            positionLimit = lastSafePosition - BlockStart;
           }
 
           streamEnded = true;
           break;
         }
 
-        dhu += (uint) read;
+        StreamPos += (uint) read;
 
         // While more input may follow, the cursor may only advance to keepAfter bytes before the
         // end of the loaded data, so lookahead reads stay inside loaded bytes.
-        if (dhu >= (this.j + keepAfter))
+        if (StreamPos >= (this.CursorPos + keepAfter))
         {
-          positionLimit = dhu - keepAfter;
+          positionLimit = StreamPos - keepAfter;
         }
       }
     }
 
     private void FreeBuffer()
     {
-      dhq = null;
+      Buffer = null;
     }
 
-    public void X(uint before, uint after, uint reserve)
+    public void CreateWindow(uint before, uint after, uint reserve)
     {
       keepBefore = before;
       keepAfter = after;
@@ -101,68 +101,68 @@ namespace garroDex
       // Example: before 4096, after 273, reserve 1024 gives a 5393-byte buffer; it is only
       // reallocated when that size changes.
       uint size = before + after + reserve;
-      if (dhq == null || this.b != size)
+      if (Buffer == null || this.WindowSize != size)
       {
         FreeBuffer();
-        this.b = size;
-        dhq = new byte[this.b];
+        this.WindowSize = size;
+        Buffer = new byte[this.WindowSize];
       }
-      lastSafePosition = this.b - after;
+      lastSafePosition = this.WindowSize - after;
     }
 
-    public void f(Stream input)
+    public void SetStream(Stream input)
     {
       stream = input;
     }
 
-    public void U()
+    public void ReleaseStream()
     {
       stream = null;
     }
 
-    public void g()
+    public void Init()
     {
-      m = 0;
-      this.j = 0;
-      dhu = 0;
+      BlockStart = 0;
+      this.CursorPos = 0;
+      StreamPos = 0;
       streamEnded = false;
 
-      X();
+      ReadBlock();
     }
 
-    public void a()
+    public void MovePos()
     {
-      this.j++;
+      this.CursorPos++;
 
       // Refill only once the cursor passes the limit; compact first when it has moved past
       // lastSafePosition, otherwise there is no room left to read into.
-      if (this.j > positionLimit)
+      if (this.CursorPos > positionLimit)
       {
-        uint position = m + this.j;
+        uint position = BlockStart + this.CursorPos;
         if (position > lastSafePosition)
         {
-          Q();
+          MoveBlock();
         }
 
-        X();
+        ReadBlock();
       }
     }
 
-    public byte h(int index)
+    public byte GetIndexByte(int index)
     {
-      byte result = dhq[m + this.j + index];
+      byte result = Buffer[BlockStart + this.CursorPos + index];
       return result;
     }
 
-    public uint o(int index, uint distance, uint limit)
+    public uint GetMatchLen(int index, uint distance, uint limit)
     {
       if (streamEnded)
       {
         // After end of stream, clamp the match length so the comparison never reads beyond the
         // loaded data.
-        if ((this.j + index + limit) > dhu)
+        if ((this.CursorPos + index + limit) > StreamPos)
         {
-          limit = dhu - (uint) (this.j + index);
+          limit = StreamPos - (uint) (this.CursorPos + index);
         }
       }
 
@@ -171,8 +171,8 @@ namespace garroDex
       // distance is zero-based, so 0 compares each byte against the one directly before it.
       distance++;
 
-      uint start = m + this.j + (uint) index;
-      while (length < limit && dhq[start + length] == dhq[start + length - distance])
+      uint start = BlockStart + this.CursorPos + (uint) index;
+      while (length < limit && Buffer[start + length] == Buffer[start + length - distance])
       {
         length++;
       }
@@ -181,9 +181,9 @@ namespace garroDex
       return result;
     }
 
-    public uint B()
+    public uint GetNumAvailableBytes()
     {
-      uint result = dhu - this.j;
+      uint result = StreamPos - this.CursorPos;
       return result;
     }
 
@@ -191,12 +191,12 @@ namespace garroDex
     /// Shifts every position down by amount together so their relative offsets stay unchanged;
     /// amount must not exceed any of them or the unsigned values wrap around.
     /// </summary>
-    public void Q(int amount)
+    public void ReduceOffsets(int amount)
     {
-      m += (uint) amount;
+      BlockStart += (uint) amount;
       positionLimit -= (uint) amount;
-      this.j -= (uint) amount;
-      dhu -= (uint) amount;
+      this.CursorPos -= (uint) amount;
+      StreamPos -= (uint) amount;
     }
   }
 }
